@@ -1,0 +1,11 @@
+#pragma warning disable
+namespace Microsoft.CodeAnalysis 
+{
+    /// <summary>
+    /// This is a marker attribute with no members. Only its presence on a type carries meaning.
+    /// </summary>
+    internal sealed class EmbeddedAttribute : System.Attribute 
+    { 
+    }
+}
+#pragma warning restore

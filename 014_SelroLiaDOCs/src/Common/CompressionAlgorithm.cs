@@ -1,0 +1,19 @@
+namespace SelroLia.DOCs.Common
+{
+    /// <summary>
+    /// None is zero, so default(CompressionAlgorithm) means no compression.
+    /// </summary>
+    public enum CompressionAlgorithm
+    {
+        None = 0,
+        GZip = 1,
+        LZMA = 2,
+
+        /// <summary>
+        /// https://github.com/lz4/lz4
+        /// </summary>
+        LZ4 = 3,
+        LZ4High = 4,
+        ZSTD = 5
+    }
+}

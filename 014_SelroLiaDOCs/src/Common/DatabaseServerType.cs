@@ -1,0 +1,15 @@
+using System.Runtime.Serialization;
+
+namespace SelroLia.DOCs.Common
+{
+    /// <summary>
+    /// Members serialize by name, so renaming one breaks deserialization on the other side.
+    /// </summary>
+    [DataContract]
+    public enum DatabaseServerType
+    {
+        [EnumMember] SqlServer = 0,
+        [EnumMember] Oracle = 1,
+        [EnumMember] PostgreSql = 2
+    }
+}

@@ -1,0 +1,14 @@
+namespace SelroLia.DOCs.Common.Helpers
+{
+	/// <summary>
+	/// 60000 ms is one minute. A TryEnter given this timeout returns false once it elapses instead
+	/// of blocking indefinitely.
+	/// </summary>
+	internal static class LockSlimHelperTimeOut
+	{
+		/// <summary>
+		/// *См. задачу #147560*
+		/// </summary>
+		internal const int DefaultTryEnterMillisecondsTimeOut = 60000;
+	}
+}

@@ -1,0 +1,7 @@
+namespace SelroLia.DOCs.Common.Helpers.Timers
+{
+	public interface ITimerAction
+	{
+		void Run();
+	}
+}

@@ -1,0 +1,7 @@
+namespace SelroLia.DOCs.Common.Interfaces
+{
+	public interface IToLogString
+	{
+		string ToLogString();
+	}
+}

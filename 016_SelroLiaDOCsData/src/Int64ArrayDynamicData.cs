@@ -1,0 +1,54 @@
+using System;
+
+using System.Runtime.Serialization;
+
+namespace SelroLia.DOCs.Data
+{
+	/// <summary>
+	/// Wraps an Int64 array. Create keeps the caller's array instead of copying it.
+	/// </summary>
+	[DataContract]
+	public class Int64ArrayDynamicData : ArrayDynamicData<Int64>
+	{
+		private Int64ArrayDynamicData()
+		{
+		}
+
+		/// <summary>
+		/// A null array gives a null wrapper. An empty array gives a wrapper.
+		/// </summary>
+		public static Int64ArrayDynamicData Create(Int64[] value)
+		{
+			return value == null ? null : new Int64ArrayDynamicData { Value = value };
+		}
+
+		[DataMember(Order = 300, EmitDefaultValue = false)]
+		public virtual Int64[] Value { get; set; }
+
+		public sealed override object GetWrappedValue()
+		{
+			return Value;
+		}
+
+		public sealed override Int64[] GetValue()
+		{
+			return Value;
+		}
+
+		public sealed override void SetValue(Int64[] value)
+		{
+			Value = value;
+		}
+
+		/// <summary>
+		/// Array.Clone copies the elements, so changes to the copy leave the source unchanged.
+		/// </summary>
+		public sealed override DynamicData<Int64[]> Clone()
+		{
+			return new Int64ArrayDynamicData
+			{
+				Value = (Int64[])Value?.Clone()
+			};
+		}
+	}
+}

@@ -1,0 +1,234 @@
+using System;
+
+using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Common.Extensions;
+
+namespace SelroLia.DOCs.Database.Structure
+{
+    /// <summary>
+    /// Builds Oracle column definitions from a parameter type, size and nullability.
+    /// </summary>
+    internal static class OracleFieldDefinition
+    {
+        public const string NextVal = ".NEXTVAL";
+
+        internal static string GetText( string fieldName, ParameterTypeId type, int size, bool nullable, string defaultValue, int scale = -1 )
+        {
+            var dbTypeName = OracleExtensions.GetDbType( type, size, scale );
+
+            var fieldText = fieldName + " " + dbTypeName;
+            // A default is written only for NOT NULL columns; a nullable column never gets one
+            // here.
+            if ( !nullable && !string.IsNullOrEmpty( defaultValue ) )
+            {
+                fieldText += " DEFAULT " + defaultValue;
+            }
+
+            if ( !nullable )
+            {
+                fieldText += " NOT NULL";
+            }
+
+            return fieldText;
+        }
+
+        /// <summary>
+        /// Column defaults that call a sequence need Oracle 12c or later.
+        /// </summary>
+        [DatabasePlatform( DatabaseEngine.Oracle12с_Plus )]
+        internal static string GetIdentityFieldText( string fieldName,
+            ParameterTypeId type,
+            int size,
+            bool nullable,
+            string sequenceName )
+        {
+            if ( string.IsNullOrEmpty( sequenceName ) )
+            {
+                throw new ArgumentNullException( "sequenceName" );
+            }
+
+            var defaultValue = GetDefaultSequenceValue( sequenceName );
+            return GetText( fieldName, type, size, nullable, defaultValue );
+        }
+
+        [DatabasePlatform( DatabaseEngine.Oracle12с_Plus )]
+        internal static string GetDefaultSequenceValue( string sequenceName )
+        {
+            // For example, sequence SQ_DOCS gives SQ_DOCS.NEXTVAL.
+            return sequenceName + NextVal;
+        }
+    }
+
+    internal static class PostgreSqlFieldDefinition
+    {
+        internal static string GetText( Version platformVersion, string schema, string tableName,
+            string fieldName, ParameterTypeId type, int size, bool nullable, bool createDefault, string defaultValue, 
+            string defaultConstraint = null, bool identity = false, bool variable = false, 
+            string sequenceName = "", int scale = -1, string expression = null )
+        {
+            var dbTypeName = PostgreSqlExtensions.GetDbType( type, size, scale );
+
+            var fieldText = fieldName + " ";
+
+            if ( identity )
+            {
+                fieldText += GetIdentityFieldText( type, nullable, sequenceName );
+            }
+            else
+            {
+                fieldText += GetFieldText( platformVersion, schema, tableName, fieldName,
+                    dbTypeName, nullable, createDefault, defaultValue, defaultConstraint, variable, expression );
+            }
+
+            return fieldText;
+        }
+
+        private static string GetIdentityFieldText( ParameterTypeId type, bool nullable, string sequenceName = "" )
+        {
+            var identityText = string.Empty;
+            // Without a sequence the column uses SERIAL or BIGSERIAL; with one it uses a plain
+            // integer type whose default is that sequence's next value.
+            var identityName = type == ParameterTypeId.Long ? "BIGSERIAL" : "SERIAL";
+            if ( !string.IsNullOrEmpty( sequenceName ) )
+            {
+                identityName = type == ParameterTypeId.Long ? "BIGINT" : "INT";
+            }
+            identityText += identityName + ( nullable ? " NULL" : " NOT NULL" );
+            if ( !string.IsNullOrEmpty( sequenceName ) )
+            {
+                identityText += " DEFAULT " + GetDefaultSequenceValue( sequenceName );
+            }
+            return identityText;
+        }
+
+        private static string GetFieldText( Version platformVersion, string schema, string tableName, string fieldName,
+            string dbTypeName, bool nullable, bool createDefault, string defaultValue, string defaultConstraint = null, bool variable = false, string expression = null)
+        {
+            var hasExpression = !string.IsNullOrEmpty( expression );
+            var fieldText = dbTypeName + ( nullable ? " NULL" : " NOT NULL" );
+
+            if ( hasExpression )
+            {
+                // A generated column gets no named default constraint, because its value comes
+                // from the expression.
+                fieldText += $" GENERATED ALWAYS AS ({expression}) STORED";
+            }
+
+            // Defaults are added only for NOT NULL columns, and only when the caller asks for one
+            // and supplies a value.
+            if ( createDefault && !nullable && !string.IsNullOrEmpty( defaultValue ) )
+            {
+	            // Variable and generated columns take the bare default without a named constraint.
+	            if ( !variable && !hasExpression)
+	            {
+                    if ( !string.IsNullOrEmpty( defaultConstraint ) )
+                    {
+	                    fieldText += " CONSTRAINT " + defaultConstraint;
+                    }
+	                else
+	                {
+                        fieldText += " CONSTRAINT " + PostgreSqlExtensions.GetDefaultConstraintName( schema, tableName, fieldName, platformVersion );
+                    }                    
+                }
+
+                fieldText += " DEFAULT (" + defaultValue + ")";
+            }
+
+            return fieldText;
+        }
+
+        internal static string GetDefaultSequenceValue( string sequenceName )
+        {
+            // For example, sequence sq_docs gives nextval('sq_docs').
+            return "nextval('" + sequenceName + "')";
+        }
+    }
+
+    internal static class SqlFieldDefinition
+    {
+        internal static string GetText( Version platformVersion, string schema, string tableName,
+            string fieldName, ParameterTypeId type, int size, bool nullable, bool createDefault, string defaultValue, string defaultConstraint = null,
+            bool identity = false, bool isVariable = false, string sequenceName = "", long minValue = 1, long increment = 1, int scale = -1, string expression = null )
+        {
+            var hasExpression = !string.IsNullOrEmpty( expression );
+
+            // IDENTITY is accepted only on NOT NULL integer or long columns; anything else throws
+            // before any text is built.
+            if ( identity )
+            {
+                if ( nullable )
+                {
+                    throw new ArgumentOutOfRangeException( type.ToString(), "IDENTITY can only be used with not null columns" );
+                }
+
+                if ( !type.OneOf( ParameterTypeId.Long, ParameterTypeId.Integer ) )
+                {
+                    throw new ArgumentOutOfRangeException( type.ToString(), "IDENTITY can only be used with integer types" );
+                }
+            }
+
+            // A computed column is written as name AS expression, with no type, no NULL clause and
+            // no default.
+            var dbTypeName = hasExpression ? string.Empty : MsSqlExtensions.GetDbType( type, size, scale ); // Для вычисляемых полей описание типа необязательно, оно вытекает из формулы
+
+            string fieldText = fieldName + " " + dbTypeName;
+            
+            if( !isVariable && !hasExpression )
+            {
+                fieldText += nullable ? " NULL" : " NOT NULL";
+            }
+            
+            if ( identity )
+            {
+                if ( string.IsNullOrEmpty( sequenceName ) )
+                {
+                    // Defaults to IDENTITY(1, 1); with a sequence name the next value of that
+                    // sequence is used instead.
+                    fieldText += string.Format( " IDENTITY({0}, {1}) ", minValue, increment );
+                }
+                else
+                {
+                    fieldText += " DEFAULT (" + GetDefaultSequenceValue( sequenceName ) + ") ";
+                }
+            }
+            else
+            {
+                if ( createDefault && !nullable && !string.IsNullOrEmpty( defaultValue ) )
+                {
+                    // Table variables cannot have named constraints, so variable columns get an
+                    // unnamed DEFAULT.
+                    if ( !isVariable && !hasExpression )
+                    {
+                        if ( !string.IsNullOrEmpty( defaultConstraint ) )
+                        {
+                            fieldText += " CONSTRAINT " + defaultConstraint;
+                        }
+                        else
+                        {
+                            fieldText += " CONSTRAINT " + MsSqlExtensions.GetDefaultConstraintName( schema, tableName, fieldName, platformVersion );
+                        }
+                    }
+
+                    if( !hasExpression )
+                    {
+	                    fieldText += " DEFAULT " + defaultValue;
+                    }
+                }
+            }
+
+            if ( hasExpression )
+            {
+                fieldText += " AS " + expression;
+            }
+            
+            return fieldText;
+        }
+
+        internal static string GetDefaultSequenceValue( string sequenceName )
+        {
+            // For example, sequence dbo.SQ_DOCS gives NEXT VALUE FOR dbo.SQ_DOCS.
+            return "NEXT VALUE FOR " + sequenceName;
+        }
+    }
+}

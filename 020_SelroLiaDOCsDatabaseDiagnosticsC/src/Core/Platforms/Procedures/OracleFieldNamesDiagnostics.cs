@@ -1,0 +1,19 @@
+namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Platforms.Procedures
+{
+	using SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures;
+
+	/// <inheritdoc />
+	/// <summary>
+	/// Подчиненная процедура диагностики обнаружения полей с неверными именами (неудовлетворяющими диапазону длин имен полей) в базе данных, реализованной Oracle Database.
+	/// </summary>
+	internal sealed class OracleFieldNamesDiagnostics : FieldNamesDiagnostics
+	{
+		#region Internal methods
+
+		/// <summary>Создает подчиненную процедуру диагностики обнаружения полей с неверными именами (неудовлетворяющими диапазону длин имен полей) в базе данных, реализованной Oracle Database.</summary>
+		internal static OracleFieldNamesDiagnostics Create() => new OracleFieldNamesDiagnostics();
+
+		#endregion
+
+	}
+}

@@ -1,0 +1,18 @@
+namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Platforms.Procedures
+{
+	using SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures;
+
+	/// <inheritdoc />
+	/// <summary>
+	/// Подчиненная процедура диагностики циклов в реально существующих сложных иерархиях данных в базе данных, реализованной Microsoft SQL Server.
+	/// </summary>
+	internal sealed class SqlServerComplexHierarchyCyclesDiagnostics : ComplexHierarchyCyclesDiagnostics
+	{
+		#region Internal methods
+
+		/// <summary>Создает подчиненную процедуру диагностики циклов в реально существующих сложных иерархиях данных в базе данных, реализованной Microsoft SQL Server.</summary>
+		internal static SqlServerComplexHierarchyCyclesDiagnostics Create() => new SqlServerComplexHierarchyCyclesDiagnostics();
+
+		#endregion
+	}
+}

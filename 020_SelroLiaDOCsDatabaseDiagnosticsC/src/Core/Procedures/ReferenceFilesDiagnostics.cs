@@ -1,0 +1,232 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using Microsoft.Extensions.Logging;
+using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Common.Extensions;
+using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Platforms.Procedures;
+using SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers;
+using SelroLia.DOCs.DatabaseDiagnosticsCommon.Other;
+using SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties;
+using SelroLia.DOCs.DatabaseObjects;
+using SelroLia.DOCs.DatabaseObjects.Fields;
+using SelroLia.DOCs.FileServerConfig;
+using SelroLia.DOCs.Resources.Strings;
+
+namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
+{
+    internal abstract partial class ReferenceFilesDiagnostics : DatabaseDiagnostics
+    {
+        protected internal ReferenceFilesDiagnostics() : base(DatabaseDiagnosticsTypes.ReferenceFilesDiagnostics) { }
+
+        /// <summary>
+        /// Chooses the platform-specific query implementation. Any server type other than SQL
+        /// Server, Oracle or PostgreSQL throws.
+        /// </summary>
+        internal static ReferenceFilesDiagnostics Create(DatabaseServerType serverType) => serverType switch
+        {
+            DatabaseServerType.SqlServer => SqlServerReferenceFilesDiagnostics.Create(),
+            DatabaseServerType.Oracle => OracleReferenceFilesDiagnostics.Create(),
+            DatabaseServerType.PostgreSql => PostgreSqlReferenceFilesDiagnostics.Create(),
+            _ => throw new PlatformNotSupportedException($"method: \"{nameof(Create)}\"; variable: \"{nameof(serverType)}\"; value: \"{serverType}\"")
+        };
+
+        internal override void Run(DatabaseDiagnosticsContext context)
+        {
+            // Each required system table and parameter group is checked in turn. Execution stops
+            // at the first one that is absent, because the query below depends on all of them.
+            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.Object, out bool breakExecution);
+
+            if (breakExecution)
+                return;
+
+            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.SystemTypes, out breakExecution);
+
+            if (breakExecution)
+                return;
+
+            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.File, out breakExecution);
+
+            if (breakExecution)
+                return;
+
+            ParameterGroup fileParameterGroup = DatabaseDiagnosticsHelper.GetParameterGroup(context.DatabaseInfo.Database, SystemParameterGroups.Files, false);
+            ParameterGroup fileServerParameterGroup = DatabaseDiagnosticsHelper.GetParameterGroup(context.DatabaseInfo.Database, SystemParameterGroups.FileServers, false);
+
+            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoTableOfSystemParameterGroup(context, fileParameterGroup, out breakExecution);
+
+            if (breakExecution)
+                return;
+
+            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoTableOfSystemParameterGroup(context, fileServerParameterGroup, out breakExecution);
+
+            if (breakExecution)
+                return;
+
+            IInformer informer = context.Informer;
+            ILogger logger = context.Logger;
+            // File server storages are read from this machine's local configuration, not from the
+            // database. The join below relies on them to resolve local paths.
+            FileServerConfiguration configuration = new FileServerConfiguration();
+
+            configuration.Load();
+
+            List<Storage> storages = configuration.Storages;
+
+            // Left join on the file server name: a record whose server name matches no configured
+            // storage still yields one row, with a null Storage.
+            GetQuery(context, fileParameterGroup, fileServerParameterGroup).GetSelectQueryResultData(false).GroupJoin(
+                storages,
+                x => x.GetValue(FileServers.Name).ToString(),
+                y => y.Name,
+                (x, rt) => new { x, rt = rt.DefaultIfEmpty() }
+            ).SelectMany(
+                a => a.rt, (a, r) => new { Record = a.x, Storage = r }
+            ).ForEach(x =>
+            {
+                // A missing or DBNull server type means the file has no file server defined. That
+                // case is reported separately and counts as an error.
+                object serverValue = x.Record.GetValue(FileServers.Type);
+                bool isFileServerPresent = serverValue != null && !(serverValue is DBNull);
+
+                if (!isFileServerPresent)
+                {
+                    context.NoErrors = false;
+                    InformAboutUndefinedFileServer(context, x.Record);
+                }
+                else if (((string)serverValue).Contains(Environment.MachineName.ToUpper(), StringComparison.CurrentCultureIgnoreCase))
+                {
+                    // The path is built as storage root, then record Name, then Folder. Storage
+                    // can be null here when the server name matched no configured storage, and
+                    // that null reaches Path.Combine.
+                    string localPath = Path.Combine(x.Storage.Path, x.Record.GetValue(SystemFields.Name).ToString(), x.Record.GetValue(SystemFields.Folder).ToString());
+
+                    if (!File.Exists(localPath))
+                    {
+                        string workingFolderPath = string.Empty;
+                        object remotesValue = x.Record.GetValue(ClientViews.Value_Text);
+                        bool isRemotePresent = remotesValue != null && !(remotesValue is DBNull);
+                        bool hasReferenceFiles = false;
+                        string message;
+
+                        if (isRemotePresent)
+                        {
+                            string remoteValue = (string)remotesValue;
+                            // The working-folder candidate is the client remote root plus the
+                            // file's relative path. A null relative path throws here, because the
+                            // cast succeeds but Path.Combine rejects null.
+                            workingFolderPath = Path.Combine(remoteValue, (string)x.Record.GetValue(Files.RelativePath));
+                            hasReferenceFiles = File.Exists(workingFolderPath);
+
+                            if (hasReferenceFiles)
+                            {
+                                message = Resources.InfoReferenceFilesDiagnosticsNoFileOnServerGood;
+                            }
+                            else
+                            {
+                                message = Resources.ErrorReferenceFilesDiagnosticsNoFileAnywhere;
+                            }
+                        }
+                        else
+                        {
+                            message = Resources.ErrorReferenceFilesDiagnosticsNoFileAnywhere;
+                        }
+
+                        // Only a copy found in the working folder keeps the run error-free. A
+                        // missing remote value, or a remote folder without the file, marks the run
+                        // as failed.
+                        if (!isRemotePresent || (isRemotePresent && !hasReferenceFiles))
+                        {
+                            context.NoErrors = false;
+                        }
+
+                        // Index 6 receives Environment.NewLine, so the resource template controls
+                        // where the line breaks fall. The IsShared value becomes the localized Yes
+                        // or No text.
+                        var error = string.Format(
+                            Resources.ErrorReferenceFilesDiagnosticsNoFileDetails, x.Record.GetValue(SystemFields.Name), x.Record.GetValue(SystemFields.ServerName).ToString().ToUpper(), x.Record.GetValue(Files.Name),
+                            x.Record.GetValue(SystemFields.Folder), Convert.ToBoolean(x.Record.GetValue(SystemFields.IsShared)) ? Texts.YesText : Texts.NoText,
+                            localPath, Environment.NewLine);
+
+                        informer.WriteLine(message, hasReferenceFiles ? Color.Gray : Color.Red);
+                        logger.LogInformation(message);
+
+                        if (isRemotePresent)
+                        {
+                            if (hasReferenceFiles)
+                            {
+                                informer.WriteLine(Resources.InfoReferenceFilesDiagnosticsFileIsFetchedAndFound, Color.Yellow);
+                                logger.LogInformation(Resources.InfoReferenceFilesDiagnosticsFileIsFetchedAndFound);
+                            }
+                            else
+                            {
+                                informer.WriteLine(Resources.InfoReferenceFilesDiagnosticsFileIsFetched, Color.Yellow);
+                                logger.LogInformation(Resources.InfoReferenceFilesDiagnosticsFileIsFetched);
+                            }
+                        }
+
+                        // A found copy greys out the details. Otherwise the informer's own default
+                        // colour is used, so the lines after the red headline are not forced to
+                        // red.
+                        Color color = hasReferenceFiles ? Color.Gray : informer.DefaultColor;
+
+                        informer.WriteLine(error, color);
+                        logger.LogInformation(error);
+
+                        if (isRemotePresent && !hasReferenceFiles)
+                        {
+                            message = string.Format(Resources.ErrorReferenceFilesDiagnosticsFileWorkingFolder, workingFolderPath);
+
+                            informer.WriteLine(message, color);
+                            logger.LogInformation(message);
+                        }
+                    }
+                }
+                else
+                {
+                    // This branch sets NoErrors back to true. An error recorded for an earlier
+                    // record is therefore cleared whenever a later record is held on another
+                    // server, so the result depends on record order.
+                    context.NoErrors = true;
+
+                    var message = string.Format(
+                        Resources.ErrorReferenceFilesDiagnosticsNotLocalStorageDetails, x.Record.GetValue(SystemFields.Name), x.Record.GetValue(SystemFields.ServerName).ToString().ToUpper(), x.Record.GetValue(Files.Name),
+                        x.Record.GetValue(SystemFields.Folder), x.Record.GetValue(FileServers.Name), x.Record.GetValue(FileServers.Type), Environment.MachineName.ToUpper(), Environment.NewLine);
+
+                    informer.WriteLine(message, Color.Gray);
+                    logger.LogInformation(message);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Reports a record that has no file server. When the record has a client remote value,
+        /// that value is also shown as a possible working folder.
+        /// </summary>
+        private static void InformAboutUndefinedFileServer(DatabaseDiagnosticsContext context, IQueryResultRecord fileDataRecord)
+        {
+            object remotesValue = fileDataRecord.GetValue(ClientViews.Value_Text);
+            bool isRemotePresent = remotesValue != null && !(remotesValue is DBNull);
+
+            DatabaseDiagnosticsInformingHelper.WriteError(context, Resources.ErrorReferenceFilesDiagnosticsNoFileServer);
+
+            // The last format argument is four spaces when a remote folder exists. It indents the
+            // follow-up line written below, and is empty otherwise.
+            DatabaseDiagnosticsInformingHelper.WriteInfo(
+                context, Resources.ErrorReferenceFilesDiagnosticsNoFileServerDetails, fileDataRecord.GetValue(SystemFields.Name), fileDataRecord.GetValue(SystemFields.ServerName).ToString().ToUpper(), isRemotePresent ? "    " : string.Empty);
+
+            if (isRemotePresent)
+            {
+                DatabaseDiagnosticsInformingHelper.WriteInfo(
+                    context, Resources.ErrorReferenceFilesDiagnosticsFilePossibleWorkingFolder, remotesValue);
+            }
+        }
+
+        private static readonly Guid _fileFolderType = new Guid("5DC9C6C0-42E4-4D93-A36B-13641771C57C");
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database.ChangingData;
+using SelroLia.DOCs.Database.Select;
+using StorageTables = SelroLia.DOCs.Data.ExtendedParameters.StorageTables;
+using Fields = SelroLia.DOCs.Data.ExtendedParameters.Fields.ExtendedParametersStorages;
+using Fields_Values = SelroLia.DOCs.Data.ExtendedParameters.Fields.Values;
+
+namespace SelroLia.DOCs.DatabaseObjects.Gateways
+{
+	internal static class ParameterAliasesUpdateBatches
+	{
+		/// <summary>
+		/// Points stored numeric values that hold a removed alias id back to the parameter's own
+		/// id, once per value table.
+		/// </summary>
+		internal static Batch BuildChangeAliasesParameterIdBatch(DatabaseGateway database, ExtendedParameterInfo parameterInfo, IEnumerable<int> removedAliasesIds)
+		{
+			ArgumentsValidator.ThrowIfDatabaseIsNull(database);
+			ArgumentsValidator.ThrowIfParameterIsNull(parameterInfo);
+			ArgumentsValidator.ThrowIfCollectionIsNull(removedAliasesIds, nameof(removedAliasesIds));
+
+			Batch batch = new Batch(database);
+
+			// An empty id list yields an empty batch before any query runs, so a parameter without
+			// an id is accepted here.
+			if (!removedAliasesIds.Any())
+				return batch;
+
+			// Values would otherwise be rewritten to 0 and lose their link to the parameter.
+			if (parameterInfo.Key.Id == 0)
+				throw new InvalidOperationException("parameterInfo.Key.Id = 0");
+
+			var selectValueTablesQuery = SelectQueryBuilder.Create(StorageTables.ExtendedParameterStorages, database)
+				.AddField(Fields.TableId);
+
+			// Every storage table listed gets its own update, so the batch holds one query per
+			// table.
+			var valueTablesIds = selectValueTablesQuery.ExecuteList<int>(0, false);
+			foreach (var valueTableId in valueTablesIds)
+			{
+				var updateQuery = UpdateQueryBuilder.Create(ExtendedParameterTypeTables.GetExtendedParameterValuesTableName(parameterInfo.Table, valueTableId), database);
+				updateQuery.Where.AddOneOfTerm(Fields_Values.Numeric, removedAliasesIds);
+				updateQuery.SetFieldValue(Fields_Values.Numeric, parameterInfo.Key.Id);
+
+				batch.AddQuery(updateQuery);
+			}
+
+			return batch;
+		}
+	}
+}

@@ -1,0 +1,488 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database.ChangingData;
+using SelroLia.DOCs.Database.Select;
+using SelroLia.DOCs.Database.Structure;
+using SelroLia.DOCs.Database.Terms;
+using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
+using SelroLia.DOCs.DatabaseObjects.Import;
+using SelroLia.DOCs.Data.Search;
+using SelroLia.DOCs.Common.Extensions;
+using SelroLia.DOCs.Database.Caches;
+using SelroLia.DOCs.DatabaseObjects.Cache;
+
+namespace SelroLia.DOCs.DatabaseObjects.Gateways;
+
+/// <summary>
+/// Шлюз добавления/удаления параметров/групп параметров
+/// и для двух последних &#151; хранителей версий.
+/// </summary>
+public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
+{
+    /// <summary>
+    /// Builds the update that fills in the master and slave version ids of link rows that still
+    /// hold 0, using the actual version of each linked object. Oracle gets a separate form, built
+    /// below.
+    /// </summary>
+    private UpdateQueryBuilder BuildActualizeVersionsQuery(ParameterGroup group)
+    {
+        if (DatabaseServer == DatabaseServerType.Oracle)
+            return BuildActualizeVersionsOracleQuery(group);
+
+        string linkGroupAlias = Alias(group);
+        string linkGroupAliasedName = Table(group, linkGroupAlias);
+
+        // Both end groups must exist (the true argument is passed through as given). A link whose
+        // master or slave group cannot be read throws instead of producing a query without its
+        // joins.
+        var masterGroup = GetParameterGroup(group.MasterGroupId, true) ?? throw new InvalidOperationException("GetParameterGroup");
+        var slaveGroup = GetParameterGroup(group.SlaveGroupId, true) ?? throw new InvalidOperationException("GetParameterGroup");
+
+        // This form uses master/slave-specific aliases. The two ends can be the same group, and in
+        // that case plain group aliases would clash within one statement.
+        string masterGroupAlias = AliasBuilder.BuildForMasterGroup(masterGroup);
+        string slaveGroupAlias = AliasBuilder.BuildForSlaveGroup(slaveGroup);
+
+        var query = UpdateQueryBuilder.Create(group, Database);
+        query.FromTable = linkGroupAliasedName;
+
+        // Rows already pointing to a version (non-zero id) are left alone, so running this again
+        // only touches link rows that have not been filled yet.
+        query
+            .SetFieldValue(LinkSystemFields.MasterObjectVersionId, Field(masterGroupAlias, SystemFields.Id)).SetFieldValue(LinkSystemFields.SlaveObjectVersionId, Field(slaveGroupAlias, SystemFields.Id))
+            .WithTerm(masterGroupAlias, SystemFields.Actuality, OperationType.Equals, 1, LogicalOperatorType.And)
+            .WithTerm(slaveGroupAlias, SystemFields.Actuality, OperationType.Equals, 1, LogicalOperatorType.And)
+            .WithTerm(linkGroupAlias, LinkSystemFields.MasterObjectVersionId, OperationType.Equals, 0, LogicalOperatorType.And)
+            .WithTerm(linkGroupAlias, LinkSystemFields.SlaveObjectVersionId, OperationType.Equals, 0, LogicalOperatorType.And);
+
+        // Inner joins: a link row whose master or slave object has no row with actuality 1 keeps
+        // its 0 version ids.
+        query.AddJoin(Table(masterGroup, masterGroupAlias), JoinType.Inner).JoinWithNoLock().On
+            .AddTermEquals(linkGroupAlias, LinkSystemFields.MasterObjectId, masterGroupAlias, SystemFields.ObjectId);
+        query.AddJoin(Table(slaveGroup, slaveGroupAlias), JoinType.Inner).JoinWithNoLock().On
+            .AddTermEquals(linkGroupAlias, LinkSystemFields.SlaveObjectId, slaveGroupAlias, SystemFields.ObjectId);
+
+        return query;
+    }
+
+    /// <summary>
+    /// Oracle form of the version actualization. The link table is left-joined to a DISTINCT
+    /// subquery that pairs each master/slave object id with the id of its actual version, and both
+    /// version columns are set from that subquery's columns.
+    /// </summary>
+    private UpdateQueryBuilder BuildActualizeVersionsOracleQuery(ParameterGroup linkGroup)
+    {
+        string linkGroupAlias = Alias(linkGroup);
+        string linkGroupAliasedName = Table(linkGroup, linkGroupAlias);
+
+        var masterGroup = GetParameterGroup(linkGroup.MasterGroupId, true) ?? throw new InvalidOperationException("GetParameterGroup");
+        var slaveGroup = GetParameterGroup(linkGroup.SlaveGroupId, true) ?? throw new InvalidOperationException("GetParameterGroup");
+
+        string masterGroupAlias = Alias(masterGroup);
+        string slaveGroupAlias = Alias(slaveGroup);
+        
+        // These are the column aliases the subquery exposes for the two version ids. The outer SET
+        // reads them through the subquery alias.
+        string masterIdFieldAlias = DatabaseEntityNameCreator.Alias(masterGroupAlias, SystemFields.Id);
+        string slaveIdFieldAlias = DatabaseEntityNameCreator.Alias(slaveGroupAlias, SystemFields.Id);
+
+        // The subquery alias is the two group aliases joined together. For aliases "m" and "s" it
+        // is "ms", so it does not repeat either alias inside the same statement.
+        string subQueryAlias = masterGroupAlias + slaveGroupAlias;
+
+        // DISTINCT keeps one row per master/slave object pair. This lets the join back to the link
+        // table on those two ids match at most one subquery row per pair of actual versions.
+        var subquery = SelectQueryBuilder.Create(linkGroup, linkGroupAlias, Database)
+            .Distinct(true)
+            .AddField(linkGroupAlias, LinkSystemFields.MasterObjectId)
+            .AddField(linkGroupAlias, LinkSystemFields.SlaveObjectId)
+            .AddValueField(SysFunc.IsNull(Field(masterGroupAlias, SystemFields.Id), 1), masterIdFieldAlias, false)
+            .AddValueField(SysFunc.IsNull(Field(slaveGroupAlias, SystemFields.Id), 1), slaveIdFieldAlias, false)
+            .WithTerm(masterGroupAlias, SystemFields.Actuality, OperationType.Equals, 1, LogicalOperatorType.And)
+            .WithTerm(slaveGroupAlias, SystemFields.Actuality, OperationType.Equals, 1, LogicalOperatorType.And)
+            .WithTerm(linkGroupAlias, LinkSystemFields.MasterObjectVersionId, OperationType.Equals, 0, LogicalOperatorType.And)
+            .WithTerm(linkGroupAlias, LinkSystemFields.SlaveObjectVersionId, OperationType.Equals, 0, LogicalOperatorType.And);
+
+        subquery.AddJoin(masterGroup, masterGroupAlias, JoinType.Inner).On.AddTermEquals(linkGroupAlias, LinkSystemFields.MasterObjectId, masterGroupAlias, SystemFields.ObjectId);
+        subquery.AddJoin(slaveGroup, slaveGroupAlias, JoinType.Inner).On.AddTermEquals(linkGroupAlias, LinkSystemFields.SlaveObjectId, slaveGroupAlias, SystemFields.ObjectId);
+
+        var query = UpdateQueryBuilder.Create(linkGroup, Database);
+        query.FromTable = linkGroupAliasedName;
+        // The update target and its FROM source share one alias, so the SET and join terms can
+        // refer to the link table by that alias.
+        query.FromTableAlias = query.TableAlias = linkGroupAlias;
+
+        query
+            .SetFieldValue(LinkSystemFields.MasterObjectVersionId, Field(subQueryAlias, masterIdFieldAlias)).SetFieldValue(LinkSystemFields.SlaveObjectVersionId, Field(subQueryAlias, slaveIdFieldAlias));
+
+        // The subquery is matched on both object ids. Matching on one id alone would pair a link
+        // row with versions that belong to other links.
+        var joinTerms = query.AddJoinQuery(subquery, subQueryAlias, JoinType.Left).On;
+        joinTerms.AddTermEquals(linkGroupAlias, LinkSystemFields.MasterObjectId, subQueryAlias, LinkSystemFields.MasterObjectId);
+        joinTerms.AddTermEquals(linkGroupAlias, LinkSystemFields.SlaveObjectId, subQueryAlias, LinkSystemFields.SlaveObjectId);
+
+        return query;
+    }
+
+    /// <summary>
+    /// Virtual extended parameters have no stored record and are skipped. An id of 0 means the
+    /// parameter has not been saved yet, so it is inserted. Any other id is updated, using the
+    /// cached copy of that parameter as the previous state.
+    /// </summary>
+    private static void BuildUpsertExtendedParameterQuery(IParametersGateway extParametersGateway, ExtendedParameterInfo extParameter, Batch batch)
+    {
+        if (extParameter.IsVirtual)
+        {
+            return;
+        }
+
+        if (extParameter.Key.Id == 0)
+        {
+            var insert = ExtendedParametersWriterQueries.BuildInsertParameterInfoQuery(extParametersGateway, extParameter);
+            batch.AddQuery(insert);
+        }
+        else
+        {
+            var cachedParameter = ParameterInfoCache.FindCachedExtendedParameter(extParameter.Key.Id);
+            var update = ExtendedParametersWriterQueries.BuildUpdateParameterInfoQuery(extParametersGateway, extParameter, cachedParameter);
+            batch.AddQuery(update);
+        }
+    }
+
+    /// <summary>
+    /// Only child and file groups get a foreign key to their master group; every other type returns
+    /// here. The master group must be in the given collection and its table must already exist in
+    /// the database, otherwise this throws rather than queue a key that has nothing to reference.
+    /// </summary>
+    private void BuildLinkForeignKey(ParameterGroupCollection groups, ParameterGroup group, Batch batch)
+    {
+        if (group.GroupType == ParameterGroupType.Link || !group.GroupType.OneOf(ParameterGroupType.Child, ParameterGroupType.File))
+            return;
+
+        var masterGroup = groups.Find(group.MasterGroupId) ?? throw new InvalidOperationException($"No parameter group found with ID={group.MasterGroupId}.");
+        if (!_tablesCache.CheckTableExists(Database, masterGroup.TableName))
+        {
+            throw new InvalidOperationException("There is no '" + masterGroup.TableName + "' table in the database.");
+        }
+        ParameterGroupIndexesBuilder.BuildLinkForeingKey(Database, masterGroup, group, batch);
+    }
+
+    /// <summary>
+    /// Brings the group's table in line with its settings. Parameter columns are handled first,
+    /// then each system column is added or dropped according to the group type and its Supports*
+    /// flags. Most statements are only queued into the batch.
+    /// </summary>
+    private void BuildUpdateGroupTableQueries(ParameterGroup group, Batch batch, List<Batch> batches, ImportContext importContext = null)
+    {
+        new ParametersGateway(this).BuildUpdateParametersQuery(group, batch, importContext, batches);
+
+        string nowFuncName;
+        // On Oracle the current-time expression is wrapped in parentheses before it is used as a
+        // column default.
+        if (DatabaseServer == DatabaseServerType.Oracle)
+            nowFuncName = "(" + SysFunc.Now() + ")";
+        else
+            nowFuncName = SysFunc.Now();
+
+        // s_OrderId
+        if (group.GroupType != ParameterGroupType.Link)
+        {
+
+            if (group.HierarchyType == ParameterGroupHierarchyType.None)
+            {
+                // The order column is created in its own batch that runs at once, so the column
+                // already exists for any later statements. When order is not supported, the same
+                // column is still only queued into the main batch.
+                if (group.SupportsOrder)
+                {
+                    var order = new Batch(Database);
+                    if (AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields.OrderId, group, order))
+                        order.Execute(true);
+                }
+                else
+                {
+                    AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields.OrderId, group, batch);
+                }
+            }
+            else if (group.HierarchyType != ParameterGroupHierarchyType.ExternalKey)
+            {
+                AppendDeleteSystemFieldQueriesToBatch(SystemFields.OrderId, group, batch);
+            }
+        }
+
+        // [s_]TypeId
+        if (group.GroupType == ParameterGroupType.Directory || group.GroupType == ParameterGroupType.File || group.GroupType == ParameterGroupType.Child || group.GroupType == ParameterGroupType.Link)
+        {
+            AppendCreateSystemFieldQueriesToBatch(SystemFields.TypeId, ParameterTypeId.Integer, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Integer) + "'", false, false, group, batch);
+            AppendCreateSystemFieldQueriesToBatch(SystemFields.ClassTypeId, ParameterTypeId.Integer, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Integer) + "'", false, false, group, batch);
+        }
+
+        if (group.GroupType == ParameterGroupType.Directory || group.GroupType == ParameterGroupType.Child)
+        {
+            if (group.SupportsOrder)
+            {
+                var order = new Batch(Database);
+                // The hierarchical order column is fill-initialized only when it was just created.
+                // It has to exist before the fill query queued next can run.
+                if (AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields.HierarchicalOrderId, group, order))
+                {
+                    order.Execute(true);
+                    AppendFillOrderFieldQueryToBatch(group, batch);
+                }
+            }
+            else
+            {
+                AppendDeleteSystemFieldQueriesToBatch(SystemFields.HierarchicalOrderId, group, batch);
+            }
+
+            if (group.SupportsSystemObjects)
+            {
+                AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields.SpecificationPositionNumber, group, batch);
+            }
+            else
+            {
+                AppendDeleteSystemFieldQueriesToBatch(SystemFields.SpecificationPositionNumber, group, batch);
+            }
+
+            if (group.CheckAccess != 0)
+            {
+                AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields.SystemObjectId, group, batch);
+            }
+            else
+            {
+                AppendDeleteSystemFieldQueriesToBatch(SystemFields.SystemObjectId, group, batch);
+            }
+
+            if (group.SupportsClasses)
+            {
+                AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields.SpecificationPositionFlagId, group, batch);
+            }
+            else
+            {
+                AppendDeleteSystemFieldQueriesToBatch(SystemFields.SpecificationPositionFlagId, group, batch);
+            }
+        }
+
+        // s_TemplateId
+        if (group.GroupType == ParameterGroupType.Directory)
+        {
+            AppendCreateSystemFieldQueriesToBatch(SystemFields.TemplateId, ParameterTypeId.Integer, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Integer) + "'", false, false, group, batch);
+
+            if (group.PrivateFolderPrototypeId != 0)
+            {
+                AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields.PrivateFolderSign, group, batch);
+            }
+            else
+            {
+                AppendDeleteSystemFieldQueriesToBatch(SystemFields.PrivateFolderSign, group, batch);
+            }
+
+            if (group.SupportsRevisions)
+            {
+                // The index on the logical object guid is added only when the column is created in
+                // this pass. An existing column keeps whatever indexes it already has.
+                bool isLogicalObjectGuid = AppendCreateSystemFieldQueriesToBatch(SystemFields.LogicalObjectGuid, ParameterTypeId.Guid, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Guid) + "'", false, false, group, batch);
+                // The revision and modify dates are stored as text columns of size 400.
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.RevisionUtcDate, ParameterTypeId.Text, Database.ValuesManager.EmptyStringValue, false, false, group, batch, 400);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.ModifyUtcDate, ParameterTypeId.Text, Database.ValuesManager.NullValueString, true, false, group, batch, 400);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.RevisionActuality, ParameterTypeId.Integer, "1", false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.LifeCycleStateGuid, ParameterTypeId.Text, Database.ValuesManager.NullValueString, true, false, group, batch, 400);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.IsActual, ParameterTypeId.Integer, "0", false, false, group, batch);
+
+                if (isLogicalObjectGuid)
+                    ParameterGroupIndexesBuilder.AddLogicalObjectGuidIndex(Database, group, batch);
+            }
+
+            // s_AccessLevelId
+            if (group.SupportsMandatoryAccess)
+            {
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.AccessLevelId, ParameterTypeId.Integer, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Integer) + "'", false, true, group, batch);
+            }
+            else
+            {
+                AppendDeleteSystemFieldQueriesToBatch("s_AccessLevelId", group, batch);
+            }
+
+            if (group.SupportsOwner)
+            {
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.AuthorId, ParameterTypeId.Integer, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Integer) + "'", false, false, group, batch);
+            }
+
+            // External-key hierarchies never get the timestamp or activity-date columns.
+            if (group.SupportsDesignContexts && group.HierarchyType != ParameterGroupHierarchyType.ExternalKey)
+            {
+                // Timestamps
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.SetupDate, ParameterTypeId.Integer, "0", false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.LastUpdateDate, ParameterTypeId.Integer, "0", false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.ModifyDate, ParameterTypeId.Integer, "0", false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.ExecuteDate, ParameterTypeId.Integer, "0", false, false, group, batch);
+            }
+
+            if (group.SupportsActivityDates && group.HierarchyType != ParameterGroupHierarchyType.ExternalKey)
+            {
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.EndDate, ParameterTypeId.Date, Database.ValuesManager.DateTimeMinValue, false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.ValidityDate, ParameterTypeId.Date, Database.ValuesManager.DateTimeMaxValue, false, false, group, batch);
+            }
+        }
+
+        if (group.GroupType == ParameterGroupType.Link)
+        {
+            // The setup user column defaults to a newly generated guid for each row.
+            AppendCreateSystemFieldQueriesToBatch(SystemFields.SetupUserId, ParameterTypeId.Guid, SysFunc.NewGuid(), false, true, group, batch);
+
+            if (group.SupportsRevisions && group.SupportsConfigurationSettings)
+            {
+                AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields.ConfigurationDate, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.LogicalObjectGuid, ParameterTypeId.Guid, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Guid) + "'", false, false, group, batch);
+            }
+
+            // Only the built-in nomenclature hierarchy link gets the nested-set columns s_L, s_R
+            // and a nullable s_ParentL.
+            if (group.Key.Guid == SystemParameterGroups.NomenclatureHierarchy)
+            {
+                // s_L, s_R, s_ParentL
+                AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields.Left, group, batch);
+                AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields.Right, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.ParentL, ParameterTypeId.Integer, Database.ValuesManager.NullValueString, true, true, group, batch);
+            }
+
+            if (group.SupportsConfigurationSettings)
+            {
+                // Settings
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.SetupDate, ParameterTypeId.Integer, "0", false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.LastUpdateDate, ParameterTypeId.Integer, "0", false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.ModifyDate, ParameterTypeId.Integer, "0", false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.ExecuteDate, ParameterTypeId.Integer, "0", false, false, group, batch);
+            }
+
+            if (group.SupportsActivityDates)
+            {
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.EndDate, ParameterTypeId.Date, Database.ValuesManager.DateTimeMinValue, false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.ValidityDate, ParameterTypeId.Date, Database.ValuesManager.DateTimeMaxValue, false, false, group, batch);
+            }
+        }
+
+
+        if (group.GroupType == ParameterGroupType.Directory)
+        {
+            if (group.SupportsStages)
+            {
+                AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields.CurrentStageId, group, batch);
+                // The stage date defaults to the current time. On creation it is also filled from
+                // the creation date, in AppendCreateSystemFieldQueriesToBatch.
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.CurrentStageDate, ParameterTypeId.DateTime, nowFuncName, false, false, group, batch);
+            }
+            else
+            {
+                AppendDeleteSystemFieldQueriesToBatch(SystemFields.CurrentStageId, group, batch);
+                AppendDeleteSystemFieldQueriesToBatch(SystemFields.CurrentStageDate, group, batch);
+            }
+        }
+
+        // s_Hash
+        if (group.GroupType == ParameterGroupType.Nomenclature)
+        {
+            AppendCreateSystemFieldQueriesToBatch(SystemFields.Hash, ParameterTypeId.Integer, "0", false, true, group, batch);
+            AppendCreateSystemFieldQueriesToBatch(SystemFields.HashView, ParameterTypeId.Integer, "0", false, true, group, batch);
+        }
+    }
+
+    /// <summary>
+    /// Создает запросы на создание индексированного, некклассифицируемого, числового,
+    /// неNULL-овского системного поля. Отнесение поля к группам осуществляется по его типу и настройкам группы.
+    /// </summary>
+    /// <param name="field">Идентификатор поля.</param>
+    /// <param name="group">Группа параметра <paramref name="group"/>.</param>
+    /// <param name="batch">Пакет, в который будут добавлены запросы.</param>
+    /// <returns>true, если поле было создано; false - в противном случае.</returns>
+    public bool AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields field, ParameterGroup group, Batch batch)
+    {
+        return AppendCreateSystemFieldQueriesToBatch(field, ParameterTypeId.Integer, "0", false, true, group, batch);
+    }
+
+    /// <summary>
+    /// Создает запросы на создание неиндексированного, некклассифицируемого, числового,
+    /// неNULL-овского системного поля. Отнесение поля к группам осуществляется по его типу и настройкам группы.
+    /// </summary>
+    /// <param name="field">Идентификатор поля.</param>
+    /// <param name="group">Группа параметра <paramref name="group"/>.</param>
+    /// <param name="batch">Пакет, в который будут добавлены запросы.</param>
+    /// <param name="defaultValue">Значение, которое будет задано при создании.</param>
+    /// <returns>true, если поле было создано; false - в противном случае.</returns>
+    public bool AppendCreateSystemIntNotIndexedFieldQueriesToBatch(SystemFields field, ParameterGroup group, Batch batch, string defaultValue = "0")
+    {
+        return AppendCreateSystemFieldQueriesToBatch(field, ParameterTypeId.Integer, defaultValue, false, false, group, batch);
+    }
+
+    /// <summary>
+    /// Создает запросы на создание системного поля.
+    /// </summary>
+    /// <param name="field">Идентификатор поля.</param>
+    /// <param name="type">Тип поля.</param>
+    /// <param name="defaultValue">Значение, которое будет задано при создании.</param>
+    /// <param name="nullable">
+    /// true, если необходимо разрешить значения NULL; false - в противном случае.
+    /// Значение <paramref name="defaultValue"> может содержать значение NULL.</paramref>
+    /// </param>
+    /// <param name="createIndex">
+    /// true, если необходимо создать индекс; false - в противном случае.
+    /// </param>
+    /// <param name="group">Группа параметра <paramref name="group"/>.</param>
+    /// <param name="batch">Пакет, в который будут добавлены запросы.</param>
+    /// <param name="size">Размер поля. -1 означает "без указания размера".</param>
+    public bool AppendCreateSystemFieldQueriesToBatch(SystemFields field, ParameterTypeId type, string defaultValue, bool nullable, bool createIndex, ParameterGroup group, Batch batch, int size = -1)
+    {
+        // Returns false without queuing anything when the column already exists, so no index or
+        // initialization is added a second time. Callers use this result to decide on follow-up
+        // work that depends on the column being new.
+        if (_columnsCache.CheckColumnExists(Database, group.TableName, field, true))
+        {
+            return false;
+        }
+
+        string tableName = Table(group);
+        string fieldName = Field(field);
+
+        // Adds the column with the given type, nullability, default and size. A size of -1 means
+        // no size is given.
+        var query = new AlterFieldQueryBuilder(tableName, fieldName, type, Database) { Add = true, Nullable = nullable, DefaultValue = defaultValue, Size = size };
+        batch.AddQuery(query);
+
+        // A new stage-date column is filled from the creation date in the same batch, straight
+        // after it is added.
+        if (field == SystemFields.CurrentStageDate)
+        {
+            batch.AddQuery(BuildInitFieldFromOtherField(tableName, fieldName, Field(SystemFields.CreationDate)));
+        }
+        
+        if (createIndex)
+        {
+            ParameterGroupIndexesBuilder.BuildSystemParameterIndex(Database, group, field, batch);
+        }
+
+        return true;
+    }
+
+    /// <summary>
+    /// Builds an UPDATE that copies one column into another across the whole table.
+    /// </summary>
+    private UpdateQueryBuilder BuildInitFieldFromOtherField(string tableName, string sourceFieldName, string destinationFieldName)
+    {
+        var update = UpdateQueryBuilder.Create(tableName, Database);
+        update.SetFieldValue(sourceFieldName, destinationFieldName);
+
+        // On MSSQL the update runs through an execute command.
+        if (DatabaseServer == DatabaseServerType.MSSQL)
+        {
+            // здесь может быть неверный UPDATE очень больших таблиц, который при этом еще постоянно вызывает
+            // отправку BatchBeginEvent событий
+            update.UseExecuteCommand = true;
+        }
+
+        return update;
+    }
+}

@@ -1,0 +1,64 @@
+using System.Linq;
+using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Common.Extensions;
+using SelroLia.DOCs.Database.ChangingData;
+using System.Linq.Expressions;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database.Languages.TexqlParser;
+using SelroLia.DOCs.Data.Search;
+using SelroLia.DOCs.DatabaseObjects.Import;
+using SelroLia.DOCs.Database.Select;
+using SelroLia.DOCs.DatabaseObjects.Cache.DesignAssociations.Search;
+using SelroLia.DOCs.Database.ChangingData.DDL;
+using SelroLia.DOCs.Database.SchemaManipulations;
+using SelroLia.DOCs.DatabaseObjects.Cache;
+using SelroLia.DOCs.DatabaseObjects.Cache.Revisions;
+using SelroLia.DOCs.Data;
+using SelroLia.DOCs.DatabaseObjects.Cache.References;
+using SelroLia.DOCs.DatabaseObjects.Gateways.Contexts;
+using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
+using SelroLia.DOCs.DatabaseObjects.Gateways.Annotations;
+using SelroLia.DOCs.DatabaseObjects.Export;
+using SelroLia.DOCs.DatabaseObjects.Gateways.Service;
+using SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy;
+using SelroLia.DOCs.DatabaseObjects.Gateways.DigitalStructures;
+
+namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
+{
+	public class AnyReferenceLinkMasterObjectsReader : ListReader
+	{
+		private readonly int _linkId;
+		private readonly int _slaveGroupId;
+		private readonly int _slaveId;
+
+		public AnyReferenceLinkMasterObjectsReader(int groupId, int linkId, int slaveGroupId, int slaveId, ObjectLoadSettings settings, SessionContext sessionContext)
+			: base(groupId, settings, sessionContext)
+		{
+			_linkId = linkId;
+			_slaveGroupId = slaveGroupId;
+			_slaveId = slaveId;
+		}
+
+		protected override void OnBuildSelectQuery(SelectQueryBuilder query, ParameterGroup mainGroup, ParameterGroupCollection groups)
+		{
+			base.OnBuildSelectQuery(query, mainGroup, groups);
+
+			// A left join, so master objects with no matching cross link are still returned with
+			// null cross link columns.
+			var crossLinksJoin = query.AddJoin(SystemTables.CrossLinks, "cl", JoinType.LeftJoin);
+			crossLinksJoin.On.AddTerm("cl", Fields.CrossLinks.LinkID, "=", _linkId);
+			crossLinksJoin.On.AddTerm("cl", Fields.CrossLinks.SlaveGroupID, "=", _slaveGroupId);
+			crossLinksJoin.On.AddTerm("cl", Fields.CrossLinks.SlaveID, "=", _slaveId);
+			// The cross link matches only when its master is this row's object and the slave is
+			// the given object in the given group.
+			crossLinksJoin.On.AddTerm("cl", Fields.CrossLinks.MasterID, "=", Alias(mainGroup), SystemFields.ObjectId);
+			// Only cross links with a zero delete change list id are joined.
+			crossLinksJoin.On.AddTerm("cl", Fields.CrossLinks.DeleteChangeListID, "=", 0);
+			// Cross links added in view 0 or in the current client view are visible.
+			crossLinksJoin.On.AddOneOfTerm("cl", Fields.CrossLinks.AddedClientViewID, new int[] { 0, ClientViewId });
+			// With NotLoad, links deleted in the current client view are excluded from the join.
+			if (Settings.LoadDeleted == DeletedLoadSettings.NotLoad)
+				crossLinksJoin.On.AddTerm("cl", Fields.CrossLinks.DeletedClientViewID, "<>", ClientViewId);
+		}
+	}
+}

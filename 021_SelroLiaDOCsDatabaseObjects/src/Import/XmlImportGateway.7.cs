@@ -1,0 +1,6 @@
+namespace SelroLia.DOCs.DatabaseObjects.Import
+{
+	public partial class XmlImportGateway : ImportGateway
+	{
+	}
+}

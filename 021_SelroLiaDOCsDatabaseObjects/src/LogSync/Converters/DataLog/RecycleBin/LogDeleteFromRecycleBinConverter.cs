@@ -1,0 +1,41 @@
+using System;
+using System.Xml.Serialization;
+using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.DatabaseObjects.Logging;
+using SelroLia.DOCs.DatabaseObjects.LogSync.ConvertResult.DataLog.RecycleBin;
+
+namespace SelroLia.DOCs.DatabaseObjects.LogSync.Converters.DataLog.RecycleBin
+{
+    /// <summary>
+    /// Turns a logged final deletion from the recycle bin into local reference and object ids. The
+    /// deserialized description is passed on with them as it is.
+    /// </summary>
+    internal sealed class LogDeleteFromRecycleBinConverter : DataLogBaseConverter
+    {
+        public LogDeleteFromRecycleBinConverter(DatabaseGateway database, ClientSessionData session)
+            : base(database, session)
+        {
+        }
+
+        public DeleteFromRecycleBinConvertResult Convert(EventLogRecord logRecord)
+        {
+            if (logRecord == null)
+                throw new ArgumentNullException(nameof(logRecord));
+
+            var description = XmlHelper.Deserialize<ObjectDeleteFromRecycleBinXMLDescription>(logRecord.Description, _xmlSerializer);
+
+            var parameterGroup = GetParameterGroup(description.Reference.Guid);
+            var parameterGroupId = ((SelroLia.DOCs.Data.PrimaryKey)parameterGroup.Key).Id;
+            var objectGuid = description.ReferenceObject.Guid;
+            var objectId = GetObjectIdActualOrLast(parameterGroupId, objectGuid);
+
+            return new DeleteFromRecycleBinConvertResult(parameterGroupId, objectId, description);
+        }
+
+        /// <summary>
+        /// One static serializer is shared by every call, so it is built only once.
+        /// </summary>
+        private static readonly XmlSerializer _xmlSerializer = new XmlSerializer(typeof(ObjectDeleteFromRecycleBinXMLDescription));
+    }
+}

@@ -1,0 +1,36 @@
+using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.DatabaseObjects.Gateways;
+using SelroLia.DOCs.DatabaseObjects.Gateways.EnvironmentProviders.DateTimeProviders;
+using SelroLia.DOCs.DatabaseObjects.Gateways.EnvironmentProviders.EventGuidProvider;
+using SelroLia.DOCs.DatabaseObjects.Import;
+using SelroLia.DOCs.DatabaseObjects.LogSync.Converters.DataLog.Object;
+using SelroLia.DOCs.DatabaseObjects.LogSync.Interfaces;
+
+namespace SelroLia.DOCs.DatabaseObjects.LogSync.WriteActions.DataLog.Object
+{
+    internal class CheckinObjectWriteAction : DataLogBaseWriteActions, ILogRecordWriteToDatabaseAction
+    {
+        public string ActionName
+        {
+            get { return "CHECKIN_OBJECT"; }
+        }
+
+        public void Write(DatabaseGateway databaseGateway, ClientSessionData session, EventLogRecord logRecord)
+        {
+            var converter = new LogCheckinObjectConverter(databaseGateway, session);
+            var convertResult = converter.Convert(logRecord);
+
+            if (LogRecordAlreadyImported(convertResult.GroupId, logRecord, databaseGateway))
+                return;
+
+            var gateway = new DesktopCheckInGateway(databaseGateway, session)
+            {
+                ObjectActionDateTimeProvider = new CustomValueDateTimeProvider(logRecord.EventTime),
+                EventGuidProvider = new CustomValueEventGuidProvider(logRecord.EventGuid)
+            };
+            var operation = BuildPacketOperation(convertResult.GroupId, convertResult.ObjectId);
+            gateway.CheckIn(operation, convertResult.CheckInParameters, true, (ImportContext)null);
+        }
+    }
+}

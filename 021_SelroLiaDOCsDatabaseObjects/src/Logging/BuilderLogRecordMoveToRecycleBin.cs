@@ -1,0 +1,33 @@
+namespace SelroLia.DOCs.DatabaseObjects.Logging
+{
+    using System.Linq;
+    using SelroLia.DOCs.Data;
+    using SelroLia.DOCs.Data.Logging;
+
+    internal static class BuilderLogRecordMoveToRecycleBin
+    {
+        public static LogRecordMoveToRecycleBin BuildLogRecordMoveToRecycleBin(LogContext context, ReferenceDataObject objectData)
+        {
+            var desc = BuildObjectDeleteDescription(context.ParameterGroup, context.ClassObject, objectData);
+
+            return new LogRecordMoveToRecycleBin(context.Session, objectData.Key.Guid, desc);
+        }
+
+        private static ObjectMoveToRecycleBinDescription BuildObjectDeleteDescription(LogParameterGroup parameterGroup, LogClassObject deletedClass, ReferenceDataObject objectData)
+        {
+            var id = parameterGroup.DefaultParameterId;
+            // Single throws unless the object has exactly one value for the group's default
+            // parameter.
+            var name = objectData.Parameters.Single(parameter => parameter.ParameterId == id).ToString();
+
+            var desc = new ObjectMoveToRecycleBinDescription
+            {
+                Type = deletedClass.Name,
+                Name = name,
+                Guid = objectData.Key.Guid
+            };
+
+            return desc;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using SelroLia.DOCs.DatabaseObjects.Logging.Objects.Database;
+
+namespace SelroLia.DOCs.DatabaseObjects.Logging
+{
+    /// <summary>
+    /// Logs check-in, check-out and undo of check-out, each in a batch with its own context per
+    /// object.
+    /// </summary>
+    internal interface IDataLoggerDesktopActions
+    {
+        void LogEventCheckinObjects(IEnumerable<(DataLogContext context, ReferenceObjectDescription referenceObject, DataLogCheckinParameters parameters)> checkInObjects);
+        void LogEventCheckoutObjects(IEnumerable<(DataLogContext context, ReferenceObjectDescription referenceObject, DatalogCheckOutParameters parameters)> checkOutObjects);
+        void LogEventCheckoutUndoObjects(IEnumerable<(DataLogContext context, ReferenceObjectDescription referenceObject)> checkOutUndoObjects);
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelroLia.DOCs.DatabaseObjects.Logging
+{
+    internal interface IWriterSessionLogRecord
+    {
+        void WriteLogRecord(SessionLogRecord logRecord);
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelroLia.DOCs.DatabaseObjects.Logging
+{
+    internal interface IWriterStagesLogRecord
+    {
+        void WriteLogRecord(StagesLogRecord logRecord);
+    }
+}

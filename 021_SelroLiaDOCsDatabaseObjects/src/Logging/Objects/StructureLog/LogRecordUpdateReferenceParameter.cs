@@ -1,0 +1,18 @@
+using SelroLia.DOCs.DatabaseObjects.Logging.XmlDescription.StructureLog;
+using SelroLia.DOCs.Model.References;
+using SelroLia.DOCs.Model.Structure;
+using SelroLia.DOCs.RPC.Serialization.Converters;
+
+namespace SelroLia.DOCs.DatabaseObjects.Logging.Objects.StructureLog
+{
+    /// <summary>
+    /// Logs a reference parameter update; unlike the reference update record, it has no emptiness
+    /// check.
+    /// </summary>
+    internal class LogRecordUpdateReferenceParameter : LogRecordBaseStructure
+    {
+        public LogRecordUpdateReferenceParameter(ReferenceParameterUpdateXMLDescription description, StructureLogContext context) : base(description, context)
+        {
+        }
+    }
+}

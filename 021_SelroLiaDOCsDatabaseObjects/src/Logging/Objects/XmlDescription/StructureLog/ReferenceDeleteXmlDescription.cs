@@ -1,0 +1,43 @@
+using System;
+using System.Xml.Serialization;
+
+namespace SelroLia.DOCs.DatabaseObjects.Logging.Objects.XmlDescription.StructureLog
+{
+    /// <summary>
+    /// XML record of a reference being deleted. It keeps a full property snapshot because the
+    /// reference itself is gone.
+    /// </summary>
+    [Serializable]
+    [XmlRoot( "Reference" )]
+    public class ReferenceDeleteXMLDescription : StructureLogBaseXMLDescription
+    {
+        [XmlElement( "ReferenceProperties" )]
+        public ReferencePropertiesXML ReferenceProperties { get; set; } = new ReferencePropertiesXML();
+
+        /// <summary>
+        /// Used by XmlSerializer, and it fixes Action to DELETE_REFERENCE.
+        /// </summary>
+        public ReferenceDeleteXMLDescription()
+        {
+            Action = "DELETE_REFERENCE";
+        }
+
+        /// <summary>
+        /// The reference GUID, the caption and the full property snapshot all come from the same
+        /// logReference.
+        /// </summary>
+        internal ReferenceDeleteXMLDescription( StructureLogReference logReference )
+            : this()
+        {
+            ReferenceGuid = logReference.Guid;
+            ReferenceCaption = logReference.Name;
+            ReferenceProperties = new ReferencePropertiesXML( logReference );
+        }
+
+        public override String GetDump()
+        {
+            String baseDump = base.GetDump();
+            return $"Type: {GetType().Name};{Environment.NewLine}Base dump: {baseDump}";
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Xml.Serialization;
+
+namespace SelroLia.DOCs.DatabaseObjects.Logging.Objects.XmlDescription.StructureLog
+{
+    /// <summary>
+    /// XML record of a reference being disabled. Only the GUID and the caption are written, with no
+    /// property snapshot.
+    /// </summary>
+    [Serializable]
+    [XmlRoot( "Reference" )]
+    public class ReferenceDisableXMLDescription : StructureLogBaseXMLDescription
+    {
+        /// <summary>
+        /// Used by XmlSerializer, and it fixes Action to DISABLE_REFERENCE.
+        /// </summary>
+        public ReferenceDisableXMLDescription()
+        {
+            Action = "DISABLE_REFERENCE";
+        }
+
+        /// <summary>
+        /// Copies only the identity of the reference.
+        /// </summary>
+        internal ReferenceDisableXMLDescription( StructureLogReference logReference )
+            : this()
+        {
+            ReferenceGuid = logReference.Guid;
+            ReferenceCaption = logReference.Name;
+        }
+
+        public override String GetDump()
+        {
+            String baseDump = base.GetDump();
+            return $"Type: {GetType().Name};{Environment.NewLine}Base dump: {baseDump}";
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.Xml.Serialization;
+using SelroLia.DOCs.Data;
+using SelroLia.DOCs.DatabaseObjects.Logging.Objects.Database;
+using SelroLia.DOCs.Database;
+using static SelroLia.DOCs.DatabaseObjects.Logging.Readers.UsersReader;
+
+namespace SelroLia.DOCs.DatabaseObjects.Logging
+{
+	/// <summary>
+	/// Audit record for a change to a signature's date, with the states before and after.
+	/// </summary>
+	[Serializable]
+	[XmlRoot("Object")]
+	public class SignatureUpdateDateXMLDescription : SignatureBaseXMLDescription
+	{
+		/// <summary>
+		/// Parameterless constructor kept for XmlSerializer.
+		/// </summary>
+		public SignatureUpdateDateXMLDescription() { }
+
+		/// <summary>
+		/// Each snapshot queries the database and can throw when its version is neither actual nor
+		/// last.
+		/// </summary>
+		public SignatureUpdateDateXMLDescription(Signature prevSignature, SignatureType prevSignatureType, Signature signature, SignatureType signatureType)
+		{
+			PrevSignature = new SignaturePropertiesXMLDescription(prevSignature, prevSignatureType);
+			Signature = new SignaturePropertiesXMLDescription(signature, signatureType);
+		}
+		public SignatureUpdateDateXMLDescription(SignatureDescription prevSignatureDescription, SignatureDescription signatureDescription)
+		{
+			PrevSignature = new SignaturePropertiesXMLDescription(prevSignatureDescription);
+			Signature = new SignaturePropertiesXMLDescription(signatureDescription);
+		}
+
+		[XmlElement("PrevSignature")]
+		public SignaturePropertiesXMLDescription PrevSignature { get; set; }
+
+		protected override void Init()
+		{
+			Action = "UPDATE_DATE_SIGNATURE";
+		}
+		/// <summary>
+		/// Throws NullReferenceException if either snapshot is null, for example after
+		/// deserializing XML that lacks one of them.
+		/// </summary>
+		public override string GetDump()
+		{
+			string parentDump = base.GetDump();
+			return "Signature: " + Signature.GetDump() + "; PrevSignature: " + PrevSignature.GetDump() + Environment.NewLine + "Base dump: " + parentDump;
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace SelroLia.DOCs.DatabaseObjects.ReferenceLock
+{
+    internal enum ReferenceLockType
+    {
+        AddObject
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace SelroLia.DOCs.DatabaseObjects.ServerEvents
+{
+    internal enum ServerEventSource
+    {
+        Reference,
+        Folder,
+        Object,
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Data.Common;
+using SelroLia.DOCs.Common.Extensions;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database.Select;
+using SelroLia.DOCs.Database.Where.Standard;
+using SelroLia.DOCs.Database.Where.Terms.Columns;
+using SelroLia.DOCs.Database.Where.Terms.Standard;
+using SelroLia.DOCs.DatabaseObjects;
+using SelroLia.DOCs.DatabaseObjects.Fields;
+using SelroLia.DOCs.DatabaseObjects.Gateways;
+using SelroLia.DOCs.DatabaseObjects.Queries;
+using SelroLia.DOCs.DatabaseToolkit.Setup;
+using SelroLia.DOCs.Queries;
+
+namespace SelroLia.DOCs.DatabaseToolkit.Actions
+{
+    public class DeleteCommandConverterAction : SetupAction
+    {
+        public DeleteCommandConverterAction()
+        { }
+
+        public override bool Visible
+        {
+            get { return false; }
+        }
+
+        protected override void Run(DatabaseSession session)
+        {
+            // Skipped when the AccessGroupCommands table is absent.
+            if (!TableExistsQuery.TableExists(SystemTable.AccessGroupCommands.EnumToString(), session.Database))
+                return;
+
+            DatabaseGateway database = session.Database;
+            // The SQL comes from the repository for the current server type.
+            string query = Repository.GetQuery(database.DatabaseServer, "Converter.Accesses.DeleteCommandConverter");
+            database.ExecuteNonQuery(query);
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using SelroLia.DOCs.Common.Extensions;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database.ChangingData;
+using SelroLia.DOCs.Database.Select;
+using SelroLia.DOCs.Database.Structure;
+using SelroLia.DOCs.Database.Where.Terms.Columns;
+using SelroLia.DOCs.DatabaseObjects;
+using SelroLia.DOCs.DatabaseObjects.Fields;
+using SelroLia.DOCs.DatabaseObjects.Gateways;
+using SelroLia.DOCs.DatabaseToolkit.Setup;
+using Fields = SelroLia.DOCs.DatabaseObjects.Fields;
+
+namespace SelroLia.DOCs.DatabaseToolkit.Actions
+{
+    /// <summary>
+    /// Класс удаляющий триггер
+    /// </summary>
+    public class DropAccessGroupsAfterDeleteTriggerAction : DropTriggerAction
+    {
+        /// <summary>
+        /// Конструктор объекта по умолчанию
+        /// </summary>
+        public DropAccessGroupsAfterDeleteTriggerAction()
+        {
+        }
+
+        /// <summary>
+        /// Функция выполняет удаление триггера
+        /// </summary>
+        /// <param name="session">Текущая сессия работы с базой данных</param>
+        protected override void Run(DatabaseSession session)
+        {
+            // Detaching in finally keeps Query from holding the session database after a failure.
+            try
+            {
+                const string deletedAlias = "deleted";
+
+                SelectQueryBuilder sdeleted = SelectQueryBuilder.Create(deletedAlias, session.Database);
+                sdeleted.AddField<AccessGroups>(Fields.AccessGroups.Id);
+
+                DeleteQueryBuilder query = DeleteQueryBuilder.Create<SystemTable>(SystemTable.xAccessRights, session.Database);
+                query.Where.AddOneOfTerm(Fields.xAccessRights.GroupId, sdeleted);
+
+                // The trigger name must match the one CreateAccessGroupsAfterDeleteTriggerAction
+                // builds, table name plus "_AfterDelete".
+                Query = new DropTriggerQueryBuilder(session.Database, SystemTable.AccessGroups.EnumToString() + "_AfterDelete", TriggerType.AfterDelete
+                    , sdeleted);
+                Query.Database = session.Database;
+                Query.ExecuteNonQuery(false);
+            }
+            finally
+            {
+                Query.Database = null;
+            }
+        }
+    }
+}

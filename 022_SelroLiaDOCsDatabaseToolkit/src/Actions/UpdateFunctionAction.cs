@@ -1,0 +1,34 @@
+using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.DatabaseObjects;
+
+namespace SelroLia.DOCs.DatabaseToolkit.Actions
+{
+	public class UpdateFunctionAction<TFunctionEnum> : CreateDatabaseObjectAction<TFunctionEnum>
+	{
+		public UpdateFunctionAction(TFunctionEnum function, string resource, DatabaseEngine engine)
+			: base(function, resource, engine, "", RDBMSItemType.Query)
+		{
+		}
+
+		protected override string GetQuery(DatabaseSession session)
+		{
+			var result = base.GetQuery(session);
+			// On SQL Server the script is turned into ALTER when the function already exists,
+			// because running CREATE on an existing function fails. On other servers the script is
+			// used as written.
+			if (Database.DatabaseServer == DatabaseServerType.SQLServer &&
+				Database.ExecuteScalar(string.Format("SELECT OBJECT_ID('[dbo].[{0}]')", FunctionName), -1) != null)
+			{
+				result = result.Replace("CREATE FUNCTION", "ALTER FUNCTION");
+			}
+
+			return result;
+		}
+
+		public string FunctionName
+		{
+			get { return _object.ToString(); }
+		}
+	}
+}

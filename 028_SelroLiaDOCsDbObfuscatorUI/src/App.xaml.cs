@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace SelroLia.DOCs.DbObfuscatorUI
+{
+    /// <summary>
+    /// Логика взаимодействия для App.xaml
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Microsoft.CodeAnalysis
+{
+    /// <summary>
+    /// Empty marker attribute; it declares no members or usage restrictions.
+    /// </summary>
+    internal sealed class EmbeddedAttribute : Attribute {}
+}

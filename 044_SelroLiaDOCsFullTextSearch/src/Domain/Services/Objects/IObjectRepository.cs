@@ -1,0 +1,19 @@
+using SelroLia.DOCs.Data;
+using SelroLia.DOCs.FullTextSearch.Domain.Models.Objects;
+
+namespace SelroLia.DOCs.FullTextSearch.Domain.Services.Objects
+{
+    /// <summary>
+    /// Определяет интерфейс репозитория для объектов.
+    /// </summary>
+    public interface IObjectRepository
+    {
+        /// <summary>
+        /// Получает данные объекта по версии объекта и группе параметров.
+        /// </summary>
+        /// <param name="objectVersion">Версия объекта.</param>
+        /// <param name="parameterGroup">Группа параметров.</param>
+        /// <returns>Данные объекта.</returns>
+        ObjectData GetById(ObjectVersion objectVersion, ParameterGroup parameterGroup);
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using SelroLia.DOCs.FullTextSearch.Domain.Models.Objects;
+using SelroLia.DOCs.FullTextSearch.Domain.Models.Searching.SearchQueries;
+using SelroLia.DOCs.FullTextSearch.Domain.Services.Searching;
+
+namespace SelroLia.DOCs.FullTextSearch.Infastructure.Elasticsearch.Caching
+{
+    internal class CachingFullTextSearchService : IFullTextSearchService
+    {
+        private readonly IFullTextSearchService _service;
+        /// <summary>
+        /// Item1 is the minimum result count for caching; Item2 is the lifetime applied to such
+        /// results.
+        /// </summary>
+        private readonly (int, CacheOptions) _cacheOptions;
+
+        public CachingFullTextSearchService(
+            IFullTextSearchService service,
+            (int, CacheOptions cacheOptions) cacheOptions)
+        {
+            _service = service ?? throw new ArgumentNullException(nameof(service));
+            _cacheOptions = cacheOptions;
+        }
+
+        public IReadOnlyCollection<ObjectVersion> SearchFiles(SearchQuery query)
+        {
+            // File and object searches share one cache and the same key shape, so equal queries
+            // can return each other's results.
+            return MemoryCacheSingleton<IReadOnlyCollection<ObjectVersion>>.Instance.GetOrCreate(CreateKey(query), () =>
+            {
+                var results = _service.SearchFiles(query);
+                return CreateItem(results);
+            });
+        }
+
+        public IReadOnlyCollection<ObjectVersion> SearchObjects(SearchQuery query, ParameterGroupId parameterGroupId)
+        {
+            return MemoryCacheSingleton<IReadOnlyCollection<ObjectVersion>>.Instance.GetOrCreate(CreateKey(query), () =>
+            {
+                var results = _service.SearchObjects(query, parameterGroupId);
+                return CreateItem(results);
+            });
+        }
+
+        private string CreateKey(SearchQuery query)
+        {
+            // The key ignores the parameter group, so different groups with the same query share
+            // an entry.
+            return $"{query.FieldName}:{query.Text.GetType().Name}:{query.Text.Value ?? string.Empty}";
+        }
+
+        private (IReadOnlyCollection<ObjectVersion>, CacheOptions) CreateItem(IReadOnlyCollection<ObjectVersion> collection)
+        {
+            // Small result sets get null options, which tells the cache not to store them; only
+            // results of at least Item1 entries are kept.
+            CacheOptions cacheOptions = collection.Count >= _cacheOptions.Item1 ? _cacheOptions.Item2 : null;
+            return (collection, cacheOptions);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace SelroLia.DOCs.GRPC.Communication;
+
+public interface INotifyArgs
+{
+    bool Running { get; }
+}

@@ -1,0 +1,12 @@
+using SelroLia.DOCs.Model;
+
+namespace SelroLia.DOCs.IoC.Infrastructure.Interfaces.TemplateSelectors
+{
+	public interface IComparableParameterCellTemplateSelector
+	{
+		/// <summary>
+		/// Supplies the server connection the selector uses to choose templates.
+		/// </summary>
+		void Initialize(ServerConnection connection);
+	}
+}

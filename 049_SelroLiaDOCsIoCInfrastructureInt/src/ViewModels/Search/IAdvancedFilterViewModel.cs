@@ -1,0 +1,7 @@
+namespace SelroLia.DOCs.IoC.Infrastructure.Interfaces.ViewModels.Search
+{
+	public interface IAdvancedFilterViewModel : IFilterViewModel
+	{
+		bool IsAdvancedMode { get; set; }
+	}
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Windows.Media;
+
+namespace SelroLia.DOCs.Model.Configuration.ControlSettings.Diagram.Types.Formulas
+{
+	/// <summary>
+	/// Id is fixed at construction; the legend and colour can change. A null Color means no colour
+	/// is set.
+	/// </summary>
+	public class SeriesViewParameters
+	{
+		public SeriesViewParameters(Guid id)
+		{
+			Id = id;
+		}
+
+		public Guid Id { get; }
+
+		public string LegendText { get; set; }
+		public Color? Color { get; set; }
+	}
+}

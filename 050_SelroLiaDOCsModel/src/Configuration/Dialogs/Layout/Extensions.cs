@@ -1,0 +1,41 @@
+using System.Drawing;
+using System.IO;
+
+using SelroLia.DOCs.Common.Helpers;
+
+namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
+{
+    public static class Extensions
+    {
+        /// <summary>
+        /// Returns null for a null image or when the conversion yields no bytes.
+        /// </summary>
+        public static string ConvertToString64(Image image)
+        {
+            if (image != null)
+            {
+                byte[] imgByteArray = ImageOperations.ConvertImageToByteArray(image);
+
+                if (imgByteArray != null)
+                    return System.Convert.ToBase64String(imgByteArray);
+            }
+            return null;
+        }
+
+        public static Image ConvertFromString64(string value)
+        {
+            if (string.IsNullOrEmpty(value))
+                return null;
+
+            // Invalid Base64 throws FormatException here rather than returning null.
+            byte[] imgByteArray = System.Convert.FromBase64String(value);
+
+            // The stream is left open because the image created from it needs the stream to stay
+            // alive.
+            if (imgByteArray != null)
+                return Image.FromStream(new MemoryStream(imgByteArray));
+
+            return null;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace SelroLia.DOCs.Model
+{
+	public class ConnectionLostEventArgs : EventArgs
+	{
+		public bool Restore { get; set; }
+	}
+}

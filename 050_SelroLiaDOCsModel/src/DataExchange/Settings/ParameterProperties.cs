@@ -1,0 +1,27 @@
+using System;
+
+namespace SelroLia.DOCs.Model.DataExchange.Settings
+{
+    /// <summary>
+    /// Caption is 0 and Range is 15; order fixes each number, so append new members.
+    /// </summary>
+    public enum ParameterProperties
+    {
+        Caption,
+        Comment,
+        IsRequired,
+        DefaultValue,
+        IsVisible,
+        Nullable,
+        EditType,
+        Length,
+        IsIndexed,
+        IsFullTextSearchEnabled,
+        Unit,
+        ListType,
+        ListValues,
+        UserControl,
+        Certificate,
+        Range
+    }
+}

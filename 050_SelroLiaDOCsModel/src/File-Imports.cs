@@ -1,0 +1,9 @@
+using System.Runtime.CompilerServices;
+using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Common.Linq;
+using SelroLia.DOCs.Common.Net;
+using SelroLia.DOCs.Model.Diagnostics;
+using SelroLia.DOCs.Model.Security;
+using SelroLia.DOCs.RPC;
+using SelroLia.DOCs.Resources.Strings;
+using SelroLia.DOCs.Security;

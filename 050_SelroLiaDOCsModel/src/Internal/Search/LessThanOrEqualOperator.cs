@@ -1,0 +1,20 @@
+using System;
+using SelroLia.DOCs.Data.Search;
+using SelroLia.DOCs.Model.Search;
+
+namespace SelroLia.DOCs.Model.Internal.Search
+{
+    internal class LessThanOrEqualOperator : CommonOperator
+    {
+        public override ComparisonOperatorType Type => ComparisonOperatorType.LessThanOrEqual;
+
+        /// <summary>
+        /// A null or non-comparable first operand always yields false.
+        /// </summary>
+        public override bool DoCompare( object firstOperand, object secondOperand ) => ( firstOperand as IComparable )?.CompareTo( secondOperand ) <= 0;
+
+        public override string ToString() => "<=";
+
+        internal override OperationType ServerOperationType => OperationType.LessEqual;
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace SelroLia.DOCs.Model.Macros.Flowchart.Classes
+{
+	/// <summary>
+	/// Marker attribute with no data; only its presence on a property matters.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Property)]
+	public class ActivityExpressionAttribute : Attribute
+	{
+		public ActivityExpressionAttribute()
+		{
+		}
+	}
+}

@@ -1,0 +1,26 @@
+using System;
+using System.ComponentModel;
+using System.Globalization;
+
+namespace SelroLia.DOCs.Model.Mail
+{
+	/// <summary>
+	/// Shows a task status as its caption when converted to string; other conversions go to the
+	/// base converter.
+	/// </summary>
+	public class MailTaskStatusConverter : TypeConverter
+	{
+		private static readonly Type _stringType = typeof(String);
+
+		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+		{
+			if (destinationType == _stringType && value is MailTaskStatus)
+			{
+				var mailTaskStatus = (MailTaskStatus)value;
+				// Unknown status values give a null caption.
+				return mailTaskStatus.GetCaption();
+			}
+			return base.ConvertTo(context, culture, value, destinationType);
+		}
+	}
+}

@@ -1,0 +1,22 @@
+namespace SelroLia.DOCs.Model.Parameters
+{
+	using System;
+
+	using Data;
+
+    using RPC.Client;
+
+    using Structure;
+
+	public class ByteParameter : StructParameter<byte>
+	{
+		public ByteParameter(ParameterCollection owner, ParameterInfo info)
+			: base(owner, info)
+		{
+		}
+
+		public override byte GetByte() => _value;
+
+		public override TypeCode GetTypeCode() => TypeCode.Byte;
+	}
+}

@@ -1,0 +1,9 @@
+namespace SelroLia.DOCs.Model.References.Assignments
+{
+	public enum AssignmentDescriptionFormatType
+	{
+		Text = 0,
+		Html,
+		Rtf
+	}
+}

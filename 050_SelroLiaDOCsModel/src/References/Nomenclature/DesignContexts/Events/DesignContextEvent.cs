@@ -1,0 +1,9 @@
+namespace SelroLia.DOCs.Model.References.Nomenclature.DesignContexts.Events
+{
+    internal abstract class DesignContextEvent
+    {
+        protected DesignContextEvent()
+        {
+        }
+    }
+}

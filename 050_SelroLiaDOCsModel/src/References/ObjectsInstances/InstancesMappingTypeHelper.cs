@@ -1,0 +1,36 @@
+namespace SelroLia.DOCs.Model.References.ObjectsInstances
+{
+	using Data;
+	using Resources.Strings;
+
+	public static class InstancesMappingTypeHelper
+	{
+		public static string GetInstanceMappingTypeStringValue(this InstancesMappingType mappingType)
+		{
+			// Returns null for values not listed here, so callers have to handle a missing text.
+			switch (mappingType)
+			{
+				case InstancesMappingType.Empty:
+					return Texts.EmptyDataOneText;
+
+				case InstancesMappingType.Direct:
+					return Texts.DirectMappingText;
+
+				case InstancesMappingType.Replaced:
+					return Texts.ReplacementText;
+
+				case InstancesMappingType.Decomposition:
+					return Texts.DecompositionText;
+
+				case InstancesMappingType.Aggregation:
+					return Texts.AggregationText;
+
+				case InstancesMappingType.Deleted:
+					return Texts.SourceInstanceDeletedText;
+
+				default:
+					return null;
+			}
+		}
+	}
+}

@@ -1,0 +1,3 @@
+namespace SelroLia.DOCs.Model.Processes.Events.Contexts
+{
+}

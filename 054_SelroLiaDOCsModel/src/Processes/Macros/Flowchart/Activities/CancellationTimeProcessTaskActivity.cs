@@ -1,0 +1,33 @@
+using System.Activities;
+
+using SelroLia.DOCs.Model.Processes.Macros.ObjectModel.Types.Extensions;
+using SelroLia.DOCs.Model.Processes.Resources.Strings;
+
+namespace SelroLia.DOCs.Model.Processes.Macros.Flowchart.Activities
+{
+    /// <summary>
+    /// Returns the task cancellation time from the workflow context as an untyped object for use in
+    /// expressions.
+    /// </summary>
+    public sealed class CancellationTimeProcessTaskActivity : CodeActivity<object>
+    {
+        #region Свойства (общие)
+        public static readonly string Name = Texts.TaskCancellationTimeText;
+
+        public CancellationTimeProcessTaskActivity()
+        {
+            DisplayName = Name;
+        }
+
+        #endregion Свойства (общие)
+
+        #region Методы (переопределение)
+        protected override object Execute(CodeActivityContext context)
+        {
+            return context.GetCancellationTime();
+        }
+
+        #endregion Методы (переопределение)
+
+    }
+}

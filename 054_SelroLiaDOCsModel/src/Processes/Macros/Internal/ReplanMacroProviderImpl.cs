@@ -1,0 +1,18 @@
+using SelroLia.DOCs.Model.Macros;
+using SelroLia.DOCs.Model.Macros.ObjectModel;
+using SelroLia.DOCs.Model.Macros.Processes;
+using SelroLia.DOCs.Model.Processes.Events.Contexts;
+
+namespace SelroLia.DOCs.Model.Processes.Macros.Internal
+{
+    /// <summary>
+    /// Binds ReplanMacroProvider to an event context with no added behaviour.
+    /// </summary>
+    internal class ReplanMacroProviderImpl : ReplanMacroProvider
+    {
+        public ReplanMacroProviderImpl(EventContext context)
+            : base(context)
+        {
+        }
+    }
+}

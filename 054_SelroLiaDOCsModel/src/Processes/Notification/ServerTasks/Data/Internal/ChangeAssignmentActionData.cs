@@ -1,0 +1,76 @@
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
+using SelroLia.DOCs.Model.References;
+using SelroLia.DOCs.Model.References.ActiveAction;
+
+namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Data.Internal
+{
+	/// <summary>
+	/// Содержит данные для события обслуживания индивидуального задания.
+	/// </summary>
+	[Serializable]
+	public class ChangeAssignmentActionData : ProcessActionContextData
+	{
+		/// <summary>
+		/// Parameterless constructor for XML serialization.
+		/// </summary>
+		public ChangeAssignmentActionData()
+		{
+		}
+
+		/// <summary>
+		/// Binds the data to the assignment's active step, which is also the reference object it
+		/// exposes.
+		/// </summary>
+		public ChangeAssignmentActionData(ActiveActionReferenceObject activeAction) : base(activeAction)
+		{
+		}
+
+		/// <summary>
+		/// Получает значение, определяющее, указан ли плановый срок выполнения задания.
+		/// </summary>
+		[XmlAttribute]
+		[DefaultValue(false)]
+		public bool ChangeEndDate { get; set; }
+
+		/// <summary>
+		/// Получает или задает плановый срок выполнения.
+		/// </summary>
+		[XmlAttribute]
+		public DateTime EndDate { get; set; }
+
+		/// <summary>
+		/// Получает значение, определяющее, изменился ли объем выполненных работ.
+		/// </summary>
+		[XmlAttribute]
+		[DefaultValue(false)]
+		public bool UpdateProgress { get; set; }
+
+		/// <summary>
+		/// Получает или задает объем выполненных работ.
+		/// </summary>
+		[XmlAttribute]
+		[DefaultValue(0)]
+		public double Progress { get; set; }
+
+		/// <summary>
+		/// Получает значение, определяющее, изменилось ли состояние задания.
+		/// </summary>
+		[XmlAttribute]
+		[DefaultValue(false)]
+		public bool UpdateSuspended { get; set; }
+
+		/// <summary>
+		/// Получает или задает состояние задания.
+		/// </summary>
+		[XmlAttribute]
+		[DefaultValue(false)]
+		public bool Suspended { get; set; }
+
+		/// <inheritdoc />
+		[XmlIgnore]
+		public override ReferenceObject ReferenceObject => ActiveAction;
+	}
+}

@@ -1,0 +1,20 @@
+using SelroLia.DOCs.Model.Processes.Resources;
+using SelroLia.DOCs.Model.Procedures;
+
+namespace SelroLia.DOCs.Model.Processes.Objects.Rules.RuleResults.Details.Internal
+{
+	/// <summary>
+	/// Внутренний класс результата правила <see cref="SetNecessityRule"/>
+	/// </summary>
+	public sealed class NoSetFailureRuleResultDetail : FailureRuleResultDetail
+	{
+		/// <summary>
+		/// Конструктор класса
+		/// </summary>
+		public NoSetFailureRuleResultDetail()
+			: base(Strings.Texts.DoNotSpecifySetOfRolesText,
+				  Strings.Texts.SomeParametersOfInterestProceduresReferToMissingSetOfRolesText)
+		{
+		}
+	}
+}

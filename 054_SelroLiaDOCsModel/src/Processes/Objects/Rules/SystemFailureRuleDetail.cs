@@ -1,0 +1,17 @@
+using System;
+using SelroLia.DOCs.Model.Processes.Resources;
+
+namespace SelroLia.DOCs.Model.Processes.Objects.Rules
+{
+    internal class SystemFailureRuleDetail : FailureRuleResultDetail
+    {
+        /// <summary>
+        /// Every system failure uses the same fixed name and the System detail type; only the text
+        /// varies.
+        /// </summary>
+        public SystemFailureRuleDetail(String text)
+            : base(Strings.Texts.SystemFailureRuleDeatailName, text, DetailTypes.System)
+        {
+        }
+    }
+}

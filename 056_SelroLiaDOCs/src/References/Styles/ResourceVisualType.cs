@@ -1,0 +1,34 @@
+namespace SelroLia.DOCs.References.Styles
+{
+	/// <summary>
+	/// Steps of ten, with the 15 and 25 variants placed between their base values; comparison
+	/// values start at 70.
+	/// </summary>
+	public enum ResourceVisualType
+	{
+		// Значение поумолчанию
+		Undefined = 00,
+		// Использование ресурсов
+		Workload = 10,
+		// Использование ресурсов вне интервала задачи 
+		WorkloadBeyondProjectElementInterval = 15,
+		// Плейсхолдергрузки
+		WorkloadPlaceholder = 20,
+		// Плейсхолдергрузки вне интервала задачи 
+		WorkloadBeyondProjectElementIntervalPlaceholder = 25,
+		// Грузки, превышующие фонд рабочего времени ресурса
+		WorkloadExceededWorkTimeFund = 30,
+		// Грузка до сохранения  
+		WorkloadPendingSave = 40,
+		// Плановые грузки (при сравнении проекта)
+		FromComparedProject = 70,
+		// Сравнение: плановые грузки больше фактических
+		// ReSharper disable once InconsistentNaming
+		GreaterThanComparedProject = 80,
+		// Сравнение: фактические грузки больше плановых
+		// ReSharper disable once InconsistentNaming
+		LesserThanComparedProject = 90,
+		// Сравнение: рбность грузков
+		DifferenceFromComparedProject = 100,
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Runtime.Serialization;
+using SelroLia.DOCs.Operations;
+
+namespace SelroLia.DOCs.ServerConfig
+{
+    /// <summary>
+    /// Flags combine bitwise, for example Backup | Shrink = 5. DataContract serializes a
+    /// combination as space-separated member names.
+    /// </summary>
+    [DataContract]
+    [Serializable]
+    [Flags]
+    public enum TaskType
+    {
+        [EnumMember]
+        None = 0,
+        [EnumMember]
+        Backup = 1,
+        [EnumMember]
+        RegenerateIndexes = 2,
+        [EnumMember]
+        Shrink = 4,
+        [EnumMember]
+        RefreshAccesses = 8,
+        [EnumMember]
+        DisableUnusedIndexes = 16,
+        [EnumMember]
+        GatherStatistics = 32
+    }
+}

@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using SelroLia.DOCs.ServerProfiler.Common.Contracts;
+
+namespace SelroLia.DOCs.Server.ServerProfiler.UI
+{
+    /// <summary>
+    /// Sort expressions keyed by style, given as property names with optional "desc".
+    /// </summary>
+    public static class SortOrdersVM
+    {
+        public static readonly Dictionary<SortByStyle, string> SortOrders;
+        public static readonly Dictionary<SortByStyle, string> SortOrdersTables;
+
+        static SortOrdersVM()
+        {
+            // Ordered by Description; every other style ends with it as a final tie-breaker.
+            SortOrders = new Dictionary<SortByStyle, string>
+            {
+                { SortByStyle.SortByAlpha, $"{nameof(TableTreeViewItem.Description)}, {nameof(TableTreeViewItem.Writes)} desc, {nameof(TableTreeViewItem.Reads)} desc"},
+                { SortByStyle.SortBySumWrites, $"{nameof(TableTreeViewItem.Writes)} desc, {nameof(TableTreeViewItem.Reads)} desc, {nameof(TableTreeViewItem.Description)}"},
+                { SortByStyle.SortBySumReads, $"{nameof(TableTreeViewItem.Reads)} desc, {nameof(TableTreeViewItem.Writes)} desc, {nameof(TableTreeViewItem.Description)}"},
+                { SortByStyle.SortByRatioWrites, $"{nameof(TableTreeViewItem.WritesRatio)} desc, {nameof(TableTreeViewItem.Reads)} desc, {nameof(TableTreeViewItem.Writes)} desc, {nameof(TableTreeViewItem.Description)}"},
+                { SortByStyle.SortByRatioReads, $"{nameof(TableTreeViewItem.ReadsRatio)} desc, {nameof(TableTreeViewItem.Writes)} desc, {nameof(TableTreeViewItem.Reads)} desc, {nameof(TableTreeViewItem.Description)}"},
+            };
+
+            // Same orders keyed on TableName instead of Description.
+            SortOrdersTables = new Dictionary<SortByStyle, string>
+            {
+                { SortByStyle.SortByAlpha, $"{nameof(TableTreeViewItem.TableName)}, { nameof(TableTreeViewItem.Writes)} desc, { nameof(TableTreeViewItem.Reads)} desc"},
+                { SortByStyle.SortBySumWrites, $"{nameof(TableTreeViewItem.Writes)} desc, { nameof(TableTreeViewItem.Reads)} desc, { nameof(TableTreeViewItem.TableName)}"},
+                { SortByStyle.SortBySumReads, $"{nameof(TableTreeViewItem.Reads)} desc, { nameof(TableTreeViewItem.Writes)} desc, { nameof(TableTreeViewItem.TableName)}"},
+                { SortByStyle.SortByRatioWrites, $"{nameof(TableTreeViewItem.WritesRatio)} desc, { nameof(TableTreeViewItem.Reads)} desc, { nameof(TableTreeViewItem.Writes)} desc, {nameof(TableTreeViewItem.TableName)}"},
+                { SortByStyle.SortByRatioReads, $"{nameof(TableTreeViewItem.ReadsRatio)} desc, { nameof(TableTreeViewItem.Writes)} desc, { nameof(TableTreeViewItem.Reads)} desc, {nameof(TableTreeViewItem.TableName)}"},
+            };
+        }
+    }
+}

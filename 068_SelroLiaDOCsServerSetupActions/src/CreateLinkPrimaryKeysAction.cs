@@ -1,0 +1,104 @@
+using System;
+using System.Data.Common;
+using System.Linq;
+
+using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Common.Extensions;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database.Caches;
+using SelroLia.DOCs.Database.Select;
+using SelroLia.DOCs.Database.Structure;
+using SelroLia.DOCs.DatabaseObjects;
+using SelroLia.DOCs.ServerResources.Strings;
+
+namespace SelroLia.DOCs.ServerSetup.Actions
+{
+    /// <summary>
+    /// Rebuilds the primary key of the cross-link table and of every link table so it spans the
+    /// changelist columns, letting one link exist in several changelist states.
+    /// </summary>
+    public class CreateLinkPrimaryKeysAction : SetupAction
+    {
+        protected override void Run(DatabaseSession session)
+        {
+            // The old key is dropped first because the nullable change and the new key both touch
+            // columns that the old constraint covers.
+            string query = "ALTER TABLE " + Database.Naming.GetTableName(SystemTables.CrossLinks) + " DROP CONSTRAINT " +
+                Database.Naming.GetConstraintName("PK_CrossLinks");
+            Database.ExecuteNonQuery(query);
+
+            // The deleted-changelist column is dropped and then re-added as a nullable integer, so
+            // existing values in that column are not kept.
+            var dropQueryBuilder = new DropFieldQueryBuilder(Database.Naming.GetTableName(SystemTables.CrossLinks),
+                Database.Naming.GetFieldName(Fields.CrossLinks.DeletedChangelist), Database);
+            dropQueryBuilder.ExecuteNonQuery(false);
+
+            var alterQueryBuilder = new AlterFieldQueryBuilder(SystemTables.CrossLinks, Fields.CrossLinks.DeletedChangelist,
+                Data.ParameterTypeId.Integer, Database)
+            {
+                Nullable = true
+            };
+
+            alterQueryBuilder.ExecuteNonQuery(false);
+
+            // The composite key order follows the argument order: link type, parent, child,
+            // created and deleted changelists, set number, set id, child computer.
+            query = GetAddPrimaryKeyQuery(SystemTables.CrossLinks.ToString(), Fields.CrossLinks.LinkType, Fields.CrossLinks.ParentId,
+                Fields.CrossLinks.ChildId, Fields.CrossLinks.CreatededChangelist, Fields.CrossLinks.DeletedChangelist,
+                Fields.CrossLinks.SetNum, Fields.CrossLinks.SetId, Fields.CrossLinks.ChildComputerId);
+
+            Database.ExecuteNonQuery(query);
+
+            // Only information groups are read, except the Link and CrossLink groups themselves,
+            // since the cross-link table was handled above.
+            var selectQueryBuilder = SelectQueryBuilder.Create(SystemTables.ParameterGroups, Database)
+                .AddField(Fields.ParameterGroups.TableName);
+            selectQueryBuilder.Where.AddTerm(Fields.ParameterGroups.ParameterGroupType, "=", (int)Data.ParameterGroupType.Information);
+            selectQueryBuilder.Where.AddOneOfTerm(Fields.ParameterGroups.Id, new[] { Data.ParameterGroupId.Link, Data.ParameterGroupId.CrossLink }).Not = true;
+
+            // Names are read into a list before any ALTER runs so the reader is closed before DDL
+            // is sent on the same database.
+            var tableNames = new System.Collections.Generic.List<string>();
+            using (DbDataReader reader = selectQueryBuilder.ExecuteReader())
+            {
+                while (reader.Read())
+                    tableNames.Add(reader.GetString(0));
+            }
+
+            foreach (var tableName in tableNames)
+            {
+                // Groups whose table is absent are skipped silently, with no log entry.
+                if (!TableExistCache.Instance.CheckTableExists(Database, tableName))
+                    continue;
+
+                // The columns are renamed from the literal old names to the names the link system
+                // fields map to, before the key that refers to the new names is added.
+                var renameQueryBuilder = new RenameFieldQueryBuilder(Database.Naming.GetTableName(tableName),
+                    Database.Naming.GetFieldName("CreatededChangelist"), Database.Naming.GetFieldName(LinkSystemFields.CreatededChangelist), Database);
+                renameQueryBuilder.ExecuteNonQuery(false);
+
+                renameQueryBuilder = new RenameFieldQueryBuilder(Database.Naming.GetTableName(tableName),
+                    Database.Naming.GetFieldName("DeletedChangelist"), Database.Naming.GetFieldName(LinkSystemFields.DeletedChangelist), Database);
+                renameQueryBuilder.ExecuteNonQuery(false);
+
+                query = GetAddPrimaryKeyQuery(tableName, LinkSystemFields.Id, LinkSystemFields.GroupId, LinkSystemFields.UserId, 
+                    LinkSystemFields.Salt, LinkSystemFields.CreatededChangelist, LinkSystemFields.DeletedChangelist);
+                Database.ExecuteNonQuery(query);
+            }
+        }
+
+        /// <summary>
+        /// The constraint is named "PK_" plus the unmapped table name, for example "PK_CrossLinks",
+        /// and then passed through the naming rules.
+        /// </summary>
+        private string GetAddPrimaryKeyQuery(string tableName, params Enum[] fields)
+        {
+            var fieldsString = String.Join(", ", fields.Select(f => Database.Naming.GetFieldName(f.EnumToString())));
+            return String.Format("ALTER TABLE {0} ADD CONSTRAINT {1} PRIMARY KEY ({2})", Database.Naming.GetTableName(tableName),
+                Database.Naming.GetConstraintName("PK_" + tableName), fieldsString);
+        }
+
+        public override bool Visible => false;
+        public override string ActionComment => Texts.CreateLinkPrimaryKeysAction;
+    }
+}

@@ -1,0 +1,32 @@
+using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database.ChangingData;
+using SelroLia.DOCs.Database.Select;
+using SelroLia.DOCs.DatabaseObjects;
+using SelroLia.DOCs.DatabaseObjects.Fields;
+using SelroLia.DOCs.ServerResources;
+
+namespace SelroLia.DOCs.ServerSetup.Actions
+{
+	public sealed class FixAnyReferencesLinksTableNamesAction : SetupAction
+	{
+		public override bool Visible => false;
+
+		protected override void Run(DatabaseSession session)
+		{
+			// Every AnyReferencesLinks group is updated in one statement. The value is an SQL
+			// expression, so each row gets its own ID: group 42 becomes NoTableRequired_42.
+			// Rerunning writes the same names.
+			var tableNameField = Database.SystemFunctions.CastToString(Database.Naming.GetFieldName(ParameterGroups.ID));
+			var tableNameValue = Database.SystemFunctions.Concat(new[] { (string) Database.Escape("NoTableRequired_"), tableNameField });
+			var script = UpdateQueryBuilder.Create(SystemTables.ObjectParameterGroups, Database);
+			script.SetFieldValue(ParameterGroups.TableName, tableNameValue);
+			script.Where.AddTerm(ParameterGroups.Type, "=", (int) ParameterGroupType.AnyReferencesLinks);
+
+			int rows = script.ExecuteNonQuery(false);
+			DatabaseAction.ActionLogger.Info($"{nameof(FixAnyReferencesLinksTableNamesAction)} fix {rows} rows");
+		}
+
+		public override string ActionComment => Strings.Texts.FixAnyReferencesLinksTableNamesAction;
+	}
+}

@@ -1,0 +1,17 @@
+using SelroLia.DOCs.Server.Common.Validators;
+
+namespace SelroLia.DOCs.ServerSetup.Actions
+{
+	/// <summary>
+	/// A query step that always stays hidden from progress display.
+	/// </summary>
+	public class HiddenQueryAction : QueryAction
+	{
+		public HiddenQueryAction(string resource, SqlValidatorMode validatorMode = SqlValidatorMode.ForEveryDatabase, params string[] parameters)
+			: base(resource, validatorMode, parameters)
+		{
+		}
+
+		public override bool Visible => false;
+	}
+}

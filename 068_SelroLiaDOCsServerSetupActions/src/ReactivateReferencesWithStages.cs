@@ -1,0 +1,31 @@
+using SelroLia.DOCs.Database.Select;
+using SelroLia.DOCs.DatabaseObjects.Fields;
+using SelroLia.DOCs.ServerResources.Strings;
+
+namespace SelroLia.DOCs.ServerSetup.Actions
+{
+	/// <summary>
+	/// Reactivates only references that are registries with the standard parameters registry type,
+	/// narrowing the base selection.
+	/// </summary>
+	internal class ReactivateReferencesWithStages : ActivateReferencesAction
+	{
+		public ReactivateReferencesWithStages(string name = null) : base(name)
+		{
+		}
+
+		protected override void BuildSelectGroupsQuery(SelectQueryBuilder groupsSelect)
+		{
+			// The base query defines alias "pg"; the extra terms rely on it.
+			base.BuildSelectGroupsQuery(groupsSelect);
+
+			groupsSelect.Where.AddTerm("pg", ParameterGroups.Type, "=", (int)SelroLia.DOCs.Data.ParameterGroupType.Registry);
+			groupsSelect.Where.AddTerm("pg", ParameterGroups.RegistryType, "=", (int)SelroLia.DOCs.Data.RegistryType.StandardParameters);
+		}
+
+		public override string ActionComment
+		{
+			get { return Texts.ReactivateReferencesWithStages; }
+		}
+	}
+}

@@ -1,0 +1,58 @@
+using SelroLia.DOCs.Database;
+using System.Linq;
+using System.Diagnostics.CodeAnalysis;
+
+namespace SelroLia.DOCs.ServerSetup.Actions
+{
+	/// <summary>
+	/// Перечисление всех возможных процедур базы данных.
+	/// </summary>
+	/// <remarks>
+	/// Примечание: Минимальную версию БД можно указать значениями этих свойств - <see cref="IntroducedVersionAttribute"/>, <see cref="IntroducedMajorServerVersionAttribute"/>
+	/// </remarks>
+	public enum StoredProcedures
+	{
+		/// <summary>
+		/// Most procedures here are limited to SQL Server and do not apply on other engines.
+		/// </summary>
+		[DatabasePlatform(SelroLia.DOCs.Database.DatabaseEngine.SqlServer)]
+		proc_SetDefaultFileServer,
+
+		[DatabasePlatform(SelroLia.DOCs.Database.DatabaseEngine.SqlServer)]
+		proc_DropColumnObjects,
+
+		/// <summary>
+		/// Valid on every engine, but not created automatically.
+		/// </summary>
+		[DatabasePlatform(SelroLia.DOCs.Database.DatabaseEngine.Any)]
+		[AutoCreation(false)]
+		proc_ConvertInheritNomenclatureClasses,
+
+		[DatabasePlatform(DatabaseEngine.SqlServer)]
+		ObjectHasLink,
+
+		[DatabasePlatform(DatabaseEngine.SqlServer)]
+		accessCache_RefreshStage,
+
+		[DatabasePlatform(DatabaseEngine.SqlServer)]
+		accessCache_DeleteStage,
+
+		[DatabasePlatform(DatabaseEngine.SqlServer)]
+		[AutoCreation(false)]  // по умолчанию сценарий не создается
+		Maintenance_CreateIndex,
+
+		[DatabasePlatform(DatabaseEngine.SqlServer)]
+		[AutoCreation(false)]  // по умолчанию сценарий не создается
+		Maintenance_CreateLinksOptimizeIndexes,
+
+		[DatabasePlatform(DatabaseEngine.SqlServer)]
+		[AutoCreation(false)]  // по умолчанию сценарий не создается
+		MailRemoveUnusedAttachments,
+
+		/// <summary>
+		/// Count is excluded from auto-creation, so it never turns into a procedure.
+		/// </summary>
+		[AutoCreation(false)]
+		Count
+	}
+}

@@ -1,0 +1,66 @@
+using System.Data.Common;
+using System.Linq;
+using SelroLia.DOCs.Common;
+using SelroLia.DOCs.DatabaseObjects;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Data.Search;
+using SelroLia.DOCs.Database.ChangingData;
+using SelroLia.DOCs.Database.Terms;
+using SelroLia.DOCs.Database.Select;
+using SelroLia.DOCs.Database.Caches;
+using SelroLia.DOCs.DatabaseObjects.Fields;
+using SelroLia.DOCs.Database.DataDefinition;
+using SelroLia.DOCs.DatabaseObjects.Gateways;
+using SelroLia.DOCs.ServerResources.Strings;
+using NLog;
+using SelroLia.DOCs.Database.Structure;
+
+namespace SelroLia.DOCs.ServerSetup.Actions
+{
+	/// <summary>
+	/// Renames old instance table columns to their current names on every database engine.
+	/// </summary>
+	[DatabasePlatform(DatabaseEngine.All)]
+	public class UpdateInstancesTableFieldNamesAction : SetupAction
+	{
+		public UpdateInstancesTableFieldNamesAction()
+		{
+		}
+
+		#region Protected methods
+
+		protected override void Run(DatabaseSession session)
+		{
+			// Each rename uses the same table; the old names are literal strings because the enum
+			// now holds only the new names.
+			string tableName = SystemTables.ObjectsInstances.EnumToString();
+
+			new RenameFieldAction(tableName, "SourceReferenceID", ObjectsInstances.SourceReferenceID.EnumToString(), isSystemField: true)
+			{
+				Database = session.Database
+			}.Run();
+
+			new RenameFieldAction(tableName, "ObjectsInstancesReferenceID", ObjectsInstances.ObjectInstanceReferenceID.EnumToString(), isSystemField: true)
+			{
+				Database = session.Database
+			}.Run();
+
+			new RenameFieldAction(tableName, "LinkToInstanceID", ObjectsInstances.ObjectHierarchyReferenceID.EnumToString(), isSystemField: true)
+			{
+				Database = session.Database
+			}.Run();
+
+			new RenameFieldAction(tableName, "InstanceToHierarchyLinkID", ObjectsInstances.InstanceToHierarchyLinkID.EnumToString(), isSystemField: true)
+			{
+				Database = session.Database
+			}.Run();
+		}
+
+		public override bool Visible => false;
+
+		public override string ActionComment => Texts.UpdateInstancesTableFieldNamesAction;
+
+		#endregion
+	}
+}

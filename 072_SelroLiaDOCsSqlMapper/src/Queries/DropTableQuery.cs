@@ -1,0 +1,16 @@
+using SelroLia.DOCs.SqlMapper.Databases;
+
+namespace SelroLia.DOCs.SqlMapper.Queries
+{
+	public abstract class DropTableQuery : TableDDLQuery
+	{
+		protected DropTableQuery(Database database, string tableName) : base(database, tableName)
+		{
+		}
+
+		/// <summary>
+		/// Sealed so subclasses cannot change the label sent with the command.
+		/// </summary>
+		public sealed override string Description => "DROP TABLE " + TableName;
+	}
+}

@@ -1,0 +1,49 @@
+namespace SelroLia.DOCs.SqlMapper.Queries;
+using System;
+using SelroLia.DOCs.SqlMapper.Databases;
+
+/// <summary>
+/// Представляет поле индекса
+/// </summary>
+public abstract class IndexField
+{
+    /// <summary>
+    /// Создание нового экземпляра класса
+    /// </summary>
+    /// <param name="name">Имя</param>
+    /// <param name="sortOrder">Порядок сортировки</param>
+    /// <param name="nullsLast">Нулевые значения в конце</param>
+    protected IndexField(string name, SortOrder sortOrder, bool nullsLast)
+    {
+        // Whitespace-only names are rejected like null. SortOrder and NullsLast are stored without
+        // checks.
+        Name = string.IsNullOrWhiteSpace(name) ? throw new ArgumentNullException(nameof(name)) : name;
+        SortOrder = sortOrder;
+        NullsLast = nullsLast;
+    }
+
+    /// <summary>
+    /// Получить имя
+    /// </summary>
+    public string Name { get; }
+
+    /// <summary>
+    /// Получить порядок сортировки
+    /// </summary>
+    public SortOrder SortOrder { get; }
+
+    /// <summary>
+    /// Получить нулевые значения в конце
+    /// </summary>
+    public bool NullsLast { get; }
+
+    /// <summary>
+    /// Subclasses write the index column, including how SortOrder and NullsLast appear.
+    /// </summary>
+    internal abstract void BuildSql(System.Text.StringBuilder builder);
+
+    /// <summary>
+    /// Получить имя
+    /// </summary>
+    public override string ToString() => Name;
+}

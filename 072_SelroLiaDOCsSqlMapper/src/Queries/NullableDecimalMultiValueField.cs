@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using SelroLia.DOCs.SqlMapper.Databases;
+using SelroLia.DOCs.SqlMapper.Parameters;
+
+namespace SelroLia.DOCs.SqlMapper.Queries
+{
+    /// <summary>
+    /// Поле со значением decimal? для MultiValueParameterStatement
+    /// </summary>
+    internal sealed class NullableDecimalMultiValueField : MultiValueField<decimal?>
+    {
+        /// <summary>
+        /// The list is stored as passed, not copied here. RowCount and every row read go to it, so
+        /// rowIndex must stay below its Count or the indexer throws.
+        /// </summary>
+        private readonly IReadOnlyList<decimal?> _values;
+
+
+        /// <inheritdoc/>
+        public NullableDecimalMultiValueField(string name, IReadOnlyList<decimal?> values) : base(name)
+        {
+            _values = values;
+        }
+
+
+        /// <inheritdoc/>
+        public override int RowCount
+            => _values.Count;
+
+        /// <inheritdoc/>
+        public override DataTypes Type
+            => DataTypes.Decimal;
+
+        /// <inheritdoc/>
+        public override Type LanguageType
+            => typeof(decimal?);
+
+
+        /// <summary>
+        /// Null handling for this overload is left to ParameterProcessing.ConstructNullableDecimal.
+        /// </summary>
+        internal override string GetEscapedString(Database database, SqlContext context, int rowIndex)
+            => ParameterProcessing.ConstructNullableDecimal(database, context, _values[rowIndex]);
+
+        /// <summary>
+        /// A null row becomes the bare literal NULL, with no type attached.
+        /// </summary>
+        internal override string GetEscapedString(Database database, int rowIndex)
+            => _values[rowIndex] is decimal value ? database.Escaping.Escape(value) : "NULL";
+
+        /// <summary>
+        /// Unlike the overload above, a null row is escaped together with DataTypes.Decimal.
+        /// </summary>
+        internal override string GetEscapedStringWithType(Database database, int rowIndex)
+            => _values[rowIndex] is decimal value ? database.Escaping.Escape(value) : database.Escaping.EscapeNullWithType(DataTypes.Decimal);
+
+        internal override decimal? GetValue(int rowIndex)
+            => _values[rowIndex];
+    }
+}

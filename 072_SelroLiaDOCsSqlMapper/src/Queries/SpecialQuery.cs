@@ -1,0 +1,10 @@
+namespace SelroLia.DOCs.SqlMapper.Queries
+{
+	public enum SpecialQuery
+	{
+		/* 
+		 * Включает проверку внешних ключей
+		 */
+		SQLitePragmaForeignKeysOn
+	}
+}

@@ -1,0 +1,18 @@
+namespace SelroLia.DOCs.SqlMapper.Queries;
+
+using System;
+
+using SelroLia.DOCs.SqlMapper.Databases;
+
+/// <summary>
+/// Stores a whole DateTime. ConstructTime, not this class, decides which part of it reaches the SQL
+/// text.
+/// </summary>
+internal sealed class TimeValueField : ValueField
+{
+    public TimeValueField(string name, DateTime value) : base(name) => Value = value;
+
+    public DateTime Value { get; }
+
+    internal override string GetEscapedString(Database database, SqlContext context) => Parameters.ParameterProcessing.ConstructTime(database, context, Value);
+}

@@ -1,0 +1,4 @@
+using System.Reflection;
+
+[assembly: AssemblyTitle("SelroLia.DOCs.Utils.Extensions")]
+[assembly: AssemblyVersion("18.0.3.0")]

@@ -1,0 +1,62 @@
+using System;
+using System.Activities;
+using SelroLia.DOCs.Model.Macros.Flowchart.Helpers;
+using SelroLia.DOCs.Model.Macros.ObjectModel;
+using SelroLia.Model.Technology.Macros.Flowchart.Activities.Base;
+using SelroLia.Model.Technology.Macros.ObjectModel;
+using SelroLia.Model.Technology.Macros.ObjectModel.Types;
+using SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions;
+
+namespace SelroLia.Model.Technology.Macros.Flowchart.Activities
+{
+    /// <summary>
+    /// Предоставляет метод создания технологического параметра в выборе заготовки в логическом представлении алгоритма макроса.
+    /// </summary>
+    public sealed class CreateParameterInPieceSelectionActivity : CreateChildrenObjectInTechnologicalObjectActivityBase
+    {
+        #region Конструкторы
+
+        /// <summary>
+        /// Инициализирует новый экземпляр класса <see cref="CreateParameterInPieceSelectionActivity"/>.
+        /// </summary>
+        public CreateParameterInPieceSelectionActivity()
+        {
+            DisplayName = Name;
+        }
+
+        #endregion
+
+        #region Свойства
+
+        /// <summary>
+        /// Получает тип аксессора объекта по умолчанию, для которого задаётся этот параметр.
+        /// </summary>
+        protected override TechnologicalDefaultSupportedType ObjectDefaultType => TechnologicalDefaultSupportedType.PieceSelection;
+
+        #endregion
+
+        #region Методы
+
+        /// <summary>
+        /// Выполняется при выполнении экземпляра активности.
+        /// </summary>
+        /// <returns>Созданный параметр.</returns>
+        /// <param name="context">Контекст выполнения текущей активности.</param>
+        protected override object Execute(CodeActivityContext context)
+        {
+            // The cast throws if the variable does not hold a blank selection accessor.
+            var pieceSelection = (PieceSelectionAccessor) ActivityDataHelper.GetObjectAccessorValue(context, Object, true);
+            // The prototype is read with false, unlike Object, which is read with true.
+            var prototype = ActivityDataHelper.GetObjectAccessorValue(context, PrototypeObject, false);
+            // Returns the parameter built from the optional prototype.
+            return pieceSelection.CreateParameter(prototype);
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Название активности.
+        /// </summary>
+        public static readonly string Name = "Создать технологический параметр в выборе заготовки";
+    }
+}

@@ -1,0 +1,45 @@
+using System.Activities;
+using SelroLia.Model.Technology.Macros.Flowchart.Extensions;
+using SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions;
+
+namespace SelroLia.Model.Technology.Macros.Flowchart.Activities
+{
+    /// <summary>
+    /// Представляет метод получения текущего технологического перехода в логическом представлении алгоритма макроса.
+    /// </summary>
+    public sealed class CurrentTechnologicalStepActivity : CodeActivity<object>
+    {
+        #region Конструкторы
+
+        /// <summary>
+        /// Инициализирует новый экземпляр класса <see cref="CurrentTechnologicalStepActivity"/>.
+        /// </summary>
+        public CurrentTechnologicalStepActivity()
+        {
+            DisplayName = Name;
+        }
+
+        #endregion
+
+        #region Методы
+
+        /// <summary>
+        /// Далее выполняется при выполнении экземпляра активности.
+        /// </summary>
+        /// <returns>Текущий технологический переход.</returns>
+        /// <param name="context">Контекст выполнения текущей активности.</param>
+        protected override object Execute(CodeActivityContext context)
+        {
+            // The provider comes from the context, so the result depends on which step the macro
+            // is running for.
+            return context.GetTechnologyMacroProvider().GetCurrentTechnologicalStep();
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Название активности.
+        /// </summary>
+        public static readonly string Name = "Текущий переход";
+    }
+}

@@ -1,0 +1,11 @@
+namespace SelroLia.Model.Technology.Macros.Flowchart.Classes
+{
+	/// <summary>
+	/// Values an instruction macro action can read or set.
+	/// </summary>
+	public enum TechnologicalInstructionActionType
+	{
+		Text,
+		Code
+	}
+}

@@ -1,0 +1,13 @@
+namespace SelroLia.Model.Technology.References.TechnologyElements.TechnologicalParameters
+{
+	/// <summary>
+	/// Parameter kind for KTE masters.
+	/// </summary>
+	public class KTEParameter : TechnologicalParameter
+	{
+		public KTEParameter(TechnologicalParametersReference reference)
+			: base(reference)
+		{
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace SelroLia.PdmFramework.Login
+{
+    internal interface ILoginProgress
+    {
+        void Report(string progress);
+    }
+}
