@@ -9,6 +9,6 @@ namespace Microsoft.CodeAnalysis
     /// </summary>
     [CompilerGenerated]
     [Embedded]
-    internal sealed class EmbeddedAttribute : Attribute {
+    internal sealed partial class EmbeddedAttribute : Attribute {
     }
 }

@@ -33,6 +33,8 @@ namespace System.Runtime.CompilerServices
 
 namespace System.Diagnostics.CodeAnalysis
 {
+	using System.Runtime.CompilerServices;
+
 	/// <summary>Specifies that null is allowed as an input even if the corresponding type disallows it.</summary>
 	[CompilerGenerated]
 	[ExcludeFromCodeCoverage]

@@ -1,0 +1,21 @@
+using SelroLia.DOCs.FileConversionModule.SelroLiaCadBase;
+using SelroLia.DOCs.FileConversionModule.SelroLiaCad.Providers;
+using SelroLia.Model;
+
+namespace SelroLia.DOCs.FileConversionModule.SelroLiaCad.Converters
+{
+    /// <summary>
+    /// Exports the 3D model to ACIS (sat).
+    /// </summary>
+    internal class ToACISConverter : To3dDocumentConverterBase
+    {
+        public static readonly string Format = "sat";
+
+        public ToACISConverter(CombinedParametersReader parametersReader, ICadDocumentProvider cadDocumentProvider) : base(parametersReader, cadDocumentProvider)
+        {
+        }
+
+        protected override ExportTo3dCommon GetSpecificExportTo(Document document)
+            => new ExportToACIS(document);
+    }
+}

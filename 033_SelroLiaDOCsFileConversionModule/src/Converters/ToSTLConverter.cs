@@ -1,0 +1,21 @@
+using SelroLia.DOCs.FileConversionModule.SelroLiaCadBase;
+using SelroLia.DOCs.FileConversionModule.SelroLiaCad.Providers;
+using SelroLia.Model;
+
+namespace SelroLia.DOCs.FileConversionModule.SelroLiaCad.Converters
+{
+    /// <summary>
+    /// Exports the 3D model to STL.
+    /// </summary>
+    internal class ToSTLConverter : To3dDocumentConverterBase
+    {
+        public static readonly string Format = "stl";
+
+        public ToSTLConverter(CombinedParametersReader parametersReader, ICadDocumentProvider cadDocumentProvider) : base(parametersReader, cadDocumentProvider)
+        {
+        }
+
+        protected override ExportTo3dCommon GetSpecificExportTo(Document document)
+            => new ExportToSTL(document);
+    }
+}
