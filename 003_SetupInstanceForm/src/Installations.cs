@@ -98,7 +98,7 @@ namespace SetupInstanceForm
     public void ViewClose(WindowsInstaller.View vw)
     {
       vw.Close();
-      System.Runtime.InteropServices.Marshal.ReleaseComObject(vw);
+      if (System.Runtime.InteropServices.Marshal.IsComObject(vw)) System.Runtime.InteropServices.Marshal.ReleaseComObject(vw);
     }
 
     public void UpdateInstanceCodes(Instance instance) // для другого пакета установки формируем новые коды

@@ -124,11 +124,11 @@ namespace SetupInstanceForm
       {
         // Keeps only the file name, so the copy has the same name as the source, inside the new
         // folder.
-        DestMsiFile = newDir + SourceMsiFile.Substring(SourceMsiFile.LastIndexOf('\\') + 1);
+        DestMsiFile = newDir + Path.GetFileName(SourceMsiFile);
       }
       if (SourceCabFile != null)
       {
-        DestCabFile = newDir + SourceCabFile.Substring(SourceCabFile.LastIndexOf('\\') + 1);
+        DestCabFile = newDir + Path.GetFileName(SourceCabFile);
       }
     }
 
@@ -141,7 +141,7 @@ namespace SetupInstanceForm
       try
       {
         db.Commit();
-        System.Runtime.InteropServices.Marshal.ReleaseComObject(db);
+        if (System.Runtime.InteropServices.Marshal.IsComObject(db)) System.Runtime.InteropServices.Marshal.ReleaseComObject(db);
       }
       catch
       {
@@ -196,7 +196,7 @@ namespace SetupInstanceForm
       {
         // The argument 1 sets how many summary properties may be updated. Property 9 of the
         // summary stream is the package code.
-        SummaryInfo si = db.SummaryInformation[1];
+        SummaryInfo si = db[1];
         Result = si[9].ToString();
       }
       catch
