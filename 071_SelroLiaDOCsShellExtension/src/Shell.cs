@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Security.Permissions;
 using System.Text;
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Common.IO;
 
 namespace SelroLia.DOCs.ShellExtension
 {
