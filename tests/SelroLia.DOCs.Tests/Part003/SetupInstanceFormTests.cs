@@ -12,6 +12,7 @@ namespace SelroLia.DOCs.Tests.Part003
 {
     // The setup program of 003 over a package in the Windows Installer stand-in's format; instances
     // are registered in Mono's registry under a fresh upgrade code that each test removes again.
+    [Collection(Part052.RegistryCollection.Name)]
     public class SetupInstanceFormTests : IDisposable
     {
         const string SourceProductCode = "{33333333-3333-3333-3333-333333333333}";

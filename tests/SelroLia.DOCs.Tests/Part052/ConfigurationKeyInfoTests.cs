@@ -1,0 +1,64 @@
+using System;
+using System.Linq;
+using Microsoft.Win32;
+using SelroLia.DOCs.Model.InstanceFinder;
+using Xunit;
+
+namespace SelroLia.DOCs.Tests.Part052
+{
+    // The instance finder over entries written into Mono's registry (HKLM), as an installer leaves
+    // them: SOFTWARE\IxviVel\<product>\<language> with the setup values. Mono gives key names back
+    // in lower case, so the keys here are lower case.
+    [Collection(RegistryCollection.Name)]
+    public class ConfigurationKeyInfoTests : IDisposable
+    {
+        readonly string _product = "docs test " + Guid.NewGuid().ToString("N");
+
+        void Write(string root, string language, string version, string directory, string instance)
+        {
+            using (var key = Registry.LocalMachine.CreateSubKey(root + @"\" + _product + @"\" + language))
+            {
+                key.SetValue("SetupProductVersion", version);
+                key.SetValue("SetupDirectory", directory);
+                if (instance != null)
+                    key.SetValue("SetupInstanceName", instance);
+            }
+        }
+
+        public void Dispose()
+        {
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\IxviVel\" + _product, false);
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\WOW6432Node\IxviVel\" + _product, false);
+        }
+
+        [Fact]
+        public void FindsInstalledInstancesOfBothRegistryViews()
+        {
+            Write(@"SOFTWARE\IxviVel", "ru_srv1", "17.1", "/opt/docs/srv1", "srv1");
+            Write(@"SOFTWARE\IxviVel", "en", "17.0", "/opt/docs", null);
+            // The same installation seen again through the 32-bit view counts once.
+            Write(@"SOFTWARE\WOW6432Node\IxviVel", "en", "17.0", "/opt/docs", null);
+
+            var found = ConfigurationKeyInfo.GetAllProductsKeys().Where(x => x.ProductName == _product)
+                .OrderBy(x => x.Language).ToList();
+
+            Assert.Equal(2, found.Count);
+            Assert.Equal("en", found[0].Language);
+            Assert.Null(found[0].InstanceName);
+            Assert.Equal("17.0", found[0].Version);
+            // The instance name is cut from the end of the language key.
+            Assert.Equal("ru", found[1].Language);
+            Assert.Equal("srv1", found[1].InstanceName);
+            Assert.Equal("17.1", found[1].Version);
+            Assert.Equal("/opt/docs/srv1", found[1].SetupDirectory);
+        }
+    }
+
+    // Tests that write under HKLM\SOFTWARE\IxviVel run one at a time: the finder reads every key
+    // there while another test may be removing its own.
+    [CollectionDefinition(Name)]
+    public class RegistryCollection
+    {
+        public const string Name = "Mono registry SOFTWARE\\IxviVel";
+    }
+}
