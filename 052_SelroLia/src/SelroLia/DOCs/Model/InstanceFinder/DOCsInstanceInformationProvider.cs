@@ -50,7 +50,7 @@ namespace SelroLia.DOCs.Model.InstanceFinder
 					x => x.Key
 					, x => x.First( ).Key );
 			var ports = NetworkConnectionsHelper.GetAllTcpConnections( )
-				.Where( x => x.State == NetworkConnectionsHelper.MibTcpState.MIB_TCP_STATE_LISTEN )
+				.Where( x => x.State == NetworkConnectionsHelper.MibTcpState.LISTENING )
 				.ToArray( );
 			var openedPortsByProcess = ports
 				.GroupBy( x => x.ProcessId )
@@ -90,7 +90,7 @@ namespace SelroLia.DOCs.Model.InstanceFinder
 						.ToArray( )
 					, x
 					, openedPortsByProcess[x.Pid]
-						.Select( j => j.LocalPort )
+						.Select( j => (int)j.LocalPort )
 						.Distinct( )
 						.ToArray( ) 
 					, false
@@ -106,7 +106,7 @@ namespace SelroLia.DOCs.Model.InstanceFinder
 						.ToArray( ), 
 					openedPortsByProcess[x].First( j => j.Process != null ).Process,
 					openedPortsByProcess[x]
-						.Select( j => j.LocalPort )
+						.Select( j => (int)j.LocalPort )
 						.Distinct( )
 						.ToArray( ) 
 			) ) );
@@ -160,7 +160,7 @@ namespace SelroLia.DOCs.Model.InstanceFinder
 			servers.AddRange( confKeyToServiceMap.T2Keys
 				.Except( knownServices )
 				.Select( x => new ServiceInfo( x ) )
-				.Select( x => new ServerConfigurationInfo( confKeyToServiceMap[x.ServiceName].ToArray( ), x, ( openedPortsByProcess.GetDictValueOrDefault( x.Pid )?.Select( y => y.LocalPort ) ?? new[] { -1 } ).Distinct( ).ToArray( ), true ) ) );
+				.Select( x => new ServerConfigurationInfo( confKeyToServiceMap[x.ServiceName].ToArray( ), x, ( openedPortsByProcess.GetDictValueOrDefault( x.Pid )?.Select( y => (int)y.LocalPort ) ?? new[] { -1 } ).Distinct( ).ToArray( ), true ) ) );
 
 			ServerConfigurationInfo.EndRefresh();
 			var comparer = new ConfigurationKeyInfoComparer( );
