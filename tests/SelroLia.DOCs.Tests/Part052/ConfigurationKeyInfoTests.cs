@@ -54,6 +54,45 @@ namespace SelroLia.DOCs.Tests.Part052
         }
     }
 
+    [Collection(RegistryCollection.Name)]
+    public class ServerInfosFromRegistryTests : IDisposable
+    {
+        readonly string _product = "docs server test " + Guid.NewGuid().ToString("N");
+
+        public void Dispose() => Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\IxviVel\" + _product, false);
+
+        // The servers of an installed product: one subkey a server kind, with its port, SQL server
+        // and database.
+        [Fact]
+        public void ReadsServerKindsWithTheirPorts()
+        {
+            string language = @"SOFTWARE\IxviVel\" + _product + @"\ru";
+            using (var key = Registry.LocalMachine.CreateSubKey(language))
+                key.SetValue("SetupProductVersion", "17.1");
+            using (var key = Registry.LocalMachine.CreateSubKey(language + @"\Server"))
+            {
+                key.SetValue("Port", 21321);
+                key.SetValue("Server", "127.0.0.1");
+                key.SetValue("Database", "docs");
+            }
+            using (var key = Registry.LocalMachine.CreateSubKey(language + @"\FileServer"))
+                key.SetValue("Port", 21322);
+            var keys = ConfigurationKeyInfo.GetAllProductsKeys().Where(x => x.ProductName == _product).ToList();
+
+            var servers = DOCsInstanceInformationProvider.GetServersInfosFromRegistry(keys);
+
+            Assert.Equal(2, servers.Count);
+            Assert.Equal(ServerConfigurationTypes.ApplicationServer, servers[0].ServerType);
+            Assert.Equal(21321, servers[0].Port);
+            Assert.Equal("127.0.0.1", servers[0].SqlServer);
+            Assert.Equal("docs", servers[0].Database);
+            Assert.Equal(ServerConfigurationTypes.FileServer, servers[1].ServerType);
+            Assert.Equal(21322, servers[1].Port);
+            Assert.Null(servers[1].Database);
+            Assert.Same(keys[0], servers[1].Key);
+        }
+    }
+
     // Tests that write under HKLM\SOFTWARE\IxviVel run one at a time: the finder reads every key
     // there while another test may be removing its own.
     [CollectionDefinition(Name)]
