@@ -157,6 +157,66 @@ namespace SelroLia.DOCs.Tests.Part003
             }
         }
 
+        // A copy updated from the same package keeps the codes it was installed with, so the
+        // installer sees the same product.
+        [Fact]
+        public void UpdatingInstanceFromSamePackageKeepsItsCodes()
+        {
+            string Prepare()
+            {
+                var pars = new Parameters(_folder) { InstanceName = "Office_3" };
+                new Installations(pars).PrepareToRun();
+                var copy = MsiPackage.Load(pars.DestMsiFile);
+                pars.DestDirectoryInfo.Delete(true);
+                var property = copy.GetTable("Property");
+                return property.FindRow("Property", "ProductCode")[1] + property.FindRow("Property", "UpgradeCode")[1]
+                    + copy.Summary[9] + copy.GetTable("Component").Rows.Single()[1];
+            }
+
+            Assert.Equal(Prepare(), Prepare());
+        }
+
+        // Listing the copies forgets those whose product is no longer installed.
+        [Fact]
+        public void InstanceListDropsCopiesNoLongerInstalled()
+        {
+            string product = @"SOFTWARE\IxviVel\App." + Guid.NewGuid().ToString("N");
+            using (var hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
+            {
+                using (var installed = hklm.CreateSubKey(product))
+                {
+                    installed.SetValue("SetupProductName", "App (live)");
+                    installed.SetValue("SetupProductVersion", "1.5");
+                }
+                using (var instances = Instance.OpenInstancesRegistryKey(_upgradeCode))
+                {
+                    using (var live = instances.CreateSubKey("live"))
+                    {
+                        live.SetValue("ProductName", "App (live)");
+                        live.SetValue("ProductRegistry", product);
+                    }
+                    using (var gone = instances.CreateSubKey("gone"))
+                    {
+                        gone.SetValue("ProductName", "App (gone)");
+                        gone.SetValue("ProductRegistry", product + ".gone");
+                    }
+                }
+                try
+                {
+                    var list = new Instances(_upgradeCode, "x64");
+
+                    Assert.Equal("live", list.Single().Name);
+                    Assert.Equal("1.5", list.Single().ProductVersion);
+                    using (var instances = Instance.OpenInstancesRegistryKey(_upgradeCode))
+                        Assert.Equal(new[] { "live" }, instances.GetSubKeyNames());
+                }
+                finally
+                {
+                    hklm.DeleteSubKeyTree(product, false);
+                }
+            }
+        }
+
         // The program itself, copied beside the package with a configuration file: it must not wait
         // for the dialog, but register the instance and hand the prepared copy to msiexec.
         [Fact]

@@ -93,6 +93,31 @@ namespace SelroLia.DOCs.Tests.Part052
         }
     }
 
+    [Collection(RegistryCollection.Name)]
+    public class SeparateServersAndClientsTests : IDisposable
+    {
+        readonly string _product = "docs product test " + Guid.NewGuid().ToString("N");
+
+        public void Dispose() => Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\IxviVel\" + _product, false);
+
+        // Only DOCs products count, and the word Server after the name makes a server.
+        [Fact]
+        public void SortsDocsProductsIntoServersAndClients()
+        {
+            using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\IxviVel\" + _product + @"\ru"))
+                key.SetValue("SetupProductVersion", "17.1");
+            var key0 = ConfigurationKeyInfo.GetAllProductsKeys().Single(x => x.ProductName == _product);
+            var server = key0.UpdateValue(productName: "T-FLEX DOCs Server 17");
+            var client = key0.UpdateValue(productName: "T-FLEX DOCs 17");
+            var other = key0.UpdateValue(productName: "T-FLEX CAD 17");
+
+            DOCsInstanceInformationProvider.SeparateDocsServersAndClients(new[] { server, client, other }, out var clients, out var servers);
+
+            Assert.Same(server, servers.Single());
+            Assert.Same(client, clients.Single());
+        }
+    }
+
     // Tests that write under HKLM\SOFTWARE\IxviVel run one at a time: the finder reads every key
     // there while another test may be removing its own.
     [CollectionDefinition(Name)]
