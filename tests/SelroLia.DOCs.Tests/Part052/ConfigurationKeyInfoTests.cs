@@ -74,6 +74,7 @@ namespace SelroLia.DOCs.Tests.Part052
                 key.SetValue("Port", 21321);
                 key.SetValue("Server", "127.0.0.1");
                 key.SetValue("Database", "docs");
+                key.SetValue("ServiceName", "DOCs test service " + Guid.NewGuid().ToString("N"));
             }
             using (var key = Registry.LocalMachine.CreateSubKey(language + @"\FileServer"))
                 key.SetValue("Port", 21322);
@@ -86,6 +87,9 @@ namespace SelroLia.DOCs.Tests.Part052
             Assert.Equal(21321, servers[0].Port);
             Assert.Equal("127.0.0.1", servers[0].SqlServer);
             Assert.Equal("docs", servers[0].Database);
+            // The service named there is not installed, so nothing is known of it.
+            Assert.Null(servers[0].ServiceInfo.ServiceName);
+            Assert.Equal(ServiceState.None, servers[0].ServiceInfo.State);
             Assert.Equal(ServerConfigurationTypes.FileServer, servers[1].ServerType);
             Assert.Equal(21322, servers[1].Port);
             Assert.Null(servers[1].Database);
