@@ -10,6 +10,8 @@ using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part003
 {
+    using Application = System.Windows.Forms.Application;
+
     // The setup program of 003 over a package in the Windows Installer stand-in's format; instances
     // are registered in Mono's registry under a fresh upgrade code that each test removes again.
     [Collection(Part052.RegistryCollection.Name)]
