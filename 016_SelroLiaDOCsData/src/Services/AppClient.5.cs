@@ -6,6 +6,8 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.RPC.Services;
 
+using SelroLiaDOCsService = SelroLia.DOCs.Data.Services.AppServer;
+
 namespace SelroLia.DOCs.Data.Services
 {
     public abstract partial class AppClient : ServiceClient

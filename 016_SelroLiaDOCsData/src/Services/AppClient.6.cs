@@ -11,6 +11,8 @@ using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.RPC.Services;
 using SelroLia.DOCs.Resources;
 
+using AppService = SelroLia.DOCs.Data.Services.AppServer;
+
 namespace SelroLia.DOCs.Data.Services
 {
     /// <exclude/>

@@ -16,6 +16,8 @@ using SelroLia.DOCs.Data.PrintFormTypes;
 using SelroLia.DOCs.Data.Settings.Server;
 using SelroLia.DOCs.Data.Stages;
 
+using AppService = SelroLia.DOCs.Data.Services.AppServer;
+
 namespace SelroLia.DOCs.Data.Services
 {
 	public abstract partial class AppClient : ServiceClient

@@ -11,6 +11,9 @@ using SelroLia.DOCs.RPC;
 using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.RPC.Services;
 
+using AccessesService = SelroLia.DOCs.Data.Services.AppServer;
+using ReferencesService = SelroLia.DOCs.Data.Services.AppServer;
+
 namespace SelroLia.DOCs.Data.Services
 {
 	// Класс клиента для вызова методов DOCs.App-сервиса

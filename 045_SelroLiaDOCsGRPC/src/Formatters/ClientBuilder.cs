@@ -77,7 +77,7 @@ namespace SelroLia.DOCs.GRPC.Formatters
                         break;
                     }
 
-                    case OperationType.Duplex:
+                    case OperationType.DuplexStreaming:
                     {
                         var (coreMethod, returnType, types) = BuildDuplexStreamingCoreMethod(builder, method, nativeClientField);
                         ClientHandlerBuilder.BuildDuplexStreamingMethod(builder, method, coreMethod, returnType, types);
@@ -112,7 +112,7 @@ namespace SelroLia.DOCs.GRPC.Formatters
                         break;
                     }
 
-                    case OperationType.DuplexMessages:
+                    case OperationType.DuplexMessage:
                     {
                         var (coreMethod, returnType, types) = BuildDuplexMessageCoreMethod(builder, method, nativeClientField);
                         ClientHandlerBuilder.BuildDuplexMessageMethod(builder, method, coreMethod, returnType, types);

@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.RPC.Client
 			return MethodName;
 		}
 
-		internal LogData(CallHandlerLogger logger, ClientCallContext context, string[] parameters = null)
+		internal LogData(CallHandlerLogger logger, ClientCallContext context, params string[] parameters)
 		{
 			Context = context ?? throw new ArgumentNullException(nameof(context));
 			StartTime = DateTime.Now;

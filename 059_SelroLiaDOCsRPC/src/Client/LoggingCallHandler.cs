@@ -11,7 +11,7 @@ namespace SelroLia.DOCs.RPC.Client
     /// throws. Any retries base performs happen inside that single entry rather than producing one
     /// entry per attempt.
     /// </summary>
-    public class LoggingCallHandler : RetryCallHandler
+    public partial class LoggingCallHandler : RetryCallHandler
     {
         public LoggingCallHandler(CallHandlerProvider provider) : base(provider)
         {

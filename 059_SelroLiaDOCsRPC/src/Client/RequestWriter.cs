@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using SelroLia.DOCs.Common.Extensions;
-using Transport = SelroLia.DOCs.Common.Transport;
 
 namespace SelroLia.DOCs.RPC.Client
 {

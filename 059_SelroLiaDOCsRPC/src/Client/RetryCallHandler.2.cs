@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 
-using SelroLia.DOCs.Model;
 
 namespace SelroLia.DOCs.RPC.Client
 {

@@ -109,7 +109,7 @@ namespace SelroLia.DOCs.RPC.Client
 					// here like a synchronous throw. Returning the task without awaiting it would
 					// let failures bypass retry and OnError. ConfigureAwait(false) means later
 					// attempts and OnError may run without the caller's synchronization context.
-					return await InvokeHandleAsync<T1, T2, T3, T4, T5, T6, TResult>(request, param1, param2, param3, param4, param5, param6, context).ConfigureAwait(false);
+					return await base.HandleAsync<T1, T2, T3, T4, T5, T6, TResult>(request, param1, param2, param3, param4, param5, param6, context).ConfigureAwait(false);
 				}
 				catch (Exception e)
 				{
@@ -142,7 +142,7 @@ namespace SelroLia.DOCs.RPC.Client
 			{
 				try
 				{
-					return await InvokeHandleAsync<T1, T2, T3, T4, T5, T6, TResult>(request, param1, param2, param3, param4, param5, param6, context).ConfigureAwait(false);
+					return await base.HandleAsync<T1, T2, T3, T4, T5, T6, TResult>(request, param1, param2, param3, param4, param5, param6, context).ConfigureAwait(false);
 				}
 				catch (Exception e)
 				{
@@ -203,7 +203,7 @@ namespace SelroLia.DOCs.RPC.Client
 				{
 					// Awaited inside the try so that a faulted task is retried or reported, and
 					// not passed to the caller.
-					return await InvokeHandleMessageAsync<T1, T2, T3, T4, T5, T6, TResult>(request, param1, param2, param3, param4, param5, param6, context).ConfigureAwait(false);
+					return await base.HandleMessageAsync<T1, T2, T3, T4, T5, T6, TResult>(request, param1, param2, param3, param4, param5, param6, context).ConfigureAwait(false);
 				}
 				catch (Exception e)
 				{
@@ -287,7 +287,7 @@ namespace SelroLia.DOCs.RPC.Client
 			{
 				try
 				{
-					return await InvokeHandleAsync<T1, T2, T3, T4, T5, T6, T7, TResult>(request, param1, param2, param3, param4, param5, param6, param7, context).ConfigureAwait(false);
+					return await base.HandleAsync<T1, T2, T3, T4, T5, T6, T7, TResult>(request, param1, param2, param3, param4, param5, param6, param7, context).ConfigureAwait(false);
 				}
 				catch (Exception e)
 				{
@@ -314,7 +314,7 @@ namespace SelroLia.DOCs.RPC.Client
 			{
 				try
 				{
-					return await InvokeHandleAsync<T1, T2, T3, T4, T5, T6, T7, TResult>(request, param1, param2, param3, param4, param5, param6, param7, context).ConfigureAwait(false);
+					return await base.HandleAsync<T1, T2, T3, T4, T5, T6, T7, TResult>(request, param1, param2, param3, param4, param5, param6, param7, context).ConfigureAwait(false);
 				}
 				catch (Exception e)
 				{
@@ -369,7 +369,7 @@ namespace SelroLia.DOCs.RPC.Client
 			{
 				try
 				{
-					return await InvokeHandleMessageAsync<T1, T2, T3, T4, T5, T6, T7, TResult>(request, param1, param2, param3, param4, param5, param6, param7, context).ConfigureAwait(false);
+					return await base.HandleMessageAsync<T1, T2, T3, T4, T5, T6, T7, TResult>(request, param1, param2, param3, param4, param5, param6, param7, context).ConfigureAwait(false);
 				}
 				catch (Exception e)
 				{
@@ -452,7 +452,7 @@ namespace SelroLia.DOCs.RPC.Client
 			{
 				try
 				{
-					return await InvokeHandleAsync<T1, T2, T3, T4, T5, T6, T7, T8, TResult>(request, param1, param2, param3, param4, param5, param6, param7, param8, context).ConfigureAwait(false);
+					return await base.HandleAsync<T1, T2, T3, T4, T5, T6, T7, T8, TResult>(request, param1, param2, param3, param4, param5, param6, param7, param8, context).ConfigureAwait(false);
 				}
 				catch (Exception e)
 				{
@@ -479,7 +479,7 @@ namespace SelroLia.DOCs.RPC.Client
 			{
 				try
 				{
-					return await InvokeHandleAsync<T1, T2, T3, T4, T5, T6, T7, T8, TResult>(request, param1, param2, param3, param4, param5, param6, param7, param8, context).ConfigureAwait(false);
+					return await base.HandleAsync<T1, T2, T3, T4, T5, T6, T7, T8, TResult>(request, param1, param2, param3, param4, param5, param6, param7, param8, context).ConfigureAwait(false);
 				}
 				catch (Exception e)
 				{
@@ -534,7 +534,7 @@ namespace SelroLia.DOCs.RPC.Client
 			{
 				try
 				{
-					return await InvokeHandleMessageAsync<T1, T2, T3, T4, T5, T6, T7, T8, TResult>(request, param1, param2, param3, param4, param5, param6, param7, param8, context).ConfigureAwait(false);
+					return await base.HandleMessageAsync<T1, T2, T3, T4, T5, T6, T7, T8, TResult>(request, param1, param2, param3, param4, param5, param6, param7, param8, context).ConfigureAwait(false);
 				}
 				catch (Exception e)
 				{
@@ -615,7 +615,7 @@ namespace SelroLia.DOCs.RPC.Client
 			{
 				try
 				{
-					return await InvokeHandleAsync<T1, T2, T3, T4, T5, T6, T7, T8, T9, TResult>(request, param1, param2, param3, param4, param5, param6, param7, param8, param9, context).ConfigureAwait(false);
+					return await base.HandleAsync<T1, T2, T3, T4, T5, T6, T7, T8, T9, TResult>(request, param1, param2, param3, param4, param5, param6, param7, param8, param9, context).ConfigureAwait(false);
 				}
 				catch (Exception e)
 				{
@@ -642,7 +642,7 @@ namespace SelroLia.DOCs.RPC.Client
 			{
 				try
 				{
-					return await InvokeHandleAsync<T1, T2, T3, T4, T5, T6, T7, T8, T9, TResult>(request, param1, param2, param3, param4, param5, param6, param7, param8, param9, context).ConfigureAwait(false);
+					return await base.HandleAsync<T1, T2, T3, T4, T5, T6, T7, T8, T9, TResult>(request, param1, param2, param3, param4, param5, param6, param7, param8, param9, context).ConfigureAwait(false);
 				}
 				catch (Exception e)
 				{
@@ -697,7 +697,7 @@ namespace SelroLia.DOCs.RPC.Client
 			{
 				try
 				{
-					return await InvokeHandleMessageAsync<T1, T2, T3, T4, T5, T6, T7, T8, T9, TResult>(request, param1, param2, param3, param4, param5, param6, param7, param8, param9, context).ConfigureAwait(false);
+					return await base.HandleMessageAsync<T1, T2, T3, T4, T5, T6, T7, T8, T9, TResult>(request, param1, param2, param3, param4, param5, param6, param7, param8, param9, context).ConfigureAwait(false);
 				}
 				catch (Exception e)
 				{

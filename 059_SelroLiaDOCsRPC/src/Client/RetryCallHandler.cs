@@ -10,7 +10,7 @@ namespace SelroLia.DOCs.RPC.Client
     /// the method then returns normally, so a failed call ends without an exception unless OnError
     /// throws one. The stream-returning overloads return null in that case.
     /// </summary>
-    public class RetryCallHandler : CallHandler
+    public partial class RetryCallHandler : CallHandler
     {
         /// <summary>
         /// A null provider is rejected here because every declined error is passed to it later.

@@ -1,0 +1,10 @@
+namespace SelroLia.DOCs.RPC.Data
+{
+    /// <summary>
+    /// Call parameters packed into one message; GetParameters returns them in parameter order.
+    /// </summary>
+    public interface IParametersWrapper
+    {
+        object[] GetParameters();
+    }
+}

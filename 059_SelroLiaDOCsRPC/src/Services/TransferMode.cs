@@ -1,0 +1,16 @@
+namespace SelroLia.DOCs.RPC.Services
+{
+    /// <summary>
+    /// How messages of a service are transferred. None means not set; Default leaves the choice
+    /// to the transport.
+    /// </summary>
+    public enum TransferMode
+    {
+        None,
+        Default,
+        Buffered,
+        Streamed,
+        StreamedRequest,
+        StreamedResponse,
+    }
+}
