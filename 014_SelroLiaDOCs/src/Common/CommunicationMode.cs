@@ -6,6 +6,10 @@ namespace SelroLia.DOCs.Common
         /// WCF is zero, so a default or unset setting selects WCF.
         /// </summary>
         WCF = 0,
-        GRPC = 1
+        GRPC = 1,
+        // Web transports; ServiceManager has no library for them (it refuses them).
+        Http = 2,
+        HttpNet = 3,
+        TCPOverHTTP11 = 4
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using System.Threading.Tasks;
 
 namespace SelroLia.DOCs.RPC.Data
 {
@@ -11,6 +12,19 @@ namespace SelroLia.DOCs.RPC.Data
 	public sealed class ParametersWrapper : IParametersWrapper
 	{
 		public static readonly ParametersWrapper Instance = new ParametersWrapper();
+
+		/// <summary>
+		/// A completed task with the shared instance, for handlers that answer with no data.
+		/// </summary>
+		public static readonly Task<ParametersWrapper> TaskInstance = Task.FromResult(Instance);
+
+		/// <summary>
+		/// Wraps one value.
+		/// </summary>
+		public static ParametersWrapper<T1> Create<T1>(T1 item1)
+		{
+			return new ParametersWrapper<T1>(item1);
+		}
 
 		public object[] GetParameters()
 		{

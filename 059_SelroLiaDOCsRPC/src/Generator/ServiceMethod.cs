@@ -88,6 +88,17 @@ namespace SelroLia.DOCs.RPC.Generator
             return IsVoidReturnType ? ServiceTypes.ValueTaskType : ServiceTypes.TValueTaskType.MakeGenericType(ReturnType);
         }
 
+        /// <summary>
+        /// What the client core method of a response-message call returns: the bare Stream for a
+        /// void operation, otherwise Message of the return type; wrapped in ValueTask when async.
+        /// </summary>
+        public Type GetOutputResponseMessageReturnType()
+        {
+            Type type = IsVoidReturnType ? ServiceTypes.StreamType : ServiceTypes.TMessageType.MakeGenericType(ReturnType);
+
+            return IsAsync ? ServiceTypes.TValueTaskType.MakeGenericType(type) : type;
+        }
+
         public override string ToString()
         {
             return $"{Type} {Name}({string.Join(", ", Parameters)})";
