@@ -68,6 +68,20 @@ namespace SelroLia.DOCs.RPC.Generator
         public bool IsOneWay { get; }
 
         /// <summary>
+        /// For notify and feedback operations: the method a transport builder emitted to set them
+        /// up (kept here so later build steps can call it).
+        /// </summary>
+        public MethodInfo SetupMethod { get; set; }
+
+        /// <summary>
+        /// The transport method a builder emitted for the operation (its async twin where the
+        /// transport has one), kept for the later build steps that call it.
+        /// </summary>
+        public MethodInfo BuildMethod { get; set; }
+
+        public MethodInfo BuildAsyncMethod { get; set; }
+
+        /// <summary>
         /// Async feedback records no result type; it counts as void too.
         /// </summary>
         public bool IsVoidReturnType => ReturnType == null || ReturnType == typeof(void);

@@ -11,5 +11,7 @@ namespace SelroLia.DOCs.RPC.Services
         PerCall,
         /// <summary>One instance for all clients.</summary>
         Single,
+        /// <summary>The WCF name of Single (InstanceContextMode.Single).</summary>
+        Shared = Single,
     }
 }

@@ -40,8 +40,8 @@ namespace SelroLia.DOCs.WCF.Formatters
             {
                 switch(method.Type)
                 {
-                    case OperationType.Response:
-                    case OperationType.SdkRequest:
+                    case OperationType.ServerStreaming:
+                    case OperationType.DuplexStreaming:
                         // Synchronous Response and SdkRequest methods add nothing to the callback;
                         // only async ones get a one-way result operation.
                         if(method.IsAsync)
@@ -55,7 +55,7 @@ namespace SelroLia.DOCs.WCF.Formatters
                         }
                         break;
 
-                    case OperationType.StreamResponse:
+                    case OperationType.Notify:
                         // A void stream response gets no parameter names, since its return types
                         // give no data parameter to name.
                         if(method.IsVoidReturnType)
@@ -80,7 +80,7 @@ namespace SelroLia.DOCs.WCF.Formatters
 
                     // Unlike the others, this callback is two-way, so the server waits for the
                     // client's reply.
-                    case OperationType.StreamSdkRequest:
+                    case OperationType.Feedback:
                         InterfaceBuilder.BuildOperationMethod(
                             builder,
                             method.Name,
@@ -124,7 +124,7 @@ namespace SelroLia.DOCs.WCF.Formatters
             {
                 switch(method.Type)
                 {
-                    case OperationType.Request:
+                    case OperationType.Unary:
                         // One-way is tested before async, so a method that is both is emitted as
                         // one-way only.
                         if(method.IsOneWay)
@@ -158,7 +158,7 @@ namespace SelroLia.DOCs.WCF.Formatters
 
                     // Split into a one-way Name_Request carrying the data and a separate Name call
                     // that fetches the result by request, in sync and async forms.
-                    case OperationType.RequestResponse:
+                    case OperationType.ClientStreaming:
                         InterfaceBuilder.BuildOneWayOperationMethod(
                             builder,
                             method.Name + "_Request",
@@ -183,7 +183,7 @@ namespace SelroLia.DOCs.WCF.Formatters
 
                     // The contract returns an int instead of the method's own return type; the
                     // actual result comes back through the callback interface.
-                    case OperationType.Response:
+                    case OperationType.ServerStreaming:
                         if(method.IsAsync)
                         {
                             InterfaceBuilder.BuildOperationAsyncMethod(
@@ -206,7 +206,7 @@ namespace SelroLia.DOCs.WCF.Formatters
 
                     // Same split as RequestResponse, but the fetch returns an int and the result
                     // arrives through the callback.
-                    case OperationType.SdkRequest:
+                    case OperationType.DuplexStreaming:
                         InterfaceBuilder.BuildOneWayOperationMethod(
                             builder,
                             method.Name + "_Request",
@@ -231,7 +231,7 @@ namespace SelroLia.DOCs.WCF.Formatters
 
                     // Stream operations take and return message types rather than the plain
                     // parameters, so each method keeps a single message in each direction.
-                    case OperationType.StreamRequestResponse:
+                    case OperationType.RequestMessage:
                         if(method.IsAsync)
                         {
                             InterfaceBuilder.BuildOperationAsyncMethod(
@@ -252,7 +252,7 @@ namespace SelroLia.DOCs.WCF.Formatters
                         }
                         break;
 
-                    case OperationType.StreamDataRequest:
+                    case OperationType.ResponseMessage:
                         if(method.IsAsync)
                         {
                             InterfaceBuilder.BuildOperationAsyncMethod(
@@ -273,7 +273,7 @@ namespace SelroLia.DOCs.WCF.Formatters
                         }
                         break;
 
-                    case OperationType.StreamSdkResponse:
+                    case OperationType.DuplexMessage:
                         if(method.IsAsync)
                         {
                             InterfaceBuilder.BuildOperationAsyncMethod(

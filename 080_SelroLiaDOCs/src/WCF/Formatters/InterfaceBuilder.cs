@@ -19,9 +19,9 @@ namespace SelroLia.DOCs.WCF.Formatters
         /// </summary>
         private static readonly HashSet<OperationType> _interfaceOperations = new()
         {
-            OperationType.Response,
-            OperationType.SdkRequest,
-            OperationType.StreamResponse,
+            OperationType.ServerStreaming,
+            OperationType.DuplexStreaming,
+            OperationType.Notify,
         };
 
 

@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.WCF.Formatters
 			// EventNotification operation is present. Without an EventNotification, Feedback
 			// operations are not set up here either.
 			var needChannel = callbackInterfaceType != null &&
-				methods.Any( m => m.Type == OperationType.EventNotification );
+				methods.Any( m => m.Type == OperationType.Notify );
 			// Both ClientStreaming and DuplexStreaming count here. The flag is passed to the base
 			// constructor as a bool, 1 or 0.
 			var hasDuplex = methods.Any( m => m.Type == OperationType.ClientStreaming || m.Type == OperationType.DuplexStreaming );
@@ -145,7 +145,7 @@ namespace SelroLia.DOCs.WCF.Formatters
 				{
 					switch( serviceMethod.Type )
 					{
-						case OperationType.EventNotification:
+						case OperationType.Notify:
 							BuildNotifyCallbackMethod( serviceMethod, callbackInterfaceType, channelField, il );
 							break;
 						case OperationType.Feedback:
