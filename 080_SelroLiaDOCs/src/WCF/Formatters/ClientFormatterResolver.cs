@@ -54,7 +54,7 @@ namespace SelroLia.DOCs.WCF.Formatters
             // The order matters: the interface must exist before the envelope and client types
             // that use it, and the client type before the formatter that calls its constructor.
             List<ServiceMethod> methods = ClientStructure.GetMethods(clientBaseType, true);
-            ServiceInterfaceInfo serviceInterfaceInfo = ClientInterfaceBuilder.GetInterface(ServiceTypes.GetServiceInfo(clientBaseType), methods);
+            ServiceInterfaceInfo serviceInterfaceInfo = ServiceInterfaceCache.GetInterface(ServiceTypes.GetServiceInfo(clientBaseType), methods);
 
             Type dataEnvelopType = ClientEnvelopBuilder.Build(clientBaseType, methods, serviceInterfaceInfo);
             Type clientType = ClientBuilder.Build(clientBaseType, dataEnvelopType, methods, serviceInterfaceInfo);
