@@ -8,12 +8,9 @@ namespace SelroLia.DOCs.Data.Services
     using SelroLia.DOCs.Common.Extensions;
     using SelroLia.DOCs.Data;
     using SelroLia.DOCs.Data.Plugins;
-    using SelroLia.DOCs.Model.References;
     using SelroLia.DOCs.RPC;
     using SelroLia.DOCs.RPC.Client;
     using SelroLia.DOCs.RPC.Services;
-    using SelroLia.DOCs.RPC.Streams;
-    using SelroLia.DOCs.RPC.Services.Extensions;
 
     #region Client ConfigurationClient
 

@@ -12,5 +12,7 @@ namespace SelroLia.DOCs.RPC.Services
         Streamed,
         StreamedRequest,
         StreamedResponse,
+        /// <summary>Streamed in both directions; the same as Streamed.</summary>
+        StreamedRequestStreamedResponse = Streamed,
     }
 }
