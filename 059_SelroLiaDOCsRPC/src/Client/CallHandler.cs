@@ -754,5 +754,78 @@ namespace SelroLia.DOCs.RPC.Client
 		{
 			return request(param1, param2, param3, param4, param5, param6, param7, param8, param9, param10, param11, param12, context);
 		}
+
+		// Arities the retry and logging handlers do not override: the call runs once, as is.
+
+		public virtual void Handle<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10>(Action<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, ClientCallContext> request, T1 param1, T2 param2, T3 param3, T4 param4, T5 param5, T6 param6, T7 param7, T8 param8, T9 param9, T10 param10, ClientCallContext context)
+		{
+			request(param1, param2, param3, param4, param5, param6, param7, param8, param9, param10, context);
+		}
+
+		public virtual TResult Handle<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, TResult>(Func<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, ClientCallContext, TResult> request, T1 param1, T2 param2, T3 param3, T4 param4, T5 param5, T6 param6, T7 param7, T8 param8, T9 param9, T10 param10, T11 param11, ClientCallContext context)
+		{
+			return request(param1, param2, param3, param4, param5, param6, param7, param8, param9, param10, param11, context);
+		}
+
+		public virtual TResult Handle<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, TResult>(Func<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, ClientCallContext, TResult> request, T1 param1, T2 param2, T3 param3, T4 param4, T5 param5, T6 param6, T7 param7, T8 param8, T9 param9, T10 param10, T11 param11, T12 param12, ClientCallContext context)
+		{
+			return request(param1, param2, param3, param4, param5, param6, param7, param8, param9, param10, param11, param12, context);
+		}
+
+		public virtual ValueTask HandleAsync<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10>(Func<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, ClientCallContext, ValueTask> request, T1 param1, T2 param2, T3 param3, T4 param4, T5 param5, T6 param6, T7 param7, T8 param8, T9 param9, T10 param10, ClientCallContext context)
+		{
+			return request(param1, param2, param3, param4, param5, param6, param7, param8, param9, param10, context);
+		}
+
+		public virtual ValueTask<TResult> HandleAsync<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, TResult>(Func<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, ClientCallContext, ValueTask<TResult>> request, T1 param1, T2 param2, T3 param3, T4 param4, T5 param5, T6 param6, T7 param7, T8 param8, T9 param9, T10 param10, ClientCallContext context)
+		{
+			return request(param1, param2, param3, param4, param5, param6, param7, param8, param9, param10, context);
+		}
+
+		public virtual ValueTask<TResult> HandleAsync<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, TResult>(Func<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, ClientCallContext, ValueTask<TResult>> request, T1 param1, T2 param2, T3 param3, T4 param4, T5 param5, T6 param6, T7 param7, T8 param8, T9 param9, T10 param10, T11 param11, ClientCallContext context)
+		{
+			return request(param1, param2, param3, param4, param5, param6, param7, param8, param9, param10, param11, context);
+		}
+
+		public virtual ValueTask<TResult> HandleAsync<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, TResult>(Func<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, ClientCallContext, ValueTask<TResult>> request, T1 param1, T2 param2, T3 param3, T4 param4, T5 param5, T6 param6, T7 param7, T8 param8, T9 param9, T10 param10, T11 param11, T12 param12, ClientCallContext context)
+		{
+			return request(param1, param2, param3, param4, param5, param6, param7, param8, param9, param10, param11, param12, context);
+		}
+
+		public virtual Stream HandleStream<T1, T2, T3, T4, T5, T6, T7, T8, T9>(Func<T1, T2, T3, T4, T5, T6, T7, T8, T9, ClientCallContext, Stream> request, T1 param1, T2 param2, T3 param3, T4 param4, T5 param5, T6 param6, T7 param7, T8 param8, T9 param9, ClientCallContext context)
+		{
+			return request(param1, param2, param3, param4, param5, param6, param7, param8, param9, context);
+		}
+
+		public virtual ValueTask<Stream> HandleStreamAsync<T1, T2, T3, T4, T5, T6, T7, T8, T9>(Func<T1, T2, T3, T4, T5, T6, T7, T8, T9, ClientCallContext, ValueTask<Stream>> request, T1 param1, T2 param2, T3 param3, T4 param4, T5 param5, T6 param6, T7 param7, T8 param8, T9 param9, ClientCallContext context)
+		{
+			return request(param1, param2, param3, param4, param5, param6, param7, param8, param9, context);
+		}
+
+		public virtual Message<TResult> HandleMessage<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, TResult>(Func<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, ClientCallContext, Message<TResult>> request, T1 param1, T2 param2, T3 param3, T4 param4, T5 param5, T6 param6, T7 param7, T8 param8, T9 param9, T10 param10, ClientCallContext context)
+		{
+			return request(param1, param2, param3, param4, param5, param6, param7, param8, param9, param10, context);
+		}
+
+		public virtual Message<TResult> HandleMessage<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, TResult>(Func<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, ClientCallContext, Message<TResult>> request, T1 param1, T2 param2, T3 param3, T4 param4, T5 param5, T6 param6, T7 param7, T8 param8, T9 param9, T10 param10, T11 param11, ClientCallContext context)
+		{
+			return request(param1, param2, param3, param4, param5, param6, param7, param8, param9, param10, param11, context);
+		}
+
+		public virtual Message<TResult> HandleMessage<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, TResult>(Func<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, ClientCallContext, Message<TResult>> request, T1 param1, T2 param2, T3 param3, T4 param4, T5 param5, T6 param6, T7 param7, T8 param8, T9 param9, T10 param10, T11 param11, T12 param12, ClientCallContext context)
+		{
+			return request(param1, param2, param3, param4, param5, param6, param7, param8, param9, param10, param11, param12, context);
+		}
+
+		public virtual ValueTask<Message<TResult>> HandleMessageAsync<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, TResult>(Func<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, ClientCallContext, ValueTask<Message<TResult>>> request, T1 param1, T2 param2, T3 param3, T4 param4, T5 param5, T6 param6, T7 param7, T8 param8, T9 param9, T10 param10, ClientCallContext context)
+		{
+			return request(param1, param2, param3, param4, param5, param6, param7, param8, param9, param10, context);
+		}
+
+		public virtual ValueTask<Message<TResult>> HandleMessageAsync<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, TResult>(Func<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, ClientCallContext, ValueTask<Message<TResult>>> request, T1 param1, T2 param2, T3 param3, T4 param4, T5 param5, T6 param6, T7 param7, T8 param8, T9 param9, T10 param10, T11 param11, ClientCallContext context)
+		{
+			return request(param1, param2, param3, param4, param5, param6, param7, param8, param9, param10, param11, context);
+		}
+
 	}
 }

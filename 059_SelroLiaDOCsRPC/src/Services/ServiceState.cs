@@ -1,11 +1,14 @@
 namespace SelroLia.DOCs.RPC.Services
 {
     /// <summary>
-    /// State of a client channel. The order matters: every state up to Watchdog counts as an
-    /// existing service, and Closing through Broken as not available (ClientChannelExtensions).
+    /// State of a client channel. Unknown is the default (a channel never opened; gRPC opens a
+    /// channel that is Unknown, Closing or Closed). The order matters: every state up to Watchdog
+    /// counts as an existing service, and Closing through Broken as not available
+    /// (ClientChannelExtensions).
     /// </summary>
     public enum ServiceState
     {
+        Unknown,
         Initialization,
         Opening,
         Opened,
@@ -16,6 +19,5 @@ namespace SelroLia.DOCs.RPC.Services
         Closed,
         Faulted,
         Broken,
-        Unknown,
     }
 }
