@@ -12,6 +12,10 @@ namespace SelroLia.DOCs.Data
 	[DataContract]
 	public class BooleanDynamicData : DynamicData<bool>
 	{
+		public override DynamicDataType Type => DynamicDataType.Boolean;
+		public override DynamicDataStructureType StructureType => DynamicDataStructureType.Simple;
+		public sealed override bool IsNull() => false;
+
 		private BooleanDynamicData()
 		{
 		}
@@ -85,6 +89,10 @@ namespace SelroLia.DOCs.Data
 	[DataContract]
 	public class NullableBooleanDynamicData : DynamicData<Nullable<bool>>
 	{
+		public override DynamicDataType Type => DynamicDataType.Boolean;
+		public override DynamicDataStructureType StructureType => DynamicDataStructureType.Nullable;
+		public sealed override bool IsNull() => Value == null;
+
 		private NullableBooleanDynamicData()
 		{
 		}
@@ -161,6 +169,10 @@ namespace SelroLia.DOCs.Data
 	[DataContract]
 	public class BooleanArrayDynamicData : ArrayDynamicData<bool>
 	{
+		public override DynamicDataType Type => DynamicDataType.Boolean;
+		public override DynamicDataStructureType StructureType => DynamicDataStructureType.Array;
+		public sealed override bool IsNull() => Value == null;
+
 		private BooleanArrayDynamicData()
 		{
 		}
@@ -218,6 +230,10 @@ namespace SelroLia.DOCs.Data
 	[DataContract]
 	public class NullableBooleanArrayDynamicData : ArrayDynamicData<Nullable<bool>>
 	{
+		public override DynamicDataType Type => DynamicDataType.Boolean;
+		public override DynamicDataStructureType StructureType => DynamicDataStructureType.NullableArray;
+		public sealed override bool IsNull() => Value == null;
+
 		private NullableBooleanArrayDynamicData()
 		{
 		}
@@ -270,6 +286,10 @@ namespace SelroLia.DOCs.Data
 	[DataContract]
 	public class BooleanListDynamicData : ListDynamicData<bool>
 	{
+		public override DynamicDataType Type => DynamicDataType.Boolean;
+		public override DynamicDataStructureType StructureType => DynamicDataStructureType.List;
+		public sealed override bool IsNull() => Value == null;
+
 		private BooleanListDynamicData()
 		{
 		}
@@ -323,6 +343,10 @@ namespace SelroLia.DOCs.Data
 	[DataContract]
 	public class NullableBooleanListDynamicData : ListDynamicData<Nullable<bool>>
 	{
+		public override DynamicDataType Type => DynamicDataType.Boolean;
+		public override DynamicDataStructureType StructureType => DynamicDataStructureType.NullableList;
+		public sealed override bool IsNull() => Value == null;
+
 		private NullableBooleanListDynamicData()
 		{
 		}

@@ -11,6 +11,10 @@ namespace SelroLia.DOCs.Data
 	[DataContract]
 	public class ByteDynamicData : DynamicData<Byte>
 	{
+		public override DynamicDataType Type => DynamicDataType.Byte;
+		public override DynamicDataStructureType StructureType => DynamicDataStructureType.Simple;
+		public sealed override bool IsNull() => false;
+
 		private ByteDynamicData()
 		{
 		}
@@ -75,6 +79,10 @@ namespace SelroLia.DOCs.Data
 	[DataContract]
 	public class NullableByteDynamicData : DynamicData<Nullable<Byte>>
 	{
+		public override DynamicDataType Type => DynamicDataType.Byte;
+		public override DynamicDataStructureType StructureType => DynamicDataStructureType.Nullable;
+		public sealed override bool IsNull() => Value == null;
+
 		private NullableByteDynamicData()
 		{
 		}
@@ -146,6 +154,10 @@ namespace SelroLia.DOCs.Data
 	[DataContract]
 	public class ByteArrayDynamicData : ArrayDynamicData<Byte>
 	{
+		public override DynamicDataType Type => DynamicDataType.Byte;
+		public override DynamicDataStructureType StructureType => DynamicDataStructureType.Array;
+		public sealed override bool IsNull() => Value == null;
+
 		private ByteArrayDynamicData()
 		{
 		}
@@ -201,6 +213,10 @@ namespace SelroLia.DOCs.Data
 	[DataContract]
 	public class NullableByteArrayDynamicData : ArrayDynamicData<Nullable<Byte>>
 	{
+		public override DynamicDataType Type => DynamicDataType.Byte;
+		public override DynamicDataStructureType StructureType => DynamicDataStructureType.NullableArray;
+		public sealed override bool IsNull() => Value == null;
+
 		private NullableByteArrayDynamicData()
 		{
 		}
@@ -253,6 +269,10 @@ namespace SelroLia.DOCs.Data
 	[DataContract]
 	public class ByteListDynamicData : ListDynamicData<Byte>
 	{
+		public override DynamicDataType Type => DynamicDataType.Byte;
+		public override DynamicDataStructureType StructureType => DynamicDataStructureType.List;
+		public sealed override bool IsNull() => Value == null;
+
 		private ByteListDynamicData()
 		{
 		}
@@ -305,6 +325,10 @@ namespace SelroLia.DOCs.Data
 	[DataContract]
 	public class NullableByteListDynamicData : ListDynamicData<Nullable<Byte>>
 	{
+		public override DynamicDataType Type => DynamicDataType.Byte;
+		public override DynamicDataStructureType StructureType => DynamicDataStructureType.NullableList;
+		public sealed override bool IsNull() => Value == null;
+
 		private NullableByteListDynamicData()
 		{
 		}

@@ -11,6 +11,10 @@ namespace SelroLia.DOCs.Data
 	[DataContract]
 	public class CharDynamicData : DynamicData<Char>
 	{
+		public override DynamicDataType Type => DynamicDataType.Char;
+		public override DynamicDataStructureType StructureType => DynamicDataStructureType.Simple;
+		public sealed override bool IsNull() => false;
+
 		private CharDynamicData()
 		{
 		}
@@ -74,6 +78,10 @@ namespace SelroLia.DOCs.Data
 	[DataContract]
 	public class NullableCharDynamicData : DynamicData<Nullable<Char>>
 	{
+		public override DynamicDataType Type => DynamicDataType.Char;
+		public override DynamicDataStructureType StructureType => DynamicDataStructureType.Nullable;
+		public sealed override bool IsNull() => Value == null;
+
 		private NullableCharDynamicData()
 		{
 		}
@@ -144,6 +152,10 @@ namespace SelroLia.DOCs.Data
 	[DataContract]
 	public class CharArrayDynamicData : ArrayDynamicData<Char>
 	{
+		public override DynamicDataType Type => DynamicDataType.Char;
+		public override DynamicDataStructureType StructureType => DynamicDataStructureType.Array;
+		public sealed override bool IsNull() => Value == null;
+
 		private CharArrayDynamicData()
 		{
 		}
@@ -199,6 +211,10 @@ namespace SelroLia.DOCs.Data
 	[DataContract]
 	public class NullableCharArrayDynamicData : ArrayDynamicData<Nullable<Char>>
 	{
+		public override DynamicDataType Type => DynamicDataType.Char;
+		public override DynamicDataStructureType StructureType => DynamicDataStructureType.NullableArray;
+		public sealed override bool IsNull() => Value == null;
+
 		private NullableCharArrayDynamicData()
 		{
 		}
@@ -251,6 +267,10 @@ namespace SelroLia.DOCs.Data
 	[DataContract]
 	public class CharListDynamicData : ListDynamicData<Char>
 	{
+		public override DynamicDataType Type => DynamicDataType.Char;
+		public override DynamicDataStructureType StructureType => DynamicDataStructureType.List;
+		public sealed override bool IsNull() => Value == null;
+
 		private CharListDynamicData()
 		{
 		}
@@ -303,6 +323,10 @@ namespace SelroLia.DOCs.Data
 	[DataContract]
 	public class NullableCharListDynamicData : ListDynamicData<Nullable<Char>>
 	{
+		public override DynamicDataType Type => DynamicDataType.Char;
+		public override DynamicDataStructureType StructureType => DynamicDataStructureType.NullableList;
+		public sealed override bool IsNull() => Value == null;
+
 		private NullableCharListDynamicData()
 		{
 		}

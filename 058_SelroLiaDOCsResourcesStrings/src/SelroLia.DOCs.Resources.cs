@@ -12,7 +12,7 @@ namespace SelroLia.DOCs.Resources.Strings {
     // с параметром /str или перестройте свой проект VS.
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    public class Messages {
+    public partial class Messages {
         
         /// <summary>
         /// Holds the shared manager after the first ResourceManager access. It stays null until

@@ -1,0 +1,52 @@
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace SelroLia.DOCs.Common.Collections
+{
+    /// <summary>
+    /// A set that several threads may change at once. Enumerating gives a snapshot.
+    /// </summary>
+    public class ConcurrentHashSet<T> : IEnumerable<T>
+    {
+        private readonly ConcurrentDictionary<T, byte> _items;
+
+        public ConcurrentHashSet()
+        {
+            _items = new ConcurrentDictionary<T, byte>();
+        }
+
+        public ConcurrentHashSet( IEqualityComparer<T> comparer )
+        {
+            _items = new ConcurrentDictionary<T, byte>(comparer);
+        }
+
+        public ConcurrentHashSet( IEnumerable<T> items ) : this()
+        {
+            foreach ( var item in items )
+                Add(item);
+        }
+
+        public int Count => _items.Count;
+
+        public bool IsEmpty => _items.IsEmpty;
+
+        /// <summary>
+        /// False when the item was already there.
+        /// </summary>
+        public bool Add( T item ) => _items.TryAdd(item, 0);
+
+        public bool Remove( T item ) => _items.TryRemove(item, out _);
+
+        public bool Contains( T item ) => _items.ContainsKey(item);
+
+        public void Clear() => _items.Clear();
+
+        public T[] ToArray() => _items.Keys.ToArray();
+
+        public IEnumerator<T> GetEnumerator() => _items.Keys.GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}
