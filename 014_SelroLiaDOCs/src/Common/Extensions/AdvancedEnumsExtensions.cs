@@ -58,7 +58,7 @@ namespace SelroLia.DOCs.Common.Extensions
             public bool IsDefault { get; }
         }
 
-        public static class EnumHelper<T> where T : struct, Enum
+        public static class EnumHelper<T> where T : struct, IComparable, IFormattable, IConvertible
         {
             public static readonly T[] AllValues = (T[])Enum.GetValues(typeof(T));
 
@@ -91,7 +91,7 @@ namespace SelroLia.DOCs.Common.Extensions
         /// <summary>
         /// Reads a member back from one of its KeyDescription keys or from its name.
         /// </summary>
-        public static class EnumDescriptionHelper<T> where T : struct, Enum
+        public static class EnumDescriptionHelper<T> where T : struct, IComparable, IFormattable, IConvertible
         {
             public static T Parse( string text, bool ignoreCase )
             {
@@ -109,14 +109,18 @@ namespace SelroLia.DOCs.Common.Extensions
                 var comparison = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
                 foreach ( var member in EnumHelper<T>.AllValues )
                 {
-                    if ( GetKeyDescriptions(member).Any(d => string.Equals(d.Key, text, comparison)) )
+                    if ( GetKeyDescriptions((Enum)(object)member).Any(d => string.Equals(d.Key, text, comparison)) )
                     {
                         value = member;
                         return true;
                     }
                 }
 
-                return Enum.TryParse(text, ignoreCase, out value) && Enum.IsDefined(typeof(T), value);
+                if ( !Enum.GetNames(typeof(T)).Any(n => string.Equals(n, text, comparison)) )
+                    return false;
+
+                value = (T)Enum.Parse(typeof(T), text, ignoreCase);
+                return true;
             }
         }
 
@@ -134,7 +138,7 @@ namespace SelroLia.DOCs.Common.Extensions
         /// <summary>
         /// The member's name, read from a cache instead of formatting it each time.
         /// </summary>
-        public static string EnumToString<T>( this T value ) where T : struct, Enum
+        public static string EnumToString<T>( this T value ) where T : struct, IComparable, IFormattable, IConvertible
         {
             return EnumHelper<T>.ToStringFast(value);
         }
