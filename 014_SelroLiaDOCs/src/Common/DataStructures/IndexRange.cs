@@ -1,21 +1,20 @@
 namespace SelroLia.DOCs.Common.DataStructures
 {
     /// <summary>
-    /// Count consecutive indexes starting at StartIndex, as handed out by AddRange of the
-    /// chunked storages. Default is the empty range at index 0.
+    /// A run of Count items starting at StartIndex in an indexed store. Default (-1, -1) marks no
+    /// range.
     /// </summary>
     public readonly struct IndexRange
     {
-        public static readonly IndexRange Default = new IndexRange(0, 0);
+        public static readonly IndexRange Default = new IndexRange(-1, -1);
 
-        public IndexRange( int startIndex, int count )
+        public readonly int StartIndex;
+        public readonly int Count;
+
+        public IndexRange(int startIndex, int count)
         {
             StartIndex = startIndex;
             Count = count;
         }
-
-        public int StartIndex { get; }
-
-        public int Count { get; }
     }
 }
