@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.Queries {
 		private static readonly object _syncRoot = new object();
 
 		private static DatabaseServerType DefaultPlatform {
-			get { return DatabaseServerType.MSSQL; }
+			get { return DatabaseServerType.SqlServer; }
 		}
 
 		/// <summary>
@@ -278,7 +278,7 @@ namespace SelroLia.DOCs.Queries {
 				case DatabaseServerType.Oracle:
 					platformPrefix = $"{GetPlatformAssembly( platform ).GetName().Name}.";
 					break;
-				case DatabaseServerType.Postgre:
+				case DatabaseServerType.PostgreSql:
 					platformPrefix = $"{GetPlatformAssembly( platform ).GetName().Name}.";
 					break;
 				default:
@@ -308,7 +308,7 @@ namespace SelroLia.DOCs.Queries {
 
 							break;
 
-						case DatabaseServerType.Postgre:
+						case DatabaseServerType.PostgreSql:
 							_platformAssemblies[(int) platform] = platformAssembly = Assembly.Load( "SelroLia.DOCs.Queries.PostgreSql" );
 							if ( platformAssembly == null ) {
 								throw new FileNotFoundException( "File not found", "Queries.PostgreSql.dll" );

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using SelroLia.DOCs.Operations;
 
 namespace SelroLia.DOCs.ServerConfig
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using SelroLia.DOCs.Operations;
-using SelroLia.DOCs.Security;
 
 namespace SelroLia.DOCs.ServerConfig
 {

@@ -1,0 +1,58 @@
+using System;
+using System.Runtime.Serialization;
+using System.Xml.Serialization;
+
+namespace SelroLia.DOCs.FileServerConfig
+{
+    /// <summary>
+    /// A named file storage of the file server: the folder it keeps files in, and whether it is
+    /// the general (shared) one.
+    /// </summary>
+    [Serializable]
+    [DataContract]
+    [XmlType("FileStorage")]
+    public class Storage : ICloneable
+    {
+        public Storage()
+        {
+            Name = string.Empty;
+            Path = string.Empty;
+        }
+
+        public Storage(string name, string path, bool general)
+        {
+            Name = name;
+            Path = path;
+            General = general;
+        }
+
+        public Storage(Storage source)
+        {
+            Name = source.Name;
+            Path = source.Path;
+            General = source.General;
+        }
+
+        [DataMember(Order = 1, EmitDefaultValue = false)]
+        [XmlAttribute("name")]
+        public virtual string Name { get; set; }
+
+        [DataMember(Order = 2, EmitDefaultValue = false)]
+        [XmlAttribute("path")]
+        public virtual string Path { get; set; }
+
+        [DataMember(Order = 3, EmitDefaultValue = false)]
+        [XmlAttribute("general")]
+        public virtual bool General { get; set; }
+
+        object ICloneable.Clone()
+        {
+            return Clone();
+        }
+
+        public Storage Clone()
+        {
+            return new Storage(this);
+        }
+    }
+}
