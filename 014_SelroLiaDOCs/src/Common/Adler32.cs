@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace SelroLia.DOCs.Common
+{
+    /// <summary>
+    /// Adler-32 checksums of files and of directory trees, as the file server and its clients
+    /// compare them.
+    /// </summary>
+    public static class Adler32
+    {
+        private const uint _modulus = 65521;
+
+        public static uint CalculateChecksum(FileInfo file)
+        {
+            uint checksum = 1;
+            using (FileStream stream = file.OpenRead())
+                checksum = Update(checksum, stream);
+
+            return checksum;
+        }
+
+        /// <summary>
+        /// Covers every file of the tree, in ordinal order of their relative paths ('/'-separated):
+        /// each path and then its content, so an added, removed, renamed or changed file changes
+        /// the result.
+        /// </summary>
+        public static uint CalculateChecksum(DirectoryInfo directory)
+        {
+            string root = directory.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+            uint checksum = 1;
+
+            var files = directory.EnumerateFiles("*", SearchOption.AllDirectories)
+                .Select(f => new { File = f, RelativePath = f.FullName.Substring(root.Length + 1).Replace('\\', '/') })
+                .OrderBy(f => f.RelativePath, StringComparer.Ordinal);
+
+            foreach (var entry in files)
+            {
+                byte[] name = Encoding.UTF8.GetBytes(entry.RelativePath);
+                checksum = Update(checksum, name, 0, name.Length);
+                using (FileStream stream = entry.File.OpenRead())
+                    checksum = Update(checksum, stream);
+            }
+
+            return checksum;
+        }
+
+        private static uint Update(uint checksum, Stream stream)
+        {
+            byte[] buffer = new byte[81920];
+            int read;
+            while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
+                checksum = Update(checksum, buffer, 0, read);
+
+            return checksum;
+        }
+
+        private static uint Update(uint checksum, byte[] buffer, int offset, int count)
+        {
+            uint a = checksum & 0xFFFF;
+            uint b = checksum >> 16;
+            while (count > 0)
+            {
+                // 5552 bytes is the most that can be summed before the sums may overflow.
+                int block = Math.Min(count, 5552);
+                count -= block;
+                for (int i = 0; i < block; i++)
+                {
+                    a += buffer[offset++];
+                    b += a;
+                }
+                a %= _modulus;
+                b %= _modulus;
+            }
+
+            return (b << 16) | a;
+        }
+    }
+}
