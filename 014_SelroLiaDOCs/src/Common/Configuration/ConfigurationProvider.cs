@@ -32,6 +32,10 @@ namespace SelroLia.DOCs.Common.Configuration
             if (keyName == null)
                 throw new ArgumentNullException(nameof(keyName));
 
+            // Callers join key names with Path.Combine, which puts '/' between them off Windows.
+            if (Path.DirectorySeparatorChar == '/')
+                keyName = keyName.Replace('/', '\\');
+
             RegistryKey hive = Registry.LocalMachine;
             string subKey = keyName;
             int separator = keyName.IndexOf('\\');

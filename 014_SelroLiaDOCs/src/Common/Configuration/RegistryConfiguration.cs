@@ -24,10 +24,10 @@ namespace SelroLia.DOCs.Common.Configuration
 
         internal static RegistryConfiguration Open(RegistryKey parent, string subKey, bool writable)
         {
-            RegistryKey key = string.IsNullOrEmpty(subKey)
-                ? parent
-                : writable ? parent.CreateSubKey(subKey) : parent.OpenSubKey(subKey, false);
+            if (string.IsNullOrEmpty(subKey))
+                return new RegistryConfiguration(parent, writable, false);
 
+            RegistryKey key = writable ? parent.CreateSubKey(subKey) : parent.OpenSubKey(subKey, false);
             return key == null ? null : new RegistryConfiguration(key, writable);
         }
 
