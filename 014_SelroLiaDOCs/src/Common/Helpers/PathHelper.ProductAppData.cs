@@ -36,7 +36,9 @@ namespace SelroLia.DOCs.Common.Helpers
                 ? Environment.SpecialFolder.LocalApplicationData
                 : Environment.SpecialFolder.CommonApplicationData;
 
-            return Path.Combine(Environment.GetFolderPath(specialFolder, Environment.SpecialFolderOption.DoNotVerify), ProductConfiguration.ProductKey);
+            // The product key is a registry-style "Vendor\Product" name.
+            string productFolder = ProductConfiguration.ProductKey.Replace('\\', Path.DirectorySeparatorChar);
+            return Path.Combine(Environment.GetFolderPath(specialFolder, Environment.SpecialFolderOption.DoNotVerify), productFolder);
         }
     }
 }
