@@ -10,7 +10,7 @@ namespace SelroLia.DOCs.Common
     /// is, other values are converted in the invariant culture, and a value that cannot be
     /// converted gives the default too.
     /// </summary>
-    public static class ValuesHelper
+    public static partial class ValuesHelper
     {
         public static T Convert<T>( object value, T defaultValue )
         {

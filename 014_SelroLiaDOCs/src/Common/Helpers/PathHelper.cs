@@ -5,7 +5,7 @@ namespace SelroLia.DOCs.Common.Helpers
     /// <summary>
     /// Path helpers for code that runs on Windows and on Linux/macOS.
     /// </summary>
-    public static class PathHelper
+    public static partial class PathHelper
     {
         /// <summary>
         /// The path with the separators of the running system ('\' on Windows, '/' elsewhere).
