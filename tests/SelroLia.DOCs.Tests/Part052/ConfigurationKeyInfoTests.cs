@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Microsoft.Win32;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Model.InstanceFinder;
 using Xunit;
 
@@ -111,9 +112,9 @@ namespace SelroLia.DOCs.Tests.Part052
             using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\IxviVel\" + _product + @"\ru"))
                 key.SetValue("SetupProductVersion", "17.1");
             var key0 = ConfigurationKeyInfo.GetAllProductsKeys().Single(x => x.ProductName == _product);
-            var server = key0.UpdateValue(productName: "T-FLEX DOCs Server 17");
-            var client = key0.UpdateValue(productName: "T-FLEX DOCs 17");
-            var other = key0.UpdateValue(productName: "T-FLEX CAD 17");
+            var server = key0.UpdateValue(productName: ServerServiceName.ApplicationServer + " 17");
+            var client = key0.UpdateValue(productName: ProductDetails.Name + " 17");
+            var other = key0.UpdateValue(productName: "SelroLia CAD 17");
 
             DOCsInstanceInformationProvider.SeparateDocsServersAndClients(new[] { server, client, other }, out var clients, out var servers);
 
