@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.Common
 		public static string RegistryLanguageKeyName => "Rus";
 
 		/// <summary>
-		/// "Vendor\Product" name of the product, e.g. "IxviVel\T-FLEX DOCs Server 18": the registry
+		/// "Vendor\Product" name of the product (vendor key, then the server product name and major version): the registry
 		/// key under SOFTWARE and the folder of its data under the application data folders.
 		/// </summary>
 		public static string ProductKey => CompanyName + @"\" + GetDefaultProductName();
