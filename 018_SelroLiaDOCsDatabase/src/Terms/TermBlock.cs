@@ -1,0 +1,415 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Database.Interfaces;
+using SelroLia.DOCs.Database.Select;
+
+namespace SelroLia.DOCs.Database.Terms
+{
+	/// <summary>
+	/// Блок условий запроса (WHERE, HAVING, ON): элементы, соединенные логическим оператором,
+	/// в скобках, с необязательным отрицанием NOT.
+	/// </summary>
+	public partial class TermBlock : TermBlockItem, IEnumerable<TermBlockItem>, IQueryItemWithParent, IInitializedQueryItem
+	{
+		private readonly List<TermBlockItem> _items = new List<TermBlockItem>();
+		private bool _fixedForCloning;
+
+		#region Constructors
+
+		public TermBlock(Query query)
+			: this(query, LogicalOperatorType.And, string.Empty, string.Empty, null)
+		{
+		}
+
+		public TermBlock(Query query, LogicalOperatorType logicalOperator, string parent = "", string leftComparedField = "", Join linkedJoin = null)
+		{
+			Query = query;
+			LogicalOperator = logicalOperator;
+			Name = parent ?? string.Empty;
+			LeftComparedField = leftComparedField ?? string.Empty;
+			LinkedJoin = linkedJoin;
+		}
+
+		public TermBlock(Query query, string parent, string leftComparedField = "", Join linkedJoin = null)
+			: this(query, LogicalOperatorType.And, parent, leftComparedField, linkedJoin)
+		{
+		}
+
+		#endregion
+
+		#region Properties
+
+		/// <summary>
+		/// Запрос, которому принадлежит блок.
+		/// </summary>
+		public Query Query { get; private set; }
+
+		/// <summary>
+		/// Имя блока; по нему блок находится методом <see cref="Find"/>.
+		/// </summary>
+		public string Name { get; set; }
+
+		/// <summary>
+		/// Префикс (поле сравнения слева), переданный при создании блока.
+		/// </summary>
+		public string LeftComparedField { get; set; }
+
+		/// <summary>
+		/// Соединение, в условии ON которого стоит блок.
+		/// </summary>
+		public Join LinkedJoin { get; internal set; }
+
+		public LogicalOperatorType LogicalOperator { get; set; }
+
+		/// <summary>
+		/// Отрицание всего блока: NOT (...).
+		/// </summary>
+		public bool Not { get; set; }
+
+		public int Count => _items.Count;
+
+		public bool IsEmpty => _items.Count == 0;
+
+		public IList<TermBlockItem> Items => _items;
+
+		public DatabaseGateway DatabaseGateway => Query?.Database;
+
+		public DatabaseServerType DatabaseServerType => Query.DatabaseServer;
+
+		/// <summary>
+		/// Блок из одних заведомо ложных условий, соединенных AND хотя бы одним из них, ложен.
+		/// </summary>
+		public override bool IsAlwaysFalse
+		{
+			get
+			{
+				if (_items.Count == 0)
+					return false;
+
+				bool result = LogicalOperator == LogicalOperatorType.And
+					? _items.Any(i => i.IsAlwaysFalse)
+					: _items.All(i => i.IsAlwaysFalse);
+				return Not ? false : result;
+			}
+		}
+
+		public override bool FixedForCloning
+		{
+			get => _fixedForCloning;
+			set
+			{
+				if (_fixedForCloning == value)
+					return;
+
+				_fixedForCloning = value;
+				foreach (var item in _items)
+					item.FixedForCloning = value;
+			}
+		}
+
+		#endregion
+
+		#region Adding
+
+		public T Add<T>(T item) where T : TermBlockItem
+		{
+			if (item == null)
+				throw new ArgumentNullException(nameof(item));
+			if (ReferenceEquals(item, this))
+				throw new InvalidOperationException("Term block cannot contain itself");
+
+			item.Parent = this;
+			if (_fixedForCloning)
+				item.FixedForCloning = true;
+			_items.Add(item);
+			return item;
+		}
+
+		public Term AddTerm(string firstOperand, string logicalOperator, object secondOperand)
+		{
+			return Add(new Term(firstOperand, logicalOperator, secondOperand));
+		}
+
+		public Term AddTerm(string firstOperand, SelroLia.DOCs.Data.Search.OperationType logicalOperator, object secondOperand)
+		{
+			return Add(new Term(firstOperand, logicalOperator, secondOperand));
+		}
+
+		/// <summary>
+		/// Добавляет условие "поле таблицы = значение"; значение экранируется, если не запрещено.
+		/// </summary>
+		public Term AddTermEquals(string tableName, string fieldName, object value, bool escapeValue = true)
+		{
+			return AddTerm(Query.Field(tableName, fieldName), "=", escapeValue ? (object)Query.Escape(value, GetValueParameterTypeId(value)) : value);
+		}
+
+		/// <summary>
+		/// Добавляет условие равенства двух полей.
+		/// </summary>
+		public Term AddTermEquals(string tableName1, string fieldName1, string tableName2, string fieldName2)
+		{
+			return AddTerm(Query.Field(tableName1, fieldName1), "=", Query.Field(tableName2, fieldName2));
+		}
+
+		/// <summary>
+		/// Добавляет вложенный блок.
+		/// </summary>
+		public TermBlock AddBlock(LogicalOperatorType logicalOperator = LogicalOperatorType.And, string name = "", string leftComparedField = "")
+		{
+			return Add(new TermBlock(Query, logicalOperator, name, leftComparedField, LinkedJoin));
+		}
+
+		/// <summary>
+		/// Добавляет вложенный блок с оператором, обратным оператору этого блока (AND внутри OR и наоборот).
+		/// </summary>
+		public TermBlock AddBlockInversed(string name = "")
+		{
+			var logicalOperator = LogicalOperator == LogicalOperatorType.And ? LogicalOperatorType.Or : LogicalOperatorType.And;
+			return AddBlock(logicalOperator, name, string.Empty);
+		}
+
+		/// <summary>
+		/// Добавляет условие "поле IN (значения)"; список разбивается на части по пределу платформы.
+		/// </summary>
+		public OneOfTerm AddOneOfTerm(string fieldName, IEnumerable values, ParameterTypeId type, bool not = false, bool notPrepareFieldName = false, bool escapeValues = true, bool asJoin = false)
+		{
+			var term = escapeValues
+				? new OneOfTerm(fieldName, values, type, Query, not)
+				: new OneOfTerm(fieldName, values, not, Query?.Database);
+			term.AsJoin = asJoin;
+			return Add(term);
+		}
+
+		/// <summary>
+		/// Добавляет условие "поле IN (подзапрос)".
+		/// </summary>
+		public OneOfTerm AddOneOfTerm(string fieldName, Query select)
+		{
+			var term = Add(new OneOfTerm(fieldName, select));
+			SetParent(select);
+			return term;
+		}
+
+		/// <summary>
+		/// Добавляет условие EXISTS (подзапрос).
+		/// </summary>
+		public OneOfTerm AddOneOfExistsTerm(Query select)
+		{
+			var term = Add(new OneOfTerm(select) { ExistsInSelect = true });
+			SetParent(select);
+			return term;
+		}
+
+		/// <summary>
+		/// Добавляет условие NOT EXISTS (подзапрос).
+		/// </summary>
+		public OneOfTerm AddOneOfNotExistsTerm(Query select)
+		{
+			var term = Add(new OneOfTerm(select) { ExistsInSelect = true, Not = true });
+			SetParent(select);
+			return term;
+		}
+
+		public bool Remove(TermBlockItem item)
+		{
+			if (!_items.Remove(item))
+				return false;
+
+			if (ReferenceEquals(item.Parent, this))
+				item.Parent = null;
+			return true;
+		}
+
+		public void Clear()
+		{
+			foreach (var item in _items)
+			{
+				if (ReferenceEquals(item.Parent, this))
+					item.Parent = null;
+			}
+			_items.Clear();
+		}
+
+		/// <summary>
+		/// Ищет блок по имени среди этого блока и вложенных блоков (в глубину).
+		/// </summary>
+		public TermBlockItem Find(string name)
+		{
+			if (string.IsNullOrEmpty(name))
+				return null;
+			if (string.Equals(Name, name, StringComparison.Ordinal))
+				return this;
+
+			foreach (var block in _items.OfType<TermBlock>())
+			{
+				var found = block.Find(name);
+				if (found != null)
+					return found;
+			}
+
+			return null;
+		}
+
+		private ParameterTypeId GetValueParameterTypeId(object value)
+		{
+			switch (Query.DatabaseServer)
+			{
+				case DatabaseServerType.Oracle:
+					return OracleExtensions.GetValueParameterTypeID(value);
+				case DatabaseServerType.PostgreSql:
+					return PostgreSqlExtensions.GetValueParameterTypeID(value);
+				default:
+					return MsSqlExtensions.GetValueParameterTypeID(value);
+			}
+		}
+
+		private void SetParent(Query select)
+		{
+			if (select is IQueryItemWithParent withParent && Query != null && !ReferenceEquals(select, Query))
+				withParent.ParentQuery = Query;
+		}
+
+		#endregion
+
+		#region Text
+
+		/// <summary>
+		/// Пишет текст блока: "(t1 AND t2 ...)", с NOT перед скобками при отрицании.
+		/// Пустые вложенные блоки пропускаются; если писать нечего, возвращает false.
+		/// </summary>
+		internal override bool GetText(DatabaseGateway database, StringBuilder builder)
+		{
+			var separator = LogicalOperator == LogicalOperatorType.Or ? " OR " : " AND ";
+			var text = new StringBuilder();
+			int written = 0;
+			foreach (var item in _items)
+			{
+				int start = text.Length;
+				if (written > 0)
+					text.Append(separator);
+
+				int itemStart = text.Length;
+				if (item.GetText(database ?? Query?.Database, text))
+					written++;
+				else
+					text.Length = start;
+
+				// a text-less item with nothing written must not leave the separator behind
+				if (text.Length == itemStart && text.Length != start)
+					text.Length = start;
+			}
+
+			if (written == 0)
+				return false;
+
+			if (Not)
+				builder.Append("NOT ");
+			builder.Append('(').Append(text).Append(')');
+			return true;
+		}
+
+		/// <summary>
+		/// Пишет текст блока с ключевым словом перед ним ("WHERE", "ON", "HAVING");
+		/// <paramref name="additionalTerms"/> (готовый текст условия) добавляется через AND.
+		/// Если нет ни условий, ни дополнительного текста, ничего не пишет.
+		/// </summary>
+		public void AppendText(StringBuilder builder, string keyword, string additionalTerms = null)
+		{
+			var text = new StringBuilder();
+			bool hasTerms = GetText(Query?.Database, text);
+			bool hasAdditional = !string.IsNullOrWhiteSpace(additionalTerms);
+			if (!hasTerms && !hasAdditional)
+				return;
+
+			builder.Append("\r\n").Append(keyword);
+			if (!keyword.EndsWith("\n", StringComparison.Ordinal))
+				builder.Append(' ');
+
+			if (hasTerms)
+				builder.Append(text);
+			if (hasTerms && hasAdditional)
+				builder.Append(" AND ");
+			if (hasAdditional)
+				builder.Append('(').Append(additionalTerms).Append(')');
+		}
+
+		/// <summary>
+		/// Текст условий блока (без ключевого слова); пустая строка, если условий нет.
+		/// </summary>
+		public string GetText()
+		{
+			var builder = new StringBuilder();
+			return GetText(Query?.Database, builder) ? builder.ToString() : string.Empty;
+		}
+
+		public override string ToString() => GetText();
+
+		/// <summary>
+		/// Собирает текст инициализации (временные таблицы значений и т.п.) вложенных элементов.
+		/// </summary>
+		public void BuildInitializeText(DatabaseGateway database, QueryContext context)
+		{
+			foreach (var item in _items)
+			{
+				if (item is IInitializedQueryItem initialized)
+					initialized.BuildInitializeText(database, context);
+			}
+		}
+
+		#endregion
+
+		#region Parent query
+
+		public Query ParentQuery
+		{
+			get => Query;
+			set
+			{
+				Query = value;
+				foreach (var block in _items.OfType<TermBlock>())
+					block.ParentQuery = value;
+			}
+		}
+
+		public Query TopParent => Query?.TopParent ?? Query;
+
+		public bool ContainsParentQuery(Query query)
+		{
+			return query != null && Query != null && (ReferenceEquals(Query, query) || Query.ContainsParentQuery(query));
+		}
+
+		#endregion
+
+		#region Cloning
+
+		public override object Clone()
+		{
+			var clone = new TermBlock(Query, LogicalOperator, Name, LeftComparedField, LinkedJoin)
+			{
+				Not = Not,
+				_fixedForCloning = _fixedForCloning
+			};
+
+			foreach (var item in _items)
+			{
+				var itemClone = (TermBlockItem)CloneHelper.Clone(item, _fixedForCloning);
+				itemClone.Parent = clone;
+				clone._items.Add(itemClone);
+			}
+
+			return clone;
+		}
+
+		#endregion
+
+		public IEnumerator<TermBlockItem> GetEnumerator() => _items.GetEnumerator();
+
+		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+	}
+}
