@@ -25,7 +25,7 @@ using SelroLia.DOCs.Database.DataRead;
 
 namespace SelroLia.DOCs.Database
 {
-	public abstract class DatabaseGateway : IDisposable, ICloneable
+	public abstract partial class DatabaseGateway : IDisposable, ICloneable
 	{
 		public int ConnectionTimeout { get; private set; } = 600;
 		public DatabaseGatewayCertificates Certificates { get; } = new DatabaseGatewayCertificates();

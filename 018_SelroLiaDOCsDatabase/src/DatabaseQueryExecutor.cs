@@ -8,8 +8,6 @@ using SelroLia.DOCs.Common.Helpers;
 using SelroLia.DOCs.Common.Helpers.Configuration;
 using SelroLia.DOCs.Database.Escaping;
 using SelroLia.DOCs.Database.Features;
-using SelroLia.DOCs.Database.Query;
-using SelroLia.DOCs.Database.Query.RowBuilder;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Select.Fields.Conditional;
 using SelroLia.DOCs.Database.Terms;

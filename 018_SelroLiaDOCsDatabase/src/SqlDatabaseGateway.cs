@@ -10,6 +10,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Errors;
 using SelroLia.DOCs.Common.Helpers.Configuration;
 using SelroLia.DOCs.Data;
+using ParameterInfo = SelroLia.DOCs.Data.ParameterInfo;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database.SqlServer;
 

@@ -7,7 +7,6 @@ namespace SelroLia.DOCs.Database.ChangingData
     using Common.Logging.Tracing;
     using Data;
     using Extensions;
-    using global::Common;
     using NLog.Extensions;
     using Select;
     using Terms;
