@@ -72,6 +72,11 @@ namespace SelroLia.DOCs.Database
 			=> ValuesManager.CreateParameter(type, maxSize, value, nullable, realType, encrypted, typeName);
 
 		/// <summary>
+		/// Псевдоним, заданный для сервера шлюза (см. <see cref="AliasByPlatformHelper"/>).
+		/// </summary>
+		public string GetPlatformAlias(string alias) => alias.GetPlatformAlias(DatabaseServer);
+
+		/// <summary>
 		/// Наибольшее число значений в списке IN (...) для сервера.
 		/// </summary>
 		public int MaxInListItemsCount => Features.MaxInListItemsCount;

@@ -23,7 +23,7 @@ using SelroLia.DOCs.ServerResources;
 
 namespace SelroLia.DOCs.Database
 {
-	public abstract class Query : ParameterManager, IInitializedQueryItem, IQueryText, IQueryItemWithParent
+	public abstract partial class Query : ParameterManager, IInitializedQueryItem, IQueryText, IQueryItemWithParent
     {
         #region / / /  Options  / / /
 

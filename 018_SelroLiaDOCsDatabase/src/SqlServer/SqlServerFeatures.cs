@@ -129,8 +129,8 @@ namespace SelroLia.DOCs.Database.SqlServer
             // Any @@VERSION text without "Linux", including an empty result, is treated as
             // Windows.
             systemVariables.DatabaseServerRunningOS = serverVersion.Contains("Linux", StringComparison.OrdinalIgnoreCase) 
-                ? DatabaseServerRunningOS.LinuxOs 
-                : DatabaseServerRunningOS.WindowsOS;
+                ? DatabaseServerRunningOS.Linux 
+                : DatabaseServerRunningOS.Windows;
         }
 
         private void ReadDatabaseClrVersion(SqlSystemVariables systemVariables)

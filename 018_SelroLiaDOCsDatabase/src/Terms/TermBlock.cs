@@ -31,9 +31,9 @@ namespace SelroLia.DOCs.Database.Terms
 		{
 			Query = query;
 			LogicalOperator = logicalOperator;
-			Name = parent ?? string.Empty;
+			BlockName = parent ?? string.Empty;
 			LeftComparedField = leftComparedField ?? string.Empty;
-			LinkedJoin = linkedJoin;
+			Join = linkedJoin;
 		}
 
 		public TermBlock(Query query, string parent, string leftComparedField = "", Join linkedJoin = null)
@@ -50,10 +50,6 @@ namespace SelroLia.DOCs.Database.Terms
 		/// </summary>
 		public Query Query { get; private set; }
 
-		/// <summary>
-		/// Имя блока; по нему блок находится методом <see cref="Find"/>.
-		/// </summary>
-		public string Name { get; set; }
 
 		/// <summary>
 		/// Префикс (поле сравнения слева), переданный при создании блока.
@@ -63,7 +59,9 @@ namespace SelroLia.DOCs.Database.Terms
 		/// <summary>
 		/// Соединение, в условии ON которого стоит блок.
 		/// </summary>
-		public Join LinkedJoin { get; internal set; }
+		public Join Join { get; set; }
+
+		private Join LinkedJoin => Join;
 
 		public LogicalOperatorType LogicalOperator { get; set; }
 
@@ -237,18 +235,21 @@ namespace SelroLia.DOCs.Database.Terms
 		}
 
 		/// <summary>
-		/// Ищет блок по имени среди этого блока и вложенных блоков (в глубину).
+		/// Ищет элемент по имени (<see cref="TermBlockItem.BlockName"/>) среди этого блока и его
+		/// элементов, в глубину.
 		/// </summary>
 		public TermBlockItem Find(string name)
 		{
 			if (string.IsNullOrEmpty(name))
 				return null;
-			if (string.Equals(Name, name, StringComparison.Ordinal))
+			if (string.Equals(BlockName, name, StringComparison.Ordinal))
 				return this;
 
-			foreach (var block in _items.OfType<TermBlock>())
+			foreach (var item in _items)
 			{
-				var found = block.Find(name);
+				var found = item is TermBlock block
+					? block.Find(name)
+					: string.Equals(item.BlockName, name, StringComparison.Ordinal) ? item : null;
 				if (found != null)
 					return found;
 			}
@@ -390,7 +391,7 @@ namespace SelroLia.DOCs.Database.Terms
 
 		public override object Clone()
 		{
-			var clone = new TermBlock(Query, LogicalOperator, Name, LeftComparedField, LinkedJoin)
+			var clone = new TermBlock(Query, LogicalOperator, BlockName, LeftComparedField, Join)
 			{
 				Not = Not,
 				_fixedForCloning = _fixedForCloning

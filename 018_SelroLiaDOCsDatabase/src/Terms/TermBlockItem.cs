@@ -16,6 +16,11 @@ namespace SelroLia.DOCs.Database.Terms
 		public TermBlock Parent { get; internal set; }
 
 		/// <summary>
+		/// Имя элемента, по которому его находит <see cref="TermBlock.Find"/>.
+		/// </summary>
+		public string BlockName { get; set; }
+
+		/// <summary>
 		/// Условие заведомо ложно (например, пустой список значений).
 		/// </summary>
 		public virtual bool IsAlwaysFalse => false;

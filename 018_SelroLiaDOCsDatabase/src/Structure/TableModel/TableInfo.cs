@@ -10,7 +10,7 @@ namespace SelroLia.DOCs.Database.Structure.TableModel
     /// before any DDL is built. Null Fields, Indexes or ForeignKeys lists are tolerated by the
     /// batch builders.
     /// </summary>
-    public class TableInfo : ICloneable
+    public partial class TableInfo : ICloneable
     {
         [XmlAttribute("Name")]
         public string Name { get; set; }
