@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics.CodeAnalysis;
 
 using SelroLia.DOCs.SqlMapper.Namings;
 using SelroLia.DOCs.SqlMapper.Queries;
