@@ -24,7 +24,7 @@ namespace SelroLia.DOCs.Database
 	/// Учитывают особенности реализации (используют особенные данные, обходят ограничения платформы,
 	/// стараясь не проверять платформу).
 	/// </summary>
-	public static class PostgreSqlExtensions
+	public static partial class PostgreSqlExtensions
 	{
 		private const char _fieldNameSeparator = '.';
 		private const char _fieldAliasSeparator = ' ';

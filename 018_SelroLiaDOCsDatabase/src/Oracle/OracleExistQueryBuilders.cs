@@ -1,4 +1,3 @@
-using SelroLia.DOCs.Database.Common.ExistQueries;
 using SelroLia.DOCs.Database.Select;
 
 namespace SelroLia.DOCs.Database.Oracle

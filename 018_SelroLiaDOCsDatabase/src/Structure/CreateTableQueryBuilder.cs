@@ -20,7 +20,7 @@ namespace SelroLia.DOCs.Database.Structure
     /// emits CREATE TABLE for SQL Server, PostgreSQL or Oracle and keeps the table, column and
     /// sequence state in step.
     /// </summary>
-    public class CreateTableQueryBuilder : StructureQuery
+    public partial class CreateTableQueryBuilder : StructureQuery
     {
         #region Класс IdentityField
 
