@@ -47,6 +47,9 @@ namespace SelroLia.DOCs.SqlMapper.Namings
 
 		public string GetNameWithAlias<TEnum>(string alias, TEnum name) where TEnum : Enum => GetRawNameWithAlias(alias, GetName(name));
 
+		public string GetNameWithAlias<TEnumAlias, TEnum>(TEnumAlias alias, TEnum name) where TEnumAlias : Enum where TEnum : Enum
+			=> GetRawNameWithAlias(GetName(alias), GetName(name));
+
 		/// <summary>
 		/// Уже экранированное имя с псевдонимом: alias.name (без псевдонима - только имя).
 		/// </summary>
