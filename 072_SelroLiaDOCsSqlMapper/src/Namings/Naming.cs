@@ -58,6 +58,17 @@ namespace SelroLia.DOCs.SqlMapper.Namings
 			return string.IsNullOrEmpty(alias) ? escapedName : alias + "." + escapedName;
 		}
 
+		/// <summary>
+		/// alias.name AS asName
+		/// </summary>
+		public static StringBuilder BuildRawNameWithAlias(StringBuilder builder, string alias, string escapedName, string asName)
+		{
+			BuildRawNameWithAlias(builder, alias, escapedName);
+			if (!string.IsNullOrEmpty(asName))
+				builder.Append(" AS ").Append(asName);
+			return builder;
+		}
+
 		public static StringBuilder BuildRawNameWithAlias(StringBuilder builder, string alias, string escapedName)
 		{
 			if (!string.IsNullOrEmpty(alias))

@@ -21,6 +21,11 @@ namespace SelroLia.DOCs.SqlMapper.Queries
 
 		public override string Description => "INSERT " + TableName;
 
+		/// <summary>
+		/// Таблица, в которую поставщик выводит вставленные строки (OUTPUT ... INTO); null - без вывода.
+		/// </summary>
+		public string OutputTableName { get; set; }
+
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		internal void AddReturningFieldCore(string name) => _returningFields.Add(name);
 
