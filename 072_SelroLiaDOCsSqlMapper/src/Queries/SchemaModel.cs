@@ -42,9 +42,14 @@ namespace SelroLia.DOCs.SqlMapper.Queries
 		public int Precision { get; }
 
 		/// <summary>
-		/// Значение по умолчанию (текст выражения SQL) или null.
+		/// Значение по умолчанию или null.
 		/// </summary>
-		public string DefaultValue { get; set; }
+		public object DefaultValue { get; set; }
+
+		/// <summary>
+		/// Имя ограничения значения по умолчанию или null.
+		/// </summary>
+		public string DefaultConstraint { get; set; }
 
 		/// <summary>
 		/// Порядковый номер столбца в таблице (в порядке добавления).
