@@ -7,7 +7,7 @@ namespace SelroLia.DOCs.SqlMapper.Queries
 {
 	public abstract class DDLQuery : Query, ICommandQuery
 	{
-		protected DDLQuery(Database database, Query owner) : base(database, owner)
+		protected DDLQuery(Database database, Query owner = null) : base(database, owner)
 		{
 		}
 

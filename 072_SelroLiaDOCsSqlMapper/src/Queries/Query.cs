@@ -27,7 +27,7 @@ public abstract class Query
     /// </summary>
     /// <param name="database">База данных</param>
     /// <param name="owner">Владелец запроса</param>
-    protected Query(Database database, Query owner)
+    protected Query(Database database, Query owner = null)
     {
         Database = database ?? throw new ArgumentNullException(nameof(database));
         _owner = owner;

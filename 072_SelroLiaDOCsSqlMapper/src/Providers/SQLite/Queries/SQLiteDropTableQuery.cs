@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.SqlMapper.Providers.SQLite.Queries
 		{
 			// With IF EXISTS, dropping a table that is absent runs without error, so repeated
 			// drops are harmless.
-			builder.Append("DROP TABLE IF EXISTS").Append(TableName);
+			builder.Append("DROP TABLE IF EXISTS ").Append(TableName);
 		}
 	}
 }
