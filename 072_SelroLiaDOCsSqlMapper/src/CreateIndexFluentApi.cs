@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using SelroLia.DOCs.SqlMapper.Databases;
 using SelroLia.DOCs.SqlMapper.Namings;
 using SelroLia.DOCs.SqlMapper.Queries;
 

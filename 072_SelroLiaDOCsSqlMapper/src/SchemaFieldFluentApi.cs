@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using SelroLia.DOCs.SqlMapper.Databases;
 using SelroLia.DOCs.SqlMapper.Namings;
 using SelroLia.DOCs.SqlMapper.Queries;
 

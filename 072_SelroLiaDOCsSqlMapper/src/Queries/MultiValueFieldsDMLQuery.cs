@@ -11,7 +11,7 @@ namespace SelroLia.DOCs.SqlMapper.Queries
 	/// <summary>
 	/// Запрос над набором строк значений (поля со значениями по строкам): многострочная вставка,
 	/// изменение, выборка констант. Строки делятся на пакеты не длиннее
-	/// <see cref="DatabaseDetails.MaxRowsPerChanging"/>; текст пакета пишет поставщик
+	/// <see cref="DatabaseDetails.MaxRowsPerChanging"/>; поставщик может переопределить текст пакета
 	/// (<see cref="BuildBlock"/>).
 	/// </summary>
 	public abstract class MultiValueFieldsDMLQuery : TableDMLQuery
@@ -102,9 +102,17 @@ namespace SelroLia.DOCs.SqlMapper.Queries
 		}
 
 		/// <summary>
-		/// Текст одного пакета строк [startIndex, startIndex + packetSize).
+		/// Текст одного пакета строк [startIndex, startIndex + packetSize): по умолчанию набор
+		/// значений как таблица - SELECT * FROM (VALUES ...) AS имя (поля).
 		/// </summary>
-		protected abstract void BuildBlock(StringBuilder builder, SqlContext context, int startIndex, int packetSize, string tableName);
+		protected virtual void BuildBlock(StringBuilder builder, SqlContext context, int startIndex, int packetSize, string tableName)
+		{
+			builder.Append("SELECT * FROM (\r\n");
+			QueryParts.BuildValues(builder, Database, _fields, startIndex, packetSize);
+			builder.Append("\r\n) AS ").Append(tableName).Append(" (");
+			QueryConstructor.BuildFields(builder, _fields, field => field.Name);
+			builder.Append(')');
+		}
 	}
 
 	/// <summary>
