@@ -40,6 +40,11 @@ namespace SelroLia.DOCs.SqlMapper.Databases
 		/// </summary>
 		public bool ReadRowErrors { get; set; }
 
+		/// <summary>
+		/// Читаются все наборы результата команды, а не только первый.
+		/// </summary>
+		public bool MultipleResult { get; set; }
+
 		public List<SqlParameter> Parameters { get; } = new List<SqlParameter>();
 
 		/// <summary>

@@ -11,7 +11,7 @@ namespace SelroLia.DOCs.SqlMapper.Internal
 	///     Базовый класс для объектов <see cref="ResultAction{T}"/>, предоставляющих коллекцию объектов.
 	/// </summary>
 	/// <typeparam name="T">Тип загружаемых экземпляров.</typeparam>
-	internal abstract class CollectionResultAction<T> : ResultAction<T>
+	internal abstract partial class CollectionResultAction<T> : ResultAction<T>
 	{
 		/// <summary>
 		///     Создает коллекцию объектов по считанным данным.
