@@ -82,6 +82,8 @@ namespace SelroLia.DOCs.Database
 
 		public static EscapedValue EscapeString(ParameterManager query, string value) => query.Escape(value);
 
+		public static EscapedValue EscapeString(ParameterManager query, string value, int maxSize) => query.Escape(value, maxSize);
+
 		public static EscapedValue EscapeGuid(ParameterManager query, Guid value) => query.Escape(value);
 
 		public static EscapedValue EscapeInt(ParameterManager query, int value) => query.Escape(value);

@@ -214,6 +214,48 @@ namespace SelroLia.DOCs.Database.Terms
 			return term;
 		}
 
+		/// <summary>
+		/// Добавляет условие-функцию: имя функции (или оператора) и ее аргументы (готовый текст),
+		/// например REGEXP_LIKE(поле, шаблон).
+		/// </summary>
+		public OneOfTerm AddOneOfFunction(string functionName, params string[] arguments)
+		{
+			return Add(new OneOfTerm(functionName, arguments ?? Array.Empty<string>(), false));
+		}
+
+		/// <summary>
+		/// Добавляет условие "поле IN (строки)"; без учета регистра сравниваются LOWER(поле) и
+		/// строки в нижнем регистре.
+		/// </summary>
+		public OneOfTerm AddOneOfStringTerm(string fieldName, IEnumerable<string> values, ParameterTypeId type, bool caseInsensitive, bool not = false)
+		{
+			if (values == null)
+				throw new ArgumentNullException(nameof(values));
+
+			if (!caseInsensitive)
+				return AddOneOfTerm(fieldName, values, type, not);
+
+			return AddOneOfTerm("LOWER(" + fieldName + ")", values.Select(v => v?.ToLowerInvariant()).ToList(), type, not);
+		}
+
+		/// <summary>
+		/// Добавляет условие "в поле установлен флаг" (поразрядное И не равно нулю), с
+		/// <paramref name="not"/> - "флаг не установлен".
+		/// </summary>
+		public Term AddHasFlagTerm(SystemFields field, Enum flag, bool not)
+		{
+			if (flag == null)
+				throw new ArgumentNullException(nameof(flag));
+
+			string fieldName = Query.Field(field);
+			long value = Convert.ToInt64(flag);
+			string expression = Query.DatabaseServer == DatabaseServerType.Oracle
+				? $"BITAND({fieldName}, {value})"
+				: $"({fieldName} & {value})";
+
+			return AddTerm(expression, not ? "=" : "<>", "0");
+		}
+
 		public bool Remove(TermBlockItem item)
 		{
 			if (!_items.Remove(item))
