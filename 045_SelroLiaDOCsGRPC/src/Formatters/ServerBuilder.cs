@@ -380,7 +380,6 @@ namespace SelroLia.DOCs.GRPC.Formatters
             BuilderHelper.DefineParameterNames(method, GrpcServiceTypes.SetupNotifyNames);
 
             var il = method.GetILGenerator();
-            var writer = il.DeclareLocal(typeof(object));
 
             foreach (var (serviceMethod, table) in writerTables)
             {
@@ -397,14 +396,15 @@ namespace SelroLia.DOCs.GRPC.Formatters
                 }
 
                 // writer = new GrpcNotifyWriter..(this, channel)
+                var writer = il.DeclareLocal(writerType);
                 il.Emit(OpCodes.Ldarg_0);
                 il.Emit(OpCodes.Ldarg_1);
                 il.Emit(OpCodes.Newobj, writerType.GetConstructors()[0]);
-                il.Emit(OpCodes.Stloc_0);
+                il.Emit(OpCodes.Stloc, writer);
 
                 // channel.SetupName(writer)
                 il.Emit(OpCodes.Ldarg_1);
-                il.Emit(OpCodes.Ldloc_0);
+                il.Emit(OpCodes.Ldloc, writer);
                 il.Emit(OpCodes.Callvirt, serviceMethod.Method);
 
                 // table.Remove(channel); table.Add(channel, writer)
@@ -416,7 +416,7 @@ namespace SelroLia.DOCs.GRPC.Formatters
                 il.Emit(OpCodes.Ldarg_0);
                 il.Emit(OpCodes.Ldfld, table);
                 il.Emit(OpCodes.Ldarg_1);
-                il.Emit(OpCodes.Ldloc_0);
+                il.Emit(OpCodes.Ldloc, writer);
                 il.Emit(OpCodes.Callvirt, _writerTableType.GetMethod(nameof(ConditionalWeakTable<ServiceServer, object>.Add)));
             }
 
