@@ -70,6 +70,15 @@ namespace SelroLia.DOCs.RPC.Generator
             return create.MakeGenericMethod(types);
         }
 
+        /// <summary>
+        /// The ParametersWrapper type that carries the method's parameters (the type
+        /// GetWrapperCreateMethod creates).
+        /// </summary>
+        public static Type BuildParametersWrapper(this ServiceMethod method)
+        {
+            return WrapperExtensions.BuildParametersWrapper(method.Parameters.Select(p => p.Type).ToArray());
+        }
+
         // The server-side handlers are the generated server's abstract methods; each is wrapped
         // in a Func of exactly its own signature (parameters, then the ValueTask it returns),
         // which is the shape the transports' Execute* methods take.
