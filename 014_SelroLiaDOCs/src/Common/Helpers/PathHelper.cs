@@ -10,7 +10,7 @@ namespace SelroLia.DOCs.Common.Helpers
         /// <summary>
         /// The path with the separators of the running system ('\' on Windows, '/' elsewhere).
         /// </summary>
-        public static string GetPlatformDependentPath( string path )
+        public static string GetPlatformDependentPath( this string path )
         {
             if ( string.IsNullOrEmpty(path) )
                 return path;
