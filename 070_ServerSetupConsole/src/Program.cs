@@ -1,0 +1,10 @@
+namespace ServerSetup.Console
+{
+    internal static class Program
+    {
+        private static void Main(string[] args)
+        {
+            new ServerSetupApplication().Run(args);
+        }
+    }
+}
