@@ -55,6 +55,11 @@ namespace ConsoleCommons.Helpers
             set
             {
                 _disableAppBreaking = value;
+                // The console window's close menu exists only on Windows; elsewhere only Ctrl+C is blocked.
+                if (!RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+                {
+                    return;
+                }
                 EnableCloseButton(!_disableAppBreaking);
                 if (value)
                 {
