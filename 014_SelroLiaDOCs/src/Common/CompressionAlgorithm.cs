@@ -14,6 +14,8 @@ namespace SelroLia.DOCs.Common
         /// </summary>
         LZ4 = 3,
         LZ4High = 4,
-        ZSTD = 5
+        ZSTD = 5,
+
+        Uncompressed = None
     }
 }

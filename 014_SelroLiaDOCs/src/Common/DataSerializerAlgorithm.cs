@@ -16,5 +16,13 @@ namespace SelroLia.DOCs.Common
         /// https://github.com/neuecc/ZeroFormatter
         /// </summary>
         ZeroFormatter = 2,
+
+        // No algorithm chosen: the same value as Default (callers test for either name).
+        None = Default,
+        Text = 3,
+        SystemBinary = 4,
+        XmlFxc = 5,
+        MessagePack = 6,
+        Json = 7,
     }
 }

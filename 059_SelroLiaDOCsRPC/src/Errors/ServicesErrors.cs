@@ -1,5 +1,6 @@
 using System.Security.Permissions;
 using System.Runtime.Serialization;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Errors;
 
 namespace SelroLia.DOCs.RPC.Errors

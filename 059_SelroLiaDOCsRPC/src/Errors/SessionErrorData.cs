@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Errors;
 
 namespace SelroLia.DOCs.RPC.Errors

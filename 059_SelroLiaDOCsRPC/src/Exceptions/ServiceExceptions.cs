@@ -1,5 +1,6 @@
 using System;
 using System.Security.Permissions;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Errors;
 using SelroLia.DOCs.RPC.Errors;
 using SelroLia.DOCs.Resources.Strings;
@@ -20,7 +21,7 @@ namespace SelroLia.DOCs.RPC.Exceptions
 		/// </summary>
 		/// <param name="innerException">Объект исключения, вызвавшего данное исключение.</param>
 		public ServiceCommunicationException(Exception innerException)
-			: base(Resources.CommunicationErrorExceptionMessage, innerException)
+			: base(Common.Resources.Resources.CommunicationErrorExceptionMessage, innerException)
 		{
 		}
 

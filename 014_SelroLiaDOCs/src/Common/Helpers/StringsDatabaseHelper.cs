@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.Common.Helpers
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static string PrepareStringSQL( string preparedString )
+        public static string PrepareStringSQL( this string preparedString )
         {
             // Also doubles double quotes, for quoted identifiers.
             return PrepareString(preparedString).Replace("\"", "\"\"");

@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Json;
+using System.ServiceModel.Description;
+using System.Text;
+using System.Xml;
+
+namespace SelroLia.DOCs.Common.DataSerializers
+{
+	/// <summary>
+	/// The serializers built on the framework's data contract serializers: XML text (Text and
+	/// XmlFxc), WCF binary XML (SystemBinary) and JSON (Json). One serializer is made per type and
+	/// kept. The endpoint needs nothing of its own: WCF's standard data contract behaviour serves
+	/// these contracts.
+	/// </summary>
+	internal sealed class DataContractDataSerializerManager : IDataSerializerManager
+	{
+		private readonly ConcurrentDictionary<Type, XmlObjectSerializer> _serializers = new ConcurrentDictionary<Type, XmlObjectSerializer>();
+
+		public DataContractDataSerializerManager(DataSerializerAlgorithm algorithm)
+		{
+			switch (algorithm)
+			{
+				case DataSerializerAlgorithm.Text:
+				case DataSerializerAlgorithm.XmlFxc:
+				case DataSerializerAlgorithm.SystemBinary:
+				case DataSerializerAlgorithm.Json:
+					Algorithm = algorithm;
+					break;
+				default:
+					throw new ArgumentOutOfRangeException(nameof(algorithm), algorithm, null);
+			}
+		}
+
+		public DataSerializerAlgorithm Algorithm { get; }
+
+		public void Prepare<T>() => GetObjectSerializer(typeof(T));
+
+		public Func<T, byte[]> GetSerializer<T>()
+		{
+			var serializer = GetObjectSerializer(typeof(T));
+			return value =>
+			{
+				using (var stream = new MemoryStream())
+				{
+					Write(serializer, stream, value);
+					return stream.ToArray();
+				}
+			};
+		}
+
+		public Func<byte[], T> GetDeserializer<T>()
+		{
+			var serializer = GetObjectSerializer(typeof(T));
+			return bytes =>
+			{
+				if (bytes == null)
+					throw new ArgumentNullException(nameof(bytes));
+				using (var stream = new MemoryStream(bytes, false))
+					return Read<T>(serializer, stream);
+			};
+		}
+
+		public Func<T, ArraySegment<byte>> GetSegmentSerializer<T>()
+		{
+			var serializer = GetObjectSerializer(typeof(T));
+			return value =>
+			{
+				var stream = new MemoryStream();
+				Write(serializer, stream, value);
+				return new ArraySegment<byte>(stream.GetBuffer(), 0, (int)stream.Length);
+			};
+		}
+
+		public Func<ArraySegment<byte>, T> GetSegmentDeserializer<T>()
+		{
+			var serializer = GetObjectSerializer(typeof(T));
+			return segment =>
+			{
+				if (segment.Array == null)
+					throw new ArgumentNullException(nameof(segment));
+				using (var stream = new MemoryStream(segment.Array, segment.Offset, segment.Count, false))
+					return Read<T>(serializer, stream);
+			};
+		}
+
+		public Action<Stream, T> GetStreamSerializer<T>()
+		{
+			var serializer = GetObjectSerializer(typeof(T));
+			return (stream, value) => Write(serializer, stream ?? throw new ArgumentNullException(nameof(stream)), value);
+		}
+
+		public Func<Stream, T> GetStreamDeserializer<T>()
+		{
+			var serializer = GetObjectSerializer(typeof(T));
+			return stream => Read<T>(serializer, stream ?? throw new ArgumentNullException(nameof(stream)));
+		}
+
+		public void ConfigureEndpoint(ServiceEndpoint endpoint)
+		{
+		}
+
+		private XmlObjectSerializer GetObjectSerializer(Type type)
+			=> _serializers.GetOrAdd(type, CreateObjectSerializer);
+
+		private XmlObjectSerializer CreateObjectSerializer(Type type)
+		{
+			if (Algorithm == DataSerializerAlgorithm.Json)
+				return new DataContractJsonSerializer(type);
+
+			return new DataContractSerializer(type, null, Int32.MaxValue, false, false, null);
+		}
+
+		private void Write<T>(XmlObjectSerializer serializer, Stream stream, T value)
+		{
+			// The writers leave the stream open: the caller owns it.
+			XmlDictionaryWriter writer;
+			switch (Algorithm)
+			{
+				case DataSerializerAlgorithm.SystemBinary:
+					writer = XmlDictionaryWriter.CreateBinaryWriter(stream, null, null, false);
+					break;
+				case DataSerializerAlgorithm.Json:
+					writer = JsonReaderWriterFactory.CreateJsonWriter(stream, Encoding.UTF8, false);
+					break;
+				default:
+					writer = XmlDictionaryWriter.CreateTextWriter(stream, Encoding.UTF8, false);
+					break;
+			}
+
+			using (writer)
+			{
+				serializer.WriteObject(writer, value);
+				writer.Flush();
+			}
+		}
+
+		private T Read<T>(XmlObjectSerializer serializer, Stream stream)
+		{
+			XmlDictionaryReader reader;
+			switch (Algorithm)
+			{
+				case DataSerializerAlgorithm.SystemBinary:
+					reader = XmlDictionaryReader.CreateBinaryReader(stream, XmlDictionaryReaderQuotas.Max);
+					break;
+				case DataSerializerAlgorithm.Json:
+					reader = JsonReaderWriterFactory.CreateJsonReader(stream, XmlDictionaryReaderQuotas.Max);
+					break;
+				default:
+					reader = XmlDictionaryReader.CreateTextReader(stream, XmlDictionaryReaderQuotas.Max);
+					break;
+			}
+
+			// The reader is not closed, so a stream of the caller stays open.
+			return (T)serializer.ReadObject(reader);
+		}
+	}
+}
