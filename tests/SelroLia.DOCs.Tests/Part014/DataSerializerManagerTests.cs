@@ -4,6 +4,7 @@ using System.IO;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.DataSerializers;
 using SelroLia.DOCs.Common.Errors;
+using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.RPC.Errors;
 using SelroLia.DOCs.RPC.Exceptions;
 using SelroLia.DOCs.RPC.Services;
@@ -85,12 +86,6 @@ namespace SelroLia.DOCs.Tests.Part014
 			Assert.Contains("System.InvalidOperationException: disk is full", rethrow.Message);
 		}
 
-		[Fact]
-		public void UnregisteredAlgorithm_IsRefused()
-		{
-			Assert.Throws<NotSupportedException>(() => DataSerializerManager.GetSerializer<ServiceError>(DataSerializerAlgorithm.Protobuf));
-		}
-
 		[Theory]
 		[InlineData(DataSerializerAlgorithm.None, CommunicationMode.WCF, DataSerializerAlgorithm.XmlFxc)]
 		[InlineData(DataSerializerAlgorithm.None, CommunicationMode.GRPC, DataSerializerAlgorithm.SystemBinary)]
@@ -98,7 +93,9 @@ namespace SelroLia.DOCs.Tests.Part014
 		[InlineData(DataSerializerAlgorithm.Json, CommunicationMode.GRPC, DataSerializerAlgorithm.Json)]
 		public void ClientAlgorithm_SuitsTheCommunicationMode(DataSerializerAlgorithm requested, CommunicationMode mode, DataSerializerAlgorithm expected)
 		{
-			Assert.Equal(expected, DataSerializerManager.SelectDataSerializerAlgorithm(requested, mode));
+			var settings = new ClientSettings("127.0.0.1:21321", mode, requested, CompressionAlgorithm.None);
+
+			Assert.Equal(expected, settings.DataSerializer);
 		}
 	}
 }

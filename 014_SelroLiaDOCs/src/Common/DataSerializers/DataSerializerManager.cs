@@ -139,6 +139,9 @@ namespace SelroLia.DOCs.Common.DataSerializers
 
 					foreach (var type in GetLoadableTypes(assembly))
 					{
+						if (!IsUsable(type))
+							continue;
+
 						if (!type.IsClass || type.IsAbstract || type.ContainsGenericParameters || type.GetConstructor(Type.EmptyTypes) == null)
 							continue;
 
@@ -158,15 +161,60 @@ namespace SelroLia.DOCs.Common.DataSerializers
 			}
 		}
 
-		private static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
+		private static bool IsUsable(Type type)
 		{
 			try
 			{
-				return assembly.GetTypes();
+				return typeof(IRegisterKnownTypes).IsAssignableFrom(type) || typeof(IDataSerializerRegistrator).IsAssignableFrom(type);
 			}
-			catch (ReflectionTypeLoadException e)
+			catch (TypeLoadException)
 			{
-				return e.Types.Where(t => t != null);
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// The types of the assembly that load: each is resolved on its own, so a type whose
+		/// fields need a library missing here (Mono lacks some Windows ones) is skipped instead of
+		/// failing the whole assembly.
+		/// </summary>
+		private static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
+		{
+			const int typeDefTable = 0x02000000;
+			foreach (var module in assembly.GetModules())
+			{
+				// Row 1 is the <Module> pseudo-type.
+				for (int row = 2; ; row++)
+				{
+					Type type;
+					try
+					{
+						type = module.ResolveType(typeDefTable | row);
+					}
+					catch (ArgumentOutOfRangeException)
+					{
+						break;
+					}
+					catch (ArgumentException)
+					{
+						break;
+					}
+					catch (TypeLoadException)
+					{
+						continue;
+					}
+					catch (BadImageFormatException)
+					{
+						continue;
+					}
+					catch (System.IO.FileNotFoundException)
+					{
+						continue;
+					}
+
+					if (type != null)
+						yield return type;
+				}
 			}
 		}
 
