@@ -134,7 +134,7 @@ namespace SelroLia.DOCs.Common.DataSerializers
 			{
 				foreach (var assembly in assemblies)
 				{
-					if (assembly.IsDynamic || !assembly.FullName.StartsWith(ProductAssemblyPrefix, StringComparison.Ordinal) || !_scannedAssemblies.Add(assembly))
+					if (!IsProductAssembly(assembly) || !_scannedAssemblies.Add(assembly))
 						continue;
 
 					foreach (var type in GetLoadableTypes(assembly))
@@ -161,6 +161,9 @@ namespace SelroLia.DOCs.Common.DataSerializers
 			}
 		}
 
+		internal static bool IsProductAssembly(Assembly assembly)
+			=> !assembly.IsDynamic && assembly.FullName.StartsWith(ProductAssemblyPrefix, StringComparison.Ordinal);
+
 		private static bool IsUsable(Type type)
 		{
 			try
@@ -178,7 +181,7 @@ namespace SelroLia.DOCs.Common.DataSerializers
 		/// fields need a library missing here (Mono lacks some Windows ones) is skipped instead of
 		/// failing the whole assembly.
 		/// </summary>
-		private static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
+		internal static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
 		{
 			const int typeDefTable = 0x02000000;
 			foreach (var module in assembly.GetModules())
