@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using SelroLia.DOCs.Common.Streams;
 
 namespace SelroLia.DOCs.Data
 {

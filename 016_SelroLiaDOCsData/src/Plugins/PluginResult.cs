@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using SelroLia.DOCs.Common.Extensions;
-using SelroLia.DOCs.Common.Identifiers;
 
 namespace SelroLia.DOCs.Data.Plugins
 {

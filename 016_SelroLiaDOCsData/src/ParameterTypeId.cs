@@ -1,0 +1,50 @@
+using System.Runtime.Serialization;
+
+namespace SelroLia.DOCs.Data
+{
+	/// <summary>
+	/// Stored data type of a parameter (field). The numbers are stored with the parameter
+	/// description and serve as indexes of the compatibility table in ParameterTypeInfo, so every
+	/// value lies in 0..40. Names starting with "_" would mark system types; none are defined.
+	/// Integer, XMLParameterType and Guid are other names of Int, XML and UniqueIdentifier.
+	/// </summary>
+	[DataContract]
+	public enum ParameterTypeId
+	{
+		[EnumMember] Date = 0,
+		[EnumMember] VarChar = 1,
+		[EnumMember] Int = 2,
+		[EnumMember] Float = 3,
+		[EnumMember] Boolean = 4,
+		[EnumMember] Char = 5,
+		[EnumMember] Text = 6,
+		[EnumMember] TinyInt = 7,
+		[EnumMember] Time = 8,
+		[EnumMember] Real = 9,
+		[EnumMember] Money = 10,
+		[EnumMember] SmallMoney = 11,
+		[EnumMember] DateTime = 12,
+		[EnumMember] Icon = 13,
+		[EnumMember] VarBinary = 14,
+		[EnumMember] Binary = 15,
+		[EnumMember] Percent = 16,
+		[EnumMember] NVarChar = 17,
+		[EnumMember] Password = 18,
+		[EnumMember] NChar = 19,
+		[EnumMember] NText = 20,
+		[EnumMember] UniqueIdentifier = 21,
+		[EnumMember] Decimal = 22,
+		[EnumMember] BigInt = 23,
+		[EnumMember] SmallInt = 24,
+		[EnumMember] Image = 25,
+		[EnumMember] Html = 26,
+		[EnumMember] Rtf = 27,
+		[EnumMember] XML = 28,
+		[EnumMember] DateTimeWithOffset = 29,
+		[EnumMember] DataTable = 30,
+
+		Integer = Int,
+		XMLParameterType = XML,
+		Guid = UniqueIdentifier,
+	}
+}
