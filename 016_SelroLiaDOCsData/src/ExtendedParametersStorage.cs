@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 
 namespace SelroLia.DOCs.Data
 {
-	using ServerResources;
+	using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 	/// <summary>
 	/// A values storage is identified only by Key; Name and Comment do not take part in equality.

@@ -80,7 +80,7 @@ namespace SelroLia.DOCs.Data
 		/// The enum value is turned into its field name and matched like a string field.
 		/// </summary>
 		public ParameterInfo Find<TEnum>( TEnum field )
-			where TEnum : Enum
+			where TEnum : struct, Enum
 		{
 			return Find(field.EnumToString());
 		}

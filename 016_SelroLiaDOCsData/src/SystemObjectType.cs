@@ -15,5 +15,7 @@ namespace SelroLia.DOCs.Data
 		[EnumMember] NotReplace = 3,
 		[EnumMember] NotChange = 4,
 		[EnumMember] NotTransferMasterServer = 5,
+
+		None = NotSystem,
 	}
 }

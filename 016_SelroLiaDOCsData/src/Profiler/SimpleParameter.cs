@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using SelroLia.DOCs.Common.Interfaces;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Plugins;
-using SelroLia.DOCs.Data.ReferenceCatalogs;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Model.Structure;
 
