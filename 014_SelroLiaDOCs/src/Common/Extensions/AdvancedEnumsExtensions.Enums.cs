@@ -120,6 +120,14 @@ namespace SelroLia.DOCs.Common.Extensions
         }
 
         /// <summary>
+        /// The member's name, for a value known only as <see cref="Enum"/>.
+        /// </summary>
+        public static string EnumToString( this Enum value )
+        {
+            return value.ToString();
+        }
+
+        /// <summary>
         /// The member's key of the given kind (the default key for a null keyType), or its name
         /// when it has none.
         /// </summary>
