@@ -99,6 +99,110 @@ namespace SelroLia.DOCs.Data
 		[DataMember(Order = 13, EmitDefaultValue = false)]
 		public virtual List<Index> Indexes { get; set; }
 
+		/// <summary>
+		/// Whether the group's table can be used (Normal) or must be regenerated.
+		/// </summary>
+		[DataMember(Order = 14, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual GroupActivityStatus ActivityStatus { get; set; }
+
+		/// <summary>
+		/// Parameter shown as the object's name.
+		/// </summary>
+		[DataMember(Order = 15, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual int DefaultParameterId { get; set; }
+
+		/// <summary>
+		/// Access checks of a link (flags: which linked side is checked).
+		/// </summary>
+		[DataMember(Order = 16, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual int CheckAccess { get; set; }
+
+		/// <summary>
+		/// Objects of the group have classes (types).
+		/// </summary>
+		[DataMember(Order = 17, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsClasses { get; set; }
+
+		/// <summary>
+		/// The group holds system objects.
+		/// </summary>
+		[DataMember(Order = 18, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsSystemObjects { get; set; }
+
+		/// <summary>
+		/// Objects are edited through the desktop (check-out and check-in).
+		/// </summary>
+		[DataMember(Order = 19, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsDesktop { get; set; }
+
+		/// <summary>
+		/// Objects keep a user-defined order.
+		/// </summary>
+		[DataMember(Order = 20, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsOrder { get; set; }
+
+		/// <summary>
+		/// Objects can be signed.
+		/// </summary>
+		[DataMember(Order = 21, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsSignature { get; set; }
+
+		/// <summary>
+		/// Every signature type applies, not a chosen list.
+		/// </summary>
+		[DataMember(Order = 22, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool UseAllSignatureTypes { get; set; }
+
+		/// <summary>
+		/// Objects can be changed in design contexts.
+		/// </summary>
+		[DataMember(Order = 23, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsDesignContexts { get; set; }
+
+		/// <summary>
+		/// Objects have structure types.
+		/// </summary>
+		[DataMember(Order = 24, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsStructureTypes { get; set; }
+
+		/// <summary>
+		/// Objects have configuration settings.
+		/// </summary>
+		[DataMember(Order = 25, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsConfigurationSettings { get; set; }
+
+		/// <summary>
+		/// Prototype of users' private folders.
+		/// </summary>
+		[DataMember(Order = 26, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual int PrivateFolderPrototypeId { get; set; }
+
+		/// <summary>
+		/// Access group given to an object's author.
+		/// </summary>
+		[DataMember(Order = 27, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual int AuthorAccessGroupId { get; set; }
+
+		/// <summary>
+		/// Settings of the group's own edit control.
+		/// </summary>
+		[DataMember(Order = 28, EmitDefaultValue = false)]
+		public virtual string UserControl { get; set; }
+
 		[XmlIgnore]
 		public bool IsLink => GroupType == ParameterGroupType.Link;
 
@@ -150,6 +254,21 @@ namespace SelroLia.DOCs.Data
 			LinkVisibility = group.LinkVisibility;
 			HierarchyType = group.HierarchyType;
 			SystemType = group.SystemType;
+			ActivityStatus = group.ActivityStatus;
+			DefaultParameterId = group.DefaultParameterId;
+			CheckAccess = group.CheckAccess;
+			SupportsClasses = group.SupportsClasses;
+			SupportsSystemObjects = group.SupportsSystemObjects;
+			SupportsDesktop = group.SupportsDesktop;
+			SupportsOrder = group.SupportsOrder;
+			SupportsSignature = group.SupportsSignature;
+			UseAllSignatureTypes = group.UseAllSignatureTypes;
+			SupportsDesignContexts = group.SupportsDesignContexts;
+			SupportsStructureTypes = group.SupportsStructureTypes;
+			SupportsConfigurationSettings = group.SupportsConfigurationSettings;
+			PrivateFolderPrototypeId = group.PrivateFolderPrototypeId;
+			AuthorAccessGroupId = group.AuthorAccessGroupId;
+			UserControl = group.UserControl;
 			Parameters = (ParameterInfoCollection)group.Parameters?.Clone();
 			Indexes = group.Indexes?.Select(index => (Index)index.Clone()).ToList();
 		}

@@ -74,5 +74,19 @@ namespace SelroLia.DOCs.Tests.Part016
             Assert.Throws<NotSupportedException>(() => new GeneratedParameterInfo((object)text));
             Assert.False(text.CanBeIndexed);
         }
+
+        [Fact]
+        public void ExtendedParameterCopyOwnsItsAliases()
+        {
+            var source = new ExtendedParameterInfo(ParameterTypeId.Int) { Key = new GuidKey(7, Guid.NewGuid()), GroupId = 2 };
+            source.Aliases.Add(ExtendedParameterReferenceLink.Create(7, 2, 0, alias: "Weight"));
+
+            var copy = Assert.IsType<ExtendedParameterInfo>(source.Clone());
+            copy.Aliases[0].Alias = "Mass";
+
+            Assert.Equal("Weight", source.Aliases[0].Alias);
+            Assert.Equal("Value", copy.FieldName);
+            Assert.Throws<NotSupportedException>(() => new ExtendedParameterInfo(ParameterTypeId.NText));
+        }
     }
 }
