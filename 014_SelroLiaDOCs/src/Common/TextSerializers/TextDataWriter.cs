@@ -50,6 +50,11 @@ namespace SelroLia.DOCs.Common.TextSerializers
         public abstract void WriteAttributeString(string name, string value);
 
         /// <summary>
+        /// Пишет атрибут с префиксом пространства имён (в JSON префикс не пишется).
+        /// </summary>
+        public abstract void WriteAttributeString(string name, string value, string prefix, string ns);
+
+        /// <summary>
         /// Пишет элемент с текстовым значением.
         /// </summary>
         public abstract void WriteElementString(string name, string value);
@@ -97,6 +102,67 @@ namespace SelroLia.DOCs.Common.TextSerializers
         public void WriteForcedAttribute<T>(string name, T value)
         {
             WriteAttributeString(name, ToText(value) ?? string.Empty);
+        }
+
+        public void WriteForcedAttribute<T>(string name, T value, string prefix, string ns)
+        {
+            WriteAttributeString(name, ToText(value) ?? string.Empty, prefix, ns);
+        }
+
+        /// <summary>
+        /// Incremental export: a selected property is written even with its default value, so an
+        /// import can overwrite it; a property that is not selected is never written.
+        /// </summary>
+        public void WriteAttribute<T>(string name, T value, bool incrementalMode, bool canWrite)
+        {
+            if (!canWrite)
+                return;
+
+            if (incrementalMode)
+                WriteForcedAttribute(name, value);
+            else
+                WriteAttribute(name, value);
+        }
+
+        public void WriteAttribute<T>(string name, T value, T defaultValue, bool incrementalMode, bool canWrite)
+        {
+            if (!canWrite)
+                return;
+
+            if (incrementalMode)
+                WriteForcedAttribute(name, value);
+            else
+                WriteAttribute(name, value, defaultValue);
+        }
+
+        public void WriteElement<T>(string name, T value, bool incrementalMode, bool canWrite)
+        {
+            if (!canWrite)
+                return;
+
+            if (incrementalMode)
+                WriteForcedElement(name, value);
+            else
+                WriteElement(name, value);
+        }
+
+        /// <summary>
+        /// In incremental mode an empty selected element is still written, so an import clears it.
+        /// </summary>
+        public void WriteInnerElement(string name, string data, bool incrementalMode, bool canWrite)
+        {
+            if (!canWrite)
+                return;
+
+            if (incrementalMode && string.IsNullOrEmpty(data))
+            {
+                WriteStartElement(name);
+                WriteEndElement();
+            }
+            else
+            {
+                WriteInnerElement(name, data);
+            }
         }
 
         public void WriteElement<T>(string name, T value)
