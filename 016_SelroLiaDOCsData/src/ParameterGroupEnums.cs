@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using System.Xml.Serialization;
 
 namespace SelroLia.DOCs.Data
 {
@@ -17,7 +18,7 @@ namespace SelroLia.DOCs.Data
 		[EnumMember] HierarchyTable = 4,
 		[EnumMember] CommonTableOneToOne = 5,
 
-		TableOneToOne = Table,
+		[XmlIgnore] TableOneToOne = Table,
 	}
 
 	/// <summary>

@@ -6,7 +6,8 @@ namespace SelroLia.DOCs.Data
 	/// Stored data type of a parameter (field). The numbers are stored with the parameter
 	/// description and serve as indexes of the compatibility table in ParameterTypeInfo, so every
 	/// value lies in 0..40. Names starting with "_" would mark system types; none are defined.
-	/// Integer, XMLParameterType and Guid are other names of Int, XML and UniqueIdentifier.
+	/// One name a value: the enum's values are walked (client ParameterType.GetTypeList), so a
+	/// second name would list a type twice.
 	/// </summary>
 	[DataContract]
 	public enum ParameterTypeId
@@ -42,9 +43,5 @@ namespace SelroLia.DOCs.Data
 		[EnumMember] XML = 28,
 		[EnumMember] DateTimeWithOffset = 29,
 		[EnumMember] DataTable = 30,
-
-		Integer = Int,
-		XMLParameterType = XML,
-		Guid = UniqueIdentifier,
 	}
 }

@@ -513,7 +513,7 @@ namespace SelroLia.DOCs.Model.Structure
                     return Date;
                 case ParameterTypeId.VarChar:
                     return VarChar;
-                case ParameterTypeId.Integer:
+                case ParameterTypeId.Int:
                     return Int;
                 case ParameterTypeId.Float:
                     return Float;
@@ -565,7 +565,7 @@ namespace SelroLia.DOCs.Model.Structure
                     return Html;
                 case ParameterTypeId.Rtf:
                     return Rtf;
-                case ParameterTypeId.XMLParameterType:
+                case ParameterTypeId.XML:
                     return XMLParameterTypeInstance;
                 case ParameterTypeId.DateTimeWithOffset:
                     return DateTimeWithOffsetTypeInstance;
