@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.DataSerializers;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Common.Converters;

@@ -7,6 +7,7 @@ using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.RPC.Services;
 using SelroLia.DOCs.Server.Profiler.NetworkDiagnostics;
 using SelroLia.DOCs.Data.NetworkDiagnostics;
+using DiagnosticsResult = SelroLia.DOCs.Server.Profiler.NetworkDiagnostics.DiagnosticsResult;
 
 namespace SelroLia.DOCs.Server.Profiler
 {
