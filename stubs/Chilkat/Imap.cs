@@ -188,8 +188,22 @@ namespace Chilkat
         {
             return Run(token =>
             {
-                IMailFolder parent = GetParent(mailbox, out string name, token);
-                parent.Create(name, true, token);
+                // As IMAP CREATE does, missing folders above the new one are created too.
+                FolderNamespace ns = Client.PersonalNamespaces[0];
+                string[] names = mailbox.Split(ns.DirectorySeparator);
+                IMailFolder parent = Client.GetFolder(ns);
+                for (int i = 0; i < names.Length - 1; i++)
+                {
+                    try
+                    {
+                        parent = parent.GetSubfolder(names[i], token);
+                    }
+                    catch (FolderNotFoundException)
+                    {
+                        parent = parent.Create(names[i], false, token);
+                    }
+                }
+                parent.Create(names[names.Length - 1], true, token);
                 return true;
             });
         }
