@@ -51,7 +51,9 @@ namespace Chilkat
                     client.Timeout = (ReadTimeout > 0 ? ReadTimeout : 30) * 1000;
 
                     string method = (SmtpAuthMethod ?? string.Empty).Trim().ToUpperInvariant();
-                    if (!string.IsNullOrEmpty(SmtpUsername) && method != "NONE")
+                    // As Chilkat does, a server that offers no authentication is used without it.
+                    if (!string.IsNullOrEmpty(SmtpUsername) && method != "NONE"
+                        && client.Capabilities.HasFlag(SmtpCapabilities.Authentication))
                     {
                         if (method.Length > 0 && client.AuthenticationMechanisms.Contains(method))
                         {
