@@ -647,7 +647,7 @@ From ClassObjects WHERE Code NOT IN (700,900)";
             if (!recursive)
                 hasParameter = 0;
 
-            string query = string.Format(SelroLia.DOCs.Queries.Repository.GetQuery(SelroLia.DOCs.Common.DatabaseServerType.MsSql, "Converter.GetReferenceTables"), sourceGroup.OldGuid.ToString("D"));
+            string query = string.Format(SelroLia.DOCs.Queries.Repository.GetQuery(SelroLia.DOCs.Common.DatabaseServerType.SqlServer, "Converter.GetReferenceTables"), sourceGroup.OldGuid.ToString("D"));
 
             StringBuilder sbSelect = new StringBuilder("Select "), sbFrom = new StringBuilder("From  ");
             string sbWhere = string.Empty;

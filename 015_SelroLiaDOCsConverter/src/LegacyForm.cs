@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.Converter
 					cbPlatform.SelectedIndex = (int)Enum.Parse(typeof(DatabaseServerType), value.ToString(), true);
 				}
 
-				if (cbPlatform.SelectedIndex == (int)DatabaseServerType.MSSql)
+				if (cbPlatform.SelectedIndex == (int)DatabaseServerType.SqlServer)
 				{
 					// Once MSSql is chosen from saved settings, the second platform entry is
 					// removed so it cannot be selected.
@@ -272,7 +272,7 @@ namespace SelroLia.DOCs.Converter
 			// The query text is a format string filled with the window title and resource
 			// messages. Any non-empty string in the first column is taken as an incompatibility
 			// message and thrown.
-			sql = string.Format(SelroLia.DOCs.Queries.Repository.GetQuery(DatabaseServerType.MSSql, "Converter.CheckSQLServerVersion", SqlValidatorMode.Select),
+			sql = string.Format(SelroLia.DOCs.Queries.Repository.GetQuery(DatabaseServerType.SqlServer, "Converter.CheckSQLServerVersion", SqlValidatorMode.None),
 								this.Text, Properties.Resources.SupportsSQL2005, Properties.Resources.InstalledVersion);
 			using (SqlDatabaseGateway gateway = DatabaseGateway.CreateSqlGateway(server, "master", login, password, 1433, 600))
 			{
@@ -516,7 +516,7 @@ namespace SelroLia.DOCs.Converter
 
 		private void TryConnectDatabase(DatabaseServerType platform, string serverName, string databaseName, string databaseFolder, string oraclePath, string login, string password)
 		{
-			if (platform == DatabaseServerType.MSSql)
+			if (platform == DatabaseServerType.SqlServer)
 			{
 				CheckServerVersion(serverName, login, password);
 
@@ -1051,7 +1051,7 @@ namespace SelroLia.DOCs.Converter
 						// for anything else. This switch is repeated in CreateActions.
 						switch (platform)
 						{
-							case DatabaseServerType.MSSql:
+							case DatabaseServerType.SqlServer:
 								port = 1433;
 								break;
 							case DatabaseServerType.Oracle:
@@ -1105,7 +1105,7 @@ namespace SelroLia.DOCs.Converter
             int port;
             switch (platform)
             {
-                case DatabaseServerType.MSSql:
+                case DatabaseServerType.SqlServer:
                     port = 1433;
                     break;
                 case DatabaseServerType.Oracle:
@@ -1659,7 +1659,7 @@ namespace SelroLia.DOCs.Converter
         public List<string> GetDocsDatabaseNames(DatabaseServerType platform, string serverName, string login, string password, int version)
         {
             List<string> result = new List<string>();
-            if (platform == DatabaseServerType.MSSql)
+            if (platform == DatabaseServerType.SqlServer)
             {
 				string tableName = "f_GetDatabaseVersion";
 				// The table name is put into the SQL as a literal, so only the fixed values above

@@ -105,7 +105,7 @@ namespace SelroLia.DOCs.Converter
             {
                 // The index script is run on the source database after planning, inside its own
                 // session.
-                var addIndexExpression = Repository.GetQuery(session.Database.DatabaseServer, "Converter.Indexes", SelroLia.DOCs.Server.Common.Validators.SqlValidatorMode.AppObject);
+                var addIndexExpression = Repository.GetQuery(session.Database.DatabaseServer, "Converter.Indexes", SelroLia.DOCs.Server.Common.Validators.SqlValidatorMode.None);
                 _databaseDocs11.ExecuteNonQuery(addIndexExpression);
             }
         }

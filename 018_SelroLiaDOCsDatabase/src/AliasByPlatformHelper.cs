@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.Database
 			string key = partialKey == null ? sourceValue : sourceValue + partialKey;
 			switch (databaseServerType)
 			{
-				case DatabaseServerType.Sql:
+				case DatabaseServerType.SqlServer:
 					return _sqlAliases.TryGetValue(key, out var sqlAlias) ? sqlAlias : sourceValue;
 				case DatabaseServerType.PostgreSql:
 					return _postgreAliases.TryGetValue(key, out var postgreAlias) ? postgreAlias : sourceValue;

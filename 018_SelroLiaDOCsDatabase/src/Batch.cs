@@ -177,7 +177,7 @@ namespace SelroLia.DOCs.Database
 
                 switch (Database.DatabaseServer)
                 {
-                    case DatabaseServerType.Sql:
+                    case DatabaseServerType.SqlServer:
                         // Only the SQL Server path receives the batch context.
                         result = BatchExecuteMssql.ExecuteSql(_queries, Context);
                         break;

@@ -201,7 +201,7 @@ namespace SelroLia.DOCs.Database
 		{
 			switch (databaseServerType)
 			{
-				case DatabaseServerType.Sql:
+				case DatabaseServerType.SqlServer:
 					return CreateSqlGateway(server, database, user, password, port, connectionTimeout);
 				case DatabaseServerType.Oracle:
 					return CreateOracleGateway(server, user, password, port, connectionTimeout);
@@ -244,7 +244,7 @@ namespace SelroLia.DOCs.Database
 					return _defaultSchema = user ?? database;
 				case DatabaseServerType.PostgreSql:
 					return _defaultSchema = "dbo";
-				case DatabaseServerType.Sql:
+				case DatabaseServerType.SqlServer:
 					return _defaultSchema = "[dbo]";
 				default:
 					throw new PlatformNotSupportedException(databaseServerType.EnumToString());
@@ -284,7 +284,7 @@ namespace SelroLia.DOCs.Database
 		{
 			switch (databaseServerType)
 			{
-				case DatabaseServerType.Sql:
+				case DatabaseServerType.SqlServer:
 					return SqlDatabaseGateway.GetErrorType(exception);
 				case DatabaseServerType.Oracle:
 					return OracleDatabaseGateway.GetErrorType(exception);

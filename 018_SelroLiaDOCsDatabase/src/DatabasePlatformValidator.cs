@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.Database
 		internal static void ThrowIfDatabaseNotSupported(DatabaseServerType databaseServerType)
 		{
 			// Any server type other than Sql, Oracle or PostgreSql is rejected.
-			if (databaseServerType != DatabaseServerType.Sql &&
+			if (databaseServerType != DatabaseServerType.SqlServer &&
 				databaseServerType != DatabaseServerType.Oracle &&
 				databaseServerType != DatabaseServerType.PostgreSql)
 				throw new PlatformNotSupportedException(databaseServerType.ToString());

@@ -391,11 +391,11 @@ namespace SelroLia.DOCs.Database
 		{
 			switch (databaseServerType)
 			{
-				case DatabaseServerType.MsSql:
+				case DatabaseServerType.SqlServer:
 					return "CONVERT(DATETIME, '1753-01-01 00:00:00', 104)";
 				case DatabaseServerType.Oracle:
 					return "TO_DATE('1753-01-01 00:00:00', 'YYYY-MM-DD HH24:MI:SS')";
-                case DatabaseServerType.Postgre:
+                case DatabaseServerType.PostgreSql:
                     return "CAST('1753-01-01 00:00:00' AS TIMESTAMP)";
                 default:
 					throw new NotSupportedException();
@@ -406,12 +406,12 @@ namespace SelroLia.DOCs.Database
 		{
 			switch (databaseServerType)
 			{
-				case DatabaseServerType.MsSql:
+				case DatabaseServerType.SqlServer:
 					// Style 104 formats dates as dd.mm.yyyy.
 					return "CONVERT(DATETIME, '3000-31-12 00:00:00', 104)";
 				case DatabaseServerType.Oracle:
 					return "TO_DATE('3000-12-31 00:00:00', 'YYYY-MM-DD HH24:MI:SS')";
-                case DatabaseServerType.Postgre:
+                case DatabaseServerType.PostgreSql:
                     return "CAST('3000-12-31 00:00:00' AS TIMESTAMP)";
                 default:
 					throw new NotSupportedException();

@@ -98,20 +98,20 @@ namespace SelroLia.DOCs.Database
             // server type the same way; an unlisted server type throws instead of guessing.
             switch ( serverType )
             {
-                case DatabaseServerType.MSSQL:
+                case DatabaseServerType.SqlServer:
                 {
                     // Используем Utc, чтобы пояс не конвертировался в локальное время клиента.
                     return DateTime.SpecifyKind( reader.GetDateTime( ordinal ), DateTimeKind.Utc ); ;
                 }
 
-                case DatabaseServerType.ORACLE:
+                case DatabaseServerType.Oracle:
                 {
                     // Oracle DateTime считает по utc, но как локальное время.
                     // Поэтому, мы читаем as is DateTime и потом конвертируем в utc DateTime.
                     return reader.GetDateTime( ordinal ).ToUniversalTime();
                 }
 
-                case DatabaseServerType.PostgreSQL:
+                case DatabaseServerType.PostgreSql:
                 {
                     // The value is read as DateTimeOffset so the stored offset is applied;
                     // UtcDateTime then yields a Utc-kind value, e.g. 10:00 at +03:00 becomes 07:00

@@ -57,7 +57,7 @@ namespace SelroLia.DOCs.Database
 
 			// Contains is a substring test on the current Hints text. A hint already contained in
 			// the existing string is not written again.
-			if (select.Database.DatabaseServer == DatabaseServerType.MSSQL && addHintPredicate() && !select.Hints.Contains(hint))
+			if (select.Database.DatabaseServer == DatabaseServerType.SqlServer && addHintPredicate() && !select.Hints.Contains(hint))
 			{
 				select.Hints = hint;
 			}
@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.Database
 		{
 			FluentApiArgsValidator.ThrowsIfDeleteQueryIsNull(deleteQuery);
 
-			if (deleteQuery.Database.DatabaseServer == DatabaseServerType.MSSQL)
+			if (deleteQuery.Database.DatabaseServer == DatabaseServerType.SqlServer)
 			{
 				// Replaces any earlier DELETE hints, so calling RowLock and then HoldLock leaves
 				// only HOLDLOCK. Use DeleteWithRowHoldLock to get both.
@@ -127,7 +127,7 @@ namespace SelroLia.DOCs.Database
 		{
 			FluentApiArgsValidator.ThrowsIfDeleteQueryIsNull(deleteQuery);
 
-			if (deleteQuery.Database.DatabaseServer == DatabaseServerType.MSSQL)
+			if (deleteQuery.Database.DatabaseServer == DatabaseServerType.SqlServer)
 			{
 				deleteQuery.DeleteWithHints(SqlConsts.Hints.HoldLock);
 			}
@@ -141,7 +141,7 @@ namespace SelroLia.DOCs.Database
 		{
 			FluentApiArgsValidator.ThrowsIfDeleteQueryIsNull(deleteQuery);
 
-			if (deleteQuery.Database.DatabaseServer == DatabaseServerType.MSSQL)
+			if (deleteQuery.Database.DatabaseServer == DatabaseServerType.SqlServer)
 			{
 				// Both hints are passed in a single call because each call overwrites Hints.
 				deleteQuery.DeleteWithHints(SqlConsts.Hints.RowLock, SqlConsts.Hints.HoldLock);
@@ -191,7 +191,7 @@ namespace SelroLia.DOCs.Database
 		{
 			FluentApiArgsValidator.ThrowsIfUpdateQueryIsNull(updateQuery);
 
-			if (updateQuery.Database.DatabaseServer == DatabaseServerType.MSSQL)
+			if (updateQuery.Database.DatabaseServer == DatabaseServerType.SqlServer)
 			{
 				// Assigns the NOLOCK string directly. It does not check EnabledHintNoLock, unlike
 				// the SELECT path.
@@ -208,7 +208,7 @@ namespace SelroLia.DOCs.Database
 		{
 			FluentApiArgsValidator.ThrowsIfUpdateQueryIsNull(updateQuery);
 
-			if (updateQuery.Database.DatabaseServer == DatabaseServerType.MSSQL)
+			if (updateQuery.Database.DatabaseServer == DatabaseServerType.SqlServer)
 			{
 				updateQuery.UpdateWithHints(SqlConsts.Hints.RowLock);
 			}
@@ -223,7 +223,7 @@ namespace SelroLia.DOCs.Database
 		{
 			FluentApiArgsValidator.ThrowsIfUpdateQueryIsNull(updateQuery);
 
-			if (updateQuery.Database.DatabaseServer == DatabaseServerType.MSSQL)
+			if (updateQuery.Database.DatabaseServer == DatabaseServerType.SqlServer)
 			{
 				updateQuery.UpdateWithHints(SqlConsts.Hints.HoldLock);
 			}
@@ -238,7 +238,7 @@ namespace SelroLia.DOCs.Database
 		{
 			FluentApiArgsValidator.ThrowsIfUpdateQueryIsNull(updateQuery);
 
-			if (updateQuery.Database.DatabaseServer == DatabaseServerType.MSSQL)
+			if (updateQuery.Database.DatabaseServer == DatabaseServerType.SqlServer)
 			{
 				// Both hints go in one call because separate calls would overwrite each other.
 				updateQuery.UpdateWithHints(SqlConsts.Hints.RowLock, SqlConsts.Hints.HoldLock);
@@ -287,7 +287,7 @@ namespace SelroLia.DOCs.Database
 		{
 			FluentApiArgsValidator.ThrowsIfJoinIsNull(join);
 
-			if (join.On.DatabaseServerType == DatabaseServerType.MSSQL)
+			if (join.On.DatabaseServerType == DatabaseServerType.SqlServer)
 			{
 				// Set directly without checking EnabledHintNoLock, and it replaces any existing
 				// join hints.

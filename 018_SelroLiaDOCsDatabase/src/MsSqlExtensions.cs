@@ -44,11 +44,11 @@ namespace SelroLia.DOCs.Database
                 return name;
             }
 
-            if (!CommonSqlExtensions.IsExplicitFieldValue(DatabaseServerType.Mssql, name))
+            if (!CommonSqlExtensions.IsExplicitFieldValue(DatabaseServerType.SqlServer, name))
             {
                 // The alias lookup happens before bracketing, so the name inside the brackets is
                 // the mapped one, not the caller's.
-                name = DbSystemObjectsNameFactory.GetPlatformAlias(schema, DatabaseServerType.Mssql, platformVersion, name);
+                name = DbSystemObjectsNameFactory.GetPlatformAlias(schema, DatabaseServerType.SqlServer, platformVersion, name);
                 return "[" + name + "]";
             }
 
@@ -100,7 +100,7 @@ namespace SelroLia.DOCs.Database
             fieldName = GetFieldNameOnly(fieldName).TrimBrackets('[', ']');
             string defaultConstraintName = "DF__" + tableName + "__" + fieldName;
             defaultConstraintName = defaultConstraintName.Replace("-", "_");
-            return DbSystemObjectsNameFactory.GetPlatformAlias(schema, DatabaseServerType.Mssql, platformVersion, defaultConstraintName);
+            return DbSystemObjectsNameFactory.GetPlatformAlias(schema, DatabaseServerType.SqlServer, platformVersion, defaultConstraintName);
         }
 
         public static string GetFieldName(string schema, Enum table, Enum fieldName, string alias, Version platformVersion)
@@ -124,7 +124,7 @@ namespace SelroLia.DOCs.Database
 
             // When checkIsExplicit is false, the name is bracketed even if it looks like an
             // explicit value.
-            if (!(checkIsExplicit && CommonSqlExtensions.IsExplicitFieldValue(DatabaseServerType.Mssql, fieldName)))
+            if (!(checkIsExplicit && CommonSqlExtensions.IsExplicitFieldValue(DatabaseServerType.SqlServer, fieldName)))
             {
                 fieldName = AddBrackets(schema, fieldName, platformVersion);
             }
@@ -217,7 +217,7 @@ namespace SelroLia.DOCs.Database
             }
 
             //Convert name to alias if platform-specifc
-            if (!(checkIsExplicit && CommonSqlExtensions.IsExplicitFieldValue(DatabaseServerType.Mssql, tableName)))
+            if (!(checkIsExplicit && CommonSqlExtensions.IsExplicitFieldValue(DatabaseServerType.SqlServer, tableName)))
             {
                 tableName = AddBrackets(schema, tableName, platformVersion);
             }
@@ -239,7 +239,7 @@ namespace SelroLia.DOCs.Database
             }
 
             //Convert alias to alias (with brackets) if platform-specifc
-            bool isExplicitAlias = CommonSqlExtensions.IsExplicitFieldValue(DatabaseServerType.Mssql, alias);
+            bool isExplicitAlias = CommonSqlExtensions.IsExplicitFieldValue(DatabaseServerType.SqlServer, alias);
 
             string platformAlias = isExplicitAlias ? alias : GetAlias(schema, alias, platformVersion);
 
@@ -900,7 +900,7 @@ namespace SelroLia.DOCs.Database
             if (!noPlaformAliasCheck)
             {
                 //Use for correct assigning namespace in platform alias definitions
-                string platformAliasName = AliasByPlatformHelper.GetPlatformAlias(function, DatabaseServerType.Mssql, null);
+                string platformAliasName = AliasByPlatformHelper.GetPlatformAlias(function, DatabaseServerType.SqlServer, null);
 
                 if (!string.IsNullOrEmpty(platformAliasName) && platformAliasName != function)
                 {
@@ -939,7 +939,7 @@ namespace SelroLia.DOCs.Database
                 throw new ArgumentNullException(nameof(schema));
             }
 
-            string platformAliasName = AliasByPlatformHelper.GetPlatformAlias(procedure, DatabaseServerType.Mssql, null);
+            string platformAliasName = AliasByPlatformHelper.GetPlatformAlias(procedure, DatabaseServerType.SqlServer, null);
 
             if (!string.IsNullOrEmpty(platformAliasName) && platformAliasName != procedure)
             {

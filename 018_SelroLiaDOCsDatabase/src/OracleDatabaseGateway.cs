@@ -220,11 +220,11 @@ namespace SelroLia.DOCs.Database
 
 					break;
 
-				case OperationType.RegExp:
+				case OperationType.MatchMask:
 					return "REGEXP_LIKE";
-				case OperationType.NotRegExp:
+				case OperationType.NotMatchMask:
 					// Gives "NOT REGEXP_LIKE"; the caller supplies the arguments.
-					return "NOT " + GetOperation(OperationType.RegExp, type);
+					return "NOT " + GetOperation(OperationType.MatchMask, type);
 			}
 
 			return operation.GetOperation();

@@ -210,9 +210,9 @@ namespace SelroLia.DOCs.Database
 
 			switch (operation)
 			{
-				case OperationType.SimilarTo:
+				case OperationType.MatchMask:
 					return _similarToOperation;
-				case OperationType.NotSimilarTo:
+				case OperationType.NotMatchMask:
 					return _notSimilarToOperation;
 				default:
 					return operation.GetOperation();
@@ -238,7 +238,7 @@ namespace SelroLia.DOCs.Database
 		{
 			if (_notSimilarToOperation == null)
 			{
-				_notSimilarToOperation = "NOT " + GetOperationCore(OperationType.SimilarTo, ParameterTypeId.String);
+				_notSimilarToOperation = "NOT " + GetOperationCore(OperationType.MatchMask, ParameterTypeId.String);
 			}
 
 			return _notSimilarToOperation;

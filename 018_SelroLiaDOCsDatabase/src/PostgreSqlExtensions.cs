@@ -80,7 +80,7 @@ namespace SelroLia.DOCs.Database
 			// Wrapping it whole would turn the alias into part of the identifier.
 			if (name.IndexOf(" as ", StringComparison.OrdinalIgnoreCase) > 0)
 			{
-				return DbSystemObjectsNameFactory.GetPlatformAlias(schema, DatabaseServerType.PostgreSQL, platformVersion, name);
+				return DbSystemObjectsNameFactory.GetPlatformAlias(schema, DatabaseServerType.PostgreSql, platformVersion, name);
 			}
 			// An already qualified quoted name such as a."b" is returned unchanged.
 			if (name[name.Length - 1] == '\"' && name.IndexOf(".\"", StringComparison.Ordinal) > 0)
@@ -88,7 +88,7 @@ namespace SelroLia.DOCs.Database
 				return name;
 			}
 
-			return "\"" + DbSystemObjectsNameFactory.GetPlatformAlias(schema, DatabaseServerType.PostgreSQL, platformVersion, name) + "\"";
+			return "\"" + DbSystemObjectsNameFactory.GetPlatformAlias(schema, DatabaseServerType.PostgreSql, platformVersion, name) + "\"";
 		}
 
 		public static string AddBracketsForced(string name)
@@ -127,7 +127,7 @@ namespace SelroLia.DOCs.Database
 
 			result = result.Replace("-", "_");
 
-			return DbSystemObjectsNameFactory.GetPlatformAlias(schema, DatabaseServerType.PostgreSQL, platformVersion, result);
+			return DbSystemObjectsNameFactory.GetPlatformAlias(schema, DatabaseServerType.PostgreSql, platformVersion, result);
 		}
 
 		public static string GetFieldName(string schema, Enum table, Enum fieldName, string alias, Version platformVersion)
@@ -149,7 +149,7 @@ namespace SelroLia.DOCs.Database
 			// Explicit values such as literals or expressions are left unquoted unless
 			// checkIsExplicit is false. The Enum overload passes false, so enum names are always
 			// quoted.
-			if (!checkIsExplicit || !CommonSqlExtensions.IsExplicitFieldValue(DatabaseServerType.PostgreSQL, fieldName))
+			if (!checkIsExplicit || !CommonSqlExtensions.IsExplicitFieldValue(DatabaseServerType.PostgreSql, fieldName))
 			{
 				fieldName = AddBrackets(schema, fieldName, platformVersion);
 			}
@@ -219,7 +219,7 @@ namespace SelroLia.DOCs.Database
 				tableName = tableName.Replace("%%AutoAlias%%", UniqueNaming.GenerateGlobalUniqueAlias(string.Empty));
 			}
 
-			if (!checkIsExplicit || !CommonSqlExtensions.IsExplicitFieldValue(DatabaseServerType.PostgreSQL, tableName))
+			if (!checkIsExplicit || !CommonSqlExtensions.IsExplicitFieldValue(DatabaseServerType.PostgreSql, tableName))
 			{
 				tableName = AddBrackets(schema, tableName, platformVersion);
 			}
@@ -247,7 +247,7 @@ namespace SelroLia.DOCs.Database
 				alias = alias.Replace("%%AutoAlias%%", UniqueNaming.GenerateGlobalUniqueAlias(string.Empty));
 			}
 
-			var isExplicitFieldValue = CommonSqlExtensions.IsExplicitFieldValue(DatabaseServerType.PostgreSQL, alias);
+			var isExplicitFieldValue = CommonSqlExtensions.IsExplicitFieldValue(DatabaseServerType.PostgreSql, alias);
 			return tableName + ' ' + (isExplicitFieldValue ? alias : GetAlias(schema, alias, platformVersion));
 		}
 
@@ -928,7 +928,7 @@ namespace SelroLia.DOCs.Database
 			{
 				// The platform-specific name replaces the function only when one exists and
 				// differs from the given name.
-				var platformFunction = AliasByPlatformHelper.GetPlatformAlias(function, DatabaseServerType.PostgreSQL, null);
+				var platformFunction = AliasByPlatformHelper.GetPlatformAlias(function, DatabaseServerType.PostgreSql, null);
 				if (!String.IsNullOrEmpty(platformFunction) && platformFunction != function)
 				{
 					function = platformFunction;
@@ -960,7 +960,7 @@ namespace SelroLia.DOCs.Database
 			{
 				throw new ArgumentNullException("schema");
 			}
-			var platformProcedure = AliasByPlatformHelper.GetPlatformAlias(procedure, DatabaseServerType.PostgreSQL, null);
+			var platformProcedure = AliasByPlatformHelper.GetPlatformAlias(procedure, DatabaseServerType.PostgreSql, null);
 			if (!String.IsNullOrEmpty(platformProcedure) && platformProcedure != procedure)
 			{
 				procedure = platformProcedure;

@@ -442,7 +442,7 @@ namespace SelroLia.DOCs.Database
         private bool _checkBeforeExecution = true;
         private bool _checkAfterExecution = true;
 
-        protected virtual  bool CanApplyRecursion => DatabaseServer == DatabaseServerType.MsSql;
+        protected virtual  bool CanApplyRecursion => DatabaseServer == DatabaseServerType.SqlServer;
 
         #region MsSql
         public virtual object ExecuteSql(ExecuteType type, bool inSeparateSession = false)
@@ -516,7 +516,7 @@ namespace SelroLia.DOCs.Database
         /// </summary>
         public void AppendOptions(StringBuilder builder)
         {
-            if (DatabaseServer != DatabaseServerType.MsSql) return;
+            if (DatabaseServer != DatabaseServerType.SqlServer) return;
 
             var experValue = Options ?? new HashSet<string>();
             if (CanApplyRecursion)

@@ -59,7 +59,7 @@ namespace SelroLia.DOCs.Database
 
         public override DatabaseServerType DatabaseServer
         {
-            get { return DatabaseServerType.MsSql; }
+            get { return DatabaseServerType.SqlServer; }
         }
 
         /// <summary>
@@ -226,8 +226,8 @@ namespace SelroLia.DOCs.Database
             '['
         };
 
-        public static readonly string HintNoLock = CommonSqlExtensions.BuildHintsString( DatabaseServerType.MsSql, SqlConsts.Hints.NoLock );
-        public static readonly string HintUpdLock = CommonSqlExtensions.BuildHintsString( DatabaseServerType.MsSql, SqlConsts.Hints.UpdLock );
+        public static readonly string HintNoLock = CommonSqlExtensions.BuildHintsString( DatabaseServerType.SqlServer, SqlConsts.Hints.NoLock );
+        public static readonly string HintUpdLock = CommonSqlExtensions.BuildHintsString( DatabaseServerType.SqlServer, SqlConsts.Hints.UpdLock );
 
         public static bool EnabledHintNoLock { get; set; } = true;
         public static bool EnabledHintUpdLock { get; set; } = true;
@@ -240,17 +240,17 @@ namespace SelroLia.DOCs.Database
         {
             switch( operation )
             {
-                case OperationType.Equals:
+                case OperationType.Equal:
                     return ".=";
-                case OperationType.NotEquals:
+                case OperationType.NotEqual:
                     return ".!=";
-                case OperationType.Greater:
+                case OperationType.GreaterThan:
                     return ".>";
-                case OperationType.GreaterOrEquals:
+                case OperationType.GreaterThanOrEqual:
                     return ".>=";
-                case OperationType.Less:
+                case OperationType.LessThan:
                     return ".<";
-                case OperationType.LessOrEquals:
+                case OperationType.LessThanOrEqual:
                     return ".<=";
                 default:
                     return ".=";

@@ -198,7 +198,7 @@ namespace SelroLia.DOCs.Database
 
         public override string NullIfNot( string expression, object value )
         {
-            return $"CASE WHEN {expression} {OperationType.NotEquals.GetOperation()} {value} THEN {NullValue} ELSE {value} END";
+            return $"CASE WHEN {expression} {OperationType.NotEqual.GetOperation()} {value} THEN {NullValue} ELSE {value} END";
         }
 
         public override string CastMoneyToString( string expression )

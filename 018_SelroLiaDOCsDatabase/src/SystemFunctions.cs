@@ -347,7 +347,7 @@ namespace SelroLia.DOCs.Database
 			if (term != null)
 			{
 				return isFalseEmptyString ? term
-					: BoolCaseField.CreateForTerm(query, new Term(term, OperationType.IsNotEqual, 0)).ToString();
+					: BoolCaseField.CreateForTerm(query, new Term(term, OperationType.NotEqual, 0)).ToString();
 			}
 
 			return expression;

@@ -32,11 +32,11 @@ namespace SelroLia.DOCs.Database
         {
             string comparingValue;
             var serverType = termBlock.DatabaseServerType;
-            if (serverType == DatabaseServerType.Mssql)
+            if (serverType == DatabaseServerType.SqlServer)
             {
                 comparingValue = second;
             }
-            else if (serverType == DatabaseServerType.Oracle || serverType == DatabaseServerType.Postgres)
+            else if (serverType == DatabaseServerType.Oracle || serverType == DatabaseServerType.PostgreSql)
             {
                 comparingValue = GetUpperCaseValue(termBlock.DatabaseGateway.SystemFunctions, second);
             }
@@ -80,8 +80,8 @@ namespace SelroLia.DOCs.Database
             var databaseType = builder.DatabaseServer;
             var functions = builder.SysFunc;
             var caseSensitiveOracle = databaseType == DatabaseServerType.Oracle;
-            var caseSensitiveMssql = databaseType == DatabaseServerType.Mssql;
-            var caseSensitivePostgre = databaseType == DatabaseServerType.Postgres;
+            var caseSensitiveMssql = databaseType == DatabaseServerType.SqlServer;
+            var caseSensitivePostgre = databaseType == DatabaseServerType.PostgreSql;
             var hasCaseInsensitiveCollation = db.Features.IsSupported_CaseInsensitiveCollation;
             bool caseBasedOnUpperExpression = false;
 
@@ -148,9 +148,9 @@ namespace SelroLia.DOCs.Database
             var functions = builder.SystemFunctions;
 
             var serverType = termBlock.DatabaseServerType;
-            var mssql = serverType == DatabaseServerType.Mssql;
+            var mssql = serverType == DatabaseServerType.SqlServer;
             var oracle = serverType == DatabaseServerType.Oracle;
-            var postgres = serverType == DatabaseServerType.Postgres;
+            var postgres = serverType == DatabaseServerType.PostgreSql;
 
             bool hasCaseInsensitiveCollation = builder.Features.IsSupported_CaseInsensitiveCollation;
 

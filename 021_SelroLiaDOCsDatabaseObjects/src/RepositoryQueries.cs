@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.DatabaseObjects
 					return string.Empty;
 				case DatabaseServerType.Oracle:
 					return "Oracle.";
-				case DatabaseServerType.Postgre:
+				case DatabaseServerType.PostgreSql:
 					return "PostgreSql.";
 				default:
 					throw new PlatformNotSupportedException(platform.EnumToString());

@@ -52,7 +52,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
 			// Any server type other than MSSqlServer returns only the gateway's names and empty
 			// lists; no query is run.
-			if (gateway.DatabaseServer != DatabaseServerType.MSSqlServer) return result;
+			if (gateway.DatabaseServer != DatabaseServerType.SqlServer) return result;
 
 			using (var dbServerGateway = gateway.Clone(databaseName))
 			{

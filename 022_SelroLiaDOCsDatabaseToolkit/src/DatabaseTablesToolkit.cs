@@ -430,11 +430,11 @@ namespace SelroLia.DOCs.DatabaseToolkit
 					// length and nullability come from the live database metadata instead.
 					if (preserveSourceDatabaseTablesStructure || !typeFound)
 					{
-						if (gateway.DatabaseServer == DatabaseServerType.MsSql)
+						if (gateway.DatabaseServer == DatabaseServerType.SqlServer)
 						{
 							columnInfo.Type = MsSqlExtensions.GetParameterTypeId(columnTypeName);
 						}
-						else if (gateway.DatabaseServer == DatabaseServerType.PgSql)
+						else if (gateway.DatabaseServer == DatabaseServerType.PostgreSql)
 						{
 							columnInfo.Type = PostgreSqlExtensions.GetParameterTypeId(columnTypeName);
 						}
@@ -821,10 +821,10 @@ namespace SelroLia.DOCs.DatabaseToolkit
 		{
 			switch (database.DatabaseServer)
 			{
-				case DatabaseServerType.MsSql:
+				case DatabaseServerType.SqlServer:
 					return defaultValue.Contains("NEXT VALUE FOR", StringComparison.OrdinalIgnoreCase) && defaultValue.Contains("SQ_", StringComparison.OrdinalIgnoreCase);
 
-				case DatabaseServerType.PgSql:
+				case DatabaseServerType.PostgreSql:
 					return defaultValue.Contains("nextval(", StringComparison.OrdinalIgnoreCase) && defaultValue.Contains("SQ_", StringComparison.OrdinalIgnoreCase);
 
 				case DatabaseServerType.Oracle:
@@ -845,10 +845,10 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
 			switch (database.DatabaseServer)
 			{
-				case DatabaseServerType.MsSql:
+				case DatabaseServerType.SqlServer:
 					return string.Format(sql, database.DatabaseName);
 
-				case DatabaseServerType.PgSql:
+				case DatabaseServerType.PostgreSql:
 					return string.Format(sql, database.Schema);
 
 				case DatabaseServerType.Oracle:

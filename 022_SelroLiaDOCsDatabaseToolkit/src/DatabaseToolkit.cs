@@ -28,10 +28,10 @@ namespace SelroLia.DOCs.DatabaseToolkit
             string systemDatabaseName;
             switch (platform)
             {
-                case DatabaseServerType.MicrosoftSqlServer:
+                case DatabaseServerType.SqlServer:
                     systemDatabaseName = "master";
                     break;
-                case DatabaseServerType.OracleDatabase:
+                case DatabaseServerType.Oracle:
                     systemDatabaseName = "system";
                     break;
                 case DatabaseServerType.PostgreSql:
@@ -46,12 +46,12 @@ namespace SelroLia.DOCs.DatabaseToolkit
             {
                 switch (platform)
                 {
-                    case DatabaseServerType.OracleDatabase:
+                    case DatabaseServerType.Oracle:
                         // Only Oracle uses the new password and only SQL Server uses the folder;
                         // the other platforms ignore these arguments.
                         return OracleDbToolkit.CreateOracleDatabase(database, newDatabaseName, newDatabasePassword);
 
-                    case DatabaseServerType.MicrosoftSqlServer:
+                    case DatabaseServerType.SqlServer:
                         return SqlServerDbToolkit.CreateDatabase(database, newDatabaseName, newDatabaseFolder);
 
                     case DatabaseServerType.PostgreSql:
@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
             string systemDatabaseName = null;
             switch (platform)
             {
-                case DatabaseServerType.MicrosoftSqlServer:
+                case DatabaseServerType.SqlServer:
                     systemDatabaseName = "master";
                     break;
 
@@ -84,13 +84,13 @@ namespace SelroLia.DOCs.DatabaseToolkit
             {
                 switch (platform)
                 {
-                    case DatabaseServerType.MicrosoftSqlServer:
+                    case DatabaseServerType.SqlServer:
                         return SqlServerDbToolkit.DropDatabase(database, databaseName);
 
                     case DatabaseServerType.PostgreSql:
                         return new PostgreDbToolkit(null).DropDatabase(database, databaseName);
 
-                    case DatabaseServerType.OracleDatabase:
+                    case DatabaseServerType.Oracle:
                         return OracleDbToolkit.DropOracleDatabase(database, databaseName);
 
                     default:

@@ -338,12 +338,12 @@ namespace SelroLia.DOCs.DatabaseToolkit
             ToolkitLogger.NLog.Info($"[{nameof(DuplicateDatabase)}]");
             ToolkitLogger.NLog.Info($"{Texts.ToolkitNewDatabaseName}: '{newDatabaseName}'");
 
-            String createLinkSql = Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Blocks.DDO_CreateDatabaseLink", SqlValidatorMode.Unsafe, gateway.ServerName, sourceDatabaseName, newDatabasePassword);
-            String dropLinkSql = Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Blocks.DDO_DropDatabaseLink", SqlValidatorMode.Unsafe, sourceDatabaseName);
-            String createTriggersSql = Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Blocks.DDO_BuildSchemaTriggers", SqlValidatorMode.Unsafe, sourceDatabaseName, newDatabaseName);
-            String createTriggersDestSql = Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Blocks.DDO_BuildSchemaTriggersDest", SqlValidatorMode.Unsafe, sourceDatabaseName, newDatabaseName);
-            String duplicateSql = Repository.GetQuery(gateway.DatabaseServer, "Toolkit.BackupRestoreDrop.DuplicateDatabase", SqlValidatorMode.Unsafe, sourceDatabaseName, newDatabaseName, newDatabasePassword);
-            String prepareSql = Repository.GetQuery(gateway.DatabaseServer, "Toolkit.BackupRestoreDrop.PrepareDuplicatedDatabase", SqlValidatorMode.Unsafe, sourceDatabaseName, newDatabaseName, newDatabasePassword);
+            String createLinkSql = Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Blocks.DDO_CreateDatabaseLink", SqlValidatorMode.None, gateway.ServerName, sourceDatabaseName, newDatabasePassword);
+            String dropLinkSql = Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Blocks.DDO_DropDatabaseLink", SqlValidatorMode.None, sourceDatabaseName);
+            String createTriggersSql = Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Blocks.DDO_BuildSchemaTriggers", SqlValidatorMode.None, sourceDatabaseName, newDatabaseName);
+            String createTriggersDestSql = Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Blocks.DDO_BuildSchemaTriggersDest", SqlValidatorMode.None, sourceDatabaseName, newDatabaseName);
+            String duplicateSql = Repository.GetQuery(gateway.DatabaseServer, "Toolkit.BackupRestoreDrop.DuplicateDatabase", SqlValidatorMode.None, sourceDatabaseName, newDatabaseName, newDatabasePassword);
+            String prepareSql = Repository.GetQuery(gateway.DatabaseServer, "Toolkit.BackupRestoreDrop.PrepareDuplicatedDatabase", SqlValidatorMode.None, sourceDatabaseName, newDatabaseName, newDatabasePassword);
 
             // Raises the command timeout to 72000 for the whole copy and puts the old value back
             // on dispose.
@@ -367,12 +367,12 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 gateway.ExecuteNonQuery(gateway.Preprocessor.PreprocessSql(createTriggersDestSql, null));
                 session.CommitAndOpen();
 
-                gateway.ExecuteNonQuery(Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Packages.DDO", SqlValidatorMode.Unsafe));
-                gateway.ExecuteNonQuery(Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Packages.DDO.body", SqlValidatorMode.Unsafe));
+                gateway.ExecuteNonQuery(Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Packages.DDO", SqlValidatorMode.None));
+                gateway.ExecuteNonQuery(Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Packages.DDO.body", SqlValidatorMode.None));
                 session.CommitAndOpen();
 
-                gateway.ExecuteNonQuery(Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Packages.DDO2", SqlValidatorMode.Unsafe));
-                gateway.ExecuteNonQuery(Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Packages.DDO2.body", SqlValidatorMode.Unsafe));
+                gateway.ExecuteNonQuery(Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Packages.DDO2", SqlValidatorMode.None));
+                gateway.ExecuteNonQuery(Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Packages.DDO2.body", SqlValidatorMode.None));
                 session.CommitAndOpen();
 
                 // Try variant because the link usually does not exist yet; the second drop below
@@ -433,9 +433,9 @@ namespace SelroLia.DOCs.DatabaseToolkit
             ToolkitLogger.NLog.Info($"[{nameof(RebuildDatabaseTriggers)}]");
             ToolkitLogger.NLog.Info($"{Texts.ToolkitNewDatabaseName}: '{newDatabaseName}'");
 
-            String createTriggersSql = Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Blocks.DDO_BuildSchemaTriggers", SqlValidatorMode.Unsafe, sourceDatabaseName, newDatabaseName);
-            String createTriggersDestSql = Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Blocks.DDO_BuildSchemaTriggersDest", SqlValidatorMode.Unsafe, sourceDatabaseName, newDatabaseName);
-            String rebuildSql = Repository.GetQuery(gateway.DatabaseServer, "Toolkit.BackupRestoreDrop.RebuildTriggers", SqlValidatorMode.Unsafe, newDatabaseName);
+            String createTriggersSql = Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Blocks.DDO_BuildSchemaTriggers", SqlValidatorMode.None, sourceDatabaseName, newDatabaseName);
+            String createTriggersDestSql = Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Blocks.DDO_BuildSchemaTriggersDest", SqlValidatorMode.None, sourceDatabaseName, newDatabaseName);
+            String rebuildSql = Repository.GetQuery(gateway.DatabaseServer, "Toolkit.BackupRestoreDrop.RebuildTriggers", SqlValidatorMode.None, newDatabaseName);
 
             using (new FixValue<Int32>(gateway, nameof(gateway.CommandTimeout), 72000, true))
             using (DatabaseSession session = gateway.CreateSession())
@@ -451,8 +451,8 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 session.CommitAndOpen();
 
                 // Only DDO2 is loaded here; DDO is not needed for the rebuild alone.
-                gateway.ExecuteNonQuery(Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Packages.DDO2", SqlValidatorMode.Unsafe));
-                gateway.ExecuteNonQuery(Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Packages.DDO2.body", SqlValidatorMode.Unsafe));
+                gateway.ExecuteNonQuery(Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Packages.DDO2", SqlValidatorMode.None));
+                gateway.ExecuteNonQuery(Repository.GetQuery(gateway.DatabaseServer, "Setup.Programmability.Packages.DDO2.body", SqlValidatorMode.None));
                 session.CommitAndOpen();
 
                 gateway.ExecuteNonQuery(gateway.Preprocessor.PreprocessSql(rebuildSql, null));
@@ -475,12 +475,12 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
         private static void CreateScalarFunction(DatabaseGateway database, String name)
         {
-            database.ExecuteNonQuery(Repository.GetQuery(database.DatabaseServer, "Setup.Programmability.Functions.Scalar." + name, SqlValidatorMode.Unsafe));
+            database.ExecuteNonQuery(Repository.GetQuery(database.DatabaseServer, "Setup.Programmability.Functions.Scalar." + name, SqlValidatorMode.None));
         }
 
         private static void CreateType(DatabaseGateway database, String name)
         {
-            database.ExecuteNonQuery(Repository.GetQuery(database.DatabaseServer, "Setup.Types." + name, SqlValidatorMode.Unsafe));
+            database.ExecuteNonQuery(Repository.GetQuery(database.DatabaseServer, "Setup.Types." + name, SqlValidatorMode.None));
         }
 
         private static void ThrowIfNotIdentifier(String name, String paramName)

@@ -315,7 +315,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
 			if (backupType != PostgreSqlBackupType.Plain)
 			{
-				parameters = Repository.GetFile(DatabaseServerType.Npgsql, _restoreNotPlainBackupFileName,
+				parameters = Repository.GetFile(DatabaseServerType.PostgreSql, _restoreNotPlainBackupFileName,
 					psqlFullName, gateway.ServerName, gateway.Port, pgRestoreFullName,
 					databaseName, backupTypeAsString, absoluteFileName)
 					.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
@@ -324,7 +324,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			}
 			else
 			{
-				parameters = Repository.GetFile(DatabaseServerType.Npgsql, _restoreScriptFileName,
+				parameters = Repository.GetFile(DatabaseServerType.PostgreSql, _restoreScriptFileName,
 					psqlFullName, gateway.ServerName, gateway.Port, gateway.UserName, _restoreOptions, absoluteFileName)
 					.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
 			}
@@ -494,9 +494,9 @@ namespace SelroLia.DOCs.DatabaseToolkit
 		{
 			List<OpenedConnectionsInfo> openedConnectionsInfos = new List<OpenedConnectionsInfo>();
 
-			using (DatabaseGateway database = DatabaseGateway.Create(DatabaseServerType.Npgsql, server, "postgres", password, "postgres", port))
+			using (DatabaseGateway database = DatabaseGateway.Create(DatabaseServerType.PostgreSql, server, "postgres", password, "postgres", port))
 			{
-				string sql = Repository.GetQuery(DatabaseServerType.Npgsql, _getOpenedConnectionsScriptName, args: databaseName);
+				string sql = Repository.GetQuery(DatabaseServerType.PostgreSql, _getOpenedConnectionsScriptName, args: databaseName);
 				using (database.CreateSession())
 				using (System.Data.Common.DbDataReader reader = database.ExecuteReader(sql))
 				{
@@ -515,7 +515,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
 		public static void CloseAllConnections(string server, int port, string password, string databaseName)
 		{
-			using (DatabaseGateway database = DatabaseGateway.Create(DatabaseServerType.Npgsql, server, "postgres", password, "postgres", port))
+			using (DatabaseGateway database = DatabaseGateway.Create(DatabaseServerType.PostgreSql, server, "postgres", password, "postgres", port))
 			{
 				using (database.CreateSession())
 				{
@@ -526,7 +526,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
 		private static string GetCloseAllConnectionsScript(string databaseName)
 		{
-			return Repository.GetQuery(DatabaseServerType.Npgsql, _closeAllConnectionsScriptName, args: databaseName);
+			return Repository.GetQuery(DatabaseServerType.PostgreSql, _closeAllConnectionsScriptName, args: databaseName);
 		}
 
 		private static string GetPgFileActualPath(string serverHomeFolder, string toolsFolder,
@@ -728,7 +728,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 		{
 			DatabaseServerType databaseServer = database.DatabaseServer;
 
-			if (databaseServer != DatabaseServerType.Npgsql)
+			if (databaseServer != DatabaseServerType.PostgreSql)
 			{
 				throw new InvalidOperationException(databaseServer.EnumToString());
 			}

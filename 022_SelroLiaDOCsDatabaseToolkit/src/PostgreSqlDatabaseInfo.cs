@@ -182,7 +182,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
                         var query = Repository.GetQuery(
                             Platform,
                             "Setup.GetDatabaseInfo",
-                            SqlValidatorMode.Disabled,
+                            SqlValidatorMode.None,
                             DatabaseName);
 
                         ReadDatabaseInfo(Database, query);
@@ -285,7 +285,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
         /// </returns>
         private Boolean CheckDBNameAvailableForWork()
         {
-            var query = Repository.GetQuery(Platform, "Setup.CheckIsDocsDatabase", SqlValidatorMode.Disabled, DatabaseName);
+            var query = Repository.GetQuery(Platform, "Setup.CheckIsDocsDatabase", SqlValidatorMode.None, DatabaseName);
 
             // 1-е поле: tableCount, 2-е поле: dbVersionCount
             using (var reader = Database.ExecuteReader(query))

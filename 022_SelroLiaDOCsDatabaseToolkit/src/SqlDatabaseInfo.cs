@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
     /// <summary>
     /// СУБД, с которой работает тулкит.
     /// </summary>
-    public override DatabaseServerType Platform => DatabaseServerType.SQLServer;
+    public override DatabaseServerType Platform => DatabaseServerType.SqlServer;
 
     /// <summary>
     /// Режим восстановления
@@ -430,7 +430,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
     {
       using (new DatabaseSession(this.Database))
       {
-        string query = Repository.GetQuery(DatabaseServerType.SQLServer, "Setup.ShrinkDatabase", databaseName);
+        string query = Repository.GetQuery(DatabaseServerType.SqlServer, "Setup.ShrinkDatabase", databaseName);
         this.Database.ExecuteNonQuery(query, 36000, "");
       }
     }

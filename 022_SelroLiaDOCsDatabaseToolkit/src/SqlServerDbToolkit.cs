@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
 			// The backup file name goes straight into the named query, so it must be a path the
 			// SQL Server process can read, not one local to this client.
-			string query = Queries.Repository.GetQuery(gateway.DatabaseServer, "Toolkit.BackupRestoreDrop.GetBackupFilesList", SqlValidatorMode.Database, backupFileName);
+			string query = Queries.Repository.GetQuery(gateway.DatabaseServer, "Toolkit.BackupRestoreDrop.GetBackupFilesList", SqlValidatorMode.None, backupFileName);
 			List<SqlServerBackupItem> backupItems = new List<SqlServerBackupItem>();
 
 			// The clone points at the same database name, so the session and any timeout change
@@ -103,7 +103,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			if (!String.IsNullOrEmpty(backupCompression))
 				options = $"{_sqlServerBackupOptions}{", compression"}";
 
-			string query = Queries.Repository.GetQuery(gateway.DatabaseServer, "Toolkit.BackupRestoreDrop.Backup", SqlValidatorMode.Database, databaseName, backupFolder, backupFileName, options);
+			string query = Queries.Repository.GetQuery(gateway.DatabaseServer, "Toolkit.BackupRestoreDrop.Backup", SqlValidatorMode.None, databaseName, backupFolder, backupFileName, options);
 
 			using (DatabaseGateway database = gateway.Clone(gateway.DatabaseName))
 			using (new FixValue<int>(database, "CommandTimeout", 36000, true))
@@ -136,7 +136,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			List<string> backupItems = GetBackupItems(gateway, backupFileName)
 				.ConvertAll(item => "move ''" + item.LogicalName + "'' to ''" + databaseFolder + item.LogicalName + "''");
 
-			string query = Queries.Repository.GetQuery(gateway.DatabaseServer, "Toolkit.BackupRestoreDrop.Restore", SqlValidatorMode.Database, newDatabaseName, backupFileName, _sqlServerRestoreOptions, backupItems.Join(", "));
+			string query = Queries.Repository.GetQuery(gateway.DatabaseServer, "Toolkit.BackupRestoreDrop.Restore", SqlValidatorMode.None, newDatabaseName, backupFileName, _sqlServerRestoreOptions, backupItems.Join(", "));
 
 			using (DatabaseGateway database = gateway.Clone(gateway.DatabaseName))
 			using (new FixValue<int>(database, "CommandTimeout", 36000, true))
@@ -158,7 +158,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			if (String.IsNullOrWhiteSpace(backupFileName))
 				throw new ArgumentNullException(nameof(backupFileName));
 
-			string query = Queries.Repository.GetQuery(gateway.DatabaseServer, "Toolkit.BackupRestoreDrop.DropBackup", SqlValidatorMode.Database, backupFileName);
+			string query = Queries.Repository.GetQuery(gateway.DatabaseServer, "Toolkit.BackupRestoreDrop.DropBackup", SqlValidatorMode.None, backupFileName);
 
 			using (DatabaseGateway database = gateway.Clone(gateway.DatabaseName))
 			using (new FixValue<int>(database, "CommandTimeout", Timeouts.LongOperationTimeout, true))
@@ -230,7 +230,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
 			ToolkitLogger.NLog.Info($"{SR.Texts.ToolkitBackupFile}: '{backupFileName}'");
 
-			string query = Queries.Repository.GetQuery(gateway.DatabaseServer, "Toolkit.BackupRestoreDrop.DuplicateDatabase", SqlValidatorMode.Database, gateway.DatabaseName, newDatabaseName, backupFolder, newDatabaseFolder, backupFileName);
+			string query = Queries.Repository.GetQuery(gateway.DatabaseServer, "Toolkit.BackupRestoreDrop.DuplicateDatabase", SqlValidatorMode.None, gateway.DatabaseName, newDatabaseName, backupFolder, newDatabaseFolder, backupFileName);
 
 			using (DatabaseGateway database = gateway.Clone(gateway.DatabaseName))
 			using (new FixValue<int>(database, "CommandTimeout", 72000, true))
@@ -271,7 +271,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 				ToolkitLogger.NLog.Info("Create database with collation={databaseCollation}", databaseCollation);
 
 				string query = Queries.Repository.GetQuery(masterDatabase.DatabaseServer, "Setup.Database",
-					SqlValidatorMode.Database, StringsDatabaseHelper.PrepareString(databaseName),
+					SqlValidatorMode.None, StringsDatabaseHelper.PrepareString(databaseName),
 					StringsDatabaseHelper.PrepareString(databaseFolder), masterDatabase.Features.SystemVariables.DirectorySeparatorChar, databaseCollation);
 
 				using (Common.Preprocessor preprocessor = new Common.Preprocessor())
@@ -303,7 +303,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			if (String.IsNullOrWhiteSpace(databaseName))
 				throw new ArgumentNullException(nameof(databaseName));
 
-			string query = Queries.Repository.GetQuery(masterDatabase.DatabaseServer, "Toolkit.BackupRestoreDrop.Drop", SqlValidatorMode.Database, databaseName);
+			string query = Queries.Repository.GetQuery(masterDatabase.DatabaseServer, "Toolkit.BackupRestoreDrop.Drop", SqlValidatorMode.None, databaseName);
 
 			using (DatabaseSession session = masterDatabase.CreateSession())
 			{

@@ -62,7 +62,7 @@ namespace SelroLia.DOCs.DbObfuscator
 			settings.Database.DatabaseName = "[DatabaseName]";
 			settings.Database.DatabasePassword = "[databasePassword]";
 			settings.Database.Password = "[password]";
-			settings.Database.Platform = DatabaseServerType.SQLServer;
+			settings.Database.Platform = DatabaseServerType.SqlServer;
 			settings.Database.Port = 1433;
 			settings.Database.Server = "[Server]";
 			settings.Database.ServerHomePath = "[Server home path]";

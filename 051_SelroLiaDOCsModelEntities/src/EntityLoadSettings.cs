@@ -580,12 +580,12 @@ namespace SelroLia.DOCs.Model.Entities
 
 		public string SelectionContext { get; set; }
 
-		public SortField AddSortField(ParameterInfo parameter, SortOrder order = SortOrder.None)
+		public SortField AddSortField(ParameterInfo parameter, SortOrder order = SortOrder.Unspecified)
 		{
 			return AddSortField(null, parameter, order);
 		}
 
-		public SortField AddSortField(ParameterGroup linkGroup, ParameterInfo parameter, SortOrder order = SortOrder.None)
+		public SortField AddSortField(ParameterGroup linkGroup, ParameterInfo parameter, SortOrder order = SortOrder.Unspecified)
 		{
 			if (parameter == null)
 			{

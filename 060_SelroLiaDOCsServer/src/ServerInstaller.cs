@@ -67,7 +67,7 @@ public class ServerInstaller : Installer
             string? databaseClientServiceName = null;
             switch (config.Platform)
             {
-                case DatabaseServerType.MsSql:
+                case DatabaseServerType.SqlServer:
                     // A named instance maps to "MSSQL$<instance>", e.g. "MSSQL$SQLEXPRESS". With
                     // no instance, the default service name is used.
                     databaseServiceName = parts.Length > 1 ? $"MSSQL${parts.Last()}" : "MSSQLSERVER";
@@ -88,7 +88,7 @@ public class ServerInstaller : Installer
                         }
                     }
                     break;
-                case DatabaseServerType.PostgreSQL:
+                case DatabaseServerType.PostgreSql:
                     // Matched by the configured port, and the first match is used.
                     var postgresServices = PostgrePathHelper.FindPostgreSqls().Where(s => s.ServicePort == config.DatabasePort);
                     if (postgresServices.Any())

@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.Server
 			result.CalcNextRun(DateTime.Now, true);
 			result._database.CommandTimeout = 36000;
 
-			if (database.DatabaseServer == DatabaseServerType.MSSQL && config.CanRun)
+			if (database.DatabaseServer == DatabaseServerType.SqlServer && config.CanRun)
 				ThreadPool.QueueUserWorkItem(result.TaskThread);
 
 			return result;
@@ -135,7 +135,7 @@ namespace SelroLia.DOCs.Server
 		{
 			try
 			{
-				_database.ExecuteNonQuery(Repository.GetQuery(DatabaseServerType.MSSQL, "Setup.RegenerateIndexes", _database.DatabaseName), 1800);
+				_database.ExecuteNonQuery(Repository.GetQuery(DatabaseServerType.SqlServer, "Setup.RegenerateIndexes", _database.DatabaseName), 1800);
 			}
 			catch (Exception exc)
 			{
@@ -159,7 +159,7 @@ namespace SelroLia.DOCs.Server
 		{
 			try
 			{
-				_database.ExecuteNonQuery(Repository.GetQuery(DatabaseServerType.MSSQL, "Setup.ShrinkDatabase", _database.DatabaseName), 36000);
+				_database.ExecuteNonQuery(Repository.GetQuery(DatabaseServerType.SqlServer, "Setup.ShrinkDatabase", _database.DatabaseName), 36000);
 			}
 			catch (Exception exc)
 			{
@@ -171,7 +171,7 @@ namespace SelroLia.DOCs.Server
 		{
 			try
 			{
-				_database.ExecuteNonQuery(Repository.GetQuery(DatabaseServerType.MSSQL, "Setup.CreateBackup", _config.BackupPath.TrimEnd(new char[] { '\\' }), _database.DatabaseName), 36000);
+				_database.ExecuteNonQuery(Repository.GetQuery(DatabaseServerType.SqlServer, "Setup.CreateBackup", _config.BackupPath.TrimEnd(new char[] { '\\' }), _database.DatabaseName), 36000);
 			}
 			catch (Exception exc)
 			{

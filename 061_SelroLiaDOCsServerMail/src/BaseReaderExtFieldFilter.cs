@@ -214,7 +214,7 @@ namespace SelroLia.DOCs.Server.Mail
 
 					break;
 
-				case DatabaseServerType.Postgre:
+				case DatabaseServerType.PostgreSql:
 
 					var emptyString = subSelect.Escape(valuesMgr.BasicEmptyStringValue);
 

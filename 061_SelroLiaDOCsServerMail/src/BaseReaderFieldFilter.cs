@@ -252,7 +252,7 @@ namespace SelroLia.DOCs.Server.Mail
 			{
 				DatabaseServerType.SqlServer => "CONVERT(XML, " + xmlField + ")",
 				DatabaseServerType.Oracle => "XMLType(" + xmlField + ")",
-				DatabaseServerType.Postgre => xmlField,
+				DatabaseServerType.PostgreSql => xmlField,
 				_ => throw new ArgumentException($"{nameof(serverType)} = {serverType}")
 			};
 		#endregion

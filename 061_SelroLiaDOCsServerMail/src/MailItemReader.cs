@@ -116,7 +116,7 @@ namespace SelroLia.DOCs.Server.Mail
 			if (Settings.Filter != null)
 				AddFilterQuery(query, Settings.Filter.Terms, query.Where);
 
-			if (Database.DatabaseServer == DatabaseServerType.MSSQL)
+			if (Database.DatabaseServer == DatabaseServerType.SqlServer)
 				query.Hints = SqlDatabaseGateway.HintNoLock;
 
 			return query;
@@ -583,14 +583,14 @@ namespace SelroLia.DOCs.Server.Mail
 			selectQuery.WhenIsNotNull(term);
 			switch (serverType)
 			{
-			case DatabaseServerType.MSSQL:
+			case DatabaseServerType.SqlServer:
 				// On MSSQL, a stored value whose DATALENGTH is 5 is treated as empty and excluded.
 				selectQuery.Where.AddTerm("DATALENGTH(" + term + ")", OperationType.NotEqual, 5);
 				break;
 			case DatabaseServerType.Oracle:
 				selectQuery.Where.AddTerm(term, OperationType.NotEqual, selectQuery.Escape(db.ValuesManager.BasicEmptyStringValue));
 				break;
-			case DatabaseServerType.PostgreSQL:
+			case DatabaseServerType.PostgreSql:
 				selectQuery.Where.AddTerm(db.SystemFunctions.TextBlobLength(term), OperationType.Greater, 1);
 				break;
 			default:

@@ -83,7 +83,7 @@ namespace SelroLia.DOCs.Server.Mail
 		{
 			// MsSql gets the user and category values through CROSS APPLY joins on the table
 			// functions; PostgreSql selects the function calls as fields instead.
-			var oldSchema = Database.DatabaseServer == DatabaseServerType.MsSql;
+			var oldSchema = Database.DatabaseServer == DatabaseServerType.SqlServer;
 
 			var query = base.BuildSelectQuery();
 

@@ -224,13 +224,13 @@ namespace SelroLia.DOCs.ServerSetup
 
 				switch (selectedPlatform)
 				{
-					case DatabaseServerType.MSSQL:
+					case DatabaseServerType.SqlServer:
 						return true;
 
 					case DatabaseServerType.Oracle:
 						return OracleHomesFinder.FindOracleHomes(true).Count > 0;
 
-					case DatabaseServerType.PostgreSQL:
+					case DatabaseServerType.PostgreSql:
 						return true;
 
 					default:
@@ -261,7 +261,7 @@ namespace SelroLia.DOCs.ServerSetup
 				if (databaseInfo == null)
 					return false;
 
-				if (databaseInfo.DatabaseServer == DatabaseServerType.MSSQL)
+				if (databaseInfo.DatabaseServer == DatabaseServerType.SqlServer)
 				{
 					// The cast relies on every MSSQL database info being a SqlDatabaseInfo.
 					var sqlDatabaseInfo = (SqlDatabaseInfo)databaseInfo;
@@ -409,7 +409,7 @@ namespace SelroLia.DOCs.ServerSetup
 				using (new DatabaseSession(connection))
 				using (Preprocessor preprocessor = new Preprocessor())
 				{
-					String query = Repository.GetQuery(DatabaseServerType.MSSQL, "Toolkit.Summary.GetFileSizeForMsSql", SqlValidatorMode.TypeSafe);
+					String query = Repository.GetQuery(DatabaseServerType.SqlServer, "Toolkit.Summary.GetFileSizeForMsSql", SqlValidatorMode.Syntax);
 					query = preprocessor.DefineVariable("DATABASE_NAME", databaseName).Preprocess(query);
 					using (DbDataReader reader = connection.ExecuteReader(query))
 					{
@@ -437,7 +437,7 @@ namespace SelroLia.DOCs.ServerSetup
 
 				switch (Pages.DatabaseServer.Platform)
 				{
-					case DatabaseServerType.MSSQL:
+					case DatabaseServerType.SqlServer:
 						if (!Pages.DatabaseServer.DatabaseInfo.DirectoryExists(DatabasePath, true))
 						{
 							XtraMessageBox.Show(MainForm, String.Format(Resources.FolderNotFound, DatabasePath), MainForm.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -467,7 +467,7 @@ namespace SelroLia.DOCs.ServerSetup
 							return false;
 						}
 						break;
-					case DatabaseServerType.PostgreSQL:
+					case DatabaseServerType.PostgreSql:
 						break;
 					default:
 						throw new NotSupportedException($"Pages.DatabaseServer.Platform = {Pages.DatabaseServer.Platform}");
@@ -782,7 +782,7 @@ namespace SelroLia.DOCs.ServerSetup
 				// an empty list.
 				if (MainForm._dbServerHomePathEdit.Properties.Items.Count == 0)
 				{
-					if (Platform == DatabaseServerType.PostgreSQL)
+					if (Platform == DatabaseServerType.PostgreSql)
 					{
 						List<PostgreSqlServerItem> postgreSqlItems = PostgrePathHelper.FindPostgreSqls();
 						platforms.AddRange(postgreSqlItems);

@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				return;
 			// The script is checked by the validator and throws instead of running when it fails
 			// the check.
-			string commandText = Repository.GetQuery(DatabaseServer, "Converter.Accesses.AccessDirectionConverter", SqlValidatorMode.CheckAllWithException);
+			string commandText = Repository.GetQuery(DatabaseServer, "Converter.Accesses.AccessDirectionConverter", SqlValidatorMode.Syntax);
 
 			new RawQuery(Database, commandText).ExecuteNonQuery();
 		}

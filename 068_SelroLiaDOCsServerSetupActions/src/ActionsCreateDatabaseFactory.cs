@@ -42,17 +42,17 @@ internal static class ActionsCreateDatabaseFactory
 
         // Optimization script 13 is added for Microsoft SQL Server and PostgreSQL only; any other
         // platform gets no maintenance scripts.
-        if (databasePlatform == DatabaseServerType.MicrosoftSQLServer || databasePlatform == DatabaseServerType.PostgreSQL)
+        if (databasePlatform == DatabaseServerType.SqlServer || databasePlatform == DatabaseServerType.PostgreSql)
             createSystemObjectsActionGroup.Add(new MaintenanceScriptsAction("Maintenance.Optimization", 13));
 
         // Scripts 14, 17–18 and 19–20 are added only for Microsoft SQL Server.
-        if (databasePlatform == DatabaseServerType.MicrosoftSQLServer)
+        if (databasePlatform == DatabaseServerType.SqlServer)
             createSystemObjectsActionGroup.Add(new MaintenanceScriptsAction("Maintenance.Optimization", 14));
 
-        if (databasePlatform == DatabaseServerType.MicrosoftSQLServer)
+        if (databasePlatform == DatabaseServerType.SqlServer)
             createSystemObjectsActionGroup.Add(new MaintenanceScriptsAction("Maintenance.Optimization", 17, 18));
 
-        if (databasePlatform == DatabaseServerType.MicrosoftSQLServer)
+        if (databasePlatform == DatabaseServerType.SqlServer)
             createSystemObjectsActionGroup.Add(new MaintenanceScriptsAction("Maintenance.Optimization", 19, 20));
 
         return createSystemObjectsActionGroup;

@@ -197,8 +197,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 		private static SetupActionGroup CreateSetupDatabaseActions(SetupConfiguration configuration, DatabaseInfo databaseInfo, CommonLoggerCollection executeProcessLoggers)
 		{
-			var IsMicrosoftSql = configuration.Database.Platform == DatabaseServerType.MSSQL;
-			var IsPostgres = configuration.Database.Platform == DatabaseServerType.Postgres;
+			var IsMicrosoftSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
+			var IsPostgres = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 			var IsOracle = configuration.Database.Platform == DatabaseServerType.Oracle;
 
 			// The trailing backslash is trimmed so later path joins do not double it. Null becomes
@@ -242,7 +242,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				SetupActionGroup backupActionsGroup;
 
 				// Бэкап для PostgreSQL выполняется по-другому
-				if (((DatabaseEntityNameCreator)databaseInfo).DatabaseServer != DatabaseServerType.Postgres)
+				if (((DatabaseEntityNameCreator)databaseInfo).DatabaseServer != DatabaseServerType.PostgreSql)
 				{
 					backupActionsGroup = new SetupActionGroup(Strings.Texts.BackupDatabase, true);
 					backupActionsGroup.Add(new BackupDatabaseAction(configuration.Backup, databaseInfo, executeProcessLoggers));
@@ -450,7 +450,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 							{
 								if (referenceInfo.Special == SpecialReference.Workflow && configuration.Context.DatabaseVersion > 0 && configuration.Context.DatabaseVersion < 137)
 								{
-									importReferencesMainGroup.Add(new HiddenQueryAction("Setup.Nomenclature", SqlValidatorMode.NotValidate));
+									importReferencesMainGroup.Add(new HiddenQueryAction("Setup.Nomenclature", SqlValidatorMode.None));
 								}
 
 								// Перед импортом проверяем, что оно не устарело!
@@ -511,7 +511,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 								{
 									if (configuration.Context.DatabaseVersion > 0 && configuration.Context.DatabaseVersion < 137)
 									{
-										importReferencesMainGroup.Add(new HiddenQueryAction("Setup.ProductsStructuresExclusions", SqlValidatorMode.NotValidate));
+										importReferencesMainGroup.Add(new HiddenQueryAction("Setup.ProductsStructuresExclusions", SqlValidatorMode.None));
 									}
 
 									importReferencesMainGroup.Add(new CreateSystemTableAction("ProductsStructuresExclusions") { SkipCreationIfExists = true });
@@ -810,7 +810,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 							// восстановление счетчика identity, если таблица обладает соответствующими полями для данного механизма DOCs.
 							// т.е. поля с типом Identity или Sequence.
-							if (fieldInfo != null && string.IsNullOrEmpty(tableInfo.SequenceName) && masterDatabase.DatabaseServer == DatabaseServerType.MSSQL)
+							if (fieldInfo != null && string.IsNullOrEmpty(tableInfo.SequenceName) && masterDatabase.DatabaseServer == DatabaseServerType.SqlServer)
 							{
 								IdentityManager.ResetIdentity(masterDatabase, updateHistoryTable, fieldInfo.Name);
 							}

@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	/// </summary>
 	internal static class ActionsUpdateDatabaseFactory
 	{
-		private static readonly List<DatabaseServerType> _supportedPlatforms = new List<DatabaseServerType>(new[] { DatabaseServerType.MSSQL, DatabaseServerType.PostgreSQL, DatabaseServerType.Oracle });
+		private static readonly List<DatabaseServerType> _supportedPlatforms = new List<DatabaseServerType>(new[] { DatabaseServerType.SqlServer, DatabaseServerType.PostgreSql, DatabaseServerType.Oracle });
 
 		public static SetupActionGroup GenerateUpdateDatabaseActions(SetupConfiguration configuration)
 		{

@@ -21,8 +21,8 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
     /// </summary>
     internal static void AppendActions(SetupConfiguration configuration, SetupActionGroup updateActions)
     {
-        bool isMsSql = configuration.Database.Platform == DatabaseServerType.MSSQL;
-        bool isPgSql = configuration.Database.Platform == DatabaseServerType.PostgreSQL;
+        bool isMsSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
+        bool isPgSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
         bool isOraSql = configuration.Database.Platform == DatabaseServerType.Oracle;
 
         var databaseEngine = configuration.Database.Platform.GetDatabaseEngine();
@@ -99,8 +99,8 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
             // Server drops by name alone, so the type is empty.
             string bool_type = isPgSql ? "Integer" : string.Empty;
 
-            updateActions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.RelaxedAll, TableFunctions.f_GetUserGroups.EnumToString(), bool_type));
-            updateActions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.RelaxedAll, TableFunctions.f_GetUserGroupsOnly.EnumToString(), bool_type));
+            updateActions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_GetUserGroups.EnumToString(), bool_type));
+            updateActions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_GetUserGroupsOnly.EnumToString(), bool_type));
 
             // Template actions run here, before the functions are recreated, and again further
             // down for every version.
@@ -161,8 +161,8 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
             });
             if (isOraSql)
             {
-                updateActions.Add(new QueryAction("Setup.Types.T_ACCESSFORCACHE", SqlValidatorMode.RelaxedAll));
-                updateActions.Add(new QueryAction("Setup.Types.T_TABLEACCESSFORCACHE", SqlValidatorMode.RelaxedAll));
+                updateActions.Add(new QueryAction("Setup.Types.T_ACCESSFORCACHE", SqlValidatorMode.None));
+                updateActions.Add(new QueryAction("Setup.Types.T_TABLEACCESSFORCACHE", SqlValidatorMode.None));
             }
         }
 
@@ -178,8 +178,8 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
             {
                 updateActions.Add(new DeleteOraclePackage("ARC"));
                 updateActions.Add(new DeleteOracleType("T_TABLEACCESSFORCACHE"));
-                updateActions.Add(new QueryAction("Setup.Types.T_ACCESSFORCACHE", SqlValidatorMode.RelaxedAll));
-                updateActions.Add(new QueryAction("Setup.Types.T_TABLEACCESSFORCACHE", SqlValidatorMode.RelaxedAll));
+                updateActions.Add(new QueryAction("Setup.Types.T_ACCESSFORCACHE", SqlValidatorMode.None));
+                updateActions.Add(new QueryAction("Setup.Types.T_TABLEACCESSFORCACHE", SqlValidatorMode.None));
             }
         }
 
@@ -214,11 +214,11 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
         {
             updateActions.Add(new FixOracleSequenceTriggers());
 
-            updateActions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.RelaxedAll, StoredProcedures.proc_DropColumnObjects.EnumToString(), ""));
-            updateActions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.RelaxedAll, "F_NODEFAULT", ""));
-            updateActions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.RelaxedAll, "F_NOIND", ""));
-            updateActions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.RelaxedAll, "NEWID", ""));
-            updateActions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.RelaxedAll, "F_NOCONS", ""));
+            updateActions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, StoredProcedures.proc_DropColumnObjects.EnumToString(), ""));
+            updateActions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, "F_NODEFAULT", ""));
+            updateActions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, "F_NOIND", ""));
+            updateActions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, "NEWID", ""));
+            updateActions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, "F_NOCONS", ""));
             updateActions.Add(new OracleRebuildInvalidTriggersAction());
 
             SystemLogicActionsFactory.CreateOraclePackagesActions(configuration, updateActions);
@@ -263,8 +263,8 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
         // run installs the current definitions.
         if (isMsSql)
         {
-            updateActions.Add(new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.RelaxedAll, StoredProcedures.proc_DropColumnObjects.EnumToString(), ""));
-            updateActions.Add(new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.RelaxedAll, StoredProcedures.proc_SetDefaultFileServer.EnumToString(), ""));
+            updateActions.Add(new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.None, StoredProcedures.proc_DropColumnObjects.EnumToString(), ""));
+            updateActions.Add(new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.None, StoredProcedures.proc_SetDefaultFileServer.EnumToString(), ""));
 
             updateActions.Add(new CreateDatabaseObjectAction<StoredProcedures>(StoredProcedures.proc_DropColumnObjects, "Programmability.StoredProcedures", databaseEngine));
             updateActions.Add(new CreateDatabaseObjectAction<StoredProcedures>(StoredProcedures.proc_SetDefaultFileServer, "Programmability.StoredProcedures", databaseEngine));
@@ -274,7 +274,7 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
         // literal instead of the enum name.
         if (isPgSql)
         {
-            var dropProcedureAction = new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.RelaxedAll, "proc_DropColumnObjects", "");
+            var dropProcedureAction = new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.None, "proc_DropColumnObjects", "");
             updateActions.Add(dropProcedureAction);
             var createDropColumnObjectsProcedureAction = new CreateDatabaseObjectAction<StoredProcedures>(StoredProcedures.proc_DropColumnObjects, "Programmability.StoredProcedures", databaseEngine);
             updateActions.Add(createDropColumnObjectsProcedureAction);
@@ -331,7 +331,7 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
         if (isMsSql || isPgSql)
         {
             // PostgreSQL needs the timestamp argument type to pick the overload to drop.
-            updateActions.Add(new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.RelaxedAll, StoredProcedures.MailRemoveUnusedAttachments.ToString(), isPgSql ? "timestamp" : ""));
+            updateActions.Add(new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.None, StoredProcedures.MailRemoveUnusedAttachments.ToString(), isPgSql ? "timestamp" : ""));
             updateActions.Add(new CreateDatabaseObjectAction<StoredProcedures>(StoredProcedures.MailRemoveUnusedAttachments, "Programmability.StoredProcedures", databaseEngine));
         }
 

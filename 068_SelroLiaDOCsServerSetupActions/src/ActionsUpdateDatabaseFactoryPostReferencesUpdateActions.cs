@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (!_supportedPlatforms.Contains(configuration.Database.Platform))
                 throw new NotSupportedException("Platform: " + configuration.Database.Platform.EnumToString());
 
-            bool isMSSQL = configuration.Database.Platform == DatabaseServerType.Microsoft;
+            bool isMSSQL = configuration.Database.Platform == DatabaseServerType.SqlServer;
             bool isOracle = configuration.Database.Platform == DatabaseServerType.Oracle;
             bool nomenclatureIncluded = configuration.IsNomenclatureIncluded();
 
@@ -36,9 +36,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // so a database in a lower range always passes every check in a higher range.
             if (configuration.Context.DatabaseVersion < 95)
             {
-                actions.Add(new QueryAction("Update.PostUpdateSignatures", SqlValidatorMode.Deny, Texts.UpdatingSignatures));
-                actions.Add(new HiddenQueryAction("Update.PostUpdateUsersHierarchy", SqlValidatorMode.Deny));
-                actions.Add(new HiddenQueryAction("Update.PostUpdateNomenclatureHierarchy", SqlValidatorMode.Deny));
+                actions.Add(new QueryAction("Update.PostUpdateSignatures", SqlValidatorMode.None, Texts.UpdatingSignatures));
+                actions.Add(new HiddenQueryAction("Update.PostUpdateUsersHierarchy", SqlValidatorMode.None));
+                actions.Add(new HiddenQueryAction("Update.PostUpdateNomenclatureHierarchy", SqlValidatorMode.None));
             }
 
             // Within one version block the order of the Add calls is also the run order. In this
@@ -424,8 +424,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         /// </summary>
         private static readonly List<DatabaseServerType> _supportedPlatforms = new List<DatabaseServerType>
         {
-            DatabaseServerType.Microsoft,
-            DatabaseServerType.Postgre,
+            DatabaseServerType.SqlServer,
+            DatabaseServerType.PostgreSql,
             DatabaseServerType.Oracle
         };
     }

@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var configurationFileDirectory = Path.GetDirectoryName( configuration.Context.ConfigurationFilePath );
 
             // A platform flag used only by the MSSQL-specific steps in this helper.
-            var IsMSSQL = configuration.Database.Platform == DatabaseServerType.MSSQLServer;
+            var IsMSSQL = configuration.Database.Platform == DatabaseServerType.SqlServer;
             // The database engine is passed to CreateDatabaseObjectAction so the created object
             // matches the target platform.
             var databaseEngine = configuration.Database.Platform.GetDatabaseEngine();
@@ -102,7 +102,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             if( configuration.Context.DatabaseVersion < 107 )
             {
-                updateActions.Add( new HiddenQueryAction( "Update.ClearGarbageFromSystemTables", SqlValidatorMode.Validate ) );
+                updateActions.Add( new HiddenQueryAction( "Update.ClearGarbageFromSystemTables", SqlValidatorMode.Syntax ) );
             }
 
             if( configuration.Context.DatabaseVersion < 110 )
@@ -356,8 +356,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var configurationFileDirectory = Path.GetDirectoryName( configuration.Context.ConfigurationFilePath );
 
             var platform = configuration.Database.Platform;
-            var IsMSSQL = platform == DatabaseServerType.MSSQLServer;
-            var IsPostgreSQL = platform == DatabaseServerType.PostgreSQL;
+            var IsMSSQL = platform == DatabaseServerType.SqlServer;
+            var IsPostgreSQL = platform == DatabaseServerType.PostgreSql;
             var IsOracle = platform == DatabaseServerType.Oracle;
             var databaseEngine = platform.GetDatabaseEngine();
 
@@ -367,11 +367,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             {
                 // The procedures are dropped before they are recreated below. This lets the create
                 // run against a database where an older definition already exists.
-                updateActions.Add( new HiddenQueryAction( "Setup.DropProcedure", SqlValidatorMode.SkipValidation, StoredProcedures.Maintenance_CreateLinksOptimizeIndexes.ToString(), "" ) );
+                updateActions.Add( new HiddenQueryAction( "Setup.DropProcedure", SqlValidatorMode.None, StoredProcedures.Maintenance_CreateLinksOptimizeIndexes.ToString(), "" ) );
                 // PostgreSQL identifies a function by name plus argument types, so the drop needs
                 // the signature. On MSSQL the name alone is enough, and the empty string is
                 // passed.
-                updateActions.Add( new HiddenQueryAction( "Setup.DropProcedure", SqlValidatorMode.SkipValidation, StoredProcedures.Maintenance_CreateIndex.ToString(), IsPostgreSQL ? "varchar, varchar, varchar, varchar" : "" ) );
+                updateActions.Add( new HiddenQueryAction( "Setup.DropProcedure", SqlValidatorMode.None, StoredProcedures.Maintenance_CreateIndex.ToString(), IsPostgreSQL ? "varchar, varchar, varchar, varchar" : "" ) );
 
                 // Maintenance_CreateIndex is created before
                 // Maintenance_CreateLinksOptimizeIndexes, and both come before the link-index and
@@ -422,7 +422,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             {
                 // Same drop-then-create pattern as above. PostgreSQL needs the full argument
                 // signature to pick the function to drop.
-                updateActions.Add( new HiddenQueryAction( "Setup.DropProcedure", SqlValidatorMode.SkipValidation, StoredProcedures.ObjectHasLink.EnumToString(), IsPostgreSQL ? "integer,integer,integer,integer,integer[]" : "" ) );
+                updateActions.Add( new HiddenQueryAction( "Setup.DropProcedure", SqlValidatorMode.None, StoredProcedures.ObjectHasLink.EnumToString(), IsPostgreSQL ? "integer,integer,integer,integer,integer[]" : "" ) );
                 updateActions.Add( new CreateDatabaseObjectAction<StoredProcedures>( StoredProcedures.ObjectHasLink, "Programmability.StoredProcedures", databaseEngine, "" ) );
             }
 
@@ -458,7 +458,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         {
             var configurationFileDirectory = Path.GetDirectoryName( configuration.Context.ConfigurationFilePath );
 
-            var IsMSSQL = configuration.Database.Platform == DatabaseServerType.MSSQLServer;
+            var IsMSSQL = configuration.Database.Platform == DatabaseServerType.SqlServer;
             var isNomenclatureIncluded = configuration.IsNomenclatureIncluded();
 
             if( configuration.Context.DatabaseVersion < 17003 )

@@ -44,8 +44,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             SetupConfiguration configuration, SetupActionGroup updateActions)
         {
             // Platform flags, worked out once, for steps that exist only on some engines.
-            var msSql = configuration.Database.Platform == DatabaseServerType.MSSQLServer;
-            var postgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSQL;
+            var msSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
+            var postgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
             var oracle = configuration.Database.Platform == DatabaseServerType.Oracle;
             // The engine passed to every CreateDatabaseObjectAction and UpdateFunctionAction
             // below, so that the matching script variant is used.
@@ -340,8 +340,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         private static void AppendUpdateSystemObjectsActionsVersion15(
             SetupConfiguration configuration, SetupActionGroup updateActions)
         {
-            var msSql = configuration.Database.Platform == DatabaseServerType.MSSQLServer;
-            var postgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSQL;
+            var msSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
+            var postgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
             var oracle = configuration.Database.Platform == DatabaseServerType.Oracle;
             var databaseEngine = configuration.Database.Platform.GetDatabaseEngine();
 
@@ -672,8 +672,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         private static void AppendUpdateSystemObjectsActionsVersion17(
             SetupConfiguration configuration, SetupActionGroup updateActions)
         {
-            var msSql = configuration.Database.Platform == DatabaseServerType.MSSQLServer;
-            var postgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSQL;
+            var msSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
+            var postgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
             var oracle = configuration.Database.Platform == DatabaseServerType.Oracle;
 
             var databaseEngine = configuration.Database.Platform.GetDatabaseEngine();

@@ -86,7 +86,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		/// </summary>
 		private bool TryCreateSequence(string sequenceName)
 		{
-			if (DatabaseServer == DatabaseServerType.MicrosoftSqlServer)
+			if (DatabaseServer == DatabaseServerType.SqlServer)
 			{
 				return false;
 			}

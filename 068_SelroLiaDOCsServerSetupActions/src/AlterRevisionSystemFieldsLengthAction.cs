@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         /// </summary>
         private void UpdateGroup(ParameterGroup parameterGroup)
         {
-            var isPostgreSql = DatabaseServer == DatabaseServerType.PostgreSQL;
+            var isPostgreSql = DatabaseServer == DatabaseServerType.PostgreSql;
 
             var tableName = parameterGroup.TableName;
             var revisionNameField = Field(SystemFields.RevisionName);
@@ -93,7 +93,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         private void ThrowIfTableIndexIsInvalid(ParameterGroup group)
         {
             var indexesInfoQuery = Repository.GetQuery(DatabaseServer, "Toolkit.Indexes.IndexesInfo",
-                SqlValidatorMode.Default, new object[] {group.TableName, Database.Schema});
+                SqlValidatorMode.None, new object[] {group.TableName, Database.Schema});
             indexesInfoQuery = Database.Preprocessor.PreprocessSql(indexesInfoQuery);
             // Result columns are read by position: 0 is the index name and 1 is the indexed
             // column.

@@ -181,8 +181,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // and PostgreSQL the method returns without checking.
             switch (Database.DatabaseServer)
             {
-                case DatabaseServerType.OracleServer:
-                case DatabaseServerType.PostgreSqlServer:
+                case DatabaseServerType.Oracle:
+                case DatabaseServerType.PostgreSql:
                     return;
             }
 
@@ -264,11 +264,11 @@ where t.name = '{EscapeSqlLiteral(tableName)}'
             {
                 switch (database.DatabaseServer)
                 {
-                    case DatabaseServerType.MicrosoftSqlServer:
+                    case DatabaseServerType.SqlServer:
                         return new SqlServerIndexProcessor(database, tableName);
-                    case DatabaseServerType.OracleServer:
+                    case DatabaseServerType.Oracle:
                         return new OracleIndexProcessor(database, tableName);
-                    case DatabaseServerType.PostgreSqlServer:
+                    case DatabaseServerType.PostgreSql:
                         return new PostgreSqlIndexProcessor(database, tableName);
                     default:
                         // Any server type other than these three stops the step before anything
@@ -601,11 +601,11 @@ WHERE
             {
                 switch (database.DatabaseServer)
                 {
-                    case DatabaseServerType.MicrosoftSqlServer:
+                    case DatabaseServerType.SqlServer:
                         return new SqlServerViewProcessor(database, tableName);
-                    case DatabaseServerType.OracleServer:
+                    case DatabaseServerType.Oracle:
                         return new OracleViewProcessor(database, tableName);
-                    case DatabaseServerType.PostgreSqlServer:
+                    case DatabaseServerType.PostgreSql:
                         return new PostgreSqlViewProcessor(database, tableName);
                     default:
                         throw new PlatformNotSupportedException();

@@ -162,7 +162,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 storedProcedure.Escape(fieldName)
             });
             // Удаляем ограничения по умолчанию для поля. На MS SQL добавляются при создании поля справочника.
-            if (Database.DatabaseServer != DatabaseServerType.Postgres)
+            if (Database.DatabaseServer != DatabaseServerType.PostgreSql)
                 storedProcedure.ExecuteNonQuery(false, IsolationLevel.Unspecified);
             new DropFieldQueryBuilder(Table(group.TableName), Field(fieldName), Database)
                 .ExecuteNonQuery(false, IsolationLevel.Unspecified);

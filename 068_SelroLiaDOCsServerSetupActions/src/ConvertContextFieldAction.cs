@@ -144,7 +144,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			dropColumnObjects.SetParameters(dropColumnObjects.Escape(tableName), dropColumnObjects.Escape(fieldName));
 			// Column-dependent objects are removed first, except on PostgreSQL, where the
 			// procedure is not run.
-			if (Database.DatabaseServer != DatabaseServerType.PostgreSQL)
+			if (Database.DatabaseServer != DatabaseServerType.PostgreSql)
 				dropColumnObjects.ExecuteNonQuery(false);
 
 			DropFieldQueryBuilder deleteFieldQuery = new DropFieldQueryBuilder(tableName, fieldName, Database);

@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			UpdateQueryBuilder updateQuery = UpdateQueryBuilder.Create(projectManagementControlPointParameterGroup, Database);
 			// PostgreSQL compares booleans with the literal false, while other servers use an
 			// escaped 0.
-			string falseString = Database.DatabaseServer == DatabaseServerType.PostgreSQL ? "false" : (string)updateQuery.Escape(0);
+			string falseString = Database.DatabaseServer == DatabaseServerType.PostgreSql ? "false" : (string)updateQuery.Escape(0);
 
 			BoolCaseField boolCase = CaseFieldBuilder.BuildBoolCaseTemplate(updateQuery);
 			// The case yields true only where HideFigure is false, so the new flag becomes the

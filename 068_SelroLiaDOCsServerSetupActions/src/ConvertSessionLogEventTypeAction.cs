@@ -54,7 +54,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // On MsSql each literal goes through TranslateUsingNCharCs and the other servers take
             // a plain escaped literal. Either way "{0}" stays in the pattern so string.Format can
             // put each code into it.
-            var templatePattern = serverType == DatabaseServerType.MsSql ? database.SystemFunctions.TranslateUsingNCharCs("{0}") : (string)database.Escape("{0}");
+            var templatePattern = serverType == DatabaseServerType.SqlServer ? database.SystemFunctions.TranslateUsingNCharCs("{0}") : (string)database.Escape("{0}");
             var updateQuery = UpdateQueryBuilder.Create(sessionLogTableName, database);
             // Both the text names and the digit strings "1" to "4" map to the same codes, so rows
             // that already hold digits keep their value. Any other text, for example "UNKNOWN",

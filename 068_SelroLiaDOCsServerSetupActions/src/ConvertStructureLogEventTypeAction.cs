@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var serverType = database.DatabaseServer;
             // On MsSql each literal goes through TranslateUsingNCharCs and the other servers take
             // a plain escaped literal. Both keep "{0}" in the pattern for string.Format.
-            var templatePattern = serverType == DatabaseServerType.MsSql ? database.SystemFunctions.TranslateUsingNCharCs("{0}") : (string)database.Escape("{0}");
+            var templatePattern = serverType == DatabaseServerType.SqlServer ? database.SystemFunctions.TranslateUsingNCharCs("{0}") : (string)database.Escape("{0}");
             var updateQuery = UpdateQueryBuilder.Create(structureLogTableName, database);
             // Codes 1 to 13 follow the order of the constants, from CREATE_REFERENCE up to
             // CLEAR_ACCESS. Any other text, including "Undefined", becomes 0. Unlike the session

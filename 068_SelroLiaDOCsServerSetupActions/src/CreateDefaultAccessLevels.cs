@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			// With identity columns and no sequences, MSSql rejects an explicit Id value unless
 			// IDENTITY_INSERT is switched on for this table first.
-			if (db.DatabaseServer == DatabaseServerType.MSSql && !db.Features.IsSupported_Sequences)
+			if (db.DatabaseServer == DatabaseServerType.SqlServer && !db.Features.IsSupported_Sequences)
 			{
 				new RawQuery(db, string.Format("SET IDENTITY_INSERT {0} ON", DatabaseObjects.SystemTables.MandatoryAccessLevels)).ExecuteNonQuery();
 			}
@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			// IDENTITY_INSERT can be on for only one table per session at a time, so it is
 			// switched off again right after the single insert.
-			if (db.DatabaseServer == DatabaseServerType.MSSql && !db.Features.IsSupported_Sequences)
+			if (db.DatabaseServer == DatabaseServerType.SqlServer && !db.Features.IsSupported_Sequences)
 			{
 				new RawQuery(db, string.Format("SET IDENTITY_INSERT {0} OFF", DatabaseObjects.SystemTables.MandatoryAccessLevels)).ExecuteNonQuery();
 			}

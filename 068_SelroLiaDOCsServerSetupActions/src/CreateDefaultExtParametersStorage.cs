@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             // Unlike the access-level action, this checks only the engine and not sequence
             // support, so IDENTITY_INSERT is toggled on every MSSql database.
-            if (db.DatabaseServer == DatabaseServerType.MSSql )
+            if (db.DatabaseServer == DatabaseServerType.SqlServer )
 			{
                 new RawQuery(db, string.Format("SET IDENTITY_INSERT {0} ON", DatabaseObjects.SystemTables.ExtendedParametersStorages)).ExecuteNonQuery();
 			}
@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             // Switched off straight after the insert, because MSSql allows IDENTITY_INSERT on only
             // one table per session.
-            if (db.DatabaseServer == DatabaseServerType.MSSql )
+            if (db.DatabaseServer == DatabaseServerType.SqlServer )
 			{
 				new RawQuery(db, string.Format("SET IDENTITY_INSERT {0} OFF", DatabaseObjects.SystemTables.ExtendedParametersStorages)).ExecuteNonQuery();
 			}

@@ -83,11 +83,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             string queryTemplate;
             switch (DatabaseServer)
             {
-                case DatabaseServerType.MSSql:
+                case DatabaseServerType.SqlServer:
                     queryTemplate = _queryInitFieldHierarchyIdMsSqlTemplate;
                     break;
 
-                case DatabaseServerType.PostgreSQL:
+                case DatabaseServerType.PostgreSql:
                     queryTemplate = _queryInitFieldHierarchyIdPostgreSqlTemplate;
                     break;
 

@@ -41,8 +41,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         {
             // The script key is "Setup.Programmability.Packages." plus the name, and the body
             // script adds ".body"; validation is turned off for both.
-            string queryDataDefinition = Repository.GetQuery(DatabaseServer, "Setup.Programmability.Packages." + name, Server.Common.Validators.SqlValidatorMode.DoNotCheck);
-            string queryDataCreation = Repository.GetQuery(DatabaseServer, "Setup.Programmability.Packages." + name + ".body", Server.Common.Validators.SqlValidatorMode.DoNotCheck);
+            string queryDataDefinition = Repository.GetQuery(DatabaseServer, "Setup.Programmability.Packages." + name, Server.Common.Validators.SqlValidatorMode.None);
+            string queryDataCreation = Repository.GetQuery(DatabaseServer, "Setup.Programmability.Packages." + name + ".body", Server.Common.Validators.SqlValidatorMode.None);
 
             // The specification must run before the body, because a package body cannot be created
             // without its specification.

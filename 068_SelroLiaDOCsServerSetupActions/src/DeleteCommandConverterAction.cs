@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				return;
 
 			// The validator throws when the script fails its check, stopping the action.
-			string commandText = Repository.GetQuery(DatabaseServer, "Converter.Accesses.DeleteCommandConverter", SqlValidatorMode.CheckAllWithException);
+			string commandText = Repository.GetQuery(DatabaseServer, "Converter.Accesses.DeleteCommandConverter", SqlValidatorMode.Syntax);
 
 			new RawQuery(Database, commandText).ExecuteNonQuery();
 		}

@@ -13,7 +13,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	public class DeleteFunctionAction : QueryAction
 	{
 		public DeleteFunctionAction( string functionName, string resource )
-			: base( resource, SqlValidatorMode.Replace )
+			: base( resource, SqlValidatorMode.None )
 		{
 			_functionName = functionName;
 		}

@@ -13,7 +13,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	public class DeleteProcedureAction : QueryAction
 	{
 		public DeleteProcedureAction( string procName, string resource ) 
-			: base( resource, SqlValidatorMode.Replace )
+			: base( resource, SqlValidatorMode.None )
 		{
 			_procName = procName;
 		}

@@ -62,7 +62,7 @@ public class DeleteSystemTableFieldAction : SetupAction
 		dropColumnTextQuery.SetParameters(dropColumnTextQuery.Escape(_tableName), dropColumnTextQuery.Escape(_fieldName));
 
 		// This stored procedure is never run on PostgreSQL. There only the column drop below runs.
-		if (this.Database.DatabaseServer != DatabaseServerType.PostgreSQL)
+		if (this.Database.DatabaseServer != DatabaseServerType.PostgreSql)
 		{
 			dropColumnTextQuery.ExecuteNonQuery();
 		}

@@ -22,7 +22,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             }
 
             var database = session.Database;
-            if (database.DatabaseServer != DatabaseServerType.MsSql)
+            if (database.DatabaseServer != DatabaseServerType.SqlServer)
             {
                 return;
             }

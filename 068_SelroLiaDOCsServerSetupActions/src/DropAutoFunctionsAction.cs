@@ -29,13 +29,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             string sql;
             switch (DatabaseServer)
             {
-                case DatabaseServerType.SQLServer:
+                case DatabaseServerType.SqlServer:
                     sql = _getSqlServerAutoFunctionsQueryText;
                     break;
                 case DatabaseServerType.Oracle:
                     sql = _getOracleAutoFunctionsQueryText;
                     break;
-                case DatabaseServerType.PostgreSQL:
+                case DatabaseServerType.PostgreSql:
                     sql = _getPostgreSqlAutoFunctionsQueryText;
                     break;
                 default:

@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		/// </summary>
 		protected override void Run(DatabaseSession session)
 		{
-			string getGroupPrimaryKeyNamesQueryText = Repository.GetQuery(DatabaseServer, "Utilities.GetGroupPrimaryKeyNames", SqlValidatorMode.OnlySelect);
+			string getGroupPrimaryKeyNamesQueryText = Repository.GetQuery(DatabaseServer, "Utilities.GetGroupPrimaryKeyNames", SqlValidatorMode.None);
 			var primaryKeys = new List<PrimaryKey>();
 			using (var reader = Database.ExecuteReader(getGroupPrimaryKeyNamesQueryText, DefaultSession))
 			{
@@ -58,7 +58,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				switch (DatabaseServer)
 				{
-					case DatabaseServerType.SQLServer:
+					case DatabaseServerType.SqlServer:
 						{
 							getGroupPrimaryKeyNamesQueryText = $"EXEC sp_rename N'{primaryKey.KeyName}', N'{expectedIndexName}', N'OBJECT'";
 							break;
@@ -68,7 +68,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 							getGroupPrimaryKeyNamesQueryText = string.Format($"ALTER TABLE {Table(primaryKey.TableName)} RENAME CONSTRAINT {Constraint(primaryKey.KeyName)} TO {Constraint(expectedIndexName)}");
 							break;
 						}
-					case DatabaseServerType.PostgreSQL:
+					case DatabaseServerType.PostgreSql:
 						{
 							getGroupPrimaryKeyNamesQueryText = $"ALTER TABLE {primaryKey.TableName} RENAME CONSTRAINT {primaryKey.KeyName} TO {expectedIndexName}";
 							break;

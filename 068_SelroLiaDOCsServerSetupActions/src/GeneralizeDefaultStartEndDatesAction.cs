@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				// These extra MSSQL forms use style 21, while the getters use style 104 or a plain
 				// cast, so each textual spelling of the sentinel is matched separately.
-				if (Database.DatabaseServer == DatabaseServerType.MSSQL)
+				if (Database.DatabaseServer == DatabaseServerType.SqlServer)
 				{
 					TryReplaceValue(group, SystemFields.StartDate, startField, operation, valuesManager.DateTimeMinValue, "convert(datetime, '1753-01-01 00:00:00.000', 21)");
 					TryReplaceValue(group, SystemFields.EndDate, endField, operation, valuesManager.DateTimeMaxValue, "convert(datetime, '9999-31-12 23:59:59.000', 21)");
@@ -114,11 +114,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			switch (Database.DatabaseServer)
 			{
-				case DatabaseServerType.MSSQL:
+				case DatabaseServerType.SqlServer:
 					return "cast('1753-01-01 00:00:00.000' as datetime)";
 				case DatabaseServerType.Oracle:
 					return "trunc(date '-4712-1-1','CC')";
-				case DatabaseServerType.PostgreSQL:
+				case DatabaseServerType.PostgreSql:
 					return "make_timestamp(-4713, 1, 1, 0, 0, 0)";
 				default:
 					throw new NotSupportedException();
@@ -129,11 +129,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			switch (Database.DatabaseServer)
 			{
-				case DatabaseServerType.MSSQL:
+				case DatabaseServerType.SqlServer:
 					return "convert(datetime, '1753-01-01 00:00:00.000', 104)";
 				case DatabaseServerType.Oracle:
 					return "trunc(date '-4712-1-1','CC')";
-				case DatabaseServerType.PostgreSQL:
+				case DatabaseServerType.PostgreSql:
 					return "to_timestamp('-4713-01-01 00:00:00', 'YYYY-MM-DD HH24:MI:SS')";
 				default:
 					throw new NotSupportedException();
@@ -144,11 +144,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			switch (Database.DatabaseServer)
 			{
-				case DatabaseServerType.MSSQL:
+				case DatabaseServerType.SqlServer:
 					return "cast('12/31/9999 23:59:59.000' as datetime)";
 				case DatabaseServerType.Oracle:
 					return "round(date '9999-01-01','CC')";
-				case DatabaseServerType.PostgreSQL:
+				case DatabaseServerType.PostgreSql:
 					return "make_timestamp(294276, 12, 31, 0, 0, 0)";
 				default:
 					throw new NotSupportedException();
@@ -159,11 +159,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			switch (Database.DatabaseServer)
 			{
-				case DatabaseServerType.MSSQL:
+				case DatabaseServerType.SqlServer:
 					return "convert(datetime, '9999-31-12 23:59:59.000', 104)";
 				case DatabaseServerType.Oracle:
 					return "round(date '9999-01-01','CC')";
-				case DatabaseServerType.PostgreSQL:
+				case DatabaseServerType.PostgreSql:
 					return "to_timestamp('9999-12-31 23:59:59.000', 'YYYY-MM-DD HH24:MI:SS')";
 				default:
 					throw new NotSupportedException();
@@ -174,11 +174,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			switch (Database.DatabaseServer)
 			{
-				case DatabaseServerType.MSSQL:
+				case DatabaseServerType.SqlServer:
 					return "CONVERT(DATETIME, '3000-31-12 23:59:59', 104)";
 				case DatabaseServerType.Oracle:
 					return "TO_DATE('3000-12-31 23:59:59', 'YYYY-MM-DD HH24:MI:SS')";
-				case DatabaseServerType.PostgreSQL:
+				case DatabaseServerType.PostgreSql:
 					return "CAST('3000-12-31 23:59:59' AS TIMESTAMP)";
 				default:
 					throw new NotSupportedException();

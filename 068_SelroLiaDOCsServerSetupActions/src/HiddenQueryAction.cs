@@ -7,7 +7,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	/// </summary>
 	public class HiddenQueryAction : QueryAction
 	{
-		public HiddenQueryAction(string resource, SqlValidatorMode validatorMode = SqlValidatorMode.ForEveryDatabase, params string[] parameters)
+		public HiddenQueryAction(string resource, SqlValidatorMode validatorMode = SqlValidatorMode.None, params string[] parameters)
 			: base(resource, validatorMode, parameters)
 		{
 		}

@@ -25,7 +25,7 @@ Update [dbo].[MailItems]
 		protected override void Run(DatabaseSession session)
 		{
 			// The query uses MSSQL bracket syntax and the dbo schema, so other servers skip it.
-			if (Database.DatabaseServer != DatabaseServerType.MSSQL)
+			if (Database.DatabaseServer != DatabaseServerType.SqlServer)
 				return;
 
 			// The command timeout is raised to 1800 seconds only while this update runs, since it

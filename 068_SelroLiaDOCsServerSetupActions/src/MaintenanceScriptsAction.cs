@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var predefinedViewNames = new Dictionary<string, object>((Dictionary<string, object>)DatabaseObjects.Gateways.CredentialAccessRightsConsts.GetViewNamesPreprocessorMap(database));            
             foreach (var res in resources)
             {
-                string sql = Repository.GetQuery(database.DatabaseServer, res, SqlValidatorMode.Update);
+                string sql = Repository.GetQuery(database.DatabaseServer, res, SqlValidatorMode.None);
                 // Each script runs with the long setup timeout, and the previous CommandTimeout is
                 // brought back when the using block ends.
                 using (new FixValue<int>(database, "CommandTimeout", Timeouts.LongSetupOperationTimeout, true))

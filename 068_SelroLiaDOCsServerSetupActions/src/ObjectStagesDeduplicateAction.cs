@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			if (!TableExistCache.Instance.CheckTableExists<SystemTables>(Database, SystemTables.xAccessRights))
 				return;
 
-			string commandText = Repository.GetQuery(DatabaseServer, "Converter.Accesses.ObjectStagesDeduplicate", SqlValidatorMode.CheckAllWithException);
+			string commandText = Repository.GetQuery(DatabaseServer, "Converter.Accesses.ObjectStagesDeduplicate", SqlValidatorMode.Syntax);
 
 			// The same script is executed twice in a row; removing the second call changes how
 			// much deduplication is done.

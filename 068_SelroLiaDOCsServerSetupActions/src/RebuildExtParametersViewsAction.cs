@@ -60,7 +60,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				// Trigger rebuilding is added only on SQL Server. On other servers, only the view
 				// batches are built.
-				if (database.DatabaseServer == DatabaseServerType.Mssql)
+				if (database.DatabaseServer == DatabaseServerType.SqlServer)
 				{
 					// Перестраиваем триггер для таблиц связанных с группой параметра.
 					int extendedParametersStorageId = parameterGroup.ExtendedParametersStorage?.Key?.Id

@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		protected override void Run(DatabaseSession session)
 		{
 			// On any server other than MS SQL this step does nothing.
-			if (Database.DatabaseServer != Common.DatabaseServerType.MsSql)
+			if (Database.DatabaseServer != Common.DatabaseServerType.SqlServer)
 				return;
 
 			// The drop and the add go in one batch, in this order, because the default constraint

@@ -52,7 +52,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 		public static void ResetSequences(DatabaseGateway database)
 		{
-			var sqlStatement = Repository.GetQuery(database.DatabaseServer, @"Toolkit.Sequences.ResetSequences", SqlValidatorMode.Disabled);
+			var sqlStatement = Repository.GetQuery(database.DatabaseServer, @"Toolkit.Sequences.ResetSequences", SqlValidatorMode.None);
 
 			// The long setup timeout applies only inside this block. The previous command timeout
 			// comes back when the block is disposed.

@@ -189,7 +189,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			switch (configuration.Database.Platform)
 			{
-				case DatabaseServerType.Mssql:
+				case DatabaseServerType.SqlServer:
 					// A named instance "host\SQLEXPRESS" maps to the service "MSSQL$SQLEXPRESS". A
 					// bare host maps to the default instance service "MSSQLSERVER".
 					databaseServiceDependency = serverParts.Length > 1 ? "MSSQL$" + serverParts[serverParts.Length - 1] : "MSSQLSERVER";
@@ -213,7 +213,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					}
 					break;
 					
-				case DatabaseServerType.Postgres:
+				case DatabaseServerType.PostgreSql:
 					// A PostgreSQL service is matched by the database port in the application
 					// server settings, and only the first match is used.
 					IEnumerable<PostgreSqlServerItem> servers = PostgrePathHelper.FindPostgreSqls().Where(s =>

@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         internal static void CreateARFunctionActions(SetupConfiguration configuration, SetupActionGroup actions)
         {
             DatabaseEngine databaseEngine = configuration.Database.Platform.GetDatabaseEngine();
-            bool isMSSql = configuration.Database.Platform == DatabaseServerType.MSSql;
+            bool isMSSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
             bool isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 
             if (!isMSSql && !isPostgreSql)
@@ -129,7 +129,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         {
             DatabaseEngine databaseEngine = configuration.Database.Platform.GetDatabaseEngine();
 
-            bool isMSSql = configuration.Database.Platform == DatabaseServerType.MSSql;
+            bool isMSSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
             bool isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 
             if (!isMSSql && !isPostgreSql)
@@ -148,7 +148,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         /// </summary>
         internal static void DeleteSpecialARFunctionActions(SetupConfiguration configuration, SetupActionGroup actions)
         {
-            bool isMSSql = configuration.Database.Platform == DatabaseServerType.MSSql;
+            bool isMSSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
             bool isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 
             if (!isMSSql && !isPostgreSql)
@@ -156,10 +156,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             // On SQL Server an empty type list is passed, since the name alone identifies the
             // function.
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_xGetLinkAccessRights.EnumToString(), isPostgreSql ? "integer, integer, integer, integer[]" : ""));
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_ObjectMainAccessGroups.EnumToString(), isPostgreSql ? "integer, integer, integer, integer, integer, integer, integer, integer[], integer[]" : ""));
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_xGetAccessObjectGroupsAll.EnumToString(), isPostgreSql ? "integer, integer, integer[], integer"  : ""));
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_isObjectHasOwnRights.EnumToString(), isPostgreSql ? "integer, integer" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_xGetLinkAccessRights.EnumToString(), isPostgreSql ? "integer, integer, integer, integer[]" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_ObjectMainAccessGroups.EnumToString(), isPostgreSql ? "integer, integer, integer, integer, integer, integer, integer, integer[], integer[]" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_xGetAccessObjectGroupsAll.EnumToString(), isPostgreSql ? "integer, integer, integer[], integer"  : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_isObjectHasOwnRights.EnumToString(), isPostgreSql ? "integer, integer" : ""));
         }
 
         /// <summary>
@@ -169,34 +169,34 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         /// </summary>
         internal static void DeleteARFunctionActions(SetupConfiguration configuration, SetupActionGroup actions)
         {
-            bool isMSSql = configuration.Database.Platform == DatabaseServerType.MSSql;
+            bool isMSSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
             bool isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 
             if (!isMSSql && !isPostgreSql)
                 return;
 
             // удаляем процедуру проверки ссылок
-            actions.Add(new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.AdvancedOperators, StoredProcedures.ObjectHasLink.EnumToString(), isPostgreSql ? "integer,integer,integer,integer,integer[]" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.None, StoredProcedures.ObjectHasLink.EnumToString(), isPostgreSql ? "integer,integer,integer,integer,integer[]" : ""));
 
             // Drops are queued one by one; each is a separate hidden query step.
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_GetAccessObjects.EnumToString(), isPostgreSql ? "integer,integer,integer,integer" : ""));
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_GetAccessStages.EnumToString(), isPostgreSql ? "integer,integer" : ""));
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_GetAccessGroups.EnumToString(), isPostgreSql ? "integer,integer" : ""));
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_ObjectMainAccessGroups.EnumToString(), isPostgreSql ? "integer,integer,integer,integer,integer,integer,integer,integer[],integer[]" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_GetAccessObjects.EnumToString(), isPostgreSql ? "integer,integer,integer,integer" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_GetAccessStages.EnumToString(), isPostgreSql ? "integer,integer" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_GetAccessGroups.EnumToString(), isPostgreSql ? "integer,integer" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_ObjectMainAccessGroups.EnumToString(), isPostgreSql ? "integer,integer,integer,integer,integer,integer,integer,integer[],integer[]" : ""));
 
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_GetUserGroups.EnumToString(), isPostgreSql ? "integer" : ""));
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_GetUserGroupsOnly.EnumToString(), isPostgreSql ? "integer" : ""));
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_GetAllUsers.EnumToString(), isPostgreSql ? "integer" : ""));
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_GetInactiveUsers.EnumToString(), isPostgreSql ? "integer" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_GetUserGroups.EnumToString(), isPostgreSql ? "integer" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_GetUserGroupsOnly.EnumToString(), isPostgreSql ? "integer" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_GetAllUsers.EnumToString(), isPostgreSql ? "integer" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_GetInactiveUsers.EnumToString(), isPostgreSql ? "integer" : ""));
 
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_GetRightsHolders_All.EnumToString(), isPostgreSql ? "integer" : ""));
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_GetRightsHolders_Stage.EnumToString(), isPostgreSql ? "integer, integer" : ""));
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_GetRightsHolders_Reference.EnumToString(), isPostgreSql ? "integer, integer, integer, integer, integer" : ""));
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_xGetLinkAccessRights.EnumToString(), isPostgreSql ? "integer,integer,integer,integer[]" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_GetRightsHolders_All.EnumToString(), isPostgreSql ? "integer" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_GetRightsHolders_Stage.EnumToString(), isPostgreSql ? "integer, integer" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_GetRightsHolders_Reference.EnumToString(), isPostgreSql ? "integer, integer, integer, integer, integer" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_xGetLinkAccessRights.EnumToString(), isPostgreSql ? "integer,integer,integer,integer[]" : ""));
             // This type list for f_xGetAccessObjectGroupsAll differs from the one in
             // DeleteSpecialARFunctionActions ("integer, integer, integer[], integer"). On
             // PostgreSQL each list names a separate overload.
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_xGetAccessObjectGroupsAll.EnumToString(), isPostgreSql ? "integer, integer, integer, integer, integer" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_xGetAccessObjectGroupsAll.EnumToString(), isPostgreSql ? "integer, integer, integer, integer, integer" : ""));
         }
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         internal static void CreateARCProcedureActions(SetupConfiguration configuration, SetupActionGroup actions)
         {
             DatabaseEngine databaseEngine = configuration.Database.Platform.GetDatabaseEngine();
-            bool isMSSql = configuration.Database.Platform == DatabaseServerType.MSSql;
+            bool isMSSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
             bool isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 
             if (!isMSSql && !isPostgreSql)
@@ -234,7 +234,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         /// </summary>
         internal static void DeleteARCProcedureActions(SetupConfiguration configuration, SetupActionGroup actions)
         {
-            bool isMSSql = configuration.Database.Platform == DatabaseServerType.MSSql;
+            bool isMSSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
             bool isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 
             if (!isMSSql && !isPostgreSql)
@@ -269,9 +269,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             // This call uses ToString() where the lines below use EnumToString(). The two may not
             // yield the same name.
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_GetAccessObjectUsersAndGroups.ToString(), isPostgreSql ? "integer, integer" : ""));
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_GetUserGroups.EnumToString(), isPostgreSql ? "integer" : ""));
-            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.AdvancedOperators, TableFunctions.f_GetUserGroupsOnly.EnumToString(), isPostgreSql ? "integer" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_GetAccessObjectUsersAndGroups.ToString(), isPostgreSql ? "integer, integer" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_GetUserGroups.EnumToString(), isPostgreSql ? "integer" : ""));
+            actions.Add(new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, TableFunctions.f_GetUserGroupsOnly.EnumToString(), isPostgreSql ? "integer" : ""));
         }
 
         /// <summary>

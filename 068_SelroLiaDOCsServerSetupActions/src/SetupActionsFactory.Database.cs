@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
         internal static void CreateXmlOptimizationActions(SetupConfiguration configuration, SetupActionGroup actions)
         {
-            if (configuration.Context.DatabaseVersion < 15006 && configuration.Database.Platform == DatabaseServerType.MSSql)
+            if (configuration.Context.DatabaseVersion < 15006 && configuration.Database.Platform == DatabaseServerType.SqlServer)
             {
                 actions.Add(new MaintenanceScriptsAction("Maintenance.Optimization", 9, 12));
             }
@@ -30,7 +30,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
         internal static void CreateAvoidDeadlocksActions(SetupConfiguration configuration, SetupActionGroup actions)
         {
-            bool isMSSql = configuration.Database.Platform == DatabaseServerType.MSSql;
+            bool isMSSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
             bool isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 
             // The non-short-circuit & evaluates both operands; on bools the result is the same as
@@ -60,13 +60,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         internal static void AddRequiredMaintenanceActions(SetupConfiguration configuration, SetupActionGroup actions)
         {
             DatabaseEngine databaseEngine = configuration.Database.Platform.GetDatabaseEngine();
-            bool isMSSql = configuration.Database.Platform == DatabaseServerType.MSSql;
+            bool isMSSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
             bool isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 
             if (isMSSql || isPostgreSql)
             {
-                actions.Add(new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.AdvancedOperators,  StoredProcedures.Maintenance_CreateLinksOptimizeIndexes.ToString(), ""));
-                actions.Add(new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.AdvancedOperators, StoredProcedures.Maintenance_CreateIndex.ToString(), isPostgreSql ? "varchar, varchar, varchar, varchar" : ""));
+                actions.Add(new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.None,  StoredProcedures.Maintenance_CreateLinksOptimizeIndexes.ToString(), ""));
+                actions.Add(new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.None, StoredProcedures.Maintenance_CreateIndex.ToString(), isPostgreSql ? "varchar, varchar, varchar, varchar" : ""));
 
                 actions.Add(new CreateDatabaseObjectAction<StoredProcedures>(StoredProcedures.Maintenance_CreateIndex, "Programmability.StoredProcedures", databaseEngine, ""));
                 actions.Add(new CreateDatabaseObjectAction<StoredProcedures>(StoredProcedures.Maintenance_CreateLinksOptimizeIndexes, "Programmability.StoredProcedures", databaseEngine, ""));

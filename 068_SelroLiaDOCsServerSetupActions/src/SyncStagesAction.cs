@@ -23,7 +23,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			if (!TableExistCache.Instance.CheckTableExists(Database, SystemTables.ParameterGroups))
 				return;
 
-			string commandText = Repository.GetQuery(DatabaseServer, "Converter.Nomenclature.SyncStages", SqlValidatorMode.CheckAllWithException);
+			string commandText = Repository.GetQuery(DatabaseServer, "Converter.Nomenclature.SyncStages", SqlValidatorMode.Syntax);
 
 			new RawQuery(Database, commandText).ExecuteNonQuery();
 		}

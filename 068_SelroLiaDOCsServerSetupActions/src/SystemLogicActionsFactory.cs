@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		/// </summary>
 		internal static void CreateUpdateProgramVersionActions(SetupConfiguration configuration, SetupActionGroup actions, bool overrideVersion)
 		{
-			var action = new HiddenQueryAction("Update.UpdateProgramVersion", SqlValidatorMode.Archive);
+			var action = new HiddenQueryAction("Update.UpdateProgramVersion", SqlValidatorMode.None);
 
 			if (overrideVersion)
 			{
@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		/// </summary>
 		internal static void CreateUpdateDatabaseVersionActions(SetupConfiguration configuration, SetupActionGroup actions, bool overrideVersion)
 		{
-			var action = new QueryAction("Update.UpdateDatabaseVersion", SqlValidatorMode.Archive, Texts.ChangingVersion);
+			var action = new QueryAction("Update.UpdateDatabaseVersion", SqlValidatorMode.None, Texts.ChangingVersion);
 
 			if (overrideVersion)
 			{
@@ -226,17 +226,17 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		internal static void CreateSpecialLogicActions(SetupConfiguration configuration, SetupActionGroup actions)
 		{
 			DatabaseServerType platform = configuration.Database.Platform;
-			bool isMsSQL = platform == DatabaseServerType.MSSQL;
-			bool isPostgreSQL = platform == DatabaseServerType.PostgreSQL;
+			bool isMsSQL = platform == DatabaseServerType.SqlServer;
+			bool isPostgreSQL = platform == DatabaseServerType.PostgreSql;
 			bool isOracle = platform == DatabaseServerType.Oracle;
 			DatabaseEngine engine = platform.GetDatabaseEngine();
 
 			// user defined functions
-			actions.Add(new HiddenQueryAction(_setupDropFunction, SqlValidatorMode.All, ScalarFunctions.f_GetTaskUsers.EnumToString(), isPostgreSQL ? _integer : string.Empty));
-			actions.Add(new HiddenQueryAction(_setupDropFunction, SqlValidatorMode.All, TableFunctions.f_GetAttachmentUsers.EnumToString(), isPostgreSQL ? _integerInteger : string.Empty));
-			actions.Add(new HiddenQueryAction(_setupDropFunction, SqlValidatorMode.All, TableFunctions.f_GetClassStages.EnumToString(), isPostgreSQL ? _integer : string.Empty));
-			actions.Add(new HiddenQueryAction(_setupDropFunction, SqlValidatorMode.All, ScalarFunctions.f_GetTableRowsCount.EnumToString(), isPostgreSQL ? _varchar : string.Empty));
-			actions.Add(new HiddenQueryAction(_setupDropFunction, SqlValidatorMode.All, TableFunctions.f_GetClassUniqueIndexes.EnumToString(), isPostgreSQL ? _integer : string.Empty));
+			actions.Add(new HiddenQueryAction(_setupDropFunction, SqlValidatorMode.None, ScalarFunctions.f_GetTaskUsers.EnumToString(), isPostgreSQL ? _integer : string.Empty));
+			actions.Add(new HiddenQueryAction(_setupDropFunction, SqlValidatorMode.None, TableFunctions.f_GetAttachmentUsers.EnumToString(), isPostgreSQL ? _integerInteger : string.Empty));
+			actions.Add(new HiddenQueryAction(_setupDropFunction, SqlValidatorMode.None, TableFunctions.f_GetClassStages.EnumToString(), isPostgreSQL ? _integer : string.Empty));
+			actions.Add(new HiddenQueryAction(_setupDropFunction, SqlValidatorMode.None, ScalarFunctions.f_GetTableRowsCount.EnumToString(), isPostgreSQL ? _varchar : string.Empty));
+			actions.Add(new HiddenQueryAction(_setupDropFunction, SqlValidatorMode.None, TableFunctions.f_GetClassUniqueIndexes.EnumToString(), isPostgreSQL ? _integer : string.Empty));
 			actions.Add(new UpdateFunctionAction<ScalarFunctions>(ScalarFunctions.f_GetTaskUsers, _programmabilityFunctionsScalar, engine));
 			actions.Add(new UpdateFunctionAction<TableFunctions>(TableFunctions.f_GetAttachmentUsers, _programmabilityFunctionsTable, engine));
 			actions.Add(new UpdateFunctionAction<TableFunctions>(TableFunctions.f_GetClassStages, _programmabilityFunctionsTable, engine));
@@ -248,8 +248,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			if (isMsSQL)
 			{
 				// stored procedures
-				actions.Add(new HiddenQueryAction(_setupDropProcedure, SqlValidatorMode.All, StoredProcedures.proc_DropColumnObjects.EnumToString(), string.Empty));
-				actions.Add(new HiddenQueryAction(_setupDropProcedure, SqlValidatorMode.All, StoredProcedures.proc_SetDefaultFileServer.EnumToString(), string.Empty));
+				actions.Add(new HiddenQueryAction(_setupDropProcedure, SqlValidatorMode.None, StoredProcedures.proc_DropColumnObjects.EnumToString(), string.Empty));
+				actions.Add(new HiddenQueryAction(_setupDropProcedure, SqlValidatorMode.None, StoredProcedures.proc_SetDefaultFileServer.EnumToString(), string.Empty));
 				actions.Add(new CreateDatabaseObjectAction<StoredProcedures>(StoredProcedures.proc_DropColumnObjects, _programmabilityStoredProcedures, engine));
 				actions.Add(new CreateDatabaseObjectAction<StoredProcedures>(StoredProcedures.proc_SetDefaultFileServer, _programmabilityStoredProcedures, engine));
 			}
@@ -259,8 +259,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			if (isPostgreSQL)
 			{
 				// user defined functions
-				actions.Add(new HiddenQueryAction(_setupDropFunction, SqlValidatorMode.All, ScalarFunctions.f_GetXMLAttributeValue.EnumToString(), "varchar,xml"));
-				actions.Add(new HiddenQueryAction(_setupDropFunction, SqlValidatorMode.All, TableFunctions.f_GetXMLNodeValues.EnumToString(), "varchar,xml,varchar"));
+				actions.Add(new HiddenQueryAction(_setupDropFunction, SqlValidatorMode.None, ScalarFunctions.f_GetXMLAttributeValue.EnumToString(), "varchar,xml"));
+				actions.Add(new HiddenQueryAction(_setupDropFunction, SqlValidatorMode.None, TableFunctions.f_GetXMLNodeValues.EnumToString(), "varchar,xml,varchar"));
 				actions.Add(new UpdateFunctionAction<ScalarFunctions>(ScalarFunctions.f_GetXMLAttributeValue, _programmabilityFunctionsScalar, engine));
 				actions.Add(new UpdateFunctionAction<TableFunctions>(TableFunctions.f_GetXMLNodeValues, _programmabilityFunctionsTable, engine));
 			}
@@ -269,7 +269,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			if (!isOracle)
 			{
 				// user defined functions
-				actions.Add(new HiddenQueryAction(_setupDropFunction, SqlValidatorMode.All, ScalarFunctions.f_GetMailItemCategories.EnumToString(), isPostgreSQL ? _integerInteger : string.Empty));
+				actions.Add(new HiddenQueryAction(_setupDropFunction, SqlValidatorMode.None, ScalarFunctions.f_GetMailItemCategories.EnumToString(), isPostgreSQL ? _integerInteger : string.Empty));
 				actions.Add(new UpdateFunctionAction<ScalarFunctions>(ScalarFunctions.f_GetMailItemCategories, _programmabilityFunctionsScalar, engine));
 			}
 		}
@@ -287,7 +287,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			// Table types are only created on MSSQL and PostgreSQL; on Oracle this step adds
 			// nothing.
-			if (configuration.Database.Platform == DatabaseServerType.MSSQL || configuration.Database.Platform == DatabaseServerType.PostgreSQL)
+			if (configuration.Database.Platform == DatabaseServerType.SqlServer || configuration.Database.Platform == DatabaseServerType.PostgreSql)
 			{
 				DatabaseEngine engine = configuration.Database.Platform.GetDatabaseEngine();
 				actions.Add(SetupActionGroupFactory.CreateSetupActionGroup<TableTypes>(1, _programmabilityFunctionsTable, engine));

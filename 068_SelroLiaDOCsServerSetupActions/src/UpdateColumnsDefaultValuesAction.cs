@@ -23,11 +23,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         protected override void Run( DatabaseSession session )
         {
             // Any other server type stops setup with an exception rather than skipping the step.
-            if( session.Database.DatabaseServer != DatabaseServerType.Mssql )
+            if( session.Database.DatabaseServer != DatabaseServerType.SqlServer )
                 throw new PlatformNotSupportedException();
 
             string sqlText = QueryRepository.GetQuery( this.Database.DatabaseServer, "Toolkit.Columns.UpdateColumnsDefaultValues"
-                , SelroLia.DOCs.Server.Common.Validators.SqlValidatorMode.StoredProcedure );
+                , SelroLia.DOCs.Server.Common.Validators.SqlValidatorMode.None );
             // The long setup timeout applies only inside this scope, then the previous command
             // timeout comes back.
             using( new FixValue<int>( this.Database, "CommandTimeout", Timeouts.LongSetupOperationTimeout, true ) )

@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var query = base.GetQuery(session);
 			// Only on SQL Server, and only when OBJECT_ID finds the function, is the script
 			// switched to ALTER, so rerunning setup does not fail on an existing function.
-			if (Database.DatabaseServer == DatabaseServerType.Sql && Database.ExecuteScalar($"SELECT OBJECT_ID('[dbo].[{FunctionName}]')") != null)
+			if (Database.DatabaseServer == DatabaseServerType.SqlServer && Database.ExecuteScalar($"SELECT OBJECT_ID('[dbo].[{FunctionName}]')") != null)
 			{
 				// The replacement is case-sensitive and changes every occurrence of the exact text
 				// in the script.

@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var query = SelectQueryBuilder.Create(SystemTables.MailTaskParameters, this.Database);
             query.AddField(MailTaskParameters.Identifier);
 
-            if (this.Database.DatabaseServer == DatabaseServerType.MSSQL)
+            if (this.Database.DatabaseServer == DatabaseServerType.SqlServer)
             {
                 // В MSSQL параметр Data имеет тип NTEXT, поэтому его нельзя сравнивать со строкой
                 query.AddField("", $"CONVERT(NVARCHAR(Max), {Field(SystemTables.MailTaskParameters, MailTaskParameters.Data)})",

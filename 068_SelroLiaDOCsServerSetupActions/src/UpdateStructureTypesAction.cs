@@ -747,7 +747,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					applicabilityTableName,
 					database,
 					4,
-					database.DatabaseServer != DatabaseServerType.MicrosoftSql);
+					database.DatabaseServer != DatabaseServerType.SqlServer);
 				var queryToCreateCopies = InsertSelectQueryBuilder.Create(applicabilityGroup, applicabilityGroup, database);
 				var selecQueryToCreateCopies = queryToCreateCopies.Select;
 

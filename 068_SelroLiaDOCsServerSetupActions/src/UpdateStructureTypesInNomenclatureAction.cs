@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			string query;
 			switch (DatabaseServer)
 			{
-				case DatabaseServerType.Mssql:
+				case DatabaseServerType.SqlServer:
 					{
 						query = String.Format(_mssqlQueryUpdateStructureTypesInNomenclature, nomenclatureHierarchyPgTable, structurntypelinkTable, defaultStructureTypeIdHierarchylink);
 						break;

@@ -320,7 +320,7 @@ namespace ServerSetup.Console
 
                     break;
                 
-                case DatabaseServerType.MsSql:
+                case DatabaseServerType.SqlServer:
                     break;
                 
                 // Any platform other than these three stops setup here.
@@ -712,7 +712,7 @@ namespace ServerSetup.Console
 
                 switch (databaseInfo.Platform)
                 {
-                    case DatabaseServerType.MsSql:
+                    case DatabaseServerType.SqlServer:
                     {
                         // The target database or Oracle user is created first, then the backup is
                         // restored into it.

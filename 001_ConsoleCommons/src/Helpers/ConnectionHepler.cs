@@ -31,7 +31,7 @@ namespace ConsoleCommons.Helpers
                 databaseInfo = database.CreateDatabaseInfo();
                 // Only MS SQL is reconnected with a 600 timeout and has parameters read; other
                 // platforms use the info as created.
-                if (database.Platform == DatabaseServerType.MsSql)
+                if (database.Platform == DatabaseServerType.SqlServer)
                 {
                     databaseInfo.Database.Reconnect(database.Server, database.DatabaseName, database.DatabasePassword, database.DatabaseName, database.Port, 600);
                     databaseInfo.ReadParametersFromDB();

@@ -47,7 +47,7 @@ namespace SelroLia.DOCs.Common
             }
             // Each server type is matched against its engine group flag; any other server type
             // gives false.
-            if (engine == DatabaseServerType.MsSql)
+            if (engine == DatabaseServerType.SqlServer)
             {
                 return ((attribute.DatabaseEngine & DatabaseEngine.MSSQL) != 0);
             }

@@ -148,6 +148,7 @@ namespace SelroLia.DOCs.Common.Extensions
 	#endregion
 }
 
+#if GLOBAL_DATABASESERVERTYPE // a copy of SelroLia.DOCs.Common.DatabaseServerType (DatabaseServerType.cs), which callers name
 [DataContract]
 public enum DatabaseServerType
 {
@@ -158,6 +159,7 @@ public enum DatabaseServerType
 	[EnumMember]
 	PostgreSql
 }
+#endif
 
 public enum PostgreServerType
 {

@@ -634,7 +634,7 @@ Where ParFieldName Not Like 'Lre_%'";
             {
                 _sourceRefrenceId = sourceRefrenceId;
                 string query = "";
-                query = string.Format(SelroLia.DOCs.Queries.Repository.GetQuery(DatabaseServerType.SqlServer, "Converter.GetParPlaces", SqlValidatorMode.Debug), _sourceRefrenceId);
+                query = string.Format(SelroLia.DOCs.Queries.Repository.GetQuery(DatabaseServerType.SqlServer, "Converter.GetParPlaces", SqlValidatorMode.None), _sourceRefrenceId);
                 using (new DatabaseSession(_sourceDatabase))
                 using (DbDataReader reader = _sourceDatabase.ExecuteReader(query))
                 {
@@ -1205,10 +1205,10 @@ Where ParFieldName Not Like 'Lre_%'";
             // group query can read them.
             if (oldGroup.NewGuid == SystemParameterGroups.TechnologicalProcesses)
             {
-                string query = SelroLia.DOCs.Queries.Repository.GetQuery(DatabaseServerType.SqlServer, "Converter.TP.PrepareTPTables", SqlValidatorMode.Debug);
+                string query = SelroLia.DOCs.Queries.Repository.GetQuery(DatabaseServerType.SqlServer, "Converter.TP.PrepareTPTables", SqlValidatorMode.None);
                 _sourceDatabase.ExecuteNonQuery(query);
 
-                query = SelroLia.DOCs.Queries.Repository.GetQuery(DatabaseServerType.SqlServer, "Converter.TP.CopyDataFromDocsToReference", SqlValidatorMode.Debug);
+                query = SelroLia.DOCs.Queries.Repository.GetQuery(DatabaseServerType.SqlServer, "Converter.TP.CopyDataFromDocsToReference", SqlValidatorMode.None);
                 _sourceDatabase.ExecuteNonQuery(query);
             }
 

@@ -167,13 +167,13 @@ namespace SelroLia.DOCs.Converter.Actions
                 using (DatabaseSession SourceDatabaseSession = new DatabaseSession(_sourceDatabase))
                 {
 
-                    String query = Queries.Repository.GetQuery(DatabaseServerType.MicrosoftSql, "Converter.TP.RegisterClassReference", Server.Common.Validators.SqlValidatorMode.Strict);
+                    String query = Queries.Repository.GetQuery(DatabaseServerType.SqlServer, "Converter.TP.RegisterClassReference", Server.Common.Validators.SqlValidatorMode.Syntax);
                     _sourceDatabase.ExecuteNonQuery(query);
 
-                    query = Queries.Repository.GetQuery(DatabaseServerType.MicrosoftSql, "Converter.TP.RegisterTPReference", Server.Common.Validators.SqlValidatorMode.Strict);
+                    query = Queries.Repository.GetQuery(DatabaseServerType.SqlServer, "Converter.TP.RegisterTPReference", Server.Common.Validators.SqlValidatorMode.Syntax);
                     _sourceDatabase.ExecuteNonQuery(query);
 
-                    query = Queries.Repository.GetQuery(DatabaseServerType.MicrosoftSql, "Converter.TP.CreateAllStructs", Server.Common.Validators.SqlValidatorMode.Strict);
+                    query = Queries.Repository.GetQuery(DatabaseServerType.SqlServer, "Converter.TP.CreateAllStructs", Server.Common.Validators.SqlValidatorMode.Syntax);
                     _sourceDatabase.ExecuteNonQuery(query);
                 }
             }

@@ -153,7 +153,7 @@ ORDER BY 1, 2";
 				case Common.DatabaseServerType.SqlServer:
 					queryText = SqlServer.GetTablePrimaryKeysSql(database, tableName);
 					break;
-				case Common.DatabaseServerType.PostgreSQL:
+				case Common.DatabaseServerType.PostgreSql:
 					queryText = PostgreSql.GetTablePrimaryKeysSql(database, tableName);
 					break;
 				case Common.DatabaseServerType.Oracle:
@@ -183,7 +183,7 @@ ORDER BY 1, 2";
 				case Common.DatabaseServerType.SqlServer:
 					queryText = SqlServer.GetAllTablesPrimaryKeyColumnsSql(database);
 					break;
-				case Common.DatabaseServerType.PostgreSQL:
+				case Common.DatabaseServerType.PostgreSql:
 					queryText = PostgreSql.GetAllTablesPrimaryKeyColumnsSql(database);
 					break;
 				case Common.DatabaseServerType.Oracle:

@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.Database.Caches
 				case Common.DatabaseServerType.SqlServer:
 					queryText = SqlServer.GetAllIndexesNamesSql(database);
 					break;
-				case Common.DatabaseServerType.PostgreSQL:
+				case Common.DatabaseServerType.PostgreSql:
 					queryText = PostgreSql.GetAllIndexesNamesSql(database);
 					break;
 				case Common.DatabaseServerType.Oracle:

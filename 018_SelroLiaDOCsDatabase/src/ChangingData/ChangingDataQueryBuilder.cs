@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.Database.ChangingData
 
 			// Each Append method builds syntax for one server; calling it for another server is an
 			// error in how the query was put together.
-			if (DatabaseServer != DatabaseServerType.MSSQLServer)
+			if (DatabaseServer != DatabaseServerType.SqlServer)
 				throw new InvalidOperationException($"Проверьте модель запросов. Вызов для типа сервера = {DatabaseServer}");
 
 			// The inner select's parameters are copied into this query, because its text is

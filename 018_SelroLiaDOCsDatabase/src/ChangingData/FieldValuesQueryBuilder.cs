@@ -47,7 +47,7 @@ namespace SelroLia.DOCs.Database.ChangingData
 
 		internal List<string> GetRowValuesAsString(int rowIndex)
 		{
-			bool isPostgreSql = Database.DatabaseServer == DatabaseServerType.PostgreSQL;
+			bool isPostgreSql = Database.DatabaseServer == DatabaseServerType.PostgreSql;
 			return Values.Select(fieldValue =>
 				{
 					object valueObject = ((List<object>)fieldValue.Value)[rowIndex];

@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.Database.ChangingData
         {
             DatabaseServerType platform = database.DatabaseServer;
 
-            if (platform != DatabaseServerType.MsSql
+            if (platform != DatabaseServerType.SqlServer
                 && platform != DatabaseServerType.PostgreSql)
             {
                 throw new PlatformNotSupportedException(platform.EnumToString());

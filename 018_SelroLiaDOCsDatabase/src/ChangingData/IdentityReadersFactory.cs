@@ -9,7 +9,7 @@ namespace SelroLia.DOCs.Database.ChangingData
         {
             switch (platform)
             {
-                case DatabaseServerType.MsSql:
+                case DatabaseServerType.SqlServer:
                     return new MsSqlIdentityReader();
 
                 case DatabaseServerType.PostgreSql:

@@ -845,7 +845,7 @@ namespace SelroLia.DOCs.Database.ChangingData
             // can only be switched on for SQL Server.
             set
             {
-                if (Database.DatabaseServer != DatabaseServerType.MSSQL)
+                if (Database.DatabaseServer != DatabaseServerType.SqlServer)
                     throw new PlatformNotSupportedException();
                 _useExecuteCommand = value;
             }

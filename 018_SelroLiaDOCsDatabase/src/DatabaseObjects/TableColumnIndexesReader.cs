@@ -45,7 +45,7 @@ namespace SelroLia.DOCs.Database.DatabaseObjects
 			// name is removed the same way as for a table.
 			string columnNameOnly = naming.GetTableNameOnly(columnName);
 
-			return QueriesRepository.GetQuery(database, "GetTableColumnIndexes", SqlValidatorMode.Disabled, null, database.Schema.RemoveParentheses(), tableNameOnly, database.Escape(columnNameOnly));
+			return QueriesRepository.GetQuery(database, "GetTableColumnIndexes", SqlValidatorMode.None, null, database.Schema.RemoveParentheses(), tableNameOnly, database.Escape(columnNameOnly));
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.Database.Encryption
 		/// </summary>
 		public static int GetKeyID(DatabaseGateway database, string keyName, bool isAsymmetricKey = false)
 		{
-			if (database.DatabaseServer != DatabaseServerType.Sql)
+			if (database.DatabaseServer != DatabaseServerType.SqlServer)
 				return 0;
 			// Single quotes in the key name are doubled so the name stays inside the string
 			// literal. The CryptoSQL start/end comments wrap the statement the same way the key
@@ -54,7 +54,7 @@ namespace SelroLia.DOCs.Database.Encryption
 		{
 			// Other servers are skipped silently, not rejected. Only OpenCloseSymmetricKey throws
 			// for them.
-			if (database.DatabaseServer != DatabaseServerType.Sql)
+			if (database.DatabaseServer != DatabaseServerType.SqlServer)
 				return;
 			using (var session = new DatabaseSession(database
 				, $"AlterAsymmetricKey ({DateTime.UtcNow}, {Environment.CurrentManagedThreadId}", true))
@@ -77,7 +77,7 @@ namespace SelroLia.DOCs.Database.Encryption
 		{
 			// This method throws for non-SQL servers, while the other helpers return quietly, so
 			// callers must check the server first.
-			if (database.DatabaseServer != DatabaseServerType.Sql)
+			if (database.DatabaseServer != DatabaseServerType.SqlServer)
 				throw new NotSupportedException("Encryption keys are supported only in MSSQL");
 			// Any failure, whether a wrong password, a missing key or a connection error, is
 			// reported only as false.
@@ -113,7 +113,7 @@ namespace SelroLia.DOCs.Database.Encryption
 				, AsymmEncryptionMethod algorith = AsymmEncryptionMethod.RSA_2048, string password = "")
 		{
 			// Returns 0 on other servers, which is also what GetKeyID returns for an unknown name.
-			if (database.DatabaseServer != DatabaseServerType.Sql)
+			if (database.DatabaseServer != DatabaseServerType.SqlServer)
 				return 0;
 			CreateAsymmKeyQueryBuilder query = new CreateAsymmKeyQueryBuilder(database, keyName, algorith.ToString(), password);
 			// The key id is read back by name after creation. That read happens in a separate
@@ -131,7 +131,7 @@ namespace SelroLia.DOCs.Database.Encryption
 		{
 			// DROP is guarded by the builder's existence check, which defaults to on, so a missing
 			// name does not raise an error.
-			if (database.DatabaseServer != DatabaseServerType.Sql)
+			if (database.DatabaseServer != DatabaseServerType.SqlServer)
 				return;
 			DropAsymmKeyQueryBuilder query = new DropAsymmKeyQueryBuilder(database, keyName);
 			query.ExecuteNonQuery();
@@ -156,7 +156,7 @@ namespace SelroLia.DOCs.Database.Encryption
 		{
 			// Any empty argument means that clause is left out of the statement. At least one
 			// ENCRYPTION BY source must be given, or the builder throws.
-			if (database.DatabaseServer != DatabaseServerType.Sql)
+			if (database.DatabaseServer != DatabaseServerType.SqlServer)
 				return 0;
 			var query = new CreateSymmKeyQueryBuilder(database, keyName, algorith.ToString(), password
 				, symmKey, asymmKey, certificate, keySource, identityValue);
@@ -171,7 +171,7 @@ namespace SelroLia.DOCs.Database.Encryption
 		/// <param name="keyName">Имя ключа</param>
 		public static void DeleteSymmetricKey(DatabaseGateway database, string keyName)
 		{
-			if (database.DatabaseServer != DatabaseServerType.Sql)
+			if (database.DatabaseServer != DatabaseServerType.SqlServer)
 				return;
 			var query = new DropSymmKeyQueryBuilder(database, keyName);
 			query.ExecuteNonQuery();
@@ -189,7 +189,7 @@ namespace SelroLia.DOCs.Database.Encryption
 		{
 			// Private helper with no session of its own. The key stays open on whatever connection
 			// ExecuteNonQuery uses.
-			if (database.DatabaseServer != DatabaseServerType.Sql)
+			if (database.DatabaseServer != DatabaseServerType.SqlServer)
 				return;
 			var query = new OpenSymmetricKeyQueryBuilder(database, symmkeyName
 				, KeyDecryptionMechanism.ASYMMETRIC_KEY, asymmkeyName, asymmKeyPassword);
@@ -204,7 +204,7 @@ namespace SelroLia.DOCs.Database.Encryption
 			// A null database, null collection or empty collection is a no-op.
 			if (database == null || certificates == null || certificates.Count == 0)
 				return;
-			if (database.DatabaseServer != DatabaseServerType.Sql)
+			if (database.DatabaseServer != DatabaseServerType.SqlServer)
 				return;
 			foreach (var certificateItem in certificates)
 			{

@@ -24,7 +24,7 @@ namespace SelroLia.DOCs.Database.Encryption
         {
             // On any server other than SQL Server no key views exist, so 0 is returned as for a
             // missing key.
-            if (database.DatabaseServer != DatabaseServerType.MSSql) return 0;
+            if (database.DatabaseServer != DatabaseServerType.SqlServer) return 0;
             #region QueriesText
 
             // The name is embedded as a literal with single quotes doubled, so "O'Key" becomes
@@ -59,7 +59,7 @@ namespace SelroLia.DOCs.Database.Encryption
         /// <param name="newPassword">The new key password.</param>
         public static void AlterAsymmetricKey(DatabaseGateway database, String keyName, String oldPassword, String newPassword)
         {
-            if (database.DatabaseServer != DatabaseServerType.MSSql) return;
+            if (database.DatabaseServer != DatabaseServerType.SqlServer) return;
             // The change is committed explicitly; leaving the block without the commit does not
             // keep the regeneration.
             using (var session = new DatabaseSession(database, String.Format("AlterAsymmetricKey ({0}, {1}", DateTime.UtcNow, System.Threading.Thread.CurrentThread.ManagedThreadId)))
@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.Database.Encryption
         {
             // Unlike the other members, this check throws rather than returning, so a false result
             // always means the open or close itself failed.
-            if (database.DatabaseServer != DatabaseServerType.MSSql) throw new NotSupportedException("Encryption keys are supported only in MSSQL");
+            if (database.DatabaseServer != DatabaseServerType.SqlServer) throw new NotSupportedException("Encryption keys are supported only in MSSQL");
 
             // Обработка исключений.
             try
@@ -118,7 +118,7 @@ namespace SelroLia.DOCs.Database.Encryption
         {
             // The ID is looked up by name after creation, so it is 0 if the create did not produce
             // a key with that name.
-            if (database.DatabaseServer != DatabaseServerType.MSSql) return 0;
+            if (database.DatabaseServer != DatabaseServerType.SqlServer) return 0;
             //Creating a key.
             new CreateAsymmKeyQueryBuilder(database, keyName, algorith.ToString(), password).ExecuteNonQuery();
             //Get the ID of a generated asymmetric key.
@@ -133,7 +133,7 @@ namespace SelroLia.DOCs.Database.Encryption
         public static void DeleteAsymmetricKey(DatabaseGateway database, String keyName)
         {
             // Dropping is silently skipped on servers other than SQL Server.
-            if (database.DatabaseServer != DatabaseServerType.MSSql) return;
+            if (database.DatabaseServer != DatabaseServerType.SqlServer) return;
             //Delete the specified key.
             new DropAsymmKeyQueryBuilder(database, keyName).ExecuteNonQuery();
         }
@@ -155,7 +155,7 @@ namespace SelroLia.DOCs.Database.Encryption
             String certificate = "", String keySource = "", String identityValue = "")
         {
             // The lookup uses the symmetric key view, matching the key just created.
-            if (database.DatabaseServer != DatabaseServerType.MSSql) return 0;
+            if (database.DatabaseServer != DatabaseServerType.SqlServer) return 0;
             //Generate a symmetric key.
             new CreateSymmKeyQueryBuilder(database, keyName, algorith.ToString(), password, symmKey, asymmKey, certificate, keySource, identityValue).ExecuteNonQuery();
             //We obtain the ID of the generated symmetric key.
@@ -169,7 +169,7 @@ namespace SelroLia.DOCs.Database.Encryption
         /// <param name="keyName">The name of the key to delete.</param>
         public static void DeleteSymmetricKey(DatabaseGateway database, String keyName)
         {
-            if (database.DatabaseServer != DatabaseServerType.MSSql) return;
+            if (database.DatabaseServer != DatabaseServerType.SqlServer) return;
             //Delete the specified key.
             new DropSymmKeyQueryBuilder(database, keyName).ExecuteNonQuery();
         }
@@ -185,7 +185,7 @@ namespace SelroLia.DOCs.Database.Encryption
         {
             // Private helper; callers are expected to have checked the server type already, the
             // check here keeps it harmless otherwise.
-            if (database.DatabaseServer != DatabaseServerType.MSSql) return;
+            if (database.DatabaseServer != DatabaseServerType.SqlServer) return;
             //Open the symmetric key on the server.
             new OpenSymmetricKeyQueryBuilder(database, symmkeyName, KeyDecryptionMechanism.ASYMMETRIC_KEY, asymmkeyName, asymmKeyPassword).ExecuteNonQuery();
         }
@@ -202,7 +202,7 @@ namespace SelroLia.DOCs.Database.Encryption
             // used.
             switch (database.DatabaseServer)
             {
-                case DatabaseServerType.MSSql:
+                case DatabaseServerType.SqlServer:
                     {
                         break;
                     }
@@ -220,7 +220,7 @@ namespace SelroLia.DOCs.Database.Encryption
             // Nothing to open without a gateway or certificates; this returns before touching the
             // server.
             if (database == null || certificates == null || certificates.Count == 0) return;
-            if (database.DatabaseServer != DatabaseServerType.MSSql) return;
+            if (database.DatabaseServer != DatabaseServerType.SqlServer) return;
 
             foreach (KeyValuePair<Guid, CertificateSessionItem> pair in certificates)
             {

@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.Database.Identity
             {
                 throw new ArgumentNullException(nameof(database));
             }
-            if (database.DatabaseServer != DatabaseServerType.MSSQL)
+            if (database.DatabaseServer != DatabaseServerType.SqlServer)
             {
                 throw new PlatformNotSupportedException(string.Format("{0} not supported identity fields", database.DatabaseServer));
             }

@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.Database.Objects
 
 				switch (database.DatabaseServer)
 				{
-					case DatabaseServerType.MSSQLServer:
+					case DatabaseServerType.SqlServer:
 						query = SqlServerExistQueryBuilders.GetAllTablesQuery(database);
 						break;
 
@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.Database.Objects
 
 				switch (database.DatabaseServer)
 				{
-					case DatabaseServerType.MSSQLServer:
+					case DatabaseServerType.SqlServer:
 						{
 							tableExists = SqlServerExistQueryBuilders.GetTableExistsQuery(database, tableName).ExecuteInt() > 0;
 							break;
@@ -127,7 +127,7 @@ namespace SelroLia.DOCs.Database.Objects
 
 				switch (database.DatabaseServer)
 				{
-					case DatabaseServerType.MSSQLServer:
+					case DatabaseServerType.SqlServer:
 						{
 							query = SqlServerExistQueryBuilders.GetViewExistsQuery(database, viewName);
 							break;
@@ -195,7 +195,7 @@ namespace SelroLia.DOCs.Database.Objects
 
 					switch (connection.DatabaseServer)
 					{
-						case DatabaseServerType.MSSQLServer:
+						case DatabaseServerType.SqlServer:
 							{
 								query = SqlServerExistQueryBuilders.GetFieldExistsQuery(connection, tableName, fieldName);
 								break;
@@ -256,7 +256,7 @@ namespace SelroLia.DOCs.Database.Objects
 
 				switch (database.DatabaseServer)
 				{
-					case DatabaseServerType.MSSQLServer:
+					case DatabaseServerType.SqlServer:
 						{
 							query = SqlServerExistQueryBuilders.GetIndexExistsQuery(database, tableName, indexName);
 							break;
@@ -335,7 +335,7 @@ namespace SelroLia.DOCs.Database.Objects
 
 				switch (database.DatabaseServer)
 				{
-					case DatabaseServerType.MSSQLServer:
+					case DatabaseServerType.SqlServer:
 						{
 							query = SqlServerExistQueryBuilders.GetConstraintExistsQuery(database, tableName, constraintName);
 							break;

@@ -79,7 +79,7 @@ namespace SelroLia.DOCs.Database.Objects
 			// type that matches no branch adds no text.
 			if (new[] { RDBMSItemType.IsFunction, RDBMSItemType.IsProcedure, RDBMSItemType.IsRoutine, RDBMSItemType.IsTrigger }.Contains(ItemType))
 			{
-				builder.Append(QueriesRepository.GetQuery(Database, "FunctionExistsQuery", Server.Common.Validators.SqlValidatorMode.Disabled, null, Database.Schema, ItemName));
+				builder.Append(QueriesRepository.GetQuery(Database, "FunctionExistsQuery", Server.Common.Validators.SqlValidatorMode.None, null, Database.Schema, ItemName));
 			}
 			else
 			if (new[] { RDBMSItemType.IsTable, RDBMSItemType.IsTableColumn }.Contains(ItemType))

@@ -128,7 +128,7 @@ namespace SelroLia.DOCs.Database.Profiler
 				return false;
             switch (serverType)
             {
-                case DatabaseServerType.MsSql:
+                case DatabaseServerType.SqlServer:
                     // Only MsSql text is scanned; Oracle and PostgreSql queries are never treated
                     // as secret.
                     return QueryUseEncryptionFunctions(sql, mssqlEncryptionFunctions);

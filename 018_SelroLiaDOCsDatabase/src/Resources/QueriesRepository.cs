@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.Database.Resources
         {
             switch (platform)
             {
-                case DatabaseServerType.MsSql:
+                case DatabaseServerType.SqlServer:
                     // An empty prefix means MsSql scripts sit directly under "Resources.", while
                     // other platforms add a subfolder segment.
                     return String.Empty; //Папка с файлами ресурсов для Microsoft SQL Server связана с проектом неявно.

@@ -235,7 +235,7 @@ namespace SelroLia.DOCs.Database.Select
     #endregion    
 
     /// <summary>
-    /// Overloads that add ORDER BY entries. Unless a SortOrder is given they use SortOrder.Any, and
+    /// Overloads that add ORDER BY entries. Unless a SortOrder is given they use SortOrder.Unspecified, and
     /// they always pass -1 as the position argument.
     /// </summary>
     public static class SelectQueryBuilderAddOrderExtension
@@ -243,24 +243,24 @@ namespace SelroLia.DOCs.Database.Select
         #region AddOrder methods
 
         public static SelectQueryBuilder AddOrder(this SelectQueryBuilder selectQuery, string fieldName, ParameterInfo parameterInfo = null) =>
-            selectQuery.AddOrder(selectQuery.Field(fieldName), SortOrder.Any, -1, parameterInfo);
+            selectQuery.AddOrder(selectQuery.Field(fieldName), SortOrder.Unspecified, -1, parameterInfo);
         
         public static SelectQueryBuilder AddOrder<TEnum>(this SelectQueryBuilder selectQuery, TEnum fieldName, ParameterInfo parameterInfo = null)
-            where TEnum : Enum => selectQuery.AddOrder(selectQuery.Field(fieldName), SortOrder.Any, -1, parameterInfo);
+            where TEnum : Enum => selectQuery.AddOrder(selectQuery.Field(fieldName), SortOrder.Unspecified, -1, parameterInfo);
 
         public static SelectQueryBuilder AddOrder<TEnum>(this SelectQueryBuilder selectQuery, TEnum fieldName, SortOrder sort, ParameterInfo parameterInfo = null)
             where TEnum : Enum => selectQuery.AddOrder(selectQuery.Field(fieldName), sort, -1, parameterInfo);
 
         public static SelectQueryBuilder AddOrder(this SelectQueryBuilder selectQuery, string tableName, string fieldName, ParameterInfo parameterInfo = null) 
-            => selectQuery.AddOrder(selectQuery.Field(tableName, fieldName), SortOrder.Any, -1, parameterInfo);
+            => selectQuery.AddOrder(selectQuery.Field(tableName, fieldName), SortOrder.Unspecified, -1, parameterInfo);
 
         public static SelectQueryBuilder AddOrder<TEnum>(this SelectQueryBuilder selectQuery, string tableName, TEnum fieldName, ParameterInfo parameterInfo = null)
             where TEnum : Enum
-            => selectQuery.AddOrder(selectQuery.Field(tableName, fieldName), SortOrder.Any, -1, parameterInfo);
+            => selectQuery.AddOrder(selectQuery.Field(tableName, fieldName), SortOrder.Unspecified, -1, parameterInfo);
 
         public static SelectQueryBuilder AddOrder<TEnum>(this SelectQueryBuilder selectQuery, ParameterGroup table, TEnum fieldName, ParameterInfo parameterInfo = null)
             where TEnum : Enum
-            => selectQuery.AddOrder(selectQuery.Field(table, fieldName), SortOrder.Any, -1, parameterInfo);
+            => selectQuery.AddOrder(selectQuery.Field(table, fieldName), SortOrder.Unspecified, -1, parameterInfo);
 
 
         public static SelectQueryBuilder AddOrder<TEnum>(this SelectQueryBuilder selectQuery, string tableName, TEnum fieldName, SortOrder sort, ParameterInfo parameterInfo = null)

@@ -157,7 +157,7 @@ namespace SelroLia.DOCs.Database.Select
                         {
                             case DatabaseServerType.SqlServer: return " CROSS APPLY ";
                             case DatabaseServerType.Oracle: return " CROSS APPLY ";
-                            case DatabaseServerType.Postgres: return " LEFT JOIN LATERAL ";
+                            case DatabaseServerType.PostgreSql: return " LEFT JOIN LATERAL ";
                             default:
                                 throw new ArgumentException($"{nameof(databaseServer)} = {databaseServer}");
                         }
@@ -166,7 +166,7 @@ namespace SelroLia.DOCs.Database.Select
                         {
                             case DatabaseServerType.SqlServer: return " OUTER APPLY ";
                             case DatabaseServerType.Oracle: return " OUTER APPLY ";
-                            case DatabaseServerType.Postgres: return " LEFT JOIN LATERAL ";
+                            case DatabaseServerType.PostgreSql: return " LEFT JOIN LATERAL ";
                             default:
                                 throw new ArgumentException($"{nameof(databaseServer)} = {databaseServer}");
                         }
@@ -201,7 +201,7 @@ namespace SelroLia.DOCs.Database.Select
                 if (!string.IsNullOrWhiteSpace(Table))
                 {
                     builder.Append(Table);
-                    if (On.Query.DatabaseServer == DatabaseServerType.Postgres)
+                    if (On.Query.DatabaseServer == DatabaseServerType.PostgreSql)
                     {
                         builder.Append(" ON true ");
                     }

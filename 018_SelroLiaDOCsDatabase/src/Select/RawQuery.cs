@@ -99,7 +99,7 @@ namespace SelroLia.DOCs.Database.Select
                 {
                     case Common.DatabaseServerType.SqlServer: return base.ExecuteSql(type, inSeparateSession);
                     case Common.DatabaseServerType.Oracle: return base.ExecuteOracle(type);
-                    case Common.DatabaseServerType.Postgres: return base.ExecutePostgreSql(type);
+                    case Common.DatabaseServerType.PostgreSql: return base.ExecutePostgreSql(type);
                     default:
                         throw new PlatformNotSupportedException(DatabaseServer.EnumToString());
                 }

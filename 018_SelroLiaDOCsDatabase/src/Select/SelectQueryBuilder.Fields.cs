@@ -1392,13 +1392,13 @@ namespace SelroLia.DOCs.Database.Select
             var databaseType = query.DatabaseServer;
             switch (databaseType)
             {
-                case DatabaseServerType.MsSql:
+                case DatabaseServerType.SqlServer:
                     query.GetSqlText(queryTextBuilder);
                     break;
                 case DatabaseServerType.Oracle:
                     query.GetOracleText(queryTextBuilder);
                     break;
-                case DatabaseServerType.Postgres:
+                case DatabaseServerType.PostgreSql:
                     query.GetPostgreSqlText(queryTextBuilder);
                     break;
                 default:
@@ -1418,7 +1418,7 @@ namespace SelroLia.DOCs.Database.Select
         /// </summary>
         public override void GetSqlText(StringBuilder builder)
         {
-            if (DatabaseServer != DatabaseServerType.MsSql)
+            if (DatabaseServer != DatabaseServerType.SqlServer)
             {
                 throw new NotSupportedException(DatabaseServer.ToString());
             }
@@ -1461,7 +1461,7 @@ namespace SelroLia.DOCs.Database.Select
         {
             needStopBuildText = false;
 
-            if (DatabaseServer != DatabaseServerType.MsSql)
+            if (DatabaseServer != DatabaseServerType.SqlServer)
             {
                 throw new NotSupportedException(DatabaseServer.ToString());
             }
@@ -1936,7 +1936,7 @@ namespace SelroLia.DOCs.Database.Select
 
             // LIMIT is added after ORDER BY and before OFFSET, which is the order PostgreSQL
             // requires.
-            if (NoRequestRequired && DatabaseServer == DatabaseServerType.Postgres)
+            if (NoRequestRequired && DatabaseServer == DatabaseServerType.PostgreSql)
             {
                 selectQueryBuilder.Append(" LIMIT 0 ");
             }
@@ -2392,13 +2392,13 @@ namespace SelroLia.DOCs.Database.Select
         {
             switch (platform)
             {
-                case DatabaseServerType.MsSql:
+                case DatabaseServerType.SqlServer:
                     field.GetSqlText(builder);
                     break;
                 case DatabaseServerType.Oracle:
                     field.GetOracleText(builder);
                     break;
-                case DatabaseServerType.Postgres:
+                case DatabaseServerType.PostgreSql:
                     field.GetPostgreSqlText(builder);
                     break;
                 default:
@@ -2474,8 +2474,8 @@ namespace SelroLia.DOCs.Database.Select
             // the gateway with the query parameters.
             string queryText = Database.DatabaseServer switch
             {
-                DatabaseServerType.MsSql => GetSqlText(),
-                DatabaseServerType.Postgres => GetPostgreSqlText(),
+                DatabaseServerType.SqlServer => GetSqlText(),
+                DatabaseServerType.PostgreSql => GetPostgreSqlText(),
                 DatabaseServerType.Oracle => GetOracleText(),
                 _ => throw new PlatformNotSupportedException($"{nameof(Database)}.{nameof(DatabaseGateway.DatabaseServer)} = {Database.DatabaseServer}"),
             };
@@ -2609,7 +2609,7 @@ namespace SelroLia.DOCs.Database.Select
             {
                 string tableOnly = Database.Naming.GetTableNameOnly(tableName);
                 tableOnly = CommonSqlExtensions.RemoveParentheses(tableOnly);
-                if ((DatabaseServer == DatabaseServerType.MsSql) && (tableOnly[0] == '#'))
+                if ((DatabaseServer == DatabaseServerType.SqlServer) && (tableOnly[0] == '#'))
                 {
                     _intoTableName = tableName;
                 }

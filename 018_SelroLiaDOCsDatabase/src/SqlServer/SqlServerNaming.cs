@@ -11,7 +11,7 @@ namespace SelroLia.DOCs.Database.SqlServer
     {
 
         public SqlServerNaming(string schema, Version platformVersion)
-        : base(schema, DatabaseServerType.Mssql, platformVersion)
+        : base(schema, DatabaseServerType.SqlServer, platformVersion)
         { }
 
         protected override string VariableNamePrefix

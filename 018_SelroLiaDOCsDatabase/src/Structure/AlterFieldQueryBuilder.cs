@@ -178,7 +178,7 @@ namespace SelroLia.DOCs.Database.Structure
         {
             // On SQL Server the cache is marked before the statement runs, and the rollback action
             // removes only this column again if the transaction is undone.
-            if (Database.DatabaseServer == DatabaseServerType.SQLServer)
+            if (Database.DatabaseServer == DatabaseServerType.SqlServer)
             {
                 TableColumnsExistCache.Instance.SetColumnExists(Database, TableName, FieldName, true);
 

@@ -116,7 +116,7 @@ namespace SelroLia.DOCs.Database.Structure
             if(UpdateAction != ForeignKeyActionType.NoAction)
             {
                 builder.AppendLine();
-                builder.Append("ON UPDATE " + GetRuleText(DatabaseServerType.SQLServer, UpdateAction));
+                builder.Append("ON UPDATE " + GetRuleText(DatabaseServerType.SqlServer, UpdateAction));
             }
         }
 
@@ -218,7 +218,7 @@ namespace SelroLia.DOCs.Database.Structure
             if (UpdateAction != ForeignKeyActionType.NoAction)
             {
                 builder.AppendLine();
-                builder.Append("ON UPDATE " + GetRuleText(DatabaseServerType.Postgre, UpdateAction));
+                builder.Append("ON UPDATE " + GetRuleText(DatabaseServerType.PostgreSql, UpdateAction));
             }
 
             // NOT VALID skips checking existing rows in PostgreSQL, which is why WITH NOCHECK is
@@ -230,7 +230,7 @@ namespace SelroLia.DOCs.Database.Structure
 
         private string GetWithNoCheck()
         {
-            if (!WithNoCheck || DatabaseServer == DatabaseServerType.Postgre)
+            if (!WithNoCheck || DatabaseServer == DatabaseServerType.PostgreSql)
                 return string.Empty;
             return "WITH NOCHECK";
         }
@@ -243,7 +243,7 @@ namespace SelroLia.DOCs.Database.Structure
             {
                 // PostgreSQL folds unquoted identifiers to lower case, so the constraint name is
                 // lowered to match.
-                string name = Database.DatabaseServer != DatabaseServerType.Postgre ?
+                string name = Database.DatabaseServer != DatabaseServerType.PostgreSql ?
                                             Name : Name.ToLowerInvariant();
 
                 builder.AppendFormat("CONSTRAINT {0} ", name);

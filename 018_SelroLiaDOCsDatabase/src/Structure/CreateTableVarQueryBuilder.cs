@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.Database.Structure
         public CreateTableVarQueryBuilder( string tableName, DatabaseGateway database )
             : base( database )
         {
-            if ( !database.DatabaseServer.OneOf( DatabaseServerType.Microsoft, DatabaseServerType.PostgreSql ) )
+            if ( !database.DatabaseServer.OneOf( DatabaseServerType.SqlServer, DatabaseServerType.PostgreSql ) )
             {
                 throw new PlatformNotSupportedException( database.DatabaseServer.EnumToString() );
             }
@@ -62,7 +62,7 @@ namespace SelroLia.DOCs.Database.Structure
 
         public void AddField( string fieldName, ParameterTypeId type, int size, bool nullable, string defaultValue, string defaultConstraint = null )
         {
-            var fieldText = Database.DatabaseServer == DatabaseServerType.Microsoft ?
+            var fieldText = Database.DatabaseServer == DatabaseServerType.SqlServer ?
                 SqlFieldDefinition.GetText( Database.ServerVersion, Database.Schema,
                     MsSqlExtensions.GetTableNameOnly( Database.Schema, TableName ),
                     MsSqlExtensions.GetFieldNameOnly( fieldName ), type, size,

@@ -80,7 +80,7 @@ namespace SelroLia.DOCs.Database.Structure
             {
                 // The body is rendered in the dialect of the current server: PostgreSQL text for
                 // PostgreSQL, SQL Server text for everything else.
-                if (this.DatabaseServer == DatabaseServerType.PostgreSQL)
+                if (this.DatabaseServer == DatabaseServerType.PostgreSql)
                     TriggerBody.GetPostgreSqlText(builder);
                 else
                     TriggerBody.GetSqlText(builder);
@@ -89,10 +89,10 @@ namespace SelroLia.DOCs.Database.Structure
             // Only SQL Server and PostgreSQL get a terminator; any other server type gets none.
             switch (this.DatabaseServer)
             {
-                case DatabaseServerType.Sql:
+                case DatabaseServerType.SqlServer:
                     builder.Append(" RETURN;");
                     break;
-                case DatabaseServerType.PostgreSQL:
+                case DatabaseServerType.PostgreSql:
                     builder.Append(" ; ");
                     break;
             }
@@ -133,7 +133,7 @@ namespace SelroLia.DOCs.Database.Structure
 
                 sb.Append(" UPDATE ");
                 // PostgreSQL gets the UPDATE OF form here.
-                if (DatabaseServer == DatabaseServerType.PostgreSQL)
+                if (DatabaseServer == DatabaseServerType.PostgreSql)
                     sb.Append("OF ");
 
                 hasAnyType = true;

@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.Database.Structure
 			DatabaseServerType dbType = Database.DatabaseServer;
 			// This check sits inside the SQL Server branch. Any other server type set on the
 			// gateway makes it throw.
-			if (dbType == DatabaseServerType.MSSQLServer)
+			if (dbType == DatabaseServerType.SqlServer)
 			{
 				// Brackets are removed for the sys.columns lookup. The drop itself keeps the name
 				// as it was given.

@@ -76,7 +76,7 @@ namespace SelroLia.DOCs.Database.Structure
             string queryText = QueriesRepository.GetQuery(
                 Database,
                 "DisableTableIndexes",
-                SqlValidatorMode.Unsafe,
+                SqlValidatorMode.None,
                 null,
                 _indexesInfoQueryText,
                 Database.Schema.RemoveParentheses(),

@@ -42,7 +42,7 @@ namespace SelroLia.DOCs.Database.Structure
         {
             base.ChecksBeforeExecution();
 
-            if ( Database.DatabaseServer != DatabaseServerType.Microsoft )
+            if ( Database.DatabaseServer != DatabaseServerType.SqlServer )
             {
                 return;
             }

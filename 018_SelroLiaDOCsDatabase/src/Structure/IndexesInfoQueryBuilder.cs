@@ -67,7 +67,7 @@ namespace SelroLia.DOCs.Database.Structure
         /// </summary>
         public IndexesInfoQueryBuilder AddIndexSize(bool add = true, string alias = IndexSizeAlias)
         {
-            if(this.DatabaseServer != DatabaseServerType.Microsoft)
+            if(this.DatabaseServer != DatabaseServerType.SqlServer)
             {
                 throw new NotImplementedException( this.DatabaseServer.EnumToString() );
             }

@@ -56,7 +56,7 @@ namespace SelroLia.DOCs.Database.Structure
             // The statement text comes from the stored "CreateSequenceTrigger" query, filled in
             // order with the trigger, table, field and sequence names.
             return QueriesRepository.GetQuery(database, "CreateSequenceTrigger",
-                SqlValidatorMode.Quick, null,
+                SqlValidatorMode.None, null,
                 triggerName, fullTriggerTableName, fieldName, sequenceName);
         }
         

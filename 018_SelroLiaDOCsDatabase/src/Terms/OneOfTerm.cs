@@ -207,13 +207,13 @@ namespace SelroLia.DOCs.Database.Terms
             // The subquery text depends on the dialect. Any other server throws an exception.
             switch (this.Select.Database.DatabaseServer)
             {
-                case DatabaseServerType.Sql:
+                case DatabaseServerType.SqlServer:
                     this.Select.GetSqlText(builder);
                     break;
                 case DatabaseServerType.Oracle:
                     this.Select.GetOracleText(builder);
                     break;
-                case DatabaseServerType.POSTGRESQL:
+                case DatabaseServerType.PostgreSql:
                     this.Select.GetPostgreSqlText(builder);
                     break;
                 default:

@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.Database.Terms
 
             switch (platform)
             {
-                case DatabaseServerType.Sql:
+                case DatabaseServerType.SqlServer:
                 {
                     var term = Create(query, platform, SqlOneOfTermFactory<T>.CreateItems, fieldName,
                         useTemporaryTable, values) as PlatformOneOfTerm<T>
@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.Database.Terms
 
                     return term;
                 }
-                case DatabaseServerType.POSTGRESQL:
+                case DatabaseServerType.PostgreSql:
                 {
                     var term = Create(query, platform, PgOneOfTermFactory<T>.CreateItems, fieldName,
                         useTemporaryTable, values) as PlatformOneOfTerm<T>
@@ -101,7 +101,7 @@ namespace SelroLia.DOCs.Database.Terms
 
                 switch (platform)
                 {
-                    case DatabaseServerType.Sql:
+                    case DatabaseServerType.SqlServer:
                         result = new SqlOneOfGenericTerm<Guid>(fieldName, ParameterTypeId.UNIQUEIDENTIFIER, 0,
                             values as IList<Guid>)
                         {
@@ -109,7 +109,7 @@ namespace SelroLia.DOCs.Database.Terms
                             UseTemporaryTable = useTemporaryTable
                         };
                         break;
-                    case DatabaseServerType.POSTGRESQL:
+                    case DatabaseServerType.PostgreSql:
                         result = new PgOneOfGenericTerm<Guid>(fieldName, ParameterTypeId.UNIQUEIDENTIFIER, 0,
                             values as IList<Guid>)
                         {
@@ -137,9 +137,9 @@ namespace SelroLia.DOCs.Database.Terms
         {
             switch (platform)
             {
-                case DatabaseServerType.Sql:
+                case DatabaseServerType.SqlServer:
                     return CanCreate(SqlOneOfTermFactory<T>.CreateItems);
-                case DatabaseServerType.POSTGRESQL:
+                case DatabaseServerType.PostgreSql:
                     return CanCreate(PgOneOfTermFactory<T>.CreateItems);
                 default:
                     return false;
@@ -160,8 +160,8 @@ namespace SelroLia.DOCs.Database.Terms
         {
             return platform switch
             {
-                DatabaseServerType.Sql => LimitsMsSqlServer,
-                DatabaseServerType.POSTGRESQL => LimitsPostgreSql,
+                DatabaseServerType.SqlServer => LimitsMsSqlServer,
+                DatabaseServerType.PostgreSql => LimitsPostgreSql,
                 _ => LimitsDefault
             };
         }
@@ -174,8 +174,8 @@ namespace SelroLia.DOCs.Database.Terms
         {
             return platform switch
             {
-                DatabaseServerType.Sql => LimitsTableVariable,
-                DatabaseServerType.POSTGRESQL => LimitsPostgreSqlTableVariable,
+                DatabaseServerType.SqlServer => LimitsTableVariable,
+                DatabaseServerType.PostgreSql => LimitsPostgreSqlTableVariable,
                 _ => LimitsTableVariable
             };
         }

@@ -54,7 +54,7 @@ namespace SelroLia.DOCs.Database.Terms
 			}
 			
 			// SIMILAR TO gets the same escape clause only on PostgreSQL.
-			if (database != null && database.DatabaseServer == DatabaseServerType.Postgre && Operator.EndsWith("SIMILAR TO", System.StringComparison.OrdinalIgnoreCase))
+			if (database != null && database.DatabaseServer == DatabaseServerType.PostgreSql && Operator.EndsWith("SIMILAR TO", System.StringComparison.OrdinalIgnoreCase))
 			{
 				builder.Append(string.Format(" ESCAPE '{0}'", '!'));
 			}

@@ -49,7 +49,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 			// dereferenced per platform.
 			CheckCommonDatabaseInfo(databaseInfo);
 
-			if (databaseInfo.DatabaseServer == DatabaseServerType.Mssql)
+			if (databaseInfo.DatabaseServer == DatabaseServerType.SqlServer)
 			{
 				CheckSqlServerDatabase(databaseInfo.Database);
 			}

@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
                     yearFromNow = "dateadd(year, 1, getdate())";
 
                     break;
-                case DatabaseServerType.PostgreSQL:
+                case DatabaseServerType.PostgreSql:
                     yearFromNow = "current_date + interval '1 year'";
 
                     break;

@@ -88,7 +88,7 @@ WHERE SCHEMA_NAME(o.[schema_id]) = 'dbo'
 
         public static Query BuildTablesRowsCountQuery(DatabaseGateway database)
         {
-            if (database?.DatabaseServer == DatabaseServerType.SQLServer)
+            if (database?.DatabaseServer == DatabaseServerType.SqlServer)
             {
                 return BuildTablesRowsCountQuerySqlServer(database);
             }
@@ -108,7 +108,7 @@ WHERE SCHEMA_NAME(o.[schema_id]) = 'dbo'
     {
         public static Boolean CanReloadCache(DatabaseGateway database)
         {
-            return database?.DatabaseServer == DatabaseServerType.SQLServer;
+            return database?.DatabaseServer == DatabaseServerType.SqlServer;
         }
 
         public static void ReloadCache(DatabaseGateway database, EstimatedObjectsCountCache instance)

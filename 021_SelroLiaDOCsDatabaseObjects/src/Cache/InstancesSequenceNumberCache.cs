@@ -240,7 +240,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 			var func = database.SystemFunctions;
 			string sequenceNumberField;
 
-			if (database.DatabaseServer == DatabaseServerType.MsSql)
+			if (database.DatabaseServer == DatabaseServerType.SqlServer)
 			{
 				// On SQL Server the dot is located by reversing the string, so the last dot is
 				// found.

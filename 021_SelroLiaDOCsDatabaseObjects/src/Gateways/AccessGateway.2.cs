@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 parameters.Add(@"HierarchyTableName", Table(referenceInHierarchy.TableName));
             }
 
-            RepositoryQueriesExecutor.Perform(Database, queryName, SqlValidatorMode.Simple, parameters);
+            RepositoryQueriesExecutor.Perform(Database, queryName, SqlValidatorMode.None, parameters);
         }
 
         private void WriteClearAccessEventToLog(int referenceId, int objectId) =>

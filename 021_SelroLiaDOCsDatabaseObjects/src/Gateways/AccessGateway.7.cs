@@ -139,7 +139,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // On MS SQL the current-time function is wrapped in parentheses before it is used as a
             // field value.
-            var now = Database.DatabaseServer == DatabaseServerType.MsSql
+            var now = Database.DatabaseServer == DatabaseServerType.SqlServer
                 ? $"({SysFunc.Now()})"
                 : SysFunc.Now();
             // Author and creation date are written only on insert, so updates keep the original

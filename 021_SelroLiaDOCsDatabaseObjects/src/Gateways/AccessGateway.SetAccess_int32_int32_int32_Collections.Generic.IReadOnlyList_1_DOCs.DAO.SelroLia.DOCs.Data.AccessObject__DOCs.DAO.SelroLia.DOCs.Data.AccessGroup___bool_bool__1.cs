@@ -357,7 +357,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					// On MsSql the check is a not-exists select over all nine key columns, which
 					// must match the values written below.
-					if (Database.DatabaseServer == DatabaseServerType.MsSql)
+					if (Database.DatabaseServer == DatabaseServerType.SqlServer)
 					{
 						updateQueryBuilder.CheckNotExistsSelect = SelectQueryBuilder.Create(SystemTables.xAccessRights, Database)
 							.AddField(Fields.xAccessRights.PrimaryKey)

@@ -534,7 +534,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // Planner tuning is done only on PostgreSQL and only when the hierarchy is walked with
             // non-recursive queries. In every other case the set of IDs goes into a local temp
             // table.
-            bool isPostgreSql = database.DatabaseServer == DatabaseServerType.PostgreSQL;
+            bool isPostgreSql = database.DatabaseServer == DatabaseServerType.PostgreSql;
             bool canExecuteNonRecursionQueries = BaseReferenceDataReader.CanExecuteNonRecursionQueries(group, true);
             bool tuneTempTableQueries = isPostgreSql & canExecuteNonRecursionQueries;
             bool isLocalTempTable = !tuneTempTableQueries;
@@ -880,7 +880,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             int referenceId = ((PrimaryKey)group.Key).Id;
             // On MSSQL the target rows are filtered directly by ID, version and dates. Other
             // servers match target rows to the CTE through the forObject column only.
-            bool updateIsAllowed = database.DatabaseServer == DatabaseServerType.MSSQL;
+            bool updateIsAllowed = database.DatabaseServer == DatabaseServerType.SqlServer;
             UpdateQueryBuilder updateQuery = UpdateQueryBuilder.Create(group, database).SetQueryName("E16A7B6C-A5AE-4F90-A5C1-37BDB303627C");
             // forObject carries the target row ID and AccessId carries its new value. Both are
             // columns of the CTE named src.
@@ -917,7 +917,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // On MSSQL the update is linked to the CTE by ID, taking only the first CTE row per
             // target (ROWNUM <= 1). A target reached twice is therefore updated once.
-            if (database.DatabaseServer == DatabaseServerType.MSSQL)
+            if (database.DatabaseServer == DatabaseServerType.SqlServer)
             {
                 updateQuery.LinkToCteTerm = new TermBlock(updateQuery, "LinkToCTE");
                 updateQuery.LinkToCteTerm.AddTerm(group.TableName, SystemFields.Id, OperationType.Equals, accessAlias);

@@ -225,7 +225,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // Truncate-and-reload replaces the whole cache when full refresh is configured, or
                 // when credential rights changed on PostgreSQL. Otherwise only differing rows are
                 // deleted and inserted.
-                if (AccessRightsCacheGateway.UseAccessRightsCacheFullRefresh || isCredentials && database.DatabaseServer == DatabaseServerType.Pgsql)
+                if (AccessRightsCacheGateway.UseAccessRightsCacheFullRefresh || isCredentials && database.DatabaseServer == DatabaseServerType.PostgreSql)
                 {
                     AddFlushAccessRightsCacheDataWithTruncateQueries(batch, cacheTempTableName);
                 }

@@ -30,10 +30,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // produce an unquoted name.
             switch (platform)
             {
-                case DatabaseServerType.MSSQL:
+                case DatabaseServerType.SqlServer:
                     return MsSqlExtensions.AddBracketsForced(fieldName);
 
-                case DatabaseServerType.PostgreSQL:
+                case DatabaseServerType.PostgreSql:
                     return PostgreSqlExtensions.AddBracketsForced(fieldName);
 
                 case DatabaseServerType.Oracle:

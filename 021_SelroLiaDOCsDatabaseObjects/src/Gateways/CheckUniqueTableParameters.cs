@@ -133,7 +133,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// On MSSql the Guid column of the constant table is cast back to a guid before
 			// selection, and it is read under the same alias that ReadKeyOrdinals expects.
-			if (Database.DatabaseServer == DatabaseServerType.MSSql)
+			if (Database.DatabaseServer == DatabaseServerType.SqlServer)
 			{
 				string masterIdFieldName = Database.SystemFunctions.CastToGuid(Database.Naming.GetFieldName(_valuesTableAlias, SystemFields.Guid.EnumToString()));
 				string masterIdFieldAlias = DatabaseEntityNameCreator.Alias(_valuesTableAlias, SystemFields.Guid);

@@ -174,7 +174,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// </summary>
         private void InitializeAllowedNonRecursionQueries()
         {
-            AllowedNonRecursionQueries = DatabaseServer == DatabaseServerType.MSSQL && SelroLia.DOCs.DatabaseObjects.Gateways.Readers.BaseReferenceDataReader.CanExecuteNonRecursionQueries(MasterGroup, true);
+            AllowedNonRecursionQueries = DatabaseServer == DatabaseServerType.SqlServer && SelroLia.DOCs.DatabaseObjects.Gateways.Readers.BaseReferenceDataReader.CanExecuteNonRecursionQueries(MasterGroup, true);
         }
 
         private void Initialize(ParameterGroup masterGroup)

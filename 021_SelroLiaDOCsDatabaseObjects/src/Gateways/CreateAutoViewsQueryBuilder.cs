@@ -149,7 +149,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         private static void AddView(Batch batch, ParameterGroup parameterGroup, List<ParameterInfo> parameters, string viewSuffix = "")
         {
             var database = batch.Database;
-            var isMsSql = database.DatabaseServer == DatabaseServerType.MSSQL;
+            var isMsSql = database.DatabaseServer == DatabaseServerType.SqlServer;
             // Only the first parameter's type is looked at, so all columns of one view are treated
             // as that type.
             var isView = parameters[0].ParameterType == ParameterTypeId.YesNo;
@@ -159,11 +159,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             switch (database.DatabaseServer)
             {
-                case DatabaseServerType.MSSQL:
+                case DatabaseServerType.SqlServer:
                     PrepareParametersMsSql(viewParameters);
                     break;
 
-                case DatabaseServerType.PostgreSQL:
+                case DatabaseServerType.PostgreSql:
                     PrepareParametersPostgreSql(parameters, viewParameters);
                     break;
 
@@ -193,7 +193,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 }
             }
 
-            string query = RepositoryQueries.GetQuery(database, viewAlias, SqlValidatorMode.NoRestriction, viewParametersValues);
+            string query = RepositoryQueries.GetQuery(database, viewAlias, SqlValidatorMode.None, viewParametersValues);
             batch.AddQuery(new RawQuery(database, query));
         }
 

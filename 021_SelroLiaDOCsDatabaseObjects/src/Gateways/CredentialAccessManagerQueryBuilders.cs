@@ -368,7 +368,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				return null;
 			}
 
-			bool isMssql = database.DatabaseServer == DatabaseServerType.Mssql;
+			bool isMssql = database.DatabaseServer == DatabaseServerType.SqlServer;
 			bool isPosgres = database.DatabaseServer == DatabaseServerType.PostgreSql;
 			bool isOracle = database.DatabaseServer == DatabaseServerType.Oracle;
 

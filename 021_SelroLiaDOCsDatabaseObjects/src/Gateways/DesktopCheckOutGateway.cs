@@ -414,7 +414,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								.SetFieldValue(SystemFields.Creator, UserId.ToString());
 
 							// Для ядра и клиенских запросов выставляем дату создания на сервере
-							if (Database.DatabaseServer == DatabaseServerType.MsSql)
+							if (Database.DatabaseServer == DatabaseServerType.SqlServer)
 							{
 								// On MS SQL the server-side date expression is wrapped in
 								// parentheses.
@@ -960,7 +960,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			int mainGroupId, int restoreObjectId, int restoreVersion, IReadOnlyCollection<int> targetLinkedObjectIds,
 			LinkSystemFields targetLinkField, int restoreVersionChangelistId)
 		{
-			var isMsSqlDb = Database.DatabaseServer == DatabaseServerType.MsSql;
+			var isMsSqlDb = Database.DatabaseServer == DatabaseServerType.SqlServer;
 			var fieldRef_AddedCVID = Field(LinkSystemFields.AddedClientViewID);
 			var fieldRef_DeletedCVID = Field(LinkSystemFields.DeletedClientViewID);
 			var fieldRef_CrtChgID = Field(LinkSystemFields.CreateChangeListID);
@@ -1029,7 +1029,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			int mainGroupId, int restoreObjectId, int restoreVersion, IReadOnlyCollection<int> targetLinkedObjectIds,
 			LinkSystemFields targetLinkField, int restoreVersionChangelistId)
 		{
-			var isMsSqlDb = Database.DatabaseServer == DatabaseServerType.MsSql;
+			var isMsSqlDb = Database.DatabaseServer == DatabaseServerType.SqlServer;
 			var fieldRef_AddedCVID = Field(Fields.CrossLinks.AddedClientViewID);
 			var fieldRef_DeletedCVID = Field(Fields.CrossLinks.DeletedClientViewID);
 			var fieldRef_CrtChgID = Field(Fields.CrossLinks.CreateChangeListID);

@@ -88,7 +88,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 OperationType.Equal,
                 naming.GetFieldName(updateQuery.TableName, SystemFields.ObjectId));
 
-            if (database.DatabaseServer == DatabaseServerType.MsSql)
+            if (database.DatabaseServer == DatabaseServerType.SqlServer)
             {
                 var innerAlias = _innerAliasPart + mainTableAlias;
                 var linkToCteTermName = "LinkToCTE";

@@ -216,7 +216,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// Wraps the load query in a DISTINCT outer select. Its field order must match the
 			// reader below: ID, name, has-children, link ID, then the optional columns.
 			SelectQueryBuilder resultQuery = SelectQueryBuilder.Create(selectQueryBuilder, _resultTableAlias, Database, false).Distinct().AddField(_objectIdAlias);
-			if (Database.DatabaseServer == DatabaseServerType.Mssql)
+			if (Database.DatabaseServer == DatabaseServerType.SqlServer)
 			{
 				// On MSSQL the name is selected through a string cast instead of directly. The
 				// column position stays the same.

@@ -701,7 +701,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 return FindComputedColumnsLegacySqlServer(tableName);
             }
 
-            string query = RepositoryQueries.GetQuery(Database, "FindComputedColumns", SqlValidatorMode.Default, Database.Naming.GetTableNameOnly(Database.Naming.GetTableName(tableName)));
+            string query = RepositoryQueries.GetQuery(Database, "FindComputedColumns", SqlValidatorMode.None, Database.Naming.GetTableNameOnly(Database.Naming.GetTableName(tableName)));
             var rawQuery = new RawQuery(Database, query);
             // Each row holds a source column name and a comma-separated list of computed column
             // names.
@@ -734,7 +734,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 return _emptyComputedColumns;
             }
 
-            string query = RepositoryQueries.GetQuery(Database, "FindComputedColumnsDefinition", SqlValidatorMode.Default, Database.Naming.GetTableNameOnly(Database.Naming.GetTableName(tableName)));
+            string query = RepositoryQueries.GetQuery(Database, "FindComputedColumnsDefinition", SqlValidatorMode.None, Database.Naming.GetTableNameOnly(Database.Naming.GetTableName(tableName)));
             var rawQuery = new RawQuery(Database, query);
             var explored = rawQuery.ExecuteDictionary<string, string>();
             if (explored.Count == 0)

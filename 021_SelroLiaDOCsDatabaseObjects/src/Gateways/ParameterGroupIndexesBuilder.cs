@@ -235,7 +235,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// The access optimization indexes OptA3 and OptA4 are queued only for SQL Server, only
 			// for Complex groups, and only when access is enabled. Every other combination stops
 			// here.
-			if (databaseGateway.DatabaseServer != DatabaseServerType.MSSQL
+			if (databaseGateway.DatabaseServer != DatabaseServerType.SqlServer
 				|| group.GroupType != ParameterGroupType.Complex || !isAccessEnabled)
 			{
 				return;

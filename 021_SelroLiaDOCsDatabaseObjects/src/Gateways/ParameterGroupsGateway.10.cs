@@ -278,7 +278,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             // Batch size per server; any server other than the two listed throws before anything
             // is added to the batch.
-            var countObjects = DatabaseServer switch { DatabaseServerType.MsSql => 700000, DatabaseServerType.PostgreSql => 300000, _ => throw new PlatformNotSupportedException() };
+            var countObjects = DatabaseServer switch { DatabaseServerType.SqlServer => 700000, DatabaseServerType.PostgreSql => 300000, _ => throw new PlatformNotSupportedException() };
 
             var countObjecrInGroup = ValuesHelper.GetInt32Value(
                 SelectQueryBuilder.Create(group, Database)
@@ -291,7 +291,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 return;
             }
 
-            var query = RepositoryQueries.GetQuery(Database, "ReorderReferenceObjects", SqlValidatorMode.ObjectQuery);
+            var query = RepositoryQueries.GetQuery(Database, "ReorderReferenceObjects", SqlValidatorMode.None);
             Dictionary<string, object?>? customData = null;
             if (group.HierarchyType == ParameterGroupHierarchyType.Simple)
                 customData = new()

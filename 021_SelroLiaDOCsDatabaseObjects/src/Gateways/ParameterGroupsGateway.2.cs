@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .Where
                 .AddTerm(Field("master", "tmp_Groups"), OperationType.Equal, 0);
 
-            if (DatabaseServer == DatabaseServerType.MsSql)
+            if (DatabaseServer == DatabaseServerType.SqlServer)
             {
                 slavesRecursiveComplexQuery
                     .AddTable("tmp_Groups", "master", true)

@@ -476,7 +476,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         update.SetFieldValue(sourceFieldName, destinationFieldName);
 
         // On MSSQL the update runs through an execute command.
-        if (DatabaseServer == DatabaseServerType.MSSQL)
+        if (DatabaseServer == DatabaseServerType.SqlServer)
         {
             // здесь может быть неверный UPDATE очень больших таблиц, который при этом еще постоянно вызывает
             // отправку BatchBeginEvent событий

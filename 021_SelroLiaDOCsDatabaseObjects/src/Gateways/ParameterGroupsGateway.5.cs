@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // On PostgreSQL the DropColumnObjects procedure is not queued, so only the column drop
             // itself runs there.
-            if (DatabaseServer != DatabaseServerType.PostgreSQL)
+            if (DatabaseServer != DatabaseServerType.PostgreSql)
                 batch.AddQuery(storedProcedureBuilder);
 
             batch.AddQuery(new DropFieldQueryBuilder(Table(group), Field(field), Database));
@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var storedProcedureBuilder = new StoredProcedureBuilder(StoredProcedures.DropColumnObjects, Database);
             storedProcedureBuilder.SetParameters(storedProcedureBuilder.Escape(group.TableName), storedProcedureBuilder.Escape(fieldName));
 
-            if (DatabaseServer != DatabaseServerType.PostgreSQL)
+            if (DatabaseServer != DatabaseServerType.PostgreSql)
                 batch.AddQuery(storedProcedureBuilder);
 
             batch.AddQuery(new DropFieldQueryBuilder(Table(group), Field(fieldName), Database));

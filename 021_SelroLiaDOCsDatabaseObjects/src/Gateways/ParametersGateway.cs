@@ -179,7 +179,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			// SQL Server measures with DATALENGTH in bytes, and Unicode uses two bytes per
 			// character. For example, length 50 gives 100.
-			if( ( DatabaseServer == DatabaseServerType.MsSql ) && isUnicode )
+			if( ( DatabaseServer == DatabaseServerType.SqlServer ) && isUnicode )
 				length *= 2;
 			return length;
 		}
@@ -187,7 +187,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		internal SelectQueryBuilder BuildCheckLengthQuery( String fieldName, String tableName, Int32 bytesLength )
 		{
 			var functions = Database.SystemFunctions;
-			Func<String, String> length = DatabaseServer == DatabaseServerType.MsSql ? new Func<String, String>( functions.DataLength ) : functions.Length;
+			Func<String, String> length = DatabaseServer == DatabaseServerType.SqlServer ? new Func<String, String>( functions.DataLength ) : functions.Length;
 			var naming = Database.Naming;
 
 			// Oracle casts the column to a string first so that length also works on large text
@@ -655,7 +655,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					// On SQL Server the new constraint is named through the SQL Server helper;
 					// other servers use the generated name with a fixed prefix.
-					defaultConstraintName = GetDefaultConstraintName( tableName, fieldName, DatabaseServer == DatabaseServerType.MsSql );
+					defaultConstraintName = GetDefaultConstraintName( tableName, fieldName, DatabaseServer == DatabaseServerType.SqlServer );
 					batch.AddQuery( new AddDefaultConstraintQueryBuilder( tableName, fieldName, defaultConstraintName, (String)defaultValue, Database ) );
 				}
 			}
@@ -930,7 +930,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			switch( DatabaseServer )
 			{
-				case DatabaseServerType.MsSql:
+				case DatabaseServerType.SqlServer:
 				case DatabaseServerType.PostgreSql:
 				{
 					var updateQuery = UpdateQueryBuilder.Create( group, Database );

@@ -1071,7 +1071,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				query = SelectQueryBuilder.Create(this.Database)
 					.AddField(this.Database.Naming.GetFunction(StoredProcedures.ObjectHasLink, this.Group.Key.Id, objectID, this.ClientViewId, loadDeleted ? 1 : 0, arrayStatement));
 			}
-			else if (this.Database.DatabaseServer == DatabaseServerType.MSSql)
+			else if (this.Database.DatabaseServer == DatabaseServerType.SqlServer)
 			{
 				DbParameter parameter = null;
 
@@ -1086,7 +1086,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				query.Parameters.Add(parameter);
 			}
-			else if (this.Database.DatabaseServer == DatabaseServerType.Postgres)
+			else if (this.Database.DatabaseServer == DatabaseServerType.PostgreSql)
 			{
 				string arrayStatement = relations.GetAsArray("int");
 

@@ -232,7 +232,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			SelectQueryBuilder query;
 			switch( serverType )
 			{
-				case DatabaseServerType.SQLServer:
+				case DatabaseServerType.SqlServer:
 					query = BuildSqlServerObjectsAccessQuery( databaseGateway, innerQuery );
 					break;
 

@@ -816,7 +816,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.WithTerm( Fields.Signatures.ObjectPK, OperationType.EqualTo, objectPK )
 				.SetFieldValue( Fields.Signatures.Actual, 0 );
 
-			IsolationLevel isolationLevel = Database.DatabaseServer == DatabaseServerType.Microsoft
+			IsolationLevel isolationLevel = Database.DatabaseServer == DatabaseServerType.SqlServer
 				? IsolationLevel.ReadUncommitted
 				: IsolationLevel.Unspecified;
 
@@ -836,7 +836,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.WithTerm( Fields.Signatures.ObjectPK, OperationType.EqualTo, objectPK );
 
 			// Устанавливаем уровень изоляции
-			IsolationLevel isolationLevel = Database.DatabaseServer == DatabaseServerType.Microsoft
+			IsolationLevel isolationLevel = Database.DatabaseServer == DatabaseServerType.SqlServer
 				? IsolationLevel.ReadUncommitted
 				: IsolationLevel.Unspecified;
 
@@ -996,7 +996,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.WithTerm( SystemFields.ObjectID, OperationType.EqualTo, destObjectId )
 				.WithTerm( SystemFields.VersionNumber, OperationType.EqualTo, destObjectVersion );
 
-			IsolationLevel isolationLevel = Database.DatabaseServer == DatabaseServerType.Microsoft
+			IsolationLevel isolationLevel = Database.DatabaseServer == DatabaseServerType.SqlServer
 				? IsolationLevel.ReadUncommitted
 				: IsolationLevel.Unspecified;
 
@@ -1134,7 +1134,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.WithNotOneOfTerm( SystemFields.State, new[] { 0, base.ClientViewId } );
 			}
 
-			IsolationLevel isolationLevel = Database.DatabaseServer == DatabaseServerType.Microsoft
+			IsolationLevel isolationLevel = Database.DatabaseServer == DatabaseServerType.SqlServer
 				? IsolationLevel.ReadUncommitted
 				: IsolationLevel.Unspecified;
 

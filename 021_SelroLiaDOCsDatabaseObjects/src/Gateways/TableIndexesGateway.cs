@@ -109,7 +109,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			string query;
 			switch (Database.DatabaseServer)
 			{
-				case DatabaseServerType.MsSql:
+				case DatabaseServerType.SqlServer:
 					query = GetSqlText(parameterGroup.TableName);
 					break;
 				case DatabaseServerType.PostgreSql:

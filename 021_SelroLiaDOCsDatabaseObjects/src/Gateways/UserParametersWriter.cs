@@ -244,7 +244,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			var threadSafeDatabaseServer = database.DatabaseServer;
 			var isSybase = threadSafeDatabaseServer == DatabaseServerType.Sybase;
-			var isMsSQL = threadSafeDatabaseServer == DatabaseServerType.SQLServer;
+			var isMsSQL = threadSafeDatabaseServer == DatabaseServerType.SqlServer;
 
 			foreach (var parameter in parameters)
 			{

@@ -47,7 +47,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			return
 				(database != null) &&
-				(database.DatabaseServer == DatabaseServerType.MicrosoftSQLServer || database.DatabaseServer == DatabaseServerType.PostgreSQL) &&
+				(database.DatabaseServer == DatabaseServerType.SqlServer || database.DatabaseServer == DatabaseServerType.PostgreSql) &&
 				TableExistsQuery.TableExists(SystemTables.xAccessRights.ToString(), database, RDBMSItemType.IsUserTable);
 		}
 

@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 			var guidNewSqlFunction = database.SystemFunctions.NewGuid();
 			// On Postgres the description uses STRING instead of TEXT. It is added without a
 			// length, so the builder's default applies.
-			var textParamType = database.DatabaseServer == DatabaseServerType.Postgres ? ParameterTypeId.STRING : ParameterTypeId.TEXT;
+			var textParamType = database.DatabaseServer == DatabaseServerType.PostgreSql ? ParameterTypeId.STRING : ParameterTypeId.TEXT;
 
 			createTableQueryBuilder.AddIndentityField(Fields.DataLog.PK);
 			createTableQueryBuilder.SetPrimaryKey(fullPrimaryKeyName, database.Naming.GetFieldName(Fields.DataLog.PK));

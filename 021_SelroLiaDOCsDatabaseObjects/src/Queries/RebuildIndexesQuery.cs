@@ -22,7 +22,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Queries
         {
             // Picks the resource script by server type; any server other than Ms uses the
             // PostgreSQL script.
-            string databaseFolder = Database.DatabaseServer == DatabaseServerType.Ms ? @"" : @"PostgreSql.";
+            string databaseFolder = Database.DatabaseServer == DatabaseServerType.SqlServer ? @"" : @"PostgreSql.";
 
             string query = Repository.GetQuery(@"Resources." + databaseFolder + "RebuildIndexes", TableName);
             // The script is passed through PreprocessSQL after the table name is put in.

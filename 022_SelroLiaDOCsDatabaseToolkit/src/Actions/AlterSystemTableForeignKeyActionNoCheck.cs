@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
         protected override void Run(DatabaseSession session)
         {
-            if (session.Database.DatabaseServer != DatabaseServerType.MsSql)
+            if (session.Database.DatabaseServer != DatabaseServerType.SqlServer)
                 throw new PlatformNotSupportedException($"{session.Database.DatabaseServer}");
 
             TableInfo table = TableInfo.Deserialize(Repository.GetFile(Database.DatabaseServer, Resource + ".tbl"));

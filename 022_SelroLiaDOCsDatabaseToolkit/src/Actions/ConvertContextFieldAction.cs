@@ -150,7 +150,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
             // The procedure that drops objects depending on the column is skipped on PostgreSQL,
             // while the column itself is deleted on every server.
-            if (Database.DatabaseServer != DatabaseServerType.PostgreSQL)
+            if (Database.DatabaseServer != DatabaseServerType.PostgreSql)
                 storedProcedure.ExecuteNonQuery();
 
             DeleteFieldQueryBuilder deleteField = new DeleteFieldQueryBuilder(tableName, fieldName, Database);

@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             // Reconnect comes before opening, so the parent connection targets the newly created
             // database.
             DatabaseInfo.Reconnect();
-            Parent.OpenConnection(DatabaseServerType.Npgsql, DatabaseInfo.Server, DatabaseInfo.DatabaseName, DatabaseInfo.User, DatabaseInfo.Password, DatabaseInfo.Port);
+            Parent.OpenConnection(DatabaseServerType.PostgreSql, DatabaseInfo.Server, DatabaseInfo.DatabaseName, DatabaseInfo.User, DatabaseInfo.Password, DatabaseInfo.Port);
 
             using (DatabaseSession session = new DatabaseSession(Database))
             {

@@ -54,7 +54,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                                DatabaseInfo.Database, "T-FLEX DOCs"));
             // Later setup actions use the parent's connection, which now points to the new
             // database.
-            Parent.OpenConnection(DatabaseServerType.SQLServer, DatabaseInfo.Server, DatabaseInfo.DatabaseName, DatabaseInfo.User, DatabaseInfo.Password, DatabaseInfo.Port);
+            Parent.OpenConnection(DatabaseServerType.SqlServer, DatabaseInfo.Server, DatabaseInfo.DatabaseName, DatabaseInfo.User, DatabaseInfo.Password, DatabaseInfo.Port);
         }
 
         public override string ToString()

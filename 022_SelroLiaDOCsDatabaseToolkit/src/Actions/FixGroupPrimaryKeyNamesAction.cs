@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 				{
 					switch (Database.DatabaseServer)
 					{
-						case DatabaseServerType.Mssql:
+						case DatabaseServerType.SqlServer:
 							// On SQL Server the rename goes through sp_rename with the object type
 							// OBJECT, because SQL Server has no RENAME CONSTRAINT.
 							query = string.Format("EXEC {0} N'{1}', N'{2}', N'OBJECT'", "sp_rename", primaryKey.KeyName, newKeyName);
@@ -47,7 +47,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 							var queryCreator = new QueryCreator(Database);
 							query = string.Format("ALTER TABLE {0} RENAME CONSTRAINT {1} TO {2}", queryCreator.Table(primaryKey.TableName), queryCreator.Constraint(primaryKey.KeyName), queryCreator.Constraint(newKeyName));
 							break;
-						case DatabaseServerType.Postgres:
+						case DatabaseServerType.PostgreSql:
 							query = string.Format("ALTER TABLE {0} RENAME CONSTRAINT {1} TO {2}", primaryKey.TableName, primaryKey.KeyName, newKeyName);
 							break;
 						default:

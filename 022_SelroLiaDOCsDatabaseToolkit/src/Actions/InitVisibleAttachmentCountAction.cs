@@ -25,7 +25,7 @@ Update [dbo].[MailItems]
 		protected override void Run(DatabaseSession session)
 		{
 			// The statement uses SQL Server syntax, so other servers skip this action.
-			if (Database.DatabaseServer == DatabaseServerType.Mssql)
+			if (Database.DatabaseServer == DatabaseServerType.SqlServer)
 			{
 				// The command timeout is raised to 1800 seconds while the update runs.
 				using (var fixValue = new FixValue<int>(session.Database, "CommandTimeout", (int)TimeSpan.FromMinutes(30).TotalSeconds))

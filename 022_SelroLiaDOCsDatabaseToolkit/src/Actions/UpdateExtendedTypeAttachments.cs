@@ -83,7 +83,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 			// The dependent-object procedure is skipped on Npgsql, and the column is then dropped
 			// directly.
-			if (Database.DatabaseServer != DatabaseServerType.Npgsql)
+			if (Database.DatabaseServer != DatabaseServerType.PostgreSql)
 				dropQuery.ExecuteNonQuery(false);
 
 			new DeleteFieldQueryBuilder(Table(table), Field(fieldName), Database).ExecuteNonQuery(false);

@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			// On SQL Server the script is turned into ALTER when the function already exists,
 			// because running CREATE on an existing function fails. On other servers the script is
 			// used as written.
-			if (Database.DatabaseServer == DatabaseServerType.SQLServer &&
+			if (Database.DatabaseServer == DatabaseServerType.SqlServer &&
 				Database.ExecuteScalar(string.Format("SELECT OBJECT_ID('[dbo].[{0}]')", FunctionName), -1) != null)
 			{
 				result = result.Replace("CREATE FUNCTION", "ALTER FUNCTION");

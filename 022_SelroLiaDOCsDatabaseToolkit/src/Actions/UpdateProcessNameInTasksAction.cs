@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 			// On SQL Server the XML column is converted to NVARCHAR(MAX) so it can be read with
 			// GetString and compared with an empty string.
-			if (Database.DatabaseServer == DatabaseServerType.SQLServer)
+			if (Database.DatabaseServer == DatabaseServerType.SqlServer)
 				query.AddField("", string.Format("CONVERT(NVARCHAR(Max), {0})", Field(SystemTables.MailTaskParameters, MailTaskParameters.Xml)), Alias(SystemTables.MailTaskParameters.ToString(), MailTaskParameters.Xml));
 			else
 				query.AddField(MailTaskParameters.Xml);

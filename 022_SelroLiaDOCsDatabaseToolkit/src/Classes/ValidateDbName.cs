@@ -65,13 +65,13 @@ namespace SelroLia.DOCs.DatabaseToolkit.Classes
         {
             switch (databaseServerType)
             {
-                case DatabaseServerType.Sql:
+                case DatabaseServerType.SqlServer:
                     return SqlDatabaseInfo.IsForbiddenDatabaseName(dbName);
 
                 case DatabaseServerType.Oracle:
                     return OracleDatabaseInfo.IsForbiddenDatabaseName(dbName);
 
-                case DatabaseServerType.Postgre:
+                case DatabaseServerType.PostgreSql:
                     return PostgreSqlDatabaseInfo.IsForbiddenDatabaseName(dbName);
 
                 default:

@@ -45,7 +45,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Converters
             {
                 // SQL Server is the only supported target; every other server type falls through
                 // to the exception below.
-                case DatabaseServerType.SQLServer:
+                case DatabaseServerType.SqlServer:
                     return new SqlDatabaseConverter(database, token, options, progress, localProgress, canConvertTable, restoreFromTable, skipRows);
             }
 

@@ -239,7 +239,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Converters
 						if (skipRows > 0 && identityField != null) selectQueryBuiler.Offset = skipRows;
 
 						// Direct copy data from other database to current database
-						if (toDatabase.DatabaseServer == DatabaseServerType.MSSQL)
+						if (toDatabase.DatabaseServer == DatabaseServerType.SqlServer)
 						{
 							this.SqlBulkCopy(sourceDatabase, toDatabase, selectQueryBuiler, sourceTable, totalRows);
 							EmbeddedResetSequence(identityField);
@@ -551,7 +551,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Converters
 
 				DatabaseEngine engine = configuration.Database.Platform.GetDatabaseEngine();
 
-				Boolean isMssql = configuration.Database.Platform == DatabaseServerType.MSSQL;
+				Boolean isMssql = configuration.Database.Platform == DatabaseServerType.SqlServer;
 				Boolean isPostgres = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 				Boolean isOracle = configuration.Database.Platform == DatabaseServerType.Oracle;
 
@@ -592,7 +592,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Converters
 					new SetupActionGroup(Resources.CreatingSystemObjects) { Token = this.Token };
 				actions.Database = toDatabase.Clone();
 
-				Boolean isMssql = configuration.Database.Platform == DatabaseServerType.MSSQL;
+				Boolean isMssql = configuration.Database.Platform == DatabaseServerType.SqlServer;
 				Boolean isPostgres = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 				Boolean isOracle = configuration.Database.Platform == DatabaseServerType.Oracle;
 
@@ -630,7 +630,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Converters
 
 				DatabaseEngine engine = configuration.Database.Platform.GetDatabaseEngine();
 
-				Boolean isMssql = configuration.Database.Platform == DatabaseServerType.MSSQL;
+				Boolean isMssql = configuration.Database.Platform == DatabaseServerType.SqlServer;
 				Boolean isPostgres = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 				Boolean isOracle = configuration.Database.Platform == DatabaseServerType.Oracle;
 

@@ -24,7 +24,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Extensions
 			DatabaseServerType platform = database.Platform;
 			switch (platform)
 			{
-				case DatabaseServerType.Sql:
+				case DatabaseServerType.SqlServer:
 				{
 					return new SqlDatabaseInfo(database.Server, database.User, database.Password, database.DatabaseName);
 				}

@@ -40,7 +40,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Helpers
             // Falls back to the Sql script when the target platform has no definition for this
             // table, so a table shipped only for Sql still resolves.
             return InternalRead(database.DatabaseServer, database, tableName, categoryName) ??
-                   InternalRead(DatabaseServerType.Sql, database, tableName, categoryName);
+                   InternalRead(DatabaseServerType.SqlServer, database, tableName, categoryName);
         }
 
         /// <summary>

@@ -28,8 +28,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
             // added after that check passes.
             var engine = configuration.Database.Platform.GetDatabaseEngine();
 
-            var isMsSql = configuration.Database.Platform == DatabaseServerType.MSSQL;
-            var isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSQL;
+            var isMsSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
+            var isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 
             // Both flags are false for every other platform, so no functions are queued for it.
             if (!isMsSql && !isPostgreSql)
@@ -189,7 +189,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
         {
             var engine = configuration.Database.Platform.GetDatabaseEngine();
 
-            if (configuration.Database.Platform == DatabaseServerType.PostgreSQL)
+            if (configuration.Database.Platform == DatabaseServerType.PostgreSql)
             {
                 // ItemName is lower case here, unlike the other groups. PostgreSQL folds unquoted
                 // identifiers to lower case, so this is the form under which these functions are
@@ -237,8 +237,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
             var engine = configuration.Database.Platform.GetDatabaseEngine();
             // Same platform filter as the other methods, written as a positive condition instead
             // of an early return.
-            if (configuration.Database.Platform == DatabaseServerType.MSSQL
-                || configuration.Database.Platform == DatabaseServerType.PostgreSQL)
+            if (configuration.Database.Platform == DatabaseServerType.SqlServer
+                || configuration.Database.Platform == DatabaseServerType.PostgreSql)
             {
                 actions.Add(
                     new CreateDatabaseObjectAction<TableFunctions>(
@@ -291,8 +291,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
         /// </summary>
         internal static void DeleteARFunctionActions(SetupConfiguration configuration, SetupActionGroup actions)
         {
-            var isMsSql = configuration.Database.Platform == DatabaseServerType.MSSQL;
-            var isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSQL;
+            var isMsSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
+            var isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 
             // On other platforms nothing is dropped and the group stays unchanged.
             if (!isMsSql && !isPostgreSql)
@@ -466,8 +466,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
         {
             var engine = configuration.Database.Platform.GetDatabaseEngine();
 
-            var isMsSql = configuration.Database.Platform == DatabaseServerType.MSSQL;
-            var isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSQL;
+            var isMsSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
+            var isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 
             if (!isMsSql && !isPostgreSql)
                 return;
@@ -596,8 +596,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
         /// </summary>
         internal static void DeleteARCProcedureActions(SetupConfiguration configuration, SetupActionGroup actions)
         {
-            var isMsSql = configuration.Database.Platform == DatabaseServerType.MSSQL;
-            var isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSQL;
+            var isMsSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
+            var isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 
             if (!isMsSql && !isPostgreSql)
                 return;

@@ -23,7 +23,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
         /// </summary>
         internal static void CreateXmlOptimizationActions(SetupConfiguration configuration, SetupActionGroup actions)
         {
-            if (configuration.Context.DatabaseVersion < 15006 && configuration.Database.Platform == DatabaseServerType.MSSQL)
+            if (configuration.Context.DatabaseVersion < 15006 && configuration.Database.Platform == DatabaseServerType.SqlServer)
             {
                 actions.Add(
                     new MaintenanceScriptsAction(
@@ -39,8 +39,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
         /// </summary>
         internal static void CreateAvoidDeadlocksActions(SetupConfiguration configuration, SetupActionGroup actions)
         {
-            var isMsSql = configuration.Database.Platform == DatabaseServerType.MSSQL;
-            var isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSQL;
+            var isMsSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
+            var isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 
             if (configuration.Context.DatabaseVersion < 15015 && isMsSql)
                 actions.Add(
@@ -67,8 +67,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
         {
             var engine = configuration.Database.Platform.GetDatabaseEngine();
 
-            var isMsSql = configuration.Database.Platform == DatabaseServerType.MSSQL;
-            var isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSQL;
+            var isMsSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
+            var isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 
             if (isMsSql || isPostgreSql)
             {

@@ -95,7 +95,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
         {
             var engine = configuration.Database.Platform.GetDatabaseEngine();
             var databaseType = configuration.Database.Platform;
-            bool isPostgreSQL = databaseType == DatabaseServerType.PostgreSQL;
+            bool isPostgreSQL = databaseType == DatabaseServerType.PostgreSql;
 
             actions.Add(new HiddenQueryAction("Setup.DropFunction",
                 ScalarFunctions.f_GetTaskUsers.EnumToString(),
@@ -160,7 +160,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
         {
             // Table types exist only for MSSQL and PostgreSQL. Their scripts are taken from the
             // table-function folder.
-            if (configuration.Database.Platform == DatabaseServerType.MSSQL || configuration.Database.Platform == DatabaseServerType.PostgreSQL)
+            if (configuration.Database.Platform == DatabaseServerType.SqlServer || configuration.Database.Platform == DatabaseServerType.PostgreSql)
             {
                 var engine = configuration.Database.Platform.GetDatabaseEngine();
 

@@ -12,8 +12,8 @@ namespace DocsDbConverter
 		/// </summary>
 		internal static List<DatabaseServerType> SupportedFromPlatforms = new List<DatabaseServerType>
 		{
-			DatabaseServerType.MSSql,
-			DatabaseServerType.Postgres,
+			DatabaseServerType.SqlServer,
+			DatabaseServerType.PostgreSql,
 			DatabaseServerType.Oracle
 		};
 
@@ -22,8 +22,8 @@ namespace DocsDbConverter
 		/// </summary>
 		internal static List<DatabaseServerType> SupportedToPlatforms = new List<DatabaseServerType>
 		{
-			DatabaseServerType.MSSql,
-			DatabaseServerType.Postgres,
+			DatabaseServerType.SqlServer,
+			DatabaseServerType.PostgreSql,
 			DatabaseServerType.Oracle
 		};
 	}

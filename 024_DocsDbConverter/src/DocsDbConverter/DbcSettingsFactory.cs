@@ -38,7 +38,7 @@ namespace DocsDbConverter
 			result.SourceDatabase.DatabaseName = "[DatabaseName]";
 			result.SourceDatabase.DatabasePassword = "[databasePassword]";
 			result.SourceDatabase.Password = "[password]";
-			result.SourceDatabase.Platform = DatabaseServerType.MSSql;
+			result.SourceDatabase.Platform = DatabaseServerType.SqlServer;
 			result.SourceDatabase.Port = 1433;
 			result.SourceDatabase.Server = "[Server]";
 			result.SourceDatabase.ServerHomePath = "[Server home path]";
@@ -49,7 +49,7 @@ namespace DocsDbConverter
 			result.DestinationDatabase.DatabaseName = "[Dest databaseName]";
 			result.DestinationDatabase.DatabasePassword = "[Dest databasePassword]";
 			result.DestinationDatabase.Password = "[Dest password]";
-			result.DestinationDatabase.Platform = DatabaseServerType.Postgres;
+			result.DestinationDatabase.Platform = DatabaseServerType.PostgreSql;
 			result.DestinationDatabase.Port = 5432;
 			result.DestinationDatabase.Server = "[Dest server]";
 			result.DestinationDatabase.ServerHomePath = "[Dest server home path]";

@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.DbObfuscatorUI.Common
                 throw new ArgumentException(Resources.DatabaseFolderNotSet);
 
             // PostgreSQL and Oracle also need a server home path, while SQL Server does not.
-            if ((database.Platform == DatabaseServerType.PostgreSQL
+            if ((database.Platform == DatabaseServerType.PostgreSql
                 || database.Platform == DatabaseServerType.Oracle) && String.IsNullOrWhiteSpace(database.ServerHomePath))
                 throw new ArgumentNullException(nameof(database.ServerHomePath), Resources.ServerPathNotSet);
         }
@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.DbObfuscatorUI.Common
             if (ddoSettings.CreateBackup && String.IsNullOrWhiteSpace(ddoSettings.BackupFolder))
                 throw new ArgumentNullException(nameof(ddoSettings.BackupFolder), Resources.BackupFolderNotSet);
 
-            if (ddoSettings.Database.Platform == DatabaseServerType.MSSQLServer)
+            if (ddoSettings.Database.Platform == DatabaseServerType.SqlServer)
             {
                 if (String.IsNullOrWhiteSpace(ddoSettings.SqlServerObfuscators) || !File.Exists(ddoSettings.SqlServerObfuscators))
                     throw new ArgumentException(Resources.SqlServerObfuscatorsPathNotSetOrExists);

@@ -105,7 +105,7 @@ namespace SelroLia.DOCs.DbObfuscatorUI.Common
 				ClearParameters = new HashSet<Guid>(),
 				ExcludedReferences = new List<string>(),
 				ExcludedParameters = new HashSet<Guid>(),
-				Database = { Platform = DatabaseServerType.MSSQL, Port = 1433 },
+				Database = { Platform = DatabaseServerType.SqlServer, Port = 1433 },
 				SqlServerObfuscators = DefaultSqlServerObfuscatorsPath,
 				CreateBackup = true
 			};

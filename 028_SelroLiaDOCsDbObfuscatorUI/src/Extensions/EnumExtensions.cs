@@ -42,10 +42,10 @@ namespace SelroLia.DOCs.DbObfuscatorUI.Extensions
         {
             switch (databaseServerType)
             {
-                case DatabaseServerType.MSSQLServer:
+                case DatabaseServerType.SqlServer:
                     return Resources.SqlServer;
 
-                case DatabaseServerType.PostgreSQL:
+                case DatabaseServerType.PostgreSql:
                     return Resources.PostgreSql;
 
                 case DatabaseServerType.Oracle:

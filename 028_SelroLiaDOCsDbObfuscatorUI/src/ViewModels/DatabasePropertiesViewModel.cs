@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.DbObfuscatorUI.ViewModels
         /// Windows authentication is offered only for SQL Server; for other platforms the stored
         /// flag is kept but cannot be changed.
         /// </summary>
-        public bool CanEditUseWindowsIdentity => Platform == DatabaseServerType.MsSqlServer;
+        public bool CanEditUseWindowsIdentity => Platform == DatabaseServerType.SqlServer;
 
         public string User
         {
@@ -142,7 +142,7 @@ namespace SelroLia.DOCs.DbObfuscatorUI.ViewModels
         /// User and password are editable on every platform except SQL Server with Windows
         /// authentication, where the current Windows identity takes their place.
         /// </summary>
-        public bool CanEditUserLoginSettins => Platform != DatabaseServerType.MsSqlServer || !UseWindowsIdentity;
+        public bool CanEditUserLoginSettins => Platform != DatabaseServerType.SqlServer || !UseWindowsIdentity;
 
         public string DatabasePassword
         {

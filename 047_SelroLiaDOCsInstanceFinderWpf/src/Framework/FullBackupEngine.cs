@@ -138,7 +138,7 @@ namespace SelroLia.DOCs.InstanceFinder.Wpf.Framework
 		private static string GetServerNameOnly(DatabaseServerType databaseServerType, string serverName)
 		{
 			string serverNameOnly = serverName;
-			if (databaseServerType == DatabaseServerType.Microsoft)
+			if (databaseServerType == DatabaseServerType.SqlServer)
 			{
 				serverNameOnly = serverName.Split(new char[1] { '\\' })[0];
 			}

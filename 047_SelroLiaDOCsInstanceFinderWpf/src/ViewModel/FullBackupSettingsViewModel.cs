@@ -80,8 +80,8 @@ namespace SelroLia.DOCs.InstanceFinder.Wpf.ViewModel
         /// </summary>
         static FullBackupSettingsViewModel()
         {
-            FillBackupFormats<SqlServerBackupCompressionType>(DatabaseServerType.MicrosoftSqlServer);
-            FillBackupFormats<OracleBackupCompressionType>(DatabaseServerType.OracleDatabase);
+            FillBackupFormats<SqlServerBackupCompressionType>(DatabaseServerType.SqlServer);
+            FillBackupFormats<OracleBackupCompressionType>(DatabaseServerType.Oracle);
             FillBackupFormats<PostgreSqlBackupType>(DatabaseServerType.PostgreSql);
         }
 
@@ -431,7 +431,7 @@ namespace SelroLia.DOCs.InstanceFinder.Wpf.ViewModel
         internal void CustomInitialize(DatabaseServerType databaseServerType, string serverName, string fullBackupFileName, bool needMakeDatabaseBackup, bool needRequestNetworkCredentials)
         {
             _databaseServerType = databaseServerType;
-            _isOracle = _databaseServerType == DatabaseServerType.OracleDatabase;
+            _isOracle = _databaseServerType == DatabaseServerType.Oracle;
             _serverName = serverName;
             WindowTitle = string.Format(Model.InstanceFinder.Resources.Texts.FullBackupSettingsWindowTitle, _serverName);
             FullBackupFileName = fullBackupFileName;

@@ -38,10 +38,10 @@ namespace SelroLia.DOCs.Server.MaintenanceDatabase
             if (taskConfig.Tasks.HasFlag(TaskType.RebuildIndexes))
                 maintenanceTasks.Add(new RebuildDatabaseIndexesTask(database, logger));
 
-            if (database.DatabaseServer == Common.DatabaseServerType.Sql && SqlDatabaseGateway.AllowDisableInefficientIndexes)
+            if (database.DatabaseServer == Common.DatabaseServerType.SqlServer && SqlDatabaseGateway.AllowDisableInefficientIndexes)
                 maintenanceTasks.Add(new DisableUnusedIndexesTask(database, logger));
 
-            if (database.DatabaseServer == Common.DatabaseServerType.Sql
+            if (database.DatabaseServer == Common.DatabaseServerType.SqlServer
                 && taskConfig.Tasks.HasFlag(TaskType.GatherDatabaseStatistics)
                 && !string.IsNullOrEmpty(taskConfig.BackupPath))
             {
@@ -114,7 +114,7 @@ namespace SelroLia.DOCs.Server.MaintenanceDatabase
             try
             {
                 System.Collections.Generic.List<InefficentIndexInfo> ineffectiveIndexesList = IndexesToolkit.ReadIneffectiveIndexesListSqlServer(_database, _database.DatabaseName);
-                if (_database.DatabaseServer == Common.DatabaseServerType.Sql && ineffectiveIndexesList != null)
+                if (_database.DatabaseServer == Common.DatabaseServerType.SqlServer && ineffectiveIndexesList != null)
                     IndexesToolkit.DisableIneffectiveIndexesSqlServer(_database, _database.DatabaseName, ineffectiveIndexesList, true);
             }
             catch (Exception exception)

@@ -118,7 +118,7 @@ namespace SelroLia.DOCs.Server.Profiler
 
 			switch (serverType)
 			{
-				case DatabaseServerType.Mssql:
+				case DatabaseServerType.SqlServer:
 					return QueryUseEncryptionFunctions(sql, mssqlEncryptionFunctions);
 
 				// Only MSSQL text is inspected; other servers always report not secret.

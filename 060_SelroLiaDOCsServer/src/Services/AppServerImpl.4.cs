@@ -321,7 +321,7 @@ namespace SelroLia.DOCs.Server.Services
 			using var session = new DatabaseClientMethodSession(SessionData, context);
 				// Certificate support is reported only when the database server is MSSqlDatabase;
 				// every other server type yields false.
-				return new ValueTask<bool>(session.Database.DatabaseServer == DatabaseServerType.MSSqlDatabase);
+				return new ValueTask<bool>(session.Database.DatabaseServer == DatabaseServerType.SqlServer);
 		}
 
 		public override ValueTask SetDefaultFileServer(int fileServerId, ServerCallContext context)

@@ -67,7 +67,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Maintenance
                 throw new PlatformNotSupportedException($"{database.DatabaseServer.EnumToString()}");
             }
 
-            var commandText = RepositoryQueries.GetQuery(database, "ExtendedValuesSetupObjectKey", SqlValidatorMode.Disabled, new object[] { tableName });
+            var commandText = RepositoryQueries.GetQuery(database, "ExtendedValuesSetupObjectKey", SqlValidatorMode.None, new object[] { tableName });
             return new RawQuery(database, commandText, false);
         }
 

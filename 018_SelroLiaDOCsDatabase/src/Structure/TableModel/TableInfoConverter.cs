@@ -115,7 +115,7 @@ namespace SelroLia.DOCs.Database.Structure.TableModel
                     // INFO `MsSqlAlterTableQueryBuilder` автоматически меняет тип mediumtext на nvarchar(max),
                     // но это работает только при создании/пересоздании существующих таблиц. Поэтому тут чисто для
                     // таблиц, которые создаются с нуля через миграцию.
-                    if (destinationDatabase.DatabaseServer == DatabaseServerType.Sql && fieldInfo.Length > 8000)
+                    if (destinationDatabase.DatabaseServer == DatabaseServerType.SqlServer && fieldInfo.Length > 8000)
                         fieldInfo.Length = 0;
 
                     fieldInfo.DefaultValue = fieldDefValue;

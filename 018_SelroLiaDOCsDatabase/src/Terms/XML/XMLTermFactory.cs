@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.Database.Terms.XML
             DatabaseGateway dbGateway = query.Database;
             DatabaseServerType serverType = dbGateway.DatabaseServer;
             string stringOperation = dbGateway.GetOperation(operationType, ParameterTypeId.StringType);
-            if (serverType == DatabaseServerType.MsSql)
+            if (serverType == DatabaseServerType.SqlServer)
             {
                 if (isXmlDataType)
                 {
@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.Database.Terms.XML
                     // The attribute test runs inside exist(), which yields 1 when a matching node
                     // is found, so the term compares that result with 1.
                     var term = xmlTableAlias + ".X.exist('" + $"(/{XQuery_ElementPath}/@{XQuery_AttributeName})[{xqueryPredicateCondition}]" + "')";
-                    termBlock.AddTerm(term, OperationType.IsEqual, termBlock.Query.Escape(1));
+                    termBlock.AddTerm(term, OperationType.Equal, termBlock.Query.Escape(1));
                     return;
                 }
 
@@ -109,7 +109,7 @@ namespace SelroLia.DOCs.Database.Terms.XML
             var serverType = termBlock.Query.Database.DatabaseServer;
             switch (serverType)
             {
-                case DatabaseServerType.MsSql:
+                case DatabaseServerType.SqlServer:
                     string xmlValue = MsSqlGetXmlAttributeValue(xmlTableAlias,
                         fieldName,
                         XQuery_ElementPath,
@@ -153,9 +153,9 @@ namespace SelroLia.DOCs.Database.Terms.XML
             var query = termBlock.Query;
             DatabaseGateway gateway = query.Database;
             DatabaseServerType serverType = gateway.DatabaseServer;
-            bool isNotIn = operationType == OperationType.IsNotIn;
+            bool isNotIn = operationType == OperationType.IsNotOneOf;
 
-            if (serverType == DatabaseServerType.MsSql)
+            if (serverType == DatabaseServerType.SqlServer)
             {
                 if (isXmlDataType)
                 {
@@ -177,7 +177,7 @@ namespace SelroLia.DOCs.Database.Terms.XML
                     // For IsNotIn the same exist() predicate is compared with 0, so a row matches
                     // when no listed value is present.
                     string queryExist = (string)query.Escape(isNotIn ? 0 : 1);
-                    termBlock.AddTerm(predicate, OperationType.IsEqual, queryExist);
+                    termBlock.AddTerm(predicate, OperationType.Equal, queryExist);
                 }
                 else
                 {
@@ -235,7 +235,7 @@ namespace SelroLia.DOCs.Database.Terms.XML
             DatabaseServerType serverType = termBlock.Query.Database.DatabaseServer;
             switch (serverType)
             {
-                case DatabaseServerType.MsSql:
+                case DatabaseServerType.SqlServer:
                     string xmlValue = MsSqlGetXmlAttributeValue(xmlTableAlias,
                         fieldName,
                         XQuery_ElementPath,
@@ -277,7 +277,7 @@ namespace SelroLia.DOCs.Database.Terms.XML
             string getXmlValue;
             switch (serverType)
             {
-                case DatabaseServerType.MsSql:
+                case DatabaseServerType.SqlServer:
                     getXmlValue = MsSqlGetXmlAttributeValue(xmlTableAlias,
                         fieldName,
                         XQuery_ElementPath,
@@ -312,7 +312,7 @@ namespace SelroLia.DOCs.Database.Terms.XML
             string result;
             switch (serverType)
             {
-                case DatabaseServerType.MsSql:
+                case DatabaseServerType.SqlServer:
                     // Reads the first guid child as nvarchar(50); the other servers compare the
                     // column as it stands.
                     result = "(" + columnName + ".query('.').value('guid[1]', 'nvarchar(50)'))";
@@ -344,7 +344,7 @@ namespace SelroLia.DOCs.Database.Terms.XML
             string xmlTag = XQuery_FieldName.Split('/').Last();
             switch (serverType)
             {
-                case DatabaseServerType.MsSql:
+                case DatabaseServerType.SqlServer:
                     // Only the MsSql form uses the full path; the PostgreSql and Oracle forms also
                     // need the last path segment as the tag name.
                     return $"[{xmlTableAlias}].{fieldName}.nodes('({XQuery_FieldName})')";
@@ -483,8 +483,8 @@ namespace SelroLia.DOCs.Database.Terms.XML
             {
                 // Для NULL заменяем на 'Явное' значение NULL
                 // Нужно заменить, к примеру: ... == NULL → ... IS NULL
-                case OperationType.IsNull:
-                case OperationType.IsNotNull:
+                case OperationType.Is:
+                case OperationType.IsNot:
                     if (value == null || value == DBNull.Value)
                     {
                         return null;

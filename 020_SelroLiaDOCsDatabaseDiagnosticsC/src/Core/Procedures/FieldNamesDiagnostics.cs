@@ -32,11 +32,11 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
         {
             switch (serverType)
             {
-                case DatabaseServerType.SQLServer:
+                case DatabaseServerType.SqlServer:
                     return SqlServerFieldNamesDiagnostics.Create();
                 case DatabaseServerType.Oracle:
                     return OracleFieldNamesDiagnostics.Create();
-                case DatabaseServerType.PostgreSQL:
+                case DatabaseServerType.PostgreSql:
                     return PostgreSqlFieldNamesDiagnostics.Create();
                 default:
                     throw new PlatformNotSupportedException($"method: \"{nameof(Create)}\"; variable: \"{nameof(serverType)}\"; value: \"{serverType}\"");

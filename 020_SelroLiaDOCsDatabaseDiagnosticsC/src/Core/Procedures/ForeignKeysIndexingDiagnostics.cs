@@ -31,11 +31,11 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
         {
             switch (serverType)
             {
-                case DatabaseServerType.SQLServer:
+                case DatabaseServerType.SqlServer:
                     return SqlServerForeignKeysIndexingDiagnostics.Create();
                 case DatabaseServerType.Oracle:
                     return OracleForeignKeysIndexingDiagnostics.Create();
-                case DatabaseServerType.PostgreSQL:
+                case DatabaseServerType.PostgreSql:
                     return PostgreSqlForeignKeysIndexingDiagnostics.Create();
                 default:
                     throw new PlatformNotSupportedException($"method: \"{nameof(Create)}\"; variable: \"{nameof(serverType)}\"; value: \"{serverType}\"");

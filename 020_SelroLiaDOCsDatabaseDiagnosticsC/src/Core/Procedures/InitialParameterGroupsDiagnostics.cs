@@ -27,11 +27,11 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
         {
             switch (serverType)
             {
-                case DatabaseServerType.SQLServer:
+                case DatabaseServerType.SqlServer:
                     return SqlServerInitialParameterGroupsDiagnostics.Create();
                 case DatabaseServerType.Oracle:
                     return OracleInitialParameterGroupsDiagnostics.Create();
-                case DatabaseServerType.PostgreSQL:
+                case DatabaseServerType.PostgreSql:
                     return PostgreSqlInitialParameterGroupsDiagnostics.Create();
                 default:
                     throw new PlatformNotSupportedException($"method: \"{nameof(Create)}\"; variable: \"{nameof(serverType)}\"; value: \"{serverType}\"");

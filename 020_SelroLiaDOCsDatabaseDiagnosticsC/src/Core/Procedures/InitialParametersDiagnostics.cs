@@ -32,11 +32,11 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
         {
             switch (serverType)
             {
-                case DatabaseServerType.SQLServer:
+                case DatabaseServerType.SqlServer:
                     return SqlServerInitialParametersDiagnostics.Create();
                 case DatabaseServerType.Oracle:
                     return OracleInitialParametersDiagnostics.Create();
-                case DatabaseServerType.PostgreSQL:
+                case DatabaseServerType.PostgreSql:
                     return PostgreSqlInitialParametersDiagnostics.Create();
                 default:
                     throw new PlatformNotSupportedException($"method: \"{nameof(Create)}\"; variable: \"{nameof(serverType)}\"; value: \"{serverType}\"");

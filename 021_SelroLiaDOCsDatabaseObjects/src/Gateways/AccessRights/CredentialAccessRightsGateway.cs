@@ -8,7 +8,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.AccessRights
 
 	/// <summary>
 	/// Each method runs the repository query named by its string, with no arguments and
-	/// SqlValidatorMode.DoNothing.
+	/// SqlValidatorMode.None.
 	/// </summary>
 	public class CredentialAccessRightsGateway : Gateway
 	{
@@ -28,17 +28,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.AccessRights
 		/// </summary>
 		public void CreateCredentialViewsTemplates()
 		{
-			RepositoryQueriesExecutor.Perform( Database, "CreateCredentialViewsTemplates", SqlValidatorMode.DoNothing, null, Array.Empty<object>() );
+			RepositoryQueriesExecutor.Perform( Database, "CreateCredentialViewsTemplates", SqlValidatorMode.None, null, Array.Empty<object>() );
 		}
 
 		public void CreateCredentialViews()
 		{
-			RepositoryQueriesExecutor.Perform( Database, "CreateCredentialViews", SqlValidatorMode.DoNothing, null, Array.Empty<object>() );
+			RepositoryQueriesExecutor.Perform( Database, "CreateCredentialViews", SqlValidatorMode.None, null, Array.Empty<object>() );
 		}
 
 		public void DropCredentialViews()
 		{
-			RepositoryQueriesExecutor.Perform( Database, "DropCredentialViews", SqlValidatorMode.DoNothing, null, Array.Empty<object>() );
+			RepositoryQueriesExecutor.Perform( Database, "DropCredentialViews", SqlValidatorMode.None, null, Array.Empty<object>() );
 		}
 	}
 }

@@ -226,7 +226,7 @@ public sealed class DataLogReadGateway : DynamicDataTableReader
 
 		// On the Sql server type the function yields a row count; otherwise it yields a
 		// row-existence value, so DataLogRecordsCount there is not a true count.
-		string tableRowsCountValue = Database.DatabaseServer == DatabaseServerType.Sql
+		string tableRowsCountValue = Database.DatabaseServer == DatabaseServerType.SqlServer
 			? Database.Naming.GetFunction(Functions.GetTableRowsCount, logTableField)
 			: Database.Naming.GetFunction(Functions.GetTableRowsExists, logTableField);
 		SelectQueryBuilder selectLoggedReferences = SelectQueryBuilder.Create<SystemTables>(SystemTables.ParameterGroups, Database)

@@ -608,7 +608,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         {
             // The optimization applies only to Microsoft SQL Server and only when a complex
             // hierarchy level type is set.
-            return DatabaseServer == DatabaseServerType.Mssql &&
+            return DatabaseServer == DatabaseServerType.SqlServer &&
                 ComplexHierarchyLevelObjectsType != ComplexHierarchyLevelObjectsType.None;
         }
 

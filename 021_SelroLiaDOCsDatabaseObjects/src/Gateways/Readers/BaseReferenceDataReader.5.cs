@@ -156,8 +156,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             var escapeQuery = termBlockInWhere.Query ?? args.Query;
 
             DatabaseServerType db = Database.DatabaseServer;
-            bool isMSSQL = db == DatabaseServerType.MSSQL;
-            bool isPostgreSQL = db == DatabaseServerType.PostgreSQL;
+            bool isMSSQL = db == DatabaseServerType.SqlServer;
+            bool isPostgreSQL = db == DatabaseServerType.PostgreSql;
             bool prepareAsCondition = !context.AvoidAddingFilterTermToSearchQuery;
 
             DatabaseValuesManager valuesManager = Database.ValuesManager;

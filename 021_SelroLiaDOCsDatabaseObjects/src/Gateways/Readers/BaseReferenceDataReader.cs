@@ -420,7 +420,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
             // Non-recursive composite queries require an allowed reference, a term with a
             // recursive search field, and an MSSQL or MSSQL CE server.
-            QueryData.UseNonRecursiveCompositeQuery = CanExecuteNonRecursionQueries(mainGroup, false) && anyTermsHaveRecursiveSearchField && (DatabaseServer == DatabaseServerType.MSSQL || DatabaseServer == DatabaseServerType.MSSQLCE);
+            QueryData.UseNonRecursiveCompositeQuery = CanExecuteNonRecursionQueries(mainGroup, false) && anyTermsHaveRecursiveSearchField && (DatabaseServer == DatabaseServerType.SqlServer || DatabaseServer == DatabaseServerType.MSSQLCE);
         }
 
         protected void BuildIteratorFilter(ParameterGroup mainGroup, ParameterGroupCollection groups)

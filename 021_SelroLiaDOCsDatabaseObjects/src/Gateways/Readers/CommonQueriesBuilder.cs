@@ -507,7 +507,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
             var gateway = termBlock.DatabaseGateway;
             var databaseServer = gateway.DatabaseServer;
-            if (databaseServer != DatabaseServerType.MsSql)
+            if (databaseServer != DatabaseServerType.SqlServer)
             {
                 return false;
             }

@@ -32,12 +32,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if (HasFilterTerms(mainGroup) && notSearchQuery)
                 return;
             // A search query on MSSql joins without a CTE; all other cases use one.
-            AddObjectsTerms(query, mainGroup, notSearchQuery || Database.DatabaseServer != Common.DatabaseServerType.MSSql);
+            AddObjectsTerms(query, mainGroup, notSearchQuery || Database.DatabaseServer != Common.DatabaseServerType.SqlServer);
         }
 
         protected internal override void OnBuildDigitalStructureCteFilterQuery(SelectQueryBuilder filterQuery, ParameterGroup mainGroup)
         {
-            AddObjectsTerms(filterQuery, mainGroup, Database.DatabaseServer != Common.DatabaseServerType.MSSql);
+            AddObjectsTerms(filterQuery, mainGroup, Database.DatabaseServer != Common.DatabaseServerType.SqlServer);
         }
 
         private void AddObjectsTerms(SelectQueryBuilder query, ParameterGroup mainGroup, bool useCte = true)

@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                     // Parameters are substituted into the stored resource first, then the
                     // preprocessor runs on the combined text.
-                    var query = RepositoryQueries.GetQuery(_database, ResourceName, SqlValidatorMode.Select, false, parameters.ToArray());
+                    var query = RepositoryQueries.GetQuery(_database, ResourceName, SqlValidatorMode.None, false, parameters.ToArray());
                     query = _database.Preprocessor.PreprocessSql(query, PreprocessorVariables);
                     return new RawQuery(_database, query, true) {Parameters = queryParameters};
                 }

@@ -55,7 +55,7 @@ sealed class ReferenceReaderQueryData
 		var mg = _reader.GetMainGroup();
 
 		bool isObject = mg.HierarchyType == ParameterGroupHierarchyType.Complex;
-		bool isMsSql = _reader.DatabaseServer == DatabaseServerType.MsSql;
+		bool isMsSql = _reader.DatabaseServer == DatabaseServerType.SqlServer;
 		bool anyRecursiveSearchField = termGroupItem.HasAnyRecursiveSearchField(RecursiveSearchType.Object);
 		// All four conditions must hold: complex hierarchy, MS SQL, a recursive object field in
 		// the filter, and the system users group.

@@ -133,7 +133,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// server type fails here, before any name is assigned.
 			switch (query.Database.DatabaseServer)
 			{
-				case DatabaseServerType.SQLServer:
+				case DatabaseServerType.SqlServer:
 					InitializeForSqlServer();
 					break;
 
@@ -141,7 +141,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					InitializeForOracle();
 					break;
 
-				case DatabaseServerType.PostgreSQL:
+				case DatabaseServerType.PostgreSql:
 					InitializeForPostgreSql();
 					break;
 

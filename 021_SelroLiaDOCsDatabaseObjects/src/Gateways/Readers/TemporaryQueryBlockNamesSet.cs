@@ -71,11 +71,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// TemporaryQueryBlockNames supports it.
 			switch (query.Database.DatabaseServer)
 			{
-				case DatabaseServerType.SQLServer:
+				case DatabaseServerType.SqlServer:
 					InitializeForSqlServer();
 					break;
 
-				case DatabaseServerType.PostgreSQL:
+				case DatabaseServerType.PostgreSql:
 					InitializeForPostgreSql();
 					break;
 

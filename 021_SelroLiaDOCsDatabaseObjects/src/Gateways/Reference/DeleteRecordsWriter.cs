@@ -571,7 +571,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // The previous state is read before anything is changed, at the start of this method.
             // dataObjectSet is null when the group does not log data.
             logWriteObjectsGateway1.LogDeleteObject(gateway.Group, groupCollection, dataObjectSet);
-            IsolationLevel isolationLevel = gateway.Database.DatabaseServer == DatabaseServerType.MSSQL ? IsolationLevel.ReadUncommitted : IsolationLevel.Unspecified;
+            IsolationLevel isolationLevel = gateway.Database.DatabaseServer == DatabaseServerType.SqlServer ? IsolationLevel.ReadUncommitted : IsolationLevel.Unspecified;
             // The main batch runs under a retry of 4 attempts spaced 4000 ms apart. The delete
             // counts as successful only if the batch reports at least one affected row. On MSSQL
             // the batch runs at ReadUncommitted to reduce blocking; other servers use their

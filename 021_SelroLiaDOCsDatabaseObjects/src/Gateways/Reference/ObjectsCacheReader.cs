@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			var database = gateway.Database;
 			// On MS SQL the IN list is capped by the server feature limit; other servers get the
 			// whole id list in one query.
-			int maxIdsCount = database.DatabaseServer == DatabaseServerType.MsSql
+			int maxIdsCount = database.DatabaseServer == DatabaseServerType.SqlServer
 				? database.Features.MaxInListItemsCount
 				: int.MaxValue;
 

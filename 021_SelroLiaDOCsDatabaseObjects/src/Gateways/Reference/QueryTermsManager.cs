@@ -292,7 +292,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 
             // PostgreSQL gets the recursive reference as a plain table in FROM with a WHERE
             // condition; other servers use an inner join on a temporary table.
-            if (database.DatabaseServer == DatabaseServerType.PostgreSQL)
+            if (database.DatabaseServer == DatabaseServerType.PostgreSql)
             {
                 queryPart2.AddTable(queryPart2.Table("Tree"), "t")
                     .WithTerm(referenceGateway.Field("t", "ID"), OperationType.Equal, referenceGateway.Field(queryAlias, SystemFields.Parent));
@@ -534,7 +534,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 }
 
                 // On PostgreSQL string parameters are compared without the default-value wrapper.
-                bool stringEmptyAsNull = !field.IsSystem && database.DatabaseServer == DatabaseServerType.PostgreSQL && ParameterTypeInfo.IsString(parameter.ParameterType);
+                bool stringEmptyAsNull = !field.IsSystem && database.DatabaseServer == DatabaseServerType.PostgreSql && ParameterTypeInfo.IsString(parameter.ParameterType);
 
                 // Any plain field term counts as a condition, even if its value is null.
                 isEmpty = false;

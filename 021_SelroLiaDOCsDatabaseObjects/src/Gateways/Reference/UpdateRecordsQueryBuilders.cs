@@ -583,7 +583,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				cte.RecursiveUnion.AddSelectQuery(objectsSelect, true);
 				update.RecursiveQuery = cte;
 				TermBlock updateWhere;
-				if (database.DatabaseServer != DatabaseServerType.MSSQLServer)
+				if (database.DatabaseServer != DatabaseServerType.SqlServer)
 				{
 					updateWhere = update.AddJoin(valuesName).On;
 				}

@@ -23,10 +23,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Queries.Dialogs
         public int SecondGroupId { get; set; }
 
         public override void GetSqlText(StringBuilder builder) =>
-            builder.Append(GetQueryForPlatform(Common.DatabaseServerType.MSSQLServer));
+            builder.Append(GetQueryForPlatform(Common.DatabaseServerType.SqlServer));
 
         public override void GetPostgreSqlText(StringBuilder builder) =>
-            builder.Append(GetQueryForPlatform(Common.DatabaseServerType.PostgreSQL));
+            builder.Append(GetQueryForPlatform(Common.DatabaseServerType.PostgreSql));
 
         public override void GetOracleText(StringBuilder builder) =>
             builder.Append(GetQueryForPlatform(Common.DatabaseServerType.Oracle));

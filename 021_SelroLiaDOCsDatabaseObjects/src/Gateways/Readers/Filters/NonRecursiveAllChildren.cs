@@ -30,7 +30,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
             DatabaseServerType databaseServerType = MainQuery.Database.DatabaseServer;
             switch (databaseServerType)
             {
-                case DatabaseServerType.MicrosoftSqlServer:
+                case DatabaseServerType.SqlServer:
                     SqlServer.PrepareFilterProperties(FilterResult, MainQuery, Context);
                     break;
                 case DatabaseServerType.PostgreSql:
@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
             DatabaseServerType databaseServerType = MainQuery.Database.DatabaseServer;
             switch (databaseServerType)
             {
-                case DatabaseServerType.MicrosoftSqlServer:
+                case DatabaseServerType.SqlServer:
                     SqlServer.PrepareInitializationQueries(FilterResult, MainQuery, Context);
                     break;
                 case DatabaseServerType.PostgreSql:
@@ -84,7 +84,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
             DatabaseServerType databaseServerType = MainQuery.Database.DatabaseServer;
             switch (databaseServerType)
             {
-                case DatabaseServerType.MicrosoftSqlServer:
+                case DatabaseServerType.SqlServer:
                     SqlServer.PrepareFinalizationQueries(FilterResult, MainQuery, Context);
                     break;
                 case DatabaseServerType.PostgreSql:
@@ -498,7 +498,7 @@ END
             private static Query BuildFastTreeUpQuery(RecursiveFilterResult filterBuildResult, DatabaseGateway database, SelectQueryBuilder mainQuery)
             {
                 // The template below is T-SQL, so any other server is rejected.
-                if (database.DatabaseServer != DatabaseServerType.MicrosoftSqlServer)
+                if (database.DatabaseServer != DatabaseServerType.SqlServer)
                 {
                     throw new PlatformNotSupportedException(database.DatabaseServer.EnumToString());
                 }

@@ -72,7 +72,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
                 arguments.Add(digitalStructureName);
             }
 
-            var queryText = RepositoryQueries.GetQuery(database, "NonRecursiveAllParents", SqlValidatorMode.Select, false, arguments.ToArray());
+            var queryText = RepositoryQueries.GetQuery(database, "NonRecursiveAllParents", SqlValidatorMode.None, false, arguments.ToArray());
             // Preprocessing runs after the template is filled in, and customParameters stays null
             // when no digital structure applies, so WITH_DIGITAL_STRUCTURE is then not set.
             queryText = database.Preprocessor.PreprocessSql(queryText, customParameters);

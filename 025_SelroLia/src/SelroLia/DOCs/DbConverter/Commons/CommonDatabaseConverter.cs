@@ -1317,7 +1317,7 @@ namespace SelroLia.DOCs.DbConverter.Commons
 				if (isSS)
 				{
 					systemObjectsAction.Add(new RawQueryAction(
-						RepositoryQueries.GetQuery(toDatabase, "Create_xRefsIntArrayTable", SqlValidatorMode.DuplexOperation), "Создание табличного типа 'xRefsIntArrayTable'"));
+						RepositoryQueries.GetQuery(toDatabase, "Create_xRefsIntArrayTable", SqlValidatorMode.None), "Создание табличного типа 'xRefsIntArrayTable'"));
 				}
 				AccessRightsActionsFactory.AddPostgreARFunctionActions(configuration, systemObjectsAction);
 				if (isSS || isPG)
@@ -1351,8 +1351,8 @@ namespace SelroLia.DOCs.DbConverter.Commons
 				bool isPg = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 				if (isSs || isPg)
 				{
-					setupActionGroup.Add(new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.DuplexOperation, StoredProcedures.StorageManagementEntityListExcludeUnreferenced.ToString(), string.Empty));
-					setupActionGroup.Add(new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.DuplexOperation, StoredProcedures.StorageManagementDropAllTempTables.ToString(), isPg ? "varchar, varchar, varchar, varchar" : string.Empty));
+					setupActionGroup.Add(new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.None, StoredProcedures.StorageManagementEntityListExcludeUnreferenced.ToString(), string.Empty));
+					setupActionGroup.Add(new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.None, StoredProcedures.StorageManagementDropAllTempTables.ToString(), isPg ? "varchar, varchar, varchar, varchar" : string.Empty));
 					setupActionGroup.Add(new CreateDatabaseObjectAction<StoredProcedures>(StoredProcedures.StorageManagementDropAllTempTables, "Programmability.StoredProcedures", engine, defaultType: RDBMSItemType.Procedure));
 					setupActionGroup.Add(new CreateDatabaseObjectAction<StoredProcedures>(StoredProcedures.StorageManagementEntityListExcludeUnreferenced, "Programmability.StoredProcedures", engine, defaultType: RDBMSItemType.Procedure));
 				}

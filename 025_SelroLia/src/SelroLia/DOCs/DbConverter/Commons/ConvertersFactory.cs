@@ -43,9 +43,9 @@ namespace SelroLia.DOCs.DbConverter.Commons
 
 			return database.DatabaseServer.OneOf
 			(
-				DatabaseServerType.MSSQLServer,
+				DatabaseServerType.SqlServer,
 				DatabaseServerType.MySQLServer,
-				DatabaseServerType.PostgreSQL
+				DatabaseServerType.PostgreSql
 			) ?
 			new CommonDatabaseConverter(database, token, maxDegreeOfParallelism, options, progress, localProgress, canConvertTable, ddxTablesInfo, restoreFromTable, skipRows, preserveSourceDatabaseTablesStructure) :
 			throw new PlatformNotSupportedException($"'{database.DatabaseName}': {database.DatabaseServer}");
