@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.Common
 			{
 				var variableName = m.Value.Trim('%', ' ').ToUpper();
 
-				var index = StringsHelper.ExtractFrom(variableName, "[", "]").GetInt32Value(-1);
+				var index = ValuesHelper.GetInt32Value(StringsHelper.ExtractFrom(variableName, "[", "]"), -1);
 				if (index >= 0)
 				{
 					variableName = variableName.Substring(0, variableName.IndexOf('['));

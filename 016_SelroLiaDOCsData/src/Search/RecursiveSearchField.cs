@@ -48,15 +48,15 @@ namespace SelroLia.DOCs.Data.Search
 
 		/// <summary>
 		/// Mixes the recursion type into the path hash so equal paths of different types differ;
-		/// types other than Down and DownUp throw.
+		/// types other than AllChildren and AllParents throw.
 		/// </summary>
 		public override ulong GetHashOfPathToParameter( int startIndex = 0, int endIndex = int.MaxValue )
 		{
 			var hash = base.GetHashOfPathToParameter( startIndex, endIndex );
 			switch ( RecursiveSearchType )
 			{
-				case RecursiveSearchType.DownUp:
-				case RecursiveSearchType.Down:
+				case RecursiveSearchType.AllParents:
+				case RecursiveSearchType.AllChildren:
 					hash ^= (ulong)RecursiveSearchType;
 					break;
 				default:

@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 
 namespace SelroLia.DOCs.Common.Helpers
 {
-    public static class ObjectHelper
+    public static partial class ObjectHelper
     {
         private static readonly ConcurrentDictionary<Type, object> _defaults = new ConcurrentDictionary<Type, object>();
 
