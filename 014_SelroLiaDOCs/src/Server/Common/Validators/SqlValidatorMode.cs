@@ -6,7 +6,8 @@ namespace SelroLia.DOCs.Server.Common.Validators
     public enum SqlValidatorMode
     {
         /// <summary>
-        /// The values are put in unchecked.
+        /// The values are put in unchecked (and the default): for values that are SQL themselves,
+        /// such as sub-query texts, argument type lists ("integer,integer"), paths and passwords.
         /// </summary>
         None = 0,
 
