@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using SelroLia.DOCs.SqlMapper.Databases;
 using SelroLia.DOCs.SqlMapper.Queries;
-using static SelroLia.DOCs.Common.Extensions.AdvancedEnumExtensions;
+using static SelroLia.DOCs.Common.Extensions.AdvancedEnumsExtensions;
 
 namespace SelroLia.DOCs.SqlMapper.Providers.SQLite.Queries
 {
