@@ -594,7 +594,7 @@ namespace SelroLia.DOCs.Database
 			}
 		}
 
-		public static string RemoveParentheses(string name)
+		public static string RemoveParentheses(this string name)
 		{
 			if (string.IsNullOrEmpty(name))
 				throw new ArgumentNullException(nameof(name));

@@ -8,7 +8,7 @@ namespace SelroLia.DOCs.Common
 		/// the end: ("KEY|value", "", "|") gives "KEY", ("KEY|value", "|", "") gives "value". When start is
 		/// not found the result is an empty string.
 		/// </summary>
-		public static string ExtractFrom(string source, string start, string end)
+		public static string ExtractFrom(this string source, string start, string end)
 		{
 			if (string.IsNullOrEmpty(source))
 				return string.Empty;

@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 namespace SelroLia.DOCs.Common.Encryption
 {
 	/// <summary>
-	/// No explicit values: members number 0 to 4 by order, so inserting or reordering shifts them.
+	/// No explicit values: members number 0 to 5 by order, so inserting or reordering shifts them.
 	/// </summary>
 	[DataContract]
 	public enum SymmEncryptionMethod
@@ -21,6 +21,9 @@ namespace SelroLia.DOCs.Common.Encryption
 		AES_192,
 
 		[EnumMember]
-		AES_256
+		AES_256,
+
+		[EnumMember]
+		TRIPLE_DES_3KEY
 	}
 }
