@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.Data
     /// </summary>
     [DataContract]
     [KnownType(nameof(GetKnownTypes))]
-    public abstract class DynamicDataColumn
+    public abstract partial class DynamicDataColumn
     {
         public DynamicDataColumn(string name)
         {
@@ -303,7 +303,7 @@ namespace SelroLia.DOCs.Data
         /// </summary>
         public static DynamicDataColumn Create(string name, Type type, int capacity, Boolean nullable = false)
         {
-            switch (Type.GetTypeCode(type))
+            switch (System.Type.GetTypeCode(type))
             {
                 case TypeCode.Boolean:
                     return nullable ? (DynamicDataColumn)new NullableBooleanDynamicDataColumn(name, capacity) : new BooleanDynamicDataColumn(name, capacity);
@@ -353,7 +353,7 @@ namespace SelroLia.DOCs.Data
     /// RowValues may be null after trimming. Reads then treat every row as default.
     /// </summary>
     [DataContract]
-    public abstract class DynamicDataColumn<T> : DynamicDataColumn
+    public abstract partial class DynamicDataColumn<T> : DynamicDataColumn
     {
         public DynamicDataColumn(string name, Int32 rowCapacity) : base(name)
         {

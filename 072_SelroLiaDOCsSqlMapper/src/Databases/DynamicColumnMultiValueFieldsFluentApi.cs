@@ -189,7 +189,7 @@ namespace SelroLia.DOCs.SqlMapper.Databases
         {
             switch(dataColumn.Type)
             {
-                case DynamicDataType.Bool:
+                case DynamicDataType.Boolean:
                 {
                     return new BoolMultiValueField(name, ((BooleanDynamicDataColumn) dataColumn).GetValues(rowCount));
                 }
@@ -331,7 +331,7 @@ namespace SelroLia.DOCs.SqlMapper.Databases
         {
             switch(dataColumn.Type)
             {
-                case DynamicDataType.Bool:
+                case DynamicDataType.Boolean:
                 {
                     return new NullableBoolMultiValueField(name,
                         ((NullableBooleanDynamicDataColumn) dataColumn).GetValues(rowCount));

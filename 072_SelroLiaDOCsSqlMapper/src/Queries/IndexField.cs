@@ -38,9 +38,17 @@ public abstract class IndexField
     public bool NullsLast { get; }
 
     /// <summary>
-    /// Subclasses write the index column, including how SortOrder and NullsLast appear.
+    /// Writes the index column: the name, the sort order unless it is unspecified, and NULLS LAST
+    /// when set. Subclasses change how SortOrder and NullsLast appear.
     /// </summary>
-    internal abstract void BuildSql(System.Text.StringBuilder builder);
+    internal virtual void BuildSql(System.Text.StringBuilder builder)
+    {
+        builder.Append(Name);
+        if (SortOrder != SortOrder.Unspecified)
+            builder.Append(' ').Append(SortOrder.GetText());
+        if (NullsLast)
+            builder.Append(" NULLS LAST");
+    }
 
     /// <summary>
     /// Получить имя

@@ -30,7 +30,13 @@ public abstract class PrimaryKeyField
     /// </summary>
     public string[] Fields { get; }
 
-    internal abstract void BuildSql(System.Text.StringBuilder builder);
+    /// <summary>
+    /// Writes the key as a named table constraint: CONSTRAINT name PRIMARY KEY (fields).
+    /// </summary>
+    internal virtual void BuildSql(System.Text.StringBuilder builder)
+    {
+        builder.Append("\r\n    CONSTRAINT ").Append(KeyName).Append(" PRIMARY KEY (").Append(string.Join(", ", Fields ?? Array.Empty<string>())).Append(')');
+    }
 
     /// <summary>
     /// Получить имя поля первичного ключа

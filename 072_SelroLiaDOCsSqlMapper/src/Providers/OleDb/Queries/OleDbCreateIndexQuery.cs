@@ -17,5 +17,34 @@ namespace SelroLia.DOCs.SqlMapper.Providers.OleDb.Queries
         {
             return new OleDbIndexField(name, sortOrder, nullsLast);
         }
+
+        /// <summary>
+        /// CREATE [UNIQUE] INDEX name ON table (fields); Access has no clustered or included
+        /// columns, so those settings are not written.
+        /// </summary>
+        internal override void BuildSql(System.Text.StringBuilder builder, SqlContext context)
+        {
+            if (_fields.Count == 0)
+            {
+                throw new System.ArgumentNullException(nameof(Fields));
+            }
+
+            builder.Append("CREATE");
+            if (Unique)
+            {
+                builder.Append(" UNIQUE");
+            }
+
+            builder.Append(" INDEX ").Append(IndexName).Append(" ON ").Append(TableName).Append(" (");
+            for (var i = 0; i < _fields.Count; i++)
+            {
+                if (i > 0)
+                {
+                    builder.Append(", ");
+                }
+                _fields[i].BuildSql(builder);
+            }
+            builder.Append(')');
+        }
     }
 }
