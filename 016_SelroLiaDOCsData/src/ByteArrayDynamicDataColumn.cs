@@ -7,7 +7,7 @@ namespace SelroLia.DOCs.Data
 	/// Column of byte arrays, a reference type, so an unset or cleared row is null.
 	/// </summary>
 	[DataContract]
-	public class ByteArrayDynamicDataColumn : DynamicDataColumn<byte[]>
+	public partial class ByteArrayDynamicDataColumn : DynamicDataColumn<byte[]>
 	{
 		public ByteArrayDynamicDataColumn(string name, int rowCapacity) : base(name, rowCapacity)
 		{

@@ -79,4 +79,12 @@ namespace SelroLia.DOCs.Data
             return values;
         }
     }
+
+    public partial class ByteArrayDynamicDataColumn
+    {
+        /// <summary>
+        /// The values of the first count rows, in row order.
+        /// </summary>
+        public List<byte[]> GetValues(int count) => GetValues(0, count);
+    }
 }

@@ -94,7 +94,7 @@ namespace SelroLia.DOCs.SqlMapper.Databases
 		/// <summary>
 		/// Значение ключа строки подключения (без учета регистра); null, если ключа нет или значение пустое.
 		/// </summary>
-		public static string GetBuilderValue(DbConnectionStringBuilder builder, string key)
+		public static string GetBuilderValue(this DbConnectionStringBuilder builder, string key)
 		{
 			if (builder == null)
 				throw new ArgumentNullException(nameof(builder));
@@ -104,6 +104,23 @@ namespace SelroLia.DOCs.SqlMapper.Databases
 
 			var text = Convert.ToString(value);
 			return string.IsNullOrEmpty(text) ? null : text;
+		}
+
+		/// <summary>
+		/// The key's value converted to T (invariant culture); false when the key is missing or
+		/// empty.
+		/// </summary>
+		public static bool TryGetBuilderValue<T>(DbConnectionStringBuilder builder, string key, out T value)
+		{
+			var text = GetBuilderValue(builder, key);
+			if (text == null)
+			{
+				value = default;
+				return false;
+			}
+
+			value = (T)Convert.ChangeType(text, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+			return true;
 		}
 
 		private static DatabaseProviders GetProvider(DbConnectionStringBuilder builder)

@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.SqlMapper.Databases
 
 		public static String GetFieldName<TEnum>(TEnum field) where TEnum : Enum
 		{
-			var name = AdvancedEnumExtensions.EnumToString(field);
+			var name = AdvancedEnumsExtensions.EnumToString(field);
 			var fieldName = typeof(TEnum).GetField(name)?.GetAttribute<FieldInfoAttribute>()?.Name;
 			// Falls back to the member name when the attribute or its Name is missing.
 			if (fieldName == null) fieldName = name;
