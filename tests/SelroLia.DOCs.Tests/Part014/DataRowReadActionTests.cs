@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.Tests.Part014
                     var id = table.Find("id");
                     var name = table.Find("name");
                     var price = table.Find("price");
-                    Assert.False(id.IsNullable);
+                    Assert.Equal(DynamicDataType.Int32, id.Type);
                     Assert.True(name.IsNullable);
                     Assert.Equal(DynamicDataType.Decimal, price.Type);
                     Assert.Equal(new object[] { 2, 1 }, new[] { id.GetWrappedValue(0), id.GetWrappedValue(1) });
