@@ -22,6 +22,20 @@ namespace SelroLia.DOCs.Common
 		}
 
 		/// <summary>
+		/// The attribute as an invariant integer; defaultValue when the attribute is absent, empty
+		/// or not a number.
+		/// </summary>
+		public static int GetIntAttribute(this XmlReader reader, string name, int defaultValue = 0)
+		{
+			var value = reader.GetAttribute(name);
+
+			if (string.IsNullOrEmpty(value))
+				return defaultValue;
+
+			return int.TryParse(value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out var result) ? result : defaultValue;
+		}
+
+		/// <summary>
 		/// Writes the attribute when value has one; a null value writes nothing.
 		/// </summary>
 		public static void WriteNullableBoolAttribute(this XmlWriter writer, string name, bool? value)
