@@ -6,6 +6,7 @@ using SelroLia.DOCs.AuthenticationService.Contract;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Errors;
 using SelroLia.DOCs.Common.Extensions;
+using SelroLia.DOCs.Data;
 
 namespace SelroLia.DOCs.FileServer.Contract
 {
