@@ -76,6 +76,25 @@ namespace SelroLia.DOCs.Common.DataSerializers
 			return type.IsAbstract || type.HasKnownTypes();
 		}
 
+		/// <summary>
+		/// The data contract behind a type: the type itself or, for a type generated at run time
+		/// from a contract (a subclass without the attribute of its own), the nearest base type
+		/// that carries DataContract; the type itself when none does.
+		/// </summary>
+		public static Type GetRealDataContractType(this Type type)
+		{
+			if (type == null)
+				throw new ArgumentNullException(nameof(type));
+
+			for (Type current = type; current != null && current != typeof(object); current = current.BaseType)
+			{
+				if (current.HasDataContractAttribute() || current.HasCollectionDataContractAttribute())
+					return current;
+			}
+
+			return type;
+		}
+
 		public static bool IsDynamicType<T>()
 			=> IsDynamicType(typeof(T));
 	}
