@@ -151,7 +151,7 @@ namespace SelroLia.DOCs.GRPC.Communication
         {
             // Closing the old source disposes it rather than cancelling it; the new source serves
             // later notify contexts.
-            _notifyCTS.Close();
+            _notifyCTS.Dispose();
             _notifyCTS = new CancellationTokenSource();
         }
 

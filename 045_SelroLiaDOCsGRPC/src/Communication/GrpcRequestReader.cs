@@ -7,6 +7,8 @@ using SelroLia.DOCs.RPC.Data;
 using SelroLia.DOCs.RPC.Exceptions;
 using SelroLia.DOCs.RPC.Server;
 
+using ServerCallContext = global::Grpc.Core.ServerCallContext;
+
 public sealed class GrpcRequestReader<TRequest>(IAsyncStreamReader<ParametersWrapper<TRequest>> requestStream, ServerCallContext context) : RequestReader<TRequest>
 {
     private readonly IAsyncStreamReader<ParametersWrapper<TRequest>> _requestStream = requestStream;

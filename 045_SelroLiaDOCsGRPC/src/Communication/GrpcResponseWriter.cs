@@ -5,6 +5,8 @@ using global::Grpc.Core;
 using SelroLia.DOCs.RPC.Data;
 using SelroLia.DOCs.RPC.Server;
 
+using ServerCallContext = global::Grpc.Core.ServerCallContext;
+
 public sealed class GrpcResponseWriter<TResponse>(IServerStreamWriter<ParametersWrapper<TResponse>> responseStream, ServerCallContext context) : ResponseWriter<TResponse>
 {
     private readonly IServerStreamWriter<ParametersWrapper<TResponse>> _responseStream = responseStream;

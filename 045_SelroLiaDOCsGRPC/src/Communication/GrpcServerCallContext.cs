@@ -9,7 +9,9 @@ using SelroLia.DOCs.RPC.Data;
 using SelroLia.DOCs.RPC.Server;
 using SelroLia.DOCs.RPC.Services;
 
-public sealed class GrpcServerCallContext : ServerCallContext
+using ServerCallContext = global::Grpc.Core.ServerCallContext;
+
+public sealed class GrpcServerCallContext : RPC.Server.ServerCallContext
 {
     private readonly DateTime _operationStart = DateTime.UtcNow;
     private readonly IParametersWrapper _parameters;

@@ -22,6 +22,8 @@ using SelroLia.DOCs.RPC.Server;
 using SelroLia.DOCs.RPC.Services;
 using SelroLia.DOCs.Resources.Strings;
 
+using ServerCallContext = global::Grpc.Core.ServerCallContext;
+
 namespace SelroLia.DOCs.GRPC.Communication
 {
     public static partial class GrpcUtils
@@ -44,7 +46,7 @@ namespace SelroLia.DOCs.GRPC.Communication
 		private static readonly Func<ServiceError, byte[]> _errorSerializer = DataSerializerManager.GetDefaultCustomSerializer<ServiceError>();
 		private static readonly Func<byte[], ServiceError> _errorDeserializer = DataSerializerManager.GetDefaultCustomDeserializer<ServiceError>();
 		private static readonly Func<ServiceErrorLegacy, byte[]> _errorLegacySerializer = DataSerializerManager.GetDefaultCustomSerializer<ServiceErrorLegacy>();
-		private static readonly CompressionAlgorithm _errorDefaultCompression = CompressionAlgorithm.Gzip;
+		private static readonly CompressionAlgorithm _errorDefaultCompression = CompressionAlgorithm.GZip;
 		private static readonly string _errorCompressionKey;
 		private static readonly Func<byte[], byte[]> _errorCompressor;
 		private static readonly ConcurrentDictionary<CompressionAlgorithm, Func<byte[], byte[]>> _errorDecompressorMap = new ConcurrentDictionary<CompressionAlgorithm, Func<byte[], byte[]>>();

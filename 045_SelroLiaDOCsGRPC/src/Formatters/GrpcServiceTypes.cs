@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.GRPC.Formatters
         /// Тип <see cref="ServerCallContext"/>.
         /// </summary>
         public static readonly Type GrpcServerCallContextType =
-            typeof(ServerCallContext);
+            typeof(Grpc.Core.ServerCallContext);
 
         /// <summary>
         /// Тип <see cref="GrpcServerCallContext"/>.

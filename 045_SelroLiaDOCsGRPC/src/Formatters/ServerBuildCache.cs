@@ -7,6 +7,8 @@ using SelroLia.DOCs.GRPC.Communication;
 using SelroLia.DOCs.RPC.Generator;
 using SelroLia.DOCs.RPC.Services;
 
+using Client = SelroLia.DOCs.RPC.Services.ServiceServer;
+
 namespace SelroLia.DOCs.GRPC.Formatters
 {
     /// <summary>
@@ -216,29 +218,29 @@ namespace SelroLia.DOCs.GRPC.Formatters
                 // The else-if chains below pair each else with its nearest if. Overloads of the
                 // message methods are told apart by how many generic arguments they have and by
                 // the shape of their parameters, not by name.
-                if (name2 == nameof(GrpcChannelService<Client>.GetChannel))
+                if (name2 == "GetChannel")
                     GetChannelMethod = method;
-                else if (name2 == nameof(GrpcChannelService<Client>.ExecuteUnary))
+                else if (name2 == "ExecuteUnary")
                     _unaryMethods.Add(parameterCount, method);
-                else if (name2 == nameof(GrpcChannelService<Client>.ExecuteUnaryWrapper))
+                else if (name2 == "ExecuteUnaryWrapper")
                     _unaryWrapperMethods.Add(parameterCount, method);
-                else if (name2 == nameof(GrpcChannelService<Client>.ExecuteUnaryAction))
+                else if (name2 == "ExecuteUnaryAction")
                     _unaryActionMethods.Add(parameterCount, method);
-                else if (name2 == nameof(GrpcChannelService<Client>.ExecuteClientStream))
+                else if (name2 == "ExecuteClientStream")
                     _clientStreamingMethod = method;
-                else if (name2 == nameof(GrpcChannelService<Client>.ExecuteClientStreamWrapper))
+                else if (name2 == "ExecuteClientStreamWrapper")
                     _clientStreamingWrapperMethod = method;
-                else if (name2 == nameof(GrpcChannelService<Client>.ExecuteServerStream))
+                else if (name2 == "ExecuteServerStream")
                     _serverStreamingMethods.Add(parameterCount, method);
-                else if (name2 == nameof(GrpcChannelService<Client>.ExecuteDuplexStream))
+                else if (name2 == "ExecuteDuplexStream")
                     _duplexStreamingMethod = method;
-                else if (name2 == nameof(GrpcChannelService<Client>.ExecuteNotify))
+                else if (name2 == "ExecuteNotify")
                     _notifyMethod = method;
-                else if (name2 == nameof(GrpcChannelService<Client>.ExecuteNotifyAction))
+                else if (name2 == "ExecuteNotifyAction")
                     _notifyActionMethod = method;
-                else if (name2 == nameof(GrpcChannelService<Client>.ExecuteFeedback))
+                else if (name2 == "ExecuteFeedback")
                     _feedbackMethod = method;
-                else if (name2 == nameof(GrpcChannelService<Client>.ExecuteRequestMessage))
+                else if (name2 == "ExecuteRequestMessage")
                     if (method.IsGenericMethod)
                         if (method.GetGenericArguments().Length == 2)
                             _requestMessageParRetMethod = method;
@@ -248,7 +250,7 @@ namespace SelroLia.DOCs.GRPC.Formatters
                             _requestMessageParMethod = method;
                     else
                         _requestMessageMethod = method;
-                else if (name2 == nameof(GrpcChannelService<Client>.ExecuteResponseMessage))
+                else if (name2 == "ExecuteResponseMessage")
                     if (method.IsGenericMethod)
                         if (method.GetGenericArguments().Length == 2)
                             _responseMessageParRetMethod = method;
@@ -258,7 +260,7 @@ namespace SelroLia.DOCs.GRPC.Formatters
                             _responseMessageRetMethod = method;
                     else
                         _responseMessageMethod = method;
-                else if (name2 == nameof(GrpcChannelService<Client>.ExecuteDuplexMessage))
+                else if (name2 == "ExecuteDuplexMessage")
                     if (method.IsGenericMethod)
                         if (method.GetGenericArguments().Length == 2)
                             _duplexMessageParRetMethod = method;

@@ -5,7 +5,6 @@ namespace SelroLia.DOCs.GRPC.Formatters
     using System.Reflection.Emit;
 
     using SelroLia.DOCs.Common.DynamicAssembly;
-    using SelroLia.DOCs.Common.Reflection;
     using SelroLia.DOCs.RPC.Generator;
 
     /// <summary>

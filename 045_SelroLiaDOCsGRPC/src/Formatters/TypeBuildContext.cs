@@ -5,9 +5,7 @@ using System.Reflection.Emit;
 using Grpc.Core;
 
 using SelroLia.DOCs.GRPC.Communication;
-using SelroLia.DOCs.RPC.Communication;
 using SelroLia.DOCs.RPC.Generator;
-using SelroLia.DOCs.RPC.Serialization;
 
 namespace SelroLia.DOCs.GRPC.Formatters
 {

@@ -17,6 +17,8 @@ namespace SelroLia.DOCs.GRPC.InstanceHolder
     using SelroLia.DOCs.RPC.Server;
     using SelroLia.DOCs.RPC.Services;
 
+    using ServerCallContext = global::Grpc.Core.ServerCallContext;
+
     /// <summary>
     /// Resolves which service instance serves a call, based on the instance mode, and parks
     /// notification calls until they are released.

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -8,7 +9,7 @@ namespace SelroLia.DOCs.Common.Collections
     /// <summary>
     /// A set that several threads may change at once. Enumerating gives a snapshot.
     /// </summary>
-    public class ConcurrentHashSet<T> : IEnumerable<T>
+    public class ConcurrentHashSet<T> : IEnumerable<T>, IDisposable
     {
         private readonly ConcurrentDictionary<T, byte> _items;
 
@@ -48,5 +49,10 @@ namespace SelroLia.DOCs.Common.Collections
         public IEnumerator<T> GetEnumerator() => _items.Keys.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        /// <summary>
+        /// Drops the items; the set stays usable.
+        /// </summary>
+        public void Dispose() => _items.Clear();
     }
 }

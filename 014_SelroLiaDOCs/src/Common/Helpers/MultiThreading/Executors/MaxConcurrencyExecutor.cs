@@ -43,6 +43,18 @@ namespace SelroLia.DOCs.Common.Helpers.MultiThreading.Executors
 			Task.Factory.StartNew(RunQueue, CancellationToken.None, TaskCreationOptions.DenyChildAttach, TaskScheduler.Default);
 		}
 
+		/// <summary>
+		/// Adds an asynchronous action; its slot is held until the returned task ends, so the
+		/// actions' work keeps the order in which they were added.
+		/// </summary>
+		public void Add(Func<Task> action)
+		{
+			if (action == null)
+				throw new ArgumentNullException(nameof(action));
+
+			Add(() => action().GetAwaiter().GetResult());
+		}
+
 		private void RunQueue()
 		{
 			while (true)
