@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.ServiceModel.Channels;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Compression;
 using SelroLia.DOCs.WCFExtensions.Bindings;
 

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace SelroLia.DOCs.Common.Extensions
@@ -15,6 +17,18 @@ namespace SelroLia.DOCs.Common.Extensions
 				throw new ArgumentNullException(nameof(member));
 
 			return (T)Attribute.GetCustomAttribute(member, typeof(T), true);
+		}
+
+		/// <summary>
+		/// All the member's attributes of type T (inherited ones included).
+		/// </summary>
+		public static IEnumerable<T> GetAttributes<T>(this MemberInfo member)
+			where T : Attribute
+		{
+			if (member == null)
+				throw new ArgumentNullException(nameof(member));
+
+			return Attribute.GetCustomAttributes(member, typeof(T), true).Cast<T>();
 		}
 
 		/// <summary>

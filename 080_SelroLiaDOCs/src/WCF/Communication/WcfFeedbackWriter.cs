@@ -1,7 +1,6 @@
 using System;
 using System.ServiceModel;
 using System.Threading.Tasks;
-using SelroLia.DOCs.Common.ProtocolTypes;
 using SelroLia.DOCs.RPC.Server;
 
 namespace SelroLia.DOCs.WCF.Communication {

@@ -6,6 +6,9 @@ using System.ServiceModel.Discovery;
 using System.Xml;
 using SelroLia.DOCs.RPC.Discovery;
 
+using DiscoveryClient = System.ServiceModel.Discovery.DiscoveryClient;
+using DiscoveryService = SelroLia.DOCs.RPC.Discovery.DiscoveryService;
+
 namespace SelroLia.DOCs.WCF.Communication {
 	/// <summary>
 	/// Класс поиска серверов по сети.

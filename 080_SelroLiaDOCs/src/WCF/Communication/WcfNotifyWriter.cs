@@ -1,6 +1,5 @@
 using System;
 using System.ServiceModel;
-using SelroLia.DOCs.Common.ProtocolTypes;
 using SelroLia.DOCs.RPC.Server;
 
 namespace SelroLia.DOCs.WCF.Communication {

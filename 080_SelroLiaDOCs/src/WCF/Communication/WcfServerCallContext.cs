@@ -20,7 +20,7 @@ namespace SelroLia.DOCs.WCF.Communication {
 		internal WcfServerCallContext(string operationName,
 									  OperationData data,
 									  IWcfServer server,
-									  object[] parameters=null)
+									  params object[] parameters)
 			: base(operationName) {
 			_data=data;
 			_server=server;

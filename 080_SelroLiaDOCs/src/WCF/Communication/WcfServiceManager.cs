@@ -19,6 +19,7 @@ using SelroLia.DOCs.WCFExtensions.Bindings;
 using SelroLia.DOCs.WCFExtensions.Behaviors;
 using SelroLia.DOCs.WCFExtensions.Endpoint;
 using BindingConfigurator = SelroLia.DOCs.WCFExtensions.Bindings.BindingConfigurator;
+using ServiceConfiguration = SelroLia.DOCs.RPC.Server.ServiceConfiguration;
 using TransferMode = SelroLia.DOCs.RPC.Services.TransferMode;
 
 namespace SelroLia.DOCs.WCF.Communication

@@ -7,6 +7,8 @@ using System.ServiceModel;
 using SelroLia.DOCs.RPC.Errors;
 using SelroLia.DOCs.RPC.Services;
 
+using TransferMode = SelroLia.DOCs.RPC.Services.TransferMode;
+
 namespace SelroLia.DOCs.WCF.Formatters
 {
     /// <summary>

@@ -3,6 +3,7 @@ using System.ServiceModel.Channels;
 
 using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.RPC.Services;
+using SelroLia.DOCs.WCF.Communication;
 
 namespace SelroLia.DOCs.WCF.Formatters
 {

@@ -1,6 +1,7 @@
 using System;
 
 using SelroLia.DOCs.RPC.Server;
+using SelroLia.DOCs.WCF.Communication;
 
 namespace SelroLia.DOCs.WCF.Formatters
 {

@@ -19,9 +19,10 @@ namespace SelroLia.DOCs.WCF.Formatters
         public const string MessageName = "message";
         public static readonly string[] MessageNames = { MessageName };
 
-        /// <summary>Final call of a client-streaming or duplex operation: (partCount, data).</summary>
-        public static readonly Type[] RequestTypes = { typeof(int), DataType };
-        public static readonly string[] RequestNames = { "partCount", DataName };
+        /// <summary>Final call of a client-streaming or duplex operation: (data, partCount), as the
+        /// client handler's Func&lt;OperationData, int, TResponse&gt; calls it.</summary>
+        public static readonly Type[] RequestTypes = { DataType, typeof(int) };
+        public static readonly string[] RequestNames = { DataName, "partCount" };
 
         /// <summary>A data part sent to the server: (requestId, part, data).</summary>
         public static readonly string[] ResponseNames = { RequestIdName, "part", DataName };

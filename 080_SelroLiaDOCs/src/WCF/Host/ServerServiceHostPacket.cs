@@ -9,6 +9,7 @@ using SelroLia.DOCs.RPC.Services;
 using SelroLia.DOCs.WCFExtensions.Bindings;
 using SelroLia.DOCs.WCFExtensions.Endpoint;
 
+using ServiceConfiguration = SelroLia.DOCs.RPC.Server.ServiceConfiguration;
 using TransferMode = System.ServiceModel.TransferMode;
 
 namespace SelroLia.DOCs.WCF.Host

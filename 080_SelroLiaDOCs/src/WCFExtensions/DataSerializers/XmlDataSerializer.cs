@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Xml;
 using System.Xml.Serialization;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 
 namespace SelroLia.DOCs.WCFExtensions.DataSerializers {
