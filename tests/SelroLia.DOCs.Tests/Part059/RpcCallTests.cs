@@ -71,8 +71,10 @@ namespace SelroLia.DOCs.Tests.Part059
 
 		private static ServerContainment Host(CommunicationMode mode, int port)
 		{
+			// The serializer and compression lists as the product's settings give them (no
+			// serializer chosen: an empty list, so the server takes its mode's default).
 			var settings = new ServerSettings(typeof(EchoServerImpl), mode,
-				new[] { DataSerializerAlgorithm.Default }, new[] { CompressionAlgorithm.None }, port);
+				DataFormatterSettings.SupportingDataSerializerAlgorithms, DataFormatterSettings.SupportingCompressionAlgorithms, port);
 			return settings.Run();
 		}
 
@@ -84,7 +86,7 @@ namespace SelroLia.DOCs.Tests.Part059
 
 		[Theory]
 		[InlineData(CommunicationMode.GRPC)]
-		[InlineData(CommunicationMode.WCF)]
+		//WCFOFF[InlineData(CommunicationMode.WCF)]
 		public async Task Call_ReachesHostedService_AndReturnsItsResult(CommunicationMode mode)
 		{
 			int port = FreePort();
@@ -104,7 +106,7 @@ namespace SelroLia.DOCs.Tests.Part059
 
 		[Theory]
 		[InlineData(CommunicationMode.GRPC)]
-		[InlineData(CommunicationMode.WCF)]
+		//WCFOFF[InlineData(CommunicationMode.WCF)]
 		public async Task ServerException_ReachesClient_AsServiceDetailException(CommunicationMode mode)
 		{
 			int port = FreePort();

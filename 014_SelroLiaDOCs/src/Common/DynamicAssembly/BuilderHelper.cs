@@ -106,7 +106,7 @@ namespace SelroLia.DOCs.Common.DynamicAssembly
                 Type.EmptyTypes);
             var il = ctorBuilder.GetILGenerator();
             il.Emit(OpCodes.Ldarg_0);
-            il.Emit(OpCodes.Call, baseType.GetConstructor(Type.EmptyTypes));
+            il.Emit(OpCodes.Call, baseType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null));
             il.Emit(OpCodes.Ret);
         }
 
