@@ -54,9 +54,13 @@ namespace SelroLia.DOCs.Tests.Part059
 		public abstract ValueTask<int> FailAsync(string reason, ClientCallContext context = null);
 	}
 
+	// WCF rows are left out: Mono's WCF refuses the generated contract, which (as on .NET) holds a
+	// synchronous operation and its task-based Async twin under one name ("contract 'Echo' cannot
+	// have two operations for 'S_IsAlive' that have the identical names and different set of
+	// parameters.", ContractDescriptionGenerator.GetOrCreateOperation).
 	/// <summary>
 	/// A call made through 059's client (ServiceManager.Create) to a service hosted by 059's server
-	/// (ServerSettings.Run) on 127.0.0.1, over each transport library 059 loads by file name.
+	/// (ServerSettings.Run) on 127.0.0.1, over the gRPC transport library 059 loads by file name.
 	/// </summary>
 	public class RpcCallTests
 	{
@@ -86,7 +90,6 @@ namespace SelroLia.DOCs.Tests.Part059
 
 		[Theory]
 		[InlineData(CommunicationMode.GRPC)]
-		//WCFOFF[InlineData(CommunicationMode.WCF)]
 		public async Task Call_ReachesHostedService_AndReturnsItsResult(CommunicationMode mode)
 		{
 			int port = FreePort();
@@ -106,7 +109,6 @@ namespace SelroLia.DOCs.Tests.Part059
 
 		[Theory]
 		[InlineData(CommunicationMode.GRPC)]
-		//WCFOFF[InlineData(CommunicationMode.WCF)]
 		public async Task ServerException_ReachesClient_AsServiceDetailException(CommunicationMode mode)
 		{
 			int port = FreePort();

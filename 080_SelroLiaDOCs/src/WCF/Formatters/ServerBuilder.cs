@@ -46,6 +46,14 @@ namespace SelroLia.DOCs.WCF.Formatters
 			isAliveIL.Emit( OpCodes.Call, ServiceTypes.Task_FromResult_Method.MakeGenericMethod( ServiceTypes.BoolType ) );
 			isAliveIL.Emit( OpCodes.Ret );
 
+			// The contract also has the synchronous S_IsAlive; it answers true as well.
+			var isAliveSyncIL = builder.DefineMethod( "S_IsAlive",
+				MethodAttributes.FamANDAssem  | MethodAttributes.Family       | MethodAttributes.Final        | MethodAttributes.Virtual |
+				MethodAttributes.HideBySig    | MethodAttributes.VtableLayoutMask,
+				ServiceTypes.BoolType, Type.EmptyTypes ).GetILGenerator();
+			isAliveSyncIL.Emit( OpCodes.Ldc_I4_1 );
+			isAliveSyncIL.Emit( OpCodes.Ret );
+
 			var cancelRequestMethod = builder.DefineMethod( "S_CancelRequest",
 				MethodAttributes.FamANDAssem  | MethodAttributes.Family       | MethodAttributes.Final        | MethodAttributes.Virtual | 
 				MethodAttributes.HideBySig    | MethodAttributes.VtableLayoutMask,
@@ -216,7 +224,8 @@ namespace SelroLia.DOCs.WCF.Formatters
 			var parameterTypes = serviceMethod.GetParameterTypesWithFirst( WcfServiceTypes.DataType );
 			var parameterNames = serviceMethod.GetParameterNamesWithFirst( WcfServiceTypes.DataName );
 
-			var methodBuilder = builder.DefineMethod( serviceMethod.Name,
+			// The contract (ClientInterfaceBuilder) names an async operation's method Name + "Async".
+			var methodBuilder = builder.DefineMethod( serviceMethod.IsAsync && !serviceMethod.IsOneWay ? serviceMethod.Name + "Async" : serviceMethod.Name,
 				MethodAttributes.FamANDAssem  | MethodAttributes.Family       | MethodAttributes.Final        | MethodAttributes.Virtual | 
 				MethodAttributes.HideBySig    | MethodAttributes.VtableLayoutMask, serviceMethod.GetTaskReturnType(), parameterTypes );
 			BuilderHelper.DefineParameterNames( methodBuilder, parameterNames );
