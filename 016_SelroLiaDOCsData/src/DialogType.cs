@@ -1,4 +1,4 @@
-namespace SelroLia.DOCs.Data
+namespace SelroLia.DOCs.Data.Dialogs
 {
     // Server-side (SelroLia.DOCs.Data) twin of the client enum in Configuration/Dialogs/DialogType.cs; members match so both ends exchange it by name.
     /// <summary>

@@ -417,7 +417,7 @@ namespace SelroLia.DOCs.Data
         /// server side.
         /// </summary>
         [OperationContract, FaultContract(typeof(InternalErrorData))]
-        Tuple<string, string> CreateKeysPair(Guid certificateGuid, string passwordHash, AsymmEncryptionMethod asymmMethod = AsymmEncryptionMethod.RSA2048, SymmEncryptionMethod symmMethod = SymmEncryptionMethod.AES256);
+        Tuple<string, string> CreateKeysPair(Guid certificateGuid, string passwordHash, AsymmEncryptionMethod asymmMethod = AsymmEncryptionMethod.RSA_2048, SymmEncryptionMethod symmMethod = SymmEncryptionMethod.AES_256);
 
         [OperationContract, FaultContract(typeof(InternalErrorData))]
         void DropKeysPair(Guid certificateGuid);

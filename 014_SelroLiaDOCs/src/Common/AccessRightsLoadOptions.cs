@@ -10,6 +10,7 @@ namespace SelroLia.DOCs.Common
     public enum AccessRightsLoadOptions
     {
         [EnumMember] Default = 0,
+        None = Default,
         [EnumMember] EditorMode = 1,
         [EnumMember] InheritedMode = 2,
         [EnumMember] UseCredeintialAccesses = 4,

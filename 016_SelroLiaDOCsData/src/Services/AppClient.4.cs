@@ -189,7 +189,7 @@ namespace SelroLia.DOCs.Data.Services
         }
 
         [AttachedTo("CreateKeysPair")]
-        public virtual Tuple<string, string> CreateKeysPair(Guid certificateGuid, string passwordHash, AsymmEncryptionMethod asymmMethod = AsymmEncryptionMethod.Rsa2048, SymmEncryptionMethod symmMethod = SymmEncryptionMethod.Aes256, ClientCallContext context = null)
+        public virtual Tuple<string, string> CreateKeysPair(Guid certificateGuid, string passwordHash, AsymmEncryptionMethod asymmMethod = AsymmEncryptionMethod.RSA_2048, SymmEncryptionMethod symmMethod = SymmEncryptionMethod.AES_256, ClientCallContext context = null)
         {
             // Defaults are RSA 2048 for the asymmetric key and AES 256 for the symmetric key; the
             // method receives a password hash, not a password, and returns the two names as a

@@ -684,7 +684,7 @@ namespace SelroLia.DOCs.Data.Services {
         /// values written in this declaration whenever they are not passed.
         /// </summary>
         [SelroLia.DOCs.RPC.Services.AttachedToAttribute("CreateKeysPair")]
-        public abstract System.Threading.Tasks.ValueTask<System.Tuple<string, string>> CreateKeysPairAsync(System.Guid certificateGuid, string passwordHash, SelroLia.DOCs.Common.Encryption.AsymmEncryptionMethod asymmMethod = SelroLia.DOCs.Common.Encryption.AsymmEncryptionMethod.DES, SelroLia.DOCs.Common.Encryption.SymmEncryptionMethod symmMethod = SelroLia.DOCs.Common.Encryption.SymmEncryptionMethod.RC2, SelroLia.DOCs.RPC.Client.ClientCallContext context = null);
+        public abstract System.Threading.Tasks.ValueTask<System.Tuple<string, string>> CreateKeysPairAsync(System.Guid certificateGuid, string passwordHash, SelroLia.DOCs.Common.Encryption.AsymmEncryptionMethod asymmMethod = SelroLia.DOCs.Common.Encryption.AsymmEncryptionMethod.RSA_2048, SelroLia.DOCs.Common.Encryption.SymmEncryptionMethod symmMethod = SelroLia.DOCs.Common.Encryption.SymmEncryptionMethod.AES_256, SelroLia.DOCs.RPC.Client.ClientCallContext context = null);
         
         [SelroLia.DOCs.RPC.Services.AttachedToAttribute("DropKeysPair")]
         public abstract System.Threading.Tasks.ValueTask DropKeysPairAsync(System.Guid certificateGuid, SelroLia.DOCs.RPC.Client.ClientCallContext context = null);
