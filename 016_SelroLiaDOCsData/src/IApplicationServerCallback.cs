@@ -2,11 +2,7 @@ using System;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Common.Streams;
 using SelroLia.DOCs.Model;
-using SelroLia.DOCs.Model.References;
-using SelroLia.DOCs.Model.References.Files.Import;
-using SelroLia.DOCs.Model.Safety;
 using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Data

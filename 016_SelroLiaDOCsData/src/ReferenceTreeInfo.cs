@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data.Search;
+using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Data
 {

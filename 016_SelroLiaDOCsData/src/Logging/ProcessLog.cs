@@ -2,9 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
-using SelroLia.DOCs.Common.Identifiers;
 using SelroLia.DOCs.Common.Interfaces;
-using SelroLia.DOCs.Common.Xml;
 using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Data.Logging

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using SelroLia.DOCs.Model.References;
 
 namespace SelroLia.DOCs.Data.Notification
 {

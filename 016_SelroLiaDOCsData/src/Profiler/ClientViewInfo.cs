@@ -3,11 +3,7 @@ using System.Runtime.Serialization;
 using SelroLia.DOCs.Common.Interfaces;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Plugins;
-using SelroLia.DOCs.Data.ReferenceCatalogs;
 using SelroLia.DOCs.Data.Search;
-using SelroLia.DOCs.Drawing;
-using SelroLia.DOCs.Model.Permissions;
-using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Data.Profiler

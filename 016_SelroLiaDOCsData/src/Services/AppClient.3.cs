@@ -9,17 +9,8 @@ namespace SelroLia.DOCs.Data.Services
 	using SelroLia.DOCs.Common.Extensions;
 	using SelroLia.DOCs.Data.DesignContexts.Events;
 	using SelroLia.DOCs.Data.Logging.DataLog;
-	using SelroLia.DOCs.Data.Units;
-	using SelroLia.DOCs.Model.Search;
-	using SelroLia.DOCs.ModelStructure;
-	using SelroLia.DOCs.ModelStructure.Access;
-	using SelroLia.DOCs.ModelStructure.FullTextSearch;
-	using SelroLia.DOCs.ModelStructure.Review;
-	using SelroLia.DOCs.ModelStructure.Search;
 	using SelroLia.DOCs.RPC.Client;
-	using SelroLia.DOCs.RPC.Compression;
 	using SelroLia.DOCs.RPC.Services;
-	using SelroLia.DOCs.RPC.Signature;
 
 	#endregion
 

@@ -7,13 +7,9 @@ using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.RPC.Services;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Logging;
-using SelroLia.DOCs.Data.Logging.ServerLog;
 using SelroLia.DOCs.Data.Logging.SessionsLog;
 using SelroLia.DOCs.Data.Logging.StagesLog;
-using SelroLia.DOCs.Data.ServerMonitorTypes;
 using SelroLia.DOCs.Data.Services;
-using SelroLia.DOCs.Data.PrintFormTypes;
-using SelroLia.DOCs.Data.Settings.Server;
 using SelroLia.DOCs.Data.Stages;
 
 using AppService = SelroLia.DOCs.Data.Services.AppServer;

@@ -1,6 +1,5 @@
 using System;
 
-using SelroLia.DOCs.Data.Access.AccessObjects;
 
 using SelroLia.DOCs.Common;
 

@@ -1,7 +1,6 @@
 using System;
 
 using SelroLia.DOCs.Data.Access.AccessItems;
-using SelroLia.DOCs.Data.Access.AccessObjects;
 
 using SelroLia.DOCs.Common;
 
@@ -104,7 +103,7 @@ namespace SelroLia.DOCs.Data.Access.Factories
 		/// Each creator copies the common fields (group, key, group Guid, inheritance), plus the
 		/// fields its kind holds.
 		/// </summary>
-		private static SelroLia.DOCs.Data.Access.AccessObjects.AccessObject CreateSystemAccess(SystemAccess accessObject)
+		private static SelroLia.DOCs.Data.AccessObject CreateSystemAccess(SystemAccess accessObject)
 		{
 			AccessObject access = new AccessObject();
 
@@ -122,7 +121,7 @@ namespace SelroLia.DOCs.Data.Access.Factories
 			return access;
 		}
 
-		private static SelroLia.DOCs.Data.Access.AccessObjects.AccessObject CreateStageAccess(StageAccess accessObject)
+		private static SelroLia.DOCs.Data.AccessObject CreateStageAccess(StageAccess accessObject)
 		{
 			AccessObject access = new AccessObject();
 
@@ -136,7 +135,7 @@ namespace SelroLia.DOCs.Data.Access.Factories
 			return access;
 		}
 
-		private static SelroLia.DOCs.Data.Access.AccessObjects.AccessObject CreateReferenceAccess(ReferenceAccess accessObject)
+		private static SelroLia.DOCs.Data.AccessObject CreateReferenceAccess(ReferenceAccess accessObject)
 		{
 			AccessObject access = new AccessObject();
 
@@ -150,7 +149,7 @@ namespace SelroLia.DOCs.Data.Access.Factories
 			return access;
 		}
 
-		private static SelroLia.DOCs.Data.Access.AccessObjects.AccessObject CreateLinkAccess(LinkAccess accessObject)
+		private static SelroLia.DOCs.Data.AccessObject CreateLinkAccess(LinkAccess accessObject)
 		{
 			AccessObject access = new AccessObject();
 
@@ -167,7 +166,7 @@ namespace SelroLia.DOCs.Data.Access.Factories
 			return access;
 		}
 
-		private static SelroLia.DOCs.Data.Access.AccessObjects.AccessObject CreateOwnerAccess(OwnerAccess accessObject)
+		private static SelroLia.DOCs.Data.AccessObject CreateOwnerAccess(OwnerAccess accessObject)
 		{
 			AccessObject access = new AccessObject();
 
@@ -181,7 +180,7 @@ namespace SelroLia.DOCs.Data.Access.Factories
 			return access;
 		}
 
-		private static SelroLia.DOCs.Data.Access.AccessObjects.AccessObject CreateReferenceObjectAccess(ReferenceObjectAccess accessObject)
+		private static SelroLia.DOCs.Data.AccessObject CreateReferenceObjectAccess(ReferenceObjectAccess accessObject)
 		{
 			AccessObject access = new AccessObject();
 
@@ -200,7 +199,7 @@ namespace SelroLia.DOCs.Data.Access.Factories
 			return access;
 		}
 
-		private static SelroLia.DOCs.Data.Access.AccessObjects.AccessObject CreateLinkedStageAccess(LinkedStageAccess accessObject)
+		private static SelroLia.DOCs.Data.AccessObject CreateLinkedStageAccess(LinkedStageAccess accessObject)
 		{
 			AccessObject access = new AccessObject();
 
@@ -227,7 +226,7 @@ namespace SelroLia.DOCs.Data.Access.Factories
 			return access;
 		}
 
-		private static SelroLia.DOCs.Data.Access.AccessObjects.AccessObject CreateLinkedObjectAccess(LinkedObjectAccess accessObject)
+		private static SelroLia.DOCs.Data.AccessObject CreateLinkedObjectAccess(LinkedObjectAccess accessObject)
 		{
 			AccessObject access = new AccessObject();
 
