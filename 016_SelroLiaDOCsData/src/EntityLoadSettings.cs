@@ -149,7 +149,7 @@ namespace SelroLia.DOCs.Data
             {
                 sb.Append("Offset:" + Offset + " ");
             }
-            if (LoadDeleted != DeletedLoadSettings.None)
+            if (LoadDeleted != DeletedLoadSettings.NotLoad)
             {
                 sb.Append("Deleted:" + LoadDeleted + " ");
             }

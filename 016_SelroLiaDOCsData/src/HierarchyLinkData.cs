@@ -10,7 +10,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Converters;
 using SelroLia.DOCs.Common.Exceptions;
 using SelroLia.DOCs.Common.Interfaces;
-using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.Data
 {

@@ -5,7 +5,7 @@ using System.Xml.Serialization;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Exceptions;
-using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.Data
 {

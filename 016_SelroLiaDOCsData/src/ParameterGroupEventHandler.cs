@@ -6,7 +6,7 @@ using System.Runtime.Serialization;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Exceptions;
-using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.Data
 {

@@ -1,6 +1,6 @@
 using System;
 using SelroLia.DOCs.Common.Exceptions;
-using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.Data
 {

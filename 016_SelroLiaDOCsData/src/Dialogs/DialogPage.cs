@@ -12,7 +12,7 @@ using SelroLia.DOCs.Common.Extensions;
 
 using DataContractAttribute = System.Runtime.Serialization.DataContractAttribute;
 using DataMemberAttribute = System.Runtime.Serialization.DataMemberAttribute;
-using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.Data.Dialogs
 {
