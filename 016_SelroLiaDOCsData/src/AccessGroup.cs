@@ -168,7 +168,7 @@ namespace SelroLia.DOCs.Data
 				return;
 			}
 
-			if (acl.AccessTypeID == AccessTypeID.ReferenceObject)
+			if (acl.AccessTypeID == AccessTypeID.Object)
 			{
 				AddObject(acl.ObjectID);
 				AddReference(acl.ReferenceID);
@@ -180,12 +180,12 @@ namespace SelroLia.DOCs.Data
 				AddReference(acl.ReferenceID);
 			}
 
-			if (acl.AccessTypeID == AccessTypeID.ReferenceUsedByUser)
+			if (acl.AccessTypeID == AccessTypeID.Reference)
 			{
 				AddReference(acl.ReferenceID);
 			}
 
-			if (acl.AccessTypeID == AccessTypeID.LinkUsedByUser)
+			if (acl.AccessTypeID == AccessTypeID.Link)
 			{
 				AddLink(acl.LinkId);
 				AddReference(acl.ReferenceID);
@@ -193,7 +193,7 @@ namespace SelroLia.DOCs.Data
 
 			// Link entries record both ends, the link and its type, so later lookups by either id
 			// succeed.
-			if (acl.AccessTypeID == AccessTypeID.ObjectUsedByLink)
+			if (acl.AccessTypeID == AccessTypeID.LinkedObjects)
 			{
 				AddObject(acl.xObjectID);
 				AddObject(acl.xAccessObjectID);

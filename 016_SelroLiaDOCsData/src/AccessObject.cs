@@ -213,9 +213,9 @@ namespace SelroLia.DOCs.Data
 			{
 				// Changes the access kind, so Equals and the hash code differ after the first
 				// call.
-				if (AccessTypeID == AccessTypeID.ReferenceObject)
+				if (AccessTypeID == AccessTypeID.Object)
 				{
-					AccessTypeID = AccessTypeID.ObjectUsedByLink;
+					AccessTypeID = AccessTypeID.LinkedObjects;
 				}
 				xReferenceID = ReferenceID;
 				xAccessObjectID = ObjectID;

@@ -14,6 +14,6 @@ namespace SelroLia.DOCs.Data
 		public virtual int LinkID { get; set; }
 
 		[IgnoreDataMember]
-		public override AccessTypeID AccessTypeID => AccessTypeID.LinkUsedByUser;
+		public override AccessTypeID AccessTypeID => AccessTypeID.Link;
 	}
 }

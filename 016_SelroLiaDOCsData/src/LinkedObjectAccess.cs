@@ -15,6 +15,6 @@ namespace SelroLia.DOCs.Data
 		public virtual int UserID { get; set; }
 
 		[IgnoreDataMember]
-		public override AccessTypeID AccessTypeID => AccessTypeID.ObjectUsedByLink;
+		public override AccessTypeID AccessTypeID => AccessTypeID.LinkedObjects;
 	}
 }

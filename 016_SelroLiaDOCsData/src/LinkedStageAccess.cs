@@ -14,6 +14,6 @@ namespace SelroLia.DOCs.Data
 		public virtual int StageID { get; set; }
 
 		[IgnoreDataMember]
-		public override AccessTypeID AccessTypeID => AccessTypeID.StageUsedByLink;
+		public override AccessTypeID AccessTypeID => AccessTypeID.LinkedStage;
 	}
 }

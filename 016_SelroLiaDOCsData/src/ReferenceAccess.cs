@@ -18,6 +18,6 @@ namespace SelroLia.DOCs.Data
 		public virtual int UserID { get; set; }
 
 		[IgnoreDataMember]
-		public override AccessTypeID AccessTypeID => AccessTypeID.ReferenceUsedByUser;
+		public override AccessTypeID AccessTypeID => AccessTypeID.Reference;
 	}
 }

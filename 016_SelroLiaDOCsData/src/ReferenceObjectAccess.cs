@@ -14,6 +14,6 @@ namespace SelroLia.DOCs.Data
 		public virtual AccessDirection AccessDirection { get; set; }
 
 		[IgnoreDataMember]
-		public override AccessTypeID AccessTypeID => AccessTypeID.ReferenceObject;
+		public override AccessTypeID AccessTypeID => AccessTypeID.Object;
 	}
 }

@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.Data
 		public virtual int StageID { get; set; }
 
 		[IgnoreDataMember]
-		public override AccessTypeID AccessTypeID => AccessTypeID.StageUsedByUser;
+		public override AccessTypeID AccessTypeID => AccessTypeID.Stage;
 
 		public StageAccess()
 		{

@@ -16,16 +16,6 @@ namespace SelroLia.DOCs.Common
         [EnumMember] LinkedObjects = 5,
         [EnumMember] Owner = 7,
         [EnumMember] Stage = 8,
-        [EnumMember] LinkedStage = 9,
-
-        // Names the 016 access classes and factories use for the same kinds.
-        ReferenceUsedByUser = Reference,
-        ReferenceObject = Object,
-        DataSystem = System,
-        LinkUsedByUser = Link,
-        LinkedObject = LinkedObjects,
-        ObjectUsedByLink = LinkedObjects,
-        StageUsedByUser = Stage,
-        StageUsedByLink = LinkedStage
+        [EnumMember] LinkedStage = 9
     }
 }

@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.Model.Logging
         /// Selects which server log this manager's shared filtering and loading in
         /// SpecialLogManager work with.
         /// </summary>
-        protected override LogManagerType Type => LogManagerType.AccessesLog;
+        protected override LogManagerType Type => LogManagerType.Access;
 
         /// <summary>
         /// Получить список доступных фильтров по типу и времени события.

@@ -18,7 +18,7 @@ namespace SelroLia.DOCs.Model.Logging
         {
         }
 
-        protected override LogManagerType Type => LogManagerType.CleanLogHistory;
+        protected override LogManagerType Type => LogManagerType.Deletions;
 
         /// <summary>
         /// Converter that turns server rows into CleanLogHistory entries, honouring the token.

@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.Model.Logging
 		/// <summary>
 		/// Selects which server log the base manager queries.
 		/// </summary>
-		protected override LogManagerType Type => LogManagerType.ImportData;
+		protected override LogManagerType Type => LogManagerType.Import;
 
 		public ImportDataLogFilterParameters GetImportDataEventFilterParameters() 
 	    {

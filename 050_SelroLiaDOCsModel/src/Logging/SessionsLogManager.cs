@@ -27,7 +27,7 @@ public sealed class SessionsLogManager : SpecialLogManager<SessionsLog>
     }
 
     /// <inheritdoc cref="SpecialLogManager.Type"/>
-    protected override LogManagerType Type => LogManagerType.SessionsLog;
+    protected override LogManagerType Type => LogManagerType.Session;
 
     /// <summary>
     /// Получить параметры фильтра для журнала событий.

@@ -22,7 +22,7 @@ public sealed class StagesLogManager : SpecialLogManager<StagesLog>
     }
 
     /// <inheritdoc cref="SpecialLogManager.Type"/>
-    protected override LogManagerType Type => LogManagerType.StagesLog;
+    protected override LogManagerType Type => LogManagerType.Stage;
 
     /// <summary>
     /// Получить параметры фильтра для журнала событий.

@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.Model.Logging
         /// </summary>
         protected override LogManagerType Type
         {
-            get { return LogManagerType.StructureLog; }
+            get { return LogManagerType.Structure; }
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace SelroLia.DOCs.Model.Logging
         #endregion
         #region SpecialLogManager[T]
 
-        protected override LogManagerType Type => LogManagerType.UpdatesLog;
+        protected override LogManagerType Type => LogManagerType.Update;
 
         #endregion
         #region Загрузка

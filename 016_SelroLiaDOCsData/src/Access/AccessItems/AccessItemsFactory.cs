@@ -36,11 +36,11 @@ namespace SelroLia.DOCs.Data.Access.AccessItems
 
 					return CreateReferenceAccess(accessObject);
 
-				case AccessTypeID.ReferenceObject:
+				case AccessTypeID.Object:
 
 					return CreateReferenceObjectAccess(accessObject);
 
-				case AccessTypeID.DataSystem:
+				case AccessTypeID.System:
 
 					return CreateSystemAccess(accessObject);
 
@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.Data.Access.AccessItems
 
 					return CreateLinkAccess(accessObject);
 
-				case AccessTypeID.LinkedObject:
+				case AccessTypeID.LinkedObjects:
 
 					return CreateLinkedObjectAccess(accessObject);
 

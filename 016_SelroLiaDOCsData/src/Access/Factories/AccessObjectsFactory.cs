@@ -109,7 +109,7 @@ namespace SelroLia.DOCs.Data.Access.Factories
 
 			// The reverse factory chooses SystemAccess when AccessTypeID is DataSystem. This is
 			// the only creator here that assigns AccessTypeID.
-			access.AccessTypeID = AccessTypeID.DataSystem;
+			access.AccessTypeID = AccessTypeID.System;
 			access.GroupId = accessObject.AccessGroupID;
 			access.UserId = accessObject.UserID;
 			access.GroupGuid = accessObject.AccessGroupGuid;

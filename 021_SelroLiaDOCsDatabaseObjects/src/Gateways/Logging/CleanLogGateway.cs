@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
             var batch = new Batch(Database);
             switch (type)
             {
-                case LogManagerType.Accesses:
+                case LogManagerType.Access:
                     tableName = SystemTables.AccessesLog.EnumToString();
                     break;
 
@@ -49,7 +49,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
                     }
                     break;
 
-                case LogManagerType.Files:
+                case LogManagerType.FilesHistory:
                     // Files and processes return early because their delete filters on their own
                     // columns rather than the shared EventTime.
                     batch.AddQuery(WriteCleanLogRecord(type, settings.DateFrom, settings.DateTo));
@@ -63,23 +63,23 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
                     batch.Execute();
                     return;
 
-                case LogManagerType.Sessions:
+                case LogManagerType.Session:
                     tableName = SystemTables.SessionsLog.EnumToString();
                     break;
 
-                case LogManagerType.Stages:
+                case LogManagerType.Stage:
                     tableName = SystemTables.StagesLog.EnumToString();
                     break;
 
-                case LogManagerType.Parameters:
+                case LogManagerType.Structure:
                     tableName = SystemTables.ParameterGroupsLog.EnumToString();
                     break;
 
-                case LogManagerType.UpdaterHistory:
+                case LogManagerType.Update:
                     tableName = SystemTables.UpdatesHistory.EnumToString();
                     break;
 
-                case LogManagerType.WebService:
+                case LogManagerType.SoapHistory:
                     tableName = SystemTables.WebServicesLog.EnumToString();
                     break;
 

@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
             {
                 switch (type)
                 {
-                    case LogManagerType.ProcessLog:
+                    case LogManagerType.Process:
                     {
                         // A table named UpdateLogs carries updates to process entries that already
                         // exist, so they are completed instead of inserted again.
@@ -44,13 +44,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
                         break;
                     }
 
-                    case LogManagerType.WebServicesLog:
+                    case LogManagerType.SoapHistory:
                         new WebServicesLogGateway(database, session).Write(logs);
                         break;
-                    case LogManagerType.MasterServerLog:
+                    case LogManagerType.MasterServer:
                         new MasterServerLogGateway(database, session).Write(logs);
                         break;
-                    case LogManagerType.SyncData:
+                    case LogManagerType.Synchronization:
                         new SyncDataLogGateway(database, session).Write(logs);
                         break;
                     // Import journal entries are not routed here; they are written through

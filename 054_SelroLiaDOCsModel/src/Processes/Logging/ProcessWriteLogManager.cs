@@ -338,7 +338,7 @@ namespace SelroLia.DOCs.Model.Processes.Logging
 				// Written only after every column holds the same number of values as RowCount.
 				table.Optimize();
 
-				Connection.Server.WriteLogs(LogManagerType.ProcessLogManager, table);
+				Connection.Server.WriteLogs(LogManagerType.Process, table);
 			}
 
 
@@ -366,7 +366,7 @@ namespace SelroLia.DOCs.Model.Processes.Logging
 
 				table.Optimize();
 
-				Connection.Server.WriteLogs(LogManagerType.ProcessLogManager, table);
+				Connection.Server.WriteLogs(LogManagerType.Process, table);
 			}
 		}
 

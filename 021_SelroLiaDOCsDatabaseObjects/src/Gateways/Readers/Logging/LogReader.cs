@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
                 LogManagerType.SoapHistory => new WebServiceLogReader(settings, database, session),
                 LogManagerType.Deletions => new CleanLogHistoryGateway(settings, database, session),
                 LogManagerType.MasterServer => new MasterServerLogReader(settings, database, session),
-                LogManagerType.Session2 => new SyncDataLogReader(settings, database, session),
+                LogManagerType.Synchronization => new SyncDataLogReader(settings, database, session),
                 LogManagerType.MacroRun => new MacroRunLogGateway(settings, database, session),
                 LogManagerType.Import => new ImportDataLogGateway(settings, database, session),
                 _ => throw new NotSupportedException(type.EnumToString()),
