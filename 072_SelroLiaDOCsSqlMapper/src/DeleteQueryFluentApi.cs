@@ -1,4 +1,5 @@
 using System;
+using SelroLia.DOCs.SqlMapper.Databases;
 using SelroLia.DOCs.SqlMapper.Namings;
 using SelroLia.DOCs.SqlMapper.Queries;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.SqlMapper.Databases;
+using ConnectionParameters = SelroLia.DOCs.SqlMapper.Databases.ConnectionParameters;
 using SelroLia.DOCs.SqlMapper.Queries;
 
 namespace SelroLia.DOCs.SqlMapper.CSV

@@ -74,6 +74,11 @@ namespace SelroLia.DOCs.SqlMapper.Databases
 			End(TransactionState.Rollbacked);
 		}
 
+		/// <summary>
+		/// The provider transaction, null while not open.
+		/// </summary>
+		internal DbTransaction GetTransaction() => _transaction;
+
 		internal void OnCreateCommand(DbCommand command)
 		{
 			command.Transaction = _transaction;

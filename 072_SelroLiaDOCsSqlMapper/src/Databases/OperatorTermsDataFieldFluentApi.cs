@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.SqlMapper.Databases
 			// NotSupportedException.
 			switch (value.StructureType)
 			{
-				case DynamicDataStructureType.None:
+				case DynamicDataStructureType.Simple:
 					return CreateTermCore(termBlock, fieldName, oper, value);
 				case DynamicDataStructureType.Nullable:
 					return CreateNullableTermCore(termBlock, fieldName, oper, value);

@@ -65,5 +65,16 @@ namespace SelroLia.DOCs.SqlMapper.Databases
 
 			return termBlock;
 		}
+	
+
+		/// <summary>
+		/// "rawField BETWEEN begin AND end"; the field is taken as written, without naming rules.
+		/// </summary>
+		public static Queries.TermBlock WithRawBetween(this Queries.TermBlock termBlock, string rawField, int beginValue, int endValue)
+		{
+			termBlock.AddTerm(new Queries.BetweenTermInt(termBlock, rawField, beginValue, endValue));
+
+			return termBlock;
+		}
 	}
 }

@@ -99,10 +99,10 @@ namespace SelroLia.DOCs.SqlMapper.Namings
 
 			public EnumNamesWithSchema(string schema)
 			{
-				var values = AdvancedEnumsExtensions.EnumHelper<T>.AllValues;
+				var values = (T[])Enum.GetValues(typeof(T));
 				_map = new Dictionary<T, string>(values.Length);
 				foreach (var value in values)
-					_map[value] = schema + ".\"" + value.EnumToString<T>() + '"';
+					_map[value] = schema + ".\"" + value.EnumToString() + '"';
 			}
 
 			public string Get(T name)
@@ -152,10 +152,10 @@ namespace SelroLia.DOCs.SqlMapper.Namings
 
 			static EnumNames()
 			{
-				var values = AdvancedEnumsExtensions.EnumHelper<T>.AllValues;
+				var values = (T[])Enum.GetValues(typeof(T));
 				_map = new Dictionary<T, string>(values.Length);
 				foreach (var value in values)
-					_map[value] = '"' + value.EnumToString<T>() + '"';
+					_map[value] = '"' + value.EnumToString() + '"';
 			}
 
 			public static string Get(T name)

@@ -29,6 +29,11 @@ namespace SelroLia.DOCs.SqlMapper.Queries
 
 		public PrimaryKeyField PrimaryKey => _primaryKey;
 
+		/// <summary>
+		/// Описание таблицы, по которому создан запрос (null - запрос собран по полям).
+		/// </summary>
+		public TableInfo TableInfo { get; set; }
+
 		protected abstract IdentityField CreateIdentityField(string name, string sequenceName, DataTypes type, long increment, long minValue, long maxValue);
 
 		protected abstract ModifyingField CreateModifyingField(string name, DataTypes type, bool nullable, int size, int precision, object defaultValue, string defaultConstraint);

@@ -17,7 +17,13 @@ namespace SelroLia.DOCs.SqlMapper.Queries
 
 		protected InsertQuery(Database database, string tableName) : base(database, tableName, null)
 		{
+			DataAlias = Database.Naming.GetName("d");
 		}
+
+		/// <summary>
+		/// Псевдоним вставляемых значений в условиях WHERE.
+		/// </summary>
+		public string DataAlias { get; }
 
 		public override string Description => "INSERT " + TableName;
 

@@ -61,6 +61,8 @@ namespace SelroLia.DOCs.SqlMapper.Queries
 					return "FULL OUTER JOIN ";
 				case JoinType.CrossJoin:
 					return "CROSS JOIN ";
+				case JoinType.NaturalJoin:
+					return "NATURAL JOIN ";
 				case JoinType.CrossApply:
 					return "CROSS APPLY ";
 				case JoinType.OuterApply:

@@ -12,6 +12,7 @@ namespace SelroLia.DOCs.SqlMapper.Queries
 		CrossApply,
 		OuterApply,
 		CrossJoin,
+		NaturalJoin,
 		FullOuter
 	}
 }

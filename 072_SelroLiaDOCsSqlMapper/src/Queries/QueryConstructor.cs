@@ -18,7 +18,7 @@ internal static class QueryConstructor
     private const string _lineSplitter = "\r\n        ";
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    public static void BuildFields(StringBuilder builder, List<string> fields)
+    public static void BuildFields(this StringBuilder builder, List<string> fields)
     {
         // Empty input throws instead of producing no text. Callers must supply at least one field.
         if(fields.Count == 0)
@@ -45,7 +45,7 @@ internal static class QueryConstructor
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    public static void BuildFields<TField>(StringBuilder builder, List<TField> fields, Func<TField, string> getValue)
+    public static void BuildFields<TField>(this StringBuilder builder, List<TField> fields, Func<TField, string> getValue)
     {
         if(fields.Count == 0)
             throw new ArgumentException("Empty fields");
@@ -69,7 +69,7 @@ internal static class QueryConstructor
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    public static void BuildFields<TField>(StringBuilder builder, List<TField> fields, Action<TField> buildValue)
+    public static void BuildFields<TField>(this StringBuilder builder, List<TField> fields, Action<TField> buildValue)
     {
         if(fields.Count == 0)
             throw new ArgumentException("Empty fields");
@@ -95,7 +95,7 @@ internal static class QueryConstructor
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    public static void BuildFields<TKey, TValue>(StringBuilder builder, Dictionary<TKey, TValue> fields, Func<KeyValuePair<TKey, TValue>, string> getValue)
+    public static void BuildFields<TKey, TValue>(this StringBuilder builder, Dictionary<TKey, TValue> fields, Func<KeyValuePair<TKey, TValue>, string> getValue)
     {
         if(fields.Count == 0)
             throw new ArgumentException("Empty fields");
@@ -125,7 +125,7 @@ internal static class QueryConstructor
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    public static void BuildFields<TKey, TValue>(StringBuilder builder, Dictionary<TKey, TValue> fields, Action<KeyValuePair<TKey, TValue>> buildValue)
+    public static void BuildFields<TKey, TValue>(this StringBuilder builder, Dictionary<TKey, TValue> fields, Action<KeyValuePair<TKey, TValue>> buildValue)
     {
         if(fields.Count == 0)
             throw new ArgumentException("Empty fields");

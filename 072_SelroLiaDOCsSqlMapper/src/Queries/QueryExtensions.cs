@@ -25,7 +25,7 @@ public static class QueryExtensions
         foreach(var error in errors)
         {
             var str = error.CreateException().ToString();
-            _ = column.SetValue(error.RowIndex, str);
+            column.SetValue(error.RowIndex, str);
         }
     }
 }

@@ -66,11 +66,12 @@ namespace SelroLia.DOCs.SqlMapper.Queries
 	/// </summary>
 	public sealed class IndexFieldInfo
 	{
-		public IndexFieldInfo(string name, SortOrder sortOrder = SortOrder.Ascending, bool including = false)
+		public IndexFieldInfo(string name, SortOrder sortOrder = SortOrder.Ascending, bool including = false, bool nullsLast = false)
 		{
 			Name = !string.IsNullOrWhiteSpace(name) ? name : throw new ArgumentNullException(nameof(name));
 			SortOrder = sortOrder;
 			Including = including;
+			NullsLast = nullsLast;
 		}
 
 		public string Name { get; }
@@ -81,6 +82,11 @@ namespace SelroLia.DOCs.SqlMapper.Queries
 		/// Столбец только включен в индекс (INCLUDE), а не входит в ключ.
 		/// </summary>
 		public bool Including { get; }
+
+		/// <summary>
+		/// Пустые значения в индексе идут последними (NULLS LAST).
+		/// </summary>
+		public bool NullsLast { get; }
 
 		public override string ToString() => Name;
 	}

@@ -84,7 +84,7 @@ namespace SelroLia.DOCs.SqlMapper.Queries
 		/// <param name="afterSelect">Текст сразу после SELECT (например TOP n); null - ничего.</param>
 		/// <param name="fields">Поля выборки; null - поля запроса.</param>
 		protected void BuildFromBlock(StringBuilder builder, SqlContext context, SelectMode mode, bool withoutFrom,
-			string fromSelectOpen, string fromSelectClose, string afterSelect, List<QueryField> fields)
+			string fromSelectOpen, string fromSelectClose, string afterSelect = null, List<QueryField> fields = null)
 		{
 			fields = fields ?? _fields;
 

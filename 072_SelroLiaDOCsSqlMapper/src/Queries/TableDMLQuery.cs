@@ -25,5 +25,10 @@ namespace SelroLia.DOCs.SqlMapper.Queries
 		/// Псевдоним таблицы (null - без псевдонима).
 		/// </summary>
 		public string Alias { get; }
+
+		/// <summary>
+		/// Табличные подсказки (флаги); поставщик, который их не поддерживает, их не пишет.
+		/// </summary>
+		public Hints Hints { get; set; }
 	}
 }

@@ -107,7 +107,7 @@ namespace SelroLia.DOCs.SqlMapper.Providers.SQLite
         {
             switch (specialQuery)
             {
-                case SpecialQuery.PragmaForeignKeysOn:
+                case SpecialQuery.SQLitePragmaForeignKeysOn:
                     return new SQLitePragmaForeignKeysOnQuery(this);
 
                 default:

@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.SqlMapper.Providers.OleDb.Queries
             }
             JoinType type = Type;
             // Cross joins have no ON condition, so building stops here.
-            if (type == JoinType.Cross || type == JoinType.CrossLeft)
+            if (type == JoinType.CrossJoin || type == JoinType.OuterApply)
             {
                 return;
             }

@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.SqlMapper.Providers.OleDb.Queries
             BuildGroupByBlock(builder);
             // ORDER BY is emitted only in plain Select mode; other modes skip ordering even when
             // order fields are set.
-            if (_orderFields.Count > 0 && Mode == SelectMode.Select)
+            if (_orderFields.Count > 0 && Mode == SelectMode.Default)
             {
                 BuildOrderByBlock(builder);
             }

@@ -52,7 +52,7 @@ namespace SelroLia.DOCs.SqlMapper.Providers.OleDbFoxPro.Queries
             BuildJoinsBlock(builder, context);
             BuildWhereBlock(builder, context, offsetBlock);
             BuildGroupByBlock(builder);
-            if (_orderFields.Count > 0 && Mode == SelectMode.Select)
+            if (_orderFields.Count > 0 && Mode == SelectMode.Default)
             {
                 BuildOrderByBlock(builder);
             }

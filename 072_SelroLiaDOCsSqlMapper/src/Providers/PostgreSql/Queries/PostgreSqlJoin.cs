@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.SqlMapper.Providers.PostgreSql.Queries
 
 			var type = Type;
 			// CROSS and NATURAL joins take no ON clause.
-			if (type == JoinType.Cross || type == JoinType.Natural)
+			if (type == JoinType.CrossJoin || type == JoinType.NaturalJoin)
 			{
 				return;
 			}

@@ -72,7 +72,7 @@ namespace SelroLia.DOCs.SqlMapper.Providers.SQLite.Queries
 			int i = _fields.Count - 1;
 			for (int j = 0; j <= i; j++)
 			{
-				string escapedString = _fields[j].GetEscapedString(Database, context);
+				string escapedString = _fields[j].GetEscapedString(Database, context, 0);
 				builder.Append(escapedString);
 				if (j < i)
 				{

@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.SqlMapper.Providers.SQLite.Queries
             }
 
             // Cross and natural joins take no ON clause; adding one would make the SQL invalid.
-            if (Type == JoinType.Cross || Type == JoinType.Natural)
+            if (Type == JoinType.CrossJoin || Type == JoinType.NaturalJoin)
             {
                 return;
             }

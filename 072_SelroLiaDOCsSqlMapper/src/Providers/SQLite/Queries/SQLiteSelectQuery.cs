@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.SqlMapper.Providers.SQLite.Queries
             BuildGroupByBlock(builder);
 
             // ORDER BY
-            if (_orderFields.Count > 0 && Mode == SelectQueryMode.Select)
+            if (_orderFields.Count > 0 && Mode == SelectMode.Default)
             {
                 // ORDER BY is added only in Select mode; other modes skip ordering even when order
                 // fields are set.

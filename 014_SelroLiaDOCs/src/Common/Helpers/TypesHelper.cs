@@ -1,0 +1,45 @@
+using System;
+using System.Globalization;
+
+namespace SelroLia.DOCs.Common.Helpers
+{
+	/// <summary>
+	/// Converts values read from a database or a data table to a requested type.
+	/// </summary>
+	public static class TypesHelper
+	{
+		/// <summary>
+		/// null and DBNull give default(T), a value of type T comes back unchanged, otherwise the
+		/// value is converted to T (or to the underlying type of Nullable&lt;T&gt;). A failed
+		/// conversion throws when throwOnError is set and gives default(T) otherwise.
+		/// </summary>
+		public static T Convert<T>(object value, bool throwOnError)
+		{
+			if (value == null || value is DBNull)
+				return default;
+
+			if (value is T typed)
+				return typed;
+
+			var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+			try
+			{
+				object result;
+				if (type.IsEnum)
+					result = value is string text ? Enum.Parse(type, text, true) : Enum.ToObject(type, value);
+				else if (type == typeof(Guid))
+					result = value is byte[] bytes ? new Guid(bytes) : Guid.Parse(value.ToString());
+				else if (type == typeof(string))
+					result = System.Convert.ToString(value, CultureInfo.InvariantCulture);
+				else
+					result = System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+
+				return (T)result;
+			}
+			catch (Exception) when (!throwOnError)
+			{
+				return default;
+			}
+		}
+	}
+}
