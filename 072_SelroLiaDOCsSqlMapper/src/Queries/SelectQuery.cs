@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.SqlMapper.Queries {
 				if (valueType == typeof(int)) {
 					readField(obj, (T)(object)reader.GetInt32(index));
 				} else if (valueType == typeof(string)) {
-					readField(obj, (T)(object)reader.GetString(index));
+					readField(obj, (T)(object)(reader.IsDBNull(index) ? null : reader.GetString(index)));
 				}
 			};
 

@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Npgsql;
+using SelroLia.DOCs.SqlMapper;
+using SelroLia.DOCs.SqlMapper.Databases;
+using SelroLia.DOCs.SqlMapper.Queries;
+using Xunit;
+
+namespace SelroLia.DOCs.Tests.Part072
+{
+    /// <summary>
+    /// The mapper's job: a gateway made from a connection string creates a table, inserts rows
+    /// and maps a filtered, ordered select onto objects, on PostgreSQL and on SQLite.
+    /// </summary>
+    public class SqlMapperSelectTests
+    {
+        private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
+
+        private sealed class Item
+        {
+            public int Id;
+            public string Name;
+        }
+
+        [Fact]
+        public void PostgreSqlSelectMapsRowsToObjects()
+        {
+            string name = "docs_mapper_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            Execute("CREATE DATABASE " + name);
+            try
+            {
+                var database = DatabaseFactory.CreateGateway(
+                    "Provider=PostgreSql;ServerName=127.0.0.1:5432;UserName=postgres;Password=postgres;DatabaseName=" + name);
+                AssertSelectJob(database);
+            }
+            finally
+            {
+                NpgsqlConnection.ClearAllPools();
+                Execute("DROP DATABASE IF EXISTS " + name);
+            }
+        }
+
+        [Fact]
+        public void SQLiteSelectMapsRowsToObjects()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "docs_mapper_" + Guid.NewGuid().ToString("N") + ".db");
+            try
+            {
+                var database = DatabaseFactory.CreateGateway("Provider=SQLite;Data Source=" + file);
+                AssertSelectJob(database);
+            }
+            finally
+            {
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                if (File.Exists(file))
+                    File.Delete(file);
+            }
+        }
+
+        private static void AssertSelectJob(SelroLia.DOCs.SqlMapper.Databases.Database database)
+        {
+            database.Schema.CreateTableQuery("items")
+                .AddField("id", DataTypes.Int)
+                .AddField("name", DataTypes.String, true, 50)
+                .Run();
+
+            database.InsertQuery("items").AddField("id", 1).AddField("name", "Bolt").Run();
+            database.InsertQuery("items").AddField("id", 3).AddField("name", "Nut").Run();
+            database.InsertQuery("items").AddField("id", 2).AddField("name", (string)null).Run();
+
+            var query = database.SelectQuery<Item>("items")
+                .AddIntField("id", (item, value) => item.Id = value)
+                .AddStringField("name", (item, value) => item.Name = value)
+                .OrderBy("id", SortOrder.Descending);
+            query.Where.WithValueFieldTerm("id", Oper.GreaterThan, 1);
+
+            List<Item> items = query.Get();
+
+            Assert.Equal(2, items.Count);
+            Assert.Equal(3, items[0].Id);
+            Assert.Equal("Nut", items[0].Name);
+            Assert.Equal(2, items[1].Id);
+            Assert.Null(items[1].Name);
+        }
+
+        private static void Execute(string sql)
+        {
+            using (var connection = new NpgsqlConnection(Server + ";Database=postgres"))
+            {
+                connection.Open();
+                using (var command = new NpgsqlCommand(sql, connection))
+                    command.ExecuteNonQuery();
+            }
+        }
+    }
+}
