@@ -59,7 +59,38 @@ namespace SelroLia.DOCs.Tests.Part072
             }
         }
 
-        private static void AssertSelectJob(SelroLia.DOCs.SqlMapper.Databases.Database database)
+        /// <summary>
+        /// SQLite writes paging as LIMIT n OFFSET m after ORDER BY, so Skip/Take page the ordered rows.
+        /// </summary>
+        [Fact]
+        public void SQLiteSkipTakePagesOrderedRows()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "docs_mapper_" + Guid.NewGuid().ToString("N") + ".db");
+            try
+            {
+                var database = DatabaseFactory.CreateGateway("Provider=SQLite;Data Source=" + file);
+                CreateItems(database);
+
+                List<Item> items = database.SelectQuery<Item>("items")
+                    .AddIntField("id", (item, value) => item.Id = value)
+                    .OrderBy("id")
+                    .Skip(1)
+                    .Take(1)
+                    .Get();
+
+                Assert.Single(items);
+                Assert.Equal(2, items[0].Id);
+            }
+            finally
+            {
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                if (File.Exists(file))
+                    File.Delete(file);
+            }
+        }
+
+        private static void CreateItems(SelroLia.DOCs.SqlMapper.Databases.Database database)
         {
             database.Schema.CreateTableQuery("items")
                 .AddField("id", DataTypes.Int)
@@ -69,6 +100,11 @@ namespace SelroLia.DOCs.Tests.Part072
             database.InsertQuery("items").AddField("id", 1).AddField("name", "Bolt").Run();
             database.InsertQuery("items").AddField("id", 3).AddField("name", "Nut").Run();
             database.InsertQuery("items").AddField("id", 2).AddField("name", (string)null).Run();
+        }
+
+        private static void AssertSelectJob(SelroLia.DOCs.SqlMapper.Databases.Database database)
+        {
+            CreateItems(database);
 
             var query = database.SelectQuery<Item>("items")
                 .AddIntField("id", (item, value) => item.Id = value)
