@@ -134,7 +134,7 @@ namespace SelroLia.DOCs.Database
 		{
 			get
 			{
-				return ParameterTypeId.String;
+				return ParameterTypeId.VarChar;
 			}
 		}
 		public virtual bool UsePooling

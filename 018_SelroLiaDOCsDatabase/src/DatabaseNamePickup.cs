@@ -417,7 +417,7 @@ namespace SelroLia.DOCs.Database
 		)
 		{
 			// TableName ~ '^прмтр_[0-9]+$'
-			var regularExpressionOperation = this.DatabaseGateway.GetOperation(OperationType.MatchMask, ParameterTypeId.String, true);
+			var regularExpressionOperation = this.DatabaseGateway.GetOperation(OperationType.MatchMask, ParameterTypeId.VarChar, true);
 			// Anchored at both ends so only the base name, an underscore and digits match, for
 			// example "doc_7" but not "doc_7x" or "mydoc_7".
 			string regularExpression = (string)checkTableNameSelect.Escape("^" + tableName + $"{_numericRegExpBase}$");
@@ -430,7 +430,7 @@ namespace SelroLia.DOCs.Database
 		)
 		{
 			// regexp_like(TableName, '^прмтр_[0-9]+$')
-			var regularExpressionOperation = this.DatabaseGateway.GetOperation(OperationType.MatchMask, ParameterTypeId.String, true);
+			var regularExpressionOperation = this.DatabaseGateway.GetOperation(OperationType.MatchMask, ParameterTypeId.VarChar, true);
 			string regularExpression = (string)checkTableNameSelect.Escape("^" + tableName + $"{_numericRegExpBase}$");
 			// The column is passed as the raw "TableName" constant, not through Naming, unlike the
 			// other servers.

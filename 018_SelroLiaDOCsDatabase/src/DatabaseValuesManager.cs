@@ -159,7 +159,7 @@ namespace SelroLia.DOCs.Database
 
 			switch (parameter.RealParameterType)
 			{
-				case ParameterTypeId.Integer:
+				case ParameterTypeId.Int:
 				{
 					result = int.TryParse(parameter.DefaultValue, NumberStyles.Any, CultureInfo.InvariantCulture, out var integerValue);
 
@@ -186,7 +186,7 @@ namespace SelroLia.DOCs.Database
 					resultEscapedValue = Escape(categoryValue);
 					break;
 				}
-				case ParameterTypeId.Double:
+				case ParameterTypeId.Float:
 				case ParameterTypeId.Real:
 				{
 					result = double.TryParse(parameter.DefaultValue, NumberStyles.Any, CultureInfo.InvariantCulture, out double doubleValue);
@@ -227,7 +227,7 @@ namespace SelroLia.DOCs.Database
 					resultEscapedValue = Escape(floatValue);
 					break;
 				}
-				case ParameterTypeId.Numeric:
+				case ParameterTypeId.Decimal:
 				case ParameterTypeId.Decimal:
 				case ParameterTypeId.Money:
 				{
@@ -249,7 +249,7 @@ namespace SelroLia.DOCs.Database
 					resultEscapedValue = Escape(guidValue);
 					break;
 				}
-				case ParameterTypeId.LongInteger:
+				case ParameterTypeId.BigInt:
 				{
 					result = long.TryParse(parameter.DefaultValue, NumberStyles.Any, CultureInfo.InvariantCulture, out var longValue);
 

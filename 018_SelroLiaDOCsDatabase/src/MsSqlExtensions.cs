@@ -441,7 +441,7 @@ namespace SelroLia.DOCs.Database
                 case ParameterTypeId.Date:
                 case ParameterTypeId.VarChar:
                 case ParameterTypeId.Float:
-                case ParameterTypeId.Bit:
+                case ParameterTypeId.Boolean:
                 case ParameterTypeId.Char:
                 case ParameterTypeId.Text:
                 case ParameterTypeId.Time:
@@ -449,22 +449,22 @@ namespace SelroLia.DOCs.Database
                 case ParameterTypeId.Money:
                 case ParameterTypeId.SmallMoney:
                 case ParameterTypeId.DateTime:
-                case ParameterTypeId.Bin:
-                case ParameterTypeId.VarBin:
+                case ParameterTypeId.Binary:
+                case ParameterTypeId.VarBinary:
                 case ParameterTypeId.VarSql:
-                case ParameterTypeId.Double:
+                case ParameterTypeId.Float:
                 case ParameterTypeId.NVarChar:
                 case ParameterTypeId.NChar:
                 case ParameterTypeId.NText:
-                case ParameterTypeId.Guid:
+                case ParameterTypeId.UniqueIdentifier:
                 case ParameterTypeId.Decimal:
                 case ParameterTypeId.Image:
                 case ParameterTypeId.Variant:
                 case ParameterTypeId.Nullable:
                 case ParameterTypeId.Structured:
-                case ParameterTypeId.VarString:
-                case ParameterTypeId.XmlDocument:
-                case ParameterTypeId.DateTimeOffset:
+                case ParameterTypeId.VarChar:
+                case ParameterTypeId.XML:
+                case ParameterTypeId.DateTimeWithOffset:
                     return true;
             }
 
@@ -497,7 +497,7 @@ namespace SelroLia.DOCs.Database
 
             if (testValue is Guid)
             {
-                type = ParameterTypeId.Guid;
+                type = ParameterTypeId.UniqueIdentifier;
             }
             else if (testValue is int)
             {
@@ -509,7 +509,7 @@ namespace SelroLia.DOCs.Database
             }
             else if (testValue is bool)
             {
-                type = ParameterTypeId.Bit;
+                type = ParameterTypeId.Boolean;
             }
             else if (testValue is DateTime)
             {
@@ -643,11 +643,11 @@ namespace SelroLia.DOCs.Database
                 case ParameterTypeId.TinyInt:
                     return SqlDbType.TinyInt;
 
-                case ParameterTypeId.Double:
+                case ParameterTypeId.Float:
                 case ParameterTypeId.Float:
                     return SqlDbType.Float;
 
-                case ParameterTypeId.Bit:
+                case ParameterTypeId.Boolean:
                     return SqlDbType.Bit;
 
                 case ParameterTypeId.Char:
@@ -663,8 +663,8 @@ namespace SelroLia.DOCs.Database
                     return SqlDbType.SmallMoney;
 
                 case ParameterTypeId.Image:
-                case ParameterTypeId.VarBin:
-                case ParameterTypeId.Bin:
+                case ParameterTypeId.VarBinary:
+                case ParameterTypeId.Binary:
                     return SqlDbType.VarBinary;
 
                 case ParameterTypeId.VarSql:
@@ -674,13 +674,13 @@ namespace SelroLia.DOCs.Database
                 case ParameterTypeId.NVarChar:
                 case ParameterTypeId.NText:
                 case ParameterTypeId.Variant:
-                case ParameterTypeId.VarString:
+                case ParameterTypeId.VarChar:
                     return SqlDbType.NVarChar;
 
                 case ParameterTypeId.NChar:
                     return SqlDbType.NChar;
 
-                case ParameterTypeId.Guid:
+                case ParameterTypeId.UniqueIdentifier:
                     return SqlDbType.UniqueIdentifier;
 
                 case ParameterTypeId.Decimal:
@@ -692,10 +692,10 @@ namespace SelroLia.DOCs.Database
                 case ParameterTypeId.SmallInt:
                     return SqlDbType.SmallInt;
 
-                case ParameterTypeId.XmlDocument:
+                case ParameterTypeId.XML:
                     return SqlDbType.Xml;
 
-                case ParameterTypeId.DateTimeOffset:
+                case ParameterTypeId.DateTimeWithOffset:
                     return SqlDbType.DateTimeOffset;
 
                 case ParameterTypeId.Structured:
@@ -735,8 +735,8 @@ namespace SelroLia.DOCs.Database
                     result += string.Format("({0})", size);
                     break;
 
-                case ParameterTypeId.VarString:
-                case ParameterTypeId.VarBin:
+                case ParameterTypeId.VarChar:
+                case ParameterTypeId.VarBinary:
                 case ParameterTypeId.NVarChar:
                 case ParameterTypeId.VarChar:
 
@@ -745,7 +745,7 @@ namespace SelroLia.DOCs.Database
                     result += size > 0 && size < maxVarCharSize ? string.Format("({0})", size) : "(MAX)";
                     break;
 
-                case ParameterTypeId.Bin:
+                case ParameterTypeId.Binary:
                 case ParameterTypeId.Image:
                 case ParameterTypeId.NText:
                 case ParameterTypeId.Text:
@@ -808,7 +808,7 @@ namespace SelroLia.DOCs.Database
                 case "binary":
                     return ParameterTypeId.VarSql;
                 case "bit":
-                    return ParameterTypeId.Bit;
+                    return ParameterTypeId.Boolean;
                 case "char":
                     return ParameterTypeId.Char;
                 case "cursor":
@@ -869,17 +869,17 @@ namespace SelroLia.DOCs.Database
                 case "tinyint":
                     return ParameterTypeId.TinyInt;
                 case "uniqueidentifier":
-                    return ParameterTypeId.Guid;
+                    return ParameterTypeId.UniqueIdentifier;
                 case "varbinary":
-                    return ParameterTypeId.VarBin;
+                    return ParameterTypeId.VarBinary;
                 case "varchar":
                     return ParameterTypeId.VarChar;
                 case "datetimeoffset":
-                    return ParameterTypeId.DateTimeOffset;
+                    return ParameterTypeId.DateTimeWithOffset;
                 case "sysname":
                     return ParameterTypeId.VarChar;
                 case "xml":
-                    return ParameterTypeId.XmlDocument;
+                    return ParameterTypeId.XML;
             }
 
             return AdvancedEnumsExtensions.EnumDescriptionHelper<ParameterTypeId>.Parse(dbTypeName, false);
@@ -989,7 +989,7 @@ namespace SelroLia.DOCs.Database
 
             defaultValue = defaultValue.ToLowerInvariant();
 
-            if (type == ParameterTypeId.Guid)
+            if (type == ParameterTypeId.UniqueIdentifier)
             {
                 if (defaultValue.Contains("convert([uniqueidentifier]", StringComparison.CurrentCulture))
                 {
@@ -1100,7 +1100,7 @@ namespace SelroLia.DOCs.Database
                 return "CONVERT(nvarchar(max), '" + extractedValue + "')";
             }
 
-            if (type == ParameterTypeId.Bit)
+            if (type == ParameterTypeId.Boolean)
             {
                 // Any value containing t, y or on counts as true, for example 'true', 'yes' or
                 // 'on'. Everything else, including 'false' and 'no', gives (0).
@@ -1160,7 +1160,7 @@ namespace SelroLia.DOCs.Database
                 return "(N'')";
             }
 
-            if (type == ParameterTypeId.Bit)
+            if (type == ParameterTypeId.Boolean)
             {
                 // Only "1" or any value containing y/Y counts as true for a bit column.
                 if (defaultValue == "1" ||

@@ -344,31 +344,31 @@ namespace SelroLia.DOCs.Database
 			switch( type )
 			{
 			case ParameterTypeId.DateTime:
-			case ParameterTypeId.String:
-			case ParameterTypeId.Double:
+			case ParameterTypeId.VarChar:
+			case ParameterTypeId.Float:
 			case ParameterTypeId.Boolean:
 			case ParameterTypeId.VarChar:
-			case ParameterTypeId.Clob:
-			case ParameterTypeId.DateOffset:
-			case ParameterTypeId.Single:
+			case ParameterTypeId.Text:
+			case ParameterTypeId.DateTimeWithOffset:
+			case ParameterTypeId.Real:
 			case ParameterTypeId.UniqueIdentifier:
 			case ParameterTypeId.Int:
 			case ParameterTypeId.TimeStampTyme:
 			case ParameterTypeId.Binary:
-			case ParameterTypeId.Blob:
+			case ParameterTypeId.Image:
 			case ParameterTypeId.Array:
 			case ParameterTypeId.Identifier:
 			case ParameterTypeId.NChar:
 			case ParameterTypeId.Object:
-			case ParameterTypeId.Guid:
+			case ParameterTypeId.UniqueIdentifier:
 			case ParameterTypeId.Decimal:
 			case ParameterTypeId.VarBinary:
 			case ParameterTypeId.GeographyPoint:
 			case ParameterTypeId.GeographyLine:
 			case ParameterTypeId.DataTable:
-			case ParameterTypeId.VarChar2:
-			case ParameterTypeId.XmlDocument:
-			case ParameterTypeId.TimeStampTimeWithTimeZone:
+			case ParameterTypeId.VarChar:
+			case ParameterTypeId.XML:
+			case ParameterTypeId.DateTimeWithOffset:
 				return true;
 			case ParameterTypeId.NText:
 				return false;
@@ -462,21 +462,21 @@ namespace SelroLia.DOCs.Database
 			switch( dbTypeName.ToUpper() )
 			{
 			case "BLOB":
-				return ParameterTypeId.Blob;
+				return ParameterTypeId.Image;
 			case "NCLOB":
 				return ParameterTypeId.NText;
 			case "CLOB":
-				return ParameterTypeId.Clob;
+				return ParameterTypeId.Text;
 			case "NUMBER":
 				return ParameterTypeId.Number;
 			case "NVARCHAR2":
 				return ParameterTypeId.NChar;
 			case "VARCHAR2":
-				return ParameterTypeId.String;
+				return ParameterTypeId.VarChar;
 			case "DATE":
 				return ParameterTypeId.TimeStampTyme;
             case "TIMESTAMP(6) WITH TIME ZONE":
-                return ParameterTypeId.TimeStampTimeWithTimeZone;
+                return ParameterTypeId.DateTimeWithOffset;
 			}
 
 			throw new NotSupportedException( dbTypeName );
@@ -547,7 +547,7 @@ namespace SelroLia.DOCs.Database
 
             if( firstValue is Guid )
 			{
-				resultTypeId = ParameterTypeId.Guid;
+				resultTypeId = ParameterTypeId.UniqueIdentifier;
 			}
 			else if( firstValue is Int32 )
 			{
@@ -555,7 +555,7 @@ namespace SelroLia.DOCs.Database
 			}
 			else if( firstValue is Int64 )
 			{
-				resultTypeId = ParameterTypeId.Long;
+				resultTypeId = ParameterTypeId.BigInt;
 			}
 			else if( firstValue is Boolean )
 			{
@@ -571,15 +571,15 @@ namespace SelroLia.DOCs.Database
 			}
 			else if( firstValue is Double )
 			{
-				resultTypeId = ParameterTypeId.Double;
+				resultTypeId = ParameterTypeId.Float;
 			}
 			else if( firstValue is Single )
 			{
-				resultTypeId = ParameterTypeId.Single;
+				resultTypeId = ParameterTypeId.Real;
 			}
 			else if( firstValue is Byte )
 			{
-				resultTypeId = ParameterTypeId.Byte;
+				resultTypeId = ParameterTypeId.TinyInt;
 			}
 			else if( firstValue is object[] )
 			{
@@ -597,23 +597,23 @@ namespace SelroLia.DOCs.Database
 			switch( type )
 			{
             case ParameterTypeId.DateTime:
-			case ParameterTypeId.DateOffset:
+			case ParameterTypeId.DateTimeWithOffset:
             case ParameterTypeId.TimeStampTyme:
 				return OracleDbType.Date;
-            case ParameterTypeId.TimeStampTimeWithTimeZone:
+            case ParameterTypeId.DateTimeWithOffset:
                 return OracleDbType.TimeStampTZ;
             case ParameterTypeId.Boolean:
-			case ParameterTypeId.Byte:
+			case ParameterTypeId.TinyInt:
 				return OracleDbType.Byte;
 			case ParameterTypeId.UnsignedInt:
 				return OracleDbType.Int16;
 			case ParameterTypeId.Number:
 				return OracleDbType.Int32;
-			case ParameterTypeId.Long:
+			case ParameterTypeId.BigInt:
 				return OracleDbType.Int64;
-			case ParameterTypeId.Single:
+			case ParameterTypeId.Real:
 				return OracleDbType.Single;
-			case ParameterTypeId.Double:
+			case ParameterTypeId.Float:
 			case ParameterTypeId.Int:
 			case ParameterTypeId.Identifier:
 				return OracleDbType.Double;
@@ -624,26 +624,26 @@ namespace SelroLia.DOCs.Database
 				return OracleDbType.Raw;
 			case ParameterTypeId.Binary:
 			case ParameterTypeId.VarBinary:
-			case ParameterTypeId.Blob:
+			case ParameterTypeId.Image:
 				return OracleDbType.Blob;
 			case ParameterTypeId.VarChar:
 				return OracleDbType.Char;
-			case ParameterTypeId.String:
-			case ParameterTypeId.Guid:
+			case ParameterTypeId.VarChar:
+			case ParameterTypeId.UniqueIdentifier:
 				return OracleDbType.Varchar2;
-			case ParameterTypeId.Clob:
+			case ParameterTypeId.Text:
 				return OracleDbType.Clob;
 			case ParameterTypeId.Object:
 				return OracleDbType.NChar;
             case ParameterTypeId.NChar:
 				return OracleDbType.NVarchar2;
-			case ParameterTypeId.VarChar2:
+			case ParameterTypeId.VarChar:
 				return OracleDbType.NVarchar2;
 			case ParameterTypeId.NText:
 			case ParameterTypeId.GeographyPoint:
 			case ParameterTypeId.GeographyLine:
 				return OracleDbType.NClob;
-			case ParameterTypeId.XmlDocument:
+			case ParameterTypeId.XML:
 				return OracleDbType.NClob;
 			case ParameterTypeId.DataTable:
 				return OracleDbType.Raw;
@@ -658,12 +658,12 @@ namespace SelroLia.DOCs.Database
 			switch( type )
 			{
 			case ParameterTypeId.Boolean:
-			case ParameterTypeId.Byte:
-			case ParameterTypeId.Double:
+			case ParameterTypeId.TinyInt:
+			case ParameterTypeId.Float:
 			case ParameterTypeId.Int:
-			case ParameterTypeId.Long:
+			case ParameterTypeId.BigInt:
 			case ParameterTypeId.Number:
-			case ParameterTypeId.Single:
+			case ParameterTypeId.Real:
 			case ParameterTypeId.UnsignedInt:
 			case ParameterTypeId.Identifier:
 			case ParameterTypeId.UniqueIdentifier:
@@ -697,14 +697,14 @@ namespace SelroLia.DOCs.Database
 			case ParameterTypeId.Array:
 				if( size <= 0 || size > GetMaxSize( type ) )
 				{
-					type = ParameterTypeId.Blob;
+					type = ParameterTypeId.Image;
 				}
 				else
 				{
 					withSize = true;
 				}
 				break;
-			case ParameterTypeId.String:
+			case ParameterTypeId.VarChar:
 			case ParameterTypeId.VarChar:
 			case ParameterTypeId.Object:
 				// One is added to size before the range check. Example: size 2000 becomes 2001,
@@ -712,7 +712,7 @@ namespace SelroLia.DOCs.Database
 				size++;
 				if( size <= 0 || size > GetMaxSize( type ) )
 				{
-					type = ParameterTypeId.Clob;
+					type = ParameterTypeId.Text;
 				}
 				else
 				{
@@ -720,7 +720,7 @@ namespace SelroLia.DOCs.Database
 				}
 				break;
 			case ParameterTypeId.NChar:
-			case ParameterTypeId.VarChar2:
+			case ParameterTypeId.VarChar:
 				size++;
 				if( size <= 0 || size > GetMaxSize( type ) )
 				{
@@ -731,14 +731,14 @@ namespace SelroLia.DOCs.Database
 					withSize = true;
 				}
 				break;
-			case ParameterTypeId.Guid:
+			case ParameterTypeId.UniqueIdentifier:
 				// A Guid column is sized to the length of Guid.ToString(), the default "D" format.
 				size = _guidValueLength;
 				withSize = true;
 				break;
-			case ParameterTypeId.TimeStampTimeWithTimeZone:
+			case ParameterTypeId.DateTimeWithOffset:
 				return "TIMESTAMP WITH TIME ZONE";
-			case ParameterTypeId.XmlDocument:
+			case ParameterTypeId.XML:
 				type = ParameterTypeId.NText;
 				break;
 			}
@@ -920,7 +920,7 @@ namespace SelroLia.DOCs.Database
             switch (type)
             {
                 case ParameterTypeId.DateTime:
-                case ParameterTypeId.DateOffset:
+                case ParameterTypeId.DateTimeWithOffset:
                 case ParameterTypeId.TimeStampTyme:
                     if (defaultValue.Contains("f_getdatetimeoffset", StringComparison.OrdinalIgnoreCase))
                     {
@@ -978,7 +978,7 @@ namespace SelroLia.DOCs.Database
                     }
                     break;
 
-                case ParameterTypeId.Guid:
+                case ParameterTypeId.UniqueIdentifier:
                     if (defaultValue.Contains("newid", StringComparison.OrdinalIgnoreCase))
                     {
                         defaultValue = functions.NewGuid();

@@ -76,52 +76,52 @@ namespace SelroLia.DOCs.Database
 
 		public EscapedValue Escape(int value)
 		{
-			return Escape(value, ParameterTypeId.IntegerParameter);
+			return Escape(value, ParameterTypeId.Int);
 		}
 
 		public EscapedValue Escape(int value, bool nullable)
 		{
-			return Escape(value, ParameterTypeId.IntegerParameter, nullable);
+			return Escape(value, ParameterTypeId.Int, nullable);
 		}
 
 		public EscapedValue Escape(long value)
 		{
-			return Escape(value, ParameterTypeId.BigIntParameter);
+			return Escape(value, ParameterTypeId.BigInt);
 		}
 
 		public EscapedValue Escape(long value, bool nullable)
 		{
-			return Escape(value, ParameterTypeId.BigIntParameter, nullable);
+			return Escape(value, ParameterTypeId.BigInt, nullable);
 		}
 
 		public EscapedValue Escape(double value)
 		{
-			return Escape(value, ParameterTypeId.RealParameter);
+			return Escape(value, ParameterTypeId.Real);
 		}
 
 		public EscapedValue Escape(double value, bool nullable)
 		{
-			return Escape(value, ParameterTypeId.RealParameter, nullable);
+			return Escape(value, ParameterTypeId.Real, nullable);
 		}
 
 		public EscapedValue Escape(decimal value)
 		{
-			return Escape(value, ParameterTypeId.MoneyParameter);
+			return Escape(value, ParameterTypeId.Money);
 		}
 
 		public EscapedValue Escape(decimal value, bool nullable)
 		{
-			return Escape(value, ParameterTypeId.MoneyParameter, nullable);
+			return Escape(value, ParameterTypeId.Money, nullable);
 		}
 
 		public EscapedValue Escape(Guid value)
 		{
-			return Escape(value, ParameterTypeId.GuidParameter);
+			return Escape(value, ParameterTypeId.UniqueIdentifier);
 		}
 
 		public EscapedValue Escape(Guid value, bool nullable)
 		{
-			return Escape(value, ParameterTypeId.GuidParameter, nullable);
+			return Escape(value, ParameterTypeId.UniqueIdentifier, nullable);
 		}
 
 		public EscapedValue Escape(string value)
@@ -132,7 +132,7 @@ namespace SelroLia.DOCs.Database
 
 		public EscapedValue Escape(string value, int maxSize)
 		{
-			return Escape(value ?? string.Empty, ParameterTypeId.StringParameter, false, maxSize, ParameterTypeId.StringParameter, false);
+			return Escape(value ?? string.Empty, ParameterTypeId.VarChar, false, maxSize, ParameterTypeId.VarChar, false);
 		}
 
 		public EscapedValue Escape(string value, bool nullable)
@@ -142,18 +142,18 @@ namespace SelroLia.DOCs.Database
 
 		public EscapedValue Escape(DateTime value)
 		{
-			return Escape(value, ParameterTypeId.DateTimeParameter);
+			return Escape(value, ParameterTypeId.DateTime);
 		}
 
 		public EscapedValue Escape(byte[] value)
 		{
 			// A null array is given size 1.
-			return Escape(value, ParameterTypeId.BinaryParameter, true, value != null ? value.Length : 1, ParameterTypeId.BinaryParameter, false);
+			return Escape(value, ParameterTypeId.Binary, true, value != null ? value.Length : 1, ParameterTypeId.Binary, false);
 		}
 
 		public EscapedValue Escape(bool value)
 		{
-			return Escape(value, ParameterTypeId.BooleanParameter, false);
+			return Escape(value, ParameterTypeId.Boolean, false);
 		}
 
 		public EscapedValue EscapeDateTimeWithOffsetInvariantCulture(object value, bool utcTime = true)
@@ -161,7 +161,7 @@ namespace SelroLia.DOCs.Database
 			return ValuesToEscapedConverter.EscapeDateTimeWithOffsetInvariantCulture(this, value, utcTime);
 		}
 
-		public EscapedValue EscapeDateTimeAsIs(object value, ParameterTypeId parameterTypeId = ParameterTypeId.DateTimeParameter)
+		public EscapedValue EscapeDateTimeAsIs(object value, ParameterTypeId parameterTypeId = ParameterTypeId.DateTime)
 		{
 			return ValuesToEscapedConverter.EscapeDateTimeAsIs(this, value, parameterTypeId);
 		}

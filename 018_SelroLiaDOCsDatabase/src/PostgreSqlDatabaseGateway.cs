@@ -238,7 +238,7 @@ namespace SelroLia.DOCs.Database
 		{
 			if (_notSimilarToOperation == null)
 			{
-				_notSimilarToOperation = "NOT " + GetOperationCore(OperationType.MatchMask, ParameterTypeId.String);
+				_notSimilarToOperation = "NOT " + GetOperationCore(OperationType.MatchMask, ParameterTypeId.VarChar);
 			}
 
 			return _notSimilarToOperation;

@@ -42,8 +42,8 @@ namespace SelroLia.DOCs.Database
 			}
 
 			var isNumber = type == ParameterTypeId.Number
-						 || type == ParameterTypeId.Byte
-						 || type == ParameterTypeId.Int64
+						 || type == ParameterTypeId.TinyInt
+						 || type == ParameterTypeId.BigInt
 						 || type == ParameterTypeId.SmallInt
 				;
 			if (isNumber)
@@ -60,7 +60,7 @@ namespace SelroLia.DOCs.Database
 				}
 			}
 
-			if (type == ParameterTypeId.Bit)
+			if (type == ParameterTypeId.Boolean)
 			{
 				// ((1)) / ('true') - true, прочее - false
 				if (defaultValue.Contains('1') || defaultValue.IndexOf("true", StringComparison.OrdinalIgnoreCase) > -1)
@@ -70,7 +70,7 @@ namespace SelroLia.DOCs.Database
 				return "(false)";
 			}
 
-			if (type == ParameterTypeId.GUID)
+			if (type == ParameterTypeId.UniqueIdentifier)
 			{
 				if (defaultValue.Contains(Guid.Empty.ToString(), StringComparison.CurrentCulture))
 				{

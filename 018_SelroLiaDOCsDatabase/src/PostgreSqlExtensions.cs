@@ -439,8 +439,8 @@ namespace SelroLia.DOCs.Database
 			{
 				case ParameterTypeId.Date:
 				case ParameterTypeId.Text:
-				case ParameterTypeId.Double:
-				case ParameterTypeId.Bit:
+				case ParameterTypeId.Float:
+				case ParameterTypeId.Boolean:
 				case ParameterTypeId.Time:
 				case ParameterTypeId.Char:
 				case ParameterTypeId.Image:
@@ -449,10 +449,10 @@ namespace SelroLia.DOCs.Database
 				case ParameterTypeId.SmallMoney:
 				case ParameterTypeId.Variant:
 				case ParameterTypeId.Binary:
-				case ParameterTypeId.GUID:
+				case ParameterTypeId.UniqueIdentifier:
 				case ParameterTypeId.BinaryData:
-				case ParameterTypeId.WideString:
-				case ParameterTypeId.Memo:
+				case ParameterTypeId.NVarChar:
+				case ParameterTypeId.Text:
 				case ParameterTypeId.FormattedMemo:
 				case ParameterTypeId.OleObject:
 				case ParameterTypeId.ArrayVariant:
@@ -479,17 +479,17 @@ namespace SelroLia.DOCs.Database
 			switch (parameterType)
 			{
 				case "bigint":
-					return ParameterTypeId.Int64;
+					return ParameterTypeId.BigInt;
 				case "bigserial":
-					return ParameterTypeId.Int64;
+					return ParameterTypeId.BigInt;
 				case "bit":
-					return ParameterTypeId.Bit;
+					return ParameterTypeId.Boolean;
 				case "bit varying":
-					return ParameterTypeId.Bit;
+					return ParameterTypeId.Boolean;
 				case "bool":
-					return ParameterTypeId.Bit;
+					return ParameterTypeId.Boolean;
 				case "boolean":
-					return ParameterTypeId.Bit;
+					return ParameterTypeId.Boolean;
 				case "box":
 					throw new NotSupportedException(parameterType);
 				case "bytea":
@@ -505,15 +505,15 @@ namespace SelroLia.DOCs.Database
 				case "date":
 					return ParameterTypeId.Date;
 				case "double precision":
-					return ParameterTypeId.Double;
+					return ParameterTypeId.Float;
 				case "inet":
 					throw new NotSupportedException(parameterType);
 				case "int2":
-					return ParameterTypeId.Byte;
+					return ParameterTypeId.TinyInt;
 				case "int4":
 					return ParameterTypeId.Number;
 				case "int8":
-					return ParameterTypeId.Int64;
+					return ParameterTypeId.BigInt;
 				case "integer":
 					return ParameterTypeId.Number;
 				case "interval":
@@ -533,7 +533,7 @@ namespace SelroLia.DOCs.Database
 				case "numeric(38,10)":
 					return ParameterTypeId.Decimal;
 				case "nvarchar":
-					return ParameterTypeId.WideString;
+					return ParameterTypeId.NVarChar;
 				case "path":
 					throw new NotSupportedException(parameterType);
 				case "point":
@@ -551,19 +551,19 @@ namespace SelroLia.DOCs.Database
 				case "serial":
 					return ParameterTypeId.Number;
 				case "text":
-					return ParameterTypeId.Memo;
+					return ParameterTypeId.Text;
 				case "tinyint":
-					return ParameterTypeId.Byte;
+					return ParameterTypeId.TinyInt;
 				case "time":
 					return ParameterTypeId.Time;
 				case "time with time zone":
-					return ParameterTypeId.DateTimeOffset;
+					return ParameterTypeId.DateTimeWithOffset;
 				case "timestamp":
-					return ParameterTypeId.TimeStamp;
+					return ParameterTypeId.DateTime;
 				case "timestamp without time zone":
-					return ParameterTypeId.TimeStamp;
+					return ParameterTypeId.DateTime;
 				case "timestamp with time zone":
-					return ParameterTypeId.DateTimeOffset;
+					return ParameterTypeId.DateTimeWithOffset;
 				case "tsquery":
 					throw new NotSupportedException(parameterType);
 				case "tsvector":
@@ -571,11 +571,11 @@ namespace SelroLia.DOCs.Database
 				case "txid_snapshot":
 					throw new NotSupportedException(parameterType);
 				case "uuid":
-					return ParameterTypeId.GUID;
+					return ParameterTypeId.UniqueIdentifier;
 				case "varchar":
-					return ParameterTypeId.WideString;
+					return ParameterTypeId.NVarChar;
 				case "xml":
-					return ParameterTypeId.Xml;
+					return ParameterTypeId.XML;
 				default:
 					throw new NotSupportedException(parameterType);
 			}
@@ -583,7 +583,7 @@ namespace SelroLia.DOCs.Database
 
 		public static ParameterTypeId GetValueParameterTypeID(object value)
 		{
-			var type = ParameterTypeId.WideString;
+			var type = ParameterTypeId.NVarChar;
 
 			object prm = value;
 			var valueListOperand = value as ValueListOperand;
@@ -599,7 +599,7 @@ namespace SelroLia.DOCs.Database
 
 			if (prm is Guid)
 			{
-				type = ParameterTypeId.GUID;
+				type = ParameterTypeId.UniqueIdentifier;
 			}
 			else if (prm is Int32)
 			{
@@ -607,15 +607,15 @@ namespace SelroLia.DOCs.Database
 			}
 			else if (prm is Int64)
 			{
-				type = ParameterTypeId.Int64;
+				type = ParameterTypeId.BigInt;
 			}
 			else if (prm is Boolean)
 			{
-				type = ParameterTypeId.Bit;
+				type = ParameterTypeId.Boolean;
 			}
 			else if (prm is DateTime)
 			{
-				type = ParameterTypeId.TimeStamp;
+				type = ParameterTypeId.DateTime;
 			}
 			else if (prm is Decimal)
 			{
@@ -623,7 +623,7 @@ namespace SelroLia.DOCs.Database
 			}
 			else if (prm is Double)
 			{
-				type = ParameterTypeId.Double;
+				type = ParameterTypeId.Float;
 			}
 			else if (prm is Single)
 			{
@@ -631,7 +631,7 @@ namespace SelroLia.DOCs.Database
 			}
 			else if (prm is Byte)
 			{
-				type = ParameterTypeId.Byte;
+				type = ParameterTypeId.TinyInt;
 			}
 			else if (prm is object[])
 			{
@@ -721,22 +721,22 @@ namespace SelroLia.DOCs.Database
 
 				case ParameterTypeId.Date:
 				case ParameterTypeId.Time:
-				case ParameterTypeId.TimeStamp:
+				case ParameterTypeId.DateTime:
 					return NpgsqlDbType.Timestamp;
 
 				case ParameterTypeId.Text:
-				case ParameterTypeId.Memo:
+				case ParameterTypeId.Text:
 					return NpgsqlDbType.Text;
 
-				case ParameterTypeId.Byte:
+				case ParameterTypeId.TinyInt:
 				case ParameterTypeId.SmallInt:
 					return NpgsqlDbType.Smallint;
 
-				case ParameterTypeId.Double:
+				case ParameterTypeId.Float:
 				case ParameterTypeId.ImageLock:
 					return NpgsqlDbType.Double;
 
-				case ParameterTypeId.Bit:
+				case ParameterTypeId.Boolean:
 					return NpgsqlDbType.Boolean;
 
 				case ParameterTypeId.Char:
@@ -758,7 +758,7 @@ namespace SelroLia.DOCs.Database
 					return NpgsqlDbType.Bytea;
 
 				case ParameterTypeId.ArrayString:
-				case ParameterTypeId.WideString:
+				case ParameterTypeId.NVarChar:
 				case ParameterTypeId.FormattedMemo:
 				case ParameterTypeId.Variant:
 				case ParameterTypeId.Binary:
@@ -767,19 +767,19 @@ namespace SelroLia.DOCs.Database
 				case ParameterTypeId.OleObject:
 					return NpgsqlDbType.Varchar;
 
-				case ParameterTypeId.GUID:
+				case ParameterTypeId.UniqueIdentifier:
 					return NpgsqlDbType.Uuid;
 
 				case ParameterTypeId.Decimal:
 					return NpgsqlDbType.Numeric;
 
-				case ParameterTypeId.Int64:
+				case ParameterTypeId.BigInt:
 					return NpgsqlDbType.Bigint;
 
-				case ParameterTypeId.Xml:
+				case ParameterTypeId.XML:
 					return NpgsqlDbType.Xml;
 
-				case ParameterTypeId.DateTimeOffset:
+				case ParameterTypeId.DateTimeWithOffset:
 					return NpgsqlDbType.TimestampTz;
 
 				case ParameterTypeId.SqlQuery:
@@ -803,7 +803,7 @@ namespace SelroLia.DOCs.Database
 			{
 				return "serial";
 			}
-			if (type == ParameterTypeId.Int64 && size == -2)
+			if (type == ParameterTypeId.BigInt && size == -2)
 			{
 				return "bigserial";
 			}
@@ -813,7 +813,7 @@ namespace SelroLia.DOCs.Database
 			switch (type)
 			{
 				case ParameterTypeId.Date:
-				case ParameterTypeId.TimeStamp:
+				case ParameterTypeId.DateTime:
 				case ParameterTypeId.Time:
 					// Date, Time and TimeStamp all map to Timestamp, so every one of them becomes
 					// "timestamp WITHOUT TIME ZONE".
@@ -827,7 +827,7 @@ namespace SelroLia.DOCs.Database
 
 			switch (type)
 			{
-				case ParameterTypeId.Double:
+				case ParameterTypeId.Float:
 				case ParameterTypeId.ImageLock:
 					typeName = "double precision";
 					break;
@@ -854,7 +854,7 @@ namespace SelroLia.DOCs.Database
 
 				case ParameterTypeId.Text:
 				case ParameterTypeId.ArrayString:
-				case ParameterTypeId.WideString:
+				case ParameterTypeId.NVarChar:
 				case ParameterTypeId.BinaryData:
 					{
 						var maxSize = PostgreSqlExtensions.GetMaxSize(type);
@@ -865,7 +865,7 @@ namespace SelroLia.DOCs.Database
 
 						// Text or WideString at the maximum size becomes unbounded text. For
 						// example, size 0 maps to the maximum of 10485760 and gives "text".
-						if ((type == ParameterTypeId.Text || type == ParameterTypeId.WideString) && size == maxSize)
+						if ((type == ParameterTypeId.Text || type == ParameterTypeId.NVarChar) && size == maxSize)
 						{
 							return "text";
 						}
@@ -1098,8 +1098,8 @@ namespace SelroLia.DOCs.Database
 			}
 
 			var isNumber = type == ParameterTypeId.Number
-						 || type == ParameterTypeId.Byte
-						 || type == ParameterTypeId.Int64
+						 || type == ParameterTypeId.TinyInt
+						 || type == ParameterTypeId.BigInt
 						 || type == ParameterTypeId.SmallInt
 				;
 			if (isNumber)
@@ -1124,7 +1124,7 @@ namespace SelroLia.DOCs.Database
 				return Escape(string.Empty).Value;
 			}
 
-			if (type == ParameterTypeId.Bit)
+			if (type == ParameterTypeId.Boolean)
 			{
 				// For Bit, any '1' or the word true gives true. Everything else gives false.
 				if (defaultValue.Contains('1') || defaultValue.IndexOf("true", StringComparison.OrdinalIgnoreCase) > -1)
@@ -1134,7 +1134,7 @@ namespace SelroLia.DOCs.Database
 				return "(false)";
 			}
 
-			if (type == ParameterTypeId.GUID)
+			if (type == ParameterTypeId.UniqueIdentifier)
 			{
 				var val = defaultValue;
 				Guid empty = Guid.Empty;

@@ -40,7 +40,7 @@ namespace SelroLia.DOCs.Database
 		private DbParameter CreateOracleNameParameter(string name)
 		{
 			string value = name.Trim().Trim('"');
-			return Database.CreateParameter(ParameterTypeId.StringParameter, value.Length, value, false, ParameterTypeId.StringParameter, false);
+			return Database.CreateParameter(ParameterTypeId.VarChar, value.Length, value, false, ParameterTypeId.VarChar, false);
 		}
 
 		private long CountOracleRows(string sql, params DbParameter[] parameters)

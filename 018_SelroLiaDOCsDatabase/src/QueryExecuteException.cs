@@ -2,6 +2,7 @@ using System;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Errors;
+using SelroLia.DOCs.Data;
 
 namespace SelroLia.DOCs.Database
 {

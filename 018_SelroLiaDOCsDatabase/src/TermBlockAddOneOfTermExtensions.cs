@@ -32,58 +32,58 @@ namespace SelroLia.DOCs.Database
 		public static OneOfTerm AddOneOfTerm(this TermBlock termBlock, string fieldName
 			, IEnumerable<int> values, bool not = false, bool notPrepareFieldName = false, bool escapeValues = true)
 		{
-			return termBlock.AddOneOfTerm(fieldName, values, ParameterTypeId.Int32, not, notPrepareFieldName, escapeValues);
+			return termBlock.AddOneOfTerm(fieldName, values, ParameterTypeId.Int, not, notPrepareFieldName, escapeValues);
 		}
 
 		public static OneOfTerm AddOneOfTerm(this TermBlock termBlock, string fieldName
 			, IEnumerable<string> values, bool not = false, bool notPrepareFieldName = false, bool escapeValues = true)
 		{
-			return termBlock.AddOneOfTerm(fieldName, values, ParameterTypeId.String, not, notPrepareFieldName, escapeValues);
+			return termBlock.AddOneOfTerm(fieldName, values, ParameterTypeId.VarChar, not, notPrepareFieldName, escapeValues);
 		}
 
 		public static OneOfTerm AddOneOfTerm<TEnum>(this TermBlock termBlock, TEnum fieldName, IEnumerable<int> values) where TEnum : Enum
 		{
-			return termBlock.AddOneOfTerm(termBlock.Query.Field(fieldName), values, ParameterTypeId.Int32);
+			return termBlock.AddOneOfTerm(termBlock.Query.Field(fieldName), values, ParameterTypeId.Int);
 		}
 
 		public static OneOfTerm AddOneOfTerm(this TermBlock termBlock, string tableName, string fieldName, IEnumerable<int> values)
 		{
-			return termBlock.AddOneOfTerm(termBlock.Query.Field(tableName, fieldName), values, ParameterTypeId.Int32);
+			return termBlock.AddOneOfTerm(termBlock.Query.Field(tableName, fieldName), values, ParameterTypeId.Int);
 		}
 
 		public static OneOfTerm AddOneOfTerm(this TermBlock termBlock, string tableName, string fieldName, IEnumerable<string> values)
 		{
-			return termBlock.AddOneOfTerm(termBlock.Query.Field(tableName, fieldName), values, ParameterTypeId.String);
+			return termBlock.AddOneOfTerm(termBlock.Query.Field(tableName, fieldName), values, ParameterTypeId.VarChar);
 		}
 
 		public static OneOfTerm AddOneOfTerm<TEnum>(this TermBlock termBlock, string tableName, TEnum fieldName, IEnumerable<int> values) where TEnum : Enum
 		{
-			return termBlock.AddOneOfTerm(termBlock.Query.Field(tableName, fieldName), values, ParameterTypeId.Int32);
+			return termBlock.AddOneOfTerm(termBlock.Query.Field(tableName, fieldName), values, ParameterTypeId.Int);
 		}
 
 		public static OneOfTerm AddOneOfTerm<TEnum>(this TermBlock termBlock, ParameterGroup table, TEnum fieldName, IEnumerable<int> values) where TEnum : Enum
 		{
-			return termBlock.AddOneOfTerm(termBlock.Query.Field(table, fieldName), values, ParameterTypeId.Int32);
+			return termBlock.AddOneOfTerm(termBlock.Query.Field(table, fieldName), values, ParameterTypeId.Int);
 		}
 
 		public static OneOfTerm AddOneOfTerm<TEnum>(this TermBlock termBlock, ParameterGroup link, ParameterGroup table, TEnum fieldName, IEnumerable<int> values) where TEnum : Enum
 		{
-			return termBlock.AddOneOfTerm(termBlock.Query.Field(link, table, fieldName), values, ParameterTypeId.Int32);
+			return termBlock.AddOneOfTerm(termBlock.Query.Field(link, table, fieldName), values, ParameterTypeId.Int);
 		}
 
 		public static OneOfTerm AddOneOfTerm(this TermBlock termBlock, string fieldName, IEnumerable<Guid> values)
 		{
-			return termBlock.AddOneOfTerm(fieldName, values, ParameterTypeId.Guid);
+			return termBlock.AddOneOfTerm(fieldName, values, ParameterTypeId.UniqueIdentifier);
 		}
 
 		public static OneOfTerm AddOneOfTerm<TEnum>(this TermBlock termBlock, TEnum fieldName, IEnumerable<Guid> values) where TEnum : Enum
 		{
-			return termBlock.AddOneOfTerm(termBlock.Query.Field(fieldName), values, ParameterTypeId.Guid);
+			return termBlock.AddOneOfTerm(termBlock.Query.Field(fieldName), values, ParameterTypeId.UniqueIdentifier);
 		}
 
 		public static OneOfTerm AddOneOfTerm<TEnum>(this TermBlock termBlock, string tableName, TEnum fieldName, IEnumerable<Guid> values) where TEnum : Enum
 		{
-			return termBlock.AddOneOfTerm(termBlock.Query.Field(tableName, fieldName), values, ParameterTypeId.Guid);
+			return termBlock.AddOneOfTerm(termBlock.Query.Field(tableName, fieldName), values, ParameterTypeId.UniqueIdentifier);
 		}
 
 		public static OneOfTerm AddOneOfTerm<TEnum>(this TermBlock termBlock, string tableName, TEnum fieldName, IEnumerable<long> values) where TEnum : Enum
@@ -98,12 +98,12 @@ namespace SelroLia.DOCs.Database
 
 		public static OneOfTerm AddOneOfTerm<TEnum>(this TermBlock termBlock, TEnum fieldName, IEnumerable<string> values) where TEnum : Enum
 		{
-			return termBlock.AddOneOfTerm(termBlock.Query.Field(fieldName), values, ParameterTypeId.String);
+			return termBlock.AddOneOfTerm(termBlock.Query.Field(fieldName), values, ParameterTypeId.VarChar);
 		}
 
 		public static OneOfTerm AddOneOfTerm<TEnum>(this TermBlock termBlock, string tableName, TEnum fieldName, IEnumerable<string> values) where TEnum : Enum
 		{
-			return termBlock.AddOneOfTerm(termBlock.Query.Field(tableName, fieldName), values, ParameterTypeId.String);
+			return termBlock.AddOneOfTerm(termBlock.Query.Field(tableName, fieldName), values, ParameterTypeId.VarChar);
 		}
 
 		/// <summary>

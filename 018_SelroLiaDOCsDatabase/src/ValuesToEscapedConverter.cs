@@ -113,13 +113,13 @@ namespace SelroLia.DOCs.Database
 					break;
 			}
 
-			return Escape(query, value, ParameterTypeId.DateTimeParameter, true);
+			return Escape(query, value, ParameterTypeId.DateTime, true);
 		}
 
 		/// <summary>
 		/// Дата и время без преобразования часового пояса.
 		/// </summary>
-		public static EscapedValue EscapeDateTimeAsIs(ParameterManager query, object value, ParameterTypeId parameterTypeId = ParameterTypeId.DateTimeParameter)
+		public static EscapedValue EscapeDateTimeAsIs(ParameterManager query, object value, ParameterTypeId parameterTypeId = ParameterTypeId.DateTime)
 		{
 			if (value is DateTimeOffset offset)
 				value = offset.DateTime;

@@ -60,16 +60,16 @@ namespace SelroLia.DOCs.Database.ChangingData
 						if (ValueTypes?.TryGetValue(fieldValue.Key, out ParameterTypeId fieldTypeId) == true
 							&& fieldTypeId != ParameterTypeId.Binary
 							&& fieldTypeId != ParameterTypeId.Boolean
-							&& fieldTypeId != ParameterTypeId.Guid
-							&& fieldTypeId != ParameterTypeId.Integer
+							&& fieldTypeId != ParameterTypeId.UniqueIdentifier
+							&& fieldTypeId != ParameterTypeId.Int
 							&& fieldTypeId != ParameterTypeId.IntegerHex
-							&& fieldTypeId != ParameterTypeId.String)
+							&& fieldTypeId != ParameterTypeId.VarChar)
 						{
 							string typeString = "::" + fieldTypeId.GetDbType();
 							// A negative value is wrapped in parentheses before the cast, e.g. -5
 							// of a Numeric field becomes "(-5)::" plus the type, so the cast does
 							// not bind to the bare number ahead of the minus sign.
-							if ((fieldTypeId == ParameterTypeId.Numeric || fieldTypeId == ParameterTypeId.Reference)
+							if ((fieldTypeId == ParameterTypeId.Decimal || fieldTypeId == ParameterTypeId.Reference)
 								&& double.TryParse(value, out double doubleValue) && doubleValue < 0)
 							{
 								return "(" + value + ")" + typeString;

@@ -231,7 +231,7 @@ namespace SelroLia.DOCs.Database.ChangingData
 
             foreach (KeyValuePair<string, ParameterTypeId> pair in ValueTypes)
             {
-                if (pair.Value != ParameterTypeId.String && pair.Value != ParameterTypeId.Text)
+                if (pair.Value != ParameterTypeId.VarChar && pair.Value != ParameterTypeId.Text)
                     continue;
 
                 if (!Values.TryGetValue(pair.Key, out object value))

@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.Database.Extensions
 				// т.к. создается нелинейный тип данных (выше ограничение), для Oracle - выдает ошибку о невозможности
 				// использования LOB-полей по определению - нет возможности проверить на уникальность символьными методами (выше 4000 символов)
 				// PostgreSQL не ограничивает длину, поэтому поддерживает DISTINCT
-				case ParameterTypeId.String:
+				case ParameterTypeId.VarChar:
 				case ParameterTypeId.Password:
 					if ( platform == DatabaseServerType.SqlServer )
 						return maxSize > 0 && maxSize < 8000;
@@ -47,8 +47,8 @@ namespace SelroLia.DOCs.Database.Extensions
 
 				// Для ограниченных типов их максимальный размер не превышает лимитированных для всех СУБД размеров,
 				// поэтому алгоритмы, упомянутые выше, применяем без дополнительных условий
-				case ParameterTypeId.TextAnsi:
-				case ParameterTypeId.UnicodeText:
+				case ParameterTypeId.Text:
+				case ParameterTypeId.NText:
 				{
 					// Unicode and ANSI text use a lower SQL Server bound of 4000 than String,
 					// which uses 8000.

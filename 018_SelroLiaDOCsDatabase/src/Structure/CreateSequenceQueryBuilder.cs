@@ -274,7 +274,7 @@ namespace SelroLia.DOCs.Database.Structure
             {
                 builder.Append(" AS ");
                 builder.Append(IsBigInt ? MsSqlExtensions.GetDbType(ParameterTypeId.BigInt, 8, -1) :
-                    MsSqlExtensions.GetDbType(ParameterTypeId.Integer, 4, -1));
+                    MsSqlExtensions.GetDbType(ParameterTypeId.Int, 4, -1));
             }
             builder.Append($" START WITH {StartValue}");
             builder.Append($" INCREMENT BY {Increment}");
@@ -300,7 +300,7 @@ namespace SelroLia.DOCs.Database.Structure
             {
                 builder.Append(" AS ");
                 builder.Append(IsBigInt ? PostgreSqlExtensions.GetDbType(ParameterTypeId.BigInt, 8, -1) :
-                    PostgreSqlExtensions.GetDbType(ParameterTypeId.Integer, 4, -1));
+                    PostgreSqlExtensions.GetDbType(ParameterTypeId.Int, 4, -1));
             }
             builder.Append($" START WITH {StartValue}");
             builder.Append($" INCREMENT BY {Increment}");

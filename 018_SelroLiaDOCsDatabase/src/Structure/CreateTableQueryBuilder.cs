@@ -94,7 +94,7 @@ namespace SelroLia.DOCs.Database.Structure
             _primaryKey = new PrimaryKey(_tableNameOnly, pkName, fields);
         }
 
-        public void AddIndentityField<TEnum>(TEnum name, ParameterTypeId type = ParameterTypeId.I4, long minValue = 1, long maxValue = 0,
+        public void AddIndentityField<TEnum>(TEnum name, ParameterTypeId type = ParameterTypeId.Int, long minValue = 1, long maxValue = 0,
             long increment = 1) where TEnum : Enum
         {
             AddIndentityField(Field(name), type, minValue, maxValue, increment);
@@ -104,7 +104,7 @@ namespace SelroLia.DOCs.Database.Structure
         /// Only one identity column is kept; a second call replaces the first. A maxValue of 0 is
         /// passed on unchanged to sequence creation.
         /// </summary>
-        public void AddIndentityField(string fieldName, ParameterTypeId type = ParameterTypeId.I4, long minValue = 1, long maxValue = 0,
+        public void AddIndentityField(string fieldName, ParameterTypeId type = ParameterTypeId.Int, long minValue = 1, long maxValue = 0,
             long increment = 1)
         {
             _identityField = new IdentityField
@@ -136,7 +136,7 @@ namespace SelroLia.DOCs.Database.Structure
             }
         }
 
-        public void AddSequencedField(string fieldName, string sequenceName, ParameterTypeId type = ParameterTypeId.I4)
+        public void AddSequencedField(string fieldName, string sequenceName, ParameterTypeId type = ParameterTypeId.Int)
         {
             // For a name like "SQI_ORDERS" the prefix is the text before the first underscore,
             // "SQI", and "_" is added back below, giving "SQI_".
@@ -310,7 +310,7 @@ namespace SelroLia.DOCs.Database.Structure
         {
             // В PostgreSQL Interval - это отдельный внутренний тип - конвертация должна была произойти раньше
             if (type == ParameterTypeId.Interval)
-                type = ParameterTypeId.I2;
+                type = ParameterTypeId.SmallInt;
 
             if (!string.IsNullOrEmpty(defaultValue))
                 defaultValue = Database.ValuesManager.ConvertDefaultValue(type, defaultValue);

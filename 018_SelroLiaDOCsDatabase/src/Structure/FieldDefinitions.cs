@@ -89,10 +89,10 @@ namespace SelroLia.DOCs.Database.Structure
             var identityText = string.Empty;
             // Without a sequence the column uses SERIAL or BIGSERIAL; with one it uses a plain
             // integer type whose default is that sequence's next value.
-            var identityName = type == ParameterTypeId.Long ? "BIGSERIAL" : "SERIAL";
+            var identityName = type == ParameterTypeId.BigInt ? "BIGSERIAL" : "SERIAL";
             if ( !string.IsNullOrEmpty( sequenceName ) )
             {
-                identityName = type == ParameterTypeId.Long ? "BIGINT" : "INT";
+                identityName = type == ParameterTypeId.BigInt ? "BIGINT" : "INT";
             }
             identityText += identityName + ( nullable ? " NULL" : " NOT NULL" );
             if ( !string.IsNullOrEmpty( sequenceName ) )
@@ -162,7 +162,7 @@ namespace SelroLia.DOCs.Database.Structure
                     throw new ArgumentOutOfRangeException( type.ToString(), "IDENTITY can only be used with not null columns" );
                 }
 
-                if ( !type.OneOf( ParameterTypeId.Long, ParameterTypeId.Integer ) )
+                if ( !type.OneOf( ParameterTypeId.BigInt, ParameterTypeId.Int ) )
                 {
                     throw new ArgumentOutOfRangeException( type.ToString(), "IDENTITY can only be used with integer types" );
                 }

@@ -19,23 +19,23 @@ namespace SelroLia.DOCs.Database.Terms
 		{
 			{
 				TypeCode.Int32, 
-				(fieldName, useTemporaryTable, values) => new PgOneOfGenericTerm<int>(fieldName, ParameterTypeId.Integer, 0, values as IList<int>) {  TableName = UniqueNaming.GenerateGlobalUniqueAlias("termInt"), UseTemporaryTable = useTemporaryTable }
+				(fieldName, useTemporaryTable, values) => new PgOneOfGenericTerm<int>(fieldName, ParameterTypeId.Int, 0, values as IList<int>) {  TableName = UniqueNaming.GenerateGlobalUniqueAlias("termInt"), UseTemporaryTable = useTemporaryTable }
 			},
 			{
 				TypeCode.Int64,
-				(fieldName, useTemporaryTable, values) => new PgOneOfGenericTerm<long>(fieldName, ParameterTypeId.Long, 0, values as IList<long>) {  TableName = UniqueNaming.GenerateGlobalUniqueAlias("termLong"), UseTemporaryTable = useTemporaryTable }
+				(fieldName, useTemporaryTable, values) => new PgOneOfGenericTerm<long>(fieldName, ParameterTypeId.BigInt, 0, values as IList<long>) {  TableName = UniqueNaming.GenerateGlobalUniqueAlias("termLong"), UseTemporaryTable = useTemporaryTable }
 			},	
 				
 			{
 				TypeCode.String,
 				(fieldName, useTemporaryTable, values) =>
-					new PgOneOfGenericTerm<string>(fieldName, ParameterTypeId.String, 0, values as IList<string>) {  TableName = UniqueNaming.GenerateGlobalUniqueAlias("termString"), UseTemporaryTable = useTemporaryTable }
+					new PgOneOfGenericTerm<string>(fieldName, ParameterTypeId.VarChar, 0, values as IList<string>) {  TableName = UniqueNaming.GenerateGlobalUniqueAlias("termString"), UseTemporaryTable = useTemporaryTable }
 			},	
 				
 			{
 				TypeCode.Double,
 				(fieldName, useTemporaryTable, values) =>
-					new PgOneOfGenericTerm<double>(fieldName, ParameterTypeId.Double, 0, values as IList<double>) {  TableName = UniqueNaming.GenerateGlobalUniqueAlias("termDouble"), UseTemporaryTable = useTemporaryTable }
+					new PgOneOfGenericTerm<double>(fieldName, ParameterTypeId.Float, 0, values as IList<double>) {  TableName = UniqueNaming.GenerateGlobalUniqueAlias("termDouble"), UseTemporaryTable = useTemporaryTable }
 			}			
 		};
         #endregion

@@ -19,10 +19,10 @@ namespace SelroLia.DOCs.Database.Terms
         /// </summary>
         internal static HashSet<ParameterTypeId> EnablePrimaryKeyTypes = new HashSet<ParameterTypeId>()
         {
-            ParameterTypeId.Integer,
-            ParameterTypeId.BigInteger,
+            ParameterTypeId.Int,
+            ParameterTypeId.BigInt,
             ParameterTypeId.Float,
-            ParameterTypeId.UNIQUEIDENTIFIER,
+            ParameterTypeId.UniqueIdentifier,
         };
 
         protected abstract PlatformOneOfTerm<T> CreateClone();

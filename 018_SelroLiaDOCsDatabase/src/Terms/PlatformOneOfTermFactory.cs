@@ -102,7 +102,7 @@ namespace SelroLia.DOCs.Database.Terms
                 switch (platform)
                 {
                     case DatabaseServerType.SqlServer:
-                        result = new SqlOneOfGenericTerm<Guid>(fieldName, ParameterTypeId.UNIQUEIDENTIFIER, 0,
+                        result = new SqlOneOfGenericTerm<Guid>(fieldName, ParameterTypeId.UniqueIdentifier, 0,
                             values as IList<Guid>)
                         {
                             TableName = UniqueNaming.GenerateGlobalUniqueAlias("termGuid"),
@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.Database.Terms
                         };
                         break;
                     case DatabaseServerType.PostgreSql:
-                        result = new PgOneOfGenericTerm<Guid>(fieldName, ParameterTypeId.UNIQUEIDENTIFIER, 0,
+                        result = new PgOneOfGenericTerm<Guid>(fieldName, ParameterTypeId.UniqueIdentifier, 0,
                             values as IList<Guid>)
                         {
                             TableName = UniqueNaming.GenerateGlobalUniqueAlias("termGuid"),

@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.Database.Terms
                 {
                     TypeCode.Int32,
                     (fieldName, useTemporaryTable, values) => new SqlOneOfGenericTerm<int>(
-                        fieldName, ParameterTypeId.Integer, 0,
+                        fieldName, ParameterTypeId.Int, 0,
                         values as IList<int>)
                     {
                         TableName = UniqueNaming.GenerateGlobalUniqueAlias("termInt"),
@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.Database.Terms
                 {
                     TypeCode.Int64,
                     (fieldName, useTemporaryTable, values) => new SqlOneOfGenericTerm<long>(fieldName,
-                        ParameterTypeId.BigInteger, 0, values as IList<long>)
+                        ParameterTypeId.BigInt, 0, values as IList<long>)
                     {
                         TableName = UniqueNaming.GenerateGlobalUniqueAlias("termLong"),
                         UseTemporaryTable = useTemporaryTable
@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.Database.Terms
                 {
                     TypeCode.String,
                     (fieldName, useTemporaryTable, values) => new SqlOneOfGenericTerm<string>(fieldName,
-                        ParameterTypeId.NVARCHAR, 0, values as IList<string>)
+                        ParameterTypeId.NVarChar, 0, values as IList<string>)
                     {
                         TableName = UniqueNaming.GenerateGlobalUniqueAlias("termString"),
                         UseTemporaryTable = useTemporaryTable

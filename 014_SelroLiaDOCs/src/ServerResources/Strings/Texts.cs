@@ -341,5 +341,14 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string Version => ResourceManager.GetString("Version", Culture);
         public static string WarningGroupByAddDuplicate => ResourceManager.GetString("WarningGroupByAddDuplicate", Culture);
         public static string WindowsAuthorizationText => ResourceManager.GetString("WindowsAuthorizationText", Culture);
+        public static string OracleBackupCompressionAll => ResourceManager.GetString("OracleBackupCompressionAll", Culture);
+        public static string OracleBackupCompressionDataOnly => ResourceManager.GetString("OracleBackupCompressionDataOnly", Culture);
+        public static string OracleBackupCompressionMetadataOnly => ResourceManager.GetString("OracleBackupCompressionMetadataOnly", Culture);
+        public static string OracleBackupCompressionNone => ResourceManager.GetString("OracleBackupCompressionNone", Culture);
+        public static string PostgreBackupTypeCustom => ResourceManager.GetString("PostgreBackupTypeCustom", Culture);
+        public static string PostgreBackupTypeDirectory => ResourceManager.GetString("PostgreBackupTypeDirectory", Culture);
+        public static string PostgreBackupTypePlain => ResourceManager.GetString("PostgreBackupTypePlain", Culture);
+        public static string PostgreBackupTypeTar => ResourceManager.GetString("PostgreBackupTypeTar", Culture);
+        public static string SqlServerBackupCompressionMsXpress => ResourceManager.GetString("SqlServerBackupCompressionMsXpress", Culture);
     }
 }

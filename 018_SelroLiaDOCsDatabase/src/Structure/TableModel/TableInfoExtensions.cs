@@ -227,11 +227,11 @@ namespace SelroLia.DOCs.Database.Structure.TableModel
         /// </summary>
         private static readonly HashSet<ParameterTypeId> NotIndexableTypes = new HashSet<ParameterTypeId>
             {
-                ParameterTypeId.Blob,
+                ParameterTypeId.Image,
                 ParameterTypeId.Boolean,
                 ParameterTypeId.DateTime,
-                ParameterTypeId.Numeric,
-                ParameterTypeId.Clob,
+                ParameterTypeId.Decimal,
+                ParameterTypeId.Text,
                 ParameterTypeId.Date,
                 ParameterTypeId.Binary,
                 ParameterTypeId.Time,
