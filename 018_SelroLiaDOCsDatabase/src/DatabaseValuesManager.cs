@@ -186,7 +186,7 @@ namespace SelroLia.DOCs.Database
 					resultEscapedValue = Escape(categoryValue);
 					break;
 				}
-				case ParameterTypeId.Float:
+				case ParameterTypeId.Double:
 				case ParameterTypeId.Real:
 				{
 					result = double.TryParse(parameter.DefaultValue, NumberStyles.Any, CultureInfo.InvariantCulture, out double doubleValue);
@@ -227,7 +227,6 @@ namespace SelroLia.DOCs.Database
 					resultEscapedValue = Escape(floatValue);
 					break;
 				}
-				case ParameterTypeId.Decimal:
 				case ParameterTypeId.Decimal:
 				case ParameterTypeId.Money:
 				{

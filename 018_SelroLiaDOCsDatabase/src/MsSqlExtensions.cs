@@ -452,7 +452,7 @@ namespace SelroLia.DOCs.Database
                 case ParameterTypeId.Binary:
                 case ParameterTypeId.VarBinary:
                 case ParameterTypeId.VarSql:
-                case ParameterTypeId.Float:
+                case ParameterTypeId.Double:
                 case ParameterTypeId.NVarChar:
                 case ParameterTypeId.NChar:
                 case ParameterTypeId.NText:
@@ -462,7 +462,6 @@ namespace SelroLia.DOCs.Database
                 case ParameterTypeId.Variant:
                 case ParameterTypeId.Nullable:
                 case ParameterTypeId.Structured:
-                case ParameterTypeId.VarChar:
                 case ParameterTypeId.XML:
                 case ParameterTypeId.DateTimeWithOffset:
                     return true;
@@ -643,7 +642,7 @@ namespace SelroLia.DOCs.Database
                 case ParameterTypeId.TinyInt:
                     return SqlDbType.TinyInt;
 
-                case ParameterTypeId.Float:
+                case ParameterTypeId.Double:
                 case ParameterTypeId.Float:
                     return SqlDbType.Float;
 
@@ -674,7 +673,7 @@ namespace SelroLia.DOCs.Database
                 case ParameterTypeId.NVarChar:
                 case ParameterTypeId.NText:
                 case ParameterTypeId.Variant:
-                case ParameterTypeId.VarChar:
+                case ParameterTypeId.VarString:
                     return SqlDbType.NVarChar;
 
                 case ParameterTypeId.NChar:
@@ -738,7 +737,6 @@ namespace SelroLia.DOCs.Database
                 case ParameterTypeId.VarChar:
                 case ParameterTypeId.VarBinary:
                 case ParameterTypeId.NVarChar:
-                case ParameterTypeId.VarChar:
 
                     int maxVarCharSize = GetMaxSize(type);
                     // Variable-width types become (MAX) unless the size is between 1 and max-1.

@@ -345,9 +345,8 @@ namespace SelroLia.DOCs.Database
 			{
 			case ParameterTypeId.DateTime:
 			case ParameterTypeId.VarChar:
-			case ParameterTypeId.Float:
+			case ParameterTypeId.Double:
 			case ParameterTypeId.Boolean:
-			case ParameterTypeId.VarChar:
 			case ParameterTypeId.Text:
 			case ParameterTypeId.DateTimeWithOffset:
 			case ParameterTypeId.Real:
@@ -360,15 +359,12 @@ namespace SelroLia.DOCs.Database
 			case ParameterTypeId.Identifier:
 			case ParameterTypeId.NChar:
 			case ParameterTypeId.Object:
-			case ParameterTypeId.UniqueIdentifier:
 			case ParameterTypeId.Decimal:
 			case ParameterTypeId.VarBinary:
 			case ParameterTypeId.GeographyPoint:
 			case ParameterTypeId.GeographyLine:
 			case ParameterTypeId.DataTable:
-			case ParameterTypeId.VarChar:
 			case ParameterTypeId.XML:
-			case ParameterTypeId.DateTimeWithOffset:
 				return true;
 			case ParameterTypeId.NText:
 				return false;
@@ -571,7 +567,7 @@ namespace SelroLia.DOCs.Database
 			}
 			else if( firstValue is Double )
 			{
-				resultTypeId = ParameterTypeId.Float;
+				resultTypeId = ParameterTypeId.Double;
 			}
 			else if( firstValue is Single )
 			{
@@ -600,7 +596,7 @@ namespace SelroLia.DOCs.Database
 			case ParameterTypeId.DateTimeWithOffset:
             case ParameterTypeId.TimeStampTyme:
 				return OracleDbType.Date;
-            case ParameterTypeId.DateTimeWithOffset:
+            case ParameterTypeId.TimeStampTimeWithTimeZone:
                 return OracleDbType.TimeStampTZ;
             case ParameterTypeId.Boolean:
 			case ParameterTypeId.TinyInt:
@@ -613,7 +609,7 @@ namespace SelroLia.DOCs.Database
 				return OracleDbType.Int64;
 			case ParameterTypeId.Real:
 				return OracleDbType.Single;
-			case ParameterTypeId.Float:
+			case ParameterTypeId.Double:
 			case ParameterTypeId.Int:
 			case ParameterTypeId.Identifier:
 				return OracleDbType.Double;
@@ -628,8 +624,8 @@ namespace SelroLia.DOCs.Database
 				return OracleDbType.Blob;
 			case ParameterTypeId.VarChar:
 				return OracleDbType.Char;
-			case ParameterTypeId.VarChar:
-			case ParameterTypeId.UniqueIdentifier:
+			case ParameterTypeId.String:
+			case ParameterTypeId.Guid:
 				return OracleDbType.Varchar2;
 			case ParameterTypeId.Text:
 				return OracleDbType.Clob;
@@ -637,7 +633,7 @@ namespace SelroLia.DOCs.Database
 				return OracleDbType.NChar;
             case ParameterTypeId.NChar:
 				return OracleDbType.NVarchar2;
-			case ParameterTypeId.VarChar:
+			case ParameterTypeId.VarChar2:
 				return OracleDbType.NVarchar2;
 			case ParameterTypeId.NText:
 			case ParameterTypeId.GeographyPoint:
@@ -659,7 +655,7 @@ namespace SelroLia.DOCs.Database
 			{
 			case ParameterTypeId.Boolean:
 			case ParameterTypeId.TinyInt:
-			case ParameterTypeId.Float:
+			case ParameterTypeId.Double:
 			case ParameterTypeId.Int:
 			case ParameterTypeId.BigInt:
 			case ParameterTypeId.Number:
@@ -705,7 +701,6 @@ namespace SelroLia.DOCs.Database
 				}
 				break;
 			case ParameterTypeId.VarChar:
-			case ParameterTypeId.VarChar:
 			case ParameterTypeId.Object:
 				// One is added to size before the range check. Example: size 2000 becomes 2001,
 				// exceeds the 2000 limit and falls back to CLOB (NCLOB for national types).
@@ -720,7 +715,7 @@ namespace SelroLia.DOCs.Database
 				}
 				break;
 			case ParameterTypeId.NChar:
-			case ParameterTypeId.VarChar:
+			case ParameterTypeId.VarChar2:
 				size++;
 				if( size <= 0 || size > GetMaxSize( type ) )
 				{
@@ -731,7 +726,7 @@ namespace SelroLia.DOCs.Database
 					withSize = true;
 				}
 				break;
-			case ParameterTypeId.UniqueIdentifier:
+			case ParameterTypeId.Guid:
 				// A Guid column is sized to the length of Guid.ToString(), the default "D" format.
 				size = _guidValueLength;
 				withSize = true;

@@ -439,7 +439,7 @@ namespace SelroLia.DOCs.Database
 			{
 				case ParameterTypeId.Date:
 				case ParameterTypeId.Text:
-				case ParameterTypeId.Float:
+				case ParameterTypeId.Double:
 				case ParameterTypeId.Boolean:
 				case ParameterTypeId.Time:
 				case ParameterTypeId.Char:
@@ -452,7 +452,6 @@ namespace SelroLia.DOCs.Database
 				case ParameterTypeId.UniqueIdentifier:
 				case ParameterTypeId.BinaryData:
 				case ParameterTypeId.NVarChar:
-				case ParameterTypeId.Text:
 				case ParameterTypeId.FormattedMemo:
 				case ParameterTypeId.OleObject:
 				case ParameterTypeId.ArrayVariant:
@@ -505,7 +504,7 @@ namespace SelroLia.DOCs.Database
 				case "date":
 					return ParameterTypeId.Date;
 				case "double precision":
-					return ParameterTypeId.Float;
+					return ParameterTypeId.Double;
 				case "inet":
 					throw new NotSupportedException(parameterType);
 				case "int2":
@@ -623,7 +622,7 @@ namespace SelroLia.DOCs.Database
 			}
 			else if (prm is Double)
 			{
-				type = ParameterTypeId.Float;
+				type = ParameterTypeId.Double;
 			}
 			else if (prm is Single)
 			{
@@ -725,14 +724,13 @@ namespace SelroLia.DOCs.Database
 					return NpgsqlDbType.Timestamp;
 
 				case ParameterTypeId.Text:
-				case ParameterTypeId.Text:
 					return NpgsqlDbType.Text;
 
 				case ParameterTypeId.TinyInt:
 				case ParameterTypeId.SmallInt:
 					return NpgsqlDbType.Smallint;
 
-				case ParameterTypeId.Float:
+				case ParameterTypeId.Double:
 				case ParameterTypeId.ImageLock:
 					return NpgsqlDbType.Double;
 
@@ -827,7 +825,7 @@ namespace SelroLia.DOCs.Database
 
 			switch (type)
 			{
-				case ParameterTypeId.Float:
+				case ParameterTypeId.Double:
 				case ParameterTypeId.ImageLock:
 					typeName = "double precision";
 					break;

@@ -47,7 +47,7 @@ namespace SelroLia.DOCs.Database.Extensions
 
 				// Для ограниченных типов их максимальный размер не превышает лимитированных для всех СУБД размеров,
 				// поэтому алгоритмы, упомянутые выше, применяем без дополнительных условий
-				case ParameterTypeId.Text:
+				case ParameterTypeId.TextAnsi:
 				case ParameterTypeId.NText:
 				{
 					// Unicode and ANSI text use a lower SQL Server bound of 4000 than String,

@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.Database.Terms
 			{
 				TypeCode.Double,
 				(fieldName, useTemporaryTable, values) =>
-					new PgOneOfGenericTerm<double>(fieldName, ParameterTypeId.Float, 0, values as IList<double>) {  TableName = UniqueNaming.GenerateGlobalUniqueAlias("termDouble"), UseTemporaryTable = useTemporaryTable }
+					new PgOneOfGenericTerm<double>(fieldName, ParameterTypeId.Double, 0, values as IList<double>) {  TableName = UniqueNaming.GenerateGlobalUniqueAlias("termDouble"), UseTemporaryTable = useTemporaryTable }
 			}			
 		};
         #endregion
