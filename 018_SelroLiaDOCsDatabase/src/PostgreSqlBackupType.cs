@@ -1,6 +1,5 @@
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.ServerResources;
-using Strings = SelroLia.DOCs.ServerResources.Strings;
 using static SelroLia.DOCs.Common.Extensions.AdvancedEnumsExtensions;
 
 namespace SelroLia.DOCs.Database

@@ -350,5 +350,13 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string PostgreBackupTypePlain => ResourceManager.GetString("PostgreBackupTypePlain", Culture);
         public static string PostgreBackupTypeTar => ResourceManager.GetString("PostgreBackupTypeTar", Culture);
         public static string SqlServerBackupCompressionMsXpress => ResourceManager.GetString("SqlServerBackupCompressionMsXpress", Culture);
+        public static string ErrorParametersWithEqualNamesHasDifferentValues => ResourceManager.GetString("ErrorParametersWithEqualNamesHasDifferentValues", Culture);
+        public static string FailedToReturnIdentity => ResourceManager.GetString("FailedToReturnIdentity", Culture);
+        public static string IndexAlreadyExists => ResourceManager.GetString("IndexAlreadyExists", Culture);
+        public static string RecreatingSequence => ResourceManager.GetString("RecreatingSequence", Culture);
+        public static string RetryExecuteError => ResourceManager.GetString("RetryExecuteError", Culture);
+        public static string SequenceOk => ResourceManager.GetString("SequenceOk", Culture);
+        public static string TableRowsError => ResourceManager.GetString("TableRowsError", Culture);
+        public static string UnsupportedDatabasePlatform => ResourceManager.GetString("UnsupportedDatabasePlatform", Culture);
     }
 }
