@@ -163,5 +163,13 @@ namespace SelroLia.DOCs.Common
 			// don't bother for other cases. Slow.
 			return defaultCapacity;
 		}
+
+		/// <summary>
+		/// The items' texts joined by the separator, as string.Join.
+		/// </summary>
+		public static string Join<T>( this IEnumerable<T> source, string separator )
+		{
+			return string.Join( separator, source );
+		}
 	}
 }

@@ -8,7 +8,7 @@ namespace SelroLia.DOCs.Database.Select
     /// These are the shared null guards for the fluent helpers. Each throws ArgumentNullException
     /// naming the parameter being checked.
     /// </summary>
-    internal class FluentApiArgsValidator
+    internal static class FluentApiArgsValidator
     {
         #region Generic
 
@@ -16,7 +16,7 @@ namespace SelroLia.DOCs.Database.Select
         /// The builder is checked before the condition. When both are null, the exception names
         /// "select".
         /// </summary>
-        public static void ThrowsIfArgsAreNull<T>(T select, Func<bool> condition)
+        public static void ThrowsIfArgsAreNull<T>(this T select, Func<bool> condition)
             where T : QueryBuilder
         {
             ThrowsIfSelectIsNull(select);
@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.Database.Select
         /// This is a non-generic overload for CTEQueryBuilder. It has the same check order, so the
         /// exception names "select" first.
         /// </summary>
-        public static void ThrowsIfArgsAreNull(CTEQueryBuilder select, Func<bool> condition)
+        public static void ThrowsIfArgsAreNull(this CTEQueryBuilder select, Func<bool> condition)
         {
             ThrowsIfSelectIsNull(select);
             ThrowsIfConditionIsNull(condition);

@@ -556,7 +556,7 @@ namespace SelroLia.DOCs.Database.Select
         /// но также может быть задано как выражение, в том числе и выражение CASE.</param>
         /// <param name="fieldInfo">Информация о поле.</param>
         /// <returns>Ссылку на объект типа <see cref="SelectQueryBuilder"/>.</returns>
-        public SelectQueryBuilder AddFieldFullInfo(string fullFieldName, ParameterInfo fieldInfo, bool chechAuth)
+        public SelectQueryBuilder AddFieldFullInfo(string fullFieldName, ParameterInfo fieldInfo = null, bool chechAuth = true)
         {
             // The decryption expression takes the place of the raw field. Its alias is taken from
             // the field name, so the result column keeps the same name.
