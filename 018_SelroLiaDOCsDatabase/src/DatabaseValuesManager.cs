@@ -159,7 +159,7 @@ namespace SelroLia.DOCs.Database
 
 			switch (parameter.RealParameterType)
 			{
-				case ParameterTypeId.Integer:
+				case ParameterTypeId.Int:
 				{
 					result = int.TryParse(parameter.DefaultValue, NumberStyles.Any, CultureInfo.InvariantCulture, out var integerValue);
 
@@ -227,7 +227,6 @@ namespace SelroLia.DOCs.Database
 					resultEscapedValue = Escape(floatValue);
 					break;
 				}
-				case ParameterTypeId.Numeric:
 				case ParameterTypeId.Decimal:
 				case ParameterTypeId.Money:
 				{
@@ -249,7 +248,7 @@ namespace SelroLia.DOCs.Database
 					resultEscapedValue = Escape(guidValue);
 					break;
 				}
-				case ParameterTypeId.LongInteger:
+				case ParameterTypeId.BigInt:
 				{
 					result = long.TryParse(parameter.DefaultValue, NumberStyles.Any, CultureInfo.InvariantCulture, out var longValue);
 

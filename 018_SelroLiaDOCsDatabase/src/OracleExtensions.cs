@@ -344,31 +344,27 @@ namespace SelroLia.DOCs.Database
 			switch( type )
 			{
 			case ParameterTypeId.DateTime:
-			case ParameterTypeId.String:
+			case ParameterTypeId.VarChar:
 			case ParameterTypeId.Double:
 			case ParameterTypeId.Boolean:
-			case ParameterTypeId.VarChar:
-			case ParameterTypeId.Clob:
-			case ParameterTypeId.DateOffset:
-			case ParameterTypeId.Single:
+			case ParameterTypeId.Text:
+			case ParameterTypeId.DateTimeWithOffset:
+			case ParameterTypeId.Real:
 			case ParameterTypeId.UniqueIdentifier:
 			case ParameterTypeId.Int:
 			case ParameterTypeId.TimeStampTyme:
 			case ParameterTypeId.Binary:
-			case ParameterTypeId.Blob:
+			case ParameterTypeId.Image:
 			case ParameterTypeId.Array:
 			case ParameterTypeId.Identifier:
 			case ParameterTypeId.NChar:
 			case ParameterTypeId.Object:
-			case ParameterTypeId.Guid:
 			case ParameterTypeId.Decimal:
 			case ParameterTypeId.VarBinary:
 			case ParameterTypeId.GeographyPoint:
 			case ParameterTypeId.GeographyLine:
 			case ParameterTypeId.DataTable:
-			case ParameterTypeId.VarChar2:
-			case ParameterTypeId.XmlDocument:
-			case ParameterTypeId.TimeStampTimeWithTimeZone:
+			case ParameterTypeId.XML:
 				return true;
 			case ParameterTypeId.NText:
 				return false;
@@ -462,21 +458,21 @@ namespace SelroLia.DOCs.Database
 			switch( dbTypeName.ToUpper() )
 			{
 			case "BLOB":
-				return ParameterTypeId.Blob;
+				return ParameterTypeId.Image;
 			case "NCLOB":
 				return ParameterTypeId.NText;
 			case "CLOB":
-				return ParameterTypeId.Clob;
+				return ParameterTypeId.Text;
 			case "NUMBER":
 				return ParameterTypeId.Number;
 			case "NVARCHAR2":
 				return ParameterTypeId.NChar;
 			case "VARCHAR2":
-				return ParameterTypeId.String;
+				return ParameterTypeId.VarChar;
 			case "DATE":
 				return ParameterTypeId.TimeStampTyme;
             case "TIMESTAMP(6) WITH TIME ZONE":
-                return ParameterTypeId.TimeStampTimeWithTimeZone;
+                return ParameterTypeId.DateTimeWithOffset;
 			}
 
 			throw new NotSupportedException( dbTypeName );
@@ -547,7 +543,7 @@ namespace SelroLia.DOCs.Database
 
             if( firstValue is Guid )
 			{
-				resultTypeId = ParameterTypeId.Guid;
+				resultTypeId = ParameterTypeId.UniqueIdentifier;
 			}
 			else if( firstValue is Int32 )
 			{
@@ -555,7 +551,7 @@ namespace SelroLia.DOCs.Database
 			}
 			else if( firstValue is Int64 )
 			{
-				resultTypeId = ParameterTypeId.Long;
+				resultTypeId = ParameterTypeId.BigInt;
 			}
 			else if( firstValue is Boolean )
 			{
@@ -575,11 +571,11 @@ namespace SelroLia.DOCs.Database
 			}
 			else if( firstValue is Single )
 			{
-				resultTypeId = ParameterTypeId.Single;
+				resultTypeId = ParameterTypeId.Real;
 			}
 			else if( firstValue is Byte )
 			{
-				resultTypeId = ParameterTypeId.Byte;
+				resultTypeId = ParameterTypeId.TinyInt;
 			}
 			else if( firstValue is object[] )
 			{
@@ -597,21 +593,21 @@ namespace SelroLia.DOCs.Database
 			switch( type )
 			{
             case ParameterTypeId.DateTime:
-			case ParameterTypeId.DateOffset:
+			case ParameterTypeId.DateTimeWithOffset:
             case ParameterTypeId.TimeStampTyme:
 				return OracleDbType.Date;
             case ParameterTypeId.TimeStampTimeWithTimeZone:
                 return OracleDbType.TimeStampTZ;
             case ParameterTypeId.Boolean:
-			case ParameterTypeId.Byte:
+			case ParameterTypeId.TinyInt:
 				return OracleDbType.Byte;
 			case ParameterTypeId.UnsignedInt:
 				return OracleDbType.Int16;
 			case ParameterTypeId.Number:
 				return OracleDbType.Int32;
-			case ParameterTypeId.Long:
+			case ParameterTypeId.BigInt:
 				return OracleDbType.Int64;
-			case ParameterTypeId.Single:
+			case ParameterTypeId.Real:
 				return OracleDbType.Single;
 			case ParameterTypeId.Double:
 			case ParameterTypeId.Int:
@@ -624,14 +620,14 @@ namespace SelroLia.DOCs.Database
 				return OracleDbType.Raw;
 			case ParameterTypeId.Binary:
 			case ParameterTypeId.VarBinary:
-			case ParameterTypeId.Blob:
+			case ParameterTypeId.Image:
 				return OracleDbType.Blob;
 			case ParameterTypeId.VarChar:
 				return OracleDbType.Char;
 			case ParameterTypeId.String:
 			case ParameterTypeId.Guid:
 				return OracleDbType.Varchar2;
-			case ParameterTypeId.Clob:
+			case ParameterTypeId.Text:
 				return OracleDbType.Clob;
 			case ParameterTypeId.Object:
 				return OracleDbType.NChar;
@@ -643,7 +639,7 @@ namespace SelroLia.DOCs.Database
 			case ParameterTypeId.GeographyPoint:
 			case ParameterTypeId.GeographyLine:
 				return OracleDbType.NClob;
-			case ParameterTypeId.XmlDocument:
+			case ParameterTypeId.XML:
 				return OracleDbType.NClob;
 			case ParameterTypeId.DataTable:
 				return OracleDbType.Raw;
@@ -658,12 +654,12 @@ namespace SelroLia.DOCs.Database
 			switch( type )
 			{
 			case ParameterTypeId.Boolean:
-			case ParameterTypeId.Byte:
+			case ParameterTypeId.TinyInt:
 			case ParameterTypeId.Double:
 			case ParameterTypeId.Int:
-			case ParameterTypeId.Long:
+			case ParameterTypeId.BigInt:
 			case ParameterTypeId.Number:
-			case ParameterTypeId.Single:
+			case ParameterTypeId.Real:
 			case ParameterTypeId.UnsignedInt:
 			case ParameterTypeId.Identifier:
 			case ParameterTypeId.UniqueIdentifier:
@@ -697,14 +693,13 @@ namespace SelroLia.DOCs.Database
 			case ParameterTypeId.Array:
 				if( size <= 0 || size > GetMaxSize( type ) )
 				{
-					type = ParameterTypeId.Blob;
+					type = ParameterTypeId.Image;
 				}
 				else
 				{
 					withSize = true;
 				}
 				break;
-			case ParameterTypeId.String:
 			case ParameterTypeId.VarChar:
 			case ParameterTypeId.Object:
 				// One is added to size before the range check. Example: size 2000 becomes 2001,
@@ -712,7 +707,7 @@ namespace SelroLia.DOCs.Database
 				size++;
 				if( size <= 0 || size > GetMaxSize( type ) )
 				{
-					type = ParameterTypeId.Clob;
+					type = ParameterTypeId.Text;
 				}
 				else
 				{
@@ -736,9 +731,9 @@ namespace SelroLia.DOCs.Database
 				size = _guidValueLength;
 				withSize = true;
 				break;
-			case ParameterTypeId.TimeStampTimeWithTimeZone:
+			case ParameterTypeId.DateTimeWithOffset:
 				return "TIMESTAMP WITH TIME ZONE";
-			case ParameterTypeId.XmlDocument:
+			case ParameterTypeId.XML:
 				type = ParameterTypeId.NText;
 				break;
 			}
@@ -920,7 +915,7 @@ namespace SelroLia.DOCs.Database
             switch (type)
             {
                 case ParameterTypeId.DateTime:
-                case ParameterTypeId.DateOffset:
+                case ParameterTypeId.DateTimeWithOffset:
                 case ParameterTypeId.TimeStampTyme:
                     if (defaultValue.Contains("f_getdatetimeoffset", StringComparison.OrdinalIgnoreCase))
                     {
@@ -978,7 +973,7 @@ namespace SelroLia.DOCs.Database
                     }
                     break;
 
-                case ParameterTypeId.Guid:
+                case ParameterTypeId.UniqueIdentifier:
                     if (defaultValue.Contains("newid", StringComparison.OrdinalIgnoreCase))
                     {
                         defaultValue = functions.NewGuid();

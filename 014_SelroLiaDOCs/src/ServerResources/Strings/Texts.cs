@@ -341,5 +341,22 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string Version => ResourceManager.GetString("Version", Culture);
         public static string WarningGroupByAddDuplicate => ResourceManager.GetString("WarningGroupByAddDuplicate", Culture);
         public static string WindowsAuthorizationText => ResourceManager.GetString("WindowsAuthorizationText", Culture);
+        public static string OracleBackupCompressionAll => ResourceManager.GetString("OracleBackupCompressionAll", Culture);
+        public static string OracleBackupCompressionDataOnly => ResourceManager.GetString("OracleBackupCompressionDataOnly", Culture);
+        public static string OracleBackupCompressionMetadataOnly => ResourceManager.GetString("OracleBackupCompressionMetadataOnly", Culture);
+        public static string OracleBackupCompressionNone => ResourceManager.GetString("OracleBackupCompressionNone", Culture);
+        public static string PostgreBackupTypeCustom => ResourceManager.GetString("PostgreBackupTypeCustom", Culture);
+        public static string PostgreBackupTypeDirectory => ResourceManager.GetString("PostgreBackupTypeDirectory", Culture);
+        public static string PostgreBackupTypePlain => ResourceManager.GetString("PostgreBackupTypePlain", Culture);
+        public static string PostgreBackupTypeTar => ResourceManager.GetString("PostgreBackupTypeTar", Culture);
+        public static string SqlServerBackupCompressionMsXpress => ResourceManager.GetString("SqlServerBackupCompressionMsXpress", Culture);
+        public static string ErrorParametersWithEqualNamesHasDifferentValues => ResourceManager.GetString("ErrorParametersWithEqualNamesHasDifferentValues", Culture);
+        public static string FailedToReturnIdentity => ResourceManager.GetString("FailedToReturnIdentity", Culture);
+        public static string IndexAlreadyExists => ResourceManager.GetString("IndexAlreadyExists", Culture);
+        public static string RecreatingSequence => ResourceManager.GetString("RecreatingSequence", Culture);
+        public static string RetryExecuteError => ResourceManager.GetString("RetryExecuteError", Culture);
+        public static string SequenceOk => ResourceManager.GetString("SequenceOk", Culture);
+        public static string TableRowsError => ResourceManager.GetString("TableRowsError", Culture);
+        public static string UnsupportedDatabasePlatform => ResourceManager.GetString("UnsupportedDatabasePlatform", Culture);
     }
 }
