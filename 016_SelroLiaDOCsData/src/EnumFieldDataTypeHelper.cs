@@ -1,15 +1,10 @@
 using System;
 using System.Collections.Generic;
-<<<<<<< HEAD
-=======
-using System.Linq;
->>>>>>> wt-db3
 using System.Reflection;
 
 namespace SelroLia.DOCs.Data
 {
 	/// <summary>
-<<<<<<< HEAD
 	/// Reads the FieldDataType attributes of an enum's members once per enum type.
 	/// </summary>
 	internal static class EnumFieldDataTypeHelper<TEnum> where TEnum : Enum
@@ -36,22 +31,6 @@ namespace SelroLia.DOCs.Data
 			}
 
 			return result;
-=======
-	/// FieldDataType attributes of the members of one enum, read once.
-	/// </summary>
-	internal static class EnumFieldDataTypeHelper<TEnum> where TEnum : Enum
-	{
-		private static readonly Dictionary<TEnum, FieldDataTypeAttribute> Attributes = typeof(TEnum)
-			.GetFields(BindingFlags.Public | BindingFlags.Static)
-			.Select(f => new { Value = (TEnum)f.GetValue(null), Attribute = f.GetCustomAttribute<FieldDataTypeAttribute>() })
-			.Where(x => x.Attribute != null)
-			.GroupBy(x => x.Value)
-			.ToDictionary(g => g.Key, g => g.First().Attribute);
-
-		public static FieldDataTypeAttribute GetFieldDataType(TEnum value)
-		{
-			return Attributes.TryGetValue(value, out FieldDataTypeAttribute attribute) ? attribute : null;
->>>>>>> wt-db3
 		}
 	}
 }
