@@ -18,7 +18,6 @@ using SelroLia.DOCs.Common.Errors;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Common.Helpers.Configuration;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Querying;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database.PostgreSQL;
 using SelroLia.DOCs.Database.Select;

@@ -10,7 +10,6 @@ using System.Linq;
 using NpgsqlTypes;
 
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Common.Db;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Common.Helpers;
 using SelroLia.DOCs.Data;

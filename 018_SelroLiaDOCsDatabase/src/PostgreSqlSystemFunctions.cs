@@ -5,7 +5,6 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Common.Helpers.Configuration;
 
 using OperationTypeExtensions = SelroLia.DOCs.Data.Search.OperationTypeExtensions;
-using SelroLia.DOCs.Data.Querying;
 
 namespace SelroLia.DOCs.Database
 {

@@ -11,7 +11,6 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Encryption;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Common.Helpers;
-using SelroLia.DOCs.Common.Identification;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database.DataRead;
 using SelroLia.DOCs.Database.Interfaces;

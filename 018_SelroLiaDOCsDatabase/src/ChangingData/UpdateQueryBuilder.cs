@@ -2,9 +2,7 @@ namespace SelroLia.DOCs.Database.ChangingData
 {
     using Caches;
     using Common;
-    using Common.Diagnostics;
     using Common.Extensions;
-    using Common.Logging.Tracing;
     using Data;
     using Extensions;
     using NLog.Extensions;

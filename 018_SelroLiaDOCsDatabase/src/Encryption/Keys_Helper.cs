@@ -4,7 +4,6 @@ using System.Data.Common;
 
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.Data;
 using DatabaseGateway = SelroLia.DOCs.Database.DatabaseGateway;
 using SelroLia.DOCs.Common.Encryption;
 using SelroLia.DOCs.Common;

@@ -3,7 +3,6 @@ using System.Data;
 using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Helpers;
-using SelroLia.DOCs.Constants;
 using SelroLia.DOCs.Database.ServerOsPlatform;
 
 

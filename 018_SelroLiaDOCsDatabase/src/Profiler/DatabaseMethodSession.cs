@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Common.Logging.Extensions;
-using SelroLia.DOCs.Common.Threading;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database.DataRead;
 using SelroLia.DOCs.Server;

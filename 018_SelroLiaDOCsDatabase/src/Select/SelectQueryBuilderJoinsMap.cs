@@ -4,10 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using SelroLia.DOCs.Common.Expressions;
-using SelroLia.DOCs.Common.Expressions.DataServices;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Model.Expressions;
 
 namespace SelroLia.DOCs.Database.Select
 {

@@ -6,7 +6,6 @@ using SelroLia.DOCs.Database.Objects;
 using SelroLia.DOCs.NLog.Extensions;
 using SelroLia.DOCs.ServerResources.Strings;
 using SelroLia.DOCs.Server.Common;
-using SelroLia.DOCs.Server.Common.Extensions;
 
 namespace SelroLia.DOCs.Database.Structure
 {
