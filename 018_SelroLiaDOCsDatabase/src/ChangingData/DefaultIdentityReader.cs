@@ -4,7 +4,6 @@ using System.Data;
 
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database.Structure;
-using DatabaseUtils = SelroLia.DOCs.Data.DatabaseUtils;
 using DatabaseGateway = SelroLia.DOCs.Database.DatabaseGateway;
 
 
