@@ -1,5 +1,4 @@
 using System;
-using SelroLia.DOCs.Model.References;
 
 namespace SelroLia.DOCs.Database.Sequences
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 
-using SelroLia.DOCs.Model.References;
 
 namespace SelroLia.DOCs.Database.Sequences
 {

@@ -5,7 +5,6 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.Model.References;
 
 namespace SelroLia.DOCs.Database.Sequences
 {
