@@ -6,7 +6,7 @@ namespace SelroLia.DOCs.Database.Extensions
 	using SelroLia.DOCs.Common;
 	using SelroLia.DOCs.Common.Extensions;
 	using SelroLia.DOCs.Data;
-	using SelroLia.DOCs.Data.ExtendedParameters;
+	using static SelroLia.DOCs.Data.ExtendedParameters;
 	using SelroLia.DOCs.Database.Caches;
 
 	public static class ExtendedParametersTablesHelper
