@@ -43,5 +43,9 @@ namespace SelroLia.DOCs.Data
 		[EnumMember] XML = 28,
 		[EnumMember] DateTimeWithOffset = 29,
 		[EnumMember] DataTable = 30,
+		// Reference-like types: a file, a document or a hyperlink held by the parameter.
+		[EnumMember] Document = 31,
+		[EnumMember] File = 32,
+		[EnumMember] Hyperlink = 33,
 	}
 }

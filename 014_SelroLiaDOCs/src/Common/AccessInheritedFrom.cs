@@ -49,6 +49,28 @@ namespace SelroLia.DOCs.Common
         Credentials = 10,
 
         [EnumMember, ResourceDescription("AccessInheritedFrom_Link")]
-        Link = 11
+        Link = 11,
+
+        // The kinds that AccessObject.CalculateInheritedFrom (016) tells apart.
+        [EnumMember]
+        SelfReferenceOrItem = 12,
+
+        [EnumMember]
+        Reference_ByObject = 13,
+
+        [EnumMember]
+        Reference_ToOwn = 14,
+
+        [EnumMember]
+        ReferenceObject_ToOwn = 15,
+
+        [EnumMember]
+        ReferenceObject_ByObject = 16,
+
+        [EnumMember]
+        ReferenceAndObject = 17,
+
+        [EnumMember]
+        ObjectLink = 18
     }
 }

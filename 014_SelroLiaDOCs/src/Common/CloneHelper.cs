@@ -11,7 +11,7 @@ namespace SelroLia.DOCs.Common
     /// </summary>
     public static class CloneHelper
     {
-        public static object Clone(object source, bool fixedForCloning)
+        public static object Clone(object source, bool fixedForCloning = false)
         {
             if (source == null || fixedForCloning)
                 return source;

@@ -78,9 +78,9 @@ namespace SelroLia.DOCs.Data.Extensions
 
             switch (type)
             {
-                case ParameterTypeId.Hyperlink1:
-                case ParameterTypeId.Hyperlink2:
-                case ParameterTypeId.Hyperlink3:
+                case ParameterTypeId.Document:
+                case ParameterTypeId.File:
+                case ParameterTypeId.Hyperlink:
                 case ParameterTypeId.Image: return dataTable.AddByteArrayColumn(name);
             }
 
