@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.Data
 	/// rest from its fallback value.
 	/// </summary>
 	[DataContract]
-	public class DynamicDataTable
+	public partial class DynamicDataTable
 	{
 		/// <summary>
 		/// Non-null only between BeginChanges and EndChanges; it holds the row indexes to drop when

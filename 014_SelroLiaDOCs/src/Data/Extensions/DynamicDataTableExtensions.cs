@@ -339,7 +339,7 @@ namespace SelroLia.DOCs.Data.Extensions
         /// </summary>
         /// <typeparam name="TEnum">Перечисление, значения которого представляют имена новых столбцов.</typeparam>
         public static void RenameColumns<TEnum>(this DynamicDataTable dataTable)
-            where TEnum : Enum
+            where TEnum : struct, Enum
         {
             // Names are assigned by position in the enum's name order; there must be at least as
             // many columns as names, and extra columns keep their names.
