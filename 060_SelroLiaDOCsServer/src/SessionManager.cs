@@ -20,7 +20,7 @@ namespace SelroLia.DOCs.Server
 	/// <summary>
 	/// Класс, реализующий управление сессиями.
 	/// </summary>
-	public static class SessionManager
+	public static partial class SessionManager
 	{
 		/// <summary>
 		/// Открыть новую сессию
