@@ -16,6 +16,7 @@ using SelroLia.DOCs.ServerConfig;
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
 	using Configuration = SelroLia.DOCs.ServerSetup.Configuration.Configuration;
+	using ServerConfiguration = SelroLia.DOCs.ServerConfig.ServerConfiguration;
 
 	/// <summary>
 	/// Each member is marked for both DataContract and XmlSerializer, so a renamed property needs

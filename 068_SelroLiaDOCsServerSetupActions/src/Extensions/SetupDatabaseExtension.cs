@@ -6,6 +6,8 @@ using SelroLia.DOCs.Database.Setup;
 
 namespace SelroLia.DOCs.ServerSetup.Actions.Extensions
 {
+    using Convert = System.Convert;
+
     /// <summary>
     /// Extension methods that copy SetupDatabaseInfo to and from one registry key, using the value
     /// names below; Load and Save must use the same names for values to round-trip.

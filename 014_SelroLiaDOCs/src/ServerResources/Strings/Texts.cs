@@ -358,5 +358,15 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string SequenceOk => ResourceManager.GetString("SequenceOk", Culture);
         public static string TableRowsError => ResourceManager.GetString("TableRowsError", Culture);
         public static string UnsupportedDatabasePlatform => ResourceManager.GetString("UnsupportedDatabasePlatform", Culture);
+        public static string ActionsList => ResourceManager.GetString("ActionsList", Culture);
+        public static string ActionsRunning => ResourceManager.GetString("ActionsRunning", Culture);
+        public static string DatabaseRecoveringIsUnavailable => ResourceManager.GetString("DatabaseRecoveringIsUnavailable", Culture);
+        public static string ErrorInSettings => ResourceManager.GetString("ErrorInSettings", Culture);
+        public static string InstalledOracleServersAreMissing => ResourceManager.GetString("InstalledOracleServersAreMissing", Culture);
+        public static string RecoveringDatabase => ResourceManager.GetString("RecoveringDatabase", Culture);
+        public static string RestoreBackup => ResourceManager.GetString("RestoreBackup", Culture);
+        public static string SetupError => ResourceManager.GetString("SetupError", Culture);
+        public static string SetupFinished => ResourceManager.GetString("SetupFinished", Culture);
+        public static string SystemNotSupportingRegistry => ResourceManager.GetString("SystemNotSupportingRegistry", Culture);
     }
 }
