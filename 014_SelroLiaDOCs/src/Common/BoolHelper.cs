@@ -8,11 +8,11 @@ namespace SelroLia.DOCs.Common
 		/// <summary>
 		/// A check box: "[x]" for true, "[ ]" for false.
 		/// </summary>
-		public static string AsCheckable(bool value) => value ? "[x]" : "[ ]";
+		public static string AsCheckable(this bool value) => value ? "[x]" : "[ ]";
 
 		/// <summary>
 		/// "Yes" or "No".
 		/// </summary>
-		public static string AsReadable(bool value) => value ? "Yes" : "No";
+		public static string AsReadable(this bool value) => value ? "Yes" : "No";
 	}
 }
