@@ -627,8 +627,8 @@ namespace ServerSetup.Console
             var databaseInfo = database.CreateDatabaseInfo();
             if (databaseInfo is SqlDatabaseInfo sqlDatabaseInfo)
             {
-                // SQL restores always use full restore mode.
-                sqlDatabaseInfo.Mode = SqlDatabaseInfo.RestoreMode.Full;
+                // A restore from the console always reads the given backup file.
+                sqlDatabaseInfo.Mode = SqlDatabaseInfo.RestoreMode.OutsideFile;
             }
 
             var backup = new BackupParameters
