@@ -18,6 +18,7 @@ namespace ServerSetup.Console
     using SelroLia.DOCs.FileServerConfig;
     using SelroLia.DOCs.NLog.Extensions;
     using SelroLia.DOCs.Server.Common.Logging;
+    using SelroLia.DOCs.ServerSetup;
     using SelroLia.DOCs.ServerResources;
     using SelroLia.DOCs.ServerSetup.Actions;
     using SelroLia.DOCs.ServerSetup.Actions.Extensions;
@@ -716,7 +717,7 @@ namespace ServerSetup.Console
                     {
                         // The target database or Oracle user is created first, then the backup is
                         // restored into it.
-                        actions.Add(new CreateSqlDatabaseAction(databaseInfo, database.DatabaseFolder));
+                        actions.Add(new CreateSqlDatabaseAction(databaseInfo, database.DatabaseFolder, false));
                         actions.Add(new SetDbCompatibilityLevelAction());
                     }
 
@@ -724,7 +725,7 @@ namespace ServerSetup.Console
 
                     case DatabaseServerType.PostgreSql:
                     {
-                        actions.Add(new CreatePostgreSqlDatabaseAction(databaseInfo, database.DatabaseFolder));
+                        actions.Add(new CreatePostgreSqlDatabaseAction(databaseInfo, database.DatabaseFolder, false));
                         // Pooling, turned off during creation, is switched back to the configured
                         // option before the restore step runs.
                         actions.Add(new DelegateAction(() => PostgreSqlDatabaseGateway.AllowUsePooling = ConnectionPoolingOptions.UsePooling, string.Empty));
@@ -734,7 +735,7 @@ namespace ServerSetup.Console
 
                     case DatabaseServerType.Oracle:
                     {
-                        actions.Add(new CreateOracleUserAction(databaseInfo, database.DatabaseFolder));
+                        actions.Add(new CreateOracleUserAction(databaseInfo, database.DatabaseFolder, false));
                     }
 
                     break;
