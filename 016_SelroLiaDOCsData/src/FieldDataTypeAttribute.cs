@@ -15,5 +15,10 @@ namespace SelroLia.DOCs.Data
 		}
 
 		public ParameterTypeId Type { get; }
+
+		/// <summary>
+		/// Whether the field takes NULL; values escaped for it may then be written as NULL.
+		/// </summary>
+		public bool Nullable { get; set; }
 	}
 }

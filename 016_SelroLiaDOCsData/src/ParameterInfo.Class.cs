@@ -204,6 +204,42 @@ namespace SelroLia.DOCs.Data
 		[XmlIgnore]
 		public virtual bool Encrypted => CertificateGuid != Guid.Empty;
 
+		/// <summary>
+		/// Type of the column that stores the values: an encrypted value is stored as the bytes
+		/// of its cipher, whatever its declared type.
+		/// </summary>
+		[XmlIgnore]
+		public virtual ParameterTypeId RealParameterType => Encrypted ? ParameterTypeId.VarBinary : ParameterType;
+
+		/// <summary>
+		/// Length of the column that stores the values: an encrypted value has no declared limit (-1).
+		/// </summary>
+		[XmlIgnore]
+		public virtual int RealLength => Encrypted ? -1 : Length;
+
+		/// <summary>
+		/// Long-text columns (stored as LOBs on SQL Server and Oracle) can't be compared or sorted
+		/// as they are: operations on them go through a conversion to text first.
+		/// </summary>
+		[XmlIgnore]
+		public virtual bool IsRequireConvertToTextForOperations
+		{
+			get
+			{
+				switch (ParameterType)
+				{
+					case ParameterTypeId.Text:
+					case ParameterTypeId.NText:
+					case ParameterTypeId.Html:
+					case ParameterTypeId.Rtf:
+					case ParameterTypeId.XML:
+						return true;
+					default:
+						return false;
+				}
+			}
+		}
+
 		[XmlIgnore]
 		public virtual bool IsExtended => false;
 

@@ -43,5 +43,9 @@ namespace SelroLia.DOCs.Data
 		[EnumMember] XML = 28,
 		[EnumMember] DateTimeWithOffset = 29,
 		[EnumMember] DataTable = 30,
+		[EnumMember] Double = 31,
+		[EnumMember] Array = 32,
+		[EnumMember] Guid = 33,
+		[EnumMember] Number = 34,
 	}
 }

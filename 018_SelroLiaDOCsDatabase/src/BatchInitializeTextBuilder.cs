@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using SelroLia.DOCs.Common.Extensions;
 
 namespace SelroLia.DOCs.Database
 {

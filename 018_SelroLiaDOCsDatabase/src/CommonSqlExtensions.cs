@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.Database
 			}
 		}
 
-		public static string ExtractFieldAlias(string fullFieldName)
+		public static string ExtractFieldAlias(this string fullFieldName)
 		{
 			if (string.IsNullOrEmpty(fullFieldName))
 				return fullFieldName;
@@ -129,7 +129,7 @@ namespace SelroLia.DOCs.Database
 			return fullFieldName;
 		}
 
-		public static string ExtractFieldName(string fullFieldName)
+		public static string ExtractFieldName(this string fullFieldName)
 		{
 			if (string.IsNullOrEmpty(fullFieldName))
 				return fullFieldName;
@@ -147,7 +147,7 @@ namespace SelroLia.DOCs.Database
 			return fullFieldName;
 		}
 
-		public static string ExtractFieldNameOnly(string fullFieldName)
+		public static string ExtractFieldNameOnly(this string fullFieldName)
 		{
 			if (string.IsNullOrEmpty(fullFieldName))
 				return fullFieldName;
@@ -160,7 +160,7 @@ namespace SelroLia.DOCs.Database
 			return parts.Length > 2 ? parts[2] : parts.Length > 1 ? parts[1] : parts[0];
 		}
 
-		public static string ExtractFieldTableName(string fullFieldName)
+		public static string ExtractFieldTableName(this string fullFieldName)
 		{
 			if (string.IsNullOrEmpty(fullFieldName))
 				return string.Empty;
@@ -170,7 +170,7 @@ namespace SelroLia.DOCs.Database
 			return parts.Length > 2 ? parts[1] : parts.Length > 1 ? parts[0] : string.Empty;
 		}
 
-		public static string ExtractAlias(string tableName)
+		public static string ExtractAlias(this string tableName)
 		{
 			if (string.IsNullOrEmpty(tableName))
 				return tableName;
@@ -432,7 +432,7 @@ namespace SelroLia.DOCs.Database
 			return AddToCache(fieldName, false);
 		}
 
-		public static ParameterTypeId GetParameterTypeId(DatabaseServerType databaseServer, string dbTypeName)
+		public static ParameterTypeId GetParameterTypeId(this DatabaseServerType databaseServer, string dbTypeName)
 		{
 			if (string.IsNullOrWhiteSpace(dbTypeName))
 				throw new ArgumentNullException(nameof(dbTypeName));
@@ -473,7 +473,7 @@ namespace SelroLia.DOCs.Database
 			}
 		}
 
-		public static string GetTableNameOnly(string schema, DatabaseServerType platform, string tableName)
+		public static string GetTableNameOnly(this string schema, DatabaseServerType platform, string tableName)
 		{
 			switch (platform)
 			{
@@ -506,7 +506,7 @@ namespace SelroLia.DOCs.Database
 			return database.SystemFunctions.IndexOf(item, pathFieldName);
 		}
 
-		public static bool IsPlatformParameter(DatabaseServerType platform, DbParameter parameter)
+		public static bool IsPlatformParameter(this DatabaseServerType platform, DbParameter parameter)
 		{
 			if (parameter == null)
 				throw new ArgumentNullException(nameof(parameter));
@@ -538,13 +538,13 @@ namespace SelroLia.DOCs.Database
 			return builder.ConnectionString;
 		}
 
-		public static string BuildHintsString<T>(DatabaseServerType platform, params T[] hints)
+		public static string BuildHintsString<T>(this DatabaseServerType platform, params T[] hints)
 			where T : Enum
 		{
 			return BuildHintsString(platform, Array.ConvertAll(hints, item => item.EnumToString().ToUpperInvariant()));
 		}
 
-		public static string BuildHintsString(DatabaseServerType platform, string[] hints)
+		public static string BuildHintsString(this DatabaseServerType platform, string[] hints)
 		{
 			switch (platform)
 			{
@@ -574,7 +574,7 @@ namespace SelroLia.DOCs.Database
 			}
 		}
 
-		public static string GetQueryText(IQueryText query, DatabaseServerType platform)
+		public static string GetQueryText(this IQueryText query, DatabaseServerType platform)
 		{
 			if (query == null)
 				throw new ArgumentNullException(nameof(query));

@@ -176,7 +176,7 @@ namespace SelroLia.DOCs.Database
 					result = TryParseDateTime(parameter, getDateOffsetValue, out resultEscapedValue);
 					break;
 				}
-				case ParameterTypeId.Category:
+				case ParameterTypeId.TinyInt:
 				{
 					result = byte.TryParse(parameter.DefaultValue, NumberStyles.Any, CultureInfo.InvariantCulture, out byte categoryValue);
 
@@ -238,7 +238,7 @@ namespace SelroLia.DOCs.Database
 					resultEscapedValue = Escape(decimalValue);
 					break;
 				}
-				case ParameterTypeId.UniqueIdRef:
+				case ParameterTypeId.UniqueIdentifier:
 				{
 					result = Guid.TryParse(parameter.DefaultValue, out Guid guidValue);
 

@@ -59,7 +59,7 @@ namespace SelroLia.DOCs.Database
         /// Brackets the name with no alias lookup and no explicit-value check. Only a name that is
         /// already bracketed is left as it is.
         /// </summary>
-        public static string AddBracketsForced(string name)
+        public static string AddBracketsForced(this string name)
         {
             if (string.IsNullOrEmpty(name))
             {
@@ -251,7 +251,7 @@ namespace SelroLia.DOCs.Database
         /// alias and any trailing bracketed part. For example, "[dbo].[Docs] AS d" with schema
         /// "[dbo]" gives "Docs".
         /// </summary>
-        public static string GetTableNameOnly(string schema, string tableName)
+        public static string GetTableNameOnly(this string schema, string tableName)
         {
             if (string.IsNullOrWhiteSpace(tableName))
             {
@@ -451,7 +451,7 @@ namespace SelroLia.DOCs.Database
                 case ParameterTypeId.DateTime:
                 case ParameterTypeId.Binary:
                 case ParameterTypeId.VarBinary:
-                case ParameterTypeId.VarSql:
+                case ParameterTypeId.Array:
                 case ParameterTypeId.Double:
                 case ParameterTypeId.NVarChar:
                 case ParameterTypeId.NChar:
@@ -459,9 +459,9 @@ namespace SelroLia.DOCs.Database
                 case ParameterTypeId.UniqueIdentifier:
                 case ParameterTypeId.Decimal:
                 case ParameterTypeId.Image:
-                case ParameterTypeId.Variant:
-                case ParameterTypeId.Nullable:
-                case ParameterTypeId.Structured:
+                case ParameterTypeId.Html:
+                case ParameterTypeId.Rtf:
+                case ParameterTypeId.DataTable:
                 case ParameterTypeId.XML:
                 case ParameterTypeId.DateTimeWithOffset:
                     return true;
@@ -532,11 +532,11 @@ namespace SelroLia.DOCs.Database
             }
             else if (testValue is object[])
             {
-                type = ParameterTypeId.VarSql;
+                type = ParameterTypeId.Array;
             }
             else if (testValue is DataTable)
             {
-                type = ParameterTypeId.Structured;
+                type = ParameterTypeId.DataTable;
             }
 
             return type;
@@ -623,7 +623,7 @@ namespace SelroLia.DOCs.Database
         /// Maps to SqlDbType. Date and Time both become DateTime, and Image, Bin and VarBin all
         /// become VarBinary. Any type not listed throws InvalidOperationException.
         /// </summary>
-        public static SqlDbType GetSqlDbType(ParameterTypeId type)
+        public static SqlDbType GetSqlDbType(this ParameterTypeId type)
         {
             switch (type)
             {
@@ -666,14 +666,14 @@ namespace SelroLia.DOCs.Database
                 case ParameterTypeId.Binary:
                     return SqlDbType.VarBinary;
 
-                case ParameterTypeId.VarSql:
+                case ParameterTypeId.Array:
                     return SqlDbType.Binary;
 
-                case ParameterTypeId.Nullable:
+                case ParameterTypeId.Rtf:
                 case ParameterTypeId.NVarChar:
                 case ParameterTypeId.NText:
-                case ParameterTypeId.Variant:
-                case ParameterTypeId.VarString:
+                case ParameterTypeId.Html:
+                case ParameterTypeId.Password:
                     return SqlDbType.NVarChar;
 
                 case ParameterTypeId.NChar:
@@ -697,7 +697,7 @@ namespace SelroLia.DOCs.Database
                 case ParameterTypeId.DateTimeWithOffset:
                     return SqlDbType.DateTimeOffset;
 
-                case ParameterTypeId.Structured:
+                case ParameterTypeId.DataTable:
                     return SqlDbType.Structured;
 
                 default:
@@ -720,7 +720,7 @@ namespace SelroLia.DOCs.Database
             switch (type)
             {
                 case ParameterTypeId.NChar:
-                case ParameterTypeId.VarSql:
+                case ParameterTypeId.Array:
                 case ParameterTypeId.Char:
                     int maxChSize = GetMaxSize(type);
 
@@ -747,9 +747,9 @@ namespace SelroLia.DOCs.Database
                 case ParameterTypeId.Image:
                 case ParameterTypeId.NText:
                 case ParameterTypeId.Text:
-                case ParameterTypeId.Variant:
-                case ParameterTypeId.Nullable:
-                case ParameterTypeId.Structured:
+                case ParameterTypeId.Html:
+                case ParameterTypeId.Rtf:
+                case ParameterTypeId.DataTable:
                     result += "(MAX)";
                     break;
 
@@ -804,7 +804,7 @@ namespace SelroLia.DOCs.Database
                 case "bigint":
                     return ParameterTypeId.BigInt;
                 case "binary":
-                    return ParameterTypeId.VarSql;
+                    return ParameterTypeId.Array;
                 case "bit":
                     return ParameterTypeId.Boolean;
                 case "char":
@@ -1032,7 +1032,7 @@ namespace SelroLia.DOCs.Database
                 // The sequence name is taken from inside double quotes, so an unquoted nextval
                 // argument gives whatever ExtractFrom returns for no match.
                 string sequenceName = lowerDefaultValue.ExtractFrom("\"", "\"");
-                return "(" + Sequences.Sequences.GetNextSequenceValueString(sqlServerDatabase, sequenceName) + 
+                return "(" + Sequences.SequencesMsSql.GetNextSequenceValueSql(sqlServerDatabase, sequenceName) + 
                        ")";
             }
 

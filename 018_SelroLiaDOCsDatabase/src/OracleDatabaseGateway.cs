@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.Database
 	{
 		#region ============================================ STATIC ============================================
 
-		public static readonly string HintOrdered = CommonSqlExtensions.BuildHintsString(DatabaseServerType.Oracle, OracleConsts.Hints.OrderedUsingIndexAsc);
+		public static readonly string HintOrdered = CommonSqlExtensions.BuildHintsString(DatabaseServerType.Oracle, OracleConsts.Hints.ORDERED);
 
 		#endregion
 
@@ -210,13 +210,13 @@ namespace SelroLia.DOCs.Database
 				// String comparisons are mapped to their case-insensitive operators.
 				case OperationType.Equal:
 					if (SelroLia.DOCs.Data.ParameterTypeInfo.IsString(type))
-						return OperationType.EqualIc.GetOperation();
+						return OperationType.Equal.GetOperation();
 
 					break;
 
 				case OperationType.NotEqual:
 					if (SelroLia.DOCs.Data.ParameterTypeInfo.IsString(type))
-						return OperationType.NotEqualIc.GetOperation();
+						return OperationType.NotEqual.GetOperation();
 
 					break;
 
@@ -278,7 +278,7 @@ namespace SelroLia.DOCs.Database
 
 		#endregion
 
-		public override ParameterTypeId DefaultStringType => ParameterTypeId.NMemoriedStringParameter;
+		public override ParameterTypeId DefaultStringType => ParameterTypeId.NChar;
 
 		#region ============================================ STATIC ============================================
 
@@ -291,10 +291,10 @@ namespace SelroLia.DOCs.Database
 					switch (oracleException.Number)
 					{
 						case _deadlockNumber:
-							return DatabaseErrorType.ConnectionLost;
+							return DatabaseErrorType.Deadlock;
 					}
 
-			return DatabaseErrorType.UnknownError;
+			return DatabaseErrorType.Missing;
 		}
 
 		#endregion

@@ -352,17 +352,17 @@ namespace SelroLia.DOCs.Database
 			case ParameterTypeId.Real:
 			case ParameterTypeId.UniqueIdentifier:
 			case ParameterTypeId.Int:
-			case ParameterTypeId.TimeStampTyme:
+			case ParameterTypeId.Date:
 			case ParameterTypeId.Binary:
 			case ParameterTypeId.Image:
 			case ParameterTypeId.Array:
-			case ParameterTypeId.Identifier:
+			case ParameterTypeId.Money:
 			case ParameterTypeId.NChar:
-			case ParameterTypeId.Object:
+			case ParameterTypeId.Char:
 			case ParameterTypeId.Decimal:
 			case ParameterTypeId.VarBinary:
-			case ParameterTypeId.GeographyPoint:
-			case ParameterTypeId.GeographyLine:
+			case ParameterTypeId.Html:
+			case ParameterTypeId.Rtf:
 			case ParameterTypeId.DataTable:
 			case ParameterTypeId.XML:
 				return true;
@@ -470,7 +470,7 @@ namespace SelroLia.DOCs.Database
 			case "VARCHAR2":
 				return ParameterTypeId.VarChar;
 			case "DATE":
-				return ParameterTypeId.TimeStampTyme;
+				return ParameterTypeId.Date;
             case "TIMESTAMP(6) WITH TIME ZONE":
                 return ParameterTypeId.DateTimeWithOffset;
 			}
@@ -559,7 +559,7 @@ namespace SelroLia.DOCs.Database
 			}
 			else if( firstValue is DateTime )
 			{
-				resultTypeId = ParameterTypeId.TimeStampTyme;
+				resultTypeId = ParameterTypeId.Date;
 			}
 			else if( firstValue is Decimal )
 			{
@@ -594,14 +594,14 @@ namespace SelroLia.DOCs.Database
 			{
             case ParameterTypeId.DateTime:
 			case ParameterTypeId.DateTimeWithOffset:
-            case ParameterTypeId.TimeStampTyme:
+            case ParameterTypeId.Date:
 				return OracleDbType.Date;
-            case ParameterTypeId.TimeStampTimeWithTimeZone:
+            case ParameterTypeId.Time:
                 return OracleDbType.TimeStampTZ;
             case ParameterTypeId.Boolean:
 			case ParameterTypeId.TinyInt:
 				return OracleDbType.Byte;
-			case ParameterTypeId.UnsignedInt:
+			case ParameterTypeId.SmallInt:
 				return OracleDbType.Int16;
 			case ParameterTypeId.Number:
 				return OracleDbType.Int32;
@@ -611,7 +611,7 @@ namespace SelroLia.DOCs.Database
 				return OracleDbType.Single;
 			case ParameterTypeId.Double:
 			case ParameterTypeId.Int:
-			case ParameterTypeId.Identifier:
+			case ParameterTypeId.Money:
 				return OracleDbType.Double;
 			case ParameterTypeId.UniqueIdentifier:
 			case ParameterTypeId.Decimal:
@@ -624,20 +624,20 @@ namespace SelroLia.DOCs.Database
 				return OracleDbType.Blob;
 			case ParameterTypeId.VarChar:
 				return OracleDbType.Char;
-			case ParameterTypeId.String:
+			case ParameterTypeId.Password:
 			case ParameterTypeId.Guid:
 				return OracleDbType.Varchar2;
 			case ParameterTypeId.Text:
 				return OracleDbType.Clob;
-			case ParameterTypeId.Object:
+			case ParameterTypeId.Char:
 				return OracleDbType.NChar;
             case ParameterTypeId.NChar:
 				return OracleDbType.NVarchar2;
-			case ParameterTypeId.VarChar2:
+			case ParameterTypeId.NVarChar:
 				return OracleDbType.NVarchar2;
 			case ParameterTypeId.NText:
-			case ParameterTypeId.GeographyPoint:
-			case ParameterTypeId.GeographyLine:
+			case ParameterTypeId.Html:
+			case ParameterTypeId.Rtf:
 				return OracleDbType.NClob;
 			case ParameterTypeId.XML:
 				return OracleDbType.NClob;
@@ -660,8 +660,8 @@ namespace SelroLia.DOCs.Database
 			case ParameterTypeId.BigInt:
 			case ParameterTypeId.Number:
 			case ParameterTypeId.Real:
-			case ParameterTypeId.UnsignedInt:
-			case ParameterTypeId.Identifier:
+			case ParameterTypeId.SmallInt:
+			case ParameterTypeId.Money:
 			case ParameterTypeId.UniqueIdentifier:
 				// Размер указывать просто нельзend выскочит ORA-02431
 				return "NUMBER";
@@ -701,7 +701,7 @@ namespace SelroLia.DOCs.Database
 				}
 				break;
 			case ParameterTypeId.VarChar:
-			case ParameterTypeId.Object:
+			case ParameterTypeId.Char:
 				// One is added to size before the range check. Example: size 2000 becomes 2001,
 				// exceeds the 2000 limit and falls back to CLOB (NCLOB for national types).
 				size++;
@@ -715,7 +715,7 @@ namespace SelroLia.DOCs.Database
 				}
 				break;
 			case ParameterTypeId.NChar:
-			case ParameterTypeId.VarChar2:
+			case ParameterTypeId.NVarChar:
 				size++;
 				if( size <= 0 || size > GetMaxSize( type ) )
 				{
@@ -864,7 +864,7 @@ namespace SelroLia.DOCs.Database
 			return "TABLE(" + GetAsArray( values, schemaName, oracleTypeName ) + ")";
 		}
 
-		internal static bool EndsWithOracleParameter( string value )
+		internal static bool EndsWithOracleParameter( this string value )
 		{
 			var matches = _findOracleParameters.Matches( value );
 			if( matches.Count == 0 )
@@ -916,7 +916,7 @@ namespace SelroLia.DOCs.Database
             {
                 case ParameterTypeId.DateTime:
                 case ParameterTypeId.DateTimeWithOffset:
-                case ParameterTypeId.TimeStampTyme:
+                case ParameterTypeId.Date:
                     if (defaultValue.Contains("f_getdatetimeoffset", StringComparison.OrdinalIgnoreCase))
                     {
                         // A zero offset turns into plain SYSDATE. Other cases read the first seven

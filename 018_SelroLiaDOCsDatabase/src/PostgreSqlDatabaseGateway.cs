@@ -310,7 +310,7 @@ namespace SelroLia.DOCs.Database
 				}
 			}
 
-			return DatabaseErrorType.None;
+			return DatabaseErrorType.Missing;
 		}
 
 
@@ -325,7 +325,7 @@ namespace SelroLia.DOCs.Database
 					stringValue = value.ToString();
 			}
 			// The setting name and value are put into the SQL text as given, with no quoting.
-			return new RawQuery(database, set ? $"SET {setting} = {stringValue};" : $"RESET {setting};", wasBuildWithSafety: true);
+			return new RawQuery(database, set ? $"SET {setting} = {stringValue};" : $"RESET {setting};");
 		}
 
 
@@ -348,7 +348,7 @@ namespace SelroLia.DOCs.Database
 		{
 			if (_standardConformingStringState == StandardConformingStringState.Undefined)
 			{
-				_standardConformingStringState = String.Equals(new RawQuery(this, "show standard_conforming_strings", wasBuildWithSafety: true).ExecuteScalar<string>(), "on",
+				_standardConformingStringState = String.Equals(new RawQuery(this, "show standard_conforming_strings").ExecuteScalar<string>(), "on",
 					StringComparison.OrdinalIgnoreCase) ? StandardConformingStringState.On : StandardConformingStringState.Off;
 			}
 
@@ -356,7 +356,7 @@ namespace SelroLia.DOCs.Database
 			{
 				// The setting is turned on for each new connection whenever the server default was
 				// found off, because a session setting does not carry over to other connections.
-				new RawQuery(this, "set standard_conforming_strings = on", wasBuildWithSafety: true).ExecuteNonQuery();
+				new RawQuery(this, "set standard_conforming_strings = on").ExecuteNonQuery();
 			}
 		}
 

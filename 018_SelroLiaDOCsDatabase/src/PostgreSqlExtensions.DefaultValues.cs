@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.Database
 				return systemFunctions.Now();
 			}
 
-			var isNumber = type == ParameterTypeId.Number
+			var isNumber = type == ParameterTypeId.Int
 						 || type == ParameterTypeId.TinyInt
 						 || type == ParameterTypeId.BigInt
 						 || type == ParameterTypeId.SmallInt

@@ -446,19 +446,19 @@ namespace SelroLia.DOCs.Database
 				case ParameterTypeId.Float:
 				case ParameterTypeId.Money:
 				case ParameterTypeId.SmallMoney:
-				case ParameterTypeId.Variant:
+				case ParameterTypeId.Html:
 				case ParameterTypeId.Binary:
 				case ParameterTypeId.UniqueIdentifier:
-				case ParameterTypeId.BinaryData:
+				case ParameterTypeId.VarBinary:
 				case ParameterTypeId.NVarChar:
-				case ParameterTypeId.FormattedMemo:
-				case ParameterTypeId.OleObject:
-				case ParameterTypeId.ArrayVariant:
-				case ParameterTypeId.ImageLock:
+				case ParameterTypeId.Rtf:
+				case ParameterTypeId.NChar:
+				case ParameterTypeId.Array:
+				case ParameterTypeId.Percent:
 				case ParameterTypeId.Decimal:
-				case ParameterTypeId.ArrayInt32:
-				case ParameterTypeId.SqlQuery:
-				case ParameterTypeId.ArrayString:
+				case ParameterTypeId.Icon:
+				case ParameterTypeId.DataTable:
+				case ParameterTypeId.VarChar:
 					return true;
 
 				default:
@@ -491,7 +491,7 @@ namespace SelroLia.DOCs.Database
 				case "box":
 					throw new NotSupportedException(parameterType);
 				case "bytea":
-					return ParameterTypeId.BinaryData;
+					return ParameterTypeId.VarBinary;
 				case "character":
 					return ParameterTypeId.Char;
 				case "character varying":
@@ -509,11 +509,11 @@ namespace SelroLia.DOCs.Database
 				case "int2":
 					return ParameterTypeId.TinyInt;
 				case "int4":
-					return ParameterTypeId.Number;
+					return ParameterTypeId.Int;
 				case "int8":
 					return ParameterTypeId.BigInt;
 				case "integer":
-					return ParameterTypeId.Number;
+					return ParameterTypeId.Int;
 				case "interval":
 					throw new NotSupportedException(parameterType);
 				case "json":
@@ -547,7 +547,7 @@ namespace SelroLia.DOCs.Database
 				case "smallserial":
 					return ParameterTypeId.SmallInt;
 				case "serial":
-					return ParameterTypeId.Number;
+					return ParameterTypeId.Int;
 				case "text":
 					return ParameterTypeId.Text;
 				case "tinyint":
@@ -601,7 +601,7 @@ namespace SelroLia.DOCs.Database
 			}
 			else if (prm is Int32)
 			{
-				type = ParameterTypeId.Number;
+				type = ParameterTypeId.Int;
 			}
 			else if (prm is Int64)
 			{
@@ -633,11 +633,11 @@ namespace SelroLia.DOCs.Database
 			}
 			else if (prm is object[])
 			{
-				type = ParameterTypeId.ArrayVariant;
+				type = ParameterTypeId.Array;
 			}
 			else if (prm is DataTable)
 			{
-				type = ParameterTypeId.SqlQuery;
+				type = ParameterTypeId.DataTable;
 			}
 			// Any type that is not matched, strings included, maps to WideString.
 			return type;
@@ -714,7 +714,7 @@ namespace SelroLia.DOCs.Database
 		{
 			switch (type)
 			{
-				case ParameterTypeId.Number:
+				case ParameterTypeId.Int:
 					return NpgsqlDbType.Integer;
 
 				case ParameterTypeId.Date:
@@ -730,7 +730,7 @@ namespace SelroLia.DOCs.Database
 					return NpgsqlDbType.Smallint;
 
 				case ParameterTypeId.Double:
-				case ParameterTypeId.ImageLock:
+				case ParameterTypeId.Percent:
 					return NpgsqlDbType.Double;
 
 				case ParameterTypeId.Boolean:
@@ -746,22 +746,22 @@ namespace SelroLia.DOCs.Database
 				case ParameterTypeId.SmallMoney:
 					return NpgsqlDbType.Money;
 
-				case ParameterTypeId.ArrayInt32:
+				case ParameterTypeId.Icon:
 				case ParameterTypeId.Image:
-				case ParameterTypeId.BinaryData:
+				case ParameterTypeId.VarBinary:
 					return NpgsqlDbType.Bytea;
 
-				case ParameterTypeId.ArrayVariant:
+				case ParameterTypeId.Array:
 					return NpgsqlDbType.Bytea;
 
-				case ParameterTypeId.ArrayString:
+				case ParameterTypeId.VarChar:
 				case ParameterTypeId.NVarChar:
-				case ParameterTypeId.FormattedMemo:
-				case ParameterTypeId.Variant:
+				case ParameterTypeId.Rtf:
+				case ParameterTypeId.Html:
 				case ParameterTypeId.Binary:
 					return NpgsqlDbType.Varchar;
 
-				case ParameterTypeId.OleObject:
+				case ParameterTypeId.NChar:
 					return NpgsqlDbType.Varchar;
 
 				case ParameterTypeId.UniqueIdentifier:
@@ -779,7 +779,7 @@ namespace SelroLia.DOCs.Database
 				case ParameterTypeId.DateTimeWithOffset:
 					return NpgsqlDbType.TimestampTz;
 
-				case ParameterTypeId.SqlQuery:
+				case ParameterTypeId.DataTable:
 					// SqlQuery values are sent as an integer array.
 					return NpgsqlDbType.Integer | NpgsqlDbType.Array;
 
@@ -788,7 +788,7 @@ namespace SelroLia.DOCs.Database
 			}
 		}
 
-		public static string GetDbType(ParameterTypeId type, int size, int scale = -1)
+		public static string GetDbType(this ParameterTypeId type, int size = 0, int scale = -1)
 		{
 			// A size of -2 marks an auto-increment column and selects the serial types.
 			if (type == ParameterTypeId.SmallInt && size == -2)
@@ -796,7 +796,7 @@ namespace SelroLia.DOCs.Database
 				return "smallserial";
 			}
 
-			if (type == ParameterTypeId.Number && size == -2)
+			if (type == ParameterTypeId.Int && size == -2)
 			{
 				return "serial";
 			}
@@ -825,13 +825,13 @@ namespace SelroLia.DOCs.Database
 			switch (type)
 			{
 				case ParameterTypeId.Double:
-				case ParameterTypeId.ImageLock:
+				case ParameterTypeId.Percent:
 					typeName = "double precision";
 					break;
 
 				case ParameterTypeId.Char:
-				case ParameterTypeId.ArrayVariant:
-				case ParameterTypeId.OleObject:
+				case ParameterTypeId.Array:
+				case ParameterTypeId.NChar:
 					{
 						var maxSize = PostgreSqlExtensions.GetMaxSize(type);
 						// A size of zero or less, or one above the maximum, is clamped to the
@@ -842,7 +842,7 @@ namespace SelroLia.DOCs.Database
 							size = maxSize;
 						}
 
-						if (type != ParameterTypeId.ArrayVariant)
+						if (type != ParameterTypeId.Array)
 						{
 							typeName += string.Format(@"({0})", size);
 						}
@@ -850,9 +850,9 @@ namespace SelroLia.DOCs.Database
 					break;
 
 				case ParameterTypeId.Text:
-				case ParameterTypeId.ArrayString:
+				case ParameterTypeId.VarChar:
 				case ParameterTypeId.NVarChar:
-				case ParameterTypeId.BinaryData:
+				case ParameterTypeId.VarBinary:
 					{
 						var maxSize = PostgreSqlExtensions.GetMaxSize(type);
 						if (size <= 0 || size > maxSize)
@@ -867,14 +867,14 @@ namespace SelroLia.DOCs.Database
 							return "text";
 						}
 
-						if (type != ParameterTypeId.BinaryData)
+						if (type != ParameterTypeId.VarBinary)
 						{
 							typeName += string.Format(@"({0})", size);
 						}
 					}
 					break;
 
-				case ParameterTypeId.FormattedMemo:
+				case ParameterTypeId.Rtf:
 					{
 						return "text";
 					}
@@ -1094,7 +1094,7 @@ namespace SelroLia.DOCs.Database
 				return systemFunctions.Now();
 			}
 
-			var isNumber = type == ParameterTypeId.Number
+			var isNumber = type == ParameterTypeId.Int
 						 || type == ParameterTypeId.TinyInt
 						 || type == ParameterTypeId.BigInt
 						 || type == ParameterTypeId.SmallInt

@@ -413,7 +413,7 @@ namespace SelroLia.DOCs.Database
             _checkBeforeExecution = false;
         }
 
-        internal void FireAfterExecution(object executeResult)
+        internal void FireAfterExecution(object executeResult = null)
         {
             if (_checkAfterExecution)
             {
@@ -459,7 +459,7 @@ namespace SelroLia.DOCs.Database
 
                 return Database.Execute(executeType: type, query: query,
                     parameters: parameters, commandType: CommandType.Text,
-                    commandTimeout: CommandTimeout, shortDescription: ShortDescription);
+                    timeout: CommandTimeout, shortDescription: ShortDescription);
             }
             finally
             {
@@ -672,8 +672,8 @@ namespace SelroLia.DOCs.Database
 
         public QueryBuilder AddKeyTerm(GuidKey key, string idFieldName, string guidFieldName)
         {
-            if (key.Id < 1) Where.AddTerm(leftComparedField: Field(guidFieldName), @operator: "=", rightComparedField: Database.Escape(key.Guid));
-            else Where.AddTerm(leftComparedField: Field(idFieldName), @operator: "=", rightComparedField: Database.Escape(key.Id));
+            if (key.Id < 1) Where.AddTerm(Field(guidFieldName), "=", Database.Escape(key.Guid));
+            else Where.AddTerm(Field(idFieldName), "=", Database.Escape(key.Id));
             return this;
         }
         public QueryBuilder AddKeyTerm<TIntFieldEnum, TGuidFieldEnum>(GuidKey key, TIntFieldEnum idFieldName, TGuidFieldEnum guidFieldName) where TIntFieldEnum : Enum where TGuidFieldEnum : Enum

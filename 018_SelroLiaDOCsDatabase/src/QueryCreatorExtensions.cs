@@ -1,6 +1,7 @@
 using System;
 using System.Data.Common;
 using System.Text;
+using SelroLia.DOCs.Common;
 
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database.Select;

@@ -200,7 +200,7 @@ namespace SelroLia.DOCs.Database
 				{
 					// Unlike the other helpers, this session is made by database.CreateSession
 					// with an unspecified isolation level and an immediate connection.
-					session = database.CreateSession(connectImmediate: true, isolationLevel: IsolationLevel.Unspecified);
+					session = database.CreateSession(isolationLevel: IsolationLevel.Unspecified);
 				}
 
 				// The capacity is only a hint: 1 row for single mode, 100 otherwise.

@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.Database
 			/// </summary>
 			public bool Handle(Exception exception, out bool isDeadlock)
 			{
-				if (DatabaseGateway.GetErrorType(_handler.Database.DatabaseServer, exception) == Common.Errors.DatabaseErrorType.Deadlock)
+				if (DatabaseGateway.GetErrorType(_handler.Database.DatabaseServer, exception) == SelroLia.DOCs.Data.DatabaseErrorType.Deadlock)
 				{
 					isDeadlock = true;
 

@@ -202,8 +202,8 @@ namespace SelroLia.DOCs.Database
 
             if( operation == OperationType.NotLike )
                 op = OperationType.Like;
-            else if( operation == OperationType.NotStartsWith )
-                op = OperationType.StartsWith;
+            else if( operation == OperationType.NotContain )
+                op = OperationType.Contains;
 
             return op.GetOperation();
         }
@@ -439,7 +439,7 @@ namespace SelroLia.DOCs.Database
                 exception = exception.InnerException;
             }
 
-            return DatabaseErrorType.Undefined;
+            return DatabaseErrorType.Missing;
         }
 
         #endregion

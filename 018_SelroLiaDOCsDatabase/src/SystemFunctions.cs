@@ -323,7 +323,7 @@ namespace SelroLia.DOCs.Database
 		public string CastToBoolCase(string expression, QueryBuilder query, ParameterTypeId type, bool nullable = false)
 		{
 			string term = null;
-			bool isFalseEmptyString = type == ParameterTypeId.FalseEmpty;
+			bool isFalseEmptyString = type == ParameterTypeId.Char;
 			string falseString = DatabaseFeatures.DatabaseGateway.ValuesManager.FalseValueString;
 
 			if (ParameterTypeInfo.IsOrdinal(type))

@@ -88,12 +88,12 @@ namespace SelroLia.DOCs.Database
 
 		public static OneOfTerm AddOneOfTerm<TEnum>(this TermBlock termBlock, string tableName, TEnum fieldName, IEnumerable<long> values) where TEnum : Enum
 		{
-			return termBlock.AddOneOfTerm(termBlock.Query.Field(tableName, fieldName), values, ParameterTypeId.SequenceId);
+			return termBlock.AddOneOfTerm(termBlock.Query.Field(tableName, fieldName), values, ParameterTypeId.BigInt);
 		}
 
 		public static OneOfTerm AddOneOfTerm(this TermBlock termBlock, string tableName, string fieldName, IEnumerable<long> values)
 		{
-			return termBlock.AddOneOfTerm(termBlock.Query.Field(tableName, fieldName), values, ParameterTypeId.SequenceId);
+			return termBlock.AddOneOfTerm(termBlock.Query.Field(tableName, fieldName), values, ParameterTypeId.BigInt);
 		}
 
 		public static OneOfTerm AddOneOfTerm<TEnum>(this TermBlock termBlock, TEnum fieldName, IEnumerable<string> values) where TEnum : Enum

@@ -29,6 +29,15 @@ namespace SelroLia.DOCs.Common
 			return string.Join( separator, listWithPrepare.Select( item => prefix + leftBracket + item + rightBracket ) );
 		}
 
+		/// <summary>
+		/// For a List, which is both an ICollection and an IList&lt;T&gt;: the same text as the
+		/// IList&lt;T&gt; form.
+		/// </summary>
+		public static string JoinCollection<T>( this List<T> collection, string prefix = "", string separator = ",", string leftBracket = "\"", string rightBracket = "\"" )
+		{
+			return JoinCollection( (IList<T>) collection, prefix, separator, leftBracket, rightBracket );
+		}
+
 		public static string JoinCollection<T>( this IList<T> collection, string prefix = "", string separator = ",", string leftBracket = "\"", string rightBracket = "\"" )
 		{
 			return string.Join( separator, collection.OfType<object>().Select( item => prefix + leftBracket + item + rightBracket ) );

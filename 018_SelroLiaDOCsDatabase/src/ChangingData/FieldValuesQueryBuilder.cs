@@ -62,14 +62,14 @@ namespace SelroLia.DOCs.Database.ChangingData
 							&& fieldTypeId != ParameterTypeId.Boolean
 							&& fieldTypeId != ParameterTypeId.UniqueIdentifier
 							&& fieldTypeId != ParameterTypeId.Int
-							&& fieldTypeId != ParameterTypeId.IntegerHex
+							&& fieldTypeId != ParameterTypeId.BigInt
 							&& fieldTypeId != ParameterTypeId.VarChar)
 						{
 							string typeString = "::" + fieldTypeId.GetDbType();
 							// A negative value is wrapped in parentheses before the cast, e.g. -5
 							// of a Numeric field becomes "(-5)::" plus the type, so the cast does
 							// not bind to the bare number ahead of the minus sign.
-							if ((fieldTypeId == ParameterTypeId.Decimal || fieldTypeId == ParameterTypeId.Reference)
+							if ((fieldTypeId == ParameterTypeId.Decimal || fieldTypeId == ParameterTypeId.Float)
 								&& double.TryParse(value, out double doubleValue) && doubleValue < 0)
 							{
 								return "(" + value + ")" + typeString;

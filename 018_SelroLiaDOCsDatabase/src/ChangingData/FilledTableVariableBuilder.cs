@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.Database.ChangingData
             {
                 EnablePrimaryKey = enablePrimaryKey,
             };
-            createTableQuery.AddField(SingleColumnName, columnType, size, false);
+            createTableQuery.AddField(SingleColumnName, columnType, size, false, null);
 
             InsertMultipleRowsQueryBuilder insertRowsQuery = new InsertMultipleRowsQueryBuilder(tableName, database, 9, 4, true);
             insertRowsQuery.AddField(SingleColumnName);

@@ -856,7 +856,7 @@ namespace SelroLia.DOCs.Database.ChangingData
 					builder.Append("," + Environment.NewLine);
 			}
 
-            BuildFieldNamesWithAlias(builder);
+            BuildFieldNamesWithAlias(builder, null);
 
 			builder.AppendLine(")");
 

@@ -142,7 +142,7 @@ namespace SelroLia.DOCs.Database.ChangingData
             get => IdentityReader != null;
 			// Setting true picks a reader for the current server; setting false drops it, so
 			// ReturnIdentity only reflects whether a reader is present.
-			set => IdentityReader = value ? SelroLia.DOCs.Database.IdentityReadersFactory.Create(Database.DatabaseServer) : null;
+			set => IdentityReader = value ? IdentityReadersFactory.Create(Database.DatabaseServer) : null;
 		}
 
 		public IdentityReader IdentityReader { get; set; }
@@ -289,7 +289,7 @@ namespace SelroLia.DOCs.Database.ChangingData
 
 			AddFields(builder);
 
-			Select.GetSqlText(builder, recursive: !recursive);
+			Select.GetSqlText(builder, addRecursiveQuery: !recursive);
 
 			if (IdentityReader != null)
 			{
@@ -428,7 +428,7 @@ namespace SelroLia.DOCs.Database.ChangingData
 			var queryBuilder = new StringBuilder();
 			// Complex fields are read by their own name in VALUES; all others are read from the
 			// cursor record as R.C0, R.C1, and so on.
-			Select.GetOracleText(queryBuilder, out var complexFieldIndices, isNotLastQuery: !recursive, createAliasedField: true);
+			Select.GetOracleText(queryBuilder, out var complexFieldIndices, addRecursiveQuery: !recursive, excludeSequenceFields: true);
 
 			var aliasesWithInsertInto = new System.Collections.Generic.List<string>();
 			var aliasesWithRecord = new System.Collections.Generic.List<string>();

@@ -196,7 +196,7 @@ namespace SelroLia.DOCs.Database.ChangingData
         {
             var query = new DropSequenceQueryBuilder(Name, Database);
 
-            query.TryExecuteNonQuery(ignoreExceptions: false, dontOpenConnection: true, IsolationLevel.Unspecified);
+            query.TryExecuteNonQuery(isolationLevel: IsolationLevel.Unspecified);
         }
 
         private void TryCreateOracleSequence()
@@ -205,7 +205,7 @@ namespace SelroLia.DOCs.Database.ChangingData
             // first number handed out.
             var query = CreateSequenceQueryBuilder.Create(Database, Name, 1 /*ограничение Oracle*/, long.MaxValue, StartValue, Increment, CacheSize, false, false, false);
             
-            query.TryExecuteNonQuery(ignoreExceptions: false, dontOpenConnection: true, IsolationLevel.Unspecified);
+            query.TryExecuteNonQuery(isolationLevel: IsolationLevel.Unspecified);
         }
     }
 }

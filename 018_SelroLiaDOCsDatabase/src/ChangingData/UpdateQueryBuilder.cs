@@ -441,7 +441,7 @@ namespace SelroLia.DOCs.Database.ChangingData
 				// other type makes this cast throw. The rows are then filtered by an IN-style term
 				// over those values instead of EXISTS.
 				var joinFieldValues = (List<object>)Values[joinField];
-				var joinFieldValueType = joinFieldValues.GetValueParameterTypeID();
+				var joinFieldValueType = Database.ValuesManager.GetValueParameterTypeID(joinFieldValues);
 				var isForAlwaysFilter = true;
 				var updateWhere = new TermBlock(this, LogicalOperatorType.And, "", "", null);
 				if (leftJoinTerms != null)
@@ -699,7 +699,7 @@ namespace SelroLia.DOCs.Database.ChangingData
             }
 		    builder.AppendLine()
 		        .AppendLine("FROM (");
-		    BuildTableValuesPartSql(builder);
+		    BuildTableValuesPartSql(builder, 0, -1);
             // The derived table names its columns after the alias, as in "AS d (F1, F2)", because
             // VALUES rows have no column names.
             builder.AppendLine().Append(") AS ").Append(selectAlias).AppendLine()

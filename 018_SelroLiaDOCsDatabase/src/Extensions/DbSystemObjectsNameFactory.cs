@@ -76,7 +76,7 @@ namespace SelroLia.DOCs.Database.Extensions
 		/// <summary>
 		/// Метод для заполения дополнительной информации по префиксу
 		/// </summary>
-		public static string PrepareDatabaseEntityNameWithSuffix( DatabaseServerType platform, Version platformVersion,
+		public static string PrepareDatabaseEntityNameWithSuffix( this DatabaseServerType platform, Version platformVersion,
 			string name, string suffix = "" )
 		{
 			if ( platformVersion == null || string.IsNullOrEmpty( platformVersion.ToString() ) )
@@ -404,7 +404,7 @@ namespace SelroLia.DOCs.Database.Extensions
 		/// <summary>
 		/// Создает имя тригера после обновления
 		/// </summary>
-		public static string GenerateBuTriggerName( string schema, DatabaseServerType platform, Version platformVersion, string name,
+		public static string GenerateBuTriggerName( this string schema, DatabaseServerType platform, Version platformVersion, string name,
 			string prefix = "BU_" ) => GenerateSystemName( schema, platform, platformVersion, name, prefix );
 
 		/// <summary>

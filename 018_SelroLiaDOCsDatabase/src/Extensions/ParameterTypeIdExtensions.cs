@@ -15,15 +15,10 @@ namespace SelroLia.DOCs.Database.Extensions
 			{
 				// LOB поля не поддерживают distinct - т.к. имеют ограничения
 				case ParameterTypeId.Text:
-				case ParameterTypeId.FileReference:
-				case ParameterTypeId.GroupReference:
-				case ParameterTypeId.AnyEntityReference:
-				case ParameterTypeId.Group:
-				case ParameterTypeId.Link:
-				case ParameterTypeId.Role:
-				case ParameterTypeId.EcoService:
-				case ParameterTypeId.DrawingSheet:
-				case ParameterTypeId.ObjectReference:
+				case ParameterTypeId.Image:
+				case ParameterTypeId.Html:
+				case ParameterTypeId.Rtf:
+				case ParameterTypeId.XML:
 					return false;
 
 				// Строковые типы
@@ -47,7 +42,7 @@ namespace SelroLia.DOCs.Database.Extensions
 
 				// Для ограниченных типов их максимальный размер не превышает лимитированных для всех СУБД размеров,
 				// поэтому алгоритмы, упомянутые выше, применяем без дополнительных условий
-				case ParameterTypeId.TextAnsi:
+				case ParameterTypeId.NVarChar:
 				case ParameterTypeId.NText:
 				{
 					// Unicode and ANSI text use a lower SQL Server bound of 4000 than String,

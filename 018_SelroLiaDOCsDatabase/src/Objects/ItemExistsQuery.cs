@@ -77,12 +77,12 @@ namespace SelroLia.DOCs.Database.Objects
 		{
 			// Functions, procedures, routines and triggers all share one stored query. An item
 			// type that matches no branch adds no text.
-			if (new[] { RDBMSItemType.IsFunction, RDBMSItemType.IsProcedure, RDBMSItemType.IsRoutine, RDBMSItemType.IsTrigger }.Contains(ItemType))
+			if (new[] { RDBMSItemType.IsScalarFunction, RDBMSItemType.IsProcedure, RDBMSItemType.IsInlineFunction, RDBMSItemType.IsTableFunction }.Contains(ItemType))
 			{
 				builder.Append(QueriesRepository.GetQuery(Database, "FunctionExistsQuery", Server.Common.Validators.SqlValidatorMode.None, null, Database.Schema, ItemName));
 			}
 			else
-			if (new[] { RDBMSItemType.IsTable, RDBMSItemType.IsTableColumn }.Contains(ItemType))
+			if (new[] { RDBMSItemType.IsTable, RDBMSItemType.IsUserTable }.Contains(ItemType))
 			{
 				builder.Append(PostgreSqlExistQueryBuilders.GetTableExistsQuery(Database, ItemName));
 			}

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database.Select;
+using SelroLia.DOCs.Database.Select.Fields;
 using SelroLia.DOCs.Database.Terms;
 
 namespace SelroLia.DOCs.Database.Oracle;
@@ -140,9 +141,9 @@ WHERE OWNER = '{EscapeLiteral(database.UserName.ToUpper(CultureInfo.CurrentCultu
             throw new ArgumentNullException(nameof(sequenceName));
 
         var naming = database.Naming;
-        var builder = SelectQueryBuilder.Create("ALL_SEQUENCES", String.Empty, database, isSystem: false, isRaw: true);
+        var builder = SelectQueryBuilder.Create("ALL_SEQUENCES", String.Empty, database);
 
-        return builder.AddValueField(builder.SysFunc.Count("1")).WithTerm("SEQUENCE_OWNER", OperationType.Equal, builder.Escape(naming.GetTableNameOnly(database.UserName)), LogicalOperatorType.And)
+        return builder.AddValueField(new ValueField(builder, builder.SysFunc.Count("1"), "cnt", false)).WithTerm("SEQUENCE_OWNER", OperationType.Equal, builder.Escape(naming.GetTableNameOnly(database.UserName)), LogicalOperatorType.And)
             .WithTerm("SEQUENCE_NAME", OperationType.Equal, builder.Escape(naming.GetTableNameOnly(sequenceName)), LogicalOperatorType.And);
     }
 

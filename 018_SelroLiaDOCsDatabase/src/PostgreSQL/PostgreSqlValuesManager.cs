@@ -83,7 +83,7 @@ internal sealed class PostgreSqlValuesManager : DatabaseValuesManager
             }
 
             // Gives an int array literal, or a table form when it is used as a select.
-            return !asSelect ? parameters.GetAsArray("int") : parameters.GetAsTable("int");
+            return !asSelect ? PostgreSqlExtensions.GetAsArray(parameters, "int") : PostgreSqlExtensions.GetAsTable(parameters, "int");
         }
 
         return String.Empty;

@@ -119,7 +119,7 @@ namespace SelroLia.DOCs.Database.Select
 
         /// <summary>
         /// Needs the full name only when the group maps to a table other than the main one and the
-        /// group is a Link or LinkedTask group.
+        /// group is a Link group.
         /// </summary>
         public static SelectQueryBuilder AddField(this SelectQueryBuilder selectQuery, ParameterGroup table, ParameterInfo field) =>
             selectQuery.AddFieldFullInfo(
@@ -184,8 +184,7 @@ namespace SelroLia.DOCs.Database.Select
         public static SelectQueryBuilder AddField(this SelectQueryBuilder selectQuery, ParameterGroup link, ParameterGroup table, ParameterInfo field, bool addAlias)
         {
             var fieldNameWithPrefix = selectQuery.Field(link, table, field, addAlias);
-            // Same rule as the other ParameterGroup overloads: a different table and a Link or
-            // LinkedTask group.
+            // Same rule as the other ParameterGroup overloads: a different table and a Link group.
             var isRequrieFullFieldName = selectQuery.TableName != selectQuery.Table(table, addAlias) && Contains_s_Guid(table);
             selectQuery.AddFieldFullInfo(fieldNameWithPrefix, field, isRequrieFullFieldName);
             return selectQuery;
@@ -221,14 +220,13 @@ namespace SelroLia.DOCs.Database.Select
         }
         
         /// <summary>
-        /// True only for Link and LinkedTask groups. A null group gives a null GroupType, which
-        /// falls to the default arm and returns false.
+        /// True only for Link groups. A null group gives a null GroupType, which falls to the
+        /// default arm and returns false.
         /// </summary>
         private static bool Contains_s_Guid(ParameterGroup table) =>
             table?.GroupType switch
             {
                 ParameterGroupType.Link => true,
-                ParameterGroupType.LinkedTask => true,
                 _ => false,
             };
     }

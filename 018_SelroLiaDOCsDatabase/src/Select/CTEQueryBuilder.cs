@@ -130,11 +130,11 @@ namespace SelroLia.DOCs.Database.Select
             // the owner.
             if (tableName == "%%AutoAlias%%")
             {
-                tableName = owner.Table(GenerateUniqueAlias("recursive"), declare: true);
+                tableName = owner.Table(GenerateUniqueAlias("recursive"));
             }
             else if (tableName.Contains("%%AutoAlias%%"))
             {
-                tableName = owner.Table(tableName.Replace("%%AutoAlias%%", GenerateUniqueId().ToString()), declare: true);
+                tableName = owner.Table(tableName.Replace("%%AutoAlias%%", GenerateUniqueId().ToString()));
             }
 
             Table = tableName;

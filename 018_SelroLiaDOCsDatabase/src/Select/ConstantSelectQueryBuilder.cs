@@ -49,7 +49,7 @@ namespace SelroLia.DOCs.Database.Select
                 var fieldName = naming.GetFieldName(column.Name);
                 for (var i = start; i < end; i++)
                 {
-                    var value = ValuesToEscapedConverter.Escape(queryItem, column.GetWrappedValue(ref i), column.Type, column.IsNullable);
+                    var value = ValuesToEscapedConverter.Escape(queryItem, column.GetWrappedValue(i), column.IsNullable);
                     queryItem.SetFieldValue(fieldName, value);
                 }
             }
@@ -240,7 +240,7 @@ namespace SelroLia.DOCs.Database.Select
             if (fieldNames.Count == 0)
                 throw new System.InvalidOperationException("Empty fields");
 
-            BuildOracleMultipleWithSelectBlock(builder, TableName, fieldNames, withValues: true, useCte: _useCte);
+            BuildOracleMultipleWithSelectBlock(builder, TableName, fieldNames, selectAll: true, useCte: _useCte);
 
             if (!IsEmptyUnions)
             {

@@ -345,7 +345,7 @@ namespace SelroLia.DOCs.Database.Select
             {
                 select.Where.LogicalOperator = whereOperator;
                 // Negating this term gives a "not in subquery" filter.
-                select.Where.AddOneOfTerm(fieldName, subSelect, false).Not = true;
+                select.Where.AddOneOfTerm(fieldName, subSelect).Not = true;
             }
 
             return select;

@@ -424,7 +424,7 @@ namespace SelroLia.DOCs.Database.Select
             select.Where.LogicalOperator = whereOperator;
             // Only this string-named subquery overload passes an explicit false; the enum-named
             // ones rely on the default.
-            select.Where.AddOneOfTerm(fieldName, subselect, false);
+            select.Where.AddOneOfTerm(fieldName, subselect);
 
             return select;
         }

@@ -2801,7 +2801,7 @@ namespace SelroLia.DOCs.Database.Select
         /// only when the CTE has no columns yet.
         /// </summary>
         public CTEQueryBuilder AddRecursiveQuery(SelectQueryBuilder subQuery, string tableName,
-            bool addFieldsFromSubQuery, ParameterTypeId subQueryFieldsType = ParameterTypeId.Value)
+            bool addFieldsFromSubQuery, ParameterTypeId subQueryFieldsType = CTEQueryBuilder.Field.DefaultType)
         {
             CTEQueryBuilder recursiveQuery = RecursiveQueries.CreateCteQuery(tableName);
             recursiveQuery.RecursiveUnion.AddSelectQuery(subQuery, true);

@@ -56,7 +56,7 @@ namespace SelroLia.DOCs.Database.Select
                                    return false;
 
                                return
-                                   hierarchyJoin.JoinedGroup.GroupType == ParameterGroupType.HierarchicalTable
+                                   hierarchyJoin.JoinedGroup.GroupType == ParameterGroupType.HierarchyTable
                                    && hierarchyJoin.JoinedGroup.MasterGroupId == MainGroup.Key.Id;
                            }) as MappingParameterGroupJoin;
             }
@@ -67,10 +67,10 @@ namespace SelroLia.DOCs.Database.Select
         /// </summary>
         public MappingParameterGroupJoin AnyHierarchyGroupJoin => Joins?.FirstOrDefault(
             join => join is MappingParameterGroupJoin hierarchyJoin &&
-                    hierarchyJoin.JoinedGroup.GroupType == ParameterGroupType.HierarchicalTable) as MappingParameterGroupJoin;
+                    hierarchyJoin.JoinedGroup.GroupType == ParameterGroupType.HierarchyTable) as MappingParameterGroupJoin;
 
         public MappingParameterGroupJoin LastReferenceJoin => Joins?.LastOrDefault(
-            tableJoin => tableJoin is MappingParameterGroupJoin t && (t.JoinedGroup.GroupType == ParameterGroupType.Reference || t.JoinedGroup.GroupType == ParameterGroupType.ReferenceComplex)) as MappingParameterGroupJoin;
+            tableJoin => tableJoin is MappingParameterGroupJoin t && (t.JoinedGroup.GroupType == ParameterGroupType.Reference || t.JoinedGroup.GroupType == ParameterGroupType.Link)) as MappingParameterGroupJoin;
 
 
         public string FirstHierarchyGroupJoinAlias => FirstHierarchyGroupJoin?.JoinAlias;
@@ -104,7 +104,7 @@ namespace SelroLia.DOCs.Database.Select
                 join => join is MappingParameterGroupJoin groupJoin && groupJoin.JoinedGroup.Key.Id == joinedReference.Key.Id) as MappingParameterGroupJoin;
         }
 
-        public MappingParameterGroupJoin LastHierarchyTableJoin => Joins?.LastOrDefault(joinMap => joinMap is MappingParameterGroupJoin h && h.JoinedGroup.GroupType == ParameterGroupType.HierarchicalTable) as MappingParameterGroupJoin;
+        public MappingParameterGroupJoin LastHierarchyTableJoin => Joins?.LastOrDefault(joinMap => joinMap is MappingParameterGroupJoin h && h.JoinedGroup.GroupType == ParameterGroupType.HierarchyTable) as MappingParameterGroupJoin;
         public MappingParameterGroupJoin LastTableJoin => Joins?.LastOrDefault(joinMap => joinMap is MappingParameterGroupJoin t && t.JoinedGroup.IsTable) as MappingParameterGroupJoin;
 
         public void TrySetHierarchyGroup(ParameterGroup hierarchyGroup, string hierarchyGroupAlias)
@@ -125,7 +125,7 @@ namespace SelroLia.DOCs.Database.Select
         {
             // A main group that is itself a hierarchical table is also accepted here, unlike in
             // TrySetHierarchyGroup. Any hierarchy group set earlier is overwritten.
-            if (MainGroup == null || (MainGroup.HierarchyType != ParameterGroupHierarchyType.Complex && MainGroup.GroupType != ParameterGroupType.HierarchicalTable))
+            if (MainGroup == null || (MainGroup.HierarchyType != ParameterGroupHierarchyType.Complex && MainGroup.GroupType != ParameterGroupType.HierarchyTable))
                 throw new InvalidOperationException("MainGroup is null or is not a complex hierarchy / hierarchy table");
 
             if (hierarchyGroup == null)

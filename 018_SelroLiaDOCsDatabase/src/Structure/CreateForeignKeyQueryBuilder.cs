@@ -202,7 +202,7 @@ namespace SelroLia.DOCs.Database.Structure
 
         private void DropTrigger(string triggerName)
         {
-            var triggerQuery = new RawQuery(Database, query: "SELECT 1 FROM user_triggers WHERE trigger_name = '" + triggerName.Replace("'", "''") + @"'");
+            var triggerQuery = new RawQuery(Database, rawSql: "SELECT 1 FROM user_triggers WHERE trigger_name = '" + triggerName.Replace("'", "''") + @"'");
 
             if (triggerQuery.ExecuteInt() == 1)
             {

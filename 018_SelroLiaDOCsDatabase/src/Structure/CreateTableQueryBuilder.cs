@@ -309,7 +309,7 @@ namespace SelroLia.DOCs.Database.Structure
         private void AddFieldPostgre(string fieldName, ParameterTypeId type, int size, bool nullable, string defaultValue, string defaultConstraint, int scale = -1)
         {
             // В PostgreSQL Interval - это отдельный внутренний тип - конвертация должна была произойти раньше
-            if (type == ParameterTypeId.Interval)
+            if (type == ParameterTypeId.TinyInt)
                 type = ParameterTypeId.SmallInt;
 
             if (!string.IsNullOrEmpty(defaultValue))
@@ -371,7 +371,7 @@ namespace SelroLia.DOCs.Database.Structure
                     : string.Empty;
 
                 string fieldDefinition = SqlFieldDefinition.GetText(Database.ServerVersion, Database.Schema, _tableNameOnly, _identityField.FieldName, _identityField.Type,
-                    _identityField.Type == ParameterTypeId.Ui8 ? 8 : 4, false, true, null, null, true, false,
+                    _identityField.Type == ParameterTypeId.BigInt ? 8 : 4, false, true, null, null, true, false,
                     sequenceName, _identityField.MinValue, _identityField.Increment);
                 builder.Append(fieldDefinition);
                 // Drops any stored definition that is a prefix of the identity definition, so the
@@ -510,7 +510,7 @@ namespace SelroLia.DOCs.Database.Structure
                 // Oracle writes the identity column as a bare NOT NULL column; its values come
                 // from the sequence created in InternalCreateTableSequences.
                 builder.AppendFormat("\t{0} {1} NOT NULL", _identityField.FieldName,
-                    Database.ValuesManager.GetDbType(_identityField.Type));
+                    Database.ValuesManager.GetDbType(_identityField.Type, 0));
 
                 if (_fieldDefinitions.Count > 0)
                     builder.AppendLine(",");
@@ -634,7 +634,7 @@ namespace SelroLia.DOCs.Database.Structure
                     _identityField?.Increment ?? 1,
                     1,
                     false,
-                    _identityField != null && _identityField.Type == ParameterTypeId.Ui8,
+                    _identityField != null && _identityField.Type == ParameterTypeId.BigInt,
                     true);
 
                 if (!string.IsNullOrEmpty(sequenceName))

@@ -1,6 +1,7 @@
 using System;
 using System.Data.Common;
 using System.Text;
+using SelroLia.DOCs.Common;
 
 namespace SelroLia.DOCs.Database.Structure
 {

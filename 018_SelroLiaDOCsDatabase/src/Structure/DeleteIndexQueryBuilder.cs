@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.Database.Structure
 		{
 			// A unique suffix for the T-SQL variable, so several of these batches can be joined
 			// without declaring @is_unique_const twice.
-			ulong tempVar = CommonSqlExtensions.GetNextUniqueId();
+			ulong tempVar = (ulong)CommonSqlExtensions.GetNextUniqueId();
 			// If the name is a primary key, it is dropped as a constraint. Otherwise an index is
 			// dropped only if sys.indexes has one with that name on the table. In the ELSE branch
 			// of the outer IF the variable is always 1, so it is never used.

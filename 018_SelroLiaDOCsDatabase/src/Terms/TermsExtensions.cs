@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.Database.Terms
             {
                 // A group with more than one item that is not a conjunction is skipped, since a
                 // match inside an OR would not restrict the whole condition.
-                if (group.Items.Count > 1 && group.Operator != LogicalOperator.Conjunction)
+                if (group.Items.Count > 1 && group.Operator != LogicalOperator.AND)
                     return null;
 
                 foreach (var subItem in group.Items)

@@ -5,7 +5,7 @@ namespace SelroLia.DOCs.Common.Helpers
 		/// <summary>
 		/// The value kept within min..max: below min gives min, above max gives max.
 		/// </summary>
-		public static int Clamp(int value, int min, int max)
+		public static int Clamp(this int value, int min, int max)
 		{
 			if (value < min)
 				return min;

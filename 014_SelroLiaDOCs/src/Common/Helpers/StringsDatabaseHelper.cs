@@ -18,7 +18,7 @@ namespace SelroLia.DOCs.Common.Helpers
         /// <param name="preparedString">Подготавливаемая строка</param>
         /// <returns>Подготовленная строка</returns>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static string PrepareString( string preparedString )
+        public static string PrepareString( this string preparedString )
         {
             // Null, empty and whitespace-only input is returned unchanged.
             if ( string.IsNullOrWhiteSpace(preparedString) )

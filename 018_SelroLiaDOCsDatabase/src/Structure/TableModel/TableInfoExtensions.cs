@@ -24,7 +24,7 @@ namespace SelroLia.DOCs.Database.Structure.TableModel
 
             var tableNameOnly = database.Naming.GetTableNameOnly(table.Name);
 
-            TableExistCache.Instance.SetTableExists(database, tableNameOnly);
+            TableExistCache.Instance.SetTableExists(database, tableNameOnly, true);
 
             table.Fields.ForEach(fieldInfo => TableColumnsExistCache.Instance.SetColumnExists(database, tableNameOnly, fieldInfo.Name, true));
 
@@ -235,7 +235,7 @@ namespace SelroLia.DOCs.Database.Structure.TableModel
                 ParameterTypeId.Date,
                 ParameterTypeId.Binary,
                 ParameterTypeId.Time,
-                ParameterTypeId.TimeWithTimeZone
+                ParameterTypeId.DateTimeWithOffset
             };
 
         /// <summary>

@@ -34,12 +34,12 @@ namespace SelroLia.DOCs.Database.Terms.XML
             var query = termBlock.Query;
             DatabaseGateway dbGateway = query.Database;
             DatabaseServerType serverType = dbGateway.DatabaseServer;
-            string stringOperation = dbGateway.GetOperation(operationType, ParameterTypeId.StringType);
+            string stringOperation = dbGateway.GetOperation(operationType, ParameterTypeId.VarChar);
             if (serverType == DatabaseServerType.SqlServer)
             {
                 if (isXmlDataType)
                 {
-                    string xqueryOperation = dbGateway.GetXmlOperation(operationType, ParameterTypeId.StringType);
+                    string xqueryOperation = dbGateway.GetXmlOperation(operationType, ParameterTypeId.VarChar);
                     // The value goes into an XQuery string literal in double quotes inside a
                     // single-quoted SQL literal, so it is prepared for SQL here rather than passed
                     // through Escape.
@@ -159,7 +159,7 @@ namespace SelroLia.DOCs.Database.Terms.XML
             {
                 if (isXmlDataType)
                 {
-                    string xqueryOperation = gateway.GetXmlOperation(operationType, ParameterTypeId.StringType);
+                    string xqueryOperation = gateway.GetXmlOperation(operationType, ParameterTypeId.VarChar);
                     // Gives one comparison per item joined by " or ", e.g. {"a","b"} with "="
                     // becomes ="a" or ="b".
                     string xqueryPredicateCondition = collection.JoinCollectionWithPrepareSQL(xqueryOperation,
@@ -417,7 +417,7 @@ namespace SelroLia.DOCs.Database.Terms.XML
             {
                 // The alias is upper-cased and bracketed, since Oracle stores unquoted identifiers
                 // in upper case and a quoted alias must match that exactly.
-                xmlTableAlias = xmlTableAlias.ToUpper().AddBracketsForced();
+                xmlTableAlias = OracleExtensions.AddBracketsForced(xmlTableAlias.ToUpper());
                 return $"EXTRACTVALUE(XMLTYPE({xmlTableAlias}.{fieldName}), '/{XQuery_ElementPath}/@{XQuery_AttributeName}')";
             }
         }
