@@ -11,9 +11,10 @@ namespace SelroLia.DOCs.Common
 	{
 		/// <summary>
 		/// Each item is wrapped as prefix + leftBracket + item + rightBracket and joined with
-		/// separator. For example, {1, 2} gives "1","2". OfType drops null items.
+		/// separator. For example, {1, 2} gives 1,2 and, with brackets '[' and ']', [1],[2]. OfType
+		/// drops null items.
 		/// </summary>
-		public static string JoinCollection( this ICollection collection, string prefix = "", string separator = ",", string leftBracket = "\"", string rightBracket = "\"" )
+		public static string JoinCollection( this ICollection collection, string prefix = "", string separator = ",", string leftBracket = "", string rightBracket = "" )
 		{
 			return string.Join( separator, collection.OfType<object>().Select( item => prefix + leftBracket + item + rightBracket ) );
 		}
@@ -22,7 +23,7 @@ namespace SelroLia.DOCs.Common
 		/// Same shape, but each item's text goes through PrepareStringSQL before it is wrapped.
 		/// Null items are dropped by OfType.
 		/// </summary>
-		public static string JoinCollectionWithPrepareSQL( this ICollection collection, string prefix = "", string separator = ",", string leftBracket = "\"", string rightBracket = "\"" )
+		public static string JoinCollectionWithPrepareSQL( this ICollection collection, string prefix = "", string separator = ",", string leftBracket = "", string rightBracket = "" )
 		{
 			var listWithPrepare = collection.OfType<object>()
 				.Select( item => ( item?.ToString() ?? string.Empty ).PrepareStringSQL() );
@@ -33,12 +34,12 @@ namespace SelroLia.DOCs.Common
 		/// For a List, which is both an ICollection and an IList&lt;T&gt;: the same text as the
 		/// IList&lt;T&gt; form.
 		/// </summary>
-		public static string JoinCollection<T>( this List<T> collection, string prefix = "", string separator = ",", string leftBracket = "\"", string rightBracket = "\"" )
+		public static string JoinCollection<T>( this List<T> collection, string prefix = "", string separator = ",", string leftBracket = "", string rightBracket = "" )
 		{
 			return JoinCollection( (IList<T>) collection, prefix, separator, leftBracket, rightBracket );
 		}
 
-		public static string JoinCollection<T>( this IList<T> collection, string prefix = "", string separator = ",", string leftBracket = "\"", string rightBracket = "\"" )
+		public static string JoinCollection<T>( this IList<T> collection, string prefix = "", string separator = ",", string leftBracket = "", string rightBracket = "" )
 		{
 			return string.Join( separator, collection.OfType<object>().Select( item => prefix + leftBracket + item + rightBracket ) );
 		}
@@ -47,7 +48,7 @@ namespace SelroLia.DOCs.Common
 		/// convertToStringFn is called once per item. Null items are dropped by OfType&lt;T&gt;
 		/// before it is called.
 		/// </summary>
-		public static string JoinCollection<T>( this ICollection<T> collection, Func<T, string> convertToStringFn, string prefix = "", string separator = ",", string leftBracket = "\"", string rightBracket = "\"" )
+		public static string JoinCollection<T>( this ICollection<T> collection, Func<T, string> convertToStringFn, string prefix = "", string separator = ",", string leftBracket = "", string rightBracket = "" )
 		{
 			return string.Join( separator, collection.OfType<T>().Select( item => prefix + leftBracket + convertToStringFn( item ) + rightBracket ) );
 		}
