@@ -45,6 +45,66 @@ namespace SelroLia.DOCs.Database
 		}
 
 		/// <summary>
+		/// Executes a SQL <see cref="Query"/> and makes one object of type T a row: T is created
+		/// with <paramref name="constructorArguments"/>, then the property or field named
+		/// memberNames[i] gets the value of column i (converted to its type; NULL leaves it unset).
+		/// </summary>
+		public static List<T> ExecuteList<T>(this Query query, string[] memberNames, object[] constructorArguments, bool inSeparateSession = false)
+		{
+			if (memberNames == null) throw new ArgumentNullException(nameof(memberNames));
+
+			const BindingFlags memberFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+			var type = typeof(T);
+			var result = new List<T>();
+			DatabaseSession session = null;
+			try
+			{
+				if (inSeparateSession) session = new DatabaseSession(query.Database);
+				using (DbDataReader reader = query.ExecuteReader())
+				{
+					if (memberNames.Length > reader.FieldCount)
+						throw new IndexOutOfRangeException(
+							$"{nameof(ExecuteList)}: {memberNames.Length} members, {nameof(DbDataReader.FieldCount)} = {reader.FieldCount}");
+
+					while (reader.Read())
+					{
+						var item = (T)Activator.CreateInstance(type, memberFlags | BindingFlags.CreateInstance, null, constructorArguments ?? Array.Empty<object>(), null);
+						for (int column = 0; column < memberNames.Length; column++)
+						{
+							if (reader.IsDBNull(column)) continue;
+
+							object value = reader.GetValue(column);
+							var property = type.GetProperty(memberNames[column], memberFlags);
+							if (property != null)
+							{
+								property.SetValue(item, ConvertTo(value, property.PropertyType));
+								continue;
+							}
+
+							var field = type.GetField(memberNames[column], memberFlags)
+								?? throw new MissingMemberException(type.FullName, memberNames[column]);
+							field.SetValue(item, ConvertTo(value, field.FieldType));
+						}
+
+						result.Add(item);
+					}
+				}
+			}
+			finally
+			{
+				session?.Dispose();
+			}
+
+			return result;
+		}
+
+		private static object ConvertTo(object value, Type type)
+		{
+			var target = Nullable.GetUnderlyingType(type) ?? type;
+			return target.IsInstanceOfType(value) ? value : Convert.ChangeType(value, target, System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>
 		/// Executes a SQL <see cref="Query"/> and returns its result in a <see cref="HashSet{T}"/>. Rows are read from <paramref name="column"/> in <paramref name="query"/>.
 		/// </summary>
 		/// <typeparam name="T">The type of column in the query results.</typeparam>

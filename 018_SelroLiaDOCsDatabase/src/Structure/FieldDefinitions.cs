@@ -225,6 +225,74 @@ namespace SelroLia.DOCs.Database.Structure
             return fieldText;
         }
 
+        /// <summary>
+        /// Column text for ALTER TABLE ... ADD / ALTER COLUMN on SQL Server: name, type and NULL
+        /// clause; an added NOT NULL column also gets its default (named when a constraint name
+        /// is given) and an identity column IDENTITY(1, 1). ALTER COLUMN takes no default.
+        /// </summary>
+        internal static string GetSqlFieldText( string fieldName, ParameterTypeId type, int size, bool nullable, bool add,
+            string defaultValue, string defaultConstraint, bool identity )
+        {
+            var fieldText = fieldName + " " + MsSqlExtensions.GetDbType( type, size ) + ( nullable ? " NULL" : " NOT NULL" );
+
+            if ( identity )
+            {
+                fieldText += " IDENTITY(1, 1)";
+            }
+            else if ( add && !nullable && !string.IsNullOrEmpty( defaultValue ) )
+            {
+                if ( !string.IsNullOrEmpty( defaultConstraint ) )
+                {
+                    fieldText += " CONSTRAINT " + defaultConstraint;
+                }
+
+                fieldText += " DEFAULT " + defaultValue;
+            }
+
+            return fieldText;
+        }
+
+        /// <summary>
+        /// Column text for PostgreSQL. Adding: name, type (SERIAL/BIGSERIAL for identity), NULL
+        /// clause and, for a NOT NULL column, its default. Altering (the text follows
+        /// "ALTER COLUMN "): the new type, then SET or DROP NOT NULL and the default as further
+        /// ALTER COLUMN actions of the same statement.
+        /// </summary>
+        internal static string GetPostgreSqlFieldText( string fieldName, ParameterTypeId type, int size, bool nullable, bool add,
+            string defaultValue, string defaultConstraint, bool identity )
+        {
+            if ( add )
+            {
+                if ( identity )
+                {
+                    return fieldName + " " + ( type == ParameterTypeId.BigInt ? "BIGSERIAL" : "SERIAL" ) + ( nullable ? " NULL" : " NOT NULL" );
+                }
+
+                var fieldText = fieldName + " " + PostgreSqlExtensions.GetDbType( type, size ) + ( nullable ? " NULL" : " NOT NULL" );
+                if ( !nullable && !string.IsNullOrEmpty( defaultValue ) )
+                {
+                    if ( !string.IsNullOrEmpty( defaultConstraint ) )
+                    {
+                        fieldText += " CONSTRAINT " + defaultConstraint;
+                    }
+
+                    fieldText += " DEFAULT (" + defaultValue + ")";
+                }
+
+                return fieldText;
+            }
+
+            var dbType = PostgreSqlExtensions.GetDbType( type, size );
+            var alterText = fieldName + " TYPE " + dbType + " USING " + fieldName + "::" + dbType;
+            alterText += ", ALTER COLUMN " + fieldName + ( nullable ? " DROP NOT NULL" : " SET NOT NULL" );
+            if ( !string.IsNullOrEmpty( defaultValue ) )
+            {
+                alterText += ", ALTER COLUMN " + fieldName + " SET DEFAULT (" + defaultValue + ")";
+            }
+
+            return alterText;
+        }
+
         internal static string GetDefaultSequenceValue( string sequenceName )
         {
             // For example, sequence dbo.SQ_DOCS gives NEXT VALUE FOR dbo.SQ_DOCS.

@@ -433,7 +433,7 @@ namespace SelroLia.DOCs.Database.Terms.XML
         /// Не готово для XmlDataType
         /// </remarks>
         private static string GetPreparedFirstOperand(
-            QueryBuilder query,
+            Query query,
             string firstValue,
             OperationType operationType,
             object secondValue,
@@ -476,7 +476,7 @@ namespace SelroLia.DOCs.Database.Terms.XML
             return sf.Lower(leftOp);
         }
         
-        private static EscapedValue GetValueAsString(QueryBuilder query, OperationType operationType, object value)
+        private static EscapedValue GetValueAsString(Query query, OperationType operationType, object value)
         {
             DatabaseGateway dbGateway = query.Database;
             switch (operationType) 
@@ -513,7 +513,7 @@ namespace SelroLia.DOCs.Database.Terms.XML
                 value = $"{guid}".ToLower();
             }
 
-            return query.Escape(value, true);
+            return ValuesToEscapedConverter.Escape(query, value, true);
         }
     }
 }
