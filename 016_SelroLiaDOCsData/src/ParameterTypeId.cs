@@ -40,12 +40,15 @@ namespace SelroLia.DOCs.Data
 		[EnumMember] Image = 25,
 		[EnumMember] Html = 26,
 		[EnumMember] Rtf = 27,
+		// Storage types of the database layer's providers (numbered after the reference-like
+		// types 31..33): an 8-byte floating point, an array of values, a GUID kept as text and a
+		// server NUMBER.
+		[EnumMember] Double = 34,
+		[EnumMember] Array = 35,
+		[EnumMember] Guid = 36,
+		[EnumMember] Number = 37,
 		[EnumMember] XML = 28,
 		[EnumMember] DateTimeWithOffset = 29,
 		[EnumMember] DataTable = 30,
-		[EnumMember] Double = 31,
-		[EnumMember] Array = 32,
-		[EnumMember] Guid = 33,
-		[EnumMember] Number = 34,
 	}
 }

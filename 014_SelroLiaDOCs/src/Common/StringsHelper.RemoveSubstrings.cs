@@ -3,31 +3,34 @@ namespace SelroLia.DOCs.Common
 	public static partial class StringsHelper
 	{
 		/// <summary>
-		/// Cuts out every part of the text that runs from a start marker to the next end marker
-		/// (both markers included) and writes the hint in its place. A start marker with no end
-		/// marker after it cuts to the end of the text. Null or empty text is returned as is.
+		/// Cuts out every part of <paramref name="source"/> that runs from <paramref name="start"/> to the
+		/// next <paramref name="end"/> (both markers included) and puts <paramref name="hint"/> in its place.
+		/// A start with no end after it is cut to the end of the text, so nothing between the markers
+		/// is left (the query log hides encryption parts this way).
 		/// </summary>
 		public static string RemoveSubstringsAndInsertHint(string source, string start, string end, string hint)
 		{
-			if (string.IsNullOrEmpty(source) || string.IsNullOrEmpty(start) || string.IsNullOrEmpty(end))
+			if (string.IsNullOrEmpty(source) || string.IsNullOrEmpty(start))
 				return source;
 
-			var builder = new System.Text.StringBuilder(source.Length);
-			int position = 0;
-			while (position < source.Length)
-			{
-				int startIndex = source.IndexOf(start, position, System.StringComparison.Ordinal);
-				if (startIndex < 0)
-					break;
+			var index = source.IndexOf(start, System.StringComparison.Ordinal);
+			if (index < 0)
+				return source;
 
-				builder.Append(source, position, startIndex - position).Append(hint);
-				int endIndex = source.IndexOf(end, startIndex + start.Length, System.StringComparison.Ordinal);
-				position = endIndex < 0 ? source.Length : endIndex + end.Length;
+			var result = new System.Text.StringBuilder(source.Length);
+			var from = 0;
+			while (index >= 0)
+			{
+				result.Append(source, from, index - from).Append(hint);
+				var to = string.IsNullOrEmpty(end) ? -1 : source.IndexOf(end, index + start.Length, System.StringComparison.Ordinal);
+				if (to < 0)
+					return result.ToString();
+
+				from = to + end.Length;
+				index = source.IndexOf(start, from, System.StringComparison.Ordinal);
 			}
 
-			if (position < source.Length)
-				builder.Append(source, position, source.Length - position);
-			return builder.ToString();
+			return result.Append(source, from, source.Length - from).ToString();
 		}
 	}
 }
