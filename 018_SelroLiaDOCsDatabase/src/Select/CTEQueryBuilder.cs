@@ -130,11 +130,11 @@ namespace SelroLia.DOCs.Database.Select
             // the owner.
             if (tableName == "%%AutoAlias%%")
             {
-                tableName = owner.Table(GenerateUniqueAlias("recursive"));
+                tableName = owner.Table(GenerateUniqueAlias("recursive"), temporary: true);
             }
             else if (tableName.Contains("%%AutoAlias%%"))
             {
-                tableName = owner.Table(tableName.Replace("%%AutoAlias%%", GenerateUniqueId().ToString()));
+                tableName = owner.Table(tableName.Replace("%%AutoAlias%%", GenerateUniqueId().ToString()), temporary: true);
             }
 
             Table = tableName;
