@@ -10,6 +10,7 @@ namespace SelroLia.DOCs.Common
     {
         [EnumMember] SqlServer = 0,
         [EnumMember] Oracle = 1,
-        [EnumMember] PostgreSql = 2
+        [EnumMember] PostgreSql = 2,
+        [EnumMember] Unknown = -1
     }
 }

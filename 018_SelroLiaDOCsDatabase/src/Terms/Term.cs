@@ -46,9 +46,9 @@ namespace SelroLia.DOCs.Database.Terms
 			builder.Append(SecondOperand);
 
 			// LIKE and NOT LIKE get '!' as the escape character on any real server, so callers
-			// must escape %, _ and ! with '!' in the pattern. With no database, no ESCAPE clause
-			// is written.
-			if (database != null && Operator.EndsWith("LIKE", System.StringComparison.OrdinalIgnoreCase))
+			// must escape %, _ and ! with '!' in the pattern. With no database or server type
+			// Unknown, no ESCAPE clause is written.
+			if (database != null && database.DatabaseServer != DatabaseServerType.Unknown && Operator.EndsWith("LIKE", System.StringComparison.OrdinalIgnoreCase))
 			{
 				builder.Append(string.Format(" ESCAPE '{0}'", '!'));
 			}
