@@ -38,9 +38,9 @@ namespace DdxTablesInfoReader.Commons.Structure
         public string Guid { get; set; }
 
         [DataMember(Order = 4, EmitDefaultValue = false)]
-        [DefaultValue(ParameterTypeId.Integer)]
+        [DefaultValue(ParameterTypeId.Int)]
         [XmlAttribute("type")]
-        public ParameterTypeId ParameterType { get; set; } = ParameterTypeId.Integer;
+        public ParameterTypeId ParameterType { get; set; } = ParameterTypeId.Int;
 
         [DataMember(Order = 5, EmitDefaultValue = false)]
         [DefaultValue(0)]
@@ -230,7 +230,7 @@ namespace DdxTablesInfoReader.Commons.Structure
                 Identity      = systemField.IsIdentity(),
                 Length        = 4,
                 Nullable      = systemField.IsNullable(),
-                ParameterType = ParameterTypeId.Integer,
+                ParameterType = ParameterTypeId.Int,
                 FieldName     = systemField.EnumToString()
             };
         }
@@ -242,7 +242,7 @@ namespace DdxTablesInfoReader.Commons.Structure
                 Identity      = systemField.IsIdentity(),
                 Length        = 4,
                 Nullable      = systemField.IsNullable(),
-                ParameterType = ParameterTypeId.Integer,
+                ParameterType = ParameterTypeId.Int,
                 FieldName     = systemField.EnumToString()
             };
         }
