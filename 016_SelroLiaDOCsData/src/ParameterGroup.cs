@@ -203,6 +203,15 @@ namespace SelroLia.DOCs.Data
 		[DataMember(Order = 28, EmitDefaultValue = false)]
 		public virtual string UserControl { get; set; }
 
+		/// <summary>
+		/// System columns of the group's table; null when they were not loaded.
+		/// </summary>
+		[DataMember(Order = 29, EmitDefaultValue = false)]
+		public virtual List<SelroLia.DOCs.Common.SystemFields> SystemParameters { get; set; }
+
+		[XmlIgnore]
+		public bool HasSystemParameters => SystemParameters != null && SystemParameters.Count > 0;
+
 		[XmlIgnore]
 		public bool IsLink => GroupType == ParameterGroupType.Link;
 
@@ -269,6 +278,7 @@ namespace SelroLia.DOCs.Data
 			PrivateFolderPrototypeId = group.PrivateFolderPrototypeId;
 			AuthorAccessGroupId = group.AuthorAccessGroupId;
 			UserControl = group.UserControl;
+			SystemParameters = group.SystemParameters?.ToList();
 			Parameters = (ParameterInfoCollection)group.Parameters?.Clone();
 			Indexes = group.Indexes?.Select(index => (Index)index.Clone()).ToList();
 		}

@@ -71,7 +71,13 @@ namespace SelroLia.DOCs.Common
         /// Direction is last, so a field appended after it leaves existing numbers unchanged.
         /// </summary>
         [NotNullable]
-        Direction // Однонаправленная или двунаправленная связь
+        Direction, // Однонаправленная или двунаправленная связь
+
+        /// <summary>
+        ///     Ид родительского объекта связи иерархии.
+        /// </summary>
+        [NotNullable]
+        ParentObjectId
         
         #endregion
     }

@@ -1,5 +1,8 @@
+using System;
+using System.IO;
 using System.Text;
 using System.Xml;
+using System.Xml.Serialization;
 
 namespace SelroLia.DOCs.Common
 {
@@ -31,6 +34,34 @@ namespace SelroLia.DOCs.Common
 				XmlResolver = null,
 				CloseInput = false,
 			};
+		}
+
+		/// <summary>
+		/// Writes the value as an XML element of the given type, indented, without an XML
+		/// declaration (callers that write a file put their own before it); the stream stays open.
+		/// </summary>
+		public static void Serialize(Stream stream, Type type, object value)
+		{
+			XmlWriterSettings settings = CreateWriterSettings();
+			settings.Indent = true;
+			settings.OmitXmlDeclaration = true;
+
+			using (XmlWriter writer = XmlWriter.Create(stream, settings))
+			{
+				new XmlSerializer(type).Serialize(writer, value);
+			}
+		}
+
+		/// <summary>
+		/// Reads the whole file as one document of type T.
+		/// </summary>
+		public static T DeserializeFromFile<T>(string fileName)
+		{
+			using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+			using (XmlReader reader = XmlReader.Create(stream, CreateReaderSettings()))
+			{
+				return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
+			}
 		}
 	}
 }

@@ -16,7 +16,7 @@ namespace DdxTablesInfoReader.Commons.Extensions
 		/// </summary>
 		/// <param name="tableName">Наименование таблицы.</param>
 		/// <returns>Ключ наименования таблицы.</returns>
-		public static String GetTableNameKey(String tableName)
+		public static String GetTableNameKey(this String tableName)
 		{
 			return tableName.Trim().ToUpperInvariant();
 		}

@@ -183,7 +183,7 @@ namespace DdxTablesInfoReader.Commons.Structure
                 case SystemFields.ParentObjectId:
                 case SystemFields.ChildObjectId:
                 case SystemFields.ModifiedServer:
-                    fieldInfo.ParameterType = ParameterTypeId.Long;
+                    fieldInfo.ParameterType = ParameterTypeId.BigInt;
                     fieldInfo.Length = 8;
                     break;
                 case SystemFields.ObjectTypeId:
@@ -196,7 +196,7 @@ namespace DdxTablesInfoReader.Commons.Structure
                 case SystemFields.ObjectFileDeleted:
                 case SystemFields.FileSource:
                 case SystemFields.Comment:
-                    fieldInfo.ParameterType = ParameterTypeId.CString;
+                    fieldInfo.ParameterType = ParameterTypeId.NVarChar;
                     // Length -1 marks an unbounded string, unlike the fixed sizes 8 and 16 above.
                     fieldInfo.Length = -1;
                     break;
@@ -211,7 +211,7 @@ namespace DdxTablesInfoReader.Commons.Structure
 
             if ( systemField == LinkSystemFields.ParentObjectId )
             {
-                result.ParameterType = ParameterTypeId.Identifier;
+                result.ParameterType = ParameterTypeId.UniqueIdentifier;
                 // Identifier fields carry no explicit length here, so 0 replaces the template's 4.
                 result.Length = 0;
             }
