@@ -1,29 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SelroLia.DOCs.ApplicationSideConfiguration;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Helpers;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.DAC;
-using SelroLia.DOCs.Database.Management.Tables;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.Database.Select.Columns.Values;
-using SelroLia.DOCs.Database.Select.Predicates;
 using SelroLia.DOCs.Database.Select.Tables;
-using SelroLia.DOCs.Database.Where;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
-using SelroLia.DOCs.Model.AutoValues;
-using SelroLia.DOCs.Model.References.Headers;
 using SelroLia.DOCs.Model.Structure;
-using SelroLia.DOCs.Model.Structure.Parameters;
-using SelroLia.DOCs.RemotePrintRPC;
 using SelroLia.DOCs.RPC;
-using SelroLia.DOCs.Security;
 using SelroLia.DOCs.Server.Common;
-using SelroLia.DOCs.Server.Common.Caching;
 
 namespace SelroLia.DOCs.DatabaseObjects.Cache
 {

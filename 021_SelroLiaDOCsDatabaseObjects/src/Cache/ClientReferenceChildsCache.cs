@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using SelroLia.DOCs.Common.Collections;
-using SelroLia.DOCs.Server.Common.Caching;
 
 namespace SelroLia.DOCs.DatabaseObjects.Cache
 {

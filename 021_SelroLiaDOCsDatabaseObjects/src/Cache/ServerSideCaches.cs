@@ -12,7 +12,6 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 using SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceTypes;
 using SelroLia.DOCs.NLog.Extensions;
 using SelroLia.DOCs.Server;
-using SelroLia.DOCs.Server.Tasks;
 using SelroLia.DOCs.Common.Helpers.Configuration;
 
 namespace SelroLia.DOCs.DatabaseObjects.Cache

@@ -1,6 +1,5 @@
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
-using SelroLia.DOCs.Data.Access;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 
 using System;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.CustomFunctions;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.ServerResources.Strings;

@@ -12,7 +12,6 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Common.TextSerializers;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.DatabaseObjects.Export.Objects;
-using SelroLia.DOCs.Services;
 
 namespace SelroLia.DOCs.DatabaseObjects.Export
 {

@@ -6,7 +6,6 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.DatabaseObjects.Export.Objects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Changes;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.RPC;
 using SelroLia.DOCs.Server.Common;

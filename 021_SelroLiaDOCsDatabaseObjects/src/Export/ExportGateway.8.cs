@@ -9,7 +9,6 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
-using SelroLia.DOCs.Common.View.Settings;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
@@ -24,7 +23,6 @@ using SelroLia.DOCs.RPC.Data;
 using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.RPC.Server;
 using SelroLia.DOCs.Server.Common;
-using SelroLia.DOCs.Server.Common.Objects;
 
 namespace SelroLia.DOCs.DatabaseObjects.Export
 {

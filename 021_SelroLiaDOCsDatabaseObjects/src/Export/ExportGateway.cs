@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.TextSerializers;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.AclAuthoringTool;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Common.Compatibility.Expressions;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Common.Helpers.Configuration;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Access;
-using SelroLia.DOCs.Data.Expressions;
 using SelroLia.DOCs.Data.Logging;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;

@@ -10,7 +10,6 @@ using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Cache.Utility;
 using SelroLia.DOCs.DatabaseObjects.Properties;
 using SelroLia.DOCs.Resources;
-using SelroLia.DOCs.RPC.GroupOperations;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

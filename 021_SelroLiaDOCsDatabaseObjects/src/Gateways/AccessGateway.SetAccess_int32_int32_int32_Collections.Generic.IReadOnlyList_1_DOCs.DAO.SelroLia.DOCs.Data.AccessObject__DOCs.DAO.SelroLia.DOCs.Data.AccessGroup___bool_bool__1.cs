@@ -9,11 +9,9 @@ using SelroLia.DOCs.Data.Logging;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.Database.SystemVariables;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Logging;
-using SelroLia.DOCs.RPC.WCF;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

@@ -12,8 +12,6 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects.Cache;
-using SelroLia.DOCs.Database.DeclareQueries.Access;
-using SelroLia.DOCs.Server.Common.Security.Access;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

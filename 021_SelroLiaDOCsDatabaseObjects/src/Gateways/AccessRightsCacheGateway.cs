@@ -7,7 +7,6 @@ using NLog;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Helpers;
 using SelroLia.DOCs.Common.Helpers.Configuration;
-using SelroLia.DOCs.Common.Logger;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Objects;

@@ -15,8 +15,6 @@ using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
-using SelroLia.DOCs.Database.Select.Joins;
-using SelroLia.DOCs.Database.Expose;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

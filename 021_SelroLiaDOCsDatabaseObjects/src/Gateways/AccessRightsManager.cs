@@ -5,10 +5,8 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.Database.Select.Joins;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Access;
 using SelroLia.DOCs.Data.Search;
 
 using AccessRightsSimple = SelroLia.DOCs.DatabaseObjects.Gateways.AccessRightsReader.SimpleAccessRights;

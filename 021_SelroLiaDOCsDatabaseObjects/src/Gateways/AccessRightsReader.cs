@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Data.Access;
 using SelroLia.DOCs.Database;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways

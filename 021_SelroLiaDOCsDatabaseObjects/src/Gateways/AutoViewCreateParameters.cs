@@ -5,10 +5,8 @@ using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.ExtendedParameters;
+using static SelroLia.DOCs.Data.ExtendedParameters;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.Delete;
-using SelroLia.DOCs.Database.Dictionaries;
 using SelroLia.DOCs.Database.Select;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways

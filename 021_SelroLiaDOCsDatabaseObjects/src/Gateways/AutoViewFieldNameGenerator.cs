@@ -1,7 +1,7 @@
 using System;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.ExtendedParameters.Fields;
+using static SelroLia.DOCs.Data.ExtendedParameters.Fields;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.ExtendedParameters;
+using static SelroLia.DOCs.Data.ExtendedParameters;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Extensions;
 

@@ -9,7 +9,7 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Access;
-using SelroLia.DOCs.Data.MetadataSchemeLegacy;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.Objects;

@@ -4,14 +4,10 @@ using System.Linq;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
-using SelroLia.DOCs.Constants;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.Common.DataViews;
-using SelroLia.DOCs.Common.Diagnostics;
-using SelroLia.DOCs.ServerResources.Resources;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

@@ -4,10 +4,8 @@ using System.Data;
 using System.Linq;
 
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Common.Caching;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Administration.Security;
 using SelroLia.DOCs.Database;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways

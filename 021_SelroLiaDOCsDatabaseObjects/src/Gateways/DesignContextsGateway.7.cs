@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Access;
-using SelroLia.DOCs.Data.Access.Checkers;
 using SelroLia.DOCs.Data.Logging;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Logging;
-using SelroLia.DOCs.DataProcessor;
 using SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways

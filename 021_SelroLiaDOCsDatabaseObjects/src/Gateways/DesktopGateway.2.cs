@@ -6,14 +6,13 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Converters;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Exceptions;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.RPC;
 using SelroLia.DOCs.ServerResources.Strings;
-using SelroLia.DOCs.ServerResources.Strings.Texts;
+using static SelroLia.DOCs.ServerResources.Strings.Texts;
 using SelroLia.DOCs.DatabaseObjects.Objects;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways

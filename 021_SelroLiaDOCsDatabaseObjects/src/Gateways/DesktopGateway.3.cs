@@ -10,17 +10,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 	using System.Runtime.CompilerServices;
 	using System.Security.Principal;
 	using SelroLia.DOCs.Common;
-	using SelroLia.DOCs.Common.Cache;
 	using SelroLia.DOCs.Common.Extensions;
 	using SelroLia.DOCs.Data;
-	using SelroLia.DOCs.Data.Actions;
-	using SelroLia.DOCs.Data.Access;
-	using SelroLia.DOCs.Data.HierarchicalLists;
 	using SelroLia.DOCs.Data.Search;
-	using SelroLia.DOCs.Data.Utility;
 	using SelroLia.DOCs.Database;
 	using SelroLia.DOCs.Database.ChangingData;
-	using SelroLia.DOCs.Database.QueryExtensions;
 	using SelroLia.DOCs.Database.Select;
 	using SelroLia.DOCs.Database.Terms;
 	using SelroLia.DOCs.DatabaseObjects.Cache;

@@ -10,7 +10,6 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
-using SelroLia.DOCs.Database.Convert;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Data;

@@ -6,8 +6,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
     using SelroLia.DOCs.Database.ChangingData;
     using SelroLia.DOCs.DatabaseObjects.Cache;
     using SelroLia.DOCs.Data;
-    using SelroLia.DOCs.Data.ExtendedParameters;
-    using SelroLia.DOCs.Data.ExtendedParameters.Fields;
+    using static SelroLia.DOCs.Data.ExtendedParameters;
+    using static SelroLia.DOCs.Data.ExtendedParameters.Fields;
 
     // insert extended parameter query builder
     internal sealed class ExtParamValuesInsertQueriesBuilder : ExtParamValuesModifyQueriesBuilder<InsertMultipleRowsQueryBuilder>

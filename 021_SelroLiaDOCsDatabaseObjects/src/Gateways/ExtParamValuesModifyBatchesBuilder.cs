@@ -7,7 +7,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
     using SelroLia.DOCs.Common.Extensions;
     using SelroLia.DOCs.Database;
     using SelroLia.DOCs.Database.ChangingData;
-    using SelroLia.DOCs.Data.ExtendedParameters;
+    using static SelroLia.DOCs.Data.ExtendedParameters;
 
     /// <summary>
     /// Groups queries by value table, giving one sub-batch per table; enumerating yields these

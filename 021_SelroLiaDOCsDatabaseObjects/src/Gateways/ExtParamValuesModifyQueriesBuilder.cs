@@ -7,7 +7,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
     using SelroLia.DOCs.Common.Extensions;
     using SelroLia.DOCs.Database;
     using SelroLia.DOCs.Database.ChangingData;
-    using SelroLia.DOCs.Data.ExtendedParameters;
+    using static SelroLia.DOCs.Data.ExtendedParameters;
 
     // Класс для построения запросов (наборов запросов, объединенных в пакеты) вставки/изменения/удаления параметров в хранилище
     internal abstract class ExtParamValuesModifyQueriesBuilder<T> : ExtParamValuesBaseQueriesBuilder, IEnumerable<T> where T : ChangingDataQueryBuilder

@@ -6,7 +6,7 @@ using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 
-using SelroLia.DOCs.Data.ExtendedParameters;
+using static SelroLia.DOCs.Data.ExtendedParameters;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

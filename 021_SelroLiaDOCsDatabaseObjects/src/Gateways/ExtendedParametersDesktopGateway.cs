@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.ExtendedParameters.Fields;
+using static SelroLia.DOCs.Data.ExtendedParameters.Fields;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;

@@ -8,7 +8,6 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseObjects.Constraints;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Parameters;
 using SelroLia.DOCs.DatabaseObjects.Utils;
-using SelroLia.DOCs.RPC.Channel;
 using Res = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways

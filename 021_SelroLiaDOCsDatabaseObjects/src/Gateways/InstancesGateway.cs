@@ -10,7 +10,6 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.DatabaseObjects.RPC.ParameterGroupObjects;
 using SelroLia.DOCs.DatabaseObjects.Types;
-using SelroLia.DOCs.RPC.Data.Common;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

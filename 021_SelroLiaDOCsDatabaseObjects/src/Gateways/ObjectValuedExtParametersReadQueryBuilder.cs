@@ -6,7 +6,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
     using SelroLia.DOCs.Common;
     using SelroLia.DOCs.Data;
-    using SelroLia.DOCs.Data.ExtendedParameters;
+    using static SelroLia.DOCs.Data.ExtendedParameters;
     using SelroLia.DOCs.Database;
     using SelroLia.DOCs.Database.Select;
 

@@ -3,8 +3,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 	using System;
 	using System.Collections.Generic;
 	using SelroLia.DOCs.Data;
-	using SelroLia.DOCs.Data.ExtendedParameters;
-	using SelroLia.DOCs.Data.ExtendedParameters.Fields;
+	using static SelroLia.DOCs.Data.ExtendedParameters;
+	using static SelroLia.DOCs.Data.ExtendedParameters.Fields;
 	using SelroLia.DOCs.Database;
 	using SelroLia.DOCs.Database.ChangingData;
 	using SelroLia.DOCs.Database.Select;

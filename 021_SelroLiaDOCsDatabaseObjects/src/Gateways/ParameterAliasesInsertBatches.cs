@@ -4,8 +4,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 	using SelroLia.DOCs.Common.Extensions;
 	using Database.ChangingData;
 	using Data;
-	using Data.ExtendedParameters;
-	using Data.ExtendedParameters.Fields;
+	using static Data.ExtendedParameters;
+	using static Data.ExtendedParameters.Fields;
 	using Database;
 	using Reference;
 

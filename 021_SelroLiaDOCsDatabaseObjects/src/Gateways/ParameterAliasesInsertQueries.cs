@@ -3,8 +3,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 	using SelroLia.DOCs.Common.Extensions;
 	using SelroLia.DOCs.Database;
 	using SelroLia.DOCs.Database.ChangingData;
-	using SelroLia.DOCs.Data.ExtendedParameters;
-	using SelroLia.DOCs.Data.ExtendedParameters.Fields;
+	using static SelroLia.DOCs.Data.ExtendedParameters;
+	using static SelroLia.DOCs.Data.ExtendedParameters.Fields;
 	using Reference;
 
 	internal static class ParameterAliasesInsertQueries

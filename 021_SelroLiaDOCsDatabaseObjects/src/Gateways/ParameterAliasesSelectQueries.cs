@@ -8,10 +8,10 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using Tables = SelroLia.DOCs.Data.ExtendedParameters.Tables;
-using Fields = SelroLia.DOCs.Data.ExtendedParameters.Fields.ExtendedParameterRefLinks;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
+	using Fields = SelroLia.DOCs.Data.ExtendedParameters.Fields.ExtendedParameterRefLinks;
 	/// <summary>
 	/// Query builders over the extended-parameter reference-link table, all aliased as
 	/// "extParRefLinks"; callers that look fields up by that alias depend on this name.

@@ -6,11 +6,11 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using StorageTables = SelroLia.DOCs.Data.ExtendedParameters.StorageTables;
-using Fields = SelroLia.DOCs.Data.ExtendedParameters.Fields.ExtendedParametersStorages;
 using Fields_Values = SelroLia.DOCs.Data.ExtendedParameters.Fields.Values;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
+	using Fields = SelroLia.DOCs.Data.ExtendedParameters.Fields.ExtendedParametersStorages;
 	internal static class ParameterAliasesUpdateBatches
 	{
 		/// <summary>

@@ -2,10 +2,10 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using Tables = SelroLia.DOCs.Data.ExtendedParameters.Tables;
-using Fields = SelroLia.DOCs.Data.ExtendedParameters.Fields.ExtendedParameterRefLinks;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
+	using Fields = SelroLia.DOCs.Data.ExtendedParameters.Fields.ExtendedParameterRefLinks;
 	internal static class ParameterAliasesUpdateQueries
 	{
 		/// <summary>

@@ -9,7 +9,6 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Extensions;
 using SelroLia.DOCs.Database.Structure;
-using SelroLia.DOCs.Diagnostics;
 using System.Text.RegularExpressions;
 using SelroLia.DOCs.Database.Caches;
 using PrimaryKey = SelroLia.DOCs.Database.Structure.PrimaryKey;

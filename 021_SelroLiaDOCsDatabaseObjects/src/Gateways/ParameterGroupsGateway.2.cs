@@ -10,8 +10,6 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
-using SelroLia.DOCs.Database.Conditions;
-using SelroLia.DOCs.Database.JetDriver;
 using SelroLia.DOCs.Database.Profiler;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Sequences;
@@ -31,7 +29,6 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.ParameterGroups;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.FullTextSearching.Events;
 using SelroLia.DOCs.DatabaseObjects.Import;
-using SelroLia.DOCs.Security;
 using NLogger = NLog.Logger;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 

@@ -12,7 +12,6 @@ using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Programmability;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
-using SelroLia.DOCs.Database.Structure.Tables;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Model.Structure;

@@ -7,21 +7,15 @@ using System.Collections.Generic;
 using SelroLia.DOCs;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
-using SelroLia.DOCs.Constants;
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.RPC.RemoteProcedures;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.FluentApi;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Terms;
-using SelroLia.DOCs.Database.Query;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Queries;
-using SelroLia.DOCs.Exceptions;
 using SelroLia.DOCs.Model.Access;
-using SelroLia.DOCs.ServiceProcess;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

@@ -4,7 +4,7 @@ using System.Data;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Encryption;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.ExtendedParameters;
+using static SelroLia.DOCs.Data.ExtendedParameters;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;

@@ -9,7 +9,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
-using SelroLia.DOCs.Data.ExtendedParameters.Fields;
+using static SelroLia.DOCs.Data.ExtendedParameters.Fields;
 using SelroLia.DOCs.DatabaseObjects.Queries.ParameterListValues;
 using Fields = SelroLia.DOCs.Database.Fields;
 using TableType = SelroLia.DOCs.Database.TableType;

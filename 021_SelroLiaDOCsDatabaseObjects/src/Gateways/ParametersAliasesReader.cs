@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Data.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
-using Fields = SelroLia.DOCs.Data.ExtendedParameters.Fields.ExtendedParameterRefLinks;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
+	using Fields = SelroLia.DOCs.Data.ExtendedParameters.Fields.ExtendedParameterRefLinks;
 	internal static class ParametersAliasesReader
 	{
 		internal static List<ExtendedParameterReferenceLink> ReadParametersAliasesTable(DatabaseGateway database)

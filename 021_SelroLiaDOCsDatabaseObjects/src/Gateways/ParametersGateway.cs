@@ -20,7 +20,6 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Parameters;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects;
 using SelroLia.DOCs.DatabaseObjects.Queries;
-using SelroLia.DOCs.Server.Common.Logging.Messages;
 using SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways

@@ -1,7 +1,6 @@
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.DataModel;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

@@ -1,6 +1,6 @@
 using System.Data;
 
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;

@@ -16,7 +16,6 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 using SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy;
 using SelroLia.DOCs.DatabaseObjects.Import;
-using SelroLia.DOCs.RPC.Faults;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

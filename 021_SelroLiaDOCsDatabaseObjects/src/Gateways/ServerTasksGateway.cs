@@ -16,7 +16,7 @@ using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Database.Terms.XML;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.ServerEvents;
 using SelroLia.DOCs.DatabaseObjects.Tables;
 using SelroLia.DOCs.ServerResources;

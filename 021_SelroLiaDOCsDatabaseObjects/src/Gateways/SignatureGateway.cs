@@ -11,7 +11,6 @@ using T = System.Collections.Generic.List<SelroLia.DOCs.Data.Signature>;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Access;
 using SelroLia.DOCs.Data.Logging;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;

@@ -6,7 +6,6 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects.Database;
-using SelroLia.DOCs.Security;
 using SelroLia.DOCs.Data;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways

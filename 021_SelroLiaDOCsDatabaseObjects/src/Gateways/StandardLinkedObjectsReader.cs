@@ -16,7 +16,6 @@ using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Caches;
-using SelroLia.DOCs.Database.Reading;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.NLog.Extensions;

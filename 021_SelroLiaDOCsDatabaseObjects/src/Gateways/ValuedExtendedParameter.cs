@@ -4,7 +4,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
     using System.Data.Common;
 
     using SelroLia.DOCs.Data;
-    using SelroLia.DOCs.Data.ExtendedParameters;
+    using static SelroLia.DOCs.Data.ExtendedParameters;
     using SelroLia.DOCs.Database;
     using SelroLia.DOCs.Database.Select;
     using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;

@@ -22,7 +22,6 @@ using SelroLia.DOCs.DatabaseObjects.Export;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 using SelroLia.DOCs.NLog.Extensions;
-using SelroLia.DOCs.Server.Common.Packets.Connection.Sessions;
 using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.ServerSetup.Configuration;
 

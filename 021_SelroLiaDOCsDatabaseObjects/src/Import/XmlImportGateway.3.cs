@@ -10,20 +10,14 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Common.TextSerializers;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Dialogs;
-using SelroLia.DOCs.Data.Import;
-using SelroLia.DOCs.Data.Security;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
-using SelroLia.DOCs.Database.Modification;
-using SelroLia.DOCs.Database.Search;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
-using SelroLia.DOCs.Database.Utils;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Security;
-using SelroLia.DOCs.ServerResources.Extensions;
 using SelroLia.DOCs.ServerSetup.Configuration;
 
 namespace SelroLia.DOCs.DatabaseObjects.Import

@@ -11,38 +11,21 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Threading.Tasks;
 
-using SelroLia.DOCs.Application;
-using SelroLia.DOCs.Application.ImportManager;
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Common.Attributes;
 using SelroLia.DOCs.Common.Extensions;
-using SelroLia.DOCs.Common.FileSystem;
-using SelroLia.DOCs.Common.ReferenceTreePath;
-using SelroLia.DOCs.Common.Server;
-using SelroLia.DOCs.Common.Settings;
 using SelroLia.DOCs.Common.TextSerializers;
-using SelroLia.DOCs.Common.TextSerializers.Json;
-using SelroLia.DOCs.Common.TimeCards;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Extensions;
-using SelroLia.DOCs.Database.LocalDataBase;
 using SelroLia.DOCs.DatabaseObjects.Export;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.DatabaseObjects.Resources;
 using SelroLia.DOCs.DatabaseObjects.Services;
-using SelroLia.DOCs.Mail;
-using SelroLia.DOCs.Progress;
 using SelroLia.DOCs.RPC;
 using SelroLia.DOCs.RPC.Exceptions;
-using SelroLia.DOCs.Security;
 using SelroLia.DOCs.Server.Common;
-using SelroLia.DOCs.Server.Common.Security;
-using SelroLia.DOCs.Server.Extensions;
-using SelroLia.DOCs.Server.Service;
 using SelroLia.DOCs.ServerSetup;
-using SelroLia.DOCs.Structure;
 
 using ParameterServerConsts = SelroLia.DOCs.Common.ParameterServerConsts;
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Common.TextSerializers;
-using SelroLia.DOCs.Data.Objects;
 
 namespace SelroLia.DOCs.DatabaseObjects.Export.Classes
 {

@@ -1,7 +1,6 @@
 using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Objects;
 using SelroLia.DOCs.Common.TextSerializers;
 using SelroLia.DOCs.Resources.Strings;
 

@@ -3,7 +3,6 @@ using System.Linq;
 
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Data.Access;
 using SelroLia.DOCs.Common;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.AccessRights

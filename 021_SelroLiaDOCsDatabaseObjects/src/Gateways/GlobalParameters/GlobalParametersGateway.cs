@@ -1,15 +1,12 @@
 using System;
 
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Common.ObjectModel.Views;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.Query.Extensions;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Order;
 using SelroLia.DOCs.DatabaseObjects.Queries;
-using SelroLia.DOCs.Server.Common.Messages;
 
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.GlobalParameters

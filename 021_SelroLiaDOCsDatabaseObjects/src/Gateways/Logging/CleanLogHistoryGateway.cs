@@ -2,11 +2,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 {
 	#region Namespace Imports
 	using SelroLia.DOCs.Data;
-	using SelroLia.DOCs.Data.Parameters;
 	using SelroLia.DOCs.Data.Search;
 	using SelroLia.DOCs.Database;
 	using SelroLia.DOCs.Database.Select;
-	using SelroLia.DOCs.Database.Servers;
 	using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 	using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging;
 	using SelroLia.DOCs.Common;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SelroLia.DOCs.Common.Logging;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseObjects.Exceptions;

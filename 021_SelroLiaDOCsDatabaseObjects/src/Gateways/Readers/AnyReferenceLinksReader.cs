@@ -5,7 +5,6 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.Languages.TexqlParser;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.Database.Select;

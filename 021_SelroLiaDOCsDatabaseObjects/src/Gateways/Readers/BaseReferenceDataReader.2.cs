@@ -8,19 +8,13 @@ using System.Text;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.History;
 using SelroLia.DOCs.Data.Search;
-using SelroLia.DOCs.Data.Terms;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.Common;
-using SelroLia.DOCs.Database.PreQuery;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Database;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.ChildObjects;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.DynamicFields;
-using SelroLia.DOCs.Server.Common.Model;
-using SelroLia.DOCs.Server.Common.Model.DynamicComplexTemporal;
 using SortOrder = SelroLia.DOCs.Data.Search.SortOrder;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers

@@ -7,34 +7,21 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
     using System.Data;
 
     using SelroLia.DOCs.Common;
-    using SelroLia.DOCs.Common.Xml;
     using SelroLia.DOCs.Data;
     using SelroLia.DOCs.Data.Search;
     using SelroLia.DOCs.Database;
-    using SelroLia.DOCs.Database.Script.Objects;
     using SelroLia.DOCs.Database.Select;
-    using SelroLia.DOCs.Database.Script;
     using SelroLia.DOCs.Database.Terms;
-    using SelroLia.DOCs.Database.Select.Predicates;
     using SelroLia.DOCs.Database.Select.Fields;
-    using SelroLia.DOCs.Database.Select.From;
-    using SelroLia.DOCs.Database.Select.Order;
-    using SelroLia.DOCs.Database.Select.Differences;
-    using SelroLia.DOCs.Database.Select.GracefulNames;
-    using SelroLia.DOCs.Database.ValueConditions;
-    using SelroLia.DOCs.Database.Parameterization;
     using FromItem = SelroLia.DOCs.Database.Select.From.FromItem;
     using HierarchyType = SelroLia.DOCs.Data.HierarchyType;
     using MacroField = SelroLia.DOCs.Database.Select.Fields.MacroField;
     using SelectStatementOptions = SelroLia.DOCs.Database.Select.SelectStatementOptions;
-    using SelroLia.DOCs.Database.Dictionary;
     using Condition = SelroLia.DOCs.Database.Select.Conditions.Condition;
     using OrderDirection = SelroLia.DOCs.Database.Select.Order.OrderDirection;
-    using SelroLia.DOCs.Database.Select.Conditions;
     using DerivativesWindowInfo = SelroLia.DOCs.Data.DerivativesWindowInfo;
     using ProjectionType = SelroLia.DOCs.Data.ProjectionType;
     using LinkType = SelroLia.DOCs.Data.LinkType;
-    using SelroLia.DOCs.Database.Select.Type;
     using ParameterContext = SelroLia.DOCs.DatabaseObjects.Gateways.PageReader.ParameterContext;
 
     public abstract partial class BaseReferenceDataReader : PageReader<DynamicDataSet>

@@ -10,13 +10,9 @@ using SelroLia.DOCs.Common.Enums;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
-using SelroLia.DOCs.Data.ServerRequests;
-using SelroLia.DOCs.Data.ServerRequests.Attributes;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
-using SelroLia.DOCs.Database.Wrappers;
-using SelroLia.DOCs.PropertyParser;
 using SelroLia.DOCs.Server.Common;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers

@@ -1,7 +1,6 @@
 using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.ReferenceDataObject;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;

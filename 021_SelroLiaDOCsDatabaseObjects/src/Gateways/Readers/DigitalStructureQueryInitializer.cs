@@ -6,7 +6,6 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 	using SelroLia.DOCs.Common;
 	using SelroLia.DOCs.Common.Extensions;
 	using SelroLia.DOCs.Data;
-	using SelroLia.DOCs.Data.Applicability;
 	using SelroLia.DOCs.Data.Search;
 	using SelroLia.DOCs.Database;
 	using SelroLia.DOCs.Database.Select;

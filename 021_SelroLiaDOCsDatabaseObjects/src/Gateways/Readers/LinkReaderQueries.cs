@@ -8,7 +8,6 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.FluentSqlGenerator.Common.Extensions;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.NLog.Extensions;

@@ -8,12 +8,9 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Caches;
-using SelroLia.DOCs.Database.Functions;
-using SelroLia.DOCs.Database.OneToOne;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Gateways.DataSources;
-using SelroLia.DOCs.IconsMetadata;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 {

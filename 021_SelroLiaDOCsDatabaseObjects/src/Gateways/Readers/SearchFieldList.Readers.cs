@@ -3,19 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
-using SelroLia.DOCs.Common.ObjectModel;
-using SelroLia.DOCs.Containers;
 using SelroLia.DOCs.DatabaseObjects.Search;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
-using SelroLia.DOCs.Data.DataTransfer;
-using SelroLia.DOCs.Data.DataTransfer.ObjectModel;
-using SelroLia.DOCs.Data.Search.BuiltIn;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
-using SelroLia.DOCs.Security;
-using SelroLia.DOCs.Server.Lingua;
 using SelroLia.DOCs.ServerSetup.Configuration;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers

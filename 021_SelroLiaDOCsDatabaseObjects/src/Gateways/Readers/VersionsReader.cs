@@ -3,7 +3,6 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.Data;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.GlobalTermsBuilders;
 

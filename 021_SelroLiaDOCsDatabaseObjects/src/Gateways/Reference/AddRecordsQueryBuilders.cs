@@ -3,8 +3,6 @@ using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.Builders;
-using SelroLia.DOCs.Database.Builders.Generators;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;

@@ -13,7 +13,6 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.DatabaseObjects.Programs.Queries;
 using SelroLia.DOCs.ServerResources;
-using SelroLia.DOCs.Database.Operands;
 using SelroLia.DOCs.DatabaseObjects.Import;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference

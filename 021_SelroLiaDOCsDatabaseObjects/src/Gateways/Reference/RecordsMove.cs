@@ -8,7 +8,6 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 	using SelroLia.DOCs.Common;
 	using SelroLia.DOCs.Common.Extensions;
 	using SelroLia.DOCs.Data;
-	using SelroLia.DOCs.Data.Construct;
 	using SelroLia.DOCs.Data.Search;
 	using SelroLia.DOCs.Database;
 	using SelroLia.DOCs.Database.ChangingData;

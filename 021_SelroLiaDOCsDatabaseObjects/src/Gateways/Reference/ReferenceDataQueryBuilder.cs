@@ -5,7 +5,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 	using SelroLia.DOCs.Common;
 	using SelroLia.DOCs.Data;
-	using SelroLia.DOCs.Data.Sorting;
+	using static SelroLia.DOCs.Data.Sorting;
 	using SelroLia.DOCs.Database;
 	using SelroLia.DOCs.Database.Select;
 	using SelroLia.DOCs.Data.Search;

@@ -7,7 +7,6 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Logging;
 using SelroLia.DOCs.Data.Search;
-using SelroLia.DOCs.Data.Server;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.DatabaseEntities;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Characteristics;

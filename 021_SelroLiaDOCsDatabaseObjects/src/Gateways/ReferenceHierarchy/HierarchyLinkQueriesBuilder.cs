@@ -2,27 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using SelroLia.DOCs.Auth;
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Common.Debug;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
-using SelroLia.DOCs.Database.DataTable;
-using SelroLia.DOCs.Database.Expressions;
-using SelroLia.DOCs.Database.FieldConditions;
-using SelroLia.DOCs.Database.RdbmsFeatures;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.Database.Struct;
 using SelroLia.DOCs.DatabaseObjects.Cache.References;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Instances;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links;
 using SelroLia.DOCs.DatabaseObjects.Import;
-using SelroLia.DOCs.Logging;
 using SelroLia.DOCs.Model;
-using SelroLia.DOCs.Model.Details;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 {

@@ -1,27 +1,14 @@
 using System.Collections.Generic;
-using SelroLia.DOCs.Auth;
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Common.Building;
-using SelroLia.DOCs.Common.Debug;
-using SelroLia.DOCs.Common.Events;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
-using SelroLia.DOCs.Database.Expressions;
-using SelroLia.DOCs.Database.RdbmsFeatures;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.Database.Struct;
 using SelroLia.DOCs.DatabaseObjects.ChildObjectCollectors;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Modifications;
 using SelroLia.DOCs.DatabaseObjects.Notifications;
-using SelroLia.DOCs.Logging;
-using SelroLia.DOCs.Security.Cryptography;
-using SelroLia.DOCs.Server.Diagnostics;
-using SelroLia.DOCs.Services;
-using SelroLia.DOCs.Statistics;
-using SelroLia.DOCs.Tools;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 {

@@ -3,7 +3,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import.Objects
 	using System;
 	using System.Collections.Generic;
 
-	using SelroLia.DOCs.Common.Extensions.ArrayExtensions;
+	using static SelroLia.DOCs.Common.Extensions.ArrayExtensions;
 	using SelroLia.DOCs.Common.TextSerializers;
 	using SelroLia.DOCs.Data;
 

@@ -10,7 +10,6 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
-using SelroLia.DOCs.Utils;
 
 namespace SelroLia.DOCs.DatabaseObjects.ServerEvents.Managers
 {

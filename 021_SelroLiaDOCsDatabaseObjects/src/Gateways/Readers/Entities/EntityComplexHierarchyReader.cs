@@ -5,9 +5,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Select.Tables;
-using SelroLia.DOCs.Database.Sql;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.ServerResources.Resources.Interface;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Entities
 {

@@ -5,7 +5,6 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Select.Tables;
-using SelroLia.DOCs.Database.Sql;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Entities
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Access;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links;
 

@@ -1,6 +1,5 @@
 using SelroLia.DOCs.DatabaseObjects.Logging.XmlDescription.StructureLog;
 using SelroLia.DOCs.Model.Structure;
-using SelroLia.DOCs.RPC.Serialization.Converters;
 
 namespace SelroLia.DOCs.DatabaseObjects.Logging.Objects.StructureLog
 {

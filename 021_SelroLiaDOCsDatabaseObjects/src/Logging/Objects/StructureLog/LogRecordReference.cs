@@ -1,10 +1,7 @@
 using System;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects.XmlDescription.StructureLog;
 using SelroLia.DOCs.Model.Structure;
-using SelroLia.DOCs.RPC.Serialization.Converters;
 using SelroLia.DOCs.Model.References;
-using SelroLia.DOCs.Common.Diagnostics;
-using SelroLia.DOCs.Model.Metadata;
 using Guid = System.Guid;
 using ArrayUpdateMode = SelroLia.DOCs.Common.ArrayUpdateMode;
 

@@ -1,7 +1,5 @@
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects.XmlDescription.StructureLog;
-using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
-using SelroLia.DOCs.RPC.Serialization.Converters;
 
 namespace SelroLia.DOCs.DatabaseObjects.Logging.Objects.StructureLog
 {

@@ -1,7 +1,6 @@
 using SelroLia.DOCs.DatabaseObjects.Logging.XmlDescription.StructureLog;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
-using SelroLia.DOCs.RPC.Serialization.Converters;
 
 namespace SelroLia.DOCs.DatabaseObjects.Logging.Objects.StructureLog
 {
