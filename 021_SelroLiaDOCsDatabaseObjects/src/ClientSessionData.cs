@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using SelroLia.DOCs.Common.Encryption;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.DatabaseObjects.Gateways;
+using SelroLia.DOCs.DatabaseObjects.Logging.Objects;
+using SelroLia.DOCs.DatabaseObjects.Logging.Readers;
+using SelroLia.DOCs.Server.DatabaseObjects;
+
+namespace SelroLia.DOCs.DatabaseObjects
+{
+    /// <summary>
+    /// Данные клиентской сессии: пользователь, компьютер и клиентское представление, от имени
+    /// которых шлюзы работают с базой, права пользователя и параметры сессии.
+    /// </summary>
+    public class ClientSessionData : IDisposable
+    {
+        private LogUser _userInfo;
+        private Guid _userGuid;
+        private string _userFullName;
+
+        /// <summary>
+        /// Opens the session of the given user. The user's rights are read through the database
+        /// gateway; without a gateway the session counts as an administrator's.
+        /// </summary>
+        public ClientSessionData(int userId, int hostId, int clientViewId, DatabaseGateway database)
+        {
+            Id = Guid.NewGuid();
+            SessionGuid = Id;
+            UserId = userId;
+            HostId = hostId;
+            ClientViewId = clientViewId;
+            Access = new UserAccessInfo();
+            Access.Initialize(userId, database);
+        }
+
+        /// <summary>
+        /// A session of another user on the same connection: host, client view, configuration,
+        /// transactions mode and opened certificates are taken from the given session.
+        /// </summary>
+        public ClientSessionData(ClientSessionData session, int userId, Guid userGuid)
+            : this(userId, session?.HostId ?? 0, session?.ClientViewId ?? 0, null)
+        {
+            _userGuid = userGuid;
+            if (session != null)
+            {
+                ConfigurationId = session.ConfigurationId;
+                UseTransactions = session.UseTransactions;
+                OperationTimeout = session.OperationTimeout;
+                IpAddress = session.IpAddress;
+                MacAddress = session.MacAddress;
+                Certificates = session.Certificates;
+            }
+            IsSystem = userId == UsersGateway.EvreTroId;
+        }
+
+        /// <summary>
+        /// Сессия системного пользователя с правами администратора.
+        /// </summary>
+        public static ClientSessionData CreateAdministratorSession(DatabaseGateway database = null)
+        {
+            // Rights are not read from the database: the system session is an administrator's.
+            return CreateLightweightAdministratorSession();
+        }
+
+        /// <summary>
+        /// Сессия системного пользователя с правами администратора, без обращения к базе данных.
+        /// </summary>
+        public static ClientSessionData CreateLightweightAdministratorSession()
+        {
+            return new ClientSessionData(UsersGateway.EvreTroId, 0, 0, null)
+            {
+                _userGuid = SystemObjects.EvreTro,
+                _userFullName = UsersGateway.EvreTroName,
+                IsSystem = true
+            };
+        }
+
+        /// <summary>
+        /// Идентификатор сессии на сервере.
+        /// </summary>
+        public Guid Id { get; }
+
+        /// <summary>
+        /// Guid сессии, под которым она пишется в журнал сессий.
+        /// </summary>
+        public Guid SessionGuid { get; set; }
+
+        public int UserId { get; }
+
+        public int HostId { get; }
+
+        public int ClientViewId { get; }
+
+        /// <summary>
+        /// Права и группы пользователя сессии.
+        /// </summary>
+        public UserAccessInfo Access { get; }
+
+        /// <summary>
+        /// Признак системной сессии (от имени системного пользователя).
+        /// </summary>
+        public bool IsSystem { get; private set; }
+
+        /// <summary>
+        /// Guid пользователя; read from the Users reference on first use when not given.
+        /// </summary>
+        public Guid UserGuid
+        {
+            get
+            {
+                if (_userGuid == Guid.Empty)
+                    _userGuid = UserInfo?.UserGuid ?? Guid.Empty;
+                return _userGuid;
+            }
+        }
+
+        /// <summary>
+        /// Полное имя пользователя; read from the Users reference on first use when not given.
+        /// </summary>
+        public string UserFullName
+        {
+            get
+            {
+                if (_userFullName == null)
+                    _userFullName = UserInfo?.UserFullName;
+                return _userFullName;
+            }
+        }
+
+        private LogUser UserInfo => _userInfo ?? (_userInfo = UsersReader.GetUserInfo(UserId));
+
+        /// <summary>
+        /// Идентификатор клиентской конфигурации сессии.
+        /// </summary>
+        public int ConfigurationId { get; set; }
+
+        /// <summary>
+        /// Мандатный уровень доступа пользователя.
+        /// </summary>
+        public int AccessLevel { get; set; }
+
+        public string IpAddress { get; set; }
+
+        public string MacAddress { get; set; }
+
+        public bool UseTransactions { get; set; }
+
+        /// <summary>
+        /// Время выполнения операции, заданное клиентом; zero leaves the gateways' own timeouts.
+        /// </summary>
+        public TimeSpan OperationTimeout { get; set; }
+
+        /// <summary>
+        /// Сертификаты, открытые в этой сессии.
+        /// </summary>
+        public CertificateSessionItemsCollection Certificates { get; set; }
+
+        /// <summary>
+        /// Лицензии, занятые сессией.
+        /// </summary>
+        public List<IProductUsage> Products { get; set; }
+
+        public bool OpenSuccessfully { get; set; }
+
+        public bool NormalShutdown { get; set; }
+
+        public bool IsDisposed { get; private set; }
+
+        public void Dispose()
+        {
+            if (IsDisposed)
+                return;
+
+            IsDisposed = true;
+            Certificates = null;
+        }
+    }
+}
