@@ -7,7 +7,7 @@ using System.Linq;
 using System.Collections.Generic;
 
 using static SelroLia.DOCs.DatabaseObjects.Cache.CredentialAccessStatesCache;
-using static SelroLia.DOCs.Data.Access.AccessRightsManager;
+using static SelroLia.DOCs.DatabaseObjects.Gateways.AccessRightsManager;
 
 namespace SelroLia.DOCs.DatabaseObjects.Cache
 {

@@ -22,6 +22,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Logging.DataLog;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
+    using AccessRights = SelroLia.DOCs.Data.AccessRights;
     public partial class AccessGateway : Gateway
     {
         public void RestoreReferenceAccessRights(int referenceId)

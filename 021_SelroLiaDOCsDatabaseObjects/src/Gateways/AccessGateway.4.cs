@@ -17,6 +17,7 @@ using SelroLia.DOCs.Database.Extensions;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
+	using AccessRights = SelroLia.DOCs.Data.AccessRights;
 	public partial class AccessGateway : Gateway
 	{
 		public List<AllowedObjectInfo> GetAllowedObjectsForUser(AccessCommandId command, int referenceId, IEnumerable<int> objectIds, int userId, AccessTypeID accessType = AccessTypeID.CommandView)

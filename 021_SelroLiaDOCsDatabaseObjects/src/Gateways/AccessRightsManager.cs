@@ -10,12 +10,11 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 
 using AccessRightsSimple = SelroLia.DOCs.DatabaseObjects.Gateways.AccessRightsReader.SimpleAccessRights;
-using ReferencesAccessFindOptions = SelroLia.DOCs.Data.Access.AccessRightsManager.ReferencesAccessFindOptions;
-using AccessRightsLoadOptions = SelroLia.DOCs.Data.Access.AccessRightsManager.AccessRightsLoadOptions;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
-    public static class AccessRightsManager
+    using AccessRights = SelroLia.DOCs.Data.AccessRights;
+    public static partial class AccessRightsManager
     {
 		/// <summary>
 		/// Access types accepted by the AddGroups option. Rights of either type count as access to

@@ -6,6 +6,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
+using Index = SelroLia.DOCs.Data.Index;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

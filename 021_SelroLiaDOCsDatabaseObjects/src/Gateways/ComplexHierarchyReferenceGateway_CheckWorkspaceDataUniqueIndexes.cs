@@ -9,6 +9,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Extensions;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
+using Index = SelroLia.DOCs.Data.Index;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

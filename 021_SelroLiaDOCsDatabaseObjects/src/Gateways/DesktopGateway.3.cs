@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 	using SelroLia.DOCs.DatabaseObjects.ReadWriteAccess;
 	using SelroLia.DOCs.NLog.Extensions;
 
-	public class DesktopGateway : DesktopBaseGateway
+	public partial class DesktopGateway : DesktopBaseGateway
 	{
 		#region restore
 

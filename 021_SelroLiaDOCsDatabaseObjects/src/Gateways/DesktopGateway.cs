@@ -11,7 +11,7 @@ using SelroLia.DOCs.Database.Terms;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
-    public class DesktopGateway : DesktopBaseGateway
+    public partial class DesktopGateway : DesktopBaseGateway
     {
         public DesktopGateway(DatabaseGateway database, ClientSessionData session) : base(database, session)
         {

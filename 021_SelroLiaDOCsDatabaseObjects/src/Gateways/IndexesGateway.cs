@@ -12,6 +12,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Import;
+using Index = SelroLia.DOCs.Data.Index;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

@@ -16,6 +16,7 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.Model.Access;
+using Index = SelroLia.DOCs.Data.Index;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

@@ -17,7 +17,7 @@ using SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Import
 {
-    public class XmlImportGateway : ImportGateway
+    public partial class XmlImportGateway : ImportGateway
     {
         public override bool EncryptionSupported { get; set; }
 

@@ -15,38 +15,6 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 	/// Базовый класс для чтения объектов из таблиц, ссылающихся на объекты из группы Classes.
 	/// </summary>
 	public abstract partial class BaseReferenceDataReader : PageReader<DynamicDataSet> {
-		internal RootReadAction _readActions;
-
-		/// <summary>
-		/// Настройки выборки, значения которых не могут быть изменены после создания читателя.
-		/// </summary>
-		public ReferenceLoadSettings Settings {
-			get;
-		}
-
-		public ParameterGroupsGateway GroupsGateway {
-			get;
-		}
-
-		internal AliasesMapper Aliases {
-			get;
-		}
-
-		/// <summary>
-		/// Возвращает значение, указывающее нужно ли учитывать параметры конфигурации экземпляров при составлении условий фильтра.
-		/// </summary>
-		internal bool UseInstanceConfigurationTermsSettings {
-			get;
-		}
-
-		protected internal ReferenceChildObjectsInfo ChildObjectsInfo {
-			get; set;
-		}
-
-		protected bool HasChildrenCheckIsSubQuery {
-			get; set;
-		}
-
 		internal void AddHasChildrenTerms(SelectQueryBuilder mainQuery, ParameterGroup mainGroup, string mainGroupAlias, ReadActionGroup readAction) {
 			// Count-only queries return no rows to mark, and flat groups have no children, so
 			// nothing is added.

@@ -18,6 +18,7 @@ using SelroLia.DOCs.DatabaseObjects.Records;
 using SelroLia.DOCs.DatabaseObjects.Settings;
 using SelroLia.DOCs.NLog.Extensions;
 using SelroLia.DOCs.ServerResources.Strings;
+using Index = SelroLia.DOCs.Data.Index;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 {
