@@ -5,7 +5,6 @@ using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Parameters;
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceObjects;
 
 namespace SelroLia.DOCs.DatabaseObjects.Cache
 {

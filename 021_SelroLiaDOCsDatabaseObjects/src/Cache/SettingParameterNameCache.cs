@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 
 namespace SelroLia.DOCs.DatabaseObjects.Cache

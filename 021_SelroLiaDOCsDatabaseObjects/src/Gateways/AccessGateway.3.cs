@@ -9,11 +9,8 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Logging;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.DatabaseObjects.Access;
 using SelroLia.DOCs.DatabaseObjects.Cache;
-using SelroLia.DOCs.DatabaseObjects.EventManagement;
 using SelroLia.DOCs.DatabaseObjects.Logging;
-using SelroLia.DOCs.DatabaseObjects.Settings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

@@ -9,7 +9,6 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseObjects.Cache;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Services;
 
 #endregion
 

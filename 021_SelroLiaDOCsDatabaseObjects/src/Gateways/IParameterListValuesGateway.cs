@@ -3,7 +3,6 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Structure;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.DatabaseObjects.Utils;
 using Res = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways

@@ -11,9 +11,7 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
-using SelroLia.DOCs.DatabaseObjects.Classes;
 using SelroLia.DOCs.DatabaseObjects.Import;
-using SelroLia.DOCs.DatabaseObjects.Parameters;
 using SelroLia.DOCs.ServerResources;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways

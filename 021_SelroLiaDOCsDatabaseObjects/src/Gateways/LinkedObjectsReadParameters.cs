@@ -1,5 +1,4 @@
 using JetBrains.Annotations;
-using SelroLia.DOCs.DatabaseObjects.ClientData;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

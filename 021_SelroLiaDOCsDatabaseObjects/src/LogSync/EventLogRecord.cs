@@ -4,6 +4,7 @@ using System.Xml.Serialization;
 using JetBrains.Annotations;
 
 using SelroLia.DOCs.Data.Logging;
+using DataLog = SelroLia.DOCs.Data.Logging.DataLog;
 
 namespace SelroLia.DOCs.DatabaseObjects.LogSync
 {

@@ -9,8 +9,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
     /// </summary>
     internal interface IDataLoggerDesktopActions
     {
-        void LogEventCheckinObjects(IEnumerable<(DataLogContext context, ReferenceObjectDescription referenceObject, DataLogCheckinParameters parameters)> checkInObjects);
-        void LogEventCheckoutObjects(IEnumerable<(DataLogContext context, ReferenceObjectDescription referenceObject, DatalogCheckOutParameters parameters)> checkOutObjects);
-        void LogEventCheckoutUndoObjects(IEnumerable<(DataLogContext context, ReferenceObjectDescription referenceObject)> checkOutUndoObjects);
+        void LogEventCheckinObjects(IEnumerable<(DataLogContext Context, ReferenceObjectDescription NewObject, DataLogCheckinParameters Parameters)> checkInObjects);
+        void LogEventCheckoutObjects(IEnumerable<(DataLogContext Context, ReferenceObjectDescription PrevObject, DatalogCheckOutParameters Parameters)> checkOutObjects);
+        void LogEventCheckoutUndoObjects(IEnumerable<(DataLogContext Context, ReferenceObjectDescription PrevObject)> checkOutUndoObjects);
     }
 }

@@ -3,6 +3,7 @@ using System;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Interfaces;
 using SelroLia.DOCs.Data.Logging;
+using DataLog = SelroLia.DOCs.Data.Logging.DataLog;
 
 namespace SelroLia.DOCs.DatabaseObjects.Logging
 {
@@ -51,7 +52,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
         /// <summary>
         /// Builds a text dump of the record fields and the full description for diagnostics.
         /// </summary>
-        public string GetDump()
+        public virtual string GetDump()
         {
             string dump =
                 $"Type: {GetType().Name};" +

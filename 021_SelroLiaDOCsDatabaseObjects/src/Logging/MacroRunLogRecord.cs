@@ -1,6 +1,7 @@
 using System;
 
 using SelroLia.DOCs.Data.Logging;
+using MacroRunLog = SelroLia.DOCs.Data.Logging.MacroRunLog;
 
 namespace SelroLia.DOCs.DatabaseObjects.Logging
 {

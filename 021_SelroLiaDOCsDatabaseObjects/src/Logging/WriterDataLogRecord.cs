@@ -11,7 +11,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.NLog.Extensions;
 
-using static SelroLia.DOCs.DatabaseObjects.Logging.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.DatabaseObjects.Logging
 {

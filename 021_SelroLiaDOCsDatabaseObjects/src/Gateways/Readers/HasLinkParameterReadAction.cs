@@ -16,7 +16,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         /// <summary>
         /// The column is true when the linked value at this index is not NULL.
         /// </summary>
-        public override bool Read(DbDataReader reader, int row)
+        protected override bool InternalRead(DbDataReader reader, int row)
         {
             _column.SetValue(row, !reader.IsDBNull(_index));
 

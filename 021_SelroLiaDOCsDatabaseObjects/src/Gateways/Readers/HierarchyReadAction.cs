@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         /// A row is always written to the result table; 0 as the link id marks an object with no
         /// hierarchy link.
         /// </summary>
-        public override bool Read(DbDataReader reader, int row)
+        protected override bool InternalRead(DbDataReader reader, int row)
         {
             int rowId = _objectIdColumn.GetValue(row);
 
@@ -50,7 +50,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                 // Nested actions fill the link row; their failure stops reading without writing a
                 // result row.
-                if (!base.Read(reader, linkRow))
+                if (!base.InternalRead(reader, linkRow))
                     return false;
             }
 

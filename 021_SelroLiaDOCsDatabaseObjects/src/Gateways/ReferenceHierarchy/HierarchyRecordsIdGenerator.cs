@@ -5,10 +5,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.DatabaseObjects.ChildObjectCollectors;
 using SelroLia.DOCs.DatabaseObjects.Cache;
-using SelroLia.DOCs.DatabaseObjects.Modifications;
-using SelroLia.DOCs.DatabaseObjects.Notifications;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 {

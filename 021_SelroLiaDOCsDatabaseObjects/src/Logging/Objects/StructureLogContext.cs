@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using SelroLia.DOCs.Common.Helpers.Configuration;
-using SelroLia.DOCs.DatabaseObjects.Logging.Writers;
 
 namespace SelroLia.DOCs.DatabaseObjects.Logging.Objects
 {

@@ -1,5 +1,4 @@
 using System;
-using SelroLia.DOCs.DatabaseObjects.Logging.Objects.SessionsLog;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects.XmlDescription.SessionsLog;
 using EventType = SelroLia.DOCs.Data.Logging.SessionsLog.SessionLogEventType;
 

@@ -1,5 +1,4 @@
 using SelroLia.DOCs.DatabaseObjects.Logging.Builders.DataLog;
-using SelroLia.DOCs.DatabaseObjects.Logging.Objects.StagesLog;
 using EventType = SelroLia.DOCs.Data.Logging.StagesLog.StagesLogEventType;
 
 namespace SelroLia.DOCs.DatabaseObjects.Logging.Builders.StagesLog

@@ -1,6 +1,5 @@
 using SelroLia.DOCs.DatabaseObjects.Logging.XmlDescription.StructureLog;
 using SelroLia.DOCs.Model;
-using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.DatabaseObjects.Logging.Objects.StructureLog

@@ -1,7 +1,6 @@
 using System;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects.XmlDescription.StructureLog;
 using SelroLia.DOCs.Model.Structure;
-using SelroLia.DOCs.Model.References;
 using Guid = System.Guid;
 using ArrayUpdateMode = SelroLia.DOCs.Common.ArrayUpdateMode;
 

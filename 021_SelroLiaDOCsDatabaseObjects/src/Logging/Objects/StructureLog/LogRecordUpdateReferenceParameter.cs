@@ -1,5 +1,4 @@
 using SelroLia.DOCs.DatabaseObjects.Logging.XmlDescription.StructureLog;
-using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.DatabaseObjects.Logging.Objects.StructureLog

@@ -1,6 +1,7 @@
 using System;
 
 using SelroLia.DOCs.Data.Logging;
+using UpdatesLog = SelroLia.DOCs.Data.Logging.UpdatesLog;
 
 namespace SelroLia.DOCs.DatabaseObjects.Queries.DatabaseObjects.UpdateHistory
 {
