@@ -16,7 +16,6 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Export.Objects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Nomenclature.Contract;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 using SelroLia.DOCs.RPC;
 using SelroLia.DOCs.RPC.Data;

@@ -15,7 +15,6 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Export;
 using SelroLia.DOCs.DatabaseObjects.Export.Objects;
-using SelroLia.DOCs.DatabaseObjects.Export.Objects.ExportObjectBaseInternals;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
 using SelroLia.DOCs.ServerResources.Strings;

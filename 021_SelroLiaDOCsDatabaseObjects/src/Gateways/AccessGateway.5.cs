@@ -5,9 +5,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.DatabaseObjects.Algorithms;
 using SelroLia.DOCs.DatabaseObjects.Cache;
-using SelroLia.DOCs.DatabaseObjects.Cache.Utility;
 using SelroLia.DOCs.DatabaseObjects.Properties;
 using SelroLia.DOCs.Resources;
 

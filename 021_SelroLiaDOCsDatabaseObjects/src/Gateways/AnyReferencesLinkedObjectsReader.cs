@@ -11,7 +11,6 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects.Database;
 using SelroLia.DOCs.NLog.Extensions;
-using SelroLia.DOCs.DatabaseObjects.ClientData;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

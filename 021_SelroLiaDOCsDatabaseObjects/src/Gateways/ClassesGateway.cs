@@ -5,7 +5,6 @@ using System.Linq;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Classes;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Objects;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects;

@@ -13,7 +13,6 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Cache.References;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 using SelroLia.DOCs.DatabaseObjects.Import;
-using SelroLia.DOCs.DatabaseObjects.Query.Reference.Links;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways

@@ -13,7 +13,6 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.RPC;
 using SelroLia.DOCs.ServerResources.Strings;
 using static SelroLia.DOCs.ServerResources.Strings.Texts;
-using SelroLia.DOCs.DatabaseObjects.Objects;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

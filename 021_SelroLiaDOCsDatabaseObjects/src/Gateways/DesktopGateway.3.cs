@@ -18,12 +18,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 	using SelroLia.DOCs.Database.Select;
 	using SelroLia.DOCs.Database.Terms;
 	using SelroLia.DOCs.DatabaseObjects.Cache;
-	using SelroLia.DOCs.DatabaseObjects.Cache.ObjectCacheEntries;
-	using SelroLia.DOCs.DatabaseObjects.Gateways.Cache;
 	using SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
 	using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 	using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Restore;
-	using SelroLia.DOCs.DatabaseObjects.ReadWriteAccess;
 	using SelroLia.DOCs.NLog.Extensions;
 
 	public partial class DesktopGateway : DesktopBaseGateway

@@ -5,9 +5,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Structure;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.DatabaseObjects.Constraints;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Parameters;
-using SelroLia.DOCs.DatabaseObjects.Utils;
 using Res = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways

@@ -10,11 +10,9 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Tables;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Database.Update;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Links;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 using SelroLia.DOCs.DatabaseObjects.Import;
-using SelroLia.DOCs.DatabaseObjects.Objects;
 using SelroLia.DOCs.Server.Common;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways

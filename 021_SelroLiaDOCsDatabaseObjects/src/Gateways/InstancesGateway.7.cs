@@ -10,7 +10,6 @@ using SelroLia.DOCs.Database.Select.Fields;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.DatabaseObjects.Import;
-using SelroLia.DOCs.DatabaseObjects.References;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

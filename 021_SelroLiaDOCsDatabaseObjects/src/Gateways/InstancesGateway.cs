@@ -8,8 +8,6 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Import;
-using SelroLia.DOCs.DatabaseObjects.RPC.ParameterGroupObjects;
-using SelroLia.DOCs.DatabaseObjects.Types;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

@@ -6,7 +6,6 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.FluentAPI;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Fields;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

@@ -4,8 +4,6 @@ using System.Linq;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.DatabaseObjects.ClientData;
-using SelroLia.DOCs.DatabaseObjects.Common;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects.Database;
 

@@ -15,7 +15,6 @@ using SelroLia.DOCs.Database.Select.Fields;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Writers;
 using SelroLia.DOCs.Server.Common.Validators;
 using static SelroLia.DOCs.Common.Extensions.AdvancedEnumsExtensions;
 

@@ -12,13 +12,9 @@ using SelroLia.DOCs.Database.Extensions;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Cache;
-using SelroLia.DOCs.DatabaseObjects.Configuration;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects;
-using SelroLia.DOCs.DatabaseObjects.Processor;
-using SelroLia.DOCs.DatabaseObjects.Security;
-using SelroLia.DOCs.DatabaseObjects.Side;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.References;
 

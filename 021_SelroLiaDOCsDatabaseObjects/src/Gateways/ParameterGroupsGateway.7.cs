@@ -8,7 +8,6 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.DatabaseObjects.ClientProfile;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

@@ -10,10 +10,8 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Cache;
-using SelroLia.DOCs.DatabaseObjects.Fields.QueryGenerators;
 using SelroLia.DOCs.DatabaseObjects.Gateways.AccessRights;
 using SelroLia.DOCs.DatabaseObjects.Gateways.ParameterGroups;
-using SelroLia.DOCs.DatabaseObjects.Security;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

@@ -18,7 +18,6 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Database.Terms.XML;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.ServerEvents;
-using SelroLia.DOCs.DatabaseObjects.Tables;
 using SelroLia.DOCs.ServerResources;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways

@@ -7,7 +7,6 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Users;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

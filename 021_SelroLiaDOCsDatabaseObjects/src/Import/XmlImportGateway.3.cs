@@ -17,7 +17,6 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
-using SelroLia.DOCs.DatabaseObjects.Security;
 using SelroLia.DOCs.ServerSetup.Configuration;
 
 namespace SelroLia.DOCs.DatabaseObjects.Import

@@ -20,8 +20,6 @@ using SelroLia.DOCs.Database.Extensions;
 using SelroLia.DOCs.DatabaseObjects.Export;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Import;
-using SelroLia.DOCs.DatabaseObjects.Resources;
-using SelroLia.DOCs.DatabaseObjects.Services;
 using SelroLia.DOCs.RPC;
 using SelroLia.DOCs.RPC.Exceptions;
 using SelroLia.DOCs.Server.Common;

@@ -14,7 +14,6 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Export;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Import.Objects;
-using SelroLia.DOCs.DatabaseObjects.Objects;
 using SelroLia.DOCs.NLog.Extensions;
 
 namespace SelroLia.DOCs.DatabaseObjects.Import

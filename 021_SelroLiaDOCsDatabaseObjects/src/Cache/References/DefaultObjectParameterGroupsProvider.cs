@@ -4,18 +4,11 @@ using System.Text.Json;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Caches;
-using SelroLia.DOCs.DatabaseObjects.Access.Credentials;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Classes;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Documents;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
-using SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceTypes;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Versions;
-using SelroLia.DOCs.DatabaseObjects.Queryable;
-using SelroLia.DOCs.DatabaseObjects.Sql;
-using SelroLia.DOCs.DatabaseObjects.Sql.Selects;
 using SelroLia.DOCs.NLog.Extensions;
 
 namespace SelroLia.DOCs.DatabaseObjects.Cache.References

@@ -5,7 +5,6 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.DatabaseObjects.Order;
 using SelroLia.DOCs.DatabaseObjects.Queries;
 
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Logging.Fields;
 using ValuesToEscapedConverter = SelroLia.DOCs.Database.ValuesToEscapedConverter;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging

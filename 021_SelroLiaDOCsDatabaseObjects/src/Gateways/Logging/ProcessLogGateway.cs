@@ -4,7 +4,6 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Logging.Fields;
 using ValuesToEscapedConverter = SelroLia.DOCs.Database.ValuesToEscapedConverter;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging

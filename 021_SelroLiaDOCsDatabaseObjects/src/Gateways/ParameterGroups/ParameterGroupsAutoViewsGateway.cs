@@ -2,10 +2,6 @@ using System;
 using System.Collections.Generic;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.DatabaseObjects.Exceptions;
-using SelroLia.DOCs.DatabaseObjects.Gateways.DynamicFunctions;
-using SelroLia.DOCs.DatabaseObjects.Gateways.LinkTables;
-using SelroLia.DOCs.DatabaseObjects.Gateways.ParameterGroups.AutoViewsQueryBuilders;
 using SelroLia.DOCs.Model.References;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.ParameterGroups

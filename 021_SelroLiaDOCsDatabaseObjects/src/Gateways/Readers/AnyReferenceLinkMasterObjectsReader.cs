@@ -7,18 +7,12 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.DatabaseObjects.Cache.DesignAssociations.Search;
 using SelroLia.DOCs.DatabaseObjects.Cache;
-using SelroLia.DOCs.DatabaseObjects.Cache.Revisions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects.Cache.References;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Contexts;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Annotations;
 using SelroLia.DOCs.DatabaseObjects.Export;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Service;
 using SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy;
-using SelroLia.DOCs.DatabaseObjects.Gateways.DigitalStructures;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 {

@@ -15,9 +15,6 @@ using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters;
-using SelroLia.DOCs.DatabaseObjects.ReferenceObjects;
-using SelroLia.DOCs.DatabaseObjects.ReferenceObjects.Configuration;
-using SelroLia.DOCs.DatabaseObjects.ReferenceObjects.SpecialValues;
 using SelroLia.DOCs.RPC.Server;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers

@@ -12,9 +12,6 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
-using SelroLia.DOCs.DatabaseObjects.Database;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.ChildObjects;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.DynamicFields;
 using SortOrder = SelroLia.DOCs.Data.Search.SortOrder;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers

@@ -6,7 +6,6 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Resources;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Server;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 {

@@ -10,7 +10,6 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
-using SelroLia.DOCs.DatabaseObjects.Gateways.DataSources;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 {

@@ -8,7 +8,6 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.ApplicabilityTermsBuilder;
-using SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.GlobalTermsBuilders;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 {

@@ -4,7 +4,6 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.GlobalTermsBuilders;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 {

@@ -10,7 +10,6 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Characteristics;
-using SelroLia.DOCs.DatabaseObjects.Logic;
 
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference

@@ -11,7 +11,6 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links;
 using SelroLia.DOCs.DatabaseObjects.Logging;
-using SelroLia.DOCs.DatabaseObjects.Programs.Queries;
 using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.DatabaseObjects.Import;
 

@@ -14,8 +14,6 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Cache.References;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
-using SelroLia.DOCs.DatabaseObjects.Records;
-using SelroLia.DOCs.DatabaseObjects.Settings;
 using SelroLia.DOCs.NLog.Extensions;
 using SelroLia.DOCs.ServerResources.Strings;
 using Index = SelroLia.DOCs.Data.Index;

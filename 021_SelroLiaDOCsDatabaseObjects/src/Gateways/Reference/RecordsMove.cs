@@ -14,7 +14,6 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 	using SelroLia.DOCs.Database.Select;
 	using SelroLia.DOCs.Database.Terms;
 	using SelroLia.DOCs.DatabaseObjects.Cache;
-	using SelroLia.DOCs.DatabaseObjects.Objects;
 
 	internal static class RecordsMove
 	{

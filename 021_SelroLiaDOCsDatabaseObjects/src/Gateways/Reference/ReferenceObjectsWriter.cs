@@ -7,10 +7,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 	using SelroLia.DOCs.Common;
 	using SelroLia.DOCs.Data;
 	using SelroLia.DOCs.Database;
-	using SelroLia.DOCs.DatabaseObjects.Cache.Classes;
 	using SelroLia.DOCs.DatabaseObjects.Cache.References;
 	using SelroLia.DOCs.DatabaseObjects.Gateways.Classes;
-	using SelroLia.DOCs.DatabaseObjects.Gateways.Configurations;
 	using SelroLia.DOCs.ServerResources;
 
 	#region Class ReferenceObjectsWriter

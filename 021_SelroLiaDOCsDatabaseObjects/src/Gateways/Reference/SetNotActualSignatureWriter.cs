@@ -5,7 +5,6 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.DatabaseObjects.CustomizedFields;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 {

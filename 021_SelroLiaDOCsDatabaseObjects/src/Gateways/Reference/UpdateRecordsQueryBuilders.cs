@@ -8,7 +8,6 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Logging;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects.Cache;
-using SelroLia.DOCs.DatabaseObjects.DatabaseEntities;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Characteristics;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links;
 using SelroLia.DOCs.DatabaseObjects.Import;
@@ -18,7 +17,6 @@ using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
-using SelroLia.DOCs.DatabaseObjects.Dependencies;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 {

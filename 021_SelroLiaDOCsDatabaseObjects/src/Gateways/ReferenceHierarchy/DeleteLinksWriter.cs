@@ -12,7 +12,6 @@ using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Cache.References;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
-using SelroLia.DOCs.DatabaseObjects.Notifications;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy;
 #nullable enable

@@ -10,7 +10,6 @@ using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Cache.References;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Instances;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.Model;

@@ -8,10 +8,8 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Extensions;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
-using SelroLia.DOCs.DatabaseObjects.Extensions;
 using SelroLia.DOCs.Data.Search;
 using ParameterInfo = SelroLia.DOCs.Data.ParameterInfo;
-using SelroLia.DOCs.DatabaseObjects.Gateways.JoinRelations;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Entities;
 

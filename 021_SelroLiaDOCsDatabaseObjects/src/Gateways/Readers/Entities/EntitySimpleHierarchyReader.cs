@@ -8,7 +8,6 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
-using SelroLia.DOCs.DatabaseObjects.Extensions;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Entities;
 

@@ -3,7 +3,6 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Resources;
-using SelroLia.DOCs.DatabaseObjects.Commands.Versions;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
 {

@@ -7,7 +7,6 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.DatabaseObjects.UI.Search;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
 {

@@ -2,7 +2,6 @@ using System.Linq;
 
 using SelroLia.DOCs.Data;
 
-using SelroLia.DOCs.DatabaseObjects.Logging.Objects.DataLog.Storage.Base;
 
 using SelroLia.DOCs.DatabaseObjects.Logging.XmlDescription.Common;
 
