@@ -12,6 +12,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Select.Fields;
 using SelroLia.DOCs.Database.Terms;
+using DownloadsLog = SelroLia.DOCs.Data.Logging.DownloadsLog;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 {
