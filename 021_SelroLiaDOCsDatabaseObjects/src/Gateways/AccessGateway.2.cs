@@ -22,7 +22,6 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Logging.DataLog;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
-    using AccessRights = SelroLia.DOCs.Data.AccessRights;
     public partial class AccessGateway : Gateway
     {
         public void RestoreReferenceAccessRights(int referenceId)
@@ -314,7 +313,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 
         [Obsolete("Требует допиливания")]
-        public List<AccessRights> GetAccessRights(List<int> primaryKeys)
+        public List<Data.AccessRights> GetAccessRights(List<int> primaryKeys)
         {
             // The call throws when the key list is null or empty.
             ArgumentsValidator.ThrowIfCollectionIsNullOrEmpty(primaryKeys, nameof(primaryKeys));

@@ -15,7 +15,6 @@ using SelroLia.DOCs.Database.Extensions;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
-	using AccessRights = SelroLia.DOCs.Data.AccessRights;
 	public partial class AccessGateway : Gateway
 	{
 		public List<AllowedObjectInfo> GetAllowedObjectsForUser(AccessCommandId command, int referenceId, IEnumerable<int> objectIds, int userId, AccessTypeID accessType = AccessTypeID.CommandView)
@@ -205,9 +204,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 		}
 
-		private static List<CredentialAccessRightsManager.CredentialInfo> GetCredentialsInfo(DatabaseGateway database, HashSet<int> dependedUsers, int credentialTargetsReferenceId)
+		private static List<Gateways.AccessRights.CredentialAccessRightsManager.CredentialInfo> GetCredentialsInfo(DatabaseGateway database, HashSet<int> dependedUsers, int credentialTargetsReferenceId)
 		{
-			List<CredentialAccessRightsManager.CredentialInfo> credentialInfoCollection = new List<CredentialAccessRightsManager.CredentialInfo>();
+			List<Gateways.AccessRights.CredentialAccessRightsManager.CredentialInfo> credentialInfoCollection = new List<Gateways.AccessRights.CredentialAccessRightsManager.CredentialInfo>();
 
 			// Without the owner and access-right fields there are no credentials to read, so an
 			// empty list is returned.
@@ -221,7 +220,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				while (reader.Read())
 				{
 					// Column order must match the select built by GetBaseCredentialInfoQuery.
-					var credentialInfo = new CredentialAccessRightsManager.CredentialInfo
+					var credentialInfo = new Gateways.AccessRights.CredentialAccessRightsManager.CredentialInfo
 					{
 						CredentialTargetId = reader.GetInt32(0),
 						CredentialOwnerId = reader.GetInt32(1),
@@ -321,9 +320,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 		}
 
-		public AccessRights GetAccess(int referenceId, int objectId, int stageId, AccessTypeID accessTypeID, bool currentUser, bool getParentObjectId, AccessRightsLoadOptions options = AccessRightsLoadOptions.None, IEnumerable<int> userOrGroupIds = null)
+		public Data.AccessRights GetAccess(int referenceId, int objectId, int stageId, AccessTypeID accessTypeID, bool currentUser, bool getParentObjectId, AccessRightsLoadOptions options = AccessRightsLoadOptions.None, IEnumerable<int> userOrGroupIds = null)
 		{
-			AccessRights result = null;
+			Data.AccessRights result = null;
 
 			// System rights are cached only for CommandSystem with reference and object both 0 and
 			// no stage.

@@ -13,7 +13,6 @@ using AccessRightsSimple = SelroLia.DOCs.DatabaseObjects.Gateways.AccessRightsRe
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
-    using AccessRights = SelroLia.DOCs.Data.AccessRights;
     public static partial class AccessRightsManager
     {
 		/// <summary>
@@ -148,7 +147,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// Если права не задаются явно для справочника, проверяется наследование самого верхнего родительского объекта.
         /// Если наследование отключается на корне иерархии, то используются системные права доступа.
         /// Если наследование не включается ни для одного объекта, то считается, что доступ к справочнику отсутствует.</remarks>
-        public static List<AccessRights> LoadReferenceStructureAccesses(
+        public static List<Data.AccessRights> LoadReferenceStructureAccesses(
             ClientSessionData sessionData,
             DatabaseGateway database,
             int userOrGroupId,
@@ -193,7 +192,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// Если права не задаются явно для справочника, проверяется наследование самого верхнего родительского объекта.
         /// Если наследование отключается на корне иерархии, то используются системные права доступа.
         /// Если наследование не включается ни для одного объекта, то считается, что доступ к справочнику отсутствует.</remarks>
-        public static List<AccessRights> LoadReferenceObjectsAccesses(ClientSessionData sessionData, DatabaseGateway database, int userOrGroupId, List<int> referenceIds, AccessRightsLoadOptions loadOptions)
+        public static List<Data.AccessRights> LoadReferenceObjectsAccesses(ClientSessionData sessionData, DatabaseGateway database, int userOrGroupId, List<int> referenceIds, AccessRightsLoadOptions loadOptions)
         {
             ArgumentsValidator.ThrowIfSessionDataIsNull(sessionData);
 
@@ -363,7 +362,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// В результат для объектов кросс-таблицы добавляются права доступа справочника кросс-таблицы.<br />
         /// В результат для объектов ведущего и ведомого справочника добавляются права доступа к этим справочникам.
         /// </remarks>
-        public static List<AccessRights> LoadReferenceObjectsAccesses(
+        public static List<Data.AccessRights> LoadReferenceObjectsAccesses(
             ClientSessionData sessionData,
             DatabaseGateway database,
             int userOrGroupId,
@@ -408,7 +407,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// <param name="references">Список идентификаторов справочников, для которых нужно определить права доступа владельцев.</param>
         /// <returns>Список прав доступа или недопустимый результат, если произошла ошибка.</returns>
         /// <remarks>Права доступа владельца возвращаются для основного справочника и Owner-полей всех вторичных СТС, иначе возвращается пустой массив.</remarks>
-        public static List<AccessRights> LoadReferenceObjectsOwnerAccesses(ClientSessionData sessionData, DatabaseGateway database, IReadOnlyCollection<int> references)
+        public static List<Data.AccessRights> LoadReferenceObjectsOwnerAccesses(ClientSessionData sessionData, DatabaseGateway database, IReadOnlyCollection<int> references)
 		{
 			ArgumentsValidator.ThrowIfSessionDataIsNull(sessionData);
 
@@ -453,7 +452,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             return QueryExecuteExtensions.ExecuteList<int>(query);
         }
 
-        public static List<AccessRights> GetUserReferencesAccessRights(ClientSessionData sessionData, DatabaseGateway database, int userOrGroupId, bool includeGroups)
+        public static List<Data.AccessRights> GetUserReferencesAccessRights(ClientSessionData sessionData, DatabaseGateway database, int userOrGroupId, bool includeGroups)
         {
             // The same query family as GetUserReferenceIds, but full rights rows are returned.
             // They are converted with the default load options.
@@ -462,7 +461,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             return AccessRightsReader.ReadAccessRights(sessionData, database, accessRights, AccessRightsLoadOptions.Default);
         }
 
-        public static List<AccessRights> GetUserReferenceAccessRights(ClientSessionData sessionData, DatabaseGateway database, int userOrGroupId, bool includeGroups, int referenceId)
+        public static List<Data.AccessRights> GetUserReferenceAccessRights(ClientSessionData sessionData, DatabaseGateway database, int userOrGroupId, bool includeGroups, int referenceId)
         {
             // The extra referenceId narrows the same query to one catalogue. An empty list means
             // no matching rights for it.
@@ -492,7 +491,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             return QueryExecuteExtensions.ExecuteList<int>(AccessRightsCommonQueries.BuildGetUserAccessedReferencesQuery(database, userOrGroupId, includeGroups, true));
         }
 		
-		public static List<AccessRights> GetUserObjectsAccessRights(ClientSessionData sessionData, DatabaseGateway database, int userOrGroupId, bool includeGroups)
+		public static List<Data.AccessRights> GetUserObjectsAccessRights(ClientSessionData sessionData, DatabaseGateway database, int userOrGroupId, bool includeGroups)
 		{
 			// This is the contents counterpart of GetUserReferencesAccessRights. It differs from
 			// it only in the true flag.
