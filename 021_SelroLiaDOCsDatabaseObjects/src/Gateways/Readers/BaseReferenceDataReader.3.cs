@@ -720,13 +720,4 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             AddSearchRules(args);
         }
     }
-
-    public enum ComplexHierarchyLevelObjectsType
-    {
-        None,
-
-        Ids,
-
-        Full
-    }
 }
