@@ -9,7 +9,7 @@ namespace SelroLia.DOCs.DatabaseObjects
 	/// its column position. Adding, removing or reordering members shifts every later position for
 	/// that table, so keep the order identical to the table layout.
 	/// </summary>
-	public static class Fields
+	public static partial class Fields
 	{
 		/// <summary>
 		/// This is the only enum that sets its first value explicitly. Every other enum also starts

@@ -44,7 +44,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Fields are added in Fields.Catalogs enum order, so the reader ordinals below (0, 1,
 			// 3, 4, 5) are enum positions. Reordering or inserting enum members shifts them.
-			for (int i = 0; i < (int)Fields.Catalogs.End; ++i)
+			for (int i = 0; i < (int)Fields.Catalogs.Count; ++i)
 			{
 				catalogsQuery.AddField((Fields.Catalogs)i);
 			}
@@ -617,7 +617,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			SelectQueryBuilder query = SelectQueryBuilder.Create<SystemTables>(SystemTables.CatalogFolders, Database);
 
-			for (int i = 0; i < (int)Fields.CatalogFolders.End; ++i)
+			for (int i = 0; i < (int)Fields.CatalogFolders.Count; ++i)
 			{
 				// When icons are skipped, a NULL literal keeps the icon's slot so later ordinals
 				// in CreateCatalogFolder do not shift. Icon then stays unset, but CustomIcon is

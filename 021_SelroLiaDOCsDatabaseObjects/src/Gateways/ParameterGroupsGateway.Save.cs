@@ -241,7 +241,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     q.SetFieldValue(Fields.ParameterGroups.Guid, q.Escape(group.Key.Guid))
                         .SetFieldValue(Fields.ParameterGroups.SupportsClasses, group.SupportsClasses ? 1 : 0)
                         .SetFieldValue(Fields.ParameterGroups.TableName, q.Escape(group.TableName, 255))
-                        .SetFieldValue(Fields.ParameterGroups.ExtendedParameters, q.Escape(group.ExtendedParametersStorage?.Key?.Id ?? ExtendedParametersStorage.DefaultValuesStorage.Key.Id));
+                        .SetFieldValue(Fields.ParameterGroups.ExtendedParametersStorage, q.Escape(group.ExtendedParametersStorage?.Key?.Id ?? ExtendedParametersStorage.DefaultValuesStorage.Key.Id));
                     SetQueryValues(group, q);
                     // Binding group.Key to the insert lets the batch write the generated identity
                     // back into group.Key.Id. The check after Execute depends on this.

@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             join.On.AddTerm(Alias(_fileReferenceGateway.FileReference), SystemFields.CurrentVersion, "=", 1);
 
             q.AddJoin(SystemTables.ClientViews.ToString())
-                .On.AddTerm(SystemTables.FilesHistory.ToString(), Fields.FilesHistory.ClientViewDefinitionID, "=", SystemTables.ClientViews.ToString(), Fields.ClientViews.s_ClientViewID);
+                .On.AddTerm(SystemTables.FilesHistory.ToString(), Fields.FilesHistory.ClientViewID, "=", SystemTables.ClientViews.ToString(), Fields.ClientViews.s_ClientViewID);
 
             if (_loadSettings.FileIds != null && _loadSettings.FileIds.Length > 0)
             {
