@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.DatabaseObjects.Logging.Objects.XmlDescription.StructureLog
 {
