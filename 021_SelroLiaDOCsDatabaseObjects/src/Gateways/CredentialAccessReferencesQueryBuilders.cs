@@ -11,7 +11,7 @@ using static SelroLia.DOCs.Database.Select.FluentApiWithTerm;
 using static SelroLia.DOCs.Database.Select.SelectQueryBuilderAddFieldExtension;
 using static SelroLia.DOCs.Database.Select.FluentApiWithOneOfTermIf;
 using SelroLia.DOCs.Database.Terms;
-using static SelroLia.DOCs.Common.Extensions.AdvancedEnumExtensions;
+using static SelroLia.DOCs.Common.Extensions.AdvancedEnumsExtensions;
 using SelroLia.DOCs.Database.Select.Fields;
 using static SelroLia.DOCs.Database.Select.FluentApiWhenIsNull;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;

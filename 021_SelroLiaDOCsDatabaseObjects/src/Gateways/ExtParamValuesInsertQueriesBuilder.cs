@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         // создать шаблон запроса
         protected override InsertMultipleRowsQueryBuilder BuildQueryTemplate(ValueTables table)
         {
-            var tableName = ExtendedParameterTypeTables.GetExtendedParameterValuesTableName(AdvancedEnumExtensions.EnumToString(table), ValuesStorageId);
+            var tableName = ExtendedParameterTypeTables.GetExtendedParameterValuesTableName(AdvancedEnumsExtensions.EnumToString(table), ValuesStorageId);
             var queryTemplate = new InsertMultipleRowsQueryBuilder(Database.Naming.GetTableName(tableName), Database, _fieldsCount, ValuesCapacity, getQueryParameters: false)
                                 .SetQueryName(nameof(ExtParamValuesInsertQueriesBuilder));
             // Field order must follow the argument order of AddRow: reference, object, version,

@@ -201,7 +201,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // respectively.
             if (operation != OperationType.Equal && operation != OperationType.NotEqual)
             {
-                throw new InvalidOperationException(AdvancedEnumExtensions.EnumToString(operation));
+                throw new InvalidOperationException(AdvancedEnumsExtensions.EnumToString(operation));
             }
 
             var column = dataTable.Find(dataTableColumn);
