@@ -346,7 +346,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
     
 			if (updateQueryBuilder != null)
 			{
-				updateQueryBuilder.Where.AddTerm(Fields.xAccessRights.PrimaryKey, OperatorType.Equal, accessObject.PrimaryKey);
+				updateQueryBuilder.Where.AddTerm(Fields.xAccessRights.PrimaryKey, OperationType.Equal, accessObject.PrimaryKey);
         
 				// This duplicate check applies only to updates, and only when
 				// AccessRightsDuplicateChecks is on. It guards against an update that would make
@@ -359,15 +359,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					{
 						updateQueryBuilder.CheckNotExistsSelect = SelectQueryBuilder.Create(SystemTables.xAccessRights, Database)
 							.AddField(Fields.xAccessRights.PrimaryKey)
-							.WithTerm(Fields.xAccessRights.AccessTypeID, OperatorType.Equal, (Int32)accessTypeId)
-							.WithTerm(Fields.xAccessRights.AccessGroupID, OperatorType.Equal, accessObject.GroupId)
-							.WithTerm(Fields.xAccessRights.UserID, OperatorType.Equal, accessObject.UserId)
-							.WithTerm(Fields.xAccessRights.ReferenceID, OperatorType.Equal, referenceId)
-							.WithTerm(Fields.xAccessRights.ObjectID, OperatorType.Equal, objectId)
-							.WithTerm(Fields.xAccessRights.StageID, OperatorType.Equal, stageId)
-							.WithTerm(Fields.xAccessRights.LinkTypeID, OperatorType.Equal, accessObject.LinkTypeID)
-							.WithTerm(Fields.xAccessRights.LinkID, OperatorType.Equal, accessObject.LinkId)
-							.WithTerm(Fields.xAccessRights.AccessDirection, OperatorType.Equal, (Int32)accessObject.AccessDirection);
+							.WithTerm(Fields.xAccessRights.AccessTypeID, OperationType.Equal, (Int32)accessTypeId)
+							.WithTerm(Fields.xAccessRights.AccessGroupID, OperationType.Equal, accessObject.GroupId)
+							.WithTerm(Fields.xAccessRights.UserID, OperationType.Equal, accessObject.UserId)
+							.WithTerm(Fields.xAccessRights.ReferenceID, OperationType.Equal, referenceId)
+							.WithTerm(Fields.xAccessRights.ObjectID, OperationType.Equal, objectId)
+							.WithTerm(Fields.xAccessRights.StageID, OperationType.Equal, stageId)
+							.WithTerm(Fields.xAccessRights.LinkTypeID, OperationType.Equal, accessObject.LinkTypeID)
+							.WithTerm(Fields.xAccessRights.LinkID, OperationType.Equal, accessObject.LinkId)
+							.WithTerm(Fields.xAccessRights.AccessDirection, OperationType.Equal, (Int32)accessObject.AccessDirection);
 					}
 					else
 					{
@@ -375,15 +375,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						// AND block of NotEqual terms on the update's own WHERE.
 						var whereBlock = updateQueryBuilder.Where.AddBlock(LogicalOperatorType.And, "CheckNotExists");
             
-						whereBlock.AddTerm(Fields.xAccessRights.AccessTypeID, OperatorType.NotEqual, (Int32)accessTypeId);
-						whereBlock.AddTerm(Fields.xAccessRights.AccessGroupID, OperatorType.NotEqual, accessObject.GroupId);
-						whereBlock.AddTerm(Fields.xAccessRights.UserID, OperatorType.NotEqual, accessObject.UserId);
-						whereBlock.AddTerm(Fields.xAccessRights.ReferenceID, OperatorType.NotEqual, referenceId);
-						whereBlock.AddTerm(Fields.xAccessRights.ObjectID, OperatorType.NotEqual, objectId);
-						whereBlock.AddTerm(Fields.xAccessRights.StageID, OperatorType.NotEqual, stageId);
-						whereBlock.AddTerm(Fields.xAccessRights.LinkTypeID, OperatorType.NotEqual, accessObject.LinkTypeID);
-						whereBlock.AddTerm(Fields.xAccessRights.LinkID, OperatorType.NotEqual, accessObject.LinkId);
-						whereBlock.AddTerm(Fields.xAccessRights.AccessDirection, OperatorType.NotEqual, (Int32)accessObject.AccessDirection);
+						whereBlock.AddTerm(Fields.xAccessRights.AccessTypeID, OperationType.NotEqual, (Int32)accessTypeId);
+						whereBlock.AddTerm(Fields.xAccessRights.AccessGroupID, OperationType.NotEqual, accessObject.GroupId);
+						whereBlock.AddTerm(Fields.xAccessRights.UserID, OperationType.NotEqual, accessObject.UserId);
+						whereBlock.AddTerm(Fields.xAccessRights.ReferenceID, OperationType.NotEqual, referenceId);
+						whereBlock.AddTerm(Fields.xAccessRights.ObjectID, OperationType.NotEqual, objectId);
+						whereBlock.AddTerm(Fields.xAccessRights.StageID, OperationType.NotEqual, stageId);
+						whereBlock.AddTerm(Fields.xAccessRights.LinkTypeID, OperationType.NotEqual, accessObject.LinkTypeID);
+						whereBlock.AddTerm(Fields.xAccessRights.LinkID, OperationType.NotEqual, accessObject.LinkId);
+						whereBlock.AddTerm(Fields.xAccessRights.AccessDirection, OperationType.NotEqual, (Int32)accessObject.AccessDirection);
 					}
 				}
 			}
@@ -395,22 +395,22 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				insertQueryBuilder.CheckNotExistsSelect = SelectQueryBuilder.Create(SystemTables.xAccessRights, Database);
 				insertQueryBuilder.CheckNotExistsSelect.AddField(Fields.xAccessRights.AccessTypeID);
 
-				insertQueryBuilder.CheckNotExistsSelect.Where.AddTerm(Fields.xAccessRights.AccessTypeID,    OperatorType.Equal, (Int32)accessTypeId);
-				insertQueryBuilder.CheckNotExistsSelect.Where.AddTerm(Fields.xAccessRights.AccessDirection, OperatorType.Equal, (Int32)accessObject.AccessDirection);
-				insertQueryBuilder.CheckNotExistsSelect.Where.AddTerm(Fields.xAccessRights.ReferenceID,     OperatorType.Equal, referenceId);
-				insertQueryBuilder.CheckNotExistsSelect.Where.AddTerm(Fields.xAccessRights.ObjectID,        OperatorType.Equal, objectId);
-				insertQueryBuilder.CheckNotExistsSelect.Where.AddTerm(Fields.xAccessRights.UserID,          OperatorType.Equal, accessObject.UserId);
+				insertQueryBuilder.CheckNotExistsSelect.Where.AddTerm(Fields.xAccessRights.AccessTypeID,    OperationType.Equal, (Int32)accessTypeId);
+				insertQueryBuilder.CheckNotExistsSelect.Where.AddTerm(Fields.xAccessRights.AccessDirection, OperationType.Equal, (Int32)accessObject.AccessDirection);
+				insertQueryBuilder.CheckNotExistsSelect.Where.AddTerm(Fields.xAccessRights.ReferenceID,     OperationType.Equal, referenceId);
+				insertQueryBuilder.CheckNotExistsSelect.Where.AddTerm(Fields.xAccessRights.ObjectID,        OperationType.Equal, objectId);
+				insertQueryBuilder.CheckNotExistsSelect.Where.AddTerm(Fields.xAccessRights.UserID,          OperationType.Equal, accessObject.UserId);
 
 				// For Owner rights the group is left out of the insert check. A user then gets at
 				// most one owner row per reference, object, stage, direction and link, whatever
 				// the group.
 				if (accessTypeId != AccessTypeID.Owner)
 				{
-					insertQueryBuilder.CheckNotExistsSelect.Where.AddTerm(Fields.xAccessRights.AccessGroupID, OperatorType.Equal, accessObject.GroupId);
+					insertQueryBuilder.CheckNotExistsSelect.Where.AddTerm(Fields.xAccessRights.AccessGroupID, OperationType.Equal, accessObject.GroupId);
 				}
 
-				insertQueryBuilder.CheckNotExistsSelect.Where.AddTerm(Fields.xAccessRights.StageID,         OperatorType.Equal, stageId);
-				insertQueryBuilder.CheckNotExistsSelect.Where.AddTerm(Fields.xAccessRights.LinkID,          OperatorType.Equal, accessObject.LinkId);
+				insertQueryBuilder.CheckNotExistsSelect.Where.AddTerm(Fields.xAccessRights.StageID,         OperationType.Equal, stageId);
+				insertQueryBuilder.CheckNotExistsSelect.Where.AddTerm(Fields.xAccessRights.LinkID,          OperationType.Equal, accessObject.LinkId);
 			}
     
 			fieldsValues.SetFieldValue(Fields.xAccessRights.AccessTypeID,    (Int32)accessTypeId);
