@@ -5,6 +5,8 @@ namespace SelroLia.DOCs.Common
 	/// <summary>
 	/// Unique ids of the system references (parameter groups) that the server creates in every
 	/// database and that code finds by id: Users, Files, Documents, Nomenclature and the others.
+	/// Where the product's reference classes already name a reference's id (remarks and their
+	/// dependencies, credentials, orders, restrictive lists...), the same id is used here.
 	/// </summary>
 	public static class SystemParameterGroups
 	{
@@ -50,11 +52,11 @@ namespace SelroLia.DOCs.Common
 
 		public static readonly Guid CredentialTenants = new Guid("C4D72D74-D80A-5131-885C-E8FEC827DEF1");
 
-		public static readonly Guid Credentials = new Guid("DDAEABBB-BF59-5D3E-B13C-1ADE9B8EE98F");
+		public static readonly Guid Credentials = new Guid("56704d36-af57-4d74-8ca9-8dcde81806fc");
 
 		public static readonly Guid DataModels = new Guid("2D756409-6922-5FD9-9492-20CE593B0B21");
 
-		public static readonly Guid DependencyRemarks = new Guid("143C51D9-19A2-5508-8061-28A5528E60F8");
+		public static readonly Guid DependencyRemarks = new Guid("d615a9f7-f90c-425c-b92b-4bd9780db3d1");
 
 		public static readonly Guid DesignContexts = new Guid("4DABE05B-3FC5-5136-B721-38D3EEBBFF17");
 
@@ -76,7 +78,7 @@ namespace SelroLia.DOCs.Common
 
 		public static readonly Guid Libraries = new Guid("D03A3AE4-9D23-5B35-9307-6BA2696988DB");
 
-		public static readonly Guid LibraryElementsUsageRules = new Guid("3F53A5C8-76E4-535B-AC26-A0A28B43FDD8");
+		public static readonly Guid LibraryElementsUsageRules = new Guid("8ef1948c-b909-4e16-bbf3-c91d767b8551");
 
 		public static readonly Guid Licenses = new Guid("3E8AC895-DFE7-5280-A38B-C9DE6D0849BD");
 
@@ -122,13 +124,13 @@ namespace SelroLia.DOCs.Common
 
 		public static readonly Guid OptionsSetProductsClassifierLink = new Guid("E25FF095-C984-51BA-A6F5-2F3BEE9F8E55");
 
-		public static readonly Guid Orders = new Guid("07B5FB0B-0A19-536B-82E3-8D94F094C56B");
+		public static readonly Guid Orders = new Guid("55dc667d-20a2-495a-b587-57de425477aa");
 
 		public static readonly Guid OrdersPositions = new Guid("7C98E911-1D6E-56B0-8C07-FAA6254443D5");
 
-		public static readonly Guid PhysicalStructure = new Guid("E8C60DE0-4914-5014-8C0B-95710CEBFBF5");
+		public static readonly Guid PhysicalStructure = new Guid("fb3d1a16-cbd4-44f4-8e86-68e6deafcbd9");
 
-		public static readonly Guid PlanningCategories = new Guid("7572A48C-395E-5F45-9365-4D5D20874258");
+		public static readonly Guid PlanningCategories = new Guid("35118503-e2a2-4c68-a095-b54446c0edb6");
 
 		public static readonly Guid ProcedureDialogs = new Guid("EEA31B01-66DF-5BBA-BA07-558B2A3C62E3");
 
@@ -156,7 +158,7 @@ namespace SelroLia.DOCs.Common
 
 		public static readonly Guid ProductsClassifierToProjectOptionValuesLink = new Guid("EF18F66C-0923-5D78-9195-5B197601B2C7");
 
-		public static readonly Guid ProductsInstances = new Guid("748252D5-78B4-5A35-A5D2-02DCEEFFF494");
+		public static readonly Guid ProductsInstances = new Guid("b8245afd-eb33-4eb8-a39a-e2699617fbee");
 
 		public static readonly Guid ProductsStructures = new Guid("EEC95010-8AA6-5CC3-A966-6C5BAFFBA05F");
 
@@ -192,7 +194,7 @@ namespace SelroLia.DOCs.Common
 
 		public static readonly Guid RegistrationJournal = new Guid("95A1A8D7-876C-529C-BAC2-62BAA19FC2E5");
 
-		public static readonly Guid Remarks = new Guid("E890283C-43D7-5282-9927-6D388BDA3C35");
+		public static readonly Guid Remarks = new Guid("a34c879d-2855-480e-8fd2-24e96f5db1c6");
 
 		public static readonly Guid ReportGenerators = new Guid("6B73250D-FCFE-56D6-9E54-E0A0E62886B6");
 
@@ -200,11 +202,11 @@ namespace SelroLia.DOCs.Common
 
 		public static readonly Guid Resources = new Guid("F71C0929-6FC8-5168-B336-E8C587CF433B");
 
-		public static readonly Guid ResourcesUsed = new Guid("A5494410-91CD-5C87-8762-D53F63193D7F");
+		public static readonly Guid ResourcesUsed = new Guid("3459a8fb-6bca-47ca-971a-1572b684e92e");
 
 		public static readonly Guid ResourcesUsedPlanningCategoryLink = new Guid("83F063A6-2A79-5439-8697-12EF59B4BA53");
 
-		public static readonly Guid RestrictiveLists = new Guid("585CAD86-771F-5695-AE09-270E9D551277");
+		public static readonly Guid RestrictiveLists = new Guid("d270a090-9195-4b9d-ac6a-fe96e534e055");
 
 		public static readonly Guid RevisionNamingRules = new Guid("06DE7C0C-603C-5AB9-8FA9-2E5855DF6FB4");
 
