@@ -22,7 +22,6 @@ using TextWriter = System.IO.TextWriter;
 using SelroLia.DOCs.Database.Update;
 using SelroLia.DOCs.DatabaseObjects.Export.Objects;
 using System.Runtime.InteropServices;
-using ParameterTypeCodes = SelroLia.DOCs.DatabaseObjects.Export.Objects.ParameterTypeCodes;
 
 namespace SelroLia.DOCs.DatabaseObjects.Export
 {

@@ -19,7 +19,6 @@ using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.References;
 
 using Fields = SelroLia.DOCs.Database.Fields;
-using Tables = SelroLia.DOCs.Database.main;
 
 using ReferenceShadowIndex = System.Collections.Generic.IDictionary<int, SelroLia.DOCs.Data.ReferentialIntegrityData>;
 

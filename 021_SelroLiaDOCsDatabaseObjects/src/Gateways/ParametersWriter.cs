@@ -12,7 +12,6 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Data.Structure;
 using SelroLia.DOCs.NLog.Extensions;
-using CellInfo = SelroLia.DOCs.Data.ParameterInfoPropertiesStateExtension.CellInfo;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

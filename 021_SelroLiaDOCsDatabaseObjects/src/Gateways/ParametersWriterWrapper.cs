@@ -3,7 +3,6 @@ using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Structure;
-using CellInfo = SelroLia.DOCs.Data.ParameterInfoPropertiesStateExtension.CellInfo;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

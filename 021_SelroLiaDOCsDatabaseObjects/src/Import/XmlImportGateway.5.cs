@@ -25,7 +25,6 @@ using SelroLia.DOCs.RPC.Exceptions;
 using SelroLia.DOCs.Server.Common;
 using SelroLia.DOCs.ServerSetup;
 
-using ParameterServerConsts = SelroLia.DOCs.Common.ParameterServerConsts;
 
 namespace SelroLia.DOCs.DatabaseObjects.Import
 {

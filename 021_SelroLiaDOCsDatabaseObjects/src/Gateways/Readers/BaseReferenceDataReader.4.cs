@@ -14,7 +14,6 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Database.Update;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters;
 using SelroLia.DOCs.ServerResources.Strings;
-using ExceptionFactory = SelroLia.DOCs.Data.ExceptionFactory;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 {

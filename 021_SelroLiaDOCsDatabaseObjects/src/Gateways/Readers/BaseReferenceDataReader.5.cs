@@ -13,16 +13,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
     using SelroLia.DOCs.Database.Select;
     using SelroLia.DOCs.Database.Terms;
     using SelroLia.DOCs.Database.Select.Fields;
-    using FromItem = SelroLia.DOCs.Database.Select.From.FromItem;
-    using HierarchyType = SelroLia.DOCs.Data.HierarchyType;
-    using MacroField = SelroLia.DOCs.Database.Select.Fields.MacroField;
-    using SelectStatementOptions = SelroLia.DOCs.Database.Select.SelectStatementOptions;
-    using Condition = SelroLia.DOCs.Database.Select.Conditions.Condition;
-    using OrderDirection = SelroLia.DOCs.Database.Select.Order.OrderDirection;
-    using DerivativesWindowInfo = SelroLia.DOCs.Data.DerivativesWindowInfo;
-    using ProjectionType = SelroLia.DOCs.Data.ProjectionType;
     using LinkType = SelroLia.DOCs.Data.LinkType;
-    using ParameterContext = SelroLia.DOCs.DatabaseObjects.Gateways.PageReader.ParameterContext;
 
     public abstract partial class BaseReferenceDataReader : PageReader<DynamicDataSet>
     {

@@ -2,7 +2,6 @@ using System;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects.XmlDescription.StructureLog;
 using SelroLia.DOCs.Model.Structure;
 using Guid = System.Guid;
-using ArrayUpdateMode = SelroLia.DOCs.Common.ArrayUpdateMode;
 
 namespace SelroLia.DOCs.DatabaseObjects.Logging.Objects.StructureLog
 {
