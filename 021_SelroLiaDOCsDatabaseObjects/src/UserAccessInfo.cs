@@ -116,7 +116,7 @@ namespace SelroLia.DOCs.DatabaseObjects
                 .WithTerm("u", SystemFields.PK, "=", userId, LogicalOperatorType.And);
             // The join is left, so the user row is still selected when it has no matching class
             // row.
-            query.AddJoin(SystemTables.Classes, "c", JoinType.Left, false)
+            query.AddJoin(SystemTables.Classes, "c", JoinType.LeftOuter, false)
                 .On.AddTerm("c", Fields.Classes.PK, "=", "u", SystemFields.CLASSES);
             return query;
         }

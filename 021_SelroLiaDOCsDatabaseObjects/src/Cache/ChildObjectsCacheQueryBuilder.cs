@@ -229,7 +229,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
     private static void AddHierarchyJoin(SelectQueryBuilder queryHasChildren, ParameterGroup mainGroup)
     {
       queryHasChildren
-        .AddJoin(mainGroup, "children", JoinType.Left)
+        .AddJoin(mainGroup, "children", JoinType.LeftOuter)
         .On.AddTerm("children", SystemFields.Id, _equal, "childlinks", SystemFields.Id);
     }
 
@@ -249,11 +249,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
       queryClassHasChildren.Distinct = true;
       // The right join keeps rows from the ClassChildren side even when the class row does not
       // match.
-      queryClassHasChildren.AddJoin(SystemTables.ClassChildren, _aliasCc, JoinType.Right)
+      queryClassHasChildren.AddJoin(SystemTables.ClassChildren, _aliasCc, JoinType.RightOuter)
         .On.AddTerm(queryHasChildren.Field(_aliasCc, Fields.ClassChildren.ClassID), _equal, queryHasChildren.Field(_aliasCl, Fields.Classes.PK));
 
       queryHasChildren
-        .AddJoinQuery(queryClassHasChildren, _aliasClassFolders, JoinType.Right)
+        .AddJoinQuery(queryClassHasChildren, _aliasClassFolders, JoinType.RightOuter)
         .On.AddTerm(queryHasChildren.Field(_aliasClassFolders, SystemFields.ClassId), _equal, queryHasChildren.Field("children", SystemFields.ClassId));
     }
 

@@ -310,9 +310,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				.AddField(instancesGroupTableAlias, SystemFields.RealId, recursivePathSearchTableParentIdField).AddField(hierarchyGroupTableAlias, SystemFields.LinkGuid, recursivePathSearchTableHLGuidField)
 				.AddValueField(1, recursivePathSearchTableStepIdField, false);
 
-			recursiveStepQuery.AddJoin(group, instancesGroupTableAlias, JoinType.Left).On.AddTerm(instancesIdsTableAlias, instancesIdsTableLastParentIdField, OperationType.Equal, instancesGroupTableAlias, SystemFields.RealId);
-			recursiveStepQuery.AddJoin(referencesListGroup, listGroupTableAlias, JoinType.Left).On.AddTerm(listGroupTableAlias, masterLinkField, OperationType.Equal, instancesGroupTableAlias, SystemFields.RealId);
-			recursiveStepQuery.AddJoin(hierarchyGroup, hierarchyGroupTableAlias, JoinType.Left).On.AddTerm(listGroupTableAlias, slaveLinkField, OperationType.Equal, hierarchyGroupTableAlias, SystemFields.LinkId);
+			recursiveStepQuery.AddJoin(group, instancesGroupTableAlias, JoinType.LeftOuter).On.AddTerm(instancesIdsTableAlias, instancesIdsTableLastParentIdField, OperationType.Equal, instancesGroupTableAlias, SystemFields.RealId);
+			recursiveStepQuery.AddJoin(referencesListGroup, listGroupTableAlias, JoinType.LeftOuter).On.AddTerm(listGroupTableAlias, masterLinkField, OperationType.Equal, instancesGroupTableAlias, SystemFields.RealId);
+			recursiveStepQuery.AddJoin(hierarchyGroup, hierarchyGroupTableAlias, JoinType.LeftOuter).On.AddTerm(listGroupTableAlias, slaveLinkField, OperationType.Equal, hierarchyGroupTableAlias, SystemFields.LinkId);
 
 			SelectQueryBuilder endResultQuery = SelectQueryBuilder.Create(group, instancesGroupTableAlias, database)
 					.AddField(recursivePathSearchTableAlias, recursivePathSearchTableInstanceIdField)
@@ -321,12 +321,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 					.AddValueField(Field(recursivePathSearchTableAlias, recursivePathSearchTableStepIdField) + " + 1", recursivePathSearchTableStepIdField, false)
 					.WithTerm(instancesGroupTableAlias, SystemFields.ParentId, OperationType.NotEqual, 0);
 
-			endResultQuery.AddTemporaryTableJoin(recursivePathSearchTableAlias, recursivePathSearchTableAlias, JoinType.Left).On
+			endResultQuery.AddTemporaryTableJoin(recursivePathSearchTableAlias, recursivePathSearchTableAlias, JoinType.LeftOuter).On
 				.AddTerm(instancesGroupTableAlias, SystemFields.RealId, OperationType.Equal, recursivePathSearchTableAlias, recursivePathSearchTableParentIdField);
 
-			endResultQuery.AddJoin(referencesListGroup, listGroupTableAlias, JoinType.Left)
+			endResultQuery.AddJoin(referencesListGroup, listGroupTableAlias, JoinType.LeftOuter)
 				.On.AddTerm(listGroupTableAlias, masterLinkField, OperationType.Equal, instancesGroupTableAlias, SystemFields.ParentId);
-			endResultQuery.AddJoin(hierarchyGroup, hierarchyGroupTableAlias, JoinType.Left).On.AddTerm(listGroupTableAlias, slaveLinkField, OperationType.Equal, hierarchyGroupTableAlias, SystemFields.LinkId);
+			endResultQuery.AddJoin(hierarchyGroup, hierarchyGroupTableAlias, JoinType.LeftOuter).On.AddTerm(listGroupTableAlias, slaveLinkField, OperationType.Equal, hierarchyGroupTableAlias, SystemFields.LinkId);
 			// UNION ALL keeps every level's row, including repeated GUIDs, because deduplication
 			// would drop path steps.
 			recursiveStepQuery.All = true;

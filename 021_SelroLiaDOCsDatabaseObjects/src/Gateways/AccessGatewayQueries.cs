@@ -936,7 +936,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // A left join keeps objects that have no active type 2 right. Their key column is
             // null, and that drives the CASE below.
             TermBlock join = sqb
-                .AddJoin(SystemTables.xAccessRights, "xar", JoinType.Left, false).On;
+                .AddJoin(SystemTables.xAccessRights, "xar", JoinType.LeftOuter, false).On;
             join.AddTerm("xar", Fields.xAccessRights.ReferenceID, OperationType.Equals, referenceId);
             join.AddTerm("xar", Fields.xAccessRights.AccessTypeID, OperationType.Equals, 2);
             join.AddTerm("xar", Fields.xAccessRights.ObjectID, OperationType.Equals, "main", SystemFields.Id);
@@ -979,7 +979,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         .Then(database.SystemFunctions.IsNull(sqb.Field("parent", SystemFields.AccessId), "0"))
                         .Else(sqb.Field("main", SystemFields.Id));
 
-                    join = sqb.AddJoin(group, "parent", JoinType.Left).On;
+                    join = sqb.AddJoin(group, "parent", JoinType.LeftOuter).On;
                     join.AddTerm("main", SystemFields.ParentId, OperationType.Equals, "parent", SystemFields.Id);
 
                     join = childrenQuery.AddJoin(group, "child").On;
@@ -1010,10 +1010,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         .Then(sqb.SysFunc.IsNull(sqb.Field("parent", SystemFields.AccessId), "0"))
                         .Else(sqb.Field("main", SystemFields.Id));
 
-                    join = sqb.AddJoin(hierarchyGroup, "h", JoinType.Left).On;
+                    join = sqb.AddJoin(hierarchyGroup, "h", JoinType.LeftOuter).On;
                     join.AddTerm("h", SystemFields.Id, OperationType.Equals, "main", SystemFields.Id);
                     join.AddTerm("h", SystemFields.ParameterType, OperationType.Equals, 1);
-                    sqb.AddJoin(group, "parent", JoinType.Left).On
+                    sqb.AddJoin(group, "parent", JoinType.LeftOuter).On
                         .AddTerm("parent", SystemFields.Id, OperationType.Equals, "h", SystemFields.ParentId);
                     // The activity-date condition is placed on the hierarchy join. Since that join
                     // is a left join, an expired hierarchy row leaves the parent null, and the

@@ -311,7 +311,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         fullJoinQuery.AddField("NEW", x, PrefixedField(fullJoinQuery, "NEW", x));
                     });
 
-                    var fullJoinOn = fullJoinQuery.AddTemporaryTableJoin(tableNew, "NEW", JoinType.Full)
+                    var fullJoinOn = fullJoinQuery.AddTemporaryTableJoin(tableNew, "NEW", JoinType.FullOuter)
                         .On;
 
                     accessRightsCacheFieldNames.ForEach(x =>
@@ -846,18 +846,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             classesJoinOn.AddTerm(classesAlias, Fields.Classes.Guid, OperationType.NotEqual, query.Escape(SystemObjects.DisconnectedUserClass));
 
             //указан класс, который является базовым для usersParamAlias.УЧЕТНАЯ_ЗАПИСЬ.КЛАСС
-            query.AddJoin(SystemTables.Classes, baseClassesAlias, JoinType.Left)
+            query.AddJoin(SystemTables.Classes, baseClassesAlias, JoinType.LeftOuter)
                 .JoinWithNoLock()
                 .On
                 .AddTermEquals(baseClassesAlias, Fields.Classes.PK, classesAlias, Fields.Classes.BaseClassID);
 
             //с момента прошедшей активности прошло не больше установленного количества месяцев
-            query.AddJoin(SystemTables.ClientViews, clientViewsAlias, JoinType.Left)
+            query.AddJoin(SystemTables.ClientViews, clientViewsAlias, JoinType.LeftOuter)
                 .JoinWithNoLock()
                 .On
                 .AddTermEquals(clientViewsAlias, Fields.ClientViews.UserID, usersParamAlias, SystemFields.Code);
 
-            var useParametersJoinOn = query.AddJoin(userParamsParamGroup, userParamsParamAlias, JoinType.Left)
+            var useParametersJoinOn = query.AddJoin(userParamsParamGroup, userParamsParamAlias, JoinType.LeftOuter)
                 .JoinWithNoLock()
                 .On;
             useParametersJoinOn.AddTermEquals(userParamsParamAlias, SystemFields.Code, usersParamAlias, SystemFields.Code);

@@ -173,7 +173,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // With LoadExplicitAccessesOnly, the inner join drops rights rows that do not match
             // the user or group. Otherwise the left join keeps them, and ReadAccessRights receives
             // rows that belong to other subjects too.
-            return AccessRightsCommonQueries.WithUserJoins(query, userOrGroupId, loadOptions.HasFlag(AccessRightsLoadOptions.LoadExplicitAccessesOnly) ? JoinType.Join : JoinType.LeftJoin);
+            return AccessRightsCommonQueries.WithUserJoins(query, userOrGroupId, loadOptions.HasFlag(AccessRightsLoadOptions.LoadExplicitAccessesOnly) ? JoinType.Inner : JoinType.LeftOuter);
         }
         #endregion LoadReferenceStructureAccesses
 
@@ -209,7 +209,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             ArgumentsValidator.ThrowIfCollectionIsNullOrEmpty(referenceIds);
 
             var query = AccessRightsCommonQueries.BuildLoadAccessesQueryTempate(database, referenceIds, AccessTypeID.ObjectsAccess, true);
-            return AccessRightsCommonQueries.WithUserJoins(query, userOrGroupId, loadOptions.HasFlag(AccessRightsLoadOptions.LoadExplicitAccessesOnly) ? JoinType.Join : JoinType.LeftJoin);
+            return AccessRightsCommonQueries.WithUserJoins(query, userOrGroupId, loadOptions.HasFlag(AccessRightsLoadOptions.LoadExplicitAccessesOnly) ? JoinType.Inner : JoinType.LeftOuter);
         }
         #endregion LoadReferenceObjectsAccesses
 
@@ -261,7 +261,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // This is an inner join on the record id, so a rights row survives only when its
                 // record exists in the catalogue table.
                 TermBlock joinTermBlock = queryBuilder
-                    .AddJoin(parameterGroup.TableName, "ref", JoinType.Join, false)
+                    .AddJoin(parameterGroup.TableName, "ref", JoinType.Inner, false)
                     .On;
 
                 joinTermBlock.AddTerm(naming.GetFieldName("ref", SystemFields.Id),
@@ -318,7 +318,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // The inner join on the Owner field keeps only records whose owner matches the user or
             // group. Records with no owner are excluded.
-            queryBuilder = AccessRightsCommonQueries.WithUserJoins(queryBuilder, userOrGroupId, JoinType.Join, "main", false, "value", null, SystemFields.Owner.EnumToString());
+            queryBuilder = AccessRightsCommonQueries.WithUserJoins(queryBuilder, userOrGroupId, JoinType.Inner, "main", false, "value", null, SystemFields.Owner.EnumToString());
 
             if (parameterGroup.SystemParameters.Any(x => x == SystemFields.Active))
             {
@@ -394,7 +394,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // type below follows the same explicit-only rule as the catalogue loaders.
             var query = AccessRightsCommonQueries.BuildLoadObjectAccessesQueryTempate(database, new List<int> { referenceId }, objectIds, AccessTypeID.ObjectsAccess);
 
-            return AccessRightsCommonQueries.WithUserJoins(query, userOrGroupId, loadOptions.HasFlag(AccessRightsLoadOptions.LoadExplicitAccessesOnly) ? JoinType.Join : JoinType.LeftJoin);
+            return AccessRightsCommonQueries.WithUserJoins(query, userOrGroupId, loadOptions.HasFlag(AccessRightsLoadOptions.LoadExplicitAccessesOnly) ? JoinType.Inner : JoinType.LeftOuter);
         }
         #endregion LoadReferenceObjectsAccesses
 		

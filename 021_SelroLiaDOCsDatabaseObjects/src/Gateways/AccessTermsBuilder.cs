@@ -1209,7 +1209,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					accessQuery = BuildGetAccessForObjectBaseQuery(QueryTypeForAccess.AccessesForOwner, new int[1], settings);
 					// The owner subquery has no object key. A cross join puts its single
 					// aggregated row on every row.
-					rootQuery.AddJoinQuery(accessQuery, settings.AccessForOwnerAlias, JoinType.Cross);
+					rootQuery.AddJoinQuery(accessQuery, settings.AccessForOwnerAlias, JoinType.CrossJoin);
 				}
 
 				if(settings.SupportsStages)

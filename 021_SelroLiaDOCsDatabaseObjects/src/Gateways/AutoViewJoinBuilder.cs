@@ -68,7 +68,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 join = query.AddJoin(
                     autoViewName,
                     autoViewAlias,
-                    JoinType.LeftJoin,
+                    JoinType.LeftOuter,
                     false);
 
                 // All three conditions are needed: the view row matches the object by id, master

@@ -1159,7 +1159,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			query.AddField(_classesAlias, Fields.Classes.GroupID);
 
-			query.AddJoin(SystemTables.Classes, _classesAlias, JoinType.Left)
+			query.AddJoin(SystemTables.Classes, _classesAlias, JoinType.LeftOuter)
 				.On
 				.AddTerm(_classGroupSettingsAlias, Fields.ClassGroupSettings.ClassID, _equal, "c", Fields.Classes.PK);
 

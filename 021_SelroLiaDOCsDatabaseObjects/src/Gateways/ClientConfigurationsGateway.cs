@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     builder.AddField<Fields.ClientConfigurationGroups>( "cg", Fields.ClientConfigurationGroups.ConfigurationID );
                     builder.AddField<Fields.ParameterGroups>( "pg", Fields.ParameterGroups.Guid );
 
-                    builder.AddJoin( SystemTables.ParameterGroups, "pg", JoinType.Left ).On.AddTerm<Fields.ParameterGroups, Fields.ClientConfigurationGroups>( "pg", Fields.ParameterGroups.PK, "=", "cg", Fields.ClientConfigurationGroups.GroupID );
+                    builder.AddJoin( SystemTables.ParameterGroups, "pg", JoinType.LeftOuter ).On.AddTerm<Fields.ParameterGroups, Fields.ClientConfigurationGroups>( "pg", Fields.ParameterGroups.PK, "=", "cg", Fields.ClientConfigurationGroups.GroupID );
 
                     builder.Where.AddOneOfTerm( "cg", Fields.ClientConfigurationGroups.ConfigurationID, result.Keys );
 
@@ -138,7 +138,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     builder.AddField<Fields.ClientConfigurationUsers>( "cu", Fields.ClientConfigurationUsers.ConfigurationID );
                     builder.AddField<SystemFields>( "u", SystemFields.Guid );
 
-                    builder.AddJoin( usersGroup, "u", JoinType.Left ).On.AddTerm( "u", SystemFields.ID, "=", "cu", Fields.ClientConfigurationUsers.UserID );
+                    builder.AddJoin( usersGroup, "u", JoinType.LeftOuter ).On.AddTerm( "u", SystemFields.ID, "=", "cu", Fields.ClientConfigurationUsers.UserID );
 
                     builder.Where.AddOneOfTerm( "cu", Fields.ClientConfigurationUsers.ConfigurationID, result.Keys );
                     builder.Where.AddTerm( "u", SystemFields.IsIPAddress, "=", 1 );
@@ -179,7 +179,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                     // Right join to the Users group. The ConfigurationID term below drops user
                     // rows that have no licence row.
-                    builder.AddJoin(users, aliasU, JoinType.Right).On.AddTerm(aliasCLU, Fields.ClientConfigurationLicenses.UserID, OperationType.Equals, aliasU, SystemFields.ID);
+                    builder.AddJoin(users, aliasU, JoinType.RightOuter).On.AddTerm(aliasCLU, Fields.ClientConfigurationLicenses.UserID, OperationType.Equals, aliasU, SystemFields.ID);
                     
                     builder.AddField<Fields.ClientConfigurationLicenses>(Fields.ClientConfigurationLicenses.ConfigurationID);
                     builder.AddField<Fields.ClientConfigurationLicenses>(Fields.ClientConfigurationLicenses.LicenseID);

@@ -113,7 +113,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 insertQuery.SetFieldValue(Fields.ClientViews.s_Name, SysFunc.Concat(Field<Fields.Users>(_usersAlias, Fields.Users.FullName), insertQuery.Escape(" ("), Field<Fields.Hosts>(_hostsAlias, Fields.Hosts.HostName), insertQuery.Escape(")")));
                 insertQuery.SetFieldValue(Fields.ClientViews.HostID, Field<Fields.Hosts>(_hostsAlias, Fields.Hosts.HostID));
                 insertQuery.SetFieldValue(Fields.ClientViews.ClientSID, insertQuery.Escape(sid));
-                insertQuery.Select.AddJoin<SystemTables>(SystemTables.Hosts, _hostsAlias, JoinType.InnerJoin).On.AddTerm(_hostsAlias, Fields.Hosts.HostID, "=", hostId);
+                insertQuery.Select.AddJoin<SystemTables>(SystemTables.Hosts, _hostsAlias, JoinType.Inner).On.AddTerm(_hostsAlias, Fields.Hosts.HostID, "=", hostId);
             }
             insertQuery.Select.Where.AddTerm(_usersAlias, SystemFields.Id, "=", userId);
 
@@ -286,7 +286,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             SelectQueryBuilder selectQuery = SelectQueryBuilder.Create(SystemTables.ClientViews, _clientViewsAlias, Database);
             // This is a left join because shared views carry HostID 0, which may have no Hosts
             // row. Such rows come back with a null host name.
-            selectQuery.AddJoin(SystemTables.Hosts, _hostsAlias, JoinType.LeftOuterJoin).On.AddTerm(_hostsAlias, Fields.Hosts.HostID, "=", _clientViewsAlias, Fields.ClientViews.HostID);
+            selectQuery.AddJoin(SystemTables.Hosts, _hostsAlias, JoinType.LeftOuter).On.AddTerm(_hostsAlias, Fields.Hosts.HostID, "=", _clientViewsAlias, Fields.ClientViews.HostID);
 
             ParameterGroupsGateway pGGateway = new ParameterGroupsGateway(this);
             // Deleted and historical users are included so that views of removed users still list.
@@ -294,7 +294,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             ParameterGroup userParameterGroup = pGGateway.GetParameterGroup(SystemParameterGroups.Users, true, manualAccess: true, withDeleted: true, withHistory: true) ?? throw new InvalidOperationException();
             ParameterInfo fullNameParameter = userParameterGroup.Parameters.Find(SystemObjects.UserFullName) ?? throw new InvalidOperationException();
 
-            selectQuery.AddJoin(userParameterGroup, _usersAlias, JoinType.InnerJoin).On.AddTerm(_usersAlias, SystemFields.Id, "=", _clientViewsAlias, Fields.ClientViews.UserID);
+            selectQuery.AddJoin(userParameterGroup, _usersAlias, JoinType.Inner).On.AddTerm(_usersAlias, SystemFields.Id, "=", _clientViewsAlias, Fields.ClientViews.UserID);
 
             // The field order here is the read order in CreateClientView. Reordering, inserting or
             // removing a field shifts every later column index.

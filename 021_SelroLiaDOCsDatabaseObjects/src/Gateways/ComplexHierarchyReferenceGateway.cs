@@ -479,7 +479,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 {
                     // The left join keeps every child row. COUNT over subfolders.Id counts only
                     // the children whose class is a folder class, and gives 0 when none match.
-                    Join join = query.AddJoin(MasterGroup, "subfolders", JoinType.Left);
+                    Join join = query.AddJoin(MasterGroup, "subfolders", JoinType.LeftOuter);
                     join.On.AddTerm("subfolders", SystemFields.Guid, OperationType.Equal, "children", SystemFields.Guid);
                     join.On.AddOneOfTerm("subfolders", SystemFields.ClassId, folderClasses);
                     query.AddField(SysFunc.Count(Field("subfolders", SystemFields.Id)));

@@ -566,7 +566,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// A LEFT join keeps main rows that have no matching record. Rows are filtered out only
 			// when the "BlockAllowedCommands" block adds its IS NOT NULL condition.
-			Join joinQuery = mainQuery.AddJoin(naming.GetTableName("av_ActiveCredentials"), "ACTIVE_CREDENTIALS", JoinType.Left, false);
+			Join joinQuery = mainQuery.AddJoin(naming.GetTableName("av_ActiveCredentials"), "ACTIVE_CREDENTIALS", JoinType.LeftOuter, false);
 			joinQuery.On.AddOneOfTerm(
 				"ACTIVE_CREDENTIALS",
 				CredentialAccessRightsViews.ActiveCredentials.UserID,

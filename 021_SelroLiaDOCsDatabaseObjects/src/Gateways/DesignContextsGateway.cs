@@ -106,7 +106,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				var substitutedTableName = GetTempTableName("Substituted");
 				var substitutedQuery = BuildObjectsInDesignContextHierarchyQuery(parameterGroup, date, designContextHierarchy, idField);
-				substitutingQuery.AddJoinQuery(substitutedQuery, substitutedTableName, JoinType.LeftJoin)
+				substitutingQuery.AddJoinQuery(substitutedQuery, substitutedTableName, JoinType.LeftOuter)
 					.On.AddTerm(substitutingTableName, idField, OperationType.Equal, substitutedTableName, SystemFields.Original);
 
 				var substitutesTerms = substitutingQuery.Where;
@@ -211,7 +211,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 
 			recursiveSelect.AddField(contextsObjectName, SystemFields.Parent)
-				.AddTemporaryTableJoin(cteTableName, cteTableName, JoinType.InnerJoin).On
+				.AddTemporaryTableJoin(cteTableName, cteTableName, JoinType.Inner).On
 				.AddTermEquals(cteTableName, SystemFields.Parent, contextsObjectName, SystemFields.ReferenceObjectId);
 
 			// The anchor select must use UNION ALL for the recursive CTE; the recursive part joins

@@ -1347,7 +1347,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					join.On.AddTerm("actual", SystemFields.ObjectID, OperationType.Equal, "prev", SystemFields.ObjectID);
 					join.On.AddTerm(selectQuery.Field("actual", SystemFields.Version), OperationType.Greater, selectQuery.Field("prev", SystemFields.Version));
 
-					var changelistJoin = selectQuery.AddJoin<SystemTables>(SystemTables.ChangelistObjects, "changelist", JoinType.Left, false);
+					var changelistJoin = selectQuery.AddJoin<SystemTables>(SystemTables.ChangelistObjects, "changelist", JoinType.LeftOuter, false);
 					changelistJoin.On.AddTerm("changelist", Fields.ChangelistObjects.GroupID, OperationType.Equal, parameterGroup.Key.Id);
 					changelistJoin.On.AddTerm("changelist", Fields.ChangelistObjects.ObjectID, OperationType.Equal, "prev", SystemFields.ObjectID);
 					changelistJoin.On.AddTerm("changelist", Fields.ChangelistObjects.ObjectVersion, OperationType.Equal, "prev", SystemFields.Version);

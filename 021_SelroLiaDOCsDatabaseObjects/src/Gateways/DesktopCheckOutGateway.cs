@@ -168,7 +168,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								{
 									var objectQuery = SelectQueryBuilder.Create(Table(masterGroup), Database);
 									objectQuery.AddField(parameterGroup, SystemFields.ObjectPrimaryKey);
-									var subgroupArchiveObjectJoin = objectQuery.AddJoin(Table(parameterGroup), JoinType.Left);
+									var subgroupArchiveObjectJoin = objectQuery.AddJoin(Table(parameterGroup), JoinType.LeftOuter);
 									// Table subgroups share the master's object key, while
 									// ObjectList rows point to it through MasterObjectId. The 1136
 									// subquery follows the same rule.
@@ -766,7 +766,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							                                     .WithTerm(Field(SystemFields.ClientViewId), OperationType.Equal, 0)
 							                                     .WithTermIf(notCheckoutDeleted, SystemFields.Deleted, OperationType.Equal, 0)
 							                                     .WithOneOfTerm(Field(SystemFields.ObjectPrimaryKey), objectIdsPart);
-							var join = query.AddJoinQuery(caseQueryBuilder, "%%AutoAlias%%", JoinType.Left);
+							var join = query.AddJoinQuery(caseQueryBuilder, "%%AutoAlias%%", JoinType.LeftOuter);
 							join.On.AddTerm(Field(Fields.Values.ObjectPrimaryKey), OperationType.Equal, Field(SystemFields.ObjectPrimaryKey));
 							join.On.AddTerm(Field(Fields.Values.ObjectVersion), OperationType.Equal, Field(SystemFields.ServerVersion));
 							join.On.AddTerm(Field(Fields.Values.ClientViewId), OperationType.Equal, Field(SystemFields.ClientViewId));
@@ -1100,7 +1100,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			var signatureInsert = InsertSelectQueryBuilder.Create(Table(SystemTables.Signatures), Table(SystemTables.Signatures, _aliasSign), Database);
 			signatureInsert.Where.AddTerm(_aliasSign, Fields.Signatures.ReferenceID, OperationType.Equal, parameterGroup.Key.Id);
-			signatureInsert.Select.AddJoin(parameterGroup, _aliasSource, JoinType.Left).On
+			signatureInsert.Select.AddJoin(parameterGroup, _aliasSource, JoinType.LeftOuter).On
 				.AddTerm(_aliasSource, SystemFields.Identifier, OperationType.Equal, _aliasSign, Fields.Signatures.ObjectPK);
 			signatureInsert.Where.AddOneOfTerm(_aliasSource, SystemFields.ObjectPrimaryKey, objectIds);
 			if (checkOutParameters.Version == 0)
@@ -1117,7 +1117,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				signatureInsert.Where.AddTerm(_aliasSource, SystemFields.ClientViewId, OperationType.Equal, 0);
 			}
 
-			signatureInsert.Select.AddJoin(parameterGroup, _aliasDest, JoinType.Left).On
+			signatureInsert.Select.AddJoin(parameterGroup, _aliasDest, JoinType.LeftOuter).On
 				.AddTerm(_aliasDest, SystemFields.ObjectPrimaryKey, OperationType.Equal, _aliasSource, SystemFields.ObjectPrimaryKey);
 			signatureInsert.Where.AddTerm(_aliasDest, SystemFields.ClientViewId, OperationType.Equal, ClientViewId.ToString());
 			signatureInsert.Where.AddTerm(_aliasDest, SystemFields.ActualVersion, OperationType.Equal, 0);
@@ -1152,7 +1152,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						var mainGroup = groupTree.Find(currentParentGroup.MasterGroupId)
 						                ?? throw new InvalidOperationException("MasterGroupId");
 						var mainGroupAlias = Alias(mainGroup);
-						var join = groupActualityTerm.AddJoin(mainGroup, mainGroupAlias, JoinType.Left);
+						var join = groupActualityTerm.AddJoin(mainGroup, mainGroupAlias, JoinType.LeftOuter);
 						join.On.AddTerm(mainGroup, SystemFields.ObjectPrimaryKey, OperationType.Equal, currentParentGroup, SystemFields.MasterObjectId);
 						join.On.AddTerm(mainGroup, SystemFields.ServerVersion, OperationType.Equal, currentParentGroup, SystemFields.ServerVersion);
 						if (mainGroup.GroupType == ParameterGroupType.Document)
@@ -1258,7 +1258,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.WithOneOfTerm(SystemFields.ObjectPrimaryKey, objectIdsPart)
 				.AddGroup(SystemFields.ObjectPrimaryKey);
 			checkOutCopyInsert.Select
-				.AddJoinQuery(maxForTable, _newVersionJoinName, JoinType.Left).On
+				.AddJoinQuery(maxForTable, _newVersionJoinName, JoinType.LeftOuter).On
 				.AddTermEquals(checkOutCopyInsert.Select.SelectAlias, SystemFields.ObjectPrimaryKey, _newVersionJoinName, SystemFields.ObjectPrimaryKey);
 			checkOutCopyInsert.SetFieldValue(SystemFields.ServerVersion, Field(_newVersionJoinName, _newVersionColumnName));
 		}

@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 SelectQueryBuilder query = SelectQueryBuilder.Create(SystemTables.Changelists, "cl", Database);
 
-                query.AddJoin(SystemTables.ChangelistObjects, "clo", JoinType.Left).
+                query.AddJoin(SystemTables.ChangelistObjects, "clo", JoinType.LeftOuter).
                     On.AddTerm("cl", Fields.Changelists.PK, OperationType.Equal, "clo", Fields.ChangelistObjects.ChangelistID);
 
                 query.AddJoin(SystemTables.Hosts, "h", JoinType.LeftOuter).

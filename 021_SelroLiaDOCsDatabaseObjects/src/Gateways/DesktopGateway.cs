@@ -310,7 +310,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 // A left join keeps changelists with no matching host row; their host name column
                 // comes back null.
-                query.AddJoin(SystemTables.Hosts, "h", JoinType.Left).On.AddTerm("h", Fields.Hosts.HostID, OperationType.Equal, "c",
+                query.AddJoin(SystemTables.Hosts, "h", JoinType.LeftOuter).On.AddTerm("h", Fields.Hosts.HostID, OperationType.Equal, "c",
                     Fields.Changelists.HostID);
 
                 query.AddField("h", Fields.Hosts.HostName).AddOrder("c", Fields.Changelists.Date, SortOrder.Descending);

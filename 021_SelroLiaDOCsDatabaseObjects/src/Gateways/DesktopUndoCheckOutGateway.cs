@@ -666,7 +666,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .AddField(queryReferenceRows.Field("signatures", Fields.Signatures.PK))
                 .WithTerm(queryReferenceRows.Field("signatures", Fields.Signatures.ReferenceID), OperationType.Equal, revertedParameterGroup.Key.Id)
                 .WhenIsNull(queryReferenceRows.Field("reference", SystemFields.PK));
-            queryReferenceRows.AddJoin(revertedParameterGroup, "reference", JoinType.Left).JoinWithNoLock().On
+            queryReferenceRows.AddJoin(revertedParameterGroup, "reference", JoinType.LeftOuter).JoinWithNoLock().On
                 .AddTerm(queryReferenceRows.Field("reference", SystemFields.PK), "=", queryReferenceRows.Field("signatures", Fields.Signatures.ObjectPK));
 
             DeleteQueryBuilder queryDeleteFiles = DeleteQueryBuilder.Create(SystemTables.Signatures, this.Database)

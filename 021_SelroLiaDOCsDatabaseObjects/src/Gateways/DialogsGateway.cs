@@ -204,7 +204,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			.AddField(usersAlias, SystemFields.Guid)
 			.WithOneOfTerm(Fields.DialogPageUsers.PageID, pages.Keys);
 
-			query.AddJoin(usersGroup, usersAlias, JoinType.InnerJoin)
+			query.AddJoin(usersGroup, usersAlias, JoinType.Inner)
 			.On.AddTerm(usersAlias, SystemFields.Id, OperationType.Equal, "pageUsers", Fields.DialogPageUsers.UserID);
 
 			using (DbDataReader reader = query.ExecuteReader())
@@ -1091,7 +1091,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						.WithOneOfTerm(tableName, Fields.DialogPages.PK, pair.Value)
 						.AddOrder(tableGroupPages, Fields.DialogGroupPages.Order);
 
-					query.AddJoin(SystemTables.DialogGroupPages, tableGroupPages, JoinType.RightJoin)
+					query.AddJoin(SystemTables.DialogGroupPages, tableGroupPages, JoinType.RightOuter)
 						.On.AddTerm(tableName, Fields.DialogPages.PK, OperationType.Equal.GetOperation(), tableGroupPages, Fields.DialogGroupPages.PageID);
 
 					foreach (KeyValuePair<int, DialogPage> subPair in ReadPages(query))

@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // referencedQuery is built here but is not used further on.
             var referencedQuery = SelectQueryBuilder.Create(cteAlias, database).Distinct().AddField(_aliasExtParameters, Fields.ExtendedParameters.PK);
 
-            var join = query.AddJoin(cteAlias, "%%AutoAlias%%", JoinType.InnerJoin, true);
+            var join = query.AddJoin(cteAlias, "%%AutoAlias%%", JoinType.Inner, true);
             var joinAlias = join.Alias;
             // The join is on GlobalId and not on the primary key, because the reference links
             // store GUIDs in EntityId.

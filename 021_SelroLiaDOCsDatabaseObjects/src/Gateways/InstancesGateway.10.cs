@@ -92,7 +92,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Left join keeps structure types that have no root instance yet for this object; for
 			// them the instance id reads as zero and a new instance is created.
-			query.AddJoinQuery(instancesQuery, "InstancesJoin", JoinType.LeftJoin).On.AddTerm(
+			query.AddJoinQuery(instancesQuery, "InstancesJoin", JoinType.LeftOuter).On.AddTerm(
 				"InstancesJoin",
 				_structureTypeIdAlias,
 				OperationType.EqualTo,
@@ -129,7 +129,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			query.AddJoin(
 					structureTypesGroup,
 					structureTypesGroupAliasInner,
-					JoinType.LeftJoin)
+					JoinType.LeftOuter)
 				.On.AddTerm(
 					Field(structureTypesGroupAliasInner, SystemFields.ObjectGuid),
 					OperationType.EqualTo,
@@ -496,7 +496,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.WithTerm("ActualVersion", SystemFields.ObjectStatus, OperationType.EqualTo, 1)
 					.WithTerm("ActualVersion", SystemFields.IsActual, OperationType.EqualTo, 0);
 
-				query.AddJoin(SourceGroup, "ActualVersion", JoinType.InnerJoin)
+				query.AddJoin(SourceGroup, "ActualVersion", JoinType.Inner)
 					.On.AddTerm("ActualVersion", SystemFields.ObjectId, OperationType.EqualTo, "CurrentVersion", SystemFields.ObjectId);
 
 				var updatedObjectIds = query.Get<HashSet<int>>(true);

@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // The CTE row joined here is the parent: its Ref_s_ObjectID must equal this row's
             // ParentId. The recursion stops when a level has no children.
-            recursivePart.AddTemporaryTableJoin(cteAlias, cteAlias, JoinType.InnerJoin).On
+            recursivePart.AddTemporaryTableJoin(cteAlias, cteAlias, JoinType.Inner).On
                 .AddTerm(cteAlias, "Ref_s_ObjectID", OperationType.Equal, mainTableAlias, SystemFields.ParentId);
 
             var updateQuery = UpdateQueryBuilder.Create(instancesGroup, database);
@@ -109,7 +109,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             .RowNumber(naming.GetFieldName(innerAlias, SystemFields.ObjectId), naming.GetFieldName(innerAlias, SystemFields.ParentId)),
                         _newSequenceFieldName);
 
-                recursivePart.AddJoinQuery(sequenceSecondPart, innerAlias, JoinType.InnerJoin).On
+                recursivePart.AddJoinQuery(sequenceSecondPart, innerAlias, JoinType.Inner).On
                     .AddTerm(innerAlias, SystemFields.ObjectId, OperationType.Equal, mainTableAlias, SystemFields.ObjectId);
 
                 sequenceFieldExpression = functions.Concat(
@@ -170,7 +170,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // hierarchy columns null. The two flags choose which side, master or slave, of each
             // link is matched.
             linkedObjectsQuery
-                .AddJoin(LinkToHierarchyGroup, _linkInstancesToHierarchyAlias, JoinType.LeftJoin)
+                .AddJoin(LinkToHierarchyGroup, _linkInstancesToHierarchyAlias, JoinType.LeftOuter)
                 .On
                 .AddTerm(linkToManyQueryAlias,
                     mainGroupIsMaster ? LinkSystemFields.Slave : LinkSystemFields.Master,

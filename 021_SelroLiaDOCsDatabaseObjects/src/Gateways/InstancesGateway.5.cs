@@ -36,9 +36,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.WithOneOfTerm(instancesAlias, SystemFields.Id, instanceIdsToCheck)
 				.WithTerm(instancesAlias, SystemFields.IsDeleted, OperationType.Equal, 0);
 
-			LinkSystemFields linkOfObject = AddJoinToInstanceLink(LinkToObjectGroup, linkToObjectAlias, InstanceGroup, query, instancesAlias, JoinType.Left).Item2;
+			LinkSystemFields linkOfObject = AddJoinToInstanceLink(LinkToObjectGroup, linkToObjectAlias, InstanceGroup, query, instancesAlias, JoinType.LeftOuter).Item2;
 
-			query.AddJoin(SourceGroup, sourceGroupAlias, JoinType.Left)
+			query.AddJoin(SourceGroup, sourceGroupAlias, JoinType.LeftOuter)
 				.On.AddTerm(sourceGroupAlias, SystemFields.Id, OperationType.Equal, linkToObjectAlias, linkOfObject);
 			// Placed in WHERE rather than the join condition, this filter also drops instances
 			// with no linked source row, so only instances whose source is marked non-standalone
@@ -95,7 +95,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			Join linkToInstanceJoin =
 				findParentInstanceQuery
-					.AddJoin(InstanceGroup, instancesAlias, JoinType.Left);
+					.AddJoin(InstanceGroup, instancesAlias, JoinType.LeftOuter);
 
 			linkToInstanceJoin.On.AddTerm(linkToInstancesAlias, instancesIdLinkField, OperationType.Equal, instancesAlias, SystemFields.Id);
 			// With structure types, only instances of the source object's own structure type are

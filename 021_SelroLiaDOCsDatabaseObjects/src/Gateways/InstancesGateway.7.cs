@@ -317,7 +317,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// Grouping by ParentID yields one row per parent, so the left join never multiplies
 			// main rows. For example, a parent with 3 children still joins a single row.
 			SelectQueryBuilder queryToJoin = SelectQueryBuilder.Create(HierarchyGroup, _hasChildrenQueryAlias, Database).AddField(_hasChildrenQueryAlias, SystemFields.ParentID).AddValueField((object) 1, _hasChildrenAlias, true).AddGroup(Field(_hasChildrenQueryAlias, SystemFields.ParentID)).WithTermIf(structureTypeId > 0, (object) Field(_hasChildrenQueryAlias, SystemFields.StructureTypeID), OperationType.Equals, (object) structureTypeId);
-			_ = commonQuery.AddJoinQuery((Query) queryToJoin, _hasChildrenQueryAlias, JoinType.Left).On.AddTerm(commonQuery.SelectAlias, SystemFields.ObjectID, OperationType.Equals, _hasChildrenQueryAlias, SystemFields.ParentID);
+			_ = commonQuery.AddJoinQuery((Query) queryToJoin, _hasChildrenQueryAlias, JoinType.LeftOuter).On.AddTerm(commonQuery.SelectAlias, SystemFields.ObjectID, OperationType.Equals, _hasChildrenQueryAlias, SystemFields.ParentID);
 			BoolCaseField boolCaseField = CaseFieldBuilder.BuildBoolCaseTemplate(commonQuery, _hasChildrenAlias, BoolCaseFieldUsedType.TermBlock);
 			// A null joined value means the object has no children, which makes the case field
 			// false.

@@ -166,7 +166,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 // The ActualVersion alias used in the WHERE terms above is bound by this self-join
                 // on Id.
-                selectEmptyStandalonesQuery.AddJoin(SourceGroup, "ActualVersion", JoinType.Left)
+                selectEmptyStandalonesQuery.AddJoin(SourceGroup, "ActualVersion", JoinType.LeftOuter)
                     .On.AddTerm("ActualVersion", SystemFields.Id, OperationType.Equals, "CurrentVersion", SystemFields.Id);
 
                 HashSet<int> emptyStandaloneObjects = selectEmptyStandalonesQuery.Get<HashSet<int>>();
@@ -312,7 +312,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // Each chunk is joined to an inline table of (Id, Name) literal rows keyed by
                 // instance id, and the name column is set from it. For example, a chunk of 3 pairs
                 // becomes a 3-row constant select.
-                Join instanceDataJoin = updateQuery.AddJoin(instanceDataTable, JoinType.Left);
+                Join instanceDataJoin = updateQuery.AddJoin(instanceDataTable, JoinType.LeftOuter);
                 instanceDataJoin.On.AddTerm(updateQuery.Field(instanceAlias, SystemFields.Id), OperationType.Equals, this.Field(instanceDataAlias, instanceDataIdColumn));
 
                 ConstantSelectQueryBuilder selectValuesQuery;

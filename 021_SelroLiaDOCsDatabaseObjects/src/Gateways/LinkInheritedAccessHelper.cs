@@ -537,7 +537,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			queryBuilderSelect.Distinct = true;
 
 			queryBuilderSelect.AddField(fieldName);
-			queryBuilderSelect.AddJoin(SystemTables.ParameterGroups, "PG", JoinType.Left, false)
+			queryBuilderSelect.AddJoin(SystemTables.ParameterGroups, "PG", JoinType.LeftOuter, false)
 				.On.AddTerm(fieldName, "=", queryBuilderSelect.Field(Fields.ParameterGroups.PK));
 
 			// Rows with id 0 are skipped. The left join with a NULL key keeps ids whose group no
@@ -1376,7 +1376,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// The master table is joined on the object id of the side that gives access, so
 			// ServiceData is read from the record rights are inherited from.
-			query.Select.AddJoin(accessMaster, "masterTable", JoinType.Left)
+			query.Select.AddJoin(accessMaster, "masterTable", JoinType.LeftOuter)
 							.On.AddTerm(linksTableAlias,
 								!isReverse ? naming.GetFieldName(Fields.CrossLinks.MasterID) : naming.GetFieldName(Fields.CrossLinks.SlaveID),
 								"=", masterTableAlias, naming.GetFieldName(SystemFields.SystemRecordID));
@@ -1385,7 +1385,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			String accessRightsAlias = naming.GetAlias("ar");
 			// The join terms reuse the same expressions as the inserted columns. Changing one
 			// without the other would break the duplicate check.
-			TermBlock accessRightsJoinTerms = query.Select.AddJoin(SystemTables.xAccessRights, accessRightsAlias, JoinType.Left, false).On;
+			TermBlock accessRightsJoinTerms = query.Select.AddJoin(SystemTables.xAccessRights, accessRightsAlias, JoinType.LeftOuter, false).On;
 			accessRightsJoinTerms.AddTerm(naming.GetFieldName(accessRightsAlias, Fields.xAccessRights.AccessTypeID), "=", accessMasterReferenceIDFieldExpression);
 			accessRightsJoinTerms.AddTerm(naming.GetFieldName(accessRightsAlias, Fields.xAccessRights.ReferenceID), "=", accessSlaveReferenceIDFieldExpression);
 			accessRightsJoinTerms.AddTerm(naming.GetFieldName(accessRightsAlias, Fields.xAccessRights.ObjectID), "=", accessSlaveObjectIDFieldExpression);

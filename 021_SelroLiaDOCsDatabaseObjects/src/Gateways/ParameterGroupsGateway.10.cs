@@ -86,11 +86,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                                     Fields.xAccessRights.xAccessObjectID, Fields.xAccessRights.xReferenceAuthorGroupID
                                 );
 
-                join = query.AddJoinQuery(joinQuery, _joinxAccessRightsAlias, JoinType.LeftJoin);
+                join = query.AddJoinQuery(joinQuery, _joinxAccessRightsAlias, JoinType.LeftOuter);
             }
             else
             {
-                join = query.AddJoin(SystemTables.xAccessRights, _joinxAccessRightsAlias, JoinType.LeftJoin, false);
+                join = query.AddJoin(SystemTables.xAccessRights, _joinxAccessRightsAlias, JoinType.LeftOuter, false);
             }
 
             // Both join terms must hold: only rights rows with access type 7 whose ReferenceID
@@ -114,7 +114,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 return;
             }
 
-            query.AddJoin(StorageTables.ExtendedParametersStorages, _joinExtendedParametersStorageAlias, JoinType.LeftJoin, false)
+            query.AddJoin(StorageTables.ExtendedParametersStorages, _joinExtendedParametersStorageAlias, JoinType.LeftOuter, false)
                 .On.AddTermEquals(_joinExtendedParametersStorageAlias, field, tableAlias, partitionField);
         }
 
@@ -253,7 +253,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                                       tableOrderFieldOrderName,
                                       false);
 
-            updateIndexesQuery.AddJoinQuery(prepareDataQuery, prepareDataAlias, JoinType.InnerJoin)
+            updateIndexesQuery.AddJoinQuery(prepareDataQuery, prepareDataAlias, JoinType.Inner)
                               .On.AddTermEquals(
                                   prepareDataAlias, SystemFields.Id,
                                   tableAlias, SystemFields.Id);

@@ -80,7 +80,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             else
             {
                 slavesRecursiveComplexQuery
-                    .AddTemporaryTableJoin("tmp_Groups", "master", JoinType.Left)
+                    .AddTemporaryTableJoin("tmp_Groups", "master", JoinType.LeftOuter)
                     .On
                     .AddTerm("master", "ID", OperationType.Equal, "slave", Fields.ParameterGroups.MasterGroupID);
             }
@@ -97,14 +97,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 withInvalidLinksQuery.Distinct = true;
 
-                withInvalidLinksQuery.AddTemporaryTableJoin("tmp_Groups", "slave", JoinType.Left)
+                withInvalidLinksQuery.AddTemporaryTableJoin("tmp_Groups", "slave", JoinType.LeftOuter)
                     .On.AddTerm("slave", "ID", OperationType.Equal, "link", Fields.ParameterGroups.SlaveGroupID);
 
                 // ReferencesOnly keeps only links whose master is a document classifier or an
                 // objects instances group.
                 if (includeSlaveLinks == LoadChildParameterGroupsMode.ReferencesOnly)
                 {
-                    withInvalidLinksQuery.AddJoin(SystemTables.ParameterGroups, "masterTable", JoinType.Left, false)
+                    withInvalidLinksQuery.AddJoin(SystemTables.ParameterGroups, "masterTable", JoinType.LeftOuter, false)
                         .On.AddTerm("masterTable", Fields.ParameterGroups.PK, OperationType.Equal, "link", Fields.ParameterGroups.MasterGroupID);
                     withInvalidLinksQuery.Where.AddOneOfTerm(Field<Fields.ParameterGroups>("masterTable", Fields.ParameterGroups.Type), new[]
                     {

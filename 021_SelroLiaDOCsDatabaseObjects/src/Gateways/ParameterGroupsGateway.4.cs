@@ -121,7 +121,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
 
         // The subquery is matched on both object ids. Matching on one id alone would pair a link
         // row with versions that belong to other links.
-        var joinTerms = query.AddJoinQuery(subquery, subQueryAlias, JoinType.Left).On;
+        var joinTerms = query.AddJoinQuery(subquery, subQueryAlias, JoinType.LeftOuter).On;
         joinTerms.AddTermEquals(linkGroupAlias, LinkSystemFields.MasterObjectId, subQueryAlias, LinkSystemFields.MasterObjectId);
         joinTerms.AddTermEquals(linkGroupAlias, LinkSystemFields.SlaveObjectId, subQueryAlias, LinkSystemFields.SlaveObjectId);
 

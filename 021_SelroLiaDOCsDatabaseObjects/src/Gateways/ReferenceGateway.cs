@@ -812,7 +812,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							insertSelectData.SetFieldValue(SystemFields.LoadVersion, this.Field(this.Group, SystemFields.LoadVersion));
 							insertSelectData.SetFieldValue(SystemFields.LastVersion, this.Field(this.Group, SystemFields.LastVersion));
 
-							Join join = insertSelectData.Select.AddJoin(this.Table(group, true), JoinType.Left).JoinWithNoLock();
+							Join join = insertSelectData.Select.AddJoin(this.Table(group, true), JoinType.LeftOuter).JoinWithNoLock();
 							join.On.AddTerm(this.Group, SystemFields.ObjectId, OperationType.Equal, group, SystemFields.ObjectId);
 							join.On.AddTerm(this.Group, SystemFields.ClientViewId, OperationType.Equal, group, SystemFields.ClientViewId);
 							join.On.AddTerm(this.Group, SystemFields.LoadVersion, OperationType.Equal, group, SystemFields.LoadVersion);

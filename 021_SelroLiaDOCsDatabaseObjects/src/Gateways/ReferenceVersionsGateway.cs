@@ -230,7 +230,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // The left join brings the changelist label into the NOT EXISTS check. A
                 // changelist entry with no matching changelist row still takes part in the label
                 // comparison.
-                delQuery.CheckNotExistsSelect.AddJoin(SystemTables.Changelists, "cl", JoinType.Left).On
+                delQuery.CheckNotExistsSelect.AddJoin(SystemTables.Changelists, "cl", JoinType.LeftOuter).On
                     .AddTerm("cl", Fields.Changelists.PK, OperationType.Equal.GetOperation(), "clo",
                         Fields.ChangelistObjects.ChangelistID);
                 batch.AddQuery(delQuery);

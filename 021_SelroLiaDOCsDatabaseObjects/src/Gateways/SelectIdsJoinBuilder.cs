@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.AddJoin(
 					Tables.ExtendedParameters,
 					AliasExtParametersJoin,
-					JoinType.InnerJoin)
+					JoinType.Inner)
 				.On.AddTerm(
 					query.Field<ExtendedParameters>(AliasExtParametersJoin, ExtendedParameters.Guid),
 					OperationType.CaseInsensitiveEqual,
@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.AddJoin(
 					SystemTables.ParameterGroups,
 					AliasParameterGroupJoin,
-					JoinType.InnerJoin)
+					JoinType.Inner)
 				.On.AddTerm(
 					query.Field<Fields.ParameterGroups>(AliasParameterGroupJoin, Fields.ParameterGroups.Guid),
 					OperationType.CaseInsensitiveEqual,
@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// case still matches.
 			query.AddFieldIf(addJoinPks, AliasGroupClassesJoin, Fields.Classes.PK).AddJoin(
 				SystemTables.Classes,
-				AliasGroupClassesJoin, JoinType.InnerJoin)
+				AliasGroupClassesJoin, JoinType.Inner)
 				.On.AddTerm(
 					query.Field<Fields.Classes>(AliasGroupClassesJoin, Fields.Classes.Guid),
 					OperationType.CaseInsensitiveEqual,

@@ -124,17 +124,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			if (search)
 			{
-				var joinConfiguration = query.AddJoin(SystemTables.SettingsConfigurations, "sc", JoinType.LeftJoin);
+				var joinConfiguration = query.AddJoin(SystemTables.SettingsConfigurations, "sc", JoinType.LeftOuter);
 				joinConfiguration.On.AddTerm("sc", Fields.SettingsConfigurations.SettingsGuid, "=", "s", Fields.Settings.Guid);
 				// The NULL-to-0 comparison lets configuration 0 match link rows whose
 				// ConfigurationID is NULL.
 				joinConfiguration.On.AddTerm(SysFunc.IsNull(Field("sc", Fields.SettingsConfigurations.ConfigurationID), "0"), "=", Session.ConfigurationId);
 
-				var joinViewUsers = query.AddJoin(SystemTables.SettingsViewUsers, "svu", JoinType.LeftJoin);
+				var joinViewUsers = query.AddJoin(SystemTables.SettingsViewUsers, "svu", JoinType.LeftOuter);
 				joinViewUsers.On.AddTerm("svu", Fields.SettingsViewUsers.SettingsGuid, "=", "s", Fields.Settings.Guid);
 				joinViewUsers.On.AddOneOfTerm(SysFunc.IsNull(Field("svu", Fields.SettingsViewUsers.UserID), "0"), Session.Access.UserGroupIDs);
 
-				joinConfiguration = query.AddJoin(SystemTables.SettingsDefaultViews, "sdv", JoinType.LeftJoin);
+				joinConfiguration = query.AddJoin(SystemTables.SettingsDefaultViews, "sdv", JoinType.LeftOuter);
 				joinConfiguration.On.AddTerm("sdv", Fields.SettingsDefaultViews.SettingsGuid, "=", "s", Fields.Settings.Guid);
 				if (Session.ConfigurationId == 0)
 					joinConfiguration.On.AddTerm(SysFunc.IsNull(Field("sdv", Fields.SettingsDefaultViews.ConfigurationID), "0"), "=", Session.ConfigurationId);
@@ -492,15 +492,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				SelectQueryBuilder quer;
 				quer = SelectQueryBuilder.Create(SystemTables.Settings, "s", Database);
-				var app = quer.AddJoin(SystemTables.SettingParameterNames, "application", JoinType.LeftJoin);
+				var app = quer.AddJoin(SystemTables.SettingParameterNames, "application", JoinType.LeftOuter);
 				app.On.AddTerm("application", Fields.SettingParameterNames.Type, "=", (int)SettingParameterNameType.Application);
 				app.On.AddTerm("application", Fields.SettingParameterNames.PK, "=", "s", Fields.Settings.ApplicationID);
 				// The inner join drops settings whose interface has no name row. Application and
 				// context are left joins and read as empty.
-				var intr = quer.AddJoin(SystemTables.SettingParameterNames, "interface", JoinType.InnerJoin);
+				var intr = quer.AddJoin(SystemTables.SettingParameterNames, "interface", JoinType.Inner);
 				intr.On.AddTerm("interface", Fields.SettingParameterNames.Type, "=", (int)SettingParameterNameType.Interface);
 				intr.On.AddTerm("interface", Fields.SettingParameterNames.PK, "=", "s", Fields.Settings.InterfaceID);
-				var cont = quer.AddJoin(SystemTables.SettingParameterNames, "context", JoinType.LeftJoin);
+				var cont = quer.AddJoin(SystemTables.SettingParameterNames, "context", JoinType.LeftOuter);
 				cont.On.AddTerm("context", Fields.SettingParameterNames.Type, "=", (int)SettingParameterNameType.Context);
 				cont.On.AddTerm("context", Fields.SettingParameterNames.PK, "=", "s", Fields.Settings.ContextID);
 				quer.Where.AddTerm("s", Fields.Settings.GroupID, "=", groupId);
@@ -668,13 +668,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// Working-page views are stored under a context named from the page GUID.
 			string context = string.Format("WP_{0}", workingPageGuid);
 			SelectQueryBuilder query = SelectQueryBuilder.Create<SystemTables>(SystemTables.Settings, "s", Database);
-			var app = query.AddJoin(SystemTables.SettingParameterNames, "application", JoinType.LeftJoin);
+			var app = query.AddJoin(SystemTables.SettingParameterNames, "application", JoinType.LeftOuter);
 			app.On.AddTerm("application", Fields.SettingParameterNames.Type, "=", (int)SettingParameterNameType.Application);
 			app.On.AddTerm("application", Fields.SettingParameterNames.PK, "=", "s", Fields.Settings.ApplicationID);
-			var intr = query.AddJoin(SystemTables.SettingParameterNames, "interface", JoinType.InnerJoin);
+			var intr = query.AddJoin(SystemTables.SettingParameterNames, "interface", JoinType.Inner);
 			intr.On.AddTerm("interface", Fields.SettingParameterNames.Type, "=", (int)SettingParameterNameType.Interface);
 			intr.On.AddTerm("interface", Fields.SettingParameterNames.PK, "=", "s", Fields.Settings.InterfaceID);
-			var cont = query.AddJoin(SystemTables.SettingParameterNames, "context", JoinType.LeftJoin);
+			var cont = query.AddJoin(SystemTables.SettingParameterNames, "context", JoinType.LeftOuter);
 			cont.On.AddTerm("context", Fields.SettingParameterNames.Type, "=", (int)SettingParameterNameType.Context);
 			cont.On.AddTerm("context", Fields.SettingParameterNames.PK, "=", "s", Fields.Settings.ContextID);
 			for (int i = 0; i < 17; i++)
@@ -741,7 +741,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			SelectQueryBuilder query = SelectQueryBuilder.Create<SystemTables>(SystemTables.SettingsViewUsers, "viewUsers", Database);
 			query.AddField(Fields.SettingsViewUsers.SettingsGuid);
 			// The inner join drops links to users missing from the Users group.
-			query.AddJoin(usersGroup, "users", JoinType.InnerJoin).On.AddTerm("users", SystemFields.PK, "=", "viewUsers", Fields.SettingsViewUsers.UserID);
+			query.AddJoin(usersGroup, "users", JoinType.Inner).On.AddTerm("users", SystemFields.PK, "=", "viewUsers", Fields.SettingsViewUsers.UserID);
 			query.AddField("users", SystemFields.Guid);
 			query.Where.AddOneOfTerm(Fields.SettingsViewUsers.SettingsGuid, settingsList.Select(x => x.Id));
 

@@ -67,7 +67,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			if (parameterGroupId > 0)
 			{
-				Join innerJoin = query.AddJoin(SystemTables.ParameterGroupsSignatureTypes, "r", JoinType.InnerJoin);
+				Join innerJoin = query.AddJoin(SystemTables.ParameterGroupsSignatureTypes, "r", JoinType.Inner);
 
 				innerJoin.On.AddTerm(_signatureTypesAlias, Fields.SignatureTypes.PK, _equal, "r", Fields.ParameterGroupsSignatureTypes.SignatureTypeID);
 				innerJoin.On.AddTerm("r", Fields.ParameterGroupsSignatureTypes.ParameterGroupID, _equal, parameterGroupId);

@@ -56,14 +56,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // Left joins keep a signature even when the signer or on-behalf-of user no longer
                 // exists; the user columns then come back null and are read as empty values.
                 getSignaturesQuery
-                    .AddJoin(usersGroup, "u", JoinType.Left)
+                    .AddJoin(usersGroup, "u", JoinType.LeftOuter)
                         .On
                         .AddTerm("u", Fields.Users.s_ObjectID, "=", "sign", Fields.Signatures.UserID);
                 // The user group is joined twice under different aliases, once for the signer and
                 // once for the on-behalf-of signer, so the two full names need distinct column
                 // aliases.
                 getSignaturesQuery
-                    .AddJoin(usersGroup, "obof", JoinType.Left)
+                    .AddJoin(usersGroup, "obof", JoinType.LeftOuter)
                         .On
                         .AddTerm("obof", Fields.Users.s_ObjectID, "=", "sign", Fields.Signatures.s_OnBehalfOf);
                 // Inner join on the reference group: signatures whose object row is missing from

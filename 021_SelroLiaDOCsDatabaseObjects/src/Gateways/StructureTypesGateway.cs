@@ -579,7 +579,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 // A left join against links already in the target structure, matched on object,
                 // parent and structure. Rows with no match are the ones still missing.
-                Join searchAllowedLinksForAppend = queryAlias.AddJoin(hierarchyGroup, hierarchyGroupAlias, JoinType.Left);
+                Join searchAllowedLinksForAppend = queryAlias.AddJoin(hierarchyGroup, hierarchyGroupAlias, JoinType.LeftOuter);
 
                 searchAllowedLinksForAppend.On.AddTermEquals(getLinksIdsToImportQuery, "Ref_s_ObjectID", hierarchyGroupAlias, SystemFields.Id);
 
@@ -615,7 +615,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                     // This drops an original when the CTE also found a context row that points to
                     // it through OriginalID, so only the override is imported.
-                    queryAlias.AddTemporaryTableJoin(findImportedLinksCte, originLinkCheckJoinAlias, JoinType.Left)
+                    queryAlias.AddTemporaryTableJoin(findImportedLinksCte, originLinkCheckJoinAlias, JoinType.LeftOuter)
                         .On.AddTerm(getLinksIdsToImportQuery, "Ref_s_HierarchyLinkID", OperationType.Equally, originLinkCheckJoinAlias, "Ref_s_OriginalID");
 
                     queryAlias.WithTerm(

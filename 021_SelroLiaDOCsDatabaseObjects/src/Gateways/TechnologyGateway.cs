@@ -142,7 +142,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			firstQuery.Where.AddTerm(SystemFields.ObjectState, "=", 0);
 
 			var secondQuery = select.RecursiveQuery.RecursiveUnion.AddSelect(processesParametersGroup, "child");
-			secondQuery.AddTemporaryTableJoin("TPTree", "parent", JoinType.InnerJoin)
+			secondQuery.AddTemporaryTableJoin("TPTree", "parent", JoinType.Inner)
 				.On.AddTerm("parent", "ID", "=", "child", SystemFields.ParentObjectId);
 			secondQuery.AddField("child", SystemFields.PrimaryKey);
 			secondQuery.AddField("child", SystemFields.ObjectId);
@@ -164,10 +164,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			secondQuery.Where.AddOneOfTerm("child", SystemFields.ClassId, groupClassIds);
 
 
-			select.AddJoin(processesParametersGroup, "o", JoinType.InnerJoin).On.AddTerm(
+			select.AddJoin(processesParametersGroup, "o", JoinType.Inner).On.AddTerm(
 				"o", SystemFields.PrimaryKey, "=", "tree", "PK");
 
-			var join = select.AddJoin(parametersGroup, "op", JoinType.LeftJoin);
+			var join = select.AddJoin(parametersGroup, "op", JoinType.LeftOuter);
 			join.On.AddTerm("op", SystemFields.ObjectId, "=", "o", SystemFields.ObjectId);
 			join.On.AddTerm("op", SystemFields.ObjectStateId, "=", "o", SystemFields.ObjectStateId);
 			join.On.AddTerm("op", SystemFields.VersionStateId, "=", "o", SystemFields.VersionStateId);
@@ -259,7 +259,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			var select = SelectQueryBuilder.Create(operationsParametersGroup, "s", Database);
 
-			var join = select.AddJoin(parametersGroup, "sp", JoinType.LeftJoin);
+			var join = select.AddJoin(parametersGroup, "sp", JoinType.LeftOuter);
 			join.On.AddTerm("sp", SystemFields.ObjectId, "=", "s", SystemFields.ObjectId);
 			join.On.AddTerm("sp", SystemFields.ObjectStateId, "=", "s", SystemFields.ObjectStateId);
 			join.On.AddTerm("sp", SystemFields.VersionStateId, "=", "s", SystemFields.VersionStateId);

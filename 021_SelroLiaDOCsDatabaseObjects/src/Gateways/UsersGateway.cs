@@ -287,7 +287,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var dataGateway = new ParameterGroupsGateway(this);
             var parameterGroup = dataGateway.GetParameterGroup(SystemObjects.UserParameters, true, true, true, true);
 
-            query.AddJoin(parameterGroup, "UPS", JoinType.Left).On.AddTerm("UPS", SystemFields.Id, OperationType.Equ, "USR", SystemFields.Id);
+            query.AddJoin(parameterGroup, "UPS", JoinType.LeftOuter).On.AddTerm("UPS", SystemFields.Id, OperationType.Equ, "USR", SystemFields.Id);
 
             query.AddField("USR", SystemFields.Id);
             query.AddField("UPS", Field("Login"));

@@ -260,12 +260,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			workflowSolutionJoin.On.AddTerm("ws", SystemFields.Workspace, OperationType.Equal, "we", SystemFields.Workspace);
 
 			// Стадия выбранного решения может быть NULL, поэтому соединение внешнее.
-			Join stageJoin = builder.AddJoin(SystemTables.Stages, "s", JoinType.Left);
+			Join stageJoin = builder.AddJoin(SystemTables.Stages, "s", JoinType.LeftOuter);
 
 			stageJoin.On.AddTerm("s", Fields.Stages.Guid, OperationType.Equal, "ws", this.WorkflowSolutionStage);
 
 			// Сигнатура выбранного решения может быть NULL, поэтому соединение внешнее.
-			Join signatureTypeJoin = builder.AddJoin(SystemTables.SignatureTypes, "st", JoinType.Left);
+			Join signatureTypeJoin = builder.AddJoin(SystemTables.SignatureTypes, "st", JoinType.LeftOuter);
 
 			signatureTypeJoin.On.AddTerm("st", Fields.SignatureTypes.Guid, OperationType.Equal, "ws", this.WorkflowSolutionSignatureType);
 

@@ -311,7 +311,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
             masterGroupAlias = linkToObjectNames.Group.Alias;
             // Если задана ссылка на иерархию, то соединяем таблицу и с ней.
             string hierarchyGroupAlias = LinkToHierarchyAlias;
-            var hierarchyNames = InstancesGateway.AddJoinToInstanceLink(LinkToHierarchy, hierarchyGroupAlias, Group, query, MainGroupAlias, JoinType.Left, false, null);
+            var hierarchyNames = InstancesGateway.AddJoinToInstanceLink(LinkToHierarchy, hierarchyGroupAlias, Group, query, MainGroupAlias, JoinType.LeftOuter, false, null);
             LinkSystemFields hierarchyField = hierarchyNames.MasterIdField;
             hierarchyGroupAlias = hierarchyNames.Group.Alias;
 

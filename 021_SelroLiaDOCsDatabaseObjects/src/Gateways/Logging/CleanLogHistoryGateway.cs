@@ -48,12 +48,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 			var query = SelectQueryBuilder.Create(SystemTables.CleanLogHistory, _cleanLogHistoryAlias, Database);
 
 			// Left joins keep a run whose user, host or reference group no longer exists.
-			query.AddJoin(_usersTableName, _upAlias, JoinType.LeftOuterJoin, false).JoinWithNoLock()
+			query.AddJoin(_usersTableName, _upAlias, JoinType.LeftOuter, false).JoinWithNoLock()
 				.On.AddTerm(_upAlias, SystemFields.s_ObjectID, "=", _cleanLogHistoryAlias, Fields.CleanLogHistory.UserId);
 
-			query.AddJoin(SystemTables.Hosts, _hostAlias, JoinType.LeftOuterJoin, false).On.AddTerm(_hostAlias, Fields.Hosts.HostID, "=", _cleanLogHistoryAlias, Fields.CleanLogHistory.HostId);
+			query.AddJoin(SystemTables.Hosts, _hostAlias, JoinType.LeftOuter, false).On.AddTerm(_hostAlias, Fields.Hosts.HostID, "=", _cleanLogHistoryAlias, Fields.CleanLogHistory.HostId);
 
-			query.AddJoin(SystemTables.ParameterGroups, _pgAlias, JoinType.LeftOuterJoin, false).On.AddTerm(_pgAlias, Fields.ParameterGroups.PK, "=", _cleanLogHistoryAlias, Fields.CleanLogHistory.ReferenceId);
+			query.AddJoin(SystemTables.ParameterGroups, _pgAlias, JoinType.LeftOuter, false).On.AddTerm(_pgAlias, Fields.ParameterGroups.PK, "=", _cleanLogHistoryAlias, Fields.CleanLogHistory.ReferenceId);
 
 			query.AddField(_cleanLogHistoryAlias, Fields.CleanLogHistory.PK)
 				 .AddField(_cleanLogHistoryAlias, Fields.CleanLogHistory.EventTime)

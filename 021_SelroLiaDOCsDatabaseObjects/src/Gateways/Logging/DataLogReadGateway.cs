@@ -81,12 +81,12 @@ public sealed class DataLogReadGateway : DynamicDataTableReader
 		SelectQueryBuilder selectQuery = SelectQueryBuilder.Create(parameterGroup.LogDataTableName!, _ldtAlias, Database);
 
 		selectQuery
-			.AddJoin(_usersTableName, _upAlias, JoinType.LeftOuterJoin)
+			.AddJoin(_usersTableName, _upAlias, JoinType.LeftOuter)
 			.JoinWithNoLock()
 			.On.AddTerm(_upAlias, SystemFields.ObjectID, "=", _ldtAlias, Fields.DataLog.UserId);
 
 		selectQuery
-			.AddJoin(SystemTables.Hosts, _hostAlias, JoinType.LeftOuterJoin)
+			.AddJoin(SystemTables.Hosts, _hostAlias, JoinType.LeftOuter)
 			.On.AddTerm(_hostAlias, Fields.Hosts.HostID, "=", _ldtAlias, Fields.DataLog.HostId);
 
 		selectQuery

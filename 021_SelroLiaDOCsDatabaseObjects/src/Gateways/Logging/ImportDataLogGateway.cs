@@ -319,16 +319,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 
             // The users table name is resolved at run time from the Users parameter group rather
             // than being fixed.
-            _ = query.AddJoin(userName, _upAlias, JoinType.Left)
+            _ = query.AddJoin(userName, _upAlias, JoinType.LeftOuter)
                 .JoinWithNoLock()
                 .On
                 .AddTerm(_upAlias, SystemFields.PK, OperationType.Equals, _importDataLogAlias, Fields.ImportLog.UserId);
 
-            _ = query.AddJoin(SystemTables.Hosts, _hostAlias, JoinType.Left)
+            _ = query.AddJoin(SystemTables.Hosts, _hostAlias, JoinType.LeftOuter)
                 .On
                 .AddTerm(_hostAlias, Fields.Hosts.HostID, OperationType.Equals, _importDataLogAlias, Fields.ImportLog.HostId);
 
-            _ = query.AddJoin(SystemTables.ParameterGroups, _parameterGroupAlias, JoinType.Left)
+            _ = query.AddJoin(SystemTables.ParameterGroups, _parameterGroupAlias, JoinType.LeftOuter)
                 .On
                 .AddTerm(_parameterGroupAlias, Fields.ParameterGroups.PK, OperationType.Equals, _importDataLogAlias, Fields.ImportLog.GroupID);
 
@@ -369,7 +369,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
                 .AddField(_importDataLogAlias, Fields.ImportLog.FileName)
                 .AddField(_parameterGroupAlias, Fields.ParameterGroups.Caption);
 
-            _ = queryBuilder.AddJoin(SystemTables.ParameterGroups, _parameterGroupAlias, JoinType.Left)
+            _ = queryBuilder.AddJoin(SystemTables.ParameterGroups, _parameterGroupAlias, JoinType.LeftOuter)
                 .On
                 .AddTerm(_parameterGroupAlias, Fields.ParameterGroups.PK, OperationType.Equals, _importDataLogAlias, Fields.ImportLog.GroupID);
 

@@ -98,11 +98,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
                                .GetParameterGroup( SystemParameterGroups.Users, true ).TableName;
 
             // Left joins keep log rows whose user or host record no longer exists.
-            query.AddJoin( tableName, _upAlias, JoinType.Left, false )
+            query.AddJoin( tableName, _upAlias, JoinType.LeftOuter, false )
                  .JoinWithNoLock()
                  .On.AddTerm( _upAlias, SystemFields.s_ID, OperationType.Equal, _macroRunLogAlias, Fields.MacroRunLog.UserId );
 
-            query.AddJoin( SystemTables.Hosts, _hostAlias, JoinType.Left, false )
+            query.AddJoin( SystemTables.Hosts, _hostAlias, JoinType.LeftOuter, false )
                  .On.AddTerm( _hostAlias, Fields.Hosts.HostID, OperationType.Equal, _macroRunLogAlias, Fields.MacroRunLog.HostId );
 
             query.AddField( _macroRunLogAlias, Fields.MacroRunLog.PK )

@@ -108,7 +108,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 			query.SetFieldValue( query.Field<ProcessLog>( ProcessLog.EndDate ), query.Field<ProcessLog>( "u_logs", ProcessLog.EndDate ) );
 			query.SetFieldValue( query.Field<ProcessLog>( ProcessLog.Result ), query.Field<ProcessLog>( "u_logs", ProcessLog.Result ) );
 
-			var workingDataJoin = query.AddJoin( tableName, JoinType.InnerJoin );
+			var workingDataJoin = query.AddJoin( tableName, JoinType.Inner );
 			workingDataJoin.On.AddTerm( query.Field<ProcessLog>( "logs", ProcessLog.Task ), "=", query.Field<ProcessLog>( "u_logs", ProcessLog.Task ) );
 			// The supplied rows are fed into the join as a constant select.
 			var workingData = ConstantSelectQueryBuilder.Create( Database, logs, true );

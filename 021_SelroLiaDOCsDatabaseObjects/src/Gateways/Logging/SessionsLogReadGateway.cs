@@ -70,12 +70,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 
 			// The joins are left joins so that events keep their row when the user, host or
 			// configuration is missing. The missing values then read as empty.
-			select.AddJoin(_usersTableName, _upAlias, JoinType.Left)
+			select.AddJoin(_usersTableName, _upAlias, JoinType.LeftOuter)
 				.JoinWithNoLock()
 				.On.AddTerm(_upAlias, SystemFields.s_ObjectID, "=", _sessionLogAlias, Fields.SessionsLog.UserId);
-			select.AddJoin(SystemTables.Hosts, _hostAlias, JoinType.Left)
+			select.AddJoin(SystemTables.Hosts, _hostAlias, JoinType.LeftOuter)
 				.On.AddTerm(_hostAlias, Fields.Hosts.HostID, "=", _sessionLogAlias, Fields.SessionsLog.HostId);
-			select.AddJoin(SystemTables.ClientConfigurations, _cnfgAlias, JoinType.Left)
+			select.AddJoin(SystemTables.ClientConfigurations, _cnfgAlias, JoinType.LeftOuter)
 				.On.AddTerm(_cnfgAlias, Fields.ClientConfigurations.PK, "=", _sessionLogAlias, Fields.SessionsLog.ConfigurationId);
 
 			select

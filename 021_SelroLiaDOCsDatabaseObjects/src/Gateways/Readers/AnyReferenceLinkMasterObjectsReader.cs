@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 			// A left join, so master objects with no matching cross link are still returned with
 			// null cross link columns.
-			var crossLinksJoin = query.AddJoin(SystemTables.CrossLinks, "cl", JoinType.LeftJoin);
+			var crossLinksJoin = query.AddJoin(SystemTables.CrossLinks, "cl", JoinType.LeftOuter);
 			crossLinksJoin.On.AddTerm("cl", Fields.CrossLinks.LinkID, "=", _linkId);
 			crossLinksJoin.On.AddTerm("cl", Fields.CrossLinks.SlaveGroupID, "=", _slaveGroupId);
 			crossLinksJoin.On.AddTerm("cl", Fields.CrossLinks.SlaveID, "=", _slaveId);

@@ -129,7 +129,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		private void AddCrosslinksJoin(SelectQueryBuilder query, ParameterGroup mainGroup, string mainGroupAlias, string digitalStructureAlias = null)
 		{
 			var crosslinksJoin = 
-				query.AddJoin(SystemTables.CrossLinks, _crosslinksJoinAlias, JoinType.LeftJoin);
+				query.AddJoin(SystemTables.CrossLinks, _crosslinksJoinAlias, JoinType.LeftOuter);
 
 			crosslinksJoin.On.AddTerm(_crosslinksJoinAlias, Fields.CrossLinks.LinkID, OperationType.Equal, _linkGroupId);
 			crosslinksJoin.On.AddTerm(_crosslinksJoinAlias, Fields.CrossLinks.SlaveGroupID, OperationType.Equal, GroupIdCore);

@@ -133,7 +133,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				{
 					searchQuery.Distinct = true;
 
-					query.AddJoinQuery(searchQuery, "Filter", JoinType.InnerJoin)
+					query.AddJoinQuery(searchQuery, "Filter", JoinType.Inner)
 						.On
 						.AddTerm(group, SystemFields.ObjectIdField, OperationType.Equal.GetOperation(), "Filter", "Ref_s_HierarchyLinkID");
 

@@ -401,7 +401,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			}
 
 			Join appropriateObjectsJoin = mainQuery.AddJoin(explicitchildsTable, explicitchildsTable,
-					JoinType.LeftJoin, true);
+					JoinType.LeftOuter, true);
 
 			string appropriateObjectIdExpression = Field(explicitchildsTable, filterByIdName);
 			string explicitObjectsItemIdExpression = Field(explicitchildsTable, explicitChildsIdName);
@@ -606,7 +606,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			}
 
 			Join appropriateObjectsJoin = mainQuery.AddJoin(
-					explicitParentsTable, explicitParentsTable, JoinType.LeftJoin, true);
+					explicitParentsTable, explicitParentsTable, JoinType.LeftOuter, true);
 
 			string appropriateObjectIdExpression = Field(explicitParentsTable, filterByIdName);
 			string explicitObjectsItemIdExpression = Field(explicitParentsTable, explicitParentsIdName);

@@ -178,7 +178,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// last.
 			if (this.Settings.SelectionContext != null)
 			{
-				Join join = mainQuery.AddJoin(SystemTables.SelectionObjectsRanking, "sRanking", JoinType.Left);
+				Join join = mainQuery.AddJoin(SystemTables.SelectionObjectsRanking, "sRanking", JoinType.LeftOuter);
 				TermBlock block = join.On.AddBlock();
 				block.AddTerm("sRanking", Fields.SelectionObjectsRanking.ReferenceID, OperationType.Equals, mainGroup.Key!.Id);
 				block.AddTerm("sRanking", Fields.SelectionObjectsRanking.ObjectID, OperationType.Equals, mainGroup, SystemFields.ObjectId);
@@ -511,7 +511,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 				var sourceGroup = GroupsGateway.GetParameterGroup(filter.SourceGroupId, true)!;
 				var sourceGroupAlias = AliasBuilder.BuildForFilterSourceGroup(this.Alias(sourceGroup));
-				var srcGroupJoin = buildSearchResult.SearchQuery!.AddJoin(sourceGroup, sourceGroupAlias, JoinType.Left);
+				var srcGroupJoin = buildSearchResult.SearchQuery!.AddJoin(sourceGroup, sourceGroupAlias, JoinType.LeftOuter);
 				srcGroupJoin.On.AddOneOfTerm(sourceGroupAlias, SystemFields.ObjectId, filter.SourceObjects);
 				buildSearchResult.SearchQuery!.TryAddJoinMapping(srcGroupJoin, sourceGroup);
 				this.AddTerms(sourceGroup, sourceGroupAlias, searchQueryArgs.RootQuery ?? searchQueryArgs.MainQuery!,
@@ -551,7 +551,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			var addGroupTermsArgs = new AddGroupTermsArgs(buildSearchResult.SearchQuery!, mainQuery!, mainGroup,
 				filter.Terms, mainTermBlock, 0, 0, !hasRecursiveSearchField, generateJoinOrder: true,
 				isChildTerms: false, useLinkInstanceFilter: searchByLink, addChildrenLevelConstraint: false,
-				joinType: JoinType.Left, null);
+				joinType: JoinType.LeftOuter, null);
 
 			this.AddGroupTerms(addGroupTermsArgs);
 

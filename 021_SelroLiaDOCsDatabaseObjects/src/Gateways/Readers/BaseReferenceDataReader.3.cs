@@ -549,7 +549,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // non-null; otherwise the link goes through an EXISTS subquery.
             if (ComplexHierarchyParentId == 0)
             {
-                Join join = mainQuery.AddJoin(searchQueryCteName, searchQueryCteName, JoinType.Right);
+                Join join = mainQuery.AddJoin(searchQueryCteName, searchQueryCteName, JoinType.RightOuter);
                 cteSelectTermBlock.AddTerm(searchQueryCteName, searchPkFieldAlias, OperationType.IsNotNull, Database.ValuesManager.NullValueString);
                 resultsBlock = join.On.AddBlock(LogicalOperatorType.And);
             }
@@ -696,7 +696,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 useAnd: true,
                 useLeftJoins: false,
                 forceAddJoinConditions: true,
-                JoinType.Right,
+                JoinType.RightOuter,
                 filterQuery.SelectAlias,
                 useBlockSubQueryLogic: true);
 

@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         public static Join CreateDigitalStructureHierarchyJoin(this SelectQueryBuilder query, ParameterGroup parameterGroup, string joinFromAlias,
             SearchFieldParameterContext context = null, string digitalStructureName = null, string digitalStructureAlias = null,
             string joinFromFieldName = null, string joinToFieldName = null, bool addAppendixTerm = true, bool addToJoinsMapping = false,
-            RecursiveSearchType? recursiveSearchType = null, JoinType joinType = JoinType.Left)
+            RecursiveSearchType? recursiveSearchType = null, JoinType joinType = JoinType.LeftOuter)
         {
             var gateway = query.Database;
             var reader = context?.Owner;
@@ -183,7 +183,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     // other groups use an inner join, which limits the rows to objects in the
                     // structure.
                     query.CreateDigitalStructureHierarchyJoin(mainGroup, mainGroupAlias, null, dsName, digitalStructureAlias, reader.Field(SystemFields.Ref_s_ObjectID), reader.Field("Ref_s_ObjectID"), addToJoinsMapping: true, 
-                        joinType: isHierarchyParameterGroup ? JoinType.Left : JoinType.Inner);
+                        joinType: isHierarchyParameterGroup ? JoinType.LeftOuter : JoinType.Inner);
                 }
 
                 objectIdField = reader.Field(digitalStructureAlias, isHierarchyParameterGroup && isHierarchyReference ? "Ref_s_HierarchyLinkID" : "Ref_s_ObjectID");
@@ -256,7 +256,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         public static Join AddJoinWithHierarchyGroup(ParameterGroup referenceGroup, string joinAlias,
             SelectQueryBuilder query, SearchFieldParameterContext context, string? referenceGroupAlias = null,
             ParameterGroup? hierarchyGroup = null, string? joinFromFieldFullName = null, string? joinToFieldFullName = null,
-            bool addTerms = true, bool withDigitalStructure = false, JoinType joinType = JoinType.Left)
+            bool addTerms = true, bool withDigitalStructure = false, JoinType joinType = JoinType.LeftOuter)
         {
             var reader = context.Owner;
             var join = AddJoinWithHierarchyGroup(referenceGroup, joinAlias, query, reader, referenceGroupAlias, hierarchyGroup,
@@ -280,7 +280,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
         public static Join AddJoinWithHierarchyGroup(ParameterGroup referenceGroup, string joinAlias, SelectQueryBuilder query,
             BaseReferenceDataReader reader, string? referenceGroupAlias = null, ParameterGroup? hierarchyGroup = null,
-            string? joinFromFieldFullName = null, string? joinToFieldFullName = null, bool addTerms = true, JoinType joinType = JoinType.Left)
+            string? joinFromFieldFullName = null, string? joinToFieldFullName = null, bool addTerms = true, JoinType joinType = JoinType.LeftOuter)
         {
             var settings = reader.Settings;
             hierarchyGroup ??= reader.GroupsGateway.GetHierarchyGroup(referenceGroup.Key.Id);
@@ -301,7 +301,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         private static Join AddJoinWithParameterGroup(ParameterGroup parameterGroup, string joinAlias,
             SelectQueryBuilder query,
             string? parameterGroupAlias, string? joinFromFieldFullName, string? joinToFieldFullName,
-            JoinType joinType = JoinType.Left)
+            JoinType joinType = JoinType.LeftOuter)
         {
             // One side of the ON clause must be known: either an explicit source field or the
             // source alias, whose object id is then used.

@@ -73,7 +73,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				if(masterGroup.GroupType == ParameterGroupType.HierarchyLinks && masterGroup.MasterGroupId == mainGroup.Key.Id)
 				{
 					//Выборка из справочника на основе подчинённой иерархии
-					query.AddJoin(reader.Table(masterGroup, true), JoinType.Left).JoinWithNoLock().On
+					query.AddJoin(reader.Table(masterGroup, true), JoinType.LeftOuter).JoinWithNoLock().On
 						.AddTerm(masterGroup, SystemFields.Id, Search.OperationType.Equals, query.TableAlias, SystemFields.Id);
 					query.WithOneOfTerm(masterGroup, SystemFields.ObjectId, linksQueue.Current);
 					return;

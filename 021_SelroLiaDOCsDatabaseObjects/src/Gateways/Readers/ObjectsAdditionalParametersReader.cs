@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         private void AddObjectsTerms(SelectQueryBuilder query, ParameterGroup mainGroup, bool useCte = true)
         {
             var objectsQuery = ConstantSelectQueryBuilder.Create(Database, _objectTable, useCte, _skipPartSize, _takePartSize);
-            query.AddJoinQuery(objectsQuery, _valuesTableAlias, JoinType.Left)
+            query.AddJoinQuery(objectsQuery, _valuesTableAlias, JoinType.LeftOuter)
                 .On
                 .AddTerm(mainGroup, SystemFields.VersionSourceObjectId, Data.Search.OperationType.Equal, _valuesTableAlias, SystemFields.VersionSourceObjectId)
                 .AddTerm(mainGroup, SystemFields.VersionNumber, Data.Search.OperationType.Equal, _valuesTableAlias, SystemFields.VersionNumber);

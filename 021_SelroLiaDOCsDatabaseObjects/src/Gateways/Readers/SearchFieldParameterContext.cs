@@ -32,7 +32,7 @@ sealed class SearchFieldParameterContext
 		OutAlias = args.StartAlias;
 	}
 
-    public JoinType JoinType { get; set; } = JoinType.LeftJoin;
+    public JoinType JoinType { get; set; } = JoinType.LeftOuter;
 
     public BaseReferenceDataReader Owner { get; private set; }
 

@@ -215,7 +215,7 @@ public class SimpleHierarchyReader : ListReader
 		if (linkJoin == null)
 		{
 			// Добавляем новый join
-			(_, linkReferenceId) = InstancesGateway.AddJoinToInstanceLink(linkObjectGroup, linkObjectGroupAlias, mainGroup, mainQuery, instanceGroupAlias, JoinType.InnerJoin);
+			(_, linkReferenceId) = InstancesGateway.AddJoinToInstanceLink(linkObjectGroup, linkObjectGroupAlias, mainGroup, mainQuery, instanceGroupAlias, JoinType.Inner);
 		}
 		else
 		{
@@ -239,7 +239,7 @@ public class SimpleHierarchyReader : ListReader
 				linkObjectGroupAlias, linkMainId, OperationType.Equal,
 				instanceGroupAlias, SystemFields.Id);
 
-			if (linkJoin.Type != JoinType.InnerJoin)
+			if (linkJoin.Type != JoinType.Inner)
 			{
 				// Для присоединения через LEFT JOIN в WHERE обязательно добавлять условие первичного ключа
 				mainQuery.WithTerm(linkObjectGroupAlias, linkReferenceId, OperationType.IsNotNull, Database.ValuesManager.NullValueString);
@@ -249,12 +249,12 @@ public class SimpleHierarchyReader : ListReader
 		var referenceJoin = mainQuery.GetJoinByAlias(objectGroupAlias);
 		if (referenceJoin == null)
 		{
-			referenceJoin = mainQuery.AddJoin(objectGroup, objectGroupAlias, JoinType.InnerJoin);
+			referenceJoin = mainQuery.AddJoin(objectGroup, objectGroupAlias, JoinType.Inner);
 		}
 		else
 		{
 			objectGroupAlias = referenceJoin.Alias;
-			if (referenceJoin.Type != JoinType.InnerJoin)
+			if (referenceJoin.Type != JoinType.Inner)
 			{
 				// Для присоединения через LEFT JOIN в WHERE обязательно добавлять условие первичного ключа
 				mainQuery.WithTerm(objectGroupAlias, SystemFields.Id, OperationType.IsNotNull, Database.ValuesManager.NullValueString);

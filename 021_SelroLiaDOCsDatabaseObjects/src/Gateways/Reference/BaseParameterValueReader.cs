@@ -138,12 +138,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 						{
 							// A group is remembered only when a join was created, so a null result
 							// lets a later parameter retry.
-							if (SelectQueryJoinsBuilder.CreateTableOneToOneJoin(group, query, objectAlias, groupAlias, JoinType.LeftJoin) != null)
+							if (SelectQueryJoinsBuilder.CreateTableOneToOneJoin(group, query, objectAlias, groupAlias, JoinType.LeftOuter) != null)
 								autoViewGroups.Add(group);
 						}
 						else if (group.GroupType == ParameterGroupType.CommonExtended && !autoViewGroups.Contains(group))
 						{
-							if (SelectQueryJoinsBuilder.CreateCommonTableOneToOneJoin(group, query, objectAlias, groupAlias, JoinType.LeftJoin, gateway.Group.Key.Id) != null)
+							if (SelectQueryJoinsBuilder.CreateCommonTableOneToOneJoin(group, query, objectAlias, groupAlias, JoinType.LeftOuter, gateway.Group.Key.Id) != null)
 								autoViewGroups.Add(group);
 						}
 

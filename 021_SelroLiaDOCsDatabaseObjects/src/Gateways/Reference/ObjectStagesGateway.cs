@@ -132,7 +132,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				AddField("", SysFunc.Max(Field(SystemFields.PK)), Field(SystemFields.PK)).
 				AddGroup(SystemFields.ID);
 
-			insertQuery.Select.AddJoinQuery(realCountSubQuery, _pkJoin, JoinType.Left).On.
+			insertQuery.Select.AddJoinQuery(realCountSubQuery, _pkJoin, JoinType.LeftOuter).On.
 			   AddTerm(Field(_pkJoin, SystemFields.PK), "=", Field(_tpTable, SystemFields.PK));
 			return insertQuery;
 		}
@@ -285,7 +285,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					var stagesSubQuery = SelectQueryBuilder.Create(SystemTables.SchemeStages, "ss", Database);
 					stagesSubQuery.AddField("ss", Fields.SchemeStages.StageID);
 
-					var joinSchemeClassesQuery = stagesSubQuery.AddJoin(TabFunc(Functions.GetClassStages, "cs", group.Key.Id), JoinType.Left).On;
+					var joinSchemeClassesQuery = stagesSubQuery.AddJoin(TabFunc(Functions.GetClassStages, "cs", group.Key.Id), JoinType.LeftOuter).On;
 					joinSchemeClassesQuery.AddTerm("ss", Fields.SchemeStages.SchemeID, "=", "cs", Fields.GetClassStages.SchemeID);
 					
 					stagesSubQuery.Where.AddTerm("cs", Fields.GetClassStages.ClassID, "=", string.Empty, SystemFields.ParentID);
@@ -297,7 +297,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			{
 				var schemeGraphSubQuery = SelectQueryBuilder.Create(SystemTables.SchemeStagesGraph, "ssg", Database);
 				schemeGraphSubQuery.AddField("ssg", Fields.SchemeStagesGraph.FromStageID);
-				var joinSchemeClassesQuery = schemeGraphSubQuery.AddJoin(TabFunc(Functions.GetClassStages, "cs", group.Key.Id), JoinType.Left).On;
+				var joinSchemeClassesQuery = schemeGraphSubQuery.AddJoin(TabFunc(Functions.GetClassStages, "cs", group.Key.Id), JoinType.LeftOuter).On;
 				joinSchemeClassesQuery.AddTerm("cs", Fields.GetClassStages.SchemeID, "=", "ssg", Fields.SchemeStagesGraph.SchemeID);
 				schemeGraphSubQuery.Where.AddTerm("ssg", Fields.SchemeStagesGraph.ToStageID, "=", stageId);
 				schemeGraphSubQuery.Where.AddTerm("cs", Fields.GetClassStages.ClassID, "=", string.Empty, SystemFields.ParentID);

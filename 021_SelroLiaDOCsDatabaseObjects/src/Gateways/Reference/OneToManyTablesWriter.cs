@@ -176,7 +176,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 conditionQuery.SetFieldValue(SystemFields.Id, pair.Key);
             }
 
-            var join = query.AddJoinQuery(conditionQuery, "d", JoinType.InnerJoin);
+            var join = query.AddJoinQuery(conditionQuery, "d", JoinType.Inner);
             join.On.AddTerm(alias, SystemFields.MasterId, "=", "d", SystemFields.MasterId);
             join.On.AddTerm(alias, SystemFields.Id, "=", "d", SystemFields.Id);
             return query;
@@ -202,7 +202,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 conditionQuery.SetFieldValue(SystemFields.Guid, database.Escape(pair.Key));
             }
 
-            var join = query.AddJoinQuery(conditionQuery, "d", JoinType.InnerJoin);
+            var join = query.AddJoinQuery(conditionQuery, "d", JoinType.Inner);
             join.On.AddTerm(alias, SystemFields.MasterId, "=", "d", SystemFields.MasterId);
             join.On.AddTerm(alias, SystemFields.Guid, "=", "d", SystemFields.Guid);
 

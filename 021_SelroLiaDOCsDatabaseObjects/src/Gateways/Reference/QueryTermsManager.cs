@@ -413,7 +413,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     {
                         case ParameterGroupType.Catalog:
                             {
-                                var groupJoin = query.AddJoin(group, alias, JoinType.Left);
+                                var groupJoin = query.AddJoin(group, alias, JoinType.LeftOuter);
                                 // A catalog joined to itself is a parent-child step: the child's
                                 // parent is the previous row's ID.
                                 if (masterGroupId == group.Key.Id)
@@ -438,7 +438,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                             }
                         case ParameterGroupType.HierarchicalCatalog:
                             {
-                                var groupJoin = query.AddJoin(group, alias, JoinType.Left);
+                                var groupJoin = query.AddJoin(group, alias, JoinType.LeftOuter);
 
                                 groupJoin.On.AddTerm(alias, SystemFields.Id, OperationType.Equal, aliasOld, SystemFields.Id);
 
@@ -455,7 +455,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                             }
                         case ParameterGroupType.Tabular:
                             {
-                                var groupJoin = query.AddJoin(group, alias, JoinType.Left);
+                                var groupJoin = query.AddJoin(group, alias, JoinType.LeftOuter);
                                 groupJoin.On.AddTerm(alias, SystemFields.Id, OperationType.Equal, aliasOld, SystemFields.Id);
                                 groupJoin.On.AddTerm(alias, SystemFields.ClientViewId, OperationType.Equal, aliasOld, SystemFields.ClientViewId);
                                 groupJoin.On.AddTerm(alias, SystemFields.CurrentVersionId, OperationType.Equal, aliasOld, SystemFields.CurrentVersionId);
@@ -463,7 +463,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                             }
                         case ParameterGroupType.StorableHierarchicalCatalog:
                             {
-                                var groupJoin = query.AddJoin(group, alias, JoinType.Left);
+                                var groupJoin = query.AddJoin(group, alias, JoinType.LeftOuter);
                                 groupJoin.On.AddTerm(alias, SystemFields.ID, OperationType.Equal, aliasOld, SystemFields.Id);
                                 groupJoin.On.AddTerm(alias, SystemFields.ClientViewId, OperationType.Equal, aliasOld, SystemFields.ClientViewId);
                                 groupJoin.On.AddTerm(alias, SystemFields.CurrentVersionId, OperationType.Equal, aliasOld, SystemFields.CurrentVersionId);
@@ -484,7 +484,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                 if (isReversed)
                                     field1 = LinkSystemFields.MasterId;
 
-                                var groupJoin = query.AddJoin(group, alias, JoinType.Left);
+                                var groupJoin = query.AddJoin(group, alias, JoinType.LeftOuter);
                                 groupJoin.On.AddTerm(alias, field1, OperationType.Equal, aliasOld, SystemFields.Id);
                                 groupJoin.On.AddTerm(alias, LinkSystemFields.IsDeleted, OperationType.Equal, 0);
                                 groupJoin.On.AddOneOfTerm(alias, LinkSystemFields.ClientViewId, new[] { 0, clientViewId });

@@ -79,7 +79,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							reference = groups.Find(slaveGroupId);
 						}
 
-						Join join0 = query.AddJoin(gateway.Table(toOneLink, true), JoinType.Left).JoinWithNoLock();
+						Join join0 = query.AddJoin(gateway.Table(toOneLink, true), JoinType.LeftOuter).JoinWithNoLock();
 
 						// The column matched against the main key depends on which end of the link
 						// the main group is.
@@ -141,7 +141,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 					query.AddField(query.AddField(query.AddField(toOneLink, LinkSystemFields.ClientViewId, true), toOneLink, LinkSystemFields.Marker, true), toOneLink, LinkSystemFields.Filter, true);
 
-					Join join1 = query.AddJoin(reference, gateway.Alias(toOneLink, reference), JoinType.Left);
+					Join join1 = query.AddJoin(reference, gateway.Alias(toOneLink, reference), JoinType.LeftOuter);
 					join1.On.AddTerm(null, toOneLink, toOneLink.MasterGroupId == mainGroupId ? LinkSystemFields.ObjectIdReference : LinkSystemFields.MainObjectId, _equal,
 						toOneLink, reference, SystemFields.PrimaryKey);
 					QueryTermsManager.AddAdditionalTerms(gateway, reference, gateway.Alias(toOneLink, reference), query, join1.On, reference.SupportsDesktop, AccessRightsMode.Read, loadSettings.Deleted, null, 0);
@@ -307,7 +307,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			{
 				string oneToOneTableName = gateway.Table(link, oneToOneTable);
 
-				Join join = query.AddJoin(oneToOneTableName, JoinType.Left).JoinWithNoLock();
+				Join join = query.AddJoin(oneToOneTableName, JoinType.LeftOuter).JoinWithNoLock();
 
 				// A one-to-one row must match on key, deletion flag and version, so rows of other
 				// versions or other deletion states are not joined.

@@ -160,7 +160,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                 .AddField( "RecursiveHierarchy", "NewParentId" );
 
             selectRecursiveQueryBuilder
-                .AddTemporaryTableJoin( "Recursive", "RecursiveHierarchy", JoinType.InnerJoin )
+                .AddTemporaryTableJoin( "Recursive", "RecursiveHierarchy", JoinType.Inner )
                 .On
                 .AddTermEquals( "RecursiveHierarchy", SystemFields.ParentID, "Hierarchy", SystemFields.ChildID );
 

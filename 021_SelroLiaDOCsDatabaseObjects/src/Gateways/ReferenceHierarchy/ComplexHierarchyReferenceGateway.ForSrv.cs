@@ -228,7 +228,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 
                 // Each next level joins rows whose opposite field equals the field carried from
                 // the previous level.
-                recursiveHierarchyQuery.AddJoin(gateway.HierarchyGroup, hierarchyName, JoinType.InnerJoin)
+                recursiveHierarchyQuery.AddJoin(gateway.HierarchyGroup, hierarchyName, JoinType.Inner)
                     .On.AddTermEquals(recursiveHierarchyName, recursiveField, hierarchyName, recursiveWithField);
                 
                 gateway.AddAdditionalTerms(recursiveHierarchyQuery.Where, hierarchyName);

@@ -562,7 +562,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                 data.SetFieldValue(SystemFields.ObjectId, link.ObjectId);
             }
 
-            var join = query.AddJoinQuery(data, "d", JoinType.Left);
+            var join = query.AddJoinQuery(data, "d", JoinType.LeftOuter);
 
             join.On.AddTerm(alias, SystemFields.SourceObjectId, logicalOperation, "d", SystemFields.SourceObjectId);
             join.On.AddTerm(alias, SystemFields.ObjectId, logicalOperation, "d", SystemFields.ObjectId);

@@ -72,7 +72,7 @@ namespace SelroLia.DOCs.DatabaseObjects.LogSync.Builders
             result.AddField(dataLogTable, AliasDescription);
 
             // A left join keeps events whose user row is missing. Their UserGuid comes out null.
-            result.AddJoin("Users", "usersAlias", JoinType.Left)
+            result.AddJoin("Users", "usersAlias", JoinType.LeftOuter)
                 .On
                 .AddTerm("usersAlias", SystemFields.Id, "=",
                     dataLogTable, Fields.DataLog.UserId);

@@ -76,7 +76,7 @@ internal static class AllChildrenBaseFilter
         var join = !string.IsNullOrEmpty(hierarchyGroupAlias) ? findObjectsQuery.GetJoinByAlias(hierarchyGroupAlias) : null;
         if (join != null)
         {
-            join.Type = JoinType.Left;
+            join.Type = JoinType.LeftOuter;
         }
         else
         {
@@ -259,7 +259,7 @@ internal static class AllChildrenBaseFilter
         cteQuery.RecursiveUnion.AddSelectQuery(newQuery);
 
         //Запрос на основании объектов, переведенных в сквозном запросе в ключи иерархии.
-        var recursionJoin = newQuery.AddJoin(hierarchy, hierarchyAlias, JoinType.Left).JoinWithNoLock();
+        var recursionJoin = newQuery.AddJoin(hierarchy, hierarchyAlias, JoinType.LeftOuter).JoinWithNoLock();
         recursionJoin.On.AddTermEquals(hierarchyAlias, SystemFields.Id, traversedObjectsTable, SystemFields.ParentId);
 
         newQuery.TryAddJoinMapping(recursionJoin, hierarchy, string.Empty);
@@ -296,7 +296,7 @@ internal static class AllChildrenBaseFilter
 			.Distinct(true)
 			.EnableJoinsMapping(traversedObjectsTable);
 		// The left join maps each traversed object id back to its main group row.
-		var join = query.AddJoin(filterBuildResult.MainGroup, filterBuildResult.MainGroupAlias, JoinType.Left).JoinWithNoLock();
+		var join = query.AddJoin(filterBuildResult.MainGroup, filterBuildResult.MainGroupAlias, JoinType.LeftOuter).JoinWithNoLock();
 		join.On.AddTerm(mainQuery.Field(filterBuildResult.MainGroupAlias, SystemFields.Id), OperationType.Equal, mainQuery.Field(traversedObjectsTable, "Ref_s_ObjectID"));
 		query.TryAddJoinMapping(join, filterBuildResult.MainGroup, filterBuildResult.MainGroupAlias);
 

@@ -158,7 +158,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
 				currentLevelObjectIdFieldFullName,
 				null,
 				true,
-				JoinType.InnerJoin);
+				JoinType.Inner);
 
 			// для иерархических групп соединяем их по родительскому объекту
 			parentalHierarchyJoinAlias = null;
@@ -183,7 +183,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
 					filteredObjectsQuery.Field(parentalHierarchyJoinAlias, SystemFields.SysKey),
 					true,
 					false,
-					JoinType.RightOuterJoin);
+					JoinType.RightOuter);
 			}
 		}
 
@@ -227,7 +227,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
 					filteredObjectsQuery.Field(childHierarchyJoinAlias, SystemFields.SysParentThisKey),
 					true,
 					false,
-					JoinType.InnerJoin);
+					JoinType.Inner);
 				outerLinkField = childHierarchyJoinAlias;
 			}
 			else
@@ -242,7 +242,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
 					currentLevelObjectIdFieldFullName,
 					filteredObjectsQuery.Field(childJoinAlias, SystemFields.SysParentThisKey),
 					true,
-					JoinType.InnerJoin);
+					JoinType.Inner);
 				outerLinkField = childHierarchyJoinAlias;
 			}
 
@@ -265,7 +265,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
 					false,
 					false,
 					null,
-					JoinType.InnerJoin);
+					JoinType.Inner);
 
 				// From here on, objects are matched by the structure's "Ref_s_ObjectID" column
 				// instead of the outer link key.
@@ -286,7 +286,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
 					objectIdField,
 					null,
 					true,
-					JoinType.InnerJoin);
+					JoinType.Inner);
 			}
 		}
 
@@ -394,7 +394,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
 				false,
 				false,
 				false,
-				JoinType.RightOuterJoin,
+				JoinType.RightOuter,
 				aliasPrefix != null ? mainGroupAlias : null,
 				false);
 		}

@@ -115,7 +115,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
             // Left join, so history rows survive when their file is gone. The version term sits in
             // the ON clause, not WHERE, so it only limits which file row matches (version 1) and
             // does not drop history rows.
-            Join join = query.AddJoin(_fileReferenceGateway.FileReference, _filesAlias, JoinType.Left);
+            Join join = query.AddJoin(_fileReferenceGateway.FileReference, _filesAlias, JoinType.LeftOuter);
             join.On.AddTerm(_filesHistoryAlias, Fields.FilesHistory.FileID, "=", _filesAlias, SystemFields.ObjectID.ToString());
             join.On.AddTerm(_filesAlias, SystemFields.Version, "=", 1);
             // Inner joins: a history row with no client view, or a client view with no user, is
@@ -127,7 +127,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 
             // Left join, because the host id in history may have no matching host; such rows get a
             // null host name.
-            query.AddJoin(SystemTables.Hosts, _hostsAlias, JoinType.Left)
+            query.AddJoin(SystemTables.Hosts, _hostsAlias, JoinType.LeftOuter)
                 .On.AddTerm(_hostsAlias, Fields.Hosts.HostID, "=", _filesHistoryAlias, Fields.FilesHistory.HostID);
 
             // With no filter the query returns every download history row.

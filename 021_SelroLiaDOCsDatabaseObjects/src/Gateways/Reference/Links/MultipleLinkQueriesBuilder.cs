@@ -312,7 +312,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			// otherwise.
 			var masterGroupFieldName = linkTargetGroup.Key.Id == linkGroup.MasterGroupId ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId;
 
-			Join join = insertQuery.Select.AddJoin(linkTargetGroup, dataTableReference, JoinType.Left);
+			Join join = insertQuery.Select.AddJoin(linkTargetGroup, dataTableReference, JoinType.LeftOuter);
 			join.On.AddTermEquals(dataTableReference, SystemFields.Id, dataTableAlias, masterGroupFieldName);
 			join.On.AddTermEquals(dataTableReference, SystemFields.Deleted, 0);
 			// Only a target record that is not deleted and was added in the current client view

@@ -258,7 +258,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.ApplicabilityTerm
 					if (applicabilitySettingsData.FilterDate != null)
 						AppendFilterDateQuery(recursiveQuery, applicabilitySettingsData.FilterDate, database);
 
-					var joinTerms = contextQuery.AddJoin(commonTableExpressionName, JoinType.Left).On
+					var joinTerms = contextQuery.AddJoin(commonTableExpressionName, JoinType.LeftOuter).On
 						.AddBlock(LogicalOperatorType.And);
 					joinTerms.AddTermEquals(contextQuery.TableAlias, ApplicabilityFields.LinkedObjectID, commonTableExpressionName, ApplicabilityFields.LinkedObjectID);
 					joinTerms.AddTermEquals(contextQuery.TableAlias, SystemFields.MaxDesignContext, commonTableExpressionName, maxDesignContextColumnName);
@@ -267,7 +267,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.ApplicabilityTerm
 				}
 			}
 
-			query.AddJoinQuery(contextQuery, _designContextAlias, JoinType.Left).On
+			query.AddJoinQuery(contextQuery, _designContextAlias, JoinType.LeftOuter).On
 				.AddTermEquals(query.TableAlias, SystemFields.ObjectID, _designContextAlias, SystemFields.ID);
 		}
 		/// <summary>
