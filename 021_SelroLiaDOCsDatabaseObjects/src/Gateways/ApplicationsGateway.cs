@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				SelectQueryBuilder acQuery = SelectQueryBuilder.Create<SystemTables>(SystemTables.AppConfigurations, "aC", Database);
 				acQuery.AddField("aC", Fields.AppConfigurations.AppID);
 				acQuery.AddField("cC", Fields.ClientConfigurations.Guid);
-				acQuery.AddJoin(SystemTables.ClientConfigurations, "cC", SelroLia.DOCs.Database.Select.JoinType.LeftJoin).On.AddTerm("aC", Fields.AppConfigurations.ClientConfId, "=", "cC", Fields.ClientConfigurations.PK);
+				acQuery.AddJoin(SystemTables.ClientConfigurations, "cC", SelroLia.DOCs.Database.Select.JoinType.LeftOuter).On.AddTerm("aC", Fields.AppConfigurations.ClientConfId, "=", "cC", Fields.ClientConfigurations.PK);
 				using (var dataReader = acQuery.ExecuteReader())
 				{
 					while (dataReader.Read())

@@ -159,7 +159,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if ( objectsJoin != null )
 				return null;
 
-			objectsJoin = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.Left );
+			objectsJoin = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.LeftOuter );
 			// Object rights are matched on the row's own Id.
 			objectsJoin.On.AddTerm( mainQuery.Field( query.Table, FieldObjectID ), "=", mainQuery.Field( tableAlias, SystemFields.Id ) );
 
@@ -403,7 +403,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if ( objectsJoin != null )
 				return null;
 
-			objectsJoin = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.Left );
+			objectsJoin = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.LeftOuter );
 			// Link rights are matched on the row's Author, not its Id.
 			objectsJoin.On.AddTerm( mainQuery.Field( query.Table, FieldObjectID ), "=", mainQuery.Field( tableAlias, SystemFields.Author ) );
 
@@ -439,7 +439,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// The right join to xAccessRights keeps command rules of this group even without a
 			// matching cached entry. StartDate and EndDate limit them to the current time.
-			var joinBlock = query.AddJoin( SystemTables.xAccessRights, _aliasAr, Database.Select.JoinType.Right )
+			var joinBlock = query.AddJoin( SystemTables.xAccessRights, _aliasAr, Database.Select.JoinType.RightOuter )
 				.On;
 			joinBlock.AddTerm( _aliasXar, xAccessRights.ReferenceID, optypeEqual, _aliasAr, xAccessRights.xReferenceID );
 			joinBlock.AddTerm( _aliasXar, xAccessRights.ObjectID, optypeEqual, _aliasAr, xAccessRights.xAccessObjectID );
@@ -457,7 +457,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				}
 				else if( mainQueryContext.TryGetValue( TermKeysInContext.FilterWithTable.ToString(), out var keyTable ) )
 				{
-					query.AddJoin( naming.GetTableName( keyTable as string, "tmp", true ), Database.Select.JoinType.Right )
+					query.AddJoin( naming.GetTableName( keyTable as string, "tmp", true ), Database.Select.JoinType.RightOuter )
 						.On.AddTermEquals( "tmp", "value", _aliasAr, FieldObjectID );
 				}
 			}
@@ -476,7 +476,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.WithTerm( naming.GetFieldName( "xar", xAccessRights.StartDate ), OperationType.LessEqual, database.SystemFunctions.Now() )
 				.WithTerm( naming.GetFieldName( "xar", xAccessRights.EditDate ), OperationType.GreaterEqual, database.SystemFunctions.Now() );
 
-			var jn = filter.AddJoin( SystemTables.AccessRightsCache, _aliasArc, Database.Select.JoinType.Right, false ).JoinWithNoLock().On;
+			var jn = filter.AddJoin( SystemTables.AccessRightsCache, _aliasArc, Database.Select.JoinType.RightOuter, false ).JoinWithNoLock().On;
 
 			// Object conditions match cached rows by reference and access object. Stage conditions
 			// match by a positive stage id.
@@ -538,7 +538,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if ( objectsJoin != null )
 				return null;
 
-			objectsJoin = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.Left );
+			objectsJoin = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.LeftOuter );
 			// Owner rights are matched on the row's OwnerId.
 			objectsJoin.On.AddTerm( mainQuery.Field( query.Table, FieldOwnerID ), "=", mainQuery.Field( tableAlias, SystemFields.OwnerId ) );
 
@@ -654,7 +654,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if ( join != null )
 				return null;
 
-			join = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.Left );
+			join = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.LeftOuter );
 			join.On.AddTerm( mainQuery.Field( query.Table, FieldStageID ), "=", mainQuery.Field( tableAlias, SystemFields.StageId ) );
 			return query.Table;
 		}
@@ -709,7 +709,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if ( join != null )
 				return null;
 
-			join = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.Left );
+			join = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.LeftOuter );
 
 			// With CheckObjects, credentials are matched on the row Id; otherwise only credentials
 			// with ObjectID 0 are matched.

@@ -470,7 +470,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			SelectQueryBuilder query = SelectQueryBuilder.Create(SystemTables.xAccessRights, database);
 			query.Distinct = true;
 			query.AddField(fieldName);
-			query.AddJoin(SystemTables.ParameterGroups, "PG", Database.Select.JoinType.LeftOuterJoin, false).On.AddTerm(fieldName, "=", query.Field<Fields.ParameterGroups>(Fields.ParameterGroups.PK));
+			query.AddJoin(SystemTables.ParameterGroups, "PG", Database.Select.JoinType.LeftOuter, false).On.AddTerm(fieldName, "=", query.Field<Fields.ParameterGroups>(Fields.ParameterGroups.PK));
 			query.Where.AddTerm(fieldName, "<>", query.Escape(0));
 			query.Where.AddTerm(Fields.ParameterGroups.PK, " IS ", "NULL");
 			return query;
@@ -1092,7 +1092,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// The join uses MasterID on the forward pass and SlaveID on the reverse pass, so the
 			// rights always come from the side written as xObjectID.
-			insertQuery.Select.AddJoin(linksMasterGroup, "masterTable", Database.Select.JoinType.LeftOuterJoin).On.AddTerm(linksTableAlias, (!isReverse) ? database.GetFieldName(Fields.CrossLinks.MasterID) : database.GetFieldName(Fields.CrossLinks.SlaveID), "=", masterTableAlias, database.GetFieldName(SystemFields.ObjectID));
+			insertQuery.Select.AddJoin(linksMasterGroup, "masterTable", Database.Select.JoinType.LeftOuter).On.AddTerm(linksTableAlias, (!isReverse) ? database.GetFieldName(Fields.CrossLinks.MasterID) : database.GetFieldName(Fields.CrossLinks.SlaveID), "=", masterTableAlias, database.GetFieldName(SystemFields.ObjectID));
 			return insertQuery;
 		}
 
