@@ -87,8 +87,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
             CredentialAccessManagerQueryBuilders.AddCommandEnabledTerm(rankQuery);
 
             rankQuery
-                .WithTerm(CredentialAccessRightsViews.ActiveCredentials.StartDate, OperationType.Less, now)
-                .WithTerm(systemFunctions.IsNull(naming.GetFieldName(CredentialAccessRightsViews.ActiveCredentials.EndDate), yearFromNow), OperationType.Greater, now)
+                .WithTerm(CredentialAccessRightsViews.ActiveCredentials.StartDate, OperationType.LessThan, now)
+                .WithTerm(systemFunctions.IsNull(naming.GetFieldName(CredentialAccessRightsViews.ActiveCredentials.EndDate), yearFromNow), OperationType.GreaterThan, now)
                 .WithTermIf(userOrGroupId != 0, CredentialAccessRightsViews.ActiveCredentials.UserID, OperationType.Equal, userOrGroupId)
                 .WithTermIf(credentialId != 0, CredentialAccessRightsViews.ActiveCredentials.CredentialID, OperationType.Equal, credentialId);
 

@@ -609,7 +609,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			}
 
 			// The search is limited to the ids in this batch, so one query covers one batch.
-			settings.SearchTerms.AddTerm(group.Key.Id, SystemFields.GroupId, OperationType.In, ids);
+			settings.SearchTerms.AddTerm(group.Key.Id, SystemFields.GroupId, OperationType.IsOneOf, ids);
 
 			var existIds = referenceGateway.GetReferenceDataIds(settings);
 

@@ -285,7 +285,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			SelectQueryBuilder recursiveQuery = SelectQueryBuilder.Create(recursivePathSearchTableAlias, recursivePathSearchTableAlias, database, false, true)
 				.AddField(recursivePathSearchTableAlias, recursivePathSearchTableInstanceIdField)
 				.AddField(recursivePathSearchTableAlias, recursivePathSearchTableHLGuidField).AddField(recursivePathSearchTableAlias, recursivePathSearchTableStepIdField)
-				.WithTerm(recursivePathSearchTableAlias, recursivePathSearchTableParentIdField, OperationType.IsNull, database.ValuesManager.NullValueString);
+				.WithTerm(recursivePathSearchTableAlias, recursivePathSearchTableParentIdField, OperationType.Is, database.ValuesManager.NullValueString);
 
 			var instancesIdsCTE = recursiveQuery.CreateRecursiveQuery(instancesIdsTableAlias)
 				.AddField(recursivePathSearchTableInstanceIdField).AddField(instancesIdsTableLastParentIdField);
@@ -450,7 +450,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 		{
 			// Replaces any earlier SearchTerms, so only the RealId range filter applies.
 			loadSettings.SearchTerms = new TermGroup(TermGroupItemType.And);
-			loadSettings.SearchTerms.AddTerm(group.Key.Id, SystemFields.RealId, OperationType.Contain, range);
+			loadSettings.SearchTerms.AddTerm(group.Key.Id, SystemFields.RealId, OperationType.Contains, range);
 		}
 
 		private void WriteProductsStructuresObjects(TextDataWriter writer, IReadOnlyCollection<int> objectsIds)

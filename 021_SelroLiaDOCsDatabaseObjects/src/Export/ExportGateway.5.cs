@@ -439,7 +439,7 @@ public partial class ExportGateway : Gateway, IExportDataSettings
         // those stages in that column order, which the reader relies on.
         var referenceQuery = SelectQueryBuilder.Create(group, "r", Database)
             .AddField("r", SystemFields.Stage)
-            .WithTerm("r", SystemFields.Stage, OperationType.Greater, 0)
+            .WithTerm("r", SystemFields.Stage, OperationType.GreaterThan, 0)
             .WithOneOfTerm("r", SystemFields.PrimaryKey, objects);
 
         QueryTermsManager.AddAdditionalTerms(this, group, "r", referenceQuery, referenceQuery.Where, group.SupportsDesktop, AccessRightsMode.Normal, DeletedLoadSettings.Undeleted);

@@ -353,7 +353,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 								PathToParameter = new List<int> { designGroupsGroup.Key.Id },
 								SystemField = SystemFields.Id
 							},
-							Operation = OperationType.In,
+							Operation = OperationType.IsOneOf,
 							Second = ValueListOperand.Create(designContextIds.ToList())
 						}
 					}
@@ -410,7 +410,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 								PathToParameter = new List<int> { certificatesGroup.Key.Id },
 								SystemField = SystemFields.ObjectGuid
 							},
-							Operation = OperationType.In,
+							Operation = OperationType.IsOneOf,
 							Second = ValueListOperand.Create(certificatesIds)
 						}
 					}
@@ -472,7 +472,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 								PathToParameter = new List<int> { macroesGroup.Key.Id },
 								SystemField = SystemFields.ObjectGuid
 							},
-							Operation = OperationType.In,
+							Operation = OperationType.IsOneOf,
 							Second = ValueListOperand.Create(macroGuids.ToList())
 						}
 					}

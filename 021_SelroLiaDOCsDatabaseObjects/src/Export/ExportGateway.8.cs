@@ -324,15 +324,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 			query.Distinct(true)
 				.AddField(isForwardLink ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID)
-				.WithTerm(LinkSystemFields.DeleteChangeListID, OperationType.Equals, 0)
-				.WithTerm(LinkSystemFields.DeletedClientViewID, OperationType.NotEquals, ClientViewId)
+				.WithTerm(LinkSystemFields.DeleteChangeListID, OperationType.Equal, 0)
+				.WithTerm(LinkSystemFields.DeletedClientViewID, OperationType.NotEqual, ClientViewId)
 				.WithOneOfTerm(LinkSystemFields.AddedClientViewID, new[] { 0, ClientViewId });
 
 			if (group.IsAsymmetricLink)
 			{
 				// For asymmetric links, the row holding the opposite position is excluded. Forward
 				// reads drop position 2, and reverse reads drop position 1.
-				query.WithTerm(LinkSystemFields.Position, OperationType.NotEquals, isForwardLink ? 2 : 1);
+				query.WithTerm(LinkSystemFields.Position, OperationType.NotEqual, isForwardLink ? 2 : 1);
 			}
 
 			if (linkOwnerGroup.GroupType == ParameterGroupType.Reference ||
@@ -442,9 +442,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				query.Distinct(true)
 					.AddField(Fields.CrossLinks.SlaveGroupID)
 					.AddField(Fields.CrossLinks.SlaveID)
-					.WithTerm(Fields.CrossLinks.LinkID, OperationType.Equals, group.Key.Id)
-					.WithTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.Equals, 0)
-					.WithTerm(Fields.CrossLinks.DeletedClientViewID, OperationType.NotEquals, ClientViewId)
+					.WithTerm(Fields.CrossLinks.LinkID, OperationType.Equal, group.Key.Id)
+					.WithTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.Equal, 0)
+					.WithTerm(Fields.CrossLinks.DeletedClientViewID, OperationType.NotEqual, ClientViewId)
 					.WithOneOfTerm(Fields.CrossLinks.AddedClientViewID, new[] { 0, ClientViewId });
 
 				ParameterGroup masterGroup = GroupsGateway.GetParameterGroup(group.MasterGroupId, true) ?? throw new InvalidOperationException(nameof(GroupsGateway.GetParameterGroup));
@@ -504,7 +504,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				Join join = query.AddJoin(masterGroup, Alias(masterGroup));
 				SystemFields systemField = currentGroup.GroupType == ParameterGroupType.Nomenclature ?
 					SystemFields.NomenclatureGroupId : SystemFields.Id;
-				join.On.AddTerm(currentGroup, systemField, OperationType.Equals, masterGroup, SystemFields.Id);
+				join.On.AddTerm(currentGroup, systemField, OperationType.Equal, masterGroup, SystemFields.Id);
 				QueryTermsManager.AddAdditionalTerms(this, currentGroup, Alias(currentGroup), query, join.On, referenceGroup.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.OnlyNotDeleted);
 				currentGroup = masterGroup;
 			}

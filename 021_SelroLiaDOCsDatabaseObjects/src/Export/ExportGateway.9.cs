@@ -44,7 +44,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
             // are exported.
             if (group.PrivateFolderPrototypeId != 0)
             {
-                query.Where.AddTerm(SystemFields.PrivateFolderId, OperationType.Equals, 0);
+                query.Where.AddTerm(SystemFields.PrivateFolderId, OperationType.Equal, 0);
             }
 
             // The default load states are cleared when objects are excluded, so that only
@@ -197,7 +197,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                                         .Create(recursiveName, recursiveName, Database, false, true).SetQueryName("DC6586C8-0BDB-49A5-8C0E-43CFE0ABD2C2")
                                         .AddField(mainAlias, id)
                                         .AddField(mainAlias, parentId)
-                                        .WithTerm(mainAlias, parentId, OperationType.NotEquals, 0);
+                                        .WithTerm(mainAlias, parentId, OperationType.NotEqual, 0);
 
             second.AddJoin(group, mainAlias, JoinType.Inner).On.AddTermEquals(mainAlias, id, recursiveName, parentId);
 
@@ -229,7 +229,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
             var query = SelectQueryBuilder.Create(group, "mg", Database)
                               .AddField("mg", SystemFields.Id)
                               .AddField("mg", SystemFields.ParentId)
-                              .WithTerm("mg", SystemFields.ParentId, OperationType.NotEquals, 0);
+                              .WithTerm("mg", SystemFields.ParentId, OperationType.NotEqual, 0);
 
             query.CommandTimeout = (int)TimeSpan.FromMinutes(15).TotalSeconds;
             query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.PrivateExport;

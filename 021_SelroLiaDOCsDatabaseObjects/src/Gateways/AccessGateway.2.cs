@@ -481,8 +481,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     {
                         DeleteQueryBuilder deleteQueryBuilder = Database.BuildDelete(SystemTables.AccessFilters);
 
-                        deleteQueryBuilder.WithTerm(Fields.AccessFilters.ReferenceID, OperationType.EqualTo, referenceId)
-                                          .WithTerm(Fields.AccessFilters.UserID, OperationType.EqualTo, filter.UserId);
+                        deleteQueryBuilder.WithTerm(Fields.AccessFilters.ReferenceID, OperationType.Equal, referenceId)
+                                          .WithTerm(Fields.AccessFilters.UserID, OperationType.Equal, filter.UserId);
 
                         deleteQueryBuilder.ExecuteNonQuery();
                     }
@@ -491,8 +491,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         UpdateQueryBuilder updateQueryBuilder = Database.BuildUpdate(SystemTables.AccessFilters);
 
                         updateQueryBuilder.SetFieldValue(Fields.AccessFilters.Filter, updateQueryBuilder.Escape(filter.FilterXml))
-                                          .WithTerm(Fields.AccessFilters.ReferenceID, OperationType.EqualTo, referenceId)
-                                          .WithTerm(Fields.AccessFilters.UserID, OperationType.EqualTo, filter.UserId);
+                                          .WithTerm(Fields.AccessFilters.ReferenceID, OperationType.Equal, referenceId)
+                                          .WithTerm(Fields.AccessFilters.UserID, OperationType.Equal, filter.UserId);
 
                         // Update first and insert only when no row changed, so each catalogue and
                         // user pair keeps at most one filter row.

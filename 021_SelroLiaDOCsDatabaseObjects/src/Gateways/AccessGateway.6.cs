@@ -92,8 +92,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // are limited to those whose start is not after now and whose end is after now.
             if (!options.HasFlag(AccessRightsLoadOptions.IncludePartiallyActive) || options.HasFlag(AccessRightsLoadOptions.DirectAccessRightsOnly))
             {
-                query.WithTerm(naming.GetFieldName("", Fields.xAccessRights.StartDate), OperationType.LessOrEquals, Database.SystemFunctions.Now());
-                query.WithTerm(naming.GetFieldName("", Fields.xAccessRights.EndDate), OperationType.Greater, Database.SystemFunctions.Now());
+                query.WithTerm(naming.GetFieldName("", Fields.xAccessRights.StartDate), OperationType.LessThanOrEqual, Database.SystemFunctions.Now());
+                query.WithTerm(naming.GetFieldName("", Fields.xAccessRights.EndDate), OperationType.GreaterThan, Database.SystemFunctions.Now());
             }
 
             unionQuery.AddSelectQuery(query, true);
@@ -209,7 +209,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // Objects are matched by the listed ids, or by any non-null object id in the
                     // view.
                     kostyl2.AddOneOfTerm(objectIdField, keys.Where(x => x.ReferenceId == refId).Select(x => x.ObjectId), addNullValue: false, forceSquareBrackets: false);
-                    kostyl2.AddTerm(objectIdField, OperationType.NotEquals, Database.ValuesManager.NullValueString);
+                    kostyl2.AddTerm(objectIdField, OperationType.NotEqual, Database.ValuesManager.NullValueString);
                 }
 
                 unionQuery.AddSelectQuery(scheduledQuery, true);

@@ -264,7 +264,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // ExecuteInt(true) is passed for the case where the reference has no cache rows and
             // MAX yields NULL.
             return SelectQueryBuilder.Create<SystemTables>(SystemTables.AccessRightsCache, Database)
-                .AddValueField(SysFunc.Max(Field(Fields.AccessRightsCache.arc_AccessDirection))).WithTerm(Fields.AccessRightsCache.arc_ReferenceID, OperationType.EqualTo, referenceID).ExecuteInt(true);
+                .AddValueField(SysFunc.Max(Field(Fields.AccessRightsCache.arc_AccessDirection))).WithTerm(Fields.AccessRightsCache.arc_ReferenceID, OperationType.Equal, referenceID).ExecuteInt(true);
         }
 
         /// <summary>

@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             if (typeId > 0)
             {
-                getGroupsQuery.WithTerm(Fields.AccessGroups.TypeID, OperationType.EqualTo, typeId);
+                getGroupsQuery.WithTerm(Fields.AccessGroups.TypeID, OperationType.Equal, typeId);
             }
 
             // With a reference, non-temporary groups are returned together with those temporary
@@ -90,7 +90,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             if (referenceId >= 0)
             {
                 var groupTerms = getGroupsQuery.Where.AddBlock(LogicalOperatorType.Or);
-                groupTerms.AddTerm(Fields.AccessGroups.Temporary, OperationType.EqualTo, 0);
+                groupTerms.AddTerm(Fields.AccessGroups.Temporary, OperationType.Equal, 0);
 
                 var accessRightQuery = SelectQueryBuilder.Create(SystemTables.xAccessRights, database)
                     .AddField(Fields.xAccessRights.AccessGroupID);
@@ -101,7 +101,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // access rights are excluded.
                     if (typeId != (int)AccessTypes.ViewerAccess)
                     {
-                        accessRightQuery.WithTerm(Fields.xAccessRights.AccessTypeID, OperationType.EqualTo, typeId);
+                        accessRightQuery.WithTerm(Fields.xAccessRights.AccessTypeID, OperationType.Equal, typeId);
                     }
                     else
                     {
@@ -113,28 +113,28 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 else
                 {
                     accessRightQuery.WithTerm(Fields.xAccessRights.AccessTypeID,
-                        OperationType.NotEqualTo, (int)AccessTypes.StageAccess);
+                        OperationType.NotEqual, (int)AccessTypes.StageAccess);
                 }
 
-                accessRightQuery.WithTerm(Fields.xAccessRights.ReferenceID, OperationType.EqualTo, referenceId);
+                accessRightQuery.WithTerm(Fields.xAccessRights.ReferenceID, OperationType.Equal, referenceId);
 
                 // A negative objectId matches rights on any object of the reference.
                 if (objectId >= 0)
                 {
-                    accessRightQuery.WithTerm(Fields.xAccessRights.ObjectID, OperationType.EqualTo, objectId);
+                    accessRightQuery.WithTerm(Fields.xAccessRights.ObjectID, OperationType.Equal, objectId);
                 }
 
                 // Reference 0 is limited to rights whose StageID is 0.
                 if (referenceId == 0)
                 {
-                    accessRightQuery.WithTerm(Fields.xAccessRights.StageID, OperationType.EqualTo, 0);
+                    accessRightQuery.WithTerm(Fields.xAccessRights.StageID, OperationType.Equal, 0);
                 }
 
                 groupTerms.AddOneOfTerm(Fields.AccessGroups.PK, accessRightQuery);
             }
             else
             {
-                getGroupsQuery.WithTerm(Fields.AccessGroups.Temporary, OperationType.EqualTo, 0);
+                getGroupsQuery.WithTerm(Fields.AccessGroups.Temporary, OperationType.Equal, 0);
             }
             return getGroupsQuery;
         }
@@ -201,7 +201,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     var idQuery = SelectQueryBuilder.Create(SystemTables.AccessGroups, Database);
                     idQuery.Top = 1;
                     idQuery.AddField(Fields.AccessGroups.PK);
-                    idQuery.WithTerm(Fields.AccessGroups.Guid, OperationType.EqualTo, idQuery.Escape(group.Key.Guid));
+                    idQuery.WithTerm(Fields.AccessGroups.Guid, OperationType.Equal, idQuery.Escape(group.Key.Guid));
                     // The Guid lookup also overwrites Key.Id. A key whose Guid matches no row (id
                     // below 1) is inserted under that Guid rather than updated.
                     isAdded = (group.Key.Id = idQuery.ExecuteInt(false)) < 1;
@@ -227,7 +227,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 else
                 {
                     query = UpdateQueryBuilder.Create(SystemTables.AccessGroups, Database);
-                    query.WithTerm(Fields.AccessGroups.PK, OperationType.EqualTo, group.Key.Id);
+                    query.WithTerm(Fields.AccessGroups.PK, OperationType.Equal, group.Key.Id);
                 }
                 query.SetFieldValue(Fields.AccessGroups.Name, query.Escape(group.Name ?? string.Empty, 255));
                 query.SetFieldValue(Fields.AccessGroups.Temporary, group.Temporary ? 1 : 0);
@@ -238,7 +238,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 var commandsQuery = SelectQueryBuilder.Create(SystemTables.AccessGroupCommands, Database)
                     .AddField(Fields.AccessGroupCommands.CommandID)
                     .AddField(Fields.AccessGroupCommands.Enable)
-                    .WithTerm(Fields.AccessGroupCommands.GroupID, OperationType.EqualTo, group.Key.Id);
+                    .WithTerm(Fields.AccessGroupCommands.GroupID, OperationType.Equal, group.Key.Id);
                 // The old commands are read before the batch runs. This keeps the state before the
                 // save for the insert filter below and the Read comparison after execution.
                 var oldCommands = commandsQuery.ExecuteListTuple<int, int>().ToDictionary(x => x.Item1, x => x.Item2);
@@ -248,7 +248,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 if (overrideIfExist)
                 {
                     var existsCommandsByGroupDeleteQuery = DeleteQueryBuilder.Create(SystemTables.AccessGroupCommands, Database);
-                    existsCommandsByGroupDeleteQuery.WithTerm(Fields.AccessGroupCommands.GroupID, OperationType.EqualTo, group.Key.Id);
+                    existsCommandsByGroupDeleteQuery.WithTerm(Fields.AccessGroupCommands.GroupID, OperationType.Equal, group.Key.Id);
                     batch.AddQuery(existsCommandsByGroupDeleteQuery);
                 }
 
@@ -342,19 +342,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     var groupRightsQuery = unionQuery.AddSelect(SystemTables.xAccessRights).WithNoLock();
                     groupRightsQuery.Top = 1;
                     groupRightsQuery.AddValueField(1, "res");
-                    groupRightsQuery.WithTerm(Fields.xAccessRights.AccessGroupID, OperationType.EqualTo, groupId);
+                    groupRightsQuery.WithTerm(Fields.xAccessRights.AccessGroupID, OperationType.Equal, groupId);
 
                     var superUserRightsQuery = unionQuery.AddSelect(SystemTables.xAccessRights).WithNoLock();
                     superUserRightsQuery.Top = 1;
                     superUserRightsQuery.AddValueField(1, "res");
-                    superUserRightsQuery.WithTerm(Fields.xAccessRights.AccessTypeID, OperationType.EqualTo, (int)AccessTypes.SuperUser);
-                    superUserRightsQuery.WithTerm(Fields.xAccessRights.AccessGroupID, OperationType.EqualTo, groupId);
+                    superUserRightsQuery.WithTerm(Fields.xAccessRights.AccessTypeID, OperationType.Equal, (int)AccessTypes.SuperUser);
+                    superUserRightsQuery.WithTerm(Fields.xAccessRights.AccessGroupID, OperationType.Equal, groupId);
 
                     var stageAuthorRightsQuery = unionQuery.AddSelect(SystemTables.xAccessRights).WithNoLock();
                     stageAuthorRightsQuery.Top = 1;
                     stageAuthorRightsQuery.AddValueField(1, "res");
-                    stageAuthorRightsQuery.WithTerm(Fields.xAccessRights.AccessTypeID, OperationType.EqualTo, (int)AccessTypes.StageAccess);
-                    stageAuthorRightsQuery.WithTerm(Fields.xAccessRights.xReferenceAuthorGroupID, OperationType.EqualTo, groupId);
+                    stageAuthorRightsQuery.WithTerm(Fields.xAccessRights.AccessTypeID, OperationType.Equal, (int)AccessTypes.StageAccess);
+                    stageAuthorRightsQuery.WithTerm(Fields.xAccessRights.xReferenceAuthorGroupID, OperationType.Equal, groupId);
 
                     // Any row from the three selects means the group is still referenced, either
                     // directly or as the author group of a stage access right. The delete is then
@@ -363,7 +363,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         throw Fault.Build(FaultType.GroupIsUsedInAccessRights);
 
                     var batch = DeleteQueryBuilder.Create(SystemTables.AccessGroups, Database)
-                        .WithTerm(Fields.AccessGroups.PK, OperationType.EqualTo, groupId);
+                        .WithTerm(Fields.AccessGroups.PK, OperationType.Equal, groupId);
 
                     return batch.ExecuteNonQuery(false, IsolationLevel.Unspecified) > 0;
                 }

@@ -54,9 +54,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .AddField(naming.GetFieldName("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.OnBehalfOf))
                 .AddField(naming.GetFieldName("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.CredentialID))
                 .AddField(naming.GetFieldName("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.TargetType))
-                .WithTerm(naming.GetFieldName("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.TargetType), OperationType.Equals, credentialTargetTypeValue)
-                .WithTerm(naming.GetFieldName("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.CommandEnabled), OperationType.Equals, 1)
-                .WithTerm(naming.GetFieldName("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.ReferenceID), OperationType.Equals, referenceId)
+                .WithTerm(naming.GetFieldName("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.TargetType), OperationType.Equal, credentialTargetTypeValue)
+                .WithTerm(naming.GetFieldName("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.CommandEnabled), OperationType.Equal, 1)
+                .WithTerm(naming.GetFieldName("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.ReferenceID), OperationType.Equal, referenceId)
                 .WithOneOfTermIf(credentialTargetTypeValue == 2 && objectId > 0, naming.GetFieldName("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.ObjectID), objectIds)
                 .WithOneOfTerm(naming.GetFieldName("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.UserID), userOrGroupIds)
                 .Distinct();
@@ -67,9 +67,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             TermBlock objectUsageGuard = sqb.Where.AddBlock(LogicalOperatorType.Or);
             TermBlock directGuard = objectUsageGuard.AddBlock();
             TermBlock inheritedGuard = objectUsageGuard.AddBlock();
-            directGuard.AddTerm("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.ObjectID, OperationType.Equals, objectId);
+            directGuard.AddTerm("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.ObjectID, OperationType.Equal, objectId);
             directGuard.AddOneOfTerm("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.AccessDirection, new[] { 0, 2 });
-            inheritedGuard.AddTerm("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.ObjectID, OperationType.DoesNotEqual, objectId);
+            inheritedGuard.AddTerm("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.ObjectID, OperationType.NotEqual, objectId);
             inheritedGuard.AddOneOfTerm("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.AccessDirection, new[] { 0, 1 });
 
             return sqb;
@@ -172,9 +172,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // the child's ParentId. Only the actual version of the child is joined.
                 case ParameterGroupHierarchyType.Vertical:
                     Join vertJoin = result.AddJoin(parameterGroup, "child", JoinType.Inner);
-                    vertJoin.On.AddTerm("child", SystemFields.ParentId, OperationType.Equals, "parent", SystemFields.Id);
-                    vertJoin.On.AddTerm("child", SystemFields.IsActualVersion, OperationType.Equals, 1);
-                    result.Where.AddTerm("child", SystemFields.Id, OperationType.Equals, objectId);
+                    vertJoin.On.AddTerm("child", SystemFields.ParentId, OperationType.Equal, "parent", SystemFields.Id);
+                    vertJoin.On.AddTerm("child", SystemFields.IsActualVersion, OperationType.Equal, 1);
+                    result.Where.AddTerm("child", SystemFields.Id, OperationType.Equal, objectId);
                     break;
 
                 // In a parameter hierarchy the child link lives in the separate hierarchy group.
@@ -183,10 +183,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     ParameterGroupsGateway parameterGroupsGateway = new ParameterGroupsGateway(gateway);
                     ParameterGroup hierarchyGroup = parameterGroupsGateway.GetHierarchyGroup(((PrimaryKey)parameterGroup.Key).Id, false);
                     Join paramJoin = result.AddJoin(hierarchyGroup, "child", JoinType.Inner);
-                    paramJoin.On.AddTerm("child", SystemFields.ParentId, OperationType.Equals, "parent", SystemFields.Id);
-                    paramJoin.On.AddTerm("child", SystemFields.Id, OperationType.Equals, objectId);
-                    paramJoin.On.AddTerm("child", SystemFields.ParameterType, OperationType.Equals, 1);
-                    paramJoin.On.AddTerm("child", SystemFields.IsActualVersion, OperationType.Equals, 1);
+                    paramJoin.On.AddTerm("child", SystemFields.ParentId, OperationType.Equal, "parent", SystemFields.Id);
+                    paramJoin.On.AddTerm("child", SystemFields.Id, OperationType.Equal, objectId);
+                    paramJoin.On.AddTerm("child", SystemFields.ParameterType, OperationType.Equal, 1);
+                    paramJoin.On.AddTerm("child", SystemFields.IsActualVersion, OperationType.Equal, 1);
                     break;
             }
 
@@ -218,8 +218,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 .WithOneOfTerm("xar", Fields.xAccessRights.ReferenceID, referenceIds)
 
-                .WithTerm(database.Naming.GetFieldName("xar", Fields.xAccessRights.StartDate), OperationType.LessOrEqualThan, database.SystemFunctions.Now())
-                .WithTerm(database.Naming.GetFieldName("xar", Fields.xAccessRights.EndDate), OperationType.MoreOrEqualThan, database.SystemFunctions.Now());
+                .WithTerm(database.Naming.GetFieldName("xar", Fields.xAccessRights.StartDate), OperationType.LessThanOrEqual, database.SystemFunctions.Now())
+                .WithTerm(database.Naming.GetFieldName("xar", Fields.xAccessRights.EndDate), OperationType.GreaterThanOrEqual, database.SystemFunctions.Now());
             
             // Reference rights include types 1, 2 and 4. Unless object rights are also wanted, the
             // query keeps only rows with ObjectID 0, which are the rights on the reference as a
@@ -229,20 +229,20 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 result
                     .WithOneOfTerm("xar", Fields.xAccessRights.AccessTypeID, ReferenceAccessTypes)
                     .WithOneOfTerm("ag", Fields.AccessGroups.TypeID, ReferenceAccessTypes)
-                    .WithTermIf(!includeObjectAccesses, "xar", Fields.xAccessRights.ObjectID, OperationType.Equals, 0);
+                    .WithTermIf(!includeObjectAccesses, "xar", Fields.xAccessRights.ObjectID, OperationType.Equal, 0);
             }
             else if (includeObjectAccesses)
             {
                 result
-                    .WithTerm("xar", Fields.xAccessRights.AccessTypeID, OperationType.Equals, 2)
-                    .WithTerm("ag", Fields.AccessGroups.TypeID, OperationType.Equals, 2)
-                    .WithTerm("xar", Fields.xAccessRights.ObjectID, OperationType.DoesNotEqual, 0);
+                    .WithTerm("xar", Fields.xAccessRights.AccessTypeID, OperationType.Equal, 2)
+                    .WithTerm("ag", Fields.AccessGroups.TypeID, OperationType.Equal, 2)
+                    .WithTerm("xar", Fields.xAccessRights.ObjectID, OperationType.NotEqual, 0);
             }
 
             // The "ag" terms above depend on this inner join. Rights whose group row is missing
             // are dropped.
             result.AddJoin(SystemTables.AccessGroups, "ag", JoinType.Inner, false).On
-                .AddTerm("xar", Fields.xAccessRights.AccessGroupID, OperationType.Equals, "ag", Fields.AccessGroups.PK);
+                .AddTerm("xar", Fields.xAccessRights.AccessGroupID, OperationType.Equal, "ag", Fields.AccessGroups.PK);
 
             return result;
         }
@@ -274,7 +274,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .AddField("xar", Fields.xAccessRights.xReferenceAuthorGroupID)
                 .AddField("xar", Fields.xAccessRights.StartDate)
                 .AddField("xar", Fields.xAccessRights.EndDate)
-                .WithTerm("xar", Fields.xAccessRights.ReferenceID, OperationType.Equals, referenceId);
+                .WithTerm("xar", Fields.xAccessRights.ReferenceID, OperationType.Equal, referenceId);
         }
 
         public static SelectQueryBuilder BuildGetGuidKeysQuery(DatabaseGateway database, ICollection<int> accessGroupIds)
@@ -302,7 +302,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             return SelectQueryBuilder.Create(SystemTables.AccessFilters, database)
                 .AddField(Fields.AccessFilters.UserID)
                 .AddField(Fields.AccessFilters.Filter)
-                .WithTerm(Fields.AccessFilters.ReferenceID, OperationType.Equals, referenceId)
+                .WithTerm(Fields.AccessFilters.ReferenceID, OperationType.Equal, referenceId)
                 .WithOneOfTermIf(currentUser || !isReferenceChangeAccessAllowed, Fields.AccessFilters.UserID, userGroupIds);
         }
 
@@ -336,11 +336,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .AddField("xar", Fields.xAccessRights.AccessGroupID)
                 .AddField("ag", Fields.AccessGroups.TypeID)
                 .WithOneOfTerm("ag", Fields.AccessGroups.PK, accessGroupIds)
-                .WithTerm(database.Naming.GetFieldName("xar", Fields.xAccessRights.StartDate), OperationType.LessOrEqualThan, database.SystemFunctions.Now())
-                .WithTerm(database.Naming.GetFieldName("xar", Fields.xAccessRights.EndDate), OperationType.MoreOrEqualThan, database.SystemFunctions.Now());
+                .WithTerm(database.Naming.GetFieldName("xar", Fields.xAccessRights.StartDate), OperationType.LessThanOrEqual, database.SystemFunctions.Now())
+                .WithTerm(database.Naming.GetFieldName("xar", Fields.xAccessRights.EndDate), OperationType.GreaterThanOrEqual, database.SystemFunctions.Now());
 
             sqb.AddJoin(SystemTables.AccessGroups, "ag", JoinType.Inner, false).On
-                .AddTerm("ag", Fields.AccessGroups.PK, OperationType.Equals, "xar", Fields.xAccessRights.AccessGroupID);
+                .AddTerm("ag", Fields.AccessGroups.PK, OperationType.Equal, "xar", Fields.xAccessRights.AccessGroupID);
 
             return sqb;
         }
@@ -352,9 +352,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             return DeleteQueryBuilder.Create(SystemTables.xAccessRights, database)
                 .DeleteWithRowLock()
-                .WithTerm(Fields.xAccessRights.AccessTypeID, OperationType.Equals, 4)
-                .WithTerm(Fields.xAccessRights.ReferenceID, OperationType.Equals, referenceID)
-                .WithTerm(Fields.xAccessRights.LinkID, OperationType.Equals, linkID);
+                .WithTerm(Fields.xAccessRights.AccessTypeID, OperationType.Equal, 4)
+                .WithTerm(Fields.xAccessRights.ReferenceID, OperationType.Equal, referenceID)
+                .WithTerm(Fields.xAccessRights.LinkID, OperationType.Equal, linkID);
         }
 
         /// <summary>
@@ -369,7 +369,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             return DeleteQueryBuilder.Create(SystemTables.AccessGroups, database)
                 .SetQueryName("DeleteUnusedTemporaryGroups")
-                .WithTerm(Fields.AccessGroups.Temporary, OperationType.Equals, 1)
+                .WithTerm(Fields.AccessGroups.Temporary, OperationType.Equal, 1)
                 .WithNotOneOfTerm(Fields.AccessGroups.PK, sqb);
         }
 
@@ -391,13 +391,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             result.Where.LogicalOperator = LogicalOperatorType.Or;
 
             TermBlock whereBlock = result.Where.AddBlock();
-            whereBlock.AddTerm(Fields.xAccessRights.ReferenceID, OperationType.Equals, referenceId);
+            whereBlock.AddTerm(Fields.xAccessRights.ReferenceID, OperationType.Equal, referenceId);
             whereBlock.AddOneOfTerm(Fields.xAccessRights.ObjectID, objectIds);
 
             if (flagDelReLinks)
             {
                 TermBlock relatedBlock = result.Where.AddBlock();
-                relatedBlock.AddTerm(Fields.xAccessRights.ReferenceID, OperationType.Equals, referenceId);
+                relatedBlock.AddTerm(Fields.xAccessRights.ReferenceID, OperationType.Equal, referenceId);
                 relatedBlock.AddOneOfTerm(Fields.xAccessRights.ObjectID, objectIds);
             }
 
@@ -453,18 +453,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             if (accessObject.PrimaryKey > 0)
             {
                 deleteAccessObject
-                    .WithTerm(Fields.xAccessRights.PrimaryKey, OperationType.Equals, accessObject.PrimaryKey);
+                    .WithTerm(Fields.xAccessRights.PrimaryKey, OperationType.Equal, accessObject.PrimaryKey);
             }
             else if (accessObject.GroupId != 0)
             {
                 deleteAccessObject
-                    .WithTerm(Fields.xAccessRights.AccessTypeID, OperationType.DoesNotEqual, 5)
-                    .WithTerm(Fields.xAccessRights.ReferenceID, OperationType.Equals, referenceId)
-                    .WithTerm(Fields.xAccessRights.ObjectID, OperationType.Equals, objectId)
-                    .WithTerm(Fields.xAccessRights.UserID, OperationType.Equals, accessObject.UserId)
-                    .WithTerm(Fields.xAccessRights.AccessGroupID, OperationType.Equals, accessObject.GroupId)
-                    .WithTerm(Fields.xAccessRights.StageID, OperationType.Equals, stageId)
-                    .WithTerm(Fields.xAccessRights.LinkID, OperationType.Equals, accessObject.LinkId);
+                    .WithTerm(Fields.xAccessRights.AccessTypeID, OperationType.NotEqual, 5)
+                    .WithTerm(Fields.xAccessRights.ReferenceID, OperationType.Equal, referenceId)
+                    .WithTerm(Fields.xAccessRights.ObjectID, OperationType.Equal, objectId)
+                    .WithTerm(Fields.xAccessRights.UserID, OperationType.Equal, accessObject.UserId)
+                    .WithTerm(Fields.xAccessRights.AccessGroupID, OperationType.Equal, accessObject.GroupId)
+                    .WithTerm(Fields.xAccessRights.StageID, OperationType.Equal, stageId)
+                    .WithTerm(Fields.xAccessRights.LinkID, OperationType.Equal, accessObject.LinkId);
             }
 
             return deleteAccessObject;
@@ -479,7 +479,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             updateQuery
                 .SetQueryName("CD1A720B-F2E3-4D67-AB5A-4D1A11646A3D")
                 .SetFieldValue(SystemFields.AccessId, newAccessObjectId)
-                .WithTerm(SystemFields.AccessId, OperationType.DoesNotEqual, newAccessObjectId);
+                .WithTerm(SystemFields.AccessId, OperationType.NotEqual, newAccessObjectId);
             return batch;
         }
 
@@ -495,7 +495,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             updateQuery
                 .SetQueryName("8446DDDF-9D26-4D6C-A1EF-314EA36A6089")
                 .SetFieldValue(SystemFields.AccessId, objectsAccessId)
-                .WithTerm(SystemFields.AccessId, OperationType.DoesNotEqual, objectsAccessId);
+                .WithTerm(SystemFields.AccessId, OperationType.NotEqual, objectsAccessId);
             return batch;
         }
 
@@ -650,9 +650,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         .AddField("main", SystemFields.Id);
                     recursiveQuery
                         .AddJoin(group, "main", JoinType.Inner).On
-                        .AddTerm("main", SystemFields.ParentId, OperationType.Equals, recursiveQueryAlias, "ID");
+                        .AddTerm("main", SystemFields.ParentId, OperationType.Equal, recursiveQueryAlias, "ID");
                     recursiveQuery
-                        .WithTerm("main", SystemFields.AccessId, OperationType.Equals, oldAccessObjectId);
+                        .WithTerm("main", SystemFields.AccessId, OperationType.Equal, oldAccessObjectId);
                     aliasParameterGroup = "main";
                     resultTermBlock = recursiveQuery.Where;
                     break;
@@ -669,21 +669,21 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     recursiveQuery.AddField("h", SystemFields.Id);
                     TermBlock forActualHierarchy = recursiveQuery
                             .AddJoin(hierarchyGroup, "h").On;
-                    forActualHierarchy.AddTerm("h", SystemFields.ParentId, OperationType.Equals, recursiveQueryAlias, "ID");
-                    forActualHierarchy.AddTerm("h", SystemFields.ParameterType, OperationType.Equals, 1);
+                    forActualHierarchy.AddTerm("h", SystemFields.ParentId, OperationType.Equal, recursiveQueryAlias, "ID");
+                    forActualHierarchy.AddTerm("h", SystemFields.ParameterType, OperationType.Equal, 1);
                     // Nomenclature hierarchies follow only rows with category 0 when the group
                     // supports desktop.
                     if (group.SupportsDesktop && hierarchyGroup.Key.Guid == SystemParameterGroups.NomenclatureHierarchy)
                     {
-                        forActualHierarchy.AddTerm("h", SystemFields.NomenclatureCategory, OperationType.Equals, 0);
+                        forActualHierarchy.AddTerm("h", SystemFields.NomenclatureCategory, OperationType.Equal, 0);
                     }
                     aliasParameterGroup = "h";
                     resultTermBlock = forActualHierarchy;
 
                     TermBlock forDependents = recursiveQuery
                         .AddJoin(group, "child").On;
-                    forDependents.AddTerm("child", SystemFields.Id, OperationType.Equals, "h", SystemFields.Id);
-                    forDependents.AddTerm("child", SystemFields.AccessId, OperationType.Equals, oldAccessObjectId);
+                    forDependents.AddTerm("child", SystemFields.Id, OperationType.Equal, "h", SystemFields.Id);
+                    forDependents.AddTerm("child", SystemFields.AccessId, OperationType.Equal, oldAccessObjectId);
                     ReferenceTermsBuilder.AddDesktopTerms("child", forDependents, group.SupportsDesktop, group.SupportsRecycleBin, gateway.ClientViewId);
                     break;
 
@@ -753,7 +753,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         // object.
                         recursiveQuery
                             .AddField(parameterTable, SystemFields.Id)
-                            .WithTerm(parameterTable, SystemFields.Id, OperationType.DoesNotEqual, parameterTable, SystemFields.AccessId)
+                            .WithTerm(parameterTable, SystemFields.Id, OperationType.NotEqual, parameterTable, SystemFields.AccessId)
                             .AddJoin(group, parameterTable).On
                             .AddTermEquals(parameterTable, SystemFields.ParentId, setIdTableName, idColumn);
 
@@ -772,7 +772,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         hierarchyTable = accessGateway.Alias(parameterHierarchyGroup);
                         recursiveQuery
                             .AddField(hierarchyTable, SystemFields.Id)
-                            .WithTerm(hierarchyTable, SystemFields.ParameterType, OperationType.Equals, 1);
+                            .WithTerm(hierarchyTable, SystemFields.ParameterType, OperationType.Equal, 1);
                         recursiveQuery.AddJoin(parameterHierarchyGroup, hierarchyTable).On
                             .AddTermEquals(hierarchyTable, SystemFields.ParentId, setIdTableName, idColumn);
 
@@ -780,14 +780,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         // is excluded when that record is its own access object.
                         TermBlock resultTermBlock = recursiveQuery.AddJoin(group, parameterTable).On;
                         resultTermBlock.AddTermEquals(parameterTable, SystemFields.Id, hierarchyTable, SystemFields.Id);
-                        resultTermBlock.AddTerm(parameterTable, SystemFields.Id, OperationType.DoesNotEqual, parameterTable, SystemFields.AccessId);
+                        resultTermBlock.AddTerm(parameterTable, SystemFields.Id, OperationType.NotEqual, parameterTable, SystemFields.AccessId);
                         if (group.SupportsDesktop)
                         {
                             ReferenceTermsBuilder.AddActualVersionTermsExtended(hierarchyTable, recursiveQuery.Where, accessGateway.ClientViewId);
                             ReferenceTermsBuilder.AddActualVersionTermsExtended(parameterTable, setIdSelectQuery.Where, accessGateway.ClientViewId);
                             if (parameterHierarchyGroup.Key.Guid == SystemParameterGroups.NomenclatureHierarchy)
                             {
-                                recursiveQuery.WithTerm(hierarchyTable, SystemFields.NomenclatureCategory, OperationType.Equals, 0);
+                                recursiveQuery.WithTerm(hierarchyTable, SystemFields.NomenclatureCategory, OperationType.Equal, 0);
                             }
                         }
                         break;
@@ -856,7 +856,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             ArgumentsValidator.ThrowIfDatabaseIsNull(database);
             ArgumentsValidator.ThrowIfCollectionIsNullOrEmpty(objectIds);
 
-            string greater = OperationType.MoreThan.GetOperation();
+            string greater = OperationType.GreaterThan.GetOperation();
 
             // Adds an "EndDate is null or later than now" condition, so expired records are
             // skipped. Nothing is added for parameter hierarchies, for groups without activity
@@ -872,7 +872,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 QueryBuilder query = termBlock.Query;
                 TermBlock activityBlock = termBlock.AddBlock(LogicalOperatorType.Or);
-                activityBlock.AddTerm(alias, SystemFields.EndDate, OperationType.IsNull, database.ValuesManager.NullValueString);
+                activityBlock.AddTerm(alias, SystemFields.EndDate, OperationType.Is, database.ValuesManager.NullValueString);
                 activityBlock.AddTerm(alias, SystemFields.EndDate, greater, query.SysFunc.Now());
             }
 
@@ -892,7 +892,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 updateQuery
                     .WithOneOfTerm(group.TableName, SystemFields.Id, objectIds)
-                    .WithTerm(group.TableName, SystemFields.IsActualVersion, OperationType.Equals, 1);
+                    .WithTerm(group.TableName, SystemFields.IsActualVersion, OperationType.Equal, 1);
                 if (!ignoreObjectEndDate)
                 {
                     AddSupportActivityDates(updateQuery.Where, group.TableName, group);
@@ -900,7 +900,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             }
             else
             {
-                updateQuery.WithTerm(group.TableName, SystemFields.Id, OperationType.Equals, accessAlias);
+                updateQuery.WithTerm(group.TableName, SystemFields.Id, OperationType.Equal, accessAlias);
             }
 
             updateQuery.RecursiveQuery = new CTEQueryBuilder(updateQuery.Table("src", true), updateQuery)
@@ -912,36 +912,36 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .Distinct()
                 .AddField(updateQuery.Field("main", SystemFields.Id, "forObject"))
                 .WithOneOfTerm("main", SystemFields.Id, objectIds)
-                .WithTermIf(group.SupportsDesktop, "main", SystemFields.IsActualVersion, OperationType.Equals, 1);
+                .WithTermIf(group.SupportsDesktop, "main", SystemFields.IsActualVersion, OperationType.Equal, 1);
 
             // On MSSQL the update is linked to the CTE by ID, taking only the first CTE row per
             // target (ROWNUM <= 1). A target reached twice is therefore updated once.
             if (database.DatabaseServer == DatabaseServerType.SqlServer)
             {
                 updateQuery.LinkToCteTerm = new TermBlock(updateQuery, "LinkToCTE");
-                updateQuery.LinkToCteTerm.AddTerm(group.TableName, SystemFields.Id, OperationType.Equals, accessAlias);
+                updateQuery.LinkToCteTerm.AddTerm(group.TableName, SystemFields.Id, OperationType.Equal, accessAlias);
                 updateQuery.LinkToCteTerm.AddTerm("ROWNUM", "<=", 1);
                 if (group.SupportsDesktop)
                 {
-                    updateQuery.LinkToCteTerm.AddTerm(group.TableName, SystemFields.IsActualVersion, OperationType.Equals, 1);
+                    updateQuery.LinkToCteTerm.AddTerm(group.TableName, SystemFields.IsActualVersion, OperationType.Equal, 1);
                 }
             }
             else
             {
                 updateQuery
-                    .WithTerm(group.TableName, SystemFields.Id, OperationType.Equals, accessAlias)
-                    .WithTermIf(group.SupportsDesktop, group.TableName, SystemFields.IsActualVersion, OperationType.Equals, 1);
+                    .WithTerm(group.TableName, SystemFields.Id, OperationType.Equal, accessAlias)
+                    .WithTermIf(group.SupportsDesktop, group.TableName, SystemFields.IsActualVersion, OperationType.Equal, 1);
             }
 
             // A left join keeps objects that have no active type 2 right. Their key column is
             // null, and that drives the CASE below.
             TermBlock join = sqb
                 .AddJoin(SystemTables.xAccessRights, "xar", JoinType.LeftOuter, false).On;
-            join.AddTerm("xar", Fields.xAccessRights.ReferenceID, OperationType.Equals, referenceId);
-            join.AddTerm("xar", Fields.xAccessRights.AccessTypeID, OperationType.Equals, 2);
-            join.AddTerm("xar", Fields.xAccessRights.ObjectID, OperationType.Equals, "main", SystemFields.Id);
-            join.AddTerm(database.Naming.GetFieldName("xar", Fields.xAccessRights.StartDate), OperationType.LessOrEqualThan, database.SystemFunctions.Now());
-            join.AddTerm(database.Naming.GetFieldName("xar", Fields.xAccessRights.EndDate), OperationType.MoreOrEqualThan, database.SystemFunctions.Now());
+            join.AddTerm("xar", Fields.xAccessRights.ReferenceID, OperationType.Equal, referenceId);
+            join.AddTerm("xar", Fields.xAccessRights.AccessTypeID, OperationType.Equal, 2);
+            join.AddTerm("xar", Fields.xAccessRights.ObjectID, OperationType.Equal, "main", SystemFields.Id);
+            join.AddTerm(database.Naming.GetFieldName("xar", Fields.xAccessRights.StartDate), OperationType.LessThanOrEqual, database.SystemFunctions.Now());
+            join.AddTerm(database.Naming.GetFieldName("xar", Fields.xAccessRights.EndDate), OperationType.GreaterThanOrEqual, database.SystemFunctions.Now());
 
             // Without a hierarchy the value is the object's own Id when it has an active right,
             // otherwise 0. For example, object 15 with a right gets 15 and without one gets 0.
@@ -949,7 +949,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 CaseField subCaseField = CaseFieldBuilder
                     .BuildTemplate(sqb, string.Empty)
-                    .When(new Term(sqb.Field("xar", Fields.xAccessRights.PrimaryKey), OperationType.IsNull, database.ValuesManager.NullValueString))
+                    .When(new Term(sqb.Field("xar", Fields.xAccessRights.PrimaryKey), OperationType.Is, database.ValuesManager.NullValueString))
                     .Then(0)
                     .Else(sqb.Field("main", SystemFields.Id));
                 sqb.AddField(string.Empty, subCaseField.ToString(), SystemFields.AccessId.EnumToString());
@@ -958,7 +958,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // of the CTE.
                 if (!updateIsAllowed)
                 {
-                    sqb.WithTerm("main", SystemFields.AccessId, OperationType.DoesNotEqual, subCaseField.ToString());
+                    sqb.WithTerm("main", SystemFields.AccessId, OperationType.NotEqual, subCaseField.ToString());
                 }
             }
             else
@@ -975,20 +975,20 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 if (group.HierarchyType == ParameterGroupHierarchyType.Vertical)
                 {
                     subCaseField
-                        .When(new Term(sqb.Field("xar", Fields.xAccessRights.PrimaryKey), OperationType.IsNull, database.ValuesManager.NullValueString))
+                        .When(new Term(sqb.Field("xar", Fields.xAccessRights.PrimaryKey), OperationType.Is, database.ValuesManager.NullValueString))
                         .Then(database.SystemFunctions.IsNull(sqb.Field("parent", SystemFields.AccessId), "0"))
                         .Else(sqb.Field("main", SystemFields.Id));
 
                     join = sqb.AddJoin(group, "parent", JoinType.LeftOuter).On;
-                    join.AddTerm("main", SystemFields.ParentId, OperationType.Equals, "parent", SystemFields.Id);
+                    join.AddTerm("main", SystemFields.ParentId, OperationType.Equal, "parent", SystemFields.Id);
 
                     join = childrenQuery.AddJoin(group, "child").On;
-                    join.AddTerm("child", SystemFields.ParentId, OperationType.Equals, accessAlias);
-                    join.AddTerm("child", SystemFields.AccessId, OperationType.DoesNotEqual, "child", SystemFields.Id);
-                    join.AddTerm("child", SystemFields.AccessId, OperationType.DoesNotEqual, accessClause);
+                    join.AddTerm("child", SystemFields.ParentId, OperationType.Equal, accessAlias);
+                    join.AddTerm("child", SystemFields.AccessId, OperationType.NotEqual, "child", SystemFields.Id);
+                    join.AddTerm("child", SystemFields.AccessId, OperationType.NotEqual, accessClause);
                     if (group.SupportsDesktop)
                     {
-                        join.AddTerm("child", SystemFields.IsActualVersion, OperationType.Equals, 1);
+                        join.AddTerm("child", SystemFields.IsActualVersion, OperationType.Equal, 1);
                     }
 
                     if (!ignoreObjectEndDate)
@@ -1006,30 +1006,30 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     }
 
                     subCaseField
-                        .When(new Term(sqb.Field("xar", Fields.xAccessRights.PrimaryKey), OperationType.IsNull, database.ValuesManager.NullValueString))
+                        .When(new Term(sqb.Field("xar", Fields.xAccessRights.PrimaryKey), OperationType.Is, database.ValuesManager.NullValueString))
                         .Then(sqb.SysFunc.IsNull(sqb.Field("parent", SystemFields.AccessId), "0"))
                         .Else(sqb.Field("main", SystemFields.Id));
 
                     join = sqb.AddJoin(hierarchyGroup, "h", JoinType.LeftOuter).On;
-                    join.AddTerm("h", SystemFields.Id, OperationType.Equals, "main", SystemFields.Id);
-                    join.AddTerm("h", SystemFields.ParameterType, OperationType.Equals, 1);
+                    join.AddTerm("h", SystemFields.Id, OperationType.Equal, "main", SystemFields.Id);
+                    join.AddTerm("h", SystemFields.ParameterType, OperationType.Equal, 1);
                     sqb.AddJoin(group, "parent", JoinType.LeftOuter).On
-                        .AddTerm("parent", SystemFields.Id, OperationType.Equals, "h", SystemFields.ParentId);
+                        .AddTerm("parent", SystemFields.Id, OperationType.Equal, "h", SystemFields.ParentId);
                     // The activity-date condition is placed on the hierarchy join. Since that join
                     // is a left join, an expired hierarchy row leaves the parent null, and the
                     // value falls back to 0.
                     AddSupportActivityDates(join, "h", hierarchyGroup);
 
                     join = childrenQuery.AddJoin(hierarchyGroup, "h").On;
-                    join.AddTerm("h", SystemFields.ParentId, OperationType.Equals, accessAlias);
-                    join.AddTerm("h", SystemFields.ParameterType, OperationType.Equals, 1);
+                    join.AddTerm("h", SystemFields.ParentId, OperationType.Equal, accessAlias);
+                    join.AddTerm("h", SystemFields.ParameterType, OperationType.Equal, 1);
 
                     join = childrenQuery.AddJoin(group, "child").On;
-                    join.AddTerm("child", SystemFields.Id, OperationType.Equals, "h", SystemFields.Id);
-                    join.AddTerm("child", SystemFields.Id, OperationType.DoesNotEqual, "child", SystemFields.AccessId);
+                    join.AddTerm("child", SystemFields.Id, OperationType.Equal, "h", SystemFields.Id);
+                    join.AddTerm("child", SystemFields.Id, OperationType.NotEqual, "child", SystemFields.AccessId);
                     if (group.SupportsDesktop)
                     {
-                        join.AddTerm("child", SystemFields.IsActualVersion, OperationType.Equals, 1);
+                        join.AddTerm("child", SystemFields.IsActualVersion, OperationType.Equal, 1);
                     }
                 }
                 else
@@ -1061,8 +1061,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .AddField(naming.GetFieldName(Fields.xAccessRights.UserID))
                 .WithTerm(naming.GetFieldName(Fields.xAccessRights.ReferenceID), "=", referenceId)
                 .WithOneOfTerm(naming.GetFieldName(Fields.xAccessRights.ObjectID), objectIds)
-                .WithTerm(naming.GetFieldName("", Fields.xAccessRights.StartDate), OperationType.LessOrEqualThan, database.SystemFunctions.Now())
-                .WithTerm(naming.GetFieldName("", Fields.xAccessRights.EndDate), OperationType.MoreOrEqualThan, database.SystemFunctions.Now())
+                .WithTerm(naming.GetFieldName("", Fields.xAccessRights.StartDate), OperationType.LessThanOrEqual, database.SystemFunctions.Now())
+                .WithTerm(naming.GetFieldName("", Fields.xAccessRights.EndDate), OperationType.GreaterThanOrEqual, database.SystemFunctions.Now())
                 .Distinct();
         }
 
@@ -1112,10 +1112,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     case1 = SelectQueryBuilder.Create(raw, raw, database, false, true)
                         .AddField(raw, foreignObjIdName)
                         .AddField(objects, SystemFields.Id, childIdName)
-                        .WithTerm(objects, SystemFields.AccessId, OperationType.DoesNotEqual, objects, SystemFields.Id);
+                        .WithTerm(objects, SystemFields.AccessId, OperationType.NotEqual, objects, SystemFields.Id);
 
                     Join join = case1.AddJoin(reference, objects, JoinType.Inner);
-                    join.On.AddTerm(raw, childIdName, OperationType.Equals, objects, SystemFields.ParentId);
+                    join.On.AddTerm(raw, childIdName, OperationType.Equal, objects, SystemFields.ParentId);
                     aliasParameterGroup = objects;
                     resultTermBlock = join.On;
                     break;
@@ -1130,16 +1130,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     case1 = SelectQueryBuilder.Create(raw, raw, database, false, true)
                         .AddField(raw, foreignObjIdName)
                         .AddField(objects, SystemFields.Id, childIdName)
-                        .WithTerm(objects, SystemFields.AccessId, OperationType.DoesNotEqual, objects, SystemFields.Id)
-                        .WithTerm(hierarchy, SystemFields.ParameterType, OperationType.Equals, database.Escape(1));
+                        .WithTerm(objects, SystemFields.AccessId, OperationType.NotEqual, objects, SystemFields.Id)
+                        .WithTerm(hierarchy, SystemFields.ParameterType, OperationType.Equal, database.Escape(1));
 
                     join = case1.AddJoin(hierarchyGroup, hierarchy, JoinType.Inner);
-                    join.On.AddTerm(raw, childIdName, OperationType.Equals, hierarchy, SystemFields.ParentId);
+                    join.On.AddTerm(raw, childIdName, OperationType.Equal, hierarchy, SystemFields.ParentId);
                     aliasParameterGroup = hierarchy;
                     resultTermBlock = join.On;
 
                     join = case1.AddJoin(reference, objects, JoinType.Inner);
-                    join.On.AddTerm(hierarchy, SystemFields.Id, OperationType.Equals, objects, SystemFields.Id);
+                    join.On.AddTerm(hierarchy, SystemFields.Id, OperationType.Equal, objects, SystemFields.Id);
 
                     ReferenceTermsBuilder.AddDesktopTerms(objects, join.On, reference.SupportsDesktop, reference.SupportsRecycleBin, gateway.ClientViewId);
                     break;

@@ -135,7 +135,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     .WithTerm(Fields.AccessRightsCache.arc_CommandID, OperationType.Equal, (int)commandId)
                     .WithTerm(Fields.AccessRightsCache.arc_s_StageID, OperationType.Equal, 0)
                     .WithTermIf(hasReferenceId, Fields.AccessRightsCache.arc_FromReferenceID, OperationType.Equal, referenceId)
-                    .WithTerm(Fields.AccessRightsCache.arc_s_AuthorID, OperationType.Greater, 0);
+                    .WithTerm(Fields.AccessRightsCache.arc_s_AuthorID, OperationType.GreaterThan, 0);
                 batch.AddQuery(query);
             }
 
@@ -329,8 +329,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // out here. Only rows that must be removed (OLD only) or added (NEW only)
                     // reach tableFull.
                     var fullJoinWhereBlock = fullJoinQuery.Where.AddBlock(LogicalOperatorType.Or);
-                    fullJoinWhereBlock.AddTerm("OLD", firstKeyField, OperationType.IsNull, nullValueStr);
-                    fullJoinWhereBlock.AddTerm("NEW", firstKeyField, OperationType.IsNull, nullValueStr);
+                    fullJoinWhereBlock.AddTerm("OLD", firstKeyField, OperationType.Is, nullValueStr);
+                    fullJoinWhereBlock.AddTerm("NEW", firstKeyField, OperationType.Is, nullValueStr);
 
                     fullJoinQuery.ExecuteNonQuery();
 
@@ -355,7 +355,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                     // Only NEW-side rows are inserted, with Distinct so that several OLD-only rows
                     // joined against null do not insert the same NEW row twice.
-                    var insertWhereDistinct = insertQuery.Select.Distinct(true).WithTerm(PrefixedField(insertQuery, "NEW", firstKeyField), OperationType.IsNotNull, nullValueStr);
+                    var insertWhereDistinct = insertQuery.Select.Distinct(true).WithTerm(PrefixedField(insertQuery, "NEW", firstKeyField), OperationType.IsNot, nullValueStr);
 
                     var deleteQuery = new DeleteQueryBuilder(SystemTables.AccessRightsCache, database)
                         .SetQueryName("9104C819-9506-4D9D-9648-91AE1D24821A");
@@ -364,7 +364,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // some tableFull row whose OLD side is present. Rows that did not change never
                     // appear in tableFull and are left untouched.
                     var deleteWhereExists = new SelectQueryBuilder(tableFull, string.Empty, database).AddValueField(1);
-                    deleteWhereExists.WithTerm(PrefixedField(deleteWhereExists, "OLD", firstKeyField), OperationType.IsNotNull, nullValueStr);
+                    deleteWhereExists.WithTerm(PrefixedField(deleteWhereExists, "OLD", firstKeyField), OperationType.IsNot, nullValueStr);
                     deleteQuery.Where.AddOneOfExistsTerm(deleteWhereExists);
 
                     foreach (var fieldName in accessRightsCacheFieldNames)
@@ -877,12 +877,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var filterWhereBlock3 = mainWhereBlock.AddBlock(LogicalOperatorType.And);
 
             filterWhereBlock1.AddTermEquals(baseClassesAlias, Fields.Classes.Guid, userClass, false);
-            filterWhereBlock1.AddTerm(clientViewsAlias, Fields.ClientViews.LastVisit, OperationType.Greater, activityDeltaDate);
+            filterWhereBlock1.AddTerm(clientViewsAlias, Fields.ClientViews.LastVisit, OperationType.GreaterThan, activityDeltaDate);
             filterWhereBlock1.AddTerm(userParamsParamAlias, "Login", OperationType.NotEqual, query.Escape(guestValue));
-            filterWhereBlock1.AddTerm(userParamsParamAlias, "Login", OperationType.IsNotNull, nullValueStr);
+            filterWhereBlock1.AddTerm(userParamsParamAlias, "Login", OperationType.IsNot, nullValueStr);
 
             //условия для учетных записей пользователей, подключенных и работающих с сервером DOCs напрямую
-            filterWhereBlock2.AddTerm(baseClassesAlias, Fields.Classes.Guid, OperationType.IsNull, nullValueStr);
+            filterWhereBlock2.AddTerm(baseClassesAlias, Fields.Classes.Guid, OperationType.Is, nullValueStr);
             //базовый класс учетной записи пользователя не равняется классу пользователя
             filterWhereBlock3.AddTerm(baseClassesAlias, Fields.Classes.Guid, OperationType.NotEqual, userClass);
 
@@ -952,7 +952,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .AddField(baseAccessRightsAlias, Fields.xAccessRights.EndDate, fieldNames[11])
                 .WithOneOfTerm(baseAccessRightsAlias, Fields.xAccessRights.AccessTypeID, new[] { 2, 4 })
                 .WithTerm(baseAccessRightsAlias, Fields.xAccessRights.StageID, OperationType.Equal, 0)
-                .WithTerm(baseAccessRightsAlias, Fields.xAccessRights.EndDate, OperationType.Greater, databaseSf.Now());
+                .WithTerm(baseAccessRightsAlias, Fields.xAccessRights.EndDate, OperationType.GreaterThan, databaseSf.Now());
 
             AddAccessGroupCommandsJoin(query, accessGroupCommandsAlias, baseAccessRightsAlias, (int)commandId);
 
@@ -994,7 +994,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 {
                     new TermBlock(accessFilterQuery, LogicalOperatorType.And)
                     {
-                        new Term(databaseNaming.GetFieldName(referenceIdsCteName, Fields.ParameterGroups.CheckAccess), OperationType.Greater, 0),
+                        new Term(databaseNaming.GetFieldName(referenceIdsCteName, Fields.ParameterGroups.CheckAccess), OperationType.GreaterThan, 0),
                         new OneOfTerm(databaseNaming.GetFieldName(baseAccessRightsAlias, Fields.xAccessRights.ObjectID), objectIds)
                     },
                     new TermBlock(accessFilterQuery, LogicalOperatorType.And)
@@ -1008,10 +1008,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 //проверка на права доступа в referenceIdsCteAlias.PARAMETER_GROUPS,
                 //default WHERE для чтения
-                defaultWhereBlock.AddTerm(referenceIdsCteName, Fields.ParameterGroups.CheckAccess, OperationType.Greater, 0);
+                defaultWhereBlock.AddTerm(referenceIdsCteName, Fields.ParameterGroups.CheckAccess, OperationType.GreaterThan, 0);
                 // Without specific objects, checked catalogues contribute all their rights, and
                 // unchecked catalogues contribute only object-0 rights.
-                relationChildWhereBlock.AddTerm(referenceIdsCteName, Fields.ParameterGroups.CheckAccess, OperationType.LessOrEqual, 0);
+                relationChildWhereBlock.AddTerm(referenceIdsCteName, Fields.ParameterGroups.CheckAccess, OperationType.LessThanOrEqual, 0);
 
                 //любой объект
                 relationChildWhereBlock.AddTerm(baseAccessRightsAlias, Fields.xAccessRights.ObjectID, OperationType.Equal, 0);
@@ -1050,7 +1050,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .WithTerm(baseAccessRightsAlias, Fields.xAccessRights.AccessTypeID, OperationType.Equal, 7)
                 .WithTerm(baseAccessRightsAlias, Fields.xAccessRights.StageID, OperationType.Equal, 0)
                 .WithTerm(baseAccessRightsAlias, Fields.xAccessRights.LinkID, OperationType.Equal, 0)
-                .WithTerm(baseAccessRightsAlias, Fields.xAccessRights.EndDate, OperationType.Greater, databaseSf.Now());
+                .WithTerm(baseAccessRightsAlias, Fields.xAccessRights.EndDate, OperationType.GreaterThan, databaseSf.Now());
 
             AddAccessGroupCommandsJoin(query, accessGroupCommandsAlias, baseAccessRightsAlias, (int)commandId);
 
@@ -1105,13 +1105,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .AddField(activeCredentialAccessGroupsAlias, CredentialAccessRightsViews.ActiveCredentials.ObjectID, fieldNames[9])
                 .AddField(baseAccessRightsAlias, Fields.xAccessRights.StartDate, fieldNames[10])
                 .AddCaseField(CaseFieldBuilder.BuildTemplate(query, fieldNames[11])
-                    .When(new Term(activeCredentialAccessRightsEndDate, OperationType.Less, baseAccessRightsEndDate), true)
+                    .When(new Term(activeCredentialAccessRightsEndDate, OperationType.LessThan, baseAccessRightsEndDate), true)
                     .Then(activeCredentialAccessRightsEndDate, false)
                     .Else(baseAccessRightsEndDate, false))
                 .WithOneOfTerm(baseAccessRightsAlias, Fields.xAccessRights.AccessTypeID, new[] { 2, 7 })
                 .WithTerm(baseAccessRightsAlias, Fields.xAccessRights.StageID, OperationType.Equal, 0)
                 .WithTerm(baseAccessRightsAlias, Fields.xAccessRights.LinkID, OperationType.Equal, 0)
-                .WithTerm(activeCredentialAccessGroupsAlias, CredentialAccessRightsViews.ActiveCredentials.ObjectID, OperationType.GreaterOrEqual, 0)
+                .WithTerm(activeCredentialAccessGroupsAlias, CredentialAccessRightsViews.ActiveCredentials.ObjectID, OperationType.GreaterThanOrEqual, 0)
                 .WithOneOfTermIf(objectIds != null && objectIds.Count > 0 && !objectIds.Contains(_allObjects),
                     baseAccessRightsAlias, Fields.xAccessRights.ObjectID, objectIds);
 
@@ -1121,7 +1121,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             joinOn.AddTermEquals(baseAccessRightsAlias, Fields.xAccessRights.PrimaryKey, activeCredentialAccessGroupsAlias,
                 CredentialAccessRightsViews.ActiveCredentials.AccessRightPK);
-            joinOn.AddTerm(baseAccessRightsAlias, Fields.xAccessRights.EndDate, OperationType.Greater, databaseSf.Now());
+            joinOn.AddTerm(baseAccessRightsAlias, Fields.xAccessRights.EndDate, OperationType.GreaterThan, databaseSf.Now());
 
             // Delegated rows join only commands whose Enable is 1, so a delegated right can never
             // grant a disabled entry.
@@ -1148,7 +1148,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             //Защищаемый объект и Объект отношений отличаются
             var relationWhereBlock = readRelationWhereBlock2.AddBlock(LogicalOperatorType.And);
             // Чтение: CheckAccess > 0
-            relationWhereBlock.AddTerm(referenceIdsCteName, Fields.ParameterGroups.CheckAccess, OperationType.Greater, 0);
+            relationWhereBlock.AddTerm(referenceIdsCteName, Fields.ParameterGroups.CheckAccess, OperationType.GreaterThan, 0);
             if (hasObjectIds)
             {
                 relationWhereBlock.AddOneOfTerm(baseAccessRightsAlias, Fields.xAccessRights.ObjectID, objectIds);
@@ -1159,7 +1159,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             if (hasZeroObjectId)
             {
                 var zeroObjectIdWhereBlock = readRelationWhereBlock2.AddBlock(LogicalOperatorType.And);
-                zeroObjectIdWhereBlock.AddTerm(referenceIdsCteName, Fields.ParameterGroups.CheckAccess, OperationType.LessOrEqual, 0);
+                zeroObjectIdWhereBlock.AddTerm(referenceIdsCteName, Fields.ParameterGroups.CheckAccess, OperationType.LessThanOrEqual, 0);
                 zeroObjectIdWhereBlock.AddTerm(baseAccessRightsAlias, Fields.xAccessRights.ObjectID, OperationType.Equal, 0);
             }
 
@@ -1215,7 +1215,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .WithTerm(baseAccessRights1Alias, Fields.xAccessRights.AccessTypeID, OperationType.Equal, 2)
                 .WithTerm(baseAccessRights1Alias, Fields.xAccessRights.StageID, OperationType.Equal, 0)
                 .WithTerm(baseAccessRights1Alias, Fields.xAccessRights.LinkID, OperationType.Equal, 0)
-                .WithTerm(baseAccessRights1Alias, Fields.xAccessRights.EndDate, OperationType.Greater, accessRightsTime);
+                .WithTerm(baseAccessRights1Alias, Fields.xAccessRights.EndDate, OperationType.GreaterThan, accessRightsTime);
 
             //Join для условия EndDate из BaseSelect
             var joinOn = query.AddJoin(SystemTables.xAccessRights, baseAccessRights2Alias)
@@ -1228,7 +1228,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             joinOn.AddTermEquals(baseAccessRights2Alias, Fields.xAccessRights.AccessTypeID, 5);
             joinOn.AddTermEquals(baseAccessRights2Alias, Fields.xAccessRights.StageID, 0);
             joinOn.AddTermEquals(baseAccessRights2Alias, Fields.xAccessRights.LinkID, 0);
-            joinOn.AddTerm(baseAccessRights2Alias, Fields.xAccessRights.EndDate, OperationType.Greater, accessRightsTime);
+            joinOn.AddTerm(baseAccessRights2Alias, Fields.xAccessRights.EndDate, OperationType.GreaterThan, accessRightsTime);
 
             AddAccessGroupCommandsJoin(query, accessGroupCommandsAlias, baseAccessRights1Alias, (int)commandId);
 

@@ -303,8 +303,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.WithOneOfTerm(naming.GetFieldName("xar", Fields.xAccessRights.ReferenceID), referenceIds)
 					.WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.AccessTypeID), "=", (int) accessTypeID)
 					.WithTermIf(accessTypeID == Common.AccessTypeID.Objects, naming.GetFieldName("xar", Fields.xAccessRights.ObjectID), selectZeroObjects ? "=" : ">", () => 0)
-					.WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.StartDate), OperationType.LessThanOrEquals, database.SystemFunctions.Now())
-                    .WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.EndDate), OperationType.GreaterThanOrEquals, database.SystemFunctions.Now());
+					.WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.StartDate), OperationType.LessThanOrEqual, database.SystemFunctions.Now())
+                    .WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.EndDate), OperationType.GreaterThanOrEqual, database.SystemFunctions.Now());
 		}
         
         /// <summary>
@@ -338,8 +338,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .WithOneOfTerm(naming.GetFieldName("xar", Fields.xAccessRights.ReferenceID), references)
                     .WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.AccessTypeID), "=", (int) accessTypeID)
                     .WithOneOfTerm(naming.GetFieldName("xar", Fields.xAccessRights.ObjectID), objectIds)
-                    .WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.StartDate), OperationType.LessThanOrEquals, database.SystemFunctions.Now())
-                    .WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.EndDate), OperationType.GreaterThanOrEquals, database.SystemFunctions.Now());
+                    .WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.StartDate), OperationType.LessThanOrEqual, database.SystemFunctions.Now())
+                    .WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.EndDate), OperationType.GreaterThanOrEqual, database.SystemFunctions.Now());
         }
 
         /// <summary>
@@ -363,8 +363,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.WithTermIf(objectsOnly, naming.GetFieldName("xar", Fields.xAccessRights.ObjectID), ">", () => 0)
 					.WithTermIf(!objectsOnly, naming.GetFieldName("xar", Fields.xAccessRights.ObjectID), "=", () => 0)
                     .WithOneOfTerm(naming.GetFieldName("xar", Fields.xAccessRights.AccessTypeID), _objectAccessTypes)
-					.WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.StartDate), OperationType.LessThanOrEquals, database.SystemFunctions.Now())
-                    .WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.EndDate), OperationType.GreaterThanOrEquals, database.SystemFunctions.Now())
+					.WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.StartDate), OperationType.LessThanOrEqual, database.SystemFunctions.Now())
+                    .WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.EndDate), OperationType.GreaterThanOrEqual, database.SystemFunctions.Now())
                 .AddOrder(naming.GetFieldName("xar", Fields.xAccessRights.ReferenceID), (ParameterInfo) null)
                 .AddOrderIf(isNotPostgreSql, naming.GetFieldName("xar", Fields.xAccessRights.AccessTypeID), SortOrder.Descending)
                 .AddOrderIf(isNotPostgreSql, naming.GetFieldName("xar", Fields.xAccessRights.UserID), SortOrder.Descending)

@@ -152,7 +152,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// The rule is that the row's level must not exceed the session level. For example,
 			// session level 2 keeps rows at levels 0, 1 and 2.
-			termBlock.AddTerm(termBlock.Query.Field(tableAlias, SystemFields.ObjectAccessLevel), OperationType.LessOrEqual, accessLevel);
+			termBlock.AddTerm(termBlock.Query.Field(tableAlias, SystemFields.ObjectAccessLevel), OperationType.LessThanOrEqual, accessLevel);
 		}
 
 		private static class AlgorithmIncludeInToMainQuery
@@ -451,8 +451,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.WithOneOfTermIf(
 						directions.Length > 0,
 						Fields.AccessRightsCache.arc_AccessDirection, directions)
-					.WithTerm(Fields.AccessRightsCache.arc_StartDate, OperationType.LessOrEqual, nowFunc)
-					.WithTerm(Fields.AccessRightsCache.arc_EndDate, OperationType.GreaterOrEqual, nowFunc);
+					.WithTerm(Fields.AccessRightsCache.arc_StartDate, OperationType.LessThanOrEqual, nowFunc)
+					.WithTerm(Fields.AccessRightsCache.arc_EndDate, OperationType.GreaterThanOrEqual, nowFunc);
 
 				switch(queryType)
 				{
@@ -1287,7 +1287,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					accessCase.When(new TermBlock(rootQuery)
 					{
-						new Term(objectIdField, OperationType.IsNull, "NULL")
+						new Term(objectIdField, OperationType.Is, "NULL")
 					}).Then(1);
 				}
 
@@ -1424,8 +1424,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.WithOneOfTermIf(
 						directions.Length > 0,
 						Fields.AccessRightsCache.arc_AccessDirection, directions)
-					.WithTerm(Fields.AccessRightsCache.arc_StartDate, OperationType.LessOrEqual, nowFunc)
-					.WithTerm(Fields.AccessRightsCache.arc_EndDate, OperationType.GreaterOrEqual, nowFunc);
+					.WithTerm(Fields.AccessRightsCache.arc_StartDate, OperationType.LessThanOrEqual, nowFunc)
+					.WithTerm(Fields.AccessRightsCache.arc_EndDate, OperationType.GreaterThanOrEqual, nowFunc);
 
 				switch(queryType)
 				{
@@ -1966,8 +1966,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.WithTerm(tabXAccessRights, Fields.xAccessRights.StageID, "=", 0)
 					.WithTerm(tabXAccessRights, Fields.xAccessRights.LinkID, "=", linkId)
 					.WithOneOfTerm(tabXAccessRights, Fields.xAccessRights.UserID, gateway.Session.Access.UserGroupIDs ?? new List<Int32>(_zeroIntArray))
-					.WithTerm(tabXAccessRights, Fields.xAccessRights.StartDate, OperationType.LessOrEqual, nowFunc)
-					.WithTerm(tabXAccessRights, Fields.xAccessRights.EndDate, OperationType.GreaterOrEqual, nowFunc)
+					.WithTerm(tabXAccessRights, Fields.xAccessRights.StartDate, OperationType.LessThanOrEqual, nowFunc)
+					.WithTerm(tabXAccessRights, Fields.xAccessRights.EndDate, OperationType.GreaterThanOrEqual, nowFunc)
 					;
 
 				var outerAlias = UniqueNaming.GenerateGlobalUniqueAlias(String.Empty);

@@ -179,7 +179,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                     // Right join to the Users group. The ConfigurationID term below drops user
                     // rows that have no licence row.
-                    builder.AddJoin(users, aliasU, JoinType.RightOuter).On.AddTerm(aliasCLU, Fields.ClientConfigurationLicenses.UserID, OperationType.Equals, aliasU, SystemFields.ID);
+                    builder.AddJoin(users, aliasU, JoinType.RightOuter).On.AddTerm(aliasCLU, Fields.ClientConfigurationLicenses.UserID, OperationType.Equal, aliasU, SystemFields.ID);
                     
                     builder.AddField<Fields.ClientConfigurationLicenses>(Fields.ClientConfigurationLicenses.ConfigurationID);
                     builder.AddField<Fields.ClientConfigurationLicenses>(Fields.ClientConfigurationLicenses.LicenseID);
@@ -325,14 +325,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             return
                 SelectQueryBuilder.Create<SystemTables>(SystemTables.ClientConfigurations, Database)
                     .AddField<Fields.ClientConfigurations>(Fields.ClientConfigurations.Name)
-                    .WithTerm(Fields.ClientConfigurations.PK, OperationType.Equals, cnfgId)
+                    .WithTerm(Fields.ClientConfigurations.PK, OperationType.Equal, cnfgId)
                     .ExecuteScalar<string>();
         }
         public int GetConfigurationId(Guid cnfgGuid)
         {
             var q = SelectQueryBuilder.Create<SystemTables>(SystemTables.ClientConfigurations, Database)
                     .AddField<Fields.ClientConfigurations>(Fields.ClientConfigurations.PK);
-            q.Where.AddTerm<Fields.ClientConfigurations>(Fields.ClientConfigurations.Guid, OperationType.Equals, q.Escape(cnfgGuid));
+            q.Where.AddTerm<Fields.ClientConfigurations>(Fields.ClientConfigurations.Guid, OperationType.Equal, q.Escape(cnfgGuid));
 
             return q.ExecuteInt();
         }
@@ -341,7 +341,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             var builder = SelectQueryBuilder.Create<SystemTables>( SystemTables.ClientConfigurations, "c", Database );
 
-            builder.Where.AddTerm<Fields.ClientConfigurations>( Fields.ClientConfigurations.Guid, OperationType.Equals, builder.Escape( guid ) );
+            builder.Where.AddTerm<Fields.ClientConfigurations>( Fields.ClientConfigurations.Guid, OperationType.Equal, builder.Escape( guid ) );
 
             AddAccessTerms( builder );
 
@@ -454,7 +454,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 else
                 {
                     var update = UpdateQueryBuilder.Create<SystemTables>( SystemTables.ClientConfigurations, Database );
-                    update.Where.AddTerm<Fields.ClientConfigurations>( Fields.ClientConfigurations.PK, OperationType.Equals, id );
+                    update.Where.AddTerm<Fields.ClientConfigurations>( Fields.ClientConfigurations.PK, OperationType.Equal, id );
 
                     builder = update;
                 }

@@ -392,7 +392,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // always compare against StringValue.
                 if (checkUniqueDataParametersContext.ValueIsNullFunc?.Invoke(parameter) == true)
                 {
-                    valueTerm.AddTerm(parameterFieldName, OperationType.Null, Database.ValuesManager.NullValueString);
+                    valueTerm.AddTerm(parameterFieldName, OperationType.Is, Database.ValuesManager.NullValueString);
                 }
                 else
                 {

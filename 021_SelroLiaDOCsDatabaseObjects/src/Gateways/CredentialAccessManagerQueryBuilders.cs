@@ -542,7 +542,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.AddTerm(
 						join.Alias,
 						CredentialAccessRightsViews.ActiveCredentials.ObjectID,
-						OperationType.IsNotNull.GetOperation(),
+						OperationType.IsNot.GetOperation(),
 						database.ValuesManager.NullValueString);
 			}
 
@@ -606,7 +606,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.AddTerm(
 						"ACTIVE_CREDENTIALS",
 						CredentialAccessRightsViews.ActiveCredentials.ObjectID,
-						OperationType.IsNotNull.GetOperation(),
+						OperationType.IsNot.GetOperation(),
 						database.ValuesManager.NullValueString);
 			}
 
@@ -675,7 +675,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (database.DatabaseServer == DatabaseServerType.Oracle)
 			{
 				where = query.Where.AddBlock(LogicalOperatorType.Or, "", "");
-				where.AddTerm(CredentialAccessRightsViews.ActiveCredentials.CommandEnabled, OperationType.IsNull, database.ValuesManager.NullValueString);
+				where.AddTerm(CredentialAccessRightsViews.ActiveCredentials.CommandEnabled, OperationType.Is, database.ValuesManager.NullValueString);
 			}
 			else
 			{

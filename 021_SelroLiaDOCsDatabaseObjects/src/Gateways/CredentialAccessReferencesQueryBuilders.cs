@@ -84,8 +84,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			creadentialsTermBlock.AddTerm(naming.GetFieldName("xar", Fields.xAccessRights.AccessTypeID), "<>", result.Escape((Int32)AccessType.AccountStateNone));
 			// Only rights valid at the moment of execution count; expired or not-yet-started
 			// rights are ignored on both ends of the date range.
-			creadentialsTermBlock.AddTerm(naming.GetFieldName("xar", Fields.xAccessRights.StartDate), OperationType.LessOrEqual, database.SystemFunctions.Now());
-			creadentialsTermBlock.AddTerm(naming.GetFieldName("xar", Fields.xAccessRights.EndDate), OperationType.MoreOrEqual, database.SystemFunctions.Now());
+			creadentialsTermBlock.AddTerm(naming.GetFieldName("xar", Fields.xAccessRights.StartDate), OperationType.LessThanOrEqual, database.SystemFunctions.Now());
+			creadentialsTermBlock.AddTerm(naming.GetFieldName("xar", Fields.xAccessRights.EndDate), OperationType.GreaterThanOrEqual, database.SystemFunctions.Now());
 
 			var userGroupsTermBlock = result.AddJoin(userGroupsTableName, "ug", JoinType.LeftOuter, true)
 				.On;
@@ -306,8 +306,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var accessRightsTermBlock = subQuery.AddJoin(SystemTables.xAccessRights, "ar", JoinType.Inner)
 				.On;
 			accessRightsTermBlock.AddTerm(naming.GetFieldName("ar", Fields.xAccessRights.PrimaryKey), Operations.Equals, naming.GetFieldName("ct", Fields.CredentialTargets.AccessRightPK));
-			accessRightsTermBlock.AddTerm(naming.GetFieldName("ar", Fields.xAccessRights.StartDate), OperationType.LessOrEqual, database.SystemFunctions.Now());
-			accessRightsTermBlock.AddTerm(naming.GetFieldName("ar", Fields.xAccessRights.EndDate), OperationType.MoreOrEqual, database.SystemFunctions.Now());
+			accessRightsTermBlock.AddTerm(naming.GetFieldName("ar", Fields.xAccessRights.StartDate), OperationType.LessThanOrEqual, database.SystemFunctions.Now());
+			accessRightsTermBlock.AddTerm(naming.GetFieldName("ar", Fields.xAccessRights.EndDate), OperationType.GreaterThanOrEqual, database.SystemFunctions.Now());
 
 			//вложенный SQL запрос для поля ar2.ObjectID
 			CaseField caseFieldAccessRightObjectId = CaseFieldBuilder.BuildTemplate(subQuery)
@@ -347,8 +347,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.xObjectID), Operations.Equals, database.Escape(0));
 			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.xAccessObjectID), Operations.Equals, database.Escape(0));
 			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.xReferenceAuthorGroupID), Operations.Equals, database.Escape(0));
-			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.StartDate), OperationType.LessOrEqual, database.SystemFunctions.Now());
-			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.EndDate), OperationType.MoreOrEqual, database.SystemFunctions.Now());
+			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.StartDate), OperationType.LessThanOrEqual, database.SystemFunctions.Now());
+			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.EndDate), OperationType.GreaterThanOrEqual, database.SystemFunctions.Now());
 
 			return subQuery;
 		}

@@ -321,7 +321,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             Query query = SelectQueryBuilder.Create(DesignContextsGroup, designContextsGroupAlias, Database)
                 .WithNoLock()
                 .AddField(SystemFields.ParentObject)
-                .WithTerm(SystemFields.ObjectId, OperationType.Equals, designContext);
+                .WithTerm(SystemFields.ObjectId, OperationType.Equal, designContext);
 
             return query.Get<List<int>>(true);
         }

@@ -40,7 +40,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             SelectQueryBuilder recursiveSelectQueryBuilder1 = SelectQueryBuilder.Create(classReferenceGroup, aliasOriginal, Database)
                 .WithNoLock()
                 .AddField(aliasOriginal, SystemFields.ReferenceInfo)
-                .WithTerm(aliasOriginal, referenceObjectIdField, OperationType.Equals, substitute);
+                .WithTerm(aliasOriginal, referenceObjectIdField, OperationType.Equal, substitute);
             // Actual-version terms are added to every branch alike. Leaving one branch out would
             // let that step walk through non-current versions.
             if (ReferenceGroup != null && ReferenceGroup.SupportsDesktop)
@@ -111,7 +111,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             SelectQueryBuilder recursiveSelectQueryBuilder1 = SelectQueryBuilder.Create(classReferenceGroup, aliasSubstitute, Database)
                 .WithNoLock()
                 .AddFields(referenceObjectIdField, SystemFields.ReferenceInfo, SystemFields.DesignContext)
-                .WithTerm(SystemFields.ReferenceInfo, OperationType.Equals, original)
+                .WithTerm(SystemFields.ReferenceInfo, OperationType.Equal, original)
                 .WithOneOfTerm(SystemFields.DesignContext, designContexts.Select(c => c.Value));
             if (ReferenceGroup != null && ReferenceGroup.SupportsDesktop)
             {

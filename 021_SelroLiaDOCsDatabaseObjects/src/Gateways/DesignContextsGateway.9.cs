@@ -260,7 +260,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				query.WithNotOneOfTerm(Field(SystemFields.Id), substitutes);
 			}
 
-			query.WithTerm(alias, SystemFields.InternalStop, OperationType.Greater, query.Escape(DateTime.Today));
+			query.WithTerm(alias, SystemFields.InternalStop, OperationType.GreaterThan, query.Escape(DateTime.Today));
 
 			if (ReferenceGroup.SupportsDesktop && ReferenceGroup.HierarchyType != ParameterGroupHierarchyType.Relations)
 			{

@@ -115,7 +115,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				substitutesTerms.Not = true;
 				var substitutesConditionBlock = substitutesTerms.AddBlock(LogicalOperatorType.And);
 				var databaseValuesManager = Database.ValuesManager;
-				substitutesConditionBlock.AddTerm(substitutedTableName, SystemFields.Original, OperationType.Null, databaseValuesManager.NullValueString);
+				substitutesConditionBlock.AddTerm(substitutedTableName, SystemFields.Original, OperationType.Is, databaseValuesManager.NullValueString);
 
 				if (date.HasValue && parameterGroup.SupportsActivityDates)
 				{

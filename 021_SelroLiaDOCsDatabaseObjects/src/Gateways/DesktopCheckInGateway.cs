@@ -1345,7 +1345,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					var join = selectQuery.AddJoin(parameterGroup, "prev", JoinType.Inner);
 					join.On.AddTerm("actual", SystemFields.ObjectID, OperationType.Equal, "prev", SystemFields.ObjectID);
-					join.On.AddTerm(selectQuery.Field("actual", SystemFields.Version), OperationType.Greater, selectQuery.Field("prev", SystemFields.Version));
+					join.On.AddTerm(selectQuery.Field("actual", SystemFields.Version), OperationType.GreaterThan, selectQuery.Field("prev", SystemFields.Version));
 
 					var changelistJoin = selectQuery.AddJoin<SystemTables>(SystemTables.ChangelistObjects, "changelist", JoinType.LeftOuter, false);
 					changelistJoin.On.AddTerm("changelist", Fields.ChangelistObjects.GroupID, OperationType.Equal, parameterGroup.Key.Id);

@@ -594,7 +594,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								.WithOneOfTerm(SystemFields.ObjectPrimaryKey, objectIdsPart)
 								.WithTerm(parameterGroup, SystemFields.ClientViewId, OperationType.NotEqual, 0)
 								.AddGroup(SystemFields.ObjectPrimaryKey);
-							correctObjectsInfoQuery.Having.AddTerm(actualVersionColumn, OperationType.GreaterOrEqual, 2);
+							correctObjectsInfoQuery.Having.AddTerm(actualVersionColumn, OperationType.GreaterThanOrEqual, 2);
 							var incorrectObjectIds = correctObjectsInfoQuery
 								.Get<HashSet<int>>();
 							if (!incorrectObjectIds.IsNullOrEmpty())
@@ -980,12 +980,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			                                                .AddValueField(0, fieldRef_DelChgID, true)
 			                                                .AddField(LinkSystemFields.Context)
 			                                                .WithOneOfTerm(targetLinkField, targetLinkedObjectIds)
-			                                                .WithTerm(LinkSystemFields.CreateChangeListID, OperationType.LessOrEqual, restoreVersionChangelistId);
+			                                                .WithTerm(LinkSystemFields.CreateChangeListID, OperationType.LessThanOrEqual, restoreVersionChangelistId);
 			var selectWhereBlockTerms = selectDoneInfoForValues
 			                            .Where
 			                            .AddBlock(LogicalOperatorType.Or);
 			selectWhereBlockTerms
-				.AddTerm(LinkSystemFields.DeleteChangeListID, OperationType.Greater, restoreVersionChangelistId);
+				.AddTerm(LinkSystemFields.DeleteChangeListID, OperationType.GreaterThan, restoreVersionChangelistId);
 			selectWhereBlockTerms
 				.AddTerm(LinkSystemFields.DeleteChangeListID, OperationType.Equal, 0);
 
@@ -1051,12 +1051,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.WithTerm(Fields.CrossLinks.LinkID,OperationType.Equal, linkGroup.Key.Id)
 				.WithTerm(Fields.CrossLinks.MasterGroupID, OperationType.Equal, linkGroup.MasterGroupId)
 				.WithOneOfTerm(Fields.CrossLinks.MasterID, targetLinkedObjectIds)
-				.WithTerm(Fields.CrossLinks.CreateChangeListID, OperationType.LessOrEqual, restoreVersionChangelistId);
+				.WithTerm(Fields.CrossLinks.CreateChangeListID, OperationType.LessThanOrEqual, restoreVersionChangelistId);
 			var selectWhereBlockTerms = selectDoneInfoForValues
 				.Where
 				.AddBlock(LogicalOperatorType.Or);
 			selectWhereBlockTerms
-				.AddTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.Greater, restoreVersionChangelistId);
+				.AddTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.GreaterThan, restoreVersionChangelistId);
 			selectWhereBlockTerms
 				.AddTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.Equal, 0);
 

@@ -385,7 +385,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 TermBlock subquery = block.AddBlock(LogicalOperatorType.And);
                 subquery.AddOneOfTerm(linkedObjectIdField, objectIds);
                 subquery.
-                    AddTerm(LinkSystemFields.ChangelistID, OperationType.GreaterOrEqual, pair.Key);
+                    AddTerm(LinkSystemFields.ChangelistID, OperationType.GreaterThanOrEqual, pair.Key);
 
                 // For tree links, the block also leaves out links whose other end already has a
                 // live root tree link with no change set. Restoring them could give that object a

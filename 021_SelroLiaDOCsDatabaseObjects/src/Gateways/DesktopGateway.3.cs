@@ -256,7 +256,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 										.Create(SystemTables.ChangelistObjects, this.Database)
 										.AddField(Fields.ChangelistObjects.ObjectID)
 										.AddField(this.SysFunc.Max(this.Field(Fields.ChangelistObjects.ChangelistID)))
-										.WithTerm(Fields.ChangelistObjects.GroupID, OperationType.Equals, restoreGroupId)
+										.WithTerm(Fields.ChangelistObjects.GroupID, OperationType.Equal, restoreGroupId)
 										.WithOneOfTerm(Fields.ChangelistObjects.ObjectID, objectKeys)
 										.AddGroup(Fields.ChangelistObjects.ObjectID);
 									var objectsChangelists = new Dictionary<int, int>();
@@ -293,43 +293,43 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 											UpdateQueryBuilder
 												.Create(treeGroup, this.Database)
 												.SetFieldValue(SystemFields.Deleted, 0)
-												.WithTerm(SystemFields.Deleted, OperationType.Equals, 1)
-												.WithTerm(SystemFields.ActivityState, OperationType.Equals, 1)
+												.WithTerm(SystemFields.Deleted, OperationType.Equal, 1)
+												.WithTerm(SystemFields.ActivityState, OperationType.Equal, 1)
 												.WithOneOfTerm(SystemFields.ObjectID, objectKeys)
 												.WithOneOfTerm(SystemFields.ParentObjectID, objectKeys));
 										var selectSubQuery = SelectQueryBuilder
 											.Create(group, this.Database)
 											.AddField(SystemFields.ObjectID)
-											.WithTerm(SystemFields.ActivityState, OperationType.Equals, 1)
-											.WithTerm(SystemFields.Deleted, OperationType.Equals, 0);
+											.WithTerm(SystemFields.ActivityState, OperationType.Equal, 1)
+											.WithTerm(SystemFields.Deleted, OperationType.Equal, 0);
 										restoreBatch.AddQuery(
 											UpdateQueryBuilder
 												.Create(treeGroup, this.Database)
 												.SetFieldValue(SystemFields.Deleted, 0)
-												.WithTerm(SystemFields.Deleted, OperationType.Equals, 1)
-												.WithTerm(SystemFields.ActivityState, OperationType.Equals, 1)
+												.WithTerm(SystemFields.Deleted, OperationType.Equal, 1)
+												.WithTerm(SystemFields.ActivityState, OperationType.Equal, 1)
 												.WithOneOfTerm(SystemFields.ParentObjectID, objectKeys)
 												.WithOneOfTerm(SystemFields.ObjectID, selectSubQuery));
 										restoreBatch.AddQuery(
 											UpdateQueryBuilder
 												.Create(treeGroup, this.Database)
 												.SetFieldValue(SystemFields.Deleted, 0)
-												.WithTerm(SystemFields.Deleted, OperationType.Equals, 1)
-												.WithTerm(SystemFields.ActivityState, OperationType.Equals, 1)
+												.WithTerm(SystemFields.Deleted, OperationType.Equal, 1)
+												.WithTerm(SystemFields.ActivityState, OperationType.Equal, 1)
 												.WithOneOfTerm(SystemFields.ObjectID, objectKeys)
 												.WithOneOfTerm(SystemFields.ParentObjectID, selectSubQuery));
 										var notActualObjectsQuery = SelectQueryBuilder.Create(group, this.Database);
 										notActualObjectsQuery
 											.AddField(SystemFields.ObjectID)
-											.WithTerm(SystemFields.Deleted, OperationType.Equals, 0)
+											.WithTerm(SystemFields.Deleted, OperationType.Equal, 0)
 											.AddGroup(SystemFields.ObjectID)
-											.Having.AddTerm(this.SysFunc.Max(this.Field(SystemFields.ActivityState)), OperationType.Equals, 0);
+											.Having.AddTerm(this.SysFunc.Max(this.Field(SystemFields.ActivityState)), OperationType.Equal, 0);
 										restoreBatch.AddQuery(
 											UpdateQueryBuilder
 												.Create(treeGroup, this.Database)
 												.SetFieldValue(SystemFields.Deleted, 0)
-												.WithTerm(SystemFields.Deleted, OperationType.Equals, 1)
-												.WithTerm(SystemFields.ActivityState, OperationType.Equals, 0)
+												.WithTerm(SystemFields.Deleted, OperationType.Equal, 1)
+												.WithTerm(SystemFields.ActivityState, OperationType.Equal, 0)
 												.WithOneOfTerm(SystemFields.ObjectID, objectKeys)
 												.WithOneOfTerm(SystemFields.ParentObjectID, notActualObjectsQuery));
 									}
@@ -350,9 +350,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									// Group rows point to their master through GroupObjectID.
 									// Other tables share ObjectID. Tree and version must match, so
 									// only rows of the same master version are picked up.
-									groupJoin.On.AddTerm(masterGroup, SystemFields.ObjectID, OperationType.Equals, group, group.GroupType == ParameterGroupType.Group ? SystemFields.GroupObjectID : SystemFields.ObjectID);
-									groupJoin.On.AddTerm(masterGroup, SystemFields.TreeID, OperationType.Equals, group, SystemFields.TreeID);
-									groupJoin.On.AddTerm(masterGroup, SystemFields.ObjectVersion, OperationType.Equals, group, SystemFields.ObjectVersion);
+									groupJoin.On.AddTerm(masterGroup, SystemFields.ObjectID, OperationType.Equal, group, group.GroupType == ParameterGroupType.Group ? SystemFields.GroupObjectID : SystemFields.ObjectID);
+									groupJoin.On.AddTerm(masterGroup, SystemFields.TreeID, OperationType.Equal, group, SystemFields.TreeID);
+									groupJoin.On.AddTerm(masterGroup, SystemFields.ObjectVersion, OperationType.Equal, group, SystemFields.ObjectVersion);
 									selectQuery
 										.AddField(group, SystemFields.ChangeListID)
 										.AddField(group, SystemFields.ObjectID);
@@ -362,7 +362,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									}
 									selectQuery
 										.WithOneOfTerm(masterGroup, SystemFields.ObjectID, keyList)
-										.WithTerm(masterGroup, SystemFields.ActivityState, OperationType.NotEquals, 0);
+										.WithTerm(masterGroup, SystemFields.ActivityState, OperationType.NotEqual, 0);
 									using (var dbReader = selectQuery.ExecuteReader())
 									{
 										while (dbReader.Read())
@@ -442,9 +442,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 												var selectQuery = SelectQueryBuilder
 													.Create(SystemTables.CrossLinks, this.Database)
 													.AddField(Fields.CrossLinks.SlaveGroupID)
-													.WithTerm(Fields.CrossLinks.LinkID, OperationType.Equals, groupId)
-													.WithTerm(Fields.CrossLinks.MasterGroupID, OperationType.Equals, group.MasterGroupId)
-													.WithTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.NotEquals, 0);
+													.WithTerm(Fields.CrossLinks.LinkID, OperationType.Equal, groupId)
+													.WithTerm(Fields.CrossLinks.MasterGroupID, OperationType.Equal, group.MasterGroupId)
+													.WithTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.NotEqual, 0);
 												selectQuery.Distinct = true;
 												var selectQueries = new List<SelectQueryBuilder>();
 												using (var dbReader = selectQuery.ExecuteReader())
@@ -460,15 +460,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 																var selectSubQuery = SelectQueryBuilder
 																	.Create(masterGroup, this.Database)
 																	.AddField(SystemFields.ObjectID)
-																	.WithTerm(SystemFields.ActivityState, OperationType.NotEquals, 0)
-																	.WithTerm(SystemFields.Deleted, OperationType.Equals, 0);
+																	.WithTerm(SystemFields.ActivityState, OperationType.NotEqual, 0)
+																	.WithTerm(SystemFields.Deleted, OperationType.Equal, 0);
 																selectSubQuery.Distinct = true;
 																var selectLinkQuery = SelectQueryBuilder
 																	.Create(SystemTables.CrossLinks, this.Database)
-																	.WithTerm(Fields.CrossLinks.LinkID, OperationType.Equals, groupId)
-																	.WithTerm(Fields.CrossLinks.MasterGroupID, OperationType.Equals, group.MasterGroupId)
-																	.WithTerm(Fields.CrossLinks.SlaveGroupID, OperationType.Equals, slaveGroupId)
-																	.WithTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.NotEquals, 0)
+																	.WithTerm(Fields.CrossLinks.LinkID, OperationType.Equal, groupId)
+																	.WithTerm(Fields.CrossLinks.MasterGroupID, OperationType.Equal, group.MasterGroupId)
+																	.WithTerm(Fields.CrossLinks.SlaveGroupID, OperationType.Equal, slaveGroupId)
+																	.WithTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.NotEqual, 0)
 																	.WithOneOfTerm(Fields.CrossLinks.SlaveID, selectSubQuery);
 																// The OR block limits each master id to links
 																// deleted after its own last changelist. Ids without
@@ -479,8 +479,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 																	if (objectChangelistIds.TryGetValue(id, out var changelistId))
 																	{
 																		var termBlock = mapLinksBlock.AddBlock(LogicalOperatorType.And);
-																		termBlock.AddTerm(Fields.CrossLinks.MasterID, OperationType.Equals, id);
-																		termBlock.AddTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.More, changelistId);
+																		termBlock.AddTerm(Fields.CrossLinks.MasterID, OperationType.Equal, id);
+																		termBlock.AddTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.GreaterThan, changelistId);
 																	}
 																}
 
@@ -490,10 +490,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 																	.SetFieldValue(Fields.CrossLinks.AddedClientViewID, 0)
 																	.SetFieldValue(Fields.CrossLinks.DeletedClientViewID, 0)
 																	.SetFieldValue(Fields.CrossLinks.DeleteChangeListID, 0)
-																	.WithTerm(Fields.CrossLinks.LinkID, OperationType.Equals, groupId)
-																	.WithTerm(Fields.CrossLinks.MasterGroupID, OperationType.Equals, group.MasterGroupId)
-																	.WithTerm(Fields.CrossLinks.SlaveGroupID, OperationType.Equals, slaveGroupId)
-																	.WithTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.NotEquals, 0)
+																	.WithTerm(Fields.CrossLinks.LinkID, OperationType.Equal, groupId)
+																	.WithTerm(Fields.CrossLinks.MasterGroupID, OperationType.Equal, group.MasterGroupId)
+																	.WithTerm(Fields.CrossLinks.SlaveGroupID, OperationType.Equal, slaveGroupId)
+																	.WithTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.NotEqual, 0)
 																	.WithOneOfTerm(Fields.CrossLinks.SlaveID, selectSubQuery);
 																var mapFieldsBlock = updateQuery.Where.AddBlock(LogicalOperatorType.Or);
 																foreach (var id in keyList)
@@ -501,8 +501,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 																	if (objectChangelistIds.TryGetValue(id, out var changelistId))
 																	{
 																		var termBlock = mapFieldsBlock.AddBlock(LogicalOperatorType.And);
-																		termBlock.AddTerm(Fields.CrossLinks.MasterID, OperationType.Equals, id);
-																		termBlock.AddTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.More, changelistId);
+																		termBlock.AddTerm(Fields.CrossLinks.MasterID, OperationType.Equal, id);
+																		termBlock.AddTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.GreaterThan, changelistId);
 																	}
 																}
 
@@ -530,12 +530,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 													var selectQuery = SelectQueryBuilder
 														.Create(masterParameterGroup, this.Database)
 														.AddField(SystemFields.ObjectID)
-														.WithTerm(SystemFields.ActivityState, OperationType.NotEquals, 0)
-														.WithTerm(SystemFields.Deleted, OperationType.Equals, 0);
+														.WithTerm(SystemFields.ActivityState, OperationType.NotEqual, 0)
+														.WithTerm(SystemFields.Deleted, OperationType.Equal, 0);
 													selectQuery.Distinct = true;
 													var selectLinkQuery = SelectQueryBuilder
 														.Create(group, this.Database)
-														.WithTerm(LinkSystemFields.DeleteChangeListID, OperationType.NotEquals, 0)
+														.WithTerm(LinkSystemFields.DeleteChangeListID, OperationType.NotEqual, 0)
 														.WithOneOfTerm(index == 0 ? LinkSystemFields.ObjectID : LinkSystemFields.ParentObjectID, selectQuery);
 													this.AddRestoreRecycledLinkTerms(selectLinkQuery, group, index, keyList, objectChangelistIds);
 													var recordset = ReferenceSimpleObjectsLoader.LoadSimpleLinks(this.Database, groupId, selectLinkQuery);
@@ -545,7 +545,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 														.SetFieldValue(LinkSystemFields.AddedClientViewID, 0)
 														.SetFieldValue(LinkSystemFields.DeletedClientViewID, 0)
 														.SetFieldValue(LinkSystemFields.DeleteChangeListID, 0)
-														.WithTerm(LinkSystemFields.DeleteChangeListID, OperationType.NotEquals, 0)
+														.WithTerm(LinkSystemFields.DeleteChangeListID, OperationType.NotEqual, 0)
 														.WithOneOfTerm(index == 0 ? LinkSystemFields.ObjectID : LinkSystemFields.ParentObjectID, selectQuery);
 													this.AddRestoreRecycledLinkTerms(updateQuery, group, index, keyList, objectChangelistIds);
 													mapLinks.AddQuery(updateQuery);
@@ -564,8 +564,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 											{
 												query = UpdateQueryBuilder.Create(SystemTables.CrossLinks, this.Database)
 													.SetFieldValue(Fields.CrossLinks.DeleteChangeListID, 0)
-													.WithTerm(Fields.CrossLinks.LinkID, OperationType.Equals, groupId)
-													.WithTerm(Fields.CrossLinks.MasterGroupID, OperationType.Equals, groupKey)
+													.WithTerm(Fields.CrossLinks.LinkID, OperationType.Equal, groupId)
+													.WithTerm(Fields.CrossLinks.MasterGroupID, OperationType.Equal, groupKey)
 													.WithOneOfTerm(Fields.CrossLinks.MasterID, keysObjectList)
 													.WithOneOfTerm(Fields.CrossLinks.DeleteChangeListID, keysChangeListIdsList);
 											}
@@ -615,9 +615,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								var selectQuery = SelectQueryBuilder
 									.Create(this.Table(group, suffix), this.Database)
 									.AddField(suffix, SystemFields.SourceVersion)
-									.WithTerm(suffix, SystemFields.Deleted, OperationType.NotEquals, 0)
-									.WithTerm(suffix, SystemFields.ActivityState, OperationType.NotEquals, 0)
-									.WithTerm(suffix, SystemFields.ObjectID, OperationType.Equals, this.Table(group), SystemFields.ObjectID);
+									.WithTerm(suffix, SystemFields.Deleted, OperationType.NotEqual, 0)
+									.WithTerm(suffix, SystemFields.ActivityState, OperationType.NotEqual, 0)
+									.WithTerm(suffix, SystemFields.ObjectID, OperationType.Equal, this.Table(group), SystemFields.ObjectID);
 								selectQuery.Top = 1;
 								// Flag 1 on SlaveLinkCount temporarily marks the reactivated rows.
 								// The matching reset is added to restoreBatch, so it runs only
@@ -627,7 +627,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									.SetFieldValue(SystemFields.ActivityState, 1)
 									.AddFieldFlag(SystemFields.SlaveLinkCount, 1)
 									.WithOneOfTerm(SystemFields.ObjectID, objectKeys)
-									.WithTerm(SystemFields.Deleted, OperationType.Equals, 0)
+									.WithTerm(SystemFields.Deleted, OperationType.Equal, 0)
 									.WithOneOfTerm(SystemFields.ObjectVersion, selectQuery);
 								restoreBatchInternal.AddQuery(updateQuery);
 								if (changeListId != 0)
@@ -635,9 +635,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									selectQuery = SelectQueryBuilder
 										.Create(group, suffix, this.Database)
 										.AddField(suffix, SystemFields.ObjectVersion)
-										.WithTerm(suffix, SystemFields.Deleted, OperationType.NotEquals, 0)
-										.WithTerm(suffix, SystemFields.ActivityState, OperationType.NotEquals, 0)
-										.WithTerm(suffix, SystemFields.ObjectID, OperationType.Equals, this.Table(group), SystemFields.ObjectID);
+										.WithTerm(suffix, SystemFields.Deleted, OperationType.NotEqual, 0)
+										.WithTerm(suffix, SystemFields.ActivityState, OperationType.NotEqual, 0)
+										.WithTerm(suffix, SystemFields.ObjectID, OperationType.Equal, this.Table(group), SystemFields.ObjectID);
 									selectQuery.Top = 1;
 									var insertQuery = InsertSelectQueryBuilder
 										.Create(this.Table<SystemTables>(SystemTables.ChangelistObjects), this.Table(group), this.Database)
@@ -649,8 +649,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 										.AddInsertField(this.Field(Fields.ChangelistObjects.SourceVersion));
 									insertQuery.Select.AddFieldQuery(selectQuery);
 									insertQuery.Select.WithOneOfTerm(SystemFields.ObjectID, objectKeys);
-									insertQuery.Select.WithTerm(SystemFields.ActivityState, OperationType.NotEquals, 0);
-									insertQuery.Select.WithTerm(SystemFields.Deleted, OperationType.Equals, 0);
+									insertQuery.Select.WithTerm(SystemFields.ActivityState, OperationType.NotEqual, 0);
+									insertQuery.Select.WithTerm(SystemFields.Deleted, OperationType.Equal, 0);
 									insertQuery.Select.Where.AddOneOfExistsTerm(selectQuery);
 									restoreBatchInternal.AddQuery(insertQuery);
 								}
@@ -659,7 +659,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								// copies of these objects are removed.
 								var deleteQuery = DeleteQueryBuilder
 									.Create(group, this.Database)
-									.WithTerm(SystemFields.Deleted, OperationType.NotEquals, 0)
+									.WithTerm(SystemFields.Deleted, OperationType.NotEqual, 0)
 									.WithOneOfTerm(SystemFields.ObjectID, objectKeys);
 								restoreBatchInternal.AddQuery(deleteQuery);
 							}
@@ -670,7 +670,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									.SetFieldValue(SystemFields.ActivityState, 1)
 									.RemoveFieldFlag(SystemFields.SlaveLinkCount, 1)
 									.WithOneOfTerm(SystemFields.ChangeListID, changelistIds)
-									.WithTerm(SystemFields.Deleted, OperationType.Equals, 0);
+									.WithTerm(SystemFields.Deleted, OperationType.Equal, 0);
 								restoreBatchInternal.AddQuery(updateQuery);
 							}
 
@@ -692,8 +692,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								var resetQuery = UpdateQueryBuilder
 									.Create(group, this.Database)
 									.RemoveFieldFlag(SystemFields.SlaveLinkCount, 1)
-									.WithTerm(SystemFields.Deleted, OperationType.Equals, 0)
-									.WithTerm(SystemFields.ActivityState, OperationType.NotEquals, 0)
+									.WithTerm(SystemFields.Deleted, OperationType.Equal, 0)
+									.WithTerm(SystemFields.ActivityState, OperationType.NotEqual, 0)
 									.WithOneOfTerm(SystemFields.ObjectID, objectKeys);
 								restoreBatch.AddQuery(resetQuery);
 								this.ReadMasterKeys(groupWithIdentifiers, group, objectKeys);
@@ -711,7 +711,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				if (changeListId != 0 && restored == 0)
 				{
 					DeleteQueryBuilder.Create(SystemTables.Changelists, this.Database)
-						.WithTerm(Fields.Changelists.PK, OperationType.Equals, changeListId)
+						.WithTerm(Fields.Changelists.PK, OperationType.Equal, changeListId)
 						.ExecuteNonQuery();
 				}
 

@@ -334,24 +334,24 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // fromDateTime or toDateTime is left out.
                 if (fromDateTime != null)
                 {
-                    query.WithTerm("c", Fields.Changelists.Date, OperationType.Greater, query.Escape(fromDateTime.Value));
+                    query.WithTerm("c", Fields.Changelists.Date, OperationType.GreaterThan, query.Escape(fromDateTime.Value));
                 }
 
                 if (toDateTime != null)
                 {
-                    query.WithTerm("c", Fields.Changelists.Date, OperationType.Less, query.Escape(toDateTime.Value));
+                    query.WithTerm("c", Fields.Changelists.Date, OperationType.LessThan, query.Escape(toDateTime.Value));
                 }
 
                 // Number bounds are exclusive, and a value of zero or less disables that bound.
                 // For example, fromNumber 10 and toNumber 20 give changelists 11 to 19.
                 if (fromNumber > 0)
                 {
-                    query.WithTerm("c", Fields.Changelists.PK, OperationType.Greater, fromNumber);
+                    query.WithTerm("c", Fields.Changelists.PK, OperationType.GreaterThan, fromNumber);
                 }
 
                 if (toNumber > 0)
                 {
-                    query.WithTerm("c", Fields.Changelists.PK, OperationType.Less, toNumber);
+                    query.WithTerm("c", Fields.Changelists.PK, OperationType.LessThan, toNumber);
                 }
 
                 if (userId > 0)
@@ -361,22 +361,22 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 if (fromDateTime != null)
                 {
-                    query.WithTerm("c", Fields.Changelists.Date, OperationType.Greater, query.Escape(fromDateTime.Value));
+                    query.WithTerm("c", Fields.Changelists.Date, OperationType.GreaterThan, query.Escape(fromDateTime.Value));
                 }
 
                 if (toDateTime != null)
                 {
-                    query.WithTerm("c", Fields.Changelists.Date, OperationType.Less, query.Escape(toDateTime.Value));
+                    query.WithTerm("c", Fields.Changelists.Date, OperationType.LessThan, query.Escape(toDateTime.Value));
                 }
 
                 if (fromNumber > 0)
                 {
-                    query.WithTerm("c", Fields.Changelists.PK, OperationType.Greater, fromNumber);
+                    query.WithTerm("c", Fields.Changelists.PK, OperationType.GreaterThan, fromNumber);
                 }
 
                 if (toNumber > 0)
                 {
-                    query.WithTerm("c", Fields.Changelists.PK, OperationType.Less, toNumber);
+                    query.WithTerm("c", Fields.Changelists.PK, OperationType.LessThan, toNumber);
                 }
 
                 // Changes keeps changelists with an empty label and Labels keeps those with a
@@ -387,7 +387,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         query.WithTerm("c", Fields.Changelists.Label, OperationType.Equal, query.Escape(string.Empty));
                         break;
                     case ChangelistLoadType.Labels:
-                        query.WithTerm("c", Fields.Changelists.Label, OperationType.Unequal, query.Escape(string.Empty));
+                        query.WithTerm("c", Fields.Changelists.Label, OperationType.NotEqual, query.Escape(string.Empty));
                         break;
                 }
 

@@ -73,10 +73,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             UpdateQueryBuilder query = BuildQueryTemplate(parameterInfo.Table);
             query.Where
-                .AddTerm(Fields.Values.ObjectId, OperationType.Equals, objectId)
-                .AddTerm(Fields.Values.ObjectVersion, OperationType.Equals, objectVersion)
-                .AddTerm(Fields.Values.ClientViewId, OperationType.Equals, clientViewId)
-                .AddTerm(Fields.Values.ParameterId, OperationType.Equals, parameterInfo.Key.Id);
+                .AddTerm(Fields.Values.ObjectId, OperationType.Equal, objectId)
+                .AddTerm(Fields.Values.ObjectVersion, OperationType.Equal, objectVersion)
+                .AddTerm(Fields.Values.ClientViewId, OperationType.Equal, clientViewId)
+                .AddTerm(Fields.Values.ParameterId, OperationType.Equal, parameterInfo.Key.Id);
 
             query.SetFieldValue(Fields.Values.ObjectVersion, newObjectVersion);
             query.SetFieldValue(Fields.Values.ClientViewId, newClientViewId);
@@ -122,7 +122,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // match.
             if (ReferenceId != 0)
             {
-                query.Where.AddTerm(Fields.Values.ReferenceId, OperationType.Equals, ReferenceId);
+                query.Where.AddTerm(Fields.Values.ReferenceId, OperationType.Equal, ReferenceId);
             }
             // Legacy queries stop here, and callers add their own WHERE terms and SET values.
             if (LegacyMode) return query;

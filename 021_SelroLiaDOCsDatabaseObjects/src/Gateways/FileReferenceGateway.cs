@@ -98,7 +98,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 WithTerm(fileTableAlias, SystemFields.ID, OperationType.Equal, folderId).
                 WithTerm(fileTableAlias, SystemFields.ActualVersion, OperationType.Equal, 0).
                 WithTerm(fileTableAlias, SystemFields.ClientViewID, OperationType.Equal, ClientViewId).
-                WithTerm(fileTableAlias, SystemFields.Type, OperationType.Greater, 1).
+                WithTerm(fileTableAlias, SystemFields.Type, OperationType.GreaterThan, 1).
                 WithTerm(fileTableAlias, SystemFields.Deleted, OperationType.Equal, 0);
             // A folder that fails write access or any filter yields no row, and Read then throws.
             accessGateway.AddAccessTerms(FileReference, fileTableAlias, selectQuery, selectQuery.Where, AccessCommandId.Write);

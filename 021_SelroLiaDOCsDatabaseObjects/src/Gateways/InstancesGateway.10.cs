@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var instancesQuery = SelectQueryBuilder.Create(InstanceGroup, instanceGroupAlias, Database)
 				.AddField(instanceGroupAlias, SystemFields.ObjectId, _objectIdAlias)
 				.AddField(instanceGroupAlias, SystemFields.StructureTypeId, _structureTypeIdAlias)
-				.WithTerm(instanceGroupAlias, SystemFields.ParentItemId, OperationType.EqualTo, 0);
+				.WithTerm(instanceGroupAlias, SystemFields.ParentItemId, OperationType.Equal, 0);
 
 			var (_, linkToObjectField, linkToObjectJoin) = AddJoinToInstanceLink(
 				LinkToObjectGroup,
@@ -87,7 +87,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			linkToObjectJoin.On.AddTerm(
 				linkToObjectGroupAlias,
 				linkToObjectField,
-				OperationType.EqualTo,
+				OperationType.Equal,
 				standaloneObjectId);
 
 			// Left join keeps structure types that have no root instance yet for this object; for
@@ -95,7 +95,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			query.AddJoinQuery(instancesQuery, "InstancesJoin", JoinType.LeftOuter).On.AddTerm(
 				"InstancesJoin",
 				_structureTypeIdAlias,
-				OperationType.EqualTo,
+				OperationType.Equal,
 				structureTypesGroupAlias,
 				SystemFields.ObjectId);
 
@@ -106,13 +106,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.WithTerm(
 					hierarchyGroupAlias,
 					SystemFields.StructureTypeId,
-					OperationType.EqualTo,
+					OperationType.Equal,
 					structureTypesGroupAlias,
 					SystemFields.ObjectId)
 				.WithTerm(
 					hierarchyGroupAlias,
 					SystemFields.ParentItemId,
-					OperationType.EqualTo,
+					OperationType.Equal,
 					standaloneObjectId);
 
 			var hasChildrenField = CaseFieldBuilder.BuildBoolCaseTemplate(
@@ -132,7 +132,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					JoinType.LeftOuter)
 				.On.AddTerm(
 					Field(structureTypesGroupAliasInner, SystemFields.ObjectGuid),
-					OperationType.EqualTo,
+					OperationType.Equal,
 					Field(
 						structureTypesGroupAlias,
 						structureTypesParentStructureParameter));
@@ -423,8 +423,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				instanceGroupAlias)
 				.Item2;
 
-			query.WithTerm(linkToObjectGroupAlias, linkToObjectGroupToSelect, OperationType.EqualTo, standaloneObjectId)
-				.WithTerm(instanceGroupAlias, SystemFields.ParentItemId, OperationType.EqualTo, 0);
+			query.WithTerm(linkToObjectGroupAlias, linkToObjectGroupToSelect, OperationType.Equal, standaloneObjectId)
+				.WithTerm(instanceGroupAlias, SystemFields.ParentItemId, OperationType.Equal, 0);
 
 			// Counts root-level instances already linked to this object; any existing one means
 			// the sample is already added.
@@ -488,16 +488,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// drops objects that lack such a row.
 				var query = SelectQueryBuilder.Create(SourceGroup, "CurrentVersion", Database)
 					.AddField("CurrentVersion", SystemFields.ObjectId)
-					.WithTerm("CurrentVersion", SystemFields.IsActual, OperationType.EqualTo, 1)
+					.WithTerm("CurrentVersion", SystemFields.IsActual, OperationType.Equal, 1)
 					.WithOneOfTerm("CurrentVersion", SystemFields.ObjectId, updatedObjectsIdsPackage)
-					.WithTerm("CurrentVersion", SystemFields.ObjectStatus, OperationType.EqualTo, 0)
-					.WithTermIf(clientViewIdSelectQueryNotExistsWhere, "CurrentVersion", SystemFields.ClientViewId, OperationType.IsNull)
+					.WithTerm("CurrentVersion", SystemFields.ObjectStatus, OperationType.Equal, 0)
+					.WithTermIf(clientViewIdSelectQueryNotExistsWhere, "CurrentVersion", SystemFields.ClientViewId, OperationType.Is)
 					.WithOneOfTermIf(!clientViewIdSelectQueryNotExistsWhere, "CurrentVersion", SystemFields.ClientViewId, clientViewIdSelectQuery)
-					.WithTerm("ActualVersion", SystemFields.ObjectStatus, OperationType.EqualTo, 1)
-					.WithTerm("ActualVersion", SystemFields.IsActual, OperationType.EqualTo, 0);
+					.WithTerm("ActualVersion", SystemFields.ObjectStatus, OperationType.Equal, 1)
+					.WithTerm("ActualVersion", SystemFields.IsActual, OperationType.Equal, 0);
 
 				query.AddJoin(SourceGroup, "ActualVersion", JoinType.Inner)
-					.On.AddTerm("ActualVersion", SystemFields.ObjectId, OperationType.EqualTo, "CurrentVersion", SystemFields.ObjectId);
+					.On.AddTerm("ActualVersion", SystemFields.ObjectId, OperationType.Equal, "CurrentVersion", SystemFields.ObjectId);
 
 				var updatedObjectIds = query.Get<HashSet<int>>(true);
 

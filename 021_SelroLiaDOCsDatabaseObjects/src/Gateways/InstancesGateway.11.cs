@@ -90,7 +90,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// instance has no child.
 				var where = selectQuery.Where.AddBlock(LogicalOperatorType.Or);
 				where.AddOneOfExistsTerm(linkedToRepresentationObjectsIdsQuery);
-				where.AddTerm(usedInstanceAlias, SystemFields.Id, OperationType.IsNull, Database.ValuesManager.NullValueString);
+				where.AddTerm(usedInstanceAlias, SystemFields.Id, OperationType.Is, Database.ValuesManager.NullValueString);
 
 				// Several child rows can repeat one root id, and the HashSet removes the
 				// duplicates.

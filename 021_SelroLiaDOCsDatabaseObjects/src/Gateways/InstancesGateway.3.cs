@@ -43,7 +43,7 @@ public partial class InstancesGateway : Gateway
 		objectsInstancesData.LinkToInstancesMappingID = 0;
 		UpdateQueryBuilder
 			.Create(SystemTables.ObjectsInstances, parameterGroupsGateway.Database)
-			.WithTerm(Fields.ObjectsInstances.InstancesReferenceID, OperationType.JustEquals, instanceGroup.Key.Id)
+			.WithTerm(Fields.ObjectsInstances.InstancesReferenceID, OperationType.Equal, instanceGroup.Key.Id)
 			.SetFieldValue(Fields.ObjectsInstances.LinkToInstancesMappingID, 0)
 			.ExecuteNonQuery(false);
 
@@ -133,7 +133,7 @@ public partial class InstancesGateway : Gateway
 				ParameterInfo isDefaultParameter = structureTypesGroup.Parameters.SingleOrDefault(x => x.Key.Guid == SystemStructureTypesReferenceFields.IsDefault)
 				                                   ?? throw new InvalidOperationException("CreateInstancesObjectsTree");
 
-				structureTypesQuery.WithTerm(isDefaultParameter, OperationType.JustEquals, Database.Escape(true));
+				structureTypesQuery.WithTerm(isDefaultParameter, OperationType.Equal, Database.Escape(true));
 
 				List<int> structureTypeIds = structureTypesQuery.Get<List<int>>();
 
@@ -389,19 +389,19 @@ public partial class InstancesGateway : Gateway
 		Join linkToHierarchyJoin = mainQuery.AddJoin(linkToHierarchyGroup, linkToHierarchyAlias, JoinType.LeftOuter);
 		// Ref_s_HierarchyLinkID on the main query's alias is expected to hold the hierarchy link
 		// row id.
-		linkToHierarchyJoin.On.AddTerm(mainQuery.SelectAlias, "Ref_s_HierarchyLinkID", OperationType.JustEquals, linkToHierarchyJoin.Alias, linkToHierarchyField);
+		linkToHierarchyJoin.On.AddTerm(mainQuery.SelectAlias, "Ref_s_HierarchyLinkID", OperationType.Equal, linkToHierarchyJoin.Alias, linkToHierarchyField);
 		DataObjectReader.AddLinkToManyConditionsTerms(linkToHierarchyGroup, linkToHierarchyAlias, isLinkToHierarchyMasterForReferenceData, mainQuery.Where, LinkSystemFields.MasterObjectID, null, null, loadClassesObjectsIds: true);
 
 		Join instanceJoin = mainQuery.AddJoin(instanceGroup, instanceAlias, JoinType.LeftOuter);
-		instanceJoin.On.AddTerm(linkToHierarchyJoin.Alias, instancesLinkField, OperationType.JustEquals, instanceAlias, SystemFields.Id);
+		instanceJoin.On.AddTerm(linkToHierarchyJoin.Alias, instancesLinkField, OperationType.Equal, instanceAlias, SystemFields.Id);
 
 		// The correlated subquery looks for any instance row of the same structure with the
 		// requested structure type. The NOT EXISTS below keeps rows only when none is found.
 		SelectQueryBuilder structureTypesQuery = SelectQueryBuilder
 			.Create(instanceGroup, innerGroupAlias, database)
 			.AddValueField(1, string.Empty, false)
-			.WithTerm(innerGroupAlias, SystemFields.StructureTypeId, OperationType.JustEquals, structureTypeId)
-			.WithTerm(innerGroupAlias, SystemFields.StructureID, OperationType.JustEquals, instanceAlias, SystemFields.StructureID);
+			.WithTerm(innerGroupAlias, SystemFields.StructureTypeId, OperationType.Equal, structureTypeId)
+			.WithTerm(innerGroupAlias, SystemFields.StructureID, OperationType.Equal, instanceAlias, SystemFields.StructureID);
 
 		// Условие проверяет что в таблице строк соответствующих выбранному типу структуры для записей инстансов нет
 		mainQuery.Where.AddOneOfNotExistsTerm(structureTypesQuery);
@@ -470,14 +470,14 @@ public partial class InstancesGateway : Gateway
 			.WithTerm(
 				objectsToInstancesLinkAlias,
 				isLinkMasterForReferenceData ? LinkSystemFields.MasterObjectID : LinkSystemFields.SlaveObjectID,
-				OperationType.JustEquals,
+				OperationType.Equal,
 				mainAlias,
 				SystemFields.Id
 			)
 			.WithTerm(
 				instanceAlias,
 				SystemFields.StructureTypeId,
-				OperationType.JustEquals,
+				OperationType.Equal,
 				sourceStructureId
 			);
 
@@ -495,7 +495,7 @@ public partial class InstancesGateway : Gateway
 		// above filters instances rather than source rows.
 		Join instanceJoin = queryBuilder.AddJoin(InstanceGroup, instanceAlias, JoinType.LeftOuter);
 		instanceJoin.On.AddTerm(objectsToInstancesLinkAlias, isLinkMasterForReferenceData ? LinkSystemFields.SlaveObjectID : LinkSystemFields.MasterObjectID,
-			OperationType.JustEquals, instanceAlias, SystemFields.Id);
+			OperationType.Equal, instanceAlias, SystemFields.Id);
 
 		// Distinct keeps each source id once even when several link rows match it.
 		SelectQueryBuilder notImportedObjectsQuery = SelectQueryBuilder

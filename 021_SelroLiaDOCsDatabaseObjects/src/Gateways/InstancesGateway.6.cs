@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			LinkSystemFields linkField = AddJoinToInstanceLink(LinkToObjectGroup, linkAlias, InstanceGroup, selectQueryBuilder, innerInstanceAlias, joinType, checkDeletedInstances: true, linkTermBlock).Item2;
 			if (forObjects)
 			{
-				linkTermBlock.AddTerm(linkAlias, linkField, OperationType.IsNull, Database.ValuesManager.NullValueString);
+				linkTermBlock.AddTerm(linkAlias, linkField, OperationType.Is, Database.ValuesManager.NullValueString);
 			}
 			selectQueryBuilder.AddJoin(SourceGroup, sourceAlias, joinType).On.AddTerm(sourceAlias, SystemFields.ObjectID, OperationType.Equal, linkAlias, linkField);
 			// Correlated subquery that finds a child of the parent instance lying outside the set

@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.AddField(instanceAlias, SystemFields.ObjectID)
 				.WithOneOfTerm(linkAlias, linkObjectSystemField, objectsIds, LogicalOperatorType.And);
 			_ = instancesQuery.AddJoin(LinkToObjectGroup, linkAlias, JoinType.Inner).On
-				.AddTerm(linkAlias, linkedObjectSystemField, OperationType.Equals, instanceAlias, SystemFields.ParentID);
+				.AddTerm(linkAlias, linkedObjectSystemField, OperationType.Equal, instanceAlias, SystemFields.ParentID);
 
 			SelectQueryBuilder sourceObjectsQuery = SelectQueryBuilder.Create(LinkToObjectGroup, linkAlias, Database)
 				.Distinct()
@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// ChildrenInstancesSourceObjects. That is why the order of the two
 			// CreateRecursiveQuery calls matters.
 			_ = sourceObjectsQuery.AddJoin(tableName, tableName, JoinType.Inner, true).On
-				.AddTerm(tableName, cteSourceObjectIdAlias, OperationType.Equals, linkAlias, linkedObjectSystemField);
+				.AddTerm(tableName, cteSourceObjectIdAlias, OperationType.Equal, linkAlias, linkedObjectSystemField);
 
 			// First union branch, marked with operation type 1: root instances (ParentID 0) linked
 			// to any source object collected in the CTE. Its columns must match hierarchyQuery one
@@ -55,12 +55,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.AddValueField((object) 1, cteCheckInResultOperationTypeAlias, false)
 				.AddField(instanceAlias, SystemFields.ObjectID)
 				.AddValueFieldIf(SourceGroup.SupportsStructureTypes, (object) Database.ValuesManager.NullValueString, string.Empty, false)
-				.WithTerm(instanceAlias, SystemFields.ParentID, OperationType.Equals, (object) 0, LogicalOperatorType.And);
+				.WithTerm(instanceAlias, SystemFields.ParentID, OperationType.Equal, (object) 0, LogicalOperatorType.And);
 
 			SelectQueryBuilder sourceObjectIdsQuery = SelectQueryBuilder.Create(sourceObjectsTableName, Database).AddField(cteSourceObjectIdAlias);
 			Join linkJoin = resultQuery.AddJoin(LinkToObjectGroup, linkAlias, JoinType.Inner);
 			_ = linkJoin.On.AddOneOfTerm(linkAlias, linkObjectSystemField, (Query) sourceObjectIdsQuery);
-			_ = linkJoin.On.AddTerm(linkAlias, linkedObjectSystemField, OperationType.Equals, instanceAlias, SystemFields.ObjectID);
+			_ = linkJoin.On.AddTerm(linkAlias, linkedObjectSystemField, OperationType.Equal, instanceAlias, SystemFields.ObjectID);
 
 			resultQuery.CreateRecursiveQuery(tableName).AddField(cteSourceObjectIdAlias).RecursiveUnion.AddSelectQuery((Query) instancesQuery, true);
 			resultQuery.CreateRecursiveQuery(sourceObjectsTableName).AddField(cteSourceObjectIdAlias).RecursiveUnion.AddSelectQuery((Query) sourceObjectsQuery, true);
@@ -72,10 +72,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// and is not an actual version or still needs access allowance.
 			SelectQueryBuilder parentSourceQuery = SelectQueryBuilder.Create(SourceGroup, sourceAlias, Database)
 				.AddValueField((object) 1, string.Empty, true)
-				.WithTerm(hierarchyAlias, SystemFields.ParentID, OperationType.Equals, sourceAlias, SystemFields.ObjectID, LogicalOperatorType.And);
+				.WithTerm(hierarchyAlias, SystemFields.ParentID, OperationType.Equal, sourceAlias, SystemFields.ObjectID, LogicalOperatorType.And);
 			TermBlock termBlock = ((QueryBuilder) parentSourceQuery).Where.AddBlock(LogicalOperatorType.Or);
-			_ = termBlock.AddTerm(sourceAlias, SystemFields.VersionActualStatus, OperationType.NotEquals, (object) 1);
-			_ = termBlock.AddTerm(sourceAlias, SystemFields.NeedAccessAllow, OperationType.NotEquals, (object) 0);
+			_ = termBlock.AddTerm(sourceAlias, SystemFields.VersionActualStatus, OperationType.NotEqual, (object) 1);
+			_ = termBlock.AddTerm(sourceAlias, SystemFields.NeedAccessAllow, OperationType.NotEqual, (object) 0);
 
 			SelectQueryBuilder hierarchyQuery = SelectQueryBuilder.Create(HierarchyGroup, hierarchyAlias, Database)
 				.AddValueField((object) 2, cteCheckInResultOperationTypeAlias, false)
@@ -123,7 +123,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				AddHasChildrenJoinAndField(selectQueryBuilder, hierarchySupportsProductStructure ? structureTypeId : 0);
 				// Turns the left join into a filter: only objects with at least one child are
 				// returned as roots.
-				_ = selectQueryBuilder.WithTerm(_hasChildrenQueryAlias, _hasChildrenAlias, OperationType.IsNotNull, (object) ((DatabaseEntityNameCreator) selectQueryBuilder).Database.ValuesManager.NullValueString);
+				_ = selectQueryBuilder.WithTerm(_hasChildrenQueryAlias, _hasChildrenAlias, OperationType.IsNot, (object) ((DatabaseEntityNameCreator) selectQueryBuilder).Database.ValuesManager.NullValueString);
 			}
 			if (supportsDesktop)
 			{
@@ -131,24 +131,24 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// free and actual, or if it is free, actual and not found by the root subquery.
 				TermBlock desktopBlock = ((QueryBuilder) selectQueryBuilder).Where.AddBlock(LogicalOperatorType.Or);
 				TermBlock accessAllowedBlock = desktopBlock.AddBlock(LogicalOperatorType.And);
-				_ = accessAllowedBlock.AddTerm(_mainTableAlias, SystemFields.NeedAccessAllow, OperationType.Equals, (object) 1);
+				_ = accessAllowedBlock.AddTerm(_mainTableAlias, SystemFields.NeedAccessAllow, OperationType.Equal, (object) 1);
 				string sourceAlias = AliasBuilder.BuildForGroup(SourceGroup);
 				string hierarchyAlias = AliasBuilder.BuildForGroup(HierarchyGroup);
 				SelectQueryBuilder parentsQuery = CreateDesktopSourceObjectsBaseSubQuery(hierarchyAlias);
 				if (parentsQuery != null)
 				{
-					_ = parentsQuery.AddJoin(SourceGroup, sourceAlias, JoinType.Inner).On.AddTerm(hierarchyAlias, SystemFields.ParentID, OperationType.Equals, sourceAlias, SystemFields.ObjectID);
+					_ = parentsQuery.AddJoin(SourceGroup, sourceAlias, JoinType.Inner).On.AddTerm(hierarchyAlias, SystemFields.ParentID, OperationType.Equal, sourceAlias, SystemFields.ObjectID);
 					TermBlock parentStateBlock = ((QueryBuilder) parentsQuery).Where.AddBlock(LogicalOperatorType.And);
 					// The negated block excludes parents that are free (NeedAccessAllow 0) and
 					// actual (VersionActualStatus 1).
 					parentStateBlock.Not = true;
-					_ = parentStateBlock.AddTerm(sourceAlias, SystemFields.NeedAccessAllow, OperationType.Equals, (object) 0);
-					_ = parentStateBlock.AddTerm(sourceAlias, SystemFields.VersionActualStatus, OperationType.Equals, (object) 1);
+					_ = parentStateBlock.AddTerm(sourceAlias, SystemFields.NeedAccessAllow, OperationType.Equal, (object) 0);
+					_ = parentStateBlock.AddTerm(sourceAlias, SystemFields.VersionActualStatus, OperationType.Equal, (object) 1);
 					_ = accessAllowedBlock.AddOneOfNotExistsTerm((Query) parentsQuery);
 				}
 				TermBlock actualVersionBlock = desktopBlock.AddBlock(LogicalOperatorType.And);
-				_ = actualVersionBlock.AddTerm(_mainTableAlias, SystemFields.NeedAccessAllow, OperationType.Equals, (object) 0);
-				_ = actualVersionBlock.AddTerm(_mainTableAlias, SystemFields.VersionActualStatus, OperationType.Equals, (object) 1);
+				_ = actualVersionBlock.AddTerm(_mainTableAlias, SystemFields.NeedAccessAllow, OperationType.Equal, (object) 0);
+				_ = actualVersionBlock.AddTerm(_mainTableAlias, SystemFields.VersionActualStatus, OperationType.Equal, (object) 1);
 				SelectQueryBuilder rootQuery = CreateDesktopSourceObjectsBaseSubQuery(null);
 				if (rootQuery != null)
 				{
@@ -198,20 +198,20 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			SelectQueryBuilder selectQueryBuilder = CreateCommonLoadQuery(loadContext);
 			Join parentHierarchyJoin = selectQueryBuilder.AddJoin(HierarchyGroup, _parentHierarchyTableAlias, JoinType.Inner);
 			// Restricts the result to direct children of parentId through the hierarchy link.
-			_ = parentHierarchyJoin.On.AddTerm(_parentHierarchyTableAlias, SystemFields.ParentID, OperationType.Equals, (object) parentId);
-			_ = parentHierarchyJoin.On.AddTerm(_parentHierarchyTableAlias, SystemFields.ObjectID, OperationType.Equals, _mainTableAlias, SystemFields.ObjectID);
+			_ = parentHierarchyJoin.On.AddTerm(_parentHierarchyTableAlias, SystemFields.ParentID, OperationType.Equal, (object) parentId);
+			_ = parentHierarchyJoin.On.AddTerm(_parentHierarchyTableAlias, SystemFields.ObjectID, OperationType.Equal, _mainTableAlias, SystemFields.ObjectID);
 			// The returned block is the WHERE of the EXISTS subquery, so the term added below
 			// narrows the child check to the same structure type.
 			TermBlock termBlock = AddHasChildrenCaseField(selectQueryBuilder);
 			if (loadStructureTypes)
 			{
-				_ = termBlock.AddTerm(_parentHierarchyTableAlias, SystemFields.StructureTypeID, OperationType.Equals, _hasChildrenQueryAlias, SystemFields.StructureTypeID);
+				_ = termBlock.AddTerm(_parentHierarchyTableAlias, SystemFields.StructureTypeID, OperationType.Equal, _hasChildrenQueryAlias, SystemFields.StructureTypeID);
 			}
 			_ = selectQueryBuilder.AddField(_parentHierarchyTableAlias, SystemFields.HierarchyLinkID, _hierarchyLinkIdAlias)
 				.AddFieldIf(loadStructureTypes, _parentHierarchyTableAlias, SystemFields.StructureTypeID, _structureTypeIdAlias)
 				.AddFieldIf(loadContext.LoadIsStandaloneField, _mainTableAlias, SystemFields.OnlyProduct, "IsStandaloneProduct");
-			_ = selectQueryBuilder.WithTermIf(loadStructureTypes && structureTypeId > 0, _parentHierarchyTableAlias, SystemFields.StructureTypeID, OperationType.Equals, (object) structureTypeId)
-				.WithTerm(_parentHierarchyTableAlias, SystemFields.VersionState, OperationType.Equals, (object) 0, LogicalOperatorType.And);
+			_ = selectQueryBuilder.WithTermIf(loadStructureTypes && structureTypeId > 0, _parentHierarchyTableAlias, SystemFields.StructureTypeID, OperationType.Equal, (object) structureTypeId)
+				.WithTerm(_parentHierarchyTableAlias, SystemFields.VersionState, OperationType.Equal, (object) 0, LogicalOperatorType.And);
 			// Wraps the load query in a DISTINCT outer select. Its field order must match the
 			// reader below: ID, name, has-children, link ID, then the optional columns.
 			SelectQueryBuilder resultQuery = SelectQueryBuilder.Create(selectQueryBuilder, _resultTableAlias, Database, false).Distinct().AddField(_objectIdAlias);
@@ -275,7 +275,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				list.Add(4);
 			}
-			SelectQueryBuilder selectQueryBuilder = SelectQueryBuilder.Create(SourceGroup, _mainTableAlias, Database).AddField(_mainTableAlias, SystemFields.ObjectID, _objectIdAlias).WithOneOfTerm(_mainTableAlias, SystemFields.Status, list).WithTerm(_mainTableAlias, SystemFields.VersionState, OperationType.Equals, (object) 0);
+			SelectQueryBuilder selectQueryBuilder = SelectQueryBuilder.Create(SourceGroup, _mainTableAlias, Database).AddField(_mainTableAlias, SystemFields.ObjectID, _objectIdAlias).WithOneOfTerm(_mainTableAlias, SystemFields.Status, list).WithTerm(_mainTableAlias, SystemFields.VersionState, OperationType.Equal, (object) 0);
 			if (loadContext.LoadMainParameter)
 			{
 				// The name column comes from the group's default parameter. A missing parameter is
@@ -292,10 +292,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// Keeps objects that need access allowance, plus free objects that are the actual
 				// version.
 				TermBlock termBlock = ((QueryBuilder) selectQueryBuilder).Where.AddBlock(LogicalOperatorType.Or);
-				_ = termBlock.AddTerm(_mainTableAlias, SystemFields.NeedAccessAllow, OperationType.Equals, (object) 1);
+				_ = termBlock.AddTerm(_mainTableAlias, SystemFields.NeedAccessAllow, OperationType.Equal, (object) 1);
 				TermBlock actualVersionBlock = termBlock.AddBlock(LogicalOperatorType.And);
-				_ = actualVersionBlock.AddTerm(_mainTableAlias, SystemFields.NeedAccessAllow, OperationType.Equals, (object) 0);
-				_ = actualVersionBlock.AddTerm(_mainTableAlias, SystemFields.VersionActualStatus, OperationType.Equals, (object) 1);
+				_ = actualVersionBlock.AddTerm(_mainTableAlias, SystemFields.NeedAccessAllow, OperationType.Equal, (object) 0);
+				_ = actualVersionBlock.AddTerm(_mainTableAlias, SystemFields.VersionActualStatus, OperationType.Equal, (object) 1);
 			}
 			return selectQueryBuilder;
 		}
@@ -304,7 +304,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			SelectQueryBuilder selectQueryBuilder = SelectQueryBuilder.Create(HierarchyGroup, _hasChildrenQueryAlias, Database)
 				.AddValueField((object) 1, string.Empty, true)
-				.WithTerm(_mainTableAlias, SystemFields.ObjectID, OperationType.Equals, _hasChildrenQueryAlias, SystemFields.ParentID, LogicalOperatorType.And);
+				.WithTerm(_mainTableAlias, SystemFields.ObjectID, OperationType.Equal, _hasChildrenQueryAlias, SystemFields.ParentID, LogicalOperatorType.And);
 			BoolCaseField boolCaseField = CaseFieldBuilder.BuildBoolCaseTemplate(commonQuery, _hasChildrenAlias, BoolCaseFieldUsedType.TermBlock);
 			_ = boolCaseField.Terms.AddOneOfExistsTerm((Query) selectQueryBuilder);
 			_ = commonQuery.AddCaseField(boolCaseField);
@@ -316,12 +316,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			// Grouping by ParentID yields one row per parent, so the left join never multiplies
 			// main rows. For example, a parent with 3 children still joins a single row.
-			SelectQueryBuilder queryToJoin = SelectQueryBuilder.Create(HierarchyGroup, _hasChildrenQueryAlias, Database).AddField(_hasChildrenQueryAlias, SystemFields.ParentID).AddValueField((object) 1, _hasChildrenAlias, true).AddGroup(Field(_hasChildrenQueryAlias, SystemFields.ParentID)).WithTermIf(structureTypeId > 0, (object) Field(_hasChildrenQueryAlias, SystemFields.StructureTypeID), OperationType.Equals, (object) structureTypeId);
-			_ = commonQuery.AddJoinQuery((Query) queryToJoin, _hasChildrenQueryAlias, JoinType.LeftOuter).On.AddTerm(commonQuery.SelectAlias, SystemFields.ObjectID, OperationType.Equals, _hasChildrenQueryAlias, SystemFields.ParentID);
+			SelectQueryBuilder queryToJoin = SelectQueryBuilder.Create(HierarchyGroup, _hasChildrenQueryAlias, Database).AddField(_hasChildrenQueryAlias, SystemFields.ParentID).AddValueField((object) 1, _hasChildrenAlias, true).AddGroup(Field(_hasChildrenQueryAlias, SystemFields.ParentID)).WithTermIf(structureTypeId > 0, (object) Field(_hasChildrenQueryAlias, SystemFields.StructureTypeID), OperationType.Equal, (object) structureTypeId);
+			_ = commonQuery.AddJoinQuery((Query) queryToJoin, _hasChildrenQueryAlias, JoinType.LeftOuter).On.AddTerm(commonQuery.SelectAlias, SystemFields.ObjectID, OperationType.Equal, _hasChildrenQueryAlias, SystemFields.ParentID);
 			BoolCaseField boolCaseField = CaseFieldBuilder.BuildBoolCaseTemplate(commonQuery, _hasChildrenAlias, BoolCaseFieldUsedType.TermBlock);
 			// A null joined value means the object has no children, which makes the case field
 			// false.
-			_ = boolCaseField.Terms.AddTerm(_hasChildrenQueryAlias, _hasChildrenAlias, OperationType.IsNotNull, (object) Database.ValuesManager.NullValueString);
+			_ = boolCaseField.Terms.AddTerm(_hasChildrenQueryAlias, _hasChildrenAlias, OperationType.IsNot, (object) Database.ValuesManager.NullValueString);
 			_ = commonQuery.AddCaseField(boolCaseField);
 		}
 	}

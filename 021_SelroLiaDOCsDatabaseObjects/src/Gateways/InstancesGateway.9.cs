@@ -102,21 +102,21 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         SelectQueryBuilder instanceCheckedOutQuery = SelectQueryBuilder
                             .Create(SourceGroup, innerAlias, Database)
                             .AddValueField(1)
-                            .WithTerm(mainAlias, SystemFields.Id, OperationType.Equals, innerAlias, SystemFields.Id, LogicalOperatorType.And)
-                            .WithTerm(innerAlias, SystemFields.ActualVersion, OperationType.Equals, 1);
+                            .WithTerm(mainAlias, SystemFields.Id, OperationType.Equal, innerAlias, SystemFields.Id, LogicalOperatorType.And)
+                            .WithTerm(innerAlias, SystemFields.ActualVersion, OperationType.Equal, 1);
 
                         SelectQueryBuilder standalonesWithInstancesQuery = SelectQueryBuilder
                             .Create(SourceGroup, mainAlias, Database)
                             .AddField(mainAlias, SystemFields.Id)
                             .WithOneOfTerm(mainAlias, SystemFields.Id, standaloneIds, LogicalOperatorType.And)
-                            .WithTerm(mainAlias, SystemFields.Status, OperationType.Equals, (int)LockStatus.NotCheckedOut);
+                            .WithTerm(mainAlias, SystemFields.Status, OperationType.Equal, (int)LockStatus.NotCheckedOut);
 
                         // This OR block keeps a not-checked-out row if it is itself the actual
                         // version, or if no actual-version row exists for its id.
                         TermBlock terms = standalonesWithInstancesQuery.Where
                             .AddBlock(LogicalOperatorType.Or, "ActualVersionTerms", String.Empty);
 
-                        terms.AddTerm(mainAlias, SystemFields.ActualVersion, OperationType.Equals, 1);
+                        terms.AddTerm(mainAlias, SystemFields.ActualVersion, OperationType.Equal, 1);
 
                         terms.AddOneOfNotExistsTerm(instanceCheckedOutQuery);
 
@@ -157,17 +157,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 SelectQueryBuilder selectEmptyStandalonesQuery =
                     SelectQueryBuilder.Create(SourceGroup, "CurrentVersion", Database)
                         .AddField("CurrentVersion", SystemFields.Id)
-                        .WithTerm("CurrentVersion", SystemFields.ActualVersion, OperationType.Equals, 0)
-                        .WithTerm("CurrentVersion", SystemFields.Status, OperationType.Equals, (int)LockStatus.CheckedOut)
-                        .WithTerm("CurrentVersion", SystemFields.Version, OperationType.NotEquals, 0)
+                        .WithTerm("CurrentVersion", SystemFields.ActualVersion, OperationType.Equal, 0)
+                        .WithTerm("CurrentVersion", SystemFields.Status, OperationType.Equal, (int)LockStatus.CheckedOut)
+                        .WithTerm("CurrentVersion", SystemFields.Version, OperationType.NotEqual, 0)
                         .WithOneOfTerm("CurrentVersion", SystemFields.Id, chunkIds)
-                        .WithTerm("ActualVersion", SystemFields.ActualVersion, OperationType.Equals, 1)
-                        .WithTerm("ActualVersion", SystemFields.Status, OperationType.Equals, (int)LockStatus.NotCheckedOut);
+                        .WithTerm("ActualVersion", SystemFields.ActualVersion, OperationType.Equal, 1)
+                        .WithTerm("ActualVersion", SystemFields.Status, OperationType.Equal, (int)LockStatus.NotCheckedOut);
 
                 // The ActualVersion alias used in the WHERE terms above is bound by this self-join
                 // on Id.
                 selectEmptyStandalonesQuery.AddJoin(SourceGroup, "ActualVersion", JoinType.LeftOuter)
-                    .On.AddTerm("ActualVersion", SystemFields.Id, OperationType.Equals, "CurrentVersion", SystemFields.Id);
+                    .On.AddTerm("ActualVersion", SystemFields.Id, OperationType.Equal, "CurrentVersion", SystemFields.Id);
 
                 HashSet<int> emptyStandaloneObjects = selectEmptyStandalonesQuery.Get<HashSet<int>>();
                 if (!emptyStandaloneObjects.IsNullOrEmpty())
@@ -313,7 +313,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // instance id, and the name column is set from it. For example, a chunk of 3 pairs
                 // becomes a 3-row constant select.
                 Join instanceDataJoin = updateQuery.AddJoin(instanceDataTable, JoinType.LeftOuter);
-                instanceDataJoin.On.AddTerm(updateQuery.Field(instanceAlias, SystemFields.Id), OperationType.Equals, this.Field(instanceDataAlias, instanceDataIdColumn));
+                instanceDataJoin.On.AddTerm(updateQuery.Field(instanceAlias, SystemFields.Id), OperationType.Equal, this.Field(instanceDataAlias, instanceDataIdColumn));
 
                 ConstantSelectQueryBuilder selectValuesQuery;
                 instanceDataJoin.SelectValues = selectValuesQuery = ConstantSelectQueryBuilder.Create(instanceDataTable, Database, chunk.Count, true);

@@ -132,8 +132,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // Иначе, мы пропустим этот параметр в тот момент, когда будем пытаться нормализовать связанные параметры.
             var updateQuery = UpdateQueryBuilder.Create<SystemTables>(SystemTables.Parameters, Database)
                 .SetFieldValue(Fields.Parameters.NormalizedFieldName, null)
-                .WithTerm(Fields.Parameters.PK, OperationType.EqualTo, parameter.Key.Id)
-                .WithTerm(Fields.Parameters.GroupID, OperationType.EqualTo, parameter.GroupId);
+                .WithTerm(Fields.Parameters.PK, OperationType.Equal, parameter.Key.Id)
+                .WithTerm(Fields.Parameters.GroupID, OperationType.Equal, parameter.GroupId);
             batch.AddQuery(updateQuery);
         }
 
@@ -431,7 +431,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         private UpdateQueryBuilder BuildUpdateNormalizedFieldNameQuery(int parameterId, string normalizedFieldName)
         {
             var updateQueryBuilder = UpdateQueryBuilder.Create<SystemTables>(SystemTables.Parameters, Database)
-                .WithTerm(Fields.Parameters.PK, OperationType.EqualTo, parameterId);
+                .WithTerm(Fields.Parameters.PK, OperationType.Equal, parameterId);
             // The name is escaped because it is written into the Parameters table as a value.
             updateQueryBuilder.SetFieldValue(Fields.Parameters.NormalizedFieldName, updateQueryBuilder.Escape(normalizedFieldName));
             return updateQueryBuilder;
@@ -678,12 +678,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // in another group's unique sets do not match.
             var query = SelectQueryBuilder.Create<SystemTables>(SystemTables.IndexParameters, _indexParametersAlias, Database)
                 .AddField(_indexParametersAlias, Fields.IndexParameters.ParameterID)
-                .WithTerm(_indexParametersAlias, Fields.IndexParameters.ParameterID, OperationType.EqualTo, parameterId)
-                .WithTerm(_indexesAlias, Fields.Indexes.GroupID, OperationType.EqualTo, groupId);
+                .WithTerm(_indexParametersAlias, Fields.IndexParameters.ParameterID, OperationType.Equal, parameterId)
+                .WithTerm(_indexesAlias, Fields.Indexes.GroupID, OperationType.Equal, groupId);
 
             query.AddJoin<SystemTables>(SystemTables.Indexes, _indexesAlias, JoinType.Inner)
                 .On
-                .AddTerm(_indexesAlias, Fields.Indexes.PK, OperationType.EqualTo, _indexParametersAlias, Fields.IndexParameters.IndexID);
+                .AddTerm(_indexesAlias, Fields.Indexes.PK, OperationType.Equal, _indexParametersAlias, Fields.IndexParameters.IndexID);
 
             return query;
         }

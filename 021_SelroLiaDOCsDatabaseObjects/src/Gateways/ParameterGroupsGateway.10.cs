@@ -96,9 +96,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // Both join terms must hold: only rights rows with access type 7 whose ReferenceID
             // points at this group's primary key.
             join.On.LogicalOperator = LogicalOperatorType.And;
-            join.On.AddTerm(_joinxAccessRightsAlias, Fields.xAccessRights.AccessTypeID, OperationType.Equals, 7);
+            join.On.AddTerm(_joinxAccessRightsAlias, Fields.xAccessRights.AccessTypeID, OperationType.Equal, 7);
 
-            join.On.AddTerm(_joinxAccessRightsAlias, Fields.xAccessRights.ReferenceID, OperationType.Equals,
+            join.On.AddTerm(_joinxAccessRightsAlias, Fields.xAccessRights.ReferenceID, OperationType.Equal,
                 tableAlias, Fields.ParameterGroups.PK);
         }
 
@@ -186,8 +186,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             return SelectQueryBuilder.Create(SystemTables.AccessRightsCache, Database)
                                      .AddValueField(1)
-                                     .WithTerm(Fields.AccessRightsCache.arc_ReferenceID, OperationType.Equals, Field<Fields.ParameterGroups>(mainGroupAlias, Fields.ParameterGroups.PK))
-                                     .WithTerm(Fields.AccessRightsCache.arc_AccessDirection, OperationType.Equals, (int)accessDirection);
+                                     .WithTerm(Fields.AccessRightsCache.arc_ReferenceID, OperationType.Equal, Field<Fields.ParameterGroups>(mainGroupAlias, Fields.ParameterGroups.PK))
+                                     .WithTerm(Fields.AccessRightsCache.arc_AccessDirection, OperationType.Equal, (int)accessDirection);
         }
 
         /// <summary>

@@ -76,7 +76,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                                    .AddField(SystemFields.AuthorID)
                                    .AddField(SystemFields.CreationDate)
                                    .AddField(SystemFields.LastEditDate)
-                                   .WithTerm(SystemFields.BaseRevisionGuid, OperationType.IsNotLess, 0);
+                                   .WithTerm(SystemFields.BaseRevisionGuid, OperationType.GreaterThanOrEqual, 0);
 
                         if (group.SupportsDesignContexts)
                         {
@@ -171,7 +171,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // Rows whose LockerUserID still holds the integer default get their OwnerID copied
             // into it. This runs directly, outside any batch.
             UpdateQueryBuilder.Create(group, Database)
-                .WithTerm(SystemFields.LockerUserID, OperationType.Equals, int.Parse(ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Integer)))
+                .WithTerm(SystemFields.LockerUserID, OperationType.Equal, int.Parse(ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Integer)))
                 .SetFieldValue(SystemFields.LockerUserID, Field(SystemFields.OwnerID))
                 .ExecuteNonQuery();
         }
@@ -235,7 +235,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 // MasterVersion IS NULL limits the update to rows not yet initialized, so running
                 // it again leaves filled rows alone.
-                updateQuery.WithTerm(SystemFields.ClassGuid, OperationType.Equals, domainClass.Key.Id)
+                updateQuery.WithTerm(SystemFields.ClassGuid, OperationType.Equal, domainClass.Key.Id)
                     .WhenIsNull(SystemFields.MasterVersion);
 
                 batch.AddQuery(updateQuery);
@@ -250,7 +250,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 var caseField = CaseFieldBuilder.BuildTemplate(updateQuery);
 
                 caseField.When(new Term(updateQuery.Field(SystemFields.RevisionId),
-                        OperationType.IsNotLess, 1)).Then(thenValue, escapeThenValue)
+                        OperationType.GreaterThanOrEqual, 1)).Then(thenValue, escapeThenValue)
                     .Else(elseValue);
 
                 return caseField;
@@ -345,7 +345,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // Only rows from a design iteration other than 0 are deleted; rows of the base context
             // are kept.
             batch.AddQuery(DeleteQueryBuilder.Create(Table(group.TableName), Database)
-                .WithTerm(SystemFields.DesignIteration, OperationType.NotEquals, 0));
+                .WithTerm(SystemFields.DesignIteration, OperationType.NotEqual, 0));
 
             // Applicability rows that point to this group through ReferenceGuid and belong to a
             // non-base design iteration are removed as well. This step is skipped when the group
@@ -356,8 +356,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             if (!(infoParameter is null))
             {
                 batch.AddQuery(DeleteQueryBuilder.Create(applicabilityInProductGroup, Database)
-                .WithTerm(infoParameter, OperationType.Equals, Database.Escape(group.Key.Guid))
-                .WithTerm(SystemFields.DesignIteration, OperationType.NotEquals, 0));
+                .WithTerm(infoParameter, OperationType.Equal, Database.Escape(group.Key.Guid))
+                .WithTerm(SystemFields.DesignIteration, OperationType.NotEqual, 0));
             }
         }
 

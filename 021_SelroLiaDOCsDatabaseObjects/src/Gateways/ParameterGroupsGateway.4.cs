@@ -54,10 +54,10 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         // only touches link rows that have not been filled yet.
         query
             .SetFieldValue(LinkSystemFields.MasterObjectVersionId, Field(masterGroupAlias, SystemFields.Id)).SetFieldValue(LinkSystemFields.SlaveObjectVersionId, Field(slaveGroupAlias, SystemFields.Id))
-            .WithTerm(masterGroupAlias, SystemFields.Actuality, OperationType.Equals, 1, LogicalOperatorType.And)
-            .WithTerm(slaveGroupAlias, SystemFields.Actuality, OperationType.Equals, 1, LogicalOperatorType.And)
-            .WithTerm(linkGroupAlias, LinkSystemFields.MasterObjectVersionId, OperationType.Equals, 0, LogicalOperatorType.And)
-            .WithTerm(linkGroupAlias, LinkSystemFields.SlaveObjectVersionId, OperationType.Equals, 0, LogicalOperatorType.And);
+            .WithTerm(masterGroupAlias, SystemFields.Actuality, OperationType.Equal, 1, LogicalOperatorType.And)
+            .WithTerm(slaveGroupAlias, SystemFields.Actuality, OperationType.Equal, 1, LogicalOperatorType.And)
+            .WithTerm(linkGroupAlias, LinkSystemFields.MasterObjectVersionId, OperationType.Equal, 0, LogicalOperatorType.And)
+            .WithTerm(linkGroupAlias, LinkSystemFields.SlaveObjectVersionId, OperationType.Equal, 0, LogicalOperatorType.And);
 
         // Inner joins: a link row whose master or slave object has no row with actuality 1 keeps
         // its 0 version ids.
@@ -102,10 +102,10 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
             .AddField(linkGroupAlias, LinkSystemFields.SlaveObjectId)
             .AddValueField(SysFunc.IsNull(Field(masterGroupAlias, SystemFields.Id), 1), masterIdFieldAlias, false)
             .AddValueField(SysFunc.IsNull(Field(slaveGroupAlias, SystemFields.Id), 1), slaveIdFieldAlias, false)
-            .WithTerm(masterGroupAlias, SystemFields.Actuality, OperationType.Equals, 1, LogicalOperatorType.And)
-            .WithTerm(slaveGroupAlias, SystemFields.Actuality, OperationType.Equals, 1, LogicalOperatorType.And)
-            .WithTerm(linkGroupAlias, LinkSystemFields.MasterObjectVersionId, OperationType.Equals, 0, LogicalOperatorType.And)
-            .WithTerm(linkGroupAlias, LinkSystemFields.SlaveObjectVersionId, OperationType.Equals, 0, LogicalOperatorType.And);
+            .WithTerm(masterGroupAlias, SystemFields.Actuality, OperationType.Equal, 1, LogicalOperatorType.And)
+            .WithTerm(slaveGroupAlias, SystemFields.Actuality, OperationType.Equal, 1, LogicalOperatorType.And)
+            .WithTerm(linkGroupAlias, LinkSystemFields.MasterObjectVersionId, OperationType.Equal, 0, LogicalOperatorType.And)
+            .WithTerm(linkGroupAlias, LinkSystemFields.SlaveObjectVersionId, OperationType.Equal, 0, LogicalOperatorType.And);
 
         subquery.AddJoin(masterGroup, masterGroupAlias, JoinType.Inner).On.AddTermEquals(linkGroupAlias, LinkSystemFields.MasterObjectId, masterGroupAlias, SystemFields.ObjectId);
         subquery.AddJoin(slaveGroup, slaveGroupAlias, JoinType.Inner).On.AddTermEquals(linkGroupAlias, LinkSystemFields.SlaveObjectId, slaveGroupAlias, SystemFields.ObjectId);

@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                       // ТАБЛИЦА PARAMETERGROUPS
                     var query = UpdateQueryBuilder.Create(SystemTables.ParameterGroups, Database)
                       .SetFieldValue(ParameterGroups.SupportsObjectsInstances, 0)
-                      .WithTerm(ParameterGroups.PK, OperationType.EQ, deletingGroup.ObjectsInstancesData.MasterReferenceID);
+                      .WithTerm(ParameterGroups.PK, OperationType.Equal, deletingGroup.ObjectsInstancesData.MasterReferenceID);
 
                       batch.AddQuery(query);
                   }
@@ -107,7 +107,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                   {
                       // ТАБЛИЦА CROSSLINKS
                       var query = DeleteQueryBuilder.Create(SystemTables.CrossLinks, Database)
-                        .WithTerm(CrossLinks.LinkID, OperationType.EQ, group.Key.Id);
+                        .WithTerm(CrossLinks.LinkID, OperationType.Equal, group.Key.Id);
 
                       batch.AddQuery(query);
                   }
@@ -129,7 +129,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                           if (nomenclatureHierarchy != null)
                           {
                             var updateQuery = DeleteQueryBuilder.Create(nomenclatureHierarchy, Database)
-                              .WithTerm(SystemFields.TypePosition, OperationType.NE, 0);
+                              .WithTerm(SystemFields.TypePosition, OperationType.NotEqual, 0);
 
                               batch.AddQuery(updateQuery);
                           }
@@ -137,8 +137,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                       DeleteQueryBuilder query2 = DeleteQueryBuilder.Create(SystemTables.CrossLinks, Database);
                       TermBlock termBlock = query2.Where.AddBlock(LogicalOperatorType.And);
-                      termBlock.AddTerm(CrossLinks.MasterGroupID, OperationType.EQ, group.Key.Id);
-                      termBlock.AddTerm(CrossLinks.SlaveGroupID, OperationType.EQ, group.Key.Id);
+                      termBlock.AddTerm(CrossLinks.MasterGroupID, OperationType.Equal, group.Key.Id);
+                      termBlock.AddTerm(CrossLinks.SlaveGroupID, OperationType.Equal, group.Key.Id);
                       batch.AddQuery(query2);
                   }
 

@@ -241,8 +241,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			var selectQueryBuilder = SelectQueryBuilder.Create(SystemTables.ParameterGroups, Database)
 				.AddField(Fields.ParameterGroups.PK)
-				.WithTerm(Fields.ParameterGroups.Type, OperationType.Equals, (int)groupType)
-				.WithTermIf(masterGroupId > 0, Fields.ParameterGroups.MasterGroupID, OperationType.Equals, masterGroupId);
+				.WithTerm(Fields.ParameterGroups.Type, OperationType.Equal, (int)groupType)
+				.WithTermIf(masterGroupId > 0, Fields.ParameterGroups.MasterGroupID, OperationType.Equal, masterGroupId);
 			AddCheckTableNameTerm(selectQueryBuilder);
 			List<int> result = selectQueryBuilder
 				.Get<List<int>>(true);
@@ -270,7 +270,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var selectQueryBuilder = SelectQueryBuilder.Create(SystemTables.ParameterGroups, Database)
 				.AddField(Fields.ParameterGroups.PK)
 				.WithOneOfTerm(Fields.ParameterGroups.Type, groupTypes.Select(x => (int)x))
-				.WithTermIf(masterGroupId > 0, Fields.ParameterGroups.MasterGroupID, OperationType.Equals, masterGroupId);
+				.WithTermIf(masterGroupId > 0, Fields.ParameterGroups.MasterGroupID, OperationType.Equal, masterGroupId);
 			AddCheckTableNameTerm(selectQueryBuilder);
 			return selectQueryBuilder
 				.Get<List<int>>(true);
@@ -356,7 +356,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				tableNameToCompare = tableNameToCompare.ToUpper();
 			}
 
-			selectQueryBuilder.WithTerm(field, OperationType.Equals, selectQueryBuilder.Escape(tableNameToCompare));
+			selectQueryBuilder.WithTerm(field, OperationType.Equal, selectQueryBuilder.Escape(tableNameToCompare));
 			AddCheckTableNameTerm(selectQueryBuilder);
 
 			var selectInfo = InternalPrepareQuery(selectQueryBuilder, _tableParameterGroupsAlias);
@@ -393,8 +393,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				var selectQueryBuilder = SelectQueryBuilder.Create(SystemTables.ParameterGroups, Database)
 					.AddField(Fields.ParameterGroups.PK)
-					.WithTerm(Fields.ParameterGroups.MasterGroupID, OperationType.Equals, masterGroupId)
-					.WithTerm(Fields.ParameterGroups.Type, OperationType.Equals, (int)ParameterGroupType.Hierarchy);
+					.WithTerm(Fields.ParameterGroups.MasterGroupID, OperationType.Equal, masterGroupId)
+					.WithTerm(Fields.ParameterGroups.Type, OperationType.Equal, (int)ParameterGroupType.Hierarchy);
 				AddCheckTableNameTerm(selectQueryBuilder);
 				int g = selectQueryBuilder.ExecuteInt(true);
 				if (g > 0)

@@ -58,7 +58,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			return SelectQueryBuilder.Create(SystemTables.Parameters, database)
 				.AddField(Fields.Parameters.FieldName)
-				.WithTerm(Fields.Parameters.PK, Data.Search.OperationType.Equals, parameterInfo.Key.Id)
+				.WithTerm(Fields.Parameters.PK, Data.Search.OperationType.Equal, parameterInfo.Key.Id)
 				.ExecuteScalar<string>();
 		}
 
@@ -186,7 +186,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// The filter uses the same column that is selected, so the query returns the id itself
 			// when a row exists.
 			return BuildReadParameterInfoFieldQuery(database, tableName, fieldName)
-				.WithTerm(fieldName, OperationType.Equals, id);
+				.WithTerm(fieldName, OperationType.Equal, id);
 		}
 
 		private static SelectQueryBuilder BuildReadParameterInfoFieldQuery<TEnum1, TEnum2, TEnum3, TEnum4>(Gateway parametersGateway, GuidKey key, TEnum1 tableName, TEnum2 infoFieldName, TEnum3 idFieldName, TEnum4 guidFieldName)
@@ -230,7 +230,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			query.AddOrder("PG", Fields.ParameterGroups.Type)
 				.AddOrder("PG", Fields.ParameterGroups.Caption)
 				.AddOrder("PAR", Fields.Parameters.Caption)
-				.WithTerm("PAR", Fields.Parameters.CertificateGuid, OperationType.Equals, database.Escape(certificateGuid));
+				.WithTerm("PAR", Fields.Parameters.CertificateGuid, OperationType.Equal, database.Escape(certificateGuid));
 
 			// Time and thread id make the session name distinct for concurrent calls.
 			string sessionName = $"{nameof(CertificateInUse)} ({DateTime.UtcNow}, {Environment.CurrentManagedThreadId})";

@@ -161,7 +161,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			return SelectQueryBuilder.Create<SystemTables>( SystemTables.ParameterGroups, Database )
 					.AddField( Fields.ParameterGroups.TableName )
-					.WithTerm( Fields.ParameterGroups.PK, OperationType.Equals, groupID )
+					.WithTerm( Fields.ParameterGroups.PK, OperationType.Equal, groupID )
 					.ExecuteScalar<String>();
 		}
 
@@ -273,8 +273,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					var updateMetaParameter = UpdateQueryBuilder.Create<SystemTables>( SystemTables.Parameters, Database )
 						.SetQueryName( "1A38DF51-1D40-4538-AD64-EF62061B84E0" )
-						.WithTerm( Fields.Parameters.GroupID, OperationType.Equals, parameterInfo.GroupId )
-						.WithTerm( Fields.Parameters.PK, OperationType.Equals, parameterInfo.Key.Id );
+						.WithTerm( Fields.Parameters.GroupID, OperationType.Equal, parameterInfo.GroupId )
+						.WithTerm( Fields.Parameters.PK, OperationType.Equal, parameterInfo.Key.Id );
 
 					_parametersWriterWrapper.SetQueryValues( updateMetaParameter, parameterInfo, true );
 
@@ -319,7 +319,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					UpdateQueryBuilder.Create<SystemTables>( SystemTables.Parameters, Database )
 						.SetQueryName( "79D3D84F-F706-44DB-9B5A-85AC2254FE2C" )
 						.SetFieldValue( Fields.Parameters.FieldName, Database.Escape( newFieldName ) )
-						.WithTerm( Fields.Parameters.PK, OperationType.Equals, parameterInfo.Key.Id ).ExecuteNonQuery();
+						.WithTerm( Fields.Parameters.PK, OperationType.Equal, parameterInfo.Key.Id ).ExecuteNonQuery();
 
 					parameterInfo.FieldName = newFieldName;
 				}
@@ -750,7 +750,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// The parameter's user control is cleared because it may not suit the new type.
 			var updateMetaParameter = UpdateQueryBuilder.Create<SystemTables>( SystemTables.Parameters, Database )
 				.SetFieldValue( Fields.Parameters.UserControl, Database.ValuesManager.EmptyStringValue )
-				.WithTerm( Fields.Parameters.PK, OperationType.Equals, parameterInfo.Key.Id );
+				.WithTerm( Fields.Parameters.PK, OperationType.Equal, parameterInfo.Key.Id );
 
 			batch.AddQuery( updateMetaParameter );
 		}
@@ -873,7 +873,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 
 			updateNullValues.SetFieldValue( parameter, defaultValue );
-			updateNullValues.Where.AddTerm( parameter, OperationType.IsNull, Database.ValuesManager.NullValueString );
+			updateNullValues.Where.AddTerm( parameter, OperationType.Is, Database.ValuesManager.NullValueString );
 
 			if( ParameterTypeInfo.IsString( parameterType ) )
 				ReplaceEmptyStringValuesToDefaultValue( updateNullValues, parameter );
@@ -900,7 +900,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if( DatabaseServer != DatabaseServerType.Oracle )
 			{
 				updateNullValues.Where.LogicalOperator = LogicalOperatorType.Or;
-				updateNullValues.Where.AddTerm( parameter, OperationType.Equals, updateNullValues.Escape( String.Empty ) );
+				updateNullValues.Where.AddTerm( parameter, OperationType.Equal, updateNullValues.Escape( String.Empty ) );
 			}
 			else
 			{
@@ -913,7 +913,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var updateParametersTable = UpdateQueryBuilder.Create<SystemTables>( SystemTables.Parameters, Database )
 				.SetQueryName( "BuildQueryUpdateParametersTableAfterActivate" )
 				.SetFieldValue( Fields.Parameters.ActivityStatus, (Int32)ParameterActivityStatus.Active )
-				.WithTerm( Fields.Parameters.GroupID, OperationType.Equals, group.Key.Id );
+				.WithTerm( Fields.Parameters.GroupID, OperationType.Equal, group.Key.Id );
 
 			if( _columnsCache.CheckColumnExists<SystemTables, Fields.Parameters>( Database, SystemTables.Parameters, Fields.Parameters.PreviousState ) )
 				updateParametersTable.SetFieldValue( Fields.Parameters.PreviousState, Database.ValuesManager.NullValueString );

@@ -103,7 +103,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 {
                     var block = query.Where.AddBlock(LogicalOperatorType.Or);
                     block.AddTerm(SystemFields.ActualVersion, OperationType.Equal, 1);
-                    block.AddTerm(SystemFields.WorkspaceLocalStatus, OperationType.Greater, 0);
+                    block.AddTerm(SystemFields.WorkspaceLocalStatus, OperationType.GreaterThan, 0);
                 }
 
                 var objectsRevisionsNames = new Dictionary<Guid, List<string>>(logicalObjectGuids.Count);

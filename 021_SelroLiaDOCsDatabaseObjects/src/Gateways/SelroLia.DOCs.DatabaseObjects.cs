@@ -367,7 +367,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 if (ClientViewId > 0)
                 {
                     copy.Where.AddOneOfTerm(LinkSystemFields.ViewId, [0, ClientViewId]);
-                    copy.Where.AddTerm(LinkSystemFields.Current, OperationType.GreaterOrEqual, ClientViewId);
+                    copy.Where.AddTerm(LinkSystemFields.Current, OperationType.GreaterThanOrEqual, ClientViewId);
                 }
                 else
                     copy.Where.AddTerm(LinkSystemFields.ViewId, OperationType.Equal, 0); // этот запрос копирует только текущие ревизионные записи

@@ -434,7 +434,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.AddValueField( systemFunctions.Min( naming.GetFieldName( _aliasXar, AccessRightsCache.arc_Enabled ) ), FieldEnabled, addGroup: false )
 				.WithTerm( _aliasAr, xAccessRights.AccessTypeID, optypeEqual, (int)AccessRulesTypes.Command )
 				.WithTerm( _aliasAr, xAccessRights.ReferenceID, optypeEqual, groupId )
-				.WithTerm( _aliasAr, xAccessRights.xReferenceID, OperationType.Greater, 0 )
+				.WithTerm( _aliasAr, xAccessRights.xReferenceID, OperationType.GreaterThan, 0 )
 				.AddGroup( _aliasAr, xAccessRights.ObjectID );
 
 			// The right join to xAccessRights keeps command rules of this group even without a
@@ -443,8 +443,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.On;
 			joinBlock.AddTerm( _aliasXar, xAccessRights.ReferenceID, optypeEqual, _aliasAr, xAccessRights.xReferenceID );
 			joinBlock.AddTerm( _aliasXar, xAccessRights.ObjectID, optypeEqual, _aliasAr, xAccessRights.xAccessObjectID );
-			joinBlock.AddTerm( naming.GetFieldName( _aliasXar, xAccessRights.StartDate ), OperationType.LessEqual, databaseGateway.SystemFunctions.Now() );
-			joinBlock.AddTerm( naming.GetFieldName( _aliasXar, xAccessRights.EndDate ), OperationType.GreaterEqual, databaseGateway.SystemFunctions.Now() );
+			joinBlock.AddTerm( naming.GetFieldName( _aliasXar, xAccessRights.StartDate ), OperationType.LessThanOrEqual, databaseGateway.SystemFunctions.Now() );
+			joinBlock.AddTerm( naming.GetFieldName( _aliasXar, xAccessRights.EndDate ), OperationType.GreaterThanOrEqual, databaseGateway.SystemFunctions.Now() );
 
 			// A context filter narrows the objects, either by a value list or by joining a named
 			// table. The value list is checked first.
@@ -473,8 +473,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.AddField( _aliasAr, xAccessRights.ReferenceID )
 				.AddField( _aliasAr, xAccessRights.ObjectID )
 				.AddField( _aliasArc, AccessRightsCache.arc_Enabled )
-				.WithTerm( naming.GetFieldName( "xar", xAccessRights.StartDate ), OperationType.LessEqual, database.SystemFunctions.Now() )
-				.WithTerm( naming.GetFieldName( "xar", xAccessRights.EditDate ), OperationType.GreaterEqual, database.SystemFunctions.Now() );
+				.WithTerm( naming.GetFieldName( "xar", xAccessRights.StartDate ), OperationType.LessThanOrEqual, database.SystemFunctions.Now() )
+				.WithTerm( naming.GetFieldName( "xar", xAccessRights.EditDate ), OperationType.GreaterThanOrEqual, database.SystemFunctions.Now() );
 
 			var jn = filter.AddJoin( SystemTables.AccessRightsCache, _aliasArc, Database.Select.JoinType.RightOuter, false ).JoinWithNoLock().On;
 
@@ -487,7 +487,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 			else if( conditionsType == AccessCheckConditionsTypes.Stage )
 			{
-				jn.AddTerm( _aliasAr, xAccessRights.StageID, OperationType.Greater, 0 );
+				jn.AddTerm( _aliasAr, xAccessRights.StageID, OperationType.GreaterThan, 0 );
 				jn.AddTerm( _aliasAr, xAccessRights.StageID, OperationType.Equal, _aliasArc, AccessRightsCache.arc_s_StageID );
 			}
 			else

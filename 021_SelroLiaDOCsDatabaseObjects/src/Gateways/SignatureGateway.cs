@@ -254,8 +254,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// получения primary key - он меняется при авторевизии
 			signedObjectPK = SelectQueryBuilder.Create(signedObjectGroup, Database)
 										.AddField(SystemFields.PrimaryKey)
-										.WithTerm(SystemFields.VersionNumber, OperationType.EqualTo, signature.ObjectVersion)
-										.WithTerm(SystemFields.ObjectID, OperationType.EqualTo, signature.ObjectId)
+										.WithTerm(SystemFields.VersionNumber, OperationType.Equal, signature.ObjectVersion)
+										.WithTerm(SystemFields.ObjectID, OperationType.Equal, signature.ObjectId)
 										.ExecuteInt();
 			if (signedObjectPK <= 0)
 			{
@@ -335,11 +335,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			query.SetFieldValue( Fields.Signatures.SignatureDate, query.Escape( signature.Date ) );
 
 			query.Where
-				.AddTerm( Fields.Signatures.ObjectPK, OperationType.EqualTo, objectPK )
-				.AddTerm( Fields.Signatures.ReferenceID, OperationType.EqualTo, signature.ReferenceId )
-				.AddTerm( Fields.Signatures.SignatureID, OperationType.EqualTo, signature.TypeId )
-				.AddTerm( Fields.Signatures.State, OperationType.EqualTo, (int)SignatureState.Signed ) // только подписанные подписи
-				.AddTerm(Fields.Signatures.UserID, OperationType.EqualTo, signature.UserId)
+				.AddTerm( Fields.Signatures.ObjectPK, OperationType.Equal, objectPK )
+				.AddTerm( Fields.Signatures.ReferenceID, OperationType.Equal, signature.ReferenceId )
+				.AddTerm( Fields.Signatures.SignatureID, OperationType.Equal, signature.TypeId )
+				.AddTerm( Fields.Signatures.State, OperationType.Equal, (int)SignatureState.Signed ) // только подписанные подписи
+				.AddTerm(Fields.Signatures.UserID, OperationType.Equal, signature.UserId)
 				.AddTerm( Fields.Signatures.Actual, OperationType.NotEqual, 0 );
 
 			query.ExecuteNonQuery();
@@ -549,8 +549,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			objectTable.Name = objectsAlias;
 			SelectQueryBuilder objectsSelect = ConstantSelectQueryBuilder.Create(query.Database, objectTable);
 			Join join = query.AddJoinQuery(objectsSelect, objectsAlias, JoinType.Inner);
-			join.On.AddTerm(refGroupAlias, SystemFields.ObjectID, OperationType.EqualTo, objectsAlias, SystemFields.ObjectID);
-			join.On.AddTerm(refGroupAlias, SystemFields.VersionNumber, OperationType.EqualTo, objectsAlias, SystemFields.VersionNumber);
+			join.On.AddTerm(refGroupAlias, SystemFields.ObjectID, OperationType.Equal, objectsAlias, SystemFields.ObjectID);
+			join.On.AddTerm(refGroupAlias, SystemFields.VersionNumber, OperationType.Equal, objectsAlias, SystemFields.VersionNumber);
 		}
 
 		private static void BuildSelectBlock(
@@ -567,11 +567,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				if (item.CountMoreThan(1))
 				{
 					blockObjectsById.AddOneOfTerm(refGroupAlias, SystemFields.ObjectID, item.Select(x => x.ObjectId));
-					blockObjectsById.AddTerm(refGroupAlias, SystemFields.VersionNumber, OperationType.EqualTo, item.Key);
+					blockObjectsById.AddTerm(refGroupAlias, SystemFields.VersionNumber, OperationType.Equal, item.Key);
 					continue;
 				}
-				blockObjectsById.AddTerm(refGroupAlias, SystemFields.ObjectID, OperationType.EqualTo, item.First().ObjectId); // optimized trivial case
-				blockObjectsById.AddTerm(refGroupAlias, SystemFields.VersionNumber, OperationType.EqualTo, item.Key);
+				blockObjectsById.AddTerm(refGroupAlias, SystemFields.ObjectID, OperationType.Equal, item.First().ObjectId); // optimized trivial case
+				blockObjectsById.AddTerm(refGroupAlias, SystemFields.VersionNumber, OperationType.Equal, item.Key);
 			}
 		}
 
@@ -606,12 +606,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			SelectQueryBuilder query = SelectQueryBuilder.Create( SystemTables.Signatures, _aliasSignatures, database ).SetQueryName( "9C4EC5CF-213C-4B5C-ADCF-0B1FAA102507" );
 
 			// Связываем основную таблицу с таблицей объектов, подписи которых нужны
-			query.AddJoin( referenceSignatures, refSignaturesAlias, JoinType.Inner ).JoinWithNoLock().On.AddTerm( _aliasSignatures, Fields.Signatures.ObjectPK, OperationType.EqualTo, referenceSignatures, SystemFields.PrimaryKey );
+			query.AddJoin( referenceSignatures, refSignaturesAlias, JoinType.Inner ).JoinWithNoLock().On.AddTerm( _aliasSignatures, Fields.Signatures.ObjectPK, OperationType.Equal, referenceSignatures, SystemFields.PrimaryKey );
 			// Связываем основную таблицу с группой системных объектов
-			query.AddJoin( userGroup, userGroupAlias, JoinType.LeftOuter ).JoinWithNoLock().On.AddTerm( _aliasSignatures, Fields.Signatures.UserID, OperationType.EqualTo, userGroup, SystemFields.ObjectID );
-			query.AddJoin( userGroup, "obou", JoinType.LeftOuter ).JoinWithNoLock().On.AddTerm( _aliasSignatures, Fields.Signatures.s_OnBehalfOf, OperationType.EqualTo, "obou", SystemFields.ObjectID );
+			query.AddJoin( userGroup, userGroupAlias, JoinType.LeftOuter ).JoinWithNoLock().On.AddTerm( _aliasSignatures, Fields.Signatures.UserID, OperationType.Equal, userGroup, SystemFields.ObjectID );
+			query.AddJoin( userGroup, "obou", JoinType.LeftOuter ).JoinWithNoLock().On.AddTerm( _aliasSignatures, Fields.Signatures.s_OnBehalfOf, OperationType.Equal, "obou", SystemFields.ObjectID );
 			// Связываем основную таблицу с справочником подписей
-			query.AddJoin( SystemTables.SignatureTypes, signaturesTypesAlias, JoinType.Inner, false ).JoinWithNoLock().On.AddTerm( _aliasSignatures, Fields.Signatures.SignatureID, OperationType.EqualTo,
+			query.AddJoin( SystemTables.SignatureTypes, signaturesTypesAlias, JoinType.Inner, false ).JoinWithNoLock().On.AddTerm( _aliasSignatures, Fields.Signatures.SignatureID, OperationType.Equal,
 			signaturesTypesAlias, Fields.SignatureTypes.PK );
 
 			// выбираем поля
@@ -634,7 +634,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			query.AddField( _aliasSignatures, Fields.Signatures.s_CredentialId );
 
 			// Ограничиваем
-			query.Where.AddTerm( _aliasSignatures, Fields.Signatures.ReferenceID, OperationType.EqualTo, referenceId );
+			query.Where.AddTerm( _aliasSignatures, Fields.Signatures.ReferenceID, OperationType.Equal, referenceId );
 
 			// Дополняем блоком WHERE, по которому идет отбор подписей
 			objectsBlock(query, refSignaturesAlias);
@@ -789,8 +789,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			int objectPK = SelectQueryBuilder.Create(base.Table(referenceGroup), Database)
 						   .WithNoLock()
 						   .AddField(SystemFields.PrimaryKey)
-						   .WithTerm(SystemFields.VersionNumber, OperationType.EqualTo, objectVersion)
-						   .WithTerm(SystemFields.ObjectID, OperationType.EqualTo, objectId)
+						   .WithTerm(SystemFields.VersionNumber, OperationType.Equal, objectVersion)
+						   .WithTerm(SystemFields.ObjectID, OperationType.Equal, objectId)
 						   .ExecuteInt(true);
 
 			if (!Session.Access.IsAdministrator)
@@ -811,8 +811,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			FieldValuesQueryBuilder query = 
 				UpdateQueryBuilder.Create( SystemTables.Signatures, Database ).SetQueryName( "D965C1EE-0C12-4F3F-90D8-5FB261EA789E" )
 				.UpdateWithRowLock()
-				.WithTerm( Fields.Signatures.ReferenceID, OperationType.EqualTo, reference.Key.Id )
-				.WithTerm( Fields.Signatures.ObjectPK, OperationType.EqualTo, objectPK )
+				.WithTerm( Fields.Signatures.ReferenceID, OperationType.Equal, reference.Key.Id )
+				.WithTerm( Fields.Signatures.ObjectPK, OperationType.Equal, objectPK )
 				.SetFieldValue( Fields.Signatures.Actual, 0 );
 
 			IsolationLevel isolationLevel = Database.DatabaseServer == DatabaseServerType.SqlServer
@@ -831,8 +831,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			DeleteQueryBuilder query = 
 				DeleteQueryBuilder.Create( SystemTables.Signatures, Database ).SetQueryName( "42AF5AEB-9CD4-45C6-9E4D-B18A148BF0BC" )
 				.DeleteWithRowLock()
-				.WithTerm( Fields.Signatures.ReferenceID, OperationType.EqualTo, reference.Key.Id )
-				.WithTerm( Fields.Signatures.ObjectPK, OperationType.EqualTo, objectPK );
+				.WithTerm( Fields.Signatures.ReferenceID, OperationType.Equal, reference.Key.Id )
+				.WithTerm( Fields.Signatures.ObjectPK, OperationType.Equal, objectPK );
 
 			// Устанавливаем уровень изоляции
 			IsolationLevel isolationLevel = Database.DatabaseServer == DatabaseServerType.SqlServer
@@ -872,8 +872,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					//Запрос группы source_group
 					SelectQueryBuilder source_group = SelectQueryBuilder.Create(referenceGroup, Database)
 						.AddField( SystemFields.PrimaryKey )
-						.WithTerm( SystemFields.ObjectID, OperationType.EqualTo, sourceObjectId )
-						.WithTerm( SystemFields.VersionNumber, OperationType.EqualTo, sourceObjectVersion );
+						.WithTerm( SystemFields.ObjectID, OperationType.Equal, sourceObjectId )
+						.WithTerm( SystemFields.VersionNumber, OperationType.Equal, sourceObjectVersion );
 
 					InsertSelectQueryBuilder signatures = InsertSelectQueryBuilder.Create(Table(SystemTables.Signatures), Table(SystemTables.Signatures, "source"), Database);
 
@@ -890,11 +890,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					// Таблица с целевыми объектами
 					 signatures.Select.AddJoin(referenceGroup, "dest")
 						.On
-						 .AddTerm("dest", SystemFields.ObjectID, OperationType.EqualTo, destObjectId)
-						 .AddTerm("dest", SystemFields.VersionNumber, OperationType.EqualTo, destObjectVersion);
+						 .AddTerm("dest", SystemFields.ObjectID, OperationType.Equal, destObjectId)
+						 .AddTerm("dest", SystemFields.VersionNumber, OperationType.Equal, destObjectVersion);
 
 					signatures.Where
-						.AddTerm( "source", Fields.Signatures.ReferenceID, OperationType.EqualTo, referenceId )
+						.AddTerm( "source", Fields.Signatures.ReferenceID, OperationType.Equal, referenceId )
 						.AddOneOfTerm( "source", Fields.Signatures.ObjectPK, source_group );
 
 					signatures.ExecuteNonQuery();
@@ -914,8 +914,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			SelectQueryBuilder query = SelectQueryBuilder.Create( SystemTables.SigningParameters, Database )
 				.SetTop( 1 )
 				.AddField( Fields.SigningParameters.Data )
-				.WithTerm(Fields.SigningParameters.GroupID, OperationType.EqualTo, groupId)
-				.WithTerm(Fields.SigningParameters.ClassID, OperationType.EqualTo, classId);
+				.WithTerm(Fields.SigningParameters.GroupID, OperationType.Equal, groupId)
+				.WithTerm(Fields.SigningParameters.ClassID, OperationType.Equal, classId);
 
 			return query.ExecuteScalar<string>(true);
 		}
@@ -928,8 +928,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 {
 					// Запрос на удаление данных
 					DeleteQueryBuilder deleteBuilder = DeleteQueryBuilder.Create( SystemTables.SigningParameters, Database )
-						.WithTerm( Fields.SigningParameters.GroupID, OperationType.EqualTo, groupId )
-						.WithTerm( Fields.SigningParameters.ClassID, OperationType.EqualTo, classId );
+						.WithTerm( Fields.SigningParameters.GroupID, OperationType.Equal, groupId )
+						.WithTerm( Fields.SigningParameters.ClassID, OperationType.Equal, classId );
 
 					deleteBuilder.ExecuteNonQuery();
 					return false;
@@ -942,8 +942,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     {
 						// Запрос на обновления данных
 						builder = UpdateQueryBuilder.Create( SystemTables.SigningParameters, Database )
-							.WithTerm( Fields.SigningParameters.GroupID, OperationType.EqualTo, groupId )
-							.WithTerm( Fields.SigningParameters.ClassID, OperationType.EqualTo, classId );
+							.WithTerm( Fields.SigningParameters.GroupID, OperationType.Equal, groupId )
+							.WithTerm( Fields.SigningParameters.ClassID, OperationType.Equal, classId );
 					}
 					else
 					{
@@ -969,8 +969,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			SelectQueryBuilder query = SelectQueryBuilder.Create( SystemTables.SigningParameters, Database )
 				.SetTop( 1 )
 				.AddField( Fields.SigningParameters.GroupID )
-				.WithTerm(Fields.SigningParameters.GroupID, OperationType.EqualTo, groupId)
-				.WithTerm(Fields.SigningParameters.ClassID, OperationType.EqualTo, classId);
+				.WithTerm(Fields.SigningParameters.GroupID, OperationType.Equal, groupId)
+				.WithTerm(Fields.SigningParameters.ClassID, OperationType.Equal, classId);
 
 
 			return query;
@@ -992,8 +992,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			//Запрос группы dest_group
 			SelectQueryBuilder dest_group = SelectQueryBuilder.Create( referenceGroup, Database )
 				.AddField( SystemFields.PrimaryKey )
-				.WithTerm( SystemFields.ObjectID, OperationType.EqualTo, destObjectId )
-				.WithTerm( SystemFields.VersionNumber, OperationType.EqualTo, destObjectVersion );
+				.WithTerm( SystemFields.ObjectID, OperationType.Equal, destObjectId )
+				.WithTerm( SystemFields.VersionNumber, OperationType.Equal, destObjectVersion );
 
 			IsolationLevel isolationLevel = Database.DatabaseServer == DatabaseServerType.SqlServer
 				? IsolationLevel.ReadUncommitted
@@ -1002,7 +1002,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			DeleteQueryBuilder deleteSignatures = 
 				DeleteQueryBuilder.Create( SystemTables.Signatures, Database ).SetQueryName( "4FBF4D1D-831C-45F9-A16C-0563416F3ABC" )
 				.DeleteWithRowLock()
-				.WithTerm( Fields.Signatures.ReferenceID, OperationType.EqualTo, referenceId )
+				.WithTerm( Fields.Signatures.ReferenceID, OperationType.Equal, referenceId )
 				.WithOneOfTerm( Fields.Signatures.ObjectPK, dest_group );
 
 			ServerRequest.Execute( () => deleteSignatures.ExecuteNonQuery(false, isolationLevel), RequestHandler.Retry(Database, 4, 4000));
@@ -1039,22 +1039,22 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 
 			addSignatureQuery.Select.Where
-				.AddTerm( SystemFields.ObjectID, OperationType.EqualTo, signature.ObjectId )
-				.AddTerm( SystemFields.VersionNumber, OperationType.EqualTo, signature.ObjectVersion )
+				.AddTerm( SystemFields.ObjectID, OperationType.Equal, signature.ObjectId )
+				.AddTerm( SystemFields.VersionNumber, OperationType.Equal, signature.ObjectVersion )
 				.AddOneOfTerm( SystemFields.State, new[] { 0, base.ClientViewId } );
 
 			// задаем параметры выборки - "что не было добавлено"
 			SelectQueryBuilder notExists = SelectQueryBuilder.Create( SystemTables.Signatures, Database );
 			notExists.AddField( Fields.Signatures.ObjectPK );
 			notExists.Where
-				.AddTerm( Fields.Signatures.ReferenceID, OperationType.EqualTo, signature.ReferenceId )
-				.AddTerm( Fields.Signatures.UserID, OperationType.EqualTo, signature.UserId )
-				.AddTerm( Fields.Signatures.SignatureID, OperationType.EqualTo, signature.TypeId )
-				.AddTerm( Fields.Signatures.Actual, OperationType.EqualTo, Convert.ToInt32( actual ).ToString() );
+				.AddTerm( Fields.Signatures.ReferenceID, OperationType.Equal, signature.ReferenceId )
+				.AddTerm( Fields.Signatures.UserID, OperationType.Equal, signature.UserId )
+				.AddTerm( Fields.Signatures.SignatureID, OperationType.Equal, signature.TypeId )
+				.AddTerm( Fields.Signatures.Actual, OperationType.Equal, Convert.ToInt32( actual ).ToString() );
 
 			// если не актуально, то проверяем дату подписания
 			if ( !actual )
-				notExists.Where.AddTerm( Fields.Signatures.SignatureDate, OperationType.EqualTo, notExists.Escape( signature.Date ) );
+				notExists.Where.AddTerm( Fields.Signatures.SignatureDate, OperationType.Equal, notExists.Escape( signature.Date ) );
 
 			addSignatureQuery.Where.AddOneOfTerm( SystemFields.PrimaryKey, notExists ).Not = true;
 			
@@ -1094,10 +1094,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			query.SetFieldValue( Fields.Signatures.Resolution, query.Escape( signature.Resolution ) );
 
 			query.Where
-				.AddTerm( Fields.Signatures.PK, OperationType.EqualTo, signature.Key );
+				.AddTerm( Fields.Signatures.PK, OperationType.Equal, signature.Key );
 
 			// Редактируем только подписи в исходном состоянии
-			query.Where.AddTerm( Fields.Signatures.State, OperationType.EqualTo, 0 );
+			query.Where.AddTerm( Fields.Signatures.State, OperationType.Equal, 0 );
 
 			// Актуальные подписи
 			query.Where.AddTerm( Fields.Signatures.Actual, OperationType.NotEqual, 0 );
@@ -1108,7 +1108,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				query.CheckNotExistsSelect.Top = 1;
 				query.CheckNotExistsSelect.AddField( SystemFields.PrimaryKey );
 				query.CheckNotExistsSelect.Where
-					.AddTerm( SystemFields.ObjectID, OperationType.EqualTo, signature.ObjectId )
+					.AddTerm( SystemFields.ObjectID, OperationType.Equal, signature.ObjectId )
 					.AddOneOfTerm( SystemFields.State, new[] { 0, base.ClientViewId } )
 					.Not = true;
 			}
@@ -1121,15 +1121,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			DeleteQueryBuilder deleteSignatureQuery = 
 				DeleteQueryBuilder.Create( SystemTables.Signatures, Database ).SetQueryName( "A85F276A-A673-4EAF-839F-571642E95B05" )
 				.DeleteWithRowLock()
-				.WithTerm( Fields.Signatures.PK, OperationType.EqualTo, signature.Key )
+				.WithTerm( Fields.Signatures.PK, OperationType.Equal, signature.Key )
 				// Не администратор удаляет только подписи в исходном состоянии
-				.WithTermIf( !Session.Access.IsAdministrator, Fields.Signatures.State, OperationType.EqualTo, 0 );
+				.WithTermIf( !Session.Access.IsAdministrator, Fields.Signatures.State, OperationType.Equal, 0 );
 
 			// Непомеченные подписи
 			{
 				deleteSignatureQuery.CheckNotExistsSelect = SelectQueryBuilder.Create( signedObjectGroup, Database ).SetTop( 1 )
 					.AddField( SystemFields.PrimaryKey )
-					.WithTerm( SystemFields.ObjectID, OperationType.EqualTo, signature.ObjectId )
+					.WithTerm( SystemFields.ObjectID, OperationType.Equal, signature.ObjectId )
 					.WithNotOneOfTerm( SystemFields.State, new[] { 0, base.ClientViewId } );
 			}
 
@@ -1153,11 +1153,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			query.SetFieldValue( Fields.Signatures.Actual, 0 );
 
 			query.Where
-				.AddTerm( Fields.Signatures.ObjectPK, OperationType.EqualTo, objectPK )
-				.AddTerm( Fields.Signatures.ReferenceID, OperationType.EqualTo, signature.ReferenceId )
-				.AddTerm( Fields.Signatures.SignatureID, OperationType.EqualTo, signature.TypeId )
-				.AddTerm( Fields.Signatures.State, OperationType.EqualTo, (int)SignatureState.Signed ) // только подписанные подписи
-				.AddTerm( Fields.Signatures.UserID, OperationType.EqualTo, signature.UserId )
+				.AddTerm( Fields.Signatures.ObjectPK, OperationType.Equal, objectPK )
+				.AddTerm( Fields.Signatures.ReferenceID, OperationType.Equal, signature.ReferenceId )
+				.AddTerm( Fields.Signatures.SignatureID, OperationType.Equal, signature.TypeId )
+				.AddTerm( Fields.Signatures.State, OperationType.Equal, (int)SignatureState.Signed ) // только подписанные подписи
+				.AddTerm( Fields.Signatures.UserID, OperationType.Equal, signature.UserId )
 				.AddTerm( Fields.Signatures.Actual, OperationType.NotEqual, 0 );
 
 			query.ExecuteNonQuery();
@@ -1183,19 +1183,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// signature requires users acceess check ?
 			int usersAccessType = SelectQueryBuilder.Create( SystemTables.SignatureTypes, Database )
 				.AddField( Fields.SignatureTypes.UsersAccessType )
-				.WithTerm(Fields.SignatureTypes.PK, OperationType.EqualTo, signatureType) // by signature type
+				.WithTerm(Fields.SignatureTypes.PK, OperationType.Equal, signatureType) // by signature type
 				.ExecuteInt();
 
 			// selecting user names
 			SelectQueryBuilder selectQuery = SelectQueryBuilder.Create( SystemTables.SignatureTypeAccessUsers, Database )
 				.AddField( Fields.Users.s_ObjectID )
-				.WithTerm(Fields.SignatureTypeAccessUsers.SignatureTypeID, OperationType.EqualTo, signatureType) // by signature type
+				.WithTerm(Fields.SignatureTypeAccessUsers.SignatureTypeID, OperationType.Equal, signatureType) // by signature type
 				.WithOneOfTerm(Fields.Users.s_ObjectID, userIds); // by user ids
 
 			// join with ...
 			selectQuery.AddJoin( base.Table( "Users" ), JoinType.Inner )
 				.On
-				.AddTerm( userNameField, OperationType.EqualTo, accessUserGuidField )
+				.AddTerm( userNameField, OperationType.Equal, accessUserGuidField )
 				;
 
 			int usersCount = selectQuery.ExecuteInt();
@@ -1228,22 +1228,22 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					SelectQueryBuilder selectQuery = SelectQueryBuilder.Create( group, Alias( group ), Database );
 					selectQuery.Top = 1;
-					selectQuery.Where.AddTerm( group, SystemFields.ObjectID, OperationType.EqualTo, objectId );
+					selectQuery.Where.AddTerm( group, SystemFields.ObjectID, OperationType.Equal, objectId );
 
 					for ( ParameterGroup currGroup = group; ; currGroup = masterGroup )
 					{
 						masterGroup = groupsGateway.GetParameterGroup( currGroup.MasterGroupId );
 
 						Join join = selectQuery.AddJoin( masterGroup, Alias( masterGroup ), JoinType.Inner );
-						join.On.AddTerm( masterGroup, SystemFields.ObjectID, OperationType.EqualTo, currGroup, SystemFields.MasterObjectID );
-						join.On.AddTerm( masterGroup, SystemFields.VersionNumber, OperationType.EqualTo, currGroup, SystemFields.VersionNumber );
+						join.On.AddTerm( masterGroup, SystemFields.ObjectID, OperationType.Equal, currGroup, SystemFields.MasterObjectID );
+						join.On.AddTerm( masterGroup, SystemFields.VersionNumber, OperationType.Equal, currGroup, SystemFields.VersionNumber );
 
 						if ( masterGroup.GroupType == ParameterGroupType.ReferenceRevisions )
 						{
 							if (version == 0)
-								selectQuery.Where.AddTerm(masterGroup, SystemFields.ActualVersion, OperationType.EqualTo, 1);
+								selectQuery.Where.AddTerm(masterGroup, SystemFields.ActualVersion, OperationType.Equal, 1);
 							else
-								selectQuery.Where.AddTerm(masterGroup, SystemFields.VersionNumber, OperationType.EqualTo, version);
+								selectQuery.Where.AddTerm(masterGroup, SystemFields.VersionNumber, OperationType.Equal, version);
 
 							selectQuery.AddField( masterGroup, SystemFields.ObjectID );
 							break;

@@ -305,7 +305,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.On.AddTermEquals(_masterAlias, SystemFields.Id, "linkTable", LinkSystemFields.MasterId);
 
 			// The active-link filter is added only when the first settings entry supports desktop.
-			linkedObjectsDataQuery.WithTermIf(firstObjectLoadSettings.SupportDesktop, "linkTable", LinkSystemFields.Active, OperationType.EQ, 0);
+			linkedObjectsDataQuery.WithTermIf(firstObjectLoadSettings.SupportDesktop, "linkTable", LinkSystemFields.Active, OperationType.Equal, 0);
 
 			return linkedObjectsDataQuery;
 		}
@@ -328,7 +328,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 			result.Where.AddOneOfExistsTerm(objectIds);
 
-			objectIds.WithTerm("ObjectVersions", SystemFields.Id, OperationType.EQ, _masterAlias, SystemFields.Id);
+			objectIds.WithTerm("ObjectVersions", SystemFields.Id, OperationType.Equal, _masterAlias, SystemFields.Id);
 
 			// A row passes when its version equals the requested one, or when the requested
 			// version is 0 and the row is flagged as not existing.

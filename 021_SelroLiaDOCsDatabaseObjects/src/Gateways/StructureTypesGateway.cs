@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .AddField(SystemFields.Id)
                 .WithTerm(
                     Field(_isDefaultStructureFieldName),
-                    OperationType.Equally,
+                    OperationType.Equal,
                     Database.ValuesManager.TrueValueString)
                 .ExecuteInt();
         }
@@ -118,7 +118,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             return SelectQueryBuilder.Create(SystemTables.UsingInStructures, Database)
                 .SetQueryName("{FAA3895C-B096-4F88-BE28-2B1E0EDDAC2D}")
                 .AddField(Fields.UsingInStructures.StructureTypeId)
-                .WithTerm(Fields.UsingInStructures.NomenclatureLinkId, OperationType.Equally, nomenclatureLinkId)
+                .WithTerm(Fields.UsingInStructures.NomenclatureLinkId, OperationType.Equal, nomenclatureLinkId)
                 .ExecuteList<int>(distinct: true);
         }
 
@@ -181,8 +181,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 ValidateStructureTypesAccess(nomenclatureLinkId, new[] { structureTypeId });
 
                 DeleteQueryBuilder query = DeleteQueryBuilder.Create(SystemTables.UsingInStructures, Database)
-                                          .WithTerm(Fields.UsingInStructures.StructureTypeId, OperationType.Equally, structureTypeId)
-                                          .WithTerm(Fields.UsingInStructures.NomenclatureLinkId, OperationType.Equally, nomenclatureLinkId);
+                                          .WithTerm(Fields.UsingInStructures.StructureTypeId, OperationType.Equal, structureTypeId)
+                                          .WithTerm(Fields.UsingInStructures.NomenclatureLinkId, OperationType.Equal, nomenclatureLinkId);
 
                 query.ExecuteNonQuery();
 
@@ -215,7 +215,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // The link's rows are replaced wholesale: all are deleted, then the full requested
                 // set is inserted. Both steps run in one transaction, so a failure leaves the
                 // saved set intact.
-                DeleteQueryBuilder.Create(SystemTables.UsingInStructures, Database).WithTerm(Fields.UsingInStructures.NomenclatureLinkId, OperationType.Equally, nomenclatureLinkId).ExecuteNonQuery();
+                DeleteQueryBuilder.Create(SystemTables.UsingInStructures, Database).WithTerm(Fields.UsingInStructures.NomenclatureLinkId, OperationType.Equal, nomenclatureLinkId).ExecuteNonQuery();
 
                 var insertQuery = new InsertMultipleRowsQueryBuilder(SystemTables.UsingInStructures, Database);
                 insertQuery.AddField<Fields.UsingInStructures>(Fields.UsingInStructures.StructureTypeId);
@@ -245,7 +245,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 ValidateStructureTypesAccess(nomenclatureLinkId, changedStructureIds);
 
                 DeleteQueryBuilder.Create(SystemTables.UsingInStructures, Database)
-                    .WithTerm(Fields.UsingInStructures.NomenclatureLinkId, OperationType.Equally, nomenclatureLinkId)
+                    .WithTerm(Fields.UsingInStructures.NomenclatureLinkId, OperationType.Equal, nomenclatureLinkId)
                     .WithOneOfTerm(Fields.UsingInStructures.StructureTypeId, removingStructureTypeIds)
                     .ExecuteNonQuery();
 
@@ -390,17 +390,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     .WithTerm(
                         _structureTypesAlias,
                         _shareAccessForAllContextsField,
-                        OperationType.Equally,
+                        OperationType.Equal,
                         Database.ValuesManager.TrueValueString)
                     .WithTerm(
                         _structureTypesAlias,
                         SystemFields.ActualVersion,
-                        OperationType.Equally,
+                        OperationType.Equal,
                         1)
                     .WithTerm(
                         _structureTypesAlias,
                         SystemFields.Deleted,
-                        OperationType.Equally,
+                        OperationType.Equal,
                         0)
                     .ExecuteList<int>(distinct: true);
             }
@@ -424,7 +424,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             SelectQueryBuilder queryBuilder = SelectQueryBuilder.Create(structuresGroup, Database).AddField(SystemFields.Id);
 
             // An empty Guid in the parent-structure field marks a structure type with no parent.
-            queryBuilder.WithTerm(Field(field.FieldName), OperationType.Equally, ValuesToEscapedConverter.EscapeGuid(queryBuilder, Guid.Empty));
+            queryBuilder.WithTerm(Field(field.FieldName), OperationType.Equal, ValuesToEscapedConverter.EscapeGuid(queryBuilder, Guid.Empty));
 
             return queryBuilder.Get<List<int>>();
         }
@@ -491,7 +491,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // parent structure and, where dates are tracked, finish today or later.
             void AddSearchHierarchyLinksTerms(TermBlock termBlock)
             {
-                termBlock.AddTerm(hierarchyGroupAlias, SystemFields.StructureTypeId, OperationType.Equally, parentStructureId);
+                termBlock.AddTerm(hierarchyGroupAlias, SystemFields.StructureTypeId, OperationType.Equal, parentStructureId);
 
                 if (hierarchyGroup.SupportsDesignContexts)
                 {
@@ -501,7 +501,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     TermBlock designContextTermsBlock = termBlock.AddBlock(LogicalOperatorType.Or, "DesignContextTermsBlock");
 
                     TermBlock originalDesigneContextTermsBlock = designContextTermsBlock.AddBlock(LogicalOperatorType.And, "OriginalDesignContextTermsBlock");
-                    originalDesigneContextTermsBlock.AddTerm(hierarchyGroupAlias, SystemFields.ObjectDesignContext, OperationType.Equally, 0);
+                    originalDesigneContextTermsBlock.AddTerm(hierarchyGroupAlias, SystemFields.ObjectDesignContext, OperationType.Equal, 0);
 
                     if (designContextId > 0)
                     {
@@ -510,15 +510,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         SelectQueryBuilder checkExistingDesignContextQuery = SelectQueryBuilder
                             .Create(hierarchyGroup, checkExistingDesignContextInnerTableAlias, Database)
                             .AddValueField(1)
-                            .WithTerm(checkExistingDesignContextInnerTableAlias, SystemFields.OriginalObjectId, OperationType.Equally, hierarchyGroupAlias, SystemFields.HierarchyLinkId)
-                            .WithTerm(checkExistingDesignContextInnerTableAlias, SystemFields.ObjectDesignContext, OperationType.Equally, designContextId)
+                            .WithTerm(checkExistingDesignContextInnerTableAlias, SystemFields.OriginalObjectId, OperationType.Equal, hierarchyGroupAlias, SystemFields.HierarchyLinkId)
+                            .WithTerm(checkExistingDesignContextInnerTableAlias, SystemFields.ObjectDesignContext, OperationType.Equal, designContextId)
                             .WithTerm(checkExistingDesignContextInnerTableAlias, SystemFields.DeletedInDesignContext, OperationType.NotEqual, 0);
 
                         originalDesigneContextTermsBlock.AddOneOfNotExistsTerm(checkExistingDesignContextQuery);
 
                         TermBlock notDefaultDesigneContextTermsBlock = designContextTermsBlock.AddBlock(LogicalOperatorType.And, "NotDefaultDesignContextTermsBlock");
-                        notDefaultDesigneContextTermsBlock.AddTerm(hierarchyGroupAlias, SystemFields.ObjectDesignContext, OperationType.Equally, designContextId);
-                        notDefaultDesigneContextTermsBlock.AddTerm(hierarchyGroupAlias, SystemFields.DeletedInDesignContext, OperationType.Equally, 0);
+                        notDefaultDesigneContextTermsBlock.AddTerm(hierarchyGroupAlias, SystemFields.ObjectDesignContext, OperationType.Equal, designContextId);
+                        notDefaultDesigneContextTermsBlock.AddTerm(hierarchyGroupAlias, SystemFields.DeletedInDesignContext, OperationType.Equal, 0);
                     }
                 }
 
@@ -552,7 +552,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // This is the recursive step: children of objects already found, so the whole subtree
             // below objectsIds is collected.
             searchDeliveredHierarchyLinksToImportQueryTemplate.AddJoin(findImportedLinksCte, findImportedLinksCte, JoinType.Inner, true)
-                .On.AddTerm(hierarchyGroupAlias, SystemFields.TreeParent, OperationType.Equally, findImportedLinksCte, "Ref_s_ObjectID");
+                .On.AddTerm(hierarchyGroupAlias, SystemFields.TreeParent, OperationType.Equal, findImportedLinksCte, "Ref_s_ObjectID");
             AddSearchHierarchyLinksTerms(searchDeliveredHierarchyLinksToImportQueryTemplate.Where);
 
             SelectQueryBuilder queryAlias = SelectQueryBuilder
@@ -616,7 +616,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // This drops an original when the CTE also found a context row that points to
                     // it through OriginalID, so only the override is imported.
                     queryAlias.AddTemporaryTableJoin(findImportedLinksCte, originLinkCheckJoinAlias, JoinType.LeftOuter)
-                        .On.AddTerm(getLinksIdsToImportQuery, "Ref_s_HierarchyLinkID", OperationType.Equally, originLinkCheckJoinAlias, "Ref_s_OriginalID");
+                        .On.AddTerm(getLinksIdsToImportQuery, "Ref_s_HierarchyLinkID", OperationType.Equal, originLinkCheckJoinAlias, "Ref_s_OriginalID");
 
                     queryAlias.WithTerm(
                         originLinkCheckJoinAlias,

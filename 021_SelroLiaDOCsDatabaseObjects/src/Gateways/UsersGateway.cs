@@ -92,10 +92,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 var activityDate = DateTime.Now.AddMonths(-activity);
                 var queryBuilder = SelectQueryBuilder.Create(MasterGroup, "US", Database);
                 queryBuilder.AddField(string.Empty, string.Format("COUNT({0})", queryBuilder.Field<SelroLia.DOCs.DatabaseObjects.Fields.ClientViews>("CV", SelroLia.DOCs.DatabaseObjects.Fields.ClientViews.Visits)), "Active");
-                queryBuilder.Where.AddTerm("US", SystemFields.Id, OperationType.Equ, queryBuilder.Escape(userID))
-                          .AddTerm("CV", SelroLia.DOCs.DatabaseObjects.Fields.ClientViews.LastVisit, OperationType.GrEqu, queryBuilder.Escape(activityDate));
+                queryBuilder.Where.AddTerm("US", SystemFields.Id, OperationType.Equal, queryBuilder.Escape(userID))
+                          .AddTerm("CV", SelroLia.DOCs.DatabaseObjects.Fields.ClientViews.LastVisit, OperationType.GreaterThanOrEqual, queryBuilder.Escape(activityDate));
                 queryBuilder.AddJoin(SelroLia.DOCs.DatabaseObjects.SystemTables.ClientViews, "CV").On
-                    .AddTerm("CV", "UserID", OperationType.Equ, "US", SystemFields.Id);
+                    .AddTerm("CV", "UserID", OperationType.Equal, "US", SystemFields.Id);
                 return queryBuilder.ExecuteScalar<int>() != 0;
             }
         }
@@ -106,7 +106,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 return SelectQueryBuilder.Create(SystemTables.ClientViews, Database)
                     .AddField(string.Empty, string.Format("COUNT({0})", Database.Naming.GetFieldName(SelroLia.DOCs.DatabaseObjects.Fields.ClientViews.s_ClientViewID)), "NotNewUser")
-                    .WithTerm(SelroLia.DOCs.DatabaseObjects.Fields.ClientViews.UserID, OperationType.Equ, userID)
+                    .WithTerm(SelroLia.DOCs.DatabaseObjects.Fields.ClientViews.UserID, OperationType.Equal, userID)
                     .ExecuteScalar<int>() == 0;
             }
         }
@@ -124,7 +124,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 var rigthsQuery = SelectQueryBuilder.Create(SystemTables.AccessRightsCache, Database);
                 rigthsQuery.Top = 1;
                 rigthsQuery.AddField(SelroLia.DOCs.DatabaseObjects.Fields.AccessRightsCache.arc_CommandID);
-                rigthsQuery.Where.AddTerm(SelroLia.DOCs.DatabaseObjects.Fields.AccessRightsCache.arc_CommandID, OperationType.Equ, rigthsQuery.Escape((int)AccessRightsCommand.Delete));
+                rigthsQuery.Where.AddTerm(SelroLia.DOCs.DatabaseObjects.Fields.AccessRightsCache.arc_CommandID, OperationType.Equal, rigthsQuery.Escape((int)AccessRightsCommand.Delete));
                 rigthsQuery.Where.AddOneOfTerm(SelroLia.DOCs.DatabaseObjects.Fields.AccessRightsCache.arc_UserID, userGroups);
 
                 return rigthsQuery.ExecuteScalar<int>() == 1;
@@ -147,7 +147,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 var queryBuilder = SelectQueryBuilder.Create(parameterGroup, session.Database);
                 queryBuilder.AddField(SystemFields.Id);
 
-                queryBuilder.Where.AddTerm(parameter, OperationType.Equ, queryBuilder.Escape(sid, 255));
+                queryBuilder.Where.AddTerm(parameter, OperationType.Equal, queryBuilder.Escape(sid, 255));
 
                 return queryBuilder.ExecuteInt();
             }
@@ -157,7 +157,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             return SelectQueryBuilder.Create(Table("Users"), Database)
                 .AddField(Field(SelroLia.DOCs.DatabaseObjects.Fields.Users.FullName))
-                .WithTerm(SelroLia.DOCs.DatabaseObjects.Fields.Users.s_ObjectID, OperationType.Equ, userId)
+                .WithTerm(SelroLia.DOCs.DatabaseObjects.Fields.Users.s_ObjectID, OperationType.Equal, userId)
                 .ExecuteScalar<string>(true);
         }
 
@@ -177,19 +177,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             query.RecursiveQuery.AddField(CteFieldID);
 
             var firstSelect = query.RecursiveQuery.RecursiveUnion.AddSelect(MasterGroup, "u");
-            firstSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equ, CTE_ID, SystemFields.Id);
-            firstSelect.AddJoin(MasterGroup, "u2").On.AddTerm("u2", SystemFields.Id, OperationType.Equ, CTE_ID, SystemFields.ParentGroupId)
-                                                           .AddTerm("u2", SystemFields.Deleted, OperationType.Equ, 0);
-            firstSelect.Where.AddTerm("u", SystemFields.Id, OperationType.Equ, userID)
-                             .AddTerm("u", SystemFields.ObjectTypeID, OperationType.Equ, (int)ClientTypes.User)
-                             .AddTerm("u", SystemFields.Deleted, OperationType.Equ, 0);
+            firstSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.Id);
+            firstSelect.AddJoin(MasterGroup, "u2").On.AddTerm("u2", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.ParentGroupId)
+                                                           .AddTerm("u2", SystemFields.Deleted, OperationType.Equal, 0);
+            firstSelect.Where.AddTerm("u", SystemFields.Id, OperationType.Equal, userID)
+                             .AddTerm("u", SystemFields.ObjectTypeID, OperationType.Equal, (int)ClientTypes.User)
+                             .AddTerm("u", SystemFields.Deleted, OperationType.Equal, 0);
             firstSelect.AddField(CTE_ID, SystemFields.ParentGroupId);
 
             var secondSelect = query.RecursiveQuery.RecursiveUnion.AddSelect(MasterGroup, "u");
-            secondSelect.AddTemporaryTableJoin(cteTableName, "parent").On.AddTerm("u", SystemFields.Id, OperationType.Equ, "parent", CteFieldID);
-            secondSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equ, CTE_ID, SystemFields.Id);
-            secondSelect.Where.AddTerm("u", SystemFields.ObjectTypeID, OperationType.Equ, (int)ClientTypes.User)
-                              .AddTerm("u", SystemFields.Deleted, OperationType.Equ, 0);
+            secondSelect.AddTemporaryTableJoin(cteTableName, "parent").On.AddTerm("u", SystemFields.Id, OperationType.Equal, "parent", CteFieldID);
+            secondSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.Id);
+            secondSelect.Where.AddTerm("u", SystemFields.ObjectTypeID, OperationType.Equal, (int)ClientTypes.User)
+                              .AddTerm("u", SystemFields.Deleted, OperationType.Equal, 0);
             secondSelect.AddField(CTE_ID, SystemFields.ParentGroupId);
 
             using (var reader = query.ExecuteReader())
@@ -228,20 +228,20 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             query.RecursiveQuery.AddField("GroupId");
 
             var firstSelect = query.RecursiveQuery.RecursiveUnion.AddSelect(MasterGroup, "u");
-            firstSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equ, CTE_ID, SystemFields.Id);
-            firstSelect.AddJoin(MasterGroup, "u2").On.AddTerm("u2", SystemFields.Id, OperationType.Equ, CTE_ID, SystemFields.ParentGroupId)
-                                                                .AddTerm("u2", SystemFields.Deleted, OperationType.Equ, 0);
+            firstSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.Id);
+            firstSelect.AddJoin(MasterGroup, "u2").On.AddTerm("u2", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.ParentGroupId)
+                                                                .AddTerm("u2", SystemFields.Deleted, OperationType.Equal, 0);
             firstSelect.Where.AddOneOfTerm("u", SystemFields.Id, userIDsQuery)
-                              .AddTerm("u", SystemFields.ObjectTypeID, OperationType.Equ, (int)ClientTypes.User)
-                              .AddTerm("u", SystemFields.Deleted, OperationType.Equ, 0);
+                              .AddTerm("u", SystemFields.ObjectTypeID, OperationType.Equal, (int)ClientTypes.User)
+                              .AddTerm("u", SystemFields.Deleted, OperationType.Equal, 0);
             firstSelect.AddField("u", SystemFields.Id);
             firstSelect.AddField(CTE_ID, SystemFields.ParentGroupId);
 
             var secondSelect = query.RecursiveQuery.RecursiveUnion.AddSelect(MasterGroup, "u");
-            secondSelect.AddTemporaryTableJoin(cteTableName, "parent").On.AddTerm("u", SystemFields.Id, OperationType.Equ, "parent", "GroupId");
-            secondSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equ, CTE_ID, SystemFields.Id);
-            secondSelect.Where.AddTerm("u", SystemFields.ObjectTypeID, OperationType.Equ, (int)ClientTypes.User)
-                              .AddTerm("u", SystemFields.Deleted, OperationType.Equ, 0);
+            secondSelect.AddTemporaryTableJoin(cteTableName, "parent").On.AddTerm("u", SystemFields.Id, OperationType.Equal, "parent", "GroupId");
+            secondSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.Id);
+            secondSelect.Where.AddTerm("u", SystemFields.ObjectTypeID, OperationType.Equal, (int)ClientTypes.User)
+                              .AddTerm("u", SystemFields.Deleted, OperationType.Equal, 0);
             secondSelect.AddField("parent", "UserId");
             secondSelect.AddField(CTE_ID, SystemFields.ParentGroupId);
 
@@ -287,7 +287,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var dataGateway = new ParameterGroupsGateway(this);
             var parameterGroup = dataGateway.GetParameterGroup(SystemObjects.UserParameters, true, true, true, true);
 
-            query.AddJoin(parameterGroup, "UPS", JoinType.LeftOuter).On.AddTerm("UPS", SystemFields.Id, OperationType.Equ, "USR", SystemFields.Id);
+            query.AddJoin(parameterGroup, "UPS", JoinType.LeftOuter).On.AddTerm("UPS", SystemFields.Id, OperationType.Equal, "USR", SystemFields.Id);
 
             query.AddField("USR", SystemFields.Id);
             query.AddField("UPS", Field("Login"));
@@ -314,7 +314,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 var defaultConfigId = SelectQueryBuilder
                     .Create(MasterGroup, Database)
                     .AddField(Fields.Users.ClientConfiguration)
-                    .WithTerm(SystemFields.Id, OperationType.Equ, userId)
+                    .WithTerm(SystemFields.Id, OperationType.Equal, userId)
                     .ExecuteScalar<Guid>();
 
                 if (defaultConfigId != Guid.Empty)

@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
                     .AddField(naming.GetFieldName("LinkGuidToLinkedReference"))
                     .AddField(naming.GetFieldName("LinkedReferenceClass"))
                     .AddField(naming.GetFieldName("UseLinkedInheritClasses"))
-                    .WithTerm(naming.GetFieldName("NomenclatureClass"), OperationType.Equality.GetOperation(), database.Escape(nomenclatureClass.Key.Guid), LogicalOperatorType.And);
+                    .WithTerm(naming.GetFieldName("NomenclatureClass"), OperationType.Equal.GetOperation(), database.Escape(nomenclatureClass.Key.Guid), LogicalOperatorType.And);
                 // Only the first settings row for the class is read; if none exists the guids stay
                 // empty, the group lookups return null and the method stops.
                 queryBuilder.Top = 1;

@@ -510,12 +510,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 			var configActionsGroupQuery =
 				SelectQueryBuilder.Create(configuratorsGroup, configuratorsGroupAlias, Database
-				).WithTerm(configuratorsGroupAlias, SystemFields.Guid, OperationType.Equals,
+				).WithTerm(configuratorsGroupAlias, SystemFields.Guid, OperationType.Equal,
 					configurationDataCteAlias, nameof(ConfigurationData.ReferenceConfigurator));
 
 			var termBlock = groupsWithConstantConfiguratorsQuery.Where.AddBlock();
-			termBlock.AddTerm(Fields.ParameterGroups.SupportsStructureTypes, OperationType.Equals, 1);
-			termBlock.AddTerm(Fields.ParameterGroups.SupportsConfigurationSettings, OperationType.Equals, 1);
+			termBlock.AddTerm(Fields.ParameterGroups.SupportsStructureTypes, OperationType.Equal, 1);
+			termBlock.AddTerm(Fields.ParameterGroups.SupportsConfigurationSettings, OperationType.Equal, 1);
 
 			groupsWithConstantConfiguratorsQuery.Where.AddOneOfNotExistsTerm(configActionsGroupQuery);
 			groupsWithConstantConfiguratorsQuery.AddField(Fields.ParameterGroups.Guid);
@@ -554,7 +554,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			updateConfigurationGuidQuery.RecursiveQuery = cte;
 
 			var joinTerm = new Term(Field<Fields.ParameterGroups>(Fields.ParameterGroups.Guid),
-				OperationType.Equals, Field(configurationDataCteAlias, nameof(ConfigurationData.ReferenceGuid)));
+				OperationType.Equal, Field(configurationDataCteAlias, nameof(ConfigurationData.ReferenceGuid)));
 
 			string oneOfConfiguratorExpression;
 			if (Database.DatabaseServer == DatabaseServerType.Oracle)

@@ -60,7 +60,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Queries
 
             var updateTableQuery = UpdateQueryBuilder.Create(SystemTables.ParameterGroups, Database);
             updateTableQuery.SetFieldValue(Fields.ParameterGroups.TableName, updateTableQuery.Escape(Group.TableName));
-            updateTableQuery.Where.AddTerm(Fields.ParameterGroups.PK, OperationType.Equals.GetOperation(), Group.Key.Id);
+            updateTableQuery.Where.AddTerm(Fields.ParameterGroups.PK, OperationType.Equal.GetOperation(), Group.Key.Id);
 
             return updateTableQuery.ExecuteNonQuery();
         }

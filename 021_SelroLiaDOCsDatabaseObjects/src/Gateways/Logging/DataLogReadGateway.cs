@@ -248,7 +248,7 @@ public sealed class DataLogReadGateway : DynamicDataTableReader
 			.AddField(Fields.ParameterGroups.LogData)
 			.AddValueField(-1, rowsCountField, true)
 			.WithTerm(Fields.ParameterGroups.LogData, OperationType.NotEqual, 1)
-			.WithTerm(Fields.ParameterGroups.LogDataTableName, OperationType.IsNull, Database.ValuesManager.NullValueString);
+			.WithTerm(Fields.ParameterGroups.LogDataTableName, OperationType.Is, Database.ValuesManager.NullValueString);
 
 		selectLoggedReferences.AddUnion(true)
 			.AddSelectQuery(negativeRowsCounts, addParenthesis: true);

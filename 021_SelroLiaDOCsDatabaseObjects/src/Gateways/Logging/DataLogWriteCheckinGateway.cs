@@ -99,7 +99,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 				},
 				LoadVersion = -1,
 			};
-			loadSettings.SearchTerms.AddTerm(parameterGroup.Id, SystemFields.ObjectID, OperationType.In, checkedInObjects);
+			loadSettings.SearchTerms.AddTerm(parameterGroup.Id, SystemFields.ObjectID, OperationType.IsOneOf, checkedInObjects);
 			loadSettings.LoadParameters.Groups.Add(parameterGroup.Id);
 			loadSettings.LoadParameters.Parameters.AddRange(parameterGroupParameterIds);
 

@@ -322,15 +322,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
             _ = query.AddJoin(userName, _upAlias, JoinType.LeftOuter)
                 .JoinWithNoLock()
                 .On
-                .AddTerm(_upAlias, SystemFields.PK, OperationType.Equals, _importDataLogAlias, Fields.ImportLog.UserId);
+                .AddTerm(_upAlias, SystemFields.PK, OperationType.Equal, _importDataLogAlias, Fields.ImportLog.UserId);
 
             _ = query.AddJoin(SystemTables.Hosts, _hostAlias, JoinType.LeftOuter)
                 .On
-                .AddTerm(_hostAlias, Fields.Hosts.HostID, OperationType.Equals, _importDataLogAlias, Fields.ImportLog.HostId);
+                .AddTerm(_hostAlias, Fields.Hosts.HostID, OperationType.Equal, _importDataLogAlias, Fields.ImportLog.HostId);
 
             _ = query.AddJoin(SystemTables.ParameterGroups, _parameterGroupAlias, JoinType.LeftOuter)
                 .On
-                .AddTerm(_parameterGroupAlias, Fields.ParameterGroups.PK, OperationType.Equals, _importDataLogAlias, Fields.ImportLog.GroupID);
+                .AddTerm(_parameterGroupAlias, Fields.ParameterGroups.PK, OperationType.Equal, _importDataLogAlias, Fields.ImportLog.GroupID);
 
             query.AddField(_importDataLogAlias, Fields.ImportLog.PK)
                 .AddField(_importDataLogAlias, Fields.ImportLog.EventType)
@@ -371,7 +371,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 
             _ = queryBuilder.AddJoin(SystemTables.ParameterGroups, _parameterGroupAlias, JoinType.LeftOuter)
                 .On
-                .AddTerm(_parameterGroupAlias, Fields.ParameterGroups.PK, OperationType.Equals, _importDataLogAlias, Fields.ImportLog.GroupID);
+                .AddTerm(_parameterGroupAlias, Fields.ParameterGroups.PK, OperationType.Equal, _importDataLogAlias, Fields.ImportLog.GroupID);
 
             // DISTINCT applies to the pair of values, so one file name can come back with several
             // captions; the Contains checks below remove those repeats. Contains makes this

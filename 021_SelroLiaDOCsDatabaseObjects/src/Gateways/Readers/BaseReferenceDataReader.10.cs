@@ -178,7 +178,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				if (addFilterTerms && !isUsingPrePostQueriesEngine)
 				{
 					explicitObjectsQuery.Where.Add(new Term(cumulativeOperationsCount.ToString(),
-							OperationType.LessThanOrEqualTo, actualInheritanceLevel));
+							OperationType.LessThanOrEqual, actualInheritanceLevel));
 
 					nextJoinQuery.WithTerm(levelObjectsAlias, leftName, OperationType.LessThan, actualInheritanceLevel);
 				}

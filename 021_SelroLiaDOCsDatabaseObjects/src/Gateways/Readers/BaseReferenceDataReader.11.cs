@@ -101,7 +101,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 .AddField(SystemFields.ParentId)
                 .AddValueFieldIf(addLevel, 1, "Level", true)
                 .WithOneOfTermIf(ObjectIds.Count > 1, fieldDescription, ObjectIds, LogicalOperatorType.And)
-                .WithTermIf(ObjectIds.Count <= 1, fieldDescription, OperationType.Equals, ObjectIds[0]);
+                .WithTermIf(ObjectIds.Count <= 1, fieldDescription, OperationType.Equal, ObjectIds[0]);
             AddRecursiveTerms(mainGroup, null, levelRecursiveQuery.Where);
 
             // The recursive member joins each level's rows back to the CTE to find the next level,
@@ -116,14 +116,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // Zero or a positive level walks down (child ParentId equals the found ObjectId); a
             // negative level walks up (child ObjectId equals the found ParentId).
             if (inheritanceLevel >= 0)
-                joinCte.On.AddTerm("LevelObjectsJoin", "Ref_s_ObjectID", OperationType.Equals, "Ref_ChildID", SystemFields.ParentId);
+                joinCte.On.AddTerm("LevelObjectsJoin", "Ref_s_ObjectID", OperationType.Equal, "Ref_ChildID", SystemFields.ParentId);
             else
-                joinCte.On.AddTerm("LevelObjectsJoin", "Ref_s_ParentID", OperationType.Equals, "Ref_ChildID", SystemFields.ObjectId);
+                joinCte.On.AddTerm("LevelObjectsJoin", "Ref_s_ParentID", OperationType.Equal, "Ref_ChildID", SystemFields.ObjectId);
 
             // The depth is capped at |inheritanceLevel|; zero and Int32.MinValue leave it
             // unbounded, and MinValue is left out because Math.Abs would overflow on it.
             if (inheritanceLevel != 0 && inheritanceLevel != Int32.MinValue)
-                joinRecursiveQuery.WithTerm("LevelObjectsJoin", "Level", OperationType.Less, Math.Abs(inheritanceLevel), LogicalOperatorType.And);
+                joinRecursiveQuery.WithTerm("LevelObjectsJoin", "Level", OperationType.LessThan, Math.Abs(inheritanceLevel), LogicalOperatorType.And);
 
             AddRecursiveTerms(mainGroup, "Ref_ChildID", joinRecursiveQuery.Where);
 
@@ -163,7 +163,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             var levelObjects = query.FindRecursiveQuery(Table("LevelObjects", true)) ?? throw new InvalidOperationException("CTE 'LevelObjects' not found in main query");
             var distinctTableName = levelObjects.CreateTableVariable ? levelObjects.TableVariableName : levelObjects.Table;
             var join = query.AddTemporaryTableJoin(distinctTableName, "DistinctLevelObjectsJoin", JoinType.Inner);
-            join.On.AddTerm("DistinctLevelObjectsJoin", "Ref_s_PK", OperationType.Equals, Alias(mainGroup), SystemFields.PK);
+            join.On.AddTerm("DistinctLevelObjectsJoin", "Ref_s_PK", OperationType.Equal, Alias(mainGroup), SystemFields.PK);
 
             // An ancestor walk without IncludeParents has the starting objects in its own anchor
             // rows, so they are left out of the result.
@@ -175,7 +175,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 }
                 else
                 {
-                    join.On.AddTerm("DistinctLevelObjectsJoin", "Ref_s_ObjectID", OperationType.NotEquals, ObjectIds[0]);
+                    join.On.AddTerm("DistinctLevelObjectsJoin", "Ref_s_ObjectID", OperationType.NotEqual, ObjectIds[0]);
                 }
             }
 

@@ -180,9 +180,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			{
 				Join join = mainQuery.AddJoin(SystemTables.SelectionObjectsRanking, "sRanking", JoinType.LeftOuter);
 				TermBlock block = join.On.AddBlock();
-				block.AddTerm("sRanking", Fields.SelectionObjectsRanking.ReferenceID, OperationType.Equals, mainGroup.Key!.Id);
-				block.AddTerm("sRanking", Fields.SelectionObjectsRanking.ObjectID, OperationType.Equals, mainGroup, SystemFields.ObjectId);
-				block.AddTerm("sRanking", Fields.SelectionObjectsRanking.Context, OperationType.Equals, mainQuery.Escape(this.Settings.SelectionContext));
+				block.AddTerm("sRanking", Fields.SelectionObjectsRanking.ReferenceID, OperationType.Equal, mainGroup.Key!.Id);
+				block.AddTerm("sRanking", Fields.SelectionObjectsRanking.ObjectID, OperationType.Equal, mainGroup, SystemFields.ObjectId);
+				block.AddTerm("sRanking", Fields.SelectionObjectsRanking.Context, OperationType.Equal, mainQuery.Escape(this.Settings.SelectionContext));
 				string rankField = this.Field(Fields.SelectionObjectsRanking.Rank);
 				mainQuery.AddValueField(this.SysFunc.IsNull(this.Field("sRanking", Fields.SelectionObjectsRanking.Rank), 0), rankField)
 					.AddOrder(rankField, SortOrder.Descending);

@@ -485,7 +485,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 if (ComplexHierarchyParentId == 0 || ComplexHierarchyInheritanceLevel < 0)
                 {
                     hierBlock = resultsBlock.AddBlock(LogicalOperatorType.Or);
-                    hierBlock.AddTerm(hierId, OperationType.IsNull, Database.ValuesManager.NullValueString);
+                    hierBlock.AddTerm(hierId, OperationType.Is, Database.ValuesManager.NullValueString);
                 }
 
                 hierBlock.AddTerm("ResultsJoin", hierIdFieldAlias, OperationType.Equal, hierId);
@@ -550,7 +550,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if (ComplexHierarchyParentId == 0)
             {
                 Join join = mainQuery.AddJoin(searchQueryCteName, searchQueryCteName, JoinType.RightOuter);
-                cteSelectTermBlock.AddTerm(searchQueryCteName, searchPkFieldAlias, OperationType.IsNotNull, Database.ValuesManager.NullValueString);
+                cteSelectTermBlock.AddTerm(searchQueryCteName, searchPkFieldAlias, OperationType.IsNot, Database.ValuesManager.NullValueString);
                 resultsBlock = join.On.AddBlock(LogicalOperatorType.And);
             }
             else
@@ -586,7 +586,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     // hierarchy links are requested.
                     if (!Settings.HierarchyLinksOnly)
                     {
-                        termBlockComplexTerm.AddTerm(joinHierAlias, hierIdField, OperationType.IsNull, Database.ValuesManager.NullValueString);
+                        termBlockComplexTerm.AddTerm(joinHierAlias, hierIdField, OperationType.Is, Database.ValuesManager.NullValueString);
                     }
                 }
             }

@@ -125,7 +125,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				.AddFields(queryFields)
 				.WithTerm(
 					"RowNumber",
-					OperationType.LessOrEqual,
+					OperationType.LessThanOrEqual,
 					totalQuantity);
 		}
 
@@ -336,7 +336,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					secondParameterInfo = AddSearchFieldParameter(secondContext, true);
 				}
 
-				if(searchTerm.Operation == OperationType.ItemIn)
+				if(searchTerm.Operation == OperationType.IsOneOf)
 				{
 					// With the link optimisation the link holds only two records for the given
 					// group, so the filter already works at group level; a plain comparison
@@ -446,7 +446,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					context.SkipTerm = true; // уже обработан фильтр
 				}
 				else if(firstField.IsSystem && firstField.SystemField == SystemFields.ParentID && secondIsValue
-					&& (searchTerm.Operation is OperationType.IsNull or OperationType.IsNotNull)
+					&& (searchTerm.Operation is OperationType.Is or OperationType.IsNot)
 						)
 				{
 					// A null parent value on an item hierarchy means root-level objects, which
@@ -454,7 +454,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					if(secondOperand.Value == null && currentGroup.HierarchyType == ParameterGroupHierarchyType.Item)
 					{ // если значение фильтра для родителя равно null, значит нужны объекты корневого уровня, т.е. у которых родитель пуст или сами родители
 						secondOperand.Value = (DynamicData)0;
-						searchTerm.Operation = searchTerm.Operation == OperationType.IsNull
+						searchTerm.Operation = searchTerm.Operation == OperationType.Is
 							? OperationType.Equal
 							: OperationType.NotEqual;
 					}
@@ -525,7 +525,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 // Equality with null or an empty string becomes IS NULL or IS NOT NULL.
                 if (secondValue == null || secondValue.GetWrappedValue().Equals(string.Empty))
                 {
-                    context.Term.Operation = operation == OperationType.Equal ? OperationType.IsNull : OperationType.IsNotNull;
+                    context.Term.Operation = operation == OperationType.Equal ? OperationType.Is : OperationType.IsNot;
                     valueOperand.Value = null;
                 }
             }
@@ -592,7 +592,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             ;
 
             innerQuery.WithTerm(classTableAlias, Fields.Classes.PK, OperationType.Equal, classField);
-            innerQuery.WithTerm(classTableAlias, Fields.Classes.PK, OperationType.Greater, 0);
+            innerQuery.WithTerm(classTableAlias, Fields.Classes.PK, OperationType.GreaterThan, 0);
 
             return innerQuery;
         }

@@ -174,7 +174,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 string fieldNameTypeID = Field(searchFieldResult.Alias, "TypeID");
 
                 defaultTermBlock = new TermBlock(escapeQuery, LogicalOperatorType.And, string.Empty, string.Empty);
-                defaultTermBlock.AddTerm(fieldNameTypeID, OperationType.Equals, field.ParameterId);
+                defaultTermBlock.AddTerm(fieldNameTypeID, OperationType.Equal, field.ParameterId);
             }
 
             #endregion
@@ -224,7 +224,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                 {
                                     TermBlock innerTerms = rootInnerTermBlock.AddBlock(LogicalOperatorType.And);
 
-                                    var operationType = isContains ? OperationType.Equals : OperationType.NotEquals;
+                                    var operationType = isContains ? OperationType.Equal : OperationType.NotEqual;
 
                                     // Cross link values have the form "{group/id}". For example,
                                     // "{12/345}" gives group 12 and slave 345. A part that cannot
@@ -383,21 +383,21 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                         {
                             #region prepare search operands
 
-                            bool forceUseMaskSearch = operation == OperationType.MatchesMask || operation == OperationType.DoesNotMatchMask;
+                            bool forceUseMaskSearch = operation == OperationType.MatchMask || operation == OperationType.NotMatchMask;
 
                             bool isSpecialUserOperation = _userTypes.Contains(systemField) && _userAndValuesListOperatorTypes.Contains(operation);
 
                             defaultValue = valueOperand.Value;
 
-                            if (operation == OperationType.Equals || operation == OperationType.NotEquals)
+                            if (operation == OperationType.Equal || operation == OperationType.NotEqual)
                             {
                                 // Equality with a missing value becomes a null test, because "=
                                 // NULL" would match nothing.
                                 if (defaultValue == null)
                                 {
-                                    operation = operation == OperationType.Equals
-                                        ? OperationType.IsNull
-                                        : OperationType.IsNotNull;
+                                    operation = operation == OperationType.Equal
+                                        ? OperationType.Is
+                                        : OperationType.IsNot;
                                 }
                                 else if (isMSSQL)
                                 {
@@ -431,11 +431,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                 // strings, whatever the column type.
                                 paramType = ParameterTypeId.String;
                             }
-                            else if (operation == OperationType.IsNull || operation == OperationType.IsNotNull)
+                            else if (operation == OperationType.Is || operation == OperationType.IsNot)
                             {
-                                OperationType emptyStringOperation = operation == OperationType.IsNull
-                                    ? OperationType.Equals
-                                    : OperationType.NotEquals;
+                                OperationType emptyStringOperation = operation == OperationType.Is
+                                    ? OperationType.Equal
+                                    : OperationType.NotEqual;
 
                                 string emptyStringValue = Database.ValuesManager.BasicEmptyStringValue;
 
@@ -477,10 +477,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                 // filled value.
                                 if (defaultValue == null)
                                 {
-                                    operation = OperationType.IsNotNull;
+                                    operation = OperationType.IsNot;
                                 }
                             }
-                            else if ((operation == OperationType.EndsWith) || (operation == OperationType.DoesNotEndWith) || (operation == OperationType.DoesNotContain))
+                            else if ((operation == OperationType.EndsWith) || (operation == OperationType.DoesNotEndWith) || (operation == OperationType.NotContain))
                             {
                                 object wrappedValue = defaultValue?.GetWrappedValue();
 
@@ -492,8 +492,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                         // becomes IsNotNull, and EndsWith and DoesNotContain
                                         // become IsNull.
                                         operation = operation == OperationType.DoesNotEndWith
-                                            ? OperationType.IsNotNull
-                                            : OperationType.IsNull;
+                                            ? OperationType.IsNot
+                                            : OperationType.Is;
                                     }
                                     else
                                     {
@@ -545,13 +545,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                     if (defaultValue == null)
                                     {
                                         operation = operation == OperationType.EndsWith
-                                            ? OperationType.IsNotNull
-                                            : OperationType.IsNull;
+                                            ? OperationType.IsNot
+                                            : OperationType.Is;
                                     }
 
                                     paramType = ParameterTypeId.String;
                                 }
-                                else if (operation == OperationType.DoesNotContain)
+                                else if (operation == OperationType.NotContain)
                                 {
                                     if (isNotStringType)
                                     {
@@ -563,7 +563,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                     if (defaultValue == null)
                                     {
                                         // DoesNotContain with an empty pattern becomes IsNotNull.
-                                        operation = OperationType.IsNotNull;
+                                        operation = OperationType.IsNot;
                                     }
 
                                     paramType = ParameterTypeId.String;
@@ -679,9 +679,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                         bool isMinMaxSystemField = paramName.Contains(Field(SystemFields.ModificationDate));
                                         bool isSpecialCaseFieldForMinMax = isMinMaxSystemField || paramName.Contains(Field(SystemFields.CreationDate));
 
-                                        bool isNullOrNotNull = operation == OperationType.IsNull || operation == OperationType.IsNotNull;
-                                        bool isMoreOperation = operation == OperationType.MoreThan || operation == OperationType.MoreOrEquals;
-                                        bool isLessOperation = operation == OperationType.LessThan || operation == OperationType.LessOrEquals;
+                                        bool isNullOrNotNull = operation == OperationType.Is || operation == OperationType.IsNot;
+                                        bool isMoreOperation = operation == OperationType.GreaterThan || operation == OperationType.GreaterThanOrEqual;
+                                        bool isLessOperation = operation == OperationType.LessThan || operation == OperationType.LessThanOrEqual;
 
                                         // Creation and modification dates store sentinel values in
                                         // place of NULL. An IsNull or IsNotNull test against NULL
@@ -705,9 +705,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                                     break;
                                                 }
 
-                                                operationString = operation != OperationType.IsNull
-                                                    ? OperationType.NotEquals.GetOperation()
-                                                    : Database.GetOperation(OperationType.Equals, paramType);
+                                                operationString = operation != OperationType.Is
+                                                    ? OperationType.NotEqual.GetOperation()
+                                                    : Database.GetOperation(OperationType.Equal, paramType);
 
                                                 value = isMinMaxSystemField
                                                     ? minDateTime

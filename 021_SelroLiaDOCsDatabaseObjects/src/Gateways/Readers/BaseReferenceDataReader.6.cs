@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                         break;
 
-                    case OperationType.NotContains:
+                    case OperationType.NotContain:
 
                         if (!listValue.Name.Contains(value.ToString(), StringComparison.CurrentCultureIgnoreCase))
                         {
@@ -324,7 +324,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             }
 
 
-            var isLikeOperator = termOperation is OperationType.Contains or OperationType.NotContains or OperationType.StartsWith or OperationType.EndsWith;
+            var isLikeOperator = termOperation is OperationType.Contains or OperationType.NotContain or OperationType.StartsWith or OperationType.EndsWith;
 
             var isLeftParameterBool = leftParameterType == ParameterTypeId.Boolean;
             var isRightParameterBool = rightParameterType == ParameterTypeId.Boolean;

@@ -339,7 +339,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     }
                     else if (!joinWasCreated)
                     {
-                        onTerms.AddTerm(null, linkGroup, linkIdField, OperationType.Equals, linkGroup, linkReferenceGroup, systemIdField);
+                        onTerms.AddTerm(null, linkGroup, linkIdField, OperationType.Equal, linkGroup, linkReferenceGroup, systemIdField);
                     }
 
                     Aliases.AddConstantAlias(linkGroupAlias);
@@ -363,7 +363,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 else if (linkAction.LoadVersion)
                 {
                     var join = query.AddJoin(linkReferenceGroup, linkGroupAlias, JoinType.LeftOuter);
-                    join.On.AddTerm(null, linkGroup, linkIdField, OperationType.Equals, linkGroup, linkReferenceGroup, systemIdField);
+                    join.On.AddTerm(null, linkGroup, linkIdField, OperationType.Equal, linkGroup, linkReferenceGroup, systemIdField);
 
                     Aliases.AddConstantAlias(linkGroupAlias);
                     var select = query.AddField(linkGroup, linkReferenceGroup, SystemFields.VersionId);
@@ -545,7 +545,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                 if (!joinWasCreated && Settings.LoadDeleted != DeletedLoadSettings.RestoredAfterReferenceRemoval)
                 {
-                    linkReferenceJoin.On.AddTerm(linkGroupAlias, LinkSystemFields.Archival, OperationType.NotEquals, ClientViewId);
+                    linkReferenceJoin.On.AddTerm(linkGroupAlias, LinkSystemFields.Archival, OperationType.NotEqual, ClientViewId);
                 }
             }
             else
@@ -558,7 +558,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if(linkGroup.IsAsymmetricLink)
             {
                 var linkDirection = isMainGroupMaster ? LinkDirection.DetailToMaster : LinkDirection.MasterToDetail;
-                linkReferenceJoin.On.AddTerm(linkGroupAlias, LinkSystemFields.LinkDirection, OperationType.NotEquals, (int) linkDirection);
+                linkReferenceJoin.On.AddTerm(linkGroupAlias, LinkSystemFields.LinkDirection, OperationType.NotEqual, (int) linkDirection);
             }
 
             var joinInfo = new JoinLinkGroupInfo(linkReferenceJoin, mainGroup, isMainGroupMaster, linkReadAction, linkGroup, linkReferenceGroup,

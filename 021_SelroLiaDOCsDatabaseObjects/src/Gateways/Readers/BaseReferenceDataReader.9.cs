@@ -119,7 +119,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 				hasChildrenQuery.WithTerm(mainGroupAlias, SystemFields.ID, OperationType.Equal, hasChildrenAlias, SystemFields.ParentID);
 				// A ParentID of 0 or below is treated as no parent, so such rows are never counted
 				// as children.
-				hasChildrenQuery.WithTerm(hasChildrenAlias, SystemFields.ParentID, OperationType.Greater, 0);
+				hasChildrenQuery.WithTerm(hasChildrenAlias, SystemFields.ParentID, OperationType.GreaterThan, 0);
 			}
 
 			if(mainGroup.SupportsConfigurationSettings) {

@@ -444,12 +444,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             var filter = (Settings.Filter ?? (Settings.Filter = new LoadSettingsFilter {Terms = new TermGroup()}));
             // Despite its name, "count" holds the largest id in the window. This bounds ids with
             // "Less" on that value.
-            filter.Terms.AddTerm(mainGroup.Key.Id, SystemFields.Id, OperationType.Less, count);
+            filter.Terms.AddTerm(mainGroup.Key.Id, SystemFields.Id, OperationType.LessThan, count);
             // A start of 0 means there was no offset or no minimum was found, so no lower bound is
             // added.
             if (start > 0)
             {
-                filter.Terms.AddTerm(mainGroup.Key.Id, SystemFields.Id, OperationType.Greater, start);
+                filter.Terms.AddTerm(mainGroup.Key.Id, SystemFields.Id, OperationType.GreaterThan, start);
             }
         }
 
@@ -487,15 +487,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 // запрос, возвращающий диапазон
                 if (hasOffset)
                 {
-                    wrappedQuery.WithTerm(_subAlias, _rankAlias, OperationType.GreaterOrEqual, offsetValue);
+                    wrappedQuery.WithTerm(_subAlias, _rankAlias, OperationType.GreaterThanOrEqual, offsetValue);
                     if (hasCount)
                     {
-                        wrappedQuery.WithTerm(_subAlias, _rankAlias, OperationType.Less, offsetValue + countValue);
+                        wrappedQuery.WithTerm(_subAlias, _rankAlias, OperationType.LessThan, offsetValue + countValue);
                     }
                 }
                 else if (hasCount)
                 {
-                    wrappedQuery.WithTerm(_subAlias, _rankAlias, OperationType.Less, countValue);
+                    wrappedQuery.WithTerm(_subAlias, _rankAlias, OperationType.LessThan, countValue);
                 }
                 else
                 {

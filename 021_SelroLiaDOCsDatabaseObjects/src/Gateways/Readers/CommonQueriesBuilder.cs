@@ -133,7 +133,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // joins the OR block.
             if (!string.IsNullOrEmpty(lastLinkAlias) && string.Equals(context.PrevAlias, lastLinkAlias) && context.IsFilterNegativeOperation && !context.UseAllQuantifier)
             {
-                tempDsTerm.AddTerm(query.Field(digitalStructureAlias, "Ref_s_ObjectID"), OperationType.Null, gateway.ValuesManager.NullValueString);
+                tempDsTerm.AddTerm(query.Field(digitalStructureAlias, "Ref_s_ObjectID"), OperationType.Is, gateway.ValuesManager.NullValueString);
             }
             tempDsTerms.Add(key, tempDsTerm);
             return join;
@@ -444,14 +444,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             var dataIsNullTerm = context.AppendixTerms.AddBlock(LogicalOperatorType.Or);
             if (field.IsSystem)
             {
-                dataIsNullTerm.AddTerm(tableOneToJoinAlias, SystemFields.Ref_s_ObjectID, OperationType.Null, value);
+                dataIsNullTerm.AddTerm(tableOneToJoinAlias, SystemFields.Ref_s_ObjectID, OperationType.Is, value);
             }
             else
             {
                 var parameterInfo = context.SearchFieldResult.ParameterInfo;
                 var parameterType = parameterInfo.ParameterType;
                 var parameterName = query.Field(parameterInfo.FieldName);
-                dataIsNullTerm.AddTerm(tableOneToJoinAlias, parameterName, OperationType.Null, value);
+                dataIsNullTerm.AddTerm(tableOneToJoinAlias, parameterName, OperationType.Is, value);
                 if (ParameterTypeInfo.IsString(parameterType))
                 {
                     dataIsNullTerm.AddTerm(tableOneToJoinAlias, parameterName, gateway.GetOperation(OperationType.Equal, parameterType), valuesManager.EmptyStringValue);
@@ -467,7 +467,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
         public static bool TryAddClassTermsForTableOneToOne(SearchFieldParameterContext context, TermBlock targetBlock)
         {
-            if (context.Term.Operation != OperationType.Null)
+            if (context.Term.Operation != OperationType.Is)
             {
                 return false;
             }
@@ -580,7 +580,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         private static TermBlock CreateTableOneToTermBlock(QueryBuilder query, string parameterName)
         {
             var addedTermBlock = new TermBlock(query, LogicalOperatorType.And);
-            addedTermBlock.AddTerm(parameterName, OperationType.Null, query.Database.ValuesManager.NullValueString);
+            addedTermBlock.AddTerm(parameterName, OperationType.Is, query.Database.ValuesManager.NullValueString);
             return addedTermBlock;
         }
 

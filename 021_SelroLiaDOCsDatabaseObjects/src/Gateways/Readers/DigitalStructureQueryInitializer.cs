@@ -217,7 +217,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// For an instance-capable root level of a complex hierarchy, folders are excluded.
 			if (ParameterGroup.SupportsObjectsInstances && isComplexHierarchyReader && isObjectRoot)
 			{
-				digitalStructureTermGroupBlock.AddTerm(groupAlias, SystemFields.IsFolder, OperationType.Equals, 0);
+				digitalStructureTermGroupBlock.AddTerm(groupAlias, SystemFields.IsFolder, OperationType.Equal, 0);
 			}
 
 			SelectQueryBuilderJoinsMap joinsMapping = dshQuery.JoinsMapping;
@@ -434,10 +434,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			DatabaseGateway database = digitalStructureQuery.Database;
 			// The block is ORed: hierarchy link present, OR (link absent AND begin date check).
 			TermBlock dateBlock = digitalStructureQuery.Where.AddBlock(LogicalOperatorType.Or, "DateBlock");
-			dateBlock.AddTerm(args.LinkToHierarchyGroupAlias, hierarchyLinkFieldInLink, OperationType.IsNotNull, database.ValuesManager.NullValueString);
+			dateBlock.AddTerm(args.LinkToHierarchyGroupAlias, hierarchyLinkFieldInLink, OperationType.IsNot, database.ValuesManager.NullValueString);
 
 			TermBlock rootInstanceDateBlock = dateBlock.AddBlock(LogicalOperatorType.And, "RootInstanceDateBlock");
-			rootInstanceDateBlock.AddTerm(args.LinkToHierarchyGroupAlias, hierarchyLinkFieldInLink, OperationType.IsNull, database.ValuesManager.NullValueString);
+			rootInstanceDateBlock.AddTerm(args.LinkToHierarchyGroupAlias, hierarchyLinkFieldInLink, OperationType.Is, database.ValuesManager.NullValueString);
 
 			// Root instances, whose hierarchy link field is null, are kept only if they begin
 			// before the day after the activity date. That is begin < date + 1 day, which includes
@@ -513,23 +513,23 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				Join linkToHierarchyJoin = recursiveAltRepQuery.AddJoin(linkToHierarchyGroup, linkToHierarchyGroupAlias, JoinType.Inner);
 				linkToHierarchyJoin.On.AddTerm(
 					Reader.Field(linkToObjectGroupAlias, hierarchyLinkFieldInLink),
-					OperationType.Equals,
+					OperationType.Equal,
 					Reader.Field(linkToHierarchyGroupAlias, hierarchyObjectFieldInLink));
 				recursiveAltRepQuery
-					.WithTerm(Reader.Field(linkToHierarchyGroupAlias, linkHierarchyObjectFieldInLink), OperationType.Equals, Reader.Field(hierarchyGroupAlias, SystemFields.Link))
-					.WithTerm(Reader.Field(linkToObjectGroupAlias, linkMasterObjectFieldInLink), OperationType.Equals, Reader.Field(hierarchyGroupAlias, SystemFields.Id));
+					.WithTerm(Reader.Field(linkToHierarchyGroupAlias, linkHierarchyObjectFieldInLink), OperationType.Equal, Reader.Field(hierarchyGroupAlias, SystemFields.Link))
+					.WithTerm(Reader.Field(linkToObjectGroupAlias, linkMasterObjectFieldInLink), OperationType.Equal, Reader.Field(hierarchyGroupAlias, SystemFields.Id));
 				AddLinksTerms(linkToHierarchyJoin.On, linkToHierarchyGroupAlias);
 
 				Join instancesJoin = recursiveAltRepQuery.AddJoin(instancesGroup, instancesGroupAlias, JoinType.Inner);
-				instancesJoin.On.AddTerm(Reader.Field(linkToObjectGroupAlias, hierarchyLinkFieldInLink), OperationType.Equals, Reader.Field(instancesGroupAlias, SystemFields.Id));
-				instancesJoin.On.AddTerm(Reader.Field(instancesGroupAlias, SystemFields.ParentId), OperationType.Equals, instanceParentId);
+				instancesJoin.On.AddTerm(Reader.Field(linkToObjectGroupAlias, hierarchyLinkFieldInLink), OperationType.Equal, Reader.Field(instancesGroupAlias, SystemFields.Id));
+				instancesJoin.On.AddTerm(Reader.Field(instancesGroupAlias, SystemFields.ParentId), OperationType.Equal, instanceParentId);
 
 				Join linkToAltRepJoin = recursiveAltRepQuery.AddJoin(linkToAltRepGroup, linkToAltRepGroupAlias, JoinType.Inner);
-				linkToAltRepJoin.On.AddTerm(Reader.Field(instancesGroupAlias, SystemFields.Id), OperationType.Equals, Reader.Field(linkToAltRepGroupAlias, LinkSystemFields.MasterObjectId));
+				linkToAltRepJoin.On.AddTerm(Reader.Field(instancesGroupAlias, SystemFields.Id), OperationType.Equal, Reader.Field(linkToAltRepGroupAlias, LinkSystemFields.MasterObjectId));
 				AddLinksTerms(linkToAltRepJoin.On, linkToAltRepGroupAlias);
 
 				Join altRepJoin = recursiveAltRepQuery.AddJoin(linkToObjectGroup, altRepFieldAlias, JoinType.Inner);
-				altRepJoin.On.AddTerm(Reader.Field(altRepFieldAlias, hierarchyLinkFieldInLink), OperationType.Equals, Reader.Field(linkToAltRepGroupAlias, LinkSystemFields.SlaveId));
+				altRepJoin.On.AddTerm(Reader.Field(altRepFieldAlias, hierarchyLinkFieldInLink), OperationType.Equal, Reader.Field(linkToAltRepGroupAlias, LinkSystemFields.SlaveId));
 				AddLinksTerms(altRepJoin.On, altRepFieldAlias);
 
 				// The alternative representation subquery comes first and the hierarchy object id
@@ -542,10 +542,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					// one, and the alt-rep id differs from the current view. Every join in the
 					// alt-rep subquery applies these same terms.
 					TermBlock linkBlock = block.AddBlock(LogicalOperatorType.And, "LinkTerms");
-					linkBlock.AddTerm(queryAlias, LinkSystemFields.State, OperationType.Equals, 0);
+					linkBlock.AddTerm(queryAlias, LinkSystemFields.State, OperationType.Equal, 0);
 
 					linkBlock.AddOneOfTerm(queryAlias, LinkSystemFields.ClientViewId, new[] { 0, contextClientView });
-					linkBlock.AddTerm(queryAlias, LinkSystemFields.AltRepId, OperationType.NotEquals, contextClientView);
+					linkBlock.AddTerm(queryAlias, LinkSystemFields.AltRepId, OperationType.NotEqual, contextClientView);
 				}
 			}
 			else
@@ -633,7 +633,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// hierarchy object id, so the field is never null while that id is set.
 			digitalStructureQuery.AddCaseField(FluentApiFieldConditions.Else(FluentApiFieldConditions.Then(FluentApiFieldConditions.When(
 						   CaseFieldBuilder.BuildTemplate(digitalStructureQuery, Reader.Field(SystemFields.Id)),
-						   new Term(Reader.Field(mainGroupAlias, SystemFields.MasterId), OperationType.Equals, 0),
+						   new Term(Reader.Field(mainGroupAlias, SystemFields.MasterId), OperationType.Equal, 0),
 						   true),
 					   hierarchyObjectIdField),
 				Reader.SysFunc.Coalesce(objectSelectors)));
@@ -649,11 +649,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			SelectQueryBuilder objectIdForRevisionsQuery = SelectQueryBuilder.Create(ParameterGroup, commonAlias, Reader.Database)
 				.WithNoLock()
 				.AddValueField(Reader.SysFunc.Min(Reader.Field(commonAlias, SystemFields.Id)), Reader.Field(SystemFields.Id))
-				.WithTerm(mainGroupAlias, SystemFields.Language, OperationType.Equals, commonAlias, SystemFields.Language)
-				.WithTerm(mainGroupAlias, SystemFields.Id, OperationType.NotEquals, commonAlias, SystemFields.Id)
-				.WithTerm(commonAlias, SystemFields.MasterId, OperationType.Equals, 0)
+				.WithTerm(mainGroupAlias, SystemFields.Language, OperationType.Equal, commonAlias, SystemFields.Language)
+				.WithTerm(mainGroupAlias, SystemFields.Id, OperationType.NotEqual, commonAlias, SystemFields.Id)
+				.WithTerm(commonAlias, SystemFields.MasterId, OperationType.Equal, 0)
 				.AddGroup(commonAlias, SystemFields.Language)
-				.HavingWithTerm(Reader.SysFunc.Count(Reader.Field(commonAlias, SystemFields.Language)), OperationType.Equals.GetOperation(), 1);
+				.HavingWithTerm(Reader.SysFunc.Count(Reader.Field(commonAlias, SystemFields.Language)), OperationType.Equal.GetOperation(), 1);
 
 			objectIdForRevisionsQuery.DisabledToAddParameters = _disableToAddParameters;
 

@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				if(returnEmpty)
 					return;
 				var join = query.AddJoinQuery(linkedObjectsSelect);
-				join.On.AddTerm(mainGroup, SystemFields.Id, Search.OperationType.Equals, join.Alias, objectIdField);
+				join.On.AddTerm(mainGroup, SystemFields.Id, Search.OperationType.Equal, join.Alias, objectIdField);
 				if(isAnyReferenceLink)
 					return;
 				// Compares with the enum's string form, since BuildLinkedObjectsSelect sets
@@ -56,12 +56,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				{
 					var slaveGroup = groupsGateway.GetParameterGroup(linkGroup.SlaveGroupId, true);
 					if(slaveGroup.SupportsDesktop)
-						join.On.AddTerm(mainGroup, SystemFields.IsDeleted, Search.OperationType.Equals, join.Alias, LinkSystemFields.MasterActualStatus);
+						join.On.AddTerm(mainGroup, SystemFields.IsDeleted, Search.OperationType.Equal, join.Alias, LinkSystemFields.MasterActualStatus);
 				}
 				else
 				{
 					if(mainGroup.SupportsDesktop)
-						join.On.AddTerm(mainGroup, SystemFields.IsDeleted, Search.OperationType.Equals, join.Alias, LinkSystemFields.SlaveActualStatus);
+						join.On.AddTerm(mainGroup, SystemFields.IsDeleted, Search.OperationType.Equal, join.Alias, LinkSystemFields.SlaveActualStatus);
 				}
 				return;
 			}
@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				{
 					//Выборка из справочника на основе подчинённой иерархии
 					query.AddJoin(reader.Table(masterGroup, true), JoinType.LeftOuter).JoinWithNoLock().On
-						.AddTerm(masterGroup, SystemFields.Id, Search.OperationType.Equals, query.TableAlias, SystemFields.Id);
+						.AddTerm(masterGroup, SystemFields.Id, Search.OperationType.Equal, query.TableAlias, SystemFields.Id);
 					query.WithOneOfTerm(masterGroup, SystemFields.ObjectId, linksQueue.Current);
 					return;
 				}
@@ -87,7 +87,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					var alias = reader.Table("LinkedSelectedRevisions", true);
 					var existsSelect = SelectQueryBuilder.Create(alias, alias, reader.Database, true, true)
 						.AddValueField(1)
-						.WithTerm(mainGroup, SystemFields.Id, Search.OperationType.Equals, alias, "Ref_s_ObjectID");
+						.WithTerm(mainGroup, SystemFields.Id, Search.OperationType.Equal, alias, "Ref_s_ObjectID");
 
 					oneOfTerm = query.Where.AddOneOfExistsTerm(existsSelect);
 				}
@@ -266,12 +266,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 						var terms = select.Where;
 						if(rootQuery == null)
 							rootQuery = select;
-						select.Where.AddTerm(linkedGroupAlias, Fields.CrossLinks.LinkID, Search.OperationType.Equals, (int) linkGroup.Key.Id);
-						select.Where.AddTerm(linkedGroupAlias, Fields.CrossLinks.DeleteChangeListID, Search.OperationType.Equals, 0);
+						select.Where.AddTerm(linkedGroupAlias, Fields.CrossLinks.LinkID, Search.OperationType.Equal, (int) linkGroup.Key.Id);
+						select.Where.AddTerm(linkedGroupAlias, Fields.CrossLinks.DeleteChangeListID, Search.OperationType.Equal, 0);
 						select.Where.AddOneOfTerm(linkedGroupAlias, Fields.CrossLinks.AddedClientViewID, 0, reader.ClientViewId);
 
 						if(reader.Settings.LoadDeleted == DeletedLoadSettings.NoLoad)
-							select.Where.AddTerm(linkedGroupAlias, Fields.CrossLinks.DeletedClientViewID, Search.OperationType.NotEquals, reader.ClientViewId);
+							select.Where.AddTerm(linkedGroupAlias, Fields.CrossLinks.DeletedClientViewID, Search.OperationType.NotEqual, reader.ClientViewId);
 
 						if(readReferences)
 						{
@@ -292,7 +292,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 								// the current batch. This relies on the batch holding group ids,
 								// and BatchCount is 1 for any-reference links.
 								var groupForTerm = linksQueue.Current.First();
-								select.Where.AddTerm(linkedGroupAlias, Fields.CrossLinks.SlaveGroupID, Search.OperationType.Equals, (int) groupForTerm);
+								select.Where.AddTerm(linkedGroupAlias, Fields.CrossLinks.SlaveGroupID, Search.OperationType.Equal, (int) groupForTerm);
 							}
 
 							AddField(LinkSystemFields.SlaveId, typeof(int), select, readActions);
@@ -409,12 +409,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 							// Joins the distinct subquery back on the id field saved before the
 							// step changed objectIdField.
 							select.AddJoinQuery(tempSelect, subSelect, JoinType.Inner).On
-								.AddTerm(subSelect, isMasterGroup ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId, Search.OperationType.Equals, tempSelectObjectIdField);
+								.AddTerm(subSelect, isMasterGroup ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId, Search.OperationType.Equal, tempSelectObjectIdField);
 							return true;
 						}
 
 						var nextJoin = select.AddJoin(linkGroup, linkedGroupAlias, JoinType.Inner);
-						nextJoin.On.AddTerm(linkedGroupAlias, isMasterGroup ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId, Search.OperationType.Equals, objectIdField);
+						nextJoin.On.AddTerm(linkedGroupAlias, isMasterGroup ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId, Search.OperationType.Equal, objectIdField);
 						AddLinkTerms(reader, rootQuery, select, nextJoin.On, group, linkedGroupAlias, linkAlias, isMasterGroup, index, linkGroup);
 						objectIdField = group.GroupType == ParameterGroupType.HierarchyLinks ? reader.Field(linkAlias, SystemFields.ObjectId) : reader.Field(linkAlias, SystemFields.Id);
 
@@ -450,7 +450,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					}
 
 					var join = select.AddJoin(linkGroup, linkAlias, JoinType.Inner);
-					join.On.AddTerm(linkAlias, SystemFields.Id, Search.OperationType.Equals, objectIdField);
+					join.On.AddTerm(linkAlias, SystemFields.Id, Search.OperationType.Equal, objectIdField);
 				}
 
 				reader.AddTerms(linkGroup, linkAlias, rootQuery, select.Where, index > 0, true, select);
@@ -475,7 +475,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			else
 			{
 				slaveGroupAlias = reader.Alias(linkGroup, slaveGroup);
-				query.AddJoin(slaveGroup, slaveGroupAlias, JoinType.Inner).On.AddTerm(slaveGroupAlias, SystemFields.Id, Search.OperationType.Equals, linkAlias, LinkSystemFields.SlaveId);
+				query.AddJoin(slaveGroup, slaveGroupAlias, JoinType.Inner).On.AddTerm(slaveGroupAlias, SystemFields.Id, Search.OperationType.Equal, linkAlias, LinkSystemFields.SlaveId);
 				reader.AddTerms(slaveGroup, slaveGroupAlias, rootQuery, query.Where, true, true, null);
 			}
 
@@ -539,7 +539,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if(query.GetJoin(mainGroupAlias) == null)
 			{
 				query.AddJoin(mainGroup, mainGroupAlias, JoinType.Inner).On.AddTerm(linkAlias, isMaster ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId,
-					Search.OperationType.Equals, mainGroupAlias, mainGroupField);
+					Search.OperationType.Equal, mainGroupAlias, mainGroupField);
 				reader.AddTerms(mainGroup, mainGroupAlias, query, query.Where, true, true, null);
 			}
 
@@ -571,18 +571,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// Asymmetric links store a master type; rows of the opposite direction's type are
 			// excluded.
 			if(linkGroup.IsAsymmetricLink)
-				terms.AddTerm(linkAlias, LinkSystemFields.MasterType, Search.OperationType.NotEquals, isMaster ? 1 : 2);
+				terms.AddTerm(linkAlias, LinkSystemFields.MasterType, Search.OperationType.NotEqual, isMaster ? 1 : 2);
 
 			// The recycle bin shows only deleted links that are not tied to any client view.
 			if(reader.Settings.LoadDeleted == DeletedLoadSettings.LoadOnlyMarkedForDeletion) // in RecyclerBin
 			{
-				terms.AddTerm(linkAlias, LinkSystemFields.IsDeleted, Search.OperationType.NotEquals, 0);
-				terms.AddTerm(linkAlias, LinkSystemFields.AddedClientViewId, Search.OperationType.Equals, 0);
-				terms.AddTerm(linkAlias, LinkSystemFields.DeletedClientViewId, Search.OperationType.Equals, 0);
+				terms.AddTerm(linkAlias, LinkSystemFields.IsDeleted, Search.OperationType.NotEqual, 0);
+				terms.AddTerm(linkAlias, LinkSystemFields.AddedClientViewId, Search.OperationType.Equal, 0);
+				terms.AddTerm(linkAlias, LinkSystemFields.DeletedClientViewId, Search.OperationType.Equal, 0);
 			}
 			else
 			{
-				terms.AddTerm(linkAlias, LinkSystemFields.IsDeleted, Search.OperationType.Equals, 0);
+				terms.AddTerm(linkAlias, LinkSystemFields.IsDeleted, Search.OperationType.Equal, 0);
 
 				if(reader.ClientViewId > 0)
 				{
@@ -590,11 +590,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					// Links deleted in the current client view stay hidden unless deleted rows are
 					// requested. Object-instance links are exempt from this.
 					if(!reader.IsObjectInstanceLink(group, linkGroup) && reader.Settings.LoadDeleted == DeletedLoadSettings.NoLoad)
-						terms.AddTerm(linkAlias, LinkSystemFields.DeletedClientViewId, Search.OperationType.NotEquals, reader.ClientViewId);
+						terms.AddTerm(linkAlias, LinkSystemFields.DeletedClientViewId, Search.OperationType.NotEqual, reader.ClientViewId);
 				}
 				else
 				{
-					terms.AddTerm(linkAlias, LinkSystemFields.AddedClientViewId, Search.OperationType.Equals, 0);
+					terms.AddTerm(linkAlias, LinkSystemFields.AddedClientViewId, Search.OperationType.Equal, 0);
 				}
 			}
 
@@ -611,33 +611,33 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 			//Для удаленных объектов в связях (под корзиной)
 			var orBlock = terms.AddBlock(LogicalOperatorType.Or);
-			orBlock.AddTerm(linkAlias, LinkSystemFields.DeleteChangeListId, Search.OperationType.Equals, 0);
+			orBlock.AddTerm(linkAlias, LinkSystemFields.DeleteChangeListId, Search.OperationType.Equal, 0);
 
 			var existsAlias = "NotExistsNullChangeListIdLink";
 			var existsSelect = SelectQueryBuilder.Create(linkGroup, existsAlias, query.Database)
 				.AddValueField(1)
-				.WithTerm(existsAlias, LinkSystemFields.MasterId, Search.OperationType.Equals, linkAlias, LinkSystemFields.MasterId)
-				.WithTerm(existsAlias, LinkSystemFields.SlaveId, Search.OperationType.Equals, linkAlias, LinkSystemFields.SlaveId)
-				.WithTerm(existsAlias, LinkSystemFields.DeleteChangeListId, Search.OperationType.Equals, 0);
+				.WithTerm(existsAlias, LinkSystemFields.MasterId, Search.OperationType.Equal, linkAlias, LinkSystemFields.MasterId)
+				.WithTerm(existsAlias, LinkSystemFields.SlaveId, Search.OperationType.Equal, linkAlias, LinkSystemFields.SlaveId)
+				.WithTerm(existsAlias, LinkSystemFields.DeleteChangeListId, Search.OperationType.Equal, 0);
 			orBlock.AddOneOfNotExistsTerm(existsSelect);
 		}
 
 		private static void AddAnyReferenceLinkTerms(BaseReferenceDataReader reader, SelectQueryBuilder rootQuery, SelectQueryBuilder query, TermBlock terms, ParameterGroup group,
 			string linkAlias, string groupAlias, int i)
 		{
-			terms.AddTerm(linkAlias, Fields.CrossLinks.DeleteChangeListID, Search.OperationType.Equals, 0);
+			terms.AddTerm(linkAlias, Fields.CrossLinks.DeleteChangeListID, Search.OperationType.Equal, 0);
 			if(reader.ClientViewId > 0)
 			{
 				terms.AddOneOfTerm(linkAlias, Fields.CrossLinks.AddedClientViewID, 0, reader.ClientViewId);
 				if(reader.Settings.LoadDeleted == DeletedLoadSettings.NoLoad)
-					terms.AddTerm(linkAlias, Fields.CrossLinks.DeletedClientViewID, Search.OperationType.NotEquals, reader.ClientViewId);
+					terms.AddTerm(linkAlias, Fields.CrossLinks.DeletedClientViewID, Search.OperationType.NotEqual, reader.ClientViewId);
 			}
 			else
 			{
-				terms.AddTerm(linkAlias, Fields.CrossLinks.AddedClientViewID, Search.OperationType.Equals, 0);
+				terms.AddTerm(linkAlias, Fields.CrossLinks.AddedClientViewID, Search.OperationType.Equal, 0);
 			}
 
-			query.AddJoin(group, groupAlias, JoinType.Inner).On.AddTerm(groupAlias, SystemFields.Id, Search.OperationType.Equals, linkAlias, Fields.CrossLinks.MasterID);
+			query.AddJoin(group, groupAlias, JoinType.Inner).On.AddTerm(groupAlias, SystemFields.Id, Search.OperationType.Equal, linkAlias, Fields.CrossLinks.MasterID);
 			reader.AddTerms(group, groupAlias, rootQuery, query.Where, i > 0, true, query);
 		}
 

@@ -63,7 +63,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             }
             else
             {
-                where.AddTerm(tableAlias, SystemFields.IsActualBranchless, OperationType.Equals, 1);
+                where.AddTerm(tableAlias, SystemFields.IsActualBranchless, OperationType.Equal, 1);
                 AddDeletedTerms(tableAlias, where, alwaysCheckLoadDeleted, ignoreDeletedState, deletedLS);
             }
         }
@@ -96,7 +96,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
             // Owner 0 keeps only rows with OwnerID 0. Owner 5 keeps rows whose OwnerID is 0 or 5.
             if (settings.PrivateFolderOwnerId == 0)
-                where.AddTerm(tableAlias, SystemFields.OwnerID, OperationType.Equals, 0);
+                where.AddTerm(tableAlias, SystemFields.OwnerID, OperationType.Equal, 0);
             else
                 where.AddOneOfTerm(tableAlias, SystemFields.OwnerID, new List<int> { 0, settings.PrivateFolderOwnerId });
         }
@@ -118,20 +118,20 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 {
                     var excludedNomenclature = SelectQueryBuilder.Create(SystemTables.ProductsStructuresExclusions, groupsGateway.Database);
                     excludedNomenclature.AddField(Fields.ProductsStructuresExclusions.ExclusionGuid);
-                    excludedNomenclature.Where.AddTerm(Fields.ProductsStructuresExclusions.ProductStructureID, OperationType.Equals, loadSettings.ProductStructureId);
+                    excludedNomenclature.Where.AddTerm(Fields.ProductsStructuresExclusions.ProductStructureID, OperationType.Equal, loadSettings.ProductStructureId);
 
                     var termBlock = terms.AddBlock(LogicalOperatorType.Or, "", "");
-                    termBlock.AddTerm(tableAlias, SystemFields.ProductStructureGuid, OperationType.Equals, loadSettings.ProductStructureId);
+                    termBlock.AddTerm(tableAlias, SystemFields.ProductStructureGuid, OperationType.Equal, loadSettings.ProductStructureId);
 
                     var blockNodeInclude = termBlock.AddBlock(LogicalOperatorType.And, "", "");
-                    blockNodeInclude.AddTerm(tableAlias, SystemFields.ProductStructureGuid, OperationType.Equals, 0);
+                    blockNodeInclude.AddTerm(tableAlias, SystemFields.ProductStructureGuid, OperationType.Equal, 0);
                     if (loadSettings.LoadDeleted == DeletedLoadSettings.LoadActual)
                         blockNodeInclude.AddOneOfTerm(tableAlias, SystemFields.Guid, excludedNomenclature).Not = true;
                 }
                 else
                 {
                     // Without a product structure, only rows whose structure value is 0 are kept.
-                    terms.AddTerm(tableAlias, SystemFields.ProductStructureGuid, OperationType.Equals, 0);
+                    terms.AddTerm(tableAlias, SystemFields.ProductStructureGuid, OperationType.Equal, 0);
                 }
             }
 
@@ -144,7 +144,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // With no department view, only actual rows are kept and deletion is not checked.
             if (clientViewId == 0)
             {
-                terms.AddTerm(tableAlias, SystemFields.IsActualBranchless, OperationType.Equals, 1);
+                terms.AddTerm(tableAlias, SystemFields.IsActualBranchless, OperationType.Equal, 1);
             }
             else
             {
@@ -163,10 +163,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             switch (deletedLoadSetting)
             {
                 case DeletedLoadSettings.LoadActual:
-                    where.AddTerm(alias, SystemFields.IsDeleted, OperationType.Equals, 0);
+                    where.AddTerm(alias, SystemFields.IsDeleted, OperationType.Equal, 0);
                     break;
                 case DeletedLoadSettings.LoadDeleted:
-                    where.AddTerm(alias, SystemFields.IsDeleted, OperationType.Equals, 1);
+                    where.AddTerm(alias, SystemFields.IsDeleted, OperationType.Equal, 1);
                     break;
             }
         }
@@ -194,7 +194,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                         if (linked && settings.States[0] == ReferenceDataObject.States.Draft)
                             where.AddOneOfTerm(tableAlias, SystemFields.State, ReferenceDataObject.NormalStates);
                         else
-                            where.AddTerm(tableAlias, SystemFields.State, OperationType.Equals, (int)settings.States[0]);
+                            where.AddTerm(tableAlias, SystemFields.State, OperationType.Equal, (int)settings.States[0]);
                     }
                     else
                         where.AddOneOfTerm(tableAlias, SystemFields.State, settings.States.Select(s => (int)s));
@@ -206,7 +206,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         {
             // A null isDeleted adds no deletion filter.
             if (isDeleted.HasValue)
-                termBlock.AddTerm(tableAlias, SystemFields.IsDeleted, OperationType.Equals, isDeleted.Value);
+                termBlock.AddTerm(tableAlias, SystemFields.IsDeleted, OperationType.Equal, isDeleted.Value);
 
             AddActualVersionTerms(tableAlias, termBlock, clientViewId);
         }
@@ -225,13 +225,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         {
             var idrTermVersion = where.AddBlock(LogicalOperatorType.Or, "", "");
             var termsBlock = idrTermVersion.AddBlock(LogicalOperatorType.And, "", "");
-            termsBlock.AddTerm(tableAlias, SystemFields.IsActualBranchless, OperationType.Equals, 1);
-            termsBlock.AddTerm(tableAlias, SystemFields.ClientViewID, OperationType.NotEquals, clientViewId);
+            termsBlock.AddTerm(tableAlias, SystemFields.IsActualBranchless, OperationType.Equal, 1);
+            termsBlock.AddTerm(tableAlias, SystemFields.ClientViewID, OperationType.NotEqual, clientViewId);
             if (checkNotActual)
             {
                 var termsBlock2 = idrTermVersion.AddBlock(LogicalOperatorType.And, "", "");
-                termsBlock2.AddTerm(tableAlias, SystemFields.IsActualBranchless, OperationType.Equals, 0);
-                termsBlock2.AddTerm(tableAlias, SystemFields.ClientViewID, OperationType.Equals, clientViewId);
+                termsBlock2.AddTerm(tableAlias, SystemFields.IsActualBranchless, OperationType.Equal, 0);
+                termsBlock2.AddTerm(tableAlias, SystemFields.ClientViewID, OperationType.Equal, clientViewId);
             }
 
             // Returns the first branch so callers can add terms that apply to it alone.
@@ -244,7 +244,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if (clientViewId > 0)
                 AddActualVersionTerms(tableAlias, termBlock, clientViewId);
             else
-                termBlock.AddTerm(tableAlias, SystemFields.IsActualBranchless, OperationType.Equals, 1);
+                termBlock.AddTerm(tableAlias, SystemFields.IsActualBranchless, OperationType.Equal, 1);
         }
     }
 }

@@ -230,7 +230,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 query.JoinsMapping?.TrySetHierarchyGroup(group, remappedNewAlias);
                 if (addDigitalStructureTerm)
                 {
-                    join.On.AddTerm(remappedNewAlias, searchFieldField, OperationType.Equals, remappedPrevAlias, searchFieldAlias);
+                    join.On.AddTerm(remappedNewAlias, searchFieldField, OperationType.Equal, remappedPrevAlias, searchFieldAlias);
                 }
                 if (context.FilterChildObjects_AddParentIdTermForHierarchyJoin)
                 {
@@ -343,12 +343,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     // and deleted in a view no later than the current one.
                     terms.AddTermEquals(alias, LinkSystemFields.Deleted, 0, true);
                     terms.AddOneOfTerm(alias, LinkSystemFields.AddedClientViewId, new[] { 0, clientViewId });
-                    terms.AddTerm(alias, LinkSystemFields.DeletedClientViewId, OperationType.LessThanOrEquals, clientViewId);
+                    terms.AddTerm(alias, LinkSystemFields.DeletedClientViewId, OperationType.LessThanOrEqual, clientViewId);
 
                     // An asymmetric link is limited to condition ids up to 1 for self-links and up
                     // to 2 otherwise.
                     if (currentGroup.IsAsymmetricLink)
-                        terms.AddTerm(alias, LinkSystemFields.ConditionId, OperationType.LessThanOrEquals, isLinkToSelf ? 1 : 2);
+                        terms.AddTerm(alias, LinkSystemFields.ConditionId, OperationType.LessThanOrEqual, isLinkToSelf ? 1 : 2);
 
                     query.TryAddJoinMapping(join, currentGroup, prevAlias);
                 }
@@ -412,7 +412,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 join.On.AddTermEquals(targetAlias, Fields.CrossLinks.MasterID, prevAlias, SystemFields.Id);
                 join.On.AddTermEquals(targetAlias, Fields.CrossLinks.DeleteChangeListID, 0);
                 join.On.AddOneOfTerm(targetAlias, Fields.CrossLinks.AddedClientViewID, clientViewIds);
-                join.On.AddTerm(targetAlias, Fields.CrossLinks.DeletedClientViewID, OperationType.LessThanOrEquals, clientViewId);
+                join.On.AddTerm(targetAlias, Fields.CrossLinks.DeletedClientViewID, OperationType.LessThanOrEqual, clientViewId);
 
                 joinMapping = targetQuery.TryAddJoinMapping(join, join.Table, prevAlias);
             }
@@ -437,7 +437,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     joinMapping = targetQuery.TryAddJoinMapping(join, cteName, targetAlias, true);
 
                     // Rows whose CTE object id is 0 are excluded, so only resolved targets match.
-                    targetTermBlock.Add(new Term(owner.Field(cteName, "Ref_s_ObjectID"), OperationType.NotEquals, 0));
+                    targetTermBlock.Add(new Term(owner.Field(cteName, "Ref_s_ObjectID"), OperationType.NotEqual, 0));
 
                     // For negative filters, objects with no cross-link of this link at all must
                     // also match. The NOT IN subquery keeps exactly those masters.
@@ -446,9 +446,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                         var subQuery = SelectQueryBuilder
                             .Create<SystemTables>(SystemTables.CrossLinks, database)
                             .AddField(Fields.CrossLinks.MasterID)
-                            .WithTerm(Fields.CrossLinks.LinkID, OperationType.Equals, linkId)
-                            .WithTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.Equals, 0)
-                            .WithTerm(Fields.CrossLinks.DeletedClientViewID, OperationType.LessThanOrEquals, clientViewId)
+                            .WithTerm(Fields.CrossLinks.LinkID, OperationType.Equal, linkId)
+                            .WithTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.Equal, 0)
+                            .WithTerm(Fields.CrossLinks.DeletedClientViewID, OperationType.LessThanOrEqual, clientViewId)
                             .WithOneOfTerm(Fields.CrossLinks.AddedClientViewID, clientViewIds);
 
                         targetTermBlock
@@ -518,10 +518,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 .WithNoLock()
                 .Distinct()
                 .AddField(Fields.CrossLinks.SlaveGroupID)
-                .WithTerm(Fields.CrossLinks.LinkID, OperationType.Equals, linkId)
-                .WithTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.Equals, 0)
+                .WithTerm(Fields.CrossLinks.LinkID, OperationType.Equal, linkId)
+                .WithTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.Equal, 0)
                 .WithOneOfTerm(Fields.CrossLinks.AddedClientViewID, new[] { 0, clientViewId })
-                .WithTerm(Fields.CrossLinks.DeletedClientViewID, OperationType.LessThanOrEquals, clientViewId)
+                .WithTerm(Fields.CrossLinks.DeletedClientViewID, OperationType.LessThanOrEqual, clientViewId)
                 .Get<List<int>>(true);
 
             // With no linked groups there is nothing to union, and the caller falls back to an
@@ -753,11 +753,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                         if (string.IsNullOrEmpty(remappedPrevAlias))
                         {
                             remappedPrevAlias = query.SelectAlias;
-                            join.On.AddTerm(remappedNewAlias, SystemFields.Id, OperationType.Equals, remappedPrevAlias, SystemFields.Id);
+                            join.On.AddTerm(remappedNewAlias, SystemFields.Id, OperationType.Equal, remappedPrevAlias, SystemFields.Id);
                         }
                         else
                         {
-                            join.On.AddTerm(remappedNewAlias, SystemFields.ParentObjectId, OperationType.Equals, remappedPrevAlias, SystemFields.Id);
+                            join.On.AddTerm(remappedNewAlias, SystemFields.ParentObjectId, OperationType.Equal, remappedPrevAlias, SystemFields.Id);
                         }
                     }
                 }
@@ -768,7 +768,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     var systemFieldName = owner.ComplexHierarchyInheritanceLevel >= 0
                         ? SystemFields.Id
                         : SystemFields.ParentObjectId;
-                    join.On.AddTerm(remappedNewAlias, systemFieldName, OperationType.Equals, remappedPrevAlias, SystemFields.Id);
+                    join.On.AddTerm(remappedNewAlias, systemFieldName, OperationType.Equal, remappedPrevAlias, SystemFields.Id);
                 }
 
                 if (addHierarchyJoin)
@@ -1025,19 +1025,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				join = query.AddJoin(searchFieldResult.Group, remappedNewAlias, context.JoinType);
 
 				var terms = join.On;
-				terms.AddTerm(remappedNewAlias, SystemFields.MasterId, OperationType.Equals, remappedPrevAlias, SystemFields.Id);
-				terms.AddTerm(remappedNewAlias, SystemFields.ParameterId, OperationType.Equals, remappedPrevAlias, SystemFields.ParameterId);
-				terms.AddTerm(remappedNewAlias, SystemFields.ObjectId, OperationType.Equals, remappedPrevAlias, SystemFields.ObjectId);
+				terms.AddTerm(remappedNewAlias, SystemFields.MasterId, OperationType.Equal, remappedPrevAlias, SystemFields.Id);
+				terms.AddTerm(remappedNewAlias, SystemFields.ParameterId, OperationType.Equal, remappedPrevAlias, SystemFields.ParameterId);
+				terms.AddTerm(remappedNewAlias, SystemFields.ObjectId, OperationType.Equal, remappedPrevAlias, SystemFields.ObjectId);
 				var deletedLoadSettings = owner.Settings.LoadDeleted;
 				// Deleted rows are filtered by the LoadDeleted setting. Any other value adds no
 				// IsDeleted term.
 				switch (deletedLoadSettings)
 				{				
 					case DeletedLoadSettings.OnlyDeleted:
-						terms.AddTerm(remappedNewAlias, SystemFields.IsDeleted, OperationType.Equals, 1);
+						terms.AddTerm(remappedNewAlias, SystemFields.IsDeleted, OperationType.Equal, 1);
 						break;
 					case DeletedLoadSettings.SkipDeleted:
-						terms.AddTerm(remappedNewAlias, SystemFields.IsDeleted, OperationType.Equals, 0);
+						terms.AddTerm(remappedNewAlias, SystemFields.IsDeleted, OperationType.Equal, 0);
 						break;
 				}
 

@@ -120,7 +120,7 @@ sealed class SearchFieldParameterContext
 		{
 			return IsFilterChildObjects &&
 				Field.ParameterId == -2 &&
-				Term.Operation == OperationType.IsNull &&
+				Term.Operation == OperationType.Is &&
 				SecondOperandValue == null &&
 				SecondAsSearchField == null;
 		}
@@ -176,7 +176,7 @@ sealed class SearchFieldParameterContext
 		get
 		{
 			var operation = Term.Operation;
-			if (operation == OperationType.Equal || operation == OperationType.IsNull)
+			if (operation == OperationType.Equal || operation == OperationType.Is)
 			{
 				return SecondIsNullOrEmpty;
 			}
@@ -207,15 +207,15 @@ sealed class SearchFieldParameterContext
 			bool isNegativeOperation =
 				operation == OperationType.NotEqual ||
 				operation == OperationType.NotLike ||
-				operation == OperationType.NotOneOf ||
-				operation == OperationType.NotContains ||
+				operation == OperationType.IsNotOneOf ||
+				operation == OperationType.NotContain ||
 				operation == OperationType.NotLikeRegexp ||
 				operation == OperationType.NotBroderThanOrEqual;
 
 			if (!isNegativeOperation)
 			{
 				// Операция позитивная
-				if (operation == OperationType.IsNull && isAnyKindOfZeroOrNull)
+				if (operation == OperationType.Is && isAnyKindOfZeroOrNull)
 				{
 					// Для `= НПУСТО` / `= 0` всётаки используется негативная операция
 					return true;

@@ -242,7 +242,7 @@ public class SimpleHierarchyReader : ListReader
 			if (linkJoin.Type != JoinType.Inner)
 			{
 				// Для присоединения через LEFT JOIN в WHERE обязательно добавлять условие первичного ключа
-				mainQuery.WithTerm(linkObjectGroupAlias, linkReferenceId, OperationType.IsNotNull, Database.ValuesManager.NullValueString);
+				mainQuery.WithTerm(linkObjectGroupAlias, linkReferenceId, OperationType.IsNot, Database.ValuesManager.NullValueString);
 			}
 		}
 
@@ -257,7 +257,7 @@ public class SimpleHierarchyReader : ListReader
 			if (referenceJoin.Type != JoinType.Inner)
 			{
 				// Для присоединения через LEFT JOIN в WHERE обязательно добавлять условие первичного ключа
-				mainQuery.WithTerm(objectGroupAlias, SystemFields.Id, OperationType.IsNotNull, Database.ValuesManager.NullValueString);
+				mainQuery.WithTerm(objectGroupAlias, SystemFields.Id, OperationType.IsNot, Database.ValuesManager.NullValueString);
 			}
 		}
 

@@ -305,7 +305,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // Depth limit: with inheritanceLevel 3 parents at levels 1 and 2 are expanded, so rows
             // reach level 3 at most.
             if (inheritanceLevel > 0)
-                queryPart2.WithTerm("t", "Level", OperationType.Less.GetOperation(), inheritanceLevel);
+                queryPart2.WithTerm("t", "Level", OperationType.LessThan.GetOperation(), inheritanceLevel);
 
             AddAdditionalTerms(referenceGateway, mainGroup, queryAlias, query, queryPart2.Where, mainGroup.SupportsDesktop, AccessRightsMode.Disabled, loadSettings.Deleted, loadSettings.States);
 
@@ -541,13 +541,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
                 switch (term.Operation)
                 {
-                    case (OperationType.EqualTo):
-                    case (OperationType.NotEqualTo):
+                    case (OperationType.Equal):
+                    case (OperationType.NotEqual):
                         {
                             if (!(term.Second is ValueListOperand valueList))
                                 throw new ArgumentException("The second statement must be a list of values", nameof(term.Second));
 
-                            var not = (term.Operation == OperationType.NotEqualTo);
+                            var not = (term.Operation == OperationType.NotEqual);
                             var values = (IEnumerable)valueList.Values?.GetWrappedValue();
                             OneOfTerm termBlock;
                             // The IsNull wrapper makes a missing tabular row compare as the
@@ -572,17 +572,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                         // Equality with null is rewritten to an IS NULL test,
                                         // because a null compared with = never matches in SQL.
                                         if (valueOperand.Value == null)
-                                            term.Operation = OperationType.IsNull;
+                                            term.Operation = OperationType.Is;
                                         break;
                                     }
                                 case OperationType.NotEqual:
                                     {
                                         if (valueOperand.Value == null)
-                                            term.Operation = OperationType.IsNotNull;
+                                            term.Operation = OperationType.IsNot;
                                         break;
                                     }
                                 case OperationType.Contains:
-                                case OperationType.NotContains:
+                                case OperationType.NotContain:
                                     {
                                         // Contains wraps the value in % wildcards and forces a
                                         // string comparison; a null value becomes "%%" and matches
@@ -609,8 +609,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                         parameterType = ParameterTypeId.String;
                                         break;
                                     }
-                                case OperationType.IsNull:
-                                case OperationType.IsNotNull:
+                                case OperationType.Is:
+                                case OperationType.IsNot:
                                     // The value is cleared so null tests carry no operand.
                                     valueOperand.Value = null;
                                     break;

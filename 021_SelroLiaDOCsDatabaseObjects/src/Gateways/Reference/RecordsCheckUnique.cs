@@ -175,21 +175,21 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				// pending desktop copies are compared.
 				TermBlock desktopBlock = block.AddBlock(LogicalOperatorType.Or);
 				desktopBlock.AddBlock(LogicalOperatorType.And)
-					.AddTerm(alias, SystemFields.IsLast, OperationType.Equals, 1);
+					.AddTerm(alias, SystemFields.IsLast, OperationType.Equal, 1);
 
 				TermBlock desktopTermBlock = desktopBlock.AddBlock(LogicalOperatorType.And);
-				desktopTermBlock.AddTerm(alias, SystemFields.IsLast, OperationType.Equals, 0);
-				desktopTermBlock.AddTerm(alias, SystemFields.Status, OperationType.NotEquals, 0);
+				desktopTermBlock.AddTerm(alias, SystemFields.IsLast, OperationType.Equal, 0);
+				desktopTermBlock.AddTerm(alias, SystemFields.Status, OperationType.NotEqual, 0);
 			}
 			else
 			{
 				// Only the last revision is compared; without this filter a historical revision
 				// holding the same values would be reported as a conflict with the record's own
 				// past.
-				query.WithTerm(alias, SystemFields.IsLast, OperationType.Equals, 1) // CT-2324 без этого условия может 
+				query.WithTerm(alias, SystemFields.IsLast, OperationType.Equal, 1) // CT-2324 без этого условия может 
 																					// найти объекты с исторических ревизий и дать ложноположительный результат уникальности
 
-					.WithTerm(alias, SystemFields.Status, OperationType.Equals, 0);
+					.WithTerm(alias, SystemFields.Status, OperationType.Equal, 0);
 			}
 
 			if (group.IsObjectsList)
@@ -197,7 +197,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				var dataGroupToRecord = data as ReferenceDataObject;
 				// In object list groups, duplicates are only looked for under the same master.
 				if (dataGroupToRecord is not null)
-					query.WithTerm(alias, SystemFields.MasterId, OperationType.Equals, dataGroupToRecord.MasterId);
+					query.WithTerm(alias, SystemFields.MasterId, OperationType.Equal, dataGroupToRecord.MasterId);
 			}
 
 			query.WithOneOfTerm(alias, SystemFields.State, ReferenceDataObject.NormalStates);
@@ -205,12 +205,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			if (group.SupportsRecycleBin || group.SupportsDesktop)
 			{
 				// Service rows are excluded where the group keeps recycle bin or desktop copies.
-				query.WithTerm(alias, SystemFields.IsService, OperationType.Equals, 0);
+				query.WithTerm(alias, SystemFields.IsService, OperationType.Equal, 0);
 			}
 
 			SelectQueryBuilder checkUniqueQuery = SelectQueryBuilder.Create(group, checkUniqueAlias, referenceGateway.Database)
 				.AddValueField(1)  // Selecting any constant
-				.WithTerm(checkUniqueAlias, SystemFields.ID, OperationType.Equals, alias, SystemFields.ID); // Связываем с запросом выше по полю Id объекта
+				.WithTerm(checkUniqueAlias, SystemFields.ID, OperationType.Equal, alias, SystemFields.ID); // Связываем с запросом выше по полю Id объекта
 
 			return GetIndexDataParameters(referenceGateway, query, checkUniqueQuery, checkUniqueAlias, index, data, isTable, substituteValues)
 				.Execute(query, checkUniqueQuery);
@@ -341,9 +341,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 						Join join = preparedCheckUniqueQuery.AddJoin(indexParameterGroup, preparedFieldAlias, JoinType.Inner);
 						// The element row is matched on object, status and class, so index values
 						// are read from the same revision and class as the master row.
-						join.On.AddTerm(checkFieldAlias, SystemFields.ObjectId, OperationType.Equals, indexParameterGroup, SystemFields.ObjectId);
-						join.On.AddTerm(checkFieldAlias, SystemFields.Status, OperationType.Equals, indexParameterGroup, SystemFields.Status);
-						join.On.AddTerm(checkFieldAlias, SystemFields.ClassId, OperationType.Equals, indexParameterGroup, SystemFields.ClassId);
+						join.On.AddTerm(checkFieldAlias, SystemFields.ObjectId, OperationType.Equal, indexParameterGroup, SystemFields.ObjectId);
+						join.On.AddTerm(checkFieldAlias, SystemFields.Status, OperationType.Equal, indexParameterGroup, SystemFields.Status);
+						join.On.AddTerm(checkFieldAlias, SystemFields.ClassId, OperationType.Equal, indexParameterGroup, SystemFields.ClassId);
 						addedParameterGroupIds.Add(indexParameterGroup.Key.Id);
 					}
 				}

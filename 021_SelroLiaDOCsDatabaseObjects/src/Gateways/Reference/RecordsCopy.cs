@@ -89,7 +89,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 settings.SearchTerms = new TermGroup();
                 // Without children, only the selected object ids are searched. With children, the
                 // ids are instead passed as the roots of the expanded tree.
-                settings.SearchTerms.AddTerm(referenceGateway.Group.Key.Id, SystemFields.ObjectId, OperationType.OneOf, parameters.Objects);
+                settings.SearchTerms.AddTerm(referenceGateway.Group.Key.Id, SystemFields.ObjectId, OperationType.IsOneOf, parameters.Objects);
             }
 
             var linkedObjects = new Dictionary<int, HashSet<int>>();
@@ -245,7 +245,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                             continue;
 
                         settings.SearchTerms = new TermGroup();
-                        settings.SearchTerms.AddTerm(group.Key.Id, SystemFields.ObjectId, OperationType.OneOf, pair.Value);
+                        settings.SearchTerms.AddTerm(group.Key.Id, SystemFields.ObjectId, OperationType.IsOneOf, pair.Value);
 
                         while (true)
                         {

@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 	internal static class UpdateRecordsWriter
 	{
 		private const string _contextParameterGroups = "ParameterGroups";
-		private static readonly string _equal = OperationType.Equality.GetOperation();
+		private static readonly string _equal = OperationType.Equal.GetOperation();
 
 		public static void UpdateRecord(BuildersContext context, ReferenceDataObject updatedObjectData, bool unlockObject)
 		{
@@ -1003,8 +1003,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				// Для режима "Базовый" импорта отложенных заполнений, выставляется порядковый номер равный одному, а в рабочей таблице он равен 2.
 				// Такие объекты из алгоритма обновления порядка нужно исключить.
 				TermBlock restrictingRowTerm = where.AddBlock(LogicalOperatorType.And);
-				restrictingRowTerm.AddTerm(alias, SystemFields.IsDesktopObject, OperationType.Equality, 0);
-				restrictingRowTerm.AddTerm(alias, SystemFields.ClientViewId, OperationType.Equality, gateway.ClientViewId);
+				restrictingRowTerm.AddTerm(alias, SystemFields.IsDesktopObject, OperationType.Equal, 0);
+				restrictingRowTerm.AddTerm(alias, SystemFields.ClientViewId, OperationType.Equal, gateway.ClientViewId);
 			}
 
 			if (isGroupingObjects)
@@ -1031,7 +1031,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				Create(allObjectsQuery, fieldMaxOrder, database, false).
 				SetQueryName("060C8316-3E2C-49D7-AA13-A0AC6E7A8A1C").
 				AddValueField(system.Min(fieldOrder), fieldOrder, false).
-				WithTerm(fieldMaxOrder, SystemFields.PreOrder, OperationType.Inequality, fieldMaxOrder, fieldOrder);
+				WithTerm(fieldMaxOrder, SystemFields.PreOrder, OperationType.NotEqual, fieldMaxOrder, fieldOrder);
 
 			long maxOrderForAllObjects = 0;
 			List<(int groupingObjectId, long maxOrder)> maxOrderForGroupingObjects = null;
@@ -1156,7 +1156,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			updateQuery.FromTable = gateway.Table(group, groupAlias);
 			updateQuery.
 				SetFieldValue(SystemFields.PreOrder, gateway.Field(selectAlias, preparedOrderField)).
-				WithTerm(groupAlias, SystemFields.PreOrder, OperationType.Inequality, selectAlias, preparedOrderField);
+				WithTerm(groupAlias, SystemFields.PreOrder, OperationType.NotEqual, selectAlias, preparedOrderField);
 
 			updateQuery.AddJoinQuery(selectQuery, selectAlias).On.AddTermEquals(groupAlias, SystemFields.Id, selectAlias, SystemFields.Id);
 

@@ -24,10 +24,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
         /// </summary>
         internal static void AddCheckRecursionTerms( ComplexHierarchyReferenceGateway gateway, TermBlock terms, string alias, int productStructureId )
         {
-            terms.AddTerm( alias, SystemFields.Version, OperationType.Equals, 0 );
+            terms.AddTerm( alias, SystemFields.Version, OperationType.Equal, 0 );
 
             if ( gateway.MasterGroup.SupportsStructureTypes && productStructureId > 0 )
-                terms.AddTerm( alias, SystemFields.PRODUCT_STRUCTURE_ID, OperationType.Equals, productStructureId );
+                terms.AddTerm( alias, SystemFields.PRODUCT_STRUCTURE_ID, OperationType.Equal, productStructureId );
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                 .AddField( SystemFields.ParentID )
                 .AddField( SystemFields.ChildID )
                 .WithOneOfTerm( SystemFields.ChildID, parents )
-                .WithTermIf( !isPrototypes, SystemFields.CheckStatus, OperationType.NotEquals, (int) LinkCheckStatus.ConditionalPrototypeBuffer );
+                .WithTermIf( !isPrototypes, SystemFields.CheckStatus, OperationType.NotEqual, (int) LinkCheckStatus.ConditionalPrototypeBuffer );
 
             AddCheckRecursionTerms( gateway, union.Where, null, structureTypeId );
 

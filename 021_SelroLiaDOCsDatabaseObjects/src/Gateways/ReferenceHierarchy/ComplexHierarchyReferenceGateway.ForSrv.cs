@@ -406,7 +406,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             if (gateway.ClientViewId > 0)
             {
                 query.WithOneOfTerm(LinkSystemFields.ClientViewId, new[] { 0, gateway.ClientViewId })
-                    .WithTerm(LinkSystemFields.HiddenClientViewId, OperationType.Gt, gateway.ClientViewId);
+                    .WithTerm(LinkSystemFields.HiddenClientViewId, OperationType.GreaterThan, gateway.ClientViewId);
             }
             else
             {
@@ -447,7 +447,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             if (gateway.ClientViewId > 0)
             {
                 query.WithOneOfTerm(Fields.CrossLinks.AddedClientViewID, new[] { 0, gateway.ClientViewId })
-                    .WithTerm(Fields.CrossLinks.DeletedClientViewID, OperationType.Gt, gateway.ClientViewId);
+                    .WithTerm(Fields.CrossLinks.DeletedClientViewID, OperationType.GreaterThan, gateway.ClientViewId);
             }
             else
             {

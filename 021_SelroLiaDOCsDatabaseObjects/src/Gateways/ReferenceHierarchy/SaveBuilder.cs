@@ -543,7 +543,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 
         private static SelectQueryBuilder BuildLinkStateQuery(ComplexHierarchyReferenceGateway gateway, ICollection<HierarchyLinkData> links)
         {
-            var logicalOperation = Data.Search.OperationType.EqualTo.GetOperation();
+            var logicalOperation = Data.Search.OperationType.Equal.GetOperation();
 
             // Duplicate parent and object pairs are sent once to the constant table that is
             // joined.

@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 			// A pattern match on text or offset date values is applied to a string form of the
 			// field. The alias is cleared because the field is now a function expression.
 			if ((args.FirstOperand.ParameterType == ParameterTypeId.Text || args.FirstOperand.ParameterType == ParameterTypeId.MultilineText || args.FirstOperand.ParameterType == ParameterTypeId.HtmlText || args.FirstOperand.ParameterType == ParameterTypeId.DateTimeWithOffset) &&
-				(args.SearchTerm.Operation == OperationType.Like || args.SearchTerm.Operation == OperationType.NotLike || args.SearchTerm.Operation == OperationType.MaskEqual || args.SearchTerm.Operation == OperationType.MaskNotEqual))
+				(args.SearchTerm.Operation == OperationType.Like || args.SearchTerm.Operation == OperationType.NotLike || args.SearchTerm.Operation == OperationType.MatchMask || args.SearchTerm.Operation == OperationType.NotMatchMask))
 			{
 				args.FirstOperand.Alias = String.Empty;
 				args.FirstOperand.Field = args.Query.SysFunc.CastDateTimeToString(args.FirstOperand.Field);
@@ -47,9 +47,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 			// On Oracle, list and range comparisons of text list values cast the field to string
 			// first.
 			if (args.ParameterType == ParameterTypeId.TextListItem && args.Database.DatabaseServer == DatabaseServerType.Oracle &&
-				(args.SearchTerm.Operation == OperationType.OneOf || args.SearchTerm.Operation == OperationType.NotOneOf ||
-				args.SearchTerm.Operation == OperationType.GreaterOrEqual || args.SearchTerm.Operation == OperationType.Greater ||
-				args.SearchTerm.Operation == OperationType.LessOrEqual || args.SearchTerm.Operation == OperationType.Less))
+				(args.SearchTerm.Operation == OperationType.IsOneOf || args.SearchTerm.Operation == OperationType.IsNotOneOf ||
+				args.SearchTerm.Operation == OperationType.GreaterThanOrEqual || args.SearchTerm.Operation == OperationType.GreaterThan ||
+				args.SearchTerm.Operation == OperationType.LessThanOrEqual || args.SearchTerm.Operation == OperationType.LessThan))
 			{
 				args.FirstOperand.Field = args.Query.SysFunc.CastToString(args.FirstOperand.Field);
 			}
@@ -60,16 +60,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 
 			switch (args.SearchTerm.Operation)
 			{
-				case OperationType.OneOf:
+				case OperationType.IsOneOf:
 					args.TermBlock.AddOneOfTerm(isAliasExists ? args.FirstOperand.Alias : String.Empty, args.FirstOperand.Field, args.Value, args.ParameterType);
 					break;
 
-				case OperationType.NotOneOf:
+				case OperationType.IsNotOneOf:
 					args.TermBlock.AddOneOfTerm(isAliasExists ? args.FirstOperand.Alias : String.Empty, args.FirstOperand.Field, args.Value, args.ParameterType).Not = true;
 					break;
 
 				case OperationType.Contains:
-				case OperationType.ContainsNo:
+				case OperationType.NotContain:
 				case OperationType.StartsWith:
 				case OperationType.EndsWith:
 					// The value is escaped as a string here, while the default branch escapes it
@@ -81,8 +81,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 						ValuesToEscapedConverter.EscapeString(args.Query, args.Value.ToString()));
 					break;
 
-				case OperationType.MaskEqual:
-				case OperationType.MaskNotEqual:
+				case OperationType.MatchMask:
+				case OperationType.NotMatchMask:
 					if (args.Database.DatabaseServer == DatabaseServerType.Oracle)
 					{
 						// в Oracle строки будут экранированы в ParameterManager#GetRequestText

@@ -61,8 +61,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 				// OneOf and NotOneOf always need a value list. Contains and ContainsNo are treated
 				// as list operations only when a list is given; otherwise they fall through to the
 				// single-value path.
-				if (term.Operation == OperationType.OneOf || term.Operation == OperationType.NotOneOf ||
-					(term.Operation == OperationType.Contains || term.Operation == OperationType.ContainsNo) && valuesList != null)
+				if (term.Operation == OperationType.IsOneOf || term.Operation == OperationType.IsNotOneOf ||
+					(term.Operation == OperationType.Contains || term.Operation == OperationType.NotContain) && valuesList != null)
 				{
 					if (valuesList == null)
 						throw new InvalidOperationException("values");
@@ -82,16 +82,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 							// Comparing with null is rewritten as IsNull, because "= NULL" never
 							// matches in SQL.
 							if (valueObj.Value == null)
-								term.Operation = OperationType.IsNull;
+								term.Operation = OperationType.Is;
 							break;
 
 						case OperationType.NotEqual:
 							if (valueObj.Value == null)
-								term.Operation = OperationType.IsNotNull;
+								term.Operation = OperationType.IsNot;
 							break;
 
 						case OperationType.Contains:
-						case OperationType.ContainsNo:
+						case OperationType.NotContain:
 							// A Contains value "abc" becomes "%abc%". A null value becomes "%%",
 							// which matches any string.
 							valueObj.Value = "%" + valueObj.Value?.GetString() + "%";
@@ -113,8 +113,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 							paramType = ParameterTypeId.TextListItem;
 							break;
 						
-						case OperationType.IsNull:
-						case OperationType.IsNotNull:
+						case OperationType.Is:
+						case OperationType.IsNot:
 							valueObj.Value = null;
 							break;
 

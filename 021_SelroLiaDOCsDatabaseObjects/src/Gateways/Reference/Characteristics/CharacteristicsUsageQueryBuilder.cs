@@ -91,8 +91,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Characteristics
             // Restricting to this characteristic id with is-variable false means a variable
             // characteristic, or a missing id, inserts nothing and raises no error.
             select
-                .WithTerm( SystemFields.Id, OperationType.Equals, characteristicId )
-                .WithTerm( _isVariableParameterInfo, OperationType.Equals, _database.Escape( false ) );
+                .WithTerm( SystemFields.Id, OperationType.Equal, characteristicId )
+                .WithTerm( _isVariableParameterInfo, OperationType.Equal, _database.Escape( false ) );
 
             batch.AddQuery( insert );
         }
@@ -113,10 +113,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Characteristics
 
             var delete = DeleteQueryBuilder.Create( SystemTables.CharacteristicsUsage, _database )
                 .SetQueryName( "BBBC6E69-51CE-48A6-8CF1-355E8850A5C4" )
-                .WithTerm( Fields.CharacteristicsUsage.CharacteristicID, OperationType.Equals, characteristicId )
-                .WithTerm( Fields.CharacteristicsUsage.LinkGroupID, OperationType.Equals, (linkGroup.Key as PrimaryKey).Id )
-                .WithTerm( Fields.CharacteristicsUsage.ObjectID, OperationType.Equals, (master.Key as PrimaryKey).Id )
-                .WithTerm( Fields.CharacteristicsUsage.ClassID, OperationType.Equals, master.ClassId );
+                .WithTerm( Fields.CharacteristicsUsage.CharacteristicID, OperationType.Equal, characteristicId )
+                .WithTerm( Fields.CharacteristicsUsage.LinkGroupID, OperationType.Equal, (linkGroup.Key as PrimaryKey).Id )
+                .WithTerm( Fields.CharacteristicsUsage.ObjectID, OperationType.Equal, (master.Key as PrimaryKey).Id )
+                .WithTerm( Fields.CharacteristicsUsage.ClassID, OperationType.Equal, master.ClassId );
 
             batch.AddQuery( delete );
         }
@@ -132,7 +132,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Characteristics
                     Fields.CharacteristicsUsage.ObjectID,
                     Fields.CharacteristicsUsage.ClassID,
                 } )
-                .WithTerm( Fields.CharacteristicsUsage.CharacteristicID, OperationType.Equals, characteristicId );
+                .WithTerm( Fields.CharacteristicsUsage.CharacteristicID, OperationType.Equal, characteristicId );
         }
 
         /// <summary>

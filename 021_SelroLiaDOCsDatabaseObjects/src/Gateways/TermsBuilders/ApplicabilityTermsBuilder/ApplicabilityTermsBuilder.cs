@@ -146,16 +146,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.ApplicabilityTerm
 			// object only if its smallest action among the matched records is above 1.
 			if (applicabilitySettingsData.ApplyProductDesignNumber)
 			{
-				query.WithTerm(ApplicabilityFields.StartNumberOfRange, OperationType.LessOrEqual, applicabilitySettingsData.DesignNumber);
-				query.WithTerm(ApplicabilityFields.EndNumberOfRange, OperationType.GreaterOrEqual, applicabilitySettingsData.DesignNumber);
-				query.Having.AddTerm(database.SystemFunctions.Min(database.Naming.GetFieldName(ApplicabilityFields.ApplicabilityAction)), OperationType.Greater, 1);
+				query.WithTerm(ApplicabilityFields.StartNumberOfRange, OperationType.LessThanOrEqual, applicabilitySettingsData.DesignNumber);
+				query.WithTerm(ApplicabilityFields.EndNumberOfRange, OperationType.GreaterThanOrEqual, applicabilitySettingsData.DesignNumber);
+				query.Having.AddTerm(database.SystemFunctions.Min(database.Naming.GetFieldName(ApplicabilityFields.ApplicabilityAction)), OperationType.GreaterThan, 1);
 			}
 			else
 			if (applicabilitySettingsData.ApplyProductVersionNumber)
 			{
-				query.WithTerm(ApplicabilityFields.StartVersionOfRange, OperationType.LessOrEqual, applicabilitySettingsData.VersionNumber);
-				query.WithTerm(ApplicabilityFields.EndVersionOfRange, OperationType.GreaterOrEqual, applicabilitySettingsData.VersionNumber);
-				query.Having.AddTerm(database.SystemFunctions.Min(database.Naming.GetFieldName(ApplicabilityFields.ApplicabilityAction)), OperationType.Greater, 1);
+				query.WithTerm(ApplicabilityFields.StartVersionOfRange, OperationType.LessThanOrEqual, applicabilitySettingsData.VersionNumber);
+				query.WithTerm(ApplicabilityFields.EndVersionOfRange, OperationType.GreaterThanOrEqual, applicabilitySettingsData.VersionNumber);
+				query.Having.AddTerm(database.SystemFunctions.Min(database.Naming.GetFieldName(ApplicabilityFields.ApplicabilityAction)), OperationType.GreaterThan, 1);
 			}
 
 			AppendDesignContextAndFilterDateQuery(query, applicabilitySettingsData, objectsGroup, database);
@@ -276,11 +276,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.ApplicabilityTerm
 		/// </summary>
 		private static void AppendFilterDateQuery(SelectQueryBuilder query, DateTime? filterDate, DatabaseGateway database)
 		{
-			query.WithTerm(SystemFields.ModifiedDate, OperationType.LessOrEqual, database.ValuesManager.Escape(filterDate));
+			query.WithTerm(SystemFields.ModifiedDate, OperationType.LessThanOrEqual, database.ValuesManager.Escape(filterDate));
 			var groups = query.Where.AddBlock(LogicalOperatorType.Or);
 
-			groups.AddTerm(SystemFields.ClosedDate, OperationType.Greater, database.ValuesManager.Escape(filterDate));
-			groups.AddTerm(SystemFields.ClosedDate, OperationType.IsNull, database.ValuesManager.NullValueString);
+			groups.AddTerm(SystemFields.ClosedDate, OperationType.GreaterThan, database.ValuesManager.Escape(filterDate));
+			groups.AddTerm(SystemFields.ClosedDate, OperationType.Is, database.ValuesManager.NullValueString);
 		}
 
 		/// <summary>
