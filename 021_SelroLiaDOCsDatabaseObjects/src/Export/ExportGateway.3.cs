@@ -273,13 +273,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			// hierarchy link.
 			if (referencesListGroup.MasterGroupId != group.Key.Id)
 			{
-				masterLinkField = LinkSystemFields.SlaveId;
-				slaveLinkField = LinkSystemFields.MasterId;
+				masterLinkField = LinkSystemFields.SlaveID;
+				slaveLinkField = LinkSystemFields.MasterID;
 			}
 			else
 			{
-				masterLinkField = LinkSystemFields.MasterId;
-				slaveLinkField = LinkSystemFields.SlaveId;
+				masterLinkField = LinkSystemFields.MasterID;
+				slaveLinkField = LinkSystemFields.SlaveID;
 			}
 
 			SelectQueryBuilder recursiveQuery = SelectQueryBuilder.Create(recursivePathSearchTableAlias, recursivePathSearchTableAlias, database, false, true)

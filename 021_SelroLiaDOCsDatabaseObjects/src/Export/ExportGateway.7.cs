@@ -225,7 +225,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			{
 				SearchTerms = new TermGroup(TermGroupItemType.And)
 				{
-					Operator = LogicalOperator.Or,
+					Operator = LogicalOperator.OR,
 					Items = new List<TermGroupItem>(2)
 					{
 						new SearchTerm
@@ -419,7 +419,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			{
 				SearchTerms = new TermGroup(TermGroupItemType.And)
 				{
-					Operator = LogicalOperator.Or,
+					Operator = LogicalOperator.OR,
 					Items = new List<TermGroupItem>(1)
 					{
 						new SearchTerm

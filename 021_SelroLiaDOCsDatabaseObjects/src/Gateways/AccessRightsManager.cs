@@ -282,7 +282,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // Because the join is an inner join, a record that fails here is dropped
                     // entirely.
                     TermBlock stateTermBlock = joinTermBlock
-                        .AddBlock(LogicalOperatorType.OR, "", "");
+                        .AddBlock(LogicalOperatorType.Or, "", "");
 
                     stateTermBlock.Add(new Term(naming.GetFieldName("ref", SystemFields.State), "IS", database.ValuesManager.NullValueString));
                     stateTermBlock.Add(new Term(naming.GetFieldName("ref", SystemFields.State), ">=", database.SystemFunctions.Now()));
@@ -334,7 +334,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // the ownership join is an inner join.
                 TermBlock stateTermBlock = queryBuilder
                     .Where
-                    .AddBlock(LogicalOperatorType.OR, "", "");
+                    .AddBlock(LogicalOperatorType.Or, "", "");
 
                 stateTermBlock.Add(new Term(naming.GetFieldName("main", SystemFields.State), "IS", database.ValuesManager.NullValueString));
                 stateTermBlock.Add(new Term(naming.GetFieldName("main", SystemFields.State), ">=", database.SystemFunctions.Now()));

@@ -226,9 +226,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 using (DbDataReader reader = SelectQueryBuilder
                     .Create(linkGroup, Database)
-                    .AddField(LinkSystemFields.MasterId)
-                    .AddField(LinkSystemFields.SlaveId)
-                    .WithOneOfTerm(LinkSystemFields.MasterId, linkIds)
+                    .AddField(LinkSystemFields.MasterID)
+                    .AddField(LinkSystemFields.SlaveID)
+                    .WithOneOfTerm(LinkSystemFields.MasterID, linkIds)
                     .ExecuteReader())
                 {
                     while (reader.Read())
@@ -291,8 +291,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			foreach (ParameterGroup linkGroup in ReferenceLinkGroups.Where(l =>
 				l.LinkType != LinkType.Reference && l.LinkType != LinkType.TildeBidirectional))
 			{
-				string field = Field(LinkSystemFields.MasterId);
-				string refField = Field(LinkSystemFields.SlaveId);
+				string field = Field(LinkSystemFields.MasterID);
+				string refField = Field(LinkSystemFields.SlaveID);
 				// Object-list groups store ownership as ParentId to ID, not as master and slave
 				// columns.
 				if (linkGroup.IsObjectsList)

@@ -428,8 +428,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 										default:
 											deleteQueryBuilder = DeleteQueryBuilder.Create(processedParameterGroup, Database);
 											LinkSystemFields masterIdColumn = (i == 0)
-												? LinkSystemFields.MasterId
-												: LinkSystemFields.SlaveId;
+												? LinkSystemFields.MasterID
+												: LinkSystemFields.SlaveID;
 											deleteQueryBuilder.WithOneOfTerm(masterIdColumn, masterObjectIds);
 
 											if (processedParameterGroup.SupportsExtendedParameters)

@@ -543,7 +543,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// Rows with id 0 are skipped. The left join with a NULL key keeps ids whose group no
 			// longer exists.
 			queryBuilderSelect.Where.AddTerm(fieldName, "<>", queryBuilderSelect.Escape(0));
-			queryBuilderSelect.WhenIsNull(Fields.ParameterGroups.PK, LogicalOperatorType.AND);
+			queryBuilderSelect.WhenIsNull(Fields.ParameterGroups.PK, LogicalOperatorType.And);
 
 			return queryBuilderSelect;
 		}
@@ -561,7 +561,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var query = DeleteQueryBuilder.Create(SystemTables.xAccessRights, database).DeleteWithRowLock();
 
 			// A row is removed if either its LinkTypeID or its LinkID refers to a missing group.
-			var terms = query.Where.AddBlock(LogicalOperatorType.OR);
+			var terms = query.Where.AddBlock(LogicalOperatorType.Or);
 			
 			// Удаляем записи с линками LinkTypeID устаревших ссылок
 			terms.AddOneOfTerm(Fields.xAccessRights.LinkTypeID, xSelectInvalidLinks(database, Fields.xAccessRights.LinkTypeID));
@@ -709,7 +709,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// A purged object is matched whether it appears on the slave side (ObjectID) or the
 			// master side (xObjectID).
-			var orBlock = query.Where.AddBlock(LogicalOperatorType.OR);
+			var orBlock = query.Where.AddBlock(LogicalOperatorType.Or);
 			
 			var reverseBlock = orBlock.AddBlock();
 			reverseBlock.AddTerm(tableName, Fields.xAccessRights.ReferenceID, _equal, referenceID);
@@ -746,13 +746,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Extreme-access rows are matched by LinkID, while link-object rows are matched by
 			// LinkTypeID. Each kind is checked against both reference columns.
-			var accessTypeBlock = query.Where.AddBlock(LogicalOperatorType.OR);
+			var accessTypeBlock = query.Where.AddBlock(LogicalOperatorType.Or);
 			var extremeAccessBlock = accessTypeBlock.AddBlock();
 			var linkObjectAccessBlock = accessTypeBlock.AddBlock();
 
 			extremeAccessBlock.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessType.ExtremeAccess);
 			
-			var orBlock = extremeAccessBlock.AddBlock(LogicalOperatorType.OR);
+			var orBlock = extremeAccessBlock.AddBlock(LogicalOperatorType.Or);
 			var reverseBlock = orBlock.AddBlock();
 			reverseBlock.AddOneOfTerm(tableName, Fields.xAccessRights.ReferenceID, referencesID);
 			reverseBlock.AddOneOfTerm(tableName, Fields.xAccessRights.LinkID, linksID);
@@ -762,7 +762,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			linkObjectAccessBlock.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessType.LinkObjectAccess);
 			
-			orBlock = linkObjectAccessBlock.AddBlock(LogicalOperatorType.OR);
+			orBlock = linkObjectAccessBlock.AddBlock(LogicalOperatorType.Or);
 			reverseBlock = orBlock.AddBlock();
 			reverseBlock.AddOneOfTerm(tableName, Fields.xAccessRights.ReferenceID  , referencesID);
 			reverseBlock.AddOneOfTerm(tableName, Fields.xAccessRights.LinkTypeID, linksID);
@@ -1153,7 +1153,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				if ((linkAccessType & (AccessInheritanceType.FromAtoB | AccessInheritanceType.FromBtoA)) == (AccessInheritanceType.FromAtoB | AccessInheritanceType.FromBtoA))
 				{
 					// Для двунаправленной ссылки удаляем записи в обоих направлениях
-					var orBlock = query.Where.AddBlock(LogicalOperatorType.OR);
+					var orBlock = query.Where.AddBlock(LogicalOperatorType.Or);
 
 					var directBlock = orBlock.AddBlock();
 					directBlock.AddTerm(Fields.xAccessRights.xReferenceID, _equal, masterGroupID);
@@ -1541,7 +1541,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessType.LinkObjectAccess);
 			query.Where.AddTerm(Fields.xAccessRights.LinkTypeID, _equal, linkId);
 
-			var block = query.Where.AddBlock(LogicalOperatorType.OR);
+			var block = query.Where.AddBlock(LogicalOperatorType.Or);
 			var block1 = block.AddBlock();
 			// block1 matches rows written master-to-slave. block2, built by AddBlockInversed, is
 			// filled with the swapped ids.

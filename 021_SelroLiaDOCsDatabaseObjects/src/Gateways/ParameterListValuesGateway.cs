@@ -208,7 +208,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             var query = InsertQueryBuilder.Create(_table, Database)
                 .SetFieldValue(ExtendedParameterListValues.Guid, Escape(value.Key))
-                .SetFieldValue(ExtendedParameterListValues.ParameterId, parameterId.ToString())
+                .SetFieldValue(ExtendedParameterListValues.ParameterID, parameterId.ToString())
                 .SetFieldValue(ExtendedParameterListValues.Name, Escape(value.Name ?? string.Empty, 255))
                 .SetFieldValue(ExtendedParameterListValues.Value,
                     Escape(value.Value ?? string.Empty))
@@ -228,7 +228,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 query.AddGenerateKey(ExtendedParameterListValues.Order)
                     .Where.AddTerm(
-                        ExtendedParameterListValues.ParameterId,
+                        ExtendedParameterListValues.ParameterID,
                         "=",
                         parameterId);
             }
@@ -329,7 +329,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 using var reader = SelectQueryBuilder.Create(_table, Database)
                     .AddField(ExtendedParameterListValues.Guid)
-                    .AddField(ExtendedParameterListValues.ParameterId)
+                    .AddField(ExtendedParameterListValues.ParameterID)
                     .WithOneOfTerm(ExtendedParameterListValues.Guid, paramListValueGuids).ExecuteReader();
                 while (reader.Read())
                 {

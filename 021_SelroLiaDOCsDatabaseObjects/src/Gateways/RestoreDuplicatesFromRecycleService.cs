@@ -366,7 +366,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     query.SetFieldValue(_desktopGateway.Field(parameterForRename.Value.parameterInfo.FieldName), renamedParameterValue);
                     // The UPDATE is limited to the deleted objects of this class, so the CASE
                     // expression never touches other rows.
-                    query.WithOneOfTerm(SystemFields.Id, deletedObjects.Select(o => o.Key.Id), LogicalOperatorType.AND);
+                    query.WithOneOfTerm(SystemFields.Id, deletedObjects.Select(o => o.Key.Id), LogicalOperatorType.And);
 
                     if (isFilesGroup)
                     {

@@ -299,10 +299,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.AddField(_masterAlias, SystemFields.NotExists);
 
 			linkedObjectsDataQuery.AddJoin(linkTableName, "linkTable", JoinType.Inner, false).JoinWithNoLock()
-				.On.AddTermEquals("linkTable", LinkSystemFields.SlaveId, slaveTableAlias, SystemFields.Id);
+				.On.AddTermEquals("linkTable", LinkSystemFields.SlaveID, slaveTableAlias, SystemFields.Id);
 
 			linkedObjectsDataQuery.AddJoin(masterReference, _masterAlias, JoinType.Inner).JoinWithNoLock()
-				.On.AddTermEquals(_masterAlias, SystemFields.Id, "linkTable", LinkSystemFields.MasterId);
+				.On.AddTermEquals(_masterAlias, SystemFields.Id, "linkTable", LinkSystemFields.MasterID);
 
 			// The active-link filter is added only when the first settings entry supports desktop.
 			linkedObjectsDataQuery.WithTermIf(firstObjectLoadSettings.SupportDesktop, "linkTable", LinkSystemFields.Active, OperationType.Equal, 0);

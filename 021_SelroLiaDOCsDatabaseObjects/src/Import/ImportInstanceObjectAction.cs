@@ -500,14 +500,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
             if (LinkToHierarchy.MasterGroupId != group.Key.Id)
             {
                 // Спускаемся к объектам потомкам.
-                newLinkField = LinkSystemFields.MasterId;
+                newLinkField = LinkSystemFields.MasterID;
                 hierarchyField = LinkSystemFields.Id;
             }
             else
             {
                 // Обходим иерархираю, поднимаясь к родительским объектам.
                 newLinkField = LinkSystemFields.Id;
-                hierarchyField = LinkSystemFields.MasterId;
+                hierarchyField = LinkSystemFields.MasterID;
             }
 
             recursiveInstancePathsCTE

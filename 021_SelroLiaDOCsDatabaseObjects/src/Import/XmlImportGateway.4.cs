@@ -136,8 +136,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
             Dictionary<int, HierarchyLinkData> result)
         {
             const LinkSystemFields
-                masterIdField = LinkSystemFields.MasterId,
-                slaveIdField = LinkSystemFields.SlaveId;
+                masterIdField = LinkSystemFields.MasterID,
+                slaveIdField = LinkSystemFields.SlaveID;
             var selectQueryBuilder = SelectQueryBuilder.Create( link, gateway.Database )
                 .AddField(masterIdField).AddField(slaveIdField)
                 .WithOneOfTerm(masterIdField, masterIds)

@@ -48,13 +48,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 			var guidNewSqlFunction = database.SystemFunctions.NewGuid();
 			// On Postgres the description uses STRING instead of TEXT. It is added without a
 			// length, so the builder's default applies.
-			var textParamType = database.DatabaseServer == DatabaseServerType.PostgreSql ? ParameterTypeId.STRING : ParameterTypeId.TEXT;
+			var textParamType = database.DatabaseServer == DatabaseServerType.PostgreSql ? ParameterTypeId.STRING : ParameterTypeId.Text;
 
 			createTableQueryBuilder.AddIndentityField(Fields.DataLog.PK);
 			createTableQueryBuilder.SetPrimaryKey(fullPrimaryKeyName, database.Naming.GetFieldName(Fields.DataLog.PK));
 
 			createTableQueryBuilder.AddField(Fields.DataLog.EventType,   ParameterTypeId.INTEGER);
-			createTableQueryBuilder.AddField(Fields.DataLog.EventTime,   ParameterTypeId.DATETIME);
+			createTableQueryBuilder.AddField(Fields.DataLog.EventTime,   ParameterTypeId.DateTime);
 			// The database fills EventGuid itself when an insert leaves it out.
 			createTableQueryBuilder.AddField(Fields.DataLog.EventGuid,   ParameterTypeId.UNIQUE_IDENTIFIER, defaultValue: guidNewSqlFunction);
 			createTableQueryBuilder.AddField(Fields.DataLog.UserId,      ParameterTypeId.INTEGER);

@@ -87,7 +87,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 						{
 							if (referenceTermGroup.ItemType == TermGroupItemType.Select)
 							{
-								return referenceTermGroup.Items.Any(item => item.IsGroup && item is TermGroup { Operator: LogicalOperator.Else });
+								return referenceTermGroup.Items.Any(item => item.IsGroup && item is TermGroup { Operator: LogicalOperator.ELSE });
 							}
 						}
 

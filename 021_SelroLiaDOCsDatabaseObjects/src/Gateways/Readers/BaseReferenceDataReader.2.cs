@@ -361,7 +361,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 			if (hasDigitalStructureTermGroup && !foundGroup!.Items.OfType<TermGroup>().TakeList().IsNullOrEmpty())
 			{
-				termGroup = foundGroup.FindTermGroup(x => x.Operator == LogicalOperator.And, true);
+				termGroup = foundGroup.FindTermGroup(x => x.Operator == LogicalOperator.AND, true);
 				isDigitalStructureFilter = termGroup != null;
 			}
 
@@ -378,7 +378,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if (termGroup == null)
 				return;
 
-			if (this.ElseGroupInFilter == null && termGroup.Operator == LogicalOperator.And)
+			if (this.ElseGroupInFilter == null && termGroup.Operator == LogicalOperator.AND)
 				this.ElseGroupInFilter = termGroup;
 
 			if (this.ElseGroupInFilter != null || this.ElseGroup != null)

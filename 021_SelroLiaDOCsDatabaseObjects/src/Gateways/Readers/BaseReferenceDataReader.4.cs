@@ -56,7 +56,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 			ArgumentsValidator.ThrowIfTermGroupIsNull(searchTerms);
 			// For an OR group the rules are read only from its first item.
-			var searchRulesSource = (searchTerms.Operator == LogicalOperator.Or
+			var searchRulesSource = (searchTerms.Operator == LogicalOperator.OR
 				? searchTerms.Items[0]
 				: searchTerms).SearchRules;
 

@@ -288,12 +288,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                 // The id column selected is the opposite end from the owning group: if the owner
                 // is the master, the slave id is read, and vice versa.
-                var linkIdField = linkMasterGroupId == linkHavingGroupId ? LinkSystemFields.SlaveId : LinkSystemFields.MasterId;
+                var linkIdField = linkMasterGroupId == linkHavingGroupId ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID;
                 // A self-referencing Reference link has equal master and slave groups, so the end
                 // cannot be told apart by group id and the choice is flipped instead.
                 if (linkMasterGroupId == linkSlaveGroupId && linkGroup.LinkType == LinkType.Reference)
                 {
-                    linkIdField = linkIdField == LinkSystemFields.SlaveId ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId;
+                    linkIdField = linkIdField == LinkSystemFields.SlaveID ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID;
                 }
 
                 // File attachments are matched on their parent id rather than their own id.
@@ -451,7 +451,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if(mainGroup.IsLink)
             {
                 isMainGroupMaster = true;
-                systemIdentityField = LinkSystemFields.SlaveId.EnumToString();
+                systemIdentityField = LinkSystemFields.SlaveID.EnumToString();
                 linkHavingGroupId = linkGroup.SlaveGroupId;
             }
             else
@@ -459,13 +459,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 isMainGroupMaster = linkMasterGroupId == mainGroupId;
                 linkHavingGroupId = isMainGroupMaster ? linkGroup.MasterGroupId : linkGroup.SlaveGroupId;
             }
-            var linkIdField = isMainGroupMaster ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId;
+            var linkIdField = isMainGroupMaster ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID;
 
             if (!mainGroup.IsLink)
             {
                 if (linkMasterGroupId == linkSlaveGroupId && linkGroup.LinkType == LinkType.Reference)
                 {
-                    linkIdField = linkIdField == LinkSystemFields.SlaveId ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId;
+                    linkIdField = linkIdField == LinkSystemFields.SlaveID ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID;
                 }
 
                 // A link whose master is the parent group is rebased onto the parent: it is joined

@@ -385,7 +385,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 throw new InvalidOperationException(mainGroup.HierarchyType.EnumToString());
             }
 
-            LogicalOperatorType operatorType = (LogicalOperatorType)(Settings.Filter?.Terms.Operator ?? LogicalOperator.And);
+            LogicalOperatorType operatorType = (LogicalOperatorType)(Settings.Filter?.Terms.Operator ?? LogicalOperator.AND);
             var termBlock = query.Where.AddBlock(operatorType);
             Aliases.AddConstantAlias(mainGroupAlias);
 
@@ -592,12 +592,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
         private static bool CheckIfAnyTermGroupHasOrOperator(TermGroup termGroup)
         {
-            if (termGroup.Operator == LogicalOperator.Or)
+            if (termGroup.Operator == LogicalOperator.OR)
             {
                 return true;
             }
 
-            return termGroup.FindTermGroup(x => x.Operator == LogicalOperator.Or, true) != null;
+            return termGroup.FindTermGroup(x => x.Operator == LogicalOperator.OR, true) != null;
         }
 
         protected List<ParameterGroup> GetOptimizedOneToOneTables(ParameterGroup ownerGroup, ParameterGroupCollection groups)

@@ -485,11 +485,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				if (linkToObjectGroup.MasterGroupId != instancesGroup.Key.Id)
 				{
 					linkMasterObjectFieldInLink = LinkSystemFields.MasterObjectId;
-					hierarchyLinkFieldInLink = LinkSystemFields.SlaveId;
+					hierarchyLinkFieldInLink = LinkSystemFields.SlaveID;
 				}
 				else
 				{
-					linkMasterObjectFieldInLink = LinkSystemFields.SlaveId;
+					linkMasterObjectFieldInLink = LinkSystemFields.SlaveID;
 					hierarchyLinkFieldInLink = LinkSystemFields.MasterObjectId;
 				}
 
@@ -498,11 +498,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				if (linkToHierarchyGroup.MasterGroupId != instancesGroup.Key.Id)
 				{
 					linkHierarchyObjectFieldInLink = LinkSystemFields.MasterObjectId;
-					hierarchyObjectFieldInLink = LinkSystemFields.SlaveId;
+					hierarchyObjectFieldInLink = LinkSystemFields.SlaveID;
 				}
 				else
 				{
-					linkHierarchyObjectFieldInLink = LinkSystemFields.SlaveId;
+					linkHierarchyObjectFieldInLink = LinkSystemFields.SlaveID;
 					hierarchyObjectFieldInLink = LinkSystemFields.MasterObjectId;
 				}
 
@@ -529,7 +529,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				AddLinksTerms(linkToAltRepJoin.On, linkToAltRepGroupAlias);
 
 				Join altRepJoin = recursiveAltRepQuery.AddJoin(linkToObjectGroup, altRepFieldAlias, JoinType.Inner);
-				altRepJoin.On.AddTerm(Reader.Field(altRepFieldAlias, hierarchyLinkFieldInLink), OperationType.Equal, Reader.Field(linkToAltRepGroupAlias, LinkSystemFields.SlaveId));
+				altRepJoin.On.AddTerm(Reader.Field(altRepFieldAlias, hierarchyLinkFieldInLink), OperationType.Equal, Reader.Field(linkToAltRepGroupAlias, LinkSystemFields.SlaveID));
 				AddLinksTerms(altRepJoin.On, altRepFieldAlias);
 
 				// The alternative representation subquery comes first and the hierarchy object id
@@ -608,7 +608,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// A top-level AND with two or more items gives one selector per item, so each rule
 			// gets its own COALESCE slot. Any other shape, including an AND with a single item, is
 			// used as one group.
-			List<TermGroupItem> selectRevisionsGroupItems = rootSelectRevisionsTermGroup.Operator == LogicalOperator.And
+			List<TermGroupItem> selectRevisionsGroupItems = rootSelectRevisionsTermGroup.Operator == LogicalOperator.AND
 				&& rootSelectRevisionsTermGroup.Items.Count > 1
 				? rootSelectRevisionsTermGroup.Items
 				: new List<TermGroupItem>(1) { rootSelectRevisionsTermGroup };

@@ -18,7 +18,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		{
 			// The slave id column is named per link, so several links on one master table get
 			// separate columns.
-			String columnName = LinkSystemFields.SlaveId.EnumToString() + "_" + linkId;
+			String columnName = LinkSystemFields.SlaveID.EnumToString() + "_" + linkId;
 			_slaveIdColumn = masterTable.AddInt32Column(columnName);
 
 			if (dataTable != null)

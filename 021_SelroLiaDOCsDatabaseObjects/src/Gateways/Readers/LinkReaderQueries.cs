@@ -52,7 +52,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				// Compares with the enum's string form, since BuildLinkedObjectsSelect sets
 				// idField as a string. Which side's actual status is matched against IsDeleted
 				// depends on whether the result carries slave or master ids.
-				if(objectIdField == LinkSystemFields.SlaveId.EnumToString())
+				if(objectIdField == LinkSystemFields.SlaveID.EnumToString())
 				{
 					var slaveGroup = groupsGateway.GetParameterGroup(linkGroup.SlaveGroupId, true);
 					if(slaveGroup.SupportsDesktop)
@@ -171,8 +171,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 						select.Top = reader.Settings.Count;
 						select.Offset = reader.Settings.Offset;
-						select.AddOrder(LinkSystemFields.MasterId);
-						select.AddOrder(LinkSystemFields.SlaveId);
+						select.AddOrder(LinkSystemFields.MasterID);
+						select.AddOrder(LinkSystemFields.SlaveID);
 					}
 				}
 			}
@@ -295,12 +295,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 								select.Where.AddTerm(linkedGroupAlias, Fields.CrossLinks.SlaveGroupID, Search.OperationType.Equal, (int) groupForTerm);
 							}
 
-							AddField(LinkSystemFields.SlaveId, typeof(int), select, readActions);
+							AddField(LinkSystemFields.SlaveID, typeof(int), select, readActions);
 							idField = reader.Field(Fields.CrossLinks.SlaveID);
 							select.AddField(linkedGroupAlias, idField);
 							if(addLinkFields)
 							{
-								AddField(LinkSystemFields.MasterId, typeof(int), select, readActions);
+								AddField(LinkSystemFields.MasterID, typeof(int), select, readActions);
 								select.AddField(linkedGroupAlias, Fields.CrossLinks.MasterID);
 								if(readContext)
 								{
@@ -327,20 +327,20 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					{
 						// The selected id is the far end of the link. For example, if the path
 						// enters at the master side, SlaveId is read into the SlaveId read column.
-						idField = (isMasterGroup ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId).EnumToString();
+						idField = (isMasterGroup ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID).EnumToString();
 						select = SelectQueryBuilder.Create(linkGroup, linkedGroupAlias, reader.Database); //form select
 						if(rootQuery == null)
 							rootQuery = select;
 
-						AddField(LinkSystemFields.SlaveId, typeof(int), select, readActions);
+						AddField(LinkSystemFields.SlaveID, typeof(int), select, readActions);
 						select.AddField(linkedGroupAlias, idField);
 
 						if(addLinkFields)
 						{
-							AddField(LinkSystemFields.MasterId, typeof(int), select, readActions);
+							AddField(LinkSystemFields.MasterID, typeof(int), select, readActions);
 							// The read column named MasterId receives the near end of the link,
 							// whichever physical column that is.
-							select.AddField(linkedGroupAlias, isMasterGroup ? LinkSystemFields.SlaveId : LinkSystemFields.MasterId);
+							select.AddField(linkedGroupAlias, isMasterGroup ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID);
 							if(readContext)
 							{
 								AddField(LinkSystemFields.Context, typeof(byte[]), select, readActions);
@@ -377,7 +377,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 							var tempSelect = SelectQueryBuilder.Create(linkGroup, linkedGroupAlias, reader.Database);
 							tempSelect.Distinct = true;
 							tempSelect.EnableOptimizationOneOfTermWithTempTable = false;
-							tempSelect.AddField(linkedGroupAlias, isMasterGroup ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId);
+							tempSelect.AddField(linkedGroupAlias, isMasterGroup ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID);
 							AddLinkTerms(reader, rootQuery, tempSelect, tempSelect.Where, group, linkedGroupAlias, linkAlias, isMasterGroup, index, linkGroup);
 							var tempSelectObjectIdField = objectIdField;
 							objectIdField = group.GroupType == ParameterGroupType.HierarchyLinks ? reader.Field(linkAlias, SystemFields.ObjectId) : reader.Field(linkAlias, SystemFields.Id);
@@ -409,12 +409,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 							// Joins the distinct subquery back on the id field saved before the
 							// step changed objectIdField.
 							select.AddJoinQuery(tempSelect, subSelect, JoinType.Inner).On
-								.AddTerm(subSelect, isMasterGroup ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId, Search.OperationType.Equal, tempSelectObjectIdField);
+								.AddTerm(subSelect, isMasterGroup ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID, Search.OperationType.Equal, tempSelectObjectIdField);
 							return true;
 						}
 
 						var nextJoin = select.AddJoin(linkGroup, linkedGroupAlias, JoinType.Inner);
-						nextJoin.On.AddTerm(linkedGroupAlias, isMasterGroup ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId, Search.OperationType.Equal, objectIdField);
+						nextJoin.On.AddTerm(linkedGroupAlias, isMasterGroup ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID, Search.OperationType.Equal, objectIdField);
 						AddLinkTerms(reader, rootQuery, select, nextJoin.On, group, linkedGroupAlias, linkAlias, isMasterGroup, index, linkGroup);
 						objectIdField = group.GroupType == ParameterGroupType.HierarchyLinks ? reader.Field(linkAlias, SystemFields.ObjectId) : reader.Field(linkAlias, SystemFields.Id);
 
@@ -475,7 +475,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			else
 			{
 				slaveGroupAlias = reader.Alias(linkGroup, slaveGroup);
-				query.AddJoin(slaveGroup, slaveGroupAlias, JoinType.Inner).On.AddTerm(slaveGroupAlias, SystemFields.Id, Search.OperationType.Equal, linkAlias, LinkSystemFields.SlaveId);
+				query.AddJoin(slaveGroup, slaveGroupAlias, JoinType.Inner).On.AddTerm(slaveGroupAlias, SystemFields.Id, Search.OperationType.Equal, linkAlias, LinkSystemFields.SlaveID);
 				reader.AddTerms(slaveGroup, slaveGroupAlias, rootQuery, query.Where, true, true, null);
 			}
 
@@ -509,7 +509,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// object field is used.
 			var isHierarchyField = !isMaster ? linkGroup.SlaveGroupId == hierarchyGroup?.Key.Id : linkGroup.MasterGroupId == hierarchyGroup?.Key.Id;
 
-			var linkField = isMaster ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId;
+			var linkField = isMaster ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID;
 
 			var digitalStructureInitializer = NonRecursiveQueryInitializersFactory.GetDigitalStructureInitializer(reader, mainGroup, digitalStructureTerms);
 			digitalStructureInitializer.BuildLegacyQueries(query, null, includeChildTerms: true, isHierarchyField: isHierarchyField, ignoreClientView: false);
@@ -538,7 +538,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			var mainGroupField = query.Field(SystemFields.Id);
 			if(query.GetJoin(mainGroupAlias) == null)
 			{
-				query.AddJoin(mainGroup, mainGroupAlias, JoinType.Inner).On.AddTerm(linkAlias, isMaster ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId,
+				query.AddJoin(mainGroup, mainGroupAlias, JoinType.Inner).On.AddTerm(linkAlias, isMaster ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID,
 					Search.OperationType.Equal, mainGroupAlias, mainGroupField);
 				reader.AddTerms(mainGroup, mainGroupAlias, query, query.Where, true, true, null);
 			}
@@ -561,7 +561,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				// The search result joins as a one-of term only when it is a separate query. If it
 				// was built into this query, the terms are already applied.
 				if(query != searchQueryResult.SearchQuery)
-					query.Where.AddOneOfTerm(searchQueryResult.RelinkTableAlias ?? linkAlias, isMaster ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId, searchQueryResult.SearchQuery);
+					query.Where.AddOneOfTerm(searchQueryResult.RelinkTableAlias ?? linkAlias, isMaster ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID, searchQueryResult.SearchQuery);
 			}
 		}
 
@@ -577,8 +577,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if(reader.Settings.LoadDeleted == DeletedLoadSettings.LoadOnlyMarkedForDeletion) // in RecyclerBin
 			{
 				terms.AddTerm(linkAlias, LinkSystemFields.IsDeleted, Search.OperationType.NotEqual, 0);
-				terms.AddTerm(linkAlias, LinkSystemFields.AddedClientViewId, Search.OperationType.Equal, 0);
-				terms.AddTerm(linkAlias, LinkSystemFields.DeletedClientViewId, Search.OperationType.Equal, 0);
+				terms.AddTerm(linkAlias, LinkSystemFields.AddedClientViewID, Search.OperationType.Equal, 0);
+				terms.AddTerm(linkAlias, LinkSystemFields.DeletedClientViewID, Search.OperationType.Equal, 0);
 			}
 			else
 			{
@@ -586,21 +586,21 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 				if(reader.ClientViewId > 0)
 				{
-					terms.AddOneOfTerm(linkAlias, LinkSystemFields.AddedClientViewId, 0, reader.ClientViewId);
+					terms.AddOneOfTerm(linkAlias, LinkSystemFields.AddedClientViewID, 0, reader.ClientViewId);
 					// Links deleted in the current client view stay hidden unless deleted rows are
 					// requested. Object-instance links are exempt from this.
 					if(!reader.IsObjectInstanceLink(group, linkGroup) && reader.Settings.LoadDeleted == DeletedLoadSettings.NoLoad)
-						terms.AddTerm(linkAlias, LinkSystemFields.DeletedClientViewId, Search.OperationType.NotEqual, reader.ClientViewId);
+						terms.AddTerm(linkAlias, LinkSystemFields.DeletedClientViewID, Search.OperationType.NotEqual, reader.ClientViewId);
 				}
 				else
 				{
-					terms.AddTerm(linkAlias, LinkSystemFields.AddedClientViewId, Search.OperationType.Equal, 0);
+					terms.AddTerm(linkAlias, LinkSystemFields.AddedClientViewID, Search.OperationType.Equal, 0);
 				}
 			}
 
 			var idField = group.GroupType == ParameterGroupType.HierarchyLinks ? SystemFields.ObjectId : SystemFields.Id;
 
-			var linkField = isMaster ? LinkSystemFields.SlaveId : LinkSystemFields.MasterId;
+			var linkField = isMaster ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID;
 			var statusField = isMaster ? LinkSystemFields.MasterActualStatus : LinkSystemFields.SlaveActualStatus;
 			var join = query.AddJoin(group, groupAlias, JoinType.Inner);
 			join.On.AddTermEquals(groupAlias, idField, linkAlias, linkField);
@@ -616,8 +616,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			var existsAlias = "NotExistsNullChangeListIdLink";
 			var existsSelect = SelectQueryBuilder.Create(linkGroup, existsAlias, query.Database)
 				.AddValueField(1)
-				.WithTerm(existsAlias, LinkSystemFields.MasterId, Search.OperationType.Equal, linkAlias, LinkSystemFields.MasterId)
-				.WithTerm(existsAlias, LinkSystemFields.SlaveId, Search.OperationType.Equal, linkAlias, LinkSystemFields.SlaveId)
+				.WithTerm(existsAlias, LinkSystemFields.MasterID, Search.OperationType.Equal, linkAlias, LinkSystemFields.MasterID)
+				.WithTerm(existsAlias, LinkSystemFields.SlaveID, Search.OperationType.Equal, linkAlias, LinkSystemFields.SlaveID)
 				.WithTerm(existsAlias, LinkSystemFields.DeleteChangeListId, Search.OperationType.Equal, 0);
 			orBlock.AddOneOfNotExistsTerm(existsSelect);
 		}
@@ -689,7 +689,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			}
 			else if(CanCacheResultSlaveIds(reader))
 			{
-				var slaveIdsColumn = (Int32DynamicDataColumn) resultAll.Find(LinkSystemFields.SlaveId);
+				var slaveIdsColumn = (Int32DynamicDataColumn) resultAll.Find(LinkSystemFields.SlaveID);
 				resultSlaveIds = slaveIdsColumn.GetNonRepeatingValues(resultAll.RowCount);
 			}
 

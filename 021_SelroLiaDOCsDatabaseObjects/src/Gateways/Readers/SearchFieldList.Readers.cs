@@ -283,7 +283,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             var prevAlias = aliases.TryRemapAlias(context.PrevAlias);
             var term = context.Term;
             TermBlock tb = null;
-            var linkCondition = LinkSystemFields.MasterId;
+            var linkCondition = LinkSystemFields.MasterID;
             // The request checks that the link value is not null only when a term exists, no
             // earlier link in the path set LastLinkAlias, the filter is negative, and the
             // all-quantifier is off. It must be computed before LastLinkAlias is assigned below.
@@ -306,8 +306,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 // does a master group that differs from the previous group.
                 var isLinkToSelf = currentGroup.MasterGroupId != Math.Abs(context.PrevGroupId) || context.CurrentGroupId < 0;
                 var joinOn = PathItemsConverter.FindOutLinkJoinOnField(groupsGateway, pathItem, groupIndex);
-                var isOutLink = joinOn == LinkSystemFields.MasterId;
-                var targetCondition = isOutLink ? LinkSystemFields.ChildId : LinkSystemFields.MasterId;
+                var isOutLink = joinOn == LinkSystemFields.MasterID;
+                var targetCondition = isOutLink ? LinkSystemFields.ChildId : LinkSystemFields.MasterID;
                 // When the link is to-one in the direction walked, the null check is dropped. In
                 // every other case it stays.
                 if (isOutLink && currentGroup.IsLinkToOne || !isOutLink && currentGroup.IsLinkFromOne)
@@ -342,8 +342,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     // joined. A link is visible when it was added in view 0 or the current view
                     // and deleted in a view no later than the current one.
                     terms.AddTermEquals(alias, LinkSystemFields.Deleted, 0, true);
-                    terms.AddOneOfTerm(alias, LinkSystemFields.AddedClientViewId, new[] { 0, clientViewId });
-                    terms.AddTerm(alias, LinkSystemFields.DeletedClientViewId, OperationType.LessThanOrEqual, clientViewId);
+                    terms.AddOneOfTerm(alias, LinkSystemFields.AddedClientViewID, new[] { 0, clientViewId });
+                    terms.AddTerm(alias, LinkSystemFields.DeletedClientViewID, OperationType.LessThanOrEqual, clientViewId);
 
                     // An asymmetric link is limited to condition ids up to 1 for self-links and up
                     // to 2 otherwise.

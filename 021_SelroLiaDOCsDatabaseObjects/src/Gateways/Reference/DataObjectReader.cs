@@ -565,17 +565,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				// deleted in this view. Zero or less keeps only rows added in view 0.
 				if (clientViewId > 0)
 				{
-					termBlock.AddOneOfTerm(termBlock.Query.Field(mainQueryAlias, LinkSystemFields.AddedClientViewId),
+					termBlock.AddOneOfTerm(termBlock.Query.Field(mainQueryAlias, LinkSystemFields.AddedClientViewID),
 						new[]
 						{
 							0,
 							value,
 						},
 						preserveOrder: false, not: false, encrypted: true);
-					termBlock.AddTerm(mainQueryAlias, LinkSystemFields.DeletedClientViewId, OperationType.NotEqual, value);
+					termBlock.AddTerm(mainQueryAlias, LinkSystemFields.DeletedClientViewID, OperationType.NotEqual, value);
 				}
 				else
-					termBlock.AddTerm(mainQueryAlias, LinkSystemFields.AddedClientViewId, OperationType.Equal, 0);
+					termBlock.AddTerm(mainQueryAlias, LinkSystemFields.AddedClientViewID, OperationType.Equal, 0);
 			}
 			// An asymmetric link value of 2 is excluded when the main group is the master, and 1
 			// when it is the slave.

@@ -89,8 +89,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
                     builder = ReferenceDataQueryBuilder.Build(gateway, additionalGroup, loadSettings, loadInfo, groups, 0);
 
-                    builder.AddField("link", LinkSystemFields.AddedClientViewId, DatabaseEntityNameCreator.Alias("link", LinkSystemFields.AddedClientViewId));
-                    builder.AddField("link", LinkSystemFields.DeletedClientViewId, DatabaseEntityNameCreator.Alias("link", LinkSystemFields.DeletedClientViewId));
+                    builder.AddField("link", LinkSystemFields.AddedClientViewID, DatabaseEntityNameCreator.Alias("link", LinkSystemFields.AddedClientViewID));
+                    builder.AddField("link", LinkSystemFields.DeletedClientViewID, DatabaseEntityNameCreator.Alias("link", LinkSystemFields.DeletedClientViewID));
                     builder.AddField("link", LinkSystemFields.Context, DatabaseEntityNameCreator.Alias("link", LinkSystemFields.Context));
 
                     // A left join keeps the target group's rows in the result even when no link
@@ -98,13 +98,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     var join = builder.AddJoin(linkGroup, "link", JoinType.LeftOuter);
                     join.On.AddTerm(
                         "link",
-                        linkSlaveGroupId ? LinkSystemFields.SlaveId : LinkSystemFields.MasterId, 
+                        linkSlaveGroupId ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID, 
                         OperationType.Equal, 
                         gateway.Alias(additionalGroup), 
                         SystemFields.Id);
                     join.On.AddTerm(
                         "link", 
-                        linkSlaveGroupId ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId,
+                        linkSlaveGroupId ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID,
                         OperationType.Equal,
                         masterRecordId);
 
@@ -117,18 +117,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     {
                         join.On.AddOneOfTerm(
                             "link", 
-                            LinkSystemFields.AddedClientViewId, 
+                            LinkSystemFields.AddedClientViewID, 
                             new[] { 0, gateway.ClientViewId });
                         if (loadSettings.Deleted == DeletedLoadSettings.Exclude)
                             join.On.AddTerm(
                                 "link", 
-                                LinkSystemFields.DeletedClientViewId, 
+                                LinkSystemFields.DeletedClientViewID, 
                                 OperationType.NotEqual, 
                                 gateway.ClientViewId);
                     }
                     else
                     {
-                        join.On.AddTerm("link", LinkSystemFields.AddedClientViewId, OperationType.Equal, 0);
+                        join.On.AddTerm("link", LinkSystemFields.AddedClientViewID, OperationType.Equal, 0);
                     }
 
                     // For an asymmetric link the link row stores its direction, so the same pair

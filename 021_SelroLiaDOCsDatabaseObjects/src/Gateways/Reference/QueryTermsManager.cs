@@ -426,7 +426,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                     // For a catalog reached through a link table, the side of the
                                     // link read depends on whether this catalog is the link's
                                     // slave group.
-                                    var field1 = masterGroup.SlaveGroupId != group.Key.Id ? LinkSystemFields.SlaveId : LinkSystemFields.MasterId;
+                                    var field1 = masterGroup.SlaveGroupId != group.Key.Id ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID;
                                     groupJoin.On.AddTerm(alias, SystemFields.Id, OperationType.Equal, aliasOld, field1);
                                 }
 
@@ -477,12 +477,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                 if (group.LinkType == LinkType.Many2Many)
                                     throw new NotSupportedException();
 
-                                var field1 = LinkSystemFields.SlaveId;
+                                var field1 = LinkSystemFields.SlaveID;
                                 // A link reached from its slave side is reversed and is joined on
                                 // the master column instead.
                                 var isReversed = !(group.MasterGroupId == masterGroupId);
                                 if (isReversed)
-                                    field1 = LinkSystemFields.MasterId;
+                                    field1 = LinkSystemFields.MasterID;
 
                                 var groupJoin = query.AddJoin(group, alias, JoinType.LeftOuter);
                                 groupJoin.On.AddTerm(alias, field1, OperationType.Equal, aliasOld, SystemFields.Id);

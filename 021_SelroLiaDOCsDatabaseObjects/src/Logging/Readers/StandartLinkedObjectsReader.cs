@@ -84,11 +84,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Readers
             // nothing.
             selectLinkedObjects.AddJoin(linkTableName, LinkAlias, JoinType.Inner)
                                .On
-                               .AddTerm(MasterAlias, SystemFields.Id, "=", LinkAlias, LinkSystemFields.MasterId);
+                               .AddTerm(MasterAlias, SystemFields.Id, "=", LinkAlias, LinkSystemFields.MasterID);
 
             selectLinkedObjects.AddJoin(slaveTableName, SlaveAlias, JoinType.Inner)
                                .On
-                               .AddTerm(SlaveAlias, SystemFields.Id, "=", LinkAlias, LinkSystemFields.SlaveId);
+                               .AddTerm(SlaveAlias, SystemFields.Id, "=", LinkAlias, LinkSystemFields.SlaveID);
 
             selectLinkedObjects.AddField(SlaveAlias, SystemFields.Guid);
             selectLinkedObjects.AddField(SlaveAlias, slaveDefaultParameterFieldName);

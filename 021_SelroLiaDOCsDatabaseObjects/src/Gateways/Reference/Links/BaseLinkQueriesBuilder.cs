@@ -126,12 +126,12 @@ public abstract class BaseLinkQueriesBuilder
                             if (!isLinkTo)
                             {
                                 relatedIds = masterIds;
-                                field = LinkSystemFields.MasterId;
+                                field = LinkSystemFields.MasterID;
                             }
                             else
                             {
                                 relatedIds = slaveIds;
-                                field = LinkSystemFields.SlaveId;
+                                field = LinkSystemFields.SlaveID;
                             }
 
                             // Before deleting, any row in the affected set that is both
@@ -170,8 +170,8 @@ public abstract class BaseLinkQueriesBuilder
                     var checkOnlyClientViewLinksQuery = SelectQueryBuilder
                         .Create(editableLinkGroup, systemLinkGroupAlias, Database)
                         .AddValueField(1)
-                        .WithTerm(linkGroupAlias, LinkSystemFields.MasterId, OperationType.Equal, systemLinkGroupAlias, LinkSystemFields.MasterId)
-                        .WithTerm(linkGroupAlias, LinkSystemFields.SlaveId, OperationType.Equal, systemLinkGroupAlias, LinkSystemFields.SlaveId);
+                        .WithTerm(linkGroupAlias, LinkSystemFields.MasterID, OperationType.Equal, systemLinkGroupAlias, LinkSystemFields.MasterID)
+                        .WithTerm(linkGroupAlias, LinkSystemFields.SlaveID, OperationType.Equal, systemLinkGroupAlias, LinkSystemFields.SlaveID);
 
                     query.Where.AddOneOfExistsTerm(checkOnlyClientViewLinksQuery);
                 }

@@ -303,14 +303,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 
 			string dataTableReference = selectValuesQuery.Alias(linkTargetGroup);
 
-			insertQuery.AddInsertFields(new[] { LinkSystemFields.AddedClientViewId });
+			insertQuery.AddInsertFields(new[] { LinkSystemFields.AddedClientViewID });
 			// The left join may find no target row added in this view. In that case IsNull turns
 			// the missing value into 0.
 			insertQuery.Select.AddValueField(systemFunctions.IsNull(insertQuery.Select.Field(dataTableReference, SystemFields.AddedClientViewId), 0));
 
 			// Joins on MasterId when the target is the master group of the link, and on SlaveId
 			// otherwise.
-			var masterGroupFieldName = linkTargetGroup.Key.Id == linkGroup.MasterGroupId ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId;
+			var masterGroupFieldName = linkTargetGroup.Key.Id == linkGroup.MasterGroupId ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID;
 
 			Join join = insertQuery.Select.AddJoin(linkTargetGroup, dataTableReference, JoinType.LeftOuter);
 			join.On.AddTermEquals(dataTableReference, SystemFields.Id, dataTableAlias, masterGroupFieldName);
@@ -365,9 +365,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 				slaveDirection);
 
 			// Временный путь - т.к., использование контекстного поля не работает
-			TermBlock termBlock = multipleOptions.AddCheckExistenceJoin(checkExistsJoinAlias, LinkSystemFields.MasterId).On;
-			termBlock.AddTermEquals(checkExistsJoinAlias, LinkSystemFields.MasterId, dataTableAlias, LinkSystemFields.MasterId);
-			termBlock.AddTermEquals(checkExistsJoinAlias, LinkSystemFields.SlaveId, dataTableAlias, LinkSystemFields.SlaveId);
+			TermBlock termBlock = multipleOptions.AddCheckExistenceJoin(checkExistsJoinAlias, LinkSystemFields.MasterID).On;
+			termBlock.AddTermEquals(checkExistsJoinAlias, LinkSystemFields.MasterID, dataTableAlias, LinkSystemFields.MasterID);
+			termBlock.AddTermEquals(checkExistsJoinAlias, LinkSystemFields.SlaveID, dataTableAlias, LinkSystemFields.SlaveID);
 
 			// Only rows with State 0 and Deleted 0 count as existing, so a soft-deleted row does
 			// not block a re-insert.
@@ -408,11 +408,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 
 			// fields is null for the plain insert, which takes its columns from the values that
 			// are set. The insert-select fills it so that its column list matches the values.
-			fields?.AddRange(new[] { LinkSystemFields.MasterId, LinkSystemFields.SlaveId });
+			fields?.AddRange(new[] { LinkSystemFields.MasterID, LinkSystemFields.SlaveID });
 
 			if (isMainGroupSupportDesktop)
 			{
-				fields?.Add(LinkSystemFields.AddedClientViewId);
+				fields?.Add(LinkSystemFields.AddedClientViewID);
 			}
 
 			if (isLinkGroupSupportDesktop)
@@ -427,12 +427,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 
 			foreach (var (masterId, slaveId) in masterToSlaveTable)
 			{
-				query.SetFieldValue(LinkSystemFields.MasterId, masterId);
-				query.SetFieldValue(LinkSystemFields.SlaveId, slaveId);
+				query.SetFieldValue(LinkSystemFields.MasterID, masterId);
+				query.SetFieldValue(LinkSystemFields.SlaveID, slaveId);
 
 				if (isMainGroupSupportDesktop)
 				{
-					query.SetFieldValue(LinkSystemFields.AddedClientViewId, ClientViewId);
+					query.SetFieldValue(LinkSystemFields.AddedClientViewID, ClientViewId);
 				}
 
 				if (isLinkGroupSupportDesktop)
@@ -604,13 +604,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 
 			if (Group.SupportsDesktop)
 			{
-				query.WithTerm(tableAlias, LinkSystemFields.AddedClientViewId, OperationType.Equal, ClientViewId);
+				query.WithTerm(tableAlias, LinkSystemFields.AddedClientViewID, OperationType.Equal, ClientViewId);
 			}
 
 			foreach (LinkSaveData data in dataList)
 			{
-				query.SetFieldValue(LinkSystemFields.MasterId, data.RealMasterId);
-				query.SetFieldValue(LinkSystemFields.SlaveId, data.RealSlaveId);
+				query.SetFieldValue(LinkSystemFields.MasterID, data.RealMasterId);
+				query.SetFieldValue(LinkSystemFields.SlaveID, data.RealSlaveId);
 			}
 
 			batch.AddQuery(query);
@@ -632,8 +632,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			query.UseMultipleOptions(dataList.Count);
 			query.MultipleOptions.DataTableAlias = dataTableAlias;
 
-			query.WithTerm(tableAlias, LinkSystemFields.AddedClientViewId, OperationType.Equal, 0);
-			query.WithTerm(tableAlias, LinkSystemFields.DeletedClientViewId, OperationType.Equal, 0);
+			query.WithTerm(tableAlias, LinkSystemFields.AddedClientViewID, OperationType.Equal, 0);
+			query.WithTerm(tableAlias, LinkSystemFields.DeletedClientViewID, OperationType.Equal, 0);
 			query.WithTerm(tableAlias, LinkSystemFields.DeleteChangeListId, OperationType.Equal, 0);
 
 			if (linkGroup.SupportsDesktop)
@@ -647,14 +647,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 				query.WithTerm(tableAlias, LinkSystemFields.Direction, OperationType.Equal, direction);
 			}
 
-			query.MultipleOptions.AddUpdateOnField(LinkSystemFields.MasterId);
-			query.MultipleOptions.AddUpdateOnField(LinkSystemFields.SlaveId);
+			query.MultipleOptions.AddUpdateOnField(LinkSystemFields.MasterID);
+			query.MultipleOptions.AddUpdateOnField(LinkSystemFields.SlaveID);
 
 			foreach (LinkSaveData data in dataList)
 			{
-				query.SetFieldValue(LinkSystemFields.MasterId, data.RealMasterId);
-				query.SetFieldValue(LinkSystemFields.SlaveId, data.RealSlaveId);
-				query.SetFieldValue(LinkSystemFields.DeletedClientViewId, ClientViewId);
+				query.SetFieldValue(LinkSystemFields.MasterID, data.RealMasterId);
+				query.SetFieldValue(LinkSystemFields.SlaveID, data.RealSlaveId);
+				query.SetFieldValue(LinkSystemFields.DeletedClientViewID, ClientViewId);
 			}
 
 			batch.AddQuery(query);
@@ -723,14 +723,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 
 			var query = InsertSelectQueryBuilder.Create(linkGroup, Database)
 				.SetQueryName("5D447925-B42A-4086-8E8A-3C72D779317D")
-				.SetFieldValue(LinkSystemFields.MasterId)
-				.SetFieldValue(LinkSystemFields.SlaveId);
+				.SetFieldValue(LinkSystemFields.MasterID)
+				.SetFieldValue(LinkSystemFields.SlaveID);
 
 			if (Group.SupportsDesktop)
 			{
 				query
-					.SetFieldValue(LinkSystemFields.AddedClientViewId)
-					.SetFieldValue(LinkSystemFields.DeletedClientViewId)
+					.SetFieldValue(LinkSystemFields.AddedClientViewID)
+					.SetFieldValue(LinkSystemFields.DeletedClientViewID)
 					.SetFieldValue(LinkSystemFields.CreationChangeListId)
 					.SetFieldValue(LinkSystemFields.DeleteChangeListId);
 			}
@@ -749,8 +749,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 				.WithTerm(LinkSystemFields.Direction, OperationType.Equal, 0);
 
 			TermBlock insertTermBlock = query.Where.AddBlock();
-			insertTermBlock.AddTerm(LinkSystemFields.MasterId, OperationType.Equal, masterId);
-			insertTermBlock.AddTerm(LinkSystemFields.SlaveId, OperationType.Equal, slaveId);
+			insertTermBlock.AddTerm(LinkSystemFields.MasterID, OperationType.Equal, masterId);
+			insertTermBlock.AddTerm(LinkSystemFields.SlaveID, OperationType.Equal, slaveId);
 
 			batch.AddQuery(query);
 
@@ -760,8 +760,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 				.WithTerm(LinkSystemFields.Direction, OperationType.Equal, 0);
 
 			TermBlock updateTermBlock = updateQuery.Where.AddBlock();
-			updateTermBlock.AddTerm(LinkSystemFields.MasterId, OperationType.Equal, masterId);
-			updateTermBlock.AddTerm(LinkSystemFields.SlaveId, OperationType.Equal, slaveId);
+			updateTermBlock.AddTerm(LinkSystemFields.MasterID, OperationType.Equal, masterId);
+			updateTermBlock.AddTerm(LinkSystemFields.SlaveID, OperationType.Equal, slaveId);
 
 			batch.AddQuery(updateQuery);
 		}
@@ -813,8 +813,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 		{
 			// The ids go to the master or the slave side of the desktop terms, matching the field
 			// the delete filters on.
-			IEnumerable<int> masterIdsParam = idField == LinkSystemFields.MasterId ? ids : Array.Empty<int>();
-			IEnumerable<int> slaveIdsParam = idField == LinkSystemFields.MasterId ? Enumerable.Empty<int>() : ids;
+			IEnumerable<int> masterIdsParam = idField == LinkSystemFields.MasterID ? ids : Array.Empty<int>();
+			IEnumerable<int> slaveIdsParam = idField == LinkSystemFields.MasterID ? Enumerable.Empty<int>() : ids;
 
 			return CreateDeleteQuery(linkGroup, masterIdsParam, slaveIdsParam, mergeMode)
 				.SetQueryName("49ABEE00-DE57-44E9-832D-AD3FAF2C34F8")
@@ -888,7 +888,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 					// The HashSet keeps a master id from being listed twice in the IN term.
 					HashSet<int> masterIds = new HashSet<int>(removingMasterIdsList.Select(d => d.RealMasterId));
 
-					var emptyLinkDeleteQuery = CreateDeleteByFieldValuesQuery(linkGroup, LinkSystemFields.MasterId, masterIds, mergeMode);
+					var emptyLinkDeleteQuery = CreateDeleteByFieldValuesQuery(linkGroup, LinkSystemFields.MasterID, masterIds, mergeMode);
 
 					batch.AddQuery(emptyLinkDeleteQuery);
 				}
@@ -897,7 +897,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 				{
 					HashSet<int> slaveIds = new HashSet<int>(removingSlavesIdsList.Select(d => d.RealSlaveId));
 
-					var emptyLinkDeleteQuery = CreateDeleteByFieldValuesQuery(linkGroup, LinkSystemFields.SlaveId, slaveIds, mergeMode);
+					var emptyLinkDeleteQuery = CreateDeleteByFieldValuesQuery(linkGroup, LinkSystemFields.SlaveID, slaveIds, mergeMode);
 
 					batch.AddQuery(emptyLinkDeleteQuery);
 				}
@@ -936,7 +936,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 				return;
 			}
 
-			var emptyLinkDeleteQuery = CreateDeleteByFieldValuesQuery(linkGroup, LinkSystemFields.MasterId, allRemovingMasterIds.Select(d => d.RealMasterId), mergeMode);
+			var emptyLinkDeleteQuery = CreateDeleteByFieldValuesQuery(linkGroup, LinkSystemFields.MasterID, allRemovingMasterIds.Select(d => d.RealMasterId), mergeMode);
 
 			batch.AddQuery(emptyLinkDeleteQuery);
 		}
@@ -975,7 +975,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 				return;
 			}
 
-			var emptyLinkDeleteQuery = CreateDeleteByFieldValuesQuery(linkGroup, LinkSystemFields.SlaveId, allRemovingSlaveIds.Select(d => d.RealSlaveId), mergeMode);
+			var emptyLinkDeleteQuery = CreateDeleteByFieldValuesQuery(linkGroup, LinkSystemFields.SlaveID, allRemovingSlaveIds.Select(d => d.RealSlaveId), mergeMode);
 
 			batch.AddQuery(emptyLinkDeleteQuery);
 		}
@@ -1053,11 +1053,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 						var block = query.Where.AddBlock();
 						if (masterIsChanging)
 						{
-							block.AddTerm(LinkSystemFields.MasterId, OperationType.Equal, masterIdSlaveId.RealMasterId);
+							block.AddTerm(LinkSystemFields.MasterID, OperationType.Equal, masterIdSlaveId.RealMasterId);
 						}
 						if (slaveIsChanging)
 						{
-							block.AddTerm(LinkSystemFields.SlaveId, OperationType.Equal, masterIdSlaveId.RealSlaveId);
+							block.AddTerm(LinkSystemFields.SlaveID, OperationType.Equal, masterIdSlaveId.RealSlaveId);
 						}
 
 						// Создаем запрос удаления записей, описывающих связь таблицы LinkGroup с Id приводящего к НС объекта MasterGroup, т.к. после выполнения запросов из LinkQuery этого не происходит.
@@ -1073,11 +1073,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 						break;
 
 					case LinkType.ManyToOne:
-						query.WithTerm(LinkSystemFields.MasterId, OperationType.Equal, masterIdSlaveId.RealMasterId);
+						query.WithTerm(LinkSystemFields.MasterID, OperationType.Equal, masterIdSlaveId.RealMasterId);
 						break;
 
 					case LinkType.OneToMany:
-						query.WithTerm(LinkSystemFields.SlaveId, OperationType.Equal, masterIdSlaveId.RealSlaveId);
+						query.WithTerm(LinkSystemFields.SlaveID, OperationType.Equal, masterIdSlaveId.RealSlaveId);
 
 						// Создаем запрос удаления записей, описывающих связь таблицы LinkGroup с Id приводящего к НС объекта MasterGroup, т.к. после выполнения запросов из LinkQuery этого не происходит.
 						// Запросы из LinkQuery удаляют только записи, описывающие связь реальных сущностей.
@@ -1164,12 +1164,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 		{
 			UpdateQueryBuilder query = UpdateQueryBuilder.Create(linkGroup, Database)
 			   .SetQueryName("C15135A3-FEB1-469C-955D-C2F401DE57F2")
-			   .WithTerm(LinkSystemFields.AddedClientViewId, OperationType.Equal, 0)
+			   .WithTerm(LinkSystemFields.AddedClientViewID, OperationType.Equal, 0)
 			   .WithTerm(LinkSystemFields.DeleteChangeListId, OperationType.Equal, 0)
-			   .WithTerm(LinkSystemFields.DeletedClientViewId, OperationType.Equal, 0)
+			   .WithTerm(LinkSystemFields.DeletedClientViewID, OperationType.Equal, 0)
 			   .WithOneOfTerm(idField, ids);
 
-			query.SetFieldValue(LinkSystemFields.DeletedClientViewId, ClientViewId);
+			query.SetFieldValue(LinkSystemFields.DeletedClientViewID, ClientViewId);
 
 			batch.AddQuery(query);
 		}
@@ -1201,12 +1201,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 
 			if (masterIDsList.Count > 0)
 			{
-				AppendUpdateQuery(linkGroup, batch, LinkSystemFields.MasterId, masterIDsList);
+				AppendUpdateQuery(linkGroup, batch, LinkSystemFields.MasterID, masterIDsList);
 			}
 
 			if (slaveIDsList.Count > 0)
 			{
-				AppendUpdateQuery(linkGroup, batch, LinkSystemFields.SlaveId, slaveIDsList);
+				AppendUpdateQuery(linkGroup, batch, LinkSystemFields.SlaveID, slaveIDsList);
 			}
 		}
 
@@ -1222,7 +1222,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			// The id sequence is lazy and is evaluated both by this check and by the query.
 			if (!allRemovingMasterIds.IsNullOrEmpty())
 			{
-				AppendUpdateQuery(linkGroup, batch, LinkSystemFields.MasterId, allRemovingMasterIds);
+				AppendUpdateQuery(linkGroup, batch, LinkSystemFields.MasterID, allRemovingMasterIds);
 			}
 		}
 
@@ -1237,7 +1237,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 
 			if (!allRemovingSlaveIds.IsNullOrEmpty())
 			{
-				AppendUpdateQuery(linkGroup, batch, LinkSystemFields.SlaveId, allRemovingSlaveIds);
+				AppendUpdateQuery(linkGroup, batch, LinkSystemFields.SlaveID, allRemovingSlaveIds);
 			}
 		}
 
@@ -1256,12 +1256,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 				var query = UpdateQueryBuilder
 					.Create(linkGroup, Database)
 					.SetQueryName("AB87FE6E-2574-4644-86D8-413CB778E168")
-					.WithTerm(LinkSystemFields.AddedClientViewId, OperationType.Equal, 0)
+					.WithTerm(LinkSystemFields.AddedClientViewID, OperationType.Equal, 0)
 					.WithTerm(LinkSystemFields.DeleteChangeListId, OperationType.Equal, 0)
-					.WithTerm(LinkSystemFields.DeletedClientViewId, OperationType.Equal, 0)
+					.WithTerm(LinkSystemFields.DeletedClientViewID, OperationType.Equal, 0)
 					.WithTerm(LinkSystemFields.Direction, OperationType.Equal, (int)direction);
 
-				query.SetFieldValue(LinkSystemFields.DeletedClientViewId, ClientViewId);
+				query.SetFieldValue(LinkSystemFields.DeletedClientViewID, ClientViewId);
 
 				switch (linkGroup.LinkType)
 				{
@@ -1269,26 +1269,26 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 						var block = query.Where.AddBlock();
 						if (removedObject.RealMasterId > 0 && direction == LinkDirection.Forward)
 						{
-							block.AddTerm(LinkSystemFields.MasterId, OperationType.Equal, removedObject.RealMasterId);
+							block.AddTerm(LinkSystemFields.MasterID, OperationType.Equal, removedObject.RealMasterId);
 						}
 
 						if (removedObject.RealSlaveId > 0 && direction == LinkDirection.Backward)
 						{
-							block.AddTerm(LinkSystemFields.SlaveId, OperationType.Equal, removedObject.RealSlaveId);
+							block.AddTerm(LinkSystemFields.SlaveID, OperationType.Equal, removedObject.RealSlaveId);
 						}
 
 						break;
 					case LinkType.ManyToOne:
 						if (removedObject.RealMasterId > 0 && direction == LinkDirection.Forward)
 						{
-							query.WithTerm(LinkSystemFields.MasterId, OperationType.Equal, removedObject.RealMasterId);
+							query.WithTerm(LinkSystemFields.MasterID, OperationType.Equal, removedObject.RealMasterId);
 						}
 
 						break;
 					case LinkType.OneToMany:
 						if (removedObject.RealSlaveId > 0 && direction == LinkDirection.Backward)
 						{
-							query.WithTerm(LinkSystemFields.SlaveId, OperationType.Equal, removedObject.RealSlaveId);
+							query.WithTerm(LinkSystemFields.SlaveID, OperationType.Equal, removedObject.RealSlaveId);
 						}
 
 						break;
