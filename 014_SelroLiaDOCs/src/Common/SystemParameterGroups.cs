@@ -6,130 +6,250 @@ using System.Reflection;
 namespace SelroLia.DOCs.Common
 {
 	/// <summary>
-	/// Guids of the system references (parameter groups) that the setup creates. The first commit
-	/// holds no values for them; these are this build's own fixed identifiers, and the setup's
-	/// system data uses the same ones.
+	/// Unique ids of the system references (parameter groups) that the server creates in every
+	/// database and that code finds by id: Users, Files, Documents, Nomenclature and the others.
+	/// Where the product's reference classes already name a reference's id (remarks and their
+	/// dependencies, credentials, orders, restrictive lists...), the same id is used here.
 	/// </summary>
 	public static class SystemParameterGroups
 	{
-		public static readonly Guid Agreements = new Guid("76a972dd-c372-4454-bf28-7600cb7a8f99");
-		public static readonly Guid ApplicabilityInProducts = new Guid("0a2b6112-1582-4dbb-b76d-2b618c973acc");
-		public static readonly Guid ApplicabilityRecords = new Guid("ec9caa45-0060-4e8f-835d-2c23a1c30932");
-		public static readonly Guid AutorunMacro = new Guid("3fed9e49-c173-4957-9ae0-f264c26999b7");
-		public static readonly Guid Batches = new Guid("55657575-a534-4afe-9f1f-67d5c6408416");
-		public static readonly Guid BomSections = new Guid("bc422473-bdd8-450b-a753-66c313e62d8f");
-		public static readonly Guid CachingFileServers = new Guid("817ba02c-f174-4768-88be-e314f93389a6");
-		public static readonly Guid Calendar = new Guid("20fa6f9a-12ec-4042-98ab-164c3cf4170d");
-		public static readonly Guid Certificates = new Guid("946c24bc-7776-4421-b45c-d5929e7b6c8f");
-		public static readonly Guid CharacteristicGroupObjects = new Guid("13541557-4209-446b-9c03-f7c256390355");
-		public static readonly Guid CharacteristicObjects = new Guid("7e95755b-9ed5-4039-8624-0360d11c0809");
-		public static readonly Guid Classifiers = new Guid("5c1fa9d9-8139-420b-9b21-64717de8e566");
-		public static readonly Guid ClassifiersCodeElements = new Guid("eb676841-80ce-4d71-8032-77858e62827e");
-		public static readonly Guid ConfigurationCriterias = new Guid("965a099a-df72-42a9-911a-be2dc363e5f4");
-		public static readonly Guid Configurators = new Guid("4b05b8cf-bee8-44c6-8ae3-7e9a529c3ae2");
-		public static readonly Guid Coordinate = new Guid("0527d39a-be83-4235-a314-6da94bed9b5d");
-		public static readonly Guid CredentialBusinessProcess = new Guid("a8b6558b-3155-43e0-a6a7-b977f269b7d7");
-		public static readonly Guid CredentialOwnerUsers = new Guid("8b6ecf15-24ed-4e98-bc9d-ebb4d23da08b");
-		public static readonly Guid CredentialTargets = new Guid("869c9817-a22b-44de-902a-9d7c09f9105a");
-		public static readonly Guid CredentialTargetsObjectsLink = new Guid("a07fd2c2-c381-42c8-8269-045c35e3979e");
-		public static readonly Guid CredentialTenants = new Guid("1db9848f-b104-4384-8427-12f1f8dd6dc9");
-		public static readonly Guid Credentials = new Guid("c97e437f-4bb3-4634-b949-f102f73c681c");
-		public static readonly Guid DataModels = new Guid("fffae3dd-877b-4937-8cc9-8501fea3ec52");
-		public static readonly Guid DependencyRemarks = new Guid("6e97ac70-7f48-4970-b674-c97fef462a72");
-		public static readonly Guid DesignContexts = new Guid("fa6f785d-cf92-4b38-b67e-bfb95772172d");
-		public static readonly Guid Documents = new Guid("5fa88fc4-1dfc-46f8-9b8c-8527e51fd5ed");
-		public static readonly Guid FileServers = new Guid("ff838f3c-ea1c-4380-90c0-8aef6f3492f0");
-		public static readonly Guid Files = new Guid("10dffe30-2eb5-442d-ad53-1aa89e1baab2");
-		public static readonly Guid Folders = new Guid("4e7fede2-32e5-43d6-a1d2-08678f6cbb8a");
-		public static readonly Guid GlobalParameters = new Guid("4b3cedf4-d60a-492f-badc-fac6e4bb67af");
-		public static readonly Guid Icons = new Guid("a91a4d5b-baf4-4962-b252-666232072177");
-		public static readonly Guid KnowledgeBase = new Guid("431e08c0-adcd-42a1-b8ac-bde405fe5f59");
-		public static readonly Guid Libraries = new Guid("b77901f9-3a86-4de6-990a-8f05aaba0f86");
-		public static readonly Guid LibraryElementsUsageRules = new Guid("0f9bbf27-71af-475d-82aa-dc1dd474cca5");
-		public static readonly Guid Licenses = new Guid("23f13854-060a-4786-a2e0-5fa36dcdd13a");
-		public static readonly Guid MacroRunHistoryReference = new Guid("7af52051-b7ea-428e-9080-fe8eceacca63");
-		public static readonly Guid Macros = new Guid("ac001f1c-f27d-4902-a696-68afd4910c0b");
-		public static readonly Guid MasterDataBindings = new Guid("534cfc6a-eb73-4459-b606-db3cd9f6a95a");
-		public static readonly Guid MasterDataServers = new Guid("f3d52696-edc5-4b3a-82e2-4700cabb7a00");
-		public static readonly Guid MasterDataTasks = new Guid("78145f79-ab09-4710-a66e-061bfab39253");
-		public static readonly Guid Materials = new Guid("a1f00028-613c-4ee9-9fb2-a200253dab81");
-		public static readonly Guid MaterialsMark = new Guid("ec571f85-8eab-49fc-b84b-9a7ec04ff4e9");
-		public static readonly Guid MaterialsMarkPhysicalProperties = new Guid("7cf75590-7893-49d9-83c1-16b2a5d1bed7");
-		public static readonly Guid MaterialsVisualProperties = new Guid("e1c16a22-d31b-4535-84d3-8fd603400b7c");
-		public static readonly Guid Messages = new Guid("8b64c953-fcdc-402e-a9ef-85d6b0d16960");
-		public static readonly Guid ModificationNotices = new Guid("e0473f31-bf4b-4629-96af-2e745f8eb0fc");
-		public static readonly Guid NSIClassifier = new Guid("63998ab7-b918-4d27-bbde-edb017b9b56d");
-		public static readonly Guid NavigationPanel = new Guid("607c2695-a09d-44de-b53f-a4f5048f0447");
-		public static readonly Guid NomParametersSynchroReference = new Guid("06b4c10b-793f-4d16-936f-b7b06a55a8a9");
-		public static readonly Guid Nomenclature = new Guid("585a4d14-5100-476e-a808-f9a41d3dd7c0");
-		public static readonly Guid NomenclatureHierarchy = new Guid("18698157-9d86-4242-9887-98ae0b1503ac");
-		public static readonly Guid NomenclatureHierarchyCoordinates = new Guid("80ec23de-2459-4c64-8314-0f18af227ce9");
-		public static readonly Guid OfficeDocuments = new Guid("80de4196-2526-40a1-b884-ba87a7e7d1c3");
-		public static readonly Guid OptionRecords = new Guid("bf932d5c-fc18-4ba7-aa25-b33f31981cad");
-		public static readonly Guid OptionsSet = new Guid("26b42c43-f466-4fa9-b8ac-3ae51ad21fe0");
-		public static readonly Guid OptionsSetProductsClassifierLink = new Guid("c54094c5-c7b3-473c-b544-9af433b3f89f");
-		public static readonly Guid Orders = new Guid("8eaab4b4-7cc0-4a8c-ad16-0de1244cb1a1");
-		public static readonly Guid OrdersPositions = new Guid("c1af04f9-90e9-4a49-9d7e-a29781cf8c3d");
-		public static readonly Guid PhysicalStructure = new Guid("16d8b681-613d-4886-89f2-4aaecf8123f1");
-		public static readonly Guid PlanningCategories = new Guid("41d3e8e9-c4f8-47be-81bc-7103a3887dc3");
-		public static readonly Guid ProcedureDialogs = new Guid("c49ca31f-f62f-48c0-80eb-0d94383dc5bb");
-		public static readonly Guid Procedures = new Guid("0aa47f00-2d02-4593-b518-255b7bbf01a9");
-		public static readonly Guid Processes = new Guid("eb7c6560-be6a-4392-92d1-b3fc55587367");
-		public static readonly Guid ProductCategories = new Guid("5466d963-6795-4e7d-96b7-71947116d94a");
-		public static readonly Guid ProductDesignNumbers = new Guid("ff8da51f-3550-46a3-ac4a-7459d326aab3");
-		public static readonly Guid ProductOptionValues = new Guid("178db719-3409-4774-8f6b-22b7eaca4bde");
-		public static readonly Guid ProductOptionValuesToOptionLink = new Guid("bd3d3452-0146-4fdf-85a1-6c5709bf7199");
-		public static readonly Guid ProductOptions = new Guid("9782842b-05ba-43e6-9e08-c74133fe66fe");
-		public static readonly Guid ProductsClassifier = new Guid("5ba5c158-0005-4f6a-9dd7-972f51b30384");
-		public static readonly Guid ProductsClassifierOptions = new Guid("79f90f0e-ed3c-477d-a29e-a5dab1f3173f");
-		public static readonly Guid ProductsClassifierOptionsToOptionLink = new Guid("398ebdf4-0e73-49b5-9e71-ba641bb94206");
-		public static readonly Guid ProductsClassifierOptionsToOptionValuesLink = new Guid("a6478e0b-6f10-4c36-b324-665b60a7a197");
-		public static readonly Guid ProductsClassifierToProjectOptionValuesLink = new Guid("7d2adbf1-79b4-4dc4-bb27-b69824cabe57");
-		public static readonly Guid ProductsInstances = new Guid("d86d4856-f285-438c-ba15-c049d9fcd92b");
-		public static readonly Guid ProductsStructures = new Guid("968c28ef-f11a-4235-a79e-756045cd4742");
-		public static readonly Guid ProjectManagement = new Guid("50ff73d9-a41f-40ec-8c85-adde124ae12b");
-		public static readonly Guid ProjectManagementCommonParameters = new Guid("c03ea3fc-f22d-4750-ac19-abf24515cbc7");
-		public static readonly Guid ProjectManagementControlPointParameters = new Guid("6fab97f8-5fe9-4028-bd24-e7953f489d53");
-		public static readonly Guid ProjectOptionValueToProductOptionValueLink = new Guid("e3da3eda-95b8-4bba-9fc7-53d6d72735a9");
-		public static readonly Guid ProjectOptionValues = new Guid("b045bd7b-48d6-446f-9e35-35676c80bba8");
-		public static readonly Guid ProjectOptionValuesOptionsSetLink = new Guid("5e9a2b0a-5396-441b-bacb-9879c4137a4c");
-		public static readonly Guid ProjectOptionValuesProjectOptionsLink = new Guid("1192edc3-f850-40df-bd60-ba17642c0daf");
-		public static readonly Guid ProjectOptions = new Guid("e9ff3fbc-bcb2-4c70-af8b-b521c2fb09ce");
-		public static readonly Guid ProjectOptionsProductOptionsLink = new Guid("d47b7d94-ae22-41a3-b435-83e6a67c0077");
-		public static readonly Guid ProjectOptionsToOptionsSetLink = new Guid("4f3f6382-7ad1-4d89-9f43-7eebf943e8ee");
-		public static readonly Guid ProjectResourceStylePlanningCategoryLink = new Guid("2c340ac7-c990-4ce1-aa28-2b454fa4da73");
-		public static readonly Guid ProjectResourceStyles = new Guid("f55190b7-b9b9-4c82-a842-521ed665217f");
-		public static readonly Guid ProjectStyles = new Guid("97c3c793-aaf2-4cd5-982f-0f03776e193c");
-		public static readonly Guid Projects = new Guid("98f1713a-3ece-4f35-b607-11442670ca69");
-		public static readonly Guid ProjectsDependencies = new Guid("64b460ed-9a8f-4893-a755-db6eff615ba9");
-		public static readonly Guid RegistrationJournal = new Guid("10187509-d5cd-498e-9a21-36a4b46aac3d");
-		public static readonly Guid Remarks = new Guid("b691d154-ae88-43cb-82d2-ca3986cbd93f");
-		public static readonly Guid ReportGenerators = new Guid("e60b04e2-984e-4ce2-b658-a7f1f9144e56");
-		public static readonly Guid Reports = new Guid("1741da11-b24b-423d-9176-6f6ba1c1b683");
-		public static readonly Guid Resources = new Guid("42356442-4560-4d20-ad49-6f550cdd43cc");
-		public static readonly Guid ResourcesUsed = new Guid("49955164-73ba-466b-81a8-3ec13b5a03af");
-		public static readonly Guid ResourcesUsedPlanningCategoryLink = new Guid("9f1f5958-836f-430e-8f57-f1dc7a1d5bf7");
-		public static readonly Guid RestrictiveLists = new Guid("6e9e2d2f-f9dd-4e3d-9e38-76cd5683b7f2");
-		public static readonly Guid RevisionNamingRules = new Guid("7269879f-8fa0-4589-8889-fe8ee8f7f5b0");
-		public static readonly Guid SchedulingPlans = new Guid("80727842-a7d8-4c30-b2d2-d7f5345a6a19");
-		public static readonly Guid SchedulingTasks = new Guid("21ed32f8-fdc7-4611-b7a3-45e3c2adf045");
-		public static readonly Guid SearchQueries = new Guid("c6a256ee-09a8-41f1-b166-3f6a936bc146");
-		public static readonly Guid ServerDataTransfers = new Guid("025f4183-c3af-405a-93f9-094622b750ea");
-		public static readonly Guid StandartPruducts = new Guid("2f8ad5d0-4b4e-4632-a2db-7dfd0c3df24d");
-		public static readonly Guid StructureTypes = new Guid("0658fddd-9b96-4da9-ae79-d28996dc2004");
-		public static readonly Guid StructureVariants = new Guid("718dd2e8-9e43-4d65-ad05-1540ef1d7495");
-		public static readonly Guid Tasks = new Guid("c0b74375-4972-4e06-bf8a-1cb7ae53a2a7");
-		public static readonly Guid TechnologicalParameters = new Guid("6b499c3f-be25-494f-ba9c-e6d0373961c9");
-		public static readonly Guid TechnologicalProcesses = new Guid("7f427240-61c2-414e-9b3d-d839d79e36f4");
-		public static readonly Guid TenantUsers = new Guid("abf60452-0629-4cc8-bba4-c3f18c89a5db");
-		public static readonly Guid TypicalConfigurationSettings = new Guid("735b977f-4a10-4c32-b4c0-a25190faa0c3");
-		public static readonly Guid Units = new Guid("44f4878b-f8cd-49df-8fd3-fe519031b7ce");
-		public static readonly Guid UserDialogs = new Guid("31b162b7-89ac-4098-ad24-b724c35420bc");
-		public static readonly Guid UserParameters = new Guid("0036eed1-603a-4adc-9795-39137ebba2ab");
-		public static readonly Guid Users = new Guid("3fd390dd-56a3-4be1-a191-e03161cd8532");
-		public static readonly Guid WebServices = new Guid("a721483a-b987-4ac7-bb85-9e375e9a077a");
-		public static readonly Guid WorkTimeSchedule = new Guid("62adac50-2abb-48c8-af2b-fe4859ac530a");
-		public static readonly Guid Workflow = new Guid("14d5d883-9078-40c2-9c8f-feddcda8d5ee");
+		public static readonly Guid Agreements = new Guid("CC3D9F0A-C52D-5A84-91EB-2EB7912AAFD8");
+
+		public static readonly Guid ApplicabilityInProducts = new Guid("632564AC-8002-5A09-910C-A3E12782CBFC");
+
+		public static readonly Guid ApplicabilityRecords = new Guid("2FC4E96C-5327-5A9C-BFC7-123911610AE0");
+
+		public static readonly Guid AutorunMacro = new Guid("40D50310-0233-57AD-A0F0-ADF76BCB0098");
+
+		public static readonly Guid Batches = new Guid("FF0D484F-AD77-5812-8731-82B92CB97C25");
+
+		public static readonly Guid BomSections = new Guid("012510C0-071A-5ED8-B7D1-44B45FC882A4");
+
+		public static readonly Guid CachingFileServers = new Guid("56E36883-545B-5A93-832D-988C7BF90390");
+
+		public static readonly Guid Calendar = new Guid("29FA5897-ADCD-5D40-8C02-EC759F00F067");
+
+		public static readonly Guid Certificates = new Guid("0EE2532E-6936-57DA-ADC7-1CFE4FDEE5C7");
+
+		public static readonly Guid CharacteristicGroupObjects = new Guid("B406B83E-DB78-5279-B421-BD156CAA3A38");
+
+		public static readonly Guid CharacteristicObjects = new Guid("C5C97411-4F7C-51E5-BB5A-56361E6DF3C2");
+
+		public static readonly Guid Classifiers = new Guid("C337187C-D51A-5764-8568-C5B9E07512E3");
+
+		public static readonly Guid ClassifiersCodeElements = new Guid("EDC1C4BA-3C96-5E55-A9C7-1A21AADA3AB6");
+
+		public static readonly Guid ConfigurationCriterias = new Guid("48990CD3-BCBD-531B-823A-0E1316E68EFB");
+
+		public static readonly Guid Configurators = new Guid("42581D4C-60C7-559C-BF85-1B859B6467B6");
+
+		public static readonly Guid Coordinate = new Guid("F15C33F4-1AA8-5C94-96ED-4FBD820D42BF");
+
+		public static readonly Guid CredentialBusinessProcess = new Guid("EFDFA857-439A-5411-A8BF-582062FD28E4");
+
+		public static readonly Guid CredentialOwnerUsers = new Guid("8849B150-4DD9-5B98-89C1-D916F6757738");
+
+		public static readonly Guid CredentialTargets = new Guid("EBE1F5D5-5057-5AD1-9206-629D4F984D39");
+
+		public static readonly Guid CredentialTargetsObjectsLink = new Guid("AFE54F35-BBA0-5F59-9FAA-AF8A8A80B103");
+
+		public static readonly Guid CredentialTenants = new Guid("C4D72D74-D80A-5131-885C-E8FEC827DEF1");
+
+		public static readonly Guid Credentials = new Guid("56704d36-af57-4d74-8ca9-8dcde81806fc");
+
+		public static readonly Guid DataModels = new Guid("2D756409-6922-5FD9-9492-20CE593B0B21");
+
+		public static readonly Guid DependencyRemarks = new Guid("d615a9f7-f90c-425c-b92b-4bd9780db3d1");
+
+		public static readonly Guid DesignContexts = new Guid("4DABE05B-3FC5-5136-B721-38D3EEBBFF17");
+
+		public static readonly Guid Documents = new Guid("4BCAD66F-D4AD-5DDF-BB05-42CBA5F813B5");
+
+		public static readonly Guid FileServers = new Guid("1CC5FC85-72CA-532F-AD6E-ABFF2E031CB2");
+
+		public static readonly Guid Files = new Guid("12048F84-B813-55EC-8F2E-418CA5C2CB7F");
+
+		public static readonly Guid Folders = new Guid("5BC63CE8-493A-52C6-9405-5CEEB5A97B85");
+
+		public static readonly Guid GlobalParameters = new Guid("BB9251C3-A77A-573B-93DA-1F60B5F54309");
+
+		public static readonly Guid Icons = new Guid("3267AB86-F64A-5F4B-B174-416439BEF506");
+
+		public static readonly Guid IsSystemParameterGroup = new Guid("CDF9392B-0317-52FF-85BB-2E8791B0E2B7");
+
+		public static readonly Guid KnowledgeBase = new Guid("1ED21D65-19D3-5D43-986D-14D0459EF0C0");
+
+		public static readonly Guid Libraries = new Guid("D03A3AE4-9D23-5B35-9307-6BA2696988DB");
+
+		public static readonly Guid LibraryElementsUsageRules = new Guid("8ef1948c-b909-4e16-bbf3-c91d767b8551");
+
+		public static readonly Guid Licenses = new Guid("3E8AC895-DFE7-5280-A38B-C9DE6D0849BD");
+
+		public static readonly Guid MacroRunHistoryReference = new Guid("0BAA8DE6-9180-5ED1-9860-8AED6CDB3958");
+
+		public static readonly Guid Macros = new Guid("B62DBEC0-49FF-5B94-B9FF-E43085D7516E");
+
+		public static readonly Guid MasterDataBindings = new Guid("94271B79-EE37-5368-AA2C-EE5EDCA97978");
+
+		public static readonly Guid MasterDataServers = new Guid("C8DBB22A-E7B9-507A-88CA-2833A52A685C");
+
+		public static readonly Guid MasterDataTasks = new Guid("EAA048C8-A525-5671-BB8B-BC3F14249A87");
+
+		public static readonly Guid Materials = new Guid("D0E82C3C-E42D-5804-8DBF-D0B6C1854501");
+
+		public static readonly Guid MaterialsMark = new Guid("9309C096-D213-53A8-9C16-E1F7DE5D67F3");
+
+		public static readonly Guid MaterialsMarkPhysicalProperties = new Guid("B2E89FAC-BCFB-55D2-B71C-908ADD0381CA");
+
+		public static readonly Guid MaterialsVisualProperties = new Guid("340A21CA-4192-5DCD-8ECF-80CF59F8B9E5");
+
+		public static readonly Guid Messages = new Guid("5B4133EC-DFA0-5A3F-88FD-F5161655B94B");
+
+		public static readonly Guid ModificationNotices = new Guid("AEA48D30-8D6F-5D8C-8D8A-5A2A6E19D4D3");
+
+		public static readonly Guid NSIClassifier = new Guid("5E3C169B-D25F-5CCA-9C52-3BB6E4200639");
+
+		public static readonly Guid NavigationPanel = new Guid("2FB55C2F-0C6D-5475-A675-F1E583C8934A");
+
+		public static readonly Guid NomParametersSynchroReference = new Guid("B26C87EF-08EE-53FB-8C59-BC2CD91B3990");
+
+		public static readonly Guid Nomenclature = new Guid("F366817C-228D-5550-9A69-A1EB0084F31C");
+
+		public static readonly Guid NomenclatureHierarchy = new Guid("3C0F6525-B782-5707-81CF-A6685B97C931");
+
+		public static readonly Guid NomenclatureHierarchyCoordinates = new Guid("3DBA5BA9-F32A-5F97-B1B4-22ECC3C99E77");
+
+		public static readonly Guid OfficeDocuments = new Guid("3E98A7B9-41EB-5B50-95AA-690CA3BEB23C");
+
+		public static readonly Guid OptionRecords = new Guid("3BD1F19C-9CBA-5C1D-BFC9-4CD490B19A63");
+
+		public static readonly Guid OptionsSet = new Guid("C1726975-FACC-520C-958D-ED525CD619D5");
+
+		public static readonly Guid OptionsSetProductsClassifierLink = new Guid("E25FF095-C984-51BA-A6F5-2F3BEE9F8E55");
+
+		public static readonly Guid Orders = new Guid("55dc667d-20a2-495a-b587-57de425477aa");
+
+		public static readonly Guid OrdersPositions = new Guid("7C98E911-1D6E-56B0-8C07-FAA6254443D5");
+
+		public static readonly Guid PhysicalStructure = new Guid("fb3d1a16-cbd4-44f4-8e86-68e6deafcbd9");
+
+		public static readonly Guid PlanningCategories = new Guid("35118503-e2a2-4c68-a095-b54446c0edb6");
+
+		public static readonly Guid ProcedureDialogs = new Guid("EEA31B01-66DF-5BBA-BA07-558B2A3C62E3");
+
+		public static readonly Guid Procedures = new Guid("2C79B552-9E4C-5C63-A309-904A377A23F7");
+
+		public static readonly Guid Processes = new Guid("9EA97802-AEE0-58D7-BC62-10F46B2274D4");
+
+		public static readonly Guid ProductCategories = new Guid("733A0945-CFC7-5F8A-AEED-8D938FF12E46");
+
+		public static readonly Guid ProductDesignNumbers = new Guid("65E670B0-63D7-545C-B64E-06C2FA3BF94D");
+
+		public static readonly Guid ProductOptionValues = new Guid("40995505-A7BF-56A5-93F1-8581706F1783");
+
+		public static readonly Guid ProductOptionValuesToOptionLink = new Guid("F594FE03-3F38-5572-A619-2E6EB5240FE5");
+
+		public static readonly Guid ProductOptions = new Guid("E8ED9FEA-9086-54A2-81B5-8B30A64810DC");
+
+		public static readonly Guid ProductsClassifier = new Guid("4206F8DA-6F23-5E6E-81EE-206469DBD9D9");
+
+		public static readonly Guid ProductsClassifierOptions = new Guid("7713E62C-6C77-5FAC-A728-E449CFD2762C");
+
+		public static readonly Guid ProductsClassifierOptionsToOptionLink = new Guid("DCE998F2-5FDD-59CE-8BD0-970F1E94C8CE");
+
+		public static readonly Guid ProductsClassifierOptionsToOptionValuesLink = new Guid("0A437FC7-8AA5-5359-8988-E36549174CD0");
+
+		public static readonly Guid ProductsClassifierToProjectOptionValuesLink = new Guid("EF18F66C-0923-5D78-9195-5B197601B2C7");
+
+		public static readonly Guid ProductsInstances = new Guid("b8245afd-eb33-4eb8-a39a-e2699617fbee");
+
+		public static readonly Guid ProductsStructures = new Guid("EEC95010-8AA6-5CC3-A966-6C5BAFFBA05F");
+
+		public static readonly Guid ProjectManagement = new Guid("C964BB8D-EC78-5601-8862-6E5E179291D3");
+
+		public static readonly Guid ProjectManagementCommonParameters = new Guid("799A11DF-0039-5C7C-A674-5314A9BF3B38");
+
+		public static readonly Guid ProjectManagementControlPointParameters = new Guid("6DF99333-0130-5B3A-8AB3-BABF6F2B5BA3");
+
+		public static readonly Guid ProjectOptionValueToProductOptionValueLink = new Guid("DFC11A42-FD8E-5F7C-86E1-CEB638CFE1D0");
+
+		public static readonly Guid ProjectOptionValues = new Guid("017B16E6-185B-55A9-9F64-6DE14149A9B1");
+
+		public static readonly Guid ProjectOptionValuesOptionsSetLink = new Guid("767CD29F-2C76-5830-95D2-FFBBAA9BEB52");
+
+		public static readonly Guid ProjectOptionValuesProjectOptionsLink = new Guid("040AB093-77F4-50B8-8236-F5ADE4D3C485");
+
+		public static readonly Guid ProjectOptions = new Guid("75B6EC51-0DF9-518F-B73E-6C1F2B70C74D");
+
+		public static readonly Guid ProjectOptionsProductOptionsLink = new Guid("629E983F-A8D4-5887-9377-B7F4ACFB238C");
+
+		public static readonly Guid ProjectOptionsToOptionsSetLink = new Guid("FA10D83F-B62E-500A-AFF7-09A694648D40");
+
+		public static readonly Guid ProjectResourceStylePlanningCategoryLink = new Guid("BEF233E6-E104-5C7D-B7BA-F00B07E2D5FF");
+
+		public static readonly Guid ProjectResourceStyles = new Guid("0E0B809A-9751-5247-AA5D-B375C07E9411");
+
+		public static readonly Guid ProjectStyles = new Guid("170DE354-37FC-5BEC-B066-6F03900B1A90");
+
+		public static readonly Guid Projects = new Guid("90E3053C-A5FB-5C4B-B0D0-1BC4C75B0283");
+
+		public static readonly Guid ProjectsDependencies = new Guid("8F672443-BC1D-5C29-9EC5-F9C303043949");
+
+		public static readonly Guid RegistrationJournal = new Guid("95A1A8D7-876C-529C-BAC2-62BAA19FC2E5");
+
+		public static readonly Guid Remarks = new Guid("a34c879d-2855-480e-8fd2-24e96f5db1c6");
+
+		public static readonly Guid ReportGenerators = new Guid("6B73250D-FCFE-56D6-9E54-E0A0E62886B6");
+
+		public static readonly Guid Reports = new Guid("AA5D0914-14C9-5065-BCDD-E219C9A08E18");
+
+		public static readonly Guid Resources = new Guid("F71C0929-6FC8-5168-B336-E8C587CF433B");
+
+		public static readonly Guid ResourcesUsed = new Guid("3459a8fb-6bca-47ca-971a-1572b684e92e");
+
+		public static readonly Guid ResourcesUsedPlanningCategoryLink = new Guid("83F063A6-2A79-5439-8697-12EF59B4BA53");
+
+		public static readonly Guid RestrictiveLists = new Guid("d270a090-9195-4b9d-ac6a-fe96e534e055");
+
+		public static readonly Guid RevisionNamingRules = new Guid("06DE7C0C-603C-5AB9-8FA9-2E5855DF6FB4");
+
+		public static readonly Guid SchedulingPlans = new Guid("7BB0D90D-A2CE-59A3-8422-EE9DF5540514");
+
+		public static readonly Guid SchedulingTasks = new Guid("373093CF-C790-5893-B792-8AD3474AF7FF");
+
+		public static readonly Guid SearchQueries = new Guid("25A040FA-87F6-505D-AD32-6555F8843EBF");
+
+		public static readonly Guid ServerDataTransfers = new Guid("2A1C10CE-BB92-54A0-91F0-E332D06ADB24");
+
+		public static readonly Guid StandartPruducts = new Guid("B704DB99-2665-5F39-BF45-F0DAFDB562C0");
+
+		public static readonly Guid StructureTypes = new Guid("9C7BDD8C-6107-595D-87C5-5BE5FE0690A3");
+
+		public static readonly Guid StructureVariants = new Guid("5F1E4FCF-05C9-5788-8707-BCAB0E17849D");
+
+		public static readonly Guid Tasks = new Guid("A1F06906-B083-5221-8B61-F2FE73478D7C");
+
+		public static readonly Guid TechnologicalParameters = new Guid("1D06B13D-B5E1-56E0-BE4E-53EFEA093F73");
+
+		public static readonly Guid TechnologicalProcesses = new Guid("0868DBFF-5042-5460-AF56-504EB9E22B9A");
+
+		public static readonly Guid TenantUsers = new Guid("F45DCE88-E431-5DF9-A812-235FE447CC5A");
+
+		public static readonly Guid TypicalConfigurationSettings = new Guid("2888F294-F915-51A1-ACAA-F08906DE9E55");
+
+		public static readonly Guid Units = new Guid("0D347E7E-8295-5990-9A37-9AB3479B6AEC");
+
+		public static readonly Guid UserDialogs = new Guid("DAC5DE86-3A87-528B-A344-25238358FFB4");
+
+		public static readonly Guid UserParameters = new Guid("E7BEE777-079A-53B2-8720-FD904A4B168C");
+
+		public static readonly Guid Users = new Guid("B39DB670-4A9D-5447-B310-3DBBBD3DA769");
+
+		public static readonly Guid WebServices = new Guid("0788D65F-E8BC-5E41-B02D-055EA7ED93BA");
+
+		public static readonly Guid WorkTimeSchedule = new Guid("43B6053C-BB7B-5ADF-A635-1FBF4CF85AF0");
+
+		public static readonly Guid Workflow = new Guid("C94FD0E5-58F1-5A13-8068-227D063BE138");
 
 		private static readonly HashSet<Guid> _all = new HashSet<Guid>(typeof(SystemParameterGroups)
 			.GetFields(BindingFlags.Public | BindingFlags.Static)

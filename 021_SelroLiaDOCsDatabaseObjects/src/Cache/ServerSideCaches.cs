@@ -5,14 +5,11 @@ using System.Text.Json;
 using System.Xml.Serialization;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.Sequences;
-using SelroLia.DOCs.DatabaseObjects.Classes;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Classes;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
-using SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceTypes;
 using SelroLia.DOCs.NLog.Extensions;
 using SelroLia.DOCs.Server;
-using SelroLia.DOCs.Server.Tasks;
 using SelroLia.DOCs.Common.Helpers.Configuration;
 
 namespace SelroLia.DOCs.DatabaseObjects.Cache

@@ -1,6 +1,5 @@
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
-using SelroLia.DOCs.Data.Access;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 
 using System;
@@ -8,7 +7,7 @@ using System.Linq;
 using System.Collections.Generic;
 
 using static SelroLia.DOCs.DatabaseObjects.Cache.CredentialAccessStatesCache;
-using static SelroLia.DOCs.Data.Access.AccessRightsManager;
+using static SelroLia.DOCs.DatabaseObjects.Gateways.AccessRightsManager;
 
 namespace SelroLia.DOCs.DatabaseObjects.Cache
 {

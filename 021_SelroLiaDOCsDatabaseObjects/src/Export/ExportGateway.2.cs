@@ -8,55 +8,20 @@ using System.Threading.Tasks;
 using System.Transactions;
 
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Common.Logging;
 using SelroLia.DOCs.Common.TextSerializers;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Conditions;
-using SelroLia.DOCs.Data.Conditions.Terms;
-using SelroLia.DOCs.Data.CustomizationProviders;
-using SelroLia.DOCs.Data.Model;
-using SelroLia.DOCs.Data.Parametrics;
-using SelroLia.DOCs.Data.Records;
-using SelroLia.DOCs.Data.Revisions;
-using SelroLia.DOCs.Data.ReferenceObjectReaders;
 using SelroLia.DOCs.Data.Search;
-using SelroLia.DOCs.Data.Security;
-using SelroLia.DOCs.Data.Security.SecurityRuleValueProviders;
-using SelroLia.DOCs.Data.Settings;
+using static SelroLia.DOCs.Data.Settings;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.DatabaseObjects.Builders;
-using SelroLia.DOCs.DatabaseObjects.Gateways.History;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Logging.ExportLog;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Logging.ImportLog;
-using SelroLia.DOCs.DatabaseObjects.Gateways.OrgStructure;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Signatures;
-using SelroLia.DOCs.DatabaseObjects.QueryAssistants;
-using SelroLia.DOCs.DatabaseObjects.Resources;
-using SelroLia.DOCs.Document;
-using SelroLia.DOCs.Json;
-using SelroLia.DOCs.ReferencePath;
 using SelroLia.DOCs.Resources;
-using SelroLia.DOCs.Rpc.Node.ProtocolExtensions;
-using SelroLia.DOCs.Security;
-using SelroLia.DOCs.Writing;
-using SelroLia.DOCs.Xml;
 
 using TextWriter = System.IO.TextWriter;
-using SelroLia.DOCs.Data.Update;
-using SelroLia.DOCs.Data.KeepTogetherRules;
-using SelroLia.DOCs.DatabaseObjects.KeepTogetherRules;
-using SelroLia.DOCs.DatabaseObjects.Parameters;
 using SelroLia.DOCs.Database.Update;
-using SelroLia.DOCs.DatabaseObjects.Objects.Implementations;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Signatures.SyncMasterServer;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Logging.Impl;
-using SelroLia.DOCs.Data.Objects.Implementations;
-using SelroLia.DOCs.DatabaseObjects.Contexts;
 using SelroLia.DOCs.DatabaseObjects.Export.Objects;
 using System.Runtime.InteropServices;
-using ParameterTypeCodes = SelroLia.DOCs.DatabaseObjects.Export.Objects.ParameterTypeCodes;
 
 namespace SelroLia.DOCs.DatabaseObjects.Export
 {
@@ -644,7 +609,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			}
 
 			// The search is limited to the ids in this batch, so one query covers one batch.
-			settings.SearchTerms.AddTerm(group.Key.Id, SystemFields.GroupId, OperationType.In, ids);
+			settings.SearchTerms.AddTerm(group.Key.Id, SystemFields.GroupId, OperationType.IsOneOf, ids);
 
 			var existIds = referenceGateway.GetReferenceDataIds(settings);
 

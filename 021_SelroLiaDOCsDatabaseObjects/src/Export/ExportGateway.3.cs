@@ -273,19 +273,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			// hierarchy link.
 			if (referencesListGroup.MasterGroupId != group.Key.Id)
 			{
-				masterLinkField = LinkSystemFields.SlaveId;
-				slaveLinkField = LinkSystemFields.MasterId;
+				masterLinkField = LinkSystemFields.SlaveID;
+				slaveLinkField = LinkSystemFields.MasterID;
 			}
 			else
 			{
-				masterLinkField = LinkSystemFields.MasterId;
-				slaveLinkField = LinkSystemFields.SlaveId;
+				masterLinkField = LinkSystemFields.MasterID;
+				slaveLinkField = LinkSystemFields.SlaveID;
 			}
 
 			SelectQueryBuilder recursiveQuery = SelectQueryBuilder.Create(recursivePathSearchTableAlias, recursivePathSearchTableAlias, database, false, true)
 				.AddField(recursivePathSearchTableAlias, recursivePathSearchTableInstanceIdField)
 				.AddField(recursivePathSearchTableAlias, recursivePathSearchTableHLGuidField).AddField(recursivePathSearchTableAlias, recursivePathSearchTableStepIdField)
-				.WithTerm(recursivePathSearchTableAlias, recursivePathSearchTableParentIdField, OperationType.IsNull, database.ValuesManager.NullValueString);
+				.WithTerm(recursivePathSearchTableAlias, recursivePathSearchTableParentIdField, OperationType.Is, database.ValuesManager.NullValueString);
 
 			var instancesIdsCTE = recursiveQuery.CreateRecursiveQuery(instancesIdsTableAlias)
 				.AddField(recursivePathSearchTableInstanceIdField).AddField(instancesIdsTableLastParentIdField);
@@ -310,9 +310,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				.AddField(instancesGroupTableAlias, SystemFields.RealId, recursivePathSearchTableParentIdField).AddField(hierarchyGroupTableAlias, SystemFields.LinkGuid, recursivePathSearchTableHLGuidField)
 				.AddValueField(1, recursivePathSearchTableStepIdField, false);
 
-			recursiveStepQuery.AddJoin(group, instancesGroupTableAlias, JoinType.Left).On.AddTerm(instancesIdsTableAlias, instancesIdsTableLastParentIdField, OperationType.Equal, instancesGroupTableAlias, SystemFields.RealId);
-			recursiveStepQuery.AddJoin(referencesListGroup, listGroupTableAlias, JoinType.Left).On.AddTerm(listGroupTableAlias, masterLinkField, OperationType.Equal, instancesGroupTableAlias, SystemFields.RealId);
-			recursiveStepQuery.AddJoin(hierarchyGroup, hierarchyGroupTableAlias, JoinType.Left).On.AddTerm(listGroupTableAlias, slaveLinkField, OperationType.Equal, hierarchyGroupTableAlias, SystemFields.LinkId);
+			recursiveStepQuery.AddJoin(group, instancesGroupTableAlias, JoinType.LeftOuter).On.AddTerm(instancesIdsTableAlias, instancesIdsTableLastParentIdField, OperationType.Equal, instancesGroupTableAlias, SystemFields.RealId);
+			recursiveStepQuery.AddJoin(referencesListGroup, listGroupTableAlias, JoinType.LeftOuter).On.AddTerm(listGroupTableAlias, masterLinkField, OperationType.Equal, instancesGroupTableAlias, SystemFields.RealId);
+			recursiveStepQuery.AddJoin(hierarchyGroup, hierarchyGroupTableAlias, JoinType.LeftOuter).On.AddTerm(listGroupTableAlias, slaveLinkField, OperationType.Equal, hierarchyGroupTableAlias, SystemFields.LinkId);
 
 			SelectQueryBuilder endResultQuery = SelectQueryBuilder.Create(group, instancesGroupTableAlias, database)
 					.AddField(recursivePathSearchTableAlias, recursivePathSearchTableInstanceIdField)
@@ -321,12 +321,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 					.AddValueField(Field(recursivePathSearchTableAlias, recursivePathSearchTableStepIdField) + " + 1", recursivePathSearchTableStepIdField, false)
 					.WithTerm(instancesGroupTableAlias, SystemFields.ParentId, OperationType.NotEqual, 0);
 
-			endResultQuery.AddTemporaryTableJoin(recursivePathSearchTableAlias, recursivePathSearchTableAlias, JoinType.Left).On
+			endResultQuery.AddTemporaryTableJoin(recursivePathSearchTableAlias, recursivePathSearchTableAlias, JoinType.LeftOuter).On
 				.AddTerm(instancesGroupTableAlias, SystemFields.RealId, OperationType.Equal, recursivePathSearchTableAlias, recursivePathSearchTableParentIdField);
 
-			endResultQuery.AddJoin(referencesListGroup, listGroupTableAlias, JoinType.Left)
+			endResultQuery.AddJoin(referencesListGroup, listGroupTableAlias, JoinType.LeftOuter)
 				.On.AddTerm(listGroupTableAlias, masterLinkField, OperationType.Equal, instancesGroupTableAlias, SystemFields.ParentId);
-			endResultQuery.AddJoin(hierarchyGroup, hierarchyGroupTableAlias, JoinType.Left).On.AddTerm(listGroupTableAlias, slaveLinkField, OperationType.Equal, hierarchyGroupTableAlias, SystemFields.LinkId);
+			endResultQuery.AddJoin(hierarchyGroup, hierarchyGroupTableAlias, JoinType.LeftOuter).On.AddTerm(listGroupTableAlias, slaveLinkField, OperationType.Equal, hierarchyGroupTableAlias, SystemFields.LinkId);
 			// UNION ALL keeps every level's row, including repeated GUIDs, because deduplication
 			// would drop path steps.
 			recursiveStepQuery.All = true;
@@ -450,7 +450,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 		{
 			// Replaces any earlier SearchTerms, so only the RealId range filter applies.
 			loadSettings.SearchTerms = new TermGroup(TermGroupItemType.And);
-			loadSettings.SearchTerms.AddTerm(group.Key.Id, SystemFields.RealId, OperationType.Contain, range);
+			loadSettings.SearchTerms.AddTerm(group.Key.Id, SystemFields.RealId, OperationType.Contains, range);
 		}
 
 		private void WriteProductsStructuresObjects(TextDataWriter writer, IReadOnlyCollection<int> objectsIds)

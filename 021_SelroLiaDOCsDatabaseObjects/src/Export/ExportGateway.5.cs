@@ -7,8 +7,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Common.RPC;
-using SelroLia.DOCs.Common.RPC.PackageManager;
 using SelroLia.DOCs.Common.TextSerializers;
 using SelroLia.DOCs.DatabaseObjects.Export.Objects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
@@ -16,7 +14,6 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Logic;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Server.Common;
@@ -442,7 +439,7 @@ public partial class ExportGateway : Gateway, IExportDataSettings
         // those stages in that column order, which the reader relies on.
         var referenceQuery = SelectQueryBuilder.Create(group, "r", Database)
             .AddField("r", SystemFields.Stage)
-            .WithTerm("r", SystemFields.Stage, OperationType.Greater, 0)
+            .WithTerm("r", SystemFields.Stage, OperationType.GreaterThan, 0)
             .WithOneOfTerm("r", SystemFields.PrimaryKey, objects);
 
         QueryTermsManager.AddAdditionalTerms(this, group, "r", referenceQuery, referenceQuery.Where, group.SupportsDesktop, AccessRightsMode.Normal, DeletedLoadSettings.Undeleted);

@@ -6,7 +6,6 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.DatabaseObjects.Export.Objects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Changes;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.RPC;
 using SelroLia.DOCs.Server.Common;
@@ -354,7 +353,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 								PathToParameter = new List<int> { designGroupsGroup.Key.Id },
 								SystemField = SystemFields.Id
 							},
-							Operation = OperationType.In,
+							Operation = OperationType.IsOneOf,
 							Second = ValueListOperand.Create(designContextIds.ToList())
 						}
 					}
@@ -411,7 +410,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 								PathToParameter = new List<int> { certificatesGroup.Key.Id },
 								SystemField = SystemFields.ObjectGuid
 							},
-							Operation = OperationType.In,
+							Operation = OperationType.IsOneOf,
 							Second = ValueListOperand.Create(certificatesIds)
 						}
 					}
@@ -473,7 +472,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 								PathToParameter = new List<int> { macroesGroup.Key.Id },
 								SystemField = SystemFields.ObjectGuid
 							},
-							Operation = OperationType.In,
+							Operation = OperationType.IsOneOf,
 							Second = ValueListOperand.Create(macroGuids.ToList())
 						}
 					}

@@ -9,7 +9,6 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
-using SelroLia.DOCs.Common.View.Settings;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
@@ -17,14 +16,12 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Export.Objects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Nomenclature.Contract;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 using SelroLia.DOCs.RPC;
 using SelroLia.DOCs.RPC.Data;
 using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.RPC.Server;
 using SelroLia.DOCs.Server.Common;
-using SelroLia.DOCs.Server.Common.Objects;
 
 namespace SelroLia.DOCs.DatabaseObjects.Export
 {
@@ -327,15 +324,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 			query.Distinct(true)
 				.AddField(isForwardLink ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID)
-				.WithTerm(LinkSystemFields.DeleteChangeListID, OperationType.Equals, 0)
-				.WithTerm(LinkSystemFields.DeletedClientViewID, OperationType.NotEquals, ClientViewId)
+				.WithTerm(LinkSystemFields.DeleteChangeListID, OperationType.Equal, 0)
+				.WithTerm(LinkSystemFields.DeletedClientViewID, OperationType.NotEqual, ClientViewId)
 				.WithOneOfTerm(LinkSystemFields.AddedClientViewID, new[] { 0, ClientViewId });
 
 			if (group.IsAsymmetricLink)
 			{
 				// For asymmetric links, the row holding the opposite position is excluded. Forward
 				// reads drop position 2, and reverse reads drop position 1.
-				query.WithTerm(LinkSystemFields.Position, OperationType.NotEquals, isForwardLink ? 2 : 1);
+				query.WithTerm(LinkSystemFields.Position, OperationType.NotEqual, isForwardLink ? 2 : 1);
 			}
 
 			if (linkOwnerGroup.GroupType == ParameterGroupType.Reference ||
@@ -445,9 +442,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				query.Distinct(true)
 					.AddField(Fields.CrossLinks.SlaveGroupID)
 					.AddField(Fields.CrossLinks.SlaveID)
-					.WithTerm(Fields.CrossLinks.LinkID, OperationType.Equals, group.Key.Id)
-					.WithTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.Equals, 0)
-					.WithTerm(Fields.CrossLinks.DeletedClientViewID, OperationType.NotEquals, ClientViewId)
+					.WithTerm(Fields.CrossLinks.LinkID, OperationType.Equal, group.Key.Id)
+					.WithTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.Equal, 0)
+					.WithTerm(Fields.CrossLinks.DeletedClientViewID, OperationType.NotEqual, ClientViewId)
 					.WithOneOfTerm(Fields.CrossLinks.AddedClientViewID, new[] { 0, ClientViewId });
 
 				ParameterGroup masterGroup = GroupsGateway.GetParameterGroup(group.MasterGroupId, true) ?? throw new InvalidOperationException(nameof(GroupsGateway.GetParameterGroup));
@@ -507,7 +504,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				Join join = query.AddJoin(masterGroup, Alias(masterGroup));
 				SystemFields systemField = currentGroup.GroupType == ParameterGroupType.Nomenclature ?
 					SystemFields.NomenclatureGroupId : SystemFields.Id;
-				join.On.AddTerm(currentGroup, systemField, OperationType.Equals, masterGroup, SystemFields.Id);
+				join.On.AddTerm(currentGroup, systemField, OperationType.Equal, masterGroup, SystemFields.Id);
 				QueryTermsManager.AddAdditionalTerms(this, currentGroup, Alias(currentGroup), query, join.On, referenceGroup.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.OnlyNotDeleted);
 				currentGroup = masterGroup;
 			}

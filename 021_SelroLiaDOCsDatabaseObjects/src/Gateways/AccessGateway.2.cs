@@ -8,7 +8,6 @@ using System.Text;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Access;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
@@ -314,7 +313,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 
         [Obsolete("Требует допиливания")]
-        public List<AccessRights> GetAccessRights(List<int> primaryKeys)
+        public List<Data.AccessRights> GetAccessRights(List<int> primaryKeys)
         {
             // The call throws when the key list is null or empty.
             ArgumentsValidator.ThrowIfCollectionIsNullOrEmpty(primaryKeys, nameof(primaryKeys));
@@ -482,8 +481,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     {
                         DeleteQueryBuilder deleteQueryBuilder = Database.BuildDelete(SystemTables.AccessFilters);
 
-                        deleteQueryBuilder.WithTerm(Fields.AccessFilters.ReferenceID, OperationType.EqualTo, referenceId)
-                                          .WithTerm(Fields.AccessFilters.UserID, OperationType.EqualTo, filter.UserId);
+                        deleteQueryBuilder.WithTerm(Fields.AccessFilters.ReferenceID, OperationType.Equal, referenceId)
+                                          .WithTerm(Fields.AccessFilters.UserID, OperationType.Equal, filter.UserId);
 
                         deleteQueryBuilder.ExecuteNonQuery();
                     }
@@ -492,8 +491,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         UpdateQueryBuilder updateQueryBuilder = Database.BuildUpdate(SystemTables.AccessFilters);
 
                         updateQueryBuilder.SetFieldValue(Fields.AccessFilters.Filter, updateQueryBuilder.Escape(filter.FilterXml))
-                                          .WithTerm(Fields.AccessFilters.ReferenceID, OperationType.EqualTo, referenceId)
-                                          .WithTerm(Fields.AccessFilters.UserID, OperationType.EqualTo, filter.UserId);
+                                          .WithTerm(Fields.AccessFilters.ReferenceID, OperationType.Equal, referenceId)
+                                          .WithTerm(Fields.AccessFilters.UserID, OperationType.Equal, filter.UserId);
 
                         // Update first and insert only when no row changed, so each catalogue and
                         // user pair keeps at most one filter row.

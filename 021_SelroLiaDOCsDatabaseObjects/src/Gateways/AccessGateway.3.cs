@@ -3,20 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Common.Compatibility.Expressions;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Common.Helpers.Configuration;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Access;
-using SelroLia.DOCs.Data.Expressions;
 using SelroLia.DOCs.Data.Logging;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.DatabaseObjects.Access;
 using SelroLia.DOCs.DatabaseObjects.Cache;
-using SelroLia.DOCs.DatabaseObjects.EventManagement;
 using SelroLia.DOCs.DatabaseObjects.Logging;
-using SelroLia.DOCs.DatabaseObjects.Settings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

@@ -8,9 +8,7 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Gateways.AccessRights;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Core.Parameters;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Users;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Extensions;
@@ -206,9 +204,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 		}
 
-		private static List<CredentialAccessRightsManager.CredentialInfo> GetCredentialsInfo(DatabaseGateway database, HashSet<int> dependedUsers, int credentialTargetsReferenceId)
+		private static List<Gateways.AccessRights.CredentialAccessRightsManager.CredentialInfo> GetCredentialsInfo(DatabaseGateway database, HashSet<int> dependedUsers, int credentialTargetsReferenceId)
 		{
-			List<CredentialAccessRightsManager.CredentialInfo> credentialInfoCollection = new List<CredentialAccessRightsManager.CredentialInfo>();
+			List<Gateways.AccessRights.CredentialAccessRightsManager.CredentialInfo> credentialInfoCollection = new List<Gateways.AccessRights.CredentialAccessRightsManager.CredentialInfo>();
 
 			// Without the owner and access-right fields there are no credentials to read, so an
 			// empty list is returned.
@@ -222,7 +220,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				while (reader.Read())
 				{
 					// Column order must match the select built by GetBaseCredentialInfoQuery.
-					var credentialInfo = new CredentialAccessRightsManager.CredentialInfo
+					var credentialInfo = new Gateways.AccessRights.CredentialAccessRightsManager.CredentialInfo
 					{
 						CredentialTargetId = reader.GetInt32(0),
 						CredentialOwnerId = reader.GetInt32(1),
@@ -322,9 +320,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 		}
 
-		public AccessRights GetAccess(int referenceId, int objectId, int stageId, AccessTypeID accessTypeID, bool currentUser, bool getParentObjectId, AccessRightsLoadOptions options = AccessRightsLoadOptions.None, IEnumerable<int> userOrGroupIds = null)
+		public Data.AccessRights GetAccess(int referenceId, int objectId, int stageId, AccessTypeID accessTypeID, bool currentUser, bool getParentObjectId, AccessRightsLoadOptions options = AccessRightsLoadOptions.None, IEnumerable<int> userOrGroupIds = null)
 		{
-			AccessRights result = null;
+			Data.AccessRights result = null;
 
 			// System rights are cached only for CommandSystem with reference and object both 0 and
 			// no stage.

@@ -5,19 +5,15 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.Database.Select.Joins;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Access;
 using SelroLia.DOCs.Data.Search;
 
 using AccessRightsSimple = SelroLia.DOCs.DatabaseObjects.Gateways.AccessRightsReader.SimpleAccessRights;
-using ReferencesAccessFindOptions = SelroLia.DOCs.Data.Access.AccessRightsManager.ReferencesAccessFindOptions;
-using AccessRightsLoadOptions = SelroLia.DOCs.Data.Access.AccessRightsManager.AccessRightsLoadOptions;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
-    public static class AccessRightsManager
+    public static partial class AccessRightsManager
     {
 		/// <summary>
 		/// Access types accepted by the AddGroups option. Rights of either type count as access to
@@ -151,7 +147,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// Если права не задаются явно для справочника, проверяется наследование самого верхнего родительского объекта.
         /// Если наследование отключается на корне иерархии, то используются системные права доступа.
         /// Если наследование не включается ни для одного объекта, то считается, что доступ к справочнику отсутствует.</remarks>
-        public static List<AccessRights> LoadReferenceStructureAccesses(
+        public static List<Data.AccessRights> LoadReferenceStructureAccesses(
             ClientSessionData sessionData,
             DatabaseGateway database,
             int userOrGroupId,
@@ -177,7 +173,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // With LoadExplicitAccessesOnly, the inner join drops rights rows that do not match
             // the user or group. Otherwise the left join keeps them, and ReadAccessRights receives
             // rows that belong to other subjects too.
-            return AccessRightsCommonQueries.WithUserJoins(query, userOrGroupId, loadOptions.HasFlag(AccessRightsLoadOptions.LoadExplicitAccessesOnly) ? JoinType.Join : JoinType.LeftJoin);
+            return AccessRightsCommonQueries.WithUserJoins(query, userOrGroupId, loadOptions.HasFlag(AccessRightsLoadOptions.LoadExplicitAccessesOnly) ? JoinType.Inner : JoinType.LeftOuter);
         }
         #endregion LoadReferenceStructureAccesses
 
@@ -196,7 +192,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// Если права не задаются явно для справочника, проверяется наследование самого верхнего родительского объекта.
         /// Если наследование отключается на корне иерархии, то используются системные права доступа.
         /// Если наследование не включается ни для одного объекта, то считается, что доступ к справочнику отсутствует.</remarks>
-        public static List<AccessRights> LoadReferenceObjectsAccesses(ClientSessionData sessionData, DatabaseGateway database, int userOrGroupId, List<int> referenceIds, AccessRightsLoadOptions loadOptions)
+        public static List<Data.AccessRights> LoadReferenceObjectsAccesses(ClientSessionData sessionData, DatabaseGateway database, int userOrGroupId, List<int> referenceIds, AccessRightsLoadOptions loadOptions)
         {
             ArgumentsValidator.ThrowIfSessionDataIsNull(sessionData);
 
@@ -213,7 +209,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             ArgumentsValidator.ThrowIfCollectionIsNullOrEmpty(referenceIds);
 
             var query = AccessRightsCommonQueries.BuildLoadAccessesQueryTempate(database, referenceIds, AccessTypeID.ObjectsAccess, true);
-            return AccessRightsCommonQueries.WithUserJoins(query, userOrGroupId, loadOptions.HasFlag(AccessRightsLoadOptions.LoadExplicitAccessesOnly) ? JoinType.Join : JoinType.LeftJoin);
+            return AccessRightsCommonQueries.WithUserJoins(query, userOrGroupId, loadOptions.HasFlag(AccessRightsLoadOptions.LoadExplicitAccessesOnly) ? JoinType.Inner : JoinType.LeftOuter);
         }
         #endregion LoadReferenceObjectsAccesses
 
@@ -265,7 +261,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // This is an inner join on the record id, so a rights row survives only when its
                 // record exists in the catalogue table.
                 TermBlock joinTermBlock = queryBuilder
-                    .AddJoin(parameterGroup.TableName, "ref", JoinType.Join, false)
+                    .AddJoin(parameterGroup.TableName, "ref", JoinType.Inner, false)
                     .On;
 
                 joinTermBlock.AddTerm(naming.GetFieldName("ref", SystemFields.Id),
@@ -286,7 +282,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // Because the join is an inner join, a record that fails here is dropped
                     // entirely.
                     TermBlock stateTermBlock = joinTermBlock
-                        .AddBlock(LogicalOperatorType.OR, "", "");
+                        .AddBlock(LogicalOperatorType.Or, "", "");
 
                     stateTermBlock.Add(new Term(naming.GetFieldName("ref", SystemFields.State), "IS", database.ValuesManager.NullValueString));
                     stateTermBlock.Add(new Term(naming.GetFieldName("ref", SystemFields.State), ">=", database.SystemFunctions.Now()));
@@ -322,7 +318,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // The inner join on the Owner field keeps only records whose owner matches the user or
             // group. Records with no owner are excluded.
-            queryBuilder = AccessRightsCommonQueries.WithUserJoins(queryBuilder, userOrGroupId, JoinType.Join, "main", false, "value", null, SystemFields.Owner.EnumToString());
+            queryBuilder = AccessRightsCommonQueries.WithUserJoins(queryBuilder, userOrGroupId, JoinType.Inner, "main", false, "value", null, SystemFields.Owner.EnumToString());
 
             if (parameterGroup.SystemParameters.Any(x => x == SystemFields.Active))
             {
@@ -338,7 +334,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // the ownership join is an inner join.
                 TermBlock stateTermBlock = queryBuilder
                     .Where
-                    .AddBlock(LogicalOperatorType.OR, "", "");
+                    .AddBlock(LogicalOperatorType.Or, "", "");
 
                 stateTermBlock.Add(new Term(naming.GetFieldName("main", SystemFields.State), "IS", database.ValuesManager.NullValueString));
                 stateTermBlock.Add(new Term(naming.GetFieldName("main", SystemFields.State), ">=", database.SystemFunctions.Now()));
@@ -366,7 +362,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// В результат для объектов кросс-таблицы добавляются права доступа справочника кросс-таблицы.<br />
         /// В результат для объектов ведущего и ведомого справочника добавляются права доступа к этим справочникам.
         /// </remarks>
-        public static List<AccessRights> LoadReferenceObjectsAccesses(
+        public static List<Data.AccessRights> LoadReferenceObjectsAccesses(
             ClientSessionData sessionData,
             DatabaseGateway database,
             int userOrGroupId,
@@ -398,7 +394,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // type below follows the same explicit-only rule as the catalogue loaders.
             var query = AccessRightsCommonQueries.BuildLoadObjectAccessesQueryTempate(database, new List<int> { referenceId }, objectIds, AccessTypeID.ObjectsAccess);
 
-            return AccessRightsCommonQueries.WithUserJoins(query, userOrGroupId, loadOptions.HasFlag(AccessRightsLoadOptions.LoadExplicitAccessesOnly) ? JoinType.Join : JoinType.LeftJoin);
+            return AccessRightsCommonQueries.WithUserJoins(query, userOrGroupId, loadOptions.HasFlag(AccessRightsLoadOptions.LoadExplicitAccessesOnly) ? JoinType.Inner : JoinType.LeftOuter);
         }
         #endregion LoadReferenceObjectsAccesses
 		
@@ -411,7 +407,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// <param name="references">Список идентификаторов справочников, для которых нужно определить права доступа владельцев.</param>
         /// <returns>Список прав доступа или недопустимый результат, если произошла ошибка.</returns>
         /// <remarks>Права доступа владельца возвращаются для основного справочника и Owner-полей всех вторичных СТС, иначе возвращается пустой массив.</remarks>
-        public static List<AccessRights> LoadReferenceObjectsOwnerAccesses(ClientSessionData sessionData, DatabaseGateway database, IReadOnlyCollection<int> references)
+        public static List<Data.AccessRights> LoadReferenceObjectsOwnerAccesses(ClientSessionData sessionData, DatabaseGateway database, IReadOnlyCollection<int> references)
 		{
 			ArgumentsValidator.ThrowIfSessionDataIsNull(sessionData);
 
@@ -456,7 +452,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             return QueryExecuteExtensions.ExecuteList<int>(query);
         }
 
-        public static List<AccessRights> GetUserReferencesAccessRights(ClientSessionData sessionData, DatabaseGateway database, int userOrGroupId, bool includeGroups)
+        public static List<Data.AccessRights> GetUserReferencesAccessRights(ClientSessionData sessionData, DatabaseGateway database, int userOrGroupId, bool includeGroups)
         {
             // The same query family as GetUserReferenceIds, but full rights rows are returned.
             // They are converted with the default load options.
@@ -465,7 +461,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             return AccessRightsReader.ReadAccessRights(sessionData, database, accessRights, AccessRightsLoadOptions.Default);
         }
 
-        public static List<AccessRights> GetUserReferenceAccessRights(ClientSessionData sessionData, DatabaseGateway database, int userOrGroupId, bool includeGroups, int referenceId)
+        public static List<Data.AccessRights> GetUserReferenceAccessRights(ClientSessionData sessionData, DatabaseGateway database, int userOrGroupId, bool includeGroups, int referenceId)
         {
             // The extra referenceId narrows the same query to one catalogue. An empty list means
             // no matching rights for it.
@@ -495,7 +491,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             return QueryExecuteExtensions.ExecuteList<int>(AccessRightsCommonQueries.BuildGetUserAccessedReferencesQuery(database, userOrGroupId, includeGroups, true));
         }
 		
-		public static List<AccessRights> GetUserObjectsAccessRights(ClientSessionData sessionData, DatabaseGateway database, int userOrGroupId, bool includeGroups)
+		public static List<Data.AccessRights> GetUserObjectsAccessRights(ClientSessionData sessionData, DatabaseGateway database, int userOrGroupId, bool includeGroups)
 		{
 			// This is the contents counterpart of GetUserReferencesAccessRights. It differs from
 			// it only in the true flag.

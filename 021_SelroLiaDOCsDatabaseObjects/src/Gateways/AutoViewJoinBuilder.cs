@@ -1,8 +1,8 @@
 using System;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.ExtendedParameters;
-using SelroLia.DOCs.Data.ExtendedParameters.Fields;
+using static SelroLia.DOCs.Data.ExtendedParameters;
+using static SelroLia.DOCs.Data.ExtendedParameters.Fields;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 
@@ -68,7 +68,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 join = query.AddJoin(
                     autoViewName,
                     autoViewAlias,
-                    JoinType.LeftJoin,
+                    JoinType.LeftOuter,
                     false);
 
                 // All three conditions are needed: the view row matches the object by id, master

@@ -5,7 +5,6 @@ using System.Linq;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Classes;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Objects;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects;
@@ -1160,7 +1159,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			query.AddField(_classesAlias, Fields.Classes.GroupID);
 
-			query.AddJoin(SystemTables.Classes, _classesAlias, JoinType.Left)
+			query.AddJoin(SystemTables.Classes, _classesAlias, JoinType.LeftOuter)
 				.On
 				.AddTerm(_classGroupSettingsAlias, Fields.ClassGroupSettings.ClassID, _equal, "c", Fields.Classes.PK);
 

@@ -9,6 +9,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Extensions;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
+using Index = SelroLia.DOCs.Data.Index;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -391,7 +392,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // always compare against StringValue.
                 if (checkUniqueDataParametersContext.ValueIsNullFunc?.Invoke(parameter) == true)
                 {
-                    valueTerm.AddTerm(parameterFieldName, OperationType.Null, Database.ValuesManager.NullValueString);
+                    valueTerm.AddTerm(parameterFieldName, OperationType.Is, Database.ValuesManager.NullValueString);
                 }
                 else
                 {

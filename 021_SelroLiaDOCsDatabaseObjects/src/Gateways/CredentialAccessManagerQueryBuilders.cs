@@ -9,7 +9,7 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -542,7 +542,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.AddTerm(
 						join.Alias,
 						CredentialAccessRightsViews.ActiveCredentials.ObjectID,
-						OperationType.IsNotNull.GetOperation(),
+						OperationType.IsNot.GetOperation(),
 						database.ValuesManager.NullValueString);
 			}
 
@@ -566,7 +566,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// A LEFT join keeps main rows that have no matching record. Rows are filtered out only
 			// when the "BlockAllowedCommands" block adds its IS NOT NULL condition.
-			Join joinQuery = mainQuery.AddJoin(naming.GetTableName("av_ActiveCredentials"), "ACTIVE_CREDENTIALS", JoinType.Left, false);
+			Join joinQuery = mainQuery.AddJoin(naming.GetTableName("av_ActiveCredentials"), "ACTIVE_CREDENTIALS", JoinType.LeftOuter, false);
 			joinQuery.On.AddOneOfTerm(
 				"ACTIVE_CREDENTIALS",
 				CredentialAccessRightsViews.ActiveCredentials.UserID,
@@ -606,7 +606,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.AddTerm(
 						"ACTIVE_CREDENTIALS",
 						CredentialAccessRightsViews.ActiveCredentials.ObjectID,
-						OperationType.IsNotNull.GetOperation(),
+						OperationType.IsNot.GetOperation(),
 						database.ValuesManager.NullValueString);
 			}
 
@@ -675,7 +675,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (database.DatabaseServer == DatabaseServerType.Oracle)
 			{
 				where = query.Where.AddBlock(LogicalOperatorType.Or, "", "");
-				where.AddTerm(CredentialAccessRightsViews.ActiveCredentials.CommandEnabled, OperationType.IsNull, database.ValuesManager.NullValueString);
+				where.AddTerm(CredentialAccessRightsViews.ActiveCredentials.CommandEnabled, OperationType.Is, database.ValuesManager.NullValueString);
 			}
 			else
 			{

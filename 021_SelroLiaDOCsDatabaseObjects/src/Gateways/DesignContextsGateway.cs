@@ -106,7 +106,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				var substitutedTableName = GetTempTableName("Substituted");
 				var substitutedQuery = BuildObjectsInDesignContextHierarchyQuery(parameterGroup, date, designContextHierarchy, idField);
-				substitutingQuery.AddJoinQuery(substitutedQuery, substitutedTableName, JoinType.LeftJoin)
+				substitutingQuery.AddJoinQuery(substitutedQuery, substitutedTableName, JoinType.LeftOuter)
 					.On.AddTerm(substitutingTableName, idField, OperationType.Equal, substitutedTableName, SystemFields.Original);
 
 				var substitutesTerms = substitutingQuery.Where;
@@ -115,7 +115,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				substitutesTerms.Not = true;
 				var substitutesConditionBlock = substitutesTerms.AddBlock(LogicalOperatorType.And);
 				var databaseValuesManager = Database.ValuesManager;
-				substitutesConditionBlock.AddTerm(substitutedTableName, SystemFields.Original, OperationType.Null, databaseValuesManager.NullValueString);
+				substitutesConditionBlock.AddTerm(substitutedTableName, SystemFields.Original, OperationType.Is, databaseValuesManager.NullValueString);
 
 				if (date.HasValue && parameterGroup.SupportsActivityDates)
 				{
@@ -211,7 +211,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 
 			recursiveSelect.AddField(contextsObjectName, SystemFields.Parent)
-				.AddTemporaryTableJoin(cteTableName, cteTableName, JoinType.InnerJoin).On
+				.AddTemporaryTableJoin(cteTableName, cteTableName, JoinType.Inner).On
 				.AddTermEquals(cteTableName, SystemFields.Parent, contextsObjectName, SystemFields.ReferenceObjectId);
 
 			// The anchor select must use UNION ALL for the recursive CTE; the recursive part joins

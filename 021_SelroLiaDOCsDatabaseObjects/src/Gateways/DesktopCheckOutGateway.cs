@@ -5,7 +5,6 @@ using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Configurations.WorkflowObjects;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Caches;
@@ -169,7 +168,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								{
 									var objectQuery = SelectQueryBuilder.Create(Table(masterGroup), Database);
 									objectQuery.AddField(parameterGroup, SystemFields.ObjectPrimaryKey);
-									var subgroupArchiveObjectJoin = objectQuery.AddJoin(Table(parameterGroup), JoinType.Left);
+									var subgroupArchiveObjectJoin = objectQuery.AddJoin(Table(parameterGroup), JoinType.LeftOuter);
 									// Table subgroups share the master's object key, while
 									// ObjectList rows point to it through MasterObjectId. The 1136
 									// subquery follows the same rule.
@@ -595,7 +594,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								.WithOneOfTerm(SystemFields.ObjectPrimaryKey, objectIdsPart)
 								.WithTerm(parameterGroup, SystemFields.ClientViewId, OperationType.NotEqual, 0)
 								.AddGroup(SystemFields.ObjectPrimaryKey);
-							correctObjectsInfoQuery.Having.AddTerm(actualVersionColumn, OperationType.GreaterOrEqual, 2);
+							correctObjectsInfoQuery.Having.AddTerm(actualVersionColumn, OperationType.GreaterThanOrEqual, 2);
 							var incorrectObjectIds = correctObjectsInfoQuery
 								.Get<HashSet<int>>();
 							if (!incorrectObjectIds.IsNullOrEmpty())
@@ -767,7 +766,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							                                     .WithTerm(Field(SystemFields.ClientViewId), OperationType.Equal, 0)
 							                                     .WithTermIf(notCheckoutDeleted, SystemFields.Deleted, OperationType.Equal, 0)
 							                                     .WithOneOfTerm(Field(SystemFields.ObjectPrimaryKey), objectIdsPart);
-							var join = query.AddJoinQuery(caseQueryBuilder, "%%AutoAlias%%", JoinType.Left);
+							var join = query.AddJoinQuery(caseQueryBuilder, "%%AutoAlias%%", JoinType.LeftOuter);
 							join.On.AddTerm(Field(Fields.Values.ObjectPrimaryKey), OperationType.Equal, Field(SystemFields.ObjectPrimaryKey));
 							join.On.AddTerm(Field(Fields.Values.ObjectVersion), OperationType.Equal, Field(SystemFields.ServerVersion));
 							join.On.AddTerm(Field(Fields.Values.ClientViewId), OperationType.Equal, Field(SystemFields.ClientViewId));
@@ -981,12 +980,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			                                                .AddValueField(0, fieldRef_DelChgID, true)
 			                                                .AddField(LinkSystemFields.Context)
 			                                                .WithOneOfTerm(targetLinkField, targetLinkedObjectIds)
-			                                                .WithTerm(LinkSystemFields.CreateChangeListID, OperationType.LessOrEqual, restoreVersionChangelistId);
+			                                                .WithTerm(LinkSystemFields.CreateChangeListID, OperationType.LessThanOrEqual, restoreVersionChangelistId);
 			var selectWhereBlockTerms = selectDoneInfoForValues
 			                            .Where
 			                            .AddBlock(LogicalOperatorType.Or);
 			selectWhereBlockTerms
-				.AddTerm(LinkSystemFields.DeleteChangeListID, OperationType.Greater, restoreVersionChangelistId);
+				.AddTerm(LinkSystemFields.DeleteChangeListID, OperationType.GreaterThan, restoreVersionChangelistId);
 			selectWhereBlockTerms
 				.AddTerm(LinkSystemFields.DeleteChangeListID, OperationType.Equal, 0);
 
@@ -1052,12 +1051,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.WithTerm(Fields.CrossLinks.LinkID,OperationType.Equal, linkGroup.Key.Id)
 				.WithTerm(Fields.CrossLinks.MasterGroupID, OperationType.Equal, linkGroup.MasterGroupId)
 				.WithOneOfTerm(Fields.CrossLinks.MasterID, targetLinkedObjectIds)
-				.WithTerm(Fields.CrossLinks.CreateChangeListID, OperationType.LessOrEqual, restoreVersionChangelistId);
+				.WithTerm(Fields.CrossLinks.CreateChangeListID, OperationType.LessThanOrEqual, restoreVersionChangelistId);
 			var selectWhereBlockTerms = selectDoneInfoForValues
 				.Where
 				.AddBlock(LogicalOperatorType.Or);
 			selectWhereBlockTerms
-				.AddTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.Greater, restoreVersionChangelistId);
+				.AddTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.GreaterThan, restoreVersionChangelistId);
 			selectWhereBlockTerms
 				.AddTerm(Fields.CrossLinks.DeleteChangeListID, OperationType.Equal, 0);
 
@@ -1101,7 +1100,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			var signatureInsert = InsertSelectQueryBuilder.Create(Table(SystemTables.Signatures), Table(SystemTables.Signatures, _aliasSign), Database);
 			signatureInsert.Where.AddTerm(_aliasSign, Fields.Signatures.ReferenceID, OperationType.Equal, parameterGroup.Key.Id);
-			signatureInsert.Select.AddJoin(parameterGroup, _aliasSource, JoinType.Left).On
+			signatureInsert.Select.AddJoin(parameterGroup, _aliasSource, JoinType.LeftOuter).On
 				.AddTerm(_aliasSource, SystemFields.Identifier, OperationType.Equal, _aliasSign, Fields.Signatures.ObjectPK);
 			signatureInsert.Where.AddOneOfTerm(_aliasSource, SystemFields.ObjectPrimaryKey, objectIds);
 			if (checkOutParameters.Version == 0)
@@ -1118,7 +1117,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				signatureInsert.Where.AddTerm(_aliasSource, SystemFields.ClientViewId, OperationType.Equal, 0);
 			}
 
-			signatureInsert.Select.AddJoin(parameterGroup, _aliasDest, JoinType.Left).On
+			signatureInsert.Select.AddJoin(parameterGroup, _aliasDest, JoinType.LeftOuter).On
 				.AddTerm(_aliasDest, SystemFields.ObjectPrimaryKey, OperationType.Equal, _aliasSource, SystemFields.ObjectPrimaryKey);
 			signatureInsert.Where.AddTerm(_aliasDest, SystemFields.ClientViewId, OperationType.Equal, ClientViewId.ToString());
 			signatureInsert.Where.AddTerm(_aliasDest, SystemFields.ActualVersion, OperationType.Equal, 0);
@@ -1153,7 +1152,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						var mainGroup = groupTree.Find(currentParentGroup.MasterGroupId)
 						                ?? throw new InvalidOperationException("MasterGroupId");
 						var mainGroupAlias = Alias(mainGroup);
-						var join = groupActualityTerm.AddJoin(mainGroup, mainGroupAlias, JoinType.Left);
+						var join = groupActualityTerm.AddJoin(mainGroup, mainGroupAlias, JoinType.LeftOuter);
 						join.On.AddTerm(mainGroup, SystemFields.ObjectPrimaryKey, OperationType.Equal, currentParentGroup, SystemFields.MasterObjectId);
 						join.On.AddTerm(mainGroup, SystemFields.ServerVersion, OperationType.Equal, currentParentGroup, SystemFields.ServerVersion);
 						if (mainGroup.GroupType == ParameterGroupType.Document)
@@ -1259,7 +1258,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.WithOneOfTerm(SystemFields.ObjectPrimaryKey, objectIdsPart)
 				.AddGroup(SystemFields.ObjectPrimaryKey);
 			checkOutCopyInsert.Select
-				.AddJoinQuery(maxForTable, _newVersionJoinName, JoinType.Left).On
+				.AddJoinQuery(maxForTable, _newVersionJoinName, JoinType.LeftOuter).On
 				.AddTermEquals(checkOutCopyInsert.Select.SelectAlias, SystemFields.ObjectPrimaryKey, _newVersionJoinName, SystemFields.ObjectPrimaryKey);
 			checkOutCopyInsert.SetFieldValue(SystemFields.ServerVersion, Field(_newVersionJoinName, _newVersionColumnName));
 		}

@@ -6,15 +6,13 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Converters;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Exceptions;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.RPC;
 using SelroLia.DOCs.ServerResources.Strings;
-using SelroLia.DOCs.ServerResources.Strings.Texts;
-using SelroLia.DOCs.DatabaseObjects.Objects;
+using static SelroLia.DOCs.ServerResources.Strings.Texts;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -31,7 +29,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 SelectQueryBuilder query = SelectQueryBuilder.Create(SystemTables.Changelists, "cl", Database);
 
-                query.AddJoin(SystemTables.ChangelistObjects, "clo", JoinType.Left).
+                query.AddJoin(SystemTables.ChangelistObjects, "clo", JoinType.LeftOuter).
                     On.AddTerm("cl", Fields.Changelists.PK, OperationType.Equal, "clo", Fields.ChangelistObjects.ChangelistID);
 
                 query.AddJoin(SystemTables.Hosts, "h", JoinType.LeftOuter).
@@ -387,7 +385,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 TermBlock subquery = block.AddBlock(LogicalOperatorType.And);
                 subquery.AddOneOfTerm(linkedObjectIdField, objectIds);
                 subquery.
-                    AddTerm(LinkSystemFields.ChangelistID, OperationType.GreaterOrEqual, pair.Key);
+                    AddTerm(LinkSystemFields.ChangelistID, OperationType.GreaterThanOrEqual, pair.Key);
 
                 // For tree links, the block also leaves out links whose other end already has a
                 // live root tree link with no change set. Restoring them could give that object a

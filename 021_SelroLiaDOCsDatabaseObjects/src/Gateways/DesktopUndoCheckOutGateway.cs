@@ -12,10 +12,8 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Cache.References;
-using SelroLia.DOCs.DatabaseObjects.Desktop;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Desktop;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Multiobject;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.FullTextSearching.Events;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 using SelroLia.DOCs.DatabaseObjects.LogSync.Readers;
@@ -668,7 +666,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .AddField(queryReferenceRows.Field("signatures", Fields.Signatures.PK))
                 .WithTerm(queryReferenceRows.Field("signatures", Fields.Signatures.ReferenceID), OperationType.Equal, revertedParameterGroup.Key.Id)
                 .WhenIsNull(queryReferenceRows.Field("reference", SystemFields.PK));
-            queryReferenceRows.AddJoin(revertedParameterGroup, "reference", JoinType.Left).JoinWithNoLock().On
+            queryReferenceRows.AddJoin(revertedParameterGroup, "reference", JoinType.LeftOuter).JoinWithNoLock().On
                 .AddTerm(queryReferenceRows.Field("reference", SystemFields.PK), "=", queryReferenceRows.Field("signatures", Fields.Signatures.ObjectPK));
 
             DeleteQueryBuilder queryDeleteFiles = DeleteQueryBuilder.Create(SystemTables.Signatures, this.Database)

@@ -6,8 +6,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
     using SelroLia.DOCs.Database.ChangingData;
     using SelroLia.DOCs.DatabaseObjects.Cache;
     using SelroLia.DOCs.Data;
-    using SelroLia.DOCs.Data.ExtendedParameters;
-    using SelroLia.DOCs.Data.ExtendedParameters.Fields;
+    using static SelroLia.DOCs.Data.ExtendedParameters;
+    using static SelroLia.DOCs.Data.ExtendedParameters.Fields;
 
     // insert extended parameter query builder
     internal sealed class ExtParamValuesInsertQueriesBuilder : ExtParamValuesModifyQueriesBuilder<InsertMultipleRowsQueryBuilder>
@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         // создать шаблон запроса
         protected override InsertMultipleRowsQueryBuilder BuildQueryTemplate(ValueTables table)
         {
-            var tableName = ExtendedParameterTypeTables.GetExtendedParameterValuesTableName(AdvancedEnumExtensions.EnumToString(table), ValuesStorageId);
+            var tableName = ExtendedParameterTypeTables.GetExtendedParameterValuesTableName(AdvancedEnumsExtensions.EnumToString(table), ValuesStorageId);
             var queryTemplate = new InsertMultipleRowsQueryBuilder(Database.Naming.GetTableName(tableName), Database, _fieldsCount, ValuesCapacity, getQueryParameters: false)
                                 .SetQueryName(nameof(ExtParamValuesInsertQueriesBuilder));
             // Field order must follow the argument order of AddRow: reference, object, version,

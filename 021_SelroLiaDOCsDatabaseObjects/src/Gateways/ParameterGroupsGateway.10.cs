@@ -4,19 +4,17 @@ using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.ExtendedParameters;
-using SelroLia.DOCs.Data.ExtendedParameters.Fields;
+using static SelroLia.DOCs.Data.ExtendedParameters;
+using static SelroLia.DOCs.Data.ExtendedParameters.Fields;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.ChangingData;
-using SelroLia.DOCs.Database.Security;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Select.Fields;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Writers;
 using SelroLia.DOCs.Server.Common.Validators;
 using static SelroLia.DOCs.Common.Extensions.AdvancedEnumsExtensions;
 
@@ -88,19 +86,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                                     Fields.xAccessRights.xAccessObjectID, Fields.xAccessRights.xReferenceAuthorGroupID
                                 );
 
-                join = query.AddJoinQuery(joinQuery, _joinxAccessRightsAlias, JoinType.LeftJoin);
+                join = query.AddJoinQuery(joinQuery, _joinxAccessRightsAlias, JoinType.LeftOuter);
             }
             else
             {
-                join = query.AddJoin(SystemTables.xAccessRights, _joinxAccessRightsAlias, JoinType.LeftJoin, false);
+                join = query.AddJoin(SystemTables.xAccessRights, _joinxAccessRightsAlias, JoinType.LeftOuter, false);
             }
 
             // Both join terms must hold: only rights rows with access type 7 whose ReferenceID
             // points at this group's primary key.
             join.On.LogicalOperator = LogicalOperatorType.And;
-            join.On.AddTerm(_joinxAccessRightsAlias, Fields.xAccessRights.AccessTypeID, OperationType.Equals, 7);
+            join.On.AddTerm(_joinxAccessRightsAlias, Fields.xAccessRights.AccessTypeID, OperationType.Equal, 7);
 
-            join.On.AddTerm(_joinxAccessRightsAlias, Fields.xAccessRights.ReferenceID, OperationType.Equals,
+            join.On.AddTerm(_joinxAccessRightsAlias, Fields.xAccessRights.ReferenceID, OperationType.Equal,
                 tableAlias, Fields.ParameterGroups.PK);
         }
 
@@ -116,7 +114,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 return;
             }
 
-            query.AddJoin(StorageTables.ExtendedParametersStorages, _joinExtendedParametersStorageAlias, JoinType.LeftJoin, false)
+            query.AddJoin(StorageTables.ExtendedParametersStorages, _joinExtendedParametersStorageAlias, JoinType.LeftOuter, false)
                 .On.AddTermEquals(_joinExtendedParametersStorageAlias, field, tableAlias, partitionField);
         }
 
@@ -188,8 +186,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             return SelectQueryBuilder.Create(SystemTables.AccessRightsCache, Database)
                                      .AddValueField(1)
-                                     .WithTerm(Fields.AccessRightsCache.arc_ReferenceID, OperationType.Equals, Field<Fields.ParameterGroups>(mainGroupAlias, Fields.ParameterGroups.PK))
-                                     .WithTerm(Fields.AccessRightsCache.arc_AccessDirection, OperationType.Equals, (int)accessDirection);
+                                     .WithTerm(Fields.AccessRightsCache.arc_ReferenceID, OperationType.Equal, Field<Fields.ParameterGroups>(mainGroupAlias, Fields.ParameterGroups.PK))
+                                     .WithTerm(Fields.AccessRightsCache.arc_AccessDirection, OperationType.Equal, (int)accessDirection);
         }
 
         /// <summary>
@@ -255,7 +253,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                                       tableOrderFieldOrderName,
                                       false);
 
-            updateIndexesQuery.AddJoinQuery(prepareDataQuery, prepareDataAlias, JoinType.InnerJoin)
+            updateIndexesQuery.AddJoinQuery(prepareDataQuery, prepareDataAlias, JoinType.Inner)
                               .On.AddTermEquals(
                                   prepareDataAlias, SystemFields.Id,
                                   tableAlias, SystemFields.Id);

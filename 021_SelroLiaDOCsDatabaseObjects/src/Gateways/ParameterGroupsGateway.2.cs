@@ -10,28 +10,16 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
-using SelroLia.DOCs.Database.Conditions;
-using SelroLia.DOCs.Database.JetDriver;
 using SelroLia.DOCs.Database.Profiler;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Sequences;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.DatabaseObjects.Cache;
-using SelroLia.DOCs.DatabaseObjects.Caches;
-using SelroLia.DOCs.DatabaseObjects.Events;
-using SelroLia.DOCs.DatabaseObjects.GatewayInterfaces;
 using SelroLia.DOCs.DatabaseObjects.Gateways.AccessRights;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Creators.ParameterGroups.ParameterGroupFieldsUpdaters;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Creators.ParameterGroups.ParameterGroupIndexes;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Creators.ParameterGroups.ParameterGroupIndexes.LinkIndexes;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Creators.ParameterGroups.ParameterGroupIndexes.TableIndexes;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Helpers;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Instances.Common;
 using SelroLia.DOCs.DatabaseObjects.Gateways.ParameterGroups;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.FullTextSearching.Events;
 using SelroLia.DOCs.DatabaseObjects.Import;
-using SelroLia.DOCs.Security;
 using NLogger = NLog.Logger;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 
@@ -92,7 +80,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             else
             {
                 slavesRecursiveComplexQuery
-                    .AddTemporaryTableJoin("tmp_Groups", "master", JoinType.Left)
+                    .AddTemporaryTableJoin("tmp_Groups", "master", JoinType.LeftOuter)
                     .On
                     .AddTerm("master", "ID", OperationType.Equal, "slave", Fields.ParameterGroups.MasterGroupID);
             }
@@ -109,14 +97,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 withInvalidLinksQuery.Distinct = true;
 
-                withInvalidLinksQuery.AddTemporaryTableJoin("tmp_Groups", "slave", JoinType.Left)
+                withInvalidLinksQuery.AddTemporaryTableJoin("tmp_Groups", "slave", JoinType.LeftOuter)
                     .On.AddTerm("slave", "ID", OperationType.Equal, "link", Fields.ParameterGroups.SlaveGroupID);
 
                 // ReferencesOnly keeps only links whose master is a document classifier or an
                 // objects instances group.
                 if (includeSlaveLinks == LoadChildParameterGroupsMode.ReferencesOnly)
                 {
-                    withInvalidLinksQuery.AddJoin(SystemTables.ParameterGroups, "masterTable", JoinType.Left, false)
+                    withInvalidLinksQuery.AddJoin(SystemTables.ParameterGroups, "masterTable", JoinType.LeftOuter, false)
                         .On.AddTerm("masterTable", Fields.ParameterGroups.PK, OperationType.Equal, "link", Fields.ParameterGroups.MasterGroupID);
                     withInvalidLinksQuery.Where.AddOneOfTerm(Field<Fields.ParameterGroups>("masterTable", Fields.ParameterGroups.Type), new[]
                     {

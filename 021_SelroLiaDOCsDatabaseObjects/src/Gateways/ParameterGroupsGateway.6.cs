@@ -4,37 +4,21 @@ using System.Data;
 using System.Linq;
 
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Common.Parameters;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.Providers;
-using SelroLia.DOCs.Data.Providers.Search;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
-using SelroLia.DOCs.Database.Creation;
-using SelroLia.DOCs.Database.Dropping;
 using SelroLia.DOCs.Database.Extensions;
-using SelroLia.DOCs.Database.Insert;
-using SelroLia.DOCs.Database.Links;
-using SelroLia.DOCs.Database.main;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.Database.Settings;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Cache;
-using SelroLia.DOCs.DatabaseObjects.Configuration;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects;
-using SelroLia.DOCs.DatabaseObjects.Processor;
-using SelroLia.DOCs.DatabaseObjects.Security;
-using SelroLia.DOCs.DatabaseObjects.Side;
 using SelroLia.DOCs.Model.Structure;
-using SelroLia.DOCs.Model.Structure.Lock;
 using SelroLia.DOCs.Model.References;
-using SelroLia.DOCs.Model.TimeService;
 
 using Fields = SelroLia.DOCs.Database.Fields;
-using Tables = SelroLia.DOCs.Database.main;
 
 using ReferenceShadowIndex = System.Collections.Generic.IDictionary<int, SelroLia.DOCs.Data.ReferentialIntegrityData>;
 

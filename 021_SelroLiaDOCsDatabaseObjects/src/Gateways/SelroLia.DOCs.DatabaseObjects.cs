@@ -16,7 +16,6 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 using SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy;
 using SelroLia.DOCs.DatabaseObjects.Import;
-using SelroLia.DOCs.RPC.Faults;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -368,7 +367,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 if (ClientViewId > 0)
                 {
                     copy.Where.AddOneOfTerm(LinkSystemFields.ViewId, [0, ClientViewId]);
-                    copy.Where.AddTerm(LinkSystemFields.Current, OperationType.GreaterOrEqual, ClientViewId);
+                    copy.Where.AddTerm(LinkSystemFields.Current, OperationType.GreaterThanOrEqual, ClientViewId);
                 }
                 else
                     copy.Where.AddTerm(LinkSystemFields.ViewId, OperationType.Equal, 0); // этот запрос копирует только текущие ревизионные записи

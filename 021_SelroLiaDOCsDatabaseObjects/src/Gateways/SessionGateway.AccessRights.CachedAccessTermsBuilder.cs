@@ -159,7 +159,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if ( objectsJoin != null )
 				return null;
 
-			objectsJoin = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.Left );
+			objectsJoin = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.LeftOuter );
 			// Object rights are matched on the row's own Id.
 			objectsJoin.On.AddTerm( mainQuery.Field( query.Table, FieldObjectID ), "=", mainQuery.Field( tableAlias, SystemFields.Id ) );
 
@@ -403,7 +403,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if ( objectsJoin != null )
 				return null;
 
-			objectsJoin = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.Left );
+			objectsJoin = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.LeftOuter );
 			// Link rights are matched on the row's Author, not its Id.
 			objectsJoin.On.AddTerm( mainQuery.Field( query.Table, FieldObjectID ), "=", mainQuery.Field( tableAlias, SystemFields.Author ) );
 
@@ -434,17 +434,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.AddValueField( systemFunctions.Min( naming.GetFieldName( _aliasXar, AccessRightsCache.arc_Enabled ) ), FieldEnabled, addGroup: false )
 				.WithTerm( _aliasAr, xAccessRights.AccessTypeID, optypeEqual, (int)AccessRulesTypes.Command )
 				.WithTerm( _aliasAr, xAccessRights.ReferenceID, optypeEqual, groupId )
-				.WithTerm( _aliasAr, xAccessRights.xReferenceID, OperationType.Greater, 0 )
+				.WithTerm( _aliasAr, xAccessRights.xReferenceID, OperationType.GreaterThan, 0 )
 				.AddGroup( _aliasAr, xAccessRights.ObjectID );
 
 			// The right join to xAccessRights keeps command rules of this group even without a
 			// matching cached entry. StartDate and EndDate limit them to the current time.
-			var joinBlock = query.AddJoin( SystemTables.xAccessRights, _aliasAr, Database.Select.JoinType.Right )
+			var joinBlock = query.AddJoin( SystemTables.xAccessRights, _aliasAr, Database.Select.JoinType.RightOuter )
 				.On;
 			joinBlock.AddTerm( _aliasXar, xAccessRights.ReferenceID, optypeEqual, _aliasAr, xAccessRights.xReferenceID );
 			joinBlock.AddTerm( _aliasXar, xAccessRights.ObjectID, optypeEqual, _aliasAr, xAccessRights.xAccessObjectID );
-			joinBlock.AddTerm( naming.GetFieldName( _aliasXar, xAccessRights.StartDate ), OperationType.LessEqual, databaseGateway.SystemFunctions.Now() );
-			joinBlock.AddTerm( naming.GetFieldName( _aliasXar, xAccessRights.EndDate ), OperationType.GreaterEqual, databaseGateway.SystemFunctions.Now() );
+			joinBlock.AddTerm( naming.GetFieldName( _aliasXar, xAccessRights.StartDate ), OperationType.LessThanOrEqual, databaseGateway.SystemFunctions.Now() );
+			joinBlock.AddTerm( naming.GetFieldName( _aliasXar, xAccessRights.EndDate ), OperationType.GreaterThanOrEqual, databaseGateway.SystemFunctions.Now() );
 
 			// A context filter narrows the objects, either by a value list or by joining a named
 			// table. The value list is checked first.
@@ -457,7 +457,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				}
 				else if( mainQueryContext.TryGetValue( TermKeysInContext.FilterWithTable.ToString(), out var keyTable ) )
 				{
-					query.AddJoin( naming.GetTableName( keyTable as string, "tmp", true ), Database.Select.JoinType.Right )
+					query.AddJoin( naming.GetTableName( keyTable as string, "tmp", true ), Database.Select.JoinType.RightOuter )
 						.On.AddTermEquals( "tmp", "value", _aliasAr, FieldObjectID );
 				}
 			}
@@ -473,10 +473,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.AddField( _aliasAr, xAccessRights.ReferenceID )
 				.AddField( _aliasAr, xAccessRights.ObjectID )
 				.AddField( _aliasArc, AccessRightsCache.arc_Enabled )
-				.WithTerm( naming.GetFieldName( "xar", xAccessRights.StartDate ), OperationType.LessEqual, database.SystemFunctions.Now() )
-				.WithTerm( naming.GetFieldName( "xar", xAccessRights.EditDate ), OperationType.GreaterEqual, database.SystemFunctions.Now() );
+				.WithTerm( naming.GetFieldName( "xar", xAccessRights.StartDate ), OperationType.LessThanOrEqual, database.SystemFunctions.Now() )
+				.WithTerm( naming.GetFieldName( "xar", xAccessRights.EditDate ), OperationType.GreaterThanOrEqual, database.SystemFunctions.Now() );
 
-			var jn = filter.AddJoin( SystemTables.AccessRightsCache, _aliasArc, Database.Select.JoinType.Right, false ).JoinWithNoLock().On;
+			var jn = filter.AddJoin( SystemTables.AccessRightsCache, _aliasArc, Database.Select.JoinType.RightOuter, false ).JoinWithNoLock().On;
 
 			// Object conditions match cached rows by reference and access object. Stage conditions
 			// match by a positive stage id.
@@ -487,7 +487,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 			else if( conditionsType == AccessCheckConditionsTypes.Stage )
 			{
-				jn.AddTerm( _aliasAr, xAccessRights.StageID, OperationType.Greater, 0 );
+				jn.AddTerm( _aliasAr, xAccessRights.StageID, OperationType.GreaterThan, 0 );
 				jn.AddTerm( _aliasAr, xAccessRights.StageID, OperationType.Equal, _aliasArc, AccessRightsCache.arc_s_StageID );
 			}
 			else
@@ -538,7 +538,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if ( objectsJoin != null )
 				return null;
 
-			objectsJoin = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.Left );
+			objectsJoin = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.LeftOuter );
 			// Owner rights are matched on the row's OwnerId.
 			objectsJoin.On.AddTerm( mainQuery.Field( query.Table, FieldOwnerID ), "=", mainQuery.Field( tableAlias, SystemFields.OwnerId ) );
 
@@ -654,7 +654,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if ( join != null )
 				return null;
 
-			join = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.Left );
+			join = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.LeftOuter );
 			join.On.AddTerm( mainQuery.Field( query.Table, FieldStageID ), "=", mainQuery.Field( tableAlias, SystemFields.StageId ) );
 			return query.Table;
 		}
@@ -709,7 +709,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if ( join != null )
 				return null;
 
-			join = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.Left );
+			join = joinQuery.AddTemporaryTableJoin( query.Table, query.Table, Database.Select.JoinType.LeftOuter );
 
 			// With CheckObjects, credentials are matched on the row Id; otherwise only credentials
 			// with ObjectID 0 are matched.

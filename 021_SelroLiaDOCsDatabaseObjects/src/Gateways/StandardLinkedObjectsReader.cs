@@ -16,7 +16,6 @@ using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Caches;
-using SelroLia.DOCs.Database.Reading;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.NLog.Extensions;
@@ -300,13 +299,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.AddField(_masterAlias, SystemFields.NotExists);
 
 			linkedObjectsDataQuery.AddJoin(linkTableName, "linkTable", JoinType.Inner, false).JoinWithNoLock()
-				.On.AddTermEquals("linkTable", LinkSystemFields.SlaveId, slaveTableAlias, SystemFields.Id);
+				.On.AddTermEquals("linkTable", LinkSystemFields.SlaveID, slaveTableAlias, SystemFields.Id);
 
 			linkedObjectsDataQuery.AddJoin(masterReference, _masterAlias, JoinType.Inner).JoinWithNoLock()
-				.On.AddTermEquals(_masterAlias, SystemFields.Id, "linkTable", LinkSystemFields.MasterId);
+				.On.AddTermEquals(_masterAlias, SystemFields.Id, "linkTable", LinkSystemFields.MasterID);
 
 			// The active-link filter is added only when the first settings entry supports desktop.
-			linkedObjectsDataQuery.WithTermIf(firstObjectLoadSettings.SupportDesktop, "linkTable", LinkSystemFields.Active, OperationType.EQ, 0);
+			linkedObjectsDataQuery.WithTermIf(firstObjectLoadSettings.SupportDesktop, "linkTable", LinkSystemFields.Active, OperationType.Equal, 0);
 
 			return linkedObjectsDataQuery;
 		}
@@ -329,7 +328,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 			result.Where.AddOneOfExistsTerm(objectIds);
 
-			objectIds.WithTerm("ObjectVersions", SystemFields.Id, OperationType.EQ, _masterAlias, SystemFields.Id);
+			objectIds.WithTerm("ObjectVersions", SystemFields.Id, OperationType.Equal, _masterAlias, SystemFields.Id);
 
 			// A row passes when its version equals the requested one, or when the requested
 			// version is 0 and the row is flagged as not existing.

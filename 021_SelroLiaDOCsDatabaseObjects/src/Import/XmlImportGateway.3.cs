@@ -10,20 +10,13 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Common.TextSerializers;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Dialogs;
-using SelroLia.DOCs.Data.Import;
-using SelroLia.DOCs.Data.Security;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
-using SelroLia.DOCs.Database.Modification;
-using SelroLia.DOCs.Database.Search;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
-using SelroLia.DOCs.Database.Utils;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
-using SelroLia.DOCs.DatabaseObjects.Security;
-using SelroLia.DOCs.ServerResources.Extensions;
 using SelroLia.DOCs.ServerSetup.Configuration;
 
 namespace SelroLia.DOCs.DatabaseObjects.Import
@@ -517,12 +510,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 			var configActionsGroupQuery =
 				SelectQueryBuilder.Create(configuratorsGroup, configuratorsGroupAlias, Database
-				).WithTerm(configuratorsGroupAlias, SystemFields.Guid, OperationType.Equals,
+				).WithTerm(configuratorsGroupAlias, SystemFields.Guid, OperationType.Equal,
 					configurationDataCteAlias, nameof(ConfigurationData.ReferenceConfigurator));
 
 			var termBlock = groupsWithConstantConfiguratorsQuery.Where.AddBlock();
-			termBlock.AddTerm(Fields.ParameterGroups.SupportsStructureTypes, OperationType.Equals, 1);
-			termBlock.AddTerm(Fields.ParameterGroups.SupportsConfigurationSettings, OperationType.Equals, 1);
+			termBlock.AddTerm(Fields.ParameterGroups.SupportsStructureTypes, OperationType.Equal, 1);
+			termBlock.AddTerm(Fields.ParameterGroups.SupportsConfigurationSettings, OperationType.Equal, 1);
 
 			groupsWithConstantConfiguratorsQuery.Where.AddOneOfNotExistsTerm(configActionsGroupQuery);
 			groupsWithConstantConfiguratorsQuery.AddField(Fields.ParameterGroups.Guid);
@@ -561,7 +554,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			updateConfigurationGuidQuery.RecursiveQuery = cte;
 
 			var joinTerm = new Term(Field<Fields.ParameterGroups>(Fields.ParameterGroups.Guid),
-				OperationType.Equals, Field(configurationDataCteAlias, nameof(ConfigurationData.ReferenceGuid)));
+				OperationType.Equal, Field(configurationDataCteAlias, nameof(ConfigurationData.ReferenceGuid)));
 
 			string oneOfConfiguratorExpression;
 			if (Database.DatabaseServer == DatabaseServerType.Oracle)

@@ -4,24 +4,15 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database.ChangingData;
 using System.Linq.Expressions;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.Languages.TexqlParser;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.DatabaseObjects.Cache.DesignAssociations.Search;
-using SelroLia.DOCs.Database.ChangingData.DDL;
-using SelroLia.DOCs.Database.SchemaManipulations;
 using SelroLia.DOCs.DatabaseObjects.Cache;
-using SelroLia.DOCs.DatabaseObjects.Cache.Revisions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects.Cache.References;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Contexts;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Annotations;
 using SelroLia.DOCs.DatabaseObjects.Export;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Service;
 using SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy;
-using SelroLia.DOCs.DatabaseObjects.Gateways.DigitalStructures;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 {
@@ -45,7 +36,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 			// A left join, so master objects with no matching cross link are still returned with
 			// null cross link columns.
-			var crossLinksJoin = query.AddJoin(SystemTables.CrossLinks, "cl", JoinType.LeftJoin);
+			var crossLinksJoin = query.AddJoin(SystemTables.CrossLinks, "cl", JoinType.LeftOuter);
 			crossLinksJoin.On.AddTerm("cl", Fields.CrossLinks.LinkID, "=", _linkId);
 			crossLinksJoin.On.AddTerm("cl", Fields.CrossLinks.SlaveGroupID, "=", _slaveGroupId);
 			crossLinksJoin.On.AddTerm("cl", Fields.CrossLinks.SlaveID, "=", _slaveId);

@@ -5,20 +5,13 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.Languages.TexqlParser;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.DatabaseObjects.Cache.DesignAssociations.Search;
 using SelroLia.DOCs.DatabaseObjects.Cache;
-using SelroLia.DOCs.DatabaseObjects.Cache.Revisions;
 using SelroLia.DOCs.DatabaseObjects.Cache.References;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Annotations;
 using SelroLia.DOCs.DatabaseObjects.Export;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Service;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Contexts;
-using SelroLia.DOCs.DatabaseObjects.Gateways.DigitalStructures;
 
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
@@ -136,7 +129,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		private void AddCrosslinksJoin(SelectQueryBuilder query, ParameterGroup mainGroup, string mainGroupAlias, string digitalStructureAlias = null)
 		{
 			var crosslinksJoin = 
-				query.AddJoin(SystemTables.CrossLinks, _crosslinksJoinAlias, JoinType.LeftJoin);
+				query.AddJoin(SystemTables.CrossLinks, _crosslinksJoinAlias, JoinType.LeftOuter);
 
 			crosslinksJoin.On.AddTerm(_crosslinksJoinAlias, Fields.CrossLinks.LinkID, OperationType.Equal, _linkGroupId);
 			crosslinksJoin.On.AddTerm(_crosslinksJoinAlias, Fields.CrossLinks.SlaveGroupID, OperationType.Equal, GroupIdCore);

@@ -87,7 +87,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 						{
 							if (referenceTermGroup.ItemType == TermGroupItemType.Select)
 							{
-								return referenceTermGroup.Items.Any(item => item.IsGroup && item is TermGroup { Operator: LogicalOperator.Else });
+								return referenceTermGroup.Items.Any(item => item.IsGroup && item is TermGroup { Operator: LogicalOperator.ELSE });
 							}
 						}
 
@@ -133,7 +133,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				{
 					searchQuery.Distinct = true;
 
-					query.AddJoinQuery(searchQuery, "Filter", JoinType.InnerJoin)
+					query.AddJoinQuery(searchQuery, "Filter", JoinType.Inner)
 						.On
 						.AddTerm(group, SystemFields.ObjectIdField, OperationType.Equal.GetOperation(), "Filter", "Ref_s_HierarchyLinkID");
 

@@ -8,18 +8,13 @@ using System.Runtime.CompilerServices;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Collections;
 using SelroLia.DOCs.Common.Extensions;
-using SelroLia.DOCs.Common.Reflection;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Terms;
-using SelroLia.DOCs.Database.Texts;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters;
-using SelroLia.DOCs.DatabaseObjects.ReferenceObjects;
-using SelroLia.DOCs.DatabaseObjects.ReferenceObjects.Configuration;
-using SelroLia.DOCs.DatabaseObjects.ReferenceObjects.SpecialValues;
 using SelroLia.DOCs.RPC.Server;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
@@ -183,7 +178,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				if (addFilterTerms && !isUsingPrePostQueriesEngine)
 				{
 					explicitObjectsQuery.Where.Add(new Term(cumulativeOperationsCount.ToString(),
-							OperationType.LessThanOrEqualTo, actualInheritanceLevel));
+							OperationType.LessThanOrEqual, actualInheritanceLevel));
 
 					nextJoinQuery.WithTerm(levelObjectsAlias, leftName, OperationType.LessThan, actualInheritanceLevel);
 				}
@@ -406,7 +401,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			}
 
 			Join appropriateObjectsJoin = mainQuery.AddJoin(explicitchildsTable, explicitchildsTable,
-					JoinType.LeftJoin, true);
+					JoinType.LeftOuter, true);
 
 			string appropriateObjectIdExpression = Field(explicitchildsTable, filterByIdName);
 			string explicitObjectsItemIdExpression = Field(explicitchildsTable, explicitChildsIdName);
@@ -611,7 +606,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			}
 
 			Join appropriateObjectsJoin = mainQuery.AddJoin(
-					explicitParentsTable, explicitParentsTable, JoinType.LeftJoin, true);
+					explicitParentsTable, explicitParentsTable, JoinType.LeftOuter, true);
 
 			string appropriateObjectIdExpression = Field(explicitParentsTable, filterByIdName);
 			string explicitObjectsItemIdExpression = Field(explicitParentsTable, explicitParentsIdName);

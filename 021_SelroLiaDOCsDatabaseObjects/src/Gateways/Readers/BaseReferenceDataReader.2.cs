@@ -8,19 +8,10 @@ using System.Text;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.History;
 using SelroLia.DOCs.Data.Search;
-using SelroLia.DOCs.Data.Terms;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.Common;
-using SelroLia.DOCs.Database.PreQuery;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
-using SelroLia.DOCs.DatabaseObjects.Database;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.ChildObjects;
-using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.DynamicFields;
-using SelroLia.DOCs.Server.Common.Model;
-using SelroLia.DOCs.Server.Common.Model.DynamicComplexTemporal;
 using SortOrder = SelroLia.DOCs.Data.Search.SortOrder;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
@@ -187,11 +178,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// last.
 			if (this.Settings.SelectionContext != null)
 			{
-				Join join = mainQuery.AddJoin(SystemTables.SelectionObjectsRanking, "sRanking", JoinType.Left);
+				Join join = mainQuery.AddJoin(SystemTables.SelectionObjectsRanking, "sRanking", JoinType.LeftOuter);
 				TermBlock block = join.On.AddBlock();
-				block.AddTerm("sRanking", Fields.SelectionObjectsRanking.ReferenceID, OperationType.Equals, mainGroup.Key!.Id);
-				block.AddTerm("sRanking", Fields.SelectionObjectsRanking.ObjectID, OperationType.Equals, mainGroup, SystemFields.ObjectId);
-				block.AddTerm("sRanking", Fields.SelectionObjectsRanking.Context, OperationType.Equals, mainQuery.Escape(this.Settings.SelectionContext));
+				block.AddTerm("sRanking", Fields.SelectionObjectsRanking.ReferenceID, OperationType.Equal, mainGroup.Key!.Id);
+				block.AddTerm("sRanking", Fields.SelectionObjectsRanking.ObjectID, OperationType.Equal, mainGroup, SystemFields.ObjectId);
+				block.AddTerm("sRanking", Fields.SelectionObjectsRanking.Context, OperationType.Equal, mainQuery.Escape(this.Settings.SelectionContext));
 				string rankField = this.Field(Fields.SelectionObjectsRanking.Rank);
 				mainQuery.AddValueField(this.SysFunc.IsNull(this.Field("sRanking", Fields.SelectionObjectsRanking.Rank), 0), rankField)
 					.AddOrder(rankField, SortOrder.Descending);
@@ -370,7 +361,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 			if (hasDigitalStructureTermGroup && !foundGroup!.Items.OfType<TermGroup>().TakeList().IsNullOrEmpty())
 			{
-				termGroup = foundGroup.FindTermGroup(x => x.Operator == LogicalOperator.And, true);
+				termGroup = foundGroup.FindTermGroup(x => x.Operator == LogicalOperator.AND, true);
 				isDigitalStructureFilter = termGroup != null;
 			}
 
@@ -387,7 +378,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if (termGroup == null)
 				return;
 
-			if (this.ElseGroupInFilter == null && termGroup.Operator == LogicalOperator.And)
+			if (this.ElseGroupInFilter == null && termGroup.Operator == LogicalOperator.AND)
 				this.ElseGroupInFilter = termGroup;
 
 			if (this.ElseGroupInFilter != null || this.ElseGroup != null)
@@ -520,7 +511,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 				var sourceGroup = GroupsGateway.GetParameterGroup(filter.SourceGroupId, true)!;
 				var sourceGroupAlias = AliasBuilder.BuildForFilterSourceGroup(this.Alias(sourceGroup));
-				var srcGroupJoin = buildSearchResult.SearchQuery!.AddJoin(sourceGroup, sourceGroupAlias, JoinType.Left);
+				var srcGroupJoin = buildSearchResult.SearchQuery!.AddJoin(sourceGroup, sourceGroupAlias, JoinType.LeftOuter);
 				srcGroupJoin.On.AddOneOfTerm(sourceGroupAlias, SystemFields.ObjectId, filter.SourceObjects);
 				buildSearchResult.SearchQuery!.TryAddJoinMapping(srcGroupJoin, sourceGroup);
 				this.AddTerms(sourceGroup, sourceGroupAlias, searchQueryArgs.RootQuery ?? searchQueryArgs.MainQuery!,
@@ -560,7 +551,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			var addGroupTermsArgs = new AddGroupTermsArgs(buildSearchResult.SearchQuery!, mainQuery!, mainGroup,
 				filter.Terms, mainTermBlock, 0, 0, !hasRecursiveSearchField, generateJoinOrder: true,
 				isChildTerms: false, useLinkInstanceFilter: searchByLink, addChildrenLevelConstraint: false,
-				joinType: JoinType.Left, null);
+				joinType: JoinType.LeftOuter, null);
 
 			this.AddGroupTerms(addGroupTermsArgs);
 

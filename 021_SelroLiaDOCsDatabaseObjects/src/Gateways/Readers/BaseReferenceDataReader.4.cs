@@ -4,22 +4,16 @@ using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.ExtendedParameters;
-using SelroLia.DOCs.Data.ExtendedParameters.Fields;
-using SelroLia.DOCs.Data.FileContentExtended;
-using SelroLia.DOCs.Data.Interop;
+using static SelroLia.DOCs.Data.ExtendedParameters;
+using static SelroLia.DOCs.Data.ExtendedParameters.Fields;
 using SelroLia.DOCs.Data.Search;
-using SelroLia.DOCs.Data.Search.BracketSettings;
 using SelroLia.DOCs.Data.Search.Rules;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.FluentApiForSelect;
-using SelroLia.DOCs.Database.Insert;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Database.Update;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters;
 using SelroLia.DOCs.ServerResources.Strings;
-using ExceptionFactory = SelroLia.DOCs.Data.ExceptionFactory;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 {
@@ -62,7 +56,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 			ArgumentsValidator.ThrowIfTermGroupIsNull(searchTerms);
 			// For an OR group the rules are read only from its first item.
-			var searchRulesSource = (searchTerms.Operator == LogicalOperator.Or
+			var searchRulesSource = (searchTerms.Operator == LogicalOperator.OR
 				? searchTerms.Items[0]
 				: searchTerms).SearchRules;
 
@@ -131,7 +125,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				.AddFields(queryFields)
 				.WithTerm(
 					"RowNumber",
-					OperationType.LessOrEqual,
+					OperationType.LessThanOrEqual,
 					totalQuantity);
 		}
 
@@ -342,7 +336,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					secondParameterInfo = AddSearchFieldParameter(secondContext, true);
 				}
 
-				if(searchTerm.Operation == OperationType.ItemIn)
+				if(searchTerm.Operation == OperationType.IsOneOf)
 				{
 					// With the link optimisation the link holds only two records for the given
 					// group, so the filter already works at group level; a plain comparison
@@ -452,7 +446,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					context.SkipTerm = true; // уже обработан фильтр
 				}
 				else if(firstField.IsSystem && firstField.SystemField == SystemFields.ParentID && secondIsValue
-					&& (searchTerm.Operation is OperationType.IsNull or OperationType.IsNotNull)
+					&& (searchTerm.Operation is OperationType.Is or OperationType.IsNot)
 						)
 				{
 					// A null parent value on an item hierarchy means root-level objects, which
@@ -460,7 +454,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					if(secondOperand.Value == null && currentGroup.HierarchyType == ParameterGroupHierarchyType.Item)
 					{ // если значение фильтра для родителя равно null, значит нужны объекты корневого уровня, т.е. у которых родитель пуст или сами родители
 						secondOperand.Value = (DynamicData)0;
-						searchTerm.Operation = searchTerm.Operation == OperationType.IsNull
+						searchTerm.Operation = searchTerm.Operation == OperationType.Is
 							? OperationType.Equal
 							: OperationType.NotEqual;
 					}
@@ -531,7 +525,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 // Equality with null or an empty string becomes IS NULL or IS NOT NULL.
                 if (secondValue == null || secondValue.GetWrappedValue().Equals(string.Empty))
                 {
-                    context.Term.Operation = operation == OperationType.Equal ? OperationType.IsNull : OperationType.IsNotNull;
+                    context.Term.Operation = operation == OperationType.Equal ? OperationType.Is : OperationType.IsNot;
                     valueOperand.Value = null;
                 }
             }
@@ -598,7 +592,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             ;
 
             innerQuery.WithTerm(classTableAlias, Fields.Classes.PK, OperationType.Equal, classField);
-            innerQuery.WithTerm(classTableAlias, Fields.Classes.PK, OperationType.Greater, 0);
+            innerQuery.WithTerm(classTableAlias, Fields.Classes.PK, OperationType.GreaterThan, 0);
 
             return innerQuery;
         }

@@ -10,13 +10,9 @@ using SelroLia.DOCs.Common.Enums;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
-using SelroLia.DOCs.Data.ServerRequests;
-using SelroLia.DOCs.Data.ServerRequests.Attributes;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
-using SelroLia.DOCs.Database.Wrappers;
-using SelroLia.DOCs.PropertyParser;
 using SelroLia.DOCs.Server.Common;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
@@ -292,12 +288,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                 // The id column selected is the opposite end from the owning group: if the owner
                 // is the master, the slave id is read, and vice versa.
-                var linkIdField = linkMasterGroupId == linkHavingGroupId ? LinkSystemFields.SlaveId : LinkSystemFields.MasterId;
+                var linkIdField = linkMasterGroupId == linkHavingGroupId ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID;
                 // A self-referencing Reference link has equal master and slave groups, so the end
                 // cannot be told apart by group id and the choice is flipped instead.
                 if (linkMasterGroupId == linkSlaveGroupId && linkGroup.LinkType == LinkType.Reference)
                 {
-                    linkIdField = linkIdField == LinkSystemFields.SlaveId ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId;
+                    linkIdField = linkIdField == LinkSystemFields.SlaveID ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID;
                 }
 
                 // File attachments are matched on their parent id rather than their own id.
@@ -343,7 +339,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     }
                     else if (!joinWasCreated)
                     {
-                        onTerms.AddTerm(null, linkGroup, linkIdField, OperationType.Equals, linkGroup, linkReferenceGroup, systemIdField);
+                        onTerms.AddTerm(null, linkGroup, linkIdField, OperationType.Equal, linkGroup, linkReferenceGroup, systemIdField);
                     }
 
                     Aliases.AddConstantAlias(linkGroupAlias);
@@ -367,7 +363,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 else if (linkAction.LoadVersion)
                 {
                     var join = query.AddJoin(linkReferenceGroup, linkGroupAlias, JoinType.LeftOuter);
-                    join.On.AddTerm(null, linkGroup, linkIdField, OperationType.Equals, linkGroup, linkReferenceGroup, systemIdField);
+                    join.On.AddTerm(null, linkGroup, linkIdField, OperationType.Equal, linkGroup, linkReferenceGroup, systemIdField);
 
                     Aliases.AddConstantAlias(linkGroupAlias);
                     var select = query.AddField(linkGroup, linkReferenceGroup, SystemFields.VersionId);
@@ -455,7 +451,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if(mainGroup.IsLink)
             {
                 isMainGroupMaster = true;
-                systemIdentityField = LinkSystemFields.SlaveId.EnumToString();
+                systemIdentityField = LinkSystemFields.SlaveID.EnumToString();
                 linkHavingGroupId = linkGroup.SlaveGroupId;
             }
             else
@@ -463,13 +459,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 isMainGroupMaster = linkMasterGroupId == mainGroupId;
                 linkHavingGroupId = isMainGroupMaster ? linkGroup.MasterGroupId : linkGroup.SlaveGroupId;
             }
-            var linkIdField = isMainGroupMaster ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId;
+            var linkIdField = isMainGroupMaster ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID;
 
             if (!mainGroup.IsLink)
             {
                 if (linkMasterGroupId == linkSlaveGroupId && linkGroup.LinkType == LinkType.Reference)
                 {
-                    linkIdField = linkIdField == LinkSystemFields.SlaveId ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId;
+                    linkIdField = linkIdField == LinkSystemFields.SlaveID ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID;
                 }
 
                 // A link whose master is the parent group is rebased onto the parent: it is joined
@@ -549,7 +545,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                 if (!joinWasCreated && Settings.LoadDeleted != DeletedLoadSettings.RestoredAfterReferenceRemoval)
                 {
-                    linkReferenceJoin.On.AddTerm(linkGroupAlias, LinkSystemFields.Archival, OperationType.NotEquals, ClientViewId);
+                    linkReferenceJoin.On.AddTerm(linkGroupAlias, LinkSystemFields.Archival, OperationType.NotEqual, ClientViewId);
                 }
             }
             else
@@ -562,7 +558,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if(linkGroup.IsAsymmetricLink)
             {
                 var linkDirection = isMainGroupMaster ? LinkDirection.DetailToMaster : LinkDirection.MasterToDetail;
-                linkReferenceJoin.On.AddTerm(linkGroupAlias, LinkSystemFields.LinkDirection, OperationType.NotEquals, (int) linkDirection);
+                linkReferenceJoin.On.AddTerm(linkGroupAlias, LinkSystemFields.LinkDirection, OperationType.NotEqual, (int) linkDirection);
             }
 
             var joinInfo = new JoinLinkGroupInfo(linkReferenceJoin, mainGroup, isMainGroupMaster, linkReadAction, linkGroup, linkReferenceGroup,

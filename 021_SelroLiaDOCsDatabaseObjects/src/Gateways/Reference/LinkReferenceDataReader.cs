@@ -89,22 +89,22 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
                     builder = ReferenceDataQueryBuilder.Build(gateway, additionalGroup, loadSettings, loadInfo, groups, 0);
 
-                    builder.AddField("link", LinkSystemFields.AddedClientViewId, DatabaseEntityNameCreator.Alias("link", LinkSystemFields.AddedClientViewId));
-                    builder.AddField("link", LinkSystemFields.DeletedClientViewId, DatabaseEntityNameCreator.Alias("link", LinkSystemFields.DeletedClientViewId));
+                    builder.AddField("link", LinkSystemFields.AddedClientViewID, DatabaseEntityNameCreator.Alias("link", LinkSystemFields.AddedClientViewID));
+                    builder.AddField("link", LinkSystemFields.DeletedClientViewID, DatabaseEntityNameCreator.Alias("link", LinkSystemFields.DeletedClientViewID));
                     builder.AddField("link", LinkSystemFields.Context, DatabaseEntityNameCreator.Alias("link", LinkSystemFields.Context));
 
                     // A left join keeps the target group's rows in the result even when no link
                     // row matches; the link system fields are read through the "link" alias.
-                    var join = builder.AddJoin(linkGroup, "link", JoinType.Left);
+                    var join = builder.AddJoin(linkGroup, "link", JoinType.LeftOuter);
                     join.On.AddTerm(
                         "link",
-                        linkSlaveGroupId ? LinkSystemFields.SlaveId : LinkSystemFields.MasterId, 
+                        linkSlaveGroupId ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID, 
                         OperationType.Equal, 
                         gateway.Alias(additionalGroup), 
                         SystemFields.Id);
                     join.On.AddTerm(
                         "link", 
-                        linkSlaveGroupId ? LinkSystemFields.MasterId : LinkSystemFields.SlaveId,
+                        linkSlaveGroupId ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID,
                         OperationType.Equal,
                         masterRecordId);
 
@@ -117,18 +117,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     {
                         join.On.AddOneOfTerm(
                             "link", 
-                            LinkSystemFields.AddedClientViewId, 
+                            LinkSystemFields.AddedClientViewID, 
                             new[] { 0, gateway.ClientViewId });
                         if (loadSettings.Deleted == DeletedLoadSettings.Exclude)
                             join.On.AddTerm(
                                 "link", 
-                                LinkSystemFields.DeletedClientViewId, 
+                                LinkSystemFields.DeletedClientViewID, 
                                 OperationType.NotEqual, 
                                 gateway.ClientViewId);
                     }
                     else
                     {
-                        join.On.AddTerm("link", LinkSystemFields.AddedClientViewId, OperationType.Equal, 0);
+                        join.On.AddTerm("link", LinkSystemFields.AddedClientViewID, OperationType.Equal, 0);
                     }
 
                     // For an asymmetric link the link row stores its direction, so the same pair
@@ -261,7 +261,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
             // The cross-link join is keyed on the link id, the slave's own group and id, and the
             // master id, so each master row is matched to this slave's link rows.
-            var joinTerm = queryBuilder.AddJoin(SystemTables.CrossLinks, "links", JoinType.Left, rootTable : false);
+            var joinTerm = queryBuilder.AddJoin(SystemTables.CrossLinks, "links", JoinType.LeftOuter, rootTable : false);
 
             joinTerm.On.AddTerm("links", Fields.CrossLinks.LinkID, OperationType.Equal, linkGroup.Key.Id);
             joinTerm.On.AddTerm("links", Fields.CrossLinks.SlaveGroupID, OperationType.Equal, gateway.Group.Key.Id);

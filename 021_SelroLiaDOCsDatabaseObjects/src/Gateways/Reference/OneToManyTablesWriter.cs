@@ -11,9 +11,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links;
 using SelroLia.DOCs.DatabaseObjects.Logging;
-using SelroLia.DOCs.DatabaseObjects.Programs.Queries;
 using SelroLia.DOCs.ServerResources;
-using SelroLia.DOCs.Database.Operands;
 using SelroLia.DOCs.DatabaseObjects.Import;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
@@ -178,7 +176,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 conditionQuery.SetFieldValue(SystemFields.Id, pair.Key);
             }
 
-            var join = query.AddJoinQuery(conditionQuery, "d", JoinType.InnerJoin);
+            var join = query.AddJoinQuery(conditionQuery, "d", JoinType.Inner);
             join.On.AddTerm(alias, SystemFields.MasterId, "=", "d", SystemFields.MasterId);
             join.On.AddTerm(alias, SystemFields.Id, "=", "d", SystemFields.Id);
             return query;
@@ -204,7 +202,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 conditionQuery.SetFieldValue(SystemFields.Guid, database.Escape(pair.Key));
             }
 
-            var join = query.AddJoinQuery(conditionQuery, "d", JoinType.InnerJoin);
+            var join = query.AddJoinQuery(conditionQuery, "d", JoinType.Inner);
             join.On.AddTerm(alias, SystemFields.MasterId, "=", "d", SystemFields.MasterId);
             join.On.AddTerm(alias, SystemFields.Guid, "=", "d", SystemFields.Guid);
 

@@ -305,7 +305,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // Depth limit: with inheritanceLevel 3 parents at levels 1 and 2 are expanded, so rows
             // reach level 3 at most.
             if (inheritanceLevel > 0)
-                queryPart2.WithTerm("t", "Level", OperationType.Less.GetOperation(), inheritanceLevel);
+                queryPart2.WithTerm("t", "Level", OperationType.LessThan.GetOperation(), inheritanceLevel);
 
             AddAdditionalTerms(referenceGateway, mainGroup, queryAlias, query, queryPart2.Where, mainGroup.SupportsDesktop, AccessRightsMode.Disabled, loadSettings.Deleted, loadSettings.States);
 
@@ -413,7 +413,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     {
                         case ParameterGroupType.Catalog:
                             {
-                                var groupJoin = query.AddJoin(group, alias, JoinType.Left);
+                                var groupJoin = query.AddJoin(group, alias, JoinType.LeftOuter);
                                 // A catalog joined to itself is a parent-child step: the child's
                                 // parent is the previous row's ID.
                                 if (masterGroupId == group.Key.Id)
@@ -426,7 +426,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                     // For a catalog reached through a link table, the side of the
                                     // link read depends on whether this catalog is the link's
                                     // slave group.
-                                    var field1 = masterGroup.SlaveGroupId != group.Key.Id ? LinkSystemFields.SlaveId : LinkSystemFields.MasterId;
+                                    var field1 = masterGroup.SlaveGroupId != group.Key.Id ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID;
                                     groupJoin.On.AddTerm(alias, SystemFields.Id, OperationType.Equal, aliasOld, field1);
                                 }
 
@@ -438,7 +438,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                             }
                         case ParameterGroupType.HierarchicalCatalog:
                             {
-                                var groupJoin = query.AddJoin(group, alias, JoinType.Left);
+                                var groupJoin = query.AddJoin(group, alias, JoinType.LeftOuter);
 
                                 groupJoin.On.AddTerm(alias, SystemFields.Id, OperationType.Equal, aliasOld, SystemFields.Id);
 
@@ -455,7 +455,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                             }
                         case ParameterGroupType.Tabular:
                             {
-                                var groupJoin = query.AddJoin(group, alias, JoinType.Left);
+                                var groupJoin = query.AddJoin(group, alias, JoinType.LeftOuter);
                                 groupJoin.On.AddTerm(alias, SystemFields.Id, OperationType.Equal, aliasOld, SystemFields.Id);
                                 groupJoin.On.AddTerm(alias, SystemFields.ClientViewId, OperationType.Equal, aliasOld, SystemFields.ClientViewId);
                                 groupJoin.On.AddTerm(alias, SystemFields.CurrentVersionId, OperationType.Equal, aliasOld, SystemFields.CurrentVersionId);
@@ -463,7 +463,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                             }
                         case ParameterGroupType.StorableHierarchicalCatalog:
                             {
-                                var groupJoin = query.AddJoin(group, alias, JoinType.Left);
+                                var groupJoin = query.AddJoin(group, alias, JoinType.LeftOuter);
                                 groupJoin.On.AddTerm(alias, SystemFields.ID, OperationType.Equal, aliasOld, SystemFields.Id);
                                 groupJoin.On.AddTerm(alias, SystemFields.ClientViewId, OperationType.Equal, aliasOld, SystemFields.ClientViewId);
                                 groupJoin.On.AddTerm(alias, SystemFields.CurrentVersionId, OperationType.Equal, aliasOld, SystemFields.CurrentVersionId);
@@ -477,14 +477,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                 if (group.LinkType == LinkType.Many2Many)
                                     throw new NotSupportedException();
 
-                                var field1 = LinkSystemFields.SlaveId;
+                                var field1 = LinkSystemFields.SlaveID;
                                 // A link reached from its slave side is reversed and is joined on
                                 // the master column instead.
                                 var isReversed = !(group.MasterGroupId == masterGroupId);
                                 if (isReversed)
-                                    field1 = LinkSystemFields.MasterId;
+                                    field1 = LinkSystemFields.MasterID;
 
-                                var groupJoin = query.AddJoin(group, alias, JoinType.Left);
+                                var groupJoin = query.AddJoin(group, alias, JoinType.LeftOuter);
                                 groupJoin.On.AddTerm(alias, field1, OperationType.Equal, aliasOld, SystemFields.Id);
                                 groupJoin.On.AddTerm(alias, LinkSystemFields.IsDeleted, OperationType.Equal, 0);
                                 groupJoin.On.AddOneOfTerm(alias, LinkSystemFields.ClientViewId, new[] { 0, clientViewId });
@@ -541,13 +541,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
                 switch (term.Operation)
                 {
-                    case (OperationType.EqualTo):
-                    case (OperationType.NotEqualTo):
+                    case (OperationType.Equal):
+                    case (OperationType.NotEqual):
                         {
                             if (!(term.Second is ValueListOperand valueList))
                                 throw new ArgumentException("The second statement must be a list of values", nameof(term.Second));
 
-                            var not = (term.Operation == OperationType.NotEqualTo);
+                            var not = (term.Operation == OperationType.NotEqual);
                             var values = (IEnumerable)valueList.Values?.GetWrappedValue();
                             OneOfTerm termBlock;
                             // The IsNull wrapper makes a missing tabular row compare as the
@@ -572,17 +572,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                         // Equality with null is rewritten to an IS NULL test,
                                         // because a null compared with = never matches in SQL.
                                         if (valueOperand.Value == null)
-                                            term.Operation = OperationType.IsNull;
+                                            term.Operation = OperationType.Is;
                                         break;
                                     }
                                 case OperationType.NotEqual:
                                     {
                                         if (valueOperand.Value == null)
-                                            term.Operation = OperationType.IsNotNull;
+                                            term.Operation = OperationType.IsNot;
                                         break;
                                     }
                                 case OperationType.Contains:
-                                case OperationType.NotContains:
+                                case OperationType.NotContain:
                                     {
                                         // Contains wraps the value in % wildcards and forces a
                                         // string comparison; a null value becomes "%%" and matches
@@ -609,8 +609,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                         parameterType = ParameterTypeId.String;
                                         break;
                                     }
-                                case OperationType.IsNull:
-                                case OperationType.IsNotNull:
+                                case OperationType.Is:
+                                case OperationType.IsNot:
                                     // The value is cleared so null tests carry no operand.
                                     valueOperand.Value = null;
                                     break;

@@ -8,14 +8,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 	using SelroLia.DOCs.Common;
 	using SelroLia.DOCs.Common.Extensions;
 	using SelroLia.DOCs.Data;
-	using SelroLia.DOCs.Data.Construct;
 	using SelroLia.DOCs.Data.Search;
 	using SelroLia.DOCs.Database;
 	using SelroLia.DOCs.Database.ChangingData;
 	using SelroLia.DOCs.Database.Select;
 	using SelroLia.DOCs.Database.Terms;
 	using SelroLia.DOCs.DatabaseObjects.Cache;
-	using SelroLia.DOCs.DatabaseObjects.Objects;
 
 	internal static class RecordsMove
 	{

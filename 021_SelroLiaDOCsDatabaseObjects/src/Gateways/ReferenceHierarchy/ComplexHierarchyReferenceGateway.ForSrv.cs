@@ -228,7 +228,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 
                 // Each next level joins rows whose opposite field equals the field carried from
                 // the previous level.
-                recursiveHierarchyQuery.AddJoin(gateway.HierarchyGroup, hierarchyName, JoinType.InnerJoin)
+                recursiveHierarchyQuery.AddJoin(gateway.HierarchyGroup, hierarchyName, JoinType.Inner)
                     .On.AddTermEquals(recursiveHierarchyName, recursiveField, hierarchyName, recursiveWithField);
                 
                 gateway.AddAdditionalTerms(recursiveHierarchyQuery.Where, hierarchyName);
@@ -406,7 +406,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             if (gateway.ClientViewId > 0)
             {
                 query.WithOneOfTerm(LinkSystemFields.ClientViewId, new[] { 0, gateway.ClientViewId })
-                    .WithTerm(LinkSystemFields.HiddenClientViewId, OperationType.Gt, gateway.ClientViewId);
+                    .WithTerm(LinkSystemFields.HiddenClientViewId, OperationType.GreaterThan, gateway.ClientViewId);
             }
             else
             {
@@ -447,7 +447,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             if (gateway.ClientViewId > 0)
             {
                 query.WithOneOfTerm(Fields.CrossLinks.AddedClientViewID, new[] { 0, gateway.ClientViewId })
-                    .WithTerm(Fields.CrossLinks.DeletedClientViewID, OperationType.Gt, gateway.ClientViewId);
+                    .WithTerm(Fields.CrossLinks.DeletedClientViewID, OperationType.GreaterThan, gateway.ClientViewId);
             }
             else
             {

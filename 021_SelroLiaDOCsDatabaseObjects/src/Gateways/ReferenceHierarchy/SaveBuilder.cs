@@ -543,7 +543,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 
         private static SelectQueryBuilder BuildLinkStateQuery(ComplexHierarchyReferenceGateway gateway, ICollection<HierarchyLinkData> links)
         {
-            var logicalOperation = Data.Search.OperationType.EqualTo.GetOperation();
+            var logicalOperation = Data.Search.OperationType.Equal.GetOperation();
 
             // Duplicate parent and object pairs are sent once to the constant table that is
             // joined.
@@ -562,7 +562,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                 data.SetFieldValue(SystemFields.ObjectId, link.ObjectId);
             }
 
-            var join = query.AddJoinQuery(data, "d", JoinType.Left);
+            var join = query.AddJoinQuery(data, "d", JoinType.LeftOuter);
 
             join.On.AddTerm(alias, SystemFields.SourceObjectId, logicalOperation, "d", SystemFields.SourceObjectId);
             join.On.AddTerm(alias, SystemFields.ObjectId, logicalOperation, "d", SystemFields.ObjectId);

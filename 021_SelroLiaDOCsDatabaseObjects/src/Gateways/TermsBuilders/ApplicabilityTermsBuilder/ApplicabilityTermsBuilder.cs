@@ -6,8 +6,6 @@ using System.Collections.Generic;
 
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
-using SelroLia.DOCs.Data.Parameters;
-using SelroLia.DOCs.Data.Applicability;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
@@ -148,16 +146,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.ApplicabilityTerm
 			// object only if its smallest action among the matched records is above 1.
 			if (applicabilitySettingsData.ApplyProductDesignNumber)
 			{
-				query.WithTerm(ApplicabilityFields.StartNumberOfRange, OperationType.LessOrEqual, applicabilitySettingsData.DesignNumber);
-				query.WithTerm(ApplicabilityFields.EndNumberOfRange, OperationType.GreaterOrEqual, applicabilitySettingsData.DesignNumber);
-				query.Having.AddTerm(database.SystemFunctions.Min(database.Naming.GetFieldName(ApplicabilityFields.ApplicabilityAction)), OperationType.Greater, 1);
+				query.WithTerm(ApplicabilityFields.StartNumberOfRange, OperationType.LessThanOrEqual, applicabilitySettingsData.DesignNumber);
+				query.WithTerm(ApplicabilityFields.EndNumberOfRange, OperationType.GreaterThanOrEqual, applicabilitySettingsData.DesignNumber);
+				query.Having.AddTerm(database.SystemFunctions.Min(database.Naming.GetFieldName(ApplicabilityFields.ApplicabilityAction)), OperationType.GreaterThan, 1);
 			}
 			else
 			if (applicabilitySettingsData.ApplyProductVersionNumber)
 			{
-				query.WithTerm(ApplicabilityFields.StartVersionOfRange, OperationType.LessOrEqual, applicabilitySettingsData.VersionNumber);
-				query.WithTerm(ApplicabilityFields.EndVersionOfRange, OperationType.GreaterOrEqual, applicabilitySettingsData.VersionNumber);
-				query.Having.AddTerm(database.SystemFunctions.Min(database.Naming.GetFieldName(ApplicabilityFields.ApplicabilityAction)), OperationType.Greater, 1);
+				query.WithTerm(ApplicabilityFields.StartVersionOfRange, OperationType.LessThanOrEqual, applicabilitySettingsData.VersionNumber);
+				query.WithTerm(ApplicabilityFields.EndVersionOfRange, OperationType.GreaterThanOrEqual, applicabilitySettingsData.VersionNumber);
+				query.Having.AddTerm(database.SystemFunctions.Min(database.Naming.GetFieldName(ApplicabilityFields.ApplicabilityAction)), OperationType.GreaterThan, 1);
 			}
 
 			AppendDesignContextAndFilterDateQuery(query, applicabilitySettingsData, objectsGroup, database);
@@ -260,7 +258,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.ApplicabilityTerm
 					if (applicabilitySettingsData.FilterDate != null)
 						AppendFilterDateQuery(recursiveQuery, applicabilitySettingsData.FilterDate, database);
 
-					var joinTerms = contextQuery.AddJoin(commonTableExpressionName, JoinType.Left).On
+					var joinTerms = contextQuery.AddJoin(commonTableExpressionName, JoinType.LeftOuter).On
 						.AddBlock(LogicalOperatorType.And);
 					joinTerms.AddTermEquals(contextQuery.TableAlias, ApplicabilityFields.LinkedObjectID, commonTableExpressionName, ApplicabilityFields.LinkedObjectID);
 					joinTerms.AddTermEquals(contextQuery.TableAlias, SystemFields.MaxDesignContext, commonTableExpressionName, maxDesignContextColumnName);
@@ -269,7 +267,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.ApplicabilityTerm
 				}
 			}
 
-			query.AddJoinQuery(contextQuery, _designContextAlias, JoinType.Left).On
+			query.AddJoinQuery(contextQuery, _designContextAlias, JoinType.LeftOuter).On
 				.AddTermEquals(query.TableAlias, SystemFields.ObjectID, _designContextAlias, SystemFields.ID);
 		}
 		/// <summary>
@@ -278,11 +276,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.ApplicabilityTerm
 		/// </summary>
 		private static void AppendFilterDateQuery(SelectQueryBuilder query, DateTime? filterDate, DatabaseGateway database)
 		{
-			query.WithTerm(SystemFields.ModifiedDate, OperationType.LessOrEqual, database.ValuesManager.Escape(filterDate));
+			query.WithTerm(SystemFields.ModifiedDate, OperationType.LessThanOrEqual, database.ValuesManager.Escape(filterDate));
 			var groups = query.Where.AddBlock(LogicalOperatorType.Or);
 
-			groups.AddTerm(SystemFields.ClosedDate, OperationType.Greater, database.ValuesManager.Escape(filterDate));
-			groups.AddTerm(SystemFields.ClosedDate, OperationType.IsNull, database.ValuesManager.NullValueString);
+			groups.AddTerm(SystemFields.ClosedDate, OperationType.GreaterThan, database.ValuesManager.Escape(filterDate));
+			groups.AddTerm(SystemFields.ClosedDate, OperationType.Is, database.ValuesManager.NullValueString);
 		}
 
 		/// <summary>
