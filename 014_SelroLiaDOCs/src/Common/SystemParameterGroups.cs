@@ -75,8 +75,6 @@ namespace SelroLia.DOCs.Common
 
 		public static readonly Guid Icons = new Guid("3267AB86-F64A-5F4B-B174-416439BEF506");
 
-		public static readonly Guid IsSystemParameterGroup = new Guid("CDF9392B-0317-52FF-85BB-2E8791B0E2B7");
-
 		public static readonly Guid KnowledgeBase = new Guid("1ED21D65-19D3-5D43-986D-14D0459EF0C0");
 
 		public static readonly Guid Libraries = new Guid("D03A3AE4-9D23-5B35-9307-6BA2696988DB");
