@@ -11,6 +11,7 @@ using Chilkat;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Common.Helpers;
+using Encryption = SelroLia.DOCs.Common.Encryption;
 using SelroLia.DOCs.Data.Mail.Messages.Args;
 
 namespace SelroLia.DOCs.Data.Mail

@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 			// arguments must list the parameter types in declaration order, then the result type.
 			// A mismatch will not compile against the method group. Calling this from a thread
 			// that the async continuation needs can stall that thread.
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.Data.Mail.Services.ConnectionParameters, SelroLia.DOCs.RPC.Client.ClientCallContext, ConnectionResult>(this.ConnectMailServerAsync, parameters, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<ConnectionParameters, SelroLia.DOCs.RPC.Client.ClientCallContext, ConnectionResult>(this.ConnectMailServerAsync, parameters, context);
 		}
 
 		#region Notify
@@ -143,7 +143,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Collections.Generic.List<System.Int32>, SelroLia.DOCs.Data.Mail.Services.MailItemType, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.RequestResult>(this.AddCategoryAsync, category, userItemId, itemType, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Collections.Generic.List<System.Int32>, MailItemType, SelroLia.DOCs.RPC.Client.ClientCallContext, RequestResult>(this.AddCategoryAsync, category, userItemId, itemType, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("RemoveCategory")]
@@ -164,7 +164,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Collections.Generic.List<System.Int32>, SelroLia.DOCs.Data.Mail.Services.MailItemType, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.RequestResult>(this.RemoveCategoryAsync, category, userItemId, itemType, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Collections.Generic.List<System.Int32>, MailItemType, SelroLia.DOCs.RPC.Client.ClientCallContext, RequestResult>(this.RemoveCategoryAsync, category, userItemId, itemType, context);
 		}
 
 		/// <summary>
@@ -186,7 +186,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<System.Int32>, SelroLia.DOCs.Data.Mail.Services.MailItemType, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.RequestResult>(this.ClearCategoriesAsync, userItemId, itemType, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<System.Int32>, MailItemType, SelroLia.DOCs.RPC.Client.ClientCallContext, RequestResult>(this.ClearCategoriesAsync, userItemId, itemType, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("SaveCategories")]
@@ -203,7 +203,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<SelroLia.DOCs.Data.Mail.Services.MailCategory>, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.BooleanRequestResult>(this.SaveCategoriesAsync, categories, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<MailCategory>, SelroLia.DOCs.RPC.Client.ClientCallContext, BooleanRequestResult>(this.SaveCategoriesAsync, categories, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("GetCategories")]
@@ -218,7 +218,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.MailCategoryCollectionRequestResult>(this.GetCategoriesAsync, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.RPC.Client.ClientCallContext, MailCategoryCollectionRequestResult>(this.GetCategoriesAsync, context);
 		}
 
 		/// <summary>
@@ -243,7 +243,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Nullable<System.Int32>, System.Nullable<System.Int32>, SelroLia.DOCs.Data.Mail.Services.MailAccessType, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.MailAccessInfoCollectionRequestResult>(this.GetAccessAsync, accountId, ownerId, accessType, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Nullable<System.Int32>, System.Nullable<System.Int32>, MailAccessType, SelroLia.DOCs.RPC.Client.ClientCallContext, MailAccessInfoCollectionRequestResult>(this.GetAccessAsync, accountId, ownerId, accessType, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("SaveAccess")]
@@ -260,7 +260,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<SelroLia.DOCs.Data.Mail.Services.MailAccessInfo>, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.BooleanRequestResult>(this.SaveAccessAsync, access, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<MailAccessInfo>, SelroLia.DOCs.RPC.Client.ClientCallContext, BooleanRequestResult>(this.SaveAccessAsync, access, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("GetAccounts")]
@@ -275,7 +275,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.MailAccountCollectionResult>(this.GetAccountsAsync, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.RPC.Client.ClientCallContext, MailAccountCollectionResult>(this.GetAccountsAsync, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("GetAccountTemplates")]
@@ -290,7 +290,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.MailAccountCollectionResult>(this.GetAccountTemplatesAsync, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.RPC.Client.ClientCallContext, MailAccountCollectionResult>(this.GetAccountTemplatesAsync, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("GetDependentAccounts")]
@@ -307,7 +307,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.MailAccountCollectionResult>(this.GetDependentAccountsAsync, accountId, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, MailAccountCollectionResult>(this.GetDependentAccountsAsync, accountId, context);
 		}
 
 		/// <summary>
@@ -327,7 +327,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.Data.Mail.Services.GuidKey, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.BooleanRequestResult>(this.DeleteAccountAsync, accountKey, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<GuidKey, SelroLia.DOCs.RPC.Client.ClientCallContext, BooleanRequestResult>(this.DeleteAccountAsync, accountKey, context);
 		}
 
 		/// <summary>
@@ -347,7 +347,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.Data.Mail.Services.Account, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.GuidKeyRequestResult>(this.SaveAccountAsync, account, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<Account, SelroLia.DOCs.RPC.Client.ClientCallContext, GuidKeyRequestResult>(this.SaveAccountAsync, account, context);
 		}
 
 		/// <summary>
@@ -371,7 +371,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.Data.Mail.Services.MailMessage, System.Int32, System.Boolean, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.MessageSaveRequestResult>(this.SaveReceivedMessageAsync, message, userId, incoming, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<MailMessage, System.Int32, System.Boolean, SelroLia.DOCs.RPC.Client.ClientCallContext, MessageSaveRequestResult>(this.SaveReceivedMessageAsync, message, userId, incoming, context);
 		}
 
 		/// <summary>
@@ -397,7 +397,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<System.Tuple<System.Int32, System.Int32>>, System.Int32, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.BooleanRequestResult>(this.MoveMessagesToSentFolderAsync, userMessageIds, folderId, userId, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<System.Tuple<System.Int32, System.Int32>>, System.Int32, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, BooleanRequestResult>(this.MoveMessagesToSentFolderAsync, userMessageIds, folderId, userId, context);
 		}
 
 		/// <summary>
@@ -422,7 +422,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Collections.Generic.List<System.Int32>, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.MessageCountRequestResult>(this.SyncMessagesReadStateAsync, folderId, unreadUids, userId, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Collections.Generic.List<System.Int32>, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, MessageCountRequestResult>(this.SyncMessagesReadStateAsync, folderId, unreadUids, userId, context);
 		}
 
 		/// <summary>
@@ -445,7 +445,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Collections.Generic.List<System.Int32>, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.DeleteUnusedMessagesResult>(this.DeleteUnusedMessagesAsync, folderId, actualUids, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Collections.Generic.List<System.Int32>, SelroLia.DOCs.RPC.Client.ClientCallContext, DeleteUnusedMessagesResult>(this.DeleteUnusedMessagesAsync, folderId, actualUids, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("GetFolderMinMaxUids")]
@@ -464,7 +464,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.MailFolderUidsResult>(this.GetFolderMinMaxUidsAsync, folderId, userId, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, MailFolderUidsResult>(this.GetFolderMinMaxUidsAsync, folderId, userId, context);
 		}
 
 		/// <summary>
@@ -487,7 +487,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Nullable<System.Int32>, System.Nullable<System.Int32>, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.MailRuleCollectionResult>(this.GetRulesAsync, accountId, userId, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Nullable<System.Int32>, System.Nullable<System.Int32>, SelroLia.DOCs.RPC.Client.ClientCallContext, MailRuleCollectionResult>(this.GetRulesAsync, accountId, userId, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("SaveRules")]
@@ -504,7 +504,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<SelroLia.DOCs.Data.Mail.Services.MailRule>, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.BooleanRequestResult>(this.SaveRulesAsync, rules, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<MailRule>, SelroLia.DOCs.RPC.Client.ClientCallContext, BooleanRequestResult>(this.SaveRulesAsync, rules, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("GetFolders")]
@@ -525,7 +525,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, System.Collections.Generic.List<SelroLia.DOCs.Data.Mail.Services.MailItemType>, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.MailFolderCollectionResult>(this.GetFoldersAsync, accountId, userId, folderTypes, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, System.Collections.Generic.List<MailItemType>, SelroLia.DOCs.RPC.Client.ClientCallContext, MailFolderCollectionResult>(this.GetFoldersAsync, accountId, userId, folderTypes, context);
 		}
 
 		/// <summary>
@@ -547,7 +547,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.Data.Mail.Services.MailFolder, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.GuidKeyRequestResult>(this.SaveFolderAsync, folder, userId, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<MailFolder, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, GuidKeyRequestResult>(this.SaveFolderAsync, folder, userId, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("MoveFolder")]
@@ -566,7 +566,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.BooleanRequestResult>(this.MoveFolderAsync, folderId, newParentId, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, BooleanRequestResult>(this.MoveFolderAsync, folderId, newParentId, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("DeleteFolder")]
@@ -585,7 +585,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.BooleanRequestResult>(this.DeleteFolderAsync, folderId, userId, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, BooleanRequestResult>(this.DeleteFolderAsync, folderId, userId, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("GetAttachedMessage")]
@@ -604,7 +604,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Boolean, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.MessageRequestResult>(this.GetAttachedMessageAsync, messageId, readBody, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Boolean, SelroLia.DOCs.RPC.Client.ClientCallContext, MessageRequestResult>(this.GetAttachedMessageAsync, messageId, readBody, context);
 		}
 
 		/// <summary>
@@ -625,7 +625,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.Data.Mail.Services.MessageReaderSettings, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.RPC.Client.ResponseReader<System.Collections.Generic.List<SelroLia.DOCs.Data.Mail.Services.MailMessage>>>(this.GetMessagesAsync, settings, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<MessageReaderSettings, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.RPC.Client.ResponseReader<System.Collections.Generic.List<MailMessage>>>(this.GetMessagesAsync, settings, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("GetMessage")]
@@ -648,7 +648,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, System.Int32, System.Boolean, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.MessageRequestResult>(this.GetMessageAsync, messageId, folderId, userId, readBody, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, System.Int32, System.Boolean, SelroLia.DOCs.RPC.Client.ClientCallContext, MessageRequestResult>(this.GetMessageAsync, messageId, folderId, userId, readBody, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("GetAttachments")]
@@ -669,7 +669,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, SelroLia.DOCs.Data.Mail.Services.MailItemType, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.AttachmentCollectionResult>(this.GetAttachmentsAsync, itemId, userId, type, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, MailItemType, SelroLia.DOCs.RPC.Client.ClientCallContext, AttachmentCollectionResult>(this.GetAttachmentsAsync, itemId, userId, type, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("GetBody")]
@@ -688,7 +688,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, SelroLia.DOCs.Data.Mail.Services.MailItemType, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.StringRequestResult>(this.GetBodyAsync, itemId, type, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, MailItemType, SelroLia.DOCs.RPC.Client.ClientCallContext, StringRequestResult>(this.GetBodyAsync, itemId, type, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("SaveMessage")]
@@ -707,7 +707,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.Data.Mail.Services.MailMessage, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.MessageSaveRequestResult>(this.SaveMessageAsync, message, ownerId, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<MailMessage, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, MessageSaveRequestResult>(this.SaveMessageAsync, message, ownerId, context);
 		}
 
 		/// <summary>
@@ -732,7 +732,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<System.Int32>, System.Int32, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.Int32RequestResult>(this.MoveMessagesAsync, userMessageIds, folderId, userId, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<System.Int32>, System.Int32, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, Int32RequestResult>(this.MoveMessagesAsync, userMessageIds, folderId, userId, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("DeleteMessages")]
@@ -751,7 +751,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<System.Int32>, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.BooleanRequestResult>(this.DeleteMessagesAsync, userMessageIds, userId, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<System.Int32>, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, BooleanRequestResult>(this.DeleteMessagesAsync, userMessageIds, userId, context);
 		}
 
 		/// <summary>
@@ -776,7 +776,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<System.Int32>, System.Nullable<System.DateTime>, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.Int32RequestResult>(this.SetMessageReadDateAsync, userMessageIds, readDate, ownerId, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<System.Int32>, System.Nullable<System.DateTime>, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, Int32RequestResult>(this.SetMessageReadDateAsync, userMessageIds, readDate, ownerId, context);
 		}
 
 		/// <summary>
@@ -797,7 +797,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.Data.Mail.Services.TaskReaderSettings, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.RPC.Client.ResponseReader<System.Collections.Generic.List<SelroLia.DOCs.Data.Mail.Services.MailTask>>>(this.GetTasksAsync, settings, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<TaskReaderSettings, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.RPC.Client.ResponseReader<System.Collections.Generic.List<MailTask>>>(this.GetTasksAsync, settings, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("GetTask")]
@@ -818,7 +818,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Boolean, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.TaskRequestResult>(this.GetTaskAsync, taskId, readBody, ownerId, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Boolean, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, TaskRequestResult>(this.GetTaskAsync, taskId, readBody, ownerId, context);
 		}
 
 		/// <summary>
@@ -843,7 +843,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<System.Int32>, System.Int32, System.Nullable<System.DateTime>, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.Int32RequestResult>(this.SetTaskReadDateAsync, taskUserIds, ownerId, readDate, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<System.Int32>, System.Int32, System.Nullable<System.DateTime>, SelroLia.DOCs.RPC.Client.ClientCallContext, Int32RequestResult>(this.SetTaskReadDateAsync, taskUserIds, ownerId, readDate, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("SaveTask")]
@@ -862,7 +862,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.Data.Mail.Services.MailTask, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.TaskSaveRequestResult>(this.SaveTaskAsync, task, ownerId, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<MailTask, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, TaskSaveRequestResult>(this.SaveTaskAsync, task, ownerId, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("DeleteTasks")]
@@ -881,7 +881,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<System.Int32>, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.BooleanRequestResult>(this.DeleteTasksAsync, taskUserIds, ownerId, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Collections.Generic.List<System.Int32>, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, BooleanRequestResult>(this.DeleteTasksAsync, taskUserIds, ownerId, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("GetTaskExecutors")]
@@ -900,7 +900,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.TaskExecutorCollectionResult>(this.GetTaskExecutorsAsync, taskId, ownerId, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, TaskExecutorCollectionResult>(this.GetTaskExecutorsAsync, taskId, ownerId, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("GetUnreadTaskCount")]
@@ -917,7 +917,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.Int32RequestResult>(this.GetUnreadTaskCountAsync, userId, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, Int32RequestResult>(this.GetUnreadTaskCountAsync, userId, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("GetAttachedTask")]
@@ -936,7 +936,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Boolean, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.TaskRequestResult>(this.GetAttachedTaskAsync, taskId, readBody, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Boolean, SelroLia.DOCs.RPC.Client.ClientCallContext, TaskRequestResult>(this.GetAttachedTaskAsync, taskId, readBody, context);
 		}
 
 		/// <summary>
@@ -965,7 +965,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, System.DateTime, System.Boolean, SelroLia.DOCs.Data.Mail.Services.MailMessage, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.ChangeTaskStatusRequestResult>(this.AcceptTaskAsync, taskUserId, ownerId, acceptDate, cancelOther, notification, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, System.DateTime, System.Boolean, MailMessage, SelroLia.DOCs.RPC.Client.ClientCallContext, ChangeTaskStatusRequestResult>(this.AcceptTaskAsync, taskUserId, ownerId, acceptDate, cancelOther, notification, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("RejectTask")]
@@ -988,7 +988,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, System.String, SelroLia.DOCs.Data.Mail.Services.MailMessage, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.ChangeTaskStatusRequestResult>(this.RejectTaskAsync, taskUserId, ownerId, comment, notification, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, System.String, MailMessage, SelroLia.DOCs.RPC.Client.ClientCallContext, ChangeTaskStatusRequestResult>(this.RejectTaskAsync, taskUserId, ownerId, comment, notification, context);
 		}
 
 		/// <summary>
@@ -1019,7 +1019,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, System.String, System.DateTime, System.String, SelroLia.DOCs.Data.Mail.Services.MailMessage, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.ChangeTaskStatusRequestResult>(this.CompleteTaskAsync, taskUserId, ownerId, comment, completeDate, extendedData, notification, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, System.String, System.DateTime, System.String, MailMessage, SelroLia.DOCs.RPC.Client.ClientCallContext, ChangeTaskStatusRequestResult>(this.CompleteTaskAsync, taskUserId, ownerId, comment, completeDate, extendedData, notification, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("CancelTask")]
@@ -1042,7 +1042,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, System.String, SelroLia.DOCs.Data.Mail.Services.MailMessage, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.ChangeTaskStatusRequestResult>(this.CancelTaskAsync, taskUserId, ownerId, comment, notification, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, System.String, MailMessage, SelroLia.DOCs.RPC.Client.ClientCallContext, ChangeTaskStatusRequestResult>(this.CancelTaskAsync, taskUserId, ownerId, comment, notification, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("SuspendTask")]
@@ -1063,7 +1063,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, SelroLia.DOCs.Data.Mail.Services.MailMessage, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.ChangeTaskStatusRequestResult>(this.SuspendTaskAsync, taskUserId, ownerId, notification, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, MailMessage, SelroLia.DOCs.RPC.Client.ClientCallContext, ChangeTaskStatusRequestResult>(this.SuspendTaskAsync, taskUserId, ownerId, notification, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("RestoreTask")]
@@ -1084,7 +1084,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, SelroLia.DOCs.Data.Mail.Services.MailMessage, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.ChangeTaskStatusRequestResult>(this.RestoreTaskAsync, taskUserId, ownerId, notification, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, MailMessage, SelroLia.DOCs.RPC.Client.ClientCallContext, ChangeTaskStatusRequestResult>(this.RestoreTaskAsync, taskUserId, ownerId, notification, context);
 		}
 
 		/// <summary>
@@ -1110,7 +1110,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, System.Int32, SelroLia.DOCs.Data.Mail.Services.MailMessage, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.ChangeTaskStatusRequestResult>(this.UpdateTaskPercentCompleteAsync, taskUserId, ownerId, percentComplete, notification, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, System.Int32, MailMessage, SelroLia.DOCs.RPC.Client.ClientCallContext, ChangeTaskStatusRequestResult>(this.UpdateTaskPercentCompleteAsync, taskUserId, ownerId, percentComplete, notification, context);
 		}
 
 		/// <summary>
@@ -1131,7 +1131,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.Data.Mail.Services.ReminderData, SelroLia.DOCs.RPC.Client.ClientCallContext, System.Int32>(this.SaveReminderAsync, data, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<ReminderData, SelroLia.DOCs.RPC.Client.ClientCallContext, System.Int32>(this.SaveReminderAsync, data, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("DeleteReminder")]
@@ -1163,7 +1163,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.RPC.Client.ClientCallContext, System.Collections.Generic.List<SelroLia.DOCs.Data.Mail.Services.ReminderData>>(this.GetRemindersAsync, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.RPC.Client.ClientCallContext, System.Collections.Generic.List<ReminderData>>(this.GetRemindersAsync, context);
 		}
 
 		/// <summary>
@@ -1185,7 +1185,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.ReferenceObjectReminderData>(this.GetReminderForReferenceObjectAsync, referenceGuid, objectID, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, ReferenceObjectReminderData>(this.GetReminderForReferenceObjectAsync, referenceGuid, objectID, context);
 		}
 
 		[SelroLia.DOCs.RPC.Services.AttachedTo("GetReminderForMailItem")]
@@ -1202,7 +1202,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 				SelroLia.DOCs.RPC.Client.ClientCallContext context = null
 			)
 		{
-			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, SelroLia.DOCs.Data.Mail.Services.MailItemReminderData>(this.GetReminderForMailItemAsync, mailID, context);
+			return SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<System.Int32, SelroLia.DOCs.RPC.Client.ClientCallContext, MailItemReminderData>(this.GetReminderForMailItemAsync, mailID, context);
 		}
 
 		/// <summary>
@@ -1225,7 +1225,7 @@ namespace SelroLia.DOCs.Data.Mail.Services
 		{
 			// The wrapper waits for completion and discards nothing, because there is no result.
 			// Any failure surfaces in the same way as for the other blocking wrappers.
-			SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<SelroLia.DOCs.Data.Mail.Services.TaskReaderSettings, SelroLia.DOCs.RPC.Client.ClientCallContext>(this.CancelTasksAsync, settings, context);
+			SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute<TaskReaderSettings, SelroLia.DOCs.RPC.Client.ClientCallContext>(this.CancelTasksAsync, settings, context);
 		}
 
 		/// <summary>

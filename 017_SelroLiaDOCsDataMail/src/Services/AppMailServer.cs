@@ -23,8 +23,8 @@ namespace SelroLia.DOCs.Data.Mail.Services
 			new ServiceInfo(
 				"SelroLia.DOCs.Data.Mail.Services",
 				"AppMail",
-				InstanceMode.ByApplicationInstance,
-				TransferMode.Stream
+				InstanceMode.Single,
+				TransferMode.Streamed
 			);
 
 		/// <summary>
