@@ -47,7 +47,7 @@ namespace SelroLia.DOCs.Server.Mail
 		/// <summary>
 		/// Добавляет join subselect
 		/// </summary>
-		public static Join AddJoinXML(ReaderFieldFilterArgs args, JoinType type = JoinType.LeftJoin)
+		public static Join AddJoinXML(ReaderFieldFilterArgs args, JoinType type = JoinType.LeftOuter)
 		{
 			// MTP is the table that holds the extended XML; the subselect is aliased "mtp" and
 			// joined back to "m" by PK.

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Common.Extensions.ObjectsExtensions;
+using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data.Mail;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;

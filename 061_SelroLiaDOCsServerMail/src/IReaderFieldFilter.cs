@@ -1,11 +1,7 @@
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
-using SelroLia.DOCs.Database.Sso;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.Database.Select.Joins;
-using SelroLia.DOCs.DatabaseObjects.Requests;
 
 namespace SelroLia.DOCs.Server.Mail
 {
