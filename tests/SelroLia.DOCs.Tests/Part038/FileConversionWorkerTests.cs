@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.Tests.Part038
             // Mono keeps HKLM under MONO_REGISTRY_PATH, one folder a key (lower case) with a
             // values.xml file.
             var registry = Path.Combine(_folder, "registry");
-            var cadKey = Path.Combine(registry, "LocalMachine", "software", "ixvivel", "t-flex cad 17", "rus");
+            var cadKey = Path.Combine(registry, "LocalMachine", "software", "ixvivel", "selrolia cad 17", "rus");
             Directory.CreateDirectory(cadKey);
             File.WriteAllText(Path.Combine(cadKey, "values.xml"),
                 "<values>\n<value name=\"SetupHelpPath\"\ntype=\"string\">" + cadFolder + "</value>\n</values>\n");
