@@ -337,7 +337,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					_recordsGroup, 
 					_objectsGroup, 
 					_optionRecordsGroup,
-					(SelroLia.DOCs.Data.Applicability.ApplicabilityGroupType)applicabilitySettingsData.ApplicabilityGroupType, 
+					(ApplicabilityGroupType)applicabilitySettingsData.ApplicabilityGroupType, 
 					Database);
 				return query.Get<List<int>>(false);
 			}

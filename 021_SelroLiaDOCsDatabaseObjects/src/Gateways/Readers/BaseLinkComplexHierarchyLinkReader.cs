@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// Both conditions must fail to bail out, so a group passes if it is a hierarchy or
 			// hard-linked; otherwise the reader reports empty results and builds no query.
 			if (
-				parentGroup.GroupType != ParameterGroupType.Hierarchy &&
+				parentGroup.GroupType != ParameterGroupType.HierarchyTable &&
 				parentGroup.HierarchyType != ParameterGroupHierarchyType.HardLinked
 				)
 			{

@@ -86,7 +86,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 return;
 
             var levelObjectsQuery = query.CreateRecursiveQuery(Table("LevelObjects", true))
-                .AddField(Field("Ref_s_PK"), ParameterTypeId.Integer, true)
+                .AddField(Field("Ref_s_PK"), ParameterTypeId.Int, true)
                 .AddField(Field("Ref_s_ObjectID"))
                 .AddField(Field("Ref_s_ParentID"))
                 .AddFieldIf(addLevel, Field("Level"));
@@ -142,8 +142,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 return;
 
             query.CreateRecursiveQuery(Table("DistinctLevelObjects", true))
-                .AddField(Field("Ref_s_PK"), ParameterTypeId.Integer, true)
-                .AddField(Field("Ref_s_ObjectID"), ParameterTypeId.Integer, true)
+                .AddField(Field("Ref_s_PK"), ParameterTypeId.Int, true)
+                .AddField(Field("Ref_s_ObjectID"), ParameterTypeId.Int, true)
                 .RecursiveUnion.AddSelect(Table("LevelObjects", true))
                 .Distinct(true)
                 .AddField(Field("Ref_s_PK"))

@@ -116,7 +116,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 							join = mainQuery.GetJoin(this.Table(slaveGroup, auxiliaryGroup));
 						}
 
-						if (join == null && auxiliaryGroup.GroupType == ParameterGroupType.OneToOne)
+						if (join == null && auxiliaryGroup.GroupType == ParameterGroupType.TableOneToOne)
 						{
 							var master = groups.Find(auxiliaryGroup.MasterGroupId);
 							if (master != null)
@@ -488,7 +488,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 				buildSearchResult.SearchQuery = searchQuery;
 				searchQuery.ParentQuery = searchQueryArgs.MainQuery!;
-				searchQuery.Where.AddBlock(filter.Terms.Operator, "MainTermBlock");
+				searchQuery.Where.AddBlock((LogicalOperatorType)filter.Terms.Operator, "MainTermBlock");
 			}
 
 			AddParentIdsOneOfTerm(buildSearchResult.SearchQuery!, mainGroup, mainAlias, false);
@@ -526,7 +526,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// search query gets "MainTermBlock" up front; either way the filter terms always land
 			// in one block with the filter's operator.
 			TermBlock? mainTermBlock = buildSearchResult.SearchQuery!.Where.Find("MainTermBlock") as TermBlock
-				?? buildSearchResult.SearchQuery!.Where.AddBlock(filter.Terms.Operator, "MainTermBlock");
+				?? buildSearchResult.SearchQuery!.Where.AddBlock((LogicalOperatorType)filter.Terms.Operator, "MainTermBlock");
 
 			ParameterGroup? hierarchyGroup = null;
 			string? hierarchyGroupAlias = null;

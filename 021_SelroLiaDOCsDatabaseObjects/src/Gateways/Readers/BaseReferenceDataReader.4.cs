@@ -150,7 +150,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			var groupId = group.Key.Id;
 
 			var terms = args.Terms;
-			var operatorType = terms.Operator;
+			var operatorType = (LogicalOperatorType)terms.Operator;
 
 			var not = args.Not;
 
@@ -367,7 +367,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 						innerBlock.AddOneOfNotExistsTerm(innerQuery);
 
 						var innerBlockName = GetGroupTermBlockName(args.Query, args.TermsLevel, args.TermIndex + 1);
-						innerBlock = innerQuery.Where.AddBlock(args.Terms.Operator, innerBlockName);
+						innerBlock = innerQuery.Where.AddBlock((LogicalOperatorType)args.Terms.Operator, innerBlockName);
 
 						// The outer alias in the column expression is swapped for the inner alias;
 						// the Alias property must change after this, since the old alias is needed

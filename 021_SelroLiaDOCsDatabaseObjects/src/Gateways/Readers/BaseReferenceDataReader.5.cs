@@ -205,7 +205,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     #region CrossLinks differently
 
                     if (dd != null && paramGroup.LinkType == LinkType.CrossLinksTable &&
-                        paramName.EndsWith(Field(Fields.CrossLinks.SlaveID)) && paramType == ParameterTypeId.Integer)
+                        paramName.EndsWith(Field(Fields.CrossLinks.SlaveID)) && paramType == ParameterTypeId.Int)
                     {
                         bool isContains = term.Operation == OperationType.List_Contains;
 
@@ -429,7 +429,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                 }
                                 // After this point, word and mask searches always compare as
                                 // strings, whatever the column type.
-                                paramType = ParameterTypeId.String;
+                                paramType = ParameterTypeId.NVarChar;
                             }
                             else if (operation == OperationType.Is || operation == OperationType.IsNot)
                             {
@@ -471,7 +471,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                 {
                                     paramName = this.SysFunc.CastToString(paramName);
                                 }
-                                paramType = ParameterTypeId.String;
+                                paramType = ParameterTypeId.NVarChar;
 
                                 // An empty LIKE pattern becomes IsNotNull, so it matches every
                                 // filled value.
@@ -519,7 +519,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                         // CastMoneyToString on the column side.
                                         wrappedValue = wrappedValueString.Substring(firstNotZeroCharIndex).Replace(',', '.');
                                         paramName = this.SysFunc.CastMoneyToString(paramName);
-                                        paramType = ParameterTypeId.String;
+                                        paramType = ParameterTypeId.NVarChar;
                                     }
                                 }
 
@@ -549,7 +549,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                             : OperationType.Is;
                                     }
 
-                                    paramType = ParameterTypeId.String;
+                                    paramType = ParameterTypeId.NVarChar;
                                 }
                                 else if (operation == OperationType.NotContain)
                                 {
@@ -566,7 +566,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                         operation = OperationType.IsNot;
                                     }
 
-                                    paramType = ParameterTypeId.String;
+                                    paramType = ParameterTypeId.NVarChar;
                                 }
                             }
                             #endregion // prepare search operands
@@ -581,7 +581,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                             #region CrossLinks differently
 
-                            if (paramGroup.LinkType == LinkType.CrossLinksTable && paramType == ParameterTypeId.Integer)
+                            if (paramGroup.LinkType == LinkType.CrossLinksTable && paramType == ParameterTypeId.Int)
                             {
                                 // A single cross link value in "{group/id}" form is split into a
                                 // group condition and an id condition, both using the same

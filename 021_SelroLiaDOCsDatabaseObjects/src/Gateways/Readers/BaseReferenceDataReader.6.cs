@@ -113,7 +113,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     switch (parameterInfo.ParameterType)
                     {
                         case ParameterTypeId.Date:
-                        case ParameterTypeId.Task:
+                        case ParameterTypeId.Time:
                         case ParameterTypeId.DateTime:
 
                             // Date-like list values are parsed and written back in
@@ -545,7 +545,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             var searchFieldResult = new SearchFieldResult
             {
                 Alias = startAlias,
-                ParameterType = ParameterTypeId.String,
+                ParameterType = ParameterTypeId.NVarChar,
             };
 
             context.SearchFieldResult = searchFieldResult;
@@ -678,7 +678,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // else takes the system field's type.
             fieldResult.ParameterType = parameterId == 0
                 && targetId is SearchTargets.FullText or SearchTargets.Content
-                    ? ParameterTypeId.String
+                    ? ParameterTypeId.NVarChar
                     : systemField.GetParameterType();
         }
     }

@@ -70,7 +70,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 			var digitalStructureName = GetDigitalStructureName(mainGroup.Key.Id);
 			return !ChildObjectsCache.Enabled 
 				|| CountOnlyMode
-				|| Settings.LoadDeleted == DeletedLoadSettings.ShowDeleted
+				|| Settings.LoadDeleted == DeletedLoadSettings.Load
 				|| !string.IsNullOrEmpty(digitalStructureName);
 		}
 

@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // A hierarchy reference is named after its hierarchy group and other groups after
             // themselves, so the alias matches the one a join for the same structure already uses
             // and that join is reused.
-            var hierGroup = masterGroup.GroupType == ParameterGroupType.Reference && masterGroup.HierarchyType == ParameterGroupHierarchyType.HierarchyReference
+            var hierGroup = masterGroup.GroupType == ParameterGroupType.Reference && masterGroup.HierarchyType == ParameterGroupHierarchyType.Complex
                 ? reader.GroupsGateway.GetHierarchyGroup(ids)
                 : masterGroup;
             var dsJoinAlias = context.OutAlias + AliasBuilder.BuildForDigitalStructure(hierGroup);
@@ -72,8 +72,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             }
             // By default the alias is the structure name itself.
             digitalStructureAlias ??= digitalStructureName;
-            var isHierarchyReference = parameterGroup.HierarchyType == ParameterGroupHierarchyType.HierarchyReference ||
-                                       parameterGroup.GroupType == ParameterGroupType.Hierarchy;
+            var isHierarchyReference = parameterGroup.HierarchyType == ParameterGroupHierarchyType.Complex ||
+                                       parameterGroup.GroupType == ParameterGroupType.HierarchyTable;
             // Hierarchy references link through the hierarchy link id and other groups through the
             // object id. Explicit field names given by the caller take priority.
             var fromFieldName = joinFromFieldName ?? (isHierarchyReference ? SystemFields.Hier_s_HierarchyLinkID : SystemFields.Ref_s_ObjectID).EnumToString();
@@ -150,8 +150,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
             var ids = mainGroup.Key.Id;
             var dsName = reader.GetDigitalStructureName(ids);
-            var isHierarchyParameterGroup = mainGroup.HierarchyType == ParameterGroupHierarchyType.HierarchyReference ||
-                                 mainGroup.GroupType == ParameterGroupType.Hierarchy;
+            var isHierarchyParameterGroup = mainGroup.HierarchyType == ParameterGroupHierarchyType.Complex ||
+                                 mainGroup.GroupType == ParameterGroupType.HierarchyTable;
             var isHierarchyReference = isHierarchyParameterGroup;
             string objectIdField;
             if (withDigitalStructure && !string.IsNullOrEmpty(dsName))
@@ -214,7 +214,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         {
             // Only hierarchy references have a hierarchy group, so every other group yields an
             // empty alias.
-            if (mainGroup.HierarchyType != ParameterGroupHierarchyType.HierarchyReference)
+            if (mainGroup.HierarchyType != ParameterGroupHierarchyType.Complex)
             {
                 return string.Empty;
             }
@@ -420,8 +420,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         }
 
         public static bool AddDistinctForDigitalStructureHierarchy(ParameterGroup parameterGroup) =>
-            parameterGroup.HierarchyType == ParameterGroupHierarchyType.HierarchyReference
-            || parameterGroup.GroupType == ParameterGroupType.Hierarchy
+            parameterGroup.HierarchyType == ParameterGroupHierarchyType.Complex
+            || parameterGroup.GroupType == ParameterGroupType.HierarchyTable
             || parameterGroup.IsObjectsInstancesImpl;
         #endregion AddDigitalStructureHierarchyAsInTerm
 

@@ -203,7 +203,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if (hierarchyGroup.MasterGroupId != mainGroup.Key.Id)
                 throw new InvalidOperationException($"The hierarchy `{hierarchyGroup.Caption}` does not belong to the required group `{mainGroup.Caption}`");
 
-            if (hierarchyGroup.GroupType != ParameterGroupType.Hierarchy)
+            if (hierarchyGroup.GroupType != ParameterGroupType.HierarchyTable)
                 throw new InvalidOperationException($"The group `{hierarchyGroup.Caption}` is not a hierarchy");
 
             base.OnBuildingSelectQuery(query, mainGroup, groups, appendFields);

@@ -159,8 +159,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 
 		/// <summary>
 		/// Same choice, keyed by the parameter type ID. Several IDs share one storage type:
-		/// Currency and Number are read as decimal, Date and Time as DateTime, and every reference
-		/// or formatted-string kind as string.
+		/// Money and Number are read as decimal, Date and Time as DateTime, and every text kind as string.
 		/// </summary>
 		private static FieldReadAction CreateCore( int index, string fieldName, ParameterTypeId type, bool nullable, object defaultValue, DynamicDataTable dataTable, DatabaseServerType databaseServer ) {
 
@@ -171,26 +170,26 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 				case ParameterTypeId.Boolean:
 					return new NullableBooleanFieldReadAction( index, fieldName, defaultValue, dataTable );
 
-				case ParameterTypeId.Byte:
+				case ParameterTypeId.TinyInt:
 					return new NullableByteFieldReadAction( index, fieldName, defaultValue, dataTable );
 
-				case ParameterTypeId.Int16:
+				case ParameterTypeId.SmallInt:
 					return new NullableInt16FieldReadAction( index, fieldName, defaultValue, dataTable );
 
-				case ParameterTypeId.Int32:
+				case ParameterTypeId.Int:
 					return new NullableInt32FieldReadAction( index, fieldName, defaultValue, dataTable );
 
-				case ParameterTypeId.Int64:
+				case ParameterTypeId.BigInt:
 					return new NullableInt64FieldReadAction( index, fieldName, defaultValue, dataTable );
 
-				case ParameterTypeId.Single:
+				case ParameterTypeId.Real:
 					return new NullableSingleFieldReadAction( index, fieldName, defaultValue, dataTable );
 
 				case ParameterTypeId.Double:
 					return new NullableDoubleFieldReadAction( index, fieldName, defaultValue, dataTable );
 
 				case ParameterTypeId.Decimal:
-				case ParameterTypeId.Currency:
+				case ParameterTypeId.Money:
 				case ParameterTypeId.Number:
 					return new NullableDecimalFieldReadAction( index, fieldName, defaultValue, dataTable );
 
@@ -204,15 +203,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 				case ParameterTypeId.DateTimeWithOffset:
 					return new NullableDateTimeWithOffsetFieldReadAction( index, fieldName, defaultValue, dataTable, databaseServer );
 
-				case ParameterTypeId.String:
-				case ParameterTypeId.MultilineString:
-				case ParameterTypeId.LargeString:
-				case ParameterTypeId.Reference:
-				case ParameterTypeId.UserReference:
-				case ParameterTypeId.FileReference:
-				case ParameterTypeId.KeywordReference:
-				case ParameterTypeId.StringFormat:
-				case ParameterTypeId.CalculableString:
+				case ParameterTypeId.VarChar:
+				case ParameterTypeId.NVarChar:
+				case ParameterTypeId.Char:
+				case ParameterTypeId.NChar:
+				case ParameterTypeId.Text:
+				case ParameterTypeId.NText:
+				case ParameterTypeId.Html:
+				case ParameterTypeId.Rtf:
+				case ParameterTypeId.XML:
 					return new NullableStringFieldReadAction( index, fieldName, defaultValue, dataTable );
 
 				case ParameterTypeId.Guid:
@@ -226,26 +225,26 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 				case ParameterTypeId.Boolean:
 					return new BooleanFieldReadAction( index, fieldName, defaultValue, dataTable );
 
-				case ParameterTypeId.Byte:
+				case ParameterTypeId.TinyInt:
 					return new ByteFieldReadAction( index, fieldName, defaultValue, dataTable );
 
-				case ParameterTypeId.Int16:
+				case ParameterTypeId.SmallInt:
 					return new Int16FieldReadAction( index, fieldName, defaultValue, dataTable );
 
-				case ParameterTypeId.Int32:
+				case ParameterTypeId.Int:
 					return new Int32FieldReadAction( index, fieldName, defaultValue, dataTable );
 
-				case ParameterTypeId.Int64:
+				case ParameterTypeId.BigInt:
 					return new Int64FieldReadAction( index, fieldName, defaultValue, dataTable );
 
-				case ParameterTypeId.Single:
+				case ParameterTypeId.Real:
 					return new SingleFieldReadAction( index, fieldName, defaultValue, dataTable );
 
 				case ParameterTypeId.Double:
 					return new DoubleFieldReadAction( index, fieldName, defaultValue, dataTable );
 
 				case ParameterTypeId.Decimal:
-				case ParameterTypeId.Currency:
+				case ParameterTypeId.Money:
 				case ParameterTypeId.Number:
 					return new DecimalFieldReadAction( index, fieldName, defaultValue, dataTable );
 
@@ -257,15 +256,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 				case ParameterTypeId.DateTimeWithOffset:
 					return new DateTimeWithOffsetFieldReadAction( index, fieldName, defaultValue, dataTable, databaseServer );
 
-				case ParameterTypeId.String:
-				case ParameterTypeId.MultilineString:
-				case ParameterTypeId.LargeString:
-				case ParameterTypeId.Reference:
-				case ParameterTypeId.UserReference:
-				case ParameterTypeId.FileReference:
-				case ParameterTypeId.KeywordReference:
-				case ParameterTypeId.StringFormat:
-				case ParameterTypeId.CalculableString:
+				case ParameterTypeId.VarChar:
+				case ParameterTypeId.NVarChar:
+				case ParameterTypeId.Char:
+				case ParameterTypeId.NChar:
+				case ParameterTypeId.Text:
+				case ParameterTypeId.NText:
+				case ParameterTypeId.Html:
+				case ParameterTypeId.Rtf:
+				case ParameterTypeId.XML:
 					return new StringFieldReadAction( index, fieldName, defaultValue, dataTable );
 
 				case ParameterTypeId.Guid:
@@ -279,7 +278,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 			switch( type ) {
 			case ParameterTypeId.Binary:
 			case ParameterTypeId.Image:
-			case ParameterTypeId.AccompanyingInfo:
+			case ParameterTypeId.VarBinary:
 			case ParameterTypeId.Icon:
 				return new ByteArrayFieldReadAction( index, fieldName, dataTable );
 			}

@@ -100,7 +100,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             return dataSet;
         }
 
-        protected override bool ReadItem(DbDataReader reader, DynamicDataSet objects)
+        protected override bool ReadRow(DbDataReader reader, DynamicDataSet objects)
         {
             int row = _table.AddRow();
 

@@ -11,6 +11,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.NLog.Extensions;
+using Search = SelroLia.DOCs.Data.Search;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 {
@@ -70,7 +71,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				var masterGroup = groupsGateway.GetParameterGroup(linkGroup.MasterGroupId, true);
 				// A hierarchy-links group that is subordinate to the main group is joined directly
 				// and filtered by ObjectId, instead of going through a linked select.
-				if(masterGroup.GroupType == ParameterGroupType.HierarchyLinks && masterGroup.MasterGroupId == mainGroup.Key.Id)
+				if(masterGroup.GroupType == ParameterGroupType.HierarchyTable && masterGroup.MasterGroupId == mainGroup.Key.Id)
 				{
 					//Выборка из справочника на основе подчинённой иерархии
 					query.AddJoin(reader.Table(masterGroup, true), JoinType.LeftOuter).JoinWithNoLock().On
@@ -93,7 +94,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				}
 				else
 				{
-					oneOfTerm = query.Where.AddOneOfTerm(mainGroup, mainGroup.GroupType == ParameterGroupType.HierarchyLinks ? SystemFields.ObjectId : SystemFields.Id, linksQueue.Current);
+					oneOfTerm = query.Where.AddOneOfTerm(mainGroup, mainGroup.GroupType == ParameterGroupType.HierarchyTable ? SystemFields.ObjectId : SystemFields.Id, linksQueue.Current);
 				}
 
 				// Records how the one-of filter was materialised, as a temp table or as literal
@@ -111,7 +112,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					return;
 				// Hierarchy objects are matched on ParentID, so rows under the linked parent are
 				// selected instead of the parent itself.
-				var mainGroupFieldName = mainGroup.GroupType == ParameterGroupType.Hierarchy ? SystemFields.ParentID : SystemFields.Id;
+				var mainGroupFieldName = mainGroup.GroupType == ParameterGroupType.HierarchyTable ? SystemFields.ParentID : SystemFields.Id;
 				query.WithOneOfTerm(mainGroup, mainGroupFieldName, linkedObjectsSelect);
 			}
 		}
@@ -193,7 +194,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			//если начало ссылки - родительская иерархия справочника - то ссылка берётся по подчинённому ключу а не по родительскому
 			bool isMasterGroup;
 
-			if(group.GroupType == ParameterGroupType.Hierarchy)
+			if(group.GroupType == ParameterGroupType.HierarchyTable)
 			{
 				// When the path starts from a parent hierarchy, its MasterGroupId is compared, so
 				// the link is taken by the subordinate key.
@@ -270,7 +271,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 						select.Where.AddTerm(linkedGroupAlias, Fields.CrossLinks.DeleteChangeListID, Search.OperationType.Equal, 0);
 						select.Where.AddOneOfTerm(linkedGroupAlias, Fields.CrossLinks.AddedClientViewID, 0, reader.ClientViewId);
 
-						if(reader.Settings.LoadDeleted == DeletedLoadSettings.NoLoad)
+						if(reader.Settings.LoadDeleted == DeletedLoadSettings.NotLoad)
 							select.Where.AddTerm(linkedGroupAlias, Fields.CrossLinks.DeletedClientViewID, Search.OperationType.NotEqual, reader.ClientViewId);
 
 						if(readReferences)
@@ -355,7 +356,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 						}
 
 						AddLinkTerms(reader, rootQuery, select, select.Where, group, linkedGroupAlias, linkAlias, isMasterGroup, index, linkGroup);
-						objectIdField = group.GroupType == ParameterGroupType.HierarchyLinks ? reader.Field(linkAlias, SystemFields.ObjectId) : reader.Field(linkAlias, SystemFields.Id);
+						objectIdField = group.GroupType == ParameterGroupType.HierarchyTable ? reader.Field(linkAlias, SystemFields.ObjectId) : reader.Field(linkAlias, SystemFields.Id);
 
 						if(addLinkFields)
 						{
@@ -380,7 +381,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 							tempSelect.AddField(linkedGroupAlias, isMasterGroup ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID);
 							AddLinkTerms(reader, rootQuery, tempSelect, tempSelect.Where, group, linkedGroupAlias, linkAlias, isMasterGroup, index, linkGroup);
 							var tempSelectObjectIdField = objectIdField;
-							objectIdField = group.GroupType == ParameterGroupType.HierarchyLinks ? reader.Field(linkAlias, SystemFields.ObjectId) : reader.Field(linkAlias, SystemFields.Id);
+							objectIdField = group.GroupType == ParameterGroupType.HierarchyTable ? reader.Field(linkAlias, SystemFields.ObjectId) : reader.Field(linkAlias, SystemFields.Id);
 
 							// On the last path step the master id filter must go into the inner
 							// distinct select. Once that select is wrapped as a join it can no
@@ -416,7 +417,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 						var nextJoin = select.AddJoin(linkGroup, linkedGroupAlias, JoinType.Inner);
 						nextJoin.On.AddTerm(linkedGroupAlias, isMasterGroup ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID, Search.OperationType.Equal, objectIdField);
 						AddLinkTerms(reader, rootQuery, select, nextJoin.On, group, linkedGroupAlias, linkAlias, isMasterGroup, index, linkGroup);
-						objectIdField = group.GroupType == ParameterGroupType.HierarchyLinks ? reader.Field(linkAlias, SystemFields.ObjectId) : reader.Field(linkAlias, SystemFields.Id);
+						objectIdField = group.GroupType == ParameterGroupType.HierarchyTable ? reader.Field(linkAlias, SystemFields.ObjectId) : reader.Field(linkAlias, SystemFields.Id);
 
 						if(isSubquery && index + 1 == linkPath.Count) //Add AddMasterIds (last condition) before we place select into subSelect
 						{
@@ -442,7 +443,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				}
 				else
 				{
-					if(group.GroupType == ParameterGroupType.Hierarchy)
+					if(group.GroupType == ParameterGroupType.HierarchyTable)
 					{
 						// A hierarchy step joins on the previous alias's ParentID, so the object's
 						// parent is followed instead of the object itself.
@@ -454,7 +455,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				}
 
 				reader.AddTerms(linkGroup, linkAlias, rootQuery, select.Where, index > 0, true, select);
-				objectIdField = group.GroupType == ParameterGroupType.HierarchyLinks ? reader.Field(linkAlias, SystemFields.ObjectId) : reader.Field(linkAlias, SystemFields.Id);
+				objectIdField = group.GroupType == ParameterGroupType.HierarchyTable ? reader.Field(linkAlias, SystemFields.ObjectId) : reader.Field(linkAlias, SystemFields.Id);
 				group = linkGroup;
 				prevGroupAlias = linkAlias;
 			}
@@ -574,7 +575,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				terms.AddTerm(linkAlias, LinkSystemFields.MasterType, Search.OperationType.NotEqual, isMaster ? 1 : 2);
 
 			// The recycle bin shows only deleted links that are not tied to any client view.
-			if(reader.Settings.LoadDeleted == DeletedLoadSettings.LoadOnlyMarkedForDeletion) // in RecyclerBin
+			if(reader.Settings.LoadDeleted == DeletedLoadSettings.DeletedOnly) // in RecyclerBin
 			{
 				terms.AddTerm(linkAlias, LinkSystemFields.IsDeleted, Search.OperationType.NotEqual, 0);
 				terms.AddTerm(linkAlias, LinkSystemFields.AddedClientViewID, Search.OperationType.Equal, 0);
@@ -589,7 +590,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					terms.AddOneOfTerm(linkAlias, LinkSystemFields.AddedClientViewID, 0, reader.ClientViewId);
 					// Links deleted in the current client view stay hidden unless deleted rows are
 					// requested. Object-instance links are exempt from this.
-					if(!reader.IsObjectInstanceLink(group, linkGroup) && reader.Settings.LoadDeleted == DeletedLoadSettings.NoLoad)
+					if(!reader.IsObjectInstanceLink(group, linkGroup) && reader.Settings.LoadDeleted == DeletedLoadSettings.NotLoad)
 						terms.AddTerm(linkAlias, LinkSystemFields.DeletedClientViewID, Search.OperationType.NotEqual, reader.ClientViewId);
 				}
 				else
@@ -598,7 +599,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				}
 			}
 
-			var idField = group.GroupType == ParameterGroupType.HierarchyLinks ? SystemFields.ObjectId : SystemFields.Id;
+			var idField = group.GroupType == ParameterGroupType.HierarchyTable ? SystemFields.ObjectId : SystemFields.Id;
 
 			var linkField = isMaster ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID;
 			var statusField = isMaster ? LinkSystemFields.MasterActualStatus : LinkSystemFields.SlaveActualStatus;
@@ -629,7 +630,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if(reader.ClientViewId > 0)
 			{
 				terms.AddOneOfTerm(linkAlias, Fields.CrossLinks.AddedClientViewID, 0, reader.ClientViewId);
-				if(reader.Settings.LoadDeleted == DeletedLoadSettings.NoLoad)
+				if(reader.Settings.LoadDeleted == DeletedLoadSettings.NotLoad)
 					terms.AddTerm(linkAlias, Fields.CrossLinks.DeletedClientViewID, Search.OperationType.NotEqual, reader.ClientViewId);
 			}
 			else
@@ -666,7 +667,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		{
 			var group = reader.GroupsGateway.GetParameterGroup(groupId, true);
 			// Hierarchy groups have no link table, so null is returned instead of a table.
-			if(group.GroupType == ParameterGroupType.Hierarchy)
+			if(group.GroupType == ParameterGroupType.HierarchyTable)
 				return null; //заглушка
 			var resultAll = new DynamicDataTable(SystemDataSetTables.LinkDataTable)
 			{

@@ -29,9 +29,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
                     ParameterGroup parameterGroup1 = parameterGroups.GetParameterGroup(num2, false, true, true);
                     ParameterGroup parameterGroup2 = (ParameterGroup) null;
                     if (parameterGroup1 != null) {
-                        if (parameterGroup1.HierarchyType == ParameterGroupHierarchyType.HierarchyReference)
+                        if (parameterGroup1.HierarchyType == ParameterGroupHierarchyType.Complex)
                             parameterGroup2 = parameterGroups.GetHierarchyGroup(num2, false);
-                        else if (parameterGroup1.GroupType == ParameterGroupType.CrossTable)
+                        else if (parameterGroup1.GroupType == ParameterGroupType.Link)
                             parameterGroup2 = parameterGroup1;
                     }
                     if (parameterGroup2 != null && addHierarchyTableId)
@@ -122,7 +122,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
             if (pathItemsInfo.RecursiveFilterLocation == RecursiveFilterLocation.AfterLink)
                 pathItemsInfo.AfterLinkPreparedPathItems = idList.GetRange(linkPathIndex + 1, idList.Count - linkPathIndex - 1);
             ParameterGroup parameterGroup1 = parameterGroups.GetParameterGroup(Math.Abs(idList[num - 1]), true);
-            if (parameterGroup1.GroupType == ParameterGroupType.CrossTable) {
+            if (parameterGroup1.GroupType == ParameterGroupType.Link) {
                 ParameterGroup masterGroup = parameterGroups.GetMasterGroup(parameterGroup1);
                 pathItemsInfo.LastReferencePathItems = new List<int>(2) {
                     masterGroup.Key.Id,
@@ -130,7 +130,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
                 };
                 pathItemsInfo.LastReferenceParameterGroups = parameterGroups.GetParameterGroups((IEnumerable<int>) pathItemsInfo.LastReferencePathItems, false, false, true, false);
             } else if (parameterGroup1.GroupType == ParameterGroupType.RecoursiveReference) {
-                if (parameterGroup1.HierarchyType == ParameterGroupHierarchyType.HierarchyReference) {
+                if (parameterGroup1.HierarchyType == ParameterGroupHierarchyType.Complex) {
                     ParameterGroup parameterGroup2 = parameterGroups.GetHierarchyGroup(parameterGroup1.Key.Id, false);
                     pathItemsInfo.LastReferencePathItems = new List<int>(2) {
                         parameterGroup1.Key.Id,

@@ -35,11 +35,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			var isNotHierarchy = group.HierarchyType == ParameterGroupHierarchyType.None;
 
 			// Without load settings only existing objects are assumed.
-			DeletedLoadSettings = (LoadSettings != null) ? LoadSettings.LoadDeleted : DeletedLoadSettings.OnlyExisting;
+			DeletedLoadSettings = (LoadSettings != null) ? LoadSettings.LoadDeleted : DeletedLoadSettings.NotLoad;
 
 			// The check is turned off for flat groups, for deleted-only loads and when caching is
 			// disabled for the group, so later steps do nothing.
-			if (isNotHierarchy || DeletedLoadSettings == DeletedLoadSettings.OnlyDeleted || ChildObjectsCache.IsReferenceCacheDisabled(GroupId))
+			if (isNotHierarchy || DeletedLoadSettings == DeletedLoadSettings.DeletedOnly || ChildObjectsCache.IsReferenceCacheDisabled(GroupId))
 				HasChildrenCheck = false;
 
 			// The clone is made only on first use, so Dispose frees it only if it was created.

@@ -202,11 +202,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// The first group must be an object hierarchy. Then either the second group is a
 			// citation of that hierarchy, or the second group is the same hierarchy and the third
 			// is its citation, which requires at least three items.
-			return CheckGroup(gateway, pathToParameter, 0, x => x.GroupType == ParameterGroupType.Hierarchy && x.HierarchyType == ParameterGroupHierarchyType.Objects)
+			return CheckGroup(gateway, pathToParameter, 0, x => x.GroupType == ParameterGroupType.HierarchyTable && x.HierarchyType == ParameterGroupHierarchyType.Objects)
 				// Можно фильтровать по иерархии
 				&& (CheckGroup(gateway, pathToParameter, 1, x => x.GroupType == ParameterGroupType.Citation && x.MasterGroupId == firstGroupId)
 				// Можно фильтровать по дочерним объектам
-				|| pathLength > 2 && CheckGroup(gateway, pathToParameter, 1, x => x.GroupType == ParameterGroupType.Hierarchy && x.Key.Id == firstGroupId)
+				|| pathLength > 2 && CheckGroup(gateway, pathToParameter, 1, x => x.GroupType == ParameterGroupType.HierarchyTable && x.Key.Id == firstGroupId)
 				&& CheckGroup(gateway, pathToParameter, 2, x => x.GroupType == ParameterGroupType.Citation && x.MasterGroupId == firstGroupId));
 
 			static bool CheckGroup(ParameterGroupsGateway gateway, List<int> items, int index, Func<ParameterGroup, bool> predicate)

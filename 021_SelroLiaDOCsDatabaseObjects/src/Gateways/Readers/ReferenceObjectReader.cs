@@ -259,7 +259,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                         parameterQuery.Where.AddTerm(group, Fields.CrossLinks.DeleteChangeListID, OperationType.Equal, 0);
                         parameterQuery.Where.AddOneOfTerm(group, Fields.CrossLinks.AddedClientViewID, new[] { 0, this.ClientViewId });
                         parameterQuery.Where.AddTerm<SystemFields, Fields.CrossLinks>(linkGroup, ownerGroup, SystemFields.LinkId, OperationType.Equal, group, isSource ? Fields.CrossLinks.SourceID : Fields.CrossLinks.TargetID);
-                        if (this.Settings.LoadDeleted == DeletedLoadSettings.OnlyLive)
+                        if (this.Settings.LoadDeleted == DeletedLoadSettings.NotLoad)
                         {
                             parameterQuery.Where.AddTerm(group, Fields.CrossLinks.DeletedClientViewID, "<>", this.ClientViewId);
                         }
@@ -284,7 +284,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                         parameterQuery.Where.AddOneOfTerm(group, LinkSystemFields.ClientViewId, new[] { 0, this.ClientViewId });
                         parameterQuery.Where.AddTerm<SystemFields, LinkSystemFields>(linkGroup, ownerGroup, SystemFields.LinkId, OperationType.Equal, group, (isMaster ? LinkSystemFields.MasterSiteId : LinkSystemFields.SlaveSiteId));
 
-                        if (this.Settings.LoadDeleted == DeletedLoadSettings.OnlyLive)
+                        if (this.Settings.LoadDeleted == DeletedLoadSettings.NotLoad)
                         {
                             parameterQuery.Where.AddTerm(group, LinkSystemFields.DeleteChangeListID, OperationType.NotEqual, this.ClientViewId);
                         }

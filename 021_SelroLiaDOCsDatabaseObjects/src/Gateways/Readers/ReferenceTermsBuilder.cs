@@ -49,13 +49,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
             // The caller's deleted setting is used only when the group supports desktop or recycle
             // bin and settings are given. Otherwise only non-deleted rows are loaded.
-            DeletedLoadSettings deletedLS = ((supportsDesktop | supportsRecycleBin) && settings != null) ? settings.LoadDeleted : DeletedLoadSettings.LoadActual;
+            DeletedLoadSettings deletedLS = ((supportsDesktop | supportsRecycleBin) && settings != null) ? settings.LoadDeleted : DeletedLoadSettings.NotLoad;
 
             if (supportsDesktop && clientViewId > 0)
             {
                 // When only deleted rows are wanted, the second branch (non-actual rows owned by
                 // this view) is left out, unless alwaysCheckLoadDeleted forces it back.
-                bool checkNotActual = deletedLS != DeletedLoadSettings.LoadDeleted || alwaysCheckLoadDeleted;
+                bool checkNotActual = deletedLS != DeletedLoadSettings.DeletedOnly || alwaysCheckLoadDeleted;
                 var termBlock = AddActualVersionTerms(tableAlias, where, clientViewId, checkNotActual);
                 // Deleted terms go into the AND block of the first branch only. Rows matched by
                 // the second branch are not filtered by deletion.
@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
             // alwaysCheckLoadDeleted overrides the setting and always restricts to IsDeleted = 0.
             if (alwaysCheckLoadDeleted)
-                AddDeletedTerms(DeletedLoadSettings.LoadActual, where, tableAlias);
+                AddDeletedTerms(DeletedLoadSettings.NotLoad, where, tableAlias);
             else
                 AddDeletedTerms(loadDeleted, where, tableAlias);
         }
@@ -125,7 +125,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                     var blockNodeInclude = termBlock.AddBlock(LogicalOperatorType.And, "", "");
                     blockNodeInclude.AddTerm(tableAlias, SystemFields.ProductStructureGuid, OperationType.Equal, 0);
-                    if (loadSettings.LoadDeleted == DeletedLoadSettings.LoadActual)
+                    if (loadSettings.LoadDeleted == DeletedLoadSettings.NotLoad)
                         blockNodeInclude.AddOneOfTerm(tableAlias, SystemFields.Guid, excludedNomenclature).Not = true;
                 }
                 else
@@ -162,10 +162,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // Any other setting adds no term, so deleted and non-deleted rows are both returned.
             switch (deletedLoadSetting)
             {
-                case DeletedLoadSettings.LoadActual:
+                case DeletedLoadSettings.NotLoad:
                     where.AddTerm(alias, SystemFields.IsDeleted, OperationType.Equal, 0);
                     break;
-                case DeletedLoadSettings.LoadDeleted:
+                case DeletedLoadSettings.DeletedOnly:
                     where.AddTerm(alias, SystemFields.IsDeleted, OperationType.Equal, 1);
                     break;
             }

@@ -240,7 +240,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                 // This check runs after the join has been added to the query, so a non-hierarchy
                 // group leaves a partly built join behind before throwing.
-                if (group.GroupType != ParameterGroupType.Hierarchy)
+                if (group.GroupType != ParameterGroupType.HierarchyTable)
                     throw new InvalidOperationException("hierarchyGroup");
 
                 owner.AddHierarchyTerms(groupsGateway.GetMasterGroup(group), join.On, remappedNewAlias);
@@ -326,7 +326,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     var masterGroup = groupsGateway.GetParameterGroup(currentGroup.MasterGroupId, true)
                         ?? throw new InvalidOperationException("GetParameterGroup");
 
-                    if (masterGroup.GroupType == ParameterGroupType.Hierarchy && !isLinkToSelf)
+                    if (masterGroup.GroupType == ParameterGroupType.HierarchyTable && !isLinkToSelf)
                     {
                         // A hierarchy master that is not a self-link is joined through its LinkId,
                         // using the default or remapped alias of the previous step.
@@ -636,7 +636,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if (isHierarchy)
             {
                 link = groupsGateway.GetParameterGroup(prevId, true, true, true);
-                isHierarchyComplex = link?.GroupType == ParameterGroupType.Hierarchy;
+                isHierarchyComplex = link?.GroupType == ParameterGroupType.HierarchyTable;
             }
 
             // This is a non-short-circuit OR (|), so both sides are always evaluated. The branch
@@ -1033,10 +1033,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				// IsDeleted term.
 				switch (deletedLoadSettings)
 				{				
-					case DeletedLoadSettings.OnlyDeleted:
+					case DeletedLoadSettings.DeletedOnly:
 						terms.AddTerm(remappedNewAlias, SystemFields.IsDeleted, OperationType.Equal, 1);
 						break;
-					case DeletedLoadSettings.SkipDeleted:
+					case DeletedLoadSettings.NotLoad:
 						terms.AddTerm(remappedNewAlias, SystemFields.IsDeleted, OperationType.Equal, 0);
 						break;
 				}
@@ -1098,9 +1098,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			new Dictionary<ParameterGroupType, SearchFieldAction>
 			{
 				{ParameterGroupType.Reference, BuildReferenceJoin},
-				{ParameterGroupType.Hierarchy, BuildHierarchyTableJoin},
+				{ParameterGroupType.HierarchyTable, BuildHierarchyTableJoin},
 				{ParameterGroupType.Table, BuildTableOneToOneJoin},
-                {ParameterGroupType.CommonDataTable, BuildCommonTableOneToOneJoin},
+                {ParameterGroupType.CommonTableOneToOne, BuildCommonTableOneToOneJoin},
 				{ParameterGroupType.TableOneToMany, BuildTableOneToManyJoin},
 				{ParameterGroupType.Link, BuildLinkJoin}
 			};

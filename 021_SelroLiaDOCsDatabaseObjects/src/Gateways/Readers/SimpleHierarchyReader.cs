@@ -267,7 +267,7 @@ public class SimpleHierarchyReader : ListReader
 
 		// Loading deleted objects here keeps desktop terms from hiding rows that are in the
 		// recycle bin.
-		var ldsettings = new ObjectLoadSettings() { LoadDeleted = DeletedLoadSettings.Loading };
+		var ldsettings = new ObjectLoadSettings() { LoadDeleted = DeletedLoadSettings.Load };
 		ReferenceTermsBuilder.AddDesktopTerms(
 			objectGroupAlias,
 			referenceJoin.On,

@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 			{
 				// Every group returned by GetLinks must be a link keeper; any other type stops the
 				// whole build with an exception.
-				if( linkGroup.GroupType != ParameterGroupType.LinkGroupsKeeper )
+				if( linkGroup.GroupType != ParameterGroupType.Link )
 					throw new InvalidOperationException( "Save links queries build error" );
 
 				// Не включать в сборку запросов те объекты, в которых гиперссылки создаваться не должны

@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 						// skipped each time.
 						if (!linksDataMap.TryGetValue(linkGroup, out var current))
 						{
-							if (linkGroup.GroupType != ParameterGroupType.LinkGroupsKeeper)
+							if (linkGroup.GroupType != ParameterGroupType.Link)
 								throw new InvalidOperationException("Save links queries build error");
 
 							if (linkGroup.ActivityStatus != GroupActivityStatus.Private)

@@ -227,7 +227,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             var objectIds = links.Select(link => link.ObjectId).Concat(links.Select(link => link.ParentId)).Distinct().ToList();
             var loadSettings = new DataLoadSettings
             {
-                Deleted = DeletedLoadSettings.IncludeDeleted,
+                Deleted = DeletedLoadSettings.Load,
                 SearchTerms = new Data.Search.TermGroup(),
             };
 
@@ -536,7 +536,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                                         .WithContext();
 
             // Deleted rows are included so removed links are still found and their state read.
-            gateway.AddAdditionalTerms(query.Where, alias, DeletedLoadSettings.IncludeDeleted, 0);
+            gateway.AddAdditionalTerms(query.Where, alias, DeletedLoadSettings.Load, 0);
             query.EncryptionSupported = gateway.EncryptionSupported;
             return query;
         }

@@ -76,7 +76,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Entities
 				throw new InvalidOperationException($"The hierarchy `{hierarchyGroup.Caption}` does not belong to the required group `{mainGroup.Caption}`");
 			}
 
-			if (hierarchyGroup.GroupType != ParameterGroupType.Hierarchy)
+			if (hierarchyGroup.GroupType != ParameterGroupType.HierarchyTable)
 			{
 				throw new InvalidOperationException($"The group `{hierarchyGroup.Caption}` is not a hierarchy");
 			}

@@ -28,8 +28,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Entities
 
 			return group.HierarchyType switch
 			{
-				ParameterGroupHierarchyType.SimpleHierarchy => new EntitySimpleHierarchyReader(settings, countOnlyMode, groupsGateway, sessionContext),
-				ParameterGroupHierarchyType.ComplexHierarchy => CreateComplex(settings, sessionContext, countOnlyMode, groupsGateway),
+				ParameterGroupHierarchyType.Simple => new EntitySimpleHierarchyReader(settings, countOnlyMode, groupsGateway, sessionContext),
+				ParameterGroupHierarchyType.Complex => CreateComplex(settings, sessionContext, countOnlyMode, groupsGateway),
 				_ => new EntityListReader(settings, countOnlyMode, groupsGateway, sessionContext),
 			};
 		}

@@ -216,7 +216,7 @@ internal static class AllChildrenBaseFilter
 
         // With hierarchy disabled there is no parent to follow, so the anchor row carries a parent
         // id of 0 and no recursion is added.
-        if (mainGroup.HierarchyType == ParameterGroupHierarchyType.Disabled)
+        if (mainGroup.HierarchyType == ParameterGroupHierarchyType.None)
         {
             query.AddField(appropriateObjectsTable, "Ref_s_ObjectID").AddField(appropriateObjectsTable, "Hier_s_PK")
                 .AddValueField(0, mainQuery.Field(SystemFields.ParentId));
@@ -233,7 +233,7 @@ internal static class AllChildrenBaseFilter
                 .TryAddJoinMapping(join, hierarchyGroup ?? mainGroup, string.Empty);
         }
 
-        if (mainGroup.HierarchyType == ParameterGroupHierarchyType.Disabled)
+        if (mainGroup.HierarchyType == ParameterGroupHierarchyType.None)
         {
             return;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 using SelroLia.DOCs.Common;
@@ -35,18 +36,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 
 			// A pattern match on text or offset date values is applied to a string form of the
 			// field. The alias is cleared because the field is now a function expression.
-			if ((args.FirstOperand.ParameterType == ParameterTypeId.Text || args.FirstOperand.ParameterType == ParameterTypeId.MultilineText || args.FirstOperand.ParameterType == ParameterTypeId.HtmlText || args.FirstOperand.ParameterType == ParameterTypeId.DateTimeWithOffset) &&
+			if ((args.FirstOperand.ParameterType == ParameterTypeId.Text || args.FirstOperand.ParameterType == ParameterTypeId.NText || args.FirstOperand.ParameterType == ParameterTypeId.Html || args.FirstOperand.ParameterType == ParameterTypeId.DateTimeWithOffset) &&
 				(args.SearchTerm.Operation == OperationType.Like || args.SearchTerm.Operation == OperationType.NotLike || args.SearchTerm.Operation == OperationType.MatchMask || args.SearchTerm.Operation == OperationType.NotMatchMask))
 			{
 				args.FirstOperand.Alias = String.Empty;
 				args.FirstOperand.Field = args.Query.SysFunc.CastDateTimeToString(args.FirstOperand.Field);
-				args.FirstOperand.ParameterType = ParameterTypeId.TextListItem;
-				args.ParameterType = ParameterTypeId.TextListItem;
+				args.FirstOperand.ParameterType = ParameterTypeId.NVarChar;
+				args.ParameterType = ParameterTypeId.NVarChar;
 			}
 
 			// On Oracle, list and range comparisons of text list values cast the field to string
 			// first.
-			if (args.ParameterType == ParameterTypeId.TextListItem && args.Database.DatabaseServer == DatabaseServerType.Oracle &&
+			if (args.ParameterType == ParameterTypeId.NVarChar && args.Database.DatabaseServer == DatabaseServerType.Oracle &&
 				(args.SearchTerm.Operation == OperationType.IsOneOf || args.SearchTerm.Operation == OperationType.IsNotOneOf ||
 				args.SearchTerm.Operation == OperationType.GreaterThanOrEqual || args.SearchTerm.Operation == OperationType.GreaterThan ||
 				args.SearchTerm.Operation == OperationType.LessThanOrEqual || args.SearchTerm.Operation == OperationType.LessThan))
@@ -61,11 +62,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 			switch (args.SearchTerm.Operation)
 			{
 				case OperationType.IsOneOf:
-					args.TermBlock.AddOneOfTerm(isAliasExists ? args.FirstOperand.Alias : String.Empty, args.FirstOperand.Field, args.Value, args.ParameterType);
+					args.TermBlock.AddOneOfTerm(isAliasExists ? args.FirstOperand.Alias : String.Empty, args.FirstOperand.Field, (IEnumerable)args.Value, args.ParameterType);
 					break;
 
 				case OperationType.IsNotOneOf:
-					args.TermBlock.AddOneOfTerm(isAliasExists ? args.FirstOperand.Alias : String.Empty, args.FirstOperand.Field, args.Value, args.ParameterType).Not = true;
+					args.TermBlock.AddOneOfTerm(isAliasExists ? args.FirstOperand.Alias : String.Empty, args.FirstOperand.Field, (IEnumerable)args.Value, args.ParameterType).Not = true;
 					break;
 
 				case OperationType.Contains:

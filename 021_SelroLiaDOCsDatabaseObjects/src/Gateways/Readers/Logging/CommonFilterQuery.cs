@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 		{
 			// Each group gets its own block with the group's operator, so nesting in the terms is
 			// kept in the SQL.
-			var newBlock = parentBlock.AddBlock(terms.DynamicOperator, "", "");
+			var newBlock = parentBlock.AddBlock((LogicalOperatorType)terms.DynamicOperator, "", "");
 			foreach (var groupItem in terms.Items)
 			{
 				if (groupItem.IsGroup)
@@ -55,7 +55,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 					throw new NotSupportedException(term.First?.GetType().Name ?? "First");
 				
 				bool isInList = false;
-				ParameterTypeId paramType = ParameterTypeId.TextListItem;
+				ParameterTypeId paramType = ParameterTypeId.NVarChar;
 
 				var valuesList = term.Second as ValueListOperand;
 				// OneOf and NotOneOf always need a value list. Contains and ContainsNo are treated
@@ -95,22 +95,22 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 							// A Contains value "abc" becomes "%abc%". A null value becomes "%%",
 							// which matches any string.
 							valueObj.Value = "%" + valueObj.Value?.GetString() + "%";
-							paramType = ParameterTypeId.TextListItem;
+							paramType = ParameterTypeId.NVarChar;
 							break;
 
 						case OperationType.Like:
 						case OperationType.NotLike:
-							paramType = ParameterTypeId.TextListItem;
+							paramType = ParameterTypeId.NVarChar;
 							break;
 
 						case OperationType.StartsWith:
 							valueObj.Value = valueObj.Value?.GetString() + "%";
-							paramType = ParameterTypeId.TextListItem;
+							paramType = ParameterTypeId.NVarChar;
 							break;
 
 						case OperationType.EndsWith:
 							valueObj.Value = "%" + valueObj.Value?.GetString();
-							paramType = ParameterTypeId.TextListItem;
+							paramType = ParameterTypeId.NVarChar;
 							break;
 						
 						case OperationType.Is:

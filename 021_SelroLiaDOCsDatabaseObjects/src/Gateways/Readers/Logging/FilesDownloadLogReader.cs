@@ -120,9 +120,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
             join.On.AddTerm(_filesAlias, SystemFields.Version, "=", 1);
             // Inner joins: a history row with no client view, or a client view with no user, is
             // left out of the result.
-            query.AddJoin(SystemTables.ClientViews, _clientViewsAlias)
+            query.AddJoin(SystemTables.ClientViews, _clientViewsAlias, JoinType.Inner)
                 .On.AddTerm(_filesHistoryAlias, Fields.FilesHistory.ClientViewID, "=", _clientViewsAlias, Fields.ClientViews.s_ClientViewID);
-            query.AddJoin(_usersTableName, _usersAlias)
+            query.AddJoin(_usersTableName, _usersAlias, JoinType.Inner)
                 .On.AddTerm(_usersAlias, SystemFields.ObjectID, "=", _clientViewsAlias, Fields.ClientViews.UserID);
 
             // Left join, because the host id in history may have no matching host; such rows get a
@@ -256,17 +256,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
             return new Dictionary<string, OperandField>
             {
                 { "FileId",
-                    new OperandField(Field<Fields.FilesHistory>(_filesHistoryAlias, Fields.FilesHistory.FileID), _filesHistoryAlias, ParameterTypeId.Identifier)},
+                    new OperandField(Field<Fields.FilesHistory>(_filesHistoryAlias, Fields.FilesHistory.FileID), _filesHistoryAlias, ParameterTypeId.Int)},
                 { "Timestamp",
                     new OperandField(Field<Fields.FilesHistory>(_filesHistoryAlias, Fields.FilesHistory.Timestamp), _filesHistoryAlias, ParameterTypeId.DateTime)},
                 { "UserId",
-                    new OperandField(Field<Fields.Users>(_usersAlias, Fields.Users.s_ObjectID), _usersAlias, ParameterTypeId.Identifier)},
+                    new OperandField(Field<Fields.Users>(_usersAlias, Fields.Users.s_ObjectID), _usersAlias, ParameterTypeId.Int)},
                 { "HostId",
-                    new OperandField(Database.SystemFunctions.IsNull(Field<Fields.Hosts>(_hostsAlias, Fields.Hosts.HostID), _unknownHostId), string.Empty, ParameterTypeId.Identifier)},
+                    new OperandField(Database.SystemFunctions.IsNull(Field<Fields.Hosts>(_hostsAlias, Fields.Hosts.HostID), _unknownHostId), string.Empty, ParameterTypeId.Int)},
                 { "ClientAddress",
-                    new OperandField(Field<Fields.FilesHistory>(_filesHistoryAlias, Fields.FilesHistory.ClientAddress), _filesHistoryAlias, ParameterTypeId.String)},
+                    new OperandField(Field<Fields.FilesHistory>(_filesHistoryAlias, Fields.FilesHistory.ClientAddress), _filesHistoryAlias, ParameterTypeId.NVarChar)},
                 { "LocalPath",
-                    new OperandField(Field<Fields.FilesHistory>(_filesHistoryAlias, Fields.FilesHistory.LocalPath), _filesHistoryAlias, ParameterTypeId.String)},
+                    new OperandField(Field<Fields.FilesHistory>(_filesHistoryAlias, Fields.FilesHistory.LocalPath), _filesHistoryAlias, ParameterTypeId.NVarChar)},
             };
         }
 

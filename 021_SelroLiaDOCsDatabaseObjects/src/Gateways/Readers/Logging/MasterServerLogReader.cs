@@ -101,18 +101,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 
 			return new Dictionary<string, OperandField>
 			{
-				{ "PK", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.PK), logAlias, ParameterTypeId.Logical) },
+				{ "PK", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.PK), logAlias, ParameterTypeId.Boolean) },
 				{ "EventTime", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.EventTime), logAlias, ParameterTypeId.DateTime) },
-				{ "Transaction", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.Transaction), logAlias, ParameterTypeId.Reference) },
+				{ "Transaction", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.Transaction), logAlias, ParameterTypeId.Int) },
 				{ "EventType", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.EventType), logAlias, ParameterTypeId.Int) },
-				{ "Description", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.Description), logAlias, ParameterTypeId.String) },
-                { "Source", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.Source), logAlias, ParameterTypeId.Reference) },
-				{ "Receiver", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.Receiver), logAlias, ParameterTypeId.Reference) },
-				{ "Reference", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.Reference), logAlias, ParameterTypeId.Reference) },
-				{ "MasterServer", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.MasterServer), logAlias, ParameterTypeId.Reference) },
-				{ "MasterDataBinding", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.MasterDataBinding), logAlias, ParameterTypeId.Reference) },
-				{ "ExecutionPlace", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.ExecutionPlace), logAlias, ParameterTypeId.Enum) },
-				{ "User", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.User), logAlias, ParameterTypeId.Reference) },
+				{ "Description", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.Description), logAlias, ParameterTypeId.NVarChar) },
+                { "Source", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.Source), logAlias, ParameterTypeId.Int) },
+				{ "Receiver", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.Receiver), logAlias, ParameterTypeId.Int) },
+				{ "Reference", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.Reference), logAlias, ParameterTypeId.Int) },
+				{ "MasterServer", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.MasterServer), logAlias, ParameterTypeId.Int) },
+				{ "MasterDataBinding", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.MasterDataBinding), logAlias, ParameterTypeId.Int) },
+				{ "ExecutionPlace", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.ExecutionPlace), logAlias, ParameterTypeId.Int) },
+				{ "User", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.User), logAlias, ParameterTypeId.Int) },
 			};
 		}
 

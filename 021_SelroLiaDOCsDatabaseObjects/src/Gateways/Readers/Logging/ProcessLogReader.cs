@@ -99,22 +99,22 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 
             return new Dictionary<string, OperandField>
             {
-                { "PK", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.PK), logAlias, ParameterTypeId.Logical) },
-                { "Task", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.Task), logAlias, ParameterTypeId.Reference) },
+                { "PK", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.PK), logAlias, ParameterTypeId.Boolean) },
+                { "Task", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.Task), logAlias, ParameterTypeId.Int) },
                 { "StartDate", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.StartDate), logAlias, ParameterTypeId.DateTime) },
                 { "EndDate", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.EndDate), logAlias, ParameterTypeId.DateTime) },
-                { "Process", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.Process), logAlias, ParameterTypeId.Reference) },
-                { "MainProcess", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.MainProcess), logAlias, ParameterTypeId.Reference) },
-                { "ActiveAction", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.ActiveAction), logAlias, ParameterTypeId.Reference) },
-                { "ParentActiveAction", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.ParentActiveAction), logAlias, ParameterTypeId.Reference) },
-                { "Procedure", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.Procedure), logAlias, ParameterTypeId.Reference) },
-                { "State", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.State), logAlias, ParameterTypeId.Reference) },
-                { "Transition", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.Transition), logAlias, ParameterTypeId.Reference) },
+                { "Process", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.Process), logAlias, ParameterTypeId.Int) },
+                { "MainProcess", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.MainProcess), logAlias, ParameterTypeId.Int) },
+                { "ActiveAction", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.ActiveAction), logAlias, ParameterTypeId.Int) },
+                { "ParentActiveAction", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.ParentActiveAction), logAlias, ParameterTypeId.Int) },
+                { "Procedure", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.Procedure), logAlias, ParameterTypeId.Int) },
+                { "State", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.State), logAlias, ParameterTypeId.Int) },
+                { "Transition", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.Transition), logAlias, ParameterTypeId.Int) },
                 { "Event", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.Event), logAlias, ParameterTypeId.Int) },
                 { "ThreadId", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.ThreadId), logAlias, ParameterTypeId.Int) },
                 { "ThreadCount", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.ThreadCount), logAlias, ParameterTypeId.Int) },
                 { "TaskCount", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.TaskCount), logAlias, ParameterTypeId.Int) },
-                { "Result", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.Result), logAlias, ParameterTypeId.String) }
+                { "Result", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.Result), logAlias, ParameterTypeId.NVarChar) }
             };
         }
 

@@ -117,20 +117,20 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 
             return new Dictionary<string, OperandField>
             {
-                { "PK", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.PK), logAlias, ParameterTypeId.Logical) },
+                { "PK", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.PK), logAlias, ParameterTypeId.Boolean) },
                 { "EventTime", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.EventTime), logAlias, ParameterTypeId.DateTime) },
-                { "Transaction", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.Transaction), logAlias, ParameterTypeId.Reference) },
-                { "Description", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.Description), logAlias, ParameterTypeId.String) },
-                { "ExchangeMode", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.ExchangeMode), logAlias, ParameterTypeId.Enum) },
-                { "ProcessingMode", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.ProcessingMode), logAlias, ParameterTypeId.Enum) },
-                { "MasterDataBinding", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.MasterDataBinding), logAlias, ParameterTypeId.Reference) },
-                { "Path", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.Path), logAlias, ParameterTypeId.String) },
-                { "ExternalPath", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.ExternalPath), logAlias, ParameterTypeId.String) },
-                { "Comment", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.Comment), logAlias, ParameterTypeId.String) },
-                { "ObjectStatus", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.ObjectStatus), logAlias, ParameterTypeId.Enum) },
-                { "Status", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.Status), logAlias, ParameterTypeId.Enum) },
+                { "Transaction", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.Transaction), logAlias, ParameterTypeId.Int) },
+                { "Description", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.Description), logAlias, ParameterTypeId.NVarChar) },
+                { "ExchangeMode", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.ExchangeMode), logAlias, ParameterTypeId.Int) },
+                { "ProcessingMode", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.ProcessingMode), logAlias, ParameterTypeId.Int) },
+                { "MasterDataBinding", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.MasterDataBinding), logAlias, ParameterTypeId.Int) },
+                { "Path", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.Path), logAlias, ParameterTypeId.NVarChar) },
+                { "ExternalPath", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.ExternalPath), logAlias, ParameterTypeId.NVarChar) },
+                { "Comment", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.Comment), logAlias, ParameterTypeId.NVarChar) },
+                { "ObjectStatus", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.ObjectStatus), logAlias, ParameterTypeId.Int) },
+                { "Status", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.Status), logAlias, ParameterTypeId.Int) },
                 { "UserId", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.UserId), logAlias, ParameterTypeId.Int) },
-                { "HostName", new OperandField(Field<Fields.Hosts>(hostAlias, Fields.Hosts.HostName), hostAlias, ParameterTypeId.String) },
+                { "HostName", new OperandField(Field<Fields.Hosts>(hostAlias, Fields.Hosts.HostName), hostAlias, ParameterTypeId.NVarChar) },
             };
         }
 

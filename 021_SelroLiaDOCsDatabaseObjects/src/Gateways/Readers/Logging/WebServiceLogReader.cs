@@ -124,19 +124,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 
             return new Dictionary<string, OperandField>
             {
-                { "PK", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.PK), logAlias, ParameterTypeId.Logical) },
+                { "PK", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.PK), logAlias, ParameterTypeId.Boolean) },
                 { "EventTime", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.EventTime), logAlias, ParameterTypeId.DateTime) },
-                { "WebServiceGuid", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.WebServiceGuid), logAlias, ParameterTypeId.String) },
-                { "ServiceContract", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.ServiceContract), logAlias, ParameterTypeId.String) },
-                { "OperationName", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.OperationName), logAlias, ParameterTypeId.String) },
+                { "WebServiceGuid", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.WebServiceGuid), logAlias, ParameterTypeId.NVarChar) },
+                { "ServiceContract", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.ServiceContract), logAlias, ParameterTypeId.NVarChar) },
+                { "OperationName", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.OperationName), logAlias, ParameterTypeId.NVarChar) },
                 { "UserId", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.UserId), logAlias, ParameterTypeId.Int) },
                 { "ClientViewId", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.ClientViewId), logAlias, ParameterTypeId.Int) },
                 { "HostId", new OperandField(Field<Fields.ClientViews>(clientViewsAlias, Fields.ClientViews.HostID), clientViewsAlias, ParameterTypeId.Int) },
-                { "ExecutionPlace", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.ExecutionPlace), logAlias, ParameterTypeId.Enum) },
-                { "ProtocolType", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.ProtocolType), logAlias, ParameterTypeId.Enum) },
-                { "Uri", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.Uri), logAlias, ParameterTypeId.String) },
-                { "Request", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.Request), logAlias, ParameterTypeId.String) },
-                { "Response", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.Response), logAlias, ParameterTypeId.String) }
+                { "ExecutionPlace", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.ExecutionPlace), logAlias, ParameterTypeId.Int) },
+                { "ProtocolType", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.ProtocolType), logAlias, ParameterTypeId.Int) },
+                { "Uri", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.Uri), logAlias, ParameterTypeId.NVarChar) },
+                { "Request", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.Request), logAlias, ParameterTypeId.NVarChar) },
+                { "Response", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.Response), logAlias, ParameterTypeId.NVarChar) }
             };
         }
 

@@ -1,0 +1,6 @@
+// Namespaces of 018 that files of this part import (using directives) but that hold no type:
+// 018 declares them empty (018 src/Namespaces.cs), and an empty namespace does not reach another
+// assembly, so they are declared here too for those directives to resolve.
+namespace SelroLia.DOCs.Database.Select.Tables { }
+namespace SelroLia.DOCs.Database.Tables { }
+namespace SelroLia.DOCs.Database.Update { }
