@@ -3079,7 +3079,7 @@ namespace SelroLia.DOCs.Database.Select
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public MappingBaseJoin TryAddJoinMapping(Join joinMapping,
-            string joinedTableName, string previousGroupAlias, bool isTemporaryJoin)
+            string joinedTableName, string previousGroupAlias = "", bool isTemporaryJoin = false)
         {
             return JoinsMapping?.AddJoin(joinMapping, joinedTableName, previousGroupAlias, isTemporaryJoin);
         }

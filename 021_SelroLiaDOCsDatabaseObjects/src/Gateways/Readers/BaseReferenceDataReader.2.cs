@@ -127,7 +127,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 							continue;
 					}
 
-					if (auxiliaryGroup?.ActivityStatus == GroupActivityStatus.Active)
+					if (auxiliaryGroup?.ActivityStatus == GroupActivityStatus.Normal)
 					{
 						if (orderParameter.IsSystem)
 						{

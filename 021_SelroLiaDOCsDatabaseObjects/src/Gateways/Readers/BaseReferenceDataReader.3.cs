@@ -293,8 +293,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             string tableAlias,
             SelectQueryBuilder rootQuery,
             TermBlock termBlock,
-            bool linked,
-            bool addAccessTerms,
+            bool linked = false,
+            bool addAccessTerms = true,
             SelectQueryBuilder queryForAddAccessJoins = null)
         {
             // Desktop terms are skipped only for unlinked queries where IgnoreDesktopTerms is set;

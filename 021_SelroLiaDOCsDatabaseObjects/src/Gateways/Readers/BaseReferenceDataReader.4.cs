@@ -31,11 +31,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			{
 				if(isDigitalStructureFilter)
 				{
-					searchTerms = searchTerms.FindTermGroup(x => x.ItemType != TermGroupItemType.DigitalStructureInfo);
+					searchTerms = searchTerms.FindTermGroup(x => x.ItemType != TermGroupItemType.DigitalStructure);
 				}
 				else
 				{
-					searchTerms = searchTerms.FindTermGroup(x => x.ItemType == TermGroupItemType.DigitalStructureInfo);
+					searchTerms = searchTerms.FindTermGroup(x => x.ItemType == TermGroupItemType.DigitalStructure);
 				}
 			}
 
@@ -207,7 +207,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				var innerBlock = block;
 				if(termGroupItem.IsGroup && termGroupItem is TermGroup innerTermGroup)
 				{
-					if(!args.IsDigitalStructureFilter && innerTermGroup.ItemType == TermGroupItemType.DigitalStructureInfo) continue;
+					if(!args.IsDigitalStructureFilter && innerTermGroup.ItemType == TermGroupItemType.DigitalStructure) continue;
 
 					var innerArgs = AddGroupTermsArgs.MakeFrom(args, innerTermGroup, innerBlock, args.TermsLevel + 1, index);
 					innerArgs.Not = prepareNot;

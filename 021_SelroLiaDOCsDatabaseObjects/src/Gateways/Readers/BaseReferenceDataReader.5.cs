@@ -204,7 +204,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                     #region CrossLinks differently
 
-                    if (dd != null && paramGroup.LinkType == LinkType.CrossLinksTable &&
+                    if (dd != null && paramGroup.LinkType == LinkType.ManyToMany &&
                         paramName.EndsWith(Field(Fields.CrossLinks.SlaveID)) && paramType == ParameterTypeId.Int)
                     {
                         bool isContains = term.Operation == OperationType.List_Contains;
@@ -442,7 +442,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                 // Nullable parameters and system fields are tested with a real
                                 // NULL check. Other parameters store an empty-string value
                                 // instead, so they are compared with that value.
-                                if (searchTarget == SearchTargets.Parameters && (isSystemField || paramInfo.Nullable))
+                                if (searchTarget == SearchTargets.Parameter && (isSystemField || paramInfo.Nullable))
                                 {
                                     defaultValue = null;
                                 }
@@ -581,7 +581,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                             #region CrossLinks differently
 
-                            if (paramGroup.LinkType == LinkType.CrossLinksTable && paramType == ParameterTypeId.Int)
+                            if (paramGroup.LinkType == LinkType.ManyToMany && paramType == ParameterTypeId.Int)
                             {
                                 // A single cross link value in "{group/id}" form is split into a
                                 // group condition and an id condition, both using the same

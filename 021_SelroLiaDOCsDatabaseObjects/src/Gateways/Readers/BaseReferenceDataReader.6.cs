@@ -261,6 +261,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
         #region Prepare Search By Parameter As Value
 
+        /// <summary>
+        /// The field expression cast to text, so that it compares with a string operand.
+        /// </summary>
+        private string CreateCastExpression(string fieldExpression) => SysFunc.CastToString(fieldExpression);
+
         private void PrepareSearchByParameterAsValue(
             SearchFieldParameterContext context,
             TermBlock termBlock,
@@ -279,11 +284,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             var rightParameterInfo = rightFieldResult.ParameterInfo;
             var isLeftParameterAttachedAsValue =
                 leftFieldResult.SystemField == SystemFields.None
-                && leftSearchField.SearchTarget is not (SearchTargets.FullText or SearchTargets.Content)
+                && leftSearchField.SearchTarget is not SearchTargets.FileContent
                 && leftParameterInfo.Nullable;
             var isRightParameterAttachedAsValue =
                 rightFieldResult.SystemField == SystemFields.None
-                && rightSearchField.SearchTarget is not (SearchTargets.FullText or SearchTargets.Content)
+                && rightSearchField.SearchTarget is not SearchTargets.FileContent
                 && rightParameterInfo.Nullable;
 
             var leftParameterType = leftFieldResult.ParameterType;
@@ -677,7 +682,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // Full-text and content searches without a parameter are typed as String. Everything
             // else takes the system field's type.
             fieldResult.ParameterType = parameterId == 0
-                && targetId is SearchTargets.FullText or SearchTargets.Content
+                && targetId is SearchTargets.FileContent
                     ? ParameterTypeId.NVarChar
                     : systemField.GetParameterType();
         }

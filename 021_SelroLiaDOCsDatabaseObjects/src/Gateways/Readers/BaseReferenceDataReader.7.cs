@@ -14,6 +14,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 using SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders;
 using SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.ApplicabilityTermsBuilder;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 using SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
@@ -109,8 +110,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					{
 						var searchTarget = field.SearchTarget;
 
-						buildStagesHistoryJoin = searchTarget == SearchTargets.ObjectStage;
-						buildStructureTypesJoin = searchTarget == SearchTargets.UsingInStructures;
+						buildStagesHistoryJoin = searchTarget == SearchTargets.ObjectStages;
+						buildStructureTypesJoin = searchTarget == SearchTargets.StructureTypes;
 					}
 					else if (i - 1 == firstGroupIndex)
 					{
@@ -167,7 +168,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 				// Aliases are built only for non-recursive search, for an empty alias, or when
 				// there is no parent object.
-				if (searchFieldResult.RecursiveSearchType == RecursiveSearchType.None || isEmptyAlias || context.ParentObjectID == 0)
+				if (searchFieldResult.RecursiveSearchType == RecursiveSearchType.Disabled || isEmptyAlias || context.ParentObjectID == 0)
 				{
 					if (buildStagesHistoryJoin)
 					{
@@ -368,7 +369,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				// appendix negates it.
 				var termGroupToProcess = isSearchTermArgs
 					? termGroup
-					: new TermGroup(TermGroupItemType.And)
+					: new TermGroup(TermGroupItemType.Default)
 					{
 						Items = new List<TermGroupItem>(new[]
 						{
@@ -609,11 +610,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			{
 				var tableAlias = PrepareTableAlias(this, searchFieldResult);
 
-				if (searchTarget is SearchTargets.ObjectStage or SearchTargets.UsingInStructures)
+				if (searchTarget is SearchTargets.ObjectStages or SearchTargets.StructureTypes)
 				{
 					ParameterTypeId parameterType;
 
-					if (searchTarget == SearchTargets.UsingInStructures)
+					if (searchTarget == SearchTargets.StructureTypes)
 					{
 						// Parameter id 0 means the structure type itself, not a parameter of it.
 						if (parameterId == 0)

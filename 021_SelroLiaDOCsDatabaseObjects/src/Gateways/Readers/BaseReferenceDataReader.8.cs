@@ -172,7 +172,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
             foreach (var group in groups)
             {
-                if(group.ActivityStatus == GroupActivityStatus.Active)
+                if(group.ActivityStatus == GroupActivityStatus.Normal)
                 {
                     if(group.GroupType == ParameterGroupType.Link)
                     {
@@ -261,7 +261,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 // The link table is only registered for loading when the reference group exists,
                 // is active and the link asks for objects; otherwise the read action gets a null
                 // table.
-                DynamicDataTable linkTable = linkReferenceGroup == null || linkReferenceGroup.ActivityStatus != GroupActivityStatus.Active || !linkInfo.LoadObjects ?
+                DynamicDataTable linkTable = linkReferenceGroup == null || linkReferenceGroup.ActivityStatus != GroupActivityStatus.Normal || !linkInfo.LoadObjects ?
                     null : AddTable(linkGroup, TableUsing.ReferenceLoad);
 
                 ReadActionGroup linkReadAction = linkInfo.ReadActions;

@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 		}
 
 		private bool NeedHasChildrenCheck(ParameterGroup mainGroup) {
-			return !Settings.Flags.HasFlag(AdditionalFlags.SkipHasChildrenCheck) && !(mainGroup.HierarchyType == ParameterGroupHierarchyType.None);
+			return !Settings.Flags.HasFlag(AdditionalFlags.OmitHasChildrenCheck) && !(mainGroup.HierarchyType == ParameterGroupHierarchyType.None);
 		}
 
 		private void LoadChildObjectsCache() {
@@ -139,7 +139,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 			ReferenceTermsBuilder.AddOwnerTerms(mainGroup, hasChildrenAlias, hasChildrenQueryMainConditionBlock, Settings);
 			
 			var classChildrenQuery = SelectQueryBuilder.Create(SystemTables.ClassChildren, classChildrenAlias, database).AddValueField(1).WithTerm(classChildrenAlias, Fields.ClassChildren.ClassID, OperationType.Equal, hasChildrenAlias, SystemFields.ClassID);
-			var digitalClassesValue = SysFunc.CastToInt32(String.Format("{0}", (byte)HasChildrenValue.DigitalClasses));
+			var digitalClassesValue = SysFunc.CastToInt32(String.Format("{0}", (byte)HasChildrenValue.Classes));
 			// With CheckOnlyHasSubfolders the subquery keeps only children whose class has class
 			// children and always returns DigitalClasses; without a match it returns no row and
 			// the read action falls back to 0.
@@ -150,7 +150,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 			else {
 				// Otherwise a child whose class has class children yields DigitalClasses and any
 				// other child yields Elements.
-				hasChildrenQuery.AddCaseField(hasChildrenQuery.BuildTemplate("HasChildren").When(new OneOfTerm(classChildrenQuery) { ExistsInSelect = true }, true).Then(digitalClassesValue, false).Else(SysFunc.CastToInt32(String.Format("{0}", (byte)HasChildrenValue.Elements)), false));
+				hasChildrenQuery.AddCaseField(hasChildrenQuery.BuildTemplate("HasChildren").When(new OneOfTerm(classChildrenQuery) { ExistsInSelect = true }, true).Then(digitalClassesValue, false).Else(SysFunc.CastToInt32(String.Format("{0}", (byte)HasChildrenValue.Objects)), false));
 			}
 
 			// Parameters of the subquery are copied so the outer query sends them with its own.

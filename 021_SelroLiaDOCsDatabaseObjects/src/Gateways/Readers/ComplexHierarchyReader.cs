@@ -160,7 +160,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                     for (var row = 0; row < loadedRowCount; row++)
                     {
-                        var id = firstColumn.GetInt32Value(ref row);
+                        var id = firstColumn.GetInt32Value(row);
                         // The shared set removes duplicates across levels, so cycles or repeated
                         // nodes are never queued twice and the loop ends.
                         if (_allObjectIds.Add(id))

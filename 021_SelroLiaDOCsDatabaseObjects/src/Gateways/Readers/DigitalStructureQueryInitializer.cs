@@ -309,7 +309,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		{
 			// Only the first AND/OR group in the filter applies. A group with a recursion-defining
 			// search field is left to the recursive search instead.
-			TermGroup digitalStructureTermGroup = loadSettings?.Filter?.Terms?.FindTermGroup(termGroup => termGroup.ItemType == TermGroupItemType.AndOrGroup, true);
+			TermGroup digitalStructureTermGroup = loadSettings?.Filter?.Terms?.FindTermGroup(termGroup => termGroup.ItemType == TermGroupItemType.DigitalStructure, true);
 			// Если есть поиск с полем, определяющим рекурсивность DSH, то в Hierarchy CTE эти условия не добавляем
 			if (digitalStructureTermGroup == null || digitalStructureTermGroup.HasAnyRecursiveSearchField())
 				return null;

@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             {
                 var pkRow = Table.AddRow();
                 var pk = reader.GetInt32(_index);
-                _pkColumn.SetValue(ref pkRow, ref pk);
+                _pkColumn.SetValue(pkRow, pk);
                 if (!base.InternalRead(reader, pkRow)) return false;
             }
             return true;

@@ -42,7 +42,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		protected override bool InternalRead( DbDataReader reader, int row )
 		{
 			var value = reader.GetBoolean( _index );
-			_column.SetValue( ref row, ref value );
+			_column.SetValue( row, value );
 
 			return true;
 		}
@@ -76,14 +76,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if( reader.IsDBNull( _index ) == true )
 			{
 				bool? value = null;
-				_column.SetValue( ref row, ref value );
+				_column.SetValue( row, value );
 			}
 			else
 			{
 				// Going through GetValue and ValuesHelper lets this accept stored values that are
 				// not native booleans, which GetBoolean would reject.
 				bool? value = ValuesHelper.GetBooleanValue( reader.GetValue( _index ), false );
-				_column.SetValue( ref row, ref value );
+				_column.SetValue( row, value );
 			}
 
 			return true;
@@ -116,7 +116,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		protected override bool InternalRead( DbDataReader reader, int row )
 		{
 			var value = reader.GetByte( _index );
-			_column.SetValue( ref row, ref value );
+			_column.SetValue( row, value );
 
 			return true;
 		}
@@ -146,7 +146,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if( reader.IsDBNull( _index ) == true )
 			{
 				byte? value = null;
-				_column.SetValue( ref row, ref value );
+				_column.SetValue( row, value );
 			}
 			else
 			{
@@ -154,7 +154,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				// Non-null values go through GetByte, so the provider's column must be a byte type
 				// or the read throws.
 				byte? value = reader.GetByte( _index );
-				_column.SetValue( ref row, ref value );
+				_column.SetValue( row, value );
 			}
 
 			return true;
@@ -186,7 +186,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		protected override bool InternalRead( DbDataReader reader, int row )
 		{
 			var value = reader.GetInt16( _index );
-			_column.SetValue( ref row, ref value );
+			_column.SetValue( row, value );
 
 			return true;
 		}
@@ -216,12 +216,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if( reader.IsDBNull( _index ) == true )
 			{
 				short? value = null;
-				_column.SetValue( ref row, ref value );
+				_column.SetValue( row, value );
 			}
 			else
 			{
 				short? value = reader.GetInt16( _index );
-				_column.SetValue( ref row, ref value );
+				_column.SetValue( row, value );
 			}
 
 			return true;
@@ -261,7 +261,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		protected override bool InternalRead( DbDataReader reader, int row )
 		{
 			var value = reader.GetInt32( _index );
-			_column.SetValue( ref row, ref value );
+			_column.SetValue( row, value );
 
 			return true;
 		}
@@ -291,12 +291,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if( reader.IsDBNull( _index ) == true )
 			{
 				int? value = null;
-				_column.SetValue( ref row, ref value );
+				_column.SetValue( row, value );
 			}
 			else
 			{
 				int? value = reader.GetInt32( _index );
-				_column.SetValue( ref row, ref value );
+				_column.SetValue( row, value );
 			}
 
 			return true;
@@ -328,7 +328,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		protected override bool InternalRead( DbDataReader reader, int row )
 		{
 			var value = reader.GetInt64( _index );
-			_column.SetValue( ref row, ref value );
+			_column.SetValue( row, value );
 
 			return true;
 		}
@@ -358,12 +358,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if( reader.IsDBNull( _index ) == true )
 			{
 				long? value = null;
-				_column.SetValue( ref row, ref value );
+				_column.SetValue( row, value );
 			}
 			else
 			{
 				long? value = reader.GetInt64( _index );
-				_column.SetValue( ref row, ref value );
+				_column.SetValue( row, value );
 			}
 
 			return true;
@@ -396,7 +396,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		{
 			// GetFloat is the ADO.NET name for reading a Single column.
 			var value = reader.GetFloat( _index );
-			_column.SetValue( ref row, ref value );
+			_column.SetValue( row, value );
 
 			return true;
 		}
@@ -426,12 +426,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if( reader.IsDBNull( _index ) == true )
 			{
 				float? value = null;
-				_column.SetValue( ref row, ref value );
+				_column.SetValue( row, value );
 			}
 			else
 			{
 				float? value = reader.GetFloat( _index );
-				_column.SetValue( ref row, ref value );
+				_column.SetValue( row, value );
 			}
 
 			return true;

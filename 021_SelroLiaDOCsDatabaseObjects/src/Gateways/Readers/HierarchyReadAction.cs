@@ -21,9 +21,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             _objectIdColumn = (Int32DynamicDataColumn)masterTable.Columns[0];
             _pkColumn = dataTable.AddInt32Column(RootReadAction.GetSystemFieldName(SystemFields.Id));
 
-            _resultTable = dataSet.AddTable(SystemDataTables.ResultTable, 2);
-            _resultObjectIdColumn = _resultTable.AddInt32Column(SystemDataTables.ResultObjectIdField);
-            _resultLinkPkColumn = _resultTable.AddInt32Column(SystemDataTables.ResultLinkPkField);
+            _resultTable = dataSet.AddTable(SystemDataSetTables.ResultTable, 2);
+            _resultObjectIdColumn = _resultTable.AddInt32Column(SystemDataSetTables.ResultObjectIdField);
+            _resultLinkPkColumn = _resultTable.AddInt32Column(SystemDataSetTables.ResultLinkPkField);
         }
 
         public HierarchyReadAction(int index, DynamicDataSet dataSet, DynamicDataTable masterTable, DynamicDataTable dataTable,

@@ -16,7 +16,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			ObjectIdColumn = (Int32DynamicDataColumn)masterTable.Columns[0];
 			// The instance id column is added to the data table and the Id field to the query, so
 			// both are set up together.
-			InstanceIdColumn = dataTable.AddInt32Column(GetSystemFieldName(Common.SystemFields.Id));
+			InstanceIdColumn = dataTable.AddInt32Column(RootReadAction.GetSystemFieldName(Common.SystemFields.Id));
 
 			query.AddField(instanceGroup, Common.SystemFields.Id);
 		}

@@ -101,7 +101,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// for the path [5, -5, 9] index 0 is found and the group ID becomes 5.
 			int recursiveGroupIndex = -1;
 			if (context.Field is RecursiveSearchField recursiveSearchField
-				&& recursiveSearchField.IsAnyOfRecursiveTypes(RecursiveSearchType.RecursiveUp))
+				&& recursiveSearchField.IsAnyOfRecursiveTypes(RecursiveSearchType.AllParents))
 			{
 				var pathToParameter = context.Field.PathToParameter;
 				// Bits are OR-ed in, so a type that was set earlier on the result is kept.
@@ -335,7 +335,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		internal static void CheckGroupActivityStatus(ParameterGroup group)
 		{
 			// A null group is ignored here; the caller is expected to reject it beforehand.
-			if (group != null && group.ActivityStatus != GroupActivityStatus.Active)
+			if (group != null && group.ActivityStatus != GroupActivityStatus.Normal)
 			{
 				throw Fault.Build(FaultType.NotFoundByProperty, group.Caption);
 			}

@@ -234,7 +234,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     parameterName += "_Swapped";
                 }
 
-                var isCrossLink = group.LinkType == LinkType.CrossLink;
+                var isCrossLink = group.LinkType == LinkType.ManyToMany;
                 HasLinkReadActionBase readAction;
                 // The non-short-circuit "|" means the table existence check always runs, even for
                 // cross links, whose data lives in the shared cross links table rather than in
@@ -430,7 +430,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         /// </summary>
         public bool CanLoad(ParameterInfo parameter)
         {
-            if (((ReferenceLoadSettings)Settings).Flags.HasFlag(AdditionalFlags.ExceptBinary) && ParameterTypeInfo.IsBinary(parameter.ParameterType))
+            if (((ReferenceLoadSettings)Settings).Flags.HasFlag(AdditionalFlags.SkipBinaryData) && ParameterTypeInfo.IsBinary(parameter.ParameterType))
             {
                 return false;
             }

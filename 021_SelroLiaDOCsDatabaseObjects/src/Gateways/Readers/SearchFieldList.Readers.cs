@@ -288,7 +288,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // earlier link in the path set LastLinkAlias, the filter is negative, and the
             // all-quantifier is off. It must be computed before LastLinkAlias is assigned below.
             var requestValueIsNull = term != null && string.IsNullOrEmpty(context.LastLinkAlias) && context.IsFilterNegativeOperation && !context.UseAllQuantifier;
-            context.LastLinkIsAnyReference = currentGroup.LinkType == LinkType.AvailableObject;
+            context.LastLinkIsAnyReference = currentGroup.LinkType == LinkType.AnyReference;
             if (context.LastLinkIsAnyReference)
             {
                 context.LastLinkAlias = alias;
@@ -730,7 +730,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 {
                     // In a recursive search with a given parent object no join is added, and the
                     // throw below fires unless the join already exists.
-                    if (searchFieldResult.RecursiveSearchType == Data.Search.RecursiveSearchType.None ||
+                    if (searchFieldResult.RecursiveSearchType == Data.Search.RecursiveSearchType.Disabled ||
                         context.ParentObjectID == 0)
                     {
                         join = query.AddJoin(hier, remappedNewAlias, context.JoinType);
@@ -774,7 +774,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 if (addHierarchyJoin)
                     owner.AddHierarchyTerms(searchFieldResult.Group, join.On, remappedNewAlias);
 
-                if (searchFieldResult.RecursiveSearchType == Data.Search.RecursiveSearchType.None ||
+                if (searchFieldResult.RecursiveSearchType == Data.Search.RecursiveSearchType.Disabled ||
                     context.ParentObjectID == 0)
                 {
                     // When the hierarchy join was reused, the group alias is appended so the group
@@ -820,7 +820,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             string remappedPrevAlias)
         {
             // Recursive searches rooted at a given parent object add no join here.
-            if (searchFieldResult.RecursiveSearchType != Data.Search.RecursiveSearchType.None && context.ParentObjectID != 0)
+            if (searchFieldResult.RecursiveSearchType != Data.Search.RecursiveSearchType.Disabled && context.ParentObjectID != 0)
                 return;
 
             var args = context.Args;

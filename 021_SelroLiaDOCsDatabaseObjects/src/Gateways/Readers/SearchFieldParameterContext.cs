@@ -209,8 +209,8 @@ sealed class SearchFieldParameterContext
 				operation == OperationType.NotLike ||
 				operation == OperationType.IsNotOneOf ||
 				operation == OperationType.NotContain ||
-				operation == OperationType.NotLikeRegexp ||
-				operation == OperationType.NotBroderThanOrEqual;
+				operation == OperationType.NotMatchMask ||
+				operation == OperationType.NotExists;
 
 			if (!isNegativeOperation)
 			{

@@ -5,6 +5,7 @@ using System.Linq;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
@@ -68,7 +69,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                             .WithOneOfTerm( SystemFields.ParentID, parents );
                         selectQueryBuilder.EncryptionSupported = gateway.EncryptionSupported;
 
-                        gateway.AddAdditionalTerms( selectQueryBuilder.Where );
+                        gateway.AddAdditionalTerms(selectQueryBuilder.Where, String.Empty);
 
                         using ( var dataReader = selectQueryBuilder.ExecuteReader() )
                         {

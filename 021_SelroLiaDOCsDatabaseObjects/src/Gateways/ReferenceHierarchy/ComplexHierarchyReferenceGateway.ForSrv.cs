@@ -80,7 +80,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             query.EncryptionSupported = gateway.EncryptionSupported;
 
             ParametersBuilder.AddFields(gateway, query, false, loadUserParameters);
-            gateway.AddAdditionalTerms(query.Where);
+            gateway.AddAdditionalTerms(query.Where, String.Empty);
 
             return query;
         }
@@ -103,10 +103,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                 return new List<HierarchyLinkData>();
 
             ICollection<HierarchyLinkData> result;
-            // With Both, only a single non-recursive query is built, so the ids are passed unsplit
+            // With Between, only a single non-recursive query is built, so the ids are passed unsplit
             // into a list; a link whose object and parent are both in the set appears once since
             // both terms go into one query.
-            if (relation == ComplexHierarchyReferenceGateway.LinksRelation.Both)
+            if (relation == ComplexHierarchyReferenceGateway.LinksRelation.Between)
             {
                 result = new List<HierarchyLinkData>();
                 ReadLinks(gateway, objects, relation, recursive, result, loadUserParameters);
@@ -140,7 +140,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 
             ICollection<int> result;
             var objectsList = objects.TakeList();
-            if (relation == ComplexHierarchyReferenceGateway.LinksRelation.Both)
+            if (relation == ComplexHierarchyReferenceGateway.LinksRelation.Between)
             {
                 result = new List<int>(objectsList.Count);
                 ReadLinksIds(gateway, objectsList, relation, recursive, result);
@@ -167,14 +167,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 
             // Both or a non-recursive request: a direct filter on ObjectId and/or ParentId. With
             // Children the filter is on ParentId, with Parents on ObjectId.
-            if (relation == ComplexHierarchyReferenceGateway.LinksRelation.Both || !recursive)
+            if (relation == ComplexHierarchyReferenceGateway.LinksRelation.Between || !recursive)
             {
                 if (relation != ComplexHierarchyReferenceGateway.LinksRelation.Children)
                     nonRecursiveQuery.WithOneOfTerm(SystemFields.ObjectId, objectIdsPart);
                 if (relation != ComplexHierarchyReferenceGateway.LinksRelation.Parents)
                     nonRecursiveQuery.WithOneOfTerm(SystemFields.ParentId, objectIdsPart);
 
-                gateway.AddAdditionalTerms(nonRecursiveQuery.Where);
+                gateway.AddAdditionalTerms(nonRecursiveQuery.Where, String.Empty);
 
                 result.Add(nonRecursiveQuery);
             }
@@ -219,7 +219,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                         .AddField(recursiveField)
                         .WithOneOfTerm(recursiveWithField, objectIdsPart);
 
-                gateway.AddAdditionalTerms(beginHierarchyQuery.Where);
+                gateway.AddAdditionalTerms(beginHierarchyQuery.Where, String.Empty);
 
                 var recursiveHierarchyQuery = SelectQueryBuilder.Create(recursionTableName, recursiveHierarchyName, database, false, true)
                    .SetQueryName("F4A65E7C-93A5-4F2A-88C3-FFEDC62D38AB")

@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 				else
 				{
 					if (throwIfNotFoundParentVersion)
-						throw Fault.Build(FaultType.ReferenceObjectNotFound, $"'{gateway.MasterGroup.Caption}':'{link.ParentId}'", new[] { gateway.MasterGroup.Caption, link.ParentId.ToString() });
+						throw Fault.Build(FaultType.ObjectNotFound, $"'{gateway.MasterGroup.Caption}':'{link.ParentId}'", new[] { gateway.MasterGroup.Caption, link.ParentId.ToString() });
 				}
 			}
 

@@ -41,11 +41,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 					throw new InvalidOperationException( "Save links queries build error" );
 
 				// Не включать в сборку запросов те объекты, в которых гиперссылки создаваться не должны
-				if( linkGroup.ActivityStatus != GroupActivityStatus.Private )
+				if( linkGroup.ActivityStatus != GroupActivityStatus.Normal )
 					continue;
 
 				// Если включены кросс-справочные ссылки
-				if( linkGroup.LinkType == LinkType.AnyReferenceLink )
+				if( linkGroup.LinkType == LinkType.AnyReference )
 				{
 					// Cross-reference links carry their own group and object ids; entries with
 					// either id zero are skipped below.
@@ -155,7 +155,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 		{
 			var builder = new MultipleLinkQueriesBuilder( gateway );
 			// Если включены кросс-справочные ссылки
-			if( linkGroup.LinkType == LinkType.AnyReferenceLink )
+			if( linkGroup.LinkType == LinkType.AnyReference )
 			{
 				var (linksToAddMap, linksToDeleteMap) = AnyReferenceLinkActionMapBuilder.BuildLinkMaps( linkGroup, adding, hierarchyLinks );
 

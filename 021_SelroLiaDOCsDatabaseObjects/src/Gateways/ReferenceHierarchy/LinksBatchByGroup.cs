@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 							if (linkGroup.GroupType != ParameterGroupType.Link)
 								throw new InvalidOperationException("Save links queries build error");
 
-							if (linkGroup.ActivityStatus != GroupActivityStatus.Private)
+							if (linkGroup.ActivityStatus != GroupActivityStatus.Normal)
 								continue;
 
 							current = new List<HierarchyLinkData>();

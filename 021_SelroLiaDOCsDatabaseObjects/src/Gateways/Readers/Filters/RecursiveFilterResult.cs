@@ -361,7 +361,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
 			((QueryBuilder) query).ParentQuery = originalQuery;
 
 			// основной терм, по котором происходит поиск
-			var groupTermsItem = new TermGroup(TermGroupItemType.And);
+			var groupTermsItem = new TermGroup(TermGroupItemType.Default);
 			groupTermsItem.Add(context.Term);
 			if (tryReverseOperation)
 			{
