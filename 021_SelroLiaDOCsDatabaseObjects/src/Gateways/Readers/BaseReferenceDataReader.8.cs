@@ -541,11 +541,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // если редактируемый объект не помещен ни в одно представление, то добавим условие на 0
             if (ClientViewId > 0)
             {
-                linkReferenceJoin.On.AddOneOfTerm(linkGroupAlias, LinkSystemFields.Ref_Desktop_ID, new[] {0, ClientViewId});
+                linkReferenceJoin.On.AddOneOfTerm(linkGroupAlias, LinkSystemFields.AddedClientViewID, new[] {0, ClientViewId});
 
                 if (!joinWasCreated && Settings.LoadDeleted != DeletedLoadSettings.RestoredAfterReferenceRemoval)
                 {
-                    linkReferenceJoin.On.AddTerm(linkGroupAlias, LinkSystemFields.Archival, OperationType.NotEqual, ClientViewId);
+                    linkReferenceJoin.On.AddTerm(linkGroupAlias, LinkSystemFields.DeletedClientViewID, OperationType.NotEqual, ClientViewId);
                 }
             }
             else
@@ -558,7 +558,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if(linkGroup.IsAsymmetricLink)
             {
                 var linkDirection = isMainGroupMaster ? LinkDirection.DetailToMaster : LinkDirection.MasterToDetail;
-                linkReferenceJoin.On.AddTerm(linkGroupAlias, LinkSystemFields.LinkDirection, OperationType.NotEqual, (int) linkDirection);
+                linkReferenceJoin.On.AddTerm(linkGroupAlias, LinkSystemFields.Direction, OperationType.NotEqual, (int) linkDirection);
             }
 
             var joinInfo = new JoinLinkGroupInfo(linkReferenceJoin, mainGroup, isMainGroupMaster, linkReadAction, linkGroup, linkReferenceGroup,

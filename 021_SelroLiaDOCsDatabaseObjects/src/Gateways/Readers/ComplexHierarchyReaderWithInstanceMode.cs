@@ -126,11 +126,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			var linkToObjectGroupAlias = Alias(linkToObjectGroup);
 
 			var instanceQueryInner = SelectQueryBuilder.Create(linkToObjectGroup, linkToObjectGroupAlias, Database)
-				.AddField(linkToObjectGroupAlias, LinkSystemFields.CashedSlaveID)
-				.AddField(linkToObjectGroupAlias, LinkSystemFields.CashedMasterID)
+				.AddField(linkToObjectGroupAlias, LinkSystemFields.SlaveID)
+				.AddField(linkToObjectGroupAlias, LinkSystemFields.MasterID)
 				.WithTerm(linkToObjectGroupAlias, LinkSystemFields.History, OperationType.Equal, 0)
-				.WithOneOfTerm(linkToObjectGroupAlias, LinkSystemFields.ClientViewID, new[] { 0, ClientViewId })
-				.WithTerm(linkToObjectGroupAlias, LinkSystemFields.Deleted, OperationType.NotEqual, ClientViewId);
+				.WithOneOfTerm(linkToObjectGroupAlias, LinkSystemFields.AddedClientViewID, new[] { 0, ClientViewId })
+				.WithTerm(linkToObjectGroupAlias, LinkSystemFields.DeletedClientViewID, OperationType.NotEqual, ClientViewId);
 
 			var instanceAlias = Alias(instanceGroup);
 
@@ -138,8 +138,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// holds the instance id depends on which side it is.
 			var instanceGroupMasterLinkFieldName =
 				linkToObjectGroup.MasterGroupId == instanceGroup.Key.Id
-				? LinkSystemFields.CashedMasterID
-				: LinkSystemFields.CashedSlaveID;
+				? LinkSystemFields.MasterID
+				: LinkSystemFields.SlaveID;
 
 			var instanceJoin = instanceQueryInner.AddJoin(instanceGroup, instanceAlias, JoinType.InnerNoLock);
 			instanceJoin.On.AddTerm(Field(linkToObjectGroupAlias, instanceGroupMasterLinkFieldName), OperationType.Equal, Field(instanceAlias, SystemFields.Id));
@@ -202,13 +202,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			var isInstanceGroupMasterInHierarchyGroup = linkToHierarchyGroup.MasterGroupId == instanceGroup.Key.Id;
 			if (!isInstanceGroupMasterInHierarchyGroup) // слэйв свойство во внешнем справочнике
 			{
-				linkToHierarchyGroupDirectKeyFieldName = LinkSystemFields.CashedSlaveID;
-				linkToHierarchyGroupReverseKeyFieldName = LinkSystemFields.CashedMasterID;
+				linkToHierarchyGroupDirectKeyFieldName = LinkSystemFields.SlaveID;
+				linkToHierarchyGroupReverseKeyFieldName = LinkSystemFields.MasterID;
 			}
 			else // мастер свойство во внешнем справочнике
 			{
-				linkToHierarchyGroupDirectKeyFieldName = LinkSystemFields.CashedMasterID;
-				linkToHierarchyGroupReverseKeyFieldName = LinkSystemFields.CashedSlaveID;
+				linkToHierarchyGroupDirectKeyFieldName = LinkSystemFields.MasterID;
+				linkToHierarchyGroupReverseKeyFieldName = LinkSystemFields.SlaveID;
 			}
 
 			var (instanceQueryInner, instanceGroupMasterLinkFieldName, linkToObjectGroupAlias) = BuildCommonInstancesCte(query, instanceGroup);
@@ -222,8 +222,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 			instanceQueryInner
 				.WithTerm(linkToHierarchyGroupAlias, LinkSystemFields.History, OperationType.Equal, 0)
-				.WithOneOfTerm(linkToHierarchyGroupAlias, LinkSystemFields.ClientViewID, new[] { 0, ClientViewId })
-				.WithTerm(linkToHierarchyGroupAlias, LinkSystemFields.Deleted, OperationType.NotEqual, ClientViewId);
+				.WithOneOfTerm(linkToHierarchyGroupAlias, LinkSystemFields.AddedClientViewID, new[] { 0, ClientViewId })
+				.WithTerm(linkToHierarchyGroupAlias, LinkSystemFields.DeletedClientViewID, OperationType.NotEqual, ClientViewId);
 
 			var linkToHierarchyGroupQuery = GetDigitalStructureCteQuery(instanceGroup.ObjectsInstancesData.MasterReferenceID);
 

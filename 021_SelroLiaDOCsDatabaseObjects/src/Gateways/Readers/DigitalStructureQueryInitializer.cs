@@ -484,26 +484,26 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				// below for the hierarchy link.
 				if (linkToObjectGroup.MasterGroupId != instancesGroup.Key.Id)
 				{
-					linkMasterObjectFieldInLink = LinkSystemFields.MasterObjectId;
+					linkMasterObjectFieldInLink = LinkSystemFields.MasterID;
 					hierarchyLinkFieldInLink = LinkSystemFields.SlaveID;
 				}
 				else
 				{
 					linkMasterObjectFieldInLink = LinkSystemFields.SlaveID;
-					hierarchyLinkFieldInLink = LinkSystemFields.MasterObjectId;
+					hierarchyLinkFieldInLink = LinkSystemFields.MasterID;
 				}
 
 				LinkSystemFields linkHierarchyObjectFieldInLink;
 				LinkSystemFields hierarchyObjectFieldInLink;
 				if (linkToHierarchyGroup.MasterGroupId != instancesGroup.Key.Id)
 				{
-					linkHierarchyObjectFieldInLink = LinkSystemFields.MasterObjectId;
+					linkHierarchyObjectFieldInLink = LinkSystemFields.MasterID;
 					hierarchyObjectFieldInLink = LinkSystemFields.SlaveID;
 				}
 				else
 				{
 					linkHierarchyObjectFieldInLink = LinkSystemFields.SlaveID;
-					hierarchyObjectFieldInLink = LinkSystemFields.MasterObjectId;
+					hierarchyObjectFieldInLink = LinkSystemFields.MasterID;
 				}
 
 				SelectQueryBuilder recursiveAltRepQuery = SelectQueryBuilder.Create(linkToObjectGroup, linkToObjectGroupAlias, database)
@@ -525,7 +525,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				instancesJoin.On.AddTerm(Reader.Field(instancesGroupAlias, SystemFields.ParentId), OperationType.Equal, instanceParentId);
 
 				Join linkToAltRepJoin = recursiveAltRepQuery.AddJoin(linkToAltRepGroup, linkToAltRepGroupAlias, JoinType.Inner);
-				linkToAltRepJoin.On.AddTerm(Reader.Field(instancesGroupAlias, SystemFields.Id), OperationType.Equal, Reader.Field(linkToAltRepGroupAlias, LinkSystemFields.MasterObjectId));
+				linkToAltRepJoin.On.AddTerm(Reader.Field(instancesGroupAlias, SystemFields.Id), OperationType.Equal, Reader.Field(linkToAltRepGroupAlias, LinkSystemFields.MasterID));
 				AddLinksTerms(linkToAltRepJoin.On, linkToAltRepGroupAlias);
 
 				Join altRepJoin = recursiveAltRepQuery.AddJoin(linkToObjectGroup, altRepFieldAlias, JoinType.Inner);
@@ -544,8 +544,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					TermBlock linkBlock = block.AddBlock(LogicalOperatorType.And, "LinkTerms");
 					linkBlock.AddTerm(queryAlias, LinkSystemFields.State, OperationType.Equal, 0);
 
-					linkBlock.AddOneOfTerm(queryAlias, LinkSystemFields.ClientViewId, new[] { 0, contextClientView });
-					linkBlock.AddTerm(queryAlias, LinkSystemFields.AltRepId, OperationType.NotEqual, contextClientView);
+					linkBlock.AddOneOfTerm(queryAlias, LinkSystemFields.AddedClientViewID, new[] { 0, contextClientView });
+					linkBlock.AddTerm(queryAlias, LinkSystemFields.DeletedClientViewID, OperationType.NotEqual, contextClientView);
 				}
 			}
 			else

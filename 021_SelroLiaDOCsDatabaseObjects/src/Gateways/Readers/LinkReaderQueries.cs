@@ -612,14 +612,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 			//Для удаленных объектов в связях (под корзиной)
 			var orBlock = terms.AddBlock(LogicalOperatorType.Or);
-			orBlock.AddTerm(linkAlias, LinkSystemFields.DeleteChangeListId, Search.OperationType.Equal, 0);
+			orBlock.AddTerm(linkAlias, LinkSystemFields.DeletedChangelistID, Search.OperationType.Equal, 0);
 
 			var existsAlias = "NotExistsNullChangeListIdLink";
 			var existsSelect = SelectQueryBuilder.Create(linkGroup, existsAlias, query.Database)
 				.AddValueField(1)
 				.WithTerm(existsAlias, LinkSystemFields.MasterID, Search.OperationType.Equal, linkAlias, LinkSystemFields.MasterID)
 				.WithTerm(existsAlias, LinkSystemFields.SlaveID, Search.OperationType.Equal, linkAlias, LinkSystemFields.SlaveID)
-				.WithTerm(existsAlias, LinkSystemFields.DeleteChangeListId, Search.OperationType.Equal, 0);
+				.WithTerm(existsAlias, LinkSystemFields.DeletedChangelistID, Search.OperationType.Equal, 0);
 			orBlock.AddOneOfNotExistsTerm(existsSelect);
 		}
 

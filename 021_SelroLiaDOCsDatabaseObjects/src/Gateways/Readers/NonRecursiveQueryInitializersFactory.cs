@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		/// </summary>
 		public static DigitalStructureQueryInitializer GetDigitalStructureInitializer(BaseReferenceDataReader reader, ParameterGroup parameterGroup, TermGroup externalDigitalStructureTermGroup = null)
 		{
-			ArgumentsValidator.ThrowIfReaderIsNull(reader);
+			ArgumentsValidator.ThrowIfReaderIsNull<BaseReferenceDataReader, DynamicDataSet>(reader);
 			ArgumentsValidator.ThrowIfParameterGroupIsNull(parameterGroup);
 
 			var platform = reader.DatabaseServer;

@@ -169,13 +169,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
             if (parameterTypeId < 0 & flag2 || flag3 && !flag2)
                 flag1 = false;
             if (flag1)
-                linkSystemFields = forLinkedReference ? LinkSystemFields.Slave : LinkSystemFields.Master;
+                linkSystemFields = forLinkedReference ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID;
             else
-                linkSystemFields = forLinkedReference ? LinkSystemFields.Master : LinkSystemFields.Slave;
+                linkSystemFields = forLinkedReference ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID;
             // A swapped group flips the choice once more, after forLinkedReference has been
             // applied.
             if (group.Swapped)
-                linkSystemFields = linkSystemFields != LinkSystemFields.Master ? LinkSystemFields.Master : LinkSystemFields.Slave;
+                linkSystemFields = linkSystemFields != LinkSystemFields.MasterID ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID;
             return linkSystemFields;
         }
     }

@@ -281,12 +281,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                         var siteIdField = isMaster ? LinkSystemFields.SlaveSiteId : LinkSystemFields.MasterSiteId;
                         parameterQuery = SelectQueryBuilder.Create(group, alias, this.Database);
                         parameterQuery.Where.AddTerm(group, LinkSystemFields.IsDeleted, OperationType.Equal, 0);
-                        parameterQuery.Where.AddOneOfTerm(group, LinkSystemFields.ClientViewId, new[] { 0, this.ClientViewId });
+                        parameterQuery.Where.AddOneOfTerm(group, LinkSystemFields.AddedClientViewID, new[] { 0, this.ClientViewId });
                         parameterQuery.Where.AddTerm<SystemFields, LinkSystemFields>(linkGroup, ownerGroup, SystemFields.LinkId, OperationType.Equal, group, (isMaster ? LinkSystemFields.MasterSiteId : LinkSystemFields.SlaveSiteId));
 
                         if (this.Settings.LoadDeleted == DeletedLoadSettings.NotLoad)
                         {
-                            parameterQuery.Where.AddTerm(group, LinkSystemFields.DeleteChangeListID, OperationType.NotEqual, this.ClientViewId);
+                            parameterQuery.Where.AddTerm(group, LinkSystemFields.DeletedClientViewID, OperationType.NotEqual, this.ClientViewId);
                         }
 
                         if (group.IsAsymmetricLink)

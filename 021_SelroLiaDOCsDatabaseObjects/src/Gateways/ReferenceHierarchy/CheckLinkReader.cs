@@ -77,7 +77,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                             {
                                 response.Add( new CheckLinkResultData
                                 {
-                                    CheckLinkResult = CheckLinkResult.MultiAttachmentOnlyParent,
+                                    CheckLinkResult = CheckLinkResult.Exists,
                                     ChildId = dataReader.GetInt32( 0 ),
                                     ParentId = dataReader.GetInt32( 1 )
                                 } );

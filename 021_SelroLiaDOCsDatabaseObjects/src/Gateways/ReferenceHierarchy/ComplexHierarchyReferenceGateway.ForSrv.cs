@@ -405,8 +405,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             // only in a later view; with no view, only rows added outside any view.
             if (gateway.ClientViewId > 0)
             {
-                query.WithOneOfTerm(LinkSystemFields.ClientViewId, new[] { 0, gateway.ClientViewId })
-                    .WithTerm(LinkSystemFields.HiddenClientViewId, OperationType.GreaterThan, gateway.ClientViewId);
+                query.WithOneOfTerm(LinkSystemFields.AddedClientViewID, new[] { 0, gateway.ClientViewId })
+                    .WithTerm(LinkSystemFields.DeletedClientViewID, OperationType.GreaterThan, gateway.ClientViewId);
             }
             else
             {
