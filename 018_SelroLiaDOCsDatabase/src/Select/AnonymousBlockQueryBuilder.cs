@@ -180,7 +180,7 @@ namespace SelroLia.DOCs.Database.Select
                 DeclareQueries.Add(_separatorQuery);
         }
 
-        public void AddBlockQuery(IQueryText query, bool addSeparator)
+        public void AddBlockQuery(IQueryText query, bool addSeparator = true)
         {
             BlockQueries.Add(query ?? throw new ArgumentNullException(nameof(query)));
 
@@ -205,7 +205,7 @@ namespace SelroLia.DOCs.Database.Select
                 AttachChildQuery(queryItem);
         }
 
-        public void InsertBlockQueryBefore(IQueryText beforeQuery, IQueryText insertingQuery, bool addSeparator)
+        public void InsertBlockQueryBefore(IQueryText beforeQuery, IQueryText insertingQuery, bool addSeparator = true)
         {
             var index = BlockQueries.FindIndex(query => query == beforeQuery);
             // An unknown anchor falls back to appending at the end rather than failing.
@@ -232,7 +232,7 @@ namespace SelroLia.DOCs.Database.Select
             InsertBlockQuery(index + 1, insertingQuery, addSeparator);
         }
 
-        public void AddCloseBlockQuery(IQueryText query, bool addSeparator)
+        public void AddCloseBlockQuery(IQueryText query, bool addSeparator = true)
         {
             CloseBlockQueries.Add(query ?? throw new ArgumentNullException(nameof(query)));
 

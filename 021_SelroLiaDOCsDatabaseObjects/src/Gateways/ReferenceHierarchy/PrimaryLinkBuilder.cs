@@ -154,7 +154,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy {
 		}
 
 		private static void UnsetFirstUseOnOtherLinks(ComplexHierarchyReferenceGateway gateway, int objectId, Guid mainLinkGuid) {
-			var updateQuery = UpdateQueryBuilder.Create(@group: gateway.HierarchyGroup, database: gateway.Database);
+			var updateQuery = UpdateQueryBuilder.Create(table: gateway.HierarchyGroup, database: gateway.Database);
 			updateQuery
 				.SetQueryName("42724113-9560-4034-AE03-0DDAB9A14FA7")
 				.SetFieldValue(SystemFields.FirstUse, 0)
@@ -203,7 +203,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy {
 			bool updateSearchStructure = hierarchyGroup.SupportsDesignContexts && firstUseValue != 0;
 
 			var updateQuery =
-				UpdateQueryBuilder.Create(@group: hierarchyGroup, database: database)
+				UpdateQueryBuilder.Create(table: hierarchyGroup, database: database)
 				.SetQueryName("8B910077-90D0-42E0-8EF3-C698727E575C")
 				.WithContext();
 			string tableAlias = updateQuery.Alias(hierarchyGroup);
@@ -253,7 +253,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy {
 
 		[MustUseReturnValue]
 		private static bool SetFirstUseOnCurrentLink(ComplexHierarchyReferenceGateway gateway, int objectId, Guid mainLinkGuid) {
-			var updateQuery = UpdateQueryBuilder.Create(@group: gateway.HierarchyGroup, database: gateway.Database);
+			var updateQuery = UpdateQueryBuilder.Create(table: gateway.HierarchyGroup, database: gateway.Database);
 			return updateQuery
 				.SetFieldValue(SystemFields.FirstUse, 1)
 				.WithTerm(SystemFields.ObjectID, OperationType.Equal, objectId)
@@ -293,7 +293,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy {
 			[NotNull] Dictionary<int, HierarchyLinkData> defaultPrimaryLinks) {
 
 			var database = gateway.Database;
-			SelectQueryBuilder query = SelectQueryBuilder.Create(@group: gateway.HierarchyGroup, _linkAlias, database)
+			SelectQueryBuilder query = SelectQueryBuilder.Create(table: gateway.HierarchyGroup, _linkAlias, database)
 				.SetQueryName("3E3C5B95-8BD9-4980-99C9-BA9518C2648B")
 				.Distinct()
 				.AddField(_parentAlias, SystemFields.AccessId)

@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
 			}
 
 			// Удаляем временную табличку при закрытии блока запросов
-			topQuery.AddCloseBlockQuery( new DropTableQueryBuilder( FilterResult.Names.AppropriateObjectsTempTable, topQuery.Database, isTemporary: true ) );
+			topQuery.AddCloseBlockQuery( new DropTableQueryBuilder( FilterResult.Names.AppropriateObjectsTempTable, topQuery.Database, isTempTable: true ) );
 		}
 
 		/// <summary>
