@@ -4,3 +4,5 @@
 namespace SelroLia.DOCs.Database.Select.Tables { }
 namespace SelroLia.DOCs.Database.Tables { }
 namespace SelroLia.DOCs.Database.Update { }
+// Parent namespace of Logging.Loggers.DataLog, imported on its own (Gateways/Readers/DatabaseGateway.cs).
+namespace SelroLia.DOCs.DatabaseObjects.Logging.Loggers { }
