@@ -113,7 +113,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     switch (parameterInfo.ParameterType)
                     {
                         case ParameterTypeId.Date:
-                        case ParameterTypeId.Task:
+                        case ParameterTypeId.Time:
                         case ParameterTypeId.DateTime:
 
                             // Date-like list values are parsed and written back in
@@ -261,6 +261,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
         #region Prepare Search By Parameter As Value
 
+        /// <summary>
+        /// The field expression cast to text, so that it compares with a string operand.
+        /// </summary>
+        private string CreateCastExpression(string fieldExpression) => SysFunc.CastToString(fieldExpression);
+
         private void PrepareSearchByParameterAsValue(
             SearchFieldParameterContext context,
             TermBlock termBlock,
@@ -279,11 +284,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             var rightParameterInfo = rightFieldResult.ParameterInfo;
             var isLeftParameterAttachedAsValue =
                 leftFieldResult.SystemField == SystemFields.None
-                && leftSearchField.SearchTarget is not (SearchTargets.FullText or SearchTargets.Content)
+                && leftSearchField.SearchTarget is not SearchTargets.FileContent
                 && leftParameterInfo.Nullable;
             var isRightParameterAttachedAsValue =
                 rightFieldResult.SystemField == SystemFields.None
-                && rightSearchField.SearchTarget is not (SearchTargets.FullText or SearchTargets.Content)
+                && rightSearchField.SearchTarget is not SearchTargets.FileContent
                 && rightParameterInfo.Nullable;
 
             var leftParameterType = leftFieldResult.ParameterType;
@@ -545,7 +550,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             var searchFieldResult = new SearchFieldResult
             {
                 Alias = startAlias,
-                ParameterType = ParameterTypeId.String,
+                ParameterType = ParameterTypeId.NVarChar,
             };
 
             context.SearchFieldResult = searchFieldResult;
@@ -677,8 +682,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // Full-text and content searches without a parameter are typed as String. Everything
             // else takes the system field's type.
             fieldResult.ParameterType = parameterId == 0
-                && targetId is SearchTargets.FullText or SearchTargets.Content
-                    ? ParameterTypeId.String
+                && targetId is SearchTargets.FileContent
+                    ? ParameterTypeId.NVarChar
                     : systemField.GetParameterType();
         }
     }

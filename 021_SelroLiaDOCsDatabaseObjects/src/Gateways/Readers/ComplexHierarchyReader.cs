@@ -160,7 +160,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                     for (var row = 0; row < loadedRowCount; row++)
                     {
-                        var id = firstColumn.GetInt32Value(ref row);
+                        var id = firstColumn.GetInt32Value(row);
                         // The shared set removes duplicates across levels, so cycles or repeated
                         // nodes are never queued twice and the loop ends.
                         if (_allObjectIds.Add(id))
@@ -203,7 +203,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if (hierarchyGroup.MasterGroupId != mainGroup.Key.Id)
                 throw new InvalidOperationException($"The hierarchy `{hierarchyGroup.Caption}` does not belong to the required group `{mainGroup.Caption}`");
 
-            if (hierarchyGroup.GroupType != ParameterGroupType.Hierarchy)
+            if (hierarchyGroup.GroupType != ParameterGroupType.HierarchyTable)
                 throw new InvalidOperationException($"The group `{hierarchyGroup.Caption}` is not a hierarchy");
 
             base.OnBuildingSelectQuery(query, mainGroup, groups, appendFields);

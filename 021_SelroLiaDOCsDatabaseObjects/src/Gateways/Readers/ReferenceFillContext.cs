@@ -101,7 +101,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// for the path [5, -5, 9] index 0 is found and the group ID becomes 5.
 			int recursiveGroupIndex = -1;
 			if (context.Field is RecursiveSearchField recursiveSearchField
-				&& recursiveSearchField.IsAnyOfRecursiveTypes(RecursiveSearchType.RecursiveUp))
+				&& recursiveSearchField.IsAnyOfRecursiveTypes(RecursiveSearchType.AllParents))
 			{
 				var pathToParameter = context.Field.PathToParameter;
 				// Bits are OR-ed in, so a type that was set earlier on the result is kept.
@@ -202,11 +202,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// The first group must be an object hierarchy. Then either the second group is a
 			// citation of that hierarchy, or the second group is the same hierarchy and the third
 			// is its citation, which requires at least three items.
-			return CheckGroup(gateway, pathToParameter, 0, x => x.GroupType == ParameterGroupType.Hierarchy && x.HierarchyType == ParameterGroupHierarchyType.Objects)
+			return CheckGroup(gateway, pathToParameter, 0, x => x.GroupType == ParameterGroupType.HierarchyTable && x.HierarchyType == ParameterGroupHierarchyType.Objects)
 				// Можно фильтровать по иерархии
 				&& (CheckGroup(gateway, pathToParameter, 1, x => x.GroupType == ParameterGroupType.Citation && x.MasterGroupId == firstGroupId)
 				// Можно фильтровать по дочерним объектам
-				|| pathLength > 2 && CheckGroup(gateway, pathToParameter, 1, x => x.GroupType == ParameterGroupType.Hierarchy && x.Key.Id == firstGroupId)
+				|| pathLength > 2 && CheckGroup(gateway, pathToParameter, 1, x => x.GroupType == ParameterGroupType.HierarchyTable && x.Key.Id == firstGroupId)
 				&& CheckGroup(gateway, pathToParameter, 2, x => x.GroupType == ParameterGroupType.Citation && x.MasterGroupId == firstGroupId));
 
 			static bool CheckGroup(ParameterGroupsGateway gateway, List<int> items, int index, Func<ParameterGroup, bool> predicate)
@@ -335,7 +335,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		internal static void CheckGroupActivityStatus(ParameterGroup group)
 		{
 			// A null group is ignored here; the caller is expected to reject it beforehand.
-			if (group != null && group.ActivityStatus != GroupActivityStatus.Active)
+			if (group != null && group.ActivityStatus != GroupActivityStatus.Normal)
 			{
 				throw Fault.Build(FaultType.NotFoundByProperty, group.Caption);
 			}

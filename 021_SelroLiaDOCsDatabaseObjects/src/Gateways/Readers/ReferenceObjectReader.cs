@@ -234,7 +234,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     parameterName += "_Swapped";
                 }
 
-                var isCrossLink = group.LinkType == LinkType.CrossLink;
+                var isCrossLink = group.LinkType == LinkType.ManyToMany;
                 HasLinkReadActionBase readAction;
                 // The non-short-circuit "|" means the table existence check always runs, even for
                 // cross links, whose data lives in the shared cross links table rather than in
@@ -259,7 +259,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                         parameterQuery.Where.AddTerm(group, Fields.CrossLinks.DeleteChangeListID, OperationType.Equal, 0);
                         parameterQuery.Where.AddOneOfTerm(group, Fields.CrossLinks.AddedClientViewID, new[] { 0, this.ClientViewId });
                         parameterQuery.Where.AddTerm<SystemFields, Fields.CrossLinks>(linkGroup, ownerGroup, SystemFields.LinkId, OperationType.Equal, group, isSource ? Fields.CrossLinks.SourceID : Fields.CrossLinks.TargetID);
-                        if (this.Settings.LoadDeleted == DeletedLoadSettings.OnlyLive)
+                        if (this.Settings.LoadDeleted == DeletedLoadSettings.NotLoad)
                         {
                             parameterQuery.Where.AddTerm(group, Fields.CrossLinks.DeletedClientViewID, "<>", this.ClientViewId);
                         }
@@ -281,12 +281,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                         var siteIdField = isMaster ? LinkSystemFields.SlaveSiteId : LinkSystemFields.MasterSiteId;
                         parameterQuery = SelectQueryBuilder.Create(group, alias, this.Database);
                         parameterQuery.Where.AddTerm(group, LinkSystemFields.IsDeleted, OperationType.Equal, 0);
-                        parameterQuery.Where.AddOneOfTerm(group, LinkSystemFields.ClientViewId, new[] { 0, this.ClientViewId });
+                        parameterQuery.Where.AddOneOfTerm(group, LinkSystemFields.AddedClientViewID, new[] { 0, this.ClientViewId });
                         parameterQuery.Where.AddTerm<SystemFields, LinkSystemFields>(linkGroup, ownerGroup, SystemFields.LinkId, OperationType.Equal, group, (isMaster ? LinkSystemFields.MasterSiteId : LinkSystemFields.SlaveSiteId));
 
-                        if (this.Settings.LoadDeleted == DeletedLoadSettings.OnlyLive)
+                        if (this.Settings.LoadDeleted == DeletedLoadSettings.NotLoad)
                         {
-                            parameterQuery.Where.AddTerm(group, LinkSystemFields.DeleteChangeListID, OperationType.NotEqual, this.ClientViewId);
+                            parameterQuery.Where.AddTerm(group, LinkSystemFields.DeletedClientViewID, OperationType.NotEqual, this.ClientViewId);
                         }
 
                         if (group.IsAsymmetricLink)
@@ -430,7 +430,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         /// </summary>
         public bool CanLoad(ParameterInfo parameter)
         {
-            if (((ReferenceLoadSettings)Settings).Flags.HasFlag(AdditionalFlags.ExceptBinary) && ParameterTypeInfo.IsBinary(parameter.ParameterType))
+            if (((ReferenceLoadSettings)Settings).Flags.HasFlag(AdditionalFlags.SkipBinaryData) && ParameterTypeInfo.IsBinary(parameter.ParameterType))
             {
                 return false;
             }

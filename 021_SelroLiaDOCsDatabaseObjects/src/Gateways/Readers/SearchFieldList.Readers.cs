@@ -240,7 +240,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                 // This check runs after the join has been added to the query, so a non-hierarchy
                 // group leaves a partly built join behind before throwing.
-                if (group.GroupType != ParameterGroupType.Hierarchy)
+                if (group.GroupType != ParameterGroupType.HierarchyTable)
                     throw new InvalidOperationException("hierarchyGroup");
 
                 owner.AddHierarchyTerms(groupsGateway.GetMasterGroup(group), join.On, remappedNewAlias);
@@ -288,7 +288,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // earlier link in the path set LastLinkAlias, the filter is negative, and the
             // all-quantifier is off. It must be computed before LastLinkAlias is assigned below.
             var requestValueIsNull = term != null && string.IsNullOrEmpty(context.LastLinkAlias) && context.IsFilterNegativeOperation && !context.UseAllQuantifier;
-            context.LastLinkIsAnyReference = currentGroup.LinkType == LinkType.AvailableObject;
+            context.LastLinkIsAnyReference = currentGroup.LinkType == LinkType.AnyReference;
             if (context.LastLinkIsAnyReference)
             {
                 context.LastLinkAlias = alias;
@@ -326,7 +326,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     var masterGroup = groupsGateway.GetParameterGroup(currentGroup.MasterGroupId, true)
                         ?? throw new InvalidOperationException("GetParameterGroup");
 
-                    if (masterGroup.GroupType == ParameterGroupType.Hierarchy && !isLinkToSelf)
+                    if (masterGroup.GroupType == ParameterGroupType.HierarchyTable && !isLinkToSelf)
                     {
                         // A hierarchy master that is not a self-link is joined through its LinkId,
                         // using the default or remapped alias of the previous step.
@@ -636,7 +636,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if (isHierarchy)
             {
                 link = groupsGateway.GetParameterGroup(prevId, true, true, true);
-                isHierarchyComplex = link?.GroupType == ParameterGroupType.Hierarchy;
+                isHierarchyComplex = link?.GroupType == ParameterGroupType.HierarchyTable;
             }
 
             // This is a non-short-circuit OR (|), so both sides are always evaluated. The branch
@@ -730,7 +730,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 {
                     // In a recursive search with a given parent object no join is added, and the
                     // throw below fires unless the join already exists.
-                    if (searchFieldResult.RecursiveSearchType == Data.Search.RecursiveSearchType.None ||
+                    if (searchFieldResult.RecursiveSearchType == Data.Search.RecursiveSearchType.Disabled ||
                         context.ParentObjectID == 0)
                     {
                         join = query.AddJoin(hier, remappedNewAlias, context.JoinType);
@@ -774,7 +774,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 if (addHierarchyJoin)
                     owner.AddHierarchyTerms(searchFieldResult.Group, join.On, remappedNewAlias);
 
-                if (searchFieldResult.RecursiveSearchType == Data.Search.RecursiveSearchType.None ||
+                if (searchFieldResult.RecursiveSearchType == Data.Search.RecursiveSearchType.Disabled ||
                     context.ParentObjectID == 0)
                 {
                     // When the hierarchy join was reused, the group alias is appended so the group
@@ -820,7 +820,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             string remappedPrevAlias)
         {
             // Recursive searches rooted at a given parent object add no join here.
-            if (searchFieldResult.RecursiveSearchType != Data.Search.RecursiveSearchType.None && context.ParentObjectID != 0)
+            if (searchFieldResult.RecursiveSearchType != Data.Search.RecursiveSearchType.Disabled && context.ParentObjectID != 0)
                 return;
 
             var args = context.Args;
@@ -1033,10 +1033,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				// IsDeleted term.
 				switch (deletedLoadSettings)
 				{				
-					case DeletedLoadSettings.OnlyDeleted:
+					case DeletedLoadSettings.DeletedOnly:
 						terms.AddTerm(remappedNewAlias, SystemFields.IsDeleted, OperationType.Equal, 1);
 						break;
-					case DeletedLoadSettings.SkipDeleted:
+					case DeletedLoadSettings.NotLoad:
 						terms.AddTerm(remappedNewAlias, SystemFields.IsDeleted, OperationType.Equal, 0);
 						break;
 				}
@@ -1098,9 +1098,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			new Dictionary<ParameterGroupType, SearchFieldAction>
 			{
 				{ParameterGroupType.Reference, BuildReferenceJoin},
-				{ParameterGroupType.Hierarchy, BuildHierarchyTableJoin},
+				{ParameterGroupType.HierarchyTable, BuildHierarchyTableJoin},
 				{ParameterGroupType.Table, BuildTableOneToOneJoin},
-                {ParameterGroupType.CommonDataTable, BuildCommonTableOneToOneJoin},
+                {ParameterGroupType.CommonTableOneToOne, BuildCommonTableOneToOneJoin},
 				{ParameterGroupType.TableOneToMany, BuildTableOneToManyJoin},
 				{ParameterGroupType.Link, BuildLinkJoin}
 			};

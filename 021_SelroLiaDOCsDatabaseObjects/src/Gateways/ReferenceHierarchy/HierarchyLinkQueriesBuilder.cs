@@ -37,15 +37,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 			{
 				// Every group returned by GetLinks must be a link keeper; any other type stops the
 				// whole build with an exception.
-				if( linkGroup.GroupType != ParameterGroupType.LinkGroupsKeeper )
+				if( linkGroup.GroupType != ParameterGroupType.Link )
 					throw new InvalidOperationException( "Save links queries build error" );
 
 				// Не включать в сборку запросов те объекты, в которых гиперссылки создаваться не должны
-				if( linkGroup.ActivityStatus != GroupActivityStatus.Private )
+				if( linkGroup.ActivityStatus != GroupActivityStatus.Normal )
 					continue;
 
 				// Если включены кросс-справочные ссылки
-				if( linkGroup.LinkType == LinkType.AnyReferenceLink )
+				if( linkGroup.LinkType == LinkType.AnyReference )
 				{
 					// Cross-reference links carry their own group and object ids; entries with
 					// either id zero are skipped below.
@@ -155,7 +155,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 		{
 			var builder = new MultipleLinkQueriesBuilder( gateway );
 			// Если включены кросс-справочные ссылки
-			if( linkGroup.LinkType == LinkType.AnyReferenceLink )
+			if( linkGroup.LinkType == LinkType.AnyReference )
 			{
 				var (linksToAddMap, linksToDeleteMap) = AnyReferenceLinkActionMapBuilder.BuildLinkMaps( linkGroup, adding, hierarchyLinks );
 

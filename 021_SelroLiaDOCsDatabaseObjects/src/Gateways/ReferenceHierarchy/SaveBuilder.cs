@@ -16,6 +16,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 {
@@ -227,7 +228,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             var objectIds = links.Select(link => link.ObjectId).Concat(links.Select(link => link.ParentId)).Distinct().ToList();
             var loadSettings = new DataLoadSettings
             {
-                Deleted = DeletedLoadSettings.IncludeDeleted,
+                Deleted = DeletedLoadSettings.Load,
                 SearchTerms = new Data.Search.TermGroup(),
             };
 
@@ -536,7 +537,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                                         .WithContext();
 
             // Deleted rows are included so removed links are still found and their state read.
-            gateway.AddAdditionalTerms(query.Where, alias, DeletedLoadSettings.IncludeDeleted, 0);
+            gateway.AddAdditionalTerms(query.Where, alias, DeletedLoadSettings.Load, 0);
             query.EncryptionSupported = gateway.EncryptionSupported;
             return query;
         }

@@ -1,6 +1,7 @@
 using System;
 
 using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
@@ -361,7 +362,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
 			((QueryBuilder) query).ParentQuery = originalQuery;
 
 			// основной терм, по котором происходит поиск
-			var groupTermsItem = new TermGroup(TermGroupItemType.And);
+			var groupTermsItem = new TermGroup(TermGroupItemType.Default);
 			groupTermsItem.Add(context.Term);
 			if (tryReverseOperation)
 			{
