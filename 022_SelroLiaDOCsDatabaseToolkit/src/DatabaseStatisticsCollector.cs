@@ -7,6 +7,7 @@ using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Helpers;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseToolkit.ToolkitInformation.Deadlocks;
 using SelroLia.DOCs.Queries;

@@ -8,6 +8,7 @@ using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Sequences;
@@ -135,7 +136,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			}
 		}
 
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.PostgreSql | DatabaseEngine.Oracle)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.PostgreSql | DatabaseEngine.Oracle)]
 		public static List<string> ReadTablesList(DatabaseGateway gateway, ReadTablesOptions options = ReadTablesOptions.Default)
 		{
 			DatabasePlatformValidator.ThrowIfPlatformNotSupportMethod(gateway.DatabaseServer);
@@ -213,13 +214,13 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			}
 		}
 
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.PostgreSql | DatabaseEngine.Oracle)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.PostgreSql | DatabaseEngine.Oracle)]
 		public static TableInfo ReadTableInfo(DatabaseGateway gateway, string tableName, string tableCategory = null, bool forcedLoadFromRecourses = false, DdxTablesInfoCache ddxTablesInfo = null, bool preserveSourceDatabaseTablesStructure = false)
 		{
 			return ReadTableInfo(gateway, tableName, tableCategory, forcedLoadFromRecourses, ddxTablesInfo, preserveSourceDatabaseTablesStructure, true);
 		}
 
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.PostgreSql | DatabaseEngine.Oracle)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.PostgreSql | DatabaseEngine.Oracle)]
 		public static TableInfo ReadEtalonTableInfo(DatabaseGateway gateway, string tableName, string tableCategory = null, bool forcedLoadFromRecourses = false, DdxTablesInfoCache ddxTablesInfo = null, bool preserveSourceDatabaseTablesStructure = false)
 		{
 			return ReadTableInfo(gateway, tableName, tableCategory, forcedLoadFromRecourses, ddxTablesInfo, preserveSourceDatabaseTablesStructure, false);

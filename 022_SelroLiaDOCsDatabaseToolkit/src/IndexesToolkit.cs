@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.DatabaseObjects;
@@ -115,7 +116,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 		/// <param name="database"> Объект шлюза для работы с базой данных. </param>
 		/// <param name="databaseName"> Название базы данных. </param>
 		/// <returns> Возвращает список неэффективных индексов. </returns>
-		[DatabasePlatform(DatabaseEngine.SqlServer)]
+		[DatabasePlatform(DatabaseEngine.MSSQL)]
 		public static List<InefficentIndexInfo> ReadIneffectiveIndexesListSqlServer(DatabaseGateway database, string databaseName)
 		{
 			ArgumentsValidator.ThrowIfDatabaseIsNull(database, null);
@@ -202,7 +203,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 		/// <param name="databaseName"> Название базы данных. </param>
 		/// <param name="inefficentIndices"> Параметры идексов. </param>
 		/// <param name="disable"> Признак отключения. </param>
-		[DatabasePlatform(DatabaseEngine.SqlServer)]
+		[DatabasePlatform(DatabaseEngine.MSSQL)]
 		public static void DisableIneffectiveIndexesSqlServer(DatabaseGateway database, string databaseName, List<InefficentIndexInfo> inefficentIndices, bool disable = true)
 		{
 			ArgumentsValidator.ThrowIfDatabaseIsNull(database, null);

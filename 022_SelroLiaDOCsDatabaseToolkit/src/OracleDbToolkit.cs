@@ -4,6 +4,7 @@ using System.IO;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Log;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Sequences;

@@ -12,6 +12,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 	using SelroLia.DOCs.Common.Helpers;
 	using SelroLia.DOCs.Common.Log;
 	using SelroLia.DOCs.Database;
+	using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 	using SelroLia.DOCs.DatabaseObjects.Gateways;
 	using SelroLia.DOCs.Queries;
 	using SelroLia.DOCs.ServerResources.Strings;
@@ -55,7 +56,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
 		#region Database methods
 
-		[DatabasePlatform(DatabaseEngine.PostgreSqlFamily)]
+		[DatabasePlatform(DatabaseEngine.PostgreSql)]
 		public static bool CreateDatabase(DatabaseGateway postgresDatabase, string databaseName)
 		{
 			DatabaseServerType databaseServer = postgresDatabase.DatabaseServer;
@@ -203,7 +204,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			backupFolder = PathHelper.PathAddBackslash(backupFolder);
 		}
 
-		[DatabasePlatform(DatabaseEngine.Npgsql)]
+		[DatabasePlatform(DatabaseEngine.PostgreSql)]
 		public void BackupDatabase(DatabaseGateway gateway, string databaseName, string homeFolder,
 			string toolsFolder, string backupFolder, string backupFileName, string backupTypeAsString = _backupTypePlainText)
 		{
@@ -279,7 +280,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			WriteBackupVersion(backupFileName, backupType, filename, gateway.ServerVersion);
 		}
 
-		[DatabasePlatform(DatabaseEngine.Npgsql)]
+		[DatabasePlatform(DatabaseEngine.PostgreSql)]
 		public void RestoreDatabase(DatabaseGateway gateway, string databaseName, string homeFolder, string toolsFolder,
 			 string backupFileName, string backupTypeAsString = _backupTypePlainText)
 		{
@@ -384,7 +385,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			}
 		}
 
-		[DatabasePlatform(DatabaseEngine.Npgsql)]
+		[DatabasePlatform(DatabaseEngine.PostgreSql)]
 		public bool DropDatabase(DatabaseGateway postgresDatabase, string databaseName)
 		{
 			DatabasePlatformValidator.ThrowIfPlatformNotSupportMethod(postgresDatabase.DatabaseServer);
@@ -419,7 +420,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			return true;
 		}
 
-		[DatabasePlatform(DatabaseEngine.Npgsql)]
+		[DatabasePlatform(DatabaseEngine.PostgreSql)]
 		public static void DuplicateDatabase(DatabaseGateway gateway, string newDatabaseName)
 		{
 			ArgumentsValidator.ThrowIfDatabaseIsNull(gateway, nameof(gateway));

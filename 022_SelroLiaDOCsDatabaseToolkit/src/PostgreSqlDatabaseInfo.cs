@@ -11,6 +11,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Log;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Queries;

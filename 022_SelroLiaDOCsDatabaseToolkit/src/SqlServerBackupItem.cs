@@ -5,13 +5,14 @@ using System.Xml.Serialization;
 using System.Runtime.Serialization;
 
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.ServerResources.Strings;
 using SelroLia.DOCs.Common;
 
 namespace SelroLia.DOCs.DatabaseToolkit
 {
 	[Serializable]
-	[DatabasePlatform(DatabaseEngine.FolderData | DatabaseEngine.Firebird | DatabaseEngine.PostgreSql | DatabaseEngine.MsSqlServer)]
+	[DatabasePlatform(DatabaseEngine.PostgreSql | DatabaseEngine.MSSQL)]
 	[DataContract]
 	public class SqlServerBackupItem
 	{

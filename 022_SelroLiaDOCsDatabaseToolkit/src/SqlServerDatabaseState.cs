@@ -6,7 +6,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 	/// Values mirror sys.databases.state codes, so members must keep their order; OfflineSecondary
 	/// is pinned to 10 to skip the gap.
 	/// </summary>
-	[DatabasePlatform( DatabaseEngine.MsSql )]
+	[DatabasePlatform( DatabaseEngine.MSSQL )]
 	public enum SqlServerDatabaseState
 	{
 		/// <summary>sys.databases.state = 0</summary>

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Common.Helpers;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.Server.Common.Validators;
@@ -30,7 +31,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 		private const string _sqlServerBackupOptions = "checksum, noformat, init, skip, stats = 15";
 		private const string _sqlServerRestoreOptions = "recovery, stats = 5";
 
-		[DatabasePlatformAttribute(DatabaseEngine.SqlServer)]
+		[DatabasePlatformAttribute(DatabaseEngine.MSSQL)]
 		public static List<SqlServerBackupItem> GetBackupItems(DatabaseGateway gateway, string backupFileName)
 		{
 			DatabasePlatformValidator.ThrowIfPlatformNotSupportMethod(gateway.DatabaseServer);
@@ -74,7 +75,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			return backupItems;
 		}
 
-		[DatabasePlatformAttribute(DatabaseEngine.SqlServer)]
+		[DatabasePlatformAttribute(DatabaseEngine.MSSQL)]
 		public static void BackupDatabase(DatabaseGateway gateway, string databaseName, string backupFolder, string backupFileName, string backupCompression = "")
 		{
 			DatabasePlatformValidator.ThrowIfPlatformNotSupportMethod(gateway.DatabaseServer);
@@ -115,7 +116,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 		}
 
 
-		[DatabasePlatformAttribute(DatabaseEngine.SqlServer)]
+		[DatabasePlatformAttribute(DatabaseEngine.MSSQL)]
 		public static void RestoreDatabase(DatabaseGateway gateway, string newDatabaseName, string databaseFolder, string backupFileName)
 		{
 			DatabasePlatformValidator.ThrowIfPlatformNotSupportMethod(gateway.DatabaseServer);
@@ -148,7 +149,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 		}
 
 
-		[DatabasePlatformAttribute(DatabaseEngine.SqlServer)]
+		[DatabasePlatformAttribute(DatabaseEngine.MSSQL)]
 		public static void DropBackupFile(DatabaseGateway gateway, string backupFileName)
 		{
 			DatabasePlatformValidator.ThrowIfPlatformNotSupportMethod(gateway.DatabaseServer);
@@ -170,7 +171,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 		}
 
 
-		[DatabasePlatformAttribute(DatabaseEngine.SqlServer)]
+		[DatabasePlatformAttribute(DatabaseEngine.MSSQL)]
 		public static void DuplicateDatabase(DatabaseGateway gateway, string newDatabaseName, string backupFolder, string newDatabaseFolder, string backupFileName)
 		{
 			ArgumentsValidator.ThrowIfDatabaseIsNull(gateway, nameof(gateway));
@@ -243,7 +244,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 		}
 
 
-		[DatabasePlatformAttribute(DatabaseEngine.SqlServer)]
+		[DatabasePlatformAttribute(DatabaseEngine.MSSQL)]
 		internal static bool CreateDatabase(DatabaseGateway masterDatabase, string databaseName, string databaseFolder)
 		{
 			if (String.IsNullOrEmpty(databaseFolder))
@@ -295,7 +296,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 		}
 
 
-		[DatabasePlatformAttribute(DatabaseEngine.SqlServer)]
+		[DatabasePlatformAttribute(DatabaseEngine.MSSQL)]
 		public static bool DropDatabase(DatabaseGateway masterDatabase, string databaseName)
 		{
 			DatabasePlatformValidator.ThrowIfPlatformNotSupportMethod(masterDatabase.DatabaseServer);
@@ -315,7 +316,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			}
 		}
 
-		[DatabasePlatformAttribute(DatabaseEngine.SqlServer)]
+		[DatabasePlatformAttribute(DatabaseEngine.MSSQL)]
 		private static string GetDatabaseCollation(DatabaseGateway masterDatabase)
 		{
 			DatabasePlatformValidator.ThrowIfPlatformNotSupportMethod(masterDatabase.DatabaseServer);

@@ -7,7 +7,7 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database.Extensions;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.Server.Common.Validators;
 using SelroLia.DOCs.ServerSetup.Actions.Extensions;
 

@@ -11,7 +11,7 @@ using SelroLia.DOCs.ServerResources.Strings;
 using SelroLia.DOCs.ServerSetup.Actions.Log;
 using SelroLia.DOCs.Data;
 using NLog;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Import;
 
 namespace SelroLia.DOCs.ServerSetup.Actions

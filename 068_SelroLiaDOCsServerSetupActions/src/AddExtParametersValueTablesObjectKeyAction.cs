@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	/// <summary>
 	/// Добавляет составной объектный ключ таблицам расширенных параметров и автопредставлениям, поддерживающим расширенные параметры.
 	/// </summary>
-	[DatabasePlatform(DatabaseEngine.All & ~DatabaseEngine.Mysql)]
+	[DatabasePlatform(DatabaseEngine.AllSupported)]
 	public class AddExtParametersValueTablesObjectKeyAction : SetupAction
 	{
 		private readonly Int32 _storageId;

@@ -12,7 +12,7 @@ using SelroLia.DOCs.Database.Sequences;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Structure.TableModel;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.ServerResources;
 
 namespace SelroLia.DOCs.ServerSetup.Actions

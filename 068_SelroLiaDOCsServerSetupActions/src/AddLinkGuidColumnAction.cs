@@ -5,7 +5,7 @@ using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Structure.TableModel;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.ServerResources;
 

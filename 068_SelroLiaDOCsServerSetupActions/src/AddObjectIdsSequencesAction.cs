@@ -5,6 +5,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.Database.Sequences;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 
@@ -15,7 +16,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	/// <summary>
 	/// Добавляет автоинкрементное поле в системное поле ObjectId таблицы с объектами справочников, структуры и документами, создавая для этого последовательность.
 	/// </summary>
-	[DatabasePlatform(DatabaseEngine.All)]
+	[DatabasePlatform(DatabaseEngine.AllSupported)]
 	public class AddObjectIdsSequencesAction : SetupAction
 	{
 		private static readonly List<ParameterGroupType> _groupTypes =

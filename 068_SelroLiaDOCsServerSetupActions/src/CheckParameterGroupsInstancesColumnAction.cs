@@ -3,6 +3,7 @@ using System;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.ServerSetup.Actions;
@@ -15,7 +16,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	/// <summary>
 	/// Проверяет системную таблицу с группами параметров на наличие колонки, которая должна была быть переименована с ключевым словом mysql ParameterGroups_InstancesKey на ParameterGroups_IsObjectsInstancesImplementationGroup.
 	/// </summary>
-	[DatabasePlatform(DatabaseEngine.All)]
+	[DatabasePlatform(DatabaseEngine.AllSupported)]
 	public class CheckParameterGroupsInstancesColumnAction : SetupAction
 	{
 		private const String _isObjectsInstancesImplementationNamePart = "isobjectsin";

@@ -14,7 +14,7 @@ using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Cache;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.ServerResources.Strings;

@@ -11,7 +11,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
     using SelroLia.DOCs.Database.Select;
     using SelroLia.DOCs.DatabaseObjects;
     using SelroLia.DOCs.DatabaseObjects.Add;
-    using SelroLia.DOCs.DatabaseObjects.Fields;
+    using static SelroLia.DOCs.DatabaseObjects.Fields;
 
     using ParserBase = SelroLia.DOCs.ServerSetup.Actions.Convert.Parsers.ParserBase;
     using ReferenceSettingParser = SelroLia.DOCs.ServerSetup.Actions.Convert.Parsers.ReferenceSettingParser;

@@ -8,7 +8,7 @@ using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.Data;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.ServerResources;
 

@@ -15,7 +15,7 @@ using SelroLia.DOCs.Database.Select.Fields;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.ServerResources;
 
 namespace SelroLia.DOCs.ServerSetup.Actions

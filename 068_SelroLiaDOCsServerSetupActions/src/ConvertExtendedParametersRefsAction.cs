@@ -7,7 +7,7 @@ using ExtendedParametersColumns = SelroLia.DOCs.Data.ExtendedParameters.Fields.E
 using ExtendedParametersTables = SelroLia.DOCs.Data.ExtendedParameters.Tables;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
-using SelroLia.DOCs.Data.ExtendedParameters;
+using static SelroLia.DOCs.Data.ExtendedParameters;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.ChangingData;

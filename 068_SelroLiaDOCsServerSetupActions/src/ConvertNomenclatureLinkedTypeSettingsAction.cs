@@ -13,7 +13,7 @@ using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links;
 using ServerTexts = SelroLia.DOCs.ServerResources.Strings.Texts;

@@ -9,7 +9,7 @@ using SelroLia.DOCs.Database.QueryFormat;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Actions;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.ServerSetup.Actions.Log;

@@ -1,6 +1,7 @@
 using System;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.Database.Objects;
 using SelroLia.DOCs.Server.Common.Validators;
 using SelroLia.DOCs.ServerResources;

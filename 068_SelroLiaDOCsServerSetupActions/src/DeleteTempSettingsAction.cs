@@ -10,7 +10,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using SelroLia.DOCs.Database.Select;
 	using SelroLia.DOCs.Database.Structure;
 	using SelroLia.DOCs.DatabaseObjects;
-	using SelroLia.DOCs.DatabaseObjects.Fields;
+	using static SelroLia.DOCs.DatabaseObjects.Fields;
 	using SelroLia.DOCs.ServerResources;
 
 	/// <summary>

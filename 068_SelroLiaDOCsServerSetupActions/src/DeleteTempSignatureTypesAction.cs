@@ -6,7 +6,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using SelroLia.DOCs.Database.ChangingData;
 	using SelroLia.DOCs.Database.Select;
 	using SelroLia.DOCs.DatabaseObjects;
-	using SelroLia.DOCs.DatabaseObjects.Fields;
+	using static SelroLia.DOCs.DatabaseObjects.Fields;
 	using SelroLia.DOCs.ServerResources;
 
 	/// <summary>

@@ -15,7 +15,7 @@ using SelroLia.DOCs.Database.Select.Fields;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Cache;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 
 using SystemTables = SelroLia.DOCs.DatabaseObjects.SystemTables;

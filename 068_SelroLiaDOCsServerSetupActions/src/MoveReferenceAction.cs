@@ -2,7 +2,7 @@ using System;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.ServerResources.Strings;
 using SelroLia.DOCs.Server.Common.Validators;

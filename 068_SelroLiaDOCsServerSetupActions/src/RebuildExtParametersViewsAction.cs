@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Data.ExtendedParameters;
+using static SelroLia.DOCs.Data.ExtendedParameters;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.Fields;
@@ -11,6 +11,7 @@ using SelroLia.DOCs.Database.Platforms;
 using SelroLia.DOCs.Database.Queries;
 using SelroLia.DOCs.Database.Tables;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.ServerResources;
@@ -21,7 +22,7 @@ using System.Data.SqlClient;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
-	[DatabasePlatform(DatabaseEngine.Any)]
+	[DatabasePlatform(DatabaseEngine.AllSupported)]
 	public class RebuildExtParametersViewsAction : SetupAction
 	{
 		public override string Name { get; set; } = Strings.Texts.RebuildingOptimizationViews;

@@ -7,7 +7,7 @@ using SelroLia.DOCs.ServerResources;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
-	[DatabasePlatform(DatabaseEngine.Any)]
+	[DatabasePlatform(DatabaseEngine.AllSupported)]
 	public class RebuildNormalizedParametersAction : SetupAction
 	{
 		public override string Name { get; set; } = Strings.Texts.BuildNormalizeGroupParameters;

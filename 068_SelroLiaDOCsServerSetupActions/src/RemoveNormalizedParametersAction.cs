@@ -4,6 +4,7 @@ using System.Linq;
 using SelroLia.DOCs.Common;
 
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.Database.Select;
 
 using SelroLia.DOCs.Data;
@@ -15,7 +16,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
     /// Removes normalized storage from document, file and folder parameter groups by building one
     /// denormalizing batch per group. Visible in the setup list.
     /// </summary>
-    [DatabasePlatform(DatabaseEngine.All)]
+    [DatabasePlatform(DatabaseEngine.AllSupported)]
     public class RemoveNormalizedParametersAction : SetupAction
     {
         public override string Name { get; set; } = global::SelroLia.DOCs.ServerResources.Strings.Texts.BuildDenormalizeGroupParameters;

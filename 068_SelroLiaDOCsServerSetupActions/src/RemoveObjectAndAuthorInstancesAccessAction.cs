@@ -10,7 +10,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using SelroLia.DOCs.Database.Terms;
 	using SelroLia.DOCs.Data;
 	using SelroLia.DOCs.DatabaseObjects;
-	using SelroLia.DOCs.DatabaseObjects.Fields;
+	using static SelroLia.DOCs.DatabaseObjects.Fields;
 	using SelroLia.DOCs.DatabaseObjects.Gateways;
 	using SelroLia.DOCs.ServerResources;
 

@@ -21,18 +21,18 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		[AutoCreation(false)]
 		f_GetTaskUsers,
 
-		[DatabasePlatform(DatabaseEngine.SqlServer)]
+		[DatabasePlatform(DatabaseEngine.MSSQL)]
 		[AutoCreation(false)]
 		f_GetMailItemCategories,
 
 		/// <summary>
 		/// Exists only on Postgre databases.
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.Postgre)]
+		[DatabasePlatform(DatabaseEngine.PostgreSql)]
 		f_GetXMLAttributeValue,
 
         f_GetTableRowsCount,
-        [DatabasePlatform(DatabaseEngine.Postgre)]
+        [DatabasePlatform(DatabaseEngine.PostgreSql)]
         f_GetTableRowsExists,
 
         /// <summary>

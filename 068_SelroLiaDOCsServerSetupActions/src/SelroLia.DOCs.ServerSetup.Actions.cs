@@ -25,7 +25,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using NLog;
 	using SelroLia.DOCs.ServerResources.Strings;
 	using SelroLia.DOCs.Database.Select;
-	using SelroLia.DOCs.DatabaseObjects.Fields;
+	using static SelroLia.DOCs.DatabaseObjects.Fields;
 
 
 	/// <summary>

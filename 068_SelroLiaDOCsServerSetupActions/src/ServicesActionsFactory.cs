@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			};
 			// A user name and password are passed only for a local account. Other account types
 			// are resolved without credentials.
-			if (setting.AccountType == ServiceAccount.Local)
+			if (setting.AccountType == ServiceAccount.User)
             {
 				setting.UserName = configuration.AppServerConfig.AuthorizationSettings.UserName;
 				setting.Password = configuration.AppServerConfig.AuthorizationSettings.Password;

@@ -15,37 +15,37 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		/// <summary>
 		/// Most procedures here are limited to SQL Server and do not apply on other engines.
 		/// </summary>
-		[DatabasePlatform(SelroLia.DOCs.Database.DatabaseEngine.SqlServer)]
+		[DatabasePlatform(SelroLia.DOCs.Database.DatabaseEngine.MSSQL)]
 		proc_SetDefaultFileServer,
 
-		[DatabasePlatform(SelroLia.DOCs.Database.DatabaseEngine.SqlServer)]
+		[DatabasePlatform(SelroLia.DOCs.Database.DatabaseEngine.MSSQL)]
 		proc_DropColumnObjects,
 
 		/// <summary>
 		/// Valid on every engine, but not created automatically.
 		/// </summary>
-		[DatabasePlatform(SelroLia.DOCs.Database.DatabaseEngine.Any)]
+		[DatabasePlatform(SelroLia.DOCs.Database.DatabaseEngine.AllSupported)]
 		[AutoCreation(false)]
 		proc_ConvertInheritNomenclatureClasses,
 
-		[DatabasePlatform(DatabaseEngine.SqlServer)]
+		[DatabasePlatform(DatabaseEngine.MSSQL)]
 		ObjectHasLink,
 
-		[DatabasePlatform(DatabaseEngine.SqlServer)]
+		[DatabasePlatform(DatabaseEngine.MSSQL)]
 		accessCache_RefreshStage,
 
-		[DatabasePlatform(DatabaseEngine.SqlServer)]
+		[DatabasePlatform(DatabaseEngine.MSSQL)]
 		accessCache_DeleteStage,
 
-		[DatabasePlatform(DatabaseEngine.SqlServer)]
+		[DatabasePlatform(DatabaseEngine.MSSQL)]
 		[AutoCreation(false)]  // по умолчанию сценарий не создается
 		Maintenance_CreateIndex,
 
-		[DatabasePlatform(DatabaseEngine.SqlServer)]
+		[DatabasePlatform(DatabaseEngine.MSSQL)]
 		[AutoCreation(false)]  // по умолчанию сценарий не создается
 		Maintenance_CreateLinksOptimizeIndexes,
 
-		[DatabasePlatform(DatabaseEngine.SqlServer)]
+		[DatabasePlatform(DatabaseEngine.MSSQL)]
 		[AutoCreation(false)]  // по умолчанию сценарий не создается
 		MailRemoveUnusedAttachments,
 

@@ -15,7 +15,7 @@ using SelroLia.DOCs.Database.SqlBuilding;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Database.Update;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseToolkit.Common.SqlBuilding;
 using SelroLia.DOCs.DatabaseToolkit.Tables;

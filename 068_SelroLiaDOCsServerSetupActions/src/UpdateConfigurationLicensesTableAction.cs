@@ -13,7 +13,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.SqlBuilding;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseToolkit.Routines;
 using SelroLia.DOCs.ServerConfig;
 using SelroLia.DOCs.ServerResources;

@@ -9,7 +9,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
     using SelroLia.DOCs.Database.Caches;
     using SelroLia.DOCs.Database.Select;
     using SelroLia.DOCs.Database.Structure;
-    using SelroLia.DOCs.DatabaseObjects.Fields;
+    using static SelroLia.DOCs.DatabaseObjects.Fields;
     using SelroLia.DOCs.DatabaseObjects.Gateways;
     using SelroLia.DOCs.ServerSetup.Actions;
     using SelroLia.DOCs.Server.Common.Actions;    

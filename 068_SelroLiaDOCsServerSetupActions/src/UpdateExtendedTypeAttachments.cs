@@ -8,7 +8,7 @@ using SelroLia.DOCs.Database.Programmability;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using ServerResources = SelroLia.DOCs.ServerResources.Strings.Texts;
 
 namespace SelroLia.DOCs.ServerSetup.Actions

@@ -3,7 +3,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
     using SelroLia.DOCs.Common.Extensions;
     using SelroLia.DOCs.Data;
     using SelroLia.DOCs.Database;
-    using SelroLia.DOCs.DatabaseObjects.Fields;
+    using static SelroLia.DOCs.DatabaseObjects.Fields;
     using SelroLia.DOCs.DatabaseObjects.Import;
     using SelroLia.DOCs.ServerSetup.Actions;
     using SelroLia.DOCs.Server.Common.Actions;

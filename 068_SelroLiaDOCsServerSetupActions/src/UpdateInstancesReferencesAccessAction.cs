@@ -1,6 +1,6 @@
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Data;

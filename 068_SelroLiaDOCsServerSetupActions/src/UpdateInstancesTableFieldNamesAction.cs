@@ -3,13 +3,14 @@ using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Caches;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.Database.DataDefinition;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.ServerResources.Strings;
@@ -21,7 +22,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	/// <summary>
 	/// Renames old instance table columns to their current names on every database engine.
 	/// </summary>
-	[DatabasePlatform(DatabaseEngine.All)]
+	[DatabasePlatform(DatabaseEngine.AllSupported)]
 	public class UpdateInstancesTableFieldNamesAction : SetupAction
 	{
 		public UpdateInstancesTableFieldNamesAction()

@@ -15,7 +15,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Parameters;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;

@@ -1,4 +1,5 @@
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Structure.TableModel;
 using SelroLia.DOCs.DatabaseObjects;

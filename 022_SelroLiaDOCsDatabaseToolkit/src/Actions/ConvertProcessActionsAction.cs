@@ -10,7 +10,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
     using SelroLia.DOCs.Database.ChangingData;
     using SelroLia.DOCs.Database.Select;
     using SelroLia.DOCs.DatabaseObjects;
-    using SelroLia.DOCs.DatabaseObjects.Fields;
+    using static SelroLia.DOCs.DatabaseObjects.Fields;
     using SelroLia.DOCs.DatabaseToolkit.Properties;
 
     /// <summary>

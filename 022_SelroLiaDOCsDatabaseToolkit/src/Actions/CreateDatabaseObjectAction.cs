@@ -1,5 +1,6 @@
 using SelroLia.DOCs.Common.CustomAttributes;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.Queries;

@@ -9,7 +9,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.DatabaseToolkit.Properties;
 

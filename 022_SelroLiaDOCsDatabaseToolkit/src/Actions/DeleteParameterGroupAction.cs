@@ -2,7 +2,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Queries;
 using System;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Select;

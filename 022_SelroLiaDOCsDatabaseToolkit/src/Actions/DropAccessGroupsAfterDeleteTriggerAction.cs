@@ -5,7 +5,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Where.Terms.Columns;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseToolkit.Setup;
 using Fields = SelroLia.DOCs.DatabaseObjects.Fields;

@@ -1,5 +1,6 @@
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.DatabaseObjects;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions

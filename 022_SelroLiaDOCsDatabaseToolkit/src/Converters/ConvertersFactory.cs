@@ -10,7 +10,7 @@ using SelroLia.DOCs.Database.Where;
 using SelroLia.DOCs.Database.Where.Standard;
 using SelroLia.DOCs.Database.Where.Terms.Columns;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.DatabaseToolkit.Actions;
 using SelroLia.DOCs.DatabaseToolkit.Properties;

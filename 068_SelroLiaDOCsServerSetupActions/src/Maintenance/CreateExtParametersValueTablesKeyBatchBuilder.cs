@@ -4,7 +4,7 @@ using System.Linq;
 
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.Data.ExtendedParameters;
+using static SelroLia.DOCs.Data.ExtendedParameters;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Caches;

@@ -1,7 +1,7 @@
 using System;
 
 using SelroLia.DOCs.Common.Extensions;
-using SelroLia.DOCs.Data.ExtendedParameters;
+using static SelroLia.DOCs.Data.ExtendedParameters;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.Structure;

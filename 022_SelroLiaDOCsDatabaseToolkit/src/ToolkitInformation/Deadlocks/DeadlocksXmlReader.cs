@@ -4,6 +4,7 @@ using System.IO;
 using System.Xml;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.DatabaseToolkit.Deadlocks;
 using System;
 
@@ -15,7 +16,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.ToolkitInformation.Deadlocks
 	/// </summary>
 	public static class DeadlocksXmlReader
 	{
-		[DatabasePlatform(DatabaseEngine.All)]
+		[DatabasePlatform(DatabaseEngine.AllSupported)]
 		public static List<ToolkitDeadlockInformation> ReadDeadlockInformation(string deadlockXmlReport)
 		{
 			// External resolution is switched off both on the document and on the reader that
@@ -29,7 +30,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.ToolkitInformation.Deadlocks
 			return ReadDeadlockInformation(xmlDoc);
 		}
 
-		[DatabasePlatform(DatabaseEngine.All)]
+		[DatabasePlatform(DatabaseEngine.AllSupported)]
 		public static List<ToolkitDeadlockInformation> ReadDeadlockInformation(XmlDocument deadlockXmlReport)
 		{
 			var result = new List<ToolkitDeadlockInformation>();
