@@ -678,7 +678,7 @@ namespace SelroLia.DOCs.Database
 		/// QueryExecuting fires before the fill with EndTime already set to now. startRecord is
 		/// used only when maxRecords is positive.
 		/// </summary>
-		public virtual DataTable ReadDataTable(string query, DbParameter[] parameters, int startRecord, int maxRecords)
+		public virtual DataTable ReadDataTable(string query, DbParameter[] parameters = null, int startRecord = 0, int maxRecords = 0)
 		{
 			DateTime now = DateTime.Now;
 			DbCommand dbCommand = CreateCommand(query, parameters, CommandType.Text);

@@ -13,6 +13,7 @@ using SelroLia.DOCs.DatabaseToolkit.ToolkitInformation.Deadlocks;
 using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.Server.Common.Validators;
 using SelroLia.DOCs.ServerResources.Strings;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseToolkit
 {

@@ -24,6 +24,7 @@ using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.Server.Common.Validators;
 
 using DdxTablesInfoReader.Commons.Structure;
+using Repository = SelroLia.DOCs.Queries.Repository;
 
 namespace SelroLia.DOCs.DatabaseToolkit
 {

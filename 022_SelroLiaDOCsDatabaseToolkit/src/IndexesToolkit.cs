@@ -11,6 +11,7 @@ using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.ServerResources;
+using Repository = SelroLia.DOCs.Queries.Repository;
 
 namespace SelroLia.DOCs.DatabaseToolkit
 {

@@ -16,6 +16,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseToolkit
 {
@@ -440,7 +441,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 Repository.GetFile(
                     this.Platform,
                     "Administrative.BackupDatabase.txt",
-                    args:
+                    formatArgs:
                     new Object[] {
                     expdp,
                     _dbaEvreTro,
@@ -575,7 +576,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
                     Repository.GetFile(
                         this.Platform,
                         "Administrative.RestoreDatabase.txt",
-                        args:
+                        formatArgs:
                         new Object[] {
                         impdp,
                         _dbaEvreTro,
@@ -798,7 +799,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
             // The command line is rebuilt with the password masked so it can appear in the error
             // text. Only its first two lines are used.
             string[] splittedProcessInfo = Repository.GetFile( Platform, backupScriptFileName,
-                args: new object[]
+                formatArgs: new object[]
                 {
                     expdp,
                     _dbaEvreTro,

@@ -14,6 +14,7 @@ using SelroLia.DOCs.DatabaseToolkit.Oracle;
 using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.Server.Common.Validators;
 using SelroLia.DOCs.ServerResources.Strings;
+using Repository = SelroLia.DOCs.Queries.Repository;
 
 namespace SelroLia.DOCs.DatabaseToolkit
 {

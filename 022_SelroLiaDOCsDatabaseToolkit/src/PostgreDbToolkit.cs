@@ -16,6 +16,9 @@ namespace SelroLia.DOCs.DatabaseToolkit
 	using SelroLia.DOCs.DatabaseObjects.Gateways;
 	using SelroLia.DOCs.Queries;
 	using SelroLia.DOCs.ServerResources.Strings;
+	using Select = SelroLia.DOCs.Database.Select;
+	using Repository = SelroLia.DOCs.Queries.Repository;
+	using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 	public sealed class PostgreDbToolkit
 	{
@@ -169,16 +172,16 @@ namespace SelroLia.DOCs.DatabaseToolkit
 				string backupFormatExtension;
 				switch (backupType)
 				{
-					case PostgreSqlBackupType.Plain:
+					case PostgreSqlBackupType.p:
 						backupFormatExtension = _backupFileExtensionPlainText;
 						break;
-					case PostgreSqlBackupType.Custom:
+					case PostgreSqlBackupType.c:
 						backupFormatExtension = ".custom";
 						break;
-					case PostgreSqlBackupType.Directory:
+					case PostgreSqlBackupType.d:
 						backupFormatExtension = string.Empty;
 						break;
-					case PostgreSqlBackupType.Tar:
+					case PostgreSqlBackupType.t:
 						backupFormatExtension = ".tar";
 						break;
 					default:
@@ -296,7 +299,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
 			// Plain backups are replayed by psql; other formats go through a script that holds
 			// three executable and argument line pairs, hence six lines instead of two.
-			string scriptName = backupType == PostgreSqlBackupType.Plain ? _restoreScriptFileName : _restoreNotPlainBackupFileName;
+			string scriptName = backupType == PostgreSqlBackupType.p ? _restoreScriptFileName : _restoreNotPlainBackupFileName;
 
 			int length = 2;
 
@@ -314,7 +317,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
 			string[] parameters;
 
-			if (backupType != PostgreSqlBackupType.Plain)
+			if (backupType != PostgreSqlBackupType.p)
 			{
 				parameters = Repository.GetFile(DatabaseServerType.PostgreSql, _restoreNotPlainBackupFileName,
 					psqlFullName, gateway.ServerName, gateway.Port, pgRestoreFullName,

@@ -12,6 +12,7 @@ using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseToolkit
 {

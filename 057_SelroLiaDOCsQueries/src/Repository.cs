@@ -32,6 +32,11 @@ namespace SelroLia.DOCs.Queries {
 			}
 		}
 
+		/// <summary>
+		/// The script with its format arguments and no extra validation (callers name them args).
+		/// </summary>
+		public static string GetQuery(DatabaseServerType platform, string name, params object[] args) => GetQuery(platform, name, SqlValidatorMode.None, args);
+
 		public class ResourceNamesComparer : IComparer<string> {
 			private readonly string folder;
 

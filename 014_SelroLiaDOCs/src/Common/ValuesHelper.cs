@@ -57,29 +57,29 @@ namespace SelroLia.DOCs.Common
         private static object Cell( DataRow row, string column ) => row == null || !row.Table.Columns.Contains(column) ? null : row[column];
 
         public static string GetStringValue( this object value, string defaultValue = null ) => Convert(value, defaultValue);
-        public static string GetStringValue( DataRow row, int index, string defaultValue = null ) => Convert(Cell(row, index), defaultValue);
-        public static string GetStringValue( DataRow row, string column, string defaultValue = null ) => Convert(Cell(row, column), defaultValue);
+        public static string GetStringValue( this DataRow row, int index, string defaultValue = null ) => Convert(Cell(row, index), defaultValue);
+        public static string GetStringValue( this DataRow row, string column, string defaultValue = null ) => Convert(Cell(row, column), defaultValue);
 
         public static int GetInt32Value( this object value, int defaultValue = 0 ) => Convert(value, defaultValue);
-        public static int GetInt32Value( DataRow row, int index, int defaultValue = 0 ) => Convert(Cell(row, index), defaultValue);
-        public static int GetInt32Value( DataRow row, string column, int defaultValue = 0 ) => Convert(Cell(row, column), defaultValue);
+        public static int GetInt32Value( this DataRow row, int index, int defaultValue = 0 ) => Convert(Cell(row, index), defaultValue);
+        public static int GetInt32Value( this DataRow row, string column, int defaultValue = 0 ) => Convert(Cell(row, column), defaultValue);
 
         public static long GetInt64Value( this object value, long defaultValue = 0 ) => Convert(value, defaultValue);
-        public static long GetInt64Value( DataRow row, int index, long defaultValue = 0 ) => Convert(Cell(row, index), defaultValue);
-        public static long GetInt64Value( DataRow row, string column, long defaultValue = 0 ) => Convert(Cell(row, column), defaultValue);
+        public static long GetInt64Value( this DataRow row, int index, long defaultValue = 0 ) => Convert(Cell(row, index), defaultValue);
+        public static long GetInt64Value( this DataRow row, string column, long defaultValue = 0 ) => Convert(Cell(row, column), defaultValue);
 
         public static bool GetBooleanValue( this object value, bool defaultValue = false ) => Convert(value, defaultValue);
-        public static bool GetBooleanValue( DataRow row, int index, bool defaultValue = false ) => Convert(Cell(row, index), defaultValue);
-        public static bool GetBooleanValue( DataRow row, string column, bool defaultValue = false ) => Convert(Cell(row, column), defaultValue);
+        public static bool GetBooleanValue( this DataRow row, int index, bool defaultValue = false ) => Convert(Cell(row, index), defaultValue);
+        public static bool GetBooleanValue( this DataRow row, string column, bool defaultValue = false ) => Convert(Cell(row, column), defaultValue);
 
         public static Guid GetGuidValue( this object value, Guid defaultValue = default ) => Convert(value, defaultValue);
-        public static Guid GetGuidValue( DataRow row, int index, Guid defaultValue = default ) => Convert(Cell(row, index), defaultValue);
+        public static Guid GetGuidValue( this DataRow row, int index, Guid defaultValue = default ) => Convert(Cell(row, index), defaultValue);
 
         public static DateTime GetDateTimeValue( object value, DateTime defaultValue = default ) => Convert(value, defaultValue);
-        public static DateTime GetDateTimeValue( DataRow row, int index, DateTime defaultValue = default ) => Convert(Cell(row, index), defaultValue);
+        public static DateTime GetDateTimeValue( this DataRow row, int index, DateTime defaultValue = default ) => Convert(Cell(row, index), defaultValue);
 
         public static double GetDoubleValue( object value, double defaultValue = 0 ) => Convert(value, defaultValue);
-        public static double GetDoubleValue( DataRow row, int index, double defaultValue = 0 ) => Convert(Cell(row, index), defaultValue);
+        public static double GetDoubleValue( this DataRow row, int index, double defaultValue = 0 ) => Convert(Cell(row, index), defaultValue);
 
         public static decimal GetDecimalValue( object value, decimal defaultValue = 0 ) => Convert(value, defaultValue);
 
