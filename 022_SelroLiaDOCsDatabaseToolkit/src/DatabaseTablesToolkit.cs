@@ -545,7 +545,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
 					// Numeric columns take precision and scale from columns 11 and 12 whenever
 					// both are non-negative, overriding whatever source set them above.
-					if ((columnInfo.Type == ParameterTypeId.Numeric) && (charMaximumLength >= 0) && (numericScale >= 0))
+					if ((columnInfo.Type == ParameterTypeId.Decimal) && (charMaximumLength >= 0) && (numericScale >= 0))
 					{
 						columnInfo.Scale = numericScale;
 						columnInfo.Length = charMaximumLength;
@@ -566,9 +566,9 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			{
 				fieldInfo.Type = ParameterTypeId.DateTime;
 			}
-			else if (collection.Contains(ParameterTypeId.Int64))
+			else if (collection.Contains(ParameterTypeId.BigInt))
 			{
-				fieldInfo.Type = ParameterTypeId.Int64;
+				fieldInfo.Type = ParameterTypeId.BigInt;
 			}
 		}
 

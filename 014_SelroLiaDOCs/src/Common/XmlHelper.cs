@@ -63,5 +63,17 @@ namespace SelroLia.DOCs.Common
 				return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
 			}
 		}
+
+		/// <summary>
+		/// Reads the XML text as one document of type T, with the given serializer or a new one.
+		/// </summary>
+		public static T Deserialize<T>(string xml, XmlSerializer serializer = null)
+		{
+			using (StringReader text = new StringReader(xml))
+			using (XmlReader reader = XmlReader.Create(text, CreateReaderSettings()))
+			{
+				return (T)(serializer ?? new XmlSerializer(typeof(T))).Deserialize(reader);
+			}
+		}
 	}
 }

@@ -4,7 +4,6 @@ using System.Linq;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
-using SelroLia.DOCs.DatabaseObjects.Info;
 using SelroLia.DOCs.ServerResources;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Classes

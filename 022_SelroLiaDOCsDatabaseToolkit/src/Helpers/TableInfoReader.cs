@@ -5,7 +5,6 @@ using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database.Structure.TableModel;
-using SelroLia.DOCs.DatabaseObjects.Info;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Helpers
 {
