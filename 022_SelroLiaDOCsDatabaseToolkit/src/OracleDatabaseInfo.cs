@@ -90,7 +90,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
             _serverConnection = DatabaseGateway.Create(
                 database: Platform,
                 server: gateway.ServerName,
-                userName: gateway.UserName,
+                user: gateway.UserName,
                 password: gateway.Password,
                 databaseName: null,
                 port: gateway.Port,
@@ -123,7 +123,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
             _serverConnection = DatabaseGateway.Create(
                 database: Platform,
                 server:server,
-                userName: user,
+                user: user,
                 password: password,
                 databaseName: null,
                 port: 5432,
@@ -211,7 +211,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 _serverConnection = DatabaseGateway.Create(
                     database: Platform,
                     server: Server,
-                    userName: User,
+                    user: User,
                     password: Password,
                     databaseName: null,
                     port: this.Port,
@@ -229,7 +229,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 _serverConnection = DatabaseGateway.Create( 
                     database: Platform, 
                     server: server, 
-                    userName: user, 
+                    user: user, 
                     password: password, 
                     databaseName: null,
                     port: port, 

@@ -103,7 +103,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
             this.ReadDatabaseInfo(master, query);
             // Database variables are reloaded only for a database that exists and is ONLINE;
             // opening a session on any other database would fail.
-            if (this.Exists && this.DatabaseState == SqlServerDatabaseState.ONLINE)
+            if (this.Exists && this.DatabaseState == SqlServerDatabaseState.Online)
             {
               using (new DatabaseSession(this.Database))
               {

@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Services
 		/// Service name, instance mode and transfer mode must match ProfilerServer.Info, or client
 		/// and server will not bind to the same service.
 		/// </summary>
-		public static ServiceInfo Info { get; } = new ServiceInfo("SelroLia.DOCs.DatabaseToolkit.Services", "Profiler", InstanceMode.Static, TransferMode.Buffered);
+		public static ServiceInfo Info { get; } = new ServiceInfo("SelroLia.DOCs.DatabaseToolkit.Services", "Profiler", InstanceMode.Single, TransferMode.Buffered);
 
 		protected ProfilerClient(ClientSettings settings)
 			: base(settings)
@@ -127,7 +127,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Services
 	/// </summary>
 	public abstract class ProfilerServer : ServiceServer
 	{
-        public static ServiceInfo Info { get; } = new ServiceInfo("SelroLia.DOCs.DatabaseToolkit.Services", "Profiler", InstanceMode.Static, TransferMode.Buffered);
+        public static ServiceInfo Info { get; } = new ServiceInfo("SelroLia.DOCs.DatabaseToolkit.Services", "Profiler", InstanceMode.Single, TransferMode.Buffered);
 
         [AttachedTo("Register")]
 		public abstract ValueTask<RegisterResult> Register(string login, string password, string sid, string host, SelroLia.DOCs.RPC.Server.ServerCallContext context);
