@@ -12,7 +12,6 @@ using SelroLia.DOCs.ServerSetup.Actions.Extensions;
 using SelroLia.DOCs.ServerSetup.Configuration;
 using ExtendedParametersTables = SelroLia.DOCs.Data.ExtendedParameters.Tables;
 using ExtendedParametersValueTables = SelroLia.DOCs.Data.ExtendedParameters.ValueTables;
-using ProjectElementStyles = SelroLia.DOCs.Common.ProjectElementStyles;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

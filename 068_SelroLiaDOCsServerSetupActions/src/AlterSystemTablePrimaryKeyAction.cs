@@ -16,7 +16,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	/// <summary>
 	/// Действие, которое обновляет ключ таблицы в базе данных
 	/// </summary>
-	[DatabasePlatform((DatabaseEngine)DatabaseServerTypeExtension.All)]
+	[DatabasePlatform(DatabaseEngine.AllSupported)]
 	public class AlterSystemTablePrimaryKeyAction : SetupAction
 	{
 		public AlterSystemTablePrimaryKeyAction(SystemTables table) : this(table.EnumToString())

@@ -56,7 +56,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         protected override void Run(DatabaseSession session)
         {
             // Keyed by the setting key, so a key read twice keeps only its last converted XML.
-            Dictionary<System.Guid, string> dictionary = new Dictionary<System.Guid, string>();
+            Dictionary<global::System.Guid, string> dictionary = new Dictionary<global::System.Guid, string>();
             // All rows are read and converted before any update, so the reader is closed before
             // the updates run.
             ProcessDataFromSelectQuery(GetSQueryFromSettingsTable(), dictionary);
@@ -68,13 +68,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         /// </summary>
         /// <param name="selectQueryBuilder">Построитель запроса.</param>
         /// <param name="dictionary">Словарь, куда записывать данные.</param>
-        private void ProcessDataFromSelectQuery(SelectQueryBuilder selectQueryBuilder, Dictionary<System.Guid, string> dictionary)
+        private void ProcessDataFromSelectQuery(SelectQueryBuilder selectQueryBuilder, Dictionary<global::System.Guid, string> dictionary)
         {
             using (DbDataReader reader = selectQueryBuilder.ExecuteReader())
             {
                 while (reader.Read())
                 {
-                    System.Guid key = reader.GetGuid(0);
+                    global::System.Guid key = reader.GetGuid(0);
                     // Column 3 is taken to hold the settings XML; bad XML makes LoadXml throw and
                     // stops the whole action.
                     string value = GetNewXmlString(reader.GetString(3));
@@ -87,9 +87,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         /// Обновляет таблицу новыми данными.
         /// </summary>
         /// <param name="dictionary">Словарь, из которого брать данные для обновления таблицы.</param>
-        private void UpdateSettingsTableFromDictionary(Dictionary<System.Guid, string> dictionary)
+        private void UpdateSettingsTableFromDictionary(Dictionary<global::System.Guid, string> dictionary)
         {
-            foreach (KeyValuePair<System.Guid, string> item in dictionary)
+            foreach (KeyValuePair<global::System.Guid, string> item in dictionary)
             {
                 UpdateQueryBuilder updateQueryBuilder = UpdateQueryBuilder.Create(SystemTables.Settings, Database);
 

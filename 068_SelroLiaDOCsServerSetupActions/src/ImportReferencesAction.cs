@@ -17,6 +17,7 @@ using SelroLia.DOCs.DatabaseToolkit;
 using SelroLia.DOCs.Resources;
 using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.ServerSetup.Configuration;
+using AppendModeOverride = SelroLia.DOCs.DatabaseObjects.Import.AppendModeOverride;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

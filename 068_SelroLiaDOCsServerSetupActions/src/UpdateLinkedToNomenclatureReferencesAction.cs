@@ -1,7 +1,7 @@
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
 	using DatabaseObjects;
-	using DatabaseObjects.Fields;
+	using static DatabaseObjects.Fields;
 	using Database.ChangingData;
 	using Common;
 	using Data;

@@ -3,7 +3,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using System;
 	using Common;
 	using DatabaseObjects;
-	using DatabaseObjects.Fields;
+	using static DatabaseObjects.Fields;
 	using Database.ChangingData;
 	using Data;
 	using Data.Dialogs;

@@ -6,7 +6,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using Database.ChangingData;
 	using Database.Select;
 	using DatabaseObjects;
-	using DatabaseObjects.Fields;
+	using static DatabaseObjects.Fields;
 	using DatabaseObjects.Gateways;
 	using System;
 	using System.Collections.Generic;
