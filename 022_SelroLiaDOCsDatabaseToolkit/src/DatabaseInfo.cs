@@ -261,10 +261,10 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			// The field order fixes the reader indexes below: code, address, storage, default
 			// flag, primary key.
 			var query = SelectQueryBuilder.Create(new ParameterGroupsGateway(database).GetParameterGroup(SystemParameterGroups.FileServers, true), database)
-				.AddField(FileServers.DOCsCode)
-				.AddField(FileServers.DOCsAddress)
-				.AddField(FileServers.DOCsStorage)
-				.AddField(FileServers.DOCsIsDefault)
+				.AddField(FileServers.Name)
+				.AddField(FileServers.ServerAddress)
+				.AddField(FileServers.Storage)
+				.AddField(FileServers.DefaultServer)
 				.AddField(SystemFields.PrimaryKey);
 
 			using (new DatabaseSession(database))
@@ -297,7 +297,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 				: Database;
 
 			var selectQuery = SelectQueryBuilder.Create(SystemTables.InstalledConfigurations, db)
-				.AddField(InstalledConfigurations.ConfigurationName);
+				.AddField(InstalledConfigurations.Name);
 
 			return selectQuery.Get<List<string>>();
 		}

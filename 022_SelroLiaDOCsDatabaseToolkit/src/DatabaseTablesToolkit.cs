@@ -171,7 +171,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 					sql = preprocessor.Preprocess(sql);
 				}
 
-				AllSelect tableList = new RawQuery(gateway, sql, true);
+				Query tableList = new RawQuery(gateway, sql, true);
 				tableList.ExecuteTypedList<DbTableInfo>(new List<string> { "TableName", "IsReference" }).ForEach(table =>
 				{
 					// This table is always left out of the list, whatever options are passed.

@@ -88,11 +88,11 @@ namespace SelroLia.DOCs.DatabaseToolkit
             // Reuses the server, credentials and port of the given session but not its database
             // name.
             _serverConnection = DatabaseGateway.Create(
-                database: Platform,
+                databaseServerType: Platform,
                 server: gateway.ServerName,
                 user: gateway.UserName,
                 password: gateway.Password,
-                databaseName: null,
+                database: null,
                 port: gateway.Port,
                 connectionTimeout: 600
                 );
@@ -121,11 +121,11 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 )
         {
             _serverConnection = DatabaseGateway.Create(
-                database: Platform,
+                databaseServerType: Platform,
                 server:server,
                 user: user,
                 password: password,
-                databaseName: null,
+                database: null,
                 port: 5432,
                 connectionTimeout: connectionTimeout
                 );
@@ -209,11 +209,11 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 _serverConnection.Reconnect();
             else
                 _serverConnection = DatabaseGateway.Create(
-                    database: Platform,
+                    databaseServerType: Platform,
                     server: Server,
                     user: User,
                     password: Password,
-                    databaseName: null,
+                    database: null,
                     port: this.Port,
                     connectionTimeout: 600
                     );
@@ -227,11 +227,11 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 _serverConnection.Reconnect( server, user, password, null, port, 600 );
             else
                 _serverConnection = DatabaseGateway.Create( 
-                    database: Platform, 
+                    databaseServerType: Platform, 
                     server: server, 
                     user: user, 
                     password: password, 
-                    databaseName: null,
+                    database: null,
                     port: port, 
                     connectionTimeout: 600
                     );

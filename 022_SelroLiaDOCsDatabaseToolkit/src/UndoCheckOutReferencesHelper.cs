@@ -85,7 +85,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 					// Left join keeps groups that have no default parameter; their default field
 					// name then reads as null.
 					queryBuilder
-						.AddJoin(SystemTables.Parameters, _aliasParameters, JoinType.Left).On
+						.AddJoin(SystemTables.Parameters, _aliasParameters, JoinType.LeftOuter).On
 						.AddTerm(_aliasParameters, Parameters.ID, "=", _aliasParameterGroups, ParameterGroups.DefaultParameterID);
 
 					List<UndoCheckOutInfo> list = new List<UndoCheckOutInfo>();
