@@ -568,7 +568,7 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
     /// </summary>
     private static void AddSequencesToSystemTables(SetupActionGroup updateActions)
     {
-        updateActions.Add(new CreateSequenceAction("Classes", ParameterTypeId.Integer, "SQ_"));
+        updateActions.Add(new CreateSequenceAction("Classes", ParameterTypeId.Int, "SQ_"));
         updateActions.Add(new AttachSequenceToTableAction("Classes", Fields.Classes.ID.EnumToString(), emulateMode: true));
     }
 

@@ -613,7 +613,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                         SystemTables.SettingParameters,
                         SettingParameterNames.XColumn.EnumToString(),
                         SettingParameterNames.ColumnX.EnumToString(),
-                        ParameterTypeId.Integer
+                        ParameterTypeId.Int
                     )
                 }, true )
                 { ActionGuid = Guid.Parse( "48C328AD-1FA3-4D3F-AAA6-78212635693A" ) };
@@ -663,7 +663,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                         SystemTables.SettingParameters,
                         SettingParameterNames.XColumn.EnumToString(),
                         SettingParameterNames.ColumnX.EnumToString(),
-                        ParameterTypeId.Integer
+                        ParameterTypeId.Int
                     )
                 }, true)
                 { ActionGuid = Guid.Parse("48C328AD-1FA3-4D3F-AAA6-78212635693A") };
@@ -788,7 +788,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                         SystemTables.SettingParameters,
                         SettingParameterNames.XColumn.EnumToString(),
                         SettingParameterNames.ColumnX.EnumToString(),
-                        ParameterTypeId.Integer
+                        ParameterTypeId.Int
                     )
                 }, true)
                 { ActionGuid = Guid.Parse("358C7C14-9A33-46DE-A7C4-2E81181EA5ED") };

@@ -6,6 +6,7 @@ using SelroLia.DOCs.Database.Structure.TableModel;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

@@ -14,6 +14,7 @@ using SelroLia.DOCs.Database.Structure.TableModel;
 using SelroLia.DOCs.DatabaseObjects;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

@@ -11,6 +11,7 @@ using SelroLia.DOCs.Database.Structure.TableModel;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

@@ -9,6 +9,7 @@ using SelroLia.DOCs.Database.Structure.TableModel;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -44,7 +45,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					continue;
 				gateway.AppendCreateSystemFieldQueriesToBatch(
 					SystemFields.Number,
-					ParameterTypeId.String,
+					ParameterTypeId.NVarChar,
 					Database.ValuesManager.EmptyStringValue,
 					false,
 					false,

@@ -49,7 +49,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				String tableName = parameterGroup.TableName;
 				// Each sequence is named from the table name with the "SQI_" prefix. Its value
 				// type is integer, to match ObjectId.
-				CreateSequenceAction action = new CreateSequenceAction(tableName, ParameterTypeId.Integer, "SQI_");
+				CreateSequenceAction action = new CreateSequenceAction(tableName, ParameterTypeId.Int, "SQI_");
 				// A sequence is attached only when this call creates it. An existing sequence is
 				// left alone, so running the step again does not recreate the tables.
 				if (action.PerformCreateSequence(session))

@@ -65,9 +65,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             new RenameFieldQueryBuilder(tableName, revisionNameField, revisionNameFieldOldField, Database).ExecuteNonQuery();
             new RenameFieldQueryBuilder(tableName, sourceRevisionNameField, sourceRevisionNameOldField, Database).ExecuteNonQuery();
             new RenameFieldQueryBuilder(tableName, lastRevisionNameField, lastRevisionNameOldField, Database).ExecuteNonQuery();
-            new AlterFieldQueryBuilder(tableName, revisionNameField, ParameterTypeId.String, Database) { Size = 400, Nullable = true }.ExecuteNonQuery();
-            new AlterFieldQueryBuilder(tableName, sourceRevisionNameField, ParameterTypeId.String, Database) { Size = 400, Nullable = true }.ExecuteNonQuery();
-            new AlterFieldQueryBuilder(tableName, lastRevisionNameField, ParameterTypeId.String, Database) { Size = 400, Nullable = true }.ExecuteNonQuery();
+            new AlterFieldQueryBuilder(tableName, revisionNameField, ParameterTypeId.NVarChar, Database) { Size = 400, Nullable = true }.ExecuteNonQuery();
+            new AlterFieldQueryBuilder(tableName, sourceRevisionNameField, ParameterTypeId.NVarChar, Database) { Size = 400, Nullable = true }.ExecuteNonQuery();
+            new AlterFieldQueryBuilder(tableName, lastRevisionNameField, ParameterTypeId.NVarChar, Database) { Size = 400, Nullable = true }.ExecuteNonQuery();
 
             // PostgreSQL gets an explicit cast to string when copying values into the new column.
             UpdateQueryBuilder.Create(parameterGroup, Database)

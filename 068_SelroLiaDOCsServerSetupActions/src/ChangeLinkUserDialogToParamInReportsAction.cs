@@ -42,9 +42,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// report is linked to dialogs of two different classes.
 			SelectQueryBuilder select = SelectQueryBuilder.Create( link, "udl", Database );
 			select.Distinct = true;
-			select.AddJoin( reports, "reports", JoinType.Left ).On.AddTerm( "reports", SystemFields.Id, "=", "udl", LinkSystemFields.ObjectId1 );
-			select.AddJoin( userDialogs, "userDialogs", JoinType.Left ).On.AddTerm( "userDialogs", SystemFields.Id, "=", "udl", LinkSystemFields.ObjectId2 );
-			select.AddJoin( SystemTables.Classes, "linkedClass", JoinType.Left, false ).On.AddTerm( "linkedClass", Classes.Id, "=", "userDialogs", SystemFields.ClassId );
+			select.AddJoin( reports, "reports", JoinType.LeftOuter ).On.AddTerm( "reports", SystemFields.Id, "=", "udl", LinkSystemFields.ObjectId1 );
+			select.AddJoin( userDialogs, "userDialogs", JoinType.LeftOuter ).On.AddTerm( "userDialogs", SystemFields.Id, "=", "udl", LinkSystemFields.ObjectId2 );
+			select.AddJoin( SystemTables.Classes, "linkedClass", JoinType.LeftOuter, false ).On.AddTerm( "linkedClass", Classes.Id, "=", "userDialogs", SystemFields.ClassId );
 			select.AddField( "reports", SystemFields.Id );
 			select.AddField( "linkedClass", Classes.TableGuid );
 

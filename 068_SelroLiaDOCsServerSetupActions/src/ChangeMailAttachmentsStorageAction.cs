@@ -9,6 +9,7 @@ using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.DatabaseObjects;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.ServerSetup.Actions

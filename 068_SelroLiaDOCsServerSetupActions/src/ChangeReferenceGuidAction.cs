@@ -7,6 +7,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.Database.Terms;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

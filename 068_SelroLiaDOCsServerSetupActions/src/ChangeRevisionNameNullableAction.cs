@@ -15,6 +15,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseToolkit;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -91,12 +92,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             // The column is redefined as a non-null string of size 400 with an empty-string
             // default, so later inserts that omit it still succeed.
-            var alterFieldQuery = new AlterFieldQueryBuilder(group.TableName, SystemFields.RevisionName, ParameterTypeId.String, Database)
+            var alterFieldQuery = new AlterFieldQueryBuilder(group.TableName, SystemFields.RevisionName, ParameterTypeId.NVarChar, Database)
             {
                 Add = false,
                 Size = 400,
                 Nullable = false,
-                Type = ParameterTypeId.String,
+                Type = ParameterTypeId.NVarChar,
                 DefaultValue = Database.ValuesManager.EmptyStringValue
             };
 

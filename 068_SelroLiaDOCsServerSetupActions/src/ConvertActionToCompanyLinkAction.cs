@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                         .SetFieldValue(LinkSystemFields.DeletedChangelist, linkInfo.DeletedChangelistID);
                     // The context goes in through Escape, unlike the integer fields, because it
                     // holds free text.
-                    insertQuery.SetFieldValue(LinkSystemFields.Context, insertQuery.Escape(linkInfo.Context, ParameterTypeId.String));
+                    insertQuery.SetFieldValue(LinkSystemFields.Context, insertQuery.Escape(linkInfo.Context, ParameterTypeId.NVarChar));
 
                     insertQuery.ExecuteNonQuery();
                 }

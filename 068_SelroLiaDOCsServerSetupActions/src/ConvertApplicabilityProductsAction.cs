@@ -11,6 +11,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -64,7 +65,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             // A left join keeps applicability rows whose product id has no product row. The Guid
             // that comes back for those is whatever the dictionary reader yields for a null.
-            queryBuilderForApplicabilityTable.AddJoin(_productsReferenceGroup, _productsAlias, JoinType.LeftJoin).On
+            queryBuilderForApplicabilityTable.AddJoin(_productsReferenceGroup, _productsAlias, JoinType.LeftOuter).On
                 .AddTerm(_applicabilityAlias, _startProductIdFieldName, OperationType.Equals, _productsAlias, SystemFields.Id);
 
             // Results are keyed by product id, so every row sharing an id gets one update.
@@ -88,7 +89,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 .AddField(_applicabilityAlias, _endProductIdFieldName)
                 .AddField(_productsAlias, SystemFields.Guid);
 
-            queryBuilderForApplicabilityTable.AddJoin(_productsReferenceGroup, _productsAlias, JoinType.LeftJoin).On
+            queryBuilderForApplicabilityTable.AddJoin(_productsReferenceGroup, _productsAlias, JoinType.LeftOuter).On
                 .AddTerm(_applicabilityAlias, _endProductIdFieldName, OperationType.Equals, _productsAlias, SystemFields.Id);
 
             foreach (KeyValuePair<int, Guid> pair in queryBuilderForApplicabilityTable.ExecuteDictionary<int, Guid>(LogicalOperatorType.And, 1, true, false))

@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             // Joins each parameter to its certificate and copies the certificate type id into the
             // parameter's object type id.
-            queryBuilder.AddJoin(session.Database.Naming.GetTableName("Certificates"), JoinType.Left, "")
+            queryBuilder.AddJoin(session.Database.Naming.GetTableName("Certificates"), JoinType.LeftOuter, "")
                 .On.AddTerm(
                     session.Database.Naming.GetFieldName("CertificateID"),
                     "=",

@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             // The step runs only while Parameters still records Code as Integer. Once the metadata
             // is set to String at the end, later runs skip everything.
-            if (parametersQueryBuilder.ExecuteInt() == (int)ParameterTypeId.Integer)
+            if (parametersQueryBuilder.ExecuteInt() == (int)ParameterTypeId.Int)
             {
                 // The old integer values are moved aside into CodeTmp first, so the new string
                 // column can take the name Code.
@@ -57,7 +57,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 var batch = new Batch(Database);
                 // The new column is nullable because it is added to a table that already has rows.
                 // Those rows get their values only in the update that follows.
-                batch.AddQuery(new AlterFieldQueryBuilder(groupTableName, _parameterCodeName, ParameterTypeId.String, Database, null)
+                batch.AddQuery(new AlterFieldQueryBuilder(groupTableName, _parameterCodeName, ParameterTypeId.NVarChar, Database, null)
                 {
                     Size = 255,
                     Nullable = true,
@@ -78,7 +78,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 // The metadata must agree with the new column: type String and size 255, as in the
                 // alter above.
                 var upDateParametersQueryBuilder = UpdateQueryBuilder.Create(naming.GetTableName("Parameters"), Database);
-                upDateParametersQueryBuilder.SetFieldValue(naming.GetFieldName(Parameters.ParameterTypeId), ((int)ParameterTypeId.String));
+                upDateParametersQueryBuilder.SetFieldValue(naming.GetFieldName(Parameters.ParameterTypeId), ((int)ParameterTypeId.NVarChar));
                 upDateParametersQueryBuilder.SetFieldValue(naming.GetFieldName(Parameters.ColumnSize), 255);
                 upDateParametersQueryBuilder.Where.AddTerm(naming.GetFieldName(Parameters.ParameterGroupId), OperationType.Equals, group.Key.Id);
                 upDateParametersQueryBuilder.Where.AddTerm(naming.GetFieldName(Parameters.TableFieldName), OperationType.Equals, upDateParametersQueryBuilder.Escape(_parameterCodeName));

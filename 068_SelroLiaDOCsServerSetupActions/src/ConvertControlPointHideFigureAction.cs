@@ -9,6 +9,7 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

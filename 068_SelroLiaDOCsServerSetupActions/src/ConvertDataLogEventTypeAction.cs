@@ -11,6 +11,7 @@ using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -72,7 +73,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     Batch batch = new Batch(Database);
                     // Not null with default 0 lets the column be added to tables that already have
                     // rows. It also matches the Undefined and Else value of 0.
-                    batch.AddQuery(new AlterFieldQueryBuilder(tableName, eventTypeFieldName, ParameterTypeId.Integer, database, null)
+                    batch.AddQuery(new AlterFieldQueryBuilder(tableName, eventTypeFieldName, ParameterTypeId.Int, database, null)
                     {
                         Nullable = false,
                         DefaultValue = "0",
@@ -116,7 +117,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                         .When(string.Format(escapedTemplate, _clearAccess), false).Then(20, true)
                         .Else(0, true);
 
-                    updateQueryBuilder.SetFieldValue(eventTypeFieldName, fieldValue, ParameterTypeId.Integer);
+                    updateQueryBuilder.SetFieldValue(eventTypeFieldName, fieldValue, ParameterTypeId.Int);
                     updateQueryBuilder.ExecuteNonQuery();
                     //Удалить поле Action
                     DeleteColumnAction deleteColumnAction = new DeleteColumnAction(tableName, _oldField) { Database = database };

@@ -16,6 +16,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Sequences;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -142,11 +143,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// хотим видеть в запросе SelroLia.DOCs.ExtendedParameterRefLinks, а не SelroLia.DOCs.SelroLia.DOCs.ExtendedParameterRefLinks
 			string extendedLinksJoinAlias = selectQuery.Table(_aliasExtRefs, true);
 			// Left joins keep every extended parameter, including ones with no ref row.
-			selectQuery.AddJoin(selectQuery.Table(_tableExtendedParameterRefs), extendedLinksJoinAlias, JoinType.Left)
+			selectQuery.AddJoin(selectQuery.Table(_tableExtendedParameterRefs), extendedLinksJoinAlias, JoinType.LeftOuter)
 				.On.AddTerm(selectQuery.Field(extendedLinksJoinAlias, _fieldParameterID), "=", selectQuery.Field(_aliasExtPars, ExtendedParametersColumns.Id));
 
 			string groupsJoinAlias = selectQuery.Table(_aliasParGroups, true);
-			selectQuery.AddJoin(selectQuery.Table(SystemTables.ParameterGroups), groupsJoinAlias, JoinType.Left)
+			selectQuery.AddJoin(selectQuery.Table(SystemTables.ParameterGroups), groupsJoinAlias, JoinType.LeftOuter)
 					.On.AddTerm(selectQuery.Field(groupsJoinAlias, ParameterGroupColumns.Id), "=", selectQuery.Field(_aliasExtRefs, _fieldGroupID));
 
 			if (hasClassInRefTable)
@@ -187,11 +188,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			// хотим видеть в запросе SelroLia.DOCs.ExtendedParameterRefLinks, а не SelroLia.DOCs.SelroLia.DOCs.ExtendedParameterRefLinks
 			string extendedAliasesJoinAlias = selectQuery.Table(_aliasExtAliases, true);
-			selectQuery.AddJoin(selectQuery.Table(_tableExtendedParametersAliases), extendedAliasesJoinAlias, JoinType.Left)
+			selectQuery.AddJoin(selectQuery.Table(_tableExtendedParametersAliases), extendedAliasesJoinAlias, JoinType.LeftOuter)
 				.On.AddTerm(selectQuery.Field(extendedAliasesJoinAlias, _fieldParameterID), "=", selectQuery.Field(_aliasExtPars, ExtendedParametersColumns.Id));
 
 			string groupsJoinAlias = selectQuery.Table(_aliasParGroups, true);
-			selectQuery.AddJoin(selectQuery.Table(SystemTables.ParameterGroups), groupsJoinAlias, JoinType.Left)
+			selectQuery.AddJoin(selectQuery.Table(SystemTables.ParameterGroups), groupsJoinAlias, JoinType.LeftOuter)
 					.On.AddTerm(selectQuery.Field(groupsJoinAlias, ParameterGroupColumns.Id), "=", selectQuery.Field(_aliasExtAliases, _fieldGroupID));
 
 			if (hasClassInRefTable)

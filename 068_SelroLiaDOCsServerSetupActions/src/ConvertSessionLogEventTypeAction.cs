@@ -12,6 +12,7 @@ using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database.ChangingData.Decorator;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -44,7 +45,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var changeFieldBatch = new Batch(Database);
             // The numeric codes go into a nullable temporary integer column first, so the old text
             // column can still be read during the update.
-            changeFieldBatch.AddQuery(new AlterFieldQueryBuilder(sessionLogTableName, sessionLogTempFieldName, ParameterTypeId.Integer, database)
+            changeFieldBatch.AddQuery(new AlterFieldQueryBuilder(sessionLogTableName, sessionLogTempFieldName, ParameterTypeId.Int, database)
             {
                 Nullable = true,
             });
@@ -69,7 +70,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 .When(string.Format(templatePattern, "3")).Then(3)
                 .When(string.Format(templatePattern, "4")).Then(4)
                 .Else(0);
-            updateQuery.SetFieldValue(sessionLogTempFieldName, updatedValue, ParameterTypeId.String);
+            updateQuery.SetFieldValue(sessionLogTempFieldName, updatedValue, ParameterTypeId.NVarChar);
 
             updateQuery.ExecuteNonQuery(false);
 

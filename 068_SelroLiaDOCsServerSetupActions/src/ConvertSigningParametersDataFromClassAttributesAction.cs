@@ -17,6 +17,7 @@ using SelroLia.DOCs.DatabaseObjects;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -48,7 +49,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 .WithTerm(classesAlias, Classes.ClassAttributes, OperationType.NotEquals, database.ValuesManager.EmptyStringValue)
                 .WithTerm(parameterGroupsAlias, ParameterGroups.Type, OperationType.Equals, database.Escape(1));
 
-            query.AddJoin(SystemTables.ParameterGroups, parameterGroupsAlias, JoinType.InnerJoin).On
+            query.AddJoin(SystemTables.ParameterGroups, parameterGroupsAlias, JoinType.Inner).On
                 .AddTerm(parameterGroupsAlias, ParameterGroups.Id, OperationType.Equals, classesAlias, Classes.ParameterGroupId);
 
             var signingParametersByClasses = new Dictionary<int, string>();

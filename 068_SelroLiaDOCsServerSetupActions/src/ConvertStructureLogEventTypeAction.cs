@@ -12,6 +12,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database.ChangingData.Decorator;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -57,7 +58,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var changeFieldBatch = new Batch(Database);
             // The numeric codes go into a nullable temporary integer column first, so the text
             // column stays readable during the update.
-            changeFieldBatch.AddQuery(new AlterFieldQueryBuilder(structureLogTableName, structureLogTempFieldName, ParameterTypeId.Integer, database)
+            changeFieldBatch.AddQuery(new AlterFieldQueryBuilder(structureLogTableName, structureLogTempFieldName, ParameterTypeId.Int, database)
             {
                 Nullable = true,
             });
@@ -99,7 +100,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 .When(string.Format(templatePattern, ClearAccess))
                 .Then(13)
                 .Else(0);
-            updateQuery.SetFieldValue(structureLogTempFieldName, updatedValue, ParameterTypeId.String);
+            updateQuery.SetFieldValue(structureLogTempFieldName, updatedValue, ParameterTypeId.NVarChar);
 
             updateQuery.ExecuteNonQuery(false);
 

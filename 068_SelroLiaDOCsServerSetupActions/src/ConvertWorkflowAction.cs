@@ -200,12 +200,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				// Left joins keep links that have no matching changelist row; their revision
 				// columns come back as DBNull and are read as 0.
-				var addedJoin = query2.AddJoin(SystemTables.Changelist, "addedVer", JoinType.LeftJoin);
+				var addedJoin = query2.AddJoin(SystemTables.Changelist, "addedVer", JoinType.LeftOuter);
 				addedJoin.On.AddTerm("addedVer", ChangelistObjects.ObjectId, "=", workflowReference.Key.Id);
 				addedJoin.On.AddTerm("addedVer", ChangelistObjects.ParameterId, "=", currentWorkflowID);
 				addedJoin.On.AddTerm("addedVer", ChangelistObjects.RevisionId, "=", "executor", LinkSystemFields.CreatedChangelistId);
 
-				var deletedJoin = query2.AddJoin(SystemTables.Changelist, "deletedVer", JoinType.LeftJoin);
+				var deletedJoin = query2.AddJoin(SystemTables.Changelist, "deletedVer", JoinType.LeftOuter);
 				deletedJoin.On.AddTerm("deletedVer", ChangelistObjects.ObjectId, "=", workflowReference.Key.Id);
 				deletedJoin.On.AddTerm("deletedVer", ChangelistObjects.ParameterId, "=", currentWorkflowID);
 				deletedJoin.On.AddTerm("deletedVer", ChangelistObjects.RevisionId, "=", "executor", LinkSystemFields.DeletedChangelistId);

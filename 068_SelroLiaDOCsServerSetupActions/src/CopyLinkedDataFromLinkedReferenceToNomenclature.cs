@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			// The join matches bridge.ChildObjectId = source.ParentObjectId. If a source parent is
 			// reached by two bridge rows, the row is selected once per bridge parent.
-			selectQuery.AddJoin(linkToReference, childLinkAlias, JoinType.LeftJoin)
+			selectQuery.AddJoin(linkToReference, childLinkAlias, JoinType.LeftOuter)
 				.On.AddTermEquals(childLinkAlias, LinkSystemFields.ChildObjectId, parenLinkAlias, LinkSystemFields.ParentObjectId);
 
 			return selectQuery;

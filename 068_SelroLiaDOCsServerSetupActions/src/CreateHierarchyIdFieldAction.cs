@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             // The new column defaults to 0, so existing rows hold 0 until InitFieldHierarchyId
             // assigns their numbers.
-            var alterQuery = new AlterFieldQueryBuilder(group.TableName, SystemFields.HierarchyLinkID, ParameterTypeId.Integer, Database)
+            var alterQuery = new AlterFieldQueryBuilder(group.TableName, SystemFields.HierarchyLinkID, ParameterTypeId.Int, Database)
             {
                 DefaultValue = "0"
             };

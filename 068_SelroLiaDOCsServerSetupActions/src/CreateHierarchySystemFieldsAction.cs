@@ -62,7 +62,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             }
 
             //Создаём поле AuthorId у всех таблиц с иерархией.
-            var queryFieldAuthorId = new AlterFieldQueryBuilder(group.TableName, SystemFields.AuthorId, ParameterTypeId.Integer, Database)
+            var queryFieldAuthorId = new AlterFieldQueryBuilder(group.TableName, SystemFields.AuthorId, ParameterTypeId.Int, Database)
             {
                 Size = -1,
                 Nullable = false,
@@ -100,7 +100,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             }
 
             // Создаём поле EditorId у всех таблиц с иерархией.
-            var queryEditorId = new AlterFieldQueryBuilder(group.TableName, SystemFields.EditorId, ParameterTypeId.Integer, Database)
+            var queryEditorId = new AlterFieldQueryBuilder(group.TableName, SystemFields.EditorId, ParameterTypeId.Int, Database)
             {
                 Size = -1,
                 Nullable = false,

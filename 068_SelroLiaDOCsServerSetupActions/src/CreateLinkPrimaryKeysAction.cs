@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             dropQueryBuilder.ExecuteNonQuery(false);
 
             var alterQueryBuilder = new AlterFieldQueryBuilder(SystemTables.CrossLinks, Fields.CrossLinks.DeletedChangelist,
-                Data.ParameterTypeId.Integer, Database)
+                Data.ParameterTypeId.Int, Database)
             {
                 Nullable = true
             };

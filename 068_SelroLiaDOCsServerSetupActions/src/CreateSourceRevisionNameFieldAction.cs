@@ -8,6 +8,7 @@ using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.ServerSetup.Actions.Log;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -31,7 +32,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     continue;
                 }
 
-                groupsGateway.AppendCreateSystemFieldQueriesToBatch(SystemFields.SourceRevisionName, ParameterTypeId.String, Database.ValuesManager.NullValueString, true, false, group, batch);
+                groupsGateway.AppendCreateSystemFieldQueriesToBatch(SystemFields.SourceRevisionName, ParameterTypeId.NVarChar, Database.ValuesManager.NullValueString, true, false, group, batch);
             }
 
             batch.Execute();

@@ -47,7 +47,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 {
                     // The 0 default lets the NOT NULL column be added to tables that already hold
                     // rows.
-                    var alterQuery = new AlterFieldQueryBuilder(parameterGroup.TableName, SystemFields.VersionData, ParameterTypeId.Integer, session.Database)
+                    var alterQuery = new AlterFieldQueryBuilder(parameterGroup.TableName, SystemFields.VersionData, ParameterTypeId.Int, session.Database)
                     {
                         Add = true,
                         Size = -1,

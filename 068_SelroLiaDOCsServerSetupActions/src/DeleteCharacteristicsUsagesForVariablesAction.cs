@@ -11,6 +11,7 @@ using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -48,7 +49,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             selectQuery.Distinct = true;
 
             selectQuery.AddJoin(SystemTables.CharacteristicObjectsCharacteristicObjectsUsage, joinTableAlias,
-                JoinType.InnerJoin, false)
+                JoinType.Inner, false)
                 .On
                 .AddTerm(joinTableAlias, CharacteristicsUsage.ObjectId, OperationType.Exist,
                     characteristicObjectsAlias, SystemFields.Id);

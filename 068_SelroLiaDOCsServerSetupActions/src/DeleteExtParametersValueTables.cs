@@ -3,6 +3,7 @@ using System;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.ServerResources.Strings;
 using SelroLia.DOCs.ServerSetup.Actions.Maintenance;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

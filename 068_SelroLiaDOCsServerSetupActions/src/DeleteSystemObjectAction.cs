@@ -7,6 +7,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.ServerSetup.Configuration;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 #endregion
 

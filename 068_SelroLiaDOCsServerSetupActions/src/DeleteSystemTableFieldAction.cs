@@ -9,6 +9,7 @@ using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 #endregion
 

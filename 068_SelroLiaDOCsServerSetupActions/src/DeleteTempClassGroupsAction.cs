@@ -12,6 +12,7 @@ using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects.Permissions;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 using ClassGroupFields = SelroLia.DOCs.DatabaseObjects.Fields.ClassGroups;
 
@@ -99,12 +100,12 @@ public class DeleteTempClassGroupsAction : SetupAction
 		
 		var childQuery = hierarchyQuery.RecursiveQuery
 			.RecursiveUnion.AddSelect(SystemTables.Classes, "child");
-		childQuery.AddTemporaryTableJoin("ClassTree", "base", JoinType.LeftJoin).On.AddTerm("base", "ID", "=", "child", Classes.BaseClass);
+		childQuery.AddTemporaryTableJoin("ClassTree", "base", JoinType.LeftOuter).On.AddTerm("base", "ID", "=", "child", Classes.BaseClass);
 		childQuery
 			.AddField("child", Classes.Id)
 			.AddField(childQuery.Field("base", "Level") + " + 1");
 		
-		hierarchyQuery.AddTemporaryTableJoin("ClassTree", "ct", JoinType.LeftJoin).On.AddTerm("ct", "ID", "=", "c", Classes.Id);
+		hierarchyQuery.AddTemporaryTableJoin("ClassTree", "ct", JoinType.LeftOuter).On.AddTerm("ct", "ID", "=", "c", Classes.Id);
 		// ReSharper disable once PossibleNullReferenceException
 		hierarchyQuery.AddOrder("c", Classes.Guid).AddOrder("ct", "Level");
 

@@ -12,6 +12,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using SelroLia.DOCs.DatabaseObjects;
 	using static SelroLia.DOCs.DatabaseObjects.Fields;
 	using SelroLia.DOCs.ServerResources;
+	using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 	/// <summary>
 	/// Removes duplicate shared settings rows, keeping the one with the highest Id in each group of

@@ -8,6 +8,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using SelroLia.DOCs.DatabaseObjects;
 	using static SelroLia.DOCs.DatabaseObjects.Fields;
 	using SelroLia.DOCs.ServerResources;
+	using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 	/// <summary>
 	/// Deletes signature types from a fixed Guid list, but only those not in use by any signature.

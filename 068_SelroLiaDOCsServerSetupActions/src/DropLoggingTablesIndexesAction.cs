@@ -9,6 +9,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using SelroLia.DOCs.DatabaseToolkit;
 	using SelroLia.DOCs.DatabaseToolkit.Helpers;
 	using SelroLia.DOCs.ServerResources;
+	using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 	/// <summary>
 	/// Drops every non-primary-key index on the data log tables and on three fixed logging tables.

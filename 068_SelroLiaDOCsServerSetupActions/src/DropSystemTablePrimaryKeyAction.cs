@@ -8,6 +8,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using SelroLia.DOCs.DatabaseObjects.Gateways;
 	using SelroLia.DOCs.DatabaseToolkit.Helpers;
 	using SelroLia.DOCs.ServerResources;
+	using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 	/// <summary>
 	/// Drops the primary key of one system table, found through its stored structure description.

@@ -3,6 +3,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using SelroLia.DOCs.Database;
 	using SelroLia.DOCs.Database.Structure;
 	using SelroLia.DOCs.ServerResources;
+	using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 	/// <summary>
 	/// Drops a named trigger of the before-insert type only.

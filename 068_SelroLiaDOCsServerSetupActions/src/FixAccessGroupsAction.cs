@@ -9,6 +9,7 @@ using SelroLia.DOCs.DatabaseObjects;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -56,7 +57,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			TermBlock blockTerm = queryBuilder.AddJoin(
 					SystemTables.AccessGroupCommands,
 					accessGroupCommandsSystemTable,
-					JoinType.Left,
+					JoinType.LeftOuter,
 					false
 				).On;
 

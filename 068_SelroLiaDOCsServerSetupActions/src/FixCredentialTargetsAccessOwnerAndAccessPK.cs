@@ -363,15 +363,15 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             select.Distinct = true;
 
-            TermBlock crossLinksJoinOn = select.AddJoin( credentialOwnerUsersTableName, _aliasCredentialOwnerUsers, JoinType.InnerJoin ).On;
+            TermBlock crossLinksJoinOn = select.AddJoin( credentialOwnerUsersTableName, _aliasCredentialOwnerUsers, JoinType.Inner ).On;
             crossLinksJoinOn.AddTerm( naming.GetFieldName( _aliasCredentialOwnerUsers, CrossLinks.ObjectId1 ), "=", naming.GetFieldName( _aliasCredentialTargets, SystemFields.ObjectID ) );
             // Only real users are kept. A zero link entry carries no user.
             crossLinksJoinOn.AddTerm( naming.GetFieldName( _aliasCredentialOwnerUsers, CrossLinks.ObjectId2 ), ">", 0 );
 
-            TermBlock usersJoinOn = select.AddJoin( _tableNameUsers, _aliasUsers, JoinType.InnerJoin ).On;
+            TermBlock usersJoinOn = select.AddJoin( _tableNameUsers, _aliasUsers, JoinType.Inner ).On;
             usersJoinOn.AddTerm( naming.GetFieldName( _aliasUsers, SystemFields.ID ), "=", naming.GetFieldName( _aliasCredentialOwnerUsers, CrossLinks.ObjectId2 ) );
 
-            TermBlock classesJoinOn = select.AddJoin( SystemTables.Classes, _aliasClasses, JoinType.InnerJoin ).On;
+            TermBlock classesJoinOn = select.AddJoin( SystemTables.Classes, _aliasClasses, JoinType.Inner ).On;
             classesJoinOn.AddTerm( naming.GetFieldName( _aliasClasses, Classes.ID ), "=", naming.GetFieldName( _aliasUsers, SystemFields.ClassID ) );
 
             CaseField isAdmin = CaseFieldBuilder.BuildTemplate( select, naming.GetFieldName( _tmpFieldIsAdmin ) );
@@ -459,7 +459,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             // The inner join on users means that rights whose UserID has no user row, including
             // UserID 0 unless such a row exists, are dropped.
-            select.AddJoin( _tableNameUsers, _aliasUsers, JoinType.InnerJoin ).On
+            select.AddJoin( _tableNameUsers, _aliasUsers, JoinType.Inner ).On
                 .AddTerm( naming.GetFieldName( xAccessRights.UserID ), "=", naming.GetFieldName( Users.ID ) );
 
             List<InternalAccessRight> accessRights = new List<InternalAccessRight>();
@@ -499,16 +499,16 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             // Resolves the target's item guid to a parameter group that gives the reference id,
             // SupportOwner and the object table; an unmatched guid leaves these null.
-            select.AddJoin( SystemTables.ParameterGroups, _aliasParameterGroups, JoinType.LeftJoin ).On
+            select.AddJoin( SystemTables.ParameterGroups, _aliasParameterGroups, JoinType.LeftOuter ).On
                 .AddTerm( naming.GetFieldName( _aliasParameterGroups, ParameterGroups.ObjectGuid ), "=", naming.GetFieldName( _aliasCredentialTargets, this._fieldItemGuid ) );
 
-            select.AddJoin( SystemTables.AccessGroups, _aliasAccessGroups, JoinType.LeftJoin ).On
+            select.AddJoin( SystemTables.AccessGroups, _aliasAccessGroups, JoinType.LeftOuter ).On
                 .AddTerm( naming.GetFieldName( _aliasAccessGroups, AccessGroups.ObjectGuid ), "=", naming.GetFieldName( _aliasCredentialTargets, this._fieldAccessGroupGuid ) );
 
 
             // The left join finds the linked object through the cross-link of the
             // credential-targets group, so a target without a link gets a null ObjectId.
-            TermBlock join = select.AddJoin( SystemTables.CrossLinks.EnumToString(), _aliasCrossLinks, JoinType.LeftJoin ).On;
+            TermBlock join = select.AddJoin( SystemTables.CrossLinks.EnumToString(), _aliasCrossLinks, JoinType.LeftOuter ).On;
             join.AddTerm( naming.GetFieldName( _aliasCrossLinks, CrossLinks.ParameterGroupId ), "=", credentialTargetsRefId );
             join.AddTerm( naming.GetFieldName( _aliasCrossLinks, CrossLinks.ObjectId1 ), "=", naming.GetFieldName( _aliasCredentialTargets, SystemFields.ID ) );
 
@@ -535,7 +535,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 .AddOrder( naming.GetFieldName( cteAlias, cteUserGroupId ) )
                 .AddOrder( naming.GetFieldName( cteAlias, cteUserId ) );
 
-            TermBlock usersJoinOn = cteSelectFirst.AddJoin( _tableNameUsers, _aliasUsers, JoinType.InnerJoin ).On;
+            TermBlock usersJoinOn = cteSelectFirst.AddJoin( _tableNameUsers, _aliasUsers, JoinType.Inner ).On;
             usersJoinOn.LogicalOperator = LogicalOperatorType.Or;
             usersJoinOn.AddTerm( naming.GetFieldName( cteAlias, cteUserId ), "=", naming.GetFieldName( _aliasUsers, SystemFields.ID ) );
             // The OR join with id 0 also brings in anchor rows that are not tied to a concrete
@@ -556,7 +556,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             cteSelect.RecursiveUnion.AddSelect(_tableNameUsersHierarchy, _aliasUsersHierarchy)
                 .AddField( naming.GetFieldName( parentAlias, cteUserGroupId ) )
                 .AddField( naming.GetFieldName( _aliasUsersHierarchy, SystemFields.ParentID ) )
-                .AddTemporaryTableJoin( naming.GetTableName( cteName, true ), parentAlias, JoinType.InnerJoin )
+                .AddTemporaryTableJoin( naming.GetTableName( cteName, true ), parentAlias, JoinType.Inner )
                 .On.AddTerm( naming.GetFieldName( _aliasUsersHierarchy, SystemFields.ID ), "=", naming.GetFieldName( parentAlias, cteUserId ) );
 
             cteSelectFirst.RecursiveQuery = cteSelect;

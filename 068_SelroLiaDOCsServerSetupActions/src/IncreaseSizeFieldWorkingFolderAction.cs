@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			// Add = false alters the existing column rather than creating it; this call is not
 			// wrapped, so a failure aborts the action.
-			new AlterFieldQueryBuilder(tableName, fieldName, ParameterTypeId.String, Database, (string)null)
+			new AlterFieldQueryBuilder(tableName, fieldName, ParameterTypeId.NVarChar, Database, (string)null)
 			{
 				Size = 1000,
 				Add = false

@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			if (DatabaseServer != DatabaseServerType.Oracle)
 				throw new InvalidOperationException(DatabaseServer.EnumToString());
 
-			new AlterFieldQueryBuilder(SystemTables.ClientViews, ClientViews.WorkingFolder, ParameterTypeId.String, Database)
+			new AlterFieldQueryBuilder(SystemTables.ClientViews, ClientViews.WorkingFolder, ParameterTypeId.NVarChar, Database)
 			{
 				Size = 1000,
 				Add = false,

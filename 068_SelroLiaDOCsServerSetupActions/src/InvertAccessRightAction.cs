@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 .AddField(dn.GetFieldName(Fields.AccessGroupCommands.Enable))
                 .WithTerm(dn.GetFieldName(Fields.AccessGroups.Type), "=", (int)this._accessType);
 
-            var joinBlock = query.AddJoin(dn.GetTableName(SystemTables.AccessGroupCommands), JoinType.Left).On;
+            var joinBlock = query.AddJoin(dn.GetTableName(SystemTables.AccessGroupCommands), JoinType.LeftOuter).On;
             joinBlock.AddTerm(dn.GetFieldName(Fields.AccessGroups.Id), "=",
                 dn.GetFieldName(Fields.AccessGroupCommands.AccessGroupId));
             // The command filter sits in the join condition rather than WHERE, so it narrows the

@@ -4,6 +4,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Structure.MicrosoftSql;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.ServerResources.Strings;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 
 
 namespace SelroLia.DOCs.ServerSetup.Actions

@@ -18,6 +18,7 @@ using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.Data.ParameterValueStorages;
 using SelroLia.DOCs.ServerSetup.Actions.Maintenance;
 using System.Data.SqlClient;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 
 namespace SelroLia.DOCs.ServerSetup.Actions

@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             insert.Select.AddJoin(
                     naming.GetTableName(SystemTables.MandatoryAccessUsersLevels),
                     "mul",
-                    JoinType.Left,
+                    JoinType.LeftOuter,
                     false)
                 .On
                 .AddTerm(insert.Field<Fields.MandatoryAccessUserLevels>("mul", Fields.MandatoryAccessUserLevels.UserID), OperationTypeExtensions.GetOperation(OperationType.Equals), insert.Field<Fields.Users>("usr", Fields.Users.ID));

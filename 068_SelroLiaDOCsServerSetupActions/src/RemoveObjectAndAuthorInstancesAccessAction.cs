@@ -13,6 +13,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using static SelroLia.DOCs.DatabaseObjects.Fields;
 	using SelroLia.DOCs.DatabaseObjects.Gateways;
 	using SelroLia.DOCs.ServerResources;
+	using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 	/// <summary>
 	/// Removes ACL and full-access rights for every table parameter group that implements object

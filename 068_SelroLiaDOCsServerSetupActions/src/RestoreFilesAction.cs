@@ -4,6 +4,7 @@ using System.IO;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.DatabaseToolkit;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

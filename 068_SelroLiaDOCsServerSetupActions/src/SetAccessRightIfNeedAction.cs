@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				.WithTerm(naming.GetFieldName(AccessGroups.Type), "=", (int)_accessType)
 				.WhenIsNull(naming.GetFieldName(AccessGroupCommands.Allow));
 
-			var joinTerms = accessGroupCommandsSelect.AddJoin(naming.GetTableName(SystemTables.AccessGroupCommands), JoinType.Left).On;
+			var joinTerms = accessGroupCommandsSelect.AddJoin(naming.GetTableName(SystemTables.AccessGroupCommands), JoinType.LeftOuter).On;
 			joinTerms.AddTerm(naming.GetFieldName(AccessGroups.Id), "=", naming.GetFieldName(AccessGroupCommands.AccessGroupId));
 			joinTerms.AddTerm(naming.GetFieldName(AccessGroupCommands.CommandId), "=", (int)_accessCommand);
 

@@ -7,6 +7,7 @@ using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -58,7 +59,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 .AddField(sourceMasterTableAlias, SystemFields.Id)
                 .AddField(sourceSlaveTableAlias, SystemFields.Id);
 
-            selectQuery.AddJoin(master, sourceMasterTableAlias, JoinType.LeftJoin);
+            selectQuery.AddJoin(master, sourceMasterTableAlias, JoinType.LeftOuter);
 
             var linkSelectQuery = SelectQueryBuilder
                 .Create(link, targetLinkTableAlias, Database)

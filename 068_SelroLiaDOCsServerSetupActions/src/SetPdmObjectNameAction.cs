@@ -10,6 +10,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.NLog.Extensions;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 using static SelroLia.DOCs.Common.SystemParameterGroups;
 
 namespace SelroLia.DOCs.ServerSetup.Actions

@@ -7,6 +7,7 @@ using SelroLia.DOCs.Database.Select.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 using static SelroLia.DOCs.Common.SystemParameterGroups;
 
 namespace SelroLia.DOCs.ServerSetup.Actions

@@ -4,6 +4,7 @@ using System.Linq;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Objects;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

@@ -6,6 +6,7 @@ using SelroLia.DOCs.DatabaseToolkit;
 using SelroLia.DOCs.Database.Objects;
 using SelroLia.DOCs.Server.Common.Validators;
 using SelroLia.DOCs.ServerSetup.Actions.Extensions;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

@@ -5,6 +5,7 @@ using SelroLia.DOCs.DatabaseToolkit;
 using SelroLia.DOCs.Server.Common.Validators;
 using SelroLia.DOCs.Database.Objects;
 using SelroLia.DOCs.ServerSetup.Actions.Extensions;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

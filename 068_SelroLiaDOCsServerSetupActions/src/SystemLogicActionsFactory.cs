@@ -14,6 +14,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using ServerResources.Strings;
 	using FileServerConfig;
 	using Server.Common.Validators;
+	using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 
 	/// <summary>
 	/// Static builders that append setup steps to a SetupActionGroup; every step runs in the order

@@ -5,6 +5,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -34,7 +35,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// This join finds any existing master link from the slave class to the master class.
 			// The WHERE test on a null ChildObjectId keeps only pairs that have no such link, so
 			// no duplicate rows are inserted on a rerun.
-			var joinClassMaster = query.Select.AddJoin(SystemTables.ClassesMasters, "cm", JoinType.Left, false);
+			var joinClassMaster = query.Select.AddJoin(SystemTables.ClassesMasters, "cm", JoinType.LeftOuter, false);
 			joinClassMaster.On
 				.AddTerm("cm", ClassMasters.ChildObjectId, "=", "slave", Classes.Identifier);
 			joinClassMaster.On

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Server.Common;
 using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.ServerSetup.Configuration;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions.Diagnostics
 {
