@@ -25,7 +25,7 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
         bool isPgSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
         bool isOraSql = configuration.Database.Platform == DatabaseServerType.Oracle;
 
-        var databaseEngine = configuration.Database.Platform.GetDatabaseEngine();
+        var databaseEngine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(configuration.Database.Platform);
         var resetSequences = configuration.Context.ResetSequences;
 
         // SQL Server and PostgreSQL always get the sequence reset; Oracle gets its own reset only
@@ -110,14 +110,14 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
             {
                 SkipActionIfItemExists = true,
                 ItemName = "f_GetUserGroups",
-                ItemType = RDBMSItemType.TableFunction
+                ItemType = RDBMSItemType.IsTableFunction
             });
 
             updateActions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetUserGroupsOnly, "Programmability.Functions.Table", databaseEngine)
             {
                 SkipActionIfItemExists = true,
                 ItemName = "f_GetUserGroupsOnly",
-                ItemType = RDBMSItemType.TableFunction
+                ItemType = RDBMSItemType.IsTableFunction
             });
         }
 

@@ -49,7 +49,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var IsMSSQL = configuration.Database.Platform == DatabaseServerType.SqlServer;
             // The database engine is passed to CreateDatabaseObjectAction so the created object
             // matches the target platform.
-            var databaseEngine = configuration.Database.Platform.GetDatabaseEngine();
+            var databaseEngine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(configuration.Database.Platform);
             var isNomenclatureIncluded = configuration.IsNomenclatureIncluded();
 
             if( configuration.Context.DatabaseVersion < 57 )
@@ -359,7 +359,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var IsMSSQL = platform == DatabaseServerType.SqlServer;
             var IsPostgreSQL = platform == DatabaseServerType.PostgreSql;
             var IsOracle = platform == DatabaseServerType.Oracle;
-            var databaseEngine = platform.GetDatabaseEngine();
+            var databaseEngine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(platform);
 
             // Only MSSQL and PostgreSQL get the procedure and index rebuild. Oracle databases are
             // skipped by this block.

@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var oracle = configuration.Database.Platform == DatabaseServerType.Oracle;
             // The engine passed to every CreateDatabaseObjectAction and UpdateFunctionAction
             // below, so that the matching script variant is used.
-            var databaseEngine = configuration.Database.Platform.GetDatabaseEngine();
+            var databaseEngine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(configuration.Database.Platform);
 
             if (configuration.Context.DatabaseVersion < 138)
                 updateActions.Add(new AddSystemTableFieldAction(
@@ -91,10 +91,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 // The singular type comes before its plural one in each pair.
                 if (oracle)
                 {
-                    updateActions.Add(new QueryAction("Setup.Types.T_ACCESSOBJECT"));
-                    updateActions.Add(new QueryAction("Setup.Types.T_ACCESSOBJECTS"));
-                    updateActions.Add(new QueryAction("Setup.Types.T_ACCESSSTAGE"));
-                    updateActions.Add(new QueryAction("Setup.Types.T_ACCESSSTAGES"));
+                    updateActions.Add(new QueryAction("Setup.Types.T_ACCESSOBJECT", SqlValidatorMode.None, string.Empty));
+                    updateActions.Add(new QueryAction("Setup.Types.T_ACCESSOBJECTS", SqlValidatorMode.None, string.Empty));
+                    updateActions.Add(new QueryAction("Setup.Types.T_ACCESSSTAGE", SqlValidatorMode.None, string.Empty));
+                    updateActions.Add(new QueryAction("Setup.Types.T_ACCESSSTAGES", SqlValidatorMode.None, string.Empty));
                 }
 
                 // SkipCreationIfExists lets the block run again on a database that already has
@@ -342,7 +342,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var msSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
             var postgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
             var oracle = configuration.Database.Platform == DatabaseServerType.Oracle;
-            var databaseEngine = configuration.Database.Platform.GetDatabaseEngine();
+            var databaseEngine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(configuration.Database.Platform);
 
             // Runs once, for any database coming from a version below 15.
             if (configuration.Context.DatabaseVersion < 15000)
@@ -394,7 +394,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 {
                     SkipActionIfItemExists = true,
                     ItemName = nameof(TableFunctions.f_xGetLinkAccessRights),
-                    ItemType = RDBMSItemType.TableFunction
+                    ItemType = RDBMSItemType.IsTableFunction
                 });
             }
 
@@ -489,8 +489,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             if (configuration.Context.DatabaseVersion < 15038 & oracle)
             {
-                updateActions.Add(new QueryAction("Setup.Types.T_USERLOGIN"));
-                updateActions.Add(new QueryAction("Setup.Types.T_USERLOGINS"));
+                updateActions.Add(new QueryAction("Setup.Types.T_USERLOGIN", SqlValidatorMode.None, string.Empty));
+                updateActions.Add(new QueryAction("Setup.Types.T_USERLOGINS", SqlValidatorMode.None, string.Empty));
             }
 
             if (configuration.Context.DatabaseVersion < 15040)
@@ -675,7 +675,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var postgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
             var oracle = configuration.Database.Platform == DatabaseServerType.Oracle;
 
-            var databaseEngine = configuration.Database.Platform.GetDatabaseEngine();
+            var databaseEngine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(configuration.Database.Platform);
 
             // True when nomenclature is part of this setup. Several steps below are gated on it.
             var nomenclature = configuration.IsNomenclatureIncluded();
@@ -1218,7 +1218,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 {
                     SkipActionIfItemExists = true,
                     ItemName = nameof(TableFunctions.f_GetAllUsers),
-                    ItemType = RDBMSItemType.TableFunction
+                    ItemType = RDBMSItemType.IsTableFunction
                 });
             }
 
@@ -1325,7 +1325,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 updateActions.Add(new CreateDatabaseObjectAction<TableFunctions>(
                    TableFunctions.f_ObjectMainAccessGroups,
                    "Programmability.Functions.Table", databaseEngine)
-                { SkipActionIfItemExists = false, ItemName = nameof(TableFunctions.f_ObjectMainAccessGroups), ItemType = RDBMSItemType.TableFunction });
+                { SkipActionIfItemExists = false, ItemName = nameof(TableFunctions.f_ObjectMainAccessGroups), ItemType = RDBMSItemType.IsTableFunction });
             }
 
             // Same threshold as the block above, so both run together.
@@ -1483,7 +1483,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 updateActions.Add(new CreateDatabaseObjectAction<TableFunctions>(
                     TableFunctions.f_ObjectMainAccessGroups,
                     "Programmability.Functions.Table", databaseEngine)
-                { SkipActionIfItemExists = false, ItemName = nameof(TableFunctions.f_ObjectMainAccessGroups), ItemType = RDBMSItemType.TableFunction });
+                { SkipActionIfItemExists = false, ItemName = nameof(TableFunctions.f_ObjectMainAccessGroups), ItemType = RDBMSItemType.IsTableFunction });
             }
 
             if (configuration.Context.DatabaseVersion < 170400076)
@@ -1515,7 +1515,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
                 updateActions.Add(new CreateDatabaseObjectAction<TableFunctions>(
                     TableFunctions.f_GetUserGroups, "Programmability.Functions.Table", databaseEngine)
-                { SkipActionIfItemExists = true, ItemName = nameof(TableFunctions.f_GetUserGroups), ItemType = RDBMSItemType.TableFunction });
+                { SkipActionIfItemExists = true, ItemName = nameof(TableFunctions.f_GetUserGroups), ItemType = RDBMSItemType.IsTableFunction });
             }
             
             if (configuration.Context.DatabaseVersion < 170500025)

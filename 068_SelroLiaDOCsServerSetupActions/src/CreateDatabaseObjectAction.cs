@@ -16,7 +16,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
     {
         private readonly bool _canCreate;
 
-        public CreateDatabaseObjectAction(TObjectEnum createdObject, string resource, DatabaseEngine engine, string itemName = "", RDBMSItemType itemType = RDBMSItemType.Table) 
+        public CreateDatabaseObjectAction(TObjectEnum createdObject, string resource, DatabaseEngine engine, string itemName = "", RDBMSItemType itemType = RDBMSItemType.IsTable) 
             : base(resource, SqlValidatorMode.None)
         {
             CreatedObject = createdObject;

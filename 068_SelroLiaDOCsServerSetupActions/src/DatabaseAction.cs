@@ -182,7 +182,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			// Nothing is recorded when the applied-actions table does not exist yet, for example
 			// before the step that creates it has run.
-			if (ActionGuid == Guid.Empty || !TableExistCache.Instance.CheckTableExists(Database, SystemTables.UPDATE_ACTIONS_APPLIED))
+			if (ActionGuid == Guid.Empty || !TableExistCache.Instance.CheckTableExists(Database, SystemTables.UpdateActionsApplied))
 			{
 				return;
 			}

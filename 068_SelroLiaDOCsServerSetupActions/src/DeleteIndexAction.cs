@@ -23,7 +23,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		/// </summary>
 		public bool IgnoreErrors { get; set; } = true;
 
-		public DeleteIndexAction( string tableName, string indexName, bool isUnique )
+		public DeleteIndexAction( string tableName, string indexName, bool isUnique = false )
 		{
 			_tableName = tableName;
 			_indexName = indexName;

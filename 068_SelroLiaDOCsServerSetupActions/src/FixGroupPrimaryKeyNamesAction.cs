@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				// If the target name is already taken by a constraint, the key is only reported,
 				// so one clash does not stop the loop.
-				if (ItemExistsQuery.ItemExists(expectedIndexName, Database, RDBMSItemType.Constraint))
+				if (ItemExistsQuery.ItemExists(expectedIndexName, Database, RDBMSItemType.IsIndex))
 				{
 					DatabaseAction.ActionLogger.Warn(Strings.Texts.RenameIndexAction_IndexExists, primaryKey.KeyName, expectedIndexName);
 					continue;

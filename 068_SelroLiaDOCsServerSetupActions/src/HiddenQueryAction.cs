@@ -7,8 +7,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	/// </summary>
 	public class HiddenQueryAction : QueryAction
 	{
-		public HiddenQueryAction(string resource, SqlValidatorMode validatorMode = SqlValidatorMode.None, params string[] parameters)
-			: base(resource, validatorMode, parameters)
+		public HiddenQueryAction(string resource, SqlValidatorMode validatorMode = SqlValidatorMode.None, params string[] args)
+			: base(resource, validatorMode, args)
 		{
 		}
 

@@ -52,7 +52,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					}
 				}
 
-				var type = RDBMSItemType.Undefined;
+				var type = RDBMSItemType.UnknownRDBMSItem;
 				var name2 = string.Empty;
 				// The name and type are needed only when existing objects must be detected and
 				// skipped.
@@ -81,10 +81,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			return value switch
 			{
-				ScalarFunctions _ => RDBMSItemType.ScalarFunction,
-				TableFunctions _ => RDBMSItemType.TableFunction,
-				StoredProcedures _ => RDBMSItemType.StoredProcedure,
-				_ => RDBMSItemType.Undefined,
+				ScalarFunctions _ => RDBMSItemType.IsScalarFunction,
+				TableFunctions _ => RDBMSItemType.IsTableFunction,
+				StoredProcedures _ => RDBMSItemType.IsProcedure,
+				_ => RDBMSItemType.UnknownRDBMSItem,
 			};
 		}
 	}

@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         /// </summary>
         internal static void CreateARFunctionActions(SetupConfiguration configuration, SetupActionGroup actions)
         {
-            DatabaseEngine databaseEngine = configuration.Database.Platform.GetDatabaseEngine();
+            DatabaseEngine databaseEngine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(configuration.Database.Platform);
             bool isMSSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
             bool isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 
@@ -46,26 +46,26 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             {
                 // SkipActionIfItemExists leaves an existing function in place, so rerunning setup
                 // on an upgraded database does not fail on these.
-                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetUserGroups, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetUserGroups", ItemType = RDBMSItemType.Function });
-                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetUserGroupsOnly, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetUserGroupsOnly", ItemType = RDBMSItemType.Function });
-                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_ObjectMainAccessGroups, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_ObjectMainAccessGroups", ItemType = RDBMSItemType.Function });
+                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetUserGroups, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetUserGroups", ItemType = RDBMSItemType.IsScalarFunction });
+                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetUserGroupsOnly, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetUserGroupsOnly", ItemType = RDBMSItemType.IsScalarFunction });
+                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_ObjectMainAccessGroups, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_ObjectMainAccessGroups", ItemType = RDBMSItemType.IsScalarFunction });
 
-                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetAllUsers, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetAllUsers", ItemType = RDBMSItemType.Function });
-                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetInactiveUsers, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetInactiveUsers", ItemType = RDBMSItemType.Function });
+                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetAllUsers, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetAllUsers", ItemType = RDBMSItemType.IsScalarFunction });
+                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetInactiveUsers, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetInactiveUsers", ItemType = RDBMSItemType.IsScalarFunction });
 
-                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetRightsHolders_All, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetRightsHolders_All", ItemType = RDBMSItemType.Function });
-                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetRightsHolders_Stage, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetRightsHolders_Stage", ItemType = RDBMSItemType.Function });
-                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetRightsHolders_Reference, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetRightsHolders_Reference", ItemType = RDBMSItemType.Function });
-                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_xGetLinkAccessRights, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_xGetLinkAccessRights", ItemType = RDBMSItemType.Function });
+                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetRightsHolders_All, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetRightsHolders_All", ItemType = RDBMSItemType.IsScalarFunction });
+                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetRightsHolders_Stage, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetRightsHolders_Stage", ItemType = RDBMSItemType.IsScalarFunction });
+                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetRightsHolders_Reference, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetRightsHolders_Reference", ItemType = RDBMSItemType.IsScalarFunction });
+                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_xGetLinkAccessRights, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_xGetLinkAccessRights", ItemType = RDBMSItemType.IsScalarFunction });
                 // The steps without SkipActionIfItemExists are queued with no existence check, so
                 // they are created every time this group runs.
                 actions.Add(new CreateDatabaseObjectAction<StoredProcedures>(StoredProcedures.ObjectHasLink, _programmabilityStoredProcedures, databaseEngine, ""));
                 actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetAccessObjects, _programmabilityFunctionsTable, databaseEngine, ""));
                 actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetAccessStages, _programmabilityFunctionsTable, databaseEngine, ""));
-                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetAccessGroups, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetAccessGroups", ItemType = RDBMSItemType.Function });
+                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetAccessGroups, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetAccessGroups", ItemType = RDBMSItemType.IsScalarFunction });
                 // Unlike the functions above, SkipActionIfItemExists is false here, so this
                 // function is queued for creation even when it already exists.
-                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_xGetAccessObjectGroupsAll, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = false, ItemName = "f_xGetAccessObjectGroupsAll", ItemType = RDBMSItemType.Function });
+                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_xGetAccessObjectGroupsAll, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = false, ItemName = "f_xGetAccessObjectGroupsAll", ItemType = RDBMSItemType.IsScalarFunction });
 
                 // Only SQL Server drops these functions here, so the ones created again below
                 // start from a fresh definition. On PostgreSQL they are created over whatever is
@@ -92,15 +92,15 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     if (sqlFeatures != null && !sqlFeatures.IsSupported_StringSplit)
                     {
                         actions.Add(new DeleteFunctionAction("STRING_SPLIT", "Programmability.Functions.Table"));
-                        actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.STRING_SPLIT, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = false, ItemName = "STRING_SPLIT", ItemType = RDBMSItemType.Function });
+                        actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.STRING_SPLIT, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = false, ItemName = "STRING_SPLIT", ItemType = RDBMSItemType.IsScalarFunction });
                     }
                 }
 
                 // These three run after the SQL Server drops above and do not skip existing items,
                 // so each run leaves the current definition in place.
-                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetActiveUsers, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = false, ItemName = "f_GetActiveUsers", ItemType = RDBMSItemType.Function });
-                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetAccessForCache, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = false, ItemName = "f_GetAccessForCache", ItemType = RDBMSItemType.Function });
-                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetAccessStagesForCache, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = false, ItemName = "f_GetAccessStagesForCache", ItemType = RDBMSItemType.Function });
+                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetActiveUsers, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = false, ItemName = "f_GetActiveUsers", ItemType = RDBMSItemType.IsScalarFunction });
+                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetAccessForCache, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = false, ItemName = "f_GetAccessForCache", ItemType = RDBMSItemType.IsScalarFunction });
+                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetAccessStagesForCache, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = false, ItemName = "f_GetAccessStagesForCache", ItemType = RDBMSItemType.IsScalarFunction });
             }
         }
 
@@ -111,13 +111,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         /// </summary>
         internal static void AddPostgreARFunctionActions(SetupConfiguration configuration, SetupActionGroup actions)
         {
-            DatabaseEngine databaseEngine = configuration.Database.Platform.GetDatabaseEngine();
+            DatabaseEngine databaseEngine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(configuration.Database.Platform);
 
             if (configuration.Database.Platform == DatabaseServerType.PostgreSql)
             {
-                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_ExistsFunction, _programmabilityFunctionsScalarMetaData, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_existsfunction", ItemType = RDBMSItemType.Function });
-                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_ExistsTable, _programmabilityFunctionsScalarMetaData, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_existstable", ItemType = RDBMSItemType.Function });
-                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_ExistsColumn, _programmabilityFunctionsScalarMetaData, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_existscolumn", ItemType = RDBMSItemType.Function });
+                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_ExistsFunction, _programmabilityFunctionsScalarMetaData, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_existsfunction", ItemType = RDBMSItemType.IsScalarFunction });
+                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_ExistsTable, _programmabilityFunctionsScalarMetaData, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_existstable", ItemType = RDBMSItemType.IsScalarFunction });
+                actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_ExistsColumn, _programmabilityFunctionsScalarMetaData, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_existscolumn", ItemType = RDBMSItemType.IsScalarFunction });
             }
         }
 
@@ -128,7 +128,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         /// </summary>
         internal static void CreateSpecialARFunctionActions(SetupConfiguration configuration, SetupActionGroup actions)
         {
-            DatabaseEngine databaseEngine = configuration.Database.Platform.GetDatabaseEngine();
+            DatabaseEngine databaseEngine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(configuration.Database.Platform);
 
             bool isMSSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
             bool isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
@@ -136,10 +136,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (!isMSSql && !isPostgreSql)
                 return;
 
-            actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_isObjectHasOwnRights, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_isObjectHasOwnRights", ItemType = RDBMSItemType.Function });
-            actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_xGetAccessObjectGroupsAll, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_xGetAccessObjectGroupsAll", ItemType = RDBMSItemType.Function });
-            actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_ObjectMainAccessGroups, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_ObjectMainAccessGroups", ItemType = RDBMSItemType.Function });
-            actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_xGetLinkAccessRights, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_xGetLinkAccessRights", ItemType = RDBMSItemType.Function });
+            actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_isObjectHasOwnRights, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_isObjectHasOwnRights", ItemType = RDBMSItemType.IsScalarFunction });
+            actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_xGetAccessObjectGroupsAll, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_xGetAccessObjectGroupsAll", ItemType = RDBMSItemType.IsScalarFunction });
+            actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_ObjectMainAccessGroups, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_ObjectMainAccessGroups", ItemType = RDBMSItemType.IsScalarFunction });
+            actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_xGetLinkAccessRights, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_xGetLinkAccessRights", ItemType = RDBMSItemType.IsScalarFunction });
         }
 
         /// <summary>
@@ -206,7 +206,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         /// </summary>
         internal static void CreateARCProcedureActions(SetupConfiguration configuration, SetupActionGroup actions)
         {
-            DatabaseEngine databaseEngine = configuration.Database.Platform.GetDatabaseEngine();
+            DatabaseEngine databaseEngine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(configuration.Database.Platform);
             bool isMSSql = configuration.Database.Platform == DatabaseServerType.SqlServer;
             bool isPostgreSql = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 
@@ -224,9 +224,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             actions.Add(new CreateDatabaseObjectAction<StoredProcedures>(StoredProcedures.accessCache_DeleteStage, _programmabilityStoredProcedures, databaseEngine, ""));
 
             // создать функции
-            actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetAccessObjectUsersAndGroups, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetAccessObjectUsersAndGroups", ItemType = RDBMSItemType.Function });
-            actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetUserGroups, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetUserGroups", ItemType = RDBMSItemType.Function });
-            actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetUserGroupsOnly, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetUserGroupsOnly", ItemType = RDBMSItemType.Function });
+            actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetAccessObjectUsersAndGroups, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetAccessObjectUsersAndGroups", ItemType = RDBMSItemType.IsScalarFunction });
+            actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetUserGroups, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetUserGroups", ItemType = RDBMSItemType.IsScalarFunction });
+            actions.Add(new CreateDatabaseObjectAction<TableFunctions>(TableFunctions.f_GetUserGroupsOnly, _programmabilityFunctionsTable, databaseEngine, "") { SkipActionIfItemExists = true, ItemName = "f_GetUserGroupsOnly", ItemType = RDBMSItemType.IsScalarFunction });
         }
 
         /// <summary>

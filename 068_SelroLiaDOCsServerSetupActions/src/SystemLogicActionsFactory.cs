@@ -109,7 +109,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 		internal static SetupActionGroup CreateUpdateScriptActions(SetupConfiguration configuration)
 		{
-			DatabaseEngine engine = configuration.Database.Platform.GetDatabaseEngine();
+			DatabaseEngine engine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(configuration.Database.Platform);
 			// The group is built with the current DatabaseVersion, and the engine picks the
 			// platform's scripts.
 			return SetupActionGroupFactory.CreateSetupActionGroup<UpdateScript>(Texts.UpdatingSystemObjects, true, 112, "", engine, configuration.Context.DatabaseVersion);
@@ -230,7 +230,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			bool isMsSQL = platform == DatabaseServerType.SqlServer;
 			bool isPostgreSQL = platform == DatabaseServerType.PostgreSql;
 			bool isOracle = platform == DatabaseServerType.Oracle;
-			DatabaseEngine engine = platform.GetDatabaseEngine();
+			DatabaseEngine engine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(platform);
 
 			// user defined functions
 			actions.Add(new HiddenQueryAction(_setupDropFunction, SqlValidatorMode.None, ScalarFunctions.f_GetTaskUsers.EnumToString(), isPostgreSQL ? _integer : string.Empty));
@@ -290,26 +290,26 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// nothing.
 			if (configuration.Database.Platform == DatabaseServerType.SqlServer || configuration.Database.Platform == DatabaseServerType.PostgreSql)
 			{
-				DatabaseEngine engine = configuration.Database.Platform.GetDatabaseEngine();
+				DatabaseEngine engine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(configuration.Database.Platform);
 				actions.Add(SetupActionGroupFactory.CreateSetupActionGroup<TableTypes>(1, _programmabilityFunctionsTable, engine));
 			}
 		}
 
 		private static void CreateScalarFunctionsActions(SetupConfiguration configuration, SetupActionGroup actions, bool checkExistance = false)
 		{
-			DatabaseEngine engine = configuration.Database.Platform.GetDatabaseEngine();
+			DatabaseEngine engine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(configuration.Database.Platform);
 			actions.Add(SetupActionGroupFactory.CreateSetupActionGroup<ScalarFunctions>(9, _programmabilityFunctionsScalar, engine, checkExistance));
 		}
 
 		private static void CreateTableFunctionsActions(SetupConfiguration configuration, SetupActionGroup actions, bool checkExistance = false)
 		{
-			DatabaseEngine engine = configuration.Database.Platform.GetDatabaseEngine();
+			DatabaseEngine engine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(configuration.Database.Platform);
 			actions.Add(SetupActionGroupFactory.CreateSetupActionGroup<TableFunctions>(30, _programmabilityFunctionsTable, engine, checkExistance));
 		}
 
 		private static void CreateSetupStoredProceduresActions(SetupConfiguration configuration, SetupActionGroup actions, bool checkExistance = false)
 		{
-			DatabaseEngine engine = configuration.Database.Platform.GetDatabaseEngine();
+			DatabaseEngine engine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(configuration.Database.Platform);
 			actions.Add(SetupActionGroupFactory.CreateSetupActionGroup<StoredProcedures>(9, _programmabilityStoredProcedures, engine, checkExistance));
 		}
 

@@ -24,19 +24,19 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		/// <summary>
 		/// Возвращает список доступных объектов
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		f_GetAccessObjects,
 
 		/// <summary>
 		/// Возвращает доступные на объектах стадии
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		f_GetAccessStages,
 
 		/// <summary>
 		/// Возвращает группы, которым доступны объекты
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		f_GetAccessGroups,
 
 		/// <summary>
@@ -47,62 +47,62 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		/// <summary>
 		/// Преобразовывает строку в таблицу
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle)]
 		SplitToInt,
 
 		/// <summary>
 		/// Возвращает группы доступа основных прав
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		f_ObjectMainAccessGroups,
 
 		/// <summary>
 		/// Возвращает, является ли объект основным
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		f_isObjectHasOwnRights,
 
 		/// <summary>
 		/// Возвращает доступные на основном объекте группы доступа для указанных групп доступа
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		f_xGetAccessObjectGroupsAll,
 
 		/// <summary>
 		/// Возвращает идентификаторы ссылок на доступные объекты
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		f_xGetLinkAccessRights,
 
 		/// <summary>
 		/// Возвращает пользователя и его группы
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		f_GetUserGroups,
 
 		/// <summary>
 		/// Возвращает группы пользователя
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		f_GetUserGroupsOnly,
 
 		/// <summary>
 		/// Возвращает пользователей и группы на объекте БД
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		f_GetAccessObjectUsersAndGroups,
 
 		/// <summary>
 		/// Возвращает всех пользователей
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		f_GetAllUsers,
 
@@ -130,28 +130,28 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		/// <summary>
 		/// Возвращает неактивных пользователей и группы
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		f_GetInactiveUsers,
 
 		/// <summary>
 		/// Возвращает пользователей и группы на объекте БД
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		f_GetRightsHolders_All,
 
 		/// <summary>
 		/// Возвращает пользователей и группы на объекте БД
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		f_GetRightsHolders_Stage,
 
 		/// <summary>
 		/// Возвращает пользователей и группы на объекте БД
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		f_GetRightsHolders_Reference,
 
@@ -164,49 +164,49 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		/// <summary>
 		/// Проверяет доступ к объектам
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.Firebird | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		f_GetAccessForObjects,
 
 		/// <summary>
 		/// Проверяет доступ к объектам
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.Firebird | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		f_GetAccessForOwner,
 
 		/// <summary>
 		/// Возвращает доступные на объектах стадии
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.Firebird | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		f_GetAccessForStages,
 
 		/// <summary>
 		/// Возвращает список активных пользователей и групп
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.Firebird | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		f_GetActiveUsers,
 
 		/// <summary>
 		/// Возвращает объекты доступные для пользователя
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.Firebird | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		f_GetAccessForCache,
 
 		/// <summary>
 		/// Возвращает стадии доступные для пользователя
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.Firebird | DatabaseEngine.PostgreSql)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		f_GetAccessStagesForCache,
 
 		/// <summary>
 		/// Преобразовывает строку в таблицу
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql | DatabaseEngine.Firebird)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle | DatabaseEngine.PostgreSql)]
 		[AutoCreationAttribute(false)]
 		STRING_SPLIT,
 		#endregion

@@ -10,7 +10,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		/// <summary>
 		/// Таблица Int-значений
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.Oracle)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.Oracle)]
 		xRefsIntArrayTable,
 
 		/// <summary>
