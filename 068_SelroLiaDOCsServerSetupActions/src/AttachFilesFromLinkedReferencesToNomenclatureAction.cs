@@ -94,7 +94,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				.AddField(linkAlias, LinkSystemFields.VERSION_END)
 				.AddField(linkAlias, LinkSystemFields.DELETED)
 				.AddField(linkAlias, LinkSystemFields.ID)
-				.WithTerm(masterAlias, SystemFields.LINKED_OBJECT_ID, Data.Search.OperationType.Greater, 0);
+				.WithTerm(masterAlias, SystemFields.LINKED_OBJECT_ID, Data.Search.OperationType.GreaterThan, 0);
 
 			result.AddJoin(fromLink, linkAlias)
 				.On.AddTermEquals(masterAlias, SystemFields.ID, linkAlias, LinkSystemFields.ParentObjectId);

@@ -60,7 +60,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				DeleteQueryBuilder
 					.Create(SystemTables.EventHandlersInheritance, Database)
-					.WithTerm(idFieldName, OperationType.Less, currentMaxEventId)
+					.WithTerm(idFieldName, OperationType.LessThan, currentMaxEventId)
 					.ExecuteNonQuery(isolationLevel: IsolationLevel.Unspecified);
 
 				// 3. Вычитаем максимальный id события.
@@ -97,7 +97,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			string fieldName = query.Field(Fields.EventHandlersInheritance.HandlerInheritance);
 			return CaseFieldBuilder.BuildTemplate(query)
-				.WhenField(fieldName, OperationType.Greater.GetOperation(), 0)
+				.WhenField(fieldName, OperationType.GreaterThan.GetOperation(), 0)
 				.Then($"{fieldName}{sign1}{maxAbsEventId}")
 				.Else($"{fieldName}{sign2}{maxAbsEventId}");
 		}

@@ -83,8 +83,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         {
             var query = SelectQueryBuilder.Create(applicabilityInProductGroup, referenceGateway.Database)
                                 .AddField(SystemFields.ObjectGuid)
-                                .WithTerm(SystemFields.HaveMasterDeleted, OperationType.Equals, 0)
-                                .WithTerm(SystemFields.HaveSlaveDeleted, OperationType.Equals, 0);
+                                .WithTerm(SystemFields.HaveMasterDeleted, OperationType.Equal, 0)
+                                .WithTerm(SystemFields.HaveSlaveDeleted, OperationType.Equal, 0);
             
             var listGuids = query.Get<List<Guid>>();
 

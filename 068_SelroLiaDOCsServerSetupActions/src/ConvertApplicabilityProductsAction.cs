@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // A left join keeps applicability rows whose product id has no product row. The Guid
             // that comes back for those is whatever the dictionary reader yields for a null.
             queryBuilderForApplicabilityTable.AddJoin(_productsReferenceGroup, _productsAlias, JoinType.LeftOuter).On
-                .AddTerm(_applicabilityAlias, _startProductIdFieldName, OperationType.Equals, _productsAlias, SystemFields.Id);
+                .AddTerm(_applicabilityAlias, _startProductIdFieldName, OperationType.Equal, _productsAlias, SystemFields.Id);
 
             // Results are keyed by product id, so every row sharing an id gets one update.
             // Duplicate ids collapse into a single dictionary entry.
@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 UpdateQueryBuilder queryBuilder = UpdateQueryBuilder.Create(_applicabilityReferenceGroup, Database);
                 queryBuilder
                     .SetFieldValue(Database.Naming.GetFieldName(_startProductGuidFieldName), Database.ValuesManager.Escape(pair.Value))
-                    .WithTerm(_startProductIdFieldName, OperationType.Equals, pair.Key)
+                    .WithTerm(_startProductIdFieldName, OperationType.Equal, pair.Key)
                     .ExecuteNonQuery();
             }
         }
@@ -90,14 +90,14 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 .AddField(_productsAlias, SystemFields.Guid);
 
             queryBuilderForApplicabilityTable.AddJoin(_productsReferenceGroup, _productsAlias, JoinType.LeftOuter).On
-                .AddTerm(_applicabilityAlias, _endProductIdFieldName, OperationType.Equals, _productsAlias, SystemFields.Id);
+                .AddTerm(_applicabilityAlias, _endProductIdFieldName, OperationType.Equal, _productsAlias, SystemFields.Id);
 
             foreach (KeyValuePair<int, Guid> pair in queryBuilderForApplicabilityTable.ExecuteDictionary<int, Guid>(LogicalOperatorType.And, 1, true, false))
             {
                 UpdateQueryBuilder queryBuilder = UpdateQueryBuilder.Create(_applicabilityReferenceGroup, Database);
                 queryBuilder
                     .SetFieldValue(Database.Naming.GetFieldName(_endProductGuidFieldName), Database.ValuesManager.Escape(pair.Value))
-                    .WithTerm(_endProductIdFieldName, OperationType.Equals, pair.Key)
+                    .WithTerm(_endProductIdFieldName, OperationType.Equal, pair.Key)
                     .ExecuteNonQuery();
             }
         }

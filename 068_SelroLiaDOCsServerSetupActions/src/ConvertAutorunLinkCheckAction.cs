@@ -55,7 +55,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // Projects are updated before tasks. Both updates match only rows still set to the
             // enabled value, so a row changed by the first update is not matched by the second.
             BuildProjectManagementUpdateQuery(autorunParameter, cpReferenceName, projectClassExistsQuery, _autorunPrecheckValue)
-                .WithTerm(checkDependenciesParameter, OperationType.Equals, Database.Escape(true))
+                .WithTerm(checkDependenciesParameter, OperationType.Equal, Database.Escape(true))
                 .ExecuteNonQuery();
 
             var taskClassExistsQuery = GetClassExistsQuery(_taskClassGuid, pmReference, cpReferenceName);
@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         {
             var query = UpdateQueryBuilder.Create(cpReferenceName, Database);
             query.SetFieldValue(autorunParameter, autorunValue)
-                .WithTerm(autorunParameter, OperationType.Equals, _autorunEnabledValue)
+                .WithTerm(autorunParameter, OperationType.Equal, _autorunEnabledValue)
                 .Where.AddOneOfExistsTerm(classExistQuery);
             return query;
         }
@@ -86,13 +86,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             var mainQuery = SelectQueryBuilder.Create(pmReference, mainReferenceAlias, Database)
                 .AddValueField(1)
-                .WithTerm(mainReferenceAlias, SystemFields.ObjectId, OperationType.Equals, cpReferenceName, SystemFields.ObjectId);
+                .WithTerm(mainReferenceAlias, SystemFields.ObjectId, OperationType.Equal, cpReferenceName, SystemFields.ObjectId);
 
             string classAlias = AliasBuilder.BuildForEnumTable(SystemTables.Classes);
             var classExistQuery = SelectQueryBuilder.Create(SystemTables.Classes, classAlias, Database)
                 .AddValueField(1)
-                .WithTerm(classAlias, Classes.Id, OperationType.Equals, mainReferenceAlias, SystemFields.Guid)
-                .WithTerm(classAlias, Classes.ClassGuid, OperationType.Equals, mainQuery.Escape(classGuid));
+                .WithTerm(classAlias, Classes.Id, OperationType.Equal, mainReferenceAlias, SystemFields.Guid)
+                .WithTerm(classAlias, Classes.ClassGuid, OperationType.Equal, mainQuery.Escape(classGuid));
 
             mainQuery.Where.AddOneOfExistsTerm(classExistQuery);
             return mainQuery;

@@ -255,7 +255,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                                     },
                                     SystemField = SystemFields.Id,
                                 },
-                                Operation = OperationType.In,
+                                Operation = OperationType.IsOneOf,
                                 Second = ValueListOperand.Create(docObjectIds),
                             },
                         },

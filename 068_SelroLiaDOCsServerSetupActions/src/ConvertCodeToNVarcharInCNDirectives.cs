@@ -43,8 +43,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             var parametersQueryBuilder = SelectQueryBuilder.Create(naming.GetTableName("Parameters"), Database);
             parametersQueryBuilder.AddField(naming.GetFieldName(Parameters.ParameterTypeId));
-            parametersQueryBuilder.Where.AddTerm(naming.GetFieldName(Parameters.ParameterGroupId), OperationType.Equals, group.Key.Id);
-            parametersQueryBuilder.Where.AddTerm(naming.GetFieldName(Parameters.TableFieldName), OperationType.Equals, parametersQueryBuilder.Escape(_parameterCodeName));
+            parametersQueryBuilder.Where.AddTerm(naming.GetFieldName(Parameters.ParameterGroupId), OperationType.Equal, group.Key.Id);
+            parametersQueryBuilder.Where.AddTerm(naming.GetFieldName(Parameters.TableFieldName), OperationType.Equal, parametersQueryBuilder.Escape(_parameterCodeName));
 
             // The step runs only while Parameters still records Code as Integer. Once the metadata
             // is set to String at the end, later runs skip everything.
@@ -80,8 +80,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 var upDateParametersQueryBuilder = UpdateQueryBuilder.Create(naming.GetTableName("Parameters"), Database);
                 upDateParametersQueryBuilder.SetFieldValue(naming.GetFieldName(Parameters.ParameterTypeId), ((int)ParameterTypeId.NVarChar));
                 upDateParametersQueryBuilder.SetFieldValue(naming.GetFieldName(Parameters.ColumnSize), 255);
-                upDateParametersQueryBuilder.Where.AddTerm(naming.GetFieldName(Parameters.ParameterGroupId), OperationType.Equals, group.Key.Id);
-                upDateParametersQueryBuilder.Where.AddTerm(naming.GetFieldName(Parameters.TableFieldName), OperationType.Equals, upDateParametersQueryBuilder.Escape(_parameterCodeName));
+                upDateParametersQueryBuilder.Where.AddTerm(naming.GetFieldName(Parameters.ParameterGroupId), OperationType.Equal, group.Key.Id);
+                upDateParametersQueryBuilder.Where.AddTerm(naming.GetFieldName(Parameters.TableFieldName), OperationType.Equal, upDateParametersQueryBuilder.Escape(_parameterCodeName));
 
                 upDateParametersQueryBuilder.ExecuteNonQuery();
             }

@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					.AddField(_nomenclatureHierarchyAlias, SystemFields.ObjectGuid);
 
 			applicabilityInProductsQuery.AddJoin(applicabilityByDesignContextParameterGroup, _applicabilityLinkAlias, JoinType.Inner).On
-				.AddTerm(_nomenclatureHierarchyAlias, SystemFields.LinkId, OperationType.Equals.GetOperation(), _applicabilityLinkAlias, LinkSystemFields.ParentObjectId);
+				.AddTerm(_nomenclatureHierarchyAlias, SystemFields.LinkId, OperationType.Equal.GetOperation(), _applicabilityLinkAlias, LinkSystemFields.ParentObjectId);
 
 			// Column 0 (link object id) becomes the key and column 1 (entry GUID) the value; the
 			// key must be unique per row or the dictionary cannot hold it.
@@ -52,7 +52,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					UpdateQueryBuilder.Create(applicabilityInProductsParameterGroup, Database)
 						.SetFieldValue(Database.Naming.GetFieldName(_objectGuidFieldName),
 									   Database.ValuesManager.Escape(applicability.Value))
-						.WithTerm(SystemFields.ObjectId, OperationType.Equals.GetOperation(), applicability.Key);
+						.WithTerm(SystemFields.ObjectId, OperationType.Equal.GetOperation(), applicability.Key);
 
 				query.ExecuteNonQuery();
 			}

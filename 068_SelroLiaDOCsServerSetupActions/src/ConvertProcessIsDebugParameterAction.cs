@@ -56,12 +56,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			UpdateQueryBuilder updateQueryBuilder = UpdateQueryBuilder.Create(workflowParameterGroup, Database);
 			// Rows with 0 become false and rows with 1 become true; any other old value leaves the
 			// new parameter untouched.
-			updateQueryBuilder.Where.AddTerm(oldIsDebugParameter, OperationType.EqualTo, 0);
+			updateQueryBuilder.Where.AddTerm(oldIsDebugParameter, OperationType.Equal, 0);
 			updateQueryBuilder.SetFieldValue(newIsDebugParameter, updateQueryBuilder.Escape(false));
 			updateQueryBuilder.ExecuteNonQuery();
 			
 			updateQueryBuilder = UpdateQueryBuilder.Create(workflowParameterGroup, Database);
-			updateQueryBuilder.Where.AddTerm(oldIsDebugParameter, OperationType.EqualTo, 1);
+			updateQueryBuilder.Where.AddTerm(oldIsDebugParameter, OperationType.Equal, 1);
 			updateQueryBuilder.SetFieldValue(newIsDebugParameter,updateQueryBuilder.Escape(true));
 			updateQueryBuilder.ExecuteNonQuery();
 			

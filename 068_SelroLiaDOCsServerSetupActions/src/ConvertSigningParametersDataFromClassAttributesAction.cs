@@ -45,12 +45,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 .AddField(classesAlias, Classes.ParameterGroupId)
                 .AddField(classesAlias, Classes.ClassAttributes)
                 .AddField(parameterGroupsAlias, ParameterGroups.Guid)
-                .WithTerm(classesAlias, Classes.ParentId, OperationType.Equals, 0)
-                .WithTerm(classesAlias, Classes.ClassAttributes, OperationType.NotEquals, database.ValuesManager.EmptyStringValue)
-                .WithTerm(parameterGroupsAlias, ParameterGroups.Type, OperationType.Equals, database.Escape(1));
+                .WithTerm(classesAlias, Classes.ParentId, OperationType.Equal, 0)
+                .WithTerm(classesAlias, Classes.ClassAttributes, OperationType.NotEqual, database.ValuesManager.EmptyStringValue)
+                .WithTerm(parameterGroupsAlias, ParameterGroups.Type, OperationType.Equal, database.Escape(1));
 
             query.AddJoin(SystemTables.ParameterGroups, parameterGroupsAlias, JoinType.Inner).On
-                .AddTerm(parameterGroupsAlias, ParameterGroups.Id, OperationType.Equals, classesAlias, Classes.ParameterGroupId);
+                .AddTerm(parameterGroupsAlias, ParameterGroups.Id, OperationType.Equal, classesAlias, Classes.ParameterGroupId);
 
             var signingParametersByClasses = new Dictionary<int, string>();
             using (DbDataReader reader = query.ExecuteReader())

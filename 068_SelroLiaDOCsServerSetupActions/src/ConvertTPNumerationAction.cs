@@ -42,10 +42,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				{
 					UpdateQueryBuilder updateQueryBuilder = UpdateQueryBuilder.Create(structuresGroup, Database);
 					// Rows whose link value is neither 0 nor 1 keep their current order mode.
-					updateQueryBuilder.SetFieldValue(orderModeParameter, 0).WithTerm(linkParameter, OperationType.EqualTo, 1).ExecuteNonQuery();
+					updateQueryBuilder.SetFieldValue(orderModeParameter, 0).WithTerm(linkParameter, OperationType.Equal, 1).ExecuteNonQuery();
 
 					updateQueryBuilder = UpdateQueryBuilder.Create(structuresGroup, Database);
-					updateQueryBuilder.SetFieldValue(orderModeParameter, 2).WithTerm(linkParameter, OperationType.EqualTo, 0).ExecuteNonQuery();
+					updateQueryBuilder.SetFieldValue(orderModeParameter, 2).WithTerm(linkParameter, OperationType.Equal, 0).ExecuteNonQuery();
 				}
 			}
 
@@ -60,10 +60,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				if (linkParameter != null && orderModeParameter != null)
 				{
 					UpdateQueryBuilder updateQueryBuilder = UpdateQueryBuilder.Create(subProjectGroup, Database);
-					updateQueryBuilder.SetFieldValue(orderModeParameter, 0).WithTerm(linkParameter, OperationType.EqualTo, 1).ExecuteNonQuery();
+					updateQueryBuilder.SetFieldValue(orderModeParameter, 0).WithTerm(linkParameter, OperationType.Equal, 1).ExecuteNonQuery();
 
 					updateQueryBuilder = UpdateQueryBuilder.Create(subProjectGroup, Database);
-					updateQueryBuilder.SetFieldValue(orderModeParameter, 2).WithTerm(linkParameter, OperationType.EqualTo, 0).ExecuteNonQuery();
+					updateQueryBuilder.SetFieldValue(orderModeParameter, 2).WithTerm(linkParameter, OperationType.Equal, 0).ExecuteNonQuery();
 				}
 			}
 		}

@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			updateQuery
 				.SetFieldValue(SystemFields.ActivityStartDate, updateQuery.Escape(startDateValue, true))
 				.SetFieldValue(SystemFields.ActivityEndDate, updateQuery.Escape(endDateValue, true))
-				.WithTerm(SystemFields.Guid, OperationType.EqualTo, updateQuery.Escape(objectGuid));
+				.WithTerm(SystemFields.Guid, OperationType.Equal, updateQuery.Escape(objectGuid));
 			updateQuery.ExecuteNonQuery();
 		}
 	}

@@ -30,7 +30,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                         // access types keep their ObjectID.
                         UpdateQueryBuilder.Create(SystemTables.xAccessRights, database)
                             .SetFieldValue(xAccessRights.ObjectID, 0)
-                            .WithTerm(xAccessRights.AccessType, OperationType.Equals, 5)
+                            .WithTerm(xAccessRights.AccessType, OperationType.Equal, 5)
                             .ExecuteNonQuery(false);
                     }));
         }

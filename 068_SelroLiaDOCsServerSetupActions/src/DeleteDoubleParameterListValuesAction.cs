@@ -83,9 +83,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					.AddField("1");
 
 				subQuery.Where.AddTerm(ParameterListValues.ParameterDefinitionId, "=", pair.id);
-				subQuery.Where.AddTerm(value, OperationType.Equals, database.Escape(pair.value.Value));
+				subQuery.Where.AddTerm(value, OperationType.Equal, database.Escape(pair.value.Value));
 				subQuery.Where.AddTerm(ParameterListValues.Name, "=", database.Escape(pair.value.Name));
-				subQuery.Where.AddTerm(SysFunc.TextBlobCompare(toBlobIsEmptyExpr, delFromBlobIsEmptyExpr), OperationType.Equals, 0);
+				subQuery.Where.AddTerm(SysFunc.TextBlobCompare(toBlobIsEmptyExpr, delFromBlobIsEmptyExpr), OperationType.Equal, 0);
 				// A row is deleted only if a matching row with a higher Order exists, so the last
 				// row of each identical set always stays and rows with different icons are never
 				// removed.
@@ -94,7 +94,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				var deleteQuery = DeleteQueryBuilder.Create(SystemTables.ParameterListValues, database);
 				deleteQuery.TableAlias = delFrom;
 				deleteQuery.Where.AddTerm(ParameterListValues.ParameterDefinitionId, "=", pair.id);
-				deleteQuery.Where.AddTerm(value, OperationType.Equals, database.Escape(pair.value.Value));
+				deleteQuery.Where.AddTerm(value, OperationType.Equal, database.Escape(pair.value.Value));
 				deleteQuery.Where.AddTerm(ParameterListValues.Name, "=", database.Escape(pair.value.Name));
 
 				deleteQuery.Where.AddOneOfExistsTerm(subQuery);

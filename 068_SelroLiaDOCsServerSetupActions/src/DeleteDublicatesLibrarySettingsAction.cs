@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				selectQueryBuilder.AddField(LinkSystemFields.ID);
 				// The ids are joined straight into an IN list; the caller returns early when the
 				// list is empty, so "()" is never sent.
-				selectQueryBuilder.Where.AddTerm(LinkSystemFields.MasterId, OperationType.In, $"({string.Join(", ", masterIds)})");
+				selectQueryBuilder.Where.AddTerm(LinkSystemFields.MasterId, OperationType.IsOneOf, $"({string.Join(", ", masterIds)})");
 				var linksids = selectQueryBuilder.Distinct().Get<List<int>>();
 				if (linksids.Count == 0)
 				{

@@ -54,8 +54,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
                     var partialObjectsJoins = SelectQueryBuilder.Create(treeItemParameterGroup, Database)
                         .AddField(SystemFields.ObjectId)
-                        .WithTerm(SystemFields.ObjectState, OperationType.Equals, 4)
-                        .WithTerm(SystemFields.ActualVersion, OperationType.Equals, 1)
+                        .WithTerm(SystemFields.ObjectState, OperationType.Equal, 4)
+                        .WithTerm(SystemFields.ActualVersion, OperationType.Equal, 1)
                         .Get<List<int>>(false);
 
                     // With no partial objects there is nothing to delete, and the empty ID list
@@ -94,11 +94,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     var crossLinksBlock = deleteCrossLinks.Where.AddBlock(LogicalOperatorType.Or);
 
                     var directBlock = crossLinksBlock.AddBlock();
-                    directBlock.AddTerm(CrossLinks.ParameterGroupId, OperationType.Equals, treeItemParameterGroup.Key.Id);
+                    directBlock.AddTerm(CrossLinks.ParameterGroupId, OperationType.Equal, treeItemParameterGroup.Key.Id);
                     directBlock.AddOneOfTerm(LinkSystemFields.SlaveObjectId, partialObjectsJoins);
 
                     var invertedBlock = crossLinksBlock.AddBlock();
-                    invertedBlock.AddTerm(CrossLinks.InvertedParameterGroupId, OperationType.Equals, treeItemParameterGroup.Key.Id);
+                    invertedBlock.AddTerm(CrossLinks.InvertedParameterGroupId, OperationType.Equal, treeItemParameterGroup.Key.Id);
                     invertedBlock.AddOneOfTerm(LinkSystemFields.MasterObjectId, partialObjectsJoins);
 
                     batch.AddQuery(deleteCrossLinks);
@@ -106,7 +106,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     // Objects are deleted by state alone, so every object in state 4 goes, not
                     // only the ActualVersion 1 ones whose links were removed.
                     var deleteObjects = DeleteQueryBuilder.Create(treeItemParameterGroup, Database)
-                        .WithTerm(SystemFields.ObjectState, OperationType.Equals, 4);
+                        .WithTerm(SystemFields.ObjectState, OperationType.Equal, 4);
 
                     batch.AddQuery(deleteObjects);
                 }

@@ -81,19 +81,19 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // match the alias in BuildSelectInvalidAcrQuery.
             var selectDuplicateReferenceAcr = SelectQueryBuilder.Create(SystemTables.xAccessRights, _aliasxAccessRightsInner, database)
                 .AddValueField(1, _aliasExistsField)
-                .WithTerm(_aliasxAccessRightsInner, xAccessRights.AccessType, OperationType.NotEquals, _aliasxAccessRights, xAccessRights.AccessType)
-                .WithTerm(_aliasxAccessRightsInner, xAccessRights.STRID, OperationType.Equals, _aliasxAccessRights, xAccessRights.STRID)
-                .WithTerm(_aliasAccessGroupsInner, AccessGroups.Type, OperationType.Equals, 2)
-                .WithTerm(_aliasxAccessRightsInner, xAccessRights.AccessType, OperationType.Equals, 2)
-                .WithTerm(_aliasxAccessRightsInner, xAccessRights.Equal_ACR_ID, OperationType.Equals, _aliasxAccessRights, xAccessRights.Equal_ACR_ID)
-                .WithTerm(_aliasxAccessRightsInner, xAccessRights.ParameterGroupID, OperationType.Equals, 0)
-                .WithTerm(_aliasxAccessRightsInner, xAccessRights.ObjectID, OperationType.Equals, 0)
-                .WithTerm(_aliasxAccessRightsInner, xAccessRights.ParameterGroupType, OperationType.Equals, 0);
+                .WithTerm(_aliasxAccessRightsInner, xAccessRights.AccessType, OperationType.NotEqual, _aliasxAccessRights, xAccessRights.AccessType)
+                .WithTerm(_aliasxAccessRightsInner, xAccessRights.STRID, OperationType.Equal, _aliasxAccessRights, xAccessRights.STRID)
+                .WithTerm(_aliasAccessGroupsInner, AccessGroups.Type, OperationType.Equal, 2)
+                .WithTerm(_aliasxAccessRightsInner, xAccessRights.AccessType, OperationType.Equal, 2)
+                .WithTerm(_aliasxAccessRightsInner, xAccessRights.Equal_ACR_ID, OperationType.Equal, _aliasxAccessRights, xAccessRights.Equal_ACR_ID)
+                .WithTerm(_aliasxAccessRightsInner, xAccessRights.ParameterGroupID, OperationType.Equal, 0)
+                .WithTerm(_aliasxAccessRightsInner, xAccessRights.ObjectID, OperationType.Equal, 0)
+                .WithTerm(_aliasxAccessRightsInner, xAccessRights.ParameterGroupType, OperationType.Equal, 0);
 
             // The inner AccessGroups join uses its own alias "ag2" so it is not mixed up with the
             // outer "ag" join.
             selectDuplicateReferenceAcr.AddJoin(SystemTables.AccessGroups, _aliasAccessGroupsInner, JoinType.Inner, false).On
-                .AddTerm(_aliasAccessGroupsInner, AccessGroups.TableId, OperationType.Equals, _aliasxAccessRightsInner, xAccessRights.STRID);
+                .AddTerm(_aliasAccessGroupsInner, AccessGroups.TableId, OperationType.Equal, _aliasxAccessRightsInner, xAccessRights.STRID);
             return selectDuplicateReferenceAcr;
         }
 
@@ -110,16 +110,16 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         {
             var selectInvalidReferenceAcr = SelectQueryBuilder.Create(SystemTables.xAccessRights, _aliasxAccessRights, database)
                 .AddField(_aliasxAccessRights, xAccessRights.ID)
-                .WithTerm(_aliasAccessGroups, AccessGroups.Type, OperationType.Equals, 2)
-                .WithTerm(_aliasxAccessRights, xAccessRights.AccessType, OperationType.Equals, 1)
-                .WithTerm(_aliasxAccessRights, xAccessRights.ParameterGroupID, OperationType.Equals, 0)
-                .WithTerm(_aliasxAccessRights, xAccessRights.ObjectID, OperationType.Equals, 0)
-                .WithTerm(_aliasxAccessRights, xAccessRights.ParameterGroupType, OperationType.Equals, 0);
+                .WithTerm(_aliasAccessGroups, AccessGroups.Type, OperationType.Equal, 2)
+                .WithTerm(_aliasxAccessRights, xAccessRights.AccessType, OperationType.Equal, 1)
+                .WithTerm(_aliasxAccessRights, xAccessRights.ParameterGroupID, OperationType.Equal, 0)
+                .WithTerm(_aliasxAccessRights, xAccessRights.ObjectID, OperationType.Equal, 0)
+                .WithTerm(_aliasxAccessRights, xAccessRights.ParameterGroupType, OperationType.Equal, 0);
 
             // The inner join drops rights whose STRID matches no access group, so those are never
             // converted.
             selectInvalidReferenceAcr.AddJoin(SystemTables.AccessGroups, _aliasAccessGroups, JoinType.Inner, false).On
-                .AddTerm(_aliasAccessGroups, AccessGroups.TableId, OperationType.Equals, _aliasxAccessRights, xAccessRights.STRID);
+                .AddTerm(_aliasAccessGroups, AccessGroups.TableId, OperationType.Equal, _aliasxAccessRights, xAccessRights.STRID);
             return selectInvalidReferenceAcr;
         }
 

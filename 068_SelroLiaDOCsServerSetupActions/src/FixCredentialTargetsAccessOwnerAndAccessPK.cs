@@ -433,7 +433,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 .AddField( xAccessRights.ObjectID )
                 .AddField( xAccessRights.UserID )
                 .AddField( Users.ObjectGuid )
-                .WithTerm( naming.GetFieldName( _aliasxAccessRights, xAccessRights.Expired ), OperationType.MoreThan, database.SystemFunctions.Now() )
+                .WithTerm( naming.GetFieldName( _aliasxAccessRights, xAccessRights.Expired ), OperationType.GreaterThan, database.SystemFunctions.Now() )
                 .WithTerm( naming.GetFieldName( _aliasxAccessRights, xAccessRights.BeginDate ), OperationType.LessThan, database.SystemFunctions.Now() );
 
             // A right qualifies either by being granted to a user on a target reference, or, for

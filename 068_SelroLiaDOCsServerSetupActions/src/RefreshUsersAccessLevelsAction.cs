@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     JoinType.Outer,
                     false)
                 .On
-                .AddTerm(insert.Field<SystemFields>("usp", SystemFields.Id), OperationTypeExtensions.GetOperation(OperationType.Equals), insert.Field<Fields.Users>("usr", Fields.Users.ID));
+                .AddTerm(insert.Field<SystemFields>("usp", SystemFields.Id), OperationTypeExtensions.GetOperation(OperationType.Equal), insert.Field<Fields.Users>("usr", Fields.Users.ID));
 
             // A left join to the target table itself is what lets the null check above pick out
             // users still missing a level.
@@ -85,7 +85,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     JoinType.LeftOuter,
                     false)
                 .On
-                .AddTerm(insert.Field<Fields.MandatoryAccessUserLevels>("mul", Fields.MandatoryAccessUserLevels.UserID), OperationTypeExtensions.GetOperation(OperationType.Equals), insert.Field<Fields.Users>("usr", Fields.Users.ID));
+                .AddTerm(insert.Field<Fields.MandatoryAccessUserLevels>("mul", Fields.MandatoryAccessUserLevels.UserID), OperationTypeExtensions.GetOperation(OperationType.Equal), insert.Field<Fields.Users>("usr", Fields.Users.ID));
 
             return insert;
         }

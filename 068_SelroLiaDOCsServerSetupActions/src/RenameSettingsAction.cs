@@ -330,7 +330,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             var select = SelectQueryBuilder.Create(tableItem, Database);
             select.AddField(keyField).
-                WithTerm(SysFunc.Length(settingField), OperationType.BiggerOrEquals, settingPattern.Length).
+                WithTerm(SysFunc.Length(settingField), OperationType.GreaterThanOrEqual, settingPattern.Length).
                 WithTerm(settingField, OperationType.Like, select.Escape(SysFunc.PrepareOperandForLike(settingPattern, false, true, !isEnding))).
                 WithNotOneOfTermIf(!excludedIds.IsNullOrEmpty(), keyField, excludedIds);
 

@@ -173,7 +173,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					SelectQueryBuilder.Create(hierarchyLinksGroup, innerHierarchyAlias, database)
 									  .AddValueField(1)
 									  .WithTerm(
-										  innerHierarchyAlias, SystemFields.SubstitutedLink, OperationType.Equals,
+										  innerHierarchyAlias, SystemFields.SubstitutedLink, OperationType.Equal,
 										  hierarchyJoinAlias,
 										  SystemFields.LinkId);
 
@@ -181,7 +181,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				query.AddJoin(hierarchyLinksGroup, hierarchyJoinAlias, JoinType.LeftOuter)
 					 .On.AddTerm(
-						 structureTypesQueryAlias, UsingInStructures.Primary, OperationType.Equals, hierarchyJoinAlias,
+						 structureTypesQueryAlias, UsingInStructures.Primary, OperationType.Equal, hierarchyJoinAlias,
 						 SystemFields.LinkId);
 
 				if (forTrueCase)
@@ -680,7 +680,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// the database's empty string value.
 			UpdateQueryBuilder.Create(configurationCriteriasInfo, database)
 				.SetFieldValue(Field(defaultValueToResetParameter.FieldName), database.ValuesManager.EmptyStringValue)
-				.WithTerm(SystemFields.ClassParameterId, OperationType.Equals, structureTypeCriteria.Key.Id)
+				.WithTerm(SystemFields.ClassParameterId, OperationType.Equal, structureTypeCriteria.Key.Id)
 				.ExecuteNonQuery(false, IsolationLevel.Unspecified);
 		}
 
@@ -778,12 +778,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					.RecursiveUnion.AddSelectQuery(constantSelectQueryBuilder, true);
 
 				selecQueryToCreateCopies.AddTemporaryTableJoin(applicabilityTableName, applicabilityTableName, JoinType.Left)
-					.On.AddTerm(applicabilityGateway.Field(SystemFields.ObjectId), OperationType.Equals,
+					.On.AddTerm(applicabilityGateway.Field(SystemFields.ObjectId), OperationType.Equal,
 					  applicabilityGateway.Field(applicabilityTableName, "OldId"));
 				// The left join combined with this filter keeps only the source rows that have a
 				// match in the constant set, one copy per match.
 				selecQueryToCreateCopies.WithTerm(
-					applicabilityTableName, "OldId", OperationType.Greater, database.ValuesManager.NullValueString);
+					applicabilityTableName, "OldId", OperationType.GreaterThan, database.ValuesManager.NullValueString);
 
 				foreach (var field in applicabilityGroup.SystemParameters)
 				{

@@ -163,7 +163,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			UpdateQueryBuilder.Create(newMaster, Database)
 				.SetFieldValue(SystemFields.Key, ((PrimaryKey)newBaseClasses.Find(k => k.Guid == Keys.NewBaseClass))
 					.Id)
-				.WithTerm(SystemFields.Key, OperationType.Less, 0)
+				.WithTerm(SystemFields.Key, OperationType.LessThan, 0)
 				.ExecuteNonQuery();
 
 			// Иерархия

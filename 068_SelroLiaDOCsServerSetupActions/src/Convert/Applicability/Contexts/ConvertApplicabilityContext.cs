@@ -129,7 +129,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Contexts
             // escaped through the database values manager before it goes into the term.
             BaseStructureVariantId = SelectQueryBuilder.Create( structureVariantGroup, parameterGroupsGateway.Database )
                 .AddField( SystemFields.Key )
-                .WithTerm( SystemFields.Name, OperationType.EQUAL, parameterGroupsGateway.Database.ValuesManager.Escape( Objects.BaseStructureVariantId ) )
+                .WithTerm( SystemFields.Name, OperationType.Equal, parameterGroupsGateway.Database.ValuesManager.Escape( Objects.BaseStructureVariantId ) )
                 .ExecuteInt();
 
             // ExecuteInt yielding 0 is taken as "no such row", so 0 is never kept as a valid id.

@@ -181,8 +181,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Helpers
 				.AddField(values, SystemFields.ObjectGuid)
 				.AddField(values, parameterValueCode)
 				.AddField(options, parameterOptionCode)
-				.WithTerm(values, SystemFields.IsHidden, OperationType.Eq.GetOperation(), 0)
-				.WithTerm(values, SystemFields.State, OperationType.Eq.GetOperation(), 0);
+				.WithTerm(values, SystemFields.IsHidden, OperationType.Equal.GetOperation(), 0)
+				.WithTerm(values, SystemFields.State, OperationType.Equal.GetOperation(), 0);
 
 			queryBuilder.AddJoin(context.ProductOptionValuesToOptionLink, link).On.AddTermEquals(values, SystemFields.ObjectId, link, LinkSystemFields.PrimaryObjectId);
 			queryBuilder.AddJoin(context.ProductOptionsGroup, options).On.AddTermEquals(link, LinkSystemFields.ForeignObjectId, options, SystemFields.ObjectId);
