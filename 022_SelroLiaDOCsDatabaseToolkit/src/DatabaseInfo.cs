@@ -12,11 +12,12 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseToolkit.Enums;
 using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseToolkit
 {
@@ -260,10 +261,10 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			// The field order fixes the reader indexes below: code, address, storage, default
 			// flag, primary key.
 			var query = SelectQueryBuilder.Create(new ParameterGroupsGateway(database).GetParameterGroup(SystemParameterGroups.FileServers, true), database)
-				.AddField(FileServers.DOCsCode)
-				.AddField(FileServers.DOCsAddress)
-				.AddField(FileServers.DOCsStorage)
-				.AddField(FileServers.DOCsIsDefault)
+				.AddField(FileServers.Name)
+				.AddField(FileServers.ServerAddress)
+				.AddField(FileServers.Storage)
+				.AddField(FileServers.DefaultServer)
 				.AddField(SystemFields.PrimaryKey);
 
 			using (new DatabaseSession(database))
@@ -296,7 +297,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 				: Database;
 
 			var selectQuery = SelectQueryBuilder.Create(SystemTables.InstalledConfigurations, db)
-				.AddField(InstalledConfigurations.ConfigurationName);
+				.AddField(InstalledConfigurations.Name);
 
 			return selectQuery.Get<List<string>>();
 		}

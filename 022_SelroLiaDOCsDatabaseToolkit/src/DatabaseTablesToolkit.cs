@@ -8,6 +8,7 @@ using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Sequences;
@@ -23,6 +24,7 @@ using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.Server.Common.Validators;
 
 using DdxTablesInfoReader.Commons.Structure;
+using Repository = SelroLia.DOCs.Queries.Repository;
 
 namespace SelroLia.DOCs.DatabaseToolkit
 {
@@ -135,7 +137,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			}
 		}
 
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.PostgreSql | DatabaseEngine.Oracle)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.PostgreSql | DatabaseEngine.Oracle)]
 		public static List<string> ReadTablesList(DatabaseGateway gateway, ReadTablesOptions options = ReadTablesOptions.Default)
 		{
 			DatabasePlatformValidator.ThrowIfPlatformNotSupportMethod(gateway.DatabaseServer);
@@ -169,7 +171,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 					sql = preprocessor.Preprocess(sql);
 				}
 
-				AllSelect tableList = new RawQuery(gateway, sql, true);
+				Query tableList = new RawQuery(gateway, sql, true);
 				tableList.ExecuteTypedList<DbTableInfo>(new List<string> { "TableName", "IsReference" }).ForEach(table =>
 				{
 					// This table is always left out of the list, whatever options are passed.
@@ -213,13 +215,13 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			}
 		}
 
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.PostgreSql | DatabaseEngine.Oracle)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.PostgreSql | DatabaseEngine.Oracle)]
 		public static TableInfo ReadTableInfo(DatabaseGateway gateway, string tableName, string tableCategory = null, bool forcedLoadFromRecourses = false, DdxTablesInfoCache ddxTablesInfo = null, bool preserveSourceDatabaseTablesStructure = false)
 		{
 			return ReadTableInfo(gateway, tableName, tableCategory, forcedLoadFromRecourses, ddxTablesInfo, preserveSourceDatabaseTablesStructure, true);
 		}
 
-		[DatabasePlatform(DatabaseEngine.MsSql | DatabaseEngine.PostgreSql | DatabaseEngine.Oracle)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.PostgreSql | DatabaseEngine.Oracle)]
 		public static TableInfo ReadEtalonTableInfo(DatabaseGateway gateway, string tableName, string tableCategory = null, bool forcedLoadFromRecourses = false, DdxTablesInfoCache ddxTablesInfo = null, bool preserveSourceDatabaseTablesStructure = false)
 		{
 			return ReadTableInfo(gateway, tableName, tableCategory, forcedLoadFromRecourses, ddxTablesInfo, preserveSourceDatabaseTablesStructure, false);
@@ -543,7 +545,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
 					// Numeric columns take precision and scale from columns 11 and 12 whenever
 					// both are non-negative, overriding whatever source set them above.
-					if ((columnInfo.Type == ParameterTypeId.Numeric) && (charMaximumLength >= 0) && (numericScale >= 0))
+					if ((columnInfo.Type == ParameterTypeId.Decimal) && (charMaximumLength >= 0) && (numericScale >= 0))
 					{
 						columnInfo.Scale = numericScale;
 						columnInfo.Length = charMaximumLength;
@@ -564,9 +566,9 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			{
 				fieldInfo.Type = ParameterTypeId.DateTime;
 			}
-			else if (collection.Contains(ParameterTypeId.Int64))
+			else if (collection.Contains(ParameterTypeId.BigInt))
 			{
-				fieldInfo.Type = ParameterTypeId.Int64;
+				fieldInfo.Type = ParameterTypeId.BigInt;
 			}
 		}
 

@@ -16,6 +16,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseToolkit
 {
@@ -87,11 +88,11 @@ namespace SelroLia.DOCs.DatabaseToolkit
             // Reuses the server, credentials and port of the given session but not its database
             // name.
             _serverConnection = DatabaseGateway.Create(
-                database: Platform,
+                databaseServerType: Platform,
                 server: gateway.ServerName,
-                userName: gateway.UserName,
+                user: gateway.UserName,
                 password: gateway.Password,
-                databaseName: null,
+                database: null,
                 port: gateway.Port,
                 connectionTimeout: 600
                 );
@@ -120,11 +121,11 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 )
         {
             _serverConnection = DatabaseGateway.Create(
-                database: Platform,
+                databaseServerType: Platform,
                 server:server,
-                userName: user,
+                user: user,
                 password: password,
-                databaseName: null,
+                database: null,
                 port: 5432,
                 connectionTimeout: connectionTimeout
                 );
@@ -208,11 +209,11 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 _serverConnection.Reconnect();
             else
                 _serverConnection = DatabaseGateway.Create(
-                    database: Platform,
+                    databaseServerType: Platform,
                     server: Server,
-                    userName: User,
+                    user: User,
                     password: Password,
-                    databaseName: null,
+                    database: null,
                     port: this.Port,
                     connectionTimeout: 600
                     );
@@ -226,11 +227,11 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 _serverConnection.Reconnect( server, user, password, null, port, 600 );
             else
                 _serverConnection = DatabaseGateway.Create( 
-                    database: Platform, 
+                    databaseServerType: Platform, 
                     server: server, 
-                    userName: user, 
+                    user: user, 
                     password: password, 
-                    databaseName: null,
+                    database: null,
                     port: port, 
                     connectionTimeout: 600
                     );
@@ -440,7 +441,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 Repository.GetFile(
                     this.Platform,
                     "Administrative.BackupDatabase.txt",
-                    args:
+                    formatArgs:
                     new Object[] {
                     expdp,
                     _dbaEvreTro,
@@ -575,7 +576,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
                     Repository.GetFile(
                         this.Platform,
                         "Administrative.RestoreDatabase.txt",
-                        args:
+                        formatArgs:
                         new Object[] {
                         impdp,
                         _dbaEvreTro,
@@ -798,7 +799,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
             // The command line is rebuilt with the password masked so it can appear in the error
             // text. Only its first two lines are used.
             string[] splittedProcessInfo = Repository.GetFile( Platform, backupScriptFileName,
-                args: new object[]
+                formatArgs: new object[]
                 {
                     expdp,
                     _dbaEvreTro,

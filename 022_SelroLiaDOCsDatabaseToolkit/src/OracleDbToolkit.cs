@@ -4,6 +4,7 @@ using System.IO;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Log;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Sequences;
@@ -13,6 +14,7 @@ using SelroLia.DOCs.DatabaseToolkit.Oracle;
 using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.Server.Common.Validators;
 using SelroLia.DOCs.ServerResources.Strings;
+using Repository = SelroLia.DOCs.Queries.Repository;
 
 namespace SelroLia.DOCs.DatabaseToolkit
 {

@@ -12,9 +12,13 @@ namespace SelroLia.DOCs.DatabaseToolkit
 	using SelroLia.DOCs.Common.Helpers;
 	using SelroLia.DOCs.Common.Log;
 	using SelroLia.DOCs.Database;
+	using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 	using SelroLia.DOCs.DatabaseObjects.Gateways;
 	using SelroLia.DOCs.Queries;
 	using SelroLia.DOCs.ServerResources.Strings;
+	using Select = SelroLia.DOCs.Database.Select;
+	using Repository = SelroLia.DOCs.Queries.Repository;
+	using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 	public sealed class PostgreDbToolkit
 	{
@@ -55,7 +59,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
 		#region Database methods
 
-		[DatabasePlatform(DatabaseEngine.PostgreSqlFamily)]
+		[DatabasePlatform(DatabaseEngine.PostgreSql)]
 		public static bool CreateDatabase(DatabaseGateway postgresDatabase, string databaseName)
 		{
 			DatabaseServerType databaseServer = postgresDatabase.DatabaseServer;
@@ -168,16 +172,16 @@ namespace SelroLia.DOCs.DatabaseToolkit
 				string backupFormatExtension;
 				switch (backupType)
 				{
-					case PostgreSqlBackupType.Plain:
+					case PostgreSqlBackupType.p:
 						backupFormatExtension = _backupFileExtensionPlainText;
 						break;
-					case PostgreSqlBackupType.Custom:
+					case PostgreSqlBackupType.c:
 						backupFormatExtension = ".custom";
 						break;
-					case PostgreSqlBackupType.Directory:
+					case PostgreSqlBackupType.d:
 						backupFormatExtension = string.Empty;
 						break;
-					case PostgreSqlBackupType.Tar:
+					case PostgreSqlBackupType.t:
 						backupFormatExtension = ".tar";
 						break;
 					default:
@@ -203,7 +207,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			backupFolder = PathHelper.PathAddBackslash(backupFolder);
 		}
 
-		[DatabasePlatform(DatabaseEngine.Npgsql)]
+		[DatabasePlatform(DatabaseEngine.PostgreSql)]
 		public void BackupDatabase(DatabaseGateway gateway, string databaseName, string homeFolder,
 			string toolsFolder, string backupFolder, string backupFileName, string backupTypeAsString = _backupTypePlainText)
 		{
@@ -279,7 +283,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			WriteBackupVersion(backupFileName, backupType, filename, gateway.ServerVersion);
 		}
 
-		[DatabasePlatform(DatabaseEngine.Npgsql)]
+		[DatabasePlatform(DatabaseEngine.PostgreSql)]
 		public void RestoreDatabase(DatabaseGateway gateway, string databaseName, string homeFolder, string toolsFolder,
 			 string backupFileName, string backupTypeAsString = _backupTypePlainText)
 		{
@@ -295,7 +299,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
 			// Plain backups are replayed by psql; other formats go through a script that holds
 			// three executable and argument line pairs, hence six lines instead of two.
-			string scriptName = backupType == PostgreSqlBackupType.Plain ? _restoreScriptFileName : _restoreNotPlainBackupFileName;
+			string scriptName = backupType == PostgreSqlBackupType.p ? _restoreScriptFileName : _restoreNotPlainBackupFileName;
 
 			int length = 2;
 
@@ -313,7 +317,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
 			string[] parameters;
 
-			if (backupType != PostgreSqlBackupType.Plain)
+			if (backupType != PostgreSqlBackupType.p)
 			{
 				parameters = Repository.GetFile(DatabaseServerType.PostgreSql, _restoreNotPlainBackupFileName,
 					psqlFullName, gateway.ServerName, gateway.Port, pgRestoreFullName,
@@ -384,7 +388,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			}
 		}
 
-		[DatabasePlatform(DatabaseEngine.Npgsql)]
+		[DatabasePlatform(DatabaseEngine.PostgreSql)]
 		public bool DropDatabase(DatabaseGateway postgresDatabase, string databaseName)
 		{
 			DatabasePlatformValidator.ThrowIfPlatformNotSupportMethod(postgresDatabase.DatabaseServer);
@@ -419,7 +423,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			return true;
 		}
 
-		[DatabasePlatform(DatabaseEngine.Npgsql)]
+		[DatabasePlatform(DatabaseEngine.PostgreSql)]
 		public static void DuplicateDatabase(DatabaseGateway gateway, string newDatabaseName)
 		{
 			ArgumentsValidator.ThrowIfDatabaseIsNull(gateway, nameof(gateway));

@@ -6,12 +6,13 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseToolkit
 {
@@ -84,7 +85,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 					// Left join keeps groups that have no default parameter; their default field
 					// name then reads as null.
 					queryBuilder
-						.AddJoin(SystemTables.Parameters, _aliasParameters, JoinType.Left).On
+						.AddJoin(SystemTables.Parameters, _aliasParameters, JoinType.LeftOuter).On
 						.AddTerm(_aliasParameters, Parameters.ID, "=", _aliasParameterGroups, ParameterGroups.DefaultParameterID);
 
 					List<UndoCheckOutInfo> list = new List<UndoCheckOutInfo>();

@@ -7,7 +7,7 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database.Extensions;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.Server.Common.Validators;
 using SelroLia.DOCs.ServerSetup.Actions.Extensions;
 
@@ -49,7 +49,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var IsMSSQL = configuration.Database.Platform == DatabaseServerType.SqlServer;
             // The database engine is passed to CreateDatabaseObjectAction so the created object
             // matches the target platform.
-            var databaseEngine = configuration.Database.Platform.GetDatabaseEngine();
+            var databaseEngine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(configuration.Database.Platform);
             var isNomenclatureIncluded = configuration.IsNomenclatureIncluded();
 
             if( configuration.Context.DatabaseVersion < 57 )
@@ -359,7 +359,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var IsMSSQL = platform == DatabaseServerType.SqlServer;
             var IsPostgreSQL = platform == DatabaseServerType.PostgreSql;
             var IsOracle = platform == DatabaseServerType.Oracle;
-            var databaseEngine = platform.GetDatabaseEngine();
+            var databaseEngine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(platform);
 
             // Only MSSQL and PostgreSQL get the procedure and index rebuild. Oracle databases are
             // skipped by this block.
@@ -613,7 +613,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                         SystemTables.SettingParameters,
                         SettingParameterNames.XColumn.EnumToString(),
                         SettingParameterNames.ColumnX.EnumToString(),
-                        ParameterTypeId.Integer
+                        ParameterTypeId.Int
                     )
                 }, true )
                 { ActionGuid = Guid.Parse( "48C328AD-1FA3-4D3F-AAA6-78212635693A" ) };
@@ -663,7 +663,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                         SystemTables.SettingParameters,
                         SettingParameterNames.XColumn.EnumToString(),
                         SettingParameterNames.ColumnX.EnumToString(),
-                        ParameterTypeId.Integer
+                        ParameterTypeId.Int
                     )
                 }, true)
                 { ActionGuid = Guid.Parse("48C328AD-1FA3-4D3F-AAA6-78212635693A") };
@@ -788,7 +788,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                         SystemTables.SettingParameters,
                         SettingParameterNames.XColumn.EnumToString(),
                         SettingParameterNames.ColumnX.EnumToString(),
-                        ParameterTypeId.Integer
+                        ParameterTypeId.Int
                     )
                 }, true)
                 { ActionGuid = Guid.Parse("358C7C14-9A33-46DE-A7C4-2E81181EA5ED") };

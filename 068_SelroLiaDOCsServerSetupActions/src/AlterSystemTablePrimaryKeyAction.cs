@@ -3,6 +3,7 @@ using System;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Structure.TableModel;
@@ -15,7 +16,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	/// <summary>
 	/// Действие, которое обновляет ключ таблицы в базе данных
 	/// </summary>
-	[DatabasePlatform((DatabaseEngine)DatabaseServerTypeExtension.All)]
+	[DatabasePlatform(DatabaseEngine.AllSupported)]
 	public class AlterSystemTablePrimaryKeyAction : SetupAction
 	{
 		public AlterSystemTablePrimaryKeyAction(SystemTables table) : this(table.EnumToString())

@@ -6,7 +6,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
     using SelroLia.DOCs.Database.Select;
     using SelroLia.DOCs.DatabaseObjects;
     using SelroLia.DOCs.DatabaseObjects.Add;
-    using SelroLia.DOCs.DatabaseObjects.Fields;
+    using static SelroLia.DOCs.DatabaseObjects.Fields;
     using SelroLia.DOCs.ServerResources.Strings;
 
     public class ConvertCertificateIDsAction : SetupAction
@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             // Joins each parameter to its certificate and copies the certificate type id into the
             // parameter's object type id.
-            queryBuilder.AddJoin(session.Database.Naming.GetTableName("Certificates"), JoinType.Left, "")
+            queryBuilder.AddJoin(session.Database.Naming.GetTableName("Certificates"), JoinType.LeftOuter, "")
                 .On.AddTerm(
                     session.Database.Naming.GetFieldName("CertificateID"),
                     "=",

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -41,10 +42,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				{
 					UpdateQueryBuilder updateQueryBuilder = UpdateQueryBuilder.Create(structuresGroup, Database);
 					// Rows whose link value is neither 0 nor 1 keep their current order mode.
-					updateQueryBuilder.SetFieldValue(orderModeParameter, 0).WithTerm(linkParameter, OperationType.EqualTo, 1).ExecuteNonQuery();
+					updateQueryBuilder.SetFieldValue(orderModeParameter, 0).WithTerm(linkParameter, OperationType.Equal, 1).ExecuteNonQuery();
 
 					updateQueryBuilder = UpdateQueryBuilder.Create(structuresGroup, Database);
-					updateQueryBuilder.SetFieldValue(orderModeParameter, 2).WithTerm(linkParameter, OperationType.EqualTo, 0).ExecuteNonQuery();
+					updateQueryBuilder.SetFieldValue(orderModeParameter, 2).WithTerm(linkParameter, OperationType.Equal, 0).ExecuteNonQuery();
 				}
 			}
 
@@ -59,10 +60,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				if (linkParameter != null && orderModeParameter != null)
 				{
 					UpdateQueryBuilder updateQueryBuilder = UpdateQueryBuilder.Create(subProjectGroup, Database);
-					updateQueryBuilder.SetFieldValue(orderModeParameter, 0).WithTerm(linkParameter, OperationType.EqualTo, 1).ExecuteNonQuery();
+					updateQueryBuilder.SetFieldValue(orderModeParameter, 0).WithTerm(linkParameter, OperationType.Equal, 1).ExecuteNonQuery();
 
 					updateQueryBuilder = UpdateQueryBuilder.Create(subProjectGroup, Database);
-					updateQueryBuilder.SetFieldValue(orderModeParameter, 2).WithTerm(linkParameter, OperationType.EqualTo, 0).ExecuteNonQuery();
+					updateQueryBuilder.SetFieldValue(orderModeParameter, 2).WithTerm(linkParameter, OperationType.Equal, 0).ExecuteNonQuery();
 				}
 			}
 		}

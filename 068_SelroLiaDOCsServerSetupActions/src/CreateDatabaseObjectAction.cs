@@ -1,6 +1,7 @@
 using System;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.Database.Objects;
 using SelroLia.DOCs.Server.Common.Validators;
 using SelroLia.DOCs.ServerResources;
@@ -15,7 +16,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
     {
         private readonly bool _canCreate;
 
-        public CreateDatabaseObjectAction(TObjectEnum createdObject, string resource, DatabaseEngine engine, string itemName = "", RDBMSItemType itemType = RDBMSItemType.Table) 
+        public CreateDatabaseObjectAction(TObjectEnum createdObject, string resource, DatabaseEngine engine, string itemName = "", RDBMSItemType itemType = RDBMSItemType.IsTable) 
             : base(resource, SqlValidatorMode.None)
         {
             CreatedObject = createdObject;

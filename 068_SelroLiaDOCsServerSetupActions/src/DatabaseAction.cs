@@ -10,6 +10,7 @@ using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Queries.DatabaseObjects;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -181,7 +182,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			// Nothing is recorded when the applied-actions table does not exist yet, for example
 			// before the step that creates it has run.
-			if (ActionGuid == Guid.Empty || !TableExistCache.Instance.CheckTableExists(Database, SystemTables.UPDATE_ACTIONS_APPLIED))
+			if (ActionGuid == Guid.Empty || !TableExistCache.Instance.CheckTableExists(Database, SystemTables.UpdateActionsApplied))
 			{
 				return;
 			}

@@ -5,7 +5,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.ServerSetup;
@@ -30,7 +30,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                         // access types keep their ObjectID.
                         UpdateQueryBuilder.Create(SystemTables.xAccessRights, database)
                             .SetFieldValue(xAccessRights.ObjectID, 0)
-                            .WithTerm(xAccessRights.AccessType, OperationType.Equals, 5)
+                            .WithTerm(xAccessRights.AccessType, OperationType.Equal, 5)
                             .ExecuteNonQuery(false);
                     }));
         }

@@ -12,7 +12,7 @@ using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Import;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.ServerResources.Strings;
 
 
@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				selectQueryBuilder.AddField(LinkSystemFields.ID);
 				// The ids are joined straight into an IN list; the caller returns early when the
 				// list is empty, so "()" is never sent.
-				selectQueryBuilder.Where.AddTerm(LinkSystemFields.MasterId, OperationType.In, $"({string.Join(", ", masterIds)})");
+				selectQueryBuilder.Where.AddTerm(LinkSystemFields.MasterId, OperationType.IsOneOf, $"({string.Join(", ", masterIds)})");
 				var linksids = selectQueryBuilder.Distinct().Get<List<int>>();
 				if (linksids.Count == 0)
 				{

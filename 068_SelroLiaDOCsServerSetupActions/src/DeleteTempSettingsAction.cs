@@ -10,8 +10,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using SelroLia.DOCs.Database.Select;
 	using SelroLia.DOCs.Database.Structure;
 	using SelroLia.DOCs.DatabaseObjects;
-	using SelroLia.DOCs.DatabaseObjects.Fields;
+	using static SelroLia.DOCs.DatabaseObjects.Fields;
 	using SelroLia.DOCs.ServerResources;
+	using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 	/// <summary>
 	/// Removes duplicate shared settings rows, keeping the one with the highest Id in each group of

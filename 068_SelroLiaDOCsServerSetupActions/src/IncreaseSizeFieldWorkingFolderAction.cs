@@ -5,7 +5,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Extensions;
 using SelroLia.DOCs.Database.Structure;
@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			// Add = false alters the existing column rather than creating it; this call is not
 			// wrapped, so a failure aborts the action.
-			new AlterFieldQueryBuilder(tableName, fieldName, ParameterTypeId.String, Database, (string)null)
+			new AlterFieldQueryBuilder(tableName, fieldName, ParameterTypeId.NVarChar, Database, (string)null)
 			{
 				Size = 1000,
 				Add = false

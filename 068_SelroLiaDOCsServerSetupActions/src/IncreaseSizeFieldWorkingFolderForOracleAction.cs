@@ -5,7 +5,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Structure;
 
@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			if (DatabaseServer != DatabaseServerType.Oracle)
 				throw new InvalidOperationException(DatabaseServer.EnumToString());
 
-			new AlterFieldQueryBuilder(SystemTables.ClientViews, ClientViews.WorkingFolder, ParameterTypeId.String, Database)
+			new AlterFieldQueryBuilder(SystemTables.ClientViews, ClientViews.WorkingFolder, ParameterTypeId.NVarChar, Database)
 			{
 				Size = 1000,
 				Add = false,

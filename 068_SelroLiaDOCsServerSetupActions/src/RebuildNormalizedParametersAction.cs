@@ -4,10 +4,11 @@ using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects;
 using System.Data;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
-	[DatabasePlatform(DatabaseEngine.Any)]
+	[DatabasePlatform(DatabaseEngine.AllSupported)]
 	public class RebuildNormalizedParametersAction : SetupAction
 	{
 		public override string Name { get; set; } = Strings.Texts.BuildNormalizeGroupParameters;

@@ -10,9 +10,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using SelroLia.DOCs.Database.Terms;
 	using SelroLia.DOCs.Data;
 	using SelroLia.DOCs.DatabaseObjects;
-	using SelroLia.DOCs.DatabaseObjects.Fields;
+	using static SelroLia.DOCs.DatabaseObjects.Fields;
 	using SelroLia.DOCs.DatabaseObjects.Gateways;
 	using SelroLia.DOCs.ServerResources;
+	using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 	/// <summary>
 	/// Removes ACL and full-access rights for every table parameter group that implements object

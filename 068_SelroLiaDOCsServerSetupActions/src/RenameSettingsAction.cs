@@ -15,7 +15,7 @@ using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
@@ -330,7 +330,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             var select = SelectQueryBuilder.Create(tableItem, Database);
             select.AddField(keyField).
-                WithTerm(SysFunc.Length(settingField), OperationType.BiggerOrEquals, settingPattern.Length).
+                WithTerm(SysFunc.Length(settingField), OperationType.GreaterThanOrEqual, settingPattern.Length).
                 WithTerm(settingField, OperationType.Like, select.Escape(SysFunc.PrepareOperandForLike(settingPattern, false, true, !isEnding))).
                 WithNotOneOfTermIf(!excludedIds.IsNullOrEmpty(), keyField, excludedIds);
 

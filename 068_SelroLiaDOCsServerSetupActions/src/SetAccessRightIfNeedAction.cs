@@ -3,7 +3,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				.WithTerm(naming.GetFieldName(AccessGroups.Type), "=", (int)_accessType)
 				.WhenIsNull(naming.GetFieldName(AccessGroupCommands.Allow));
 
-			var joinTerms = accessGroupCommandsSelect.AddJoin(naming.GetTableName(SystemTables.AccessGroupCommands), JoinType.Left).On;
+			var joinTerms = accessGroupCommandsSelect.AddJoin(naming.GetTableName(SystemTables.AccessGroupCommands), JoinType.LeftOuter).On;
 			joinTerms.AddTerm(naming.GetFieldName(AccessGroups.Id), "=", naming.GetFieldName(AccessGroupCommands.AccessGroupId));
 			joinTerms.AddTerm(naming.GetFieldName(AccessGroupCommands.CommandId), "=", (int)_accessCommand);
 

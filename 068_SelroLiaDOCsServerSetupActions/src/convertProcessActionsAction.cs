@@ -8,11 +8,12 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -162,7 +163,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			UpdateQueryBuilder.Create(newMaster, Database)
 				.SetFieldValue(SystemFields.Key, ((PrimaryKey)newBaseClasses.Find(k => k.Guid == Keys.NewBaseClass))
 					.Id)
-				.WithTerm(SystemFields.Key, OperationType.Less, 0)
+				.WithTerm(SystemFields.Key, OperationType.LessThan, 0)
 				.ExecuteNonQuery();
 
 			// Иерархия
