@@ -13,6 +13,10 @@ namespace SelroLia.DOCs.Data
 		[EnumMember] Standard = 0,
 		[EnumMember] Extended = 1,
 		[EnumMember] Generated = 2,
+		/// <summary>
+		/// The parameter was found in no definition table.
+		/// </summary>
+		[EnumMember] None = -1,
 	}
 
 	/// <summary>

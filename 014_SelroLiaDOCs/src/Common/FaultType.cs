@@ -114,5 +114,6 @@ namespace SelroLia.DOCs.Common
         /// The trailing comma allows appending the next code without editing this line.
         /// </summary>
         CannotDisableInstancesSupportError = 81, // Невозможно отключить поддержку экземпляров. Обратитесь к администратору
+        UnsupportedValue = 82, // The value given is not one the operation supports
     }
 }

@@ -4,7 +4,7 @@ namespace SelroLia.DOCs.Database.Caches
 	/// Tells whether a table has a given column. cloneConnection defaults to true, so by default
 	/// the check does not run on the caller's connection.
 	/// </summary>
-	interface ITableColumnsExistCache
+	public interface ITableColumnsExistCache
 	{
 		bool CheckColumnExists(DatabaseGateway database, string tableName, string columnName, bool cloneConnection = true);
 		/// <summary>

@@ -7,7 +7,7 @@ namespace SelroLia.DOCs.Database.Sequences
 	/// Последовательность базы данных, прочитанная из системного каталога (с размером кэша и
 	/// таблицами, столбцы которых она заполняет).
 	/// </summary>
-	internal sealed class Sequence : SequenceInfo
+	public sealed class Sequence : SequenceInfo
 	{
 		public Sequence(string name, long minValue, long maxValue, long increment, long cacheSize)
 			: base(name, minValue, maxValue, increment)

@@ -251,7 +251,7 @@ namespace SelroLia.DOCs.Database.Structure
 		/// <param name="checkExistence">Проверять существование индекса.</param>
 		/// <returns></returns>
 		public static CreateIndexQueryBuilder CreateIndexTemplate(ParameterGroup table, string templateName, DatabaseGateway database, 
-			bool checkExistence, string indexPrefix = "IX_")
+			bool checkExistence = true, string indexPrefix = "IX_")
 		{
 			var query = new CreateIndexQueryBuilder(database) { SkipCreateIfIndexExists = checkExistence };
 
@@ -265,7 +265,7 @@ namespace SelroLia.DOCs.Database.Structure
 		/// <summary>
 		/// Создание стандартного шаблона с именем для уникального индекса <i>UK_{TableName}_{FieldName}</i>.
 		/// </summary> 
-		public static CreateIndexQueryBuilder CreateUniqueTempate(ParameterGroup parameterGroup, string templateName, DatabaseGateway database, bool checkExistence)
+		public static CreateIndexQueryBuilder CreateUniqueTempate(ParameterGroup parameterGroup, string templateName, DatabaseGateway database, bool checkExistence = true)
 		{
 			// CreateIndexTemplate already sets TableName this way, so this assignment repeats it.
 			var q = CreateIndexTemplate(parameterGroup, templateName, database, checkExistence, "UK_");

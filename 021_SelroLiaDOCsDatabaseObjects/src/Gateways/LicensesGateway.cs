@@ -6,6 +6,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.FluentAPI;
 using SelroLia.DOCs.Database.Select;
+using LicensesQuota = SelroLia.DOCs.DatabaseObjects.Fields.LicensesQuota;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -53,7 +54,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				bool isSet = SelectQueryBuilder.Create(SystemTables.LicensesQuota, session.Database)
 					.WithTerm(LicensesQuota.UserId, "=", userId)
 					.WithTerm(LicensesQuota.LicenseId, "=", licenseId)
-					.SetSelectMode(SelectMode.Exists)
+					.SetSelectMode(SelectMode.CheckExistence)
 					.ExecuteScalar<bool>(false);
 
 				if(isSet)

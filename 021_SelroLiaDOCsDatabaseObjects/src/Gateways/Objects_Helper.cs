@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Only a reference found by this id can supply the table to query; an unknown id
 			// yields defValue rather than an exception.
-			ParameterGroup reference = new ParameterGroupsGateway(database).GetParameterGroup(referenceID, false, true);
+			ParameterGroup reference = new ParameterGroupsGateway(database, null).GetParameterGroup(referenceID, false, true);
 			if (reference == null)
 				return defValue;
 
@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (database == null || referenceID == 0 || objectID == 0)
 				return 0;
 
-			ParameterGroupsGateway parameterGroupsProvider = new ParameterGroupsGateway(database);
+			ParameterGroupsGateway parameterGroupsProvider = new ParameterGroupsGateway(database, null);
 			ParameterGroup reference = parameterGroupsProvider.GetParameterGroup(referenceID, false, true);
 			// Bit 1 of CheckAccess marks references that keep a per-object ACL; for others the
 			// access id is reported as 0 without querying.

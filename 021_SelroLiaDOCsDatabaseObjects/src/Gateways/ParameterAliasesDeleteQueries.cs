@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			ArgumentsValidator.ThrowIfParameterAliasesGatewayIsNull(aliasesGateway);
 			ArgumentsValidator.ThrowIfCollectionIsNull(aliasesToDeleteIds, nameof(aliasesToDeleteIds));
 			var query = DeleteQueryBuilder.Create(Tables.ExtendedParameterRefLinks, aliasesGateway.Database);
-			query.Where.AddOneOfTerm(ExtendedParameterRefLinks.Id, aliasesToDeleteIds);
+			query.Where.AddOneOfTerm(ExtendedParameterRefLinks.PK, aliasesToDeleteIds);
 			return query;
 		}
 

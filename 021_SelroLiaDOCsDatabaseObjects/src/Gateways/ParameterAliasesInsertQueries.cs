@@ -25,7 +25,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var builder = new InsertMultipleRowsQueryBuilder((System.Enum) Tables.ExtendedParameterRefLinks, database, 9, 4);
 			if (canGenerateSequence)
 			{
-				builder.AddField(ExtendedParameterRefLinks.Id);
+				builder.AddField(ExtendedParameterRefLinks.PK);
 			}
 			builder.AddField(ExtendedParameterRefLinks.Guid);
 			builder.AddField(ExtendedParameterRefLinks.ParameterGuid);

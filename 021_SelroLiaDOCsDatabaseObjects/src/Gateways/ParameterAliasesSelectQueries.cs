@@ -49,7 +49,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			ArgumentsValidator.ThrowIfParameterGuidIsEmtpy(parameterGuid);
 
 			var query = SelectQueryBuilder.Create(Tables.ExtendedParameterRefLinks, "extParRefLinks", database)
-				.AddField(Fields.Id);
+				.AddField(Fields.PK);
 
 			query
 				.WithTerm(Fields.ParameterGuid, OperationType.Equal, ValuesToEscapedConverter.EscapeGuid(query, parameterGuid))

@@ -34,8 +34,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (parameterInfo.Key.Id == 0)
 				throw new InvalidOperationException("parameterInfo.Key.Id = 0");
 
-			var selectValueTablesQuery = SelectQueryBuilder.Create(StorageTables.ExtendedParameterStorages, database)
-				.AddField(Fields.TableId);
+			var selectValueTablesQuery = SelectQueryBuilder.Create(StorageTables.ExtendedParametersStorages, database)
+				.AddField(Fields.PK);
 
 			// Every storage table listed gets its own update, so the batch holds one query per
 			// table.
@@ -43,8 +43,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			foreach (var valueTableId in valueTablesIds)
 			{
 				var updateQuery = UpdateQueryBuilder.Create(ExtendedParameterTypeTables.GetExtendedParameterValuesTableName(parameterInfo.Table, valueTableId), database);
-				updateQuery.Where.AddOneOfTerm(Fields_Values.Numeric, removedAliasesIds);
-				updateQuery.SetFieldValue(Fields_Values.Numeric, parameterInfo.Key.Id);
+				updateQuery.Where.AddOneOfTerm(Fields_Values.ParameterID, removedAliasesIds);
+				updateQuery.SetFieldValue(Fields_Values.ParameterID, parameterInfo.Key.Id);
 
 				batch.AddQuery(updateQuery);
 			}

@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				throw new System.InvalidOperationException("referenceLink.Key.Id = 0");
 
 			var query = UpdateQueryBuilder.Create(Tables.ExtendedParameterRefLinks, database);
-			query.Where.AddTerm(Fields.Id, "=", referenceLink.Key.Id);
+			query.Where.AddTerm(Fields.PK, "=", referenceLink.Key.Id);
 
 			query.SetFieldValue(Fields.Guid, ValuesToEscapedConverter.EscapeGuid(query, referenceLink.Key.Guid));
 			query.SetFieldValue(Fields.ParameterGuid, ValuesToEscapedConverter.EscapeGuid(query, referenceLink.ParameterKey.Guid));

@@ -197,7 +197,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 // Access is checked before any change; the structure log entry is written after
                 // the change.
-                CheckSaveParameterGroupAccess(reference, AccessCommandId.ParametersManagement);
+                CheckSaveParameterGroupAccess(reference, AccessCommandId.ReferenceChangeExtendedParameters);
 
                 if (activate)
                 {
@@ -365,7 +365,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // The access cache is cleared before the read rights are rebuilt.
                 AccessCache.Instance.ClearAccessRights();
                 AccessRightsCacheGateway.RefreshReference(Database,
-                    AccessCommandId.Read, group.Key.Id, Array.Empty<int>(), false, true);
+                    AccessCommandId.ObjectRead, group.Key.Id, Array.Empty<int>(), false, true);
             }
         }
 
@@ -526,7 +526,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 // The sequence number column is a string of length 255 with the empty string value
                 // as default; its values are generated after the batch runs.
-                AppendCreateSystemFieldQueriesToBatch(SystemFields.SequenceNumber, ParameterTypeId.String, Database.ValuesManager.EmptyStringValue, false, false, group, batch, 255);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.SequenceNumber, ParameterTypeId.NVarChar, Database.ValuesManager.EmptyStringValue, false, false, group, batch, 255);
             }
 
             if (needRemoveSequenceNumberField)

@@ -171,7 +171,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // Rows whose LockerUserID still holds the integer default get their OwnerID copied
             // into it. This runs directly, outside any batch.
             UpdateQueryBuilder.Create(group, Database)
-                .WithTerm(SystemFields.LockerUserID, OperationType.Equal, int.Parse(ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Integer)))
+                .WithTerm(SystemFields.LockerUserID, OperationType.Equal, int.Parse(ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Int)))
                 .SetFieldValue(SystemFields.LockerUserID, Field(SystemFields.OwnerID))
                 .ExecuteNonQuery();
         }
@@ -402,23 +402,23 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 // Every key column is a non-null integer defaulting to 0, so it can take part in
                 // the primary key.
-                table.AddField(LinkSystemFields.MasterGuid, ParameterTypeId.Integer, -1, false, "0");
-                table.AddField(LinkSystemFields.MasterVersion, ParameterTypeId.Integer, -1, false, "0");
-                table.AddField(LinkSystemFields.SlaveGuid, ParameterTypeId.Integer, -1, false, "0");
-                table.AddField(LinkSystemFields.SlaveVersion, ParameterTypeId.Integer, -1, false, "0");
-                table.AddField(LinkSystemFields.QuantityDescriptor, ParameterTypeId.Integer, -1, false, "0");
-                table.AddField(LinkSystemFields.LinkDescriptor, ParameterTypeId.Integer, -1, false, "0");
-                table.AddField(LinkSystemFields.ExtendedDesignationInfo, ParameterTypeId.String, -1, true);
+                table.AddField(LinkSystemFields.MasterGuid, ParameterTypeId.Int, -1, false, "0");
+                table.AddField(LinkSystemFields.MasterVersion, ParameterTypeId.Int, -1, false, "0");
+                table.AddField(LinkSystemFields.SlaveGuid, ParameterTypeId.Int, -1, false, "0");
+                table.AddField(LinkSystemFields.SlaveVersion, ParameterTypeId.Int, -1, false, "0");
+                table.AddField(LinkSystemFields.QuantityDescriptor, ParameterTypeId.Int, -1, false, "0");
+                table.AddField(LinkSystemFields.LinkDescriptor, ParameterTypeId.Int, -1, false, "0");
+                table.AddField(LinkSystemFields.ExtendedDesignationInfo, ParameterTypeId.NVarChar, -1, true);
 
                 if (group.SupportsDesktop)
                 {
-                    table.AddField(LinkSystemFields.MasterVersionDesktopGuid, ParameterTypeId.Integer, -1, false, "0");
-                    table.AddField(LinkSystemFields.SlaveVersionDesktopGuid, ParameterTypeId.Integer, -1, false, "0");
+                    table.AddField(LinkSystemFields.MasterVersionDesktopGuid, ParameterTypeId.Int, -1, false, "0");
+                    table.AddField(LinkSystemFields.SlaveVersionDesktopGuid, ParameterTypeId.Int, -1, false, "0");
                 }
 
                 if (group.IsAsymmetricLink)
                 {
-                    table.AddField(LinkSystemFields.Direction, ParameterTypeId.Integer, -1, false, "0");
+                    table.AddField(LinkSystemFields.Direction, ParameterTypeId.Int, -1, false, "0");
                 }
 
                 // The primary key covers the master and slave guid and version columns and both
@@ -454,7 +454,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 if (initializeDesktopFields)
                 {
-                    AlterFieldQueryBuilder alterMasterField = new AlterFieldQueryBuilder(group.TableName, LinkSystemFields.MasterVersionDesktopGuid, ParameterTypeId.Integer, Database)
+                    AlterFieldQueryBuilder alterMasterField = new AlterFieldQueryBuilder(group.TableName, LinkSystemFields.MasterVersionDesktopGuid, ParameterTypeId.Int, Database)
                     {
                         DefaultValue = "0",
                         QueryName = "ActivateReferenceGroupStandardLinksTable_AlterMasterVersion"
@@ -462,7 +462,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                     batch.AddQuery(alterMasterField);
 
-                    AlterFieldQueryBuilder alterSlaveField = new AlterFieldQueryBuilder(group.TableName, LinkSystemFields.SlaveVersionDesktopGuid, ParameterTypeId.Integer, Database)
+                    AlterFieldQueryBuilder alterSlaveField = new AlterFieldQueryBuilder(group.TableName, LinkSystemFields.SlaveVersionDesktopGuid, ParameterTypeId.Int, Database)
                     {
                         DefaultValue = "0",
                         QueryName = "ActivateReferenceGroupStandardLinksTable_AlterSlaveVersion"
@@ -473,7 +473,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 if (initializeDirectionFields)
                 {
-                    AlterFieldQueryBuilder alterDirectionField = new AlterFieldQueryBuilder(group.TableName, LinkSystemFields.Direction, ParameterTypeId.Integer, Database)
+                    AlterFieldQueryBuilder alterDirectionField = new AlterFieldQueryBuilder(group.TableName, LinkSystemFields.Direction, ParameterTypeId.Int, Database)
                     {
                         DefaultValue = "0",
                         QueryName = "ActivateReferenceGroupStandardLinksTable_AlterDirection"

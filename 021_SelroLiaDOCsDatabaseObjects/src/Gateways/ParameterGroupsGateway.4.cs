@@ -53,18 +53,18 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         // Rows already pointing to a version (non-zero id) are left alone, so running this again
         // only touches link rows that have not been filled yet.
         query
-            .SetFieldValue(LinkSystemFields.MasterObjectVersionId, Field(masterGroupAlias, SystemFields.Id)).SetFieldValue(LinkSystemFields.SlaveObjectVersionId, Field(slaveGroupAlias, SystemFields.Id))
+            .SetFieldValue(LinkSystemFields.MasterVersion, Field(masterGroupAlias, SystemFields.Id)).SetFieldValue(LinkSystemFields.SlaveVersion, Field(slaveGroupAlias, SystemFields.Id))
             .WithTerm(masterGroupAlias, SystemFields.Actuality, OperationType.Equal, 1, LogicalOperatorType.And)
             .WithTerm(slaveGroupAlias, SystemFields.Actuality, OperationType.Equal, 1, LogicalOperatorType.And)
-            .WithTerm(linkGroupAlias, LinkSystemFields.MasterObjectVersionId, OperationType.Equal, 0, LogicalOperatorType.And)
-            .WithTerm(linkGroupAlias, LinkSystemFields.SlaveObjectVersionId, OperationType.Equal, 0, LogicalOperatorType.And);
+            .WithTerm(linkGroupAlias, LinkSystemFields.MasterVersion, OperationType.Equal, 0, LogicalOperatorType.And)
+            .WithTerm(linkGroupAlias, LinkSystemFields.SlaveVersion, OperationType.Equal, 0, LogicalOperatorType.And);
 
         // Inner joins: a link row whose master or slave object has no row with actuality 1 keeps
         // its 0 version ids.
         query.AddJoin(Table(masterGroup, masterGroupAlias), JoinType.Inner).JoinWithNoLock().On
-            .AddTermEquals(linkGroupAlias, LinkSystemFields.MasterObjectId, masterGroupAlias, SystemFields.ObjectId);
+            .AddTermEquals(linkGroupAlias, LinkSystemFields.MasterID, masterGroupAlias, SystemFields.ObjectId);
         query.AddJoin(Table(slaveGroup, slaveGroupAlias), JoinType.Inner).JoinWithNoLock().On
-            .AddTermEquals(linkGroupAlias, LinkSystemFields.SlaveObjectId, slaveGroupAlias, SystemFields.ObjectId);
+            .AddTermEquals(linkGroupAlias, LinkSystemFields.SlaveID, slaveGroupAlias, SystemFields.ObjectId);
 
         return query;
     }
@@ -98,17 +98,17 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         // table on those two ids match at most one subquery row per pair of actual versions.
         var subquery = SelectQueryBuilder.Create(linkGroup, linkGroupAlias, Database)
             .Distinct(true)
-            .AddField(linkGroupAlias, LinkSystemFields.MasterObjectId)
-            .AddField(linkGroupAlias, LinkSystemFields.SlaveObjectId)
+            .AddField(linkGroupAlias, LinkSystemFields.MasterID)
+            .AddField(linkGroupAlias, LinkSystemFields.SlaveID)
             .AddValueField(SysFunc.IsNull(Field(masterGroupAlias, SystemFields.Id), 1), masterIdFieldAlias, false)
             .AddValueField(SysFunc.IsNull(Field(slaveGroupAlias, SystemFields.Id), 1), slaveIdFieldAlias, false)
             .WithTerm(masterGroupAlias, SystemFields.Actuality, OperationType.Equal, 1, LogicalOperatorType.And)
             .WithTerm(slaveGroupAlias, SystemFields.Actuality, OperationType.Equal, 1, LogicalOperatorType.And)
-            .WithTerm(linkGroupAlias, LinkSystemFields.MasterObjectVersionId, OperationType.Equal, 0, LogicalOperatorType.And)
-            .WithTerm(linkGroupAlias, LinkSystemFields.SlaveObjectVersionId, OperationType.Equal, 0, LogicalOperatorType.And);
+            .WithTerm(linkGroupAlias, LinkSystemFields.MasterVersion, OperationType.Equal, 0, LogicalOperatorType.And)
+            .WithTerm(linkGroupAlias, LinkSystemFields.SlaveVersion, OperationType.Equal, 0, LogicalOperatorType.And);
 
-        subquery.AddJoin(masterGroup, masterGroupAlias, JoinType.Inner).On.AddTermEquals(linkGroupAlias, LinkSystemFields.MasterObjectId, masterGroupAlias, SystemFields.ObjectId);
-        subquery.AddJoin(slaveGroup, slaveGroupAlias, JoinType.Inner).On.AddTermEquals(linkGroupAlias, LinkSystemFields.SlaveObjectId, slaveGroupAlias, SystemFields.ObjectId);
+        subquery.AddJoin(masterGroup, masterGroupAlias, JoinType.Inner).On.AddTermEquals(linkGroupAlias, LinkSystemFields.MasterID, masterGroupAlias, SystemFields.ObjectId);
+        subquery.AddJoin(slaveGroup, slaveGroupAlias, JoinType.Inner).On.AddTermEquals(linkGroupAlias, LinkSystemFields.SlaveID, slaveGroupAlias, SystemFields.ObjectId);
 
         var query = UpdateQueryBuilder.Create(linkGroup, Database);
         query.FromTable = linkGroupAliasedName;
@@ -117,13 +117,13 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         query.FromTableAlias = query.TableAlias = linkGroupAlias;
 
         query
-            .SetFieldValue(LinkSystemFields.MasterObjectVersionId, Field(subQueryAlias, masterIdFieldAlias)).SetFieldValue(LinkSystemFields.SlaveObjectVersionId, Field(subQueryAlias, slaveIdFieldAlias));
+            .SetFieldValue(LinkSystemFields.MasterVersion, Field(subQueryAlias, masterIdFieldAlias)).SetFieldValue(LinkSystemFields.SlaveVersion, Field(subQueryAlias, slaveIdFieldAlias));
 
         // The subquery is matched on both object ids. Matching on one id alone would pair a link
         // row with versions that belong to other links.
         var joinTerms = query.AddJoinQuery(subquery, subQueryAlias, JoinType.LeftOuter).On;
-        joinTerms.AddTermEquals(linkGroupAlias, LinkSystemFields.MasterObjectId, subQueryAlias, LinkSystemFields.MasterObjectId);
-        joinTerms.AddTermEquals(linkGroupAlias, LinkSystemFields.SlaveObjectId, subQueryAlias, LinkSystemFields.SlaveObjectId);
+        joinTerms.AddTermEquals(linkGroupAlias, LinkSystemFields.MasterID, subQueryAlias, LinkSystemFields.MasterID);
+        joinTerms.AddTermEquals(linkGroupAlias, LinkSystemFields.SlaveID, subQueryAlias, LinkSystemFields.SlaveID);
 
         return query;
     }
@@ -217,8 +217,8 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         // [s_]TypeId
         if (group.GroupType == ParameterGroupType.Directory || group.GroupType == ParameterGroupType.File || group.GroupType == ParameterGroupType.Child || group.GroupType == ParameterGroupType.Link)
         {
-            AppendCreateSystemFieldQueriesToBatch(SystemFields.TypeId, ParameterTypeId.Integer, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Integer) + "'", false, false, group, batch);
-            AppendCreateSystemFieldQueriesToBatch(SystemFields.ClassTypeId, ParameterTypeId.Integer, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Integer) + "'", false, false, group, batch);
+            AppendCreateSystemFieldQueriesToBatch(SystemFields.TypeId, ParameterTypeId.Int, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Int) + "'", false, false, group, batch);
+            AppendCreateSystemFieldQueriesToBatch(SystemFields.ClassTypeId, ParameterTypeId.Int, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Int) + "'", false, false, group, batch);
         }
 
         if (group.GroupType == ParameterGroupType.Directory || group.GroupType == ParameterGroupType.Child)
@@ -270,7 +270,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         // s_TemplateId
         if (group.GroupType == ParameterGroupType.Directory)
         {
-            AppendCreateSystemFieldQueriesToBatch(SystemFields.TemplateId, ParameterTypeId.Integer, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Integer) + "'", false, false, group, batch);
+            AppendCreateSystemFieldQueriesToBatch(SystemFields.TemplateId, ParameterTypeId.Int, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Int) + "'", false, false, group, batch);
 
             if (group.PrivateFolderPrototypeId != 0)
             {
@@ -289,9 +289,9 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
                 // The revision and modify dates are stored as text columns of size 400.
                 AppendCreateSystemFieldQueriesToBatch(SystemFields.RevisionUtcDate, ParameterTypeId.Text, Database.ValuesManager.EmptyStringValue, false, false, group, batch, 400);
                 AppendCreateSystemFieldQueriesToBatch(SystemFields.ModifyUtcDate, ParameterTypeId.Text, Database.ValuesManager.NullValueString, true, false, group, batch, 400);
-                AppendCreateSystemFieldQueriesToBatch(SystemFields.RevisionActuality, ParameterTypeId.Integer, "1", false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.RevisionActuality, ParameterTypeId.Int, "1", false, false, group, batch);
                 AppendCreateSystemFieldQueriesToBatch(SystemFields.LifeCycleStateGuid, ParameterTypeId.Text, Database.ValuesManager.NullValueString, true, false, group, batch, 400);
-                AppendCreateSystemFieldQueriesToBatch(SystemFields.IsActual, ParameterTypeId.Integer, "0", false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.IsActual, ParameterTypeId.Int, "0", false, false, group, batch);
 
                 if (isLogicalObjectGuid)
                     ParameterGroupIndexesBuilder.AddLogicalObjectGuidIndex(Database, group, batch);
@@ -300,7 +300,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
             // s_AccessLevelId
             if (group.SupportsMandatoryAccess)
             {
-                AppendCreateSystemFieldQueriesToBatch(SystemFields.AccessLevelId, ParameterTypeId.Integer, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Integer) + "'", false, true, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.AccessLevelId, ParameterTypeId.Int, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Int) + "'", false, true, group, batch);
             }
             else
             {
@@ -309,17 +309,17 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
 
             if (group.SupportsOwner)
             {
-                AppendCreateSystemFieldQueriesToBatch(SystemFields.AuthorId, ParameterTypeId.Integer, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Integer) + "'", false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.AuthorId, ParameterTypeId.Int, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Int) + "'", false, false, group, batch);
             }
 
             // External-key hierarchies never get the timestamp or activity-date columns.
             if (group.SupportsDesignContexts && group.HierarchyType != ParameterGroupHierarchyType.ExternalKey)
             {
                 // Timestamps
-                AppendCreateSystemFieldQueriesToBatch(SystemFields.SetupDate, ParameterTypeId.Integer, "0", false, false, group, batch);
-                AppendCreateSystemFieldQueriesToBatch(SystemFields.LastUpdateDate, ParameterTypeId.Integer, "0", false, false, group, batch);
-                AppendCreateSystemFieldQueriesToBatch(SystemFields.ModifyDate, ParameterTypeId.Integer, "0", false, false, group, batch);
-                AppendCreateSystemFieldQueriesToBatch(SystemFields.ExecuteDate, ParameterTypeId.Integer, "0", false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.SetupDate, ParameterTypeId.Int, "0", false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.LastUpdateDate, ParameterTypeId.Int, "0", false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.ModifyDate, ParameterTypeId.Int, "0", false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.ExecuteDate, ParameterTypeId.Int, "0", false, false, group, batch);
             }
 
             if (group.SupportsActivityDates && group.HierarchyType != ParameterGroupHierarchyType.ExternalKey)
@@ -347,16 +347,16 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
                 // s_L, s_R, s_ParentL
                 AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields.Left, group, batch);
                 AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields.Right, group, batch);
-                AppendCreateSystemFieldQueriesToBatch(SystemFields.ParentL, ParameterTypeId.Integer, Database.ValuesManager.NullValueString, true, true, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.ParentL, ParameterTypeId.Int, Database.ValuesManager.NullValueString, true, true, group, batch);
             }
 
             if (group.SupportsConfigurationSettings)
             {
                 // Settings
-                AppendCreateSystemFieldQueriesToBatch(SystemFields.SetupDate, ParameterTypeId.Integer, "0", false, false, group, batch);
-                AppendCreateSystemFieldQueriesToBatch(SystemFields.LastUpdateDate, ParameterTypeId.Integer, "0", false, false, group, batch);
-                AppendCreateSystemFieldQueriesToBatch(SystemFields.ModifyDate, ParameterTypeId.Integer, "0", false, false, group, batch);
-                AppendCreateSystemFieldQueriesToBatch(SystemFields.ExecuteDate, ParameterTypeId.Integer, "0", false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.SetupDate, ParameterTypeId.Int, "0", false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.LastUpdateDate, ParameterTypeId.Int, "0", false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.ModifyDate, ParameterTypeId.Int, "0", false, false, group, batch);
+                AppendCreateSystemFieldQueriesToBatch(SystemFields.ExecuteDate, ParameterTypeId.Int, "0", false, false, group, batch);
             }
 
             if (group.SupportsActivityDates)
@@ -386,8 +386,8 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         // s_Hash
         if (group.GroupType == ParameterGroupType.Nomenclature)
         {
-            AppendCreateSystemFieldQueriesToBatch(SystemFields.Hash, ParameterTypeId.Integer, "0", false, true, group, batch);
-            AppendCreateSystemFieldQueriesToBatch(SystemFields.HashView, ParameterTypeId.Integer, "0", false, true, group, batch);
+            AppendCreateSystemFieldQueriesToBatch(SystemFields.Hash, ParameterTypeId.Int, "0", false, true, group, batch);
+            AppendCreateSystemFieldQueriesToBatch(SystemFields.HashView, ParameterTypeId.Int, "0", false, true, group, batch);
         }
     }
 
@@ -401,7 +401,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
     /// <returns>true, если поле было создано; false - в противном случае.</returns>
     public bool AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields field, ParameterGroup group, Batch batch)
     {
-        return AppendCreateSystemFieldQueriesToBatch(field, ParameterTypeId.Integer, "0", false, true, group, batch);
+        return AppendCreateSystemFieldQueriesToBatch(field, ParameterTypeId.Int, "0", false, true, group, batch);
     }
 
     /// <summary>
@@ -415,7 +415,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
     /// <returns>true, если поле было создано; false - в противном случае.</returns>
     public bool AppendCreateSystemIntNotIndexedFieldQueriesToBatch(SystemFields field, ParameterGroup group, Batch batch, string defaultValue = "0")
     {
-        return AppendCreateSystemFieldQueriesToBatch(field, ParameterTypeId.Integer, defaultValue, false, false, group, batch);
+        return AppendCreateSystemFieldQueriesToBatch(field, ParameterTypeId.Int, defaultValue, false, false, group, batch);
     }
 
     /// <summary>

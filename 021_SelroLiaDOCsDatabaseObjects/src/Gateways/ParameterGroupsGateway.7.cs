@@ -278,7 +278,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// With no master group access stays false and the save is refused.
 				if (masterGroup != null)
 				{
-					access = accessGateway.IsCommandAllowed(AccessCommandId.ReadObjectOfReference, masterGroup, 0, out accessToFolderProto);
+					access = accessGateway.IsCommandAllowed(AccessCommandId.ObjectRead, masterGroup, 0, out accessToFolderProto);
 				}
 			}
 
@@ -288,7 +288,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				var logEventType = AccessesLog.AccessesLogEventType.SaveParameterGroup2;
 				// The fault and log event follow the command that was checked, so a read or
 				// activate refusal is reported as such rather than as a save refusal.
-				if (commandId == AccessCommandId.ReadObjectOfReference)
+				if (commandId == AccessCommandId.ObjectRead)
 				{
 					faultType = FaultType.ReadObjectOfReferenceAccessDenied;
 					logEventType = AccessesLog.AccessesLogEventType.ReadChildrenObjectsOfReference;
@@ -349,7 +349,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					AccessGateway accessGateway = new AccessGateway(this);
 					AllowedObjectInfo accessToFolderProto;
-					if (!accessGateway.IsCommandAllowed(AccessCommandId.DeleteReference, groupId, 0, out accessToFolderProto))
+					if (!accessGateway.IsCommandAllowed(AccessCommandId.ReferenceDelete, groupId, 0, out accessToFolderProto))
 					{
 						var r = new Logging.AccessesLogRecord(
 							AccessesLog.AccessesLogEventType.DeleteReference,
@@ -366,7 +366,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					// Deleting a non-reference group needs only read rights on its master
 					// reference.
-					CheckSaveParameterGroupAccess(deletingGroup, AccessCommandId.ReadObjectOfReference);
+					CheckSaveParameterGroupAccess(deletingGroup, AccessCommandId.ObjectRead);
 				}
 			}
 

@@ -225,7 +225,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         }
                     }
 
-                    CheckSaveParameterGroupAccess(group, AccessCommandId.CreateGroup);
+                    CheckSaveParameterGroupAccess(group, AccessCommandId.SystemCreateReference);
                     var q = InsertQueryBuilder.Create(SystemTables.ParameterGroups, Database)
                         .SetQueryName("9D5998D4-AE3A-414C-A91E-E33D80816584");
 
@@ -286,7 +286,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         }
                     }
 
-                    CheckSaveParameterGroupAccess(group, AccessCommandId.ChangeGroup);
+                    CheckSaveParameterGroupAccess(group, AccessCommandId.ReferenceChangeStructure);
 
                     var updateQuery = UpdateQueryBuilder.Create(SystemTables.ParameterGroups, Database)
                         .SetQueryName("86250484-0E73-4010-B2DB-224FF9AE189F")

@@ -8,7 +8,7 @@ using static SelroLia.DOCs.Data.ExtendedParameters;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
-using Fields = SelroLia.DOCs.DatabaseObjects.Gateways.Fields;
+using Fields = SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -30,7 +30,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 			if (Cache.ParameterInfoCache.IsGeneratedParameter(id))
 			{
-				return ParameterInfoType.Calculated;
+				return ParameterInfoType.Generated;
 			}
 			if (Cache.ParameterInfoCache.IsExtendedOrAliasedParameter(id))
 			{
@@ -78,7 +78,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				if (!findAvailableColumnName)
 				{
-					throw Fault.Build(FaultType.DuplicateFieldName);
+					throw Fault.Build(FaultType.ParameterInfoExistsError);
 				}
 				parameterFieldName = database.PrepareFieldName(parameterInfo.FieldName, "_" + infixIndex);
 			}
@@ -100,7 +100,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 {
                     // Reached for every value, since ReadParameterCalculationType for an int id
                     // never returns null; negative results are mapped to 0 there.
-                    return (calculationType.Value == 0) ? ParameterInfoType.Standard : ParameterInfoType.Calculated;
+                    return (calculationType.Value == 0) ? ParameterInfoType.Standard : ParameterInfoType.Generated;
                 }
 
                 int extendedId = ReadExtendedParameterId(database, id);
@@ -119,7 +119,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 ParameterCalculationType? calculationType = ReadParameterCalculationType(parametersGateway, key);
                 if (calculationType.HasValue)
                 {
-                    return (calculationType.Value == 0) ? ParameterInfoType.Standard : ParameterInfoType.Calculated;
+                    return (calculationType.Value == 0) ? ParameterInfoType.Standard : ParameterInfoType.Generated;
                 }
 
                 int extendedId = ReadExtendedParameterId(parametersGateway, key);

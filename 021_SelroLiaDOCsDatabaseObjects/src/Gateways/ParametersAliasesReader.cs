@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			var query = ParameterAliasesSelectQueries.BuildSelectReferencesIdLinkQueryTemplate(database, parameterGuid, groupGuid, classGuid);
 
-			var idField = query.Field("extParRefLinks", Fields.Id);
+			var idField = query.Field("extParRefLinks", Fields.PK);
 			query.AddField(idField);
 
 			return query.Get<List<int>>(false);
@@ -98,7 +98,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			);
 
 			var guidField = query.Field("extParRefLinks", Fields.Guid);
-			var idField = query.Field("extParRefLinks", Fields.Id);
+			var idField = query.Field("extParRefLinks", Fields.PK);
 			query
 				.AddField(guidField)
 				.AddField(idField);
@@ -166,7 +166,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 		private static ExtendedParameterReferenceLink ReadParametersAlias(DbDataReader reader)
 		{
-			var id = reader.GetInt32((int)Fields.Id);
+			var id = reader.GetInt32((int)Fields.PK);
 			var guid = reader.GetGuid((int)Fields.Guid);
 			var linkParameterGuid = reader.GetGuid((int)Fields.ParameterGuid);
 			var linkGroupGuid = reader.GetGuid((int)Fields.GroupGuid);

@@ -60,7 +60,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (parameterInfo.Key.Id < 1)
 			{
 				NLogHelper.Log.Error(query.ToString());
-				throw Fault.Build(FaultType.SqlError);
+				throw Fault.Build(FaultType.DatabaseError);
 			}
 		}
 
@@ -124,8 +124,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					ParameterInfo notCachedParameterInfo = ParametersReader.GetNotCachedParameter(new ParametersGateway(database), parameterInfo.Key.Id) ?? parameterInfo;
 
 					EscapedValue previousState = !string.IsNullOrEmpty(parameterInfo.PreviousState)
-					                             	? query.Escape(parameterInfo.PreviousState, ParameterTypeId.String)
-					                             	: query.Escape(notCachedParameterInfo.GetCurrentState(), ParameterTypeId.String);
+					                             	? query.Escape(parameterInfo.PreviousState, ParameterTypeId.NVarChar)
+					                             	: query.Escape(notCachedParameterInfo.GetCurrentState(), ParameterTypeId.NVarChar);
 					query.SetFieldValue(Fields.Parameters.PreviousState, previousState);
 				}
 				else

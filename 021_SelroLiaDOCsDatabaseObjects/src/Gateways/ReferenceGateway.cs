@@ -27,7 +27,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 	using SelroLia.DOCs.DatabaseObjects.Import;
 	using SelroLia.DOCs.DatabaseObjects.Logging;
 	using SelroLia.DOCs.ServerResources;
+	using Strings = SelroLia.DOCs.ServerResources.Strings;
 	using SelroLia.DOCs.ShellExtension;
+	using AccessRightsMode = SelroLia.DOCs.DatabaseObjects.AccessRightsMode;
 
 	public class ReferenceGateway : Gateway
 	{
@@ -391,7 +393,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// Without UnlockSelfObject, the unlock is narrowed to records held by one of this
 				// user's own client views (the subquery below). With it, any record held by any
 				// view is unlocked.
-				if (!accessGateway.IsCommandAllowed(AccessCommandId.UnlockSelfObject, this.Group.Key.Id, 0, out _))
+				if (!accessGateway.IsCommandAllowed(AccessCommandId.ObjectUnlockReferenceObject, this.Group.Key.Id, 0, out _))
 				{
 					query = SelectQueryBuilder.Create(SystemTables.ClientViews, this.Database);
 					query.EncryptionSupported = this.EncryptionSupported;
@@ -460,7 +462,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 		internal HashSet<int> GetChildObjectsForRecycleBin(IReadOnlyCollection<int> objectIds)
 		{
-			HashSet<int> childObjects = this.GetRecursionChildObjectIds(this.Group, objectIds, DeletedLoadSettings.NotDeleted);
+			HashSet<int> childObjects = this.GetRecursionChildObjectIds(this.Group, objectIds, DeletedLoadSettings.NotLoad);
 
 			// With no children, no access check or logging takes place.
 			if (childObjects.Count == 0)
@@ -471,7 +473,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// appears in the message.
 			if ((this.Group.CheckAccess & (int)AccessRightsMode.CheckRights) == (int)AccessRightsMode.CheckRights)
 			{
-				List<AllowedObjectInfo> allowedObjects = this.AccessGateway.GetAllowedObjects(AccessCommandId.DeleteObject, this.Group, childObjects, 0, AccessTypeID.Delete, false);
+				List<AllowedObjectInfo> allowedObjects = this.AccessGateway.GetAllowedObjects(AccessCommandId.ObjectDelete, this.Group, childObjects, 0, AccessTypeID.Delete, false);
 				IEnumerable<int> allowedObjectIds = allowedObjects.Select(allowedObject => allowedObject.ObjectId);
 
 				if (allowedObjects.Count != childObjects.Count)
@@ -535,7 +537,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				// The group's own desktop flag is used here, not the inherited SupportsDesktop of
 				// this gateway. Access rights are not checked.
-				this.AddAdditionalTerms(this.Group, null, queryChilds, queryChilds.Where, this.Group.SupportsDesktop, AccessRightsMode.NoCheck, notDeleted ? DeletedLoadSettings.NotDeleted : DeletedLoadSettings.OnlyDeleted, null);
+				this.AddAdditionalTerms(this.Group, null, queryChilds, queryChilds.Where, this.Group.SupportsDesktop, AccessRightsMode.None, notDeleted ? DeletedLoadSettings.NotLoad : DeletedLoadSettings.DeletedOnly, null);
 
 				using (new DatabaseSession(this.Database))
 				using (DbDataReader reader = queryChilds.ExecuteReader())
@@ -860,7 +862,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				// Denied and deleted records are filtered out, so the result may be shorter than
 				// the input. Its order follows the database, not objectIds.
-				this.AddAdditionalTerms(this.Group, refTableAlias, query, query.Where, this.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.NotDeleted, null);
+				this.AddAdditionalTerms(this.Group, refTableAlias, query, query.Where, this.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.NotLoad, null);
 
 				var result = new List<GuidKey>(objectIds.Count);
 
@@ -896,7 +898,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				query.EncryptionSupported = EncryptionSupported;
 
-				this.AddAdditionalTerms(this.Group, null, query, query.Where, this.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.NotDeleted, null);
+				this.AddAdditionalTerms(this.Group, null, query, query.Where, this.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.NotLoad, null);
 
 				var result = new List<GuidKey>(objectIds.Count);
 
@@ -1078,7 +1080,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				DataTable xrefsIntArray = LinkInheritedAccessHelper.CreateXrefsIntArrayTable(relations);
 
 				parameter = this.Database.ValuesManager.CreateParameter(
-					ParameterTypeId.Xrefsintarray, -1, xrefsIntArray, false, ParameterTypeId.Xrefsintarray, false, typeof(SystemTypes.SqlServer.xRefsIntArrayTable).Name);
+					ParameterTypeId.Array, -1, xrefsIntArray, false, ParameterTypeId.Array, false, typeof(SystemTypes.SqlServer.xRefsIntArrayTable).Name);
 
 				query = new RawQuery(
 					this.Database,
@@ -1119,7 +1121,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				var accessGateway = new AccessGateway(this.Database, this.Session);
 
-				if (!accessGateway.IsCommandAllowed(AccessCommandId.ChangeOwner, this.Group, objects, out allowedObjectInfos))
+				if (!accessGateway.IsCommandAllowed(AccessCommandId.ObjectChangeOwner, this.Group, objects, out allowedObjectInfos))
 				{
 					var message = string.Format(Strings.Texts.SetObjectsOwnerDenied, this.Group.Caption);
 

@@ -194,8 +194,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (group.IsTable || group.LinkType == LinkType.ReferenceToSet)
 				return result;
 
-			select.AddField(LinkSystemFields.MasterKey)
-				.AddField(LinkSystemFields.SlaveKey);
+			select.AddField(LinkSystemFields.MasterID)
+				.AddField(LinkSystemFields.SlaveID);
 
 			using (new DatabaseSession(database))
 			using (var reader = select.ExecuteReader())
@@ -267,8 +267,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				}
 
 				var select = SelectQueryBuilder.Create(group, database)
-					.AddField(LinkSystemFields.MasterKey)
-					.AddField(LinkSystemFields.SlaveKey)
+					.AddField(LinkSystemFields.MasterID)
+					.AddField(LinkSystemFields.SlaveID)
 					.WithTermIf(views == null, LinkSystemFields.DeletedClientViewID, _notEqual, 0)
 					.WithOneOfTermIf(views != null, LinkSystemFields.DeletedClientViewID, views);
 
@@ -277,8 +277,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				if (objectIDs != null && objectIDs.Count > 0)
 				{
 					select.WithOneOfTerm(isMaster
-						? LinkSystemFields.MasterKey
-						: LinkSystemFields.SlaveKey, objectIDs);
+						? LinkSystemFields.MasterID
+						: LinkSystemFields.SlaveID, objectIDs);
 				}
 
 				using (var reader = select.ExecuteReader())

@@ -119,7 +119,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var query = SelectQueryBuilder.Create(this.ParameterGroup, _aliasRef, this.Database)
                 .AddField(_aliasRef, SystemFields.ObjectVersion)
                 .WithTerm(_aliasRef, SystemFields.ObjectGUID, "=", this.Database.Escape(objectGuid))
-                .AddOrder(_aliasRef, SystemFields.ObjectVersion, SortOrder.Desc);
+                .AddOrder(_aliasRef, SystemFields.ObjectVersion, SortOrder.Descending);
             query.Top = 1;
 
             return query.ExecuteInt();
@@ -130,7 +130,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var query = SelectQueryBuilder.Create(this.ParameterGroup, _aliasRef, this.Database)
                 .AddField(_aliasRef, SystemFields.ObjectVersion)
                 .WithTerm(_aliasRef, SystemFields.ObjectID, "=", this.Database.Escape(objectId))
-                .AddOrder(_aliasRef, SystemFields.ObjectVersion, SortOrder.Desc);
+                .AddOrder(_aliasRef, SystemFields.ObjectVersion, SortOrder.Descending);
             query.Top = 1;
 
             return query.ExecuteInt();
@@ -147,7 +147,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // оставляем только доступные по DeleteReferenceObjectVersion
             var allowedObjects =
-                new AccessGateway(this).GetAllowedObjects(AccessCommandId.DeleteReferenceObjectVersion, pg,
+                new AccessGateway(this).GetAllowedObjects(AccessCommandId.ObjectVersionDelete, pg,
                     allObjIds);
 
             IEnumerable<Int32> allowedObjIds = allowedObjects.Select(allowedObject => allowedObject.ObjectId);

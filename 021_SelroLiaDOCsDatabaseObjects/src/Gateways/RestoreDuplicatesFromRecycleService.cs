@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                     // Only objects that are in the recycle bin are loaded, since those are what is
                     // being restored.
-                    loadSettings.Deleted = DeletedLoadSettings.Deleted;
+                    loadSettings.Deleted = DeletedLoadSettings.DeletedOnly;
 
                     var deletedObjects = referenceGateway.GetReferenceData(loadSettings);
 
@@ -166,7 +166,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                         // The last argument passes the unique-index parameters, so the returned
                         // objects already carry the values shown in the conflict report.
-                        var objectsGroup = DesktopBaseGateway.MakeObjectsList(_desktopGateway, duplicateObjectsInfo, DeletedLoadSettings.Deleted, true, loadSettings.LoadParameters.Parameters);
+                        var objectsGroup = DesktopBaseGateway.MakeObjectsList(_desktopGateway, duplicateObjectsInfo, DeletedLoadSettings.DeletedOnly, true, loadSettings.LoadParameters.Parameters);
                         
                         foreach (var group in objectsGroup)
                         {
@@ -289,7 +289,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                         Dictionary<int, string?> parameterValues = new Dictionary<int, string?>();
 
-                        DynamicData uniqueIndexParameterValue = referenceGateway.GetParameterValue(deletedObject.Key.Id, 0, parameterForRename.Value.parameterInfo.Key.Id);
+                        DynamicData uniqueIndexParameterValue = referenceGateway.GetParameterValue(deletedObject.Key.Id, 0, parameterForRename.Value.parameter.Key.Id);
                         string uniqueIndexParameterString = uniqueIndexParameterValue.GetString();
                         int duplicateValueNumber = 0;
 
@@ -320,11 +320,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             if (isFilesGroup && uniqueIndexParameterString.LastIndexOf(".") > 0)
                             {
                                 int dotIndex = uniqueIndexParameterString.LastIndexOf(".");
-                                parameterValues[parameterForRename.Value.parameterInfo.Key.Id] = $"{uniqueIndexParameterString.Substring(0, dotIndex)}{postfix}.{uniqueIndexParameterString.Substring(dotIndex + 1, uniqueIndexParameterString.Length - (dotIndex + 1))}";
+                                parameterValues[parameterForRename.Value.parameter.Key.Id] = $"{uniqueIndexParameterString.Substring(0, dotIndex)}{postfix}.{uniqueIndexParameterString.Substring(dotIndex + 1, uniqueIndexParameterString.Length - (dotIndex + 1))}";
                             }
                             else
                             {
-                                parameterValues[parameterForRename.Value.parameterInfo.Key.Id] = $"{uniqueIndexParameterValue.GetString()}{postfix}";
+                                parameterValues[parameterForRename.Value.parameter.Key.Id] = $"{uniqueIndexParameterValue.GetString()}{postfix}";
                             }
 
                             // The path is rebuilt only when the old name was found in it. When it
@@ -332,14 +332,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             // empty value is what gets written for the path.
                             if (isFilesGroup && uniqueIndexParameterStringIndex > -1)
                             {
-                                newParameterValueForFilePath = parameterValueForFilePath.Substring(0, uniqueIndexParameterStringIndex) + parameterValues[parameterForRename.Value.parameterInfo.Key.Id];
+                                newParameterValueForFilePath = parameterValueForFilePath.Substring(0, uniqueIndexParameterStringIndex) + parameterValues[parameterForRename.Value.parameter.Key.Id];
                             }
 
                             // The database check alone cannot see names that were chosen earlier
                             // in this batch but not yet written. The _usedNames check covers
                             // those, so two restored objects never receive the same copy name.
                             if (RecordsCheckUnique.CheckUniqueData(referenceGateway, uniqueId, false, deletedObject, parameterValues).Count() <= 0
-                                && !_usedNames[deletedObject.ClassId].Contains(parameterValues[parameterForRename.Value.parameterInfo.Key.Id]))
+                                && !_usedNames[deletedObject.ClassId].Contains(parameterValues[parameterForRename.Value.parameter.Key.Id]))
                             {
                                 break;
                             }
@@ -348,11 +348,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         }
                         // The chosen value is recorded right away so that the next object of the
                         // same class, in this call or in a later one, skips it.
-                        _usedNames[deletedObject.ClassId].Add(parameterValues[parameterForRename.Value.parameterInfo.Key.Id]);
+                        _usedNames[deletedObject.ClassId].Add(parameterValues[parameterForRename.Value.parameter.Key.Id]);
 
                         // One CASE expression per parameter maps each object id to its new value.
                         // This lets a single UPDATE rename every object of the class.
-                        renamedParameterValue.When(deletedObject.Key.Id).Then(parameterValues[parameterForRename.Value.parameterInfo.Key.Id], true);
+                        renamedParameterValue.When(deletedObject.Key.Id).Then(parameterValues[parameterForRename.Value.parameter.Key.Id], true);
                         if (isFilesGroup)
                         {
                             newFilePath.When(deletedObject.Key.Id).Then(newParameterValueForFilePath, true);
@@ -361,9 +361,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                     // The ELSE branch keeps the current column value. This means rows matched by
                     // the id filter but not given a WHEN branch are left unchanged.
-                    renamedParameterValue.Else(_desktopGateway.Field(parameterForRename.Value.parameterInfo.FieldName));
+                    renamedParameterValue.Else(_desktopGateway.Field(parameterForRename.Value.parameter.FieldName));
 
-                    query.SetFieldValue(_desktopGateway.Field(parameterForRename.Value.parameterInfo.FieldName), renamedParameterValue);
+                    query.SetFieldValue(_desktopGateway.Field(parameterForRename.Value.parameter.FieldName), renamedParameterValue);
                     // The UPDATE is limited to the deleted objects of this class, so the CASE
                     // expression never touches other rows.
                     query.WithOneOfTerm(SystemFields.Id, deletedObjects.Select(o => o.Key.Id), LogicalOperatorType.And);

@@ -15,6 +15,7 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.RPC;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -231,7 +232,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // row means the recorded last revision exists.
             var selectRevisionQuery = SelectQueryBuilder.Create(CurrentParameterGroup, Database)
                 .WithNoLock()
-                .SetSelectMode(SelectMode.RowsCount)
+                .SetSelectMode(SelectMode.CountOnly)
                 .WithTerm(SystemFields.LogicalObjectGuid, OperationType.Equal, valuesManager.Escape(logicalObjectGuid))
                 .WithTerm(SystemFields.RevisionName, OperationType.Equal, valuesManager.Escape(statementId));
 
@@ -519,7 +520,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             }
 
             var ruleGuid = SelectQueryBuilder.Create(parameterGroup, dbGateway)
-                .SetSelectMode(SelectMode.RowsCount)
+                .SetSelectMode(SelectMode.CountOnly)
                 .WithTerm(SystemFields.Guid, OperationType.Equal, dbGateway.Escape(revisionNamingRuleGuid))
                 .ExecuteScalar<bool>(false)
                 ? revisionNamingRuleGuid

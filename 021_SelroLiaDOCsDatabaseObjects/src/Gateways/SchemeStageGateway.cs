@@ -394,7 +394,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					switch( schemeStage.Action )
 					{
-						case EditAction.Insert:
+						case EditAction.Add:
 						{
 							addedStages.Add( schemeStage );
 
@@ -487,10 +487,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					switch( transition.Action )
 					{
-						case EditAction.Insert:
+						case EditAction.Add:
 						case EditAction.Update:
 						{
-							if( transition.Action == EditAction.Insert )
+							if( transition.Action == EditAction.Add )
 							{
 								query = InsertQueryBuilder.Create( SystemTables.SchemeStagesGraph, Database );
 								query.SetFieldValue( Fields.SchemeStagesGraph.FromStageID, transition.FromStageId );
@@ -727,7 +727,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// Only new stages get a View access-rights cache entry. Updates leave the cache as it
 			// is.
 			if( isAdded )
-				AccessRightsCacheGateway.RefreshStage( Database, AccessCommandId.View, stage.Key.Id );
+				AccessRightsCacheGateway.RefreshStage( Database, AccessCommandId.ObjectRead, stage.Key.Id );
 
 			return stage.Key;
 		}
@@ -844,7 +844,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					// Each inserted stage gets its View access-rights entry, mirroring SaveStage.
 					foreach( var stage in toInsert )
-						AccessRightsCacheGateway.RefreshStage( Database, AccessCommandId.View, stage.Key.Id );
+						AccessRightsCacheGateway.RefreshStage( Database, AccessCommandId.ObjectRead, stage.Key.Id );
 				}
 			}
 

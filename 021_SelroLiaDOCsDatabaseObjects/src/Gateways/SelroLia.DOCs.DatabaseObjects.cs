@@ -101,7 +101,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // for each of its links.
                     if (!canCreateLinksInProducts.Contains(item.ProductStructure))
                     {
-                        if (accessGateway.IsCommandAllowed(AccessCommandId.Create, productStructuresParameterGroup, item.ProductStructure, out _))
+                        if (accessGateway.IsCommandAllowed(AccessCommandId.ObjectCreateChildren, productStructuresParameterGroup, item.ProductStructure, out _))
                             canCreateLinksInProducts.Add(item.ProductStructure);
                         else
                         {

@@ -19,6 +19,7 @@ using SelroLia.DOCs.Database.Terms.XML;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.ServerEvents;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -765,7 +766,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 return;
 
             var accessGateway = new AccessGateway(Database, Session);
-            if (!accessGateway.IsCommandAllowed(AccessCommandId.ManageServerTasks, 0, 0, out _))
+            if (!accessGateway.IsCommandAllowed(AccessCommandId.SystemManageServerTasks, 0, 0, out _))
                 throw new InvalidOperationException(Strings.Texts.ServerTasksAccessDenied);
         }
     }

@@ -148,7 +148,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if ( query == null )
 			{
 				var subQuery = BuildObjectsAccessQuery( databaseGateway, command, parameterGroup, clientViewId, userIds, tableAlias, termBlock );
-				query = mainQuery.AddRecursiveQuery( subQuery, cteTable, isSerialize: true );
+				query = mainQuery.AddRecursiveQuery( subQuery, cteTable, addFieldsFromSubQuery: true );
 			}
 
 			var joinQuery = GetQueryToAddJoin( mainQuery, termBlock );
@@ -394,7 +394,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if ( query == null )
 			{
 				var subQuery = BuildObjectsByLinksAccessQuery( databaseGateway, command, parameterGroup, userIds, mainQuery.Context );
-				query = mainQuery.AddRecursiveQuery( subQuery, cteTable, isSerialize: true );
+				query = mainQuery.AddRecursiveQuery( subQuery, cteTable, addFieldsFromSubQuery: true );
 			}
 
 			var joinQuery = GetQueryToAddJoin( mainQuery, termBlock );
@@ -529,7 +529,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if ( query == null )
 			{
 				var subQuery = BuildObjectsOwnerAccessQuery( databaseGateway, command, parameterGroup.Key.Id, userIds );
-				query = mainQuery.AddRecursiveQuery( subQuery, cteTable, isSerialize: true );
+				query = mainQuery.AddRecursiveQuery( subQuery, cteTable, addFieldsFromSubQuery: true );
 			}
 
 			var joinQuery = GetQueryToAddJoin( mainQuery, termBlock );
@@ -590,7 +590,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if ( query == null )
 			{
 				var subQuery = BuildReferenceAccessQuery( databaseGateway, command, parameterGroup, userIds );
-				query = mainQuery.AddRecursiveQuery( subQuery, cteTable, isSerialize: true );
+				query = mainQuery.AddRecursiveQuery( subQuery, cteTable, addFieldsFromSubQuery: true );
 			}
 
 			return query.Table;
@@ -645,7 +645,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if ( query == null )
 			{
 				var subQuery = BuildStagesAccessQuery( databaseGateway, command, userIds );
-				query = mainQuery.AddRecursiveQuery( subQuery, cteTable, isSerialize: true );
+				query = mainQuery.AddRecursiveQuery( subQuery, cteTable, addFieldsFromSubQuery: true );
 			}
 
 			var joinQuery = GetQueryToAddJoin( mainQuery, termBlock );
@@ -700,7 +700,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if ( query == null )
 			{
 				var subQuery = BuildCredentialsAccessQuery( databaseGateway, command, command.GetCredentialTargetType(), parameterGroup.Key.Id, userIds );
-				query = mainQuery.AddRecursiveQuery( subQuery, cteTable, isSerialize: true );
+				query = mainQuery.AddRecursiveQuery( subQuery, cteTable, addFieldsFromSubQuery: true );
 			}
 
 			var joinQuery = GetQueryToAddJoin( mainQuery, termBlock );

@@ -155,13 +155,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				blockAND.AddTerm("s", Fields.Settings.IsView, "=", 1);
 				TermBlock blockOR2 = blockAND.AddBlockInversed();
 				block = blockOR2.AddBlockInversed();
-				block.AddTerm("s", Fields.Settings.ConfigurationUseType, "=", (int)ConfigurationUseType.AllConfigurations);
+				block.AddTerm("s", Fields.Settings.ConfigurationUseType, "=", (int)ConfigurationUseType.DeniedForConfigurationList);
 				// The configuration ID sits in the join condition, so a NULL here means no link
-				// row for the current configuration. AllConfigurations views need no link and
-				// Selected views need one.
+				// row for the current configuration. DeniedForConfigurationList views need no link and
+				// AllowedOnlyForConfigurationList views need one.
 				block.AddTerm("sc", Fields.SettingsConfigurations.SettingsGuid, "IS", "NULL");
 				block = blockOR2.AddBlockInversed();
-				block.AddTerm("s", Fields.Settings.ConfigurationUseType, "=", (int)ConfigurationUseType.Selected);
+				block.AddTerm("s", Fields.Settings.ConfigurationUseType, "=", (int)ConfigurationUseType.AllowedOnlyForConfigurationList);
 				block.AddTerm("sc", Fields.SettingsConfigurations.SettingsGuid, "IS NOT", "NULL");
 
 				TermBlock blockOR3 = blockAND.AddBlockInversed();
@@ -604,11 +604,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				}
 
 				block = blockOR4.AddBlockInversed();
-				block.AddTerm(Fields.Settings.ConfigurationUseType, "=", (int)ConfigurationUseType.AllConfigurations);
+				block.AddTerm(Fields.Settings.ConfigurationUseType, "=", (int)ConfigurationUseType.DeniedForConfigurationList);
 				block.AddOneOfTerm(Fields.Settings.Guid, settingsConfigurations).Not = true;
 
 				block = blockOR4.AddBlockInversed();
-				block.AddTerm(Fields.Settings.ConfigurationUseType, "=", (int)ConfigurationUseType.Selected);
+				block.AddTerm(Fields.Settings.ConfigurationUseType, "=", (int)ConfigurationUseType.AllowedOnlyForConfigurationList);
 				block.AddOneOfTerm(Fields.Settings.Guid, settingsConfigurations);
 
 				var settingsViewUsers = SelectQueryBuilder.Create<SystemTables>(SystemTables.SettingsViewUsers, Database);

@@ -6,6 +6,7 @@ using System.Data.Common;
 using System.Data;
 
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 using T = System.Collections.Generic.List<SelroLia.DOCs.Data.Signature>;
 
@@ -22,6 +23,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 using SelroLia.DOCs.ServerSetup.Configuration;
 using System.Collections.Concurrent;
 
@@ -1259,7 +1261,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 
 			// Если доступ закрыт, то вносим информацию в лог и вызываем исключение
-			if ( !gw.IsCommandAllowed( AccessCommandId.ReadSignature, masterGroup.Key.Id, workObjectId, out AllowedObjectInfo obj ) )
+			if ( !gw.IsCommandAllowed( AccessCommandId.ObjectRead, masterGroup.Key.Id, workObjectId, out AllowedObjectInfo obj ) )
 			{
 				AccessesLogRecord logRecord = new AccessesLogRecord(
 					AccessesLogEventType.Data_read_access_denied, Session.UserId, Session.HostId, group.Key.Guid, objectId );
@@ -1278,14 +1280,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				return;
 
 			AccessGateway gw = new AccessGateway(this);
-			var obj = gw.GetAllowedObjectsForUser(AccessCommandId.ReadSignature, signature.ReferenceId, new[] { signature.ObjectId }, signature.UserId, AccessTypeID.Execute).FirstOrDefault(x => x.ObjectId == signature.ObjectId);
+			var obj = gw.GetAllowedObjectsForUser(AccessCommandId.ObjectRead, signature.ReferenceId, new[] { signature.ObjectId }, signature.UserId, AccessTypeID.Execute).FirstOrDefault(x => x.ObjectId == signature.ObjectId);
 			if (obj == null)
 				return;
 
 			if (obj.OnBehalfOf <= 0 || obj.CredentialId <= 0)
 				return;
 
-			if (CredentialAccessRightsManager.GetUserCredentialAccessState(Database, signature.UserId, AccessCommandId.ReadSignature, CredentialTargetTypes.ReferenceObjects) != AccessRightsManager.CredentialAccessState.Assigned)
+			if (CredentialAccessRightsManager.GetUserCredentialAccessState(Database, signature.UserId, AccessCommandId.ObjectRead, CredentialTargetTypes.ReferenceObjects) != AccessRightsManager.CredentialAccessState.Assigned)
 				return;
 
 			int? rc = CredentialAccessManagerQueryBuilders.BuildUpdateSignatureCredentialsInfo(Database, signature.UserId, signature.Key, obj.ObjectId, obj.OnBehalfOf, obj.CredentialId)?.TryExecuteNonQuery(false, true, IsolationLevel.Unspecified);

@@ -12,7 +12,7 @@ using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 
-using Fields = SelroLia.DOCs.DatabaseObjects.Objects.Fields;
+using Fields = SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -307,11 +307,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						string name = reader.GetString(fieldsOrders[Fields.SignatureTypes.Name]);
 						string description = reader.GetString(fieldsOrders[Fields.SignatureTypes.Description]);
 
-						// When the UsersAccessType column is not selected, Include is used as the
+						// When the UsersAccessType column is not selected, ListOnly is used as the
 						// default.
 						ItemListUseType usersAccesType = (ItemListUseType)(fieldsOrders.TryGetValue(Fields.SignatureTypes.UsersAccessType, out int usersAccesTypeCursor)
 							? reader.GetInt32(usersAccesTypeCursor)
-							: (int)ItemListUseType.Include);
+							: (int)ItemListUseType.ListOnly);
 
 						SignatureType signatureType = new SignatureType { Key = new GuidKey(signTypeId, signTypeGuid), Name = name, Description = description, UsersAccessType = usersAccesType };
 

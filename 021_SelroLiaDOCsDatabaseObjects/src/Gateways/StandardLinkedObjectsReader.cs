@@ -106,7 +106,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					// Without a default parameter the query selects the literal "-none-", treated
 					// as a string of length 6.
-					defaultParameterType = ParameterTypeId.String;
+					defaultParameterType = ParameterTypeId.NVarChar;
 					defaultParameterLength = _noneLength;
 				}
 

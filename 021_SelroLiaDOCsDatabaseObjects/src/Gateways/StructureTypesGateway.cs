@@ -17,6 +17,7 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -127,7 +128,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var dictionary = new Dictionary<int, List<int>>();
 
             // The reader runs inside its own session for the duration of the read.
-            using (Database.CreateSession("GetStructureTypes", startTransaction: true, isolationLevel: IsolationLevel.Unspecified))
+            using (Database.CreateSession("GetStructureTypes", useTransaction: true, isolationLevel: IsolationLevel.Unspecified))
             using (var reader = SelectQueryBuilder.Create(SystemTables.UsingInStructures, Database)
                                 .AddField(Fields.UsingInStructures.NomenclatureLinkId)
                                 .AddField(Fields.UsingInStructures.StructureTypeId)
@@ -151,7 +152,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
         public bool AddStructureType(int nomenclatureLinkId, int structureTypeId)
         {
-            using (DatabaseSession session = Database.CreateSession("AddStructureType", startTransaction: true, isolationLevel: IsolationLevel.Unspecified))
+            using (DatabaseSession session = Database.CreateSession("AddStructureType", useTransaction: true, isolationLevel: IsolationLevel.Unspecified))
             {
                 // Validation runs inside the transaction. A rights failure throws before any
                 // write, and the session is disposed without commit.
@@ -176,7 +177,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
         public bool RemoveStructureType(int nomenclatureLinkId, int structureTypeId)
         {
-            using (DatabaseSession session = Database.CreateSession("RemoveStructureType", startTransaction: true, isolationLevel: IsolationLevel.Unspecified))
+            using (DatabaseSession session = Database.CreateSession("RemoveStructureType", useTransaction: true, isolationLevel: IsolationLevel.Unspecified))
             {
                 ValidateStructureTypesAccess(nomenclatureLinkId, new[] { structureTypeId });
 
@@ -208,7 +209,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // Union removes duplicates, so each changed type is checked once.
             IEnumerable<int> changedStructureTypeIds = insertStructureTypeIds.Union(removeStructureTypeIds);
 
-            using (DatabaseSession session = Database.CreateSession("SetStructureTypes", startTransaction: true, isolationLevel: IsolationLevel.Unspecified))
+            using (DatabaseSession session = Database.CreateSession("SetStructureTypes", useTransaction: true, isolationLevel: IsolationLevel.Unspecified))
             {
                 ValidateStructureTypesAccess(nomenclatureLinkId, changedStructureTypeIds);
 
@@ -240,7 +241,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             IEnumerable<int> changedStructureIds = addingStructureTypeIds
                 .Union(removingStructureTypeIds);
 
-            using (DatabaseSession session = Database.CreateSession("RemoveStructureType", startTransaction: true, isolationLevel: IsolationLevel.Unspecified))
+            using (DatabaseSession session = Database.CreateSession("RemoveStructureType", useTransaction: true, isolationLevel: IsolationLevel.Unspecified))
             {
                 ValidateStructureTypesAccess(nomenclatureLinkId, changedStructureIds);
 
@@ -275,7 +276,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
         public void DeleteStructureTypes(IReadOnlyCollection<int> nomenclatureLinkIds)
         {
-            using (DatabaseSession session = Database.CreateSession("DeleteStructureTypes", startTransaction: true, isolationLevel: IsolationLevel.Unspecified))
+            using (DatabaseSession session = Database.CreateSession("DeleteStructureTypes", useTransaction: true, isolationLevel: IsolationLevel.Unspecified))
             {
                 var query = CreateDeleteStructureTypesQuery(nomenclatureLinkIds);
                 query.ExecuteNonQuery();
@@ -355,7 +356,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             foreach (int structureType in structureTypesToValidate)
             {
-                if (!NomenclatureReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.Edit,
+                if (!NomenclatureReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectEdit,
                     StructureTypesGroup.Key.Id,
                     structureType,
                     out _))

@@ -74,12 +74,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// visible only to the slave side is skipped from the master side, and the reverse.
 				if (firstParent.Key.Id == groupId)
 				{
-					if (parameterGroup.LinkVisibility == LinkVisibility.SlaveGroup)
+					if (parameterGroup.LinkVisibility == LinkVisibility.SlaveOnly)
 					{
 						return false;
 					}
 				}
-				else if (secondParent.Key.Id == groupId && parameterGroup.LinkVisibility == LinkVisibility.MasterGroup)
+				else if (secondParent.Key.Id == groupId && parameterGroup.LinkVisibility == LinkVisibility.MasterOnly)
 				{
 					return false;
 				}

@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				if (!checkResult.PasswordMeetsSecurityRequirements)
 				{
-					throw Fault.Build(FaultType.InvalidParameters, checkResult.ResonMessage, checkResult.ResonMessage);
+					throw Fault.Build(FaultType.PasswordNotMeetsSecurityRequirements, checkResult.ResonMessage, checkResult.ResonMessage);
 				}
 
 				if (userId != Session.UserId && !Session.Access.IsAdministrator)
@@ -108,7 +108,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				if (!checkResult.PasswordMeetsSecurityRequirements)
 				{
-					throw Fault.Build(FaultType.InvalidParameters, checkResult.ResonMessage, checkResult.ResonMessage);
+					throw Fault.Build(FaultType.PasswordNotMeetsSecurityRequirements, checkResult.ResonMessage, checkResult.ResonMessage);
 				}
 
 				if (userId != Session.UserId && !Session.Access.IsAdministrator)

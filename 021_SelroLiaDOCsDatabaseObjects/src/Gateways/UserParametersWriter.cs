@@ -5,6 +5,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.ServerSetup.Configuration;
+using AppendModeOverride = SelroLia.DOCs.DatabaseObjects.Import.AppendModeOverride;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -420,7 +420,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				string resolution,
 				List<ObjectFlag> signatureAdded)
 		{
-			ParameterGroup group = this._groupsGateway.GetParameterGroup(objects.GroupId, loadReferences: true);
+			ParameterGroup group = this._groupsGateway.GetParameterGroup(objects.GroupId, loadParameterDescriptions: true);
 
 			if (group is null || !group.SupportsSignature)
 				return;
@@ -587,12 +587,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		/// </summary>
 		private GroupObjects<int> GetLinkedFiles(List<GroupObjects<int>> objects)
 		{
-			ParameterGroup fileReference = this._groupsGateway.GetParameterGroup(SystemParameterGroups.Files, loadReferences: true);
+			ParameterGroup fileReference = this._groupsGateway.GetParameterGroup(SystemParameterGroups.Files, parameters: true);
 			HashSet<int> linkedFiles = new HashSet<int>();
 
 			foreach (GroupObjects<int> pair in objects)
 			{
-				ParameterGroup group = this._groupsGateway.GetParameterGroup(pair.GroupId, loadReferences: true);
+				ParameterGroup group = this._groupsGateway.GetParameterGroup(pair.GroupId, loadParameterDescriptions: true);
 
 				// Objects that are already files are skipped here; they are handled by the
 				// exclusion at the end.
@@ -640,16 +640,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						{
 							foreach (ParameterGroup linkGroup in groupCollection)
 							{
-								LinkSystemFields masterField = LinkSystemFields.Reference;
-								LinkSystemFields slaveField = LinkSystemFields.SubordinateReference;
+								LinkSystemFields masterField = LinkSystemFields.MasterID;
+								LinkSystemFields slaveField = LinkSystemFields.SlaveID;
 
 								// When files are the master side of the link, the columns are
 								// swapped so that the query still filters on the object side and
 								// reads the file side.
 								if (linkGroup.MasterGroupId == fileReference.Key.Id)
 								{
-									masterField = LinkSystemFields.SubordinateReference;
-									slaveField = LinkSystemFields.Reference;
+									masterField = LinkSystemFields.SlaveID;
+									slaveField = LinkSystemFields.MasterID;
 								}
 
 								SelectQueryBuilder linkBuilder = SelectQueryBuilder.Create(linkGroup, this.Database);
@@ -657,7 +657,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								linkBuilder.AddField(slaveField);
 
 								linkBuilder.Where.AddOneOfTerm(masterField, segment);
-								linkBuilder.Where.AddTerm(LinkSystemFields.DeleteChangeListID, OperationType.Equal, 0);
+								linkBuilder.Where.AddTerm(LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0);
 								// Links deleted only in the current client view still count, so
 								// the view's pending deletes do not hide files.
 								linkBuilder.Where.AddOneOfTerm(LinkSystemFields.DeletedClientViewID, new[] { 0, this.ClientViewId });

@@ -500,7 +500,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Создание запроса
 			query = UpdateQueryBuilder.Create(database.GetTableName(SystemTables.xAccessRights), database);
-			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)xAccessRightTypes.LinkAccessRights);
+			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)AccessTypeID.Link);
 			query.Where.AddTerm(Fields.xAccessRights.xReferenceID, "=", referenceID);
 			query.Where.AddTerm(Fields.xAccessRights.xObjectID, "=", xObjectID);
 			query.SetFieldValue(Fields.xAccessRights.xAccessObjectID, accessObjectID);
@@ -519,7 +519,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Создание запроса
 			query = UpdateQueryBuilder.Create(database.GetTableName(SystemTables.xAccessRights), database);
-			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)xAccessRightTypes.LinkAccessRights);
+			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)AccessTypeID.Link);
 			query.Where.AddTerm(Fields.xAccessRights.xReferenceID, "=", referenceID);
 			query.Where.AddTerm(Fields.xAccessRights.xAccessObjectID, "=", oldAccessObjectID);
 			query.SetFieldValue(Fields.xAccessRights.xAccessObjectID, newAccessObjectID);
@@ -548,7 +548,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			string xAccessRightsTableName = database.GetTableName(SystemTables.xAccessRights);
 			// ReSharper disable once ConvertToConstant.Local
 			DeleteQueryBuilder query = DeleteQueryBuilder.Create(xAccessRightsTableName, database);
-			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)xAccessRightTypes.LinkAccessRights);
+			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)AccessTypeID.Link);
 			// An object's rows are matched on either side: as the slave (ReferenceID/ObjectID) or
 			// as the master (xReferenceID/xObjectID).
 			TermBlock mainBlock = query.Where.AddBlock(LogicalOperatorType.Or);
@@ -597,7 +597,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			TermBlock linkAccessTypeNotLinksBlock = query.Where.AddBlock(LogicalOperatorType.Or);
 			TermBlock linkAccessTypeLinksBlock = linkAccessTypeNotLinksBlock.AddBlock(LogicalOperatorType.And);
 			TermBlock linkAccessTypeBlock = linkAccessTypeNotLinksBlock.AddBlock(LogicalOperatorType.And);
-			linkAccessTypeLinksBlock.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)xAccessRightTypes.ObjectAccessRights);
+			linkAccessTypeLinksBlock.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)AccessTypeID.Object);
 			{
 				TermBlock linkIDsLinksBlock = linkAccessTypeLinksBlock.AddBlock(LogicalOperatorType.Or);
 				{
@@ -613,7 +613,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					xreferenceIDBlock.AddOneOfTerm(xAccessRightsTableName, Fields.xAccessRights.LinkID, linksID);
 				}
 			}
-			linkAccessTypeBlock.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)xAccessRightTypes.LinkAccessRights);
+			linkAccessTypeBlock.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)AccessTypeID.Link);
 			{
 				TermBlock linkIDsBlock = linkAccessTypeBlock.AddBlock(LogicalOperatorType.Or);
 				{
@@ -660,7 +660,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// Проверка экземпляра на существование
 				insertQuery.CheckNotExistsSelect = SelectQueryBuilder.Create(xAccessRightsTableName, database);
 				insertQuery.CheckNotExistsSelect.AddField(Fields.xAccessRights.ReferenceID);
-				insertQuery.CheckNotExistsSelect.Where.AddTerm(xAccessRightsTableName, database.GetFieldName(Fields.xAccessRights.AccessTypeID), "=", (int)xAccessRightTypes.LinkAccessRights);
+				insertQuery.CheckNotExistsSelect.Where.AddTerm(xAccessRightsTableName, database.GetFieldName(Fields.xAccessRights.AccessTypeID), "=", (int)AccessTypeID.Link);
 				insertQuery.CheckNotExistsSelect.Where.AddTerm(xAccessRightsTableName, database.GetFieldName(Fields.xAccessRights.LinkTypeID), "=", linkGroup.Key.Id);
 				insertQuery.CheckNotExistsSelect.Where.AddTerm(xAccessRightsTableName, database.GetFieldName(Fields.xAccessRights.xReferenceID), "=", masterGroupID);
 				insertQuery.CheckNotExistsSelect.Where.AddTerm(xAccessRightsTableName, database.GetFieldName(Fields.xAccessRights.xObjectID), "=", masterId);
@@ -728,7 +728,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				}
 
 				// Установка значений экземпляру
-				insertQuery.SetFieldValue(Fields.xAccessRights.AccessTypeID, (int)xAccessRightTypes.LinkAccessRights);
+				insertQuery.SetFieldValue(Fields.xAccessRights.AccessTypeID, (int)AccessTypeID.Link);
 				insertQuery.SetFieldValue(Fields.xAccessRights.ReferenceID, slaveGroupID);
 				insertQuery.SetFieldValue(Fields.xAccessRights.ObjectID, slaveId);
 				insertQuery.SetFieldValue(Fields.xAccessRights.LinkTypeID, linkGroup.Key.Id);
@@ -775,7 +775,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Создание запроса
 			query = UpdateQueryBuilder.Create(SystemTables.xAccessRights, database);
-			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)xAccessRightTypes.LinkAccessRights);
+			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)AccessTypeID.Link);
 			query.Where.AddTerm(Fields.xAccessRights.xReferenceID, "=", referenceID);
 			query.SetFieldValue(Fields.xAccessRights.xReferenceAuthorGroupID, xReferenceAuthorGroupID);
 			return query;
@@ -792,7 +792,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Создание запроса
 			query = UpdateQueryBuilder.Create(SystemTables.xAccessRights, database);
-			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)xAccessRightTypes.LinkAccessRights);
+			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)AccessTypeID.Link);
 			query.Where.AddTerm(Fields.xAccessRights.xReferenceID, "=", referenceID);
 			query.Where.AddTerm(Fields.xAccessRights.xObjectID, "=", xObjectID);
 			query.SetFieldValue(Fields.xAccessRights.StageID, stageID);
@@ -816,7 +816,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Создание запроса
 			query = UpdateQueryBuilder.Create(database.GetTableName(SystemTables.xAccessRights), database);
-			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)xAccessRightTypes.LinkAccessRights);
+			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)AccessTypeID.Link);
 			query.Where.AddTerm(Fields.xAccessRights.xReferenceID, "=", referenceID);
 			query.Where.AddOneOfTerm(Fields.xAccessRights.xObjectID, xObjectIDs);
 			query.SetFieldValue(Fields.xAccessRights.StageID, stageID);
@@ -834,7 +834,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Создание запроса
 			query = UpdateQueryBuilder.Create(database.GetTableName(SystemTables.xAccessRights), database);
-			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)xAccessRightTypes.LinkAccessRights);
+			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)AccessTypeID.Link);
 			query.Where.AddTerm(Fields.xAccessRights.StageID, "=", deletedStageID);
 			query.SetFieldValue(Fields.xAccessRights.StageID, 0);
 			return query;
@@ -909,7 +909,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				// Создание запроса
 				DeleteQueryBuilder query = DeleteQueryBuilder.Create(SystemTables.xAccessRights, database);
-				query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)xAccessRightTypes.LinkAccessRights);
+				query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)AccessTypeID.Link);
 				query.Where.AddTerm(Fields.xAccessRights.LinkTypeID, "=", linkGroup.Key.Id);
 				// Bidirectional links keep rows in both directions, so two OR'ed blocks match the
 				// pair both ways; the group condition on xReferenceID is always added, even when
@@ -1043,7 +1043,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				insertQuery.AddInsertField(database.GetFieldName(Fields.xAccessRights.xReferenceAuthorGroupID));
 				insertQuery.AddInsertField(database.GetFieldName(Fields.xAccessRights.StageID));
 
-				insertQuery.Select.AddField(database.GetFieldName(String.Empty, ((int)xAccessRightTypes.LinkAccessRights).ToString(), Fields.xAccessRights.AccessTypeID.EnumToString()));
+				insertQuery.Select.AddField(database.GetFieldName(String.Empty, ((int)AccessTypeID.Link).ToString(), Fields.xAccessRights.AccessTypeID.EnumToString()));
 				if (linkGroup.LinkType != LinkType.Crossed)
 				{
 					insertQuery.Select.AddField(database.GetFieldName(String.Empty, linksSlaveGroup.Key.Id.ToString(), Fields.xAccessRights.ReferenceID.EnumToString()));
@@ -1279,7 +1279,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// ReSharper disable ConvertToConstant.Local
 			DeleteQueryBuilder query = DeleteQueryBuilder.Create(database.GetTableName(SystemTables.xAccessRights), database);
-			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)xAccessRightTypes.LinkAccessRights);
+			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, "=", (int)AccessTypeID.Link);
 			query.Where.AddTerm(Fields.xAccessRights.LinkTypeID, "=", linkTypeID);
 			// Rows are matched in both directions of the group pair. A zero slave group leaves the
 			// first block with only the master condition.
