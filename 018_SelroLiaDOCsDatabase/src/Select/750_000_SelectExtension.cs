@@ -194,7 +194,7 @@ namespace SelroLia.DOCs.Database.Select
         /// Adds a constant column under the given alias. With escapeValue false the value is passed
         /// to ValueField without being escaped.
         /// </summary>
-        public static SelectQueryBuilder AddValueField(this SelectQueryBuilder selectQuery, object value, string alias, bool escapeValue = true)
+        public static SelectQueryBuilder AddValueField(this SelectQueryBuilder selectQuery, object value, string alias = "", bool escapeValue = true)
         {
             var valueField = new ValueField(selectQuery, value, alias, escapeValue);
             selectQuery.AddValueField(valueField);

@@ -174,7 +174,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             return;
                         }
 
-                        throw Fault.Build(FaultType.SystemError);
+                        throw Fault.Build(FaultType.InternalServerError);
                     }
 
                     var referenceId = group.SupportsObjectsInstances ? group.ObjectsInstancesData.InstancesReferenceID : group.ObjectsInstancesData.MasterReferenceID;

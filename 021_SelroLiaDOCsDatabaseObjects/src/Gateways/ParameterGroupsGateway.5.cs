@@ -100,9 +100,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 queryUpdate.SetFieldValue(Fields.ParameterGroups.ActivityStatus, (int)GroupActivityStatus.Unused);
                 queryUpdate.Where.AddOneOfTerm(Fields.ParameterGroups.PK, tableGroupsToDeactivateIds);
                 // A zero row count means none of the collected groups could be updated; this is
-                // raised as NotFound instead of silently sending the change notice.
+                // raised as ParameterGroupNotFound instead of silently sending the change notice.
                 if (queryUpdate.ExecuteNonQuery(false, IsolationLevel.Unspecified) == 0)
-                    throw Fault.Build(FaultType.NotFound, null);
+                    throw Fault.Build(FaultType.ParameterGroupNotFound, null);
             }
             NotificationManager.Notify(NotificationType.ReferenceGroupChanged, groupId, ChangeType.Deleted, ClientViewId);
         }
@@ -190,7 +190,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             SaveParameterGroupToDB(group, classId.HasValue ? new GuidKey(classId.Value) : null, catalogFolderId, importContext, renameTableIfExists, ref createNewGroup);
 
             if (group.GroupType == ParameterGroupType.StructureGroup && group.Key.Id > 0 && createNewGroup)
-                NotificationManager.Notify(NotificationType.ReferenceGroupChanged, group.Key.Id, ChangeType.Created, ClientViewId);
+                NotificationManager.Notify(NotificationType.ReferenceGroupChanged, group.Key.Id, ChangeType.Added, ClientViewId);
 
             isAdded = createNewGroup;
             return group.Key.Id;
@@ -216,7 +216,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             SaveParameterGroupToDB(group, classGuidKey, catalogFolderId, importContext, renameTableIfExists, ref createNewGroup);
 
             if (group.GroupType == ParameterGroupType.StructureGroup && group.Key.Id > 0 && createNewGroup)
-                NotificationManager.Notify(NotificationType.ReferenceGroupChanged, group.Key.Id, ChangeType.Created, ClientViewId);
+                NotificationManager.Notify(NotificationType.ReferenceGroupChanged, group.Key.Id, ChangeType.Added, ClientViewId);
 
             return group.Key.Id;
         }

@@ -187,7 +187,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             if (TableNameSystemReserved( group.TableName ))
             {
-                throw Fault.Build( FaultType.SettingSystemReservedValue );
+                throw Fault.Build( FaultType.TableNameReserved );
             }
 
             // Normalizes the name for the database before the first occupancy check, so the check
@@ -217,7 +217,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // changed.
                 if (!(renameTableIfExists | isTableNameGenerated))
                 {
-                    throw Fault.Build( FaultType.ObjectCaptionOccupied, group.TableName );
+                    throw Fault.Build( FaultType.TableExistsError, group.TableName );
                 }
 
                 // Each retry builds the name from the original TableName plus the suffix, not from
@@ -231,7 +231,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // a reserved one.
             if (TableNameSystemReserved( group.TableName ))
             {
-                throw Fault.Build( FaultType.SettingSystemReservedValue );
+                throw Fault.Build( FaultType.TableNameReserved );
             }
         }
 

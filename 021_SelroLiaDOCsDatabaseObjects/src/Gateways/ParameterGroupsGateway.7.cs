@@ -284,13 +284,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			if (!access)
 			{
-				var faultType = FaultType.SaveParameterGroupAccessDenied;
+				var faultType = FaultType.ChangeReferenceStructureDeniedError;
 				var logEventType = AccessesLog.AccessesLogEventType.SaveParameterGroup2;
 				// The fault and log event follow the command that was checked, so a read or
 				// activate refusal is reported as such rather than as a save refusal.
 				if (commandId == AccessCommandId.ObjectRead)
 				{
-					faultType = FaultType.ReadObjectOfReferenceAccessDenied;
+					faultType = FaultType.ReadReferenceObjectDeniedError;
 					logEventType = AccessesLog.AccessesLogEventType.ReadChildrenObjectsOfReference;
 				}
 				else if (commandId == AccessCommandId.ActivateDeactivateReferences)
@@ -359,7 +359,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							0);
 						var logWriter = new Logging.WriterAccessesLogRecord();
 						logWriter.WriteLogRecord(r);
-						throw Fault.Build(FaultType.DeleteReferenceAccessDenied);
+						throw Fault.Build(FaultType.DeleteParameterGroupDeniedError);
 					}
 				}
 				else
@@ -373,7 +373,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// System groups can be removed only when forceDeleteSystem is true.
 			if (!forceDeleteSystem && deletingGroup.SystemType != SystemObjectType.NotSystem)
 			{
-				throw Fault.Build(FaultType.CannotRemoveSystemParameterGroup);
+				throw Fault.Build(FaultType.ParameterGroupSystemProtected);
 			}
 
 			if (!DeleteParameterGroupFromDB(deletingGroup, groupId, out referencesWithLinksToDelete))

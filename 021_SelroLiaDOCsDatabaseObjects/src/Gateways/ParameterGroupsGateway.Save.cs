@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             // missing or null value counts as not allowed.
                             if (globalParametersGateway.GetBooleanParameterValue(@"AllowDisableInstanceSupport") != true)
                             {
-                                throw Fault.Build(FaultType.CanNotDisableInstanceTableSupport);
+                                throw Fault.Build(FaultType.CannotDisableInstancesSupportError);
                             }
 
                             ArgumentsValidator.ThrowIfParameterGroupIsNull(oldVersionGroup);
@@ -282,7 +282,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                                 String.Format(SelroLia.DOCs.ServerResources.Strings.Texts.ImportedRegerenceHaveLockedObjects, oldVersionGroup.Caption, importContext.ExternalData.ImportFileName) :
                                 String.Format(SelroLia.DOCs.ServerResources.Strings.Texts.ReferenceHaveLockedObjects, oldVersionGroup.Caption);
 
-                            throw Fault.Build(FaultType.CanNotDisableDesktopWhenObjectsExist, message);
+                            throw Fault.Build(FaultType.ReferenceContainsLockedObjects, message);
                         }
                     }
 
@@ -375,7 +375,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // after this point runs with an invalid key.
                 if (group.Key.Id == 0)
                 {
-                    throw Fault.Build(FaultType.CannotCreateObject);
+                    throw Fault.Build(FaultType.ParameterGroupNotSaved);
                 }
 
                 PlaceNewParameterGroupIntoCatalog(group, isSavingNewGroup, catalogFolderId, ref treeReloadingNeeded);

@@ -217,7 +217,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			parameterGroupsGateway.CheckSaveParameterGroupAccess( targetParameterGroup );
 
 			if( targetParameterGroup.ActivityStatus == GroupActivityStatus.Passive )
-				throw Fault.Build( FaultType.GroupPassiveException );
+				throw Fault.Build( FaultType.ReferenceIsNotActiveError );
 
 			ParameterInfo structureLogPreparedParameter = null;
 
@@ -1145,7 +1145,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			parameterGroupsGateway.CheckSaveParameterGroupAccess( parameterGroup );
 
 			if( parameterGroup.ActivityStatus == GroupActivityStatus.Passive )
-				throw Fault.Build( FaultType.GroupPassiveException );
+				throw Fault.Build( FaultType.ReferenceIsNotActiveError );
 
 			_parametersWriterWrapper.DeleteParameterInfo( this, parameterGroup, parameterInfo );
 

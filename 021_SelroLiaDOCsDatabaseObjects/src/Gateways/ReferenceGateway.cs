@@ -49,7 +49,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// Catalogs that are not running can be opened only if they are object-instance
 			// catalogs. The constructor taking a ready group skips this check.
 			if (this.Group.ActivityStatus != GroupActivityStatus.Running && !this.Group.IsObjectsInstancesImpl)
-				throw Fault.Build(FaultType.ReferenceCannotBeModified, this.Group.Caption);
+				throw Fault.Build(FaultType.ReferenceIsNotActiveError, this.Group.Caption);
 
 			this.SetSupportsDesktop(this.Group, parameterGroupsGateway);
 
@@ -490,7 +490,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						? string.Format(Strings.Texts.NoRightsToDeleteObjectList, this.Group.Caption)
 						: string.Format(Strings.Texts.NoRightsToDeleteSingleObject, denyIds[0], this.Group.Caption);
 
-					throw Fault.Build(FaultType.NoObjectDeletionRights, message, message);
+					throw Fault.Build(FaultType.DeleteReferenceObjectDeniedError, message, message);
 				}
 			}
 
@@ -1125,7 +1125,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					var message = string.Format(Strings.Texts.SetObjectsOwnerDenied, this.Group.Caption);
 
-					throw Fault.Build(FaultType.NoObjectModificationRights, message, message);
+					throw Fault.Build(FaultType.ChangeObjectOwnerDeniedError, message, message);
 				}
 			}
 

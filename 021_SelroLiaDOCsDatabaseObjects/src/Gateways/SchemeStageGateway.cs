@@ -564,18 +564,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			var logger = new StagesLogger();
 
-			// SchemeChanged is logged only when no stage was added or removed. Otherwise the
+			// StageSchemeUpdate is logged only when no stage was added or removed. Otherwise the
 			// per-stage events below stand in for it.
 			if( schemeAdded )
-				logger.LogEvent( StagesLogEventType.SchemeCreated, Session.UserId, Session.HostId, null, scheme.Key.Id, string.Empty, scheme.Name );
+				logger.LogEvent( StagesLogEventType.StageSchemeCreate, Session.UserId, Session.HostId, null, scheme.Key.Id, string.Empty, scheme.Name );
 			else if( addedStages.Count == 0 && removedStages.Count == 0 )
-				logger.LogEvent( StagesLogEventType.SchemeChanged, Session.UserId, Session.HostId, null, scheme.Key.Id, string.Empty, scheme.Name );
+				logger.LogEvent( StagesLogEventType.StageSchemeUpdate, Session.UserId, Session.HostId, null, scheme.Key.Id, string.Empty, scheme.Name );
 
 			// Stage names are read back from the database for each logged stage.
 			foreach( var addedStage in addedStages )
-				logger.LogEvent( StagesLogEventType.SchemeStageCreated, Session.UserId, Session.HostId, addedStage.StageId, scheme.Key.Id, GetStage( addedStage.StageId ).Name, scheme.Name );
+				logger.LogEvent( StagesLogEventType.AddStageToStageScheme, Session.UserId, Session.HostId, addedStage.StageId, scheme.Key.Id, GetStage( addedStage.StageId ).Name, scheme.Name );
 			foreach( var removedStage in removedStages )
-				logger.LogEvent( StagesLogEventType.SchemeStageDeleted, Session.UserId, Session.HostId, removedStage.StageId, scheme.Key.Id, GetStage( removedStage.StageId ).Name, scheme.Name );
+				logger.LogEvent( StagesLogEventType.RemoveStageFromStageScheme, Session.UserId, Session.HostId, removedStage.StageId, scheme.Key.Id, GetStage( removedStage.StageId ).Name, scheme.Name );
 
 			if( graphChanged )
 			{

@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             if (importContext != null)
                                 continue;
                             else
-                                throw Fault.Build(FaultType.AccessDeniedFault);
+                                throw Fault.Build(FaultType.AccessDenied);
                         }
                     }
 

@@ -375,7 +375,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                     string errorMessage = string.Format(Strings.Texts.NoRightsToEditObject, structureType, StructureTypesGroup.Caption);
 
-                    throw Fault.Build(FaultType.SecurityRightsException, errorMessage, errorMessage, null, false);
+                    throw Fault.Build(FaultType.ChangeReferenceObjectDeniedError, errorMessage, errorMessage, null, false);
                 }
             }
         }
