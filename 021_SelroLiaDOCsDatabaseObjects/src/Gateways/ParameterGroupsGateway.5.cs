@@ -15,6 +15,7 @@ using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Model.Structure;
+using GroupActivityStatus = SelroLia.DOCs.Data.GroupActivityStatus;
 using SelroLia.DOCs.RPC;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways

@@ -16,6 +16,9 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects;
 using SelroLia.DOCs.Model.Structure;
+using GroupActivityStatus = SelroLia.DOCs.Data.GroupActivityStatus;
+using LinkType = SelroLia.DOCs.Data.LinkType;
+using ParameterGroupHierarchyType = SelroLia.DOCs.Data.ParameterGroupHierarchyType;
 using SelroLia.DOCs.Model.References;
 
 using Fields = SelroLia.DOCs.DatabaseObjects.Fields;

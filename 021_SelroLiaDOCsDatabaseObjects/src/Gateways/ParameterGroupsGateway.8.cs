@@ -60,8 +60,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                       // ТАБЛИЦА PARAMETERGROUPS
                     var query = UpdateQueryBuilder.Create(SystemTables.ParameterGroups, Database)
-                      .SetFieldValue(ParameterGroups.SupportsObjectsInstances, 0)
-                      .WithTerm(ParameterGroups.PK, OperationType.Equal, deletingGroup.ObjectsInstancesData.MasterReferenceID);
+                      .SetFieldValue(Fields.ParameterGroups.SupportsObjectsInstances, 0)
+                      .WithTerm(Fields.ParameterGroups.PK, OperationType.Equal, deletingGroup.ObjectsInstancesData.MasterReferenceID);
 
                       batch.AddQuery(query);
                   }
@@ -107,7 +107,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                   {
                       // ТАБЛИЦА CROSSLINKS
                       var query = DeleteQueryBuilder.Create(SystemTables.CrossLinks, Database)
-                        .WithTerm(CrossLinks.LinkID, OperationType.Equal, group.Key.Id);
+                        .WithTerm(Fields.CrossLinks.LinkID, OperationType.Equal, group.Key.Id);
 
                       batch.AddQuery(query);
                   }
@@ -137,8 +137,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                       DeleteQueryBuilder query2 = DeleteQueryBuilder.Create(SystemTables.CrossLinks, Database);
                       TermBlock termBlock = query2.Where.AddBlock(LogicalOperatorType.And);
-                      termBlock.AddTerm(CrossLinks.MasterGroupID, OperationType.Equal, group.Key.Id);
-                      termBlock.AddTerm(CrossLinks.SlaveGroupID, OperationType.Equal, group.Key.Id);
+                      termBlock.AddTerm(Fields.CrossLinks.MasterGroupID, OperationType.Equal, group.Key.Id);
+                      termBlock.AddTerm(Fields.CrossLinks.SlaveGroupID, OperationType.Equal, group.Key.Id);
                       batch.AddQuery(query2);
                   }
 
@@ -154,41 +154,41 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
               System.Guid[] guids = ordGroups.Select(group => group.Key.Guid).ToArray();
 
               var classesWithGroupIdQuery = SelectQueryBuilder.Create(SystemTables.Classes, Database)
-                .AddField(Classes.PK)
-                .WithOneOfTerm(Classes.GroupID, parameterGroupIds);
+                .AddField(Fields.Classes.PK)
+                .WithOneOfTerm(Fields.Classes.GroupID, parameterGroupIds);
 
               var paramRangesQuery = SelectQueryBuilder.Create(SystemTables.Parameters, Database)
-                .AddField(Parameters.RangeID)
-                .WithOneOfTerm(Parameters.GroupID, parameterGroupIds);
+                .AddField(Fields.Parameters.RangeID)
+                .WithOneOfTerm(Fields.Parameters.GroupID, parameterGroupIds);
 
               // The subquery reads Parameters when the batch runs, so it picks up the range ids of
               // every parameter in the deleted groups.
               var parameterRangesQuery = DeleteQueryBuilder.Create(SystemTables.ParameterRanges, Database)
-                .WithOneOfTerm(ParameterRanges.PK, paramRangesQuery);
+                .WithOneOfTerm(Fields.ParameterRanges.PK, paramRangesQuery);
 
               batch.AddQuery(parameterRangesQuery);
 
               var parameterGroupsQuery = DeleteQueryBuilder.Create(SystemTables.ParameterGroups, Database)
-                .WithOneOfTerm(ParameterGroups.PK, parameterGroupIds);
+                .WithOneOfTerm(Fields.ParameterGroups.PK, parameterGroupIds);
 
               batch.AddQuery(parameterGroupsQuery);
 
               // Other groups that point at a deleted group as master or slave are kept and
               // unlinked by setting the id to 0.
               var parameterGroups1 = UpdateQueryBuilder.Create(SystemTables.ParameterGroups, Database)
-                .SetFieldValue(ParameterGroups.MasterGroupID, 0)
-                .WithOneOfTerm(ParameterGroups.MasterGroupID, parameterGroupIds);
+                .SetFieldValue(Fields.ParameterGroups.MasterGroupID, 0)
+                .WithOneOfTerm(Fields.ParameterGroups.MasterGroupID, parameterGroupIds);
 
               batch.AddQuery(parameterGroups1);
 
               var parameterGroups2 = UpdateQueryBuilder.Create(SystemTables.ParameterGroups, Database)
-                .SetFieldValue(ParameterGroups.SlaveGroupID, 0)
-                .WithOneOfTerm(ParameterGroups.SlaveGroupID, parameterGroupIds);
+                .SetFieldValue(Fields.ParameterGroups.SlaveGroupID, 0)
+                .WithOneOfTerm(Fields.ParameterGroups.SlaveGroupID, parameterGroupIds);
 
               batch.AddQuery(parameterGroups2);
 
               var deleteRefCatalogItems = DeleteQueryBuilder.Create(SystemTables.ReferenceCatalogItems, Database)
-                .WithOneOfTerm(ReferenceCatalogItems.GroupID, parameterGroupIds);
+                .WithOneOfTerm(Fields.ReferenceCatalogItems.GroupID, parameterGroupIds);
 
               batch.AddQuery(deleteRefCatalogItems);
 
@@ -196,36 +196,36 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
               // or belongs to a class of a deleted group.
               var classGroupQuery = DeleteQueryBuilder.Create(SystemTables.ClassGroups, Database);
               classGroupQuery.Where.LogicalOperator = LogicalOperatorType.Or;
-              classGroupQuery.Where.AddOneOfTerm(ClassGroups.GroupGuid, guids);
+              classGroupQuery.Where.AddOneOfTerm(Fields.ClassGroups.GroupGuid, guids);
               // The subquery reads Classes, so this and the ClassChildren and ClassMasters deletes
               // must be queued before Classes rows are deleted below.
-              classGroupQuery.Where.AddOneOfTerm(ClassGroups.ClassID, classesWithGroupIdQuery);
+              classGroupQuery.Where.AddOneOfTerm(Fields.ClassGroups.ClassID, classesWithGroupIdQuery);
 
               batch.AddQuery(classGroupQuery);
 
               var classChildrensQuery = DeleteQueryBuilder.Create(SystemTables.ClassChildren, Database)
-                .WithOneOfTerm(ClassChildren.ClassID, classesWithGroupIdQuery);
+                .WithOneOfTerm(Fields.ClassChildren.ClassID, classesWithGroupIdQuery);
 
               batch.AddQuery(classChildrensQuery);
 
               var classMasterQuery = DeleteQueryBuilder.Create(SystemTables.ClassMasters, Database)
-                .WithOneOfTerm(ClassMasters.ClassID, classesWithGroupIdQuery);
+                .WithOneOfTerm(Fields.ClassMasters.ClassID, classesWithGroupIdQuery);
 
               batch.AddQuery(classMasterQuery);
 
               var classQuery = DeleteQueryBuilder.Create(SystemTables.Classes, Database)
-                .WithOneOfTerm(Classes.GroupID, parameterGroupIds);
+                .WithOneOfTerm(Fields.Classes.GroupID, parameterGroupIds);
 
               batch.AddQuery(classQuery);
 
               var signaturesQuery = DeleteQueryBuilder.Create(SystemTables.Signatures, Database)
                 .SetQueryName("CC089DB5-FDBB-4176-8ABA-08444843C989")
-                .WithOneOfTerm(Signatures.ReferenceID, parameterGroupIds);
+                .WithOneOfTerm(Fields.Signatures.ReferenceID, parameterGroupIds);
 
               batch.AddQuery(signaturesQuery);
 
               var querySelectChangelists = SelectQueryBuilder.Create(SystemTables.ChangelistObjects, Database)
-                .AddField(ChangelistObjects.ChangelistID);
+                .AddField(Fields.ChangelistObjects.ChangelistID);
 
               // Distinct keeps the subquery list short. A changelist id may appear once per
               // object.
@@ -234,48 +234,48 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
               var queryEmptyChangelists = DeleteQueryBuilder.Create(SystemTables.Changelists, Database);
               // This removes every changelist left with no objects, not only those tied to the
               // deleted groups.
-              queryEmptyChangelists.Where.AddOneOfTerm(Changelists.PK, querySelectChangelists).Not = true;
+              queryEmptyChangelists.Where.AddOneOfTerm(Fields.Changelists.PK, querySelectChangelists).Not = true;
 
               batch.AddQuery(queryEmptyChangelists);
 
         // ТАБЛИЦА SETTINGS
         var settings = SelectQueryBuilder.Create(SystemTables.Settings, "stg", Database);
-        settings.AddField("stg", Settings.Guid);
-        settings.Where.AddOneOfTerm(Field("stg", Settings.GroupID), parameterGroupIds, false, false, true);
+        settings.AddField("stg", Fields.Settings.Guid);
+        settings.Where.AddOneOfTerm(Field("stg", Fields.Settings.GroupID), parameterGroupIds, false, false, true);
 
         // The subquery reads Settings, so default views must be deleted before the Settings rows
         // they are found through.
         var deleteDefaultSettingsQuery = DeleteQueryBuilder.Create(SystemTables.SettingsDefaultViews, Database)
-                  .WithOneOfTerm(SettingsDefaultViews.SettingsGuid, settings);
+                  .WithOneOfTerm(Fields.SettingsDefaultViews.SettingsGuid, settings);
 
               batch.AddQuery(deleteDefaultSettingsQuery);
 
               var deleteSettingsQuery = DeleteQueryBuilder.Create(SystemTables.Settings, Database)
-                .WithOneOfTerm(Settings.GroupID, parameterGroupIds);
+                .WithOneOfTerm(Fields.Settings.GroupID, parameterGroupIds);
 
               batch.AddQuery(deleteSettingsQuery);
 
               var deleteDialogLinkQuery = DeleteQueryBuilder.Create(SystemTables.DialogGroups, Database)
-                .WithOneOfTerm(DialogGroups.GeneratedForGroupID, parameterGroupIds);
+                .WithOneOfTerm(Fields.DialogGroups.GeneratedForGroupID, parameterGroupIds);
 
               batch.AddQuery(deleteDialogLinkQuery);
 
               var deleteDialogPageQuery = DeleteQueryBuilder.Create(SystemTables.DialogPages, Database)
-                .WithOneOfTerm(DialogPages.GroupID, parameterGroupIds);
+                .WithOneOfTerm(Fields.DialogPages.GroupID, parameterGroupIds);
 
               // A page goes if it belongs to a deleted group or was generated for one.
               deleteDialogPageQuery.Where.LogicalOperator = LogicalOperatorType.Or;
-              deleteDialogPageQuery.Where.AddOneOfTerm(DialogPages.GeneratedForGroupID, parameterGroupIds);
+              deleteDialogPageQuery.Where.AddOneOfTerm(Fields.DialogPages.GeneratedForGroupID, parameterGroupIds);
 
               batch.AddQuery(deleteDialogPageQuery);
 
               var deleteDialogQuery = DeleteQueryBuilder.Create(SystemTables.Dialogs, Database)
-                .WithOneOfTerm(Dialogs.GroupID, parameterGroupIds);
+                .WithOneOfTerm(Fields.Dialogs.GroupID, parameterGroupIds);
 
               batch.AddQuery(deleteDialogQuery);
 
               var deleteDialogGroupPageQuery = DeleteQueryBuilder.Create(SystemTables.DialogLinks, Database)
-                .WithOneOfTerm(DialogLinks.LinkGuid, guids);
+                .WithOneOfTerm(Fields.DialogLinks.LinkGuid, guids);
 
               batch.AddQuery(deleteDialogGroupPageQuery);
 
@@ -298,8 +298,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
               // With OR, rights are removed whether a deleted group is the ReferenceID or the
               // xReferenceID.
               deleteAccessRights.Where.LogicalOperator = LogicalOperatorType.Or;
-              deleteAccessRights.Where.AddOneOfTerm(xAccessRights.ReferenceID, parameterGroupIds);
-              deleteAccessRights.Where.AddOneOfTerm(xAccessRights.xReferenceID, parameterGroupIds);
+              deleteAccessRights.Where.AddOneOfTerm(Fields.xAccessRights.ReferenceID, parameterGroupIds);
+              deleteAccessRights.Where.AddOneOfTerm(Fields.xAccessRights.xReferenceID, parameterGroupIds);
 
               batch.AddQuery(deleteAccessRights);
 
@@ -343,8 +343,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
       {
         // The class condition is added only when classIds has at least one element.
         return DeleteQueryBuilder.Create(SystemTables.SigningParameters, Database)
-          .WithOneOfTerm(SigningParameters.GroupID, groupIds)
-          .WithOneOfTermIf(classIds.Any(), SigningParameters.ClassID, classIds);
+          .WithOneOfTerm(Fields.SigningParameters.GroupID, groupIds)
+          .WithOneOfTermIf(classIds.Any(), Fields.SigningParameters.ClassID, classIds);
       }
 
       private void BuildDropGroupExtendedParametersBatch(ParameterGroup group, Batch batch)

@@ -255,7 +255,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				query.Where.AddTerm(LinkSystemFields.SourceId, OperationType.Equal, masterId);
 				query.Where.AddTerm(LinkSystemFields.LinkedId, OperationType.Equal, slaveId);
-				query.Where.AddTerm(LinkSystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Active);
+				query.Where.AddTerm(LinkSystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Normal);
 				query.Where.AddOneOfTerm(LinkSystemFields.ClientViewId, new[] { 0, this.ClientViewId });
 				query.Where.AddTerm(LinkSystemFields.LoadVersion, OperationType.Equal, 0);
 
@@ -278,7 +278,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					q.Where.AddTerm(LinkSystemFields.SourceId, OperationType.Equal, masterId);
 					q.Where.AddTerm(LinkSystemFields.LinkedId, OperationType.Equal, slaveId);
-					q.Where.AddTerm(LinkSystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Active);
+					q.Where.AddTerm(LinkSystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Normal);
 					q.Where.AddTerm(LinkSystemFields.ClientViewId, OperationType.Equal, 0);
 					q.Where.AddTerm(LinkSystemFields.LoadVersion, OperationType.Equal, 0);
 
@@ -301,7 +301,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					update.Where.AddTerm(LinkSystemFields.SourceId, OperationType.Equal, masterId);
 					update.Where.AddTerm(LinkSystemFields.LinkedId, OperationType.Equal, slaveId);
-					update.Where.AddTerm(LinkSystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Active);
+					update.Where.AddTerm(LinkSystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Normal);
 					update.Where.AddTerm(LinkSystemFields.ClientViewId, OperationType.Equal, this.ClientViewId);
 					update.Where.AddTerm(LinkSystemFields.LoadVersion, OperationType.Equal, 0);
 
@@ -442,7 +442,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.WithOneOfTerm(SystemFields.ObjectId, objectIds)
 					.WithTerm(SystemFields.ClientViewId, OperationType.Equal, 0)
 					.WithTerm(SystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.LockedByAdmin)
-					.SetFieldValue(SystemFields.State, (int)ReferenceDataObject.States.Active)
+					.SetFieldValue(SystemFields.State, (int)ReferenceDataObject.States.Normal)
 					.SetFieldValue(SystemFields.LastVersion, 1);
 
 				batch.AddQuery(unlockAsAdmin);
@@ -736,7 +736,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					update.SetFieldValue(SystemFields.PrivateFolderOwnerId, userId);
 					update.SetFieldValue(SystemFields.ClientViewId, 0);
-					update.SetFieldValue(SystemFields.State, (int)ReferenceDataObject.States.Active);
+					update.SetFieldValue(SystemFields.State, (int)ReferenceDataObject.States.Normal);
 					update.WithOneOfTerm(SystemFields.ObjectId, copy.Select(o => o.Key.Id));
 
 					batch.AddQuery(update);

@@ -395,7 +395,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             bool IsReferenceActive(ParameterGroup reference)
             {
                 return reference.GroupType == ParameterGroupType.Reference
-                && reference.ActivityStatus == GroupActivityStatus.Active;
+                && reference.ActivityStatus == GroupActivityStatus.Normal;
             }
         }
     }

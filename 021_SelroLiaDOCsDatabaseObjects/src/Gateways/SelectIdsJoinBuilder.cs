@@ -5,6 +5,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 	using SelroLia.DOCs.Data;
 	using static SelroLia.DOCs.Data.ExtendedParameters;
 	using static SelroLia.DOCs.Data.ExtendedParameters.Fields;
+	using ExtendedParameters = SelroLia.DOCs.Data.ExtendedParameters.Fields.ExtendedParameters;
+	using Fields = SelroLia.DOCs.DatabaseObjects.Fields;
 	using SelroLia.DOCs.Data.Search;
 	using SelroLia.DOCs.Database;
 	using SelroLia.DOCs.Database.Select;

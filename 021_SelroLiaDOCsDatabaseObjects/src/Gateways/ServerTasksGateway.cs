@@ -741,13 +741,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             {
                                 if (condition.ParameterGuid != Guid.Empty)
                                 {
-                                    int id = pGateway.GetRecordId<SystemTables, Parameters, Parameters>(SystemTables.Parameters, Parameters.PK, Parameters.Guid, condition.ParameterGuid);
+                                    int id = pGateway.GetRecordId<SystemTables, Fields.Parameters, Fields.Parameters>(SystemTables.Parameters, Fields.Parameters.PK, Fields.Parameters.Guid, condition.ParameterGuid);
                                     if (id > 0)
                                         condition.ParameterId = id;
                                 }
                                 else if (condition.LinkGroupGuid != Guid.Empty)
                                 {
-                                    int id = pgGateway.GetRecordId<SystemTables, ParameterGroups, ParameterGroups>(SystemTables.ParameterGroups, ParameterGroups.PK, ParameterGroups.Guid, condition.LinkGroupGuid);
+                                    int id = pgGateway.GetRecordId<SystemTables, Fields.ParameterGroups, Fields.ParameterGroups>(SystemTables.ParameterGroups, Fields.ParameterGroups.PK, Fields.ParameterGroups.Guid, condition.LinkGroupGuid);
                                     if (id >= 0)
                                         condition.LinkGroupId = id;
                                 }

@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 		private bool CanLoadIndexes(int groupId, ParameterGroup parameterGroup, ParameterGroupsGateway groupsGateway)
 		{
-			if (parameterGroup.ActivityStatus != GroupActivityStatus.Active)
+			if (parameterGroup.ActivityStatus != GroupActivityStatus.Normal)
 			{
 				return false;
 			}

@@ -178,7 +178,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 
 			// Группы обязаны быть активны
-			if (linkGroup.ActivityStatus != GroupActivityStatus.Active || masterGroup.ActivityStatus != GroupActivityStatus.Active)
+			if (linkGroup.ActivityStatus != GroupActivityStatus.Normal || masterGroup.ActivityStatus != GroupActivityStatus.Normal)
 			{
 				return false;
 			}
@@ -223,11 +223,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 
 			// Группы обязаны быть активны
-			if (linkGroup.ActivityStatus != GroupActivityStatus.Active || masterGroup.ActivityStatus != GroupActivityStatus.Active)
+			if (linkGroup.ActivityStatus != GroupActivityStatus.Normal || masterGroup.ActivityStatus != GroupActivityStatus.Normal)
 			{
 				return false;
 			}
-			if (slaveGroup != null && slaveGroup.ActivityStatus != GroupActivityStatus.Active)
+			if (slaveGroup != null && slaveGroup.ActivityStatus != GroupActivityStatus.Normal)
 			{
 				return false;
 			}
