@@ -596,7 +596,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			var batch = new Batch( Database );
 
-			var query = DeleteQueryBuilder
+			FieldValuesQueryBuilder query = DeleteQueryBuilder
 				.Create( SystemTables.Schemes, Database )
 				.DeleteWithRowLock();
 
@@ -889,7 +889,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			var batch = new Batch( Database );
 
-			var query = DeleteQueryBuilder
+			FieldValuesQueryBuilder query = DeleteQueryBuilder
 				.Create( SystemTables.Stages, Database )
 				.DeleteWithRowLock();
 
