@@ -1127,7 +1127,7 @@ namespace SelroLia.DOCs.Database.Select
         /// <param name="alias">Псевдоним, определяющий табличное объединение.</param>
         /// <param name="type">Тип объединения.</param>
         /// <returns>Ссылку на объект типа <see cref="Join"/>.</returns>
-        public Join AddTemporaryTableJoin(string tableName, string alias, JoinType type)
+        public Join AddTemporaryTableJoin(string tableName, string alias, JoinType type = JoinType.Inner)
         {
             string aliasByTemplate = GetAliasByTemplate(alias);
             string platformAlias = Database.GetPlatformAlias(aliasByTemplate);
