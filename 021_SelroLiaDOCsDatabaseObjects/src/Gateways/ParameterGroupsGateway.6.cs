@@ -16,11 +16,13 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects;
 using SelroLia.DOCs.Model.Structure;
+using GroupActivityStatus = SelroLia.DOCs.Data.GroupActivityStatus;
+using LinkType = SelroLia.DOCs.Data.LinkType;
+using ParameterGroupHierarchyType = SelroLia.DOCs.Data.ParameterGroupHierarchyType;
 using SelroLia.DOCs.Model.References;
 
-using Fields = SelroLia.DOCs.Database.Fields;
+using Fields = SelroLia.DOCs.DatabaseObjects.Fields;
 
-using ReferenceShadowIndex = System.Collections.Generic.IDictionary<int, SelroLia.DOCs.Data.ReferentialIntegrityData>;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -188,7 +190,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             if (TableNameSystemReserved( group.TableName ))
             {
-                throw Fault.Build( FaultType.SettingSystemReservedValue );
+                throw Fault.Build( FaultType.TableNameReserved );
             }
 
             // Normalizes the name for the database before the first occupancy check, so the check
@@ -218,7 +220,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // changed.
                 if (!(renameTableIfExists | isTableNameGenerated))
                 {
-                    throw Fault.Build( FaultType.ObjectCaptionOccupied, group.TableName );
+                    throw Fault.Build( FaultType.TableExistsError, group.TableName );
                 }
 
                 // Each retry builds the name from the original TableName plus the suffix, not from
@@ -232,7 +234,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // a reserved one.
             if (TableNameSystemReserved( group.TableName ))
             {
-                throw Fault.Build( FaultType.SettingSystemReservedValue );
+                throw Fault.Build( FaultType.TableNameReserved );
             }
         }
 

@@ -278,19 +278,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// With no master group access stays false and the save is refused.
 				if (masterGroup != null)
 				{
-					access = accessGateway.IsCommandAllowed(AccessCommandId.ReadObjectOfReference, masterGroup, 0, out accessToFolderProto);
+					access = accessGateway.IsCommandAllowed(AccessCommandId.ObjectRead, masterGroup, 0, out accessToFolderProto);
 				}
 			}
 
 			if (!access)
 			{
-				var faultType = FaultType.SaveParameterGroupAccessDenied;
+				var faultType = FaultType.ChangeReferenceStructureDeniedError;
 				var logEventType = AccessesLog.AccessesLogEventType.SaveParameterGroup2;
 				// The fault and log event follow the command that was checked, so a read or
 				// activate refusal is reported as such rather than as a save refusal.
-				if (commandId == AccessCommandId.ReadObjectOfReference)
+				if (commandId == AccessCommandId.ObjectRead)
 				{
-					faultType = FaultType.ReadObjectOfReferenceAccessDenied;
+					faultType = FaultType.ReadReferenceObjectDeniedError;
 					logEventType = AccessesLog.AccessesLogEventType.ReadChildrenObjectsOfReference;
 				}
 				else if (commandId == AccessCommandId.ActivateDeactivateReferences)
@@ -349,7 +349,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					AccessGateway accessGateway = new AccessGateway(this);
 					AllowedObjectInfo accessToFolderProto;
-					if (!accessGateway.IsCommandAllowed(AccessCommandId.DeleteReference, groupId, 0, out accessToFolderProto))
+					if (!accessGateway.IsCommandAllowed(AccessCommandId.ReferenceDelete, groupId, 0, out accessToFolderProto))
 					{
 						var r = new Logging.AccessesLogRecord(
 							AccessesLog.AccessesLogEventType.DeleteReference,
@@ -359,21 +359,21 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							0);
 						var logWriter = new Logging.WriterAccessesLogRecord();
 						logWriter.WriteLogRecord(r);
-						throw Fault.Build(FaultType.DeleteReferenceAccessDenied);
+						throw Fault.Build(FaultType.DeleteParameterGroupDeniedError);
 					}
 				}
 				else
 				{
 					// Deleting a non-reference group needs only read rights on its master
 					// reference.
-					CheckSaveParameterGroupAccess(deletingGroup, AccessCommandId.ReadObjectOfReference);
+					CheckSaveParameterGroupAccess(deletingGroup, AccessCommandId.ObjectRead);
 				}
 			}
 
 			// System groups can be removed only when forceDeleteSystem is true.
 			if (!forceDeleteSystem && deletingGroup.SystemType != SystemObjectType.NotSystem)
 			{
-				throw Fault.Build(FaultType.CannotRemoveSystemParameterGroup);
+				throw Fault.Build(FaultType.ParameterGroupSystemProtected);
 			}
 
 			if (!DeleteParameterGroupFromDB(deletingGroup, groupId, out referencesWithLinksToDelete))

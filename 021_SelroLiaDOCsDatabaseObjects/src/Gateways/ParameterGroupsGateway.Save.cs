@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             // missing or null value counts as not allowed.
                             if (globalParametersGateway.GetBooleanParameterValue(@"AllowDisableInstanceSupport") != true)
                             {
-                                throw Fault.Build(FaultType.CanNotDisableInstanceTableSupport);
+                                throw Fault.Build(FaultType.CannotDisableInstancesSupportError);
                             }
 
                             ArgumentsValidator.ThrowIfParameterGroupIsNull(oldVersionGroup);
@@ -225,7 +225,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         }
                     }
 
-                    CheckSaveParameterGroupAccess(group, AccessCommandId.CreateGroup);
+                    CheckSaveParameterGroupAccess(group, AccessCommandId.SystemCreateReference);
                     var q = InsertQueryBuilder.Create(SystemTables.ParameterGroups, Database)
                         .SetQueryName("9D5998D4-AE3A-414C-A91E-E33D80816584");
 
@@ -282,11 +282,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                                 String.Format(SelroLia.DOCs.ServerResources.Strings.Texts.ImportedRegerenceHaveLockedObjects, oldVersionGroup.Caption, importContext.ExternalData.ImportFileName) :
                                 String.Format(SelroLia.DOCs.ServerResources.Strings.Texts.ReferenceHaveLockedObjects, oldVersionGroup.Caption);
 
-                            throw Fault.Build(FaultType.CanNotDisableDesktopWhenObjectsExist, message);
+                            throw Fault.Build(FaultType.ReferenceContainsLockedObjects, message);
                         }
                     }
 
-                    CheckSaveParameterGroupAccess(group, AccessCommandId.ChangeGroup);
+                    CheckSaveParameterGroupAccess(group, AccessCommandId.ReferenceChangeStructure);
 
                     var updateQuery = UpdateQueryBuilder.Create(SystemTables.ParameterGroups, Database)
                         .SetQueryName("86250484-0E73-4010-B2DB-224FF9AE189F")
@@ -375,7 +375,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // after this point runs with an invalid key.
                 if (group.Key.Id == 0)
                 {
-                    throw Fault.Build(FaultType.CannotCreateObject);
+                    throw Fault.Build(FaultType.ParameterGroupNotSaved);
                 }
 
                 PlaceNewParameterGroupIntoCatalog(group, isSavingNewGroup, catalogFolderId, ref treeReloadingNeeded);

@@ -27,7 +27,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 	using SelroLia.DOCs.DatabaseObjects.Import;
 	using SelroLia.DOCs.DatabaseObjects.Logging;
 	using SelroLia.DOCs.ServerResources;
+	using Strings = SelroLia.DOCs.ServerResources.Strings;
 	using SelroLia.DOCs.ShellExtension;
+	using AccessRightsMode = SelroLia.DOCs.DatabaseObjects.AccessRightsMode;
 
 	public class ReferenceGateway : Gateway
 	{
@@ -47,7 +49,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// Catalogs that are not running can be opened only if they are object-instance
 			// catalogs. The constructor taking a ready group skips this check.
 			if (this.Group.ActivityStatus != GroupActivityStatus.Running && !this.Group.IsObjectsInstancesImpl)
-				throw Fault.Build(FaultType.ReferenceCannotBeModified, this.Group.Caption);
+				throw Fault.Build(FaultType.ReferenceIsNotActiveError, this.Group.Caption);
 
 			this.SetSupportsDesktop(this.Group, parameterGroupsGateway);
 
@@ -253,7 +255,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				query.Where.AddTerm(LinkSystemFields.SourceId, OperationType.Equal, masterId);
 				query.Where.AddTerm(LinkSystemFields.LinkedId, OperationType.Equal, slaveId);
-				query.Where.AddTerm(LinkSystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Active);
+				query.Where.AddTerm(LinkSystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Normal);
 				query.Where.AddOneOfTerm(LinkSystemFields.ClientViewId, new[] { 0, this.ClientViewId });
 				query.Where.AddTerm(LinkSystemFields.LoadVersion, OperationType.Equal, 0);
 
@@ -276,7 +278,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					q.Where.AddTerm(LinkSystemFields.SourceId, OperationType.Equal, masterId);
 					q.Where.AddTerm(LinkSystemFields.LinkedId, OperationType.Equal, slaveId);
-					q.Where.AddTerm(LinkSystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Active);
+					q.Where.AddTerm(LinkSystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Normal);
 					q.Where.AddTerm(LinkSystemFields.ClientViewId, OperationType.Equal, 0);
 					q.Where.AddTerm(LinkSystemFields.LoadVersion, OperationType.Equal, 0);
 
@@ -299,7 +301,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					update.Where.AddTerm(LinkSystemFields.SourceId, OperationType.Equal, masterId);
 					update.Where.AddTerm(LinkSystemFields.LinkedId, OperationType.Equal, slaveId);
-					update.Where.AddTerm(LinkSystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Active);
+					update.Where.AddTerm(LinkSystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Normal);
 					update.Where.AddTerm(LinkSystemFields.ClientViewId, OperationType.Equal, this.ClientViewId);
 					update.Where.AddTerm(LinkSystemFields.LoadVersion, OperationType.Equal, 0);
 
@@ -391,7 +393,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// Without UnlockSelfObject, the unlock is narrowed to records held by one of this
 				// user's own client views (the subquery below). With it, any record held by any
 				// view is unlocked.
-				if (!accessGateway.IsCommandAllowed(AccessCommandId.UnlockSelfObject, this.Group.Key.Id, 0, out _))
+				if (!accessGateway.IsCommandAllowed(AccessCommandId.ObjectUnlockReferenceObject, this.Group.Key.Id, 0, out _))
 				{
 					query = SelectQueryBuilder.Create(SystemTables.ClientViews, this.Database);
 					query.EncryptionSupported = this.EncryptionSupported;
@@ -440,7 +442,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.WithOneOfTerm(SystemFields.ObjectId, objectIds)
 					.WithTerm(SystemFields.ClientViewId, OperationType.Equal, 0)
 					.WithTerm(SystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.LockedByAdmin)
-					.SetFieldValue(SystemFields.State, (int)ReferenceDataObject.States.Active)
+					.SetFieldValue(SystemFields.State, (int)ReferenceDataObject.States.Normal)
 					.SetFieldValue(SystemFields.LastVersion, 1);
 
 				batch.AddQuery(unlockAsAdmin);
@@ -460,7 +462,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 		internal HashSet<int> GetChildObjectsForRecycleBin(IReadOnlyCollection<int> objectIds)
 		{
-			HashSet<int> childObjects = this.GetRecursionChildObjectIds(this.Group, objectIds, DeletedLoadSettings.NotDeleted);
+			HashSet<int> childObjects = this.GetRecursionChildObjectIds(this.Group, objectIds, DeletedLoadSettings.NotLoad);
 
 			// With no children, no access check or logging takes place.
 			if (childObjects.Count == 0)
@@ -471,7 +473,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// appears in the message.
 			if ((this.Group.CheckAccess & (int)AccessRightsMode.CheckRights) == (int)AccessRightsMode.CheckRights)
 			{
-				List<AllowedObjectInfo> allowedObjects = this.AccessGateway.GetAllowedObjects(AccessCommandId.DeleteObject, this.Group, childObjects, 0, AccessTypeID.Delete, false);
+				List<AllowedObjectInfo> allowedObjects = this.AccessGateway.GetAllowedObjects(AccessCommandId.ObjectDelete, this.Group, childObjects, 0, AccessTypeID.Delete, false);
 				IEnumerable<int> allowedObjectIds = allowedObjects.Select(allowedObject => allowedObject.ObjectId);
 
 				if (allowedObjects.Count != childObjects.Count)
@@ -488,7 +490,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						? string.Format(Strings.Texts.NoRightsToDeleteObjectList, this.Group.Caption)
 						: string.Format(Strings.Texts.NoRightsToDeleteSingleObject, denyIds[0], this.Group.Caption);
 
-					throw Fault.Build(FaultType.NoObjectDeletionRights, message, message);
+					throw Fault.Build(FaultType.DeleteReferenceObjectDeniedError, message, message);
 				}
 			}
 
@@ -535,7 +537,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				// The group's own desktop flag is used here, not the inherited SupportsDesktop of
 				// this gateway. Access rights are not checked.
-				this.AddAdditionalTerms(this.Group, null, queryChilds, queryChilds.Where, this.Group.SupportsDesktop, AccessRightsMode.NoCheck, notDeleted ? DeletedLoadSettings.NotDeleted : DeletedLoadSettings.OnlyDeleted, null);
+				this.AddAdditionalTerms(this.Group, null, queryChilds, queryChilds.Where, this.Group.SupportsDesktop, AccessRightsMode.None, notDeleted ? DeletedLoadSettings.NotLoad : DeletedLoadSettings.DeletedOnly, null);
 
 				using (new DatabaseSession(this.Database))
 				using (DbDataReader reader = queryChilds.ExecuteReader())
@@ -734,7 +736,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					update.SetFieldValue(SystemFields.PrivateFolderOwnerId, userId);
 					update.SetFieldValue(SystemFields.ClientViewId, 0);
-					update.SetFieldValue(SystemFields.State, (int)ReferenceDataObject.States.Active);
+					update.SetFieldValue(SystemFields.State, (int)ReferenceDataObject.States.Normal);
 					update.WithOneOfTerm(SystemFields.ObjectId, copy.Select(o => o.Key.Id));
 
 					batch.AddQuery(update);
@@ -860,7 +862,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				// Denied and deleted records are filtered out, so the result may be shorter than
 				// the input. Its order follows the database, not objectIds.
-				this.AddAdditionalTerms(this.Group, refTableAlias, query, query.Where, this.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.NotDeleted, null);
+				this.AddAdditionalTerms(this.Group, refTableAlias, query, query.Where, this.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.NotLoad, null);
 
 				var result = new List<GuidKey>(objectIds.Count);
 
@@ -896,7 +898,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				query.EncryptionSupported = EncryptionSupported;
 
-				this.AddAdditionalTerms(this.Group, null, query, query.Where, this.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.NotDeleted, null);
+				this.AddAdditionalTerms(this.Group, null, query, query.Where, this.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.NotLoad, null);
 
 				var result = new List<GuidKey>(objectIds.Count);
 
@@ -1078,7 +1080,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				DataTable xrefsIntArray = LinkInheritedAccessHelper.CreateXrefsIntArrayTable(relations);
 
 				parameter = this.Database.ValuesManager.CreateParameter(
-					ParameterTypeId.Xrefsintarray, -1, xrefsIntArray, false, ParameterTypeId.Xrefsintarray, false, typeof(SystemTypes.SqlServer.xRefsIntArrayTable).Name);
+					ParameterTypeId.Array, -1, xrefsIntArray, false, ParameterTypeId.Array, false, typeof(SystemTypes.SqlServer.xRefsIntArrayTable).Name);
 
 				query = new RawQuery(
 					this.Database,
@@ -1119,11 +1121,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				var accessGateway = new AccessGateway(this.Database, this.Session);
 
-				if (!accessGateway.IsCommandAllowed(AccessCommandId.ChangeOwner, this.Group, objects, out allowedObjectInfos))
+				if (!accessGateway.IsCommandAllowed(AccessCommandId.ObjectChangeOwner, this.Group, objects, out allowedObjectInfos))
 				{
 					var message = string.Format(Strings.Texts.SetObjectsOwnerDenied, this.Group.Caption);
 
-					throw Fault.Build(FaultType.NoObjectModificationRights, message, message);
+					throw Fault.Build(FaultType.ChangeObjectOwnerDeniedError, message, message);
 				}
 			}
 

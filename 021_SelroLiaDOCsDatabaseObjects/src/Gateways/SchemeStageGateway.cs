@@ -394,7 +394,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					switch( schemeStage.Action )
 					{
-						case EditAction.Insert:
+						case EditAction.Add:
 						{
 							addedStages.Add( schemeStage );
 
@@ -487,10 +487,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					switch( transition.Action )
 					{
-						case EditAction.Insert:
+						case EditAction.Add:
 						case EditAction.Update:
 						{
-							if( transition.Action == EditAction.Insert )
+							if( transition.Action == EditAction.Add )
 							{
 								query = InsertQueryBuilder.Create( SystemTables.SchemeStagesGraph, Database );
 								query.SetFieldValue( Fields.SchemeStagesGraph.FromStageID, transition.FromStageId );
@@ -564,18 +564,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			var logger = new StagesLogger();
 
-			// SchemeChanged is logged only when no stage was added or removed. Otherwise the
+			// StageSchemeUpdate is logged only when no stage was added or removed. Otherwise the
 			// per-stage events below stand in for it.
 			if( schemeAdded )
-				logger.LogEvent( StagesLogEventType.SchemeCreated, Session.UserId, Session.HostId, null, scheme.Key.Id, string.Empty, scheme.Name );
+				logger.LogEvent( StagesLogEventType.StageSchemeCreate, Session.UserId, Session.HostId, null, scheme.Key.Id, string.Empty, scheme.Name );
 			else if( addedStages.Count == 0 && removedStages.Count == 0 )
-				logger.LogEvent( StagesLogEventType.SchemeChanged, Session.UserId, Session.HostId, null, scheme.Key.Id, string.Empty, scheme.Name );
+				logger.LogEvent( StagesLogEventType.StageSchemeUpdate, Session.UserId, Session.HostId, null, scheme.Key.Id, string.Empty, scheme.Name );
 
 			// Stage names are read back from the database for each logged stage.
 			foreach( var addedStage in addedStages )
-				logger.LogEvent( StagesLogEventType.SchemeStageCreated, Session.UserId, Session.HostId, addedStage.StageId, scheme.Key.Id, GetStage( addedStage.StageId ).Name, scheme.Name );
+				logger.LogEvent( StagesLogEventType.AddStageToStageScheme, Session.UserId, Session.HostId, addedStage.StageId, scheme.Key.Id, GetStage( addedStage.StageId ).Name, scheme.Name );
 			foreach( var removedStage in removedStages )
-				logger.LogEvent( StagesLogEventType.SchemeStageDeleted, Session.UserId, Session.HostId, removedStage.StageId, scheme.Key.Id, GetStage( removedStage.StageId ).Name, scheme.Name );
+				logger.LogEvent( StagesLogEventType.RemoveStageFromStageScheme, Session.UserId, Session.HostId, removedStage.StageId, scheme.Key.Id, GetStage( removedStage.StageId ).Name, scheme.Name );
 
 			if( graphChanged )
 			{
@@ -596,7 +596,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			var batch = new Batch( Database );
 
-			var query = DeleteQueryBuilder
+			FieldValuesQueryBuilder query = DeleteQueryBuilder
 				.Create( SystemTables.Schemes, Database )
 				.DeleteWithRowLock();
 
@@ -727,7 +727,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// Only new stages get a View access-rights cache entry. Updates leave the cache as it
 			// is.
 			if( isAdded )
-				AccessRightsCacheGateway.RefreshStage( Database, AccessCommandId.View, stage.Key.Id );
+				AccessRightsCacheGateway.RefreshStage( Database, AccessCommandId.ObjectRead, stage.Key.Id );
 
 			return stage.Key;
 		}
@@ -844,7 +844,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					// Each inserted stage gets its View access-rights entry, mirroring SaveStage.
 					foreach( var stage in toInsert )
-						AccessRightsCacheGateway.RefreshStage( Database, AccessCommandId.View, stage.Key.Id );
+						AccessRightsCacheGateway.RefreshStage( Database, AccessCommandId.ObjectRead, stage.Key.Id );
 				}
 			}
 
@@ -889,7 +889,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			var batch = new Batch( Database );
 
-			var query = DeleteQueryBuilder
+			FieldValuesQueryBuilder query = DeleteQueryBuilder
 				.Create( SystemTables.Stages, Database )
 				.DeleteWithRowLock();
 

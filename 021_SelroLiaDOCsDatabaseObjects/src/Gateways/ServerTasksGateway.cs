@@ -19,6 +19,7 @@ using SelroLia.DOCs.Database.Terms.XML;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.ServerEvents;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -740,13 +741,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             {
                                 if (condition.ParameterGuid != Guid.Empty)
                                 {
-                                    int id = pGateway.GetRecordId<SystemTables, Parameters, Parameters>(SystemTables.Parameters, Parameters.PK, Parameters.Guid, condition.ParameterGuid);
+                                    int id = pGateway.GetRecordId<SystemTables, Fields.Parameters, Fields.Parameters>(SystemTables.Parameters, Fields.Parameters.PK, Fields.Parameters.Guid, condition.ParameterGuid);
                                     if (id > 0)
                                         condition.ParameterId = id;
                                 }
                                 else if (condition.LinkGroupGuid != Guid.Empty)
                                 {
-                                    int id = pgGateway.GetRecordId<SystemTables, ParameterGroups, ParameterGroups>(SystemTables.ParameterGroups, ParameterGroups.PK, ParameterGroups.Guid, condition.LinkGroupGuid);
+                                    int id = pgGateway.GetRecordId<SystemTables, Fields.ParameterGroups, Fields.ParameterGroups>(SystemTables.ParameterGroups, Fields.ParameterGroups.PK, Fields.ParameterGroups.Guid, condition.LinkGroupGuid);
                                     if (id >= 0)
                                         condition.LinkGroupId = id;
                                 }
@@ -765,7 +766,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 return;
 
             var accessGateway = new AccessGateway(Database, Session);
-            if (!accessGateway.IsCommandAllowed(AccessCommandId.ManageServerTasks, 0, 0, out _))
+            if (!accessGateway.IsCommandAllowed(AccessCommandId.SystemManageServerTasks, 0, 0, out _))
                 throw new InvalidOperationException(Strings.Texts.ServerTasksAccessDenied);
         }
     }
