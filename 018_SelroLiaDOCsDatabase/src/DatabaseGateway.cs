@@ -255,7 +255,7 @@ namespace SelroLia.DOCs.Database
 		/// The order matters: open the connection, reload the database variables, then switch to
 		/// the default schema. The switch pushes the gateway's previous schema.
 		/// </summary>
-		public static DatabaseGateway CreateDefaultGateway(bool openConnection)
+		public static DatabaseGateway CreateDefaultGateway(bool openConnection = true)
 		{
 			if (!DefaultParametersInitialized)
 				throw new InvalidOperationException("Connection settings not initialized");

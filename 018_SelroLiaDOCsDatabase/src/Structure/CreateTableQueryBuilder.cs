@@ -176,7 +176,7 @@ namespace SelroLia.DOCs.Database.Structure
                 _fieldDefinitions.Add(definition);
         }
 
-        public void AddField<TEnum>(TEnum fieldName, ParameterTypeId type, int size, bool nullable, string defaultValue, string defaultConstraint = null) where TEnum : Enum
+        public void AddField<TEnum>(TEnum fieldName, ParameterTypeId type, int size = -1, bool nullable = false, string defaultValue = null, string defaultConstraint = null) where TEnum : Enum
         {
             AddField(Field(fieldName), type, size, nullable, defaultValue, defaultConstraint);
         }

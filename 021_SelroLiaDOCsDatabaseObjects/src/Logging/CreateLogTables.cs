@@ -1,4 +1,5 @@
 using System;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Logging;
 using SelroLia.DOCs.Database;
@@ -48,25 +49,25 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 			var guidNewSqlFunction = database.SystemFunctions.NewGuid();
 			// On Postgres the description uses STRING instead of TEXT. It is added without a
 			// length, so the builder's default applies.
-			var textParamType = database.DatabaseServer == DatabaseServerType.PostgreSql ? ParameterTypeId.STRING : ParameterTypeId.Text;
+			var textParamType = database.DatabaseServer == DatabaseServerType.PostgreSql ? ParameterTypeId.NVarChar : ParameterTypeId.Text;
 
 			createTableQueryBuilder.AddIndentityField(Fields.DataLog.PK);
 			createTableQueryBuilder.SetPrimaryKey(fullPrimaryKeyName, database.Naming.GetFieldName(Fields.DataLog.PK));
 
-			createTableQueryBuilder.AddField(Fields.DataLog.EventType,   ParameterTypeId.INTEGER);
+			createTableQueryBuilder.AddField(Fields.DataLog.EventType,   ParameterTypeId.Int);
 			createTableQueryBuilder.AddField(Fields.DataLog.EventTime,   ParameterTypeId.DateTime);
 			// The database fills EventGuid itself when an insert leaves it out.
-			createTableQueryBuilder.AddField(Fields.DataLog.EventGuid,   ParameterTypeId.UNIQUE_IDENTIFIER, defaultValue: guidNewSqlFunction);
-			createTableQueryBuilder.AddField(Fields.DataLog.UserId,      ParameterTypeId.INTEGER);
-			createTableQueryBuilder.AddField(Fields.DataLog.HostId,      ParameterTypeId.INTEGER);
-			createTableQueryBuilder.AddField(Fields.DataLog.Guid,        ParameterTypeId.UNIQUE_IDENTIFIER);
-			createTableQueryBuilder.AddField(Fields.DataLog.Name,        ParameterTypeId.STRING,     255);
+			createTableQueryBuilder.AddField(Fields.DataLog.EventGuid,   ParameterTypeId.UniqueIdentifier, defaultValue: guidNewSqlFunction);
+			createTableQueryBuilder.AddField(Fields.DataLog.UserId,      ParameterTypeId.Int);
+			createTableQueryBuilder.AddField(Fields.DataLog.HostId,      ParameterTypeId.Int);
+			createTableQueryBuilder.AddField(Fields.DataLog.Guid,        ParameterTypeId.UniqueIdentifier);
+			createTableQueryBuilder.AddField(Fields.DataLog.Name,        ParameterTypeId.NVarChar,     255);
 			createTableQueryBuilder.AddField(Fields.DataLog.Description, textParamType);
 
 			if (addLinkGuidColumn)
 			{
 				// LinkGuid is optional and nullable, since only some catalogues log links.
-				createTableQueryBuilder.AddField(Fields.DataLog.LinkGuid, ParameterTypeId.UNIQUE_IDENTIFIER, -1, true);
+				createTableQueryBuilder.AddField(Fields.DataLog.LinkGuid, ParameterTypeId.UniqueIdentifier, -1, true);
 			}
 
 			return createTableQueryBuilder;

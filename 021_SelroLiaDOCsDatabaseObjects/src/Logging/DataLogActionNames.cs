@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 
 		/// <summary>
 		/// Returned by FromLoggedEventType for any event type that has no entry in the map,
-		/// including DataLogEventType.UndefinedChange.
+		/// including DataLogEventType.Undefined.
 		/// </summary>
 		public const string UndefinedName = "Undefined";
 
@@ -56,7 +56,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 		{
 			// A null actionName makes TryGetValue throw ArgumentNullException. An unknown name
 			// yields UndefinedChange rather than failing.
-			return _nameToEventType.TryGetValue(actionName, out var eventType) ? eventType : DataLogEventType.UndefinedChange;
+			return _nameToEventType.TryGetValue(actionName, out var eventType) ? eventType : DataLogEventType.Undefined;
 		}
 
 		public static string FromLoggedEventType(DataLogEventType loggedEventType)
@@ -71,19 +71,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 		private static readonly Dictionary<DataLogEventType, string> _eventTypeToName = new Dictionary<DataLogEventType, string>
 		{
 			{
-				DataLogEventType.CreateObject,
+				DataLogEventType.Create,
 				Create
 			},
 			{
-				DataLogEventType.UpdateObject,
+				DataLogEventType.Update,
 				Update
 			},
 			{
-				DataLogEventType.DeleteObject,
+				DataLogEventType.Delete,
 				Delete
 			},
 			{
-				DataLogEventType.UpdateObjectFromImport,
+				DataLogEventType.UpdateFromImport,
 				UpdateFromImport
 			},
 			{
@@ -95,7 +95,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 				CheckoutObject
 			},
 			{
-				DataLogEventType.CheckoutUndo,
+				DataLogEventType.CheckoutUndoObject,
 				CheckoutUndoObject
 			},
 			{
@@ -111,15 +111,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 				DeleteLink
 			},
 			{
-				DataLogEventType.MoveObjectToRecycleBin,
+				DataLogEventType.MoveToRecycleBin,
 				MoveToRecycleBin
 			},
 			{
-				DataLogEventType.DeleteObjectFromRecycleBin,
+				DataLogEventType.DeleteFromRecycleBin,
 				DeleteFromRecycleBin
 			},
 			{
-				DataLogEventType.RestoreObjectFromRecycleBin,
+				DataLogEventType.RestoreFromRecycleBin,
 				RestoreFromRecycleBin
 			},
 			{

@@ -9,11 +9,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
     /// </summary>
     internal interface IDataLoggerLinks
     {
-        void LogEventCreateLinks(IEnumerable<(DataLogContext context, ReferenceDataObject parentObject, ReferenceDataObject linkedObject, HierarchyLinkData link)> createdLinks);
+        void LogEventCreateLinks(IEnumerable<(DataLogContext Context, ReferenceDataObject ReferenceObject, ReferenceDataObject LinkedObject, HierarchyLinkData LinkData)> createdLinks);
 
-        void LogEventUpdateLinks(IEnumerable<(DataLogContext context, ReferenceDataObject parentObject, ReferenceDataObject linkedObject,
-            HierarchyLinkData prevLink, HierarchyLinkData link, ParameterGroup prevGroup)> updatedLinks);
+        void LogEventUpdateLinks(IEnumerable<(DataLogContext Context, ReferenceDataObject ReferenceObject, ReferenceDataObject LinkedObject,
+            HierarchyLinkData PrevLinkData, HierarchyLinkData LinkData, ParameterGroup PrevParams)> updatedLinks);
 
-        void LogEventDeleteLinks(IEnumerable<(DataLogContext context, ReferenceDataObject parentObject, ReferenceDataObject linkedObject, HierarchyLinkData link)> deletedLinks);
+        void LogEventDeleteLinks(IEnumerable<(DataLogContext Context, ReferenceDataObject ReferenceObject, ReferenceDataObject LinkedObject, HierarchyLinkData LinkData)> deletedLinks);
     }
 }

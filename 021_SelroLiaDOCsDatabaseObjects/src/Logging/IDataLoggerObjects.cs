@@ -14,15 +14,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
         /// </summary>
         void LogEventAddRecord(DataLogContext context, ReferenceObjectDescription referenceObject, bool parentExists = false);
 
-        void LogEventAddRecords(IEnumerable<(DataLogContext context, ReferenceObjectDescription referenceObject)> addedObjects);
+        void LogEventAddRecords(IEnumerable<(DataLogContext context, ReferenceObjectDescription addedObject)> addedObjects);
 
         void LogEventUpdateRecord(DataLogContext context, ReferenceObjectDescription prevObject, ReferenceObjectDescription currentObject,
             bool updateFromImport);
 
-        /// <summary>
-        /// updateFromImport appears both in each item and for the whole batch.
-        /// </summary>
-        void LogEventUpdateRecords(IEnumerable<(DataLogContext context, ReferenceObjectDescription prevObject, ReferenceObjectDescription currentObject, bool updateFromImport)> updatedObjects,
+        void LogEventUpdateRecords(IEnumerable<(DataLogContext context, ReferenceObjectDescription prevObject, ReferenceObjectDescription currentObject, bool existingRecordHasParents)> updatedObjects,
             bool updateFromImport);
 
         /// <summary>
@@ -30,7 +27,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
         /// </summary>
         void LogEventDeleteRecords(IEnumerable<(DataLogContext context, ReferenceDataObject deletedObject)> deletedObjects);
 
-        void LogEventDeleteRecords(IEnumerable<(DataLogContext context, ReferenceObjectDescription referenceObject)> deletedObjects);
-        void LogEventDeleteVersionRecords(IEnumerable<(DataLogContext context, ReferenceObjectDescription referenceObject)> deletedVersionObjects);
+        void LogEventDeleteRecords(IEnumerable<(DataLogContext context, ReferenceObjectDescription deletedObject)> deletedObjects);
+        void LogEventDeleteVersionRecords(IEnumerable<(DataLogContext context, ReferenceObjectDescription deletedVersionObject)> deletedVersionObjects);
     }
 }

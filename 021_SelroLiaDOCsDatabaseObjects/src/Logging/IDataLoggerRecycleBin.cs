@@ -8,10 +8,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
     /// </summary>
     internal interface IDataLoggerRecycleBin
     {
-        void LogEventMoveToRecycleBin(IEnumerable<(DataLogContext context, ReferenceDataObject movedObject)> movedObjects);
+        void LogEventMoveToRecycleBin(IEnumerable<(DataLogContext context, ReferenceDataObject referenceObject)> movedObjects);
 
-        void LogEventDeleteFromRecycleBin(IEnumerable<(DataLogContext context, ReferenceDataObject deletedObject)> deletedObjects);
+        void LogEventDeleteFromRecycleBin(IEnumerable<(DataLogContext context, ReferenceDataObject referenceObject)> deletedObjects);
 
-        void RestoreFromRecycleBin(IEnumerable<(DataLogContext context, ReferenceDataObject restoredObject)> restoredObjects);
+        void RestoreFromRecycleBin(IEnumerable<(DataLogContext context, ReferenceDataObject referenceObject)> restoredObjects);
     }
 }

@@ -16,10 +16,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 
 			string prefix;
 			TableType tableType;
-			if (logType == LoggingType.Data)
+			if (logType == LoggingType.LogDataChange)
 			{
 				prefix = "LD_";
-				tableType = TableType.LogData;
+				tableType = TableType.LogDataChange;
 			}
 			else
 			{
@@ -28,14 +28,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 			}
 
 			int counter = 0;
-			string prefixedTableName =  database.PrepareTableName(prefix + masterTableName);
+			string prefixedTableName =  database.PrepareTableName(prefix + masterTableName, string.Empty);
 			string tableName = prefixedTableName;
 			while (true)
 			{
 				// The counter is raised before the check, so the first suffix tried is "_1". The
 				// unsuffixed name has already been checked on the first pass.
 				counter++;
-				if (!database.IsTableNameOccupied(tableName, tableType: tableType))
+				if (!database.NamePickup.IsTableNameOccupied(tableName, 0, tableType))
 					break;
 
 				// The suffix is always added to the base prefixed name, not to the last candidate,

@@ -20,7 +20,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 			if(TableExistsQuery.TableExists(tableName, database))
 				return null;
 
-			if (logType == LoggingType.Data)
+			if (logType == LoggingType.LogDataChange)
 			{
 				return CreateLogDataChangetable(tableName, database);
 			}
@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 		{
 			var queryCreateTable = new CreateTableQueryBuilder(database.GetTableName(tableName), database);
 			// id: did, int64, autoInc, PK
-			queryCreateTable.AddIndentityField<Fields.LogData>(Fields.LogData.PK, ParameterTypeId.Int64);
+			queryCreateTable.AddIndentityField<Fields.LogData>(Fields.LogData.PK, ParameterTypeId.BigInt);
 
 			// The constraint name is made from the bare table name. With "LD_Parts" it is
 			// "PK_LD_Parts".
@@ -50,10 +50,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 			queryCreateTable.AddField<Fields.LogData>(Fields.LogData.EventTime, ParameterTypeId.DateTime);
 
 			// userId: i_, Int32
-			queryCreateTable.AddField<Fields.LogData>(Fields.LogData.UserId, ParameterTypeId.Int32);
+			queryCreateTable.AddField<Fields.LogData>(Fields.LogData.UserId, ParameterTypeId.Int);
 
 			// hostId: i_, Int32
-			queryCreateTable.AddField<Fields.LogData>(Fields.LogData.HostId, ParameterTypeId.Int32);
+			queryCreateTable.AddField<Fields.LogData>(Fields.LogData.HostId, ParameterTypeId.Int);
 
 			// action: s, nvarchar, size 50, str
 			queryCreateTable.AddField<Fields.LogData>(Fields.LogData.Action, ParameterTypeId.NVarChar, 50);

@@ -24,11 +24,9 @@ internal static class ParametersDiff
     /// </summary>
     private static readonly List<ParameterTypeId> _typesWithoutStoringValues = new()
     {
-        ParameterTypeId.ParameterHeader,
-        ParameterTypeId.Picture,
-        ParameterTypeId.Reference,
-        ParameterTypeId.ReferenceArray,
-        ParameterTypeId.SqlCommand,
+        ParameterTypeId.Image,
+        ParameterTypeId.Document,
+        ParameterTypeId.Array,
     };
 
     public static ICollection<LogParameterUpdatedValueXML> GetDiff(List<DatabaseParameterValue> prevParameters,

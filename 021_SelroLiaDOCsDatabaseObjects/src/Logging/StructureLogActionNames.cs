@@ -47,26 +47,24 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 			// than throwing.
 			switch (actionName)
 			{
-				case Create:              return StructureLogEventType.CreateReference;
-				case Update:              return StructureLogEventType.UpdateReference;
-				case Delete:              return StructureLogEventType.DeleteReference;
-				case Enable:              return StructureLogEventType.EnableReference;
-				case Disable:             return StructureLogEventType.DisableReference;
+				case Create:              return StructureLogEventType.Create;
+				case Update:              return StructureLogEventType.Update;
+				case Delete:              return StructureLogEventType.Delete;
+				case Enable:              return StructureLogEventType.Enable;
+				case Disable:             return StructureLogEventType.Disable;
 				case CreateParameter:     return StructureLogEventType.CreateParameter;
 				case UpdateParameter:     return StructureLogEventType.UpdateParameter;
 				case DeleteParameter:     return StructureLogEventType.DeleteParameter;
-				// The ..._CLASS names map to the ...Type members; the wording differs but the
-				// pairing is intended to be one-to-one.
-				case CreateClass:         return StructureLogEventType.CreateType;
-				case UpdateClass:         return StructureLogEventType.UpdateType;
-				case DeleteClass:         return StructureLogEventType.DeleteType;
+				case CreateClass:         return StructureLogEventType.CreateClass;
+				case UpdateClass:         return StructureLogEventType.UpdateClass;
+				case DeleteClass:         return StructureLogEventType.DeleteClass;
 				case CreateGroup:         return StructureLogEventType.CreateGroup;
 				case DeleteGroup:         return StructureLogEventType.DeleteGroup;
 				case CreateLink:          return StructureLogEventType.CreateLink;
 				case DeleteLink:          return StructureLogEventType.DeleteLink;
 				case SetAccess:           return StructureLogEventType.SetAccess;
 				case ClearAccess:         return StructureLogEventType.ClearAccess;
-				default:                  return StructureLogEventType.UndefinedChange;
+				default:                  return StructureLogEventType.Undefined;
 			}
 		}
 
@@ -74,25 +72,24 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 		{
 			switch (loggedEventType)
 			{
-				case StructureLogEventType.CreateReference:    return Create;
-				case StructureLogEventType.UpdateReference:    return Update;
-				case StructureLogEventType.DeleteReference:    return Delete;
-				case StructureLogEventType.EnableReference:    return Enable;
-				case StructureLogEventType.DisableReference:   return Disable;
+				case StructureLogEventType.Create:    return Create;
+				case StructureLogEventType.Update:    return Update;
+				case StructureLogEventType.Delete:    return Delete;
+				case StructureLogEventType.Enable:    return Enable;
+				case StructureLogEventType.Disable:   return Disable;
 				case StructureLogEventType.CreateParameter:    return CreateParameter;
 				case StructureLogEventType.UpdateParameter:    return UpdateParameter;
 				case StructureLogEventType.DeleteParameter:    return DeleteParameter;
-				case StructureLogEventType.CreateType:         return CreateClass;
-				case StructureLogEventType.UpdateType:         return UpdateClass;
-				case StructureLogEventType.DeleteType:         return DeleteClass;
+				case StructureLogEventType.CreateClass:         return CreateClass;
+				case StructureLogEventType.UpdateClass:         return UpdateClass;
+				case StructureLogEventType.DeleteClass:         return DeleteClass;
 				case StructureLogEventType.CreateGroup:        return CreateGroup;
 				case StructureLogEventType.DeleteGroup:        return DeleteGroup;
 				case StructureLogEventType.CreateLink:         return CreateLink;
 				case StructureLogEventType.DeleteLink:         return DeleteLink;
 				case StructureLogEventType.SetAccess:          return SetAccess;
 				case StructureLogEventType.ClearAccess:        return ClearAccess;
-				// Any event type without a case, including UndefinedChange, comes back as
-				// "Undefined".
+				// Any event type without a case, including Undefined, comes back as "Undefined".
 				default:                                       return UndefinedName;
 			}
 		}

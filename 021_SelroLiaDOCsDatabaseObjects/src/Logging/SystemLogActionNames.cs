@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 
 		public static SystemLogEventType ToLoggedEventType(string actionName)
 		{
-			return NameToEventType.TryGetValue(actionName, out var value) ? value : SystemLogEventType.UndefinedChange;
+			return NameToEventType.TryGetValue(actionName, out var value) ? value : SystemLogEventType.Undefined;
 		}
 
 		public static string FromLoggedEventType(SystemLogEventType loggedEventType)

@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
             if (logType == LogEventSource.ObjectStructure)
             {
                 baseName = "LD_";
-                tableType = TableType.ObjectStructureLog;
+                tableType = TableType.LogDataChange;
             }
             else
             {
@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 
             int itterations = 0;
             var currentName = baseName + masterTableName;
-            currentName = database.PrepareTableName(currentName);
+            currentName = database.PrepareTableName(currentName, string.Empty);
             string avaliableName = currentName;
 
             // Try the base name first, then add suffixes _1, _2 and so on until one is free.

@@ -70,6 +70,14 @@ namespace SelroLia.DOCs.Data.Logging.DataLog
         [EnumMember]
         AddToComposition = 25,
         [EnumMember]
-        RemoveFromComposition = 26
+        RemoveFromComposition = 26,
+        /// <summary>
+        /// Creating and deleting a link kept in a link history; logged like CreateLink and
+        /// DeleteLink, with the link guid.
+        /// </summary>
+        [EnumMember]
+        CreateHistoryLink = 27,
+        [EnumMember]
+        DeleteHistoryLink = 28
     }
 }

@@ -8,7 +8,6 @@ using SelroLia.DOCs.Data.Logging.AccessesLog;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging;
 
@@ -170,12 +169,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 		{
 			return new Dictionary<string, OperandField>
 			{
-				{ "PK", new OperandField(Field<AccessesLog>(_accessesLogAlias, AccessesLog.PK), _accessesLogAlias, ParameterTypeId.Int64) },
-				{ "EventType", new OperandField(Field<AccessesLog>(_accessesLogAlias, AccessesLog.EventType), _accessesLogAlias, ParameterTypeId.Integer) },
+				{ "PK", new OperandField(Field<AccessesLog>(_accessesLogAlias, AccessesLog.PK), _accessesLogAlias, ParameterTypeId.BigInt) },
+				{ "EventType", new OperandField(Field<AccessesLog>(_accessesLogAlias, AccessesLog.EventType), _accessesLogAlias, ParameterTypeId.Int) },
 				{ "EventTime", new OperandField(Field<AccessesLog>(_accessesLogAlias, AccessesLog.EventTime), _accessesLogAlias, ParameterTypeId.DateTime) },
-				{ "UserId", new OperandField(Field<AccessesLog>(_accessesLogAlias, AccessesLog.UserId), _accessesLogAlias, ParameterTypeId.Integer) },
-				{ "HostId", new OperandField(Database.SystemFunctions.IsNull(Field<Hosts>(_hostAlias, Hosts.HostID), _unknownHostId), String.Empty, ParameterTypeId.Integer) },
-				{ "ReferenceName", new OperandField(Field<AccessesLog>(_accessesLogAlias, AccessesLog.ReferenceCaption), _accessesLogAlias, ParameterTypeId.String) },
+				{ "UserId", new OperandField(Field<AccessesLog>(_accessesLogAlias, AccessesLog.UserId), _accessesLogAlias, ParameterTypeId.Int) },
+				{ "HostId", new OperandField(Database.SystemFunctions.IsNull(Field<Hosts>(_hostAlias, Hosts.HostID), _unknownHostId), String.Empty, ParameterTypeId.Int) },
+				{ "ReferenceName", new OperandField(Field<AccessesLog>(_accessesLogAlias, AccessesLog.ReferenceCaption), _accessesLogAlias, ParameterTypeId.NVarChar) },
 				{ "ReferenceGuid", new OperandField(Field<AccessesLog>(_accessesLogAlias, AccessesLog.ReferenceGuid), _accessesLogAlias, ParameterTypeId.Guid) },
 			};
 		}

@@ -4,6 +4,7 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Logging;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
+using ProcessLog = SelroLia.DOCs.DatabaseObjects.Fields.ProcessLog;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;

@@ -148,12 +148,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 		{
 			return new()
 			{
-				[nameof(Fields.CleanLogHistory.PK)] = new(Field(_cleanLogHistoryAlias, Fields.CleanLogHistory.PK), _cleanLogHistoryAlias, ParameterTypeId.Counter),
-				[nameof(Fields.CleanLogHistory.LogType)] = new(Field(_cleanLogHistoryAlias, Fields.CleanLogHistory.LogType), _cleanLogHistoryAlias, ParameterTypeId.Join),
+				[nameof(Fields.CleanLogHistory.PK)] = new(Field(_cleanLogHistoryAlias, Fields.CleanLogHistory.PK), _cleanLogHistoryAlias, ParameterTypeId.BigInt),
+				[nameof(Fields.CleanLogHistory.LogType)] = new(Field(_cleanLogHistoryAlias, Fields.CleanLogHistory.LogType), _cleanLogHistoryAlias, ParameterTypeId.Int),
 				[nameof(Fields.CleanLogHistory.EventTime)] = new(Field(_cleanLogHistoryAlias, Fields.CleanLogHistory.EventTime), _cleanLogHistoryAlias, ParameterTypeId.DateTime),
-				[nameof(Fields.CleanLogHistory.UserId)] = new(Field(_cleanLogHistoryAlias, Fields.CleanLogHistory.UserId), _cleanLogHistoryAlias, ParameterTypeId.Integer),
-				[nameof(Fields.CleanLogHistory.HostId)] = new(Database.SystemFunctions.IsNull(Field(_hostAlias, Fields.Hosts.HostID), _unknownHostId), string.Empty, ParameterTypeId.Integer),
-				[nameof(Fields.CleanLogHistory.ReferenceId)] = new(Field(_cleanLogHistoryAlias, Fields.CleanLogHistory.ReferenceId), _cleanLogHistoryAlias, ParameterTypeId.Integer),
+				[nameof(Fields.CleanLogHistory.UserId)] = new(Field(_cleanLogHistoryAlias, Fields.CleanLogHistory.UserId), _cleanLogHistoryAlias, ParameterTypeId.Int),
+				[nameof(Fields.CleanLogHistory.HostId)] = new(Database.SystemFunctions.IsNull(Field(_hostAlias, Fields.Hosts.HostID), _unknownHostId), string.Empty, ParameterTypeId.Int),
+				[nameof(Fields.CleanLogHistory.ReferenceId)] = new(Field(_cleanLogHistoryAlias, Fields.CleanLogHistory.ReferenceId), _cleanLogHistoryAlias, ParameterTypeId.Int),
 			};
 		}
 		#endregion

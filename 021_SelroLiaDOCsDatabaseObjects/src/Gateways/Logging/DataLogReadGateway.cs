@@ -5,12 +5,14 @@ using System.Linq;
 using SelroLia.DOCs.Common.Comparers;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Data.Logging;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging;
 using DataLog = SelroLia.DOCs.Data.Logging.DataLog;
+using SelroLia.DOCs.Data.Logging.DataLog;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
 
@@ -151,16 +153,16 @@ public sealed class DataLogReadGateway : DynamicDataTableReader
 
 	#region Чтение данных детализации
 
-	public DataLog.DataLogEventDetails[] GetDataChangeEventDetails(int referenceId, ICollection<long> events)
+	public DataLogEventDetails[] GetDataChangeEventDetails(int referenceId, ICollection<long> events)
 	{
-		List<DataLog.DataLogEventDetails> result = new(events.Count);
+		List<DataLogEventDetails> result = new(events.Count);
 		SelectQueryBuilder? detailsQuery = CreateGetDetailsQuery(referenceId);
 
 		// An unknown reference gives an empty result rather than an error, unlike
 		// BuildSelectQuery, which throws.
 		if (detailsQuery == null)
 		{
-			return Array.Empty<DataLog.DataLogEventDetails>();
+			return Array.Empty<DataLogEventDetails>();
 		}
 
 		// Event ids are sent in packs no larger than the server's IN-list limit. With a limit of
@@ -179,7 +181,7 @@ public sealed class DataLogReadGateway : DynamicDataTableReader
 
 			while (reader.Read())
 			{
-				DataLog.DataLogEventDetails detailsItem = new DataLog.DataLogEventDetails()
+				DataLogEventDetails detailsItem = new DataLogEventDetails()
 				{
 					EventId = reader.GetInt64(0),
 					Description = reader.GetString(1)
@@ -212,7 +214,7 @@ public sealed class DataLogReadGateway : DynamicDataTableReader
 
 	#region Чтение логируемых справочников
 
-	public DataLog.DataLogReference[] GetLoggedReferences()
+	public DataLogReference[] GetLoggedReferences()
 	{
 		SelectQueryBuilder selectLoggedReferences = GetLoggedReferencesQuery();
 		return ReadReferencesFromQuery(selectLoggedReferences);
@@ -256,9 +258,9 @@ public sealed class DataLogReadGateway : DynamicDataTableReader
 		return selectLoggedReferences;
 	}
 
-	private static DataLog.DataLogReference[] ReadReferencesFromQuery(SelectQueryBuilder selectLoggedReferences)
+	private static DataLogReference[] ReadReferencesFromQuery(SelectQueryBuilder selectLoggedReferences)
 	{
-		List<DataLog.DataLogReference> loggedReferences = new(1000);
+		List<DataLogReference> loggedReferences = new(1000);
 		using (DbDataReader reader = selectLoggedReferences.ExecuteReader())
 		{
 			while (reader.Read())
@@ -270,7 +272,7 @@ public sealed class DataLogReadGateway : DynamicDataTableReader
 					continue;
 				}
 
-				DataLog.DataLogReference reference = new()
+				DataLogReference reference = new()
 				{
 					Key = new GuidKey(reader.GetInt32(0), reader.GetGuid(1)),
 					Name = reader.GetString(2),
@@ -296,12 +298,12 @@ public sealed class DataLogReadGateway : DynamicDataTableReader
 	/// </summary>
 	private Dictionary<string, OperandField> FillFilterOperandFields() => new()
 	{
-		{ "PK", new OperandField(Field<Fields.DataLog>(_ldtAlias, Fields.DataLog.PK), _ldtAlias, ParameterTypeIndices.ID) },
-		{ "EventType", new OperandField(Field<Fields.DataLog>(_ldtAlias, Fields.DataLog.EventType), _ldtAlias, ParameterTypeIndices.LONG_INTEGER) },
-		{ "EventTime", new OperandField(Field<Fields.DataLog>(_ldtAlias, Fields.DataLog.EventTime), _ldtAlias, ParameterTypeIndices.DATE_TIME_MS) },
-		{ "UserId", new OperandField(Field<Fields.DataLog>(_ldtAlias, Fields.DataLog.UserId), _ldtAlias, ParameterTypeIndices.LONG_INTEGER) },
-		{ "HostId", new OperandField(Field<Fields.DataLog>(_ldtAlias, Fields.DataLog.HostId), _ldtAlias, ParameterTypeIndices.LONG_INTEGER) },
-		{ "ObjectName", new OperandField(Field<Fields.DataLog>(_ldtAlias, Fields.DataLog.Name), _ldtAlias, ParameterTypeIndices.STRING) },
-		{ "ObjectGuid", new OperandField(Field<Fields.DataLog>(_ldtAlias, Fields.DataLog.Guid), _ldtAlias, ParameterTypeIndices.GUID) },
+		{ "PK", new OperandField(Field<Fields.DataLog>(_ldtAlias, Fields.DataLog.PK), _ldtAlias, ParameterTypeId.BigInt) },
+		{ "EventType", new OperandField(Field<Fields.DataLog>(_ldtAlias, Fields.DataLog.EventType), _ldtAlias, ParameterTypeId.Int) },
+		{ "EventTime", new OperandField(Field<Fields.DataLog>(_ldtAlias, Fields.DataLog.EventTime), _ldtAlias, ParameterTypeId.DateTime) },
+		{ "UserId", new OperandField(Field<Fields.DataLog>(_ldtAlias, Fields.DataLog.UserId), _ldtAlias, ParameterTypeId.Int) },
+		{ "HostId", new OperandField(Field<Fields.DataLog>(_ldtAlias, Fields.DataLog.HostId), _ldtAlias, ParameterTypeId.Int) },
+		{ "ObjectName", new OperandField(Field<Fields.DataLog>(_ldtAlias, Fields.DataLog.Name), _ldtAlias, ParameterTypeId.NVarChar) },
+		{ "ObjectGuid", new OperandField(Field<Fields.DataLog>(_ldtAlias, Fields.DataLog.Guid), _ldtAlias, ParameterTypeId.UniqueIdentifier) },
 	};
 }

@@ -410,13 +410,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
         {
             return new Dictionary<string, OperandField>
             {
-                { "PK", new OperandField(this.Field(_importDataLogAlias, Fields.ImportLog.PK), _importDataLogAlias, ParameterTypeId.Identifier) },
-                { "EventType", new OperandField(this.Field(_importDataLogAlias, Fields.ImportLog.EventType), _importDataLogAlias, ParameterTypeId.Integer) },
+                { "PK", new OperandField(this.Field(_importDataLogAlias, Fields.ImportLog.PK), _importDataLogAlias, ParameterTypeId.BigInt) },
+                { "EventType", new OperandField(this.Field(_importDataLogAlias, Fields.ImportLog.EventType), _importDataLogAlias, ParameterTypeId.Int) },
                 { "EventTime", new OperandField(this.Field(_importDataLogAlias, Fields.ImportLog.EventTime), _importDataLogAlias, ParameterTypeId.DateTime) },
-                { "UserId", new OperandField(this.Field(_importDataLogAlias, Fields.ImportLog.UserId), _importDataLogAlias, ParameterTypeId.Integer) },
-                { "HostId", new OperandField(this.Database.SystemFunctions.IsNull(this.Field(_hostAlias, Fields.Hosts.HostID), _unknownHostId), string.Empty, ParameterTypeId.Integer) },
-                { "FileName", new OperandField(this.Field(_importDataLogAlias, Fields.ImportLog.FileName), _importDataLogAlias, ParameterTypeId.String) },
-                { "Caption", new OperandField(this.Field(_parameterGroupAlias, ImportDataLogNames.Fields.Caption), _parameterGroupAlias, ParameterTypeId.String) },
+                { "UserId", new OperandField(this.Field(_importDataLogAlias, Fields.ImportLog.UserId), _importDataLogAlias, ParameterTypeId.Int) },
+                { "HostId", new OperandField(this.Database.SystemFunctions.IsNull(this.Field(_hostAlias, Fields.Hosts.HostID), _unknownHostId), string.Empty, ParameterTypeId.Int) },
+                { "FileName", new OperandField(this.Field(_importDataLogAlias, Fields.ImportLog.FileName), _importDataLogAlias, ParameterTypeId.NVarChar) },
+                { "Caption", new OperandField(this.Field(_parameterGroupAlias, ImportDataLogNames.Fields.Caption), _parameterGroupAlias, ParameterTypeId.NVarChar) },
             };
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
@@ -212,14 +213,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
         {
             return new Dictionary<string, OperandField>
             {
-                { "PK", new OperandField( Field<Fields.MacroRunLog>( _macroRunLogAlias, Fields.MacroRunLog.PK ), _macroRunLogAlias, ParameterTypeId.Int64 ) },
-                { "EventType", new OperandField( Field<Fields.MacroRunLog>( _macroRunLogAlias, Fields.MacroRunLog.EventType ), _macroRunLogAlias, ParameterTypeId.Int32 ) },
+                { "PK", new OperandField( Field<Fields.MacroRunLog>( _macroRunLogAlias, Fields.MacroRunLog.PK ), _macroRunLogAlias, ParameterTypeId.BigInt ) },
+                { "EventType", new OperandField( Field<Fields.MacroRunLog>( _macroRunLogAlias, Fields.MacroRunLog.EventType ), _macroRunLogAlias, ParameterTypeId.Int ) },
                 { "EventTime", new OperandField( Field<Fields.MacroRunLog>( _macroRunLogAlias, Fields.MacroRunLog.EventTime ), _macroRunLogAlias, ParameterTypeId.DateTime ) },
-                { "UserId", new OperandField( Field<Fields.MacroRunLog>( _macroRunLogAlias, Fields.MacroRunLog.UserId ), _macroRunLogAlias, ParameterTypeId.Int32 )},
-                { "HostId", new OperandField( Database.SystemFunctions.IsNull(Field<Fields.Hosts>(_hostAlias, Fields.Hosts.HostID), _unknownHostId), string.Empty, ParameterTypeId.Int32 ) },
-                { "MacroMethod", new OperandField( Field<Fields.MacroRunLog>( _macroRunLogAlias, Fields.MacroRunLog.MacroMethod ), _macroRunLogAlias, ParameterTypeId.String )},
-                { "MacroName", new OperandField( Field<Fields.MacroRunLog>( _macroRunLogAlias, Fields.MacroRunLog.MacroName ), _macroRunLogAlias, ParameterTypeId.String )},
-                { "MacroId", new OperandField( Field<Fields.MacroRunLog>( _macroRunLogAlias, Fields.MacroRunLog.MacroId ), _macroRunLogAlias, ParameterTypeId.Int32 )},
+                { "UserId", new OperandField( Field<Fields.MacroRunLog>( _macroRunLogAlias, Fields.MacroRunLog.UserId ), _macroRunLogAlias, ParameterTypeId.Int )},
+                { "HostId", new OperandField( Database.SystemFunctions.IsNull(Field<Fields.Hosts>(_hostAlias, Fields.Hosts.HostID), _unknownHostId), string.Empty, ParameterTypeId.Int ) },
+                { "MacroMethod", new OperandField( Field<Fields.MacroRunLog>( _macroRunLogAlias, Fields.MacroRunLog.MacroMethod ), _macroRunLogAlias, ParameterTypeId.NVarChar )},
+                { "MacroName", new OperandField( Field<Fields.MacroRunLog>( _macroRunLogAlias, Fields.MacroRunLog.MacroName ), _macroRunLogAlias, ParameterTypeId.NVarChar )},
+                { "MacroId", new OperandField( Field<Fields.MacroRunLog>( _macroRunLogAlias, Fields.MacroRunLog.MacroId ), _macroRunLogAlias, ParameterTypeId.Int )},
                 { "StartTime", new OperandField( Field<Fields.MacroRunLog>( _macroRunLogAlias, Fields.MacroRunLog.StartTime ), _macroRunLogAlias, ParameterTypeId.DateTime ) },
                 { "EndTime", new OperandField( Field<Fields.MacroRunLog>( _macroRunLogAlias, Fields.MacroRunLog.EndTime ), _macroRunLogAlias, ParameterTypeId.DateTime ) }
             };

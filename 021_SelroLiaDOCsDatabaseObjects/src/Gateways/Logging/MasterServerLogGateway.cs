@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.DatabaseObjects;
+using MasterServerLog = SelroLia.DOCs.DatabaseObjects.Fields.MasterServerLog;
 using ValuesToEscapedConverter = SelroLia.DOCs.Database.ValuesToEscapedConverter;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging

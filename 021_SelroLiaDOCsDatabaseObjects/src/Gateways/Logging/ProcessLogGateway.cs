@@ -4,6 +4,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects;
+using ProcessLog = SelroLia.DOCs.DatabaseObjects.Fields.ProcessLog;
 using ValuesToEscapedConverter = SelroLia.DOCs.Database.ValuesToEscapedConverter;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging

@@ -5,6 +5,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Logging;
+using SessionsLog = SelroLia.DOCs.Data.Logging.SessionsLog;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
@@ -211,12 +212,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 		{
 			return new Dictionary<string, OperandField>
 			{
-				{ "PK", new OperandField(Field<Fields.SessionsLog>(_sessionLogAlias, Fields.SessionsLog.PK), _sessionLogAlias, ParameterTypeId.Long) },
-				{ "EventType", new OperandField(Field<Fields.SessionsLog>(_sessionLogAlias, Fields.SessionsLog.EventType), _sessionLogAlias, ParameterTypeId.Integer) },
-				{ "EventTime", new OperandField(Field<Fields.SessionsLog>(_sessionLogAlias, Fields.SessionsLog.EventTime), _sessionLogAlias, ParameterTypeId.FormattedDateTime) },
-				{ "UserId", new OperandField(Field<Fields.SessionsLog>(_sessionLogAlias, Fields.SessionsLog.UserId), _sessionLogAlias, ParameterTypeId.Integer) },
-				{ "HostId", new OperandField(Database.SystemFunctions.IsNull(Field<Fields.Hosts>(_hostAlias, Fields.Hosts.HostID),_unknownHostId), string.Empty, ParameterTypeId.Integer) },
-				{ "ConfigurationName", new OperandField(Field<Fields.ClientConfigurations>(_cnfgAlias, Fields.ClientConfigurations.Name), _cnfgAlias, ParameterTypeId.String) }
+				{ "PK", new OperandField(Field<Fields.SessionsLog>(_sessionLogAlias, Fields.SessionsLog.PK), _sessionLogAlias, ParameterTypeId.BigInt) },
+				{ "EventType", new OperandField(Field<Fields.SessionsLog>(_sessionLogAlias, Fields.SessionsLog.EventType), _sessionLogAlias, ParameterTypeId.Int) },
+				{ "EventTime", new OperandField(Field<Fields.SessionsLog>(_sessionLogAlias, Fields.SessionsLog.EventTime), _sessionLogAlias, ParameterTypeId.DateTime) },
+				{ "UserId", new OperandField(Field<Fields.SessionsLog>(_sessionLogAlias, Fields.SessionsLog.UserId), _sessionLogAlias, ParameterTypeId.Int) },
+				{ "HostId", new OperandField(Database.SystemFunctions.IsNull(Field<Fields.Hosts>(_hostAlias, Fields.Hosts.HostID),_unknownHostId), string.Empty, ParameterTypeId.Int) },
+				{ "ConfigurationName", new OperandField(Field<Fields.ClientConfigurations>(_cnfgAlias, Fields.ClientConfigurations.Name), _cnfgAlias, ParameterTypeId.NVarChar) }
 			};
 		}
 

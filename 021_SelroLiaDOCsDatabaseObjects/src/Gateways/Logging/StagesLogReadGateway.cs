@@ -167,12 +167,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 				{
 					"PK",
 					new OperandField(Field(_stagesLogAlias, Fields.StagesLog.PK), _stagesLogAlias,
-						ParameterTypeId.Int64)
+						ParameterTypeId.BigInt)
 				},
 				{
 					"EventType",
 					new OperandField(Field(_stagesLogAlias, Fields.StagesLog.EventType), _stagesLogAlias,
-						ParameterTypeId.Int32)
+						ParameterTypeId.Int)
 				},
 				{
 					"EventTime",
@@ -182,22 +182,22 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 				{
 					"UserId",
 					new OperandField(Field(_stagesLogAlias, Fields.StagesLog.UserId), _stagesLogAlias,
-						ParameterTypeId.Int32)
+						ParameterTypeId.Int)
 				},
 				{
 					"HostId",
 					new OperandField(Database.SystemFunctions.IsNull(Field(_hostAlias, Fields.Hosts.HostID), _unknownHostId),
-						string.Empty, ParameterTypeId.Int32)
+						string.Empty, ParameterTypeId.Int)
 				},
 				{
 					"StageName",
 					new OperandField(Field(_stagesLogAlias, Fields.StagesLog.StageName), _stagesLogAlias,
-						ParameterTypeId.String)
+						ParameterTypeId.NVarChar)
 				},
 				{
 					"SchemeStageName",
 					new OperandField(Field(_stagesLogAlias, Fields.StagesLog.SchemeName), _stagesLogAlias,
-						ParameterTypeId.String)
+						ParameterTypeId.NVarChar)
 				},
 			};
 		}

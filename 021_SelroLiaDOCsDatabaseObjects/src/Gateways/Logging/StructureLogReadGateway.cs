@@ -208,12 +208,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 				{
 					"PK",
 					new OperandField(Field(_structLogAlias, Fields.ParameterGroupsLog.PK), _structLogAlias,
-						ParameterTypeId.Int64)
+						ParameterTypeId.BigInt)
 				},
 				{
 					"EventType",
 					new OperandField(Field(_structLogAlias, Fields.ParameterGroupsLog.EventType), _structLogAlias,
-						ParameterTypeId.Int32)
+						ParameterTypeId.Int)
 				},
 				{
 					"EventTime",
@@ -223,17 +223,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 				{
 					"UserId",
 					new OperandField(Field(_structLogAlias, Fields.ParameterGroupsLog.UserId), _structLogAlias,
-						ParameterTypeId.Int32)
+						ParameterTypeId.Int)
 				},
 				{
 					"HostId",
 					new OperandField(Field(_structLogAlias, Fields.ParameterGroupsLog.HostId), _structLogAlias,
-						ParameterTypeId.Int32)
+						ParameterTypeId.Int)
 				},
 				{
 					"ReferenceName",
 					new OperandField(Field(_structLogAlias, Fields.ParameterGroupsLog.ReferenceCaption), _structLogAlias,
-						ParameterTypeId.String)
+						ParameterTypeId.NVarChar)
 				},
 				{
 					"ReferenceGuid",

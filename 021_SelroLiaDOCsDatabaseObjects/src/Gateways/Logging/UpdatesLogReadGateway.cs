@@ -5,6 +5,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 	using System.Data.Common;
 	using System.Linq;
 	using Data.Logging;
+	using UpdatesLog = SelroLia.DOCs.Data.Logging.UpdatesLog;
 	using Database;
 	using Database.Select;
 	using Readers;
@@ -115,12 +116,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
                 ["PK"] = new OperandField(Field(_updatesLogAlias, Fields.UpdatesHistory.PK), _updatesLogAlias, Data.ParameterTypeId.Int),
 				["EventType"] = new OperandField(Field(_updatesLogAlias, Fields.UpdatesHistory.EventType), _updatesLogAlias, Data.ParameterTypeId.Int),
 				["EventTime"] = new OperandField(Field(_updatesLogAlias, Fields.UpdatesHistory.EventTime), _updatesLogAlias, Data.ParameterTypeId.DateTime),
-				["AppVersion"] = new OperandField(Field(_updatesLogAlias, Fields.UpdatesHistory.AppVersion), _updatesLogAlias, Data.ParameterTypeId.String),
-				["ContractVersion"] = new OperandField(Field(_updatesLogAlias, Fields.UpdatesHistory.ContractVersion), _updatesLogAlias, Data.ParameterTypeId.String),
-				["DBVersion"] = new OperandField(Field(_updatesLogAlias, Fields.UpdatesHistory.DBVersion), _updatesLogAlias, Data.ParameterTypeId.String),
-				["PrevDBVersion"] = new OperandField(Field(_updatesLogAlias, Fields.UpdatesHistory.PrevDBVersion), _updatesLogAlias, Data.ParameterTypeId.String),
+				["AppVersion"] = new OperandField(Field(_updatesLogAlias, Fields.UpdatesHistory.AppVersion), _updatesLogAlias, Data.ParameterTypeId.NVarChar),
+				["ContractVersion"] = new OperandField(Field(_updatesLogAlias, Fields.UpdatesHistory.ContractVersion), _updatesLogAlias, Data.ParameterTypeId.NVarChar),
+				["DBVersion"] = new OperandField(Field(_updatesLogAlias, Fields.UpdatesHistory.DBVersion), _updatesLogAlias, Data.ParameterTypeId.NVarChar),
+				["PrevDBVersion"] = new OperandField(Field(_updatesLogAlias, Fields.UpdatesHistory.PrevDBVersion), _updatesLogAlias, Data.ParameterTypeId.NVarChar),
 				["Result"] = new OperandField(Field(_updatesLogAlias, Fields.UpdatesHistory.Result), _updatesLogAlias, Data.ParameterTypeId.Int),
-				["Comment"] = new OperandField(Field(_updatesLogAlias, Fields.UpdatesHistory.Comment), _updatesLogAlias, Data.ParameterTypeId.String),
+				["Comment"] = new OperandField(Field(_updatesLogAlias, Fields.UpdatesHistory.Comment), _updatesLogAlias, Data.ParameterTypeId.NVarChar),
             };
         }
 

@@ -30,8 +30,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Readers
 			var result = new List<LogLink>(0);
 			// Linked rows are read through the transactional gateway, while catalogue structure is
 			// read through a separate one without a transaction.
-			using ( var dbGateway = DatabaseGateway.CreateDefaultGateway ( isNeedTransaction:true ) )
-			using ( var dbGatewayInner = DatabaseGateway.CreateDefaultGateway ( isNeedTransaction: false ) )
+			using ( var dbGateway = DatabaseGateway.CreateDefaultGateway ( openConnection: true ) )
+			using ( var dbGatewayInner = DatabaseGateway.CreateDefaultGateway ( openConnection: false ) )
 			{
 				ParameterGroupsGateway parameterGroupsGatewayReadOnly = new ParameterGroupsGateway ( dbGatewayInner, _clientSession );
 				ParameterGroupCollection parameterGroups = parameterGroupsGatewayReadOnly.GetParameterGroupTree ( loadParams.ReferenceId, ParameterGroupsGateway.IncludeSlaveLinks.All, false );

@@ -2,6 +2,11 @@ using System;
 using System.Xml.Serialization;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Structure;
+using LinkType = SelroLia.DOCs.Data.LinkType;
+using LinkVisibility = SelroLia.DOCs.Data.LinkVisibility;
+using ParameterGroupHierarchyType = SelroLia.DOCs.Data.ParameterGroupHierarchyType;
+using GroupActivityStatus = SelroLia.DOCs.Data.GroupActivityStatus;
+using SystemObjectType = SelroLia.DOCs.Data.SystemObjectType;
 
 namespace SelroLia.DOCs.DatabaseObjects.Logging.Objects.XmlDescription.StructureLog
 {
