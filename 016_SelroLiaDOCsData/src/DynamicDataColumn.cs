@@ -33,6 +33,14 @@ namespace SelroLia.DOCs.Data
 			Columns = columns ?? new List<DynamicDataColumn>();
 		}
 
+		/// <summary>
+		/// A table that expects columnCount columns (the capacity of its column list).
+		/// </summary>
+		public DynamicDataTable(string name, int columnCount, List<DynamicDataColumn> columns = null)
+			: this(name, columns ?? new List<DynamicDataColumn>(Math.Max(0, columnCount)))
+		{
+		}
+
 		[DataMember(Order = 1, EmitDefaultValue = false)]
 		public virtual string Name { get; set; }
 		[DataMember(Order = 2, EmitDefaultValue = false)]

@@ -53,6 +53,22 @@ namespace SelroLia.DOCs.Data
         /// array column.
         /// </summary>
         public bool IsArray => DataType.IsArray && DataType != typeof(byte[]);
+
+        /// <summary>
+        /// The value of the row as a byte (a byte column; a null value gives 0).
+        /// </summary>
+        public byte GetByteValue(int row) => Convert.ToByte(GetWrappedValue(row));
+
+        /// <summary>
+        /// Typed reads for callers that pass the row index by reference.
+        /// </summary>
+        public byte GetByteValue(ref int row) => GetByteValue(row);
+
+        public DateTime GetDateTimeValue(ref int row) => GetDateTimeValue(row);
+
+        public Guid GetGuidValue(ref int row) => GetGuidValue(row);
+
+        public string GetStringValue(ref int row) => GetStringValue(row);
     }
 
     public abstract partial class DynamicDataColumn<T>

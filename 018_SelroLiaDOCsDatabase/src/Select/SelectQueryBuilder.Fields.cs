@@ -899,7 +899,7 @@ namespace SelroLia.DOCs.Database.Select
         /// <param name="type">Тип объединения.</param>
         /// <param name="isTemporary">Является ли временной таблицей.</param>
         /// <returns>Ссылку на объект типа <see cref="Join"/>.</returns>
-        public Join AddJoin(string tableName, string alias, JoinType type, bool isTemporary = false)
+        public Join AddJoin(string tableName, string alias, JoinType type = JoinType.Inner, bool isTemporary = false)
         {
             string aliasByTemplate = GetAliasByTemplate(alias);
             string platformAlias = Database.GetPlatformAlias(aliasByTemplate);
@@ -917,7 +917,7 @@ namespace SelroLia.DOCs.Database.Select
         /// <param name="type">Тип объединения.</param>
         /// <param name="isTemporary">Является ли временной таблицей.</param>
         /// <returns>Ссылку на объект типа <see cref="Join"/>.</returns>
-        public Join AddJoin<TEnum>(TEnum tableName, string alias, JoinType type, bool isTemporary = false) where TEnum : Enum
+        public Join AddJoin<TEnum>(TEnum tableName, string alias, JoinType type = JoinType.Inner, bool isTemporary = false) where TEnum : Enum
         {
             string aliasByTemplate = GetAliasByTemplate(alias);
             string platformAlias = Database.GetPlatformAlias(aliasByTemplate);

@@ -231,7 +231,7 @@ internal class DataLoggerObjects : IDataLoggerObjects
         Objects.Database.ReferenceObjectDescription currentObject)
     {
         var hierarchyTypeIsTree =
-            context.ParameterGroup.HierarchyType == Data.ParameterGroupHierarchyType.ParentObject;
+            context.ParameterGroup.HierarchyType == Data.ParameterGroupHierarchyType.Simple;
 
         if (!hierarchyTypeIsTree)
             return [];
@@ -288,7 +288,7 @@ internal class DataLoggerObjects : IDataLoggerObjects
         Objects.Database.ReferenceObjectDescription currentObject)
     {
         var hierarchyTypeIsTree =
-            context.ParameterGroup.HierarchyType == Data.ParameterGroupHierarchyType.ParentObject;
+            context.ParameterGroup.HierarchyType == Data.ParameterGroupHierarchyType.Simple;
 
         if (!hierarchyTypeIsTree)
             return [];

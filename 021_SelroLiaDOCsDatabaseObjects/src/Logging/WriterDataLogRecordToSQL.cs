@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
@@ -71,12 +70,6 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 				NLogHelper.Log.Error(text);
 				throw;
 			}
-		}
-
-		public void WriteLogRecords ( IReadOnlyList<LogRecordBaseData> logRecords )
-		{
-			foreach ( var logRecord in logRecords )
-				WriteLogRecord( logRecord );
 		}
 
 		private static void WriteLogRecordAddData ( LogRecordAddData logRecord, string logTableName )

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Comparers;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
@@ -62,7 +63,7 @@ public sealed class DataLogReadGateway : DynamicDataTableReader
 		ParameterGroup parameterGroup = parameterGroupsGateway.GetParameterGroup(_settings.ReferenceId, true);
 		// Decided once at construction and reused by both the query and row reading, so the
 		// selected field list and the read ordinals stay in step.
-		_isHierarchyReference = parameterGroup.HierarchyType is ParameterGroupHierarchyType.Groups or ParameterGroupHierarchyType.Objects;
+		_isHierarchyReference = parameterGroup.HierarchyType is ParameterGroupHierarchyType.Complex;
 	}
 
 	public DataLogReadGateway(DatabaseGateway database, ClientSessionData session)
@@ -73,7 +74,7 @@ public sealed class DataLogReadGateway : DynamicDataTableReader
 	protected override SelectQueryBuilder BuildSelectQuery()
 	{
 		ParameterGroupsGateway parameterGroupsGateway = new(this);
-		ParameterGroup? parameterGroup = parameterGroupsGateway.GetParameterGroup(_settings.ReferenceId, buildTableName: false, loadParameters: false, loadLogData: true);
+		ParameterGroup? parameterGroup = parameterGroupsGateway.GetParameterGroup(_settings.ReferenceId, loadParameterDescriptions: false);
 
 		if (parameterGroup is null)
 		{
@@ -199,7 +200,7 @@ public sealed class DataLogReadGateway : DynamicDataTableReader
 	private SelectQueryBuilder? CreateGetDetailsQuery(int referenceId)
 	{
 		ParameterGroupsGateway parameterGroupsGateway = new(this);
-		ParameterGroup? parameterGroup = parameterGroupsGateway.GetParameterGroup(referenceId, buildTableName: false, loadParameters: false, loadLogData: true);
+		ParameterGroup? parameterGroup = parameterGroupsGateway.GetParameterGroup(referenceId, loadParameterDescriptions: false);
 		if (parameterGroup == null)
 		{
 			return null;
@@ -253,7 +254,7 @@ public sealed class DataLogReadGateway : DynamicDataTableReader
 			.WithTerm(Fields.ParameterGroups.LogDataTableName, OperationType.Is, Database.ValuesManager.NullValueString);
 
 		selectLoggedReferences.AddUnion(true)
-			.AddSelectQuery(negativeRowsCounts, addParenthesis: true);
+			.AddSelectQuery(negativeRowsCounts);
 
 		return selectLoggedReferences;
 	}

@@ -60,7 +60,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 				// Values must follow the AddField order above; strings and the date are escaped
 				// because rows are added as literal values.
 				insertQuery.AddRow(
-					ValuesToEscapedConverter.EscapeDateTime( insertQuery, now, false ),
+					ValuesToEscapedConverter.EscapeDateTime( insertQuery, now ),
 					successFlag,
 					_session.HostId,
 					_session.UserId,
@@ -80,7 +80,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 			var insertQuery = InsertQueryBuilder.Create( SystemTables.ExportLog, _database );
 			insertQuery.QueryName = "Insert ExportLog error record";
 			insertQuery.SetFieldValue( Fields.ExportLog.EventTime, DateTime.UtcNow );
-			insertQuery.SetFieldValue( Fields.ExportLog.EventType, ExportLogEventType.ExportFailed );
+			insertQuery.SetFieldValue( Fields.ExportLog.EventType, ExportLogEventType.ExportError );
 			insertQuery.SetFieldValue( Fields.ExportLog.HostId, _session.HostId );
 			insertQuery.SetFieldValue( Fields.ExportLog.UserId, _session.UserId );
 			insertQuery.SetFieldValue( Fields.ExportLog.FileName, context.FileName );

@@ -207,10 +207,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
         {
             // The result is keyed by source, which is written as GroupID. Passing true selects the
             // objects that were updated rather than added.
-            var addedObjects = context.GetNewObjectsOrderedBySource();
+            var addedObjects = context.GetNewObjectsOrderedBySource(false);
             var updatedObjects = context.GetNewObjectsOrderedBySource(true);
             var eventTime = DateTime.UtcNow;
-            const int eventType = (int)ImportDataLogEventType.Success;
+            const int eventType = (int)ImportDataLogEventType.Import;
 
             // A source can appear in both dictionaries; the union produces one log row per source
             // with both lists combined. For example, added {5, 7} and updated {7, 9} give three
@@ -280,7 +280,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
             query.QueryName = "Insert ImportLog error record";
 
             query.SetFieldValue(Fields.ImportLog.EventTime, DateTime.UtcNow);
-            query.SetFieldValue(Fields.ImportLog.EventType, ImportDataLogEventType.Error);
+            query.SetFieldValue(Fields.ImportLog.EventType, ImportDataLogEventType.ImportError);
             query.SetFieldValue(Fields.ImportLog.HostId, this.Session.HostId);
             query.SetFieldValue(Fields.ImportLog.UserId, this.Session.UserId);
             query.SetFieldValue(Fields.ImportLog.FileName, context.FileName);

@@ -70,7 +70,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
             // The id list is sent in chunks of at most Database.MaxInListItemsCount so no single
             // IN list exceeds the database limit; with a limit of 1000 and 2500 ids this runs
             // three queries of 1000, 1000 and 500.
-            foreach (List<long> portion in events.ToList().SplitBy(count: maxInListItemsCount))
+            foreach (List<long> portion in events.ToList().SplitBy(pageSize: maxInListItemsCount))
             {
                 // The same builder is reused for every chunk, so the previous chunk's IN term must
                 // be cleared first or the conditions would accumulate.
@@ -183,12 +183,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 
                 if (reader[0] != DBNull.Value)
                 {
-                    filterParameters.DateMin = reader.GetDateTimeWithTz(ordinal: 0, databaseServer: DatabaseServer);
+                    filterParameters.DateMin = reader.GetDateTimeWithTz(ordinal: 0, serverType: DatabaseServer);
                 }
 
                 if (reader[1] != DBNull.Value)
                 {
-                    filterParameters.DateMax = reader.GetDateTimeWithTz(ordinal: 1, databaseServer: DatabaseServer);
+                    filterParameters.DateMax = reader.GetDateTimeWithTz(ordinal: 1, serverType: DatabaseServer);
                 }
             }
         }
@@ -197,7 +197,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
         {
             SelectQueryBuilder getUsers = SelectQueryBuilder.Create(logDataTableName, ldtAlias, Database)
                 .AddField(upAlias, Fields.Users.FullName);
-            getUsers.AddJoin("Users", upAlias, JoinType.Inner, isLateral: false).On
+            getUsers.AddJoin("Users", upAlias, JoinType.Inner, isTemporary: false).On
                 .AddTerm(upAlias, SystemFields.PK, "=", ldtAlias, Fields.LogData.UserId);
             // DISTINCT makes each user name appear once, however many events that user logged.
             getUsers.Distinct = true;
@@ -217,7 +217,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
         {
             SelectQueryBuilder getHosts = SelectQueryBuilder.Create(logDataTableName, ldtAlias, Database)
                 .AddField(hostAlias, Fields.Hosts.HostName);
-            getHosts.AddJoin(SystemTables.Hosts, hostAlias, JoinType.Inner, isLateral: false).On
+            getHosts.AddJoin(SystemTables.Hosts, hostAlias, JoinType.Inner, isTemporary: false).On
                 .AddTerm(hostAlias, Fields.Hosts.HostID, "=", ldtAlias, Fields.LogData.HostId);
             getHosts.Distinct = true;
             var hosts = new List<string>();

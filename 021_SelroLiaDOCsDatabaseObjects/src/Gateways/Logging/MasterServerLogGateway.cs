@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 			if( logs == null || logs.RowCount == 0 )
 				return;
 
-			var query = new InsertMultipleRowsQueryBuilder( SystemTables.MasterServerLog, Database, paramMaxValuesInString: 9, paramMaxRowsInOneQuery: 4 );
+			var query = new InsertMultipleRowsQueryBuilder( SystemTables.MasterServerLog, Database, 9, 4 );
 			query.AddField<MasterServerLog>( MasterServerLog.EventTime );
 			query.AddField<MasterServerLog>( MasterServerLog.Transaction );
 			query.AddField<MasterServerLog>( MasterServerLog.EventType );

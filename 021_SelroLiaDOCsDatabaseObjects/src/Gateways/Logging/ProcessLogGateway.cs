@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 			if( logs == null || logs.RowCount == 0 )
 				return;
 
-			var query = new InsertMultipleRowsQueryBuilder( SystemTables.ProcessLog, Database, paramMaxValuesInString: 9, paramMaxRowsInOneQuery: 4 );
+			var query = new InsertMultipleRowsQueryBuilder( SystemTables.ProcessLog, Database, 9, 4 );
 			query.AddField<ProcessLog>( ProcessLog.Task );
 			query.AddField<ProcessLog>( ProcessLog.StartDate );
 			query.AddField<ProcessLog>( ProcessLog.EndDate );

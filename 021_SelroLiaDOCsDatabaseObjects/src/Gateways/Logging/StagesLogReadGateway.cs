@@ -90,7 +90,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 				filter.AddFilterQuery(selectEvents, _settings.Filter.Terms, selectEvents.Where);
 			}
 
-			selectEvents.AddOrder(_stagesLogAlias, Fields.StagesLog.EventTime, SortOrder.Desc);
+			selectEvents.AddOrder(_stagesLogAlias, Fields.StagesLog.EventTime, SortOrder.Descending);
 			return selectEvents;
 		}
 

@@ -89,7 +89,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 				filter.AddFilterQuery(selectEvents, _settings.Filter.Terms, selectEvents.Where);
 			}
 
-			selectEvents.AddOrder(_structLogAlias, Fields.ParameterGroupsLog.EventTime, SortOrder.Desc);
+			selectEvents.AddOrder(_structLogAlias, Fields.ParameterGroupsLog.EventTime, SortOrder.Descending);
 			return selectEvents;
 		}
 

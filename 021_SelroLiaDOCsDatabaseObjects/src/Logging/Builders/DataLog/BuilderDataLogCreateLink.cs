@@ -19,8 +19,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Builders.DataLog
         {
             ObjectCreateLinkXMLDescription description = BuildObjectCreateLinkDescription(context, parentObject, childObject, link);
 
-            var parentRecord = new LogRecordCreateLink(parentObject.Key.Guid, link.Guid, description, context, isBack: false);
-            var childRecord = new LogRecordCreateLink(childObject.Key.Guid, link.Guid, description, context, isBack: true);
+            var parentRecord = new LogRecordCreateLink(parentObject.Key.Guid, link.Guid, description, context, isChildSide: false);
+            var childRecord = new LogRecordCreateLink(childObject.Key.Guid, link.Guid, description, context, isChildSide: true);
 
             return new List<LogRecordCreateLink>(2) { parentRecord, childRecord };
         }
@@ -33,8 +33,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Builders.DataLog
         {
             ObjectCreateLinkXMLDescription description = BuildObjectCreateLinkDescription(context, parentObject, childObject);
 
-            var parentRecord = new LogRecordCreateLink(parentObject.ObjectDescription.Guid, description, context, isBack: false);
-            var childRecord = new LogRecordCreateLink(childObject.ObjectDescription.Guid, description, context, isBack: true);
+            var parentRecord = new LogRecordCreateLink(parentObject.ObjectDescription.Guid, description, context, isChildSide: false);
+            var childRecord = new LogRecordCreateLink(childObject.ObjectDescription.Guid, description, context, isChildSide: true);
 
             return new List<LogRecordBaseData>(2) { parentRecord, childRecord };
         }
