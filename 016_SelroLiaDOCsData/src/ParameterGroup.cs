@@ -318,10 +318,26 @@ namespace SelroLia.DOCs.Data
 		public virtual SelroLia.DOCs.Model.Structure.LinkRequired LinkRequired { get; set; }
 
 		/// <summary>
+		/// Icon of the reference (image bytes); null when it has none.
+		/// </summary>
+		[DataMember(Order = 48, EmitDefaultValue = false)]
+		public virtual byte[] Icon { get; set; }
+
+		/// <summary>
 		/// Id of the group (the id of its key).
 		/// </summary>
 		[XmlIgnore]
 		public int Id => Key.Id;
+
+		/// <summary>
+		/// The first group a link joins (its master side).
+		/// </summary>
+		public int GetMasterGroupId() => MasterGroupId;
+
+		/// <summary>
+		/// The second group a link joins (its slave side).
+		/// </summary>
+		public int GetSlaveGroupId() => SlaveGroupId;
 
 		[XmlIgnore]
 		public bool HasSystemParameters => SystemParameters != null && SystemParameters.Count > 0;
@@ -410,6 +426,7 @@ namespace SelroLia.DOCs.Data
 			CanChangeClass = group.CanChangeClass;
 			SelectionPath = group.SelectionPath;
 			LinkRequired = group.LinkRequired;
+			Icon = group.Icon;
 			SystemParameters = group.SystemParameters?.ToList();
 			Parameters = (ParameterInfoCollection)group.Parameters?.Clone();
 			Indexes = group.Indexes?.Select(index => (Index)index.Clone()).ToList();

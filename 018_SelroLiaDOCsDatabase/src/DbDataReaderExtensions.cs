@@ -27,6 +27,14 @@ namespace SelroLia.DOCs.Database
             return null;
         }
 
+        /// <summary>
+        /// The string of the column, or null for a database NULL.
+        /// </summary>
+        public static string GetNullableString( this DbDataReader reader, int ordinal )
+        {
+            return reader.IsDBNull( ordinal ) ? null : reader.GetString( ordinal );
+        }
+
         public static string GetNullableStringAsEmpty( this DbDataReader reader, int ordinal )
         {
             if ( !reader.IsDBNull( ordinal ) )

@@ -52,13 +52,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 						Fields.ParameterGroups.LogDataTableName)
 				.WhenIsNotNull(Fields.ParameterGroups.LogDataTableName, LogicalOperatorType.And);
 
-			// When set, only groups whose hierarchy type is Objects or Structure are listed.
+			// When set, only groups with a hierarchy (simple or complex) are listed.
 			if (groupsWithHierarchyOnly)
 			{
 				var hierarchyTypes = new List<int>
 				{
-					(int)Constants.ParameterGroupType.Objects,
-					(int)Constants.ParameterGroupType.Structure
+					(int)Data.ParameterGroupHierarchyType.Simple,
+					(int)Data.ParameterGroupHierarchyType.Complex
 				};
 
 				query.WithOneOfTerm(Fields.ParameterGroups.HierarchyType, hierarchyTypes);

@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Readers
 			using ( var dbGatewayInner = DatabaseGateway.CreateDefaultGateway ( openConnection: false ) )
 			{
 				ParameterGroupsGateway parameterGroupsGatewayReadOnly = new ParameterGroupsGateway ( dbGatewayInner, _clientSession );
-				ParameterGroupCollection parameterGroups = parameterGroupsGatewayReadOnly.GetParameterGroupTree ( loadParams.ReferenceId, ParameterGroupsGateway.IncludeSlaveLinks.All, false );
+				ParameterGroupCollection parameterGroups = parameterGroupsGatewayReadOnly.GetParameterGroupTree ( loadParams.ReferenceId, LoadChildParameterGroupsMode.All, false );
 				// The tree must contain exactly one root group with MasterGroupId 0; otherwise
 				// Single throws.
 				var masterGroup = parameterGroups.Single ( pg => pg.MasterGroupId == 0 );
@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Readers
 					var standartLinkedObjectsReader = new StandartLinkedObjectsReader(dbGateway, parameterGroupsGateway)
 						;
 					return standartLinkedObjectsReader.GetLinkedObjects(loadParams, masterGroup, linkParameter);
-				case LinkType.ManyReferences:
+				case LinkType.AnyReference:
 				var anyReferencesLinkedObjectsReader = new AnyReferencesLinkedObjectsReader(dbGateway, parameterGroupsGateway)
 					;
 					return anyReferencesLinkedObjectsReader.GetLinkedObjects(loadParams, linkParameter);

@@ -79,18 +79,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Readers
 
 			// родительский объект: общие условия
 			getComplexChildQuery.Where.
-				AddTerm("refParent", Reserved.ID_FIELD, "=", objectId).
-				AddTerm("refParent", Reserved.LAST_VERSION_FIELD, "=", 1).
+				AddTerm("refParent", Reserved.ID_FIELD, "=", objectId).Parent.
+				AddTerm("refParent", Reserved.LAST_VERSION_FIELD, "=", 1).Parent.
 				AddTerm("refParent", Reserved.DELETED_FIELD, "=", 0);
 
 			// связь: общие условия
 			getComplexChildQuery.Where.
-				AddTerm("refLink", Reserved.LAST_VERSION_FIELD, "=", 1).
+				AddTerm("refLink", Reserved.LAST_VERSION_FIELD, "=", 1).Parent.
 				AddTerm("refLink", Reserved.DELETED_FIELD, "=", 0);
 
 			// дочерний объект: общие условия
 			getComplexChildQuery.Where.
-				AddTerm("refChild", Reserved.LAST_VERSION_FIELD, "=", 1).
+				AddTerm("refChild", Reserved.LAST_VERSION_FIELD, "=", 1).Parent.
 				AddTerm("refChild", Reserved.DELETED_FIELD, "=", 0);
 
 			return getComplexChildQuery;
@@ -112,7 +112,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Readers
 
 			// Родительский объект: Общие условия
 			getSimpleChildQuery.Where.
-				AddTerm("refParent", Reserved.ID_FIELD, "=", objectId).
+				AddTerm("refParent", Reserved.ID_FIELD, "=", objectId).Parent.
 				AddTerm("refParent", Reserved.LAST_VERSION_FIELD, "=", 1);
 
 			// Дочерний объект: Общие условия
