@@ -55,7 +55,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 		public static DataLogEventType ToLoggedEventType(string actionName)
 		{
 			// A null actionName makes TryGetValue throw ArgumentNullException. An unknown name
-			// yields UndefinedChange rather than failing.
+			// yields Undefined rather than failing.
 			return _nameToEventType.TryGetValue(actionName, out var eventType) ? eventType : DataLogEventType.Undefined;
 		}
 
