@@ -9,7 +9,7 @@ namespace SelroLia.DOCs.Data
         {
         }
 
-        public ObjectVersion(int objectId, int version)
+        public ObjectVersion(int objectId, int version = 0)
         {
             ObjectId = objectId;
             Version = version;

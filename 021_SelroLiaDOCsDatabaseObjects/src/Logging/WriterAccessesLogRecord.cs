@@ -22,23 +22,23 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
             queryCaption.AddField(Fields.ParameterGroups.Caption);
             queryCaption.WithTerm(Fields.ParameterGroups.Guid, "=", queryCaption.Escape(logRecord.ReferenceId));
             string caption = queryCaption.ExecuteScalar<string>();
-            // Without a caption, a rights change is logged as an unspecified reference; any other
-            // event type is logged as a new reference.
+            // Without a caption, a denied change of reference rights is logged as an unspecified
+            // reference; any other event type is logged as a new reference.
             if (string.IsNullOrEmpty(caption))
             {
                 caption
-                    = logRecord.EventType == AccessesLog.AccessesLogEventType.ChangeUserRights
+                    = logRecord.EventType == AccessesLog.AccessesLogEventType.ChangeReferenceAccessDenied
                         ? Texts.ReferenceNotSpecified
                         : Texts.NewReference;
             }
 
-            // An add-rights event with ObjectId 0 is stored as a separate event type with no
-            // object id. This changes the caller's record.
-            if (logRecord.EventType == AccessesLog.AccessesLogEventType.AddUserRights
+            // A denied change of object rights with ObjectId 0 is stored as a denied change of the
+            // reference's rights, with no object id. This changes the caller's record.
+            if (logRecord.EventType == AccessesLog.AccessesLogEventType.ChangeReferenceObjectAccessDenied
                 && logRecord.ObjectId != null
                 && logRecord.ObjectId == 0)
             {
-                logRecord.EventType = AccessesLog.AccessesLogEventType.AddRightsTableWithouObjectId;
+                logRecord.EventType = AccessesLog.AccessesLogEventType.ChangeReferenceAccessDenied;
                 logRecord.ObjectId = null;
             }
 

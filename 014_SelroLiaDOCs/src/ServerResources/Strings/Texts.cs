@@ -246,6 +246,7 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string RecursiveFieldsAsSecondOperandError => ResourceManager.GetString("RecursiveFieldsAsSecondOperandError", Culture);
         public static string Reference => ResourceManager.GetString("Reference", Culture);
         public static string ReferenceHaveLockedObjects => ResourceManager.GetString("ReferenceHaveLockedObjects", Culture);
+        public static string ObjectNotFound => ResourceManager.GetString("ObjectNotFound", Culture);
         public static string ReferenceNotFoundId => ResourceManager.GetString("ReferenceNotFoundId", Culture);
         public static string ReferenceNotSpecified => ResourceManager.GetString("ReferenceNotSpecified", Culture);
         public static string RefreshUsersAccessLevelsActionName => ResourceManager.GetString("RefreshUsersAccessLevelsActionName", Culture);

@@ -45,16 +45,6 @@ namespace SelroLia.DOCs.Data.Logging.AccessesLog
         [EnumMember]
         ChangeReferenceObjectAccessDenied = 14,
         [EnumMember]
-        DeleteReferenceObjectVersionDenied = 15,
-        /// <summary>
-        /// Access rights changes: a user's rights changed, rights added to an object, and rights
-        /// added to a rights table with no object.
-        /// </summary>
-        [EnumMember]
-        ChangeUserRights = 16,
-        [EnumMember]
-        AddUserRights = 17,
-        [EnumMember]
-        AddRightsTableWithouObjectId = 18
+        DeleteReferenceObjectVersionDenied = 15
     }
 }

@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 		{
 			foreach (var groupId in info.GetParameterGroups())
 			{
-				HashSet<int> groupObjects = info.GetGroupObjects(groupId, withSimplePackets: true);
+				HashSet<int> groupObjects = info.GetGroupObjects(groupId, withDependentObjects: true);
 				if (checkOutParameters.MarkAsDeleted)
 					LogGroupObjectDelete(groupId, groupObjects);
 				else

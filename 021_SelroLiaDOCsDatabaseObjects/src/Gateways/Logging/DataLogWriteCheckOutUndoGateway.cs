@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 		{
 			foreach (int groupId in info.GetParameterGroups())
 			{
-				HashSet<int> groupObjects = info.GetGroupObjects(parameterGroupId: groupId, withSimplePackets: true);
+				HashSet<int> groupObjects = info.GetGroupObjects(groupId: groupId, withDependentObjects: true);
 				LogGroupObjectCheckoutUndo(groupId, groupObjects, objects);
 			}
 		}

@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 				ParameterGroupCollection parameterGroupCollection = parameterGroupsGateway.GetParameterGroupTree(
 						changedGroupId,
 						LoadChildParameterGroupsMode.All,
-						loadParameters: true);
+						parameters: true);
 				// A group whose tree cannot be loaded is skipped without logging.
 				if (parameterGroupCollection == null)
 				{
@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 				{
 					// Objects of descendant groups are counted toward this group as well; a null
 					// set means none of its objects were checked in.
-					HashSet<int>? checkedGroupObjects = checkedInGroups.GetGroupObjects(parameterGroup.Id, includeDescendantsGroups: true);
+					HashSet<int>? checkedGroupObjects = checkedInGroups.GetGroupObjects(parameterGroup.Id, withDependentObjects: true);
 					if (checkedGroupObjects is not null)
 					{
 						WriteDesktopParameterGroupDataLog(parameterGroup, parameterGroupCollection, checkedGroupObjects, logSession, checkinParameters);
@@ -88,7 +88,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 			// deleted ones, so their current values can be described in the log.
 			DataLoadSettings loadSettings = new DataLoadSettings
 			{
-				Deleted = DeletedLoadSettings.LoadOnlyNotDeleted,
+				Deleted = DeletedLoadSettings.NotLoad,
 				SearchTerms = new TermGroup(TermGroupItemType.And),
 				States = new List<ReferenceDataObject.States>
 				{

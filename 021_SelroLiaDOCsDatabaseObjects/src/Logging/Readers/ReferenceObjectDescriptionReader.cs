@@ -14,6 +14,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.LogSync.Readers;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects.Database;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Logging.Readers
 {
@@ -239,7 +240,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Readers
 
         private void ReadLinkedObjects(IEnumerable<ObjectVersion> objectVersions, Dictionary<int, ReferenceObjectDescription> referenceObjectDescriptions)
         {
-            ICollection<LinkedObjectsReadParameters> readParameters = objectVersions.Select(x => new LinkedObjectsReadParameters(_referenceId, _reference.SupportsDesktop, x.ObjectId) { LoadVersion = x.Version })
+            ICollection<LinkedObjectsReadParameters> readParameters = objectVersions.Select(x => new LinkedObjectsReadParameters(_referenceId, _reference.SupportsDesktop, x.ObjectId) { ObjectVersion = x.Version })
                     .TakeCollection();
 
             Dictionary<int, ReferenceObjectDescription>.ValueCollection referenceObjectDescription = referenceObjectDescriptions.Values;
@@ -569,8 +570,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Readers
         {
             DataLoadSettings loadSettings = new DataLoadSettings
             {
-                Deleted = DeletedLoadSettings.Any,
-                LoadMode = DataLoadSettings.LoadingMode.AllRecords,
+                Deleted = DeletedLoadSettings.Load,
+                LoadMode = DataLoadSettings.LoadingMode.Select,
                 LoadVersion = loadVersion,
                 States = new List<ReferenceDataObject.States>
                 {

@@ -120,7 +120,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.XmlDescription.DataLog.Access
 			if (referenceId == 0 || objectId == 0)
 				return System.Guid.Empty;
 
-			var groupsGateway = new ParameterGroupsGateway(database);
+			var groupsGateway = new ParameterGroupsGateway(database, null);
 
 			var parameterGroup = groupsGateway.GetParameterGroup(referenceId, true);
 
@@ -140,7 +140,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.XmlDescription.DataLog.Access
 			{
 				using (var session = database.CreateSession())
 				{
-					var referenceGuid = new ParameterGroupsGateway(session.Database).GetParameterGroup(referenceId, true).Key.Guid;
+					var referenceGuid = new ParameterGroupsGateway(session.Database, null).GetParameterGroup(referenceId, true).Key.Guid;
 
 					return referenceGuid;
 				}
