@@ -80,7 +80,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 			ReferenceObjectDescriptionReader descriptionReader = new ReferenceObjectDescriptionReader(Database, Session, parameterGroup.Id);
 
 			List<int> parameterGroupParameterIds = parameterGroupCollection
-				.SelectMany(pgc => pgc.Parameters.Select(p => p.Id))
+				.SelectMany(pgc => pgc.Parameters.Select(p => p.Key.Id))
 				.ToList();
 			DataLogParameterGroup logParameterGroup = new DataLogParameterGroup(parameterGroup, parameterGroupCollection);
 			ReferenceGateway referenceGateway = new ReferenceGateway(this, parameterGroup);
@@ -114,13 +114,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 			List<(DataLogContext logContext, ReferenceObjectDescription objectDescription, DataLogCheckinParameters checkinParameters)> values
 				= new List<(DataLogContext, ReferenceObjectDescription, DataLogCheckinParameters)>(checkedObjectsData.Count);
 
-			List<ObjectVersion> objectsVersions = checkedObjectsData.Select(o => new ObjectVersion(o.Id, o.Version)).ToList();
+			List<ObjectVersion> objectsVersions = checkedObjectsData.Select(o => new ObjectVersion(o.Key.Id, o.Version)).ToList();
 			// Descriptions are read for the exact version each object was loaded with, and looked
 			// up by id below; the indexer throws if an id has no description.
 			Dictionary<int, ReferenceObjectDescription> checkedInReferenceObjectsData = descriptionReader.GetReferenceObjects(objectsVersions);
 			foreach (ReferenceDataObject dataObject in checkedObjectsData)
 			{
-				ReferenceObjectDescription objectDescription = checkedInReferenceObjectsData[dataObject.Id];
+				ReferenceObjectDescription objectDescription = checkedInReferenceObjectsData[dataObject.Key.Id];
 				LogClassObject classObject = new LogClassObject(ClassesCache.GetOrAdd(dataObject.ClassId));
 				DataLogContext dataLogContext = new DataLogContext(logParameterGroup, classObject, logSession, ObjectActionDateTimeProvider, EventGuidProvider);
 				values.Add((dataLogContext, objectDescription, checkinParameters));

@@ -30,11 +30,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Readers
 			var result = new List<LogLink>(0);
 			// Linked rows are read through the transactional gateway, while catalogue structure is
 			// read through a separate one without a transaction.
-			using ( var dbGateway = DatabaseGateway.CreateDefaultGateway ( openConnection: true ) )
-			using ( var dbGatewayInner = DatabaseGateway.CreateDefaultGateway ( openConnection: false ) )
+			using ( var dbGateway = DatabaseGateway.CreateDefaultGateway ( isNeedTransaction:true ) )
+			using ( var dbGatewayInner = DatabaseGateway.CreateDefaultGateway ( isNeedTransaction: false ) )
 			{
 				ParameterGroupsGateway parameterGroupsGatewayReadOnly = new ParameterGroupsGateway ( dbGatewayInner, _clientSession );
-				ParameterGroupCollection parameterGroups = parameterGroupsGatewayReadOnly.GetParameterGroupTree ( loadParams.ReferenceId, LoadChildParameterGroupsMode.All, false );
+				ParameterGroupCollection parameterGroups = parameterGroupsGatewayReadOnly.GetParameterGroupTree ( loadParams.ReferenceId, ParameterGroupsGateway.IncludeSlaveLinks.All, false );
 				// The tree must contain exactly one root group with MasterGroupId 0; otherwise
 				// Single throws.
 				var masterGroup = parameterGroups.Single ( pg => pg.MasterGroupId == 0 );
@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Readers
 					var standartLinkedObjectsReader = new StandartLinkedObjectsReader(dbGateway, parameterGroupsGateway)
 						;
 					return standartLinkedObjectsReader.GetLinkedObjects(loadParams, masterGroup, linkParameter);
-				case LinkType.AnyReference:
+				case LinkType.ManyReferences:
 				var anyReferencesLinkedObjectsReader = new AnyReferencesLinkedObjectsReader(dbGateway, parameterGroupsGateway)
 					;
 					return anyReferencesLinkedObjectsReader.GetLinkedObjects(loadParams, linkParameter);

@@ -240,7 +240,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Readers
 
         private void ReadLinkedObjects(IEnumerable<ObjectVersion> objectVersions, Dictionary<int, ReferenceObjectDescription> referenceObjectDescriptions)
         {
-            ICollection<LinkedObjectsReadParameters> readParameters = objectVersions.Select(x => new LinkedObjectsReadParameters(_referenceId, _reference.SupportsDesktop, x.ObjectId) { ObjectVersion = x.Version })
+            ICollection<LinkedObjectsReadParameters> readParameters = objectVersions.Select(x => new LinkedObjectsReadParameters(_referenceId, _reference.SupportsDesktop, x.ObjectId) { LoadVersion = x.Version })
                     .TakeCollection();
 
             Dictionary<int, ReferenceObjectDescription>.ValueCollection referenceObjectDescription = referenceObjectDescriptions.Values;
