@@ -94,6 +94,8 @@ namespace SelroLia.DOCs.Database
 
 		public static EscapedValue EscapeDateTime(this ParameterManager query, DateTime value) => query.Escape(value);
 
+		public static EscapedValue EscapeXML(this ParameterManager query, string value) => query.Escape(value, ParameterTypeId.XML, true);
+
 		/// <summary>
 		/// Дата и время со смещением: значение приводится к UTC (или к местному времени) и передается
 		/// параметром типа "дата и время со смещением".

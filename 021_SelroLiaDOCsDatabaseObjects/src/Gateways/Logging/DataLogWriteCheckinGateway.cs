@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 				ParameterGroupCollection parameterGroupCollection = parameterGroupsGateway.GetParameterGroupTree(
 						changedGroupId,
 						LoadChildParameterGroupsMode.All,
-						loadParameters: true);
+						parameters: true);
 				// A group whose tree cannot be loaded is skipped without logging.
 				if (parameterGroupCollection == null)
 				{
@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 				{
 					// Objects of descendant groups are counted toward this group as well; a null
 					// set means none of its objects were checked in.
-					HashSet<int>? checkedGroupObjects = checkedInGroups.GetGroupObjects(parameterGroup.Id, includeDescendantsGroups: true);
+					HashSet<int>? checkedGroupObjects = checkedInGroups.GetGroupObjects(parameterGroup.Id, withDependentObjects: true);
 					if (checkedGroupObjects is not null)
 					{
 						WriteDesktopParameterGroupDataLog(parameterGroup, parameterGroupCollection, checkedGroupObjects, logSession, checkinParameters);
@@ -80,7 +80,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 			ReferenceObjectDescriptionReader descriptionReader = new ReferenceObjectDescriptionReader(Database, Session, parameterGroup.Id);
 
 			List<int> parameterGroupParameterIds = parameterGroupCollection
-				.SelectMany(pgc => pgc.Parameters.Select(p => p.Id))
+				.SelectMany(pgc => pgc.Parameters.Select(p => p.Key.Id))
 				.ToList();
 			DataLogParameterGroup logParameterGroup = new DataLogParameterGroup(parameterGroup, parameterGroupCollection);
 			ReferenceGateway referenceGateway = new ReferenceGateway(this, parameterGroup);
@@ -88,7 +88,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 			// deleted ones, so their current values can be described in the log.
 			DataLoadSettings loadSettings = new DataLoadSettings
 			{
-				Deleted = DeletedLoadSettings.LoadOnlyNotDeleted,
+				Deleted = DeletedLoadSettings.NotLoad,
 				SearchTerms = new TermGroup(TermGroupItemType.And),
 				States = new List<ReferenceDataObject.States>
 				{
@@ -114,13 +114,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 			List<(DataLogContext logContext, ReferenceObjectDescription objectDescription, DataLogCheckinParameters checkinParameters)> values
 				= new List<(DataLogContext, ReferenceObjectDescription, DataLogCheckinParameters)>(checkedObjectsData.Count);
 
-			List<ObjectVersion> objectsVersions = checkedObjectsData.Select(o => new ObjectVersion(o.Id, o.Version)).ToList();
+			List<ObjectVersion> objectsVersions = checkedObjectsData.Select(o => new ObjectVersion(o.Key.Id, o.Version)).ToList();
 			// Descriptions are read for the exact version each object was loaded with, and looked
 			// up by id below; the indexer throws if an id has no description.
 			Dictionary<int, ReferenceObjectDescription> checkedInReferenceObjectsData = descriptionReader.GetReferenceObjects(objectsVersions);
 			foreach (ReferenceDataObject dataObject in checkedObjectsData)
 			{
-				ReferenceObjectDescription objectDescription = checkedInReferenceObjectsData[dataObject.Id];
+				ReferenceObjectDescription objectDescription = checkedInReferenceObjectsData[dataObject.Key.Id];
 				LogClassObject classObject = new LogClassObject(ClassesCache.GetOrAdd(dataObject.ClassId));
 				DataLogContext dataLogContext = new DataLogContext(logParameterGroup, classObject, logSession, ObjectActionDateTimeProvider, EventGuidProvider);
 				values.Add((dataLogContext, objectDescription, checkinParameters));

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.DatabaseObjects;
+using MasterServerLog = SelroLia.DOCs.DatabaseObjects.Fields.MasterServerLog;
 using ValuesToEscapedConverter = SelroLia.DOCs.Database.ValuesToEscapedConverter;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
@@ -28,7 +29,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 			if( logs == null || logs.RowCount == 0 )
 				return;
 
-			var query = new InsertMultipleRowsQueryBuilder( SystemTables.MasterServerLog, Database, paramMaxValuesInString: 9, paramMaxRowsInOneQuery: 4 );
+			var query = new InsertMultipleRowsQueryBuilder( SystemTables.MasterServerLog, Database, 9, 4 );
 			query.AddField<MasterServerLog>( MasterServerLog.EventTime );
 			query.AddField<MasterServerLog>( MasterServerLog.Transaction );
 			query.AddField<MasterServerLog>( MasterServerLog.EventType );
