@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.Data
 	/// </summary>
 	[DataContract]
 	[DebuggerDisplay("{Key.Id} '{Caption}' ({TableName}) [{GroupType}]")]
-	public class ParameterGroup : ICloneable
+	public partial class ParameterGroup : ICloneable
 	{
 		private GuidKey _key = new GuidKey();
 
@@ -238,13 +238,6 @@ namespace SelroLia.DOCs.Data
 		}
 
 		/// <summary>
-		/// A reference or a one-to-many table can hold extended parameters.
-		/// </summary>
-		[XmlIgnore]
-		public virtual bool SupportsExtendedParameters =>
-			GroupType == ParameterGroupType.Reference || GroupType == ParameterGroupType.TableOneToMany;
-
-		/// <summary>
 		/// Copies every setting of another group (a deep copy of its key, parameters and indexes).
 		/// </summary>
 		public virtual void Assign(object source)
@@ -281,6 +274,7 @@ namespace SelroLia.DOCs.Data
 			SystemParameters = group.SystemParameters?.ToList();
 			Parameters = (ParameterInfoCollection)group.Parameters?.Clone();
 			Indexes = group.Indexes?.Select(index => (Index)index.Clone()).ToList();
+			AssignServerSettings(group);
 		}
 
 		/// <summary>

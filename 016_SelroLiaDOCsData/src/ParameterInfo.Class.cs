@@ -16,7 +16,7 @@ namespace SelroLia.DOCs.Data
 	/// </summary>
 	[DataContract]
 	[DebuggerDisplay("{GroupId}:{Key.Id} '{Caption}' ('{FieldName}') [{ParameterType}] [{SystemType}]")]
-	public class ParameterInfo : ICloneable
+	public partial class ParameterInfo : ICloneable
 	{
 		/// <summary>
 		/// Prefix of the column name given to a parameter that has no name of its own.
@@ -350,6 +350,7 @@ namespace SelroLia.DOCs.Data
 			UserControl = parameterInfo.UserControl;
 			RangeInfo = (RangeInfo)parameterInfo.RangeInfo?.Clone();
 			PreviousState = parameterInfo.PreviousState;
+			AssignServerSettings(parameterInfo);
 		}
 
 		/// <summary>

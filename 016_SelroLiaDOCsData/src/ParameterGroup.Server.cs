@@ -1,0 +1,448 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Xml;
+using System.Xml.Serialization;
+
+namespace SelroLia.DOCs.Data
+{
+	/// <summary>
+	/// The settings of a group that the server reads from and writes to the parameter groups
+	/// table (ParameterGroupsGateway), the data loaded beside them (signature types, events,
+	/// objects instances, extended parameters storage) and what follows from them.
+	/// </summary>
+	public partial class ParameterGroup
+	{
+		/// <summary>
+		/// Prefix of the table name given to a group whose caption yields no name.
+		/// </summary>
+		public const string TableNamePrefix = "Table_";
+
+		/// <summary>
+		/// Prefix of the table name of a link group whose caption yields no name.
+		/// </summary>
+		public const string LinkTableNamePrefix = "Link_";
+
+		/// <summary>
+		/// Prefix of the table name of a hierarchy table whose caption yields no name.
+		/// </summary>
+		public const string HierarchyTableNamePrefix = "Hierarchy_";
+
+		[DataMember(Order = 30, EmitDefaultValue = false)]
+		[XmlAttribute]
+		[DefaultValue(ParameterGroupVisibility.Invisible)]
+		public virtual ParameterGroupVisibility Visibility { get; set; }
+
+		/// <summary>
+		/// Changes of the objects are written to the data log (table LogDataTableName).
+		/// </summary>
+		[DataMember(Order = 31, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool LogData { get; set; }
+
+		/// <summary>
+		/// Table of the data log of a reference; empty until the log table is made.
+		/// </summary>
+		[DataMember(Order = 32, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual string LogDataTableName { get; set; }
+
+		[DataMember(Order = 33, EmitDefaultValue = false)]
+		public virtual byte[] Icon { get; set; }
+
+		/// <summary>
+		/// Format of the object's name built from its parameters.
+		/// </summary>
+		[DataMember(Order = 34, EmitDefaultValue = false)]
+		public virtual string ObjectFormat { get; set; }
+
+		/// <summary>
+		/// Deleted objects go to the recycle bin first.
+		/// </summary>
+		[DataMember(Order = 35, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsRecycleBin { get; set; }
+
+		/// <summary>
+		/// Objects can be made from prototypes.
+		/// </summary>
+		[DataMember(Order = 36, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsPrototype { get; set; }
+
+		/// <summary>
+		/// Objects have an owner (OwnerID column).
+		/// </summary>
+		[DataMember(Order = 37, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsOwner { get; set; }
+
+		/// <summary>
+		/// Objects pass through the stages of a scheme (SchemeId, DefaultStageId).
+		/// </summary>
+		[DataMember(Order = 38, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsStages { get; set; }
+
+		/// <summary>
+		/// Objects have revisions (version number column).
+		/// </summary>
+		[DataMember(Order = 39, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsRevisions { get; set; }
+
+		/// <summary>
+		/// The group holds extended parameters (values in the extended values tables).
+		/// </summary>
+		[DataMember(Order = 40, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsExtendedParameters { get; set; }
+
+		/// <summary>
+		/// Objects carry a mandatory access level (DefaultAccessLevel for new ones).
+		/// </summary>
+		[DataMember(Order = 41, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsMandatoryAccess { get; set; }
+
+		/// <summary>
+		/// The reference is the master of an objects instances pair: its objects have instances
+		/// in another reference (ObjectsInstancesData).
+		/// </summary>
+		[DataMember(Order = 42, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsObjectsInstances { get; set; }
+
+		/// <summary>
+		/// The reference holds the instances of another reference's objects.
+		/// </summary>
+		[DataMember(Order = 43, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool IsObjectsInstancesImpl { get; set; }
+
+		/// <summary>
+		/// Parameters of the group may be encrypted.
+		/// </summary>
+		[DataMember(Order = 44, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsEncryption { get; set; }
+
+		/// <summary>
+		/// Objects have begin and end dates of activity.
+		/// </summary>
+		[DataMember(Order = 45, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsActivityDates { get; set; }
+
+		/// <summary>
+		/// Objects have applicability settings.
+		/// </summary>
+		[DataMember(Order = 46, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsApplicability { get; set; }
+
+		/// <summary>
+		/// Users may change the class of an object.
+		/// </summary>
+		[DataMember(Order = 47, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool CanChangeClass { get; set; }
+
+		/// <summary>
+		/// A link shown from both of its sides as the same link.
+		/// </summary>
+		[DataMember(Order = 48, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool DoubleDirectionLink { get; set; }
+
+		/// <summary>
+		/// A link whose rows have a direction (Direction and IsDeleted columns of the link table).
+		/// </summary>
+		[DataMember(Order = 49, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool IsAsymmetricLink { get; set; }
+
+		[DataMember(Order = 50, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual Guid RevisionNamingRuleGuid { get; set; }
+
+		[DataMember(Order = 51, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual Guid ConfiguratorGuid { get; set; }
+
+		/// <summary>
+		/// Unique index that identifies the objects.
+		/// </summary>
+		[DataMember(Order = 52, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual int UniqueIndexId { get; set; }
+
+		/// <summary>
+		/// Stage scheme of the objects.
+		/// </summary>
+		[DataMember(Order = 53, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual int SchemeId { get; set; }
+
+		/// <summary>
+		/// Stage given to new objects.
+		/// </summary>
+		[DataMember(Order = 54, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual int DefaultStageId { get; set; }
+
+		/// <summary>
+		/// Mandatory access level given to new objects.
+		/// </summary>
+		[DataMember(Order = 55, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual int DefaultAccessLevel { get; set; }
+
+		[DataMember(Order = 56, EmitDefaultValue = false)]
+		public virtual string SelectionPath { get; set; }
+
+		[DataMember(Order = 57, EmitDefaultValue = false)]
+		[XmlAttribute]
+		[DefaultValue(LinkRequired.NotRequired)]
+		public virtual LinkRequired LinkRequired { get; set; }
+
+		/// <summary>
+		/// Filter of a search query link.
+		/// </summary>
+		[DataMember(Order = 58, EmitDefaultValue = false)]
+		public virtual string SearchQueryLinkFilter { get; set; }
+
+		[DataMember(Order = 59, EmitDefaultValue = false)]
+		public virtual string SearchQueryLinkPathToFilter { get; set; }
+
+		/// <summary>
+		/// Guid of the access group given to an object's author (AuthorAccessGroupId is resolved
+		/// from it when it is 0, e.g. after an import).
+		/// </summary>
+		[DataMember(Order = 60, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual Guid AuthorAccessGroup { get; set; }
+
+		/// <summary>
+		/// The table name was made from the caption, not given.
+		/// </summary>
+		[DataMember(Order = 61, EmitDefaultValue = false)]
+		[XmlIgnore]
+		public virtual bool TableNameGenerated { get; set; }
+
+		/// <summary>
+		/// Settings of signing the objects.
+		/// </summary>
+		[DataMember(Order = 62, EmitDefaultValue = false)]
+		public virtual string SigningParametersData { get; set; }
+
+		/// <summary>
+		/// Signature types of the group; null when they were not loaded.
+		/// </summary>
+		[DataMember(Order = 63, EmitDefaultValue = false)]
+		[XmlIgnore]
+		public virtual List<SignatureType> SignatureTypes { get; set; }
+
+		/// <summary>
+		/// Ids of the group's own signature types; null when every type applies.
+		/// </summary>
+		[DataMember(Order = 64, EmitDefaultValue = false)]
+		[XmlIgnore]
+		public virtual List<int> SignatureTypeIds { get; set; }
+
+		/// <summary>
+		/// The objects instances pair of the group; null when it was not loaded.
+		/// </summary>
+		[DataMember(Order = 65, EmitDefaultValue = false)]
+		public virtual ObjectsInstancesData ObjectsInstancesData { get; set; }
+
+		/// <summary>
+		/// Storage of the extended parameter values; null for the default storage.
+		/// </summary>
+		[DataMember(Order = 66, EmitDefaultValue = false)]
+		[XmlIgnore]
+		public virtual ExtendedParametersStorage ExtendedParametersStorage { get; set; }
+
+		/// <summary>
+		/// User events of the group; null when they were not loaded.
+		/// </summary>
+		[DataMember(Order = 67, EmitDefaultValue = false)]
+		public virtual List<ParameterGroupEvent> UserEvents { get; set; }
+
+		/// <summary>
+		/// Event handlers of the group; null when they were not loaded.
+		/// </summary>
+		[DataMember(Order = 68, EmitDefaultValue = false)]
+		public virtual List<ParameterGroupEventHandler> EventHandlers { get; set; }
+
+		/// <summary>
+		/// A link group shown from its slave side (master and slave exchanged).
+		/// </summary>
+		[XmlIgnore]
+		public virtual bool Swapped { get; set; }
+
+		/// <summary>
+		/// Атрибуты XML, не сопоставленные свойствам (settings written as raw attributes by old
+		/// export files).
+		/// </summary>
+		[XmlAnyAttribute]
+		public XmlAttribute[] XAttributes { get; set; }
+
+		/// <summary>
+		/// A one-to-many table: a list of objects kept inside each object of the reference
+		/// (rows refer to their owner by ParentId).
+		/// </summary>
+		[XmlIgnore]
+		public bool IsObjectsList => GroupType == ParameterGroupType.TableOneToMany;
+
+		/// <summary>
+		/// A link where a master object links to one slave object at most.
+		/// </summary>
+		[XmlIgnore]
+		public bool IsLinkToOne => IsLink && (LinkType == LinkType.ManyToOne || LinkType == LinkType.OneToOne);
+
+		/// <summary>
+		/// A link where a slave object is linked from one master object at most.
+		/// </summary>
+		[XmlIgnore]
+		public bool IsLinkFromOne => IsLink && (LinkType == LinkType.OneToMany || LinkType == LinkType.OneToOne);
+
+		/// <summary>
+		/// A link with a "one" side, whose rows must be checked against that limit.
+		/// </summary>
+		[XmlIgnore]
+		public bool IsLinkLimited => IsLinkToOne || IsLinkFromOne;
+
+		/// <summary>
+		/// A link kept in its own link table between two references (not an any-reference or a
+		/// search query link).
+		/// </summary>
+		[XmlIgnore]
+		public bool IsPlainLink
+		{
+			get
+			{
+				if (!IsLink)
+					return false;
+
+				switch (LinkType)
+				{
+					case LinkType.ManyToMany:
+					case LinkType.OneToMany:
+					case LinkType.OneToOne:
+					case LinkType.ManyToOne:
+						return true;
+					default:
+						return false;
+				}
+			}
+		}
+
+		/// <summary>
+		/// A link that misses one of its groups: no master group, or no slave group where the link
+		/// needs one (any-reference and search query links have none).
+		/// </summary>
+		[XmlIgnore]
+		public bool IsCorruptedLink
+		{
+			get
+			{
+				if (!IsLink)
+					return false;
+
+				if (MasterGroupId <= 0)
+					return true;
+
+				return SlaveGroupId <= 0 && LinkType != LinkType.AnyReference && LinkType != LinkType.SearchQuery;
+			}
+		}
+
+		/// <summary>
+		/// Table name used when the caption yields none: the prefix of the group's kind and its id.
+		/// </summary>
+		[XmlIgnore]
+		public string DefaultTableName => GetTableNamePrefix() + Key.Id;
+
+		/// <summary>
+		/// Access rights are checked for the objects (CheckAccess is not None).
+		/// </summary>
+		public bool IsAccessEnabled() => CheckAccess != 0;
+
+		public bool IsAccessDisabled() => !IsAccessEnabled();
+
+		public string GetCaption() => string.IsNullOrEmpty(Caption) ? TableName : Caption;
+
+		public string GetTableNamePrefix()
+		{
+			switch (GroupType)
+			{
+				case ParameterGroupType.Link:
+					return LinkTableNamePrefix;
+				case ParameterGroupType.HierarchyTable:
+					return HierarchyTableNamePrefix;
+				default:
+					return TableNamePrefix;
+			}
+		}
+
+		/// <summary>
+		/// The index of the group with the given id; null when it is not there or the indexes were
+		/// not loaded.
+		/// </summary>
+		public Index FindIndex(int indexId) => Indexes?.FirstOrDefault(index => index.Key != null && index.Key.Id == indexId);
+
+		/// <summary>
+		/// The hierarchy of a reference's objects is fixed once the reference exists; other groups
+		/// follow their reference.
+		/// </summary>
+		public bool CanChangeHierarchyType(ParameterGroupHierarchyType hierarchyType) =>
+			hierarchyType == HierarchyType || GroupType != ParameterGroupType.Reference;
+
+		private void AssignServerSettings(ParameterGroup group)
+		{
+			Visibility = group.Visibility;
+			LogData = group.LogData;
+			LogDataTableName = group.LogDataTableName;
+			Icon = (byte[])group.Icon?.Clone();
+			ObjectFormat = group.ObjectFormat;
+			SupportsRecycleBin = group.SupportsRecycleBin;
+			SupportsPrototype = group.SupportsPrototype;
+			SupportsOwner = group.SupportsOwner;
+			SupportsStages = group.SupportsStages;
+			SupportsRevisions = group.SupportsRevisions;
+			SupportsExtendedParameters = group.SupportsExtendedParameters;
+			SupportsMandatoryAccess = group.SupportsMandatoryAccess;
+			SupportsObjectsInstances = group.SupportsObjectsInstances;
+			IsObjectsInstancesImpl = group.IsObjectsInstancesImpl;
+			SupportsEncryption = group.SupportsEncryption;
+			SupportsActivityDates = group.SupportsActivityDates;
+			SupportsApplicability = group.SupportsApplicability;
+			CanChangeClass = group.CanChangeClass;
+			DoubleDirectionLink = group.DoubleDirectionLink;
+			IsAsymmetricLink = group.IsAsymmetricLink;
+			RevisionNamingRuleGuid = group.RevisionNamingRuleGuid;
+			ConfiguratorGuid = group.ConfiguratorGuid;
+			UniqueIndexId = group.UniqueIndexId;
+			SchemeId = group.SchemeId;
+			DefaultStageId = group.DefaultStageId;
+			DefaultAccessLevel = group.DefaultAccessLevel;
+			SelectionPath = group.SelectionPath;
+			LinkRequired = group.LinkRequired;
+			SearchQueryLinkFilter = group.SearchQueryLinkFilter;
+			SearchQueryLinkPathToFilter = group.SearchQueryLinkPathToFilter;
+			AuthorAccessGroup = group.AuthorAccessGroup;
+			TableNameGenerated = group.TableNameGenerated;
+			SigningParametersData = group.SigningParametersData;
+			SignatureTypes = group.SignatureTypes?.ToList();
+			SignatureTypeIds = group.SignatureTypeIds?.ToList();
+			ObjectsInstancesData = group.ObjectsInstancesData?.Clone();
+			ExtendedParametersStorage = group.ExtendedParametersStorage;
+			UserEvents = group.UserEvents?.ToList();
+			EventHandlers = group.EventHandlers?.ToList();
+			Swapped = group.Swapped;
+			XAttributes = group.XAttributes;
+		}
+	}
+}
