@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Xml;
 using System.Xml.Serialization;
+using SelroLia.DOCs.Common.Exceptions;
 
 namespace SelroLia.DOCs.Data
 {
@@ -278,6 +279,13 @@ namespace SelroLia.DOCs.Data
 		public virtual List<ParameterGroupEventHandler> EventHandlers { get; set; }
 
 		/// <summary>
+		/// Objects of the reference are synchronised with the nomenclature.
+		/// </summary>
+		[DataMember(Order = 69, EmitDefaultValue = false)]
+		[XmlAttribute]
+		public virtual bool SupportsNomenclature { get; set; }
+
+		/// <summary>
 		/// A link group shown from its slave side (master and slave exchanged).
 		/// </summary>
 		[XmlIgnore]
@@ -400,6 +408,110 @@ namespace SelroLia.DOCs.Data
 		public bool CanChangeHierarchyType(ParameterGroupHierarchyType hierarchyType) =>
 			hierarchyType == HierarchyType || GroupType != ParameterGroupType.Reference;
 
+		/// <summary>
+		/// The cardinality of a link as seen from the side the group is shown from: a swapped
+		/// link reads one-to-many as many-to-one and back.
+		/// </summary>
+		public LinkType GetLinkType()
+		{
+			if (!Swapped)
+				return LinkType;
+
+			switch (LinkType)
+			{
+				case LinkType.OneToMany:
+					return LinkType.ManyToOne;
+				case LinkType.ManyToOne:
+					return LinkType.OneToMany;
+				default:
+					return LinkType;
+			}
+		}
+
+		/// <summary>
+		/// First import pass, before the group is saved: registers the group in the context and
+		/// marks stage 1. A group that exists already (merge) keeps its table. Ids of other
+		/// objects are remapped in the later passes, once they are registered.
+		/// </summary>
+		public void ReplaceImportedFirstStage(IImportContext context, ParameterGroup destinationGroup)
+		{
+			if (destinationGroup != null)
+			{
+				TableName = destinationGroup.TableName;
+			}
+			else if (!string.IsNullOrEmpty(TableName) && string.Equals(TableName, DefaultTableName, StringComparison.OrdinalIgnoreCase))
+			{
+				// A name made from the source id is made again from the new id when saved.
+				TableName = string.Empty;
+			}
+
+			Key = context.RegisterExistingImportedObject(Key, ImportedObjectType.ParameterGroup);
+			context.SetReplaceImportedStage(Key.Guid, 1);
+		}
+
+		/// <summary>
+		/// Second import pass, after every group and parameter is saved: maps the owner group, the
+		/// default parameter, the stage scheme, the default stage and the signature types to the
+		/// imported ones. An owner group that can't be found throws InvalidStructureException;
+		/// other ids without a match keep their value. The slave group of a link is mapped in the
+		/// third pass.
+		/// </summary>
+		public void ReplaceImportedSecondStage(IImportContext context)
+		{
+			context.SetReplaceImportedStage(Key.Guid, 2);
+
+			if (MasterGroupId != 0)
+			{
+				int newMasterGroupId = context.FindNewObject(MasterGroupId, ImportedObjectType.ParameterGroup);
+				if (newMasterGroupId == 0)
+					throw new InvalidStructureException(string.Format(ServerResources.Strings.Texts.ImportedParameterGroupNotFound, MasterGroupId));
+				MasterGroupId = newMasterGroupId;
+			}
+
+			DefaultParameterId = FindNewId(context, DefaultParameterId, ImportedObjectType.Parameter);
+			SchemeId = FindNewId(context, SchemeId, ImportedObjectType.Scheme);
+			DefaultStageId = FindNewId(context, DefaultStageId, ImportedObjectType.Stage);
+
+			if (SignatureTypeIds != null)
+				SignatureTypeIds = SignatureTypeIds.Select(id => FindNewId(context, id, ImportedObjectType.SignatureType)).ToList();
+		}
+
+		/// <summary>
+		/// Third import pass, after every reference of the import is saved: points a link at the
+		/// imported slave group. Returns (and reports in updated) whether the group changed and
+		/// must be saved again.
+		/// </summary>
+		public bool ReplaceImportedThirdStage(IImportContext context, ParameterGroup destinationGroup, out bool updated)
+		{
+			context.SetReplaceImportedStage(Key.Guid, 3);
+
+			updated = false;
+			if (IsLink && SlaveGroupId != 0)
+			{
+				int newSlaveGroupId = FindNewId(context, SlaveGroupId, ImportedObjectType.ParameterGroup);
+				// A slave reference outside the import keeps the one the existing link has.
+				if (newSlaveGroupId == SlaveGroupId && destinationGroup != null && destinationGroup.SlaveGroupId != 0)
+					newSlaveGroupId = destinationGroup.SlaveGroupId;
+
+				if (newSlaveGroupId != SlaveGroupId)
+				{
+					SlaveGroupId = newSlaveGroupId;
+					updated = true;
+				}
+			}
+
+			return updated;
+		}
+
+		private static int FindNewId(IImportContext context, int oldId, ImportedObjectType type)
+		{
+			if (oldId == 0)
+				return 0;
+
+			int newId = context.FindNewObject(oldId, type);
+			return newId != 0 ? newId : oldId;
+		}
+
 		private void AssignServerSettings(ParameterGroup group)
 		{
 			Visibility = group.Visibility;
@@ -441,6 +553,7 @@ namespace SelroLia.DOCs.Data
 			ExtendedParametersStorage = group.ExtendedParametersStorage;
 			UserEvents = group.UserEvents?.ToList();
 			EventHandlers = group.EventHandlers?.ToList();
+			SupportsNomenclature = group.SupportsNomenclature;
 			Swapped = group.Swapped;
 			XAttributes = group.XAttributes;
 		}
