@@ -6,6 +6,7 @@ using System.Runtime.Serialization;
 using System.Xml;
 using System.Xml.Serialization;
 using SelroLia.DOCs.Common.Exceptions;
+using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Data
 {

@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Xml;
 using System.Xml.Serialization;
+using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Data
 {
