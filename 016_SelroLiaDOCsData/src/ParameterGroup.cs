@@ -212,6 +212,13 @@ namespace SelroLia.DOCs.Data
 		[XmlIgnore]
 		public bool HasSystemParameters => SystemParameters != null && SystemParameters.Count > 0;
 
+		/// <summary>
+		/// The groups and links of an object-instances structure this group belongs to (as master
+		/// or as instances reference); null when not loaded or the group has none.
+		/// </summary>
+		[DataMember(Order = 30, EmitDefaultValue = false)]
+		public virtual ObjectsInstancesData ObjectsInstancesData { get; set; }
+
 		[XmlIgnore]
 		public bool IsLink => GroupType == ParameterGroupType.Link;
 
@@ -279,6 +286,7 @@ namespace SelroLia.DOCs.Data
 			AuthorAccessGroupId = group.AuthorAccessGroupId;
 			UserControl = group.UserControl;
 			SystemParameters = group.SystemParameters?.ToList();
+			ObjectsInstancesData = group.ObjectsInstancesData;
 			Parameters = (ParameterInfoCollection)group.Parameters?.Clone();
 			Indexes = group.Indexes?.Select(index => (Index)index.Clone()).ToList();
 		}

@@ -103,5 +103,11 @@ namespace SelroLia.DOCs.Database
         PostgreSql15 = 0b0000_0000_0000_1000_0000_0000_0000_0000__0000_0000_0000_0000_0000_0000_0000_0000,
 
         PostgreSql16 = 0b0000_0000_0001_0000_0000_0000_0000_0000__0000_0000_0000_0000_0000_0000_0000_0000,
+
+        /// <summary>
+        /// Firebird has the bit above the PostgreSql range; the function and procedure names of
+        /// 021 carry Firebird aliases for it.
+        /// </summary>
+        Firebird = 0b0000_0001_0000_0000_0000_0000_0000_0000__0000_0000_0000_0000_0000_0000_0000_0000,
     }
 }

@@ -11,6 +11,7 @@ namespace SelroLia.DOCs.Common
         [EnumMember] SqlServer = 0,
         [EnumMember] Oracle = 1,
         [EnumMember] PostgreSql = 2,
+        [EnumMember] Firebird = 3,
         [EnumMember] Unknown = -1
     }
 }

@@ -20,6 +20,7 @@ using SelroLia.DOCs.Resources;
 
 using TextWriter = System.IO.TextWriter;
 using SelroLia.DOCs.Database.Update;
+using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Export.Objects;
 using System.Runtime.InteropServices;
 

@@ -173,7 +173,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
         /// </summary>
         public List<string> ErrorMessages { get; } = new List<string>();
 
-        protected ExportLog.ExportLogContext LogContext { get; set; }
+        protected Gateways.Logging.ExportLog.ExportLogContext LogContext { get; set; }
 
         /// <summary>
         /// Appends to _linkedReferenceOrders every linked reference that supports object instances

@@ -3,6 +3,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Queries
     using System;
     using System.Text;
     using SelroLia.DOCs.Database;
+    using SelroLia.DOCs.Database.Objects;
 
     /// <summary />
     public class TableExistsQuery : ItemExistsQuery

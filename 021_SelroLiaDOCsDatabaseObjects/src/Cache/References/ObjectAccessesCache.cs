@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 
+using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects.Import;
 
 namespace SelroLia.DOCs.DatabaseObjects.Cache.References

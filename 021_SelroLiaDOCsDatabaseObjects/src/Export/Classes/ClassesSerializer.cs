@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.Classes
 		private readonly ClassProperties[] _properties;
 		private readonly bool _isIncrementalMode;
 
-		public ClassesSerializer( TextDataWriter writer, ExportClassSettings settings = null, ExportMode mode = ExportMode.Full )
+		public ClassesSerializer( TextDataWriter writer, ExportClassSettings settings = null, ExportMode mode = ExportMode.Normal )
 		{
 			_writer = writer ?? throw new ArgumentNullException( nameof( writer ) );
 

@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.Parameters
 		/// settings limits which properties are written; when it is null, or has null Properties,
 		/// everything is written. parametersSettings limits which aliases are written.
 		/// </summary>
-		public ParametersSerializer(TextDataWriter writer, DatabaseGateway database, ExportParameterSettings[] parametersSettings, ExportParameterSettings settings = null, ExportMode mode = ExportMode.FullBackup)
+		public ParametersSerializer(TextDataWriter writer, DatabaseGateway database, ExportParameterSettings[] parametersSettings, ExportParameterSettings settings = null, ExportMode mode = ExportMode.Normal)
 		{
 			_writer = writer ?? throw new ArgumentNullException(nameof(writer));
 			_database = database ?? throw new ArgumentNullException(nameof(database));

@@ -11,7 +11,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Common.Extensions;
-using Fields = SelroLia.DOCs.DatabaseObjects.Resources.Fields;
+using Fields = SelroLia.DOCs.DatabaseObjects.Fields;
 using System.Data.Common;
 using System.Threading.Tasks;
 
@@ -525,8 +525,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 		internal static SelectQueryBuilder CreateLinkToManyQuery(DatabaseGateway database, Boolean encryptionSupported, Int32 clientViewId, ParameterGroup mainGroup, ParameterGroup link, ParameterGroupCollection groups, IReadOnlyList<Int32> ids, String mainQueryAlias = "LinkToManyQuery", Boolean ignoreDeleted = true)
 		{
-			LinkSystemFields masterField = LinkSystemFields.Master_ID;
-			LinkSystemFields slaveField = LinkSystemFields.Slave_ID;
+			LinkSystemFields masterField = LinkSystemFields.MasterID;
+			LinkSystemFields slaveField = LinkSystemFields.SlaveID;
 			var mainGroupIsMaster = link.MasterGroupId == mainGroup.Key.Id;
 			// When the main group is the slave side, the master and slave columns are swapped. The
 			// main group's ids then match the slave column.
@@ -536,8 +536,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				if (masterGroup != null)
 					return null;
 
-				masterField = LinkSystemFields.Slave_ID;
-				slaveField = LinkSystemFields.Master_ID;
+				masterField = LinkSystemFields.SlaveID;
+				slaveField = LinkSystemFields.MasterID;
 			}
 
 			var query = SelectQueryBuilder.Create(link, mainQueryAlias, database);
@@ -550,7 +550,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			return query;
 		}
 
-		internal static void AddLinkToManyConditionsTerms(ParameterGroup link, String mainQueryAlias, Boolean mainGroupIsMaster, TermBlock termBlock, LinkSystemFields masterField = LinkSystemFields.Master_ID, IReadOnlyList<Int32> ids = null, Int32? clientViewId = null, Boolean ignoreDeleted = true)
+		internal static void AddLinkToManyConditionsTerms(ParameterGroup link, String mainQueryAlias, Boolean mainGroupIsMaster, TermBlock termBlock, LinkSystemFields masterField = LinkSystemFields.MasterID, IReadOnlyList<Int32> ids = null, Int32? clientViewId = null, Boolean ignoreDeleted = true)
 		{
 			// A null or empty id list adds no id filter, so all link rows match the remaining
 			// terms.

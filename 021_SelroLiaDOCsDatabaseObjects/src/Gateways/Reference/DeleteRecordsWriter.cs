@@ -622,7 +622,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             {
                 // Records are read in write-access mode, so objects the user cannot write are
                 // absent from the logged state.
-                ReferenceObjectsCollection records = gateway.GetRecords(objectIds, parameters, false, AccessRightsMode.Write);
+                ReferenceObjectsCollection records = gateway.GetRecords(objectIds, parameters, false, AccessRightsMode.CheckRights);
                 HashSet<ReferenceDataObject> referenceDataObjects = new HashSet<ReferenceDataObject>();
                 foreach (ReferenceDataObject referenceDataObject in records.GetObjects())
                     referenceDataObjects.Add(referenceDataObject);

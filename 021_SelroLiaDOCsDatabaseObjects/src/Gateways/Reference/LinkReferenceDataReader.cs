@@ -257,7 +257,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // Access rights are checked on the master group, because the caller has to be allowed
             // to read the masters it gets back.
             gateway.AddAdditionalTerms( masterGroup, gateway.Alias(masterGroup), queryBuilder, queryBuilder.Where,
-                                        masterGroup.SupportsDesktop, AccessRightsMode.Check, loadSettings.Deleted, loadSettings.States, 0);
+                                        masterGroup.SupportsDesktop, AccessRightsMode.CheckRights, loadSettings.Deleted, loadSettings.States, 0);
 
             // The cross-link join is keyed on the link id, the slave's own group and id, and the
             // master id, so each master row is matched to this slave's link rows.

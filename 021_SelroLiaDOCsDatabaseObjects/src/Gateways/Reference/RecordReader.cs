@@ -11,6 +11,7 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.Data.Logging;
+using AccessesLog = SelroLia.DOCs.Data.Logging.AccessesLog;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.ServerResources;
 
@@ -69,7 +70,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 				SelectQueryBuilder selectQueryBuilder = ReferenceDataQueryBuilder.Build(
 					gateway, group, loadSettings, loadInfo, groups, 0,
-					isObjectKeyEmpty ? AccessRightsMode.None : checkAccess);
+					isObjectKeyEmpty ? AccessRightsMode.Disabled : checkAccess);
 
 				selectQueryBuilder.Where.AddTerm(group, SystemFields.Id, "=", objectId);
 				// The Id is unique within the group, so one row is enough and the collection holds
@@ -211,7 +212,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					    AccessCommandId.LockObject, gateway.Group, objectKey.Id, out allObject))
 				{
 					AccessesLogRecord record = new AccessesLogRecord(
-						AccessesLog.AccessesLogEventType.ERR_LOCK_OBJECT, gateway.Session.UserId, gateway.Session.HostId,
+						AccessesLog.AccessesLogEventType.ChangeReferenceObjectDenied, gateway.Session.UserId, gateway.Session.HostId,
 						gateway.Group.Key.Guid, objectKey.Id);
 					WriterAccessesLogRecord writer = new WriterAccessesLogRecord();
 					writer.WriteLogRecord(record);
@@ -241,7 +242,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				}
 
 				AccessesLogRecord record = new AccessesLogRecord(
-					AccessesLog.AccessesLogEventType.ERR_READ_OBJECT, gateway.Session.UserId, gateway.Session.HostId,
+					AccessesLog.AccessesLogEventType.ReadReferenceObjectDenied, gateway.Session.UserId, gateway.Session.HostId,
 					gateway.Group.Key.Guid, objectKey.Id);
 				WriterAccessesLogRecord writer = new WriterAccessesLogRecord();
 				writer.WriteLogRecord(record);
@@ -275,7 +276,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			{
 				if (!allowedForAll)
 					LogAndFaultAccessDenied(gateway, firstDeniedObjectId,
-						AccessesLog.AccessesLogEventType.ERR_LOCK_OBJECT,
+						AccessesLog.AccessesLogEventType.ChangeReferenceObjectDenied,
 						string.Format(Strings.Texts.NoRightsToEditObject, firstDeniedObjectId, gateway.Group.Caption),
 						FaultType.RightsManagementEditObjectDenied);
 			}
@@ -297,7 +298,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							return objectKeys.Where(key => allowedObjectsIds.Contains(key.Id));
 				}
 
-				LogAndFaultAccessDenied(gateway, firstDeniedObjectId, AccessesLog.AccessesLogEventType.ERR_READ_OBJECT,
+				LogAndFaultAccessDenied(gateway, firstDeniedObjectId, AccessesLog.AccessesLogEventType.ReadReferenceObjectDenied,
 										string.Format(Strings.Texts.NoRightsToEditObject, firstDeniedObjectId,
 													  gateway.Group.Caption),
 										FaultType.RightsManagementReadObjectDenied);

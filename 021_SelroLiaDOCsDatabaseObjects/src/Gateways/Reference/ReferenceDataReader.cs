@@ -235,7 +235,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             var addOrderTerm = !hierarchicalLoading || !importProcess;
 
             var builder = ReferenceDataQueryBuilder.Build( gateway, gateway.Group, loadSettings, loadInfo, groups,
-                parentRecordIds.Count == 1 ? parentRecordIds.FirstOrDefault() : 0, AccessRightsMode.None, addOrderTerm );
+                parentRecordIds.Count == 1 ? parentRecordIds.FirstOrDefault() : 0, AccessRightsMode.Disabled, addOrderTerm );
 
             if ( hierarchicalLoading )
             {
@@ -287,7 +287,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
                 // Unlike the general loader, this query applies view access rights and always adds
                 // ordering.
-                var builder = ReferenceDataQueryBuilder.Build( gateway, gateway.Group, loadSettings, loadInfo, groups, parentRecordId, AccessRightsMode.View, true );
+                var builder = ReferenceDataQueryBuilder.Build( gateway, gateway.Group, loadSettings, loadInfo, groups, parentRecordId, AccessRightsMode.Enabled, true );
                 hierarchyGateway.AddHierarchyTerms( builder, parentRecordId, inheritanceLevel );
 
                 if ( gateway.Group.PrivateFolderPrototypeId > 0 && loadSettings.Owners != null && loadSettings.Owners.Count > 0 )
@@ -359,7 +359,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
             // Parent 0 is passed, so no parent filter is applied here; any restriction comes from
             // the queryModifier.
-            var builder = ReferenceDataQueryBuilder.Build( gateway, gateway.Group, loadSettings, loadInfo ?? new ReferenceLoadInfo(), groups, 0, AccessRightsMode.View, true );
+            var builder = ReferenceDataQueryBuilder.Build( gateway, gateway.Group, loadSettings, loadInfo ?? new ReferenceLoadInfo(), groups, 0, AccessRightsMode.Enabled, true );
 
             if ( gateway.Group.PrivateFolderPrototypeId > 0 && loadSettings.Owners?.Count > 0 )
                 builder.Where.AddOneOfTerm( gateway.Group, SystemFields.ItemOwner, loadSettings.Owners );

@@ -1,0 +1,6 @@
+namespace SelroLia.DOCs.DatabaseObjects.Export
+{
+	internal static class CommonDictionaryKeys
+	{
+	}
+}
