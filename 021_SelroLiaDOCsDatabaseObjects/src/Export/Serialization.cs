@@ -49,7 +49,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                     {
                         // These members map to types that do not follow the namespace-and-name
                         // rule.
-                        if (i == (int)SerializedObjects.ExportingData)
+                        if (i == (int)SerializedObjects.ExternalLinkedObject)
                         {
                             types[i] = typeof(ExternalLinkedObject);
                             continue;
