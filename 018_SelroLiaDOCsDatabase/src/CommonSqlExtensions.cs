@@ -495,7 +495,7 @@ namespace SelroLia.DOCs.Database
 		/// <param name="platform">платформа базы данных</param>
 		/// <param name="tableName">название таблицы</param>
 		/// <returns>Имя таблицы в верхнем регистре</returns>
-		public static string GetNormalizedTableName(string schema, DatabaseServerType platform, string tableName)
+		public static string GetNormalizedTableName(this string schema, DatabaseServerType platform, string tableName)
 		{
 			return GetTableNameOnly(schema, platform, tableName).ToUpper(CultureInfo.CurrentCulture);
 		} 

@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.DatabaseObjects
 					break;
 				case AccessChangeNotification accessNotification:
 					// UserId is sent in the client-view slot of NotificationData.
-					data = new NotificationData(WatcherId, Type, 0, ChangeType.Unknown, accessNotification.UserId);
+					data = new NotificationData(WatcherId, Type, 0, ChangeType.None, accessNotification.UserId);
 					break;
 				default:
 					return;

@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 
 using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Server.Common.Validators;

@@ -83,7 +83,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
                 return;
             }
 
-            using (var database = Database.DatabaseGateway.CreateDefaultGateway())
+            using (var database = Database.DatabaseGateway.CreateDefaultGateway(false))
             {
                 CredentialAccessRightsManager.CheckIsActiveCredentialsExists(database);
 
@@ -105,7 +105,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
             // survive the reload.
             TryRemoveUserCaches(userOrGroupId);
 
-            using (var database = Database.DatabaseGateway.CreateDefaultGateway())
+            using (var database = Database.DatabaseGateway.CreateDefaultGateway(false))
             {
                 var query = CredentialAccessStateCacheQueryBuilder.BuildGetActiveCredentials(database, userOrGroupId);
                 if (query != null)
@@ -121,7 +121,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
             // credential that is no longer active stays gone.
             TryRemoveCredentialCaches(credentialId);
 
-            using (var database = Database.DatabaseGateway.CreateDefaultGateway())
+            using (var database = Database.DatabaseGateway.CreateDefaultGateway(false))
             {
                 var query = CredentialAccessStateCacheQueryBuilder.BuildGetActiveCredentials(database, credentialId: credentialId);
                 if (query != null)

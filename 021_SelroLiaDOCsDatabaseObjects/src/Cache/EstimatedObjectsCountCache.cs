@@ -133,7 +133,7 @@ WHERE SCHEMA_NAME(o.[schema_id]) = 'dbo'
             {
                 // Column 0 is the reference key and column 1 the row count; the query is marked
                 // long-running.
-                var referencesObjectsCount = query.ExecuteDictionary<Int32, Int32>(0, 1, isLongQuery: true);
+                var referencesObjectsCount = query.ExecuteDictionary<Int32, Int32>(0, 1, inSeparateSession: true);
                 instance.SetReferencesObjectsCount(referencesObjectsCount);
             }
         }

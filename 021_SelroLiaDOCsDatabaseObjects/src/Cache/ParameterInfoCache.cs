@@ -639,7 +639,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 
 		public static void LoadAliases()
 		{
-			using (var databaseGateway = DatabaseGateway.CreateDefaultGateway())
+			using (var databaseGateway = DatabaseGateway.CreateDefaultGateway(false))
 			{
 				var aliasesList = ParametersAliasesReader.ReadParametersAliasesTable(databaseGateway);
 
@@ -734,7 +734,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 			// here are returned without being added back.
 			ClearExtendedParameters();
 
-			using (var databaseGateway = DatabaseGateway.CreateDefaultGateway())
+			using (var databaseGateway = DatabaseGateway.CreateDefaultGateway(false))
 			{
 				var gateway = new ExtendedParametersGateway(databaseGateway);
 				return gateway.GetParameters();
@@ -743,7 +743,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 
 		private static ParameterInfo GetStandardParameterInfoFromDb(Int32 id)
 		{
-			using (var databaseGateway = DatabaseGateway.CreateDefaultGateway())
+			using (var databaseGateway = DatabaseGateway.CreateDefaultGateway(false))
 			{
 				var gateway = new ParametersGateway(databaseGateway);
 				return gateway.GetNotCachedParameter(id);
@@ -752,7 +752,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 
 		private static ParameterInfo GetStandardParameterInfoFromDb(Guid guid)
 		{
-			using (var databaseGateway = DatabaseGateway.CreateDefaultGateway())
+			using (var databaseGateway = DatabaseGateway.CreateDefaultGateway(false))
 			{
 				var gateway = new ParametersGateway(databaseGateway);
 				return gateway.GetNotCachedParameter(guid);
@@ -763,7 +763,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 		{
 			var realId = id;
 
-			using (var databaseGateway = DatabaseGateway.CreateDefaultGateway())
+			using (var databaseGateway = DatabaseGateway.CreateDefaultGateway(false))
 			{
 				// An alias id is mapped to its master id before the query, and the loaded master
 				// is wrapped as an alias so the caller gets the alias's key.
@@ -785,7 +785,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 		{
 			var realGuid = guid;
 
-			using (var databaseGateway = DatabaseGateway.CreateDefaultGateway())
+			using (var databaseGateway = DatabaseGateway.CreateDefaultGateway(false))
 			{
 				ParameterInfo parameter;
 

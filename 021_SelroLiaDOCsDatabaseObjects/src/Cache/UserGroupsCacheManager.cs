@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 		/// </summary>
 		public static void ReloadUserInfo(int userId)
 		{
-			using (var database = DatabaseGateway.CreateDefaultGateway())
+			using (var database = DatabaseGateway.CreateDefaultGateway(false))
 			using (database.CreateSession())
 			{
 				var user = UserGroupsCacheReader.ReadUserGroups(database, userId);

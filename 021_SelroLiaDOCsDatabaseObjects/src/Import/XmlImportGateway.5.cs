@@ -322,13 +322,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 									if (newObjectId == 0)
 									{
-										if (!accessGateway.IsCommandAllowed(AccessCommandId.CreateChild, refId, 0, out allowed))
+										if (!accessGateway.IsCommandAllowed(AccessCommandId.ObjectCreateChildren, refId, 0, out allowed))
 										{
 											denied.Add(oldReferenceGuid, path, ReferenceImportType.Update);
 											continue;
 										}
 									}
-									else if (!accessGateway.IsCommandAllowed(AccessCommandId.ChangeRights, refId, newObjectId, out allowed))
+									else if (!accessGateway.IsCommandAllowed(AccessCommandId.ObjectChangeAccess, refId, newObjectId, out allowed))
 									{
 										denied.Add(guid1, path, ReferenceImportType.Update);
 										continue;
@@ -473,7 +473,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 				// Cached rights are refreshed once per reference after all entries are read,
 				// because the sets hold each id only once.
-				referencesToRebuildRights.ForEach(refid => AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.CreateReference, refid, new[] { -1 }, new[] { -1 }, false, false));
+				referencesToRebuildRights.ForEach(refid => AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.SystemCreateReference, refid, new[] { -1 }, new[] { -1 }, false, false));
 				linksWithChangedForbiddenItems.ForEach(linkId => AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.ChangeLinkGroup, linkId, new[] { -1 }, new[] { -1 }, false, false));
 			}
 
@@ -549,7 +549,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 				}
 			}
 
-			refIds.ForEach(refId => AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.CreateReference, refId, new[] { -1 }, new[] { -1 }, false, false));
+			refIds.ForEach(refId => AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.SystemCreateReference, refId, new[] { -1 }, new[] { -1 }, false, false));
 			linkIds.ForEach(linkId => AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.ChangeLinkGroup, linkId, new[] { -1 }, new[] { -1 }, false, false));
 		}
 

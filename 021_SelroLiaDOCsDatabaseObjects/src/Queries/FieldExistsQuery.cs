@@ -58,7 +58,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Queries
         /// <summary />
         public override void GetOracleText(StringBuilder builder)
         {
-            Query exFieldQuery = GetOracleFieldExistsQuery(TableName.ToUpper(), FieldName.ToUpper());
+            Query exFieldQuery = SelroLia.DOCs.Database.Oracle.OracleExistQueryBuilders.GetFieldExistsQuery(Database, TableName.ToUpper(), FieldName.ToUpper());
             builder.AppendLine(exFieldQuery.ToString());
         }
 
@@ -67,7 +67,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Queries
         {
             // Table and field names are passed as they are, unlike ItemExistsQuery, which strips
             // the table name first.
-            builder.Append(Repository.GetQuery(Repository.ExistsQuery + "PostgreSql.FieldExistsQuery", PostgreSqlDatabaseGateway.Schema, TableName, FieldName));
+            builder.Append(Repository.GetQuery(Repository.ExistsQuery + "PostgreSql.FieldExistsQuery", Database.Schema, TableName, FieldName));
         }
 
         /// <summary />

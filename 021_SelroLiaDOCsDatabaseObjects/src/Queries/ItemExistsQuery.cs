@@ -60,22 +60,22 @@ namespace SelroLia.DOCs.DatabaseObjects.Queries
                 this.ItemType == RDBMSItemType.IsScalarFunction ||
                 this.ItemType == RDBMSItemType.IsTableFunction)
             {
-                builder.Append(Repository.GetQuery(Repository.ExistsQuery + "PostgreSql.FunctionExistsQuery", PostgreSqlDatabaseGateway.Schema, this.ItemName));
+                builder.Append(Repository.GetQuery(Repository.ExistsQuery + "PostgreSql.FunctionExistsQuery", this.Database.Schema, this.ItemName));
             }
             else if (this.ItemType == RDBMSItemType.IsTable || this.ItemType == RDBMSItemType.IsUserTable)
             {
                 // Tables and views are looked up by bare name with the schema given apart, while
                 // functions pass ItemName unchanged.
-                builder.Append(Repository.GetQuery(Repository.ExistsQuery + "PostgreSql.TableExistsQuery", PostgreSqlDatabaseGateway.Schema, this.Database.GetTableNameOnly(this.ItemName)));
+                builder.Append(Repository.GetQuery(Repository.ExistsQuery + "PostgreSql.TableExistsQuery", this.Database.Schema, this.Database.GetTableNameOnly(this.ItemName)));
             }
             else if (this.ItemType == RDBMSItemType.IsView)
             {
-                builder.Append(Repository.GetQuery(Repository.ExistsQuery + "PostgreSql.ViewExistsQuery", PostgreSqlDatabaseGateway.Schema, this.Database.GetTableNameOnly(this.ItemName)));
+                builder.Append(Repository.GetQuery(Repository.ExistsQuery + "PostgreSql.ViewExistsQuery", this.Database.Schema, this.Database.GetTableNameOnly(this.ItemName)));
             }
             else if (this.ItemType == RDBMSItemType.IsColumn)
             {
                 // For columns, ItemName is the table and SecondItemName the column.
-                builder.Append(Repository.GetQuery(Repository.ExistsQuery + "PostgreSql.FieldExistsQuery", PostgreSqlDatabaseGateway.Schema, this.ItemName, this.SecondItemName));
+                builder.Append(Repository.GetQuery(Repository.ExistsQuery + "PostgreSql.FieldExistsQuery", this.Database.Schema, this.ItemName, this.SecondItemName));
             }
         }
 

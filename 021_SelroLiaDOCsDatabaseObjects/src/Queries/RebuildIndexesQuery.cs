@@ -1,6 +1,7 @@
 namespace SelroLia.DOCs.DatabaseObjects.Queries
 {
     using System.Text;
+    using SelroLia.DOCs.Common;
     using SelroLia.DOCs.Database;
     using SelroLia.DOCs.DatabaseObjects.Gateways;
 
@@ -26,7 +27,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Queries
 
             string query = Repository.GetQuery(@"Resources." + databaseFolder + "RebuildIndexes", TableName);
             // The script is passed through PreprocessSQL after the table name is put in.
-            query = Database.PreprocessSQL(query);
+            query = Database.Preprocessor.PreprocessSql(query);
 
             builder.Append(query);
         }

@@ -44,7 +44,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Queries
         public override void GetOracleText(StringBuilder builder)
         {
             // Embeds the text of the Oracle table-exists query built from the upper-cased name.
-            Query exTableQuery = GetOracleTableExistsQuery(ItemName.ToUpper());
+            Query exTableQuery = SelroLia.DOCs.Database.Oracle.OracleExistQueryBuilders.GetTableExistsQuery(Database, ItemName.ToUpper());
             builder.AppendLine(exTableQuery.ToString());
         }
 

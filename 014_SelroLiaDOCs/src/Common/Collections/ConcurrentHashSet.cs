@@ -40,6 +40,25 @@ namespace SelroLia.DOCs.Common.Collections
 
         public bool Remove( T item ) => _items.TryRemove(item, out _);
 
+        /// <summary>
+        /// Replaces <paramref name="removeItem"/> with <paramref name="addItem"/> (for example a
+        /// negative id by its positive form).
+        /// </summary>
+        public void RemoveAdd( T removeItem, T addItem )
+        {
+            Remove(removeItem);
+            Add(addItem);
+        }
+
+        /// <summary>
+        /// Adds every item of <paramref name="items"/> that is not in the set yet.
+        /// </summary>
+        public void UnionWith( IEnumerable<T> items )
+        {
+            foreach (T item in items)
+                Add(item);
+        }
+
         public bool Contains( T item ) => _items.ContainsKey(item);
 
         public void Clear() => _items.Clear();

@@ -233,7 +233,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 						// general link.
 						if ((slaveStructureGroupId > 0 || slaveStructureGroupId == 0 && rootOrGeneralSlave))
 						{
-							AccessRightsCacheGateway.RefreshObjects(database, AccessCommandId.Read, slaveStructureGroupId.Value,
+							AccessRightsCacheGateway.RefreshObjects(database, AccessCommandId.ObjectRead, slaveStructureGroupId.Value,
 								linkInfo.Objects, Array.Empty<int>(), true, false);
 						}
 					}
@@ -241,7 +241,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			}
 
 			if (refGroup.IsAccessEnabled())
-				AccessRightsCacheGateway.RefreshObjects(database, AccessCommandId.Read, refGroup.Key.Id, new[] { newObjectData.Key.Id }, Array.Empty<int>(), true, false);
+				AccessRightsCacheGateway.RefreshObjects(database, AccessCommandId.ObjectRead, refGroup.Key.Id, new[] { newObjectData.Key.Id }, Array.Empty<int>(), true, false);
 
 			#endregion
 

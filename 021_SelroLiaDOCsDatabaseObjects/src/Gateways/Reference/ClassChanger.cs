@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				{
 					// The change-class access check applies only to table groups; a denial raises
 					// a fault.
-					if (context.ParameterGroup.GroupType == ParameterGroupType.Table && !context.ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.ChangeClass, context.ParameterGroup.Key.Id, tempObject.DataObject.Key.Id, out _))
+					if (context.ParameterGroup.GroupType == ParameterGroupType.Table && !context.ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectChangeClass, context.ParameterGroup.Key.Id, tempObject.DataObject.Key.Id, out _))
 						throw Fault.Build(FaultType.ChangeObjectClassAccessDenied);
 
 					var classesGateway = new ClassesGateway(context.ReferenceGateway);

@@ -304,7 +304,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 {
                     HashSet<int> markedObjectsIds = toMarkDeleted.Values.ToHashSet<int>();
                     List<AllowedObjectInfo> allowedMarkedObjects;
-                    if (!gateway.AccessGateway.IsCommandAllowed(AccessCommandId.DeleteObject, gateway.Group, (IEnumerable<int>)markedObjectsIds, out allowedMarkedObjects))
+                    if (!gateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectDelete, gateway.Group, (IEnumerable<int>)markedObjectsIds, out allowedMarkedObjects))
                     {
                         foreach (int num in markedObjectsIds.Except<int>(allowedMarkedObjects.Select<AllowedObjectInfo, int>((Func<AllowedObjectInfo, int>)(ao => ao.ObjectId))))
                             DeleteRecordsWriter.LogDeleteReferenceObjectDenied(gateway.Session.UserId, gateway.Session.HostId, gateway.Group.Key.Guid, num);
@@ -386,7 +386,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 // With a recycle bin, a record that is purged instead of moved is a stronger
                 // action than a move and is checked against the physical-delete command. Without a
                 // recycle bin, the ordinary delete command applies.
-                AccessCommandId commandId = gateway.Group.SupportsRecycleBin ? AccessCommandId.DeleteObjectPhysically : AccessCommandId.DeleteObject;
+                AccessCommandId commandId = gateway.Group.SupportsRecycleBin ? AccessCommandId.DeleteObjectPhysically : AccessCommandId.ObjectDelete;
                 List<AllowedObjectInfo> allowedObjects;
                 if (notAccessible.Count > 0 && !gateway.AccessGateway.IsCommandAllowed(commandId, gateway.Group, (IEnumerable<int>)notAccessible, out allowedObjects))
                 {
@@ -432,7 +432,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 // so edit-structure rights are required on every parent.
                 List<int> parentIds = DeleteRecordsWriter.GetParentIds(gateway, objectIds, out isPrototype);
                 List<AllowedObjectInfo> allowedObjects;
-                if (parentIds.Count > 0 && !gateway.AccessGateway.IsCommandAllowed(AccessCommandId.EditStructure, gateway.Group, (IEnumerable<int>)parentIds, out allowedObjects))
+                if (parentIds.Count > 0 && !gateway.AccessGateway.IsCommandAllowed(AccessCommandId.ReferenceChangeStructure, gateway.Group, (IEnumerable<int>)parentIds, out allowedObjects))
                 {
                     string message = string.Format(Strings.Texts.NoRightsToDeleteObjectList, (object)gateway.Group.Caption);
                     throw Fault.Build<string>(FaultType.AccessDenied, message, message, (Exception)null, false);

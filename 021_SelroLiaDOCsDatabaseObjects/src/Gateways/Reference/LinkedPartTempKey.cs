@@ -10,7 +10,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference {
 		/// alter the key.
 		/// </summary>
 		public LinkedPartTempKey(TempDataObject data, HashSet<int> ruleParameters, IDictionary<int, int> rules) {
-			Partial = data.ObjectState.HasFlag(ReferenceDataObject.States.PartialLoaded);
+			Partial = data.ObjectState.HasFlag(ReferenceDataObject.States.Partial);
 			RuleParameters = ruleParameters;
 			Rules = rules;
 		}

@@ -193,7 +193,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 						}
 					}
 
-					var allowedObjects = new AccessGateway(this).GetAllowedObjects(AccessCommandId.Edit, group, groupObjects, 0, AccessTypeID.Object, false);
+					var allowedObjects = new AccessGateway(this).GetAllowedObjects(AccessCommandId.ObjectEdit, group, groupObjects, 0, AccessTypeID.Object, false);
 					// Leaving here disposes the session without committing. Nothing has been
 					// written for this group yet.
 					if (allowedObjects.Count <= 0)

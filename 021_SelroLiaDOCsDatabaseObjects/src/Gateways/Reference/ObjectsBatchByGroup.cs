@@ -229,7 +229,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			if (linkGroup.GroupType != ParameterGroupType.Link)
 				throw new InvalidOperationException("Save links queries build error");
 
-			return linkGroup.ActivityStatus == GroupActivityStatus.Active;
+			return linkGroup.ActivityStatus == GroupActivityStatus.Normal;
 		}
 
 		/// <summary>

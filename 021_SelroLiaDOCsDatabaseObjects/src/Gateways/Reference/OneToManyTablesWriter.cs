@@ -57,7 +57,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             }
 
             var accessMap = context.DataCache.ObjectAccessCommands.GetCommandAccesses(
-                context.ReferenceGateway, context.ParameterGroupsGateway, AccessCommandId.Edit, accessRequestInfosMap.Values);
+                context.ReferenceGateway, context.ParameterGroupsGateway, AccessCommandId.ObjectEdit, accessRequestInfosMap.Values);
             foreach (int objId in accessRequestInfosMap.Keys)
             {
                 // The indexer throws if an id has no entry; a null entry means no restriction and

@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                                query,         query.Where, 
                                                gateway.SupportsDesktop, 
                                                AccessRightsMode.Disabled, 
-                                               DeletedLoadSettings.Include,
+                                               DeletedLoadSettings.Load,
                                                null,
                                                loadVersion);
 

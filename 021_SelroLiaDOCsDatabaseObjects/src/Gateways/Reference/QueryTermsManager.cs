@@ -223,7 +223,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // root query as well as this block.
             if (checkAccess.HasFlag(AccessRightsMode.Enabled))
             {
-                new AccessGateway(gateway).AddAccessTerms(mainGroup, tableAlias, rootQuery, where, AccessCommandId.View);
+                new AccessGateway(gateway).AddAccessTerms(mainGroup, tableAlias, rootQuery, where, AccessCommandId.ObjectRead);
             }
         }
 

@@ -209,7 +209,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			{
 				AllowedObjectInfo allObject;
 				if (!gateway.AccessGateway.IsCommandAllowed(
-					    AccessCommandId.LockObject, gateway.Group, objectKey.Id, out allObject))
+					    AccessCommandId.ObjectEdit, gateway.Group, objectKey.Id, out allObject))
 				{
 					AccessesLogRecord record = new AccessesLogRecord(
 						AccessesLog.AccessesLogEventType.ChangeReferenceObjectDenied, gateway.Session.UserId, gateway.Session.HostId,
@@ -224,7 +224,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				}
 			}
 			else if (!gateway.AccessGateway.IsCommandAllowed(
-				         AccessCommandId.ReadObject, gateway.Group, objectKey.Id, out _))
+				         AccessCommandId.ObjectRead, gateway.Group, objectKey.Id, out _))
 			{
 				// For an id that was supplied rather than resolved, a missing row returns false
 				// instead of throwing, so absent records are not reported as access violations.
@@ -261,8 +261,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 		{
 			ISet<int> ids = objectKeys.Select(key => key.Id).ToHashSet();
 			AccessCommandId accessCommandId = lockObjects && !gateway.SupportsDesktop
-				? AccessCommandId.LockObject
-				: AccessCommandId.ReadObject;
+				? AccessCommandId.ObjectEdit
+				: AccessCommandId.ObjectRead;
 
 			List<AllowedObjectInfo> allowedObjects;
 			bool allowedForAll = gateway.AccessGateway.IsCommandAllowed(

@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             {
                 if (parameters.Objects?.Count == 1)
                 {
-                    if (!referenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.Edit, parameters.ReferenceId, parameters.Objects[0], out _))
+                    if (!referenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectEdit, parameters.ReferenceId, parameters.Objects[0], out _))
                         throw Fault.Build(FaultType.AccessDenied, null);
                 }
                 else

@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
         {
             // A single id is wrapped in a list so it goes through the same distinct-state check as
             // a group of ids.
-            return GetIsObjectsPartial(database, group, encryptionSupported,objectId.IntoList());
+            return GetIsObjectsPartial(database, group, encryptionSupported,new[] { objectId });
         }
 
         /// <summary> Возвращает состояние (<see langword="true"/> - это частичный объект, <see langword="false"/> - обычный верисонируемый объект).

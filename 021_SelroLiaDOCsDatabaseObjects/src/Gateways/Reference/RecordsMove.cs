@@ -189,7 +189,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			bool encryptionSupported = referenceGateway.EncryptionSupported;
 
 			if (!new AccessGateway(referenceGateway).IsCommandAllowed(
-				AccessCommandId.MoveInHierarchy, referenceGateway.Group.Key.Id, new[] { firstObjectId, secondObjectId }, out _))
+				AccessCommandId.ObjectMoving, referenceGateway.Group.Key.Id, new[] { firstObjectId, secondObjectId }, out _))
 			{
 				throw Fault.Build(FaultType.AccessDenied);
 			}

@@ -665,7 +665,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
         /// </summary>
         public static void ValidateChangeMasterServer(ReferenceGateway gateway, Func<ReferenceDataObject> getDataObject)
         {
-            if (gateway.AccessGateway.IsCommandAllowed(AccessCommandId.ChangeMasterServer))
+            if (gateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectChangeMasterServer))
             {
                 return;
             }

@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			// A user allowed to sign keeps earlier signatures current; only users without that
 			// right cause them to be marked.
-			if (gateway.AccessGateway.IsCommandAllowed(AccessCommandId.LifeCycleCanSign, gateway.Group, data.DataObject.Key.Id, out info))
+			if (gateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectChangeSignature, gateway.Group, data.DataObject.Key.Id, out info))
 				return;
 
 			SaveCore(gateway, batch, data);
@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 				// The sign check runs per object, so one batch can mark some objects and skip
 				// others.
-				if (gateway.AccessGateway.IsCommandAllowed(AccessCommandId.LifeCycleCanSign, gateway.Group, data.DataObject.Key.Id, out info))
+				if (gateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectChangeSignature, gateway.Group, data.DataObject.Key.Id, out info))
 					continue;
 
 				SaveCore(gateway, batch, data);

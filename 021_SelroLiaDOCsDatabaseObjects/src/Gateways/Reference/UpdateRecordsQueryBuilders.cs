@@ -105,7 +105,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					{
 						// The change-class right is checked only for reference groups; other group
 						// types change class without this check.
-						if (parameterGroup.GroupType == ParameterGroupType.Reference && !accessGateway.IsCommandAllowed(AccessCommandId.ChangeClass, groupId, id, out _))
+						if (parameterGroup.GroupType == ParameterGroupType.Reference && !accessGateway.IsCommandAllowed(AccessCommandId.ObjectChangeClass, groupId, id, out _))
 						{
 							string message = string.Format(Resources.Strings.Messages.NoRightsToChangeClass, referenceGateway.Group.Caption);
 							throw Fault.Build(FaultType.InsufficientRightsToRemote, message, message);

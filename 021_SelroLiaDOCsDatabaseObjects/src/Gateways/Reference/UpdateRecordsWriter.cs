@@ -150,7 +150,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			if (updatedObjectData.Deleted && context.ReferenceGateway.Group.CheckAccess != 0)
 			{
 				// Сбрасываем доступ к удаленному объекту, в случае перемещения его в корзину доступ перезапишется
-				AccessRightsCacheGateway.RefreshObjects(context.Database, AccessCommandId.Read, ((PrimaryKey)context.ReferenceGateway.Group.Key).Id, new[] { ((PrimaryKey)updatedObjectData.Key).Id }, Array.Empty<int>(), false, false);
+				AccessRightsCacheGateway.RefreshObjects(context.Database, AccessCommandId.ObjectRead, ((PrimaryKey)context.ReferenceGateway.Group.Key).Id, new[] { ((PrimaryKey)updatedObjectData.Key).Id }, Array.Empty<int>(), false, false);
 			}
 
 			// Access for linked objects is not refreshed during import.
@@ -207,7 +207,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				return;
 			}
 
-			AccessRightsCacheGateway.RefreshObjects(rGateway.Database, AccessCommandId.Read, groupForRefreshingAccessObjectsId, objectIds, Array.Empty<int>(), false, false);
+			AccessRightsCacheGateway.RefreshObjects(rGateway.Database, AccessCommandId.ObjectRead, groupForRefreshingAccessObjectsId, objectIds, Array.Empty<int>(), false, false);
 		}
 
 		private static void UpdateConflictsForSubstitutedObjects(ReferenceGateway gateway, List<ReferenceDataObject> dataObjects)
@@ -376,7 +376,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							groupForRefreshingAccessObjectsId = linkGroupParameterGroup.MasterGroupId == groupId ? linkGroupParameterGroup.SlaveGroupId : linkGroupParameterGroup.MasterGroupId;
 						}
 
-						AccessRightsCacheGateway.RefreshObjects(context.Database, AccessCommandId.Read, groupForRefreshingAccessObjectsId, objectIds, Array.Empty<int>(), false, false);
+						AccessRightsCacheGateway.RefreshObjects(context.Database, AccessCommandId.ObjectRead, groupForRefreshingAccessObjectsId, objectIds, Array.Empty<int>(), false, false);
 					}
 				}
 
@@ -385,7 +385,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				{
 					// Only the first 26 saved objects get their read access refreshed here.
 					var objectIds = tempData.Take(26).Select(d => ((PrimaryKey)d.DataObject.Key).Id);
-					AccessRightsCacheGateway.RefreshObjects(context.Database, AccessCommandId.Read, groupId, objectIds, Array.Empty<int>(), false, false);
+					AccessRightsCacheGateway.RefreshObjects(context.Database, AccessCommandId.ObjectRead, groupId, objectIds, Array.Empty<int>(), false, false);
 				}
 			}
 

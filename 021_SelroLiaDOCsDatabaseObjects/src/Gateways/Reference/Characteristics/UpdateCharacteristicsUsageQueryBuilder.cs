@@ -116,7 +116,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Characteristics
         private static bool LinkGroupIsToCharacteristics( ParameterGroup linkGroup, ParameterGroup characteristicsGroup )
         {
             // Only active, non many-to-many links to the characteristics group count.
-            return linkGroup.ActivityStatus == GroupActivityStatus.Active &&
+            return linkGroup.ActivityStatus == GroupActivityStatus.Normal &&
                    linkGroup.LinkType != LinkType.ManyToMany &&
                    linkGroup.SlaveGroupId == ( characteristicsGroup.Key as PrimaryKey ).Id;
         }

@@ -514,7 +514,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			if (linkGroup.IsAccessEnabled() && Group.Key.Id == groupId && !deleteAll)
 			{
 				AccessGateway accessGateway = new AccessGateway(Database, Session);
-				if (!accessGateway.IsCommandAllowed(AccessCommandId.DeleteLink, Group, objectIds, out _, linkGroup.Key.Id))
+				if (!accessGateway.IsCommandAllowed(AccessCommandId.LinkRemove, Group, objectIds, out _, linkGroup.Key.Id))
 					return;
 			}
 

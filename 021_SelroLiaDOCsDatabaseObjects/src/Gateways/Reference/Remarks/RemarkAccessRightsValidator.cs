@@ -243,7 +243,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Remarks
                 foreach (var id in pair.Value)
                 {
                     if (!gateway.AccessGateway.IsCommandAllowed(
-                        AccessCommandId.UpdateRemark,
+                        AccessCommandId.ObjectEditingRemarks,
                         parameterGroup,
                         id,
                         out _))

@@ -150,7 +150,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Remarks
                 .WithOneOfTerm(
                     referenceObjectParameter.FieldName,
                     referenceObjects,
-                    ParameterTypeId.NString);
+                    ParameterTypeId.NVarChar);
 
             query.AddJoin(linkToRemarkParameterGroup, _linkToRemarkAlias).On
                 .AddTermEquals(
