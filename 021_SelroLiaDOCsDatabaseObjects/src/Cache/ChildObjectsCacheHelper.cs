@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
         int objectId = columnValues[i];
         // The ObjectChildInfo value is written as a byte into HasChildren for each row.
         byte objectChildInfo = (byte)cache.GetObjectChildInfo(objectId);
-        columnHasChidren.SetValue(ref i, ref objectChildInfo);
+        columnHasChidren.SetValue(ref i, objectChildInfo);
       }
     }
 

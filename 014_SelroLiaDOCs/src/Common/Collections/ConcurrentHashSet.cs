@@ -41,6 +41,15 @@ namespace SelroLia.DOCs.Common.Collections
         public bool Remove( T item ) => _items.TryRemove(item, out _);
 
         /// <summary>
+        /// Removes both items (for example the negative and the positive form of an id).
+        /// </summary>
+        public void Remove( T item1, T item2 )
+        {
+            Remove(item1);
+            Remove(item2);
+        }
+
+        /// <summary>
         /// Replaces <paramref name="removeItem"/> with <paramref name="addItem"/> (for example a
         /// negative id by its positive form).
         /// </summary>
@@ -48,6 +57,15 @@ namespace SelroLia.DOCs.Common.Collections
         {
             Remove(removeItem);
             Add(addItem);
+        }
+
+        /// <summary>
+        /// Removes every item of <paramref name="items"/> from the set.
+        /// </summary>
+        public void ExceptWith( IEnumerable<T> items )
+        {
+            foreach (T item in items)
+                Remove(item);
         }
 
         /// <summary>

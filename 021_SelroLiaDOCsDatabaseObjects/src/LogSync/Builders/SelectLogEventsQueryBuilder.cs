@@ -39,9 +39,9 @@ namespace SelroLia.DOCs.DatabaseObjects.LogSync.Builders
 
             var selectLogQuery = SelectQueryBuilder.Create(
                 dataLogTable.DataLogTableName,
-                tableAlias: dataTableAlias,
+                dataTableAlias,
                 _databaseGateway,
-                skipTenant: false, isJoin: false);
+                keepAliasAsIs: false, isTemporaryTable: false);
 
             // The catalogue Guid is a constant on every row, so rows stay traceable after the
             // union.

@@ -13,7 +13,7 @@ namespace SelroLia.DOCs.DatabaseObjects.LogSync.WriteActions.DataLog.RecycleBin
 	{
 		#region ILogRecordWriteToDatabaseAction implementation
 
-		public string ActionName => DataLogActionNames.DELETE_FROM_RECYCLEBIN;
+		public string ActionName => DataLogActionNames.DeleteFromRecycleBin;
 
 		public void Write( DatabaseGateway databaseGateway, ClientSessionData session, EventLogRecord logRecord )
 		{

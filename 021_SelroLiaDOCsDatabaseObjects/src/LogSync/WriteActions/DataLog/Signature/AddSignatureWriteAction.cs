@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.DatabaseObjects.LogSync.WriteActions.DataLog.Signature
 	internal class AddSignatureWriteAction : DataLogBaseWriteActions, ILogRecordWriteToDatabaseAction
 	{
 		#region ILogRecordWriteToDatabaseAction implementation
-		public string ActionName => DataLogActionNames.ADD_SIGNATURE;
+		public string ActionName => DataLogActionNames.AddSignature;
 
 		public void Write( DatabaseGateway databaseGateway, ClientSessionData session, EventLogRecord logRecord )
 		{

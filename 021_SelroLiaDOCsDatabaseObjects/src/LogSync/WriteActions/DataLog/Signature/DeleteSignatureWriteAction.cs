@@ -13,7 +13,7 @@ namespace SelroLia.DOCs.DatabaseObjects.LogSync.WriteActions.DataLog.Signature
 	internal class DeleteSignatureWriteAction : DataLogBaseWriteActions, ILogRecordWriteToDatabaseAction
 	{
 		#region ILogRecordWriteToDatabaseAction implementation
-		public string ActionName => DataLogActionNames.DELETE_SIGNATURE;
+		public string ActionName => DataLogActionNames.DeleteSignature;
 
 		public void Write( DatabaseGateway databaseGateway, ClientSessionData session, EventLogRecord logRecord )
 		{

@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.DatabaseObjects.LogSync.WriteActions.DataLog.Signature
 	internal class SetSignatureWriteAction : DataLogBaseWriteActions, ILogRecordWriteToDatabaseAction
 	{
 		#region ILogRecordWriteToDatabaseAction implementation
-		public string ActionName => DataLogActionNames.SET_SIGNATURE;
+		public string ActionName => DataLogActionNames.SetSignature;
 
 		public void Write( DatabaseGateway databaseGateway, ClientSessionData session, EventLogRecord logRecord )
 		{

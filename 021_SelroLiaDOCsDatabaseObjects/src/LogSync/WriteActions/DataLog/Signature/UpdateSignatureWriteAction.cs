@@ -13,7 +13,7 @@ namespace SelroLia.DOCs.DatabaseObjects.LogSync.WriteActions.DataLog.Signature
 	internal class UpdateSignatureWriteAction : DataLogBaseWriteActions, ILogRecordWriteToDatabaseAction
 	{
 		#region ILogRecordWriteToDatabaseAction implementation
-		public string ActionName => DataLogActionNames.UPDATE_SIGNATURE;
+		public string ActionName => DataLogActionNames.UpdateSignature;
 
 		public void Write( DatabaseGateway databaseGateway, ClientSessionData session, EventLogRecord logRecord )
 		{

@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.DatabaseObjects.LogSync.WriteActions.DataLog.Stage
 	{
 		#region ILogRecordWriteToDatabaseAction implementation
 
-		public string ActionName => DataLogActionNames.UPDATE_OBJECT_STAGE;
+		public string ActionName => DataLogActionNames.UpdateObjectStage;
 
 		public void Write( DatabaseGateway databaseGateway, ClientSessionData session, EventLogRecord logRecord )
 		{
