@@ -51,6 +51,11 @@ namespace SelroLia.DOCs.Data
 
         public static readonly string[] FieldNames = { "Id", "Guid" };
 
+        /// <summary>
+        /// The id of no object (a key not yet saved, or no parent).
+        /// </summary>
+        public const int EmptyId = 0;
+
         #endregion
 
         #region Методы

@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.Data
 	/// </summary>
 	[DataContract]
 	[DebuggerDisplay("{Key.Id} '{Caption}' ({TableName}) [{GroupType}]")]
-	public class ParameterGroup : ICloneable
+	public partial class ParameterGroup : ICloneable
 	{
 		private GuidKey _key = new GuidKey();
 
@@ -287,6 +287,7 @@ namespace SelroLia.DOCs.Data
 			UserControl = group.UserControl;
 			SystemParameters = group.SystemParameters?.ToList();
 			ObjectsInstancesData = group.ObjectsInstancesData;
+			CopyProperties(group);
 			Parameters = (ParameterInfoCollection)group.Parameters?.Clone();
 			Indexes = group.Indexes?.Select(index => (Index)index.Clone()).ToList();
 		}

@@ -306,7 +306,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                                 }
                                 // An inactive group stops the export with an error instead of
                                 // being left out.
-                                if (group.ActivityStatus != GroupActivityStatus.Active)
+                                if (group.ActivityStatus != GroupActivityStatus.Normal)
                                     throw new ExportException(ExportError.InactiveGroup, group.Caption);
 
                                 // Each reference tree is loaded once and reused across passes; the

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects.Export;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 using SelroLia.DOCs.ServerSetup.Configuration;
 
 namespace SelroLia.DOCs.DatabaseObjects.Import

@@ -23,6 +23,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 using SelroLia.DOCs.NLog.Extensions;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 using SelroLia.DOCs.ServerSetup.Configuration;
 
 namespace SelroLia.DOCs.DatabaseObjects.Import

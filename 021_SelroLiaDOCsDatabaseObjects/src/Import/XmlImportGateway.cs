@@ -14,6 +14,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 	public partial class XmlImportGateway : ImportGateway
 	{
+		// Element names of the group headers, as the export writes them (ExportGateway.LinkedObjects).
+		private const string _referenceHeaderElementName = "Reference";
+		private const string _parameterGroupHeaderElementName = "ParameterGroup";
+
+		/// <summary>
+		/// The schema version of the file being read, from its header.
+		/// </summary>
+		private int _currentSchemaVersion;
+
 		#region Import
 
 		/// <summary>

@@ -3,6 +3,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Common.TextSerializers;
 using SelroLia.DOCs.Resources.Strings;
+using ReferenceObject = SelroLia.DOCs.Data.ReferenceDataObject;
 
 namespace SelroLia.DOCs.DatabaseObjects.Export.Objects
 {

@@ -89,7 +89,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Authorization
 
 			// An inactive users group is reported as an unknown user rather than as a missing
 			// group.
-			if (userGroup.ActivityStatus != GroupActivityStatus.Active)
+			if (userGroup.ActivityStatus != GroupActivityStatus.Normal)
 				throw Fault.Build(FaultType.UnknownUser, SystemParameterGroups.Users.ToString(), userGroup.Caption);
 
 			SelectQueryBuilder userQuery = BuildSelectUserQuery(parameters, userGroup, userParametersGroup, userGuidFromToken);

@@ -21,6 +21,7 @@ using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.DatabaseObjects.ServerEvents;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 {

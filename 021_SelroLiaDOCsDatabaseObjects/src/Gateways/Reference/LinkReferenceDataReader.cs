@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 }
 
                 // Неактивная группа
-                if (linkGroup.ActivityStatus != GroupActivityStatus.Active)
+                if (linkGroup.ActivityStatus != GroupActivityStatus.Normal)
                     return result.GetObjects();
 
                 var groups = groupsGateway.GetParameterGroups(loadSettings);
@@ -84,7 +84,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
                     // Определить из какой таблицы видны получаемые данные
                     additionalGroup = groupsGateway.GetParameterGroup(linkSlaveGroupId ? linkGroup.SlaveGroupId : linkGroup.MasterGroupId, true, true, true);
-                    if (additionalGroup.ActivityStatus != GroupActivityStatus.Active)
+                    if (additionalGroup.ActivityStatus != GroupActivityStatus.Normal)
                         throw Fault.Build(FaultType.InactiveGroup, additionalGroup.Caption);
 
                     builder = ReferenceDataQueryBuilder.Build(gateway, additionalGroup, loadSettings, loadInfo, groups, 0);
@@ -201,7 +201,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             foreach (int linkId in slaveGroups)
             {
                 var group = groupsGateway.GetParameterGroup(linkId, true, true, true);
-                if(group == null || group.ActivityStatus != GroupActivityStatus.Active)
+                if(group == null || group.ActivityStatus != GroupActivityStatus.Normal)
                     continue;
 
                 // This replaces the caller's LoadParameters so that each query loads only the
@@ -238,13 +238,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             ParameterGroup masterGroup = groups.Find(linkGroup.MasterGroupId);
             // A missing or inactive master group raises InactiveGroup; when the group is missing,
             // the caption passed is null.
-            if (masterGroup == null || masterGroup.ActivityStatus != GroupActivityStatus.Active)
+            if (masterGroup == null || masterGroup.ActivityStatus != GroupActivityStatus.Normal)
             {
                 var groupName = masterGroup != null ? masterGroup.Caption : null;
                 throw Fault.Build(FaultType.InactiveGroup, groupName);
             }
 
-            if (gateway.Group.ActivityStatus != GroupActivityStatus.Active)
+            if (gateway.Group.ActivityStatus != GroupActivityStatus.Normal)
                 throw Fault.Build(FaultType.InactiveGroup, gateway.Group.Caption);
 
             // Строим запрос

@@ -348,7 +348,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				if (group == null ||
 					group.SupportsStages == false ||
 					group.GroupType != ParameterGroupType.Reference ||
-					group.ActivityStatus != GroupActivityStatus.Active ||
+					group.ActivityStatus != GroupActivityStatus.Normal ||
 					objectsInGroup.Objects.Count == 0)
 				{
 					objectsInGroup.Objects.Clear();

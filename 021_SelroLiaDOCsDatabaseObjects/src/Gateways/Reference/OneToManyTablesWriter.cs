@@ -12,6 +12,7 @@ using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 using SelroLia.DOCs.DatabaseObjects.Import;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference

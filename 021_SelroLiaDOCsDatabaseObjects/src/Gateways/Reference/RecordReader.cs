@@ -14,6 +14,7 @@ using SelroLia.DOCs.Data.Logging;
 using AccessesLog = SelroLia.DOCs.Data.Logging.AccessesLog;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 {

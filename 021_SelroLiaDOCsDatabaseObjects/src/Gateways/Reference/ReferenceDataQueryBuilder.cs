@@ -57,7 +57,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			foreach (ParameterGroup toOneLink in toOneLinks)
 			{
-				if (toOneLink.ActivityStatus == GroupActivityStatus.Active)
+				if (toOneLink.ActivityStatus == GroupActivityStatus.Normal)
 				{
 					bool masterLink = toOneLink.MasterGroupId == mainGroupId;
 
@@ -131,7 +131,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 				query.AddField(toOneLink, referenceObjectIdField, true);
 
-				if (reference == null || reference.ActivityStatus != GroupActivityStatus.Active)
+				if (reference == null || reference.ActivityStatus != GroupActivityStatus.Normal)
 				{
 					loadInfo.Add(new ReferenceLoadInfo.LinkObjectIdField(toOneLink, null));
 				}
@@ -202,7 +202,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							// ignored.
 							if (linkGroup == null && group == mainGroup || query.GetJoin(gateway.Table(linkGroup, group)) != null)
 							{
-								if (group.ActivityStatus == GroupActivityStatus.Active)
+								if (group.ActivityStatus == GroupActivityStatus.Normal)
 								{
 									if (sortField.IsSystem)
 									{

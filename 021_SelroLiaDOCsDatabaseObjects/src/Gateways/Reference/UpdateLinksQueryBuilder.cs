@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 if (linkGroup.GroupType != ParameterGroupType.Link)
                     throw new InvalidOperationException("Save links queries build error");
 
-                if (linkGroup.ActivityStatus == GroupActivityStatus.Active)
+                if (linkGroup.ActivityStatus == GroupActivityStatus.Normal)
                 {
                     if (linkGroup.LinkType == LinkType.Any)
                     {

@@ -23,6 +23,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.FullTextSearching.Events;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects.Database;
 using SelroLia.DOCs.DatabaseObjects.Logging.Readers;
+using PrimaryKey = SelroLia.DOCs.Data.PrimaryKey;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 {

@@ -6,6 +6,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
+using SelroLia.DOCs.Data.Search;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Characteristics
 {
