@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
             SystemType = importedObject.SystemType;
         }
 
-        public Guid ObjectGuid { get; }
+        public Guid ObjectGuid { get; set; }
 
         public int DatabaseId { get; set; }
 

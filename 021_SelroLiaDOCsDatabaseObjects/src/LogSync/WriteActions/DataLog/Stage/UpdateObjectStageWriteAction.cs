@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.DatabaseObjects.LogSync.WriteActions.DataLog.Stage
 				objectsForSetTransitionStage,
 				convertResult.StageId,
 				string.Empty,
-				Data.Stages.TransitionCheckType.AllowSkipProhibited );
+				Data.Stages.TransitionCheckType.None );
 		}
 
 		#endregion
