@@ -4,6 +4,7 @@ namespace SelroLia.DOCs.DatabaseObjects
 	using Common;
 	using Common.Errors;
 	using Common.Extensions;
+	using Data;
 	using Database;
 	using RPC.Exceptions;
 
@@ -72,7 +73,7 @@ namespace SelroLia.DOCs.DatabaseObjects
 		public static ServiceDetailException Build(string subCode, Exception exception)
 		{
 			InternalErrorData errorData = null;
-			FaultType type = FaultType.InternalError;
+			FaultType type = FaultType.InternalServerError;
 			// These defaults apply to any exception that is not a QueryExecuteException, and also
 			// when the exception is null.
 			DatabaseErrorType subSubCode = DatabaseErrorType.Unknown;

@@ -196,9 +196,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
         {
             if (disposing)
             {
-                ((ConcurrentCollection)Items).Dispose();
-                ((ConcurrentCollection)ItemsNotActual).Dispose();
-                ((ConcurrentCollection)ItemsRemoved).Dispose();
+                Items.Dispose();
+                ItemsNotActual.Dispose();
+                ItemsRemoved.Dispose();
             }
 
             base.Dispose(disposing);

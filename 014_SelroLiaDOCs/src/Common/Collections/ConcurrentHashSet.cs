@@ -41,6 +41,16 @@ namespace SelroLia.DOCs.Common.Collections
         public bool Remove( T item ) => _items.TryRemove(item, out _);
 
         /// <summary>
+        /// Adds every item of <paramref name="items"/>.
+        /// </summary>
+        public void Add( IEnumerable<T> items ) => UnionWith(items);
+
+        /// <summary>
+        /// Removes every item of <paramref name="items"/>.
+        /// </summary>
+        public void Remove( IEnumerable<T> items ) => ExceptWith(items);
+
+        /// <summary>
         /// Removes both items (for example the negative and the positive form of an id).
         /// </summary>
         public void Remove( T item1, T item2 )
