@@ -98,7 +98,7 @@ namespace SelroLia.DOCs.DatabaseObjects
 
         private static ParameterGroup CheckUsersReference(ParameterGroupCollection groups, ParameterGroup userReference)
         {
-            var realUserReference = groups.FirstOrDefault(g => g.GroupType == ParameterGroupType.ReferenceInfo);
+            var realUserReference = groups.FirstOrDefault(g => g.GroupType == ParameterGroupType.Reference);
             
             // Both the named Users group and at least one group of ReferenceInfo type must exist
             // in the loaded tree. Otherwise the access check cannot be built.

@@ -9,6 +9,7 @@ namespace SelroLia.DOCs.Common
     /// </summary>
     public enum AccessCommandId
     {
+        Any = 0, // любая команда (задача пересчета прав не привязана к одной команде)
         ObjectRead = 1, // команда чтения объекта
         ObjectEdit = 3, // команда сохранения изменений объекта
         ObjectCreateChildren = 4, // команда создания вложенного объекта
