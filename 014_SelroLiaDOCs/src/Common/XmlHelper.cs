@@ -53,22 +53,6 @@ namespace SelroLia.DOCs.Common
 		}
 
 		/// <summary>
-		/// Reads an XML text (for example a log record's description) as one document of type T,
-		/// with the given serializer or, when none is given, one made for T.
-		/// </summary>
-		public static T Deserialize<T>(string xml, XmlSerializer serializer = null)
-		{
-			if (xml == null)
-				throw new ArgumentNullException(nameof(xml));
-
-			using (StringReader text = new StringReader(xml))
-			using (XmlReader reader = XmlReader.Create(text, CreateReaderSettings()))
-			{
-				return (T)(serializer ?? new XmlSerializer(typeof(T))).Deserialize(reader);
-			}
-		}
-
-		/// <summary>
 		/// Reads the whole file as one document of type T.
 		/// </summary>
 		public static T DeserializeFromFile<T>(string fileName)
@@ -77,6 +61,18 @@ namespace SelroLia.DOCs.Common
 			using (XmlReader reader = XmlReader.Create(stream, CreateReaderSettings()))
 			{
 				return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
+			}
+		}
+
+		/// <summary>
+		/// Reads the XML text as one document of type T, with the given serializer or a new one.
+		/// </summary>
+		public static T Deserialize<T>(string xml, XmlSerializer serializer = null)
+		{
+			using (StringReader text = new StringReader(xml))
+			using (XmlReader reader = XmlReader.Create(text, CreateReaderSettings()))
+			{
+				return (T)(serializer ?? new XmlSerializer(typeof(T))).Deserialize(reader);
 			}
 		}
 	}

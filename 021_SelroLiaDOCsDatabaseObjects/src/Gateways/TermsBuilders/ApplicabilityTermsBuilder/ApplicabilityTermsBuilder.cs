@@ -6,7 +6,6 @@ using System.Collections.Generic;
 
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
-using SelroLia.DOCs.Data.Applicability;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
