@@ -209,15 +209,138 @@ namespace SelroLia.DOCs.Data
 		[DataMember(Order = 29, EmitDefaultValue = false)]
 		public virtual List<SelroLia.DOCs.Common.SystemFields> SystemParameters { get; set; }
 
-		[XmlIgnore]
-		public bool HasSystemParameters => SystemParameters != null && SystemParameters.Count > 0;
-
 		/// <summary>
-		/// The groups and links of an object-instances structure this group belongs to (as master
-		/// or as instances reference); null when not loaded or the group has none.
+		/// Changes of the group's objects are written to its data log table.
 		/// </summary>
 		[DataMember(Order = 30, EmitDefaultValue = false)]
-		public virtual ObjectsInstancesData ObjectsInstancesData { get; set; }
+		public virtual bool LogData { get; set; }
+
+		/// <summary>
+		/// Name of the group's data log table.
+		/// </summary>
+		[DataMember(Order = 31, EmitDefaultValue = false)]
+		public virtual string LogDataTableName { get; set; }
+
+		/// <summary>
+		/// Where the reference is shown to users.
+		/// </summary>
+		[DataMember(Order = 32, EmitDefaultValue = false)]
+		public virtual SelroLia.DOCs.Model.Structure.ParameterGroupVisibility Visibility { get; set; }
+
+		/// <summary>
+		/// Format of an object's caption.
+		/// </summary>
+		[DataMember(Order = 33, EmitDefaultValue = false)]
+		public virtual string ObjectFormat { get; set; }
+
+		/// <summary>
+		/// Index whose values must be unique.
+		/// </summary>
+		[DataMember(Order = 34, EmitDefaultValue = false)]
+		public virtual int UniqueIndexId { get; set; }
+
+		/// <summary>
+		/// Stage scheme of the reference.
+		/// </summary>
+		[DataMember(Order = 35, EmitDefaultValue = false)]
+		public virtual int SchemeId { get; set; }
+
+		/// <summary>
+		/// Stage given to a new object.
+		/// </summary>
+		[DataMember(Order = 36, EmitDefaultValue = false)]
+		public virtual int DefaultStageId { get; set; }
+
+		/// <summary>
+		/// Objects go through stages.
+		/// </summary>
+		[DataMember(Order = 37, EmitDefaultValue = false)]
+		public virtual bool SupportsStages { get; set; }
+
+		/// <summary>
+		/// Objects keep revisions.
+		/// </summary>
+		[DataMember(Order = 38, EmitDefaultValue = false)]
+		public virtual bool SupportsRevisions { get; set; }
+
+		/// <summary>
+		/// Deleted objects go to the recycle bin first.
+		/// </summary>
+		[DataMember(Order = 39, EmitDefaultValue = false)]
+		public virtual bool SupportsRecycleBin { get; set; }
+
+		/// <summary>
+		/// Objects can be made from prototypes.
+		/// </summary>
+		[DataMember(Order = 40, EmitDefaultValue = false)]
+		public virtual bool SupportsPrototype { get; set; }
+
+		/// <summary>
+		/// Objects have an owner.
+		/// </summary>
+		[DataMember(Order = 41, EmitDefaultValue = false)]
+		public virtual bool SupportsOwner { get; set; }
+
+		/// <summary>
+		/// Objects carry applicability.
+		/// </summary>
+		[DataMember(Order = 42, EmitDefaultValue = false)]
+		public virtual bool SupportsApplicability { get; set; }
+
+		/// <summary>
+		/// Objects carry activity dates.
+		/// </summary>
+		[DataMember(Order = 43, EmitDefaultValue = false)]
+		public virtual bool SupportsActivityDates { get; set; }
+
+		/// <summary>
+		/// A link shown from both of its groups.
+		/// </summary>
+		[DataMember(Order = 44, EmitDefaultValue = false)]
+		public virtual bool DoubleDirectionLink { get; set; }
+
+		/// <summary>
+		/// An object's class may be changed.
+		/// </summary>
+		[DataMember(Order = 45, EmitDefaultValue = false)]
+		public virtual bool CanChangeClass { get; set; }
+
+		/// <summary>
+		/// Path of the selection dialog for a link.
+		/// </summary>
+		[DataMember(Order = 46, EmitDefaultValue = false)]
+		public virtual string SelectionPath { get; set; }
+
+		/// <summary>
+		/// Whether a link must be filled.
+		/// </summary>
+		[DataMember(Order = 47, EmitDefaultValue = false)]
+		public virtual SelroLia.DOCs.Model.Structure.LinkRequired LinkRequired { get; set; }
+
+		/// <summary>
+		/// Icon of the reference (image bytes); null when it has none.
+		/// </summary>
+		[DataMember(Order = 48, EmitDefaultValue = false)]
+		public virtual byte[] Icon { get; set; }
+
+		/// <summary>
+		/// Id of the group (the id of its key).
+		/// </summary>
+		[XmlIgnore]
+		public int Id => Key.Id;
+
+		/// <summary>
+		/// The first group a link joins (its master side).
+		/// </summary>
+		public int GetMasterGroupId() => MasterGroupId;
+
+		/// <summary>
+		/// The second group a link joins (its slave side).
+		/// </summary>
+		public int GetSlaveGroupId() => SlaveGroupId;
+
+		[XmlIgnore]
+		public bool HasSystemParameters => SystemParameters != null && SystemParameters.Count > 0;
 
 		[XmlIgnore]
 		public bool IsLink => GroupType == ParameterGroupType.Link;
@@ -285,11 +408,29 @@ namespace SelroLia.DOCs.Data
 			PrivateFolderPrototypeId = group.PrivateFolderPrototypeId;
 			AuthorAccessGroupId = group.AuthorAccessGroupId;
 			UserControl = group.UserControl;
+			LogData = group.LogData;
+			LogDataTableName = group.LogDataTableName;
+			Visibility = group.Visibility;
+			ObjectFormat = group.ObjectFormat;
+			UniqueIndexId = group.UniqueIndexId;
+			SchemeId = group.SchemeId;
+			DefaultStageId = group.DefaultStageId;
+			SupportsStages = group.SupportsStages;
+			SupportsRevisions = group.SupportsRevisions;
+			SupportsRecycleBin = group.SupportsRecycleBin;
+			SupportsPrototype = group.SupportsPrototype;
+			SupportsOwner = group.SupportsOwner;
+			SupportsApplicability = group.SupportsApplicability;
+			SupportsActivityDates = group.SupportsActivityDates;
+			DoubleDirectionLink = group.DoubleDirectionLink;
+			CanChangeClass = group.CanChangeClass;
+			SelectionPath = group.SelectionPath;
+			LinkRequired = group.LinkRequired;
+			Icon = group.Icon;
 			SystemParameters = group.SystemParameters?.ToList();
-			ObjectsInstancesData = group.ObjectsInstancesData;
-			CopyProperties(group);
 			Parameters = (ParameterInfoCollection)group.Parameters?.Clone();
 			Indexes = group.Indexes?.Select(index => (Index)index.Clone()).ToList();
+			CopyProperties(group);
 		}
 
 		/// <summary>

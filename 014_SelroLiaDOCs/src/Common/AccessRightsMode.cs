@@ -41,28 +41,6 @@ namespace SelroLia.DOCs.Common
         /// Full is 2 | 1 | 8 = 11. It includes FromAtoB but not FromBtoA (4), so Full does not
         /// contain BiDirectional (6).
         /// </summary>
-        [EnumMember] Full = FromAtoB | AccessEnabled | WithParents,
-
-        /// <summary>
-        /// Server-side reading: the query gets the view access terms of the current user. Its own
-        /// bit (16), above the hierarchy bits, so stored hierarchy modes never carry it.
-        /// </summary>
-        [EnumMember] Enabled = 16,
-
-        /// <summary>
-        /// Server-side reading: read rights are checked on each object read by key (32).
-        /// </summary>
-        [EnumMember] ReadObjects = 32,
-
-        /// <summary>
-        /// Reading with every access check: view terms and read rights of objects.
-        /// </summary>
-        [EnumMember] Read = Enabled | ReadObjects,
-
-        /// <summary>
-        /// The full check that a group's CheckAccess flags ask for (both bits); the default of the
-        /// gateways' GetRecord and GetRecords.
-        /// </summary>
-        [EnumMember] CheckRights = Enabled | ReadObjects
+        [EnumMember] Full = FromAtoB | AccessEnabled | WithParents
     }
 }

@@ -370,7 +370,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			if (IncludePrototypes)
 				states.Add(ReferenceDataObject.States.Prototype);
 
-			referenceGateway.AddAdditionalTerms(group, "mn", query, query.Where, group.SupportsDesktop, AccessRightsMode.Read, DeletedLoadSettings.All, states);
+			referenceGateway.AddAdditionalTerms(group, "mn", query, query.Where, group.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.All, states);
 
 
 			return query;

@@ -387,7 +387,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                 states.Add(ReferenceDataObject.States.Prototype);
             }
             gateway.AddAdditionalTerms(reference, "objects", query, query.Where,
-                reference.SupportsDesktop, AccessRightsMode.Read, DeletedLoadSettings.DeletedObjects, states);
+                reference.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.DeletedObjects, states);
 
             return query;
         }

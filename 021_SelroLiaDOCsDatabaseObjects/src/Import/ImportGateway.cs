@@ -1255,7 +1255,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
       {
         var settings = new DataLoadSettings();
         ReferenceDataObject designContext = referenceGateway.GetRecord(DesignContextsGateway.DefaultContextGuid,
-                                  settings, false, AccessRightsMode.Read) ?? throw new InvalidOperationException(Strings.Texts.MainDesignContextNotFoundError);
+                                  settings, false, AccessRightsMode.CheckRights) ?? throw new InvalidOperationException(Strings.Texts.MainDesignContextNotFoundError);
 
         // Picks an id one above every imported object id so it cannot collide with any id in the
         // packet. For example, with ids 3, 7 and 12 the default context is registered as 13. The
@@ -2231,7 +2231,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
       // Clears flag 4, which marks an object as incomplete, for the given ids.
       query.RemoveFieldFlag(SystemFields.Flags, 4);
       query.Where.AddOneOfTerm(SystemFields.Id, currentObjects.Select(o => o.Id));
-      currentGateway.AddAdditionalTerms(currentGroup, null, null, query.Where, currentGroup.SupportsDesktop, AccessRightsMode.Disabled, DeletedLoadSettings.None, null, 0);
+      currentGateway.AddAdditionalTerms(currentGroup, null, null, query.Where, currentGroup.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.None, null, 0);
       query.ExecuteNonQuery(false, System.Data.IsolationLevel.Unspecified);
     }
 
@@ -2242,7 +2242,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
       // Only rows still carrying exactly the flag value 4 are deleted, so finished objects with
       // the same ids are kept.
       query.Where.AddTerm(SystemFields.Flags, "=", 4);
-      currentGateway.AddAdditionalTerms(currentGroup, null, null, query.Where, currentGroup.SupportsDesktop, AccessRightsMode.Disabled, DeletedLoadSettings.None, null, 0);
+      currentGateway.AddAdditionalTerms(currentGroup, null, null, query.Where, currentGroup.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.None, null, 0);
       query.ExecuteNonQuery(false, System.Data.IsolationLevel.Unspecified);
     }
 
@@ -2486,7 +2486,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
       {
         var gateway = new ReferenceGateway(this, serversGroup);
         var settings = new DataLoadSettings(serversGroup);
-        obj = gateway.GetRecord(MasterServer.Guid, settings, false, AccessRightsMode.Read);
+        obj = gateway.GetRecord(MasterServer.Guid, settings, false, AccessRightsMode.CheckRights);
         if (obj == null)
           return false;
       }
@@ -2510,7 +2510,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
         return;
 
       var settings = new DataLoadSettings(usersGroup);
-      foreach (var user in referenceGateway.GetRecords(usersToCheck.Select(obj => obj.Key.Guid).ToList(), settings, false, AccessRightsMode.Read).GetObjects())
+      foreach (var user in referenceGateway.GetRecords(usersToCheck.Select(obj => obj.Key.Guid).ToList(), settings, false, AccessRightsMode.CheckRights).GetObjects())
       {
         var userGuid = user.Key.Guid;
         int index = usersToCheck.FindIndex(obj => obj.Key.Guid == userGuid);
@@ -2609,7 +2609,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
         login = (number > 1) ? _loginPreffix + number : _loginPreffix;
       }
       while (
-        ReferenceDataQueryBuilder.Build(referenceGateway, usersGroup, settings, info, sourceGroups, 0, AccessRightsMode.Read, true)
+        ReferenceDataQueryBuilder.Build(referenceGateway, usersGroup, settings, info, sourceGroups, 0, AccessRightsMode.CheckRights, true)
           .SetTop(1)
           .WithTerm(loginParameter, OperationType.Equal, referenceGateway.Database.ValuesManager.Escape(login))
         .ExecuteInt() != 0);

@@ -557,7 +557,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
                 // only submitted are still matched.
                 List<ReferenceDataObject.States> states = new DataLoadSettings().States;
                 states.Add( ReferenceDataObject.States.Submitted );
-                groupGateway.AddAdditionalTerms( group, null, builder, builder.Where, group.SupportsDesktop, AccessRightsMode.Disabled, DeletedLoadSettings.NotDeleted, states );
+                groupGateway.AddAdditionalTerms( group, null, builder, builder.Where, group.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.NotDeleted, states );
 
                 if ( isFile && _currentSchemaVersion >= 16 )
                 {

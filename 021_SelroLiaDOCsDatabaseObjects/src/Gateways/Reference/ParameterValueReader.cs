@@ -68,7 +68,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                                gateway.Alias( gateway.Group ), 
                                                query,         query.Where, 
                                                gateway.SupportsDesktop, 
-                                               AccessRightsMode.Disabled, 
+                                               AccessRightsMode.None, 
                                                DeletedLoadSettings.Load,
                                                null,
                                                loadVersion);

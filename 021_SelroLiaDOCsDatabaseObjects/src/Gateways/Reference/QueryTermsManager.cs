@@ -275,7 +275,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
             // Both parts of the union get the same version, deleted and state filters, so the
             // recursion never walks through a record the anchor would have rejected.
-            AddAdditionalTerms(referenceGateway, mainGroup, queryAlias, query, queryPart1.Where, mainGroup.SupportsDesktop, AccessRightsMode.Disabled, loadSettings.Deleted, loadSettings.States);
+            AddAdditionalTerms(referenceGateway, mainGroup, queryAlias, query, queryPart1.Where, mainGroup.SupportsDesktop, AccessRightsMode.None, loadSettings.Deleted, loadSettings.States);
 
             // The recursive part joins each row to its parent already in Tree and adds one to the
             // parent's level.
@@ -307,7 +307,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             if (inheritanceLevel > 0)
                 queryPart2.WithTerm("t", "Level", OperationType.LessThan.GetOperation(), inheritanceLevel);
 
-            AddAdditionalTerms(referenceGateway, mainGroup, queryAlias, query, queryPart2.Where, mainGroup.SupportsDesktop, AccessRightsMode.Disabled, loadSettings.Deleted, loadSettings.States);
+            AddAdditionalTerms(referenceGateway, mainGroup, queryAlias, query, queryPart2.Where, mainGroup.SupportsDesktop, AccessRightsMode.None, loadSettings.Deleted, loadSettings.States);
 
             ParameterGroupCollection searchGroups;
             if (addSearchTerms)

@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 				SelectQueryBuilder selectQueryBuilder = ReferenceDataQueryBuilder.Build(
 					gateway, group, loadSettings, loadInfo, groups, 0,
-					isObjectKeyEmpty ? AccessRightsMode.Disabled : checkAccess);
+					isObjectKeyEmpty ? AccessRightsMode.None : checkAccess);
 
 				selectQueryBuilder.Where.AddTerm(group, SystemFields.Id, "=", objectId);
 				// The Id is unique within the group, so one row is enough and the collection holds

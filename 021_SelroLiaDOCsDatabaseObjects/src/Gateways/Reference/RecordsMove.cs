@@ -205,7 +205,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				null,
 				selectPositionInfoQuery,
 				selectPositionInfoQuery.Where,
-				referenceGateway.SupportsDesktop, AccessRightsMode.Disabled, DeletedLoadSettings.DoNotAdd);
+				referenceGateway.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.DoNotAdd);
 
 			// Читаем позиции объектов
 			using (new DatabaseSession(database))

@@ -16,13 +16,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 		private static readonly string _notEqual = OperationType.NotEqual.GetOperation();
 
 		public static SelectQueryBuilder Build(ReferenceGateway gateway, ParameterGroup mainGroup, DataLoadSettings loadSettings, ReferenceLoadInfo loadInfo,
-			ParameterGroupCollection groups, int parentRecordId = 0, AccessRightsMode checkAccess = AccessRightsMode.Read, bool addSearchTerms = true)
+			ParameterGroupCollection groups, int parentRecordId = 0, AccessRightsMode checkAccess = AccessRightsMode.CheckRights, bool addSearchTerms = true)
 		{
 			return Build(gateway.Database, gateway, mainGroup, loadSettings, loadInfo, groups, parentRecordId, checkAccess, addSearchTerms);
 		}
 
 		public static SelectQueryBuilder Build(DatabaseGateway database, ReferenceGateway gateway, ParameterGroup mainGroup, DataLoadSettings loadSettings, ReferenceLoadInfo loadInfo,
-			ParameterGroupCollection groups, int parentRecordId = 0, AccessRightsMode checkAccess = AccessRightsMode.Read, bool addSearchTerms = true)
+			ParameterGroupCollection groups, int parentRecordId = 0, AccessRightsMode checkAccess = AccessRightsMode.CheckRights, bool addSearchTerms = true)
 		{
 			DatabaseServerType server = database.DatabaseServer;
 
@@ -144,7 +144,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					Join join1 = query.AddJoin(reference, gateway.Alias(toOneLink, reference), JoinType.LeftOuter);
 					join1.On.AddTerm(null, toOneLink, toOneLink.MasterGroupId == mainGroupId ? LinkSystemFields.ObjectIdReference : LinkSystemFields.MainObjectId, _equal,
 						toOneLink, reference, SystemFields.PrimaryKey);
-					QueryTermsManager.AddAdditionalTerms(gateway, reference, gateway.Alias(toOneLink, reference), query, join1.On, reference.SupportsDesktop, AccessRightsMode.Read, loadSettings.Deleted, null, 0);
+					QueryTermsManager.AddAdditionalTerms(gateway, reference, gateway.Alias(toOneLink, reference), query, join1.On, reference.SupportsDesktop, AccessRightsMode.CheckRights, loadSettings.Deleted, null, 0);
 
 					AddGetReferenceDataQueryParameters(gateway, reference, toOneLink, joinInfo.LoadParameters, loadSettings.SkipBinaryData, loadInfo, groups, query);
 				}

@@ -235,7 +235,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             var addOrderTerm = !hierarchicalLoading || !importProcess;
 
             var builder = ReferenceDataQueryBuilder.Build( gateway, gateway.Group, loadSettings, loadInfo, groups,
-                parentRecordIds.Count == 1 ? parentRecordIds.FirstOrDefault() : 0, AccessRightsMode.Disabled, addOrderTerm );
+                parentRecordIds.Count == 1 ? parentRecordIds.FirstOrDefault() : 0, AccessRightsMode.None, addOrderTerm );
 
             if ( hierarchicalLoading )
             {
