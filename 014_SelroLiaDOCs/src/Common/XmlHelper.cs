@@ -75,5 +75,28 @@ namespace SelroLia.DOCs.Common
 				return (T)(serializer ?? new XmlSerializer(typeof(T))).Deserialize(reader);
 			}
 		}
+
+		/// <summary>
+		/// The value as an XML text of its own type, without the xsi/xsd namespace declarations
+		/// and without an XML declaration (the form stored in the log description columns).
+		/// </summary>
+		public static string SerializeWithoutNamespace(this object value)
+		{
+			var namespaces = new XmlSerializerNamespaces();
+			namespaces.Add(string.Empty, string.Empty);
+
+			XmlWriterSettings settings = CreateWriterSettings();
+			settings.OmitXmlDeclaration = true;
+
+			using (var text = new StringWriter())
+			{
+				using (XmlWriter writer = XmlWriter.Create(text, settings))
+				{
+					new XmlSerializer(value.GetType()).Serialize(writer, value, namespaces);
+				}
+
+				return text.ToString();
+			}
+		}
 	}
 }

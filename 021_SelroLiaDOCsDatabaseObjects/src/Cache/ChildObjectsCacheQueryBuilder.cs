@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
       if (mainGroup.SupportsRecycleBin)
         loadDeleted = false;
 
-      if (childObjectsInfo.DeletedLoadSettings != DeletedLoadSettings.None) //как-то явно задано, что загружать
+      if (childObjectsInfo.DeletedLoadSettings != DeletedLoadSettings.NotLoad) //как-то явно задано, что загружать
         loadDeleted = false;
 
       ReferenceTermsBuilder.AddDesktopTerms(childObjectsInfo.ParameterGroups, mainGroup, "children", query.Where, childObjectsInfo.ClientViewId, childObjectsInfo.LoadSettings, false, false, true);
@@ -139,7 +139,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 
       if (mainGroup.SupportsRecycleBin)
       {
-        loadDeleted = childObjectsInfo.DeletedLoadSettings != DeletedLoadSettings.None;
+        loadDeleted = childObjectsInfo.DeletedLoadSettings != DeletedLoadSettings.NotLoad;
       }
 
       ReferenceTermsBuilder.AddDesktopTerms(childObjectsInfo.ParameterGroups, mainGroup, "children", query.Where, childObjectsInfo.ClientViewId, childObjectsInfo.LoadSettings, false, false, loadDeleted);

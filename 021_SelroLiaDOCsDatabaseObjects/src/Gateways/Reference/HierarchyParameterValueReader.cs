@@ -91,7 +91,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 				// Access restrictions are added to the same WHERE clause, so a link the user may
 				// not read yields the default value.
-				gateway.AddAdditionalTerms(hierarchyGroup, gateway.Alias(hierarchyGroup), query, query.Where, gateway.SupportsDesktop, AccessRightsMode.CheckRights);
+				gateway.AddAdditionalTerms(hierarchyGroup, gateway.Alias(hierarchyGroup), query, query.Where, gateway.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.NotLoad, null);
 
 				return BaseParameterValueReader.Read(query, readInfo);
 			}
@@ -168,7 +168,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 				// The restrictions must be applied after the link filter is set, since both share
 				// query.Where.
-				gateway.AddAdditionalTerms(hierarchyGroup, gateway.Alias(hierarchyGroup), query, query.Where, gateway.SupportsDesktop, AccessRightsMode.CheckRights);
+				gateway.AddAdditionalTerms(hierarchyGroup, gateway.Alias(hierarchyGroup), query, query.Where, gateway.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.NotLoad, null);
 
 				return BaseParameterValueReader.Read(query, readInfo, parameterIds);
 			}

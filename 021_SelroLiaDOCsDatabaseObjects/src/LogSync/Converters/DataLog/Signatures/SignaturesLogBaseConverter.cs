@@ -1,6 +1,7 @@
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using System;
+using PrimaryKey = SelroLia.DOCs.Data.PrimaryKey;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.LogSync.Readers;
