@@ -215,7 +215,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                     // them are still listed.
                     var states = new DataLoadSettings().States;
                     states.Add(ReferenceDataObject.States.SoftDeleted);
-                    referenceGateway.AddAdditionalTerms(externalGroup, tableName, query, query.Where, externalGroup.SupportsDesktop, AccessRightsMode.Vague, DeletedLoadSettings.Include, states);
+                    referenceGateway.AddAdditionalTerms(externalGroup, tableName, query, query.Where, externalGroup.SupportsDesktop, AccessRightsMode.Enabled, DeletedLoadSettings.Load, states);
                     using (var reader = query.ExecuteReader())
                     {
                         while (reader.Read())

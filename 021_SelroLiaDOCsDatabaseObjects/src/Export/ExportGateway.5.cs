@@ -442,7 +442,7 @@ public partial class ExportGateway : Gateway, IExportDataSettings
             .WithTerm("r", SystemFields.Stage, OperationType.GreaterThan, 0)
             .WithOneOfTerm("r", SystemFields.PrimaryKey, objects);
 
-        QueryTermsManager.AddAdditionalTerms(this, group, "r", referenceQuery, referenceQuery.Where, group.SupportsDesktop, AccessRightsMode.Normal, DeletedLoadSettings.Undeleted);
+        QueryTermsManager.AddAdditionalTerms(this, group, "r", referenceQuery, referenceQuery.Where, group.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.NotLoad);
 
         return SelectQueryBuilder.Create(SystemTables.Stages, "s", Database)
            .AddField("s", Fields.Stages.PK)

@@ -505,7 +505,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				SystemFields systemField = currentGroup.GroupType == ParameterGroupType.Nomenclature ?
 					SystemFields.NomenclatureGroupId : SystemFields.Id;
 				join.On.AddTerm(currentGroup, systemField, OperationType.Equal, masterGroup, SystemFields.Id);
-				QueryTermsManager.AddAdditionalTerms(this, currentGroup, Alias(currentGroup), query, join.On, referenceGroup.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.OnlyNotDeleted);
+				QueryTermsManager.AddAdditionalTerms(this, currentGroup, Alias(currentGroup), query, join.On, referenceGroup.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.NotLoad);
 				currentGroup = masterGroup;
 			}
 

@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
             }
 
             referenceGateway.AddAdditionalTerms(group, "objects", query, query.Where,
-                group.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.ExcludeDeleted, states);
+                group.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.NotLoad, states);
 
             using (var reader = query.ExecuteReader())
             {
@@ -257,7 +257,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
             }
 
             gateway.AddAdditionalTerms(group, alias, query, query.Where,
-                group.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.ExcludeDeleted, states);
+                group.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.NotLoad, states);
         }
 
         private bool HasSettingsBySimpleParents(ExportDataSettings? settings)

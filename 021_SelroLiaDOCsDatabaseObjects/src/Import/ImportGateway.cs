@@ -2231,7 +2231,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
       // Clears flag 4, which marks an object as incomplete, for the given ids.
       query.RemoveFieldFlag(SystemFields.Flags, 4);
       query.Where.AddOneOfTerm(SystemFields.Id, currentObjects.Select(o => o.Id));
-      currentGateway.AddAdditionalTerms(currentGroup, null, null, query.Where, currentGroup.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.None, null, 0);
+      currentGateway.AddAdditionalTerms(currentGroup, null, null, query.Where, currentGroup.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.Load, null, 0);
       query.ExecuteNonQuery(false, System.Data.IsolationLevel.Unspecified);
     }
 
@@ -2242,7 +2242,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
       // Only rows still carrying exactly the flag value 4 are deleted, so finished objects with
       // the same ids are kept.
       query.Where.AddTerm(SystemFields.Flags, "=", 4);
-      currentGateway.AddAdditionalTerms(currentGroup, null, null, query.Where, currentGroup.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.None, null, 0);
+      currentGateway.AddAdditionalTerms(currentGroup, null, null, query.Where, currentGroup.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.Load, null, 0);
       query.ExecuteNonQuery(false, System.Data.IsolationLevel.Unspecified);
     }
 

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Common.TextSerializers;
 using SelroLia.DOCs.Data;
+using ParameterInfo = SelroLia.DOCs.Data.ParameterInfo;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
@@ -557,7 +558,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
                 // only submitted are still matched.
                 List<ReferenceDataObject.States> states = new DataLoadSettings().States;
                 states.Add( ReferenceDataObject.States.Submitted );
-                groupGateway.AddAdditionalTerms( group, null, builder, builder.Where, group.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.NotDeleted, states );
+                groupGateway.AddAdditionalTerms( group, null, builder, builder.Where, group.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.NotLoad, states );
 
                 if ( isFile && _currentSchemaVersion >= 16 )
                 {

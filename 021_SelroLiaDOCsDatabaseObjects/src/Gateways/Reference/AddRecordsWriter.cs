@@ -779,7 +779,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			if (newDataObject.OriginalId == 0 || newDataObject.IsPartial)
 				return;
 
-			ReferenceDataObject originalObject = context.ReferenceGateway.GetRecord(newDataObject.OriginalId, new DataLoadSettings(), checkAccess: false);
+			ReferenceDataObject originalObject = context.ReferenceGateway.GetRecord(newDataObject.OriginalId, new DataLoadSettings(), checkAccess: AccessRightsMode.None);
 			if (originalObject == null)
 				return;
 

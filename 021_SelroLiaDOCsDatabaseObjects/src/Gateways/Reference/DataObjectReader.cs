@@ -321,6 +321,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							query,
 							query.Where,
 							supportsDesktop: gateway.SupportsDesktop,
+							checkAccess: AccessRightsMode.Enabled,
 							deleted: loadSettings.Deleted,
 							states: loadSettings.States);
 

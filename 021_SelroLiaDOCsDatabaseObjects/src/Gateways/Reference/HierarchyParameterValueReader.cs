@@ -4,6 +4,7 @@ using System.Collections.Generic;
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 {
 	using Common;
+	using AccessRightsMode = SelroLia.DOCs.DatabaseObjects.AccessRightsMode;
 
 	using Data;
 	using Data.Search;

@@ -126,9 +126,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
                     // The deleted filter sits inside the version block only, so the working-copy
                     // alternative is never filtered by IsDeleted.
-                    if (deleted != DeletedLoadSettings.IncludeDeleted)
+                    if (deleted != DeletedLoadSettings.Load)
                     {
-                        if (deleted == DeletedLoadSettings.OnlyDeleted)
+                        if (deleted == DeletedLoadSettings.DeletedOnly)
                         {
                             versionBlock.AddTerm(tableAlias, SystemFields.IsDeleted, OperationType.Equal, 1);
                         }
@@ -142,7 +142,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     // wanted, and it exists only for loadVersion 0. For example, with view 7 and
                     // loadVersion 0 the filter reads (actual = 1 and view <> 7 and deleted = 0) or
                     // (actual = 0 and view = 7).
-                    if (deleted != DeletedLoadSettings.OnlyDeleted)
+                    if (deleted != DeletedLoadSettings.DeletedOnly)
                     {
                         if (loadVersion == 0)
                         {
@@ -165,9 +165,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                         where.AddTerm(tableAlias, SystemFields.CurrentVersionId, OperationType.Equal, loadVersion);
                     }
 
-                    if (deleted != DeletedLoadSettings.IncludeDeleted)
+                    if (deleted != DeletedLoadSettings.Load)
                     {
-                        if (deleted == DeletedLoadSettings.OnlyDeleted)
+                        if (deleted == DeletedLoadSettings.DeletedOnly)
                         {
                             where.AddTerm(tableAlias, SystemFields.IsDeleted, OperationType.Equal, 1);
                         }
@@ -182,9 +182,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             {
                 where.AddTerm(tableAlias, SystemFields.IsActualVersion, OperationType.Equal, 1);
 
-                if (deleted != DeletedLoadSettings.IncludeDeleted)
+                if (deleted != DeletedLoadSettings.Load)
                 {
-                    if (deleted == DeletedLoadSettings.OnlyDeleted)
+                    if (deleted == DeletedLoadSettings.DeletedOnly)
                     {
                         where.AddTerm(tableAlias, SystemFields.IsDeleted, OperationType.Equal, 1);
                     }
@@ -433,7 +433,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                 // Filters go into the ON clause of the left join, so a missing or
                                 // filtered related row leaves nulls instead of removing the main
                                 // row.
-                                AddAdditionalTerms(referenceGateway, group, alias, rootQuery, groupJoin.On, group.SupportsDesktop, (AccessRightsMode)group.CheckAccess, DeletedLoadSettings.ExcludeDeleted, loadSettings.States);
+                                AddAdditionalTerms(referenceGateway, group, alias, rootQuery, groupJoin.On, group.SupportsDesktop, (AccessRightsMode)group.CheckAccess, DeletedLoadSettings.NotLoad, loadSettings.States);
                                 break;
                             }
                         case ParameterGroupType.HierarchicalCatalog:
@@ -445,7 +445,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                 var masterGroup = groups.Find(masterGroupId);
 
                                 var complexHierarchyReferenceGateway = new ComplexHierarchyReferenceGateway(referenceGateway, masterGroup, group) { EncryptionSupported = referenceGateway.EncryptionSupported };
-                                complexHierarchyReferenceGateway.AddAdditionalTerms(groupJoin.On, alias, DeletedLoadSettings.ExcludeDeleted, 0);
+                                complexHierarchyReferenceGateway.AddAdditionalTerms(groupJoin.On, alias, DeletedLoadSettings.NotLoad, 0);
 
                                 // Only the first hierarchical step is limited to children of the
                                 // given parent record.

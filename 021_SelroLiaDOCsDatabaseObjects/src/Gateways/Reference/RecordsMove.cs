@@ -6,6 +6,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 	using System.Linq;
 
 	using SelroLia.DOCs.Common;
+	using AccessRightsMode = SelroLia.DOCs.DatabaseObjects.AccessRightsMode;
 	using SelroLia.DOCs.Common.Extensions;
 	using SelroLia.DOCs.Data;
 	using SelroLia.DOCs.Data.Search;
@@ -205,7 +206,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				null,
 				selectPositionInfoQuery,
 				selectPositionInfoQuery.Where,
-				referenceGateway.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.DoNotAdd);
+				referenceGateway.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.Load);
 
 			// Читаем позиции объектов
 			using (new DatabaseSession(database))

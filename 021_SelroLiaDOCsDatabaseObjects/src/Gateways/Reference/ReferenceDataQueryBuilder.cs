@@ -4,6 +4,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 	using System.Collections.Generic;
 
 	using SelroLia.DOCs.Common;
+	using AccessRightsMode = SelroLia.DOCs.DatabaseObjects.AccessRightsMode;
 	using SelroLia.DOCs.Data;
 	using static SelroLia.DOCs.Data.Sorting;
 	using SelroLia.DOCs.Database;
