@@ -20,6 +20,7 @@ using SelroLia.DOCs.Resources;
 
 using TextWriter = System.IO.TextWriter;
 using SelroLia.DOCs.Database.Update;
+using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Export.Objects;
 using System.Runtime.InteropServices;
 
@@ -214,7 +215,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                     // them are still listed.
                     var states = new DataLoadSettings().States;
                     states.Add(ReferenceDataObject.States.SoftDeleted);
-                    referenceGateway.AddAdditionalTerms(externalGroup, tableName, query, query.Where, externalGroup.SupportsDesktop, AccessRightsMode.Vague, DeletedLoadSettings.Include, states);
+                    referenceGateway.AddAdditionalTerms(externalGroup, tableName, query, query.Where, externalGroup.SupportsDesktop, AccessRightsMode.Enabled, DeletedLoadSettings.Load, states);
                     using (var reader = query.ExecuteReader())
                     {
                         while (reader.Read())

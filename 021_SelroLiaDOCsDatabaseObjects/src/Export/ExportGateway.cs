@@ -173,7 +173,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
         /// </summary>
         public List<string> ErrorMessages { get; } = new List<string>();
 
-        protected ExportLog.ExportLogContext LogContext { get; set; }
+        protected Gateways.Logging.ExportLog.ExportLogContext LogContext { get; set; }
 
         /// <summary>
         /// Appends to _linkedReferenceOrders every linked reference that supports object instances
@@ -387,7 +387,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                 states.Add(ReferenceDataObject.States.Prototype);
             }
             gateway.AddAdditionalTerms(reference, "objects", query, query.Where,
-                reference.SupportsDesktop, AccessRightsMode.Read, DeletedLoadSettings.DeletedObjects, states);
+                reference.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.DeletedObjects, states);
 
             return query;
         }

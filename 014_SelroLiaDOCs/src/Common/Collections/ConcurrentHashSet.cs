@@ -40,6 +40,53 @@ namespace SelroLia.DOCs.Common.Collections
 
         public bool Remove( T item ) => _items.TryRemove(item, out _);
 
+        /// <summary>
+        /// Adds every item of <paramref name="items"/>.
+        /// </summary>
+        public void Add( IEnumerable<T> items ) => UnionWith(items);
+
+        /// <summary>
+        /// Removes every item of <paramref name="items"/>.
+        /// </summary>
+        public void Remove( IEnumerable<T> items ) => ExceptWith(items);
+
+        /// <summary>
+        /// Removes both items (for example the negative and the positive form of an id).
+        /// </summary>
+        public void Remove( T item1, T item2 )
+        {
+            Remove(item1);
+            Remove(item2);
+        }
+
+        /// <summary>
+        /// Replaces <paramref name="removeItem"/> with <paramref name="addItem"/> (for example a
+        /// negative id by its positive form).
+        /// </summary>
+        public void RemoveAdd( T removeItem, T addItem )
+        {
+            Remove(removeItem);
+            Add(addItem);
+        }
+
+        /// <summary>
+        /// Removes every item of <paramref name="items"/> from the set.
+        /// </summary>
+        public void ExceptWith( IEnumerable<T> items )
+        {
+            foreach (T item in items)
+                Remove(item);
+        }
+
+        /// <summary>
+        /// Adds every item of <paramref name="items"/> that is not in the set yet.
+        /// </summary>
+        public void UnionWith( IEnumerable<T> items )
+        {
+            foreach (T item in items)
+                Add(item);
+        }
+
         public bool Contains( T item ) => _items.ContainsKey(item);
 
         public void Clear() => _items.Clear();

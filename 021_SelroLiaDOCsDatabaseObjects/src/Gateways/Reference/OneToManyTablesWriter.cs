@@ -12,6 +12,7 @@ using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 using SelroLia.DOCs.DatabaseObjects.Import;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
@@ -57,7 +58,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             }
 
             var accessMap = context.DataCache.ObjectAccessCommands.GetCommandAccesses(
-                context.ReferenceGateway, context.ParameterGroupsGateway, AccessCommandId.Edit, accessRequestInfosMap.Values);
+                context.ReferenceGateway, context.ParameterGroupsGateway, AccessCommandId.ObjectEdit, accessRequestInfosMap.Values);
             foreach (int objId in accessRequestInfosMap.Keys)
             {
                 // The indexer throws if an id has no entry; a null entry means no restriction and

@@ -11,8 +11,10 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.Data.Logging;
+using AccessesLog = SelroLia.DOCs.Data.Logging.AccessesLog;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 {
@@ -208,10 +210,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			{
 				AllowedObjectInfo allObject;
 				if (!gateway.AccessGateway.IsCommandAllowed(
-					    AccessCommandId.LockObject, gateway.Group, objectKey.Id, out allObject))
+					    AccessCommandId.ObjectEdit, gateway.Group, objectKey.Id, out allObject))
 				{
 					AccessesLogRecord record = new AccessesLogRecord(
-						AccessesLog.AccessesLogEventType.ERR_LOCK_OBJECT, gateway.Session.UserId, gateway.Session.HostId,
+						AccessesLog.AccessesLogEventType.ChangeReferenceObjectDenied, gateway.Session.UserId, gateway.Session.HostId,
 						gateway.Group.Key.Guid, objectKey.Id);
 					WriterAccessesLogRecord writer = new WriterAccessesLogRecord();
 					writer.WriteLogRecord(record);
@@ -223,7 +225,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				}
 			}
 			else if (!gateway.AccessGateway.IsCommandAllowed(
-				         AccessCommandId.ReadObject, gateway.Group, objectKey.Id, out _))
+				         AccessCommandId.ObjectRead, gateway.Group, objectKey.Id, out _))
 			{
 				// For an id that was supplied rather than resolved, a missing row returns false
 				// instead of throwing, so absent records are not reported as access violations.
@@ -241,7 +243,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				}
 
 				AccessesLogRecord record = new AccessesLogRecord(
-					AccessesLog.AccessesLogEventType.ERR_READ_OBJECT, gateway.Session.UserId, gateway.Session.HostId,
+					AccessesLog.AccessesLogEventType.ReadReferenceObjectDenied, gateway.Session.UserId, gateway.Session.HostId,
 					gateway.Group.Key.Guid, objectKey.Id);
 				WriterAccessesLogRecord writer = new WriterAccessesLogRecord();
 				writer.WriteLogRecord(record);
@@ -260,8 +262,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 		{
 			ISet<int> ids = objectKeys.Select(key => key.Id).ToHashSet();
 			AccessCommandId accessCommandId = lockObjects && !gateway.SupportsDesktop
-				? AccessCommandId.LockObject
-				: AccessCommandId.ReadObject;
+				? AccessCommandId.ObjectEdit
+				: AccessCommandId.ObjectRead;
 
 			List<AllowedObjectInfo> allowedObjects;
 			bool allowedForAll = gateway.AccessGateway.IsCommandAllowed(
@@ -275,7 +277,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			{
 				if (!allowedForAll)
 					LogAndFaultAccessDenied(gateway, firstDeniedObjectId,
-						AccessesLog.AccessesLogEventType.ERR_LOCK_OBJECT,
+						AccessesLog.AccessesLogEventType.ChangeReferenceObjectDenied,
 						string.Format(Strings.Texts.NoRightsToEditObject, firstDeniedObjectId, gateway.Group.Caption),
 						FaultType.RightsManagementEditObjectDenied);
 			}
@@ -297,7 +299,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							return objectKeys.Where(key => allowedObjectsIds.Contains(key.Id));
 				}
 
-				LogAndFaultAccessDenied(gateway, firstDeniedObjectId, AccessesLog.AccessesLogEventType.ERR_READ_OBJECT,
+				LogAndFaultAccessDenied(gateway, firstDeniedObjectId, AccessesLog.AccessesLogEventType.ReadReferenceObjectDenied,
 										string.Format(Strings.Texts.NoRightsToEditObject, firstDeniedObjectId,
 													  gateway.Group.Caption),
 										FaultType.RightsManagementReadObjectDenied);

@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             {
                 if (parameters.Objects?.Count == 1)
                 {
-                    if (!referenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.Edit, parameters.ReferenceId, parameters.Objects[0], out _))
+                    if (!referenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectEdit, parameters.ReferenceId, parameters.Objects[0], out _))
                         throw Fault.Build(FaultType.AccessDenied, null);
                 }
                 else
@@ -474,7 +474,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                 firstOppositeQuery,
                                 firstOppositeQuery.Where,
                                 firstOppositeParameterGroup.SupportsDesktop,
-                                topDeleted: DeletedLoadSettings.NotDeleted,
+                                topDeleted: DeletedLoadSettings.NotLoad,
                                 states: new List<ReferenceDataObject.States> { ReferenceDataObject.States.Service });
 
                             var hashSetDataObjects = firstOppositeQuery.Get<HashSet<int>>();

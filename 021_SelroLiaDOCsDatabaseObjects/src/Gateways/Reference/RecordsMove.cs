@@ -6,6 +6,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 	using System.Linq;
 
 	using SelroLia.DOCs.Common;
+	using AccessRightsMode = SelroLia.DOCs.DatabaseObjects.AccessRightsMode;
 	using SelroLia.DOCs.Common.Extensions;
 	using SelroLia.DOCs.Data;
 	using SelroLia.DOCs.Data.Search;
@@ -189,7 +190,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			bool encryptionSupported = referenceGateway.EncryptionSupported;
 
 			if (!new AccessGateway(referenceGateway).IsCommandAllowed(
-				AccessCommandId.MoveInHierarchy, referenceGateway.Group.Key.Id, new[] { firstObjectId, secondObjectId }, out _))
+				AccessCommandId.ObjectMoving, referenceGateway.Group.Key.Id, new[] { firstObjectId, secondObjectId }, out _))
 			{
 				throw Fault.Build(FaultType.AccessDenied);
 			}
@@ -205,7 +206,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				null,
 				selectPositionInfoQuery,
 				selectPositionInfoQuery.Where,
-				referenceGateway.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.DoNotAdd);
+				referenceGateway.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.Load);
 
 			// Читаем позиции объектов
 			using (new DatabaseSession(database))

@@ -4,6 +4,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 	using System.Collections.Generic;
 
 	using SelroLia.DOCs.Common;
+	using AccessRightsMode = SelroLia.DOCs.DatabaseObjects.AccessRightsMode;
 	using SelroLia.DOCs.Data;
 	using static SelroLia.DOCs.Data.Sorting;
 	using SelroLia.DOCs.Database;
@@ -16,13 +17,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 		private static readonly string _notEqual = OperationType.NotEqual.GetOperation();
 
 		public static SelectQueryBuilder Build(ReferenceGateway gateway, ParameterGroup mainGroup, DataLoadSettings loadSettings, ReferenceLoadInfo loadInfo,
-			ParameterGroupCollection groups, int parentRecordId = 0, AccessRightsMode checkAccess = AccessRightsMode.Read, bool addSearchTerms = true)
+			ParameterGroupCollection groups, int parentRecordId = 0, AccessRightsMode checkAccess = AccessRightsMode.CheckRights, bool addSearchTerms = true)
 		{
 			return Build(gateway.Database, gateway, mainGroup, loadSettings, loadInfo, groups, parentRecordId, checkAccess, addSearchTerms);
 		}
 
 		public static SelectQueryBuilder Build(DatabaseGateway database, ReferenceGateway gateway, ParameterGroup mainGroup, DataLoadSettings loadSettings, ReferenceLoadInfo loadInfo,
-			ParameterGroupCollection groups, int parentRecordId = 0, AccessRightsMode checkAccess = AccessRightsMode.Read, bool addSearchTerms = true)
+			ParameterGroupCollection groups, int parentRecordId = 0, AccessRightsMode checkAccess = AccessRightsMode.CheckRights, bool addSearchTerms = true)
 		{
 			DatabaseServerType server = database.DatabaseServer;
 
@@ -57,7 +58,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			foreach (ParameterGroup toOneLink in toOneLinks)
 			{
-				if (toOneLink.ActivityStatus == GroupActivityStatus.Active)
+				if (toOneLink.ActivityStatus == GroupActivityStatus.Normal)
 				{
 					bool masterLink = toOneLink.MasterGroupId == mainGroupId;
 
@@ -131,7 +132,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 				query.AddField(toOneLink, referenceObjectIdField, true);
 
-				if (reference == null || reference.ActivityStatus != GroupActivityStatus.Active)
+				if (reference == null || reference.ActivityStatus != GroupActivityStatus.Normal)
 				{
 					loadInfo.Add(new ReferenceLoadInfo.LinkObjectIdField(toOneLink, null));
 				}
@@ -144,7 +145,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					Join join1 = query.AddJoin(reference, gateway.Alias(toOneLink, reference), JoinType.LeftOuter);
 					join1.On.AddTerm(null, toOneLink, toOneLink.MasterGroupId == mainGroupId ? LinkSystemFields.ObjectIdReference : LinkSystemFields.MainObjectId, _equal,
 						toOneLink, reference, SystemFields.PrimaryKey);
-					QueryTermsManager.AddAdditionalTerms(gateway, reference, gateway.Alias(toOneLink, reference), query, join1.On, reference.SupportsDesktop, AccessRightsMode.Read, loadSettings.Deleted, null, 0);
+					QueryTermsManager.AddAdditionalTerms(gateway, reference, gateway.Alias(toOneLink, reference), query, join1.On, reference.SupportsDesktop, AccessRightsMode.CheckRights, loadSettings.Deleted, null, 0);
 
 					AddGetReferenceDataQueryParameters(gateway, reference, toOneLink, joinInfo.LoadParameters, loadSettings.SkipBinaryData, loadInfo, groups, query);
 				}
@@ -202,7 +203,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							// ignored.
 							if (linkGroup == null && group == mainGroup || query.GetJoin(gateway.Table(linkGroup, group)) != null)
 							{
-								if (group.ActivityStatus == GroupActivityStatus.Active)
+								if (group.ActivityStatus == GroupActivityStatus.Normal)
 								{
 									if (sortField.IsSystem)
 									{

@@ -23,6 +23,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.FullTextSearching.Events;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects.Database;
 using SelroLia.DOCs.DatabaseObjects.Logging.Readers;
+using PrimaryKey = SelroLia.DOCs.Data.PrimaryKey;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 {
@@ -150,7 +151,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			if (updatedObjectData.Deleted && context.ReferenceGateway.Group.CheckAccess != 0)
 			{
 				// Сбрасываем доступ к удаленному объекту, в случае перемещения его в корзину доступ перезапишется
-				AccessRightsCacheGateway.RefreshObjects(context.Database, AccessCommandId.Read, ((PrimaryKey)context.ReferenceGateway.Group.Key).Id, new[] { ((PrimaryKey)updatedObjectData.Key).Id }, Array.Empty<int>(), false, false);
+				AccessRightsCacheGateway.RefreshObjects(context.Database, AccessCommandId.ObjectRead, ((PrimaryKey)context.ReferenceGateway.Group.Key).Id, new[] { ((PrimaryKey)updatedObjectData.Key).Id }, Array.Empty<int>(), false, false);
 			}
 
 			// Access for linked objects is not refreshed during import.
@@ -207,7 +208,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				return;
 			}
 
-			AccessRightsCacheGateway.RefreshObjects(rGateway.Database, AccessCommandId.Read, groupForRefreshingAccessObjectsId, objectIds, Array.Empty<int>(), false, false);
+			AccessRightsCacheGateway.RefreshObjects(rGateway.Database, AccessCommandId.ObjectRead, groupForRefreshingAccessObjectsId, objectIds, Array.Empty<int>(), false, false);
 		}
 
 		private static void UpdateConflictsForSubstitutedObjects(ReferenceGateway gateway, List<ReferenceDataObject> dataObjects)
@@ -376,7 +377,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							groupForRefreshingAccessObjectsId = linkGroupParameterGroup.MasterGroupId == groupId ? linkGroupParameterGroup.SlaveGroupId : linkGroupParameterGroup.MasterGroupId;
 						}
 
-						AccessRightsCacheGateway.RefreshObjects(context.Database, AccessCommandId.Read, groupForRefreshingAccessObjectsId, objectIds, Array.Empty<int>(), false, false);
+						AccessRightsCacheGateway.RefreshObjects(context.Database, AccessCommandId.ObjectRead, groupForRefreshingAccessObjectsId, objectIds, Array.Empty<int>(), false, false);
 					}
 				}
 
@@ -385,7 +386,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				{
 					// Only the first 26 saved objects get their read access refreshed here.
 					var objectIds = tempData.Take(26).Select(d => ((PrimaryKey)d.DataObject.Key).Id);
-					AccessRightsCacheGateway.RefreshObjects(context.Database, AccessCommandId.Read, groupId, objectIds, Array.Empty<int>(), false, false);
+					AccessRightsCacheGateway.RefreshObjects(context.Database, AccessCommandId.ObjectRead, groupId, objectIds, Array.Empty<int>(), false, false);
 				}
 			}
 

@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.DatabaseObjects.LogSync.WriteActions.DataLog.Stage
 	{
 		#region ILogRecordWriteToDatabaseAction implementation
 
-		public string ActionName => DataLogActionNames.UPDATE_OBJECT_STAGE;
+		public string ActionName => DataLogActionNames.UpdateObjectStage;
 
 		public void Write( DatabaseGateway databaseGateway, ClientSessionData session, EventLogRecord logRecord )
 		{
@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.DatabaseObjects.LogSync.WriteActions.DataLog.Stage
 				objectsForSetTransitionStage,
 				convertResult.StageId,
 				string.Empty,
-				Data.Stages.TransitionCheckType.AllowSkipProhibited );
+				Data.Stages.TransitionCheckType.None );
 		}
 
 		#endregion
