@@ -209,6 +209,13 @@ namespace SelroLia.DOCs.Data
 		[DataMember(Order = 29, EmitDefaultValue = false)]
 		public virtual List<SelroLia.DOCs.Common.SystemFields> SystemParameters { get; set; }
 
+		/// <summary>
+		/// The instances record of the group (ObjectsInstances table); null when it was not loaded
+		/// or the group has none. A source group and its instances group share one object.
+		/// </summary>
+		[DataMember(Order = 30, EmitDefaultValue = false)]
+		public virtual ObjectsInstancesData ObjectsInstancesData { get; set; }
+
 		[XmlIgnore]
 		public bool HasSystemParameters => SystemParameters != null && SystemParameters.Count > 0;
 
@@ -279,6 +286,7 @@ namespace SelroLia.DOCs.Data
 			AuthorAccessGroupId = group.AuthorAccessGroupId;
 			UserControl = group.UserControl;
 			SystemParameters = group.SystemParameters?.ToList();
+			ObjectsInstancesData = group.ObjectsInstancesData;
 			Parameters = (ParameterInfoCollection)group.Parameters?.Clone();
 			Indexes = group.Indexes?.Select(index => (Index)index.Clone()).ToList();
 		}

@@ -79,7 +79,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					// Any non-string argument, including an enum cast to int, is bound as an
 					// Integer parameter.
-					var parameterTypeId = argument is string ? ParameterTypeId.String : ParameterTypeId.Integer;
+					var parameterTypeId = argument is string ? ParameterTypeId.NVarChar : ParameterTypeId.Int;
 					var param = database.ValuesManager.CreateParameter(parameterTypeId, -1, argument, false, parameterTypeId, false);
 					queryParamRam.Add(param);
 					// On Db2 a DataTable value is passed as the parameter object itself, while

@@ -88,7 +88,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var objectIds = new HashSet<int> { _allObjects };
             var userIds = new[] { _allUsers };
 
-            return TryExecuteRefreshObject(database, AccessCommandId.ReadObject, 0,
+            return TryExecuteRefreshObject(database, AccessCommandId.ObjectRead, 0,
                 objectIds, userIds, accessForCredentialsIsChanged);
         }
 
@@ -509,7 +509,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var referenceIdDefined = referenceId > 0 && referenceGroup.IsAccessEnabled();
 
             var query = targetTermBlock.Query;
-            var hasCommandId = commandId == AccessCommandId.ReadObject;
+            var hasCommandId = commandId == AccessCommandId.ObjectRead;
             // True when no catalogue is given (id 0). In that case the command block has no
             // catalogue sub-block.
             var hasReferenceId = referenceId == 0;

@@ -302,7 +302,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     .AddField(naming.GetFieldName("xar", Fields.xAccessRights.StageID))
 				.WithOneOfTerm(naming.GetFieldName("xar", Fields.xAccessRights.ReferenceID), referenceIds)
 					.WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.AccessTypeID), "=", (int) accessTypeID)
-					.WithTermIf(accessTypeID == Common.AccessTypeID.Objects, naming.GetFieldName("xar", Fields.xAccessRights.ObjectID), selectZeroObjects ? "=" : ">", () => 0)
+					.WithTermIf(accessTypeID == Common.AccessTypeID.Object, naming.GetFieldName("xar", Fields.xAccessRights.ObjectID), selectZeroObjects ? "=" : ">", () => 0)
 					.WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.StartDate), OperationType.LessThanOrEqual, database.SystemFunctions.Now())
                     .WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.EndDate), OperationType.GreaterThanOrEqual, database.SystemFunctions.Now());
 		}
@@ -530,7 +530,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// <summary>
         /// These are the access types the user-groups template limits its rows to.
         /// </summary>
-        private static readonly int[] _objectAccessTypes = {(int) Common.AccessTypeID.Data, (int) Common.AccessTypeID.Objects};
+        private static readonly int[] _objectAccessTypes = {(int) Common.AccessTypeID.Reference, (int) Common.AccessTypeID.Object};
 
         #endregion
     }

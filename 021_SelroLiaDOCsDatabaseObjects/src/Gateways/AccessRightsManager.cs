@@ -21,8 +21,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		/// </summary>
 		private static readonly int[] _referenceAndObjectsTypes = new[]
 		{
-			(int)AccessTypeID.ReferenceAccess,
-			(int)AccessTypeID.ObjectsAccess
+			(int)AccessTypeID.Reference,
+			(int)AccessTypeID.Object
 		};
 
 		/// <summary>
@@ -88,17 +88,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // The exclusive options keep only rows with ObjectID 0, so rights attached to
                     // one particular record are left out.
                     query.Where.AddTerm(naming.GetFieldName("xar", Fields.xAccessRights.ObjectID), "=", 0);
-                    query.Where.AddTerm(naming.GetFieldName("xar", Fields.xAccessRights.AccessTypeID), "=", (int)AccessTypeID.ReferenceAccess);
+                    query.Where.AddTerm(naming.GetFieldName("xar", Fields.xAccessRights.AccessTypeID), "=", (int)AccessTypeID.Reference);
                     break;
                 case ReferencesAccessFindOptions.ExclusiveObjectRightsOnly:
                     query.Where.AddTerm(naming.GetFieldName("xar", Fields.xAccessRights.ObjectID), "=", 0);
-                    query.Where.AddTerm(naming.GetFieldName("xar", Fields.xAccessRights.AccessTypeID), "=", (int)AccessTypeID.ObjectsAccess);
+                    query.Where.AddTerm(naming.GetFieldName("xar", Fields.xAccessRights.AccessTypeID), "=", (int)AccessTypeID.Object);
                     break;
                 case ReferencesAccessFindOptions.NotExclusiveObjectRightsOnly:
                     // This is the reverse of ExclusiveObjectRightsOnly: only rows tied to a
                     // specific record (ObjectID above 0) are kept.
                     query.Where.AddTerm(naming.GetFieldName("xar", Fields.xAccessRights.ObjectID), ">", 0);
-                    query.Where.AddTerm(naming.GetFieldName("xar", Fields.xAccessRights.AccessTypeID), "=", (int)AccessTypeID.ObjectsAccess);
+                    query.Where.AddTerm(naming.GetFieldName("xar", Fields.xAccessRights.AccessTypeID), "=", (int)AccessTypeID.Object);
                     break;
                 // OwnerForAll puts no type or object filter on the rights rows. Any valid right of
                 // the user or group counts, and the owner union below is added as well.
@@ -169,7 +169,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // skip the call when they have no catalogues.
             ArgumentsValidator.ThrowIfCollectionIsNullOrEmpty(referenceIds);
 
-            var query = AccessRightsCommonQueries.BuildLoadAccessesQueryTempate(database, referenceIds, AccessTypeID.ReferenceAccess, false);
+            var query = AccessRightsCommonQueries.BuildLoadAccessesQueryTempate(database, referenceIds, AccessTypeID.Reference, false);
             // With LoadExplicitAccessesOnly, the inner join drops rights rows that do not match
             // the user or group. Otherwise the left join keeps them, and ReadAccessRights receives
             // rows that belong to other subjects too.
@@ -208,7 +208,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // having no ids.
             ArgumentsValidator.ThrowIfCollectionIsNullOrEmpty(referenceIds);
 
-            var query = AccessRightsCommonQueries.BuildLoadAccessesQueryTempate(database, referenceIds, AccessTypeID.ObjectsAccess, true);
+            var query = AccessRightsCommonQueries.BuildLoadAccessesQueryTempate(database, referenceIds, AccessTypeID.Object, true);
             return AccessRightsCommonQueries.WithUserJoins(query, userOrGroupId, loadOptions.HasFlag(AccessRightsLoadOptions.LoadExplicitAccessesOnly) ? JoinType.Inner : JoinType.LeftOuter);
         }
         #endregion LoadReferenceObjectsAccesses
@@ -246,7 +246,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .AddField(Fields.xAccessRights.ObjectID)
                 .WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.ReferenceID), "=", parameterGroup.Key.Id)
                 .WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.ObjectID), ">", 0)
-                .WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.AccessTypeID), "=", (int)AccessTypeID.ObjectsAccess)
+                .WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.AccessTypeID), "=", (int)AccessTypeID.Object)
                 .WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.StartDate), "<=", database.SystemFunctions.Now())
                 .WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.EndDate), ">=", database.SystemFunctions.Now());
 
@@ -392,7 +392,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // Rights are loaded for the listed records of this single catalogue only. The join
             // type below follows the same explicit-only rule as the catalogue loaders.
-            var query = AccessRightsCommonQueries.BuildLoadObjectAccessesQueryTempate(database, new List<int> { referenceId }, objectIds, AccessTypeID.ObjectsAccess);
+            var query = AccessRightsCommonQueries.BuildLoadObjectAccessesQueryTempate(database, new List<int> { referenceId }, objectIds, AccessTypeID.Object);
 
             return AccessRightsCommonQueries.WithUserJoins(query, userOrGroupId, loadOptions.HasFlag(AccessRightsLoadOptions.LoadExplicitAccessesOnly) ? JoinType.Inner : JoinType.LeftOuter);
         }
@@ -428,7 +428,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				database,
 				references,
 				new List<int> { 0 },
-				AccessTypeID.OwnersAccess);
+				AccessTypeID.Owner);
 		}
 		#endregion LoadReferenceObjectsOwnerAccesses
 

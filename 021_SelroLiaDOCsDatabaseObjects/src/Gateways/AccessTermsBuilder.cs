@@ -19,6 +19,8 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Gateways.AccessRights;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
+using AccessRightsOptions = SelroLia.DOCs.DatabaseObjects.Gateways.AccessRights.AccessRightsOptions;
 
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
@@ -1572,15 +1574,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						// parameters instead.
 						if(gateway.Database.DatabaseServer != DatabaseServerType.Oracle)
 						{
-							groupList = vm.CreateParameter(ParameterTypeId.TableType, -1, dtxRefsIntArrayTable,
-								false, ParameterTypeId.TableType, false, typeof(SystemTypes.SqlServer.xRefsIntArrayTable).Name);
+							groupList = vm.CreateParameter(ParameterTypeId.DataTable, -1, dtxRefsIntArrayTable,
+								false, ParameterTypeId.DataTable, false, typeof(SystemTypes.SqlServer.xRefsIntArrayTable).Name);
 						}
 						else
 						{
-							groupList = vm.CreateParameter(ParameterTypeId.Integer, -1, userId,
-								false, ParameterTypeId.Integer, false, "");
-							commandTable = vm.CreateParameter(ParameterTypeId.Integer, -1, (Int32)command,
-								false, ParameterTypeId.Integer, false, "");
+							groupList = vm.CreateParameter(ParameterTypeId.Int, -1, userId,
+								false, ParameterTypeId.Int, false, "");
+							commandTable = vm.CreateParameter(ParameterTypeId.Int, -1, (Int32)command,
+								false, ParameterTypeId.Int, false, "");
 						}
 
 						// The parameters are registered on the query whose SQL will reference
@@ -1791,16 +1793,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					dbParams = new[]
 					{
-						vm.CreateParameter(ParameterTypeId.TableType, -1, dtxUsersIntArrayTable,
-							false, ParameterTypeId.TableType, false, typeof(SystemTypes.SqlServer.xRefsIntArrayTable).Name),
-						vm.CreateParameter(ParameterTypeId.TableType, -1,
+						vm.CreateParameter(ParameterTypeId.DataTable, -1, dtxUsersIntArrayTable,
+							false, ParameterTypeId.DataTable, false, typeof(SystemTypes.SqlServer.xRefsIntArrayTable).Name),
+						vm.CreateParameter(ParameterTypeId.DataTable, -1,
 							AccessCache.Instance.GetCommandGroups((Int32)command, true),
-							false, ParameterTypeId.TableType, false, typeof(SystemTypes.SqlServer.xRefsIntArrayTable).Name),
-						vm.CreateParameter(ParameterTypeId.TableType, -1,
+							false, ParameterTypeId.DataTable, false, typeof(SystemTypes.SqlServer.xRefsIntArrayTable).Name),
+						vm.CreateParameter(ParameterTypeId.DataTable, -1,
 							AccessCache.Instance.GetCommandGroups((Int32)command, false),
-							false, ParameterTypeId.TableType, false, typeof(SystemTypes.SqlServer.xRefsIntArrayTable).Name),
-						vm.CreateParameter(ParameterTypeId.TableType, -1, dtxCombinedIntArrayTable,
-							false, ParameterTypeId.TableType, false, typeof(SystemTypes.SqlServer.xRefsIntArrayTable).Name),
+							false, ParameterTypeId.DataTable, false, typeof(SystemTypes.SqlServer.xRefsIntArrayTable).Name),
+						vm.CreateParameter(ParameterTypeId.DataTable, -1, dtxCombinedIntArrayTable,
+							false, ParameterTypeId.DataTable, false, typeof(SystemTypes.SqlServer.xRefsIntArrayTable).Name),
 					};
 
 					// The order of dbParams fixes which parameter name fills which argument of the
@@ -2003,7 +2005,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				return new RawQuery(gateway.Database, $"SELECT {strFunc} FROM DUAL");
 			}
 
-			[DatabasePlatform(DatabaseEngine.PostgreSql | DatabaseEngine.SqlServer)]
+			[DatabasePlatform(DatabaseEngine.PostgreSql | DatabaseEngine.MSSQL)]
 			private static Query BuildTableSelectGetLinkAccessRights(Gateway gateway, ParameterGroup group, AccessCommandId commandID, string tableAlias, string usersParamName)
 			{
 				return SelectQueryBuilder.Create(

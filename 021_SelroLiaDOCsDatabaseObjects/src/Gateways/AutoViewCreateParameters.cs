@@ -8,6 +8,7 @@ using SelroLia.DOCs.Data;
 using static SelroLia.DOCs.Data.ExtendedParameters;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -44,14 +45,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// <summary>
         /// Имена пользовательских полей
         /// </summary>
-        [DatabasePlatform(DatabaseEngine.OracleOr | DatabaseEngine.MsSqlOr | DatabaseEngine.PostgreSqlOr)]
+        [DatabasePlatform(DatabaseEngine.Oracle | DatabaseEngine.MSSQL | DatabaseEngine.PostgreSql)]
         public string ColumnTypedNames { get; set; } = string.Empty;
 
 
         /// <summary>
         /// Имена колонок
         /// </summary>
-        [DatabasePlatform(DatabaseEngine.OracleOr | DatabaseEngine.MsSqlOr | DatabaseEngine.PostgreSqlOr)]
+        [DatabasePlatform(DatabaseEngine.Oracle | DatabaseEngine.MSSQL | DatabaseEngine.PostgreSql)]
         public string SelectColumnNames { get; set; } = string.Empty;
 
 

@@ -4,6 +4,7 @@ using System.Data.Common;
 using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using Index = SelroLia.DOCs.Data.Index;

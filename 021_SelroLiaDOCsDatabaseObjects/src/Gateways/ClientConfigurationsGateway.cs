@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
         }
 
-        public List<KeyValuePair<Guid, string>> GetAvailableConfigurations( ConfigurationType type = ConfigurationType.Undefined )
+        public List<KeyValuePair<Guid, string>> GetAvailableConfigurations( ConfigurationType type = ConfigurationType.ClientConfiguration )
         {
             var result = new List<KeyValuePair<Guid, string>>();
 
@@ -66,10 +66,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         }
 
         /// <summary>
-        /// The default type is a filter for the Undefined type, not "any type". Callers that want
+        /// The default type is a filter for the client type, not "any type". Callers that want
         /// every type must use the private overload.
         /// </summary>
-        public Dictionary<int, ClientConfiguration> GetConfigurations( List<Guid> guids = null, ConfigurationType type = ConfigurationType.Undefined )
+        public Dictionary<int, ClientConfiguration> GetConfigurations( List<Guid> guids = null, ConfigurationType type = ConfigurationType.ClientConfiguration )
         {
             return GetConfigurations( guids, true, false, type: type );
         }
@@ -79,7 +79,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// GUID filter. useAccessTerms and allTypes turn the access limit and the type filter on or
         /// off.
         /// </summary>
-        private Dictionary<int, ClientConfiguration> GetConfigurations( IReadOnlyCollection<Guid> guids, bool useAccessTerms, bool allTypes, ConfigurationType type = ConfigurationType.Undefined )
+        private Dictionary<int, ClientConfiguration> GetConfigurations( IReadOnlyCollection<Guid> guids, bool useAccessTerms, bool allTypes, ConfigurationType type = ConfigurationType.ClientConfiguration )
         {
             var result = new Dictionary<int, ClientConfiguration>();
 
@@ -315,7 +315,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// </summary>
         public ClientConfiguration GetConfiguration( Guid guid, out int id )
         {
-            var kvp = GetConfigurations( new[] { guid }, type: ConfigurationType.Undefined, useAccessTerms: false, allTypes:true ).FirstOrDefault();
+            var kvp = GetConfigurations( new[] { guid }, type: ConfigurationType.ClientConfiguration, useAccessTerms: false, allTypes:true ).FirstOrDefault();
             id = kvp.Key;
             return kvp.Value;
         }
@@ -664,7 +664,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// </summary>
         public Stream Export( List<Guid> guids )
         {
-            var configurations = GetConfigurations( guids, type: ConfigurationType.Undefined, useAccessTerms: true, allTypes: true );
+            var configurations = GetConfigurations( guids, type: ConfigurationType.ClientConfiguration, useAccessTerms: true, allTypes: true );
 
             if( configurations.Count == 0 )
                 return null;

@@ -152,7 +152,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var isMsSql = database.DatabaseServer == DatabaseServerType.SqlServer;
             // Only the first parameter's type is looked at, so all columns of one view are treated
             // as that type.
-            var isView = parameters[0].ParameterType == ParameterTypeId.YesNo;
+            var isView = parameters[0].ParameterType == ParameterTypeId.Boolean;
 
             var viewParameters = CreateViewParametersTemplate(database, parameterGroup, parameters);
             viewParameters.ViewName += viewSuffix;

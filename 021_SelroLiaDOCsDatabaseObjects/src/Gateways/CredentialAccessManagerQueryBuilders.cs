@@ -55,7 +55,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// reads the CredentialAccessState column from it. The column declared here is the one
 			// that each union branch fills with AddValueField.
 			CTEQueryBuilder cte = new CTEQueryBuilder("CAS", query);
-			cte.AddField("CredentialAccessState", ParameterTypeId.Integer);
+			cte.AddField("CredentialAccessState", ParameterTypeId.Int);
 			query.AddRecursiveQuery(cte);
 
 			// TOP 1 is enough because this branch only has to show that at least one matching

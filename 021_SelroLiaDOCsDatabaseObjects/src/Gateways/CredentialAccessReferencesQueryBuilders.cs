@@ -184,29 +184,29 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// Строка, на которую ведет ссылка
 				.AddField(naming.GetFieldName("ct", SystemFields.PrimaryKey.EnumToString(), "CredentialTargetId"))
 				// Id владельца учетной записи в другом справочнике
-				.AddField(naming.GetFieldName("cou", LinkSystemFields.SlavePrimaryKey.EnumToString(), "CredentialOwnerId"))
+				.AddField(naming.GetFieldName("cou", LinkSystemFields.SlaveID.EnumToString(), "CredentialOwnerId"))
 				// Id пользователя, от которого создается учетная запись (если авторизован от AD, то это тот, который привязан к таблице SecurityPropertiesView)
-				.AddField(naming.GetFieldName("ctu", LinkSystemFields.SlavePrimaryKey.EnumToString(), "UserId"))
+				.AddField(naming.GetFieldName("ctu", LinkSystemFields.SlaveID.EnumToString(), "UserId"))
 				// Id справочника, в котором находится строка, на которую ведет учетная запись
 				.AddField(naming.GetFieldName("pg", Fields.ParameterGroups.PK.EnumToString(), "ReferenceId"))
 				// Имя таблицы справочника, в котором находится строка, на которую ведет учетная запись
 				.AddField(naming.GetFieldName("pg", Fields.ParameterGroups.TableName.EnumToString(), "ReferenceTableName"))
 				// Id сущности, в справочнике, в котором находится строка, на которую ведет учетная запись (NULL в случае папки или справочника)
-				.AddField("", database.SystemFunctions.IsNull(naming.GetFieldName("cl", LinkSystemFields.SlavePrimaryKey.EnumToString()), "0"), "ObjectId")
+				.AddField("", database.SystemFunctions.IsNull(naming.GetFieldName("cl", LinkSystemFields.SlaveID.EnumToString()), "0"), "ObjectId")
 				// Id Группы прав объекта справочника
 				.AddField(naming.GetFieldName("ag", Fields.AccessGroups.PK.EnumToString(), "AccessGroupId"))
 				// Id группы прав учетной записи наделенных правами
 				.AddField(naming.GetFieldName("ct", CredentialAccessRightsViews.ActiveCredentials.AccessRightPK))
-				.WithOneOfTermIf(userIds.Count != 0, naming.GetFieldName("cou", LinkSystemFields.SlavePrimaryKey.EnumToString()), userIds)
+				.WithOneOfTermIf(userIds.Count != 0, naming.GetFieldName("cou", LinkSystemFields.SlaveID.EnumToString()), userIds)
 					.WithTerm(naming.GetFieldName("ct", "IsEnabled"), "=", database.Escape(true));
 
 			// Инфо о владельце учетной записи
 			query.AddJoin("Users", "us")
-				.On.AddTerm(naming.GetFieldName("us", SystemFields.ObjectId), "=", naming.GetFieldName("cou", LinkSystemFields.SlavePrimaryKey.EnumToString()));
+				.On.AddTerm(naming.GetFieldName("us", SystemFields.ObjectId), "=", naming.GetFieldName("cou", LinkSystemFields.SlaveID.EnumToString()));
 
 			var credentialJoinTermBlock = query.AddJoin("CredentialTargets", "ct")
 				.On;
-			credentialJoinTermBlock.AddTerm(naming.GetFieldName("ct", SystemFields.CredentialTargetWiki), "=", naming.GetFieldName("cou", LinkSystemFields.MasterPrimaryKey));
+			credentialJoinTermBlock.AddTerm(naming.GetFieldName("ct", SystemFields.CredentialTargetWiki), "=", naming.GetFieldName("cou", LinkSystemFields.MasterID));
 			// The owner's user type must equal the credential's CredentialOwner value, so a link
 			// to an owner of the wrong kind yields no row.
 			credentialJoinTermBlock.AddTerm(naming.GetFieldName("ct", "CredentialOwner"), "=", naming.GetFieldName("us", SystemFields.Type));
@@ -232,7 +232,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Получение Id пользователя, от которого создается учетная запись
 			query.AddJoin("TenantUsers", "ctu")
-				.On.AddTerm(naming.GetFieldName("ctu", LinkSystemFields.MasterPrimaryKey), "=", naming.GetFieldName("ctn", SystemFields.ObjectId));
+				.On.AddTerm(naming.GetFieldName("ctu", LinkSystemFields.MasterID), "=", naming.GetFieldName("ctn", SystemFields.ObjectId));
 
 			// Получение Id и имя таблицы справочника, в котором находится строка, на которую ведет учетная запись
 			query.AddJoin(SystemTables.ParameterGroups, "pg")
@@ -288,10 +288,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// oldObjectId in referenceId.
 			var selectCredentialTargetsIds = SelectQueryBuilder.Create(SystemTables.CrossLinks, "cl", database)
 				.AddField(naming.GetFieldName("cl", Fields.CrossLinks.MasterID))
-				.WithTerm(naming.GetFieldName("cl", Fields.CrossLinks.LinkID), Operations.Equals, crossLinkCredentialTargetToReference.Key.Id)
-				.WithTerm(naming.GetFieldName("cl", Fields.CrossLinks.MasterGroupID), Operations.Equals, credentialTargets.Key.Id)
-				.WithTerm(naming.GetFieldName("cl", Fields.CrossLinks.SlaveGroupID), Operations.Equals, referenceId)
-				.WithTerm(naming.GetFieldName("cl", Fields.CrossLinks.SlaveID), Operations.Equals, oldObjectId);
+				.WithTerm(naming.GetFieldName("cl", Fields.CrossLinks.LinkID), OperationType.Equal, crossLinkCredentialTargetToReference.Key.Id)
+				.WithTerm(naming.GetFieldName("cl", Fields.CrossLinks.MasterGroupID), OperationType.Equal, credentialTargets.Key.Id)
+				.WithTerm(naming.GetFieldName("cl", Fields.CrossLinks.SlaveGroupID), OperationType.Equal, referenceId)
+				.WithTerm(naming.GetFieldName("cl", Fields.CrossLinks.SlaveID), OperationType.Equal, oldObjectId);
 
 			//Главный запрос, по данным таблицы CredentialTargets находит Id учетной записи
 			//использует в join полученную выборку по CrossLinks
@@ -301,11 +301,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.AddField(naming.GetFieldName("ar", Fields.xAccessRights.AccessGroupID));
 
 			subQuery.AddJoinQuery(selectCredentialTargetsIds, "cl", JoinType.Inner)
-				.On.AddTerm(naming.GetFieldName("cl", Fields.CrossLinks.MasterID), Operations.Equals, naming.GetFieldName("ct", SystemFields.ObjectId));
+				.On.AddTerm(naming.GetFieldName("cl", Fields.CrossLinks.MasterID), OperationType.Equal, naming.GetFieldName("ct", SystemFields.ObjectId));
 
 			var accessRightsTermBlock = subQuery.AddJoin(SystemTables.xAccessRights, "ar", JoinType.Inner)
 				.On;
-			accessRightsTermBlock.AddTerm(naming.GetFieldName("ar", Fields.xAccessRights.PrimaryKey), Operations.Equals, naming.GetFieldName("ct", Fields.CredentialTargets.AccessRightPK));
+			accessRightsTermBlock.AddTerm(naming.GetFieldName("ar", Fields.xAccessRights.PrimaryKey), OperationType.Equal, naming.GetFieldName("ct", Fields.CredentialTargets.AccessRightPK));
 			accessRightsTermBlock.AddTerm(naming.GetFieldName("ar", Fields.xAccessRights.StartDate), OperationType.LessThanOrEqual, database.SystemFunctions.Now());
 			accessRightsTermBlock.AddTerm(naming.GetFieldName("ar", Fields.xAccessRights.EndDate), OperationType.GreaterThanOrEqual, database.SystemFunctions.Now());
 
@@ -316,14 +316,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			caseFieldAccessRightObjectId
 				.When(new TermBlock(subQuery)
 				{
-					new Term(naming.GetFieldName("ar", Fields.xAccessRights.AccessTypeID), Operations.Equals, (Int32)AccessType.AccountStateNone)
+					new Term(naming.GetFieldName("ar", Fields.xAccessRights.AccessTypeID), OperationType.Equal, (Int32)AccessType.AccountStateNone)
 				}, true)
 				.Then(0, true);
 
 			caseFieldAccessRightObjectId
 				.When(new TermBlock(subQuery)
 				{
-					new Term(naming.GetFieldName("ar", Fields.xAccessRights.AccessTypeID), Operations.Equals, (Int32)AccessType.AccountAllow)
+					new Term(naming.GetFieldName("ar", Fields.xAccessRights.AccessTypeID), OperationType.Equal, (Int32)AccessType.AccountAllow)
 				}, true)
 				.Then(newObjectId, true);
 
@@ -332,21 +332,21 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// different StageID) makes the row vanish here.
 			var copiedAccessRightsTermBlock = subQuery.AddJoin(SystemTables.xAccessRights, "ar2", JoinType.Inner)
 				.On;
-			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.AccessTypeID), Operations.Equals, naming.GetFieldName("ar", Fields.xAccessRights.AccessTypeID));
-			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.AccessGroupID), Operations.Equals, naming.GetFieldName("ar", Fields.xAccessRights.AccessGroupID));
-			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.UserID), Operations.Equals, naming.GetFieldName("ar", Fields.xAccessRights.UserID));
-			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.ReferenceID), Operations.Equals, naming.GetFieldName("ar", Fields.xAccessRights.ReferenceID));
-			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.ObjectID), Operations.Equals, caseFieldAccessRightObjectId);
-			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.StageID), Operations.Equals, naming.GetFieldName("ar", Fields.xAccessRights.StageID));
-			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.LinkID), Operations.Equals, naming.GetFieldName("ar", Fields.xAccessRights.LinkID));
-			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.AccessDirection), Operations.Equals, naming.GetFieldName("ar", Fields.xAccessRights.AccessDirection));
+			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.AccessTypeID), OperationType.Equal, naming.GetFieldName("ar", Fields.xAccessRights.AccessTypeID));
+			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.AccessGroupID), OperationType.Equal, naming.GetFieldName("ar", Fields.xAccessRights.AccessGroupID));
+			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.UserID), OperationType.Equal, naming.GetFieldName("ar", Fields.xAccessRights.UserID));
+			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.ReferenceID), OperationType.Equal, naming.GetFieldName("ar", Fields.xAccessRights.ReferenceID));
+			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.ObjectID), OperationType.Equal, caseFieldAccessRightObjectId);
+			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.StageID), OperationType.Equal, naming.GetFieldName("ar", Fields.xAccessRights.StageID));
+			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.LinkID), OperationType.Equal, naming.GetFieldName("ar", Fields.xAccessRights.LinkID));
+			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.AccessDirection), OperationType.Equal, naming.GetFieldName("ar", Fields.xAccessRights.AccessDirection));
 			// The x* columns must be 0 on the copy, so only rights without these extra bindings
 			// are recognised as copies.
-			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.xAuthorID), Operations.Equals, database.Escape(0));
-			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.xReferenceID), Operations.Equals, database.Escape(0));
-			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.xObjectID), Operations.Equals, database.Escape(0));
-			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.xAccessObjectID), Operations.Equals, database.Escape(0));
-			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.xReferenceAuthorGroupID), Operations.Equals, database.Escape(0));
+			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.xAuthorID), OperationType.Equal, database.Escape(0));
+			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.xReferenceID), OperationType.Equal, database.Escape(0));
+			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.xObjectID), OperationType.Equal, database.Escape(0));
+			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.xAccessObjectID), OperationType.Equal, database.Escape(0));
+			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.xReferenceAuthorGroupID), OperationType.Equal, database.Escape(0));
 			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.StartDate), OperationType.LessThanOrEqual, database.SystemFunctions.Now());
 			copiedAccessRightsTermBlock.AddTerm(naming.GetFieldName("ar2", Fields.xAccessRights.EndDate), OperationType.GreaterThanOrEqual, database.SystemFunctions.Now());
 
@@ -364,7 +364,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var credentialTargets = service.GetParameterGroup(SystemParameterGroups.CredentialTargets, true, true, true, true);
 
 			var insertBuilder = InsertSelectQueryBuilder.Create(credentialTargets, "ct", database);
-			insertBuilder.Select.WithTerm(insertBuilder.Field(SystemFields.PrimaryKey), Operations.Equals, fromCredentialTargetPk);
+			insertBuilder.Select.WithTerm(insertBuilder.Field(SystemFields.PrimaryKey), OperationType.Equal, fromCredentialTargetPk);
 			insertBuilder.ReturnIdentity = true;
 
 			foreach (SystemFields field in credentialTargets.SystemParameters)
@@ -439,7 +439,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				insertBuilder.Select.AddValueField(insertBuilder.Escape(value, encode: true), insertBuilder.Field(fieldName));
 			}
 
-			insertBuilder.Select.WithTerm(database.Naming.GetFieldName(SystemFields.PrimaryKey), Operations.Equals, credentialTargetPk);
+			insertBuilder.Select.WithTerm(database.Naming.GetFieldName(SystemFields.PrimaryKey), OperationType.Equal, credentialTargetPk);
 			addField(Fields.CrossLinks.LinkID, linkGroup.Key.Id);
 			addField(Fields.CrossLinks.MasterGroupID, credentialTargetGroup.Key.Id);
 			addField(Fields.CrossLinks.SlaveGroupID, referenceGroupId);

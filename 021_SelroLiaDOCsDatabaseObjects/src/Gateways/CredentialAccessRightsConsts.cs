@@ -1,5 +1,6 @@
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -80,13 +81,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// <summary>
         /// Наименование представления групп полномочий доступа
         /// </summary>
-        [AliasByPlatform(DatabaseEngine.MsSql, "AV_ALLCRDACCESSGROUPS")]
+        [AliasByPlatformAttribute(DatabaseEngine.MSSQL, "AV_ALLCRDACCESSGROUPS")]
         public const string ViewAllCredentialAccessGroups = "av_AllCredentialAccessGroups";
 
         /// <summary>
         /// Наименование представления групп активных полномочий доступа
         /// </summary>
-        [AliasByPlatform(DatabaseEngine.MsSql, "AV_ACTIVECRDACCESSGROUPS")]
+        [AliasByPlatformAttribute(DatabaseEngine.MSSQL, "AV_ACTIVECRDACCESSGROUPS")]
         public const string ViewActiveCredentialAccessGroups = "av_ActiveCredentialAccessGroups";
 
         /// <summary>

@@ -32,9 +32,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         protected List<GroupObjects<ReferenceDataObject>> MakeObjectsList(ParameterGroupsWithIdentifiers<int> groupObjectKeys, 
         Dictionary<int, HashSet<int>> loadParametersMap = null)
         {
-            return MakeObjectsList(this, groupObjectKeys, DeletedLoadSettings.NotDeleted, false, null, loadParametersMap);
+            return MakeObjectsList(this, groupObjectKeys, DeletedLoadSettings.NotLoad, false, null, loadParametersMap);
         }
-        public static List<GroupObjects<ReferenceDataObject>> MakeObjectsList(Gateway ownerGateway, ParameterGroupsWithIdentifiers<int> groupObjectKeys, DeletedLoadSettings readDeletedSetting = DeletedLoadSettings.NotDeleted,
+        public static List<GroupObjects<ReferenceDataObject>> MakeObjectsList(Gateway ownerGateway, ParameterGroupsWithIdentifiers<int> groupObjectKeys, DeletedLoadSettings readDeletedSetting = DeletedLoadSettings.NotLoad,
           bool loadByObjectId = false, List<int> loadParameters = null, 
           Dictionary<int, HashSet<int>> loadParametersMap = null)
         {

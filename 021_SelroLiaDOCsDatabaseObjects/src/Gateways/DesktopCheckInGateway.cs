@@ -463,7 +463,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 							foreach (var linkAffectedObjectIdPart in linkSegments)
 							{
-								if (parameterGroup.LinkType == LinkType.CrossLink)
+								if (parameterGroup.LinkType == LinkType.AnyReference)
 								{
 									var editCrossLinks = UpdateQueryBuilder.Create<SystemTables>(SystemTables.CrossLinks, Database)
 										.SetQueryName("7FB7CBED-80D8-4AAE-BA90-04F3B97BF884")
@@ -1032,7 +1032,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			switch (parameterGroup.LinkType)
 			{
 				case LinkType.OneToOne:
-				case LinkType.CrossLink:
+				case LinkType.AnyReference:
 					break;
 				default:
 					deletedLinkedObjectIds.AddRange(markedAsDeletedSelect.Get<List<int>>());

@@ -31,8 +31,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		public static Tuple<string, string> CreateKeysPair
 			(
 			DatabaseGateway database, Guid certificateGuid, string passwordHash,
-			AsymmEncryptionMethod asymmMethod = AsymmEncryptionMethod.RSA512, 
-			SymmEncryptionMethod symmMethod = SymmEncryptionMethod.RSA512SHA512PaddingPKCS7AES128KeySHA512 
+			AsymmEncryptionMethod asymmMethod = AsymmEncryptionMethod.RSA_512, 
+			SymmEncryptionMethod symmMethod = SymmEncryptionMethod.AES_128 
 			)
 		{
 			// Default result for every failure path: both names empty.

@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		/// <param name="symmMethod">Метод симметричного шифрования.</param>
 		/// <returns>Кортеж, в котором первый элемент - имя симметричного ключа, а второй - асимметричного.</returns>
 		public static Tuple<string, string> CreateKeysPair(DatabaseGateway database, Guid certificateGuid, string passwordHash,
-			AsymmEncryptionMethod asymmMethod = AsymmEncryptionMethod.RSA2048, SymmEncryptionMethod symmMethod = SymmEncryptionMethod.RawTripleDES)
+			AsymmEncryptionMethod asymmMethod = AsymmEncryptionMethod.RSA_2048, SymmEncryptionMethod symmMethod = SymmEncryptionMethod.TRIPLE_DES)
 		{
 			Tuple<string, string> resultPair = new Tuple<string, string>(string.Empty, string.Empty);
 

@@ -96,7 +96,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
       return DeleteQueryBuilder.Create(Database.Naming.GetTableName(tableName), Database)
         .SetQueryName(nameof(ExtParamObjectDeleteQueriesBuilder))
         .WithTermIf(ReferenceId != 0,
-          Fields.Values.ReferenceId, Operator.Equal, ReferenceId)
+          Fields.Values.ReferenceId, "=", ReferenceId)
         .GenerateUniqueTableAlias();
     }
   }

@@ -44,8 +44,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
       // value.
       UpdateQueryBuilder query = BuildQueryTemplate(parameterInfo.Table);
       query.Where
-        .AddTerm(Fields.Values.ParameterId, Operator.Equal, parameterInfo.Key.Id)
-        .AddTerm(Fields.Values.ValueDate, Operator.Equal, query.Escape(value, parameterInfo.ParameterType, false));
+        .AddTerm(Fields.Values.ParameterId, "=", parameterInfo.Key.Id)
+        .AddTerm(Fields.Values.ValueDate, "=", query.Escape(value, parameterInfo.ParameterType, false));
 
       query.SetFieldValue(Fields.Values.ValueDate, query.Escape(newValue, parameterInfo.ParameterType, false), parameterInfo.ParameterType);
       GetOrAddQueriesList(parameterInfo.Table).Add(query);
@@ -73,7 +73,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         .GenerateUniqueTableAlias();
 
       if (ReferenceId != 0)
-        query.Where.AddTerm(Fields.Values.ReferenceId, Operator.Equal, ReferenceId);
+        query.Where.AddTerm(Fields.Values.ReferenceId, "=", ReferenceId);
 
       if (LegacyMode)
       {

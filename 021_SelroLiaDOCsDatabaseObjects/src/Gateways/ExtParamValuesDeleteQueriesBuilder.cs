@@ -51,10 +51,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
       var query = BuildQueryTemplate(parameterInfo.Table);
       query.Where
-        .AddTerm(Fields.Values.ObjectId, Operator.Equal, objectId)
-        .AddTerm(Fields.Values.ObjectVersion, Operator.Equal, objectVersion)
-        .AddTerm(Fields.Values.ClientViewId, Operator.Equal, clientViewId)
-        .AddTerm(Fields.Values.ParameterId, Operator.Equal, parameterInfo.Key.Id);
+        .AddTerm(Fields.Values.ObjectId, "=", objectId)
+        .AddTerm(Fields.Values.ObjectVersion, "=", objectVersion)
+        .AddTerm(Fields.Values.ClientViewId, "=", clientViewId)
+        .AddTerm(Fields.Values.ParameterId, "=", parameterInfo.Key.Id);
 
       GetOrAddQueriesList(parameterInfo.Table).Add(query);
     }
@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         .GenerateUniqueTableAlias();
 
       if (ReferenceId != 0)
-        query.WithTerm(Fields.Values.ReferenceId, Operator.Equal, ReferenceId);
+        query.WithTerm(Fields.Values.ReferenceId, "=", ReferenceId);
 
       if (LegacyMode)
         return query;

@@ -76,11 +76,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                                 .SetQueryName(nameof(ExtParamValuesInsertQueriesBuilder));
             // Field order must follow the argument order of AddRow: reference, object, version,
             // client view, parameter, value.
-            queryTemplate.AddField(Values.ReferenceId);
-            queryTemplate.AddField(Values.ObjectId);
+            queryTemplate.AddField(Values.GroupID);
+            queryTemplate.AddField(Values.ObjectID);
             queryTemplate.AddField(Values.ObjectVersion);
-            queryTemplate.AddField(Values.ClientViewId);
-            queryTemplate.AddField(Values.ParameterId);
+            queryTemplate.AddField(Values.ClientViewID);
+            queryTemplate.AddField(Values.ParameterID);
             queryTemplate.AddField(Values.Value);
 
             return queryTemplate;

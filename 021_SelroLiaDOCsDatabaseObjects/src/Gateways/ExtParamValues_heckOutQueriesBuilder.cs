@@ -93,7 +93,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // without a matching object id are dropped by the join.
             var joinPart = insertSelectQueryBuilder.Select.AddJoinQuery(selectNewVersionsQuery, _newVersionJoinName);
 
-            joinPart.On.AddTerm(insertSelectQueryBuilder.Select.SelectAlias, Values.BaseObjectID, "=", _newVersionJoinName, _objectIdColumnName);
+            joinPart.On.AddTerm(insertSelectQueryBuilder.Select.SelectAlias, Values.ObjectID, "=", _newVersionJoinName, _objectIdColumnName);
 
             // Without a fixed source version, only rows one below the new version are copied, e.g.
             // max version 4 gives new version 5 and copies rows of version 4.
@@ -121,14 +121,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             var selectQueryBuilder = SelectQueryBuilder.Create(preparedValuesTableName, Database)
                 .WithNoLock()
-                .AddField(string.Empty, Values.BaseObjectID, _objectIdColumnName)
+                .AddField(string.Empty, Values.ObjectID, _objectIdColumnName)
                 .AddField(string.Empty, Database.SystemFunctions.IncrementedMax(Values.ObjectVersion), _newVersionColumnName)
-                .AddGroup(string.Empty, Values.BaseObjectID);
+                .AddGroup(string.Empty, Values.ObjectID);
 
-            selectQueryBuilder.WithTermIf(ReferenceId != 0, string.Empty, Values.Reference, equalOperation, selectQueryBuilder.EscapeInt(ReferenceId));
+            selectQueryBuilder.WithTermIf(ReferenceId != 0, string.Empty, Values.GroupID, equalOperation, selectQueryBuilder.EscapeInt(ReferenceId));
 
             var parameterGroupJoin = selectQueryBuilder.AddJoin(PreparedReferenceTableName, ReferenceTableName);
-            parameterGroupJoin.On.AddTerm(ReferenceTableName, SystemFields.ID, equalOperation, preparedValuesTableName, Values.BaseObjectID);
+            parameterGroupJoin.On.AddTerm(ReferenceTableName, SystemFields.ID, equalOperation, preparedValuesTableName, Values.ObjectID);
             parameterGroupJoin.On.AddTerm(ReferenceTableName, SystemFields.ObjectVersion, equalOperation, preparedValuesTableName, Values.ObjectVersion);
             parameterGroupJoin.On.AddTerm(ReferenceTableName, SystemFields.Template, equalOperation, selectQueryBuilder.EscapeInt(1));
             // Restricts the join to the collected ids; with none collected the result depends on
@@ -147,14 +147,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .SetQueryName(nameof(ExtParamValuesСheckOutQueriesBuilder));
 
             insertSelectQueryBuilder
-                .SetFieldValue(Values.Reference, insertSelectQueryBuilder.EscapeInt(ReferenceId))
-                .SetFieldValue(insertSelectQueryBuilder.Field(Values.BaseObjectID), insertSelectQueryBuilder.Field(_objectIdColumnName))
+                .SetFieldValue(Values.GroupID, insertSelectQueryBuilder.EscapeInt(ReferenceId))
+                .SetFieldValue(insertSelectQueryBuilder.Field(Values.ObjectID), insertSelectQueryBuilder.Field(_objectIdColumnName))
                 .SetFieldValue(Values.ParameterID, Values.ParameterID)
                 .SetFieldValue(Values.Value, Values.Value)
                 .SetFieldValue(Values.ClientViewID, insertSelectQueryBuilder.EscapeInt(this._clientViewID))
-                .WithTermIf(ReferenceId != 0, Values.Reference, "=", insertSelectQueryBuilder.EscapeInt(ReferenceId))
+                .WithTermIf(ReferenceId != 0, Values.GroupID, "=", insertSelectQueryBuilder.EscapeInt(ReferenceId))
                 .WithTermIf(this._checkOutVersion != 0, Values.ObjectVersion, "=", insertSelectQueryBuilder.EscapeInt(this._checkOutVersion))
-                .WithOneOfTerm(string.Empty, Values.BaseObjectID, this._objectIdsPart);
+                .WithOneOfTerm(string.Empty, Values.ObjectID, this._objectIdsPart);
 
             return insertSelectQueryBuilder;
         }

@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				Key = new GuidKey(generatedGuids[InstancesGeneratedGuidEntityType.DefaultParameter]),
 				GroupId = instanceReferenceId,
 				CertificateGuid = Guid.Empty,
-				ParameterType = ParameterTypeId.String,
+				ParameterType = ParameterTypeId.NVarChar,
 				Length = 255,
 				Nullable = true,
 				DefaultValue = string.Empty,

@@ -145,7 +145,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				return false;
 			}
 
-			if (linkGroup.ActivityStatus != GroupActivityStatus.Actual || masterGroup.ActivityStatus != GroupActivityStatus.Actual)
+			if (linkGroup.ActivityStatus != GroupActivityStatus.Normal || masterGroup.ActivityStatus != GroupActivityStatus.Normal)
 			{
 				_logger.Trace("[SupportsLinkedAccesses]: result = false, linkGroup.ActivityStatus = '{0}', masterGroup.ActivityStatus = '{1}'", linkGroup.ActivityStatus, masterGroup.ActivityStatus);
 				return false;
@@ -216,7 +216,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				return false;
 			}
 
-			if (linkGroup.ActivityStatus != GroupActivityStatus.Actual || masterGroup.ActivityStatus != GroupActivityStatus.Actual)
+			if (linkGroup.ActivityStatus != GroupActivityStatus.Normal || masterGroup.ActivityStatus != GroupActivityStatus.Normal)
 			{
 				_logger.Trace("[CanCreateLink]: result = false, linkGroup.ActivityStatus = '{0}', masterGroup.ActivityStatus = '{1}'", linkGroup.ActivityStatus, masterGroup.ActivityStatus);
 				return false;
@@ -228,7 +228,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				return false;
 			}
 
-			if (slaveGroup.ActivityStatus != GroupActivityStatus.Actual)
+			if (slaveGroup.ActivityStatus != GroupActivityStatus.Normal)
 			{
 				_logger.Trace("[CanCreateLink]: result = false, slaveGroup.ActivityStatus = '{0}'", slaveGroup.ActivityStatus);
 				return false;
@@ -236,7 +236,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// A cross link checks only the master group, because its slave group varies from row
 			// to row.
-			if (linkGroup.LinkType == LinkType.Cross)
+			if (linkGroup.LinkType == LinkType.AnyReference)
 			{
 				Boolean result = masterGroup.IsAccessEnabled() && SupportsLinkedAccesses(linkGroup, masterGroup);
 
@@ -280,7 +280,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				return false;
 			}
 
-			if (linkGroup.LinkType == LinkType.Cross)
+			if (linkGroup.LinkType == LinkType.AnyReference)
 			{
 				// Removal is allowed when inheritance no longer applies or when the link touches
 				// the given reference book on either side.
@@ -1258,7 +1258,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var query = InsertSelectQueryBuilder.Create(naming.GetTableName(SystemTables.xAccessRights), naming.GetTableName(linksTable, linksTableAlias), database);
 
 			// Линки, у которых объект был удален, не должны обрабатываться
-			if (linkGroup.LinkType != LinkType.Cross)
+			if (linkGroup.LinkType != LinkType.AnyReference)
 				query.Select.Where.AddTerm(naming.GetFieldName(linksTableAlias), LinkSystemFields.DeleteChangeListID, _equal, 0);
 			else
 			{
@@ -1288,7 +1288,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Ordinary links live in a per-link table, so the slave reference id is a constant.
 			// Cross links share one table and take it from the row's group column.
-			if (linkGroup.LinkType != LinkType.Cross)
+			if (linkGroup.LinkType != LinkType.AnyReference)
 				accessSlaveReferenceIDFieldExpression = accessSlave.Key.Id.ToString();
 			else
 				accessSlaveReferenceIDFieldExpression = isReverse
@@ -1309,7 +1309,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			String accessMasterReferenceIDField;
 
-			if (linkGroup.LinkType != LinkType.Cross)
+			if (linkGroup.LinkType != LinkType.AnyReference)
 				accessMasterReferenceIDField = naming.GetFieldName(String.Empty, accessMaster.Key.Id.ToString());
 			else
 				accessMasterReferenceIDField = isReverse
@@ -1446,7 +1446,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					var linkGroup = linkGroups[i];
 
 					// Подоготавливаем необходимые данные
-					String linksTable = linkGroup.LinkType != LinkType.Cross ? linkGroup.TableName : SystemTables.CrossLinks.EnumToString();
+					String linksTable = linkGroup.LinkType != LinkType.AnyReference ? linkGroup.TableName : SystemTables.CrossLinks.EnumToString();
 					// Master and slave are looked up through the cache, which already holds the
 					// reference group and its link groups.
 					ParameterGroup master = GetParameterGroup(database, linkGroup.MasterGroupId, cache);

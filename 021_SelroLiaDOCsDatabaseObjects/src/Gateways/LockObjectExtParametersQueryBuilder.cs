@@ -66,8 +66,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var query = ((UpdateQueryBuilder)UpdateQueryBuilder.Create(database.Naming.GetTableName(valuesTableName), database)
                     .SetQueryName(nameof(LockObjectExtParametersQueryBuilder))
                     .SetFieldValue(Values.ClientViewID, clientViewId))
-                .WithTerm(Values.Reference, "=", groupId)
-                .WithOneOfTerm(Values.BaseObjectID, objectIds);
+                .WithTerm(Values.GroupID, "=", groupId)
+                .WithOneOfTerm(Values.ObjectID, objectIds);
 
             // Lets the caller add extra conditions, such as limiting to a version, before the
             // query joins the batch.

@@ -57,7 +57,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             foreach (var table in AdvancedEnumsExtensions.EnumHelper<ValueTables>.AllValues)
             {
                 var query = BuildQueryTemplate(table);
-                query.Where.AddTerm(Values.BaseObjectID, "=", objectId);
+                query.Where.AddTerm(Values.ObjectID, "=", objectId);
                 query.Where.AddTerm(Values.ObjectVersion, "=", objectVersion);
                 query.Where.AddTerm(Values.ClientViewID, "=", clientViewID);
                 query.SetFieldValue(Values.ClientViewID, newClientViewId);
@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             foreach (var table in AdvancedEnumsExtensions.EnumHelper<ValueTables>.AllValues)
             {
                 var query = GetOrAddQueryTemplate(table);
-                query.SetFieldValue(Values.BaseObjectID, objectId);
+                query.SetFieldValue(Values.ObjectID, objectId);
                 query.SetFieldValue(Values.ObjectVersion, objectVersion);
                 query.SetFieldValue(Values.ClientViewID, clientViewID);
 
@@ -90,7 +90,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // A zero reference id updates rows of any reference.
             if (ReferenceId != 0)
             {
-                updateQueryBuilder.Where.AddTerm(Values.Reference, "=", ReferenceId);
+                updateQueryBuilder.Where.AddTerm(Values.GroupID, "=", ReferenceId);
             }
 
             if (LegacyMode)
@@ -104,7 +104,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             updateQueryBuilder.FromTableAlias = updateQueryBuilder.Field(UniqueNaming.GenerateGlobalUniqueAlias());
             updateQueryBuilder.MultipleOptions.DataTableAlias = updateQueryBuilder.Field(UniqueNaming.GenerateGlobalUniqueAlias());
 
-            updateQueryBuilder.MultipleOptions.AddUpdateOnField(Values.BaseObjectID);
+            updateQueryBuilder.MultipleOptions.AddUpdateOnField(Values.ObjectID);
             updateQueryBuilder.MultipleOptions.AddUpdateOnField(Values.ObjectVersion);
             updateQueryBuilder.MultipleOptions.AddUpdateOnField(Values.ClientViewID);
             updateQueryBuilder.MultipleOptions.UpdateDataField(Values.ClientViewID, NewClientViewID);

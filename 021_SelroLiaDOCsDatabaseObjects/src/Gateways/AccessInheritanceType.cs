@@ -1,0 +1,20 @@
+using SelroLia.DOCs.Common;
+
+namespace SelroLia.DOCs.DatabaseObjects.Gateways
+{
+	/// <summary>
+	/// The bits of a group's CheckAccess value (an int) that tell how a link passes access rights
+	/// between the objects it joins; the same bits as <see cref="AccessRightsMode"/>.
+	/// </summary>
+	internal static class AccessInheritanceType
+	{
+		/// <summary>No access checks and no inheritance.</summary>
+		public const int Disabled = (int)AccessRightsMode.Disabled;
+
+		/// <summary>Rights pass from the master object (A) to the slave object (B).</summary>
+		public const int FromAtoB = (int)AccessRightsMode.FromAtoB;
+
+		/// <summary>Rights pass from the slave object (B) to the master object (A).</summary>
+		public const int FromBtoA = (int)AccessRightsMode.FromBtoA;
+	}
+}
