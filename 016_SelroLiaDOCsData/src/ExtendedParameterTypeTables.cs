@@ -93,7 +93,7 @@ namespace SelroLia.DOCs.Data
         /// with id 5 gives "ExtendedIntValues5", and with id 0 it gives "ExtendedIntValues". A null
         /// or empty name throws, and so does a negative id.
         /// </summary>
-        public static string GetExtendedParameterValuesTableName(string tableName, int valuesStorageId = 0)
+        public static string GetExtendedParameterValuesTableName(this string tableName, int valuesStorageId = 0)
         {
             if (string.IsNullOrEmpty(tableName))
                 throw new ArgumentNullException(nameof(tableName));

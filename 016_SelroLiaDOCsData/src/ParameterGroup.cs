@@ -216,11 +216,48 @@ namespace SelroLia.DOCs.Data
 		[DataMember(Order = 30, EmitDefaultValue = false)]
 		public virtual ObjectsInstancesData ObjectsInstancesData { get; set; }
 
+		/// <summary>
+		/// The storage that holds the values of the group's extended parameters; null means the
+		/// default storage (<see cref="Data.ExtendedParametersStorage.DefaultValuesStorage"/>).
+		/// </summary>
+		[DataMember(Order = 31, EmitDefaultValue = false)]
+		public virtual ExtendedParametersStorage ExtendedParametersStorage { get; set; }
+
+		/// <summary>
+		/// The objects of the reference have an owner (OwnerID column).
+		/// </summary>
+		[DataMember(Order = 32, EmitDefaultValue = false)]
+		[XmlAttribute]
+		[DefaultValue(false)]
+		public virtual bool SupportsOwner { get; set; }
+
+		/// <summary>
+		/// The objects of the reference go through life-cycle stages.
+		/// </summary>
+		[DataMember(Order = 33, EmitDefaultValue = false)]
+		[XmlAttribute]
+		[DefaultValue(false)]
+		public virtual bool SupportsStages { get; set; }
+
+		/// <summary>
+		/// The link is shown and followed from both of its groups.
+		/// </summary>
+		[DataMember(Order = 34, EmitDefaultValue = false)]
+		[XmlAttribute]
+		[DefaultValue(false)]
+		public virtual bool DoubleDirectionLink { get; set; }
+
 		[XmlIgnore]
 		public bool HasSystemParameters => SystemParameters != null && SystemParameters.Count > 0;
 
 		[XmlIgnore]
 		public bool IsLink => GroupType == ParameterGroupType.Link;
+
+		/// <summary>
+		/// A one-to-many table: a list of objects under each object of its master group.
+		/// </summary>
+		[XmlIgnore]
+		public bool IsObjectsList => GroupType == ParameterGroupType.TableOneToMany;
 
 		/// <summary>
 		/// Groups that own a table of objects: references and their tables.
@@ -287,6 +324,10 @@ namespace SelroLia.DOCs.Data
 			UserControl = group.UserControl;
 			SystemParameters = group.SystemParameters?.ToList();
 			ObjectsInstancesData = group.ObjectsInstancesData;
+			ExtendedParametersStorage = group.ExtendedParametersStorage;
+			SupportsOwner = group.SupportsOwner;
+			SupportsStages = group.SupportsStages;
+			DoubleDirectionLink = group.DoubleDirectionLink;
 			Parameters = (ParameterInfoCollection)group.Parameters?.Clone();
 			Indexes = group.Indexes?.Select(index => (Index)index.Clone()).ToList();
 		}

@@ -26,6 +26,16 @@ namespace SelroLia.DOCs.Database
             return termBlock.AddTerm(fieldName, logicalOperator.GetOperation(), value);
         }
 
+        /// <summary>
+        /// A term added right after another one (a chain of AddTerm calls) goes into the same
+        /// block, under the block's operator.
+        /// </summary>
+        public static Term AddTerm<TEnum>(this Term term, TEnum fieldName, string logicalOperator, object value)
+            where TEnum : Enum
+        {
+            return term.Parent.AddTerm(fieldName, logicalOperator, value);
+        }
+
         public static Term AddTerm(this TermBlock termBlock, ParameterInfo field, string logicalOperator, object value)
         {
             // When the field is given as ParameterInfo, the value passes through DecryptValue

@@ -86,7 +86,7 @@ namespace SelroLia.DOCs.Database
 
 		public static EscapedValue EscapeGuid(ParameterManager query, Guid value) => query.Escape(value);
 
-		public static EscapedValue EscapeInt(ParameterManager query, int value) => query.Escape(value);
+		public static EscapedValue EscapeInt(this ParameterManager query, int value) => query.Escape(value);
 
 		public static EscapedValue EscapeBool(ParameterManager query, bool value) => query.Escape(value);
 

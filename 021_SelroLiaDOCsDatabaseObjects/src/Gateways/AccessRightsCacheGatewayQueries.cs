@@ -112,7 +112,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var hasObjectIds = !objectIds.IsNullOrEmpty() && !objectIds.Contains(_allObjects) && !objectIds.Contains(0);
             var hasUserIds = !userIds.IsNullOrEmpty() && !userIds.Contains(_allUsers) && !userIds.Contains(0);
 
-            var query = new DeleteQueryBuilder(SystemTables.AccessRightsCache, database)
+            var query = DeleteQueryBuilder.Create(SystemTables.AccessRightsCache, database)
                 .WithTerm(Fields.AccessRightsCache.arc_CommandID, OperationType.Equal, (int)commandId)
                 .WithTerm(Fields.AccessRightsCache.arc_s_StageID, OperationType.Equal, 0)
                 .WithTermIf(hasReferenceId, Fields.AccessRightsCache.arc_FromReferenceID, OperationType.Equal, referenceId)
@@ -131,7 +131,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // regardless of the user filter.
             if (!hasObjectIds)
             {
-                query = new DeleteQueryBuilder(SystemTables.AccessRightsCache, database)
+                query = DeleteQueryBuilder.Create(SystemTables.AccessRightsCache, database)
                     .WithTerm(Fields.AccessRightsCache.arc_CommandID, OperationType.Equal, (int)commandId)
                     .WithTerm(Fields.AccessRightsCache.arc_s_StageID, OperationType.Equal, 0)
                     .WithTermIf(hasReferenceId, Fields.AccessRightsCache.arc_FromReferenceID, OperationType.Equal, referenceId)
@@ -202,7 +202,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var batch = new Batch(database);
             // The lock timeout is set as the first statement of the batch, so it applies to every
             // following statement. TryAddQuery allows servers where no such query is produced.
-            var lockTimeoutQuery = database.CreateSetLockTimeoutQuery(AccessRightsCacheGateway.AccessRightsCacheRefreshLockTimeout);
+            var lockTimeoutQuery = ServerRequestHelper.CreateSetLockTimeoutQuery(database, AccessRightsCacheGateway.AccessRightsCacheRefreshLockTimeout);
             batch.TryAddQuery(lockTimeoutQuery);
 
             // A temp table is used only for a full refresh (no catalogue, objects or users). The
@@ -277,7 +277,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                     var accessRightsCacheFieldNames = GetAccessRightsCacheFieldNames(database, false);
 
-                    var selectQuery = new SelectQueryBuilder(SystemTables.AccessRightsCache, database)
+                    var selectQuery = SelectQueryBuilder.Create(SystemTables.AccessRightsCache, database)
                         .AddFields(accessRightsCacheFieldNames);
                     AddAccessRightsCachePreparingQueryTerms(selectQuery.Where, commandId, referenceGroup, objectIds, userIds);
 
@@ -298,7 +298,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         .IntoTable(tableNew)
                         .ExecuteNonQuery();
 
-                    var fullJoinQuery = new SelectQueryBuilder(tableOld, "OLD", database).SetQueryName("0C0ED9A2-C76A-43EE-A0FF-60317C04DE61")
+                    var fullJoinQuery = SelectQueryBuilder.Create(tableOld, "OLD", database).SetQueryName("0C0ED9A2-C76A-43EE-A0FF-60317C04DE61")
                         .IntoTable(tableFull);
 
                     accessRightsCacheFieldNames.ForEach(x =>
@@ -334,7 +334,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                     fullJoinQuery.ExecuteNonQuery();
 
-                    var checkForEmptyFullJoinQuery = new SelectQueryBuilder(tableFull, string.Empty, database)
+                    var checkForEmptyFullJoinQuery = SelectQueryBuilder.Create(tableFull, string.Empty, database)
                         .AddValueField(1)
                         .SetTop(1);
                     // An empty table returns no row, so ExecuteInt yields something other than 1.
@@ -348,22 +348,22 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     }
 
                     var batch = new Batch(database);
-                    var lockTimeoutQuery = database.CreateSetLockTimeoutQuery(AccessRightsCacheGateway.AccessRightsCacheRefreshLockTimeout);
+                    var lockTimeoutQuery = ServerRequestHelper.CreateSetLockTimeoutQuery(database, AccessRightsCacheGateway.AccessRightsCacheRefreshLockTimeout);
                     batch.TryAddQuery(lockTimeoutQuery);
-                    var insertQuery = new InsertSelectQueryBuilder(SystemTables.AccessRightsCache, tableFull, database)
+                    var insertQuery = InsertSelectQueryBuilder.Create(SystemTables.AccessRightsCache, tableFull, database)
                         .SetQueryName("FDE0C803-4A62-42FB-8291-834D02C647C5");
 
                     // Only NEW-side rows are inserted, with Distinct so that several OLD-only rows
                     // joined against null do not insert the same NEW row twice.
                     var insertWhereDistinct = insertQuery.Select.Distinct(true).WithTerm(PrefixedField(insertQuery, "NEW", firstKeyField), OperationType.IsNot, nullValueStr);
 
-                    var deleteQuery = new DeleteQueryBuilder(SystemTables.AccessRightsCache, database)
+                    var deleteQuery = DeleteQueryBuilder.Create(SystemTables.AccessRightsCache, database)
                         .SetQueryName("9104C819-9506-4D9D-9648-91AE1D24821A");
 
                     // A cache row is deleted only if every cached column equals the OLD_ copy of
                     // some tableFull row whose OLD side is present. Rows that did not change never
                     // appear in tableFull and are left untouched.
-                    var deleteWhereExists = new SelectQueryBuilder(tableFull, string.Empty, database).AddValueField(1);
+                    var deleteWhereExists = SelectQueryBuilder.Create(tableFull, string.Empty, database).AddValueField(1);
                     deleteWhereExists.WithTerm(PrefixedField(deleteWhereExists, "OLD", firstKeyField), OperationType.IsNot, nullValueStr);
                     deleteQuery.Where.AddOneOfExistsTerm(deleteWhereExists);
 
@@ -459,7 +459,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             TermBlock whereBlock;
             if (string.IsNullOrEmpty(tempTableName))
             {
-                deleteCacheQuery = new DeleteQueryBuilder(SystemTables.AccessRightsCache, database)
+                deleteCacheQuery = DeleteQueryBuilder.Create(SystemTables.AccessRightsCache, database)
                     .SetQueryName("F670D6BC-9518-467E-A080-7A02F7987DC0");
 
                 whereBlock = deleteCacheQuery.Where.AddBlock(LogicalOperatorType.And);
@@ -476,7 +476,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 }
                 // Distinct removes duplicate cache rows while they are copied into the temp table.
                 // WithNoLock reads the live cache without waiting on its locks.
-                var selectDistinctQuery = new SelectQueryBuilder(SystemTables.AccessRightsCache, database)
+                var selectDistinctQuery = SelectQueryBuilder.Create(SystemTables.AccessRightsCache, database)
                     .SetQueryName("DF2B97FB-7495-4547-8A16-0526DA18BF92")
                     .WithNoLock()
                     .Distinct(true)
@@ -605,7 +605,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             var accessRightsCacheTempTableFieldNames = GetAccessRightsCacheFieldNames(database, true);
 
-            var deleteNotInTempTableQuery = new SelectQueryBuilder(cacheTempTableName, string.Empty, database)
+            var deleteNotInTempTableQuery = SelectQueryBuilder.Create(cacheTempTableName, string.Empty, database)
                 .AddValueField(1);
             for (var i = 0; i < accessRightsCacheFieldNames.Length; i++)
             {
@@ -614,12 +614,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 deleteNotInTempTableQuery.WithTerm(accessRightsCacheFieldNames[i], OperationType.Equal, accessRightsCacheTempTableFieldNames[i]);
             }
 
-            var deleteCacheQuery = new DeleteQueryBuilder(SystemTables.AccessRightsCache, database)
+            var deleteCacheQuery = DeleteQueryBuilder.Create(SystemTables.AccessRightsCache, database)
                 .SetQueryName("C241C135-D7F8-4E86-B507-9983CE6D5458");
             deleteCacheQuery.Where.AddOneOfNotExistsTerm(deleteNotInTempTableQuery);
             batch.AddQuery(deleteCacheQuery);
 
-            var insertCacheQuery = new InsertSelectQueryBuilder(SystemTables.AccessRightsCache, cacheTempTableName, database)
+            var insertCacheQuery = InsertSelectQueryBuilder.Create(SystemTables.AccessRightsCache, cacheTempTableName, database)
                 .SetQueryName("1BDF180F-D8D3-4180-A834-520AE67EA9E8");
             for (var i = 0; i < accessRightsCacheFieldNames.Length; i++)
             {
@@ -628,7 +628,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // EXCEPT against the current cache leaves only temp rows that are not yet present. The
             // delete runs first, so the remaining rows are not inserted twice.
-            var insertWhereExceptQuery = new SelectQueryBuilder(SystemTables.AccessRightsCache, database)
+            var insertWhereExceptQuery = SelectQueryBuilder.Create(SystemTables.AccessRightsCache, database)
                 .SetQueryName("9983570C-410A-4446-864C-A751B7A9BF0E")
                 .WithNoLock()
                 .AddFields(accessRightsCacheFieldNames);
@@ -653,9 +653,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var accessRightsCacheFieldNames = GetAccessRightsCacheFieldNames(database, false);
             var accessRightsCacheTempTableFieldNames = GetAccessRightsCacheFieldNames(database, true);
 
-            var accessRightsCacheTruncateQuery = new TruncateQueryBuilder(SystemTables.AccessRightsCache, database)
+            var accessRightsCacheTruncateQuery = TruncateQueryBuilder.Create(SystemTables.AccessRightsCache, database)
                 .SetQueryName("C6A331EB-B686-4436-AE1A-13810A3FEAE1");
-            var accessRightsCacheInsertSelectQuery = new InsertSelectQueryBuilder(SystemTables.AccessRightsCache,
+            var accessRightsCacheInsertSelectQuery = InsertSelectQueryBuilder.Create(SystemTables.AccessRightsCache,
                 cacheTempTableName, database).SetQueryName("537D66D9-46C4-4827-A94C-EFD5E1099D86");
             var accessRightsCacheSelectQuery = accessRightsCacheInsertSelectQuery.Select;
 
@@ -724,8 +724,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // The last CTE name doubles as the source table of the insert. The select reads the
             // combined base and linked rights from it.
             var insertQuery = !hasCacheTempTableName ?
-                new InsertSelectQueryBuilder(SystemTables.AccessRightsCache, accessRightsCacheTableName, database) :
-                new InsertSelectQueryBuilder(cacheTempTableName, accessRightsCacheTableName, database);
+                InsertSelectQueryBuilder.Create(SystemTables.AccessRightsCache, accessRightsCacheTableName, database) :
+                InsertSelectQueryBuilder.Create(cacheTempTableName, accessRightsCacheTableName, database);
 
             insertQuery.AddInsertFields(cachedFieldNames);
             insertQuery.SetQueryName("A4CC429D-C110-4C7C-8C92-24D081BD70D1");
@@ -791,7 +791,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // Only parameter groups of type 1 or 5 can supply rights. A positive reference id
             // narrows the list to that one group.
-            var query = new SelectQueryBuilder(SystemTables.ParameterGroups, database)
+            var query = SelectQueryBuilder.Create(SystemTables.ParameterGroups, database)
                 .SetQueryName("E661A83F-EF14-4FF3-8654-639F26A372E1")
                 .WithNoLock()
                 .AddField(fieldNames[0])
@@ -828,7 +828,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var clientViewsAlias = AliasBuilder.BuildForEnumTable(SystemTables.ClientViews);
 
             //создание подзапроса для выбора полей пользователя
-            var query = new SelectQueryBuilder(usersParamGroup, usersParamAlias, database)
+            var query = SelectQueryBuilder.Create(usersParamGroup, usersParamAlias, database)
                 .SetQueryName("D613C698-5323-4919-9668-901BD41B024E")
                 .WithNoLock()
                 .AddField(usersParamAlias, SystemFields.Code, fieldNames[0])
@@ -838,7 +838,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             //пользователи
             var userClass = query.Escape(SystemObjects.UserClass);
 
-            var classesJoinOn = query.AddJoin(SystemTables.Classes, classesAlias)
+            var classesJoinOn = query.AddJoin(SystemTables.Classes, classesAlias, JoinType.Inner)
                 .JoinWithNoLock()
                 .On;
             classesJoinOn.AddTermEquals(classesAlias, Fields.Classes.PK, usersParamAlias, SystemFields.Class);
@@ -930,7 +930,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var baseAccessRightsCommandId_fieldName = databaseNaming.GetFieldName(baseAccessRightsAlias, Fields.xAccessRights.ReferenceID);
             var baseAccessRightsObjectId_fieldName = databaseNaming.GetFieldName(baseAccessRightsAlias, Fields.xAccessRights.LinkID);
 
-            var query = new SelectQueryBuilder(SystemTables.xAccessRights, baseAccessRightsAlias, database)
+            var query = SelectQueryBuilder.Create(SystemTables.xAccessRights, baseAccessRightsAlias, database)
                 .SetQueryName("ECA17995-AAF2-464E-A28D-43F67835B33A")
                 .WithNoLock();
 
@@ -962,7 +962,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             //Для таблиц доступа из PARAMETER_GROUPS создается временная таблица id
             //с помощью которой исключаются многочисленные OR.
-            var accessFilterQuery = new SelectQueryBuilder(referenceIdsCteName, referenceIdsCteName, database)
+            var accessFilterQuery = SelectQueryBuilder.Create(referenceIdsCteName, referenceIdsCteName, database)
                 .AddValueField(1);
 
             //добавление в запрос критериев для таблиц параметров
@@ -1032,7 +1032,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var accessGroupCommandsAlias = AliasBuilder.BuildForEnumTable(SystemTables.AccessGroupCommands);
             var referenceIdsCteName = databaseNaming.GetFieldName(CteNames.ReferenceIds);
 
-            var query = new SelectQueryBuilder(SystemTables.xAccessRights, baseAccessRightsAlias, database)
+            var query = SelectQueryBuilder.Create(SystemTables.xAccessRights, baseAccessRightsAlias, database)
                 .SetQueryName("08F4AEF9-5759-4146-84F2-593A7E7747C4")
                 .WithNoLock()
                 .AddValueField(0, fieldNames[0], true)
@@ -1054,7 +1054,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             AddAccessGroupCommandsJoin(query, accessGroupCommandsAlias, baseAccessRightsAlias, (int)commandId);
 
-            var accessFilterQuery = new SelectQueryBuilder(referenceIdsCteName, referenceIdsCteName, database)
+            var accessFilterQuery = SelectQueryBuilder.Create(referenceIdsCteName, referenceIdsCteName, database)
                 .AddValueField(1)
                 .WithTerm(referenceIdsCteName, Fields.ParameterGroups.PK, OperationType.Equal, baseAccessRightsAlias, Fields.xAccessRights.ReferenceID);
 
@@ -1087,7 +1087,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var activeCredentialAccessRightsEndDate = databaseNaming.GetFieldName(activeCredentialAccessGroupsAlias, Fields.xAccessRights.EndDate);
             var baseAccessRightsEndDate = databaseNaming.GetFieldName(baseAccessRightsAlias, Fields.xAccessRights.EndDate);
 
-            var query = new SelectQueryBuilder(av_ActiveCredentialAccessGroups, activeCredentialAccessGroupsAlias, database, false, false)
+            var query = SelectQueryBuilder.Create(av_ActiveCredentialAccessGroups, activeCredentialAccessGroupsAlias, database, false, false)
                 .SetQueryName("8CC12B64-B84C-4AD7-91DB-95E76D0AC5C6")
                 .WithNoLock();
 
@@ -1115,7 +1115,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .WithOneOfTermIf(objectIds != null && objectIds.Count > 0 && !objectIds.Contains(_allObjects),
                     baseAccessRightsAlias, Fields.xAccessRights.ObjectID, objectIds);
 
-            var joinOn = query.AddJoin(SystemTables.xAccessRights, baseAccessRightsAlias)
+            var joinOn = query.AddJoin(SystemTables.xAccessRights, baseAccessRightsAlias, JoinType.Inner)
                 .JoinWithNoLock()
                 .On;
 
@@ -1131,7 +1131,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             AddActiveUsersExistsTerm(query, userIds, baseAccessRightsAlias);
 
             //для данного типа прав доступа также требуются таблицы доступа из QueryGroups, поэтому также оставим и тут подзапрос с ReferenceIds
-            var accessFilterQuery = new SelectQueryBuilder(referenceIdsCteName, referenceIdsCteName, database)
+            var accessFilterQuery = SelectQueryBuilder.Create(referenceIdsCteName, referenceIdsCteName, database)
                 .AddValueField(1)
                 .WithTerm(referenceIdsCteName, Fields.ParameterGroups.PK, OperationType.Equal, activeCredentialAccessGroupsAlias,
                     CredentialAccessRightsViews.ActiveCredentials.ReferenceID);
@@ -1196,7 +1196,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var baseAccessRights2Alias = baseAccessRights1Alias + "2";
             var accessGroupCommandsAlias = AliasBuilder.BuildForEnumTable(SystemTables.AccessGroupCommands);
 
-            var query = new SelectQueryBuilder(SystemTables.xAccessRights, baseAccessRights1Alias, database)
+            var query = SelectQueryBuilder.Create(SystemTables.xAccessRights, baseAccessRights1Alias, database)
                 .SetQueryName("963D11CB-684F-485A-9C17-7146163F06D1")
                 .WithNoLock()
 
@@ -1218,7 +1218,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .WithTerm(baseAccessRights1Alias, Fields.xAccessRights.EndDate, OperationType.GreaterThan, accessRightsTime);
 
             //Join для условия EndDate из BaseSelect
-            var joinOn = query.AddJoin(SystemTables.xAccessRights, baseAccessRights2Alias)
+            var joinOn = query.AddJoin(SystemTables.xAccessRights, baseAccessRights2Alias, JoinType.Inner)
                 .JoinWithNoLock()
                 .On;
             // A type 5 right links records. The type 2 right must be on that link's reference and
@@ -1268,7 +1268,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         private static void AddAccessGroupCommandsJoin(SelectQueryBuilder query, string accessGroupCommandsAlias, string xAccessRightsAlias, 
             int commandId, bool? enable = null)
         {
-            var accessGroupCommandsJoinOn = query.AddJoin(SystemTables.AccessGroupCommands, accessGroupCommandsAlias)
+            var accessGroupCommandsJoinOn = query.AddJoin(SystemTables.AccessGroupCommands, accessGroupCommandsAlias, JoinType.Inner)
                 .JoinWithNoLock()
                 .On;
 
@@ -1300,7 +1300,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // The right's user must appear in the active-users CTE, so inactive accounts never get
             // cache rows.
-            var activeUsersExistsQuery = new SelectQueryBuilder(activeUsersCteName, string.Empty, database)
+            var activeUsersExistsQuery = SelectQueryBuilder.Create(activeUsersCteName, string.Empty, database)
                 .AddValueField(1)
                 .WithTerm(activeUsersCteName, _userIdAlias, OperationType.Equal, xAccessRightsAlias, Fields.xAccessRights.UserID);
 

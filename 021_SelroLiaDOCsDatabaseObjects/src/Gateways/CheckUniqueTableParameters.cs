@@ -5,6 +5,7 @@ using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
+using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data.Extensions;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;

@@ -102,7 +102,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             var batch = new Batch(database)
             {
-                Description = string.Format(Strings.Texts.AutoViewDelete, viewName)
+                Description = string.Format(ServerResources.Strings.Texts.AutoViewDelete, viewName)
             };
 
             // The loop is inclusive, so the unsuffixed view and every suffix up to this count are

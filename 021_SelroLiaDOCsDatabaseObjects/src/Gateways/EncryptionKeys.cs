@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				ParameterGroupsGateway groupGateway = new ParameterGroupsGateway(database, null);
 
 				// Without the certificates parameter group no keys are created or dropped.
-				ParametersGroup serverCertificateGroup = groupGateway.GetParameterGroup(SystemParameterGroups.Certificates, true, true, true, true);
+				ParameterGroup serverCertificateGroup = groupGateway.GetParameterGroup(SystemParameterGroups.Certificates, true, true, true, true);
 
 				if (serverCertificateGroup == null)
 					return pair;
@@ -121,7 +121,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				ParameterGroupsGateway groupGateway = new ParameterGroupsGateway(database, null);
 
-				ParametersGroup serverCertificateGroup = groupGateway.GetParameterGroup(SystemParameterGroups.Certificates, true, true, true, true);
+				ParameterGroup serverCertificateGroup = groupGateway.GetParameterGroup(SystemParameterGroups.Certificates, true, true, true, true);
 
 				if (serverCertificateGroup == null)
 					return;

@@ -59,7 +59,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
       // on parameter id and old value, and ValueDate is set from the NewValue column.
       var query = GetOrAddQueryTemplate(parameterInfo.Table);
       query.SetFieldValue(Fields.Values.ParameterId, parameterInfo.Key.Id);
-      query.SetFieldValue(Fields.Values.ValueDate, query.Escape(value, true), parameterInfo.ParameterType);
+      query.SetFieldValue(Fields.Values.ValueDate, query.Escape(value, parameterInfo.ParameterType, true), parameterInfo.ParameterType);
       query.SetFieldValue(query.Field(NewValue), query.Escape(newValue, parameterInfo.ParameterType, false), parameterInfo.ParameterType);
     }
 

@@ -72,7 +72,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         protected override InsertMultipleRowsQueryBuilder BuildQueryTemplate(ValueTables table)
         {
             var tableName = ExtendedParameterTypeTables.GetExtendedParameterValuesTableName(AdvancedEnumsExtensions.EnumToString(table), ValuesStorageId);
-            var queryTemplate = new InsertMultipleRowsQueryBuilder(Database.Naming.GetTableName(tableName), Database, _fieldsCount, ValuesCapacity, getQueryParameters: false)
+            var queryTemplate = new InsertMultipleRowsQueryBuilder(Database.Naming.GetTableName(tableName), Database, _fieldsCount, ValuesCapacity)
                                 .SetQueryName(nameof(ExtParamValuesInsertQueriesBuilder));
             // Field order must follow the argument order of AddRow: reference, object, version,
             // client view, parameter, value.

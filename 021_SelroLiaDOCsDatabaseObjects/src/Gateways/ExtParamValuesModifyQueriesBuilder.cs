@@ -85,7 +85,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             }
 
             // складываем значения из построенных запросов в пакет
-            Queries.ForEach(queries => queries.Value.ForEach(batch.AddQuery));
+            Queries.ForEach(queries => queries.Value.ForEach(q => batch.AddQuery(q)));
 
             return batch;
         }

@@ -91,7 +91,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // The derived table supplies, per object, the version number to write; source rows
             // without a matching object id are dropped by the join.
-            var joinPart = insertSelectQueryBuilder.Select.AddJoinQuery(selectNewVersionsQuery, _newVersionJoinName);
+            var joinPart = insertSelectQueryBuilder.Select.AddJoinQuery(selectNewVersionsQuery, _newVersionJoinName, JoinType.Inner);
 
             joinPart.On.AddTerm(insertSelectQueryBuilder.Select.SelectAlias, Values.ObjectID, "=", _newVersionJoinName, _objectIdColumnName);
 
@@ -127,7 +127,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             selectQueryBuilder.WithTermIf(ReferenceId != 0, string.Empty, Values.GroupID, equalOperation, selectQueryBuilder.EscapeInt(ReferenceId));
 
-            var parameterGroupJoin = selectQueryBuilder.AddJoin(PreparedReferenceTableName, ReferenceTableName);
+            var parameterGroupJoin = selectQueryBuilder.AddJoin(PreparedReferenceTableName, ReferenceTableName, JoinType.Inner);
             parameterGroupJoin.On.AddTerm(ReferenceTableName, SystemFields.ID, equalOperation, preparedValuesTableName, Values.ObjectID);
             parameterGroupJoin.On.AddTerm(ReferenceTableName, SystemFields.ObjectVersion, equalOperation, preparedValuesTableName, Values.ObjectVersion);
             parameterGroupJoin.On.AddTerm(ReferenceTableName, SystemFields.Template, equalOperation, selectQueryBuilder.EscapeInt(1));

@@ -24,7 +24,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             ArgumentsValidator.ThrowIfDatabaseIsNull(database);
 
-            var selectParameter = SelectQueryBuilder.Create<Tables>(Tables.ExtPars, _aliasExtParameters, database);
+            var selectParameter = SelectQueryBuilder.Create<Tables>(Tables.ExtendedParameters, _aliasExtParameters, database);
             AddParameterFields(selectParameter);
             return selectParameter;
         }
@@ -97,7 +97,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             var unionSelect = cteQuery
                 .RecursiveUnion
-                .AddSelect(Tables.ExtParRefs, _aliasExtParametersRefs)
+                .AddSelect(Tables.ExtendedParameterRefLinks, _aliasExtParametersRefs)
                 .Distinct()
                 .AddField(_aliasExtParametersRefs, Fields.ExtendedParameterRefLinks.EntityId);
 

@@ -363,7 +363,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					queryBuilder.AddField(queryDatabase.Naming.GetFieldName(String.Empty, parameterGroupIdExpression, String.Empty));
 					queryBuilder.Where.AddTerm(Fields.ParameterGroups.Type, _equal, queryBuilder.Escape((Int32) ParameterGroupType.Link));
-					queryBuilder.Where.AddTerm(Fields.ParameterGroups.LinkType, "<>", queryBuilder.Escape((Int32) LinkType.None));
+					queryBuilder.Where.AddTerm(Fields.ParameterGroups.LinkType, "<>", queryBuilder.Escape((Int32) LinkType.Undefined));
 
 					// Only links with at least one direction bit set are listed. The masking
 					// expression is written differently for Jet.
@@ -588,7 +588,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			UpdateQueryBuilder query = UpdateQueryBuilder.Create(database.Naming.GetTableName(SystemTables.xAccessRights), database).UpdateWithRowLock();
 
-			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) (AccessType.LinkObjectAccess));
+			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) (AccessTypeID.LinkedObjects));
 			query.Where.AddTerm(Fields.xAccessRights.xReferenceID, _equal, referenceID);
 			query.Where.AddOneOfTerm(Fields.xAccessRights.xObjectID, xObjectIDs);
 
@@ -613,7 +613,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			query.MultipleOptions.DataTableAlias = "u";
 			query.MultipleOptions.AddUpdateOnField(Fields.xAccessRights.xObjectID);
 
-			query.Where.AddTerm("s", Fields.xAccessRights.AccessTypeID, _equal, (Int32) (AccessType.LinkObjectAccess));
+			query.Where.AddTerm("s", Fields.xAccessRights.AccessTypeID, _equal, (Int32) (AccessTypeID.LinkedObjects));
 			query.Where.AddTerm("s", Fields.xAccessRights.xReferenceID, _equal, referenceID);
 
 			query.SetFieldValues(Fields.xAccessRights.xObjectID, xObjectIDs);
@@ -637,7 +637,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			UpdateQueryBuilder query = UpdateQueryBuilder.Create(database.Naming.GetTableName(SystemTables.xAccessRights), database).UpdateWithRowLock();
 
-			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) (AccessType.LinkObjectAccess));
+			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) (AccessTypeID.LinkedObjects));
 			query.Where.AddTerm(Fields.xAccessRights.xReferenceID, _equal, referenceID);
 			query.Where.AddOneOfTerm(Fields.xAccessRights.xObjectID, xObjectIDs);
 
@@ -663,7 +663,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// one.
 			UpdateQueryBuilder query = UpdateQueryBuilder.Create(database.Naming.GetTableName(SystemTables.xAccessRights), database)
 				.UpdateWithRowLock()
-				.WithTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) (AccessType.LinkObjectAccess))
+				.WithTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) (AccessTypeID.LinkedObjects))
 				.WithTerm(Fields.xAccessRights.xReferenceID, _equal, referenceID)
 				.WithOneOfTerm(Fields.xAccessRights.xAccessObjectID, oldAccessObjectIDs);
 
@@ -705,7 +705,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			
 			var query = DeleteQueryBuilder.Create(tableName, database).DeleteWithRowLock();
 
-			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessType.LinkObjectAccess);
+			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessTypeID.LinkedObjects);
 
 			// A purged object is matched whether it appears on the slave side (ObjectID) or the
 			// master side (xObjectID).
@@ -760,7 +760,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			directBlock.AddOneOfTerm(tableName, Fields.xAccessRights.xReferenceID, referencesID);
 			directBlock.AddOneOfTerm(tableName, Fields.xAccessRights.LinkID, linksID);
 
-			linkObjectAccessBlock.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessType.LinkObjectAccess);
+			linkObjectAccessBlock.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessTypeID.LinkedObjects);
 			
 			orBlock = linkObjectAccessBlock.AddBlock(LogicalOperatorType.Or);
 			reverseBlock = orBlock.AddBlock();
@@ -812,7 +812,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// for the same link from duplicating rows.
 				query.CheckNotExistsSelect = SelectQueryBuilder.Create(tableName, database).WithNoLock();
 				query.CheckNotExistsSelect.AddField(Fields.xAccessRights.ReferenceID);
-				query.CheckNotExistsSelect.Where.AddTerm(tableName, database.Naming.GetFieldName(Fields.xAccessRights.AccessTypeID), _equal, (Int32) AccessType.LinkObjectAccess);
+				query.CheckNotExistsSelect.Where.AddTerm(tableName, database.Naming.GetFieldName(Fields.xAccessRights.AccessTypeID), _equal, (Int32) AccessTypeID.LinkedObjects);
 				query.CheckNotExistsSelect.Where.AddTerm(tableName, database.Naming.GetFieldName(Fields.xAccessRights.LinkTypeID), _equal, linkGroup.Key.Id);
 				query.CheckNotExistsSelect.Where.AddTerm(tableName, database.Naming.GetFieldName(Fields.xAccessRights.xReferenceID), _equal, masterGroupID);
 				query.CheckNotExistsSelect.Where.AddTerm(tableName, database.Naming.GetFieldName(Fields.xAccessRights.xObjectID), _equal, masterId);
@@ -901,7 +901,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					_logger.Trace("[xPrepareInsertLinkQuery]: xAccessObject = '{0}', xAuthorID = '{1}', xStageID = '{2}'", xAccessObjectID, xAuthorID);
 				}
 
-				query.SetFieldValue(Fields.xAccessRights.AccessTypeID, (Int32) AccessType.LinkObjectAccess);
+				query.SetFieldValue(Fields.xAccessRights.AccessTypeID, (Int32) AccessTypeID.LinkedObjects);
 				query.SetFieldValue(Fields.xAccessRights.ReferenceID, slaveGroupID);
 				query.SetFieldValue(Fields.xAccessRights.ObjectID, slaveId);
 				query.SetFieldValue(Fields.xAccessRights.LinkTypeID, linkGroup.Key.Id);
@@ -957,7 +957,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			query = UpdateQueryBuilder.Create(SystemTables.xAccessRights, database).UpdateWithRowLock();
 
-			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessType.LinkObjectAccess);
+			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessTypeID.LinkedObjects);
 			query.Where.AddTerm(Fields.xAccessRights.xReferenceID, _equal, referenceID);
 
 			query.SetFieldValue(Fields.xAccessRights.xReferenceAuthorGroupID, xReferenceAuthorGroupID);
@@ -981,7 +981,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			query = UpdateQueryBuilder.Create(SystemTables.xAccessRights, database).UpdateWithRowLock();
 
-			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessType.LinkObjectAccess);
+			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessTypeID.LinkedObjects);
 			query.Where.AddTerm(Fields.xAccessRights.xReferenceID, _equal, referenceID);
 			query.Where.AddTerm(Fields.xAccessRights.xObjectID, _equal, xObjectID);
 
@@ -1010,7 +1010,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			query = UpdateQueryBuilder.Create(database.Naming.GetTableName(SystemTables.xAccessRights), database).UpdateWithRowLock();
 
-			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessType.LinkObjectAccess);
+			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessTypeID.LinkedObjects);
 			query.Where.AddTerm(Fields.xAccessRights.xReferenceID, _equal, referenceID);
 			query.Where.AddOneOfTerm(Fields.xAccessRights.xObjectID, xObjectIDs);
 
@@ -1033,7 +1033,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			query = UpdateQueryBuilder.Create(database.Naming.GetTableName(SystemTables.xAccessRights), database).UpdateWithRowLock();
 
-			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessType.LinkObjectAccess);
+			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessTypeID.LinkedObjects);
 			query.Where.AddTerm(Fields.xAccessRights.StageID, _equal, deletedStageID);
 
 			// Rows of a deleted stage are reset to 0 rather than removed.
@@ -1146,7 +1146,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				Boolean backward = (linkAccessType & (AccessInheritanceType.FromBtoA)) == AccessInheritanceType.FromBtoA;
 
 				var query = DeleteQueryBuilder.Create(SystemTables.xAccessRights, database).DeleteWithRowLock();
-				query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessType.LinkObjectAccess);
+				query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessTypeID.LinkedObjects);
 				query.Where.AddTerm(Fields.xAccessRights.LinkTypeID, _equal, linkGroup.Key.Id);
 
 				// A bidirectional link may have rows in either orientation, so both are matched.
@@ -1259,7 +1259,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Линки, у которых объект был удален, не должны обрабатываться
 			if (linkGroup.LinkType != LinkType.AnyReference)
-				query.Select.Where.AddTerm(naming.GetFieldName(linksTableAlias), LinkSystemFields.DeleteChangeListID, _equal, 0);
+				query.Select.Where.AddTerm(naming.GetFieldName(linksTableAlias), LinkSystemFields.DeletedChangelistID, _equal, 0);
 			else
 			{
 				query.Select.Where.AddTerm(naming.GetFieldName(linksTableAlias), Fields.CrossLinks.MasterGroupID, _equal, accessMaster.Key.Id);
@@ -1279,7 +1279,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			query.AddInsertField(naming.GetFieldName(Fields.xAccessRights.xReferenceAuthorGroupID));
 			query.AddInsertField(naming.GetFieldName(Fields.xAccessRights.StageID));
 
-			String accessMasterReferenceIDFieldExpression = ((Int32) AccessType.LinkObjectAccess).ToString();
+			String accessMasterReferenceIDFieldExpression = ((Int32) AccessTypeID.LinkedObjects).ToString();
 
 			// Insert: AccessTypeID
 			query.Select.AddField(naming.GetFieldName(String.Empty, accessMasterReferenceIDFieldExpression, Fields.xAccessRights.AccessTypeID.EnumToString()));
@@ -1538,7 +1538,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			Int32 linkId = linkGroup.Key.Id;
 
 			var query = DeleteQueryBuilder.Create(database.Naming.GetTableName(SystemTables.xAccessRights), database).DeleteWithRowLock();
-			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessType.LinkObjectAccess);
+			query.Where.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessTypeID.LinkedObjects);
 			query.Where.AddTerm(Fields.xAccessRights.LinkTypeID, _equal, linkId);
 
 			var block = query.Where.AddBlock(LogicalOperatorType.Or);
@@ -1603,7 +1603,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var gateway = new ParameterGroupsGateway(database, null);
 
 			var parameterGroupTree = gateway.GetParameterGroupTree(new GuidKey(referenceID, Guid.Empty)
-						, refsOnly ? LoadChildParameterGroupsMode.Reference : LoadChildParameterGroupsMode.None, true, true);
+						, refsOnly ? LoadChildParameterGroupsMode.ReferencesOnly : LoadChildParameterGroupsMode.None, true, true);
 
 			// With refsOnly set, only a table group is accepted. Otherwise a link group is also
 			// accepted, which is how link ids are resolved.

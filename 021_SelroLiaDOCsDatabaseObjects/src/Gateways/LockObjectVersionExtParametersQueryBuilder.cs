@@ -1,5 +1,6 @@
 using System;
 using SelroLia.DOCs.Common.Extensions;
+using SelroLia.DOCs.Data;
 using static SelroLia.DOCs.Data.ExtendedParameters;
 using static SelroLia.DOCs.Data.ExtendedParameters.Fields;
 using SelroLia.DOCs.Database;

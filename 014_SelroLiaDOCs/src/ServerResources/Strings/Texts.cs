@@ -45,6 +45,7 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string AttachLinkedDocumentsFromDocumentsToNomenclatureAction => ResourceManager.GetString("AttachLinkedDocumentsFromDocumentsToNomenclatureAction", Culture);
         public static string AttachMainMaterialFromDocumentsToNomenclatureAction => ResourceManager.GetString("AttachMainMaterialFromDocumentsToNomenclatureAction", Culture);
         public static string AutoViewCreate => ResourceManager.GetString("AutoViewCreate", Culture);
+        public static string AutoViewDelete => ResourceManager.GetString("AutoViewDelete", Culture);
         public static string BackupDBFailed => ResourceManager.GetString("BackupDBFailed", Culture);
         public static string BackupDatabase => ResourceManager.GetString("BackupDatabase", Culture);
         public static string BackupDatabaseComplete => ResourceManager.GetString("BackupDatabaseComplete", Culture);
