@@ -145,7 +145,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // Oracle adds " FROM DUAL " after each value.
             string usersOnBehalfOfJoinField = platform != DatabaseServerType.PostgreSql 
                 ? userIds.JoinCollection($"SELECT ", $" AS {userOnBehalfOf} {connector} UNION ")
-                : userIds.GetAsTable("int", userOnBehalfOf);
+                : PostgreSqlExtensions.GetAsTable(userIds, "int", userOnBehalfOf);
             // The connector is appended once more because the join puts it only between elements,
             // so the last SELECT would otherwise lack FROM DUAL on Oracle. On the other servers
             // the connector is empty and nothing is added.
@@ -253,7 +253,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 if (rootQuery.FindRecursiveQuery(jsonTablePath) == null)
                 {
                     // добавляем рекурсивный запрос только один раз для каждого пользователя
-                    rootQuery.AddRecursiveQuery(fromUserQuery, jsonTablePath);
+                    rootQuery.AddRecursiveQuery(fromUserQuery, jsonTablePath, true);
                 }
                 
                 join = query.AddJoin(jsonTablePath, "fnUserGroups", joinType, true);

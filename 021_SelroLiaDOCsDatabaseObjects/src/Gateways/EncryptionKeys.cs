@@ -4,6 +4,7 @@ using System;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Encryption;
+using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Encryption;
 
