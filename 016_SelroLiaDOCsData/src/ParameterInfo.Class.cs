@@ -82,6 +82,13 @@ namespace SelroLia.DOCs.Data
 		[XmlAttribute]
 		public virtual string NormalizedFieldName { get; set; }
 
+		/// <summary>
+		/// The parameter's type allows a normalized copy of its value (a column for searching
+		/// text without case and extra spaces).
+		/// </summary>
+		[XmlIgnore]
+		public virtual bool CanBeNormalized => ParameterType.CanBeNormalized();
+
 		[DataMember(Order = 5)]
 		[XmlAttribute]
 		public virtual ParameterTypeId ParameterType { get; set; } = ParameterTypeId.NVarChar;

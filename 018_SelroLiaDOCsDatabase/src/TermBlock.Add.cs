@@ -36,6 +36,12 @@ namespace SelroLia.DOCs.Database
             return term.Parent.AddTerm(fieldName, logicalOperator, value);
         }
 
+        public static Term AddTerm<TEnum>(this Term term, TEnum fieldName, OperationType logicalOperator, object value)
+            where TEnum : Enum
+        {
+            return term.Parent.AddTerm(fieldName, logicalOperator, value);
+        }
+
         public static Term AddTerm(this TermBlock termBlock, ParameterInfo field, string logicalOperator, object value)
         {
             // When the field is given as ParameterInfo, the value passes through DecryptValue

@@ -4,3 +4,5 @@
 namespace SelroLia.DOCs.Database.Tables { }
 namespace SelroLia.DOCs.Database.Update { }
 namespace SelroLia.DOCs.Database.Select.Tables { }
+namespace SelroLia.DOCs.Model.References { }
+namespace SelroLia.DOCs.Model.Access { }

@@ -13,7 +13,7 @@ namespace SelroLia.DOCs.DatabaseObjects
             /// The platform attribute ties this type to SQL Server only; it has one column, value,
             /// with Count as the sentinel.
             /// </summary>
-            [DatabasePlatform(DatabaseEngine.SqlServer)]
+            [DatabasePlatform(DatabaseEngine.MSSQL)]
             public enum xRefsIntArrayTable
             {
                 value,

@@ -892,6 +892,16 @@ namespace SelroLia.DOCs.Database.Select
         }
 
         /// <summary>
+        /// An inner join of a table under an alias.
+        /// </summary>
+        public Join AddJoin(string tableName, string alias) => AddJoin(tableName, alias, JoinType.Inner);
+
+        /// <summary>
+        /// An inner join of a system table under an alias.
+        /// </summary>
+        public Join AddJoin<TEnum>(TEnum tableName, string alias) where TEnum : Enum => AddJoin(tableName, alias, JoinType.Inner);
+
+        /// <summary>
         /// Добавляет условие для объединения таблиц с определенным типом.
         /// </summary>
         /// <param name="tableName">Имя таблицы.</param>

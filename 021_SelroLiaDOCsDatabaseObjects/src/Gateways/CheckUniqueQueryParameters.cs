@@ -6,6 +6,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database.Extensions;
 using SelroLia.DOCs.Database.Select;
 using Index = SelroLia.DOCs.Data.Index;
 
@@ -62,7 +63,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// Oracle compares CLOB and NCLOB values through TextBlobCompare on upper-cased
 				// text rather than through an ordinary equality term; an empty CLOB value adds no
 				// term, so it does not limit the match.
-				if (Database.DatabaseServer == DatabaseServerType.Oracle && checkUniqueDataParameter.Parameter.IsClobOrNclob())
+				if (Database.DatabaseServer == DatabaseServerType.Oracle && checkUniqueDataParameter.Parameter.IsClob())
 				{
 					string value = checkUniqueDataParameter.GetClobValueFunc(checkUniqueQuery, objectData);
 

@@ -13,6 +13,7 @@ using System.Text.RegularExpressions;
 using SelroLia.DOCs.Database.Caches;
 using PrimaryKey = SelroLia.DOCs.Database.Structure.PrimaryKey;
 using DataPrimaryKey = SelroLia.DOCs.Data.PrimaryKey;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -410,7 +411,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		/// <summary>
 		/// создает первичный ключ как системный кластерный индекс
 		/// </summary>
-		[DatabasePlatform(DatabaseEngine.AllSupportedVariants)]
+		[DatabasePlatform(DatabaseEngine.AllSupported)]
 		internal static void BuildLinkClusteredIndex(DatabaseGateway databaseGateway, ParameterGroup linkGroup, Batch batch)
 		{
 			ArgumentsValidator.ThrowIfDatabaseIsNull(databaseGateway);

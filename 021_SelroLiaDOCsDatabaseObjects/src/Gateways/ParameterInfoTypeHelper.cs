@@ -8,7 +8,7 @@ using static SelroLia.DOCs.Data.ExtendedParameters;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
-using Fields = SelroLia.DOCs.DatabaseObjects.Gateways.Fields;
+using Fields = SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

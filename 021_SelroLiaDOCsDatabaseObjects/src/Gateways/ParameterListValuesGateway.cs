@@ -11,7 +11,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using static SelroLia.DOCs.Data.ExtendedParameters.Fields;
 using SelroLia.DOCs.DatabaseObjects.Queries.ParameterListValues;
-using Fields = SelroLia.DOCs.Database.Fields;
+using Fields = SelroLia.DOCs.DatabaseObjects.Fields;
 using TableType = SelroLia.DOCs.Database.TableType;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways

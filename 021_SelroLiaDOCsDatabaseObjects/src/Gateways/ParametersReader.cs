@@ -9,7 +9,7 @@ using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 
-using Fields = SelroLia.DOCs.Database.Fields;
+using Fields = SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

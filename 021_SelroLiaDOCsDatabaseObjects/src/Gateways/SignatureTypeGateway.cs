@@ -12,7 +12,7 @@ using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 
-using Fields = SelroLia.DOCs.DatabaseObjects.Objects.Fields;
+using Fields = SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

@@ -7,6 +7,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Queries
     using SelroLia.DOCs.Data;
     using SelroLia.DOCs.Database;
     using SelroLia.DOCs.Database.ChangingData;
+    using ParameterInfo = SelroLia.DOCs.Data.ParameterInfo;
 
     /// <summary />
     public class RenameParameterInfoFieldQuery : Query

@@ -1,5 +1,5 @@
 using SelroLia.DOCs.Data;
-using Fault = SelroLia.DOCs.Common.Fault;
+using Fault = SelroLia.DOCs.DatabaseObjects.Fault;
 using System.Collections.Generic;
 using Query = SelroLia.DOCs.Database.Query;
 using SelroLia.DOCs.Database;

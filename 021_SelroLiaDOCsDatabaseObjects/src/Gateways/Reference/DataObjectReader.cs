@@ -11,7 +11,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Common.Extensions;
-using Fields = SelroLia.DOCs.DatabaseObjects.Resources.Fields;
+using Fields = SelroLia.DOCs.DatabaseObjects.Fields;
 using System.Data.Common;
 using System.Threading.Tasks;
 
@@ -550,7 +550,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			return query;
 		}
 
-		internal static void AddLinkToManyConditionsTerms(ParameterGroup link, String mainQueryAlias, Boolean mainGroupIsMaster, TermBlock termBlock, LinkSystemFields masterField = LinkSystemFields.Master_ID, IReadOnlyList<Int32> ids = null, Int32? clientViewId = null, Boolean ignoreDeleted = true)
+		internal static void AddLinkToManyConditionsTerms(ParameterGroup link, String mainQueryAlias, Boolean mainGroupIsMaster, TermBlock termBlock, LinkSystemFields masterField = LinkSystemFields.MasterID, IReadOnlyList<Int32> ids = null, Int32? clientViewId = null, Boolean ignoreDeleted = true)
 		{
 			// A null or empty id list adds no id filter, so all link rows match the remaining
 			// terms.
