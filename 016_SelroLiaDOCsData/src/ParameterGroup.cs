@@ -204,48 +204,25 @@ namespace SelroLia.DOCs.Data
 		public virtual string UserControl { get; set; }
 
 		/// <summary>
-		/// System columns of the group's table; null when they were not loaded.
-		/// </summary>
-		[DataMember(Order = 29, EmitDefaultValue = false)]
-		public virtual List<SelroLia.DOCs.Common.SystemFields> SystemParameters { get; set; }
-
-		/// <summary>
 		/// The instances record of the group (ObjectsInstances table); null when it was not loaded
 		/// or the group has none. A source group and its instances group share one object.
 		/// </summary>
-		[DataMember(Order = 30, EmitDefaultValue = false)]
+		[DataMember(Order = 90, EmitDefaultValue = false)]
 		public virtual ObjectsInstancesData ObjectsInstancesData { get; set; }
 
 		/// <summary>
 		/// The storage that holds the values of the group's extended parameters; null means the
 		/// default storage (<see cref="Data.ExtendedParametersStorage.DefaultValuesStorage"/>).
 		/// </summary>
-		[DataMember(Order = 31, EmitDefaultValue = false)]
+		[DataMember(Order = 91, EmitDefaultValue = false)]
+		[XmlIgnore]
 		public virtual ExtendedParametersStorage ExtendedParametersStorage { get; set; }
 
 		/// <summary>
-		/// The objects of the reference have an owner (OwnerID column).
+		/// System columns of the group's table; null when they were not loaded.
 		/// </summary>
-		[DataMember(Order = 32, EmitDefaultValue = false)]
-		[XmlAttribute]
-		[DefaultValue(false)]
-		public virtual bool SupportsOwner { get; set; }
-
-		/// <summary>
-		/// The objects of the reference go through life-cycle stages.
-		/// </summary>
-		[DataMember(Order = 33, EmitDefaultValue = false)]
-		[XmlAttribute]
-		[DefaultValue(false)]
-		public virtual bool SupportsStages { get; set; }
-
-		/// <summary>
-		/// The link is shown and followed from both of its groups.
-		/// </summary>
-		[DataMember(Order = 34, EmitDefaultValue = false)]
-		[XmlAttribute]
-		[DefaultValue(false)]
-		public virtual bool DoubleDirectionLink { get; set; }
+		[DataMember(Order = 29, EmitDefaultValue = false)]
+		public virtual List<SelroLia.DOCs.Common.SystemFields> SystemParameters { get; set; }
 
 		[XmlIgnore]
 		public bool HasSystemParameters => SystemParameters != null && SystemParameters.Count > 0;
@@ -325,9 +302,6 @@ namespace SelroLia.DOCs.Data
 			SystemParameters = group.SystemParameters?.ToList();
 			ObjectsInstancesData = group.ObjectsInstancesData;
 			ExtendedParametersStorage = group.ExtendedParametersStorage;
-			SupportsOwner = group.SupportsOwner;
-			SupportsStages = group.SupportsStages;
-			DoubleDirectionLink = group.DoubleDirectionLink;
 			Parameters = (ParameterInfoCollection)group.Parameters?.Clone();
 			Indexes = group.Indexes?.Select(index => (Index)index.Clone()).ToList();
 		}

@@ -80,19 +80,21 @@ namespace SelroLia.DOCs.Database
 			return Escape(query, value, type, nullable);
 		}
 
-		public static EscapedValue EscapeString(ParameterManager query, string value) => query.Escape(value);
+		public static EscapedValue EscapeString(this ParameterManager query, string value) => query.Escape(value);
 
-		public static EscapedValue EscapeString(ParameterManager query, string value, int maxSize) => query.Escape(value, maxSize);
+		public static EscapedValue EscapeString(this ParameterManager query, string value, int maxSize) => query.Escape(value, maxSize);
 
-		public static EscapedValue EscapeGuid(ParameterManager query, Guid value) => query.Escape(value);
+		public static EscapedValue EscapeGuid(this ParameterManager query, Guid value) => query.Escape(value);
 
 		public static EscapedValue EscapeInt(this ParameterManager query, int value) => query.Escape(value);
 
-		public static EscapedValue EscapeBool(ParameterManager query, bool value) => query.Escape(value);
+		public static EscapedValue EscapeBool(this ParameterManager query, bool value) => query.Escape(value);
 
-		public static EscapedValue EscapeByte(ParameterManager query, byte value) => query.Escape((int)value);
+		public static EscapedValue EscapeByte(this ParameterManager query, byte value) => query.Escape((int)value);
 
-		public static EscapedValue EscapeDateTime(ParameterManager query, DateTime value) => query.Escape(value);
+		public static EscapedValue EscapeDateTime(this ParameterManager query, DateTime value) => query.Escape(value);
+
+		public static EscapedValue EscapeXML(this ParameterManager query, string value) => query.Escape(value, ParameterTypeId.XML, true);
 
 		/// <summary>
 		/// Дата и время со смещением: значение приводится к UTC (или к местному времени) и передается

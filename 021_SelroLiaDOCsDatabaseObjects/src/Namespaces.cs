@@ -1,8 +1,8 @@
-// Namespaces that files of this part import (using directives) but that hold no type the code
-// uses. 018 declares them too, but an empty namespace is not written into an assembly, so they
-// are declared here as well for those directives to resolve.
+// Namespaces of 018 that files of this part import (using directives) but that hold no type:
+// 018 declares them empty (018 src/Namespaces.cs), and an empty namespace does not reach another
+// assembly, so they are declared here too for those directives to resolve.
+namespace SelroLia.DOCs.Database.Select.Tables { }
 namespace SelroLia.DOCs.Database.Tables { }
 namespace SelroLia.DOCs.Database.Update { }
-namespace SelroLia.DOCs.Database.Select.Tables { }
-namespace SelroLia.DOCs.Model.References { }
-namespace SelroLia.DOCs.Model.Access { }
+// Parent namespace of Logging.Loggers.DataLog, imported on its own (Gateways/Readers/DatabaseGateway.cs).
+namespace SelroLia.DOCs.DatabaseObjects.Logging.Loggers { }

@@ -191,18 +191,10 @@ namespace SelroLia.DOCs.Database.Select
         }
 
         /// <summary>
-        /// Adds a constant column with no alias; the value is escaped.
-        /// </summary>
-        public static SelectQueryBuilder AddValueField(this SelectQueryBuilder selectQuery, object value)
-        {
-            return selectQuery.AddValueField(value, string.Empty);
-        }
-
-        /// <summary>
-        /// Adds a constant column under the given alias. With escapeValue false the value is passed
+        /// Adds a constant column under the given alias (none by default). With escapeValue false the value is passed
         /// to ValueField without being escaped.
         /// </summary>
-        public static SelectQueryBuilder AddValueField(this SelectQueryBuilder selectQuery, object value, string alias, bool escapeValue = true)
+        public static SelectQueryBuilder AddValueField(this SelectQueryBuilder selectQuery, object value, string alias = "", bool escapeValue = true)
         {
             var valueField = new ValueField(selectQuery, value, alias, escapeValue);
             selectQuery.AddValueField(valueField);

@@ -892,16 +892,6 @@ namespace SelroLia.DOCs.Database.Select
         }
 
         /// <summary>
-        /// An inner join of a table under an alias.
-        /// </summary>
-        public Join AddJoin(string tableName, string alias) => AddJoin(tableName, alias, JoinType.Inner);
-
-        /// <summary>
-        /// An inner join of a system table under an alias.
-        /// </summary>
-        public Join AddJoin<TEnum>(TEnum tableName, string alias) where TEnum : Enum => AddJoin(tableName, alias, JoinType.Inner);
-
-        /// <summary>
         /// Добавляет условие для объединения таблиц с определенным типом.
         /// </summary>
         /// <param name="tableName">Имя таблицы.</param>
@@ -909,7 +899,7 @@ namespace SelroLia.DOCs.Database.Select
         /// <param name="type">Тип объединения.</param>
         /// <param name="isTemporary">Является ли временной таблицей.</param>
         /// <returns>Ссылку на объект типа <see cref="Join"/>.</returns>
-        public Join AddJoin(string tableName, string alias, JoinType type, bool isTemporary = false)
+        public Join AddJoin(string tableName, string alias, JoinType type = JoinType.Inner, bool isTemporary = false)
         {
             string aliasByTemplate = GetAliasByTemplate(alias);
             string platformAlias = Database.GetPlatformAlias(aliasByTemplate);
@@ -927,7 +917,7 @@ namespace SelroLia.DOCs.Database.Select
         /// <param name="type">Тип объединения.</param>
         /// <param name="isTemporary">Является ли временной таблицей.</param>
         /// <returns>Ссылку на объект типа <see cref="Join"/>.</returns>
-        public Join AddJoin<TEnum>(TEnum tableName, string alias, JoinType type, bool isTemporary = false) where TEnum : Enum
+        public Join AddJoin<TEnum>(TEnum tableName, string alias, JoinType type = JoinType.Inner, bool isTemporary = false) where TEnum : Enum
         {
             string aliasByTemplate = GetAliasByTemplate(alias);
             string platformAlias = Database.GetPlatformAlias(aliasByTemplate);
@@ -1137,7 +1127,7 @@ namespace SelroLia.DOCs.Database.Select
         /// <param name="alias">Псевдоним, определяющий табличное объединение.</param>
         /// <param name="type">Тип объединения.</param>
         /// <returns>Ссылку на объект типа <see cref="Join"/>.</returns>
-        public Join AddTemporaryTableJoin(string tableName, string alias, JoinType type)
+        public Join AddTemporaryTableJoin(string tableName, string alias, JoinType type = JoinType.Inner)
         {
             string aliasByTemplate = GetAliasByTemplate(alias);
             string platformAlias = Database.GetPlatformAlias(aliasByTemplate);
@@ -3089,7 +3079,7 @@ namespace SelroLia.DOCs.Database.Select
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public MappingBaseJoin TryAddJoinMapping(Join joinMapping,
-            string joinedTableName, string previousGroupAlias, bool isTemporaryJoin)
+            string joinedTableName, string previousGroupAlias = "", bool isTemporaryJoin = false)
         {
             return JoinsMapping?.AddJoin(joinMapping, joinedTableName, previousGroupAlias, isTemporaryJoin);
         }

@@ -18,7 +18,7 @@ using SelroLia.DOCs.DatabaseObjects.Logging.Objects;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.References;
 
-using Fields = SelroLia.DOCs.DatabaseObjects.Fields;
+using Fields = SelroLia.DOCs.Database.Fields;
 
 using ReferenceShadowIndex = System.Collections.Generic.IDictionary<int, SelroLia.DOCs.Data.ReferentialIntegrityData>;
 

@@ -24,7 +24,6 @@ using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.ServerSetup.Configuration;
 using System.Collections.Concurrent;
-using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

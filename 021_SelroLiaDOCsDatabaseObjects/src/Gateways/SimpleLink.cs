@@ -1,14 +1,12 @@
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
 	/// <summary>
-	/// One row of a link between two objects: the link (its parameter group), the master object
-	/// with its group and the slave object with its group.
+	/// One link row reduced to its keys: the link type and the master and slave objects with their
+	/// groups. The constructor takes them in the order link, master group, master object, slave
+	/// group, slave object.
 	/// </summary>
 	public class SimpleLink
 	{
-		/// <summary>
-		/// Arguments in this order: link id, master group, master object, slave group, slave object.
-		/// </summary>
 		public SimpleLink(int linkId, int masterGroupId, int masterId, int slaveGroupId, int slaveId)
 		{
 			LinkID = linkId;
