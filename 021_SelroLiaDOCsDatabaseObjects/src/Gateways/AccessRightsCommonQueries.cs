@@ -145,7 +145,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // Oracle adds " FROM DUAL " after each value.
             string usersOnBehalfOfJoinField = platform != DatabaseServerType.PostgreSql 
                 ? userIds.JoinCollection($"SELECT ", $" AS {userOnBehalfOf} {connector} UNION ")
-                : userIds.GetAsTable("int", userOnBehalfOf);
+                : PostgreSqlExtensions.GetAsTable(userIds, "int", userOnBehalfOf);
             // The connector is appended once more because the join puts it only between elements,
             // so the last SELECT would otherwise lack FROM DUAL on Oracle. On the other servers
             // the connector is empty and nothing is added.
@@ -253,7 +253,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 if (rootQuery.FindRecursiveQuery(jsonTablePath) == null)
                 {
                     // добавляем рекурсивный запрос только один раз для каждого пользователя
-                    rootQuery.AddRecursiveQuery(fromUserQuery, jsonTablePath);
+                    rootQuery.AddRecursiveQuery(fromUserQuery, jsonTablePath, true);
                 }
                 
                 join = query.AddJoin(jsonTablePath, "fnUserGroups", joinType, true);
@@ -302,7 +302,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     .AddField(naming.GetFieldName("xar", Fields.xAccessRights.StageID))
 				.WithOneOfTerm(naming.GetFieldName("xar", Fields.xAccessRights.ReferenceID), referenceIds)
 					.WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.AccessTypeID), "=", (int) accessTypeID)
-					.WithTermIf(accessTypeID == Common.AccessTypeID.Objects, naming.GetFieldName("xar", Fields.xAccessRights.ObjectID), selectZeroObjects ? "=" : ">", () => 0)
+					.WithTermIf(accessTypeID == Common.AccessTypeID.Object, naming.GetFieldName("xar", Fields.xAccessRights.ObjectID), selectZeroObjects ? "=" : ">", () => 0)
 					.WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.StartDate), OperationType.LessThanOrEqual, database.SystemFunctions.Now())
                     .WithTerm(naming.GetFieldName("xar", Fields.xAccessRights.EndDate), OperationType.GreaterThanOrEqual, database.SystemFunctions.Now());
 		}
@@ -530,7 +530,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// <summary>
         /// These are the access types the user-groups template limits its rows to.
         /// </summary>
-        private static readonly int[] _objectAccessTypes = {(int) Common.AccessTypeID.Data, (int) Common.AccessTypeID.Objects};
+        private static readonly int[] _objectAccessTypes = {(int) Common.AccessTypeID.Reference, (int) Common.AccessTypeID.Object};
 
         #endregion
     }

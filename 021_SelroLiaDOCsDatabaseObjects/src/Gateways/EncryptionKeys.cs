@@ -4,6 +4,7 @@ using System;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Encryption;
+using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Encryption;
 
@@ -31,8 +32,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		public static Tuple<string, string> CreateKeysPair
 			(
 			DatabaseGateway database, Guid certificateGuid, string passwordHash,
-			AsymmEncryptionMethod asymmMethod = AsymmEncryptionMethod.RSA512, 
-			SymmEncryptionMethod symmMethod = SymmEncryptionMethod.RSA512SHA512PaddingPKCS7AES128KeySHA512 
+			AsymmEncryptionMethod asymmMethod = AsymmEncryptionMethod.RSA_512, 
+			SymmEncryptionMethod symmMethod = SymmEncryptionMethod.AES_128 
 			)
 		{
 			// Default result for every failure path: both names empty.
@@ -51,7 +52,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				ParameterGroupsGateway groupGateway = new ParameterGroupsGateway(database, null);
 
 				// Without the certificates parameter group no keys are created or dropped.
-				ParametersGroup serverCertificateGroup = groupGateway.GetParameterGroup(SystemParameterGroups.Certificates, true, true, true, true);
+				ParameterGroup serverCertificateGroup = groupGateway.GetParameterGroup(SystemParameterGroups.Certificates, true, true, true, true);
 
 				if (serverCertificateGroup == null)
 					return pair;
@@ -121,7 +122,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				ParameterGroupsGateway groupGateway = new ParameterGroupsGateway(database, null);
 
-				ParametersGroup serverCertificateGroup = groupGateway.GetParameterGroup(SystemParameterGroups.Certificates, true, true, true, true);
+				ParameterGroup serverCertificateGroup = groupGateway.GetParameterGroup(SystemParameterGroups.Certificates, true, true, true, true);
 
 				if (serverCertificateGroup == null)
 					return;

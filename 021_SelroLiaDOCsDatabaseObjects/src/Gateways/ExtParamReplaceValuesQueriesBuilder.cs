@@ -44,8 +44,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
       // value.
       UpdateQueryBuilder query = BuildQueryTemplate(parameterInfo.Table);
       query.Where
-        .AddTerm(Fields.Values.ParameterId, Operator.Equal, parameterInfo.Key.Id)
-        .AddTerm(Fields.Values.ValueDate, Operator.Equal, query.Escape(value, parameterInfo.ParameterType, false));
+        .AddTerm(Fields.Values.ParameterId, "=", parameterInfo.Key.Id)
+        .AddTerm(Fields.Values.ValueDate, "=", query.Escape(value, parameterInfo.ParameterType, false));
 
       query.SetFieldValue(Fields.Values.ValueDate, query.Escape(newValue, parameterInfo.ParameterType, false), parameterInfo.ParameterType);
       GetOrAddQueriesList(parameterInfo.Table).Add(query);
@@ -59,7 +59,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
       // on parameter id and old value, and ValueDate is set from the NewValue column.
       var query = GetOrAddQueryTemplate(parameterInfo.Table);
       query.SetFieldValue(Fields.Values.ParameterId, parameterInfo.Key.Id);
-      query.SetFieldValue(Fields.Values.ValueDate, query.Escape(value, true), parameterInfo.ParameterType);
+      query.SetFieldValue(Fields.Values.ValueDate, query.Escape(value, parameterInfo.ParameterType, true), parameterInfo.ParameterType);
       query.SetFieldValue(query.Field(NewValue), query.Escape(newValue, parameterInfo.ParameterType, false), parameterInfo.ParameterType);
     }
 
@@ -73,7 +73,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         .GenerateUniqueTableAlias();
 
       if (ReferenceId != 0)
-        query.Where.AddTerm(Fields.Values.ReferenceId, Operator.Equal, ReferenceId);
+        query.Where.AddTerm(Fields.Values.ReferenceId, "=", ReferenceId);
 
       if (LegacyMode)
       {
