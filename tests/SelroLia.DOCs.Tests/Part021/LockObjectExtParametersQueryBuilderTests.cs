@@ -49,6 +49,7 @@ namespace SelroLia.DOCs.Tests.Part021
                 {
                     Key = new GuidKey(10, Guid.NewGuid()),
                     GroupType = ParameterGroupType.Reference,
+                    SupportsExtendedParameters = true,
                     Parameters = new ParameterInfoCollection { new ExtendedParameterInfo(ParameterTypeId.Int) { Key = new GuidKey(100, Guid.NewGuid()) } },
                 };
 
@@ -72,7 +73,7 @@ namespace SelroLia.DOCs.Tests.Part021
         {
             WithDatabase(database =>
             {
-                var group = new ParameterGroup { Key = new GuidKey(10, Guid.NewGuid()), GroupType = ParameterGroupType.Reference, Parameters = new ParameterInfoCollection() };
+                var group = new ParameterGroup { Key = new GuidKey(10, Guid.NewGuid()), GroupType = ParameterGroupType.Reference, SupportsExtendedParameters = true, Parameters = new ParameterInfoCollection() };
 
                 Assert.Null(LockObjectExtParametersQueryBuilder.Build(database, group, 7, new[] { 1 }));
                 Assert.Throws<NotSupportedException>(() => LockObjectExtParametersQueryBuilder.Build(database, new ParameterGroup { GroupType = ParameterGroupType.Link, Parameters = new ParameterInfoCollection() }));
