@@ -89,7 +89,7 @@ namespace SelroLia.DOCs.DatabaseObjects
 
         private static ParameterGroup FindUsersReference(DatabaseGateway database)
         {
-            var groupsGateway = new ParameterGroupsGateway(database);
+            var groupsGateway = new ParameterGroupsGateway(database, null);
             // Only the Users branch is loaded, without child groups. This keeps the lookup to a
             // single level.
             var allGroupsCollection = groupsGateway.GetParameterGroupTree(new GuidKey(0, SystemParameterGroups.Users), LoadChildParameterGroupsMode.None, false, true);

@@ -44,13 +44,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             string queryName = "RestoreReferenceAccessRights_";
             switch (group.HierarchyType)
             {
-                case ParameterGroupHierarchyType.List:
+                case ParameterGroupHierarchyType.None:
                     queryName += "List";
                     break;
-                case ParameterGroupHierarchyType.SimpleTree:
+                case ParameterGroupHierarchyType.Simple:
                     queryName += "SimpleTree";
                     break;
-                case ParameterGroupHierarchyType.ComplexTree:
+                case ParameterGroupHierarchyType.Complex:
                     queryName += "ComplexTree";
                     // Only a complex tree keeps its hierarchy in a separate table, so its absence
                     // is an error rather than a silent skip.
@@ -68,7 +68,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             };
             // The hierarchy table parameter is supplied only for the complex tree query, which is
             // the only one that expects it.
-            if (group.HierarchyType == ParameterGroupHierarchyType.ComplexTree)
+            if (group.HierarchyType == ParameterGroupHierarchyType.Complex)
             {
                 parameters.Add(@"HierarchyTableName", Table(referenceInHierarchy.TableName));
             }
@@ -417,7 +417,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // Object id zero means rights on the catalogue itself; otherwise rights on a single
             // object.
-            var command = objectId == 0 ? AccessCommandId.ChangeAccess : AccessCommandId.ClearObjectAccess;
+            var command = objectId == 0 ? AccessCommandId.ReferenceChangeAccess : AccessCommandId.ObjectChangeAccess;
             IsCommandAllowed(command, referenceId, objectId, out AllowedObjectInfo allowedObjectInfo);
             return allowedObjectInfo;
         }
@@ -437,7 +437,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             }
 
 #pragma warning disable CS0612, CS0618
-            IsCommandAllowed(AccessCommandId.ClearObjectAccess, referenceId, objectIds, out List<AllowedObjectInfo> allowedMaps);
+            IsCommandAllowed(AccessCommandId.ObjectChangeAccess, referenceId, objectIds, out List<AllowedObjectInfo> allowedMaps);
 #pragma warning restore CS0612, CS0618
             return allowedMaps;
         }
@@ -449,7 +449,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 // The ChangeAccess result controls whether filters of the user's groups are also
                 // returned.
-                bool allowUseUsersGroups = IsCommandAllowed(AccessCommandId.ChangeAccess, referenceId, 0, out AllowedObjectInfo allowedObjectInfo);
+                bool allowUseUsersGroups = IsCommandAllowed(AccessCommandId.ReferenceChangeAccess, referenceId, 0, out AllowedObjectInfo allowedObjectInfo);
 
                 var query = AccessGatewayQueries.BuildGetAccessFiltersQuery(
                     this.Database,
@@ -466,10 +466,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             // The denied attempt is logged before the fault is thrown, so refusals remain in the
             // log.
-            if (!IsCommandAllowed(AccessCommandId.ChangeAccess, referenceId, 0, out AllowedObjectInfo allowedObjectInfo))
+            if (!IsCommandAllowed(AccessCommandId.ReferenceChangeAccess, referenceId, 0, out AllowedObjectInfo allowedObjectInfo))
             {
                 LogChangeAccessDenied(Session.UserId, Session.HostId, referenceId, 0);
-                throw Fault.Build(FaultType.AccessToReferenceDeniedException);
+                throw Fault.Build(FaultType.ChangeAccessDeniedError);
             }
 
             using (DatabaseSession session = new DatabaseSession(Database, nameof(SaveAccessFilters)))

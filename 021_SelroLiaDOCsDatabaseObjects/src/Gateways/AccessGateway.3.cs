@@ -11,6 +11,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Logging;
+using AccessesLog = SelroLia.DOCs.Data.Logging.AccessesLog;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -117,12 +118,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var referenceGateway = new ReferenceGateway(Database, Session, groupId);
             var sourceObjectGuid = referenceGateway.GetObjectGuidById(groupId);
 
-            var eventType = AccessesLog.AccessesLogEventType.ACCESSES_CHANGE_DENIED;
+            var eventType = AccessesLog.AccessesLogEventType.ChangeReferenceAccessDenied;
             // A zero object id logs a denied change for the whole group; any other id logs one for
             // a single item.
             if (objectId != 0)
             {
-                eventType = AccessesLog.AccessesLogEventType.ACCESSES_ITEM_CHANGE_DENIED;
+                eventType = AccessesLog.AccessesLogEventType.ChangeReferenceObjectAccessDenied;
             }
 
             WriteToLog(new AccessesLogRecord(eventType, userId, hostId, sourceObjectGuid, objectId));
@@ -148,7 +149,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             if (reference is null ||
                 reference.CheckAccess == ParameterGroupCheckAccessType.DoesNotCarryOut ||
-                reference.ActivityStatus != GroupActivityStatus.Ready)
+                reference.ActivityStatus != GroupActivityStatus.Normal)
             {
                 // Without access checks each record carries its own rights, so every id maps to a
                 // set holding only itself, e.g. 5 -> {5}.
@@ -377,7 +378,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         private List<AllowedObjectInfo> GetInstancesAllowedObjects(AccessCommandId command, ParameterGroup reference, IEnumerable<int> objectIds, int linkId = 0)
         {
             // Editing an instance is checked as EditInstances on its source record.
-            var sourceCommand = command == AccessCommandId.Edit ? AccessCommandId.EditInstances : command;
+            var sourceCommand = command == AccessCommandId.ObjectEdit ? AccessCommandId.ObjectChangeInstances : command;
 
             var parameterGroupsGateway = new ParameterGroupsGateway(this);
             parameterGroupsGateway.LoadObjectsInstancesData(reference);
@@ -398,13 +399,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // source records.
             if (linkToSourceObject.MasterGroupId != ((PrimaryKey)reference.Key).Id)
             {
-                sourceField = LinkSystemFields.MasterObjectId;
-                instanceField = LinkSystemFields.SlaveObjectId;
+                sourceField = LinkSystemFields.MasterID;
+                instanceField = LinkSystemFields.SlaveID;
             }
             else
             {
-                sourceField = LinkSystemFields.SlaveObjectId;
-                instanceField = LinkSystemFields.MasterObjectId;
+                sourceField = LinkSystemFields.SlaveID;
+                instanceField = LinkSystemFields.MasterID;
             }
 
             var query = SelectQueryBuilder.Create(linkToSourceObject, Database)
@@ -499,7 +500,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // Reading skips the design-context validation; every other command goes through it
             // first.
-            if (command != AccessCommandId.Read)
+            if (command != AccessCommandId.ObjectRead)
                 ValidateAccessForDesignContextChanges(command, parameterGroup, objectIdList, allowedObjects);
 
             foreach (var objectId in objectIdList)

@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
 	public partial class AccessGateway : Gateway
 	{
-		public List<AllowedObjectInfo> GetAllowedObjectsForUser(AccessCommandId command, int referenceId, IEnumerable<int> objectIds, int userId, AccessTypeID accessType = AccessTypeID.CommandView)
+		public List<AllowedObjectInfo> GetAllowedObjectsForUser(AccessCommandId command, int referenceId, IEnumerable<int> objectIds, int userId, AccessTypeID accessType = AccessTypeID.Object)
 		{
 			ArgumentsValidator.ThrowIfDefaultValue(referenceId, nameof(referenceId));
 			ArgumentsValidator.ThrowIfCollectionIsNull(objectIds, nameof(objectIds));
@@ -73,7 +73,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				ParameterGroup parameterGroupDesignContext = ParameterGroupCache.Get(SystemParameterGroups.DesignContexts);
 				var contextIdsByObjectId = DesignContextsGateway.GetContextIds(referenceGateway, objectIds);
 				// Any command other than View is checked on the design context as Reference.
-				var newCommand = command == AccessCommandId.View ? AccessCommandId.View : AccessCommandId.Reference;
+				var newCommand = command == AccessCommandId.ObjectRead ? AccessCommandId.ObjectRead : AccessCommandId.Reference;
 				foreach (var pair in contextIdsByObjectId)
 				{
 					var objectId = pair.Key;
@@ -148,13 +148,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					var userGroups = usersGateway.GetUserGroups(groupedByUser.Key);
 
 					var references = groupedByUser.Select(x => (x.ReferenceId, x.ObjectId)).Distinct().Select(x =>
-						new AccessInfoRequest(x.ReferenceId, x.ObjectId, AccessTypeID.CommandView, false)).ToList();
+						new AccessInfoRequest(x.ReferenceId, x.ObjectId, AccessTypeID.Object, false)).ToList();
 
-					// Reference-level credentials (ObjectId 0) also get a CommandReference
+					// Reference-level credentials (ObjectId 0) also get a Reference
 					// request; the lookup below merges the objects from both answers for the same
 					// pair.
 					references.AddRange(groupedByUser.Where(x => x.ObjectId == 0).Select(x => (x.ReferenceId, x.ObjectId)).Distinct().Select(x =>
-						new AccessInfoRequest(x.ReferenceId, x.ObjectId, AccessTypeID.CommandReference, false)));
+						new AccessInfoRequest(x.ReferenceId, x.ObjectId, AccessTypeID.Reference, false)));
 
 					var getAccessResponse = accessGateway.GetAccess(requests: references,
 						isCurrentUser: false,
@@ -324,18 +324,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			Data.AccessRights result = null;
 
-			// System rights are cached only for CommandSystem with reference and object both 0 and
+			// System rights are cached only for System with reference and object both 0 and
 			// no stage.
-			bool useCacheOfObject = accessTypeID == AccessTypeID.CommandSystem && objectId == 0 && referenceId == objectId && !(stageId > 0);
+			bool useCacheOfObject = accessTypeID == AccessTypeID.System && objectId == 0 && referenceId == objectId && !(stageId > 0);
 			// Any access type with reference and object 0 and a positive stage goes to the stage
 			// cache.
 			bool useCacheOfSystem = objectId == 0 && referenceId == objectId && stageId > 0;
-			bool useCacheAllReferenceObjects = accessTypeID == AccessTypeID.AllObjectsView && objectId == 0 && referenceId != 0 && !(stageId > 0);
-			bool useCacheByReferenceObject = accessTypeID == AccessTypeID.CommandReference && objectId == 0 && referenceId != 0 && !(stageId > 0);
-			bool useCacheByReferenceCommandObjects = accessTypeID == AccessTypeID.CommandView && objectId == 0 && referenceId != 0 && !(stageId > 0);
+			bool useCacheAllReferenceObjects = accessTypeID == AccessTypeID.All && objectId == 0 && referenceId != 0 && !(stageId > 0);
+			bool useCacheByReferenceObject = accessTypeID == AccessTypeID.Reference && objectId == 0 && referenceId != 0 && !(stageId > 0);
+			bool useCacheByReferenceCommandObjects = accessTypeID == AccessTypeID.Object && objectId == 0 && referenceId != 0 && !(stageId > 0);
 			// Only one cache flag can be true at a time, since each combines a distinct access
 			// type, object and stage condition; other combinations always query without caching.
-			bool useCacheByReferenceCommandObject = accessTypeID == AccessTypeID.CommandView && objectId != 0 && referenceId != 0 && !(stageId > 0);
+			bool useCacheByReferenceCommandObject = accessTypeID == AccessTypeID.Object && objectId != 0 && referenceId != 0 && !(stageId > 0);
 			if (useCacheOfObject)
 			{
 				var accessRightsOfObject = AccessCache.Instance.GetSystemAccessRights(Session, currentUser, userOrGroupIds, options);

@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             internalReferenceAndObjectIdsRequests.AddRange( requestedObjects
                 .Where( x => x.StageId != 0 )
-                .Select( x => new AccessRightsReader.SimpleAccessRights( x.StageId, AccessTypeID.StageAccess ) ) );
+                .Select( x => new AccessRightsReader.SimpleAccessRights( x.StageId, AccessTypeID.Stage ) ) );
 
             var objectsInfo = GetObjectsInfo( internalReferenceAndObjectIdsRequests, options );
 
@@ -233,9 +233,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             .ToList();
                     break;
                 }
-                case AccessTypeID.StageAccess:
+                case AccessTypeID.Stage:
                 {
-                    accessTypes.Add( AccessTypeID.StageAccess );
+                    accessTypes.Add( AccessTypeID.Stage );
                     var userIdFilter = options.HasFlag( AccessRightsLoadOptions.NoOwner ) ? 0 : -1;
 
                     // Rows are kept when the inner test is false. That test is true only for a
@@ -314,7 +314,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         var stageObjectKey = new ObjectKey(0, 0);
                         if (objectInfo.StageId > 0 && templates.TryGetValue(stageObjectKey, out var rights))
                         {
-                            tt.AddRange(rights.Where(x => x.AccessTypeID == AccessTypeID.StageAccess).Select(AccessObject.Get));
+                            tt.AddRange(rights.Where(x => x.AccessTypeID == AccessTypeID.Stage).Select(AccessObject.Get));
                         }
                     }
 

@@ -168,36 +168,36 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             if (searchBySchedule || options.HasFlag(AccessRightsLoadOptions.IncludePartiallyActive))
             {
-                var objectIdField = Field(CredentialAccessRightsViews.Alias.ACTIVE_CREDENTIALS, CredentialAccessRightsViews.ActiveCredentials.ObjectID);
+                var objectIdField = Field(CredentialAccessRightsConsts.AliasActiveCredentials, CredentialAccessRightsViews.ActiveCredentials.ObjectID);
                 // A missing object or reference id in the view is read as 0, so it matches the
                 // reference-wide key and fits the Int32 read.
                 var objectIdValueField = sf.IsNull(objectIdField, 0);
-                var referenceIdField = Field(CredentialAccessRightsViews.Alias.ACTIVE_CREDENTIALS, CredentialAccessRightsViews.ActiveCredentials.ReferenceID);
+                var referenceIdField = Field(CredentialAccessRightsConsts.AliasActiveCredentials, CredentialAccessRightsViews.ActiveCredentials.ReferenceID);
                 var referenceIdValueField = sf.IsNull(referenceIdField, 0);
 
                 var scheduledQuery = SelectQueryBuilder.Create(
                         naming.GetTableName(AliasByPlatformHelper.GetPlatformAlias("av_ActiveCredentialAccessGroups", DatabaseServer)),
-                        CredentialAccessRightsViews.Alias.ACTIVE_CREDENTIALS, Database).AddField(
-                        naming.GetFieldName(CredentialAccessRightsViews.Alias.ACTIVE_CREDENTIALS, CredentialAccessRightsViews.ActiveCredentials.UserID))
+                        CredentialAccessRightsConsts.AliasActiveCredentials, Database).AddField(
+                        naming.GetFieldName(CredentialAccessRightsConsts.AliasActiveCredentials, CredentialAccessRightsViews.ActiveCredentials.UserID))
                     .AddValueField(0, naming.GetFieldName("", Fields.xAccessRights.StageID), true)
                     .AddValueField(0, naming.GetFieldName("", Fields.xAccessRights.LinkID), true)
-                    .AddField(naming.GetFieldName(CredentialAccessRightsViews.Alias.ACTIVE_CREDENTIALS, CredentialAccessRightsViews.ActiveCredentials.AccessGroupID))
+                    .AddField(naming.GetFieldName(CredentialAccessRightsConsts.AliasActiveCredentials, CredentialAccessRightsViews.ActiveCredentials.AccessGroupID))
                     .AddValueField(0, naming.GetFieldName("", Fields.xAccessRights.xReferenceAuthorGroupID), true)
                     .AddField(objectIdValueField)
-                    .AddField(naming.GetFieldName(CredentialAccessRightsViews.Alias.ACTIVE_CREDENTIALS, CredentialAccessRightsViews.ActiveCredentials.AccessDirection))
-                    .AddField(naming.GetFieldName(CredentialAccessRightsViews.Alias.ACTIVE_CREDENTIALS, CredentialAccessRightsViews.ActiveCredentials.AccessTypeID))
-                    .AddField(naming.GetFieldName("", "-" + naming.GetFieldName(CredentialAccessRightsViews.Alias.ACTIVE_CREDENTIALS, CredentialAccessRightsViews.ActiveCredentials.AccessRightPK), Fields.xAccessRights.PrimaryKey.EnumToString()))
-                    .AddField(naming.GetFieldName(CredentialAccessRightsViews.Alias.ACTIVE_CREDENTIALS, CredentialAccessRightsViews.ActiveCredentials.OnBehalfOf))
-                    .AddField(naming.GetFieldName(CredentialAccessRightsViews.Alias.ACTIVE_CREDENTIALS, CredentialAccessRightsViews.ActiveCredentials.CredentialID))
+                    .AddField(naming.GetFieldName(CredentialAccessRightsConsts.AliasActiveCredentials, CredentialAccessRightsViews.ActiveCredentials.AccessDirection))
+                    .AddField(naming.GetFieldName(CredentialAccessRightsConsts.AliasActiveCredentials, CredentialAccessRightsViews.ActiveCredentials.AccessTypeID))
+                    .AddField(naming.GetFieldName("", "-" + naming.GetFieldName(CredentialAccessRightsConsts.AliasActiveCredentials, CredentialAccessRightsViews.ActiveCredentials.AccessRightPK), Fields.xAccessRights.PrimaryKey.EnumToString()))
+                    .AddField(naming.GetFieldName(CredentialAccessRightsConsts.AliasActiveCredentials, CredentialAccessRightsViews.ActiveCredentials.OnBehalfOf))
+                    .AddField(naming.GetFieldName(CredentialAccessRightsConsts.AliasActiveCredentials, CredentialAccessRightsViews.ActiveCredentials.CredentialID))
                     .AddField(referenceIdValueField)
                     .AddValueField(0, naming.GetFieldName("", Fields.xAccessRights.xReferenceID), true)
                     .AddValueField(0, naming.GetFieldName("", Fields.xAccessRights.xAccessObjectID), true)
                     .AddField(Fields.xAccessRights.StartDate)
                     .AddField(Fields.xAccessRights.EndDate)
                     .WithOneOfTerm(
-                        naming.GetFieldName(CredentialAccessRightsViews.Alias.ACTIVE_CREDENTIALS, CredentialAccessRightsViews.ActiveCredentials.TargetType),
+                        naming.GetFieldName(CredentialAccessRightsConsts.AliasActiveCredentials, CredentialAccessRightsViews.ActiveCredentials.TargetType),
                         new[] {(int)AccessTarget.Stage, (int)AccessTarget.Object})
-                    .WithTerm(naming.GetFieldName(CredentialAccessRightsViews.Alias.ACTIVE_CREDENTIALS, CredentialAccessRightsViews.ActiveCredentials.UserID.EnumToString()), ">", 0);
+                    .WithTerm(naming.GetFieldName(CredentialAccessRightsConsts.AliasActiveCredentials, CredentialAccessRightsViews.ActiveCredentials.UserID.EnumToString()), ">", 0);
 
                 userGroupTermBlock = scheduledQuery.Where.AddBlock(LogicalOperatorType.Or);
 

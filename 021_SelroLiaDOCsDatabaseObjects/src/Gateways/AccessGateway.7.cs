@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 
 using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
@@ -211,7 +212,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         private void RefreshStagesAccessRightsCache(int stageId)
         {
             if (stageId > 0)
-                AccessRightsCacheGateway.RefreshStages(Database, AccessCommandId.AccessRead);
+                AccessRightsCacheGateway.RefreshStages(Database, AccessCommandId.Any);
         }
 
         /// <summary>
@@ -227,11 +228,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             if (cacheDeleted || objectIds.Count() > 25)
             {
-                AccessRightsCacheGateway.RefreshReference(Database, AccessCommandId.AccessRead, referenceId);
+                AccessRightsCacheGateway.RefreshReference(Database, AccessCommandId.Any, referenceId);
                 return;
             }
 
-            AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.AccessRead, referenceId, objectIds);
+            AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.Any, referenceId, objectIds);
 
             var refOptions = ParameterGroupOptionsCache.FindOptions(referenceId);
             if (refOptions == null)
@@ -249,7 +250,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             if (referenceId <= 0)
                 return;
 
-            AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.AccessRead, referenceId, objectIds);
+            AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.Any, referenceId, objectIds);
 
             var refOptions = ParameterGroupOptionsCache.FindOptions(referenceId);
             if (refOptions == null)
@@ -282,7 +283,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 return;
 
             var groupsGateway = new ParameterGroupsGateway(this);
-            var group = groupsGateway.GetParameterGroup(referenceId, true) ?? throw Fault.Build(FaultType.ReferenceNotFound);
+            var group = groupsGateway.GetParameterGroup(referenceId, true) ?? throw Fault.Build(FaultType.ParameterGroupNotFound);
             if (!group.IsAccessEnabled())
                 return;
 
@@ -314,7 +315,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 return;
 
             var groupsGateway = new ParameterGroupsGateway(this);
-            var group = groupsGateway.GetParameterGroup(referenceId, true) ?? throw Fault.Build(FaultType.ReferenceNotFound);
+            var group = groupsGateway.GetParameterGroup(referenceId, true) ?? throw Fault.Build(FaultType.ParameterGroupNotFound);
             if (!group.IsAccessEnabled())
                 return;
 

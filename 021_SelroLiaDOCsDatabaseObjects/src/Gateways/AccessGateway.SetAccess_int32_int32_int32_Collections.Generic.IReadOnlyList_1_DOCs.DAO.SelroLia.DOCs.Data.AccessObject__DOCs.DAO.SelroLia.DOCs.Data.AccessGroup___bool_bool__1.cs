@@ -6,12 +6,14 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Logging;
+using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Logging;
+using AccessesLog = SelroLia.DOCs.Data.Logging.AccessesLog;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -104,7 +106,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				linkIds.Distinct().ForEach(linkId =>
 				{
-					AccessRightsCacheGateway.RefreshLink(Database, AccessCommandId.SaveRights, linkId, [], false);
+					AccessRightsCacheGateway.RefreshLink(Database, AccessCommandId.Any, linkId, [], false);
 				});
 
 				WriteSetAccessEventToLog(referenceId, objectId, stageId, accessObjects, existingAccessRights);
@@ -246,7 +248,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				// One denied-access record is written per object before the single fault is
 				// thrown.
-				logWriter.WriteLogRecord(new AccessesLogRecord(AccessesLog.AccessesLogEventType.DeniedAccess, Session.UserId, Session.HostId, pgr!.Key.Guid, objectId));
+				logWriter.WriteLogRecord(new AccessesLogRecord(AccessesLog.AccessesLogEventType.ChangeReferenceObjectAccessDenied, Session.UserId, Session.HostId, pgr!.Key.Guid, objectId));
 			}
 
 			throw Fault.Build(FaultType.AccessDenied);

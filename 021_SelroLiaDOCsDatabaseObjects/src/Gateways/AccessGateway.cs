@@ -113,7 +113,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 else
                 {
                     accessRightQuery.WithTerm(Fields.xAccessRights.AccessTypeID,
-                        OperationType.NotEqual, (int)AccessTypes.StageAccess);
+                        OperationType.NotEqual, (int)AccessTypeID.Stage);
                 }
 
                 accessRightQuery.WithTerm(Fields.xAccessRights.ReferenceID, OperationType.Equal, referenceId);
@@ -304,7 +304,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // Read state is compared as (present, enabled). Old Enable 1 gives (true,
                     // true); Read now only in ForbiddenCommands gives (true, false). The pair
                     // differs, so the rights cache is fully refreshed.
-                    var commandId = (int)AccessCommandId.Read;
+                    var commandId = (int)AccessCommandId.ObjectRead;
                     var old = oldCommands.TryGetValue(commandId, out var v)
                         ? (true, v == 1)
                         : (false, false);
@@ -353,14 +353,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     var stageAuthorRightsQuery = unionQuery.AddSelect(SystemTables.xAccessRights).WithNoLock();
                     stageAuthorRightsQuery.Top = 1;
                     stageAuthorRightsQuery.AddValueField(1, "res");
-                    stageAuthorRightsQuery.WithTerm(Fields.xAccessRights.AccessTypeID, OperationType.Equal, (int)AccessTypes.StageAccess);
+                    stageAuthorRightsQuery.WithTerm(Fields.xAccessRights.AccessTypeID, OperationType.Equal, (int)AccessTypeID.Stage);
                     stageAuthorRightsQuery.WithTerm(Fields.xAccessRights.xReferenceAuthorGroupID, OperationType.Equal, groupId);
 
                     // Any row from the three selects means the group is still referenced, either
                     // directly or as the author group of a stage access right. The delete is then
                     // refused.
                     if (unionQuery.ExecuteInt(false) > 0)
-                        throw Fault.Build(FaultType.GroupIsUsedInAccessRights);
+                        throw Fault.Build(FaultType.AccessGroupIsInUseError);
 
                     var batch = DeleteQueryBuilder.Create(SystemTables.AccessGroups, Database)
                         .WithTerm(Fields.AccessGroups.PK, OperationType.Equal, groupId);
@@ -375,8 +375,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // forbidden, forces a full refresh.
                 if (accessGroup != null && accessGroup.Temporary && accessGroup.TypeId == (int) AccessTypes.UserAccess)
                 {
-                    if (accessGroup.AllowedCommands.Contains((int) AccessCommandId.Read) ||
-                        accessGroup.ForbiddenCommands.Contains((int) AccessCommandId.Read))
+                    if (accessGroup.AllowedCommands.Contains((int) AccessCommandId.ObjectRead) ||
+                        accessGroup.ForbiddenCommands.Contains((int) AccessCommandId.ObjectRead))
                     {
                         AccessRightsCacheGatewayQueries.TryExecuteFullRefresh(Database);
                     }
@@ -446,7 +446,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // reflect the stored rights.
             AccessCache.Instance.ClearAccessRights();
 
-            AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.Read, referenceId, objectIds, Array.Empty<int>(), false, false);
+            AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.ObjectRead, referenceId, objectIds, Array.Empty<int>(), false, false);
         }
 
         public void DeleteAccessRights(int referenceId, IReadOnlyCollection<int> objectIds, bool checkAccess = true, bool logging = true)
@@ -464,7 +464,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // none remain.
             if (checkAccess)
             {
-                IsCommandAllowed(AccessCommandId.ChangeAccessRights, parameterGroup, objectIds, out var allowedObjectInfos);
+                IsCommandAllowed(AccessCommandId.ObjectChangeAccess, parameterGroup, objectIds, out var allowedObjectInfos);
                 var allowedObjects = new List<int>();
                 allowedObjects.AddRange(allowedObjectInfos.Where(x => x.IsAllowed).Select(x => x.ObjectId));
                 ids = allowedObjects;

@@ -107,7 +107,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // here decides which one is used.
             var childGroups = parameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, masterGroupId), LoadChildParameterGroupsMode.None, false, true);
             MasterGroup = parameterGroupsGateway.GetParameterGroup(masterGroupId, true);
-            var hierarchyGroup = childGroups.FirstOrDefault(g => g.GroupType == ParameterGroupType.Hierarchy);
+            var hierarchyGroup = childGroups.FirstOrDefault(g => g.GroupType == ParameterGroupType.HierarchyTable);
             HierarchyGroup = hierarchyGroup != null
                 ? parameterGroupsGateway.GetParameterGroup(hierarchyGroup.Key.Guid, true, true, true, true)
                 : null;
@@ -280,7 +280,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             // This overload always excludes deleted objects and applies no product structure
             // filter (id 0).
-            AddAdditionalTerms(terms, tableAlias, DeletedLoadSettings.NonDeleted);
+            AddAdditionalTerms(terms, tableAlias, DeletedLoadSettings.NotLoad);
         }
 
         #endregion

@@ -18,6 +18,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.DatabaseObjects.Logging.XmlDescription.DownloadsLog;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -48,9 +49,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             ParameterGroupsGateway groupsGateway = new ParameterGroupsGateway(this);
             _fileReference = groupsGateway.GetParameterGroup(SystemParameterGroups.Files, true, true, true, true) ?? throw new InvalidOperationException();
-            if (_fileReference.ActivityStatus != GroupActivityStatus.Active)
+            if (_fileReference.ActivityStatus != GroupActivityStatus.Normal)
             {
-                throw Fault.Build(FaultType.OutdatedInformation, _fileReference.Caption);
+                throw Fault.Build(FaultType.ReferenceIsNotActiveError, _fileReference.Caption);
             }
             _nameField = _fileReference.Parameters.Find(SystemFileReferenceFields.Name);
             _pathField = _fileReference.Parameters.Find(SystemFileReferenceFields.Path);
@@ -101,7 +102,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 WithTerm(fileTableAlias, SystemFields.Type, OperationType.GreaterThan, 1).
                 WithTerm(fileTableAlias, SystemFields.Deleted, OperationType.Equal, 0);
             // A folder that fails write access or any filter yields no row, and Read then throws.
-            accessGateway.AddAccessTerms(FileReference, fileTableAlias, selectQuery, selectQuery.Where, AccessCommandId.Write);
+            accessGateway.AddAccessTerms(FileReference, fileTableAlias, selectQuery, selectQuery.Where, AccessCommandId.ObjectEdit);
             
             int id;
             string path;
@@ -140,7 +141,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         // A descendant whose ClientViewID is neither 0 nor the current view stops
                         // the rename before any update has run.
                         if (version != 0 && version != ClientViewId)
-                            throw Fault.Build(FaultType.WrongVersion);
+                            throw Fault.Build(FaultType.VersionError);
 
                         updateList.Add(new KeyValuePair<int, string>(updateReader.GetInt32(0), updateReader.GetString(1)));
                     }
@@ -179,7 +180,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     }
                 }
                 // Reached whenever check-in does not return the folder in the file group.
-                throw Fault.Build(FaultType.UnknownError);
+                throw Fault.Build(FaultType.Unknown);
             }
         }
 
@@ -301,7 +302,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     selectQuery.Where.AddTerm("f", SystemFields.ActualVersion, "=", 0);
                     selectQuery.Where.AddTerm("f", SystemFields.ClientViewID, "=", ClientViewId);
                     selectQuery.Where.AddTerm("f", SystemFields.Type, ">", 1);
-                    accessGateway.AddAccessTerms(FileReference, "f", selectQuery, selectQuery.Where, AccessCommandId.Write);
+                    accessGateway.AddAccessTerms(FileReference, "f", selectQuery, selectQuery.Where, AccessCommandId.ObjectEdit);
                 }
                 else
                 {
@@ -309,7 +310,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     selectQuery.Where.AddOneOfTerm("f", SystemFields.ClientViewID, possibleParents);
                     selectQuery.Where.AddTerm("f", SystemFields.Type, ">", 0);
                     selectQuery.Where.AddTerm("f", SystemFields.Status, "=", 0);
-                    accessGateway.AddAccessTerms(FileReference, "f", selectQuery, selectQuery.Where, AccessCommandId.MoveList);
+                    accessGateway.AddAccessTerms(FileReference, "f", selectQuery, selectQuery.Where, AccessCommandId.ObjectMoving);
                 }
 
                 int id;
@@ -381,11 +382,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     {
                         int version = reader.GetInt32(2);
                         if (version != 0 && version != ClientViewId)
-                            throw Fault.Build(FaultType.WrongVersion);
+                            throw Fault.Build(FaultType.VersionError);
                         // If the target parent is inside the moved folder's own subtree, the move
                         // is refused before the batch runs.
                         if (reader.GetInt32(3) == newParentId)
-                            throw Fault.Build(FaultType.SelfMoveError);
+                            throw Fault.Build(FaultType.MovingFolderIntoItselfError);
 
                         updateList.Add(new KeyValuePair<int, string>(reader.GetInt32(0), reader.GetString(1)));
                     }
@@ -474,7 +475,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             }
                         }
                     }
-                    throw Fault.Build(FaultType.UnknownError);
+                    throw Fault.Build(FaultType.Unknown);
                 }
                 else
                     return null;

@@ -136,7 +136,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			var hierarchyType = group.HierarchyType;
 
-			if (hierarchyType != ParameterGroupHierarchyType.Parent)
+			if (hierarchyType != ParameterGroupHierarchyType.Simple)
 				throw new InvalidOperationException(hierarchyType.EnumToString());
 
 			var treeTableName = Field("Tree");
@@ -184,8 +184,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				// The same additional terms are applied to both anchor and recursive parts, so
 				// filtered-out rows also cut off their whole subtree.
-				QueryTermsManager.AddAdditionalTerms(this, group, null, queryBuilder, unionAnchor.Where, supportsDesktop, deletedLoadSettings: deletedLoadSettings);
-				QueryTermsManager.AddAdditionalTerms(this, group, null, queryBuilder, unionRecursive.Where, supportsDesktop, deletedLoadSettings: deletedLoadSettings);
+				QueryTermsManager.AddAdditionalTerms(this, group, null, queryBuilder, unionAnchor.Where, supportsDesktop, AccessRightsMode.None, deletedLoadSettings, null);
+				QueryTermsManager.AddAdditionalTerms(this, group, null, queryBuilder, unionRecursive.Where, supportsDesktop, AccessRightsMode.None, deletedLoadSettings, null);
 
 				resultIds.AddRange(queryBuilder.Get<List<int>>());
 			}

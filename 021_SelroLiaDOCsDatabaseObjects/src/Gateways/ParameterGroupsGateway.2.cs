@@ -373,7 +373,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             // Tables already marked Activated are skipped, so repeated activation does not change
             // their structure; links are always processed.
-            if (group.IsTable && (group.ActivityStatus == GroupActivityStatus.Activated))
+            if (group.IsTable && (group.ActivityStatus == GroupActivityStatus.Normal))
             {
                 return;
             }
@@ -487,7 +487,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var query = UpdateQueryBuilder.Create<SystemTables>(SystemTables.ParameterGroups, Database);
             query.QueryName = "ActivateReferenceGroup_Update_ParameterGroup.ActivityStatus";
 
-            query.SetFieldValue(Fields.ParameterGroups.ActivityStatus, (int)GroupActivityStatus.Activated);
+            query.SetFieldValue(Fields.ParameterGroups.ActivityStatus, (int)GroupActivityStatus.Normal);
             query.Where.AddTerm(Fields.ParameterGroups.PK, OperationType.Equal, group.Key.Id);
 
             batch.AddQuery(query);

@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 TableName = masterGroup.TableName + ParameterGroupsGateway._hierarchy,
                 ActivityStatus = GroupActivityStatus.None,
-                GroupType = ParameterGroupType.Hierarchy,
+                GroupType = ParameterGroupType.HierarchyTable,
                 Caption = masterGroup.Caption,
                 MasterGroupId = masterGroup.Key.Id,
                 SlaveGroupId = 0,

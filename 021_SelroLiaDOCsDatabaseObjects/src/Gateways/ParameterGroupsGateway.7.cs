@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Logging;
+using AccessesLog = SelroLia.DOCs.Data.Logging.AccessesLog;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
@@ -46,7 +47,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				query.SetFieldValue(Fields.ParameterGroups.HierarchyType, (int)group.HierarchyType);
 				// Every save marks the group Alive, whatever ActivityStatus the object carried.
-				query.SetFieldValue(Fields.ParameterGroups.ActivityStatus, (int)GroupActivityStatus.Alive);
+				query.SetFieldValue(Fields.ParameterGroups.ActivityStatus, (int)GroupActivityStatus.Normal);
 
 				bool supportsDesktop;
 				// A fixed restriction for this reference guid overrides the value set on the
@@ -285,23 +286,23 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (!access)
 			{
 				var faultType = FaultType.ChangeReferenceStructureDeniedError;
-				var logEventType = AccessesLog.AccessesLogEventType.SaveParameterGroup2;
+				var logEventType = AccessesLog.AccessesLogEventType.ChangeReferenceDenied;
 				// The fault and log event follow the command that was checked, so a read or
 				// activate refusal is reported as such rather than as a save refusal.
 				if (commandId == AccessCommandId.ObjectRead)
 				{
 					faultType = FaultType.ReadReferenceObjectDeniedError;
-					logEventType = AccessesLog.AccessesLogEventType.ReadChildrenObjectsOfReference;
+					logEventType = AccessesLog.AccessesLogEventType.ReadReferenceObjectDenied;
 				}
 				else if (commandId == AccessCommandId.ActivateDeactivateReferences)
 				{
 					faultType = FaultType.ActivateReferenceAccessDenied;
-					logEventType = AccessesLog.AccessesLogEventType.ActivateReference;
+					logEventType = AccessesLog.AccessesLogEventType.ChangeReferenceDenied;
 				}
 
-				var accessesLogRecord = new Logging.AccessesLogRecord(logEventType,
+				var accessesLogRecord = new DatabaseObjects.Logging.AccessesLogRecord(logEventType,
 					Session.UserId, Session.HostId, group.Key.Guid, 0);
-				var logWriter = new Logging.WriterAccessesLogRecord();
+				var logWriter = new DatabaseObjects.Logging.WriterAccessesLogRecord();
 				logWriter.WriteLogRecord(accessesLogRecord);
 				throw Fault.Build(faultType);
 			}
@@ -351,13 +352,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					AllowedObjectInfo accessToFolderProto;
 					if (!accessGateway.IsCommandAllowed(AccessCommandId.ReferenceDelete, groupId, 0, out accessToFolderProto))
 					{
-						var r = new Logging.AccessesLogRecord(
-							AccessesLog.AccessesLogEventType.DeleteReference,
+						var r = new DatabaseObjects.Logging.AccessesLogRecord(
+							AccessesLog.AccessesLogEventType.DeleteReferenceDenied,
 							Session.UserId,
 							Session.HostId,
 							deletingGroup.Key.Guid,
 							0);
-						var logWriter = new Logging.WriterAccessesLogRecord();
+						var logWriter = new DatabaseObjects.Logging.WriterAccessesLogRecord();
 						logWriter.WriteLogRecord(r);
 						throw Fault.Build(FaultType.DeleteParameterGroupDeniedError);
 					}

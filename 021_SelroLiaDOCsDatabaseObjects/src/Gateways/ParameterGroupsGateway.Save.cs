@@ -72,7 +72,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     }
 
                     // Нельзя создавать иерархические справочники с поддержкой упорядочивания объектов
-                    if (group.HierarchyType == ParameterGroupHierarchyType.Hierarchical && group.SupportsOrder)
+                    if (group.HierarchyType == ParameterGroupHierarchyType.Simple && group.SupportsOrder)
                         group.SupportsOrder = false;
 
                     relatedTreeGroups = GetParameterGroupTree(group.Key, LoadChildParameterGroupsMode.All);
@@ -92,7 +92,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         uniqueIndexesMustBeUpdated = oldVersionGroup.SupportsRevisions != group.SupportsRevisions;
                         // Hierarchical groups are left out, so toggling design contexts on them
                         // never rebuilds context indexes.
-                        uniqueContextsIndexesMustBeUpdated = group.HierarchyType != ParameterGroupHierarchyType.Hierarchical && oldVersionGroup.SupportsDesignContexts != group.SupportsDesignContexts;
+                        uniqueContextsIndexesMustBeUpdated = group.HierarchyType != ParameterGroupHierarchyType.Simple && oldVersionGroup.SupportsDesignContexts != group.SupportsDesignContexts;
                         // Non-short-circuit '&' over two bools. Changes are removed only when
                         // design contexts were just switched off on a non-hierarchical reference.
                         designContextsChangesMustBeRemoved = !group.SupportsDesignContexts & uniqueContextsIndexesMustBeUpdated;
@@ -219,7 +219,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             throw Fault.Build(FaultType.CanNotCreateChildObjectForReadOnlyMasterGroup);
                         }
 
-                        if (group.GroupType == ParameterGroupType.Hierarchy)
+                        if (group.GroupType == ParameterGroupType.HierarchyTable)
                         {
                             FillHierarchyGroupOptions(group, masterGroup);
                         }
@@ -403,7 +403,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     {
                         var classesGateway = new ClassesGateway(this);
 
-                        bool isHierarchyGroup = group.GroupType == ParameterGroupType.Hierarchy;
+                        bool isHierarchyGroup = group.GroupType == ParameterGroupType.HierarchyTable;
                         // The Id is checked here, while line 348 checks classGuidKey.IsEmpty(). A
                         // reference can take the class Guid even when its Id is 0.
                         bool classGuidKeyIsNotEmpty = classGuidKey != null && classGuidKey.Id > 0;
@@ -454,7 +454,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             switch (group.GroupType)
                             {
                                 case ParameterGroupType.Reference:
-                                case ParameterGroupType.Hierarchy:
+                                case ParameterGroupType.HierarchyTable:
                                     break;
                                 default:
                                     var changes = new ClassObjectChanges();
@@ -485,12 +485,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 // Only hierarchical tables saved outside import keep a Hierarchy subgroup. This
                 // block syncs its flags or creates it.
-                if (importContext == null && group.IsTable && group.HierarchyType == ParameterGroupHierarchyType.Hierarchical)
+                if (importContext == null && group.IsTable && group.HierarchyType == ParameterGroupHierarchyType.Simple)
                 {
                     int groupId = SelectQueryBuilder.Create(SystemTables.ParameterGroups, Database)
                         .AddField(Fields.ParameterGroups.PK)
                         .WithTerm(Fields.ParameterGroups.MasterGroupID, OperationType.Equal, group.Key.Id)
-                        .WithTerm(Fields.ParameterGroups.Type, OperationType.Equal, (int)ParameterGroupType.Hierarchy)
+                        .WithTerm(Fields.ParameterGroups.Type, OperationType.Equal, (int)ParameterGroupType.HierarchyTable)
                         .ExecuteInt(false);
 
                     // An Id of 1 counts as no subgroup, the same as 0, and leads to

@@ -394,7 +394,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				var selectQueryBuilder = SelectQueryBuilder.Create(SystemTables.ParameterGroups, Database)
 					.AddField(Fields.ParameterGroups.PK)
 					.WithTerm(Fields.ParameterGroups.MasterGroupID, OperationType.Equal, masterGroupId)
-					.WithTerm(Fields.ParameterGroups.Type, OperationType.Equal, (int)ParameterGroupType.Hierarchy);
+					.WithTerm(Fields.ParameterGroups.Type, OperationType.Equal, (int)ParameterGroupType.HierarchyTable);
 				AddCheckTableNameTerm(selectQueryBuilder);
 				int g = selectQueryBuilder.ExecuteInt(true);
 				if (g > 0)

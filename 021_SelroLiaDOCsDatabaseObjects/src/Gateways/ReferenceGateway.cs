@@ -26,6 +26,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 	using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.ReadWrite;
 	using SelroLia.DOCs.DatabaseObjects.Import;
 	using SelroLia.DOCs.DatabaseObjects.Logging;
+	using AccessesLog = SelroLia.DOCs.Data.Logging.AccessesLog;
 	using SelroLia.DOCs.ServerResources;
 	using Strings = SelroLia.DOCs.ServerResources.Strings;
 	using SelroLia.DOCs.ShellExtension;
@@ -48,7 +49,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Catalogs that are not running can be opened only if they are object-instance
 			// catalogs. The constructor taking a ready group skips this check.
-			if (this.Group.ActivityStatus != GroupActivityStatus.Running && !this.Group.IsObjectsInstancesImpl)
+			if (this.Group.ActivityStatus != GroupActivityStatus.Normal && !this.Group.IsObjectsInstancesImpl)
 				throw Fault.Build(FaultType.ReferenceIsNotActiveError, this.Group.Caption);
 
 			this.SetSupportsDesktop(this.Group, parameterGroupsGateway);
@@ -253,8 +254,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				query.AddField(this.SysFunc.Max(this.Field(LinkSystemFields.ClientViewId)));
 
-				query.Where.AddTerm(LinkSystemFields.SourceId, OperationType.Equal, masterId);
-				query.Where.AddTerm(LinkSystemFields.LinkedId, OperationType.Equal, slaveId);
+				query.Where.AddTerm(LinkSystemFields.MasterID, OperationType.Equal, masterId);
+				query.Where.AddTerm(LinkSystemFields.SlaveID, OperationType.Equal, slaveId);
 				query.Where.AddTerm(LinkSystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Normal);
 				query.Where.AddOneOfTerm(LinkSystemFields.ClientViewId, new[] { 0, this.ClientViewId });
 				query.Where.AddTerm(LinkSystemFields.LoadVersion, OperationType.Equal, 0);
@@ -276,8 +277,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					var q = UpdateQueryBuilder.Create(link, this.Database);
 					q.SetFieldValue(LinkSystemFields.LoadVersion, this.ClientViewId);
 
-					q.Where.AddTerm(LinkSystemFields.SourceId, OperationType.Equal, masterId);
-					q.Where.AddTerm(LinkSystemFields.LinkedId, OperationType.Equal, slaveId);
+					q.Where.AddTerm(LinkSystemFields.MasterID, OperationType.Equal, masterId);
+					q.Where.AddTerm(LinkSystemFields.SlaveID, OperationType.Equal, slaveId);
 					q.Where.AddTerm(LinkSystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Normal);
 					q.Where.AddTerm(LinkSystemFields.ClientViewId, OperationType.Equal, 0);
 					q.Where.AddTerm(LinkSystemFields.LoadVersion, OperationType.Equal, 0);
@@ -287,20 +288,20 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					var insert = InsertQueryBuilder.Create(link, this.Database);
 
-					insert.SetFieldValue(LinkSystemFields.SourceId, masterId);
-					insert.SetFieldValue(LinkSystemFields.LinkedId, slaveId);
+					insert.SetFieldValue(LinkSystemFields.MasterID, masterId);
+					insert.SetFieldValue(LinkSystemFields.SlaveID, slaveId);
 					insert.SetFieldValue(LinkSystemFields.ClientViewId, this.ClientViewId);
-					insert.SetFieldValue(LinkSystemFields.ContextData, insert.Escape(context));
+					insert.SetFieldValue(LinkSystemFields.Context, insert.Escape(context));
 
 					insert.ExecuteNonQuery(false, IsolationLevel.Unspecified);
 				}
 				else
 				{
 					var update = UpdateQueryBuilder.Create(link, this.Database);
-					update.SetFieldValue(LinkSystemFields.ContextData, update.Escape(context));
+					update.SetFieldValue(LinkSystemFields.Context, update.Escape(context));
 
-					update.Where.AddTerm(LinkSystemFields.SourceId, OperationType.Equal, masterId);
-					update.Where.AddTerm(LinkSystemFields.LinkedId, OperationType.Equal, slaveId);
+					update.Where.AddTerm(LinkSystemFields.MasterID, OperationType.Equal, masterId);
+					update.Where.AddTerm(LinkSystemFields.SlaveID, OperationType.Equal, slaveId);
 					update.Where.AddTerm(LinkSystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Normal);
 					update.Where.AddTerm(LinkSystemFields.ClientViewId, OperationType.Equal, this.ClientViewId);
 					update.Where.AddTerm(LinkSystemFields.LoadVersion, OperationType.Equal, 0);
@@ -473,7 +474,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// appears in the message.
 			if ((this.Group.CheckAccess & (int)AccessRightsMode.CheckRights) == (int)AccessRightsMode.CheckRights)
 			{
-				List<AllowedObjectInfo> allowedObjects = this.AccessGateway.GetAllowedObjects(AccessCommandId.ObjectDelete, this.Group, childObjects, 0, AccessTypeID.Delete, false);
+				List<AllowedObjectInfo> allowedObjects = this.AccessGateway.GetAllowedObjects(AccessCommandId.ObjectDelete, this.Group, childObjects, 0, AccessTypeID.Object, false);
 				IEnumerable<int> allowedObjectIds = allowedObjects.Select(allowedObject => allowedObject.ObjectId);
 
 				if (allowedObjects.Count != childObjects.Count)
@@ -481,7 +482,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					List<int> denyIds = childObjects.Except(allowedObjectIds).ToList();
 					foreach (int id in denyIds)
 					{
-						var logRecord = new AccessesLogRecord(AccessesLog.AccessesLogEventType.AccessDenied, this.Session.UserId, this.Session.HostId, this.Group.Key.Guid, id);
+						var logRecord = new AccessesLogRecord(AccessesLog.AccessesLogEventType.DeleteReferenceObjectDenied, this.Session.UserId, this.Session.HostId, this.Group.Key.Guid, id);
 
 						var writer = new WriterAccessesLogRecord();
 						writer.WriteLogRecord(logRecord);
@@ -650,7 +651,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			// Private folders exist only for tree catalogs that define a prototype. Otherwise null
 			// is returned before anything is locked or loaded.
-			if (this.Group.PrivateFolderPrototypeId <= 0 || this.Group.HierarchyType != ParameterGroupHierarchyType.Tree)
+			if (this.Group.PrivateFolderPrototypeId <= 0 || this.Group.HierarchyType != ParameterGroupHierarchyType.Simple)
 				return null;
 
 			ReferenceDataObject folder = null;
@@ -929,7 +930,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Non-tree catalogs have no hierarchy to search, so null is returned instead of a
 			// query.
-			if (referenceGroup.HierarchyType != ParameterGroupHierarchyType.Tree)
+			if (referenceGroup.HierarchyType != ParameterGroupHierarchyType.Simple)
 				return null;
 
 			// Связь для рекурсивного запроса сервреной группы, исключённая из основного запроса
@@ -1068,7 +1069,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// is rejected.
 			if (this.Database.DatabaseServer == DatabaseServerType.Oracle)
 			{
-				string arrayStatement = relations.GetAsArray(this.Database.UserName, "T_TableNumbers");
+				string arrayStatement = OracleExtensions.GetAsArray(relations, this.Database.UserName, "T_TableNumbers");
 
 				query = SelectQueryBuilder.Create(this.Database)
 					.AddField(this.Database.Naming.GetFunction(StoredProcedures.ObjectHasLink, this.Group.Key.Id, objectID, this.ClientViewId, loadDeleted ? 1 : 0, arrayStatement));
@@ -1090,7 +1091,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 			else if (this.Database.DatabaseServer == DatabaseServerType.PostgreSql)
 			{
-				string arrayStatement = relations.GetAsArray("int");
+				string arrayStatement = PostgreSqlExtensions.GetAsArray(relations, "int");
 
 				query = SelectQueryBuilder.Create(this.Database)
 					.AddField(this.Database.Naming.GetFunction(StoredProcedures.ObjectHasLink, this.Group.Key.Id, objectID, this.ClientViewId, loadDeleted ? 1 : 0, arrayStatement));

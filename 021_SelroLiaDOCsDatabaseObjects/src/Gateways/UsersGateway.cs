@@ -93,7 +93,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 var queryBuilder = SelectQueryBuilder.Create(MasterGroup, "US", Database);
                 queryBuilder.AddField(string.Empty, string.Format("COUNT({0})", queryBuilder.Field<SelroLia.DOCs.DatabaseObjects.Fields.ClientViews>("CV", SelroLia.DOCs.DatabaseObjects.Fields.ClientViews.Visits)), "Active");
                 queryBuilder.Where.AddTerm("US", SystemFields.Id, OperationType.Equal, queryBuilder.Escape(userID))
-                          .AddTerm("CV", SelroLia.DOCs.DatabaseObjects.Fields.ClientViews.LastVisit, OperationType.GreaterThanOrEqual, queryBuilder.Escape(activityDate));
+                          .Parent.AddTerm("CV", SelroLia.DOCs.DatabaseObjects.Fields.ClientViews.LastVisit, OperationType.GreaterThanOrEqual, queryBuilder.Escape(activityDate));
                 queryBuilder.AddJoin(SelroLia.DOCs.DatabaseObjects.SystemTables.ClientViews, "CV").On
                     .AddTerm("CV", "UserID", OperationType.Equal, "US", SystemFields.Id);
                 return queryBuilder.ExecuteScalar<int>() != 0;
@@ -124,7 +124,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 var rigthsQuery = SelectQueryBuilder.Create(SystemTables.AccessRightsCache, Database);
                 rigthsQuery.Top = 1;
                 rigthsQuery.AddField(SelroLia.DOCs.DatabaseObjects.Fields.AccessRightsCache.arc_CommandID);
-                rigthsQuery.Where.AddTerm(SelroLia.DOCs.DatabaseObjects.Fields.AccessRightsCache.arc_CommandID, OperationType.Equal, rigthsQuery.Escape((int)AccessRightsCommand.Delete));
+                rigthsQuery.Where.AddTerm(SelroLia.DOCs.DatabaseObjects.Fields.AccessRightsCache.arc_CommandID, OperationType.Equal, rigthsQuery.Escape((int)AccessCommandId.ObjectDelete));
                 rigthsQuery.Where.AddOneOfTerm(SelroLia.DOCs.DatabaseObjects.Fields.AccessRightsCache.arc_UserID, userGroups);
 
                 return rigthsQuery.ExecuteScalar<int>() == 1;
@@ -179,17 +179,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var firstSelect = query.RecursiveQuery.RecursiveUnion.AddSelect(MasterGroup, "u");
             firstSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.Id);
             firstSelect.AddJoin(MasterGroup, "u2").On.AddTerm("u2", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.ParentGroupId)
-                                                           .AddTerm("u2", SystemFields.Deleted, OperationType.Equal, 0);
+                                                           .Parent.AddTerm("u2", SystemFields.Deleted, OperationType.Equal, 0);
             firstSelect.Where.AddTerm("u", SystemFields.Id, OperationType.Equal, userID)
-                             .AddTerm("u", SystemFields.ObjectTypeID, OperationType.Equal, (int)ClientTypes.User)
-                             .AddTerm("u", SystemFields.Deleted, OperationType.Equal, 0);
+                             .Parent.AddTerm("u", SystemFields.ObjectTypeID, OperationType.Equal, (int)ClientTypes.User)
+                             .Parent.AddTerm("u", SystemFields.Deleted, OperationType.Equal, 0);
             firstSelect.AddField(CTE_ID, SystemFields.ParentGroupId);
 
             var secondSelect = query.RecursiveQuery.RecursiveUnion.AddSelect(MasterGroup, "u");
             secondSelect.AddTemporaryTableJoin(cteTableName, "parent").On.AddTerm("u", SystemFields.Id, OperationType.Equal, "parent", CteFieldID);
             secondSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.Id);
             secondSelect.Where.AddTerm("u", SystemFields.ObjectTypeID, OperationType.Equal, (int)ClientTypes.User)
-                              .AddTerm("u", SystemFields.Deleted, OperationType.Equal, 0);
+                              .Parent.AddTerm("u", SystemFields.Deleted, OperationType.Equal, 0);
             secondSelect.AddField(CTE_ID, SystemFields.ParentGroupId);
 
             using (var reader = query.ExecuteReader())
@@ -230,10 +230,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var firstSelect = query.RecursiveQuery.RecursiveUnion.AddSelect(MasterGroup, "u");
             firstSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.Id);
             firstSelect.AddJoin(MasterGroup, "u2").On.AddTerm("u2", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.ParentGroupId)
-                                                                .AddTerm("u2", SystemFields.Deleted, OperationType.Equal, 0);
+                                                                .Parent.AddTerm("u2", SystemFields.Deleted, OperationType.Equal, 0);
             firstSelect.Where.AddOneOfTerm("u", SystemFields.Id, userIDsQuery)
-                              .AddTerm("u", SystemFields.ObjectTypeID, OperationType.Equal, (int)ClientTypes.User)
-                              .AddTerm("u", SystemFields.Deleted, OperationType.Equal, 0);
+                              .Parent.AddTerm("u", SystemFields.ObjectTypeID, OperationType.Equal, (int)ClientTypes.User)
+                              .Parent.AddTerm("u", SystemFields.Deleted, OperationType.Equal, 0);
             firstSelect.AddField("u", SystemFields.Id);
             firstSelect.AddField(CTE_ID, SystemFields.ParentGroupId);
 
@@ -241,7 +241,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             secondSelect.AddTemporaryTableJoin(cteTableName, "parent").On.AddTerm("u", SystemFields.Id, OperationType.Equal, "parent", "GroupId");
             secondSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.Id);
             secondSelect.Where.AddTerm("u", SystemFields.ObjectTypeID, OperationType.Equal, (int)ClientTypes.User)
-                              .AddTerm("u", SystemFields.Deleted, OperationType.Equal, 0);
+                              .Parent.AddTerm("u", SystemFields.Deleted, OperationType.Equal, 0);
             secondSelect.AddField("parent", "UserId");
             secondSelect.AddField(CTE_ID, SystemFields.ParentGroupId);
 

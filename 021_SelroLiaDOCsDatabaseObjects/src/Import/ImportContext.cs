@@ -116,7 +116,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 		/// Duplicate mode skips the ContextModeSwitch guard in the mode properties, so this context
 		/// works without setting ModeSwitched.
 		/// </summary>
-		public ImportContext(Database.DatabaseGateway database, CopyObjectsParameters parameters) : this(database, ImportMode.Duplicate, false)
+		public ImportContext(Database.DatabaseGateway database, CopyObjectsParameters parameters) : this(database, ImportMode.Clone, false)
 		{
 			CopyParameters = parameters;
 		}
@@ -172,16 +172,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			{
 				// Any mode other than Duplicate and Encrypt must set ModeSwitched before this is
 				// read; otherwise reading it throws.
-				if ((ModeSwitched == 0) && (Mode != ImportMode.Duplicate) && (Mode != ImportMode.Encrypt))
+				if ((ModeSwitched == 0) && (Mode != ImportMode.Clone) && (Mode != ImportMode.ConvertFromPreviousVersion))
 					throw new InvalidOperationException("ContextModeSwitch not used");
 
 				switch (Mode)
 				{
 					case ImportMode.Merge:
-					case ImportMode.Append:
+					case ImportMode.AddOnlyNew:
 					case ImportMode.Setup:
-					case ImportMode.Encrypt:
-					case ImportMode.Synchronize:
+					case ImportMode.ConvertFromPreviousVersion:
+					case ImportMode.Replace:
 						return true;
 				}
 
@@ -196,7 +196,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 		/// </summary>
 		public bool IsAppendMode(AppendModeOverride objectType)
 		{
-			if ((ModeSwitched == 0) && (Mode != ImportMode.Duplicate) && (Mode != ImportMode.Encrypt))
+			if ((ModeSwitched == 0) && (Mode != ImportMode.Clone) && (Mode != ImportMode.ConvertFromPreviousVersion))
 				throw new InvalidOperationException("ContextModeSwitch not used");
 
 			switch (Mode)
@@ -207,7 +207,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 					// objectType = 2 gives false.
 					return (AppendOverride & objectType) == 0;
 
-				case ImportMode.Encrypt:
+				case ImportMode.ConvertFromPreviousVersion:
 					const int userAppend = 512;
 
 					return (userAppend & (int)objectType) != 0;
@@ -220,10 +220,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 		{
 			get
 			{
-				if ((ModeSwitched == 0) && (Mode != ImportMode.Duplicate) && (Mode != ImportMode.Encrypt))
+				if ((ModeSwitched == 0) && (Mode != ImportMode.Clone) && (Mode != ImportMode.ConvertFromPreviousVersion))
 					throw new InvalidOperationException("ContextModeSwitch not used");
 
-				return (Mode == ImportMode.Import) || (Mode == ImportMode.Duplicate);
+				return (Mode == ImportMode.NewInstance) || (Mode == ImportMode.Clone);
 			}
 		}
 
@@ -234,14 +234,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 		public bool IsConvertMode
 		{
-			get { return Mode == ImportMode.Encrypt; }
+			get { return Mode == ImportMode.ConvertFromPreviousVersion; }
 		}
 
 		public bool IsDuplicateMode
 		{
 			// The single & evaluates both sides, but the && that follows still guards
 			// CopyParameters against null before IsCreateDuplicate is read.
-			get { return Mode == ImportMode.Duplicate & CopyParameters != null && CopyParameters.IsCreateDuplicate; }
+			get { return Mode == ImportMode.Clone & CopyParameters != null && CopyParameters.IsCreateDuplicate; }
 		}
 		public bool IsIncrementalMode { get; set; }
 
@@ -351,7 +351,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 			// Duplicate mode falls back to the same id when no mapping exists; every other mode
 			// returns 0.
-			if (Mode == ImportMode.Duplicate)
+			if (Mode == ImportMode.Clone)
 				return oldId;
 
 			return 0;
@@ -440,7 +440,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			if (oldSource == 0)
 				return 0;
 
-			return FindNewObject(oldId, oldSource, ImportedObjectType.ParameterObject);
+			return FindNewObject(oldId, oldSource, ImportedObjectType.Object);
 		}
 
 		#endregion
@@ -461,7 +461,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			if (_userReferenceId.Value == 0)
 				return 0;
 
-			return FindNewObject(oldId, _userReferenceId.Value, ImportedObjectType.ParameterObject);
+			return FindNewObject(oldId, _userReferenceId.Value, ImportedObjectType.Object);
 		}
 
 
@@ -482,13 +482,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			if (existingObjectId <= 0)
 				return;
 
-			RegisterExistingImportedObject(importedObject.Key, importedObject.GroupId, importedObject.Version, ImportedObjectType.ParameterObject);
-			RegisterNewImportedObject(new GuidKey(existingObjectId, importedObject.Key.Guid), importedObject.GroupId, ImportedObjectType.ParameterObject);
+			RegisterExistingImportedObject(importedObject.Key, importedObject.GroupId, importedObject.Version, ImportedObjectType.Object);
+			RegisterNewImportedObject(new GuidKey(existingObjectId, importedObject.Key.Guid), importedObject.GroupId, ImportedObjectType.Object);
 		}
 
 		public void RegisterExistingObject(int importingObjectId, int importingObjectGroupId, GuidKey existingObject)
 		{
-			_oldIdToKey[(int)ImportedObjectType.ParameterObject][new ObjectKey(importingObjectId, importingObjectGroupId)] = existingObject;
+			_oldIdToKey[(int)ImportedObjectType.Object][new ObjectKey(importingObjectId, importingObjectGroupId)] = existingObject;
 		}
 
 		public GuidKey RegisterExistingImportedObject(GuidKey key, ImportedObjectType type)
@@ -593,7 +593,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			identity = new ImportIdentify(_identifyTable, newId, oldKey.Id, source, oldVersion);
 			_guidToIds.Add(oldKey.Guid, identity);
 
-			if (type == ImportedObjectType.ParameterObject)
+			if (type == ImportedObjectType.Object)
 			{
 				// In convert mode the source is already the negated reference id, so negating it
 				// again gives the reference id back.
@@ -655,7 +655,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 					break;
 
-				case ImportedObjectType.ParameterObject:
+				case ImportedObjectType.Object:
 
 					if (IsConvertMode)
 					{
@@ -743,7 +743,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 				identity.DatabaseId = existingDatabaseId;
 				_guidToIds[newKey.Guid] = identity;
 
-				if (type == ImportedObjectType.ParameterObject)
+				if (type == ImportedObjectType.Object)
 					AddNewObject(newSource, newKey, ((existingDatabaseId == 0) ? _newObjects : _existingObjects));
 			}
 		}
@@ -807,7 +807,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 			foreach (var reference in references)
 			{
-				if (reference.GroupType == ParameterGroupType.Hierarchy)
+				if (reference.GroupType == ParameterGroupType.HierarchyTable)
 					_importingReferenceHierarchyTypes[reference.Key.Guid] = reference.HierarchyType;
 			}
 		}
@@ -989,13 +989,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 		/// </summary>
 		internal void SwapKeys(ExternalReferenceDataContext data)
 		{
-			var temp = _oldIdToKey[(int)ImportedObjectType.Folder];
+			var temp = _oldIdToKey[(int)ImportedObjectType.Catalog];
 
 			(data.AppendOverride, AppendOverride) = (AppendOverride, data.AppendOverride);
 			(data.OldGroupToKey, _oldIdToKey[(int)ImportedObjectType.ParameterGroup]) = (_oldIdToKey[(int)ImportedObjectType.ParameterGroup], data.OldGroupToKey);
 			(data.OldParameterToKey, _oldIdToKey[(int)ImportedObjectType.Parameter]) = (_oldIdToKey[(int)ImportedObjectType.Parameter], data.OldParameterToKey);
 			(data.OldClassToKey, _oldIdToKey[(int)ImportedObjectType.Class]) = (_oldIdToKey[(int)ImportedObjectType.Class], data.OldClassToKey);
-			_oldIdToKey[(int)ImportedObjectType.Folder] = data.OldCatalogToKey ?? new Dictionary<ObjectKey, GuidKey>();
+			_oldIdToKey[(int)ImportedObjectType.Catalog] = data.OldCatalogToKey ?? new Dictionary<ObjectKey, GuidKey>();
 			data.OldCatalogToKey = temp;
 
 			(data.GuidToIds, _guidToIds) = (_guidToIds, data.GuidToIds);

@@ -82,6 +82,10 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string CancelTaskNotificationSubject => ResourceManager.GetString("CancelTaskNotificationSubject", Culture);
         public static string CancelTaskNotificationText => ResourceManager.GetString("CancelTaskNotificationText", Culture);
         public static string CancelTaskUserNotificationText => ResourceManager.GetString("CancelTaskUserNotificationText", Culture);
+        public static string CannotAddObjectsToMultipleObjectInstanceReferenceErrorMessage => ResourceManager.GetString("CannotAddObjectsToMultipleObjectInstanceReferenceErrorMessage", Culture);
+        public static string CannotAddObjectsToSingleObjectInstanceReferenceErrorMessage => ResourceManager.GetString("CannotAddObjectsToSingleObjectInstanceReferenceErrorMessage", Culture);
+        public static string CannotDeleteObjectsFromMultipleObjectInstanceReferenceErrorMessage => ResourceManager.GetString("CannotDeleteObjectsFromMultipleObjectInstanceReferenceErrorMessage", Culture);
+        public static string CannotDeleteObjectsFromSingleObjectInstanceReferenceErrorMessage => ResourceManager.GetString("CannotDeleteObjectsFromSingleObjectInstanceReferenceErrorMessage", Culture);
         public static string CantSaveUpdateHistoryApplied => ResourceManager.GetString("CantSaveUpdateHistoryApplied", Culture);
         public static string ChangeGroupEventHandlersClassAction => ResourceManager.GetString("ChangeGroupEventHandlersClassAction", Culture);
         public static string ChangeIndexEnabledAction => ResourceManager.GetString("ChangeIndexEnabledAction", Culture);
@@ -263,6 +267,7 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string DropSystemTablePrimaryKeyAction => ResourceManager.GetString("DropSystemTablePrimaryKeyAction", Culture);
         public static string DropTables => ResourceManager.GetString("DropTables", Culture);
         public static string DropTriggerAction => ResourceManager.GetString("DropTriggerAction", Culture);
+        public static string DublicateSignatureResolution => ResourceManager.GetString("DublicateSignatureResolution", Culture);
         public static string ErrorAliasedParameterEdit => ResourceManager.GetString("ErrorAliasedParameterEdit", Culture);
         public static string ErrorCopyingStorage => ResourceManager.GetString("ErrorCopyingStorage", Culture);
         public static string ErrorDefaultParameterValueParsing => ResourceManager.GetString("ErrorDefaultParameterValueParsing", Culture);
@@ -318,6 +323,7 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string ImportAccessGroupsAction => ResourceManager.GetString("ImportAccessGroupsAction", Culture);
         public static string ImportClientConfigurationsAction => ResourceManager.GetString("ImportClientConfigurationsAction", Culture);
         public static string ImportFolderContextSettingsAction => ResourceManager.GetString("ImportFolderContextSettingsAction", Culture);
+        public static string ImportFromStream => ResourceManager.GetString("ImportFromStream", Culture);
         public static string ImportingReferences => ResourceManager.GetString("ImportingReferences", Culture);
         public static string ImportReferencesAction => ResourceManager.GetString("ImportReferencesAction", Culture);
         public static string ImportServerEventAction => ResourceManager.GetString("ImportServerEventAction", Culture);
@@ -367,6 +373,8 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string NoRightsToChangeAccessRefinement => ResourceManager.GetString("NoRightsToChangeAccessRefinement", Culture);
         public static string NoRightsToCreateObject => ResourceManager.GetString("NoRightsToCreateObject", Culture);
         public static string NoRightsToCreateObjectInParent => ResourceManager.GetString("NoRightsToCreateObjectInParent", Culture);
+        public static string NoRightsToDeleteObjectList => ResourceManager.GetString("NoRightsToDeleteObjectList", Culture);
+        public static string NoRightsToDeleteSingleObject => ResourceManager.GetString("NoRightsToDeleteSingleObject", Culture);
         public static string NoRightsToEditObject => ResourceManager.GetString("NoRightsToEditObject", Culture);
         public static string NoRightsToEditRemarkObject => ResourceManager.GetString("NoRightsToEditRemarkObject", Culture);
         public static string NoUpdatePackagesInFolder => ResourceManager.GetString("NoUpdatePackagesInFolder", Culture);
@@ -480,6 +488,7 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string SetMainDesignContextAsParentForCustomDesignContextAction => ResourceManager.GetString("SetMainDesignContextAsParentForCustomDesignContextAction", Culture);
         public static string SetMandatorySupportInReferencesActionDescription => ResourceManager.GetString("SetMandatorySupportInReferencesActionDescription", Culture);
         public static string SetNavigationPanelObjectsAccessAction => ResourceManager.GetString("SetNavigationPanelObjectsAccessAction", Culture);
+        public static string SetObjectsOwnerDenied => ResourceManager.GetString("SetObjectsOwnerDenied", Culture);
         public static string SetOwnerSupportInReferencesWithAuthorAccessActionDescription => ResourceManager.GetString("SetOwnerSupportInReferencesWithAuthorAccessActionDescription", Culture);
         public static string SetPdmObjectNameAction => ResourceManager.GetString("SetPdmObjectNameAction", Culture);
         public static string SetPdmObjectNameWithVariantAction => ResourceManager.GetString("SetPdmObjectNameWithVariantAction", Culture);
