@@ -288,7 +288,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 if (indexUpdated)
                 {
-                    indexesGateway.SaveIndex(index);
+                    indexesGateway.SaveIndex(index, null);
                 }
             }
         }
@@ -312,7 +312,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 if (indexUpdated)
                 {
-                    indexesGateway.SaveIndex(index);
+                    indexesGateway.SaveIndex(index, null);
                 }
             }
         }
@@ -509,8 +509,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // Id and IterationId each get their own sequence, with the prefixes SQ_ and SQI_. Only
             // the Id trigger is created with the flag set to true.
-            SequencesManager.RecreateOracleSequenceTrigger(Database, tableName, Field(SystemFields.Id), true, "SQ_");
-            SequencesManager.RecreateOracleSequenceTrigger(Database, tableName, Field(SystemFields.IterationId), false, "SQI_");
+            SequencesManager.RecreateOracleSequenceTrigger(Database, tableName, Field(SystemFields.Id), true, "SQ_", false);
+            SequencesManager.RecreateOracleSequenceTrigger(Database, tableName, Field(SystemFields.IterationId), false, "SQI_", false);
 
             return true;
         }
