@@ -196,7 +196,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     .AddField(Fields.xAccessRights.EndDate)
                     .WithOneOfTerm(
                         naming.GetFieldName(CredentialAccessRightsConsts.AliasActiveCredentials, CredentialAccessRightsViews.ActiveCredentials.TargetType),
-                        new[] {(int)AccessTarget.Stage, (int)AccessTarget.Object})
+                        new[] {(int)AccessTypeID.Stage, (int)AccessTypeID.Object})
                     .WithTerm(naming.GetFieldName(CredentialAccessRightsConsts.AliasActiveCredentials, CredentialAccessRightsViews.ActiveCredentials.UserID.EnumToString()), ">", 0);
 
                 userGroupTermBlock = scheduledQuery.Where.AddBlock(LogicalOperatorType.Or);
