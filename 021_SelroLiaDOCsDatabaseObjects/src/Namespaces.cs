@@ -6,3 +6,8 @@ namespace SelroLia.DOCs.Database.Tables { }
 namespace SelroLia.DOCs.Database.Update { }
 // Parent namespace of Logging.Loggers.DataLog, imported on its own (Gateways/Readers/DatabaseGateway.cs).
 namespace SelroLia.DOCs.DatabaseObjects.Logging.Loggers { }
+// Namespaces of the client model (050) that files of this part import (using directives) but
+// whose types none of them uses; 050 is not referenced here, so they are declared for those
+// directives to resolve.
+namespace SelroLia.DOCs.Model.References { }
+namespace SelroLia.DOCs.Model.Access { }
