@@ -3,13 +3,13 @@ using System;
 namespace SelroLia.DOCs.Data
 {
 	/// <summary>
-	/// Marks a column of a table enum as holding bool values; the argument says whether the column
-	/// accepts NULL.
+	/// Marks a column of a table enum with the type of its values; the argument says whether the
+	/// column accepts NULL. One subclass a value type.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
-	public sealed class BooleanFieldTypeAttribute : Attribute
+	public abstract class FieldTypeAttribute : Attribute
 	{
-		public BooleanFieldTypeAttribute(bool nullable)
+		protected FieldTypeAttribute(bool nullable)
 		{
 			Nullable = nullable;
 		}
@@ -17,123 +17,57 @@ namespace SelroLia.DOCs.Data
 		public bool Nullable { get; }
 	}
 
-	/// <summary>
-	/// Marks a column of a table enum as holding byte values; the argument says whether the column
-	/// accepts NULL.
-	/// </summary>
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
-	public sealed class ByteFieldTypeAttribute : Attribute
+	/// <summary>A column holding bool values.</summary>
+	public sealed class BooleanFieldTypeAttribute : FieldTypeAttribute
 	{
-		public ByteFieldTypeAttribute(bool nullable)
-		{
-			Nullable = nullable;
-		}
-
-		public bool Nullable { get; }
+		public BooleanFieldTypeAttribute(bool nullable) : base(nullable) { }
 	}
 
-	/// <summary>
-	/// Marks a column of a table enum as holding short values; the argument says whether the column
-	/// accepts NULL.
-	/// </summary>
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
-	public sealed class Int16FieldTypeAttribute : Attribute
+	/// <summary>A column holding byte values.</summary>
+	public sealed class ByteFieldTypeAttribute : FieldTypeAttribute
 	{
-		public Int16FieldTypeAttribute(bool nullable)
-		{
-			Nullable = nullable;
-		}
-
-		public bool Nullable { get; }
+		public ByteFieldTypeAttribute(bool nullable) : base(nullable) { }
 	}
 
-	/// <summary>
-	/// Marks a column of a table enum as holding int values; the argument says whether the column
-	/// accepts NULL.
-	/// </summary>
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
-	public sealed class Int32FieldTypeAttribute : Attribute
+	/// <summary>A column holding short values.</summary>
+	public sealed class Int16FieldTypeAttribute : FieldTypeAttribute
 	{
-		public Int32FieldTypeAttribute(bool nullable)
-		{
-			Nullable = nullable;
-		}
-
-		public bool Nullable { get; }
+		public Int16FieldTypeAttribute(bool nullable) : base(nullable) { }
 	}
 
-	/// <summary>
-	/// Marks a column of a table enum as holding long values; the argument says whether the column
-	/// accepts NULL.
-	/// </summary>
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
-	public sealed class Int64FieldTypeAttribute : Attribute
+	/// <summary>A column holding int values.</summary>
+	public sealed class Int32FieldTypeAttribute : FieldTypeAttribute
 	{
-		public Int64FieldTypeAttribute(bool nullable)
-		{
-			Nullable = nullable;
-		}
-
-		public bool Nullable { get; }
+		public Int32FieldTypeAttribute(bool nullable) : base(nullable) { }
 	}
 
-	/// <summary>
-	/// Marks a column of a table enum as holding string values; the argument says whether the column
-	/// accepts NULL.
-	/// </summary>
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
-	public sealed class StringFieldTypeAttribute : Attribute
+	/// <summary>A column holding long values.</summary>
+	public sealed class Int64FieldTypeAttribute : FieldTypeAttribute
 	{
-		public StringFieldTypeAttribute(bool nullable)
-		{
-			Nullable = nullable;
-		}
-
-		public bool Nullable { get; }
+		public Int64FieldTypeAttribute(bool nullable) : base(nullable) { }
 	}
 
-	/// <summary>
-	/// Marks a column of a table enum as holding Guid values; the argument says whether the column
-	/// accepts NULL.
-	/// </summary>
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
-	public sealed class GuidFieldTypeAttribute : Attribute
+	/// <summary>A column holding string values.</summary>
+	public sealed class StringFieldTypeAttribute : FieldTypeAttribute
 	{
-		public GuidFieldTypeAttribute(bool nullable)
-		{
-			Nullable = nullable;
-		}
-
-		public bool Nullable { get; }
+		public StringFieldTypeAttribute(bool nullable) : base(nullable) { }
 	}
 
-	/// <summary>
-	/// Marks a column of a table enum as holding DateTime values; the argument says whether the column
-	/// accepts NULL.
-	/// </summary>
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
-	public sealed class DateTimeFieldTypeAttribute : Attribute
+	/// <summary>A column holding Guid values.</summary>
+	public sealed class GuidFieldTypeAttribute : FieldTypeAttribute
 	{
-		public DateTimeFieldTypeAttribute(bool nullable)
-		{
-			Nullable = nullable;
-		}
-
-		public bool Nullable { get; }
+		public GuidFieldTypeAttribute(bool nullable) : base(nullable) { }
 	}
 
-	/// <summary>
-	/// Marks a column of a table enum as holding DateTimeOffset values; the argument says whether the column
-	/// accepts NULL.
-	/// </summary>
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
-	public sealed class DateTimeWithOffsetFieldTypeAttribute : Attribute
+	/// <summary>A column holding DateTime values.</summary>
+	public sealed class DateTimeFieldTypeAttribute : FieldTypeAttribute
 	{
-		public DateTimeWithOffsetFieldTypeAttribute(bool nullable)
-		{
-			Nullable = nullable;
-		}
+		public DateTimeFieldTypeAttribute(bool nullable) : base(nullable) { }
+	}
 
-		public bool Nullable { get; }
+	/// <summary>A column holding DateTimeOffset values.</summary>
+	public sealed class DateTimeWithOffsetFieldTypeAttribute : FieldTypeAttribute
+	{
+		public DateTimeWithOffsetFieldTypeAttribute(bool nullable) : base(nullable) { }
 	}
 }
