@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Xml;
 using System.Xml.Serialization;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Exceptions;
 using SelroLia.DOCs.Model.Structure;
 
@@ -375,9 +376,9 @@ namespace SelroLia.DOCs.Data
 		public string DefaultTableName => GetTableNamePrefix() + Key.Id;
 
 		/// <summary>
-		/// Access rights are checked for the objects (CheckAccess is not None).
+		/// Access rights are checked for the objects (the access bit of CheckAccess is set).
 		/// </summary>
-		public bool IsAccessEnabled() => CheckAccess != 0;
+		public bool IsAccessEnabled() => AccessRightsHelper.CheckAccess(CheckAccess);
 
 		public bool IsAccessDisabled() => !IsAccessEnabled();
 
