@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
@@ -70,6 +71,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 				NLogHelper.Log.Error(text);
 				throw;
 			}
+		}
+
+		public void WriteLogRecords ( IReadOnlyList<LogRecordBaseData> logRecords )
+		{
+			foreach ( var logRecord in logRecords )
+				WriteLogRecord( logRecord );
 		}
 
 		private static void WriteLogRecordAddData ( LogRecordAddData logRecord, string logTableName )
