@@ -12,6 +12,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.RPC;
 using SelroLia.DOCs.Server.Common;
+using ParameterGroupHierarchyType = SelroLia.DOCs.Data.ParameterGroupHierarchyType;
 
 namespace SelroLia.DOCs.DatabaseObjects.Cache
 {

@@ -244,7 +244,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			if (group.Key.Guid == SystemParameterGroups.ProductsStructures)
 				WriteProductsStructuresObjects(writer, data.ObjectsIds);
 
-			if (group.HierarchyType == ParameterGroupHierarchyType.ReferenceObjects)
+			if (group.HierarchyType == ParameterGroupHierarchyType.Complex)
 				ExportLinks(writer, group, data.ReferenceObjects.ObjectsParameterGroupTree, settings);
 
 			writer.WriteEndObject();
@@ -258,7 +258,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 		{
 			var group = referenceGateway.Group;
 
-			if (group.HierarchyType != ParameterGroupHierarchyType.Hierarchical)
+			if (group.HierarchyType != ParameterGroupHierarchyType.Simple)
 				return new List<int>(referenceObjects);
 
 			return SortObjectIdsByLevel(referenceObjects, referenceGateway);

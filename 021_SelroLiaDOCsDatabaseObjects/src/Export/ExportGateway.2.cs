@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
             // Links of type EntireModel qualify only when export follows settings; otherwise the
             // decision falls to the slave-link rule below.
-            var linkEntireModel = group.LinkType == LinkType.EntireModel && exportBySettings;
+            var linkEntireModel = group.LinkType == LinkType.ManyToMany && exportBySettings;
             if (!linkEntireModel)
             {
                 // With withSlave set, only Up and Down visibility let the link through; every
@@ -178,7 +178,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                     var externalGroup = GroupsGateway.GetParameterGroup(externalObject.Key, true)
                         ?? throw new InvalidOperationException("externalObjects");
                     // Hierarchy groups are skipped entirely; their header is never written.
-                    if (externalGroup.GroupType == ParameterGroupType.Hierarchy)
+                    if (externalGroup.GroupType == ParameterGroupType.HierarchyTable)
                     {
                         continue;
                     }
@@ -357,7 +357,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
         static ExportDataSettings FindLinkInObjectLists(ExportDataSettings settings, ParameterGroup group, ParameterGroupCollection groups)
         {
             var result = groups.Find(group.MasterGroupId); // Master_Object
-            if (result == null || result.GroupType != ParameterGroupType.ObjectList)
+            if (result == null || result.GroupType != ParameterGroupType.TableOneToMany)
             {
                 return null;
             }
@@ -368,7 +368,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
             while (true)
             {
                 result = groups.Find(result.MasterGroupId); // Master_Object_Object
-                if (result == null || result.GroupType != ParameterGroupType.ObjectList)
+                if (result == null || result.GroupType != ParameterGroupType.TableOneToMany)
                 {
                     break;
                 }
@@ -550,7 +550,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				WriteProductsStructuresObjects(writer, referenceObjects);
 			}
 
-			if (group.HierarchyType == ParameterGroupHierarchyType.Link)
+			if (group.HierarchyType == ParameterGroupHierarchyType.Complex)
 			{
 				ExportLinks(writer, group, groups, settings);
 			}

@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 			// A reference tree without a hierarchy group is treated as an export error rather than
 			// skipped.
-			var hierarchyGroup = groups.FirstOrDefault(g => g.GroupType == ParameterGroupType.Hierarchy) ?? throw new ExportException();
+			var hierarchyGroup = groups.FirstOrDefault(g => g.GroupType == ParameterGroupType.HierarchyTable) ?? throw new ExportException();
 
 			ReferenceLinkedObjects referenceObjects;
 
@@ -170,8 +170,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 					{
 						if (!(
 							group.GroupType == ParameterGroupType.Reference ||
-							group.GroupType == ParameterGroupType.Files ||
-							group.GroupType == ParameterGroupType.Hierarchy
+							group.GroupType == ParameterGroupType.Table ||
+							group.GroupType == ParameterGroupType.HierarchyTable
 							))
 						{
 							continue;

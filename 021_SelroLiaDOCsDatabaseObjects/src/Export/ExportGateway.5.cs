@@ -100,7 +100,6 @@ public partial class ExportGateway : Gateway, IExportDataSettings
                     switch (group.GroupType)
                     {
                         case ParameterGroupType.Reference:
-                        case ParameterGroupType.Catalog:
                         {
                             var groupSettings = gateway.GetExportSettings(group.Key.Id);
                             // When a view list is set, only settings whose Id is in it are
@@ -244,7 +243,7 @@ public partial class ExportGateway : Gateway, IExportDataSettings
         if (linkedClasses.Count > 0)
         {
             var catalogIds = groups
-                .Where(g => g.GroupType is ParameterGroupType.Reference or ParameterGroupType.Catalog)
+                .Where(g => g.GroupType is ParameterGroupType.Reference)
                 .Select(g => g.Key.Id);
 
             // Class keys are looked up only within reference and catalog groups of this tree; a
@@ -469,10 +468,9 @@ public partial class ExportGateway : Gateway, IExportDataSettings
             var group = groups[i];
             switch (group.GroupType)
             {
-                case ParameterGroupType.Catalog:
-                case ParameterGroupType.Desktop:
                 case ParameterGroupType.Reference:
-                case ParameterGroupType.Revision:
+                case ParameterGroupType.Table:
+                case ParameterGroupType.TableOneToMany:
                     CheckParameterGroup(i, group, groups, requiredParameters, objects, structureSettings);
                     break;
 
@@ -581,7 +579,6 @@ public partial class ExportGateway : Gateway, IExportDataSettings
         {
             switch (group.GroupType)
             {
-                case ParameterGroupType.Catalog:
                 case ParameterGroupType.Reference:
                     requiredParameters.Add(group.DefaultParameterId);
                     if (group.Indexes != null)

@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				// and ObjectsMode is SameAsLists, or, whatever the settings, for a dependent group
 				// that is not an instances implementation and has no explicit prototype list.
 				if (!hasSettings && ObjectsMode == ExportObjectsMode.SameAsLists
-					|| group.HierarchyType == ParameterGroupHierarchyType.Dependent && !group.IsObjectsInstancesImpl && structureSettings?.Prototypes == null)
+					|| group.HierarchyType == ParameterGroupHierarchyType.Complex && !group.IsObjectsInstancesImpl && structureSettings?.Prototypes == null)
 				{
 					AppendParents(newObjects, referenceObjects, group, groups, referenceObjects.Settings, true);
 				}
@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			// on.
 			var masterGroup = groups.GetMasterGroup() ?? throw new InvalidOperationException(nameof(groups.GetMasterGroup));
 
-			if (group.LinkType == LinkType.Users)
+			if (group.LinkType == LinkType.AnyReference)
 			{
 				if (referenceObjects.Count > 0)
 				{
@@ -147,7 +147,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 				if (group.IsLink)
 				{
-					if (group.LinkType != LinkType.Users)
+					if (group.LinkType != LinkType.AnyReference)
 					{
 						// A link whose slave end is this reference points back at it, so the
 						// master end is taken as the other group.
@@ -196,7 +196,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			foreach (var group in groups)
 			{
 				// ссылки
-				if (group.GroupType == ParameterGroupType.HierarchicalReference)
+				if (group.GroupType == ParameterGroupType.HierarchyTable)
 				{
 					AppendReferenceObjectsForHierarchyLinks(newObjects, group);
 
@@ -253,7 +253,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 		{
 			ArgumentsValidator.ThrowIfParameterGroupIsNull(group);
 
-			if (group.GroupType != ParameterGroupType.HierarchicalReference)
+			if (group.GroupType != ParameterGroupType.HierarchyTable)
 				return;
 
 			if (!LinkedObjects.TryGetValue(group.Key.Id, out var referenceObjects) || referenceObjects == null)
@@ -313,7 +313,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 					}
 				}
 			}
-			else if (group.GroupType == ParameterGroupType.HierarchicalReference)
+			else if (group.GroupType == ParameterGroupType.HierarchyTable)
 			{
 				var hierarchyGateway = new ComplexHierarchyReferenceGateway(this, GroupsGateway.GetParameterGroup(group.MasterGroupId));
 				var objects = referenceObjects

@@ -125,12 +125,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			// groups resolve link records through their master group without loading tails. Any
 			// other group type leaves the list empty, so the id lookup finds nothing and the
 			// method returns early.
-			if (group.GroupType == ParameterGroupType.Hierarchy)
+			if (group.GroupType == ParameterGroupType.HierarchyTable)
 			{
 				var gateway = new ReferenceGateway(this, group);
 				guids = gateway.GetGuidKeys(ro).Select(gk => gk.Guid).ToList();
 			}
-			else if (group.GroupType == ParameterGroupType.ComplexHierarchy)
+			else if (group.GroupType == ParameterGroupType.HierarchyTable)
 			{
 				var gateway = new ComplexHierarchyReferenceGateway(this, GroupsGateway.GetParameterGroup(group.MasterGroupId, true));
 				List<HierarchyLinkData> newHierarchyLinks = ro.Select(id => new HierarchyLinkData { Id = id }).ToList();
@@ -347,7 +347,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			// Structure types are collected only for hierarchy and complex hierarchy groups that
 			// support them. The Specifications link must also be allowed by the group's export
 			// settings.
-			if (!group.SupportsStructureTypes || (group.GroupType != ParameterGroupType.ComplexHierarchy && group.GroupType != ParameterGroupType.Hierarchy))
+			if (!group.SupportsStructureTypes || (group.GroupType != ParameterGroupType.HierarchyTable))
 				return;
 
 			if (!LinkedObjects.TryGetValue(group.Key.Id, out ReferenceLinkedObjects ro) || ro == null)
@@ -369,7 +369,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 				// Complex hierarchy rows are matched by ObjectId and plain hierarchy rows by Id,
 				// so the same linked ids are looked up through a different column.
-				if (group.GroupType == ParameterGroupType.ComplexHierarchy)
+				if (group.GroupType == ParameterGroupType.HierarchyTable)
 				{
 					builder.WithOneOfTerm(SystemFields.ObjectId, segment);
 				}

@@ -204,7 +204,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 					if (group.MasterGroupId == group.SlaveGroupId && !group.Swapped)
 						groupIsReverse = true;
 				}
-				else if (masterGroup.GroupType == ParameterGroupType.Nomenclature)
+				else if (masterGroup.GroupType == ParameterGroupType.Reference)
 				{
 					groupIsReverse = true;
 					oneParameterValueGroup = masterGroup;
@@ -277,7 +277,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 			// TopDown links are not read from the link table, and an empty master set has nothing
 			// to look up.
-			if (masterObjects.Count != 0 && group.LinkType != LinkType.TopDown)
+			if (masterObjects.Count != 0 && group.LinkType != LinkType.SearchQuery)
 			{
 				ParameterGroup masterGroup = groups.GetMasterGroup() ?? throw new InvalidOperationException(nameof(groups.GetMasterGroup));
 				ReadSlaveLinks(masterGroup, sourceReferences, newObjects, masterObjects, group, linkedObjectsMode, groupIsReverse, oneParameterValueGroup, ref include, processedGroupId, ref referenceObjects, linkedSettings);
@@ -336,7 +336,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			}
 
 			if (linkOwnerGroup.GroupType == ParameterGroupType.Reference ||
-			    linkOwnerGroup.GroupType == ParameterGroupType.NomenclatureGroup)
+			    linkOwnerGroup.GroupType == ParameterGroupType.Reference)
 			{
 				if (objectsQuery != null)
 				{
@@ -502,7 +502,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			{
 				ParameterGroup masterGroup = GroupsGateway.GetParameterGroup(currentGroup.MasterGroupId, true);
 				Join join = query.AddJoin(masterGroup, Alias(masterGroup));
-				SystemFields systemField = currentGroup.GroupType == ParameterGroupType.Nomenclature ?
+				SystemFields systemField = currentGroup.GroupType == ParameterGroupType.Reference ?
 					SystemFields.NomenclatureGroupId : SystemFields.Id;
 				join.On.AddTerm(currentGroup, systemField, OperationType.Equal, masterGroup, SystemFields.Id);
 				QueryTermsManager.AddAdditionalTerms(this, currentGroup, Alias(currentGroup), query, join.On, referenceGroup.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.NotLoad);

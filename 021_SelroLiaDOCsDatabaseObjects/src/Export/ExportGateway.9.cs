@@ -145,7 +145,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
                 case ParameterGroupHierarchyType.Complex:
                     ParameterGroup actionGroup =
-                        groups.FirstOrDefault(g => g.GroupType == ParameterGroupType.ComplexHierarchy)
+                        groups.FirstOrDefault(g => g.GroupType == ParameterGroupType.HierarchyTable)
                         ?? throw new ExportException();
 
                     var complexGateway = new ComplexHierarchyReferenceGateway(this, @group, actionGroup)
@@ -350,7 +350,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 					break;
 
 				case ParameterGroupHierarchyType.Complex:
-					ParameterGroup actionGroup = groups.FirstOrDefault(g => g.GroupType == ParameterGroupType.ComplexHierarchy) ?? throw new ExportException();
+					ParameterGroup actionGroup = groups.FirstOrDefault(g => g.GroupType == ParameterGroupType.HierarchyTable) ?? throw new ExportException();
 
 					var complexGateway = new ComplexHierarchyReferenceGateway(this, group, actionGroup)
 					{
@@ -376,7 +376,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			{
 				ParameterGroup group = GroupsGateway.GetParameterGroup(groupId, true) ?? throw Fault.Build(FaultType.ObjectNotFound, $"groupId = {groupId}");
 				if (group.GroupType == ParameterGroupType.Reference
-					|| group.GroupType == ParameterGroupType.ComplexHierarchy)
+					|| group.GroupType == ParameterGroupType.HierarchyTable)
 				{
 					break;
 				}
@@ -478,7 +478,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 				ParameterGroup group = GroupsGateway.GetParameterGroup(item.Key, true) ?? throw new System.InvalidOperationException("referenceObjects");
 
-				if (group.GroupType == ParameterGroupType.ComplexHierarchy)
+				if (group.GroupType == ParameterGroupType.HierarchyTable)
 				{
 					PrepareLinks(item.Value, group, externalAuthors);
 				}

@@ -284,7 +284,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
                     foreach (ParameterGroup group in sourceGroups)
                     {
-                        if (group.GroupType == ParameterGroupType.Hierarchy)
+                        if (group.GroupType == ParameterGroupType.HierarchyTable)
                         {
                             ProcessHierarchyGroup(group, newObjects, hasSettings, structRefs);
                         }
@@ -317,7 +317,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                                     rootTrees.Add(referenceId, groups);
                                 }
 
-                                ParameterGroup hierarchyGroup = group.HierarchyType == ParameterGroupHierarchyType.Dependent
+                                ParameterGroup hierarchyGroup = group.HierarchyType == ParameterGroupHierarchyType.Complex
                                     ? GroupsGateway.GetHierarchyGroup(group.Key.Id, false)
                                     : null;
                                 // A dependent group brings its hierarchy group into the next pass,
@@ -380,7 +380,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                     ParameterGroup group = GroupsGateway.GetParameterGroup(pair.Key, true) ?? throw new InvalidOperationException($"{nameof(GroupsGateway.GetParameterGroup)}");
                     // Slave groups are replaced by their master group, since slave groups are
                     // always exported in full together with the master group.
-                    if (group.GroupType != ParameterGroupType.User && group.MasterGroupId > 0)
+                    if (group.GroupType != ParameterGroupType.Reference && group.MasterGroupId > 0)
                         group = GroupsGateway.GetParameterGroup(group.MasterGroupId, true); // Убираем подчиненные группы: они всегда экспортируются полностью - идут в общем списке с мастер-группой
                     ArgumentsValidator.ThrowIfParameterGroupIsNull(group);
 
@@ -414,7 +414,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                     {
                         // The system Users group tree is left out of the group list when authors
                         // are not sent in full.
-                        if (all.Any(g => g.GroupType == ParameterGroupType.User && g.Key.Guid == SystemParameterGroups.Users))
+                        if (all.Any(g => g.GroupType == ParameterGroupType.Reference && g.Key.Guid == SystemParameterGroups.Users))
                             continue;
                     }
 
@@ -451,7 +451,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
         {
             ExportDataReferenceSettings referenceSettings = referenceObjects.StructureSettings;
 
-            if (group.GroupType == ParameterGroupType.User)
+            if (group.GroupType == ParameterGroupType.Reference)
                 FindLinkedObjectsForReference(group, groups, referenceObjects, sourceReferences, newObjects, hasSettings, referenceSettings);
 
             AppendCertificates(newObjects, group);
@@ -471,17 +471,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
             // Applicability is gathered only for independent user groups, either when asked for or
             // when export settings are present.
-            if (group.SupportsApplicability && group.GroupType == ParameterGroupType.User && group.HierarchyType != ParameterGroupHierarchyType.Dependent &&
+            if (group.SupportsApplicability && group.GroupType == ParameterGroupType.Reference && group.HierarchyType != ParameterGroupHierarchyType.Complex &&
                  (IncludeProductsApplicability || hasSettings)
                )
             {
                 AppendProductsApplilcability(newObjects, group);
             }
 
-            if (group.SupportsDesignContexts && group.GroupType == ParameterGroupType.User && group.HierarchyType != ParameterGroupHierarchyType.Dependent)
+            if (group.SupportsDesignContexts && group.GroupType == ParameterGroupType.Reference && group.HierarchyType != ParameterGroupHierarchyType.Complex)
                 AppendLinkedDesignContexts(group);
 
-            if (group.SupportsStructureTypes && group.GroupType == ParameterGroupType.User && group.HierarchyType != ParameterGroupHierarchyType.Dependent)
+            if (group.SupportsStructureTypes && group.GroupType == ParameterGroupType.Reference && group.HierarchyType != ParameterGroupHierarchyType.Complex)
                 AppendStructureTypes(newObjects, group);
 
             if (group.IsLink)

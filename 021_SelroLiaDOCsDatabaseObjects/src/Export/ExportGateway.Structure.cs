@@ -25,9 +25,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
         {
             var groupType = group.GroupType;
 
-            if( groupType == ParameterGroupType.Storage ||
-                groupType == ParameterGroupType.Special || 
-                groupType == ParameterGroupType.Event )
+            if( groupType == ParameterGroupType.CommonTableOneToOne ||
+                groupType == ParameterGroupType.CommonTableOneToOne || 
+                groupType == ParameterGroupType.TableOneToMany )
                 return false;
 
             // A reference group is kept only when settings exist and either have no link filter or
@@ -49,7 +49,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
             bool remove;
             var settings = GetMasterStructureSettings( group, groups, structureSettings, out remove );
 
-            if( group.GroupType == ParameterGroupType.Event )
+            if( group.GroupType == ParameterGroupType.TableOneToMany )
             {
                 // An event group is dropped when a parameter-group filter exists and does not list
                 // it. A null filter keeps the group.
@@ -95,8 +95,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
             {
                 switch( group.GroupType )
                 {
-                    case ParameterGroupType.Special:
-                    case ParameterGroupType.Storage:
+                    case ParameterGroupType.CommonTableOneToOne:
                     case ParameterGroupType.Reference:
                         break;
                     default:
@@ -152,14 +151,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
         {
             // An event group takes its settings from its master group. A missing master fails the
             // null check below.
-            if( group.GroupType == ParameterGroupType.Event )
+            if( group.GroupType == ParameterGroupType.TableOneToMany )
                 group = groups.Find( group.MasterGroupId );
             ArgumentsValidator.ThrowIfParameterGroupIsNull( group );
 
             var groupType = group.GroupType;
             // Storage and special groups always use the root settings and are marked removable.
             // CanRemoveParameterGroup still refuses to remove them.
-            if( groupType == ParameterGroupType.Storage || groupType == ParameterGroupType.Special )
+            if( groupType == ParameterGroupType.CommonTableOneToOne )
             {
                 remove = true;
                 return structureSettings;
@@ -220,7 +219,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
                 // Only groups whose direct parent is a storage group are queried for class
                 // settings.
-                foreach( var storage in groups.Where( x => x.GroupType == ParameterGroupType.Storage ) )
+                foreach( var storage in groups.Where( x => x.GroupType == ParameterGroupType.CommonTableOneToOne ) )
                 {
                     foreach( var groupReference in groups.Where( x => x.MasterGroupId == storage.Key.Id ) )
                     {

@@ -464,7 +464,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
         {
             ArgumentsValidator.ThrowIfParameterGroupIsNull(group);
             var type = group.GroupType;
-            return type != ParameterGroupType.ReferenceSlave && type != ParameterGroupType.ReferenceSection;
+            return type != ParameterGroupType.Table && type != ParameterGroupType.Reference;
         }
 
         /// <summary>
@@ -610,7 +610,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
             int banCount = 0;
             // Only the slave whose master is this reference is allowed. Slaves of other references
             // stay banned unless CheckGroupCore accepts them by other means.
-            ParameterGroup slave = allGroups.FirstOrDefault(g => g.GroupType == ParameterGroupType.ReferenceSlave && g.MasterGroupId == groupId);
+            ParameterGroup slave = allGroups.FirstOrDefault(g => g.GroupType == ParameterGroupType.Table && g.MasterGroupId == groupId);
             if (slave != null)
             {
                 allowed.Add(slave.Key.Id);
@@ -634,7 +634,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                         int grpId = group.Key.Id;
                         banned.Remove(grpId);
                         
-                        if (group.GroupType == ParameterGroupType.ReferenceSection || group.GroupType == ParameterGroupType.Reference)
+                        if (group.GroupType == ParameterGroupType.Reference)
                         {
                             allowed.Add(grpId);
                         }

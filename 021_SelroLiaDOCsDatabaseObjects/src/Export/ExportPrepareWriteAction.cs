@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				ParameterGroup parentGroup = _gateway.GroupsGateway.GetParameterGroup(groupId, true);
 				ParameterGroup slaveGroup = _gateway.GroupsGateway.GetParameterGroup(linkId, true);
 
-				if (parentGroup.GroupType != ParameterGroupType.DependenceCustomer && dataObject.GroupId != slaveGroup.MasterGroupId)
+				if (parentGroup.GroupType != ParameterGroupType.Reference && dataObject.GroupId != slaveGroup.MasterGroupId)
 				{
 					return slaveGroup.MasterGroupId;
 				}

@@ -160,13 +160,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             switch (reference.HierarchyType)
             {
-                case ParameterGroupHierarchyType.UseIndependentHierarchy:
+                case ParameterGroupHierarchyType.None:
                 {
                     objectIds.ForEach(x => objectIdReferenceIds[x] = new HashSet<int> { x });
                     break;
                 }
-                case ParameterGroupHierarchyType.UseLinkToParentAsHierarchy:
-                case ParameterGroupHierarchyType.UseLinkToMasterReferenceAsHierarchy:
+                case ParameterGroupHierarchyType.Simple:
+                case ParameterGroupHierarchyType.Complex:
                 {
                     // One source record may map to several access-bearing records, and a record
                     // the query returns no rows for gets no entry in the map.

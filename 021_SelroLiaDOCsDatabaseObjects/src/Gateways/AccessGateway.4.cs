@@ -67,7 +67,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Contexts are followed only for groups that support them and are not single-linear;
 			// otherwise the list is left untouched.
-			if (parameterGroup.SupportsDesignContexts && parameterGroup.HierarchyType != ParameterGroupHierarchyType.SingleLinear)
+			if (parameterGroup.SupportsDesignContexts && parameterGroup.HierarchyType != ParameterGroupHierarchyType.None)
 			{
 				ReferenceGateway referenceGateway = new ReferenceGateway(this, parameterGroup);
 				ParameterGroup parameterGroupDesignContext = ParameterGroupCache.Get(SystemParameterGroups.DesignContexts);

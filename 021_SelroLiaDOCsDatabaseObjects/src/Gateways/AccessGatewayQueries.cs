@@ -170,7 +170,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 // In a vertical hierarchy the parent is the row of the same table whose Id equals
                 // the child's ParentId. Only the actual version of the child is joined.
-                case ParameterGroupHierarchyType.Vertical:
+                case ParameterGroupHierarchyType.Simple:
                     Join vertJoin = result.AddJoin(parameterGroup, "child", JoinType.Inner);
                     vertJoin.On.AddTerm("child", SystemFields.ParentId, OperationType.Equal, "parent", SystemFields.Id);
                     vertJoin.On.AddTerm("child", SystemFields.IsActualVersion, OperationType.Equal, 1);
@@ -179,7 +179,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 // In a parameter hierarchy the child link lives in the separate hierarchy group.
                 // Only rows with ParameterType 1 and the actual version take part.
-                case ParameterGroupHierarchyType.Parameter:
+                case ParameterGroupHierarchyType.Complex:
                     ParameterGroupsGateway parameterGroupsGateway = new ParameterGroupsGateway(gateway);
                     ParameterGroup hierarchyGroup = parameterGroupsGateway.GetHierarchyGroup(((PrimaryKey)parameterGroup.Key).Id, false);
                     Join paramJoin = result.AddJoin(hierarchyGroup, "child", JoinType.Inner);
@@ -645,7 +645,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             switch (group.HierarchyType)
             {
-                case ParameterGroupHierarchyType.Vertical:
+                case ParameterGroupHierarchyType.Simple:
                     recursiveQuery
                         .AddField("main", SystemFields.Id);
                     recursiveQuery
@@ -659,7 +659,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 // For a parameter hierarchy the parent-child links come from the hierarchy group,
                 // and the AccessId check is made on the joined record of the main group.
-                case ParameterGroupHierarchyType.Parameter:
+                case ParameterGroupHierarchyType.Complex:
                     if (hierarchyGroup == null)
                     {
                         ParameterGroupsGateway parameterGroupsGateway = new ParameterGroupsGateway(gateway);
@@ -748,7 +748,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 switch (group.HierarchyType)
                 {
-                    case ParameterGroupHierarchyType.Vertical:
+                    case ParameterGroupHierarchyType.Simple:
                         // A child is added only if it does not already act as its own access
                         // object.
                         recursiveQuery
@@ -766,7 +766,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         }
                         break;
 
-                    case ParameterGroupHierarchyType.Parameter:
+                    case ParameterGroupHierarchyType.Complex:
                         ParameterGroup parameterHierarchyGroup = new ParameterGroupsGateway((Gateway)accessGateway).GetHierarchyGroup(((PrimaryKey)group.Key).Id, false);
 
                         hierarchyTable = accessGateway.Alias(parameterHierarchyGroup);
@@ -863,7 +863,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // dates, or for groups that list EndDate among their system parameters.
             void AddSupportActivityDates(TermBlock termBlock, string alias, ParameterGroup parameterGroup)
             {
-                if (parameterGroup.HierarchyType == ParameterGroupHierarchyType.Parameter
+                if (parameterGroup.HierarchyType == ParameterGroupHierarchyType.Complex
                     || !parameterGroup.SupportsActivityDates
                     || parameterGroup.SystemParameters.Contains(SystemFields.EndDate))
                 {
@@ -972,7 +972,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 // With no own right the object takes the parent's AccessId, and a missing parent
                 // gives 0. For example, child 20 under parent 15 whose AccessId is 15 gets 15.
-                if (group.HierarchyType == ParameterGroupHierarchyType.Vertical)
+                if (group.HierarchyType == ParameterGroupHierarchyType.Simple)
                 {
                     subCaseField
                         .When(new Term(sqb.Field("xar", Fields.xAccessRights.PrimaryKey), OperationType.Is, database.ValuesManager.NullValueString))
@@ -996,7 +996,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         AddSupportActivityDates(sqb.Where, "main", group);
                     }
                 }
-                else if (group.HierarchyType == ParameterGroupHierarchyType.Parameter)
+                else if (group.HierarchyType == ParameterGroupHierarchyType.Complex)
                 {
                     // When the hierarchy group is not supplied it is loaded here with a
                     // session-less gateway.
@@ -1108,7 +1108,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 // In a vertical hierarchy children are rows whose ParentId equals the previous
                 // ChildrenId, and the root ID is carried unchanged.
-                case ParameterGroupHierarchyType.Vertical:
+                case ParameterGroupHierarchyType.Simple:
                     case1 = SelectQueryBuilder.Create(raw, raw, database, false, true)
                         .AddField(raw, foreignObjIdName)
                         .AddField(objects, SystemFields.Id, childIdName)
@@ -1123,7 +1123,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // In a parameter hierarchy links come from hierarchy rows with ParameterType 1.
                 // The main-group record is joined by the same ID, and its AccessId is compared
                 // with its ID.
-                case ParameterGroupHierarchyType.Parameter:
+                case ParameterGroupHierarchyType.Complex:
                     ParameterGroupsGateway parameterGroupsGateway = new ParameterGroupsGateway(gateway);
                     ParameterGroup hierarchyGroup = parameterGroupsGateway.GetHierarchyGroup(((PrimaryKey)reference.Key).Id, false);
 

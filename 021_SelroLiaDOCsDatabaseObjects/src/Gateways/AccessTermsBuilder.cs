@@ -303,7 +303,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					{
 						// Independent hierarchies have no parent/child split, so the children CTE
 						// is needed only for the other hierarchy types.
-						if(parameterGroup.HierarchyType != ParameterGroupHierarchyType.Independent)
+						if(parameterGroup.HierarchyType != ParameterGroupHierarchyType.None)
 						{
 							// Under any optimization flag, rows with AccessObjectID 0 are left out
 							// of the children CTE. These rows are reference-wide rules.
@@ -797,7 +797,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							}
 						}).Then(0);
 
-					if(settings.ParameterGroup.HierarchyType != ParameterGroupHierarchyType.Independent)
+					if(settings.ParameterGroup.HierarchyType != ParameterGroupHierarchyType.None)
 					{
 						accessCase
 							.When(new TermBlock(termBlock.Query, LogicalOperatorType.And)
@@ -891,7 +891,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					condition2.Add(tmpTermBlock);
 				}
 
-				if(settings.ParameterGroup.HierarchyType != ParameterGroupHierarchyType.Independent)
+				if(settings.ParameterGroup.HierarchyType != ParameterGroupHierarchyType.None)
 				{
 					TermBlockItem notOneOf;
 					if(!hasFlags)
@@ -1689,7 +1689,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						&& options.TryGetValue(Fields.AccessRightsCache.arc_AccessDirection.EnumToString(), out var accessDirection)
 						&& accessDirection != "0")
 					{
-						if(group.HierarchyType == ParameterGroupHierarchyType.Dependent || group.HierarchyType == ParameterGroupHierarchyType.Fork)
+						if(group.HierarchyType == ParameterGroupHierarchyType.Complex)
 						{
 							var refAlias = tableAlias;
 							var tmpTermBlock1 = enabledCommandBlock.AddBlock(LogicalOperatorType.Or, "Направление доступов");

@@ -260,7 +260,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				ReferenceGateway groupObjectsGateway = new ReferenceGateway(this, group);
 				// In hierarchical groups an object guid identifies a link, so its parent Id is the
 				// object whose rights are checked. FirstOrDefault yields 0 when no link is found.
-				ComplexHierarchyReferenceGateway complexGateway = group.HierarchyType == ParameterGroupHierarchyType.Hierarchy ? new ComplexHierarchyReferenceGateway(group, Database, Session) : null;
+				ComplexHierarchyReferenceGateway complexGateway = group.HierarchyType == ParameterGroupHierarchyType.Complex ? new ComplexHierarchyReferenceGateway(group, Database, Session) : null;
 				foreach (Guid objectGuid in objectsGuids)
 				{
 					int objectId;

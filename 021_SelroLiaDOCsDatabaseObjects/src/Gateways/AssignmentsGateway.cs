@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					throw Fault.Build(FaultType.NotFoundObject, nameof(SystemParameterGroups.GlobalParameters));
 				}
-				if (globalParameters.ActivityStatus != GroupActivityStatus.Active)
+				if (globalParameters.ActivityStatus != GroupActivityStatus.Normal)
 				{
 					throw Fault.Build(FaultType.GroupNotActive, SystemParameterGroups.GlobalParameters.ToString(), globalParameters.Caption);
 				}

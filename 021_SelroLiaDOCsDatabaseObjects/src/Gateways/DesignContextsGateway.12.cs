@@ -233,7 +233,7 @@ public partial class DesignContextsGateway : Gateway
 
 		// Child records of a target are handled only for the SingleScattered hierarchy. The
 		// children of the old target are retired and direct children are moved under the source.
-		if (ReferenceGroup.HierarchyType == ParameterGroupHierarchyType.SingleScattered)
+		if (ReferenceGroup.HierarchyType == ParameterGroupHierarchyType.Simple)
 		{
 			var mappedChildrenIds = new Dictionary<int, int[]>();
 			keys = new HashSet<int>();

@@ -250,7 +250,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 
 			// выстраиваем родителей для копий
-			if (ReferenceGroup.HierarchyType == ParameterGroupHierarchyType.Hierarchical)
+			if (ReferenceGroup.HierarchyType == ParameterGroupHierarchyType.Simple)
 			{
 				// When a copied object's parent was copied in the same call, the copy's parent
 				// becomes that parent's copy, so copied subtrees keep their shape.

@@ -214,7 +214,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// Only link groups that can hold many objects on this reference's side, or
 				// asymmetric links, are copied here. Parent and owner links are excluded.
 				foreach( ParameterGroup linkGroup in ReferenceLinkGroups.Where( l => ( l.MasterGroupId == ReferenceGroup.Key.Id && l.IsLinkFromOne == false
-					|| l.SlaveGroupId == ReferenceGroup.Key.Id && l.IsLinkToOne == false || l.IsAsymmetricLink ) && l.LinkType != LinkType.Parent && l.LinkType != LinkType.Owner ) )
+					|| l.SlaveGroupId == ReferenceGroup.Key.Id && l.IsLinkToOne == false || l.IsAsymmetricLink ) && l.LinkType != LinkType.OneToMany && l.LinkType != LinkType.ManyToOne ) )
 				{
 					GroupObjects<int> insertObjects = newObjectData.Links?.Find( gr => gr.GroupId == linkGroup.Key.Id );
 					GroupObjects<int> deletedLinks = originalObjectData.DeletedLinks?.Find( gr => gr.GroupId == linkGroup.Key.Id );
@@ -298,7 +298,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// Only list groups where this reference is the slave side are copied, excluding
 			// asymmetric, owner and master-only links. Returns true whenever any list group
 			// exists, even if nothing was copied.
-			foreach( ParameterGroup group in groups.Where( l => l.SlaveGroupId == ReferenceGroup.Key.Id && l.IsAsymmetricLink == false && l.AccessType != LinkAccessType.MasterObjectOnly && l.LinkType != LinkType.Owner ) )
+			foreach( ParameterGroup group in groups.Where( l => l.SlaveGroupId == ReferenceGroup.Key.Id && l.IsAsymmetricLink == false && l.AccessType != LinkAccessType.MasterObjectOnly && l.LinkType != LinkType.ManyToOne ) )
 			{
 				GroupObjects<int> links = objectData.Links?.Find( gr => gr.GroupId == group.Key.Id );
 

@@ -40,7 +40,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // For a simple tree the set is widened first to the children that share their
                 // parent's design context, so a subtree changed inside one context is removed as a
                 // whole.
-                if (ReferenceGroup.HierarchyType == ParameterGroupHierarchyType.SimpleHierarchy)
+                if (ReferenceGroup.HierarchyType == ParameterGroupHierarchyType.Simple)
                     objectIds = GetChildrenHierarchyInParentObjectContext(objectIds);
 
                 // Only objects that carry a design context are processed here. Ids that resolve to
@@ -126,7 +126,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // and point at its original instead.
                     ReplaceOriginal(original.Key.Id, original.OriginalId, subDesignContextIds);
 
-                    if (ReferenceGroup.HierarchyType == ParameterGroupHierarchyType.SimpleHierarchy)
+                    if (ReferenceGroup.HierarchyType == ParameterGroupHierarchyType.Simple)
                     {
                         DataLoadSettings settings = new DataLoadSettings(ReferenceGroup);
                         ReferenceDataObject originalRef = ReferenceGateway.GetRecord(original.OriginalId, settings);
@@ -255,7 +255,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // Complex hierarchies keep their package data in link rows, while other references
             // keep it in object rows.
-            if (reference.HierarchyType == ParameterGroupHierarchyType.ComplexHierarchy)
+            if (reference.HierarchyType == ParameterGroupHierarchyType.Complex)
                 referenceGateway.DeleteDesignContextLinks(deletedDesignContexts);
             else
                 referenceGateway.DeleteDesignContextObjects(deletedDesignContexts);
@@ -279,7 +279,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // Throwing only when rows exist lets the cleanup of an empty context pass for any
             // activity status.
-            if ((linkIds.Count > 0) && ReferenceGroup.ActivityStatus != GroupActivityStatus.Completed)
+            if ((linkIds.Count > 0) && ReferenceGroup.ActivityStatus != GroupActivityStatus.Normal)
                 throw Fault.Build(FaultType.ChangesetCompletedForReference, ReferenceGroup.Caption);
 
             List<HierarchyLinkData> links =
@@ -302,7 +302,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     .WithOneOfTerm(SystemFields.DesignContextId, designContexts)
                     .Get<List<int>>(true);
 
-            if ((objectIds.Count > 0) && ReferenceGroup.ActivityStatus != GroupActivityStatus.Completed)
+            if ((objectIds.Count > 0) && ReferenceGroup.ActivityStatus != GroupActivityStatus.Normal)
                 throw Fault.Build(FaultType.ChangesetCompletedForReference, ReferenceGroup.Caption);
 
             ReferenceGateway.DeleteRecords(objectIds, false);
@@ -339,12 +339,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             if (!CheckSystemFieldsAreExists(ReferenceGroup, SystemFields.Original, SystemFields.ConflictWithOriginal))
                 return;
 
-            if (!ReferenceGroup.SupportsDesignContexts || ReferenceGroup.HierarchyType == ParameterGroupHierarchyType.ComplexHierarchy)
+            if (!ReferenceGroup.SupportsDesignContexts || ReferenceGroup.HierarchyType == ParameterGroupHierarchyType.Complex)
                 return;
 
             using (DatabaseSession session = new DatabaseSession(Database, nameof(UpdateConflictsForSubstitutedObjects)))
             {
-                if (ReferenceGroup.HierarchyType == ParameterGroupHierarchyType.SimpleHierarchy)
+                if (ReferenceGroup.HierarchyType == ParameterGroupHierarchyType.Simple)
                 {
                     UpdateConflictForTreeObjects(objectIds, conflictType, ReferenceGroup, Database, Session);
                 }

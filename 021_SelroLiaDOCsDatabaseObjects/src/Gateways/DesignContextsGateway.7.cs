@@ -401,7 +401,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             // Hierarchical groups are rejected up front, so the Hierarchical branch in the select
             // below never runs.
-            if (gateway.Group.HierarchyType == ParameterGroupHierarchyType.Hierarchical)
+            if (gateway.Group.HierarchyType == ParameterGroupHierarchyType.Simple)
                 throw new NotSupportedException();
 
             // A session is opened and committed around a single read.
@@ -410,7 +410,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var pgg = new ParameterGroupsGateway(gateway);
 
             var id = SelectQueryBuilder.Create(
-                         gateway.Group.HierarchyType == ParameterGroupHierarchyType.Hierarchical
+                         gateway.Group.HierarchyType == ParameterGroupHierarchyType.Simple
                              ? pgg.GetHierarchyGroup(gateway.Group.Key.Id, true)
                              : gateway.Group, gateway.Database)
                      .AddField(SystemFields.DesignContextId)

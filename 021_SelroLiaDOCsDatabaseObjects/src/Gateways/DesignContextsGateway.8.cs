@@ -146,7 +146,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					{
 						// Tree references go through UpdateConflictForTreeObjects, which receives
 						// the session as well; flat references get a single update.
-						if (reference.HierarchyType == ParameterGroupHierarchyType.Tree)
+						if (reference.HierarchyType == ParameterGroupHierarchyType.Simple)
 						{
 							UpdateConflictForTreeObjects(objectsToUpdate,
 								ConflictWithOriginal.DuringSynchronization,
@@ -222,7 +222,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             data = ComplexHierarchyReferenceGateway.GetLinks(data, true);
 
             foreach (ParameterGroup linkGroup in HierarchyLinkGroups.Where(l =>
-                l.LinkType != LinkType.Reference && l.LinkType != LinkType.TildeBidirectional))
+                l.LinkType != LinkType.AnyReference))
             {
                 using (DbDataReader reader = SelectQueryBuilder
                     .Create(linkGroup, Database)
@@ -243,7 +243,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 }
             }
 
-            ReadLinksToAnyReference(data, HierarchyLinkGroups.Where(l => l.LinkType == LinkType.Reference));
+            ReadLinksToAnyReference(data, HierarchyLinkGroups.Where(l => l.LinkType == LinkType.AnyReference));
 
             // Structure types are read only when the master group of the complex hierarchy is the
             // nomenclature group; other hierarchies leave StructureTypes unset.
@@ -289,7 +289,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.GetObjects();
 
 			foreach (ParameterGroup linkGroup in ReferenceLinkGroups.Where(l =>
-				l.LinkType != LinkType.Reference && l.LinkType != LinkType.TildeBidirectional))
+				l.LinkType != LinkType.AnyReference))
 			{
 				string field = Field(LinkSystemFields.MasterID);
 				string refField = Field(LinkSystemFields.SlaveID);
@@ -329,7 +329,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				}
 			}
 
-			ReadLinksToAnyReference(data, ReferenceLinkGroups.Where(l => l.LinkType == LinkType.Reference));
+			ReadLinksToAnyReference(data, ReferenceLinkGroups.Where(l => l.LinkType == LinkType.AnyReference));
 			return data;
 		}
 

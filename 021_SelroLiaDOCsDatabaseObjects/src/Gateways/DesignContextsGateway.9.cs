@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (originalObjectData == null || originalObjectData.AnyReferenceLinks == null || objectData == null)
 				return;
 
-			foreach (var linkGroup in ReferenceLinkGroups.Where(l => l.LinkType == LinkType.AnyReferenceLink))
+			foreach (var linkGroup in ReferenceLinkGroups.Where(l => l.LinkType == LinkType.AnyReference))
 			{
 				foreach (var link in originalObjectData.AnyReferenceLinks.Where(l => l.GroupId == linkGroup.Key.Id))
 				{
@@ -262,7 +262,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			query.WithTerm(alias, SystemFields.InternalStop, OperationType.GreaterThan, query.Escape(DateTime.Today));
 
-			if (ReferenceGroup.SupportsDesktop && ReferenceGroup.HierarchyType != ParameterGroupHierarchyType.Relations)
+			if (ReferenceGroup.SupportsDesktop && ReferenceGroup.HierarchyType != ParameterGroupHierarchyType.Complex)
 			{
 				ReferenceTermsBuilder.AddActualVersionTerms(alias, query.Where, ClientViewId);
 			}

@@ -42,12 +42,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			ReferenceGroup = parameterGroupGateway.GetParameterGroup(referenceId, true, true, true);
 			if (ReferenceGroup == null)
 				throw Fault.Build(FaultType.ObjectNotFound);
-			if (ReferenceGroup.ActivityStatus != GroupActivityStatus.Active && !ignoreReferenceDeactivated)
+			if (ReferenceGroup.ActivityStatus != GroupActivityStatus.Normal && !ignoreReferenceDeactivated)
 				throw Fault.Build(FaultType.ReferenceObjectDeactivated, ReferenceGroup.Caption);
 			HierarchyGroup = parameterGroupGateway.GetHierarchyGroup(referenceId);
 
 			ReferenceLinkGroups = parameterGroupGateway.GetParameterGroupTree(ReferenceGroup.Key.Guid).Where(l => l.IsLink || l.IsObjectsList).ToList();
-			NotBasicParameterGroups = parameterGroupGateway.GetParameterGroupTree(ReferenceGroup.Key.Guid).Where(l => l.GroupType == ParameterGroupType.Object && !l.IsLink).ToList();
+			NotBasicParameterGroups = parameterGroupGateway.GetParameterGroupTree(ReferenceGroup.Key.Guid).Where(l => l.GroupType == ParameterGroupType.Table && !l.IsLink).ToList();
 			ReferenceGateway = new ReferenceGateway(parameterGroupGateway, ReferenceGroup);
 
 			// Hierarchy link groups and the complex hierarchy gateway exist only for references

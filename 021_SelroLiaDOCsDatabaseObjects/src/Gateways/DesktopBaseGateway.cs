@@ -57,7 +57,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     continue;
                 if (parameterGroup.GroupType != ParameterGroupType.Reference && parameterGroup.GroupType != ParameterGroupType.Link)
                     continue;
-                if (parameterGroup.ActivityStatus != GroupActivityStatus.Active)
+                if (parameterGroup.ActivityStatus != GroupActivityStatus.Normal)
                     continue;
 
                 var referenceGateway = new ReferenceGateway(ownerGateway, parameterGroup) { SupportsDesktop = false };
@@ -155,7 +155,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 var parameterGroup = parameterGroupsGateway.GetParameterGroup(groupId, true);
 
                 if (parameterGroup == null || parameterGroup.GroupType != ParameterGroupType.Reference ||
-                    parameterGroup.ActivityStatus != GroupActivityStatus.Active)
+                    parameterGroup.ActivityStatus != GroupActivityStatus.Normal)
                     continue;
 
                 var objectIds = info.GetGroupObjects(groupId, true);

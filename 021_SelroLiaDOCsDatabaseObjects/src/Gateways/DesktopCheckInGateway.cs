@@ -296,10 +296,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				// Only groups that are checked in are processed, and among them only tables and
 				// links, leaving out reverse parent-child links.
-				if (parameterGroup.ActivityStatus != GroupActivityStatus.CheckedIn)
+				if (parameterGroup.ActivityStatus != GroupActivityStatus.Normal)
 					continue;
 
-				if (!(parameterGroup.IsTable || parameterGroup.IsLink && parameterGroup.LinkType != LinkType.ReverseParentChild))
+				if (!(parameterGroup.IsTable || parameterGroup.IsLink && parameterGroup.LinkType != LinkType.SearchQuery))
 					continue;
 
 				var added = new HashSet<int>();
@@ -334,7 +334,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						}
 					}
 				}
-				else if (parameterGroup.IsTable && parameterGroup.GroupType != ParameterGroupType.ProductTree)
+				else if (parameterGroup.IsTable && parameterGroup.GroupType != ParameterGroupType.HierarchyTable)
 				{
 					var masterGroup = groupsGateway.GetParameterGroup(masterGroupId, true);
 					if (masterGroup != null)
@@ -357,7 +357,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 								var tableJoin = select.AddJoin(parameterGroup, Alias(parameterGroup), JoinType.Inner);
 								tableJoin.Type = JoinType.Inner;
-								var masterObjectField = parameterGroup.GroupType == ParameterGroupType.LinkProperty
+								var masterObjectField = parameterGroup.GroupType == ParameterGroupType.Link
 									? SystemFields.MasterObjectID
 									: SystemFields.ObjectID;
 								tableJoin.On.AddTerm(masterGroup, SystemFields.ObjectID, OperationType.Equal, parameterGroup, masterObjectField);
@@ -397,7 +397,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								var notEditableLinksSelect = SelectQueryBuilder.Create(parameterGroup, Database)
 									.SetQueryName("CC244F99-E4A8-4B2D-AFA3-F04B7191DDE1")
 									.WithTerm(SystemFields.ActualVersion, OperationType.NotEqual, 0)
-									.WithOneOfTerm(parameterGroup.GroupType == ParameterGroupType.LinkProperty ? SystemFields.MasterObjectID : SystemFields.ObjectID, masterLinksIdPart)
+									.WithOneOfTerm(parameterGroup.GroupType == ParameterGroupType.Link ? SystemFields.MasterObjectID : SystemFields.ObjectID, masterLinksIdPart)
 									.AddField(SystemFields.ObjectID);
 								notEditableLinksSelect.Distinct = true;
 
@@ -516,7 +516,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				if (added.Count == 0 && notEditable.Count == 0)
 					continue;
 
-				if (parameterGroup.IsTable && parameterGroup.GroupType == ParameterGroupType.Standard)
+				if (parameterGroup.IsTable && parameterGroup.GroupType == ParameterGroupType.Table)
 				{
 					foreach (var addedPart in added.SplitBySegments(maxInnerSegmentLength))
 					{
@@ -742,7 +742,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					}
 					else if (!parameterGroup.IsLink)
 					{
-						if (parameterGroup.GroupType != ParameterGroupType.ProductTree)
+						if (parameterGroup.GroupType != ParameterGroupType.HierarchyTable)
 						{
 							// When both sets exist, one update with a joined list of values sets 1
 							// for the new rows and 0 for the older actual rows.

@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						continue;
 					}
 
-					if (parameterGroup.ActivityStatus != GroupActivityStatus.Active || parameterGroup.GroupType == ParameterGroupType.Reference)
+					if (parameterGroup.ActivityStatus != GroupActivityStatus.Normal || parameterGroup.GroupType == ParameterGroupType.Reference)
 					{
 						continue;
 					}
@@ -178,7 +178,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 											SystemFields.ObjectPrimaryKey, 
 											OperationType.Equal, 
 											parameterGroup, 
-											parameterGroup.GroupType == ParameterGroupType.ObjectList ? SystemFields.MasterObjectId : SystemFields.ObjectPrimaryKey);
+											parameterGroup.GroupType == ParameterGroupType.TableOneToMany ? SystemFields.MasterObjectId : SystemFields.ObjectPrimaryKey);
 									subgroupArchiveObjectJoin.On
 										.AddTerm(
 											masterGroup,
@@ -226,7 +226,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 									// Only object lists filter out deleted masters, and only when
 									// deleted objects are not requested.
-									if (parameterGroup.GroupType == ParameterGroupType.ObjectList && notCheckoutDeleted)
+									if (parameterGroup.GroupType == ParameterGroupType.TableOneToMany && notCheckoutDeleted)
 									{
 										objectQuery.WithTerm(
 											masterGroup,
@@ -249,7 +249,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							}
 						}
 					}
-					else if (parameterGroup.IsLink && parameterGroup.LinkType != LinkType.Computed && (isMarkAsDeleted || isRestoringVersion))
+					else if (parameterGroup.IsLink && parameterGroup.LinkType != LinkType.SearchQuery && (isMarkAsDeleted || isRestoringVersion))
 					{
 						// Пометка об удалении и востановление линков
 
@@ -368,14 +368,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							checkOutCopyInsert.SetFieldValue(SystemFields.Guid);
 						}
 
-						if (parameterGroup.GroupType == ParameterGroupType.Document)
+						if (parameterGroup.GroupType == ParameterGroupType.Reference)
 						{
 							// Номер новой версии объекта
 							AddReferenceNewVersionField(parameterGroup, checkOutCopyInsert, objectIdsPart);
 							buildersContext.TryGetQueriesBuilder<ExtParamValuesСheckOutQueriesBuilder>(parameterGroup.Key.Id)
 								?.AddNewObjectsVersion(objectIdsPart);
 						}
-						else if (parameterGroup.GroupType is ParameterGroupType.Table or ParameterGroupType.ObjectList)
+						else if (parameterGroup.GroupType is ParameterGroupType.Table or ParameterGroupType.TableOneToMany)
 						{
 							// Номер новой версии строки таблицы
 							AddTableOneOrManyNewVersionField(groupTree, parameterGroup, checkOutCopyInsert);
@@ -405,7 +405,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							checkOutCopyInsert.SetFieldValue(SystemFields.MaxChangeListID);
 						}
 
-						if (parameterGroup.GroupType is ParameterGroupType.Document or ParameterGroupType.ObjectList)
+						if (parameterGroup.GroupType is ParameterGroupType.Reference or ParameterGroupType.TableOneToMany)
 						{
 							checkOutCopyInsert
 								.SetFieldValue(SystemFields.StateCode)
@@ -435,17 +435,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							}
 						}
 
-						if (parameterGroup.GroupType == ParameterGroupType.ObjectList)
+						if (parameterGroup.GroupType == ParameterGroupType.TableOneToMany)
 						{
 							checkOutCopyInsert.SetFieldValue(SystemFields.MasterObjectId);
 						}
 
-						if (parameterGroup.HierarchyType == ParameterGroupHierarchyType.Hierarchical)
+						if (parameterGroup.HierarchyType == ParameterGroupHierarchyType.Simple)
 						{
 							checkOutCopyInsert.SetFieldValue(SystemFields.Parent);
 						}
 
-						if (parameterGroup.GroupType == ParameterGroupType.Document)
+						if (parameterGroup.GroupType == ParameterGroupType.Reference)
 						{
 							checkOutCopyInsert.SetFieldValue(SystemFields.ClassMasterObjectID, SystemFields.ServerVersion);
 
@@ -488,7 +488,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 							// Substitutional hierarchies copy only the substituted object version,
 							// and only when instances are supported.
-							if (parameterGroup.HierarchyType != ParameterGroupHierarchyType.Substitutional)
+							if (parameterGroup.HierarchyType != ParameterGroupHierarchyType.Complex)
 							{
 								if (parameterGroup.SupportsDesignContexts)
 								{
@@ -748,7 +748,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							queries.Add(desktopInsertQuery);
 						}
 
-						if (isMarkAsDeleted && parameterGroup.SupportsDesignContexts && parameterGroup.HierarchyType != ParameterGroupHierarchyType.Substitutional)
+						if (isMarkAsDeleted && parameterGroup.SupportsDesignContexts && parameterGroup.HierarchyType != ParameterGroupHierarchyType.Complex)
 						{
 							var designContextsGateway = new DesignContextsGateway(this, parameterGroup.Key.Id);
 							designContextsGateway.UpdateConflictsForSubstitutedObjects(objectIdsPart, ConflictWithOriginal.ConflictWithArchive);
@@ -1112,7 +1112,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				signatureInsert.Where.AddTerm(_aliasSource, SystemFields.ServerVersion, OperationType.Equal, checkOutParameters.Version);
 			}
 
-			if (parameterGroup.GroupType == ParameterGroupType.Document)
+			if (parameterGroup.GroupType == ParameterGroupType.Reference)
 			{
 				signatureInsert.Where.AddTerm(_aliasSource, SystemFields.ClientViewId, OperationType.Equal, 0);
 			}
@@ -1127,7 +1127,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				whereBlock = whereBlock.AddBlock(LogicalOperatorType.Or);
 				var rightsExistenceTerms = whereBlock.AddBlock(LogicalOperatorType.And);
-				if (parameterGroup.GroupType == ParameterGroupType.Document)
+				if (parameterGroup.GroupType == ParameterGroupType.Reference)
 				{
 					if (Session.Access.IsAdministrator && !AccessGateway.AccessRightsChecksAdmins ||
 					    checkOutParameters.CanSetSignaturesNotActual ||
@@ -1155,7 +1155,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						var join = groupActualityTerm.AddJoin(mainGroup, mainGroupAlias, JoinType.LeftOuter);
 						join.On.AddTerm(mainGroup, SystemFields.ObjectPrimaryKey, OperationType.Equal, currentParentGroup, SystemFields.MasterObjectId);
 						join.On.AddTerm(mainGroup, SystemFields.ServerVersion, OperationType.Equal, currentParentGroup, SystemFields.ServerVersion);
-						if (mainGroup.GroupType == ParameterGroupType.Document)
+						if (mainGroup.GroupType == ParameterGroupType.Reference)
 						{
 							if (checkOutParameters.Version == 0)
 							{

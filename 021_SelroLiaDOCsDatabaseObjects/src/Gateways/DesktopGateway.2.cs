@@ -205,7 +205,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         // Only reference object groups are added to the union, and the output list
                         // is filled from the union alone, so objects of any other group type are
                         // left out of the result.
-                        if (group.GroupType == ParameterGroupType.ReferenceObjects)
+                        if (group.GroupType == ParameterGroupType.Reference)
                         {
                             query = union.AddSelect(SystemTables.ChangelistObjects, "co").WithNoLock();
 
@@ -356,9 +356,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // can hold a single link: both sides for one-to-one, the first side for many-to-one,
             // the second side for one-to-many.
             bool useTreeLinkType =
-                linkGroup.LinkType == LinkType.OneToOneTree ||
-                index == 0 && linkGroup.LinkType == LinkType.ManyToOneTree ||
-                index == 1 && linkGroup.LinkType == LinkType.OneToManyTree;
+                linkGroup.LinkType == LinkType.OneToOne ||
+                index == 0 && linkGroup.LinkType == LinkType.ManyToOne ||
+                index == 1 && linkGroup.LinkType == LinkType.OneToMany;
 
             TermBlock block = query.Where.AddBlock(LogicalOperatorType.Or);
             Dictionary<int, List<int>> objectIdsByChangelistId = new Dictionary<int, List<int>>();   // Ключ - номер пометки, значение - список номеров объектов, добавленных в эту пометку.

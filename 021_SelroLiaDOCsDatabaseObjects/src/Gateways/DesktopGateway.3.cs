@@ -134,17 +134,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						// into masterKeysByGroupInternal.
 						foreach (var group in allGroups)
 						{
-							if (group.ActivityStatus != GroupActivityStatus.Deleted)
+							if (group.ActivityStatus != GroupActivityStatus.Normal)
 							{
 								continue;
 							}
 
-							if (group.GroupType == ParameterGroupType.Tree)
+							if (group.GroupType == ParameterGroupType.HierarchyTable)
 							{
 								continue;
 							}
 
-							if (group.LinkType == LinkType.Multiple)
+							if (group.LinkType == LinkType.ManyToMany)
 							{
 								continue;
 							}
@@ -167,7 +167,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							}
 
 							// Перенести удаленные примечания, объект которых не был перенесен из корзины.
-							if (restoreRemarksOfObjects && group is { IsTable: true, GroupType: ParameterGroupType.TableParameters })
+							if (restoreRemarksOfObjects && group is { IsTable: true, GroupType: ParameterGroupType.Table })
 							{
 								RestoreRemarksFromRecycleBin.Restore(
 									this,
@@ -198,7 +198,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 								objectKeys.AddRange(allowedObjects.Select(allowedObject => allowedObject.ObjectId));
 								var masterGroup = group;
-								if (group.GroupType == ParameterGroupType.Group)
+								if (group.GroupType == ParameterGroupType.TableOneToMany)
 								{
 									masterGroup = parameterGroupsGateway.GetMasterGroup(group);
 								}
@@ -236,7 +236,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								// After the simple path, only TableParameters groups continue with
 								// versioned restore. Any other group type stops processing the
 								// rest of allGroups for this segment.
-								if (group.GroupType != ParameterGroupType.TableParameters)
+								if (group.GroupType != ParameterGroupType.Table)
 								{
 									break;
 								}
@@ -278,9 +278,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									tablesOneToOneObjectChangelistIds.Add(restoreGroupId, objectsChangelists);
 								}
 
-								if (group.HierarchyType == ParameterGroupHierarchyType.LevelingHierarchy)
+								if (group.HierarchyType == ParameterGroupHierarchyType.Complex)
 								{
-									var treeGroup = allGroups.FirstOrDefault(g => g.GroupType == ParameterGroupType.Tree);
+									var treeGroup = allGroups.FirstOrDefault(g => g.GroupType == ParameterGroupType.HierarchyTable);
 									if (treeGroup != null)
 									{
 										// The three updates clear Deleted on active tree rows.
@@ -350,13 +350,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									// Group rows point to their master through GroupObjectID.
 									// Other tables share ObjectID. Tree and version must match, so
 									// only rows of the same master version are picked up.
-									groupJoin.On.AddTerm(masterGroup, SystemFields.ObjectID, OperationType.Equal, group, group.GroupType == ParameterGroupType.Group ? SystemFields.GroupObjectID : SystemFields.ObjectID);
+									groupJoin.On.AddTerm(masterGroup, SystemFields.ObjectID, OperationType.Equal, group, group.GroupType == ParameterGroupType.TableOneToMany ? SystemFields.GroupObjectID : SystemFields.ObjectID);
 									groupJoin.On.AddTerm(masterGroup, SystemFields.TreeID, OperationType.Equal, group, SystemFields.TreeID);
 									groupJoin.On.AddTerm(masterGroup, SystemFields.ObjectVersion, OperationType.Equal, group, SystemFields.ObjectVersion);
 									selectQuery
 										.AddField(group, SystemFields.ChangeListID)
 										.AddField(group, SystemFields.ObjectID);
-									if (group.GroupType == ParameterGroupType.Group)
+									if (group.GroupType == ParameterGroupType.TableOneToMany)
 									{
 										selectQuery.AddField(masterGroup, SystemFields.ObjectID);
 									}
@@ -370,7 +370,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 											changelistIds.Add(dbReader.GetInt32(0));
 											var objectId = dbReader.GetInt32(1);
 											objectKeys.Add(objectId);
-											if (group.GroupType == ParameterGroupType.Group)
+											if (group.GroupType == ParameterGroupType.TableOneToMany)
 											{
 												var parentObjectId = dbReader.GetInt32(2);
 												// A child row inherits its parent's changelist, so
@@ -420,7 +420,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							else if (group.IsLink)
 							{
 								var mapLinks = new SelroLia.DOCs.Database.Batch(this.Database);
-								var linkFolder = group.LinkType == LinkType.List;
+								var linkFolder = group.LinkType == LinkType.OneToMany;
 								var groupIds = new [] { group.MasterGroupId, group.SlaveGroupId };
 								// Index 0 handles the link from the master side and index 1 from
 								// the slave side. Each side is only processed if keys for its

@@ -68,13 +68,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			// Ordered groups only; desktop groups and linear hierarchies keep their orders
 			// unchanged.
-			if (!group.SupportsOrder || group.SupportsDesktop || group.HierarchyType == ParameterGroupHierarchyType.Linear)
+			if (!group.SupportsOrder || group.SupportsDesktop || group.HierarchyType == ParameterGroupHierarchyType.None)
 			{
 				return;
 			}
 
 			var batch = new Batch(Database);
-			if (group.HierarchyType == ParameterGroupHierarchyType.GestaltHierarchy)
+			if (group.HierarchyType == ParameterGroupHierarchyType.Complex)
 			{
 				var selectBuilder = SelectQueryBuilder.Create(group, Database)
 				                                      .AddField(SystemFields.Id)

@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			AccessGateway accessGateway = new AccessGateway(this);
 			GuidKey masterGroupKey = new GuidKey(masterGroupID, Guid.Empty);
 			ParameterGroupCollection parameterGroupCollection = groupsGateway.GetParameterGroupTree(masterGroupKey, LoadChildParameterGroupsMode.All, false, true);
-			ParameterGroup instanceGroup = parameterGroupCollection.FirstOrDefault(x => x.GroupType == ParameterGroupType.Root);
+			ParameterGroup instanceGroup = parameterGroupCollection.FirstOrDefault(x => x.GroupType == ParameterGroupType.Reference);
 			Batch batch = new Batch(Database);
 			HashSet<int> objectsToDelete = info.GetGroupObjects(masterGroupID, true);
 
@@ -63,7 +63,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					// Only active tables and links are processed. Every other group type and every
 					// inactive group is ignored.
-					if ((!processedParameterGroup.IsTable && !processedParameterGroup.IsLink) || processedParameterGroup.ActivityStatus != GroupActivityStatus.Active)
+					if ((!processedParameterGroup.IsTable && !processedParameterGroup.IsLink) || processedParameterGroup.ActivityStatus != GroupActivityStatus.Normal)
 					{
 						continue;
 					}
@@ -95,7 +95,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						if (objectsToRemoveFromBin.Count > 0)
 						{
 							// При очистке папки "Корзина" решено было также удалять все комментарии объектов
-							if (processedParameterGroup.GroupType == ParameterGroupType.Root)
+							if (processedParameterGroup.GroupType == ParameterGroupType.Reference)
 								global::SelroLia.DOCs.DatabaseObjects.Gateways.Reference.DeleteRemarksOfObjectsFromRecycleBin.Delete(this, groupsGateway, processedParameterGroup, objectsToRemoveFromBin);
 
 							// Для данных из GroupReferenceDataGateway.DeleteObjectData
@@ -118,7 +118,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									new InstancesGateway(instanceGroup, this).RemoveInstanceData(delObjectKeys);
 								}
 
-								if (processedParameterGroup.SupportsApplicability && processedParameterGroup.HierarchyType != ParameterGroupHierarchyType.Tree)
+								if (processedParameterGroup.SupportsApplicability && processedParameterGroup.HierarchyType != ParameterGroupHierarchyType.Simple)
 								{
 									// Удаляем записи о применяемости
 									DeleteApplicabilityIntervalsWriter.Delete(this, processedParameterGroup, delObjectKeys);
@@ -356,7 +356,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								SelectQueryBuilder selectQueryBuilder = SelectQueryBuilder.Create(masterGroup, Alias(masterGroup), Database);
 								selectQueryBuilder.Distinct = true;
 								Join join = selectQueryBuilder.AddJoin(processedParameterGroup, Alias(processedParameterGroup), JoinType.Inner);
-								SystemFields joinField = processedParameterGroup.GroupType == ParameterGroupType.Entity ? SystemFields.ObjectId : SystemFields.ReferenceId;
+								SystemFields joinField = processedParameterGroup.GroupType == ParameterGroupType.Table ? SystemFields.ObjectId : SystemFields.ReferenceId;
 								join.On.AddTerm(masterGroup, SystemFields.ReferenceId, OperationType.Equal, processedParameterGroup, joinField);
 								join.On.AddTerm(masterGroup, SystemFields.RecordBeginDate, OperationType.Equal, processedParameterGroup, SystemFields.RecordBeginDate);
 								join.On.AddTerm(masterGroup, SystemFields.ObjectState, OperationType.Equal, processedParameterGroup, SystemFields.ObjectState);
@@ -418,7 +418,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 										// Hierarchical links are stored in CrossLinks and are
 										// matched only on the master side, whatever the index.
 										// Semantic links delete nothing here.
-										case LinkType.Hierarchical:
+										case LinkType.AnyReference:
 											deleteQueryBuilder = DeleteQueryBuilder.Create(SystemTables.CrossLinks, Database);
 											deleteQueryBuilder.
 												WithTerm(Fields.CrossLinks.LinkID, OperationType.Equal, processedParameterGroup.Key.Id).
@@ -438,7 +438,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 												buildersContext.GetOrAddQueriesBuilder<ExtParamObjectDeleteQueriesBuilder>(processedParameterGroup).DeleteObjects(masterObjectIds);
 											}
 											break;
-										case LinkType.Semantic:
+										case LinkType.SearchQuery:
 											break;
 									}
 

@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 {
                     var parameterGroup = parameterGroupGateway.GetParameterGroup(parameterGroupId);
 
-                    bool IsReferenceActive(ParameterGroup reference) => reference.GroupType == ParameterGroupType.Reference && reference.ActivityStatus == GroupActivityStatus.Active;
+                    bool IsReferenceActive(ParameterGroup reference) => reference.GroupType == ParameterGroupType.Reference && reference.ActivityStatus == GroupActivityStatus.Normal;
                     // Groups that cannot be found, or that are not active reference groups, are
                     // skipped rather than failing the call.
                     if (parameterGroup is null || !IsReferenceActive(parameterGroup))
@@ -100,7 +100,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// </summary>
         private IEnumerable<ParameterGroup> GetActiveReferences(List<int> referenceIds)
         {
-            bool IsReferenceActive(ParameterGroup reference) => reference.GroupType == ParameterGroupType.Reference && reference.ActivityStatus == GroupActivityStatus.Active;
+            bool IsReferenceActive(ParameterGroup reference) => reference.GroupType == ParameterGroupType.Reference && reference.ActivityStatus == GroupActivityStatus.Normal;
             ParameterGroupsGateway parameterGroupGateway = new ParameterGroupsGateway(this);
             return parameterGroupGateway.GetParameterGroups(referenceIds).Where(IsReferenceActive);
         }

@@ -228,7 +228,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     if (group.SupportsExtendedParameters)
                         contextGroups.Add(group.Key.Id);
 
-                    if (group.ActivityStatus == GroupActivityStatus.Ready)
+                    if (group.ActivityStatus == GroupActivityStatus.Normal)
                     {
                         // Rebuilt for every group in every segment.
                         SelectQueryBuilder availableClientViewIdsQuery = GetAvailableClientViewIdWithAccessCheck();
@@ -255,7 +255,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         else if (group.IsLink)
                         {
                             // Reference-to-record links are skipped here.
-                            if (group.LinkType != LinkType.ReferenceToRecord)
+                            if (group.LinkType != LinkType.ManyToOne)
                             {
                                 UndoCheckoutLink(revertedReferenceId, revertBatch, parentGroup, group, undoObjects, availableClientViewIdsQuery);
                             }
@@ -373,7 +373,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 existingRevertedObjects.AddObjects(revertedReferenceId, undoCheckInNewObjects);
 
-                if (parameterGroup.SupportsApplicability && parameterGroup.HierarchyType != ParameterGroupHierarchyType.Composite)
+                if (parameterGroup.SupportsApplicability && parameterGroup.HierarchyType != ParameterGroupHierarchyType.Complex)
                 {
                     SelectQueryBuilder query = SelectQueryBuilder.Create(parameterGroup, Database)
                         .AddField(SystemFields.ObjectID)
@@ -388,7 +388,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 }
 
                 // Skipped when no objects are given, so no empty IN list is built.
-                if (parameterGroup.HierarchyType == ParameterGroupHierarchyType.Composite && undoObjectIds.Count > 0)
+                if (parameterGroup.HierarchyType == ParameterGroupHierarchyType.Complex && undoObjectIds.Count > 0)
                 {
                     BuildQueryUndoCheckOutHierarchyGroup(revertBatch, parameterGroupsGateway, parameterGroup, undoObjectIds, clientViewIdsQuery, allAvailableClientViewIds);
                 }
@@ -431,7 +431,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // Hierarchical subordinate rows are only collected under their own group id for
                 // later link groups. The return skips rights links, cross links, signatures and
                 // remarks for them.
-                if (parameterGroup.GroupType == ParameterGroupType.Hierarchical)
+                if (parameterGroup.GroupType == ParameterGroupType.HierarchyTable)
                 {
                     if (masterReferenceGroup is null || undoMasterObjectIds.Count == 0)
                         return;
@@ -518,7 +518,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 // Any-type links live in the shared cross-links table and are matched by master
                 // only.
-                if (linkGroup.LinkType == LinkType.Any)
+                if (linkGroup.LinkType == LinkType.AnyReference)
                 {
                     IList<SimpleLink> infiniteLinks = ReferenceSimpleObjectsLoader.LoadSimpleAnyLinks(SelectQueryBuilder.Create(SystemTables.CrossLinks, Database)
                                             .SetQueryName("AC5379E8-5C1A-4FC4-B9E9-4F33B0C6A94F")

@@ -36,9 +36,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			var instanceParameterGroup = new ParameterGroup
 			{
-				ActivityStatus = GroupActivityStatus.Inactive,
+				ActivityStatus = GroupActivityStatus.NeedRegenerate,
 				GroupType = ParameterGroupType.Reference,
-				HierarchyType = ParameterGroupHierarchyType.Catalog,
+				HierarchyType = ParameterGroupHierarchyType.Simple,
 				Caption = $"{SourceGroup.Caption}_{Strings.Texts.Instance}",
 				MasterGroupId = 0,
 				SlaveGroupId = 0,
@@ -120,7 +120,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				CheckAccess = 0,
 				LinkRequired = LinkRequired.Required,
 				LinkVisibility = LinkVisibility.Both,
-				LinkType = LinkType.ReferenceToListObject,
+				LinkType = LinkType.ManyToOne,
 				Caption = $"{Strings.Texts.Object}<->{Strings.Texts.Instance}",
 				Key = new GuidKey(generatedGuids[InstancesGeneratedGuidEntityType.LinkToObject]),
 			};
@@ -166,7 +166,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				CheckAccess = 0,
 				LinkRequired = LinkRequired.NotRequired,
 				LinkVisibility = LinkVisibility.Both,
-				LinkType = LinkType.ReferenceToListObject,
+				LinkType = LinkType.ManyToOne,
 				Caption = $"{Strings.Texts.Connection}<->{Strings.Texts.Instance}",
 				Key = new GuidKey(generatedGuids[InstancesGeneratedGuidEntityType.LinkToHierarchy]),
 			};
@@ -305,7 +305,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// An active instance table is deactivated for the duration of the schema change and
 			// reactivated at the end. If an exception is thrown in between, the table stays
 			// inactive.
-			bool deactivateParent = instanceGroup.ActivityStatus == GroupActivityStatus.Active;
+			bool deactivateParent = instanceGroup.ActivityStatus == GroupActivityStatus.Normal;
 			if (deactivateParent)
 			{
 				parameterGroupsGateway.SetReferenceActivityStatus(instanceGroup.Key.Id, false, context);
@@ -386,7 +386,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				LinkRequired = LinkRequired.NotRequired,
 				LinkVisibility = LinkVisibility.Both,
-				LinkType = LinkType.ReferenceToTree,
+				LinkType = LinkType.OneToOne,
 
 				Caption = $"{Strings.Texts.TargetStructureInstance}<->{Strings.Texts.SourceStructureInstance}",
 				Key = new GuidKey(guidsMap[InstancesGeneratedGuidEntityType.LinkToInstancesMapping])
@@ -421,7 +421,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			Dictionary<InstancesGeneratedGuidEntityType, Guid> generatedGuids = GetGeneratedGuidsMap(sourceGroup);
 
-			bool deactivateParent = instanceGroup.ActivityStatus == GroupActivityStatus.Active;
+			bool deactivateParent = instanceGroup.ActivityStatus == GroupActivityStatus.Normal;
 			if (deactivateParent)
 			{
 				parameterGroupsGateway.SetReferenceActivityStatus(instanceGroup.Key.Id, false, context);
@@ -531,7 +531,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				LinkRequired = LinkRequired.NotRequired,
 				LinkVisibility = LinkVisibility.Both,
-				LinkType = LinkType.ReferenceToAltRep,
+				LinkType = LinkType.OneToOne,
 
 				Caption = $"{Strings.Texts.AlternativeRepresentation}<->{Strings.Texts.SourceAltRepObjectInstance}",
 				Key = new GuidKey(guidsMap[InstancesGeneratedGuidEntityType.LinkToAltRep])

@@ -264,7 +264,7 @@ public partial class InstancesGateway : Gateway
 		// The settings below are forced on every call, so edits to these properties of an instance
 		// group do not persist. Structure types, configuration and configurator are copied from
 		// the master.
-		instancesGroup.HierarchyType = ParameterGroupHierarchyType.Hierarchical;
+		instancesGroup.HierarchyType = ParameterGroupHierarchyType.Simple;
 		instancesGroup.SupportsClasses = true;
 		instancesGroup.SupportsSystemObjects = false;
 		instancesGroup.SupportsDesktop = false;

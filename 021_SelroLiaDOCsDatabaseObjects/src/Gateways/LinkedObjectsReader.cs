@@ -57,7 +57,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // This sequence is lazy and is re-run over parameterGroups by Any and by each pass of
             // the outer loop; the result is the same each time because parameterGroups does not
             // change.
-            var anyLinkMasterParameterGroupsIds = parameterGroups.Where(x => x.LinkType == LinkType.AnyRef);
+            var anyLinkMasterParameterGroupsIds = parameterGroups.Where(x => x.LinkType == LinkType.AnyReference);
             if (anyLinkMasterParameterGroupsIds.Any())
             {
                 // Every reported object is checked against every any-reference class, so the

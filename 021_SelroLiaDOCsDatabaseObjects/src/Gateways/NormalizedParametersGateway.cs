@@ -95,7 +95,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var normalizableParameterGroups = parametersGateway.GetAllParameterGroups(true, false, true).Where(x =>
             {
                 var groupType = x.GroupType;
-                var groupSupported = groupType == ParameterGroupType.Typed || groupType == ParameterGroupType.Instance;
+                var groupSupported = groupType == ParameterGroupType.Table || groupType == ParameterGroupType.TableOneToMany;
                 // A group whose Parameters is null or empty is excluded.
                 return groupSupported && !(x.Parameters?.IsNullOrEmpty() ?? true);
             });
@@ -281,7 +281,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var groupType = parameterGroup.GroupType;
             // Instance groups are not handled on their own here; they are processed below through
             // their master group, so that uniqueness is checked against the master.
-            if (groupType == ParameterGroupType.Instance)
+            if (groupType == ParameterGroupType.TableOneToMany)
             {
                 return batch;
             }
@@ -298,7 +298,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var parametersGateway = new ParameterGroupsGateway(this);
             // These are the instance groups of the typed group passed in, processed after the
             // group itself.
-            var instanceGroups = parametersGateway.GetParameterGroups(ParameterGroupType.Instance, parameterGroup.Key.Id, false, true).Cast<ParameterGroup>();
+            var instanceGroups = parametersGateway.GetParameterGroups(ParameterGroupType.TableOneToMany, parameterGroup.Key.Id, false, true).Cast<ParameterGroup>();
             foreach (var instanceGroup in instanceGroups)
             {
                 BuildNormalizeGroupParametersBatchCore(batch, instanceGroup, parameterGroup);

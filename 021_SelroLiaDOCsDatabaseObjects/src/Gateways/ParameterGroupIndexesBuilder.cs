@@ -59,7 +59,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			batch.AddQuery(builder);
 
 			// Task groups get no ObjectType index. Every other group type does.
-			if (group.GroupType != ParameterGroupType.Task)
+			if (group.GroupType != ParameterGroupType.HierarchyTable)
 			{
 				builder = CreateIndexQueryBuilder.Create(group, SystemFields.ObjectType, databaseGateway)
 					.SetShowIndexExistsAssert(false);
@@ -88,7 +88,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// MasterMaster groups are not involved here; only MasterLink gets the composite index
 			// over Master, view and version.
-			if (group.GroupType == ParameterGroupType.MasterLink)
+			if (group.GroupType == ParameterGroupType.Link)
 			{
 				var masterViewVerIndex = CreateIndexQueryBuilder.CreateIndexTemplate(group, "MasterViewVer", databaseGateway).SetShowIndexExistsAssert(false)
 					.AddFields(SystemFields.Master, SystemFields.ObjectViewID, SystemFields.ObjectVersion);
@@ -96,7 +96,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				batch.AddQuery(masterViewVerIndex);
 			}
 
-			if (group.GroupType == ParameterGroupType.Complex || group.GroupType == ParameterGroupType.MasterLink)
+			if (group.GroupType == ParameterGroupType.HierarchyTable || group.GroupType == ParameterGroupType.Link)
 			{
 				builder = CreateIndexQueryBuilder.Create(group, SystemFields.ObjectLastAuthor, databaseGateway);
 				batch.AddQuery(builder);
@@ -140,12 +140,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// ParentId is indexed for hierarchical groups and for every ChangeLink group, even a
 			// ChangeLink group that is not hierarchical.
-			if (group.HierarchyType == ParameterGroupHierarchyType.Hierarchy || group.GroupType == ParameterGroupType.ChangeLink)
+			if (group.HierarchyType == ParameterGroupHierarchyType.Complex || group.GroupType == ParameterGroupType.Link)
 			{
 				builder = CreateIndexQueryBuilder.Create(group, SystemFields.ParentId, databaseGateway);
 				batch.AddQuery(builder);
 
-				if (group.GroupType == ParameterGroupType.ChangeLink)
+				if (group.GroupType == ParameterGroupType.Link)
 				{
 					builder = CreateIndexQueryBuilder.Create(group, SystemFields.ObjectChangeset, databaseGateway);
 					batch.AddQuery(builder);
@@ -165,7 +165,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				}
 			}
 
-			if (group.GroupType == ParameterGroupType.Complex)
+			if (group.GroupType == ParameterGroupType.HierarchyTable)
 			{
 				builder = CreateIndexQueryBuilder.Create(group, SystemFields.ObjectClassificationCode, databaseGateway, "ASC");
 				batch.AddQuery(builder);
@@ -191,7 +191,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			//Исключаем возможность создать составной индекс по полям,
 			//среди которых присутствует объект типа BLOB (MSSQL не поддерживает при создании включать в составные индексы LOB-столбцы).
-			if (group.GroupType != ParameterGroupType.ChangeLink && group.GroupType != ParameterGroupType.User)
+			if (group.GroupType != ParameterGroupType.Link && group.GroupType != ParameterGroupType.Reference)
 			{
 				// Этот индекс не должен быть уникальным (иначе сбой реорганизации журналов и сбой при внесениии изменений в старые представления).
 				var objVerIndex = CreateIndexQueryBuilder.CreateUniqueTempate(group, "ObjVer", databaseGateway).AddFields(SystemFields.ObjectID, SystemFields.ObjectVersion);
@@ -205,7 +205,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				batch.AddQuery(objAverIndex);
 
-				if (group.HierarchyType == ParameterGroupHierarchyType.Hierarchy)
+				if (group.HierarchyType == ParameterGroupHierarchyType.Complex)
 				{
 					var parAverViewDel = CreateIndexQueryBuilder.CreateIndexTemplate(group, "ParAverViewDel", databaseGateway)
 						.AddFields(SystemFields.ParentId, SystemFields.ObjectCreationTime, SystemFields.ObjectViewID, SystemFields.ObjectDeleted);
@@ -226,7 +226,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// User groups are excluded from the ObjVer and ObjViewVer indexes above. They get this
 			// Group/Master/version/view index instead.
-			if (group.GroupType == ParameterGroupType.User)
+			if (group.GroupType == ParameterGroupType.Reference)
 			{
 				var masterGroupObjectVerIndex = CreateIndexQueryBuilder.CreateIndexTemplate(group, "MasterGroupObjectVer", databaseGateway, true).AddFields(SystemFields.Group, SystemFields.Master, SystemFields.ObjectVersion, SystemFields.ObjectViewID);
 				batch.AddQuery(masterGroupObjectVerIndex);
@@ -236,7 +236,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// for Complex groups, and only when access is enabled. Every other combination stops
 			// here.
 			if (databaseGateway.DatabaseServer != DatabaseServerType.SqlServer
-				|| group.GroupType != ParameterGroupType.Complex || !isAccessEnabled)
+				|| group.GroupType != ParameterGroupType.HierarchyTable || !isAccessEnabled)
 			{
 				return;
 			}
@@ -514,7 +514,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// other groups reference it through ObjectID.
 			var masterViewIdField = SystemFields.ObjectID;
 
-			if (linkGroup.GroupType == ParameterGroupType.MasterLink)
+			if (linkGroup.GroupType == ParameterGroupType.Link)
 			{
 				masterViewIdField = SystemFields.Master;
 			}

@@ -93,7 +93,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 var withInvalidLinksQuery = unionSelect.AddSelect(SystemTables.ParameterGroups, "link");
 
                 withInvalidLinksQuery.AddField("link", Fields.ParameterGroups.PK)
-                    .Where.AddTerm("link", Fields.ParameterGroups.LinkType, OperationType.NotEqual, (int)LinkType.LibraryLink);
+                    .Where.AddTerm("link", Fields.ParameterGroups.LinkType, OperationType.NotEqual, (int)LinkType.AnyReference);
 
                 withInvalidLinksQuery.Distinct = true;
 
@@ -108,8 +108,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         .On.AddTerm("masterTable", Fields.ParameterGroups.PK, OperationType.Equal, "link", Fields.ParameterGroups.MasterGroupID);
                     withInvalidLinksQuery.Where.AddOneOfTerm(Field<Fields.ParameterGroups>("masterTable", Fields.ParameterGroups.Type), new[]
                     {
-                        (int)ParameterGroupType.DocumentClassifier,
-                        (int)ParameterGroupType.ObjectsInstances
+                        (int)ParameterGroupType.Reference,
+                        (int)ParameterGroupType.Reference
                     });
                 }
             }
@@ -244,7 +244,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 accessRightsOwn |= checkAccessChildValue;
 
-                if (group.GroupType == ParameterGroupType.DocumentClassifier)
+                if (group.GroupType == ParameterGroupType.Reference)
                 {
                     checkAccessOwner = group.CheckAccess;
                 }
@@ -412,7 +412,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 CredentialAccessRightsGateway.DropCredentialViews();
             }
 
-            if (group.GroupType == ParameterGroupType.DocumentClassifier)
+            if (group.GroupType == ParameterGroupType.Reference)
             {
                 needAddVersionNumberField = tableExists && group.SupportsRevisions;
                 needAddOwnerIDField = tableExists && group.SupportsOwner;
@@ -424,7 +424,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 needRemoveRevisionTypeField = tableExists && !group.SupportsObjectsInstances && foundRevisionTypeField;
             }
 
-            if (group.GroupType == ParameterGroupType.ObjectsInstances || group.HierarchyType != ParameterGroupHierarchyType.OneLevel)
+            if (group.GroupType == ParameterGroupType.Reference || group.HierarchyType != ParameterGroupHierarchyType.None)
             {
                 needAddVidNdsField = tableExists && group.SupportsStructureTypes && !_columnsCache.CheckColumnExists(Database, group.TableName, SystemFields.StructType);
                 needRemoveVidNdsField = tableExists && !group.SupportsStructureTypes && _columnsCache.CheckColumnExists(Database, group.TableName, SystemFields.StructType);
@@ -457,8 +457,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 {
                     // Library link kinds get no link table changes, indexes or extra columns; only
                     // their activity status is updated below.
-                    case LinkType.LibraryImplements:
-                    case LinkType.LibraryLink:
+                    case LinkType.SearchQuery:
+                    case LinkType.AnyReference:
                         break;
                     default:
                         needAddEksemplyarField = tableExists && group.SupportsDesktop && !_columnsCache.CheckColumnExists(Database, group.TableName, LinkSystemFields.EksemplyarID);

@@ -124,7 +124,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         private void CreateOrModifyLoggingTable(ParameterGroup group, Batch batch)
         {
             // Deleted groups get no change-log table, even if LogData is still set.
-            if (group.ActivityStatus == GroupActivityStatus.Deleted)
+            if (group.ActivityStatus == GroupActivityStatus.NeedRegenerate)
             {
                 return;
             }
@@ -135,7 +135,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // LinkGuid column.
                 var supportsDates = group.HierarchyType switch
                 {
-                    ParameterGroupHierarchyType.Child or ParameterGroupHierarchyType.Composition => true,
+                    ParameterGroupHierarchyType.Complex => true,
                     _ => false,
                 };
 
@@ -327,7 +327,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // For a Composition group the design-context rows live in the hierarchy group's table,
             // so that table is cleared instead. If no hierarchy group is found, nothing is
             // deleted.
-            if (group.HierarchyType == ParameterGroupHierarchyType.Composition)
+            if (group.HierarchyType == ParameterGroupHierarchyType.Complex)
             {
                 group = GetHierarchyGroup(group.Key.Id, false);
             }

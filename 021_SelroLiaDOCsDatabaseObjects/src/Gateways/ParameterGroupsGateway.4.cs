@@ -160,7 +160,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
     /// </summary>
     private void BuildLinkForeignKey(ParameterGroupCollection groups, ParameterGroup group, Batch batch)
     {
-        if (group.GroupType == ParameterGroupType.Link || !group.GroupType.OneOf(ParameterGroupType.Child, ParameterGroupType.File))
+        if (group.GroupType == ParameterGroupType.Link || !group.GroupType.OneOf(ParameterGroupType.TableOneToMany, ParameterGroupType.Table))
             return;
 
         var masterGroup = groups.Find(group.MasterGroupId) ?? throw new InvalidOperationException($"No parameter group found with ID={group.MasterGroupId}.");
@@ -208,20 +208,20 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
                     AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields.OrderId, group, batch);
                 }
             }
-            else if (group.HierarchyType != ParameterGroupHierarchyType.ExternalKey)
+            else if (group.HierarchyType != ParameterGroupHierarchyType.Complex)
             {
                 AppendDeleteSystemFieldQueriesToBatch(SystemFields.OrderId, group, batch);
             }
         }
 
         // [s_]TypeId
-        if (group.GroupType == ParameterGroupType.Directory || group.GroupType == ParameterGroupType.File || group.GroupType == ParameterGroupType.Child || group.GroupType == ParameterGroupType.Link)
+        if (group.GroupType == ParameterGroupType.Reference || group.GroupType == ParameterGroupType.Table || group.GroupType == ParameterGroupType.TableOneToMany || group.GroupType == ParameterGroupType.Link)
         {
             AppendCreateSystemFieldQueriesToBatch(SystemFields.TypeId, ParameterTypeId.Int, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Int) + "'", false, false, group, batch);
             AppendCreateSystemFieldQueriesToBatch(SystemFields.ClassTypeId, ParameterTypeId.Int, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Int) + "'", false, false, group, batch);
         }
 
-        if (group.GroupType == ParameterGroupType.Directory || group.GroupType == ParameterGroupType.Child)
+        if (group.GroupType == ParameterGroupType.Reference || group.GroupType == ParameterGroupType.TableOneToMany)
         {
             if (group.SupportsOrder)
             {
@@ -268,7 +268,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         }
 
         // s_TemplateId
-        if (group.GroupType == ParameterGroupType.Directory)
+        if (group.GroupType == ParameterGroupType.Reference)
         {
             AppendCreateSystemFieldQueriesToBatch(SystemFields.TemplateId, ParameterTypeId.Int, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Int) + "'", false, false, group, batch);
 
@@ -313,7 +313,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
             }
 
             // External-key hierarchies never get the timestamp or activity-date columns.
-            if (group.SupportsDesignContexts && group.HierarchyType != ParameterGroupHierarchyType.ExternalKey)
+            if (group.SupportsDesignContexts && group.HierarchyType != ParameterGroupHierarchyType.Complex)
             {
                 // Timestamps
                 AppendCreateSystemFieldQueriesToBatch(SystemFields.SetupDate, ParameterTypeId.Int, "0", false, false, group, batch);
@@ -322,7 +322,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
                 AppendCreateSystemFieldQueriesToBatch(SystemFields.ExecuteDate, ParameterTypeId.Int, "0", false, false, group, batch);
             }
 
-            if (group.SupportsActivityDates && group.HierarchyType != ParameterGroupHierarchyType.ExternalKey)
+            if (group.SupportsActivityDates && group.HierarchyType != ParameterGroupHierarchyType.Complex)
             {
                 AppendCreateSystemFieldQueriesToBatch(SystemFields.EndDate, ParameterTypeId.Date, Database.ValuesManager.DateTimeMinValue, false, false, group, batch);
                 AppendCreateSystemFieldQueriesToBatch(SystemFields.ValidityDate, ParameterTypeId.Date, Database.ValuesManager.DateTimeMaxValue, false, false, group, batch);
@@ -367,7 +367,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         }
 
 
-        if (group.GroupType == ParameterGroupType.Directory)
+        if (group.GroupType == ParameterGroupType.Reference)
         {
             if (group.SupportsStages)
             {
@@ -384,7 +384,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         }
 
         // s_Hash
-        if (group.GroupType == ParameterGroupType.Nomenclature)
+        if (group.GroupType == ParameterGroupType.Reference)
         {
             AppendCreateSystemFieldQueriesToBatch(SystemFields.Hash, ParameterTypeId.Int, "0", false, true, group, batch);
             AppendCreateSystemFieldQueriesToBatch(SystemFields.HashView, ParameterTypeId.Int, "0", false, true, group, batch);

@@ -98,7 +98,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             if (tableGroupsToDeactivateIds.Count > 0) // если старое значение - активен, то все скрываем
             {
                 var queryUpdate = UpdateQueryBuilder.Create(SystemTables.ParameterGroups, Database);
-                queryUpdate.SetFieldValue(Fields.ParameterGroups.ActivityStatus, (int)GroupActivityStatus.Unused);
+                queryUpdate.SetFieldValue(Fields.ParameterGroups.ActivityStatus, (int)GroupActivityStatus.NeedRegenerate);
                 queryUpdate.Where.AddOneOfTerm(Fields.ParameterGroups.PK, tableGroupsToDeactivateIds);
                 // A zero row count means none of the collected groups could be updated; this is
                 // raised as ParameterGroupNotFound instead of silently sending the change notice.
@@ -184,13 +184,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         private int SaveParameterGroup(ParameterGroup group, int? classId, int? catalogFolderId, ImportContext importContext, bool renameTableIfExists,
             out bool isAdded)
         {
-            if (group.GroupType == ParameterGroupType.StructureGroup && group.ActivityStatus == GroupActivityStatus.Normal) // для иерархии - только несуществующая
+            if (group.GroupType == ParameterGroupType.HierarchyTable && group.ActivityStatus == GroupActivityStatus.Normal) // для иерархии - только несуществующая
                 throw Fault.Build(FaultType.DataObjectGroupCanNotBeUsed, null);
 
             bool createNewGroup = group.Key.IsEmpty;
             SaveParameterGroupToDB(group, classId.HasValue ? new GuidKey(classId.Value) : null, catalogFolderId, importContext, renameTableIfExists, ref createNewGroup);
 
-            if (group.GroupType == ParameterGroupType.StructureGroup && group.Key.Id > 0 && createNewGroup)
+            if (group.GroupType == ParameterGroupType.HierarchyTable && group.Key.Id > 0 && createNewGroup)
                 NotificationManager.Notify(NotificationType.ReferenceGroupChanged, group.Key.Id, ChangeType.Added, ClientViewId);
 
             isAdded = createNewGroup;
@@ -211,12 +211,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             // The same Used check applies here, but the caller states whether the group is new
             // instead of having it derived from an empty key.
-            if (group.GroupType == ParameterGroupType.StructureGroup && group.ActivityStatus == GroupActivityStatus.Normal) // для иерархии - только несуществующая
+            if (group.GroupType == ParameterGroupType.HierarchyTable && group.ActivityStatus == GroupActivityStatus.Normal) // для иерархии - только несуществующая
                 throw Fault.Build(FaultType.DataObjectGroupCanNotBeUsed, null);
 
             SaveParameterGroupToDB(group, classGuidKey, catalogFolderId, importContext, renameTableIfExists, ref createNewGroup);
 
-            if (group.GroupType == ParameterGroupType.StructureGroup && group.Key.Id > 0 && createNewGroup)
+            if (group.GroupType == ParameterGroupType.HierarchyTable && group.Key.Id > 0 && createNewGroup)
                 NotificationManager.Notify(NotificationType.ReferenceGroupChanged, group.Key.Id, ChangeType.Added, ClientViewId);
 
             return group.Key.Id;

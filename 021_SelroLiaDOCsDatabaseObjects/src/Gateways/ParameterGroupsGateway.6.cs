@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var hierarchyGroup = new ParameterGroup
             {
                 TableName = masterGroup.TableName + ParameterGroupsGateway._hierarchy,
-                ActivityStatus = GroupActivityStatus.None,
+                ActivityStatus = GroupActivityStatus.NeedRegenerate,
                 GroupType = ParameterGroupType.HierarchyTable,
                 Caption = masterGroup.Caption,
                 MasterGroupId = masterGroup.Key.Id,
@@ -180,7 +180,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 throw new ArgumentNullException( "TableName" );
             }
 
-            if (group.LinkType == LinkType.AnyReferenceLink)
+            if (group.LinkType == LinkType.AnyReference)
             {
                 // Links to any reference get a stub table name from the factory, so the
                 // reserved-name and occupancy checks do not apply to them.

@@ -340,7 +340,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				if (deletingGroup.IsTable)
 				{
-					if (deletingGroup.ActivityStatus == GroupActivityStatus.Archive)
+					if (deletingGroup.ActivityStatus == GroupActivityStatus.AccessDenied)
 					{
 						throw Fault.Build(FaultType.ObjectIsArchived);
 					}

@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
               // A UsingTheObject group is only included once it is Completed. Every other group
               // type is always included, and all the id and guid lists below come from this same
               // filter.
-              var ordGroups = parameterGroups.Where(x => x.GroupType != ParameterGroupType.UsingTheObject || (x.ActivityStatus == GroupActivityStatus.Completed));
+              var ordGroups = parameterGroups.Where(x => x.GroupType != ParameterGroupType.Reference || (x.ActivityStatus == GroupActivityStatus.Normal));
               foreach (ParameterGroup group in ordGroups)
               {
                   BuildDropGroupExtendedParametersBatch(group, batch);
@@ -95,15 +95,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                       batch.AddQuery(drop);
                   }
 
-                  if (group.HierarchyType == ParameterGroupHierarchyType.PersistentLinks ||
-                      group.HierarchyType == ParameterGroupHierarchyType.TemporaryLinks)
+                  if (group.HierarchyType == ParameterGroupHierarchyType.Complex ||
+                      group.HierarchyType == ParameterGroupHierarchyType.Complex)
                   {
                     // These ids are used only after the batch has executed, to clear access-rights
                     // and child-object caches.
                     hierarchyGroupsToRemove.Add(group.Key.Id);
                   }
 
-                  if (group.IsLink && group.LinkType == LinkType.Cross)
+                  if (group.IsLink && group.LinkType == LinkType.AnyReference)
                   {
                       // ТАБЛИЦА CROSSLINKS
                       var query = DeleteQueryBuilder.Create(SystemTables.CrossLinks, Database)

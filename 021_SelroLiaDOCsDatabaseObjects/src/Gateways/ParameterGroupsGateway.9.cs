@@ -107,13 +107,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         switch( group.GroupType )
         {
           case ParameterGroupType.Reference:
-          case ParameterGroupType.Project:
-          case ParameterGroupType.Multiple:
             FillReferenceParameters( group, groupsParameters, groupsIndexes, groupsWithEvents );
             break;
 
-          case ParameterGroupType.Document:
-          case ParameterGroupType.File:
+          case ParameterGroupType.Table:
             FillGroupParameters( group, groupsParameters );
             break;
 
@@ -153,7 +150,6 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
       switch( group.GroupType )
       {
         case ParameterGroupType.Reference:
-        case ParameterGroupType.Project:
           if( group.UseAllSignatureTypes )
           {
             if( cachedSignatures == null )
@@ -428,7 +424,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
       if( group == null )
         throw new ArgumentNullException( nameof( group ) );
 
-      while( group.GroupType != ParameterGroupType.Reference && group.GroupType != ParameterGroupType.Multiple )
+      while( group.GroupType != ParameterGroupType.Reference )
       {
         if( group.MasterGroupId == 0 )
           throw new InvalidOperationException();

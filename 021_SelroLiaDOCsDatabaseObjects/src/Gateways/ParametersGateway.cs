@@ -216,7 +216,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				?? throw Fault.Build( FaultType.ParameterGroupNotFound );
 			parameterGroupsGateway.CheckSaveParameterGroupAccess( targetParameterGroup );
 
-			if( targetParameterGroup.ActivityStatus == GroupActivityStatus.Passive )
+			if( targetParameterGroup.ActivityStatus == GroupActivityStatus.NeedRegenerate )
 				throw Fault.Build( FaultType.ReferenceIsNotActiveError );
 
 			ParameterInfo structureLogPreparedParameter = null;
@@ -1144,7 +1144,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var parameterGroup = parameterGroupsGateway.GetParameterGroup( parameterInfo.GroupId, true, true, true ) ?? throw Fault.Build( FaultType.ParameterGroupNotFound );
 			parameterGroupsGateway.CheckSaveParameterGroupAccess( parameterGroup );
 
-			if( parameterGroup.ActivityStatus == GroupActivityStatus.Passive )
+			if( parameterGroup.ActivityStatus == GroupActivityStatus.NeedRegenerate )
 				throw Fault.Build( FaultType.ReferenceIsNotActiveError );
 
 			_parametersWriterWrapper.DeleteParameterInfo( this, parameterGroup, parameterInfo );

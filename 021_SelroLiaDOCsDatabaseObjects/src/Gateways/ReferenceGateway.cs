@@ -201,7 +201,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				var gateway = new ParameterGroupsGateway(this);
 
 				var link = gateway.GetParameterGroup(linkId, true);
-				if (link == null || !link.IsLink || link.LinkType == LinkType.Virtual)
+				if (link == null || !link.IsLink || link.LinkType == LinkType.SearchQuery)
 					return false;
 
 				var masterGroup = gateway.GetParameterGroup(link.MasterGroupId, true);
@@ -798,7 +798,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					if (paramInfo.GroupId != group.Key.Id)
 					{
 						group = parameterGroupsGateway.GetParameterGroup(paramInfo.GroupId, true);
-						if (group == null || group.MasterGroupId != this.Group.Key.Id || group.GroupType != ParameterGroupType.Collection)
+						if (group == null || group.MasterGroupId != this.Group.Key.Id || group.GroupType != ParameterGroupType.TableOneToMany)
 							continue;
 
 						if (!groupsAdded.ContainsKey(paramInfo.GroupId))

@@ -191,7 +191,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var group = groupsGateway.GetParameterGroup(linkId);
 			// Table groups and reference-to-set links return an empty list, because the master and
 			// slave key fields are not used for them.
-			if (group.IsTable || group.LinkType == LinkType.ReferenceToSet)
+			if (group.IsTable || group.LinkType == LinkType.SearchQuery)
 				return result;
 
 			select.AddField(LinkSystemFields.MasterID)
@@ -255,7 +255,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				var group = groupsGateway.GetParameterGroup(linkID);
 				// Table groups and reference-to-set links return an empty list, as in
 				// LoadSimpleLinks.
-				if (group.IsTable || group.LinkType == LinkType.ReferenceToSet)
+				if (group.IsTable || group.LinkType == LinkType.SearchQuery)
 					return result;
 
 				SelectQueryBuilder views = null;

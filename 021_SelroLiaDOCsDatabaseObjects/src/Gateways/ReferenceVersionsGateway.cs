@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             ParameterGroupsGateway gateway = new ParameterGroupsGateway(this);
             // An unknown group id throws here, so ParameterGroup is never null after construction.
             this.ParameterGroup = gateway.GetParameterGroup(groupId) ?? throw Fault.Build(FaultType.InvalidFieldValue, $"groupId = {groupId}");
-            if (!this.ParameterGroup.GroupType.OneOf(ParameterGroupType.Reference, ParameterGroupType.LifeCycle))
+            if (!this.ParameterGroup.GroupType.OneOf(ParameterGroupType.Reference))
                 throw new InvalidOperationException(this.ParameterGroup.GroupType.EnumToString());
         }
 
@@ -79,7 +79,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             }
 
             //для жц учитываем дату модификации ссылки
-            if (this.ParameterGroup.GroupType.OneOf(ParameterGroupType.Reference, ParameterGroupType.LifeCycle))
+            if (this.ParameterGroup.GroupType.OneOf(ParameterGroupType.Reference))
             {
                 query.WithTerm(SystemFields.EditingDateTime, "<=", query.EscapeDateTimeAsIs(editDateTime));
             }

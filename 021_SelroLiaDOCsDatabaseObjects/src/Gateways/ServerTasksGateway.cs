@@ -329,7 +329,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
         private string BuildHierarchyQuery(SelectQueryBuilder selectQuery, ParameterGroup referenceGroup, ParameterGroupsGateway pgGateway, int objectId)
         {
-            ParameterGroup hierarchyGroup = referenceGroup.HierarchyType == ParameterGroupHierarchyType.UserParameters
+            ParameterGroup hierarchyGroup = referenceGroup.HierarchyType == ParameterGroupHierarchyType.Complex
                 ? pgGateway.GetHierarchyGroup((referenceGroup.Key as PrimaryKey).Id, false)
                 : referenceGroup;
 

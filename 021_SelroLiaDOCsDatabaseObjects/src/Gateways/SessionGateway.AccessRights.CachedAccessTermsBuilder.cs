@@ -342,7 +342,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Direction conditions are added only for hierarchical groups whose access-direction
 			// option is present and not "0".
-			if( parameterGroup.HierarchyType.OneOf( ParameterGroupHierarchyType.Hierarchial, ParameterGroupHierarchyType.LinkedHierarchial ) &&
+			if( parameterGroup.HierarchyType.OneOf( ParameterGroupHierarchyType.Simple, ParameterGroupHierarchyType.Complex ) &&
 				( groupOptions != null ) && groupOptions.TryGetValue( AccessRightsCache.arc_AccessDirection.EnumToString(), out string value ) && value != Field0 )
 			{
 

@@ -1240,7 +1240,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						join.On.AddTerm( masterGroup, SystemFields.ObjectID, OperationType.Equal, currGroup, SystemFields.MasterObjectID );
 						join.On.AddTerm( masterGroup, SystemFields.VersionNumber, OperationType.Equal, currGroup, SystemFields.VersionNumber );
 
-						if ( masterGroup.GroupType == ParameterGroupType.ReferenceRevisions )
+						if ( masterGroup.GroupType == ParameterGroupType.Reference )
 						{
 							if (version == 0)
 								selectQuery.Where.AddTerm(masterGroup, SystemFields.ActualVersion, OperationType.Equal, 1);

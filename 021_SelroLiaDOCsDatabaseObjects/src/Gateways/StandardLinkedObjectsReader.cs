@@ -224,12 +224,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// no query.
 			switch (masterReference.GroupType)
 			{
-				case ParameterGroupType.Document:
-				case ParameterGroupType.Directory:
+				case ParameterGroupType.Reference:
 					switch (slaveReference.GroupType)
 					{
-						case ParameterGroupType.Document:
-						case ParameterGroupType.Directory:
+						case ParameterGroupType.Reference:
 							break;
 						default: return null;
 					}

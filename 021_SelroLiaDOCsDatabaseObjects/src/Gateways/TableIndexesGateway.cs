@@ -44,15 +44,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 			if (parameterGroup.IsLink)
 			{
-				if (parameterGroup.IsCorruptedLink || parameterGroup.LinkVisibility == LinkVisibility.None || parameterGroup.LinkType == LinkType.BackwardReferenceHiding)
+				if (parameterGroup.IsCorruptedLink || parameterGroup.LinkVisibility == LinkVisibility.None || parameterGroup.LinkType == LinkType.Undefined)
 				{
 					return false;
 				}
 				// Проверка не системная ли группа (ParameterGroupType == 4) содержится в ссылке.
 				ParameterGroup firstParent = groupsGateway.GetParameterGroup(parameterGroup.MasterGroupId, true);
 				ParameterGroup secondParent = groupsGateway.GetParameterGroup(parameterGroup.SlaveGroupId, true);
-				if (firstParent == null || secondParent == null || firstParent.GroupType == ParameterGroupType.System ||
-					secondParent.GroupType == ParameterGroupType.System)
+				if (firstParent == null || secondParent == null || firstParent.GroupType == ParameterGroupType.HierarchyTable ||
+					secondParent.GroupType == ParameterGroupType.HierarchyTable)
 				{
 					return false;
 				}

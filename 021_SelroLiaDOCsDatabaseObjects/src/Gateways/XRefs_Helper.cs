@@ -233,7 +233,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 
 			// Вынесенный случай развязки
-			if (linkGroup.LinkType == LinkType.Crossed)
+			if (linkGroup.LinkType == LinkType.AnyReference)
 			{
 				// Требуется право на доступ к выборке данных (а также одновременный доступ)
 				return (masterGroup.CheckAccess & CheckObjectsAccessRights) == CheckObjectsAccessRights && SupportsLinkedAccesses(linkGroup, masterGroup);
@@ -270,7 +270,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 
 			// Вынесенный случай развязки
-			if (linkGroup.LinkType == LinkType.Crossed)
+			if (linkGroup.LinkType == LinkType.AnyReference)
 			{
 				// Требуется право на доступ к изменению данных
 				return
@@ -343,8 +343,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							(int)AccessRightsToGroups.LinkedMaster,
 							(int)AccessRightsToGroups.LinkedSlave);
 					query.AddField(session.GetFieldName(String.Empty, sqlField, String.Empty));
-					query.Where.AddTerm(Fields.ParameterGroups.Type, "=", query.Escape((int)ParameterGroupType.CrossedLinksType));
-					query.Where.AddTerm(Fields.ParameterGroups.LinkType, "<>", query.Escape((int)LinkType.None));
+					query.Where.AddTerm(Fields.ParameterGroups.Type, "=", query.Escape((int)ParameterGroupType.Link));
+					query.Where.AddTerm(Fields.ParameterGroups.LinkType, "<>", query.Escape((int)LinkType.Undefined));
 					// The filter keeps only groups with at least one of the bidirectional flag
 					// bits set, written per server dialect.
 					if (session.DatabaseServer == DatabaseServerType.Oracle)
@@ -984,7 +984,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			ParameterGroupCollection groups = gateway.GetParameterGroupTree(new GuidKey(referenceID, Guid.Empty), refsOnly ? ParameterGroupsGateway.IncludeSlaveLinks.References : ParameterGroupsGateway.IncludeSlaveLinks.None, true);
 			// Without refsOnly a crossed-links group may also be returned, because link ids are
 			// looked up here as well as reference ids.
-			ParameterGroup group = refsOnly ? groups.Find(delegate(ParameterGroup item) { return item.GroupType == ParameterGroupType.ReferenceType; }) : groups.Find(delegate(ParameterGroup item) { return item.GroupType == ParameterGroupType.ReferenceType || item.GroupType == ParameterGroupType.CrossedLinksType; });
+			ParameterGroup group = refsOnly ? groups.Find(delegate(ParameterGroup item) { return item.GroupType == ParameterGroupType.Reference; }) : groups.Find(delegate(ParameterGroup item) { return item.GroupType == ParameterGroupType.Reference || item.GroupType == ParameterGroupType.Link; });
 			if (group != null && cache != null)
 			{
 				// The cache is filled under the found group's id, which for a tree lookup may
@@ -1021,7 +1021,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			insertQuery.Select.Distinct = true;
 			// Ordinary link tables skip rows marked for delete; CrossLinks rows are filtered to
 			// the current master group and to rows not deleted by a change list.
-			if (linkGroup.LinkType != LinkType.Crossed)
+			if (linkGroup.LinkType != LinkType.AnyReference)
 			{
 				insertQuery.Select.Where.AddTerm(database.GetFieldName(linksTableAlias), LinkSystemFields.IsForDelete, "=", 0);
 			}
@@ -1044,7 +1044,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				insertQuery.AddInsertField(database.GetFieldName(Fields.xAccessRights.StageID));
 
 				insertQuery.Select.AddField(database.GetFieldName(String.Empty, ((int)AccessTypeID.Link).ToString(), Fields.xAccessRights.AccessTypeID.EnumToString()));
-				if (linkGroup.LinkType != LinkType.Crossed)
+				if (linkGroup.LinkType != LinkType.AnyReference)
 				{
 					insertQuery.Select.AddField(database.GetFieldName(String.Empty, linksSlaveGroup.Key.Id.ToString(), Fields.xAccessRights.ReferenceID.EnumToString()));
 				}
@@ -1055,7 +1055,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				insertQuery.Select.AddField(database.GetFieldName(linksTableAlias, isReverse ? database.GetFieldName(Fields.CrossLinks.MasterID) : database.GetFieldName(Fields.CrossLinks.SlaveID), Fields.xAccessRights.ObjectID.ToString()));
 
-				if (linkGroup.LinkType != LinkType.Crossed)
+				if (linkGroup.LinkType != LinkType.AnyReference)
 				{
 					insertQuery.Select.AddField(database.GetFieldName(String.Empty, linksMasterGroup.Key.Id.ToString(), Fields.xAccessRights.xReferenceID.EnumToString()));
 				}
@@ -1118,7 +1118,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				List<ParameterGroup> groups = gateway.GetParameterGroupTree(new GuidKey(referenceID, Guid.Empty), ParameterGroupsGateway.IncludeSlaveLinks.All, true);
 
 				// Кэш основной группы
-				ParameterGroup masterGroup = groups.Find(delegate(ParameterGroup group) { return group.GroupType == ParameterGroupType.ReferenceType; });
+				ParameterGroup masterGroup = groups.Find(delegate(ParameterGroup group) { return group.GroupType == ParameterGroupType.Reference; });
 				cache[referenceID] = masterGroup;
 
 				// Очистка записей от невалидных развязок (предварительно)
@@ -1144,7 +1144,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					ParameterGroup linkGroup = group2LinksGroups[iLinkedGroup];
 					// Имя проверяемой таблицы
-					string tableName = (linkGroup.LinkType != LinkType.Crossed) ? linkGroup.TableName : SystemTables.CrossLinks.ToString();
+					string tableName = (linkGroup.LinkType != LinkType.AnyReference) ? linkGroup.TableName : SystemTables.CrossLinks.ToString();
 					// Загрузка групп
 					ParameterGroup masterLinkGroup = GetParameterGroup(database, linkGroup.MasterGroupId, cache);
 					ParameterGroup slaveLinkGroup = GetParameterGroup(database, linkGroup.SlaveGroupId, cache);

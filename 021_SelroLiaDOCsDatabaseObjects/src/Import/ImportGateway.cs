@@ -159,7 +159,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
         // saved.
         if (context.IsMergeMode)
         {
-          if (sourceGroup.GroupType == ParameterGroupType.ObjectsReference)
+          if (sourceGroup.GroupType == ParameterGroupType.Reference)
           {
             var targetGroup = ParameterGroupsGateway.GetParameterGroup(sourceGroup.Key.Guid, false);
             if (targetGroup != null)
@@ -168,7 +168,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
         }
         else
         {
-          sourceGroup.ActivityStatus = GroupActivityStatus.NonEnabled;
+          sourceGroup.ActivityStatus = GroupActivityStatus.NeedRegenerate;
 
           foreach (var parameter in sourceGroup.Parameters)
             parameter.ActivityStatus = ParameterActivityStatus.NonEnabled;
@@ -311,7 +311,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
         foreach (var parameter in sourceGroup.Parameters)
           ParameterInfoValidator.ReplaceImportedFirstStage(parameter, context);
 
-        if (sourceGroup.GroupType == ParameterGroupType.ObjectsReference && destinationGroup != null && captions != null)
+        if (sourceGroup.GroupType == ParameterGroupType.Reference && destinationGroup != null && captions != null)
         {
           captions.SetType(sourceGroup.Key.Guid, context.LoopMode != SetupLoopMode.SecondStage ? ReferenceImportType.Update : context.GetLoopGroupImportType(destinationGroup.Key.Guid));
         }
@@ -328,7 +328,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
         }
 
         int? activeParentId = null;
-        if (sourceGroup.GroupType == ParameterGroupType.ObjectsReference)
+        if (sourceGroup.GroupType == ParameterGroupType.Reference)
         {
           int catalogId = context.FindGroupFolder(sourceGroup.Key.Guid);
           if (catalogId != 0)
@@ -344,7 +344,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
           }
         }
 
-        sourceGroup.ActivityStatus = GroupActivityStatus.NonEnabled;
+        sourceGroup.ActivityStatus = GroupActivityStatus.NeedRegenerate;
 
         // Для агрегаторов нужно использовать права из базы (точки расширения могли изменить права доступа)
         int checkAccess = destinationGroup != null && destinationGroup.CheckAccess > 0 ? destinationGroup.CheckAccess : sourceGroup.CheckAccess;
@@ -405,7 +405,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
             ImportDataReferenceSettings groupSettings = null;
 
-            if (sourceGroup.GroupType == ParameterGroupType.ObjectsLinks)
+            if (sourceGroup.GroupType == ParameterGroupType.Link)
             {
               ParameterGroup masterGroup = sourceGroups.FirstOrDefault(gr => gr.Key.Id == sourceGroup.MasterGroupId);
               if (masterGroup != null)
@@ -510,7 +510,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
         UpdateEvents(context, group);
 
-        if (sourceGroup.GroupType == ParameterGroupType.ObjectsReference || sourceGroup.GroupType == ParameterGroupType.ClassesCollection)
+        if (sourceGroup.GroupType == ParameterGroupType.Reference)
           context.RegisterMasterGroup(group.Key.Id);
       }
     }
@@ -1678,7 +1678,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
     private static IEnumerable<IReadOnlyCollection<ReferenceDataObject>> BuildLevelPackets(
       IReadOnlyCollection<ReferenceDataObject> dataObjects, ParameterGroup parameterGroup)
     {
-      if (parameterGroup.HierarchyType == ParameterGroupHierarchyType.Flat)
+      if (parameterGroup.HierarchyType == ParameterGroupHierarchyType.None)
         return new LevelPacketEnumerable(dataObjects);
 
       return ListToHierarchyLevelsUnwrapper.Build(
@@ -2164,7 +2164,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
         if (!referenceGroups.TryGetValue(groupId, out bool isReference))
         {
           var group = ParameterGroupsGateway.GetParameterGroup(groupId, true);
-          referenceGroups.Add(groupId, isReference = group.GroupType == ParameterGroupType.ObjectsReference);
+          referenceGroups.Add(groupId, isReference = group.GroupType == ParameterGroupType.Reference);
         }
 
         if (isReference)

@@ -60,7 +60,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 							// Hierarchy types are registered from the full source set, before any
 							// filtering by settings.
-							context.RegisterImportingReferenceHierarchyTypes(sourceGroups.Where(x => x.GroupType == ParameterGroupType.ReferenceVersion));
+							context.RegisterImportingReferenceHierarchyTypes(sourceGroups.Where(x => x.GroupType == ParameterGroupType.HierarchyTable));
 
 							// In settings mode only groups named by a matching setting are kept. A
 							// setting whose ReferenceGuid matches no master group adds nothing. A
@@ -79,7 +79,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 									{
 										filteredParameterGroup.Add(masterGroup);
 
-										var modelGroup = sourceGroups.FirstOrDefault(gr => gr.MasterGroupId == masterGroup.Key.Id && gr.GroupType == ParameterGroupType.Model);
+										var modelGroup = sourceGroups.FirstOrDefault(gr => gr.MasterGroupId == masterGroup.Key.Id && gr.GroupType == ParameterGroupType.Table);
 										if (modelGroup != null)
 										{
 											filteredParameterGroup.Add(modelGroup);
@@ -95,7 +95,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 												filteredParameterGroup.AddRange(sourceGroups.Where(gr => gr.Key.Guid == parameterGroup.Guid));
 											}
 										else
-											filteredParameterGroup.AddRange(sourceGroups.Where(gr => gr.GroupType == ParameterGroupType.Replica));
+											filteredParameterGroup.AddRange(sourceGroups.Where(gr => gr.GroupType == ParameterGroupType.Table));
 
 										//Добавление Вложений
 										if (setting.Links != null)
@@ -300,7 +300,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 		{
 			// Before version 22, replica indexes belonged to the master group, so each index is
 			// moved onto MasterGroupId before saving.
-			if (_currentSchemaVersion < 22 && group.GroupType == ParameterGroupType.Replica)
+			if (_currentSchemaVersion < 22 && group.GroupType == ParameterGroupType.Table)
 			{
 				var indexesGateway = new IndexesGateway(this);
 

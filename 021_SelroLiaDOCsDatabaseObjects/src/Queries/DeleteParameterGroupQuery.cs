@@ -32,7 +32,7 @@ public class DeleteParameterGroupQuery : Query
         _tableName = Table(group);
         // Only sections and blocks carry a foreign key to their master group, whose trigger is
         // dropped on Oracle.
-        if (group.GroupType == ParameterGroupType.Section || group.GroupType == ParameterGroupType.Block)
+        if (group.GroupType == ParameterGroupType.Table || group.GroupType == ParameterGroupType.TableOneToMany)
         {
             _masterGroupForeignKey = DbSystemObjectsNameFactory.ForeignKey(
                 databaseGateway.Schema,

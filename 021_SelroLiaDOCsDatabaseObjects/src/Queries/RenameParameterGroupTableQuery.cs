@@ -122,7 +122,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Queries
         private void RenameOracleLinkTableTrigger()
         {
             // Only link and object-link groups carry the update trigger that is rebuilt here.
-            if (!Group.GroupType.OneOf(ParameterGroupType.LinkGroup, ParameterGroupType.ObjectLinkGroup))
+            if (!Group.GroupType.OneOf(ParameterGroupType.Link))
                 return;
             
             var gateway = _groupsGateway.Database;

@@ -263,12 +263,12 @@ namespace SelroLia.DOCs.DatabaseObjects.ServerEvents
 
                 switch (group.HierarchyType)
                 {
-                    case ParameterGroupHierarchyType.AllElements:
+                    case ParameterGroupHierarchyType.Simple:
                         return CheckParents(childId, parentId, group);
 
                     // For HierarchyIn the links live in a separate hierarchy group, which is what
                     // CheckParents must walk instead of the referenced group.
-                    case ParameterGroupHierarchyType.HierarchyIn:
+                    case ParameterGroupHierarchyType.Complex:
                         var hierarchyGroup = groupProvider.GetHierarchyGroup(group.Key.Id, false);
                         return CheckParents(childId, parentId, hierarchyGroup);
 

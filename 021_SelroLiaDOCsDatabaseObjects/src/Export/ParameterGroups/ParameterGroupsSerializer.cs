@@ -59,7 +59,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.ParameterGroups
                 // this table is written.
                 properties = parameterGroupSettings?.Properties;
 
-                if ( parameterGroup.GroupType == ParameterGroupType.ObjectsList )
+                if ( parameterGroup.GroupType == ParameterGroupType.TableOneToMany )
                 {
                     // An objects-list table is skipped only when table settings exist and either
                     // the list is empty or it has no entry for this table. With null table
@@ -116,12 +116,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.ParameterGroups
 
             // DefaultParameterId is forced only for reference-object and hierarchical groups;
             // other group types never write it.
-            if ( parameterGroup.GroupType == ParameterGroupType.ReferenceObjects || parameterGroup.GroupType == ParameterGroupType.Нierarchical )
+            if ( parameterGroup.GroupType == ParameterGroupType.Reference || parameterGroup.GroupType == ParameterGroupType.HierarchyTable )
             {
                 _writer.WriteForcedAttribute( "DefaultParameterId", parameterGroup.DefaultParameterId );
             }
 
-            _writer.WriteAttribute( "HierarchyType", parameterGroup.HierarchyType, ParameterGroupHierarchyType.StructureDefaults );
+            _writer.WriteAttribute( "HierarchyType", parameterGroup.HierarchyType, ParameterGroupHierarchyType.None );
             _writer.WriteAttribute( "SupportsClasses", parameterGroup.SupportsClasses );
             _writer.WriteAttribute( "SupportsDesktop", parameterGroup.SupportsDesktop, _isIncrementalMode, canWrite( ParameterGroupProperties.SupportsDesktop ) );
             _writer.WriteAttribute( "SupportsRecycleBin", parameterGroup.SupportsRecycleBin, _isIncrementalMode, canWrite( ParameterGroupProperties.SupportsRecycleBin ) );

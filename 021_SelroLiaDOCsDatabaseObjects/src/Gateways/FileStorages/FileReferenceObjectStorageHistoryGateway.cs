@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.FileStorages
 		/// </summary>
 		private static void Validate(ParameterGroup parameterGroup)
 		{
-			if (parameterGroup.ActivityStatus == GroupActivityStatus.Deleted)
+			if (parameterGroup.ActivityStatus == GroupActivityStatus.NeedRegenerate)
 			{
 				throw Fault.Build(FaultType.GroupDeletedFault, parameterGroup.Caption);
 			}

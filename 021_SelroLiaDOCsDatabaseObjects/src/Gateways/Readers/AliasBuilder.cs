@@ -177,8 +177,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				switch (group.GroupType)
 				{
 					// The ternary picks the same "g" prefix whichever way it goes.
-					case ParameterGroupType.ComplexList:
-						return group.HierarchyType != ParameterGroupHierarchyType.MasterDetail
+					case ParameterGroupType.HierarchyTable:
+						return group.HierarchyType != ParameterGroupHierarchyType.Simple
 								? BuildForComplexHierarchyTable(groupId)
 								: BuildForComplexHierarchy(groupId);
 					// Index 0 is the start of a path, so a table group there keeps the plain "g"

@@ -40,7 +40,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// hard-linked; otherwise the reader reports empty results and builds no query.
 			if (
 				parentGroup.GroupType != ParameterGroupType.HierarchyTable &&
-				parentGroup.HierarchyType != ParameterGroupHierarchyType.HardLinked
+				parentGroup.HierarchyType != ParameterGroupHierarchyType.Complex
 				)
 			{
 				_returnEmpty = true;
@@ -155,7 +155,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 			var groupId = GetIsMasterGroup(parentGroup, _reader.LinkGroup) ? _reader.LinkGroup.MasterGroupId : _reader.LinkGroup.SlaveGroupId;
 			var group2 = GroupsGateway.GetParameterGroup(groupId, true);
-			var beginEndGroup = group2.GroupType == ParameterGroupType.BeginningEnd;
+			var beginEndGroup = group2.GroupType == ParameterGroupType.HierarchyTable;
 
 			// Without any-reference links, only the objects in the current queue batch are
 			// matched; otherwise a linked-objects subquery is used.
@@ -201,17 +201,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 		private bool GetIsMasterGroup(ParameterGroup group, ParameterGroup linkGroup)
 		{
-			if (linkGroup.LinkType == LinkType.StayInsideHierarchy)
+			if (linkGroup.LinkType == LinkType.Undefined)
 			{
 				return false;
 			}
 
-			if (group.GroupType == ParameterGroupType.ReferenceToObjects)
+			if (group.GroupType == ParameterGroupType.HierarchyTable)
 			{
 				return group.MasterGroupId == linkGroup.MasterGroupId;
 			}
 
-			if (group.HierarchyType == ParameterGroupHierarchyType.HardLinked)
+			if (group.HierarchyType == ParameterGroupHierarchyType.Complex)
 			{
 				var complexHierarchyGroup = GroupsGateway.GetHierarchyGroup(group.Key.Id, false);
 				return group.Key.Id == linkGroup.MasterGroupId || complexHierarchyGroup.Key.Id == linkGroup.MasterGroupId;

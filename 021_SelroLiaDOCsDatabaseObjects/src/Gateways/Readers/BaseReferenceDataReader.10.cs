@@ -341,7 +341,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if (isFailedOptimizedByLinkFilter || isLinkedObjectType)
 			{
 				bool parameterIsRemarks = isLinkedObjectType || currentGroupType is ParameterGroupType.Link or
-						ParameterGroupType.Reference or ParameterGroupType.ExternalObject;
+						ParameterGroupType.Reference;
 
 				if (parameterIsRemarks || currentGroup.Key.Guid == SystemParameterGroups.Remarks)
 				{
@@ -552,7 +552,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if (isFailedOptimizedByLinkFilter || isLinkedObjectType)
 			{
 				bool parameterIsRemarks = isLinkedObjectType || currentGroupType is ParameterGroupType.Link or
-						ParameterGroupType.Reference or ParameterGroupType.ExternalObject;
+						ParameterGroupType.Reference;
 
 				if (parameterIsRemarks || currentGroup.Key.Guid == SystemParameterGroups.Remarks)
 				{

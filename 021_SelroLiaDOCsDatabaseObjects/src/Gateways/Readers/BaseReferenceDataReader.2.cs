@@ -42,7 +42,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 		internal bool NeedBuildRevisionTerms(ParameterGroup mainGroup)
 		{
-			return this.HasSelectRevisionTerms && mainGroup.HierarchyType == ParameterGroupHierarchyType.Documents && this.SupportsRevisionSelection;
+			return this.HasSelectRevisionTerms && mainGroup.HierarchyType == ParameterGroupHierarchyType.Complex && this.SupportsRevisionSelection;
 		}
 
 		protected void AddSearchQuery(SelectQueryBuilder mainQuery, ParameterGroup mainGroup)
@@ -107,7 +107,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 							continue;
 
 						Join? join;
-						if (slaveGroup == null && auxiliaryGroup.GroupType == ParameterGroupType.AttachmentTable)
+						if (slaveGroup == null && auxiliaryGroup.GroupType == ParameterGroupType.TableOneToMany)
 						{
 							join = mainQuery.GetJoinByAlias(this.Alias(auxiliaryGroup));
 						}
@@ -328,12 +328,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 						// an object group.
 						if (linkGroup?.IsLink == true)
 							linkGroup = GroupsGateway.GetParameterGroup(mainGroup.Key!.Id == linkGroup.MasterGroupId ? linkGroup.SlaveGroupId : linkGroup.MasterGroupId, true);
-						if (linkGroup?.GroupType == ParameterGroupType.AttachmentTable)
+						if (linkGroup?.GroupType == ParameterGroupType.TableOneToMany)
 							linkGroup = GroupsGateway.GetMasterGroup(linkGroup);
 						if (linkGroup != null)
 						{
 							NonRecursiveQueryInitializersFactory.GetDigitalStructureInitializer(this, linkGroup, linkedConfigurationSettingsTerms!).
-								BuildLegacyQueries(query, null, true, linkGroup.HierarchyType == ParameterGroupHierarchyType.Documents, filter.UseInstanceConfigurationTerms);
+								BuildLegacyQueries(query, null, true, linkGroup.HierarchyType == ParameterGroupHierarchyType.Complex, filter.UseInstanceConfigurationTerms);
 						}
 					}
 				}
@@ -416,7 +416,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				KeyField = Field(SystemFields.Id),
 			};
 
-			if (mainGroup.HierarchyType == ParameterGroupHierarchyType.Documents
+			if (mainGroup.HierarchyType == ParameterGroupHierarchyType.Complex
 				&& ComplexHierarchyLevelObjectsType == ComplexHierarchyLevelObjectsType.None)
 			{
 				ParameterGroup? valueGroup = GroupsGateway.GetHierarchyGroup(mainGroup.Key!.Id, false);

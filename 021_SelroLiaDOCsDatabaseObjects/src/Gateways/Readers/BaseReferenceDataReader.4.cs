@@ -428,7 +428,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 					// The hierarchy type of the group at the recursive path index decides whether
 					// the non-recursive pre/post reader engine applies.
-					var usePrePostReaderQueriesEngine = context.PathItemsInfo.PreparedParameterGroups[context.PathItemsInfo.RecursiveFilterPathIndex].HierarchyType == ParameterGroupHierarchyType.Table;
+					var usePrePostReaderQueriesEngine = context.PathItemsInfo.PreparedParameterGroups[context.PathItemsInfo.RecursiveFilterPathIndex].HierarchyType == ParameterGroupHierarchyType.None;
 
 					var useCompositeFilterQuery = (usePrePostReaderQueriesEngine && QueryData.UseNonRecursiveCompositeQuery) ||
 						QueryData.CanUsePrePostReaderQueriesEngineForSpecialCases(context.Term);
@@ -451,7 +451,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				{
 					// A null parent value on an item hierarchy means root-level objects, which
 					// store parent 0, so IS NULL becomes = 0 and IS NOT NULL becomes <> 0.
-					if(secondOperand.Value == null && currentGroup.HierarchyType == ParameterGroupHierarchyType.Item)
+					if(secondOperand.Value == null && currentGroup.HierarchyType == ParameterGroupHierarchyType.Simple)
 					{ // если значение фильтра для родителя равно null, значит нужны объекты корневого уровня, т.е. у которых родитель пуст или сами родители
 						secondOperand.Value = (DynamicData)0;
 						searchTerm.Operation = searchTerm.Operation == OperationType.Is

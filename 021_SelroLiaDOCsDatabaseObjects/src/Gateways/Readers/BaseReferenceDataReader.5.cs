@@ -735,7 +735,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                         // Generic and subordinate groups may need a term for
                                         // parameters that fall back to a default value. When such
                                         // a term is added, the filter is redirected into it.
-                                        if (searchResultGroupType == ParameterGroupType.Generic || searchResultGroupType == ParameterGroupType.Subordinate)
+                                        if (searchResultGroupType == ParameterGroupType.Table || searchResultGroupType == ParameterGroupType.TableOneToMany)
                                         {
                                             var target = termBlockInWhere;
                                             object wrappedValue = value;

@@ -128,8 +128,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				// of joining the target group.
 				bool isArchiveRequired = AccessGateway.Session.Access.IsAdministrator
 					&& isTerm && i > groupIndex && isLastGroupIndex && field.SystemField == SystemFields.ObjectID
-					&& searchFieldResult.Group.IsPlainLink && group.GroupType is ParameterGroupType.PlainTable
-						or ParameterGroupType.PlainWithoutParams;
+					&& searchFieldResult.Group.IsPlainLink && group.GroupType is ParameterGroupType.Table
+						or ParameterGroupType.TableOneToMany;
 
 				// The shortcut also requires a target with no recycle bin, no desktop link and no
 				// object-instance storage, so no join to it is needed for visibility rules.
@@ -200,7 +200,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 								// A negative id on a system parameter group marks the reverse
 								// direction. The "R" prefix keeps that join's alias apart from the
 								// forward one.
-								if (group.GroupType == ParameterGroupType.SystemParameter && prevGroupId < 0)
+								if (group.GroupType == ParameterGroupType.Link && prevGroupId < 0)
 									aliasBuffer = "R" + aliasBuffer;
 
 								searchFieldResult.Alias += aliasBuffer;
@@ -588,7 +588,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			{
 				var systemField = field.SystemField;
 
-				bool isPlainLinkForExtendedFields = group.LinkType == LinkType.Plain;
+				bool isPlainLinkForExtendedFields = group.LinkType == LinkType.ManyToMany;
 
 				// A recursive search on ObjectID over a plain link compares the link Path column,
 				// with no table alias.

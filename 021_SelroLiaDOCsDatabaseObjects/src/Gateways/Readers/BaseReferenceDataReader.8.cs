@@ -119,7 +119,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 // only for groups with a parent hierarchy.
                 if(hierarchyGroup == null)
                 {
-                    var parentGroup = mainGroup.HierarchyType == ParameterGroupHierarchyType.Parent
+                    var parentGroup = mainGroup.HierarchyType == ParameterGroupHierarchyType.Simple
                         ? GroupsGateway.GetHierarchyGroup(mainGroupId, false)
                         : null;
 
@@ -134,8 +134,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                         @group.MasterGroupId == groupId
                         &&
                         (
-                            @group.LinkType == LinkType.Attachment ||
-                            @group.LinkType == LinkType.MasterReference
+                            @group.LinkType == LinkType.OneToMany ||
+                            @group.LinkType == LinkType.ManyToOne
                         )
                     );
                     if (checkLinkLink)
@@ -147,8 +147,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                         @group.SlaveGroupId == groupId
                         &&
                         (
-                            @group.LinkType == LinkType.Reference ||
-                            @group.LinkType == LinkType.Attachment
+                            @group.LinkType == LinkType.AnyReference ||
+                            @group.LinkType == LinkType.OneToMany
                         )
                     );
                     if (checkLinkMaster)
@@ -291,19 +291,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 var linkIdField = linkMasterGroupId == linkHavingGroupId ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID;
                 // A self-referencing Reference link has equal master and slave groups, so the end
                 // cannot be told apart by group id and the choice is flipped instead.
-                if (linkMasterGroupId == linkSlaveGroupId && linkGroup.LinkType == LinkType.Reference)
+                if (linkMasterGroupId == linkSlaveGroupId && linkGroup.LinkType == LinkType.AnyReference)
                 {
                     linkIdField = linkIdField == LinkSystemFields.SlaveID ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID;
                 }
 
                 // File attachments are matched on their parent id rather than their own id.
-                SystemFields systemIdField = linkReferenceGroup.GroupType == ParameterGroupType.FileAttachment
+                SystemFields systemIdField = linkReferenceGroup.GroupType == ParameterGroupType.TableOneToMany
                     ? SystemFields.ParentId : SystemFields.Id;
 
                 // The linked object is needed for version checks only for Attachment and
                 // MasterReference links.
                 bool needObjectLink = linkInfo.CheckVersion &&
-                    (linkGroup.LinkType == LinkType.Attachment || linkGroup.LinkType == LinkType.MasterReference);
+                    (linkGroup.LinkType == LinkType.OneToMany || linkGroup.LinkType == LinkType.ManyToOne);
 
                 // The action records query.FieldCount before the link id field is added, so it
                 // points at the column added next.
@@ -394,7 +394,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         private void AddJoinToDigitalStructureHierarchyForLink(SelectQueryBuilder query, ParameterGroup linkGroup, ParameterGroup linkReferenceGroup,
             LinkSystemFields linkIdField, ref string digitalStructureAlias)
         {
-            if (linkReferenceGroup.HierarchyType == ParameterGroupHierarchyType.Parent)
+            if (linkReferenceGroup.HierarchyType == ParameterGroupHierarchyType.Simple)
             {
                 return;
             }
@@ -463,7 +463,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
             if (!mainGroup.IsLink)
             {
-                if (linkMasterGroupId == linkSlaveGroupId && linkGroup.LinkType == LinkType.Reference)
+                if (linkMasterGroupId == linkSlaveGroupId && linkGroup.LinkType == LinkType.AnyReference)
                 {
                     linkIdField = linkIdField == LinkSystemFields.SlaveID ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID;
                 }

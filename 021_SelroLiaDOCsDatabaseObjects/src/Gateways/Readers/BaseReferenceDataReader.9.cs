@@ -107,7 +107,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 			
 			// For permission hierarchies the children live in the hierarchy group, so the parent
 			// link is matched there and desktop filters apply to that group as well.
-			if(mainGroup.HierarchyType == ParameterGroupHierarchyType.Permissions) {
+			if(mainGroup.HierarchyType == ParameterGroupHierarchyType.Complex) {
 				var hierarchyGroup = GroupsGateway.GetHierarchyGroup(mainGroup.Key.Id);
 				var hierarchyAlias = hasChildrenAlias + Alias(hierarchyGroup);
 				hasChildrenQuery.WithTerm(mainGroupAlias, SystemFields.ID, OperationType.Equal, hierarchyAlias, SystemFields.ParentID).AddJoin(hierarchyGroup, hierarchyAlias, JoinType.Inner).On

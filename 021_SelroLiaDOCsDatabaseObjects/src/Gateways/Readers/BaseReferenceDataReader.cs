@@ -647,7 +647,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if (join == null)
             {
                 // при связи с attribute присоединяется по самостоятельной записи этого справочника.
-                bool isForAttribute = group.GroupType == ParameterGroupType.Trait;
+                bool isForAttribute = group.GroupType == ParameterGroupType.Table;
                 var ownerObjectId = isForAttribute ? SystemFields.ObjectId : SystemFields.Id;
                 string linkAlias = Alias(link, mainGroup);
                 string tableAlias = Alias(link, group);

@@ -140,7 +140,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			bool isComplexHierarchyReader = Reader is ComplexHierarchyReader;
 			bool isLinkReader = Reader is LinkReader;
 			bool isObjectRoot = Reader.ComplexHierarchyLevelObjectsType == ComplexHierarchyLevelObjectsType.Root;
-			bool isSingleObjectOrHierarchyLevel = ParameterGroup.HierarchyType == ParameterGroupHierarchyType.SingleObjectOrHierarchyLevel;
+			bool isSingleObjectOrHierarchyLevel = ParameterGroup.HierarchyType == ParameterGroupHierarchyType.Simple;
 
 			TermGroup digitalStructureTermGroup = FindDigitalStructureTermGroup();
 			if (digitalStructureTermGroup == null && !Reader.NeedBuildRevisionTerms(ParameterGroup))

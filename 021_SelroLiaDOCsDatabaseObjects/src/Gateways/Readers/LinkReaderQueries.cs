@@ -200,7 +200,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				// the link is taken by the subordinate key.
 				isMasterGroup = group.MasterGroupId == linkGroup.MasterGroupId;
 			}
-			else if(group.HierarchyType == ParameterGroupHierarchyType.Items)
+			else if(group.HierarchyType == ParameterGroupHierarchyType.Complex)
 			{
 				var masterHierarchyGroup = reader.GroupsGateway.GetHierarchyGroup(group.Key.Id, false);
 				isMasterGroup = group.Key.Id == linkGroup.MasterGroupId || masterHierarchyGroup.Key.Id == linkGroup.MasterGroupId;
@@ -504,7 +504,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		{
 			var id = mainGroup.Key.Id;
 			ParameterGroup hierarchyGroup = null;
-			if(mainGroup.HierarchyType == ParameterGroupHierarchyType.Items)
+			if(mainGroup.HierarchyType == ParameterGroupHierarchyType.Complex)
 				hierarchyGroup = reader.GroupsGateway.GetHierarchyGroup(id, false) ?? throw new InvalidOperationException(nameof(ParameterGroupsGateway.GetHierarchyGroup));
 			// With no hierarchy group, hierarchyGroup is null and the comparison is false, so the
 			// object field is used.

@@ -76,7 +76,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
             // a group for each id or this throws.
             for (int index = 0; index < pathItems.Count - 1; ++index) {
                 int num2 = Math.Abs(pathItems[index]);
-                if (num2 == Math.Abs(pathItems[index + 1]) && groupCollection.Find(num2).GroupType == ParameterGroupType.RecoursiveReference) {
+                if (num2 == Math.Abs(pathItems[index + 1]) && groupCollection.Find(num2).GroupType == ParameterGroupType.HierarchyTable) {
                     num1 = index;
                     ++index;
                 }
@@ -129,7 +129,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
                     parameterGroup1.Key.Id
                 };
                 pathItemsInfo.LastReferenceParameterGroups = parameterGroups.GetParameterGroups((IEnumerable<int>) pathItemsInfo.LastReferencePathItems, false, false, true, false);
-            } else if (parameterGroup1.GroupType == ParameterGroupType.RecoursiveReference) {
+            } else if (parameterGroup1.GroupType == ParameterGroupType.HierarchyTable) {
                 if (parameterGroup1.HierarchyType == ParameterGroupHierarchyType.Complex) {
                     ParameterGroup parameterGroup2 = parameterGroups.GetHierarchyGroup(parameterGroup1.Key.Id, false);
                     pathItemsInfo.LastReferencePathItems = new List<int>(2) {

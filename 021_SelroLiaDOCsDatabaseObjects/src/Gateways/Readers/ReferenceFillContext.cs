@@ -202,12 +202,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// The first group must be an object hierarchy. Then either the second group is a
 			// citation of that hierarchy, or the second group is the same hierarchy and the third
 			// is its citation, which requires at least three items.
-			return CheckGroup(gateway, pathToParameter, 0, x => x.GroupType == ParameterGroupType.HierarchyTable && x.HierarchyType == ParameterGroupHierarchyType.Objects)
+			return CheckGroup(gateway, pathToParameter, 0, x => x.GroupType == ParameterGroupType.HierarchyTable && x.HierarchyType == ParameterGroupHierarchyType.Complex)
 				// Можно фильтровать по иерархии
-				&& (CheckGroup(gateway, pathToParameter, 1, x => x.GroupType == ParameterGroupType.Citation && x.MasterGroupId == firstGroupId)
+				&& (CheckGroup(gateway, pathToParameter, 1, x => x.GroupType == ParameterGroupType.HierarchyTable && x.MasterGroupId == firstGroupId)
 				// Можно фильтровать по дочерним объектам
 				|| pathLength > 2 && CheckGroup(gateway, pathToParameter, 1, x => x.GroupType == ParameterGroupType.HierarchyTable && x.Key.Id == firstGroupId)
-				&& CheckGroup(gateway, pathToParameter, 2, x => x.GroupType == ParameterGroupType.Citation && x.MasterGroupId == firstGroupId));
+				&& CheckGroup(gateway, pathToParameter, 2, x => x.GroupType == ParameterGroupType.HierarchyTable && x.MasterGroupId == firstGroupId));
 
 			static bool CheckGroup(ParameterGroupsGateway gateway, List<int> items, int index, Func<ParameterGroup, bool> predicate)
 			{
@@ -264,7 +264,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					return;
 				}
 
-				if (groups.GetParameterGroup(childGroupId, true).HierarchyType == ParameterGroupHierarchyType.Objects)
+				if (groups.GetParameterGroup(childGroupId, true).HierarchyType == ParameterGroupHierarchyType.Complex)
 				{
 					var childParentGroup = groups.GetHierarchyGroup(childGroupId, false);
 					if (parentGroupId == childParentGroup.Key.Id)

@@ -243,7 +243,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 {
                     SelectQueryBuilder parameterQuery;
                     var alias = this.Alias(group);
-                    if (group.GroupType == ParameterGroupType.Info)
+                    if (group.GroupType == ParameterGroupType.Table)
                     {
                         parameterQuery = SelectQueryBuilder.Create(group, alias, this.Database);
                         this.SetExistsHasLinkQuery(parameterQuery);
@@ -268,7 +268,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     {
                         // Cross relations add neither a field nor a read action, which keeps field
                         // positions and read actions in step.
-                        if (group.LinkType == LinkType.CrossRelation)
+                        if (group.LinkType == LinkType.AnyReference)
                             continue;
                         wholeRow = true;
 
@@ -348,7 +348,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     return true;
                 case LinkType.ManyToOne:
                     return ownerGroup.Key.Id == linkGroup.GetMasterGroupId();
-                case LinkType.Relation:
+                case LinkType.OneToMany:
                     return ownerGroup.Key.Id == linkGroup.GetSlaveGroupId();
                 default:
                     return false;

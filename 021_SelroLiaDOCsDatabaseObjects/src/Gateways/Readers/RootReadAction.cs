@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		public RootReadAction(DynamicDataTable dataTable, ParameterGroup ownerGroup, SelectQueryBuilder query) : this(dataTable)
 		{
 			// Implicit groups are flagged to include nested child fields.
-			var hasNestedChildrenFields = ownerGroup.GroupType == ParameterGroupType.Implicit;
+			var hasNestedChildrenFields = ownerGroup.GroupType == ParameterGroupType.HierarchyTable;
 
 			query.AddField(ownerGroup, SystemFields.Id, hasNestedChildrenFields);
 		}

@@ -86,7 +86,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         {
             // Only branch groups take part in hierarchy level moves. For any other group this is a
             // no-op.
-            if (searchFieldResult.Group.HierarchyType != ParameterGroupHierarchyType.Branch)
+            if (searchFieldResult.Group.HierarchyType != ParameterGroupHierarchyType.Simple)
                 return;
 
             var owner = context.Owner;
@@ -631,7 +631,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             var prevGroupId = context.PrevGroupId;
             var prevId = Math.Abs(prevGroupId);
             var currHierarchyType = currGroup.HierarchyType;
-            var isHierarchy = currHierarchyType == ParameterGroupHierarchyType.Branch;
+            var isHierarchy = currHierarchyType == ParameterGroupHierarchyType.Simple;
             var isHierarchyComplex = false;
             if (isHierarchy)
             {
@@ -896,7 +896,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             var owner = context.Owner;
             var groupIndex = context.CurrentGroupIndex;
             var currGroup = searchFieldResult.Group;
-            var addHierarchyJoin = currGroup.HierarchyType != ParameterGroupHierarchyType.Branch;
+            var addHierarchyJoin = currGroup.HierarchyType != ParameterGroupHierarchyType.Simple;
             // The join-on field comes from the previous path step (groupIndex - 1).
             var linkCondition = PathItemsConverter.FindOutLinkJoinOnField(owner.GroupsGateway, searchField.PathToParameter, groupIndex - 1, true);
 

@@ -287,7 +287,7 @@ sealed class SearchFieldParameterContext
 			{
 				var group = Owner.GroupsGateway.GetParameterGroup(Math.Abs(id), true) ?? throw new InvalidOperationException();
 
-				if (group.GroupType == ParameterGroupType.OneCuttedTable)
+				if (group.GroupType == ParameterGroupType.TableOneToMany)
 				{
 					return true;
 				}

@@ -27,11 +27,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
             // Stage and timestamp are set only for workflow groups that support stages; list
             // groups take the MasterID branch instead, and other group types get neither.
-            if (groupType == ParameterGroupType.WorkflowProcess && parameterGroup.SupportsStages)
+            if (groupType == ParameterGroupType.Reference && parameterGroup.SupportsStages)
             {
                 SetStageFieldValue(query, dataObject, context);
             }
-            else if (groupType == ParameterGroupType.List)
+            else if (groupType == ParameterGroupType.TableOneToMany)
             {
                 // A list entry must belong to a parent record; a zero MasterId would insert an
                 // orphan row, so the build fails instead.
@@ -60,11 +60,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             QueryFieldValuesManager.CreateObjectIdValues(context, query, dataList);
             QueryFieldValuesManager.SetFieldValues(context, query, dataList);
 
-            if (groupType == ParameterGroupType.WorkflowProcess && parameterGroup.SupportsStages)
+            if (groupType == ParameterGroupType.Reference && parameterGroup.SupportsStages)
             {
                 SetStageFieldValues(query, dataList, context);
             }
-            else if (groupType == ParameterGroupType.List)
+            else if (groupType == ParameterGroupType.TableOneToMany)
             {
                 // All records are checked before any MasterID is set, so a single record without a
                 // parent aborts the whole batch with nothing written to the query.

@@ -54,7 +54,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             insertQuery.Authenticator = $"'{dataObject.Key.Guid.ToString().ToLower()}'";
             // The new identity is returned for ordered groups and for two-column tables that
             // support desktop.
-            insertQuery.ReturnIdentity = (group.GroupType == ParameterGroupType.TwoColumnsTable && group.SupportsDesktop) || group.SupportsOrder;
+            insertQuery.ReturnIdentity = (group.GroupType == ParameterGroupType.TableOneToMany && group.SupportsDesktop) || group.SupportsOrder;
 
             BatchQuery queries = context.Batch.AddQuery(insertQuery);
             AddRecordsParametersBuilder.Build(context, insertQuery, data);
@@ -159,8 +159,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 return;
 
             DatabaseGateway database = context.Database;
-            bool needTakeMaster = group.GroupType == ParameterGroupType.Classifier;
-            bool needTakeParent = group.HierarchyType == ParameterGroupHierarchyType.Hierarchical;
+            bool needTakeMaster = group.GroupType == ParameterGroupType.TableOneToMany;
+            bool needTakeParent = group.HierarchyType == ParameterGroupHierarchyType.Simple;
             bool isMergeMode = context.ImportContext?.IsMergeMode == true;
 
             // сгруппировали по мастеру или родителю
@@ -403,13 +403,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
             SystemFields? groupField = null;
 
-            if (targetGroup.GroupType == ParameterGroupType.Classifier)
+            if (targetGroup.GroupType == ParameterGroupType.TableOneToMany)
             {
                 groupField = SystemFields.MasterId;
             }
             else
             {
-                if (targetGroup.HierarchyType == ParameterGroupHierarchyType.Hierarchical)
+                if (targetGroup.HierarchyType == ParameterGroupHierarchyType.Simple)
                     groupField = SystemFields.ParentId;
 
                 totalsTermBlock.AddTerm(SystemFields.MaxOrder, or, false);

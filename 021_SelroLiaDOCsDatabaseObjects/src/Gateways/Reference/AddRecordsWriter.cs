@@ -45,7 +45,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			using (new DatabaseSession(database))
 			{
 				// проверяем новые ДК перед добавлением записей в базу
-				if (refGroup.SupportsDesignContexts && refGroup.HierarchyType != ParameterGroupHierarchyType.ComplexHierarchy)
+				if (refGroup.SupportsDesignContexts && refGroup.HierarchyType != ParameterGroupHierarchyType.Complex)
 					dataCache.GetDesignContextsGateway(gateway, refGroupId).CheckCreatingSubstitutes(new List<ReferenceDataObject> { newObjectData });
 
 				// проверяем новые применяемости перед добавлением записей в базу
@@ -175,7 +175,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				{
 					int addedObjectPk = newObjectData.Key.Id;
 
-					if (refGroup.HierarchyType == ParameterGroupHierarchyType.SimpleHierarchy && !newObjectData.IsPartial)
+					if (refGroup.HierarchyType == ParameterGroupHierarchyType.Simple && !newObjectData.IsPartial)
 						DesignContextsGateway.UpdateConflictInSubstitutesWithSimpleHierarchy(new List<(int dc, int parent, int dcParent)>
 							{ (addedObjectPk, newObjectData.ParentId, newObjectData.DesignContextId) }, ConflictWithOriginal.Filling,
 							refGroup, database, gateway.Session);
@@ -269,10 +269,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			ReferenceDataCache dataCache = context.DataCache;
 			ImportContext importContext = context.ImportContext;
 
-			if (refGroup.SupportsDesignContexts && refGroup.HierarchyType != ParameterGroupHierarchyType.ComplexHierarchy)
+			if (refGroup.SupportsDesignContexts && refGroup.HierarchyType != ParameterGroupHierarchyType.Complex)
 				dataCache.GetDesignContextsGateway(gateway, refGroupId).CheckCreatingSubstitutes(newObjectsData);
 
-			if (refGroup.SupportsStructureTypes && refGroup.HierarchyType != ParameterGroupHierarchyType.ComplexHierarchy)
+			if (refGroup.SupportsStructureTypes && refGroup.HierarchyType != ParameterGroupHierarchyType.Complex)
 				dataCache.GetStructureTypesGateway(gateway).SetDefaultStructureTypeIfEmpty(newObjectsData);
 
 			// проверяем новые применяемости перед добавлением записей в базу
@@ -716,7 +716,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				throw new InvalidOperationException($"Add record error: object id = 0 in {newDataObject.Key.Guid}");
 
 			ParameterGroup referenceGroup = context.ReferenceGateway.Group;
-			if (referenceGroup.HierarchyType == ParameterGroupHierarchyType.ComplexHierarchy)
+			if (referenceGroup.HierarchyType == ParameterGroupHierarchyType.Complex)
 			{
 				HierarchyWriter.AddHierarchyLinks(context.ReferenceGateway, newDataObject, context.ImportContext);
 			}
@@ -745,7 +745,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			ParameterGroup referenceGroup = context.ReferenceGateway.Group;
 			bool encryptionSupported = context.ReferenceGateway.EncryptionSupported;
-			if (referenceGroup.HierarchyType == ParameterGroupHierarchyType.ComplexHierarchy)
+			if (referenceGroup.HierarchyType == ParameterGroupHierarchyType.Complex)
 			{
 				HierarchyWriter.AddManyHierarchyLinks(context.ReferenceGateway, newDataObjects, context.ImportContext);
 			}

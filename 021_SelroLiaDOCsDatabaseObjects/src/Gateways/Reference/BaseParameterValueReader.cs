@@ -84,9 +84,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					// CommonExtended group may be read; anything else gets a null entry.
 					if (group.Key.Id != gateway.Group.Key.Id)
 					{
-						if (group.GroupType != ParameterGroupType.Extended || group.MasterGroupId != gateway.Group.Key.Id)
+						if (group.GroupType != ParameterGroupType.Table || group.MasterGroupId != gateway.Group.Key.Id)
 						{
-							if (group.GroupType != ParameterGroupType.CommonExtended)
+							if (group.GroupType != ParameterGroupType.CommonTableOneToOne)
 							{
 								// A null entry takes no column, so Read returns null for it
 								// without moving the column index.
@@ -127,21 +127,21 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 
 							query.AddFieldQuery(parameterValueQuery, extensionParametersTableAlias);
-							readInfo[parameterId] = new ParameterValueReadInfo(ParameterTypeInfo.GetLanguageType(parameter.ParameterType), parameter.Nullable, group.GroupType == ParameterGroupType.Extended, parameter);
+							readInfo[parameterId] = new ParameterValueReadInfo(ParameterTypeInfo.GetLanguageType(parameter.ParameterType), parameter.Nullable, group.GroupType == ParameterGroupType.Table, parameter);
 						}
 					}
 					else
 					{
 						// autoViewGroups stops a second join of the same group when several of its
 						// parameters are requested.
-						if (group.GroupType == ParameterGroupType.Extended && !autoViewGroups.Contains(group))
+						if (group.GroupType == ParameterGroupType.Table && !autoViewGroups.Contains(group))
 						{
 							// A group is remembered only when a join was created, so a null result
 							// lets a later parameter retry.
 							if (SelectQueryJoinsBuilder.CreateTableOneToOneJoin(group, query, objectAlias, groupAlias, JoinType.LeftOuter) != null)
 								autoViewGroups.Add(group);
 						}
-						else if (group.GroupType == ParameterGroupType.CommonExtended && !autoViewGroups.Contains(group))
+						else if (group.GroupType == ParameterGroupType.CommonTableOneToOne && !autoViewGroups.Contains(group))
 						{
 							if (SelectQueryJoinsBuilder.CreateCommonTableOneToOneJoin(group, query, objectAlias, groupAlias, JoinType.LeftOuter, gateway.Group.Key.Id) != null)
 								autoViewGroups.Add(group);
@@ -150,7 +150,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 						// Every non-extended readable parameter adds exactly one column, matching
 						// its readInfo entry.
 						query.AddField(group, parameter);
-						readInfo[parameterId] = new ParameterValueReadInfo(ParameterTypeInfo.GetLanguageType(parameter.ParameterType), parameter.Nullable, group.GroupType == ParameterGroupType.Extended, parameter);
+						readInfo[parameterId] = new ParameterValueReadInfo(ParameterTypeInfo.GetLanguageType(parameter.ParameterType), parameter.Nullable, group.GroupType == ParameterGroupType.Table, parameter);
 					}
 				}
 				else

@@ -274,7 +274,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 		{
 			// Only simple and complex hierarchies get child flags. Other group types leave
 			// HasChildren untouched.
-			if (mainGroup.HierarchyType == ParameterGroupHierarchyType.SimpleHierarchy)
+			if (mainGroup.HierarchyType == ParameterGroupHierarchyType.Simple)
 			{
 				IReadOnlyCollection<Int32> ids = null;
 				List<Int32> folderClasses = null;
@@ -344,7 +344,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					}
 				}
 			}
-			else if (mainGroup.HierarchyType == ParameterGroupHierarchyType.ComplexHierarchy)
+			else if (mainGroup.HierarchyType == ParameterGroupHierarchyType.Complex)
 			{
 				var hierarchyGateway = loadInfo.ComplexHierarchyGateway;
 				if (hierarchyGateway == null)

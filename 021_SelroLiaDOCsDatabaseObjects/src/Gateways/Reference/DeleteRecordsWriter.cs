@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             int parentId = gateway.Group.SupportsOrder ? DeleteRecordsWriter.GetParentId(gateway, objectId, out isPrototype) : 0;
             // Parent ids must be collected before the delete, while the parent rows can still be
             // read. They are used afterwards to invalidate the parents' cached child lists.
-            HashSet<int> parentIdsForDelete = ChildObjectsCache.Enabled && gateway.Group.HierarchyType != ParameterGroupHierarchyType.Unknown ? ObjectsCacheReader.GetParentIdsForDelete(gateway, (IReadOnlyCollection<int>)new[] { objectId }) : (HashSet<int>)null;
+            HashSet<int> parentIdsForDelete = ChildObjectsCache.Enabled && gateway.Group.HierarchyType != ParameterGroupHierarchyType.None ? ObjectsCacheReader.GetParentIdsForDelete(gateway, (IReadOnlyCollection<int>)new[] { objectId }) : (HashSet<int>)null;
             // Links from design contexts and configurators are cleared before the records are
             // removed, while their ids can still be resolved.
             DeleteRecordsWriter.UpdateLinkedReferences(gateway, (IReadOnlyCollection<int>)new[] { objectId });
@@ -57,7 +57,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             operationResult.IsDeleted = DeleteRecordsWriter.DeleteRecords(gateway, (IReadOnlyCollection<int>)new[] { objectId }, deletedObjects, forceDelete, isPartial, checkEditingRemarkAccess);
             // The object is dropped from the child cache both before and after notifications. The
             // later pass also covers children that were removed by recursion.
-            if (gateway.Group.HierarchyType != ParameterGroupHierarchyType.Unknown)
+            if (gateway.Group.HierarchyType != ParameterGroupHierarchyType.None)
             {
                 ChildObjectsCache.RemoveObjectsFromCache(gateway.Group.Key.Id, (IReadOnlyCollection<int>)new[] { objectId }, forceDelete);
                 CachedObjectActionsManager.Instance.ReferenceObjectDeleted(gateway.Database, gateway.Group.Key.Id, objectId);
@@ -80,7 +80,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 foreach (int num in deletedObjects)
                     AccessRightsCacheGateway.DeleteUser(gateway.Database, num);
             }
-            if (gateway.Group.HierarchyType != ParameterGroupHierarchyType.Unknown)
+            if (gateway.Group.HierarchyType != ParameterGroupHierarchyType.None)
             {
                 ChildObjectsCache.RemoveObjectsFromCache(gateway.Group.Key.Id, parentIdsForDelete, false);
                 ChildObjectsCache.RemoveObjectsFromCache(gateway.Group.Key.Id, deletedObjects, forceDelete);
@@ -138,7 +138,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 return operationResult;
             }
             HashSet<int> deletedObjects = new HashSet<int>();
-            HashSet<int> parentIdsForDelete = ChildObjectsCache.Enabled && gateway.Group.HierarchyType != ParameterGroupHierarchyType.Unknown ? ObjectsCacheReader.GetParentIdsForDelete(gateway, objectIds) : (HashSet<int>)null;
+            HashSet<int> parentIdsForDelete = ChildObjectsCache.Enabled && gateway.Group.HierarchyType != ParameterGroupHierarchyType.None ? ObjectsCacheReader.GetParentIdsForDelete(gateway, objectIds) : (HashSet<int>)null;
             DeleteRecordsWriter.UpdateLinkedReferences(gateway, objectIds);
             if (!isPartial)
                 DeleteRecordsWriter.UpdateConflictsForSubstitutedObjects(gateway, objectIds);
@@ -163,7 +163,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 foreach (int num in deletedObjects)
                     AccessRightsCacheGateway.DeleteUser(gateway.Database, num);
             }
-            if (gateway.Group.HierarchyType != ParameterGroupHierarchyType.Unknown)
+            if (gateway.Group.HierarchyType != ParameterGroupHierarchyType.None)
             {
                 ChildObjectsCache.RemoveObjectsFromCache(gateway.Group.Key.Id, deletedObjects, true);
                 ChildObjectsCache.RemoveObjectsFromCache(gateway.Group.Key.Id, parentIdsForDelete, false);
@@ -181,7 +181,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             isPrototype = false;
             // Outside a single-parent hierarchy the record has no ParentId field to query, so 0 is
             // returned, while the prototype flag is still computed.
-            if (gateway.Group.HierarchyType != ParameterGroupHierarchyType.Single)
+            if (gateway.Group.HierarchyType != ParameterGroupHierarchyType.Simple)
             {
                 if (gateway.Group.SupportsPrototype)
                     isPrototype = DeleteRecordsWriter.CheckIsPrototype(gateway, objectId);
@@ -202,7 +202,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             isPrototype = false;
             if (gateway.Group.SupportsPrototype)
                 isPrototype = DeleteRecordsWriter.CheckIsPrototype(gateway, objectIds);
-            if (gateway.Group.HierarchyType == ParameterGroupHierarchyType.Single)
+            if (gateway.Group.HierarchyType == ParameterGroupHierarchyType.Simple)
             {
                 SelectQueryBuilder query = SelectQueryBuilder.Create(gateway.Group, gateway.Database).Distinct().AddField(SystemFields.ParentId).WithOneOfTerm(SystemFields.ObjectId, (IEnumerable<int>)objectIds).WithTerm(SystemFields.ForRecycleBin, OperationType.Equal, (object)0);
                 query.EncryptionSupported = gateway.EncryptionSupported;
@@ -210,7 +210,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             }
             // In a multi-parent hierarchy, parents are stored as link rows in the hierarchy group,
             // so only rows with IsLink set are read.
-            if (gateway.Group.HierarchyType == ParameterGroupHierarchyType.Multiple)
+            if (gateway.Group.HierarchyType == ParameterGroupHierarchyType.Complex)
             {
                 List<int> list = SelectQueryBuilder.Create(new ParameterGroupsGateway((Gateway)gateway).GetHierarchyGroup(gateway.Group.Key.Id), gateway.Database).Distinct().AddField(SystemFields.ParentId).WithOneOfTerm(SystemFields.ObjectId, (IEnumerable<int>)objectIds).WithTerm(SystemFields.ForRecycleBin, OperationType.Equal, (object)0).WithTerm(SystemFields.IsLink, OperationType.Equal, (object)1).Get<List<int>>(true);
                 return list;
@@ -318,7 +318,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     // One timestamp is shared by the moved parents, their children and the update
                     // below, so all of them carry the same move date.
                     DateTime recycleBinMoveDate = DateTime.Now;
-                    if (gateway.Group.HierarchyType == ParameterGroupHierarchyType.Single)
+                    if (gateway.Group.HierarchyType == ParameterGroupHierarchyType.Simple)
                     {
                         HashSet<int> childObjectsForRecycleBin = gateway.GetChildObjectsForRecycleBin(markedObjectsIds);
                         // The state of the children must be read before MoveObjectsToRecycleBin
@@ -335,7 +335,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     }
                     // Files of the moved records are flagged for the recycle bin and not deleted,
                     // so that they can be restored together with the records.
-                    foreach (ParameterGroup parameterGroup in groupCollection.Where<ParameterGroup>((Func<ParameterGroup, bool>)(x => x.GroupType == ParameterGroupType.FileContainer)))
+                    foreach (ParameterGroup parameterGroup in groupCollection.Where<ParameterGroup>((Func<ParameterGroup, bool>)(x => x.GroupType == ParameterGroupType.TableOneToMany)))
                     {
                         FieldValuesQueryBuilder filesQueryBuilder = ((FieldValuesQueryBuilder)UpdateQueryBuilder.Create(parameterGroup, gateway.Database)).SetFieldValue(SystemFields.ForRecycleBin, (object)1, new ParameterTypeId?());
                         QueryTermsManager.AddCommonTableTerms(gateway, (ImportContext)null, (QueryBuilder)filesQueryBuilder, (IEnumerable<int>)objectIds, gateway.Group.Key.Id, (string)null);
@@ -411,7 +411,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 return true;
             if (gateway.Group.SupportsApplicability)
                 DeleteApplicabilityIntervalsWriter.Delete(gateway, objectIds.AsEnumerable<int>());
-            if (!partial && gateway.Group.HierarchyType == ParameterGroupHierarchyType.Single)
+            if (!partial && gateway.Group.HierarchyType == ParameterGroupHierarchyType.Simple)
             {
                 List<int> ids;
                 if (gateway.Group.SupportsDesignContexts)
@@ -426,7 +426,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 // removes the children's own links and files.
                 DeleteRecordsWriter.DeleteRecords(gateway, (IReadOnlyCollection<int>)ids, deletedObjects, true, false, true);
             }
-            if (gateway.Group.HierarchyType == ParameterGroupHierarchyType.Multiple)
+            if (gateway.Group.HierarchyType == ParameterGroupHierarchyType.Complex)
             {
                 bool isPrototype;
                 // Removing an object from a multi-parent structure changes the parent's structure,
@@ -450,12 +450,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             separateQueries.Add((Query)queryBuilder1);
             if (!partial)
             {
-                if (gateway.Group.HierarchyType == ParameterGroupHierarchyType.Multiple)
+                if (gateway.Group.HierarchyType == ParameterGroupHierarchyType.Complex)
                 {
                     // Structure rows are deleted where the object is either the child or the
                     // parent. The keys of these rows are read first so that their own links can be
                     // deleted in the same batch.
-                    ParameterGroup group = groupCollection.First<ParameterGroup>((Func<ParameterGroup, bool>)(g => g.GroupType == ParameterGroupType.StructureContainer));
+                    ParameterGroup group = groupCollection.First<ParameterGroup>((Func<ParameterGroup, bool>)(g => g.GroupType == ParameterGroupType.HierarchyTable));
                     DeleteQueryBuilder queryBuilder2 = DeleteQueryBuilder.Create(@group, gateway.Database);
                     ((QueryBuilder)queryBuilder2).Where.AddOneOfTerm(SystemFields.ObjectId, (IEnumerable<int>)objectIds);
                     ((QueryBuilder)queryBuilder2).Where.AddOneOfTerm(SystemFields.ParentId, (IEnumerable<int>)objectIds);
@@ -474,7 +474,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     }
                 }
                 new Links.LinkQueriesBuilder(gateway).BuildDeleteLinksQueries(batch, gateway.Group.Key.Id, objectIds, groupCollection, false, true);
-                foreach (ParameterGroup parameterGroup in groupCollection.Where<ParameterGroup>((Func<ParameterGroup, bool>)(x => x.GroupType == ParameterGroupType.FileContainer)).ToList<ParameterGroup>())
+                foreach (ParameterGroup parameterGroup in groupCollection.Where<ParameterGroup>((Func<ParameterGroup, bool>)(x => x.GroupType == ParameterGroupType.TableOneToMany)).ToList<ParameterGroup>())
                 {
                     DeleteQueryBuilder queryBuilder2 = DeleteQueryBuilder.Create(parameterGroup, gateway.Database);
                     QueryTermsManager.AddCommonTableTerms(gateway, (ImportContext)null, (QueryBuilder)queryBuilder2, (IEnumerable<int>)objectIds, gateway.Group.Key.Id, (string)null);
@@ -528,7 +528,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     }
                 }
             }
-            if (gateway.Group.HierarchyType != ParameterGroupHierarchyType.Unknown)
+            if (gateway.Group.HierarchyType != ParameterGroupHierarchyType.None)
             {
                 ChildObjectsCache.RemoveObjectsFromCache(gateway.Group.Key.Id, objectIds, true);
                 CachedObjectActionsManager.Instance.ReferenceObjectsDeleted(gateway.Database, gateway.Group.Key.Id, objectIds);
@@ -726,7 +726,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
           IReadOnlyCollection<int> deletedDesignContexts)
         {
             ParameterGroupsGateway groupsGateway = new ParameterGroupsGateway(gateway.Database, gateway.Session);
-            foreach (ParameterGroup parameterGroup in groupsGateway.GetParameterGroups(ParameterGroupType.Regular, 0, false, true).Where<ParameterGroup>((Func<ParameterGroup, bool>)(gr => gr.SupportsDesignContexts)))
+            foreach (ParameterGroup parameterGroup in groupsGateway.GetParameterGroups(ParameterGroupType.Reference, 0, false, true).Where<ParameterGroup>((Func<ParameterGroup, bool>)(gr => gr.SupportsDesignContexts)))
                 DesignContextsGateway.DeleteDesignContextChanges((Gateway)gateway, parameterGroup, deletedDesignContexts);
         }
 
@@ -738,7 +738,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             ParameterGroupsGateway groupsGateway = new ParameterGroupsGateway(gateway.Database, gateway.Session);
             // Each group bound to a deleted configurator is deactivated, reloaded, has its
             // configurator guid reset to Guid.Empty and saved, and is then reactivated.
-            foreach (ParameterGroup parameterGroup in groupsGateway.GetParameterGroups(ParameterGroupType.Regular, 0, false, true).Where<ParameterGroup>((Func<ParameterGroup, bool>)(gr => configuratorGuids.Contains(gr.ConfiguratorGuid))))
+            foreach (ParameterGroup parameterGroup in groupsGateway.GetParameterGroups(ParameterGroupType.Reference, 0, false, true).Where<ParameterGroup>((Func<ParameterGroup, bool>)(gr => configuratorGuids.Contains(gr.ConfiguratorGuid))))
             {
                 groupsGateway.SetReferenceActivityStatus(parameterGroup, (ImportContext)null, false, true);
                 ParameterGroup parameterGroup1 = groupsGateway.GetParameterGroup(parameterGroup.Key.Id, true);
@@ -794,9 +794,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 return;
             // Deletion is refused while any group acting as master server still holds records
             // whose OriginalObjectId points at these ids, including prototypes.
-            foreach (ParameterGroup parameterGroup in new ParameterGroupsGateway((Gateway)gateway).GetParameterGroups(ParameterGroupType.Regular, 0, true, false))
+            foreach (ParameterGroup parameterGroup in new ParameterGroupsGateway((Gateway)gateway).GetParameterGroups(ParameterGroupType.Reference, 0, true, false))
             {
-                if (parameterGroup.ActivityStatus == GroupActivityStatus.MasterDataMasterServer)
+                if (parameterGroup.ActivityStatus == GroupActivityStatus.Normal)
                 {
                     ReferenceGateway referenceGateway = new ReferenceGateway((Gateway)gateway, parameterGroup);
                     DataLoadSettings parameters = new DataLoadSettings()

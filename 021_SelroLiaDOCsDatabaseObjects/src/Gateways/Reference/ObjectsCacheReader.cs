@@ -40,7 +40,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			var group = gateway.Group;
 			// For parted hierarchies the parent ids are read from the hierarchy group instead of
 			// the gateway's own group.
-			if (group.HierarchyType == ParameterGroupHierarchyType.Parted && group.GroupType != (ParameterGroupType)4)
+			if (group.HierarchyType == ParameterGroupHierarchyType.Complex && group.GroupType != (ParameterGroupType)4)
 				group = new ParameterGroupsGateway(gateway).GetHierarchyGroup(group.Key.Id, false);
 
 			// The hierarchy lookup can come back null, which is reported here instead of failing

@@ -180,7 +180,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 						{
 							// This returns an empty list when NewOrder is -1 and the group is not
 							// one-to-many, so indexing [0] throws in that case.
-							List<int> preparedOrderValues = GetPreparedOrderValues( new[] { tempDataObject }, parameterGroup.GroupType == ParameterGroupType.OneToMany );
+							List<int> preparedOrderValues = GetPreparedOrderValues( new[] { tempDataObject }, parameterGroup.GroupType == ParameterGroupType.TableOneToMany );
 							query.SetFieldValue( SystemFields.Order, preparedOrderValues[0] );
 						}
 						break;
@@ -213,7 +213,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 						break;
 
 					case SystemFields.AccessObjId:
-						if ( isInsertQuery && parameterGroup.HierarchyType == ParameterGroupHierarchyType.Tree && parameterGroup.IsAccessEnabled() )
+						if ( isInsertQuery && parameterGroup.HierarchyType == ParameterGroupHierarchyType.Simple && parameterGroup.IsAccessEnabled() )
 						{
 							if ( dataObject.ParentId > 0 )
 							{
@@ -595,7 +595,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			if ( systemParameters.Contains( SystemFields.Order ) )
 			{
-				List<int> preparedOrderValues = GetPreparedOrderValues( tempDataObjects, parameterGroup.GroupType == ParameterGroupType.OneToMany );
+				List<int> preparedOrderValues = GetPreparedOrderValues( tempDataObjects, parameterGroup.GroupType == ParameterGroupType.TableOneToMany );
 				query.SetFieldValues( SystemFields.Order, preparedOrderValues );
 			}
 
@@ -633,7 +633,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				}
 			}
 
-			if ( systemParameters.Contains( SystemFields.AccessObjId ) && parameterGroup.HierarchyType == ParameterGroupHierarchyType.Tree && parameterGroup.IsAccessEnabled() )
+			if ( systemParameters.Contains( SystemFields.AccessObjId ) && parameterGroup.HierarchyType == ParameterGroupHierarchyType.Simple && parameterGroup.IsAccessEnabled() )
 			{
 				// Parents are looked up once for distinct ids. Missing ids give 0 through
 				// TryGetValue, so those inserts still get an id of 0.
@@ -858,7 +858,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			// DataInstance rows link back to the parent context's group id and to each object's
 			// own id.
-			if ( isInsertQuery && parameterGroup.GroupType == ParameterGroupType.DataInstance )
+			if ( isInsertQuery && parameterGroup.GroupType == ParameterGroupType.CommonTableOneToOne )
 			{
 				query.SetFieldValues( SystemFields.LinkedParameterGroupId,
 					tempDataObjects.Select( d => context.Parent.ParameterGroup.Key.Id ) );
@@ -936,7 +936,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				// For DataInstance groups the generated ids go only into the query and are never
 				// copied back to the objects. Because of the return, only the first segment's keys
 				// are written to the query for such groups.
-				if ( context.ParameterGroup.GroupType == ParameterGroupType.DataInstance ) return;
+				if ( context.ParameterGroup.GroupType == ParameterGroupType.CommonTableOneToOne ) return;
 
 				// itemIndex runs across segments, so the Nth generated key always lands on the Nth
 				// item of dataList. This relies on SplitBySegments keeping the list order.
@@ -968,7 +968,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			var key = ObjectIdsGenerator.GenerateObjectId( parameterGroup, database );
 			SetObjectIdValue( query, key );
-			if ( parameterGroup.GroupType == ParameterGroupType.DataInstance ) return;
+			if ( parameterGroup.GroupType == ParameterGroupType.CommonTableOneToOne ) return;
 
 			dataObject.DataObject.Key.Id = key;
 		}
@@ -986,7 +986,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			foreach ( var data in dataList )
 			{
-				if ( context.ParameterGroup.GroupType == ParameterGroupType.DataInstance )
+				if ( context.ParameterGroup.GroupType == ParameterGroupType.CommonTableOneToOne )
 				{
 					CreateObjectIdValue( data, context.Database, context.ParameterGroup, query );
 				}

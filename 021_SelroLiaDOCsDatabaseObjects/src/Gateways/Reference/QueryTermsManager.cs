@@ -411,7 +411,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
                     switch (group.GroupType)
                     {
-                        case ParameterGroupType.Catalog:
+                        case ParameterGroupType.Reference:
                             {
                                 var groupJoin = query.AddJoin(group, alias, JoinType.LeftOuter);
                                 // A catalog joined to itself is a parent-child step: the child's
@@ -436,7 +436,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                 AddAdditionalTerms(referenceGateway, group, alias, rootQuery, groupJoin.On, group.SupportsDesktop, (AccessRightsMode)group.CheckAccess, DeletedLoadSettings.NotLoad, loadSettings.States);
                                 break;
                             }
-                        case ParameterGroupType.HierarchicalCatalog:
+                        case ParameterGroupType.HierarchyTable:
                             {
                                 var groupJoin = query.AddJoin(group, alias, JoinType.LeftOuter);
 
@@ -453,7 +453,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                     groupJoin.On.AddTerm(alias, SystemFields.Parent, OperationType.Equal, parentRecordId);
                                 break;
                             }
-                        case ParameterGroupType.Tabular:
+                        case ParameterGroupType.Table:
                             {
                                 var groupJoin = query.AddJoin(group, alias, JoinType.LeftOuter);
                                 groupJoin.On.AddTerm(alias, SystemFields.Id, OperationType.Equal, aliasOld, SystemFields.Id);
@@ -461,7 +461,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                 groupJoin.On.AddTerm(alias, SystemFields.CurrentVersionId, OperationType.Equal, aliasOld, SystemFields.CurrentVersionId);
                                 break;
                             }
-                        case ParameterGroupType.StorableHierarchicalCatalog:
+                        case ParameterGroupType.TableOneToMany:
                             {
                                 var groupJoin = query.AddJoin(group, alias, JoinType.LeftOuter);
                                 groupJoin.On.AddTerm(alias, SystemFields.ID, OperationType.Equal, aliasOld, SystemFields.Id);
@@ -474,7 +474,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                             }
                         case ParameterGroupType.Link:
                             {
-                                if (group.LinkType == LinkType.Many2Many)
+                                if (group.LinkType == LinkType.ManyToMany)
                                     throw new NotSupportedException();
 
                                 var field1 = LinkSystemFields.SlaveID;
@@ -522,7 +522,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     // is and a warning is logged.
                     if (!parameter.Nullable)
                     {
-                        if (group.GroupType == ParameterGroupType.Tabular)
+                        if (group.GroupType == ParameterGroupType.Table)
                         {
                             Func<string> masterKeyEx = () => referenceGateway.Field(groups.Find(group.MasterGroupId), SystemFields.Key);
                             if (!database.TryParseDefaultValue(parameter, masterKeyEx, out defaultParameterValue))

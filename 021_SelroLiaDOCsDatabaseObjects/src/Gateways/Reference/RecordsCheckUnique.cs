@@ -96,7 +96,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			ParameterGroup group = referenceGateway.Group;
 			// Only master and master element groups with at least one index are checked; an empty
 			// input returns an empty list.
-			if (objectsData.Count == 0 || group.GroupType != ParameterGroupType.Master && group.GroupType != ParameterGroupType.MasterElement || group.Indexes.IsNullOrEmpty())
+			if (objectsData.Count == 0 || group.GroupType != ParameterGroupType.Reference && group.GroupType != ParameterGroupType.TableOneToMany || group.Indexes.IsNullOrEmpty())
 				return errors;
 
 			// Each distinct positive class id is resolved to its unique index once; objects
@@ -328,7 +328,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 						throw new InvalidOperationException($"Group #{parameterInfo.GroupId} not found");
 					// Parameters from other groups are supported only when that group is an
 					// element group, which is joined by object id.
-					if (parameterGroup.GroupType != ParameterGroupType.Element)
+					if (parameterGroup.GroupType != ParameterGroupType.Table)
 						throw new InvalidOperationException($"Unsupported group type for {parameterGroup}");
 
 					indexParameterGroup = parameterGroup;
@@ -359,7 +359,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				fieldName = substitutionFunc && isValueField ? parameterInfo.NormalizedFieldName : parameterInfo.FieldName;
 				// An unparsable default is only logged here; it fails later only if a non-nullable
 				// parameter is missing from an object.
-				if (indexParameterGroup.GroupType == ParameterGroupType.Element && database.TryParseDefaultValue(parameterInfo, () => referenceGateway.Field(preparedFieldAlias, SystemFields.Encoding), out _) == false)
+				if (indexParameterGroup.GroupType == ParameterGroupType.Table && database.TryParseDefaultValue(parameterInfo, () => referenceGateway.Field(preparedFieldAlias, SystemFields.Encoding), out _) == false)
 					NLogHelper.Log.Warn(string.Format(Texts.ErrorDefaultParameterValueParsing, parameterInfo, parameterInfo.DefaultValue));
 				field = referenceGateway.Field(preparedFieldAlias, fieldName);
 				CheckUniqueDataParameter dataParameter = updateData.Add(parameterInfo, fieldName, field, isValueField);

@@ -52,11 +52,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
             // Tree-to-many link groups are dropped from the loaded tree, so those links are
             // neither read nor carried over to the copies.
-            parameterGroups.RemoveAll(group => group.IsLink && group.LinkType == LinkType.TreeToMany);
+            parameterGroups.RemoveAll(group => group.IsLink && group.LinkType == LinkType.OneToMany);
 
             // Child records are only followed for the standard hierarchy. For any other hierarchy
             // type the request silently falls back to copying just the selected objects.
-            if (parameters.CopyChildren && mainGroup.HierarchyType != ParameterGroupHierarchyType.Standard)
+            if (parameters.CopyChildren && mainGroup.HierarchyType != ParameterGroupHierarchyType.None)
             {
                 parameters.CopyChildren = false;
             }

@@ -417,7 +417,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			// In a records hierarchy, siblings are rows that share the moved record's
 			// ParentRecordId, found through a subquery.
-			if (group.GroupType == ParameterGroupType.RecordsHierarchy)
+			if (group.GroupType == ParameterGroupType.HierarchyTable)
 			{
 				SelectQueryBuilder selectMovedObject = SelectQueryBuilder.Create(group, database);
 				selectMovedObject.EncryptionSupported = encryptionSupported;
@@ -444,12 +444,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			}
 			else
 			{
-				if (group.SupportsDesktop || group.HierarchyType == ParameterGroupHierarchyType.ObjectsFolders)
+				if (group.SupportsDesktop || group.HierarchyType == ParameterGroupHierarchyType.Simple)
 				{
 					return null;
 				}
 				SelectQueryBuilder selectMovedObject = null;
-				if (group.HierarchyType == ParameterGroupHierarchyType.DoesNotSupport)
+				if (group.HierarchyType == ParameterGroupHierarchyType.None)
 				{
 					selectMovedObject = SelectQueryBuilder.Create(group, database);
 					selectMovedObject.EncryptionSupported = encryptionSupported;

@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 					// For an Upper main group, a link is skipped when the main group is the slave
 					// end and the link's master group is also in the collection.
-					if (masterLink || mainGroup.GroupType != ParameterGroupType.Upper || groups.Find(toOneLink.MasterGroupId) == null)
+					if (masterLink || mainGroup.GroupType != ParameterGroupType.Reference || groups.Find(toOneLink.MasterGroupId) == null)
 					{
 						int slaveGroupId = masterLink ? toOneLink.SlaveGroupId : toOneLink.MasterGroupId;
 
@@ -196,7 +196,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 					if (group != null)
 					{
-						if (group.GroupType != ParameterGroupType.Complex || loadInfo.ComplexHierarchyGateway != null)
+						if (group.GroupType != ParameterGroupType.HierarchyTable || loadInfo.ComplexHierarchyGateway != null)
 						{
 							// A sort field is used only on the main table itself or on a table
 							// already joined above. Sorts on links that were not joined are
@@ -259,7 +259,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			// Access, deletion, state and version terms are skipped for a Clone main group unless
 			// it is the gateway's own group.
-			if (mainGroupId == link.Key.Id || mainGroup.GroupType != ParameterGroupType.Clone)
+			if (mainGroupId == link.Key.Id || mainGroup.GroupType != ParameterGroupType.Table)
 			{
 				QueryTermsManager.AddAdditionalTerms(gateway, mainGroup, gateway.Alias(mainGroup), query, query.Where, gateway.SupportsDesktop, checkAccess, loadSettings.Deleted, loadSettings.States, loadSettings.LoadVersion);
 			}

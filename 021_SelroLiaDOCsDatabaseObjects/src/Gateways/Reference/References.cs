@@ -286,7 +286,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
         {
             // Both conditions are required. A hierarchical group with access enabled still gets no
             // access-link updates.
-            return group.IsAccessEnabled() && group.HierarchyType == ParameterGroupHierarchyType.List;
+            return group.IsAccessEnabled() && group.HierarchyType == ParameterGroupHierarchyType.None;
         }
 
         public static void CheckAccess(BuildersContext context, Dictionary<int, TempDataObject> tempData, bool applyCredentialsAccess)
@@ -460,7 +460,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
             // Single-parent groups keep the design context on the first hierarchy link rather than
             // on the object.
-            int designContextId = referenceGateway.Group.HierarchyType != ParameterGroupHierarchyType.SingleParent
+            int designContextId = referenceGateway.Group.HierarchyType != ParameterGroupHierarchyType.Simple
                 ? newObjectData.DesignContextId
                 : newObjectData.ComplexHierarchyLinks?.FirstOrDefault()?.DesignContextId ?? 0;
 
@@ -576,7 +576,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // A child under a parent in a single-parent group needs the dependent-add right. Root
             // objects and other groups need the plain add right.
             AccessCommandId operationStatus = referenceGateway.Group.HierarchyType ==
-                                              ParameterGroupHierarchyType.SingleParent && parentObjectId > 0
+                                              ParameterGroupHierarchyType.Simple && parentObjectId > 0
                 ? AccessCommandId.AddDependentReferenceObjects
                 : AccessCommandId.AddReferenceObjects;
 
@@ -619,7 +619,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             }
 
             // Для иерархии родителя контекстов нет
-            if (gateway.Group.HierarchyType == ParameterGroupHierarchyType.SingleParent
+            if (gateway.Group.HierarchyType == ParameterGroupHierarchyType.Simple
                 || !gateway.Group.SupportsDesignContexts)
             {
                 return;

@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
                 if (linkGroup.ActivityStatus == GroupActivityStatus.Normal)
                 {
-                    if (linkGroup.LinkType == LinkType.Any)
+                    if (linkGroup.LinkType == LinkType.AnyReference)
                     {
 
                         List<AnyReferenceLink> reverseLinks = dataObject.GetAnyReferenceLinks(linkGroup.Key.Id);
@@ -129,7 +129,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                             // For an Office group, the owning group is one level higher, so its
                             // master is used to decide direction in place of the link group's
                             // master.
-                            int masterMainGroupId = linkParameterGroup.GroupType == ParameterGroupType.Office ? linkParameterGroup.MasterGroupId : linkGroup.MasterGroupId;
+                            int masterMainGroupId = linkParameterGroup.GroupType == ParameterGroupType.Table ? linkParameterGroup.MasterGroupId : linkGroup.MasterGroupId;
                             BuildAddLinks(context, mainGroupId, masterMainGroupId, adding, linkGroup, linksBuilder, objectId, linkObjects);
                         }
 
@@ -262,10 +262,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
         {
             MultipleLinkQueriesBuilder linksBuilder = new MultipleLinkQueriesBuilder(context.ReferenceGateway);
 
-            if (context.ParameterGroup.LinkType == LinkType.Datacomponent)
+            if (context.ParameterGroup.LinkType == LinkType.SearchQuery)
                 return;
 
-            if (context.ParameterGroup.LinkType == LinkType.Any)
+            if (context.ParameterGroup.LinkType == LinkType.AnyReference)
             {
                 var linkMap = AnyReferenceLinkActionMapBuilder.BuildLinkMaps(context.ParameterGroup, adding, dataList);
                 Dictionary<int, List<AnyReferenceLink>> linksDestinationToSourceIds = linkMap.Item1;

@@ -512,7 +512,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			int masterGroupId = masterGroup.Key.Id;
 			IEnumerable<ParameterGroup> plainLinkGroups = groupsGateway
-				.GetParameterGroups(ParameterGroupType.PlainLink, masterGroupId, false, true)
+				.GetParameterGroups(ParameterGroupType.Link, masterGroupId, false, true)
 				.Where(x => x.IsPlainLink && x.SupportsDesktop);
 
 			if (plainLinkGroups.IsNullOrEmpty())

@@ -79,7 +79,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				DesignContextsGateway gateway = context.DataCache.GetDesignContextsGateway(context.ReferenceGateway, ((PrimaryKey)group.Key).Id);
 				gateway.CheckCreatingSubstitutes(new List<ReferenceDataObject>(1) { updatedObjectData });
 
-				if (!updatedObjectData.SkipAccessUpdate && group.HierarchyType != ParameterGroupHierarchyType.Hierarchical && IsChangedOrDeletedSubstitute(updatedObjectData))
+				if (!updatedObjectData.SkipAccessUpdate && group.HierarchyType != ParameterGroupHierarchyType.Simple && IsChangedOrDeletedSubstitute(updatedObjectData))
 				{
 					AddRecordsWriter.CopyAccessForDesignContextSubstitute(context, updatedObjectData, group);
 				}
@@ -98,7 +98,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				}
 			}
 
-			if (group.SupportsApplicability && group.SupportsDesignContexts && group.HierarchyType != ParameterGroupHierarchyType.Hierarchical)
+			if (group.SupportsApplicability && group.SupportsDesignContexts && group.HierarchyType != ParameterGroupHierarchyType.Simple)
 			{
 				AddRecordsWriter.RemoveExistingApplicabilitySubstitutes(context, updatedObjectData, group);
 			}
@@ -323,7 +323,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				DesignContextsGateway gateway = context.DataCache.GetDesignContextsGateway(context.ReferenceGateway, ((PrimaryKey)refGroup.Key).Id);
 				gateway.CheckCreatingSubstitutes(tempData.Where(d => d.ObjectState.HasFlag(ReferenceDataObject.States.New)).Select(d => d.DataObject).ToList());
 
-				if (refGroup.HierarchyType != ParameterGroupHierarchyType.Hierarchical)
+				if (refGroup.HierarchyType != ParameterGroupHierarchyType.Simple)
 				{
 					tempData.ForEach(d => AddRecordsWriter.RemoveExistingApplicabilitySubstitutes(context, d.DataObject, refGroup));
 					tempData.Where(d => !d.DataObject.SkipAccessUpdate && d.ObjectState.HasFlag(ReferenceDataObject.States.New) && IsChangedOrDeletedSubstitute(d.DataObject)).ForEach(d => AddRecordsWriter.CopyAccessForDesignContextSubstitute(context, d.DataObject, refGroup));
@@ -569,11 +569,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				innerContext.TryExecuteBuilders(referenceObject.GroupId);
 			}
 
-			if (gateway.Group.HierarchyType == ParameterGroupHierarchyType.Hierarchical)
+			if (gateway.Group.HierarchyType == ParameterGroupHierarchyType.Simple)
 			{
 				HierarchyWriter.UpdateHierarchy(gateway, tempData);
 			}
-			else if (gateway.Group.HierarchyType == ParameterGroupHierarchyType.Tree && referenceObject.ParentId != tempData.OldParentId)
+			else if (gateway.Group.HierarchyType == ParameterGroupHierarchyType.Simple && referenceObject.ParentId != tempData.OldParentId)
 			{
 				RecordsMove.MoveObject(gateway, ((PrimaryKey)referenceObject.Key).Id, null, tempData.OldParentId);
 			}
@@ -677,7 +677,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			switch (gateway.Group.HierarchyType)
 			{
-				case ParameterGroupHierarchyType.Tree:
+				case ParameterGroupHierarchyType.Simple:
 					foreach (TempDataObject data in tempData.Values)
 					{
 						if (data.DataObject.ParentId != data.OldParentId)
@@ -687,7 +687,6 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					}
 
 					break;
-				case ParameterGroupHierarchyType.Hierarchical:
 					HierarchyWriter.UpdateHierarchy(gateway, tempData);
 					break;
 			}
@@ -747,7 +746,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			groupingObjectIds = new HashSet<int>(tempDataObjects.Count);
 			bool isUpdate = false;
-			bool isLink = group.GroupType == ParameterGroupType.ComplexLink;
+			bool isLink = group.GroupType == ParameterGroupType.Link;
 
 			// Сейчас импорт не выставляет порядок вычисляемых или одинаковых объектов.
 			// Нужно оставить номер в Excel, указанный при первой генерации, остальные объекты с тем же порядком будут помечены как перемещенные, т.е.
@@ -951,7 +950,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			// Ordering is not recalculated for desktop groups, for hierarchical groups, or for
 			// groups without order.
-			if (!realParameterGroup.SupportsOrder || realParameterGroup.SupportsDesktop || realParameterGroup.HierarchyType == ParameterGroupHierarchyType.Hierarchical)
+			if (!realParameterGroup.SupportsOrder || realParameterGroup.SupportsDesktop || realParameterGroup.HierarchyType == ParameterGroupHierarchyType.Simple)
 			{
 				return new List<NewObjectOrder>();
 			}
@@ -963,8 +962,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			// Prototype rows are selected with a mask of 2 and ordinary rows with 0.
 			int mask = isPrototype ? 2 : 0;
 
-			bool isTree = realParameterGroup.HierarchyType == ParameterGroupHierarchyType.Tree;
-			bool isLink = realParameterGroup.GroupType == ParameterGroupType.ComplexLink;
+			bool isTree = realParameterGroup.HierarchyType == ParameterGroupHierarchyType.Simple;
+			bool isLink = realParameterGroup.GroupType == ParameterGroupType.Link;
 
 			string alias = gateway.Alias(realParameterGroup);
 

@@ -347,7 +347,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                 false
             );
             var singleParameterGroups = parameterGroups.GetLinks(gateway.HierarchyGroup.Key.Id)
-                .Where(l => l.LinkType != LinkType.ComplexSingleContent).ToList();
+                .Where(l => l.LinkType != LinkType.AnyReference).ToList();
 
             var anyreferenceLinks = parameterGroups.GetAnyReferenceLinks(gateway.HierarchyGroup.Key.Id);
 

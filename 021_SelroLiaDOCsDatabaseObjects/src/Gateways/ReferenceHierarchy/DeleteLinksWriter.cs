@@ -101,7 +101,7 @@ internal static class DeleteLinksWriter
 
 		batch = new Batch(gateway.Database);
 		
-		if (gateway.MasterGroup.SupportsDesignContexts && gateway.MasterGroup.HierarchyType == ParameterGroupHierarchyType.ProductStructure)
+		if (gateway.MasterGroup.SupportsDesignContexts && gateway.MasterGroup.HierarchyType == ParameterGroupHierarchyType.Complex)
 		{
 			//очищаем информацию о подменах связей
 			var dcGateway = new DesignContextsGateway(gateway, gateway.MasterGroup.Key.Id);

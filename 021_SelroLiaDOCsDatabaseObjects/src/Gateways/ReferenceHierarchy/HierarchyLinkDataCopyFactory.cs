@@ -102,8 +102,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 				// Operator precedence: AND binds tighter than OR, so asymmetric link groups are
 				// included even when their type is one of the excluded ones.
 				foreach (var linkGroup in hierarchyLinkGroups
-					.Where(x => x.LinkType != LinkType.TreeQuerySpecification && x.LinkType != LinkType.ClassifierAttribute
-					                                                          && x.LinkType != LinkType.AnyReferenceBackupsSpecification
+					.Where(x => x.LinkType != LinkType.SearchQuery && x.LinkType != LinkType.Undefined
+					                                                          && x.LinkType != LinkType.AnyReference
 					                                                          && x.LinkType != LinkType.AnyReference || x.IsAsymmetricLink))
 				{
 					// The lookup is on the new copy, which has only just been created, so the

@@ -86,7 +86,7 @@ public abstract class EntityReferenceObjectReader : BaseReferenceDataReader
 		var jTablesCount = (Settings.Parameters?.Count ?? 0) + 2;
 		var additionalGroups = GetAdditionalGroups(out var additionalParameters);
 		// Catalog folders take their field list from HierarchyParameters rather than Parameters.
-		var parameters = (group.GroupType == ParameterGroupType.CatalogFolder) ? Settings.HierarchyParameters : Settings.Parameters;
+		var parameters = (group.GroupType == ParameterGroupType.HierarchyTable) ? Settings.HierarchyParameters : Settings.Parameters;
 
 		var resultQuery = CreateQuery(group, out string digitalStructureCteAlias);
 
@@ -152,7 +152,7 @@ public abstract class EntityReferenceObjectReader : BaseReferenceDataReader
 
 	private void AddGroupParameters(ParameterGroup group, ParameterGroupCollection groups, SelectQueryBuilder query, ReadActionGroup readActions, IReadOnlyCollection<int> parameters, ParameterGroup linkGroup = null)
 	{
-		var isFolder = group.GroupType == ParameterGroupType.CatalogFolder;
+		var isFolder = group.GroupType == ParameterGroupType.HierarchyTable;
 		// The system fields added unconditionally below are recorded here so the same field
 		// requested again by a negative id is skipped.
 		var systemParameters = new HashSet<SystemFields>
@@ -160,13 +160,13 @@ public abstract class EntityReferenceObjectReader : BaseReferenceDataReader
 			isFolder ? SystemFields.ParentCatalogFolder : SystemFields.Owner
 		};
 
-		if (group.GroupType is ParameterGroupType.ReferenceObject or ParameterGroupType.Folder)
+		if (group.GroupType is ParameterGroupType.Reference or ParameterGroupType.HierarchyTable)
 		{
 			AddParameter(SystemFields.Icon, systemParameters, group, query, readActions, linkGroup);
 			AddParameter(SystemFields.ObjectType, systemParameters, group, query, readActions, linkGroup);
 		}
 
-		if (group.GroupType == ParameterGroupType.Folder)
+		if (group.GroupType == ParameterGroupType.HierarchyTable)
 		{
 			AddParameter(SystemFields.Title, systemParameters, group, query, readActions, linkGroup);
 		}

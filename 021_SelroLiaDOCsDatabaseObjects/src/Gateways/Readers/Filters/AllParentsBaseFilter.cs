@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
 			filterBuildResult.MainGroupHierarchyAlias = mainGroupHierarchy is null ? String.Empty : mainGroupHierarchyJoin;
 
 			// Если мы фильтруемся по иерархической группе, для которой нет соединения иерархической группы, то автоматически добавляем его
-			if ( mainGroup.HierarchyType == ParameterGroupHierarchyType.Hierarchical && mainGroupHierarchy is null )  
+			if ( mainGroup.HierarchyType == ParameterGroupHierarchyType.Simple && mainGroupHierarchy is null )  
 			{
 				// A hierarchical group queried without its hierarchy join gets that join here.
 				// Without it, the digital structure queries and the anchor table would have no

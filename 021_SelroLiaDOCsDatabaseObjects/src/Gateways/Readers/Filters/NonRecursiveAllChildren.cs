@@ -335,7 +335,7 @@ END
                     // structure CTE. Ref groups match on hierarchy link. At the root they use a
                     // left join, because root rows may have no hierarchy row. Other groups match
                     // on object id.
-                    digitalCondition = filterBuildResult.MainGroup.HierarchyType == ParameterGroupHierarchyType.Ref
+                    digitalCondition = filterBuildResult.MainGroup.HierarchyType == ParameterGroupHierarchyType.Complex
                         ? levelObject != 0 
                             ? string.Format(_sqlWithDigitalContextByHierarchyLink, topBuilder.Names.DigitalStructureTempTable)
                             : string.Format(_sqlWithDigitalContextByHierarchyLinkWithRoot, topBuilder.Names.DigitalStructureTempTable)
@@ -514,7 +514,7 @@ END
 
                 if (topBuilder.DigitalStructureCte is not null)
                 {
-                    digitalCondition = filterBuildResult.MainGroup.HierarchyType == ParameterGroupHierarchyType.Ref
+                    digitalCondition = filterBuildResult.MainGroup.HierarchyType == ParameterGroupHierarchyType.Complex
                         ? levelObject != 0
                             ? string.Format(_sqlWithDigitalContextByHierarchyLink, topBuilder.Names.DigitalStructureTempTable)
                             : string.Format(_sqlWithDigitalContextByHierarchyLinkWithRoot, topBuilder.Names.DigitalStructureTempTable)

@@ -62,7 +62,7 @@ public abstract class BaseLinkQueriesBuilder
             return true;
 
         // Any-type links are not resolved to a linked group, so only the owner group decides.
-        if (linkGroup.LinkType == LinkType.Any)
+        if (linkGroup.LinkType == LinkType.AnyReference)
             return Group.SupportsDesktop; // для новых ссылок сейчас мы не проверяем, ограничена ли они
 
         ParameterGroupsGateway groupsGateway = new ParameterGroupsGateway(Database, Session);

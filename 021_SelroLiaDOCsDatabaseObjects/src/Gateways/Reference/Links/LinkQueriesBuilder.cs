@@ -460,7 +460,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 
 			foreach (ParameterGroup linkGroup in groupTree.GetLinks(groupId))
 			{
-				if (linkGroup.LinkType == LinkType.Virtual)
+				if (linkGroup.LinkType == LinkType.SearchQuery)
 					continue;
 
 				// Ids are split into chunks of at most MaxRowsPerDelete, so each id list stays
@@ -518,7 +518,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 					return;
 			}
 
-			if (linkGroup.LinkType == LinkType.Cross)
+			if (linkGroup.LinkType == LinkType.AnyReference)
 			{
 				// Cross links are removed only from the master side, by link id and owning group.
 				DeleteQueryBuilder query = DeleteQueryBuilder.Create(SystemTables.CrossLinks, Database)
@@ -557,7 +557,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			else
 			{
 				// Only groups with Control activity status have their link rows deleted here.
-				if (linkGroup.ActivityStatus != GroupActivityStatus.Control)
+				if (linkGroup.ActivityStatus != GroupActivityStatus.Normal)
 					return;
 
 				DeleteQueryBuilder query = DeleteQueryBuilder.Create(linkGroup, Database);
