@@ -204,7 +204,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 					if (group.MasterGroupId == group.SlaveGroupId && !group.Swapped)
 						groupIsReverse = true;
 				}
-				else if (masterGroup.GroupType == ParameterGroupType.Reference)
+				else if (masterGroup.Key.Guid == SystemParameterGroups.Nomenclature)
 				{
 					groupIsReverse = true;
 					oneParameterValueGroup = masterGroup;
@@ -502,7 +502,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			{
 				ParameterGroup masterGroup = GroupsGateway.GetParameterGroup(currentGroup.MasterGroupId, true);
 				Join join = query.AddJoin(masterGroup, Alias(masterGroup));
-				SystemFields systemField = currentGroup.GroupType == ParameterGroupType.Reference ?
+				SystemFields systemField = currentGroup.Key.Guid == SystemParameterGroups.Nomenclature ?
 					SystemFields.NomenclatureGroupId : SystemFields.Id;
 				join.On.AddTerm(currentGroup, systemField, OperationType.Equal, masterGroup, SystemFields.Id);
 				QueryTermsManager.AddAdditionalTerms(this, currentGroup, Alias(currentGroup), query, join.On, referenceGroup.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.NotLoad);

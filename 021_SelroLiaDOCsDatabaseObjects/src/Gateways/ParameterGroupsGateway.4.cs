@@ -384,7 +384,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         }
 
         // s_Hash
-        if (group.GroupType == ParameterGroupType.Reference)
+        if (group.Key.Guid == SystemParameterGroups.Nomenclature)
         {
             AppendCreateSystemFieldQueriesToBatch(SystemFields.Hash, ParameterTypeId.Int, "0", false, true, group, batch);
             AppendCreateSystemFieldQueriesToBatch(SystemFields.HashView, ParameterTypeId.Int, "0", false, true, group, batch);

@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
               // A UsingTheObject group is only included once it is Completed. Every other group
               // type is always included, and all the id and guid lists below come from this same
               // filter.
-              var ordGroups = parameterGroups.Where(x => x.GroupType != ParameterGroupType.Reference || (x.ActivityStatus == GroupActivityStatus.Normal));
+              var ordGroups = parameterGroups.Where(x => x.GroupType != ParameterGroupType.Link || (x.ActivityStatus == GroupActivityStatus.Normal));
               foreach (ParameterGroup group in ordGroups)
               {
                   BuildDropGroupExtendedParametersBatch(group, batch);
