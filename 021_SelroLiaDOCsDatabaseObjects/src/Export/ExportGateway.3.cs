@@ -418,7 +418,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 							continue;
 						}
 
-						if (group.LinkType != LinkType.ManyToMany &&
+						if (group.LinkType != LinkType.AnyReference &&
 							!LinkedObjects.ContainsKey(group.SlaveGroupId))
 						{
 							continue;
@@ -433,7 +433,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 							continue;
 						}
 
-						if (group.LinkType != LinkType.ManyToMany &&
+						if (group.LinkType != LinkType.AnyReference &&
 							!LinkedObjects.ContainsKey(group.MasterGroupId))
 						{
 							continue;

@@ -144,7 +144,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								continue;
 							}
 
-							if (group.LinkType == LinkType.ManyToMany)
+							if (group.LinkType == LinkType.SearchQuery)
 							{
 								continue;
 							}
