@@ -18,5 +18,17 @@ namespace SelroLia.DOCs.Database
         RecursiveFilterResult,
         SourceSearchFieldParameterContext,
         TargetSearchQuery,
+        BasePrePostQueriesEngine,
+        Eo,
+        Filter,
+        FilterByBackLinkExists,
+        FilterByHierarchyTable,
+        HierarchyAliases,
+        IsOrderByAction,
+        PopInvalidate,
+        QueryLevel,
+        RecursiveFilterPathItemId,
+        SelectIncludedQualifiers,
+        Term,
     }
 }

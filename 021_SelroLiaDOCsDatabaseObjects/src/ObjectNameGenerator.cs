@@ -56,7 +56,7 @@ namespace SelroLia.DOCs.DatabaseObjects
 			// The group's own id is excluded so that it does not collide with its own table. A new
 			// group (id 0) passes -1.
 			int excludeId = group.Key.Id == 0 ? -1 : group.Key.Id;
-			while (namePickup.IsTableNameOccupied(testName, excludeId, TableType.BaseTable))
+			while (namePickup.IsTableNameOccupied(testName, excludeId, TableType.Reference))
 			{
 				// If the occupied names already carry a numeric suffix, the next number is taken
 				// once and the loop exits without checking it again.
@@ -73,7 +73,7 @@ namespace SelroLia.DOCs.DatabaseObjects
 				if (currentIteration > _findMaxIterationsCount)
 				{
 					testName = group.DefaultTableName;
-					if (namePickup.IsTableNameOccupied(testName, excludeId, TableType.BaseTable))
+					if (namePickup.IsTableNameOccupied(testName, excludeId, TableType.Reference))
 					{
 						if (usedDefaultName)
 							throw Fault.Build(FaultType.ParameterGroupTableNameIsOccupied, tableName, arg1: tableName);

@@ -12,6 +12,12 @@ namespace SelroLia.DOCs.Common
         [EnumMember] Oracle = 1,
         [EnumMember] PostgreSql = 2,
         [EnumMember] Firebird = 3,
-        [EnumMember] Unknown = -1
+        [EnumMember] Unknown = -1,
+        [EnumMember] Sqlite = 4,
+        [EnumMember] MySql = 5,
+        [EnumMember] Db2 = 6,
+        [EnumMember] Sybase = 7,
+        [EnumMember] MSAccessJet = 8,
+        [EnumMember] MSSQLCE = 9
     }
 }

@@ -23,5 +23,6 @@ namespace SelroLia.DOCs.Data
 		DateTime,
 		TimeSpan,
 		Guid,
+		ListOfMoreThanOneTypes,
 	}
 }

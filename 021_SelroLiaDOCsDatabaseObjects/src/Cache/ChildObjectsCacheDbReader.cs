@@ -140,7 +140,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
               else
               {
                 //выполняем запрос count для группы с подключением к кэшу, если очень срочно нужно определить количество объектов в группе
-                selectHasChild.SelectMode = SelectMode.Count;
+                selectHasChild.SelectMode = SelectMode.CountOnly;
                 estimatedObjectsCount = selectHasChild.ExecuteInt();
                 EstimatedObjectsCountCache.Instance.SetReferenceObjectsCount(cache.ReferenceId, estimatedObjectsCount);
               }
@@ -152,7 +152,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 
           // Set after the Count branch, because that branch switches the same builder into count
           // mode.
-          selectHasChild.SelectMode = SelectMode.Selectable;
+          selectHasChild.SelectMode = SelectMode.Select;
 
           //Считывание информации из запроса.
           using (var dataReader = selectHasChild.ExecuteReader())

@@ -886,7 +886,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             string accessAlias = updateQuery.Field("src", "forObject");
             string accessClause = updateQuery.Field("src", SystemFields.AccessId.EnumToString());
 
-            updateQuery.UpdateModel = UpdateQueryBuilderModels.UpdateWithCte;
+            updateQuery.UpdateModel = UpdateQueryBuilderModels.UpdateFromCte;
             updateQuery.SetFieldValue(SystemFields.AccessId, accessClause);
             if (updateIsAllowed)
             {

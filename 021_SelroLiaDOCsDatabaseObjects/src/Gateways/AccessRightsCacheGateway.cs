@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				}
 
 				// Db2 skips the existence check even when checkExists is set.
-				if (checkExists && database.DatabaseServer != DatabaseServerType.Db2 && !ItemExistsQuery.ItemExists(procName, database, RDBMSItemType.Procedure))
+				if (checkExists && database.DatabaseServer != DatabaseServerType.Db2 && !ItemExistsQuery.ItemExists(procName, database, RDBMSItemType.IsProcedure))
 				{
 					_logger.Warn($"[{nameof(AccessRightsCacheGateway)}.{nameof(Execute)}] Procedure '{procName}' not found");
 					return;

@@ -1391,7 +1391,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// The key includes the root query's hash code, so every access CASE added to the
 				// same root query shares one WHERE term. Later calls extend that term instead of
 				// adding a new one.
-				string contextKey = $"{QueryContextKeys.AccessCheckTerm}_{rootQuery.GetHashCode()}";
+				string contextKey = $"{QueryContextKeys.AccessTerm}_{rootQuery.GetHashCode()}";
 				if(rootQuery.Context.TryGetValue(contextKey, out Object contextValue))
 				{
 					var accessTerm = (Term)contextValue;
@@ -1532,7 +1532,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// select, and a term block that is not a join's ON block. Every other case falls
 				// through to the inline subquery built below.
 				if(AccessRightsCacheGateway.ReadCacheGeneration == 2
-				&& mainQuery != null && mainQuery.SelectMode != SelectMode.Total
+				&& mainQuery != null && mainQuery.SelectMode != SelectMode.CountOnly
 				&& termBlock.Join == null
 				)
 				{

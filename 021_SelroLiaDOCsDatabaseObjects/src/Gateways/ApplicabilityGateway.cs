@@ -211,7 +211,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						.WithTerm(ApplicabilityObjectGuidParameter, OperationType.Equal, Database.Escape(objectGuid))
 						.WithTerm(SystemFields.ReferenceClassId, OperationType.Equal, ConditionsClass.Key.Id)
 						.WithNotOneOfTermIf(infinityObject.Key.Id != 0, SystemFields.ParameterGroupObjectId, objectIds)
-						.SetSelectMode(SelectMode.Count)
+						.SetSelectMode(SelectMode.CountOnly)
 						.ExecuteScalar<bool>();
 					if (intersectionsExist)
 						throw Fault.Build(FaultType.UnlimitedApplicabilityExists);

@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             Query query = (Query)SelectQueryBuilder
                 .Create(table, Database)
                 .AddField(table, Database.Naming.GetFieldName(field))
-                .WithTerm(SystemFields.Id, OperationType.Equal, characteristicTypeId, LogicalOperatorType.None);
+                .WithTerm(SystemFields.Id, OperationType.Equal, characteristicTypeId, LogicalOperatorType.And);
 
 			int dataType = query.ExecuteInt(true);
 
@@ -74,14 +74,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             CharacteristicsUsageQueryBuilder builder = CreateCharacteristicsUsageQueryBuilder();
             // The same usage query as FindCharacteristicUsages, switched to Term select mode and
             // read as one bool, so the list and the check share one filter.
-            return ((Query)builder.BuildSelectCharacteristicsUsageQuery(characteristicId).SetSelectMode(SelectMode.Term)).ExecuteScalar<bool>(true);
+            return ((Query)builder.BuildSelectCharacteristicsUsageQuery(characteristicId).SetSelectMode(SelectMode.CheckExistence)).ExecuteScalar<bool>(true);
         }
 
         public bool IsCharacteristicUsagesExist(IEnumerable<int> characteristicIds)
         {
             CharacteristicsUsageQueryBuilder builder = CreateCharacteristicsUsageQueryBuilder();
             // Checks all ids with one query instead of one query per id.
-            return ((Query)builder.BuildSelectCharacteristicsUsageQuery(characteristicIds).SetSelectMode(SelectMode.Term)).ExecuteScalar<bool>(true);
+            return ((Query)builder.BuildSelectCharacteristicsUsageQuery(characteristicIds).SetSelectMode(SelectMode.CheckExistence)).ExecuteScalar<bool>(true);
         }
 
         /// <summary>

@@ -286,7 +286,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// The inner join on ParentId is what walks one level down per recursion step; a
 			// context whose parent is not in the set never enters the result.
-			recursiveSelect.AddTemporaryTableJoin(cteTableName, cteTableName, JoinType.LeftInner).On
+			recursiveSelect.AddTemporaryTableJoin(cteTableName, cteTableName, JoinType.Inner).On
 				.AddTermEquals(cteTableName, SystemFields.Id, selectedTableAlias, SystemFields.ParentId);
 
 			var union = cte.RecursiveUnion;
@@ -354,7 +354,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			string parentAlias = Database.Naming.GetTableName("Parents", true);
 			TermBlock termBlock = childrenQuery
-				.AddJoinQuery(inlineSelect, parentAlias, JoinType.LeftInner).On
+				.AddJoinQuery(inlineSelect, parentAlias, JoinType.Inner).On
 				.AddBlock(LogicalOperatorType.And, string.Empty, string.Empty);
 
 			termBlock.AddTermEquals(mainAlias, SystemFields.ParentId, parentAlias, SystemFields.Id);

@@ -146,7 +146,7 @@ public partial class DesignContextsGateway : Gateway
 							.Where(o => o.OriginalId == original.OriginalId))
 						{
 							item.OriginalId = changeOp.Source;
-							item.ConflictWithOriginal = (int)ConflictWithOriginal.Exists;
+							item.ConflictWithOriginal = (int)ConflictWithOriginal.Changed;
 							toConflictDestinations.Add(item);
 							conflictedDestinations.Add(item);
 						}
@@ -157,7 +157,7 @@ public partial class DesignContextsGateway : Gateway
 			{
 				ReferenceDataObject target = cache[changeOp.Target];
 				int originalId = change.Key.Id;
-				var conflictType = ConflictWithOriginal.Exists;
+				var conflictType = ConflictWithOriginal.Changed;
 				// A target in the main context is kept as history by closing it with an end date;
 				// a target in an intermediate context is marked deleted instead.
 				if (ObjectDesignContextId.NewId(target.DesignContextId) == ObjectDesignContextId.Empty)
@@ -421,7 +421,7 @@ public partial class DesignContextsGateway : Gateway
 			// carried Deleted.
 			if (updatedObject.Key.Id != responsibleId && responsibleConflict == default)
 			{
-				conflictType = ConflictWithOriginal.Exists;
+				conflictType = ConflictWithOriginal.Changed;
 			}
 
 			// If several top parents resolve to the same substitute, the last value written wins.

@@ -25,7 +25,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				// A link deleted in the design context marks its replaced original as deleted; any
 				// other change marks it as modified.
-				var designState = change.DeletedInDesignContext ? ConflictWithOriginal.Deleted : ConflictWithOriginal.Modified;
+				var designState = change.DeletedInDesignContext ? ConflictWithOriginal.Deleted : ConflictWithOriginal.Changed;
 				ReplaceOriginal(substitutedOriginal, change.Id, designContexts, designState);
 			}
 		}
@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			foreach (var (change, substitutedOriginal) in tuples)
 			{
-				var designState = change.DeletedInDesignContext ? ConflictWithOriginal.Deleted : ConflictWithOriginal.Modified;
+				var designState = change.DeletedInDesignContext ? ConflictWithOriginal.Deleted : ConflictWithOriginal.Changed;
 				// Unlike the substituted case, this updates the original by id and needs no design
 				// context list.
 				UpdateOriginal(substitutedOriginal, change.Id, designState);
@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var updatingId = change.SubstitutedLinkId;
 			// A zero substituted link id means the original has no counterpart in the design
 			// context, so the original is recorded as deleted rather than modified.
-			var designState = updatingId == 0 ? ConflictWithOriginal.Deleted : ConflictWithOriginal.Modified;
+			var designState = updatingId == 0 ? ConflictWithOriginal.Deleted : ConflictWithOriginal.Changed;
 
 			ReplaceOriginal(change.Id, updatingId, designContexts, designState);
 		}

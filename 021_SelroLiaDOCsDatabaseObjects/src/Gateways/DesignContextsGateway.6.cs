@@ -103,7 +103,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // DeletedOriginal.
                 if (!subDesignContextIds.IsNullOrEmpty())
                     ReplaceOriginal(original.Id, original.SubstitutedLinkId, subDesignContextIds,
-                        ConflictWithOriginal.DeletedOriginal);
+                        ConflictWithOriginal.Deleted);
             }
         }
 
@@ -111,7 +111,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             // Main-context substitutes of the deleted objects are flagged before their originals
             // are handed over to sub-contexts.
-            UpdateConflictsForSubstitutedObjects(originals.Select(o => o.Key.Id), ConflictWithOriginal.DeletedOriginal);
+            UpdateConflictsForSubstitutedObjects(originals.Select(o => o.Key.Id), ConflictWithOriginal.Deleted);
 
             int objectDesignContextId = GetDesignContextObjectId(ObjectDesignContextId.Empty);
 

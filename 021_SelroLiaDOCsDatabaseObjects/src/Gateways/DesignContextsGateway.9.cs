@@ -253,7 +253,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.WithOneOfTerm(Field(SystemFields.OriginalId), originals)
 				.WithOneOfTerm(alias, SystemFields.ContextId, designContextHierarchy.Select(c => c.Value));
 			
-			query.SetSelectMode(SelectMode.Scalar);
+			query.SetSelectMode(SelectMode.CheckExistence);
 
 			if (substitutes != null)
 			{
@@ -296,7 +296,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							.Create(DesignContextsGroup, Database)
 							.SetQueryName("CheckDesignContextsExists")
 							.WithTerm(SystemFields.Id, _equal, designContextId)
-							.SetSelectMode(SelectMode.Scalar);
+							.SetSelectMode(SelectMode.CheckExistence);
 
 				// One query runs per distinct id, and the first missing context throws NotFound.
 				if (!query.ExecuteScalar<bool>(true))

@@ -90,8 +90,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Marking as deleted loads only tables and references of the tree.
 			var childLoadMode = isMarkAsDeleted
-				? LoadChildParameterGroupsMode.OnlyTablesAndReferences
-				: LoadChildParameterGroupsMode.Full;
+				? LoadChildParameterGroupsMode.ReferencesOnly
+				: LoadChildParameterGroupsMode.All;
 
 			var restoreLinksData = new List<(ParameterGroup ParameterGroup, List<int> LinkedObjectsIds)>();
 			foreach (var groupId in info.GetParameterGroups())

@@ -118,7 +118,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var hasChildrenField = CaseFieldBuilder.BuildBoolCaseTemplate(
 				query,
 				_hasChildrenAlias,
-				BoolCaseFieldUsedType.IsNull,
+				BoolCaseFieldUsedType.Int,
 				"termCase_");
 
 			hasChildrenField.Terms.AddOneOfExistsTerm(hasChildrenQuery);

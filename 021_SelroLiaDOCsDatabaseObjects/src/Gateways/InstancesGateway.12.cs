@@ -116,7 +116,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     dotExpression,
                     $"{functions.CastToString(naming.GetFieldName(innerAlias, _newSequenceFieldName))} * {dataVersionCountInOneMinute}");
 
-                updateQuery.UpdateModel = UpdateQueryBuilderModels.WithInlineJoin;
+                updateQuery.UpdateModel = UpdateQueryBuilderModels.UpdateFromCte;
                 var linkTerm = new TermBlock(updateQuery, linkToCteTermName, "", null) {
                     baseTerm
                 };

@@ -305,7 +305,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			SelectQueryBuilder selectQueryBuilder = SelectQueryBuilder.Create(HierarchyGroup, _hasChildrenQueryAlias, Database)
 				.AddValueField((object) 1, string.Empty, true)
 				.WithTerm(_mainTableAlias, SystemFields.ObjectID, OperationType.Equal, _hasChildrenQueryAlias, SystemFields.ParentID, LogicalOperatorType.And);
-			BoolCaseField boolCaseField = CaseFieldBuilder.BuildBoolCaseTemplate(commonQuery, _hasChildrenAlias, BoolCaseFieldUsedType.TermBlock);
+			BoolCaseField boolCaseField = CaseFieldBuilder.BuildBoolCaseTemplate(commonQuery, _hasChildrenAlias, BoolCaseFieldUsedType.Int);
 			_ = boolCaseField.Terms.AddOneOfExistsTerm((Query) selectQueryBuilder);
 			_ = commonQuery.AddCaseField(boolCaseField);
 			// Returns the subquery's WHERE so callers can add terms inside the EXISTS check.
@@ -318,7 +318,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// main rows. For example, a parent with 3 children still joins a single row.
 			SelectQueryBuilder queryToJoin = SelectQueryBuilder.Create(HierarchyGroup, _hasChildrenQueryAlias, Database).AddField(_hasChildrenQueryAlias, SystemFields.ParentID).AddValueField((object) 1, _hasChildrenAlias, true).AddGroup(Field(_hasChildrenQueryAlias, SystemFields.ParentID)).WithTermIf(structureTypeId > 0, (object) Field(_hasChildrenQueryAlias, SystemFields.StructureTypeID), OperationType.Equal, (object) structureTypeId);
 			_ = commonQuery.AddJoinQuery((Query) queryToJoin, _hasChildrenQueryAlias, JoinType.LeftOuter).On.AddTerm(commonQuery.SelectAlias, SystemFields.ObjectID, OperationType.Equal, _hasChildrenQueryAlias, SystemFields.ParentID);
-			BoolCaseField boolCaseField = CaseFieldBuilder.BuildBoolCaseTemplate(commonQuery, _hasChildrenAlias, BoolCaseFieldUsedType.TermBlock);
+			BoolCaseField boolCaseField = CaseFieldBuilder.BuildBoolCaseTemplate(commonQuery, _hasChildrenAlias, BoolCaseFieldUsedType.Int);
 			// A null joined value means the object has no children, which makes the case field
 			// false.
 			_ = boolCaseField.Terms.AddTerm(_hasChildrenQueryAlias, _hasChildrenAlias, OperationType.IsNot, (object) Database.ValuesManager.NullValueString);

@@ -49,7 +49,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				// The added flag is true only for objects that are not own objects and are marked
 				// added; both terms must hold.
-				var caseField = CaseFieldBuilder.BuildBoolCaseTemplate(query, isAddedName, BoolCaseFieldUsedType.Field, "termCase_");
+				var caseField = CaseFieldBuilder.BuildBoolCaseTemplate(query, isAddedName, BoolCaseFieldUsedType.Int, "termCase_");
 
 				caseField.Terms.AddTerm(_mainTableAlias, SystemFields.OwnObject, OperationType.Equal, 0);
 				caseField.Terms.AddTerm(_mainTableAlias, SystemFields.Added, OperationType.Equal, 1);
@@ -391,7 +391,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// An object is included when it is an own object, or when it is not an own object but
 			// has been added.
-			var instanceBlockDeleted = query.Where.AddBlock(LogicalOperatorType.None);
+			var instanceBlockDeleted = query.Where.AddBlock(LogicalOperatorType.And);
 			{
 				instanceBlockDeleted.AddTerm(_mainTableAlias, SystemFields.OwnObject, OperationType.Equal, 1);
 				var instanceBlockOwnObject = instanceBlockDeleted.AddBlock(LogicalOperatorType.Or);

@@ -1568,7 +1568,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// Inherited link access is handled only on SQL Server editions, and only when the
 			// xAccessRights table exists.
 			if (database != null)
-				if (database.DatabaseServer == DatabaseServerType.MSSqlServerExpress || database.DatabaseServer == DatabaseServerType.SqlServer)
+				if (database.DatabaseServer == DatabaseServerType.SqlServer || database.DatabaseServer == DatabaseServerType.SqlServer)
 					return TableExistCache.Instance.CheckTableExists(database, SystemTables.xAccessRights);
 
 			return false;

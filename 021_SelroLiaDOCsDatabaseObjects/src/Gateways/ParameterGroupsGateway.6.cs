@@ -208,7 +208,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 i++;
 
-                if (!Database.NamePickup.IsTableNameOccupied( databaseName, groupKeyId, TableType.User ))
+                if (!Database.NamePickup.IsTableNameOccupied( databaseName, groupKeyId, TableType.Reference ))
                 {
                     break;
                 }

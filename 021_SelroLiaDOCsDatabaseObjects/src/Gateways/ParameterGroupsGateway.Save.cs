@@ -322,7 +322,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                         // SQLite не поддерживает ренейм индекса, поэтому перед ренеймом создаем новый.
                         // Уже созданный по умолчанию в методе RenameParameterGroupTableQuery.UpdateColumnNamesData
-                        if (DatabaseServer != DatabaseServerType.SQLite)
+                        if (DatabaseServer != DatabaseServerType.Sqlite)
                         {
                             // SQLite хранит в базе SQL-запрос создания таблицы. В нем имя индекса уже заменено. 
                             // Переименование приводит к ошибке, т.к. SQLite проверяет, что новое имя не существует в базе данных.

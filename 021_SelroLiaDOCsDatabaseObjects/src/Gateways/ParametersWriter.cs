@@ -202,7 +202,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					// Firebird skips the stored procedure that drops the column's objects; only
 					// the column itself is dropped there.
-					if (database.DatabaseServer != DatabaseServerType.Fb)
+					if (database.DatabaseServer != DatabaseServerType.Firebird)
 					{
 						batch.AddQuery(query);
 					}

@@ -774,7 +774,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					// Brackets and quotes are trimmed only for the test below. The untrimmed text
 					// is what gets stored.
 					var exprStr = joinResult.Trim( new char[]{ '[', ']', '"' } );
-					if( ( serverType.IsExplicitFieldValue( exprStr ) ) || ( exprStr.Contains( InheritedAndOwnRightsSeparator ) ) )
+					if( ( CommonSqlExtensions.IsExplicitFieldValue( serverType, exprStr ) ) || ( exprStr.Contains( InheritedAndOwnRightsSeparator ) ) )
 					{
 						// Выражения вида:
 						// N, => N

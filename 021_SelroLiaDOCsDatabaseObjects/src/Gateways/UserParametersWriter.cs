@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				// In append mode only parameters marked as updated in the import are written; the
 				// rest keep their database values.
-				if (mu && importContext.IsAppendMode(AppendModeOverride.User) && !importContext.IsObjectUpdated(parameterInfo.Key.Guid))
+				if (mu && importContext.IsAppendMode(AppendModeOverride.Objects) && !importContext.IsObjectUpdated(parameterInfo.Key.Guid))
 					continue;
 
 				// Заполнение значений параметров.
@@ -165,7 +165,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			                              (importContext.ModeSwitched != 0 ||
 			                               importContext.Mode == ImportMode.SinchronizeObjects ||
 			                               importContext.Mode == ImportMode.SinchronizeAll)
-			                              && !importContext.IsAppendMode(AppendModeOverride.User);
+			                              && !importContext.IsAppendMode(AppendModeOverride.Objects);
 
 			// The first object serves as a template: the set of parameters it carries decides the
 			// columns for every object, so all objects are expected to carry the same parameter

@@ -44,6 +44,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
         /// ClassesAttributes.
         /// </summary>
         [EnumMember]
-        All = 4095
+        All = 4095,
+        [EnumMember]
+        ObjectFormat = 1 << 12
     }
 }

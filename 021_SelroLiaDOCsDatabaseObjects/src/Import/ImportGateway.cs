@@ -316,7 +316,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
           captions.SetType(sourceGroup.Key.Guid, context.LoopMode != SetupLoopMode.SecondStage ? ReferenceImportType.Update : context.GetLoopGroupImportType(destinationGroup.Key.Guid));
         }
 
-        if (context.IsAppendMode(AppendModeOverride.OnlyNewParameterGroups) && destinationGroup != null) // Справочник уже существует
+        if (context.IsAppendMode(AppendModeOverride.ParameterGroups) && destinationGroup != null) // Справочник уже существует
         {
           // An existing group is skipped in append mode, except in the second setup loop when it
           // was flagged as updated.
@@ -370,7 +370,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
         ParameterGroupsGateway.SaveParameterGroup(sourceGroup, null, activeParentId, context);
 
-        if (context.IsAppendMode(AppendModeOverride.OnlyNewParameterGroups))
+        if (context.IsAppendMode(AppendModeOverride.ParameterGroups))
         {
           ParameterGroup masterGroup = ParameterGroupsGateway.GetMasterGroup(sourceGroup);
           if (masterGroup != null)
@@ -450,7 +450,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
             destinationParameter = destinationParameters.Find(parameterGuid);
             if (destinationParameter != null)
             {
-              if (context.IsAppendMode(AppendModeOverride.OnlyNewParameters))
+              if (context.IsAppendMode(AppendModeOverride.Parameters))
               {
                 context.RegisterSkippedImportedObject(destinationParameter.Key, ImportedObjectType.Parameter);
                 continue;
@@ -473,7 +473,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
           atLeastOneParameterWasAppended = true;
         }
 
-        if (context.IsAppendMode(AppendModeOverride.OnlyNewParameters) && atLeastOneParameterWasAppended)
+        if (context.IsAppendMode(AppendModeOverride.Parameters) && atLeastOneParameterWasAppended)
         {
           ParameterGroup masterGroup = ParameterGroupsGateway.GetMasterGroup(sourceGroup);
           if (masterGroup != null)
@@ -546,7 +546,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
             continue;
           }
 
-          if (context.IsAppendMode(AppendModeOverride.OnlyNewParameterEventHandlers))
+          if (context.IsAppendMode(AppendModeOverride.Events))
             newEventId = eventsGateway.GetEventId(userEvent.Key.Guid);
 
           // A Guid that is not found, or import outside append mode, creates the event anew with a
@@ -927,7 +927,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
         // Append mode leaves an existing class unchanged, and only adds its child classes and
         // parameter groups.
-        if (context.IsAppendMode(AppendModeOverride.OnlyNewClasses) && classId != 0)
+        if (context.IsAppendMode(AppendModeOverride.Classes) && classId != 0)
         {
           context.RegisterSkippedImportedObject(new GuidKey(classId, guid), sourceClass.GroupId, ImportedObjectType.Class);
 
@@ -961,9 +961,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
         {
           if (classId != 0)
           {
-            if (context.IsAppendMode(AppendModeOverride.OnlyNewClassAttributes))
+            if (context.IsAppendMode(AppendModeOverride.ClassesAttributes))
               sourceClass.Attributes = null;
-            if (context.IsAppendMode(AppendModeOverride.OnlyNewObjectsFormats))
+            if (context.IsAppendMode(AppendModeOverride.ObjectFormat))
               sourceClass.ObjectFormat = null;
           }
 
@@ -1042,7 +1042,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
           var destinationSignatureType = destinationSignatureTypes.FirstOrDefault(signatuteType => signatuteType.Key.Guid == newSignatureType.Key.Guid);
 
-          bool skip = context.IsAppendMode(AppendModeOverride.OnlyNewSignatureTypes) && destinationSignatureType != null;
+          bool skip = context.IsAppendMode(AppendModeOverride.Signatures) && destinationSignatureType != null;
           if (skip)
           {
             context.RegisterSkippedImportedObject(destinationSignatureType.Key, ImportedObjectType.SignatureType);
@@ -1182,7 +1182,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
       var failedObjects = atLeastOneObjectExists ? GetFailedObjectDescriptions(referenceGateway, groupId, context, action, importedObjects, existingDbObjects) : new Dictionary<object, FailedObjectDescription>();
 
-      var skipUpdateExistingObjects = context.IsAppendMode(AppendModeOverride.OnlyNewObjects) && !context.IsReferenceChanged(referenceGateway.Group.Key.Id);
+      var skipUpdateExistingObjects = context.IsAppendMode(AppendModeOverride.Objects) && !context.IsReferenceChanged(referenceGateway.Group.Key.Id);
 
       ReferenceDataObject privateFolder = null;
 

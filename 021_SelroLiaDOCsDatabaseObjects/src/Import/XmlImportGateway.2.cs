@@ -465,7 +465,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 			// In append mode for view settings, a setting whose Id already exists is left as it
 			// is.
-			if (context.IsAppendMode(AppendModeOverride.ViewSettings) && settingsGateway.SettingsExists(viewSettings.Id))
+			if (context.IsAppendMode(AppendModeOverride.Settings) && settingsGateway.SettingsExists(viewSettings.Id))
 			{
 				return;
 			}

@@ -33,8 +33,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 			// Existing dialog elements are looked up by Guid only in append mode and when no
 			// forced update is requested; otherwise every element is saved as new.
-			bool updateDialogElements = !forceUpdate && context.IsAppendMode(AppendModeOverride.DialogElements);
-			bool updateDialogSortings = !context.IsAppendMode(AppendModeOverride.DialogSorting);
+			bool updateDialogElements = !forceUpdate && context.IsAppendMode(AppendModeOverride.Dialogs);
+			bool updateDialogSortings = !context.IsAppendMode(AppendModeOverride.DialogPageOrder);
 			bool sorted = false;
 
 			foreach (var dialogPage in dialogData.Pages)
@@ -570,7 +570,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 				// Oracle has no UPDATE ... FROM, so the CTE is linked through a template term and
 				// the updated rows are limited to the checked reference Guids.
-				updateConfigurationGuidQuery.UpdateModel = UpdateQueryBuilderModels.TemplateFields;
+				updateConfigurationGuidQuery.UpdateModel = UpdateQueryBuilderModels.UpdateFromCte;
 				updateConfigurationGuidQuery.LinkToCteTerm = new TermBlock(updateConfigurationGuidQuery, "linkToCTETerm", "", null)
 				{
 					joinTerm

@@ -104,7 +104,7 @@ public class DeleteParameterGroupQuery : Query
         if (_masterGroupForeignKey is not null)
         {
             var tableName = DbSystemObjectsNameFactory.GenerateBuTriggerName(Database.Schema, DatabaseServerType.Oracle, Database.ServerVersion, _masterGroupForeignKey.Trim('"'), "BU_");
-            new DropTriggerQueryBuilder(Database, tableName, TriggerType.AfterBeforeUpdate).ExecuteNonQuery(false, IsolationLevel.Unspecified);
+            new DropTriggerQueryBuilder(Database, tableName, TriggerType.DML).ExecuteNonQuery(false, IsolationLevel.Unspecified);
         }
 
         return new DropTableQueryBuilder(_tableName, Database, false, true).ExecuteOracle(type);

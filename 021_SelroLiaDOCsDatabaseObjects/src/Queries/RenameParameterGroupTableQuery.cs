@@ -171,7 +171,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Queries
 
         private void DropTriggers(IEnumerable<string> triggers) => 
             triggers.ForEach(x => 
-                new DropTriggerQueryBuilder(Database, x, TriggerType.AfterUpdate).ExecuteNonQuery());
+                new DropTriggerQueryBuilder(Database, x, TriggerType.DML).ExecuteNonQuery());
 
         #endregion
         private string GetSqlScript(string scriptName)

@@ -657,7 +657,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				if (inheritanceLevel > 0)
 				{
 					AddParentIdsOneOfTerm(query, mainGroup, Alias(mainGroup), HasFilterTerms(mainGroup));
-					query.SetContextItem(QueryContextKeys.LevelObjects, ObjectIds);
+					query.SetContextItem(QueryContextKeys.LevelObjectsQueryContext, ObjectIds);
 				}
 				else
 				{

@@ -199,7 +199,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if (!this.CountOnlyMode)
 				return;
 
-			query.SelectMode = SelectMode.Aggregate;
+			query.SelectMode = SelectMode.CountOnly;
 			if (mainGroup.IsTable)
 				query.SelectAllField = this.Field(mainGroup, SystemFields.Id);
 		}

@@ -60,8 +60,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 			int firstGroupIndex = -1;
 
-			if (args.IsInContext(QueryContextKeys.InitialPathIndex))
-				firstGroupIndex = (int)args.GetFromContext(QueryContextKeys.InitialPathIndex);
+			if (args.IsInContext(QueryContextKeys.RecursiveFilterPathIndex))
+				firstGroupIndex = (int)args.GetFromContext(QueryContextKeys.RecursiveFilterPathIndex);
 
 			bool hasFirstGroupIndex = firstGroupIndex != -1;
 
@@ -397,13 +397,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 					if (isRecursiveAppropriateObjectsQuery)
 					{
-						addArgs.PutToContext(QueryContextKeys.InitialPathIndex, args.GetFromContext(QueryContextKeys.InitialPathIndex));
+						addArgs.PutToContext(QueryContextKeys.RecursiveFilterPathIndex, args.GetFromContext(QueryContextKeys.RecursiveFilterPathIndex));
 						addArgs.PutToContext(QueryContextKeys.RecursiveFilterResult, recursiveFilterResult);
 					}
 				}
 
-				addArgs.PutToContext(QueryContextKeys.SearchFieldParameterContext, searchFieldContext);
-				addArgs.PutToContext(QueryContextKeys.MainTermsQuery, appropriateObjectsQuery);
+				addArgs.PutToContext(QueryContextKeys.SourceSearchFieldParameterContext, searchFieldContext);
+				addArgs.PutToContext(QueryContextKeys.TargetSearchQuery, appropriateObjectsQuery);
 				AddGroupTerms(addArgs);
 
 				AddTerms(group, mainGroupAlias, appropriateObjectsQuery, termBlock);

@@ -24,7 +24,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         private static void AddAppendixTermsToSearchFieldContext(SearchFieldParameterContext context, RecursiveSearchType? recursiveType = null)
         {
             var args = context.Args;
-            if (!args.IsInContext(QueryContextKeys.AppendixTerms))
+            if (!args.IsInContext(QueryContextKeys.DigitalStructureAppendixTerms))
             {
                 return;
             }
@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 throw new NotSupportedException(term.First.GetType().ToString());
             }
 
-            if(!(args.GetFromContext(QueryContextKeys.AppendixTerms) is Dictionary<ulong, TermBlock> appendixTermBlockValues))
+            if(!(args.GetFromContext(QueryContextKeys.DigitalStructureAppendixTerms) is Dictionary<ulong, TermBlock> appendixTermBlockValues))
             {
                 return;
             }
@@ -557,7 +557,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // group.
             if(linkGroup.IsAsymmetricLink)
             {
-                var linkDirection = isMainGroupMaster ? LinkDirection.DetailToMaster : LinkDirection.MasterToDetail;
+                var linkDirection = isMainGroupMaster ? LinkDirection.FromSlave : LinkDirection.FromMaster;
                 linkReferenceJoin.On.AddTerm(linkGroupAlias, LinkSystemFields.Direction, OperationType.NotEqual, (int) linkDirection);
             }
 

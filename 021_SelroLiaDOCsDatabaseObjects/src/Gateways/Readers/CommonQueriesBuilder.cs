@@ -100,11 +100,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             }
 
             var sqlQueryContext = context.Args;
-            var tempDsTerms = sqlQueryContext.GetFromContext(QueryContextKeys.ReferenceTempDigitalStructureTerms) as Dictionary<ulong, TermBlock>;
+            var tempDsTerms = sqlQueryContext.GetFromContext(QueryContextKeys.DigitalStructureAppendixTerms) as Dictionary<ulong, TermBlock>;
             if (tempDsTerms == null)
             {
                 tempDsTerms = new Dictionary<ulong, TermBlock>();
-                sqlQueryContext.PutToContext(QueryContextKeys.ReferenceTempDigitalStructureTerms, tempDsTerms);
+                sqlQueryContext.PutToContext(QueryContextKeys.DigitalStructureAppendixTerms, tempDsTerms);
             }
 
             // Each appendix block starts with a Boolean term on the hierarchy object id and is

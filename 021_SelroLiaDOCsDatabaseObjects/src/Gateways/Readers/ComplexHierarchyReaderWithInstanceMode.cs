@@ -94,7 +94,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			resultInstanceCtePair = query.AddTemporaryTableJoin(
 				resultInstanceCteName,
 				resultInstanceCteName,
-				JoinType.LeftOuterNoLock
+				JoinType.LeftOuter
 			);
 
 			// Left outer joins keep objects that have no instance; their instance fields come back
@@ -106,7 +106,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if (!isRoot)
 				resultInstanceCtePair.On.AddTerm(Field(hierarchyAlias, SystemFields.ReferenceGroup), OperationType.Equal, Field(resultInstanceCteName, _hierarchyLinkId));
 
-			resultInstanceJoin = query.AddJoin(instanceGroup, instanceAlias, JoinType.LeftOuterNoLock);
+			resultInstanceJoin = query.AddJoin(instanceGroup, instanceAlias, JoinType.LeftOuter);
 			resultInstanceJoin.On.AddTerm(Field(instanceAlias, SystemFields.Id), OperationType.Equal, Field(resultInstanceCteName, _instanceIdField));
 
 			return resultInstanceJoin;
@@ -141,7 +141,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				? LinkSystemFields.MasterID
 				: LinkSystemFields.SlaveID;
 
-			var instanceJoin = instanceQueryInner.AddJoin(instanceGroup, instanceAlias, JoinType.InnerNoLock);
+			var instanceJoin = instanceQueryInner.AddJoin(instanceGroup, instanceAlias, JoinType.Inner);
 			instanceJoin.On.AddTerm(Field(linkToObjectGroupAlias, instanceGroupMasterLinkFieldName), OperationType.Equal, Field(instanceAlias, SystemFields.Id));
 			// Only instances under the reader's parent instance are taken.
 			instanceJoin.On.AddTerm(Field(instanceAlias, SystemFields.ParentID), OperationType.Equal, _parentInstanceId);
@@ -169,7 +169,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				var digitalStructureCteAlias = digitalStructureCteName;
 
 				var digitalStructureCte = instanceQueryInner
-					.AddTemporaryTableJoin(digitalStructureCteName, digitalStructureCteAlias, JoinType.InnerNoLock);
+					.AddTemporaryTableJoin(digitalStructureCteName, digitalStructureCteAlias, JoinType.Inner);
 
 				digitalStructureCte.On.AddTerm(Field(digitalStructureCteAlias, "Ref_s_ObjectID"), OperationType.Equal, Field(linkToObjectGroupAlias, instanceGroupMasterLinkFieldName));
 			}
@@ -217,7 +217,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// to the recursive query below.
 			instanceQueryInner.AddField(linkToHierarchyGroupAlias, linkToHierarchyGroupReverseKeyFieldName);
 
-			var linkToHierarchyGroupJoin = instanceQueryInner.AddJoin(linkToHierarchyGroup, linkToHierarchyGroupAlias, JoinType.InnerNoLock);
+			var linkToHierarchyGroupJoin = instanceQueryInner.AddJoin(linkToHierarchyGroup, linkToHierarchyGroupAlias, JoinType.Inner);
 			linkToHierarchyGroupJoin.On.AddTerm(Field(linkToObjectGroupAlias, instanceGroupMasterLinkFieldName), OperationType.Equal, Field(linkToHierarchyGroupAlias, linkToHierarchyGroupDirectKeyFieldName));
 
 			instanceQueryInner

@@ -146,7 +146,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			{
 				// The index is created only for DISTINCT queries with an ORDER BY; otherwise an
 				// empty raw query takes its place.
-				if (mainQuery.OrderCount == 0 || mainQuery.SelectMode != SelectMode.DISTINCT)
+				if (mainQuery.OrderCount == 0 || !mainQuery.Distinct)
 					return new RawQuery(this.Database, string.Empty, false);
 
 				var platform = this.Database.DatabaseServer;

@@ -179,7 +179,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					// Counting turns the select into an existence query per row, except when the
 					// single field is a MAX( aggregate, which is summed as returned.
 					if(query.FieldCount != 1 || !(query.Fields[0].Name.StartsWith( "MAX(", StringComparison.OrdinalIgnoreCase )))
-						query.SelectMode = SelectMode.SelectExists;
+						query.SelectMode = SelectMode.CheckExistence;
 
 					this._objects = this.CreateCollection( 0 );
 					var totalRowCount = compositeQuery != null

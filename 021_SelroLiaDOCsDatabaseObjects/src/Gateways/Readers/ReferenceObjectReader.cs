@@ -258,7 +258,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                         parameterQuery.Where.AddTerm(group, Fields.CrossLinks.LinkID, OperationType.Equal, group.Key.Id);
                         parameterQuery.Where.AddTerm(group, Fields.CrossLinks.DeleteChangeListID, OperationType.Equal, 0);
                         parameterQuery.Where.AddOneOfTerm(group, Fields.CrossLinks.AddedClientViewID, new[] { 0, this.ClientViewId });
-                        parameterQuery.Where.AddTerm<SystemFields, Fields.CrossLinks>(linkGroup, ownerGroup, SystemFields.LinkId, OperationType.Equal, group, isSource ? Fields.CrossLinks.SourceID : Fields.CrossLinks.TargetID);
+                        parameterQuery.Where.AddTerm<SystemFields, Fields.CrossLinks>(linkGroup, ownerGroup, SystemFields.LinkId, OperationType.Equal, group, isSource ? Fields.CrossLinks.MasterID : Fields.CrossLinks.SlaveID);
                         if (this.Settings.LoadDeleted == DeletedLoadSettings.NotLoad)
                         {
                             parameterQuery.Where.AddTerm(group, Fields.CrossLinks.DeletedClientViewID, "<>", this.ClientViewId);

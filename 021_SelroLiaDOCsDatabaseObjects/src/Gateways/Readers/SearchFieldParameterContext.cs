@@ -25,7 +25,7 @@ sealed class SearchFieldParameterContext
 		// Owner.GroupsGateway.
 		Owner = owner ?? throw new ArgumentNullException(nameof(owner));
 		Args = args;
-		FilterByHierarchyTable = Args.IsInContext(QueryContextKeys.IsFilterByHierarchyMode, true);
+		FilterByHierarchyTable = Args.IsInContext(QueryContextKeys.FilterByHierarchyTable, true);
 		JoinType = args.MainGroupJoinType;
 		// Both aliases start at the group's start alias and are only moved as joins are added.
 		PrevAlias = args.StartAlias;

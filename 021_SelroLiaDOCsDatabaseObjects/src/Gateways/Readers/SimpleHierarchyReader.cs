@@ -115,7 +115,7 @@ public class SimpleHierarchyReader : ListReader
 			if (singleObjectSelectionByIdSearch && ObjectIds.Count > 0)
 			{
 				// Нужно для фильтрации дочерних объектов
-				query.SetContextItem(QueryContextKeys.SingleObjectSelectionByIdSearch, ObjectIds[0]);
+				query.SetContextItem(QueryContextKeys.ParentId, ObjectIds[0]);
 			}
 
 			AddSimpleHierarchyTerms(query, mainGroup, searchTermWithRecursiveField, _inheritanceLevel, SortByLevel, Mode);

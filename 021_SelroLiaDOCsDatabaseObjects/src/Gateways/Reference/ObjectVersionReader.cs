@@ -63,7 +63,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			// On Ake the id list is split so that no IN list exceeds the server's item limit. For
 			// example, 2500 ids with a limit of 1000 give chunks of 1000, 1000 and 500. On other
 			// servers the whole list is sent as one chunk.
-			var badChunkSize = database.DatabaseServer == DatabaseServerType.Ake
+			var badChunkSize = database.DatabaseServer == DatabaseServerType.Oracle
 				? database.Features.MaxInListItemsCount
 				: int.MaxValue;
 

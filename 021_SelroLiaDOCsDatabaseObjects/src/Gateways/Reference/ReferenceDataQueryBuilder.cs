@@ -249,11 +249,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			switch(loadSettings.LoadMode)
 			{
 				case DataLoadSettings.LoadingMode.TopRecordsOnly:
-					query.SelectMode = SelectMode.Top;
+					query.SelectMode = SelectMode.Select;
 					break;
 
 				case DataLoadSettings.LoadingMode.DistinctRecordsOnly:
-					query.SetSelectMode(SelectMode.Distinct);
+					query.Distinct = true;
 					break;
 			}
 

@@ -25,7 +25,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
         {
             // Encrypted parameters are detected only on the Standard server type. Every other type
             // returns false, even if parameters are marked encrypted.
-            if (platform == DatabaseServerType.Standard)
+            if (platform == DatabaseServerType.SqlServer)
             {
                 return groups.Any(g => g.Parameters.Count > 0 && g.Parameters.Any(p => p.Encrypted));
             }
@@ -114,7 +114,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
             // Under IncludingVersionAndEdit the link is reset only for a re-parented object whose
             // access does not come from itself. Under ExcludingVersionAndEdit it is always reset.
-            if ((context.ReferenceGateway.UpdateSystemFieldsMode == UpdateSystemFieldsMode.IncludingVersionAndEdit
+            if ((context.ReferenceGateway.UpdateSystemFieldsMode == UpdateSystemFieldsMode.All
                  && data.DataObject.ParentId != data.OldParentId
                  && data.AccessObjectId != data.DataObject.Key.Id)
                 || context.ReferenceGateway.UpdateSystemFieldsMode == UpdateSystemFieldsMode.ExcludingVersionAndEdit)
@@ -136,7 +136,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             {
                 UpdateCore(context, tempData.Values);
             }
-            else if (context.ReferenceGateway.UpdateSystemFieldsMode == UpdateSystemFieldsMode.IncludingVersionAndEdit)
+            else if (context.ReferenceGateway.UpdateSystemFieldsMode == UpdateSystemFieldsMode.All)
             {
                 // Only re-parented objects that do not own their own access object need new links.
                 // Objects that carry their own access keep it.

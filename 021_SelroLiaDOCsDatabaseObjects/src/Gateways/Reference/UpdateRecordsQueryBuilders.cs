@@ -587,7 +587,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				else
 				{
 					// в этой базе CTE не может указываться в FROM
-					update.UpdateModel = UpdateQueryBuilderModels.JoinWithCteTermInWhere;
+					update.UpdateModel = UpdateQueryBuilderModels.UpdateFromCte;
 					updateWhere = new TermBlock(update, "LinkToCTE", string.Empty);
 					update.LinkToCteTerm = updateWhere;
 					ConstantSelectQueryBuilder valuesRows = ConstantSelectQueryBuilder.Create(database, table)

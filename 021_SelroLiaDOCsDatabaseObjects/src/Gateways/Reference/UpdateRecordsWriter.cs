@@ -876,7 +876,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			// System fields, version data and the cache eviction below are skipped in every mode
 			// except Default.
-			if (gateway.UpdateSystemFieldsMode != UpdateSystemFieldsMode.Default)
+			if (gateway.UpdateSystemFieldsMode != UpdateSystemFieldsMode.All)
 			{
 				return;
 			}
@@ -902,7 +902,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 		{
 			ReferenceGateway gateway = context.ReferenceGateway;
 
-			if (gateway.UpdateSystemFieldsMode != UpdateSystemFieldsMode.Default)
+			if (gateway.UpdateSystemFieldsMode != UpdateSystemFieldsMode.All)
 			{
 				return;
 			}

@@ -48,7 +48,7 @@ internal static class DeleteLinksWriter
 		UpdateLinksWriter.UpdateConflictsForSubstitutes(
 			gateway,
 			links.Select(l => l.Id),
-			ConflictWithOriginal.DeleteLink);
+			ConflictWithOriginal.Deleted);
 
 		DeleteLinksFromHiearchyTable(
 			gateway,

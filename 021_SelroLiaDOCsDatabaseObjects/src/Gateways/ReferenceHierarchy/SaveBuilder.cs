@@ -90,7 +90,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             // and has not marked this hierarchy group as updated; new links are still inserted.
             var skipUpdate = importContext != null && !importContext.SendVersionAndDates
                                                    && (importContext.ModeSwitched != EditMode.Unknown || importContext.Mode == ImportMode.Update || importContext.Mode == ImportMode.Synchronize)
-                                                   && importContext.IsAppendMode(AppendModeOverride.ReferencesMasterObject)
+                                                   && importContext.IsAppendMode(AppendModeOverride.Objects)
                                                    && !importContext.IsObjectUpdated(gateway.HierarchyGroup.Key.Guid);
 
             Dictionary<int, bool> objectsIsGroup = null;

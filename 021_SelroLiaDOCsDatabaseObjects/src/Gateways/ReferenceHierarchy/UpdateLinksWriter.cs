@@ -79,11 +79,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 			// после изменения состояния иерархическая связь, не появившиеся в выборке с учетом фильтра по состоянию (хоть и существует),
 			// лишаем метки конфликта с оригиналом. Не появившаяся по причине фильтра по состоянию иерархическая связь может быть
 			// эквивалентна другой.
-			UpdateConflictsForSubstitutes(gateway, links.Where(l => l.EndDate.HasValue || l.DeletedInDesignContext).Select(l => l.Id), ConflictWithOriginal.Absent);
+			UpdateConflictsForSubstitutes(gateway, links.Where(l => l.EndDate.HasValue || l.DeletedInDesignContext).Select(l => l.Id), ConflictWithOriginal.Deleted);
 
 			// установка актуального состояния для иерархических связей, появившихся в выборке
 			if (!(importContext?.UpdateNomenclatureHierarchyLinksOperation ?? false))
-				UpdateConflictsForSubstitutes(gateway, links.Where(l => !l.EndDate.HasValue && !l.DeletedInDesignContext).Select(l => l.Id), ConflictWithOriginal.Present);
+				UpdateConflictsForSubstitutes(gateway, links.Where(l => !l.EndDate.HasValue && !l.DeletedInDesignContext).Select(l => l.Id), ConflictWithOriginal.Changed);
 
 			// Parents and children are merged into one distinct set, so an object appearing on
 			// both sides is evicted once.

@@ -202,7 +202,7 @@ namespace SelroLia.DOCs.DatabaseObjects.ServerEvents.Managers
 			//Проверим не наступила ли дата для оповещения
 			if (((ServerEventType)handler.EventType).HasFlag(ServerEventType.OnsetDate))
 			{
-				var condition = handler.Conditions.FirstOrDefault(c => c.Condition == (int)ComparisonOperatorType.LessOrEqual || c.Condition == (int)ComparisonOperatorType.Less);
+				var condition = handler.Conditions.FirstOrDefault(c => c.Condition == (int)ComparisonOperatorType.LessThanOrEqual || c.Condition == (int)ComparisonOperatorType.LessThan);
 
 				//Если не нашли параметр, проверяющий условие выполнения напоминания
 				if (condition == null)

@@ -314,7 +314,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
 			var context2 = CreateGroupTermsArgs(context, mainGroup, null, true);
 			// These context keys tell AddGroupTermsCore that it is filtering by a recursive term
 			// and which result it fills. They must be set before that call.
-			context2.PutToContext(QueryContextKeys.FilteringByRecursiveTerm, recursiveFilterPathIndex);
+			context2.PutToContext(QueryContextKeys.RecursiveFilterPathIndex, recursiveFilterPathIndex);
 			context2.PutToContext(QueryContextKeys.RecursiveFilterResult, recursiveFilterResult);
 
 			reader.AddGroupTermsCore(context2);

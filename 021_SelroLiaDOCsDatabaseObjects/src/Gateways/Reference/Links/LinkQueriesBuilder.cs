@@ -252,10 +252,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 		{
 			int currentMasterId = swapped ? slaveId : masterId;
 			int currentSlaveId = swapped ? masterId : slaveId;
-			LinkDirection currentLinkDirection = LinkDirection.Default;
+			LinkDirection currentLinkDirection = LinkDirection.TwoWay;
 
 			if (linkGroup.IsAsymmetricLink)
-				currentLinkDirection = swapped ? LinkDirection.Negative : LinkDirection.Positive;
+				currentLinkDirection = swapped ? LinkDirection.FromSlave : LinkDirection.FromMaster;
 
 			DeleteQueryBuilder query = DeleteQueryBuilder.Create(linkGroup, Database);
 			AddLinkDesktopTerms(linkGroup, query, new[] { currentMasterId }, new[] { currentSlaveId }, null, false, true, false);
@@ -268,10 +268,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 				case LinkType.OneToOne:
 					query.SetQueryName("91FE0D15-B78F-4740-8DCC-3C7BE37675A0");
 					TermBlock block = query.Where.AddBlock(LogicalOperatorType.Or, "", "");
-					if (currentMasterId > 0 && (!linkGroup.IsAsymmetricLink || currentLinkDirection == LinkDirection.Positive))
+					if (currentMasterId > 0 && (!linkGroup.IsAsymmetricLink || currentLinkDirection == LinkDirection.FromMaster))
 						block.AddTerm(LinkSystemFields.MasterID, currentMasterId);
 
-					if (currentSlaveId > 0 && (!linkGroup.IsAsymmetricLink || currentLinkDirection == LinkDirection.Negative))
+					if (currentSlaveId > 0 && (!linkGroup.IsAsymmetricLink || currentLinkDirection == LinkDirection.FromSlave))
 						block.AddTerm(LinkSystemFields.SlaveID, currentSlaveId);
 					
 					Query preparePartialLinkQuery1 = LinkInheritedAccessHelper.xPrepareDeletePartialLinkQuery(Database, linkGroup, adding ? currentMasterId : 0, currentSlaveId, 0, 0);
@@ -284,7 +284,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 					query.SetQueryName("F1CD4723-22B1-472C-9B44-6FFCD5B9ED86");
 					// With no usable master the query is set to null, so nothing is deleted and no
 					// draft update is queued.
-					if (currentMasterId > 0 && (!linkGroup.IsAsymmetricLink || currentLinkDirection == LinkDirection.Positive))
+					if (currentMasterId > 0 && (!linkGroup.IsAsymmetricLink || currentLinkDirection == LinkDirection.FromMaster))
 						query.WithTerm(LinkSystemFields.MasterID, currentMasterId);
 					else
 						query = null;
@@ -293,7 +293,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 
 				case LinkType.ManyToOne:
 					query.SetQueryName("191B21CE-5AA6-40AD-9B9D-B7D543D16FD7");
-					if (currentSlaveId > 0 && (!linkGroup.IsAsymmetricLink || currentLinkDirection == LinkDirection.Negative))
+					if (currentSlaveId > 0 && (!linkGroup.IsAsymmetricLink || currentLinkDirection == LinkDirection.FromSlave))
 					{
 						query.WithTerm(LinkSystemFields.SlaveID, currentSlaveId);
 						ParameterGroup headerGroup = linkGroup;
@@ -330,10 +330,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 		{
 			int currentMasterId = swapped ? slaveId : masterId;
 			int currentSlaveId = swapped ? masterId : slaveId;
-			LinkDirection currentLinkDirection = LinkDirection.Default;
+			LinkDirection currentLinkDirection = LinkDirection.TwoWay;
 
 			if (linkGroup.IsAsymmetricLink)
-				currentLinkDirection = swapped ? LinkDirection.Negative : LinkDirection.Positive;
+				currentLinkDirection = swapped ? LinkDirection.FromSlave : LinkDirection.FromMaster;
 
 			UpdateQueryBuilder query = UpdateQueryBuilder.Create(linkGroup, Database);
 			query.SetFieldValue(LinkSystemFields.DeletedClientViewID, ClientViewId);
@@ -349,20 +349,20 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			{
 				case LinkType.OneToOne:
 					TermBlock block = query.Where.AddBlock(LogicalOperatorType.Or, "", "");
-					if (currentMasterId > 0 && (!linkGroup.IsAsymmetricLink || currentLinkDirection == LinkDirection.Positive))
+					if (currentMasterId > 0 && (!linkGroup.IsAsymmetricLink || currentLinkDirection == LinkDirection.FromMaster))
 						block.AddTerm(LinkSystemFields.MasterID, currentMasterId);
 
-					if (currentSlaveId > 0 && (!linkGroup.IsAsymmetricLink || currentLinkDirection == LinkDirection.Negative))
+					if (currentSlaveId > 0 && (!linkGroup.IsAsymmetricLink || currentLinkDirection == LinkDirection.FromSlave))
 						block.AddTerm(LinkSystemFields.SlaveID, currentSlaveId);
 					break;
 
 				case LinkType.OneToMany:
-					if (currentMasterId > 0 && (!linkGroup.IsAsymmetricLink || currentLinkDirection == LinkDirection.Positive))
+					if (currentMasterId > 0 && (!linkGroup.IsAsymmetricLink || currentLinkDirection == LinkDirection.FromMaster))
 						query.WithTerm(LinkSystemFields.MasterID, currentMasterId);
 					break;
 
 				case LinkType.ManyToOne:
-					if (currentSlaveId > 0 && (!linkGroup.IsAsymmetricLink || currentLinkDirection == LinkDirection.Negative))
+					if (currentSlaveId > 0 && (!linkGroup.IsAsymmetricLink || currentLinkDirection == LinkDirection.FromSlave))
 						query.WithTerm(LinkSystemFields.SlaveID, currentSlaveId);
 					break;
 			}

@@ -271,7 +271,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			AddLinkSystemFieldsToQuery(selectValuesQuery,
 				linkGroup,
 				masterToSlaveTable.Select(x => (x.RealMasterId, x.RealSlaveId)),
-				swapped ? LinkDirection.Backward : LinkDirection.Forward,
+				swapped ? LinkDirection.FromSlave : LinkDirection.FromMaster,
 				queryFields);
 
 			InsertSelectQueryBuilder insertQuery = InsertSelectQueryBuilder
@@ -350,13 +350,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			// Forward, and an existing Backward row for the same pair does not block them.
 			if (!swapped)
 			{
-				masterDirection = LinkDirection.Backward;
-				slaveDirection = LinkDirection.Forward;
+				masterDirection = LinkDirection.FromSlave;
+				slaveDirection = LinkDirection.FromMaster;
 			}
 			else
 			{
-				masterDirection = LinkDirection.Forward;
-				slaveDirection = LinkDirection.Backward;
+				masterDirection = LinkDirection.FromMaster;
+				slaveDirection = LinkDirection.FromSlave;
 			}
 
 			AddLinkSystemFieldsToQuery(insertQuery,
@@ -543,7 +543,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			List<LinkSaveData> masterToSlaveTable,
 			bool recursion = false)
 		{
-			int direction = swapped ? (int)LinkDirection.Backward : (int)LinkDirection.Forward;
+			int direction = swapped ? (int)LinkDirection.FromSlave : (int)LinkDirection.FromMaster;
 
 			if (linkGroup.IsAsymmetricLink)
 			{
@@ -745,7 +745,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			}
 
 			query
-				.SetFieldValue(LinkSystemFields.Direction, ((int)LinkDirection.Backward).ToString())
+				.SetFieldValue(LinkSystemFields.Direction, ((int)LinkDirection.FromSlave).ToString())
 				.WithTerm(LinkSystemFields.Direction, OperationType.Equal, 0);
 
 			TermBlock insertTermBlock = query.Where.AddBlock();
@@ -756,7 +756,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 
 			FieldValuesQueryBuilder updateQuery = UpdateQueryBuilder.Create(linkGroup, Database)
 				.SetQueryName("D96C1CDF-DC6F-490E-9B6E-43F84AC93A96")
-				.SetFieldValue(LinkSystemFields.Direction, (int)LinkDirection.Forward)
+				.SetFieldValue(LinkSystemFields.Direction, (int)LinkDirection.FromMaster)
 				.WithTerm(LinkSystemFields.Direction, OperationType.Equal, 0);
 
 			TermBlock updateTermBlock = updateQuery.Where.AddBlock();
@@ -1017,7 +1017,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 		{
 			bool isMainGroupSupportDesktop = Group.SupportsDesktop;
 
-			LinkDirection direction = swapped ? LinkDirection.Backward : LinkDirection.Forward;
+			LinkDirection direction = swapped ? LinkDirection.FromSlave : LinkDirection.FromMaster;
 
 			List<LinkSaveData> desktopMasterToSlaveTable =
 				isMainGroupSupportDesktop ?
@@ -1028,8 +1028,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			{
 				// For asymmetric links the master side counts as changing only in the Forward
 				// direction, and the slave side only in the Backward direction.
-				bool masterIsChanging = (masterIdSlaveId.RealMasterId > 0) && (direction == LinkDirection.Forward);
-				bool slaveIsChanging = (masterIdSlaveId.RealSlaveId > 0) && (direction == LinkDirection.Backward);
+				bool masterIsChanging = (masterIdSlaveId.RealMasterId > 0) && (direction == LinkDirection.FromMaster);
+				bool slaveIsChanging = (masterIdSlaveId.RealSlaveId > 0) && (direction == LinkDirection.FromSlave);
 
 				switch (linkGroup.LinkType)
 				{
@@ -1267,26 +1267,26 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 				{
 					case LinkType.OneToOne:
 						var block = query.Where.AddBlock();
-						if (removedObject.RealMasterId > 0 && direction == LinkDirection.Forward)
+						if (removedObject.RealMasterId > 0 && direction == LinkDirection.FromMaster)
 						{
 							block.AddTerm(LinkSystemFields.MasterID, OperationType.Equal, removedObject.RealMasterId);
 						}
 
-						if (removedObject.RealSlaveId > 0 && direction == LinkDirection.Backward)
+						if (removedObject.RealSlaveId > 0 && direction == LinkDirection.FromSlave)
 						{
 							block.AddTerm(LinkSystemFields.SlaveID, OperationType.Equal, removedObject.RealSlaveId);
 						}
 
 						break;
 					case LinkType.ManyToOne:
-						if (removedObject.RealMasterId > 0 && direction == LinkDirection.Forward)
+						if (removedObject.RealMasterId > 0 && direction == LinkDirection.FromMaster)
 						{
 							query.WithTerm(LinkSystemFields.MasterID, OperationType.Equal, removedObject.RealMasterId);
 						}
 
 						break;
 					case LinkType.OneToMany:
-						if (removedObject.RealSlaveId > 0 && direction == LinkDirection.Backward)
+						if (removedObject.RealSlaveId > 0 && direction == LinkDirection.FromSlave)
 						{
 							query.WithTerm(LinkSystemFields.SlaveID, OperationType.Equal, removedObject.RealSlaveId);
 						}
