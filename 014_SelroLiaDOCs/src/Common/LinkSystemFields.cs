@@ -77,7 +77,28 @@ namespace SelroLia.DOCs.Common
         ///     Ид родительского объекта связи иерархии.
         /// </summary>
         [NotNullable]
-        ParentObjectId
+        ParentObjectId,
+
+        [NotNullable]
+        QuantityDescriptor,
+
+        [NotNullable]
+        LinkDescriptor,
+
+        [NotNullable]
+        IsTree,
+
+        [NotNullable]
+        MasterClassId,
+
+        [NotNullable]
+        SlaveClassId,
+
+        [NotNullable]
+        Path,
+
+        [NotNullable]
+        ComputedRemark
         
         #endregion
     }

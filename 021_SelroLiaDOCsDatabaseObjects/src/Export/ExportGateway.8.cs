@@ -324,7 +324,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 			query.Distinct(true)
 				.AddField(isForwardLink ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID)
-				.WithTerm(LinkSystemFields.DeleteChangeListID, OperationType.Equal, 0)
+				.WithTerm(LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0)
 				.WithTerm(LinkSystemFields.DeletedClientViewID, OperationType.NotEqual, ClientViewId)
 				.WithOneOfTerm(LinkSystemFields.AddedClientViewID, new[] { 0, ClientViewId });
 
@@ -332,7 +332,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			{
 				// For asymmetric links, the row holding the opposite position is excluded. Forward
 				// reads drop position 2, and reverse reads drop position 1.
-				query.WithTerm(LinkSystemFields.Position, OperationType.NotEqual, isForwardLink ? 2 : 1);
+				query.WithTerm(LinkSystemFields.Direction, OperationType.NotEqual, isForwardLink ? 2 : 1);
 			}
 
 			if (linkOwnerGroup.GroupType == ParameterGroupType.Reference ||

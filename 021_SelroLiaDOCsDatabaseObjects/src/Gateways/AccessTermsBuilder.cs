@@ -1097,14 +1097,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.On.Add(new TermBlock(subQuery)
 						{
 							new Term(nm.GetFieldName("a", settings.FieldNameReferenceId), OperationType.Equal, settings.ParameterGroup.MasterGroupId),
-							new Term(nm.GetFieldName("a", settings.FieldNameAccessObjectId), OperationType.Equal, nm.GetFieldName(LinkSystemFields.MasterObjectID))
+							new Term(nm.GetFieldName("a", settings.FieldNameAccessObjectId), OperationType.Equal, nm.GetFieldName(LinkSystemFields.MasterID))
 						}
 					);
 				subQuery.AddJoin(fromCteName, "b", JoinType.LeftOuter, isHints: true)
 					.On.Add(new TermBlock(subQuery)
 						{
 							new Term(nm.GetFieldName("b", settings.FieldNameReferenceId), OperationType.Equal, settings.ParameterGroup.SlaveGroupId),
-							new Term(nm.GetFieldName("b", settings.FieldNameAccessObjectId), OperationType.Equal, nm.GetFieldName(LinkSystemFields.SlaveObjectID))
+							new Term(nm.GetFieldName("b", settings.FieldNameAccessObjectId), OperationType.Equal, nm.GetFieldName(LinkSystemFields.SlaveID))
 						}
 					);
 				subQuery.AddJoin(fromCteName, "d", JoinType.LeftOuter, isHints: true)

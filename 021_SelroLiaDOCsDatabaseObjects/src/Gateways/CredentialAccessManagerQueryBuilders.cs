@@ -653,12 +653,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			SelectQueryBuilder query = SelectQueryBuilder
 				.Create(naming.GetTableName("CredentialTenants"), ct, database, false, false)
 				.SetQueryName("{09AED5A5-ECFF-4548-A85E-54629459D527}")
-				.AddField($"{naming.GetFieldName("tu", LinkSystemFields.TenantUserId)}") // Таблица tu - таблица TenantUsers
+				.AddField($"{naming.GetFieldName("tu", LinkSystemFields.SlaveID)}") // Таблица tu - таблица TenantUsers
 				.WithTerm(naming.GetFieldName(ct, SystemFields.CredentialsTenantsCredentialId), op, credentialId);
 
 			query
 				.AddJoin(naming.GetTableName("TenantUsers"), "tu", JoinType.Inner, false)
-				.On.AddTerm(naming.GetFieldName("tu", LinkSystemFields.TenantUserTenantId), op, naming.GetFieldName(ct, SystemFields.ObjectId));
+				.On.AddTerm(naming.GetFieldName("tu", LinkSystemFields.MasterID), op, naming.GetFieldName(ct, SystemFields.ObjectId));
 
 			return query;
 		}

@@ -337,8 +337,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				string linkField, objectField;
 				if( linkGroup.IsObjectsList == false )
 				{
-					linkField = Field( LinkSystemFields.UpperObject );
-					objectField = Field( LinkSystemFields.Object );
+					linkField = Field( LinkSystemFields.MasterID );
+					objectField = Field( LinkSystemFields.SlaveID );
 				}
 				else
 				{

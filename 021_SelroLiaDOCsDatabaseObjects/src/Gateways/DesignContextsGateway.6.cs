@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 return;
 
             DeleteQueryBuilder.Create(ProductCategoriesLinkGroup, Database)
-                .WithOneOfTerm(LinkSystemFields.Id, linkIds)
+                .WithOneOfTerm(LinkSystemFields.SlaveID, linkIds)
                 .ExecuteNonQuery();
         }
         #endregion

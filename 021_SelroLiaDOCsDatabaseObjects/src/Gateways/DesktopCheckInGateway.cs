@@ -1002,8 +1002,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var checkInAddedLinks = UpdateQueryBuilder.Create(parameterGroup, Database)
 				.SetQueryName("4AFAE666-76EF-4EAE-B9E7-F4F28B97806C")
 				.SetFieldValue(LinkSystemFields.AddedClientViewID, 0)
-				.SetFieldValue(LinkSystemFields.CreateChangeListID, changelistId)
-				.SetFieldValue(LinkSystemFields.DeleteChangeListID, 0)
+				.SetFieldValue(LinkSystemFields.CreatedChangelistID, changelistId)
+				.SetFieldValue(LinkSystemFields.DeletedChangelistID, 0)
 				.WithTerm(LinkSystemFields.AddedClientViewID, OperationType.Equal, ClientViewId)
 				.WithTerm(LinkSystemFields.DeletedClientViewID, OperationType.Equal, 0);
 
@@ -1131,9 +1131,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.SetQueryName("0E956224-94C3-4C28-A74E-9FC84E57DB45")
 					.SetFieldValue(LinkSystemFields.AddedClientViewID, 0)
 					.SetFieldValue(LinkSystemFields.DeletedClientViewID, 0)
-					.SetFieldValue(LinkSystemFields.DeleteChangeListID, changelistId)
+					.SetFieldValue(LinkSystemFields.DeletedChangelistID, changelistId)
 					.WithTerm(LinkSystemFields.DeletedClientViewID, OperationType.Equal, ClientViewId)
-					.WithTerm(LinkSystemFields.DeleteChangeListID, OperationType.Equal, 0);
+					.WithTerm(LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0);
 
 			if (parameterGroup.DoubleDirectionLink)
 			{

@@ -284,8 +284,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							}
 
 							var targetLinkedObjectField = targetGroupId == parameterGroup.MasterGroupId
-								? LinkSystemFields.MasterObjectId
-								: LinkSystemFields.SlaveObjectId;
+								? LinkSystemFields.MasterID
+								: LinkSystemFields.SlaveID;
 							foreach (var targetLinkedObjectIds in linkObjectsIds.SplitBySegments(
 								         Database.Features.MaxRowsPerInsert))
 							{
@@ -892,7 +892,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				queryForBatch = ((FieldValuesQueryBuilder)UpdateQueryBuilder.Create(linkGroup, Database))
 					.SetFieldValue(LinkSystemFields.DeletedClientViewID, ClientViewId)
-					.WithTerm(LinkSystemFields.DeleteChangeListID, OperationType.Equal, 0)
+					.WithTerm(LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0)
 					.WithTerm(LinkSystemFields.DeletedClientViewID, OperationType.Equal, 0)
 					.WithOneOfTerm(targetLinkField, targetLinkedObjectIds);
 			}
@@ -962,8 +962,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var isMsSqlDb = Database.DatabaseServer == DatabaseServerType.SqlServer;
 			var fieldRef_AddedCVID = Field(LinkSystemFields.AddedClientViewID);
 			var fieldRef_DeletedCVID = Field(LinkSystemFields.DeletedClientViewID);
-			var fieldRef_CrtChgID = Field(LinkSystemFields.CreateChangeListID);
-			var fieldRef_DelChgID = Field(LinkSystemFields.DeleteChangeListID);
+			var fieldRef_CrtChgID = Field(LinkSystemFields.CreatedChangelistID);
+			var fieldRef_DelChgID = Field(LinkSystemFields.DeletedChangelistID);
 
 			// A link counts as alive at changelist C if it was created at or before C and deleted
 			// after C or never. Example: with C = 120, a link created 100 and deleted 150 is
@@ -972,29 +972,29 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			                                                .SetQueryName("65721797-C840-481F-9E55-1C115463D25E")
 			                                                .WithNoLock(!isMsSqlDb)
 			                                                .Distinct()
-			                                                .AddField(LinkSystemFields.MasterObjectId)
-			                                                .AddField(LinkSystemFields.SlaveObjectId)
+			                                                .AddField(LinkSystemFields.MasterID)
+			                                                .AddField(LinkSystemFields.SlaveID)
 			                                                .AddValueField(ClientViewId, fieldRef_AddedCVID, true)
 			                                                .AddValueField(0, fieldRef_DeletedCVID, true)
 			                                                .AddValueField(0, fieldRef_CrtChgID, true)
 			                                                .AddValueField(0, fieldRef_DelChgID, true)
 			                                                .AddField(LinkSystemFields.Context)
 			                                                .WithOneOfTerm(targetLinkField, targetLinkedObjectIds)
-			                                                .WithTerm(LinkSystemFields.CreateChangeListID, OperationType.LessThanOrEqual, restoreVersionChangelistId);
+			                                                .WithTerm(LinkSystemFields.CreatedChangelistID, OperationType.LessThanOrEqual, restoreVersionChangelistId);
 			var selectWhereBlockTerms = selectDoneInfoForValues
 			                            .Where
 			                            .AddBlock(LogicalOperatorType.Or);
 			selectWhereBlockTerms
-				.AddTerm(LinkSystemFields.DeleteChangeListID, OperationType.GreaterThan, restoreVersionChangelistId);
+				.AddTerm(LinkSystemFields.DeletedChangelistID, OperationType.GreaterThan, restoreVersionChangelistId);
 			selectWhereBlockTerms
-				.AddTerm(LinkSystemFields.DeleteChangeListID, OperationType.Equal, 0);
+				.AddTerm(LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0);
 
 			// Вставляемые поля линков
 			var insertQueryForBatch = InsertSelectQueryBuilder.Create(
 					linkGroup,
 					selectDoneInfoForValues, Database)
-			                                   .AddInsertField(Field(LinkSystemFields.MasterObjectId))
-			                                   .AddInsertField(Field(LinkSystemFields.SlaveObjectId))
+			                                   .AddInsertField(Field(LinkSystemFields.MasterID))
+			                                   .AddInsertField(Field(LinkSystemFields.SlaveID))
 			                                   .AddInsertField(fieldRef_AddedCVID)
 			                                   .AddInsertField(fieldRef_DeletedCVID)
 			                                   .AddInsertField(fieldRef_CrtChgID)
@@ -1004,17 +1004,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (linkGroup.SupportsDesktop)
 			{
 				selectDoneInfoForValues
-					.AddField(LinkSystemFields.Managed1)
-					.AddField(LinkSystemFields.Managed2);
+					.AddField(LinkSystemFields.MasterVersion)
+					.AddField(LinkSystemFields.SlaveVersion);
 
-				insertQueryForBatch.AddInsertField(Field(LinkSystemFields.Managed1))
-				                   .AddInsertField(Field(LinkSystemFields.Managed2));
+				insertQueryForBatch.AddInsertField(Field(LinkSystemFields.MasterVersion))
+				                   .AddInsertField(Field(LinkSystemFields.SlaveVersion));
 			}
 
 			if (linkGroup.IsAsymmetricLink)
 			{
-				selectDoneInfoForValues.AddField(LinkSystemFields.AssymetricID);
-				insertQueryForBatch.AddInsertField(Field(LinkSystemFields.AssymetricID));
+				selectDoneInfoForValues.AddField(LinkSystemFields.Direction);
+				insertQueryForBatch.AddInsertField(Field(LinkSystemFields.Direction));
 			}
 
 			return insertQueryForBatch;

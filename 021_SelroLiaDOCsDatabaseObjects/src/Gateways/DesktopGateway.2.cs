@@ -343,13 +343,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             LinkSystemFields linkedObjectIdField, linkIdField;
             if (index == 0)
             {
-                linkedObjectIdField = LinkSystemFields.FirstId;
-                linkIdField = LinkSystemFields.SecondId;
+                linkedObjectIdField = LinkSystemFields.MasterID;
+                linkIdField = LinkSystemFields.SlaveID;
             }
             else
             {
-                linkedObjectIdField = LinkSystemFields.SecondId;
-                linkIdField = LinkSystemFields.FirstId;
+                linkedObjectIdField = LinkSystemFields.SlaveID;
+                linkIdField = LinkSystemFields.MasterID;
             }
 
             // Tree rules apply only when the restored objects sit on the side of a tree link that
@@ -385,7 +385,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 TermBlock subquery = block.AddBlock(LogicalOperatorType.And);
                 subquery.AddOneOfTerm(linkedObjectIdField, objectIds);
                 subquery.
-                    AddTerm(LinkSystemFields.ChangelistID, OperationType.GreaterThanOrEqual, pair.Key);
+                    AddTerm(LinkSystemFields.DeletedChangelistID, OperationType.GreaterThanOrEqual, pair.Key);
 
                 // For tree links, the block also leaves out links whose other end already has a
                 // live root tree link with no change set. Restoring them could give that object a
@@ -396,9 +396,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         SelectQueryBuilder.Create(linkGroup, database).
                             AddField(linkIdField).
                             WithTerm(LinkSystemFields.IsTree, OperationType.NotEqual, 0).
-                            WithTerm(LinkSystemFields.ParentLink, OperationType.Equal, 0).
-                            WithTerm(LinkSystemFields.Deleted, OperationType.Equal, 0).
-                            WithTerm(LinkSystemFields.ChangelistID, OperationType.Equal, 0),
+                            WithTerm(LinkSystemFields.ParentObjectId, OperationType.Equal, 0).
+                            WithTerm(LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0).
+                            WithTerm(LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0),
                         linkedObjectIdField,
                         objectIds);
 
@@ -413,17 +413,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     TermBlock red = valueBlock.AddBlock(LogicalOperatorType.And);
                     red.
                         AddTerm(LinkSystemFields.IsTree, OperationType.NotEqual, 0).
-                        AddTerm(LinkSystemFields.ParentLink, OperationType.Equal, 0);
+                        AddTerm(LinkSystemFields.ParentObjectId, OperationType.Equal, 0);
 
                     TermBlock black = valueBlock.AddBlock(LogicalOperatorType.And);
                     black.
                         AddTerm(LinkSystemFields.IsTree, OperationType.Equal, 0).
-                        AddTerm(LinkSystemFields.ParentLink, OperationType.NotEqual, 0);
+                        AddTerm(LinkSystemFields.ParentObjectId, OperationType.NotEqual, 0);
 
                     FluentApiWithNotOneOfTerm.WithNotOneOfTerm(
                         selectLinkedObjectsWithNewLink.
-                            WithTerm(LinkSystemFields.Deleted, OperationType.Equal, 0).
-                            WithTerm(LinkSystemFields.ChangelistID, OperationType.Equal, 0),
+                            WithTerm(LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0).
+                            WithTerm(LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0),
                         linkedObjectIdField,
                         objectIds);
 

@@ -535,8 +535,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 													selectQuery.Distinct = true;
 													var selectLinkQuery = SelectQueryBuilder
 														.Create(group, this.Database)
-														.WithTerm(LinkSystemFields.DeleteChangeListID, OperationType.NotEqual, 0)
-														.WithOneOfTerm(index == 0 ? LinkSystemFields.ObjectID : LinkSystemFields.ParentObjectID, selectQuery);
+														.WithTerm(LinkSystemFields.DeletedChangelistID, OperationType.NotEqual, 0)
+														.WithOneOfTerm(index == 0 ? LinkSystemFields.MasterID : LinkSystemFields.ParentObjectId, selectQuery);
 													this.AddRestoreRecycledLinkTerms(selectLinkQuery, group, index, keyList, objectChangelistIds);
 													var recordset = ReferenceSimpleObjectsLoader.LoadSimpleLinks(this.Database, groupId, selectLinkQuery);
 													LinkInheritedAccessHelper.BatchAddInsertLinksQuery(mapLinks, this.Database, recordset, false);
@@ -544,9 +544,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 														.Create(group, this.Database)
 														.SetFieldValue(LinkSystemFields.AddedClientViewID, 0)
 														.SetFieldValue(LinkSystemFields.DeletedClientViewID, 0)
-														.SetFieldValue(LinkSystemFields.DeleteChangeListID, 0)
-														.WithTerm(LinkSystemFields.DeleteChangeListID, OperationType.NotEqual, 0)
-														.WithOneOfTerm(index == 0 ? LinkSystemFields.ObjectID : LinkSystemFields.ParentObjectID, selectQuery);
+														.SetFieldValue(LinkSystemFields.DeletedChangelistID, 0)
+														.WithTerm(LinkSystemFields.DeletedChangelistID, OperationType.NotEqual, 0)
+														.WithOneOfTerm(index == 0 ? LinkSystemFields.MasterID : LinkSystemFields.ParentObjectId, selectQuery);
 													this.AddRestoreRecycledLinkTerms(updateQuery, group, index, keyList, objectChangelistIds);
 													mapLinks.AddQuery(updateQuery);
 												}
@@ -572,9 +572,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 											else
 											{
 												query = UpdateQueryBuilder.Create(group, this.Database)
-													.SetFieldValue(LinkSystemFields.DeleteChangeListID, 0)
-													.WithOneOfTerm(LinkSystemFields.ParentObjectID, keysObjectList)
-													.WithOneOfTerm(LinkSystemFields.DeleteChangeListID, keysChangeListIdsList);
+													.SetFieldValue(LinkSystemFields.DeletedChangelistID, 0)
+													.WithOneOfTerm(LinkSystemFields.ParentObjectId, keysObjectList)
+													.WithOneOfTerm(LinkSystemFields.DeletedChangelistID, keysChangeListIdsList);
 											}
 
 											mapLinks.AddQuery(query);

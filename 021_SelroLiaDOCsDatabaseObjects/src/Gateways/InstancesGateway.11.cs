@@ -383,13 +383,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             LinkSystemFields thisGroupLinkSystemField, instanceGroupLinkSystemField;
             if (forward)
             {
-                thisGroupLinkSystemField = LinkSystemFields.MasterParameterID;
-                instanceGroupLinkSystemField = LinkSystemFields.LinkedParameterID;
+                thisGroupLinkSystemField = LinkSystemFields.MasterID;
+                instanceGroupLinkSystemField = LinkSystemFields.SlaveID;
             }
             else
             {
-                thisGroupLinkSystemField = LinkSystemFields.LinkedParameterID;
-                instanceGroupLinkSystemField = LinkSystemFields.MasterParameterID;
+                thisGroupLinkSystemField = LinkSystemFields.SlaveID;
+                instanceGroupLinkSystemField = LinkSystemFields.MasterID;
             }
             var join = mainQuery.AddJoin(link, linkAlias, joinType);
             join.On.AddTerm(mainQueryAlias, SystemFields.Id, OperationType.Equal, linkAlias, thisGroupLinkSystemField);
@@ -401,7 +401,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     linkAlias,
                     forward,
                     blockToAddTerms,
-                    LinkSystemFields.MasterParameterID);
+                    LinkSystemFields.MasterID);
             }
 
             return (thisGroupLinkSystemField, instanceGroupLinkSystemField, join);

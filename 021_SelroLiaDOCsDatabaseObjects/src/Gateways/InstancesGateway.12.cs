@@ -173,10 +173,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .AddJoin(LinkToHierarchyGroup, _linkInstancesToHierarchyAlias, JoinType.LeftOuter)
                 .On
                 .AddTerm(linkToManyQueryAlias,
-                    mainGroupIsMaster ? LinkSystemFields.Slave : LinkSystemFields.Master,
+                    mainGroupIsMaster ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID,
                     OperationType.Equal,
                     _linkInstancesToHierarchyAlias,
-                    instancesGroupIsMaster ? LinkSystemFields.Master : LinkSystemFields.Slave);
+                    instancesGroupIsMaster ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID);
         }
 
         /// <summary>

@@ -377,20 +377,20 @@ public partial class InstancesGateway : Gateway
 		LinkSystemFields linkToHierarchyField, instancesLinkField;
 		if (!isLinkToHierarchyMasterForReferenceData)
 		{
-			linkToHierarchyField = LinkSystemFields.MasterObjectID;
-			instancesLinkField = LinkSystemFields.SlaveObjectID;
+			linkToHierarchyField = LinkSystemFields.MasterID;
+			instancesLinkField = LinkSystemFields.SlaveID;
 		}
 		else
 		{
-			linkToHierarchyField = LinkSystemFields.SlaveObjectID;
-			instancesLinkField = LinkSystemFields.MasterObjectID;
+			linkToHierarchyField = LinkSystemFields.SlaveID;
+			instancesLinkField = LinkSystemFields.MasterID;
 		}
 
 		Join linkToHierarchyJoin = mainQuery.AddJoin(linkToHierarchyGroup, linkToHierarchyAlias, JoinType.LeftOuter);
 		// Ref_s_HierarchyLinkID on the main query's alias is expected to hold the hierarchy link
 		// row id.
 		linkToHierarchyJoin.On.AddTerm(mainQuery.SelectAlias, "Ref_s_HierarchyLinkID", OperationType.Equal, linkToHierarchyJoin.Alias, linkToHierarchyField);
-		DataObjectReader.AddLinkToManyConditionsTerms(linkToHierarchyGroup, linkToHierarchyAlias, isLinkToHierarchyMasterForReferenceData, mainQuery.Where, LinkSystemFields.MasterObjectID, null, null, loadClassesObjectsIds: true);
+		DataObjectReader.AddLinkToManyConditionsTerms(linkToHierarchyGroup, linkToHierarchyAlias, isLinkToHierarchyMasterForReferenceData, mainQuery.Where, LinkSystemFields.MasterID, null, null, loadClassesObjectsIds: true);
 
 		Join instanceJoin = mainQuery.AddJoin(instanceGroup, instanceAlias, JoinType.LeftOuter);
 		instanceJoin.On.AddTerm(linkToHierarchyJoin.Alias, instancesLinkField, OperationType.Equal, instanceAlias, SystemFields.Id);
@@ -469,7 +469,7 @@ public partial class InstancesGateway : Gateway
 			.AddValueField(1, string.Empty, true)
 			.WithTerm(
 				objectsToInstancesLinkAlias,
-				isLinkMasterForReferenceData ? LinkSystemFields.MasterObjectID : LinkSystemFields.SlaveObjectID,
+				isLinkMasterForReferenceData ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID,
 				OperationType.Equal,
 				mainAlias,
 				SystemFields.Id
@@ -485,7 +485,7 @@ public partial class InstancesGateway : Gateway
 		string linkAlias = objectsToInstancesLinkAlias;
 		bool isLinkReferenceMaster = isLinkMasterForReferenceData;
 		TermBlock linkJoinConditions = queryBuilder.Where;
-		LinkSystemFields linkJoinPositionField = LinkSystemFields.MasterObjectID;
+		LinkSystemFields linkJoinPositionField = LinkSystemFields.MasterID;
 		// The desktop filter applies only when the source group supports desktops; otherwise null
 		// disables it.
 		int? desktopId = SourceGroup.SupportsDesktop ? ClientViewId : null;
@@ -494,7 +494,7 @@ public partial class InstancesGateway : Gateway
 		// The instance join sits on the subquery's other link column, so the structure type term
 		// above filters instances rather than source rows.
 		Join instanceJoin = queryBuilder.AddJoin(InstanceGroup, instanceAlias, JoinType.LeftOuter);
-		instanceJoin.On.AddTerm(objectsToInstancesLinkAlias, isLinkMasterForReferenceData ? LinkSystemFields.SlaveObjectID : LinkSystemFields.MasterObjectID,
+		instanceJoin.On.AddTerm(objectsToInstancesLinkAlias, isLinkMasterForReferenceData ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID,
 			OperationType.Equal, instanceAlias, SystemFields.Id);
 
 		// Distinct keeps each source id once even when several link rows match it.

@@ -75,14 +75,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (LinkToObjectGroup.MasterGroupId == ((PrimaryKey)SourceGroup.Key).Id)
 			{
 				// Нормальное поведение (у связи указан мастер на объект)
-				objectIdLinkFieldInCurrentGroup = LinkSystemFields.ObjectId;
-				instancesIdLinkField = LinkSystemFields.InstanceId;
+				objectIdLinkFieldInCurrentGroup = LinkSystemFields.MasterID;
+				instancesIdLinkField = LinkSystemFields.SlaveID;
 			}
 			else
 			{
 				// Устаревшее поведение при котором у старых объектов InstanceId в связи хранился в мастере, а не в слейве
-				objectIdLinkFieldInCurrentGroup = LinkSystemFields.InstanceId;
-				instancesIdLinkField = LinkSystemFields.ObjectId;
+				objectIdLinkFieldInCurrentGroup = LinkSystemFields.SlaveID;
+				instancesIdLinkField = LinkSystemFields.MasterID;
 			}
 
 			// Correlated subquery taking one linked instance per tree row; it matches the row's

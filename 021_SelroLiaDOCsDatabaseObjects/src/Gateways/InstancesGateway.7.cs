@@ -20,8 +20,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// The link group may store the source object on either its master or its slave side.
 			// This picks the column that holds the source object ID. Line 26 always picks the
 			// opposite column, which holds the linked object.
-			LinkSystemFields linkObjectSystemField = LinkToObjectGroup.MasterGroupId == ((PrimaryKey) SourceGroup.Key).Id ? LinkSystemFields.MasterObjectID : LinkSystemFields.SlaveObjectID;
-			LinkSystemFields linkedObjectSystemField = (LinkToObjectGroup.MasterGroupId != ((PrimaryKey) SourceGroup.Key).Id ? LinkSystemFields.MasterObjectID : LinkSystemFields.SlaveObjectID);
+			LinkSystemFields linkObjectSystemField = LinkToObjectGroup.MasterGroupId == ((PrimaryKey) SourceGroup.Key).Id ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID;
+			LinkSystemFields linkedObjectSystemField = (LinkToObjectGroup.MasterGroupId != ((PrimaryKey) SourceGroup.Key).Id ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID);
 			string tableName = Database.Naming.GetTableName("ChildrenInstances");
 			string sourceObjectsTableName = Database.Naming.GetTableName("ChildrenInstancesSourceObjects");
 			string instanceAlias = AliasBuilder.BuildForGroup(InstanceGroup);

@@ -162,7 +162,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// The instance join uses the link end that holds the instance, chosen by which
 				// group is the link master.
 				instanceJoin.On.AddTerm(alias, SystemFields.ObjectId, OperationType.Equal, queryName,
-					LinkToObjectGroup.MasterGroupId == SourceGroup.Key.Id ? LinkSystemFields.From : LinkSystemFields.To);
+					LinkToObjectGroup.MasterGroupId == SourceGroup.Key.Id ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID);
 
 				// Filtering by structure type in the join condition of a left join keeps links
 				// whose instance has another type, with a null parent id.
@@ -183,7 +183,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				AddHierarchyLinkIdTermsToGetInstancesDataQuery(findLinkInGroupInstances, queryName, linkedObjectsQuery, findLinkedInGroupSource);
 
 				linkedObjectsQuery.AddField(_linkInstancesToHierarchyAlias,
-					findLinkInGroupInstances ? LinkSystemFields.From : LinkSystemFields.To);
+					findLinkInGroupInstances ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID);
 			}
 
 			using (var session = Database.CreateSession())
@@ -253,7 +253,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			Join instanceJoin = linkedObjectsQuery.AddJoin(InstanceGroup, instanceAlias, JoinType.LeftOuter);
 			var findLinkedInGroupSource = LinkToObjectGroup.MasterGroupId == SourceGroup.Key.Id;
 
-			instanceJoin.On.AddTerm(queryName, findLinkedInGroupSource ? LinkSystemFields.From : LinkSystemFields.To, OperationType.Equal,
+			instanceJoin.On.AddTerm(queryName, findLinkedInGroupSource ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID, OperationType.Equal,
 				instanceAlias, SystemFields.ObjectId);
 			linkedObjectsQuery.AddField(instanceAlias, SystemFields.InstanceType);
 			
@@ -266,7 +266,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				AddHierarchyLinkIdTermsToGetInstancesDataQuery(findLinkInGroupInstances, queryName, linkedObjectsQuery, findLinkedInGroupSource);
 
 				linkedObjectsQuery.AddField(_linkInstancesToHierarchyAlias,
-					findLinkInGroupInstances ? LinkSystemFields.From : LinkSystemFields.To);
+					findLinkInGroupInstances ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID);
 			}
 
 			linkedObjectsQuery.AddFieldIf(loadInstancesGroupGuid, instanceAlias, SystemFields.InstanceGuid);

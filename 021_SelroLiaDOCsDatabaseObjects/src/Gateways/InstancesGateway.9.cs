@@ -241,13 +241,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // swap.
             if (LinkToObjectGroup.MasterGroupId != InstanceGroup.Key.Id)
             {
-                objectLookup = LinkSystemFields.ParentId;
-                instanceLookup = LinkSystemFields.ChildId;
+                objectLookup = LinkSystemFields.MasterID;
+                instanceLookup = LinkSystemFields.SlaveID;
             }
             else
             {
-                objectLookup = LinkSystemFields.ChildId;
-                instanceLookup = LinkSystemFields.ParentId;
+                objectLookup = LinkSystemFields.SlaveID;
+                instanceLookup = LinkSystemFields.MasterID;
             }
 
             List<(int instanceId, string newName)> queryData = new List<(int instanceId, string newName)>();

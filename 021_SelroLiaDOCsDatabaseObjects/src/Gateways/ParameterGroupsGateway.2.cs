@@ -461,8 +461,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     case LinkType.LibraryLink:
                         break;
                     default:
-                        needAddEksemplyarField = tableExists && group.SupportsDesktop && !_columnsCache.CheckColumnExists(Database, group.TableName, LinkSystemFields.EksemplyarID);
-                        var needAddIsDeleted = tableExists && group.IsAsymmetricLink && !_columnsCache.CheckColumnExists(Database, group.TableName, LinkSystemFields.IsDeleted);
+                        needAddEksemplyarField = tableExists && group.SupportsDesktop && !_columnsCache.CheckColumnExists(Database, group.TableName, LinkSystemFields.AddedClientViewID);
+                        var needAddIsDeleted = tableExists && group.IsAsymmetricLink && !_columnsCache.CheckColumnExists(Database, group.TableName, LinkSystemFields.Direction);
                         ActivateReferenceGroupStandardLinksTable(group, batch, tableExists, needAddEksemplyarField, needAddIsDeleted);
 
                         // System and optimisation indexes are built only for link tables created

@@ -402,18 +402,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 // Every key column is a non-null integer defaulting to 0, so it can take part in
                 // the primary key.
-                table.AddField(LinkSystemFields.MasterGuid, ParameterTypeId.Int, -1, false, "0");
+                table.AddField(LinkSystemFields.MasterID, ParameterTypeId.Int, -1, false, "0");
                 table.AddField(LinkSystemFields.MasterVersion, ParameterTypeId.Int, -1, false, "0");
-                table.AddField(LinkSystemFields.SlaveGuid, ParameterTypeId.Int, -1, false, "0");
+                table.AddField(LinkSystemFields.SlaveID, ParameterTypeId.Int, -1, false, "0");
                 table.AddField(LinkSystemFields.SlaveVersion, ParameterTypeId.Int, -1, false, "0");
                 table.AddField(LinkSystemFields.QuantityDescriptor, ParameterTypeId.Int, -1, false, "0");
                 table.AddField(LinkSystemFields.LinkDescriptor, ParameterTypeId.Int, -1, false, "0");
-                table.AddField(LinkSystemFields.ExtendedDesignationInfo, ParameterTypeId.NVarChar, -1, true);
+                table.AddField(LinkSystemFields.Context, ParameterTypeId.NVarChar, -1, true);
 
                 if (group.SupportsDesktop)
                 {
-                    table.AddField(LinkSystemFields.MasterVersionDesktopGuid, ParameterTypeId.Int, -1, false, "0");
-                    table.AddField(LinkSystemFields.SlaveVersionDesktopGuid, ParameterTypeId.Int, -1, false, "0");
+                    table.AddField(LinkSystemFields.AddedClientViewID, ParameterTypeId.Int, -1, false, "0");
+                    table.AddField(LinkSystemFields.DeletedClientViewID, ParameterTypeId.Int, -1, false, "0");
                 }
 
                 if (group.IsAsymmetricLink)
@@ -427,15 +427,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // direction.
                 List<Enum> fields = new List<Enum>()
                 {
-                    LinkSystemFields.MasterGuid, LinkSystemFields.MasterVersion,
-                    LinkSystemFields.SlaveGuid, LinkSystemFields.SlaveVersion,
+                    LinkSystemFields.MasterID, LinkSystemFields.MasterVersion,
+                    LinkSystemFields.SlaveID, LinkSystemFields.SlaveVersion,
                     LinkSystemFields.QuantityDescriptor, LinkSystemFields.LinkDescriptor
                 };
 
                 if (group.SupportsDesktop)
                 {
-                    fields.Add(LinkSystemFields.MasterVersionDesktopGuid);
-                    fields.Add(LinkSystemFields.SlaveVersionDesktopGuid);
+                    fields.Add(LinkSystemFields.AddedClientViewID);
+                    fields.Add(LinkSystemFields.DeletedClientViewID);
                 }
 
                 if (group.IsAsymmetricLink)
@@ -454,7 +454,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 if (initializeDesktopFields)
                 {
-                    AlterFieldQueryBuilder alterMasterField = new AlterFieldQueryBuilder(group.TableName, LinkSystemFields.MasterVersionDesktopGuid, ParameterTypeId.Int, Database)
+                    AlterFieldQueryBuilder alterMasterField = new AlterFieldQueryBuilder(group.TableName, LinkSystemFields.AddedClientViewID, ParameterTypeId.Int, Database)
                     {
                         DefaultValue = "0",
                         QueryName = "ActivateReferenceGroupStandardLinksTable_AlterMasterVersion"
@@ -462,7 +462,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                     batch.AddQuery(alterMasterField);
 
-                    AlterFieldQueryBuilder alterSlaveField = new AlterFieldQueryBuilder(group.TableName, LinkSystemFields.SlaveVersionDesktopGuid, ParameterTypeId.Int, Database)
+                    AlterFieldQueryBuilder alterSlaveField = new AlterFieldQueryBuilder(group.TableName, LinkSystemFields.DeletedClientViewID, ParameterTypeId.Int, Database)
                     {
                         DefaultValue = "0",
                         QueryName = "ActivateReferenceGroupStandardLinksTable_AlterSlaveVersion"

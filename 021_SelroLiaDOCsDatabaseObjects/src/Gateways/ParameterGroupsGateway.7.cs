@@ -196,7 +196,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					// The link system column takes over the flag: once it exists, a false value is
 					// left unwritten and only true is set here.
-					var linkSystemFieldsExist = _columnsCache.CheckColumnExists(Database, query.TableName, LinkSystemFields.IsAsymmetricLink, true);
+					var linkSystemFieldsExist = _columnsCache.CheckColumnExists(Database, query.TableName, LinkSystemFields.Direction, true);
 					if (!linkSystemFieldsExist)
 					{
 						query.SetFieldValue(Fields.ParameterGroups.IsAsymmetricLink, group.IsAsymmetricLink ? 1 : 0);

@@ -252,13 +252,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				query.EncryptionSupported = EncryptionSupported;
 				query.Top = 1;
 
-				query.AddField(this.SysFunc.Max(this.Field(LinkSystemFields.ClientViewId)));
+				query.AddField(this.SysFunc.Max(this.Field(LinkSystemFields.AddedClientViewID)));
 
 				query.Where.AddTerm(LinkSystemFields.MasterID, OperationType.Equal, masterId);
 				query.Where.AddTerm(LinkSystemFields.SlaveID, OperationType.Equal, slaveId);
-				query.Where.AddTerm(LinkSystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Normal);
-				query.Where.AddOneOfTerm(LinkSystemFields.ClientViewId, new[] { 0, this.ClientViewId });
-				query.Where.AddTerm(LinkSystemFields.LoadVersion, OperationType.Equal, 0);
+				query.Where.AddTerm(LinkSystemFields.DeletedChangelistID, OperationType.Equal, (int)ReferenceDataObject.States.Normal);
+				query.Where.AddOneOfTerm(LinkSystemFields.AddedClientViewID, new[] { 0, this.ClientViewId });
+				query.Where.AddTerm(LinkSystemFields.DeletedClientViewID, OperationType.Equal, 0);
 
 				// This is the highest ClientViewId among the active, current rows of this link
 				// pair, looking only at the shared row (0) and this view's row. So 0 means only
@@ -275,13 +275,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					// copy holding the context is inserted after it. If no shared row matched the
 					// update, nothing is inserted and false is returned.
 					var q = UpdateQueryBuilder.Create(link, this.Database);
-					q.SetFieldValue(LinkSystemFields.LoadVersion, this.ClientViewId);
+					q.SetFieldValue(LinkSystemFields.DeletedClientViewID, this.ClientViewId);
 
 					q.Where.AddTerm(LinkSystemFields.MasterID, OperationType.Equal, masterId);
 					q.Where.AddTerm(LinkSystemFields.SlaveID, OperationType.Equal, slaveId);
-					q.Where.AddTerm(LinkSystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Normal);
-					q.Where.AddTerm(LinkSystemFields.ClientViewId, OperationType.Equal, 0);
-					q.Where.AddTerm(LinkSystemFields.LoadVersion, OperationType.Equal, 0);
+					q.Where.AddTerm(LinkSystemFields.DeletedChangelistID, OperationType.Equal, (int)ReferenceDataObject.States.Normal);
+					q.Where.AddTerm(LinkSystemFields.AddedClientViewID, OperationType.Equal, 0);
+					q.Where.AddTerm(LinkSystemFields.DeletedClientViewID, OperationType.Equal, 0);
 
 					if (q.ExecuteNonQuery(false, IsolationLevel.Unspecified) == 0)
 						return false;
@@ -290,7 +290,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					insert.SetFieldValue(LinkSystemFields.MasterID, masterId);
 					insert.SetFieldValue(LinkSystemFields.SlaveID, slaveId);
-					insert.SetFieldValue(LinkSystemFields.ClientViewId, this.ClientViewId);
+					insert.SetFieldValue(LinkSystemFields.AddedClientViewID, this.ClientViewId);
 					insert.SetFieldValue(LinkSystemFields.Context, insert.Escape(context));
 
 					insert.ExecuteNonQuery(false, IsolationLevel.Unspecified);
@@ -302,9 +302,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					update.Where.AddTerm(LinkSystemFields.MasterID, OperationType.Equal, masterId);
 					update.Where.AddTerm(LinkSystemFields.SlaveID, OperationType.Equal, slaveId);
-					update.Where.AddTerm(LinkSystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Normal);
-					update.Where.AddTerm(LinkSystemFields.ClientViewId, OperationType.Equal, this.ClientViewId);
-					update.Where.AddTerm(LinkSystemFields.LoadVersion, OperationType.Equal, 0);
+					update.Where.AddTerm(LinkSystemFields.DeletedChangelistID, OperationType.Equal, (int)ReferenceDataObject.States.Normal);
+					update.Where.AddTerm(LinkSystemFields.AddedClientViewID, OperationType.Equal, this.ClientViewId);
+					update.Where.AddTerm(LinkSystemFields.DeletedClientViewID, OperationType.Equal, 0);
 
 					update.ExecuteNonQuery(false, IsolationLevel.Unspecified);
 				}

@@ -359,25 +359,25 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 var copy = InsertSelectQueryBuilder.Create(linkedGroup, Database);
                 copy.EncryptionSupported = EncryptionSupported;
-                copy.Where.AddTerm(LinkSystemFields.CatalogItemId, OperationType.Equal, sourceId);
-                copy.Where.AddTerm(LinkSystemFields.Cancel, OperationType.Equal, 0);
+                copy.Where.AddTerm(LinkSystemFields.MasterID, OperationType.Equal, sourceId);
+                copy.Where.AddTerm(LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0);
 
                 // With a client view, rows of the shared view 0 and of this view are taken, as
                 // long as Current is at least the view id.
                 if (ClientViewId > 0)
                 {
-                    copy.Where.AddOneOfTerm(LinkSystemFields.ViewId, [0, ClientViewId]);
-                    copy.Where.AddTerm(LinkSystemFields.Current, OperationType.GreaterThanOrEqual, ClientViewId);
+                    copy.Where.AddOneOfTerm(LinkSystemFields.AddedClientViewID, [0, ClientViewId]);
+                    copy.Where.AddTerm(LinkSystemFields.DeletedClientViewID, OperationType.GreaterThanOrEqual, ClientViewId);
                 }
                 else
-                    copy.Where.AddTerm(LinkSystemFields.ViewId, OperationType.Equal, 0); // этот запрос копирует только текущие ревизионные записи
+                    copy.Where.AddTerm(LinkSystemFields.AddedClientViewID, OperationType.Equal, 0); // этот запрос копирует только текущие ревизионные записи
 
-                copy.SetFieldValue(LinkSystemFields.CatalogItemId, destId.ToString());
-                copy.SetFieldValue(LinkSystemFields.CatalogSectionId);
-                copy.SetFieldValue(LinkSystemFields.ViewId);
-                copy.SetFieldValue(LinkSystemFields.Current);
-                copy.SetFieldValue(LinkSystemFields.NextRevision);
-                copy.SetFieldValue(LinkSystemFields.Cancel);
+                copy.SetFieldValue(LinkSystemFields.MasterID, destId.ToString());
+                copy.SetFieldValue(LinkSystemFields.SlaveID);
+                copy.SetFieldValue(LinkSystemFields.AddedClientViewID);
+                copy.SetFieldValue(LinkSystemFields.DeletedClientViewID);
+                copy.SetFieldValue(LinkSystemFields.CreatedChangelistID);
+                copy.SetFieldValue(LinkSystemFields.DeletedChangelistID);
                 copy.ExecuteNonQuery();
             }
         }

@@ -305,7 +305,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.On.AddTermEquals(_masterAlias, SystemFields.Id, "linkTable", LinkSystemFields.MasterID);
 
 			// The active-link filter is added only when the first settings entry supports desktop.
-			linkedObjectsDataQuery.WithTermIf(firstObjectLoadSettings.SupportDesktop, "linkTable", LinkSystemFields.Active, OperationType.Equal, 0);
+			linkedObjectsDataQuery.WithTermIf(firstObjectLoadSettings.SupportDesktop, "linkTable", LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0);
 
 			return linkedObjectsDataQuery;
 		}

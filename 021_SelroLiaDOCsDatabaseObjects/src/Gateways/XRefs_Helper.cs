@@ -1023,7 +1023,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// the current master group and to rows not deleted by a change list.
 			if (linkGroup.LinkType != LinkType.Crossed)
 			{
-				insertQuery.Select.Where.AddTerm(database.GetFieldName(linksTableAlias), LinkSystemFields.IsForDelete, "=", 0);
+				insertQuery.Select.Where.AddTerm(database.GetFieldName(linksTableAlias), LinkSystemFields.DeletedChangelistID, "=", 0);
 			}
 			else
 			{

@@ -501,12 +501,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
             {
                 // Спускаемся к объектам потомкам.
                 newLinkField = LinkSystemFields.MasterID;
-                hierarchyField = LinkSystemFields.Id;
+                hierarchyField = LinkSystemFields.SlaveID;
             }
             else
             {
                 // Обходим иерархираю, поднимаясь к родительским объектам.
-                newLinkField = LinkSystemFields.Id;
+                newLinkField = LinkSystemFields.SlaveID;
                 hierarchyField = LinkSystemFields.MasterID;
             }
 

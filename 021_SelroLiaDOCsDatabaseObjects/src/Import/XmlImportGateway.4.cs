@@ -142,7 +142,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
             var selectQueryBuilder = SelectQueryBuilder.Create( link, gateway.Database )
                 .AddField(masterIdField).AddField(slaveIdField)
                 .WithOneOfTerm(masterIdField, masterIds)
-                .WithTerm(LinkSystemFields.SystemFlags, "=", 0);
+                .WithTerm(LinkSystemFields.DeletedChangelistID, "=", 0);
 
             selectQueryBuilder.EncryptionSupported = gateway.EncryptionSupported;
 
@@ -152,14 +152,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
             {
                 selectQueryBuilder
                     .WithOneOfTerm(
-                        LinkSystemFields.ClientViewId,
+                        LinkSystemFields.AddedClientViewID,
                         new[] { 0, gateway.ClientViewId })
-                    .WithTerm( LinkSystemFields.ClientId, "<>", gateway.ClientViewId );
+                    .WithTerm( LinkSystemFields.DeletedClientViewID, "<>", gateway.ClientViewId );
             }
             else
             {
                 selectQueryBuilder
-                    .WithTerm( LinkSystemFields.ClientViewId, "=", 0 );
+                    .WithTerm( LinkSystemFields.AddedClientViewID, "=", 0 );
             }
 
             using var reader = selectQueryBuilder.ExecuteReader();

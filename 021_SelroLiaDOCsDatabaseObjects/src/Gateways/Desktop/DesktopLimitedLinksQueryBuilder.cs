@@ -39,19 +39,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Desktop
 			// out or deleted in a changelist, and clears the mark.
 			UpdateQueryBuilder CreateQuery() => UpdateQueryBuilder.Create(_linkGroup, Database)
 				.SetQueryName(nameof(BuildRestoreMarkedAsDeletedLimitedLinkQuery))
-				.WithSetFieldValue(LinkSystemFields.Deleted, 0)
-				.WithOneOfTerm<UpdateQueryBuilder, LinkSystemFields>(LinkSystemFields.Deleted, _desktopGateway.GetAvailableClientViewIdWithAccessCheck())
-				.WithTerm<UpdateQueryBuilder, LinkSystemFields>(LinkSystemFields.CheckedOut_Id, _equal, 0)
-				.WithTerm<UpdateQueryBuilder, LinkSystemFields>(LinkSystemFields.DeletedIn_Id, _equal, 0);
+				.WithSetFieldValue(LinkSystemFields.DeletedClientViewID, 0)
+				.WithOneOfTerm<UpdateQueryBuilder, LinkSystemFields>(LinkSystemFields.DeletedClientViewID, _desktopGateway.GetAvailableClientViewIdWithAccessCheck())
+				.WithTerm<UpdateQueryBuilder, LinkSystemFields>(LinkSystemFields.AddedClientViewID, _equal, 0)
+				.WithTerm<UpdateQueryBuilder, LinkSystemFields>(LinkSystemFields.DeletedChangelistID, _equal, 0);
 
 			// With linkAsIs false the link's direction is reversed, so the id column to select and
 			// the column to filter by are swapped.
 			var froFromObjectId = linkAsIs
-				? LinkSystemFields.FromObject_Id
-				: LinkSystemFields.ToObject_Id;
-			var froToObjectId = froFromObjectId == LinkSystemFields.FromObject_Id
-				? LinkSystemFields.ToObject_Id
-				: LinkSystemFields.FromObject_Id;
+				? LinkSystemFields.MasterID
+				: LinkSystemFields.SlaveID;
+			var froToObjectId = froFromObjectId == LinkSystemFields.MasterID
+				? LinkSystemFields.SlaveID
+				: LinkSystemFields.MasterID;
 
 			// Selects the ids on the other end of links that touch the objects whose checkout is
 			// undone, so links reached from those ends are restored as well.
@@ -67,11 +67,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Desktop
 				// the from side is found through the subquery.
 				if (linkAsIs)
 				{
-					restoreMarkedAsDeletedFrozenLinksQueryBuilder.WithOneOfTerm<UpdateQueryBuilder, LinkSystemFields>(LinkSystemFields.FromObject_Id, undoCheckingOutKeepFrozenIdsQuery);
+					restoreMarkedAsDeletedFrozenLinksQueryBuilder.WithOneOfTerm<UpdateQueryBuilder, LinkSystemFields>(LinkSystemFields.MasterID, undoCheckingOutKeepFrozenIdsQuery);
 				}
 				else
 				{
-					restoreMarkedAsDeletedFrozenLinksQueryBuilder.WithOneOfTerm<UpdateQueryBuilder, LinkSystemFields>(LinkSystemFields.FromObject_Id, undoCheckingOutObjectIds);
+					restoreMarkedAsDeletedFrozenLinksQueryBuilder.WithOneOfTerm<UpdateQueryBuilder, LinkSystemFields>(LinkSystemFields.MasterID, undoCheckingOutObjectIds);
 				}
 
 				undoCheckOutLinksBatch.AddQuery(restoreMarkedAsDeletedFrozenLinksQueryBuilder);
@@ -84,11 +84,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Desktop
 
 				if (linkAsIs)
 				{
-					restoreMarkedAsDeletedFrozenLinksQueryBuilder.WithOneOfTerm<UpdateQueryBuilder, LinkSystemFields>(LinkSystemFields.ToObject_Id, undoCheckingOutObjectIds);
+					restoreMarkedAsDeletedFrozenLinksQueryBuilder.WithOneOfTerm<UpdateQueryBuilder, LinkSystemFields>(LinkSystemFields.SlaveID, undoCheckingOutObjectIds);
 				}
 				else
 				{
-					restoreMarkedAsDeletedFrozenLinksQueryBuilder.WithOneOfTerm<UpdateQueryBuilder, LinkSystemFields>(LinkSystemFields.ToObject_Id, undoCheckingOutKeepFrozenIdsQuery);
+					restoreMarkedAsDeletedFrozenLinksQueryBuilder.WithOneOfTerm<UpdateQueryBuilder, LinkSystemFields>(LinkSystemFields.SlaveID, undoCheckingOutKeepFrozenIdsQuery);
 				}
 
 				undoCheckOutLinksBatch.AddQuery(restoreMarkedAsDeletedFrozenLinksQueryBuilder);
@@ -109,11 +109,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Desktop
 		{
 			UpdateQueryBuilder CreateQuery() => UpdateQueryBuilder.Create(_linkGroup, Database)
 				.SetQueryName(nameof(BuildMakeDeletedExistentLimitedLinkQuery))
-				.WithSetFieldValue(LinkSystemFields.Deleted, 0)
-				.WithSetFieldValue(LinkSystemFields.DeletedIn_Id, changelistId)
-				.WithTerm<UpdateQueryBuilder, LinkSystemFields>(LinkSystemFields.CheckedOut_Id, _equal, 0)
-				.WithTermIf<UpdateQueryBuilder, LinkSystemFields>(needCheckCreatedChangelist, LinkSystemFields.CreatedIn_Id, _notEqual, changelistId)
-				.WithTerm<UpdateQueryBuilder, LinkSystemFields>(LinkSystemFields.DeletedIn_Id, _equal, 0);
+				.WithSetFieldValue(LinkSystemFields.DeletedClientViewID, 0)
+				.WithSetFieldValue(LinkSystemFields.DeletedChangelistID, changelistId)
+				.WithTerm<UpdateQueryBuilder, LinkSystemFields>(LinkSystemFields.AddedClientViewID, _equal, 0)
+				.WithTermIf<UpdateQueryBuilder, LinkSystemFields>(needCheckCreatedChangelist, LinkSystemFields.CreatedChangelistID, _notEqual, changelistId)
+				.WithTerm<UpdateQueryBuilder, LinkSystemFields>(LinkSystemFields.DeletedChangelistID, _equal, 0);
 
 			if (_linkGroup.IsLinkFromOne)
 			{
@@ -122,13 +122,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Desktop
 				if (linkAsIs)
 				{
 					checkInFromOneLinksQueryBuilder.WithOneOfTerm<UpdateQueryBuilder, LinkSystemFields>(
-						LinkSystemFields.FromObject_Id,
+						LinkSystemFields.MasterID,
 						checkedInByLinkObjectIdsQuery);
 				}
 				else
 				{
 					checkInFromOneLinksQueryBuilder.WithOneOfTerm<UpdateQueryBuilder, LinkSystemFields>(
-						LinkSystemFields.FromObject_Id,
+						LinkSystemFields.MasterID,
 						checkingInObjectIds);
 				}
 
@@ -144,13 +144,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Desktop
 				if (linkAsIs)
 				{
 					checkInToOneLinksQueryBuilder.WithOneOfTerm<UpdateQueryBuilder, LinkSystemFields>(
-						LinkSystemFields.ToObject_Id,
+						LinkSystemFields.SlaveID,
 						checkingInObjectIds);
 				}
 				else
 				{
 					checkInToOneLinksQueryBuilder.WithOneOfTerm<UpdateQueryBuilder, LinkSystemFields>(
-						LinkSystemFields.ToObject_Id,
+						LinkSystemFields.SlaveID,
 						checkedInByLinkObjectIdsQuery);
 				}
 

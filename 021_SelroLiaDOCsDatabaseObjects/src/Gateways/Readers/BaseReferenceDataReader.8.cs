@@ -536,7 +536,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             }
 
             // Only links whose state type is 0 are joined.
-            linkReferenceJoin.On.AddTermEquals(linkGroupAlias, LinkSystemFields.StateType, 0, false);
+            linkReferenceJoin.On.AddTermEquals(linkGroupAlias, LinkSystemFields.DeletedChangelistID, 0, false);
 
             // если редактируемый объект не помещен ни в одно представление, то добавим условие на 0
             if (ClientViewId > 0)
@@ -550,7 +550,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             }
             else
             {
-                linkReferenceJoin.On.AddTermEquals(linkGroupAlias, LinkSystemFields.Ref_Desktop_ID, 0, false);
+                linkReferenceJoin.On.AddTermEquals(linkGroupAlias, LinkSystemFields.AddedClientViewID, 0, false);
             }
 
             // An asymmetric link excludes the direction opposite to the one seen from the main

@@ -148,7 +148,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             {
                 Join depJoin = query.AddJoin(linkGroup, linkAlias, JoinType.LeftOuter);
 
-                depJoin.On.AddTerm(linkAlias, LinkSystemFields.Identifier, OperationType.Equal, depAlias, SystemFields.Identifier);
+                depJoin.On.AddTerm(linkAlias, LinkSystemFields.ParentObjectId, OperationType.Equal, depAlias, SystemFields.Identifier);
 
                 // Чтобы не было ссылки на PD в запросе, если входит параметр из связанного объекта.
                 query.TryAddJoinMapping(depJoin, linkGroup, depAlias);

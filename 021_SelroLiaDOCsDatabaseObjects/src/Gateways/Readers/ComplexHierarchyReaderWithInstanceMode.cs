@@ -128,7 +128,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			var instanceQueryInner = SelectQueryBuilder.Create(linkToObjectGroup, linkToObjectGroupAlias, Database)
 				.AddField(linkToObjectGroupAlias, LinkSystemFields.SlaveID)
 				.AddField(linkToObjectGroupAlias, LinkSystemFields.MasterID)
-				.WithTerm(linkToObjectGroupAlias, LinkSystemFields.History, OperationType.Equal, 0)
+				.WithTerm(linkToObjectGroupAlias, LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0)
 				.WithOneOfTerm(linkToObjectGroupAlias, LinkSystemFields.AddedClientViewID, new[] { 0, ClientViewId })
 				.WithTerm(linkToObjectGroupAlias, LinkSystemFields.DeletedClientViewID, OperationType.NotEqual, ClientViewId);
 
@@ -221,7 +221,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			linkToHierarchyGroupJoin.On.AddTerm(Field(linkToObjectGroupAlias, instanceGroupMasterLinkFieldName), OperationType.Equal, Field(linkToHierarchyGroupAlias, linkToHierarchyGroupDirectKeyFieldName));
 
 			instanceQueryInner
-				.WithTerm(linkToHierarchyGroupAlias, LinkSystemFields.History, OperationType.Equal, 0)
+				.WithTerm(linkToHierarchyGroupAlias, LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0)
 				.WithOneOfTerm(linkToHierarchyGroupAlias, LinkSystemFields.AddedClientViewID, new[] { 0, ClientViewId })
 				.WithTerm(linkToHierarchyGroupAlias, LinkSystemFields.DeletedClientViewID, OperationType.NotEqual, ClientViewId);
 

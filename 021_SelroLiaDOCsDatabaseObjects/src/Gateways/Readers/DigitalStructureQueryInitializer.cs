@@ -542,7 +542,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					// one, and the alt-rep id differs from the current view. Every join in the
 					// alt-rep subquery applies these same terms.
 					TermBlock linkBlock = block.AddBlock(LogicalOperatorType.And, "LinkTerms");
-					linkBlock.AddTerm(queryAlias, LinkSystemFields.State, OperationType.Equal, 0);
+					linkBlock.AddTerm(queryAlias, LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0);
 
 					linkBlock.AddOneOfTerm(queryAlias, LinkSystemFields.AddedClientViewID, new[] { 0, contextClientView });
 					linkBlock.AddTerm(queryAlias, LinkSystemFields.DeletedClientViewID, OperationType.NotEqual, contextClientView);

@@ -57,12 +57,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				{
 					var slaveGroup = groupsGateway.GetParameterGroup(linkGroup.SlaveGroupId, true);
 					if(slaveGroup.SupportsDesktop)
-						join.On.AddTerm(mainGroup, SystemFields.IsDeleted, Search.OperationType.Equal, join.Alias, LinkSystemFields.MasterActualStatus);
+						join.On.AddTerm(mainGroup, SystemFields.IsDeleted, Search.OperationType.Equal, join.Alias, LinkSystemFields.MasterVersion);
 				}
 				else
 				{
 					if(mainGroup.SupportsDesktop)
-						join.On.AddTerm(mainGroup, SystemFields.IsDeleted, Search.OperationType.Equal, join.Alias, LinkSystemFields.SlaveActualStatus);
+						join.On.AddTerm(mainGroup, SystemFields.IsDeleted, Search.OperationType.Equal, join.Alias, LinkSystemFields.SlaveVersion);
 				}
 				return;
 			}
@@ -352,7 +352,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 						{
 							// Without link fields, the far side's actual status is selected so the
 							// caller can compare it with IsDeleted in the join.
-							select.AddField(linkedGroupAlias, isMasterGroup ? LinkSystemFields.SlaveActualStatus : LinkSystemFields.MasterActualStatus);
+							select.AddField(linkedGroupAlias, isMasterGroup ? LinkSystemFields.SlaveVersion : LinkSystemFields.MasterVersion);
 						}
 
 						AddLinkTerms(reader, rootQuery, select, select.Where, group, linkedGroupAlias, linkAlias, isMasterGroup, index, linkGroup);
@@ -572,18 +572,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// Asymmetric links store a master type; rows of the opposite direction's type are
 			// excluded.
 			if(linkGroup.IsAsymmetricLink)
-				terms.AddTerm(linkAlias, LinkSystemFields.MasterType, Search.OperationType.NotEqual, isMaster ? 1 : 2);
+				terms.AddTerm(linkAlias, LinkSystemFields.Direction, Search.OperationType.NotEqual, isMaster ? 1 : 2);
 
 			// The recycle bin shows only deleted links that are not tied to any client view.
 			if(reader.Settings.LoadDeleted == DeletedLoadSettings.DeletedOnly) // in RecyclerBin
 			{
-				terms.AddTerm(linkAlias, LinkSystemFields.IsDeleted, Search.OperationType.NotEqual, 0);
+				terms.AddTerm(linkAlias, LinkSystemFields.DeletedChangelistID, Search.OperationType.NotEqual, 0);
 				terms.AddTerm(linkAlias, LinkSystemFields.AddedClientViewID, Search.OperationType.Equal, 0);
 				terms.AddTerm(linkAlias, LinkSystemFields.DeletedClientViewID, Search.OperationType.Equal, 0);
 			}
 			else
 			{
-				terms.AddTerm(linkAlias, LinkSystemFields.IsDeleted, Search.OperationType.Equal, 0);
+				terms.AddTerm(linkAlias, LinkSystemFields.DeletedChangelistID, Search.OperationType.Equal, 0);
 
 				if(reader.ClientViewId > 0)
 				{
@@ -602,7 +602,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			var idField = group.GroupType == ParameterGroupType.HierarchyTable ? SystemFields.ObjectId : SystemFields.Id;
 
 			var linkField = isMaster ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID;
-			var statusField = isMaster ? LinkSystemFields.MasterActualStatus : LinkSystemFields.SlaveActualStatus;
+			var statusField = isMaster ? LinkSystemFields.MasterVersion : LinkSystemFields.SlaveVersion;
 			var join = query.AddJoin(group, groupAlias, JoinType.Inner);
 			join.On.AddTermEquals(groupAlias, idField, linkAlias, linkField);
 			if(linkGroup.SupportsDesktop)

@@ -278,11 +278,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                         if (swapped)
                             isMaster = !isMaster;
 
-                        var siteIdField = isMaster ? LinkSystemFields.SlaveSiteId : LinkSystemFields.MasterSiteId;
+                        var siteIdField = isMaster ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID;
                         parameterQuery = SelectQueryBuilder.Create(group, alias, this.Database);
-                        parameterQuery.Where.AddTerm(group, LinkSystemFields.IsDeleted, OperationType.Equal, 0);
+                        parameterQuery.Where.AddTerm(group, LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0);
                         parameterQuery.Where.AddOneOfTerm(group, LinkSystemFields.AddedClientViewID, new[] { 0, this.ClientViewId });
-                        parameterQuery.Where.AddTerm<SystemFields, LinkSystemFields>(linkGroup, ownerGroup, SystemFields.LinkId, OperationType.Equal, group, (isMaster ? LinkSystemFields.MasterSiteId : LinkSystemFields.SlaveSiteId));
+                        parameterQuery.Where.AddTerm<SystemFields, LinkSystemFields>(linkGroup, ownerGroup, SystemFields.LinkId, OperationType.Equal, group, (isMaster ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID));
 
                         if (this.Settings.LoadDeleted == DeletedLoadSettings.NotLoad)
                         {
@@ -293,7 +293,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                         {
                             // The excluded flag value depends on which side of the asymmetric link
                             // the owner is on.
-                            parameterQuery.Where.AddTerm(group, LinkSystemFields.AsymmetricLinkFlags, OperationType.NotEqual, (isMaster ? 2 : 1));
+                            parameterQuery.Where.AddTerm(group, LinkSystemFields.Direction, OperationType.NotEqual, (isMaster ? 2 : 1));
                         }
 
                         // A to-one link can have at most one partner, so the first row's site id

@@ -307,7 +307,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 var isLinkToSelf = currentGroup.MasterGroupId != Math.Abs(context.PrevGroupId) || context.CurrentGroupId < 0;
                 var joinOn = PathItemsConverter.FindOutLinkJoinOnField(groupsGateway, pathItem, groupIndex);
                 var isOutLink = joinOn == LinkSystemFields.MasterID;
-                var targetCondition = isOutLink ? LinkSystemFields.ChildId : LinkSystemFields.MasterID;
+                var targetCondition = isOutLink ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID;
                 // When the link is to-one in the direction walked, the null check is dropped. In
                 // every other case it stays.
                 if (isOutLink && currentGroup.IsLinkToOne || !isOutLink && currentGroup.IsLinkFromOne)
@@ -341,14 +341,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     // Only links that are not deleted and that are visible in this client view are
                     // joined. A link is visible when it was added in view 0 or the current view
                     // and deleted in a view no later than the current one.
-                    terms.AddTermEquals(alias, LinkSystemFields.Deleted, 0, true);
+                    terms.AddTermEquals(alias, LinkSystemFields.DeletedChangelistID, 0, true);
                     terms.AddOneOfTerm(alias, LinkSystemFields.AddedClientViewID, new[] { 0, clientViewId });
                     terms.AddTerm(alias, LinkSystemFields.DeletedClientViewID, OperationType.LessThanOrEqual, clientViewId);
 
                     // An asymmetric link is limited to condition ids up to 1 for self-links and up
                     // to 2 otherwise.
                     if (currentGroup.IsAsymmetricLink)
-                        terms.AddTerm(alias, LinkSystemFields.ConditionId, OperationType.LessThanOrEqual, isLinkToSelf ? 1 : 2);
+                        terms.AddTerm(alias, LinkSystemFields.Direction, OperationType.LessThanOrEqual, isLinkToSelf ? 1 : 2);
 
                     query.TryAddJoinMapping(join, currentGroup, prevAlias);
                 }

@@ -225,13 +225,13 @@ public class SimpleHierarchyReader : ListReader
 			// main group sits.
 			if (linkObjectGroup.MasterGroupId != mainGroup.Key.Id)
 			{
-				linkMainId = LinkSystemFields.MasterReferenceId;
-				linkReferenceId = LinkSystemFields.ReferenceId;
+				linkMainId = LinkSystemFields.MasterID;
+				linkReferenceId = LinkSystemFields.SlaveID;
 			}
 			else
 			{
-				linkMainId = LinkSystemFields.ReferenceId;
-				linkReferenceId = LinkSystemFields.MasterReferenceId;
+				linkMainId = LinkSystemFields.SlaveID;
+				linkReferenceId = LinkSystemFields.MasterID;
 			}
 
 			// В существующем join нужно добавить условия отбора положительных значений

@@ -558,7 +558,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			if (!ids.IsNullOrEmpty())
 				termBlock.AddOneOfTerm(mainQueryAlias, masterField, ids);
 			if (ignoreDeleted)
-				termBlock.AddTerm(mainQueryAlias, LinkSystemFields.Deleted, OperationType.Equal, 0);
+				termBlock.AddTerm(mainQueryAlias, LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0);
 			if (clientViewId.HasValue)
 			{
 				var value = clientViewId.Value;
@@ -581,7 +581,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			// An asymmetric link value of 2 is excluded when the main group is the master, and 1
 			// when it is the slave.
 			if (link.IsAsymmetricLink)
-				termBlock.AddTerm(mainQueryAlias, LinkSystemFields.AsymmetricLink, OperationType.NotEqual, mainGroupIsMaster ? 2 : 1);
+				termBlock.AddTerm(mainQueryAlias, LinkSystemFields.Direction, OperationType.NotEqual, mainGroupIsMaster ? 2 : 1);
 		}
 	}
 }

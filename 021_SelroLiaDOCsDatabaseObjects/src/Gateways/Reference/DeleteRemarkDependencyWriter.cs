@@ -55,12 +55,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			ParameterGroup linkToRemarkParameterGroup, ParameterGroup dependencyParameterGroup, IReadOnlyList<int> remarkObjects)
 		{
 			var builder = SelectQueryBuilder.Create(linkToRemarkParameterGroup, _linkToRemarkAlias, gateway.Database)
-				.AddField(_linkToRemarkAlias, LinkSystemFields.DependencyObjectId);
+				.AddField(_linkToRemarkAlias, LinkSystemFields.MasterID);
 			builder.AddJoin(dependencyParameterGroup, _dependencyRemarkAlias)
 				.On
-				.AddTerm(_linkToRemarkAlias, LinkSystemFields.DependencyObjectId, "=", _dependencyRemarkAlias, SystemFields.Id);
+				.AddTerm(_linkToRemarkAlias, LinkSystemFields.MasterID, "=", _dependencyRemarkAlias, SystemFields.Id);
 			builder.Where
-				.AddOneOfTerm(_linkToRemarkAlias, LinkSystemFields.RemarkId.EnumToString(), (System.Collections.IEnumerable)remarkObjects, ParameterTypeId.Int32)
+				.AddOneOfTerm(_linkToRemarkAlias, LinkSystemFields.SlaveID.EnumToString(), (System.Collections.IEnumerable)remarkObjects, ParameterTypeId.Int32)
 				.AddTerm(_dependencyRemarkAlias, SystemFields.Deleted, "=", 0);
 
 

@@ -109,7 +109,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                         masterRecordId);
 
                     // Only link rows with a zero change list id are joined.
-                    join.On.AddTerm("link", LinkSystemFields.ChangeListId, OperationType.Equal, 0);
+                    join.On.AddTerm("link", LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0);
                     // With a client view, links it added itself are visible beside committed ones,
                     // and its own pending deletions are hidden when deleted items are excluded;
                     // without a view, only committed links are visible.
@@ -136,7 +136,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     if (linkGroup.IsAsymmetricLink)
                     {
                         // ObjectId для получения направления с точки зрения объекта, открывшего ссылку: 1, если открывается ведущий, 2, если ведомый
-                        join.On.AddTerm("link", LinkSystemFields.ObjectId, OperationType.Equal, linkSlaveGroupId ? 1 : 2);
+                        join.On.AddTerm("link", LinkSystemFields.Direction, OperationType.Equal, linkSlaveGroupId ? 1 : 2);
                     }
                 }
                 else

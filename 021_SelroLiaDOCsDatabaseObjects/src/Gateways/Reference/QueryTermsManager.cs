@@ -486,13 +486,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
                                 var groupJoin = query.AddJoin(group, alias, JoinType.LeftOuter);
                                 groupJoin.On.AddTerm(alias, field1, OperationType.Equal, aliasOld, SystemFields.Id);
-                                groupJoin.On.AddTerm(alias, LinkSystemFields.IsDeleted, OperationType.Equal, 0);
-                                groupJoin.On.AddOneOfTerm(alias, LinkSystemFields.ClientViewId, new[] { 0, clientViewId });
-                                groupJoin.On.AddTerm(alias, LinkSystemFields.CurrentVersionId, OperationType.NotEqual, clientViewId);
+                                groupJoin.On.AddTerm(alias, LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0);
+                                groupJoin.On.AddOneOfTerm(alias, LinkSystemFields.AddedClientViewID, new[] { 0, clientViewId });
+                                groupJoin.On.AddTerm(alias, LinkSystemFields.DeletedClientViewID, OperationType.NotEqual, clientViewId);
                                 // Asymmetric links hide rows collapsed for the direction being
                                 // walked: value 1 for the reversed side, 2 for the forward side.
                                 if (group.IsAsymmetricLink)
-                                    groupJoin.On.AddTerm(LinkSystemFields.IsCollapsed, OperationType.NotEqual, isReversed ? 1 : 2);
+                                    groupJoin.On.AddTerm(LinkSystemFields.Direction, OperationType.NotEqual, isReversed ? 1 : 2);
 
                                 break;
                             }

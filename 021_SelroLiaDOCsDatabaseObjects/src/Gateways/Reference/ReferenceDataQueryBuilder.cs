@@ -84,32 +84,32 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 						// The column matched against the main key depends on which end of the link
 						// the main group is.
-						join0.On.AddTerm(mainGroup, SystemFields.PrimaryKey, _equal, toOneLink, masterLink ? LinkSystemFields.MainObjectId : LinkSystemFields.ObjectIdReference);
-						join0.On.AddTerm(toOneLink, LinkSystemFields.IsDeleted, _equal, 0);
+						join0.On.AddTerm(mainGroup, SystemFields.PrimaryKey, _equal, toOneLink, masterLink ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID);
+						join0.On.AddTerm(toOneLink, LinkSystemFields.DeletedChangelistID, _equal, 0);
 
 						if (clientViewId > 0)
 						{
 							// Link rows of the shared view 0 and of the current client view are
 							// both visible.
-							join0.On.AddOneOfTerm(toOneLink, LinkSystemFields.ClientViewId, new[] { 0, clientViewId });
+							join0.On.AddOneOfTerm(toOneLink, LinkSystemFields.AddedClientViewID, new[] { 0, clientViewId });
 
 							if (loadSettings.Deleted == DeletedLoadSettings.Exclude)
 							{
 								// A marker equal to the current view is treated as deleted for
 								// this view.
-								join0.On.AddTerm(toOneLink, LinkSystemFields.Marker, _notEqual, clientViewId);
+								join0.On.AddTerm(toOneLink, LinkSystemFields.DeletedClientViewID, _notEqual, clientViewId);
 							}
 						}
 						else
 						{
-							join0.On.AddTerm(toOneLink, LinkSystemFields.ClientViewId, _equal, 0);
+							join0.On.AddTerm(toOneLink, LinkSystemFields.AddedClientViewID, _equal, 0);
 						}
 
 						if (toOneLink.IsAsymmetricLink)
 						{
 							// For an asymmetric link, rows whose direction belongs to the other
 							// end are excluded.
-							join0.On.AddTerm(toOneLink, LinkSystemFields.DirectionType, _notEqual, masterLink ? (int)LinkDirectionType.MainObject : (int)LinkDirectionType.Reference);
+							join0.On.AddTerm(toOneLink, LinkSystemFields.Direction, _notEqual, masterLink ? (int)LinkDirectionType.MainObject : (int)LinkDirectionType.Reference);
 						}
 
 						joinInfos.Add(new ReferenceLinkJoinInfo { Link = toOneLink, Reference = reference, LoadParameters = linkLoadParameters });
@@ -127,8 +127,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				ParameterGroup reference = joinInfo.Reference;
 
 				LinkSystemFields referenceObjectIdField = toOneLink.MasterGroupId == mainGroupId
-					? LinkSystemFields.ObjectIdReference
-					: LinkSystemFields.MainObjectId;
+					? LinkSystemFields.SlaveID
+					: LinkSystemFields.MasterID;
 
 				query.AddField(toOneLink, referenceObjectIdField, true);
 
@@ -140,10 +140,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				{
 					loadInfo.Add(new ReferenceLoadInfo.LinkObjectIdField(toOneLink, reference));
 
-					query.AddField(query.AddField(query.AddField(toOneLink, LinkSystemFields.ClientViewId, true), toOneLink, LinkSystemFields.Marker, true), toOneLink, LinkSystemFields.Filter, true);
+					query.AddField(query.AddField(query.AddField(toOneLink, LinkSystemFields.AddedClientViewID, true), toOneLink, LinkSystemFields.DeletedClientViewID, true), toOneLink, LinkSystemFields.DeletedChangelistID, true);
 
 					Join join1 = query.AddJoin(reference, gateway.Alias(toOneLink, reference), JoinType.LeftOuter);
-					join1.On.AddTerm(null, toOneLink, toOneLink.MasterGroupId == mainGroupId ? LinkSystemFields.ObjectIdReference : LinkSystemFields.MainObjectId, _equal,
+					join1.On.AddTerm(null, toOneLink, toOneLink.MasterGroupId == mainGroupId ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID, _equal,
 						toOneLink, reference, SystemFields.PrimaryKey);
 					QueryTermsManager.AddAdditionalTerms(gateway, reference, gateway.Alias(toOneLink, reference), query, join1.On, reference.SupportsDesktop, AccessRightsMode.CheckRights, loadSettings.Deleted, null, 0);
 

@@ -557,14 +557,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				if (plainLinkGroup.MasterGroupId != masterGroupId)
 				{
 					// это групповая таблица
-					idParameter = LinkSystemFields.LinkedObjectId;
-					versionParameter = LinkSystemFields.LinkedObjectVersionId;
+					idParameter = LinkSystemFields.SlaveID;
+					versionParameter = LinkSystemFields.SlaveVersion;
 				}
 				else
 				{
 					// это главная таблица
-					idParameter = LinkSystemFields.ObjectId;
-					versionParameter = LinkSystemFields.ObjectVersionId;
+					idParameter = LinkSystemFields.MasterID;
+					versionParameter = LinkSystemFields.MasterVersion;
 				}
 
 				UpdateQueryBuilder update = UpdateQueryBuilder.Create(plainLinkGroup, database);

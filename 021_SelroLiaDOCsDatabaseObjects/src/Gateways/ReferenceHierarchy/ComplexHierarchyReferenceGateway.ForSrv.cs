@@ -393,14 +393,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             ICollection<int> masterIds,
             Dictionary<int, HierarchyLinkData> result)
         {
-            LinkSystemFields masterIdField = LinkSystemFields.ObjectId;
-            LinkSystemFields idField = LinkSystemFields.Id;
+            LinkSystemFields masterIdField = LinkSystemFields.MasterID;
+            LinkSystemFields idField = LinkSystemFields.SlaveID;
 
             var query = SelectQueryBuilder.Create(link, gateway.Database)
                 .AddField(masterIdField)
                 .AddField(idField)
                 .WithOneOfTerm(masterIdField, masterIds)
-                .WithTerm(LinkSystemFields.Deleted, 0);
+                .WithTerm(LinkSystemFields.DeletedChangelistID, 0);
             // With a client view, rows added in no view or in this view are included, if hidden
             // only in a later view; with no view, only rows added outside any view.
             if (gateway.ClientViewId > 0)
@@ -410,7 +410,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             }
             else
             {
-                query.WithTerm(LinkSystemFields.ClientViewId, 0);
+                query.WithTerm(LinkSystemFields.AddedClientViewID, 0);
             }
 
             query.EncryptionSupported = gateway.EncryptionSupported;

@@ -339,14 +339,14 @@ namespace SelroLia.DOCs.DatabaseObjects.ServerEvents.Managers
 					// read.
 					bool reverseLink = group.SlaveGroupId == raisedEvent.ReferenceId;
 					var query = SelectQueryBuilder.Create(group, Database);
-					query.Where.AddTerm(reverseLink ? LinkSystemFields.SlaveObjectId : LinkSystemFields.MasterObjectId, OperationType.Equal, raisedEvent.ObjectId);
+					query.Where.AddTerm(reverseLink ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID, OperationType.Equal, raisedEvent.ObjectId);
 					// The inverted block keeps only link rows whose begin or end marker equals
 					// this changelist, so only links added or ended by this change are read.
 					var typeTerm = query.Where.AddBlockInversed("");
-					typeTerm.AddTerm(LinkSystemFields.DateBegin, OperationType.Equal, changelistId);
-					typeTerm.AddTerm(LinkSystemFields.DateEnd, OperationType.Equal, changelistId);
-					query.AddField(reverseLink ? LinkSystemFields.MasterObjectId : LinkSystemFields.SlaveObjectId);
-					query.AddField(LinkSystemFields.DateBegin);
+					typeTerm.AddTerm(LinkSystemFields.CreatedChangelistID, OperationType.Equal, changelistId);
+					typeTerm.AddTerm(LinkSystemFields.DeletedChangelistID, OperationType.Equal, changelistId);
+					query.AddField(reverseLink ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID);
+					query.AddField(LinkSystemFields.CreatedChangelistID);
 					ChangedLinkInfo info = null;
 
 					using (new DatabaseSession(Database))

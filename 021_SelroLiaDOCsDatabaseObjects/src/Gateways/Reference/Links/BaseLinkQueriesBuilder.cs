@@ -97,11 +97,11 @@ public abstract class BaseLinkQueriesBuilder
             {
                 // Owner group supports isolated editing: rows are limited to the current view and,
                 // when changing values, are stamped with the same view id.
-                query.Where.AddBlock(LogicalOperatorType.And).AddTerm(linkGroupAlias, LinkSystemFields.ClientViewId, OperationType.Equal, ClientViewId);
+                query.Where.AddBlock(LogicalOperatorType.And).AddTerm(linkGroupAlias, LinkSystemFields.AddedClientViewID, OperationType.Equal, ClientViewId);
 
                 if (linkChangingFieldsQuery != null)
                 {
-                    linkChangingFieldsQuery.SetFieldValue(LinkSystemFields.ClientViewId, ClientViewId, null);
+                    linkChangingFieldsQuery.SetFieldValue(LinkSystemFields.AddedClientViewID, ClientViewId, null);
                 }
             }
             else
@@ -141,22 +141,22 @@ public abstract class BaseLinkQueriesBuilder
                                 .WithNoLock().SetTop(1).AddValueField(1).WithOneOfTerm(field, relatedIds);
 
                             var linksTermBlock = checkEnableLinksQuery.Where.AddBlock(LogicalOperatorType.And);
-                            linksTermBlock.AddTerm(LinkSystemFields.ClientViewId, OperationType.NotEqual, 0);
-                            linksTermBlock.AddTerm(LinkSystemFields.Deleted, OperationType.NotEqual, 0);
+                            linksTermBlock.AddTerm(LinkSystemFields.AddedClientViewID, OperationType.NotEqual, 0);
+                            linksTermBlock.AddTerm(LinkSystemFields.DeletedChangelistID, OperationType.NotEqual, 0);
 
                             if (checkEnableLinksQuery.ExecuteInt(true) == 1) throw Fault.Build(FaultType.LinksSystemFieldsUsageError);
                         }
 
                         // Deletion then touches only shared rows: view id 0, not deleted, and no
                         // class restriction.
-                        query.WithTerm(linkGroupAlias, LinkSystemFields.ClientViewId, OperationType.Equal, 0)
-                            .WithTerm(linkGroupAlias, LinkSystemFields.Deleted, OperationType.Equal, 0)
+                        query.WithTerm(linkGroupAlias, LinkSystemFields.AddedClientViewID, OperationType.Equal, 0)
+                            .WithTerm(linkGroupAlias, LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0)
                             .WithTerm(linkGroupAlias, LinkSystemFields.SlaveClassId, OperationType.Equal, 0);
                     }
                     else
                     {
-                        query.WithTerm(linkGroupAlias, LinkSystemFields.ClientViewId, OperationType.Equal, 0)
-                            .WithTerm(linkGroupAlias, LinkSystemFields.Deleted, OperationType.Equal, 0)
+                        query.WithTerm(linkGroupAlias, LinkSystemFields.AddedClientViewID, OperationType.Equal, 0)
+                            .WithTerm(linkGroupAlias, LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0)
                             .WithTerm(linkGroupAlias, LinkSystemFields.MasterClassId, OperationType.Equal, 0)
                             .WithTerm(linkGroupAlias, LinkSystemFields.SlaveClassId, OperationType.Equal, 0);
                     }

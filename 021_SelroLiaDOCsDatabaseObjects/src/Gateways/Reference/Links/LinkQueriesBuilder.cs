@@ -73,12 +73,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 				if (linkGroup.SupportsDesktop)
 				{
 					linkQuery
-						.SetFieldValue(LinkSystemFields.MasterRevisionID, currentMasterVersion)
-						.SetFieldValue(LinkSystemFields.SlaveRevisionID, currentSlaveVersion);
+						.SetFieldValue(LinkSystemFields.MasterVersion, currentMasterVersion)
+						.SetFieldValue(LinkSystemFields.SlaveVersion, currentSlaveVersion);
 				}
 
 				if (linkGroup.IsAsymmetricLink)
-					linkQuery.SetFieldValue(LinkSystemFields.LinkDirection, swapped ? 2 : 1);
+					linkQuery.SetFieldValue(LinkSystemFields.Direction, swapped ? 2 : 1);
 			}
 			else
 			{
@@ -97,11 +97,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 				if (linkGroup.SupportsDesktop)
 				{
 					checkQuery
-						.WithTerm(LinkSystemFields.MasterRevisionID, currentMasterVersion)
-						.WithTerm(LinkSystemFields.SlaveRevisionID, currentSlaveVersion);
+						.WithTerm(LinkSystemFields.MasterVersion, currentMasterVersion)
+						.WithTerm(LinkSystemFields.SlaveVersion, currentSlaveVersion);
 					linkQuery
-						.SetFieldValue(LinkSystemFields.MasterRevisionID, currentMasterVersion)
-						.SetFieldValue(LinkSystemFields.SlaveRevisionID, currentSlaveVersion);
+						.SetFieldValue(LinkSystemFields.MasterVersion, currentMasterVersion)
+						.SetFieldValue(LinkSystemFields.SlaveVersion, currentSlaveVersion);
 				}
 
 				if (linkGroup.IsAsymmetricLink)
@@ -109,8 +109,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 					// For an unswapped link (direction 1), rows with direction 2 are ignored, so
 					// an existing row with direction 1 or 0 for the same pair blocks the insert.
 					// Swapped links mirror this with 2 and 1.
-					checkQuery.WithTerm(LinkSystemFields.LinkDirection, OperationType.NotEqual, swapped ? 1 : 2);
-					linkQuery.SetFieldValue(LinkSystemFields.LinkDirection, swapped ? 2 : 1);
+					checkQuery.WithTerm(LinkSystemFields.Direction, OperationType.NotEqual, swapped ? 1 : 2);
+					linkQuery.SetFieldValue(LinkSystemFields.Direction, swapped ? 2 : 1);
 				}
 
 				AddLinkDesktopTerms(linkGroup, checkQuery, new[] { currentMasterId }, new[] { currentSlaveId }, null, true, false, false);
@@ -146,11 +146,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 				.WithTerm(LinkSystemFields.SlaveID, currentSlaveId);
 
 			if (linkGroup.SupportsDesktop)
-				query.WithTerm(LinkSystemFields.MasterRevisionID, currentMasterVersion)
-					.WithTerm(LinkSystemFields.SlaveRevisionID, currentSlaveVersion);
+				query.WithTerm(LinkSystemFields.MasterVersion, currentMasterVersion)
+					.WithTerm(LinkSystemFields.SlaveVersion, currentSlaveVersion);
 
 			if (linkGroup.IsAsymmetricLink)
-				query.WithTerm(LinkSystemFields.LinkDirection, swapped ? 2 : 1);
+				query.WithTerm(LinkSystemFields.Direction, swapped ? 2 : 1);
 
 			batch.AddQuery(query);
 
@@ -171,14 +171,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 					.WithTerm(LinkSystemFields.SlaveID, currentSlaveId)
 					.WithTerm(LinkSystemFields.AddedClientViewID, 0)
 					.WithTerm(LinkSystemFields.DeletedClientViewID, 0)
-					.WithTerm(LinkSystemFields.DeleteChangeListID, 0);
+					.WithTerm(LinkSystemFields.DeletedChangelistID, 0);
 
 				if (linkGroup.SupportsDesktop)
-					updateQuery.WithTerm(LinkSystemFields.MasterRevisionID, currentMasterVersion)
-						.WithTerm(LinkSystemFields.SlaveRevisionID, currentSlaveVersion);
+					updateQuery.WithTerm(LinkSystemFields.MasterVersion, currentMasterVersion)
+						.WithTerm(LinkSystemFields.SlaveVersion, currentSlaveVersion);
 
 				if (linkGroup.IsAsymmetricLink)
-					updateQuery.WithTerm(LinkSystemFields.LinkDirection, swapped ? 2 : 1);
+					updateQuery.WithTerm(LinkSystemFields.Direction, swapped ? 2 : 1);
 
 				batch.AddQuery(updateQuery);
 			}
@@ -202,21 +202,21 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			{
 				query.SetFieldValue(LinkSystemFields.AddedClientViewID);
 				query.SetFieldValue(LinkSystemFields.DeletedClientViewID);
-				query.SetFieldValue(LinkSystemFields.AddChangeListID);
-				query.SetFieldValue(LinkSystemFields.DeleteChangeListID);
+				query.SetFieldValue(LinkSystemFields.CreatedChangelistID);
+				query.SetFieldValue(LinkSystemFields.DeletedChangelistID);
 			}
 
-			query.SetFieldValue(LinkSystemFields.LinkRecursionLevel);
+			query.SetFieldValue(LinkSystemFields.Context);
 
 			if (linkGroup.SupportsDesktop)
 			{
-				query.SetFieldValue(LinkSystemFields.MasterRevisionID);
-				query.SetFieldValue(LinkSystemFields.SlaveRevisionID);
+				query.SetFieldValue(LinkSystemFields.MasterVersion);
+				query.SetFieldValue(LinkSystemFields.SlaveVersion);
 			}
 
 			// Copies of undirected rows get direction 2 and the originals become 1 below. Every
 			// other listed column is copied unchanged.
-			query.SetFieldValue(LinkSystemFields.LinkDirection, 2.ToString());
+			query.SetFieldValue(LinkSystemFields.Direction, 2.ToString());
 
 			// The terms are joined by OR, so rows with this master and any slave, and rows with
 			// any master and this slave, are all split.
@@ -224,7 +224,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			block.AddTerm(LinkSystemFields.MasterID, masterId);
 			block.AddTerm(LinkSystemFields.SlaveID, slaveId);
 
-			query.WithTerm(LinkSystemFields.LinkDirection, 0);
+			query.WithTerm(LinkSystemFields.Direction, 0);
 
 			batch.AddQuery(query);
 
@@ -232,13 +232,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			// direction 0. Flipping them to 1 first would leave no reverse copy. Example: an
 			// undirected row 5→9 becomes a direction 1 row plus a direction 2 copy.
 			UpdateQueryBuilder updateQuery = UpdateQueryBuilder.Create(linkGroup, Database);
-			updateQuery.SetFieldValue(LinkSystemFields.LinkDirection, 1);
+			updateQuery.SetFieldValue(LinkSystemFields.Direction, 1);
 
 			TermBlock updateBlock = updateQuery.Where.AddBlock(LogicalOperatorType.Or, "", "");
 			updateBlock.AddTerm(LinkSystemFields.MasterID, masterId);
 			updateBlock.AddTerm(LinkSystemFields.SlaveID, slaveId);
 
-			updateQuery.WithTerm(LinkSystemFields.LinkDirection, 0);
+			updateQuery.WithTerm(LinkSystemFields.Direction, 0);
 
 			batch.AddQuery(updateQuery);
 		}
@@ -261,7 +261,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			AddLinkDesktopTerms(linkGroup, query, new[] { currentMasterId }, new[] { currentSlaveId }, null, false, true, false);
 
 			if (linkGroup.IsAsymmetricLink)
-				query.WithTerm(LinkSystemFields.LinkDirection, (int)currentLinkDirection);
+				query.WithTerm(LinkSystemFields.Direction, (int)currentLinkDirection);
 
 			switch (linkGroup.LinkType)
 			{
@@ -340,10 +340,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			query
 				.WithTerm(LinkSystemFields.AddedClientViewID, 0)
 				.WithTerm(LinkSystemFields.DeletedClientViewID, 0)
-				.WithTerm(LinkSystemFields.DeleteChangeListID, 0);
+				.WithTerm(LinkSystemFields.DeletedChangelistID, 0);
 
 			if (linkGroup.IsAsymmetricLink)
-				query.WithTerm(LinkSystemFields.LinkDirection, (int)currentLinkDirection);
+				query.WithTerm(LinkSystemFields.Direction, (int)currentLinkDirection);
 
 			switch (linkGroup.LinkType)
 			{
@@ -605,7 +605,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 						updateQuery.WithOneOfTerm(LinkSystemFields.SlaveID, objectIds);
 
 					updateQuery
-						.WithTerm(LinkSystemFields.DeleteChangeListID, 0)
+						.WithTerm(LinkSystemFields.DeletedChangelistID, 0)
 						.WithTerm(LinkSystemFields.AddedClientViewID, 0)
 						.WithTerm(LinkSystemFields.DeletedClientViewID, 0);
 

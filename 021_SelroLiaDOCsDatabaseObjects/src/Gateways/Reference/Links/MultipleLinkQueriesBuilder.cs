@@ -374,8 +374,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			if (linkGroup.SupportsDesktop)
 			{
 				insertQuery
-					.WithTerm(checkExistsJoinAlias, LinkSystemFields.State, OperationType.Equal, 0)
-					.WithTerm(checkExistsJoinAlias, LinkSystemFields.Deleted, OperationType.Equal, 0);
+					.WithTerm(checkExistsJoinAlias, LinkSystemFields.MasterVersion, OperationType.Equal, 0)
+					.WithTerm(checkExistsJoinAlias, LinkSystemFields.SlaveVersion, OperationType.Equal, 0);
 			}
 
 			if (linkGroup.IsAsymmetricLink)
@@ -417,7 +417,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 
 			if (isLinkGroupSupportDesktop)
 			{
-				fields?.AddRange(new[] { LinkSystemFields.State, LinkSystemFields.Deleted });
+				fields?.AddRange(new[] { LinkSystemFields.MasterVersion, LinkSystemFields.SlaveVersion });
 			}
 
 			if (isAsymmetricLinkTable)
@@ -437,8 +437,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 
 				if (isLinkGroupSupportDesktop)
 				{
-					query.SetFieldValue(LinkSystemFields.State, 0);
-					query.SetFieldValue(LinkSystemFields.Deleted, 0);
+					query.SetFieldValue(LinkSystemFields.MasterVersion, 0);
+					query.SetFieldValue(LinkSystemFields.SlaveVersion, 0);
 				}
 
 				if (isAsymmetricLinkTable)
@@ -594,7 +594,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 
 			if (linkGroup.SupportsDesktop)
 			{
-				query.WithTerm(tableAlias, LinkSystemFields.Deleted, OperationType.Equal, 0);
+				query.WithTerm(tableAlias, LinkSystemFields.SlaveVersion, OperationType.Equal, 0);
 			}
 
 			if (linkGroup.IsAsymmetricLink)
@@ -634,12 +634,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 
 			query.WithTerm(tableAlias, LinkSystemFields.AddedClientViewID, OperationType.Equal, 0);
 			query.WithTerm(tableAlias, LinkSystemFields.DeletedClientViewID, OperationType.Equal, 0);
-			query.WithTerm(tableAlias, LinkSystemFields.DeleteChangeListId, OperationType.Equal, 0);
+			query.WithTerm(tableAlias, LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0);
 
 			if (linkGroup.SupportsDesktop)
 			{
-				query.WithTerm(tableAlias, LinkSystemFields.State, OperationType.Equal, 0);
-				query.WithTerm(tableAlias, LinkSystemFields.Deleted, OperationType.Equal, 0);
+				query.WithTerm(tableAlias, LinkSystemFields.MasterVersion, OperationType.Equal, 0);
+				query.WithTerm(tableAlias, LinkSystemFields.SlaveVersion, OperationType.Equal, 0);
 			}
 
 			if (linkGroup.IsAsymmetricLink)
@@ -731,17 +731,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 				query
 					.SetFieldValue(LinkSystemFields.AddedClientViewID)
 					.SetFieldValue(LinkSystemFields.DeletedClientViewID)
-					.SetFieldValue(LinkSystemFields.CreationChangeListId)
-					.SetFieldValue(LinkSystemFields.DeleteChangeListId);
+					.SetFieldValue(LinkSystemFields.CreatedChangelistID)
+					.SetFieldValue(LinkSystemFields.DeletedChangelistID);
 			}
 
-			query.SetFieldValue(LinkSystemFields.ModificationChangeListId);
+			query.SetFieldValue(LinkSystemFields.Context);
 
 			if (linkGroup.SupportsDesktop)
 			{
 				query
-					.SetFieldValue(LinkSystemFields.State)
-					.SetFieldValue(LinkSystemFields.Deleted);
+					.SetFieldValue(LinkSystemFields.MasterVersion)
+					.SetFieldValue(LinkSystemFields.SlaveVersion);
 			}
 
 			query
@@ -1165,7 +1165,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			UpdateQueryBuilder query = UpdateQueryBuilder.Create(linkGroup, Database)
 			   .SetQueryName("C15135A3-FEB1-469C-955D-C2F401DE57F2")
 			   .WithTerm(LinkSystemFields.AddedClientViewID, OperationType.Equal, 0)
-			   .WithTerm(LinkSystemFields.DeleteChangeListId, OperationType.Equal, 0)
+			   .WithTerm(LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0)
 			   .WithTerm(LinkSystemFields.DeletedClientViewID, OperationType.Equal, 0)
 			   .WithOneOfTerm(idField, ids);
 
@@ -1257,7 +1257,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 					.Create(linkGroup, Database)
 					.SetQueryName("AB87FE6E-2574-4644-86D8-413CB778E168")
 					.WithTerm(LinkSystemFields.AddedClientViewID, OperationType.Equal, 0)
-					.WithTerm(LinkSystemFields.DeleteChangeListId, OperationType.Equal, 0)
+					.WithTerm(LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0)
 					.WithTerm(LinkSystemFields.DeletedClientViewID, OperationType.Equal, 0)
 					.WithTerm(LinkSystemFields.Direction, OperationType.Equal, (int)direction);
 

@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Remarks
                 query
                 .AddJoin(linkToRemarkParameterGroup, _linkToRemarkAlias)
                 .On
-                .AddTerm(_linkToRemarkAlias, LinkSystemFields.ChildObjectId, "=", _remarkAlias, SystemFields.Id);
+                .AddTerm(_linkToRemarkAlias, LinkSystemFields.SlaveID, "=", _remarkAlias, SystemFields.Id);
 
                 query
                 .AddJoin(dependencyParameterGroup, _dependencyRemarkAlias)

@@ -142,7 +142,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Remarks
             var query = SelectQueryBuilder
                 .Create(dependencyParameterGroup, _dependencyRemarkAlias, database)
                 .AddField(_linkToRemarkAlias, LinkSystemFields.ParentObjectId)
-                .AddField(_linkToRemarkAlias, LinkSystemFields.ChildObjectId)
+                .AddField(_linkToRemarkAlias, LinkSystemFields.SlaveID)
                 .WithTerm(
                     SystemFields.IsDeleted,
                     OperationType.Equal,
@@ -192,7 +192,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Remarks
             List<LinkToRemark> linkToRemarks)
         {
             var remarkIdsFieldName =
-                database.Naming.GetFieldName(_linkToRemarkAlias, LinkSystemFields.ChildObjectId);
+                database.Naming.GetFieldName(_linkToRemarkAlias, LinkSystemFields.SlaveID);
 
             // Groups all links by remark id and keeps a remark only when it has exactly one link.
             // A remark with two links, for example one from record A and one from record B, is

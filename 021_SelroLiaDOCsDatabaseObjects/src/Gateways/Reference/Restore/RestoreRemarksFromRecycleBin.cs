@@ -210,7 +210,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Restore
                 .AddField(_linkToRemarkAlias, LinkSystemFields.ParentObjectId)
                 .WithOneOfTerm(
                     _linkToRemarkAlias,
-                    LinkSystemFields.ChildObjectId.EnumToString(),
+                    LinkSystemFields.SlaveID.EnumToString(),
                     remarkObjects,
                     ParameterTypeId.Int32)
                 .WithTerm(_dependencyRemarkAlias, SystemFields.IsDeleted, OperationType.Equal, 1);
@@ -247,7 +247,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Restore
         {
             var selectRemarkObjectsQuery = SelectQueryBuilder
                 .Create(linkToRemarkParameterGroup, _linkToRemarkAlias, database)
-                .AddField(_linkToRemarkAlias, LinkSystemFields.ChildObjectId)
+                .AddField(_linkToRemarkAlias, LinkSystemFields.SlaveID)
                 .WithOneOfTerm(
                     _linkToRemarkAlias,
                     LinkSystemFields.ParentObjectId.EnumToString(),
@@ -258,7 +258,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Restore
             selectRemarkObjectsQuery
                 .AddJoin(remarkParameterGroup, _remarkAlias)
                 .On
-                .AddTerm(_linkToRemarkAlias, LinkSystemFields.ChildObjectId, OperationType.Equal, _remarkAlias, SystemFields.Id);
+                .AddTerm(_linkToRemarkAlias, LinkSystemFields.SlaveID, OperationType.Equal, _remarkAlias, SystemFields.Id);
 
             var canBeRestored = selectRemarkObjectsQuery.Get<HashSet<int>>();
             if (canBeRestored.Count > 0)
