@@ -116,7 +116,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     dotExpression,
                     $"{functions.CastToString(naming.GetFieldName(innerAlias, _newSequenceFieldName))} * {dataVersionCountInOneMinute}");
 
-                updateQuery.UpdateModel = UpdateQueryBuilderModels.WithInlineJoin;
+                updateQuery.UpdateModel = UpdateQueryBuilderModels.UpdateFromCte;
                 var linkTerm = new TermBlock(updateQuery, linkToCteTermName, "", null) {
                     baseTerm
                 };
@@ -173,10 +173,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .AddJoin(LinkToHierarchyGroup, _linkInstancesToHierarchyAlias, JoinType.LeftOuter)
                 .On
                 .AddTerm(linkToManyQueryAlias,
-                    mainGroupIsMaster ? LinkSystemFields.Slave : LinkSystemFields.Master,
+                    mainGroupIsMaster ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID,
                     OperationType.Equal,
                     _linkInstancesToHierarchyAlias,
-                    instancesGroupIsMaster ? LinkSystemFields.Master : LinkSystemFields.Slave);
+                    instancesGroupIsMaster ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID);
         }
 
         /// <summary>

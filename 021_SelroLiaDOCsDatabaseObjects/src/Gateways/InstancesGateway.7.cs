@@ -20,8 +20,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// The link group may store the source object on either its master or its slave side.
 			// This picks the column that holds the source object ID. Line 26 always picks the
 			// opposite column, which holds the linked object.
-			LinkSystemFields linkObjectSystemField = LinkToObjectGroup.MasterGroupId == ((PrimaryKey) SourceGroup.Key).Id ? LinkSystemFields.MasterObjectID : LinkSystemFields.SlaveObjectID;
-			LinkSystemFields linkedObjectSystemField = (LinkToObjectGroup.MasterGroupId != ((PrimaryKey) SourceGroup.Key).Id ? LinkSystemFields.MasterObjectID : LinkSystemFields.SlaveObjectID);
+			LinkSystemFields linkObjectSystemField = LinkToObjectGroup.MasterGroupId == ((PrimaryKey) SourceGroup.Key).Id ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID;
+			LinkSystemFields linkedObjectSystemField = (LinkToObjectGroup.MasterGroupId != ((PrimaryKey) SourceGroup.Key).Id ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID);
 			string tableName = Database.Naming.GetTableName("ChildrenInstances");
 			string sourceObjectsTableName = Database.Naming.GetTableName("ChildrenInstancesSourceObjects");
 			string instanceAlias = AliasBuilder.BuildForGroup(InstanceGroup);
@@ -305,7 +305,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			SelectQueryBuilder selectQueryBuilder = SelectQueryBuilder.Create(HierarchyGroup, _hasChildrenQueryAlias, Database)
 				.AddValueField((object) 1, string.Empty, true)
 				.WithTerm(_mainTableAlias, SystemFields.ObjectID, OperationType.Equal, _hasChildrenQueryAlias, SystemFields.ParentID, LogicalOperatorType.And);
-			BoolCaseField boolCaseField = CaseFieldBuilder.BuildBoolCaseTemplate(commonQuery, _hasChildrenAlias, BoolCaseFieldUsedType.TermBlock);
+			BoolCaseField boolCaseField = CaseFieldBuilder.BuildBoolCaseTemplate(commonQuery, _hasChildrenAlias, BoolCaseFieldUsedType.Int);
 			_ = boolCaseField.Terms.AddOneOfExistsTerm((Query) selectQueryBuilder);
 			_ = commonQuery.AddCaseField(boolCaseField);
 			// Returns the subquery's WHERE so callers can add terms inside the EXISTS check.
@@ -318,7 +318,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// main rows. For example, a parent with 3 children still joins a single row.
 			SelectQueryBuilder queryToJoin = SelectQueryBuilder.Create(HierarchyGroup, _hasChildrenQueryAlias, Database).AddField(_hasChildrenQueryAlias, SystemFields.ParentID).AddValueField((object) 1, _hasChildrenAlias, true).AddGroup(Field(_hasChildrenQueryAlias, SystemFields.ParentID)).WithTermIf(structureTypeId > 0, (object) Field(_hasChildrenQueryAlias, SystemFields.StructureTypeID), OperationType.Equal, (object) structureTypeId);
 			_ = commonQuery.AddJoinQuery((Query) queryToJoin, _hasChildrenQueryAlias, JoinType.LeftOuter).On.AddTerm(commonQuery.SelectAlias, SystemFields.ObjectID, OperationType.Equal, _hasChildrenQueryAlias, SystemFields.ParentID);
-			BoolCaseField boolCaseField = CaseFieldBuilder.BuildBoolCaseTemplate(commonQuery, _hasChildrenAlias, BoolCaseFieldUsedType.TermBlock);
+			BoolCaseField boolCaseField = CaseFieldBuilder.BuildBoolCaseTemplate(commonQuery, _hasChildrenAlias, BoolCaseFieldUsedType.Int);
 			// A null joined value means the object has no children, which makes the case field
 			// false.
 			_ = boolCaseField.Terms.AddTerm(_hasChildrenQueryAlias, _hasChildrenAlias, OperationType.IsNot, (object) Database.ValuesManager.NullValueString);

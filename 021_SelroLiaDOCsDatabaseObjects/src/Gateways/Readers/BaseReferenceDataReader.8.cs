@@ -24,7 +24,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         private static void AddAppendixTermsToSearchFieldContext(SearchFieldParameterContext context, RecursiveSearchType? recursiveType = null)
         {
             var args = context.Args;
-            if (!args.IsInContext(QueryContextKeys.AppendixTerms))
+            if (!args.IsInContext(QueryContextKeys.DigitalStructureAppendixTerms))
             {
                 return;
             }
@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 throw new NotSupportedException(term.First.GetType().ToString());
             }
 
-            if(!(args.GetFromContext(QueryContextKeys.AppendixTerms) is Dictionary<ulong, TermBlock> appendixTermBlockValues))
+            if(!(args.GetFromContext(QueryContextKeys.DigitalStructureAppendixTerms) is Dictionary<ulong, TermBlock> appendixTermBlockValues))
             {
                 return;
             }
@@ -536,7 +536,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             }
 
             // Only links whose state type is 0 are joined.
-            linkReferenceJoin.On.AddTermEquals(linkGroupAlias, LinkSystemFields.StateType, 0, false);
+            linkReferenceJoin.On.AddTermEquals(linkGroupAlias, LinkSystemFields.DeletedChangelistID, 0, false);
 
             // если редактируемый объект не помещен ни в одно представление, то добавим условие на 0
             if (ClientViewId > 0)
@@ -550,14 +550,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             }
             else
             {
-                linkReferenceJoin.On.AddTermEquals(linkGroupAlias, LinkSystemFields.Ref_Desktop_ID, 0, false);
+                linkReferenceJoin.On.AddTermEquals(linkGroupAlias, LinkSystemFields.AddedClientViewID, 0, false);
             }
 
             // An asymmetric link excludes the direction opposite to the one seen from the main
             // group.
             if(linkGroup.IsAsymmetricLink)
             {
-                var linkDirection = isMainGroupMaster ? LinkDirection.DetailToMaster : LinkDirection.MasterToDetail;
+                var linkDirection = isMainGroupMaster ? LinkDirection.FromSlave : LinkDirection.FromMaster;
                 linkReferenceJoin.On.AddTerm(linkGroupAlias, LinkSystemFields.Direction, OperationType.NotEqual, (int) linkDirection);
             }
 

@@ -557,14 +557,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				if (plainLinkGroup.MasterGroupId != masterGroupId)
 				{
 					// это групповая таблица
-					idParameter = LinkSystemFields.LinkedObjectId;
-					versionParameter = LinkSystemFields.LinkedObjectVersionId;
+					idParameter = LinkSystemFields.SlaveID;
+					versionParameter = LinkSystemFields.SlaveVersion;
 				}
 				else
 				{
 					// это главная таблица
-					idParameter = LinkSystemFields.ObjectId;
-					versionParameter = LinkSystemFields.ObjectVersionId;
+					idParameter = LinkSystemFields.MasterID;
+					versionParameter = LinkSystemFields.MasterVersion;
 				}
 
 				UpdateQueryBuilder update = UpdateQueryBuilder.Create(plainLinkGroup, database);
@@ -587,7 +587,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				else
 				{
 					// в этой базе CTE не может указываться в FROM
-					update.UpdateModel = UpdateQueryBuilderModels.JoinWithCteTermInWhere;
+					update.UpdateModel = UpdateQueryBuilderModels.UpdateFromCte;
 					updateWhere = new TermBlock(update, "LinkToCTE", string.Empty);
 					update.LinkToCteTerm = updateWhere;
 					ConstantSelectQueryBuilder valuesRows = ConstantSelectQueryBuilder.Create(database, table)
