@@ -308,5 +308,14 @@ namespace SelroLia.DOCs.Data
 			return true;
 
 		}
+
+		/// <summary>
+		/// A fresh copy of a template entry for the same item, so a cached template is never
+		/// changed through the copy.
+		/// </summary>
+		public static AccessObject Get(AccessObject template)
+		{
+			return new AccessObject(template, template.ForObject);
+		}
 	}
 }

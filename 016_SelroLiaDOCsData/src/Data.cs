@@ -113,6 +113,8 @@ namespace SelroLia.DOCs.Data
                 ObjectID,
                 ObjectVersion,
                 ClientViewID,
+                ReferenceMasterPath,
+                ReferenceStoragePlaceId,
             }
 
             #endregion
@@ -184,6 +186,7 @@ namespace SelroLia.DOCs.Data
                 Guid,
                 Name,
                 Comment,
+                LogTableName,
             }
 
             #endregion
@@ -212,7 +215,10 @@ namespace SelroLia.DOCs.Data
                 ObjectVersion,
                 ClientViewID,
                 ParameterID,
-                Value
+                Value,
+                VaultId,
+                NoOperation,
+                UniqueRecordId,
             }
 
             #endregion
@@ -373,6 +379,14 @@ namespace SelroLia.DOCs.Data
 
         [EnumMember]
         CheckOnlyHasSubfolders = 1 << 8,
+        [EnumMember]
+        DisableQueryShrinking = 1 << 9,
+        [EnumMember]
+        OmitDesktops = 1 << 10,
+        [EnumMember]
+        ExceptDefaultValue = 1 << 11,
+        [EnumMember]
+        WindowsClient_LinkedObjectsRecursiveSearch = 1 << 12,
     }
 
     #endregion
@@ -421,6 +435,10 @@ namespace SelroLia.DOCs.Data
         /// <summary>Удаление объекта</summary>
         [EnumMember]
         Deleted = 3,
+        [EnumMember]
+        NewFolders = 4,
+        [EnumMember]
+        NewVariants = 8,
     }
 
     #endregion
@@ -599,6 +617,8 @@ namespace SelroLia.DOCs.Data
 
         [EnumMember]
         CreateFromPrototype,
+        [EnumMember]
+        Move,
     }
 
     #endregion
@@ -683,6 +703,8 @@ namespace SelroLia.DOCs.Data
 
         [EnumMember]
         EndProduct,
+        [EnumMember]
+        DesignContext,
     }
 
     #endregion
@@ -846,6 +868,10 @@ namespace SelroLia.DOCs.Data
 
         [EnumMember]
         AllChildren = 1 << 4,
+        [EnumMember]
+        ReferencesObjects = 1 << 5,
+        [EnumMember]
+        BackwardReferencesObjects = 1 << 6,
     }
 
     #endregion
@@ -882,6 +908,12 @@ namespace SelroLia.DOCs.Data
         /// <summary>Отображать параметр</summary>
         [EnumMember]
         Visible = 1 << 5, // 32
+        [EnumMember]
+        CapacityNotRequired = 1 << 2,
+        [EnumMember]
+        RangeNotRequired = 1 << 3,
+        [EnumMember]
+        IsStringBoolean = 1 << 6,
     }
 
     #endregion
@@ -1162,8 +1194,9 @@ namespace SelroLia.DOCs.Data
         Stage,
         Scheme,
         Catalog,
+        ExtendedParameter,
         /// <summary>
-        /// Count equals the number of real types before it (8). It fits as an array size or loop
+        /// Count equals the number of real types before it (9). It fits as an array size or loop
         /// bound. New types must go before it, or any table sized by Count will be too short.
         /// </summary>
         Count

@@ -323,6 +323,10 @@ namespace SelroLia.DOCs.Data
 			/// </summary>
 			[EnumMember]
 			CheckExistence = 2,
+			[EnumMember]
+			TopRecordsOnly = 3,
+			[EnumMember]
+			DistinctRecordsOnly = 4,
 		}
 
 		/// <summary>

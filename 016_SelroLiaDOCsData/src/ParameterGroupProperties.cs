@@ -48,5 +48,6 @@ namespace SelroLia.DOCs.Data
         LinkVisibility,
         DoubleDirectionLink,
         IsAsymmetricLink,
+        SupportsSystemObjects,
     }
 }

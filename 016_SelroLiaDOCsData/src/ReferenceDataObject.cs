@@ -35,6 +35,26 @@ namespace SelroLia.DOCs.Data
 			Partial = 4,
 			[EnumMember]
 			PrivateFolder = 8,
+			[EnumMember]
+			New = 16,
+			[EnumMember]
+			Modified = 32,
+			[EnumMember]
+			Deleted = 64,
+			[EnumMember]
+			IsPrimaryLinkDefined = 128,
+			[EnumMember]
+			ToBeMoved = 256,
+			[EnumMember]
+			HasFiles = 512,
+			[EnumMember]
+			ExtendedUploadInfo = 1024,
+			[EnumMember]
+			Clone = 2048,
+			[EnumMember]
+			Unactual = 4096,
+			[EnumMember]
+			AllUsers = 8192,
 		}
 
 		/// <summary>

@@ -19,6 +19,11 @@ namespace SelroLia.DOCs.DatabaseObjects
 		/// </summary>
 		public class HierarchyLink
 		{
+			/// <summary>Id of the object the link was read for.</summary>
+			public int ObjectId { get; set; }
+
+			/// <summary>The link itself; null when the row carried no link.</summary>
+			public HierarchyLinkData Link { get; set; }
 		}
 	}
 }

@@ -131,7 +131,15 @@ namespace SelroLia.DOCs.Data.Search
 		[EnumMember]
 		MatchMask,
 		[EnumMember]
-		NotMatchMask
+		NotMatchMask,
+		[EnumMember]
+		IsClass,
+		[EnumMember]
+		DoesNotEndWith,
+		[EnumMember]
+		ContainsNoCase,
+		[EnumMember]
+		NotContainsNoCase,
 	}
 	#endregion
 
@@ -190,6 +198,10 @@ namespace SelroLia.DOCs.Data.Search
 		/// </summary>
 		[EnumMember]
 		Characteristics,
+		[EnumMember]
+		LinkObject,
+		[EnumMember]
+		BackLinkObject,
 	}
 	#endregion
 

@@ -190,7 +190,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			var loadSettings = CreateLoadSettings(group, parameterGroups);
 
 			var referenceGateway = new ReferenceGateway(this, group);
-			referenceGateway.EncryptionSupported = EncryptionMode == ExportEncryptionMode.Encryption;
+			referenceGateway.EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted;
 			var objectsIds = GetObjectIds(referenceObjects.Value, referenceGateway);
 
 			var data = new ReferenceDataPacket(referenceObjects.Value, objectsIds);
@@ -348,7 +348,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			var group = referenceGateway.Group;
 
 			var query = SelectQueryBuilder.Create(group, "mn", Database);
-			query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.Encryption;
+			query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted;
 
 			query.CommandTimeout = (int) TimeSpan.FromMinutes(15).TotalSeconds;
 
@@ -365,12 +365,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 			// По умолчанию, если не указать список, то повторить поведение LoadReferenceHierarchicalObjects
 			var states = new DataLoadSettings().States;
-			states.Add(ReferenceDataObject.States.RiskProject);
+			states.Add(ReferenceDataObject.States.Normal);
 
 			if (IncludePrototypes)
 				states.Add(ReferenceDataObject.States.Prototype);
 
-			referenceGateway.AddAdditionalTerms(group, "mn", query, query.Where, group.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.All, states);
+			referenceGateway.AddAdditionalTerms(group, "mn", query, query.Where, group.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.Load, states);
 
 
 			return query;

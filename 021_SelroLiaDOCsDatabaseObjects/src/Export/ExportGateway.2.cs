@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                     var eLink = group.LinkVisibility;
                     withSlaveLink = eLink switch
                     {
-                        LinkVisibility.Up or LinkVisibility.Down => true,
+                        LinkVisibility.SlaveOnly or LinkVisibility.MasterOnly => true,
                         _ => false,
                     };
                 }
@@ -189,12 +189,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                     writer.WriteStartArray("Objects");
                     var referenceGateway = new ReferenceGateway(this, externalGroup)
                     {
-                        EncryptionSupported = EncryptionMode == ExportEncryptionMode.Enabled
+                        EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted
                     };
 
                     var tableName = externalGroup.TableName;
                     var query = SelectQueryBuilder.Create(externalGroup, tableName, Database);
-                    query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.Enabled;
+                    query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted;
                     // Fifteen minutes gives 900 seconds for the command timeout.
                     query.CommandTimeout = (int)TimeSpan.FromMinutes(15).TotalSeconds;
                     query.AddField(tableName, SystemFields.GroupId);
@@ -214,7 +214,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                     // Soft-deleted objects are added to the default states, so external links to
                     // them are still listed.
                     var states = new DataLoadSettings().States;
-                    states.Add(ReferenceDataObject.States.SoftDeleted);
+                    states.Add(ReferenceDataObject.States.Deleted);
                     referenceGateway.AddAdditionalTerms(externalGroup, tableName, query, query.Where, externalGroup.SupportsDesktop, AccessRightsMode.Enabled, DeletedLoadSettings.Load, states);
                     using (var reader = query.ExecuteReader())
                     {
@@ -268,8 +268,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
                 // Parent by reference or by structure both use the structure walk; parent by link
                 // is used only when neither flag is set.
-                var loadParent = settings.LoadDirection.HasFlag(ExportSettingsLoadDirection.ParentByReference);
-                if (settings.LoadDirection.HasFlag(ExportSettingsLoadDirection.ParentByStructure))
+                var loadParent = settings.LoadDirection.HasFlag(ExportSettingsLoadDirection.AllParents);
+                if (settings.LoadDirection.HasFlag(ExportSettingsLoadDirection.AllParents))
                 {
                     loadParent = true;
                 }
@@ -277,17 +277,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                 {
                     AppendParents(objects, referenceObjects, master, groups, settings, true);
                 }
-                else if (settings.LoadDirection.HasFlag(ExportSettingsLoadDirection.ParentByLink))
+                else if (settings.LoadDirection.HasFlag(ExportSettingsLoadDirection.Parents))
                 {
                     AppendParents(objects, referenceObjects, master, groups, settings, false);
                 }
 
                 // ChildAllLevels takes precedence over ChildByStructure when both are set.
-                if (settings.LoadDirection.HasFlag(ExportSettingsLoadDirection.ChildAllLevels))
+                if (settings.LoadDirection.HasFlag(ExportSettingsLoadDirection.AllChildren))
                 {
                     AppendChildren(objects, referenceObjects, master, groups, settings, true);
                 }
-                else if (settings.LoadDirection.HasFlag(ExportSettingsLoadDirection.ChildByStructure))
+                else if (settings.LoadDirection.HasFlag(ExportSettingsLoadDirection.Children))
                 {
                     AppendChildren(objects, referenceObjects, master, groups, settings, false);
                 }
@@ -514,7 +514,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 			var referenceGateway = new ReferenceGateway(this, group)
 			{
-				EncryptionSupported = EncryptionMode == ExportEncryptionMode.Enabled
+				EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted
 			};
 			// Full-group mode with no prototype settings streams the group through a callback in
 			// batches of ExportStepSize instead of loading a list of ids first.
@@ -597,7 +597,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 		{
 			var settings = new DataLoadSettings(group)
 			{
-				SearchTerms = new TermGroup(TermGroupItemType.Filter)
+				SearchTerms = new TermGroup(TermGroupItemType.Default)
 				{
 					Items = new List<TermGroupItem>(1) { masterServerReference.Filter.Terms }
 				}

@@ -352,7 +352,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			// In Objects mode the state filter is cleared, unless the group is Macros,
 			// RevisionNamingRules, Configurators or ApplicabilityInProducts and the matching
 			// Include flag is set. Only in that case are the default states kept.
-			if (ObjectsMode == ExportObjectsMode.Objects)
+			if (ObjectsMode == ExportObjectsMode.All)
 			{
 				if (!IncludeMacros
 					|| (group.Key.Guid != SystemParameterGroups.Macros)
@@ -412,7 +412,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 					if (masterGroup.Key.Id == group.MasterGroupId)
 					{
 						linkVisibility = group.LinkVisibility;
-						if (linkVisibility != LinkVisibility.Both &&
+						if (linkVisibility != LinkVisibility.Anywhere &&
 							linkVisibility != LinkVisibility.MasterOnly)
 						{
 							continue;
@@ -427,7 +427,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 					else if (masterGroup.Key.Id == group.SlaveGroupId)
 					{
 						linkVisibility = group.LinkVisibility;
-						if (linkVisibility != LinkVisibility.Both &&
+						if (linkVisibility != LinkVisibility.Anywhere &&
 							linkVisibility != LinkVisibility.SlaveOnly)
 						{
 							continue;
@@ -449,7 +449,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 		private static void FillLoadSettings(ParameterGroup group, DataLoadSettings loadSettings, List<int> range)
 		{
 			// Replaces any earlier SearchTerms, so only the RealId range filter applies.
-			loadSettings.SearchTerms = new TermGroup(TermGroupItemType.And);
+			loadSettings.SearchTerms = new TermGroup(TermGroupItemType.Default);
 			loadSettings.SearchTerms.AddTerm(group.Key.Id, SystemFields.RealId, OperationType.Contains, range);
 		}
 
@@ -458,7 +458,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			// Encryption is supported only when EncryptionMode is ExportOnly.
 			ComplexHierarchyReferenceGateway nomenclatureGateway = new ComplexHierarchyReferenceGateway(this, GroupsGateway.GetParameterGroup(SystemParameterGroups.Nomenclature, true))
 			{
-				EncryptionSupported = EncryptionMode == ExportEncryptionMode.ExportOnly,
+				EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted,
 			};
 
 			ProductStructuresGateway psGateway = new ProductStructuresGateway(nomenclatureGateway);

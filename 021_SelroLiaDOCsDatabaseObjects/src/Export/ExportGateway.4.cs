@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 		{
 			// The settings argument is replaced with the one CanExportBySettings returns for
 			// hierarchy links, and it is that one the serializer uses.
-			if (!CanExportBySettings(settings, ExportDataLinkType.Hierarchy, out settings))
+			if (!CanExportBySettings(settings, ExportDataLinkType.HierarchyGroup, out settings))
 				return;
 
 			// A reference tree without a hierarchy group is treated as an export error rather than
@@ -80,7 +80,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			{
 				ComplexHierarchyReferenceGateway gateway = new ComplexHierarchyReferenceGateway(this, masterGroup, hierarchyGroup)
 				{
-					EncryptionSupported = EncryptionMode == ExportEncryptionMode.Encrypt
+					EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted
 				};
 
 				// Only ids are set here; GetLinks fills in parameters and FillLinkedData adds the
@@ -138,7 +138,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 		private async ValueTask ExportDialogsAsync(TextDataWriter writer)
 		{
-			if (DialogsMode != ExportDialogsMode.No)
+			if (DialogsMode != ExportDialogsMode.None)
 			{
 				writer.WriteStartArray("ReferenceDialogs");
 
@@ -181,14 +181,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 						switch (DialogsMode)
 						{
-							case ExportDialogsMode.Common:
+							case ExportDialogsMode.ClientDialogs:
 
-								dialogType = DialogType.Common;
+								dialogType = DialogType.Windows;
 								break;
 
-							case ExportDialogsMode.Display:
+							case ExportDialogsMode.WebDialogs:
 
-								dialogType = DialogType.Display;
+								dialogType = DialogType.Web;
 								break;
 						}
 
@@ -305,7 +305,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 						// When objects are not exported, folder contents are cleared so catalogs
 						// carry only structure and filters.
-						if (ObjectsMode == ExportObjectsMode.No && folder.Objects != null)
+						if (ObjectsMode == ExportObjectsMode.None && folder.Objects != null)
 							folder.Objects.Clear();
 					}
 				}
@@ -354,8 +354,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 			// Which accesses are requested depends on the objects mode; user accesses are loaded
 			// whenever objects are exported at all.
-			var accessesToExport = ObjectsMode.OneOf(ExportObjectsMode.No, ExportObjectsMode.Selected);
-			var usersAccessesToExport = ObjectsMode != ExportObjectsMode.No;
+			var accessesToExport = ObjectsMode.OneOf(ExportObjectsMode.None, ExportObjectsMode.Specified);
+			var usersAccessesToExport = ObjectsMode != ExportObjectsMode.None;
 
             List<Access> accesses = gateway.GetAccesses(referenceIds, accessesToExport, usersAccessesToExport);
 
@@ -459,14 +459,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                     Access[] objectAccesses = accesses.Where(a => a.ReferenceId == pair.Key).ToArray();
                     switch (ObjectsMode)
                     {
-                        case ExportObjectsMode.No:
+                        case ExportObjectsMode.None:
                             { // Исключить доступы к конкретным объектам.
                                 // Without objects, only accesses to the reference as a whole
                                 // (ObjectId 0) are kept.
                                 objectAccesses = objectAccesses.Where(a => a.ObjectId == 0).ToArray();
                                 break;
                             }
-                        case ExportObjectsMode.Unlimited:
+                        case ExportObjectsMode.SpecifiedAndChildren:
                         case ExportObjectsMode.All:
                             { // Исключить доступы к определенным группам объектов.
                                 // Object accesses are kept only for objects included in this

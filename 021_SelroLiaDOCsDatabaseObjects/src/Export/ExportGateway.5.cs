@@ -206,7 +206,7 @@ public partial class ExportGateway : Gateway, IExportDataSettings
 
                 switch (type)
                 {
-                    case ImportedObjectType.Group:
+                    case ImportedObjectType.ParameterGroup:
                         if (!linkedGroups.ContainsKey(id))
                         {
                             var group = GroupsGateway.GetParameterGroup(id, true);

@@ -33,21 +33,21 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			// In AllObjectsWithinList mode a group outside the source references never reaches the
 			// else branch. Its children, parents, prototypes and hierarchy links are not gathered
 			// here, and the whole group is appended only when there are no settings.
-			if (LinkedObjectsMode == ExportLinkedObjectsMode.AllObjectsWithinList && !sourceReferences.Contains(group.Key.Id))
+			if (LinkedObjectsMode == ExportLinkedObjectsMode.All && !sourceReferences.Contains(group.Key.Id))
 			{
 				if (!hasSettings)
 					AppendObjects(newObjects, group, true);
 			}
 			else if (referenceObjects.Count > 0)
 			{
-				if (!hasSettings && ObjectsMode == ExportObjectsMode.AllListObjects && sourceReferences.Contains(group.Key.Id))
+				if (!hasSettings && ObjectsMode == ExportObjectsMode.SpecifiedAndChildren && sourceReferences.Contains(group.Key.Id))
 					if (!referenceObjects.ChildrenAdded)
 						AppendChildren(newObjects, referenceObjects, group, groups, referenceObjects.Settings, true);
 
 				// && binds tighter than ||. Parents are appended either when there are no settings
 				// and ObjectsMode is SameAsLists, or, whatever the settings, for a dependent group
 				// that is not an instances implementation and has no explicit prototype list.
-				if (!hasSettings && ObjectsMode == ExportObjectsMode.SameAsLists
+				if (!hasSettings && ObjectsMode == ExportObjectsMode.Specified
 					|| group.HierarchyType == ParameterGroupHierarchyType.Dependent && !group.IsObjectsInstancesImpl && structureSettings?.Prototypes == null)
 				{
 					AppendParents(newObjects, referenceObjects, group, groups, referenceObjects.Settings, true);
@@ -55,7 +55,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 				// Prototypes come only from the global flag when there are no settings. An
 				// explicit Prototypes list in the structure settings suppresses this path.
-				if (!hasSettings && IncludePrototypes && structureSettings?.Prototypes == null && (LinkedObjectsMode == ExportLinkedObjectsMode.AllObjects || LinkedObjectsMode == ExportLinkedObjectsMode.AllObjectsWithinList || sourceReferences.Contains(group.Key.Id)))
+				if (!hasSettings && IncludePrototypes && structureSettings?.Prototypes == null && (LinkedObjectsMode == ExportLinkedObjectsMode.All || LinkedObjectsMode == ExportLinkedObjectsMode.All || sourceReferences.Contains(group.Key.Id)))
 				{
 					AppendObjects(newObjects, group, false);
 				}
@@ -113,7 +113,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 					if (masterGroup.Key.Guid == SystemParameterGroups.ProductsClassifier
 						&& slaveGroup?.Key.Guid != SystemParameterGroups.Nomenclature)
 					{
-						exportLinkedObjectsMode = ExportLinkedObjectsMode.LinkedOnly;
+						exportLinkedObjectsMode = ExportLinkedObjectsMode.Dependencies;
 					}
 					else if (supportsObjectsInstances)
 					{
@@ -122,7 +122,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 						if ((objectsInstancesData.LinkToObjectID == group.Key.Id || objectsInstancesData.LinkToHierarchyID == group.Key.Id || objectsInstancesData.LinkToInstancesMappingID == group.Key.Id || objectsInstancesData.LinkToAltRepID == group.Key.Id)
 							&& exportLinkedObjectsMode == ExportLinkedObjectsMode.None)
 						{
-							exportLinkedObjectsMode = ExportLinkedObjectsMode.LinkedOnly;
+							exportLinkedObjectsMode = ExportLinkedObjectsMode.Dependencies;
 						}
 					}
 				}
@@ -236,7 +236,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			var hierarchyGateway = new ComplexHierarchyReferenceGateway(this, group);
 			var linksIds = hierarchyGateway.GetLinksIds(hierarchyLinkObjects, ComplexHierarchyReferenceGateway.LinksRelation.Between, allLinks: true);
 
-			var link = referenceObjects.Settings?.FindLink(ExportDataLinkType.ParentChildLink);
+			var link = referenceObjects.Settings?.FindLink(ExportDataLinkType.Link);
 
 			var hierarchyGroupId = hierarchyGateway.HierarchyGroup.Key.Id;
 			foreach (var linkId in linksIds)
@@ -338,11 +338,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 			var designContextsGateway = new ReferenceGateway(this, designGroupsGroup)
 			{
-				EncryptionSupported = EncryptionMode == ExportEncryptionMode.RecordsData
+				EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted
 			};
 			var loadSettings = new DataLoadSettings(designGroupsGroup)
 			{
-				SearchTerms = new TermGroup(TermGroupItemType.And)
+				SearchTerms = new TermGroup(TermGroupItemType.Default)
 				{
 					Items = new List<TermGroupItem>
 					{
@@ -395,11 +395,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			var certificatesGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.Certificates, loadEvents : true, loadLayout : true, loadObjectsInstancesData : true);
 			var gateway = new ReferenceGateway(this, certificatesGroup)
 			{
-				EncryptionSupported = EncryptionMode == ExportEncryptionMode.RecordsData
+				EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted
 			};
 			var loadSettings = new DataLoadSettings(certificatesGroup)
 			{
-				SearchTerms = new TermGroup(TermGroupItemType.And)
+				SearchTerms = new TermGroup(TermGroupItemType.Default)
 				{
 					Items = new List<TermGroupItem>
 					{
@@ -443,7 +443,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			foreach (var handler in group.EventHandlers)
 			{
 				// Only script handlers have macro records to export.
-				if (handler.Type != EventType.Script)
+				if (handler.Type != EventType.Macro)
 					continue;
 
 				if (macroIds == null || macroIds.Contains(handler.Id))
@@ -457,11 +457,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			var macroesGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.Macros, loadEvents: true, loadLayout: true, loadObjectsInstancesData: true);
 			var gateway = new ReferenceGateway(this, macroesGroup)
 			{
-				EncryptionSupported = EncryptionMode == ExportEncryptionMode.RecordsData
+				EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted
 			};
 			var loadSettings = new DataLoadSettings(macroesGroup)
 			{
-				SearchTerms = new TermGroup(TermGroupItemType.And)
+				SearchTerms = new TermGroup(TermGroupItemType.Default)
 				{
 					Items = new List<TermGroupItem>
 					{

@@ -24,12 +24,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			ParameterGroup revisionNamingRulesGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.RevisionNamingRules, loadActions: true, loadFolderActions: true, loadParameters: true, loadWorkflowActions: true);
 			var gateway = new ReferenceGateway(this, revisionNamingRulesGroup)
 			{
-				EncryptionSupported = EncryptionMode == ExportEncryptionMode.MostByFormat
+				EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted
 			};
 
 			var loadSettings = new DataLoadSettings(revisionNamingRulesGroup)
 			{
-				SearchTerms = new TermGroup(TermGroupItemType.And)
+				SearchTerms = new TermGroup(TermGroupItemType.Default)
 				{
 					Items = new List<TermGroupItem>(1)
 					{
@@ -40,7 +40,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 								PathToParameter = new List<int> { revisionNamingRulesGroup.Key.Id },
 								SystemField = SystemFields.ObjectGuid,
 							},
-							Operation = OperationType.Any,
+							Operation = OperationType.IsOneOf,
 							Second = ValueListOperand.Create(guids),
 						}
 					}
@@ -72,12 +72,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			ParameterGroup configureatorsGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.Configurators, loadActions: true, loadFolderActions: true, loadParameters: true, loadWorkflowActions: true);
 			var gateway = new ReferenceGateway(this, configureatorsGroup)
 			{
-				EncryptionSupported = EncryptionMode == ExportEncryptionMode.MostByFormat
+				EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted
 			};
 
 			var loadSettings = new DataLoadSettings(configureatorsGroup)
 			{
-				SearchTerms = new TermGroup(TermGroupItemType.And)
+				SearchTerms = new TermGroup(TermGroupItemType.Default)
 				{
 					Items = new List<TermGroupItem>(1)
 					{
@@ -118,7 +118,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				return;
 
 			ExportDataSettings exportSettings = ro.Settings;
-			if (!CanExportBySettings(exportSettings, ExportDataLinkType.ReferencedProductsApplicability, out ExportDataSettings applilcabilitySettings))
+			if (!CanExportBySettings(exportSettings, ExportDataLinkType.ProductsApplilcability, out ExportDataSettings applilcabilitySettings))
 				return;
 
 			// Hierarchy groups get their guids straight from the linked ids. Complex hierarchy
@@ -146,7 +146,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				loadWorkflowActions: true);
 			var referenceGateway = new ReferenceGateway(this, applicabilityInProductsGroup)
 			{
-				EncryptionSupported = EncryptionMode == ExportEncryptionMode.MostByFormat
+				EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted
 			};
 
 			var ids = new List<int>();
@@ -172,7 +172,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 			var loadSettings = new DataLoadSettings(applicabilityInProductsGroup)
 			{
-				SearchTerms = new TermGroup(TermGroupItemType.And)
+				SearchTerms = new TermGroup(TermGroupItemType.Default)
 				{
 					Items = new List<TermGroupItem>(1)
 					{
@@ -183,7 +183,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 								PathToParameter = new List<int> { applicabilityInProductsGroup.Key.Id },
 								SystemField = SystemFields.Id,
 							},
-							Operation = OperationType.Any,
+							Operation = OperationType.IsOneOf,
 							Second = ValueListOperand.Create(ids),
 						}
 					}
@@ -218,12 +218,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 			var productsClassifierGateway = new ReferenceGateway(this, productsClassifierGroup)
 			{
-				EncryptionSupported = EncryptionMode == ExportEncryptionMode.MostByFormat
+				EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted
 			};
 
 			loadSettings = new DataLoadSettings(productsClassifierGroup)
 			{
-				SearchTerms = new TermGroup(TermGroupItemType.And)
+				SearchTerms = new TermGroup(TermGroupItemType.Default)
 				{
 					Operator = LogicalOperator.OR,
 					Items = new List<TermGroupItem>(2)
@@ -235,7 +235,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 								PathToParameter = new List<int> { productsClassifierGroup.Key.Id },
 								SystemField = SystemFields.ObjectGuid,
 							},
-							Operation = OperationType.Any,
+							Operation = OperationType.IsOneOf,
 							Second = ValueListOperand.Create(products),
 						},
 						new SearchTerm
@@ -251,7 +251,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 								},
 								SystemField = SystemFields.ObjectGuid
 							},
-							Operation = OperationType.Any,
+							Operation = OperationType.IsOneOf,
 							Second = ValueListOperand.Create(productOptions)
 						},
 					}
@@ -262,8 +262,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 		private void ExportProductClassifiers(LinkedObjectsCollection newObjects, ExportDataSettings productsApplilcabilitySettings, List<ReferenceDataObject> dataObjects, ParameterGroup intervalsGroup)
 		{
-			ExportDataSettings startSettings = productsApplilcabilitySettings?.FindLink(ExportDataLinkType.ProductsClassifierFromApplicability);
-			ExportDataSettings endSettings = productsApplilcabilitySettings?.FindLink(ExportDataLinkType.ProductsClassifierToApplicability);
+			ExportDataSettings startSettings = productsApplilcabilitySettings?.FindLink(ExportDataLinkType.StartProduct);
+			ExportDataSettings endSettings = productsApplilcabilitySettings?.FindLink(ExportDataLinkType.EndProduct);
 
 			// With no applicability settings both ends are exported. Once settings exist, each end
 			// is exported only if its own link is present, and that link's settings are passed on
@@ -273,7 +273,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			ParameterGroup productsClassifierGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.ProductsClassifier, loadActions: true, loadFolderActions: true, loadParameters: true, loadWorkflowActions: true);
 			ReferenceGateway gateway = new ReferenceGateway(this, productsClassifierGroup)
 			{
-				EncryptionSupported = EncryptionMode == ExportEncryptionMode.MostByFormat
+				EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted
 			};
 
 			if (exportStart)
@@ -302,7 +302,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 			var loadSettings = new DataLoadSettings(gateway.Group)
 			{
-				SearchTerms = new TermGroup(TermGroupItemType.And)
+				SearchTerms = new TermGroup(TermGroupItemType.Default)
 				{
 					Items = new List<TermGroupItem>(1)
 					{
@@ -313,7 +313,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 								PathToParameter = new List<int> { productsClassifierId },
 								SystemField = SystemFields.ObjectGuid,
 							},
-							Operation = OperationType.Any,
+							Operation = OperationType.IsOneOf,
 							Second = ValueListOperand.Create(guids.ToArray()),
 						}
 					}
@@ -354,7 +354,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				return;
 
 			ExportDataSettings specificationSettings;
-			if (!CanExportBySettings(ro.Settings, ExportDataLinkType.Specifications, out specificationSettings))
+			if (!CanExportBySettings(ro.Settings, ExportDataLinkType.StructureTypes, out specificationSettings))
 				return;
 
 			var structureTypeIds = new HashSet<int>();
@@ -412,12 +412,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 			var gateway = new ReferenceGateway(this, structureTypesGroup)
 			{
-				EncryptionSupported = EncryptionMode == ExportEncryptionMode.MostByFormat
+				EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted
 			};
 
 			var loadSettings = new DataLoadSettings(structureTypesGroup)
 			{
-				SearchTerms = new TermGroup(TermGroupItemType.And)
+				SearchTerms = new TermGroup(TermGroupItemType.Default)
 				{
 					Operator = LogicalOperator.OR,
 					Items = new List<TermGroupItem>(1)
@@ -429,7 +429,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 								PathToParameter = new List<int> { structureTypesGroup.Key.Id },
 								SystemField = SystemFields.Id
 							},
-							Operation = OperationType.Any,
+							Operation = OperationType.IsOneOf,
 							Second = ValueListOperand.Create(structureTypeIds.ToList())
 						},
 					}

@@ -231,22 +231,22 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			bool include = false;
 			// LinkVisibility values 1 and 2 are compared as raw ints: 1 is accepted for reverse
 			// links and 2 for forward links.
-			bool visibilityCondition = group.LinkVisibility == LinkVisibility.Both || (int)group.LinkVisibility == (groupIsReverse ? 1 : 2);
+			bool visibilityCondition = group.LinkVisibility == LinkVisibility.Anywhere || (int)group.LinkVisibility == (groupIsReverse ? 1 : 2);
 			switch (linkedObjectsMode)
 			{
 				case ExportLinkedObjectsMode.All: //выгружаем все привязки
 					include = true;
 					break;
 
-				case ExportLinkedObjectsMode.OnlyUnidirectional:
-				case ExportLinkedObjectsMode.OnlyBidirectional: //выгружаем по настройкам отображения
+				case ExportLinkedObjectsMode.Dependencies:
+				case ExportLinkedObjectsMode.DependenciesWithStructure: //выгружаем по настройкам отображения
 					if (!visibilityCondition)
 						return;
 
 					// In the visibility-based modes, all linked objects are included only when the
 					// export is of selected objects. Otherwise they are added on demand while
 					// reading links.
-					include = ObjectsMode == ExportObjectsMode.Selected;
+					include = ObjectsMode == ExportObjectsMode.Specified;
 					break;
 
 				case ExportLinkedObjectsMode.None:
@@ -319,7 +319,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			ParameterGroup linkOwnerGroup, IReadOnlyList<int> objects = null, SelectQueryBuilder objectsQuery = null)
 		{
 			SelectQueryBuilder query = SelectQueryBuilder.Create(group, Database);
-			query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.WithEncryption;
+			query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted;
 			query.CommandTimeout = (int)TimeSpan.FromMinutes(15).TotalSeconds;
 
 			query.Distinct(true)
@@ -436,7 +436,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				         Database.Features.MaxInListItemsCount - 1))
 			{
 				SelectQueryBuilder query = SelectQueryBuilder.Create(SystemTables.CrossLinks, Database);
-				query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.WithEncryption;
+				query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted;
 				query.CommandTimeout = (int)TimeSpan.FromMinutes(15).TotalSeconds;
 
 				query.Distinct(true)
@@ -490,7 +490,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 		private SelectQueryBuilder GenerateSlaveObjectsSelectQuery(ParameterGroup referenceGroup, ParameterGroup linkOwnerGroup, IReadOnlyCollection<int> referenceObjects)
 		{
 			SelectQueryBuilder query = SelectQueryBuilder.Create(linkOwnerGroup, Alias(linkOwnerGroup), Database);
-			query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.WithEncryption;
+			query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted;
 			query.CommandTimeout = (int)TimeSpan.FromMinutes(15).TotalSeconds;
 			query.Distinct = true;
 

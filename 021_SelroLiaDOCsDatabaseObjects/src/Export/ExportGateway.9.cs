@@ -31,14 +31,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
             ReferenceGateway referenceGateway = new ReferenceGateway(this, group)
             {
-                EncryptionSupported = EncryptionMode == ExportEncryptionMode.PrivateExport,
+                EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted,
             };
 
             SelectQueryBuilder query = SelectQueryBuilder.Create(group, "objects", Database)
                 .AddField("objects", SystemFields.Id);
 
             query.CommandTimeout = (int)TimeSpan.FromMinutes(15).TotalSeconds;
-            query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.PrivateExport;
+            query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted;
 
             // In a group with private-folder prototypes, only objects outside any private folder
             // are exported.
@@ -102,7 +102,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                         // never builds one.
                         gateway ??= new ReferenceGateway(this, group)
                         {
-                            EncryptionSupported = EncryptionMode == ExportEncryptionMode.PrivateExport,
+                            EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted,
                         };
 
                         var query = recursive
@@ -150,7 +150,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
                     var complexGateway = new ComplexHierarchyReferenceGateway(this, @group, actionGroup)
                     {
-                        EncryptionSupported = EncryptionMode == ExportEncryptionMode.PrivateExport,
+                        EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted,
                     };
 
                     var links = complexGateway.GetLinks(referenceObjects, ComplexHierarchyReferenceGateway.LinksRelation.Parents, recursive, false);
@@ -169,7 +169,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
             string recursiveName = "Recursive";
 
             var query = SelectQueryBuilder.Create(Field(recursiveName), Database);
-            query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.PrivateExport;
+            query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted;
             query.CommandTimeout = (int)TimeSpan.FromMinutes(15).TotalSeconds;
 
             string recursiveAlias = gateway.Field(recursiveName);
@@ -183,7 +183,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
             // With settings info, dependants and parents all requested, the seed takes every row
             // of the group; otherwise the seed is the given ids whose parent lies outside the set,
             // so each chain is walked from its lowest listed member only.
-            if (!(IncludeSettingsInfo && ObjectsMode == ExportObjectsMode.WithDependantObjects && LinkedObjectsMode == ExportLinkedObjectsMode.WithParents))
+            if (!(IncludeSettingsInfo && ObjectsMode == ExportObjectsMode.SpecifiedAndChildren && LinkedObjectsMode == ExportLinkedObjectsMode.DependenciesWithStructure))
             {
                 first.WithOneOfTerm(id, objects, LogicalOperatorType.And);
 
@@ -232,11 +232,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                               .WithTerm("mg", SystemFields.ParentId, OperationType.NotEqual, 0);
 
             query.CommandTimeout = (int)TimeSpan.FromMinutes(15).TotalSeconds;
-            query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.PrivateExport;
+            query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted;
 
             // This uses the same seed rule as the recursive query, but it looks only one level up,
             // with no recursion.
-            if (!(IncludeSettingsInfo && ObjectsMode == ExportObjectsMode.WithDependantObjects && LinkedObjectsMode == ExportLinkedObjectsMode.WithParents))
+            if (!(IncludeSettingsInfo && ObjectsMode == ExportObjectsMode.SpecifiedAndChildren && LinkedObjectsMode == ExportLinkedObjectsMode.DependenciesWithStructure))
             {
                 query.WithOneOfTerm("mg", SystemFields.Id, parents);
 
@@ -266,7 +266,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
             {
                 // Settings count for simple parents only when they load neither down nor along
                 // forward or backward references.
-                return !settings.LoadDirection.HasFlag(ExportSettingsLoadDirection.Down) &&
+                return !settings.LoadDirection.HasFlag(ExportSettingsLoadDirection.Children) &&
                        !settings.LoadDirection.HasFlag(ExportSettingsLoadDirection.BackwardReferencesObjects) &&
                        !settings.LoadDirection.HasFlag(ExportSettingsLoadDirection.ReferencesObjects);
             }
@@ -303,7 +303,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				case ParameterGroupHierarchyType.Simple:
 					var gateway = new ReferenceGateway(this, group)
 					{
-						EncryptionSupported = EncryptionMode == ExportEncryptionMode.PrivateExport,
+						EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted,
 					};
 
 					DataLoadSettings settings1 = new DataLoadSettings(group);
@@ -313,7 +313,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 					}
 
 					settings1.PageSize = ExportStepSize;
-					settings1.TreeMode = DataLoadSettings.LoadTreeMode.IncludeDisabledFiltered;
+					settings1.TreeMode = DataLoadSettings.LoadTreeMode.Force;
 
 					while (true)
 					{
@@ -354,7 +354,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 					var complexGateway = new ComplexHierarchyReferenceGateway(this, group, actionGroup)
 					{
-						EncryptionSupported = EncryptionMode == ExportEncryptionMode.PrivateExport,
+						EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted,
 					};
 
 					var links = complexGateway.GetLinks(referenceObjects, ComplexHierarchyReferenceGateway.LinksRelation.Children, recursive, false);

@@ -399,7 +399,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                         pair.Value.IncludeStructure = IncludeStructure;
                         // In objects-only mode structure is dropped for references reached as
                         // dependencies; only the directly requested references keep it.
-                        if (IncludeStructure && LinkedObjectsMode == ExportLinkedObjectsMode.OnlyObjects && !structRef)
+                        if (IncludeStructure && LinkedObjectsMode == ExportLinkedObjectsMode.Dependencies && !structRef)
                         {
                             pair.Value.IncludeStructure = false; // Если единственный экпортируемый объект как мастер-группа - разворачивается ниже до полной структуры
                         }

@@ -108,11 +108,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
         public ExportMode Mode { get; set; }
 
-        public ExportEncryptionMode EncryptionMode { get; set; } = ExportEncryptionMode.Needed;
+        public ExportEncryptionMode EncryptionMode { get; set; } = ExportEncryptionMode.Decrypted;
 
-        public ExportObjectsMode ObjectsMode { get; set; } = ExportObjectsMode.Default;
+        public ExportObjectsMode ObjectsMode { get; set; } = ExportObjectsMode.All;
 
-        public ExportDialogsMode DialogsMode { get; set; } = ExportDialogsMode.Default;
+        public ExportDialogsMode DialogsMode { get; set; } = ExportDialogsMode.All;
 
         public ExportLinkedObjectsMode LinkedObjectsMode { get; set; }
 
@@ -341,11 +341,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
         private ReferenceLinkedObjects GetExportedReferenceObjects(ParameterGroup reference, bool includePrototypes)
         {
             ReferenceLinkedObjects referenceObjects = new ReferenceLinkedObjects();
-            if (ObjectsMode != ExportObjectsMode.Automatic && !IncludePrototypes)
+            if (ObjectsMode != ExportObjectsMode.All && !IncludePrototypes)
             {
                 return referenceObjects;
             }
-            referenceObjects.ObjectsMode = ExportObjectsMode.Automatic;
+            referenceObjects.ObjectsMode = ExportObjectsMode.All;
 
             using (var reader = BuildExportedReferenceObjectsQuery(reference, includePrototypes).ExecuteReader())
             {
@@ -366,10 +366,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
         private SelectQueryBuilder BuildExportedReferenceObjectsQuery(ParameterGroup reference, bool includePrototypes)
         {
             var gateway = new ReferenceGateway(this, reference);
-            gateway.EncryptionSupported = EncryptionMode == ExportEncryptionMode.Needed;
+            gateway.EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted;
             SelectQueryBuilder query = SelectQueryBuilder.Create(reference, "objects", Database);
             query.QueryName = "GetExportedReferenceObjects";
-            query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.Needed;
+            query.EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted;
             // Exports of large references can run long, so the command timeout is set to 15
             // minutes, which is 900 seconds.
             query.CommandTimeout = (int)TimeSpan.FromMinutes(15).TotalSeconds;
@@ -387,7 +387,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                 states.Add(ReferenceDataObject.States.Prototype);
             }
             gateway.AddAdditionalTerms(reference, "objects", query, query.Where,
-                reference.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.DeletedObjects, states);
+                reference.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.Load, states);
 
             return query;
         }

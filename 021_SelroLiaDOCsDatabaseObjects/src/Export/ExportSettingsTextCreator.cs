@@ -50,11 +50,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 		{
 			switch (exportObjectsMode)
 			{
-				case ExportObjectsMode.Objects:
+				case ExportObjectsMode.All:
 					return Strings.Texts.ExportAllReferenceObjects;
 				case ExportObjectsMode.Specified:
 					return Strings.Texts.ExportSpecifiedObjects;
-				case ExportObjectsMode.SpecifiedNested:
+				case ExportObjectsMode.SpecifiedAndChildren:
 					return Strings.Texts.ExportSpecifiedAndNestedObjects;
 				default:
 					return Strings.Texts.ExportReferencesWithoutObjects;
@@ -68,11 +68,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 		{
 			switch (exportDialogsMode)
 			{
-				case ExportDialogsMode.OnlyClientDialogs:
+				case ExportDialogsMode.ClientDialogs:
 					return Strings.Texts.OnlyClientDialogs;
-				case ExportDialogsMode.OnlyBrowserDialogs:
+				case ExportDialogsMode.WebDialogs:
 					return Strings.Texts.OnlyWebClientDialogs;
-				case ExportDialogsMode.AllDialogs:
+				case ExportDialogsMode.All:
 					return Strings.Texts.AllDialogs;
 				default:
 					return Strings.Texts.NotExport;
@@ -86,11 +86,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 		{
 			switch (exportLinkedObjectsMode)
 			{
-				case ExportLinkedObjectsMode.LinkedObjects:
+				case ExportLinkedObjectsMode.Dependencies:
 					return Strings.Texts.ExportOnlyLinkedReferenceObjects;
-				case ExportLinkedObjectsMode.Objects:
+				case ExportLinkedObjectsMode.All:
 					return Strings.Texts.ExportAllReferenceObjects;
-				case ExportLinkedObjectsMode.Structure:
+				case ExportLinkedObjectsMode.DependenciesWithStructure:
 					return Strings.Texts.ExportAllReferenceObjectsAndReferenceStrucrure;
 				default:
 					return Strings.Texts.NotExportLinkedReferences;

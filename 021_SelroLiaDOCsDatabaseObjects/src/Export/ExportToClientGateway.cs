@@ -167,7 +167,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                         await ExportReferencesAsync(_exportParameters.StructureSettings, _output);
                     }
                 }
-                else if (_exportParameters.ObjectsMode.OneOf(ExportObjectsMode.Default, ExportObjectsMode.Structure))
+                else if (_exportParameters.ObjectsMode.OneOf(ExportObjectsMode.All, ExportObjectsMode.None))
                 {
                     // Default and Structure modes export whole references by group id; the object
                     // lists inside each group are ignored.
@@ -262,7 +262,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                     TotalCount = TotalCount,
                     Counter = Counter,
                     ObjectHandle = _exportParameters.ObjectHandle,
-                    State = ExportPartState.File,
+                    State = ExportPartState.Files,
                     Objects = _files
                 };
 
@@ -315,12 +315,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                     TotalCount = TotalCount,
                     Counter = Counter,
                     ObjectHandle = _exportParameters.ObjectHandle,
-                    State = ExportPartState.Normal,
+                    State = ExportPartState.Stream,
                 };
 
                 if (!references.IsNullOrEmpty())
                 {
-                    message.ObjectNameType = ExportPartObjectNames.Serialized;
+                    message.ObjectNameType = ExportPartObjectNames.References;
                     message.ObjectNames = references.ToArray();
                 }
 

@@ -54,11 +54,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					TermBlock typeTermBlock = applicationsQuery.Where.AddBlockInversed();
 
 					TermBlock defaultTypeTermBlock = typeTermBlock.AddBlockInversed();
-					defaultTypeTermBlock.AddTerm(Fields.Applications.ConfigurationUseType, "=", (int)ConfigurationUseType.DefaultWithReplacements);
+					defaultTypeTermBlock.AddTerm(Fields.Applications.ConfigurationUseType, "=", (int)ConfigurationUseType.DeniedForConfigurationList);
 					defaultTypeTermBlock.AddOneOfTerm(Fields.Applications.PK, configurationsQuery).Not = true;
 
 					TermBlock forSelectedTypeTermBlock = typeTermBlock.AddBlockInversed();
-					forSelectedTypeTermBlock.AddTerm(Fields.Applications.ConfigurationUseType, "=", (int)ConfigurationUseType.ForSelectedConfigurations);
+					forSelectedTypeTermBlock.AddTerm(Fields.Applications.ConfigurationUseType, "=", (int)ConfigurationUseType.AllowedOnlyForConfigurationList);
 					forSelectedTypeTermBlock.AddOneOfTerm(Fields.Applications.PK, configurationsQuery);
 				}
 				using (var dataReader = applicationsQuery.ExecuteReader())

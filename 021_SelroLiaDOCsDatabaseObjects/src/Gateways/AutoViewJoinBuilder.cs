@@ -73,7 +73,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 // All three conditions are needed: the view row matches the object by id, master
                 // path and storage place together, and dropping one could multiply rows.
-                join.On.AddTermEquals(query.Field(tableToJoinAlias, SystemFields.Id), query.Field(autoViewAlias, AutoView.Reference), false);
+                join.On.AddTermEquals(query.Field(tableToJoinAlias, SystemFields.Id), query.Field(autoViewAlias, AutoView.ObjectID), false);
                 join.On.AddTermEquals(query.Field(tableToJoinAlias, SystemFields.MasterPath), query.Field(autoViewAlias, AutoView.ReferenceMasterPath), false);
                 join.On.AddTermEquals(query.Field(tableToJoinAlias, SystemFields.StoragePlaceId), query.Field(autoViewAlias, AutoView.ReferenceStoragePlaceId), false);
             }

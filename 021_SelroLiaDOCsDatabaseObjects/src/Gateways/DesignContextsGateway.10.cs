@@ -373,7 +373,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				childrenQuery.Where,
 				ReferenceGroup.SupportsDesktop,
 				AccessRightsMode.None,
-				DeletedLoadSettings.NotShow);
+				DeletedLoadSettings.NotLoad);
 
 			return childrenQuery.Get<List<int>>();
 		}

@@ -79,7 +79,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// States are reset to NotModified before writing, so the records go back as saved
 			// rather than pending changes.
-			savingObjects.ForEach(o => o.State = ReferenceDataObject.States.NotModified);
+			savingObjects.ForEach(o => o.State = ReferenceDataObject.States.Normal);
 
 			ReferenceGateway.UpdateRecords(new ReferenceDataObjectCollection(savingObjects), updateHistory: true);
 		}

@@ -249,7 +249,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			newObjectData.OriginalId = originalObjectData.OriginalId;
 			newObjectData.ConflictWithOriginal = originalObjectData.ConflictWithOriginal;
 			newObjectData.StructureTypeId = originalObjectData.StructureTypeId;
-			newObjectData.State = ReferenceDataObject.States.Added;
+			newObjectData.State = ReferenceDataObject.States.New;
 			newObjectData.SkipAccessUpdate = true;
 
 			ReferenceGateway.AddRecord(

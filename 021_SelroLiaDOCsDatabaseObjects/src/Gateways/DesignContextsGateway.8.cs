@@ -277,7 +277,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			DataLoadSettings settings = new DataLoadSettings(groups);
 			if (loadDeleted)
 			{
-				settings.Deleted = DeletedLoadSettings.DeletedObjectsIncluded;
+				settings.Deleted = DeletedLoadSettings.Load;
 			}
 
 			ReferenceDataObjectCollection data = ReferenceGateway

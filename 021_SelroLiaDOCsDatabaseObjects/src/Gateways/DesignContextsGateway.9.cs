@@ -289,7 +289,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				if (designContextId == 0)
 					continue;
 
-				if (importContext != null && importContext.FindNewObject(designContextId, DesignContextsGroup.Key.Id, ImportedObjectType.DataRecordFromReference) > 0)
+				if (importContext != null && importContext.FindNewObject(designContextId, DesignContextsGroup.Key.Id, ImportedObjectType.Object) > 0)
 					continue;
 
 				var query = SelectQueryBuilder

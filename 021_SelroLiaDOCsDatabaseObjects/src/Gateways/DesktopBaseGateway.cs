@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 var loadSettings = new DataLoadSettings
                 {
                     LoadChildrenCount = true,
-                    States = new List<ReferenceDataObject.States>(2) { ReferenceDataObject.States.OutOfPlan, ReferenceDataObject.States.Stored },
+                    States = new List<ReferenceDataObject.States>(2) { ReferenceDataObject.States.Normal, ReferenceDataObject.States.Normal },
                     Deleted = readDeletedSetting
                 };
                 // Parameter choice takes precedence in this order: an explicit list for all
@@ -96,7 +96,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 foreach (var partOfObjectIds in groupObjects.Objects.SplitBySegments(ownerGateway.Database.Features.MaxInListItemsCount))
                 {
                     loadSettings.SearchTerms = new TermGroup();
-                    loadSettings.SearchTerms.AddTerm(parameterGroup.Key.Id, idField, OperationType.Belongs, partOfObjectIds);
+                    loadSettings.SearchTerms.AddTerm(parameterGroup.Key.Id, idField, OperationType.IsOneOf, partOfObjectIds);
 
                     var referenceObjects = referenceGateway.GetReferenceData(loadSettings);
                     groupResultObjects.Objects.AddRange(referenceObjects);

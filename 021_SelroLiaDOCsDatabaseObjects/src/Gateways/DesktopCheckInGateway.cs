@@ -185,7 +185,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				foreach (var referenceObjectId in referenceObjects)
 				{
-					NotificationManager.Notify(NotificationType.ObjectUpdated, referenceId, referenceObjectId, referenceObjectId, ChangeType.CheckIn, ClientViewId);
+					NotificationManager.Notify(NotificationType.Objects, referenceId, referenceObjectId, referenceObjectId, ChangeType.Changed, ClientViewId);
 				}
 			}
 
@@ -492,7 +492,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								{
 									// In a parent-child self-link an object can stand at either
 									// end, so the opposite direction is queued first.
-									bool masterAndSlaveEquals = parameterGroup.LinkVisibility == LinkVisibility.ParentChildVisibility &&
+									bool masterAndSlaveEquals = parameterGroup.LinkVisibility == LinkVisibility.Anywhere &&
 										masterGroupId == parameterGroup.SlaveGroupId;
 
 									if (masterAndSlaveEquals)
@@ -1150,7 +1150,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				// In a parent-child self-link handled from the slave side, the column is swapped
 				// back to the side the ids came from.
-				if (parameterGroup.LinkVisibility == LinkVisibility.ParentChildVisibility && masterId == parameterGroup.SlaveGroupId && !isMaster)
+				if (parameterGroup.LinkVisibility == LinkVisibility.Anywhere && masterId == parameterGroup.SlaveGroupId && !isMaster)
 				{
 					linkSystemFields = linkSystemFields == LinkSystemFields.SlaveID
 						? LinkSystemFields.MasterID

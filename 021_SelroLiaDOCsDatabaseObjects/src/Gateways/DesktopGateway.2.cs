@@ -54,7 +54,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     case ChangelistLoadType.All:
                         query.WithTerm("cl", Fields.Changelists.Label, OperationType.NotEqual, query.Escape(String.Empty)); // Параметр [Пометка] <> ''
                         break;
-                    case ChangelistLoadType.Note:
+                    case ChangelistLoadType.WithoutLabel:
                         query.WithTerm("cl", Fields.Changelists.Label, OperationType.Equal, query.Escape(String.Empty)); // Параметр [Пометка] = ''
                         break;
                 }

@@ -39,8 +39,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             DataLoadSettings loadSettings = new DataLoadSettings()
             {
-                LoadMode = DataLoadSettings.LoadingMode.GetAllFields,
-                Deleted = DeletedLoadSettings.NoWithActiveParents,
+                LoadMode = DataLoadSettings.LoadingMode.Select,
+                Deleted = DeletedLoadSettings.NotLoad,
             };
 
             // Only the group's default parameter is requested in addition to the system fields.

@@ -151,20 +151,20 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									DataLoadSettings dataLoadSettings = new DataLoadSettings
 									{
 										Deleted = DeletedLoadSettings.DeletedOnly,
-										LoadMode = DataLoadSettings.LoadingMode.AllVersions,
+										LoadMode = DataLoadSettings.LoadingMode.Select,
 
 										States = new List<ReferenceDataObject.States>
 										{
-											ReferenceDataObject.States.NotLocked,
+											ReferenceDataObject.States.Normal,
 
-											ReferenceDataObject.States.CheckedIn,
-											ReferenceDataObject.States.CheckedInHidden,
+											ReferenceDataObject.States.Normal,
+											ReferenceDataObject.States.Normal,
 
-											ReferenceDataObject.States.NotActualized,
+											ReferenceDataObject.States.Normal,
 
-											ReferenceDataObject.States.ReleasedLocally,
+											ReferenceDataObject.States.Normal,
 
-											ReferenceDataObject.States.CheckedIn
+											ReferenceDataObject.States.Normal
 										}
 									};
 									dataLoadSettings.LoadParameters.Parameters.AddRange(parameterKeys);

@@ -121,7 +121,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             }
             else
             {
-                on.AddTerm(reference, SystemFields.ObjectAuthor, OperationType.Missing, 0);
+                on.AddTerm(reference, SystemFields.ObjectAuthor, OperationType.Equal, 0);
             }
         }
 
@@ -139,13 +139,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 States = new List<ReferenceDataObject.States>(2)
                 {
                     ReferenceDataObject.States.Normal,
-                    ReferenceDataObject.States.Checkout
+                    ReferenceDataObject.States.Normal
                 }
             };
 
             if (clientSession.Access.IsAdministrator && !AccessGateway.AccessRightsChecksAdmins)
             {
-                loadSettings.States.Add(ReferenceDataObject.States.Stored);
+                loadSettings.States.Add(ReferenceDataObject.States.Normal);
             }
 
             loadSettings.LoadParameters.Groups.Add(reference.Key.Id);
@@ -166,13 +166,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 States = new List<ReferenceDataObject.States>(2)
                 {
                     ReferenceDataObject.States.Normal,
-                    ReferenceDataObject.States.Checkout
+                    ReferenceDataObject.States.Normal
                 }
             };
 
             if (clientSession.Access.IsAdministrator && !AccessGateway.AccessRightsChecksAdmins)
             {
-                loadSettings.States.Add(ReferenceDataObject.States.Stored);
+                loadSettings.States.Add(ReferenceDataObject.States.Normal);
             }
 
             if (referenceGroup.DefaultParameterId > 0)
@@ -200,7 +200,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 foreach (ParameterGroup reference in GetActiveReferences(referenceIds))
                 {
-                    DataLoadSettings loadSettings = CreateDesktopObjectsLoadSettings(reference, DataLoadSettings.LoadingMode.Exists, Session);
+                    DataLoadSettings loadSettings = CreateDesktopObjectsLoadSettings(reference, DataLoadSettings.LoadingMode.CheckExistence, Session);
                     if (new ReferenceGateway(this, reference) { SupportsDesktop = false }.HasReferenceData(loadSettings, query => DesktopObjectsQueryModifier(query, clientViewIDs, reference)))
                     {
                         return true;
@@ -229,7 +229,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 foreach (ParameterGroup reference in GetActiveReferences(referenceIds))
                 {
-                    DataLoadSettings loadSettings = CreateDesktopObjectsLoadSettings(reference, DataLoadSettings.LoadingMode.Count, Session);
+                    DataLoadSettings loadSettings = CreateDesktopObjectsLoadSettings(reference, DataLoadSettings.LoadingMode.CountOnly, Session);
                     ReferenceGateway referenceGateway = new ReferenceGateway(this, reference) { SupportsDesktop = false };
                     totalCount += referenceGateway.GetReferenceDataCount(loadSettings, query => DesktopObjectsQueryModifier(query, clientViewIDs, reference));
                 }
@@ -270,7 +270,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 foreach (ParameterGroup reference in GetActiveReferences(referenceIds))
                 {
-                    DataLoadSettings loadSettings = CreateDesktopObjectsLoadSettings(reference, DataLoadSettings.LoadingMode.Full, Session);
+                    DataLoadSettings loadSettings = CreateDesktopObjectsLoadSettings(reference, DataLoadSettings.LoadingMode.Select, Session);
                     var referenceGateway = new ReferenceGateway(this, reference) { SupportsDesktop = false };
                     var resultList = referenceGateway.GetReferenceData(loadSettings, query => DesktopObjectsQueryModifier(query, clientViewIDs, reference));
                     var resultItem = new GroupObjects<ReferenceDataObject>(reference.Key.Id, resultList);
@@ -383,10 +383,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // non-empty label. Any other load type adds no label filter.
                 switch (loadType)
                 {
-                    case ChangelistLoadType.Changes:
+                    case ChangelistLoadType.WithoutLabel:
                         query.WithTerm("c", Fields.Changelists.Label, OperationType.Equal, query.Escape(string.Empty));
                         break;
-                    case ChangelistLoadType.Labels:
+                    case ChangelistLoadType.WithLabel:
                         query.WithTerm("c", Fields.Changelists.Label, OperationType.NotEqual, query.Escape(string.Empty));
                         break;
                 }

@@ -590,7 +590,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         .WithOneOfTerm(LinkSystemFields.AddedClientViewID, clientViewIdsQuery);
 
                     // Удаляем неограниченные ссылки на отменяемые объекты
-                    if (!isSelfLink && linkGroup.LinkVisibility != LinkVisibility.ReferenceToReferenceVersion && linkGroup.GetSlaveGroupId() == revertedReferenceId)
+                    if (!isSelfLink && linkGroup.LinkVisibility != LinkVisibility.SlaveOnly && linkGroup.GetSlaveGroupId() == revertedReferenceId)
                     {
                         SelectQueryBuilder queryCheckReferencedObjectAbsence = SelectQueryBuilder.Create(sourceReference, this.Database)
                             .AddValueField(1)

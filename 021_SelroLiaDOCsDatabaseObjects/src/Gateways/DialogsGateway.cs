@@ -133,12 +133,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				TermBlock configurationsEveryoneBlock = configurationAccessBlock.AddBlockInversed();
 				configurationsEveryoneBlock.AddTerm(
-					Fields.DialogPages.ConfigurationUseType, OperationType.Equal, (int)ConfigurationUseType.Everyone);
+					Fields.DialogPages.ConfigurationUseType, OperationType.Equal, (int)ConfigurationUseType.DeniedForConfigurationList);
 				configurationsEveryoneBlock.AddOneOfTerm(Fields.DialogPages.PK, configurationQuery).Not = true;
 
 				TermBlock selectedConfigurationBlock = configurationAccessBlock.AddBlockInversed();
 				selectedConfigurationBlock.AddTerm(
-					Fields.DialogPages.ConfigurationUseType, OperationType.Equal, (int)ConfigurationUseType.SelectedConfigurations);
+					Fields.DialogPages.ConfigurationUseType, OperationType.Equal, (int)ConfigurationUseType.AllowedOnlyForConfigurationList);
 				selectedConfigurationBlock.AddOneOfTerm(Fields.DialogPages.PK, configurationQuery);
 			}
 		}

@@ -469,7 +469,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			if (canNotify)
 			{
-				NotificationManager.Notify(Data.NotificationType.ParameterGroup, eventHandler.GroupId, ChangeType.Modify, ClientViewId, true);
+				NotificationManager.Notify(Data.NotificationType.ReferenceCatalog, eventHandler.GroupId, ChangeType.Changed, ClientViewId, true);
 			}
 
 			return eventHandler.Id;
@@ -510,7 +510,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					UpdateCachedEvents(groupId);
 
-					NotificationManager.Notify(Data.NotificationType.ParameterGroup, groupId, ChangeType.Modify, ClientViewId, true);
+					NotificationManager.Notify(Data.NotificationType.ReferenceCatalog, groupId, ChangeType.Changed, ClientViewId, true);
 
 					return true;
 				}

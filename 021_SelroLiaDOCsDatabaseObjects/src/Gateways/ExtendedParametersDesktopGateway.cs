@@ -51,9 +51,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						var join = query.AddJoinQuery(objectsQuery, "%%AutoAlias%%", JoinType.Inner);
 						// The join must match object, vault and client view together; dropping one
 						// term would pair values with rows of another vault or view.
-						join.On.AddTerm(query.Field(Values.ObjectId), "=", query.Field(SystemFields.Id));
+						join.On.AddTerm(query.Field(Values.ObjectID), "=", query.Field(SystemFields.Id));
 						join.On.AddTerm(query.Field(Values.VaultId), "=", query.Field(SystemFields.VaultId));
-						join.On.AddTerm(query.Field(Values.ClientViewId), "=", query.Field(SystemFields.ClientViewId));
+						join.On.AddTerm(query.Field(Values.ClientViewID), "=", query.Field(SystemFields.ClientViewId));
 					}).Keys.Select(key => key.ObjectId);
 
 			if (checkedObjectIds.Any())
@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// Passing 0 as the lock owner clears the lock, limited to the same available
 				// client views used in the selection.
 				return LockObjectExtParametersQueryBuilder.Build(database, parameterGroup, 0, checkedObjectIds,
-					query => query.Where.AddOneOfTerm(Values.ClientViewId, selClientViewIDs));
+					query => query.Where.AddOneOfTerm(Values.ClientViewID, selClientViewIDs));
 			}
 
 			return null;
@@ -99,16 +99,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							.WithOneOfTerm(query.Field(SystemFields.ClientViewId), selectAvailableClientViewId);
 
 						var join = query.AddJoinQuery(objectsQuery, "%%AutoAlias%%", JoinType.Inner);
-						join.On.AddTerm(query.Field(Values.ObjectId), "=", query.Field(SystemFields.Id));
+						join.On.AddTerm(query.Field(Values.ObjectID), "=", query.Field(SystemFields.Id));
 						join.On.AddTerm(query.Field(Values.VaultId), "=", query.Field(SystemFields.VaultId));
-						join.On.AddTerm(query.Field(Values.ClientViewId), "=", query.Field(SystemFields.ClientViewId));
+						join.On.AddTerm(query.Field(Values.ClientViewID), "=", query.Field(SystemFields.ClientViewId));
 					})
 					.Keys.Select(key => key.ObjectId);
 
 			if (checkedObjectIds.Any())
 			{
 				var lockBatch = LockObjectExtParametersQueryBuilder.Build(database, parameterGroup, 0, checkedObjectIds,
-					query => query.Where.AddOneOfTerm(Values.ClientViewId, selectAvailableClientViewId));
+					query => query.Where.AddOneOfTerm(Values.ClientViewID, selectAvailableClientViewId));
 
 				batch.AddBatch(lockBatch);
 			}
@@ -125,9 +125,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							.WithOneOfTerm(query.Field(SystemFields.ClientViewId), selectAvailableClientViewId);
 
 						var join = query.AddJoinQuery(objectsQuery, "%%AutoAlias%%", JoinType.Inner);
-						join.On.AddTerm(query.Field(Values.ObjectId), "=", query.Field(SystemFields.Id));
+						join.On.AddTerm(query.Field(Values.ObjectID), "=", query.Field(SystemFields.Id));
 						join.On.AddTerm(query.Field(Values.VaultId), "=", query.Field(SystemFields.VaultId));
-						join.On.AddTerm(query.Field(Values.ClientViewId), "=", query.Field(SystemFields.ClientViewId));
+						join.On.AddTerm(query.Field(Values.ClientViewID), "=", query.Field(SystemFields.ClientViewId));
 					});
 
 			var valuesCheckOutQueriesBuilder = context.GetOrAddQueriesBuilder<ExtParamValuesUndoСheckOutQueriesBuilder>(parameterGroup);
@@ -162,16 +162,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							.WithOneOfTerm(query.Field(SystemFields.Id), checkInObjectIds);
 
 						var join = query.AddJoinQuery(objectsQuery, "%%AutoAlias%%", JoinType.Inner);
-						join.On.AddTerm(query.Field(Values.ObjectId), "=", query.Field(SystemFields.Id));
+						join.On.AddTerm(query.Field(Values.ObjectID), "=", query.Field(SystemFields.Id));
 						join.On.AddTerm(query.Field(Values.VaultId), "=", query.Field(SystemFields.VaultId));
-						join.On.AddTerm(query.Field(Values.ClientViewId), "=", query.Field(SystemFields.ClientViewId));
+						join.On.AddTerm(query.Field(Values.ClientViewID), "=", query.Field(SystemFields.ClientViewId));
 					})
 					.Keys.Select(key => key.ObjectId);
 
 			if (checkedObjectIds.Any())
 			{
 				var checkInBatch = LockObjectExtParametersQueryBuilder.Build(database, parameterGroup, keepCheckedOut ? gateway.ClientViewId : 0, checkedObjectIds,
-					query => query.WithTerm(Values.ClientViewId, "=", gateway.ClientViewId));
+					query => query.WithTerm(Values.ClientViewID, "=", gateway.ClientViewId));
 
 				return checkInBatch;
 			}
@@ -210,16 +210,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						objectsQuery.WithOneOfTerm(query.Field(SystemFields.Id), checkInObjectIds);
 
 						var join = query.AddJoinQuery(objectsQuery, "%%AutoAlias%%", JoinType.Inner);
-						join.On.AddTerm(query.Field(Values.ObjectId), "=", query.Field(SystemFields.Id));
+						join.On.AddTerm(query.Field(Values.ObjectID), "=", query.Field(SystemFields.Id));
 						join.On.AddTerm(query.Field(Values.VaultId), "=", query.Field(SystemFields.VaultId));
-						join.On.AddTerm(query.Field(Values.ClientViewId), "=", query.Field(SystemFields.ClientViewId));
+						join.On.AddTerm(query.Field(Values.ClientViewID), "=", query.Field(SystemFields.ClientViewId));
 					})
 					.Keys.Select(key => key.ObjectId);
 
 			if (checkedObjectIds.Any())
 			{
 				var checkInBatch = LockObjectExtParametersQueryBuilder.Build(database, parameterGroup, 0, checkedObjectIds,
-					query => query.WithTerm(Values.ClientViewId, "=", gateway.ClientViewId));
+					query => query.WithTerm(Values.ClientViewID, "=", gateway.ClientViewId));
 
 				return checkInBatch;
 			}

@@ -19,12 +19,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		public ExtendedParametersGateway(DatabaseGateway database, ClientSessionData session)
 			: base(database, session)
 		{
-			ListValuesGateway = new ParameterListValuesGateway<ExtendedParameters.Tables>(database, session, ExtendedParameters.Tables.Values);
+			ListValuesGateway = new ParameterListValuesGateway<ExtendedParameters.Tables>(database, session, ExtendedParameters.Tables.ExtendedParameterListValues);
 		}
 		public ExtendedParametersGateway(Gateway gateway)
 			: base(gateway)
 		{
-			ListValuesGateway = new ParameterListValuesGateway<ExtendedParameters.Tables>(gateway, ExtendedParameters.Tables.Values);
+			ListValuesGateway = new ParameterListValuesGateway<ExtendedParameters.Tables>(gateway, ExtendedParameters.Tables.ExtendedParameterListValues);
 		}
 
 		public override ParameterInfoCollection GetGroupParameters(int group)
@@ -120,7 +120,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// database reports no type for it; otherwise it is updated against the cached copy.
 			var saveNewParameter = cachedExtendedParameterInfo == null
 				|| extendedParameterInfo.Key.IsEmpty
-				|| GetParameterInfoType(extendedParameterInfo.Key) == ParameterInfoType.Undefined;
+				|| GetParameterInfoType(extendedParameterInfo.Key) == ParameterInfoType.None;
 
 			using (var databaseSession = new DatabaseSession(Database))
 			{

@@ -356,7 +356,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 // List values are queried only for parameters that have a value list, which saves
                 // a round trip for parameters that do not.
-                if (parameterInfo.ListType != ParameterValueListType.NotExist)
+                if (parameterInfo.ListType != ParameterValueListType.None)
                 {
                     parametersGateway.ListValuesGateway.ReadListValues(new[] { parameterInfo });
                 }
@@ -422,7 +422,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 }
 
                 // List values are read only when the parameter has a value list.
-                if (parameterInfo.ListType != ParameterValueListType.NotExist)
+                if (parameterInfo.ListType != ParameterValueListType.None)
                 {
                     parametersGateway.ListValuesGateway.ReadListValues(new[] { parameterInfo });
                 }
@@ -515,7 +515,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             // The type is first set to ExtendedParameter and then overwritten from the
             // Discriminator column in FillParameterInfo.
-            var info = new ExtendedParameterInfo(ParameterTypeId.ExtendedParameter);
+            var info = new ExtendedParameterInfo(ParameterTypeId.NVarChar);
             FillParameterInfo(reader, info);
 
             return info;
@@ -563,7 +563,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // queries do not run while it is open.
                 reader.Close();
 
-                if (parameterInfo.ListType != ParameterValueListType.NotExist)
+                if (parameterInfo.ListType != ParameterValueListType.None)
                 {
                     parametersGateway.ListValuesGateway.ReadListValues(new[] { parameterInfo });
                 }

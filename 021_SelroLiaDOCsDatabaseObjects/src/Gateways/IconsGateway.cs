@@ -122,13 +122,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     iconField = Fields.ParameterGroups.Icon.EnumToString();
                     guidField = Fields.ParameterGroups.Guid.EnumToString();
                     break;
-                case IconType.Class:
+                case IconType.ClassObject:
                     table = SystemTables.Classes.EnumToString();
                     keyField = Fields.Classes.PK.EnumToString();
                     iconField = Fields.Classes.Icon.EnumToString();
                     guidField = Fields.Classes.Guid.EnumToString();
                     break;
-                case IconType.Folder:
+                case IconType.CatalogFolder:
                     table = SystemTables.CatalogFolders.EnumToString();
                     keyField = Fields.CatalogFolders.PK.EnumToString();
                     iconField = Fields.CatalogFolders.Icon.EnumToString();

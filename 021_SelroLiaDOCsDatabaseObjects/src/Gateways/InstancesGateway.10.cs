@@ -333,7 +333,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							instanceReferenceDataObject.AddLink(mappingGroupId, parentStructureObjectId, true);
 						}
 
-						instanceReferenceDataObject.InstanceMappingType = (int)InstancesMappingType.StructureType;
+						instanceReferenceDataObject.InstanceMappingType = (int)InstancesMappingType.Decomposition;
 						existingInstancesToUpdate.Add(instanceReferenceDataObject);
 					}
 
@@ -361,8 +361,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					var instanceCreationData = new InstanceCreationData(structureTypeObjectSourceData, 0)
 					{
 						InstanceMappingType = isRootItem 
-							? InstancesMappingType.Object 
-							: InstancesMappingType.StructureType,
+							? InstancesMappingType.Direct 
+							: InstancesMappingType.Decomposition,
 						SourceStructureInstancesIds = isRootItem 
 							? null 
 							: new HashSet<int> { parentStructureObjectId }

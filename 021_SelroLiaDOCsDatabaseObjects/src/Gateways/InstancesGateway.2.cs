@@ -83,7 +83,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				UnitGuid = Guid.Empty,
 				IsFullTextSearchEnabled = false,
 				IsVisible = true,
-				EditType = ParameterEditType.Edit,
+				EditType = ParameterEditType.ChangeFromUIAllowed,
 				FieldName = "Name",
 				Caption = Strings.Texts.DefaultNameParameterCaption,
 			};
@@ -119,7 +119,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				SlaveGroupId = SourceGroup.Key.Id,
 				CheckAccess = 0,
 				LinkRequired = LinkRequired.Required,
-				LinkVisibility = LinkVisibility.Both,
+				LinkVisibility = LinkVisibility.Anywhere,
 				LinkType = LinkType.ReferenceToListObject,
 				Caption = $"{Strings.Texts.Object}<->{Strings.Texts.Instance}",
 				Key = new GuidKey(generatedGuids[InstancesGeneratedGuidEntityType.LinkToObject]),
@@ -165,7 +165,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				SlaveGroupId = HierarchyGroup.Key.Id,
 				CheckAccess = 0,
 				LinkRequired = LinkRequired.NotRequired,
-				LinkVisibility = LinkVisibility.Both,
+				LinkVisibility = LinkVisibility.Anywhere,
 				LinkType = LinkType.ReferenceToListObject,
 				Caption = $"{Strings.Texts.Connection}<->{Strings.Texts.Instance}",
 				Key = new GuidKey(generatedGuids[InstancesGeneratedGuidEntityType.LinkToHierarchy]),
@@ -261,7 +261,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				UnitGuid = Guid.Empty,
 				IsFullTextSearchEnabled = false,
 				IsVisible = true,
-				EditType = ParameterEditType.AlwaysReadOnly,
+				EditType = ParameterEditType.AnyChangeDenied,
 				FieldName = _altRepGroupGuidParameterName,
 				Caption = Strings.Texts.InstanceAltRepGroupGuidParameterCaption,
 			};
@@ -385,7 +385,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				CheckAccess = 0,
 
 				LinkRequired = LinkRequired.NotRequired,
-				LinkVisibility = LinkVisibility.Both,
+				LinkVisibility = LinkVisibility.Anywhere,
 				LinkType = LinkType.ReferenceToTree,
 
 				Caption = $"{Strings.Texts.TargetStructureInstance}<->{Strings.Texts.SourceStructureInstance}",
@@ -530,7 +530,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				CheckAccess = 0,
 
 				LinkRequired = LinkRequired.NotRequired,
-				LinkVisibility = LinkVisibility.Both,
+				LinkVisibility = LinkVisibility.Anywhere,
 				LinkType = LinkType.ReferenceToAltRep,
 
 				Caption = $"{Strings.Texts.AlternativeRepresentation}<->{Strings.Texts.SourceAltRepObjectInstance}",

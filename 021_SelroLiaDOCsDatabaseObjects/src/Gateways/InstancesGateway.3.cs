@@ -298,8 +298,8 @@ public partial class InstancesGateway : Gateway
 		// importContext != null значит должна запускаться именно после импорта
 
 		IEnumerable<ReferenceDataObject> objectsForInstancesCreation = importContext is null
-			? rootObjects.Where(x => x.State == ReferenceDataObject.States.Create && x.IsStandaloneProduct)
-			: rootObjects.Where(x => x.State is ReferenceDataObject.States.Create or ReferenceDataObject.States.Update && x.IsStandaloneProduct);
+			? rootObjects.Where(x => x.State == ReferenceDataObject.States.New && x.IsStandaloneProduct)
+			: rootObjects.Where(x => x.State is ReferenceDataObject.States.New or ReferenceDataObject.States.Modified && x.IsStandaloneProduct);
 
 		if (objectsForInstancesCreation.IsNullOrEmpty())
 		{

@@ -112,7 +112,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						if (instanceData.ParentObjectInstanceId == parentData.ObjectId || instanceData.ParentObjectInstanceId == 0 && linkedInstancesWithoutCurrentLinksData.Count == 1)
 						{
 							creationData.SourceStructureInstancesIds = new HashSet<int> { instanceData.SourceStructureObjectInstanceId };
-							creationData.InstanceMappingType = InstancesMappingType.ById;
+							creationData.InstanceMappingType = InstancesMappingType.Direct;
 						}
 
 					resultReferenceObjects.AddRange(CreateInstancesParentObjects(creationData));

@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// again, so links given an Id in the loop below fall out of it afterwards.
 				if (referenceLinksToCreate.Any())
 				{
-					string aliasesTableName = Tables.ParametersGroups2.EnumToString();
+					string aliasesTableName = Tables.ExtendedParameterRefLinks.EnumToString();
 					bool canGenerateId = PrimaryKeysGenerator.CanGenerateSequencedPrimaryKey(
 						parametersGateway.Database, aliasesTableName);
 

@@ -185,7 +185,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // Parameters carrying a certificate or of any type other than Normal are never
             // normalized or denormalized.
-            if (parameterInfo.CertificateGuid != Guid.Empty || parameterInfo.ParameterInfoType != ParameterInfoType.Normal)
+            if (parameterInfo.CertificateGuid != Guid.Empty || parameterInfo.ParameterInfoType != ParameterInfoType.Standard)
             {
                 return false;
             }

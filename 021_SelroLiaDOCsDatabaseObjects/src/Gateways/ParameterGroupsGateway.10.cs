@@ -108,7 +108,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         private static void AddJoinToExtendedParameterValuesSets(SelectQueryBuilder query, string tableAlias)
         {
             const Fields.ParameterGroups partitionField = Fields.ParameterGroups.ExtendedParametersStorage;
-            const ExtendedParametersStorages field = ExtendedParametersStorages.ObjectID;
+            const ExtendedParametersStorages field = ExtendedParametersStorages.PK;
             if (!_columnsCache.CheckColumnExists<StorageTables, ExtendedParametersStorages>(query.Database, StorageTables.ExtendedParametersStorages, field, true))
             {
                 return;
@@ -196,27 +196,27 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// </summary>
         private static void AddExtendedParametersStorageFields(SelectQueryBuilder query, Dictionary<Enum, int> fieldsOrders)
         {
-            const ExtendedParametersStorages field = ExtendedParametersStorages.ObjectID;
+            const ExtendedParametersStorages field = ExtendedParametersStorages.PK;
             if (!_columnsCache.CheckColumnExists<StorageTables, ExtendedParametersStorages>(query.Database, StorageTables.ExtendedParametersStorages, field, true))
             {
                 return;
             }
 
-            query.AddField(_joinExtendedParametersStorageAlias, ExtendedParametersStorages.ObjectID);
+            query.AddField(_joinExtendedParametersStorageAlias, ExtendedParametersStorages.PK);
 
-            AddFieldOrder(query, ExtendedParametersStorages.ObjectID, fieldsOrders);
+            AddFieldOrder(query, ExtendedParametersStorages.PK, fieldsOrders);
 
-            query.AddField(_joinExtendedParametersStorageAlias, ExtendedParametersStorages.ObjectType);
+            query.AddField(_joinExtendedParametersStorageAlias, ExtendedParametersStorages.Guid);
 
-            AddFieldOrder(query, ExtendedParametersStorages.ObjectType, fieldsOrders);
+            AddFieldOrder(query, ExtendedParametersStorages.Guid, fieldsOrders);
 
-            query.AddField(_joinExtendedParametersStorageAlias, ExtendedParametersStorages.TableName);
+            query.AddField(_joinExtendedParametersStorageAlias, ExtendedParametersStorages.Name);
 
-            AddFieldOrder(query, ExtendedParametersStorages.TableName, fieldsOrders);
+            AddFieldOrder(query, ExtendedParametersStorages.Name, fieldsOrders);
 
-            query.AddField(_joinExtendedParametersStorageAlias, ExtendedParametersStorages.SchemaName);
+            query.AddField(_joinExtendedParametersStorageAlias, ExtendedParametersStorages.LogTableName);
 
-            AddFieldOrder(query, ExtendedParametersStorages.SchemaName, fieldsOrders);
+            AddFieldOrder(query, ExtendedParametersStorages.LogTableName, fieldsOrders);
         }
 
         /// <summary>

@@ -347,7 +347,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             }
 
             // Listeners are notified only after structure, data and access rights are in place.
-            NotificationManager.Notify(NotificationType.CreateParameterGroup, groupId, ChangeType.Save, ClientViewId);            
+            NotificationManager.Notify(NotificationType.ReferenceCatalog, groupId, ChangeType.Changed, ClientViewId);            
 
             GatewayEventBus.Publish(new ReferenceActivatedEventArgs(groups), new GatewayEventContext(this));
         }
@@ -623,7 +623,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // Sequences are reset only when the table already existed and the server supports
             // sequence reset, and never in fast import mode; the trigger fix is repeated
             // afterwards because the reset can undo it.
-            if (oracleResetSequenceTriggers && importContext?.Mode is not ImportMode.FastImport)
+            if (oracleResetSequenceTriggers && importContext?.Mode is not ImportMode.Setup)
             {
                 SequencesManager.ResetTableSequence(Database, group.TableName, true);
 

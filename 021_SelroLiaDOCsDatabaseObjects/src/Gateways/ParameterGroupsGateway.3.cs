@@ -151,7 +151,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         var logDataFieldInfo = new FieldInfo
                         {
                             Name = Fields.DataLog.LinkGuid.EnumToString(),
-                            Type = ParameterTypeId.Reference,
+                            Type = ParameterTypeId.Guid,
                             Nullable = true,
                         };
 

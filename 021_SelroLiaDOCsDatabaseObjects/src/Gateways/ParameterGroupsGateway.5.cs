@@ -105,7 +105,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 if (queryUpdate.ExecuteNonQuery(false, IsolationLevel.Unspecified) == 0)
                     throw Fault.Build(FaultType.ParameterGroupNotFound, null);
             }
-            NotificationManager.Notify(NotificationType.ReferenceGroupChanged, groupId, ChangeType.Deleted, ClientViewId);
+            NotificationManager.Notify(NotificationType.ReferenceCatalog, groupId, ChangeType.Deleted, ClientViewId);
         }
 
         /// <summary>
@@ -191,7 +191,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             SaveParameterGroupToDB(group, classId.HasValue ? new GuidKey(classId.Value) : null, catalogFolderId, importContext, renameTableIfExists, ref createNewGroup);
 
             if (group.GroupType == ParameterGroupType.StructureGroup && group.Key.Id > 0 && createNewGroup)
-                NotificationManager.Notify(NotificationType.ReferenceGroupChanged, group.Key.Id, ChangeType.Added, ClientViewId);
+                NotificationManager.Notify(NotificationType.ReferenceCatalog, group.Key.Id, ChangeType.Added, ClientViewId);
 
             isAdded = createNewGroup;
             return group.Key.Id;
@@ -217,7 +217,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             SaveParameterGroupToDB(group, classGuidKey, catalogFolderId, importContext, renameTableIfExists, ref createNewGroup);
 
             if (group.GroupType == ParameterGroupType.StructureGroup && group.Key.Id > 0 && createNewGroup)
-                NotificationManager.Notify(NotificationType.ReferenceGroupChanged, group.Key.Id, ChangeType.Added, ClientViewId);
+                NotificationManager.Notify(NotificationType.ReferenceCatalog, group.Key.Id, ChangeType.Added, ClientViewId);
 
             return group.Key.Id;
         }

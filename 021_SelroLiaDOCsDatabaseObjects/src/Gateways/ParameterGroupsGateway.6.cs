@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 Caption = masterGroup.Caption,
                 MasterGroupId = masterGroup.Key.Id,
                 SlaveGroupId = 0,
-                Visibility = ParameterGroupVisibility.AllUsers,
+                Visibility = ParameterGroupVisibility.Visible,
                 DefaultParameterId = 0,
 
                 SupportsClasses = false,

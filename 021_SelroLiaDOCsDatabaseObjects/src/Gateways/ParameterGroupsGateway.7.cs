@@ -385,7 +385,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			ReloadReferencesWithLinks(Database);
 
 			if (deletingGroup.GroupType == ParameterGroupType.Reference)
-				NotificationManager.Notify(NotificationType.Reference, groupId, ChangeType.Deleted, ClientViewId, true);
+				NotificationManager.Notify(NotificationType.Objects, groupId, ChangeType.Deleted, ClientViewId, true);
 
 			// The full-text search index is told which references had links deleted by this
 			// removal.

@@ -353,17 +353,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         // This resets the storage first. A group with no usable storage (id 0 or an empty guid) is
         // left with null, never with a half-built storage.
         group.ExtendedParametersStorage = null;
-        if( group.SupportsExtendedParameters && _columnsCache.CheckColumnExists( database, StorageTables.ExtendedParametersStorages, ExtendedParametersFields.ExtendedParametersStorages.StorageID ) )
+        if( group.SupportsExtendedParameters && _columnsCache.CheckColumnExists( database, StorageTables.ExtendedParametersStorages, ExtendedParametersFields.ExtendedParametersStorages.PK ) )
         {
           // Once the column check passes, all four storage fields must be in fieldsOrders. Any of
           // them may be NULL in the row, as with an outer join.
-          index = fieldsOrders[ExtendedParametersFields.ExtendedParametersStorages.StorageID];
+          index = fieldsOrders[ExtendedParametersFields.ExtendedParametersStorages.PK];
           var storageId = !reader.IsDBNull( index ) ? reader.GetInt32( index ) : 0;
 
-          index = fieldsOrders[ExtendedParametersFields.ExtendedParametersStorages.StorageGuid];
+          index = fieldsOrders[ExtendedParametersFields.ExtendedParametersStorages.Guid];
           var storageGuid = !reader.IsDBNull( index ) ? reader.GetGuid( index ) : Guid.Empty;
 
-          index = fieldsOrders[ExtendedParametersFields.ExtendedParametersStorages.StorageName];
+          index = fieldsOrders[ExtendedParametersFields.ExtendedParametersStorages.Name];
           var storageName = !reader.IsDBNull( index ) ? reader.GetString( index ) : null;
 
           index = fieldsOrders[ExtendedParametersFields.ExtendedParametersStorages.LogTableName];

@@ -151,7 +151,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		private static ParameterCalculationType? ReadParameterCalculationType(Gateway parametersGateway, GuidKey key)
 		{
 			int type = BuildReadParameterInfoFieldQuery(parametersGateway, key, SystemTables.Parameters,
-					ExtendedParameters.Fields.ExtendedParameters.FieldID, ExtendedParameters.Fields.ExtendedParameters.PK,
+					ExtendedParameters.Fields.ExtendedParameters.CalculationType, ExtendedParameters.Fields.ExtendedParameters.PK,
 					ExtendedParameters.Fields.ExtendedParameters.Guid)
 				.ExecuteInt();
 

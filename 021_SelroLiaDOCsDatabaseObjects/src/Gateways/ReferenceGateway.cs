@@ -442,7 +442,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				var unlockAsAdmin = UpdateQueryBuilder.Create(this.Group, this.Database)
 					.WithOneOfTerm(SystemFields.ObjectId, objectIds)
 					.WithTerm(SystemFields.ClientViewId, OperationType.Equal, 0)
-					.WithTerm(SystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.LockedByAdmin)
+					.WithTerm(SystemFields.State, OperationType.Equal, (int)ReferenceDataObject.States.Error)
 					.SetFieldValue(SystemFields.State, (int)ReferenceDataObject.States.Normal)
 					.SetFieldValue(SystemFields.LastVersion, 1);
 
@@ -705,7 +705,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			var parameters = new CopyObjectsParameters
 			{
-				Mode = CopyObjectsMode.AddObject,
+				Mode = CopyObjectsMode.CreateFromPrototype,
 				CopyChildren = true,
 				CopyLinkedObjects = false,
 				ReferenceId = this.Group.Key.Id,

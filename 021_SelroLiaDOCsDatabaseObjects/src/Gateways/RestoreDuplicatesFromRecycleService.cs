@@ -66,14 +66,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         LoadChildrenCount = true,
                         States = new List<ReferenceDataObject.States>
                         {
-                            ReferenceDataObject.States.NotChanged,
+                            ReferenceDataObject.States.Normal,
                             ReferenceDataObject.States.New,
                         }
                     };
 
                     // The first load fetches only the objects requested for this reference. Their
                     // classes then decide which unique-index parameters must be loaded.
-                    loadSettings.SearchTerms = new TermGroup(TermGroupItemType.And);
+                    loadSettings.SearchTerms = new TermGroup(TermGroupItemType.Default);
                     // Desktop-enabled references are matched by Id and the others by Key, because
                     // the requested identifiers are stored differently.
                     var systemField = reference.SupportsDesktop ? SystemFields.Id : SystemFields.Key;
@@ -234,7 +234,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 // Only a plain string parameter can take a text suffix. The first such parameter
                 // in index order is used.
-                if (parameter != null && parameter.ParameterInfoType == ParameterInfoType.Parameter && ParameterTypeInfo.IsString(parameter.ParameterType))
+                if (parameter != null && parameter.ParameterInfoType == ParameterInfoType.Standard && ParameterTypeInfo.IsString(parameter.ParameterType))
                 {
                     uniqueIndexParameterForRename = (referenceOrGroup, parameter);
                     break;

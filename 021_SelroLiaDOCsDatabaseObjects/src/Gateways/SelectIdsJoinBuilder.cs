@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					JoinType.Inner)
 				.On.AddTerm(
 					query.Field<ExtendedParameters>(AliasExtParametersJoin, ExtendedParameters.Guid),
-					OperationType.CaseInsensitiveEqual,
+					OperationType.Equal,
 					query.Field<ExtendedParameterRefLinks>(queryAlias, ExtendedParameterRefLinks.ParameterGuid));
 		}
 
@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					JoinType.Inner)
 				.On.AddTerm(
 					query.Field<Fields.ParameterGroups>(AliasParameterGroupJoin, Fields.ParameterGroups.Guid),
-					OperationType.CaseInsensitiveEqual,
+					OperationType.Equal,
 					query.Field<ExtendedParameterRefLinks>(queryAlias, ExtendedParameterRefLinks.GroupGuid));
 		}
 
@@ -87,7 +87,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				AliasGroupClassesJoin, JoinType.Inner)
 				.On.AddTerm(
 					query.Field<Fields.Classes>(AliasGroupClassesJoin, Fields.Classes.Guid),
-					OperationType.CaseInsensitiveEqual,
+					OperationType.Equal,
 					query.Field<ExtendedParameterRefLinks>(queryAlias, ExtendedParameterRefLinks.ClassGuid));
 		}
 	}

@@ -262,7 +262,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		}
 
 		private static readonly string _equal = OperationType.Equal.GetOperation();
-		private static readonly string _like = OperationType.ContainsWord.GetOperation();
+		private static readonly string _like = OperationType.Like.GetOperation();
 		private static readonly TableColumnsExistCache _columnsCache = TableColumnsExistCache.Instance;
 
 		private SelectQueryBuilder BuildGetSignatureTypesQuery(Dictionary<Enum, int> fieldsOrders)

@@ -525,7 +525,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 if (hierarchyGroup.SupportsActivityDates)
                 {
-                    termBlock.AddTerm(hierarchyGroupAlias, SystemFields.ActivityFinishDate, OperationType.ZeroOrGreater, Database.Escape(DateTime.Today));
+                    termBlock.AddTerm(hierarchyGroupAlias, SystemFields.ActivityFinishDate, OperationType.GreaterThanOrEqual, Database.Escape(DateTime.Today));
                 }
             }
 

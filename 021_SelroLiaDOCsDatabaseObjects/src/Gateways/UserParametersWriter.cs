@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						continue;
 				}
 
-				if (parameterInfo.EditType == ParameterEditType.Calculated ||
+				if (parameterInfo.EditType == ParameterEditType.ChangeFromUIDenied ||
 					parameterInfo.ActivityStatus != ParameterActivityStatus.Active)
 				{
 					continue;
@@ -77,8 +77,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				         importContext != null &&
 				         !importContext.SendVersionAndDates &&
 				         (importContext.ModeSwitched != 0 ||
-				          importContext.Mode == ImportMode.SinchronizeObjects ||
-				          importContext.Mode == ImportMode.SinchronizeAll);
+				          importContext.Mode == ImportMode.Merge ||
+				          importContext.Mode == ImportMode.Replace);
 
 				// In append mode only parameters marked as updated in the import are written; the
 				// rest keep their database values.
@@ -163,8 +163,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// below.
 			var notUseObjectsAppendMode = isInsert || importContext == null ||
 			                              (importContext.ModeSwitched != 0 ||
-			                               importContext.Mode == ImportMode.SinchronizeObjects ||
-			                               importContext.Mode == ImportMode.SinchronizeAll)
+			                               importContext.Mode == ImportMode.Merge ||
+			                               importContext.Mode == ImportMode.Replace)
 			                              && !importContext.IsAppendMode(AppendModeOverride.User);
 
 			// The first object serves as a template: the set of parameters it carries decides the
@@ -183,7 +183,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var filteredParameterInfos = group.Parameters.Where(
 				p => 
 					!p.IsExtended &&
-					p.EditType != ParameterEditType.Calculated &&	
+					p.EditType != ParameterEditType.ChangeFromUIDenied &&	
 					p.ActivityStatus == ParameterActivityStatus.Active &&
 					(notUseObjectsAppendMode || importContext.IsObjectUpdated(p.Key.Guid)));
 			
@@ -266,7 +266,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				}
 				else
 				{
-					var isExtDate = paramTypeId == ParameterTypeId.DateTimeExtended;
+					var isExtDate = paramTypeId == ParameterTypeId.DateTimeWithOffset;
 					var isBinary = ParameterTypeInfo.IsBinary(paramTypeId);
 					// Sybase needs the special binary form for extended dates and binary values,
 					// SQL Server only for binary values.

@@ -393,7 +393,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			ObjectStagesGateway stagesGateway = new ObjectStagesGateway(this);
 			// A copy is passed so that the caller's list is not the one handed to SetObjectsStage.
-			HashSet<ObjectKey> keys = new HashSet<ObjectKey>(stagesGateway.SetObjectsStage(Copy(objects), stageId, string.Empty, Data.Stages.TransitionCheckType.Indirect, false).Values.Keys);
+			HashSet<ObjectKey> keys = new HashSet<ObjectKey>(stagesGateway.SetObjectsStage(Copy(objects), stageId, string.Empty, Data.Stages.TransitionCheckType.Automatic, false).Values.Keys);
 			List<ObjectFlag> result = new List<ObjectFlag>(keys.Count);
 
 			foreach (GroupObjects<int> groupAndObjects in objects)

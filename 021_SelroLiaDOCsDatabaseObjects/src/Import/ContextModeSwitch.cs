@@ -20,8 +20,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 			// The mode changes only from None and only for references with a system type. An
 			// explicitly set mode is left as it is.
-			if (context.Mode == ImportMode.None && reference.SystemType != SystemObjectType.None)
-				context.Mode = ImportMode.Interop;
+			if (context.Mode == ImportMode.NewInstance && reference.SystemType != SystemObjectType.None)
+				context.Mode = ImportMode.Merge;
 
 			// The counter is increased even when the mode did not change, so every Dispose
 			// balances it.

@@ -473,7 +473,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 				// when full or when a new reference starts.
 				await ImportFilesAsync().ConfigureAwait(false);
 
-				await OnProcess(null, null, null, ImportPartObjectNames.None, null).ConfigureAwait(false);
+				await OnProcess(null, null, null, ImportPartObjectNames.Undefined, null).ConfigureAwait(false);
 			}
 			catch (UnsupportedFileFormatException e)
 			{

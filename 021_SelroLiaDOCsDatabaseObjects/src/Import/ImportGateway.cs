@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
     public ImportGateway(DatabaseGateway database, ClientSessionData session)
       : base(database, session)
     {
-      EncryptionMode = ImportEncryptionMode.NegotiateDefault;
+      EncryptionMode = ImportEncryptionMode.Decrypted;
 
       ParameterGroupsGateway = new ParameterGroupsGateway(this);
       ParametersGateway = new ParametersGateway(this);
@@ -77,7 +77,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
     public ImportGateway(Gateway gateway)
       : base(gateway)
     {
-      EncryptionMode = ImportEncryptionMode.NegotiateDefault;
+      EncryptionMode = ImportEncryptionMode.Decrypted;
 
       ParameterGroupsGateway = new ParameterGroupsGateway(this);
       ParametersGateway = new ParametersGateway(this);
@@ -122,12 +122,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
     protected Task OnProcess()
     {
-      return OnProcess(null, null, null, ImportPartObjectNames.None, null);
+      return OnProcess(null, null, null, ImportPartObjectNames.Undefined, null);
     }
 
     protected Task OnProcess(Dictionary<int, List<int>> importedObjects)
     {
-      return OnProcess(null, null, null, ImportPartObjectNames.ObjectsKeys, importedObjects);
+      return OnProcess(null, null, null, ImportPartObjectNames.ImportedObjects, importedObjects);
     }
 
     protected Task OnProcess(ObjectNameCollection objectNames, ImportPartObjectNames objectNamesType)
@@ -488,7 +488,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
       {
         var sourceGroupGuid = sourceGroup.Key.Guid;
         // Copy mode gives groups new Guids, so the group is looked up by its mapped Guid.
-        if (context.Mode == ImportMode.Copy)
+        if (context.Mode == ImportMode.Clone)
           sourceGroupGuid = context.FindNewGuid(sourceGroupGuid);
 
         // Assumes the group was saved during the first stage. A null result would fail on the next
@@ -626,7 +626,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
       // EVENT
       if (updated)
-        NotificationManager.Notify(NotificationType.ObjectGroupChanged, groupId, ChangeType.Updated, ClientViewId, true);
+        NotificationManager.Notify(NotificationType.ReferenceCatalog, groupId, ChangeType.Changed, ClientViewId, true);
     }
 
     protected virtual void SaveParameterGroupIndexes(ImportContext context, ParameterGroup group)
@@ -683,7 +683,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
         }
       }
 
-      await OnProcess(objectNames, ImportPartObjectNames.ParameterGroups).ConfigureAwait(false);
+      await OnProcess(objectNames, ImportPartObjectNames.References).ConfigureAwait(false);
     }
 
     protected void UpdateInstancesData(ImportContext context)
@@ -1220,7 +1220,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
       }
 
       _logger.Trace("... OnProcess()");
-      await OnProcess(failedObjects, referenceGateway, null, ImportPartObjectNames.None, null).ConfigureAwait(false);
+      await OnProcess(failedObjects, referenceGateway, null, ImportPartObjectNames.Undefined, null).ConfigureAwait(false);
 
       // These flags are set only after the objects are saved. Objects imported later stop
       // recording missing structure types or design contexts, because the reference is now
@@ -1489,7 +1489,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
         // The lookup is keyed by the configuration reference's old group id and cached per old id,
         // so each distinct id hits the context only once per call.
         int oldConfigurationGroupId = context.FindOldObject(configurationGroup.Key.Guid);
-        newDataId = context.FindNewObject(oldDataId, oldConfigurationGroupId, ImportedObjectType.ReferenceDataObject);
+        newDataId = context.FindNewObject(oldDataId, oldConfigurationGroupId, ImportedObjectType.Object);
         oldToNewDataMap.Add(oldDataId, newDataId);
       }
 
@@ -1697,7 +1697,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
       if (failedObjects == null)
         throw new ArgumentNullException(nameof(failedObjects));
 
-      int parentId = context.FindNewObject(importedObject.ParentId, importedObject.GroupId, ImportedObjectType.ReferenceDataObject);
+      int parentId = context.FindNewObject(importedObject.ParentId, importedObject.GroupId, ImportedObjectType.Object);
       if (parentId != GuidKey.EmptyId)
         return false;
 
@@ -1919,7 +1919,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
         {
           try
           {
-            context.RegisterCompleteImportedObject(new GuidKey(keyValue.Value.SourceId, keyValue.Value.ObjectGuid), oldGroupId, keyValue.Value.DatabaseId, ImportedObjectType.ReferenceDataObject);
+            context.RegisterCompleteImportedObject(new GuidKey(keyValue.Value.SourceId, keyValue.Value.ObjectGuid), oldGroupId, keyValue.Value.DatabaseId, ImportedObjectType.Object);
             context.RegisterFileServer(keyValue.Value.DatabaseId, keyValue.Value.FileStorage);
           }
 
@@ -2047,7 +2047,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
           savedLink.StructureTypes = importedLink.StructureTypes;
           savedLink.ImportedId = importedLink.ImportedId;
           context.ImportedHierarchyLinks.GetOrAdd(group.Key.Id, () => new List<HierarchyLinkData>()).Add(savedLink);
-          context.RegisterCompleteImportedObject(new GuidKey(importedLink.ImportedId, importedLink.Guid), oldHierarchyGroupId, savedLink.Id, ImportedObjectType.ReferenceDataObject);
+          context.RegisterCompleteImportedObject(new GuidKey(importedLink.ImportedId, importedLink.Guid), oldHierarchyGroupId, savedLink.Id, ImportedObjectType.Object);
         }
       }
 
@@ -2108,7 +2108,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
           // inside the statement limit.
           foreach (var segment in objectIds.SplitBySegments(Database.Features.MaxRowsPerInsert))
           {
-            loadSettings.SearchTerms = new TermGroup(TermGroupItemType.And);
+            loadSettings.SearchTerms = new TermGroup(TermGroupItemType.Default);
             loadSettings.SearchTerms.AddTerm(reference.Key.Id, SystemFields.Id, OperationType.IsOneOf, segment);
 
             var loadedObjects = referenceGateway.GetReferenceData(loadSettings, -1, 0, true).ToDictionary(obj => obj.Key.Id);
@@ -2599,7 +2599,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
     {
       var info = new ReferenceLoadInfo();
       var sourceGroups = new ParameterGroupCollection(new[] { usersGroup, userParametersGroup });
-      var settings = new DataLoadSettings(sourceGroups) { LoadMode = DataLoadSettings.LoadingMode.NotCloned };
+      var settings = new DataLoadSettings(sourceGroups) { LoadMode = DataLoadSettings.LoadingMode.Select };
       string login;
       do
       {

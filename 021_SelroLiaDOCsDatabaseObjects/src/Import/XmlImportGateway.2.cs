@@ -50,7 +50,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 			foreach (ParameterGroup group in groups)
 			{
-				context.RegisterCompleteImportedObject(keys.Find(key => key.Guid == group.Key.Guid), group.Key.Id, ImportedObjectType.Group);
+				context.RegisterCompleteImportedObject(keys.Find(key => key.Guid == group.Key.Guid), group.Key.Id, ImportedObjectType.ParameterGroup);
 			}
 
 			// Archives older than schema 14001 may refer to the obsolete link group even when the
@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 				GuidKey externalKey = keys.SingleOrDefault(x => x.Guid == ObsoleteUsingInStructuresLinkGuid);
 				if (externalKey is not null)
 				{
-					context.RegisterCompleteImportedObject(externalKey, externalKey.Id, ImportedObjectType.Group);
+					context.RegisterCompleteImportedObject(externalKey, externalKey.Id, ImportedObjectType.ParameterGroup);
 				}
 			}
 		}

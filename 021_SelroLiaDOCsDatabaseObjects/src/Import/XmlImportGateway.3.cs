@@ -166,7 +166,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			{
 				// Returns false, so the dialog is skipped, if its class or group cannot be mapped
 				// to an imported object; a zero id means no binding and is left as is.
-				int newClassId = importContext.FindNewObject(dialog.ClassId, dialog.GroupId, ImportedObjectType.NomenclatureClass);
+				int newClassId = importContext.FindNewObject(dialog.ClassId, dialog.GroupId, ImportedObjectType.Class);
 				if (newClassId == 0)
 				{
 					return false;
@@ -177,7 +177,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 			if (dialog.GroupId != 0)
 			{
-				int newGroupId = importContext.FindNewObject(dialog.GroupId, ImportedObjectType.NomenclatureGroup);
+				int newGroupId = importContext.FindNewObject(dialog.GroupId, ImportedObjectType.ParameterGroup);
 				if (newGroupId == 0)
 				{
 					return false;
@@ -342,7 +342,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 					foreach (int oldStructureTypeId in link.StructureTypes)
 					{
 						int newStructureTypeId = context.FindNewObject(
-							oldStructureTypeId, newStructureTypesGroupId, ImportedObjectType.ParameterGroupObject);
+							oldStructureTypeId, newStructureTypesGroupId, ImportedObjectType.Object);
 
 						// An unmapped structure type aborts the whole link update.
 						if (newStructureTypeId == 0)

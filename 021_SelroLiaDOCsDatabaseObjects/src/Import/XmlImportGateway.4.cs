@@ -183,7 +183,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
         internal int GetSlaveGroupId(IImportContext context, int linkId, int groupId)
         {
-            var id = context.FindNewObject(linkId, ImportedObjectType.Link);
+            var id = context.FindNewObject(linkId, ImportedObjectType.ParameterGroup);
             if (id == 0)
                 return 0;
 

@@ -305,7 +305,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 									if (!IncludeObjects)
 										continue;
 
-									newObjectId = context.FindNewObject(oldObjectId, oldRefId, ImportedObjectType.ReferenceObject);
+									newObjectId = context.FindNewObject(oldObjectId, oldRefId, ImportedObjectType.Object);
 									if (newObjectId == 0)
 									{
 										denied.Add(guid2, path, ReferenceImportType.AddObjects);
@@ -479,7 +479,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 			reader.ReadEndElement();
 
-			await OnProcess(denied, ImportPartObjectNames.Access).ConfigureAwait(false);
+			await OnProcess(denied, ImportPartObjectNames.Accesses).ConfigureAwait(false);
 		}
 
 		/// <summary>

@@ -557,7 +557,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
                 // Submitted objects are loaded along with the default states, so records that are
                 // only submitted are still matched.
                 List<ReferenceDataObject.States> states = new DataLoadSettings().States;
-                states.Add( ReferenceDataObject.States.Submitted );
+                states.Add( ReferenceDataObject.States.Normal );
                 groupGateway.AddAdditionalTerms( group, null, builder, builder.Where, group.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.NotLoad, states );
 
                 if ( isFile && _currentSchemaVersion >= 16 )
@@ -630,7 +630,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
                         // The key read back must match the dictionary key exactly. Paths are
                         // lower-cased on both sides, so "Docs\A.txt" and "docs\a.txt" meet. A row
                         // whose path or GUID is not in the dictionary makes the indexer throw.
-                        context.RegisterCompleteImportedObject( externalLinkedObjects[ externalKey ], oldReferenceId, newId, ImportedObjectType.ExternalData );
+                        context.RegisterCompleteImportedObject( externalLinkedObjects[ externalKey ], oldReferenceId, newId, ImportedObjectType.Object );
                     }
                 }
             }

@@ -127,7 +127,7 @@ internal class DataLoggerObjects : IDataLoggerObjects
 
         // Если статус изменился с Удалён → Существует, считаем, что это AddRecord
         bool objectWasRestored = prevObject.ObjectState == Data.ReferenceDataObject.States.Deleted &&
-                                 currentObject.ObjectState == Data.ReferenceDataObject.States.Update;
+                                 currentObject.ObjectState == Data.ReferenceDataObject.States.Modified;
         // A restore is logged as a creation and written at once through its own writer. So its
         // records reach the table before the records in this list.
         if (objectWasRestored)

@@ -47,15 +47,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.Classes
 			// Fields without a CanWrite check, such as Name, BaseClassId and GroupId, are always
 			// considered whatever the filter says.
 			_writer.WriteForcedAttribute( nameof( ClassObject.Name                           ), classObject.Name                                               );
-			_writer.WriteAttribute      ( nameof( ClassObject.Description                    ), classObject.Description                   , _isIncrementalMode, CanWrite( ClassProperties.Description        ) );
+			_writer.WriteAttribute      ( nameof( ClassObject.Description                    ), classObject.Description                   , _isIncrementalMode, CanWrite( ClassProperties.Comment        ) );
 			_writer.WriteAttribute      ( nameof( ClassObject.BaseClassId                    ), classObject.BaseClassId                                        );
 			_writer.WriteAttribute      ( nameof( ClassObject.GroupId                        ), classObject.GroupId                                            );
 			_writer.WriteAttribute      ( nameof( ClassObject.SystemType                     ), classObject.SystemType                    , SystemObjectType.Original       );
-			_writer.WriteAttribute      ( nameof( ClassObject.PropertiesDisplayType          ), classObject.PropertiesDisplayType         , PropertiesDisplayType.None    , _isIncrementalMode, CanWrite( ClassProperties.PropertiesDisplayType ) );
-			_writer.WriteAttribute      ( nameof( ClassObject.UniqueIndexId                  ), classObject.UniqueIndexId                 , _isIncrementalMode, CanWrite( ClassProperties.UniqueIndexId                    ) );
-			_writer.WriteAttribute      ( nameof( ClassObject.SchemeId                       ), classObject.SchemeId                      , _isIncrementalMode, CanWrite( ClassProperties.SchemeId                         ) );
-			_writer.WriteAttribute      ( nameof( ClassObject.DefaultStageId                 ), classObject.DefaultStageId                , _isIncrementalMode, CanWrite( ClassProperties.DefaultStageId                   ) );
-			_writer.WriteAttribute      ( nameof( ClassObject.CanChange                      ), classObject.CanChange                     , ChangeClassType.Both   , _isIncrementalMode, CanWrite( ClassProperties.CanChange                        ) );
+			_writer.WriteAttribute      ( nameof( ClassObject.PropertiesDisplayType          ), classObject.PropertiesDisplayType         , PropertiesDisplayType.ModalDialog    , _isIncrementalMode, CanWrite( ClassProperties.PropertiesDisplayType ) );
+			_writer.WriteAttribute      ( nameof( ClassObject.UniqueIndexId                  ), classObject.UniqueIndexId                 , _isIncrementalMode, CanWrite( ClassProperties.UniqueIndex                    ) );
+			_writer.WriteAttribute      ( nameof( ClassObject.SchemeId                       ), classObject.SchemeId                      , _isIncrementalMode, CanWrite( ClassProperties.StageScheme                         ) );
+			_writer.WriteAttribute      ( nameof( ClassObject.DefaultStageId                 ), classObject.DefaultStageId                , _isIncrementalMode, CanWrite( ClassProperties.DefaultStage                   ) );
+			_writer.WriteAttribute      ( nameof( ClassObject.CanChange                      ), classObject.CanChange                     , ChangeClassType.Default   , _isIncrementalMode, CanWrite( ClassProperties.CanChange                        ) );
 			// CanCreateInRoot, UseBaseClassIcon and InheritMasterObjectClasses are given true as
 			// their default value; the other booleans use the writer's implicit default.
 			_writer.WriteAttribute      ( nameof( ClassObject.CanCreateInRoot                ), classObject.CanCreateInRoot               , true,  _isIncrementalMode, CanWrite( ClassProperties.CanCreateInRoot                   ) );
@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.Classes
 			_writer.WriteAttribute      ( nameof( ClassObject.CreateFromPrototype            ), classObject.CreateFromPrototype           , _isIncrementalMode, CanWrite( ClassProperties.CreateFromPrototype              ) );
 			_writer.WriteAttribute      ( nameof( ClassObject.SupportsSaveAndCreate          ), classObject.SupportsSaveAndCreate         , _isIncrementalMode, CanWrite( ClassProperties.SupportsSaveAndCreate            ) );
 			_writer.WriteAttribute      ( nameof( ClassObject.SupportMultiAttachment         ), classObject.SupportMultiAttachment        , _isIncrementalMode, CanWrite( ClassProperties.SupportMultiAttachment           ) );
-			_writer.WriteAttribute      ( nameof( ClassObject.InheritMasterObjectClasses     ), classObject.InheritMasterObjectClasses    , true,  _isIncrementalMode, CanWrite( ClassProperties.InheritMasterObjectClasses       ) );
+			_writer.WriteAttribute      ( nameof( ClassObject.InheritMasterObjectClasses     ), classObject.InheritMasterObjectClasses    , true,  _isIncrementalMode, CanWrite( ClassProperties.InheritMasterClasses       ) );
 			_writer.WriteAttribute      ( nameof( ClassObject.Hidden                         ), classObject.Hidden                        , _isIncrementalMode, CanWrite( ClassProperties.Hidden                           ) );
 		}
 
@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.Classes
 			// Key is read without a null check, so a class object must have a key or this throws.
 			_writer.WriteStartObject( nameof( ClassObject.Key ) );
 			_writer.WriteForcedAttribute( nameof( PrimaryKey.Id   ), classObject.Key.Id   );
-			_writer.WriteForcedAttribute( nameof( PrimaryKey.Guid ), classObject.Key.Guid );
+			_writer.WriteForcedAttribute( nameof( GuidKey.Guid ), classObject.Key.Guid );
 			_writer.WriteEndObject();
 
 			// A null Icon is skipped before the writer is called, even in incremental mode.
@@ -85,7 +85,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.Classes
 			_writer.WriteArray ( nameof( ClassObject.ChildObjectClasses           ), classObject.ChildObjectClasses            );
 			_writer.WriteArray ( nameof( ClassObject.MasterObjectClasses          ), classObject.MasterObjectClasses           );
 
-			if( CanWrite( ClassProperties.ShowChangeCommandInObjectProperties ) )
+			if( CanWrite( ClassProperties.ChangeCommandVisible ) )
 			{
 				// In incremental mode an empty element is written for a null value, unlike full
 				// mode, so an unset value can be told apart from an omitted one.

@@ -111,8 +111,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.ParameterGroups
             _writer.WriteAttribute( "MasterGroupId", parameterGroup.MasterGroupId );
             _writer.WriteAttribute( "SlaveGroupId", parameterGroup.SlaveGroupId );
             _writer.WriteForcedAttribute( "GroupType", parameterGroup.GroupType.EnumToString() );
-            _writer.WriteAttribute( "Visibility", parameterGroup.Visibility, ParameterGroupVisibility.Master, _isIncrementalMode, canWrite( ParameterGroupProperties.Visibility ) );
-            _writer.WriteAttribute( "Description", parameterGroup.Description, _isIncrementalMode, canWrite( ParameterGroupProperties.Description ) );
+            _writer.WriteAttribute( "Visibility", parameterGroup.Visibility, ParameterGroupVisibility.Master, _isIncrementalMode, canWrite( ParameterGroupProperties.Visible ) );
+            _writer.WriteAttribute( "Description", parameterGroup.Description, _isIncrementalMode, canWrite( ParameterGroupProperties.Comment ) );
 
             // DefaultParameterId is forced only for reference-object and hierarchical groups;
             // other group types never write it.
@@ -128,7 +128,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.ParameterGroups
             _writer.WriteAttribute( "SupportsSystemObjects", parameterGroup.SupportsSystemObjects, _isIncrementalMode, canWrite( ParameterGroupProperties.SupportsSystemObjects ) );
             _writer.WriteAttribute( "CheckAccessMode", parameterGroup.CheckAccess, _isIncrementalMode, canWrite( ParameterGroupProperties.CheckAccess ) );
             _writer.WriteAttribute( "SupportsEncryption", parameterGroup.SupportsEncryption, _isIncrementalMode, canWrite( ParameterGroupProperties.SupportsEncryption ) );
-            _writer.WriteAttribute( "SupportsPrototype", parameterGroup.SupportsPrototype, _isIncrementalMode, canWrite( ParameterGroupProperties.SupportsPrototype ) );
+            _writer.WriteAttribute( "SupportsPrototype", parameterGroup.SupportsPrototype, _isIncrementalMode, canWrite( ParameterGroupProperties.SupportsPrototypes ) );
 
             // Link-only attributes are written only for link groups, so they never show up on
             // tables.
@@ -150,8 +150,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.ParameterGroups
             _writer.WriteAttribute( "PrivateFolderPrototypeId", parameterGroup.PrivateFolderPrototypeId );
             _writer.WriteAttribute( "SupportsStages", parameterGroup.SupportsStages, _isIncrementalMode, canWrite( ParameterGroupProperties.SupportsStages ) );
             _writer.WriteAttribute( "UniqueIndexId", parameterGroup.UniqueIndexId );
-            _writer.WriteAttribute( "SchemeId", parameterGroup.SchemeId, _isIncrementalMode, canWrite( ParameterGroupProperties.SchemeId ) );
-            _writer.WriteAttribute( "DefaultStageId", parameterGroup.DefaultStageId, _isIncrementalMode, canWrite( ParameterGroupProperties.DefaultStageId ) );
+            _writer.WriteAttribute( "SchemeId", parameterGroup.SchemeId, _isIncrementalMode, canWrite( ParameterGroupProperties.StageScheme ) );
+            _writer.WriteAttribute( "DefaultStageId", parameterGroup.DefaultStageId, _isIncrementalMode, canWrite( ParameterGroupProperties.DefaultStage ) );
 
             if ( parameterGroup.GroupType == ParameterGroupType.Link )
             {
@@ -165,7 +165,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.ParameterGroups
             _writer.WriteAttribute( "SupportsActivityDates", parameterGroup.SupportsActivityDates, _isIncrementalMode, canWrite( ParameterGroupProperties.SupportsActivityDates ) );
             _writer.WriteAttribute( "SupportsApplicability", parameterGroup.SupportsApplicability, _isIncrementalMode, canWrite( ParameterGroupProperties.SupportsApplicability ) );
             _writer.WriteAttribute( "DefaultAccessLevel", parameterGroup.DefaultAccessLevel );
-            _writer.WriteAttribute( "RevisionNamingRule", parameterGroup.RevisionNamingRuleGuid, _isIncrementalMode, canWrite( ParameterGroupProperties.RevisionNamingRule ) );
+            _writer.WriteAttribute( "RevisionNamingRule", parameterGroup.RevisionNamingRuleGuid, _isIncrementalMode, canWrite( ParameterGroupProperties.RevisionNamingRuleGuid ) );
 
             if ( parameterGroup.GroupType == ParameterGroupType.Link )
             {

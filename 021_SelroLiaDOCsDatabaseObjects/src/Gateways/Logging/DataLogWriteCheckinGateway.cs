@@ -89,13 +89,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 			DataLoadSettings loadSettings = new DataLoadSettings
 			{
 				Deleted = DeletedLoadSettings.NotLoad,
-				SearchTerms = new TermGroup(TermGroupItemType.And),
+				SearchTerms = new TermGroup(TermGroupItemType.Default),
 				States = new List<ReferenceDataObject.States>
 				{
-					ReferenceDataObject.States.NotModified,
+					ReferenceDataObject.States.Normal,
 					ReferenceDataObject.States.New,
 					ReferenceDataObject.States.Modified,
-					ReferenceDataObject.States.ModifiedValues,
+					ReferenceDataObject.States.Modified,
 				},
 				LoadVersion = -1,
 			};

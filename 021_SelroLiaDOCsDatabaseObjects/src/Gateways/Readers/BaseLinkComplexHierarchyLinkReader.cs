@@ -85,7 +85,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					{
 						if (termGroup.IsGroup && termGroup is { } referenceTermGroup)
 						{
-							if (referenceTermGroup.ItemType == TermGroupItemType.Select)
+							if (referenceTermGroup.ItemType == TermGroupItemType.Default)
 							{
 								return referenceTermGroup.Items.Any(item => item.IsGroup && item is TermGroup { Operator: LogicalOperator.ELSE });
 							}
@@ -109,7 +109,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					{
 						// The clone keeps the full item list before the filter's own items are
 						// cleared below.
-						ElseGroup = (TermGroup)ElseGroupInFilter.Clone(new TermGroup(TermGroupItemType.Select));
+						ElseGroup = (TermGroup)ElseGroupInFilter.Clone(new TermGroup(TermGroupItemType.Default));
 					}
 
 					ElseGroupInFilter.Items.Clear();

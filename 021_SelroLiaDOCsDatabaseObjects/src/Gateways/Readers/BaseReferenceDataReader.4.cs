@@ -6,6 +6,7 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using static SelroLia.DOCs.Data.ExtendedParameters;
 using static SelroLia.DOCs.Data.ExtendedParameters.Fields;
+using ExtendedParameters = SelroLia.DOCs.Data.ExtendedParameters.Fields.ExtendedParameters;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Data.Search.Rules;
 using SelroLia.DOCs.Database;
@@ -562,21 +563,21 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 .WithNoLock()
                 .AddValueField(1, string.Empty, true);
 
-            innerQuery.WithTerm(extendedParametersAlias, ExtendedParameterRefLinks.Link, OperationType.Equal, innerQuery.Escape(mainGroup.Key.Guid));
+            innerQuery.WithTerm(extendedParametersAlias, ExtendedParameterRefLinks.GroupGuid, OperationType.Equal, innerQuery.Escape(mainGroup.Key.Guid));
 
             if (parameterInfoOfLastStepInPath is AliasedParameterInfo)
             {
-                innerQuery.WithTerm(extendedParametersAlias, ExtendedParameters.ParameterID, OperationType.Equal, genericParameterId);
+                innerQuery.WithTerm(extendedParametersAlias, ExtendedParameters.PK, OperationType.Equal, genericParameterId);
             }
             else
             {
-                var genericParametersAlias = AliasBuilder.BuildForEnumTable(Tables.GenericParameters);
+                var genericParametersAlias = AliasBuilder.BuildForEnumTable(Tables.ExtendedParameters);
 
-                innerQuery.AddJoin(Tables.GenericParameters, genericParametersAlias, JoinType.Inner)
+                innerQuery.AddJoin(Tables.ExtendedParameters, genericParametersAlias, JoinType.Inner)
                     .On
-                    .AddTermEquals(genericParametersAlias, ExtendedParameters.ID, extendedParametersAlias, ExtendedParameterRefLinks.ExtendedParameterID)
-                    .AddTermEquals(genericParametersAlias, ExtendedParameters.ParameterID, genericParameterId)
-                    .AddTermEquals(extendedParametersAlias, ExtendedParameterRefLinks.ValueString, database.ValuesManager.EmptyStringValue)
+                    .AddTermEquals(genericParametersAlias, ExtendedParameters.Guid, extendedParametersAlias, ExtendedParameterRefLinks.ParameterGuid)
+                    .AddTermEquals(genericParametersAlias, ExtendedParameters.PK, genericParameterId)
+                    .AddTermEquals(extendedParametersAlias, ExtendedParameterRefLinks.Alias, database.ValuesManager.EmptyStringValue)
                 ;
             }
 
@@ -587,8 +588,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             innerQuery.AddJoin(SystemTables.Classes, classTableAlias, JoinType.LeftOuter)
                 .On
                 .AddBlock(LogicalOperatorType.Or)
-                .AddTermEquals(classTableAlias, Fields.Classes.Guid, extendedParametersAlias, ExtendedParameterRefLinks.ValueGuid)
-                .AddTerm(extendedParametersAlias, ExtendedParameterRefLinks.ValueGuid, OperationType.Equal, innerQuery.Escape(Guid.Empty))
+                .AddTermEquals(classTableAlias, Fields.Classes.Guid, extendedParametersAlias, ExtendedParameterRefLinks.ClassGuid)
+                .AddTerm(extendedParametersAlias, ExtendedParameterRefLinks.ClassGuid, OperationType.Equal, innerQuery.Escape(Guid.Empty))
             ;
 
             innerQuery.WithTerm(classTableAlias, Fields.Classes.PK, OperationType.Equal, classField);

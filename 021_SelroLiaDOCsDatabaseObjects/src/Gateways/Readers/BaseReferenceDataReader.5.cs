@@ -167,7 +167,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
             TermBlock defaultTermBlock = null;
 
-            if (searchTarget == SearchTargets.Types)
+            if (searchTarget == SearchTargets.StructureTypes)
             {
                 // When searching types, every condition is combined with TypeID equal to the
                 // field's parameter id. List and other paths may replace this block.
@@ -185,8 +185,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             switch (operation)
             {
                 #region List
-                case OperationType.List_Contains:
-                case OperationType.List_NotContains:
+                case OperationType.IsOneOf:
+                case OperationType.IsNotOneOf:
                     #region prepare search operands
 
                     ValueListOperand secondAsList = term.Second as ValueListOperand;
@@ -207,7 +207,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     if (dd != null && paramGroup.LinkType == LinkType.ManyToMany &&
                         paramName.EndsWith(Field(Fields.CrossLinks.SlaveID)) && paramType == ParameterTypeId.Int)
                     {
-                        bool isContains = term.Operation == OperationType.List_Contains;
+                        bool isContains = term.Operation == OperationType.IsOneOf;
 
                         if (dd.Type == DynamicDataType.ListOfMoreThanOneTypes)
                         {
@@ -263,7 +263,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                         IEnumerable escapedValues = null;
                         bool isListTypeValues = true;
 
-                        bool useOrNotForOneOfTerm = term.Operation == OperationType.List_NotContains;
+                        bool useOrNotForOneOfTerm = term.Operation == OperationType.IsNotOneOf;
 
                         if (ParameterTypeInfo.IsString(paramType))
                         {
@@ -412,7 +412,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                     }
                                 }
                             }
-                            else if (operation == OperationType.ContainsWords || operation == OperationType.NotContainsWords || forceUseMaskSearch)
+                            else if (operation == OperationType.MatchMask || operation == OperationType.NotMatchMask || forceUseMaskSearch)
                             {
                                 switch (paramType)
                                 {

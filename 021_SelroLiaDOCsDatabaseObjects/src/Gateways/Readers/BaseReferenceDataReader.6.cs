@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                         break;
 
-                    case OperationType.MatchesWith:
+                    case OperationType.MatchMask:
 
                         // MatchesWith and NotMatchesWith turn the user mask into a regular
                         // expression and test it against the Name in memory, never in the
@@ -77,7 +77,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                         break;
 
-                    case OperationType.NotMatchesWith:
+                    case OperationType.NotMatchMask:
 
                         if (!System.Text.RegularExpressions.Regex.IsMatch(listValue.Name, value.ToString().PrepareMatchMaskPattern(true)))
                         {
@@ -508,10 +508,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
         private static bool IsFullTextSearchOperation(OperationType operation)
         {
-            return operation is OperationType.FullTextSearch
-                or OperationType.ContainsAllWords
-                or OperationType.ContainsAnyWord
-                or OperationType.ContainsPhrase;
+            return operation is OperationType.FullTextSearchMatch
+                or OperationType.FullTextSearchByWord
+                or OperationType.FullTextSearchByPhrase
+                or OperationType.FullTextSearchByExactPhrase;
         }
 
         #endregion Util
@@ -643,7 +643,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             {
                 // For the file database, the characteristic data type (1 to 5) selects a fixed
                 // parameter description. Any other type maps to Guid.Empty.
-                if (targetId == SearchTargets.FileDatabase)
+                if (targetId == SearchTargets.FileContent)
                 {
                     var characteristicType = CharacteristicsDataTypeCache.GetCharacteristicDataType(Database, parameterId);
 

@@ -536,7 +536,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				OperationType.GreaterThan => OperationType.LessThanOrEqual,
 				OperationType.NotLike => OperationType.Like,
 				OperationType.LessThan => OperationType.GreaterThanOrEqual,
-				OperationType.WhereEmpty => OperationType.WhereNotEmpty,
+				OperationType.Is => OperationType.IsNot,
 				_ => operation
 			};
 

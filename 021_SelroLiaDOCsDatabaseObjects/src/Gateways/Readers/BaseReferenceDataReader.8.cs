@@ -543,7 +543,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             {
                 linkReferenceJoin.On.AddOneOfTerm(linkGroupAlias, LinkSystemFields.AddedClientViewID, new[] {0, ClientViewId});
 
-                if (!joinWasCreated && Settings.LoadDeleted != DeletedLoadSettings.RestoredAfterReferenceRemoval)
+                if (!joinWasCreated && Settings.LoadDeleted != DeletedLoadSettings.Load)
                 {
                     linkReferenceJoin.On.AddTerm(linkGroupAlias, LinkSystemFields.DeletedClientViewID, OperationType.NotEqual, ClientViewId);
                 }

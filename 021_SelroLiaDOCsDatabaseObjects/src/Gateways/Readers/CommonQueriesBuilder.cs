@@ -111,7 +111,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // stored in the shared query context under a per-field key, so later stages can
             // combine the blocks.
             var tempDsTerm = new TermBlock(query, LogicalOperatorType.Or);
-            var term = tempDsTerm.AddTerm(query.Field(digitalStructureAlias, "Ref_s_ObjectID"), OperationType.Boolean, 0);
+            var term = tempDsTerm.AddTerm(query.Field(digitalStructureAlias, "Ref_s_ObjectID"), OperationType.NotEqual, 0);
             ulong key;
             // Without a recursive search type, the key is a hash of the path to the parameter, and
             // a second call for the same path makes Dictionary.Add throw. Recursive searches use

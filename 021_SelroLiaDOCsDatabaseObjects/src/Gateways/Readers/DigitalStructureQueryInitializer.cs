@@ -671,7 +671,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// A single term is wrapped in a group so that every selector receives a TermGroup.
 			return item.IsGroup
 				? (item as TermGroup)
-				: new TermGroup(TermGroupItemType.Term) { Items = new List<TermGroupItem>(1) { item } };
+				: new TermGroup(TermGroupItemType.Default) { Items = new List<TermGroupItem>(1) { item } };
 		}
 
 		private struct InstancesDSHQueryCommonBuildArgs

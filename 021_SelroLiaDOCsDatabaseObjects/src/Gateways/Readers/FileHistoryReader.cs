@@ -129,7 +129,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // One class uses a plain equality term, several use a collection term, and with none
             // no term is added.
             if (classIds.Count > 1)
-                dataLoadSettings.SearchTerms.AddTerm(_fileReferenceGateway.FileReference.Key.Id, SystemFields.Classifying, OperationType.EqualIntegerCollection, classIds);
+                dataLoadSettings.SearchTerms.AddTerm(_fileReferenceGateway.FileReference.Key.Id, SystemFields.Classifying, OperationType.IsOneOf, classIds);
             else if (classIds.Count == 1)
                 dataLoadSettings.SearchTerms.AddTerm(_fileReferenceGateway.FileReference.Key.Id, SystemFields.Classifying, OperationType.Equal, classIds[0]);
 

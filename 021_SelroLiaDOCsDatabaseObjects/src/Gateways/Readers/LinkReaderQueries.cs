@@ -494,7 +494,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if(digitalStructureTerms != null)
 				AddConfigurationSettingsTerms(reader, query, mainGroup, linkGroup, linkAlias, isMaster, digitalStructureTerms);
 
-			var searchTerm = terms.Find(t => t.ItemType == TermGroupItemType.Search);
+			var searchTerm = terms.Find(t => t.ItemType == TermGroupItemType.Default);
 			if(searchTerm != null)
 				AddSearchTerms(reader, query, mainGroup, linkAlias, isMaster);
 		}

@@ -56,7 +56,7 @@ sealed class ReferenceReaderQueryData
 
 		bool isObject = mg.HierarchyType == ParameterGroupHierarchyType.Complex;
 		bool isMsSql = _reader.DatabaseServer == DatabaseServerType.SqlServer;
-		bool anyRecursiveSearchField = termGroupItem.HasAnyRecursiveSearchField(RecursiveSearchType.Object);
+		bool anyRecursiveSearchField = termGroupItem.HasAnyRecursiveSearchField(RecursiveSearchType.Any);
 		// All four conditions must hold: complex hierarchy, MS SQL, a recursive object field in
 		// the filter, and the system users group.
 		bool isUsersObject = mg.Key.Guid.OneOf(Common.SystemParameterGroups.Users);

@@ -180,7 +180,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 {
                     // Only whether Draft is present matters here. With Draft the states are 2 and
                     // 3, without it 0 and 1, and the other listed states are not used.
-                    if (settings.States.Contains(ReferenceDataObject.States.Draft))
+                    if (settings.States.Contains(ReferenceDataObject.States.Prototype))
                         where.AddOneOfTerm(tableAlias, SystemFields.State, new List<int> { 2, 3 });
                     else
                         where.AddOneOfTerm(tableAlias, SystemFields.State, new List<int> { 0, 1 });
@@ -191,7 +191,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     {
                         // A single Draft state on a linked read is widened to the normal state
                         // set.
-                        if (linked && settings.States[0] == ReferenceDataObject.States.Draft)
+                        if (linked && settings.States[0] == ReferenceDataObject.States.Prototype)
                             where.AddOneOfTerm(tableAlias, SystemFields.State, ReferenceDataObject.NormalStates);
                         else
                             where.AddTerm(tableAlias, SystemFields.State, OperationType.Equal, (int)settings.States[0]);

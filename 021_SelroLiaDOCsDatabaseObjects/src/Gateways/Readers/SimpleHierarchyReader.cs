@@ -101,7 +101,7 @@ public class SimpleHierarchyReader : ListReader
 		if (Settings.Filter != null)
 		{
 			// Проверка `HierarchyTable`-поиска добавлялась для функции PointersReader::GetReferenceObjects
-			searchTermWithRecursiveField = Settings.Filter.Terms.HasAnyRecursiveSearchField(RecursiveSearchType.Object);
+			searchTermWithRecursiveField = Settings.Filter.Terms.HasAnyRecursiveSearchField(RecursiveSearchType.Any);
 		}
 
 		// Any id other than 0 means specific objects were asked for rather than the root level.
@@ -133,7 +133,7 @@ public class SimpleHierarchyReader : ListReader
 		// or type.
 		if (!(simpleIdTerm is SearchTerm) && count > 0 && (_inheritanceLevel == -1 || _inheritanceLevel == DataStructure.InheritanceLevel.OnlyParent))
 		{
-			if (searchQueryArgs.Filter?.Terms?.HasAnySearchTermOfType(TermGroupItemType.Subquery) == false)
+			if (searchQueryArgs.Filter?.Terms?.HasAnySearchTermOfType(TermGroupItemType.DigitalStructure) == false)
 			{
 				// With instance configuration terms, ids of 0 or less would match no parent, so
 				// the level limit is applied only when all ids are positive.

@@ -470,7 +470,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				lBatch.AddQuery(new DropTableQueryBuilder(tempTableName, database, true, true));
 
 				CreateTableQueryBuilder createTempTable = new CreateTableQueryBuilder(tempTableName, database, true);
-				createTempTable.AddField(SystemFields.ObjectPK, ParameterTypeId.Integer,
+				createTempTable.AddField(SystemFields.ObjectPK, ParameterTypeId.Int,
 					defaultValue: "0");
 				lBatch.AddQuery(createTempTable);
 			}
@@ -623,7 +623,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			if (!(gateway.SupportsDesktop))
 			{
 				ImportMode? mode = context.ImportContext?.Mode;
-				if (!(mode.HasValue && mode.Value == ImportMode.SyncObjects))
+				if (!(mode.HasValue && mode.Value == ImportMode.Merge))
 				{
 					return 0;
 				}

@@ -117,9 +117,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							// Id, NoOperation and UniqueRecordId of the group alias.
 							var parameterValueQuery = Create.Create(ePar.TableName, "ep", parametersGateway.Database)
 								.AddField("ep", ExtendedParameters.Fields.Values.Value)
-								.WithTerm("ep", ExtendedParameters.Fields.Values.InstanceId, OperationType.Equal, group.Key.Id)
-								.WithTerm("ep", ExtendedParameters.Fields.Values.ParameterId, OperationType.Equal, parameterId)
-								.WithTerm("ep", ExtendedParameters.Fields.Values.ObjectId, OperationType.Equal, groupAlias, SystemFields.Id)
+								.WithTerm("ep", ExtendedParameters.Fields.Values.GroupID, OperationType.Equal, group.Key.Id)
+								.WithTerm("ep", ExtendedParameters.Fields.Values.ParameterID, OperationType.Equal, parameterId)
+								.WithTerm("ep", ExtendedParameters.Fields.Values.ObjectID, OperationType.Equal, groupAlias, SystemFields.Id)
 								.WithTerm("ep", ExtendedParameters.Fields.Values.NoOperation, OperationType.Equal, groupAlias, SystemFields.NoOperation)
 								.WithTerm("ep", ExtendedParameters.Fields.Values.UniqueRecordId, OperationType.Equal, groupAlias, SystemFields.UniqueRecordId);
 							// A single value is kept so the subquery yields one scalar column.
@@ -251,10 +251,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			{
 				var innerQuery = Create
 						.Create(gateway.Table(pair.Key), gateway.Database)
-						.AddField(ExtendedParameters.Fields.Values.ParameterId)
-						.WithTerm(ExtendedParameters.Fields.Values.ObjectId, OperationType.Equal, objectId)
-						.WithTerm(ExtendedParameters.Fields.Values.InstanceId, OperationType.Equal, gateway.Group.Key.Id)
-						.WithOneOfTerm(ExtendedParameters.Fields.Values.ParameterId, pair.Value)
+						.AddField(ExtendedParameters.Fields.Values.ParameterID)
+						.WithTerm(ExtendedParameters.Fields.Values.ObjectID, OperationType.Equal, objectId)
+						.WithTerm(ExtendedParameters.Fields.Values.GroupID, OperationType.Equal, gateway.Group.Key.Id)
+						.WithOneOfTerm(ExtendedParameters.Fields.Values.ParameterID, pair.Value)
 						.Distinct(true);
 				if (query == null)
 				{

@@ -67,7 +67,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 bool flag = ServerEventsManager.Instance?.ContainsHandler(gateway.Group.Key.Id, ServerEventType.Deleted) ?? false;
                 foreach (int num in deletedObjects)
                 {
-                    NotificationManager.Notify(NotificationType.Reference, gateway.Group.Key.Id, num, num, ChangeType.Delete, gateway.ClientViewId, true);
+                    NotificationManager.Notify(NotificationType.Objects, gateway.Group.Key.Id, num, num, ChangeType.Deleted, gateway.ClientViewId, true);
                     if (flag)
                         ServerEventsManager.Instance.ServerEventRaised<ChangedReferenceData>(gateway.Group.Key.Id, num, (ChangedReferenceData)null, ServerEventType.Deleted);
                 }
@@ -150,7 +150,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 bool flag = ServerEventsManager.Instance?.ContainsHandler(gateway.Group.Key.Id, ServerEventType.Deleted) ?? false;
                 foreach (int num in deletedObjects)
                 {
-                    NotificationManager.Notify(NotificationType.Reference, gateway.Group.Key.Id, num, num, ChangeType.Delete, gateway.ClientViewId, true);
+                    NotificationManager.Notify(NotificationType.Objects, gateway.Group.Key.Id, num, num, ChangeType.Deleted, gateway.ClientViewId, true);
                     if (flag)
                         ServerEventsManager.Instance.ServerEventRaised<ChangedReferenceData>(gateway.Group.Key.Id, num, (ChangedReferenceData)null, ServerEventType.Deleted);
                 }
@@ -613,7 +613,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             List<int> list = gateway.Group.Parameters.Select<ParameterInfo, int>((Func<ParameterInfo, int>)(parameter => parameter.Key.Id)).ToList<int>();
             DataLoadSettings parameters = new DataLoadSettings()
             {
-                LoadMode = DataLoadSettings.LoadingMode.Need
+                LoadMode = DataLoadSettings.LoadingMode.Select
             };
             parameters.LoadParameters.Parameters.AddRange((IEnumerable<int>)list);
             if (includePrototypes)
@@ -801,7 +801,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     ReferenceGateway referenceGateway = new ReferenceGateway((Gateway)gateway, parameterGroup);
                     DataLoadSettings parameters = new DataLoadSettings()
                     {
-                        LoadMode = DataLoadSettings.LoadingMode.LoadOnlyReferencedDataObjects,
+                        LoadMode = DataLoadSettings.LoadingMode.Select,
                         LoadChildrenCount = true,
                         States = new List<ReferenceDataObject.States>(2)
             {

@@ -60,7 +60,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				.On
 				.AddTerm(_linkToRemarkAlias, LinkSystemFields.DependencyObjectId, "=", _dependencyRemarkAlias, SystemFields.Id);
 			builder.Where
-				.AddOneOfTerm(_linkToRemarkAlias, LinkSystemFields.RemarkId.EnumToString(), (System.Collections.IEnumerable)remarkObjects, ParameterTypeId.Int32)
+				.AddOneOfTerm(_linkToRemarkAlias, LinkSystemFields.RemarkId.EnumToString(), (System.Collections.IEnumerable)remarkObjects, ParameterTypeId.Int)
 				.AddTerm(_dependencyRemarkAlias, SystemFields.Deleted, "=", 0);
 
 

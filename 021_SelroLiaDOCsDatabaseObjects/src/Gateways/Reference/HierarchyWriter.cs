@@ -180,7 +180,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                         }
 
                     }
-                    else if (gateway.Group.Key.Guid == SystemParameterGroups.Nomenclature && dataObject.State == ReferenceDataObject.States.None && dataObject.ComplexHierarchyLinks.Where(x => x.ObjectId == dataObject.Key.Id).IsNullOrEmpty())
+                    else if (gateway.Group.Key.Guid == SystemParameterGroups.Nomenclature && dataObject.State == ReferenceDataObject.States.Normal && dataObject.ComplexHierarchyLinks.Where(x => x.ObjectId == dataObject.Key.Id).IsNullOrEmpty())
                     {
                         new InstancesGateway(gateway).CreateInstancesForRootObjects(new[] { dataObject });
                     }
@@ -249,7 +249,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     // The bool stored per record is true when it had no links before the default
                     // primary link was set; such records get instances from whatever that call
                     // left in their link list.
-                    if (isNomenclatureCreated || gateway.Group.Key.Guid == SystemParameterGroups.Nomenclature && dataObject.State == ReferenceDataObject.States.None)
+                    if (isNomenclatureCreated || gateway.Group.Key.Guid == SystemParameterGroups.Nomenclature && dataObject.State == ReferenceDataObject.States.Normal)
                     {
                         ICollection<HierarchyLinkData> links = dataObject.ComplexHierarchyLinks;
 

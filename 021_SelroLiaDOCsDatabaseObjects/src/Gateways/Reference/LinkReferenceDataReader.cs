@@ -119,7 +119,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                             "link", 
                             LinkSystemFields.AddedClientViewID, 
                             new[] { 0, gateway.ClientViewId });
-                        if (loadSettings.Deleted == DeletedLoadSettings.Exclude)
+                        if (loadSettings.Deleted == DeletedLoadSettings.NotLoad)
                             join.On.AddTerm(
                                 "link", 
                                 LinkSystemFields.DeletedClientViewID, 
@@ -190,7 +190,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             linkSlaveGroupIdList.Where.AddTerm(Fields.CrossLinks.MasterID,          OperationType.Equal, masterRecordId);
             linkSlaveGroupIdList.Where.AddTerm(Fields.CrossLinks.DeleteChangeListID,OperationType.Equal, 0);
             linkSlaveGroupIdList.Where.AddOneOfTerm(Fields.CrossLinks.AddedClientViewID, new[] { 0, gateway.ClientViewId });
-            if (loadSettings.Deleted == DeletedLoadSettings.Exclude)
+            if (loadSettings.Deleted == DeletedLoadSettings.NotLoad)
                 linkSlaveGroupIdList.Where.AddTerm(Fields.CrossLinks.DeletedClientViewID, OperationType.NotEqual, gateway.ClientViewId);
 
             var slaveGroups = new List<int>();
@@ -272,7 +272,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // by this view, minus the view's own pending deletions when deleted items are
             // excluded.
             joinTerm.On.AddOneOfTerm("links", Fields.CrossLinks.AddedClientViewID, new[] { 0, gateway.ClientViewId });
-            if (loadSettings.Deleted == DeletedLoadSettings.Exclude)
+            if (loadSettings.Deleted == DeletedLoadSettings.NotLoad)
                 joinTerm.On.AddTerm("links", Fields.CrossLinks.DeletedClientViewID, OperationType.NotEqual, gateway.ClientViewId);
 
             DataObjectReader.Fill(gateway, queryBuilder, masterGroup, loadInfo, result, loadSettings, true);

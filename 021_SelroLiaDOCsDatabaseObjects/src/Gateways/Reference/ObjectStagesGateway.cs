@@ -302,11 +302,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				schemeGraphSubQuery.Where.AddTerm("ssg", Fields.SchemeStagesGraph.ToStageID, "=", stageId);
 				schemeGraphSubQuery.Where.AddTerm("cs", Fields.GetClassStages.ClassID, "=", string.Empty, SystemFields.ParentID);
 
-				if (checkTransitions == TransitionCheckType.AutomaticOnly)
+				if (checkTransitions == TransitionCheckType.Automatic)
 				{
 					schemeGraphSubQuery.Where.AddTerm("ssg", Fields.SchemeStagesGraph.IsAutomatic, "=", 1);
 				}
-				else if (checkTransitions == TransitionCheckType.ManualOnly)
+				else if (checkTransitions == TransitionCheckType.Manual)
 				{
 					schemeGraphSubQuery.Where.AddTerm("ssg", Fields.SchemeStagesGraph.IsManual, "=", 1);
 				}
@@ -474,7 +474,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			switch (parameterId)
 			{
 				case (int)ReferenceObjectProperty.ObjectStageId:
-					return (Fields.StagesHistory.StageId, ParameterTypeId.Reference);
+					return (Fields.StagesHistory.StageId, ParameterTypeId.Int);
 
 				case (int)ReferenceObjectProperty.StageDateStart:
 					return (Fields.StagesHistory.StartDate, ParameterTypeId.DateTime);
@@ -483,7 +483,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					return (Fields.StagesHistory.EndDate, ParameterTypeId.DateTime);
 
 				case (int)ReferenceObjectProperty.StageGetUser:
-					return (Fields.StagesHistory.UserId, ParameterTypeId.Reference);
+					return (Fields.StagesHistory.UserId, ParameterTypeId.Int);
 
 				case (int)ReferenceObjectProperty.StageIsCurrent:
 					return (Fields.StagesHistory.IsActual, ParameterTypeId.Boolean);

@@ -23,7 +23,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 		public static void SetFieldValues( BuildersContext context, FieldValuesQueryBuilder query, TempDataObject tempDataObject )
 		{
 			bool isInsertQuery = query is InsertQueryBuilder;
-			bool isInsertOrUpdateQuery = isInsertQuery || tempDataObject.ObjectState.HasFlag( ReferenceDataObject.States.Added );
+			bool isInsertOrUpdateQuery = isInsertQuery || tempDataObject.ObjectState.HasFlag( ReferenceDataObject.States.New );
 			ReferenceDataObject dataObject = tempDataObject.DataObject;
 			ReferenceGateway gateway = context.ReferenceGateway;
 			DatabaseGateway database = gateway.Database;
@@ -168,7 +168,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 					case SystemFields.State:
 						if ( isDuplicateMode )
-							dataObject.State = ReferenceDataObject.States.Unknown;
+							dataObject.State = ReferenceDataObject.States.Normal;
 						query.SetFieldValue( SystemFields.State, (int) dataObject.State );
 						break;
 
@@ -400,7 +400,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			// If any object in the batch is marked as added, the whole batch takes the
 			// insert-or-update path. The per-object Added check is repeated in the author and
 			// creation-date loops.
-			bool isInsertOrUpdateQuery = isInsertQuery || tempDataObjects.Any( d => d.ObjectState.HasFlag( ReferenceDataObject.States.Added ) );
+			bool isInsertOrUpdateQuery = isInsertQuery || tempDataObjects.Any( d => d.ObjectState.HasFlag( ReferenceDataObject.States.New ) );
 
 			ReferenceGateway gateway = context.ReferenceGateway;
 			DatabaseGateway database = gateway.Database;
@@ -460,7 +460,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					bool isAdministrator = !gateway.Session.Access.IsAdministrator;
 					foreach ( var tempDataObject in tempDataObjects )
 					{
-						if ( ( isInsertQuery || tempDataObject.ObjectState.HasFlag( ReferenceDataObject.States.Added ) ) &&
+						if ( ( isInsertQuery || tempDataObject.ObjectState.HasFlag( ReferenceDataObject.States.New ) ) &&
 						     ( tempDataObject.DataObject.AuthorId == 0 || isAdministrator ) )
 						{
 							tempDataObject.DataObject.AuthorId = userId;
@@ -504,7 +504,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							bool isAdministrator = !gateway.Session.Access.IsAdministrator;
 							foreach ( var item in tempDataObjects )
 							{
-								if ( ( isInsertQuery || item.ObjectState.HasFlag( ReferenceDataObject.States.Added ) ) &&
+								if ( ( isInsertQuery || item.ObjectState.HasFlag( ReferenceDataObject.States.New ) ) &&
 								     ( ( item.DataObject.CreationDate == DateTime.MinValue || isAdministrator ) ) )
 								{
 									item.DataObject.CreationDate = now;
@@ -583,7 +583,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				if ( isDuplicateMode )
 				{
 					foreach ( var item in tempDataObjects.Select( d => d.DataObject ) )
-						item.State = ReferenceDataObject.States.Unknown;
+						item.State = ReferenceDataObject.States.Normal;
 				}
 				query.SetFieldValues( SystemFields.State, tempDataObjects.Select( d => (int) d.DataObject.State ) );
 			}

@@ -253,7 +253,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // value of zero or below means unlimited depth.
             bool sortByLevel = inheritanceLevel > 0 || loadSettings.Sorting?.SortByLevel == true;
 
-            var cte = query.CreateRecursiveQuery(referenceGateway.Table("Tree")).AddField(referenceGateway.Field("PK"), ParameterTypeId.Integer, primaryKey: true).AddField(referenceGateway.Field("ID")).AddField(referenceGateway.Field("ParentID"))
+            var cte = query.CreateRecursiveQuery(referenceGateway.Table("Tree")).AddField(referenceGateway.Field("PK"), ParameterTypeId.Int, primaryKey: true).AddField(referenceGateway.Field("ID")).AddField(referenceGateway.Field("ParentID"))
                 .AddFieldIf(sortByLevel, referenceGateway.Field("Level"));
 
             var queryAlias = referenceGateway.Alias(mainGroup);
@@ -271,7 +271,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             if (parentRecordIds == null)
                 queryPart1.WithTerm(queryAlias, SystemFields.Parent, OperationType.Equal, 0);
             else
-                queryPart1.WithOneOfTerm(queryAlias, loadSettings.TreeMode == DataLoadSettings.LoadTreeMode.Links ? SystemFields.Id : SystemFields.Parent, parentRecordIds);
+                queryPart1.WithOneOfTerm(queryAlias, loadSettings.TreeMode == DataLoadSettings.LoadTreeMode.IncludeParents ? SystemFields.Id : SystemFields.Parent, parentRecordIds);
 
             // Both parts of the union get the same version, deleted and state filters, so the
             // recursion never walks through a record the anchor would have rejected.
@@ -588,25 +588,25 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                         // string comparison; a null value becomes "%%" and matches
                                         // any non-null text.
                                         valueOperand.Value = "%" + valueOperand.Value?.GetString() + "%";
-                                        parameterType = ParameterTypeId.String;
+                                        parameterType = ParameterTypeId.NVarChar;
                                         break;
                                     }
                                 case OperationType.Like:
                                 case OperationType.NotLike:
                                     {
-                                        parameterType = ParameterTypeId.String;
+                                        parameterType = ParameterTypeId.NVarChar;
                                         break;
                                     }
                                 case OperationType.StartsWith:
                                     {
                                         valueOperand.Value = valueOperand.Value?.GetString() + "%";
-                                        parameterType = ParameterTypeId.String;
+                                        parameterType = ParameterTypeId.NVarChar;
                                         break;
                                     }
                                 case OperationType.EndsWith:
                                     {
                                         valueOperand.Value = "%" + valueOperand.Value?.GetString();
-                                        parameterType = ParameterTypeId.String;
+                                        parameterType = ParameterTypeId.NVarChar;
                                         break;
                                     }
                                 case OperationType.Is:

@@ -70,8 +70,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
             var settings = new DataLoadSettings(parameterGroups);
             settings.LoadParameters.ExcludeLocalParameters = true;
-            settings.States.Add(ReferenceDataObject.States.Service);
-            settings.States.Add(ReferenceDataObject.States.Desktop);
+            settings.States.Add(ReferenceDataObject.States.Prototype);
+            settings.States.Add(ReferenceDataObject.States.PrivateFolder);
             // Data is read and imported in pages of 500 objects. Each page is fully imported
             // before the next one is read, which is why the offset advances by the count actually
             // returned.
@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             {
                 // Sorting by level brings parents before their children across pages. Each parent
                 // is then imported ahead of the objects that point to it.
-                settings.TreeMode = DataLoadSettings.LoadTreeMode.ExpandAll;
+                settings.TreeMode = DataLoadSettings.LoadTreeMode.Force;
                 settings.Sorting  = new Sorting { SortByLevel = true };
             }
             else
@@ -116,11 +116,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     linkedObjects,
                     dataObjects,
                     parameters,
-                    (objectId, referenceId) => importContext.FindNewObject(objectId, referenceId, ImportedObjectType.Creation) == objectId);
+                    (objectId, referenceId) => importContext.FindNewObject(objectId, referenceId, ImportedObjectType.Object) == objectId);
 
                 foreach (ReferenceDataObject dataObject in dataObjects)
                 {
-                    if ((dataObject.State & ReferenceDataObject.States.Service) != 0)
+                    if ((dataObject.State & ReferenceDataObject.States.Prototype) != 0)
                         service = true;
                     else
                         actual = true;
@@ -220,10 +220,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                         settings.States.Clear();
 
                         if (actual)
-                            settings.States.Add(ReferenceDataObject.States.Actual);
+                            settings.States.Add(ReferenceDataObject.States.Normal);
 
                         if (service)
-                            settings.States.Add(ReferenceDataObject.States.Service);
+                            settings.States.Add(ReferenceDataObject.States.Prototype);
 
                         // Objects already copied under this reference, by the main pass or an
                         // earlier round, are removed from the request so they are not imported
@@ -261,7 +261,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                 newLinkedObjects,
                                 dataObjects,
                                 parameters,
-                                (objectId, referenceId) => importContext.FindNewObject(objectId, referenceId, ImportedObjectType.Creation) == objectId);
+                                (objectId, referenceId) => importContext.FindNewObject(objectId, referenceId, ImportedObjectType.Object) == objectId);
 
                             foreach (ReferenceDataObject dataObject in dataObjects)
                             {
@@ -475,7 +475,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                 firstOppositeQuery.Where,
                                 firstOppositeParameterGroup.SupportsDesktop,
                                 topDeleted: DeletedLoadSettings.NotLoad,
-                                states: new List<ReferenceDataObject.States> { ReferenceDataObject.States.Service });
+                                states: new List<ReferenceDataObject.States> { ReferenceDataObject.States.Prototype });
 
                             var hashSetDataObjects = firstOppositeQuery.Get<HashSet<int>>();
                             groupLinks.Objects.RemoveAll(hashSetDataObjects.Contains);

@@ -93,7 +93,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							// both visible.
 							join0.On.AddOneOfTerm(toOneLink, LinkSystemFields.ClientViewId, new[] { 0, clientViewId });
 
-							if (loadSettings.Deleted == DeletedLoadSettings.Exclude)
+							if (loadSettings.Deleted == DeletedLoadSettings.NotLoad)
 							{
 								// A marker equal to the current view is treated as deleted for
 								// this view.

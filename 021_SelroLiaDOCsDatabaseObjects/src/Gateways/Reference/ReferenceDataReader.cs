@@ -83,7 +83,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
                 // All passes write into this one collection, so the object data and the extended
                 // parameter slices of a record end up in the same object.
-                var objects = new ReferenceObjectsCollection( ImportMode.None );
+                var objects = new ReferenceObjectsCollection();
                 Int32 maxColumnsInQuery = query.Database.Features.MaxColumnsInSelectCount;
 
                 // A single query is enough only while its column count stays within the limit
@@ -149,7 +149,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 var loadInfo = new ReferenceLoadInfo();
                 var query = BuildReferenceDataQuery( gateway, loadSettings, parentRecordIds, inheritanceLevel, importProcess, groups, loadInfo );
 
-                var objects = new ReferenceObjectsCollection( ImportMode.None );
+                var objects = new ReferenceObjectsCollection();
                 Int32 maxColumnsInSelectCount = query.Database.Features.MaxColumnsInSelectCount;
 
                 if ( query.FieldCount <= maxColumnsInSelectCount )
@@ -228,7 +228,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // requested, a parent other than 0 is given, or an inheritance level is set; a plain
             // top-level read skips them.
             bool hierarchicalLoading = gateway.Group.HierarchyType == ParameterGroupHierarchyType.Simple &&
-                ( loadSettings.TreeMode == DataLoadSettings.LoadTreeMode.Parents || !parentRecordIds.Contains( 0 ) || inheritanceLevel != 0 );
+                ( loadSettings.TreeMode == DataLoadSettings.LoadTreeMode.IncludeParents || !parentRecordIds.Contains( 0 ) || inheritanceLevel != 0 );
 
             // Ordering is dropped only for a hierarchical read during import, where the hierarchy
             // terms decide the row order.
@@ -273,7 +273,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     EncryptionSupported = gateway.EncryptionSupported
                 };
 
-                var objects = new ReferenceObjectsCollection( ImportMode.None );
+                var objects = new ReferenceObjectsCollection();
                 var loadInfo = new ReferenceLoadInfo();
 
                 // Ссылки загружаем только для списков вытекающих из табличных
@@ -305,7 +305,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
         {
             // The query built for this mode must return exactly 1 when a matching record exists,
             // so another load mode is refused rather than misread.
-            if ( loadSettings.LoadMode != DataLoadSettings.LoadingMode.CheckExistance )
+            if ( loadSettings.LoadMode != DataLoadSettings.LoadingMode.CheckExistence )
                 throw new InvalidOperationException( "loadSettings.LoadMode != CheckExistance" );
 
             using ( new DatabaseSession( gateway.Database ) )
@@ -332,7 +332,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
         public static List<ReferenceDataObject> GetReferenceData( ReferenceGateway gateway, DataLoadSettings loadSettings, Action<SelectQueryBuilder> queryModifier )
         {
-            var objects = new ReferenceObjectsCollection( ImportMode.None );
+            var objects = new ReferenceObjectsCollection();
 
             using ( new DatabaseSession( gateway.Database ) )
             {

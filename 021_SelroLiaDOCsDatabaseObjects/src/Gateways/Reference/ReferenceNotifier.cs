@@ -53,11 +53,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				// server-event handlers; the parent id is passed as the container of the new
 				// record.
 				NotificationManager.Notify(
-					NotificationType.Data,
+					NotificationType.Objects,
 					group.Key.Id,
 					dataObject.ParentId,
 					dataObject.Key.Id,
-					ChangeType.Create,
+					ChangeType.Added,
 					gateway.ClientViewId,
 					true);
 			}
@@ -116,11 +116,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				// For a change, the object's own id fills both id arguments, unlike the create
 				// notification, which uses the parent id.
 				NotificationManager.Notify(
-					NotificationType.Object,
+					NotificationType.Objects,
 					group.Key.Id,
 					dataObject.Key.Id,
 					dataObject.Key.Id,
-					ChangeType.Change,
+					ChangeType.Changed,
 					gateway.ClientViewId,
 					true);
 			}

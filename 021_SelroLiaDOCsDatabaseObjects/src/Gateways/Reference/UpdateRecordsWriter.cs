@@ -597,7 +597,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				// before the save and is exactly None afterwards goes through this path.
 				if (context.ImportContext == null &&
 					tempData.ObjectState == ReferenceDataObject.States.New &&
-					tempData.DataObject.State == ReferenceDataObject.States.None)
+					tempData.DataObject.State == ReferenceDataObject.States.Normal)
 				{
 					instancesGateway ??= new InstancesGateway(gateway);
 					instancesGateway.ProcessPatrialObjectChanged(new[] { tempData.DataObject });
@@ -709,7 +709,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			{
 				var isStandaloneChangedList = tempData.Values.Where(x => x.OldIsStandaloneProductValue != x.DataObject.IsStandaloneProduct);
 				var notModifiedList = context.ImportContext == null
-					? tempData.Values.Where(x => x.ObjectState == ReferenceDataObject.States.New && x.DataObject.State == ReferenceDataObject.States.None)
+					? tempData.Values.Where(x => x.ObjectState == ReferenceDataObject.States.New && x.DataObject.State == ReferenceDataObject.States.Normal)
 					: null;
 
 				if (isStandaloneChangedList.Any() || !notModifiedList.IsNullOrEmpty())

@@ -70,7 +70,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 
 					query.EncryptionSupported = gateway.EncryptionSupported;
 
-					gateway.AddAdditionalTerms(query.Where, HierAlias, DeletedLoadSettings.OnlyFilesAndNotDeleted);
+					gateway.AddAdditionalTerms(query.Where, HierAlias, DeletedLoadSettings.NotLoad);
 
 					using (var reader = query.ExecuteReader())
 					{

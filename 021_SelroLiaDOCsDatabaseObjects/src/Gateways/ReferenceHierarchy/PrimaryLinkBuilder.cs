@@ -549,7 +549,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy {
 
 			if (objectIdField != null && firstUseField != null) {
 				query.ClearOrders().AddOrder(objectIdField.Name)
-					.AddOrder(firstUseField.Name, SortOrder.Desc);
+					.AddOrder(firstUseField.Name, SortOrder.Descending);
 			}
 
 			return query;

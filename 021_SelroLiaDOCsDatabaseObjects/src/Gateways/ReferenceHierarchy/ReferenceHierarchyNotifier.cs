@@ -16,11 +16,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             // The cast requires the master group's key to be a PrimaryKey; any other key type
             // throws InvalidCastException before anything is sent.
             NotificationManager.NotifyParent(
-                NotificationType.HierarchyAddRecord,
+                NotificationType.HierarchyItems,
                 ((PrimaryKey)gateway.MasterGroup.Key).Id,
                 link.ObjectId,
                 link.ParentId,
-                ChangeType.Add,
+                ChangeType.Added,
                 gateway.ClientViewId,
                 needNotifyParent: true);
         }
@@ -45,11 +45,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             // Only the notification type and change type differ between the add, change and delete
             // variants.
             NotificationManager.NotifyParent(
-                NotificationType.HierarchyChangeRecord,
+                NotificationType.HierarchyItems,
                 ((PrimaryKey)gateway.MasterGroup.Key).Id,
                 link.ObjectId,
                 link.ParentId,
-                ChangeType.Change,
+                ChangeType.Changed,
                 gateway.ClientViewId,
                 needNotifyParent: true);
         }
@@ -69,11 +69,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             HierarchyLinkData link)
         {
             NotificationManager.NotifyParent(
-                NotificationType.HierarchyDeleteRecord,
+                NotificationType.HierarchyItems,
                 ((PrimaryKey)gateway.MasterGroup.Key).Id,
                 link.ObjectId,
                 link.ParentId,
-                ChangeType.Delete,
+                ChangeType.Deleted,
                 gateway.ClientViewId,
                 needNotifyParent: true);
         }

@@ -89,7 +89,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             // dates, runs in update, synchronize or switched mode, appends to the master object
             // and has not marked this hierarchy group as updated; new links are still inserted.
             var skipUpdate = importContext != null && !importContext.SendVersionAndDates
-                                                   && (importContext.ModeSwitched != EditMode.Unknown || importContext.Mode == ImportMode.Update || importContext.Mode == ImportMode.Synchronize)
+                                                   && (importContext.ModeSwitched != EditMode.Unknown || importContext.Mode == ImportMode.Replace || importContext.Mode == ImportMode.Merge)
                                                    && importContext.IsAppendMode(AppendModeOverride.ReferencesMasterObject)
                                                    && !importContext.IsObjectUpdated(gateway.HierarchyGroup.Key.Guid);
 
@@ -137,7 +137,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                 {
                     // Every user added to or removed from the administrators group is notified
                     // that their access changed, one notification per user.
-                    links.Where(x => x.ParentId == UsersGateway.AdministratorsGroupId).Select(x => x.ObjectId).Distinct().ForEach(x => NotificationManager.NotifyAccessChanged(NotificationType.User, x));
+                    links.Where(x => x.ParentId == UsersGateway.AdministratorsGroupId).Select(x => x.ObjectId).Distinct().ForEach(x => NotificationManager.NotifyAccessChanged(NotificationType.AccessRights, x));
                 }
 
                 // The session's own access rights are rebuilt when group membership changed or any
@@ -232,7 +232,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                 SearchTerms = new Data.Search.TermGroup(),
             };
 
-            loadSettings.SearchTerms.AddTerm(gateway.MasterGroup.Key.Id, SystemFields.ObjectId, Data.Search.OperationType.ListContains, objectIds);
+            loadSettings.SearchTerms.AddTerm(gateway.MasterGroup.Key.Id, SystemFields.ObjectId, Data.Search.OperationType.IsOneOf, objectIds);
             loadSettings.LoadParameters.Groups.Add(gateway.MasterGroup.Key.Id);
 
             var gtw = new ReferenceGateway(gateway.Database, gateway.Session, gateway.MasterGroup.Key.Id);

@@ -576,11 +576,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Readers
                 States = new List<ReferenceDataObject.States>
                 {
                     ReferenceDataObject.States.Normal,
-                    ReferenceDataObject.States.InDevelopment,
-                    ReferenceDataObject.States.Obsolete,
+                    ReferenceDataObject.States.Normal,
+                    ReferenceDataObject.States.Normal,
                     ReferenceDataObject.States.Deleted,
-                    ReferenceDataObject.States.Future,
-                    ReferenceDataObject.States.InDevelopment,
+                    ReferenceDataObject.States.Normal,
+                    ReferenceDataObject.States.Normal,
                 },
             };
 

@@ -212,7 +212,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Restore
                     _linkToRemarkAlias,
                     LinkSystemFields.ChildObjectId.EnumToString(),
                     remarkObjects,
-                    ParameterTypeId.Int32)
+                    ParameterTypeId.Int)
                 .WithTerm(_dependencyRemarkAlias, SystemFields.IsDeleted, OperationType.Equal, 1);
 
             selectDependencyObjectsQuery
@@ -252,7 +252,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Restore
                     _linkToRemarkAlias,
                     LinkSystemFields.ParentObjectId.EnumToString(),
                     dependencyObjects,
-                    ParameterTypeId.Int32)
+                    ParameterTypeId.Int)
                 .WithTerm(_remarkAlias, SystemFields.IsDeleted, OperationType.Equal, 1);
 
             selectRemarkObjectsQuery
