@@ -17,6 +17,7 @@ namespace SelroLia.DOCs.Data.Search
 		{
 			switch ( type )
 			{
+				case OperationType.IsClass:
 				case OperationType.Equal: return "=";
 				case OperationType.NotEqual: return "<>";
 				case OperationType.GreaterThan: return ">";
@@ -28,9 +29,12 @@ namespace SelroLia.DOCs.Data.Search
 				case OperationType.Like:
 				case OperationType.Contains:
 				case OperationType.StartsWith:
+				case OperationType.ContainsNoCase:
 				case OperationType.EndsWith: return Like;
 				case OperationType.NotLike:
 				// Gives "NOT LIKE" built from the shared constants.
+				case OperationType.NotContainsNoCase:
+				case OperationType.DoesNotEndWith:
 				case OperationType.NotContain: return $"{Not} {Like}";
 				case OperationType.IsOneOf: return "IN";
 				case OperationType.IsNotOneOf: return "NOT IN";
