@@ -249,7 +249,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
                         continue;
 
                     int oldSourceObjectId = sourceLinkIds[0];
-                    int newSourceObjectId = Context.FindNewObject(oldSourceObjectId, sourceGroupId, ImportedObjectType.ParameterGroup);
+                    int newSourceObjectId = Context.FindNewObject(oldSourceObjectId, sourceGroupId, ImportedObjectType.Object);
                     // If the source object was itself imported and got a new id, the new id is
                     // used, because the database holds links to that id. Otherwise the old id
                     // stays. For example, old 15 mapped to new 42 gives 42, and no mapping (0)

@@ -90,7 +90,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.Parameters
 			// EditType to Plain, Length to -1 and ListType to None.
 			_writer.WriteAttribute("IsVisible", parameter.IsVisible, true, _isIncrementalMode, CanWrite(ParameterProperties.IsVisible));
 			_writer.WriteAttribute("Nullable", parameter.Nullable, _isIncrementalMode, CanWrite(ParameterProperties.Nullable));
-			_writer.WriteAttribute("EditType", parameter.EditType, ParameterEditType.ChangeFromUIAllowed, _isIncrementalMode, CanWrite(ParameterProperties.EditType));
+			_writer.WriteAttribute("EditType", parameter.EditType, ParameterEditType.ChangeFromUIDenied, _isIncrementalMode, CanWrite(ParameterProperties.EditType));
 			_writer.WriteAttribute("Length", parameter.Length, -1, _isIncrementalMode, CanWrite(ParameterProperties.Length));
 			// Format, SystemType, CalculationType and State ignore the property filter and
 			// incremental mode, so they follow only the writer's default handling.
