@@ -60,7 +60,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				.On
 				.AddTerm(_linkToRemarkAlias, LinkSystemFields.MasterID, "=", _dependencyRemarkAlias, SystemFields.Id);
 			builder.Where
-				.AddOneOfTerm(_linkToRemarkAlias, LinkSystemFields.SlaveID.EnumToString(), (System.Collections.IEnumerable)remarkObjects, ParameterTypeId.Int32)
+				.AddOneOfTerm(_linkToRemarkAlias, LinkSystemFields.SlaveID.EnumToString(), (System.Collections.IEnumerable)remarkObjects, ParameterTypeId.Int)
 				.AddTerm(_dependencyRemarkAlias, SystemFields.Deleted, "=", 0);
 
 
