@@ -1790,5 +1790,49 @@ namespace SelroLia.DOCs.Resources.Strings
                 return ResourceManager.GetString("AddressText", resourceCulture);
             }
         }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Copy design context changes (caption of the check-in that copies design context changes).
+        /// </summary>
+        public static string CopyDesignContextChangesDialogCaption
+        {
+            get
+            {
+                return ResourceManager.GetString("CopyDesignContextChangesDialogCaption", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Copy (suffix of a restored duplicate's name).
+        /// </summary>
+        public static string CopyText
+        {
+            get
+            {
+                return ResourceManager.GetString("CopyText", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to External user (name given to an imported external user).
+        /// </summary>
+        public static string ExternalUser
+        {
+            get
+            {
+                return ResourceManager.GetString("ExternalUser", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Object {0} was not found in {1} (object id, then the reference caption).
+        /// </summary>
+        public static string ObjectNotFoundFormat
+        {
+            get
+            {
+                return ResourceManager.GetString("ObjectNotFoundFormat", resourceCulture);
+            }
+        }
     }
 }

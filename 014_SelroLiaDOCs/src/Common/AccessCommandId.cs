@@ -74,11 +74,65 @@ namespace SelroLia.DOCs.Common
         ReferenceEditPersonalCatalogs = 60, // команда редактирования персональных папок для загрузки файла (относится к справочнику)
         ObjectCreateHierarchyLink = 61, // команда создания связи иерархии
         ObjectDeleteHierarchyLink = 62, // команда удаления связи иерархии
-        /// <summary>
-        /// This is the last member and has no trailing comma, so add one before appending a new
-        /// command.
-        /// </summary>
-        ObjectChangeInstances = 63 // команда изменение экземпляров
+        ObjectChangeInstances = 63, // команда изменение экземпляров
+        // 64 to 69 are checked through IsCommandAllowed; from 71 on the members name the system references and working pages that credentials are granted for (CredentialTargetTypesExtensions).
+        FileConverter = 64, // object command checked on instance references by the file converter service
+        Replication = 65, // object command checked on instance references by replication
+        ServerAdministration = 66, // object command checked on instance references by server administration
+        DeleteObjectPhysically = 67, // purge an object instead of moving it to the recycle bin
+        Restore = 68, // restore an object from the recycle bin
+        EditObjectHistory = 69, // edit the change sets of an object's history written by other users
+        NeedsService = 70, // access group command whose presence was inverted in exports older than schema 17000
+        EditCredentialAccessState = 71,
+        ReferenceTemporaryServers = 72,
+        ReferenceExternalFieldLinks = 73,
+        ReferenceLabelTypes = 74,
+        ReferenceLanguage = 75,
+        ReferenceReportTemplates = 76,
+        ReferenceEReportTableFields = 77,
+        ReferenceEReportTableLinks = 78,
+        ReferenceEReportTableLinkStructure = 79,
+        ReferenceEReportLinks = 80,
+        ReferenceEReportLinkStructure = 81,
+        ReferenceEReportAction = 82,
+        ReferenceEReportActionFields = 83,
+        ReferenceEReportActionStructure = 84,
+        ReferenceEReportActionFieldLinkStructure = 85,
+        ReferenceItemForm = 86,
+        ReferenceItemFormField = 87,
+        ReferenceItemFormTab = 88,
+        ReferenceAccessGroups = 89,
+        WorkingPageObjectPage = 90,
+        WorkingPageReferencePage = 91,
+        WorkingPageUpgradePage = 92,
+        WorkingPageUserPage = 93,
+        WorkingPageDataServerPage = 94,
+        WorkingPageCredentialsPage = 95,
+        WorkingPageScheduler = 96,
+        WorkingPageTenantPage = 97,
+        WorkingPageEMailServerPage = 98,
+        WorkingPageDeleteFileReferences = 99,
+        AttachReferenceObjectFile = 100,
+        DeleteReferenceObjectFile = 101,
+        EMailSending = 102,
+        ReferenceBusinessProcessSchema = 103,
+        WorkingPageAccessAudit = 104,
+        WorkingPageErrorAudit = 105,
+        WorkingPageSendBusinessProcess = 106,
+        ReferenceProductsAndServices = 107,
+        ReferenceInstallServices = 108,
+        ReferenceConfigurations = 109,
+        WorkingPageCustomFilters = 110,
+        ReferenceProductVersions = 111,
+        WorkingPageAdministerDictionaryPages = 112,
+        ReferenceEReportCustomFilters = 113,
+        ReferenceFileGroups = 114,
+        ReferenceFileType = 115,
+        ReferenceFileImportRuleFilters = 116,
+        ReferenceBusinessProcessVersions = 117,
+        ReferenceBusinessProcess = 118,
+        ReferenceTenants = 119,
+        ReferenceObjectHistory = 120
     }
 
     /// <summary>

@@ -108,6 +108,12 @@ namespace SelroLia.DOCs.Common
 				case AccessCommandId.ObjectCreateHierarchyLink:
 				case AccessCommandId.ObjectDeleteHierarchyLink:
 				case AccessCommandId.ObjectChangeInstances:
+				case AccessCommandId.FileConverter:
+				case AccessCommandId.Replication:
+				case AccessCommandId.ServerAdministration:
+				case AccessCommandId.DeleteObjectPhysically:
+				case AccessCommandId.Restore:
+				case AccessCommandId.EditObjectHistory:
 					accessTypeID = AccessTypeID.Object;
 					break;
 

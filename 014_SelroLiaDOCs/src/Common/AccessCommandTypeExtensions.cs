@@ -35,7 +35,13 @@ namespace SelroLia.DOCs.Common
 						AccessCommandId.ObjectChangeOrderIndex,
 						AccessCommandId.ObjectCreateHierarchyLink,
 						AccessCommandId.ObjectDeleteHierarchyLink,
-						AccessCommandId.ObjectChangeInstances
+						AccessCommandId.ObjectChangeInstances,
+						AccessCommandId.FileConverter,
+						AccessCommandId.Replication,
+						AccessCommandId.ServerAdministration,
+						AccessCommandId.DeleteObjectPhysically,
+						AccessCommandId.Restore,
+						AccessCommandId.EditObjectHistory
 					};
 				case AccessCommandType.Reference:
 					return new[]

@@ -115,5 +115,24 @@ namespace SelroLia.DOCs.Common
         /// </summary>
         CannotDisableInstancesSupportError = 81, // Невозможно отключить поддержку экземпляров. Обратитесь к администратору
         UnsupportedValue = 82, // The value given is not one the operation supports
+        ActivateReferenceAccessDenied = 83, // No rights to activate or deactivate the reference
+        CanNotCreateChildObjectForReadOnlyMasterGroup = 84, // A child group cannot be created under a read-only master group
+        CanNotCreateOrModifyInAnotherDesignContextObjectsWithSubstitution = 85, // Objects with substitutions cannot be created or changed in another design context
+        CanNotCreateOrModifyInAnotherDesignContextObjectsWithSubstitutionInFirstContextBecauseTheyAreBoundWithObjectsFromAnotherContext = 86, // Objects with substitutions in the first context are bound to objects of another context and cannot be created or changed there
+        CanNotModifyReadOnlyGroup = 87, // A read-only group cannot be changed
+        CannotAttachOrDetachReferenceLinkForExtendedParameterAlias = 88, // A reference link cannot be attached to or detached from an extended parameter alias
+        CannotDetachReferenceLinkFromVirtualExtendedParameter = 89, // A reference link cannot be detached from a virtual extended parameter
+        CannotFindDefaultDesignContext = 90, // The default design context was not found
+        ChangesetCompletedForReference = 91, // The reference change set is not completed
+        DataObjectGroupCanNotBeUsed = 92, // The structure group cannot be used here
+        DeleteReferenceParameterToTableParameterNotSupported = 93, // Deleting a reference parameter that points to a table parameter is not supported
+        LinksSystemFieldsUsageError = 94, // The link system fields are in use
+        ObjectAlreadyPlacedInTheDesktop = 95, // The object is already placed on the desktop
+        ObjectInstancesReferenceError = 96, // Objects cannot be added to or deleted from an instances reference
+        ObjectIsArchived = 97, // The object is archived
+        ObjectRestricted = 98, // The object is used by restrictions
+        StructureVariantInUse = 99, // The structure variant is in use
+        UnlimitedApplicabilityExists = 100, // An unlimited applicability already exists
+        WrongLogin = 101, // The login or user is not known
     }
 }

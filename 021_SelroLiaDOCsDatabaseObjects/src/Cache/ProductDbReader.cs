@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
                 // The classifier group is a system reference, so a missing one is reported as a
                 // broken system reference rather than an empty result.
                 if (productsClassifierGroup == null)
-                    throw Fault.Build(FaultType.SystemReferenceIsBroken, $"guid = {SystemParameterGroups.ProductsClassifier}");
+                    throw Fault.Build(FaultType.ParameterGroupNotFound, $"guid = {SystemParameterGroups.ProductsClassifier}");
 
                 // Column order here fixes the ordinals read below: 0 number, 1 class id, 2 id, 3
                 // guid. Only rows with parent id 0 and deleted flag 0 are selected.

@@ -23,7 +23,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 		private async ValueTask WriteExternalAuthors(TextDataWriter writer, SignatureGateway signatureGateway, Action<ReferenceDataObject> beforeSerialize, List<ReferenceDataPacket> dataCollection,
 			HashSet<int> externalAuthors)
 		{
-			var usersGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.Users, true, true, true, true) ?? throw Fault.Build(FaultType.NotFound, "Users");
+			var usersGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.Users, true, true, true, true) ?? throw Fault.Build(FaultType.ObjectNotFound, "Users");
 			var usersGroupId = usersGroup.Key.Id;
 
 			// Ищем объекты из группы "Пользователи" среди всех объектов. Нам нужен объект с автором
@@ -136,8 +136,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			var sidOnlyParameter = 0;
 			if (SendAuthors == SendAuthorsMode.Shortened)
 			{
-				var userParameters = GroupsGateway.GetParameterGroup(SystemObjects.UserParameters, true, true, true, true) ?? throw Fault.Build(FaultType.NotFound, "UserParameters");
-				var userPersonalParameters = GroupsGateway.GetParameterGroup(SystemObjects.UserPersonalParameters, true, true, true, true) ?? throw Fault.Build(FaultType.NotFound, "UserPersonalParameters");
+				var userParameters = GroupsGateway.GetParameterGroup(SystemObjects.UserParameters, true, true, true, true) ?? throw Fault.Build(FaultType.ObjectNotFound, "UserParameters");
+				var userPersonalParameters = GroupsGateway.GetParameterGroup(SystemObjects.UserPersonalParameters, true, true, true, true) ?? throw Fault.Build(FaultType.ObjectNotFound, "UserPersonalParameters");
 
 				FillParameters(usersGroup, _usersParameters, parameters);
 				FillParameters(userParameters, _userParameters, parameters);

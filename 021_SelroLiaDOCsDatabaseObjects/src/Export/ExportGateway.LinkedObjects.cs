@@ -427,7 +427,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                 // When authors are not sent in full, the Users reference is still added as an
                 // empty entry so it is kept in the linked objects; a missing Users group is a
                 // fault.
-                int usersId = (GroupsGateway.GetParameterGroup(SystemParameterGroups.Users, true) ?? throw Fault.Build(FaultType.ArgumentOutOfRange, nameof(SystemParameterGroups.Users))).Key.Id;
+                int usersId = (GroupsGateway.GetParameterGroup(SystemParameterGroups.Users, true) ?? throw Fault.Build(FaultType.UnsupportedValue, nameof(SystemParameterGroups.Users))).Key.Id;
                 if (!checkedLinkedObjects.ContainsKey(usersId))
                 {
                     checkedLinkedObjects.Add(usersId, new ReferenceLinkedObjects());

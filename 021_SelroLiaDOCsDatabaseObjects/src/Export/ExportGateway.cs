@@ -20,6 +20,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
 using SelroLia.DOCs.ServerResources.Strings;
 
 using static SelroLia.DOCs.DatabaseObjects.Export.CommonDictionaryKeys;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Export
 {

@@ -230,7 +230,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
             if (error.Message != null && error.Message.Length > maxSize)
                 error.Message = error.Message.Substring(0, maxSize) + "...";
 
-            return Fault.Build(FaultType.ExportFailed, CustomErrorData.Create(error));
+            return Fault.Build(FaultType.ExportError, CustomErrorData.Create(error));
         }
 
         /// <summary>
@@ -269,7 +269,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                 // A false result from the writer means the client has gone, so the export is
                 // aborted.
                 if (!await _callerProxy.WriteAsync(message))
-                    throw Fault.Build(FaultType.ClientDisconnected);
+                    throw Fault.Build(FaultType.ExportCanceled);
             }
             finally
             {
@@ -384,7 +384,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
         private async Task WriteAsync(ExportPartMessage message)
         {
             if (!await _callerProxy.WriteAsync(message))
-                throw Fault.Build(FaultType.ClientDisconnected);
+                throw Fault.Build(FaultType.ExportCanceled);
         }
 
         public void Dispose()

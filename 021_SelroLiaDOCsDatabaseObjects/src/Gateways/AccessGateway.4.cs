@@ -73,7 +73,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				ParameterGroup parameterGroupDesignContext = ParameterGroupCache.Get(SystemParameterGroups.DesignContexts);
 				var contextIdsByObjectId = DesignContextsGateway.GetContextIds(referenceGateway, objectIds);
 				// Any command other than View is checked on the design context as Reference.
-				var newCommand = command == AccessCommandId.ObjectRead ? AccessCommandId.ObjectRead : AccessCommandId.Reference;
+				var newCommand = command == AccessCommandId.ObjectRead ? AccessCommandId.ObjectRead : AccessCommandId.ObjectEdit;
 				foreach (var pair in contextIdsByObjectId)
 				{
 					var objectId = pair.Key;

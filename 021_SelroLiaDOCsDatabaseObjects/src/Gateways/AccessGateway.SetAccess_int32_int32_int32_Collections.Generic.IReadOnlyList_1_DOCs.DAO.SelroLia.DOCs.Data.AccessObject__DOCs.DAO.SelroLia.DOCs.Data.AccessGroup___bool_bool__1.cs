@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (parameterGroup?.IsObjectsInstancesImpl == true && force == false)
 			{
 				if (importMode == false)
-					throw Fault.Build(FaultType.DeniedModification);
+					throw Fault.Build(FaultType.ChangeAccessDeniedError);
 
 				return savedGroupGuids;
 			}
@@ -135,7 +135,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (parameterGroup?.IsObjectsInstancesImpl == true && force == false)
 			{
 				if (importMode == false)
-					throw Fault.Build(FaultType.DeniedModification);
+					throw Fault.Build(FaultType.ChangeAccessDeniedError);
 
 				return savedGroupGuids;
 			}

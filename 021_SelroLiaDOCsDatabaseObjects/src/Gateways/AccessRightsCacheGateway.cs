@@ -201,13 +201,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			IEnumerable<int> objectIds,
 			IEnumerable<int> userIds)
 		{
-			DeleteObject(database, AccessCommandId.ReadReference, referenceId, new HashSet<int>(objectIds), userIds);
+			DeleteObject(database, AccessCommandId.ObjectRead, referenceId, new HashSet<int>(objectIds), userIds);
 		}
 
 		public static void DeleteReference(DatabaseGateway database, int referenceId)
 		{
 			// -1 in both sets stands for all objects and all users under this reference.
-			DeleteObject(database, AccessCommandId.ReadReference, referenceId, new HashSet<int> { -1 }, new[] { -1 });
+			DeleteObject(database, AccessCommandId.ObjectRead, referenceId, new HashSet<int> { -1 }, new[] { -1 });
 		}
 
 		public static void DeleteStage(
@@ -227,18 +227,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				checkExists,
 				StoredProcedures.accessCache_DeleteStage.GetPlatformAlias(database.DatabaseServer, GetWriteCachePartialKey()),
 				taskParams,
-				(int)AccessCommandId.ReadReference,
+				(int)AccessCommandId.ObjectRead,
 				stageId);
 		}
 
 		public static void DeleteUser(DatabaseGateway database, int userId)
 		{
-			DeleteObject(database, AccessCommandId.ReadReference, 0, new HashSet<int> { -1 }, new[] { userId });
+			DeleteObject(database, AccessCommandId.ObjectRead, 0, new HashSet<int> { -1 }, new[] { userId });
 		}
 
 		public static void RefreshCache(DatabaseGateway database, bool async = false, bool checkExists = false)
 		{
-			RefreshObject(database, AccessCommandId.ReadReference, 0, new HashSet<int> { -1 }, new[] { -1 }, async, checkExists);
+			RefreshObject(database, AccessCommandId.ObjectRead, 0, new HashSet<int> { -1 }, new[] { -1 }, async, checkExists);
 		}
 
 		public static void RefreshObjects(

@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Only Read and ReadBinaryData go through the configurable algorithms. Every other
 			// command, and any call with a link id, is filtered from the access-rights tables.
-			bool processConstraints = command == AccessCommandId.Read || command == AccessCommandId.ReadBinaryData;
+			bool processConstraints = command == AccessCommandId.ObjectRead || command == AccessCommandId.ObjectRead;
 			if(!processConstraints)
 			{
 				return BaseFunctions.AddAccessTermsFromAccessRights(gateway, parameterGroup, tableAlias, rootQuery, termBlock, command, objectIds, linkId, credentialAccessState);
@@ -2133,9 +2133,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					// Non-read commands, or reads with the rights cache switched off, get the
 					// function-based terms. Even then, they are added only with link rights or for
 					// Delete. Reads with the cache on always use the cache terms.
-					if(command != AccessCommandId.Read || !AccessRightsCacheGateway.Enabled)
+					if(command != AccessCommandId.ObjectRead || !AccessRightsCacheGateway.Enabled)
 					{
-						if(linksRights || command == AccessCommandId.Delete)
+						if(linksRights || command == AccessCommandId.ObjectDelete)
 						{
 							AddMainObjectAccessTerms(gateway, mainBlock, parameterGroup, command, tableAlias, credentialAccessState.Value, objectIds);
 						}

@@ -279,7 +279,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					{
 						WriteToLog(new AccessesLogRecord(AccessesLog.AccessesLogEventType.CheckAccessError, Session.UserId, Session.HostId, groupGuid, objectId));
 						string message = string.Format(SelroLia.DOCs.ServerResources.Strings.Texts.NoRightsToEditObject, objectId, group.Caption);
-						throw Fault.Build(FaultType.CommandNotAllowed, message, message);
+						throw Fault.Build(FaultType.ChangeReferenceObjectDeniedError, message, message);
 					}
 				}
 			}
@@ -321,7 +321,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// All three groups are required; construction fails rather than leaving a partially
 			// usable gateway.
 			if (_recordsGroup == null || _objectsGroup == null || _optionRecordsGroup == null)
-				throw Fault.Build(FaultType.GroupOrClassNotFound);
+				throw Fault.Build(FaultType.ParameterGroupNotFound);
 		}
 
 		/// <summary>

@@ -37,11 +37,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				ParameterGroup globalParameters = parameterGroupsGateway.GetParameterGroup(SystemParameterGroups.GlobalParameters, true, true, true, true);
 				if (globalParameters == null)
 				{
-					throw Fault.Build(FaultType.NotFoundObject, nameof(SystemParameterGroups.GlobalParameters));
+					throw Fault.Build(FaultType.ObjectNotFound, nameof(SystemParameterGroups.GlobalParameters));
 				}
 				if (globalParameters.ActivityStatus != GroupActivityStatus.Active)
 				{
-					throw Fault.Build(FaultType.GroupNotActive, SystemParameterGroups.GlobalParameters.ToString(), globalParameters.Caption);
+					throw Fault.Build(FaultType.ReferenceIsNotActiveError, SystemParameterGroups.GlobalParameters.ToString(), globalParameters.Caption);
 				}
 
 				var groupRecordGateway = new ReferenceGateway(parameterGroupsGateway, globalParameters);
@@ -55,7 +55,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				if (globalParamNumber == null)
 				{
-					throw Fault.Build(FaultType.NotFoundObjectInGroup, $@"'{globalParameters.Caption}':'{_globalParamNumber}'", new[] { globalParameters.Caption, _globalParamNumber.ToString() });
+					throw Fault.Build(FaultType.ObjectNotFound, $@"'{globalParameters.Caption}':'{_globalParamNumber}'", new[] { globalParameters.Caption, _globalParamNumber.ToString() });
 				}
 
 				Parameter parameterIntValue = globalParamNumber.Parameters.First(p => p.ParameterId == paramInfoIntValue.Key.Id);

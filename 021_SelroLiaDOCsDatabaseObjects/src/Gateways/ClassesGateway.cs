@@ -352,7 +352,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					throw new InvalidOperationException();
 				}
 
-				parameterGroupsGateway.CheckSaveParameterGroupAccess(group, AccessCommandId.CreateReferenceItem);
+				parameterGroupsGateway.CheckSaveParameterGroupAccess(group, AccessCommandId.ReferenceChangeStructure);
 
 				// A new row is needed when the caller forces creation by guid or the key is empty.
 				// Otherwise the key is looked up, and an id below 1 means no row matches, so it
@@ -727,7 +727,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				ParameterGroupsGateway parameterGroupsGateway = new ParameterGroupsGateway(this);
 
 				ParameterGroup parameterGroup = parameterGroupsGateway.GetParameterGroup(groupId, true);
-				parameterGroupsGateway.CheckSaveParameterGroupAccess(parameterGroup, AccessCommandId.CreateReferenceItem);
+				parameterGroupsGateway.CheckSaveParameterGroupAccess(parameterGroup, AccessCommandId.ReferenceChangeStructure);
 
 				// All dependent rows and the classes of the whole subtree are removed in one
 				// batch, including signing parameters of the group limited to the tree.

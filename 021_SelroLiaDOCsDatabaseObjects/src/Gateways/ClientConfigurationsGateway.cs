@@ -438,7 +438,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                                                                 Fields.ClientConfigurations.PK, Fields.ClientConfigurations.Guid, configuration.Guid );
                 // GetRecordId gives a non-positive value when no row has this GUID.
                 var isNew = id <= 0;
-                CheckAccess( isNew ? FaultType.ClientConfigurationAddForbidden : FaultType.ClientConfigurationEditForbidden );
+                CheckAccess( isNew ? FaultType.CreateConfigurationDeniedError : FaultType.ChangeConfigurationDeniedError );
 
                 FieldValuesQueryBuilder builder;
 
@@ -539,7 +539,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// </summary>
         public void UpdateConfigurationData( ClientConfiguration configuration, int id )
         {
-            CheckAccess( FaultType.ClientConfigurationEditForbidden );
+            CheckAccess( FaultType.ChangeConfigurationDeniedError );
 
             using( var session = new DatabaseSession( Database, "SaveConfData", true, IsolationLevel.Unspecified ) )
             {
@@ -649,7 +649,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// </summary>
         public bool Delete( Guid configurationGuid )
         {
-            CheckAccess( FaultType.ClientConfigurationDeleteForbidden );
+            CheckAccess( FaultType.DeleteConfigurationDeniedError );
 
             var deleteQuery = DeleteQueryBuilder.Create<SystemTables>( SystemTables.ClientConfigurations, Database );
             deleteQuery.Where.AddTerm<Fields.ClientConfigurations>( Fields.ClientConfigurations.Guid, "=", deleteQuery.Escape( configurationGuid ) );
@@ -758,7 +758,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         private void CheckAccess( FaultType raiseFaultType )
         {
             AllowedObjectInfo allowedObjectInfo;
-            if( !new AccessGateway( this ).IsCommandAllowed( AccessCommandId.ClientConfigurationEdit, 0, 0, out allowedObjectInfo ) )
+            if( !new AccessGateway( this ).IsCommandAllowed( AccessCommandId.SystemEditConfigurations, 0, 0, out allowedObjectInfo ) )
                 throw Fault.Build( raiseFaultType );
         }
 

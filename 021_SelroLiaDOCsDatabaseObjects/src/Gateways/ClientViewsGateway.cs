@@ -275,7 +275,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 {
                     // Groups are refreshed even when disabled. The "set dirty" behaviour applies
                     // only to the user, and only on a forced update.
-                    AccessRightsCacheGateway.RefreshUserOrGroup(Database, AccessCommandId.List, id,
+                    AccessRightsCacheGateway.RefreshUserOrGroup(Database, AccessCommandId.ObjectRead, id,
                         forceIfDisabled: id != userId, isDirty: false, considerCreatedObject: true, setDirtyIfNotLoggingOff: (id == userId) && forcedUpdate);
                 });
             }

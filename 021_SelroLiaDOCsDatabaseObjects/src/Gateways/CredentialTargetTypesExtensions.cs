@@ -93,18 +93,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     return CredentialTargetTypes.System;
                 case AccessCommandId.WorkingPageDeleteFileReferences:
                     return CredentialTargetTypes.System;
-                // Recycle, Undelete, Remove, Unremove and Delete all map to ReferenceStructure, so
+                // ObjectDelete and Restore both map to ReferenceStructure, so
                 // the right to delete or restore is granted on structure rather than on single
-                // objects, unlike AddObjects below.
-                case AccessCommandId.Recycle:
+                // objects, unlike ObjectCreateChildren below.
+                case AccessCommandId.ObjectDelete:
                     return CredentialTargetTypes.ReferenceStructure;
-                case AccessCommandId.Undelete:
+                case AccessCommandId.Restore:
                     return CredentialTargetTypes.ReferenceStructure;
-                case AccessCommandId.Remove:
-                    return CredentialTargetTypes.ReferenceStructure;
-                case AccessCommandId.Unremove:
-                    return CredentialTargetTypes.ReferenceStructure;
-                case AccessCommandId.AddObjects:
+                case AccessCommandId.ObjectCreateChildren:
                     return CredentialTargetTypes.ReferenceObjects;
                 case AccessCommandId.AttachReferenceObjectFile:
                     return CredentialTargetTypes.ReferenceObjects;
@@ -112,7 +108,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // ReferenceObjects, so the two rights are granted against different target kinds.
                 case AccessCommandId.DeleteReferenceObjectFile:
                     return CredentialTargetTypes.ReferenceStructure;
-                case AccessCommandId.ConfigurationStructureEditing:
+                case AccessCommandId.SystemEditConfigurations:
                     return CredentialTargetTypes.Configuration;
                 case AccessCommandId.EMailSending:
                     return CredentialTargetTypes.EMail;
@@ -139,8 +135,6 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 case AccessCommandId.WorkingPageAdministerDictionaryPages:
                     return CredentialTargetTypes.System;
                 case AccessCommandId.ReferenceEReportCustomFilters:
-                    return CredentialTargetTypes.ReferenceStructure;
-                case AccessCommandId.Delete:
                     return CredentialTargetTypes.ReferenceStructure;
                 case AccessCommandId.ReferenceFileGroups:
                     return CredentialTargetTypes.ReferenceObjects;

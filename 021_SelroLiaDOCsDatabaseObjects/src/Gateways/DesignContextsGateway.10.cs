@@ -75,13 +75,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (objects.IsNullOrEmpty())
 				return;
 
-			string message = string.Format(Strings.Messages.NoRightsToChangeClass, ReferenceGateway.Group.Caption);
+			string message = string.Format(Messages.NoRightsToChangeClass, ReferenceGateway.Group.Caption);
 
 			// The rights check covers the whole set at once; one denied object makes the whole
 			// call fail.
-			if (!ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.SetCommandContext, ReferenceGateway.Group, objects.Select(o => o.Key.Id), out _))
+			if (!ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectChangeClass, ReferenceGateway.Group, objects.Select(o => o.Key.Id), out _))
 			{
-				throw Fault.Build(FaultType.ChangeClassAccessDenied, message, message);
+				throw Fault.Build(FaultType.ChangeReferenceObjectClassDeniedError, message, message);
 			}
 		}
 
@@ -95,11 +95,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (objects.IsNullOrEmpty())
 				return;
 
-			string message = string.Format(Strings.Messages.NoRightsToChangeAccess, ReferenceGateway.Group.Caption);
+			string message = string.Format(Messages.NoRightsToChangeAccess, ReferenceGateway.Group.Caption);
 
-			if (!ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.SetAccess, ReferenceGateway.Group, objects.Select(o => o.Key.Id), out _))
+			if (!ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectChangeAccess, ReferenceGateway.Group, objects.Select(o => o.Key.Id), out _))
 			{
-				throw Fault.Build(FaultType.ChangeAccessAccessDenied, message, message);
+				throw Fault.Build(FaultType.ChangeAccessDeniedError, message, message);
 			}
 		}
 
@@ -113,11 +113,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (objects.IsNullOrEmpty())
 				return;
 
-			string message = string.Format(Strings.Messages.NoRightsToChangeObjectOwner, ReferenceGateway.Group.Caption);
+			string message = string.Format(Messages.NoRightsToChangeObjectOwner, ReferenceGateway.Group.Caption);
 
-			if (!ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.ChangeOwner, ReferenceGateway.Group, objects.Select(o => o.Key.Id), out _))
+			if (!ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectChangeOwner, ReferenceGateway.Group, objects.Select(o => o.Key.Id), out _))
 			{
-				throw Fault.Build(FaultType.ChangeObjectOwnerAccessDenied, message, message);
+				throw Fault.Build(FaultType.ChangeObjectOwnerDeniedError, message, message);
 			}
 		}
 

@@ -308,7 +308,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var changeId = notFoundChangeIds[0];
             var referenceName = HierarchyGroup.Caption;
 
-            throw Fault.Build(FaultType.InternalError, $"'{referenceName}':'{changeId}'", referenceName, changeId.ToString());
+            throw Fault.Build(FaultType.InternalServerError, $"'{referenceName}':'{changeId}'", referenceName, changeId.ToString());
         }
 
         /// <summary>

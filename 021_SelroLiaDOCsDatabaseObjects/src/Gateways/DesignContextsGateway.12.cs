@@ -533,7 +533,7 @@ public partial class DesignContextsGateway : Gateway
 		{
 			// Only the first 26 records of each group are refreshed.
 			IEnumerable<int> identifiers = group.Take(26).Select(x => x.Key.Id);
-			AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.Full, group.Key, identifiers, Array.Empty<int>(), false, false);
+			AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.Any, group.Key, identifiers, Array.Empty<int>(), false, false);
 		}
 	}
 

@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // carries the group caption and that id both in the message and as arguments.
             var invalidChangeId = notFoundChanges[0];
             var entityName = ReferenceGroup.Caption;
-            throw Fault.Build<string[]>(FaultType.ObjectNotFoundInDatabase, $"'{entityName}':'{invalidChangeId}'", new[] { entityName, invalidChangeId.ToString() });
+            throw Fault.Build<string[]>(FaultType.ObjectNotFound, $"'{entityName}':'{invalidChangeId}'", new[] { entityName, invalidChangeId.ToString() });
         }
 
         private static readonly string _equal = OperationType.Equal.GetOperation();
@@ -166,7 +166,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // refused.
             if (@object.ClientViewId != default)
             {
-                throw Fault.Build(FaultType.NotAllowed);
+                throw Fault.Build(FaultType.LockReferenceObjectError);
             }
         }
 

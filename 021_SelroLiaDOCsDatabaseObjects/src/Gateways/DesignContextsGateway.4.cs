@@ -266,7 +266,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // move is refused.
                     if (!contextHierarchy.Contains(change.DesignContext))
                     {
-                        throw Fault.Build(FaultType.UnavailibileApplicabilityObjectForContext);
+                        throw Fault.Build(FaultType.AssociatedApplicabilityObjectIsNotAvailableInTargetDesignContext);
                     }
                 }
 
@@ -283,7 +283,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 {
                     if (contextHierarchy.Contains(substitute.DesignContext))
                     {
-                        throw Fault.Build(FaultType.UnavailibileApplicabilityObjectForContext);
+                        throw Fault.Build(FaultType.AssociatedApplicabilityObjectIsNotAvailableInTargetDesignContext);
                     }
                 }
             }

@@ -10,6 +10,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.ServerResources.Strings;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -340,7 +341,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             foreach (var designContextId in designContextIds)
             {
-                if (!ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.Edit,
+                if (!ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectEdit,
                         DesignContextsGroup.Key.Id, designContextId, out _))
                 {
                     WriteToLog(new AccessesLogRecord(AccessesLog.AccessesLogEventType.EditObject, Session.UserId,
@@ -350,7 +351,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     var message = string.Format(Strings.Texts.NoRightsToEditObject, designContextId,
                         DesignContextsGroup.Caption);
 
-                    throw Fault.Build(FaultType.EditAccessDenied, message, message);
+                    throw Fault.Build(FaultType.ChangeReferenceObjectDeniedError, message, message);
                 }
             }
         }
@@ -363,7 +364,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             foreach (var designContextId in designContexts)
             {
-                if (!ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.Read,
+                if (!ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectRead,
                         DesignContextsGroup.Key.Id, designContextId, out _))
                 {
                     WriteToLog(new AccessesLogRecord(AccessesLog.AccessesLogEventType.ReadObject, Session.UserId,

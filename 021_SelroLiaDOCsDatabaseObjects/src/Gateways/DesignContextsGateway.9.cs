@@ -300,7 +300,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				// One query runs per distinct id, and the first missing context throws NotFound.
 				if (!query.ExecuteScalar<bool>(true))
-					throw Fault.Build(FaultType.NotFound, $"'{DesignContextsGroup.Caption}':'{designContextId}'", new[] { DesignContextsGroup.Caption, designContextId.ToString() });
+					throw Fault.Build(FaultType.ObjectNotFound, $"'{DesignContextsGroup.Caption}':'{designContextId}'", new[] { DesignContextsGroup.Caption, designContextId.ToString() });
 			}
 		}
 

@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (ReferenceGroup == null)
 				throw Fault.Build(FaultType.ObjectNotFound);
 			if (ReferenceGroup.ActivityStatus != GroupActivityStatus.Active && !ignoreReferenceDeactivated)
-				throw Fault.Build(FaultType.ReferenceObjectDeactivated, ReferenceGroup.Caption);
+				throw Fault.Build(FaultType.ReferenceIsNotActiveError, ReferenceGroup.Caption);
 			HierarchyGroup = parameterGroupGateway.GetHierarchyGroup(referenceId);
 
 			ReferenceLinkGroups = parameterGroupGateway.GetParameterGroupTree(ReferenceGroup.Key.Guid).Where(l => l.IsLink || l.IsObjectsList).ToList();

@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // Without the Users group, the user's full name cannot be joined, so this throws.
             if (userParameterGroup == null)
-                throw Fault.Build(FaultType.NotFoundParameterGroup, null);
+                throw Fault.Build(FaultType.ParameterGroupNotFound, null);
 
             var query = InsertSelectQueryBuilder.Create(Table<SystemTables>(SystemTables.Changelists), Table<SystemTables>(SystemTables.ClientViews, "cv"),
                 Database);
@@ -163,7 +163,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // object may be removed from the desktop are skipped.
                 foreach (var ids in objectIds.SplitBySegments(Database.Features.MaxRowsPerInsert))
                 {
-                    var allowedObjects = accessGateway.GetAllowedObjects(AccessCommandId.RemoveFromDesktop, parameterGroup,
+                    var allowedObjects = accessGateway.GetAllowedObjects(AccessCommandId.ObjectEdit, parameterGroup,
                                                                          ids);
                     if (allowedObjects.Count == 0)
                         continue;

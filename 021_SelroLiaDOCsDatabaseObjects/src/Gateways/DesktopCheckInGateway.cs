@@ -119,14 +119,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					ServerRequest.Execute(() => deleteChangelistQuery.ExecuteNonQuery(), RequestHandler.Retry(changelistDatabase, 4, 4000));
 					return !throwOnEmptyObjects
 						? new List<GroupObjects<ReferenceDataObject>>()
-						: throw Fault.Build(FaultType.NotAnyObjectWasCheckedIn);
+						: throw Fault.Build(FaultType.CheckInError);
 				}
 
 				if (!hasCheckedInData)
 				{
 					return !throwOnEmptyObjects
 						? new List<GroupObjects<ReferenceDataObject>>()
-						: throw Fault.Build(FaultType.NotAnyObjectWasCheckedIn);
+						: throw Fault.Build(FaultType.CheckInError);
 				}
 
 				// The counter is reused from here on for the error-state clear and the workspace
@@ -153,7 +153,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					return !throwOnEmptyObjects
 						? new List<GroupObjects<ReferenceDataObject>>()
-						: throw Fault.Build(FaultType.NotAnyObjectWasCheckedIn);
+						: throw Fault.Build(FaultType.CheckInError);
 				}
 			}
 			finally
@@ -270,7 +270,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			var group = groupsGateway.GetParameterGroupTree(referenceId, LoadChildParameterGroupsMode.All, false);
 			if (group.IsEmpty())
-				throw new InvalidOperationException(string.Format(SelroLia.DOCs.Resources.Strings.Messages.ReferenceNotFoundFormat, referenceId));
+				throw new InvalidOperationException(string.Format(SelroLia.DOCs.Resources.Strings.Texts.ReferenceNotFoundFormat, referenceId));
 
 			// The full group tree is narrowed to the groups that concern the objects in the
 			// packet.

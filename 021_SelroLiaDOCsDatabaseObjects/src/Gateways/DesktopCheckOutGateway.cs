@@ -139,7 +139,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						// refused here are never copied.
 						allowedObjectsInfo = accessGateway
 							.GetAllowedObjects(
-								isMarkAsDeleted ? AccessCommandId.Delete : AccessCommandId.Modify,
+								isMarkAsDeleted ? AccessCommandId.ObjectDelete : AccessCommandId.ObjectEdit,
 								parameterGroup,
 								info.GetGroupObjects(groupId, true),
 								0,
@@ -653,10 +653,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							// Objects with View access on the master group keep their signature
 							// Actual value (saveSignatures true). The rest go through the second
 							// call, where a non-zero State gives Actual 0.
-							var canCopySignatures = accessGateway.IsCommandAllowed(AccessCommandId.View, masterParameterGroup.Key.Id, 0, out var _);
+							var canCopySignatures = accessGateway.IsCommandAllowed(AccessCommandId.ObjectRead, masterParameterGroup.Key.Id, 0, out var _);
 							var isReferenceAccessEnabled = masterParameterGroup.IsAccessEnabled();
 							var canSetSignaturesNotActual = !isReferenceAccessEnabled || canCopySignatures;
-							var signedObjects = accessGateway.GetAllowedObjects(AccessCommandId.View, masterParameterGroup, objectIdsPart, 0, AccessTypeID.ObjectCheckOut)
+							var signedObjects = accessGateway.GetAllowedObjects(AccessCommandId.ObjectRead, masterParameterGroup, objectIdsPart, 0, AccessTypeID.ObjectCheckOut)
 								.Select(allowedObject => allowedObject.ObjectId);
 							CopySignatures(
 								checkOutParameters,
@@ -1131,7 +1131,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					if (Session.Access.IsAdministrator && !AccessGateway.AccessRightsChecksAdmins ||
 					    checkOutParameters.CanSetSignaturesNotActual ||
-					    !accessGateway.AddAccessTerms(parameterGroup, _aliasDest, null, rightsExistenceTerms, AccessCommandId.View))
+					    !accessGateway.AddAccessTerms(parameterGroup, _aliasDest, null, rightsExistenceTerms, AccessCommandId.ObjectRead))
 					{
 						// The 1 = 1 term makes the rights block always true. This happens for
 						// admins exempt from rights checks, when CanSetSignaturesNotActual is
@@ -1165,7 +1165,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							{
 								groupActualityTerm.WithTerm(mainGroup, SystemFields.ServerVersion, OperationType.Equal, checkOutParameters.Version);
 							}
-							accessGateway.AddAccessTerms(mainGroup, mainGroupAlias, null, groupActualityTerm.Where, AccessCommandId.View);
+							accessGateway.AddAccessTerms(mainGroup, mainGroupAlias, null, groupActualityTerm.Where, AccessCommandId.ObjectRead);
 							break;
 						}
 						currentParentGroup = mainGroup;

@@ -732,7 +732,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 			else
 			{
-				throw Fault.Build(FaultType.ConflictVersion);
+				throw Fault.Build(FaultType.VersionError);
 			}
 
 			// восстановление экземпляров

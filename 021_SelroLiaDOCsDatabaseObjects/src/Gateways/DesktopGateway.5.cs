@@ -79,7 +79,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					if (processedParameterGroup.IsTable && processedParameterGroup.Key.Id == masterGroupID)
 					{
 						// Фильтрация доступных для удаления объектов
-						var allowedObjects = accessGateway.GetAllowedObjects(AccessCommandId.DeleteObject, processedParameterGroup, deletedObjectsPk,
+						var allowedObjects = accessGateway.GetAllowedObjects(AccessCommandId.ObjectDelete, processedParameterGroup, deletedObjectsPk,
 							0, AccessTypeID.Delete, throwAccessDenied: false);
 						objectsToRemoveFromBin.AddRange(allowedObjects.Select(allowedObject => allowedObject.ObjectId));
 

@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     queryBuilder.WithOneOfTerm(SystemFields.ObjectAuthor, clientViewsQuery);
                     // The read access terms go into the query's where block, so objects the
                     // session cannot read are excluded.
-                    accessGateway.AddAccessTerms(parameterGroup, null, queryBuilder, queryBuilder.Where, AccessCommandId.Read, false);
+                    accessGateway.AddAccessTerms(parameterGroup, null, queryBuilder, queryBuilder.Where, AccessCommandId.ObjectRead, false);
 
                     List<int> referenceIds = queryBuilder.Get<List<int>>(false);
                     clientViewIdsMap.AddObjects(parameterGroupId, referenceIds);

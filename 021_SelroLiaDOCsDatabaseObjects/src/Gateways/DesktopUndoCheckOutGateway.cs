@@ -115,7 +115,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // Zero rows means nothing was reverted. The throw happens before cache actions,
             // logging, events and instance deletion, so none of those run.
             if (affectedRowsCount == 0)
-                throw Fault.Build(FaultType.NotAvailableObjectsForCheckInChanges);
+                throw Fault.Build(FaultType.UndoCheckOutError);
 
             // Child-cache removals are deferred until the batch has changed rows, so a failed
             // batch leaves that cache untouched. Other cache calls made while building queries

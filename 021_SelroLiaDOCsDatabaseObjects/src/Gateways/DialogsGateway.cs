@@ -119,7 +119,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			AccessGateway accessGateway = new AccessGateway(this);
 
-			if (!accessGateway.IsCommandAllowed(AccessCommandId.DialogWrite, groupId, 0, out _))
+			if (!accessGateway.IsCommandAllowed(AccessCommandId.ReferenceChangeWindowSettings, groupId, 0, out _))
 			{
 				SelectQueryBuilder configurationQuery =
 					SelectQueryBuilder.Create<SystemTables>(SystemTables.DialogPageConfigurations, Database);
@@ -1067,7 +1067,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				return;
 			}
 
-			gateway.CheckSaveParameterGroupAccess(group, AccessCommandId.DialogWrite);
+			gateway.CheckSaveParameterGroupAccess(group, AccessCommandId.ReferenceChangeWindowSettings);
 		}
 
 		public Stream Export(Dictionary<int, List<int>> pageIds)

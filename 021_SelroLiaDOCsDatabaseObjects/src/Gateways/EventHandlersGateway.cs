@@ -643,7 +643,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			ParameterGroup parameterGroup = gateway.GetParameterGroup(parameterGroupId, true);
 			if (parameterGroup == null)
 				return;
-			gateway.CheckSaveParameterGroupAccess(parameterGroup, AccessCommandId.Update);
+			gateway.CheckSaveParameterGroupAccess(parameterGroup, AccessCommandId.ObjectEdit);
 		}
 
 		/// <summary>

@@ -256,9 +256,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (extParameterInfo.GroupId != 0)
 			{
 				var parameterGroup = parameterGroupsGateway.GetParameterGroup(extParameterInfo.GroupId, true, true)
-					?? throw Fault.Build(FaultType.ParameterGroupNotExists);
+					?? throw Fault.Build(FaultType.ParameterGroupNotFound);
 
-				parameterGroupsGateway.CheckSaveParameterGroupAccess(parameterGroup, AccessCommandId.EditParameterStructure);
+				parameterGroupsGateway.CheckSaveParameterGroupAccess(parameterGroup, AccessCommandId.ReferenceChangeStructure);
 
 				return parameterGroup;
 			}
@@ -505,8 +505,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				if (parameterGroupId != 0)
 				{
 					var parameterGroup = parameterGroups.GetParameterGroup(parameterGroupId, true)
-						?? throw Fault.Build(FaultType.ParameterGroupNotExists);
-					parameterGroups.CheckSaveParameterGroupAccess(parameterGroup, AccessCommandId.EditParameterStructure);
+						?? throw Fault.Build(FaultType.ParameterGroupNotFound);
+					parameterGroups.CheckSaveParameterGroupAccess(parameterGroup, AccessCommandId.ReferenceChangeStructure);
 					referenceParameterGroups.Add(parameterGroup);
 				}
 			}
@@ -567,7 +567,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (parameterInfo.IsLinkedToGroupClass(parameterGroupId, classId))
 				return parameterInfo;
 
-			CheckParameterGroupAccess(parameterGroupId, AccessCommandId.EditParameterStructure);
+			CheckParameterGroupAccess(parameterGroupId, AccessCommandId.ReferenceChangeStructure);
 			// Changes are made on a clone so the cached instance stays intact and serves as the
 			// existing parameter for comparison in the save.
 			var parameterInfoCopy = parameterInfo.Clone() as ExtendedParameterInfo ?? throw new InvalidOperationException(nameof(ExtendedParameterInfo));
@@ -594,7 +594,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Access is checked before the parameter is read, unlike attach, which checks after
 			// the already-linked shortcut.
-			CheckParameterGroupAccess(groupId, AccessCommandId.EditParameterStructure);
+			CheckParameterGroupAccess(groupId, AccessCommandId.ReferenceChangeStructure);
 			ExtendedParameterInfo parameterInfo = ((IExtendedParametersGateway)this).GetExtendedParameterInfo(parameterId);
 			if (parameterInfo.IsVirtual)
 				throw Fault.Build(FaultType.CannotDetachReferenceLinkFromVirtualExtendedParameter);

@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			if (parameterInfo.Key.Id < 1)
 			{
-				throw Fault.Build(FaultType.AttemptToCreateExistingObject);
+				throw Fault.Build(FaultType.ObjectNotUnique);
 			}
 		}
 

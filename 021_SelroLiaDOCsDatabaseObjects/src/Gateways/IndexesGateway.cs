@@ -438,7 +438,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if ( parameterGroup == null )
 				return;
 
-			parameterGroupsGateway.CheckSaveParameterGroupAccess( parameterGroup, AccessCommandId.SetUniqueRestriction );
+			parameterGroupsGateway.CheckSaveParameterGroupAccess( parameterGroup, AccessCommandId.ReferenceChangeStructure );
 		}
 	}
 }

@@ -108,7 +108,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 {
                     // Without a root catalog there is nowhere to file the reference, so saving
                     // fails.
-                    throw Fault.Build( FaultType.SettingRootCatalogObjectIsAbsent );
+                    throw Fault.Build( FaultType.ReferenceCatalogFolderNotFound );
                 }
 
                 // Set only on fallback; it is never reset to false here, so the caller owns its

@@ -294,7 +294,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					faultType = FaultType.ReadReferenceObjectDeniedError;
 					logEventType = AccessesLog.AccessesLogEventType.ReadReferenceObjectDenied;
 				}
-				else if (commandId == AccessCommandId.ActivateDeactivateReferences)
+				else if (commandId == AccessCommandId.ReferenceVisible)
 				{
 					faultType = FaultType.ActivateReferenceAccessDenied;
 					logEventType = AccessesLog.AccessesLogEventType.ChangeReferenceDenied;

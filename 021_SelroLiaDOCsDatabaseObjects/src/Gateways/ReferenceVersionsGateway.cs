@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             ParameterGroupsGateway gateway = new ParameterGroupsGateway(this);
             // An unknown group id throws here, so ParameterGroup is never null after construction.
-            this.ParameterGroup = gateway.GetParameterGroup(groupId) ?? throw Fault.Build(FaultType.InvalidFieldValue, $"groupId = {groupId}");
+            this.ParameterGroup = gateway.GetParameterGroup(groupId) ?? throw Fault.Build(FaultType.UnsupportedValue, $"groupId = {groupId}");
             if (!this.ParameterGroup.GroupType.OneOf(ParameterGroupType.Reference, ParameterGroupType.LifeCycle))
                 throw new InvalidOperationException(this.ParameterGroup.GroupType.EnumToString());
         }

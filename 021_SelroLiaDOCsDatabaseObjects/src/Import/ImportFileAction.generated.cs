@@ -20,6 +20,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 	using SelroLia.DOCs.RPC.Server;
 	using SelroLia.DOCs.Server.Common;
 	using SelroLia.DOCs.ServerResources;
+	using Strings = SelroLia.DOCs.ServerResources.Strings;
 	
 
 	#region ImportFileAction.cs
@@ -481,7 +482,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 				{
 					FileFormatProductVersion = e.ProductVersion?.ToString()
 				};
-				throw Fault.Build(FaultType.File, CustomErrorData.Create(faultDetail));
+				throw Fault.Build(FaultType.UnsupportedImportFileFormatError, CustomErrorData.Create(faultDetail));
 			}
 			finally
 			{
@@ -564,7 +565,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 				_counter = message.Counter;
 				// A false result from WriteAsync is turned into a stream fault.
 				if (!await _response.WriteAsync(message).ConfigureAwait(false))
-					throw Fault.Build(FaultType.Stream);
+					throw Fault.Build(FaultType.ImportCanceled);
 			}
 			finally
 			{

@@ -2522,7 +2522,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
         return;
 
       var userParametersGroup = ParameterGroupsGateway.GetParameterGroup(SystemObjects.UserParameters, true, true, true, true)
-          ?? throw Fault.Build(FaultType.ObjectWasNotFoundInDatabase, nameof(SystemObjects.UserParameters));
+          ?? throw Fault.Build(FaultType.ObjectNotFound, nameof(SystemObjects.UserParameters));
       int fullNameParameterId = usersGroup.Parameters.Find(UsersFields.FullName).Key.Id;
       int descriptionParameterId = usersGroup.Parameters.Find(UsersFields.Description).Key.Id;
       int lastNameParameterId = userParametersGroup.Parameters.Find(UsersFields.LastName).Key.Id;

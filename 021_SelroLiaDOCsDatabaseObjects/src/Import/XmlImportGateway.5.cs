@@ -474,7 +474,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 				// Cached rights are refreshed once per reference after all entries are read,
 				// because the sets hold each id only once.
 				referencesToRebuildRights.ForEach(refid => AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.SystemCreateReference, refid, new[] { -1 }, new[] { -1 }, false, false));
-				linksWithChangedForbiddenItems.ForEach(linkId => AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.ChangeLinkGroup, linkId, new[] { -1 }, new[] { -1 }, false, false));
+				linksWithChangedForbiddenItems.ForEach(linkId => AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.Any, linkId, new[] { -1 }, new[] { -1 }, false, false));
 			}
 
 			reader.ReadEndElement();
@@ -550,7 +550,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			}
 
 			refIds.ForEach(refId => AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.SystemCreateReference, refId, new[] { -1 }, new[] { -1 }, false, false));
-			linkIds.ForEach(linkId => AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.ChangeLinkGroup, linkId, new[] { -1 }, new[] { -1 }, false, false));
+			linkIds.ForEach(linkId => AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.Any, linkId, new[] { -1 }, new[] { -1 }, false, false));
 		}
 
 		private void ReadHeader(TextDataReader reader, ImportContext context)

@@ -78,19 +78,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Authorization
 			var parameterGroupGateway = new ParameterGroupsGateway(Database);
 
 			ParameterGroup userGroup = parameterGroupGateway.GetParameterGroup(SystemParameterGroups.Users, true) ??
-				throw Fault.Build(FaultType.UnknownParameterGroup, nameof(SystemParameterGroups.Users));
+				throw Fault.Build(FaultType.ParameterGroupNotFound, nameof(SystemParameterGroups.Users));
 
 			ParameterGroup userParametersGroup = parameterGroupGateway.GetParameterGroup(
 				SystemObjects.UserParameters,
 				effectiveParameters: true,
 				fromSnapshot: true,
 				systemParameters: true,
-				deletedContents: true) ?? throw Fault.Build(FaultType.UnknownParameterGroup, nameof(SystemObjects.UserParameters));
+				deletedContents: true) ?? throw Fault.Build(FaultType.ParameterGroupNotFound, nameof(SystemObjects.UserParameters));
 
 			// An inactive users group is reported as an unknown user rather than as a missing
 			// group.
 			if (userGroup.ActivityStatus != GroupActivityStatus.Normal)
-				throw Fault.Build(FaultType.UnknownUser, SystemParameterGroups.Users.ToString(), userGroup.Caption);
+				throw Fault.Build(FaultType.WrongLogin, SystemParameterGroups.Users.ToString(), userGroup.Caption);
 
 			SelectQueryBuilder userQuery = BuildSelectUserQuery(parameters, userGroup, userParametersGroup, userGuidFromToken);
 
@@ -203,13 +203,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Authorization
 				// Each required field must exist in the parameters group, else a fault is thrown
 				// before any query runs.
 				ParameterInfo loginParameter = userParametersGroup.Parameters.Find(SystemObjects.LoginField) ??
-					throw Fault.Build(FaultType.UnknownParameter, nameof(SystemObjects.LoginField));
+					throw Fault.Build(FaultType.ParameterNotFound, nameof(SystemObjects.LoginField));
 
 				ParameterInfo passwordParameter = userParametersGroup.Parameters.Find(SystemObjects.PasswordField) ??
-					throw Fault.Build(FaultType.UnknownParameter, nameof(SystemObjects.PasswordField));
+					throw Fault.Build(FaultType.ParameterNotFound, nameof(SystemObjects.PasswordField));
 
 				ParameterInfo sidOnlyAuthParameter = userParametersGroup.Parameters.Find(SystemObjects.UserSidOnlyField) ??
-					throw Fault.Build(FaultType.UnknownParameter, nameof(SystemObjects.UserSidOnlyField));
+					throw Fault.Build(FaultType.ParameterNotFound, nameof(SystemObjects.UserSidOnlyField));
 
 				query.Where.AddStringComparison(userParametersGroup, loginParameter, "=", (string)query.Escape(login));
 
@@ -223,7 +223,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Authorization
 		private static void AddWindowsAuthClause(SelectQueryBuilder query, ParameterGroup userParametersGroup, string sid)
 		{
 			ParameterInfo sidParameter = userParametersGroup.Parameters.Find(SystemObjects.UserSidField) ??
-				throw Fault.Build(FaultType.UnknownParameter, nameof(SystemObjects.UserSidField));
+				throw Fault.Build(FaultType.ParameterNotFound, nameof(SystemObjects.UserSidField));
 
 			// Windows sign-in matches only the stored SID; no password is checked.
 			query.Where.AddTerm(userParametersGroup, sidParameter, OperationType.Equal, query.Escape(sid, sidParameter));

@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.FileStorages
 		{
 			if (parameterGroup.ActivityStatus == GroupActivityStatus.Deleted)
 			{
-				throw Fault.Build(FaultType.GroupDeletedFault, parameterGroup.Caption);
+				throw Fault.Build(FaultType.ParameterGroupNotFound, parameterGroup.Caption);
 			}
 		}
 

@@ -341,7 +341,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
         protected void AddAccessTerms(ParameterGroup mainGroup, string tableAlias, SelectQueryBuilder rootQuery, TermBlock termBlock, bool linked = false)
         {
-            AccessGateway.AddAccessTerms(mainGroup, tableAlias, rootQuery, termBlock, AccessCommandId.View, linked: linked);
+            AccessGateway.AddAccessTerms(mainGroup, tableAlias, rootQuery, termBlock, AccessCommandId.ObjectRead, linked: linked);
         }
 
         protected virtual void AddParentIdsOneOfTerm(SelectQueryBuilder query, ParameterGroup mainGroup, string mainGroupAlias, bool skipAdding) { }

@@ -520,7 +520,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     linkReferenceJoin.Alias,
                     query,
                     query.Where,
-                    AccessCommandId.ReadReference
+                    AccessCommandId.ObjectRead
                 );
             }
 

@@ -253,7 +253,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				// whole chain empty rather than skipping that step.
 				if(group.ActivityStatus != GroupActivityStatus.Normal
 					|| group.GroupType == ParameterGroupType.Reference && !group.IsObjectsInstancesImpl && group.IsAccessDisabled()
-					&& !reader.AccessGateway.IsCommandAllowed(AccessCommandId.BrowseObject, @group, 0, out _))
+					&& !reader.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectRead, @group, 0, out _))
 				{
 					returnEmpty = true;
 					return true;
@@ -649,7 +649,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			var effectiveMasterIds = isAnyReferenceLink ? masterIds : linksQueue.Current;
 
 			if(linkGroup != null && linkGroup.IsLink && linkGroup.IsAccessEnabled())
-				masterIds = new AccessGateway(reader).GetAllowedObjects(AccessCommandId.LinkBrowse, group, masterIds, linkGroup.Key.Id, AccessTypeID.ExistingBrowse, false).Select(allowedObject => allowedObject.ObjectId).ToList();
+				masterIds = new AccessGateway(reader).GetAllowedObjects(AccessCommandId.LinkRead, group, masterIds, linkGroup.Key.Id, AccessTypeID.ExistingBrowse, false).Select(allowedObject => allowedObject.ObjectId).ToList();
 
 			if(effectiveMasterIds.Count == 0)
 			{

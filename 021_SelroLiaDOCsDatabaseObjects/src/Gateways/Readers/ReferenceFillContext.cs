@@ -337,7 +337,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			// A null group is ignored here; the caller is expected to reject it beforehand.
 			if (group != null && group.ActivityStatus != GroupActivityStatus.Normal)
 			{
-				throw Fault.Build(FaultType.NotFoundByProperty, group.Caption);
+				throw Fault.Build(FaultType.ReferenceIsNotActiveError, group.Caption);
 			}
 		}
 

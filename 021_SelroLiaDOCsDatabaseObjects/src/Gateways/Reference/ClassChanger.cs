@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					// The change-class access check applies only to table groups; a denial raises
 					// a fault.
 					if (context.ParameterGroup.GroupType == ParameterGroupType.Table && !context.ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectChangeClass, context.ParameterGroup.Key.Id, tempObject.DataObject.Key.Id, out _))
-						throw Fault.Build(FaultType.ChangeObjectClassAccessDenied);
+						throw Fault.Build(FaultType.ChangeReferenceObjectClassDeniedError);
 
 					var classesGateway = new ClassesGateway(context.ReferenceGateway);
 

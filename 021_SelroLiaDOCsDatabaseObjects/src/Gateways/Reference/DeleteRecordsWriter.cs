@@ -831,7 +831,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // With one id the single-object overload is used, and with more ids the collection
             // overload. An empty collection passes this check.
             if (objectIds.Count == 1 && characteristicsGateway.IsCharacteristicUsagesExist(objectIds.First<int>()) || objectIds.Count > 1 && characteristicsGateway.IsCharacteristicUsagesExist(objectIds))
-                throw Fault.Build(FaultType.CharacteristicObjectInUse);
+                throw Fault.Build(FaultType.DeleteCharacteristicWithUsages);
         }
 
         private static void ValidateDeleteStructureVariants(

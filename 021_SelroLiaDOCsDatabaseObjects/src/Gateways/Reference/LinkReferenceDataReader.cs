@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 // instead of an error.
                 if (linkGroup.IsLink && linkGroup.IsAccessEnabled() &&
                     !new AccessGateway(gateway.Database, gateway.Session)
-                        .IsCommandAllowed(AccessCommandId.ReadDirect, gateway.Group, masterRecordId, linkGroup.Key.Id, out _))
+                        .IsCommandAllowed(AccessCommandId.LinkRead, gateway.Group, masterRecordId, linkGroup.Key.Id, out _))
                 {
                     return result.GetObjects();
                 }
@@ -85,7 +85,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     // Определить из какой таблицы видны получаемые данные
                     additionalGroup = groupsGateway.GetParameterGroup(linkSlaveGroupId ? linkGroup.SlaveGroupId : linkGroup.MasterGroupId, true, true, true);
                     if (additionalGroup.ActivityStatus != GroupActivityStatus.Normal)
-                        throw Fault.Build(FaultType.InactiveGroup, additionalGroup.Caption);
+                        throw Fault.Build(FaultType.ReferenceIsNotActiveError, additionalGroup.Caption);
 
                     builder = ReferenceDataQueryBuilder.Build(gateway, additionalGroup, loadSettings, loadInfo, groups, 0);
 
@@ -241,11 +241,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             if (masterGroup == null || masterGroup.ActivityStatus != GroupActivityStatus.Normal)
             {
                 var groupName = masterGroup != null ? masterGroup.Caption : null;
-                throw Fault.Build(FaultType.InactiveGroup, groupName);
+                throw Fault.Build(FaultType.ReferenceIsNotActiveError, groupName);
             }
 
             if (gateway.Group.ActivityStatus != GroupActivityStatus.Normal)
-                throw Fault.Build(FaultType.InactiveGroup, gateway.Group.Caption);
+                throw Fault.Build(FaultType.ReferenceIsNotActiveError, gateway.Group.Caption);
 
             // Строим запрос
             var loadInfo = new ReferenceLoadInfo();

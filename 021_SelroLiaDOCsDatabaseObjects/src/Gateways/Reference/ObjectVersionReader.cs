@@ -109,7 +109,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 		private static void ThrowObjectNotFound(ReferenceGateway gateway, string id)
 		{
-			throw Fault.Build(FaultType.ObjectNotFoundTemplate, '\'' + gateway.Group.Caption + "':'" + id + '\'', new[] { gateway.Group.Caption, id });
+			throw Fault.Build(FaultType.ObjectNotFound, '\'' + gateway.Group.Caption + "':'" + id + '\'', new[] { gateway.Group.Caption, id });
 		}
 
 		private static readonly TableColumnsExistCache _columnsCache = TableColumnsExistCache.Instance;

@@ -73,7 +73,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     logWriter.WriteLogRecord(accessesLogRecord);
 
                     string errorMessage = string.Format(Strings.Texts.NoRightsToEditObject, objId, context.ParameterGroup.Caption);
-                    throw Fault.Build(FaultType.WriteFailed, errorMessage, errorMessage);
+                    throw Fault.Build(FaultType.ChangeReferenceObjectDeniedError, errorMessage, errorMessage);
                 }
             }
         }

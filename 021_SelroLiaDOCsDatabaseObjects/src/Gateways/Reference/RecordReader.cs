@@ -221,7 +221,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					string message = string.Format(
 						Strings.Texts.NoRightsToEditObject, objectKey.Id, gateway.Group.Caption);
 
-					throw Fault.Build(FaultType.RightsManagementEditObjectDenied, message, message);
+					throw Fault.Build(FaultType.ChangeReferenceObjectDeniedError, message, message);
 				}
 			}
 			else if (!gateway.AccessGateway.IsCommandAllowed(
@@ -247,7 +247,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					gateway.Group.Key.Guid, objectKey.Id);
 				WriterAccessesLogRecord writer = new WriterAccessesLogRecord();
 				writer.WriteLogRecord(record);
-				throw Fault.Build(FaultType.RightsManagementReadObjectDenied);
+				throw Fault.Build(FaultType.ReadReferenceObjectDeniedError);
 			}
 
 			return true;
@@ -279,7 +279,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					LogAndFaultAccessDenied(gateway, firstDeniedObjectId,
 						AccessesLog.AccessesLogEventType.ChangeReferenceObjectDenied,
 						string.Format(Strings.Texts.NoRightsToEditObject, firstDeniedObjectId, gateway.Group.Caption),
-						FaultType.RightsManagementEditObjectDenied);
+						FaultType.ChangeReferenceObjectDeniedError);
 			}
 			else if (!allowedForAll)
 			{
@@ -302,7 +302,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				LogAndFaultAccessDenied(gateway, firstDeniedObjectId, AccessesLog.AccessesLogEventType.ReadReferenceObjectDenied,
 										string.Format(Strings.Texts.NoRightsToEditObject, firstDeniedObjectId,
 													  gateway.Group.Caption),
-										FaultType.RightsManagementReadObjectDenied);
+										FaultType.ReadReferenceObjectDeniedError);
 			}
 			// Reached when everything is allowed or after a lock check passes; keys are filtered
 			// against the allowed set in either case.
@@ -349,7 +349,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				// that is not current, updates no rows.
 				updateQueryBuilder.Where.AddOneOfTerm(SystemFields.LockerId, new[] {0, clientViewId});
 				if (updateQueryBuilder.ExecuteNonQuery(false, IsolationLevel.Unspecified) == 0)
-					throw Fault.Build(FaultType.RowReservationModeFailed);
+					throw Fault.Build(FaultType.LockReferenceObjectError);
 
 				InsertSelectQueryBuilder insertSelectQueryBuilder = InsertSelectQueryBuilder.Create(
 					gateway.Table(SystemTables.Desktop), gateway.Table(group), db);

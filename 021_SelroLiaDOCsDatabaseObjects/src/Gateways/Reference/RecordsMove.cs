@@ -216,13 +216,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				// filtered out by the additional terms.
 				if (!reader.Read())
 				{
-					throw Fault.Build(FaultType.BadRecordId);
+					throw Fault.Build(FaultType.ObjectNotFound);
 				}
 				objectPosition.Add(GetPositionInfo(reader));
 
 				if (!reader.Read())
 				{
-					throw Fault.Build(FaultType.BadRecordId);
+					throw Fault.Build(FaultType.ObjectNotFound);
 				}
 				objectPosition.Add(GetPositionInfo(reader));
 			}
@@ -343,7 +343,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					{
 						var objectIdsToMove = records.Select(x => x.ObjectId);
 						if (!new AccessGateway(referenceGateway).IsCommandAllowed(
-							AccessCommandId.ListReference,
+							AccessCommandId.ObjectChangeOrderIndex,
 							referenceGateway.Group,
 							objectIdsToMove,
 							out _)) return null;

@@ -37,12 +37,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 		private static void RefreshUserForAddRecord(DatabaseGateway database, ReferenceDataObject newObjectData)
 		{
-			AccessRightsCacheGateway.RefreshUserOrGroup(database, AccessCommandId.ReferenceOperations, newObjectData.Key.Id, false, true, true, true);
+			AccessRightsCacheGateway.RefreshUserOrGroup(database, AccessCommandId.Any, newObjectData.Key.Id, false, true, true, true);
 		}
 
 		private static void RefreshCacheForAllRecords(DatabaseGateway database, int referenceID)
 		{
-			AccessRightsCacheGateway.RefreshObjects(database, AccessCommandId.ReferenceOperations, referenceID, Array.Empty<int>(), Array.Empty<int>(), false, true);
+			AccessRightsCacheGateway.RefreshObjects(database, AccessCommandId.Any, referenceID, Array.Empty<int>(), Array.Empty<int>(), false, true);
 		}
 
 		private static void InvalidateChildObjectsCacheForAddRecord(DatabaseGateway database, int groupId, ReferenceDataObject newObjectData)

@@ -328,9 +328,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
                                 // Both rights are needed: editing the structure the object sits
                                 // in, and adding to the list root (parent 0).
-                                if (!gateway.AccessGateway.IsCommandAllowed(AccessCommandId.UpdateReferenceObjects,
+                                if (!gateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectEdit,
                                         structGroup, structHierarchyLinkData.ProductStructure, out _)
-                                    || !gateway.AccessGateway.IsCommandAllowed(AccessCommandId.AddReferenceObjects,
+                                    || !gateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectCreateChildren,
                                         gateway.Group, 0, out _))
                                 {
                                     // The denial is logged against the structures group, which is
@@ -341,7 +341,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                     string message = String.Format(ServerResources.Strings.Texts.NoRightsToCreateObject,
                                         structGroup.Caption);
 
-                                    throw Fault.Build(FaultType.NoRightsToCreateReferenceObject, message, message, null, false);
+                                    throw Fault.Build(FaultType.CreateReferenceObjectDeniedError, message, message, null, false);
                                 }
                             }
 
@@ -349,7 +349,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                             foreach (HierarchyLinkData link in data.DataObject.ComplexHierarchyLinks.Where(l =>
                                          l.ProductStructure == 0 && l.DesignContextId == 0))
                             {
-                                if (!gateway.AccessGateway.IsCommandAllowed(AccessCommandId.AddReferenceObjects,
+                                if (!gateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectCreateChildren,
                                         gateway.Group, link.ParentId, out _))
                                 {
                                     LogCreateReferenceObjectDenied(gateway.Session.UserId, gateway.Session.HostId,
@@ -358,12 +358,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                     string message = String.Format(ServerResources.Strings.Texts.NoRightsToCreateObject,
                                         gateway.Group.Caption);
 
-                                    throw Fault.Build(FaultType.NoRightsToCreateReferenceObject, message, message, null, false);
+                                    throw Fault.Build(FaultType.CreateReferenceObjectDeniedError, message, message, null, false);
                                 }
                             }
                         }
                         else if (data.DataObject.ParentId == 0 && !gateway.AccessGateway.IsCommandAllowed(
-                                AccessCommandId.AddReferenceObjects,
+                                AccessCommandId.ObjectCreateChildren,
                                 gateway.Group, data.DataObject.ParentId, out _))
                         {
                             LogCreateReferenceObjectDenied(gateway.Session.UserId, gateway.Session.HostId,
@@ -372,7 +372,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                             string message = String.Format(ServerResources.Strings.Texts.NoRightsToCreateObject,
                                 gateway.Group.Caption);
 
-                            throw Fault.Build(FaultType.NoRightsToCreateReferenceObject, message, message, null, false);
+                            throw Fault.Build(FaultType.CreateReferenceObjectDeniedError, message, message, null, false);
                         }
                     }
                     else
@@ -391,12 +391,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     return;
                 }
 
-                bool canEdit = gateway.AccessGateway.IsCommandAllowed(AccessCommandId.UpdateReferenceObjects, gateway.Group,
+                bool canEdit = gateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectEdit, gateway.Group,
                     data.DataObject.Key.Id, out AllowedObjectInfo credentialAllowedObjectInfo);
 
                 // This is false whenever the parent did not change, so it matters only for moves.
                 bool canChangeParent = data.DataObject.ParentId != data.OldParentId
-                    && gateway.AccessGateway.IsCommandAllowed(AccessCommandId.AddReferenceObjects, gateway.Group,
+                    && gateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectCreateChildren, gateway.Group,
                         data.DataObject.ParentId, out _);
 
                 // The edit right is enforced unless this is the first version of an object opened
@@ -413,7 +413,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                         string message = String.Format(ServerResources.Strings.Texts.NoRightsToEditObject,
                             data.DataObject.Key.Id, gateway.Group.Caption);
 
-                        throw Fault.Build(FaultType.NoRightsToChangeReferenceObject, message, message, null, false);
+                        throw Fault.Build(FaultType.ChangeReferenceObjectDeniedError, message, message, null, false);
                     }
                 }
 
@@ -425,7 +425,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     string message = String.Format(ServerResources.Strings.Texts.NoRightsToCreateObjectInParent,
                         data.DataObject.ParentId, gateway.Group.Caption);
 
-                    throw Fault.Build(FaultType.NoRightsToCreateReferenceObject, message, message, null, false);
+                    throw Fault.Build(FaultType.CreateReferenceObjectDeniedError, message, message, null, false);
                 }
 
                 // Credentials come from the edit check, so they are copied only when that check
@@ -577,8 +577,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // objects and other groups need the plain add right.
             AccessCommandId operationStatus = referenceGateway.Group.HierarchyType ==
                                               ParameterGroupHierarchyType.SingleParent && parentObjectId > 0
-                ? AccessCommandId.AddDependentReferenceObjects
-                : AccessCommandId.AddReferenceObjects;
+                ? AccessCommandId.ObjectCreateChildren
+                : AccessCommandId.ObjectCreateChildren;
 
             bool result = compareAddCommand
                           && referenceGateway.AccessGateway.IsCommandAllowed(operationStatus, referenceGateway.Group,
@@ -603,7 +603,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
             // The fault is thrown after the log record is written, so every refusal is logged
             // first.
-            throw Fault.Build(FaultType.NoRightsToCreateReferenceObject, message, message, null, false);
+            throw Fault.Build(FaultType.CreateReferenceObjectDeniedError, message, message, null, false);
         }
 
         /// <summary>
@@ -645,18 +645,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 ParameterGroupCache.Get(SystemParameterGroups.DesignContexts);
 
             // The right checked is editing the context record itself in the design contexts group.
-            if (!gateway.AccessGateway.IsCommandAllowed(AccessCommandId.UpdateReferenceObjects,
+            if (!gateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectEdit,
                     designContextsGroup.Key.Id, designContextId,
                     out _))
             {
-                LogReferenceObjectException(FaultType.NoRightsToChangeReferenceObject,
+                LogReferenceObjectException(FaultType.ChangeReferenceObjectDeniedError,
                     gateway.Session.UserId,
                     gateway.Session.HostId, designContextsGroup.Key.Guid, designContextId);
 
                 string message = String.Format(ServerResources.Strings.Texts.NoRightsToEditObject,
                     designContextId, designContextsGroup.Caption);
 
-                throw Fault.Build(FaultType.NoRightsToChangeReferenceObject, message, message, null, false);
+                throw Fault.Build(FaultType.ChangeReferenceObjectDeniedError, message, message, null, false);
             }
         }
 
@@ -673,13 +673,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // The object is built only when it is needed for the log entry and the message.
             ReferenceDataObject dataObject = getDataObject();
 
-            LogReferenceObjectException(FaultType.NoRightsToChangeReferenceObject, gateway.Session.UserId,
+            LogReferenceObjectException(FaultType.ChangeReferenceObjectDeniedError, gateway.Session.UserId,
                 gateway.Session.HostId, gateway.Group.Key.Guid, dataObject.Key.Id);
 
             string message = String.Format(ServerResources.Strings.Texts.NoRightsToEditObject,
                 dataObject.Key.Id, gateway.Group.Caption);
 
-            throw Fault.Build(FaultType.NoRightsToChangeReferenceObject, message, message, null, false);
+            throw Fault.Build(FaultType.ChangeReferenceObjectDeniedError, message, message, null, false);
         }
 
         private static void LogReferenceObjectException(FaultType fault, int userId, int hostId,
@@ -688,12 +688,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // Other fault types are not logged.
             switch (fault)
             {
-                case FaultType.NoRightsToCreateReferenceObject:
+                case FaultType.CreateReferenceObjectDeniedError:
                     LogCreateReferenceObjectDenied(userId, hostId, groupId);
                     break;
                 // для объекта создается новая версия - значит это изменение объекта
-                case FaultType.NoRightsToAddReferenceObjectVersion:
-                case FaultType.NoRightsToChangeReferenceObject:
+                case FaultType.ChangeReferenceObjectDeniedError:
                     LogChangeReferenceObjectDenied(userId, hostId, groupId, objectId);
                     break;
             }

@@ -77,7 +77,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                             // Access is checked only when editing an existing object of the
                             // gateway's own group. If the check is denied, this whole link group
                             // is skipped for the object, including its deleted links.
-                            if (!adding && group.Key.Id == mainGroupId && linkGroup.IsAccessEnabled() && !accessGateway.IsCommandAllowed(AccessCommandId.LinkRemovingValidation, group, objectId, linkGroup.Key.Id, out AllowedObjectInfo _))
+                            if (!adding && group.Key.Id == mainGroupId && linkGroup.IsAccessEnabled() && !accessGateway.IsCommandAllowed(AccessCommandId.LinkRemove, group, objectId, linkGroup.Key.Id, out AllowedObjectInfo _))
                                 continue;
 
                             var commands = links2.Where(o => o.ObjectId != 0);
@@ -102,7 +102,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                             {
                                 // The continue here skips to the next link group, so nothing after
                                 // this check runs for the current one.
-                                if (group.Key.Id == mainGroupId && linkGroup.IsAccessEnabled() && !accessGateway.IsCommandAllowed(AccessCommandId.LinkRemoveValidation, group, objectId, linkGroup.Key.Id, out AllowedObjectInfo _))
+                                if (group.Key.Id == mainGroupId && linkGroup.IsAccessEnabled() && !accessGateway.IsCommandAllowed(AccessCommandId.LinkRemove, group, objectId, linkGroup.Key.Id, out AllowedObjectInfo _))
                                     continue;
 
                                 var commands = deletedLinks.Where(o => o.ObjectId != 0);
@@ -291,7 +291,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     {
                         // If removal access is denied, this object is skipped entirely, including
                         // its deleted links. Other objects are still processed.
-                        if (!adding && group.Key.Id == mainGroupId && context.ParameterGroup.IsAccessEnabled() && !context.ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.LinkRemovingValidation, group, dataObject.Key.Id, context.ParameterGroup.Key.Id, out AllowedObjectInfo _))
+                        if (!adding && group.Key.Id == mainGroupId && context.ParameterGroup.IsAccessEnabled() && !context.ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.LinkRemove, group, dataObject.Key.Id, context.ParameterGroup.Key.Id, out AllowedObjectInfo _))
                             continue;
 
                         var commands = links.Where(o => o.ObjectId != 0);
@@ -310,7 +310,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                         if (!links.IsNullOrEmpty())
                         {
                             // The continue moves on to the next object, not the next link group.
-                            if (group.Key.Id == mainGroupId && context.ParameterGroup.IsAccessEnabled() && !context.ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.LinkRemoveValidation, group, dataObject.Key.Id, context.ParameterGroup.Key.Id, out AllowedObjectInfo _))
+                            if (group.Key.Id == mainGroupId && context.ParameterGroup.IsAccessEnabled() && !context.ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.LinkRemove, group, dataObject.Key.Id, context.ParameterGroup.Key.Id, out AllowedObjectInfo _))
                                 continue;
 
                             var commands = links.Where(o => o.ObjectId != 0);

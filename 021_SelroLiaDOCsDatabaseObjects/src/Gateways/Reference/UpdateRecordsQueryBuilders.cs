@@ -108,7 +108,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 						if (parameterGroup.GroupType == ParameterGroupType.Reference && !accessGateway.IsCommandAllowed(AccessCommandId.ObjectChangeClass, groupId, id, out _))
 						{
 							string message = string.Format(Resources.Strings.Messages.NoRightsToChangeClass, referenceGateway.Group.Caption);
-							throw Fault.Build(FaultType.InsufficientRightsToRemote, message, message);
+							throw Fault.Build(FaultType.ChangeReferenceObjectClassDeniedError, message, message);
 						}
 
 						// Удаляем данные групп старого класса, которых нет у нового класса
@@ -165,11 +165,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 						// New objects skip the modify-right check. The non-short-circuit & still
 						// calls IsCommandAllowed for them, but its result is then ignored.
-						if (data.ObjectState != ReferenceDataObject.States.New & !accessGateway.IsCommandAllowed(AccessCommandId.ModifyObjects, masterGroup, rootId, out _))
+						if (data.ObjectState != ReferenceDataObject.States.New & !accessGateway.IsCommandAllowed(AccessCommandId.ObjectEdit, masterGroup, rootId, out _))
 						{
 							LogChangeReferenceObjectDenied(userId, hostId, masterGroup.Key.Guid, rootId);
 							string message = string.Format(ServerResources.Strings.Texts.NoRightsToEditObject, id, referenceGateway.Group.Caption);
-							throw Fault.Build(FaultType.FunctionDenied, message, message);
+							throw Fault.Build(FaultType.ChangeReferenceObjectDeniedError, message, message);
 						}
 					}
 
@@ -332,7 +332,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 						// Once allowedUpdate holds a value from an earlier group, later groups
 						// take true without checking again; only the first object-list group for
 						// an existing object queries the access gateway.
-						allowedUpdate = (!isObjectListGroup || allowedUpdate.HasValue || accessGateway.IsCommandAllowed(AccessCommandId.ModifyObjects, masterGroup, rootId, out _));
+						allowedUpdate = (!isObjectListGroup || allowedUpdate.HasValue || accessGateway.IsCommandAllowed(AccessCommandId.ObjectEdit, masterGroup, rootId, out _));
 					}
 
 					List<ReferenceDataObject> linkedObjects = dataObject.GetLinkedObjects(group.Key.Id);
@@ -372,7 +372,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 								{
 									LogChangeReferenceObjectDenied(userId, hostId, group.Key.Guid, id);
 									string message = string.Format(ServerResources.Strings.Texts.NoRightsToEditObject, id, group.Caption);
-									throw Fault.Build(FaultType.FunctionDenied, message, message);
+									throw Fault.Build(FaultType.ChangeReferenceObjectDeniedError, message, message);
 								}
 
 								// обнуляем identity
@@ -385,7 +385,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 								{
 									LogChangeReferenceObjectDenied(userId, hostId, group.Key.Guid, id);
 									string message = string.Format(ServerResources.Strings.Texts.NoRightsToEditObject, id, group.Caption);
-									throw Fault.Build(FaultType.FunctionDenied, message, message);
+									throw Fault.Build(FaultType.ChangeReferenceObjectDeniedError, message, message);
 								}
 
 								// Existing sub-rows are updated recursively as objects of the
@@ -420,7 +420,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 						{
 							LogChangeReferenceObjectDenied(userId, hostId, group.Key.Guid, id);
 							string message = string.Format(ServerResources.Strings.Texts.NoRightsToEditObject, id, group.Caption);
-							throw Fault.Build(FaultType.FunctionDenied, message, message);
+							throw Fault.Build(FaultType.ChangeReferenceObjectDeniedError, message, message);
 						}
 
 						// Deleted ids are handled in chunks no larger than the database's
@@ -698,11 +698,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					if (masterGroup.CheckAccess == 0 && tempObjectData.DataObject.DesignContextId == 0 && !context.ParameterGroup.IsObjectsInstancesImpl)
 						rootId = 0;
 
-					if (context.ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.ModifyObjects, masterGroup, rootId, out AllowedObjectInfo accessInfo) == false)
+					if (context.ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectEdit, masterGroup, rootId, out AllowedObjectInfo accessInfo) == false)
 					{
 						LogChangeReferenceObjectDenied(context.ReferenceGateway.Session.UserId, context.ReferenceGateway.Session.HostId, context.ParameterGroup.Key.Guid, tempObjectData.DataObject.Key.Id);
 						string message = string.Format(ServerResources.Strings.Texts.NoRightsToEditObject, tempObjectData.DataObject.Key.Id, context.ParameterGroup.Caption);
-						throw Fault.Build(FaultType.FunctionDenied, message, message);
+						throw Fault.Build(FaultType.ChangeReferenceObjectDeniedError, message, message);
 					}
 					// The on-behalf-of and credential values returned by the access check are
 					// copied to the object only when the master table has a credential column.

@@ -91,7 +91,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 						if( !adding &&
 							gateway.HierarchyGroup.Key.Id == mainGroupId &&
 							linkGroup.IsAccessEnabled() &&
-							!accessGateway.IsCommandAllowed( AccessCommandId.ModifyLink, gateway.HierarchyGroup, hierarchyLink.Id, linkGroup.Key.Id, out _ ) )
+							!accessGateway.IsCommandAllowed( AccessCommandId.ObjectCreateHierarchyLink, gateway.HierarchyGroup, hierarchyLink.Id, linkGroup.Key.Id, out _ ) )
 						{
 							continue;
 						}
@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 							// silently dropped.
 							if( gateway.HierarchyGroup.Key.Id != mainGroupId ||
 								!linkGroup.IsAccessEnabled() ||
-								accessGateway.IsCommandAllowed( AccessCommandId.DeleteLink, gateway.HierarchyGroup, hierarchyLink.Id, linkGroup.Key.Id, out _ ) )
+								accessGateway.IsCommandAllowed( AccessCommandId.ObjectDeleteHierarchyLink, gateway.HierarchyGroup, hierarchyLink.Id, linkGroup.Key.Id, out _ ) )
 							{
 								foreach( int id in deletedLinks.Where( id => id != 0 ) )
 								{

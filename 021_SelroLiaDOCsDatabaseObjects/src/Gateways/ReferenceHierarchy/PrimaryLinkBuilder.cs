@@ -56,7 +56,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy {
 
 		public static bool ChangePrimaryLink(ComplexHierarchyReferenceGateway gateway, int objectId, Guid mainLinkGuid, bool checkAccess = true) {
 			using (var session = new DatabaseSession(gateway.Database, _firstUseTransaction)) {
-				if (checkAccess && !gateway.AccessGateway.IsCommandAllowed(AccessCommandId.Modify, gateway.MasterGroup.Key.Id, objectId, out var _)) {
+				if (checkAccess && !gateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectEdit, gateway.MasterGroup.Key.Id, objectId, out var _)) {
 					LogChangeReferenceObjectDenied(gateway.Session.UserId, gateway.Session.HostId, gateway.MasterGroup.Key.Guid, objectId);
 					string exceptionMessage = string.Format(Strings.Texts.NoRightsToEditObject, objectId, gateway.MasterGroup.Caption);
 					throw Fault.Build(FaultType.AccessDenied, exceptionMessage, exceptionMessage);
@@ -130,7 +130,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy {
 			// whole call with nothing updated. Each refusal is logged before the fault is thrown.
 			if (checkAccess) {
 				foreach (int objectId in defaultPrimaryLinks.Keys) {
-					if (!gateway.AccessGateway.IsCommandAllowed(AccessCommandId.Modify, gateway.MasterGroup.Key.Id, objectId, out _)) {
+					if (!gateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectEdit, gateway.MasterGroup.Key.Id, objectId, out _)) {
 						LogChangeReferenceObjectDenied(gateway.Session.UserId, gateway.Session.HostId, gateway.MasterGroup.Key.Guid, objectId);
 						string exceptionMessage = string.Format(Strings.Texts.NoRightsToEditObject, objectId, gateway.MasterGroup.Caption);
 						throw Fault.Build(FaultType.AccessDenied, exceptionMessage, exceptionMessage);

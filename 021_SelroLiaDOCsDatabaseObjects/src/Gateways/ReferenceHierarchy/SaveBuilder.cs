@@ -617,7 +617,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             // a removed link; with one, the design context needs full view rights.
             if (designContextId == 0)
             {
-                accessCommand = link.Deleted ? AccessCommandId.Delete : AccessCommandId.Update;
+                accessCommand = link.Deleted ? AccessCommandId.ObjectDelete : AccessCommandId.ObjectEdit;
                 if (!gateway.AccessGateway.IsCommandAllowed(accessCommand, masterGroupId, link.ParentId, out allowedObjectInfo))
                 {
                     // The denial is logged before the fault is thrown, so it is recorded even
@@ -631,17 +631,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                         : link.ParentId.ToString();
 
                     var message = string.Format(Strings.Texts.NoRightsToEditStructureOfObject, parentObjectName);
-                    throw Fault.Build(FaultType.NoRights, message, message);
+                    throw Fault.Build(FaultType.ChangeReferenceObjectDeniedError, message, message);
                 }
             }
             else
             {
                 var designContextsGroup = ParameterGroupCache.Get(SystemParameterGroups.DesignContexts);
-                if (!gateway.AccessGateway.IsCommandAllowed(AccessCommandId.ViewFull, designContextsGroup.Key.Id, designContextId, out allowedObjectInfo))
+                if (!gateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectRead, designContextsGroup.Key.Id, designContextId, out allowedObjectInfo))
                 {
                     LogChangeReferenceObjectDenied(gateway.Session.UserId, gateway.Session.HostId, designContextsGroup.Key.Guid, designContextId);
                     var message = string.Format(Strings.Texts.NoRightsToEditObject, designContextId, designContextsGroup.Caption);
-                    throw Fault.Build(FaultType.NoRights, message, message);
+                    throw Fault.Build(FaultType.ChangeReferenceObjectDeniedError, message, message);
                 }
             }
         }

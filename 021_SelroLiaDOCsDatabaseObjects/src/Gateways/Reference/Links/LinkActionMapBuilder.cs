@@ -115,7 +115,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
             // Access is checked only when replacing links on the main group with access control
             // enabled. Adding mode, other groups, and groups with access disabled always pass.
             return adding || ownerGroup.Key.Id != mainGroupId || linkGroup.IsAccessDisabled() ||
-                gateway.IsCommandAllowed(AccessCommandId.ReferenceLinkCreateEntry, ownerGroup, objectId, linkGroup.Key.Id, out _);
+                gateway.IsCommandAllowed(AccessCommandId.LinkAdd, ownerGroup, objectId, linkGroup.Key.Id, out _);
         }
 
         public static bool CheckRemoveAccess(AccessGateway gateway, ParameterGroup ownerGroup, ParameterGroup linkGroup, int mainGroupId, int objectId)
@@ -123,7 +123,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
             // Same rule as for adding, but it always applies when removing, since there is no
             // adding bypass.
             return ownerGroup.Key.Id != mainGroupId || linkGroup.IsAccessDisabled() ||
-                   gateway.IsCommandAllowed(AccessCommandId.ReferenceLinkDeleteEntry, ownerGroup, objectId, linkGroup.Key.Id, out _);
+                   gateway.IsCommandAllowed(AccessCommandId.LinkRemove, ownerGroup, objectId, linkGroup.Key.Id, out _);
         }
     }
 }

@@ -252,7 +252,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Remarks
                         // caption of the gateway's own group, not the group of the refused record.
                         var message =
                             string.Format(Texts.NoRightsToEditRemarkObject, gateway.Group.Caption);
-                        throw Fault.Build(FaultType.ActionDenied, message, message);
+                        throw Fault.Build(FaultType.EditingObjectRemarksDeniedError, message, message);
                     }
                 }
             }
