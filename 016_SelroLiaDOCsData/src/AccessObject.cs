@@ -308,5 +308,11 @@ namespace SelroLia.DOCs.Data
 			return true;
 
 		}
+
+		/// <summary>
+		/// A copy of the entry for the same item (InheritedFrom is worked out again), so a caller may
+		/// change the copy without touching the cached source.
+		/// </summary>
+		public static AccessObject Get(AccessObject accessObject) => new AccessObject(accessObject, accessObject.ForObject);
 	}
 }

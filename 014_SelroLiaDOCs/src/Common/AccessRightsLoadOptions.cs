@@ -17,6 +17,16 @@ namespace SelroLia.DOCs.Common
         [EnumMember] WithoutAllUsers = 8,
         [EnumMember] WithoutStages = 16,
         [EnumMember] CredentialsMode = 32,
-        [EnumMember] OnlyActual = 64
+        [EnumMember] OnlyActual = 64,
+        [EnumMember] IncludePartiallyActive = 128,
+        [EnumMember] DirectAccessRightsOnly = 256,
+        [EnumMember] NoObjectAccesses = 512,
+        [EnumMember] NoOwner = 1024,
+        [EnumMember] Objects = 2048,
+        [EnumMember] AllowedAccessTypeRights = 4096,
+        [EnumMember] IncludeHiddenAccessRights = 8192,
+        [EnumMember] UseAccessDirection = 16384,
+        [EnumMember] DeleteRestrictionDirection = 32768,
+        [EnumMember] ConsiderUserGroupsObjectRestrictionState = 65536
     }
 }

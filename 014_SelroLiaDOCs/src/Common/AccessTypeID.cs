@@ -16,6 +16,12 @@ namespace SelroLia.DOCs.Common
         [EnumMember] LinkedObjects = 5,
         [EnumMember] Owner = 7,
         [EnumMember] Stage = 8,
-        [EnumMember] LinkedStage = 9
+        [EnumMember] LinkedStage = 9,
+        // Request kinds and rights kinds of the rights loader and of the default and imported rights.
+        [EnumMember] AllChildren = 10,
+        [EnumMember] Deny = 11,
+        [EnumMember] Allow = 12,
+        [EnumMember] TimeCards = 13,
+        [EnumMember] DocumentsApi = 14
     }
 }

@@ -140,7 +140,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 						case AccessTypeID.Object:
 							return Owner.CachedReferenceObjectAccessRightsLifeTime;
 
-						case AccessTypeID.LifeCycleStage:
+						case AccessTypeID.Stage:
 							return Owner.CachedStageAccessRightsLifeTime;
 
 						default:
@@ -261,7 +261,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 
 		public void AddOrReplaceAllReferenceAccessRights(int referenceId, ClientSessionData session, bool currentUser, IEnumerable<int> userOrGroupIds, AccessRightsLoadOptions options, AccessRights accessRights)
 		{
-			AddOrReplaceAccessRights(new AccessRightsKey(referenceId, 0, -1, AccessTypeID.Folder, GetUserGroupsKey(session, currentUser, userOrGroupIds), options), accessRights);
+			AddOrReplaceAccessRights(new AccessRightsKey(referenceId, 0, -1, AccessTypeID.Reference, GetUserGroupsKey(session, currentUser, userOrGroupIds), options), accessRights);
 		}
 
 		public void AddOrReplaceReferenceAccessRights(int referenceId, ClientSessionData session, bool currentUser, IEnumerable<int> userOrGroupIds, AccessRightsLoadOptions options, AccessRights accessRights)
@@ -283,7 +283,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 
 		public void AddOrReplaceStageAccessRights(int stageId, ClientSessionData session, bool currentUser, IEnumerable<int> userOrGroupIds, AccessRightsLoadOptions options, AccessRights accessRights)
 		{
-			AddOrReplaceAccessRights(new AccessRightsKey(0, 0, stageId, AccessTypeID.LifeCycleStage, GetUserGroupsKey(session, currentUser, userOrGroupIds), options), accessRights);
+			AddOrReplaceAccessRights(new AccessRightsKey(0, 0, stageId, AccessTypeID.Stage, GetUserGroupsKey(session, currentUser, userOrGroupIds), options), accessRights);
 		}
 
 		public AccessRights GetSystemAccessRights(ClientSessionData session, bool currentUser, IEnumerable<int> userOrGroupIds, AccessRightsLoadOptions options)
@@ -293,7 +293,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 
 		public AccessRights GetAllReferenceAccessRights(int referenceId, ClientSessionData session, bool currentUser, IEnumerable<int> userOrGroupIds, AccessRightsLoadOptions options)
 		{
-			return GetAccessRights(new AccessRightsKey(referenceId, 0, -1, AccessTypeID.Folder, GetUserGroupsKey(session, currentUser, userOrGroupIds), options));
+			return GetAccessRights(new AccessRightsKey(referenceId, 0, -1, AccessTypeID.Reference, GetUserGroupsKey(session, currentUser, userOrGroupIds), options));
 		}
 
 		public AccessRights GetReferenceAccessRights(int referenceId, ClientSessionData session, bool currentUser, IEnumerable<int> userOrGroupIds, AccessRightsLoadOptions options)
@@ -313,7 +313,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 
 		public AccessRights GetStageAccessRights(int stageId, ClientSessionData session, bool currentUser, IEnumerable<int> userOrGroupIds, AccessRightsLoadOptions options)
 		{
-			return GetAccessRights(new AccessRightsKey(0, 0, stageId, AccessTypeID.LifeCycleStage, GetUserGroupsKey(session, currentUser, userOrGroupIds), options));
+			return GetAccessRights(new AccessRightsKey(0, 0, stageId, AccessTypeID.Stage, GetUserGroupsKey(session, currentUser, userOrGroupIds), options));
 		}
 
 		/// <summary>

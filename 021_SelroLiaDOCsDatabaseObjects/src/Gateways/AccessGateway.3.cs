@@ -321,7 +321,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // Without a directory, only the user's global rights are loaded, with reference and
             // object ids of 0.
-            var accessResponses = GetAccess(new[] { new AccessInfoRequest(0, 0, AccessTypeID.Global, false) }, true, AccessRightsLoadOptions.None, null);
+            var accessResponses = GetAccess(new[] { new AccessInfoRequest(0, 0, AccessTypeID.All, false) }, true, AccessRightsLoadOptions.None, null);
             if (!accessResponses.IsNullOrEmpty())
             {
                 var userGroupIds = accessResponses.SelectMany(x => x.AccessRights.Groups).Select(x => ((PrimaryKey)x.Key).Id);

@@ -192,16 +192,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var isStageReference = objectInfo.ObjectId == 0 && objectInfo.StageId > 0 && !isRef;
             var isInheriting = objectInfo.ObjectId != objectInfo.AccessObjectId;
 
-            var accessTypes = new List< AccessTypeID >() { AccessTypeID.Administrator };
+            var accessTypes = new List< AccessTypeID >() { AccessTypeID.System };
             // A record whose ObjectId differs from its AccessObjectId takes Inherited rows.
             // Otherwise it takes Inheritor rows. With options equal to exactly Edit, a
             // non-inheriting record also gets Inherited rows.
-            var accessDirections = new HashSet< AccessDirection >() { AccessDirection.My, isInheriting ? AccessDirection.Inherited : AccessDirection.Inheritor };
+            var accessDirections = new HashSet< AccessDirection >() { AccessDirection.Default, isInheriting ? AccessDirection.Children : AccessDirection.Entity };
             // This is an equality test, not HasFlag, so Edit combined with any other flag does not
             // add Inherited.
-            if( !isInheriting && options == AccessRightsLoadOptions.Edit )
+            if( !isInheriting && options == AccessRightsLoadOptions.EditorMode )
             {
-                accessDirections.Add( AccessDirection.Inherited );
+                accessDirections.Add( AccessDirection.Children );
             }
 
             var virtualPrimaryKey = _defaultOwnerPrimaryKey;
@@ -209,14 +209,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             List< AccessObject > result;
             switch( objectInfo.AccessTypeID )
             {
-                case AccessTypeID.Access:
+                case AccessTypeID.All:
                     {
-                        var exclude = new List<int> { (int)AccessTypeID.Inherited };
+                        var exclude = new List<int> { (int)AccessTypeID.LinkedObjects };
                         // References, reference roots and stages also leave out Temp rights,
                         // because those hold owner rights.
                         if(isRootRef || isStageReference || isRef)
                         {
-                            exclude.Add( (int)AccessTypeID.Temp );
+                            exclude.Add( (int)AccessTypeID.Owner );
                         }
                         result = accessObjectsTemplate
                             .Where(x => exclude.Contains((int)x.AccessTypeID) == false )
@@ -274,7 +274,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                         foreach( var linkedObject in objectInfo.LinkedObjects )
                         {
-                            var linkedObjectDirections = new List<AccessDirection>() { AccessDirection.My, linkedObject.ObjectId == linkedObject.AccessObjectId ? AccessDirection.Inheritor : AccessDirection.Inherited };
+                            var linkedObjectDirections = new List<AccessDirection>() { AccessDirection.Default, linkedObject.ObjectId == linkedObject.AccessObjectId ? AccessDirection.Entity : AccessDirection.Children };
                             if (tt.Any(x => linkedObjectDirections.Contains(x.AccessDirection)))
                             {
                                 continue;
@@ -295,7 +295,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                                         // xAccessObjectID.
                                         tt.Add(new AccessObject(linkedAccess, currentObjectKey)
                                         {
-                                            AccessTypeID = AccessTypeID.Inherited,
+                                            AccessTypeID = AccessTypeID.LinkedObjects,
                                             xReferenceID = linkedAccess.ReferenceID,
                                             xAccessObjectID = linkedAccess.ObjectID,
                                             InheritedFrom = AccessInheritedFrom.Reference,
@@ -307,7 +307,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         }
                     }
 
-                    if(options.HasFlag(AccessRightsLoadOptions.NoStage) == false )
+                    if(options.HasFlag(AccessRightsLoadOptions.WithoutStages) == false )
                     {
                         // Key (0, 0) holds stage rights. It is read only for records with a
                         // positive StageId, and never under NoStage.
@@ -325,11 +325,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 {
                     var stageObjectKey = new ObjectKey( 0, 0 );
                     result = templates.TryGetValue( stageObjectKey, out var rights )
-                        ? ( rights.Where( x => x.AccessTypeID == AccessTypeID.Access ).Select( AccessObject.Get ).ToList() )
+                        ? ( rights.Where( x => x.AccessTypeID == AccessTypeID.All ).Select( AccessObject.Get ).ToList() )
                         : new List< AccessObject >();
                     break;
                 }
-                case AccessTypeID.Temp:
+                case AccessTypeID.Owner:
                 {
                     result = accessObjectsTemplate.Where( TestStageAccessObject ).ToList();
                     break;
@@ -348,7 +348,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
         private static List<AccessObject> GetOwnerAccessesFromTemplates( ObjectKey currentObjectKey, AccessInfo objectInfo, IReadOnlyCollection< int > currentUserIds, Dictionary< ObjectKey, HashSet< AccessObject > > templates, AccessRightsLoadOptions options )
         {
-            var isEditMode = options.HasFlag( AccessRightsLoadOptions.Edit );
+            var isEditMode = options.HasFlag( AccessRightsLoadOptions.EditorMode );
 
             // A record with no positive owner gets no owner rights. A null return makes the caller
             // add nothing.
@@ -359,7 +359,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 // In edit mode every Temp right with a negative key on the object is returned.
                 // Otherwise only those held by one of currentUserIds are returned.
-                ownerAccesses = obj.Where(x => x.AccessTypeID == AccessTypeID.Temp && x.PrimaryKey < 0 && (isEditMode || currentUserIds.Contains(x.UserId))).ToList();
+                ownerAccesses = obj.Where(x => x.AccessTypeID == AccessTypeID.Owner && x.PrimaryKey < 0 && (isEditMode || currentUserIds.Contains(x.UserId))).ToList();
             }
             else
             {
@@ -374,7 +374,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 if (templates.TryGetValue(referenceObjectKey, out var root))
                 {
-                    var rootAccess = root.FirstOrDefault(x => x.ReferenceID == objectInfo.ReferenceId && x.ObjectID == 0 && x.AccessTypeID == AccessTypeID.Temp );
+                    var rootAccess = root.FirstOrDefault(x => x.ReferenceID == objectInfo.ReferenceId && x.ObjectID == 0 && x.AccessTypeID == AccessTypeID.Owner );
                     if (rootAccess != null)
                     {
                         var obx = new AccessObject(rootAccess, currentObjectKey) {UserId = objectInfo.ObjectOwnerId};

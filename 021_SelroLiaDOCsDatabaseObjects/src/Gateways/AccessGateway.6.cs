@@ -332,7 +332,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         StageId = 0,
                         LinkId = 0,
                         GroupId = (int)_objectEditDeniedGroupId,
-                        AccessDirection = AccessDirection.Target,
+                        AccessDirection = AccessDirection.Entity,
                         xReferenceAuthorGroupID = 0,
                         xReferenceID = 0,
                         xAccessObjectID = 0,

@@ -109,7 +109,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // For group-type rights the group id is left out of the match, so a second group
                 // right on the same object and user counts as a duplicate even when the group
                 // differs.
-                if (accessTypeId != AccessTypeID.Group)
+                if (accessTypeId != AccessTypeID.Object)
                     join.On.AddTermEquals("j", Fields.xAccessRights.AccessGroupID, "u", Fields.xAccessRights.AccessGroupID);
                 join.On.AddTermEquals("j", Fields.xAccessRights.StageID, "u", Fields.xAccessRights.StageID);
                 join.On.AddTermEquals("j", Fields.xAccessRights.LinkID, "u", Fields.xAccessRights.LinkID);
@@ -384,18 +384,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             var accessTypeId = AccessTypeID.Stage;
 
-            if (referenceId != 0 || accessObject.AccessTypeID == AccessTypeID.User)
-                accessTypeId = AccessTypeID.User;
-            if (objectId != 0 || accessObject.AccessTypeID == AccessTypeID.Group)
-                accessTypeId = AccessTypeID.Group;
+            if (referenceId != 0 || accessObject.AccessTypeID == AccessTypeID.Reference)
+                accessTypeId = AccessTypeID.Reference;
+            if (objectId != 0 || accessObject.AccessTypeID == AccessTypeID.Object)
+                accessTypeId = AccessTypeID.Object;
             if (accessObject.LinkId != 0)
                 accessTypeId = AccessTypeID.Link;
 
             if (objectId == 0 && accessObject.LinkId == 0 && stageId != 0)
             {
-                accessTypeId = AccessTypeID.Group;
+                accessTypeId = AccessTypeID.Object;
             }
-            if (accessObject.AccessTypeID == AccessTypeID.CreatorOfChildObjects)
+            if (accessObject.AccessTypeID == AccessTypeID.Owner)
             {
                 accessTypeId = accessObject.AccessTypeID;
             }

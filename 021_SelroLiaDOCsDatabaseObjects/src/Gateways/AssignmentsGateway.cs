@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// Only the integer parameter is loaded for the record.
 				dataLoadSettings.LoadParameters.Parameters.Add(paramInfoIntValue.Key.Id);
 
-				var globalParamNumber = groupRecordGateway.GetRecord(_globalParamNumber, dataLoadSettings, true, AccessRightsMode.Assign);
+				var globalParamNumber = groupRecordGateway.GetRecord(_globalParamNumber, dataLoadSettings, true, SelroLia.DOCs.DatabaseObjects.AccessRightsMode.None);
 
 				if (globalParamNumber == null)
 				{

@@ -504,7 +504,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var credentialTargetType = CredentialTargetTypes.System;
 
 			// Access type None is always System, whatever the ids.
-			if (accessTypeID == AccessTypeID.None)
+			if (accessTypeID == AccessTypeID.All)
 				return credentialTargetType;
 
 			if (referenceId != 0 || accessTypeID == AccessTypeID.Reference)

@@ -285,7 +285,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					objectsIds.ToArray(),
 					settings,
 					false,
-					AccessRightsMode.MoveNext)
+					SelroLia.DOCs.DatabaseObjects.AccessRightsMode.CheckRights)
 				.GetObjects();
 
 			foreach (ParameterGroup linkGroup in ReferenceLinkGroups.Where(l =>

@@ -216,7 +216,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				// Master rights mode is used, so originals the user cannot see still count when
 				// looking for conflicts.
-				var objects = ReferenceGateway.GetRecords(objectGuids, new DataLoadSettings(), false, AccessRightsMode.Master).GetObjects();
+				var objects = ReferenceGateway.GetRecords(objectGuids, new DataLoadSettings(), false, SelroLia.DOCs.DatabaseObjects.AccessRightsMode.None).GetObjects();
 
 				if (objects.Any())
 				{

@@ -143,7 +143,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								parameterGroup,
 								info.GetGroupObjects(groupId, true),
 								0,
-								AccessTypeID.ObjectCheckOut);
+								AccessTypeID.Object);
 
 						objectConstraintIds.AddRange(allowedObjectsInfo.Select(allowedObject => allowedObject.ObjectId));
 						if (objectConstraintIds.Count > 0 && !parentChildMap.ContainsKey(groupId))
@@ -656,7 +656,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							var canCopySignatures = accessGateway.IsCommandAllowed(AccessCommandId.ObjectRead, masterParameterGroup.Key.Id, 0, out var _);
 							var isReferenceAccessEnabled = masterParameterGroup.IsAccessEnabled();
 							var canSetSignaturesNotActual = !isReferenceAccessEnabled || canCopySignatures;
-							var signedObjects = accessGateway.GetAllowedObjects(AccessCommandId.ObjectRead, masterParameterGroup, objectIdsPart, 0, AccessTypeID.ObjectCheckOut)
+							var signedObjects = accessGateway.GetAllowedObjects(AccessCommandId.ObjectRead, masterParameterGroup, objectIdsPart, 0, AccessTypeID.Object)
 								.Select(allowedObject => allowedObject.ObjectId);
 							CopySignatures(
 								checkOutParameters,

@@ -190,7 +190,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									group,
 									objectIdsSegment,
 									0,
-									AccessTypeID.Deleted);
+									AccessTypeID.Object);
 								if (allowedObjects.IsNullOrEmpty())
 								{
 									continue;

@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 // The key is built from the numeric id alone, with an empty guid.
                 SelroLia.DOCs.Data.GuidKey objectKey = new GuidKey(objectId, Guid.Empty);
-                ReferenceDataObject setRow = referenceGateway.GetRecord(objectKey, loadSettings, false, AccessRightsMode.ReadWithOfflines);
+                ReferenceDataObject setRow = referenceGateway.GetRecord(objectKey, loadSettings, false, SelroLia.DOCs.DatabaseObjects.AccessRightsMode.CheckRights);
                 // Objects that cannot be read, for example because a parent is deleted, are left
                 // out of the result.
                 if (setRow != null)

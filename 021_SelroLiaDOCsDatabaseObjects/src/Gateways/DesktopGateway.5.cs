@@ -80,7 +80,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					{
 						// Фильтрация доступных для удаления объектов
 						var allowedObjects = accessGateway.GetAllowedObjects(AccessCommandId.ObjectDelete, processedParameterGroup, deletedObjectsPk,
-							0, AccessTypeID.Delete, throwAccessDenied: false);
+							0, AccessTypeID.Object, throwAccessDenied: false);
 						objectsToRemoveFromBin.AddRange(allowedObjects.Select(allowedObject => allowedObject.ObjectId));
 
 						// Протоколируем случаи отказа в доступе
@@ -174,7 +174,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									foreach (int objectId in delObjectKeys)
 									{
 										var key = new GuidKey(objectId, Guid.Empty);
-										var record = referenceGateway.GetRecord(key, dataLoadSettings, false, AccessRightsMode.FromService, null);
+										var record = referenceGateway.GetRecord(key, dataLoadSettings, false, SelroLia.DOCs.DatabaseObjects.AccessRightsMode.None, null);
 
 										deletedObjects.Add(record);
 									}

@@ -157,7 +157,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                         // Objects outside the user's Modify permission are dropped, and a segment
                         // with none left is skipped before building any query.
-                        var allowedObjects = accessGateway.GetAllowedObjects(AccessCommandId.ObjectEdit, group, objectIds, 0, AccessTypeID.Modify, false);
+                        var allowedObjects = accessGateway.GetAllowedObjects(AccessCommandId.ObjectEdit, group, objectIds, 0, AccessTypeID.Object, false);
                         if (allowedObjects.Count == 0)
                         {
                             continue;

@@ -245,7 +245,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				};
 
 				var linkedIdsValue = instancesMappingDictionary.Keys;
-				var instanceReferenceObjectCollection = InstanceReferenceGateway.GetRecords(linkedIdsValue, dataLoadSettings, false, AccessRightsMode.None);
+				var instanceReferenceObjectCollection = InstanceReferenceGateway.GetRecords(linkedIdsValue, dataLoadSettings, false, SelroLia.DOCs.DatabaseObjects.AccessRightsMode.None);
 
 				// Every id in instancesMappingDictionary comes from the instance group, so each
 				// returned record is expected to have a matching entry; an unknown id would throw

@@ -161,18 +161,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // The subqueries refer to _tableParameterGroupsAlias rather than the caller's alias,
             // so the outer query must use that alias for the correlation to match.
-            var accessDirectionQuery = CreateAccessDirectionQuery(_tableParameterGroupsAlias, AccessDirection.Allow);
+            var accessDirectionQuery = CreateAccessDirectionQuery(_tableParameterGroupsAlias, AccessDirection.Entity);
 
-            var grantDeniedQuery = CreateAccessDirectionQuery(_tableParameterGroupsAlias, AccessDirection.Deny);
+            var grantDeniedQuery = CreateAccessDirectionQuery(_tableParameterGroupsAlias, AccessDirection.Children);
 
             var grantAccessCase = CaseFieldBuilder.BuildTemplate(query, Fields.AccessRightsCache.arc_AccessDirection.EnumToString())
                                                   .When(new OneOfTerm(accessDirectionQuery) { ExistsInSelect = true }, true)
-                                                  .Then((int)AccessDirection.Allow, false);
+                                                  .Then((int)AccessDirection.Entity, false);
 
             query.AddCaseField(grantAccessCase
                                    .When(new OneOfTerm(grantDeniedQuery) { ExistsInSelect = true }, true)
-                                   .Then((int)AccessDirection.Deny, false)
-                                   .Else((int)AccessDirection.GrantWithInheritance, false));
+                                   .Then((int)AccessDirection.Children, false)
+                                   .Else((int)AccessDirection.Default, false));
 
             AddFieldOrder(query, Fields.AccessRightsCache.arc_AccessDirection, fieldsOrders);
 

@@ -1264,7 +1264,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if ( !gw.IsCommandAllowed( AccessCommandId.ObjectRead, masterGroup.Key.Id, workObjectId, out AllowedObjectInfo obj ) )
 			{
 				AccessesLogRecord logRecord = new AccessesLogRecord(
-					AccessesLogEventType.Data_read_access_denied, Session.UserId, Session.HostId, group.Key.Guid, objectId );
+					SelroLia.DOCs.Data.Logging.AccessesLog.AccessesLogEventType.ReadReferenceObjectDenied, Session.UserId, Session.HostId, group.Key.Guid, objectId );
 
 				WriterAccessesLogRecord logRecordWriter = new WriterAccessesLogRecord();
 				logRecordWriter.WriteLogRecord( logRecord );
@@ -1280,7 +1280,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				return;
 
 			AccessGateway gw = new AccessGateway(this);
-			var obj = gw.GetAllowedObjectsForUser(AccessCommandId.ObjectRead, signature.ReferenceId, new[] { signature.ObjectId }, signature.UserId, AccessTypeID.Execute).FirstOrDefault(x => x.ObjectId == signature.ObjectId);
+			var obj = gw.GetAllowedObjectsForUser(AccessCommandId.ObjectRead, signature.ReferenceId, new[] { signature.ObjectId }, signature.UserId, AccessTypeID.Object).FirstOrDefault(x => x.ObjectId == signature.ObjectId);
 			if (obj == null)
 				return;
 

@@ -2351,11 +2351,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
       {
         accesses.Add(new AccessObject
         {
-          AccessDirection = AccessDirection.Positive | AccessDirection.Negative,
-          AccessTypeID = AccessTypeID.User,
+          AccessDirection = AccessDirection.Default,
+          AccessTypeID = AccessTypeID.Reference,
           GroupGuid = group.Key.Guid,
           GroupId = group.Key.Id,
-          InheritedFrom = AccessInheritedFrom.None,
+          InheritedFrom = AccessInheritedFrom.Own,
           UserId = userId,
         });
       }

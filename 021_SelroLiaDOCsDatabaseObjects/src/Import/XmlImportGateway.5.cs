@@ -242,9 +242,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 					}
 
 					oldObjectsAccessObjects = oldReferenceAccessObjects.Where(a => a.AccessTypeID == AccessTypeID.Reference).ToList();
-					oldGroupsAccessObjects = oldReferenceAccessObjects.Where(a => a.AccessTypeID == AccessTypeID.ReferenceLink).ToList();
+					oldGroupsAccessObjects = oldReferenceAccessObjects.Where(a => a.AccessTypeID == AccessTypeID.Link).ToList();
 
-					newGroupsAccessObjects = oldReferenceAccessObjects.Where(a => a.AccessTypeID == AccessTypeID.ObjectLink).ToList();
+					newGroupsAccessObjects = oldReferenceAccessObjects.Where(a => a.AccessTypeID == AccessTypeID.LinkedObjects).ToList();
 
 					// Accesses are split by LinkId: a positive id is a link-group access, zero or
 					// less is an access on the reference or one of its objects.
@@ -278,7 +278,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 									AccessObject newAccess = newGroupsAccessObjects.FirstOrDefault(a => a.LinkId == newLinkId.Value && a.UserId == newUserId.Value);
 									if (newAccess == null)
 									{
-										newAccess = new AccessObject { AccessTypeID = AccessTypeID.ObjectLink, GroupId = newGroupId.Value, LinkId = newLinkId.Value, UserId = newUserId.Value };
+										newAccess = new AccessObject { AccessTypeID = AccessTypeID.LinkedObjects, GroupId = newGroupId.Value, LinkId = newLinkId.Value, UserId = newUserId.Value };
 										newGroupsAccessObjects.Add(newAccess);
 										overwriteReferenceAccessObjects = true;
 									}
@@ -381,8 +381,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 										allowSetObjectAccess = (context.IsSetupMode && !context.ExistingGroups.ContainsKey(oldReferenceGuid)) || addReferenceInfo;
 
 										// An unknown direction value falls back to Child.
-										AccessDirection direction = Enum.IsDefined(typeof(AccessDirection), access.AccessDirection) ? (AccessDirection)access.AccessDirection : AccessDirection.Child;
-										userAccess = new AccessObject { AccessTypeID = AccessTypeID.ReferenceLink, GroupId = newGroupId.Value, UserId = newUserId.Value, AccessDirection = direction };
+										AccessDirection direction = Enum.IsDefined(typeof(AccessDirection), access.AccessDirection) ? (AccessDirection)access.AccessDirection : AccessDirection.Children;
+										userAccess = new AccessObject { AccessTypeID = AccessTypeID.Link, GroupId = newGroupId.Value, UserId = newUserId.Value, AccessDirection = direction };
 
 										newObjectsAccessData.Add(userAccess);
 										oldGroupsAccessObjects.Add(userAccess);
@@ -406,7 +406,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 											{
 												allowSetObjectAccess = context.OverrideUserDefinedAccesses;
 
-												userAccess.AccessTypeID = AccessTypeID.ReferenceLink;
+												userAccess.AccessTypeID = AccessTypeID.Link;
 											}
 										}
 									}

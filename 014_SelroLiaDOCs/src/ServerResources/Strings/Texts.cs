@@ -671,5 +671,18 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string SignatureWithoutKeyCantBeDeleted => ResourceManager.GetString("SignatureWithoutKeyCantBeDeleted", Culture);
         public static string StructureTypesReferenceNotFound => ResourceManager.GetString("StructureTypesReferenceNotFound", Culture);
         public static string UserDialogs => ResourceManager.GetString("UserDialogs", Culture);
+        public static string AlternativeRepresentation => ResourceManager.GetString("AlternativeRepresentation", Culture);
+        public static string Connection => ResourceManager.GetString("Connection", Culture);
+        public static string DefaultNameParameterCaption => ResourceManager.GetString("DefaultNameParameterCaption", Culture);
+        public static string EmptyHostName => ResourceManager.GetString("EmptyHostName", Culture);
+        public static string FilePathParameterIsEmptyFormat => ResourceManager.GetString("FilePathParameterIsEmptyFormat", Culture);
+        public static string FilePathParameterNotFound => ResourceManager.GetString("FilePathParameterNotFound", Culture);
+        public static string HostNameNotSaved => ResourceManager.GetString("HostNameNotSaved", Culture);
+        public static string Instance => ResourceManager.GetString("Instance", Culture);
+        public static string InstanceAltRepGroupGuidParameterCaption => ResourceManager.GetString("InstanceAltRepGroupGuidParameterCaption", Culture);
+        public static string NoRightsToReadObject => ResourceManager.GetString("NoRightsToReadObject", Culture);
+        public static string SourceAltRepObjectInstance => ResourceManager.GetString("SourceAltRepObjectInstance", Culture);
+        public static string SourceStructureInstance => ResourceManager.GetString("SourceStructureInstance", Culture);
+        public static string TargetStructureInstance => ResourceManager.GetString("TargetStructureInstance", Culture);
     }
 }

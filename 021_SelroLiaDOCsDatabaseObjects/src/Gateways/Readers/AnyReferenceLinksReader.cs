@@ -91,7 +91,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 			_referenceGateway.AddAdditionalTerms(
 				mainGroup, _referenceGateway.Alias(mainGroup), query, query.Where, mainGroup.SupportsDesktop,
-				AccessRightsMode.Read, _loadSettings.Deleted, _loadSettings.States);
+				SelroLia.DOCs.DatabaseObjects.AccessRightsMode.Enabled, _loadSettings.Deleted, _loadSettings.States);
 
 			var digitalStructureName = GetDigitalStructureName(GroupIdCore);
 

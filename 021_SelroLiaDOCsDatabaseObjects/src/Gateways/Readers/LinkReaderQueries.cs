@@ -649,7 +649,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			var effectiveMasterIds = isAnyReferenceLink ? masterIds : linksQueue.Current;
 
 			if(linkGroup != null && linkGroup.IsLink && linkGroup.IsAccessEnabled())
-				masterIds = new AccessGateway(reader).GetAllowedObjects(AccessCommandId.LinkRead, group, masterIds, linkGroup.Key.Id, AccessTypeID.ExistingBrowse, false).Select(allowedObject => allowedObject.ObjectId).ToList();
+				masterIds = new AccessGateway(reader).GetAllowedObjects(AccessCommandId.LinkRead, group, masterIds, linkGroup.Key.Id, AccessTypeID.Object, false).Select(allowedObject => allowedObject.ObjectId).ToList();
 
 			if(effectiveMasterIds.Count == 0)
 			{

@@ -701,14 +701,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
         private static void LogCreateReferenceObjectDenied(int userId, int hostId, Guid groupId)
         {
             // Refused creations are logged with object id 0 because the object does not exist yet.
-            WriteToLog(new AccessesLogRecord(Data.Logging.AccessesLog.AccessesLogEventType.NoRightsToAddReferenceObject,
+            WriteToLog(new AccessesLogRecord(Data.Logging.AccessesLog.AccessesLogEventType.CreateReferenceObjectDenied,
                 userId, hostId, groupId, 0));
         }
 
         private static void LogChangeReferenceObjectDenied(int userId, int hostId, Guid groupId, int objectId)
         {
             WriteToLog(
-                new AccessesLogRecord(Data.Logging.AccessesLog.AccessesLogEventType.NoRightsToChangeReferenceObject,
+                new AccessesLogRecord(Data.Logging.AccessesLog.AccessesLogEventType.ChangeReferenceObjectDenied,
                     userId, hostId, groupId, objectId));
         }
 
