@@ -216,7 +216,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				// Master rights mode is used, so originals the user cannot see still count when
 				// looking for conflicts.
-				var objects = ReferenceGateway.GetRecords(objectGuids, new DataLoadSettings(), false, AccessRightsMode.Master).GetObjects();
+				var objects = ReferenceGateway.GetRecords(objectGuids, new DataLoadSettings(), false, SelroLia.DOCs.DatabaseObjects.AccessRightsMode.None).GetObjects();
 
 				if (objects.Any())
 				{
@@ -300,7 +300,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				// One query runs per distinct id, and the first missing context throws NotFound.
 				if (!query.ExecuteScalar<bool>(true))
-					throw Fault.Build(FaultType.NotFound, $"'{DesignContextsGroup.Caption}':'{designContextId}'", new[] { DesignContextsGroup.Caption, designContextId.ToString() });
+					throw Fault.Build(FaultType.ObjectNotFound, $"'{DesignContextsGroup.Caption}':'{designContextId}'", new[] { DesignContextsGroup.Caption, designContextId.ToString() });
 			}
 		}
 

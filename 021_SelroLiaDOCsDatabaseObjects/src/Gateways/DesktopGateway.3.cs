@@ -190,7 +190,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									group,
 									objectIdsSegment,
 									0,
-									AccessTypeID.Deleted);
+									AccessTypeID.Object);
 								if (allowedObjects.IsNullOrEmpty())
 								{
 									continue;
@@ -732,7 +732,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 			else
 			{
-				throw Fault.Build(FaultType.ConflictVersion);
+				throw Fault.Build(FaultType.VersionError);
 			}
 
 			// восстановление экземпляров

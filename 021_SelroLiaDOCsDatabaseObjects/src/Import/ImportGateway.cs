@@ -2351,11 +2351,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
       {
         accesses.Add(new AccessObject
         {
-          AccessDirection = AccessDirection.Positive | AccessDirection.Negative,
-          AccessTypeID = AccessTypeID.User,
+          AccessDirection = AccessDirection.Default,
+          AccessTypeID = AccessTypeID.Reference,
           GroupGuid = group.Key.Guid,
           GroupId = group.Key.Id,
-          InheritedFrom = AccessInheritedFrom.None,
+          InheritedFrom = AccessInheritedFrom.Own,
           UserId = userId,
         });
       }
@@ -2522,7 +2522,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
         return;
 
       var userParametersGroup = ParameterGroupsGateway.GetParameterGroup(SystemObjects.UserParameters, true, true, true, true)
-          ?? throw Fault.Build(FaultType.ObjectWasNotFoundInDatabase, nameof(SystemObjects.UserParameters));
+          ?? throw Fault.Build(FaultType.ObjectNotFound, nameof(SystemObjects.UserParameters));
       int fullNameParameterId = usersGroup.Parameters.Find(UsersFields.FullName).Key.Id;
       int descriptionParameterId = usersGroup.Parameters.Find(UsersFields.Description).Key.Id;
       int lastNameParameterId = userParametersGroup.Parameters.Find(UsersFields.LastName).Key.Id;
