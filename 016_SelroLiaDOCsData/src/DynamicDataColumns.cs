@@ -46,6 +46,21 @@ namespace SelroLia.DOCs.Data
 
         internal abstract void SetNullRowsIfEmpty();
 
+        /// <summary>
+        /// Optimizes this one column over tableRowCount rows the way DynamicDataTable.Optimize does:
+        /// trailing values are trimmed, the fallback value chosen, and empty storage released.
+        /// </summary>
+        public void Optimize(ref int tableRowCount)
+        {
+            if (tableRowCount > 0)
+            {
+                CleanBottom();
+                OptimizeFallbackValue(tableRowCount);
+            }
+
+            SetNullRowsIfEmpty();
+        }
+
         public int GetRowCount() => GetWrappedRowValues()?.Count ?? 0;
 
         public abstract void ClearRows(Int32 capacity);
@@ -425,6 +440,20 @@ namespace SelroLia.DOCs.Data
         #endregion
 
         protected void SetRows(List<T> newValue) => RowValues = newValue;
+
+        /// <summary>
+        /// True when the row has no stored value (the storage is null or ends before it).
+        /// </summary>
+        public bool IsEmpty(Int32 row) => RowValues == null || row >= RowValues.Count;
+
+        /// <summary>
+        /// Gives the column row storage again after Optimize released it, so SetValue can write.
+        /// </summary>
+        public void InitRows()
+        {
+            if (RowValues == null)
+                RowValues = new List<T>();
+        }
     }
 
     /// <summary>

@@ -94,7 +94,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 		{
             // The tree must have a master group; a missing one is reported as an invalid linked
             // group with the requested id.
-            var master = groups.GetMasterGroup() ?? throw new ExportException(ExportExceptionCause.InvalidLinkedGroup, $"Linked object group not found. Group id = {groupId}");
+            var master = groups.GetMasterGroup() ?? throw new ExportException(ExportError.InvalidLinkedGroup, $"Linked object group not found. Group id = {groupId}");
 			// Ids of zero or below mean no author access group, so the Guid is left unset; an
 			// unknown id also leaves it unset.
 			if (master.AuthorAccessGroupId > 0)

@@ -173,10 +173,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			// loaded data. onlyNotLoaded is false, so groups already loaded are fetched again.
 			// Certificate data is requested only when signing parameters are exported.
 			GroupsGateway.GetParameterGroups(linkGroupsIdList,
-				onlyNotLoaded: false,
-				loadObjectsInstancesData: true,
-				loadParameterHandlers: true,
-				loadCertificatesData: IncludeSigningParameters);
+				parameters: true,
+				instances: true,
+				fillSigningParametersData: IncludeSigningParameters);
 		}
 
 		private void ProcessHierarchyGroup(ParameterGroup hierarchyGroup, LinkedObjectsCollection newObjects, bool hasSettings, HashSet<int> sourceReferences)
@@ -187,7 +186,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				return;
 
 			var referenceId = hierarchyGroup.MasterGroupId;
-			var groups = GroupsGateway.GetParameterGroupTree(referenceId, LoadChildParameterGroupsMode.All);
+			var groups = GroupsGateway.GetParameterGroupTree(referenceId, LoadChildParameterGroupsMode.All, true);
 
 			// Must run before the loop below, which reads the linked groups and their instance
 			// data.
@@ -334,7 +333,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			if (designContextIds.Count == 0)
 				return;
 
-			var designGroupsGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.DesignContexts, loadEvents: true, loadLayout: true, loadObjectsInstancesData: true);
+			var designGroupsGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.DesignContexts, parameters: true);
 
 			var designContextsGateway = new ReferenceGateway(this, designGroupsGroup)
 			{
@@ -392,7 +391,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			if (certificatesIds.Count == 0)
 				return;
 
-			var certificatesGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.Certificates, loadEvents : true, loadLayout : true, loadObjectsInstancesData : true);
+			var certificatesGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.Certificates, parameters: true);
 			var gateway = new ReferenceGateway(this, certificatesGroup)
 			{
 				EncryptionSupported = EncryptionMode == ExportEncryptionMode.RecordsData
@@ -454,7 +453,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			if (macroGuids.Count == 0)
 				return;
 
-			var macroesGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.Macros, loadEvents: true, loadLayout: true, loadObjectsInstancesData: true);
+			var macroesGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.Macros, parameters: true);
 			var gateway = new ReferenceGateway(this, macroesGroup)
 			{
 				EncryptionSupported = EncryptionMode == ExportEncryptionMode.RecordsData

@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			if (guids.Count == 0)
 				return;
 
-			ParameterGroup revisionNamingRulesGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.RevisionNamingRules, loadActions: true, loadFolderActions: true, loadParameters: true, loadWorkflowActions: true);
+			ParameterGroup revisionNamingRulesGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.RevisionNamingRules, parameters: true);
 			var gateway = new ReferenceGateway(this, revisionNamingRulesGroup)
 			{
 				EncryptionSupported = EncryptionMode == ExportEncryptionMode.MostByFormat
@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			if (configuratorGuid == Guid.Empty)
 				return;
 
-			ParameterGroup configureatorsGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.Configurators, loadActions: true, loadFolderActions: true, loadParameters: true, loadWorkflowActions: true);
+			ParameterGroup configureatorsGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.Configurators, parameters: true);
 			var gateway = new ReferenceGateway(this, configureatorsGroup)
 			{
 				EncryptionSupported = EncryptionMode == ExportEncryptionMode.MostByFormat
@@ -139,11 +139,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			}
 
 			ParameterGroup applicabilityInProductsGroup = GroupsGateway.GetParameterGroup(
-				SystemParameterGroups.ApplicabilityInProducts,
-				loadActions: true,
-				loadFolderActions: true,
-				loadParameters: true,
-				loadWorkflowActions: true);
+				SystemParameterGroups.ApplicabilityInProducts, parameters: true);
 			var referenceGateway = new ReferenceGateway(this, applicabilityInProductsGroup)
 			{
 				EncryptionSupported = EncryptionMode == ExportEncryptionMode.MostByFormat
@@ -270,7 +266,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			// to the loaded classifiers.
 			bool exportStart = productsApplilcabilitySettings == null || startSettings != null;
 			bool exportEnd = productsApplilcabilitySettings == null || endSettings != null;
-			ParameterGroup productsClassifierGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.ProductsClassifier, loadActions: true, loadFolderActions: true, loadParameters: true, loadWorkflowActions: true);
+			ParameterGroup productsClassifierGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.ProductsClassifier, parameters: true);
 			ReferenceGateway gateway = new ReferenceGateway(this, productsClassifierGroup)
 			{
 				EncryptionSupported = EncryptionMode == ExportEncryptionMode.MostByFormat
@@ -385,7 +381,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			if (structureTypeIds.Count == 0)
 				return;
 
-			ParameterGroup structureTypesGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.StructureTypes, loadActions: true, loadFolderActions: true, loadParameters: true, loadWorkflowActions: true);
+			ParameterGroup structureTypesGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.StructureTypes, parameters: true);
 			if (structureTypesGroup == null)
 				throw new InvalidOperationException(nameof(structureTypesGroup));
 

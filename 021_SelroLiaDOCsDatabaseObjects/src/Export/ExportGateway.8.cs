@@ -22,6 +22,7 @@ using SelroLia.DOCs.RPC.Data;
 using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.RPC.Server;
 using SelroLia.DOCs.Server.Common;
+using SelroLia.DOCs.Model.Plugins;
 
 namespace SelroLia.DOCs.DatabaseObjects.Export
 {

@@ -18,6 +18,7 @@ using SelroLia.DOCs.DatabaseObjects.Export.Objects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
 using SelroLia.DOCs.ServerResources.Strings;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 using static SelroLia.DOCs.DatabaseObjects.Export.CommonDictionaryKeys;
 
@@ -183,7 +184,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
         protected IReadOnlyCollection<KeyValuePair<int, ReferenceLinkedObjects>> GetSortedLinkedObjects()
         {
             var gateway = new ParameterGroupsGateway(this);
-            var exportOrderedStructures = gateway.GetParameterGroups(LinkedObjects.Keys, loadIsSystem: false, loadIsLinkReference: true, loadParametersCollection: true, loadChildReferences: false).Where(x => x.SupportsObjectsInstances && !_linkedReferenceOrders.Contains(x.Key.Id));
+            var exportOrderedStructures = gateway.GetParameterGroups(LinkedObjects.Keys, parameters: true).Where(x => x.SupportsObjectsInstances && !_linkedReferenceOrders.Contains(x.Key.Id));
             _linkedReferenceOrders.AddRange(exportOrderedStructures.Select(x => x.Key.Id));
 
             // With no ordering ids, the collection is returned as it stands and no copy is made.
@@ -258,8 +259,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
             LinkedObjectsCollection linkedObjects = new LinkedObjectsCollection();
 
             ParameterGroupCollection groups =
-                GroupsGateway.GetParameterGroups(referencesIDs, loadIsSystem: false,
-                    loadIsLinkReference: true, loadParametersCollection: true, loadChildReferences: false);
+                GroupsGateway.GetParameterGroups(referencesIDs, parameters: true);
 
             using (new DatabaseSession(Database))
             {
@@ -305,8 +305,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
             LinkedObjectsCollection linkedObjects = new LinkedObjectsCollection();
 
             ParameterGroupCollection groups =
-                GroupsGateway.GetParameterGroups(structureSettings.Select(s => s.ReferenceId), loadIsSystem: false,
-                    loadIsLinkReference: true, loadParametersCollection: true, loadChildReferences: false);
+                GroupsGateway.GetParameterGroups(structureSettings.Select(s => s.ReferenceId), parameters: true);
 
             using (new DatabaseSession(Database))
             {
@@ -435,7 +434,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                 // ExportException follows.
                 if (ErrorMessages.Count > 0)
                 {
-                    throw new ExportException(ExportErrorCode.Error, string.Join(Environment.NewLine, ErrorMessages));
+                    throw new ExportException(ExportError.Error, string.Join(Environment.NewLine, ErrorMessages));
                 }
             }
             finally

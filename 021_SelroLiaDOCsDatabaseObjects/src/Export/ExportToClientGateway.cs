@@ -15,6 +15,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Logging.ExportLog;
 using SelroLia.DOCs.NLog.Extensions;
+using SelroLia.DOCs.Model.Plugins;
 
 namespace SelroLia.DOCs.DatabaseObjects.Export
 {

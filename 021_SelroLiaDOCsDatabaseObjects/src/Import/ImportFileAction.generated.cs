@@ -5,6 +5,7 @@ using System.Linq;
 using System.IO;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.ShellExtension;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Import
 {

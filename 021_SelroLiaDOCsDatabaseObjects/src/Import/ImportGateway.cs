@@ -25,6 +25,8 @@ using SelroLia.DOCs.NLog.Extensions;
 using SelroLia.DOCs.ServerResources;
 using Strings = SelroLia.DOCs.ServerResources.Strings;
 using SelroLia.DOCs.ServerSetup.Configuration;
+using ParameterActivityStatus = SelroLia.DOCs.Model.Structure.ParameterActivityStatus;
+using SelroLia.DOCs.Model.Plugins;
 
 namespace SelroLia.DOCs.DatabaseObjects.Import
 {
@@ -1140,8 +1142,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
       var groups = ParameterGroupsGateway.GetParameterGroupTree(
         new GuidKey(groupId, Guid.Empty),
         LoadChildParameterGroupsMode.None,
-        true,
-        loadSignatureTypes: true);
+        true);
 
       if (dataCache == null)
       {

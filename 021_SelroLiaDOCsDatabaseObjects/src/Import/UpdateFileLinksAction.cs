@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			if (context.CopyParameters != null && context.CopyParameters.ReferenceId == ((PrimaryKey)referenceGateway.Group.Key).Id
 				&& context.CopyParameters.ParentId != null && context.CopyParameters.ParentId != 0)
 			{
-				var parameterGroups = Gateway.ParameterGroupsGateway.GetParameterGroupTree(referenceGateway.Group.Key, LoadChildParameterGroupsMode.None);
+				var parameterGroups = Gateway.ParameterGroupsGateway.GetParameterGroupTree(referenceGateway.Group.Key, LoadChildParameterGroupsMode.None, true);
 				var dataLoadSettings = new DataLoadSettings(parameterGroups);
 
 				Parameter parentParameter = referenceGateway.GetRecord(new GuidKey(context.CopyParameters.ParentId.Value), dataLoadSettings).Parameters.SingleOrDefault(p => p.ParameterId == ((PrimaryKey)_fileStorageParameter.Key).Id);
@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			{
 				ParameterGroup fileServers = Gateway.ParameterGroupsGateway.GetParameterGroup(SystemParameterGroups.FileServers, true);
 
-				var dataLoadSettings = new DataLoadSettings(Gateway.ParameterGroupsGateway.GetParameterGroupTree(fileServers.Key, LoadChildParameterGroupsMode.None));
+				var dataLoadSettings = new DataLoadSettings(Gateway.ParameterGroupsGateway.GetParameterGroupTree(fileServers.Key, LoadChildParameterGroupsMode.None, true));
 				var gateway = new ReferenceGateway(Gateway.ParameterGroupsGateway, fileServers);
 
 				var references = gateway.GetReferenceData(dataLoadSettings, -1);

@@ -243,7 +243,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			// Тегом ReferenceCatalogs можно несколько раз обернуть тег External, что регламентировано XSD. При этом, конкретное число таких тегов возможно только предсказать
 			while (reader.IsObject(_referenceHeaderElementName))
 			{
-				Guid referenceGuid = ReadGroupHeader(reader);
+				Guid referenceGuid = ReadGroupHeader(reader, true);
 				Guid newReferenceGuid = context.FindNewGuid(referenceGuid);
 
 				if (first == Guid.Empty)
@@ -326,7 +326,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			// Тегом ReferenceSettings можно несколько раз обернуть тег External, что регламентировано XSD. При этом, конкретное число таких тегов возможно только предсказать
 			while (reader.IsObject(_referenceHeaderElementName))
 			{
-				Guid referenceGuid = ReadGroupHeader(reader);
+				Guid referenceGuid = ReadGroupHeader(reader, true);
 				Guid newReferenceGuid = context.FindNewGuid(referenceGuid);
 
 				if (first == Guid.Empty)
@@ -362,7 +362,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 					{
 						// Произошло обновление с версию старше, чем версия, с которой выгружены настройки
 						// Настройки из новой версии не содержатся в архиве, и их нужно удалить (сбросить настройки), прежде чем загружать старые
-						var hierarhy = ParameterGroupsGateway.GetParameterGroupTree(new(0, newReferenceGuid));
+						var hierarhy = ParameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, newReferenceGuid), LoadChildParameterGroupsMode.All, false);
 						settingsGateway.ClearReferenceSettings(hierarhy.Select(gr => gr.Key.Id));
 					}
 
@@ -493,7 +493,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			// Тегом referenceDialogs можно несколько раз обернуть тег External, что регламентировано XSD. При этом, конкретное число таких тегов возможно только предсказать
 			while (reader.IsObject(_referenceHeaderElementName))
 			{
-				Guid referenceGuid = ReadGroupHeader(reader);
+				Guid referenceGuid = ReadGroupHeader(reader, true);
 				Guid newReferenceGuid = context.FindNewGuid(referenceGuid);
 
 				if (first == Guid.Empty)

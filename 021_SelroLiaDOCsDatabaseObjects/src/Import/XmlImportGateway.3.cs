@@ -201,7 +201,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			{
 				while (reader.IsObject("Reference"))
 				{
-					var linkGroupGuid = ReadGroupHeader(reader, accessActive: true);
+					var linkGroupGuid = ReadGroupHeader(reader, true);
 
 					if (reader.ReadStartElement("Objects"))
 					{
@@ -230,7 +230,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 			while (reader.IsObject("Reference"))
 			{
-				var importedGroupGuid = ReadGroupHeader(reader, accessActive: true);
+				var importedGroupGuid = ReadGroupHeader(reader, true);
 
 				// In settings mode, references not listed in the settings are skipped by reading
 				// up to their end element.

@@ -11,6 +11,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 	using Common.TextSerializers;
 	using Data;
 	using Gateways;
+	using ParameterGroupVisibility = SelroLia.DOCs.Model.Structure.ParameterGroupVisibility;
 
 	public partial class XmlImportGateway : ImportGateway
 	{
@@ -676,5 +677,79 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			}
 		}
 		#endregion
+
+		public XmlImportGateway(SelroLia.DOCs.Database.DatabaseGateway database, ClientSessionData session)
+			: base(database, session)
+		{
+		}
+
+		/// <summary>
+		/// The client asked for the structure. The structure section is read in any case, since
+		/// objects, views and accesses are mapped to the target through its keys.
+		/// </summary>
+		public bool IncludeStructure { get; set; } = true;
+
+		/// <summary>
+		/// Objects of the "ReferenceObjects" section are imported.
+		/// </summary>
+		public bool IncludeObjects { get; set; } = true;
+
+		/// <summary>
+		/// View settings of the "ReferenceSettings" section are imported.
+		/// </summary>
+		public bool IncludeViews { get; set; } = true;
+
+		/// <summary>
+		/// Dialogs of the "ReferenceDialogs" section are imported.
+		/// </summary>
+		public bool IncludeDialogs { get; set; } = true;
+
+		/// <summary>
+		/// Accesses of the "ReferenceAccesses" section are imported; otherwise default accesses are set.
+		/// </summary>
+		public bool IncludeAccesses { get; set; }
+
+		/// <summary>
+		/// The client asked for the applications; the file's "Applications" section has no importer and is skipped.
+		/// </summary>
+		public bool IncludeApplications { get; set; }
+
+		/// <summary>
+		/// Signing parameters of the imported groups and classes are imported.
+		/// </summary>
+		public bool IncludeSigningParameters { get; set; }
+
+		/// <summary>
+		/// Version of the database before its last update (0 when unknown). Reference settings
+		/// exported from a newer version are reset before the file's settings are loaded.
+		/// </summary>
+		public int OldDatabaseVersion { get; set; }
+
+		/// <summary>
+		/// Reads a whole exchange file in the order ExportGateway.ExportLinkedObjectsAsync writes it:
+		/// header, structure, classes, views, dialogs, external linked objects, objects, catalogs,
+		/// accesses, additional reference settings and applications.
+		/// </summary>
+		public async Task ImportAsync(TextDataReader reader, ImportContext context)
+		{
+			reader.ReadStartDocument();
+			reader.ReadStartElement("SelroLiaDOCsDataExchangeFile");
+			ReadHeader(reader, context);
+
+			await ImportStructure(reader, context).ConfigureAwait(false);
+			await ImportClasses(reader, context).ConfigureAwait(false);
+			await ImportViewSettings(reader, context).ConfigureAwait(false);
+			await ImportDialogData(reader, context).ConfigureAwait(false);
+			await ImportExternalLinkedObjects(reader, context).ConfigureAwait(false);
+			await ImportObjectData(reader, context).ConfigureAwait(false);
+			ImportCatalogs(reader, context);
+			await ImportAccesses(reader, context).ConfigureAwait(false);
+			ImportAdditionalReferenceSettings(reader, context);
+
+			if (reader.IsElement && reader.GetNextName() == "Applications")
+				reader.Skip();
+
+			reader.ReadEndElement();
+		}
 	}
 }

@@ -7,6 +7,7 @@ using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
+using ArgumentsValidator = SelroLia.DOCs.DatabaseObjects.Gateways.ArgumentsValidator;
 
 namespace SelroLia.DOCs.DatabaseObjects.Logging
 {

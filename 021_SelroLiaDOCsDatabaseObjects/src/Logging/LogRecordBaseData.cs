@@ -32,7 +32,30 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
             // The reference object name is cut to 255 characters with an ellipsis so it fits the
             // journal name column.
             Name = description.ReferenceObject.Name.TrimStringWithEllipsis(255, "…");
+            Action = description.Action;
+            Guid = objectGuid;
         }
+
+        /// <summary>
+        /// Records of the LogData table (LogRecordAddData, LogRecordUpdateData, LogRecordDeleteData):
+        /// they set user, host, object Guid and action themselves and keep their own description.
+        /// </summary>
+        protected LogRecordBaseData(ObjectBaseDescription description)
+        {
+            EventTime = DateTime.UtcNow;
+            EventGuid = System.Guid.NewGuid();
+            Name = description.Name.TrimStringWithEllipsis(255, "…");
+        }
+
+        /// <summary>
+        /// Action name written to the LogData table (CREATE, UPDATE, DELETE...).
+        /// </summary>
+        public string Action { get; protected set; }
+
+        /// <summary>
+        /// Guid of the object, as the LogData table stores it.
+        /// </summary>
+        public Guid Guid { get; protected set; }
 
         public DataLog.DataLogEventType EventType { get; protected set; }
 
@@ -40,14 +63,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
 
         public Guid EventGuid { get; }
         public DateTime EventTime { get; }
-        public int HostId { get; }
+        public int HostId { get; protected set; }
         public string Name { get; protected set; }
         public Guid ObjectGuid { get; }
         /// <summary>
         /// PK is the only writable identity field and is assigned after construction.
         /// </summary>
         public int PK { get; set; }
-        public int UserId { get; }
+        public int UserId { get; protected set; }
 
         /// <summary>
         /// Builds a text dump of the record fields and the full description for diagnostics.
@@ -62,8 +85,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging
                 $"EventType = {EventType}; Name = {Name}; Guid = {ObjectGuid}";
 
             // The description dump goes on its own lines after its concrete type name.
-            dump += Environment.NewLine + "Description(" + Description.GetType().Name + ")=" +
-                    Environment.NewLine + Description.GetDump();
+            if (Description != null)
+                dump += Environment.NewLine + "Description(" + Description.GetType().Name + ")=" +
+                        Environment.NewLine + Description.GetDump();
 
             return dump;
         }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Gateways;

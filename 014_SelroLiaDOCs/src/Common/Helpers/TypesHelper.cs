@@ -41,5 +41,21 @@ namespace SelroLia.DOCs.Common.Helpers
 				return default;
 			}
 		}
+
+		/// <summary>
+		/// True when the value is the default of its type: null, DBNull, an empty string, or a
+		/// value type equal to its zero value (0, false, Guid.Empty, DateTime.MinValue...).
+		/// </summary>
+		public static bool IsDefaultValue(object value)
+		{
+			if (value == null || value is DBNull)
+				return true;
+
+			if (value is string text)
+				return text.Length == 0;
+
+			var type = value.GetType();
+			return type.IsValueType && value.Equals(Activator.CreateInstance(type));
+		}
 	}
 }

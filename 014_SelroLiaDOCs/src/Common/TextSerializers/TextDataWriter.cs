@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 
 namespace SelroLia.DOCs.Common.TextSerializers
 {
@@ -70,6 +71,16 @@ namespace SelroLia.DOCs.Common.TextSerializers
         public abstract void WriteRaw(string data);
 
         public abstract void WriteComment(string text);
+
+        /// <summary>
+        /// Stream the writer writes to.
+        /// </summary>
+        public abstract Stream Output { get; }
+
+        /// <summary>
+        /// Writes the whole object in the writer's format (XML: through the type's registered XmlSerializer).
+        /// </summary>
+        public abstract void Serialize<T>(T value);
         public abstract void Flush();
         public abstract void Close();
 

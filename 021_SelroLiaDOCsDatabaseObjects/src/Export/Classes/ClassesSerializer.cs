@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.Classes
 			// Key is read without a null check, so a class object must have a key or this throws.
 			_writer.WriteStartObject( nameof( ClassObject.Key ) );
 			_writer.WriteForcedAttribute( nameof( PrimaryKey.Id   ), classObject.Key.Id   );
-			_writer.WriteForcedAttribute( nameof( PrimaryKey.Guid ), classObject.Key.Guid );
+			_writer.WriteForcedAttribute( nameof( GuidKey.Guid ), classObject.Key.Guid );
 			_writer.WriteEndObject();
 
 			// A null Icon is skipped before the writer is called, even in incremental mode.

@@ -119,7 +119,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.Objects
 			{
 				writer.WriteStartElement( nameof( ReferenceObject.Key ) );
 				writer.WriteAttribute( nameof( PrimaryKey.Id   ), dataObject.Key.Id   );
-				writer.WriteAttribute( nameof( PrimaryKey.Guid ), dataObject.Key.Guid );
+				writer.WriteAttribute( nameof( GuidKey.Guid ), dataObject.Key.Guid );
 				writer.WriteEndElement();
 			}
 		}

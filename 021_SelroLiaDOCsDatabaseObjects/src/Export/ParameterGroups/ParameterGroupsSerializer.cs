@@ -6,6 +6,9 @@ using SelroLia.DOCs.Common.TextSerializers;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseObjects.Export.Parameters;
+using Index = SelroLia.DOCs.Data.Index;
+using LinkRequired = SelroLia.DOCs.Model.Structure.LinkRequired;
+using ParameterGroupVisibility = SelroLia.DOCs.Model.Structure.ParameterGroupVisibility;
 
 namespace SelroLia.DOCs.DatabaseObjects.Export.ParameterGroups
 {

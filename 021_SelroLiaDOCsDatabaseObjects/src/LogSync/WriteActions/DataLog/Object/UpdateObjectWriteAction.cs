@@ -6,6 +6,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.EnvironmentProviders.EventGuidProvi
 using SelroLia.DOCs.DatabaseObjects.LogSync.Converters;
 using SelroLia.DOCs.DatabaseObjects.LogSync.Converters.DataLog.Object;
 using SelroLia.DOCs.DatabaseObjects.LogSync.Interfaces;
+using SelroLia.DOCs.DatabaseObjects.LogSync.Readers;
 
 namespace SelroLia.DOCs.DatabaseObjects.LogSync.WriteActions.DataLog.Object
 {

@@ -5,6 +5,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.EnvironmentProviders.EventGuidProvi
 using SelroLia.DOCs.DatabaseObjects.LogSync.Converters;
 using SelroLia.DOCs.DatabaseObjects.LogSync.Converters.DataLog.RecycleBin;
 using SelroLia.DOCs.DatabaseObjects.LogSync.Interfaces;
+using SelroLia.DOCs.DatabaseObjects.LogSync.Readers;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 
 namespace SelroLia.DOCs.DatabaseObjects.LogSync.WriteActions.DataLog.RecycleBin

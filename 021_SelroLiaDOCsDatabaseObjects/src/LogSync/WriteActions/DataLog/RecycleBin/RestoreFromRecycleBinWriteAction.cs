@@ -6,6 +6,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.EnvironmentProviders.EventGuidProvi
 using SelroLia.DOCs.DatabaseObjects.LogSync.Converters;
 using SelroLia.DOCs.DatabaseObjects.LogSync.Converters.DataLog.RecycleBin;
 using SelroLia.DOCs.DatabaseObjects.LogSync.Interfaces;
+using SelroLia.DOCs.DatabaseObjects.LogSync.Readers;
 
 namespace SelroLia.DOCs.DatabaseObjects.LogSync.WriteActions.DataLog.RecycleBin
 {
@@ -35,7 +36,7 @@ namespace SelroLia.DOCs.DatabaseObjects.LogSync.WriteActions.DataLog.RecycleBin
                 ObjectActionDateTimeProvider = new CustomValueDateTimeProvider(logRecord.EventTime),
                 EventGuidProvider = new CustomValueEventGuidProvider(logRecord.EventGuid)
             };
-            gateway.RestoreRecycleBin(operation, false, Common.Resources.Resources.RestoreObjects);
+            gateway.RestoreRecycleBin(operation, false, Common.Resources.Resources.RestoreObjects, RestoreDuplicatesMode.Prompt);
         }
     }
 }
