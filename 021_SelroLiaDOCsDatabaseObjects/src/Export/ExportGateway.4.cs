@@ -12,6 +12,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Common.TextSerializers;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.DatabaseObjects.Export.Objects;
+using ReferenceHierarchy = SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy;
 
 namespace SelroLia.DOCs.DatabaseObjects.Export
 {
@@ -90,7 +91,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 					Id = id
 				}).ToList();
 
-				links = gateway.GetLinks(links, includeParameters: true);
+				links = gateway.GetLinks(links, loadUserParameters: true);
 				ReferenceHierarchy.LinksReader.FillLinkedData(gateway, links);
 
 				if (links.Count > 0 && hierarchyGroup.Key.Guid == SystemParameterGroups.NomenclatureHierarchy)
@@ -294,7 +295,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				ParameterGroup masterGroup = groups.GetMasterGroup() ?? throw new InvalidOperationException("GetMasterGroup");
 				WriteGroupHeader(writer, masterGroup, true);
 
-				List<Catalog> catalogs = gateway.GetReferenceCatalogs(pair.Key).Values.ToList();
+				List<Catalog> catalogs = gateway.GetReferenceCatalogs(pair.Key, true).Values.ToList();
 				List<string> externalObjects = new List<string>();
 				foreach (Catalog catalog in catalogs)
 				{
@@ -392,7 +393,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			Dictionary<int, List<AccessFilter>> filters = new Dictionary<int, List<AccessFilter>>();
 			foreach (int referenceId in referenceIds)
 			{
-				filters.Add(referenceId, gateway.GetAccessFilters(referenceId));
+				filters.Add(referenceId, gateway.GetAccessFilters(referenceId, false));
 			}
 
             // Both collections must be empty to skip the element. Filters holds one entry per
@@ -443,7 +444,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			{
 				ParameterGroupsGateway paramGroupGateway = new ParameterGroupsGateway(this);
 
-				var paramGroups = paramGroupGateway.GetParameterGroups(linkIds);
+				var paramGroups = paramGroupGateway.GetParameterGroups(linkIds, false);
 				var paramGroupKeys = paramGroups.Select(group => group.Key);
 				GuidKeySerializer.Serialize(writer, "ParameterGroups", paramGroupKeys);
 			}

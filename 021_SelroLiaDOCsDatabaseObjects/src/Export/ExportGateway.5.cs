@@ -347,7 +347,7 @@ public partial class ExportGateway : Gateway, IExportDataSettings
             else
             {
                 writer.WriteStartElement("StructureIdentify");
-                GuidKeySerializer.Serialize(writer, nameof(IFormData.ParameterGroups), groups.Select(g => g.Key));
+                GuidKeySerializer.Serialize(writer, "ParameterGroups", groups.Select(g => g.Key));
                 GuidKeySerializer.Serialize(writer, "Parameters", GetParameters(groups));
                 GuidKeySerializer.Serialize(writer, "Signatures", GetSignatureTypes(groups));
                 GuidKeySerializer.Serialize(writer, "Stages", GetStages(group, linkedObject.Value));
@@ -442,7 +442,7 @@ public partial class ExportGateway : Gateway, IExportDataSettings
             .WithTerm("r", SystemFields.Stage, OperationType.GreaterThan, 0)
             .WithOneOfTerm("r", SystemFields.PrimaryKey, objects);
 
-        QueryTermsManager.AddAdditionalTerms(this, group, "r", referenceQuery, referenceQuery.Where, group.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.NotLoad);
+        QueryTermsManager.AddAdditionalTerms(this, group, "r", referenceQuery, referenceQuery.Where, group.SupportsDesktop, AccessRightsMode.CheckRights, DeletedLoadSettings.NotLoad, null);
 
         return SelectQueryBuilder.Create(SystemTables.Stages, "s", Database)
            .AddField("s", Fields.Stages.PK)

@@ -233,7 +233,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				return;
 
 			var hierarchyGateway = new ComplexHierarchyReferenceGateway(this, group);
-			var linksIds = hierarchyGateway.GetLinksIds(hierarchyLinkObjects, ComplexHierarchyReferenceGateway.LinksRelation.Between, allLinks: true);
+			var linksIds = hierarchyGateway.GetLinksIds(hierarchyLinkObjects, ComplexHierarchyReferenceGateway.LinksRelation.Between, recursive: false);
 
 			var link = referenceObjects.Settings?.FindLink(ExportDataLinkType.ParentChildLink);
 
@@ -303,7 +303,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			if (group.GroupType == ParameterGroupType.Reference)
 			{
 				var referenceGateway = new ReferenceGateway(this, group);
-				foreach (var referenceObject in referenceGateway.GetRecords(referenceObjects, new DataLoadSettings(), loadParents: false).GetObjects())
+				foreach (var referenceObject in referenceGateway.GetRecords(referenceObjects, new DataLoadSettings()).GetObjects())
 				{
 					// Zero means the record has no design context.
 					if (referenceObject.DesignContextId != 0)

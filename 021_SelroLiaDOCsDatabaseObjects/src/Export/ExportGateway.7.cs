@@ -134,7 +134,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			{
 				var gateway = new ComplexHierarchyReferenceGateway(this, GroupsGateway.GetParameterGroup(group.MasterGroupId, true));
 				List<HierarchyLinkData> newHierarchyLinks = ro.Select(id => new HierarchyLinkData { Id = id }).ToList();
-				List<HierarchyLinkData> links = gateway.GetLinks(newHierarchyLinks, loadTails: false);
+				List<HierarchyLinkData> links = gateway.GetLinks(newHierarchyLinks);
 				guids.AddRange(links.Select(l => l.Guid));
 			}
 
@@ -151,7 +151,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			// guids, three queries run with 999, 999 and 502 items.
 			foreach (IReadOnlyList<Guid> segment in guids.SplitBySegments(Database.Features.MaxInListItemsCount - 1))
 			{
-				List<int> tempIds = Database.Select
+				List<int> tempIds = SelectQueryBuilder
 					.Create(applicabilityInProductsGroup, Database)
 					.SetQueryName("1E81CF88-0DF8-4B09-91E8-CA03B6BE6514")
 					.AddField(SystemFields.Id)
@@ -359,7 +359,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			// set.
 			foreach (IReadOnlyList<int> segment in ro.SplitBySegments(Database.Features.MaxInListItemsCount - 1))
 			{
-				SelectQueryBuilder builder = Database.Select
+				SelectQueryBuilder builder = SelectQueryBuilder
 					.Create(group, Database)
 					.AddField(SystemFields.StructureTypeId);
 

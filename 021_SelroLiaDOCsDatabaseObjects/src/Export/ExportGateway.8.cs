@@ -343,7 +343,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				{
 					// The join alias "r" matches the exported-objects subquery, and its Id is
 					// joined to the master or slave id column.
-					query.AddJoinQuery(objectsQuery, "r").On.AddTermEquals("r", SystemFields.Id, null,
+					query.AddJoinQuery(objectsQuery, "r", JoinType.Inner).On.AddTermEquals("r", SystemFields.Id, null,
 						isForwardLink ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID);
 				}
 				else
@@ -506,7 +506,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				SystemFields systemField = currentGroup.GroupType == ParameterGroupType.Nomenclature ?
 					SystemFields.NomenclatureGroupId : SystemFields.Id;
 				join.On.AddTerm(currentGroup, systemField, OperationType.Equal, masterGroup, SystemFields.Id);
-				QueryTermsManager.AddAdditionalTerms(this, currentGroup, Alias(currentGroup), query, join.On, referenceGroup.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.NotLoad);
+				QueryTermsManager.AddAdditionalTerms(this, currentGroup, Alias(currentGroup), query, join.On, referenceGroup.SupportsDesktop, AccessRightsMode.None, DeletedLoadSettings.NotLoad, null);
 				currentGroup = masterGroup;
 			}
 

@@ -386,9 +386,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
                     // A denied reference is written to the access log before the export is
                     // stopped, so every refused export leaves a record.
-                    if (!gateway.IsCommandAllowed(AccessCommandIdentifiers.ExportTypedObjects, group, 0, out _))
+                    if (!gateway.IsCommandAllowed(AccessCommandId.ReferenceExport, group, 0, out _))
                     {
-                        var logRecord = new AccessesLogRecord(AccessesLog.AccessesLogEventType.Export, Session.UserId, Session.HostId, group.Key.Guid, 0);
+                        var logRecord = new AccessesLogRecord(Data.Logging.AccessesLog.AccessesLogEventType.ExportReferenceDenied, Session.UserId, Session.HostId, group.Key.Guid, 0);
                         WriterAccessesLogRecord logger = new WriterAccessesLogRecord();
                         logger.WriteLogRecord(logRecord);
                         throw new ExportException(ExportError.DeniedObject, group.Caption);

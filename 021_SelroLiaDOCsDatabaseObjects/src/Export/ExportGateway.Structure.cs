@@ -215,7 +215,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                     continue;
 
                 var groups = pair.Value.ParameterGroupTree;
-                var master = groups.GetMasterGroup() ?? throw new InvalidOperationException( nameof( ParameterGroupCollectionExtensions.GetMasterGroup ) );
+                var master = groups.GetMasterGroup() ?? throw new InvalidOperationException( nameof( ParameterGroupCollection.GetMasterGroup ) );
                 var settings = new List<ClassGroupSettings>();
 
                 // Only groups whose direct parent is a storage group are queried for class
@@ -326,7 +326,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                 if( IncludeObjectStages || pair.Value == null || ( !pair.Value.ObjectsOnly && pair.Value.IncludeStructure ) )
                 {
                     var objects = pair.Value ?? throw new InvalidOperationException( nameof( pair.Value ) );
-                    var group2 = objects.ParameterGroupTree.GetMasterGroup() ?? throw new InvalidOperationException( nameof( ParameterGroupCollectionExtensions.GetMasterGroup ) );
+                    var group2 = objects.ParameterGroupTree.GetMasterGroup() ?? throw new InvalidOperationException( nameof( ParameterGroupCollection.GetMasterGroup ) );
 
                     // Class schemes are collected only when the master group supports stages.
                     if( group2.SupportsStages )

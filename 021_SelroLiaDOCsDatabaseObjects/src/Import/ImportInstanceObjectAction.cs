@@ -303,7 +303,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
             string masterGroupAlias = AliasBuilder.BuildForGroup(LinkToObject);
             SelectQueryBuilder query = BuildCommonMainQuery(defaultParameter).AddField(rootInstancesDataTableName, InstanceGuidFieldName);
             // Налагаем требуемую фильтрацию и поля объекта-инстанса.
-            ReferenceGateway.AddAdditionalTerms(Group, MainGroupAlias, query, query.Where, Group.SupportsDesktop, AccessRightsMode.Enabled, DeletedLoadSettings.NotLoad);
+            ReferenceGateway.AddAdditionalTerms(Group, MainGroupAlias, query, query.Where, Group.SupportsDesktop, AccessRightsMode.Enabled, DeletedLoadSettings.NotLoad, null);
 
             // Соединяем таблицу со ссылкой на объект источник.
             var linkToObjectNames = InstancesGateway.AddJoinToInstanceLink(LinkToObject, masterGroupAlias, Group, query, MainGroupAlias, JoinType.Inner, true, null);

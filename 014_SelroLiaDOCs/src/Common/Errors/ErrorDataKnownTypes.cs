@@ -11,6 +11,7 @@ namespace SelroLia.DOCs.Common.Errors
 		public void Register()
 		{
 			ErrorData.Register<RethrowErrorData>();
+			ErrorData.Register<CustomErrorData>();
 		}
 	}
 }
