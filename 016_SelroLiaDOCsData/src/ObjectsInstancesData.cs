@@ -44,5 +44,16 @@ namespace SelroLia.DOCs.Data
 		public int LinkToAltRepID { get; set; }
 
 		public ObjectsInstancesData Clone() => (ObjectsInstancesData)MemberwiseClone();
+
+		/// <summary>
+		/// All the ids on one line, for log and error messages.
+		/// </summary>
+		public string ToLogString()
+		{
+			return $"{nameof(MasterReferenceID)}={MasterReferenceID}; {nameof(InstancesReferenceID)}={InstancesReferenceID}; " +
+				$"{nameof(LinkToObjectID)}={LinkToObjectID}; {nameof(LinkToHierarchyID)}={LinkToHierarchyID}; " +
+				$"{nameof(InstanceMainClassID)}={InstanceMainClassID}; {nameof(LinkToInstancesMappingID)}={LinkToInstancesMappingID}; " +
+				$"{nameof(LinkToAltRepID)}={LinkToAltRepID}";
+		}
 	}
 }

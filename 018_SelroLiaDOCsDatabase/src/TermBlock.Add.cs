@@ -42,6 +42,12 @@ namespace SelroLia.DOCs.Database
             return term.Parent.AddTerm(fieldName, logicalOperator, value);
         }
 
+        public static Term AddTerm<TEnum>(this Term term, string tableName1, TEnum fieldName1, OperationType logicalOperator, string tableName2, string fieldName2)
+            where TEnum : Enum
+        {
+            return term.Parent.AddTerm(tableName1, fieldName1, logicalOperator, tableName2, fieldName2);
+        }
+
         public static Term AddTerm(this TermBlock termBlock, ParameterInfo field, string logicalOperator, object value)
         {
             // When the field is given as ParameterInfo, the value passes through DecryptValue

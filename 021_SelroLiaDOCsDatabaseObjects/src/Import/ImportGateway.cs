@@ -864,7 +864,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
       if (context.IsMergeMode)
       {
-        var destinationClassInfo = ClassesGateway.GetReferenceClasses(newGroupId, preloadUsages: true, includeControlChildClasses: false);
+        var destinationClassInfo = ClassesGateway.GetReferenceClasses(newGroupId);
 
         destinationClasses = destinationClassInfo.Classes.ToDictionary(h => h.Key.Guid, val => val);
 
@@ -1131,7 +1131,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
       if (groupsCount.Count > 1)
         throw new NotSupportedException("Import objects from different references not supported");
 
-      int groupId = context.FindNewObject(groupsCount.First().Key);
+      int groupId = context.FindNewObject(groupsCount.First().Key, ImportedObjectType.ParameterGroup);
       // The packet's old group id must map onto the gateway's group. Otherwise objects would be
       // written into the wrong table.
       if (groupId != referenceGateway.Group.Key.Id)
@@ -1646,7 +1646,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
     private static void RegisterSkippingObject(ReferenceDataObject importedObject, int existingDatabaseId, ImportContext context)
     {
-      importedObject.ReplaceImportedFirstStage(context, skipMainCondition: true);
+      importedObject.ReplaceImportedFirstStage(context, true, false);
       importedObject.Key.Id = existingDatabaseId;
       context.RegisterNewImportedObject(importedObject, existingDatabaseId);
     }

@@ -307,13 +307,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
             // Соединяем таблицу со ссылкой на объект источник.
             var linkToObjectNames = InstancesGateway.AddJoinToInstanceLink(LinkToObject, masterGroupAlias, Group, query, MainGroupAlias, JoinType.Inner, true, null);
-            LinkSystemFields masterIdField = linkToObjectNames.MasterIdField;
-            masterGroupAlias = linkToObjectNames.Group.Alias;
+            LinkSystemFields masterIdField = linkToObjectNames.ReversedLink;
+            masterGroupAlias = linkToObjectNames.Join.Alias;
             // Если задана ссылка на иерархию, то соединяем таблицу и с ней.
             string hierarchyGroupAlias = LinkToHierarchyAlias;
             var hierarchyNames = InstancesGateway.AddJoinToInstanceLink(LinkToHierarchy, hierarchyGroupAlias, Group, query, MainGroupAlias, JoinType.LeftOuter, false, null);
-            LinkSystemFields hierarchyField = hierarchyNames.MasterIdField;
-            hierarchyGroupAlias = hierarchyNames.Group.Alias;
+            LinkSystemFields hierarchyField = hierarchyNames.ReversedLink;
+            hierarchyGroupAlias = hierarchyNames.Join.Alias;
 
             // Устанавливаем поведение в случае, если ссылки на иерархии нет.
             query.WithTerm(hierarchyGroupAlias, hierarchyField, OperationType.Is, Database.ValuesManager.NullValueString);

@@ -135,6 +135,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 				.AddField(alias, SystemFields.VersionNumber)
 				.AddField(alias, SystemFields.ClientViewId);
 
+			if (FileServerParameterInfo != null)
+				query.AddField(alias, FileServerParameterInfo.FieldName);
+
 			AddCheckExistTerm(query, importedObjects);
 			return query;
 		}
@@ -194,6 +197,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			int clientViewIndex = reader.GetFieldIndex(SystemFields.ClientViewId);
 			if (clientViewIndex >= 0 && !reader.IsDBNull(clientViewIndex))
 				objectDb.ClientViewId = Convert.ToInt32(reader.GetValue(clientViewIndex));
+
+			int fileStorageIndex = FileServerParameterInfo != null ? reader.GetFieldIndex(FileServerParameterInfo.FieldName) : -1;
+			if (fileStorageIndex >= 0 && !reader.IsDBNull(fileStorageIndex))
+				objectDb.FileStorage = Convert.ToInt32(reader.GetValue(fileStorageIndex));
 		}
 
 		/// <summary>

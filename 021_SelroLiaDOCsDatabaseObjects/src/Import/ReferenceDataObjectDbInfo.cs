@@ -16,6 +16,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
                 throw new ArgumentNullException(nameof(importedObject));
 
             ObjectGuid = importedObject.Key.Guid;
+            SourceId = importedObject.Key.Id;
             SystemType = importedObject.SystemType;
         }
 
@@ -44,5 +45,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
         /// The object's name as stored in the database, for failure messages.
         /// </summary>
         public string NameInDB { get; set; }
+
+        /// <summary>
+        /// The object's id in the source of the import.
+        /// </summary>
+        public int SourceId { get; set; }
+
+        /// <summary>
+        /// The file server of an existing file record (read when the import action has a file
+        /// server parameter); 0 otherwise.
+        /// </summary>
+        public int FileStorage { get; set; }
     }
 }

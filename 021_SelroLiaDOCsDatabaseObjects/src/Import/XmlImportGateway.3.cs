@@ -249,7 +249,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 				var importedGroup = ParameterGroupsGateway.GetParameterGroup(context.FindNewObject(importedGroupGuid),
 					true, true, true);
 				var referenceClassesInfo =
-					ClassesGateway.GetReferenceClasses(importedGroup.Key.Id, asTrustee: true, useCache: false);
+					ClassesGateway.GetReferenceClasses(importedGroup.Key.Id);
 				// Objects, links and product structure details must be read in this order,
 				// matching their order in the file, inside one mode switch for the group.
 				using (new ContextModeSwitch(context, importedGroup))
@@ -522,7 +522,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			// Collects Guids of groups that support both structure types and configuration
 			// settings and whose configurator from the CTE is not found among configurator
 			// objects.
-			var situableConfiguratorGuids = groupsWithConstantConfiguratorsQuery.Get<HashSet<Guid>>(useSession: false);
+			var situableConfiguratorGuids = groupsWithConstantConfiguratorsQuery.Get<HashSet<Guid>>(false);
 
 			// Checked configurators that pass the query are redirected to the default
 			// configurator; the rest are dropped. If nothing remains, no update runs.
@@ -601,7 +601,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 						Field<Fields.ParameterGroups>(Fields.ParameterGroups.ConfiguratorGuid)
 					}));
 			updateConfigurationGuidQuery
-				.ExecuteNonQuery(useSession: true, isolationLevel: System.Data.IsolationLevel.Unspecified);
+				.ExecuteNonQuery(true, System.Data.IsolationLevel.Unspecified);
 
 			// The cache entries are refreshed from the database after the update so cached groups
 			// carry the new ConfiguratorGuid; groups absent from the cache are skipped.

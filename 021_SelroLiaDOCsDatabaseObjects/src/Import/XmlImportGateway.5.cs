@@ -417,7 +417,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 								if (!allowSetObjectAccess && !newObjectsAccessData.Any(x => x.Delete))
 									continue;
 
-								accessGateway.SetAccess(refId, newObjectId, 0, newObjectsAccessData.ToArray());
+								accessGateway.SetAccess(refId, newObjectId, 0, newObjectsAccessData.ToArray(), null, false, true);
 
 								if (newObjectId == 0)
 								{
@@ -438,7 +438,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 						// group may have been assigned a different type here.
 						SetDbAccessGroupTypes(accessGateway, oldObjectsAccessObjects.Where(x => !x.Delete).ToList());
 
-						accessGateway.SetAccess(refId, 0, 0, oldObjectsAccessObjects.ToArray());
+						accessGateway.SetAccess(refId, 0, 0, oldObjectsAccessObjects.ToArray(), null, false, true);
 						oldObjectsAccessObjects.RemoveRange(oldObjectsAccessObjects.Where(x => x.Delete).ToList());
 
 						referencesToRebuildRights.Add(refId);
@@ -457,7 +457,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 					if (overwriteReferenceAccessObjects)
 					{
-						accessGateway.SetAccess(refId, 0, 0, newGroupsAccessObjects.ToArray());
+						accessGateway.SetAccess(refId, 0, 0, newGroupsAccessObjects.ToArray(), null, false, true);
 						linksWithChangedForbiddenItems.Add(refId);
 					}
 
