@@ -30,6 +30,8 @@ namespace SelroLia.DOCs.Tests.Part016
             public override void WriteComment(string text) { }
             public override void Flush() { }
             public override void Close() { }
+            public override System.IO.Stream Output => null;
+            public override void Serialize<T>(T value) => Written.Add(typeof(T).Name);
         }
 
         [Fact]

@@ -1,0 +1,23 @@
+using System;
+using System.IO;
+
+namespace SelroLia.DOCs.Common.TextSerializers
+{
+	/// <summary>
+	/// Makes the TextDataWriter of a data format. Only XML has a writer; JSON and binary data are
+	/// refused with NotSupportedException.
+	/// </summary>
+	public static class TextDataManager
+	{
+		public static TextDataWriter CreateWriter(Stream output, TextFormats format, bool indent)
+		{
+			switch (format)
+			{
+				case TextFormats.Xml:
+					return new XmlDataWriter(output, indent);
+				default:
+					throw new NotSupportedException($"No text writer for the {format} format.");
+			}
+		}
+	}
+}
