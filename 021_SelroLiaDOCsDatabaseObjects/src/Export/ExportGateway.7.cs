@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			if (guids.Count == 0)
 				return;
 
-			ParameterGroup revisionNamingRulesGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.RevisionNamingRules, loadActions: true, loadFolderActions: true, loadParameters: true, loadWorkflowActions: true);
+			ParameterGroup revisionNamingRulesGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.RevisionNamingRules, parameters: true);
 			var gateway = new ReferenceGateway(this, revisionNamingRulesGroup)
 			{
 				EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted
@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			if (configuratorGuid == Guid.Empty)
 				return;
 
-			ParameterGroup configureatorsGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.Configurators, loadActions: true, loadFolderActions: true, loadParameters: true, loadWorkflowActions: true);
+			ParameterGroup configureatorsGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.Configurators, parameters: true);
 			var gateway = new ReferenceGateway(this, configureatorsGroup)
 			{
 				EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted
@@ -134,16 +134,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			{
 				var gateway = new ComplexHierarchyReferenceGateway(this, GroupsGateway.GetParameterGroup(group.MasterGroupId, true));
 				List<HierarchyLinkData> newHierarchyLinks = ro.Select(id => new HierarchyLinkData { Id = id }).ToList();
-				List<HierarchyLinkData> links = gateway.GetLinks(newHierarchyLinks, loadTails: false);
+				List<HierarchyLinkData> links = gateway.GetLinks(newHierarchyLinks);
 				guids.AddRange(links.Select(l => l.Guid));
 			}
 
 			ParameterGroup applicabilityInProductsGroup = GroupsGateway.GetParameterGroup(
-				SystemParameterGroups.ApplicabilityInProducts,
-				loadActions: true,
-				loadFolderActions: true,
-				loadParameters: true,
-				loadWorkflowActions: true);
+				SystemParameterGroups.ApplicabilityInProducts, parameters: true);
 			var referenceGateway = new ReferenceGateway(this, applicabilityInProductsGroup)
 			{
 				EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted
@@ -155,7 +151,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			// guids, three queries run with 999, 999 and 502 items.
 			foreach (IReadOnlyList<Guid> segment in guids.SplitBySegments(Database.Features.MaxInListItemsCount - 1))
 			{
-				List<int> tempIds = Database.Select
+				List<int> tempIds = SelectQueryBuilder
 					.Create(applicabilityInProductsGroup, Database)
 					.SetQueryName("1E81CF88-0DF8-4B09-91E8-CA03B6BE6514")
 					.AddField(SystemFields.Id)
@@ -270,7 +266,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			// to the loaded classifiers.
 			bool exportStart = productsApplilcabilitySettings == null || startSettings != null;
 			bool exportEnd = productsApplilcabilitySettings == null || endSettings != null;
-			ParameterGroup productsClassifierGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.ProductsClassifier, loadActions: true, loadFolderActions: true, loadParameters: true, loadWorkflowActions: true);
+			ParameterGroup productsClassifierGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.ProductsClassifier, parameters: true);
 			ReferenceGateway gateway = new ReferenceGateway(this, productsClassifierGroup)
 			{
 				EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted
@@ -363,7 +359,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			// set.
 			foreach (IReadOnlyList<int> segment in ro.SplitBySegments(Database.Features.MaxInListItemsCount - 1))
 			{
-				SelectQueryBuilder builder = Database.Select
+				SelectQueryBuilder builder = SelectQueryBuilder
 					.Create(group, Database)
 					.AddField(SystemFields.StructureTypeId);
 
@@ -385,7 +381,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			if (structureTypeIds.Count == 0)
 				return;
 
-			ParameterGroup structureTypesGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.StructureTypes, loadActions: true, loadFolderActions: true, loadParameters: true, loadWorkflowActions: true);
+			ParameterGroup structureTypesGroup = GroupsGateway.GetParameterGroup(SystemParameterGroups.StructureTypes, parameters: true);
 			if (structureTypesGroup == null)
 				throw new InvalidOperationException(nameof(structureTypesGroup));
 
