@@ -21,7 +21,6 @@ using SelroLia.DOCs.ServerResources.Strings;
 using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 using static SelroLia.DOCs.DatabaseObjects.Export.CommonDictionaryKeys;
-using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Export
 {
