@@ -308,5 +308,14 @@ namespace SelroLia.DOCs.Data
 			return true;
 
 		}
+
+		/// <summary>
+		/// Returns a copy of a shared (cached) entry for the same item, so that the caller may change
+		/// it without touching the original.
+		/// </summary>
+		public static AccessObject Get(AccessObject template)
+		{
+			return template == null ? null : new AccessObject(template, template.ForObject);
+		}
 	}
 }

@@ -208,6 +208,18 @@ namespace SelroLia.DOCs.Data
 		public ByteArrayDynamicDataColumn AddByteArrayColumn(string name) => AddColumn(new ByteArrayDynamicDataColumn(name, _capacity));
 
 		/// <summary>
+		/// Inserts the column at the given position of Columns, before the column that stood there.
+		/// </summary>
+		public Int32DynamicDataColumn InsertInt32Column(int index, string name) => InsertColumn(index, new Int32DynamicDataColumn(name, _capacity));
+		public GuidDynamicDataColumn InsertGuidColumn(int index, string name) => InsertColumn(index, new GuidDynamicDataColumn(name, _capacity));
+
+		private TColumn InsertColumn<TColumn>(int index, TColumn column) where TColumn : DynamicDataColumn
+		{
+			Columns.Insert(index, column);
+			return column;
+		}
+
+		/// <summary>
 		/// Assumes Columns is non-null. The constructor guarantees this, but a deserialized table
 		/// whose column list was omitted may not.
 		/// </summary>

@@ -32,6 +32,12 @@ namespace SelroLia.DOCs.Data
 
         public virtual object GetWrappedFallbackValue() => null;
 
+        /// <summary>
+        /// Stores the value held by data in the given row; a null data or a value of another type
+        /// leaves the row as it is, like <see cref="SetWrappedValue"/>.
+        /// </summary>
+        public void SetDataValue(Int32 row, DynamicData data) => SetWrappedValue(row, data?.GetWrappedValue());
+
         internal abstract IList GetWrappedRowValues();
 
         internal virtual void CleanBottom()

@@ -24,6 +24,15 @@ namespace SelroLia.DOCs.Database
 		}
 
 		/// <summary>
+		/// Добавляет к оператору SELECT параметр WITH (NOLOCK), только если <paramref name="condition"/> истинно.
+		/// </summary>
+		[DatabasePlatform(DatabaseEngine.MSSQL2008R2_Plus)]
+		public static T WithNoLock<T>(this T select, bool condition) where T : SelectQueryBuilder
+		{
+			return condition ? select.WithNoLock() : select;
+		}
+
+		/// <summary>
 		/// Добавляет к оператору SELECT параметр WITH
 		/// </summary>
 		public static T WithHints<T, TEnum>(this T select, params TEnum[] hints) where T : SelectQueryBuilder where TEnum : System.Enum

@@ -263,8 +263,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 includeReferenceAccesses,
                 includeObjectAccesses);
 
-            // orderingRequired asks for the result to be ordered.
-            return query.ExecuteTypedList<Export.Access>(Export.Access.FieldNames, orderingRequired: true);
+            // The result is ordered by reference, object and access group.
+            query.AddOrder("xar", Fields.xAccessRights.ReferenceID).AddOrder("xar", Fields.xAccessRights.ObjectID).AddOrder("xar", Fields.xAccessRights.AccessGroupID);
+            return query.ExecuteTypedList<Export.Access>(Export.Access.FieldNames);
         }
         internal List<AccessObject> GetAccessesForImport(int referenceId)
         {
@@ -322,7 +323,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 var fieldOrderMap = AdvancedEnumsExtensions.EnumHelper<Fields.xAccessRights>.MapAllValues();
 
-                var query = Database.BuildSelect(SystemTables.xAccessRights)
+                var query = SelectQueryBuilder.Create(SystemTables.xAccessRights, Database)
                                     .WithOneOfTerm(Fields.xAccessRights.PrimaryKey, primaryKeys)
                                     .AddFields(AdvancedEnumsExtensions.EnumHelper<Fields.xAccessRights>.AllValues);
 
@@ -358,7 +359,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 var fieldOrderMap = AdvancedEnumsExtensions.EnumHelper<Fields.xAccessRights>.MapAllValues();
 
-                var query = database.BuildSelect(SystemTables.xAccessRights)
+                var query = SelectQueryBuilder.Create(SystemTables.xAccessRights, database)
                                     .AddFields(AdvancedEnumsExtensions.EnumHelper<Fields.xAccessRights>.AllValues)
                                     .WithOneOfTerm(Fields.xAccessRights.PrimaryKey, primaryKeys);
 
@@ -479,7 +480,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // A null filter XML means the user's filter is removed for this catalogue.
                     if (filter.FilterXml == null)
                     {
-                        DeleteQueryBuilder deleteQueryBuilder = Database.BuildDelete(SystemTables.AccessFilters);
+                        DeleteQueryBuilder deleteQueryBuilder = DeleteQueryBuilder.Create(SystemTables.AccessFilters, Database);
 
                         deleteQueryBuilder.WithTerm(Fields.AccessFilters.ReferenceID, OperationType.Equal, referenceId)
                                           .WithTerm(Fields.AccessFilters.UserID, OperationType.Equal, filter.UserId);
@@ -488,7 +489,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     }
                     else
                     {
-                        UpdateQueryBuilder updateQueryBuilder = Database.BuildUpdate(SystemTables.AccessFilters);
+                        UpdateQueryBuilder updateQueryBuilder = UpdateQueryBuilder.Create(SystemTables.AccessFilters, Database);
 
                         updateQueryBuilder.SetFieldValue(Fields.AccessFilters.Filter, updateQueryBuilder.Escape(filter.FilterXml))
                                           .WithTerm(Fields.AccessFilters.ReferenceID, OperationType.Equal, referenceId)
@@ -498,7 +499,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         // user pair keeps at most one filter row.
                         if (updateQueryBuilder.ExecuteNonQuery() == 0)
                         {
-                            InsertQueryBuilder insertQueryBuilder = Database.BuildInsert(SystemTables.AccessFilters);
+                            InsertQueryBuilder insertQueryBuilder = InsertQueryBuilder.Create(SystemTables.AccessFilters, Database);
 
                             insertQueryBuilder.SetFieldValue(Fields.AccessFilters.ReferenceID, referenceId)
                                               .SetFieldValue(Fields.AccessFilters.UserID, filter.UserId)

@@ -148,7 +148,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var objectIdReferenceIds = new Dictionary<int, HashSet<int>>(10000);
 
             if (reference is null ||
-                reference.CheckAccess == ParameterGroupCheckAccessType.DoesNotCarryOut ||
+                !reference.IsAccessEnabled() ||
                 reference.ActivityStatus != GroupActivityStatus.Normal)
             {
                 // Without access checks each record carries its own rights, so every id maps to a
@@ -170,7 +170,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 {
                     // One source record may map to several access-bearing records, and a record
                     // the query returns no rows for gets no entry in the map.
-                    foreach (var (objectId, referenceId) in AccessGatewayQueries.BuildGetAccessDependedObjects(gateway, reference, objectIds).ExecuteListTuple<int, int>(withResolve: true))
+                    foreach (var (objectId, referenceId) in AccessGatewayQueries.BuildGetAccessDependedObjects(gateway, reference, objectIds).ExecuteListTuple<int, int>())
                     {
                         if (!objectIdReferenceIds.TryGetValue(objectId, out HashSet<int> reference_ids))
                         {

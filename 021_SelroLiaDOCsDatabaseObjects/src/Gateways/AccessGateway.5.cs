@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // matched by StageId when both ObjectId and ReferenceId are 0.
                 if( requestedObjects.Any( x => ( x.ObjectId + x.ReferenceId > 0 && x.ReferenceId == currentObject.ReferenceId && x.ObjectId == currentObject.ObjectId ) || ( x.ObjectId == 0 && x.ReferenceId == 0 && x.StageId == currentObject.StageId ) ) )
                 {
-                    var resultItem = new AccessRights();
+                    var resultItem = new SelroLia.DOCs.Data.AccessRights();
                     // The session access is needed here for the administrator flag. Without it the
                     // call throws instead of going on.
                     if( Session?.Access == null ) throw new InvalidOperationException( nameof( Session.Access ) ); //Предотвращение CS8604 при компиляции.

@@ -208,7 +208,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     var kostyl2 = termBlock2.AddBlock(LogicalOperatorType.Or);
                     // Objects are matched by the listed ids, or by any non-null object id in the
                     // view.
-                    kostyl2.AddOneOfTerm(objectIdField, keys.Where(x => x.ReferenceId == refId).Select(x => x.ObjectId), addNullValue: false, forceSquareBrackets: false);
+                    kostyl2.AddOneOfTerm(objectIdField, keys.Where(x => x.ReferenceId == refId).Select(x => x.ObjectId));
                     kostyl2.AddTerm(objectIdField, OperationType.NotEqual, Database.ValuesManager.NullValueString);
                 }
 

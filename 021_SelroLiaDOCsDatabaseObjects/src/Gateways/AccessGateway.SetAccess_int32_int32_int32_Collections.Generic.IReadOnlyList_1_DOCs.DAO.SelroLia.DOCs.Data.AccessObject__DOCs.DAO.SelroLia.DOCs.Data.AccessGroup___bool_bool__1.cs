@@ -276,7 +276,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				
 				// A temporary-for-object group saved with objectId 0 marks the cache as deleted,
 				// which is passed on to the reference cache refresh.
-				if (accessGroup.TypeId == (Int32)AccessGroupType.TemporaryForObject && objectId == 0)
+				if (accessGroup.Temporary && accessGroup.TypeId == (Int32)AccessTypeID.Object && objectId == 0)
 					cacheDeleted = true;
 			}
 		}
@@ -342,7 +342,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var updateQueryBuilder = (accessObject.PrimaryKey > 0) ? UpdateQueryBuilder.Create(SystemTables.xAccessRights, Database) : null;
 			var insertQueryBuilder = (accessObject.PrimaryKey <= 0) ? InsertQueryBuilder.Create(SystemTables.xAccessRights, Database) : null;
 
-			FieldValuesQueryBuilder fieldsValues = updateQueryBuilder ?? insertQueryBuilder;
+			FieldValuesQueryBuilder fieldsValues = (FieldValuesQueryBuilder)updateQueryBuilder ?? insertQueryBuilder;
     
 			var accessTypeId = GetAccessTypeId(referenceId, objectId, stageId, accessObject);
     

@@ -297,7 +297,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 batch.Execute("SaveAccessGroup", IsolationLevel.Unspecified);
 
-                var parameterGroupsGateway = new ParameterGroupsGateway(Database);
+                var parameterGroupsGateway = new ParameterGroupsGateway(this);
                 var parameterGroup = parameterGroupsGateway.GetParameterGroup(SystemParameterGroups.Users);
                 if (parameterGroup != null)
                 {
@@ -320,7 +320,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 }
 
                 // The access cache is rebuilt after every save, whether or not Read changed.
-                AccessCache.Instance.Initialize(Database, forceReinitialize: true);
+                AccessCache.Instance.Initialize(Database, -1, forceInitialize: true);
                 return group.Key;
             }
         }
@@ -451,8 +451,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
         public void DeleteAccessRights(int referenceId, IReadOnlyCollection<int> objectIds, bool checkAccess = true, bool logging = true)
         {
-            referenceId.ThrowIfParameterIdIsZero();
-            objectIds.ThrowIfCollectionIsNullOrEmpty();
+            ArgumentsValidator.ThrowIfParameterIdIsZero(referenceId);
+            ArgumentsValidator.ThrowIfCollectionIsNullOrEmpty(objectIds);
 
             var parameterGroup = new ParameterGroupsGateway(this).GetParameterGroup(referenceId, true, false, true) ??
                                  throw new InvalidOperationException("GetParameterGroup");

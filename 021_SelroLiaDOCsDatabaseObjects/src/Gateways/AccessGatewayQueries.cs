@@ -12,6 +12,7 @@ using SelroLia.DOCs.Database.Select.Fields;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
+using PrimaryKey = SelroLia.DOCs.Data.PrimaryKey;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -588,14 +589,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 updateQuery.RecursiveQuery.RecursiveUnion.AddSelectQuery(recursiveQuery);
             }
 
-            SelectQueryBuilder sqb = SelectQueryBuilder.Create(setIdTableName, string.Empty, database, temporal: false, isLocal: true)
+            SelectQueryBuilder sqb = SelectQueryBuilder.Create(setIdTableName, string.Empty, database)
                 .AddField(idColumn);
 
             // The update touches only IDs collected from the hierarchy walk, and only rows that
             // pass the desktop and version terms.
             updateQuery.WithOneOfTerm(SystemFields.Id, sqb);
 
-            ReferenceTermsBuilder.AddDesktopTerms(string.Empty, updateQuery.Where, group.SupportsDesktop, group.SupportsRecycleBin, gateway.ClientViewId);
+            ReferenceTermsBuilder.AddDesktopTerms(string.Empty, updateQuery.Where, group.SupportsDesktop, group.SupportsRecycleBin, gateway.ClientViewId, null, false);
 
             // The index on the ID column and the random_page_cost of 0.5 apply only while the
             // following update runs.
@@ -684,7 +685,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         .AddJoin(group, "child").On;
                     forDependents.AddTerm("child", SystemFields.Id, OperationType.Equal, "h", SystemFields.Id);
                     forDependents.AddTerm("child", SystemFields.AccessId, OperationType.Equal, oldAccessObjectId);
-                    ReferenceTermsBuilder.AddDesktopTerms("child", forDependents, group.SupportsDesktop, group.SupportsRecycleBin, gateway.ClientViewId);
+                    ReferenceTermsBuilder.AddDesktopTerms("child", forDependents, group.SupportsDesktop, group.SupportsRecycleBin, gateway.ClientViewId, null, false);
                     break;
 
                 default:
@@ -693,7 +694,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // For a parameter hierarchy the version and desktop terms go into the join of the
             // hierarchy table, not into the WHERE.
-            ReferenceTermsBuilder.AddDesktopTerms(aliasParameterGroup, resultTermBlock, group.SupportsDesktop, group.SupportsRecycleBin, gateway.ClientViewId);
+            ReferenceTermsBuilder.AddDesktopTerms(aliasParameterGroup, resultTermBlock, group.SupportsDesktop, group.SupportsRecycleBin, gateway.ClientViewId, null, false);
         }
 
         /// <summary>
@@ -744,7 +745,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     batch.AddQuery(new DropTableQueryBuilder(setIdTableName, database, true, true))
                         .SetZeroAffectedRows = true;
                 }
-                SelectQueryBuilder recursiveQuery = SelectQueryBuilder.Create(setIdTableName, string.Empty, database, temporal: false, isLocal: true);
+                SelectQueryBuilder recursiveQuery = SelectQueryBuilder.Create(setIdTableName, string.Empty, database);
 
                 switch (group.HierarchyType)
                 {
@@ -761,8 +762,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         // recursive step, so only actual versions are reset.
                         if (group.SupportsDesktop)
                         {
-                            ReferenceTermsBuilder.AddDesktopTerms(parameterTable, recursiveQuery.Where, group.SupportsDesktop, group.SupportsRecycleBin, accessGateway.ClientViewId, excludeVersionInfo: false);
-                            ReferenceTermsBuilder.AddDesktopTerms(parameterTable, setIdSelectQuery.Where, group.SupportsDesktop, group.SupportsRecycleBin, accessGateway.ClientViewId, excludeVersionInfo: false);
+                            ReferenceTermsBuilder.AddDesktopTerms(parameterTable, recursiveQuery.Where, group.SupportsDesktop, group.SupportsRecycleBin, accessGateway.ClientViewId, null, false);
+                            ReferenceTermsBuilder.AddDesktopTerms(parameterTable, setIdSelectQuery.Where, group.SupportsDesktop, group.SupportsRecycleBin, accessGateway.ClientViewId, null, false);
                         }
                         break;
 
@@ -819,7 +820,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     updateQuery.RecursiveQuery.RecursiveUnion.AddSelectQuery(recursiveQuery);
                 }
 
-                SelectQueryBuilder sqb = SelectQueryBuilder.Create(setIdTableName, string.Empty, database, temporal: false, isLocal: true)
+                SelectQueryBuilder sqb = SelectQueryBuilder.Create(setIdTableName, string.Empty, database)
                     .AddField(idColumn);
 
                 updateQuery.WithOneOfTerm(SystemFields.Id, sqb);
@@ -870,7 +871,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     return;
                 }
 
-                QueryBuilder query = termBlock.Query;
+                QueryBuilder query = (QueryBuilder)termBlock.Query;
                 TermBlock activityBlock = termBlock.AddBlock(LogicalOperatorType.Or);
                 activityBlock.AddTerm(alias, SystemFields.EndDate, OperationType.Is, database.ValuesManager.NullValueString);
                 activityBlock.AddTerm(alias, SystemFields.EndDate, greater, query.SysFunc.Now());
@@ -1098,7 +1099,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .AddField(objects, SystemFields.Id, childIdName)
                 .WithOneOfTerm(SystemFields.Id, objectIds);
 
-            ReferenceTermsBuilder.AddDesktopTerms(objects, sqb.Where, reference.SupportsDesktop, reference.SupportsRecycleBin, gateway.ClientViewId);
+            ReferenceTermsBuilder.AddDesktopTerms(objects, sqb.Where, reference.SupportsDesktop, reference.SupportsRecycleBin, gateway.ClientViewId, null, false);
             cte.RecursiveUnion.AddSelectQuery(sqb);
 
             SelectQueryBuilder case1;
@@ -1141,14 +1142,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     join = case1.AddJoin(reference, objects, JoinType.Inner);
                     join.On.AddTerm(hierarchy, SystemFields.Id, OperationType.Equal, objects, SystemFields.Id);
 
-                    ReferenceTermsBuilder.AddDesktopTerms(objects, join.On, reference.SupportsDesktop, reference.SupportsRecycleBin, gateway.ClientViewId);
+                    ReferenceTermsBuilder.AddDesktopTerms(objects, join.On, reference.SupportsDesktop, reference.SupportsRecycleBin, gateway.ClientViewId, null, false);
                     break;
 
                 default:
                     throw new NotSupportedException("HierarchyType");
             }
 
-            ReferenceTermsBuilder.AddDesktopTerms(aliasParameterGroup, resultTermBlock, reference.SupportsDesktop, reference.SupportsRecycleBin, gateway.ClientViewId);
+            ReferenceTermsBuilder.AddDesktopTerms(aliasParameterGroup, resultTermBlock, reference.SupportsDesktop, reference.SupportsRecycleBin, gateway.ClientViewId, null, false);
             cte.RecursiveUnion.AddSelectQuery(case1);
 
             return result;

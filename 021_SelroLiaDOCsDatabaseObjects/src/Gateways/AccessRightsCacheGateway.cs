@@ -106,15 +106,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 						_logger.Debug(Environment.NewLine);
 						// Retry only by deadlock
-						ServerRequest.Execute(() => procQuery.ExecuteNonQuery(), RequestHandler.Retry(database, deadlockRetries: 4));
+						ServerRequest.Execute(() => procQuery.ExecuteNonQuery(), RequestHandler.Retry(database, 4));
 						// disposeDatabase is true only on the async path, so the log tag tells the
 						// two callers apart.
-						_logger.Debug($"[{nameof(AccessRightsCacheGateway)}.{ (disposeDatabase ? nameof(AsyncExecute) : nameof(Execute))}] {procQuery} # {timer} # {(DateTime.Now - timer).TotalSeconds} sec (timeout: {AccessRightsCacheTimeout} sec)");
+						_logger.Debug($"[{nameof(AccessRightsCacheGateway)}.{ (disposeDatabase ? "AsyncExecute" : nameof(Execute))}] {procQuery} # {timer} # {(DateTime.Now - timer).TotalSeconds} sec (timeout: {AccessRightsCacheTimeout} sec)");
 					}
 				}
 				catch (Exception e)
 				{
-					_logger.Error($"[{nameof(AccessRightsCacheGateway)}.{ (disposeDatabase ? nameof(AsyncExecute) : nameof(Execute))}] {procQuery} # {timer} # {(DateTime.Now - timer).TotalSeconds} sec (timeout: {AccessRightsCacheTimeout} sec)");
+					_logger.Error($"[{nameof(AccessRightsCacheGateway)}.{ (disposeDatabase ? "AsyncExecute" : nameof(Execute))}] {procQuery} # {timer} # {(DateTime.Now - timer).TotalSeconds} sec (timeout: {AccessRightsCacheTimeout} sec)");
 					_logger.Error($"{e.Message}{Environment.NewLine}{e.StackTrace}");
 					if (e.InnerException != null)
 					{
@@ -199,7 +199,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			DatabaseGateway database,
 			int referenceId,
 			IEnumerable<int> objectIds,
-			IEnumerable<int> userIds)
+			IEnumerable<int> userIds = null)
 		{
 			DeleteObject(database, AccessCommandId.ReadReference, referenceId, new HashSet<int>(objectIds), userIds);
 		}
@@ -246,7 +246,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			AccessCommandId commandId,
 			int referenceId,
 			IEnumerable<int> accessObjectIds,
-			int[] userIds,
+			int[] userIds = null,
 			bool async = false,
 			bool checkExists = false)
 		{
@@ -264,7 +264,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			if (EnableCacheResetLog)
 			{
-				var sics = $"commandID={commandId}; referenceID={referenceId}; objectIds=[{string.Join(",",objectIds)}]; userIds=[{string.Join(",", userIds)}]; async={async}; checkExists={checkExists}";
+				var sics = $"commandID={commandId}; referenceID={referenceId}; objectIds=[{string.Join(",",objectIds)}]; userIds=[{string.Join(",", userIds ?? Enumerable.Empty<int>())}]; async={async}; checkExists={checkExists}";
 				var trace = Environment.StackTrace;
 				GatewayLogger.Info($"Execute RefreshObject with [{sics}]{Environment.NewLine}StackTrace:{Environment.NewLine}{trace}");
 			}
@@ -284,7 +284,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			DatabaseGateway database,
 			AccessCommandId commandId,
 			int referenceId,
-			int[] userIds,
+			int[] userIds = null,
 			bool async = false,
 			bool checkExists = false)
 		{

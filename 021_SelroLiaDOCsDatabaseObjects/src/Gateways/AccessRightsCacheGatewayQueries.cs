@@ -181,7 +181,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // A positive reference id must resolve to a parameter group. A missing group throws
             // here instead of building queries with no catalogue.
             var parameterGroup = !hasReferenceId ? null :
-                new ParameterGroupsGateway(database).GetParameterGroup(referenceId, true)
+                new ParameterGroupsGateway(database, (ClientSessionData)null).GetParameterGroup(referenceId, true)
                 ?? throw new InvalidOperationException("hasReference");
 
             // A catalogue with access disabled yields no rights for its records, so a refresh of
@@ -816,7 +816,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // visit was 25 months ago fails the first alternative below.
             var activityDeltaDate = databaseSf.DateAddMonths(-activityDelta, databaseSf.Now());
 
-            var paramService = new ParameterGroupsGateway(database);
+            var paramService = new ParameterGroupsGateway(database, (ClientSessionData)null);
             var usersParamGroup = paramService.GetParameterGroup(SystemParameterGroups.Users, true);
             var userParamsParamGroup = paramService.GetParameterGroup(SystemParameterGroups.UserParameters, true);
 

@@ -218,8 +218,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         public static SelectQueryBuilder WithUserJoins(
             this SelectQueryBuilder query, 
             int userOrGroupId, 
-            JoinType joinType, 
-            string joinOnAlias, 
+            JoinType joinType = JoinType.Inner, 
+            string joinOnAlias = "xar", 
             bool addJoinWithUsersTable = true, 
             string alias = "value", 
             SelectQueryBuilder rootQuery = null,

@@ -749,7 +749,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				if(joinSection == null && !hasSeparateAccessForObjects)
 				{
 					var cteRootAccessQuery = settings.RootQuery
-						.AddJoin(settings.AccessForObjects1Alias, _tmpAlias, JoinType.Inner, isHints: true)
+						.AddJoin(settings.AccessForObjects1Alias, _tmpAlias, JoinType.Inner, isTemporary: true)
 						.On;
 					cteRootAccessQuery.AddTerm(_tmpAlias, settings.FieldNameAccessObjectId, OperationType.Equal, 0);
 					cteRootAccessQuery.AddTerm(_tmpAlias, settings.FieldNameAccessValue, OperationType.Equal, 1);
@@ -782,7 +782,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				bool newBlock = useCteAndUseExistsInCaseOptimization.HasFlag(UseCteAndUseExistsInCaseOptimizationType.OrInsteadOfCase);
 				bool hasSeparateAccessForObjects = useCteAndUseExistsInCaseOptimization.HasFlag(UseCteAndUseExistsInCaseOptimizationType.SeparateNotEnabled);
 
-				var accessCase = CaseFieldBuilder.BuildTemplate(termBlock.Query);
+				var accessCase = CaseFieldBuilder.BuildTemplate((QueryBuilder)termBlock.Query);
 				// Without flags, the deny branches come first and yield 0. Because a CASE stops at
 				// the first true WHEN, a deny always beats an allow added later.
 				if(!hasFlags)
@@ -1049,7 +1049,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					false,
 					true
 				)
-					.AddValueField(1, isHidden: true)
+					.AddValueField(1)
 					.WithOneOfTermIf(forOwnerAlias, settings.TableAlias, SystemFields.AuthorID, settings.Gateway.Session.Access.UserGroupIDs)
 				;
 				if(!hasFlags)
@@ -1093,21 +1093,21 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.WithTerm(sf.IsNull(nm.GetFieldName("b", settings.FieldNameAccessValue), nm.GetFieldName("d", settings.FieldNameAccessValue)), OperationType.NotEqual, 0)
 					;
 
-				subQuery.AddJoin(fromCteName, "a", JoinType.LeftOuter, isHints: true)
+				subQuery.AddJoin(fromCteName, "a", JoinType.LeftOuter, isTemporary: true)
 					.On.Add(new TermBlock(subQuery)
 						{
 							new Term(nm.GetFieldName("a", settings.FieldNameReferenceId), OperationType.Equal, settings.ParameterGroup.MasterGroupId),
 							new Term(nm.GetFieldName("a", settings.FieldNameAccessObjectId), OperationType.Equal, nm.GetFieldName(LinkSystemFields.MasterObjectID))
 						}
 					);
-				subQuery.AddJoin(fromCteName, "b", JoinType.LeftOuter, isHints: true)
+				subQuery.AddJoin(fromCteName, "b", JoinType.LeftOuter, isTemporary: true)
 					.On.Add(new TermBlock(subQuery)
 						{
 							new Term(nm.GetFieldName("b", settings.FieldNameReferenceId), OperationType.Equal, settings.ParameterGroup.SlaveGroupId),
 							new Term(nm.GetFieldName("b", settings.FieldNameAccessObjectId), OperationType.Equal, nm.GetFieldName(LinkSystemFields.SlaveObjectID))
 						}
 					);
-				subQuery.AddJoin(fromCteName, "d", JoinType.LeftOuter, isHints: true)
+				subQuery.AddJoin(fromCteName, "d", JoinType.LeftOuter, isTemporary: true)
 					.On.Add(new TermBlock(subQuery)
 						{
 							new Term(nm.GetFieldName("d", settings.FieldNameReferenceId), OperationType.Equal, 0),
@@ -1411,7 +1411,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// This is the first CASE for this root query. The term is stored in the context so
 				// later calls can extend it.
 				Term term = rootQuery.Where.AddTerm(accessCase.ToString(), OperationType.Equal, 1);
-				rootQuery.Context.Add(contextKey, term);
+				rootQuery.Context[contextKey] = term;
 			}
 
 			/// <exception cref="NotSupportedException"><paramref name="queryType"/> нельзя обработать.</exception>
@@ -1540,7 +1540,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					return;
 				}
 
-				QueryBuilder queryBuilder = termBlock.Query;
+				QueryBuilder queryBuilder = (QueryBuilder)termBlock.Query;
 
 				var userId = gateway.Session.UserId;
 
@@ -1778,7 +1778,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				DataTable dtxUsersIntArrayTable = isOracle ? null : LinkInheritedAccessHelper.CreateXrefsIntArrayTable(userGroupIds);
 				DataTable dtxCombinedIntArrayTable = isOracle ? null : LinkInheritedAccessHelper.CreateXrefsIntArrayTable(combinedIds);
 
-				QueryBuilder queryBuilder = termBlock.Query;
+				QueryBuilder queryBuilder = (QueryBuilder)termBlock.Query;
 				var name_t_xUsers = userId.ToString();
 				var name_t_xCombinedUsers = userId.ToString();
 				var name_t_xGroups = "1";
@@ -1840,10 +1840,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						{
 							// PostgreSQL has no table type here, so the group ids are unnested
 							// into an inline table, and its "unnest" column is joined.
-							var unnestSubquery = disabledGroupIds.GetAsTable("int", String.Empty);
+							var unnestSubquery = PostgreSqlExtensions.GetAsTable(disabledGroupIds, "int", String.Empty);
 
 							var alias = UniqueNaming.GenerateGlobalUniqueAlias(String.Empty);
-							Join join = selectxGetAccessObjectGroupsAllQuery.AddJoin(unnestSubquery, alias, JoinType.Inner, isHints: true);
+							Join join = selectxGetAccessObjectGroupsAllQuery.AddJoin(unnestSubquery, alias, JoinType.Inner, isTemporary: true);
 							join.On.AddTerm(selectxGetAccessObjectGroupsAllQuery.Field(Fields.xAccessRights.AccessGroupID), "=", selectxGetAccessObjectGroupsAllQuery.Field(join.Alias, "unnest"));
 						}
 						else if(database.DatabaseServer == DatabaseServerType.SqlServer)
@@ -1877,10 +1877,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					SelectQueryBuilder selectxGetAccessObjectGroupsAllQuery2 = Select_from_f_xGetAccessObjectGroupsAll(gateway, parameterGroup, tableAlias, name_t_xUsers, name_t_xCombinedUsers);
 					if(database.DatabaseServer == DatabaseServerType.PostgreSql)
 					{
-						var unnestSubquery = enabledGroupIds.GetAsTable("int", String.Empty);
+						var unnestSubquery = PostgreSqlExtensions.GetAsTable(enabledGroupIds, "int", String.Empty);
 
 						var alias = UniqueNaming.GenerateGlobalUniqueAlias(String.Empty);
-						Join join = selectxGetAccessObjectGroupsAllQuery2.AddJoin(unnestSubquery, alias, JoinType.Inner, isHints: true);
+						Join join = selectxGetAccessObjectGroupsAllQuery2.AddJoin(unnestSubquery, alias, JoinType.Inner, isTemporary: true);
 						join.On.AddTerm(selectxGetAccessObjectGroupsAllQuery2.Field(Fields.xAccessRights.AccessGroupID), "=", selectxGetAccessObjectGroupsAllQuery2.Field(join.Alias, "unnest"));
 					}
 					else if(database.DatabaseServer == DatabaseServerType.SqlServer)
@@ -1975,7 +1975,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				var outerAlias = UniqueNaming.GenerateGlobalUniqueAlias(String.Empty);
 				// The access-group function is called with the command and a 1/0 flag, which
 				// selects allowed or denied groups.
-				Join join = subQuery.AddJoin(gateway.TabFunc(Functions.GetAccessGroups, null, (Int32)command, (allowed ? 1 : 0)), outerAlias, JoinType.Inner, isHints: true);
+				Join join = subQuery.AddJoin(gateway.TabFunc(Functions.GetAccessGroups, null, (Int32)command, (allowed ? 1 : 0)), outerAlias, JoinType.Inner, isTemporary: true);
 				var colValueName = gateway.Database.DatabaseServer != DatabaseServerType.Oracle ? "value" : "column_value";
 				join.On.AddTerm(tabXAccessRights, Fields.xAccessRights.AccessGroupID, "=", colValueName);
 
@@ -2301,7 +2301,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				if(!settings.DataCanBeNull)
 				{
 					var alias = UniqueNaming.GenerateGlobalUniqueAlias("AccessFilter");
-					rootQuery.AddJoin(cteAccessFilterName, alias, JoinType.Inner, isHints: true)
+					rootQuery.AddJoin(cteAccessFilterName, alias, JoinType.Inner, isTemporary: true)
 						.On.AddTerm(alias, SystemFields.ObjectID, OperationType.Equal, tableAlias, SystemFields.ObjectID);
 				}
 				else

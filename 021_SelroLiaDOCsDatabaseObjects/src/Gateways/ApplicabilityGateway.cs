@@ -15,6 +15,7 @@ using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.ApplicabilityTermsBuilder;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.ServerResources;
+using AccessesLog = SelroLia.DOCs.Data.Logging.AccessesLog;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -49,7 +50,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			var classGateway = new ClassesGateway(database, sessionData);
 			var info =
-				classGateway.GetReferenceClasses(ApplicabilityGroup.Key.Id, allowModify: false, additionalClasses: false);
+				classGateway.GetReferenceClasses(ApplicabilityGroup.Key.Id);
 			// ConditionsClass is null if the group has no class with this guid; the overlap check
 			// dereferences it unguarded.
 			ConditionsClass = info.Classes.Find(c => c.Key.Guid == _conditionsClassGuid);
@@ -131,7 +132,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.Get<List<int>>(true);
 
 			var loadSettings = new DataLoadSettings(ApplicabilityGroup);
-			return ReferenceGateway.GetRecords(applicabilityGuids, loadSettings, loadUsesCounts: false).GetObjects();
+			return ReferenceGateway.GetRecords(applicabilityGuids, loadSettings).GetObjects();
 		}
 
 		/// <summary>

@@ -37,16 +37,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             name = _viewNamePrefix + DbSystemObjectsNameFactory.GenerateUniqueName(
                 schema: database.Schema,
-                databaseType: database.DatabaseServer,
+                platform: database.DatabaseServer,
                 name: name,
-                objectMaxNameLength: objectMaxNameLength);
+                maxLength: objectMaxNameLength);
 
             if (extParameter != null)
             {
-                int viewNumber = database.GetExtendedParameterViewNumber(
+                int viewNumber = ExtendedParametersTablesHelper.GetExtendedParameterViewNumber(
+                                                        database,
                                                         parameterGroup: parameterGroup,
-                                                        extParameter: extParameter,
-                                                        mask: null);
+                                                        extParameter: extParameter);
 
                 // View number 0 adds no suffix; any other number n adds _n after the length check,
                 // so the suffix is not counted against the limit.

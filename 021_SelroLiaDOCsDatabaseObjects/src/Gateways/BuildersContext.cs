@@ -324,5 +324,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         }
 
         #endregion
+
+        /// <summary>
+        /// Returns the value stored under the key here or in a parent context; when there is none,
+        /// creates it with the factory and stores it in this context.
+        /// </summary>
+        public object GetOrAdd(string key, Func<object> factory)
+        {
+            if (TryGetValue(key, out object value))
+                return value;
+
+            value = factory();
+            this[key] = value;
+            return value;
+        }
     }
 }

@@ -14,6 +14,7 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.ServerResources.Strings;
 using SelroLia.DOCs.ServerSetup.Configuration;
+using AppendModeOverride = SelroLia.DOCs.DatabaseObjects.Import.AppendModeOverride;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

@@ -261,7 +261,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         private void RebuildUserAccessRightsCacheIfNeeds(int userId, bool forcedUpdate = false)
         {
             UsersGateway usersGateway = new UsersGateway(Database, Session);
-            if (forcedUpdate || !usersGateway.IsUserActive(userId, SecurityDateType.UsedAsEditable) || usersGateway.IsNewUser(userId))
+            if (forcedUpdate || !usersGateway.IsUserActive(userId) || usersGateway.IsNewUser(userId))
             {
                 var userGroups = usersGateway.GetUserGroups(userId);
                 // The user is placed first, ahead of their groups, so the user's own entry is
@@ -291,7 +291,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             ParameterGroupsGateway pGGateway = new ParameterGroupsGateway(this);
             // Deleted and historical users are included so that views of removed users still list.
             // A missing group or full-name parameter throws InvalidOperationException.
-            ParameterGroup userParameterGroup = pGGateway.GetParameterGroup(SystemParameterGroups.Users, true, manualAccess: true, withDeleted: true, withHistory: true) ?? throw new InvalidOperationException();
+            ParameterGroup userParameterGroup = pGGateway.GetParameterGroup(SystemParameterGroups.Users, true) ?? throw new InvalidOperationException();
             ParameterInfo fullNameParameter = userParameterGroup.Parameters.Find(SystemObjects.UserFullName) ?? throw new InvalidOperationException();
 
             selectQuery.AddJoin(userParameterGroup, _usersAlias, JoinType.Inner).On.AddTerm(_usersAlias, SystemFields.Id, "=", _clientViewsAlias, Fields.ClientViews.UserID);
@@ -358,7 +358,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             return SelectQueryBuilder.Create(SystemTables.ClientViews, Database)
                 .AddField(Fields.ClientViews.WorkingFolder)
-                .WithTerm(Fields.ClientViews.s_ClientViewID, ClientViewId);
+                .WithTerm(Fields.ClientViews.s_ClientViewID, "=", ClientViewId);
         }
     }
 }

@@ -368,7 +368,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             String parameterFieldName = checkUniqueDataParametersContext.GetParameterFieldName();
 
             String operation = OperationType.Equal.GetOperation();
-            SelroLia.DOCs.DatabaseObjects.Gateways.Readers.CommonQueriesBuilder.TryAddDefaultValueTerm(terms, searchValue, checkUniqueDataParametersContext.StringSearchValue, terms.Query, parameter.ParameterType, parameter.Parameter, parameterFieldName, operation, out TermBlock valueTerm, false, checkUniqueDataParametersContext.IsPacket);
+            SelroLia.DOCs.DatabaseObjects.Gateways.Readers.CommonQueriesBuilder.TryAddDefaultValueTerm(terms, searchValue, checkUniqueDataParametersContext.StringSearchValue, (QueryBuilder)terms.Query, parameter.ParameterType, parameter.Parameter, parameterFieldName, operation, out TermBlock valueTerm, false, checkUniqueDataParametersContext.IsPacket);
             // When no default-value term was created, the comparison is added directly to the
             // caller's term block.
             if (valueTerm == null)

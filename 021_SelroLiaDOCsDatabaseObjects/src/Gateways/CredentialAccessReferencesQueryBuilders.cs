@@ -44,7 +44,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.SetQueryName("FilteredReferencesQuery")
 					.Distinct()
 					.AddField(CredentialAccessRightsViews.ActiveCredentials.ReferenceID)
-				.WithTerm(naming.GetFieldName("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.TargetType), "=", (Int32)TargetType.Reference)
+				.WithTerm(naming.GetFieldName("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.TargetType), "=", (Int32)CredentialTargetTypes.ReferenceStructure)
 				.WithTerm(naming.GetFieldName("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.CommandEnabled), "=", isVisible ? 1 : 0)
 				.WithTerm(naming.GetFieldName("ACTIVE_CREDENTIALS", CredentialAccessRightsViews.ActiveCredentials.CommandID), "=", (Int32)accessCommandId)
 				.WithUserJoins(userOrGroupId, JoinType.Inner, "ACTIVE_CREDENTIALS", false, "value", rootQuery);
@@ -60,9 +60,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			DatabaseNaming naming = database.Naming;
 			String credentialTargetsTableName = naming.GetTableName("CredentialTargets");
 			String credentialOwnerUsersTableName = naming.GetTableName("CredentialOwnerUsers");
-			String classIdsCteTable = naming.GetTableName("ClassIds", tableNameAsIs: true);
-			String userGroupsPartialTableName = naming.GetTableName("UserGroupsPartial", tableNameAsIs: true);
-			String userGroupsTableName = naming.GetTableName("UserGroups", tableNameAsIs: true);
+			String classIdsCteTable = naming.GetTableNameOnly("ClassIds");
+			String userGroupsPartialTableName = naming.GetTableNameOnly("UserGroupsPartial");
+			String userGroupsTableName = naming.GetTableNameOnly("UserGroups");
 			Guid classesNomenklGuid = new Guid("41CA5DDE-4B17-4144-B12F-447EACEFD7E8");
 			String referenceTable = naming.GetTableName(referenceTableName);
 			String hierarchTable = naming.GetTableName(referenceHierarchTableName);
@@ -116,7 +116,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.AddField(naming.GetFieldName("u", SystemFields.ObjectId.EnumToString(), "UserId"))
 				.AddField(naming.GetFieldName("u", SystemFields.ObjectId.EnumToString(), "UserGroupId"));
 
-			userGroupPartialUnionQuery.AddJoin(naming.GetTableName(classIdsCteTable, tableNameAsIs: true), "ids", JoinType.Inner, true)
+			userGroupPartialUnionQuery.AddJoin(naming.GetTableNameOnly(classIdsCteTable), "ids", JoinType.Inner, true)
 				.On.AddTerm(naming.GetFieldName("ids", "Employer"), "=", naming.GetFieldName("u", SystemFields.ClassId));
 
 			userGroupsPartialUnionTable.RecursiveUnion.AddSelectQuery(userGroupPartialUnionQuery, true);
@@ -127,7 +127,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			userGroupPartialUnionRecursiveQuery.AddJoin(naming.GetTableName(hierarchTable), "uh")
 				.On.AddTerm(naming.GetFieldName("uh", SystemFields.ObjectId), "=", naming.GetFieldName("u", SystemFields.ObjectId));
-			userGroupPartialUnionRecursiveQuery.AddJoin(naming.GetTableName(classIdsCteTable, tableNameAsIs: true), "ids", JoinType.Inner, true)
+			userGroupPartialUnionRecursiveQuery.AddJoin(naming.GetTableNameOnly(classIdsCteTable), "ids", JoinType.Inner, true)
 				.On.AddTerm(naming.GetFieldName("ids", "Employer"), "=", naming.GetFieldName("u", SystemFields.ClassId));
 
 			userGroupsPartialUnionTable.RecursiveUnion.AddSelectQuery(userGroupPartialUnionRecursiveQuery, true);
@@ -138,7 +138,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.AddField("UserId")
 				.AddField("UserGroupId");
 
-			SelectQueryBuilder userGroupsAnchorQuery = SelectQueryBuilder.Create(naming.GetTableName(userGroupsPartialTableName, tableNameAsIs: true), "ugp", database, false, true)
+			SelectQueryBuilder userGroupsAnchorQuery = SelectQueryBuilder.Create(naming.GetTableNameOnly(userGroupsPartialTableName), "ugp", database, false, true)
 				.AddField(naming.GetFieldName("ugp", "UserId", "UserId"))
 				.AddField(naming.GetFieldName("ugp", "UserGroupId", "UserGroupId"));
 
@@ -146,7 +146,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.AddField(naming.GetFieldName("ug", "UserId", "UserId"))
 				.AddField(naming.GetFieldName("uh", SystemFields.ParentObjectId.EnumToString(), "UserGroupId"));
 
-			var userGroupsUnionTableTermBlock = userGroupsUnionRecursiveQuery.AddJoin(naming.GetTableName(userGroupsTableName, tableNameAsIs: true), "ug", JoinType.Inner, true)
+			var userGroupsUnionTableTermBlock = userGroupsUnionRecursiveQuery.AddJoin(naming.GetTableNameOnly(userGroupsTableName), "ug", JoinType.Inner, true)
 				.On;
 			// Skipping self-pairs in the recursive step keeps each row from re-deriving itself.
 			// The self-pairs still enter through the anchor.
@@ -311,7 +311,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			//вложенный SQL запрос для поля ar2.ObjectID
 			CaseField caseFieldAccessRightObjectId = CaseFieldBuilder.BuildTemplate(subQuery)
-				.Else(-1, encode: true);
+				.Else(-1, true);
 
 			caseFieldAccessRightObjectId
 				.When(new TermBlock(subQuery)
@@ -436,7 +436,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			void addField(Enum fieldName, Object value)
 			{
 				insertBuilder.AddInsertField(insertBuilder.Field(fieldName));
-				insertBuilder.Select.AddValueField(insertBuilder.Escape(value, encode: true), insertBuilder.Field(fieldName));
+				insertBuilder.Select.AddValueField(insertBuilder.Escape(value, ParameterTypeId.Int), insertBuilder.Field(fieldName));
 			}
 
 			insertBuilder.Select.WithTerm(database.Naming.GetFieldName(SystemFields.PrimaryKey), OperationType.Equal, credentialTargetPk);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Caches;
@@ -282,11 +283,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			if (CredentialAccessStatesCache.Enabled)
 			{
-				var parameterGroupsGateway = new ParameterGroupsGateway(database);
+				var parameterGroupsGateway = new ParameterGroupsGateway(database, (ClientSessionData)null);
 				var parameterGroup = parameterGroupsGateway.GetParameterGroup(referenceId, false, false, true);
 
 				// Для того случая, когда выполняется проверка общего доступа без ограничений
-				var correctRefrefenceAccessAdditional = parameterGroup.CheckAccess == AdditionalCheckAccessType.None;
+				var correctRefrefenceAccessAdditional = parameterGroup.CheckAccess == 0;
 
 				if (objectIds != null && objectIds.Count() > 0 && !correctRefrefenceAccessAdditional)
 				{

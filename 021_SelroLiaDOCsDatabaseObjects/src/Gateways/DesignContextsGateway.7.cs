@@ -10,6 +10,8 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.ServerResources.Strings;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
+using AccessesLog = SelroLia.DOCs.Data.Logging.AccessesLog;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

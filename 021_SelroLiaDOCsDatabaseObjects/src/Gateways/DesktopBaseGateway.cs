@@ -44,7 +44,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 return result;
 
             var parameterGroupsGateway = new ParameterGroupsGateway(ownerGateway);
-            var parameterGroups = parameterGroupsGateway.GetParameterGroups(groupObjectKeys.ParameterGroupIds, activeGroups: true, loadSystemProperties: true, loadAllProperties: true, withoutStandardSystemProperties: false);
+            var parameterGroups = parameterGroupsGateway.GetParameterGroups(groupObjectKeys.ParameterGroupIds, true);
 
             // Groups without ids, unknown, inactive, or of any type other than reference or link
             // get no entry, so the result can be shorter than the input.

@@ -270,7 +270,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			var group = groupsGateway.GetParameterGroupTree(referenceId, LoadChildParameterGroupsMode.All, false);
 			if (group.IsEmpty())
-				throw new InvalidOperationException(string.Format(SelroLia.DOCs.Resources.Strings.Messages.ReferenceNotFoundFormat, referenceId));
+				throw new InvalidOperationException(string.Format(SelroLia.DOCs.Resources.Strings.Texts.ReferenceNotFoundFormat, referenceId));
 
 			// The full group tree is narrowed to the groups that concern the objects in the
 			// packet.

@@ -153,7 +153,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 SelectQueryBuilder selectQuery = SelectQueryBuilder.Create(SystemTables.Changelists, Database);
                 selectQuery.AddField(Fields.Changelists.UserID);
-                selectQuery.WithTerm(Fields.Changelists.PK, changelistId);
+                selectQuery.WithTerm(Fields.Changelists.PK, OperationType.Equal, changelistId);
 
                 int userId = selectQuery.ExecuteInt(false);
 
@@ -170,7 +170,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 for (int i = 0; i < 8; i++)
                     query.AddField("co", (Fields.ChangelistObjects)i);
 
-                query.WithTerm("co", Fields.ChangelistObjects.ChangelistID, changelistId);
+                query.WithTerm("co", Fields.ChangelistObjects.ChangelistID, OperationType.Equal, changelistId);
                 query.AddOrder("co", Fields.ChangelistObjects.GroupID);
 
                 Dictionary<int, List<ChangelistObject>> chObjectsDictionary = new Dictionary<int, List<ChangelistObject>>();
@@ -236,8 +236,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             join.On.AddTerm("co", Fields.ChangelistObjects.ObjectID, OperationType.Equal, group, SystemFields.Key);
                             join.On.AddTerm("co", Fields.ChangelistObjects.ObjectVersion, OperationType.Equal, group, SystemFields.Version);
 
-                            query.WithTerm("co", Fields.ChangelistObjects.GroupID, group.Key.Id);
-                            query.WithTerm("co", Fields.ChangelistObjects.ChangelistID, changelistId);
+                            query.WithTerm("co", Fields.ChangelistObjects.GroupID, OperationType.Equal, group.Key.Id);
+                            query.WithTerm("co", Fields.ChangelistObjects.ChangelistID, OperationType.Equal, changelistId);
                         }
                     }
 
@@ -258,7 +258,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                                 // the object is still added, without name or state.
                                 Guid guid = reader.GetGuidNullableAsEmpty(2);
 
-                                if (!guid.IsDefault())
+                                if (guid != Guid.Empty)
                                 {
                                     changelistObject.Key.Guid = guid;
 
@@ -287,9 +287,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 selectQuery.AddField(Fields.ChangelistObjects.ChangelistID);
 
                 selectQuery.
-                    WithTerm(Fields.ChangelistObjects.GroupID, groupId).
-                    WithTerm(Fields.ChangelistObjects.ObjectID, objectId).
-                    WithTerm(Fields.ChangelistObjects.ObjectVersion, version);
+                    WithTerm(Fields.ChangelistObjects.GroupID, OperationType.Equal, groupId).
+                    WithTerm(Fields.ChangelistObjects.ObjectID, OperationType.Equal, objectId).
+                    WithTerm(Fields.ChangelistObjects.ObjectVersion, OperationType.Equal, version);
 
                 // Returns the single change set id for this group, object and version; with false
                 // passed it is expected to give 0 or less when no row matches, which callers then

@@ -210,7 +210,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								if (ChildObjectsCache.Enabled && group.HierarchyType != ParameterGroupHierarchyType.None)
 								{
 									var objectIds =
-										new ReferenceGateway(parameterGroupsGateway, group).GetParentIdsForRestore(objectKeys);
+										ObjectsCacheReader.GetParentIdsForRestore(new ReferenceGateway(parameterGroupsGateway, group), objectKeys, null);
 
 									// Кроме того нужно учитывать и сами объекты.
 									objectIds.AddRange(objectKeys);

@@ -207,7 +207,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									foreach (var objectPks in delObjectKeys.SplitBySegments(maxRowsPerInsert))
 									{
 										Query replaceAccessObjectsQuery =
-											LinkInheritedAccessHelper.xPrepareReplaceAccessObjectsQuery(Database, masterGroupID, objectPks);
+											LinkInheritedAccessHelper.xPrepareReplaceAccessObjectsQuery(Database, masterGroupID, objectPks, 0);
 										batch.AddQuery(replaceAccessObjectsQuery);
 									}
 								}
@@ -222,7 +222,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									foreach (var deletedObjectKeyList in delObjectKeys.SplitBySegments(maxRowsPerInsert))
 									{
 										Query prepareUpdateAccessObjectQuery =
-											LinkInheritedAccessHelper.xPrepareUpdateAccessObjectQuery(Database, masterGroupID, deletedObjectKeyList);
+											LinkInheritedAccessHelper.xPrepareUpdateAccessObjectQuery(Database, masterGroupID, deletedObjectKeyList, 0);
 										batch.TryAddQuery(prepareUpdateAccessObjectQuery);
 									}
 								}

@@ -102,7 +102,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             bool IsReferenceActive(ParameterGroup reference) => reference.GroupType == ParameterGroupType.Reference && reference.ActivityStatus == GroupActivityStatus.Active;
             ParameterGroupsGateway parameterGroupGateway = new ParameterGroupsGateway(this);
-            return parameterGroupGateway.GetParameterGroups(referenceIds).Where(IsReferenceActive);
+            return parameterGroupGateway.GetParameterGroups(referenceIds, false).Where(IsReferenceActive);
         }
 
         /// <summary>

@@ -297,7 +297,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                     // The parents of the objects are included with the objects themselves, so
                     // cached child lists of parents are also removed.
-                    objectIds = ObjectsCacheReader.GetParentIdsForRestore(referenceGateway, undoObjectIds, specialServiceObjects: false);
+                    objectIds = ObjectsCacheReader.GetParentIdsForRestore(referenceGateway, undoObjectIds, false);
                     objectIds.AddRange(undoObjectIds);
 
                     childObjectCacheValidateActions.Add(() =>
@@ -549,7 +549,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             Session.Access.IsAdministrator && !AccessGateway.AccessRightsChecksAdmins ? 0 : UserId,
                             linkGroup.Key.Id
                         );
-                    LinkInheritedAccessHelper.BatchAddInsertLinksQuery(revertBatch, this.Database, linksToRestore, addSwappedLinkRows: !skipSelfLinkWhenMasterGroupAndSlaveGroupEquals);
+                    LinkInheritedAccessHelper.BatchAddInsertLinksQuery(revertBatch, this.Database, linksToRestore, needReverse: !skipSelfLinkWhenMasterGroupAndSlaveGroupEquals);
 
                     FieldValuesQueryBuilder restoreAnyLinksQuery = UpdateQueryBuilder.Create<SystemTables>(SystemTables.CrossLinks, Database)
                         .SetQueryName("7277091C-F3B9-4C53-9D99-86A5749AFF1B")
@@ -604,7 +604,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                     // Восстановление удаленных вставкой ссылок
                     IList<SimpleLink> linksToRestore = ReferenceSimpleObjectsLoader.LoadLinksToUndo(Database, linkGroup.Key.Id, undoObjectIds, isMaster, Session.Access.IsAdministrator && !AccessGateway.AccessRightsChecksAdmins ? 0 : UserId);
-                    LinkInheritedAccessHelper.BatchAddInsertLinksQuery(revertBatch, this.Database, linksToRestore, addSwappedLinkRows: !skipSelfLinkWhenMasterGroupAndSlaveGroupEquals);
+                    LinkInheritedAccessHelper.BatchAddInsertLinksQuery(revertBatch, this.Database, linksToRestore, needReverse: !skipSelfLinkWhenMasterGroupAndSlaveGroupEquals);
 
                     FieldValuesQueryBuilder queryRestoreLinks = UpdateQueryBuilder.Create(linkGroup, this.Database)
                         .SetQueryName("190CF15B-36F7-4689-A8F3-0821CB91C5A1")
@@ -638,11 +638,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 revertedParameterGroup.Key.Id,
                 undoObjectIds,
                 false,
-                Session.Access.IsAdministrator && !AccessGateway.AccessRightsChecksAdmins ? 0 : UserId
+                Session.Access.IsAdministrator && !AccessGateway.AccessRightsChecksAdmins ? 0 : UserId,
+                null
             );
 
             bool skipSelfLinkWhenMasterGroupAndSlaveGroupEquals = revertedParameterGroup.DoubleDirectionLink && (revertedParameterGroup.MasterGroupId == revertedParameterGroup.SlaveGroupId);
-            LinkInheritedAccessHelper.BatchAddInsertLinksQuery(revertBatch, this.Database, linksToRestore, addSwappedLinkRows: !skipSelfLinkWhenMasterGroupAndSlaveGroupEquals);
+            LinkInheritedAccessHelper.BatchAddInsertLinksQuery(revertBatch, this.Database, linksToRestore, needReverse: !skipSelfLinkWhenMasterGroupAndSlaveGroupEquals);
             // The cache is cleared now, while the restore inserts still wait in revertBatch.
             ChildObjectsCache.RemoveObjectsFromCache(revertedParameterGroup.Key.Id, undoObjectIds, false);
             CachedObjectActionsManager.Instance.ReferenceObjectsDeleted(Database, revertedParameterGroup.Key.Id, undoObjectIds);
@@ -699,7 +700,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         Database,
                         revertedReferenceId,
                         undoObjectIds,
-                        isFixedVersion: false
+                        check4SingleVersions: false
                     );
             // The access object update is queued only if a purge query was built.
             if (preparedPurgeObjectsQuery is not null)
@@ -712,7 +713,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             Database,
                             revertedReferenceId,
                             undoObjectIds,
-                            newAccessObjectId: 0
+                            accessObjectID: 0
                         );
                 if (preparedUpdateObjectsQuery is not null)
                 {
@@ -789,7 +790,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 HashSet<int> objectKeysWithoutUnresolvedObjects = new HashSet<int>(objectKeys);
 
-                objectKeysWithoutUnresolvedObjects.RemoveRange(undoObjectIdsByUnresolvedObjects);
+                objectKeysWithoutUnresolvedObjects.ExceptWith(undoObjectIdsByUnresolvedObjects);
 
                 if (objectKeysWithoutUnresolvedObjects.Count == 0)
                     return;

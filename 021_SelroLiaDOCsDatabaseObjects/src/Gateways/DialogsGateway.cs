@@ -932,7 +932,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					foreach (int userID in userIDs)
 					{
 						InsertQueryBuilder insertQuery =
-						InsertQueryBuilder.Create<SystemTables>(SystemTables.DialogPageUsers, Database)
+						(InsertQueryBuilder)InsertQueryBuilder.Create<SystemTables>(SystemTables.DialogPageUsers, Database)
 							.SetQueryName("4DDE1428-1701-4BD6-B42E-4D7F9390C47A")
 							.SetFieldValue(Fields.DialogPageUsers.PageID, key.Id)
 							.SetFieldValue(Fields.DialogPageUsers.UserID, userID);
