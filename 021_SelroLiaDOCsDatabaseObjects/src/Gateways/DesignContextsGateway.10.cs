@@ -229,7 +229,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		/// </summary>
 		/// <param name="designContext">собственный ID контекста</param>
 		/// <param name="database">Экземпляр DatabaseGateway</param>
-		private static List<(int, int)> GetDesignContextTree(int designContext, DatabaseGateway database)
+		private static List<(int designContextId, int parentDesignContextId)> GetDesignContextTree(int designContext, DatabaseGateway database)
 		{
 			SelectQueryBuilder selectQueryBuilder = BuildDesignContextWithDescendantsSelectQuery(designContext, database, true);
 

@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// rather than pending changes.
 			savingObjects.ForEach(o => o.State = ReferenceDataObject.States.NotModified);
 
-			ReferenceGateway.UpdateRecords(new ReferenceDataObjectCollection(savingObjects), updateHistory: true);
+			ReferenceGateway.UpdateRecords(new ReferenceDataObjectCollection(savingObjects));
 		}
 
 		/// <summary>

@@ -30,7 +30,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     .WithOneOfTerm(SystemFields.Id, group.Select(o => o.Key.Id));
                 ServerRequest.Execute(
                     () => query.ExecuteNonQuery(),
-                    RequestHandler.Retry(Database, retryCount: 4, timeout: 4000));
+                    RequestHandler.Retry(Database, maxAttemps: 4, waitTime: 4000));
             }
         }
 
@@ -47,7 +47,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     .WithOneOfTerm(SystemFields.LinkId, group.Select(l => l.Id));
                 ServerRequest.Execute(
                     () => query.ExecuteNonQuery(),
-                    RequestHandler.Retry(Database, retryCount: 4, timeout: 4000));
+                    RequestHandler.Retry(Database, maxAttemps: 4, waitTime: 4000));
             }
         }
 
@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 ServerRequest.Execute(
                     () => query.ExecuteNonQuery(),
-                    RequestHandler.Retry(Database, retryCount: 4, timeout: 4000));
+                    RequestHandler.Retry(Database, maxAttemps: 4, waitTime: 4000));
             }
         }
 
@@ -307,7 +307,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .AddField(ApplicabilityGateway.ApplicabilityObjectGuidParameter)
                 .WithOneOfTerm(SystemFields.Id, changes.Select(o => o.Key.Id))
                 .Distinct()
-                .ExecuteList(reader => reader.GetGuid(0));
+                .ExecuteList<Guid>();
 
             return ApplicabilityGateway.GetApplicabilityObjects(applicabilityObjectIds, targetDesignContext.Value)
                 .Where(o => classes.Contains(o.ClassId))

@@ -298,7 +298,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// Only list groups where this reference is the slave side are copied, excluding
 			// asymmetric, owner and master-only links. Returns true whenever any list group
 			// exists, even if nothing was copied.
-			foreach( ParameterGroup group in groups.Where( l => l.SlaveGroupId == ReferenceGroup.Key.Id && l.IsAsymmetricLink == false && l.AccessType != LinkAccessType.MasterObjectOnly && l.LinkType != LinkType.Owner ) )
+			foreach( ParameterGroup group in groups.Where( l => l.SlaveGroupId == ReferenceGroup.Key.Id && l.IsAsymmetricLink == false && l.LinkVisibility != LinkVisibility.MasterOnly && l.LinkType != LinkType.Owner ) )
 			{
 				GroupObjects<int> links = objectData.Links?.Find( gr => gr.GroupId == group.Key.Id );
 

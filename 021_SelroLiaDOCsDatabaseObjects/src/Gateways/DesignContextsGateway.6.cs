@@ -397,7 +397,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // Each tuple holds the Id, ParentId and DesignContextId, in the order the fields were
             // added.
-            List<Tuple<int, int, int>> objectsList = queryBuilder.ExecuteListTuple<int, int, int>();
+            var objectsList = queryBuilder.ExecuteListTuple<int, int, int>();
             UpdateConflictInSubstitutesWithSimpleHierarchy(objectsList, conflictType, parameterGroup, 
                 database, sessionData);
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Data.Logging;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;

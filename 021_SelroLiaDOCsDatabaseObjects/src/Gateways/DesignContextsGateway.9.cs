@@ -322,7 +322,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				CheckAccesForChangeObjectsClass(classObjects);
 			}
 
-			if (ReferenceGroup.CheckAccess != CheckAccessMode.None)
+			if (ReferenceGroup.CheckAccess != 0)
 			{
 				var accessObjects = conflictObjects.Where(o => IsAccessChanged(o, objects)).ToArray();
 				CheckAccessForChangeObjectsAccess(accessObjects);

@@ -46,8 +46,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				throw Fault.Build(FaultType.ReferenceObjectDeactivated, ReferenceGroup.Caption);
 			HierarchyGroup = parameterGroupGateway.GetHierarchyGroup(referenceId);
 
-			ReferenceLinkGroups = parameterGroupGateway.GetParameterGroupTree(ReferenceGroup.Key.Guid).Where(l => l.IsLink || l.IsObjectsList).ToList();
-			NotBasicParameterGroups = parameterGroupGateway.GetParameterGroupTree(ReferenceGroup.Key.Guid).Where(l => l.GroupType == ParameterGroupType.Object && !l.IsLink).ToList();
+			ReferenceLinkGroups = parameterGroupGateway.GetParameterGroupTree(ReferenceGroup.Key.Guid, LoadChildParameterGroupsMode.All, true).Where(l => l.IsLink || l.IsObjectsList).ToList();
+			NotBasicParameterGroups = parameterGroupGateway.GetParameterGroupTree(ReferenceGroup.Key.Guid, LoadChildParameterGroupsMode.All, true).Where(l => l.GroupType == ParameterGroupType.Object && !l.IsLink).ToList();
 			ReferenceGateway = new ReferenceGateway(parameterGroupGateway, ReferenceGroup);
 
 			// Hierarchy link groups and the complex hierarchy gateway exist only for references
@@ -55,7 +55,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (HierarchyGroup != null)
 			{
 				ComplexHierarchyReferenceGateway = new ComplexHierarchyReferenceGateway(ReferenceGroup, Database, Session);
-				HierarchyLinkGroups = parameterGroupGateway.GetParameterGroupTree(HierarchyGroup.Key.Guid).GetLinks();
+				HierarchyLinkGroups = parameterGroupGateway.GetParameterGroupTree(HierarchyGroup.Key.Guid, LoadChildParameterGroupsMode.All, true).GetLinks();
 			}
 
 			ApplicabilityGateway = new ApplicabilityGateway(this);
