@@ -281,8 +281,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     date);
 
                 // Deletions are saved before the moved and closed links.
-                SaveLinks(substitutesToDelete);
-                SaveLinks(objectsToSave);
+                SaveHierarchyLinks(substitutesToDelete);
+                SaveHierarchyLinks(objectsToSave);
 
                 // modifiedOriginals is a subset of allModifiedObjects. It is saved first with
                 // original-applicability handling, then every affected substitute is saved again

@@ -136,7 +136,7 @@ public partial class DesignContextsGateway : Gateway
 					change.StartDate = date.Date;
 					change.DesignContextId = destinationDesignContext.Value;
 					freshDestinations.Add(change);
-					result.Add(GetDesignContextEvent(change));
+					result.Add(ToEvent(change));
 					if (changeOp.TargetOriginal != 0)
 					{
 						var original = cache[changeOp.TargetOriginal];
@@ -187,7 +187,7 @@ public partial class DesignContextsGateway : Gateway
 						change.StartDate = date.Date;
 						change.OriginalId = 0;
 						freshDestinations.Add(change);
-						result.Add(GetDesignContextEvent(change));
+						result.Add(ToEvent(change));
 					}
 				}
 				else
@@ -205,7 +205,7 @@ public partial class DesignContextsGateway : Gateway
 					change.StartDate = date.Date;
 					change.OriginalId = target.OriginalId;
 					freshDestinations.Add(change);
-					result.Add(GetDesignContextEvent(change));
+					result.Add(ToEvent(change));
 				}
 
 				// Records derived from the replaced target are re-pointed at the change, or at 0
@@ -473,7 +473,7 @@ public partial class DesignContextsGateway : Gateway
 			ApplicabilityGateway.ValidateChangeObjectsAccess(changes);
 		}
 
-		IEnumerable<Guid> objectGuids = GetObjectGuids(changes, ApplicabilityGateway.ApplicabilityObjectGuidParameter);
+		IEnumerable<Guid> objectGuids = GetObjects(changes, ApplicabilityGateway.ApplicabilityObjectGuidParameter);
 		ReferenceDataObjectCollection applicabilityObjects = ApplicabilityGateway.GetApplicabilityObjects(objectGuids, destinationContext.Value);
 
 		if (destinationContext == ObjectDesignContextId.Empty)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
@@ -93,6 +94,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// Walks from an original down to its substitutes, limited to the given design contexts.
         /// The contexts filter every level, so a chain stops at the first substitute outside them.
         /// </summary>
+        /// <summary>
+        /// Ids of the substitutes of the change, in the given design contexts, that pass the filter.
+        /// </summary>
+        private IEnumerable<int> GetObjectIdsToDeactivate(HierarchyLinkData change, IList<ObjectDesignContextId> designContexts, Func<Change, bool> filter)
+        {
+            return GetSubstituteHierarchy(change.Id, designContexts).Where(filter).Select(ch => ch.Id).ToList();
+        }
+
         private IReadOnlyCollection<Change> GetSubstituteHierarchy(int original, IList<ObjectDesignContextId> designContexts)
         {
             string tempTable = Database.Naming.GetTableName("SubstituteHierarchy", true);

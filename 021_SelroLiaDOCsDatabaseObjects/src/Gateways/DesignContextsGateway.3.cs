@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// A non-empty result means the object already has counterparts in the target
 				// context's hierarchy, so the copy is inserted into that substitute chain instead
 				// of starting a new one.
-				var changes = GetChangesHierarchy(sourceHierarchy, targetContextHierarchy);
+				var changes = FilterChangesByContexts(sourceHierarchy, targetContextHierarchy);
 
 				if (changes.Any())
 				{
@@ -150,7 +150,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				dictionary[copyChange.Key.Id] = copyChange;
 				copyObjects.Add(copyChange);
 
-				designContextEvents.Add(CreateAddReferenceObjectEvent(copyMoveOperation, copyChange, referenceObject));
+				designContextEvents.Add(CreateEvent(copyMoveOperation, copyChange, referenceObject));
 
 				copyMoveOperation.SourceCopy = copyChange.Key.Id;
 				substituteConnections.Add(referenceObject.Key.Guid, copyChange.Key.Guid);
@@ -171,7 +171,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						}
 
 						// устанавливаем конфликт и изменяем ссылку удалённых объектов под удалённой подстановкой
-						foreach (var deletedSubstitute in dictionary.Values.Where(o => o.Original == target && o.Deleted).ToArray())
+						foreach (var deletedSubstitute in dictionary.Values.Where(o => o.OriginalId == target.Key.Id && o.Deleted).ToArray())
 						{
 							deletedSubstitute.OriginalId = copyChange.Key.Id;
 							// Conflict value 2 means the object now points to a different
@@ -231,7 +231,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					}
 
 					// устанавливаем конфликт и изменяем ссылку удалённых объектов которые ссылались на нас
-					foreach (var deletedSubstitute in dictionary.Values.Where(o => o.Original == source).ToArray())
+					foreach (var deletedSubstitute in dictionary.Values.Where(o => o.OriginalId == source.Key.Id).ToArray())
 					{
 						// Objects that referenced the moved source are re-pointed to the source's
 						// own original, so the chain closes over the gap. With no original left
@@ -384,11 +384,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						IEnumerable<ReferenceDataObject> substitutes;
 						if (copyMoveOperation.Type == CopyMoveOperationType.Move && targetContextHierarchy.Contains(sourceContext))
 						{
-							substitutes = dictionary.Values.Where(o => o.Original != null && o.Original.Key.Id == copyMoveOperation.TargetOriginal && !(o.DesignContext.Deleted || o.Deleted));
+							substitutes = dictionary.Values.Where(o => o.OriginalId != 0 && o.OriginalId == copyMoveOperation.TargetOriginal && !(o.DesignContext.Deleted || o.Deleted));
 						}
 						else
 						{
-							substitutes = dictionary.Values.Where(o => o.Original != null && o.Original.Key.Id == copyMoveOperation.TargetOriginal && o.DesignContext.Key.Id == targetContext.Value);
+							substitutes = dictionary.Values.Where(o => o.OriginalId != 0 && o.OriginalId == copyMoveOperation.TargetOriginal && o.DesignContextId == targetContext.Value);
 						}
 
 						foreach (var target in substitutes)
@@ -413,12 +413,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// Deletes are saved before the touched objects are checked in and cleared from the
 			// recycle bin. Then the copies are saved, and only after that the parent, original and
 			// conflict links that refer to them.
-			SaveReferenceObjects(objectsToDelete);
+			DeleteCreated(objectsToDelete);
 
 			CheckInIfNeed(checkOutedObjects);
 			DeleteFromRecycleBin(checkOutedObjects);
 
-			SaveChanges(copyObjects);
+			SaveChangedObjects(copyObjects);
 
 			CheckInIfNeed(copyObjects);
 

@@ -193,6 +193,21 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             return result;
         }
 
+        /// <summary>
+        /// Reads the design context and the applicability object (ObjectGuid) of each given
+        /// applicability record.
+        /// </summary>
+        private static List<(ObjectDesignContextId applicabilityDesignContextId, Guid applicabilityObject)> GetApplicabilityWithDesignContext(
+            IEnumerable<int> applicabilityIds, ApplicabilityGateway applicabilityGateway, DatabaseGateway database)
+        {
+            return SelectQueryBuilder.Create(applicabilityGateway.ApplicabilityGroup, database)
+                .AddField(SystemFields.DesignContextId)
+                .AddField(applicabilityGateway.ApplicabilityObjectGuidParameter)
+                .WithOneOfTerm(SystemFields.Id, applicabilityIds)
+                .ReadAll(r => (new ObjectDesignContextId(r.GetInt32(0)), r.GetGuidNullableAsEmpty(1)))
+                .ToList();
+        }
+
         private static HashSet<ObjectDesignContextId> FindDesignContextsWithApplicability(Guid applicabilityObject,
             ApplicabilityGateway applicabilityGateway, DatabaseGateway database)
         {

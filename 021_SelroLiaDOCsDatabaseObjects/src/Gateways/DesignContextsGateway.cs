@@ -396,12 +396,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				ApplicabilityGateway.CopyProductsApplicability(guidMapping, sourceContext.Value, targetContext.Value);
 				// Deletions are written before the new copies, then substitute originals and
 				// downstream links are updated against the saved rows.
-				UpdateLinksTCObject(deletedObjectLinkData);
-				UpdateLinksTCObject(newObjectLinkData);
+				SaveHierarchyLinks(deletedObjectLinkData);
+				SaveHierarchyLinks(newObjectLinkData);
 
-				UpdateForSubstitutes(substitutes: contextSubstituteLinks, conflicts: targetContextDescendants);
+				SaveSubstitutedLinks(contextSubstituteLinks, targetContextDescendants);
 
-				UpdateNotConflictFromDownstreamContext(downstreamNotConflictLinks);
+				SaveModifiedLinks(downstreamNotConflictLinks);
 
 				databaseSession.Commit();
 			}
