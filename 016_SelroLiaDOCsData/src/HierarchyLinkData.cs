@@ -575,5 +575,20 @@ namespace SelroLia.DOCs.Data
 			return $"{nameof(HierarchyLinkData)}: Id={Id}; ParentId={ParentId}; ObjectId={ObjectId};" +
 			       $"Parameters={_parameters}";
 		}
+
+		/// <summary>
+		/// The link substitutes the link with the given id (its SubstitutedLinkId points there).
+		/// </summary>
+		public bool IsChangeSubstitute(int changeId) => changeId != 0 && SubstitutedLinkId == changeId;
+
+		/// <summary>
+		/// The link substitutes the given original link.
+		/// </summary>
+		public bool IsForOriginal(HierarchyLinkData original) => original != null && IsChangeSubstitute(original.Id);
+
+		/// <summary>
+		/// The link substitutes the given link, itself a substitute in a parent design context.
+		/// </summary>
+		public bool IsForSubstitute(HierarchyLinkData substitute) => substitute != null && IsChangeSubstitute(substitute.Id);
 	}
 }

@@ -297,6 +297,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// <summary>
         /// Only the first missing id is named in the fault, even when several are missing.
         /// </summary>
+        /// <summary>
+        /// Loads the links that the given changes substitute (their SubstitutedLinkId), each once.
+        /// </summary>
+        private List<HierarchyLinkData> GetTargetSubstitutes(IEnumerable<HierarchyLinkData> changes)
+        {
+            var substitutedLinkIds = changes.Select(c => c.SubstitutedLinkId).Where(id => id != 0).ToHashSet();
+            return substitutedLinkIds.Count == 0 ? new List<HierarchyLinkData>() : GetLinkData(substitutedLinkIds);
+        }
+
         private void ValidateChangesExist(IEnumerable<HierarchyLinkData> changes, IEnumerable<int> changeIds)
         {
             var existingChanges = changes.Select(c => c.Id).ToHashSet();
