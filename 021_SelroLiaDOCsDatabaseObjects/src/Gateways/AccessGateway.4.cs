@@ -276,7 +276,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 			int parameterGroupId = referenceGroup.Key.Id;
 			int referenceId = newDataObject.Key.Id;
-			string newObjectName = newDataObject.Parameters.Find(x => x.ParameterId == referenceGroup.Parameters?.Find(Fields.Groups.Name.ToString())?.Key.Id)?.Value?.ToString() ?? string.Empty;
+			string newObjectName = newDataObject.Parameters.Find(x => x.ParameterId == referenceGroup.Parameters?.Find(Fields.Groups.Name)?.Key.Id)?.Value?.ToString() ?? string.Empty;
 			// The owner name is built from group, reference group and object name, e.g. "Editors"
 			// + " - " + "Documents" + " " + "Spec1" gives "Editors - Documents Spec1".
 			// ToDictionary throws if two access groups share an id.

@@ -589,7 +589,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 updateQuery.RecursiveQuery.RecursiveUnion.AddSelectQuery(recursiveQuery);
             }
 
-            SelectQueryBuilder sqb = SelectQueryBuilder.Create(setIdTableName, string.Empty, database)
+            SelectQueryBuilder sqb = SelectQueryBuilder.Create(setIdTableName, string.Empty, database, false, true)
                 .AddField(idColumn);
 
             // The update touches only IDs collected from the hierarchy walk, and only rows that
@@ -745,7 +745,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     batch.AddQuery(new DropTableQueryBuilder(setIdTableName, database, true, true))
                         .SetZeroAffectedRows = true;
                 }
-                SelectQueryBuilder recursiveQuery = SelectQueryBuilder.Create(setIdTableName, string.Empty, database);
+                SelectQueryBuilder recursiveQuery = SelectQueryBuilder.Create(setIdTableName, string.Empty, database, false, true);
 
                 switch (group.HierarchyType)
                 {
@@ -820,7 +820,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     updateQuery.RecursiveQuery.RecursiveUnion.AddSelectQuery(recursiveQuery);
                 }
 
-                SelectQueryBuilder sqb = SelectQueryBuilder.Create(setIdTableName, string.Empty, database)
+                SelectQueryBuilder sqb = SelectQueryBuilder.Create(setIdTableName, string.Empty, database, false, true)
                     .AddField(idColumn);
 
                 updateQuery.WithOneOfTerm(SystemFields.Id, sqb);
