@@ -13,6 +13,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -228,7 +229,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		/// </summary>
 		/// <param name="designContext">собственный ID контекста</param>
 		/// <param name="database">Экземпляр DatabaseGateway</param>
-		private static List<(int, int)> GetDesignContextTree(int designContext, DatabaseGateway database)
+		private static List<(int designContextId, int parentDesignContextId)> GetDesignContextTree(int designContext, DatabaseGateway database)
 		{
 			SelectQueryBuilder selectQueryBuilder = BuildDesignContextWithDescendantsSelectQuery(designContext, database, true);
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Data.Logging;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
@@ -11,6 +12,7 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.ServerResources.Strings;
 using Strings = SelroLia.DOCs.ServerResources.Strings;
+using AccessesLog = SelroLia.DOCs.Data.Logging.AccessesLog;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -189,6 +191,21 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             }
             
             return result;
+        }
+
+        /// <summary>
+        /// Reads the design context and the applicability object (ObjectGuid) of each given
+        /// applicability record.
+        /// </summary>
+        private static List<(ObjectDesignContextId applicabilityDesignContextId, Guid applicabilityObject)> GetApplicabilityWithDesignContext(
+            IEnumerable<int> applicabilityIds, ApplicabilityGateway applicabilityGateway, DatabaseGateway database)
+        {
+            return SelectQueryBuilder.Create(applicabilityGateway.ApplicabilityGroup, database)
+                .AddField(SystemFields.DesignContextId)
+                .AddField(applicabilityGateway.ApplicabilityObjectGuidParameter)
+                .WithOneOfTerm(SystemFields.Id, applicabilityIds)
+                .ReadAll(r => (new ObjectDesignContextId(r.GetInt32(0)), r.GetGuidNullableAsEmpty(1)))
+                .ToList();
         }
 
         private static HashSet<ObjectDesignContextId> FindDesignContextsWithApplicability(Guid applicabilityObject,
