@@ -299,7 +299,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			// Switching a saved parameter to no list deletes its stored values; a new one has none
 			// to delete.
-			if (extParameterInfo.ListType == ParameterListType.None)
+			if (extParameterInfo.ListType == ParameterValueListType.None)
 			{
 				if (!saveNewParameter)
 				{

@@ -6,6 +6,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Cache;
+using ParameterActivityStatus = SelroLia.DOCs.Model.Structure.ParameterActivityStatus;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

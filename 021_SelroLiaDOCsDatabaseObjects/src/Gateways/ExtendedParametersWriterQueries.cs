@@ -8,6 +8,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
+using SelroLia.DOCs.Data.Search;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -50,7 +51,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			ArgumentsValidator.ThrowIfParameterIsNull(parameterInfo);
 
 			var query = UpdateQueryBuilder.Create(Tables.ExtendedParameters, parametersGateway.Database)
-				.WithTerm(Fields.ExtendedParameters.Id, TermOperation.Eq, parameterInfo.Key.Id);
+				.WithTerm(Fields.ExtendedParameters.Id, OperationType.Equal, parameterInfo.Key.Id);
 
 			// With no existing parameter to compare against, regeneration is always requested.
 			// Otherwise it is requested only when the validator reports that the change needs the
@@ -279,7 +280,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			DeleteQueryBuilder query = DeleteQueryBuilder.Create(Tables.ExtendedParameters, database);
 
 			query.Where.AddTerm(Fields.ExtendedParameters.Id,
-				TermOperation.Eq,
+				OperationType.Equal,
 				parameterId);
 
 			return query;
@@ -301,7 +302,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			query.SetFieldValue(Fields.ParameterGroups.DefaultParameterID, 0);
 
 			query.Where.AddTerm(Fields.ParameterGroups.DefaultParameterID,
-				TermOperation.Eq,
+				OperationType.Equal,
 				parameterId);
 
 			return query;
@@ -335,7 +336,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				units.AddField(SystemFields.Key);
 
 				units.Where.AddTerm(SystemFields.ID,
-					TermOperation.Eq,
+					OperationType.Equal,
 					parameterInfo.UnitId);
 
 				Guid unitGuid = units.ExecuteScalar<Guid>();

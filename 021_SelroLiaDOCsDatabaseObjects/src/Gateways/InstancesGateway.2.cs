@@ -13,6 +13,9 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.ServerResources;
+using LinkRequired = SelroLia.DOCs.Model.Structure.LinkRequired;
+using ParameterGroupVisibility = SelroLia.DOCs.Model.Structure.ParameterGroupVisibility;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

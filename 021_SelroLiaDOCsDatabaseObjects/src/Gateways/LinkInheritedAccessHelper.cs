@@ -750,7 +750,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var extremeAccessBlock = accessTypeBlock.AddBlock();
 			var linkObjectAccessBlock = accessTypeBlock.AddBlock();
 
-			extremeAccessBlock.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessType.ExtremeAccess);
+			extremeAccessBlock.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessTypeID.ExtremeAccess);
 			
 			var orBlock = extremeAccessBlock.AddBlock(LogicalOperatorType.Or);
 			var reverseBlock = orBlock.AddBlock();

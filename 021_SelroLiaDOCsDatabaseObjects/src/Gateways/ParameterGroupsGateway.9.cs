@@ -13,6 +13,8 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using ExtendedParametersFields = SelroLia.DOCs.Data.ExtendedParameters.Fields;
+using LinkRequired = SelroLia.DOCs.Model.Structure.LinkRequired;
+using ParameterGroupVisibility = SelroLia.DOCs.Model.Structure.ParameterGroupVisibility;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

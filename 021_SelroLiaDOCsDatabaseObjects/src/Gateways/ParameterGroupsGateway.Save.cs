@@ -298,7 +298,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     var deleteAclQuery = DeleteQueryBuilder.Create(SystemTables.xAccessRights, Database)
                         .SetQueryName("87B08538-C303-49E8-825B-EF157DBE28C3")
                         .DeleteWithRowLock()
-                        .WithTerm(Fields.xAccessRights.AccessTypeID, OperationType.Equal, (int)AccessTypes.Identifications.ObjectCreator)
+                        .WithTerm(Fields.xAccessRights.AccessTypeID, OperationType.Equal, (int)AccessTypeID.Owner)
                         .WithTerm(Fields.xAccessRights.ReferenceID, OperationType.Equal, group.Key.Id)
                         .WithTerm(Fields.xAccessRights.AccessGroupID, OperationType.NotEqual, group.AuthorAccessGroupId);
 

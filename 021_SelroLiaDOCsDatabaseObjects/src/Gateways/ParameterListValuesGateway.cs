@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
         public void SaveListValues(ParameterInfo parameter, IEnumerable<UpdatedParameterListValue> values, IImportContext importContext = null)
         {
-            if (parameter.ListType == ParameterListType.None)
+            if (parameter.ListType == ParameterValueListType.None)
                 return;
 
             // All inserts, updates, deletes, the order normalisation and the rewrite of stored
@@ -176,7 +176,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             // ToDictionary throws if two parameters share an id.
             var map = parameters
-                .Where(p => p.ListType != ParameterListType.None)
+                .Where(p => p.ListType != ParameterValueListType.None)
                 .ToDictionary(p => p.Key.Id);
             if (!map.Any())
                 return;

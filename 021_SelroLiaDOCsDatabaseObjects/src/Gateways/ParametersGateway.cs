@@ -21,6 +21,7 @@ using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects;
 using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.ServerResources.Strings;
+using ParameterActivityStatus = SelroLia.DOCs.Model.Structure.ParameterActivityStatus;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -324,7 +325,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					parameterInfo.FieldName = newFieldName;
 				}
 
-				if( parameterInfo.ListType == ListType.None )
+				if( parameterInfo.ListType == ParameterValueListType.None )
 				{
 					if( !isNew )
 						ListValuesGateway.DeleteListValues( parameterInfo.Key.Id );

@@ -10,6 +10,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 
 using Fields = SelroLia.DOCs.DatabaseObjects.Fields;
+using ParameterActivityStatus = SelroLia.DOCs.Model.Structure.ParameterActivityStatus;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

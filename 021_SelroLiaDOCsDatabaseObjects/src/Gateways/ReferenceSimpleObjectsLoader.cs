@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.AddField(Fields.ParameterGroups.PK)
 					.AddField(Fields.ParameterGroups.TableName)
 					.AddField(Fields.ParameterGroups.Caption)
-					.WithTerm(Fields.ParameterGroups.Type, _equal, (int)TypeOfParameterGroup.Normal);
+					.WithTerm(Fields.ParameterGroups.Type, _equal, (int)ParameterGroupType.Reference);
 
 				// Если выборка заполнена то выбираем только по ID
 				if (referenceIDs.Length > 0)

@@ -15,6 +15,7 @@ using SelroLia.DOCs.DatabaseObjects.LogSync.Readers;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects.Database;
 using SelroLia.DOCs.DatabaseObjects.Logging.Readers;
+using AccessesLog = SelroLia.DOCs.Data.Logging.AccessesLog;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

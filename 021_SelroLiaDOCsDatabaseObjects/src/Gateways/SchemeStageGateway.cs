@@ -934,7 +934,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var select = SelectQueryBuilder.Create( SystemTables.ParameterGroups, Database );
 			select.AddField( Fields.ParameterGroups.TableName );
 			select.Where.AddTerm( Fields.ParameterGroups.SupportsStages, "<>", 0 );
-			select.Where.AddTerm( Fields.ParameterGroups.Type, "=", ( int )GroupTypeEnum.CardType );
+			select.Where.AddTerm( Fields.ParameterGroups.Type, "=", ( int )ParameterGroupType.Reference );
 
 			// This runs immediately, ahead of and apart from the batch executed at the end.
 			var historyErrorbatch = LinkInheritedAccessHelper.xPrepareDeleteStageQuery( Database, stageId );

@@ -432,7 +432,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var query = SelectQueryBuilder.Create( innerQuery, _aliasXar, databaseGateway, false )
 				.AddField( _aliasAr, xAccessRights.ObjectID, FieldObjectID )
 				.AddValueField( systemFunctions.Min( naming.GetFieldName( _aliasXar, AccessRightsCache.arc_Enabled ) ), FieldEnabled, addGroup: false )
-				.WithTerm( _aliasAr, xAccessRights.AccessTypeID, optypeEqual, (int)AccessRulesTypes.Command )
+				.WithTerm( _aliasAr, xAccessRights.AccessTypeID, optypeEqual, (int)AccessTypeID.Command )
 				.WithTerm( _aliasAr, xAccessRights.ReferenceID, optypeEqual, groupId )
 				.WithTerm( _aliasAr, xAccessRights.xReferenceID, OperationType.GreaterThan, 0 )
 				.AddGroup( _aliasAr, xAccessRights.ObjectID );
@@ -502,7 +502,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				filter.WithOneOfTerm( _aliasAr, xAccessRights.UserID, userIds );
 			}
 
-			filter.WithTerm( _aliasAr, xAccessRights.AccessTypeID, OperationType.Equal, (int)AccessRightsTypes.ObjectByLink )
+			filter.WithTerm( _aliasAr, xAccessRights.AccessTypeID, OperationType.Equal, (int)AccessTypeID.LinkedObjects )
 				.WithOneOfTerm( _aliasAr, xAccessRights.AccessDirection, _defaultAndChildrenAccessDirections );
 
 			return filter;

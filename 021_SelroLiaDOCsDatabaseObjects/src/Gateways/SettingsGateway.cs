@@ -947,7 +947,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			AccessGateway agg = new AccessGateway(this);
 			// Does nothing unless the session may run AccessRule on the group.
-			if (!agg.IsCommandAllowed(AccessCommands.AccessRule, groupId, 0, out AllowedObjectInfo objInfo))
+			if (!agg.IsCommandAllowed(AccessCommandId.ReferenceChangeAccess, groupId, 0, out AllowedObjectInfo objInfo))
 				return;
 
 			DeleteQueryBuilder query = DeleteQueryBuilder.Create<SystemTables>(SystemTables.Settings, Database);

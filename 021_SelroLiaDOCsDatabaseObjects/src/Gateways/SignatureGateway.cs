@@ -26,6 +26,7 @@ using SelroLia.DOCs.ServerResources;
 using Strings = SelroLia.DOCs.ServerResources.Strings;
 using SelroLia.DOCs.ServerSetup.Configuration;
 using System.Collections.Concurrent;
+using SelroLia.DOCs.Data.Logging.AccessesLog;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

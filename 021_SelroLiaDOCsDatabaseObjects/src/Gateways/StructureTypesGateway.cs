@@ -18,6 +18,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.ServerResources;
 using Strings = SelroLia.DOCs.ServerResources.Strings;
+using AccessesLog = SelroLia.DOCs.Data.Logging.AccessesLog;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

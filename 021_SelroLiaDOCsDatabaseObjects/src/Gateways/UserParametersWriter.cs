@@ -9,6 +9,7 @@ using AppendModeOverride = SelroLia.DOCs.DatabaseObjects.Import.AppendModeOverri
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ParameterActivityStatus = SelroLia.DOCs.Model.Structure.ParameterActivityStatus;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

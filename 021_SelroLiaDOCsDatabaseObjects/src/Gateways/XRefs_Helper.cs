@@ -15,6 +15,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 	using SelroLia.DOCs.DatabaseObjects.Queries;
 
 	using SelroLia.DOCs.Database;
+	using SelroLia.DOCs.Database.Objects;
 
 	// Helper class for xAccessRightsGateway and xRefsGateway
 	public static class xRefs_Helper
@@ -28,8 +29,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		// Создание таблицы для значений множества перечисления
 		public static DataTable Create_xRefsIntArrayTable(IEnumerable<int> values)
 		{
-			DataTable result = new DataTable(typeof(Fields.xRefsIntArrayTable).Name);
-			result.Columns.Add(Fields.xRefsIntArrayTable.value.ToString(), typeof(int));
+			DataTable result = new DataTable(typeof(SystemTypes.SqlServer.xRefsIntArrayTable).Name);
+			result.Columns.Add(SystemTypes.SqlServer.xRefsIntArrayTable.value.ToString(), typeof(int));
 
 			if (values != null)
 			{
