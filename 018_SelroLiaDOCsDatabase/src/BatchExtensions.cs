@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.Database
         /// </summary>
         /// <param name="batches">Группа <see cref="Batch"/>.</param>
         /// <param name="useDatabaseClone">Сопутствующие запросы используют другое подключение.</param>
-        public static void Execute(IEnumerable<Batch> batches, bool useDatabaseClone = true)
+        public static void Execute(this IEnumerable<Batch> batches, bool useDatabaseClone = true)
         {
             if (batches == null)
                 throw new ArgumentNullException(nameof(batches));

@@ -153,7 +153,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					// Group attachment needs the filled keys from the previous step, and aliases
 					// are saved only after it so the new group link is written as well.
 					CreateAttachmentToGroup(parameterAliasesGateway, parameterGroups, parameterGroup, extendedParameterInfo);
-					parameterAliasesGateway.SaveParameterNewAliases(extendedParameterInfo, overwrite: false);
+					parameterAliasesGateway.SaveParameterNewAliases(extendedParameterInfo, addToCachedParameterGroup: false);
 					// Pushes the saved alias list onto the cached copy; this throws if the insert
 					// did not leave the parameter in the cache.
 					BindAliasesToCachedExtendedParameter(extendedParameterInfo);
@@ -166,9 +166,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						cachedExtendedParameterInfo);
 					ParameterInfoCache.AddToCachedParameterGroup(extendedParameterInfo);
 					SaveParameterListValues(extendedParameterInfo, saveNewParameter, importContext);
-					// An update overwrites existing aliases, while an insert above passes
-					// overwrite false.
-					parameterAliasesGateway.SaveParameterNewAliases(extendedParameterInfo, overwrite: true);
+					// An update adds the new aliases to the cached groups, while an insert above passes
+					// false.
+					parameterAliasesGateway.SaveParameterNewAliases(extendedParameterInfo, addToCachedParameterGroup: true);
 					parameterAliasesGateway.UpdateParameterAliases(extendedParameterInfo);
 					ParameterInfoCache.Add(extendedParameterInfo);
 				}
@@ -620,7 +620,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		private void CheckParameterGroupAccess(int parameterGroupId, AccessCommandId accessCommandId)
 		{
 			var parameterGroups = new ParameterGroupsGateway(this);
-			var parameterGroup = parameterGroups.GetParameterGroup(parameterGroupId, full: false, withObjectTypes: false);
+			var parameterGroup = parameterGroups.GetParameterGroup(parameterGroupId, false, false);
 			parameterGroups.CheckSaveParameterGroupAccess(parameterGroup, accessCommandId);
 		}
 

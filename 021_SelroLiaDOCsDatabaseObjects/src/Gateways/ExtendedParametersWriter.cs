@@ -60,7 +60,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				// The views of every group in the list are rebuilt with the deleted parameter id
 				// passed in.
-				ParameterAliasesOptimizeQueries.BuildGroupsViewsBatches(parametersGateway.Gateway, groupsIds, deletedParametersIds: parameterInfo.Key.Id).Execute();
+				ParameterAliasesOptimizeQueries.BuildGroupsViewsBatches(parametersGateway.Gateway, groupsIds, parameterInfo, deletedParameterId: parameterInfo.Key.Id).Execute();
 
 				dbSession.Commit();
 			}

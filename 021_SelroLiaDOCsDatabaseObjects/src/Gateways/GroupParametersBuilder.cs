@@ -100,10 +100,7 @@ internal static class GroupParametersBuilder
 			// these groups beyond their storage.
 			var groups = parameterGroupsGateway.GetParameterGroups(
 				groupIds,
-				loadParameters: false,
-				loadUserParameters: false,
-				loadAccessAndSaveSettings: true,
-				loadLookupProperties: false);
+				false);
 
 
 			// Необходимо сохранить идентификатор представления параметра по умолчанию в группе расширенного параметра -

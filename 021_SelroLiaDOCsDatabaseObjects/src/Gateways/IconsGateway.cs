@@ -23,13 +23,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // 1. Это экземпляр объекта, тогда иконка берется у группы, на которую ссылается экземпляр
                 // 2. Это классика DOCs, тогда иконка берется у самой группы
                 ParameterGroupsGateway gateway = new ParameterGroupsGateway( this );
-                var group = gateway.GetParameterGroup( objectId, false, false, isLoadIcon: true );
+                var group = gateway.GetParameterGroup( objectId, false, false );
 
                 // Only one hop is followed: the master group's own instance data is not checked
                 // again. If either lookup finds no group, null is returned.
                 if ( group?.IsObjectsInstancesImpl == true && group.ObjectsInstancesData != null )
                 {
-                    group = gateway.GetParameterGroup( group.ObjectsInstancesData.MasterReferenceID, false, false, isLoadIcon: true );
+                    group = gateway.GetParameterGroup( group.ObjectsInstancesData.MasterReferenceID, false, false );
                 }
 
                 return group?.Icon;
@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             qb.AddField( keyField );
             qb.AddField( iconField );
 
-            qb.Where.AddOneOfTerm( Field( keyField ), objectIds, isTypeValues: false, isQuotedValue: false, needParameter: true );
+            qb.Where.AddOneOfTerm( Field( keyField ), objectIds );
 
             using ( new DatabaseSession( Database ) )
             using ( var dataReader = qb.ExecuteReader() )

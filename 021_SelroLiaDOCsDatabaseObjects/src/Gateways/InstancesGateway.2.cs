@@ -67,7 +67,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				instanceParameterGroup,
 				new GuidKey(generatedGuids[InstancesGeneratedGuidEntityType.MainClass]), 
 				catalogFolderId,
-				isNeedEscape: true
+				null,
+				false,
+				true
 			);
 
 			#region Поле имени экземпляра
@@ -128,11 +130,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				Key = new GuidKey(generatedGuids[InstancesGeneratedGuidEntityType.LinkToObject]),
 			};
 
-			int linkToObjectId = ParameterGroupsGateway.SaveParameterGroup(linkToObject, isNeedEscape: true);
+			int linkToObjectId = ParameterGroupsGateway.SaveParameterGroup(linkToObject);
 
 			// Reloading with instance data gives a Key.Guid, which is needed when the link is
 			// added to the source classes below.
-			_linkToObjectGroup = ParameterGroupsGateway.GetParameterGroup(linkToObjectId, loadObjectsInstancesData: true)
+			_linkToObjectGroup = ParameterGroupsGateway.GetParameterGroup(linkToObjectId)
 				?? throw new InvalidOperationException(nameof(_linkToObjectGroup));
 
 			#region Добавление связи
@@ -150,7 +152,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// reachable from every record of that group.
 				classObjectChanges.AddedParameterGroups.Add(_linkToObjectGroup.Key.Guid);
 
-				ClassesGateway.SaveClassObject(classObject, classObjectChanges);
+				ClassesGateway.SaveClassObject(classObject, classObjectChanges, null);
 			}
 			#endregion
 			#endregion
@@ -174,10 +176,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				Key = new GuidKey(generatedGuids[InstancesGeneratedGuidEntityType.LinkToHierarchy]),
 			};
 
-			int linkToHierarchyId = ParameterGroupsGateway.SaveParameterGroup(linkToHierarchy, isNeedEscape: true);
+			int linkToHierarchyId = ParameterGroupsGateway.SaveParameterGroup(linkToHierarchy);
 
 			// Unlike the object link, a null result here is not checked.
-			_linkToHierarchyGroup = ParameterGroupsGateway.GetParameterGroup(linkToHierarchyId, loadObjectsInstancesData: true);
+			_linkToHierarchyGroup = ParameterGroupsGateway.GetParameterGroup(linkToHierarchyId);
 
 			ParameterGroup linkToInstancesMapping = null;
 			// The mapping link is created only when the source group supports structure types.
@@ -187,8 +189,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				int mappingLinkId = CreateInstancesMappingLink(ParameterGroupsGateway, InstanceGroup, generatedGuids);
 				linkToInstancesMapping = ParameterGroupsGateway.GetParameterGroup(
-					mappingLinkId,
-					loadObjectsInstancesData: true
+					mappingLinkId
 				);
 
 				_linkToInstancesMapping = linkToInstancesMapping;
@@ -199,8 +200,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				int altRepLinkId = CreateAltRepLink(ParameterGroupsGateway, InstanceGroup, generatedGuids);
 				var linkToAltRep = ParameterGroupsGateway.GetParameterGroup(
-					altRepLinkId,
-					loadObjectsInstancesData: true
+					altRepLinkId
 				);
 
 				_linkToAltRep = linkToAltRep;
@@ -228,7 +228,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				classChanges_InstancesReferenceGroup.AddedParameterGroups.Add(_linkToAltRep.Key.Guid);
 			}
 
-			ClassesGateway.SaveClassObject(classes_InstancesReferenceGroup, classChanges_InstancesReferenceGroup);
+			ClassesGateway.SaveClassObject(classes_InstancesReferenceGroup, classChanges_InstancesReferenceGroup, null);
 
 			// This record ties the source group to all created parts. An ID of 0 means that
 			// optional link was not created.
@@ -344,7 +344,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			sourceGroup.ObjectsInstancesData = instancesData;
 
 			// Связываем группу-запись с классом
-			ParameterGroup linkGroup = parameterGroupsGateway.GetParameterGroup(linkId, loadObjectsInstancesData: true);
+			ParameterGroup linkGroup = parameterGroupsGateway.GetParameterGroup(linkId);
 			if (linkGroup == null)
 			{
 				throw new ArgumentNullException(nameof(linkGroup));
@@ -360,7 +360,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.SingleOrDefault(x => x.Key.Id == instancesData.InstanceMainClassID);
 			var changes = new ClassObjectChanges(classObject);
 			changes.AddedParameterGroups.Add(linkGroup.Key.Guid);
-			classesGateway.SaveClassObject(classObject, changes);
+			classesGateway.SaveClassObject(classObject, changes, null);
 
 			if (deactivateParent)
 			{
@@ -395,7 +395,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				Key = new GuidKey(guidsMap[InstancesGeneratedGuidEntityType.LinkToInstancesMapping])
 			};
 
-			return parameterGroupsGateway.SaveParameterGroup(linkToInstancesMapping, isNeedEscape: true);
+			return parameterGroupsGateway.SaveParameterGroup(linkToInstancesMapping);
 		}
 
 		internal static void CreateAltRepLinkData(ParameterGroupsGateway parameterGroupsGateway, ParameterGroup instanceGroup, ImportContext context = null)
@@ -458,7 +458,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			sourceGroup.ObjectsInstancesData = instancesData;
 
 			// Связываем группу-запись с классом
-			ParameterGroup linkGroup = parameterGroupsGateway.GetParameterGroup(linkId, loadObjectsInstancesData: true);
+			ParameterGroup linkGroup = parameterGroupsGateway.GetParameterGroup(linkId);
 			if (linkGroup == null)
 			{
 				throw new InvalidOperationException(nameof(linkGroup));
@@ -472,7 +472,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.SingleOrDefault(x => x.Key.Id == instanceGroup.ObjectsInstancesData.InstanceMainClassID);
 			var changes = new ClassObjectChanges(classObject);
 			changes.AddedParameterGroups.Add(linkGroup.Key.Guid);
-			classesGateway.SaveClassObject(classObject, changes);
+			classesGateway.SaveClassObject(classObject, changes, null);
 
 			// The Guid column of the instance table and the backfill of the source group are added
 			// only after the link is stored.
@@ -540,7 +540,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				Key = new GuidKey(guidsMap[InstancesGeneratedGuidEntityType.LinkToAltRep])
 			};
 
-			return parameterGroupsGateway.SaveParameterGroup(linkToAltRep, isNeedEscape: true);
+			return parameterGroupsGateway.SaveParameterGroup(linkToAltRep);
 		}
 
 		public static Dictionary<InstancesGeneratedGuidEntityType, Guid> GetGeneratedGuidsMap(ParameterGroup sourceGroup)

@@ -72,7 +72,7 @@ public partial class InstancesGateway : Gateway
 
 		// Takes the first class of the instance reference as its main class. This throws if the
 		// reference has no classes.
-		ClassObject mainClass = ClassesGateway.GetReferenceClasses(InstanceGroup.Key.Id, checkSystemObjects: false, clearCache: false).Classes[0];
+		ClassObject mainClass = ClassesGateway.GetReferenceClasses(InstanceGroup.Key.Id).Classes[0];
 		classesGuidMap.Add(mainClass.Key.Guid, generatedGuidsMap[InstancesGeneratedGuidEntityType.MainClass]);
 
 		classesIdMap.Add(InstanceGroup.Key.Id, mainClass.Key.Id);
@@ -160,7 +160,7 @@ public partial class InstancesGateway : Gateway
 			rootObjects = CreateInstancesParentObjects();
 		}
 
-		InstanceReferenceGateway.AddRecords(rootObjects, logData: null, checkAccess: null, auditSystemObjectsFields: true);
+		InstanceReferenceGateway.AddRecords(rootObjects);
 	}
 
 	/// <summary>
@@ -197,7 +197,7 @@ public partial class InstancesGateway : Gateway
 			if (objects.Count > _maxSavedInstancesSize)
 			{
 				// Добавление записей в базу
-				InstanceReferenceGateway.AddRecords(objects, logData: null, checkAccess: null, auditSystemObjectsFields: true);
+				InstanceReferenceGateway.AddRecords(objects);
 
 				// Очищаем список, чтобы уменьшить количество потребляемой памяти
 				objects.Clear();
@@ -229,7 +229,7 @@ public partial class InstancesGateway : Gateway
 		// Outside an import the stored master id is used directly.
 		if (importContext is null)
 		{
-			mainGroup = gateway.GetParameterGroup(mainGroupId, masterOrTableRequired: false)
+			mainGroup = gateway.GetParameterGroup(mainGroupId)
 			            ?? throw new ArgumentNullException("sourceGroup");
 		}
 		else
@@ -239,7 +239,7 @@ public partial class InstancesGateway : Gateway
 			int newMainGroupId = importContext.FindNewObject(mainGroupId, ImportedObjectType.ParameterGroup);
 			bool wasMapped = newMainGroupId > 0;
 			mainGroupId = wasMapped ? newMainGroupId : mainGroupId;
-			mainGroup = gateway.GetParameterGroup(mainGroupId, masterOrTableRequired: false)
+			mainGroup = gateway.GetParameterGroup(mainGroupId)
 			            ?? throw new InvalidOperationException("sourceGroup");
 			// An unmapped master must already point back at this instance group; a mismatch means
 			// the pairing is inconsistent, and it throws.
@@ -316,7 +316,7 @@ public partial class InstancesGateway : Gateway
 			}
 		}
 
-		InstanceReferenceGateway.AddRecords(rootProductObjects, logData: null, checkAccess: null, auditSystemObjectsFields: true);
+		InstanceReferenceGateway.AddRecords(rootProductObjects);
 	}
 
 	private void CreateInstancesForRootObjects(IEnumerable<SourceObjectData> rootObjects, bool checkChildrenData = false, ImportContext importContext = null)
@@ -340,7 +340,7 @@ public partial class InstancesGateway : Gateway
 			rootProductObjects.AddRange(CreateInstancesParentObjects(parentObjectData));
 		}
 
-		InstanceReferenceGateway.AddRecords(rootProductObjects, logData: null, checkAccess: null, auditSystemObjectsFields: true);
+		InstanceReferenceGateway.AddRecords(rootProductObjects);
 
 		if (checkChildrenData)
 		{
@@ -357,10 +357,10 @@ public partial class InstancesGateway : Gateway
 
 		ParameterGroupsGateway parameterGroupsGateway = new(gateway);
 
-		ParameterGroup linkToHierarchyGroup = parameterGroupsGateway.GetParameterGroup(sourceGroup.ObjectsInstancesData!.LinkToHierarchyID, masterOrTableRequired: true)
+		ParameterGroup linkToHierarchyGroup = parameterGroupsGateway.GetParameterGroup(sourceGroup.ObjectsInstancesData!.LinkToHierarchyID)
 		                                      ?? throw new InvalidOperationException("linkToHierarchyGroup");
 
-		ParameterGroup instanceGroup = parameterGroupsGateway.GetParameterGroup(sourceGroup.ObjectsInstancesData!.InstancesReferenceID, masterOrTableRequired: true)
+		ParameterGroup instanceGroup = parameterGroupsGateway.GetParameterGroup(sourceGroup.ObjectsInstancesData!.InstancesReferenceID)
 		                               ?? throw new InvalidOperationException("instanceGroup");
 
 		DatabaseGateway database = parameterGroupsGateway.Database;
@@ -489,7 +489,7 @@ public partial class InstancesGateway : Gateway
 		// The desktop filter applies only when the source group supports desktops; otherwise null
 		// disables it.
 		int? desktopId = SourceGroup.SupportsDesktop ? ClientViewId : null;
-		DataObjectReader.AddLinkToManyConditionsTerms(linkGroup, linkAlias, isLinkReferenceMaster, linkJoinConditions, linkJoinPositionField, null, desktopId, loadClassesObjectsIds: true);
+		DataObjectReader.AddLinkToManyConditionsTerms(linkGroup, linkAlias, isLinkReferenceMaster, linkJoinConditions, linkJoinPositionField, null, desktopId);
 
 		// The instance join sits on the subquery's other link column, so the structure type term
 		// above filters instances rather than source rows.

@@ -275,7 +275,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var linkToObjectAlias = AliasBuilder.BuildForGroup(this.LinkToObjectGroup);
 
 			var (_, linkSystemFields, linkToObjectJoin) = AddJoinToInstanceLink(LinkToObjectGroup, linkToObjectAlias, InstanceGroup,
-					select, instancesAlias, JoinType.LeftOuter, restrictToNotDeleted: true);
+					select, instancesAlias, JoinType.LeftOuter, addLinkToManyTerms: true);
 
 			//выбираем созданные для переданных объектов экземпляры
 			linkToObjectJoin
@@ -283,7 +283,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Returns distinct instance ids; the left joins also keep instances that have no
 			// matching hierarchy row.
-			var idsToRestore = select.Get<List<int>>(distinct: true);
+			var idsToRestore = select.Distinct(true).Get<List<int>>();
 
 			// Nothing to restore when no instance matched.
 			if(idsToRestore.IsNullOrEmpty()) return;

@@ -55,7 +55,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.WithOneOfTerm(Field(instanceAlias, InstancesAltRepGroupGuidParameter), altRepGroupsQuery);
 				recursiveUnion.AddSelectQuery(altRepsQuery, true);
 			}
-			SelectQueryBuilder queryFromRecursiveJoin = SelectQueryBuilder.Create(allObjectsTable, allObjectsTable, Database, subSelectWithFields: false, subSelectWithDistinct: true).AddField(allObjectsTable, _objectIdAlias);
+			SelectQueryBuilder queryFromRecursiveJoin = SelectQueryBuilder.Create(allObjectsTable, allObjectsTable, Database).Distinct(true).AddField(allObjectsTable, _objectIdAlias);
 			// Restricts the outer query to instances in the recursive set; the set is read with
 			// DISTINCT, so duplicate IDs add no rows.
 			selectQueryBuilder.WithOneOfTerm(instanceAlias, SystemFields.ObjectID, (Query)queryFromRecursiveJoin);
@@ -63,7 +63,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// OR block: the join helper adds its link conditions here, and with forObjects a
 			// missing link is also accepted.
 			TermBlock linkTermBlock = ((QueryBuilder)selectQueryBuilder).Where.AddBlock(LogicalOperatorType.Or, string.Empty, string.Empty);
-			LinkSystemFields linkField = AddJoinToInstanceLink(LinkToObjectGroup, linkAlias, InstanceGroup, selectQueryBuilder, innerInstanceAlias, joinType, checkDeletedInstances: true, linkTermBlock).Item2;
+			LinkSystemFields linkField = AddJoinToInstanceLink(LinkToObjectGroup, linkAlias, InstanceGroup, selectQueryBuilder, innerInstanceAlias, joinType, true, linkTermBlock).Item2;
 			if (forObjects)
 			{
 				linkTermBlock.AddTerm(linkAlias, linkField, OperationType.Is, Database.ValuesManager.NullValueString);
@@ -79,7 +79,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// has no children outside the set, the parent ID is returned so the now-empty parent
 			// is removed. In every other case only the instance's own ID is returned.
 			CaseField caseField = CaseFieldBuilder.BuildTemplate(selectQueryBuilder, string.Empty);
-			((FieldCondition)caseField.When(new TermBlock(selectQueryBuilder, LogicalOperatorType.And, string.Empty, string.Empty)
+			((FieldCondition)caseField.WhenConditions(new TermBlock(selectQueryBuilder, LogicalOperatorType.And, string.Empty, string.Empty)
 			{
 				new Term(Field(innerInstanceAlias, SystemFields.ParentID), OperationType.Equal, 0),
 				new Term(Field(sourceAlias, SystemFields.ObjectClassTypeID), OperationType.Equal, 0),
@@ -88,8 +88,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					Not = true,
 					ExistsInSelect = true
 				}
-			}, store: true)).Then(Field(instanceAlias, SystemFields.ParentID), store: false)
-				.Else(Field(instanceAlias, SystemFields.ObjectID), store: false);
+			})).Then(Field(instanceAlias, SystemFields.ParentID), escapeThenValue: false)
+				.Else(Field(instanceAlias, SystemFields.ObjectID), escapeElseValue: false);
 			selectQueryBuilder.AddCaseField(caseField);
 			return selectQueryBuilder;
 		}
@@ -228,7 +228,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					select g.First();
 				List<int> objectsIds = new List<int>(from x in instancesData
 					select x.ObjectID);
-				foreach (KeyValuePair<int, List<LinkedInstanceObjectData>> linkedInstances in GetLinkedInstances(objectsIds, new LoadLinkedInstancesContext(), supportRolesInstancesCheck: true))
+				foreach (KeyValuePair<int, List<LinkedInstanceObjectData>> linkedInstances in GetLinkedInstances(objectsIds, new LoadLinkedInstancesContext()))
 				{
 					SourceObjectData instanceData = instancesData.FirstOrDefault((SourceObjectData x) => x.ObjectID == linkedInstances.Key);
 					int? foundObjectId = instanceData?.ObjectID;

@@ -245,7 +245,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				new ParameterGroupCollection {LinkToObjectGroup },
 				sourceObjectsIds,
 				queryName,
-				isDeleteIgnored: true);
+				ignoreDeleted: true);
 
 			if (linkedObjectsQuery == null)
 				throw new InvalidOperationException("linkedObjectsQuery");
@@ -322,7 +322,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				throw new ArgumentNullException("defaultParameterName");
 
 			var recursiveSelect = SelectQueryBuilder
-				.Create(cteName, _resultTableAlias, Database, hasDistinct: true)
+				.Create(cteName, _resultTableAlias, Database)
 				.Distinct(true)
 				.AddField(_objectIdAlias)
 				.AddField(_objectNameAlias)

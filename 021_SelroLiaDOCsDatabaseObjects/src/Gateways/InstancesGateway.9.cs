@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // limit by up to one product's worth.
                     if (instancesToAdd.Count > _maxSavedInstancesSize)
                     {
-                        InstanceReferenceGateway.AddRecords(instancesToAdd, needRecalcHierarchy: true);
+                        InstanceReferenceGateway.AddRecords(instancesToAdd);
 
                         instancesToAdd.Clear();
                     }
@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // Saves the remainder left after the last full batch.
                 if (instancesToAdd.Count > 0)
                 {
-                    InstanceReferenceGateway.AddRecords(instancesToAdd, needRecalcHierarchy: true);
+                    InstanceReferenceGateway.AddRecords(instancesToAdd);
                 }
             }
 
@@ -198,7 +198,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // is exceeded, then start a new batch.
                 if (instancesToAdd.Count > _maxSavedInstancesSize)
                 {
-                    InstanceReferenceGateway.AddRecords(instancesToAdd, needRecalcHierarchy: true);
+                    InstanceReferenceGateway.AddRecords(instancesToAdd);
 
                     instancesToAdd.Clear();
                 }
@@ -206,7 +206,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             if (!instancesToAdd.IsNullOrEmpty())
             {
-                InstanceReferenceGateway.AddRecords(instancesToAdd, needRecalcHierarchy: true);
+                InstanceReferenceGateway.AddRecords(instancesToAdd);
             }
         }
 

@@ -60,7 +60,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.Select(linkedReference => linkedReference.GroupKey.Guid)
 					.ToList();
 				DeleteQueryBuilder deleteGroupsReferenceLinksQuery = ParameterAliasesDeleteQueries.BuildDeleteGroupsReferenceLinksQuery(
-					parametersGateway.Database, parameterInfo, linkedGroupsGuids, isAlias: true);
+					parametersGateway.Database, parameterInfo, linkedGroupsGuids, notForGroups: false);
 				batch.AddQuery(deleteGroupsReferenceLinksQuery);
 
 				// Every link still on the parameter is passed to the delete query, so this list is

@@ -137,7 +137,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// <param name="classId">ИД типового представителя.</param>
         /// <param name="catalogFolderId">ИД созданного связанного справочника.</param>
         /// <param name="importContext">Контекст импорта.</param>
-        public int SaveParameterGroup(ParameterGroup group, int? classId, int? catalogFolderId, ImportContext importContext)
+        public int SaveParameterGroup(ParameterGroup group, int? classId = null, int? catalogFolderId = null, ImportContext importContext = null)
         {
             // A non-null import context turns on renaming of the table when its name is already
             // taken.

@@ -146,7 +146,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 //Предоставление доступа на чтение и просмотр прав доступа для справочника
 
                 //Если запись о доступе для справочника ещё не добавлена
-                if (Database.Select( SystemTables.xAccessRights, "ar" )
+                if (SelectQueryBuilder.Create( SystemTables.xAccessRights, "ar", Database )
                         .SetTop( 1 )
                         .AddValueField( 1, "value", true )
                         .WithTerm( "ar", Fields.xAccessRights.ReferenceID, group.Key.Id )

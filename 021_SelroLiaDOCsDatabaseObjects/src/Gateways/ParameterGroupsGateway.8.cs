@@ -68,7 +68,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
               }
 
               ParameterGroupCollection parameterGroups = GetParameterGroupTree(new GuidKey(groupId, Guid.Empty),
-                LoadChildParameterGroupsMode.All, recursive: true, true);
+                LoadChildParameterGroupsMode.All, true);
 
               // An empty tree means there is nothing to delete. Queries already queued above are
               // dropped with the batch, but the instances reference deleted above stays deleted.

@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     if (group.HierarchyType == ParameterGroupHierarchyType.Simple && group.SupportsOrder)
                         group.SupportsOrder = false;
 
-                    relatedTreeGroups = GetParameterGroupTree(group.Key, LoadChildParameterGroupsMode.All);
+                    relatedTreeGroups = GetParameterGroupTree(group.Key, LoadChildParameterGroupsMode.All, true);
                     // The caller's Id is not trusted: it is taken from the stored row, or set to 0
                     // when no row exists for this Guid.
                     group.Key.Id = oldVersionGroup?.Key.Id ?? 0;

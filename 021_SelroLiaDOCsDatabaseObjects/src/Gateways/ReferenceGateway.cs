@@ -131,7 +131,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			=> ReferenceDataReader.LoadReferenceDataAsync(this, loadSettings, onPartLoaded, packetSize, parentRecordId, inheritanceLevel, importProcess);
 
 		public ReferenceDataObjectCollection GetReferenceData(DataLoadSettings loadSettings, ICollection<int> parentRecordIds, int inheritanceLevel)
-			=> ReferenceDataReader.GetReferenceData(this, loadSettings, parentRecordIds, inheritanceLevel);
+			=> ReferenceDataReader.GetReferenceData(this, loadSettings, parentRecordIds, inheritanceLevel, false);
 
 		public List<ReferenceDataObject> GetReferenceData(DataLoadSettings loadSettings, Action<SelectQueryBuilder> queryModifier)
 			=> ReferenceDataReader.GetReferenceData(this, loadSettings, queryModifier);

@@ -222,7 +222,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 var referenceOrGroup = reference;
                 if (parameter == null)
                 {
-                    referenceOrGroup = groupsGateway.GetParameterGroupTree(reference.Key.Guid, LoadChildParameterGroupsMode.All)
+                    referenceOrGroup = groupsGateway.GetParameterGroupTree(reference.Key.Guid, LoadChildParameterGroupsMode.All, true)
                     .Where(p => p.Parameters.Select(r => r.Key.Id).Contains(indexParameterId))
                     .FirstOrDefault();
 

@@ -642,7 +642,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.SetTop( 1 )
 					.AddField( Fields.Stages.PK )
 					.WithTerm( Fields.Stages.Guid, "=", Database.Escape( guid ) )
-					.ExecuteInt( isQueryLogged : true );
+					.ExecuteInt();
 		}
 
 		public IReadOnlyList<int> GetStagesIds( IEnumerable<Guid> guids )
@@ -651,7 +651,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				SelectQueryBuilder.Create( SystemTables.Stages, Database )
 					.AddField( Fields.Stages.PK )
 					.WithOneOfTerm( Fields.Stages.Guid, guids )
-					.Get<List<int>>( isQueryLogged : true );
+					.Get<List<int>>();
 		}
 
 		public GuidKey SaveStage( Stage stage )

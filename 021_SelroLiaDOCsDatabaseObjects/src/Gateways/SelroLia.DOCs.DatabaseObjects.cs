@@ -462,7 +462,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 query.SetFieldValue(SystemFields.SubstitutionCriterion, link.StructureTypeId);
             }
 
-            return UserParametersWriter.SetFieldValues(this, query, HierarchyGroup, link.Parameters);
+            return UserParametersWriter.SetFieldValues(this, query, HierarchyGroup, link.Parameters, null, null);
         }
         #region Ассоциации
 

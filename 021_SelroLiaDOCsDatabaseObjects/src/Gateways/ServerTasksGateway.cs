@@ -688,7 +688,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var importedHandlers = new List<ServerEventHandler>();
             var pgGateway = new ParameterGroupsGateway(this);
             var pGateway = new ParametersGateway(this);
-            var groups = pgGateway.GetParameterGroups(handlers.Select(h => h.ReferenceGuid).Distinct().ToArray(), getLinks: true)
+            var groups = pgGateway.GetParameterGroups(handlers.Select(h => h.ReferenceGuid).Distinct().ToArray(), false)
                 .ToDictionary(pg => pg.Key.Guid);
 
             using (new DatabaseSession(Database))

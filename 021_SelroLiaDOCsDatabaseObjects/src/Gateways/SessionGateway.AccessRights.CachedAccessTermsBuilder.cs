@@ -426,12 +426,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if( parameterGroup.SupportsStages )
 			{
 				innerQuery.All = true;
-				innerQuery.AddUnion( isAll: true ).AddSelectQuery( CreateMainSubQuery( databaseGateway, AccessCheckConditionsTypes.Stage, command, userIds ) );
+				innerQuery.AddUnion( all: true ).AddSelectQuery( CreateMainSubQuery( databaseGateway, AccessCheckConditionsTypes.Stage, command, userIds ) );
 			}
 
 			var query = SelectQueryBuilder.Create( innerQuery, _aliasXar, databaseGateway, false )
 				.AddField( _aliasAr, xAccessRights.ObjectID, FieldObjectID )
-				.AddValueField( systemFunctions.Min( naming.GetFieldName( _aliasXar, AccessRightsCache.arc_Enabled ) ), FieldEnabled, addGroup: false )
+				.AddValueField( systemFunctions.Min( naming.GetFieldName( _aliasXar, AccessRightsCache.arc_Enabled ) ), FieldEnabled, escapeValue: false )
 				.WithTerm( _aliasAr, xAccessRights.AccessTypeID, optypeEqual, (int)AccessTypeID.Command )
 				.WithTerm( _aliasAr, xAccessRights.ReferenceID, optypeEqual, groupId )
 				.WithTerm( _aliasAr, xAccessRights.xReferenceID, OperationType.GreaterThan, 0 )

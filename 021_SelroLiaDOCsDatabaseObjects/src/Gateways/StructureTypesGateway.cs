@@ -121,7 +121,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 .SetQueryName("{FAA3895C-B096-4F88-BE28-2B1E0EDDAC2D}")
                 .AddField(Fields.UsingInStructures.StructureTypeId)
                 .WithTerm(Fields.UsingInStructures.NomenclatureLinkId, OperationType.Equal, nomenclatureLinkId)
-                .ExecuteList<int>(distinct: true);
+                .Distinct(true)
+                .ExecuteList<int>();
         }
 
         public Dictionary<int, List<int>> GetStructureTypes(IReadOnlyCollection<int> nomenclatureLinkIds)
@@ -404,7 +405,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         SystemFields.Deleted,
                         OperationType.Equal,
                         0)
-                    .ExecuteList<int>(distinct: true);
+                    .Distinct(true)
+                .ExecuteList<int>();
             }
 
             // The shared-type list is loaded once per gateway instance and then reused, so changes
@@ -587,13 +589,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 searchAllowedLinksForAppend.On.AddTermEquals(getLinksIdsToImportQuery, "Ref_s_ParentID", hierarchyGroupAlias, SystemFields.TreeParent);
 
-                searchAllowedLinksForAppend.On.AddTermEquals(hierarchyGroupAlias, SystemFields.StructureTypeId, sourceStructureId, useAlias: false);
+                searchAllowedLinksForAppend.On.AddTerm(hierarchyGroupAlias, SystemFields.StructureTypeId, OperationType.Equal, sourceStructureId);
 
                 if (hierarchyGroup.SupportsActivityDates)
                 {
                     // Only open-ended links in the target count as existing, so a link whose
                     // activity has ended there is imported again.
-                    searchAllowedLinksForAppend.On.AddTermEquals(hierarchyGroupAlias, SystemFields.ActivityFinishDate, Database.ValuesManager.DateTimeMaxValue, useAlias: false);
+                    searchAllowedLinksForAppend.On.AddTerm(hierarchyGroupAlias, SystemFields.ActivityFinishDate, OperationType.Equal, Database.ValuesManager.DateTimeMaxValue);
                 }
 
                 if (originalDesignContextUsed)
@@ -610,7 +612,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     }
                     else
                     {
-                        searchAllowedLinksForAppend.On.AddTermEquals(hierarchyGroupAlias, SystemFields.ObjectDesignContext, designContextId, useAlias: false);
+                        searchAllowedLinksForAppend.On.AddTerm(hierarchyGroupAlias, SystemFields.ObjectDesignContext, OperationType.Equal, designContextId);
                     }
 
                     string originLinkCheckJoinAlias = Field(_originalLinkCheckJoinAlias);
