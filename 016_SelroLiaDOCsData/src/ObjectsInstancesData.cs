@@ -44,5 +44,13 @@ namespace SelroLia.DOCs.Data
 		public int LinkToAltRepID { get; set; }
 
 		public ObjectsInstancesData Clone() => (ObjectsInstancesData)MemberwiseClone();
+
+		/// <summary>
+		/// The ids of the pair, for error and log messages.
+		/// </summary>
+		public string ToLogString() =>
+			$"{nameof(ObjectsInstancesData)}: MasterReferenceID={MasterReferenceID}, InstancesReferenceID={InstancesReferenceID}, " +
+			$"LinkToObjectID={LinkToObjectID}, LinkToHierarchyID={LinkToHierarchyID}, InstanceMainClassID={InstanceMainClassID}, " +
+			$"LinkToInstancesMappingID={LinkToInstancesMappingID}, LinkToAltRepID={LinkToAltRepID}";
 	}
 }

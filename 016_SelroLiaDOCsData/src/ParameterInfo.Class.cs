@@ -177,7 +177,7 @@ namespace SelroLia.DOCs.Data
 		public virtual Guid CertificateGuid { get; set; }
 
 		[DataMember(Order = 24, EmitDefaultValue = false)]
-		public virtual List<ParameterListValue> ListValues { get; set; }
+		public virtual ParameterListValueCollection ListValues { get; set; }
 
 		[DataMember(Order = 25, EmitDefaultValue = false)]
 		public virtual string UserControl { get; set; }
@@ -346,7 +346,7 @@ namespace SelroLia.DOCs.Data
 			CalculationType = parameterInfo.CalculationType;
 			State = parameterInfo.State;
 			CertificateGuid = parameterInfo.CertificateGuid;
-			ListValues = parameterInfo.ListValues?.Select(v => (ParameterListValue)v.Clone()).ToList();
+			ListValues = (ParameterListValueCollection)parameterInfo.ListValues?.Clone();
 			UserControl = parameterInfo.UserControl;
 			RangeInfo = (RangeInfo)parameterInfo.RangeInfo?.Clone();
 			PreviousState = parameterInfo.PreviousState;

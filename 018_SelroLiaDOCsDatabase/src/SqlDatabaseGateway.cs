@@ -277,7 +277,7 @@ namespace SelroLia.DOCs.Database
         /// Wraps an encrypted column in DecryptByKey and converts the result back to the field's
         /// SQL type; without field info the base behaviour is used.
         /// </summary>
-        public override string GetDecryptionSelectFieldName( string fullFieldName, string fieldAlias, ParameterInfo fieldInfo, string authenticator, bool checkAuth )
+        public override string GetDecryptionSelectFieldName( string fullFieldName, string fieldAlias, ParameterInfo fieldInfo, string authenticator, bool checkAuth = false )
         {
             if( fieldInfo == null )
                 return base.GetDecryptionSelectFieldName( fullFieldName, fieldAlias, fieldInfo, authenticator, checkAuth );

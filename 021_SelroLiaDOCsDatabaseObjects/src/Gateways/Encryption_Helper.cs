@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			using (DatabaseSession session = new DatabaseSession(database, "CreateKeysPair (" + DateTime.UtcNow + ", " + System.Threading.Thread.CurrentThread.ManagedThreadId + ")", false))
 			{
 				// Справочник сертификатов может отсутствовать. Это будет означать, что БД не поддерживает шифрование
-				if (new ParameterGroupsGateway(database).GetParameterGroup(SystemParameterGroups.Certificates, true, true) == null)
+				if (new ParameterGroupsGateway(database, null).GetParameterGroup(SystemParameterGroups.Certificates, true, true) == null)
 					return resultPair;
 
 				// 1. Создаём имена для ключей.
@@ -111,7 +111,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			using (DatabaseSession session = new DatabaseSession(database, "DropKeysPair (" + DateTime.UtcNow + ", " + System.Threading.Thread.CurrentThread.ManagedThreadId + ")", false))
 			{
 				// Справочник сертификатов может отсутствовать. Это будет означать, что БД не поддерживает шифрование
-				if (new ParameterGroupsGateway(database).GetParameterGroup(SystemParameterGroups.Certificates, true, true) == null)
+				if (new ParameterGroupsGateway(database, null).GetParameterGroup(SystemParameterGroups.Certificates, true, true) == null)
 					return;
 
 				// 1. Создаём имена для ключей.

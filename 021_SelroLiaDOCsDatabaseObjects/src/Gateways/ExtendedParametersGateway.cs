@@ -414,7 +414,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// rather than the caller's object; parameters with id 0 are not registered.
 			if (importContext != null && extParameterInfo.Key.Id != 0)
 			{
-				ParameterInfoCache.Remove(extParameterInfo.Key.Id);
+				ParameterInfoCache.Remove(new[] { extParameterInfo.Key.Id });
 				var extParameterInfoCopy = ParameterInfoCache.Find(extParameterInfo.Key.Guid) as ExtendedParameterInfo
 					?? throw new InvalidOperationException(nameof(ExtendedParameterInfo));
 
@@ -611,7 +611,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			SaveParameterInfo(parameterInfoCopy, null!, parameterInfo, detachedAliases);
 			// Evicting the parameter forces the result below to be reread, and it reports whether
 			// the parameter is still found.
-			ParameterInfoCache.Remove(parameterId);
+			ParameterInfoCache.Remove(new[] { parameterId });
 			ParameterGroupCache.Remove(groupId);
 
 			return ParameterInfoCache.Find(parameterId) is ExtendedParameterInfo;

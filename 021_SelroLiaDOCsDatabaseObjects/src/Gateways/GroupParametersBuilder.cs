@@ -50,7 +50,7 @@ internal static class GroupParametersBuilder
 		{
 			// The check runs before the cast below. A non-extended parameter therefore raises the
 			// check's own error instead of an InvalidCastException.
-			par.ThrowIfNotExtendedParameter();
+			ExtendedParameterInfoValidator.ThrowIfNotExtendedParameter(par);
 			AddExtendedParameter(
 				allGroupsParameters,
 				(ExtendedParameterInfo)par,

@@ -491,7 +491,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.WithTerm("CurrentVersion", SystemFields.IsActual, OperationType.Equal, 1)
 					.WithOneOfTerm("CurrentVersion", SystemFields.ObjectId, updatedObjectsIdsPackage)
 					.WithTerm("CurrentVersion", SystemFields.ObjectStatus, OperationType.Equal, 0)
-					.WithTermIf(clientViewIdSelectQueryNotExistsWhere, "CurrentVersion", SystemFields.ClientViewId, OperationType.Is)
+					.WithTermIf(clientViewIdSelectQueryNotExistsWhere, "CurrentVersion", SystemFields.ClientViewId, OperationType.Is, Database.ValuesManager.NullValueString)
 					.WithOneOfTermIf(!clientViewIdSelectQueryNotExistsWhere, "CurrentVersion", SystemFields.ClientViewId, clientViewIdSelectQuery)
 					.WithTerm("ActualVersion", SystemFields.ObjectStatus, OperationType.Equal, 1)
 					.WithTerm("ActualVersion", SystemFields.IsActual, OperationType.Equal, 0);

@@ -179,14 +179,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				// Without structure types, all direct instances of each parent are returned
 				// unfiltered.
-				return GetLinkedInstances(new ParameterValuesBuilder<int>(parentObjectsIds), new LoadLinkedInstancesContext());
+				return GetLinkedInstances(parentObjectsIds, new LoadLinkedInstancesContext());
 			}
 
 			var parentObjectsIdsWithStructures = new List<int>();
 
 			parentObjectsIdsWithStructures.AddRange(hierarchyLinks.Select(x => x.ParentId));
 
-			var linkedInstancesData = GetLinkedInstancesWithStructureTypes(new ParameterValuesBuilder<int>(parentObjectsIdsWithStructures));
+			var linkedInstancesData = GetLinkedInstancesWithStructureTypes(parentObjectsIdsWithStructures);
 
 			var resultReferenceObjects = new Dictionary<int, List<LinkedInstanceObjectData>>();
 
@@ -214,7 +214,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					// Mutates the list in place, so after this only instances of other structure
 					// types remain in currentLinkData.
-					currentLinkData.RemoveRange(parentLinkData);
+					currentLinkData.RemoveAll(parentLinkData.Contains);
 
 					resultReferenceObjects.GetOrAdd(currentParentId, () => new List<LinkedInstanceObjectData>()).AddRange(parentLinkData);
 

@@ -13,6 +13,7 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 using SelroLia.DOCs.DatabaseObjects.Import;
+using SelroLia.DOCs.Common.Extensions;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

@@ -262,7 +262,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // Linked access bits are merged only if something contributes them and the owner's
             // mode passes CheckAccess; otherwise they are removed. The value is saved only if it
             // changed.
-            if (accessRightsOwn != 0 && AccessRightsHelper.CheckAccess((AccessRightsMode)checkAccessOwner))
+            if (accessRightsOwn != 0 && AccessRightsHelper.CheckAccess(checkAccessOwner))
             {
                 newCheckAccess = AccessRightsHelper.RemoveAnyLinkedAccess(checkAccessOwner) | accessRightsOwn;
             }

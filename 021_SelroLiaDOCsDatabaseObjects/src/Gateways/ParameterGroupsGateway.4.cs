@@ -201,7 +201,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
                 {
                     var order = new Batch(Database);
                     if (AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields.OrderId, group, order))
-                        order.Execute(true);
+                        order.Execute();
                 }
                 else
                 {
@@ -230,7 +230,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
                 // It has to exist before the fill query queued next can run.
                 if (AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields.HierarchicalOrderId, group, order))
                 {
-                    order.Execute(true);
+                    order.Execute();
                     AppendFillOrderFieldQueryToBatch(group, batch);
                 }
             }

@@ -149,7 +149,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 if (SelectQueryBuilder.Create( SystemTables.xAccessRights, "ar", Database )
                         .SetTop( 1 )
                         .AddValueField( 1, "value", true )
-                        .WithTerm( "ar", Fields.xAccessRights.ReferenceID, group.Key.Id )
+                        .WithTerm( "ar", Fields.xAccessRights.ReferenceID, OperationType.Equal, group.Key.Id )
                         .WithOneOfTerm( "ar", Fields.xAccessRights.AccessTypeID, new[] { 1, 2 } )
                         .Get<List<int>>().Count == 0)
                 {

@@ -17,6 +17,7 @@ using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.Model.Access;
 using Index = SelroLia.DOCs.Data.Index;
+using SelroLia.DOCs.Common.Extensions;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

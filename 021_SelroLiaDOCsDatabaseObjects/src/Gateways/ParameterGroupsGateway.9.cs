@@ -196,7 +196,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
       {
         // A missing value becomes an empty string, so that a group that was checked can be told
         // apart from one that was never checked (null).
-        group.SigningParametersData = gateway.GetSigningParametersData( group.Key.Id ) ?? string.Empty;
+        group.SigningParametersData = gateway.GetSigningParametersData( group.Key.Id, 0 ) ?? string.Empty;
       }
     }
 

@@ -226,7 +226,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // same attribute.
             if (value.Order < 0)
             {
-                query.AddGenerateKey(ExtendedParameterListValues.Order)
+                ((InsertQueryBuilder)query).AddGenerateKey(ExtendedParameterListValues.Order)
                     .Where.AddTerm(
                         ExtendedParameterListValues.ParameterID,
                         "=",
@@ -339,6 +339,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             return paramListValueGuidParameterIds;
         }
+
+        /// <summary>
+        /// A value written into the list values table as a literal of the gateway's database.
+        /// </summary>
+        private EscapedValue Escape(object value) => Database.Escape(value);
+
+        /// <summary>
+        /// A string cut to the column's maxSize characters before it is escaped.
+        /// </summary>
+        private EscapedValue Escape(string value, int maxSize) =>
+            Database.Escape(value != null && value.Length > maxSize ? value.Substring(0, maxSize) : value);
         #endregion
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database.Select;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {

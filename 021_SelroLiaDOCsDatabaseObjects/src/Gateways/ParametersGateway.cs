@@ -215,7 +215,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			var targetParameterGroup = parameterGroupsGateway.GetParameterGroup( parameterInfo.GroupId, true, true, true )
 				?? throw Fault.Build( FaultType.ParameterGroupNotFound );
-			parameterGroupsGateway.CheckSaveParameterGroupAccess( targetParameterGroup );
+			parameterGroupsGateway.CheckSaveParameterGroupAccess( targetParameterGroup, AccessCommandId.ReferenceChangeStructure );
 
 			if( targetParameterGroup.ActivityStatus == GroupActivityStatus.Passive )
 				throw Fault.Build( FaultType.ReferenceIsNotActiveError );
@@ -1143,7 +1143,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var parameterGroupsGateway = CreateParameterGroupsGateway();
 
 			var parameterGroup = parameterGroupsGateway.GetParameterGroup( parameterInfo.GroupId, true, true, true ) ?? throw Fault.Build( FaultType.ParameterGroupNotFound );
-			parameterGroupsGateway.CheckSaveParameterGroupAccess( parameterGroup );
+			parameterGroupsGateway.CheckSaveParameterGroupAccess( parameterGroup, AccessCommandId.ReferenceChangeStructure );
 
 			if( parameterGroup.ActivityStatus == GroupActivityStatus.Passive )
 				throw Fault.Build( FaultType.ReferenceIsNotActiveError );

@@ -121,7 +121,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					// falls back to parameterInfo itself.
 					query.SetFieldValue(Fields.Parameters.ActivityStatus, 1);
 
-					ParameterInfo notCachedParameterInfo = ParametersReader.GetNotCachedParameter(new ParametersGateway(database), parameterInfo.Key.Id) ?? parameterInfo;
+					ParameterInfo notCachedParameterInfo = ParametersReader.GetNotCachedParameter(new ParametersGateway(database, null), parameterInfo.Key.Id) ?? parameterInfo;
 
 					EscapedValue previousState = !string.IsNullOrEmpty(parameterInfo.PreviousState)
 					                             	? query.Escape(parameterInfo.PreviousState, ParameterTypeId.NVarChar)
@@ -188,7 +188,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				// Денормализуем параметр, если возможно 
 				NormalizedParametersGateway normalizedParametersGateway = new NormalizedParametersGateway(gateway);
-				if (normalizedParametersGateway.CanDenormalizeParameter(group.Key.Id, id))
+				if (normalizedParametersGateway.CanDenormalizeParameter(group.Key.Id, id, false))
 				{
 					batch.AddBatch(normalizedParametersGateway.BuildDenormalizeParameterBatch(group.Key.Id, id, null));
 				}

@@ -184,8 +184,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// Own value: when Id equals Author, D2 is used first; otherwise D1 is used. If neither
 			// applies, D0 is used, else NULL.
 			var ownDefaultValue = CaseFieldBuilder.BuildTemplate( mainQuery )
-				.When( new TermBlock( mainQuery, LogicalOperatorType.And, "", "" ).Add( new TermBlockItem[] { new Term( ownValue, "=", inheritedValue ), new Term( mainQuery.Field( cteTableName, FieldD2 ), ">", Value_1 ) } ) ).Then( mainQuery.Field( cteTableName, FieldD2 ) )
-				.When( new TermBlock( mainQuery, LogicalOperatorType.And, "", "" ).Add( new TermBlockItem[] { new Term( ownValue, "<>", inheritedValue ), new Term( mainQuery.Field( cteTableName, FieldD1 ), ">", Value_1 ) } ) ).Then( mainQuery.Field( cteTableName, FieldD1 ) )
+				.When( new TermBlock( mainQuery, LogicalOperatorType.And, "", "" ) { new Term( ownValue, "=", inheritedValue ), new Term( mainQuery.Field( cteTableName, FieldD2 ), ">", Value_1 ) } ).Then( mainQuery.Field( cteTableName, FieldD2 ) )
+				.When( new TermBlock( mainQuery, LogicalOperatorType.And, "", "" ) { new Term( ownValue, "<>", inheritedValue ), new Term( mainQuery.Field( cteTableName, FieldD1 ), ">", Value_1 ) } ).Then( mainQuery.Field( cteTableName, FieldD1 ) )
 				.When( new Term( mainQuery.Field( cteTableName, FieldD0 ), ">", Value_1 ) ).Then( mainQuery.Field( cteTableName, FieldD0 ) )
 				.Else( databaseGateway.ValuesManager.NullValueString );
 
@@ -774,7 +774,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					// Brackets and quotes are trimmed only for the test below. The untrimmed text
 					// is what gets stored.
 					var exprStr = joinResult.Trim( new char[]{ '[', ']', '"' } );
-					if( ( serverType.IsExplicitFieldValue( exprStr ) ) || ( exprStr.Contains( InheritedAndOwnRightsSeparator ) ) )
+					if( ( CommonSqlExtensions.IsExplicitFieldValue( serverType, exprStr ) ) || ( exprStr.Contains( InheritedAndOwnRightsSeparator ) ) )
 					{
 						// Выражения вида:
 						// N, => N

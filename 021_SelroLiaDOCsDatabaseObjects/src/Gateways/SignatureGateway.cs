@@ -550,7 +550,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			const string objectsAlias = "d";
 
 			objectTable.Name = objectsAlias;
-			SelectQueryBuilder objectsSelect = ConstantSelectQueryBuilder.Create(query.Database, objectTable);
+			ConstantSelectQueryBuilder objectsSelect = ConstantSelectQueryBuilder.Create(query.Database, objectTable);
 			Join join = query.AddJoinQuery(objectsSelect, objectsAlias, JoinType.Inner);
 			join.On.AddTerm(refGroupAlias, SystemFields.ObjectID, OperationType.Equal, objectsAlias, SystemFields.ObjectID);
 			join.On.AddTerm(refGroupAlias, SystemFields.VersionNumber, OperationType.Equal, objectsAlias, SystemFields.VersionNumber);
@@ -894,11 +894,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					 signatures.Select.AddJoin(referenceGroup, "dest")
 						.On
 						 .AddTerm("dest", SystemFields.ObjectID, OperationType.Equal, destObjectId)
-						 .AddTerm("dest", SystemFields.VersionNumber, OperationType.Equal, destObjectVersion);
+						 .Parent.AddTerm("dest", SystemFields.VersionNumber, OperationType.Equal, destObjectVersion);
 
 					signatures.Where
 						.AddTerm( "source", Fields.Signatures.ReferenceID, OperationType.Equal, referenceId )
-						.AddOneOfTerm( "source", Fields.Signatures.ObjectPK, source_group );
+						.Parent.AddOneOfTerm( "source", Fields.Signatures.ObjectPK, source_group );
 
 					signatures.ExecuteNonQuery();
 					session.Commit();
@@ -1044,7 +1044,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			addSignatureQuery.Select.Where
 				.AddTerm( SystemFields.ObjectID, OperationType.Equal, signature.ObjectId )
 				.AddTerm( SystemFields.VersionNumber, OperationType.Equal, signature.ObjectVersion )
-				.AddOneOfTerm( SystemFields.State, new[] { 0, base.ClientViewId } );
+				.Parent.AddOneOfTerm( SystemFields.State, new[] { 0, base.ClientViewId } );
 
 			// задаем параметры выборки - "что не было добавлено"
 			SelectQueryBuilder notExists = SelectQueryBuilder.Create( SystemTables.Signatures, Database );
@@ -1112,7 +1112,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				query.CheckNotExistsSelect.AddField( SystemFields.PrimaryKey );
 				query.CheckNotExistsSelect.Where
 					.AddTerm( SystemFields.ObjectID, OperationType.Equal, signature.ObjectId )
-					.AddOneOfTerm( SystemFields.State, new[] { 0, base.ClientViewId } )
+					.Parent.AddOneOfTerm( SystemFields.State, new[] { 0, base.ClientViewId } )
 					.Not = true;
 			}
 

@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.Tests.Part016
                 Key = new GuidKey(12, Guid.NewGuid()),
                 GroupId = 3,
                 FieldName = "Counter",
-                ListValues = new System.Collections.Generic.List<ParameterListValue> { new ParameterListValue { Name = "a" } },
+                ListValues = new ParameterListValueCollection { new ParameterListValue { Name = "a" } },
             };
 
             var clone = Assert.IsType<GeneratedParameterInfo>(source.Clone());

@@ -563,6 +563,11 @@ namespace SelroLia.DOCs.Common.Extensions
         public static T[] TakeArray<T>(this IEnumerable<T> items) =>
             items as T[] ?? items.ToArrayInternal();
 
+        /// <summary>
+        /// An array holding the single item.
+        /// </summary>
+        public static T[] IntoArray<T>(this T item) => new[] { item };
+
         public static IList<T> TakeIList<T>(this IEnumerable<T> items) =>
             items as IList<T> ?? items.ToIListInternal();
 
