@@ -324,5 +324,23 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			_ = boolCaseField.Terms.AddTerm(_hasChildrenQueryAlias, _hasChildrenAlias, OperationType.IsNot, (object) Database.ValuesManager.NullValueString);
 			_ = commonQuery.AddCaseField(boolCaseField);
 		}
+
+		/// <summary>
+		/// Hierarchy rows that put the main query's object under a parent, for NOT EXISTS terms: an
+		/// object found here is not a root. The alias defaults to the hierarchy group's own; null
+		/// when the source group has no hierarchy group.
+		/// </summary>
+		private SelectQueryBuilder CreateDesktopSourceObjectsBaseSubQuery(string hierarchyAlias)
+		{
+			if (HierarchyGroup == null)
+				return null;
+
+			hierarchyAlias ??= AliasBuilder.BuildForGroup(HierarchyGroup);
+
+			return SelectQueryBuilder.Create(HierarchyGroup, hierarchyAlias, Database)
+				.AddValueField(1)
+				.WithTerm(hierarchyAlias, SystemFields.ObjectID, OperationType.Equal, _mainTableAlias, SystemFields.ObjectID)
+				.WithTerm(hierarchyAlias, SystemFields.ParentID, OperationType.NotEqual, 0);
+		}
 	}
 }

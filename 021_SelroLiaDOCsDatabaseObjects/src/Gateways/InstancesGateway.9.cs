@@ -228,7 +228,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // ToDictionary throws if the same object id appears twice in updatedObjects.
             Dictionary<int, string> newNames = updatedObjects
-                .ToDictionary(x => x.Key.Id, x => (string)x.Values[defaultSourceParameter.Id]);
+                .ToDictionary(x => x.Key.Id, x => (string)x[defaultSourceParameter.Key].Value);
 
             // сопоставляем имена с линками удаляя несовпадающие объекты
             IEnumerable<int> updatedIds = newNames.Keys;
@@ -326,7 +326,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 selectValuesQuery.SetFieldValues(
                     instanceDataNameColumn,
-                    chunk.Select(x => new EscapedValue(x.newName)));
+                    chunk.Select(x => selectValuesQuery.Escape(x.newName)));
 
                 updateQuery.ExecuteNonQuery();
             }

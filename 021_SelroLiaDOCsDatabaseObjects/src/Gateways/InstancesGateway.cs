@@ -414,7 +414,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // One query fetches every existing MasterReferenceID among the inputs, instead of
             // querying once per record.
             var existedReferences = SelroLia.DOCs.Database.QueryReadExtensions.Get<HashSet<int>>(
-                FluentApiWithOneOfTerm.WithOneOfTerm(SelectQueryBuilder.Create<SystemTables>(SystemTables.ObjectsInstances, database).AddField(Fields.ObjectsInstances.MasterReferenceID), Fields.ObjectsInstances.MasterReferenceID, instancesData.Select(x => (object)x.MasterReferenceID), LogicalOperatorType.And),
+                FluentApiWithOneOfTerm.WithOneOfTerm(SelectQueryBuilder.Create<SystemTables>(SystemTables.ObjectsInstances, database).AddField(Fields.ObjectsInstances.MasterReferenceID), Fields.ObjectsInstances.MasterReferenceID, instancesData.Select(x => x.MasterReferenceID), LogicalOperatorType.And),
                 true
                 );
 

@@ -9,6 +9,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
     using static SelroLia.DOCs.Data.ExtendedParameters;
     using SelroLia.DOCs.Database;
     using SelroLia.DOCs.Database.Select;
+    using SelroLia.DOCs.Data.Search;
+    using ValueFields = SelroLia.DOCs.DatabaseObjects.Fields.Values;
 
     /// <summary>
     /// Построитель запроса чтения значений расширенных параметров объектов
@@ -98,6 +100,39 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     true);
             }
             return query;
+        }
+
+        /// <summary>
+        /// The select of one value table of the storage: object id, object version, client view and
+        /// parameter id (the order the reader takes them in) of the group's rows for the given
+        /// parameters, limited to objectIds when any are given.
+        /// </summary>
+        private static SelectQueryBuilder BuildValuesTableQuery(
+            DatabaseGateway database,
+            ValueTables table,
+            int storageId,
+            int groupId,
+            IEnumerable<int> objectIds,
+            IEnumerable<int> parameterIds,
+            Action<SelectQueryBuilder> modifySelectQueryAction)
+        {
+            string tableName = ExtendedParameterTypeTables.GetExtendedParameterValuesTableName(table, storageId);
+
+            SelectQueryBuilder select = SelectQueryBuilder.Create(database.Naming.GetTableName(tableName), database)
+                .AddField(ValueFields.ObjectId)
+                .AddField(ValueFields.ObjectVersion)
+                .AddField(ValueFields.ClientViewId)
+                .AddField(ValueFields.ParameterId)
+                .WithTerm(ValueFields.ReferenceId, OperationType.Equal, groupId)
+                .WithOneOfTerm(ValueFields.ParameterId, parameterIds);
+
+            if (!objectIds.IsNullOrEmpty())
+            {
+                select.WithOneOfTerm(ValueFields.ObjectId, objectIds);
+            }
+
+            modifySelectQueryAction?.Invoke(select);
+            return select;
         }
     }
 }

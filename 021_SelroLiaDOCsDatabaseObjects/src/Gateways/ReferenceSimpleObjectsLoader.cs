@@ -93,7 +93,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// Limits the result to what the given client view can see, according to the
 				// group's desktop and recycle bin support.
 				ReferenceTermsBuilder.AddDesktopTerms(string.Empty, select.Where,
-					group.SupportsDesktop, group.SupportsRecycleBin, clientViewID);
+					group.SupportsDesktop, group.SupportsRecycleBin, clientViewID, null, false);
 
 				using (var reader = select.ExecuteReader())
 				{

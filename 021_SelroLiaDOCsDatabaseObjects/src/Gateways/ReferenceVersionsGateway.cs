@@ -185,7 +185,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 List<ObjectVersion> forLog = new List<ObjectVersion>();
                 forLog.AddRange(objectsWithVersion.Select(x => new ObjectVersion(x.ObjectId, x.Version)));
-                var versions = ridr.GetReferenceObjects(new ValueListSearchRequest<ObjectVersion>(forLog));
+                var versions = ridr.GetReferenceObjects(forLog);
 
                 foreach (var reference in versions)
                 {

@@ -273,7 +273,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 foreach (var parameterForRename in groupDuplicateInfo.ParametersForRename)
                 {
-                    var query = UpdateQueryBuilder.Create(parameterForRename.Value.parameterGroup, _database);
+                    var query = UpdateQueryBuilder.Create(parameterForRename.Value.group, _database);
                     var deletedObjects = groupDuplicateInfo.GroupObjects.Objects.FindAll(o => o.ClassId == parameterForRename.Key);
 
                     // One CASE expression is built per class: one for the renamed value, and one

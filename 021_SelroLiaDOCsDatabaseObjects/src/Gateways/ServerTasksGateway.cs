@@ -629,7 +629,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             var pgGateway = new ParameterGroupsGateway(this);
             var pGateway = new ParametersGateway(this);
-            var groups = pgGateway.GetParameterGroups(handlers.Select(o => o.Reference).Distinct().ToArray())
+            var groups = pgGateway.GetParameterGroups(handlers.Select(o => o.Reference).Distinct().ToArray(), false)
                 .ToDictionary(pg => (pg.Key as PrimaryKey).Id);
 
             using (new DatabaseSession(Database))

@@ -466,7 +466,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		}
 
 		// SelectQueryBuilder выбора неверных Проверяет корректность данных в xAccessRights
-		private static SelectQueryBuilder xSelectInvalidLinks<TEnum>(DatabaseGateway database, TEnum fieldName) where TEnum: struct, IComparable, IFormattable, IConvertible
+		private static SelectQueryBuilder xSelectInvalidLinks<TEnum>(DatabaseGateway database, TEnum fieldName) where TEnum: struct, Enum
 		{
 			SelectQueryBuilder query = SelectQueryBuilder.Create(SystemTables.xAccessRights, database);
 			query.Distinct = true;
@@ -1251,7 +1251,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				xreferenceIDBlock.AddTerm(Fields.xAccessRights.xReferenceID, "=", referenceID);
 			}
 			{
-				TermBlock referenceIDBlock = query.Where.AddBlock(String.Empty);
+				TermBlock referenceIDBlock = query.Where.AddBlock(name: String.Empty);
 				referenceIDBlock.AddTerm(Fields.xAccessRights.ReferenceID, "=", referenceID);
 			}
 			using (new FixValue<int>(query.Database, "CommandTimeout", (int)TimeSpan.FromHours(6).TotalSeconds, true))
@@ -1287,7 +1287,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			TermBlock mainBlock = query.Where.AddBlock(LogicalOperatorType.Or);
 			{
 				TermBlock plusBlock = mainBlock.AddBlock(LogicalOperatorType.And);
-				TermBlock minusBlock = mainBlock.AddBlock(String.Empty);
+				TermBlock minusBlock = mainBlock.AddBlock(name: String.Empty);
 				plusBlock.AddTerm(Fields.xAccessRights.xReferenceID, "=", masterGroupID);
 				if (slaveGroupID != 0) plusBlock.AddTerm(Fields.xAccessRights.ReferenceID, "=", slaveGroupID);
 				if (slaveGroupID != 0) minusBlock.AddTerm(Fields.xAccessRights.xReferenceID, "=", slaveGroupID);
