@@ -20,5 +20,18 @@ namespace SelroLia.DOCs.Common
 
 			return str.Substring(0, maxLength - ending.Length) + ending;
 		}
+
+		/// <summary>
+		/// Replaces every occurrence of oldValue in value with newValue; false, with value left as
+		/// it is, when value does not contain oldValue.
+		/// </summary>
+		public static bool TryReplace(ref string value, string oldValue, string newValue)
+		{
+			if (string.IsNullOrEmpty(value) || string.IsNullOrEmpty(oldValue) || !value.Contains(oldValue))
+				return false;
+
+			value = value.Replace(oldValue, newValue);
+			return true;
+		}
 	}
 }

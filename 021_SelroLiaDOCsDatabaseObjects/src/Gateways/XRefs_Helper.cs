@@ -982,7 +982,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 
 			ParameterGroupsGateway gateway = new ParameterGroupsGateway(database, null);
-			ParameterGroupCollection groups = gateway.GetParameterGroupTree(new GuidKey(referenceID, Guid.Empty), refsOnly ? ParameterGroupsGateway.IncludeSlaveLinks.References : ParameterGroupsGateway.IncludeSlaveLinks.None, true);
+			ParameterGroupCollection groups = gateway.GetParameterGroupTree(new GuidKey(referenceID, Guid.Empty), refsOnly ? LoadChildParameterGroupsMode.ReferencesOnly : LoadChildParameterGroupsMode.None, true);
 			// Without refsOnly a crossed-links group may also be returned, because link ids are
 			// looked up here as well as reference ids.
 			ParameterGroup group = refsOnly ? groups.Find(delegate(ParameterGroup item) { return item.GroupType == ParameterGroupType.ReferenceType; }) : groups.Find(delegate(ParameterGroup item) { return item.GroupType == ParameterGroupType.ReferenceType || item.GroupType == ParameterGroupType.CrossedLinksType; });
@@ -1116,7 +1116,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// Оптимизация получения данных групп
 				Dictionary<int, ParameterGroup> cache = new Dictionary<int, ParameterGroup>();
 				ParameterGroupsGateway gateway = new ParameterGroupsGateway(database, null);
-				List<ParameterGroup> groups = gateway.GetParameterGroupTree(new GuidKey(referenceID, Guid.Empty), ParameterGroupsGateway.IncludeSlaveLinks.All, true);
+				List<ParameterGroup> groups = gateway.GetParameterGroupTree(new GuidKey(referenceID, Guid.Empty), LoadChildParameterGroupsMode.All, true);
 
 				// Кэш основной группы
 				ParameterGroup masterGroup = groups.Find(delegate(ParameterGroup group) { return group.GroupType == ParameterGroupType.ReferenceType; });
@@ -1207,7 +1207,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			Dictionary<int, ParameterGroup> cache = new Dictionary<int, ParameterGroup>();
 
 			ParameterGroupsGateway gateway = new ParameterGroupsGateway(database, null);
-			ParameterGroupCollection groups = gateway.GetParameterGroupTree(new GuidKey(referenceID, Guid.Empty), ParameterGroupsGateway.IncludeSlaveLinks.All, true);
+			ParameterGroupCollection groups = gateway.GetParameterGroupTree(new GuidKey(referenceID, Guid.Empty), LoadChildParameterGroupsMode.All, true);
 
 			// Только линки
 			List<ParameterGroup> group2LinksGroups = new List<ParameterGroup>(groups.Count);

@@ -1,0 +1,74 @@
+using System;
+using System.Data.Common;
+using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Data.Search;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database.ChangingData;
+using SelroLia.DOCs.Database.Select;
+
+namespace SelroLia.DOCs.DatabaseObjects.Gateways
+{
+	/// <summary>
+	/// The catalog of references: its folders (ReferenceCatalog table) and the references filed
+	/// in them (ReferenceCatalogItems table).
+	/// </summary>
+	public class ReferenceCatalogGateway : Gateway
+	{
+		public ReferenceCatalogGateway(DatabaseGateway database, ClientSessionData session) : base(database, session)
+		{
+		}
+
+		public ReferenceCatalogGateway(Gateway gateway) : base(gateway)
+		{
+		}
+
+		/// <summary>
+		/// The folder with the given id, or with root set the root folder (the first folder without
+		/// a parent); null when there is none.
+		/// </summary>
+		public ReferenceCatalogFolder GetReferenceCatalog(int folderId, bool root)
+		{
+			SelectQueryBuilder select = SelectQueryBuilder.Create(SystemTables.ReferenceCatalog, Database)
+				.AddField(Fields.ReferenceCatalog.PK)
+				.AddField(Fields.ReferenceCatalog.Guid)
+				.AddField(Fields.ReferenceCatalog.Name)
+				.AddField(Fields.ReferenceCatalog.ParentID);
+			select.Top = 1;
+
+			if (root)
+			{
+				select.WithTerm(Fields.ReferenceCatalog.ParentID, OperationType.Equal, 0);
+				select.AddOrder(Fields.ReferenceCatalog.PK);
+			}
+			else
+			{
+				select.WithTerm(Fields.ReferenceCatalog.PK, OperationType.Equal, folderId);
+			}
+
+			using (new DatabaseSession(Database))
+			using (DbDataReader reader = select.ExecuteReader())
+			{
+				if (!reader.Read())
+					return null;
+
+				return new ReferenceCatalogFolder
+				{
+					Key = new GuidKey(reader.GetInt32(0), reader.IsDBNull(1) ? Guid.Empty : reader.GetGuid(1)),
+					Name = reader.IsDBNull(2) ? string.Empty : reader.GetString(2),
+					ParentId = reader.IsDBNull(3) ? 0 : reader.GetInt32(3),
+				};
+			}
+		}
+
+		/// <summary>
+		/// The insert that files the reference groupId in the folder folderId.
+		/// </summary>
+		public InsertQueryBuilder CreateReferenceCatalogItemQuery(DatabaseGateway database, int groupId, int folderId)
+		{
+			InsertQueryBuilder insert = InsertQueryBuilder.Create(SystemTables.ReferenceCatalogItems, database);
+			insert.SetFieldValue(Fields.ReferenceCatalogItems.ReferenceCatalogID, folderId);
+			insert.SetFieldValue(Fields.ReferenceCatalogItems.GroupID, groupId);
+			return insert;
+		}
+	}
+}
