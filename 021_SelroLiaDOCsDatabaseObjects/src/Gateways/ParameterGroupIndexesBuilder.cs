@@ -307,7 +307,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 
 			//Старый индекс есть только с поддержкой ревизий, для части группы, но без компонента Master.
-			var logicalObjectGuidIndex = databaseGateway.GenerateIndexName(group, SystemFields.LogicalObjectGuid.ToString(), true);
+			var logicalObjectGuidIndex = DbSystemObjectsNameFactory.GenerateIndexName(databaseGateway, group, SystemFields.LogicalObjectGuid.ToString(), true);
 			var tableName = databaseGateway.Naming.GetTableName(group.TableName);
 			var query = new DropIndexQueryBuilder(tableName, logicalObjectGuidIndex, true, databaseGateway);
 			batch.AddQuery(query);
@@ -372,7 +372,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// The name uses the same group, FieldName and flag as BuildParameterIndex. This keeps
 			// the drop aimed at the index that method creates.
-			var indexName = databaseGateway.GenerateIndexName(group, parameter.FieldName, true);
+			var indexName = DbSystemObjectsNameFactory.GenerateIndexName(databaseGateway, group, parameter.FieldName, true);
 
 			AddQueryToBatchesList(databaseGateway, batches,
 				new DropIndexQueryBuilder(group.TableName, indexName, false, databaseGateway),
@@ -431,7 +431,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (primaryKey != null)
 			{
 				// Нужно удалить старый PK
-				var dropQuery = new DropPrimaryKeyQueryBuilder(primaryKey.TableName, primaryKey.KeyName, databaseGateway);
+				var dropQuery = new DeletePrimaryKeyQueryBuilder(primaryKey.TableName, primaryKey.KeyName, databaseGateway);
 				batch.AddQuery(dropQuery);
 			}
 

@@ -909,6 +909,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 		}
 
+		/// <summary>
+		/// Oracle keeps an empty string as NULL, which the IS NULL term already takes; an empty CLOB
+		/// is not NULL, so a CLOB column is also matched on a zero length.
+		/// </summary>
+		private void ReplaceOracleEmptyStringValuesToDefaultValue( UpdateQueryBuilder updateNullValues, ParameterInfo parameter )
+		{
+			if( !parameter.IsClob() )
+				return;
+
+			updateNullValues.Where.LogicalOperator = LogicalOperatorType.Or;
+			updateNullValues.Where.AddTerm( Database.SystemFunctions.TextBlobLength( Field( parameter.FieldName ) ), OperationType.Equal, 0 );
+		}
+
 		private void BuildQueryUpdateParametersTableAfterActivate( ParameterGroup group, Batch batch )
 		{
 			var updateParametersTable = UpdateQueryBuilder.Create<SystemTables>( SystemTables.Parameters, Database )
