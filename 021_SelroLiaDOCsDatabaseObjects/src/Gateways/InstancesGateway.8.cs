@@ -376,9 +376,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.On.AddTerm(_parentHierarchyTableAlias, SystemFields.ObjectId, OperationType.Equal, _mainTableAlias, SystemFields.ObjectId);
 			// During import, objects in the target state are also shown, so a tree being imported
 			// can be read.
-			var allowedStates = new List<int> {State.Enabled}; //показываем корни в состояниях активен и импортируются
+			var allowedStates = new List<int> {(int)ReferenceDataObject.States.Normal}; //показываем корни в состояниях активен и импортируются
 			if(importContext != null)
-				allowedStates.Add(State.TargetObject);
+				allowedStates.Add((int)ReferenceDataObject.States.Partial);
 			query.WithOneOfTerm(_mainTableAlias, SystemFields.State, allowedStates);
 
 			query
