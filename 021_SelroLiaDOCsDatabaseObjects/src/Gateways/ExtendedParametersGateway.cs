@@ -153,7 +153,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					// Group attachment needs the filled keys from the previous step, and aliases
 					// are saved only after it so the new group link is written as well.
 					CreateAttachmentToGroup(parameterAliasesGateway, parameterGroups, parameterGroup, extendedParameterInfo);
-					parameterAliasesGateway.SaveParameterNewAliases(extendedParameterInfo, overwrite: false);
+					parameterAliasesGateway.SaveParameterNewAliases(extendedParameterInfo, addToCachedParameterGroup: false);
 					// Pushes the saved alias list onto the cached copy; this throws if the insert
 					// did not leave the parameter in the cache.
 					BindAliasesToCachedExtendedParameter(extendedParameterInfo);
@@ -166,9 +166,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						cachedExtendedParameterInfo);
 					ParameterInfoCache.AddToCachedParameterGroup(extendedParameterInfo);
 					SaveParameterListValues(extendedParameterInfo, saveNewParameter, importContext);
-					// An update overwrites existing aliases, while an insert above passes
-					// overwrite false.
-					parameterAliasesGateway.SaveParameterNewAliases(extendedParameterInfo, overwrite: true);
+					// An update adds the new aliases to the cached groups, while an insert above passes
+					// false.
+					parameterAliasesGateway.SaveParameterNewAliases(extendedParameterInfo, addToCachedParameterGroup: true);
 					parameterAliasesGateway.UpdateParameterAliases(extendedParameterInfo);
 					ParameterInfoCache.Add(extendedParameterInfo);
 				}
@@ -299,7 +299,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			// Switching a saved parameter to no list deletes its stored values; a new one has none
 			// to delete.
-			if (extParameterInfo.ListType == ParameterListType.None)
+			if (extParameterInfo.ListType == ParameterValueListType.None)
 			{
 				if (!saveNewParameter)
 				{
@@ -414,7 +414,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// rather than the caller's object; parameters with id 0 are not registered.
 			if (importContext != null && extParameterInfo.Key.Id != 0)
 			{
-				ParameterInfoCache.Remove(extParameterInfo.Key.Id);
+				ParameterInfoCache.Remove(new[] { extParameterInfo.Key.Id });
 				var extParameterInfoCopy = ParameterInfoCache.Find(extParameterInfo.Key.Guid) as ExtendedParameterInfo
 					?? throw new InvalidOperationException(nameof(ExtendedParameterInfo));
 
@@ -611,7 +611,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			SaveParameterInfo(parameterInfoCopy, null!, parameterInfo, detachedAliases);
 			// Evicting the parameter forces the result below to be reread, and it reports whether
 			// the parameter is still found.
-			ParameterInfoCache.Remove(parameterId);
+			ParameterInfoCache.Remove(new[] { parameterId });
 			ParameterGroupCache.Remove(groupId);
 
 			return ParameterInfoCache.Find(parameterId) is ExtendedParameterInfo;
@@ -620,7 +620,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		private void CheckParameterGroupAccess(int parameterGroupId, AccessCommandId accessCommandId)
 		{
 			var parameterGroups = new ParameterGroupsGateway(this);
-			var parameterGroup = parameterGroups.GetParameterGroup(parameterGroupId, full: false, withObjectTypes: false);
+			var parameterGroup = parameterGroups.GetParameterGroup(parameterGroupId, false, false);
 			parameterGroups.CheckSaveParameterGroupAccess(parameterGroup, accessCommandId);
 		}
 

@@ -50,7 +50,7 @@ internal static class GroupParametersBuilder
 		{
 			// The check runs before the cast below. A non-extended parameter therefore raises the
 			// check's own error instead of an InvalidCastException.
-			par.ThrowIfNotExtendedParameter();
+			ExtendedParameterInfoValidator.ThrowIfNotExtendedParameter(par);
 			AddExtendedParameter(
 				allGroupsParameters,
 				(ExtendedParameterInfo)par,
@@ -100,10 +100,7 @@ internal static class GroupParametersBuilder
 			// these groups beyond their storage.
 			var groups = parameterGroupsGateway.GetParameterGroups(
 				groupIds,
-				loadParameters: false,
-				loadUserParameters: false,
-				loadAccessAndSaveSettings: true,
-				loadLookupProperties: false);
+				false);
 
 
 			// Необходимо сохранить идентификатор представления параметра по умолчанию в группе расширенного параметра -

@@ -179,14 +179,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				// Without structure types, all direct instances of each parent are returned
 				// unfiltered.
-				return GetLinkedInstances(new ParameterValuesBuilder<int>(parentObjectsIds), new LoadLinkedInstancesContext());
+				return GetLinkedInstances(parentObjectsIds, new LoadLinkedInstancesContext());
 			}
 
 			var parentObjectsIdsWithStructures = new List<int>();
 
 			parentObjectsIdsWithStructures.AddRange(hierarchyLinks.Select(x => x.ParentId));
 
-			var linkedInstancesData = GetLinkedInstancesWithStructureTypes(new ParameterValuesBuilder<int>(parentObjectsIdsWithStructures));
+			var linkedInstancesData = GetLinkedInstancesWithStructureTypes(parentObjectsIdsWithStructures);
 
 			var resultReferenceObjects = new Dictionary<int, List<LinkedInstanceObjectData>>();
 
@@ -214,7 +214,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					// Mutates the list in place, so after this only instances of other structure
 					// types remain in currentLinkData.
-					currentLinkData.RemoveRange(parentLinkData);
+					currentLinkData.RemoveAll(parentLinkData.Contains);
 
 					resultReferenceObjects.GetOrAdd(currentParentId, () => new List<LinkedInstanceObjectData>()).AddRange(parentLinkData);
 
@@ -275,7 +275,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var linkToObjectAlias = AliasBuilder.BuildForGroup(this.LinkToObjectGroup);
 
 			var (_, linkSystemFields, linkToObjectJoin) = AddJoinToInstanceLink(LinkToObjectGroup, linkToObjectAlias, InstanceGroup,
-					select, instancesAlias, JoinType.LeftOuter, restrictToNotDeleted: true);
+					select, instancesAlias, JoinType.LeftOuter, addLinkToManyTerms: true);
 
 			//выбираем созданные для переданных объектов экземпляры
 			linkToObjectJoin
@@ -283,7 +283,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// Returns distinct instance ids; the left joins also keep instances that have no
 			// matching hierarchy row.
-			var idsToRestore = select.Get<List<int>>(distinct: true);
+			var idsToRestore = select.Distinct(true).Get<List<int>>();
 
 			// Nothing to restore when no instance matched.
 			if(idsToRestore.IsNullOrEmpty()) return;

@@ -13,6 +13,7 @@ using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference;
 using SelroLia.DOCs.DatabaseObjects.Import;
+using SelroLia.DOCs.Common.Extensions;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -245,7 +246,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				new ParameterGroupCollection {LinkToObjectGroup },
 				sourceObjectsIds,
 				queryName,
-				isDeleteIgnored: true);
+				ignoreDeleted: true);
 
 			if (linkedObjectsQuery == null)
 				throw new InvalidOperationException("linkedObjectsQuery");
@@ -322,7 +323,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				throw new ArgumentNullException("defaultParameterName");
 
 			var recursiveSelect = SelectQueryBuilder
-				.Create(cteName, _resultTableAlias, Database, hasDistinct: true)
+				.Create(cteName, _resultTableAlias, Database)
 				.Distinct(true)
 				.AddField(_objectIdAlias)
 				.AddField(_objectNameAlias)
@@ -375,9 +376,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.On.AddTerm(_parentHierarchyTableAlias, SystemFields.ObjectId, OperationType.Equal, _mainTableAlias, SystemFields.ObjectId);
 			// During import, objects in the target state are also shown, so a tree being imported
 			// can be read.
-			var allowedStates = new List<int> {State.Enabled}; //показываем корни в состояниях активен и импортируются
+			var allowedStates = new List<int> {(int)ReferenceDataObject.States.Normal}; //показываем корни в состояниях активен и импортируются
 			if(importContext != null)
-				allowedStates.Add(State.TargetObject);
+				allowedStates.Add((int)ReferenceDataObject.States.Partial);
 			query.WithOneOfTerm(_mainTableAlias, SystemFields.State, allowedStates);
 
 			query

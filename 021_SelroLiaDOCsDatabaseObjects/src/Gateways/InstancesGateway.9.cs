@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // limit by up to one product's worth.
                     if (instancesToAdd.Count > _maxSavedInstancesSize)
                     {
-                        InstanceReferenceGateway.AddRecords(instancesToAdd, needRecalcHierarchy: true);
+                        InstanceReferenceGateway.AddRecords(instancesToAdd);
 
                         instancesToAdd.Clear();
                     }
@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // Saves the remainder left after the last full batch.
                 if (instancesToAdd.Count > 0)
                 {
-                    InstanceReferenceGateway.AddRecords(instancesToAdd, needRecalcHierarchy: true);
+                    InstanceReferenceGateway.AddRecords(instancesToAdd);
                 }
             }
 
@@ -198,7 +198,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // is exceeded, then start a new batch.
                 if (instancesToAdd.Count > _maxSavedInstancesSize)
                 {
-                    InstanceReferenceGateway.AddRecords(instancesToAdd, needRecalcHierarchy: true);
+                    InstanceReferenceGateway.AddRecords(instancesToAdd);
 
                     instancesToAdd.Clear();
                 }
@@ -206,7 +206,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             if (!instancesToAdd.IsNullOrEmpty())
             {
-                InstanceReferenceGateway.AddRecords(instancesToAdd, needRecalcHierarchy: true);
+                InstanceReferenceGateway.AddRecords(instancesToAdd);
             }
         }
 
@@ -228,7 +228,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // ToDictionary throws if the same object id appears twice in updatedObjects.
             Dictionary<int, string> newNames = updatedObjects
-                .ToDictionary(x => x.Key.Id, x => (string)x.Values[defaultSourceParameter.Id]);
+                .ToDictionary(x => x.Key.Id, x => (string)x[defaultSourceParameter.Key].Value);
 
             // сопоставляем имена с линками удаляя несовпадающие объекты
             IEnumerable<int> updatedIds = newNames.Keys;
@@ -326,7 +326,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 selectValuesQuery.SetFieldValues(
                     instanceDataNameColumn,
-                    chunk.Select(x => new EscapedValue(x.newName)));
+                    chunk.Select(x => selectValuesQuery.Escape(x.newName)));
 
                 updateQuery.ExecuteNonQuery();
             }

@@ -17,6 +17,7 @@ using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.Model.Access;
 using Index = SelroLia.DOCs.Data.Index;
+using SelroLia.DOCs.Common.Extensions;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -68,7 +69,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
               }
 
               ParameterGroupCollection parameterGroups = GetParameterGroupTree(new GuidKey(groupId, Guid.Empty),
-                LoadChildParameterGroupsMode.All, recursive: true, true);
+                LoadChildParameterGroupsMode.All, true);
 
               // An empty tree means there is nothing to delete. Queries already queued above are
               // dropped with the batch, but the instances reference deleted above stays deleted.

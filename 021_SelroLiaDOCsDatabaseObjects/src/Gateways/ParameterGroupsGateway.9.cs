@@ -13,6 +13,8 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using ExtendedParametersFields = SelroLia.DOCs.Data.ExtendedParameters.Fields;
+using LinkRequired = SelroLia.DOCs.Model.Structure.LinkRequired;
+using ParameterGroupVisibility = SelroLia.DOCs.Model.Structure.ParameterGroupVisibility;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -190,7 +192,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
       {
         // A missing value becomes an empty string, so that a group that was checked can be told
         // apart from one that was never checked (null).
-        group.SigningParametersData = gateway.GetSigningParametersData( group.Key.Id ) ?? string.Empty;
+        group.SigningParametersData = gateway.GetSigningParametersData( group.Key.Id, 0 ) ?? string.Empty;
       }
     }
 

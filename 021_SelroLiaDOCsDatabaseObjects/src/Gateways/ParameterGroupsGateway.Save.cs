@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     if (group.HierarchyType == ParameterGroupHierarchyType.Simple && group.SupportsOrder)
                         group.SupportsOrder = false;
 
-                    relatedTreeGroups = GetParameterGroupTree(group.Key, LoadChildParameterGroupsMode.All);
+                    relatedTreeGroups = GetParameterGroupTree(group.Key, LoadChildParameterGroupsMode.All, true);
                     // The caller's Id is not trusted: it is taken from the stored row, or set to 0
                     // when no row exists for this Guid.
                     group.Key.Id = oldVersionGroup?.Key.Id ?? 0;
@@ -298,7 +298,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     var deleteAclQuery = DeleteQueryBuilder.Create(SystemTables.xAccessRights, Database)
                         .SetQueryName("87B08538-C303-49E8-825B-EF157DBE28C3")
                         .DeleteWithRowLock()
-                        .WithTerm(Fields.xAccessRights.AccessTypeID, OperationType.Equal, (int)AccessTypes.Identifications.ObjectCreator)
+                        .WithTerm(Fields.xAccessRights.AccessTypeID, OperationType.Equal, (int)AccessTypeID.Owner)
                         .WithTerm(Fields.xAccessRights.ReferenceID, OperationType.Equal, group.Key.Id)
                         .WithTerm(Fields.xAccessRights.AccessGroupID, OperationType.NotEqual, group.AuthorAccessGroupId);
 

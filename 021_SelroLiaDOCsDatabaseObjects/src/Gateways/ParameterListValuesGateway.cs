@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
         public void SaveListValues(ParameterInfo parameter, IEnumerable<UpdatedParameterListValue> values, IImportContext importContext = null)
         {
-            if (parameter.ListType == ParameterListType.None)
+            if (parameter.ListType == ParameterValueListType.None)
                 return;
 
             // All inserts, updates, deletes, the order normalisation and the rewrite of stored
@@ -176,7 +176,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             // ToDictionary throws if two parameters share an id.
             var map = parameters
-                .Where(p => p.ListType != ParameterListType.None)
+                .Where(p => p.ListType != ParameterValueListType.None)
                 .ToDictionary(p => p.Key.Id);
             if (!map.Any())
                 return;
@@ -226,7 +226,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // same attribute.
             if (value.Order < 0)
             {
-                query.AddGenerateKey(ExtendedParameterListValues.Order)
+                ((InsertQueryBuilder)query).AddGenerateKey(ExtendedParameterListValues.Order)
                     .Where.AddTerm(
                         ExtendedParameterListValues.ParameterID,
                         "=",
@@ -339,6 +339,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             return paramListValueGuidParameterIds;
         }
+
+        /// <summary>
+        /// A value written into the list values table as a literal of the gateway's database.
+        /// </summary>
+        private EscapedValue Escape(object value) => Database.Escape(value);
+
+        /// <summary>
+        /// A string cut to the column's maxSize characters before it is escaped.
+        /// </summary>
+        private EscapedValue Escape(string value, int maxSize) =>
+            Database.Escape(value != null && value.Length > maxSize ? value.Substring(0, maxSize) : value);
         #endregion
     }
 }

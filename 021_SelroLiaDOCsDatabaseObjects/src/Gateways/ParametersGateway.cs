@@ -21,6 +21,7 @@ using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects;
 using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.ServerResources.Strings;
+using ParameterActivityStatus = SelroLia.DOCs.Model.Structure.ParameterActivityStatus;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -214,7 +215,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			var targetParameterGroup = parameterGroupsGateway.GetParameterGroup( parameterInfo.GroupId, true, true, true )
 				?? throw Fault.Build( FaultType.ParameterGroupNotFound );
-			parameterGroupsGateway.CheckSaveParameterGroupAccess( targetParameterGroup );
+			parameterGroupsGateway.CheckSaveParameterGroupAccess( targetParameterGroup, AccessCommandId.ReferenceChangeStructure );
 
 			if( targetParameterGroup.ActivityStatus == GroupActivityStatus.NeedRegenerate )
 				throw Fault.Build( FaultType.ReferenceIsNotActiveError );
@@ -324,7 +325,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					parameterInfo.FieldName = newFieldName;
 				}
 
-				if( parameterInfo.ListType == ListType.None )
+				if( parameterInfo.ListType == ParameterValueListType.None )
 				{
 					if( !isNew )
 						ListValuesGateway.DeleteListValues( parameterInfo.Key.Id );
@@ -908,6 +909,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 		}
 
+		/// <summary>
+		/// Oracle keeps an empty string as NULL, which the IS NULL term already takes; an empty CLOB
+		/// is not NULL, so a CLOB column is also matched on a zero length.
+		/// </summary>
+		private void ReplaceOracleEmptyStringValuesToDefaultValue( UpdateQueryBuilder updateNullValues, ParameterInfo parameter )
+		{
+			if( !parameter.IsClob() )
+				return;
+
+			updateNullValues.Where.LogicalOperator = LogicalOperatorType.Or;
+			updateNullValues.Where.AddTerm( Database.SystemFunctions.TextBlobLength( Field( parameter.FieldName ) ), OperationType.Equal, 0 );
+		}
+
 		private void BuildQueryUpdateParametersTableAfterActivate( ParameterGroup group, Batch batch )
 		{
 			var updateParametersTable = UpdateQueryBuilder.Create<SystemTables>( SystemTables.Parameters, Database )
@@ -1142,7 +1156,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var parameterGroupsGateway = CreateParameterGroupsGateway();
 
 			var parameterGroup = parameterGroupsGateway.GetParameterGroup( parameterInfo.GroupId, true, true, true ) ?? throw Fault.Build( FaultType.ParameterGroupNotFound );
-			parameterGroupsGateway.CheckSaveParameterGroupAccess( parameterGroup );
+			parameterGroupsGateway.CheckSaveParameterGroupAccess( parameterGroup, AccessCommandId.ReferenceChangeStructure );
 
 			if( parameterGroup.ActivityStatus == GroupActivityStatus.NeedRegenerate )
 				throw Fault.Build( FaultType.ReferenceIsNotActiveError );

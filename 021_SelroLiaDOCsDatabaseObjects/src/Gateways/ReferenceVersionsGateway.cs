@@ -15,6 +15,7 @@ using SelroLia.DOCs.DatabaseObjects.LogSync.Readers;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.DatabaseObjects.Logging.Objects.Database;
 using SelroLia.DOCs.DatabaseObjects.Logging.Readers;
+using AccessesLog = SelroLia.DOCs.Data.Logging.AccessesLog;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
@@ -184,7 +185,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 List<ObjectVersion> forLog = new List<ObjectVersion>();
                 forLog.AddRange(objectsWithVersion.Select(x => new ObjectVersion(x.ObjectId, x.Version)));
-                var versions = ridr.GetReferenceObjects(new ValueListSearchRequest<ObjectVersion>(forLog));
+                var versions = ridr.GetReferenceObjects(forLog);
 
                 foreach (var reference in versions)
                 {

@@ -222,7 +222,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 var referenceOrGroup = reference;
                 if (parameter == null)
                 {
-                    referenceOrGroup = groupsGateway.GetParameterGroupTree(reference.Key.Guid, LoadChildParameterGroupsMode.All)
+                    referenceOrGroup = groupsGateway.GetParameterGroupTree(reference.Key.Guid, LoadChildParameterGroupsMode.All, true)
                     .Where(p => p.Parameters.Select(r => r.Key.Id).Contains(indexParameterId))
                     .FirstOrDefault();
 
@@ -273,7 +273,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 foreach (var parameterForRename in groupDuplicateInfo.ParametersForRename)
                 {
-                    var query = UpdateQueryBuilder.Create(parameterForRename.Value.parameterGroup, _database);
+                    var query = UpdateQueryBuilder.Create(parameterForRename.Value.group, _database);
                     var deletedObjects = groupDuplicateInfo.GroupObjects.Objects.FindAll(o => o.ClassId == parameterForRename.Key);
 
                     // One CASE expression is built per class: one for the renamed value, and one

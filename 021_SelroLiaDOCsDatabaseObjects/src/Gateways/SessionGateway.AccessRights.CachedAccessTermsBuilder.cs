@@ -184,8 +184,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// Own value: when Id equals Author, D2 is used first; otherwise D1 is used. If neither
 			// applies, D0 is used, else NULL.
 			var ownDefaultValue = CaseFieldBuilder.BuildTemplate( mainQuery )
-				.When( new TermBlock( mainQuery, LogicalOperatorType.And, "", "" ).Add( new TermBlockItem[] { new Term( ownValue, "=", inheritedValue ), new Term( mainQuery.Field( cteTableName, FieldD2 ), ">", Value_1 ) } ) ).Then( mainQuery.Field( cteTableName, FieldD2 ) )
-				.When( new TermBlock( mainQuery, LogicalOperatorType.And, "", "" ).Add( new TermBlockItem[] { new Term( ownValue, "<>", inheritedValue ), new Term( mainQuery.Field( cteTableName, FieldD1 ), ">", Value_1 ) } ) ).Then( mainQuery.Field( cteTableName, FieldD1 ) )
+				.When( new TermBlock( mainQuery, LogicalOperatorType.And, "", "" ) { new Term( ownValue, "=", inheritedValue ), new Term( mainQuery.Field( cteTableName, FieldD2 ), ">", Value_1 ) } ).Then( mainQuery.Field( cteTableName, FieldD2 ) )
+				.When( new TermBlock( mainQuery, LogicalOperatorType.And, "", "" ) { new Term( ownValue, "<>", inheritedValue ), new Term( mainQuery.Field( cteTableName, FieldD1 ), ">", Value_1 ) } ).Then( mainQuery.Field( cteTableName, FieldD1 ) )
 				.When( new Term( mainQuery.Field( cteTableName, FieldD0 ), ">", Value_1 ) ).Then( mainQuery.Field( cteTableName, FieldD0 ) )
 				.Else( databaseGateway.ValuesManager.NullValueString );
 
@@ -426,13 +426,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if( parameterGroup.SupportsStages )
 			{
 				innerQuery.All = true;
-				innerQuery.AddUnion( isAll: true ).AddSelectQuery( CreateMainSubQuery( databaseGateway, AccessCheckConditionsTypes.Stage, command, userIds ) );
+				innerQuery.AddUnion( all: true ).AddSelectQuery( CreateMainSubQuery( databaseGateway, AccessCheckConditionsTypes.Stage, command, userIds ) );
 			}
 
 			var query = SelectQueryBuilder.Create( innerQuery, _aliasXar, databaseGateway, false )
 				.AddField( _aliasAr, xAccessRights.ObjectID, FieldObjectID )
-				.AddValueField( systemFunctions.Min( naming.GetFieldName( _aliasXar, AccessRightsCache.arc_Enabled ) ), FieldEnabled, addGroup: false )
-				.WithTerm( _aliasAr, xAccessRights.AccessTypeID, optypeEqual, (int)AccessRulesTypes.Command )
+				.AddValueField( systemFunctions.Min( naming.GetFieldName( _aliasXar, AccessRightsCache.arc_Enabled ) ), FieldEnabled, escapeValue: false )
+				.WithTerm( _aliasAr, xAccessRights.AccessTypeID, optypeEqual, (int)AccessTypeID.Command )
 				.WithTerm( _aliasAr, xAccessRights.ReferenceID, optypeEqual, groupId )
 				.WithTerm( _aliasAr, xAccessRights.xReferenceID, OperationType.GreaterThan, 0 )
 				.AddGroup( _aliasAr, xAccessRights.ObjectID );
@@ -502,7 +502,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				filter.WithOneOfTerm( _aliasAr, xAccessRights.UserID, userIds );
 			}
 
-			filter.WithTerm( _aliasAr, xAccessRights.AccessTypeID, OperationType.Equal, (int)AccessRightsTypes.ObjectByLink )
+			filter.WithTerm( _aliasAr, xAccessRights.AccessTypeID, OperationType.Equal, (int)AccessTypeID.LinkedObjects )
 				.WithOneOfTerm( _aliasAr, xAccessRights.AccessDirection, _defaultAndChildrenAccessDirections );
 
 			return filter;

@@ -15,6 +15,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 	using SelroLia.DOCs.DatabaseObjects.Queries;
 
 	using SelroLia.DOCs.Database;
+	using SelroLia.DOCs.Database.Objects;
 
 	// Helper class for xAccessRightsGateway and xRefsGateway
 	public static class xRefs_Helper
@@ -28,8 +29,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		// Создание таблицы для значений множества перечисления
 		public static DataTable Create_xRefsIntArrayTable(IEnumerable<int> values)
 		{
-			DataTable result = new DataTable(typeof(Fields.xRefsIntArrayTable).Name);
-			result.Columns.Add(Fields.xRefsIntArrayTable.value.ToString(), typeof(int));
+			DataTable result = new DataTable(typeof(SystemTypes.SqlServer.xRefsIntArrayTable).Name);
+			result.Columns.Add(SystemTypes.SqlServer.xRefsIntArrayTable.value.ToString(), typeof(int));
 
 			if (values != null)
 			{
@@ -465,7 +466,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		}
 
 		// SelectQueryBuilder выбора неверных Проверяет корректность данных в xAccessRights
-		private static SelectQueryBuilder xSelectInvalidLinks<TEnum>(DatabaseGateway database, TEnum fieldName) where TEnum: struct, IComparable, IFormattable, IConvertible
+		private static SelectQueryBuilder xSelectInvalidLinks<TEnum>(DatabaseGateway database, TEnum fieldName) where TEnum: struct, Enum
 		{
 			SelectQueryBuilder query = SelectQueryBuilder.Create(SystemTables.xAccessRights, database);
 			query.Distinct = true;
@@ -981,7 +982,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 
 			ParameterGroupsGateway gateway = new ParameterGroupsGateway(database, null);
-			ParameterGroupCollection groups = gateway.GetParameterGroupTree(new GuidKey(referenceID, Guid.Empty), refsOnly ? ParameterGroupsGateway.IncludeSlaveLinks.References : ParameterGroupsGateway.IncludeSlaveLinks.None, true);
+			ParameterGroupCollection groups = gateway.GetParameterGroupTree(new GuidKey(referenceID, Guid.Empty), refsOnly ? LoadChildParameterGroupsMode.ReferencesOnly : LoadChildParameterGroupsMode.None, true);
 			// Without refsOnly a crossed-links group may also be returned, because link ids are
 			// looked up here as well as reference ids.
 			ParameterGroup group = refsOnly ? groups.Find(delegate(ParameterGroup item) { return item.GroupType == ParameterGroupType.Reference; }) : groups.Find(delegate(ParameterGroup item) { return item.GroupType == ParameterGroupType.Reference || item.GroupType == ParameterGroupType.Link; });
@@ -1115,7 +1116,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// Оптимизация получения данных групп
 				Dictionary<int, ParameterGroup> cache = new Dictionary<int, ParameterGroup>();
 				ParameterGroupsGateway gateway = new ParameterGroupsGateway(database, null);
-				List<ParameterGroup> groups = gateway.GetParameterGroupTree(new GuidKey(referenceID, Guid.Empty), ParameterGroupsGateway.IncludeSlaveLinks.All, true);
+				List<ParameterGroup> groups = gateway.GetParameterGroupTree(new GuidKey(referenceID, Guid.Empty), LoadChildParameterGroupsMode.All, true);
 
 				// Кэш основной группы
 				ParameterGroup masterGroup = groups.Find(delegate(ParameterGroup group) { return group.GroupType == ParameterGroupType.Reference; });
@@ -1206,7 +1207,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			Dictionary<int, ParameterGroup> cache = new Dictionary<int, ParameterGroup>();
 
 			ParameterGroupsGateway gateway = new ParameterGroupsGateway(database, null);
-			ParameterGroupCollection groups = gateway.GetParameterGroupTree(new GuidKey(referenceID, Guid.Empty), ParameterGroupsGateway.IncludeSlaveLinks.All, true);
+			ParameterGroupCollection groups = gateway.GetParameterGroupTree(new GuidKey(referenceID, Guid.Empty), LoadChildParameterGroupsMode.All, true);
 
 			// Только линки
 			List<ParameterGroup> group2LinksGroups = new List<ParameterGroup>(groups.Count);
@@ -1250,7 +1251,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				xreferenceIDBlock.AddTerm(Fields.xAccessRights.xReferenceID, "=", referenceID);
 			}
 			{
-				TermBlock referenceIDBlock = query.Where.AddBlock(String.Empty);
+				TermBlock referenceIDBlock = query.Where.AddBlock(name: String.Empty);
 				referenceIDBlock.AddTerm(Fields.xAccessRights.ReferenceID, "=", referenceID);
 			}
 			using (new FixValue<int>(query.Database, "CommandTimeout", (int)TimeSpan.FromHours(6).TotalSeconds, true))
@@ -1286,7 +1287,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			TermBlock mainBlock = query.Where.AddBlock(LogicalOperatorType.Or);
 			{
 				TermBlock plusBlock = mainBlock.AddBlock(LogicalOperatorType.And);
-				TermBlock minusBlock = mainBlock.AddBlock(String.Empty);
+				TermBlock minusBlock = mainBlock.AddBlock(name: String.Empty);
 				plusBlock.AddTerm(Fields.xAccessRights.xReferenceID, "=", masterGroupID);
 				if (slaveGroupID != 0) plusBlock.AddTerm(Fields.xAccessRights.ReferenceID, "=", slaveGroupID);
 				if (slaveGroupID != 0) minusBlock.AddTerm(Fields.xAccessRights.xReferenceID, "=", slaveGroupID);
