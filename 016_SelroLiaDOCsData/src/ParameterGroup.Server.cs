@@ -559,5 +559,10 @@ namespace SelroLia.DOCs.Data
 			Swapped = group.Swapped;
 			XAttributes = group.XAttributes;
 		}
+
+		/// <summary>
+		/// Whether the group's table has the primary key column (system field Key).
+		/// </summary>
+		public bool ContainsPrimaryKey => SystemParameters?.Contains(SelroLia.DOCs.Common.SystemFields.Key) == true;
 	}
 }

@@ -44,6 +44,8 @@ namespace SelroLia.DOCs.Data
 		[EnumMember] Fixed = 1,
 		[EnumMember] Editable = 2,
 		[EnumMember] Expandable = 4,
+		/// <summary>The parameter takes one value of the list, not several.</summary>
+		[EnumMember] SingleValue = 8,
 	}
 
 	/// <summary>

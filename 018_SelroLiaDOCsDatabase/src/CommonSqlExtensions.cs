@@ -233,7 +233,7 @@ namespace SelroLia.DOCs.Database
 		}
 
 
-		internal static bool IsStoredProcedureCall(string fieldName)
+		internal static bool IsStoredProcedureCall(this string fieldName)
 		{
 			if (String.IsNullOrEmpty(fieldName))
 				return false;
@@ -610,7 +610,7 @@ namespace SelroLia.DOCs.Database
 			return name;
 		}
 
-		public static string PrepareMatchMaskPattern(string pattern, bool prepareForRegexp = false)
+		public static string PrepareMatchMaskPattern(this string pattern, bool prepareForRegexp = false)
 		{
 			// An empty pattern skips every branch and returns "^$", so it matches only an empty
 			// value. A null pattern throws here on Length.

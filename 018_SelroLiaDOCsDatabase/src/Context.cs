@@ -64,6 +64,15 @@ namespace SelroLia.DOCs.Database
 			return Items?.TryGetValue(key, out value) == true;
 		}
 
+		/// <summary>
+		/// Adds an own value; a key already among the own values gives <see cref="ArgumentException"/>.
+		/// </summary>
+		public virtual void Add(TKey key, TValue value)
+		{
+			CreateItemsIfNeeds(4);
+			Items.Add(key, value);
+		}
+
 		public virtual bool Remove(TKey key) => Items?.Remove(key) == true;
 
 		public virtual void Clear() => Items?.Clear();

@@ -429,5 +429,14 @@ namespace SelroLia.DOCs.Database
 
             return termBlock.AddTerm(fieldName, OperationType.Equal, value);
         }
+
+        /// <summary>
+        /// Short form of an equality term: the field equals the value.
+        /// </summary>
+        public static Term AddTerm<TEnum>(this TermBlock termBlock, TEnum fieldName, object value)
+            where TEnum : Enum
+        {
+            return termBlock.AddTerm(fieldName, OperationType.Equal, value);
+        }
     }
 }

@@ -33,10 +33,24 @@ namespace SelroLia.DOCs.Database.Caches
 			return CheckColumnExists(database, tableNameItem.EnumToString(), columnName, cloneConnection);
 		}
 
-		public bool CheckColumnExists<TEnumColumn>(DatabaseGateway database, string tableName, TEnumColumn columnNameItem, bool cloneConnection = true)
+		/// <summary>
+		/// With <paramref name="softlyCheck"/> a check that fails (no access to the catalogue, a
+		/// lost connection) answers false instead of throwing.
+		/// </summary>
+		public bool CheckColumnExists<TEnumColumn>(DatabaseGateway database, string tableName, TEnumColumn columnNameItem, bool cloneConnection = true, bool softlyCheck = false)
 			where TEnumColumn : Enum
 		{
-			return CheckColumnExists(database, tableName, columnNameItem.EnumToString(), cloneConnection);
+			if (!softlyCheck)
+				return CheckColumnExists(database, tableName, columnNameItem.EnumToString(), cloneConnection);
+
+			try
+			{
+				return CheckColumnExists(database, tableName, columnNameItem.EnumToString(), cloneConnection);
+			}
+			catch (Exception)
+			{
+				return false;
+			}
 		}
 
 		public bool CheckColumnExists(DatabaseGateway database, string tableName, string columnName, bool cloneConnection = true)

@@ -942,7 +942,7 @@ namespace SelroLia.DOCs.Database.ChangingData
 		/// replaces it and resets the reader. With 10 set, passing 7 keeps 10 and passing 12 sets
 		/// 12, and a non-int current value is always replaced.
 		/// </summary>
-		public void SetIntFixedIdentityValue(int identityValue, bool setOnlyIfGreater)
+		public void SetIntFixedIdentityValue(int identityValue, bool setOnlyIfGreater = true)
 
         {
             if (_fixedIdentityValue is int intFixedIdentityValue)

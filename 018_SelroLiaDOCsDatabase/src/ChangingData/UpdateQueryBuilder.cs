@@ -112,7 +112,7 @@ namespace SelroLia.DOCs.Database.ChangingData
 			return join;
 		}
 
-		public Join AddJoinQuery(Query subQuery, string alias, JoinType type)
+		public Join AddJoinQuery(Query subQuery, string alias, JoinType type = JoinType.Inner)
 		{
 			if(subQuery == null)
 				throw new ArgumentNullException(nameof(subQuery));

@@ -529,7 +529,7 @@ namespace SelroLia.DOCs.Database.Extensions
 		/// <summary>
 		/// Формирует псевдоним для системной таблицы
 		/// </summary>
-		public static string Alias<TEnum>( string tableAlias, TEnum fieldName )
+		public static string Alias<TEnum>( this string tableAlias, TEnum fieldName )
 			where TEnum : Enum
 		{
 			string result = tableAlias + Separator + fieldName.EnumToString();
@@ -589,7 +589,7 @@ namespace SelroLia.DOCs.Database.Extensions
 		/// <summary>
 		/// Формирует псевдоним внешнего значения
 		/// </summary>
-		public static string Alias( string joinAlias, ExtendedParameterInfo field )
+		public static string Alias( this string joinAlias, ExtendedParameterInfo field )
 		{
 			if ( field == null )
 				throw new ArgumentNullException( nameof( field ) );

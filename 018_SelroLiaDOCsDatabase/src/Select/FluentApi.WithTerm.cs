@@ -305,5 +305,13 @@ namespace SelroLia.DOCs.Database.Select
             // the string-operator overload.
             return select.WithTerm(link1, table1, fieldName1, logicalOperator.GetOperation(), link2, table2, fieldName2, whereOperator);
         }
+
+        /// <summary>
+        /// Short form of an equality condition: the field equals the value.
+        /// </summary>
+        public static T WithTerm<T, TEnum>(this T select, TEnum fieldName, object value) where T : QueryBuilder where TEnum : Enum
+        {
+            return select.WithTerm(fieldName, OperationType.Equal, value);
+        }
     }
 }

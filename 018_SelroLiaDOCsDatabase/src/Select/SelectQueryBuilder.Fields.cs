@@ -985,7 +985,7 @@ namespace SelroLia.DOCs.Database.Select
         /// <param name="subQuery">Вложенный запрос для соединения.</param>
         /// <param name="type">Тип объединения.</param>
         /// <returns>Ссылку на объект типа <see cref="Join"/>.</returns>
-        public Join AddJoinQuery(Query subQuery, string alias, JoinType type)
+        public Join AddJoinQuery(Query subQuery, string alias, JoinType type = JoinType.Inner)
         {
             if (subQuery == this)
             {

@@ -195,6 +195,16 @@ namespace SelroLia.DOCs.Database.Terms
 		}
 
 		/// <summary>
+		/// "поле IN (подзапрос)", or "NOT IN" when <paramref name="not"/> is set.
+		/// </summary>
+		public OneOfTerm AddOneOfTerm(string fieldName, Query select, bool not)
+		{
+			var term = AddOneOfTerm(fieldName, select);
+			term.Not = not;
+			return term;
+		}
+
+		/// <summary>
 		/// Добавляет условие EXISTS (подзапрос).
 		/// </summary>
 		public OneOfTerm AddOneOfExistsTerm(Query select)
@@ -264,6 +274,22 @@ namespace SelroLia.DOCs.Database.Terms
 			if (ReferenceEquals(item.Parent, this))
 				item.Parent = null;
 			return true;
+		}
+
+		/// <summary>
+		/// Drops the always-false items of OR blocks (this one and the blocks below) that keep at
+		/// least one other item, since they cannot change the result. AND blocks keep theirs.
+		/// </summary>
+		public void RemoveAlwaysFalseTerms()
+		{
+			if (LogicalOperator == LogicalOperatorType.Or && _items.Any(i => !i.IsAlwaysFalse))
+			{
+				foreach (var item in _items.Where(i => i.IsAlwaysFalse).ToList())
+					Remove(item);
+			}
+
+			foreach (var block in _items.OfType<TermBlock>())
+				block.RemoveAlwaysFalseTerms();
 		}
 
 		public void Clear()

@@ -140,7 +140,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 						case AccessTypeID.Object:
 							return Owner.CachedReferenceObjectAccessRightsLifeTime;
 
-						case AccessTypeID.LifeCycleStage:
+						case AccessTypeID.Stage:
 							return Owner.CachedStageAccessRightsLifeTime;
 
 						default:

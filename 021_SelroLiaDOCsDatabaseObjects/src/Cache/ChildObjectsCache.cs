@@ -384,7 +384,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
         /// Marks the given objects as changed in every cache of the reference. forceRemove is
         /// passed on to InvalidateItems. An empty or null list does nothing.
         /// </summary>
-        internal static void RemoveObjectsFromCache(int referenceId, IReadOnlyCollection<int> objectIds, bool forceRemove)
+        internal static void RemoveObjectsFromCache(int referenceId, IReadOnlyCollection<int> objectIds, bool forceRemove = false)
         {
             if (!Enabled || IsReferenceCacheDisabled(referenceId))
                 return;

@@ -58,7 +58,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
     /// 2) отрицательное значение ID - дочерних узлов нет (ObjectChildInfo.NonFolder).
     /// При отсутствии информации о дочерних узлах объект удаляется из набора.
     /// </summary>
-    internal static void AddOrUpdateParentObject(ConcurrentHashSet<int> hashSet, int parentID, ObjectChildInfo hasChildren)
+    internal static void AddOrUpdateParentObject(this ConcurrentHashSet<int> hashSet, int parentID, ObjectChildInfo hasChildren)
     {
       // The sign carries the flag, so the incoming sign is dropped first.
       parentID = Math.Abs(parentID);
@@ -76,7 +76,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
       }
     }
 
-    internal static void RemoveParentObject(ConcurrentHashSet<int> hashSet, int parentID)
+    internal static void RemoveParentObject(this ConcurrentHashSet<int> hashSet, int parentID)
     {
       hashSet?.Remove(-parentID, parentID);
     }

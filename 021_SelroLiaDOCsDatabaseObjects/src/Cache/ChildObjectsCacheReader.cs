@@ -10,6 +10,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.Model.Structure;
+using ParameterGroupHierarchyType = SelroLia.DOCs.Data.ParameterGroupHierarchyType;
 using SelroLia.DOCs.RPC;
 using SelroLia.DOCs.Server.Common;
 
@@ -224,8 +225,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 				// The ObjectChildInfo value is narrowed to a byte for the HasChildren column.
 				byte haschildren = (byte)cache.GetObjectChildInfo(objectId);
 
-				idColumn.SetValue(ref row, ref objectId);
-				hasChildrenColumn.SetValue(ref row, ref haschildren);
+				idColumn.SetValue(ref row, objectId);
+				hasChildrenColumn.SetValue(ref row, haschildren);
 
 				row++;
 			}

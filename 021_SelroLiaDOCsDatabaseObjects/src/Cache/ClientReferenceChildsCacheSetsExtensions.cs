@@ -41,12 +41,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 		{
 		}
 
-		public SetInt(int min, int max, ObjectChildInfo hasChildren, int delta)
+		public SetInt(int min, int max, ObjectChildInfo hasChildren, int delta = 0)
 		{
 			Init(min, max, hasChildren, delta);
 		}
 
-		public void Init(int min, int max, ObjectChildInfo hasChildren, int delta)
+		public void Init(int min, int max, ObjectChildInfo hasChildren, int delta = 0)
 		{
 			Min = min;
 			Max = max;

@@ -56,7 +56,7 @@ internal static class ArgumentsValidator
 	/// <param name="argName">Имя входного аргумента</param>
 	/// <exception cref="InvalidOperationException">Если шлюз для работы с базой данных является null</exception>
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
-	internal static void ThrowIfGatewayIsNull(Gateway? gateway, string? argName = null)
+	internal static void ThrowIfGatewayIsNull(this Gateway? gateway, string? argName = null)
 	{
 		// In this region a null gets InvalidOperationException rather than ArgumentNullException.
 		// Callers that catch by exception type must take that into account.
@@ -71,7 +71,7 @@ internal static class ArgumentsValidator
 	/// <param name="argName">Имя входного аргумента</param>
 	/// <exception cref="InvalidOperationException">Если фабрика подключений к СУБД равна null</exception>
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
-	internal static void ThrowIfDatabaseIsNull(Database.DatabaseGateway? database, string? argName = null)
+	internal static void ThrowIfDatabaseIsNull(this Database.DatabaseGateway? database, string? argName = null)
 	{
 		// The message is the argument name followed by " is null". When argName is null or empty,
 		// the parameter's own name is used instead.
@@ -120,7 +120,7 @@ internal static class ArgumentsValidator
 	/// <param name="argName">Имя входного аргумента</param>
 	/// <exception cref="InvalidOperationException">Если группа параметров является null</exception>
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
-	internal static void ThrowIfParameterGroupIsNull(ParameterGroup? parameterGroup, string? argName = null)
+	internal static void ThrowIfParameterGroupIsNull(this ParameterGroup? parameterGroup, string? argName = null)
 	{
 		// The same pattern as the other null checks here: InvalidOperationException, with the
 		// message built as the name plus " is null".
@@ -196,7 +196,7 @@ internal static class ArgumentsValidator
 	/// <param name="argName">Имя входного аргумента</param>
 	/// <exception cref="InvalidOperationException">Если Id параметра равен нулю</exception>
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
-	internal static void ThrowIfParameterIdIsZero(int parameterId, string? argName = null)
+	internal static void ThrowIfParameterIdIsZero(this int parameterId, string? argName = null)
 	{
 		// Only zero is rejected, so negative Ids pass. The message uses " == 0", whereas the group
 		// Id check uses " = 0".
@@ -225,7 +225,7 @@ internal static class ArgumentsValidator
 	/// <param name="argName">Имя входного аргумента</param>
 	/// <exception cref="ArgumentNullException">Если шлюз для работы с группами параметров равен null</exception>
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
-	internal static void ThrowIfParameterGroupsGatewayIsNull(ParameterGroupsGateway? parameterGroups, string? argName = null)
+	internal static void ThrowIfParameterGroupsGatewayIsNull(this ParameterGroupsGateway? parameterGroups, string? argName = null)
 	{
 		// A null gateway throws ArgumentNullException here. The Gateway and DatabaseGateway checks
 		// throw InvalidOperationException instead.
@@ -393,7 +393,7 @@ internal static class ArgumentsValidator
 	/// <typeparam name="T">Тип значений коллекции</typeparam>
 	/// <exception cref="ArgumentNullException">Если коллекция равна null</exception>
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
-	internal static void ThrowIfCollectionIsNull<T>(IEnumerable<T>? collection, string? argName = null)
+	internal static void ThrowIfCollectionIsNull<T>(this IEnumerable<T>? collection, string? argName = null)
 	{
 		// Only null is tested. The sequence is not enumerated, so a lazy query is not run.
 		if (collection is null)
@@ -431,7 +431,7 @@ internal static class ArgumentsValidator
 	/// <exception cref="ArgumentNullException">Если коллекция равна null</exception>
 	/// <exception cref="InvalidOperationException">Если коллекция не содержит элементов</exception>
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
-	internal static void ThrowIfCollectionIsNullOrEmpty<T>(IEnumerable<T>? collection, string? argName = null)
+	internal static void ThrowIfCollectionIsNullOrEmpty<T>(this IEnumerable<T>? collection, string? argName = null)
 	{
 		// Null and empty are reported with different exception types: ArgumentNullException and
 		// InvalidOperationException.
@@ -502,7 +502,7 @@ internal static class ArgumentsValidator
 	/// <typeparam name="T">Тип запроса</typeparam>
 	/// <exception cref="ArgumentNullException">Если запрос равен null</exception>
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
-	internal static void ThrowIfQueryIsNull<T>(T? query, string? argName = null)
+	internal static void ThrowIfQueryIsNull<T>(this T? query, string? argName = null)
 		where T : DatabaseEntityNameCreator
 	{
 		// The constraint restricts this check to DatabaseEntityNameCreator types, and only null is

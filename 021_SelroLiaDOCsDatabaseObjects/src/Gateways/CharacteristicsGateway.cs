@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
         private const string _dataTypeColumnName = "DataType";
 
-		public CharacteristicsGateway(DatabaseGateway database, ClientSessionData session )
+		public CharacteristicsGateway(DatabaseGateway database, ClientSessionData session = null )
         : base( database, session)
 		{
 		}

@@ -16,7 +16,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 {
 	public class ExtendedParametersGateway : BaseParametersGateway, IExtendedParametersGateway
 	{
-		public ExtendedParametersGateway(DatabaseGateway database, ClientSessionData session)
+		public ExtendedParametersGateway(DatabaseGateway database, ClientSessionData session = null)
 			: base(database, session)
 		{
 			ListValuesGateway = new ParameterListValuesGateway<ExtendedParameters.Tables>(database, session, ExtendedParameters.Tables.Values);

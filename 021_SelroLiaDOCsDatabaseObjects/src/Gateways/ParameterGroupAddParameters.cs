@@ -24,7 +24,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		/// <param name="link">Связь</param>
 		/// <exception cref="System.ArgumentNullException"><paramref name="mainGroup"/> is <see langword="null"/>.</exception>
 		/// <exception cref="System.ArgumentNullException"><paramref name="query"/> is <see langword="null"/>.</exception>
-		internal static void AddGroupSystemParameters(ParameterGroup mainGroup, ParameterGroup link, SelectQueryBuilder query)
+		internal static void AddGroupSystemParameters(this ParameterGroup mainGroup, ParameterGroup link, SelectQueryBuilder query)
 		{
 			if (mainGroup is null)
 				throw new ArgumentNullException(nameof(mainGroup));
@@ -76,7 +76,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		/// <param name="query">Строящийся запрос</param>
 		/// <param name="groupAlias">Псевдоним группы, из которой выбирается поле.</param>
 		/// <param name="field">Поле группы.</param>
-		internal static void AddStartEndDatesFieldExpression(SelectQueryBuilder query, string groupAlias, SystemFields field)
+		internal static void AddStartEndDatesFieldExpression(this SelectQueryBuilder query, string groupAlias, SystemFields field)
 		{
 			DatabaseValuesManager databaseValues = query.Database.ValuesManager;
 			var columnName = query.Field(groupAlias, field);
@@ -108,7 +108,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		/// <param name="parameterAdded">Метод, вызываемый при добавлении параметра в запрос</param>
 		/// <exception cref="System.ArgumentNullException"><paramref name="mainGroup"/> is <see langword="null"/>.</exception>
 		/// <exception cref="System.ArgumentNullException"><paramref name="query"/> is <see langword="null"/>.</exception>
-		internal static void AddGroupParameters(ParameterGroup mainGroup, SelectQueryBuilder query, ReadActionGroup readActions = null, ParameterGroupReadAction groupReadAction = null, ParameterGroup linkGroup = null, Func<ParameterInfo, bool> canAddParameterFunc = null, Action<ParameterInfo> parameterAdded = null)
+		internal static void AddGroupParameters(this ParameterGroup mainGroup, SelectQueryBuilder query, ReadActionGroup readActions = null, ParameterGroupReadAction groupReadAction = null, ParameterGroup linkGroup = null, Func<ParameterInfo, bool> canAddParameterFunc = null, Action<ParameterInfo> parameterAdded = null)
 		{
 			if (mainGroup is null)
 				throw new ArgumentNullException(nameof(mainGroup));
@@ -145,7 +145,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		/// <param name="parameterAdded">Метод, вызываемый при добавлении параметра в запрос</param>
 		/// <exception cref="System.ArgumentNullException"><paramref name="mainGroup"/> is <see langword="null"/>.</exception>
 		/// <exception cref="System.ArgumentNullException"><paramref name="query"/> is <see langword="null"/>.</exception>
-		internal static void AddGroupExtendedParameters(ParameterGroup mainGroup, SelectQueryBuilder query, ReadActionGroup readActions = null, ParameterGroup linkGroup = null, Func<ExtendedParameterInfo, bool> canAddParameterFunc = null, Action<ParameterInfo> parameterAdded = null)
+		internal static void AddGroupExtendedParameters(this ParameterGroup mainGroup, SelectQueryBuilder query, ReadActionGroup readActions = null, ParameterGroup linkGroup = null, Func<ExtendedParameterInfo, bool> canAddParameterFunc = null, Action<ParameterInfo> parameterAdded = null)
 		{
 			if (mainGroup is null)
 				throw new ArgumentNullException(nameof(mainGroup));

@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		private ParameterGroupsAutoViewsGateway _parameterGroupsAutoViewsGateway;
 		private CredentialAccessRightsGateway _сredentialAccessRightsGateway;
 
-		public ParameterGroupsGateway(DatabaseGateway database, ClientSessionData session)
+		public ParameterGroupsGateway(DatabaseGateway database, ClientSessionData session = null)
 			: base(database, session)
 		{
 		}
@@ -437,19 +437,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		/// <param name="referenceId"> id </param>
 		/// <param name="includeSlaveLinks"> Включать ведомые связи </param>
 		/// <param name="parameters"> Загрузить параметры </param>
-		public ParameterGroupCollection GetParameterGroupTree(int referenceId, LoadChildParameterGroupsMode includeSlaveLinks, bool parameters)
+		public ParameterGroupCollection GetParameterGroupTree(int referenceId, LoadChildParameterGroupsMode includeSlaveLinks, bool parameters = true)
 		{
 			return ParameterGroupTreeCache.GetParameterGroupTree(this, referenceId, includeSlaveLinks, parameters, true);
 		}		
 		/// <param name="referenceGuid"> GUID</param>
 		/// <param name="includeSlaveLinks"> Включать ведомые связи </param>
 		/// <param name="parameters"> Загрузить параметры </param>
-		public ParameterGroupCollection GetParameterGroupTree(Guid referenceGuid, LoadChildParameterGroupsMode includeSlaveLinks, bool parameters)
+		public ParameterGroupCollection GetParameterGroupTree(Guid referenceGuid, LoadChildParameterGroupsMode includeSlaveLinks, bool parameters = true)
 		{
 			return ParameterGroupTreeCache.GetParameterGroupTree(this, referenceGuid, includeSlaveLinks, parameters, true);
 		}
 
-		public ParameterGroupCollection GetParameterGroupTree(GuidKey referenceKey, LoadChildParameterGroupsMode includeSlaveLinks, bool parameters, bool readIcons = true)
+		public ParameterGroupCollection GetParameterGroupTree(GuidKey referenceKey, LoadChildParameterGroupsMode includeSlaveLinks = LoadChildParameterGroupsMode.All, bool parameters = true, bool readIcons = true)
 		{
 			return ParameterGroupTreeCache.GetParameterGroupTree(this, referenceKey, includeSlaveLinks, parameters, readIcons);
 		}

@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		private static readonly IParametersWriterWrapper _parametersWriterWrapper = ParametersWriterWrapper.Instance;
 
 		/// <summary> Менеджер для работы с исходными данными </summary>
-		public ParametersGateway( DatabaseGateway database, ClientSessionData session ) : base( database, session )
+		public ParametersGateway( DatabaseGateway database, ClientSessionData session = null ) : base( database, session )
 		{
 			ListValuesGateway = new ParameterListValuesGateway<SystemTables>( database, session, SystemTables.ParameterListValues );
 			RangesGateway = new ParameterRangesGateway( database, session );

@@ -106,7 +106,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 		}
 
-		public void AddAdditionalTerms(ParameterGroup mainGroup, string tableAlias, SelectQueryBuilder rootQuery, TermBlock where, bool supportsDesktop, AccessRightsMode checkAccess, DeletedLoadSettings deleted, List<ReferenceDataObject.States> states, int loadVersion = 0)
+		public void AddAdditionalTerms(ParameterGroup mainGroup, string tableAlias, SelectQueryBuilder rootQuery, TermBlock where, bool supportsDesktop, AccessRightsMode checkAccess = AccessRightsMode.None, DeletedLoadSettings deleted = DeletedLoadSettings.NotLoad, List<ReferenceDataObject.States> states = null, int loadVersion = 0)
 			=> QueryTermsManager.AddAdditionalTerms(this, mainGroup, tableAlias, rootQuery, where, supportsDesktop, checkAccess, deleted, states, loadVersion);
 
 		public ComplexHierarchyLinkData GetComplexHierarchyData(DataLoadSettings loadSettings, int parentRecordId, int inheritanceLevel)
@@ -130,7 +130,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		public Task LoadReferenceDataAsync(DataLoadSettings loadSettings, Func<ReferenceDataObjectCollection, Task> onPartLoaded, int packetSize, int parentRecordId = -1, int inheritanceLevel = 0, bool importProcess = false)
 			=> ReferenceDataReader.LoadReferenceDataAsync(this, loadSettings, onPartLoaded, packetSize, parentRecordId, inheritanceLevel, importProcess);
 
-		public ReferenceDataObjectCollection GetReferenceData(DataLoadSettings loadSettings, ICollection<int> parentRecordIds, int inheritanceLevel)
+		public ReferenceDataObjectCollection GetReferenceData(DataLoadSettings loadSettings, ICollection<int> parentRecordIds, int inheritanceLevel = 0)
 			=> ReferenceDataReader.GetReferenceData(this, loadSettings, parentRecordIds, inheritanceLevel);
 
 		public List<ReferenceDataObject> GetReferenceData(DataLoadSettings loadSettings, Action<SelectQueryBuilder> queryModifier)

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 
 namespace SelroLia.DOCs.Common.Collections
 {
@@ -12,6 +13,12 @@ namespace SelroLia.DOCs.Common.Collections
     public class ConcurrentHashSet<T> : IEnumerable<T>, IDisposable
     {
         private readonly ConcurrentDictionary<T, byte> _items;
+
+        /// <summary>
+        /// Guards batches: a batch of changes (BeginWrites..EndWrites) never interleaves with a
+        /// batch of lookups (BeginReads..EndReads). Single calls need no lock.
+        /// </summary>
+        private readonly ReaderWriterLockSlim _batchLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
 
         public ConcurrentHashSet()
         {
@@ -88,6 +95,39 @@ namespace SelroLia.DOCs.Common.Collections
         }
 
         public bool Contains( T item ) => _items.ContainsKey(item);
+
+        /// <summary>
+        /// True when the set holds at least one of <paramref name="items"/>.
+        /// </summary>
+        public bool ContainsAny( params T[] items )
+        {
+            foreach (T item in items)
+                if (_items.ContainsKey(item))
+                    return true;
+            return false;
+        }
+
+        /// <summary>
+        /// Starts a batch of changes; readers that called BeginReads wait until EndWrites.
+        /// </summary>
+        public void BeginWrites() => _batchLock.EnterWriteLock();
+
+        public void EndWrites()
+        {
+            if (_batchLock.IsWriteLockHeld)
+                _batchLock.ExitWriteLock();
+        }
+
+        /// <summary>
+        /// Starts a batch of lookups that sees no half-done batch of changes.
+        /// </summary>
+        public void BeginReads() => _batchLock.EnterReadLock();
+
+        public void EndReads()
+        {
+            if (_batchLock.IsReadLockHeld)
+                _batchLock.ExitReadLock();
+        }
 
         public void Clear() => _items.Clear();
 

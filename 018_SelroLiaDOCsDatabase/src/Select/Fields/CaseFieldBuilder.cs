@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.Database.Select.Fields
 		/// <summary>
 		/// Template for a searched CASE: the simple expression is null. Throws if query is null.
 		/// </summary>
-		public static CaseField BuildTemplate(QueryBuilder query, string caseFieldAlias = "")
+		public static CaseField BuildTemplate(this QueryBuilder query, string caseFieldAlias = "")
 		{
 			if (query == null) throw new ArgumentNullException(nameof(query));
 			return new CaseField(query, null, caseFieldAlias);

@@ -82,10 +82,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Authorization
 
 			ParameterGroup userParametersGroup = parameterGroupGateway.GetParameterGroup(
 				SystemObjects.UserParameters,
-				effectiveParameters: true,
-				fromSnapshot: true,
-				systemParameters: true,
-				deletedContents: true) ?? throw Fault.Build(FaultType.UnknownParameterGroup, nameof(SystemObjects.UserParameters));
+				parameters: true) ?? throw Fault.Build(FaultType.UnknownParameterGroup, nameof(SystemObjects.UserParameters));
 
 			// An inactive users group is reported as an unknown user rather than as a missing
 			// group.

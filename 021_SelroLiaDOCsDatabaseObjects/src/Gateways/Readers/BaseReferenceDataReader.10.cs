@@ -12,6 +12,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
+using PrimaryKey = SelroLia.DOCs.Data.PrimaryKey;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters;

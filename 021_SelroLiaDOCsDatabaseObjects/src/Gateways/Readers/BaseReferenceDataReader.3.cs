@@ -68,7 +68,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 return sysParam == SystemFields.ObjectID || sysParam == SystemFields.Path;
             }
 
-            Parameter parameter = mainGroup.Parameters.Find(field.ParameterId);
+            ParameterInfo parameter = mainGroup.Parameters.Find(field.ParameterId);
 
             return parameter?.IsIndexed ?? false;
         }
@@ -310,9 +310,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     termBlock,
                     ClientViewId,
                     Settings,
-                    linked,
-                    excludeParamsDefinedInView: false,
-                    excludeParamsDefinedInSearchSettings: false);
+                    linked);
             }
 
             AddNotDesktopTerms(mainGroup, tableAlias, rootQuery, termBlock, ignoreDesktopTerms, linked, addAccessTerms, queryForAddAccessJoins);
@@ -467,7 +465,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             }
 
             SelectQueryBuilder results = SelectQueryBuilder
-                .Create(searchQuery, "ResultsJoin", Database, executeFieldsValidation: true)
+                .Create(searchQuery, "ResultsJoin", Database)
                 .AddValueField(1);
 
             TermBlock resultsBlock = results.Where.AddBlock(LogicalOperatorType.And);

@@ -6,6 +6,7 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using static SelroLia.DOCs.Data.ExtendedParameters;
 using static SelroLia.DOCs.Data.ExtendedParameters.Fields;
+using ExtendedParameters = SelroLia.DOCs.Data.ExtendedParameters.Fields.ExtendedParameters;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Data.Search.Rules;
 using SelroLia.DOCs.Database;

@@ -63,7 +63,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 {
                     if (Math.Abs(path[i]) == slaveGroupId)
                     {
-                        ParameterGroup hierarchyGroup = GroupsGateway.GetHierarchyGroup(slaveGroupId, throwOnNonExisting: false);
+                        ParameterGroup hierarchyGroup = GroupsGateway.GetHierarchyGroup(slaveGroupId);
 
                         if (hierarchyGroup == null)
                         {
@@ -604,7 +604,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                             // Multi-valued list parameters (ListType set, without SingleValue) are
                             // handled by FillValuesList when the operation supports value lists.
                             // defaultTermBlock stays empty in that case.
-                            if (paramInfo != null && paramInfo.ListType != ListType.None && (paramInfo.ListType & ListType.SingleValue) != ListType.SingleValue && _userAndValuesListOperatorTypes.Contains(operation))
+                            if (paramInfo != null && paramInfo.ListType != ParameterValueListType.None && (paramInfo.ListType & ParameterValueListType.SingleValue) != ParameterValueListType.SingleValue && _userAndValuesListOperatorTypes.Contains(operation))
                             {
                                 // Fill Separated_List multi-valued
                                 defaultTermBlock = new TermBlock(escapeQuery, LogicalOperatorType.And, string.Empty, string.Empty);

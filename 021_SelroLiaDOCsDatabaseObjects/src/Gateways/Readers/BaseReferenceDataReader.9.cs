@@ -199,8 +199,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 
 			var instanceLinksHierarchyAlias = AliasBuilder.BuildForGroup(instanceLinksHierarchyGroup);
 			var instanceLinksAlias = AliasBuilder.BuildForGroup(instanceLinksGroup);
-			var objectIdLinkFields = InstancesGateway.AddJoinToInstanceLink(instanceLinksGroup, instanceLinksAlias, mainGroup, hasChildrenQuery, hasChildrenAlias, JoinType.Inner).LinkFields;
-			var activeStateLinkFields = InstancesGateway.AddJoinToInstanceLink(instanceLinksHierarchyGroup, instanceLinksHierarchyAlias, mainGroup, hasChildrenQuery, hasChildrenAlias, JoinType.Inner).LinkFields;
+			var objectIdLinkFields = InstancesGateway.AddJoinToInstanceLink(instanceLinksGroup, instanceLinksAlias, mainGroup, hasChildrenQuery, hasChildrenAlias, JoinType.Inner).ReversedLink;
+			var activeStateLinkFields = InstancesGateway.AddJoinToInstanceLink(instanceLinksHierarchyGroup, instanceLinksHierarchyAlias, mainGroup, hasChildrenQuery, hasChildrenAlias, JoinType.Inner).ReversedLink;
 			var digitalStructureQueryJoin = hasChildrenQuery.AddJoinQuery(digitalStructureQuery, digitalStructureQueryAlias, JoinType.Inner).On;
 			digitalStructureQueryJoin.AddTerm(instanceLinksAlias, objectIdLinkFields, OperationType.Equal, digitalStructureQueryAlias, SystemFields.ID);
 			digitalStructureQueryJoin.AddTerm(instanceLinksHierarchyAlias, activeStateLinkFields, OperationType.Equal, digitalStructureQueryAlias, SystemFields.HierarchyLink);
@@ -255,7 +255,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 				var hierarchyQueryAlias = AliasBuilder.BuildForSubQuery(hierarchyAlias);
 				SelectQueryBuilder query;
 				if(hasDigitalstrcture) {
-					query = SelectQueryBuilder.Create(digitalStructureName, digitalStructureQueryAlias, Database, isSubQuery: true).WithTerm(mainGroupAlias, SystemFields.ID, OperationType.Equal, digitalStructureQueryAlias, "Ref_s_ObjectID");
+					query = SelectQueryBuilder.Create(digitalStructureName, digitalStructureQueryAlias, Database).WithTerm(mainGroupAlias, SystemFields.ID, OperationType.Equal, digitalStructureQueryAlias, "Ref_s_ObjectID");
 				}
 				else {
 					// For groups with object instances the condition also requires DesktopID 0 on
@@ -345,7 +345,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 				if(hasSearchQuery) {
 					var digitalStructureName2 = BuildSearchQueryCteName(Database);
 
-					var searchQueryCte = mainQuery.AddTemporaryTableJoin(digitalStructureName2).On;
+					var searchQueryCte = mainQuery.AddTemporaryTableJoin(digitalStructureName2, digitalStructureName2).On;
 
 					// Matching on object id or on primary key must agree with the fields the
 					// search query writes into its result table.

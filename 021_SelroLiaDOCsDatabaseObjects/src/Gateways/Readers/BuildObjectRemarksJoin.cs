@@ -108,7 +108,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         //      AND [PD.PARAMETER_813C4E5B.Логрефобъекта.REFERENCE_232e24c5].[PARENT] = 0)
         private static string BuildDependencyReferenceJoin(SelectQueryBuilder query, string remappedPrevAlias, ParameterGroupsGateway parameterGroupsGateway)
         {
-            ParameterGroup depGroup = parameterGroupsGateway.GetParameterGroup(RemarkReferenceGuids.DependencyReference, useSearchAcceleration: true, allowDbAccess: true, useCache: true, useDefaultAccessLevel: true)
+            ParameterGroup depGroup = parameterGroupsGateway.GetParameterGroup(RemarkReferenceGuids.DependencyReference, parameters: true)
                 ?? throw new InvalidOperationException(nameof(ParameterGroupsGateway.GetParameterGroup));
 
             // The dependency group is expected to contain the reference-object field; the
@@ -139,7 +139,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         //  [PDL.PARAMETER_813C4E5B.Логрефобъекта.REFERENCE_232e24c5.COMPUTED_REMARK_252c56bb.4].[ID] = [PD.PARAMETER_813C4E5B.Логрефобъекта.REFERENCE_232e24c5].[ID]
         private static string BuildLinkToRemarkJoin(SelectQueryBuilder query, string remappedPrevAlias, ParameterGroupsGateway parameterGroupsGateway, string depAlias)
         {
-            ParameterGroup linkGroup = parameterGroupsGateway.GetParameterGroup(RemarkReferenceGuids.LinkToRemark, useSearchAcceleration: true, allowDbAccess: true, useCache: true, useDefaultAccessLevel: true)
+            ParameterGroup linkGroup = parameterGroupsGateway.GetParameterGroup(RemarkReferenceGuids.LinkToRemark, parameters: true)
                 ?? throw new InvalidOperationException(nameof(ParameterGroupsGateway.GetParameterGroup));
 
             string linkAlias = depAlias + AliasBuilder.BuildForGroup(linkGroup, query);

@@ -276,8 +276,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				AddInstanceParameter(p, instanceGroup, query, actions);
 			}
 
-			ParameterGroupAddParameters.AddGroupParameters(instanceGroup, query, actions, canAddParameter: CanAddInstanceParameter);
-			ParameterGroupAddParameters.AddGroupExtendedParameters(instanceGroup, query, actions, canAddParameter: CanAddInstanceParameter);
+			ParameterGroupAddParameters.AddGroupParameters(instanceGroup, query, actions, canAddParameterFunc: CanAddInstanceParameter);
+			ParameterGroupAddParameters.AddGroupExtendedParameters(instanceGroup, query, actions, canAddParameterFunc: CanAddInstanceParameter);
 
 			_readActions.Actions.Add(actions);
 		}

@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					notLoadObjects, masterIds, readContext, out var objectIdField, setTopOffset: true);
 				if(returnEmpty)
 					return;
-				var join = query.AddJoinQuery(linkedObjectsSelect);
+				var join = query.AddJoinQuery(linkedObjectsSelect, linkedObjectsSelect.SelectAlias);
 				join.On.AddTerm(mainGroup, SystemFields.Id, Search.OperationType.Equal, join.Alias, objectIdField);
 				if(isAnyReferenceLink)
 					return;
@@ -686,12 +686,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if(group.LinkType == LinkType.AnyReference)
 			{
 				var referenceField = (Int32DynamicDataColumn) resultAll.Find(SystemDataSetTables.LinkDataReferenceField);
-				resultSlaveIds = referenceField.GetNonRepeatingValues(resultAll.RowCount);
+				resultSlaveIds = referenceField.GetNonRepeatingValues(resultAll.RowCount).ToList();
 			}
 			else if(CanCacheResultSlaveIds(reader))
 			{
 				var slaveIdsColumn = (Int32DynamicDataColumn) resultAll.Find(LinkSystemFields.SlaveID);
-				resultSlaveIds = slaveIdsColumn.GetNonRepeatingValues(resultAll.RowCount);
+				resultSlaveIds = slaveIdsColumn.GetNonRepeatingValues(resultAll.RowCount).ToList();
 			}
 
 			reader.QueryData.ResultSlaveIds = resultSlaveIds;

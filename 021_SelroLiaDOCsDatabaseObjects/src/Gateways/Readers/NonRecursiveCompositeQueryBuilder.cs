@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 			DatabaseGateway database = mainQuery.Database;
 
-			this.Names = new TemporaryQueryBlockNamesSet(this);
+			this.Names = new TemporaryQueryBlockNamesSet(this, false);
 
 			this.CreateContext();
 
@@ -198,6 +198,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					// ReSharper disable once ArgumentsStyleNamedExpression
 					finalSelect.AddOrder(fieldAlias, null);
 			}
+		}
+
+		/// <summary>
+		/// A field read from a parameter is an index column only when the parameter allows it (no
+		/// long text, binary or encrypted values); system columns and expressions always are.
+		/// </summary>
+		private static bool CanBeIndexed(OrderByField orderField, DatabaseServerType platform)
+		{
+			return orderField.ParameterInfo == null || orderField.ParameterInfo.CanBeIndexed;
 		}
 	}
 }

@@ -368,11 +368,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
             ParameterGroupAddParameters.AddGroupParameters(
                 ownerGroup, query, readActions, linkGroup: linkGroup,
-                isNeedAdd: parameter => this.CanLoad(linkGroup, parameter, checkSettings)
+                canAddParameterFunc: parameter => this.CanLoad(linkGroup, parameter, checkSettings)
             );
             ParameterGroupAddParameters.AddGroupExtendedParameters(
                 ownerGroup, query, readActions, linkGroup: linkGroup,
-                isNeedAdd: parameter => this.CanLoad(linkGroup, parameter, checkSettings)
+                canAddParameterFunc: parameter => this.CanLoad(linkGroup, parameter, checkSettings)
             );
 
             // One-to-one tables are added after the group's own and extended parameters, so their

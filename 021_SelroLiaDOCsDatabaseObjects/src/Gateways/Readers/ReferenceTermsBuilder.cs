@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         /// The group's desktop and recycle-bin support come from its master group, not from the
         /// group itself.
         /// </summary>
-        public static void AddDesktopTerms(BaseReferenceDataReader reader, ParameterGroup group, string groupAlias, TermBlock where, bool linked,
+        public static void AddDesktopTerms(BaseReferenceDataReader reader, ParameterGroup group, string groupAlias, TermBlock where, bool linked = false,
             bool alwaysCheckLoadDeleted = false, bool ignoreDeletedState = false)
         {
             if (reader == null)
@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         }
 
         internal static void AddDesktopTerms(ParameterGroupsGateway groupsGateway, ParameterGroup mainGroup, string tableAlias, TermBlock where,
-            int clientViewId, ReferenceLoadSettings settings, bool linked, bool alwaysCheckLoadDeleted = false, bool ignoreDeletedState = false)
+            int clientViewId, ReferenceLoadSettings settings, bool linked = false, bool alwaysCheckLoadDeleted = false, bool ignoreDeletedState = false)
         {
             ArgumentsValidator.ThrowIfParameterGroupsGatewayIsNull(groupsGateway);
 
@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         }
 
         internal static void AddDesktopTerms(string tableAlias, TermBlock where, bool supportsDesktop, bool supportsRecycleBin, int clientViewId,
-            ReferenceLoadSettings settings, bool linked, bool alwaysCheckLoadDeleted = false, bool ignoreDeletedState = false)
+            ReferenceLoadSettings settings = null, bool linked = false, bool alwaysCheckLoadDeleted = false, bool ignoreDeletedState = false)
         {
             ArgumentsValidator.ThrowIfTermBlockIsNull(where);
 

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
@@ -215,7 +216,7 @@ public class SimpleHierarchyReader : ListReader
 		if (linkJoin == null)
 		{
 			// Добавляем новый join
-			(_, linkReferenceId) = InstancesGateway.AddJoinToInstanceLink(linkObjectGroup, linkObjectGroupAlias, mainGroup, mainQuery, instanceGroupAlias, JoinType.Inner);
+			(_, linkReferenceId, _) = InstancesGateway.AddJoinToInstanceLink(linkObjectGroup, linkObjectGroupAlias, mainGroup, mainQuery, instanceGroupAlias, JoinType.Inner);
 		}
 		else
 		{
@@ -274,7 +275,8 @@ public class SimpleHierarchyReader : ListReader
 			objectGroup.SupportsDesktop,
 			objectGroup.SupportsRecycleBin,
 			ClientViewId,
-			ldsettings);
+			ldsettings,
+			linked: true);
 	}
 
 	internal override bool NeedSkipAddingFilterTerm(SearchFieldParameterContext context)

@@ -320,7 +320,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 // The child lists cached under both the record and its parent are dropped so they
                 // are reloaded with the new rows.
                 var parentIds = new[] { dataObject.Key.Id, dataObject.ParentId };
-                ChildObjectsCache.RemoveObjectsFromCache(currentGroup.Key.Id, parentIds, doStateObjectsCacheChanged: false);
+                ChildObjectsCache.RemoveObjectsFromCache(currentGroup.Key.Id, parentIds, forceRemove: false);
                 CachedObjectActionsManager.Instance.ReferenceObjectsAddedOrUpdated(context.Database, masterGroupId, parentIds);
             }
 

@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					dataCache.GetApplicabilityGateway(gateway).CheckCreatingApplicability(newObjectData);
 
 				if (checkAccess)
-					ObjectAccessManager.CheckAccessForCreateObject(gateway, newObjectData, importContext);
+					ObjectAccessManager.CheckAccessForCreateObject(gateway, newObjectData, importContext, true);
 
 
 				// используем коллекцию из контекста, если контекст есть и в нем уже положили коллекцию во избежании вычитывания её
@@ -279,7 +279,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			if (refGroupKey.Guid == SystemParameterGroups.ApplicabilityInProducts)
 				dataCache.GetApplicabilityGateway(gateway).CheckCreatingApplicability(newObjectsData);
 
-			ObjectAccessManager.CheckAccessForCreateObjects(gateway, newObjectsData, importContext);
+			ObjectAccessManager.CheckAccessForCreateObjects(gateway, newObjectsData, importContext, true);
 
 			if (checkByGuid)
 				RecordsCheckUnique.ThrowIfObjectGuidsExists(context, database, newObjectsData);

@@ -79,7 +79,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			_readActions[(Int32)SystemFields.InstanceMappingType] = (data, reader, ordinal) => data.InstanceMappingType = reader.GetInt32(ordinal);
 		}
 
-		public static void Fill(ReferenceGateway gateway, SelectQueryBuilder query, ParameterGroup mainGroup, ReferenceLoadInfo loadInfo, ReferenceObjectsCollection result, DataLoadSettings loadSettings, Boolean linkObjects)
+		public static void Fill(ReferenceGateway gateway, SelectQueryBuilder query, ParameterGroup mainGroup, ReferenceLoadInfo loadInfo, ReferenceObjectsCollection result, DataLoadSettings loadSettings, Boolean linkObjects = false)
 		{
 			Fill(gateway, query, mainGroup, loadInfo, result, loadSettings, linkObjects, Int32.MinValue, null);
 		}

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Common.Profiler;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Logging;
+using AccessesLog = SelroLia.DOCs.Data.Logging.AccessesLog;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Caches;

@@ -5,6 +5,7 @@ using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Logging;
+using AccessesLog = SelroLia.DOCs.Data.Logging.AccessesLog;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
@@ -24,7 +25,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             foreach (KeyValuePair<ParameterGroup, List<TempDataObject>> pair in oneToManyTablesDataMap)
             {
                 // Each nested list table gets its own context bound to its parameter group.
-                Update(new BatchBuildersContext(context, null, pair.Key, context.ImportContext), adding, pair.Value);
+                Update(new BatchBuildersContext(context, (ParameterGroupCollection)null, pair.Key, context.ImportContext), adding, pair.Value);
             }
         }
 

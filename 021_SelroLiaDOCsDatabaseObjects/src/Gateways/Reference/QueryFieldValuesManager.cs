@@ -224,23 +224,23 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 								if ( accessObjId >= 0 )
 									query.SetFieldValue( SystemFields.AccessObjId, accessObjId );
 								else if ( query.MultipleOptions != null )
-									query.SetFieldValue( SystemFields.AccessObjId, systemParameterValue: 0 );
+									query.SetFieldValue( SystemFields.AccessObjId, value: 0 );
 							}
 							else if ( query.MultipleOptions != null )
 							{
-								query.SetFieldValue( SystemFields.AccessObjId, systemParameterValue: 0 );
+								query.SetFieldValue( SystemFields.AccessObjId, value: 0 );
 							}
 						}
 						break;
 
 					case SystemFields.Deleted:
-						query.SetFieldValue( itemField, systemParameterValue: 0 );
+						query.SetFieldValue( itemField, value: 0 );
 						break;
 
 					case SystemFields.LogicalObjectGuid:
 						if ( isInsertQuery && dataObject.LogicalObjectGuid == Guid.Empty )
 							dataObject.LogicalObjectGuid = dataObject.IsRevisionsContainer ? dataObject.Key.Guid : Guid.NewGuid();
-						query.SetFieldValue( systemField: SystemFields.LogicalObjectGuid, query.Escape( dataObject.LogicalObjectGuid ) );
+						query.SetFieldValue( fieldName: SystemFields.LogicalObjectGuid, query.Escape( dataObject.LogicalObjectGuid ) );
 						break;
 
 					case SystemFields.RevisionName:
@@ -249,7 +249,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							if ( isInsertQuery )
 								dataObject.SetRevisionNameIfEmpty();
 
-							query.SetFieldValue( systemField: SystemFields.RevisionName, query.Escape( dataObject.RevisionName ) );
+							query.SetFieldValue( fieldName: SystemFields.RevisionName, query.Escape( dataObject.RevisionName ) );
 						}
 						break;
 
@@ -261,21 +261,21 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							if ( dataObject.OriginalId == 0 )
 								dataObject.IsActualRevision = true;
 
-							query.SetFieldValue( systemField: SystemFields.IsActualRevision, dataObject.IsActualRevision ? 1 : 0 );
+							query.SetFieldValue( fieldName: SystemFields.IsActualRevision, dataObject.IsActualRevision ? 1 : 0 );
 						}
 						break;
 
 					case SystemFields.SourceRevisionName:
 						if ( !dataObject.IsRevisionsContainer )
 						{
-							query.SetFieldValue( systemField: SystemFields.SourceRevisionName, query.Escape( dataObject.SourceRevisionName ) );
+							query.SetFieldValue( fieldName: SystemFields.SourceRevisionName, query.Escape( dataObject.SourceRevisionName ) );
 						}
 						break;
 
 					case SystemFields.LastRevisionName:
 						if ( !dataObject.IsRevisionsContainer )
 						{
-							query.SetFieldValue( systemField: SystemFields.LastRevisionName, query.Escape( dataObject.LastRevisionName ) );
+							query.SetFieldValue( fieldName: SystemFields.LastRevisionName, query.Escape( dataObject.LastRevisionName ) );
 						}
 						break;
 
@@ -303,7 +303,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					case SystemFields.EndDate:
 						// A missing end date is stored as the database's maximum date value, just
 						// as a missing start date becomes DefaultMinDateTime.
-						query.SetFieldValue( itemField, dataObject.EndDate.HasValue ? query.Escape( dataObject.EndDate, true ) : query.Database.ValuesManager.DateTimeMaxValue );
+						query.SetFieldValue( itemField, dataObject.EndDate.HasValue ? query.Escape( dataObject.EndDate, ParameterTypeId.DateTime, true ) : query.Database.ValuesManager.DateTimeMaxValue );
 						break;
 
 					case SystemFields.DesignContextId:
@@ -348,7 +348,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					case SystemFields.StageEditDate:
 						if ( hasStageValues && !isInsertQuery )
 						{
-							query.SetFieldValue( itemField, systemParameterValue: query.Escape( dataObject.StageEditDate ) );
+							query.SetFieldValue( itemField, value: query.Escape( dataObject.StageEditDate ) );
 						}
 						break;
 
@@ -360,7 +360,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 						break;
 
 					case SystemFields.StructureTypeId:
-						query.SetFieldValue( SystemFields.StructureTypeId, systemParameterValue: dataObject.StructureTypeId );
+						query.SetFieldValue( SystemFields.StructureTypeId, value: dataObject.StructureTypeId );
 						break;
 
 					case SystemFields.InstanceGroupGuid:
@@ -373,19 +373,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 							dataObject.InstanceGroupGuid = dataObject.Key.Guid;
 						}
-						query.SetFieldValue( systemField: SystemFields.InstanceGroupGuid, query.Escape( dataObject.InstanceGroupGuid ) );
+						query.SetFieldValue( fieldName: SystemFields.InstanceGroupGuid, query.Escape( dataObject.InstanceGroupGuid ) );
 						break;
 
 					case SystemFields.InstanceSequenceNumbers:
-						query.SetFieldValue( systemField: SystemFields.InstanceSequenceNumbers, query.Escape( dataObject.InstanceSequenceNumbers ) );
+						query.SetFieldValue( fieldName: SystemFields.InstanceSequenceNumbers, query.Escape( dataObject.InstanceSequenceNumbers ) );
 						break;
 
 					case SystemFields.IsStandaloneProduct:
-						query.SetFieldValue( systemField: SystemFields.IsStandaloneProduct, dataObject.IsStandaloneProduct ? 1 : 0 );
+						query.SetFieldValue( fieldName: SystemFields.IsStandaloneProduct, dataObject.IsStandaloneProduct ? 1 : 0 );
 						break;
 
 					case SystemFields.InstanceMappingType:
-						query.SetFieldValue( systemField: SystemFields.InstanceMappingType, query.Escape( dataObject.InstanceMappingType ) );
+						query.SetFieldValue( fieldName: SystemFields.InstanceMappingType, query.Escape( dataObject.InstanceMappingType ) );
 						break;
 				}
 			}
@@ -650,11 +650,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							if ( accessObjId >= 0 )
 								query.SetFieldValue( SystemFields.AccessObjId, accessObjId );
 							else if ( query.MultipleOptions != null )
-								query.SetFieldValue( SystemFields.AccessObjId, systemParameterValue: 0 );
+								query.SetFieldValue( SystemFields.AccessObjId, value: 0 );
 						}
 						else if ( query.MultipleOptions != null )
 						{
-							query.SetFieldValue( SystemFields.AccessObjId, systemParameterValue: 0 );
+							query.SetFieldValue( SystemFields.AccessObjId, value: 0 );
 						}
 					}
 				}
@@ -673,7 +673,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			if ( systemParameters.Contains( SystemFields.Deleted ) )
 			{
-				query.SetFieldOneValues( SystemFields.Deleted, systemParameterValue: 0, tempDataObjects.Count );
+				query.SetFieldOneValues( SystemFields.Deleted, value: 0, tempDataObjects.Count );
 			}
 
 			if ( systemParameters.Contains( SystemFields.LogicalObjectGuid ) )

@@ -294,7 +294,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // condition; other servers use an inner join on a temporary table.
             if (database.DatabaseServer == DatabaseServerType.PostgreSql)
             {
-                queryPart2.AddTable(queryPart2.Table("Tree"), "t")
+                queryPart2.AddTable(queryPart2.Table("Tree"), "t", false)
                     .WithTerm(referenceGateway.Field("t", "ID"), OperationType.Equal, referenceGateway.Field(queryAlias, SystemFields.Parent));
             }
             else
@@ -340,7 +340,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
             // Each term group becomes its own block with the group's operator; nested groups
             // recurse into that block.
-            var block = parentBlock.AddBlock(terms.Operator);
+            var block = parentBlock.AddBlock((LogicalOperatorType)terms.Operator);
 
             foreach (var item in terms.Items)
             {

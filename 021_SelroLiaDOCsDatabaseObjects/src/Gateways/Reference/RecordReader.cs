@@ -371,7 +371,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				insertSelectQueryBuilder.EncryptionSupported = gateway.EncryptionSupported;
                 insertSelectQueryBuilder.CheckNotExistsSelect
 										.AddField("d", Fields.Desktop.ObjectPK)
-										.AddJoin(gateway.Table(group, alwaysWithAlias: true), JoinType.Inner)
+										.AddJoin(gateway.Table(group, addAlias: true), JoinType.Inner)
 										.JoinWithNoLock()
 										.On.AddTerm(
 											"d", Fields.Desktop.ObjectPK, "=", gateway.Alias(group), SystemFields.PK);

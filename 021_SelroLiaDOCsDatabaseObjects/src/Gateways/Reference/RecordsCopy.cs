@@ -47,7 +47,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
             var importContext = new ImportContext(referenceGateway.Database, parameters);
 
-            ParameterGroupCollection parameterGroups = parameterGroupsGateway.GetParameterGroupTree(referenceGateway.Group.Key, LoadChildParameterGroupsMode.ReferencesOnly, resourceNames: true, recursive: true);
+            ParameterGroupCollection parameterGroups = parameterGroupsGateway.GetParameterGroupTree(referenceGateway.Group.Key, LoadChildParameterGroupsMode.ReferencesOnly, parameters: true);
             ParameterGroup mainGroup = parameterGroups.GetMasterGroup();
 
             // Tree-to-many link groups are dropped from the loaded tree, so those links are

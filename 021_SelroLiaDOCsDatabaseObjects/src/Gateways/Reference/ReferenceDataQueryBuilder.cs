@@ -7,6 +7,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 	using AccessRightsMode = SelroLia.DOCs.DatabaseObjects.AccessRightsMode;
 	using SelroLia.DOCs.Data;
 	using static SelroLia.DOCs.Data.Sorting;
+	using SortField = SelroLia.DOCs.Data.Sorting.SortField;
 	using SelroLia.DOCs.Database;
 	using SelroLia.DOCs.Database.Select;
 	using SelroLia.DOCs.Data.Search;

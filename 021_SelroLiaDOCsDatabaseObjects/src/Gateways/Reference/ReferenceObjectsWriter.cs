@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			if (checkInstancesReference)
 			{
-				ReferenceGateway.CheckObjectsInstanceReferences(database, session, dataObjects.Select(x => x.GroupId).Distinct(), leaveReadOnlyRules: true);
+				ReferenceGateway.CheckObjectsInstanceReferences(database, session, dataObjects.Select(x => x.GroupId).Distinct(), adding: true);
 			}
 
 			// Only Oracle splits the work into batches of MaxRowsPerInsert rows. Other servers
@@ -193,7 +193,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			if (checkInstancesReference)
 			{
-				ReferenceGateway.CheckObjectsInstanceReferences(database, session, objects.Select(x => x.ReferenceId).Distinct(), leaveReadOnlyRules: false);
+				ReferenceGateway.CheckObjectsInstanceReferences(database, session, objects.Select(x => x.ReferenceId).Distinct(), adding: false);
 			}
 
 			var deleteResults = new Dictionary<int, DeleteOperationResult>();

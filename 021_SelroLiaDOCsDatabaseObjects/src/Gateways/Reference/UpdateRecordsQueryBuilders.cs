@@ -6,6 +6,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Logging;
+using AccessesLog = SelroLia.DOCs.Data.Logging.AccessesLog;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Characteristics;
@@ -22,7 +23,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 {
 	internal static class UpdateRecordsQueryBuilders
 	{
-		internal static void BuildUpdateObjectBatch(BatchBuildersContext context, TempDataObject data)
+		internal static void BuildUpdateObjectBatch(this BatchBuildersContext context, TempDataObject data)
 		{
 			ReferenceDataObject dataObject = data.DataObject;
 			GuidKey key = dataObject.Key;
@@ -133,7 +134,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 								}
 
 								LinkQueriesBuilder linkQueriesBuilder = new LinkQueriesBuilder(referenceGateway);
-								linkQueriesBuilder.BuildDeleteLinksQueries(batch, groupId, id, groupCollection, true);
+								linkQueriesBuilder.BuildDeleteLinksQueries(batch, groupId, id, groupCollection, true, false);
 
 								foreach (ParameterGroup oneToManyGroup in groupCollection.GetOneToManyTables(groupId))
 								{
@@ -475,7 +476,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 										referenceGateway.ClientViewId,
 										encryptionSupported
 									);
-									linkQueriesBuilder.BuildDeleteLinksQueries(batch, group.Key.Id, linkId);
+									linkQueriesBuilder.BuildDeleteLinksQueries(batch, group.Key.Id, linkId, null, false, false);
 								}
 								// The master ids are read when the batch is built, before the
 								// queued delete runs, so the rows are still there to be found.
@@ -652,7 +653,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 		/// is built, and the class check, class change, access check, main-group update, sub-table
 		/// queries and extended parameters run in that order.
 		/// </summary>
-		internal static void BuildUpdateObjectBatch(BatchBuildersContext context, Dictionary<int, TempDataObject> tempData)
+		internal static void BuildUpdateObjectBatch(this BatchBuildersContext context, Dictionary<int, TempDataObject> tempData)
 		{
 			foreach (TempDataObject data in tempData.Values)
 			{
@@ -676,7 +677,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				}
 				ObjectsBatchByGroup
 					.Create(context, tempData.Values)
-					.BuildReferenceQueries(context);
+					.BuildReferenceQueries(context, false);
 				ExtendedParametersUpdater.UpdateParameters(context, tempData.Values);
 			}
 		}

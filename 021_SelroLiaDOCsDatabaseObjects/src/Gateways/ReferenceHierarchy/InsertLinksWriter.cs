@@ -58,7 +58,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 			}
 
 			// ReSharper disable once UnusedVariable
-			int executeBatchResult = ServerRequest.Execute( () => batch.Execute(), RequestHandler.Retry( database, maxRetry: 4, retryDelay: 1000 * 4 ) );
+			int executeBatchResult = ServerRequest.Execute( () => batch.Execute(), RequestHandler.Retry( database, maxAttemps: 4, waitTime: 1000 * 4 ) );
 
 		    // Instances are created only after the batch has run, so the inserted links already
 		    // exist.

@@ -499,7 +499,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 
             // PostgreSQL takes the date through EscapeDateTime, while other servers use the
             // query's own escaping.
-            var escapedValue = isPostgreSqlDatabase ? startDate.EscapeDateTime() : query.Escape(startDate);
+            var escapedValue = isPostgreSqlDatabase ? PostgreSqlExtensions.EscapeDateTime(startDate) : query.Escape(startDate, ParameterTypeId.DateTime);
             query.SetFieldValue(SystemFields.StartDate, escapedValue);
 
             // A missing end date is stored as the escaped database maximum, but the link keeps
@@ -510,7 +510,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             }
             else
             {
-                escapedValue = isPostgreSqlDatabase ? endDate.EscapeDateTime() : query.Escape(endDate);
+                escapedValue = isPostgreSqlDatabase ? PostgreSqlExtensions.EscapeDateTime(endDate) : query.Escape(endDate, ParameterTypeId.DateTime);
                 query.SetFieldValue(SystemFields.EndDate, escapedValue);
             }
         }
@@ -538,7 +538,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                     link.StartDate = startDate;
                 }
 
-                var escapedValue = isPostgreSqlDatabase ? startDate.EscapeDateTime() : query.Escape(startDate);
+                var escapedValue = isPostgreSqlDatabase ? PostgreSqlExtensions.EscapeDateTime(startDate) : query.Escape(startDate, ParameterTypeId.DateTime);
                 query.SetFieldValue(SystemFields.StartDate, escapedValue);
 
                 if (!endDate.HasValue)
@@ -547,7 +547,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                 }
                 else
                 {
-                    escapedValue = isPostgreSqlDatabase ? endDate.EscapeDateTime() : query.Escape(endDate);
+                    escapedValue = isPostgreSqlDatabase ? PostgreSqlExtensions.EscapeDateTime(endDate) : query.Escape(endDate, ParameterTypeId.DateTime);
                     query.SetFieldValue(SystemFields.EndDate, escapedValue);
                 }
             }

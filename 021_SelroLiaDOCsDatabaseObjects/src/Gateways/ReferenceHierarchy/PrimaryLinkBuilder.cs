@@ -10,6 +10,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Logging;
+using AccessesLog = SelroLia.DOCs.Data.Logging.AccessesLog;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
@@ -227,7 +228,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy {
 			}
 
 			var constantSelectQuery = firstUseJoin.SelectValues =
-				ConstantSelectQueryBuilder.Create(escapedValuesName, database, rowsCount: defaultPrimaryLinks.Count);
+				ConstantSelectQueryBuilder.Create(escapedValuesName, database, valuesCapacity: defaultPrimaryLinks.Count);
 			constantSelectQuery.All = true;
 
 			var idArray = defaultPrimaryLinks.Select(p => p.Key);
@@ -572,7 +573,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy {
 				if (ParametersBuilder.SystemFieldExists(database, tableName, field)) {
 					query.AddField(field);
 				} else {
-					ParametersBuilder.AddSystemFieldSubstitute(masterGroup, query, field);
+					ParametersBuilder.AddSystemFieldSubstitute(masterGroup, query, field, false);
 				}
 			}
 
@@ -581,7 +582,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy {
 			ParametersBuilder.AddRevisionsSystemFields(gateway, query, false);
 			ParametersBuilder.AddActivityDatesSystemFields(gateway, query, false);
 			ParametersBuilder.AddDesignContextSystemFields(gateway, query, false);
-			gateway.AddAdditionalTerms(query.Where);
+			gateway.AddAdditionalTerms(query.Where, string.Empty);
 			query.AddOrder(SystemFields.Id);
 			return query;
 		}
@@ -603,7 +604,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy {
 				.WithOneOfTerm(SystemFields.ObjectID, objectIds)
 				.WithTerm(SystemFields.FirstUse, OperationType.Equal, 1);
 			query.EncryptionSupported = gateway.EncryptionSupported;
-			gateway.AddAdditionalTerms(query.Where);
+			gateway.AddAdditionalTerms(query.Where, string.Empty);
 
 			return query.ExecuteHashSet<int>();
 		}

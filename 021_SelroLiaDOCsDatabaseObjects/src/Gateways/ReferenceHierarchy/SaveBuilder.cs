@@ -89,7 +89,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             // dates, runs in update, synchronize or switched mode, appends to the master object
             // and has not marked this hierarchy group as updated; new links are still inserted.
             var skipUpdate = importContext != null && !importContext.SendVersionAndDates
-                                                   && (importContext.ModeSwitched != EditMode.Unknown || importContext.Mode == ImportMode.Update || importContext.Mode == ImportMode.Synchronize)
+                                                   && (importContext.ModeSwitched != 0 || importContext.Mode == ImportMode.Update || importContext.Mode == ImportMode.Synchronize)
                                                    && importContext.IsAppendMode(AppendModeOverride.ReferencesMasterObject)
                                                    && !importContext.IsObjectUpdated(gateway.HierarchyGroup.Key.Guid);
 

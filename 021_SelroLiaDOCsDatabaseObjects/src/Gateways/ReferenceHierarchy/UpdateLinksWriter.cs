@@ -42,7 +42,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 			var batch = new Batch(databaseGateway);
 			// The lock timeout query is added first so that it applies to every update that
 			// follows in the same batch.
-			batch.TryAddQuery(ServerRequestHelper.CreateSetLockTimeoutQuery(databaseGateway));
+			batch.TryAddQuery(ServerRequestHelper.CreateSetLockTimeoutQuery(databaseGateway, 2000));
 
 			// Для случay обновления одной связи, или когда хотя бы одна связь зашифрована
 			// осуществляем попарное обновление связей (для зашифрованных связей Аутентификаторы не могут иметь одинаковые значения)
@@ -73,8 +73,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 			// The whole batch runs as one named transaction and is retried up to 50 times with a
 			// 2000 ms timeout.
 			ServerRequest.Execute(
-				execute: () => batch.Execute(transactionName),
-				handler: RequestHandler.Retry(databaseGateway, maxRetryCount: 50, timeoutMs: 2000));
+				request: () => batch.Execute(transactionName),
+				handler: RequestHandler.Retry(databaseGateway, maxAttemps: 50, waitTime: 2000));
 
 			// после изменения состояния иерархическая связь, не появившиеся в выборке с учетом фильтра по состоянию (хоть и существует),
 			// лишаем метки конфликта с оригиналом. Не появившаяся по причине фильтра по состоянию иерархическая связь может быть
@@ -148,10 +148,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 			// each encrypted row gets a distinct value.
 			query.Authenticator = '\'' + link.Guid.ToString().ToLowerInvariant() + '\'';
 			query.Where.AddTerm(SystemFields.Id, "=", link.PK);
-			ParametersBuilder.SetQueryParameters(gateway, query, link, addedLinksList, importContext, updateReferenceField: false);
+			ParametersBuilder.SetQueryParameters(gateway, query, link, addedLinksList, importContext);
 			batch.AddQuery(query);
 
-			var groups = groupsGateway.GetParameterGroups(link.GetGroups());
+			var groups = groupsGateway.GetParameterGroups(link.GetGroups(), parameters: true);
 
 			HierarchyLinkQueriesBuilder.Build(batch, gateway, false, link, groups, gateway.HierarchyGroup.Key.Id);
 		}

@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Entities
 		{
 			// Reloaded with system parameters so the checks below and the added system fields see
 			// the complete group.
-			var hierarchyGroup = GroupsGateway.GetParameterGroup(_hierarchyGroupId, getAll: true, fillActions: true, readSystemParameters: true)
+			var hierarchyGroup = GroupsGateway.GetParameterGroup(_hierarchyGroupId, loadParameterDescriptions: true)
 								 ?? throw new InvalidOperationException($"Hierarchy `{_hierarchyGroupId}` not found");
 
 			// The hierarchy must belong to the queried main group, otherwise joined rows would

@@ -109,7 +109,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
             // Reads the rows the walk collected in AO. Inner joins drop any AO row with no match
             // in the main group. When a hierarchy group is present, the row must also match it on
             // both object id and link id.
-            SelectQueryBuilder filteringAppropriateObjectsByChildrenCountQuery = SelectQueryBuilder.Create(MainQuery.Table(names.AppropriateObjectsTempTable, customAlias: "AO", asTempTable: true), database)
+            SelectQueryBuilder filteringAppropriateObjectsByChildrenCountQuery = SelectQueryBuilder.Create(MainQuery.Table(names.AppropriateObjectsTempTable, "AO", true), database)
                 .Distinct(true)
                 .EnableJoinsMapping("AO");
 
@@ -298,7 +298,7 @@ END
                 // PL/pgSQL declares variables for the whole block rather than inline, so the
                 // counter filled by GET DIAGNOSTICS is declared with the enclosing block. On SQL
                 // Server the template declares it itself.
-                filterBuildResult.NonRecursiveSearchQuery.DeclareVariable($" {names.PreviousCountVariable} bigint;{Environment.NewLine}");
+                filterBuildResult.NonRecursiveSearchQuery.DeclareVariable($" {names.PreviousCountVariable} bigint;{Environment.NewLine}", false);
                 Query fastTreeUpQuery = BuildFastTreeUpQuery(filterBuildResult, database, mainQuery);
                 filterBuildResult.NonRecursiveSearchQuery.AddBlockQuery(fastTreeUpQuery);
             }

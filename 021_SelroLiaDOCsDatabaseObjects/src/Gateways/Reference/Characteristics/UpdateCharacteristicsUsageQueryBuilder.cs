@@ -36,10 +36,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Characteristics
             // group is marked deleted.
             ParameterGroup characteristicsGroup = parameterGroupsGateway.GetParameterGroup(
                 characteristicObjectsGuid,
-                true,
-                includeInactive: false,
-                includeDeleted: true,
-                includeSystem: true
+                parameters: true
             );
             if ( characteristicsGroup == null )
                 return;

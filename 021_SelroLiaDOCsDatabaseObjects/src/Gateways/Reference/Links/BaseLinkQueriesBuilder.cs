@@ -49,7 +49,7 @@ public abstract class BaseLinkQueriesBuilder
     /// other end of the link. With onlyOwnerGroup only the owner group is checked and linkGroup may
     /// be null.
     /// </summary>
-    protected bool GetIsLinkedReferencesSupportDesktop(ParameterGroup linkGroup, out ParameterGroup linkedReference, bool onlyOwnerGroup = false)
+    protected bool GetIsLinkedReferencesSupportDesktop(ParameterGroup linkGroup, out ParameterGroup linkedReference, bool onlyOwnerGroup = false, bool checkMainGroup = true)
     {
         linkedReference = null;
 
@@ -58,7 +58,8 @@ public abstract class BaseLinkQueriesBuilder
 
         ArgumentsValidator.ThrowIfParameterGroupIsNull(linkGroup);
 
-        if (Group.SupportsDesktop)
+        // Without checkMainGroup the linked group alone decides, and linkedReference is found.
+        if (checkMainGroup && Group.SupportsDesktop)
             return true;
 
         // Any-type links are not resolved to a linked group, so only the owner group decides.

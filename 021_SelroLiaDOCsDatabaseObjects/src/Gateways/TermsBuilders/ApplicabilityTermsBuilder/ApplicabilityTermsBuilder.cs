@@ -59,7 +59,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.ApplicabilityTerm
 						optionBypassGroup,
 						applicabilityGroupType,
 						groupsGateway.Database)
-					.Get<List<int>>(readValuesAsStrings: false);
+					.Get<List<int>>();
 				
 				// The term is negated, so rows whose applicability column is in the excluded list
 				// are dropped; Hierarchy groups match on the products-table column, other groups
@@ -86,7 +86,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.ApplicabilityTerm
 			DatabaseGateway database)
 		{
 			var includedObjectIds = CreateIncludedSelectQuery(applicabilitySettingsData, recordsGroup, objectsGroup, applicabilityGroupType, database)
-				.Get<List<int>>(readValuesAsStrings: false);
+				.Get<List<int>>();
 
 			// Option filtering only runs when product options were chosen; otherwise the include
 			// query result is used as is.
@@ -139,7 +139,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.ApplicabilityTerm
 			{
 				var modificationTerms = query.Where.AddBlock(LogicalOperatorType.Or);
 				modificationTerms.AddOneOfTerm(ApplicabilityFields.Modification, GetSearchChains(query, applicabilitySettingsData.ModificationString));
-				modificationTerms.AddTerm(ApplicabilityFields.Modification, OperationType.Like, query.Escape(database.SystemFunctions.PrepareOperandForLike(applicabilitySettingsData.ModificationString, matchStart: false, matchEnd: false, useLowerCase: true)));
+				modificationTerms.AddTerm(ApplicabilityFields.Modification, OperationType.Like, query.Escape(database.SystemFunctions.PrepareOperandForLike(applicabilitySettingsData.ModificationString?.ToLowerInvariant(), addStart: false, addEnd: false)));
 			}
 
 			// Design number wins over version number when both are set. The HAVING clause keeps an
@@ -222,7 +222,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.ApplicabilityTerm
 		private static void AppendDesignContextAndFilterDateQuery(SelectQueryBuilder query, ApplicabilitySettingsData applicabilitySettingsData, ParameterGroup objectsGroup, DatabaseGateway database)
 		{
 			var contextQuery = SelectQueryBuilder.Create(objectsGroup, _designContextAlias, database)
-				.Distinct(forceClutterRemoval: true)
+				.Distinct()
 				.AddField(SystemFields.ID);
 
 			if (applicabilitySettingsData.FilterDate != null)
