@@ -794,7 +794,7 @@ namespace SelroLia.DOCs.Database
 			return true;
 		}
 
-		public virtual string GetDecryptionSelectFieldName(string fullFieldName, string fieldAlias, SelroLia.DOCs.Data.ParameterInfo fieldInfo, string authenticator, bool checkAuth)
+		public virtual string GetDecryptionSelectFieldName(string fullFieldName, string fieldAlias, SelroLia.DOCs.Data.ParameterInfo fieldInfo, string authenticator, bool checkAuth = true)
 		{
 			return fullFieldName;
 		}

@@ -438,5 +438,15 @@ namespace SelroLia.DOCs.Database
         {
             return termBlock.AddTerm(fieldName, OperationType.Equal, value);
         }
+
+        /// <summary>
+        /// A field-to-field term chained after another term goes into the same block.
+        /// </summary>
+        public static Term AddTerm<TEnum1, TEnum2>(this Term term, ParameterGroup table1, TEnum1 fieldName1, OperationType logicalOperator, string tableName2, TEnum2 fieldName2)
+            where TEnum1 : Enum
+            where TEnum2 : Enum
+        {
+            return term.Parent.AddTerm(table1, fieldName1, logicalOperator, tableName2, fieldName2);
+        }
     }
 }

@@ -124,5 +124,15 @@ namespace SelroLia.DOCs.Database
 		{
 			return termBlock.AddOneOfTerm(termBlock.Query.Field(table, fieldName), select);
 		}
+
+		/// <summary>
+		/// Short form with the values listed in the call, e.g. (alias, field, 0, clientViewId).
+		/// </summary>
+		public static OneOfTerm AddOneOfTerm<TEnum>(this TermBlock termBlock, string tableName, TEnum fieldName, int firstValue, params int[] otherValues) where TEnum : Enum
+		{
+			var values = new List<int>(otherValues.Length + 1) { firstValue };
+			values.AddRange(otherValues);
+			return termBlock.AddOneOfTerm(tableName, fieldName, values);
+		}
 	}
 }

@@ -129,6 +129,18 @@ namespace SelroLia.DOCs.Database.Terms
 			return item;
 		}
 
+		/// <summary>
+		/// Adds each item in order, as <see cref="Add{T}(T)"/> does.
+		/// </summary>
+		public void Add(TermBlockItem[] items)
+		{
+			if (items == null)
+				throw new ArgumentNullException(nameof(items));
+
+			foreach (var item in items)
+				Add(item);
+		}
+
 		public Term AddTerm(string firstOperand, string logicalOperator, object secondOperand)
 		{
 			return Add(new Term(firstOperand, logicalOperator, secondOperand));

@@ -187,7 +187,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 			if (isUsingPrePostQueriesEngine)
 			{
-				engine.AddCreateTempTableQuery(explicitObjectsQuery, levelObjectsTable, makeOriginal: true, makeName: true);
+				engine.AddCreateTempTableQuery(explicitObjectsQuery, levelObjectsTable, needPrepareName: true);
 
 				List<Query> nonRecursiveQueries = NonRecursiveQueriesHelper.BuildNonRecursiveCteQueries(Database,
 						null, nextJoinQuery, objectsGroupAlias, objectsIdColumnName, levelObjectsTable, objectIdName, true,

@@ -433,7 +433,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			}
 			else
 			{
-				finalSelect.AddValueField(1, asType: true)
+				finalSelect.AddValueField(1)
 					.WithTerm(termAliasField, OperationType.Equal, Field(cteItemName, cteBasicPkField));
 
 				var searchFieldResult = searchFieldContext.SearchFieldResult!;

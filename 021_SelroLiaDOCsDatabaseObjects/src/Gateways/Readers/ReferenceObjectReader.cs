@@ -135,7 +135,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             }
             else
             {
-                AddNotDesktopTerms(mainGroup: mainGroup, linkGroupAlias: linkGroupAlias, query: mainQuery, terms: linkReferenceJoin.On); 
+                AddNotDesktopTerms(mainGroup: mainGroup, tableAlias: linkGroupAlias, query: mainQuery, termBlock: linkReferenceJoin.On); 
             }
 
             // Children are checked only for links whose id is listed in CheckChildren. A null list

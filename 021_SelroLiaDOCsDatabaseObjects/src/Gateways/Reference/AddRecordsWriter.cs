@@ -219,7 +219,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				{
 					ParameterGroup group = parametersGroups.FirstOrDefault(x => x.Key.Id == linkInfo.GroupId);
 					
-					if ((group != null) && (group.CheckAccess & (AccessTypes.WithSlaveGroup | AccessTypes.WithMasterGroup)) > 0)
+					if ((group != null) && (group.CheckAccess & (int)(AccessRightsToGroups.LinkedSlave | AccessRightsToGroups.LinkedMaster)) > 0)
 					{
 						// Takes the opposite end of the link relative to the group being written
 						// to. The value is null only if group is null, which was excluded above.
@@ -817,7 +817,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				oldObjectId = newDataObject.OriginalId;
 
 			// права доступа для ДК версий дублируются с оригинальной записи (в том числе наиболее важные вещи - права доступа для владельцев записи и привязанных общих групп)
-			AccessRights access = accessGateway.GetAccess(referenceGroup.Key.Id, oldObjectId, 0, AccessTypeID.System);
+			Data.AccessRights access = accessGateway.GetAccess(referenceGroup.Key.Id, oldObjectId, 0, AccessTypeID.System, false, false);
 
 			if (access != null)
 			{

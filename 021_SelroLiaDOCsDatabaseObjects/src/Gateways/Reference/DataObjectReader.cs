@@ -505,7 +505,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 										// and they carry the slave's group id because it can vary
 										// per row.
 										if (slaveId > 0)
-											result[masterId].AddAnyReferenceLink(link.Key.Id, slaveGroupId, slaveId, byMaster: false);
+											result[masterId].AddAnyReferenceLink(link.Key.Id, slaveGroupId, slaveId);
 									}
 								}
 							}
@@ -572,7 +572,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							0,
 							value,
 						},
-						preserveOrder: false, not: false, encrypted: true);
+						not: false);
 					termBlock.AddTerm(mainQueryAlias, LinkSystemFields.DeletedClientViewID, OperationType.NotEqual, value);
 				}
 				else

@@ -70,7 +70,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 {
                     NotificationManager.Notify(NotificationType.Reference, gateway.Group.Key.Id, num, num, ChangeType.Delete, gateway.ClientViewId, true);
                     if (flag)
-                        ServerEventsManager.Instance.ServerEventRaised<ChangedReferenceData>(gateway.Group.Key.Id, num, (ChangedReferenceData)null, ServerEventType.Deleted);
+                        ServerEventsManager.Instance.ServerEventRaised(gateway.Group.Key.Id, num, (ChangedReferenceData)null, ServerEventType.Deleted);
                 }
             }
             if (gateway.Group.IsAccessEnabled() && !gateway.Group.SupportsRecycleBin)
@@ -92,7 +92,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // Sibling orders are renumbered only after a successful delete. The parent comes from
             // GetParentId, which is 0 outside a single-parent hierarchy.
             if (operationResult.IsDeleted)
-                operationResult.NewOrders = UpdateRecordsWriter.UpdateObjectOrders(gateway, new[] { parentId }, isPrototype, (UpdateObjectOrdersContext)null);
+                operationResult.NewOrders = UpdateRecordsWriter.UpdateObjectOrders(gateway, new[] { parentId }, isPrototype);
             return operationResult;
         }
 
@@ -153,7 +153,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 {
                     NotificationManager.Notify(NotificationType.Reference, gateway.Group.Key.Id, num, num, ChangeType.Delete, gateway.ClientViewId, true);
                     if (flag)
-                        ServerEventsManager.Instance.ServerEventRaised<ChangedReferenceData>(gateway.Group.Key.Id, num, (ChangedReferenceData)null, ServerEventType.Deleted);
+                        ServerEventsManager.Instance.ServerEventRaised(gateway.Group.Key.Id, num, (ChangedReferenceData)null, ServerEventType.Deleted);
                 }
             }
             if (gateway.Group.IsAccessEnabled() && !gateway.Group.SupportsRecycleBin)
@@ -173,7 +173,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             }
             ReferenceCacheUpdater.OnDeleteObjects(gateway.Group, gateway.Database, deletedObjects);
             if (operationResult.IsDeleted)
-                operationResult.NewOrders = UpdateRecordsWriter.UpdateObjectOrders(gateway, parentIds, false, (UpdateObjectOrdersContext)null);
+                operationResult.NewOrders = UpdateRecordsWriter.UpdateObjectOrders(gateway, parentIds, false);
             return operationResult;
         }
 

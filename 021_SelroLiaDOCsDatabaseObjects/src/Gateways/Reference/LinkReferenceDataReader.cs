@@ -261,7 +261,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
             // The cross-link join is keyed on the link id, the slave's own group and id, and the
             // master id, so each master row is matched to this slave's link rows.
-            var joinTerm = queryBuilder.AddJoin(SystemTables.CrossLinks, "links", JoinType.LeftOuter, rootTable : false);
+            var joinTerm = queryBuilder.AddJoin(SystemTables.CrossLinks, "links", JoinType.LeftOuter);
 
             joinTerm.On.AddTerm("links", Fields.CrossLinks.LinkID, OperationType.Equal, linkGroup.Key.Id);
             joinTerm.On.AddTerm("links", Fields.CrossLinks.SlaveGroupID, OperationType.Equal, gateway.Group.Key.Id);

@@ -50,7 +50,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Entities
 						continue;
 					}
 
-					AppendParameter(parameterInfo, hierarchyGroup, query, _readActions);
+					EntityReferenceObjectReader.AppendParameter(parameterInfo, hierarchyGroup, query, _readActions);
 				}
 			}
 		}

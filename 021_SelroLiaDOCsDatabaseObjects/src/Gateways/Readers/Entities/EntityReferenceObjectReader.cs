@@ -119,11 +119,11 @@ public abstract class EntityReferenceObjectReader : BaseReferenceDataReader
 
 		if (addDesktopTerms)
 		{
-			AddTerms(linkReferenceGroup, linkGroupAlias, mainQuery, linkReferenceJoin.On, addAccessTerms: true, addObjectTypeTerms: true);
+			AddTerms(linkReferenceGroup, linkGroupAlias, mainQuery, linkReferenceJoin.On, addAccessTerms: true);
 		}
 		else
 		{
-			AddNotDesktopTerms(mainGroup, linkGroupAlias, mainQuery, linkReferenceJoin.On, addAccessTerms: true, addObjectTypeTerms: true, tryAddUsersTableJoin: true);
+			AddNotDesktopTerms(mainGroup, linkGroupAlias, mainQuery, linkReferenceJoin.On, addAccessTerms: true);
 		}
 	}
 
@@ -192,7 +192,7 @@ public abstract class EntityReferenceObjectReader : BaseReferenceDataReader
 			// Negative ids stand for system fields, the field being the negated id.
 			if (parameterId < 0)
 			{
-				var systemParameter = (SystemFields)-parameterId;
+				var systemParameter = (SystemFields)(-parameterId);
 				if (systemParameters.Contains(systemParameter))
 				{
 					continue;
