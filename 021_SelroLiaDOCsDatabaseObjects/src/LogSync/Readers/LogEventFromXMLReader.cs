@@ -3,6 +3,7 @@ using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.DatabaseObjects.LogSync.Interfaces;
 
 namespace SelroLia.DOCs.DatabaseObjects.LogSync.Readers
@@ -25,7 +26,10 @@ namespace SelroLia.DOCs.DatabaseObjects.LogSync.Readers
 		public LogEventFromXMLReader(Stream importStream)
 		{
 			_stream = importStream ?? throw new ArgumentNullException(nameof(importStream));
-			_xmlReader = XmlReader.Create(importStream, new XmlReaderSettings { IgnoreWhitespace = true, IgnoreComments = true, CloseInput = true });
+			XmlReaderSettings settings = XmlHelper.CreateReaderSettings();
+			settings.IgnoreWhitespace = true;
+			settings.IgnoreComments = true;
+			_xmlReader = XmlReader.Create(importStream, settings);
 		}
 
 		public EventLogRecord LogRecord { get; private set; }
