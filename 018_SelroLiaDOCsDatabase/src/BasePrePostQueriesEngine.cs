@@ -13,6 +13,12 @@ namespace SelroLia.DOCs.Database
     public abstract class BasePrePostQueriesEngine
     {
         /// <summary>
+        /// Key under which a query's context holds its engine; readers look it up by the name of
+        /// QueryContextKeys.BasePrePostQueriesEngine.
+        /// </summary>
+        public const string ContextKey = "BasePrePostQueriesEngine";
+
+        /// <summary>
         /// Unique identifier for use as the database table name key.
         /// </summary>
         public long EngineUniqueKey { get; } = UniqueNaming.GenerateGlobalUniqueValue();

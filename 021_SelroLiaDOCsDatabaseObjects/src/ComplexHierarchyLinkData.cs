@@ -19,6 +19,11 @@ namespace SelroLia.DOCs.DatabaseObjects
 		/// </summary>
 		public class HierarchyLink
 		{
+			/// <summary>Id of the object read on the row that carried the link.</summary>
+			public int ObjectId { get; set; }
+
+			/// <summary>The link itself (null when the row had no link).</summary>
+			public HierarchyLinkData Link { get; set; }
 		}
 	}
 }
