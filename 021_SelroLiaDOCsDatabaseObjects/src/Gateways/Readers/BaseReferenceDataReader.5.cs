@@ -131,7 +131,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
             // Values are escaped against the block's own query when it has one, otherwise against
             // the outer query.
-            var escapeQuery = termBlockInWhere.Query ?? args.Query;
+            var escapeQuery = termBlockInWhere.Query as QueryBuilder ?? args.Query;
 
             DatabaseServerType db = Database.DatabaseServer;
             bool isMSSQL = db == DatabaseServerType.SqlServer;
@@ -320,7 +320,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                     if (colToColSearchField != null)
                     {
-                        string columnToColumnValuesTable = Settings.Filter.ValuesTable;
+                        DynamicDataTable columnToColumnValuesTable = Settings.Filter.ValuesTable;
                         string columnToColumnColumnName = colToColSearchField.Name;
                         OperationType operatorType = term.Operation;
 
@@ -811,7 +811,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 }
                 defaultTermBlock.Not = context.Not;
                 // A copy of the block is added, with the negation taken from the context.
-                targetSearchFilterTermBlock.Add(new TermBlock(defaultTermBlock));
+                targetSearchFilterTermBlock.Add((TermBlock)defaultTermBlock.Clone());
             }
             else
             {

@@ -294,7 +294,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				throw new InvalidOperationException(nameof(args));
 
 			var termGroupItem = isSearchTermArgs
-				? args.Terms! : searchFieldContext!.Term!;
+				? (TermGroupItem)args.Terms! : searchFieldContext!.Term!;
 
 			var searchTerm = termGroupItem as SearchTerm;
 			var termGroup = termGroupItem as TermGroup;

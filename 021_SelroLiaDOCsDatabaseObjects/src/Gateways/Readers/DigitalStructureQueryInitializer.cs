@@ -301,7 +301,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if (ExternalDigitalStructureTermGroup != null)
 				return ExternalDigitalStructureTermGroup;
 
-			Reader.PrepareElseFilter(followUpQueriesExist: true);
+			Reader.PrepareElseFilter(digitalStructureFilter: true);
 			return FindDigitalStructureTermGroup(Reader.Settings);
 		}
 
