@@ -501,7 +501,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             searchQuery.MoveRecursiveQueriesTo(mainQuery);
             CTEQueryBuilder searchResultQuery = mainQuery.CreateRecursiveQuery(searchQueryCteName);
 
-            searchResultQuery.RecursiveUnion.AddSelectQuery(searchQuery, distinct: true);
+            searchResultQuery.RecursiveUnion.AddSelectQuery(searchQuery.Distinct());
 
             foreach (QueryField targetField in searchQuery.Fields)
             {

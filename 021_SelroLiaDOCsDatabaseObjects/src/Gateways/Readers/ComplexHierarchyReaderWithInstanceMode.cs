@@ -233,7 +233,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				var linkToHierarchyGroupQueryAlias = Table(linkToHierarchyGroupQuery.Table, true);
 
 				var digitalStructureCte = SelectQueryBuilder
-					.Create(linkToHierarchyGroupQuery.Table, linkToHierarchyGroupQueryAlias, Database, addDefaultFields: false, true)
+					.Create(linkToHierarchyGroupQuery.Table, linkToHierarchyGroupQueryAlias, Database, keepAliasAsIs: false, true)
 					.AddField(linkToHierarchyGroupQueryAlias, "Ref_s_HierarchyLinkID");
 
 				instanceQueryInner.WithOneOfTerm(linkToHierarchyGroupAlias, linkToHierarchyGroupReverseKeyFieldName, digitalStructureCte);

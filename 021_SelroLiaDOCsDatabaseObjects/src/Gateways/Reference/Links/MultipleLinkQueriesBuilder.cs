@@ -385,7 +385,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 
 			// Narrows the existence check to the desktop terms of the current view. Entity and
 			// deleted terms are left out.
-			AddLinkDesktopTerms(linkGroup, insertQuery, masterIds: null, slaveIds: null, linkTableAlias: checkExistsJoinAlias, includeEntityTerms: false, includeDeletedTerm: false, mergeMode: false);
+			AddLinkDesktopTerms(linkGroup, insertQuery, masterIds: null, slaveIds: null, editableLinkGroupAlias: checkExistsJoinAlias, addChangingSameValue: false, isDeleting: false, mergeMode: false);
 
 			batch.AddQuery(insertQuery);
 		}
@@ -1126,7 +1126,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 		{
 			var query = DeleteQueryBuilder.Create(linkGroup, Database);
 
-			AddLinkDesktopTerms(linkGroup, query, masterIds, slaveIds, linkTableAlias: null, includeEntityTerms: false, includeDeletedTerm: true, mergeMode);
+			AddLinkDesktopTerms(linkGroup, query, masterIds, slaveIds, editableLinkGroupAlias: null, addChangingSameValue: false, isDeleting: true, mergeMode);
 
 			return query;
 		}
