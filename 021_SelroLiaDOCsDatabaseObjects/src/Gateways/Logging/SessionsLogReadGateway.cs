@@ -128,7 +128,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 			// Only session-creation events get their configuration replaced. Every other event
 			// type keeps the client configuration name read from column 5, which is empty when the
 			// join finds no configuration.
-			if (_eventTypeColumn.GetValue(ref row).OneOf((int)LogEventType.Create, (int)LogEventType.CreateObject))
+			if (_eventTypeColumn.GetValue(ref row).OneOf((int)SessionsLog.SessionLogEventType.LoginSuccessful))
 			{
 				// A joined configuration whose Guid is empty is shown under the default name. A
 				// joined configuration with any other Guid keeps the name already read from column
