@@ -129,6 +129,18 @@ namespace SelroLia.DOCs.Database.Terms
 			return item;
 		}
 
+		/// <summary>
+		/// Adds each item in order, as <see cref="Add{T}(T)"/> does.
+		/// </summary>
+		public void Add(TermBlockItem[] items)
+		{
+			if (items == null)
+				throw new ArgumentNullException(nameof(items));
+
+			foreach (var item in items)
+				Add(item);
+		}
+
 		public Term AddTerm(string firstOperand, string logicalOperator, object secondOperand)
 		{
 			return Add(new Term(firstOperand, logicalOperator, secondOperand));
@@ -191,6 +203,16 @@ namespace SelroLia.DOCs.Database.Terms
 		{
 			var term = Add(new OneOfTerm(fieldName, select));
 			SetParent(select);
+			return term;
+		}
+
+		/// <summary>
+		/// "поле IN (подзапрос)", or "NOT IN" when <paramref name="not"/> is set.
+		/// </summary>
+		public OneOfTerm AddOneOfTerm(string fieldName, Query select, bool not)
+		{
+			var term = AddOneOfTerm(fieldName, select);
+			term.Not = not;
 			return term;
 		}
 
@@ -264,6 +286,22 @@ namespace SelroLia.DOCs.Database.Terms
 			if (ReferenceEquals(item.Parent, this))
 				item.Parent = null;
 			return true;
+		}
+
+		/// <summary>
+		/// Drops the always-false items of OR blocks (this one and the blocks below) that keep at
+		/// least one other item, since they cannot change the result. AND blocks keep theirs.
+		/// </summary>
+		public void RemoveAlwaysFalseTerms()
+		{
+			if (LogicalOperator == LogicalOperatorType.Or && _items.Any(i => !i.IsAlwaysFalse))
+			{
+				foreach (var item in _items.Where(i => i.IsAlwaysFalse).ToList())
+					Remove(item);
+			}
+
+			foreach (var block in _items.OfType<TermBlock>())
+				block.RemoveAlwaysFalseTerms();
 		}
 
 		public void Clear()

@@ -12,6 +12,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
+using PrimaryKey = SelroLia.DOCs.Data.PrimaryKey;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters;
@@ -186,7 +187,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 			if (isUsingPrePostQueriesEngine)
 			{
-				engine.AddCreateTempTableQuery(explicitObjectsQuery, levelObjectsTable, makeOriginal: true, makeName: true);
+				engine.AddCreateTempTableQuery(explicitObjectsQuery, levelObjectsTable, needPrepareName: true);
 
 				List<Query> nonRecursiveQueries = NonRecursiveQueriesHelper.BuildNonRecursiveCteQueries(Database,
 						null, nextJoinQuery, objectsGroupAlias, objectsIdColumnName, levelObjectsTable, objectIdName, true,

@@ -63,7 +63,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 {
                     if (Math.Abs(path[i]) == slaveGroupId)
                     {
-                        ParameterGroup hierarchyGroup = GroupsGateway.GetHierarchyGroup(slaveGroupId, throwOnNonExisting: false);
+                        ParameterGroup hierarchyGroup = GroupsGateway.GetHierarchyGroup(slaveGroupId);
 
                         if (hierarchyGroup == null)
                         {
@@ -131,7 +131,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
             // Values are escaped against the block's own query when it has one, otherwise against
             // the outer query.
-            var escapeQuery = termBlockInWhere.Query ?? args.Query;
+            var escapeQuery = termBlockInWhere.Query as QueryBuilder ?? args.Query;
 
             DatabaseServerType db = Database.DatabaseServer;
             bool isMSSQL = db == DatabaseServerType.SqlServer;
@@ -320,7 +320,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                     if (colToColSearchField != null)
                     {
-                        string columnToColumnValuesTable = Settings.Filter.ValuesTable;
+                        DynamicDataTable columnToColumnValuesTable = Settings.Filter.ValuesTable;
                         string columnToColumnColumnName = colToColSearchField.Name;
                         OperationType operatorType = term.Operation;
 
@@ -604,7 +604,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                             // Multi-valued list parameters (ListType set, without SingleValue) are
                             // handled by FillValuesList when the operation supports value lists.
                             // defaultTermBlock stays empty in that case.
-                            if (paramInfo != null && paramInfo.ListType != ListType.None && (paramInfo.ListType & ListType.SingleValue) != ListType.SingleValue && _userAndValuesListOperatorTypes.Contains(operation))
+                            if (paramInfo != null && paramInfo.ListType != ParameterValueListType.None && (paramInfo.ListType & ParameterValueListType.SingleValue) != ParameterValueListType.SingleValue && _userAndValuesListOperatorTypes.Contains(operation))
                             {
                                 // Fill Separated_List multi-valued
                                 defaultTermBlock = new TermBlock(escapeQuery, LogicalOperatorType.And, string.Empty, string.Empty);
@@ -811,7 +811,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 }
                 defaultTermBlock.Not = context.Not;
                 // A copy of the block is added, with the negation taken from the context.
-                targetSearchFilterTermBlock.Add(new TermBlock(defaultTermBlock));
+                targetSearchFilterTermBlock.Add((TermBlock)defaultTermBlock.Clone());
             }
             else
             {

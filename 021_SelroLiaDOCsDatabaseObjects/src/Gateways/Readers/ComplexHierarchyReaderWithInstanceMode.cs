@@ -233,7 +233,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				var linkToHierarchyGroupQueryAlias = Table(linkToHierarchyGroupQuery.Table, true);
 
 				var digitalStructureCte = SelectQueryBuilder
-					.Create(linkToHierarchyGroupQuery.Table, linkToHierarchyGroupQueryAlias, Database, addDefaultFields: false, true)
+					.Create(linkToHierarchyGroupQuery.Table, linkToHierarchyGroupQueryAlias, Database, keepAliasAsIs: false, true)
 					.AddField(linkToHierarchyGroupQueryAlias, "Ref_s_HierarchyLinkID");
 
 				instanceQueryInner.WithOneOfTerm(linkToHierarchyGroupAlias, linkToHierarchyGroupReverseKeyFieldName, digitalStructureCte);
@@ -276,8 +276,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				AddInstanceParameter(p, instanceGroup, query, actions);
 			}
 
-			ParameterGroupAddParameters.AddGroupParameters(instanceGroup, query, actions, canAddParameter: CanAddInstanceParameter);
-			ParameterGroupAddParameters.AddGroupExtendedParameters(instanceGroup, query, actions, canAddParameter: CanAddInstanceParameter);
+			ParameterGroupAddParameters.AddGroupParameters(instanceGroup, query, actions, canAddParameterFunc: CanAddInstanceParameter);
+			ParameterGroupAddParameters.AddGroupExtendedParameters(instanceGroup, query, actions, canAddParameterFunc: CanAddInstanceParameter);
 
 			_readActions.Actions.Add(actions);
 		}

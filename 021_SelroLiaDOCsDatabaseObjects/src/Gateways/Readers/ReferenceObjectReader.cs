@@ -135,7 +135,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             }
             else
             {
-                AddNotDesktopTerms(mainGroup: mainGroup, linkGroupAlias: linkGroupAlias, query: mainQuery, terms: linkReferenceJoin.On); 
+                AddNotDesktopTerms(mainGroup: mainGroup, tableAlias: linkGroupAlias, query: mainQuery, termBlock: linkReferenceJoin.On); 
             }
 
             // Children are checked only for links whose id is listed in CheckChildren. A null list
@@ -368,11 +368,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
             ParameterGroupAddParameters.AddGroupParameters(
                 ownerGroup, query, readActions, linkGroup: linkGroup,
-                isNeedAdd: parameter => this.CanLoad(linkGroup, parameter, checkSettings)
+                canAddParameterFunc: parameter => this.CanLoad(linkGroup, parameter, checkSettings)
             );
             ParameterGroupAddParameters.AddGroupExtendedParameters(
                 ownerGroup, query, readActions, linkGroup: linkGroup,
-                isNeedAdd: parameter => this.CanLoad(linkGroup, parameter, checkSettings)
+                canAddParameterFunc: parameter => this.CanLoad(linkGroup, parameter, checkSettings)
             );
 
             // One-to-one tables are added after the group's own and extended parameters, so their

@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					dataCache.GetApplicabilityGateway(gateway).CheckCreatingApplicability(newObjectData);
 
 				if (checkAccess)
-					ObjectAccessManager.CheckAccessForCreateObject(gateway, newObjectData, importContext);
+					ObjectAccessManager.CheckAccessForCreateObject(gateway, newObjectData, importContext, true);
 
 
 				// используем коллекцию из контекста, если контекст есть и в нем уже положили коллекцию во избежании вычитывания её
@@ -219,7 +219,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				{
 					ParameterGroup group = parametersGroups.FirstOrDefault(x => x.Key.Id == linkInfo.GroupId);
 					
-					if ((group != null) && (group.CheckAccess & (AccessTypes.WithSlaveGroup | AccessTypes.WithMasterGroup)) > 0)
+					if ((group != null) && (group.CheckAccess & (int)(AccessRightsToGroups.LinkedSlave | AccessRightsToGroups.LinkedMaster)) > 0)
 					{
 						// Takes the opposite end of the link relative to the group being written
 						// to. The value is null only if group is null, which was excluded above.
@@ -279,7 +279,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			if (refGroupKey.Guid == SystemParameterGroups.ApplicabilityInProducts)
 				dataCache.GetApplicabilityGateway(gateway).CheckCreatingApplicability(newObjectsData);
 
-			ObjectAccessManager.CheckAccessForCreateObjects(gateway, newObjectsData, importContext);
+			ObjectAccessManager.CheckAccessForCreateObjects(gateway, newObjectsData, importContext, true);
 
 			if (checkByGuid)
 				RecordsCheckUnique.ThrowIfObjectGuidsExists(context, database, newObjectsData);
@@ -817,7 +817,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				oldObjectId = newDataObject.OriginalId;
 
 			// права доступа для ДК версий дублируются с оригинальной записи (в том числе наиболее важные вещи - права доступа для владельцев записи и привязанных общих групп)
-			AccessRights access = accessGateway.GetAccess(referenceGroup.Key.Id, oldObjectId, 0, AccessTypeID.System);
+			Data.AccessRights access = accessGateway.GetAccess(referenceGroup.Key.Id, oldObjectId, 0, AccessTypeID.System, false, false);
 
 			if (access != null)
 			{

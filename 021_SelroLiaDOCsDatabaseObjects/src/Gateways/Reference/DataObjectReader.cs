@@ -79,7 +79,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			_readActions[(Int32)SystemFields.InstanceMappingType] = (data, reader, ordinal) => data.InstanceMappingType = reader.GetInt32(ordinal);
 		}
 
-		public static void Fill(ReferenceGateway gateway, SelectQueryBuilder query, ParameterGroup mainGroup, ReferenceLoadInfo loadInfo, ReferenceObjectsCollection result, DataLoadSettings loadSettings, Boolean linkObjects)
+		public static void Fill(ReferenceGateway gateway, SelectQueryBuilder query, ParameterGroup mainGroup, ReferenceLoadInfo loadInfo, ReferenceObjectsCollection result, DataLoadSettings loadSettings, Boolean linkObjects = false)
 		{
 			Fill(gateway, query, mainGroup, loadInfo, result, loadSettings, linkObjects, Int32.MinValue, null);
 		}
@@ -505,7 +505,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 										// and they carry the slave's group id because it can vary
 										// per row.
 										if (slaveId > 0)
-											result[masterId].AddAnyReferenceLink(link.Key.Id, slaveGroupId, slaveId, byMaster: false);
+											result[masterId].AddAnyReferenceLink(link.Key.Id, slaveGroupId, slaveId);
 									}
 								}
 							}
@@ -572,7 +572,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							0,
 							value,
 						},
-						preserveOrder: false, not: false, encrypted: true);
+						not: false);
 					termBlock.AddTerm(mainQueryAlias, LinkSystemFields.DeletedClientViewID, OperationType.NotEqual, value);
 				}
 				else
