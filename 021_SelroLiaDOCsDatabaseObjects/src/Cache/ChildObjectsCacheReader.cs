@@ -13,7 +13,6 @@ using SelroLia.DOCs.Model.Structure;
 using ParameterGroupHierarchyType = SelroLia.DOCs.Data.ParameterGroupHierarchyType;
 using SelroLia.DOCs.RPC;
 using SelroLia.DOCs.Server.Common;
-using ParameterGroupHierarchyType = SelroLia.DOCs.Data.ParameterGroupHierarchyType;
 
 namespace SelroLia.DOCs.DatabaseObjects.Cache
 {
