@@ -156,10 +156,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					references.AddRange(groupedByUser.Where(x => x.ObjectId == 0).Select(x => (x.ReferenceId, x.ObjectId)).Distinct().Select(x =>
 						new AccessInfoRequest(x.ReferenceId, x.ObjectId, AccessTypeID.Reference, false)));
 
-					var getAccessResponse = accessGateway.GetAccess(requests: references,
-						isCurrentUser: false,
+					var getAccessResponse = accessGateway.GetAccess(requestedObjects: references,
+						currentUser: false,
 						options: AccessRightsLoadOptions.IncludeHiddenAccessRights,
-						userIds: userGroups);
+						userOrGroupIds: userGroups);
 
 					foreach (var credential in groupedByUser)
 					{
@@ -320,7 +320,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 		}
 
-		public Data.AccessRights GetAccess(int referenceId, int objectId, int stageId, AccessTypeID accessTypeID, bool currentUser, bool getParentObjectId, AccessRightsLoadOptions options = AccessRightsLoadOptions.None, IEnumerable<int> userOrGroupIds = null)
+		public Data.AccessRights GetAccess(int referenceId, int objectId, int stageId, AccessTypeID accessTypeID, bool currentUser, bool getParentObjectId, AccessRightsLoadOptions options = AccessRightsLoadOptions.None, IEnumerable<int> userOrGroupIds = null, bool useAccessRightsCache = true)
 		{
 			Data.AccessRights result = null;
 
@@ -336,7 +336,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// Only one cache flag can be true at a time, since each combines a distinct access
 			// type, object and stage condition; other combinations always query without caching.
 			bool useCacheByReferenceCommandObject = accessTypeID == AccessTypeID.Object && objectId != 0 && referenceId != 0 && !(stageId > 0);
-			if (useCacheOfObject)
+			// Without the cache the rights are neither looked up in it nor stored in it.
+			if (!useAccessRightsCache)
+			{
+			}
+			else if (useCacheOfObject)
 			{
 				var accessRightsOfObject = AccessCache.Instance.GetSystemAccessRights(Session, currentUser, userOrGroupIds, options);
 				if (accessRightsOfObject != null)
@@ -399,7 +403,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// Returns null when the response holds no entry for the pair; that null is then stored
 			// in the chosen cache like any other result.
 			result = GetAccess(requests, currentUser, options, userOrGroupIds).FirstOrDefault(x => x.ReferenceId == referenceId && x.ObjectId == objectId)?.AccessRights;
-			if (useCacheOfObject)
+			if (!useAccessRightsCache)
+			{
+			}
+			else if (useCacheOfObject)
 			{
 				AccessCache.Instance.AddOrReplaceSystemAccessRights(Session, currentUser, userOrGroupIds, options, result);
 			}

@@ -206,6 +206,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             var virtualPrimaryKey = _defaultOwnerPrimaryKey;
 
+            // A right of a linked record passes to this record when it is an object right that
+            // does not apply to its own record only.
+            bool TestAccessObject( AccessObject x ) => x.AccessTypeID == AccessTypeID.Object && x.AccessDirection != AccessDirection.Entity;
+
+            // Owner rights count when they are not bound to a stage or bound to the record's stage.
+            bool TestStageAccessObject( AccessObject x ) => x.AccessTypeID == AccessTypeID.Owner && ( x.StageId == 0 || x.StageId == objectInfo.StageId );
+
             List< AccessObject > result;
             switch( objectInfo.AccessTypeID )
             {

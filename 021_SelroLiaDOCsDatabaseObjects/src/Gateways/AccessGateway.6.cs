@@ -343,5 +343,128 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             return result;
         }
+
+        /// <summary>
+        /// Turns the requests into the access nodes that GetRawAccesses and GetAccessRights work on.
+        /// System, stage and reference-root requests are taken as they are. An object request gets
+        /// its access object, stage and owner from the reference table, its parent's access object
+        /// when the request asks for it, and the objects whose rights reach it through links (the
+        /// LinkedObjects rows of xAccessRights). An object that is not found keeps zeros.
+        /// </summary>
+        private List<AccessInfo> GetObjectsInfo(IEnumerable<AccessRightsReader.SimpleAccessRights> requests, AccessRightsLoadOptions options)
+        {
+            var result = new List<AccessInfo>();
+            var parameterGroupsGateway = new ParameterGroupsGateway(this);
+
+            foreach (var byReference in requests.GroupBy(x => x.ReferenceId))
+            {
+                var objectRequests = new List<AccessRightsReader.SimpleAccessRights>();
+                foreach (var request in byReference)
+                {
+                    if (byReference.Key > 0 && request.ObjectId > 0)
+                        objectRequests.Add(request);
+                    else
+                        result.Add(new AccessInfo(request.ReferenceId, request.ObjectId, request.StageId, (AccessTypeID)request.AccessTypeID));
+                }
+
+                if (objectRequests.Count == 0)
+                    continue;
+
+                var reference = parameterGroupsGateway.GetParameterGroup(byReference.Key, true);
+                if (reference != null && reference.GroupType != ParameterGroupType.Reference)
+                    reference = parameterGroupsGateway.GetMasterGroup(reference);
+
+                var objectIds = objectRequests.Select(x => x.ObjectId).ToHashSet();
+                var objects = new Dictionary<int, (int AccessObjectId, int StageId, int OwnerId)>(objectIds.Count);
+                var linkedObjects = new Dictionary<int, List<AccessInfo>>();
+
+                using (new DatabaseSession(Database))
+                {
+                    if (reference != null)
+                    {
+                        foreach (var segment in objectIds.ToArray().SplitBySegments(Database.Features.MaxInListItemsCount))
+                        {
+                            var query = SelectQueryBuilder.Create(reference, Database)
+                                .AddField(SystemFields.Id)
+                                .AddField(SystemFields.AccessId)
+                                .WithOneOfTerm(SystemFields.Id, segment)
+                                .WithTermIf(reference.SupportsDesktop, SystemFields.IsActualVersion, OperationType.Equal, 1);
+                            if (reference.SupportsStages)
+                                query.AddField(SystemFields.StageID);
+                            if (reference.SupportsOwner)
+                                query.AddField(SystemFields.OwnerID);
+
+                            using (var reader = query.ExecuteReader())
+                            {
+                                while (reader.Read())
+                                {
+                                    var stageId = reference.SupportsStages ? reader.GetInt32(2) : 0;
+                                    var ownerId = reference.SupportsOwner ? reader.GetInt32(reference.SupportsStages ? 3 : 2) : 0;
+                                    objects[reader.GetInt32(0)] = (reader.GetInt32(1), stageId, ownerId);
+                                }
+                            }
+                        }
+                    }
+
+                    // Rights that come through links are not wanted for direct rights only, nor
+                    // when only the object's own rights are asked for.
+                    if (!options.HasFlag(AccessRightsLoadOptions.Objects) && !options.HasFlag(AccessRightsLoadOptions.DirectAccessRightsOnly))
+                    {
+                        foreach (var segment in objectIds.ToArray().SplitBySegments(Database.Features.MaxInListItemsCount))
+                        {
+                            var query = SelectQueryBuilder.Create<SystemTables>(SystemTables.xAccessRights, Database).SetQueryName(nameof(GetObjectsInfo))
+                                .AddField(Fields.xAccessRights.ObjectID)
+                                .AddField(Fields.xAccessRights.xReferenceID)
+                                .AddField(Fields.xAccessRights.xObjectID)
+                                .AddField(Fields.xAccessRights.xAccessObjectID)
+                                .AddField(Fields.xAccessRights.PrimaryKey)
+                                .WithTerm(Fields.xAccessRights.AccessTypeID, "=", (int)AccessTypeID.LinkedObjects)
+                                .WithTerm(Fields.xAccessRights.ReferenceID, "=", byReference.Key)
+                                .WithOneOfTerm(Fields.xAccessRights.ObjectID, segment);
+
+                            using (var reader = query.ExecuteReader())
+                            {
+                                while (reader.Read())
+                                {
+                                    var objectId = reader.GetInt32(0);
+                                    if (!linkedObjects.TryGetValue(objectId, out var list))
+                                        linkedObjects.Add(objectId, list = new List<AccessInfo>());
+
+                                    list.Add(new AccessInfo(reader.GetInt32(1), reader.GetInt32(2), 0, AccessTypeID.LinkedObjects)
+                                    {
+                                        AccessObjectId = reader.GetInt32(3),
+                                        LinkPrimaryKey = reader.GetInt32(4)
+                                    });
+                                }
+                            }
+                        }
+                    }
+
+                    foreach (var request in objectRequests)
+                    {
+                        objects.TryGetValue(request.ObjectId, out var data);
+                        var info = new AccessInfo(request.ReferenceId, request.ObjectId, data.StageId, (AccessTypeID)request.AccessTypeID)
+                        {
+                            AccessObjectId = data.AccessObjectId,
+                            ObjectOwnerId = data.OwnerId
+                        };
+
+                        if (request.EnableCalculateParentAccessObjectId && reference != null)
+                        {
+                            var parentQuery = AccessGatewayQueries.BuildGetParentAccessIdQuery(this, reference, request.ObjectId);
+                            if (parentQuery != null)
+                                info.ParentAccessObjectId = parentQuery.ExecuteInt();
+                        }
+
+                        if (linkedObjects.TryGetValue(request.ObjectId, out var links))
+                            links.ForEach(info.AddLinkedObject);
+
+                        result.Add(info);
+                    }
+                }
+            }
+
+            return result;
+        }
     }
 }

@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				userGroupsCut[0] = simlpeAccess.UserId;
 				// The cache and parent-object calculation are turned off, so every entry is read
 				// straight from the database.
-				var accessRight = accessGateway.GetAccess(simlpeAccess.ReferenceId, simlpeAccess.ObjectId, simlpeAccess.StageId, (AccessTypeID)simlpeAccess.AccessTypeID, useAccessRightsCache: false, calculateParentAccessObjectId: false, loadOptions: accessRightsLoadOptions, userGroupsCut: userGroupsCut);
+				var accessRight = accessGateway.GetAccess(simlpeAccess.ReferenceId, simlpeAccess.ObjectId, simlpeAccess.StageId, (AccessTypeID)simlpeAccess.AccessTypeID, currentUser: false, getParentObjectId: false, options: accessRightsLoadOptions, userOrGroupIds: userGroupsCut, useAccessRightsCache: false);
 				TryMergeAccessRights(result, accessRight, simlpeAccess);
 			}
 			// Entries that ended up with no objects and no groups are dropped; an empty acl gives

@@ -278,7 +278,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					// validation with a fault. Later objects are not checked.
 					if (!groupObjectsGateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectEdit, group.Key.Id, objectId, out _))
 					{
-						WriteToLog(new AccessesLogRecord(AccessesLog.AccessesLogEventType.CheckAccessError, Session.UserId, Session.HostId, groupGuid, objectId));
+						WriteToLog(new AccessesLogRecord(AccessesLog.AccessesLogEventType.ChangeReferenceObjectDenied, Session.UserId, Session.HostId, groupGuid, objectId));
 						string message = string.Format(SelroLia.DOCs.ServerResources.Strings.Texts.NoRightsToEditObject, objectId, group.Caption);
 						throw Fault.Build(FaultType.ChangeReferenceObjectDeniedError, message, message);
 					}

@@ -202,9 +202,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			using (DatabaseSession session = new DatabaseSession(Database, "SaveCatalog", true))
 			{
-				// In TemplatesAndTasks append mode an existing catalog is neither updated nor
+				// In Catalogs append mode an existing catalog is neither updated nor
 				// stripped of its users. Users and new folders are still added below.
-				bool writeObject = isInsert || (importContext == null) || !importContext.IsAppendMode(AppendModeOverride.TemplatesAndTasks);
+				bool writeObject = isInsert || (importContext == null) || !importContext.IsAppendMode(AppendModeOverride.Catalogs);
 
 				if (isInsert)
 				{
@@ -346,7 +346,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// In append mode an existing folder is returned as is, and its objects are not changed
 			// either.
 			if (!isInsert && (importContext != null) && importContext.IsAppendMode(
-				AppendModeOverride.TemplatesAndTasks))
+				AppendModeOverride.Catalogs))
 			{
 				return folder.Key;
 			}

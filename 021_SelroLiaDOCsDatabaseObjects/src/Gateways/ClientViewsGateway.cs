@@ -273,10 +273,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 userGroups.Distinct().ForEach(id =>
                 {
-                    // Groups are refreshed even when disabled. The "set dirty" behaviour applies
-                    // only to the user, and only on a forced update.
+                    // Groups are always refreshed (forced). The user is forced only on a forced
+                    // update; otherwise the refresh interval applies.
                     AccessRightsCacheGateway.RefreshUserOrGroup(Database, AccessCommandId.ObjectRead, id,
-                        forceIfDisabled: id != userId, isDirty: false, considerCreatedObject: true, setDirtyIfNotLoggingOff: (id == userId) && forcedUpdate);
+                        isGroup: id != userId, forcedUpdate: (id != userId) || forcedUpdate);
                 });
             }
         }

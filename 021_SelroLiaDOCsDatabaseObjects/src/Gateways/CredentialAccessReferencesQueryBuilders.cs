@@ -79,9 +79,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.On;
 
 			creadentialsTermBlock.AddTerm(naming.GetFieldName("xar", Fields.xAccessRights.PrimaryKey), "=", naming.GetFieldName("ct", CredentialAccessRightsViews.ActiveCredentials.AccessRightPK));
-			// Rights of type AccountStateNone carry no group membership to check, so they are
+			// Rights of type All (no account state) carry no group membership to check, so they are
 			// excluded and never reported as broken.
-			creadentialsTermBlock.AddTerm(naming.GetFieldName("xar", Fields.xAccessRights.AccessTypeID), "<>", result.Escape((Int32)AccessType.AccountStateNone));
+			creadentialsTermBlock.AddTerm(naming.GetFieldName("xar", Fields.xAccessRights.AccessTypeID), "<>", result.Escape((Int32)AccessTypeID.All));
 			// Only rights valid at the moment of execution count; expired or not-yet-started
 			// rights are ignored on both ends of the date range.
 			creadentialsTermBlock.AddTerm(naming.GetFieldName("xar", Fields.xAccessRights.StartDate), OperationType.LessThanOrEqual, database.SystemFunctions.Now());
@@ -316,14 +316,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			caseFieldAccessRightObjectId
 				.When(new TermBlock(subQuery)
 				{
-					new Term(naming.GetFieldName("ar", Fields.xAccessRights.AccessTypeID), OperationType.Equal, (Int32)AccessType.AccountStateNone)
+					new Term(naming.GetFieldName("ar", Fields.xAccessRights.AccessTypeID), OperationType.Equal, (Int32)AccessTypeID.All)
 				}, true)
 				.Then(0, true);
 
 			caseFieldAccessRightObjectId
 				.When(new TermBlock(subQuery)
 				{
-					new Term(naming.GetFieldName("ar", Fields.xAccessRights.AccessTypeID), OperationType.Equal, (Int32)AccessType.AccountAllow)
+					new Term(naming.GetFieldName("ar", Fields.xAccessRights.AccessTypeID), OperationType.Equal, (Int32)AccessTypeID.Object)
 				}, true)
 				.Then(newObjectId, true);
 

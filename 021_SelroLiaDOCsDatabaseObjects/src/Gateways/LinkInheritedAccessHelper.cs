@@ -744,13 +744,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			
 			var query = DeleteQueryBuilder.Create(tableName, database).DeleteWithRowLock();
 
-			// Extreme-access rows are matched by LinkID, while link-object rows are matched by
+			// Object rights rows (extreme access) are matched by LinkID, while link-object rows are matched by
 			// LinkTypeID. Each kind is checked against both reference columns.
 			var accessTypeBlock = query.Where.AddBlock(LogicalOperatorType.Or);
 			var extremeAccessBlock = accessTypeBlock.AddBlock();
 			var linkObjectAccessBlock = accessTypeBlock.AddBlock();
 
-			extremeAccessBlock.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessTypeID.ExtremeAccess);
+			extremeAccessBlock.AddTerm(Fields.xAccessRights.AccessTypeID, _equal, (Int32) AccessTypeID.Object);
 			
 			var orBlock = extremeAccessBlock.AddBlock(LogicalOperatorType.Or);
 			var reverseBlock = orBlock.AddBlock();

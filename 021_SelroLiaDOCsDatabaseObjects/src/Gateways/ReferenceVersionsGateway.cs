@@ -158,7 +158,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // because Except yields distinct values.
             foreach (var objId in allObjIds.Except(allowedObjIds).ToList())
             {
-                var acLogRecord = new AccessesLogRecord(AccessesLog.AccessesLogEventType.ReferenceVersionDeleteForbidden,
+                var acLogRecord = new AccessesLogRecord(AccessesLog.AccessesLogEventType.DeleteReferenceObjectVersionDenied,
                     this.Session.UserId, this.Session.HostId, pg.Key.Guid, objId);
                 
                 WriterAccessesLogRecord wr = new WriterAccessesLogRecord();

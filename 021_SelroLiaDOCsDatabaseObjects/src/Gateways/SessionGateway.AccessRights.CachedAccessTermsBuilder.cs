@@ -432,7 +432,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var query = SelectQueryBuilder.Create( innerQuery, _aliasXar, databaseGateway, false )
 				.AddField( _aliasAr, xAccessRights.ObjectID, FieldObjectID )
 				.AddValueField( systemFunctions.Min( naming.GetFieldName( _aliasXar, AccessRightsCache.arc_Enabled ) ), FieldEnabled, escapeValue: false )
-				.WithTerm( _aliasAr, xAccessRights.AccessTypeID, optypeEqual, (int)AccessTypeID.Command )
+				.WithTerm( _aliasAr, xAccessRights.AccessTypeID, optypeEqual, (int)AccessTypeID.LinkedObjects )
 				.WithTerm( _aliasAr, xAccessRights.ReferenceID, optypeEqual, groupId )
 				.WithTerm( _aliasAr, xAccessRights.xReferenceID, OperationType.GreaterThan, 0 )
 				.AddGroup( _aliasAr, xAccessRights.ObjectID );

@@ -366,7 +366,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // The violation is logged before the exception is thrown, so each refused type
                     // leaves a record. The first refused type stops the loop.
                     var accessesLogRecord = new AccessesLogRecord(
-                        AccessesLog.AccessesLogEventType.ObjectPermissionsViolation,
+                        AccessesLog.AccessesLogEventType.ChangeReferenceObjectDenied,
                         Session.UserId,
                         Session.HostId,
                         StructureTypesGroup.Key.Guid,

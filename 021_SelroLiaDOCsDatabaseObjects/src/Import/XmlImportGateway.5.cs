@@ -90,10 +90,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 						{
 							if (_currentSchemaVersion < 17000)
 							{
-								if (group.AllowedCommands.Contains(AccessCommandId.NeedsService))
-									group.AllowedCommands.Remove(AccessCommandId.NeedsService);
+								if (group.AllowedCommands.Contains((int)AccessCommandId.NeedsService))
+									group.AllowedCommands.Remove((int)AccessCommandId.NeedsService);
 								else
-									group.AllowedCommands.Add(AccessCommandId.NeedsService);
+									group.AllowedCommands.Add((int)AccessCommandId.NeedsService);
 							}
 						}
 					}

@@ -760,7 +760,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
           Guid groupId,
           int objectId)
         {
-            DeleteRecordsWriter.WriteToLog(new AccessesLogRecord(AccessesLog.AccessesLogEventType.ObjectAccessesDenied, userId, hostId, groupId, new int?(objectId)));
+            DeleteRecordsWriter.WriteToLog(new AccessesLogRecord(AccessesLog.AccessesLogEventType.DeleteReferenceObjectDenied, userId, hostId, groupId, new int?(objectId)));
         }
 
         private static void WriteToLog(AccessesLogRecord logRecord)

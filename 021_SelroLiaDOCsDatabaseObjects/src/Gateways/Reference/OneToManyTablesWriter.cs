@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 {
                     // The refusal is written to the access log before throwing, so it is recorded
                     // even though the whole save fails.
-                    var accessesLogRecord = new AccessesLogRecord(AccessesLog.AccessesLogEventType.EditingFail, context.ReferenceGateway.Session.UserId, context.ReferenceGateway.Session.HostId, context.ParameterGroup.Key.Guid, objId);
+                    var accessesLogRecord = new AccessesLogRecord(AccessesLog.AccessesLogEventType.ChangeReferenceObjectDenied, context.ReferenceGateway.Session.UserId, context.ReferenceGateway.Session.HostId, context.ParameterGroup.Key.Guid, objId);
                     var logWriter = new WriterAccessesLogRecord();
                     logWriter.WriteLogRecord(accessesLogRecord);
 

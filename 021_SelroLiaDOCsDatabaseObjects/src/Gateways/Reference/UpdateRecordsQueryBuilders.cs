@@ -742,7 +742,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 		private static void LogChangeReferenceObjectDenied(int userId, int hostId, Guid groupId, int objectId)
 		{
 			WriteToLog(new AccessesLogRecord(
-				AccessesLog.AccessesLogEventType.ModifyingDataTableDenied,
+				AccessesLog.AccessesLogEventType.ChangeReferenceObjectDenied,
 				userId,
 				hostId,
 				groupId,
