@@ -76,7 +76,7 @@ namespace SelroLia.DOCs.DatabaseObjects
 					if (namePickup.IsTableNameOccupied(testName, excludeId, TableType.Reference))
 					{
 						if (usedDefaultName)
-							throw Fault.Build(FaultType.TableExistsError, tableName, arg1: tableName);
+							throw Fault.Build(FaultType.TableExistsError, tableName, tableName);
 
 						usedDefaultName = true;
 						// Set to -1 so the increment below yields 0, and the first retry of the
@@ -120,7 +120,7 @@ namespace SelroLia.DOCs.DatabaseObjects
 					if (!database.NamePickup.IsColumnNameOccupied(testName, parameterInfo))
 						break;
 
-					throw Fault.Build(FaultType.ParameterInfoExistsError, testName, arg1: testName);
+					throw Fault.Build(FaultType.ParameterInfoExistsError, testName, testName);
 				}
 
 				currentIteration++;

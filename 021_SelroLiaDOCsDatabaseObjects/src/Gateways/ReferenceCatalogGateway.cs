@@ -70,5 +70,49 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			insert.SetFieldValue(Fields.ReferenceCatalogItems.GroupID, groupId);
 			return insert;
 		}
+
+		/// <summary>
+		/// Stores the folder: a folder without an id is added (with a new Guid when it has none),
+		/// an existing one gets its name and parent updated. Returns the folder's key.
+		/// </summary>
+		public GuidKey SaveFolder(ReferenceCatalogFolder folder)
+		{
+			if (folder == null)
+				throw new ArgumentNullException(nameof(folder));
+
+			if (folder.Key == null)
+				folder.Key = new GuidKey(0, Guid.Empty);
+
+			bool isInsert = folder.Key.Id <= 0;
+			FieldValuesQueryBuilder query;
+			if (isInsert)
+			{
+				query = InsertQueryBuilder.Create(SystemTables.ReferenceCatalog, Database);
+				((InsertQueryBuilder)query).ReturnIdentity = true;
+
+				if (folder.Key.Guid == Guid.Empty)
+					folder.Key.Guid = Guid.NewGuid();
+
+				query.SetFieldValue(Fields.ReferenceCatalog.Guid, query.Escape(folder.Key.Guid));
+			}
+			else
+			{
+				query = UpdateQueryBuilder.Create(SystemTables.ReferenceCatalog, Database);
+				query.Where.AddTerm(Fields.ReferenceCatalog.PK, "=", folder.Key.Id);
+			}
+
+			query.SetFieldValue(Fields.ReferenceCatalog.Name, query.Escape(folder.Name ?? string.Empty, 255));
+			query.SetFieldValue(Fields.ReferenceCatalog.ParentID, folder.ParentId);
+
+			using (new DatabaseSession(Database, "SaveReferenceCatalogFolder", true))
+			{
+				if (isInsert)
+					folder.Key.Id = query.ExecuteInt();
+				else
+					query.ExecuteNonQuery();
+			}
+
+			return folder.Key;
+		}
 	}
 }

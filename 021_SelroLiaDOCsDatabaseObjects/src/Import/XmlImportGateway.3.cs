@@ -399,6 +399,25 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			var groups = parameterGroupsGateway.GetParameterGroups(context.ObjectsWithMissingConfigurationData.Keys,
 				false, false, true, true, false);
 
+			// Puts the new id of a referenced design context / structure type (old id from the
+			// file) into the map; 0 when that object was not imported, so the field is cleared.
+			void EnsureForeignReferencesExist(int oldId, Dictionary<int, int> idsMap, int referenceGroupId)
+			{
+				if (!idsMap.ContainsKey(oldId))
+					idsMap[oldId] = Math.Max(context.FindNewObject(oldId, referenceGroupId, ImportedObjectType.Object), GuidKey.EmptyId);
+			}
+
+			// Multi-row update of the design context fields of the given objects (links), one row each.
+			// The substitution fields of links stay as the import cleared them.
+			FieldValuesQueryBuilder UpdateContextAndStructureType(ParameterGroup group, List<ImportContext.ObjectWithMissingConfigurationData> items)
+			{
+				var query = UpdateObjects(group, items.Select(o => Database.Escape(o.Guid)));
+				query.SetFieldValues(SystemFields.DesignContextId, items.Select(o => foundContextsIdsMap[o.DesignContextId]));
+				query.SetFieldValues(SystemFields.DeletedInDesignContext, items.Select(o => o.DeletedInDesignContext ? 1 : 0));
+
+				return query;
+			}
+
 			foreach (var pair in context.ObjectsWithMissingConfigurationData)
 			{
 				var groupGuid = pair.Key;
@@ -468,7 +487,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 					if (structureTypes.Count > 0)
 					{
 						var structureTypesBatch = UpdateObjects(group,
-							structureTypes.Select(o => Database.Escape(o.ObjectId)));
+							structureTypes.Select(o => Database.Escape(o.Guid)));
 						structureTypesBatch.SetFieldValues(SystemFields.StructureType,
 							structureTypes.Select(o => foundStructureTypesIdMap[o.StructureTypeId]));
 
@@ -641,7 +660,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			// One constant row per dictionary entry: the reference Guid and its configurator Guid.
 			// On non-Oracle servers the CTE alias is not used inside the constant select.
 			var constantCteQuery = ConstantSelectQueryBuilder.Create(configurationDataCteAlias, Database,
-				configurationGuidReferencesToCheck.Count, doNotUseCteAlias: Database.DatabaseServer != DatabaseServerType.Oracle);
+				configurationGuidReferencesToCheck.Count, useCte: Database.DatabaseServer == DatabaseServerType.Oracle);
 			foreach (var keyValue in configurationGuidReferencesToCheck)
 			{
 				constantCteQuery.SetFieldValue(referenceGuidField, Database.Escape(keyValue.Key));
@@ -654,6 +673,25 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			cte.RecursiveUnion.AddSelectQuery(constantCteQuery, true);
 
 			return cte;
+		}
+
+		/// <summary>
+		/// A multi-row update of the records of the group (objects, or links of a hierarchy) with
+		/// the given escaped Guids; the caller sets one value a record for each field, in the same order.
+		/// </summary>
+		private FieldValuesQueryBuilder UpdateObjects(ParameterGroup group, IEnumerable<EscapedValue> escapedGuids)
+		{
+			var guids = escapedGuids.ToList<object>();
+			var alias = Gateways.Readers.AliasBuilder.BuildForGroup(group);
+			var keyField = group.GroupType == ParameterGroupType.HierarchyTable ? SystemFields.Guid : SystemFields.ObjectGuid;
+
+			var query = UpdateQueryBuilder.Create(group, Database);
+			query.TableAlias = Field(alias);
+			query.UseMultipleOptions(guids.Count);
+			query.MultipleOptions.DataTableAlias = "u_" + alias;
+			query.MultipleOptions.AddUpdateOnField(keyField);
+			query.SetFieldValues(keyField, guids);
+			return query;
 		}
 	}
 }
