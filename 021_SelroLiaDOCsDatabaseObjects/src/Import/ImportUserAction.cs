@@ -8,7 +8,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 {
 	/// <summary>
 	/// Imports the users reference: after an existing user is updated, the cached information of
-	/// that user (groups, rights) is reloaded so the running server sees the imported data.
+	/// that user (groups) is dropped; it is read again from the database on next use.
 	/// </summary>
 	internal class ImportUserAction : ImportObjectAction
 	{
@@ -22,7 +22,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			await base.ObjectCompleteAsync(obj, update);
 
 			if (update && obj.Key.Id > 0)
-				UserGroupsCacheManager.ReloadUserInfo(obj.Key.Id);
+				UserGroupsCacheManager.RemoveUserInfo(obj.Key.Id);
 		}
 	}
 }
