@@ -31,6 +31,27 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 		protected internal override bool SupportsRevisionSelection => true;
 
+		/// <summary>
+		/// Reads the objects of slave group <paramref name="groupId"/> linked to master object
+		/// <paramref name="masterRecordId"/> through the any-reference link <paramref name="linkGroupId"/>.
+		/// </summary>
+		public AnyReferenceLinksReader(int groupId, int linkGroupId, int masterRecordId, DataLoadSettings loadSettings,
+			SessionContext sessionContext, ReferenceGateway referenceGateway)
+			: base(groupId, new ObjectLoadSettings
+			{
+				Filter = new LoadSettingsFilter(),
+				LoadDeleted = loadSettings.Deleted,
+				States = loadSettings.States,
+				CatalogFolders = loadSettings.CatalogFolders
+			}, sessionContext)
+		{
+			_linkGroupId = linkGroupId;
+			_masterGroupId = masterRecordId;
+			_loadSettings = loadSettings;
+			_referenceGateway = referenceGateway;
+			_crosslinksJoinAlias = "crl" + linkGroupId;
+		}
+
 		public SelectQueryBuilder BuildQuery()
 		{
 			return BuildSelectQuery();
@@ -56,12 +77,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			}
 
 			NonRecursiveQueryInitializersFactory.GetDigitalStructureInitializer(this, mainGroup)
-				.BuildLegacyQueries(
-					query,
-					mainGroupCrossLinksCondition: null,
-					includeLinkedToTopLevelCondition: false,
-					addCrosslinksJoin: true,
-					recursiveUnionsEnabled: false);
+				.BuildLegacyQueries(query);
 
 
 			OnBuildSelectQuery(query, mainGroup, new ParameterGroupCollection { mainGroup }, mainGroupAlias);

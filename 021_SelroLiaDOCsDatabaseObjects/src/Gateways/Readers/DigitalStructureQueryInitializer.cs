@@ -365,7 +365,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			{
 				int inheritanceLevel = isSimpleHierarchyReader ? simpleHierarchyReader.InheritanceLevel : 0;
 				digitalStructureCteName = $"DigitalStructureHierarchy{mainReferenceId}";
-				using (ComplexHierarchyReader complexHierarchyReader = new ComplexHierarchyReader(mainReferenceId, Reader.Settings, Reader.SessionContext))
+				using (ComplexHierarchyReader complexHierarchyReader = new ComplexHierarchyReader(mainReferenceId, (ObjectLoadSettings)Reader.Settings, Reader.SessionContext))
 				{
 					complexHierarchyReader.Initialize(mainReferenceDsGateway.HierarchyGroup.Key.Id, objectIds, inheritanceLevel);
 					// The last argument makes the nested build run as an instance build, which
@@ -427,6 +427,102 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 			SelectQueryBuilder notRootDigitalStructureQuery = BuildDSHQueryForNotRootInstances(args, parameterGroupsGateway);
 			recursiveUnion.AddSelectQuery(notRootDigitalStructureQuery);
+		}
+
+		/// <summary>
+		/// Root instances: instances of an object of the source hierarchy that are not placed on
+		/// any hierarchy link (their link to the hierarchy is absent).
+		/// </summary>
+		private SelectQueryBuilder BuildDSHQueryForRootInstances(InstancesDSHQueryCommonBuildArgs args)
+		{
+			DatabaseGateway database = Reader.Database;
+			GetInstanceLinkFields(args.LinkToObjectGroup, out LinkSystemFields instanceFieldInObjectLink, out LinkSystemFields objectFieldInObjectLink);
+			GetInstanceLinkFields(args.LinkToHierarchyGroup, out LinkSystemFields instanceFieldInHierarchyLink, out LinkSystemFields hierarchyFieldInHierarchyLink);
+
+			SelectQueryBuilder query = CreateInstancesDSHQuery(args);
+
+			Join objectLinkJoin = query.AddJoin(args.LinkToObjectGroup, args.LinkToObjectGroupAlias, JoinType.Inner);
+			objectLinkJoin.On.AddTerm(Reader.Field(args.LinkToObjectGroupAlias, instanceFieldInObjectLink), OperationType.Equal, Reader.Field(args.MainGroupAlias, SystemFields.Id));
+			AddInstanceLinkTerms(objectLinkJoin.On, args.LinkToObjectGroupAlias);
+
+			Join sourceJoin = query.AddJoin(GetSourceDigitalStructureName(args), _sourceDigitalStructureAlias, JoinType.Inner);
+			sourceJoin.On.AddTerm(Reader.Field(_sourceDigitalStructureAlias, "Ref_s_ObjectID"), OperationType.Equal, Reader.Field(args.LinkToObjectGroupAlias, objectFieldInObjectLink));
+
+			Join hierarchyLinkJoin = query.AddJoin(args.LinkToHierarchyGroup, args.LinkToHierarchyGroupAlias, JoinType.LeftOuter);
+			hierarchyLinkJoin.On.AddTerm(Reader.Field(args.LinkToHierarchyGroupAlias, instanceFieldInHierarchyLink), OperationType.Equal, Reader.Field(args.MainGroupAlias, SystemFields.Id));
+			AddInstanceLinkTerms(hierarchyLinkJoin.On, args.LinkToHierarchyGroupAlias);
+
+			query.Where.AddTerm(args.LinkToHierarchyGroupAlias, hierarchyFieldInHierarchyLink, OperationType.Is, database.ValuesManager.NullValueString);
+
+			DateTime? activityDate = Reader.Settings.Filter?.ActivityDate;
+			if (activityDate.HasValue)
+				AddDateTermsForInstances(args, hierarchyFieldInHierarchyLink, activityDate.Value, query);
+
+			return query;
+		}
+
+		/// <summary>
+		/// Instances placed on a hierarchy link of the source hierarchy.
+		/// </summary>
+		private SelectQueryBuilder BuildDSHQueryForNotRootInstances(InstancesDSHQueryCommonBuildArgs args, ParameterGroupsGateway parameterGroupsGateway)
+		{
+			GetInstanceLinkFields(args.LinkToHierarchyGroup, out LinkSystemFields instanceFieldInHierarchyLink, out LinkSystemFields hierarchyFieldInHierarchyLink);
+
+			SelectQueryBuilder query = CreateInstancesDSHQuery(args);
+
+			Join hierarchyLinkJoin = query.AddJoin(args.LinkToHierarchyGroup, args.LinkToHierarchyGroupAlias, JoinType.Inner);
+			hierarchyLinkJoin.On.AddTerm(Reader.Field(args.LinkToHierarchyGroupAlias, instanceFieldInHierarchyLink), OperationType.Equal, Reader.Field(args.MainGroupAlias, SystemFields.Id));
+			AddInstanceLinkTerms(hierarchyLinkJoin.On, args.LinkToHierarchyGroupAlias);
+
+			Join sourceJoin = query.AddJoin(GetSourceDigitalStructureName(args), _sourceDigitalStructureAlias, JoinType.Inner);
+			sourceJoin.On.AddTerm(Reader.Field(_sourceDigitalStructureAlias, "Ref_s_HierarchyLinkID"), OperationType.Equal, Reader.Field(args.LinkToHierarchyGroupAlias, hierarchyFieldInHierarchyLink));
+
+			return query;
+		}
+
+		private const string _sourceDigitalStructureAlias = "srcDSH";
+
+		private SelectQueryBuilder CreateInstancesDSHQuery(InstancesDSHQueryCommonBuildArgs args)
+		{
+			SelectQueryBuilder query = SelectQueryBuilder.Create(ParameterGroup, args.MainGroupAlias, Reader.Database)
+				.WithNoLock()
+				.Distinct()
+				.AddField(args.MainGroupAlias, SystemFields.Id);
+			query.DisabledToAddParameters = _disableToAddParameters;
+			ReferenceTermsBuilder.AddDesktopTerms(Reader.GroupsGateway, ParameterGroup, args.MainGroupAlias, query.Where.AddBlock(), Reader.ClientViewId, Reader.Settings, false, false, false);
+			return query;
+		}
+
+		/// <summary>
+		/// The source hierarchy CTE as registered in the query data (quoted), else its raw name quoted.
+		/// </summary>
+		private string GetSourceDigitalStructureName(InstancesDSHQueryCommonBuildArgs args)
+		{
+			int sourceGroupId = args.SourceComplexHierarchyGateway.MasterGroup.Key.Id;
+			return Reader.QueryData.DigitalStructureNames.TryGetValue(sourceGroupId, out string name) && !string.IsNullOrEmpty(name)
+				? name
+				: Reader.Field(args.SourceDigitalStructureCteName);
+		}
+
+		/// <summary>
+		/// Which end of an instance link holds the instance and which the other object, as in
+		/// PrepareObjectIdField: when the link's master group is not the instances group, the
+		/// instance is the slave.
+		/// </summary>
+		private void GetInstanceLinkFields(ParameterGroup linkGroup, out LinkSystemFields instanceField, out LinkSystemFields otherField)
+		{
+			bool instanceIsSlave = linkGroup.MasterGroupId != ParameterGroup.ObjectsInstancesData.InstancesReferenceID;
+			instanceField = instanceIsSlave ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID;
+			otherField = instanceIsSlave ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID;
+		}
+
+		private void AddInstanceLinkTerms(TermBlock block, string linkAlias)
+		{
+			int clientView = Reader.ClientViewId;
+			TermBlock linkBlock = block.AddBlock(LogicalOperatorType.And, "LinkTerms");
+			linkBlock.AddTerm(linkAlias, LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0);
+			linkBlock.AddOneOfTerm(linkAlias, LinkSystemFields.AddedClientViewID, new[] { 0, clientView });
+			linkBlock.AddTerm(linkAlias, LinkSystemFields.DeletedClientViewID, OperationType.NotEqual, clientView);
 		}
 
 		private static void AddDateTermsForInstances(InstancesDSHQueryCommonBuildArgs args, LinkSystemFields hierarchyLinkFieldInLink, DateTime activityDate, SelectQueryBuilder digitalStructureQuery)

@@ -513,7 +513,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			var linkField = isMaster ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID;
 
 			var digitalStructureInitializer = NonRecursiveQueryInitializersFactory.GetDigitalStructureInitializer(reader, mainGroup, digitalStructureTerms);
-			digitalStructureInitializer.BuildLegacyQueries(query, null, includeChildTerms: true, isHierarchyField: isHierarchyField, ignoreClientView: false);
+			digitalStructureInitializer.BuildLegacyQueries(query, null, buildForLink: true, addHierarchyIdField: isHierarchyField);
 
 			var groupAlias = isHierarchyField ? query.Alias(hierarchyGroup) : query.Alias(mainGroup);
 			var field = isHierarchyField ? "Ref_s_HierarchyLinkID" : "Ref_s_ObjectID";
