@@ -549,9 +549,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				hierarchyGroupAlias, hierarchyRelativeAlias);
 
 			var addGroupTermsArgs = new AddGroupTermsArgs(buildSearchResult.SearchQuery!, mainQuery!, mainGroup,
-				filter.Terms, mainTermBlock, 0, 0, !hasRecursiveSearchField, generateJoinOrder: true,
-				isChildTerms: false, useLinkInstanceFilter: searchByLink, addChildrenLevelConstraint: false,
-				joinType: JoinType.LeftOuter, null);
+				filter.Terms, mainTermBlock, 0, 0, !hasRecursiveSearchField, true,
+				false, searchByLink, false,
+				JoinType.LeftOuter, null);
 
 			this.AddGroupTerms(addGroupTermsArgs);
 

@@ -275,7 +275,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 alias = AliasBuilder.BuildForPath(
                     GroupsGateway,
                     new List<int>(2) { mainGroup.Key.Id, hier.Key.Id },
-                    SelroLia.DOCs.Data.AliasType.Plain);
+                    2);
 
                 hierJoin = seachQueryWithoutFilter.GetJoinByAlias(alias);
             }
@@ -339,7 +339,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
         protected void AddAccessTerms(ParameterGroup mainGroup, string tableAlias, SelectQueryBuilder rootQuery, TermBlock termBlock, bool linked = false)
         {
-            AccessGateway.AddAccessTerms(mainGroup, tableAlias, rootQuery, termBlock, AccessCommandId.ObjectRead, linked: linked);
+            AccessGateway.AddAccessTerms(mainGroup, tableAlias, rootQuery, termBlock, AccessCommandId.ObjectRead, isLinkedReference: linked);
         }
 
         protected virtual void AddParentIdsOneOfTerm(SelectQueryBuilder query, ParameterGroup mainGroup, string mainGroupAlias, bool skipAdding) { }
@@ -356,10 +356,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             bool useHierarchyPrimaryKeys = buildSearchQueryArgs.UseHierarchyPrimaryKeys;
             TermBlock mainWhere = mainQuery.Where;
 
-            // Only the Full level type, the only value above Ids, materialises the search as a CTE
-            // without linking conditions. None and Ids link the search results back to the main
-            // rows.
-            if (ComplexHierarchyLevelObjectsType > ComplexHierarchyLevelObjectsType.Ids)
+            // Only the All level type materialises the search as a CTE without linking
+            // conditions. The other types link the search results back to the main rows.
+            if (ComplexHierarchyLevelObjectsType >= ComplexHierarchyLevelObjectsType.All)
             {
                 BuildSearchQueryCte(mainQuery, searchQuery, buildSearchQueryArgs.SearchQueryCteName);
             }
@@ -687,16 +686,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 mainGroup,
                 selectRevisionTerms,
                 filterBlock,
-                levelIndex: 0,
-                itemIndex: 0,
-                allowSearchRules: true,
-                addReleaseQualifiedAccessTerms: false,
-                useAnd: true,
-                useLeftJoins: false,
-                forceAddJoinConditions: true,
+                0,
+                0,
+                true,
+                false,
+                true,
+                false,
+                true,
                 JoinType.RightOuter,
                 filterQuery.SelectAlias,
-                useBlockSubQueryLogic: true);
+                true);
 
             AddGroupTerms(addGroupTermsArgs);
 

@@ -573,11 +573,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             {
                 var genericParametersAlias = AliasBuilder.BuildForEnumTable(Tables.ExtendedParameters);
 
-                innerQuery.AddJoin(Tables.ExtendedParameters, genericParametersAlias, JoinType.Inner)
-                    .On
-                    .AddTermEquals(genericParametersAlias, ExtendedParameters.Guid, extendedParametersAlias, ExtendedParameterRefLinks.ParameterGuid)
-                    .AddTermEquals(genericParametersAlias, ExtendedParameters.PK, genericParameterId)
-                    .AddTermEquals(extendedParametersAlias, ExtendedParameterRefLinks.Alias, database.ValuesManager.EmptyStringValue)
+                var genericParametersOn = innerQuery.AddJoin(Tables.ExtendedParameters, genericParametersAlias, JoinType.Inner)
+                    .On;
+                genericParametersOn.AddTermEquals(genericParametersAlias, ExtendedParameters.Guid, extendedParametersAlias, ExtendedParameterRefLinks.ParameterGuid);
+                genericParametersOn.AddTermEquals(genericParametersAlias, ExtendedParameters.PK, genericParameterId);
+                genericParametersOn.AddTermEquals(extendedParametersAlias, ExtendedParameterRefLinks.Alias, database.ValuesManager.EmptyStringValue)
                 ;
             }
 
@@ -585,11 +585,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
             // A row matches either a class with the stored GUID or an empty GUID, which applies to
             // all classes; the class must equal the outer class field and be positive.
-            innerQuery.AddJoin(SystemTables.Classes, classTableAlias, JoinType.LeftOuter)
+            var classOrBlock = innerQuery.AddJoin(SystemTables.Classes, classTableAlias, JoinType.LeftOuter)
                 .On
-                .AddBlock(LogicalOperatorType.Or)
-                .AddTermEquals(classTableAlias, Fields.Classes.Guid, extendedParametersAlias, ExtendedParameterRefLinks.ClassGuid)
-                .AddTerm(extendedParametersAlias, ExtendedParameterRefLinks.ClassGuid, OperationType.Equal, innerQuery.Escape(Guid.Empty))
+                .AddBlock(LogicalOperatorType.Or);
+            classOrBlock.AddTermEquals(classTableAlias, Fields.Classes.Guid, extendedParametersAlias, ExtendedParameterRefLinks.ClassGuid);
+            classOrBlock.AddTerm(extendedParametersAlias, ExtendedParameterRefLinks.ClassGuid, OperationType.Equal, innerQuery.Escape(Guid.Empty))
             ;
 
             innerQuery.WithTerm(classTableAlias, Fields.Classes.PK, OperationType.Equal, classField);
