@@ -262,7 +262,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 // is active and the link asks for objects; otherwise the read action gets a null
                 // table.
                 DynamicDataTable linkTable = linkReferenceGroup == null || linkReferenceGroup.ActivityStatus != GroupActivityStatus.Normal || !linkInfo.LoadObjects ?
-                    null : AddTable(linkGroup, TableUsing.ReferenceLoad);
+                    null : AddTable(linkGroup);
 
                 ReadActionGroup linkReadAction = linkInfo.ReadActions;
 

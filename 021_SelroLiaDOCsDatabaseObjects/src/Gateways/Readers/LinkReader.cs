@@ -126,9 +126,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 _isAnyReferenceLink,
                 _masterIds,
                 _resultSlaveIds,
-                _linkPath,
-                addTablesJoins: true,
-                Settings.Flags.HasFlag(AdditionalFlags.DisableQueryShrinking)
+                _linkPath
             );
         }
 
@@ -139,16 +137,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         public DynamicDataTable GetLinks()
         {
             return LinkReaderQueries.GetLinks(this, _linkPath, ref _returnEmpty, _linksQueue, _masterIds, _isAnyReferenceLink, GroupIdCore, ref _resultSlaveIds,
-                Settings.Flags.HasFlag(AdditionalFlags.OmitDesktops),
-                addTablesJoins: true,
-                 Settings.Flags.HasFlag(AdditionalFlags.DisableQueryShrinking));
+                Settings.Flags.HasFlag(AdditionalFlags.OmitDesktops));
         }
 
         public IReadOnlyCollection<int> GetAnyLinksReferences()
         {
-            return LinkReaderQueries.GetAnyLinksReferences(this, _linkPath, ref _returnEmpty, _linksQueue, _masterIds, _isAnyReferenceLink, GroupIdCore, ref _resultSlaveIds,
-                addTablesJoins: true,
-                Settings.Flags.HasFlag(AdditionalFlags.DisableQueryShrinking));
+            return LinkReaderQueries.GetAnyLinksReferences(this, _linkPath, ref _returnEmpty, _linksQueue, _masterIds, _isAnyReferenceLink, GroupIdCore, ref _resultSlaveIds);
         }
 
         public BaseReferenceDataReader CreateHierarchyLinkReader()

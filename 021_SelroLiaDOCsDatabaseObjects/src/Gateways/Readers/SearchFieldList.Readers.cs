@@ -115,7 +115,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 {
                     join = CommonQueriesBuilder.AddJoinWithHierarchyGroup(fromGroup, remappedNewAlias1, query, context, 
                         fromAlias, objectsTable, query.Field(fromAlias, SystemFields.Id),
-                        query.Field(remappedNewAlias1, SystemFields.ParentObjectId), applyRemapping: true);
+                        query.Field(remappedNewAlias1, SystemFields.ParentObjectId));
                     // This flag asks the next hierarchy-table join to add a ParentObjectId term
                     // against the main table. BuildHierarchyTableJoin clears it once it is used.
                     context.FilterChildObjects_AddParentIdTermForHierarchyJoin = true;
