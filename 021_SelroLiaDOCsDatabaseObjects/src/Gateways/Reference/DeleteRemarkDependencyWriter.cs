@@ -60,7 +60,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				.On
 				.AddTerm(_linkToRemarkAlias, LinkSystemFields.MasterID, "=", _dependencyRemarkAlias, SystemFields.Id);
 			builder.Where
-				.AddOneOfTerm(_linkToRemarkAlias, LinkSystemFields.SlaveID.EnumToString(), (System.Collections.IEnumerable)remarkObjects, ParameterTypeId.Int)
+				.AddOneOfTerm(_linkToRemarkAlias, LinkSystemFields.SlaveID.EnumToString(), (System.Collections.IEnumerable)remarkObjects, ParameterTypeId.Int);
+			builder.Where
 				.AddTerm(_dependencyRemarkAlias, SystemFields.Deleted, "=", 0);
 
 

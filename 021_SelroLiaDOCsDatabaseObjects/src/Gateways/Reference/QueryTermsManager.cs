@@ -253,7 +253,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // value of zero or below means unlimited depth.
             bool sortByLevel = inheritanceLevel > 0 || loadSettings.Sorting?.SortByLevel == true;
 
-            var cte = query.CreateRecursiveQuery(referenceGateway.Table("Tree")).AddField(referenceGateway.Field("PK"), ParameterTypeId.Int, primaryKey: true).AddField(referenceGateway.Field("ID")).AddField(referenceGateway.Field("ParentID"))
+            var cte = query.CreateRecursiveQuery(referenceGateway.Table("Tree")).AddField(referenceGateway.Field("PK"), ParameterTypeId.Int, isPrimaryKey: true).AddField(referenceGateway.Field("ID")).AddField(referenceGateway.Field("ParentID"))
                 .AddFieldIf(sortByLevel, referenceGateway.Field("Level"));
 
             var queryAlias = referenceGateway.Alias(mainGroup);

@@ -474,7 +474,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                 firstOppositeQuery,
                                 firstOppositeQuery.Where,
                                 firstOppositeParameterGroup.SupportsDesktop,
-                                topDeleted: DeletedLoadSettings.NotLoad,
+                                deleted: DeletedLoadSettings.NotLoad,
                                 states: new List<ReferenceDataObject.States> { ReferenceDataObject.States.Prototype });
 
                             var hashSetDataObjects = firstOppositeQuery.Get<HashSet<int>>();

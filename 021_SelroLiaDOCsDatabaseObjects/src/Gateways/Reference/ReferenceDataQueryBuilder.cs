@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 						{
 							// For an asymmetric link, rows whose direction belongs to the other
 							// end are excluded.
-							join0.On.AddTerm(toOneLink, LinkSystemFields.Direction, _notEqual, masterLink ? (int)LinkDirectionType.MainObject : (int)LinkDirectionType.Reference);
+							join0.On.AddTerm(toOneLink, LinkSystemFields.Direction, _notEqual, masterLink ? (int)SelroLia.DOCs.Common.Enums.LinkDirection.FromSlave : (int)SelroLia.DOCs.Common.Enums.LinkDirection.FromMaster);
 						}
 
 						joinInfos.Add(new ReferenceLinkJoinInfo { Link = toOneLink, Reference = reference, LoadParameters = linkLoadParameters });
@@ -141,7 +141,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				{
 					loadInfo.Add(new ReferenceLoadInfo.LinkObjectIdField(toOneLink, reference));
 
-					query.AddField(query.AddField(query.AddField(toOneLink, LinkSystemFields.AddedClientViewID, true), toOneLink, LinkSystemFields.DeletedClientViewID, true), toOneLink, LinkSystemFields.DeletedChangelistID, true);
+					query.AddField(toOneLink, LinkSystemFields.AddedClientViewID, true).AddField(toOneLink, LinkSystemFields.DeletedClientViewID, true).AddField(toOneLink, LinkSystemFields.DeletedChangelistID, true);
 
 					Join join1 = query.AddJoin(reference, gateway.Alias(toOneLink, reference), JoinType.LeftOuter);
 					join1.On.AddTerm(null, toOneLink, toOneLink.MasterGroupId == mainGroupId ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID, _equal,

@@ -21,8 +21,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                 link.ObjectId,
                 link.ParentId,
                 ChangeType.Added,
-                gateway.ClientViewId,
-                needNotifyParent: true);
+                gateway.ClientViewId);
         }
 
         public static void NotifyAddRecords(
@@ -50,8 +49,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                 link.ObjectId,
                 link.ParentId,
                 ChangeType.Changed,
-                gateway.ClientViewId,
-                needNotifyParent: true);
+                gateway.ClientViewId);
         }
 
         public static void NotifyChangeRecords(
@@ -74,8 +72,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                 link.ObjectId,
                 link.ParentId,
                 ChangeType.Deleted,
-                gateway.ClientViewId,
-                needNotifyParent: true);
+                gateway.ClientViewId);
         }
 
         public static void NotifyDeleteRecords(
