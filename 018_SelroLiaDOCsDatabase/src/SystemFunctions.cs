@@ -252,9 +252,10 @@ namespace SelroLia.DOCs.Database
 
 		/// <summary>
 		/// Returns null for a null or empty operand so the caller can drop the LIKE condition.
-		/// Example: "50%" with both ends becomes "%50!%%".
+		/// Example: "50%" with both ends becomes "%50!%%"; with allowEscaping false the literal's
+		/// own wildcards are kept, giving "%50%%".
 		/// </summary>
-		public string PrepareOperandForLike(object expression, bool isField = false, bool addStart = true, bool addEnd = true)
+		public string PrepareOperandForLike(object expression, bool isField = false, bool addStart = true, bool addEnd = true, bool allowEscaping = true)
 		{
 			string operandString = Convert.ToString(expression, CultureInfo.InvariantCulture);
 			if (string.IsNullOrEmpty(operandString))
@@ -268,7 +269,7 @@ namespace SelroLia.DOCs.Database
 			string preparedOperandString = string.Empty;
 			// Literal values get their wildcard and escape characters escaped. A field expression
 			// is spliced in unchanged, because escaping it would corrupt the column reference.
-			if (!isField)
+			if (!isField && allowEscaping)
 			{
 				HashSet<char> escapeChars = LikeEscapeChars;
 				

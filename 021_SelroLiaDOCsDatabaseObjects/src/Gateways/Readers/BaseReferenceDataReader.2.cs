@@ -550,7 +550,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 			var addGroupTermsArgs = new AddGroupTermsArgs(buildSearchResult.SearchQuery!, mainQuery!, mainGroup,
 				filter.Terms, mainTermBlock, 0, 0, !hasRecursiveSearchField, true,
-				false, searchByLink, false,
+				true, searchByLink, false,
 				JoinType.LeftOuter, null);
 
 			this.AddGroupTerms(addGroupTermsArgs);

@@ -406,7 +406,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                     // replacement.
                                     if (stringValue != null && !string.IsNullOrEmpty(stringValue))
                                     {
-                                        defaultValue = (DynamicData)this.SysFunc.PrepareOperandForLike(wrappedValue, isField: true, addStart: false, addEnd: false);
+                                        defaultValue = (DynamicData)this.SysFunc.PrepareOperandForLike(wrappedValue, allowEscaping: false, addStart: false, addEnd: false);
                                     }
                                 }
                             }
@@ -463,7 +463,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                             }
                             else if (operation == OperationType.Like)
                             {
-                                defaultValue = (DynamicData)this.SysFunc.PrepareOperandForLike(defaultValue?.GetWrappedValue(), isField: true, addStart: false, addEnd: false);
+                                defaultValue = (DynamicData)this.SysFunc.PrepareOperandForLike(defaultValue?.GetWrappedValue(), allowEscaping: false, addStart: false, addEnd: false);
 
                                 if (!ParameterTypeInfo.IsString(paramType))
                                 {
@@ -536,7 +536,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                         paramName = this.SysFunc.CastToString(paramName);
                                     }
 
-                                    defaultValue = (DynamicData)this.SysFunc.PrepareOperandForLike(wrappedValue, isField: true, addStart: true, addEnd: false);
+                                    defaultValue = (DynamicData)this.SysFunc.PrepareOperandForLike(wrappedValue, allowEscaping: false, addStart: true, addEnd: false);
 
                                     // An empty pattern turns EndsWith into IsNotNull and
                                     // DoesNotEndWith into IsNull.
@@ -556,7 +556,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                                         paramName = this.SysFunc.CastToString(paramName);
                                     }
 
-                                    defaultValue = (DynamicData)this.SysFunc.PrepareOperandForLike(wrappedValue, isField: true, addStart: true, addEnd: true);
+                                    defaultValue = (DynamicData)this.SysFunc.PrepareOperandForLike(wrappedValue, allowEscaping: false, addStart: true, addEnd: true);
 
                                     if (defaultValue == null)
                                     {
