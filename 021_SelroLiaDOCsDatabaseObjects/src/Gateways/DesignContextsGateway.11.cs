@@ -30,19 +30,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             using (var session = new DatabaseSession(Database, nameof(ApplyHierarchyLinkChanges)))
             {
+                // Applicability of the applied links is carried over below (ReplaceApplicabilityObject,
+                // ApplyObjectApplicabilityChanges); these write the repointed originals and conflicts.
                 void SaveOriginal(IReadOnlyCollection<HierarchyLinkData> objects)
                 {
-                    ReferenceGateway.SaveObjects(objects);
-
-                    ReferenceInfoItem referenceInfo = ReferenceCatalog.FindReference(objects.First().ReferenceId);
-                    ApplicabilityChanger.SaveOriginalApplicability(objects, OriginalApplyingRules.ChangesBeingApplied, referenceInfo);
+                    this.SaveOriginal(objects.ToHashSet());
                 }
                 void SaveConflictWithOriginal(IReadOnlyCollection<HierarchyLinkData> objects)
                 {
-                    ApplicabilityChanger.OnObjectSavingConflictWithOriginalInSubstitute(objects);
-
-                    foreach (HierarchyLinkData substitute in objects)
-                        ReferenceGateway.SaveObject(substitute);
+                    this.SaveConflictWithOriginal(objects.ToHashSet());
                 }
 
                 int designContextEmpty = GetDesignContextObjectId(ObjectDesignContextId.Empty);
@@ -317,7 +313,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var changeId = notFoundChangeIds[0];
             var referenceName = HierarchyGroup.Caption;
 
-            throw Fault.Build(FaultType.InternalServerError, $"'{referenceName}':'{changeId}'", referenceName, changeId.ToString());
+            throw Fault.Build(FaultType.InternalServerError, new[] { $"'{referenceName}':'{changeId}'", referenceName, changeId.ToString() });
         }
 
         /// <summary>

@@ -7,7 +7,10 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.DesignContexts.Events;
+using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database.ChangingData;
+using SelroLia.DOCs.Database.Select;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways;
 
@@ -33,7 +36,7 @@ public partial class DesignContextsGateway : Gateway
 		ValidateChangesExist(changes, changeIds);
 		ObjectDesignContextId sourceDesignContext = new ObjectDesignContextId(changes.First().DesignContextId);
 		var destinationDesignContext = GetParentDesignContext(sourceDesignContext, mainDesignContext);
-		var destinations = GetReferenceObjects(GetAllRecords(changes)).ToDictionary(r => r.OriginalId);
+		var destinations = GetReferenceObjects(GetAllRecords(changes)).ToDictionary(r => r.Key.Id);
 		var cache = new ReferenceDataObjectDictionary();
 		var freshDestinations = new HashSet<ReferenceDataObject>();
 		var conflictedDestinations = new HashSet<ReferenceDataObject>();
@@ -573,5 +576,57 @@ public partial class DesignContextsGateway : Gateway
 	{
 		// The main context object id maps to Empty; any other id wraps as it is.
 		return designContextObjectId == mainContextObjectId ? ObjectDesignContextId.Empty : new ObjectDesignContextId(designContextObjectId);
+	}
+
+	/// <summary>
+	/// Ids of the records the given changes substitute (their OriginalId), each once; changes
+	/// created in the design context substitute nothing and add no id.
+	/// </summary>
+	private static HashSet<int> GetAllRecords(ReferenceDataObjectCollection changes)
+	{
+		return changes.Select(c => c.OriginalId).Where(id => id != 0).ToHashSet();
+	}
+
+	/// <summary>
+	/// The published change takes the place of the main context record it replaces, so it keeps
+	/// that record's authorship and logical object identity.
+	/// </summary>
+	private static void CopyMetadata(ReferenceDataObject source, ReferenceDataObject destination)
+	{
+		source.AuthorId = destination.AuthorId;
+		source.CreationDate = destination.CreationDate;
+		source.LogicalObjectGuid = destination.LogicalObjectGuid;
+	}
+
+	/// <summary>
+	/// A record retired by a published change (closed or deleted) no longer carries a conflict
+	/// with its original.
+	/// </summary>
+	private static void MarkSupersededBy(ReferenceDataObject record)
+	{
+		record.ConflictWithOriginal = 0;
+	}
+
+	/// <summary>
+	/// Writes the revision names of a change published into the main context to its substitutes
+	/// in every design context (records whose OriginalId is the change), when the group has those
+	/// columns.
+	/// </summary>
+	private void UpdateAllDesignContextMetadata(ReferenceDataObject change)
+	{
+		if (!CheckSystemFieldsAreExists(ReferenceGroup, SystemFields.RevisionName, SystemFields.SourceRevisionName, SystemFields.LastRevisionName))
+		{
+			return;
+		}
+
+		FieldValuesQueryBuilder query = UpdateQueryBuilder.Create(ReferenceGroup, Database)
+			.SetQueryName(nameof(UpdateAllDesignContextMetadata))
+			.UpdateWithRowLock()
+			.WithTerm(SystemFields.OriginalId, OperationType.Equal, change.Key.Id);
+		query.SetFieldValue(SystemFields.RevisionName, query.Escape(change.RevisionName));
+		query.SetFieldValue(SystemFields.SourceRevisionName, query.Escape(change.SourceRevisionName));
+		query.SetFieldValue(SystemFields.LastRevisionName, query.Escape(change.LastRevisionName));
+
+		ServerRequest.Execute(() => query.ExecuteNonQuery(), RequestHandler.Retry(Database, 4, 4000));
 	}
 }

@@ -92,6 +92,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             public int Id { get; }
             public ObjectDesignContextId DesignContext { get; }
+
+            /// <summary>
+            /// Kind of change the row is; rows read by id and design context carry none.
+            /// </summary>
+            public ChangeType ChangeTypes { get; set; }
         }
 
         private static readonly Guid _categoriesLink = new Guid("707efe0e-5884-49b1-b9dc-37f1ec42175a");

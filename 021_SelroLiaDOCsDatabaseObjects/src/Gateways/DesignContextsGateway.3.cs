@@ -384,7 +384,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						IEnumerable<ReferenceDataObject> substitutes;
 						if (copyMoveOperation.Type == CopyMoveOperationType.Move && targetContextHierarchy.Contains(sourceContext))
 						{
-							substitutes = dictionary.Values.Where(o => o.OriginalId != 0 && o.OriginalId == copyMoveOperation.TargetOriginal && !(o.DesignContext.Deleted || o.Deleted));
+							substitutes = dictionary.Values.Where(o => o.OriginalId != 0 && o.OriginalId == copyMoveOperation.TargetOriginal && !(o.DeletedInDesignContext || o.Deleted));
 						}
 						else
 						{

@@ -361,7 +361,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 if (!ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectEdit,
                         DesignContextsGroup.Key.Id, designContextId, out _))
                 {
-                    WriteToLog(new AccessesLogRecord(AccessesLog.AccessesLogEventType.EditObject, Session.UserId,
+                    WriteToLog(new AccessesLogRecord(AccessesLog.AccessesLogEventType.ChangeReferenceObjectDenied, Session.UserId,
                         Session.HostId,
                         DesignContextsGroup.Key.Guid, designContextId));
 
@@ -384,7 +384,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 if (!ReferenceGateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectRead,
                         DesignContextsGroup.Key.Id, designContextId, out _))
                 {
-                    WriteToLog(new AccessesLogRecord(AccessesLog.AccessesLogEventType.ReadObject, Session.UserId,
+                    WriteToLog(new AccessesLogRecord(AccessesLog.AccessesLogEventType.ReadReferenceObjectDenied, Session.UserId,
                         Session.HostId, DesignContextsGroup.Key.Guid, designContextId));
 
                     var message = string.Format(Strings.Texts.NoRightsToReadObject, designContextId,

@@ -80,7 +80,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					{
 						// Фильтрация доступных для удаления объектов
 						var allowedObjects = accessGateway.GetAllowedObjects(AccessCommandId.ObjectDelete, processedParameterGroup, deletedObjectsPk,
-							0, AccessTypeID.Object, throwAccessDenied: false);
+							0, AccessTypeID.Object);
 						objectsToRemoveFromBin.AddRange(allowedObjects.Select(allowedObject => allowedObject.ObjectId));
 
 						// Протоколируем случаи отказа в доступе

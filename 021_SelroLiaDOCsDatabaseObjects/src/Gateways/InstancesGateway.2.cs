@@ -45,7 +45,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				Caption = $"{SourceGroup.Caption}_{Strings.Texts.Instance}",
 				MasterGroupId = 0,
 				SlaveGroupId = 0,
-				Visibility = ParameterGroupVisibility.Hidden,
+				Visibility = ParameterGroupVisibility.Invisible,
 				DefaultParameterId = 0,
 				SupportsClasses = true,
 				SupportsSystemObjects = false,
@@ -116,14 +116,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var linkToObject = new ParameterGroup
 			{
 				GroupType = ParameterGroupType.Link,
-				Visibility = ParameterGroupVisibility.Common,
+				Visibility = ParameterGroupVisibility.Visible,
 				TableName = string.Empty,
 				Description = string.Empty,
 				SupportsClasses = false,
 				MasterGroupId = _instanceParameterGroup.Key.Id,
 				SlaveGroupId = SourceGroup.Key.Id,
 				CheckAccess = 0,
-				LinkRequired = LinkRequired.Required,
+				LinkRequired = LinkRequired.MasterOnly,
 				LinkVisibility = LinkVisibility.Anywhere,
 				LinkType = LinkType.ManyToOne,
 				Caption = $"{Strings.Texts.Object}<->{Strings.Texts.Instance}",
@@ -162,7 +162,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var linkToHierarchy = new ParameterGroup
 			{
 				GroupType = ParameterGroupType.Link,
-				Visibility = ParameterGroupVisibility.Common,
+				Visibility = ParameterGroupVisibility.Visible,
 				TableName = string.Empty,
 				Description = string.Empty,
 				SupportsClasses = false,
@@ -377,7 +377,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var linkToInstancesMapping = new ParameterGroup
 			{
 				GroupType = ParameterGroupType.Link,
-				Visibility = ParameterGroupVisibility.Common,
+				Visibility = ParameterGroupVisibility.Visible,
 				TableName = string.Empty,
 				Description = string.Empty,
 				SupportsClasses = false,
@@ -522,7 +522,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var linkToAltRep = new ParameterGroup
 			{
 				GroupType = ParameterGroupType.Link,
-				Visibility = ParameterGroupVisibility.Common,
+				Visibility = ParameterGroupVisibility.Visible,
 				TableName = string.Empty,
 				Description = string.Empty,
 				SupportsClasses = false,

@@ -390,7 +390,7 @@ public partial class InstancesGateway : Gateway
 		// Ref_s_HierarchyLinkID on the main query's alias is expected to hold the hierarchy link
 		// row id.
 		linkToHierarchyJoin.On.AddTerm(mainQuery.SelectAlias, "Ref_s_HierarchyLinkID", OperationType.Equal, linkToHierarchyJoin.Alias, linkToHierarchyField);
-		DataObjectReader.AddLinkToManyConditionsTerms(linkToHierarchyGroup, linkToHierarchyAlias, isLinkToHierarchyMasterForReferenceData, mainQuery.Where, LinkSystemFields.MasterID, null, null, loadClassesObjectsIds: true);
+		DataObjectReader.AddLinkToManyConditionsTerms(linkToHierarchyGroup, linkToHierarchyAlias, isLinkToHierarchyMasterForReferenceData, mainQuery.Where, LinkSystemFields.MasterID, null, null);
 
 		Join instanceJoin = mainQuery.AddJoin(instanceGroup, instanceAlias, JoinType.LeftOuter);
 		instanceJoin.On.AddTerm(linkToHierarchyJoin.Alias, instancesLinkField, OperationType.Equal, instanceAlias, SystemFields.Id);

@@ -409,6 +409,31 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		}
 
 		/// <summary>
+		/// Queues the composite indexes that serve link reads from either side: the side's id, the
+		/// other side's id and the deletion changelist (link rows are read by one side's ids with
+		/// DeletedChangelistID = 0). Each index goes into its own batch of the list.
+		/// </summary>
+		internal static void BuildLinkOptimizationIndexes(DatabaseGateway databaseGateway, ParameterGroup linkGroup, List<Batch> batches)
+		{
+			ArgumentsValidator.ThrowIfDatabaseIsNull(databaseGateway);
+			ArgumentsValidator.ThrowIfParameterGroupIsNull(linkGroup);
+			if (batches == null)
+				throw new ArgumentNullException(nameof(batches));
+
+			var masterIndex = CreateIndexQueryBuilder.CreateIndexTemplate(linkGroup, "MasterSlaveDel", databaseGateway)
+				.SetQueryName("BuildLinkOptimizationIndexes_MasterSlaveDel")
+				.SetShowIndexExistsAssert(false)
+				.AddFields(LinkSystemFields.MasterID, LinkSystemFields.SlaveID, LinkSystemFields.DeletedChangelistID);
+			AddQueryToBatchesList(databaseGateway, batches, masterIndex, $"'{linkGroup.Caption}'.BuildLinkOptimizationIndexes(MasterSlaveDel)");
+
+			var slaveIndex = CreateIndexQueryBuilder.CreateIndexTemplate(linkGroup, "SlaveMasterDel", databaseGateway)
+				.SetQueryName("BuildLinkOptimizationIndexes_SlaveMasterDel")
+				.SetShowIndexExistsAssert(false)
+				.AddFields(LinkSystemFields.SlaveID, LinkSystemFields.MasterID, LinkSystemFields.DeletedChangelistID);
+			AddQueryToBatchesList(databaseGateway, batches, slaveIndex, $"'{linkGroup.Caption}'.BuildLinkOptimizationIndexes(SlaveMasterDel)");
+		}
+
+		/// <summary>
 		/// создает первичный ключ как системный кластерный индекс
 		/// </summary>
 		[DatabasePlatform(DatabaseEngine.AllSupported)]

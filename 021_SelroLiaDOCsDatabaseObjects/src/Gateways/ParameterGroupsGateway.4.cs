@@ -7,6 +7,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
+using SelroLia.DOCs.Database.Extensions;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.DatabaseObjects.Import;
@@ -484,5 +485,91 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         }
 
         return update;
+    }
+
+    /// <summary>
+    /// Queues the CREATE TABLE of a new group's table: the identity key, the object, version and
+    /// view columns every record carries, and the system columns the group type and its Supports*
+    /// flags need (the same ones the system indexes and the master foreign key queued after it
+    /// name), then the columns of the group's parameters, which are marked active.
+    /// </summary>
+    private void BuildCreateGroupTableQueries(ParameterGroup group, Batch batch, List<Batch> batches)
+    {
+        // On Oracle the current-time expression is wrapped in parentheses when used as a default.
+        string now = DatabaseServer == DatabaseServerType.Oracle ? "(" + SysFunc.Now() + ")" : SysFunc.Now();
+        var table = new CreateTableQueryBuilder(Table(group), Database);
+
+        table.AddIndentityField(SystemFields.Id);
+        table.SetPrimaryKey(Constraint(DbSystemObjectsNameFactory.PrimaryKey(DatabaseServer, Database.ServerVersion, group.TableName, group.Key.Id, "PK_")), SystemFields.Id);
+
+        var intFields = new List<SystemFields>
+        {
+            SystemFields.ObjectID, SystemFields.ObjectVersion, SystemFields.ObjectViewID, SystemFields.ObjectDeleted, SystemFields.ObjectLastEditor,
+            SystemFields.Version, SystemFields.ClientViewId, SystemFields.IsActualVersion,
+        };
+        var dateFields = new List<SystemFields> { SystemFields.ObjectCreationTime };
+        bool isLink = group.GroupType == ParameterGroupType.Link;
+        bool isHierarchyTable = group.GroupType == ParameterGroupType.HierarchyTable;
+        bool isComplex = group.HierarchyType == ParameterGroupHierarchyType.Complex;
+
+        if (!isHierarchyTable)
+            intFields.Add(SystemFields.ObjectType);
+
+        if (isHierarchyTable || isLink)
+        {
+            intFields.AddRange(new[] { SystemFields.ObjectLastAuthor, SystemFields.ObjectIteration, SystemFields.ObjectState });
+            dateFields.Add(SystemFields.ObjectLastChange);
+            if (group.SupportsOrder)
+                intFields.Add(SystemFields.ObjectOrder);
+            if (group.SupportsSystemObjects)
+                intFields.Add(SystemFields.ObjectView);
+            if (group.IsAccessEnabled())
+                intFields.Add(SystemFields.ObjectAccessID);
+        }
+
+        if (group.SupportsClasses || isComplex)
+            intFields.Add(SystemFields.ObjectClass);
+
+        if (isComplex || isLink)
+            intFields.Add(SystemFields.ParentId);
+
+        if (isLink)
+        {
+            intFields.AddRange(new[] { SystemFields.Master, SystemFields.ObjectChangeset });
+            if (group.SupportsConfigurationSettings)
+                intFields.Add(SystemFields.ChangesetId);
+        }
+
+        if (isComplex || isHierarchyTable)
+            intFields.Add(SystemFields.ObjectPrototypeID);
+
+        if (isHierarchyTable)
+        {
+            table.AddField(SystemFields.ObjectClassificationCode, ParameterTypeId.NVarChar, 255, true);
+            if (group.PrivateFolderPrototypeId != 0)
+                intFields.Add(SystemFields.LocationInFolder);
+            if (group.SupportsStages)
+                intFields.AddRange(new[] { SystemFields.ObjectStage, SystemFields.FileStage });
+            if (group.SupportsRevisions)
+            {
+                table.AddField(SystemFields.LogicalObjectGuid, ParameterTypeId.Guid, -1, false, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Guid) + "'");
+                intFields.Add(SystemFields.MasterObjectID);
+            }
+        }
+
+        if (group.GroupType == ParameterGroupType.Reference)
+            intFields.AddRange(new[] { SystemFields.Group, SystemFields.Master });
+
+        foreach (SystemFields field in intFields.Distinct())
+            table.AddField(field, ParameterTypeId.Int, -1, field.IsNullable(), "0");
+
+        foreach (SystemFields field in dateFields)
+            table.AddField(field, ParameterTypeId.DateTime, -1, field.IsNullable(), now);
+
+        batch.AddQuery(table);
+
+        // The table is new, so every parameter column is missing and is added after the CREATE in
+        // the same batch.
+        new ParametersGateway(this).BuildUpdateParametersQuery(group, batch, null, batches);
     }
 }

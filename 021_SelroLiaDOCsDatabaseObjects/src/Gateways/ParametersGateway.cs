@@ -372,7 +372,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// the ExpressionS calculation type are processed, and the group is then marked active.
 			// An explicit list skips that activation step.
 			var modifiedParameters = parameters ?? group.Parameters
-				.Where( x => !x.IsExtended && x.ActivityStatus != ParameterActivityStatus.Active && x.CalculationType != ParameterCalculationType.ExpressionS )
+				.Where( x => !x.IsExtended && x.ActivityStatus != ParameterActivityStatus.Normal && x.CalculationType != ParameterCalculationType.ExpressionS )
 				.ToList();
 
 			foreach( var parameter in modifiedParameters )
@@ -926,7 +926,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			var updateParametersTable = UpdateQueryBuilder.Create<SystemTables>( SystemTables.Parameters, Database )
 				.SetQueryName( "BuildQueryUpdateParametersTableAfterActivate" )
-				.SetFieldValue( Fields.Parameters.ActivityStatus, (Int32)ParameterActivityStatus.Active )
+				.SetFieldValue( Fields.Parameters.ActivityStatus, (Int32)ParameterActivityStatus.Normal )
 				.WithTerm( Fields.Parameters.GroupID, OperationType.Equal, group.Key.Id );
 
 			if( _columnsCache.CheckColumnExists<SystemTables, Fields.Parameters>( Database, SystemTables.Parameters, Fields.Parameters.PreviousState ) )

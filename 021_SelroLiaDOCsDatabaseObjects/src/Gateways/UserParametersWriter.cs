@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				}
 
 				if (parameterInfo.EditType == ParameterEditType.ChangeFromUIDenied ||
-					parameterInfo.ActivityStatus != ParameterActivityStatus.Active)
+					parameterInfo.ActivityStatus != ParameterActivityStatus.Normal)
 				{
 					continue;
 				}
@@ -185,7 +185,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				p => 
 					!p.IsExtended &&
 					p.EditType != ParameterEditType.ChangeFromUIDenied &&	
-					p.ActivityStatus == ParameterActivityStatus.Active &&
+					p.ActivityStatus == ParameterActivityStatus.Normal &&
 					(notUseObjectsAppendMode || importContext.IsObjectUpdated(p.Key.Guid)));
 			
 			foreach (var parameterInfo in filteredParameterInfos)

@@ -173,7 +173,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
           sourceGroup.ActivityStatus = GroupActivityStatus.NeedRegenerate;
 
           foreach (var parameter in sourceGroup.Parameters)
-            parameter.ActivityStatus = ParameterActivityStatus.NonEnabled;
+            parameter.ActivityStatus = ParameterActivityStatus.AccessDenied;
         }
       }
     }

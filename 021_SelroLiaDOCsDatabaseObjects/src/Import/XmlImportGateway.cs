@@ -165,7 +165,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 												// or false.
 												if (visibleAttribute != null && !Convert.ToBoolean(visibleAttribute.Value))
 												{
-													group.Visibility = ParameterGroupVisibility.Hidden;
+													group.Visibility = ParameterGroupVisibility.Invisible;
 												}
 											}
 

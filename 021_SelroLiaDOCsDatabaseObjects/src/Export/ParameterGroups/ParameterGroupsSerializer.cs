@@ -114,7 +114,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.ParameterGroups
             _writer.WriteAttribute( "MasterGroupId", parameterGroup.MasterGroupId );
             _writer.WriteAttribute( "SlaveGroupId", parameterGroup.SlaveGroupId );
             _writer.WriteForcedAttribute( "GroupType", parameterGroup.GroupType.EnumToString() );
-            _writer.WriteAttribute( "Visibility", parameterGroup.Visibility, ParameterGroupVisibility.Master, _isIncrementalMode, canWrite( ParameterGroupProperties.Visible ) );
+            _writer.WriteAttribute( "Visibility", parameterGroup.Visibility, ParameterGroupVisibility.Visible, _isIncrementalMode, canWrite( ParameterGroupProperties.Visible ) );
             _writer.WriteAttribute( "Description", parameterGroup.Description, _isIncrementalMode, canWrite( ParameterGroupProperties.Comment ) );
 
             // DefaultParameterId is forced only for reference-object and hierarchical groups;
@@ -172,7 +172,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.ParameterGroups
 
             if ( parameterGroup.GroupType == ParameterGroupType.Link )
             {
-                _writer.WriteAttribute( "LinkRequired", parameterGroup.LinkRequired, LinkRequired.None, _isIncrementalMode, canWrite( ParameterGroupProperties.LinkRequired ) );
+                _writer.WriteAttribute( "LinkRequired", parameterGroup.LinkRequired, LinkRequired.NotRequired, _isIncrementalMode, canWrite( ParameterGroupProperties.LinkRequired ) );
             }
 
             _writer.WriteAttribute( "Configurator", parameterGroup.ConfiguratorGuid, _isIncrementalMode, canWrite( ParameterGroupProperties.Configurator ) );
