@@ -313,7 +313,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var changeId = notFoundChangeIds[0];
             var referenceName = HierarchyGroup.Caption;
 
-            throw Fault.Build(FaultType.InternalServerError, new[] { $"'{referenceName}':'{changeId}'", referenceName, changeId.ToString() });
+            throw Fault.Build(FaultType.InternalServerError, $"'{referenceName}':'{changeId}'", new[] { referenceName, changeId.ToString() });
         }
 
         /// <summary>

@@ -409,9 +409,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		}
 
 		/// <summary>
-		/// Queues the composite indexes that serve link reads from either side: the side's id, the
-		/// other side's id and the deletion changelist (link rows are read by one side's ids with
-		/// DeletedChangelistID = 0). Each index goes into its own batch of the list.
+		/// Queues the composite indexes that serve link reads beyond the primary key, which leads
+		/// with the master columns: reads from the slave side (slave id and version, then master id
+		/// and version) and, for desktop links, reads of one master within client views. Only
+		/// columns the link table is created with are used. Each index goes into its own batch of
+		/// the list.
 		/// </summary>
 		internal static void BuildLinkOptimizationIndexes(DatabaseGateway databaseGateway, ParameterGroup linkGroup, List<Batch> batches)
 		{
@@ -420,17 +422,20 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (batches == null)
 				throw new ArgumentNullException(nameof(batches));
 
-			var masterIndex = CreateIndexQueryBuilder.CreateIndexTemplate(linkGroup, "MasterSlaveDel", databaseGateway)
-				.SetQueryName("BuildLinkOptimizationIndexes_MasterSlaveDel")
+			var slaveIndex = CreateIndexQueryBuilder.CreateIndexTemplate(linkGroup, "SlaveVerMasterVer", databaseGateway)
+				.SetQueryName("BuildLinkOptimizationIndexes_SlaveVerMasterVer")
 				.SetShowIndexExistsAssert(false)
-				.AddFields(LinkSystemFields.MasterID, LinkSystemFields.SlaveID, LinkSystemFields.DeletedChangelistID);
-			AddQueryToBatchesList(databaseGateway, batches, masterIndex, $"'{linkGroup.Caption}'.BuildLinkOptimizationIndexes(MasterSlaveDel)");
+				.AddFields(LinkSystemFields.SlaveID, LinkSystemFields.SlaveVersion, LinkSystemFields.MasterID, LinkSystemFields.MasterVersion);
+			AddQueryToBatchesList(databaseGateway, batches, slaveIndex, $"'{linkGroup.Caption}'.BuildLinkOptimizationIndexes(SlaveVerMasterVer)");
 
-			var slaveIndex = CreateIndexQueryBuilder.CreateIndexTemplate(linkGroup, "SlaveMasterDel", databaseGateway)
-				.SetQueryName("BuildLinkOptimizationIndexes_SlaveMasterDel")
-				.SetShowIndexExistsAssert(false)
-				.AddFields(LinkSystemFields.SlaveID, LinkSystemFields.MasterID, LinkSystemFields.DeletedChangelistID);
-			AddQueryToBatchesList(databaseGateway, batches, slaveIndex, $"'{linkGroup.Caption}'.BuildLinkOptimizationIndexes(SlaveMasterDel)");
+			if (linkGroup.SupportsDesktop)
+			{
+				var viewsIndex = CreateIndexQueryBuilder.CreateIndexTemplate(linkGroup, "MasterViews", databaseGateway)
+					.SetQueryName("BuildLinkOptimizationIndexes_MasterViews")
+					.SetShowIndexExistsAssert(false)
+					.AddFields(LinkSystemFields.MasterID, LinkSystemFields.AddedClientViewID, LinkSystemFields.DeletedClientViewID);
+				AddQueryToBatchesList(databaseGateway, batches, viewsIndex, $"'{linkGroup.Caption}'.BuildLinkOptimizationIndexes(MasterViews)");
+			}
 		}
 
 		/// <summary>

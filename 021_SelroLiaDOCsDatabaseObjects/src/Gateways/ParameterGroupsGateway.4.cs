@@ -558,7 +558,34 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         }
 
         if (group.GroupType == ParameterGroupType.Reference)
+        {
             intFields.AddRange(new[] { SystemFields.Group, SystemFields.Master });
+
+            // The version rows copied in from the master table right after creation
+            // (ActivateReferenceGroupStandardTable) fill these columns.
+            table.AddField(SystemFields.Guid, ParameterTypeId.Guid, -1, false, SysFunc.NewGuid());
+            intFields.AddRange(new[]
+            {
+                SystemFields.ParentIterationId, SystemFields.BaseRevisionGuid, SystemFields.IterationId, SystemFields.LastVersion,
+                SystemFields.ActualVersion, SystemFields.OwnerID, SystemFields.AuthorID,
+            });
+            dateFields.AddRange(new[] { SystemFields.CreationDate, SystemFields.LastEditDate });
+
+            if (group.SupportsDesignContexts)
+            {
+                intFields.AddRange(new[] { SystemFields.DesignIteration, SystemFields.DesignPlan, SystemFields.DesignConfiguration });
+                table.AddField(SystemFields.DesignContextPath, ParameterTypeId.NVarChar, 400, true);
+            }
+
+            if (group.SupportsActivityDates)
+            {
+                table.AddField(SystemFields.ActionStartTime, ParameterTypeId.DateTime, -1, true);
+                table.AddField(SystemFields.ActionFinishTime, ParameterTypeId.DateTime, -1, true);
+            }
+
+            if (group.SupportsStructureTypes)
+                intFields.Add(SystemFields.StructureTypeId);
+        }
 
         foreach (SystemFields field in intFields.Distinct())
             table.AddField(field, ParameterTypeId.Int, -1, field.IsNullable(), "0");
