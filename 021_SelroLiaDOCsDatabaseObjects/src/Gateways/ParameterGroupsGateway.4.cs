@@ -488,10 +488,10 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
     }
 
     /// <summary>
-    /// Queues the CREATE TABLE of a new group's table: the identity key, the object, version and
-    /// view columns every record carries, and the system columns the group type and its Supports*
-    /// flags need (the same ones the system indexes and the master foreign key queued after it
-    /// name), then the columns of the group's parameters, which are marked active.
+    /// Creates a new group's table: the identity key, the object, version and view columns every
+    /// record carries and the system columns its group type needs (the ones the system indexes,
+    /// the master foreign key and the version copy queued after it name); then queues, as for an
+    /// existing table, the parameter columns and the columns the Supports* flags add.
     /// </summary>
     private void BuildCreateGroupTableQueries(ParameterGroup group, Batch batch, List<Batch> batches)
     {
@@ -587,16 +587,67 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
                 intFields.Add(SystemFields.StructureTypeId);
         }
 
-        foreach (SystemFields field in intFields.Distinct())
+        // The system parameters the group's records carry, which the record writer fills
+        // (QueryFieldValuesManager), typed as it writes them.
+        var guidFields = new List<SystemFields>();
+        var textFields = new List<SystemFields>();
+        foreach (SystemFields field in group.SystemParameters ?? new List<SystemFields>())
+        {
+            switch (field)
+            {
+                case SystemFields.Uid:
+                case SystemFields.LogicalObjectGuid:
+                case SystemFields.InstanceGroupGuid:
+                    guidFields.Add(field);
+                    break;
+                case SystemFields.CreationDate:
+                case SystemFields.EditDate:
+                case SystemFields.StartDate:
+                case SystemFields.EndDate:
+                case SystemFields.StageEditDate:
+                    dateFields.Add(field);
+                    break;
+                case SystemFields.RevisionName:
+                case SystemFields.SourceRevisionName:
+                case SystemFields.LastRevisionName:
+                case SystemFields.InstanceSequenceNumbers:
+                    textFields.Add(field);
+                    break;
+                default:
+                    if (!field.IsIdentity() && field != SystemFields.Id)
+                        intFields.Add(field);
+                    break;
+            }
+        }
+
+        // Guid and text columns added above are not added twice.
+        var added = new HashSet<SystemFields> { SystemFields.Id, SystemFields.Guid, SystemFields.ObjectClassificationCode, SystemFields.DesignContextPath,
+            SystemFields.ActionStartTime, SystemFields.ActionFinishTime };
+        if (isHierarchyTable && group.SupportsRevisions)
+            added.Add(SystemFields.LogicalObjectGuid);
+
+        foreach (SystemFields field in guidFields.Where(added.Add))
+            table.AddField(field, ParameterTypeId.Guid, -1, false, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Guid) + "'");
+
+        foreach (SystemFields field in textFields.Where(added.Add))
+            table.AddField(field, ParameterTypeId.NVarChar, 255, true);
+
+        foreach (SystemFields field in intFields.Where(added.Add))
             table.AddField(field, ParameterTypeId.Int, -1, field.IsNullable(), "0");
 
-        foreach (SystemFields field in dateFields)
+        foreach (SystemFields field in dateFields.Where(added.Add))
             table.AddField(field, ParameterTypeId.DateTime, -1, field.IsNullable(), now);
 
-        batch.AddQuery(table);
+        // The table is created at once: the update path below runs some of its column batches
+        // straight away and checks which columns exist.
+        var create = new Batch(Database);
+        create.AddQuery(table);
+        create.Execute();
+        _tablesCache.SetTableExists(Database, group.TableName, true);
+        _columnsCache.RemoveTable(Database, group.TableName);
 
-        // The table is new, so every parameter column is missing and is added after the CREATE in
-        // the same batch.
-        new ParametersGateway(this).BuildUpdateParametersQuery(group, batch, null, batches);
+        // Parameter columns (the parameters are marked active) and the system columns that the
+        // group type and its Supports* flags add, as for an existing table.
+        BuildUpdateGroupTableQueries(group, batch, batches);
     }
 }
