@@ -409,6 +409,36 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		}
 
 		/// <summary>
+		/// Queues the composite indexes that serve link reads beyond the primary key, which leads
+		/// with the master columns: reads from the slave side (slave id and version, then master id
+		/// and version) and, for desktop links, reads of one master within client views. Only
+		/// columns the link table is created with are used. Each index goes into its own batch of
+		/// the list.
+		/// </summary>
+		internal static void BuildLinkOptimizationIndexes(DatabaseGateway databaseGateway, ParameterGroup linkGroup, List<Batch> batches)
+		{
+			ArgumentsValidator.ThrowIfDatabaseIsNull(databaseGateway);
+			ArgumentsValidator.ThrowIfParameterGroupIsNull(linkGroup);
+			if (batches == null)
+				throw new ArgumentNullException(nameof(batches));
+
+			var slaveIndex = CreateIndexQueryBuilder.CreateIndexTemplate(linkGroup, "SlaveVerMasterVer", databaseGateway)
+				.SetQueryName("BuildLinkOptimizationIndexes_SlaveVerMasterVer")
+				.SetShowIndexExistsAssert(false)
+				.AddFields(LinkSystemFields.SlaveID, LinkSystemFields.SlaveVersion, LinkSystemFields.MasterID, LinkSystemFields.MasterVersion);
+			AddQueryToBatchesList(databaseGateway, batches, slaveIndex, $"'{linkGroup.Caption}'.BuildLinkOptimizationIndexes(SlaveVerMasterVer)");
+
+			if (linkGroup.SupportsDesktop)
+			{
+				var viewsIndex = CreateIndexQueryBuilder.CreateIndexTemplate(linkGroup, "MasterViews", databaseGateway)
+					.SetQueryName("BuildLinkOptimizationIndexes_MasterViews")
+					.SetShowIndexExistsAssert(false)
+					.AddFields(LinkSystemFields.MasterID, LinkSystemFields.AddedClientViewID, LinkSystemFields.DeletedClientViewID);
+				AddQueryToBatchesList(databaseGateway, batches, viewsIndex, $"'{linkGroup.Caption}'.BuildLinkOptimizationIndexes(MasterViews)");
+			}
+		}
+
+		/// <summary>
 		/// создает первичный ключ как системный кластерный индекс
 		/// </summary>
 		[DatabasePlatform(DatabaseEngine.AllSupported)]

@@ -7,6 +7,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
+using SelroLia.DOCs.Database.Extensions;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.DatabaseObjects.Import;
@@ -484,5 +485,169 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         }
 
         return update;
+    }
+
+    /// <summary>
+    /// Creates a new group's table: the identity key, the object, version and view columns every
+    /// record carries and the system columns its group type needs (the ones the system indexes,
+    /// the master foreign key and the version copy queued after it name); then queues, as for an
+    /// existing table, the parameter columns and the columns the Supports* flags add.
+    /// </summary>
+    private void BuildCreateGroupTableQueries(ParameterGroup group, Batch batch, List<Batch> batches)
+    {
+        // On Oracle the current-time expression is wrapped in parentheses when used as a default.
+        string now = DatabaseServer == DatabaseServerType.Oracle ? "(" + SysFunc.Now() + ")" : SysFunc.Now();
+        var table = new CreateTableQueryBuilder(Table(group), Database);
+
+        table.AddIndentityField(SystemFields.Id);
+        table.SetPrimaryKey(Constraint(DbSystemObjectsNameFactory.PrimaryKey(DatabaseServer, Database.ServerVersion, group.TableName, group.Key.Id, "PK_")), SystemFields.Id);
+
+        var intFields = new List<SystemFields>
+        {
+            SystemFields.ObjectID, SystemFields.ObjectVersion, SystemFields.ObjectViewID, SystemFields.ObjectDeleted, SystemFields.ObjectLastEditor,
+            SystemFields.Version, SystemFields.ClientViewId, SystemFields.IsActualVersion,
+        };
+        var dateFields = new List<SystemFields> { SystemFields.ObjectCreationTime };
+        bool isLink = group.GroupType == ParameterGroupType.Link;
+        bool isHierarchyTable = group.GroupType == ParameterGroupType.HierarchyTable;
+        bool isComplex = group.HierarchyType == ParameterGroupHierarchyType.Complex;
+
+        if (!isHierarchyTable)
+            intFields.Add(SystemFields.ObjectType);
+
+        if (isHierarchyTable || isLink)
+        {
+            intFields.AddRange(new[] { SystemFields.ObjectLastAuthor, SystemFields.ObjectIteration, SystemFields.ObjectState });
+            dateFields.Add(SystemFields.ObjectLastChange);
+            if (group.SupportsOrder)
+                intFields.Add(SystemFields.ObjectOrder);
+            if (group.SupportsSystemObjects)
+                intFields.Add(SystemFields.ObjectView);
+            if (group.IsAccessEnabled())
+                intFields.Add(SystemFields.ObjectAccessID);
+        }
+
+        if (group.SupportsClasses || isComplex)
+            intFields.Add(SystemFields.ObjectClass);
+
+        if (isComplex || isLink)
+            intFields.Add(SystemFields.ParentId);
+
+        if (isLink)
+        {
+            intFields.AddRange(new[] { SystemFields.Master, SystemFields.ObjectChangeset });
+            if (group.SupportsConfigurationSettings)
+                intFields.Add(SystemFields.ChangesetId);
+        }
+
+        if (isComplex || isHierarchyTable)
+            intFields.Add(SystemFields.ObjectPrototypeID);
+
+        if (isHierarchyTable)
+        {
+            table.AddField(SystemFields.ObjectClassificationCode, ParameterTypeId.NVarChar, 255, true);
+            if (group.PrivateFolderPrototypeId != 0)
+                intFields.Add(SystemFields.LocationInFolder);
+            if (group.SupportsStages)
+                intFields.AddRange(new[] { SystemFields.ObjectStage, SystemFields.FileStage });
+            if (group.SupportsRevisions)
+            {
+                table.AddField(SystemFields.LogicalObjectGuid, ParameterTypeId.Guid, -1, false, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Guid) + "'");
+                intFields.Add(SystemFields.MasterObjectID);
+            }
+        }
+
+        if (group.GroupType == ParameterGroupType.Reference)
+        {
+            intFields.AddRange(new[] { SystemFields.Group, SystemFields.Master });
+
+            // The version rows copied in from the master table right after creation
+            // (ActivateReferenceGroupStandardTable) fill these columns.
+            table.AddField(SystemFields.Guid, ParameterTypeId.Guid, -1, false, SysFunc.NewGuid());
+            intFields.AddRange(new[]
+            {
+                SystemFields.ParentIterationId, SystemFields.BaseRevisionGuid, SystemFields.IterationId, SystemFields.LastVersion,
+                SystemFields.ActualVersion, SystemFields.OwnerID, SystemFields.AuthorID,
+            });
+            dateFields.AddRange(new[] { SystemFields.CreationDate, SystemFields.LastEditDate });
+
+            if (group.SupportsDesignContexts)
+            {
+                intFields.AddRange(new[] { SystemFields.DesignIteration, SystemFields.DesignPlan, SystemFields.DesignConfiguration });
+                table.AddField(SystemFields.DesignContextPath, ParameterTypeId.NVarChar, 400, true);
+            }
+
+            if (group.SupportsActivityDates)
+            {
+                table.AddField(SystemFields.ActionStartTime, ParameterTypeId.DateTime, -1, true);
+                table.AddField(SystemFields.ActionFinishTime, ParameterTypeId.DateTime, -1, true);
+            }
+
+            if (group.SupportsStructureTypes)
+                intFields.Add(SystemFields.StructureTypeId);
+        }
+
+        // The system parameters the group's records carry, which the record writer fills
+        // (QueryFieldValuesManager), typed as it writes them.
+        var guidFields = new List<SystemFields>();
+        var textFields = new List<SystemFields>();
+        foreach (SystemFields field in group.SystemParameters ?? new List<SystemFields>())
+        {
+            switch (field)
+            {
+                case SystemFields.Uid:
+                case SystemFields.LogicalObjectGuid:
+                case SystemFields.InstanceGroupGuid:
+                    guidFields.Add(field);
+                    break;
+                case SystemFields.CreationDate:
+                case SystemFields.EditDate:
+                case SystemFields.StartDate:
+                case SystemFields.EndDate:
+                case SystemFields.StageEditDate:
+                    dateFields.Add(field);
+                    break;
+                case SystemFields.RevisionName:
+                case SystemFields.SourceRevisionName:
+                case SystemFields.LastRevisionName:
+                case SystemFields.InstanceSequenceNumbers:
+                    textFields.Add(field);
+                    break;
+                default:
+                    if (!field.IsIdentity() && field != SystemFields.Id)
+                        intFields.Add(field);
+                    break;
+            }
+        }
+
+        // Guid and text columns added above are not added twice.
+        var added = new HashSet<SystemFields> { SystemFields.Id, SystemFields.Guid, SystemFields.ObjectClassificationCode, SystemFields.DesignContextPath,
+            SystemFields.ActionStartTime, SystemFields.ActionFinishTime };
+        if (isHierarchyTable && group.SupportsRevisions)
+            added.Add(SystemFields.LogicalObjectGuid);
+
+        foreach (SystemFields field in guidFields.Where(added.Add))
+            table.AddField(field, ParameterTypeId.Guid, -1, false, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Guid) + "'");
+
+        foreach (SystemFields field in textFields.Where(added.Add))
+            table.AddField(field, ParameterTypeId.NVarChar, 255, true);
+
+        foreach (SystemFields field in intFields.Where(added.Add))
+            table.AddField(field, ParameterTypeId.Int, -1, field.IsNullable(), "0");
+
+        foreach (SystemFields field in dateFields.Where(added.Add))
+            table.AddField(field, ParameterTypeId.DateTime, -1, field.IsNullable(), now);
+
+        // The table is created at once: the update path below runs some of its column batches
+        // straight away and checks which columns exist.
+        var create = new Batch(Database);
+        create.AddQuery(table);
+        create.Execute();
+        _tablesCache.SetTableExists(Database, group.TableName, true);
+        _columnsCache.RemoveTable(Database, group.TableName);
+
+        // Parameter columns (the parameters are marked active) and the system columns that the
+        // group type and its Supports* flags add, as for an existing table.
+        BuildUpdateGroupTableQueries(group, batch, batches);
     }
 }
