@@ -318,12 +318,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 				foreach (Catalog catalog in catalogs)
 				{
 					var catalogLevels = catalog.Folders.ToDictionary(folder => folder.Key.Id, folder => new CatalogFolderInfo { Folder = folder });
-					// Folders are sorted by Order just before serialization, so they are written
-					// in that order. The subtraction assumes Order values are small enough not to
-					// overflow.
+					// Folders are sorted by their level in the folder tree just before serialization,
+					// so a parent is written before its children (import maps parents first).
 					catalog.Folders.Sort((firstFolder, secondFolder) =>
 					{
-						return firstFolder.Order - secondFolder.Order;
+						return catalogLevels[firstFolder.Key.Id].GetLevel(id => catalogLevels[id]) - catalogLevels[secondFolder.Key.Id].GetLevel(id => catalogLevels[id]);
 					});
 
 					writer.Serialize(catalog);

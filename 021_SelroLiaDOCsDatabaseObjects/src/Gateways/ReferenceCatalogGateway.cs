@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Common;
+using System.Linq;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
@@ -58,6 +60,108 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					ParentId = reader.IsDBNull(3) ? 0 : reader.GetInt32(3),
 				};
 			}
+		}
+
+		/// <summary>
+		/// The whole catalog: every folder (ordered by id) with the references filed in it as Items.
+		/// With loadItemsInfo each item also gets its reference's Guid, caption and flags, and items
+		/// whose reference no longer exists are dropped. With includeUnfiled the references filed
+		/// in no folder are returned in an extra folder with id 0 (clients attach them to the root).
+		/// </summary>
+		public List<ReferenceCatalogFolder> GetReferenceCatalog(bool loadItemsInfo, bool includeUnfiled)
+		{
+			var folders = new List<ReferenceCatalogFolder>();
+			var foldersById = new Dictionary<int, ReferenceCatalogFolder>();
+			var items = new List<ReferenceCatalogItem>();
+
+			SelectQueryBuilder foldersQuery = SelectQueryBuilder.Create(SystemTables.ReferenceCatalog, Database)
+				.AddField(Fields.ReferenceCatalog.PK)
+				.AddField(Fields.ReferenceCatalog.Guid)
+				.AddField(Fields.ReferenceCatalog.Name)
+				.AddField(Fields.ReferenceCatalog.ParentID);
+			foldersQuery.AddOrder(Fields.ReferenceCatalog.PK);
+
+			SelectQueryBuilder itemsQuery = SelectQueryBuilder.Create(SystemTables.ReferenceCatalogItems, Database)
+				.AddField(Fields.ReferenceCatalogItems.ReferenceCatalogID)
+				.AddField(Fields.ReferenceCatalogItems.GroupID);
+
+			using (new DatabaseSession(Database))
+			{
+				using (DbDataReader reader = foldersQuery.ExecuteReader())
+				{
+					while (reader.Read())
+					{
+						var folder = new ReferenceCatalogFolder
+						{
+							Key = new GuidKey(reader.GetInt32(0), reader.IsDBNull(1) ? Guid.Empty : reader.GetGuid(1)),
+							Name = reader.IsDBNull(2) ? string.Empty : reader.GetString(2),
+							ParentId = reader.IsDBNull(3) ? 0 : reader.GetInt32(3),
+							Items = new List<ReferenceCatalogItem>(),
+						};
+						folders.Add(folder);
+						foldersById[folder.Key.Id] = folder;
+					}
+				}
+
+				using (DbDataReader reader = itemsQuery.ExecuteReader())
+				{
+					while (reader.Read())
+						items.Add(new ReferenceCatalogItem { ReferenceCatalogId = reader.GetInt32(0), GroupId = reader.GetInt32(1) });
+				}
+			}
+
+			Dictionary<int, ParameterGroup> references = null;
+			if (loadItemsInfo || includeUnfiled)
+			{
+				references = new ParameterGroupsGateway(this).GetParameterGroups(ParameterGroupType.Reference)
+					.GroupBy(group => group.Key.Id).ToDictionary(g => g.Key, g => g.First());
+			}
+
+			var filed = new HashSet<int>();
+			foreach (ReferenceCatalogItem item in items)
+			{
+				// Rows of a folder that no longer exists file the reference nowhere.
+				if (!foldersById.TryGetValue(item.ReferenceCatalogId, out ReferenceCatalogFolder folder))
+					continue;
+
+				if (loadItemsInfo && !FillItem(item, references))
+					continue;
+
+				folder.Items.Add(item);
+				filed.Add(item.GroupId);
+			}
+
+			if (includeUnfiled)
+			{
+				var unfiled = new ReferenceCatalogFolder { Name = string.Empty, Items = new List<ReferenceCatalogItem>() };
+				foreach (ParameterGroup reference in references.Values.Where(group => !filed.Contains(group.Key.Id)))
+				{
+					var item = new ReferenceCatalogItem { GroupId = reference.Key.Id };
+					if (!loadItemsInfo || FillItem(item, references))
+						unfiled.Items.Add(item);
+				}
+
+				folders.Add(unfiled);
+			}
+
+			return folders;
+		}
+
+		private static bool FillItem(ReferenceCatalogItem item, Dictionary<int, ParameterGroup> references)
+		{
+			if (!references.TryGetValue(item.GroupId, out ParameterGroup group))
+				return false;
+
+			item.GroupGuid = group.Key.Guid;
+			item.Caption = group.GetCaption();
+			item.Visibility = group.Visibility;
+			item.ActivityStatus = group.ActivityStatus;
+			item.HierarchyType = group.HierarchyType;
+			item.SupportsDesktop = group.SupportsDesktop;
+			item.SupportsRecycleBin = group.SupportsRecycleBin;
+			item.SupportsObjectsInstances = group.SupportsObjectsInstances;
+			item.IsObjectsInstancesImpl = group.IsObjectsInstancesImpl;
+			return true;
 		}
 
 		/// <summary>

@@ -81,9 +81,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.Objects
 			if( dataSettings.SendVersionAndDates )
 				writer.WriteAttribute( nameof( ReferenceObject.EditDate ), dataObject.EditDate );
 
-			// The stage is written only when stages are included and sent recursively; any other
-			// SendWithStage mode leaves it out.
-			if( dataSettings.IncludeObjectStages && dataSettings.SendWithStage == SendWithStageMode.Recursively )
+			// The stage is written only when stages are included and a stage to send with is set
+			// (SendWithStage is a stage id, 0 = none); without one it is left out.
+			if( dataSettings.IncludeObjectStages && dataSettings.SendWithStage != 0 )
 				writer.WriteAttribute( nameof( ReferenceObject.StageId ), dataObject.StageId );
 
 			writer.WriteAttribute( nameof( ReferenceObject.LinkedObjectId         ), dataObject.LinkedObjectId         );
