@@ -7,7 +7,7 @@ namespace SelroLia.DOCs.Data
 	/// query builders can pick the operator text for that type.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class FieldDataTypeAttribute : Attribute
+	public class FieldDataTypeAttribute : Attribute
 	{
 		public FieldDataTypeAttribute(ParameterTypeId type)
 		{

@@ -39,6 +39,10 @@ namespace SelroLia.DOCs.Database
 				return valuesManager.EscapedNullValueString;
 			}
 
+			// A value of an enum type stands for its number in an integer column.
+			if (value is Enum && type is ParameterTypeId.Int or ParameterTypeId.BigInt or ParameterTypeId.SmallInt or ParameterTypeId.TinyInt)
+				value = Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType()));
+
 			// пустая строка шифруется только по запросу: иначе она остается пустой строкой
 			bool encrypt = encrypted && (encryptEmptyNotNullValue || !(value is string s) || s.Length > 0);
 

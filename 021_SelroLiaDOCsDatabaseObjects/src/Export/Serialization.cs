@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Xml.Serialization;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.TextSerializers;
@@ -102,8 +103,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                     }
 
                     // Assigned only after the array is complete, so readers outside the lock never
-                    // see a partial array.
-                    _serializers = XmlSerializer.FromTypes(types);
+                    // see a partial array. Two kinds may name one type (Settings and
+                    // ClassGroupSettings): each type gets one serializer, shared by its kinds.
+                    Type[] distinctTypes = types.Distinct().ToArray();
+                    XmlSerializer[] made = XmlSerializer.FromTypes(distinctTypes);
+                    _serializers = types.Select(t => made[Array.IndexOf(distinctTypes, t)]).ToArray();
 
                     return _serializers;
                 }
