@@ -8,12 +8,10 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.ChangingData;
-using SelroLia.DOCs.Database.DatabaseFunctions;
 
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
-using SelroLia.DOCs.DatabaseObjects.Common;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.Server.Mail.Cache;
 
 using SelroLia.DOCs.Data;
@@ -71,7 +69,7 @@ namespace SelroLia.DOCs.Server.Mail
         public List<MailCategory> GetCategories()
         {
             var query = SelectQueryBuilder.Create( SystemTables.MailCategories, Database )
-                .WithOneOfTerm( MailCategories.UserId, 0, UserId )
+                .WithOneOfTerm( MailCategories.UserID, new[] { 0, UserId } )
                 ;
 
             for ( int i = 0; i < 5; i++ )
@@ -112,11 +110,11 @@ namespace SelroLia.DOCs.Server.Mail
             if ( deletedCategorieIds.Count > 0 )
             {
                 var deleteCategoryQuery = DeleteQueryBuilder.Create( SystemTables.MailCategories, Database );
-                deleteCategoryQuery.Where.AddOneOfTerm( MailCategories.Id, deletedCategorieIds );
+                deleteCategoryQuery.Where.AddOneOfTerm( MailCategories.PK, deletedCategorieIds );
                 batch.AddQuery( deleteCategoryQuery );
 
                 var deleteCategoryLinkQuery = DeleteQueryBuilder.Create( SystemTables.MailItemCategories, Database );
-                deleteCategoryLinkQuery.Where.AddOneOfTerm( MailItemCategories.CategoryId,
+                deleteCategoryLinkQuery.Where.AddOneOfTerm( MailItemCategories.CategoryID,
                     categories.Where( a => a.Deleted ).Select( c => c.Key.Id ) );
                 batch.AddQuery( deleteCategoryLinkQuery );
             }
@@ -127,7 +125,7 @@ namespace SelroLia.DOCs.Server.Mail
                 updateQuery.Where.AddTerm( MailCategories.Guid, OperationType.Equal, updateQuery.Escape( category.Key.Guid ) );
                 updateQuery.SetFieldValue( MailCategories.Name, updateQuery.Escape( category.Name ) );
                 updateQuery.SetFieldValue( MailCategories.Color, category.Color.HasValue ? updateQuery.Escape( category.Color.Value ) : Database.ValuesManager.NullValueString );
-                updateQuery.SetFieldValue( MailCategories.UserId, updateQuery.Escape( category.UserId ) );
+                updateQuery.SetFieldValue( MailCategories.UserID, updateQuery.Escape( category.UserId ) );
                 batch.AddQuery( updateQuery );
             }
 
@@ -135,7 +133,7 @@ namespace SelroLia.DOCs.Server.Mail
             {
                 var insertQuery = InsertQueryBuilder.Create( SystemTables.MailCategories, Database );
                 insertQuery.SetFieldValue( MailCategories.Guid, insertQuery.Escape( System.Guid.NewGuid() ) );
-                insertQuery.SetFieldValue( MailCategories.UserId, insertQuery.Escape( category.UserId ) );
+                insertQuery.SetFieldValue( MailCategories.UserID, insertQuery.Escape( category.UserId ) );
                 insertQuery.SetFieldValue( MailCategories.Name, insertQuery.Escape( category.Name ) );
                 insertQuery.SetFieldValue( MailCategories.Color, category.Color.HasValue ? insertQuery.Escape( category.Color.Value ) : Database.ValuesManager.NullValueString );
                 batch.AddQuery( insertQuery );
@@ -164,9 +162,9 @@ namespace SelroLia.DOCs.Server.Mail
             {
                 TermBlock aiWhere = deleteAccessQueryWhere.AddBlock();
 
-                aiWhere.AddTerm( MailAccess.AccountId, ai.AccountId != null ? OperationType.Equal : OperationType.Is, ai.AccountId != null ? ai.AccountId.Value.ToString() : Database.ValuesManager.NullValueString );
-                aiWhere.AddTerm( MailAccess.OwnerId, ai.OwnerId != null ? OperationType.Equal : OperationType.Is, ai.OwnerId != null ? ai.OwnerId.Value.ToString() : Database.ValuesManager.NullValueString );
-                aiWhere.AddTerm( MailAccess.UserObjectId, OperationType.Equal, ai.UserObjectId );
+                aiWhere.AddTerm( MailAccess.AccountID, ai.AccountId != null ? OperationType.Equal : OperationType.Is, ai.AccountId != null ? ai.AccountId.Value.ToString() : Database.ValuesManager.NullValueString );
+                aiWhere.AddTerm( MailAccess.OwnerID, ai.OwnerId != null ? OperationType.Equal : OperationType.Is, ai.OwnerId != null ? ai.OwnerId.Value.ToString() : Database.ValuesManager.NullValueString );
+                aiWhere.AddTerm( MailAccess.UserObjectID, OperationType.Equal, ai.UserObjectId );
                 aiWhere.AddTerm( MailAccess.AccessType, OperationType.Equal, (int) ai.AccessType );
 
                 hasWhereTerms = true;
@@ -180,12 +178,12 @@ namespace SelroLia.DOCs.Server.Mail
             {
                 var updateAccessQuery = UpdateQueryBuilder.Create( SystemTables.MailAccess, Database );
 
-                updateAccessQuery.Where.AddTerm( MailAccess.AccountId, ai.AccountId != null ? OperationType.Equal : OperationType.Is, ai.AccountId != null ? ai.AccountId.Value.ToString() : Database.ValuesManager.NullValueString );
-                updateAccessQuery.Where.AddTerm( MailAccess.OwnerId, ai.OwnerId != null ? OperationType.Equal : OperationType.Is, ai.OwnerId != null ? ai.OwnerId.Value.ToString() : Database.ValuesManager.NullValueString );
-                updateAccessQuery.Where.AddTerm( MailAccess.UserObjectId, OperationType.Equal, ai.UserObjectId );
+                updateAccessQuery.Where.AddTerm( MailAccess.AccountID, ai.AccountId != null ? OperationType.Equal : OperationType.Is, ai.AccountId != null ? ai.AccountId.Value.ToString() : Database.ValuesManager.NullValueString );
+                updateAccessQuery.Where.AddTerm( MailAccess.OwnerID, ai.OwnerId != null ? OperationType.Equal : OperationType.Is, ai.OwnerId != null ? ai.OwnerId.Value.ToString() : Database.ValuesManager.NullValueString );
+                updateAccessQuery.Where.AddTerm( MailAccess.UserObjectID, OperationType.Equal, ai.UserObjectId );
                 updateAccessQuery.Where.AddTerm( MailAccess.AccessType, OperationType.Equal, (int) ai.AccessType );
 
-                updateAccessQuery.SetFieldValue( MailAccess.AccessValue, ai.GetAccessValue() );
+                updateAccessQuery.SetFieldValue( MailAccess.Access, ai.GetAccessValue() );
 
                 batch.AddQuery( updateAccessQuery );
             }
@@ -194,11 +192,11 @@ namespace SelroLia.DOCs.Server.Mail
             {
                 var insertAccessQuery = InsertQueryBuilder.Create( SystemTables.MailAccess, Database );
 
-                insertAccessQuery.SetFieldValue( MailAccess.AccountId, ai.AccountId != null ? ai.AccountId.Value.ToString() : Database.ValuesManager.NullValueString );
-                insertAccessQuery.SetFieldValue( MailAccess.OwnerId, ai.OwnerId != null ? ai.OwnerId.Value.ToString() : Database.ValuesManager.NullValueString );
+                insertAccessQuery.SetFieldValue( MailAccess.AccountID, ai.AccountId != null ? ai.AccountId.Value.ToString() : Database.ValuesManager.NullValueString );
+                insertAccessQuery.SetFieldValue( MailAccess.OwnerID, ai.OwnerId != null ? ai.OwnerId.Value.ToString() : Database.ValuesManager.NullValueString );
                 insertAccessQuery.SetFieldValue( MailAccess.AccessType, (int) ai.AccessType );
-                insertAccessQuery.SetFieldValue( MailAccess.AccessValue, ai.GetAccessValue() );
-                insertAccessQuery.SetFieldValue( MailAccess.UserObjectId, ai.UserObjectId );
+                insertAccessQuery.SetFieldValue( MailAccess.Access, ai.GetAccessValue() );
+                insertAccessQuery.SetFieldValue( MailAccess.UserObjectID, ai.UserObjectId );
 
                 batch.AddQuery( insertAccessQuery );
             }
@@ -214,10 +212,10 @@ namespace SelroLia.DOCs.Server.Mail
         {
             var query = SelectQueryBuilder
                 .Create( SystemTables.MailAccess, Database )
-                .AddField( MailAccess.AccessValue )
-                .AddField( MailAccess.UserObjectId )
-                .WithTerm( MailAccess.AccountId, accountId != null ? OperationType.Equal : OperationType.Is, accountId != null ? accountId.ToString() : Database.ValuesManager.NullValueString )
-                .WithTerm( MailAccess.OwnerId, ownerId != null ? OperationType.Equal : OperationType.Is, ownerId != null ? ownerId.ToString() : Database.ValuesManager.NullValueString )
+                .AddField( MailAccess.Access )
+                .AddField( MailAccess.UserObjectID )
+                .WithTerm( MailAccess.AccountID, accountId != null ? OperationType.Equal : OperationType.Is, accountId != null ? accountId.ToString() : Database.ValuesManager.NullValueString )
+                .WithTerm( MailAccess.OwnerID, ownerId != null ? OperationType.Equal : OperationType.Is, ownerId != null ? ownerId.ToString() : Database.ValuesManager.NullValueString )
                 .WithTerm( MailAccess.AccessType, OperationType.Equal, (int) accessType )
                 ;
 
@@ -293,8 +291,8 @@ namespace SelroLia.DOCs.Server.Mail
                         .SetFieldValue( MailRules.Settings, insertQuery.Escape( rule.SerializeSettings() ) )
                         .SetFieldValue( MailRules.IsActive, rule.IsActive ? 1 : 0 )
                         .SetFieldValue( MailRules.PriorityIndex, rule.PriorityIndex )
-                        .SetFieldValue( MailRules.AccountId, rule.AccountId.HasValue ? rule.AccountId.ToString() : nullValueString )
-                        .SetFieldValue( MailRules.UserId, rule.UserId.HasValue ? rule.UserId.ToString() : nullValueString )
+                        .SetFieldValue( MailRules.AccountID, rule.AccountId.HasValue ? rule.AccountId.ToString() : nullValueString )
+                        .SetFieldValue( MailRules.UserID, rule.UserId.HasValue ? rule.UserId.ToString() : nullValueString )
                         ;
 
                     rule.Key.Id = insertQuery.ExecuteInt();
@@ -323,7 +321,7 @@ namespace SelroLia.DOCs.Server.Mail
                     .SetFieldValue( MailRules.Settings, query.Escape( rule.SerializeSettings() ) )
                     .SetFieldValue( MailRules.IsActive, rule.IsActive ? 1 : 0 )
                     .SetFieldValue( MailRules.PriorityIndex, rule.PriorityIndex )
-                    .WithTerm( MailRules.Id, OperationType.Equal, rule.Key.Id )
+                    .WithTerm( MailRules.PK, OperationType.Equal, rule.Key.Id )
                     ;
 
                 batch.AddQuery( query );
@@ -346,7 +344,7 @@ namespace SelroLia.DOCs.Server.Mail
             const string aliasR = "r";
 
             var query = SelectQueryBuilder.Create( SystemTables.MailRules, aliasR, databaseGateway )
-                .AddField( aliasR, MailRules.Id )
+                .AddField( aliasR, MailRules.PK )
                 .AddField( aliasR, MailRules.Guid )
                 .AddField( aliasR, MailRules.Name )
                 .AddField( aliasR, MailRules.IsActive )
@@ -355,9 +353,9 @@ namespace SelroLia.DOCs.Server.Mail
                 ;
 
             if ( accountId.HasValue )
-                query.WithTerm( aliasR, MailRules.AccountId, OperationType.Equal, accountId.Value );
+                query.WithTerm( aliasR, MailRules.AccountID, OperationType.Equal, accountId.Value );
             else
-                query.WithTerm( aliasR, MailRules.UserId, OperationType.Equal, userId );
+                query.WithTerm( aliasR, MailRules.UserID, OperationType.Equal, userId );
 
             var list = new List<MailRule>();
 
@@ -423,21 +421,21 @@ namespace SelroLia.DOCs.Server.Mail
 
             if ( accountId > 0 )
             {
-                query.Where.AddTerm( _aliasA, MailAccounts.Parent, OperationType.Equal, accountId );
+                query.Where.AddTerm( _aliasA, MailAccounts.ParentID, OperationType.Equal, accountId );
             }
             else
             {
                 if ( templates )
-                    query.Where.AddTerm( _aliasA, MailAccounts.UserId, OperationType.Equal, 0 );
+                    query.Where.AddTerm( _aliasA, MailAccounts.UserID, OperationType.Equal, 0 );
                 else
                 {
                     // Matches the user's own accounts, or accounts named in an account-level
                     // access entry.
                     TermBlock whereBlock = query.Where.AddBlock( LogicalOperatorType.Or );
-                    whereBlock.AddOneOfTerm( _aliasA, MailAccounts.UserId, UserId );
+                    whereBlock.AddOneOfTerm( _aliasA, MailAccounts.UserID, UserId );
                     if ( !access.IsNullOrEmpty() )
                         whereBlock
-                            .AddOneOfTerm( _aliasA, MailAccounts.Id, access.Where( o => o.AccountId.HasValue ).Select( a => a.AccountId.Value ) );
+                            .AddOneOfTerm( _aliasA, MailAccounts.PK, access.Where( o => o.AccountId.HasValue ).Select( a => a.AccountId.Value ) );
                 }
             }
 
@@ -468,7 +466,7 @@ namespace SelroLia.DOCs.Server.Mail
                         if ( accessInfo != null )
                             account.Access = accessInfo.Access;
                         else
-                            account.Access = MailMessagesAccess.FullControll;
+                            account.Access = MailMessagesAccess.All;
                     }
 
                     list.Add( account );
@@ -491,8 +489,8 @@ namespace SelroLia.DOCs.Server.Mail
                             account = new Account
                             {
                                 UserID = info.OwnerId.Value,
-                                Access = MailMessagesAccess.Deny,
-                                TaskAccess = MailTasksAccess.Deny,
+                                Access = MailMessagesAccess.Forbidden,
+                                TaskAccess = MailTasksAccess.Forbidden,
                             };
                             list.Add( account );
                         }
@@ -520,11 +518,11 @@ namespace SelroLia.DOCs.Server.Mail
         {
             var accessInfo = new List<MailAccessInfo>();
             var query = SelectQueryBuilder.Create( SystemTables.MailAccess, database )
-                .AddField( MailAccess.AccountId )
-                .AddField( MailAccess.OwnerId )
-                .AddField( MailAccess.AccessValue )
+                .AddField( MailAccess.AccountID )
+                .AddField( MailAccess.OwnerID )
+                .AddField( MailAccess.Access )
                 .AddField( MailAccess.AccessType )
-                .WithOneOfTerm( MailAccess.UserObjectId, userGroupIDs )
+                .WithOneOfTerm( MailAccess.UserObjectID, userGroupIDs )
                 .Distinct()
                 ;
 
@@ -570,7 +568,7 @@ namespace SelroLia.DOCs.Server.Mail
                 .Where( a => a.AccountId.HasValue )
                 .GroupBy( g => g.AccountId ) )
             {
-                var access = MailMessagesAccess.Deny;
+                var access = MailMessagesAccess.Forbidden;
                 foreach ( var messagesAccess in group )
                     access = MergeMesagesAccess( access, messagesAccess.Access );
                 result.Add( new MailMessagesAccessInfo
@@ -585,7 +583,7 @@ namespace SelroLia.DOCs.Server.Mail
                 .Where( a => a.OwnerId.HasValue )
                 .GroupBy( g => g.OwnerId ) )
             {
-                var access = MailMessagesAccess.Deny;
+                var access = MailMessagesAccess.Forbidden;
                 foreach ( var messagesAccess in group )
                     access = MergeMesagesAccess( access, messagesAccess.Access );
                 result.Add( new MailMessagesAccessInfo
@@ -600,7 +598,7 @@ namespace SelroLia.DOCs.Server.Mail
                 .Where( a => a.OwnerId.HasValue )
                 .GroupBy( g => g.OwnerId ) )
             {
-                var access = MailTasksAccess.Deny;
+                var access = MailTasksAccess.Forbidden;
                 foreach ( var tasksAccess in group )
                     access = MergeTasksAccess( access, tasksAccess.Access );
                 result.Add( new MailTasksAccessInfo
@@ -626,10 +624,10 @@ namespace SelroLia.DOCs.Server.Mail
         {
             int accessType = ( taskAccess ? 1 : 0 );
             var query = SelectQueryBuilder.Create( SystemTables.MailAccess, _aliasMa, database )
-                .AddField( _aliasMa, MailAccess.OwnerId )
-                .AddField( _aliasMa, MailAccess.UserObjectId )
+                .AddField( _aliasMa, MailAccess.OwnerID )
+                .AddField( _aliasMa, MailAccess.UserObjectID )
                 .WithTerm( _aliasMa, MailAccess.AccessType, OperationType.Equal, accessType )
-                .WithOneOfTerm( _aliasMa, MailAccess.OwnerId, users )
+                .WithOneOfTerm( _aliasMa, MailAccess.OwnerID, users )
                 ;
 
             Dictionary<int, List<int>> data = new Dictionary<int, List<int>>();
@@ -672,9 +670,9 @@ namespace SelroLia.DOCs.Server.Mail
         internal static List<int> GetAccountAccessUsers( DatabaseGateway database, int accountId )
         {
             var query = SelectQueryBuilder.Create( SystemTables.MailAccess, _aliasMa, database )
-                .AddField( _aliasMa, MailAccess.UserObjectId )
+                .AddField( _aliasMa, MailAccess.UserObjectID )
                 .WithTerm( _aliasMa, MailAccess.AccessType, OperationType.Equal, 0 )
-                .WithTerm( _aliasMa, MailAccess.AccountId, OperationType.Equal, accountId )
+                .WithTerm( _aliasMa, MailAccess.AccountID, OperationType.Equal, accountId )
                 ;
 
             var allUserObjectIds = new List<int>();
@@ -772,17 +770,17 @@ namespace SelroLia.DOCs.Server.Mail
         {
             switch ( access1 )
             {
-                case MailMessagesAccess.FullControll:
+                case MailMessagesAccess.All:
                     return access1;
-                case MailMessagesAccess.ReadOnly:
-                    if ( access2 == MailMessagesAccess.Deny )
-                        return MailMessagesAccess.ReadOnly;
+                case MailMessagesAccess.Read:
+                    if ( access2 == MailMessagesAccess.Forbidden )
+                        return MailMessagesAccess.Read;
                     return access2;
-                case MailMessagesAccess.ReadSource:
-                    if ( access2 == MailMessagesAccess.FullControll )
-                        return MailMessagesAccess.FullControll;
+                case MailMessagesAccess.ReadReply:
+                    if ( access2 == MailMessagesAccess.All )
+                        return MailMessagesAccess.All;
                     return access1;
-                case MailMessagesAccess.Deny:
+                case MailMessagesAccess.Forbidden:
                     return access2;
                 default:
                     throw new NotImplementedException( "Merge Messages Access" );
@@ -796,17 +794,17 @@ namespace SelroLia.DOCs.Server.Mail
         {
             switch ( access1 )
             {
-                case MailTasksAccess.FullControll:
+                case MailTasksAccess.All:
                     return access1;
-                case MailTasksAccess.ReadOnly:
-                    if ( access2 == MailTasksAccess.Deny )
-                        return MailTasksAccess.ReadOnly;
+                case MailTasksAccess.Read:
+                    if ( access2 == MailTasksAccess.Forbidden )
+                        return MailTasksAccess.Read;
                     return access2;
-                case MailTasksAccess.ReadSource:
-                    if ( access2 == MailTasksAccess.FullControll )
-                        return MailTasksAccess.FullControll;
+                case MailTasksAccess.ReadExecute:
+                    if ( access2 == MailTasksAccess.All )
+                        return MailTasksAccess.All;
                     return access1;
-                case MailTasksAccess.Deny:
+                case MailTasksAccess.Forbidden:
                     return access2;
                 default:
                     throw new NotImplementedException( "Merge Tasks Access" );
@@ -817,7 +815,7 @@ namespace SelroLia.DOCs.Server.Mail
         {
             // Whether to insert or update depends on ExistsTableRow for the key, not on Key.Id
             // alone.
-            var isNew = !ExistsTableRow( account.Key, SystemTables.MailAccounts, MailAccounts.Id, MailAccounts.Guid );
+            var isNew = !ExistsTableRow( account.Key, SystemTables.MailAccounts, MailAccounts.PK, MailAccounts.Guid );
 
             FieldValuesQueryBuilder saveAccount;
             if ( isNew )
@@ -835,16 +833,16 @@ namespace SelroLia.DOCs.Server.Mail
             else
             {
                 saveAccount = UpdateQueryBuilder.Create( SystemTables.MailAccounts, Database );
-                saveAccount.Where.AddTerm( MailAccounts.Id, OperationType.Equal, account.Key.Id );
+                saveAccount.Where.AddTerm( MailAccounts.PK, OperationType.Equal, account.Key.Id );
             }
 
             saveAccount.SetFieldValue( MailAccounts.Name, saveAccount.Escape( account.Name ) );
             saveAccount.SetFieldValue( MailAccounts.Email, saveAccount.Escape( account.Email ) );
             saveAccount.SetFieldValue( MailAccounts.UserName, saveAccount.Escape( account.UserName ) );
-            saveAccount.SetFieldValue( MailAccounts.UserId, account.UserID );
+            saveAccount.SetFieldValue( MailAccounts.UserID, account.UserID );
             saveAccount.SetFieldValue( MailAccounts.Settings, saveAccount.Escape( account.Settings.Serialize() ) );
             // A ParentID of 0 is stored as NULL, and GetAccounts reads NULL back as no parent.
-            saveAccount.SetFieldValue( MailAccounts.Parent, account.ParentID == 0 ? Database.ValuesManager.NullValueString : account.ParentID.ToString() );
+            saveAccount.SetFieldValue( MailAccounts.ParentID, account.ParentID == 0 ? Database.ValuesManager.NullValueString : account.ParentID.ToString() );
 
             using ( new DatabaseSession( Database ) )
             {
@@ -877,14 +875,14 @@ namespace SelroLia.DOCs.Server.Mail
         /// </summary>
         public bool DeleteAccount( GuidKey accountKey, bool isFilesDataOnDisk, string folderPath )
         {
-            if ( !ExistsTableRow( accountKey, SystemTables.MailAccounts, MailAccounts.Id, MailAccounts.Guid ) )
+            if ( !ExistsTableRow( accountKey, SystemTables.MailAccounts, MailAccounts.PK, MailAccounts.Guid ) )
                 return false;
 
             List<int> folderIds = new List<int>();
 
             var mailFolderSelect = SelectQueryBuilder.Create( SystemTables.MailAccounts, _aliasA, Database )
-                .AddField( _aliasA, MailAccounts.Id )
-                .WithTerm( _aliasA, MailFolders.Parent, OperationType.Equal, accountKey.Id )
+                .AddField( _aliasA, MailAccounts.PK )
+                .WithTerm( _aliasA, MailFolders.ParentID, OperationType.Equal, accountKey.Id )
                 ;
 
             using ( DatabaseSession session = new DatabaseSession( Database ) )
@@ -904,7 +902,7 @@ namespace SelroLia.DOCs.Server.Mail
                     FillDeleteAccountDependences( batch, folderId, isFilesDataOnDisk, folderPath );
 
                     DeleteQueryBuilder mailAccountsQuery = DeleteQueryBuilder.Create( SystemTables.MailAccounts, Database );
-                    mailAccountsQuery.Where.AddTerm( MailAccounts.Id, OperationType.Equal, folderId );
+                    mailAccountsQuery.Where.AddTerm( MailAccounts.PK, OperationType.Equal, folderId );
                     batch.AddQuery( mailAccountsQuery );
                 }
 
@@ -921,29 +919,29 @@ namespace SelroLia.DOCs.Server.Mail
         private void FillDeleteAccountDependences( Batch batch, int accountId, bool isFilesDataOnDisk, string folderPath )
         {
             var subQueryFolders = SelectQueryBuilder.Create( SystemTables.MailFolders, Database )
-                .AddField( MailFolders.Id )
-                .WithTerm( MailFolders.AccountId, OperationType.Equal, accountId )
+                .AddField( MailFolders.PK )
+                .WithTerm( MailFolders.AccountID, OperationType.Equal, accountId )
                 ;
 
             var subQueryUserParam = SelectQueryBuilder.Create( SystemTables.MailMessageUserParams, Database )
                 .AddField( MailMessageUserParams.RecordId )
-                .WithOneOfTerm( MailMessageUserParams.FolderId, subQueryFolders )
+                .WithOneOfTerm( MailMessageUserParams.FolderID, subQueryFolders )
                 ;
 
             var subQueryOutbox = SelectQueryBuilder.Create( SystemTables.MailFolders, Database )
-                .AddField( MailFolders.Id )
+                .AddField( MailFolders.PK )
                 .WithTerm( MailFolders.Guid, OperationType.Equal, Database.Escape( SelroLia.DOCs.Common.Mail.MailFolders.Outbox ) )
                 .First()
                 ;
             var subQueryOutboxUserParams = SelectQueryBuilder.Create( SystemTables.MailMessageUserParams, Database )
                 .AddField( MailMessageUserParams.RecordId )
-                .WithOneOfTerm( MailMessageUserParams.FolderId, subQueryOutbox )
+                .WithOneOfTerm( MailMessageUserParams.FolderID, subQueryOutbox )
                 ;
 
             // Selects attachments with OwnerType 0 that are owned by message records in the
             // account's folders or in the Outbox folder.
             var deleteAttachmentsSelect = SelectQueryBuilder.Create( SystemTables.MailAttachments, Database )
-                .AddField( MailAttachments.Id )
+                .AddField( MailAttachments.PK )
                 .WithTerm( MailAttachments.OwnerType, OperationType.Equal, 0 );
 
             TermBlock deleteAttachmentsBlock = deleteAttachmentsSelect.Where.AddBlock( LogicalOperatorType.Or );
@@ -972,14 +970,14 @@ namespace SelroLia.DOCs.Server.Mail
                 .DeleteWithRowLock();
 
             TermBlock deleteMailItemsWhere = deleteMailItemsQuery.Where.AddBlock( LogicalOperatorType.Or );
-            deleteMailItemsWhere.AddOneOfTerm( MailItems.Id, subQueryUserParam );
-            deleteMailItemsWhere.AddOneOfTerm( MailItems.Id, subQueryOutboxUserParams );
+            deleteMailItemsWhere.AddOneOfTerm( MailItems.PK, subQueryUserParam );
+            deleteMailItemsWhere.AddOneOfTerm( MailItems.PK, subQueryOutboxUserParams );
             batch.AddQuery( deleteMailItemsQuery );
 
             // Folders are deleted last because the earlier statements find their rows through the
             // ids of this account's folders.
             DeleteQueryBuilder mailFoldersQuery = DeleteQueryBuilder.Create( SystemTables.MailFolders, Database );
-            mailFoldersQuery.Where.AddTerm( MailFolders.AccountId, OperationType.Equal, accountId );
+            mailFoldersQuery.Where.AddTerm( MailFolders.AccountID, OperationType.Equal, accountId );
             batch.AddQuery( mailFoldersQuery );
         }
         #endregion
@@ -1001,14 +999,14 @@ namespace SelroLia.DOCs.Server.Mail
             maxUid = 0;
             SelectQueryBuilder query = SelectQueryBuilder.Create( SystemTables.MailMessageUserParams, _aliasMup, Database )
                 .AddField( MailMessageUserParams.RecordId )
-                .WithTerm( _aliasMup, MailMessageUserParams.FolderId, OperationType.Equal, folderId )
-                .WithOneOfTerm( _aliasMup, MailMessageUserParams.UserId, 0, userId );
+                .WithTerm( _aliasMup, MailMessageUserParams.FolderID, OperationType.Equal, folderId )
+                .WithOneOfTerm( _aliasMup, MailMessageUserParams.UserID, 0, userId );
 
             // Column 0 is Max and column 1 is Min.
             SelectQueryBuilder messagesQuery = SelectQueryBuilder.Create( SystemTables.MailMessageParameters, _aliasMmp, Database )
-                .AddField( SysFunc.Max( Field( _aliasMmp, MailMessageParameters.Uid ) ) )
-                .AddField( SysFunc.Min( Field( _aliasMmp, MailMessageParameters.Uid ) ) )
-                .WithTerm( MailMessageParameters.Uid, OperationType.Greater, 0 )
+                .AddField( SysFunc.Max( Field( _aliasMmp, MailMessageParameters.UID ) ) )
+                .AddField( SysFunc.Min( Field( _aliasMmp, MailMessageParameters.UID ) ) )
+                .WithTerm( MailMessageParameters.UID, OperationType.GreaterThan, 0 )
                 .WithOneOfTerm( MailMessageParameters.RecordId, query );
 
             using ( new DatabaseSession( Database ) )
@@ -1039,8 +1037,8 @@ namespace SelroLia.DOCs.Server.Mail
             AddMessageCountQueries( query, userId );
 
             // Selects folders shared with everyone (PrivateUserId 0) plus the user's own.
-            query.Where.AddOneOfTerm( _aliasF, MailFolders.PrivateUserId, 0, userId );
-            query.Where.AddOneOfTerm( _aliasF, MailFolders.AccountId, accountId );
+            query.Where.AddOneOfTerm( _aliasF, MailFolders.UserID, 0, userId );
+            query.Where.AddOneOfTerm( _aliasF, MailFolders.AccountID, accountId );
 
             if ( folderTypes != null && folderTypes.Count > 0 )
                 query.Where.AddOneOfTerm( _aliasF, MailFolders.Type, folderTypes.Select( f => (int) f ) );
@@ -1110,14 +1108,14 @@ namespace SelroLia.DOCs.Server.Mail
         {
             SelectQueryBuilder messagesCountQuery = SelectQueryBuilder.Create( SystemTables.MailMessageUserParams, _aliasMup, Database )
                 .AddField( SysFunc.Count( Field( _aliasMup, MailMessageUserParams.RecordId ) ) )
-                .WithTerm( _aliasMup, MailMessageUserParams.UserId, OperationType.Equal, userId )
-                .WithTerm( _aliasMup, MailMessageUserParams.FolderId, OperationType.Equal, foldersAlias, MailFolders.Id );
+                .WithTerm( _aliasMup, MailMessageUserParams.UserID, OperationType.Equal, userId )
+                .WithTerm( _aliasMup, MailMessageUserParams.FolderID, OperationType.Equal, foldersAlias, MailFolders.PK );
             query.AddFieldQuery( messagesCountQuery, null );
 
             SelectQueryBuilder unreadQuery = SelectQueryBuilder.Create( SystemTables.MailMessageUserParams, _aliasMup, Database )
                 .AddField( SysFunc.Count( Field( _aliasMup, MailMessageUserParams.RecordId ) ) )
-                .WithTerm( _aliasMup, MailMessageUserParams.UserId, OperationType.Equal, userId )
-                .WithTerm( _aliasMup, MailMessageUserParams.FolderId, OperationType.Equal, foldersAlias, MailFolders.Id )
+                .WithTerm( _aliasMup, MailMessageUserParams.UserID, OperationType.Equal, userId )
+                .WithTerm( _aliasMup, MailMessageUserParams.FolderID, OperationType.Equal, foldersAlias, MailFolders.PK )
                 .WhenIsNull( _aliasMup, MailMessageUserParams.ReadDate );
             query.AddFieldQuery( unreadQuery, null );
         }
@@ -1130,25 +1128,25 @@ namespace SelroLia.DOCs.Server.Mail
         private int GetUnreceivedMessageCount( int userId )
         {
             var unreceivedCountQuery = SelectQueryBuilder.Create( SystemTables.MailItems, Database )
-                .AddField( SysFunc.Count( Field( MailItems.Id ) ) )
+                .AddField( SysFunc.Count( Field( MailItems.PK ) ) )
                 .WithTerm( MailItems.Type, OperationType.Equal, 0 )
-                .WhenIsNotNull( MailItems.SendDate )
+                .WhenIsNotNull( MailItems.SentDate )
                 ;
 
             var subQuery2 = SelectQueryBuilder.Create( SystemTables.MailMessageUsers, Database )
                 .AddField( MailMessageUsers.RecordId )
-                .WithTerm( MailMessageUsers.UserId, OperationType.Equal, userId )
+                .WithTerm( MailMessageUsers.UserID, OperationType.Equal, userId )
                 .WithTerm( MailMessageUsers.Status, OperationType.NotEqual, 0 )
                 .WithTerm( MailMessageUsers.ReceiveDate, OperationType.Equal, 0 );
 
-            unreceivedCountQuery.Where.AddOneOfTerm( MailItems.Id, subQuery2 );
+            unreceivedCountQuery.Where.AddOneOfTerm( MailItems.PK, subQuery2 );
 
             var subQuery3 = SelectQueryBuilder.Create( SystemTables.MailMessageUserParams, Database )
                 .AddField( MailMessageUserParams.RecordId )
                 .WithTerm( MailMessageUserParams.IsIncoming, OperationType.Equal, 0 )
-                .WithTerm( MailMessageUserParams.UserId, OperationType.Equal, userId );
+                .WithTerm( MailMessageUserParams.UserID, OperationType.Equal, userId );
 
-            unreceivedCountQuery.Where.AddOneOfTerm( MailItems.Id, subQuery3 ).Not = true;
+            unreceivedCountQuery.Where.AddOneOfTerm( MailItems.PK, subQuery3 ).Not = true;
 
             return unreceivedCountQuery.ExecuteInt();
         }
@@ -1161,8 +1159,8 @@ namespace SelroLia.DOCs.Server.Mail
         {
             var query = SelectQueryBuilder.Create( SystemTables.MailFolders, _aliasF, Database );
             AddMessageCountQueries( query, userId );
-            query.Where.AddTerm( _aliasF, MailFolders.Id, OperationType.Equal, folderId );
-            query.Where.AddOneOfTerm( _aliasF, MailFolders.PrivateUserId, 0, userId );
+            query.Where.AddTerm( _aliasF, MailFolders.PK, OperationType.Equal, folderId );
+            query.Where.AddOneOfTerm( _aliasF, MailFolders.UserID, 0, userId );
 
             using ( new DatabaseSession( Database ) )
             using ( var reader = query.ExecuteReader() )
@@ -1190,7 +1188,7 @@ namespace SelroLia.DOCs.Server.Mail
 
         public GuidKey SaveFolder( MailFolder folder, int userId )
         {
-            var isNew = !ExistsTableRow( folder.Key, SystemTables.MailFolders, MailFolders.Id, MailFolders.Guid );
+            var isNew = !ExistsTableRow( folder.Key, SystemTables.MailFolders, MailFolders.PK, MailFolders.Guid );
 
             FieldValuesQueryBuilder saveFolder;
             if ( isNew )
@@ -1202,10 +1200,10 @@ namespace SelroLia.DOCs.Server.Mail
                     folder.Key.Guid = Guid.NewGuid();
 
                 saveFolder.SetFieldValue( MailFolders.Guid, saveFolder.Escape( folder.Key.Guid ) );
-                saveFolder.SetFieldValue( MailFolders.AccountId, saveFolder.Escape( folder.AccountId ) );
+                saveFolder.SetFieldValue( MailFolders.AccountID, saveFolder.Escape( folder.AccountId ) );
                 // Task folders are always stored without a parent, and a ParentId of 0 is stored
                 // as NULL.
-                saveFolder.SetFieldValue( MailFolders.Parent,
+                saveFolder.SetFieldValue( MailFolders.ParentID,
                     folder.Type == MailItemType.Task || folder.ParentId == 0 ? Database.ValuesManager.NullValueString : folder.ParentId.ToString() );
                 saveFolder.SetFieldValue( MailFolders.Type, (int) folder.Type );
             }
@@ -1216,22 +1214,22 @@ namespace SelroLia.DOCs.Server.Mail
                     throw new FolderIsSystemException();
 
                 saveFolder = UpdateQueryBuilder.Create( SystemTables.MailFolders, Database );
-                saveFolder.Where.AddTerm( MailFolders.Id, OperationType.Equal, folder.Key.Id );
+                saveFolder.Where.AddTerm( MailFolders.PK, OperationType.Equal, folder.Key.Id );
             }
 
             // Task folders are shared (0) unless marked private, and every other folder is private
             // to userId. Readers select PrivateUserId 0 or the user, so shared task folders are
             // visible to everyone.
             if ( folder.Type == MailItemType.Task )
-                saveFolder.SetFieldValue( MailFolders.PrivateUserId, folder.IsPrivate ? userId : 0 );
+                saveFolder.SetFieldValue( MailFolders.UserID, folder.IsPrivate ? userId : 0 );
             else
-                saveFolder.SetFieldValue( MailFolders.PrivateUserId, userId );
+                saveFolder.SetFieldValue( MailFolders.UserID, userId );
 
             saveFolder.SetFieldValue( MailFolders.Name, saveFolder.Escape( folder.Name ) );
             saveFolder.SetFieldValue( MailFolders.Comment, saveFolder.Escape( folder.Comment ) );
             // LoadShared and TaskFilter only keep their values for task folders. For other types
             // they are reset to 0 and an empty string.
-            saveFolder.SetFieldValue( MailFolders.LoadShared, saveFolder.Escape( ( folder.Type == MailItemType.Task ? folder.LoadSharedTasks : false ) ? 1 : 0 ) );
+            saveFolder.SetFieldValue( MailFolders.LoadSharedTasks, saveFolder.Escape( ( folder.Type == MailItemType.Task ? folder.LoadSharedTasks : false ) ? 1 : 0 ) );
             saveFolder.SetFieldValue( MailFolders.TaskFilter, saveFolder.Escape( folder.Type == MailItemType.Task ? folder.TaskFilter : string.Empty ) );
             SetBinaryFieldValue( saveFolder, MailFolders.Icon, folder.Icon );
 
@@ -1262,8 +1260,8 @@ namespace SelroLia.DOCs.Server.Mail
                 if ( !forceDelete )
                 {
                     var mailFolderSelect = SelectQueryBuilder.Create( Table( _parentsTableName, true ), Database )
-                        .AddField( MailFolders.Id )
-                        .WithTerm( MailFolders.Parent, OperationType.Equal, 0 )
+                        .AddField( MailFolders.PK )
+                        .WithTerm( MailFolders.ParentID, OperationType.Equal, 0 )
                         .WithNoLock()
                         ;
 
@@ -1284,7 +1282,7 @@ namespace SelroLia.DOCs.Server.Mail
                 // its own recursive query attached, because the table exists only inside that
                 // statement.
                 SelectQueryBuilder child = SelectQueryBuilder.Create( Table( _childrenTableName, true ), Database )
-                    .AddField( MailFolders.Id );
+                    .AddField( MailFolders.PK );
 
                 // Sets ReceiveDate to 1 on the user's message rows in the deleted subtree.
                 // GetUnreceivedMessageCount counts rows with ReceiveDate 0, so without this step
@@ -1294,7 +1292,7 @@ namespace SelroLia.DOCs.Server.Mail
 
                 updateMessageUsers.RecursiveQuery = BuildChildFoldersQuery( folderId, updateMessageUsers );
                 updateMessageUsers.SetFieldValue( MailMessageUsers.ReceiveDate, 1 );
-                updateMessageUsers.Where.AddTerm( MailMessageUsers.UserId, OperationType.Equal, userId );
+                updateMessageUsers.Where.AddTerm( MailMessageUsers.UserID, OperationType.Equal, userId );
 
                 // A row qualifies through either group below. The first group is a record in the
                 // subtree with IsIncoming 0 and Status not 0. The second is a record in the
@@ -1317,7 +1315,7 @@ namespace SelroLia.DOCs.Server.Mail
                 // The subtree includes the folder itself, so one delete removes it and all its
                 // descendants.
                 deleteFolderQuery.RecursiveQuery = BuildChildFoldersQuery( folderId, deleteFolderQuery );
-                deleteFolderQuery.Where.AddOneOfTerm( MailFolders.Id, child );
+                deleteFolderQuery.Where.AddOneOfTerm( MailFolders.PK, child );
                 batch.AddQuery( deleteFolderQuery );
 
                 batch.Execute( "DeleteMailFolder" );
@@ -1330,9 +1328,9 @@ namespace SelroLia.DOCs.Server.Mail
         {
             return SelectQueryBuilder.Create( SystemTables.MailMessageUserParams, Database )
                 .AddField( MailMessageUserParams.RecordId )
-                .WithTerm( MailMessageUserParams.UserId, OperationType.Equal, userId )
+                .WithTerm( MailMessageUserParams.UserID, OperationType.Equal, userId )
                 .WithTerm( MailMessageUserParams.IsIncoming, OperationType.Equal, isSender ? 1 : 0 )
-                .WithOneOfTerm( MailMessageUserParams.FolderId, folderIdsSelect );
+                .WithOneOfTerm( MailMessageUserParams.FolderID, folderIdsSelect );
         }
 
         public bool MoveFolder( int folderId, int newParentId )
@@ -1348,20 +1346,20 @@ namespace SelroLia.DOCs.Server.Mail
             // them, the left join fills column 0, meaning the move would put the folder inside its
             // own subtree. No row at all means the new parent does not exist.
             var select = SelectQueryBuilder.Create( Table( _parentsTableName, _aliasNewParent, true ), Database )
-                .AddField( _aliasFolder, MailFolders.Id )
-                .WithTerm( _aliasNewParent, MailFolders.Id, OperationType.Equal, newParentId )
+                .AddField( _aliasFolder, MailFolders.PK )
+                .WithTerm( _aliasNewParent, MailFolders.PK, OperationType.Equal, newParentId )
                 .First()
                 ;
 
             select.RecursiveQuery = BuildParentFoldersQuery( newParentId, select );
-            select.AddTemporaryTableJoin( _parentsTableName, _aliasFolder, JoinType.Left ).On.AddTerm( _aliasFolder, MailFolders.Id, OperationType.Equal, folderId );
+            select.AddTemporaryTableJoin( _parentsTableName, _aliasFolder, JoinType.LeftOuter ).On.AddTerm( _aliasFolder, MailFolders.PK, OperationType.Equal, folderId );
 
             var updateFolder = UpdateQueryBuilder.Create( SystemTables.MailFolders, Database );
-            updateFolder.SetFieldValue( MailFolders.Parent, newParentId );
-            updateFolder.Where.AddTerm( MailFolders.Id, OperationType.Equal, folderId );
+            updateFolder.SetFieldValue( MailFolders.ParentID, newParentId );
+            updateFolder.Where.AddTerm( MailFolders.PK, OperationType.Equal, folderId );
             // Skips the write when the folder already sits under newParentId, so the result is
             // false in that case.
-            updateFolder.Where.AddTerm( MailFolders.Parent, OperationType.NotEqual, newParentId );
+            updateFolder.Where.AddTerm( MailFolders.ParentID, OperationType.NotEqual, newParentId );
 
             // The cycle check and the update share one session, which is committed explicitly
             // after the update.
@@ -1392,25 +1390,25 @@ namespace SelroLia.DOCs.Server.Mail
         private CTEQueryBuilder BuildParentFoldersQuery( int folderId, QueryBuilder owner )
         {
             CTEQueryBuilder query = new CTEQueryBuilder( Table( _parentsTableName, true ), owner );
-            query.AddField( MailFolders.Id );
-            query.AddField( MailFolders.Parent );
+            query.AddField( MailFolders.PK );
+            query.AddField( MailFolders.ParentID );
 
             var anchor = SelectQueryBuilder.Create( SystemTables.MailFolders, Database )
-                .AddField( MailFolders.Id )
-                .AddField( MailFolders.Parent )
-                .WithTerm( MailFolders.Id, OperationType.Equal, folderId );
+                .AddField( MailFolders.PK )
+                .AddField( MailFolders.ParentID )
+                .WithTerm( MailFolders.PK, OperationType.Equal, folderId );
             query.RecursiveUnion.AddSelectQuery( anchor, true );
 
             var recursiveSelect = SelectQueryBuilder.Create( SystemTables.MailFolders, _aliasParent, Database )
-                .AddField( _aliasParent, MailFolders.Id )
-                .AddField( _aliasParent, MailFolders.Parent )
+                .AddField( _aliasParent, MailFolders.PK )
+                .AddField( _aliasParent, MailFolders.ParentID )
                 ;
 
             recursiveSelect
                 .AddTemporaryTableJoin( _parentsTableName, _aliasChild, JoinType.Inner ).On
-                .AddTerm( _aliasChild, MailFolders.Parent, OperationType.Equal, _aliasParent, MailFolders.Id );
+                .AddTerm( _aliasChild, MailFolders.ParentID, OperationType.Equal, _aliasParent, MailFolders.PK );
 
-            recursiveSelect.Where.AddTerm( _aliasChild, MailFolders.Parent, OperationType.Greater, 0 );
+            recursiveSelect.Where.AddTerm( _aliasChild, MailFolders.ParentID, OperationType.GreaterThan, 0 );
             query.RecursiveUnion.AddSelectQuery( recursiveSelect, true );
 
             return query;
@@ -1424,23 +1422,23 @@ namespace SelroLia.DOCs.Server.Mail
         private CTEQueryBuilder BuildChildFoldersQuery( int folderId, QueryBuilder owner )
         {
             CTEQueryBuilder query = new CTEQueryBuilder( Table( _childrenTableName, true ), owner );
-            query.AddField( MailFolders.Id );
-            query.AddField( MailFolders.Parent );
+            query.AddField( MailFolders.PK );
+            query.AddField( MailFolders.ParentID );
 
             var anchor = SelectQueryBuilder.Create( SystemTables.MailFolders, Database )
-                .AddField( MailFolders.Id )
-                .AddField( MailFolders.Parent )
-                .WithTerm( MailFolders.Id, OperationType.Equal, folderId );
+                .AddField( MailFolders.PK )
+                .AddField( MailFolders.ParentID )
+                .WithTerm( MailFolders.PK, OperationType.Equal, folderId );
             query.RecursiveUnion.AddSelectQuery( anchor, true );
 
             var recursiveSelect = SelectQueryBuilder.Create( SystemTables.MailFolders, _aliasChild, Database )
-                .AddField( _aliasChild, MailFolders.Id )
-                .AddField( _aliasChild, MailFolders.Parent )
+                .AddField( _aliasChild, MailFolders.PK )
+                .AddField( _aliasChild, MailFolders.ParentID )
                 ;
 
             recursiveSelect
                 .AddTemporaryTableJoin( _childrenTableName, _aliasParent, JoinType.Inner ).On
-                .AddTerm( _aliasParent, MailFolders.Id, OperationType.Equal, _aliasChild, MailFolders.Parent );
+                .AddTerm( _aliasParent, MailFolders.PK, OperationType.Equal, _aliasChild, MailFolders.ParentID );
             query.RecursiveUnion.AddSelectQuery( recursiveSelect, true );
 
             return query;

@@ -49,9 +49,9 @@ namespace SelroLia.DOCs.Server.Mail
 		/// </summary>
 		public static Join AddJoinXML(ReaderFieldFilterArgs args, JoinType type = JoinType.LeftOuter)
 		{
-			// MTP is the table that holds the extended XML; the subselect is aliased "mtp" and
+			// MailTaskParameters is the table that holds the extended XML; the subselect is aliased "mtp" and
 			// joined back to "m" by PK.
-			var xmlTable = MTP;
+			var xmlTable = MailTaskParameters;
 
 			if (args == null)
 				throw new ArgumentNullException(nameof(args));
@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.Server.Mail
 
 			// Left join by default keeps messages with no extended row, so IS NULL searches can
 			// still match them.
-			var sub = args.Query.AddJoinQuery(subSelect, type: type);
+			var sub = args.Query.AddJoinQuery(subSelect, args.Query.GenerateUniqueAlias("mtp"), type);
 			sub.On.AddTermEquals(sub.Alias, "PK", "m", "PK");
 
 			return sub;
@@ -115,8 +115,8 @@ namespace SelroLia.DOCs.Server.Mail
 
 			// Null and NotNull with no value are special: they test for absence of the XML element
 			// rather than compare a value.
-			var isFindIsNull = args.Value == null && args.SearchTerm.Operation == OperationType.Null;
-			var isFindIsNotNull = args.Value == null && args.SearchTerm.Operation == OperationType.NotNull;
+			var isFindIsNull = args.Value == null && args.SearchTerm.Operation == OperationType.Is;
+			var isFindIsNotNull = args.Value == null && args.SearchTerm.Operation == OperationType.IsNot;
 
 			var fieldXml = sysFunc.CastEmptyStringToXml(subSelect.Field(xmlTableAlias, xmlField));
 			var fieldXmlType = subSelect.Field(xmlTableAlias, xmlFieldType);
@@ -127,11 +127,11 @@ namespace SelroLia.DOCs.Server.Mail
 			// element is missing or empty.
 			var groupTerms = subSelect.Where.AddBlock(isFindIsNull ? LogicalOperatorType.Or : LogicalOperatorType.And);
 			if (isFindIsNull)
-				groupTerms.AddTerm(fieldXml, OperationType.Null, emptyString);
+				groupTerms.AddTerm(fieldXml, OperationType.Is, emptyString);
 			else
 			{
-				groupTerms.AddTerm(fieldXml, OperationType.NotNull, emptyString);
-				groupTerms.AddTerm(fieldXmlType, OperationType.NotNull, emptyString);
+				groupTerms.AddTerm(fieldXml, OperationType.IsNot, emptyString);
+				groupTerms.AddTerm(fieldXmlType, OperationType.IsNot, emptyString);
 			}
 
 			// Length checks run only for value comparisons; applying them to IS NULL searches
@@ -179,12 +179,12 @@ namespace SelroLia.DOCs.Server.Mail
 			if (!isNull)
 			{
 				termOp = OperationType.NotEqual;
-				extraOp = OperationType.NotNull;
+				extraOp = OperationType.IsNot;
 			}
 			else
 			{
 				termOp = OperationType.Equal;
-				extraOp = OperationType.Null;
+				extraOp = OperationType.Is;
 			}
 
 			// Coalescing to the empty string makes a missing element and an empty one compare
@@ -226,8 +226,8 @@ namespace SelroLia.DOCs.Server.Mail
 
 				case DatabaseServerType.Oracle:
 					subSelect
-						.WithTerm(sysFunc.TextBlobLength(xmlFieldFullName), OperationType.Greater, 1)
-						.WithTerm(sysFunc.TextBlobLength(xmlFieldTypeFullName), OperationType.Greater, 1);
+						.WithTerm(sysFunc.TextBlobLength(xmlFieldFullName), OperationType.GreaterThan, 1)
+						.WithTerm(sysFunc.TextBlobLength(xmlFieldTypeFullName), OperationType.GreaterThan, 1);
 
 					break;
 

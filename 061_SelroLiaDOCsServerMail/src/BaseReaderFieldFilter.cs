@@ -52,9 +52,9 @@ namespace SelroLia.DOCs.Server.Mail
 			// These fields store 0 for "not set", so IS NULL / IS NOT NULL become = 0 / <> 0.
 			if (args.Field.Value == MailTask.FieldNames.Controller || args.Field.Value == MailTask.FieldNames.OnBehalf)
 			{
-				if (args.Value == null && args.SearchTerm.Operation.OneOf(OperationType.Null, OperationType.NotNull))
+				if (args.Value == null && args.SearchTerm.Operation.OneOf(OperationType.Is, OperationType.IsNot))
 				{
-					args.SearchTerm.Operation = args.SearchTerm.Operation == OperationType.Null
+					args.SearchTerm.Operation = args.SearchTerm.Operation == OperationType.Is
 						? OperationType.Equal
 						: OperationType.NotEqual;
 					args.Value = 0;
@@ -63,13 +63,13 @@ namespace SelroLia.DOCs.Server.Mail
 
 			// Contains on a date is done on its string form, so the field is cast and the operand
 			// and args are retyped as String.
-			if (args.FirstOperand.ParameterType == ParameterTypeId.DateTime && args.SearchTerm.Operation.OneOf(OperationType.Contain, OperationType.NotContain))
+			if (args.FirstOperand.ParameterType == ParameterTypeId.DateTime && args.SearchTerm.Operation.OneOf(OperationType.Contains, OperationType.NotContain))
 			{
 				args.FirstOperand.Alias = string.Empty;
 				args.FirstOperand.Field = args.Query.SysFunc
 				                                   .CastDateTimeToString(args.FirstOperand.Field);
-				args.FirstOperand.ParameterType = ParameterTypeId.String;
-				args.ParameterType = ParameterTypeId.String;
+				args.FirstOperand.ParameterType = ParameterTypeId.NVarChar;
+				args.ParameterType = ParameterTypeId.NVarChar;
 			}
 
 			// Between and NotBetween expect args.Value to be an IEnumerable and are built as a
@@ -114,7 +114,7 @@ namespace SelroLia.DOCs.Server.Mail
 				mask = "%" + mask + "%";
 			}
 
-			groupTerms.AddTerm(_tableAliasForGetItemId, nameField, OperationType.Contain, subSelect.Escape(mask));
+			groupTerms.AddTerm(_tableAliasForGetItemId, nameField, OperationType.Contains, subSelect.Escape(mask));
 
 			var tmpItem = subSelect.ExecuteTypedList<ID_Guid>(new List<string>(2) {"s_ObjectID", "s_Guid"});
 			// A no-match result becomes one (0, Guid.Empty) entry, so callers build a term that
@@ -159,7 +159,7 @@ namespace SelroLia.DOCs.Server.Mail
 			{
 
 				subSelect.Where.AddOneOfTerm(_tableAliasForGetItemId, subSubTermIdIsInt ? SystemFields.Id.EnumToString() : nameField, 
-					names, subSubTermIdIsInt ? ParameterTypeId.Integer : ParameterTypeId.String);
+					names, subSubTermIdIsInt ? ParameterTypeId.Int : ParameterTypeId.NVarChar);
 			}
 			else
 			{
@@ -177,7 +177,7 @@ namespace SelroLia.DOCs.Server.Mail
 						name = "%" + name + "%";
 					}
 
-					groupTerms.AddTerm(_tableAliasForGetItemId, nameField, OperationType.Contain, subSelect.Escape(name));
+					groupTerms.AddTerm(_tableAliasForGetItemId, nameField, OperationType.Contains, subSelect.Escape(name));
 				}
 			}
 
@@ -219,7 +219,7 @@ namespace SelroLia.DOCs.Server.Mail
 			var field = sysFunc.CastToString(subSelect.Field(_tableAliasForGetItemId, nameField));
 			if (!like)
 			{
-				subSelect.WithTerm(field, OperationType.Equal, subSelect.Escape(name, ParameterTypeId.String));
+				subSelect.WithTerm(field, OperationType.Equal, subSelect.Escape(name, ParameterTypeId.NVarChar));
 			}
 			else
 			{
@@ -233,7 +233,7 @@ namespace SelroLia.DOCs.Server.Mail
 					caption = sysFunc.PrepareOperandForLike(caption, false, true, true);
 				}
 
-				subSelect.WithTerm(field, OperationType.Contain, subSelect.Escape(caption));
+				subSelect.WithTerm(field, OperationType.Contains, subSelect.Escape(caption));
 			}
 
 			return subSelect.ExecuteScalar<Guid>();

@@ -10,7 +10,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.Server.Mail.Cache;
 
 namespace SelroLia.DOCs.Server.Mail
@@ -39,12 +39,12 @@ namespace SelroLia.DOCs.Server.Mail
 				throw new ArgumentNullException(nameof(args));
 
 			SelectQueryBuilder subQuery = SelectQueryBuilder.Create(SystemTables.MailItemCategories, MailCache.Aliases[SystemTables.MailItemCategories], args.Database);
-			subQuery.AddField(MailItemCategories.MailTaskUserId);
+			subQuery.AddField(MailItemCategories.MailItemUserID);
 
 			// OneOf/NotOneOf means "has all listed categories": the inner query keeps users whose
 			// count of matching category rows is at least the number of listed ids. A value that
 			// is not enumerable gives an empty list.
-			if ((args.SearchTerm.Operation == OperationType.OneOf) || (args.SearchTerm.Operation == OperationType.NotOneOf))
+			if ((args.SearchTerm.Operation == OperationType.IsOneOf) || (args.SearchTerm.Operation == OperationType.IsNotOneOf))
 			{
 				List<int> categoriesIds = new List<int>();
 				if (args.Value != null && args.Value is IEnumerable)
@@ -57,35 +57,35 @@ namespace SelroLia.DOCs.Server.Mail
 				}
 
 				SelectQueryBuilder innerQuery = SelectQueryBuilder.Create(SystemTables.MailItemCategories, args.Database);
-				innerQuery.AddField(MailItemCategories.MailTaskUserId);
+				innerQuery.AddField(MailItemCategories.MailItemUserID);
 
-				innerQuery.Where.AddOneOfTerm(innerQuery.Field(MailItemCategories.MailCategoryId), categoriesIds, false, false, true);
-				innerQuery.AddGroup(MailItemCategories.MailTaskUserId);
+				innerQuery.Where.AddOneOfTerm(innerQuery.Field(MailItemCategories.CategoryID), categoriesIds, false, false, true);
+				innerQuery.AddGroup(MailItemCategories.MailItemUserID);
 				// With ids 3 and 7, a user needs at least 2 matching rows; an empty list needs 0,
 				// so any user with a category row passes.
 				innerQuery.Having.AddTerm(innerQuery.SysFunc.Count("*"), ">=", innerQuery.Escape(categoriesIds.Count));
 
 				// Negation is applied to the membership test, so NotOneOf keeps users lacking at
 				// least one listed category.
-				subQuery.Where.AddOneOfTerm(MailCache.Aliases[SystemTables.MailTaskUsers], MailTaskUsers.MailTaskUserId, innerQuery).Not = args.SearchTerm.Operation == OperationType.NotOneOf;
+				subQuery.Where.AddOneOfTerm(MailCache.Aliases[SystemTables.MailTaskUsers], MailTaskUsers.PK, innerQuery).Not = args.SearchTerm.Operation == OperationType.IsNotOneOf;
 			}
 			else if ((args.SearchTerm.Operation == OperationType.Equal) || (args.SearchTerm.Operation == OperationType.NotEqual))
 			{
 				SelectQueryBuilder innerQuery = SelectQueryBuilder.Create(SystemTables.MailItemCategories, args.Database);
-				innerQuery.AddField(MailItemCategories.MailTaskUserId);
+				innerQuery.AddField(MailItemCategories.MailItemUserID);
 
 				// Equal means exactly one category row and it is the given one: MIN equals the
 				// value and COUNT equals 1.
-				innerQuery.AddGroup(MailItemCategories.MailTaskUserId);
+				innerQuery.AddGroup(MailItemCategories.MailItemUserID);
 				innerQuery.Having.AddTerm(
-					innerQuery.SysFunc.Min(args.Database.Naming.GetFieldName(MailItemCategories.MailCategoryId)), 
+					innerQuery.SysFunc.Min(args.Database.Naming.GetFieldName(MailItemCategories.CategoryID)), 
 					"=", 
 					ValuesToEscapedConverter.Escape(innerQuery, args.Value, true));
-				innerQuery.Having.AddTerm(innerQuery.SysFunc.Count(args.Database.Naming.GetFieldName(MailItemCategories.MailCategoryId)), "=", innerQuery.Escape(1));
+				innerQuery.Having.AddTerm(innerQuery.SysFunc.Count(args.Database.Naming.GetFieldName(MailItemCategories.CategoryID)), "=", innerQuery.Escape(1));
 
-				subQuery.Where.AddOneOfTerm(MailCache.Aliases[SystemTables.MailTaskUsers], MailTaskUsers.MailTaskUserId, innerQuery).Not = args.SearchTerm.Operation == OperationType.NotEqual;
+				subQuery.Where.AddOneOfTerm(MailCache.Aliases[SystemTables.MailTaskUsers], MailTaskUsers.PK, innerQuery).Not = args.SearchTerm.Operation == OperationType.NotEqual;
 			}
-			else if ((args.SearchTerm.Operation == OperationType.Contains) || (args.SearchTerm.Operation == OperationType.NotContains))
+			else if ((args.SearchTerm.Operation == OperationType.Contains) || (args.SearchTerm.Operation == OperationType.NotContain))
 			{
 				List<string> values = new List<string>();
 				if (args.Value != null && args.Value is IEnumerable)
@@ -99,9 +99,9 @@ namespace SelroLia.DOCs.Server.Mail
 				// Contains matches when any category name contains any of the given strings; the
 				// name conditions are an OR block in the join condition.
 				SelectQueryBuilder innerQuery = SelectQueryBuilder.Create(SystemTables.MailItemCategories, "mic", args.Database);
-				innerQuery.AddField(MailItemCategories.MailTaskUserId);
-				Join join = innerQuery.AddJoin(SystemTables.MailCategories, "mc", JoinType.InnerJoin, false);
-				join.On.AddTerm(innerQuery.Field<MailItemCategories>("mic", MailItemCategories.MailCategoryId), "=", innerQuery.Field<MailCategories>("mc", MailCategories.MailCategoryId));
+				innerQuery.AddField(MailItemCategories.MailItemUserID);
+				Join join = innerQuery.AddJoin(SystemTables.MailCategories, "mc", JoinType.Inner, false);
+				join.On.AddTerm(innerQuery.Field<MailItemCategories>("mic", MailItemCategories.CategoryID), "=", innerQuery.Field<MailCategories>("mc", MailCategories.PK));
 				TermBlock subBlock = join.On.AddBlock(LogicalOperatorType.Or, "", "");
 				
 				foreach (string value in values)
@@ -111,19 +111,19 @@ namespace SelroLia.DOCs.Server.Mail
 					subBlock.AddTerm(innerQuery.Field<MailCategories>("mc", MailCategories.Name), "LIKE", innerQuery.Escape(string.Format("%{0}%", value)));
 				}
 
-				subQuery.Where.AddOneOfTerm(MailCache.Aliases[SystemTables.MailTaskUsers], MailTaskUsers.MailTaskUserId, innerQuery).Not = args.SearchTerm.Operation == OperationType.NotContains;
+				subQuery.Where.AddOneOfTerm(MailCache.Aliases[SystemTables.MailTaskUsers], MailTaskUsers.PK, innerQuery).Not = args.SearchTerm.Operation == OperationType.NotContain;
 			}
 			else
 			{
 				subQuery.Where.AddTerm(MailCache.Aliases[SystemTables.MailItemCategories], 
-					MailItemCategories.MailCategoryId, 
-					args.Database.GetOperation(args.SearchTerm.Operation, ParameterTypeId.Integer, null),
+					MailItemCategories.CategoryID, 
+					args.Database.GetOperation(args.SearchTerm.Operation, ParameterTypeId.Int, null),
 					args.Query.Escape(args.Value, args.ParameterType));
 			}
 
 			// Every branch ends in the same outer filter: the user id must be among those from the
 			// subquery.
-			args.TermBlock.AddOneOfTerm(MailCache.Aliases[SystemTables.MailTaskUsers], MailTaskUsers.MailTaskUserId, subQuery);
+			args.TermBlock.AddOneOfTerm(MailCache.Aliases[SystemTables.MailTaskUsers], MailTaskUsers.PK, subQuery);
 
 			return true;
 		}

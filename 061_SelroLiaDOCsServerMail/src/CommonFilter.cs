@@ -7,7 +7,7 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.Server.Mail.Cache;
 
 namespace SelroLia.DOCs.Server.Mail
@@ -50,23 +50,23 @@ namespace SelroLia.DOCs.Server.Mail
 			if (args.Field.Value == MailItem.FieldNames.ReadDate)
 				args.FirstOperand = new OperandField(args.Query.Field<MailTaskUsers>(MailTaskUsers.ReadDate), MailCache.Aliases[SystemTables.MailTaskUsers], ParameterTypeId.DateTime);
 			else if (args.Field.Value == MailItem.FieldNames.ReceivedDate)
-				args.FirstOperand = new OperandField(args.Query.Field<MailTaskUsers>(MailTaskUsers.ReceiveDate), MailCache.Aliases[SystemTables.MailTaskUsers], ParameterTypeId.DateTime);
+				args.FirstOperand = new OperandField(args.Query.Field<MailTaskUsers>(MailTaskUsers.ReceivedDate), MailCache.Aliases[SystemTables.MailTaskUsers], ParameterTypeId.DateTime);
 			else if (args.Field.Value == MailItem.FieldNames.Owner)
-				args.FirstOperand = new OperandField(args.Query.Field<MailTaskUsers>(MailTaskUsers.OwnerId), MailCache.Aliases[SystemTables.MailTaskUsers], ParameterTypeId.Integer);
+				args.FirstOperand = new OperandField(args.Query.Field<MailTaskUsers>(MailTaskUsers.UserID), MailCache.Aliases[SystemTables.MailTaskUsers], ParameterTypeId.Int);
 			else if (args.Field.Value == MailItem.FieldNames.From)
-				args.FirstOperand = new OperandField(args.Query.Field<MailTaskParameters>(MailTaskParameters.FromId), MailCache.Aliases[SystemTables.MailTaskParameters], ParameterTypeId.Integer);
+				args.FirstOperand = new OperandField(args.Query.Field<MailTaskParameters>(MailTaskParameters.SenderID), MailCache.Aliases[SystemTables.MailTaskParameters], ParameterTypeId.Int);
 			else if (args.Field.Value == MailTask.FieldNames.CheckDate)
 				args.FirstOperand = new OperandField(args.Query.Field<MailTaskParameters>(MailTaskParameters.CheckDate), MailCache.Aliases[SystemTables.MailTaskParameters], ParameterTypeId.DateTime);
 			else if (args.Field.Value == MailTask.FieldNames.EndDate)
 				args.FirstOperand = new OperandField(args.Query.Field<MailTaskParameters>(MailTaskParameters.EndDate), MailCache.Aliases[SystemTables.MailTaskParameters], ParameterTypeId.DateTime);
 			else if (args.Field.Value == MailTask.FieldNames.OnBehalf)
-				args.FirstOperand = new OperandField(args.Query.Field<MailTaskParameters>(MailTaskParameters.OnBehalfId), MailCache.Aliases[SystemTables.MailTaskParameters], ParameterTypeId.Integer);
+				args.FirstOperand = new OperandField(args.Query.Field<MailTaskParameters>(MailTaskParameters.OnBehalfID), MailCache.Aliases[SystemTables.MailTaskParameters], ParameterTypeId.Int);
 			else if (args.Field.Value == MailTask.FieldNames.StartDate)
 				args.FirstOperand = new OperandField(args.Query.Field<MailTaskParameters>(MailTaskParameters.StartDate), MailCache.Aliases[SystemTables.MailTaskParameters], ParameterTypeId.DateTime);
 			else if (args.Field.Value == MailTask.FieldNames.Priority)
-				args.FirstOperand = new OperandField(args.Query.Field<MailTaskParameters>(MailTaskParameters.Priority), MailCache.Aliases[SystemTables.MailTaskParameters], ParameterTypeId.Integer);
+				args.FirstOperand = new OperandField(args.Query.Field<MailTaskParameters>(MailTaskParameters.Priority), MailCache.Aliases[SystemTables.MailTaskParameters], ParameterTypeId.Int);
 			else if (args.Field.Value == MailTask.FieldNames.Controller)
-				args.FirstOperand = new OperandField(args.Query.Field<MailTaskParameters>(MailTaskParameters.ControllerId), MailCache.Aliases[SystemTables.MailTaskParameters], ParameterTypeId.Integer);
+				args.FirstOperand = new OperandField(args.Query.Field<MailTaskParameters>(MailTaskParameters.ControllerID), MailCache.Aliases[SystemTables.MailTaskParameters], ParameterTypeId.Int);
 
 			// A field outside this list leaves FirstOperand as it was before the call.
 			InternalAddFinalTerms(args);

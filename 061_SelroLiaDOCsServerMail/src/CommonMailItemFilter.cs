@@ -8,7 +8,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.Server.Mail.Cache;
 
 namespace SelroLia.DOCs.Server.Mail
@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.Server.Mail
 				bool hasAttachments = bool.Parse(args.Value.ToString());
 
 				if (hasAttachments)
-					args.SearchTerm.Operation = OperationType.Greater;
+					args.SearchTerm.Operation = OperationType.GreaterThan;
 				else
 					args.SearchTerm.Operation = OperationType.Equal;
 
@@ -70,21 +70,21 @@ namespace SelroLia.DOCs.Server.Mail
 			{
 				operand.Alias = string.Empty;
 				operand.Field = func.CastDateTimeToString(operand.Field);
-				operand.ParameterType = ParameterTypeId.String;
-				args.ParameterType = ParameterTypeId.String;
+				operand.ParameterType = ParameterTypeId.NVarChar;
+				args.ParameterType = ParameterTypeId.NVarChar;
 			}
 			args.ParameterType = operand.ParameterType;
 
 			DatabaseGateway database = args.Database;
 			TermBlock termBlock = args.TermBlock;
 			// Only OneOf and NotOneOf take the list path; valueObject has to be enumerable there.
-			bool not = (operation == OperationType.NotOneOf);
+			bool not = (operation == OperationType.IsNotOneOf);
 			ParameterTypeId parameterType = args.ParameterType;
 			string field = operand.Field;
 			string tableAlias = operand.WithAlias ? string.Empty : operand.Alias;
 			object valueObject = args.Value;
 		   
-            if ((operation == OperationType.OneOf) || (not == true))
+            if ((operation == OperationType.IsOneOf) || (not == true))
             {
 				termBlock.AddOneOfTerm(tableAlias, field, (System.Collections.IEnumerable)valueObject, parameterType).Not = not;
 				return true;
@@ -98,7 +98,7 @@ namespace SelroLia.DOCs.Server.Mail
 
 			// Without case-insensitive string support in the database, the database picks the
 			// Contains and NotContains form that ignores case.
-			bool propagateNotToCaseInsensitiveness = ((operation == OperationType.Contains) || (operation == OperationType.NotContains)) && (!database.Features.IsSupported_CaseInsensitiveStrings);
+			bool propagateNotToCaseInsensitiveness = ((operation == OperationType.Contains) || (operation == OperationType.NotContain)) && (!database.Features.IsSupported_CaseInsensitiveStrings);
             string dbOperation = database.GetOperation(operation, parameterType, propagateNotToCaseInsensitiveness);
 			EscapedValue value = query.Escape(valueObject, parameterType);
 			termBlock.AddStringComparison(tableAlias, field, dbOperation, (string)value, true);

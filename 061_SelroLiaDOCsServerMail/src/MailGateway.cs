@@ -15,7 +15,7 @@ using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using Gateway = SelroLia.DOCs.DatabaseObjects.Gateways.Gateway;
 
@@ -84,9 +84,9 @@ namespace SelroLia.DOCs.Server.Mail
         protected virtual SelectQueryBuilder BuildSelectUserItemIdsQuery(int userId)
         {
             SelectQueryBuilder selectUserItemsIds = SelectQueryBuilder.Create(SystemTables.MailItems, Database)
-                .AddField(MailItems.Id)
-                .WithOneOfTerm(MailItems.Id, BuildSelectUserMessageIdsQuery(userId))
-                .WithOneOfTerm(MailItems.Id, BuildSelectUserTasksIdsQuery(userId));
+                .AddField(MailItems.PK)
+                .WithOneOfTerm(MailItems.PK, BuildSelectUserMessageIdsQuery(userId))
+                .WithOneOfTerm(MailItems.PK, BuildSelectUserTasksIdsQuery(userId));
             selectUserItemsIds.Where.LogicalOperator = LogicalOperatorType.Or;
             return selectUserItemsIds;
         }
@@ -94,8 +94,8 @@ namespace SelroLia.DOCs.Server.Mail
         protected SelectQueryBuilder BuildSelectUserMessageIdsQuery(int userId)
         {
             return SelectQueryBuilder.Create(SystemTables.MailMessageUserParams, Database)
-               .AddField(MailMessageUserParams.MessageId)
-               .WithTerm(MailMessageUserParams.UserId, OperationType.Equal, userId)
+               .AddField(MailMessageUserParams.ItemID)
+               .WithTerm(MailMessageUserParams.UserID, OperationType.Equal, userId)
                .Distinct();
         }
 
@@ -103,9 +103,9 @@ namespace SelroLia.DOCs.Server.Mail
         {
             var selectUserTasksIds = SelectQueryBuilder.Create(SystemTables.MailTaskUsers, Database)
                 .SetQueryName("8296AC77-BFD1-427B-AC3D-BF5CC79FC811")
-                .AddField(MailTaskUsers.TaskId);
+                .AddField(MailTaskUsers.ItemID);
             // A userId of 0 or less drops the user filter, so the query returns every task id.
-            return selectUserTasksIds.WithTermIf(userId > 0, MailTaskUsers.UserId, OperationType.Equal, userId).Distinct();
+            return selectUserTasksIds.WithTermIf(userId > 0, MailTaskUsers.UserID, OperationType.Equal, userId).Distinct();
         }
 
         /// <summary>
@@ -114,10 +114,10 @@ namespace SelroLia.DOCs.Server.Mail
         public void AddCategory(int category, List<int> userItemId, MailItemType itemType)
         {
             var existent = SelectQueryBuilder.Create(SystemTables.MailItemCategories, Database)
-                .AddField(MailItemCategories.UserItemId)
-                .WithTerm(MailItemCategories.CategoryId, OperationType.Equal, category)
+                .AddField(MailItemCategories.MailItemUserID)
+                .WithTerm(MailItemCategories.CategoryID, OperationType.Equal, category)
                 .WithTerm(MailItemCategories.ItemType, OperationType.Equal, (int)itemType)
-                .WithOneOfTerm(MailItemCategories.UserItemId, userItemId)
+                .WithOneOfTerm(MailItemCategories.MailItemUserID, userItemId)
                 .Get<HashSet<int>>(true);
 
             var batch = new Batch(Database);
@@ -127,9 +127,9 @@ namespace SelroLia.DOCs.Server.Mail
                 if (!existent.Contains(id))
                 {
                     var itemCategoryQuery = InsertQueryBuilder.Create(SystemTables.MailItemCategories, Database)
-                        .SetFieldValue(MailItemCategories.CategoryId, category)
+                        .SetFieldValue(MailItemCategories.CategoryID, category)
                         .SetFieldValue(MailItemCategories.ItemType, (int)itemType)
-                        .SetFieldValue(MailItemCategories.UserItemId, id);
+                        .SetFieldValue(MailItemCategories.MailItemUserID, id);
 
                     batch.AddQuery(itemCategoryQuery);
                 }
@@ -142,8 +142,8 @@ namespace SelroLia.DOCs.Server.Mail
         {
             DeleteQueryBuilder.Create(SystemTables.MailItemCategories, Database)
                 .WithTerm(MailItemCategories.ItemType, OperationType.Equal, (int)itemType)
-                .WithTerm(MailItemCategories.CategoryId, OperationType.Equal, category)
-                .WithOneOfTerm(MailItemCategories.UserItemId, userItemId)
+                .WithTerm(MailItemCategories.CategoryID, OperationType.Equal, category)
+                .WithOneOfTerm(MailItemCategories.MailItemUserID, userItemId)
                 .ExecuteNonQuery(true);
         }
 
@@ -151,7 +151,7 @@ namespace SelroLia.DOCs.Server.Mail
         {
             DeleteQueryBuilder.Create(SystemTables.MailItemCategories, Database)
                 .WithTerm(MailItemCategories.ItemType, OperationType.Equal, (int)itemType)
-                .WithOneOfTerm(MailItemCategories.UserItemId, userItemId)
+                .WithOneOfTerm(MailItemCategories.MailItemUserID, userItemId)
                 .ExecuteNonQuery(true);
         }
 
@@ -167,7 +167,7 @@ namespace SelroLia.DOCs.Server.Mail
 
             return SelectQueryBuilder.Create(SystemTables.MailItems, Database)
                 .AddField(MailItems.Body)
-                .WithTerm(MailItems.Id, OperationType.Equal, itemId)
+                .WithTerm(MailItems.PK, OperationType.Equal, itemId)
                 .ExecuteScalar<string>(true);
         }
 
@@ -192,8 +192,8 @@ namespace SelroLia.DOCs.Server.Mail
                 AddAccessForAttachmentsQueryToMainQuery(query, accessForAttachmentsQuery);
             }
 
-            Join joinFile = query.AddJoin(SystemTables.MailAttachedFiles, _aliasF, JoinType.LeftJoin);
-            joinFile.On.AddTermEquals(_aliasF, MailAttachedFiles.Id, _aliasA, MailAttachments.AttachmentId);
+            Join joinFile = query.AddJoin(SystemTables.MailAttachedFiles, _aliasF, JoinType.LeftOuter);
+            joinFile.On.AddTermEquals(_aliasF, MailAttachedFiles.PK, _aliasA, MailAttachments.AttachmentID);
             // The type condition sits in ON, not WHERE, so the left join keeps rows of other types
             // with null file columns.
             joinFile.On.AddTermEquals(_aliasA, MailAttachments.AttachmentType, 0);
@@ -209,8 +209,8 @@ namespace SelroLia.DOCs.Server.Mail
             }
             int objectFieldsIndex = AddMailAttachedObjectsFields(query);
 
-            Join joinItems = query.AddJoin(SystemTables.MailItems, _aliasI, JoinType.LeftJoin);
-            joinItems.On.AddTermEquals(_aliasI, MailItems.Id, _aliasA, MailAttachments.AttachmentId);
+            Join joinItems = query.AddJoin(SystemTables.MailItems, _aliasI, JoinType.LeftOuter);
+            joinItems.On.AddTermEquals(_aliasI, MailItems.PK, _aliasA, MailAttachments.AttachmentID);
             joinItems.On.AddTermEquals(_aliasA, MailAttachments.AttachmentType, 2);
             int itemFieldsIndex = query.FieldCount;
             query.AddField(_aliasI, MailItems.Type);
@@ -226,11 +226,11 @@ namespace SelroLia.DOCs.Server.Mail
                 var access = query.Where.AddBlock(LogicalOperatorType.Or, "access");
                 var allowAccess = access.AddBlock(LogicalOperatorType.And);
                 // у объектных вложений может не быть объекта - тогда у них нет доступа
-                allowAccess.AddTerm(_aliasO, MailAttachedObjects.ObjectId, OperationType.IsNotNull, Database.ValuesManager.NullValueString);
+                allowAccess.AddTerm(_aliasO, MailAttachedObjects.ObjectID, OperationType.IsNot, Database.ValuesManager.NullValueString);
                 // если доступ закрыт, то проверяется isAllowed
                 allowAccess.AddTermEquals(_allowedObjectsCteAlias, _fnIsAllow, query.Escape(1));
                 // для вложений, не являющихся объектными, проверка не требуется
-                access.AddTerm(_aliasO, MailAttachedObjects.ObjectId, OperationType.IsNull, Database.ValuesManager.NullValueString);
+                access.AddTerm(_aliasO, MailAttachedObjects.ObjectID, OperationType.Is, Database.ValuesManager.NullValueString);
             }
 
             AddOrderMailAttachmentsPk(query);
@@ -291,9 +291,9 @@ namespace SelroLia.DOCs.Server.Mail
             isNew = true;
             isSent = false;
             var searchItem = SelectQueryBuilder.Create(SystemTables.MailItems, Database)
-                .AddField(MailItems.Id)
+                .AddField(MailItems.PK)
                 .AddField(MailItems.SentDate)
-                .AddKeyTerm(item.Key, MailItems.Id, MailItems.Guid);
+                .AddKeyTerm(item.Key, MailItems.PK, MailItems.Guid);
             using (new DatabaseSession(Database))
             using (DbDataReader reader = searchItem.ExecuteReader())
             {
@@ -329,7 +329,7 @@ namespace SelroLia.DOCs.Server.Mail
 
                 if (!isNewItem)
                 {
-                    getInsertAttachmentInfo.SetFieldValue(MailAttachments.ItemId, item.Key.Id);
+                    getInsertAttachmentInfo.SetFieldValue(MailAttachments.ItemID, item.Key.Id);
                 }
 
                 getInsertAttachmentInfo.SetFieldValue(MailAttachments.ExtendedType, getInsertAttachmentInfo.Escape(attachment.ExtendedType))
@@ -341,10 +341,10 @@ namespace SelroLia.DOCs.Server.Mail
                 // object row is reused.
                 if (attachment.Key.Id > 0)
                 {
-                    getInsertAttachmentInfo.SetFieldValue(MailAttachments.AttachmentId, attachment.Key.Id);
+                    getInsertAttachmentInfo.SetFieldValue(MailAttachments.AttachmentID, attachment.Key.Id);
                     if (isNewItem)
                     {
-                        itemInsert.AddIdentityDependentQuery(getInsertAttachmentInfo, MailAttachments.ItemId);
+                        itemInsert.AddIdentityDependentQuery(getInsertAttachmentInfo, MailAttachments.ItemID);
                     }
                     else
                     {
@@ -362,9 +362,9 @@ namespace SelroLia.DOCs.Server.Mail
                         case AttachmentType.Object:
                             var objectAttachment = (ObjectAttachment)attachment;
                             insertAttachmentInfo = InsertQueryBuilder.Create(SystemTables.MailAttachedObjects, Database);
-                            insertAttachmentInfo.SetFieldValue(MailAttachedObjects.GroupId, objectAttachment.GroupId)
-                                .SetFieldValue(MailAttachedObjects.ClassId, objectAttachment.ClassId)
-                                .SetFieldValue(MailAttachedObjects.ObjectId, objectAttachment.ObjectId)
+                            insertAttachmentInfo.SetFieldValue(MailAttachedObjects.GroupID, objectAttachment.GroupId)
+                                .SetFieldValue(MailAttachedObjects.ClassID, objectAttachment.ClassId)
+                                .SetFieldValue(MailAttachedObjects.ObjectID, objectAttachment.ObjectId)
                                 .SetFieldValue(MailAttachedObjects.GroupName, insertAttachmentInfo.Escape(objectAttachment.GroupName))
                                 .SetFieldValue(MailAttachedObjects.ObjectName, insertAttachmentInfo.Escape(objectAttachment.ObjectName));
                             break;
@@ -389,7 +389,7 @@ namespace SelroLia.DOCs.Server.Mail
                             {
                                 var data = File.ReadAllBytes(temp.FullPath);
                                 insertAttachmentInfo.SetFieldValue(MailAttachedFiles.Size, fileAttachment.Size = data.Length);
-                                insertAttachmentInfo.SetFieldValue(MailAttachedFiles.FileData, insertAttachmentInfo.Escape(data));
+                                insertAttachmentInfo.SetFieldValue(MailAttachedFiles.Data, insertAttachmentInfo.Escape(data));
                             }
                             else
                             {
@@ -405,10 +405,10 @@ namespace SelroLia.DOCs.Server.Mail
                             break;
                         case AttachmentType.MailItem:
                             var mailItemAttachment = (MailItemAttachment)attachment;
-                            getInsertAttachmentInfo.SetFieldValue(MailAttachments.AttachmentId, mailItemAttachment.Key.Id);
+                            getInsertAttachmentInfo.SetFieldValue(MailAttachments.AttachmentID, mailItemAttachment.Key.Id);
                             if (isNewItem)
                             {
-                                itemInsert.AddIdentityDependentQuery(getInsertAttachmentInfo, MailAttachments.ItemId);
+                                itemInsert.AddIdentityDependentQuery(getInsertAttachmentInfo, MailAttachments.ItemID);
                             }
                             else
                             {
@@ -435,10 +435,10 @@ namespace SelroLia.DOCs.Server.Mail
 
                         // Получение объектной и файловой вложенности
                         batchGetInsertAttachmentInfo.Key = attachment.Key;
-                        batchGetInsertAttachmentInfoId = batchGetInsertAttachmentInfo.AddIdentityDependentQuery(getInsertAttachmentInfo, MailAttachments.AttachmentId);
+                        batchGetInsertAttachmentInfoId = batchGetInsertAttachmentInfo.AddIdentityDependentQuery(getInsertAttachmentInfo, MailAttachments.AttachmentID);
                         if (isNewItem)
                         {
-                            batchGetInsertAttachmentInfoId.AddParentIdentityQuery(MailAttachments.ItemId, itemInsert);
+                            batchGetInsertAttachmentInfoId.AddParentIdentityQuery(MailAttachments.ItemID, itemInsert);
                         }
                     }
                 }
@@ -495,12 +495,12 @@ namespace SelroLia.DOCs.Server.Mail
             }
 
             SelectQueryBuilder query = SelectQueryBuilder.Create(SystemTables.MailAttachedFiles, "f", Database)
-                .AddField("f", MailAttachedFiles.FileData)
-                .WithTerm("f", MailAttachedFiles.Id, OperationType.Equal, fileId);
+                .AddField("f", MailAttachedFiles.Data)
+                .WithTerm("f", MailAttachedFiles.PK, OperationType.Equal, fileId);
             // The inner join with type 0 returns data only for a file that is still linked as a
             // file attachment.
-            Join joinAttachments = query.AddJoin(SystemTables.MailAttachments, "a", JoinType.InnerJoin);
-            joinAttachments.On.AddTerm("a", MailAttachments.AttachmentId, OperationType.Equal, "f", MailAttachedFiles.Id);
+            Join joinAttachments = query.AddJoin(SystemTables.MailAttachments, "a", JoinType.Inner);
+            joinAttachments.On.AddTerm("a", MailAttachments.AttachmentID, OperationType.Equal, "f", MailAttachedFiles.PK);
             joinAttachments.On.AddTerm("a", MailAttachments.AttachmentType, OperationType.Equal, 0);
             return query.ExecuteScalar<byte[]>(true);
         }
@@ -516,7 +516,7 @@ namespace SelroLia.DOCs.Server.Mail
             
             var objectAttachmentsDeleteQuery = BuildObjectsDeleteQuery(database);
             var usedFileAttachmentsSelect = BuildUsedMailAttachmentsSelectQuery<MailAttachedFiles>(database, SystemTables.MailAttachedFiles,
-                MailAttachedFiles.Id, AttachmentType.File);
+                MailAttachedFiles.PK, AttachmentType.File);
             var fileAttachmentsDeleteQuery = BuildFilesDeleteQuery(database, usedFileAttachmentsSelect);
             var emptyAttachmentsDeleteQuery = BuildEmptyAttachmentsDeleteQuery(database);
             
@@ -551,17 +551,17 @@ namespace SelroLia.DOCs.Server.Mail
             deleteEmptyAttachments.Where.LogicalOperator = LogicalOperatorType.Or;
 
             TermBlock objectAttachments = deleteEmptyAttachments.Where.AddBlockInversed();
-            var objectAttachmentsExistsQuery = CreateDeleteAttachmentSubquery<MailAttachedObjects>(database, SystemTables.MailAttachedObjects, MailAttachedObjects.Id);
+            var objectAttachmentsExistsQuery = CreateDeleteAttachmentSubquery<MailAttachedObjects>(database, SystemTables.MailAttachedObjects, MailAttachedObjects.PK);
             objectAttachments.AddTerm(MailAttachments.AttachmentType, OperationType.Equal, 1);
             objectAttachments.AddOneOfNotExistsTerm(objectAttachmentsExistsQuery);
 
             TermBlock fileAttachments = deleteEmptyAttachments.Where.AddBlockInversed();
-            var fileAttachmentsExistsQuery = CreateDeleteAttachmentSubquery<MailAttachedFiles>(database, SystemTables.MailAttachedFiles, MailAttachedFiles.Id);
+            var fileAttachmentsExistsQuery = CreateDeleteAttachmentSubquery<MailAttachedFiles>(database, SystemTables.MailAttachedFiles, MailAttachedFiles.PK);
             fileAttachments.AddTerm(MailAttachments.AttachmentType, OperationType.Equal, 0);
             fileAttachments.AddOneOfNotExistsTerm(fileAttachmentsExistsQuery);
 
             TermBlock mailItemAttachments = deleteEmptyAttachments.Where.AddBlockInversed();
-            var mailItemExistsQuery = CreateDeleteAttachmentSubquery<MailItems>(database, SystemTables.MailItems, MailItems.Id);
+            var mailItemExistsQuery = CreateDeleteAttachmentSubquery<MailItems>(database, SystemTables.MailItems, MailItems.PK);
             mailItemAttachments.AddTerm(MailAttachments.AttachmentType, OperationType.Equal, 2);
             mailItemAttachments.AddOneOfNotExistsTerm(mailItemExistsQuery);
 
@@ -577,7 +577,7 @@ namespace SelroLia.DOCs.Server.Mail
         {
             var subquery = SelectQueryBuilder.Create(queryTable, database)
                 .AddValueField(1, string.Empty, true);
-            subquery.Where.AddTermEquals(SystemTables.MailAttachments, MailAttachments.AttachmentId, queryTable, queryColumn);
+            subquery.Where.AddTermEquals(SystemTables.MailAttachments, MailAttachments.AttachmentID, queryTable, queryColumn);
             return subquery;
         }
         
@@ -599,7 +599,7 @@ namespace SelroLia.DOCs.Server.Mail
             var usedAttachmentsSelect = SelectQueryBuilder.Create(SystemTables.MailAttachments, database)
                 .AddValueField(1, string.Empty, true)
                 .WithTerm(SystemTables.MailAttachments, MailAttachments.AttachmentType, OperationType.Equal, (int)attachmentType);
-            usedAttachmentsSelect.Where.AddTermEquals(SystemTables.MailAttachments, MailAttachments.AttachmentId, parentTable, parentFieldName);
+            usedAttachmentsSelect.Where.AddTermEquals(SystemTables.MailAttachments, MailAttachments.AttachmentID, parentTable, parentFieldName);
             return usedAttachmentsSelect;
         }
         
@@ -607,7 +607,7 @@ namespace SelroLia.DOCs.Server.Mail
         {
             var deleteObjects = DeleteQueryBuilder.Create(SystemTables.MailAttachedObjects, database).DeleteWithRowLock();
             var usedObjsSelect = BuildUsedMailAttachmentsSelectQuery<MailAttachedObjects>(database, SystemTables.MailAttachedObjects,
-                MailAttachedObjects.Id, AttachmentType.Object);
+                MailAttachedObjects.PK, AttachmentType.Object);
             deleteObjects.Where.AddOneOfNotExistsTerm(usedObjsSelect);
             return deleteObjects;
         }
@@ -689,7 +689,7 @@ namespace SelroLia.DOCs.Server.Mail
         {
             var updateItemQuery = UpdateQueryBuilder.Create(SystemTables.MailItems, Database)
                 .UpdateWithRowLock()
-                .WithTerm(MailItems.Id, OperationType.Equal, item.Key.Id);
+                .WithTerm(MailItems.PK, OperationType.Equal, item.Key.Id);
             SetItemFieldValues(item, updateItemQuery);
             batch.AddQuery(updateItemQuery);
         }
@@ -702,11 +702,11 @@ namespace SelroLia.DOCs.Server.Mail
         {
             DeleteQueryBuilder deleteAttachmentQuery = DeleteQueryBuilder.Create(SystemTables.MailAttachments, Database)
                 .DeleteWithRowLock()
-                .WithTerm(MailAttachments.ItemId, OperationType.Equal, item.Key.Id);
+                .WithTerm(MailAttachments.ItemID, OperationType.Equal, item.Key.Id);
             batch.AddQuery(deleteAttachmentQuery);
             var updateItemQuery = UpdateQueryBuilder.Create(SystemTables.MailItems, Database)
                 .UpdateWithRowLock()
-                .WithTerm(MailItems.Id, OperationType.Equal, item.Key.Id);
+                .WithTerm(MailItems.PK, OperationType.Equal, item.Key.Id);
             // Attachments with ExtendedType "HtmlImageAttachment" are not counted as visible. For
             // example, 3 attachments, 2 of them such images, give 3 and 1.
             updateItemQuery.SetFieldValue(MailItems.AttachmentCount, item.AttachmentCount = item.Attachments == null ? 0 : item.Attachments.Count)
@@ -733,8 +733,8 @@ namespace SelroLia.DOCs.Server.Mail
                 .SetFieldValue(MailItems.AttachmentCount, item.AttachmentCount = item.Attachments?.Count ?? 0)
                 .SetFieldValue(MailItems.VisibleAttachmentCount, item.VisibleAttachmentCount = item.Attachments == null ? 0 : 
                     item.Attachments.Where(x => x.ExtendedType != "HtmlImageAttachment").Count())
-                .SetFieldValue(MailItems.ParentId, item.ParentId)
-                .SetFieldValue(MailItems.ThreadGuid, query.Escape(item.ThreadGuid));
+                .SetFieldValue(MailItems.ParentID, item.ParentId)
+                .SetFieldValue(MailItems.ThreadGUID, query.Escape(item.ThreadGuid));
         }
 
         /// <summary>
@@ -766,18 +766,18 @@ namespace SelroLia.DOCs.Server.Mail
         {
             SelectQueryBuilder query = SelectQueryBuilder.Create(SystemTables.MailAttachments, "a", Database)
                 .WithNoLock()
-                .AddField("pg", ParameterGroups.Table)
-                .AddField("o", MailAttachedObjects.GroupId)
-                .AddField("o", MailAttachedObjects.ObjectId)
-                .AddField("pg", ParameterGroups.CheckObjectsAccess)
-                .AddField("pg", ParameterGroups.SupportOwner)
-                .WithTerm("a", MailAttachments.ItemId, OperationType.Equal, itemId);
-            query.AddJoin(SystemTables.MailAttachedObjects, "o", JoinType.InnerJoin).JoinWithNoLock().On
-                .AddTerm("o", MailAttachedObjects.Id, OperationType.Equal, "a", MailAttachments.AttachmentId);
-            query.AddJoin(SystemTables.Classes, "cl", JoinType.InnerJoin).JoinWithNoLock().On
-                .AddTerm("cl", Classes.Id, OperationType.Equal, "o", MailAttachedObjects.ClassId);
-            query.AddJoin(SystemTables.ParameterGroups, "pg", JoinType.InnerJoin).JoinWithNoLock().On
-                .AddTerm("pg", ParameterGroups.Id, OperationType.Equal, "cl", Classes.ParameterGroupId);
+                .AddField("pg", ParameterGroups.TableName)
+                .AddField("o", MailAttachedObjects.GroupID)
+                .AddField("o", MailAttachedObjects.ObjectID)
+                .AddField("pg", ParameterGroups.CheckAccess)
+                .AddField("pg", ParameterGroups.SupportsOwner)
+                .WithTerm("a", MailAttachments.ItemID, OperationType.Equal, itemId);
+            query.AddJoin(SystemTables.MailAttachedObjects, "o", JoinType.Inner).JoinWithNoLock().On
+                .AddTerm("o", MailAttachedObjects.PK, OperationType.Equal, "a", MailAttachments.AttachmentID);
+            query.AddJoin(SystemTables.Classes, "cl", JoinType.Inner).JoinWithNoLock().On
+                .AddTerm("cl", Classes.PK, OperationType.Equal, "o", MailAttachedObjects.ClassID);
+            query.AddJoin(SystemTables.ParameterGroups, "pg", JoinType.Inner).JoinWithNoLock().On
+                .AddTerm("pg", ParameterGroups.PK, OperationType.Equal, "cl", Classes.GroupID);
             return query;
         }
 
@@ -795,36 +795,36 @@ namespace SelroLia.DOCs.Server.Mail
                 .WithNoLock()
                 .AddValueField(referenceId, this.Field(_fnRefId), true)
                 .AddField(SelroLia.DOCs.Common.SystemFields.Id)
-                .AddFieldIf(needCheckAccess, this.SysFunc.Min(this.Field(AccessRightsCache.ObjectId)))
-                .AddValueFieldIf(!needCheckAccess, 1, this.Field(AccessRightsCache.ObjectId), true)
+                .AddFieldIf(needCheckAccess, this.SysFunc.Min(this.Field(AccessRightsCache.arc_Enabled)))
+                .AddValueFieldIf(!needCheckAccess, 1, this.Field(AccessRightsCache.arc_Enabled), true)
                 .WithOneOfTerm(SelroLia.DOCs.Common.SystemFields.Id, objectIds);
             queryBuilder.AddGroup(SelroLia.DOCs.Common.SystemFields.Id);
 
             // An inner join, so objects without a matching AccessRightsCache row are absent from
             // the result and count as not allowed.
-            var onBlock = queryBuilder.AddJoin(SelroLia.DOCs.DatabaseObjects.SystemTables.AccessRightsCache, string.Empty, JoinType.InnerJoin).JoinWithNoLock().On;
-            onBlock.AddTerm(AccessRightsCache.ParameterGroupId, OperationType.Equal, referenceId);
+            var onBlock = queryBuilder.AddJoin(SelroLia.DOCs.DatabaseObjects.SystemTables.AccessRightsCache, string.Empty, JoinType.Inner).JoinWithNoLock().On;
+            onBlock.AddTerm(AccessRightsCache.arc_ReferenceID, OperationType.Equal, referenceId);
             var conditionBlock = onBlock.AddBlock(LogicalOperatorType.Or);
             var allowBlock = conditionBlock.AddBlock(LogicalOperatorType.And);
             
             if (needCheckAccess)
             {
-                allowBlock.AddTerm(AccessRightsCache.AllowAccessDays, OperationType.Equal,
-                    queryBuilder.Field(SelroLia.DOCs.Common.SystemFields.AalAccess));
+                allowBlock.AddTerm(AccessRightsCache.arc_s_AccessObjectID, OperationType.Equal,
+                    queryBuilder.Field(SelroLia.DOCs.Common.SystemFields.s_AccessObjectID));
             }
             else
             {
-                allowBlock.AddTerm(AccessRightsCache.AllowAccessDays, OperationType.Equal, 0);
+                allowBlock.AddTerm(AccessRightsCache.arc_s_AccessObjectID, OperationType.Equal, 0);
             }
 
-            allowBlock.AddTerm(AccessRightsCache.DenyAccessDays, OperationType.Equal, 0);
-            allowBlock.AddOneOfTerm(AccessRightsCache.UserId, userIds);
+            allowBlock.AddTerm(AccessRightsCache.arc_s_AuthorID, OperationType.Equal, 0);
+            allowBlock.AddOneOfTerm(AccessRightsCache.arc_UserID, userIds);
 
             if (isSupportOwner)
             {
                 var denyBlock = conditionBlock.AddBlock(LogicalOperatorType.And);
-                denyBlock.AddTerm(AccessRightsCache.AllowAccessDays, OperationType.Equal, 0);
-                denyBlock.AddTerm(AccessRightsCache.DenyAccessDays, OperationType.Equal, userId);
+                denyBlock.AddTerm(AccessRightsCache.arc_s_AccessObjectID, OperationType.Equal, 0);
+                denyBlock.AddTerm(AccessRightsCache.arc_s_AuthorID, OperationType.Equal, userId);
                 denyBlock.AddOneOfTerm(SelroLia.DOCs.Common.SystemFields.Owner, userIds);
             }
             
@@ -848,7 +848,7 @@ namespace SelroLia.DOCs.Server.Mail
             // limited to object attachments (type 1).
             var noAccessTerm = query.Where.AddBlock(LogicalOperatorType.And, "notAllowedObjects");
             var accessedObject = noAccessTerm.AddBlock(LogicalOperatorType.Or);
-            accessedObject.AddTerm(_allowedObjectsCteAlias, _fnObjectId, OperationType.IsNull, Database.ValuesManager.NullValueString);
+            accessedObject.AddTerm(_allowedObjectsCteAlias, _fnObjectId, OperationType.Is, Database.ValuesManager.NullValueString);
             accessedObject.AddTerm(_allowedObjectsCteAlias, _fnIsAllow, OperationType.Equal, 0);
             noAccessTerm.AddTerm(_aliasA, MailAttachments.AttachmentType, OperationType.Equal, 1);
             AddOrderMailAttachmentsPk(query);
@@ -907,7 +907,7 @@ namespace SelroLia.DOCs.Server.Mail
         private SelectQueryBuilder CreateMailAttachmentsSelectQuery(string queryName)
         {
             return SelectQueryBuilder.Create(SystemTables.MailAttachments, _aliasA, Database).SetQueryName(queryName)
-                .AddField(_aliasA, MailAttachments.AttachmentType).AddField(_aliasA, MailAttachments.AttachmentId)
+                .AddField(_aliasA, MailAttachments.AttachmentType).AddField(_aliasA, MailAttachments.AttachmentID)
                 .AddField(_aliasA, MailAttachments.ExtendedType).AddField(_aliasA, MailAttachments.ExtendedData);
         }
 
@@ -926,8 +926,8 @@ namespace SelroLia.DOCs.Server.Mail
 
         private static void AddObjectsJoin(SelectQueryBuilder query)
         {
-            Join joinObjects = query.AddJoin(SystemTables.MailAttachedObjects, _aliasO, JoinType.LeftJoin);
-            joinObjects.On.AddTermEquals(_aliasO, MailAttachedObjects.Id, _aliasA, MailAttachments.AttachmentId);
+            Join joinObjects = query.AddJoin(SystemTables.MailAttachedObjects, _aliasO, JoinType.LeftOuter);
+            joinObjects.On.AddTermEquals(_aliasO, MailAttachedObjects.PK, _aliasA, MailAttachments.AttachmentID);
             joinObjects.On.AddTermEquals(_aliasA, MailAttachments.AttachmentType, 1);
         }
         
@@ -937,9 +937,9 @@ namespace SelroLia.DOCs.Server.Mail
         /// </summary>
         private void AddAccessJoin(SelectQueryBuilder query)
         {
-            var termBlock = query.AddJoin(Table(_allowedObjectsCteTableName, _allowedObjectsCteAlias, true), JoinType.LeftJoin).On;
-            termBlock.AddTermEquals(_allowedObjectsCteAlias, _fnRefId, _aliasO, MailAttachedObjects.GroupId);
-            termBlock.AddTermEquals(_allowedObjectsCteAlias, _fnObjectId, _aliasO, MailAttachedObjects.ObjectId);
+            var termBlock = query.AddJoin(Table(_allowedObjectsCteTableName, _allowedObjectsCteAlias, true), JoinType.LeftOuter).On;
+            termBlock.AddTermEquals(_allowedObjectsCteAlias, _fnRefId, _aliasO, MailAttachedObjects.GroupID);
+            termBlock.AddTermEquals(_allowedObjectsCteAlias, _fnObjectId, _aliasO, MailAttachedObjects.ObjectID);
         }
         
         /// <summary>
@@ -949,9 +949,9 @@ namespace SelroLia.DOCs.Server.Mail
         private static int AddMailAttachedObjectsFields(SelectQueryBuilder query)
         {
             int objectFieldsIndex = query.FieldCount;
-            query.AddField(_aliasO, MailAttachedObjects.ObjectId);
-            query.AddField(_aliasO, MailAttachedObjects.GroupId);
-            query.AddField(_aliasO, MailAttachedObjects.ClassId);
+            query.AddField(_aliasO, MailAttachedObjects.ObjectID);
+            query.AddField(_aliasO, MailAttachedObjects.GroupID);
+            query.AddField(_aliasO, MailAttachedObjects.ClassID);
             query.AddField(_aliasO, MailAttachedObjects.ObjectName);
             query.AddField(_aliasO, MailAttachedObjects.GroupName);
             return objectFieldsIndex;
@@ -959,12 +959,12 @@ namespace SelroLia.DOCs.Server.Mail
 
         private static void AddItemIdTerm(SelectQueryBuilder query, int itemId)
         {
-            query.Where.AddTerm(_aliasA, MailAttachments.ItemId, OperationType.Equal, itemId);
+            query.Where.AddTerm(_aliasA, MailAttachments.ItemID, OperationType.Equal, itemId);
         }
         
         private static void AddOrderMailAttachmentsPk(SelectQueryBuilder query)
         {
-            query.AddOrder(_aliasA, MailAttachments.Id);
+            query.AddOrder(_aliasA, MailAttachments.PK);
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
 using SelroLia.DOCs.Server.Mail.Cache;
 
@@ -99,17 +99,17 @@ namespace SelroLia.DOCs.Server.Mail
 				query.Offset = Settings.Offset;
 
 			if (Settings.ItemId > 0)
-				query.Where.AddTerm(alias_m, MailItems.Id, TermOperators.Equal, Settings.ItemId);
+				query.Where.AddTerm(alias_m, MailItems.PK, TermOperators.Equal, Settings.ItemId);
 
-			query.Where.AddTerm(alias_m, MailItems.MessageType, TermOperators.Equal, (int)ItemType);
+			query.Where.AddTerm(alias_m, MailItems.Type, TermOperators.Equal, (int)ItemType);
 
 			if (Settings.Object != null)
-				query.Where.AddOneOfTerm(alias_m, MailItems.Id, BuildAttachmentFilterSelect());
+				query.Where.AddOneOfTerm(alias_m, MailItems.PK, BuildAttachmentFilterSelect());
 
 			// Items with the same SentDate are ordered by Id as well, so the order is stable and
 			// paging by Offset neither repeats nor skips rows.
 			query.AddOrder(alias_m, MailItems.SentDate, SortOrder.Descending);
-			query.AddOrder(alias_m, MailItems.Id, SortOrder.Descending);
+			query.AddOrder(alias_m, MailItems.PK, SortOrder.Descending);
 
 			// The user filter goes into its own block under the main Where, so the fixed type, id
 			// and attachment terms always apply alongside it.
@@ -151,7 +151,7 @@ namespace SelroLia.DOCs.Server.Mail
 				var strValue = String.Empty;
 				var isListValues = false;
 
-				var parameterType = ParameterTypeId.String;
+				var parameterType = ParameterTypeId.NVarChar;
 				var listOperands = term.Second as ValueListOperand;
 				// Like and NotLike are treated as list terms only when the operand is a value
 				// list; InList and NotInList require a list and throw otherwise.
@@ -178,30 +178,30 @@ namespace SelroLia.DOCs.Server.Mail
 					// Comparing with null becomes an IsNull or IsNotNull test, because an SQL
 					// equality with NULL never matches.
 					case OperationType.Equal when operandValue.Value == null:
-						term.Operation = OperationType.IsNull;
+						term.Operation = OperationType.Is;
 						break;
 					case OperationType.NotEqual when operandValue.Value == null:
-						term.Operation = OperationType.IsNotNull;
+						term.Operation = OperationType.IsNot;
 						break;
 					case OperationType.Like:        // %%[<val...>]%
 					case OperationType.NotLike:     // %%[<val...>]%
 						operandValue.Value = (DynamicData)SysFunc.PrepareOperandForLike(strValue, left: false, right: true, end: true);
-						parameterType = ParameterTypeId.String;
+						parameterType = ParameterTypeId.NVarChar;
 						break;
-					case OperationType.IsEmpty:
-					case OperationType.IsNotEmpty:
-						parameterType = ParameterTypeId.String;
+					case OperationType.Is:
+					case OperationType.IsNot:
+						parameterType = ParameterTypeId.NVarChar;
 						break;
 					case OperationType.StartsWith:     // <val...>%
 						operandValue.Value = (DynamicData)SysFunc.PrepareOperandForLike(strValue, left: false, right: false, end: true);
-						parameterType = ParameterTypeId.String;
+						parameterType = ParameterTypeId.NVarChar;
 						break;
 					case OperationType.EndsWith:       // %[<val...>]
 						operandValue.Value = (DynamicData)SysFunc.PrepareOperandForLike(strValue, left: false, right: true, end: false);
-						parameterType = ParameterTypeId.String;
+						parameterType = ParameterTypeId.NVarChar;
 						break;
-					case OperationType.IsNull:
-					case OperationType.IsNotNull:
+					case OperationType.Is:
+					case OperationType.IsNot:
 						operandValue.Value = null;
 						break;
 					default:
@@ -290,7 +290,7 @@ namespace SelroLia.DOCs.Server.Mail
 
 			if (operand == MailItem.FieldNames.GlobalId)
 			{
-				return new OperandField(Field(MailCache.Aliases[SystemTables.MailItems], MailItems.Id), MailCache.Aliases[SystemTables.MailItems], ParameterTypeId.Int32);
+				return new OperandField(Field(MailCache.Aliases[SystemTables.MailItems], MailItems.PK), MailCache.Aliases[SystemTables.MailItems], ParameterTypeId.Int);
 			}
 
 			if (operand == MailItem.FieldNames.SentDate)
@@ -300,12 +300,12 @@ namespace SelroLia.DOCs.Server.Mail
 
 			if (operand == MailItem.FieldNames.Subject)
 			{
-				return new OperandField(Field(MailCache.Aliases[SystemTables.MailItems], MailItems.Subject), MailCache.Aliases[SystemTables.MailItems], ParameterTypeId.String);
+				return new OperandField(Field(MailCache.Aliases[SystemTables.MailItems], MailItems.Subject), MailCache.Aliases[SystemTables.MailItems], ParameterTypeId.NVarChar);
 			}
 
 			if (operand == MailItem.FieldNames.HasAttachments)
 			{
-				return new OperandField(Field(MailCache.Aliases[SystemTables.MailItems], MailItems.HasAttachments), MailCache.Aliases[SystemTables.MailItems], ParameterTypeId.Int32);
+				return new OperandField(Field(MailCache.Aliases[SystemTables.MailItems], MailItems.HasAttachments), MailCache.Aliases[SystemTables.MailItems], ParameterTypeId.Int);
 			}
 
 			return null;
@@ -331,13 +331,13 @@ namespace SelroLia.DOCs.Server.Mail
 
 			// поля
 			var query = SelectQueryBuilder.Create(SystemTables.MailItems, alias_m, database)
-				.AddField(alias_m, MailItems.Id)
+				.AddField(alias_m, MailItems.PK)
 				.AddField(tableMailItems_Alias, SystemFields.SystemId, "UserID")
 				.AddField(tableMailItems_Alias, Users.Name);
 
 			// объединения
-			var joinMTU = query.AddJoin(TableName_CopyToJoinMTU, tableMTU_Alias, JoinType.Left).JoinWithNoLock();
-			joinMTU.On.AddTerm(tableMTU_Alias, MailTaskUsers.MailMessageId, TermOperators.Equal, alias_m, MailItems.Id);
+			var joinMTU = query.AddJoin(TableName_CopyToJoinMTU, tableMTU_Alias, JoinType.LeftOuter).JoinWithNoLock();
+			joinMTU.On.AddTerm(tableMTU_Alias, MailTaskUsers.ItemID, TermOperators.Equal, alias_m, MailItems.PK);
 
 			// For the MailTaskUsers table, only rows whose RecipientSelectionKind has flag 2 set
 			// are joined; a subclass that overrides the table name skips this check.
@@ -349,8 +349,8 @@ namespace SelroLia.DOCs.Server.Mail
 			}
 
 			var joinUsers = query.AddJoin("Users", tableMailItems_Alias).JoinWithNoLock();
-			joinUsers.On.AddTerm(tableMailItems_Alias, SystemFields.SystemId, TermOperators.Equal, tableMTU_Alias, MailTaskUsers.UserId);
-			joinUsers.On.AddTerm(tableMTU_Alias, MailTaskUsers.MailMessageId, TermOperators.Equal, alias_m, MailItems.Id);       // and mtu_to.MailMessageId=m.Id
+			joinUsers.On.AddTerm(tableMailItems_Alias, SystemFields.SystemId, TermOperators.Equal, tableMTU_Alias, MailTaskUsers.UserID);
+			joinUsers.On.AddTerm(tableMTU_Alias, MailTaskUsers.ItemID, TermOperators.Equal, alias_m, MailItems.PK);       // and mtu_to.MailMessageId=m.Id
 			// Only Users rows of Kind 1 are joined.
 			joinUsers.On.AddTerm(tableMailItems_Alias, SystemFields.Kind, TermOperators.Equal, query.Escape(1));
 
@@ -362,9 +362,9 @@ namespace SelroLia.DOCs.Server.Mail
 			}
 
 			// условия
-			query.Where.AddOneOfTerm(alias_m, MailItems.Id, m_ids);		//where m.ID in (ids)
+			query.Where.AddOneOfTerm(alias_m, MailItems.PK, m_ids);		//where m.ID in (ids)
 
-			query.AddOrder(alias_m, MailItems.Id);
+			query.AddOrder(alias_m, MailItems.PK);
 
 			return query;
 		}
@@ -391,21 +391,21 @@ namespace SelroLia.DOCs.Server.Mail
 
 			// поля
 			var query = SelectQueryBuilder.Create(SystemTables.MailItems, alias_m, database).SetQueryName("DB3C71D6-E73E-48D8-8FE9-82D6AC95B683")
-				.AddField(alias_m, MailItems.Id, "m_PK")
+				.AddField(alias_m, MailItems.PK, "m_PK")
 				.AddField(tableJoin_Categories, MailCategories.PK)
 				.AddField(tableJoin_Categories, MailCategories.Guid)
-				.AddField(tableJoin_Categories, MailCategories.UserId)
+				.AddField(tableJoin_Categories, MailCategories.UserID)
 				.AddField(tableJoin_Categories, MailCategories.Name)
 				.AddField(tableJoin_Categories, MailCategories.Color);
 
 			// объединения
-			query.AddJoin(TableName_CopyToJoinMTU, tableMTU_Alias, JoinType.Left).JoinWithNoLock().On.AddTerm(tableMTU_Alias, MailTaskUsers.MailMessageId, TermOperators.Equal, alias_m, MailItems.Id);
+			query.AddJoin(TableName_CopyToJoinMTU, tableMTU_Alias, JoinType.LeftOuter).JoinWithNoLock().On.AddTerm(tableMTU_Alias, MailTaskUsers.ItemID, TermOperators.Equal, alias_m, MailItems.PK);
 
 			// Categories are matched by both item id and MessageKind, so messages and tasks that
 			// share an id do not pick up each other's categories.
 			query.AddJoin(SystemTables.MailItemCategories, tableJoin_ItemCategories).On
-						.AddTerm(tableJoin_ItemCategories, MailItemCategories.Guid, TermOperators.Equal, tableMTU_Alias, MailItems.Id)
-						.AddTerm(tableJoin_ItemCategories, MailItemCategories.MessageKind, TermOperators.Equal, query.Escape((int)ItemType));
+						.AddTerm(tableJoin_ItemCategories, MailItemCategories.Guid, TermOperators.Equal, tableMTU_Alias, MailItems.PK)
+						.AddTerm(tableJoin_ItemCategories, MailItemCategories.ItemType, TermOperators.Equal, query.Escape((int)ItemType));
 			query.AddJoin(SystemTables.MailCategories, tableJoin_Categories).On
 						.AddTerm(tableJoin_Categories, MailCategories.PK, TermOperators.Equal, tableJoin_ItemCategories, MailItemCategories.CategoryGuid);
 
@@ -413,15 +413,15 @@ namespace SelroLia.DOCs.Server.Mail
 			// on which table the overridable name points to.
 			if (TableName_CopyToJoinMTU == SystemTables.MailTaskUsers.ToString())
 			{
-				query.Where.AddTerm(tableMTU_Alias, MailTaskUsers.UserId, TermOperators.Equal, query.Escape(GetCurrentUserId()));  // and mtu_to.UserId = {ид тек пользователя}
+				query.Where.AddTerm(tableMTU_Alias, MailTaskUsers.UserID, TermOperators.Equal, query.Escape(GetCurrentUserId()));  // and mtu_to.UserId = {ид тек пользователя}
 			}
 			else
 			{
-				query.Where.AddTerm(tableMTU_Alias, MailMessageUserParams.UserId, TermOperators.Equal, query.Escape(GetCurrentUserId()));  // and mtu_to.UserId = {ид тек пользователя}
+				query.Where.AddTerm(tableMTU_Alias, MailMessageUserParams.UserID, TermOperators.Equal, query.Escape(GetCurrentUserId()));  // and mtu_to.UserId = {ид тек пользователя}
 			}
 
-			query.Where.AddOneOfTerm(alias_m, MailItems.Id, m_ids);
-			query.AddOrder(alias_m, MailItems.Id);
+			query.Where.AddOneOfTerm(alias_m, MailItems.PK, m_ids);
+			query.AddOrder(alias_m, MailItems.PK);
 
 			return query;
 		}
@@ -445,7 +445,7 @@ namespace SelroLia.DOCs.Server.Mail
 			// Only attached-object attachments are matched, which is type 1 here.
 			query.Where.AddTerm(alias_a, MailAttachments.AttachedObjectType, TermOperators.Equal, 1);
 			query.Where.AddTerm(alias_o, MailAttachedObjects.ObjectType, TermOperators.Equal, Settings.Object.ReferenceId);
-			query.Where.AddTerm(alias_o, MailAttachedObjects.ObjectId, TermOperators.Equal, Settings.Object.ObjectId);
+			query.Where.AddTerm(alias_o, MailAttachedObjects.ObjectID, TermOperators.Equal, Settings.Object.ObjectId);
 
 			return query;
 		}
@@ -591,7 +591,7 @@ namespace SelroLia.DOCs.Server.Mail
 				selectQuery.Where.AddTerm(term, OperationType.NotEqual, selectQuery.Escape(db.ValuesManager.BasicEmptyStringValue));
 				break;
 			case DatabaseServerType.PostgreSql:
-				selectQuery.Where.AddTerm(db.SystemFunctions.TextBlobLength(term), OperationType.Greater, 1);
+				selectQuery.Where.AddTerm(db.SystemFunctions.TextBlobLength(term), OperationType.GreaterThan, 1);
 				break;
 			default:
 				throw new ArgumentException($"serverType = {serverType}");

@@ -16,7 +16,7 @@ using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.Server.Mail.Cache;
 using MailFolderKinds = SelroLia.DOCs.Common.Mail.MailFolders;
@@ -111,9 +111,9 @@ namespace SelroLia.DOCs.Server.Mail
 		        SelectQueryBuilder.Create(SystemTables.MailMessageUserParams, Database)
 		            .Distinct(true)
 		            .AddField(MailMessageUserParams.UserItemId)
-		            .AddField(MailMessageUserParams.MessageId)
-		            .WithTerm(MailMessageUserParams.UserId, OperationType.Equal, userId)
-		            .WithTerm(MailMessageUserParams.FolderId, OperationType.NotEqual, folderId)
+		            .AddField(MailMessageUserParams.ItemID)
+		            .WithTerm(MailMessageUserParams.UserID, OperationType.Equal, userId)
+		            .WithTerm(MailMessageUserParams.FolderID, OperationType.NotEqual, folderId)
 		            .WithOneOfTerm(MailMessageUserParams.UserItemId, userMessageIds.Select(t => t.Item1));
 
             using (new DatabaseSession(Database))
@@ -132,7 +132,7 @@ namespace SelroLia.DOCs.Server.Mail
 		                UpdateQueryBuilder parametersQuery =
 		                    UpdateQueryBuilder.Create(SystemTables.MailMessageParameters, Database)
 		                        .UpdateWithRowLock();
-		                parametersQuery.SetFieldValue(MailMessageParameters.Uid, ids.Item2);
+		                parametersQuery.SetFieldValue(MailMessageParameters.UID, ids.Item2);
 		                parametersQuery.Where.AddTerm(MailMessageParameters.DataId, OperationType.Equal, messageId);
 		                batch.AddQuery(parametersQuery);
 
@@ -140,7 +140,7 @@ namespace SelroLia.DOCs.Server.Mail
 		                    UpdateQueryBuilder.Create(SystemTables.MailItems, Database)
 		                        .UpdateWithRowLock();
 		                itemQuery.SetFieldValue(MailItems.LastModifier, itemQuery.Escape(DateTime.Now));
-		                itemQuery.Where.AddTerm(MailItems.Key, OperationType.Equal, messageId);
+		                itemQuery.Where.AddTerm(MailItems.PK, OperationType.Equal, messageId);
 		                batch.AddQuery(itemQuery);
 		            }
                 }
@@ -149,16 +149,16 @@ namespace SelroLia.DOCs.Server.Mail
 		    UpdateQueryBuilder updateQuery =
 		        UpdateQueryBuilder.Create(SystemTables.MailMessageUserParams, Database)
 		            .UpdateWithRowLock();
-		    updateQuery.SetFieldValue(MailMessageUserParams.FolderId, folderId);
-		    updateQuery.Where.AddTerm(MailMessageUserParams.UserId, OperationType.Equal, userId);
-		    updateQuery.Where.AddTerm(MailMessageUserParams.FolderId, OperationType.NotEqual, folderId);
+		    updateQuery.SetFieldValue(MailMessageUserParams.FolderID, folderId);
+		    updateQuery.Where.AddTerm(MailMessageUserParams.UserID, OperationType.Equal, userId);
+		    updateQuery.Where.AddTerm(MailMessageUserParams.FolderID, OperationType.NotEqual, folderId);
 		    updateQuery.Where.AddOneOfTerm(MailMessageUserParams.UserItemId, userMessageIds.Select(t => t.Item1));
 		    batch.AddQuery(updateQuery);
 
             SelectQueryBuilder folderQuery =
                 SelectQueryBuilder.Create(SystemTables.MailFolders, Database)
-                    .AddField(MailFolders.Key)
-                    .WithTerm(MailFolders.Key, OperationType.Equal, folderId)
+                    .AddField(MailFolders.PK)
+                    .WithTerm(MailFolders.PK, OperationType.Equal, folderId)
                     .WithOneOfTerm(MailFolders.Owner, new[] { 0, userId });
 
             using (DatabaseSession session = new DatabaseSession(Database, "MoveMessagesToSentFolder"))
@@ -190,14 +190,14 @@ namespace SelroLia.DOCs.Server.Mail
         {
             SelectQueryBuilder subSelect =
                 SelectQueryBuilder.Create(SystemTables.MailMessageUserParams, Database)
-                    .AddField(MailMessageUserParams.MessageId)
-                    .WithTerm(MailMessageUserParams.FolderId, OperationType.Equal, message.FolderId)
-                    .WithTerm(MailMessageUserParams.UserId, OperationType.Equal, userId);
+                    .AddField(MailMessageUserParams.ItemID)
+                    .WithTerm(MailMessageUserParams.FolderID, OperationType.Equal, message.FolderId)
+                    .WithTerm(MailMessageUserParams.UserID, OperationType.Equal, userId);
 
             return SelectQueryBuilder
                 .Create(SystemTables.MailMessageParameters, "mmp", Database)
-                .WithTerm("mmp", MailMessageParameters.Uid, OperationType.Equal, message.Uid)
-                .WithTerm("mmp", MailMessageParameters.AccountId, OperationType.Equal, message.AccountId)
+                .WithTerm("mmp", MailMessageParameters.UID, OperationType.Equal, message.Uid)
+                .WithTerm("mmp", MailMessageParameters.AccountID, OperationType.Equal, message.AccountId)
                 .WithOneOfTerm("mmp", MailMessageParameters.DataId, subSelect)
                 .AddField("mmp", MailMessageParameters.DataId, true)
                 .ExecuteInt(true);
@@ -254,7 +254,7 @@ namespace SelroLia.DOCs.Server.Mail
             // already in this user's folder is found rather than inserted again.
             if (message.Uid > 0)
             {
-                if (!ExistsTableRow(message.AccountId, SystemTables.MailAccounts, MailAccounts.Key, MailAccounts.Id))
+                if (!ExistsTableRow(message.AccountId, SystemTables.MailAccounts, MailAccounts.PK, MailAccounts.PK))
                 {
                     throw new AccountsGateway.AccountNotFoundException();
                 }
@@ -285,20 +285,20 @@ namespace SelroLia.DOCs.Server.Mail
                 InsertQueryBuilder parametersQuery = InsertQueryBuilder.Create(SystemTables.MailMessageParameters, Database);
                 parametersQuery.SetFieldValue(MailMessageParameters.InternetAddress,
                     parametersQuery.Escape(message.Addresses == null ? string.Empty : message.Addresses.Serialize()));
-                parametersQuery.SetFieldValue(MailMessageParameters.Uid, parametersQuery.Escape(message.Uid));
-                parametersQuery.SetFieldValue(MailMessageParameters.AccountId, parametersQuery.Escape(message.AccountId));
+                parametersQuery.SetFieldValue(MailMessageParameters.UID, parametersQuery.Escape(message.Uid));
+                parametersQuery.SetFieldValue(MailMessageParameters.AccountID, parametersQuery.Escape(message.AccountId));
                 itemKey.AddIdentityDependentQuery(parametersQuery, MailMessageParameters.DataId);
 
                 InsertQueryBuilder userQuery = InsertQueryBuilder.Create(SystemTables.MailMessageUserParams, Database);
                 userQuery.ReturnIdentity = true;
-                userQuery.SetFieldValue(MailMessageUserParams.UserId, userId);
+                userQuery.SetFieldValue(MailMessageUserParams.UserID, userId);
                 // AddressType 0 marks the user's copy as received and 1 as sent.
                 // BuildSelectMessageIdsQuery filters on the same values.
                 userQuery.SetFieldValue(MailMessageUserParams.AddressType, incoming ? 0 : 1);
-                userQuery.SetFieldValue(MailMessageUserParams.FolderId, message.FolderId);
+                userQuery.SetFieldValue(MailMessageUserParams.FolderID, message.FolderId);
                 userQuery.SetFieldValue(MailMessageUserParams.ReceivedDate, userQuery.Escape(message.ReceivedDate.Value));
                 userQuery.SetFieldValue(MailMessageUserParams.ReadDate, message.ReadDate.HasValue ? (string)userQuery.Escape(message.ReadDate.Value) : Database.ValuesManager.NullValueString);
-                userItemKey = itemKey.AddIdentityDependentQuery(userQuery, MailMessageUserParams.MessageId);
+                userItemKey = itemKey.AddIdentityDependentQuery(userQuery, MailMessageUserParams.ItemID);
 		    }
 		    else
 		    {
@@ -316,8 +316,8 @@ namespace SelroLia.DOCs.Server.Mail
 		                UpdateQueryBuilder.Create(SystemTables.MailMessageParameters, Database)
 		                    .UpdateWithRowLock();
 		            parametersQuery.SetFieldValue(MailMessageParameters.InternetAddress, parametersQuery.Escape(message.Addresses == null ? string.Empty : message.Addresses.Serialize()));
-		            parametersQuery.SetFieldValue(MailMessageParameters.Uid, parametersQuery.Escape(message.Uid));
-		            parametersQuery.SetFieldValue(MailMessageParameters.AccountId, parametersQuery.Escape(message.AccountId));
+		            parametersQuery.SetFieldValue(MailMessageParameters.UID, parametersQuery.Escape(message.Uid));
+		            parametersQuery.SetFieldValue(MailMessageParameters.AccountID, parametersQuery.Escape(message.AccountId));
 		            parametersQuery.Where.AddTerm(MailMessageParameters.DataId, OperationType.Equal, message.Key.Id);
 		            batch.AddQuery(parametersQuery);
 		        }
@@ -325,9 +325,9 @@ namespace SelroLia.DOCs.Server.Mail
 			    UpdateQueryBuilder userQuery =
 			        UpdateQueryBuilder.Create(SystemTables.MailMessageUserParams, Database)
 					    .UpdateWithRowLock();
-			    userQuery.SetFieldValue(MailMessageUserParams.FolderId, message.FolderId);
-			    userQuery.Where.AddTerm(MailMessageUserParams.MessageId, OperationType.Equal, messageId);
-			    userQuery.Where.AddTerm(MailMessageUserParams.UserId, OperationType.Equal, userId);
+			    userQuery.SetFieldValue(MailMessageUserParams.FolderID, message.FolderId);
+			    userQuery.Where.AddTerm(MailMessageUserParams.ItemID, OperationType.Equal, messageId);
+			    userQuery.Where.AddTerm(MailMessageUserParams.UserID, OperationType.Equal, userId);
 			    batch.AddQuery(userQuery);
 
                 // Recipients and attachments are replaced, not merged. The existing rows are
@@ -335,7 +335,7 @@ namespace SelroLia.DOCs.Server.Mail
                 DeleteQueryBuilder deleteUsersQuery =
                     DeleteQueryBuilder.Create(SystemTables.MailMessageUsers, Database)
                         .DeleteWithRowLock();
-                deleteUsersQuery.Where.AddTerm(MailMessageUsers.MessageId, OperationType.Equal, message.Key.Id);
+                deleteUsersQuery.Where.AddTerm(MailMessageUsers.ItemID, OperationType.Equal, message.Key.Id);
                 batch.AddQuery(deleteUsersQuery);
                 
                 DeleteQueryBuilder deleteAttachmentsQuery =
@@ -371,18 +371,18 @@ namespace SelroLia.DOCs.Server.Mail
 
 		                InsertQueryBuilder insertQuery = InsertQueryBuilder.Create(SystemTables.MailMessageUsers, Database);
 		                insertQuery.SetFieldValue(MailMessageUsers.Address, insertQuery.Escape(item.Name, 255));
-		                insertQuery.SetFieldValue(MailMessageUsers.UserId, item.UserId);
+		                insertQuery.SetFieldValue(MailMessageUsers.UserID, item.UserId);
 		                insertQuery.SetFieldValue(MailMessageUsers.Type, (int) item.Type);
 		                 
 		                // A new message has no id until the batch runs, so its address rows take
 		                // the MailItems identity.
 		                if (itemKey != null)
 		                {
-		                    itemKey.AddIdentityDependentQuery(insertQuery, MailMessageUsers.MessageId);
+		                    itemKey.AddIdentityDependentQuery(insertQuery, MailMessageUsers.ItemID);
 		                }
 		                else
 		                {
-		                    insertQuery.SetFieldValue(MailMessageUsers.MessageId, message.Key.Id);
+		                    insertQuery.SetFieldValue(MailMessageUsers.ItemID, message.Key.Id);
                             batch.AddQuery(insertQuery);
 		                }
 		            }
@@ -492,13 +492,13 @@ namespace SelroLia.DOCs.Server.Mail
 
                     InsertQueryBuilder userQuery = InsertQueryBuilder.Create(SystemTables.MailMessageUserParams, Database);
                     userQuery.ReturnIdentity = true;
-                    userQuery.SetFieldValue(MailMessageUserParams.UserId, ownerId);
+                    userQuery.SetFieldValue(MailMessageUserParams.UserID, ownerId);
                     userQuery.SetFieldValue(MailMessageUserParams.AddressType, 1);
-                    userQuery.SetFieldValue(MailMessageUserParams.FolderId, message.FolderId);
+                    userQuery.SetFieldValue(MailMessageUserParams.FolderID, message.FolderId);
                     userQuery.SetFieldValue(MailMessageUserParams.ReceivedDate, userQuery.Escape(message.ReceivedDate.Value));
                     // The owner's copy is stored as sent (AddressType 1).
                     userQuery.SetFieldValue(MailMessageUserParams.ReadDate, userQuery.Escape(message.ReadDate.Value));
-                    userItemKey = itemKey.AddIdentityDependentQuery(userQuery, MailMessageUserParams.MessageId);
+                    userItemKey = itemKey.AddIdentityDependentQuery(userQuery, MailMessageUserParams.ItemID);
                 }
                 else
                 {
@@ -521,7 +521,7 @@ namespace SelroLia.DOCs.Server.Mail
                         UpdateQueryBuilder query =
                             UpdateQueryBuilder.Create(SystemTables.MailMessageUserParams, Database)
                                 .UpdateWithRowLock();
-                        query.SetFieldValue(MailMessageUserParams.FolderId, message.FolderId);
+                        query.SetFieldValue(MailMessageUserParams.FolderID, message.FolderId);
 
                         query.Where.AddTerm(MailMessageUserParams.UserItemId, OperationType.Equal, message.UserItemId);
 
@@ -532,7 +532,7 @@ namespace SelroLia.DOCs.Server.Mail
                         DeleteQueryBuilder.Create(SystemTables.MailMessageUsers, Database)
                             .DeleteWithRowLock();
 
-                    deleteQuery.Where.AddTerm(MailMessageUsers.MessageId, OperationType.Equal, message.Key.Id);
+                    deleteQuery.Where.AddTerm(MailMessageUsers.ItemID, OperationType.Equal, message.Key.Id);
 
                     batch.AddQuery(deleteQuery);
 
@@ -572,17 +572,17 @@ namespace SelroLia.DOCs.Server.Mail
 
                             InsertQueryBuilder insertQuery = InsertQueryBuilder.Create(SystemTables.MailMessageUsers, Database);
                             insertQuery.SetFieldValue(MailMessageUsers.Address, insertQuery.Escape(item.Name, 255));
-                            insertQuery.SetFieldValue(MailMessageUsers.UserId, item.UserId);
+                            insertQuery.SetFieldValue(MailMessageUsers.UserID, item.UserId);
                             insertQuery.SetFieldValue(MailMessageUsers.Type, (int)item.Type);
                        
 
                             if (isNew)
                             {
-                                itemKey.AddIdentityDependentQuery(insertQuery, MailMessageUsers.MessageId);
+                                itemKey.AddIdentityDependentQuery(insertQuery, MailMessageUsers.ItemID);
                             }
                             else
                             {
-                                insertQuery.SetFieldValue(MailMessageUsers.MessageId, message.Key.Id);
+                                insertQuery.SetFieldValue(MailMessageUsers.ItemID, message.Key.Id);
                                 batch.AddQuery(insertQuery);
                             }
                         }
@@ -743,22 +743,22 @@ namespace SelroLia.DOCs.Server.Mail
             Batch batch = new Batch(Database);
 
             SelectQueryBuilder selectQuery = SelectQueryBuilder.Create(SystemTables.MailMessageUserParams, "mup", Database);
-            selectQuery.AddJoin(SystemTables.MailMessageParameters, "mmp").On.AddTerm("mup", MailMessageUserParams.MessageId, OperationType.Equal, "mmp", MailMessageParameters.DataId);
+            selectQuery.AddJoin(SystemTables.MailMessageParameters, "mmp").On.AddTerm("mup", MailMessageUserParams.ItemID, OperationType.Equal, "mmp", MailMessageParameters.DataId);
             selectQuery.AddField("mup", MailMessageUserParams.UserItemId, true);
-            selectQuery.Where.AddTerm("mup", MailMessageUserParams.FolderId, OperationType.Equal, folderId);
-            selectQuery.Where.AddOneOfTerm("mmp", MailMessageParameters.Uid, unreadUids);
+            selectQuery.Where.AddTerm("mup", MailMessageUserParams.FolderID, OperationType.Equal, folderId);
+            selectQuery.Where.AddOneOfTerm("mmp", MailMessageParameters.UID, unreadUids);
 
             SelectQueryBuilder selectQuery2 = SelectQueryBuilder.Create(SystemTables.MailMessageUserParams, "mup", Database);
-            selectQuery2.AddJoin(SystemTables.MailMessageParameters, "mmp").On.AddTerm("mup", MailMessageUserParams.MessageId, OperationType.Equal, "mmp", MailMessageParameters.DataId);
+            selectQuery2.AddJoin(SystemTables.MailMessageParameters, "mmp").On.AddTerm("mup", MailMessageUserParams.ItemID, OperationType.Equal, "mmp", MailMessageParameters.DataId);
             selectQuery2.AddField("mup", MailMessageUserParams.UserItemId, true);
-            selectQuery2.Where.AddTerm("mup", MailMessageUserParams.FolderId, OperationType.Equal, folderId);
-            selectQuery2.Where.AddOneOfTerm("mmp", MailMessageParameters.Uid, unreadUids).Not = true;
+            selectQuery2.Where.AddTerm("mup", MailMessageUserParams.FolderID, OperationType.Equal, folderId);
+            selectQuery2.Where.AddOneOfTerm("mmp", MailMessageParameters.UID, unreadUids).Not = true;
 
             UpdateQueryBuilder updateQuery =
                 UpdateQueryBuilder.Create(SystemTables.MailMessageUserParams, Database)
                     .UpdateWithRowLock();
             updateQuery.SetFieldValue(MailMessageUserParams.ReadDate, Database.ValuesManager.NullValueString);
-            updateQuery.Where.AddTerm(MailMessageUserParams.UserId, OperationType.Equal, userId);
+            updateQuery.Where.AddTerm(MailMessageUserParams.UserID, OperationType.Equal, userId);
             updateQuery.Where.AddOneOfTerm(MailMessageUserParams.UserItemId, selectQuery);
 
             batch.AddQuery(updateQuery);
@@ -767,7 +767,7 @@ namespace SelroLia.DOCs.Server.Mail
                 UpdateQueryBuilder.Create(SystemTables.MailMessageUserParams, Database)
                     .UpdateWithRowLock();
             updateQuery2.SetFieldValue(MailMessageUserParams.ReadDate, updateQuery2.Escape(DateTime.Now));
-            updateQuery2.Where.AddTerm(MailMessageUserParams.UserId, OperationType.Equal, userId);
+            updateQuery2.Where.AddTerm(MailMessageUserParams.UserID, OperationType.Equal, userId);
             updateQuery2.Where.AddOneOfTerm(MailMessageUserParams.UserItemId, selectQuery2);
 
             batch.AddQuery(updateQuery2);
@@ -803,10 +803,10 @@ namespace SelroLia.DOCs.Server.Mail
             Batch batch = new Batch(Database);
 
 			SelectQueryBuilder selectQuery = SelectQueryBuilder.Create(SystemTables.MailMessageUserParams, "mup", Database);
-			selectQuery.AddJoin(SystemTables.MailMessageParameters, "mmp").On.AddTerm("mup", MailMessageUserParams.MessageId, OperationType.Equal, "mmp", MailMessageParameters.DataId);
-			selectQuery.AddField("mmp", MailMessageParameters.Uid, true);
+			selectQuery.AddJoin(SystemTables.MailMessageParameters, "mmp").On.AddTerm("mup", MailMessageUserParams.ItemID, OperationType.Equal, "mmp", MailMessageParameters.DataId);
+			selectQuery.AddField("mmp", MailMessageParameters.UID, true);
 			selectQuery.AddField("mmp", MailMessageParameters.DataId, true);
-			selectQuery.Where.AddTerm("mup", MailMessageUserParams.FolderId, OperationType.Equal, folderId);
+			selectQuery.Where.AddTerm("mup", MailMessageUserParams.FolderID, OperationType.Equal, folderId);
 
 		    List<Tuple<int, int>> notInUid = new List<Tuple<int, int>>();
 		    Dictionary<int, int> uidMessageInfos = new Dictionary<int, int>();
@@ -870,7 +870,7 @@ namespace SelroLia.DOCs.Server.Mail
                     DeleteQueryBuilder delete =
                         DeleteQueryBuilder.Create(SystemTables.MailItems, Database)
                             .DeleteWithRowLock()
-                            .WithOneOfTerm(MailItems.Key, readOnlyList);
+                            .WithOneOfTerm(MailItems.PK, readOnlyList);
 
                     batch.AddQuery(delete);
                 }
@@ -919,7 +919,7 @@ namespace SelroLia.DOCs.Server.Mail
                 // message are flagged, the message counts as unused and is removed in the
                 // background.
                 update.SetFieldValue(MailMessageUsers.Deleted, 1);
-                update.Where.AddTerm(MailMessageUsers.UserId, OperationType.Equal, userId);
+                update.Where.AddTerm(MailMessageUsers.UserID, OperationType.Equal, userId);
 
                 // These blocks pair a MailMessageUsers.Type filter with the messages the user
                 // holds as sender (AddressType 1) or as receiver (AddressType 0). Each side flags
@@ -928,11 +928,11 @@ namespace SelroLia.DOCs.Server.Mail
                 TermBlock termBlock2 = termBlock.AddBlockInversed("");
 
                 termBlock2.AddTerm(MailMessageUsers.Type, OperationType.Equal, 0);
-                termBlock2.AddOneOfTerm(MailMessageUsers.MessageId, BuildSelectMessageIdsQuery(readOnlyList, true, deletedMessagesFolderId, userId));
+                termBlock2.AddOneOfTerm(MailMessageUsers.ItemID, BuildSelectMessageIdsQuery(readOnlyList, true, deletedMessagesFolderId, userId));
 
                 TermBlock termBlock3 = termBlock.AddBlockInversed("");
                 termBlock3.AddTerm(MailMessageUsers.Type, OperationType.NotEqual, 0);
-                termBlock3.AddOneOfTerm(MailMessageUsers.MessageId, BuildSelectMessageIdsQuery(readOnlyList, false, deletedMessagesFolderId, userId));
+                termBlock3.AddOneOfTerm(MailMessageUsers.ItemID, BuildSelectMessageIdsQuery(readOnlyList, false, deletedMessagesFolderId, userId));
 
                 batch.AddQuery(update);
 
@@ -943,11 +943,11 @@ namespace SelroLia.DOCs.Server.Mail
                     DeleteQueryBuilder.Create(SystemTables.MailMessageUserParams, Database)
                         .DeleteWithRowLock();
                 deleteQuery.Where.AddOneOfTerm(MailMessageUserParams.UserItemId, readOnlyList);
-                deleteQuery.Where.AddTerm(MailMessageUserParams.UserId, OperationType.Equal, userId);
+                deleteQuery.Where.AddTerm(MailMessageUserParams.UserID, OperationType.Equal, userId);
 
                 if (deletedMessagesFolderId > 0)
                 {
-                    deleteQuery.Where.AddTerm(MailMessageUserParams.FolderId, OperationType.Equal, deletedMessagesFolderId);
+                    deleteQuery.Where.AddTerm(MailMessageUserParams.FolderID, OperationType.Equal, deletedMessagesFolderId);
                 }
 
                 batch.AddQuery(deleteQuery);
@@ -970,14 +970,14 @@ namespace SelroLia.DOCs.Server.Mail
         {
             SelectQueryBuilder selectQuery =
                 SelectQueryBuilder.Create(SystemTables.MailMessageUserParams, Database)
-                    .AddField(MailMessageUserParams.MessageId)
+                    .AddField(MailMessageUserParams.ItemID)
                     .WithOneOfTerm(MailMessageUserParams.UserItemId, userMessageIds)
-                    .WithTerm(MailMessageUserParams.UserId, OperationType.Equal, userId)
+                    .WithTerm(MailMessageUserParams.UserID, OperationType.Equal, userId)
                     .WithTerm(MailMessageUserParams.AddressType, OperationType.Equal, sender ? 1 : 0);
 
             if (folderId > 0)
             {
-                selectQuery.WithTerm(MailMessageUserParams.FolderId, OperationType.Equal, folderId);
+                selectQuery.WithTerm(MailMessageUserParams.FolderID, OperationType.Equal, folderId);
             }
 
             return selectQuery;
@@ -996,11 +996,11 @@ namespace SelroLia.DOCs.Server.Mail
                 UpdateQueryBuilder update =
                     UpdateQueryBuilder.Create(SystemTables.MailMessageUserParams, Database)
                         .UpdateWithRowLock();
-                update.SetFieldValue(MailMessageUserParams.FolderId, folderId);
-                update.Where.AddTerm(MailMessageUserParams.UserId, OperationType.Equal, userId);
+                update.SetFieldValue(MailMessageUserParams.FolderID, folderId);
+                update.Where.AddTerm(MailMessageUserParams.UserID, OperationType.Equal, userId);
                 // Rows already in the target folder are excluded, so the count covers only real
                 // moves.
-                update.Where.AddTerm(MailMessageUserParams.FolderId, OperationType.NotEqual, folderId);
+                update.Where.AddTerm(MailMessageUserParams.FolderID, OperationType.NotEqual, folderId);
                 update.Where.AddOneOfTerm(MailMessageUserParams.UserItemId, readOnlyList);
 
                 batch.AddQuery(update);
@@ -1008,8 +1008,8 @@ namespace SelroLia.DOCs.Server.Mail
 
             SelectQueryBuilder folderQuery =
                 SelectQueryBuilder.Create(SystemTables.MailFolders, Database)
-                    .AddField(MailFolders.Key)
-                    .WithTerm(MailFolders.Key, OperationType.Equal, folderId)
+                    .AddField(MailFolders.PK)
+                    .WithTerm(MailFolders.PK, OperationType.Equal, folderId)
                     .WithOneOfTerm(MailFolders.Owner, new [] {0, userId});
 
             using (DatabaseSession session = new DatabaseSession(Database, nameof(MoveMessages)))
@@ -1035,7 +1035,7 @@ namespace SelroLia.DOCs.Server.Mail
 
             // Setting a date touches only unread rows, so existing read dates are kept. Clearing
             // touches only read rows, and the returned count covers only changed rows.
-            OperationType compareType = readDate.HasValue ? OperationType.IsNull : OperationType.IsNotNull;
+            OperationType compareType = readDate.HasValue ? OperationType.Is : OperationType.IsNot;
 
             foreach (IReadOnlyList<int> readOnlyList in userMessageIds.SplitBySegments(500))
             {
@@ -1043,7 +1043,7 @@ namespace SelroLia.DOCs.Server.Mail
                     UpdateQueryBuilder.Create(SystemTables.MailMessageUserParams, Database)
                         .UpdateWithRowLock();
                 update.SetFieldValue(MailMessageUserParams.ReadDate, readDate.HasValue ? (string)update.Escape(readDate.Value) : Database.ValuesManager.NullValueString);
-                update.Where.AddTerm(MailMessageUserParams.UserId, OperationType.Equal, ownerId);
+                update.Where.AddTerm(MailMessageUserParams.UserID, OperationType.Equal, ownerId);
                 update.Where.AddOneOfTerm(MailMessageUserParams.UserItemId, readOnlyList);
                 update.Where.AddTerm(MailMessageUserParams.ReadDate, compareType, Database.ValuesManager.NullValueString);
 
@@ -1119,22 +1119,22 @@ namespace SelroLia.DOCs.Server.Mail
         {
             return DeleteQueryBuilder.Create(SystemTables.MailItems, database)
                 .DeleteWithRowLock()
-                .WithOneOfTerm(MailItems.Key, messagesToDeleteSelect);
+                .WithOneOfTerm(MailItems.PK, messagesToDeleteSelect);
         }
 
         private static SelectQueryBuilder BuildMessagesToDeleteSelectQuery(DatabaseGateway database, SelectQueryBuilder messagesInUseSelect, SelectQueryBuilder messagesAsAttachmentsSelect)
         {
             SelectQueryBuilder selectQuery = SelectQueryBuilder.Create(SystemTables.MailItems, "mi", database)
-                .AddField(MailItems.Key)
+                .AddField(MailItems.PK)
                 .WithTerm(MailItems.Type, OperationType.Equal, 0);
 
-            selectQuery.AddJoinQuery(messagesInUseSelect, "messagesInUseSelect").On.AddTerm(MailMessageUsers.MessageId, OperationType.Equal, selectQuery.Field(MailItems.Key));
-            selectQuery.AddJoinQuery(messagesAsAttachmentsSelect, "messagesAsAttachmentsSelect").On.AddTerm(MailAttachments.Id, OperationType.Equal, selectQuery.Field(MailItems.Key));
+            selectQuery.AddJoinQuery(messagesInUseSelect, "messagesInUseSelect").On.AddTerm(MailMessageUsers.ItemID, OperationType.Equal, selectQuery.Field(MailItems.PK));
+            selectQuery.AddJoinQuery(messagesAsAttachmentsSelect, "messagesAsAttachmentsSelect").On.AddTerm(MailAttachments.PK, OperationType.Equal, selectQuery.Field(MailItems.PK));
 
             // An item is selected only when both joined lookups give null, meaning no undeleted
             // user row and no attachment row.
-            selectQuery.WhenIsNull(selectQuery.Field("messagesInUseSelect", MailMessageUsers.MessageId))
-                .WhenIsNull(selectQuery.Field("messagesAsAttachmentsSelect", MailAttachments.Id));
+            selectQuery.WhenIsNull(selectQuery.Field("messagesInUseSelect", MailMessageUsers.ItemID))
+                .WhenIsNull(selectQuery.Field("messagesAsAttachmentsSelect", MailAttachments.PK));
 
             return selectQuery;
         }
@@ -1142,16 +1142,16 @@ namespace SelroLia.DOCs.Server.Mail
         private static SelectQueryBuilder BuildMessagesAsAttachmentsSelectQuery(DatabaseGateway database)
         {
             return SelectQueryBuilder.Create(SystemTables.MailAttachments, database)
-                .AddField(MailAttachments.Id)
+                .AddField(MailAttachments.PK)
                 .WithTerm(MailAttachments.Type, OperationType.Equal, (int)AttachmentType.Message);
         }
 
         private static SelectQueryBuilder BuildMessagesInUseSelectQuery(DatabaseGateway database)
         {
             SelectQueryBuilder query = SelectQueryBuilder.Create(SystemTables.MailMessageUsers, database)
-                .AddField(MailMessageUsers.MessageId)
+                .AddField(MailMessageUsers.ItemID)
                 .WithTerm(MailMessageUsers.Deleted, OperationType.Equal, 0)
-                .WithTerm(MailMessageUsers.UserId, OperationType.NotEqual, UsersGateway.EvreTroId);
+                .WithTerm(MailMessageUsers.UserID, OperationType.NotEqual, UsersGateway.EvreTroId);
 
             return query;
         }

@@ -9,7 +9,7 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.Server.Mail.Cache;
 
 namespace SelroLia.DOCs.Server.Mail
@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.Server.Mail
 			if (args == null)
 				throw new ArgumentNullException(nameof(args));
 
-			string mailTasksTableAlias = MailCache.Aliases[SystemTables.MailTasks];
+			string mailTasksTableAlias = MailCache.Aliases[SystemTables.MailItems];
 			string mailTaskUsersTableAlias = MailCache.Aliases[SystemTables.MailTaskUsers];
 			string mailTaskParametersTableAlias = MailCache.Aliases[SystemTables.MailTaskParameters];
 
@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.Server.Mail
 			List<int> values = new List<int>();
 			// For any other operation the value becomes a single int, and 0 if it can't be
 			// converted.
-			if (args.SearchTerm.Operation == OperationType.OneOf || args.SearchTerm.Operation == OperationType.NotOneOf)
+			if (args.SearchTerm.Operation == OperationType.IsOneOf || args.SearchTerm.Operation == OperationType.IsNotOneOf)
 			{
 				ICollection collection = args.Value as ICollection;
 				if (collection != null)
@@ -73,19 +73,19 @@ namespace SelroLia.DOCs.Server.Mail
             TermBlock block5 = block1.AddBlock(LogicalOperatorType.And, "", "");
 			
             // Statuses 1, 3, 5, 4 and 7 are checked on the task parameters percentage.
-            block3.AddOneOfTerm(mailTaskUsersTableAlias, MailTaskUsers.StatusId, new List<int>(new int[] { 1, 3, 5, 4, 7 }));
+            block3.AddOneOfTerm(mailTaskUsersTableAlias, MailTaskUsers.Status, new List<int>(new int[] { 1, 3, 5, 4, 7 }));
             // Statuses 2 and 6 are checked on the user's own percentage.
-            block4.AddOneOfTerm(mailTaskUsersTableAlias, MailTaskUsers.StatusId, new List<int>(new int[] { 2, 6 }));
+            block4.AddOneOfTerm(mailTaskUsersTableAlias, MailTaskUsers.Status, new List<int>(new int[] { 2, 6 }));
 
-			if (args.SearchTerm.Operation == OperationType.OneOf || args.SearchTerm.Operation == OperationType.NotOneOf)
+			if (args.SearchTerm.Operation == OperationType.IsOneOf || args.SearchTerm.Operation == OperationType.IsNotOneOf)
 			{
-				block3.AddOneOfTerm(mailTaskParametersTableAlias, MailTaskParameters.PercentOfCompletion.ToString(), (IEnumerable)values, ParameterTypeId.Integer).Not = (args.SearchTerm.Operation == OperationType.NotOneOf);
-                block4.AddOneOfTerm(mailTaskUsersTableAlias, MailTaskUsers.PercentOfCompletion.ToString(), (IEnumerable)values, ParameterTypeId.Integer).Not = (args.SearchTerm.Operation == OperationType.NotOneOf);
+				block3.AddOneOfTerm(mailTaskParametersTableAlias, MailTaskParameters.PercentComplete.ToString(), (IEnumerable)values, ParameterTypeId.Int).Not = (args.SearchTerm.Operation == OperationType.IsNotOneOf);
+                block4.AddOneOfTerm(mailTaskUsersTableAlias, MailTaskUsers.PercentComplete.ToString(), (IEnumerable)values, ParameterTypeId.Int).Not = (args.SearchTerm.Operation == OperationType.IsNotOneOf);
             }
 			else
 			{
-				block3.AddTerm(mailTaskParametersTableAlias, MailTaskParameters.PercentOfCompletion, args.Database.GetOperation(args.SearchTerm.Operation, ParameterTypeId.Integer, null), args.Query.Escape(args.Value, ParameterTypeId.Integer));
-                block4.AddTerm(mailTaskUsersTableAlias, MailTaskUsers.PercentOfCompletion, args.Database.GetOperation(args.SearchTerm.Operation, ParameterTypeId.Integer, null), args.Query.Escape(args.Value, ParameterTypeId.Integer));
+				block3.AddTerm(mailTaskParametersTableAlias, MailTaskParameters.PercentComplete, args.Database.GetOperation(args.SearchTerm.Operation, ParameterTypeId.Int, null), args.Query.Escape(args.Value, ParameterTypeId.Int));
+                block4.AddTerm(mailTaskUsersTableAlias, MailTaskUsers.PercentComplete, args.Database.GetOperation(args.SearchTerm.Operation, ParameterTypeId.Int, null), args.Query.Escape(args.Value, ParameterTypeId.Int));
             }
 
             // If the searched values include neither 0 nor 100, rows that have flag 3 set in their
@@ -93,13 +93,13 @@ namespace SelroLia.DOCs.Server.Mail
             // excluded. block5 is negated as a whole.
             if (!(values.Contains(0) || values.Contains(100)))
             {
-                string fieldName = args.Query.Field<MailTaskUsers>(mailTaskUsersTableAlias, MailTaskUsers.StatusId);
+                string fieldName = args.Query.Field<MailTaskUsers>(mailTaskUsersTableAlias, MailTaskUsers.Status);
                 var escapedValue = args.Query.Escape(3);
                 
                 block5.AddTerm(block5.Query.SysFunc.GetFlag(fieldName, (string)escapedValue), "=", escapedValue);
-                block5.AddTerm(mailTaskUsersTableAlias, MailTaskUsers.PercentOfCompletion, "<", args.Query.Escape(100));
-                block5.AddTerm(mailTaskParametersTableAlias, MailTaskParameters.PercentOfCompletion, "<", args.Query.Escape(100));
-                block5.AddOneOfTerm(mailTaskUsersTableAlias, MailTaskUsers.PercentOfCompletion.ToString(), (IEnumerable)values, ParameterTypeId.Integer).Not = true;
+                block5.AddTerm(mailTaskUsersTableAlias, MailTaskUsers.PercentComplete, "<", args.Query.Escape(100));
+                block5.AddTerm(mailTaskParametersTableAlias, MailTaskParameters.PercentComplete, "<", args.Query.Escape(100));
+                block5.AddOneOfTerm(mailTaskUsersTableAlias, MailTaskUsers.PercentComplete.ToString(), (IEnumerable)values, ParameterTypeId.Int).Not = true;
                 block5.Not = true;
             }
 

@@ -10,7 +10,7 @@ using SelroLia.DOCs.Database.Terms.XML;
 using SelroLia.DOCs.Data.Mail;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.Server.Mail.Cache;
 
 namespace SelroLia.DOCs.Server.Mail
@@ -89,7 +89,7 @@ namespace SelroLia.DOCs.Server.Mail
 				"X", field.XQuery_FieldType, field.XQuery_ElementPath, field.XQuery_AttributeName, "=",
 				itemID);
 
-			OperandField firstOperand = new OperandField(query.Field(joinProcesses.Alias, MailTaskParameters.ProcessStatus), joinProcesses.Alias, ParameterTypeId.String);
+			OperandField firstOperand = new OperandField(query.Field(joinProcesses.Alias, MailTaskParameters.ProcessStatus), joinProcesses.Alias, ParameterTypeId.NVarChar);
 
 			args.FirstOperand = firstOperand;
 
@@ -97,11 +97,11 @@ namespace SelroLia.DOCs.Server.Mail
 			// single value with the string parameter type.
 			switch (searchTerm.Operation)
 			{
-				case OperationType.OneOf:
+				case OperationType.IsOneOf:
 					args.TermBlock.AddOneOfTerm(String.Empty, firstOperand.Field, (System.Collections.IEnumerable)args.Value, firstOperand.ParameterType);
 					break;
 
-				case OperationType.NotOneOf:
+				case OperationType.IsNotOneOf:
 					args.TermBlock.AddOneOfTerm(String.Empty, firstOperand.Field, (System.Collections.IEnumerable)args.Value, firstOperand.ParameterType).Not = true;
 					break;
 
@@ -123,9 +123,9 @@ namespace SelroLia.DOCs.Server.Mail
 			}
 
 			var query = SelectQueryBuilder.Create(SystemTables.ParameterGroups, "PG", databaseGateway);
-			query.AddField("PG", ParameterGroups.ID);
-			query.AddField("PG", ParameterGroups.Table);
-			query.Where.AddTerm("PG", ParameterGroups.Name, "=", query.Escape(SystemParameterGroups.Processes));
+			query.AddField("PG", ParameterGroups.PK);
+			query.AddField("PG", ParameterGroups.TableName);
+			query.Where.AddTerm("PG", ParameterGroups.Caption, "=", query.Escape(SystemParameterGroups.Processes));
 
 			using (DbDataReader reader = query.ExecuteReader())
 			{

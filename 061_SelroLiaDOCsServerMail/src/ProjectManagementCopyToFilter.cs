@@ -64,8 +64,8 @@ namespace SelroLia.DOCs.Server.Mail
 			PrepareValue(args);
 			// Only list membership and equality are supported; returning false leaves the term to
 			// other handling.
-			if (searchTerm.Operation != OperationType.OneOf
-				&& searchTerm.Operation != OperationType.NotOneOf	
+			if (searchTerm.Operation != OperationType.IsOneOf
+				&& searchTerm.Operation != OperationType.IsNotOneOf	
 				&& searchTerm.Operation != OperationType.Equal
 				&& searchTerm.Operation != OperationType.NotEqual)
 			{
@@ -97,8 +97,8 @@ namespace SelroLia.DOCs.Server.Mail
 			}
 
 			TermBlock mainTermBlock = args.FilterANDBlock.AddBlockInversed("");
-			if (operationType == OperationType.OneOf
-				|| operationType == OperationType.NotOneOf)
+			if (operationType == OperationType.IsOneOf
+				|| operationType == OperationType.IsNotOneOf)
 			{
 				if (!(value is List<string> list))
 				{
@@ -114,13 +114,13 @@ namespace SelroLia.DOCs.Server.Mail
 						guidList.Add(id);
 					}
 				}
-				mainTermBlock.AddOneOfTerm(guidValue, guidList,
-					operationType == OperationType.NotOneOf, true);
+				mainTermBlock.AddOneOfTerm(guidValue, guidList, SelroLia.DOCs.Data.ParameterTypeId.UniqueIdentifier,
+					operationType == OperationType.IsNotOneOf, true);
 			}
 			else
 			{
 				string value2 = function
-					.CastToGuid((string)query.Escape(value, true));
+					.CastToGuid((string)query.Escape(value, SelroLia.DOCs.Data.ParameterTypeId.NVarChar));
 				mainTermBlock.AddTerm(guidValue, operationType, value2);
 			}
 

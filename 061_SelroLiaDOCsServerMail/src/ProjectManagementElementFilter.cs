@@ -16,7 +16,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Mail;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.Server.Mail
 {
@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.Server.Mail
 			List<string> userGuidList     = new List<string>();
 			string userStrId = string.Empty;
 
-			if (operation == OperationType.Equals || operation == OperationType.NotEquals
+			if (operation == OperationType.Equals || operation == OperationType.NotEqual
 												  || operation == OperationType.Any ||
 												  operation == OperationType.NotAny)
 			{
@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.Server.Mail
 							ProjectManagementDefaultParameter, false)
 						.ConvertAll(g => g.ToString());
 				}
-				else if (valueParameterTypeId == ParameterTypeId.Integer)
+				else if (valueParameterTypeId == ParameterTypeId.Int)
 				{
 					//--------------------------------- Одиночное c id---------------------------
 					userGuid = BaseReaderFieldFilter.GetItemID(args, (int)value, ProjectManagementGroupName);
@@ -174,8 +174,8 @@ namespace SelroLia.DOCs.Server.Mail
 			{
 				q.AddJoin(SystemTables.MailTaskParameters,
 					"pmJoin",
-					JoinType.LeftOuterJoin)
-					.On.AddTerm(mai, MailItems.Id,
+					JoinType.LeftOuter)
+					.On.AddTerm(mai, MailItems.PK,
 						OperationType.Equals, "pmJoin",
 						MailTaskParameters.MailItemID);
 			}
@@ -185,7 +185,7 @@ namespace SelroLia.DOCs.Server.Mail
 			Join matJoin = q.AddJoin(SystemTables.MailAttachments, matAlias, JoinType.FullOuterJoin);
 			matAlias = matJoin.Alias;
 
-			matJoin.On.AddTerm(mai, MailItems.Id, OperationType.Equals, matAlias,
+			matJoin.On.AddTerm(mai, MailItems.PK, OperationType.Equals, matAlias,
 						MailAttachments.MailItem);
 			matJoin.On.AddTerm(matAlias, MailAttachments.Status,
 						OperationType.Equals, q.Escape(1));
@@ -198,7 +198,7 @@ namespace SelroLia.DOCs.Server.Mail
 				.WithTerm(MailAttachedObjects.AttachSource, OperationType.Equals, q.Escape(ProjectManagementGroupID));
 
 			// The join keeps attachment rows only when their id is among the subquery results.
-			matJoin.On.AddOneOfTerm(matAlias, MailAttachments.Id, mailAttachments);
+			matJoin.On.AddOneOfTerm(matAlias, MailAttachments.PK, mailAttachments);
 
 			//--------------------------------- Equals ---------------------------
 			if (operation == OperationType.Equals || operation == OperationType.Any)
@@ -210,7 +210,7 @@ namespace SelroLia.DOCs.Server.Mail
 					//--------------------------------- Одиночное ---------------------------
 					string sg = userGuid.ToString();
 					block.AddXmlTermCompareValue(args.IsXmlDataType, joinXml.Alias, "X", extensions.XQuery_FieldType,
-						extensions.XQuery_ElementPath, extensions.XQuery_AttributeName, operation, sg, ParameterTypeId.String);
+						extensions.XQuery_ElementPath, extensions.XQuery_AttributeName, operation, sg, ParameterTypeId.NVarChar);
 
 				}
 				else
@@ -218,7 +218,7 @@ namespace SelroLia.DOCs.Server.Mail
 					//--------------------------------- Множественное ---------------------------
 					block.AddXmlTermValueInCollection(args.IsXmlDataType, joinXml.Alias, "X",
 						extensions.XQuery_FieldType, extensions.XQuery_ElementPath, extensions.XQuery_AttributeName, operation, 
-						userGuidList, ParameterTypeId.String);
+						userGuidList, ParameterTypeId.NVarChar);
 				}
 
 				if (enm == null)
@@ -236,16 +236,16 @@ namespace SelroLia.DOCs.Server.Mail
 				// linked attachment matches. That is why both IsNotNull checks go into the OR
 				// block.
 				TermBlock filterBlock = args.FilterORBlock;
-				filterBlock.AddTerm(joinXml.Alias, "PK", OperationType.IsNotNull, nullValueString);
-				filterBlock.AddTerm(matAlias, "PK", OperationType.IsNotNull, nullValueString);
+				filterBlock.AddTerm(joinXml.Alias, "PK", OperationType.IsNot, nullValueString);
+				filterBlock.AddTerm(matAlias, "PK", OperationType.IsNot, nullValueString);
 
 				return true;
 			}
 			
-			if (operation == OperationType.NotEquals || operation == OperationType.NotAny)
+			if (operation == OperationType.NotEqual || operation == OperationType.NotAny)
 			{
 				//--------------------------------- Not Equals ---------------------------
-				joinXml.Type = JoinType.LeftOuterJoin;
+				joinXml.Type = JoinType.LeftOuter;
 
 				TermBlock block = joinXml.On.AddBlock(LogicalOperatorType.Or, "", "");
 
@@ -255,14 +255,14 @@ namespace SelroLia.DOCs.Server.Mail
 					string sg = userGuid.ToString();
 					block.AddXmlTermCompareValue(false, joinXml.Alias, "X",
 						extensions.XQuery_FieldType, extensions.XQuery_ElementPath, extensions.XQuery_AttributeName,
-						operation, sg, ParameterTypeId.String);
+						operation, sg, ParameterTypeId.NVarChar);
 				}
 				else
 				{
 					//--------------------------------- Множественное ---------------------------
 					block.AddXmlTermValueInCollection(false, joinXml.Alias, "X",
 						extensions.XQuery_FieldType, extensions.XQuery_ElementPath, extensions.XQuery_AttributeName,
-						operation, userGuidList, ParameterTypeId.String);
+						operation, userGuidList, ParameterTypeId.NVarChar);
 				}
 
 				string resp = XMLTermFactory.GetXmlValue(database.DatabaseServer, joinXml.Alias, "X", extensions.XQuery_FieldType,
@@ -288,14 +288,14 @@ namespace SelroLia.DOCs.Server.Mail
 
 				// For NotEquals, a matching attachment must be absent in addition to the XML
 				// condition. For NotAny, a missing attachment only adds another way to match.
-				TermBlock nullBlock = operation == OperationType.NotEquals ? args.FilterANDBlock : args.FilterORBlock;
-				nullBlock.AddTerm(matAlias, "PK", OperationType.IsNull, nullValueString);
+				TermBlock nullBlock = operation == OperationType.NotEqual ? args.FilterANDBlock : args.FilterORBlock;
+				nullBlock.AddTerm(matAlias, "PK", OperationType.Is, nullValueString);
 
 				return true;
 			}
 
 			//--------------------------------- BeginsWith, NotBeginsWith, Like, NotLike ---------------------------
-			if (operation == OperationType.BeginsWith || operation == OperationType.NotBeginsWith
+			if (operation == OperationType.StartsWith || operation == OperationType.NotBeginsWith
 													  || operation == OperationType.Like ||
 													  operation == OperationType.NotLike)
 			{
@@ -304,18 +304,18 @@ namespace SelroLia.DOCs.Server.Mail
 				string uid = q.Field("pmgGuid", SystemFields.Guid.EnumToString());
 				SelectQueryBuilder selectQuery = SelectQueryBuilder.Create(ProjectManagementGroupName, "pmgGuid", database, false, false)
 					.AddField(functions.CastToString(uid))
-					.WithTerm("pmgGuid", ProjectManagementDefaultParameter, OperationType.BeginsWith, q.Escape(userStrId));
+					.WithTerm("pmgGuid", ProjectManagementDefaultParameter, OperationType.StartsWith, q.Escape(userStrId));
 
 				OneOfTerm containsTerm = containsBlock.AddXmlTermValueInCollection(joinXml.Alias, "X", extensions.XQuery_FieldType,
 					extensions.XQuery_ElementPath, extensions.XQuery_AttributeName, selectQuery);
 
 				// The IN-subquery test is negated for every operation except BeginsWith and Like.
-				containsTerm.Not = operation != OperationType.BeginsWith && operation != OperationType.Like;
+				containsTerm.Not = operation != OperationType.StartsWith && operation != OperationType.Like;
 
 				if (enm == null)
 				{
 					//--------------------------------- Одиночное ---------------------------
-					OperationType attachType = operation == OperationType.BeginsWith || operation == OperationType.Like ? OperationType.BeginsWith : OperationType.NotBeginsWith;
+					OperationType attachType = operation == OperationType.StartsWith || operation == OperationType.Like ? OperationType.StartsWith : OperationType.NotBeginsWith;
 					// The attachment name is always compared with BeginsWith or NotBeginsWith,
 					// even for Like. The value is escaped on the outermost query so its parameter
 					// belongs to that query.
@@ -346,22 +346,22 @@ namespace SelroLia.DOCs.Server.Mail
 				// Positive pattern operations accept either source, so they use the OR block.
 				// Negated ones require both joins to exist, so they use the AND block.
 				TermBlock block =
-					operation == OperationType.BeginsWith || operation == OperationType.Like
+					operation == OperationType.StartsWith || operation == OperationType.Like
 						? args.FilterORBlock
 						: args.FilterANDBlock;
 
-				block.AddTerm(joinXml.Alias, "PK", OperationType.IsNotNull, nullValueString);
-				block.AddTerm(matAlias, "PK", OperationType.IsNotNull, nullValueString);
+				block.AddTerm(joinXml.Alias, "PK", OperationType.IsNot, nullValueString);
+				block.AddTerm(matAlias, "PK", OperationType.IsNot, nullValueString);
 
 				return true;
 			}
 
 			// IsNull and IsNotNull with no value only switch the XML join to a left join and add
 			// no terms here. Any other case is left to the base filter.
-			if ((operation == OperationType.IsNull || operation == OperationType.IsNotNull) &&
+			if ((operation == OperationType.Is || operation == OperationType.IsNot) &&
 				value == null)
 			{
-				joinXml.Type = JoinType.LeftOuterJoin;
+				joinXml.Type = JoinType.LeftOuter;
 
 				return true;
 			}
@@ -379,18 +379,18 @@ namespace SelroLia.DOCs.Server.Mail
 			}
 
 			SelectQueryBuilder q = SelectQueryBuilder.Create(SystemTables.ParameterGroups, "PG", args.Database)
-				.AddField("PG", ParameterGroups.Id)
-				.AddField("PG", ParameterGroups.Name)
+				.AddField("PG", ParameterGroups.PK)
+				.AddField("PG", ParameterGroups.Caption)
 				.AddField("PAR", Parameters.Name);
 
 			q.WithTerm("PG", ParameterGroups.Guid, "=", q.Escape(SystemParameterGroups.ProjectManagement));
 
-			Join par = q.AddJoin(SystemTables.Parameters, "PAR", JoinType.LeftOuterJoin);
+			Join par = q.AddJoin(SystemTables.Parameters, "PAR", JoinType.LeftOuter);
 
-			par.On.AddTerm("PG", ParameterGroups.Id, "=", "PAR", Parameters.ParameterGroupId);
+			par.On.AddTerm("PG", ParameterGroups.PK, "=", "PAR", Parameters.ParameterGroupId);
 			// The parameter join also matches on the group's default parameter id, so the third
 			// column is the name of that default parameter.
-			par.On.AddTerm("PG", ParameterGroups.DefaultParameterId, "=", "PAR", Parameters.Id);
+			par.On.AddTerm("PG", ParameterGroups.DefaultParameterID, "=", "PAR", Parameters.Id);
 
 			using (var reader = q.ExecuteReader())
 			{

@@ -7,8 +7,9 @@ using SelroLia.DOCs.Data.Mail;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
+using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 
 namespace SelroLia.DOCs.Server.Mail
@@ -46,14 +47,14 @@ namespace SelroLia.DOCs.Server.Mail
 				else
 				{
 					queryBuilder = UpdateQueryBuilder.Create(SystemTables.Reminders, this.Database);
-					((UpdateQueryBuilder)queryBuilder).Where.AddTerm(Fields.Reminders.Id, "=", id);
+					((UpdateQueryBuilder)queryBuilder).Where.AddTerm(Fields.Reminders.PK, "=", id);
 					((UpdateQueryBuilder)queryBuilder).Where.AddTerm(Fields.Reminders.UserID, "=", userID);
 				}
 
 				queryBuilder.SetFieldValue(Fields.Reminders.UserID, userID);
-				queryBuilder.SetFieldValue(Fields.Reminders.Date, queryBuilder.Escape(data.Date));
+				queryBuilder.SetFieldValue(Fields.Reminders.DateTime, queryBuilder.Escape(data.Date));
 				queryBuilder.SetFieldValue(Fields.Reminders.Text, queryBuilder.Escape(data.Text));
-				queryBuilder.SetFieldValue(Fields.Reminders.ItemType, (int)data.ItemType);
+				queryBuilder.SetFieldValue(Fields.Reminders.Type, (int)data.ItemType);
 
 				if (isNew)
 				{
@@ -84,7 +85,7 @@ namespace SelroLia.DOCs.Server.Mail
 								queryBuilder = InsertQueryBuilder.Create(SystemTables.RemindersObjects, this.Database);
 								queryBuilder.SetFieldValue(Fields.RemindersObjects.ReminderID, id);
 								queryBuilder.SetFieldValue(Fields.RemindersObjects.ReferenceID, reminderData.ReferenceId);
-								queryBuilder.SetFieldValue(Fields.RemindersObjects.ObjectID, reminderData.ReferenceObjectId);
+								queryBuilder.SetFieldValue(Fields.RemindersObjects.ReferenceObjectID, reminderData.ReferenceObjectId);
 
 								queryBuilder.ExecuteNonQuery(false, IsolationLevel.Unspecified);
 							}
@@ -119,7 +120,7 @@ namespace SelroLia.DOCs.Server.Mail
 		public bool DeleteReminder(int userID, int id)
 		{
 			DeleteQueryBuilder queryBuilder = DeleteQueryBuilder.Create(SystemTables.Reminders, this.Database);
-			queryBuilder.Where.AddTerm(Fields.Reminders.Id, "=", id);
+			queryBuilder.Where.AddTerm(Fields.Reminders.PK, "=", id);
 			queryBuilder.Where.AddTerm(Fields.Reminders.UserID, "=", userID);
 
 			bool result;
@@ -138,22 +139,22 @@ namespace SelroLia.DOCs.Server.Mail
 		public List<ReminderData> GetRemindersForUser(int userID)
 		{
 			SelectQueryBuilder queryBuilder = SelectQueryBuilder.Create(SystemTables.Reminders, "reminders", this.Database);
-			queryBuilder.AddField("reminders", Fields.Reminders.Id);
-			queryBuilder.AddField("reminders", Fields.Reminders.ItemType);
-			queryBuilder.AddField("reminders", Fields.Reminders.Date);
+			queryBuilder.AddField("reminders", Fields.Reminders.PK);
+			queryBuilder.AddField("reminders", Fields.Reminders.Type);
+			queryBuilder.AddField("reminders", Fields.Reminders.DateTime);
 			queryBuilder.AddField("reminders", Fields.Reminders.Text);
 
 			// Both joins are left outer so each reminder yields one row, whichever link table
 			// holds its target. Columns 4 and 5 come from objects, 6 and 7 from mailItems.
 			TermBlock joinTerm = queryBuilder.AddJoin(SystemTables.RemindersObjects, "objects",
 				JoinType.LeftOuter).On;
-			joinTerm.AddTerm("objects", Fields.RemindersObjects.ReminderID, "=", "reminders", Fields.Reminders.Id);
+			joinTerm.AddTerm("objects", Fields.RemindersObjects.ReminderID, "=", "reminders", Fields.Reminders.PK);
 			queryBuilder.AddField("objects", Fields.RemindersObjects.ReferenceID);
-			queryBuilder.AddField("objects", Fields.RemindersObjects.ObjectID);
+			queryBuilder.AddField("objects", Fields.RemindersObjects.ReferenceObjectID);
 
 			joinTerm = queryBuilder.AddJoin(SystemTables.RemindersMailItems, "mailItems",
 				JoinType.LeftOuter).On;
-			joinTerm.AddTerm("mailItems", Fields.RemindersMailItems.ReminderID, "=", "reminders", Fields.Reminders.Id);
+			joinTerm.AddTerm("mailItems", Fields.RemindersMailItems.ReminderID, "=", "reminders", Fields.Reminders.PK);
 			queryBuilder.AddField("mailItems", Fields.RemindersMailItems.MailItemID);
 			queryBuilder.AddField("mailItems", Fields.RemindersMailItems.OwnerID);
 			
@@ -217,22 +218,22 @@ namespace SelroLia.DOCs.Server.Mail
 		public ReferenceObjectReminderData GetReminderForReferenceObject(int userID, int referenceId, int objectID)
 		{
 			SelectQueryBuilder queryBuilder = SelectQueryBuilder.Create(SystemTables.Reminders, "reminders", this.Database);
-			queryBuilder.AddField("reminders", Fields.Reminders.Id);
-			queryBuilder.AddField("reminders", Fields.Reminders.ItemType);
-			queryBuilder.AddField("reminders", Fields.Reminders.Date);
+			queryBuilder.AddField("reminders", Fields.Reminders.PK);
+			queryBuilder.AddField("reminders", Fields.Reminders.Type);
+			queryBuilder.AddField("reminders", Fields.Reminders.DateTime);
 			queryBuilder.AddField("reminders", Fields.Reminders.Text);
 
 			// The inner join and the two id filters keep only reminders linked to this object.
 			// Only the first matching row is read.
 			TermBlock joinTerm = queryBuilder.AddJoin(SystemTables.RemindersObjects, "objects",
 				JoinType.Inner).On;
-			joinTerm.AddTerm("objects", Fields.RemindersObjects.ReminderID, "=", "reminders", Fields.Reminders.Id);
+			joinTerm.AddTerm("objects", Fields.RemindersObjects.ReminderID, "=", "reminders", Fields.Reminders.PK);
 			queryBuilder.AddField("objects", Fields.RemindersObjects.ReferenceID);
-			queryBuilder.AddField("objects", Fields.RemindersObjects.ObjectID);
+			queryBuilder.AddField("objects", Fields.RemindersObjects.ReferenceObjectID);
 
 			queryBuilder.Where.AddTerm("reminders", Fields.Reminders.UserID, "=", userID);
 			queryBuilder.Where.AddTerm("objects", Fields.RemindersObjects.ReferenceID, "=", referenceId);
-			queryBuilder.Where.AddTerm("objects", Fields.RemindersObjects.ObjectID, "=", objectID);
+			queryBuilder.Where.AddTerm("objects", Fields.RemindersObjects.ReferenceObjectID, "=", objectID);
 
 			ReferenceObjectReminderData result = null;
 
@@ -279,14 +280,14 @@ namespace SelroLia.DOCs.Server.Mail
 		public MailItemReminderData GetReminderForMailItem(int userID, int mailID)
 		{
 			SelectQueryBuilder queryBuilder = SelectQueryBuilder.Create(SystemTables.Reminders, "reminders", this.Database);
-			queryBuilder.AddField("reminders", Fields.Reminders.Id);
-			queryBuilder.AddField("reminders", Fields.Reminders.ItemType);
-			queryBuilder.AddField("reminders", Fields.Reminders.Date);
+			queryBuilder.AddField("reminders", Fields.Reminders.PK);
+			queryBuilder.AddField("reminders", Fields.Reminders.Type);
+			queryBuilder.AddField("reminders", Fields.Reminders.DateTime);
 			queryBuilder.AddField("reminders", Fields.Reminders.Text);
 
 			TermBlock joinTerm = queryBuilder.AddJoin(SystemTables.RemindersMailItems, "mailItems",
 				JoinType.Inner).On;
-			joinTerm.AddTerm("mailItems", Fields.RemindersMailItems.ReminderID, "=", "reminders", Fields.Reminders.Id);
+			joinTerm.AddTerm("mailItems", Fields.RemindersMailItems.ReminderID, "=", "reminders", Fields.Reminders.PK);
 			queryBuilder.AddField("mailItems", Fields.RemindersMailItems.MailItemID);
 			queryBuilder.AddField("mailItems", Fields.RemindersMailItems.OwnerID);
 

@@ -10,7 +10,7 @@ using SelroLia.DOCs.Data.Mail;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.Server.Mail
 {
@@ -59,29 +59,29 @@ namespace SelroLia.DOCs.Server.Mail
 
 			// Only IsNull with a null, DBNull or empty value is handled here. Every other
 			// combination goes to the base filter with the already converted value.
-			if (args.SearchTerm.Operation != OperationType.IsNull || !requestNullOrEmptyGuid)
+			if (args.SearchTerm.Operation != OperationType.Is || !requestNullOrEmptyGuid)
 			{
 				return base.AddFilterTerms(args);
 			}
 
 			InternalAddFinalTerms(args);
 			
-			Join joinXml = AddJoinXML(args, JoinType.LeftOuterJoin);
+			Join joinXml = AddJoinXML(args, JoinType.LeftOuter);
 			ParameterTypeId valueParameterTypeId = args.Database.ValuesManager.GetValueParameterTypeID(args.Value);
 
 			// The terms go into an inverted block, so the negation of the value, empty-string and
 			// empty-GUID comparisons decides the match.
-			TermBlock filterBlock = args.SearchTerm.Operation == OperationType.IsNotNull
+			TermBlock filterBlock = args.SearchTerm.Operation == OperationType.IsNot
 										? args.FilterANDBlock.AddBlockInversed(string.Empty)
 										: args.FilterORBlock.AddBlockInversed(string.Empty);
 
 			filterBlock.AddXmlTermCompareValue(joinXml.Alias, "X",
 							   fieldExt.XQuery_FieldType, fieldExt.XQuery_ElementPath, fieldExt.XQuery_AttributeName,
-							   args.Database.GetOperation(args.SearchTerm.Operation, ParameterTypeId.String), (string)args.Query.Escape(args.Value, valueParameterTypeId));
+							   args.Database.GetOperation(args.SearchTerm.Operation, ParameterTypeId.NVarChar), (string)args.Query.Escape(args.Value, valueParameterTypeId));
 
 			// Empty strings and the all-zero GUID are compared like the requested value, so an
 			// attribute holding either counts the same as a missing one.
-			string operationForEmpty = Data.Search.OperationTypeExtensions.GetOperation(args.SearchTerm.Operation == OperationType.IsNotNull ? OperationType.NotEquals : OperationType.Equals);
+			string operationForEmpty = Data.Search.OperationTypeExtensions.GetOperation(args.SearchTerm.Operation == OperationType.IsNot ? OperationType.NotEqual : OperationType.Equal);
 			filterBlock.AddXmlTermCompareValue(joinXml.Alias, "X", fieldExt.XQuery_FieldType, fieldExt.XQuery_ElementPath, fieldExt.XQuery_AttributeName, operationForEmpty, (string)args.Query.Escape(string.Empty));
 
 			filterBlock.AddXmlTermCompareValue(joinXml.Alias, "X", fieldExt.XQuery_FieldType, fieldExt.XQuery_ElementPath, fieldExt.XQuery_AttributeName, operationForEmpty,

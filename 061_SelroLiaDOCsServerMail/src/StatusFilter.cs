@@ -5,7 +5,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Mail;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.Server.Mail
 
 			// Filled only for OneOf/NoneOf; items that fail conversion become 0.
 			var recipientIds = new List<int>();
-			if (args.SearchTerm.Operation == OperationType.OneOf || args.SearchTerm.Operation == OperationType.NoneOf)
+			if (args.SearchTerm.Operation == OperationType.IsOneOf || args.SearchTerm.Operation == OperationType.NoneOf)
 			{
 				var collection = args.Value as ICollection;
 				if (collection != null)
@@ -73,10 +73,10 @@ namespace SelroLia.DOCs.Server.Mail
 			status3Terms.AddOneOfTerm(mailTaskUsersTableName, MailTaskUsers.RevisionTaskSatus, new List<int> {100}).Not = true;
 
 			// Если фильтруем по конкретному пользователю 
-			if (args.SearchTerm.Operation == OperationType.OneOf || args.SearchTerm.Operation == OperationType.NoneOf)
+			if (args.SearchTerm.Operation == OperationType.IsOneOf || args.SearchTerm.Operation == OperationType.NoneOf)
 			{
-				status3Terms.AddOneOfTerm(mailTaskUsersTableName, MailTaskUsers.UserId.ToString(), 
-					recipientIds, ParameterTypeId.Integer).Not = !(args.SearchTerm.Operation == OperationType.NoneOf);
+				status3Terms.AddOneOfTerm(mailTaskUsersTableName, MailTaskUsers.UserID.ToString(), 
+					recipientIds, ParameterTypeId.Int).Not = !(args.SearchTerm.Operation == OperationType.NoneOf);
 			}
 			else
 			{
@@ -89,13 +89,13 @@ namespace SelroLia.DOCs.Server.Mail
 				else if(loperation == OperationType.NotEqual)
 					loperation = OperationType.Equal;
 
-				status3Terms.AddTerm(mailTaskUsersTableName, MailTaskUsers.UserId, args.Database.GetOperation(loperation, ParameterTypeId.Integer), args.Query.Escape(args.Value, ParameterTypeId.Integer));
+				status3Terms.AddTerm(mailTaskUsersTableName, MailTaskUsers.UserID, args.Database.GetOperation(loperation, ParameterTypeId.Int), args.Query.Escape(args.Value, ParameterTypeId.Int));
 			}
 			// First() limits the EXISTS subquery to one row; only the existence of another user
 			// value on the same message matters.
 			var innerQuery = SelectQueryBuilder.Create(SystemTables.MailTaskUsers, mailTaskUsersWithUsersTableName, args.Database).SetQueryName("302E1845-10CF-4A78-B296-B77959C9AFCF").First();
-			innerQuery.AddField(MailTaskUsers.MailItemId);
-			innerQuery.Where.AddTerm(mailTaskUsersWithUsersTableName, MailTaskUsers.MailItemId, "=", mailItemsTableName, MailItems.ID);
+			innerQuery.AddField(MailTaskUsers.ItemID);
+			innerQuery.Where.AddTerm(mailTaskUsersWithUsersTableName, MailTaskUsers.ItemID, "=", mailItemsTableName, MailItems.PK);
 			innerQuery.Where.AddTerm(mailTaskUsersWithUsersTableName, MailTaskUsers.Value, "<>", mailTaskUsersTableName, MailTaskUsers.Value);
 			// The subquery text is inlined in parentheses as the EXISTS operand.
 			status3Terms.AddTerm("EXISTS", "", $"({innerQuery})");
@@ -104,17 +104,17 @@ namespace SelroLia.DOCs.Server.Mail
 			status1Terms.AddOneOfTerm(mailTaskUsersTableName, MailTaskUsers.Flags, new List<int> {1, 3, 5, 4, 7});
 			status2Terms.AddOneOfTerm(mailTaskUsersTableName, MailTaskUsers.Flags, new List<int> {2, 6});
 
-			if (args.SearchTerm.Operation == OperationType.OneOf || args.SearchTerm.Operation == OperationType.NoneOf)
+			if (args.SearchTerm.Operation == OperationType.IsOneOf || args.SearchTerm.Operation == OperationType.NoneOf)
 			{
 				// Flag set 1 matches the user through the task parameter table, flag set 2 through
 				// the task-users table.
-				status1Terms.AddOneOfTerm(mailTaskParameterTableName, MailTaskParameters.TaskId.ToString(), recipientIds, ParameterTypeId.Integer).Not = args.SearchTerm.Operation == OperationType.NoneOf;
-				status2Terms.AddOneOfTerm(mailTaskUsersTableName, MailTaskUsers.UserId.ToString(), recipientIds, ParameterTypeId.Integer).Not = args.SearchTerm.Operation == OperationType.NoneOf;
+				status1Terms.AddOneOfTerm(mailTaskParameterTableName, MailTaskParameters.TaskId.ToString(), recipientIds, ParameterTypeId.Int).Not = args.SearchTerm.Operation == OperationType.NoneOf;
+				status2Terms.AddOneOfTerm(mailTaskUsersTableName, MailTaskUsers.UserID.ToString(), recipientIds, ParameterTypeId.Int).Not = args.SearchTerm.Operation == OperationType.NoneOf;
 			}
 			else
 			{
-				status1Terms.AddTerm(mailTaskParameterTableName, MailTaskParameters.TaskId, args.Database.GetOperation(args.SearchTerm.Operation, ParameterTypeId.Integer), args.Query.Escape(args.Value, ParameterTypeId.Integer));
-				status2Terms.AddTerm(mailTaskUsersTableName, MailTaskUsers.UserId, args.Database.GetOperation(args.SearchTerm.Operation, ParameterTypeId.Integer), args.Query.Escape(args.Value, ParameterTypeId.Integer));
+				status1Terms.AddTerm(mailTaskParameterTableName, MailTaskParameters.TaskId, args.Database.GetOperation(args.SearchTerm.Operation, ParameterTypeId.Int), args.Query.Escape(args.Value, ParameterTypeId.Int));
+				status2Terms.AddTerm(mailTaskUsersTableName, MailTaskUsers.UserID, args.Database.GetOperation(args.SearchTerm.Operation, ParameterTypeId.Int), args.Query.Escape(args.Value, ParameterTypeId.Int));
 			}
 
 			return true;

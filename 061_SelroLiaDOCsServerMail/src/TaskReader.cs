@@ -6,17 +6,14 @@ using System.Data.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Mail;
 using SelroLia.DOCs.Data.Search;
-using SelroLia.DOCs.Data.StoredProcedures;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
-using SelroLia.DOCs.Model.RawData.ParameterReaders;
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Resources.Errors;
 using SelroLia.DOCs.Server.Mail.Cache;
 
 using NLog;
@@ -95,10 +92,10 @@ namespace SelroLia.DOCs.Server.Mail
 
 			query
 				.AddJoin(SystemTables.MailTaskParameters, mailTaskParametersTableAlias, JoinType.Inner).On
-				.AddTerm(mailTaskParametersTableAlias, MailTaskParameters.Id, OperationInTerm.Equal, mailItemsTableAlias, MailItems.Id);
+				.AddTerm(mailTaskParametersTableAlias, MailTaskParameters.PK, OperationInTerm.Equal, mailItemsTableAlias, MailItems.PK);
 
-			var getTaskUsers      = Func(DatabaseObjects.Functions.GetTaskUsers, Field(mailTaskParametersTableAlias, MailTaskParameters.Id));
-			var getMailItemValues = Func(DatabaseObjects.Functions.GetMailItemCategories, Field("mtu", MailTaskUsers.Id), (int)MailUserType.Recipient);
+			var getTaskUsers      = Func(DatabaseObjects.Functions.GetTaskUsers, Field(mailTaskParametersTableAlias, MailTaskParameters.PK));
+			var getMailItemValues = Func(DatabaseObjects.Functions.GetMailItemCategories, Field("mtu", MailTaskUsers.PK), (int)MailUserType.Recipient);
 
 			if (oldSchema)
 			{
@@ -107,7 +104,7 @@ namespace SelroLia.DOCs.Server.Mail
 
 			query
 				.AddJoin(SystemTables.MailTaskUsers, mailTaskUsersTableAlias, JoinType.Inner).On
-				.AddTerm(mailTaskUsersTableAlias, MailTaskUsers.MailId, OperationInTerm.Equal, mailItemsTableAlias, MailItems.Id);
+				.AddTerm(mailTaskUsersTableAlias, MailTaskUsers.ItemID, OperationInTerm.Equal, mailItemsTableAlias, MailItems.PK);
 
 			if (oldSchema)
 			{
@@ -126,10 +123,10 @@ namespace SelroLia.DOCs.Server.Mail
 				// The sender and sent-date terms are grouped in an inverted block, separate from
 				// the recipient term below.
 				var termBlock = query.Where.AddBlockInversed();
-				termBlock.AddTerm(mailTaskParametersTableAlias,   MailTaskParameters.SenderId,	OperationInTerm.Equal,		GetCurrentUserId());
+				termBlock.AddTerm(mailTaskParametersTableAlias,   MailTaskParameters.SenderID,	OperationInTerm.Equal,		GetCurrentUserId());
 				termBlock.AddTerm(mailItemsTableAlias,            MailItems.SentDate,				OperationInTerm.IsNotNull,	Database.ValuesManager.NullValueString);
 				
-				query.Where.AddTerm(mailTaskUsersTableAlias,      MailTaskUsers.UserId,             OperationInTerm.Equal,      GetCurrentUserId());
+				query.Where.AddTerm(mailTaskUsersTableAlias,      MailTaskUsers.UserID,             OperationInTerm.Equal,      GetCurrentUserId());
 
 			}
 
@@ -137,7 +134,7 @@ namespace SelroLia.DOCs.Server.Mail
 			query.Where.AddTerm(mailTaskUsersTableAlias, MailTaskUsers.GroupMemberId, OperationInTerm.Equal,  0);
 
 			query
-				.AddField(mailItemsTableAlias, MailItems.Id)
+				.AddField(mailItemsTableAlias, MailItems.PK)
 				.AddField(mailItemsTableAlias, MailItems.ObjectGuid)
 				.AddField(mailItemsTableAlias, MailItems.Subject);
 
@@ -154,12 +151,12 @@ namespace SelroLia.DOCs.Server.Mail
 				query
 					.AddField(mailItemsTableAlias, MailItems.AttachmentCount)
 					.AddField(mailItemsTableAlias, MailItems.VisibleAttachmentCount)
-					.AddField(mailItemsTableAlias, MailItems.ParentId)
-					.AddField(mailItemsTableAlias, MailItems.ThreadGuid)
+					.AddField(mailItemsTableAlias, MailItems.ParentID)
+					.AddField(mailItemsTableAlias, MailItems.ThreadGUID)
 					
-					.AddField(mailTaskParametersTableAlias, MailTaskParameters.SenderId)
-					.AddField(mailTaskParametersTableAlias, MailTaskParameters.OnBehalfId)					
-					.AddField(mailTaskParametersTableAlias, MailTaskParameters.ControllerId)
+					.AddField(mailTaskParametersTableAlias, MailTaskParameters.SenderID)
+					.AddField(mailTaskParametersTableAlias, MailTaskParameters.OnBehalfID)					
+					.AddField(mailTaskParametersTableAlias, MailTaskParameters.ControllerID)
 					.AddField(mailTaskParametersTableAlias, MailTaskParameters.StartDate)
 					.AddField(mailTaskParametersTableAlias, MailTaskParameters.EndDate)
 					.AddField(mailTaskParametersTableAlias, MailTaskParameters.CheckDate)
@@ -180,13 +177,13 @@ namespace SelroLia.DOCs.Server.Mail
 				{
 					// A constant empty string keeps the column count equal on servers without
 					// these functions, so ReadRow's positions still line up.
-					query.AddValueField("''", Field(mailTaskParametersTableAlias, MailTaskParameters.Id, "mtp_empty"));
+					query.AddValueField("''", Field(mailTaskParametersTableAlias, MailTaskParameters.PK, "mtp_empty"));
 				}
 
 				if (!IgnoreUsers)
 				{
 
-					query.AddField(mailTaskUsersTableAlias, MailTaskUsers.Id);
+					query.AddField(mailTaskUsersTableAlias, MailTaskUsers.PK);
 					query.AddField(mailTaskUsersTableAlias, MailTaskUsers.ReceivedDate);
 					query.AddField(mailTaskUsersTableAlias, MailTaskUsers.ReadDate);
 
@@ -200,7 +197,7 @@ namespace SelroLia.DOCs.Server.Mail
 					}
 					else
 					{
-						query.AddValueField("''", Field("mtu", MailTaskUsers.Id, "mtu_empty"));
+						query.AddValueField("''", Field("mtu", MailTaskUsers.PK, "mtu_empty"));
 					}
 				}
 
@@ -312,18 +309,18 @@ namespace SelroLia.DOCs.Server.Mail
 				return;
 
 			var mailItemIdQuery = SelectQueryBuilder.Create(SystemTables.MailItems, Database)
-				.AddField(MailItems.Id)
+				.AddField(MailItems.PK)
 				.WithTerm(MailItems.Type, OperationType.Equal, (Int32)MailItemType.Task)
 				.WhenIsNotNull(MailItems.SentDate)
-				.WithTermIf(Settings.ItemId > 0, MailItems.Id, OperationType.Equal, Settings.ItemId);
+				.WithTermIf(Settings.ItemId > 0, MailItems.PK, OperationType.Equal, Settings.ItemId);
 
 			var updateQuery = UpdateQueryBuilder.Create(SystemTables.MailTaskUsers, Database);
 
 			updateQuery
 				.UpdateWithRowLock()
 				.WhenIsNull(MailTaskUsers.ReceivedDate)
-				.WithTerm(MailTaskUsers.UserId, OperationType.Equal, GetCurrentUserId())
-				.WithOneOfTerm(MailTaskUsers.MailId, mailItemIdQuery)
+				.WithTerm(MailTaskUsers.UserID, OperationType.Equal, GetCurrentUserId())
+				.WithOneOfTerm(MailTaskUsers.ItemID, mailItemIdQuery)
 
 				.SetFieldValue(MailTaskUsers.ReceivedDate, updateQuery.Escape(DateTime.Now));
 

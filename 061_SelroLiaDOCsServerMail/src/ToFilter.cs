@@ -7,7 +7,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Mail;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
@@ -44,9 +44,9 @@ namespace SelroLia.DOCs.Server.Mail
 			// The join is added only once; reusing it keeps a repeated call from duplicating rows.
 			if(join == null)
 			{
-				join = args.Query.AddJoin(SystemTables.MailTaskUsers, mailTaskUsersWithUsersTableName, JoinType.Left, false);
+				join = args.Query.AddJoin(SystemTables.MailTaskUsers, mailTaskUsersWithUsersTableName, JoinType.LeftOuter, false);
 
-				join.On.AddTerm(mailTaskUsersWithUsersTableName, MailTaskUsers.MailItemId, "=", mailItemsTableName, MailItems.ID);
+				join.On.AddTerm(mailTaskUsersWithUsersTableName, MailTaskUsers.ItemID, "=", mailItemsTableName, MailItems.PK);
 
 				AddTaskUserTypeTerm(join.On, TaskUserType.Recipient, mailTaskUsersWithUsersTableName);
 			}
@@ -75,19 +75,19 @@ namespace SelroLia.DOCs.Server.Mail
 				}
 
 				args.Value = new List<int> {userId};
-				args.SearchTerm.Operation = args.SearchTerm.Operation == OperationType.LikeFirstFrom ? OperationType.OneOf : OperationType.NoneOf;
+				args.SearchTerm.Operation = args.SearchTerm.Operation == OperationType.LikeFirstFrom ? OperationType.IsOneOf : OperationType.NoneOf;
 			}
 
 			if(args.SearchTerm.Operation == OperationType.Equal || args.SearchTerm.Operation == OperationType.NotEqual)
 			{
 				var innerQuery = SelectQueryBuilder.Create(SystemTables.MailTaskUsers, mailTaskUsersTableName, args.Database).SetQueryName("286EE65D-3D90-46C3-A79D-086CA4AB8730");
-				innerQuery.AddField(MailTaskUsers.MailItemId);
-				innerQuery.Where.AddTerm(mailTaskUsersTableName, MailTaskUsers.MailItemId, "=", mailItemsTableName, MailItems.ID);
+				innerQuery.AddField(MailTaskUsers.ItemID);
+				innerQuery.Where.AddTerm(mailTaskUsersTableName, MailTaskUsers.ItemID, "=", mailItemsTableName, MailItems.PK);
 				// Учёт адресата
 				AddTaskUserTypeTerm(innerQuery.Where, TaskUserType.Recipient, mailTaskUsersTableName);
 
 				// Группирую
-				innerQuery.AddGroup(mailTaskUsersTableName, MailTaskUsers.MailItemId);
+				innerQuery.AddGroup(mailTaskUsersTableName, MailTaskUsers.ItemID);
 				// Фильтрую элементы, в которых только один адресат и это значение value
 				innerQuery.Having.AddTerm(innerQuery.SysFunc.Min(args.Database.Naming.GetFieldName(MailTaskUsers.Value)), "=", ValuesToEscapedConverter.Escape(innerQuery, args.Value, true));
 				// MIN equal to the value together with COUNT of 1 means the message has exactly
@@ -95,26 +95,26 @@ namespace SelroLia.DOCs.Server.Mail
 				innerQuery.Having.AddTerm(innerQuery.SysFunc.Count(args.Database.Naming.GetFieldName(MailTaskUsers.Value)), "=", innerQuery.Escape(1));
 
 				// Сообщения, входящие в это множество - подходят под фильтр Equal, но не подходят под фильтр NotEqual
-				args.TermBlock.AddOneOfTerm(mailItemsTableName, MailTaskUsers.ID, innerQuery).Not = args.SearchTerm.Operation == OperationType.NotEqual;
+				args.TermBlock.AddOneOfTerm(mailItemsTableName, MailTaskUsers.PK, innerQuery).Not = args.SearchTerm.Operation == OperationType.NotEqual;
 				
 				return true;
 			}
 
 			// Compares the joined recipient's Value against the given value, relying on an absent
 			// user name being stored as ''.
-			if(args.SearchTerm.Operation == OperationType.IsEmpy || args.SearchTerm.Operation == OperationType.IsNotEmpty)
+			if(args.SearchTerm.Operation == OperationType.Is || args.SearchTerm.Operation == OperationType.IsNot)
 			{
 				// По умолчанию значение имени пользователя равно '', поэтому ищем по нему
-				args.TermBlock.AddTerm(mailTaskUsersWithUsersTableName, MailTaskUsers.Value, args.Database.GetOperation(args.SearchTerm.Operation, ParameterTypeId.Integer), args.Database.Escape(args.Value));
+				args.TermBlock.AddTerm(mailTaskUsersWithUsersTableName, MailTaskUsers.Value, args.Database.GetOperation(args.SearchTerm.Operation, ParameterTypeId.Int), args.Database.Escape(args.Value));
 
 				// Проверка на null, для пользователей
-				if(args.SearchTerm.Operation == OperationType.IsEmpy)
-					args.TermBlock.AddTerm(mailItemsTableName, MailItems.UserID, OperationType.IsEmpy, args.Database.ValuesManager.NullValueString);
+				if(args.SearchTerm.Operation == OperationType.Is)
+					args.TermBlock.AddTerm(mailItemsTableName, MailItems.UserID, OperationType.Is, args.Database.ValuesManager.NullValueString);
 
 				return true;
 			}
 			
-			if(args.SearchTerm.Operation == OperationType.OneOf || args.SearchTerm.Operation == OperationType.NoneOf)
+			if(args.SearchTerm.Operation == OperationType.IsOneOf || args.SearchTerm.Operation == OperationType.NoneOf)
 			{
 				var values = new List<int>();
 				var collection = args.Value as ICollection;
@@ -134,13 +134,13 @@ namespace SelroLia.DOCs.Server.Mail
 					values.Add(int.MaxValue - 1);
 				
 				var innerQuery = SelectQueryBuilder.Create(SystemTables.MailTaskUsers, args.Database).SetQueryName("F8B1A61B-D75A-43B1-B86D-0F539A0A34BF");
-				innerQuery.AddField(MailTaskUsers.MailItemId);
+				innerQuery.AddField(MailTaskUsers.ItemID);
 				innerQuery.Where.AddOneOfTerm(innerQuery.Field(MailTaskUsers.Value), values, false, false, true);
 
 				// Учёт адресата
 				AddTaskUserTypeTerm(innerQuery.Where, TaskUserType.Recipient);
 
-				args.TermBlock.AddOneOfTerm(mailItemsTableName, MailTaskUsers.ID, innerQuery).Not = args.SearchTerm.Operation == OperationType.NoneOf;
+				args.TermBlock.AddOneOfTerm(mailItemsTableName, MailTaskUsers.PK, innerQuery).Not = args.SearchTerm.Operation == OperationType.NoneOf;
 
 				return true;
 			}

@@ -140,6 +140,13 @@ namespace SelroLia.DOCs.Data.Search
 		ContainsNoCase,
 		[EnumMember]
 		NotContainsNoCase,
+		/// <summary>
+		/// The value is the list of bounds; the mail server's filters build it as a one-of term.
+		/// </summary>
+		[EnumMember]
+		Between,
+		[EnumMember]
+		NotBetween,
 	}
 	#endregion
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 
 
 namespace SelroLia.DOCs.Server.Mail.Cache
@@ -34,21 +34,21 @@ namespace SelroLia.DOCs.Server.Mail.Cache
         {
             Aliases = new Dictionary<SystemTables, string>
             {
-                { SystemTables.MailMessages, "m" },
-                { SystemTables.MailMessagesAttachments, "mat" },
-                { SystemTables.MailMessagesOptions, "mato" },
-                { SystemTables.MailMessagesFlags, "matf" },
-                { SystemTables.MailAddresses, "mac" },
-                { SystemTables.MailAddressesContacts, "macc" },
-                { SystemTables.MailContacts, "mc" },
+                { SystemTables.MailItems, "m" },
+                { SystemTables.MailAttachments, "mat" },
+                { SystemTables.MailAttachedObjects, "mato" },
+                { SystemTables.MailAttachedFiles, "matf" },
+                { SystemTables.MailAccess, "mac" },
+                { SystemTables.MailAccounts, "macc" },
+                { SystemTables.MailCategories, "mc" },
                 { SystemTables.MailFolders, "mf" },
-                { SystemTables.MailImapConnections, "mic" },
-                { SystemTables.MailMessagesProperties, "mmp" },
-                { SystemTables.MailMessagesUniqueProperties, "mmup" },
-                { SystemTables.MailMessagesUsers, "mmu" },
+                { SystemTables.MailItemCategories, "mic" },
+                { SystemTables.MailMessageParameters, "mmp" },
+                { SystemTables.MailMessageUserParams, "mmup" },
+                { SystemTables.MailMessageUsers, "mmu" },
                 { SystemTables.MailRules, "mr" },
-                { SystemTables.MailTemplatesProperties, "mtp" },
-                { SystemTables.MailTemplatesUsers, "mtu" },
+                { SystemTables.MailTaskParameters, "mtp" },
+                { SystemTables.MailTaskUsers, "mtu" },
             };
 
             var folderGuids = SelroLia.DOCs.Common.Mail.MailFolders.GetFolders();
@@ -77,9 +77,9 @@ namespace SelroLia.DOCs.Server.Mail.Cache
         {
             return SelectQueryBuilder
                 .Create(SystemTables.MailFolders, database)
-                .AddField(MailFolders.ID)
-                .AddField(MailFolders.FolderGuid)
-                .WithOneOfTerm(MailFolders.FolderGuid, folderGuids);
+                .AddField(MailFolders.PK)
+                .AddField(MailFolders.Guid)
+                .WithOneOfTerm(MailFolders.Guid, folderGuids);
         }
     }
 }

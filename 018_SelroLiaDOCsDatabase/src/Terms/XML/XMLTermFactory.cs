@@ -97,7 +97,7 @@ namespace SelroLia.DOCs.Database.Terms.XML
         /// The operation and right operand arrive already rendered, so nothing here escapes or
         /// lowercases them; the caller must supply SQL-ready text.
         /// </summary>
-        public static void AddXmlTermCompareValue(TermBlock termBlock,
+        public static void AddXmlTermCompareValue(this TermBlock termBlock,
             string xmlTableAlias,
             string fieldName,
             string XQuery_FieldType,
