@@ -15,6 +15,7 @@ using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.Server.Common.Validators;
 using SelroLia.DOCs.ServerResources.Strings;
 using Repository = SelroLia.DOCs.Queries.Repository;
+using ArgumentsValidator = SelroLia.DOCs.DatabaseObjects.Gateways.ArgumentsValidator;
 
 namespace SelroLia.DOCs.DatabaseToolkit
 {

@@ -34,6 +34,11 @@ namespace SelroLia.DOCs.Server
 		{
 		}
 
+		public DatabaseClientMethodSession(int clientViewId, string appServerMethodName, params object[] parameters)
+			: base( null, clientViewId, appServerMethodName, parameters )
+		{
+		}
+
 		public DatabaseClientMethodSession(ClientSessionData sessionData, string appServerMethodName, params object[] parameters)
 			: base( null, sessionData?.ClientViewId ?? 0, appServerMethodName, parameters )
 		{

@@ -1,3 +1,5 @@
+using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Common.Errors;
 using SelroLia.DOCs.Data.Mail;
 

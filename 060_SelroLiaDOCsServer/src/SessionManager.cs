@@ -9,7 +9,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Cache;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.Server.Connections;
 using SelroLia.DOCs.Server.EventServer;

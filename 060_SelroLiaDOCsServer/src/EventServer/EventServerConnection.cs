@@ -100,7 +100,7 @@ internal static class EventServerConnection
 			{
 				try
 				{
-					new ServerTasksGateway(s.Database).OnExecuted(data.Guid, data.Success, data.ExecuteTime, data.Result);
+					new ServerTasksGateway(s.Database, null).OnExecuted(data.Guid, data.Success, data.ExecuteTime, data.Result);
 				}
 				catch (Exception e)
 				{
@@ -121,7 +121,7 @@ internal static class EventServerConnection
 			{
 				try
 				{
-					new ServerTasksGateway(s.Database).DeleteProcessedEvents(raisedEventInfoId);
+					new ServerTasksGateway(s.Database, null).DeleteProcessedEvents(raisedEventInfoId);
 				}
 				catch (Exception e)
 				{
@@ -139,7 +139,7 @@ internal static class EventServerConnection
 			{
 				try
 				{
-					new ServerTasksGateway(s.Database).UpdateOnsetDateRaisedEvents(events);
+					new ServerTasksGateway(s.Database, null).UpdateOnsetDateRaisedEvents(events);
 				}
 				catch (Exception e)
 				{
@@ -172,11 +172,11 @@ internal static class EventServerConnection
 			}
 			catch (TimeoutException)
 			{
-				throw Fault.Build(FaultType.TimeoutConnection);
+				throw Fault.Build(FaultType.ServiceConnectionError);
 			}
 			catch
 			{
-				throw Fault.Build(FaultType.Connection);
+				throw Fault.Build(FaultType.ServiceConnectionError);
 			}
 		}
 	}

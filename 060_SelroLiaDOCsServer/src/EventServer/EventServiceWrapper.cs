@@ -45,7 +45,7 @@ namespace SelroLia.DOCs.Server.EventServer
 		{
 			// Only a channel in an open state is probed. No client, or any other state, counts as
 			// dead.
-			if (Client is not null and { Channel.State: ServiceState.Open or ServiceState.Opening or ServiceState.Opened })
+			if (Client is not null and { Channel.State: ServiceState.Run or ServiceState.Opening or ServiceState.Opened })
 			{
 				try
 				{

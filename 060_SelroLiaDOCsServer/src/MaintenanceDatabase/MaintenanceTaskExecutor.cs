@@ -10,7 +10,7 @@ namespace SelroLia.DOCs.Server.MaintenanceDatabase
 {
 	public class MaintenanceTaskExecutor : IDisposable
 	{
-		private static readonly NLog.Logger _logger = NLogHelper.Log;
+		private static readonly global::NLog.Logger _logger = NLogHelper.Log;
 		private readonly object _syncRoot = new object();
 		private readonly TimeSpan _maxWaitTime = TimeSpan.FromMinutes(15);
 

@@ -6,16 +6,20 @@ using System.Threading;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Profiler;
+using DbProfiler = SelroLia.DOCs.Database.Profiler;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseToolkit;
 using SelroLia.DOCs.DatabaseToolkit.Services;
+using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.NetworkDiagnostics;
+using SelroLia.DOCs.DatabaseObjects.Gateways.Authorization;
 using SelroLia.DOCs.NLog.Extensions;
 using SelroLia.DOCs.RPC.Server;
 using SelroLia.DOCs.Server.EventServer;
 using SelroLia.DOCs.Server.NetworkDiagnostics;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.Server.Profiler
 {
@@ -23,8 +27,8 @@ namespace SelroLia.DOCs.Server.Profiler
     {
         #region Static Fields
 
-        private static readonly Dictionary<Guid, NotifyWriter<RequestInfo>> _profilers = new Dictionary<Guid, NotifyWriter<RequestInfo>>();
-        private static readonly Queue<RequestInfo> _requests = new Queue<RequestInfo>();
+        private static readonly Dictionary<Guid, NotifyWriter<DbProfiler.RequestInfo>> _profilers = new Dictionary<Guid, NotifyWriter<DbProfiler.RequestInfo>>();
+        private static readonly Queue<DbProfiler.RequestInfo> _requests = new Queue<DbProfiler.RequestInfo>();
 
         private static readonly ManualResetEvent _sendEvent = new ManualResetEvent(false);
 
@@ -53,7 +57,7 @@ namespace SelroLia.DOCs.Server.Profiler
 
         #region Public Methods
 
-        public static void Push(RequestInfo info)
+        public static void Push(DbProfiler.RequestInfo info)
         {
             if (info == null)
                 return;
@@ -79,7 +83,7 @@ namespace SelroLia.DOCs.Server.Profiler
         {
             while (true)
             {
-                NotifyWriter<RequestInfo>[] profilers;
+                NotifyWriter<DbProfiler.RequestInfo>[] profilers;
 
                 lock (_profilers)
                 {
@@ -89,7 +93,7 @@ namespace SelroLia.DOCs.Server.Profiler
                     profilers = _profilers.Values.ToArray();
                 }
 
-                RequestInfo info = null;
+                DbProfiler.RequestInfo info = null;
 
                 lock (_requests)
                 {
@@ -104,7 +108,7 @@ namespace SelroLia.DOCs.Server.Profiler
                     _sendEvent.WaitOne(TimeSpan.FromMinutes(1));
                 else
                 {
-                    foreach (NotifyWriter<RequestInfo> writer in profilers)
+                    foreach (NotifyWriter<DbProfiler.RequestInfo> writer in profilers)
                     {
                         try
                         {
@@ -126,7 +130,7 @@ namespace SelroLia.DOCs.Server.Profiler
         {
             while (true)
             {
-                KeyValuePair<Guid, NotifyWriter<RequestInfo>>[] profilers;
+                KeyValuePair<Guid, NotifyWriter<DbProfiler.RequestInfo>>[] profilers;
 
                 lock (_profilers)
                 {
@@ -136,7 +140,7 @@ namespace SelroLia.DOCs.Server.Profiler
                     profilers = _profilers.ToArray();
                 }
 
-                foreach (KeyValuePair<Guid, NotifyWriter<RequestInfo>> pair in profilers)
+                foreach (KeyValuePair<Guid, NotifyWriter<DbProfiler.RequestInfo>> pair in profilers)
                 {
                     try
                     {
@@ -169,6 +173,79 @@ namespace SelroLia.DOCs.Server.Profiler
 
         #region Public Methods
 
+        /// <summary>
+        /// Signs the profiler in: only an administrator is registered. The first registered
+        /// profiler starts the send and check-alive workers, which exit when the last one is gone.
+        /// </summary>
+        public override System.Threading.Tasks.ValueTask<SelroLia.DOCs.Data.Profiler.RegisterResult> Register(string login, string password, string sid, string host, ServerCallContext context)
+        {
+            ConnectionParameters parameters = new ConnectionParameters
+            {
+                Login = login,
+                Password = password,
+                Sid = sid,
+                Host = host,
+                // A null login selects Windows authentication.
+                WindowsAuthentication = login == null,
+            };
+
+            var result = new SelroLia.DOCs.Data.Profiler.RegisterResult();
+
+            using (DatabaseGateway database = ApplicationServerService.CreateDatabaseConnection())
+            using (new DatabaseSession(database))
+            {
+                LoginResult loginResult = new LoginGateway(database, null, EventServerConnection.Instance).PerformLogin(parameters);
+                if (!loginResult.Successful)
+                {
+                    result.Status = SelroLia.DOCs.Data.Profiler.RegisterStatus.AuthorizationError;
+                    return new System.Threading.Tasks.ValueTask<SelroLia.DOCs.Data.Profiler.RegisterResult>(result);
+                }
+
+                ClientSessionData sessionData = new ClientSessionData(loginResult.UserId, loginResult.HostId, loginResult.ClientViewId, database);
+                if (!sessionData.Access.IsAdministrator)
+                {
+                    result.Status = SelroLia.DOCs.Data.Profiler.RegisterStatus.NotAdministrator;
+                    return new System.Threading.Tasks.ValueTask<SelroLia.DOCs.Data.Profiler.RegisterResult>(result);
+                }
+
+                result.Status = SelroLia.DOCs.Data.Profiler.RegisterStatus.Registered;
+                result.ClientViewId = sessionData.ClientViewId;
+                result.ClientViewNames = new ClientViewsGateway(database, sessionData).GetClientViews(null, false)
+                    .Select(view => new SelroLia.DOCs.Data.Profiler.ClientViewInfo { ClientViewId = view.Key.Id, Name = view.Name, LastVisit = view.LastVisit, Visits = view.Visits })
+                    .ToList();
+                result.ParameterGroups = SelroLia.DOCs.DatabaseObjects.Cache.ParameterGroupCache.GetAll()
+                    .OrderBy(group => group.TableName)
+                    .Select(group => new SelroLia.DOCs.Data.Profiler.SimpleParameterGroup
+                    {
+                        Id = group.Id,
+                        Guid = group.Key.Guid,
+                        TableName = group.TableName,
+                        Caption = group.Caption,
+                        MasterGroupId = group.MasterGroupId,
+                        SlaveGroupId = group.SlaveGroupId,
+                        GroupType = group.GroupType,
+                        Description = group.Description,
+                    })
+                    .ToList();
+
+                lock (_profilers)
+                {
+                    // The workers exit when no profiler is left, so they are started again only
+                    // for the first one.
+                    bool first = _profilers.Count == 0;
+                    _profilers[_guid] = OnRequestComplete;
+
+                    if (first)
+                    {
+                        ThreadPool.QueueUserWorkItem(SendThread);
+                        ThreadPool.QueueUserWorkItem(CheckAliveThread);
+                    }
+                }
+            }
+
+            return new System.Threading.Tasks.ValueTask<SelroLia.DOCs.Data.Profiler.RegisterResult>(result);
+        }
+
         public override System.Threading.Tasks.ValueTask Unregister(ServerCallContext context)
         {
             lock (_profilers)
@@ -195,9 +272,9 @@ namespace SelroLia.DOCs.Server.Profiler
                         throw Fault.Build(FaultType.Unknown, "options == null");
 
                     if (options.ContractVersion != 15000)
-                        throw Fault.Build(FaultType.DatabaseVersionInvalid, 15000.ToString(), GetVersionErrorDetails(options, context), checkAccess: false);
+                        throw Fault.Build(FaultType.VersionError, 15000.ToString(), GetVersionErrorDetails(options, context));
 
-                    List<FileServerDescription> fileServers = new FileServersGateway(session.Database).GetServers();
+                    List<FileServerDescription> fileServers = new FileServersGateway(session.Database, null).GetServers();
 
                     DiagnosticsResult result = new DiagnosticsResult
                     {

@@ -82,6 +82,7 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string CancelTaskNotificationSubject => ResourceManager.GetString("CancelTaskNotificationSubject", Culture);
         public static string CancelTaskNotificationText => ResourceManager.GetString("CancelTaskNotificationText", Culture);
         public static string CancelTaskUserNotificationText => ResourceManager.GetString("CancelTaskUserNotificationText", Culture);
+        public static string ChannelClosedError => ResourceManager.GetString("ChannelClosedError", Culture);
         public static string CannotAddObjectsToMultipleObjectInstanceReferenceErrorMessage => ResourceManager.GetString("CannotAddObjectsToMultipleObjectInstanceReferenceErrorMessage", Culture);
         public static string CannotAddObjectsToSingleObjectInstanceReferenceErrorMessage => ResourceManager.GetString("CannotAddObjectsToSingleObjectInstanceReferenceErrorMessage", Culture);
         public static string CannotDeleteObjectsFromMultipleObjectInstanceReferenceErrorMessage => ResourceManager.GetString("CannotDeleteObjectsFromMultipleObjectInstanceReferenceErrorMessage", Culture);
