@@ -7,6 +7,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.DatabaseToolkit;
 using SelroLia.DOCs.ServerConfig;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.Server;
 
@@ -29,7 +30,7 @@ public class ServerInstaller : Installer
             // configuration at install time.
             var config = new ServerConfiguration();
             config.Load();
-            processInstaller.Account = config.AuthorizationSettings.AccountType;
+            processInstaller.Account = (ServiceAccount)config.AuthorizationSettings.AccountType;
             // Credentials are set only for a user account. Built-in accounts need none.
             if (processInstaller.Account == ServiceAccount.User)
             {
@@ -41,7 +42,7 @@ public class ServerInstaller : Installer
             installer.Description = string.Format(
                 Strings.Texts.ApplicationServerInstallerDescription,
                 ProductConfiguration.GetSetupPlatformName());
-            installer.StartType = config.StartMode;
+            installer.StartType = (ServiceStartMode)config.StartMode;
 
             var isLocal = true;
 

@@ -11,6 +11,7 @@ using SelroLia.DOCs.Data.Plugins;
 using SelroLia.DOCs.Data.Services;
 using SelroLia.DOCs.NLog.Extensions;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.Server.Plugins
 {

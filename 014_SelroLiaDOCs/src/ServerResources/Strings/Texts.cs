@@ -272,6 +272,7 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string ErrorAliasedParameterEdit => ResourceManager.GetString("ErrorAliasedParameterEdit", Culture);
         public static string ErrorCopyingStorage => ResourceManager.GetString("ErrorCopyingStorage", Culture);
         public static string ErrorDefaultParameterValueParsing => ResourceManager.GetString("ErrorDefaultParameterValueParsing", Culture);
+        public static string ErrorWhileLoadingPlugin => ResourceManager.GetString("ErrorWhileLoadingPlugin", Culture);
         public static string ErrorDigitalStructureQueriesNotInitialized => ResourceManager.GetString("ErrorDigitalStructureQueriesNotInitialized", Culture);
         public static string ErrorDirectoryNotExists => ResourceManager.GetString("ErrorDirectoryNotExists", Culture);
         public static string ErrorExecuting => ResourceManager.GetString("ErrorExecuting", Culture);
