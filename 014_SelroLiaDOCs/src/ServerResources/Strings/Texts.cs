@@ -473,6 +473,8 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string SequencesNotSupported => ResourceManager.GetString("SequencesNotSupported", Culture);
         public static string SequencesNotSupportedInThisDbVersion => ResourceManager.GetString("SequencesNotSupportedInThisDbVersion", Culture);
         public static string SequencesSupportedInThisDbVersion => ResourceManager.GetString("SequencesSupportedInThisDbVersion", Culture);
+        public static string ServerLicenseExpirationError => ResourceManager.GetString("ServerLicenseExpirationError", Culture);
+        public static string SupportPeriodExpiredError => ResourceManager.GetString("SupportPeriodExpiredError", Culture);
         public static string ServerComponentsSetup => ResourceManager.GetString("ServerComponentsSetup", Culture);
         public static string ServerServicesSetup => ResourceManager.GetString("ServerServicesSetup", Culture);
         public static string ServerValue => ResourceManager.GetString("ServerValue", Culture);

@@ -7,6 +7,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects;
 
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.Server.Licenses.Keys;
 
@@ -58,13 +59,13 @@ internal sealed class LicenseKeyFeaturesManager
 	public void ValidateLicense(IEnumerable<LicenseId> licenseIds)
 	{
 		if (DateTime.Now > _features[_serverLicense].ExpirationDate)
-			throw Fault.Build(FaultType.Database,
+			throw Fault.Build(FaultType.DatabaseError,
 				((int)ValidationResult.LicenseExpired).ToString(), _serverLicense.GetLicenseId());
 
 		// Support is judged against the build time, not today: a build made inside the support
 		// period keeps running after that period ends.
 		if (ProductConfiguration.BuildTime > _features[_serverLicense].MaintenanceExpirationDate)
-			throw Fault.Build(FaultType.Database,
+			throw Fault.Build(FaultType.DatabaseError,
 				((int)ValidationResult.LicenseMaintenanceExpired).ToString(), _serverLicense.GetLicenseId());
 
 		foreach (LicenseId license in licenseIds)
@@ -72,7 +73,7 @@ internal sealed class LicenseKeyFeaturesManager
 			ValidationResult result = ValidateLicenseInternal(license);
 
 			if (result != ValidationResult.Ok)
-				throw Fault.Build(FaultType.Database, ((int)result).ToString(), license);
+				throw Fault.Build(FaultType.DatabaseError, ((int)result).ToString(), license);
 		}
 	}
 
