@@ -18,11 +18,19 @@ internal class MailDatabaseClientMethodSession : DatabaseClientMethodSession
     public MailDatabaseClientMethodSession(ServerCallContext context)
         : base(null, string.Concat(Preffix, context.OperationName), context.GetOperationParameters())
     {
+        Method = context.OperationName;
     }
 
     public MailDatabaseClientMethodSession(ClientSessionData sessionData, ServerCallContext context)
         : base(sessionData, string.Concat(Preffix, context.OperationName), context.GetOperationParameters())
     {
+        Method = context.OperationName;
+    }
+
+    public MailDatabaseClientMethodSession(int clientViewId, string method, params object[] parameters)
+        : base(clientViewId, string.Concat(Preffix, method), parameters)
+    {
+        Method = method;
     }
 
     #endregion
