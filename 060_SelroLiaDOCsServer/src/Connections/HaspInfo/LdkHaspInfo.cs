@@ -8,6 +8,7 @@ using SelroLia.DOCs.Server.Properties;
 
 namespace SelroLia.DOCs.Server.Connections.HaspInfo
 {
+    using Resources = SelroLia.DOCs.Server.Properties.Resources;
     /// <summary>
     /// Reads a modern LDK key. It finds the server edition and caches every feature on the key,
     /// keyed by licence id.
@@ -167,11 +168,11 @@ namespace SelroLia.DOCs.Server.Connections.HaspInfo
             {
                 // The fault carries the numeric ValidationResult as text, so these enum values are
                 // part of the fault format.
-                throw Fault.Build(FaultType.LicenseValidationError, ((int)ValidationResult.LicenseExpired).ToString(), ServerLicense.GetLicenseId());
+                throw Fault.Build(FaultType.DatabaseError, ((int)ValidationResult.LicenseExpired).ToString(), ServerLicense.GetLicenseId());
             }
             if (ProductConfiguration.BuildTime > _features[ServerLicense].MaintenanceExpirationDate)
             {
-                throw Fault.Build(FaultType.LicenseValidationError, ((int)ValidationResult.LicenseMaintenanceExpired).ToString(), ServerLicense.GetLicenseId());
+                throw Fault.Build(FaultType.DatabaseError, ((int)ValidationResult.LicenseMaintenanceExpired).ToString(), ServerLicense.GetLicenseId());
             }
 
             foreach (var licenseId in licenseIds)
@@ -179,7 +180,7 @@ namespace SelroLia.DOCs.Server.Connections.HaspInfo
                 var result = ValidateLicenseInternal(licenseId);
                 if (result != ValidationResult.Ok)
                 {
-                    throw Fault.Build(FaultType.LicenseValidationError, ((int)result).ToString(), licenseId);
+                    throw Fault.Build(FaultType.DatabaseError, ((int)result).ToString(), licenseId);
                 }
             }
         }

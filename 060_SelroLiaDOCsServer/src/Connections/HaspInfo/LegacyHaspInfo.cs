@@ -9,6 +9,7 @@ using SelroLia.DOCs.Server.Properties;
 
 namespace SelroLia.DOCs.Server.Connections.HaspInfo
 {
+    using Resources = SelroLia.DOCs.Server.Properties.Resources;
     /// <summary>
     /// Reads an older key whose raw memory is read and marshalled into HaspMemoryStruct. A second
     /// login checks the server program number.
@@ -263,7 +264,7 @@ namespace SelroLia.DOCs.Server.Connections.HaspInfo
             DateTime endDate = new DateTime(DateUtils.ProtectGetYear(data) + 2000, DateUtils.ProtectGetMonth(data), DateUtils.ProtectGetDay(data));
             if (ProductConfiguration.BuildTime > endDate)
             {
-                throw Fault.Build(FaultType.LicenseValidationError, 3);
+                throw Fault.Build(FaultType.DatabaseError, 3);
             }
             if ((_hms.main.Flags & HaspMainMemoryFlags.fOperationTesting14) != 0)
             {
@@ -271,7 +272,7 @@ namespace SelroLia.DOCs.Server.Connections.HaspInfo
                 endDate = new DateTime(DateUtils.ProtectGetYear(data) + 2000, DateUtils.ProtectGetMonth(data), DateUtils.ProtectGetDay(data));
                 if (DateTime.Now > endDate)
                 {
-                    throw Fault.Build(FaultType.LicenseValidationError, 2);
+                    throw Fault.Build(FaultType.DatabaseError, 2);
                 }
             }
         }
