@@ -82,6 +82,7 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string CancelTaskNotificationSubject => ResourceManager.GetString("CancelTaskNotificationSubject", Culture);
         public static string CancelTaskNotificationText => ResourceManager.GetString("CancelTaskNotificationText", Culture);
         public static string CancelTaskUserNotificationText => ResourceManager.GetString("CancelTaskUserNotificationText", Culture);
+        public static string ChannelClosedError => ResourceManager.GetString("ChannelClosedError", Culture);
         public static string CannotAddObjectsToMultipleObjectInstanceReferenceErrorMessage => ResourceManager.GetString("CannotAddObjectsToMultipleObjectInstanceReferenceErrorMessage", Culture);
         public static string CannotAddObjectsToSingleObjectInstanceReferenceErrorMessage => ResourceManager.GetString("CannotAddObjectsToSingleObjectInstanceReferenceErrorMessage", Culture);
         public static string CannotDeleteObjectsFromMultipleObjectInstanceReferenceErrorMessage => ResourceManager.GetString("CannotDeleteObjectsFromMultipleObjectInstanceReferenceErrorMessage", Culture);
@@ -271,6 +272,7 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string ErrorAliasedParameterEdit => ResourceManager.GetString("ErrorAliasedParameterEdit", Culture);
         public static string ErrorCopyingStorage => ResourceManager.GetString("ErrorCopyingStorage", Culture);
         public static string ErrorDefaultParameterValueParsing => ResourceManager.GetString("ErrorDefaultParameterValueParsing", Culture);
+        public static string ErrorWhileLoadingPlugin => ResourceManager.GetString("ErrorWhileLoadingPlugin", Culture);
         public static string ErrorDigitalStructureQueriesNotInitialized => ResourceManager.GetString("ErrorDigitalStructureQueriesNotInitialized", Culture);
         public static string ErrorDirectoryNotExists => ResourceManager.GetString("ErrorDirectoryNotExists", Culture);
         public static string ErrorExecuting => ResourceManager.GetString("ErrorExecuting", Culture);
@@ -471,6 +473,8 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string SequencesNotSupported => ResourceManager.GetString("SequencesNotSupported", Culture);
         public static string SequencesNotSupportedInThisDbVersion => ResourceManager.GetString("SequencesNotSupportedInThisDbVersion", Culture);
         public static string SequencesSupportedInThisDbVersion => ResourceManager.GetString("SequencesSupportedInThisDbVersion", Culture);
+        public static string ServerLicenseExpirationError => ResourceManager.GetString("ServerLicenseExpirationError", Culture);
+        public static string SupportPeriodExpiredError => ResourceManager.GetString("SupportPeriodExpiredError", Culture);
         public static string ServerComponentsSetup => ResourceManager.GetString("ServerComponentsSetup", Culture);
         public static string ServerServicesSetup => ResourceManager.GetString("ServerServicesSetup", Culture);
         public static string ServerValue => ResourceManager.GetString("ServerValue", Culture);
