@@ -10,6 +10,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Sequences;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
+using ArgumentsValidator = SelroLia.DOCs.DatabaseObjects.Gateways.ArgumentsValidator;
 using SelroLia.DOCs.DatabaseToolkit.Oracle;
 using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.Server.Common.Validators;

@@ -1,6 +1,9 @@
 using SelroLia.DOCs.Common.CustomAttributes;
 using SelroLia.DOCs.Database;
 using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
+using SelroLia.DOCs.Database.Objects;
+using AutoCreationHelper = SelroLia.DOCs.Database.AutoCreationHelper;
+using ItemExistsQuery = SelroLia.DOCs.Database.Objects.ItemExistsQuery;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.Queries;
@@ -19,7 +22,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
         protected bool _canCreate = true;
         
         public CreateDatabaseObjectAction(TObjectEnum o, string resource, DatabaseEngine engine,
-            string itemName = "", RDBMSItemType itemType = RDBMSItemType.None)
+            string itemName = "", RDBMSItemType itemType = RDBMSItemType.UnknownRDBMSItem)
             : base(resource)
         {
             _object = o;
@@ -42,7 +45,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
         public override string ToString()
         {
-            return string.Format(Resources.Creating, _object);
+            return string.Format(Properties.Resources.Creating, _object);
         }
 
         public override bool Visible

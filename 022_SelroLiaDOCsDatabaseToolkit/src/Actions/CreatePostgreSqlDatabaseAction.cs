@@ -1,4 +1,6 @@
 using System;
+using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Common.Log;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseToolkit.Properties;
 using SelroLia.DOCs.Queries;
@@ -24,15 +26,15 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                 Parent.CloseConnection();
 
                 DatabaseInfo.Database.ClearAllPools();
-                if (!DatabaseInfo.DropDatabase(Folder))
-                    throw new Exception(string.Format(Resources.IsNotADatabase, DatabaseInfo.Database, "T-FLEX DOCs"));
+                if (!DatabaseInfo.DropDatabase(CommonLoggerCollection.CreateEmpty()))
+                    throw new Exception(string.Format(Properties.Resources.IsNotADatabase, DatabaseInfo.Database, "T-FLEX DOCs"));
             }
 
-            PostgreSqlDatabaseGateway.EnablePooling = true;
+            PostgreSqlDatabaseGateway.AllowUsePooling = true;
             // Failure is tolerated when the database already exists, as it does after an upgrade
             // without Drop.
             if (!DatabaseInfo.CreateDatabase(Folder) && !DatabaseInfo.Exists)
-                throw new Exception(Resources.CreateDatabaseError);
+                throw new Exception(Properties.Resources.CreateDatabaseError);
 
             PostgreSqlDatabaseInfo info = (PostgreSqlDatabaseInfo)DatabaseInfo;
             // Reconnect comes before opening, so the parent connection targets the newly created
@@ -48,7 +50,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
         }
 
 
-        public override string ToString() => string.Format(DatabaseInfo.DatabaseVersion == 0 || Drop ? Resources.CreatingDataBase : Resources.UpdatingDatabase, DatabaseInfo.DatabaseName);
+        public override string ToString() => string.Format(DatabaseInfo.DatabaseVersion == 0 || Drop ? Properties.Resources.CreatingDataBase : Properties.Resources.UpdatingDatabase, DatabaseInfo.DatabaseName);
 
         private void CreateScalarFunction(string name)
         {

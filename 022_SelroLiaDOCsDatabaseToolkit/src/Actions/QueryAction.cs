@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			if ( Parameters != null && Parameters.Length > 0 )
 				query = string.Format( query, Parameters );
 
-			var sql = session.Database.PreprocessSQL( query );
+			var sql = session.Database.Preprocessor.PreprocessSql( query );
 
 			ToolkitLogger.NLog.Trace( $"{nameof(QueryAction)}" );
 			ToolkitLogger.NLog.Trace( $"Query resource: '{Resource}'" );
