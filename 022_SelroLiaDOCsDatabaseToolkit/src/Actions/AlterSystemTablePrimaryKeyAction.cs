@@ -57,7 +57,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             if (CheckTableExistance && !TableExistsQuery.TableExists(tinfo.Name, Database,
                 RDBMSItemType.Table))
             {
-                throw new Exception(string.Format(Resources.SystemTableNotFound, tinfo.Name));
+                throw new Exception(string.Format(Properties.Resources.SystemTableNotFound, tinfo.Name));
             }
 
             PrimaryKey key = tinfo.BuildPrimaryKey(session);

@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 		public override string ToString()
 		{
-			return Resources.MailAttachmentsMoving;
+			return Properties.Resources.MailAttachmentsMoving;
 		}
 
 		public override bool Visible { get { return true; } }

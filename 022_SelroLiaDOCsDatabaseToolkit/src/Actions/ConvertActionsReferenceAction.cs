@@ -94,7 +94,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             RunAction(DeleteSystemObjectAction.DeleteClass(DataSourceListenerClass, ExternalDataSourceSettingsClass));
             RunAction(DeleteSystemObjectAction.DeleteClass(ParametersListenerClass, ExternalDataSourceSettingsClass));
 
-            RunAction( new MoveReferenceAction( ActionsReference, Resources.CRMDataSets ) );
+            RunAction( new MoveReferenceAction( ActionsReference, Properties.Resources.CRMDataSets ) );
 		}
 
 	  private void SetClassDirection(ParameterGroup actionsReference, ParameterInfo directionParameter, Guid classGuid, int direction)
@@ -119,7 +119,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
     public override string ToString()
     {
-      return Resources.ActionsDataSetConverting;
+      return Properties.Resources.ActionsDataSetConverting;
     }
   }
 }

@@ -438,7 +438,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
         /// <inheritdoc />
         public override string ToString()
         {
-            return Resources.ProcessActionsDataSetConverting;
+            return Properties.Resources.ProcessActionsDataSetConverting;
         }
     }
 }

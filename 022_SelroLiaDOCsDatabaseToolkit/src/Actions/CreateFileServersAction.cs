@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
         public override string ToString()
         {
-            return Resources.RegisteringFileStorage;
+            return Properties.Resources.RegisteringFileStorage;
         }
     }
 }

@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 		public override string ToString()
 		{
-			return Resources.CreateLinkIndexesAction;
+			return Properties.Resources.CreateLinkIndexesAction;
 		}
 
 		public override bool Visible

@@ -76,7 +76,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
         public override string ToString()
         {
-            return Resources.CreatingVersionField;
+            return Properties.Resources.CreatingVersionField;
         }
     }
 }

@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 				catch (Exception exception)
 				{
 					// Wraps the failure so the message names the resource that held the bad data.
-					throw new Exception(string.Format(Resources.InvalidResource, Resource), exception);
+					throw new Exception(string.Format(Properties.Resources.InvalidResource, Resource), exception);
 				}
 			}
 		}

@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			// The existence check runs only when CheckTableExistance is set. Without it, a missing
 			// table only fails when the drop query runs.
 			if (CheckTableExistance && !TableExistsQuery.TableExists(table.Name, Database, RDBMSItemType.Table))
-				throw new System.Exception(string.Format(Resources.SystemTableNotFound, table.Name));
+				throw new System.Exception(string.Format(Properties.Resources.SystemTableNotFound, table.Name));
 
 			// The query uses the _table name, while the existence check uses table.Name from the
 			// resource.

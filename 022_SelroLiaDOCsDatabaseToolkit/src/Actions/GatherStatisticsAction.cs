@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 		public override string ToString()
 		{
-			return string.Format(Resources.ObligatoryMaintenanceScriptsAction);
+			return string.Format(Properties.Resources.ObligatoryMaintenanceScriptsAction);
 		}
 	}
 }

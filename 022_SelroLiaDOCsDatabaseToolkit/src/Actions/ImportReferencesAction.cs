@@ -332,9 +332,9 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 			if ( failedObjects != null && failedObjects.Count != 0 )
 			{
-				messages.Add( "    " + string.Format( Resources.ObjectsSkipped, failedObjects.Count ) );
+				messages.Add( "    " + string.Format( Properties.Resources.ObjectsSkipped, failedObjects.Count ) );
 
-				ToolkitLogger.NLog.Trace( string.Format( Resources.ObjectsSkipped, failedObjects.Count ) );
+				ToolkitLogger.NLog.Trace( string.Format( Properties.Resources.ObjectsSkipped, failedObjects.Count ) );
 			}
 
 			ToolkitLogger.NLog.Trace( $"{nameof( ImportReferencesAction )}.{nameof( this.AppendFailedObjects )}() DONE" );
@@ -367,13 +367,13 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 						{
 							case ReferenceImportType.Append:
 							{
-								string m = string.Format( Resources.InstallReference, pair.Key );
+								string m = string.Format( Properties.Resources.InstallReference, pair.Key );
 
 								if ( this._loopMode != SetupLoopMode.Default )
 								{
 									// In two-stage mode the message is tagged with stage number 1
 									// or 2.
-									m = string.Format( Resources.Stage, m, this._loopMode == SetupLoopMode.FirstStage ? 1 : 2 );
+									m = string.Format( Properties.Resources.Stage, m, this._loopMode == SetupLoopMode.FirstStage ? 1 : 2 );
 								}
 
 								messages.Add( m );
@@ -385,11 +385,11 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 							case ReferenceImportType.Update:
 							{
-								string m = string.Format( Resources.UpdateReference, pair.Key );
+								string m = string.Format( Properties.Resources.UpdateReference, pair.Key );
 
 								if ( this._loopMode != SetupLoopMode.Default )
 								{
-									m = string.Format( Resources.Stage, m, this._loopMode == SetupLoopMode.FirstStage ? 1 : 2 );
+									m = string.Format( Properties.Resources.Stage, m, this._loopMode == SetupLoopMode.FirstStage ? 1 : 2 );
 								}
 
 								messages.Add( m );
@@ -401,7 +401,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 							case ReferenceImportType.AppendObjects:
 							{
-								string m = string.Format( Resources.AddObjectsToReference, pair.Key );
+								string m = string.Format( Properties.Resources.AddObjectsToReference, pair.Key );
 
 								messages.Add( m );
 
@@ -419,9 +419,9 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 					// the heading lines in the output.
 					foreach ( string objectName in objectNames.GetNames() )
 					{
-						messages.Add( "    " + string.Format( Resources.ReferenceNotFound, objectName ) );
+						messages.Add( "    " + string.Format( Properties.Resources.ReferenceNotFound, objectName ) );
 
-						ToolkitLogger.NLog.Trace( string.Format( Resources.ReferenceNotFound, objectName ) );
+						ToolkitLogger.NLog.Trace( string.Format( Properties.Resources.ReferenceNotFound, objectName ) );
 					}
 
 					break;
@@ -429,18 +429,18 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 				case ImportPartObjectNames.FailedToAssignAccess:
 					foreach ( KeyValuePair<string, ReferenceImportType> pair in objectNames )
 					{
-						string m = string.Format( Resources.FailedToAssignAccesses, pair.Key );
+						string m = string.Format( Properties.Resources.FailedToAssignAccesses, pair.Key );
 
 						// Adds a reason suffix only for Update and AppendObjects. Other import
 						// types get the bare message.
 						switch ( pair.Value )
 						{
 							case ReferenceImportType.Update:
-								m += " - " + Resources.NoRightsToChangeAccessRefinement;
+								m += " - " + Properties.Resources.NoRightsToChangeAccessRefinement;
 								break;
 
 							case ReferenceImportType.AppendObjects:
-								m += " - " + Resources.ObjectNotFoundRefinement;
+								m += " - " + Properties.Resources.ObjectNotFoundRefinement;
 								break;
 						}
 

@@ -56,7 +56,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 		public override string ToString()
 		{
-			return this.Name ?? Resources.MaintenanceScriptsAction;
+			return this.Name ?? Properties.Resources.MaintenanceScriptsAction;
 		}
 
 		protected override void Run(DatabaseSession session)

@@ -16,7 +16,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 	public class MergeConfigurationLicensesAction : SetupAction
 	{
 		public MergeConfigurationLicensesAction()
-			: base(Resources.MergeConfigurationLicensesAction)
+			: base(Properties.Resources.MergeConfigurationLicensesAction)
 		{
 		}
 

@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 		public override string ToString()
 		{
-			return Resources.SyncStagesAction;
+			return Properties.Resources.SyncStagesAction;
 		}
 
 		protected override void Run( DatabaseSession session )

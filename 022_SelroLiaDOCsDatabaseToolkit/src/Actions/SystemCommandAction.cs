@@ -54,7 +54,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                       // A non-zero exit code is an error only for critical commands; for others it
                       // is ignored.
                       if ( _critical && process.ExitCode != 0 )
-                          throw new Exception(string.Format(Resources.ErrorExecuting, Name, _fileName, _arguments));
+                          throw new Exception(string.Format(Properties.Resources.ErrorExecuting, Name, _fileName, _arguments));
                   }
               }
           }

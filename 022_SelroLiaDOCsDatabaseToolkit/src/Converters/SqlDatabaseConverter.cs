@@ -169,7 +169,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Converters
 				TableInfo tableInfo = DatabaseToolkit.ReadTableInfo(database, tableName);
 
 				if (throwIfNotExists && tableInfo == null)
-					throw new Exception(String.Format(Resources.TableNotExists, tableName, database.DatabaseName));
+					throw new Exception(String.Format(Properties.Resources.TableNotExists, tableName, database.DatabaseName));
 
 				return tableInfo;
 			}
@@ -545,7 +545,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Converters
 
 				// Создание хранимых процедур
 				SetupActionGroup storedProceduresActions =
-					new SetupActionGroup(Resources.CreatingSystemObjects) { Token = this.Token };
+					new SetupActionGroup(Properties.Resources.CreatingSystemObjects) { Token = this.Token };
 				// The action group works on its own clone of the target connection.
 				storedProceduresActions.Database = toDatabase.Clone();
 
@@ -589,7 +589,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Converters
 				SetupConfiguration configuration = ConvertersFactory.CreateConfiguration(toDatabase);
 
 				SetupActionGroup actions =
-					new SetupActionGroup(Resources.CreatingSystemObjects) { Token = this.Token };
+					new SetupActionGroup(Properties.Resources.CreatingSystemObjects) { Token = this.Token };
 				actions.Database = toDatabase.Clone();
 
 				Boolean isMssql = configuration.Database.Platform == DatabaseServerType.SqlServer;
@@ -603,7 +603,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Converters
 				{
 					var autoFns = parameterGroupsGateway.CreateAutoFunctionsList(hierarchyId, null);
 					actions.Add(new DelegateAction(() => autoFns.ForEach(sql =>
-						actions.Database.ExecuteNonQuery(sql, -1)), Resources.CreatingSystemObjects));
+						actions.Database.ExecuteNonQuery(sql, -1)), Properties.Resources.CreatingSystemObjects));
 				}
 
 				this.ExecuteActions(actions, toDatabase);
@@ -625,7 +625,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Converters
 				
 				// Создание хранимых процедур
 				SetupActionGroup actions =
-					new SetupActionGroup(Resources.CreatingSystemObjects) { Token = this.Token };
+					new SetupActionGroup(Properties.Resources.CreatingSystemObjects) { Token = this.Token };
 				actions.Database = toDatabase.Clone();
 
 				DatabaseEngine engine = configuration.Database.Platform.GetDatabaseEngine();
@@ -654,7 +654,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Converters
 				if (configuration.Switches.RefreshAccesses)
 					actions.Add(new RefreshAccessRightsCache());
 				else
-					actions.Add(new RefreshStagesAccesses(Resources.RefreshingStagesAccesses));
+					actions.Add(new RefreshStagesAccesses(Properties.Resources.RefreshingStagesAccesses));
 
 				this.ExecuteActions(actions, toDatabase);
 				if (!this.Token.IsCancellationRequested)

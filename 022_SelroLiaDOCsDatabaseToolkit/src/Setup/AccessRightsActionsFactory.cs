@@ -178,7 +178,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 
             // Queued last, so the stored-function refresh runs after every function above has been
             // added to the group.
-            actions.Add(new CreateReferencesFunctionsAction(Resources.RefreshingOfStoredFunctionsForAccessRights));
+            actions.Add(new CreateReferencesFunctionsAction(Properties.Resources.RefreshingOfStoredFunctionsForAccessRights));
         }
 
         /// <summary>

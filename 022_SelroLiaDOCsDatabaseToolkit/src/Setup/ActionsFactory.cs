@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 		/// </summary>
 		public static SetupActionGroup CreateActions(SetupConfiguration configuration, DatabaseInfo databaseInfo)
 		{
-			SetupActionGroup actions = new SetupActionGroup(Resources.ServerComponentsSetup);
+			SetupActionGroup actions = new SetupActionGroup(Properties.Resources.ServerComponentsSetup);
 			// The culture-setting step goes first so that every later action runs under the
 			// product's thread culture.
 			actions.Add(new DelegateAction(() => ProductConfiguration.SetCurrentThreadCulture()));
@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 			// configuration. Nothing touches services, the registry or the database.
 			if (configuration.Context.EditorModeOnly)
 			{
-				actions.Add(new DelegateAction(() => SetupConfigurationFactory.Save(configuration, configuration.Context.SetupConfigurationFileName, false), String.Format(Resources.SavingSetupConfiguration, configuration.Context.SetupConfigurationFileName)));
+				actions.Add(new DelegateAction(() => SetupConfigurationFactory.Save(configuration, configuration.Context.SetupConfigurationFileName, false), String.Format(Properties.Resources.SavingSetupConfiguration, configuration.Context.SetupConfigurationFileName)));
 
 				return actions;
 			}
@@ -59,15 +59,15 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 
 			if (configuration.Switches.SetupApplicationServer && !configuration.Switches.IsCustomSetup)
 			{
-				actions.Add(new DelegateAction(() => configuration.AppServerConfig.Save(), Resources.SavingApplicationServer));
+				actions.Add(new DelegateAction(() => configuration.AppServerConfig.Save(), Properties.Resources.SavingApplicationServer));
 
 				if (configuration.Switches.SetupEventService)
-					actions.Add(new DelegateAction(() => configuration.EventServerConfig.Save(), Resources.SavingNotificationServer));
+					actions.Add(new DelegateAction(() => configuration.EventServerConfig.Save(), Properties.Resources.SavingNotificationServer));
 			}
 
 			if (configuration.Switches.SetupFileServer && !configuration.Switches.IsCustomSetup)
 			{
-				actions.Add(new DelegateAction(() => configuration.FileServerConfig.Save(), Resources.SavingFileServer));
+				actions.Add(new DelegateAction(() => configuration.FileServerConfig.Save(), Properties.Resources.SavingFileServer));
 			}
 
 			// Moving mail attachment storage needs an existing database that is kept, not dropped,
@@ -85,7 +85,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 						configuration.Database.DatabaseName,
 						configuration.Database.Platform != DatabaseServerType.Oracle ? configuration.Database.User : configuration.Database.DatabaseName,
 						configuration.Database.Platform != DatabaseServerType.Oracle ? configuration.Database.Password : configuration.Database.DatabasePassword,
-						configuration.Database.Port), Resources.OpeningConnection));
+						configuration.Database.Port), Properties.Resources.OpeningConnection));
 				// This uses the opened connection, so it must stay directly after the
 				// OpenConnection action.
 				actions.Add(new ChangeMailAttachmentsStorageAction(configuration.AppServerConfig.SaveMailFileAttachmentsOnDisk, configuration.AppServerConfig.MailFileAttachmentsFolder, configuration.Context.OldMailAttachmentsFolderPath));
@@ -122,7 +122,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 						configuration.Database.DatabaseName,
 						configuration.Database.Platform != DatabaseServerType.Oracle ? configuration.Database.User : configuration.Database.DatabaseName,
 						configuration.Database.Platform != DatabaseServerType.Oracle ? configuration.Database.Password : configuration.Database.DatabasePassword,
-						configuration.Database.Port), Resources.OpeningConnection));
+						configuration.Database.Port), Properties.Resources.OpeningConnection));
 				}
 
 				if (configuration.Switches.SetupAdminAccount)
@@ -181,7 +181,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 			// about to be dropped on a local server.
 			if (configuration.Backup.BackupDatabase && databaseInfo.Exists && databaseInfo.IsBackupRestoreSupported)
 			{
-				SetupActionGroup backupGroup = new SetupActionGroup(Resources.BackupDatabase, true);
+				SetupActionGroup backupGroup = new SetupActionGroup(Properties.Resources.BackupDatabase, true);
 				backupGroup.Add(new BackupDatabaseAction(configuration.Backup, databaseInfo));
 				if (configuration.Switches.DropDatabase && databaseInfo.IsServerLocal)
 					backupGroup.Add(new BackupFilesAction(configuration.Backup));
@@ -233,8 +233,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 			// The same import action goes into two groups, so each client configuration is
 			// imported once before the references and once again after them, in the "finish"
 			// group.
-			SetupActionGroup createClients = new SetupActionGroup(configuration.Context.DatabaseVersion == 0 ? Resources.CreatingClientConfigurations : Resources.UpdatingClientConfigurations, true);
-			SetupActionGroup createClientAccesses = new SetupActionGroup(configuration.Context.DatabaseVersion == 0 ? Resources.FinishCreateClientConfigurations : Resources.FinishUpdateClientConfigurations, true);
+			SetupActionGroup createClients = new SetupActionGroup(configuration.Context.DatabaseVersion == 0 ? Properties.Resources.CreatingClientConfigurations : Properties.Resources.UpdatingClientConfigurations, true);
+			SetupActionGroup createClientAccesses = new SetupActionGroup(configuration.Context.DatabaseVersion == 0 ? Properties.Resources.FinishCreateClientConfigurations : Properties.Resources.FinishUpdateClientConfigurations, true);
 			foreach (ClientConfigurationConfig item in clientConfigurations.ClientConfigurations)
 			{
 				foreach (Configuration config in item)
@@ -261,7 +261,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 			// Reference files that contain loops get a second import pass. These second-pass
 			// actions are collected here and added only after every first pass.
 			List<ImportReferencesAction> createReferenceLoopFirstStagesActions = new List<ImportReferencesAction>();
-			SetupActionGroup createReferences = new SetupActionGroup(Resources.ImportingReferences);
+			SetupActionGroup createReferences = new SetupActionGroup(Properties.Resources.ImportingReferences);
 
 			// These two are shared by every import action so that folders and external data
 			// gathered across files can be settled once in UpdateExternalDataAction.
@@ -396,7 +396,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 			if (!createClientAccesses.IsEmpty)
 				actions.Add(createClientAccesses);
 
-			SetupActionGroup createWorkingPages = new SetupActionGroup(configuration.Context.DatabaseVersion == 0 ? Resources.CreatingWorkingPages : Resources.UpdatingWorkingPages, true);
+			SetupActionGroup createWorkingPages = new SetupActionGroup(configuration.Context.DatabaseVersion == 0 ? Properties.Resources.CreatingWorkingPages : Properties.Resources.UpdatingWorkingPages, true);
 			foreach (WorkingPageConfig item in clientConfigurations.WorkingPages)
 			{
 				foreach (Configuration config in item)
@@ -414,7 +414,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 			if (!createWorkingPages.IsEmpty)
 				actions.Add(createWorkingPages);
 
-			SetupActionGroup createServerEvents = new SetupActionGroup(configuration.Context.DatabaseVersion == 0 ? Resources.CreatingServerEvents : Resources.UpdatingServerEvents, true);
+			SetupActionGroup createServerEvents = new SetupActionGroup(configuration.Context.DatabaseVersion == 0 ? Properties.Resources.CreatingServerEvents : Properties.Resources.UpdatingServerEvents, true);
 			foreach (ServerEventConfig item in clientConfigurations.ServerEvents)
 			{
 				foreach (Configuration config in item)
@@ -469,7 +469,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 			if (configuration.Switches.RefreshAccesses)
 				actions.Add(new RefreshAccessRightsCache());
 			else
-				actions.Add(new RefreshStagesAccesses(Resources.RefreshingStagesAccesses));
+				actions.Add(new RefreshStagesAccesses(Properties.Resources.RefreshingStagesAccesses));
 
 			return actions;
 		}
@@ -485,7 +485,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 
 			string configurationFolder = Path.GetDirectoryName(configuration.Context.ConfigurationFilePath);
 
-			SetupActionGroup actions = new SetupActionGroup(Resources.CreatingSystemObjects, true);
+			SetupActionGroup actions = new SetupActionGroup(Properties.Resources.CreatingSystemObjects, true);
 
 			SystemLogicActionsFactory.CreateSystemTableActions(configuration, actions);
 			SystemLogicActionsFactory.CreateStoredLogicActions(configuration, actions);
@@ -517,7 +517,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 		/// </summary>
 		internal static SetupActionGroup CreateDatabaseObjectActionGroup<TActionEnum>(int count, string resource, DatabaseEngine engine)
 		{
-			return CreateDatabaseObjectActionGroup<TActionEnum>(Resources.CreatingSystemObjects, false, count, resource, engine, 0);
+			return CreateDatabaseObjectActionGroup<TActionEnum>(Properties.Resources.CreatingSystemObjects, false, count, resource, engine, 0);
 		}
 
 		/// <summary>
@@ -544,7 +544,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 
 						// No object may target a version above the current schema version 15045.
 						if (version > 15045)
-							throw new InvalidOperationException(String.Format(Resources.UpdatingGreaterVersionError, action, 15045));
+							throw new InvalidOperationException(String.Format(Properties.Resources.UpdatingGreaterVersionError, action, 15045));
 					}
 
 					actions.Add(
@@ -563,7 +563,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 		private static SetupActionGroup GenerateUpdateActions(SetupConfiguration configuration)
 		{
 			if (configuration.Context.DatabaseVersion > 15045)
-				throw new InvalidOperationException(Resources.NewerVersionInstalled);
+				throw new InvalidOperationException(Properties.Resources.NewerVersionInstalled);
 
 			if (configuration.Context.DatabaseVersion == 15045)
 				return null;
@@ -2065,7 +2065,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 
 			if (configuration.Context.DatabaseVersion < 95)
 			{
-				actions.Add(new QueryAction("Update.PostUpdateSignatures", Resources.UpdatingSignatures));
+				actions.Add(new QueryAction("Update.PostUpdateSignatures", Properties.Resources.UpdatingSignatures));
 
 				actions.Add(new HiddenQueryAction("Update.PostUpdateUsersHierarchy"));
 				actions.Add(new HiddenQueryAction("Update.PostUpdateNomenclatureHierarchy"));
@@ -2086,7 +2086,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 
 			if (configuration.Context.DatabaseVersion < 145)
 			{
-				actions.Add(new ActivateSimpleHierarchyReferencesAction(Resources.TreeReferenceOptimization));
+				actions.Add(new ActivateSimpleHierarchyReferencesAction(Properties.Resources.TreeReferenceOptimization));
 			}
 
 			if (configuration.Context.DatabaseVersion < 157)
@@ -2111,7 +2111,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 
 			if (configuration.Context.DatabaseVersion < 14016)
 			{
-				actions.Add(new RenameClassObjectAction(new Guid("c17ed0b8-01b1-4cd9-b6e8-0327ba581ecd"), Resources.Calendar2010));
+				actions.Add(new RenameClassObjectAction(new Guid("c17ed0b8-01b1-4cd9-b6e8-0327ba581ecd"), Properties.Resources.Calendar2010));
 			}
 
 			if (configuration.Context.DatabaseVersion < 14024)

@@ -157,7 +157,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 				// so a wrong root is reported with the file path.
 				if ( xmlDocument.DocumentElement.Name != "SelroLiaDOCsServerSetup" )
 				{
-				    throw new Exception(Resources.ErrorUnknownFileFormat);
+				    throw new Exception(Properties.Resources.ErrorUnknownFileFormat);
 				}
 
 				return Load( xmlDocument );
@@ -166,7 +166,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 			{
 				// Wraps every failure, including a bad format, with the file path and the inner
 				// message, and keeps the original exception as inner.
-				throw new Exception( string.Format( Resources.ErrorReadingFile, path, e.Message ), e );
+				throw new Exception( string.Format( Properties.Resources.ErrorReadingFile, path, e.Message ), e );
 			}
 		}
 
@@ -182,7 +182,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 
 				if ( xml.DocumentElement.Name != "SelroLiaDOCsServerSetup" )
 				{
-				    throw new Exception(Resources.ErrorUnknownFileFormat);
+				    throw new Exception(Properties.Resources.ErrorUnknownFileFormat);
 				}
 
 				// Unknown child elements are skipped. A repeated section appends to the same

@@ -118,7 +118,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
                 new MaintenanceScriptsAction(
                     "Maintenance.Optimization.EveryTimes")
                 {
-                    Name = Resources.ObligatoryMaintenanceScriptsAction,
+                    Name = Properties.Resources.ObligatoryMaintenanceScriptsAction,
                 });
         }
     }

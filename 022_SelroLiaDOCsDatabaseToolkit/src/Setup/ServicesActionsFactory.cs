@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
         /// </summary>
         internal static SetupActionGroup CreateServiceActions(SetupConfiguration configuration, DatabaseInfo databaseInfo)
         {
-            var actions = new SetupActionGroup(Resources.ServicesConfiguration);
+            var actions = new SetupActionGroup(Properties.Resources.ServicesConfiguration);
             var authorizationSettings = new ServiceAuthorizationSettings();
 
             authorizationSettings.AccountType = configuration.AppServerConfig.AuthorizationSettings.AccountType;
@@ -59,7 +59,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
                 if (!FileSystemAccessRights.HasWriteAccess(configuration.Backup.Path, userAccount))
                 {
                     throw new Exception(
-                        string.Format(Resources.AccessDeniedBackup, userAccount.UserName, configuration.Backup.Path));
+                        string.Format(Properties.Resources.AccessDeniedBackup, userAccount.UserName, configuration.Backup.Path));
                 }
             }
 
@@ -73,7 +73,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 
         internal static SetupActionGroup CreateInstallServicesActions(SetupConfiguration configuration)
         {
-            var actions = new SetupActionGroup(Resources.ServerServicesSetup);
+            var actions = new SetupActionGroup(Properties.Resources.ServerServicesSetup);
 
             bool installServer = configuration.AppServerConfig.InstallServer;
             bool installFileServer = configuration.FileServerConfig.InstallServer;
@@ -88,21 +88,21 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
             {
                 ToolkitLogger.NLog.Info(" * Сервер приложений");
 
-                CreateInstallServiceActions(configuration, actions, configuration.AppServerConfig.ServiceName, configuration.AppServerConfig.InstanceName, "Server", Resources.RegisterApplicationServer);
+                CreateInstallServiceActions(configuration, actions, configuration.AppServerConfig.ServiceName, configuration.AppServerConfig.InstanceName, "Server", Properties.Resources.RegisterApplicationServer);
             }
 
             if (installFileServer)
             {
                 ToolkitLogger.NLog.Info(" * Сервер файлов");
 
-                CreateInstallServiceActions(configuration, actions, configuration.FileServerConfig.ServiceName, configuration.FileServerConfig.InstanceName, "FileServer", Resources.RegisterFileServer);
+                CreateInstallServiceActions(configuration, actions, configuration.FileServerConfig.ServiceName, configuration.FileServerConfig.InstanceName, "FileServer", Properties.Resources.RegisterFileServer);
             }
 
             if (installEventServer)
             {
                 ToolkitLogger.NLog.Info(" * Служба уведомлений");
 
-                CreateInstallServiceActions(configuration, actions, configuration.EventServerConfig.ServiceName, configuration.EventServerConfig.InstanceName, "EventService", Resources.RegisterNotificationServer);
+                CreateInstallServiceActions(configuration, actions, configuration.EventServerConfig.ServiceName, configuration.EventServerConfig.InstanceName, "EventService", Properties.Resources.RegisterNotificationServer);
             }
 
             return actions;
@@ -122,17 +122,17 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
             {
                 // These names fill the {0} placeholder in the executable path, for example
                 // "Server" gives SelroLia.DOCs.Server.exe.
-                CreateUninstallServiceAction(actions, "Server", Resources.DeletingApplcationServer);
+                CreateUninstallServiceAction(actions, "Server", Properties.Resources.DeletingApplcationServer);
             }
 
             if (configuration.FileServerConfig.UninstallServer)
             {
-                CreateUninstallServiceAction(actions, "FileServer", Resources.DeletingFileServer);
+                CreateUninstallServiceAction(actions, "FileServer", Properties.Resources.DeletingFileServer);
             }
 
             if (configuration.EventServerConfig.UninstallServer)
             {
-                CreateUninstallServiceAction(actions, "EventService", Resources.DeletingNotificationServer);
+                CreateUninstallServiceAction(actions, "EventService", Properties.Resources.DeletingNotificationServer);
             }
 
             return actions;
@@ -144,7 +144,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
         /// </summary>
         internal static SetupActionGroup CreateStartServicesActions(SetupConfiguration configuration)
         {
-            var actions = new SetupActionGroup(Resources.StartingServerServices);
+            var actions = new SetupActionGroup(Properties.Resources.StartingServerServices);
 
             var startServer = configuration.AppServerConfig.StartServer && configuration.Switches.StartServices;
             var startFileServer = configuration.FileServerConfig.StartServer && configuration.Switches.StartServices;
@@ -169,9 +169,9 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 
             // A service whose start mode is Disabled is never started. Only the application server
             // checks the database before it starts.
-            AddStartServiceAction(configuration, actions, startServer && configuration.AppServerConfig.StartMode != ServiceStartMode.Disabled, configuration.AppServerConfig.ServiceName, Resources.StartingApplicationServer, checkDatabase: true);
-            AddStartServiceAction(configuration, actions, startFileServer && configuration.FileServerConfig.StartMode != ServiceStartMode.Disabled, configuration.FileServerConfig.ServiceName, Resources.StartingFileServer);
-            AddStartServiceAction(configuration, actions, startEventServer && configuration.EventServerConfig.StartMode != ServiceStartMode.Disabled, configuration.EventServerConfig.ServiceName, Resources.StartingNotificationServer);
+            AddStartServiceAction(configuration, actions, startServer && configuration.AppServerConfig.StartMode != ServiceStartMode.Disabled, configuration.AppServerConfig.ServiceName, Properties.Resources.StartingApplicationServer, checkDatabase: true);
+            AddStartServiceAction(configuration, actions, startFileServer && configuration.FileServerConfig.StartMode != ServiceStartMode.Disabled, configuration.FileServerConfig.ServiceName, Properties.Resources.StartingFileServer);
+            AddStartServiceAction(configuration, actions, startEventServer && configuration.EventServerConfig.StartMode != ServiceStartMode.Disabled, configuration.EventServerConfig.ServiceName, Properties.Resources.StartingNotificationServer);
 
             return actions;
         }
@@ -186,24 +186,24 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
             ToolkitLogger.NLog.Info(" * Действия по остановке сервисов");
 
             // This group reuses the starting caption resource.
-            var actions = new SetupActionGroup(Resources.StartingServerServices);
+            var actions = new SetupActionGroup(Properties.Resources.StartingServerServices);
 
             var eventService = WinServicesHelper.GetService(configuration.EventServerConfig.ServiceName, ex => ToolkitLogger.NLog.Error(ex));
             if (eventService != null && eventService.IsRunning)
             {
-                actions.Add(new DelegateAction(() => { eventService.Stop(); }, Resources.StoppingNotificationServer));
+                actions.Add(new DelegateAction(() => { eventService.Stop(); }, Properties.Resources.StoppingNotificationServer));
             }
 
             var appServerService = WinServicesHelper.GetService(configuration.AppServerConfig.ServiceName, ex => ToolkitLogger.NLog.Error(ex));
             if (appServerService != null && appServerService.IsRunning)
             {
-                actions.Add(new DelegateAction(() => { appServerService.Stop(); }, Resources.StoppingApplicationServer));
+                actions.Add(new DelegateAction(() => { appServerService.Stop(); }, Properties.Resources.StoppingApplicationServer));
             }
 
             var fileServerService = WinServicesHelper.GetService(configuration.FileServerConfig.ServiceName, ex => ToolkitLogger.NLog.Error(ex));
             if (fileServerService != null && fileServerService.IsRunning)
             {
-                actions.Add(new DelegateAction(() => { fileServerService.Stop(); }, Resources.StoppingFileServer));
+                actions.Add(new DelegateAction(() => { fileServerService.Stop(); }, Properties.Resources.StoppingFileServer));
             }
 
             return actions;
@@ -303,7 +303,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
                     // Only an explicit false stops the start.
                     if (databaseExists == false)
                     {
-                        var message = string.Format(Resources.StartingApplicationServerError, serviceName,
+                        var message = string.Format(Properties.Resources.StartingApplicationServerError, serviceName,
                             configuration.Database.DatabaseName);
                         ToolkitLogger.NLog.Error(" ! " + message);
                         throw new InvalidOperationException(message);
@@ -327,7 +327,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
                 ToolkitLogger.NLog.Error($" ! действие по запуску было проигнорировано: сервис '{serviceName}' не найден");
                 // A start action whose service cannot be found throws, so it fails the step rather
                 // than being skipped silently.
-                throw new Exception(string.Format(Resources.ServiceNotFoundError, serviceName));
+                throw new Exception(string.Format(Properties.Resources.ServiceNotFoundError, serviceName));
             }
         }
     }

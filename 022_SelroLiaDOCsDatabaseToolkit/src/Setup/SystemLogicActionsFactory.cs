@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 
         internal static void CreateUpdateDatabaseVersionActions(SetupConfiguration configuration, SetupActionGroup actions, bool overrideVersion)
         {
-            var action = new QueryAction("Update.UpdateDatabaseVersion", Resources.ChangingVersion);
+            var action = new QueryAction("Update.UpdateDatabaseVersion", Properties.Resources.ChangingVersion);
 
             if (overrideVersion)
             {
@@ -57,7 +57,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
         {
             if (configuration.Database.Platform == DatabaseServerType.Oracle)
             {
-                var group = new SetupActionGroup(Resources.CompilingFunctionsAndProcedures, true);
+                var group = new SetupActionGroup(Properties.Resources.CompilingFunctionsAndProcedures, true);
                 group.Add(new OracleCompileAction<ScalarFunctions>("FUNCTION"));
                 group.Add(new OracleCompileAction<TableFunctions>("FUNCTION"));
                 group.Add(new OracleCompileAction<StoredProcedures>("PROCEDURE"));
@@ -71,12 +71,12 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
 
             // 108 is the count passed for update scripts, filtered by engine and current database
             // version.
-            return ActionsFactory.CreateDatabaseObjectActionGroup<UpdateScript>(Resources.UpdatingSystemObjects, true, 108, "", engine, configuration.Context.DatabaseVersion);
+            return ActionsFactory.CreateDatabaseObjectActionGroup<UpdateScript>(Properties.Resources.UpdatingSystemObjects, true, 108, "", engine, configuration.Context.DatabaseVersion);
         }
 
         internal static void CreateSystemTableActions(SetupConfiguration configuration, SetupActionGroup actions)
         {
-            var group = new SetupActionGroup(Resources.CreatingTables);
+            var group = new SetupActionGroup(Properties.Resources.CreatingTables);
             actions.Add(group);
 
             // Creates system tables 0 to 90 by casting indexes to SystemTable. The count 91 must
