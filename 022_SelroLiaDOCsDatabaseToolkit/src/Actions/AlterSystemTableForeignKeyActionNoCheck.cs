@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
     /// Excluded from Oracle and PostgreSQL by the attribute, and Run also refuses anything other
     /// than MsSql.
     /// </summary>
-    [Platform(~(DatabaseEngine.Oracle | DatabaseEngine.PostgreSql))]
+    [Platform(~(Common.DatabaseEngine.Oracle | Common.DatabaseEngine.PostgreSql))]
     public class AlterSystemTableForeignKeyActionNoCheck : SetupAction
     {
         private string _table;

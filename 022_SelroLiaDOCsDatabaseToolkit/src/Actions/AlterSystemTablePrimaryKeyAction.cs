@@ -18,7 +18,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
     /// Drops the original primary key of a system table and creates a new one.
     /// Throws <see cref="PlatformNotSupportedException"/> on other database servers.
     /// </summary>
-    [Platform(DatabaseEngine.All & ~DatabaseEngine.SqlServer)]
+    [Platform(Common.DatabaseEngine.Oracle | Common.DatabaseEngine.PostgreSql)]
     public class AlterSystemTablePrimaryKeyAction : SetupAction
     {
         public AlterSystemTablePrimaryKeyAction(SystemTable table)

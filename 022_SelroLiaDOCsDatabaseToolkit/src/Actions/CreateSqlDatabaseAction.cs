@@ -14,7 +14,7 @@ using SelroLia.DOCs.Database.DBEnums;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseToolkit.Actions;
-using SelroLia.DOCs.Database.Expressions;
+using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Common.Utils;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions

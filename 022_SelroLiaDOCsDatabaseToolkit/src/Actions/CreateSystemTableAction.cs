@@ -5,7 +5,7 @@ using System.Linq;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
-using SelroLia.DOCs.Database.Expressions;
+using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Structure.TableModel;
 using SelroLia.DOCs.DatabaseObjects;

@@ -3,7 +3,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
-using SelroLia.DOCs.Database.Where.Terms.Columns;
+using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;

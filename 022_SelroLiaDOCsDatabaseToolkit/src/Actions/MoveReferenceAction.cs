@@ -4,7 +4,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 	using Common;
 	using Database;
 	using DatabaseObjects;
-	using DatabaseObjects.Fields;
+	using static SelroLia.DOCs.DatabaseObjects.Fields;
 	using DatabaseObjects.Gateways;
 
 	public class MoveReferenceAction : SetupAction

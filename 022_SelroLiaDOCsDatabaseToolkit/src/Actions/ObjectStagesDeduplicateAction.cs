@@ -4,7 +4,7 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.Database.Where.Terms.Standard;
+using SelroLia.DOCs.Database.Terms;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Queries;

@@ -2,11 +2,10 @@ using System.Collections.Generic;
 
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.Where.Terms.Columns;
-using SelroLia.DOCs.Database.Where.Terms.Standard;
+using SelroLia.DOCs.Database.Terms;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
-using SelroLia.DOCs.DatabaseObjects.Objects;
+using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.DatabaseToolkit.Setup;
 

@@ -8,7 +8,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 	using Database.Select;
 	using Database.Terms;
 	using DatabaseObjects.Cache;
-	using DatabaseObjects.Fields;
+	using static SelroLia.DOCs.DatabaseObjects.Fields;
 	using DatabaseObjects.Gateways;
 	using SystemTables = DatabaseObjects.SystemTables;
 

@@ -3,7 +3,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 	using System;
 	using Database;
 	using Database.ChangingData;
-	using DatabaseObjects.Fields;
+	using static SelroLia.DOCs.DatabaseObjects.Fields;
 	using SystemTables = DatabaseObjects.SystemTables;
 
 	/// <summary>

@@ -5,7 +5,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 	using Database;
 	using Database.ChangingData;
 	using Database.Select;
-	using DatabaseObjects.Fields;
+	using static SelroLia.DOCs.DatabaseObjects.Fields;
 	using Setup;
 	using SystemTables = DatabaseObjects.SystemTables;
 
