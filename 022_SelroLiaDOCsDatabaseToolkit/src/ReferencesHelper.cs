@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 // Reference types 1 and 2 are the two kinds selected as hierarchies.
                 int[] types = { 1, 2 };
                 return SelectQueryBuilder.Create(SystemTables.ParameterGroups, database)
-                    .AddField(ParameterGroups.id)
+                    .AddField(ParameterGroups.PK)
                     .WithOneOfTerm(ParameterGroups.referenceType, types)
                     .ExecuteList<int>();
             }

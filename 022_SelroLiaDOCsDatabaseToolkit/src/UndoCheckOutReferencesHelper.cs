@@ -73,7 +73,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 					}
 
 					SelectQueryBuilder queryBuilder = SelectQueryBuilder.Create(SystemTables.ParameterGroups, _aliasParameterGroups, session.Database)
-						.AddField(_aliasParameterGroups, ParameterGroups.ID)
+						.AddField(_aliasParameterGroups, ParameterGroups.PK)
 						.AddField(_aliasParameterGroups, ParameterGroups.Guid)
 						.AddField(_aliasParameterGroups, ParameterGroups.Caption)
 						.AddField(_aliasParameterGroups, ParameterGroups.ObjectsTable)
@@ -86,7 +86,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 					// name then reads as null.
 					queryBuilder
 						.AddJoin(SystemTables.Parameters, _aliasParameters, JoinType.LeftOuter).On
-						.AddTerm(_aliasParameters, Parameters.ID, "=", _aliasParameterGroups, ParameterGroups.DefaultParameterID);
+						.AddTerm(_aliasParameters, Parameters.PK, "=", _aliasParameterGroups, ParameterGroups.DefaultParameterID);
 
 					List<UndoCheckOutInfo> list = new List<UndoCheckOutInfo>();
 					

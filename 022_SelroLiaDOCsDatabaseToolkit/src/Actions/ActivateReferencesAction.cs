@@ -22,7 +22,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             // Selects the ids of parameter groups that match the filter built by
             // BuildSelectGroupsQuery; subclasses narrow that filter.
             var qb = SelectQueryBuilder.Create(SystemTables.ParameterGroups, "pg", Database);
-            qb.AddField("pg", ParameterGroups.Id);
+            qb.AddField("pg", ParameterGroups.PK);
             BuildSelectGroupsQuery(qb);
 
             var objectIds = new List<int>();

@@ -11,6 +11,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.CustomAttributes;
 using SelroLia.DOCs.Common.Extensions;
 using System;
+using SelroLia.DOCs.Database.Objects;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
@@ -55,7 +56,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             // The existence check runs only when CheckTableExistance is set; otherwise a missing
             // table fails inside the key queries.
             if (CheckTableExistance && !TableExistsQuery.TableExists(tinfo.Name, Database,
-                RDBMSItemType.Table))
+                RDBMSItemType.IsTable))
             {
                 throw new Exception(string.Format(Properties.Resources.SystemTableNotFound, tinfo.Name));
             }

@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             {
                 SelectQueryBuilder groupQuery = SelectQueryBuilder
                     .Create(SystemTables.ParameterGroups, Database)
-                    .AddField(ParameterGroups.Id)
+                    .AddField(ParameterGroups.PK)
                     .WithTerm(ParameterGroups.Guid, "=", Database.Escape(_groupGuid), LogicalOperatorType.And);
 
                 // Only handlers of the group that still have EventClass 0 are changed; handlers

@@ -68,7 +68,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 				return;
 
 			var forClassesBuilder = SelectQueryBuilder.Create(SystemTables.Classes, Database)
-				.AddField<Fields.Classes>(Fields.Classes.Id)
+				.AddField<Fields.Classes>(Fields.Classes.PK)
 				.WithOneOfTerm<Fields.Classes>(Fields.Classes.Guid, _forClasses);
 
 			// Restricts rows to those whose parent belongs to the reference group and has one of

@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 				if (String.IsNullOrEmpty(_oldFolderPath))
 				{
 					using (var reader = SelectQueryBuilder.Create(SystemTables.MailAttachedFiles, Database)
-						.AddFields<Fields.MailAttachedFiles>(Fields.MailAttachedFiles.Id, new [] { Fields.MailAttachedFiles.ParentId, Fields.MailAttachedFiles.Body })
+						.AddFields<Fields.MailAttachedFiles>(Fields.MailAttachedFiles.PK, new [] { Fields.MailAttachedFiles.ParentId, Fields.MailAttachedFiles.Body })
 						.ExecuteReader())
 					{
 						while (reader.Read())
@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			else
 			{
 				var selectIdsQuery = SelectQueryBuilder.Create(SystemTables.MailAttachedFiles, Database)
-					.AddFields<Fields.MailAttachedFiles>(Fields.MailAttachedFiles.Id, new[] { Fields.MailAttachedFiles.ParentId, Fields.MailAttachedFiles.Body });
+					.AddFields<Fields.MailAttachedFiles>(Fields.MailAttachedFiles.PK, new[] { Fields.MailAttachedFiles.ParentId, Fields.MailAttachedFiles.Body });
 
 				List<string> filesToDelete = new List<string>();
 				List<Int32> ids = new List<int>();
@@ -105,7 +105,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 						filesToDelete.Add(sourcePath);
 						UpdateQueryBuilder.Create(SystemTables.MailAttachedFiles, Database)
 							.SetFieldValue<Fields.MailAttachedFiles>(Fields.MailAttachedFiles.Body, Database.Escape(data))
-							.WithTerm<Fields.MailAttachedFiles>(Fields.MailAttachedFiles.Id, "=", id)
+							.WithTerm<Fields.MailAttachedFiles>(Fields.MailAttachedFiles.PK, "=", id)
 							.ExecuteNonQuery();
 					}
 				}

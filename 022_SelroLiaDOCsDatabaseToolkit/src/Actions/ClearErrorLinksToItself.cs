@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 		protected override void Run(DatabaseSession session)
 		{
 			SelectQueryBuilder parameterGroupsSelect = SelectQueryBuilder.Create(SystemTables.ParameterGroups, Database)
-				.AddFields<ParameterGroups>(ParameterGroups.Id, ParameterGroups.ValuesId)
+				.AddFields<ParameterGroups>(ParameterGroups.PK, ParameterGroups.ValuesId)
 				.WithTerm<ParameterGroups>(ParameterGroups.GroupType, "=", (int)ParameterGroupType.ReferenceLink)
 				.WithTerm(Database.GetFieldName(ParameterGroups.ValuesId), "=", Database.GetFieldName(ParameterGroups.ChildId));
 

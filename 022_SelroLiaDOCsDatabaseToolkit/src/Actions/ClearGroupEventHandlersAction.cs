@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 				return;
 
 			var parameterGroupIdsSelect = SelectQueryBuilder.Create(SystemTables.ParameterGroups, Database)
-				.AddField<Fields.ParameterGroups>(Fields.ParameterGroups.Id)
+				.AddField<Fields.ParameterGroups>(Fields.ParameterGroups.PK)
 				.WithOneOfTerm<Fields.ParameterGroups>(Fields.ParameterGroups.Guid, _groupGuids);
 
 			DeleteQueryBuilder.Create(SystemTables.EventHandlers, Database)

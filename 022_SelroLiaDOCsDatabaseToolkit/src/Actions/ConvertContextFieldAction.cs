@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             var selectParamQuery = SelectQueryBuilder.Create(SystemTables.ParameterGroups, Database)
                                         .AddField(ParameterGroups.TableName)
                                         .WithTerm(ParameterGroups.ParameterGroupsParameterGroupTypeID, "=", 5)
-                                        .WithTerm(ParameterGroups.ID, "<>", 5);
+                                        .WithTerm(ParameterGroups.PK, "<>", 5);
             // OBJECT_ID with square brackets is SQL Server syntax, which limits the list to user
             // tables that actually exist.
             selectParamQuery.Where.Add(new Term(string.Format("OBJECT_ID(N'[dbo].' + [{0}], N'U')", ParameterGroups.TableName), "IS NOT", "NULL"));

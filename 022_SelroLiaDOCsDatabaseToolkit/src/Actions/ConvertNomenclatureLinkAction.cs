@@ -122,7 +122,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             // setting it on the in-memory objects above does not store it.
             UpdateQueryBuilder changeGroups = UpdateQueryBuilder.Create(SystemTables.ParameterGroups, Database);
             changeGroups.SetFieldValue(ParameterGroups.SupportsNomenclature, 1);
-            changeGroups.Where.AddOneOfTerm(ParameterGroups.Id, nomenclatureParameterGroups);
+            changeGroups.Where.AddOneOfTerm(ParameterGroups.PK, nomenclatureParameterGroups);
             changeGroups.ExecuteNonQuery(false);
 
             Guid fullTypeGuid = new Guid("B03E8129-63D1-4410-9ADD-ED6D17C744D0");

@@ -104,7 +104,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             // as group and its Id as target unit.
             iSelectQBuiler.Select.AddField("7");
             iSelectQBuiler.Select.AddField(database.GetFieldName(Fields.ParameterGroups.LinkId));
-            iSelectQBuiler.Select.AddField(database.GetFieldName(Fields.ParameterGroups.Id));
+            iSelectQBuiler.Select.AddField(database.GetFieldName(Fields.ParameterGroups.PK));
             iSelectQBuiler.Select.Where.AddTerm(Fields.ParameterGroups.LinkId, "<>", 0);
 
             iSelectQBuiler.ExecuteNonQuery(false);

@@ -6,6 +6,7 @@ using SelroLia.DOCs.DatabaseObjects;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.DatabaseToolkit.Setup;
+using SelroLia.DOCs.Database.Objects;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
@@ -31,7 +32,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			var unitIdFieldNameInUnits = SelroLia.DOCs.Common.SystemFields.ObjectId.EnumToString();
 			// Every check below returns quietly, so on a database without the units table or
 			// either column nothing happens.
-			if (!TableExistsQuery.TableExists(unitsTableName, database, RDBMSItemType.SystemTable))
+			if (!TableExistsQuery.TableExists(unitsTableName, database, RDBMSItemType.IsSystemTable))
 				return;
 			if (FieldExistsQuery.GetExistingFieldName(parametersTableName, "UnitID", database) == null)
 				return;

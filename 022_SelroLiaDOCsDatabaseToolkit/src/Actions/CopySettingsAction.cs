@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 		{
 			var settingsGateway = new SettingsGateway(session.Database, DefaultSession);
 
-			int groupId = settingsGateway.GetRecordId(SystemTables.ParameterGroups, Fields.ParameterGroups.Id, Fields.ParameterGroups.Guid, _groupGuid);
+			int groupId = settingsGateway.GetRecordId(SystemTables.ParameterGroups, Fields.ParameterGroups.PK, Fields.ParameterGroups.Guid, _groupGuid);
 
 			//	Если группа параметров не существует
 			if (groupId < 1)

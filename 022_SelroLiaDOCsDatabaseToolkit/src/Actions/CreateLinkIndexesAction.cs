@@ -6,6 +6,7 @@ using SelroLia.DOCs.DatabaseToolkit.Properties;
 using SelroLia.DOCs.DatabaseToolkit.Setup;
 using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Database.Objects;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
@@ -31,7 +32,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 		protected override void Run(DatabaseSession session)
 		{
 			// Does nothing on a database whose system tables have not been created yet.
-			if ( !TableExistsQuery.TableExists( SystemTable.ParameterGroups.EnumToString(), session.Database, RDBMSItemType.Table ) )
+			if ( !TableExistsQuery.TableExists( SystemTable.ParameterGroups.EnumToString(), session.Database, RDBMSItemType.IsTable ) )
 			{
 				return;
 			}
@@ -45,7 +46,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			// disposed.
 			using ( new FixValue<int>( gateway, "CommandTimeout", 3600 ) )
 			{
-				sql = gateway.PreprocessSQL( sql );
+				sql = gateway.Preprocessor.PreprocessSql( sql );
 
 				gateway.ExecuteNonQuery( sql );
 			}

@@ -12,6 +12,7 @@ using SelroLia.DOCs.DatabaseObjects;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.DatabaseToolkit.Properties;
+using SelroLia.DOCs.Database.Objects;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
@@ -60,7 +61,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             {
                 // A table listed in the groups but missing from the database is skipped without an
                 // error.
-                if (TableExistsQuery.TableExists(tableName, Database, RDBMSItemType.Table))
+                if (TableExistsQuery.TableExists(tableName, Database, RDBMSItemType.IsTable))
                 {
                     // Both columns are renamed first, because the new key is built from the
                     // renamed names.

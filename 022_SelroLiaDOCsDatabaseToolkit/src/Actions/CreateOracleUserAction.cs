@@ -30,7 +30,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                 // Pools are cleared after closing so that no pooled connection keeps the user in
                 // use while it is dropped.
                 DatabaseInfo.Database.ClearAllPools();
-                if (!DatabaseInfo.DropDatabase(Folder))
+                if (!DatabaseInfo.DropDatabase(Common.Log.CommonLoggerCollection.CreateEmpty()))
                     throw new Exception(string.Format(Properties.Resources.IsNotADatabase, DatabaseInfo.Database, "T-FLEX DOCs"));
             }
 

@@ -58,7 +58,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
         {
             string fP = "pg";
             var sfrom = SelroLia.DOCs.Database.Select.SelectQueryBuilder.Create(SystemTable.ParameterGroups, fP, Database);
-            sfrom.AddField(fP, Fields.ParameterGroups.Id);
+            sfrom.AddField(fP, Fields.ParameterGroups.PK);
             // Only parameter groups that are references are selected.
             sfrom.Where.AddTerm(fP, Fields.ParameterGroups.Reference, "=", 1);
             // With checkAccess false, groups whose access type is 0 are included as well.

@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             {
                 // All ids are read and the reader is closed before any schema change, so no open
                 // reader remains during the alters.
-                reader = SelectQueryBuilder.Create(SystemTables.ParameterGroups, session.Database).AddField(ParameterGroups.Id).
+                reader = SelectQueryBuilder.Create(SystemTables.ParameterGroups, session.Database).AddField(ParameterGroups.PK).
                     WithTerm(ParameterGroups.ClassType, "=", 1).
                     ExecuteReader();
 

@@ -13,6 +13,7 @@ using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.DatabaseToolkit.Properties;
 using SelroLia.DOCs.DatabaseToolkit.Setup;
 using SelroLia.DOCs.Queries;
+using SelroLia.DOCs.Database.Objects;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
@@ -46,7 +47,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 			// When CheckTableExistance is false, the table is created without checking, so a table
 			// that already exists is not skipped.
-			if (!CheckTableExistance || !TableExistsQuery.TableExists(table.Name, Database, RDBMSItemType.Table))
+			if (!CheckTableExistance || !TableExistsQuery.TableExists(table.Name, Database, RDBMSItemType.IsTable))
 			{
 				ToolkitLogger.NLog.Trace("...CreateTable()");
 				table.CreateTable(Database);

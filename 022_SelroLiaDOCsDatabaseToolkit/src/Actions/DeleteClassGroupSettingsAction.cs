@@ -44,7 +44,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             // the settings are written.
             int classId = классGateway.GetRecordId<DatabaseObjects.SystemTables, DatabaseObjects.Fields.Classes,
                 DatabaseObjects.Fields.Classes>(DatabaseObjects.SystemTables.Classes,
-                DatabaseObjects.Fields.Classes.Id, DatabaseObjects.Fields.Classes.Guid, _classGuid);
+                DatabaseObjects.Fields.Classes.PK, DatabaseObjects.Fields.Classes.Guid, _classGuid);
             // Data = null is what removes the settings content for this id, class and group.
             классGateway.SetClassGroupSettings(new ClassGroupSettings()
                 {

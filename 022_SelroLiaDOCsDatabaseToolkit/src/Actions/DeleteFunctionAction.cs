@@ -1,5 +1,6 @@
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseToolkit.Properties;
+using SelroLia.DOCs.Common;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {

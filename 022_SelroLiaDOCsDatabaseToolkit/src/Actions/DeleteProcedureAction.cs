@@ -1,6 +1,7 @@
 using System;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseToolkit.Properties;
+using SelroLia.DOCs.Common;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {

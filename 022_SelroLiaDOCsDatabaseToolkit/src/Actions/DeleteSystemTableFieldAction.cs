@@ -4,6 +4,7 @@ using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseToolkit.Setup;
 using SelroLia.DOCs.Common.Extensions;
+using SelroLia.DOCs.Common;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {

@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                 const string deletedAlias = "deleted";
 
                 SelectQueryBuilder sdeleted = SelectQueryBuilder.Create(deletedAlias, session.Database);
-                sdeleted.AddField<AccessGroups>(Fields.AccessGroups.Id);
+                sdeleted.AddField<AccessGroups>(Fields.AccessGroups.PK);
 
                 DeleteQueryBuilder query = DeleteQueryBuilder.Create<SystemTable>(SystemTable.xAccessRights, session.Database);
                 query.Where.AddOneOfTerm(Fields.xAccessRights.GroupId, sdeleted);

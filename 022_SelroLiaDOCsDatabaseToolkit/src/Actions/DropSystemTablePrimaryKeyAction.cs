@@ -7,6 +7,7 @@ using SelroLia.DOCs.DatabaseToolkit.Setup;
 using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.Database.Structure.TableModel;
 using SelroLia.DOCs.Common.Extensions;
+using SelroLia.DOCs.Database.Objects;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
@@ -42,7 +43,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			TableInfo table = TableInfo.Deserialize(Repository.GetFile(Database.DatabaseServer, Resource + ".tbl"));
 			// The existence check runs only when CheckTableExistance is set. Without it, a missing
 			// table only fails when the drop query runs.
-			if (CheckTableExistance && !TableExistsQuery.TableExists(table.Name, Database, RDBMSItemType.Table))
+			if (CheckTableExistance && !TableExistsQuery.TableExists(table.Name, Database, RDBMSItemType.IsTable))
 				throw new System.Exception(string.Format(Properties.Resources.SystemTableNotFound, table.Name));
 
 			// The query uses the _table name, while the existence check uses table.Name from the

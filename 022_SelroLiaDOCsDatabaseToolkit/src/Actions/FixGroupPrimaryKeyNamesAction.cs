@@ -1,3 +1,5 @@
+using Repository = SelroLia.DOCs.Queries.Repository;
+using SelroLia.DOCs.Common;
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
 	using System;

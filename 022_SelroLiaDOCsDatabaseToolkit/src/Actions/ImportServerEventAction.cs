@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			byte[] data = File.ReadAllBytes( this._filePath );
 
 			// The whole file is passed to the gateway as raw bytes.
-			gateway.ImportEventHandlers( data );
+			gateway.ImportEventHandlers( new MemoryStream( data ) );
 
 			base.Run( session );
 		}

@@ -7,6 +7,7 @@ using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.DatabaseToolkit.Properties;
 using SelroLia.DOCs.DatabaseToolkit.Setup;
 using SelroLia.DOCs.Queries;
+using SelroLia.DOCs.Database.Objects;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
@@ -128,7 +129,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 			// Checked after the scripts are selected, so an empty database still skips every
 			// script.
-			if ( !TableExistsQuery.TableExists( SystemTable.ParameterGroups.EnumToString(), session.Database, RDBMSItemType.Table ) )
+			if ( !TableExistsQuery.TableExists( SystemTable.ParameterGroups.EnumToString(), session.Database, RDBMSItemType.IsTable ) )
 			{
 				return;
 			}
@@ -141,7 +142,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 				// script finishes.
 				using ( new FixValue<int>( gateway, "CommandTimeout", 3600 ) )
 				{
-					sql = gateway.PreprocessSQL( sql );
+					sql = gateway.Preprocessor.PreprocessSql( sql );
 
 					gateway.ExecuteNonQuery( sql );
 				}

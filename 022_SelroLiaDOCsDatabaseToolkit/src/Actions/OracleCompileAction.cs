@@ -1,3 +1,4 @@
+using AutoCreationHelper = SelroLia.DOCs.Database.AutoCreationHelper;
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
 	using System;

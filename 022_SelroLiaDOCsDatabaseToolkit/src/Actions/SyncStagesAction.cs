@@ -6,6 +6,7 @@ using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.DatabaseToolkit.Properties;
 using SelroLia.DOCs.DatabaseToolkit.Setup;
 using SelroLia.DOCs.Queries;
+using SelroLia.DOCs.Database.Objects;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
@@ -22,10 +23,10 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 		{
 			// Skips the sync when either table is absent, so the step is a no-op on databases
 			// without nomenclature data.
-			if ( !TableExistsQuery.TableExists( "Nomenclature", session.Database, RDBMSItemType.Table ) )
+			if ( !TableExistsQuery.TableExists( "Nomenclature", session.Database, RDBMSItemType.IsTable ) )
 				return;
 
-			if ( !TableExistsQuery.TableExists( SystemTable.ParameterGroups.EnumToString(), session.Database, RDBMSItemType.Table ) )
+			if ( !TableExistsQuery.TableExists( SystemTable.ParameterGroups.EnumToString(), session.Database, RDBMSItemType.IsTable ) )
 				return;
 
 			var dbGateway = session.Database;

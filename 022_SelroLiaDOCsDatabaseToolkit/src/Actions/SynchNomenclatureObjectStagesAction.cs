@@ -47,8 +47,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			SelectQueryBuilder selectQuery = SelectQueryBuilder.Create(SystemTables.Classes, "c", Database);
 			selectQuery.Distinct = true;
 			selectQuery.AddJoin(SystemTables.Classes, "linkedClass", JoinType.LEFT, false).On.AddTerm("linkedClass", Classes.ID, "=", "c", Classes.TableId);
-			selectQuery.AddJoin(SystemTables.ParameterGroups, "linkedClassGroup", JoinType.LEFT, false).On.AddTerm("linkedClassGroup", ParameterGroups.Id, "=", "linkedClass", Classes.ReferenceId);
-			selectQuery.AddField("linkedClassGroup", ParameterGroups.Id);
+			selectQuery.AddJoin(SystemTables.ParameterGroups, "linkedClassGroup", JoinType.LEFT, false).On.AddTerm("linkedClassGroup", ParameterGroups.PK, "=", "linkedClass", Classes.ReferenceId);
+			selectQuery.AddField("linkedClassGroup", ParameterGroups.PK);
 			selectQuery.AddField("linkedClassGroup", ParameterGroups.UniversalName);
 			selectQuery.Where.AddTerm("c", Classes.ReferenceId, "=", ((SelroLia.DOCs.Data.PrimaryKey)nomenclatureGroup.Key).Id);
 			// Отсекает системные группы, которые не находятся под #Объектами.

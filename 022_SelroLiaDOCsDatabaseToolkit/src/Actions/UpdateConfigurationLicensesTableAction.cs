@@ -30,7 +30,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 			// Получить Id конфигурации по умолчанию в ClientConfigurations
 			configurationId = SelectQueryBuilder.Create(SystemTables.ClientConfigurations, Database).
-				AddField(ClientConfigurations.Id).
+				AddField(ClientConfigurations.PK).
 				WithTerm(ClientConfigurations.SessionId, "=", Database.Escape(Guid.Empty), LogicalOperatorType.AND).
 				ExecuteInt();
 

@@ -1,6 +1,7 @@
 using System;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.DatabaseObjects;
+using SelroLia.DOCs.Database.Objects;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {

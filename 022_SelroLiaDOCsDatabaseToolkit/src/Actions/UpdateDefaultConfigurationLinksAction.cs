@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 		{
 			var query = SelectQueryBuilder.Create(SystemTables.ClientStandardConfigurations, Database);
 			query.AddField(ClientConfigurations.Code);
-			query.Where.AddTerm(ClientConfigurations.Id, "=", query.Escape(Guid.Empty));
+			query.Where.AddTerm(ClientConfigurations.PK, "=", query.Escape(Guid.Empty));
 			int code = query.ExecuteInt();
 
 			// A zero or negative code means no standard configuration with the empty Guid was

@@ -25,8 +25,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 		protected override void Run(DatabaseSession session)
 		{
-			Update(SystemTables.MailAttachedFiles, MailAttachedFiles.Id, 0);
-			Update(SystemTables.MailAttachedObjects, MailAttachedObjects.Id, 1);
+			Update(SystemTables.MailAttachedFiles, MailAttachedFiles.PK, 0);
+			Update(SystemTables.MailAttachedObjects, MailAttachedObjects.PK, 1);
 		}
 
 		private void Update<TEnum>(SystemTables table, TEnum idField, int type) where TEnum : struct, IComparable, IFormattable, IConvertible

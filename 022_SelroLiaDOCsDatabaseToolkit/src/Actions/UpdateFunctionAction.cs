@@ -2,6 +2,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
 using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 using SelroLia.DOCs.DatabaseObjects;
+using SelroLia.DOCs.Database.Objects;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {

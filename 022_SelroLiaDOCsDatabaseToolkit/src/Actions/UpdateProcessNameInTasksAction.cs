@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 				return;
 
 			var query = SelectQueryBuilder.Create(SystemTables.MailTaskParameters, Database);
-			query.AddField(MailTaskParameters.Id);
+			query.AddField(MailTaskParameters.PK);
 
 			// On SQL Server the XML column is converted to NVARCHAR(MAX) so it can be read with
 			// GetString and compared with an empty string.
@@ -142,7 +142,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 						var updateQuery = UpdateQueryBuilder.Create(SystemTables.MailTaskParameters, Database);
 						updateQuery.SetFieldValue(MailTaskParameters.Xml, updateQuery.Escape(builder.ToString()));
-						updateQuery.Where.AddTerm(MailTaskParameters.Id, "=", item.Key);
+						updateQuery.Where.AddTerm(MailTaskParameters.PK, "=", item.Key);
 						updateQuery.ExecuteNonQuery(false);
 					}
 				}

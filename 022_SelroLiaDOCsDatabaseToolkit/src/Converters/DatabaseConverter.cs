@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Structure.TableModel;
 using SelroLia.DOCs.DatabaseObjects;
@@ -147,7 +148,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Converters
             AccessRightsCacheGateway.Enabled = false;
             // With pooling off, probing a database that does not exist yet does not end in an
             // exception.
-            PostgreSqlDatabaseGateway.EnablePooling = false;//разрешим опрашивать несуществующую базу данных, без вывалона в исключение
+            PostgreSqlDatabaseGateway.AllowUsePooling = false;//разрешим опрашивать несуществующую базу данных, без вывалона в исключение
             // The handlers are attached before Run so that the first action is already logged and
             // reported.
             actions.Running += OnActionRunning;
