@@ -49,13 +49,13 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             // updates fill them.
             var modifier1 = new ModifyFieldQueryBuilder(nomenclatureGroup.TableName,
                 Common.SystemFields.RelatedObjectsGroupId.ToString(),
-                ParameterTypeId.Integer, session.Database);
+                ParameterTypeId.Int, session.Database);
             modifier1.DefaultValue = "0";
             modifier1.ExecuteNonQuery(false);
 
             var modifier2 = new ModifyFieldQueryBuilder(nomenclatureGroup.TableName,
                 Common.SystemFields.RelatedObjectsTableName.ToString(),
-                ParameterTypeId.Integer, session.Database);
+                ParameterTypeId.Int, session.Database);
             modifier2.DefaultValue = "0";
             modifier2.ExecuteNonQuery(false);
 
@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             {
                 var modifier01 = new ModifyFieldQueryBuilder(modifier2.Table(nomenclatureRefGroup),
                     modifier2.Field(Common.SystemFields.TableId),
-                    ParameterTypeId.Integer, session.Database);
+                    ParameterTypeId.Int, session.Database);
                 modifier01.DefaultValue = "0";
                 modifier01.ExecuteNonQuery(false);
                 // Each loop pass reuses the previous builder only to resolve table and field

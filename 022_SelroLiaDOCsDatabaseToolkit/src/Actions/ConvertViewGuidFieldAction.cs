@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			update.SetFieldValue(Field(alias, newParameter), Field<SystemTables, Settings>(SystemTables.Settings, Settings.Name));
 			// With a left join, an old GUID that has no matching settings row yields null for the
 			// new name.
-			update.AddJoin(update.Table(SystemTables.Settings), JoinType.Left, "").On.AddTerm(Field<SystemTables, Settings>(SystemTables.Settings, Settings.ID), "=", Field(alias, oldParameter));
+			update.AddJoin(update.Table(SystemTables.Settings), JoinType.LeftOuter, "").On.AddTerm(Field<SystemTables, Settings>(SystemTables.Settings, Settings.ID), "=", Field(alias, oldParameter));
 			update.ExecuteNonQuery();
 
 			// The old parameter is deleted only after the copy has run; running this action again

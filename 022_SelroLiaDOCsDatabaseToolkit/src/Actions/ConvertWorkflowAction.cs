@@ -235,12 +235,12 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 				// Left joins turn a link's added and removed changelists into workflow version
 				// numbers; a missing match leaves zero.
-				Join join_1 = linkQuery_1.AddJoin( SystemTables.Changelist, "addedVer", JoinType.Left, false );
+				Join join_1 = linkQuery_1.AddJoin( SystemTables.Changelist, "addedVer", JoinType.LeftOuter, false );
 				join_1.On.AddTerm( "addedVer", ChangelistObjects.ObjectTable, LogicalOperator.Equality.Sql(), workflowReference.Key.Id )
 							.AddTerm( "addedVer", ChangelistObjects.ObjectID, LogicalOperator.Equality.Sql(), linkingElementId )
 							.AddTerm( "addedVer", ChangelistObjects.ChangelistID, LogicalOperator.Equality.Sql(), "executor", LinkSystemFields.AddedChangelistID );
 
-				Join join_2 = linkQuery_1.AddJoin( SystemTables.Changelist, "deletedVer", JoinType.Left, false );
+				Join join_2 = linkQuery_1.AddJoin( SystemTables.Changelist, "deletedVer", JoinType.LeftOuter, false );
 				join_2.On.AddTerm( "deletedVer", ChangelistObjects.ObjectTable, LogicalOperator.Equality.Sql(), workflowReference.Key.Id )
 							.AddTerm( "deletedVer", ChangelistObjects.ObjectID, LogicalOperator.Equality.Sql(), linkingElementId )
 							.AddTerm( "deletedVer", ChangelistObjects.ChangelistID, LogicalOperator.Equality.Sql(), "executor", LinkSystemFields.RemovedChangelistID );

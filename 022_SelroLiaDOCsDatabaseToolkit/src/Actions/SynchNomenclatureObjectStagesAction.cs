@@ -46,8 +46,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 			SelectQueryBuilder selectQuery = SelectQueryBuilder.Create(SystemTables.Classes, "c", Database);
 			selectQuery.Distinct = true;
-			selectQuery.AddJoin(SystemTables.Classes, "linkedClass", JoinType.LEFT, false).On.AddTerm("linkedClass", Classes.ID, "=", "c", Classes.TableId);
-			selectQuery.AddJoin(SystemTables.ParameterGroups, "linkedClassGroup", JoinType.LEFT, false).On.AddTerm("linkedClassGroup", ParameterGroups.PK, "=", "linkedClass", Classes.ReferenceId);
+			selectQuery.AddJoin(SystemTables.Classes, "linkedClass", JoinType.LeftOuter, false).On.AddTerm("linkedClass", Classes.ID, "=", "c", Classes.TableId);
+			selectQuery.AddJoin(SystemTables.ParameterGroups, "linkedClassGroup", JoinType.LeftOuter, false).On.AddTerm("linkedClassGroup", ParameterGroups.PK, "=", "linkedClass", Classes.ReferenceId);
 			selectQuery.AddField("linkedClassGroup", ParameterGroups.PK);
 			selectQuery.AddField("linkedClassGroup", ParameterGroups.UniversalName);
 			selectQuery.Where.AddTerm("c", Classes.ReferenceId, "=", ((SelroLia.DOCs.Data.PrimaryKey)nomenclatureGroup.Key).Id);
@@ -70,7 +70,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 					// Столбец SystemFields.Stage присутствует каждой таблицы объекта изделия, но у номенклатуры он может отсутствовать,
 					// в таком случае в запросе будет попытка обновить несуществующий столбец
 
-					Join crossLinksJoin = updateQuery.AddJoin(updateQuery.Table(SystemTables.CrossLinks, "c"), JoinType.LEFT, "");
+					Join crossLinksJoin = updateQuery.AddJoin(updateQuery.Table(SystemTables.CrossLinks, "c"), JoinType.LeftOuter, "");
 					crossLinksJoin.On.AddTerm("c", CrossLinks.FirstObjectID, "=", ((SelroLia.DOCs.Data.PrimaryKey)nomenclatureGroup.Key).Id);
 					crossLinksJoin.On.AddTerm("c", CrossLinks.LinkedObjectId, "=", ((SelroLia.DOCs.Data.PrimaryKey)linkedObjectsGroup.Key).Id);
 					crossLinksJoin.On.AddTerm("c", CrossLinks.LinkIndex, "=", reader.GetInt32(0)); // [ParameterGroups].[Id]

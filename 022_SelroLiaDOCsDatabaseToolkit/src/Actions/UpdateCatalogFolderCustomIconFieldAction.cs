@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 		{
 			UpdateQueryBuilder query = UpdateQueryBuilder.Create(SystemTables.CatalogFolders, Database);
 			query.SetFieldValue(CatalogFolders.IconType, 1);
-			query.WithTerm(CatalogFolders.IconData, "IS NOT", "NULL", LogicalOperatorType.AND);
+			query.WithTerm(CatalogFolders.IconData, "IS NOT", "NULL", LogicalOperatorType.And);
 			query.ExecuteNonQuery();
 
 			base.Run(session);

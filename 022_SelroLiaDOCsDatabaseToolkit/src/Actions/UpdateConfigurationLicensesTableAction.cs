@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			// Получить Id конфигурации по умолчанию в ClientConfigurations
 			configurationId = SelectQueryBuilder.Create(SystemTables.ClientConfigurations, Database).
 				AddField(ClientConfigurations.PK).
-				WithTerm(ClientConfigurations.SessionId, "=", Database.Escape(Guid.Empty), LogicalOperatorType.AND).
+				WithTerm(ClientConfigurations.SessionId, "=", Database.Escape(Guid.Empty), LogicalOperatorType.And).
 				ExecuteInt();
 
 			if (configurationId < 0)
@@ -54,9 +54,9 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 				//Если не существует такой пары:
 				insertQuery.CheckNotExistsSelect = SelectQueryBuilder.Create(SystemTables.ClientConfigurationLicenses, Database).
-					WithTerm(ClientConfigurationLicenses.ConfigurationId, "=", configurationId, LogicalOperatorType.AND).
-					WithTerm(ClientConfigurationLicenses.LicenseId, "=", license.Key, LogicalOperatorType.AND).
-					WithTerm(ClientConfigurationLicenses.UserId, "=", license.Value, LogicalOperatorType.AND);
+					WithTerm(ClientConfigurationLicenses.ConfigurationId, "=", configurationId, LogicalOperatorType.And).
+					WithTerm(ClientConfigurationLicenses.LicenseId, "=", license.Key, LogicalOperatorType.And).
+					WithTerm(ClientConfigurationLicenses.UserId, "=", license.Value, LogicalOperatorType.And);
 
 				insertQuery.ExecuteNonQuery();
 			}

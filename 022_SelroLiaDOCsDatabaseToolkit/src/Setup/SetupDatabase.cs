@@ -1,5 +1,6 @@
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
+using SelroLia.DOCs.Common;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Setup
 {
