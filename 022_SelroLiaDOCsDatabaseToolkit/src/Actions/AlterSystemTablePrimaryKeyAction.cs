@@ -23,7 +23,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
     public class AlterSystemTablePrimaryKeyAction : SetupAction
     {
         public AlterSystemTablePrimaryKeyAction(SystemTable table)
-            : this(AdvancedEnumExtensions.EnumToString(table))
+            : this(AdvancedEnumsExtensions.EnumToString(table))
         {
         }
 

@@ -6,7 +6,7 @@ using SelroLia.DOCs.DatabaseObjects;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.DatabaseToolkit.Setup;
-using static SelroLia.DOCs.Common.Extensions.AdvancedEnumExtensions;
+using static SelroLia.DOCs.Common.Extensions.AdvancedEnumsExtensions;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {

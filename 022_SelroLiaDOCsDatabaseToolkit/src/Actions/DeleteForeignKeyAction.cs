@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
         /// Resolves the system table to its name string.
         /// </summary>
         public DeleteForeignKeyAction(SystemTable systemTable, string fkName) :
-            this(AdvancedEnumExtensions.EnumToString(systemTable), fkName)
+            this(AdvancedEnumsExtensions.EnumToString(systemTable), fkName)
         {
         }
 
