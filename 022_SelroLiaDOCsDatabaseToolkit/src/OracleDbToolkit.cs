@@ -10,12 +10,12 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Sequences;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
-using ArgumentsValidator = SelroLia.DOCs.DatabaseObjects.Gateways.ArgumentsValidator;
 using SelroLia.DOCs.DatabaseToolkit.Oracle;
 using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.Server.Common.Validators;
 using SelroLia.DOCs.ServerResources.Strings;
 using Repository = SelroLia.DOCs.Queries.Repository;
+using ArgumentsValidator = SelroLia.DOCs.DatabaseObjects.Gateways.ArgumentsValidator;
 
 namespace SelroLia.DOCs.DatabaseToolkit
 {
