@@ -11,6 +11,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.CustomAttributes;
 using SelroLia.DOCs.Common.Extensions;
 using System;
+using SelroLia.DOCs.Database.Objects;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
@@ -18,11 +19,11 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
     /// Drops the original primary key of a system table and creates a new one.
     /// Throws <see cref="PlatformNotSupportedException"/> on other database servers.
     /// </summary>
-    [Platform(DatabaseEngine.All & ~DatabaseEngine.SqlServer)]
+    [Platform(Common.DatabaseEngine.Oracle | Common.DatabaseEngine.PostgreSql)]
     public class AlterSystemTablePrimaryKeyAction : SetupAction
     {
         public AlterSystemTablePrimaryKeyAction(SystemTable table)
-            : this(AdvancedEnumExtensions.EnumToString(table))
+            : this(AdvancedEnumsExtensions.EnumToString(table))
         {
         }
 
@@ -55,9 +56,9 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             // The existence check runs only when CheckTableExistance is set; otherwise a missing
             // table fails inside the key queries.
             if (CheckTableExistance && !TableExistsQuery.TableExists(tinfo.Name, Database,
-                RDBMSItemType.Table))
+                RDBMSItemType.IsTable))
             {
-                throw new Exception(string.Format(Resources.SystemTableNotFound, tinfo.Name));
+                throw new Exception(string.Format(Properties.Resources.SystemTableNotFound, tinfo.Name));
             }
 
             PrimaryKey key = tinfo.BuildPrimaryKey(session);

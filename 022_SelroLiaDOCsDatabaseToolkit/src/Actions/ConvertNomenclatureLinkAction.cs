@@ -49,13 +49,13 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             // updates fill them.
             var modifier1 = new ModifyFieldQueryBuilder(nomenclatureGroup.TableName,
                 Common.SystemFields.RelatedObjectsGroupId.ToString(),
-                ParameterTypeId.Integer, session.Database);
+                ParameterTypeId.Int, session.Database);
             modifier1.DefaultValue = "0";
             modifier1.ExecuteNonQuery(false);
 
             var modifier2 = new ModifyFieldQueryBuilder(nomenclatureGroup.TableName,
                 Common.SystemFields.RelatedObjectsTableName.ToString(),
-                ParameterTypeId.Integer, session.Database);
+                ParameterTypeId.Int, session.Database);
             modifier2.DefaultValue = "0";
             modifier2.ExecuteNonQuery(false);
 
@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             {
                 var modifier01 = new ModifyFieldQueryBuilder(modifier2.Table(nomenclatureRefGroup),
                     modifier2.Field(Common.SystemFields.TableId),
-                    ParameterTypeId.Integer, session.Database);
+                    ParameterTypeId.Int, session.Database);
                 modifier01.DefaultValue = "0";
                 modifier01.ExecuteNonQuery(false);
                 // Each loop pass reuses the previous builder only to resolve table and field
@@ -122,7 +122,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             // setting it on the in-memory objects above does not store it.
             UpdateQueryBuilder changeGroups = UpdateQueryBuilder.Create(SystemTables.ParameterGroups, Database);
             changeGroups.SetFieldValue(ParameterGroups.SupportsNomenclature, 1);
-            changeGroups.Where.AddOneOfTerm(ParameterGroups.Id, nomenclatureParameterGroups);
+            changeGroups.Where.AddOneOfTerm(ParameterGroups.PK, nomenclatureParameterGroups);
             changeGroups.ExecuteNonQuery(false);
 
             Guid fullTypeGuid = new Guid("B03E8129-63D1-4410-9ADD-ED6D17C744D0");

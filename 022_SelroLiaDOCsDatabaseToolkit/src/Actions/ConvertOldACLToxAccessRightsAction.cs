@@ -2,7 +2,7 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.Database.Where.Terms.Columns;
+using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Queries;
@@ -104,7 +104,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             // as group and its Id as target unit.
             iSelectQBuiler.Select.AddField("7");
             iSelectQBuiler.Select.AddField(database.GetFieldName(Fields.ParameterGroups.LinkId));
-            iSelectQBuiler.Select.AddField(database.GetFieldName(Fields.ParameterGroups.Id));
+            iSelectQBuiler.Select.AddField(database.GetFieldName(Fields.ParameterGroups.PK));
             iSelectQBuiler.Select.Where.AddTerm(Fields.ParameterGroups.LinkId, "<>", 0);
 
             iSelectQBuiler.ExecuteNonQuery(false);

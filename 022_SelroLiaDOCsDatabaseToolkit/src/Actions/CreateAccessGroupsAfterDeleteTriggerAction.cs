@@ -3,7 +3,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
-using SelroLia.DOCs.Database.Where.Terms.Columns;
+using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                 const string deletedAlias = "deleted";
 
                 SelectQueryBuilder sdeleted = SelectQueryBuilder.Create(deletedAlias, session.Database);
-                sdeleted.AddField<AccessGroups>(Fields.AccessGroups.Id);
+                sdeleted.AddField<AccessGroups>(Fields.AccessGroups.PK);
 
                 DeleteQueryBuilder query = DeleteQueryBuilder.Create(SystemTables.xAccessRights.EnumToString(), session.Database);
                 query.Where.AddOneOfTerm(Fields.xAccessRights.GroupId, sdeleted);

@@ -2,11 +2,10 @@ using System.Collections.Generic;
 
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.Where.Terms.Columns;
-using SelroLia.DOCs.Database.Where.Terms.Standard;
+using SelroLia.DOCs.Database.Terms;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
-using SelroLia.DOCs.DatabaseObjects.Objects;
+using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.DatabaseToolkit.Setup;
 using Fields = SelroLia.DOCs.DatabaseObjects.Fields;
@@ -59,7 +58,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
         {
             string fP = "pg";
             var sfrom = SelroLia.DOCs.Database.Select.SelectQueryBuilder.Create(SystemTable.ParameterGroups, fP, Database);
-            sfrom.AddField(fP, Fields.ParameterGroups.Id);
+            sfrom.AddField(fP, Fields.ParameterGroups.PK);
             // Only parameter groups that are references are selected.
             sfrom.Where.AddTerm(fP, Fields.ParameterGroups.Reference, "=", 1);
             // With checkAccess false, groups whose access type is 0 are included as well.

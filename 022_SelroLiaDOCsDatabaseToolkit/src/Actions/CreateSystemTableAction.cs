@@ -5,7 +5,7 @@ using System.Linq;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
-using SelroLia.DOCs.Database.Expressions;
+using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Structure.TableModel;
 using SelroLia.DOCs.DatabaseObjects;
@@ -13,6 +13,7 @@ using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.DatabaseToolkit.Properties;
 using SelroLia.DOCs.DatabaseToolkit.Setup;
 using SelroLia.DOCs.Queries;
+using SelroLia.DOCs.Database.Objects;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
@@ -46,7 +47,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 			// When CheckTableExistance is false, the table is created without checking, so a table
 			// that already exists is not skipped.
-			if (!CheckTableExistance || !TableExistsQuery.TableExists(table.Name, Database, RDBMSItemType.Table))
+			if (!CheckTableExistance || !TableExistsQuery.TableExists(table.Name, Database, RDBMSItemType.IsTable))
 			{
 				ToolkitLogger.NLog.Trace("...CreateTable()");
 				table.CreateTable(Database);
@@ -64,7 +65,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 				catch (Exception exception)
 				{
 					// Wraps the failure so the message names the resource that held the bad data.
-					throw new Exception(string.Format(Resources.InvalidResource, Resource), exception);
+					throw new Exception(string.Format(Properties.Resources.InvalidResource, Resource), exception);
 				}
 			}
 		}

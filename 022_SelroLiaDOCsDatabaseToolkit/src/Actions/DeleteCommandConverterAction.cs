@@ -3,15 +3,14 @@ using System.Data.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DOCs.Database.Where.Standard;
-using SelroLia.DOCs.Database.Where.Terms.Columns;
-using SelroLia.DOCs.Database.Where.Terms.Standard;
+using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseObjects;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Queries;
 using SelroLia.DOCs.DatabaseToolkit.Setup;
 using SelroLia.DOCs.Queries;
+using Repository = SelroLia.DOCs.Queries.Repository;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
