@@ -18,5 +18,6 @@ namespace SelroLia.DOCs.Data
 		[EnumMember] HierarchyAreas = 6,
 		[EnumMember] ReferenceCatalog = 7,
 		[EnumMember] AccessRights = 8,
+		[EnumMember] StaticReference = 9,
 	}
 }

@@ -203,14 +203,18 @@ namespace SelroLia.DOCs.DatabaseObjects
 					case NotificationType.HierarchyItems:
 					case NotificationType.HierarchyItemsWithDescendants:
 					case NotificationType.HierarchyAreas:
-						// Object and hierarchy changes reach four kinds of subscriber: AllObjects
-						// for any reference, AllObjects for this reference, this type for the
-						// whole reference, and this type for the exact object.
+						// Object and hierarchy changes reach five kinds of subscriber: AllObjects
+						// for any reference, AllObjects for this reference, StaticReference (any
+						// reference), this type for the whole reference, and this type for the exact object.
 						key = new ObjectWatchKey(NotificationType.AllObjects);
 						if (_watchers.TryGetValue(key, out LinkedList<WatcherItem> currentWatchers))
 							AddItems(info.Watchers, currentWatchers);
 
 						key = new ObjectWatchKey(NotificationType.AllObjects, referenceId);
+						if (_watchers.TryGetValue(key, out currentWatchers))
+							AddItems(info.Watchers, currentWatchers);
+
+						key = new ObjectWatchKey(NotificationType.StaticReference);
 						if (_watchers.TryGetValue(key, out currentWatchers))
 							AddItems(info.Watchers, currentWatchers);
 

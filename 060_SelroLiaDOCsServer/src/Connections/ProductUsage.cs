@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.Server.Connections
 
 			// Only the client licence, and only with a known key id, shares its count with other
 			// processes through a named machine-wide semaphore with the key id in its name.
-			if (license == LicenseId.ClientOfSelroLiaDocs && haspId > 0)
+			if (license == LicenseId.Client && haspId > 0)
 			{
 				string name = String.Format(@"DOCs_HASP_{0}_License{1}", haspId, (int)license);
 

@@ -42,7 +42,7 @@ namespace SelroLia.DOCs.Server.EventServer
 					using ( new DatabaseSession( session.Database ) )
 					{
 						var gateway = new ServerTasksGateway( session.Database, null );
-						gateway.OnExecuted( taskGuid, executeTime, executeResult );
+						gateway.OnExecuted( taskGuid, false, executeTime, executeResult );
 					}
 				}
 				catch ( Exception e )
