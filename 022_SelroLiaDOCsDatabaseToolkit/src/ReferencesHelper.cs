@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 int[] types = { 1, 2 };
                 return SelectQueryBuilder.Create(SystemTables.ParameterGroups, database)
                     .AddField(ParameterGroups.PK)
-                    .WithOneOfTerm(ParameterGroups.referenceType, types)
+                    .WithOneOfTerm(ParameterGroups.HierarchyType, types)
                     .ExecuteList<int>();
             }
         }

@@ -243,6 +243,16 @@ namespace SelroLia.DOCs.Queries {
 		}
 		
 		/// <summary>
+		/// Text of the platform's data resource "name.extension" (default platform as fallback);
+		/// null when there is none.
+		/// </summary>
+		public static string GetData( DatabaseServerType platform, string name, string extension ) {
+			using ( Stream resourceStream = LoadResourceStream( platform, name, extension ) ) {
+				return resourceStream == null ? null : new StreamReader( resourceStream ).ReadToEnd();
+			}
+		}
+
+		/// <summary>
 		/// Looks the script up in the platform's assembly and, if absent, retries once against the
 		/// default platform. The recursion stops there because the default platform never falls
 		/// back further. Returns null when neither assembly has the resource.

@@ -56,8 +56,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
         /// </summary>
         protected virtual void BuildSelectGroupsQuery(SelectQueryBuilder groupsSelect)
         {
-            // ParameterGroup `IsReference` = 1
-            groupsSelect.Where.AddTerm("pg", ParameterGroups.IsReference, "=", 1);
+            // ParameterGroup `Type` = Reference
+            groupsSelect.Where.AddTerm("pg", ParameterGroups.Type, "=", (int)SelroLia.DOCs.Data.ParameterGroupType.Reference);
         }
 
         public override string ToString()

@@ -1,3 +1,4 @@
+using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
@@ -18,8 +19,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
         {
             // Keeps the base IsReference = 1 term, so both conditions apply together.
             base.BuildSelectGroupsQuery(groupsSelect);
-            // `IsSimpleHierarchy` = 1
-            groupsSelect.Where.AddTerm("pg", ParameterGroups.IsSimpleHierarchy, "=", 1);
+            // `HierarchyType` = Simple
+            groupsSelect.Where.AddTerm("pg", ParameterGroups.HierarchyType, "=", (int)SelroLia.DOCs.Data.ParameterGroupHierarchyType.Simple);
         }
     }
 }

@@ -42,7 +42,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 			CreateIndexQueryBuilder createIndexQuery = CreateIndexQueryBuilder.Create( tableInfo, index, Database );
 			// Skips creation when the index already exists, so the step can be run again.
-			createIndexQuery.CheckExistance = true;
+			createIndexQuery.SkipCreateIfIndexExists = true;
 			createIndexQuery.ExecuteNonQuery( false );
 		}
 

@@ -20,9 +20,9 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			// A parent folder id of 0 puts the folder at the root. The fixed GUID identifies this
 			// folder.
 			InsertQueryBuilder.Create( SystemTables.MailFolders, Database )
-			   .SetFieldValue( MailFolders.FolderGuid, Database.Escape( Guid.Parse( "9da39d21-9c9b-49b0-9e86-86e71407e90c" ) ) )
+			   .SetFieldValue( MailFolders.Guid, Database.Escape( Guid.Parse( "9da39d21-9c9b-49b0-9e86-86e71407e90c" ) ) )
 			   .SetFieldValue( MailFolders.Name, Database.Escape( "Исходящие" ) )
-			   .SetFieldValue( MailFolders.ParentFolderID, Database.Escape( 0 ) )
+			   .SetFieldValue( MailFolders.ParentID, Database.Escape( 0 ) )
 			   .ExecuteNonQuery( false );
 
 			// Runs the base step after the folder row is inserted.

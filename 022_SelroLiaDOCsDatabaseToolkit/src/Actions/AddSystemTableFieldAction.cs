@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                 if (index.Fields.Any(f => f.FieldName == _fieldName))
                 {
                     CreateIndexQueryBuilder createIndex = CreateIndexQueryBuilder.Create(table, index, Database);
-                    createIndex.CheckExistance = true;
+                    createIndex.SkipCreateIfIndexExists = true;
                     batch.AddQuery(createIndex);
                 }
             }

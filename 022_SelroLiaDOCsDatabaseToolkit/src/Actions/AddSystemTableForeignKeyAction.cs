@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
             // The withNoCheck flag is passed straight to the builder, which decides how existing
             // rows are handled.
-            QueryBuilder createKey = new CreateForeignKeyQueryBuilder(table, key, Database, _withNoCheck);
+            var createKey = new CreateForeignKeyQueryBuilder(table.Name, key, Database, _withNoCheck);
             createKey.ExecuteNonQuery();
         }
 

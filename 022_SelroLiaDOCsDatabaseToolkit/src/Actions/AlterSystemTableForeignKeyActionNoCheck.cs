@@ -47,7 +47,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             if (key == null)
                 throw new NullReferenceException("keyInfo");
 
-            QueryBuilder createKey = new AlterForeignKeyQueryBuilder(Database, table.Name, key.Name);
+            var createKey = new AlterForeignKeyQueryBuilder(Database, table.Name, key.Name);
             createKey.ExecuteNonQuery();
         }
 

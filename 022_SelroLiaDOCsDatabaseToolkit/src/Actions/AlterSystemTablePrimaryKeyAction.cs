@@ -68,7 +68,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                 // удаляем старый первичный ключ
                 new DeletePrimaryKeyQueryBuilder(TableName, tinfo.PrimaryKey, Database).ExecuteNonQuery();
                 // создаем новый первичный ключ
-                new CreatePrimaryKeyQueryBuilder(TableName, key, Database).ExecuteNonQuery();
+                CreatePrimaryKeyQueryBuilder.Create(Database, TableName, key.KeyName, key.Fields).ExecuteNonQuery();
             }
         }
 

@@ -27,12 +27,12 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 		{
 			UpdateQueryBuilder.Create(SystemTables.ParameterGroups, Database)
 				.SetFieldValue<Fields.ParameterGroups>(Fields.ParameterGroups.Guid, Database.Escape(_refNewGuid))
-				.WithTerm<Fields.ParameterGroups>(Fields.ParameterGroups.Guid, "=", Database.Escape(_refOldGuid))
+				.WithTerm(Fields.ParameterGroups.Guid, "=", Database.Escape(_refOldGuid))
 				.ExecuteNonQuery();
 
 			UpdateQueryBuilder.Create(SystemTables.ClassGroups, Database)
-				.SetFieldValue<Fields.ClassGroups>(Fields.ClassGroups.Guid, Database.Escape(_refNewGuid))
-				.WithTerm<Fields.ClassGroups>(Fields.ClassGroups.Guid, "=", Database.Escape(_refOldGuid))
+				.SetFieldValue<Fields.ClassGroups>(Fields.ClassGroups.GroupGuid, Database.Escape(_refNewGuid))
+				.WithTerm(Fields.ClassGroups.GroupGuid, "=", Database.Escape(_refOldGuid))
 				.ExecuteNonQuery();
 		}
 

@@ -22,7 +22,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			signaturesTypeSubSelect.AddField<Fields.ParameterGroups>(Fields.ParameterGroups.Guid);
 
 			var deleteQuery = DeleteQueryBuilder.Create(SystemTables.ClassGroups, session.Database);
-			deleteQuery.Where.AddOneOfTerm(Fields.ClassGroups.Guid, signaturesTypeSubSelect).Not = true;
+			deleteQuery.Where.AddOneOfTerm(Fields.ClassGroups.GroupGuid, signaturesTypeSubSelect).Not = true;
 
 			deleteQuery.ExecuteNonQuery();
 		}

@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			var parametersGateway = new ParametersGateway(Database, DefaultSession);
 			// An empty or missing tree means the reference is not installed, so there is nothing
 			// to convert.
-			var tree = parameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, Keys.ProcedureReference), ParameterGroupsGateway.IncludeSlaveLinks.All, true);
+			var tree = parameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, Keys.ProcedureReference), LoadChildParameterGroupsMode.All, true);
 			if (tree == null || !tree.Any())
 				return;
 			var referenceGroup = tree.GetMasterGroup();

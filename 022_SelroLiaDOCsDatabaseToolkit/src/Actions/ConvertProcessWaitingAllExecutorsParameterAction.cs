@@ -16,7 +16,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 		{
 			var parameterGroupsGateway = new ParameterGroupsGateway(Database, DefaultSession);
 			var parametersGateway = new ParametersGateway(Database, DefaultSession);
-			var tree = parameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, Keys.ProcedureReference), ParameterGroupsGateway.IncludeSlaveLinks.All, true);
+			var tree = parameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, Keys.ProcedureReference), LoadChildParameterGroupsMode.All, true);
 			if (tree == null || !tree.Any())
 				return;
 			// The result of this lookup is not checked; only the parameter found inside it is

@@ -40,12 +40,12 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                 sdeleted.AddField<AccessGroups>(Fields.AccessGroups.PK);
 
                 DeleteQueryBuilder query = DeleteQueryBuilder.Create(SystemTables.xAccessRights.EnumToString(), session.Database);
-                query.Where.AddOneOfTerm(Fields.xAccessRights.GroupId, sdeleted);
+                query.Where.AddOneOfTerm(Fields.xAccessRights.AccessGroupID, sdeleted);
 
                 // The trigger fires after deletes on AccessGroups and removes the xAccessRights
                 // rows whose GroupId is in the deleted set.
                 Query = new CreateTriggerQueryBuilder(session.Database, SystemTables.AccessGroups.EnumToString(), SystemTables.AccessGroups.EnumToString() + "_AfterDelete",
-                                    true, query, TriggerExecutionOrder.Order_0, TriggerDMLType.Delete, sdeleted);
+                                    true, query, TriggerExecutionOrder.After, TriggerDMLType.Delete, sdeleted);
 
                 Query.Database = session.Database;
                 Query.ExecuteNonQuery(false);

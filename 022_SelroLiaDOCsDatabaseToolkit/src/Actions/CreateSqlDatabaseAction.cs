@@ -9,13 +9,10 @@ using SelroLia.DOCs.DatabaseToolkit.Setup;
 using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.DatabaseToolkit.Properties;
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Common.Crypto;
-using SelroLia.DOCs.Database.DBEnums;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseToolkit.Actions;
 using SelroLia.DOCs.Database.Terms;
-using SelroLia.DOCs.Common.Utils;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
@@ -35,7 +32,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                 // is closed and pooled connections are cleared first.
                 Parent.CloseConnection();
                 DatabaseInfo.Database.ClearAllPools();
-                if (!DatabaseInfo.DropDatabase(Folder))
+                if (!DatabaseInfo.DropDatabase(Common.Log.CommonLoggerCollection.CreateEmpty()))
                     throw new Exception(string.Format(Properties.Resources.IsNotADatabase,
                         DatabaseInfo.Database.DatabaseName, "T-FLEX DOCs"));
 

@@ -8,7 +8,6 @@ using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseToolkit;
-using SelroLia.DOCs.DatabaseToolkit.Utilities;
 using SelroLia.DOCs.Common;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions

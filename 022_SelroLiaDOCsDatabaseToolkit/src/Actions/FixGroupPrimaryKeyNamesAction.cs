@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 		{
 			// Reads every stored group primary key name with its table and group id, then renames
 			// only those that differ from the generated name.
-			var query = Repository.GetQuery(Database.DatabaseServer, "Utilities.GetGroupPrimaryKeyNames");
+			var query = SelroLia.DOCs.Queries.Repository.GetQuery(Database.DatabaseServer, "Utilities.GetGroupPrimaryKeyNames");
 
 			var primaryKeys = new List<PrimaryKey>();
 			// All keys are loaded and the reader is closed before any rename, so no reader is open
@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			for (int i = 0; i < primaryKeys.Count; i++)
 			{
 				var primaryKey = primaryKeys[i];
-				var newKeyName = ParameterGroupsGateway.CreatePKConstraintName(primaryKey.TableName, primaryKey.GroupId);
+				var newKeyName = SelroLia.DOCs.Database.Extensions.DbSystemObjectsNameFactory.PrimaryKey(Database.DatabaseServer, Database.ServerVersion, primaryKey.TableName, primaryKey.GroupId, "PK_");
 				// The comparison ignores case, so a name differing only in letter case is left as
 				// it is.
 				if (string.Compare(primaryKey.KeyName, newKeyName, true) != 0)

@@ -124,9 +124,9 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			#region Выборка данных
 
 			var sqlData = SelectQueryBuilder.Create(SystemTables.ClientConfigurationLicenses, Database);
-			sqlData.AddField(ClientConfigurationLicenses.ConfigurationId);
-			sqlData.AddField(ClientConfigurationLicenses.UserId);
-			sqlData.AddField(ClientConfigurationLicenses.LicenseId);
+			sqlData.AddField(ClientConfigurationLicenses.ConfigurationID);
+			sqlData.AddField(ClientConfigurationLicenses.UserID);
+			sqlData.AddField(ClientConfigurationLicenses.LicenseID);
 
 			var licInfoList = new List<LicenseInfo>();
 			using (var dataReader = sqlData.ExecuteReader())
@@ -205,9 +205,9 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			DeleteQueryBuilder.Create(SystemTables.ClientConfigurationLicenses, Database).ExecuteNonQuery(false);
 
 			var insert = new InsertMultipleRowsQueryBuilder(SystemTables.ClientConfigurationLicenses, Database);
-			insert.AddField(ClientConfigurationLicenses.ConfigurationId);
-			insert.AddField(ClientConfigurationLicenses.LicenseId);
-			insert.AddField(ClientConfigurationLicenses.UserId);
+			insert.AddField(ClientConfigurationLicenses.ConfigurationID);
+			insert.AddField(ClientConfigurationLicenses.LicenseID);
+			insert.AddField(ClientConfigurationLicenses.UserID);
 			foreach (var licInfo in resultLicInfoList)
 				insert.AddRow(licInfo.ConfigurationId, licInfo.LicenseId, licInfo.UserId);
 

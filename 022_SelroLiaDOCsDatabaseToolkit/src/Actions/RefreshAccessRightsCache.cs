@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
         public override string ToString()
         {
-            return DatabaseToolkit.Properties.Resources.RefreshingAccessRightsCache;
+            return Properties.Resources.RefreshingAccessRightsCache;
         }
 
         protected override void Run(DatabaseSession session)
@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                 Boolean acrcisEnabled = AccessRightsCacheGateway.Enabled;
                 AccessRightsCacheGateway.Enabled = true;
                 AccessRightsCacheGateway.RefreshCache(database, false, true);
-                AccessRightsCacheGateway.RefreshStages(database, AccessCommandId.SetObjectStage, false, true);
+                AccessRightsCacheGateway.RefreshStages(database, AccessCommandId.ObjectChangeStage, false, true);
                 AccessRightsCacheGateway.Enabled = acrcisEnabled;
 
                 var command = xRefs_Helper.xPreparePurgeInvalidLinksQuery(database);

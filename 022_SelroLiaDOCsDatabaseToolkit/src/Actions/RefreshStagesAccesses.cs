@@ -30,7 +30,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 		{
 			// Refreshes cached stage access data for the view-object command over the whole
 			// database.
-			AccessRightsCacheGateway.RefreshStages( Database, AccessCommandId.ViewObject, false, true );
+			AccessRightsCacheGateway.RefreshStages( Database, AccessCommandId.ObjectRead, false, true );
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 		protected override void Run(DatabaseSession session)
 		{
-			AccessCache.InitializeSystemCache(Database);
+			AccessCache.Instance.Initialize(Database);
 
 			ParameterGroupsGateway referenceContext = new ParameterGroupsGateway(Database, DefaultSession);
 			AccessGateway accessContext = new AccessGateway(referenceContext);
@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			ParameterGroup masterGroup = referenceContext.GetMasterGroup(group);
 			if (masterGroup != null)
 			{
-				accessContext.SetDefaultReferenceAccess(masterGroup.Key);
+				accessContext.SetDefaultReferenceAccess(masterGroup);
 			}
 			else
 				throw new NullReferenceException(string.Format("{0} == null ({1}.{2} = {3})", "reference", "group", "MasterGroupId", group.MasterGroupId));

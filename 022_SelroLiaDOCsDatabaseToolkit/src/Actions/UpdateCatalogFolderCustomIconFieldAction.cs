@@ -20,8 +20,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 		protected override void Run(DatabaseSession session)
 		{
 			UpdateQueryBuilder query = UpdateQueryBuilder.Create(SystemTables.CatalogFolders, Database);
-			query.SetFieldValue(CatalogFolders.IconType, 1);
-			query.WithTerm(CatalogFolders.IconData, "IS NOT", "NULL", LogicalOperatorType.And);
+			query.SetFieldValue(CatalogFolders.CustomIcon, 1);
+			query.WithTerm(CatalogFolders.Icon, "IS NOT", "NULL", LogicalOperatorType.And);
 			query.ExecuteNonQuery();
 
 			base.Run(session);

@@ -2,6 +2,7 @@ using System;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.Database.Objects;
+using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
@@ -12,7 +13,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 	public class UpdateDatabaseObjectAction<TObjectEnum> : CreateDatabaseObjectAction<TObjectEnum>
 	{
 		public UpdateDatabaseObjectAction(TObjectEnum updateAction, DatabaseEngine engine)
-			: base(updateAction, null, engine, "", RDBMSItemType.Query)
+			: base(updateAction, null, engine, "", RDBMSItemType.UnknownRDBMSItem)
 		{
 		}
 

@@ -9,7 +9,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 	public class UpdateFunctionAction<TFunctionEnum> : CreateDatabaseObjectAction<TFunctionEnum>
 	{
 		public UpdateFunctionAction(TFunctionEnum function, string resource, DatabaseEngine engine)
-			: base(function, resource, engine, "", RDBMSItemType.Query)
+			: base(function, resource, engine, "", RDBMSItemType.UnknownRDBMSItem)
 		{
 		}
 

@@ -44,11 +44,11 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			// On SQL Server the XML column is converted to NVARCHAR(MAX) so it can be read with
 			// GetString and compared with an empty string.
 			if (Database.DatabaseServer == DatabaseServerType.SqlServer)
-				query.AddField("", string.Format("CONVERT(NVARCHAR(Max), {0})", Field(SystemTables.MailTaskParameters, MailTaskParameters.Xml)), Alias(SystemTables.MailTaskParameters.ToString(), MailTaskParameters.Xml));
+				query.AddField("", string.Format("CONVERT(NVARCHAR(Max), {0})", Field(SystemTables.MailTaskParameters, MailTaskParameters.ExtendedData)), Alias(SystemTables.MailTaskParameters.ToString(), MailTaskParameters.ExtendedData));
 			else
-				query.AddField(MailTaskParameters.Xml);
+				query.AddField(MailTaskParameters.ExtendedData);
 
-			query.Where.AddTerm(MailTaskParameters.Xml, "<>", query.Escape(string.Empty));
+			query.Where.AddTerm(MailTaskParameters.ExtendedData, "<>", query.Escape(string.Empty));
 
 			Queue<KeyValuePair<int, string>> list = new Queue<KeyValuePair<int, string>>();
 
@@ -141,7 +141,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 						}
 
 						var updateQuery = UpdateQueryBuilder.Create(SystemTables.MailTaskParameters, Database);
-						updateQuery.SetFieldValue(MailTaskParameters.Xml, updateQuery.Escape(builder.ToString()));
+						updateQuery.SetFieldValue(MailTaskParameters.ExtendedData, updateQuery.Escape(builder.ToString()));
 						updateQuery.Where.AddTerm(MailTaskParameters.PK, "=", item.Key);
 						updateQuery.ExecuteNonQuery(false);
 					}

@@ -7,7 +7,6 @@ using SelroLia.DOCs.DatabaseToolkit.Helpers;
 using SelroLia.DOCs.DatabaseToolkit.Setup;
 using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Model.Structure;
-using SelroLia.DOCs.Operations;
 using SelroLia.DOCs.Queries;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Extensions
@@ -37,7 +36,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Extensions
 						};
 				}
 
-				case DatabaseServerType.PostgreSqlExpress:
+				case DatabaseServerType.PostgreSql:
 				{
 					return new PostgreSqlDatabaseInfo(database.Server, database.User, database.Password, database.DatabaseName, database.Port)
 						{
@@ -137,7 +136,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Extensions
 
 			ToolkitLogger.NLog.Info("Сервер приложений:");
 
-			ToolkitLogger.NLog.Info($@" Имя экземпляра:                  '{configuration.AppServerConfig.InstanceName}'");
+			ToolkitLogger.NLog.Info($@" Имя экземпляра:                  '{ServerConfig.ServerConfiguration.InstanceName}'");
 			ToolkitLogger.NLog.Info($@" Устанавливать сервер:            {configuration.AppServerConfig.InstallServer.AsReadable()}");
 			ToolkitLogger.NLog.Info($@" Удалять сервер:                  {configuration.AppServerConfig.UninstallServer.AsReadable()}");
 			ToolkitLogger.NLog.Info($@" Запускать сервер:                {configuration.AppServerConfig.StartServer.AsReadable()}");

@@ -9,7 +9,6 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.DatabaseToolkit.Extensions;
 using SelroLia.DOCs.FileServerConfig;
 using SelroLia.DOCs.Model.Structure;
-using SelroLia.DOCs.Operations;
 using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.ServerConfig;
 
