@@ -208,15 +208,70 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			query.SetFieldValue(Fields.ReferenceCatalog.Name, query.Escape(folder.Name ?? string.Empty, 255));
 			query.SetFieldValue(Fields.ReferenceCatalog.ParentID, folder.ParentId);
 
-			using (new DatabaseSession(Database, "SaveReferenceCatalogFolder", true))
+			using (var session = new DatabaseSession(Database, "SaveReferenceCatalogFolder", true))
 			{
 				if (isInsert)
 					folder.Key.Id = query.ExecuteInt();
 				else
 					query.ExecuteNonQuery();
+				session.Commit();
 			}
 
 			return folder.Key;
+		}
+
+		/// <summary>
+		/// Files the reference groupId in the folder folderId, taking it out of any folder it was
+		/// in; a folderId of 0 or below leaves it unfiled.
+		/// </summary>
+		public void MoveReferenceCatalogItem(int groupId, int folderId)
+		{
+			using (var session = new DatabaseSession(Database, "MoveReferenceCatalogItem", true))
+			{
+				DeleteQueryBuilder delete = DeleteQueryBuilder.Create(SystemTables.ReferenceCatalogItems, Database);
+				delete.Where.AddTerm(Fields.ReferenceCatalogItems.GroupID, "=", groupId);
+				delete.ExecuteNonQuery();
+
+				if (folderId > 0)
+					CreateReferenceCatalogItemQuery(Database, groupId, folderId).ExecuteNonQuery();
+				session.Commit();
+			}
+		}
+
+		/// <summary>
+		/// The id of the folder at path (names split by '\\' or '/') below the root folder; the
+		/// folders missing on the way are created. An empty path gives the root folder (0 when the
+		/// catalog has none).
+		/// </summary>
+		public int CreateFolderPath(string path)
+		{
+			ReferenceCatalogFolder root = GetReferenceCatalog(0, true);
+			int parentId = root?.Key.Id ?? 0;
+			if (string.IsNullOrEmpty(path))
+				return parentId;
+
+			foreach (string name in path.Split(new[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				SelectQueryBuilder select = SelectQueryBuilder.Create(SystemTables.ReferenceCatalog, Database)
+					.AddField(Fields.ReferenceCatalog.PK);
+				select.Top = 1;
+				select.WithTerm(Fields.ReferenceCatalog.ParentID, OperationType.Equal, parentId);
+				DbParameter nameParameter = Database.CreateParameter(ParameterTypeId.NVarChar, 255, name, false, ParameterTypeId.NVarChar, false);
+				select.Parameters.Add(nameParameter);
+				select.WithTerm(Fields.ReferenceCatalog.Name, OperationType.Equal, nameParameter.ParameterName);
+				select.AddOrder(Fields.ReferenceCatalog.PK);
+
+				int folderId;
+				using (new DatabaseSession(Database))
+					folderId = select.ExecuteInt();
+
+				if (folderId <= 0)
+					folderId = SaveFolder(new ReferenceCatalogFolder { Name = name, ParentId = parentId }).Id;
+
+				parentId = folderId;
+			}
+
+			return parentId;
 		}
 	}
 }

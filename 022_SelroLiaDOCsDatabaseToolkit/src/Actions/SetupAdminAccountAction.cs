@@ -25,7 +25,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 		protected override void Run(DatabaseSession session)
 		{
 			ParameterGroupsGateway parameterGroupsContext = new ParameterGroupsGateway(session.Database, DefaultSession);
-			ParameterGroupCollection buildInParameterGroups = parameterGroupsContext.GetParameterGroupTree(new GuidKey(0, SystemParameterGroups.Users), ParameterGroupsGateway.IncludeSlaveLinks.Include, true);
+			ParameterGroupCollection buildInParameterGroups = parameterGroupsContext.GetParameterGroupTree(new GuidKey(0, SystemParameterGroups.Users), LoadChildParameterGroupsMode.All, true);
 			ReferenceGateway usersReferenceContext = new ReferenceGateway(parameterGroupsContext, buildInParameterGroups.GetMasterGroup());
 
 			DataLoadSettings loadSettings = new DataLoadSettings();
@@ -44,7 +44,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 				loadSettings.LoadParameters.Parameters.Add(((PrimaryKey)sidOnlyParameter.Key).Id);
 			}
 
-			ReferenceDataObject admin = usersReferenceContext.GetRecord(new GuidKey(0, SystemObjects.AdiministratorObject), loadSettings, false, AccessRightsMode.Base);
+			ReferenceDataObject admin = usersReferenceContext.GetRecord(new GuidKey(0, SystemObjects.AdiministratorObject), loadSettings, false, SelroLia.DOCs.DatabaseObjects.AccessRightsMode.None);
 
 			if (_linkAccount)
 			{
