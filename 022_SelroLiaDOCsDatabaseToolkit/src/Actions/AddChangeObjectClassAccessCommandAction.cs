@@ -17,9 +17,9 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 		{
 			InsertSelectQueryBuilder.Create<SystemTables>( SystemTables.AccessGroupCommands, Database )
 				.SetFieldValue( AccessGroupCommands.GroupID )
-				.SetFieldValue( AccessGroupCommands.Resolution )
-				.SetFieldValue( AccessGroupCommands.Command, 38.ToString() )
-				.WithTerm( AccessGroupCommands.Command, LogicalOperator.Equality.Sql(), 3 )
+				.SetFieldValue( AccessGroupCommands.Enable )
+				.SetFieldValue( AccessGroupCommands.CommandID, 38.ToString() )
+				.WithTerm( AccessGroupCommands.CommandID, "=", 3 )
 				.ExecuteNonQuery( false );
 		}
 

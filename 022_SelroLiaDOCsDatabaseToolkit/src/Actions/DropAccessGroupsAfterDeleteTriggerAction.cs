@@ -39,12 +39,11 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                 sdeleted.AddField<AccessGroups>(Fields.AccessGroups.PK);
 
                 DeleteQueryBuilder query = DeleteQueryBuilder.Create<SystemTable>(SystemTable.xAccessRights, session.Database);
-                query.Where.AddOneOfTerm(Fields.xAccessRights.GroupId, sdeleted);
+                query.Where.AddOneOfTerm(Fields.xAccessRights.AccessGroupID, sdeleted);
 
                 // The trigger name must match the one CreateAccessGroupsAfterDeleteTriggerAction
                 // builds, table name plus "_AfterDelete".
-                Query = new DropTriggerQueryBuilder(session.Database, SystemTable.AccessGroups.EnumToString() + "_AfterDelete", TriggerType.AfterDelete
-                    , sdeleted);
+                Query = new DropTriggerQueryBuilder(session.Database, SystemTable.AccessGroups.EnumToString() + "_AfterDelete", TriggerType.DML);
                 Query.Database = session.Database;
                 Query.ExecuteNonQuery(false);
             }
