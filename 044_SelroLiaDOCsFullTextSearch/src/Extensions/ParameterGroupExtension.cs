@@ -27,8 +27,8 @@ namespace SelroLia.DOCs.FullTextSearch.Extensions
                 return false;
             }
 
-            return parameterGroup.GroupType == ParameterGroupType.Objects ||
-                parameterGroup.GroupType == ParameterGroupType.Files;
+            return parameterGroup.GroupType == ParameterGroupType.Reference ||
+                parameterGroup.GroupType == ParameterGroupType.TableOneToOne;
         }
     }
 }

@@ -10,8 +10,8 @@ namespace SelroLia.DOCs.FullTextSearch.Extensions
         /// </summary>
         internal static bool CanContainFormattedText(this ParameterInfo parameter)
         {
-            return parameter.ParameterType == ParameterTypeId.Doc ||
-                parameter.ParameterType == ParameterTypeId.Xml ||
+            return parameter.ParameterType == ParameterTypeId.Document ||
+                parameter.ParameterType == ParameterTypeId.XML ||
                 parameter.UserControl == "RtfEdit" ||
                 parameter.UserControl == "HtmlEdit";
         }

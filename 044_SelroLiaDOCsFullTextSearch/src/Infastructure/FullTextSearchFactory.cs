@@ -18,6 +18,7 @@ using SelroLia.DOCs.FullTextSearch.Infastructure.Elasticsearch.Searching;
 using SelroLia.DOCs.FullTextSearch.Infastructure.Formats;
 using SelroLia.DOCs.FullTextSearch.Infastructure.WindowsFileSystem;
 using SelroLia.DOCs.ServerConfig;
+using ServerConfiguration = SelroLia.DOCs.ServerConfig.ServerConfiguration;
 
 using IFileSystem = SelroLia.DOCs.FullTextSearch.Domain.Models.FileSystem.IFileSystem;
 using FullTextSearchService = SelroLia.DOCs.FullTextSearch.Infastructure.Elasticsearch.Searching.FullTextSearchService;

@@ -299,6 +299,8 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string FailedToAssignAccesses => ResourceManager.GetString("FailedToAssignAccesses", Culture);
         public static string FailedToCheckExistenceOfIndexMessage => ResourceManager.GetString("FailedToCheckExistenceOfIndexMessage", Culture);
         public static string FailedToConnectToFullTextSearchServerError => ResourceManager.GetString("FailedToConnectToFullTextSearchServerError", Culture);
+        public static string FullTextSearchIsDisabled => ResourceManager.GetString("FullTextSearchIsDisabled", Culture);
+        public static string FullTextSearchIsDisabledForParameter => ResourceManager.GetString("FullTextSearchIsDisabledForParameter", Culture);
         public static string FailedToExtractTextFromFileForIndexing => ResourceManager.GetString("FailedToExtractTextFromFileForIndexing", Culture);
         public static string FileContentIndexName => ResourceManager.GetString("FileContentIndexName", Culture);
         public static string FileNotFoundError => ResourceManager.GetString("FileNotFoundError", Culture);

@@ -1,6 +1,7 @@
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.FullTextSearching.Events;
 using SelroLia.DOCs.FullTextSearch.Domain.Models.Objects;
+using ObjectVersion = SelroLia.DOCs.FullTextSearch.Domain.Models.Objects.ObjectVersion;
 using SelroLia.DOCs.FullTextSearch.Domain.Services.Objects;
 using SelroLia.DOCs.FullTextSearch.Extensions;
 using System;
@@ -113,7 +114,7 @@ namespace SelroLia.DOCs.FullTextSearch.Domain.Events.Handlers
         {
             // A single empty placeholder flagged as the editor version is enough to address the
             // documents to delete; it carries no parameter values.
-            var objectData = ObjectData.CreateEmpty(ObjectVersion.CreateLatestVersion(objectId), isEditorVersion: true);
+            var objectData = ObjectData.CreateEmpty(ObjectVersion.CreateLatestVersion(objectId), isCheckedOut: true);
 
             foreach (var parameterGroup in parameterGroups)
             {

@@ -1,6 +1,7 @@
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.FullTextSearching.Events;
 using SelroLia.DOCs.FullTextSearch.Domain.Models.Objects;
+using ObjectVersion = SelroLia.DOCs.FullTextSearch.Domain.Models.Objects.ObjectVersion;
 using SelroLia.DOCs.FullTextSearch.Domain.Services.Objects;
 using SelroLia.DOCs.FullTextSearch.Extensions;
 using System.Collections.Generic;

@@ -5,7 +5,7 @@ namespace SelroLia.DOCs.FullTextSearch.Domain.Services.Files
     using SelroLia.DOCs.ServerResources.Strings;
     using Models.FileSystem;
     using Models.Files;
-    using NLog;
+    using global::NLog;
 
     /// <summary>
     /// Indexes file contents, either every file in a storage or a single file version.

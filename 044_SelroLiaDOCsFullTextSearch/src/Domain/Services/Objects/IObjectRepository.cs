@@ -1,5 +1,6 @@
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.FullTextSearch.Domain.Models.Objects;
+using ObjectVersion = SelroLia.DOCs.FullTextSearch.Domain.Models.Objects.ObjectVersion;
 
 namespace SelroLia.DOCs.FullTextSearch.Domain.Services.Objects
 {

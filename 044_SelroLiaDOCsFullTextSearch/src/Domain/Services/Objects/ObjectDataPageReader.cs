@@ -168,11 +168,13 @@ namespace SelroLia.DOCs.FullTextSearch.Domain.Services.Objects
 								.AddBlock(LogicalOperatorType.Or);
 
 			termBlock.AddBlock(LogicalOperatorType.And)
-				.AddTerm(_tableAlias, SystemFields.Version, OperationType.Eq, 1);
+				.AddTerm(_tableAlias, SystemFields.Version, OperationType.Equal, 1);
 
 			TermBlock deletedBlock = termBlock.AddBlock(LogicalOperatorType.And);
-			deletedBlock.AddTerm(_tableAlias, SystemFields.Version, OperationType.Eq, 0);
-			deletedBlock.AddTerm(_tableAlias, SystemFields.Deleted, OperationType.EqOrIsNull, 0);
+			deletedBlock.AddTerm(_tableAlias, SystemFields.Version, OperationType.Equal, 0);
+			TermBlock notDeletedBlock = deletedBlock.AddBlock(LogicalOperatorType.Or);
+			notDeletedBlock.AddTerm(_tableAlias, SystemFields.Deleted, OperationType.Equal, 0);
+			notDeletedBlock.AddTerm(_tableAlias, SystemFields.Deleted, OperationType.Is, _database.ValuesManager.NullValueString);
 
 			return query;
 		}

@@ -8,6 +8,7 @@ namespace SelroLia.DOCs.FullTextSearch.Domain.Services.Objects
     using Extensions;
     using Models.Objects;
     using SelroLia.DOCs.Data;
+    using ObjectVersion = SelroLia.DOCs.FullTextSearch.Domain.Models.Objects.ObjectVersion;
 
     /// <summary>
     /// Loads one object version's field values for the indexing fields of a single parameter group,
@@ -28,9 +29,9 @@ namespace SelroLia.DOCs.FullTextSearch.Domain.Services.Objects
             // indexed, whatever its lifecycle.
             var settings = new DataLoadSettings(parameterGroup)
             {
-                Deleted = DeletedLoadSettings.All,
+                Deleted = DeletedLoadSettings.Load,
                 LoadVersion = objectVersion.Version,
-                States = EnumHelper<ReferenceDataObject.States>.AllValues.ToList()
+                States = AdvancedEnumsExtensions.EnumHelper<ReferenceDataObject.States>.AllValues.ToList()
             };
             var record = _referenceGateway.GetRecord(new GuidKey(objectVersion.Id.Value), settings);
             if (record == null)

@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.FullTextSearch.Domain.Services.Objects
         public ICollection<ParameterGroup> GetByClassId(int classId)
         {
             var classGroupIds = GetClassGroups(classId);
-            return _parameterGroupsGateway.GetParameterGroups(classGroupIds);
+            return _parameterGroupsGateway.GetParameterGroups(classGroupIds, true);
         }
 
         private ICollection<Guid> GetClassGroups(int classId)

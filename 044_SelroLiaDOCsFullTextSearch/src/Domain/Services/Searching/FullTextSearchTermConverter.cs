@@ -8,6 +8,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.FullTextSearching;
 using SelroLia.DOCs.FullTextSearch.Domain.Models.Objects;
 using SelroLia.DOCs.FullTextSearch.Domain.Services.Objects;
 using SelroLia.DOCs.ServerResources.Strings;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 using ObjectVersion = SelroLia.DOCs.FullTextSearch.Domain.Models.Objects.ObjectVersion;
 
 namespace SelroLia.DOCs.FullTextSearch.Domain.Services.Searching

@@ -85,7 +85,7 @@ namespace SelroLia.DOCs.FullTextSearch.Domain.Services.Searching
 
 			// The ids go in as a constant row set joined on id, so each result row is a group row
 			// whose id was in the list; for N ids the row set is sized N.
-			ConstantSelectQueryBuilder dataQuery = ConstantSelectQueryBuilder.Create( "d", _database, query.ObjectIds.Count, useAlias: true );
+			ConstantSelectQueryBuilder dataQuery = ConstantSelectQueryBuilder.Create( "d", _database, query.ObjectIds.Count, useCte: true );
 			foreach ( ObjectId objectId in query.ObjectIds )
 			{
 				dataQuery.SetFieldValue( SystemFields.Id, objectId.Value );

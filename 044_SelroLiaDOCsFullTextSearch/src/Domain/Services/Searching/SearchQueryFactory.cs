@@ -29,16 +29,16 @@ namespace SelroLia.DOCs.FullTextSearch.Domain.Services.Searching
 
 			switch ( searchTerm.Operation )
 			{
-				case OperationType.Expression:
+				case OperationType.FullTextSearchMatch:
 					return new ExtendedSyntaxSearchText( searchValue );
 
-				case OperationType.IdenticalSentence:
+				case OperationType.FullTextSearchByExactPhrase:
 					return new ExactPhraseSearchText( searchValue );
 
-				case OperationType.Sentence:
+				case OperationType.FullTextSearchByPhrase:
 					return new PhraseSearchText( searchValue );
 
-				case OperationType.Words:
+				case OperationType.FullTextSearchByWord:
 					return new WordSearchText( searchValue );
 
 				// Operations with no full-text meaning, including IsOneOf, are refused here.

@@ -1,6 +1,5 @@
 using Nest;
 using System.Collections.Generic;
-using SelroLia.DOCs.FullTextSearch.Common;
 using SelroLia.DOCs.FullTextSearch.Domain.Services.Files;
 using SelroLia.DOCs.Common.FullTextSearch;
 

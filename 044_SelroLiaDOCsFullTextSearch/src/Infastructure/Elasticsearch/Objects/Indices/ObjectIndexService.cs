@@ -5,6 +5,7 @@ using SelroLia.DOCs.Common.FullTextSearch;
 using SelroLia.DOCs.FullTextSearch.Domain.Models.Objects;
 using SelroLia.DOCs.FullTextSearch.Domain.Services.Objects.Indices;
 using SelroLia.DOCs.ServerResources.Strings;
+using IndexSettings = SelroLia.DOCs.FullTextSearch.Domain.Services.Objects.Indices.IndexSettings;
 
 namespace SelroLia.DOCs.FullTextSearch.Infastructure.Elasticsearch.Objects.Indices
 {
