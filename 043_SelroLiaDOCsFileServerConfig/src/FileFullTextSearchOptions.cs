@@ -2,9 +2,6 @@ namespace SelroLia.DOCs.FileServerConfig
 {
 	using System;
 	using System.Diagnostics;
-	using System.Reflection;
-
-	using SelroLia.DOCs.Common.Helpers.Configuration;
 
 	/// <summary>
 	/// Full-text search settings of the file server: the size limit for indexing file contents.
@@ -22,7 +19,6 @@ namespace SelroLia.DOCs.FileServerConfig
 
 		/// <summary>
 		/// Limit on the request body sent to the full-text search server when indexing files, MB.
-		/// Configured by the "FileFullTextSearchHttpMaxContentLength" application setting.
 		/// </summary>
 		/// <exception cref="ArgumentOutOfRangeException">The value is not positive.</exception>
 		public static int HttpMaxContentLength
@@ -37,17 +33,6 @@ namespace SelroLia.DOCs.FileServerConfig
 
 				_httpMaxContentLength = value;
 			}
-		}
-
-		/// <summary>
-		/// Reads the settings from the application configuration of the given assembly (the entry
-		/// assembly when null).
-		/// </summary>
-		public static void InitFromAppConfiguration(Assembly assembly = null)
-		{
-			var configManager = new ConfigurationManagerHelper(assembly);
-
-			HttpMaxContentLength = configManager.GetInt32Setting("FileFullTextSearchHttpMaxContentLength", HttpMaxContentLengthDefault);
 		}
 	}
 }
