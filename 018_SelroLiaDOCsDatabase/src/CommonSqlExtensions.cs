@@ -458,7 +458,7 @@ namespace SelroLia.DOCs.Database
 			return result;
 		}
 
-		public static String AddSchema(String schema, DatabaseServerType platform, String itemName)
+		public static String AddSchema(this String schema, DatabaseServerType platform, String itemName)
 		{
 			switch (platform)
 			{

@@ -177,6 +177,11 @@ namespace SelroLia.DOCs.DatabaseObjects
         ExportLog,
 
         /// <summary>
+        /// Categories of mandatory access (created before the levels that use them).
+        /// </summary>
+        [TableCategory("MandatoryAccess")] MandatoryAccessCategories,
+
+        /// <summary>
         /// Count is a sentinel equal to the number of tables before it; AutoCreation(false) stops a
         /// table being created for it.
         /// </summary>

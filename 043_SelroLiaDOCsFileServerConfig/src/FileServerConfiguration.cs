@@ -171,7 +171,8 @@ namespace SelroLia.DOCs.FileServerConfig
                         foreach (IConfiguration storageKey in storagesKey.GetNodes())
                         {
                             using (storageKey)
-                                Storages.Add(new Storage(storageKey.Name, storageKey.GetValue("Path", string.Empty), storageKey.GetValue("General", false)));
+                                Storages.Add(new Storage(storageKey.Name, storageKey.GetValue("Path", string.Empty), storageKey.GetValue("General", false))
+                                    { FullTextSearchIndexingEnabled = storageKey.GetValue("FullTextSearchIndexingEnabled", false) });
                         }
                     }
                 }
@@ -220,6 +221,7 @@ namespace SelroLia.DOCs.FileServerConfig
                         {
                             storageKey.SetValue("Path", storage.Path);
                             storageKey.SetValue("General", storage.General);
+                            storageKey.SetValue("FullTextSearchIndexingEnabled", storage.FullTextSearchIndexingEnabled);
                         }
                     }
                 }

@@ -31,6 +31,7 @@ namespace SelroLia.DOCs.FileServerConfig
             Name = source.Name;
             Path = source.Path;
             General = source.General;
+            FullTextSearchIndexingEnabled = source.FullTextSearchIndexingEnabled;
         }
 
         [DataMember(Order = 1, EmitDefaultValue = false)]
@@ -44,6 +45,13 @@ namespace SelroLia.DOCs.FileServerConfig
         [DataMember(Order = 3, EmitDefaultValue = false)]
         [XmlAttribute("general")]
         public virtual bool General { get; set; }
+
+        /// <summary>
+        /// Whether files of this storage are indexed for full-text search.
+        /// </summary>
+        [DataMember(Order = 4, EmitDefaultValue = false)]
+        [XmlAttribute("fullTextSearchIndexingEnabled")]
+        public virtual bool FullTextSearchIndexingEnabled { get; set; }
 
         object ICloneable.Clone()
         {

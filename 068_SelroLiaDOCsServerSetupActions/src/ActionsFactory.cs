@@ -25,6 +25,10 @@ using SelroLia.DOCs.ServerSetup.Actions.Diagnostics;
 using SelroLia.DOCs.Data.Logging;
 using SelroLia.DOCs.Data.Logging.UpdatesLog;
 using SelroLia.DOCs.Common.Log;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
+using SelroLia.DOCs.EventServiceConfig;
+using SelroLia.DOCs.FileConversionServiceConfig;
+using AppendModeOverride = SelroLia.DOCs.DatabaseObjects.Import.AppendModeOverride;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -378,7 +382,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var resetTabOrders = configuration.Context.DatabaseVersion < 119 || configuration.Context.DatabaseVersion == 124;
 
 			var undoCheckOutReferences = !configuration.Switches.DropDatabase && configuration.DatabaseExists() ?
-				databaseInfo.GetUndoCheckOutReferences() : null;
+				UndoCheckOutReferencesHelper.GetUndoCheckOutReferences(databaseInfo) : null;
 
 			if (undoCheckOutReferences != null && undoCheckOutReferences.Count > 0)
 			{
@@ -473,7 +477,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 										// Override flags from several entries are OR-combined.
 										if (forceUpdate.Version == "_NextVersion_" || databaseInfo.ProgramVersion < new Version(forceUpdate.Version) || !configEx.Installed)
 										{
-											appendOverride |= forceUpdate.AppendOverride;
+											appendOverride |= (AppendModeOverride)forceUpdate.AppendOverride;
 										}
 									}
 								}
@@ -484,7 +488,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 								var importReferencesAction = new ImportReferencesAction(
 									fileNameString,
 									referenceInfo.Special,
-									referenceInfo.HasLoops ? SetupLoopMode.ImportFirstStage : SetupLoopMode.NoLoops,
+									referenceInfo.HasLoops ? SetupLoopMode.FirstStage : SetupLoopMode.None,
 									appendOverride,
 									addedFolders,
 									externalDataContainer,
@@ -507,7 +511,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 								}
 
 								// Создание таблиц для справочника "Маршруты по спецификации"
-								if (referenceInfo.Special == SpecialReference.ProductStructures)
+								if (referenceInfo.Special == SpecialReference.ProductsStructuresExclusions)
 								{
 									if (configuration.Context.DatabaseVersion > 0 && configuration.Context.DatabaseVersion < 137)
 									{
@@ -531,7 +535,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 								if (referenceInfo.HasLoops)
 								{
 									// Ссылки с циклом импортируем два раза (сначала без, затем с) разрывом циклов, это и есть причина наличия данной части кода
-									var importReferencesAction2 = new ImportReferencesAction(fileNameString, referenceInfo.Special, SetupLoopMode.ImportSecondStage, appendOverride,
+									var importReferencesAction2 = new ImportReferencesAction(fileNameString, referenceInfo.Special, SetupLoopMode.SecondStage, appendOverride,
 										addedFolders, externalDataContainer, configuration.Context.DatabaseVersion, configuration.Context.IgnoreNomenclatureErrors,
 										configuration.Switches.OverrideUserDefinedAccesses, destinationProvidersHolder, configuration.ConfigurationFile.IsOverrideUserData)
 										{ UpdateLoopFirstStageAction = importReferencesAction };
@@ -782,7 +786,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			{
 				updateDatabaseActions = ActionsCreateDatabaseFactory.GenerateCreateDatabaseActions(configuration);
 
-				updateInfo.EventType = UpdatesLogEventType.DatabaseCreate;
+				updateInfo.EventType = UpdatesLogEventType.CreateStart;
 
 				updateInfo.Comment = string.Format(Strings.Texts.CreatingDataBase, configuration.Database.DatabaseName);
 			}
@@ -792,14 +796,14 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				// reset before inserting, so the inserted row gets a key past the existing ones.
 				using (var masterDatabase = DatabaseGateway.CreateDefaultGateway(false))
 				{
-					var updateHistoryTable = SystemTables.UpdateHistory.EnumToString();
+					var updateHistoryTable = SystemTables.UpdatesHistory.EnumToString();
 
 					using (var sqlSession = new DatabaseSession(masterDatabase))
 					{
-						updateHistoryAdded = TableExistCache.Instance.CheckTableExists(masterDatabase, SystemTables.UpdateHistory);
+						updateHistoryAdded = TableExistCache.Instance.CheckTableExists(masterDatabase, SystemTables.UpdatesHistory);
 
 						updateInfo.PrevDBVersion = configuration.Context.DatabaseVersion.ToString();
-						updateInfo.EventType = UpdatesLogEventType.DatabaseUpdateFrom;
+						updateInfo.EventType = UpdatesLogEventType.UpdateStart;
 						updateInfo.Comment = string.Format(Strings.Texts.UpdatingDatabase, configuration.Database.DatabaseName);
 
 						if (updateHistoryAdded)

@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		public override void Run()
 		{
 			InsertQueryBuilder.Create(SystemTables.MailFolders, Database)
-				.SetFieldValue(MailFolders.GUID, Database.Escape(new Guid("9da39d21-9c9b-49b0-9e86-86e71407e90c")))
+				.SetFieldValue(MailFolders.Guid, Database.Escape(new Guid("9da39d21-9c9b-49b0-9e86-86e71407e90c")))
 				.SetFieldValue(MailFolders.Name, Database.Escape("Исходящие"))
 				.SetFieldValue(MailFolders.Type, Database.Escape(0))
 				.ExecuteNonQuery();

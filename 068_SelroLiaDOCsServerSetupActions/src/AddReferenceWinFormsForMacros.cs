@@ -88,7 +88,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             builder.WithTerm(builder.SysFunc.Lower(builder.Field("m", macroParams.References)), OperationType.NotLike, Database.Escape($"%{_dllWinForms.ToLower()}%"));
 
             var join = builder.AddJoin(SystemTables.Classes, "cl", JoinType.Inner, false);
-            join.On.AddTerm("m", SystemFields.ClassId, OperationType.Equal, "cl", Classes.Id);
+            join.On.AddTerm("m", SystemFields.ClassId, OperationType.Equal, "cl", Classes.PK);
             // The join limits rows to macros whose class is the C# macro type.
             join.On.AddTerm("cl", Classes.Guid, OperationType.Equal, builder.Escape(Keys.MacroTypeCSharp));
 

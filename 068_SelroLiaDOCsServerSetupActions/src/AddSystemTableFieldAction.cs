@@ -11,6 +11,7 @@ using SelroLia.DOCs.DatabaseToolkit.Helpers;
 using SelroLia.DOCs.Resources;
 using SelroLia.DOCs.ServerResources;
 using Strings = SelroLia.DOCs.ServerResources.Strings;
+using ArgumentsValidator = SelroLia.DOCs.DatabaseObjects.Gateways.ArgumentsValidator;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

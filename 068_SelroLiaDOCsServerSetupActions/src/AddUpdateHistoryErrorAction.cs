@@ -40,7 +40,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			using (DatabaseGateway gateway = DatabaseGateway.CreateDefaultGateway(false))
 			using (DatabaseSession session = new DatabaseSession(gateway))
 			{
-				DatabaseObjects.SystemTables tableEnum = DatabaseObjects.SystemTables.History;
+				DatabaseObjects.SystemTables tableEnum = DatabaseObjects.SystemTables.UpdatesHistory;
 				// On a database without the history table, such as a failed fresh install, no
 				// record is written and no error is raised.
 				if (!DbCaches.TableExistCache.Instance.CheckTableExists(gateway, tableEnum))

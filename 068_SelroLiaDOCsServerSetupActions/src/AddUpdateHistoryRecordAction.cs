@@ -40,7 +40,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			// This writes inside the shared setup session and does not commit, so the record is
 			// kept or rolled back together with the rest of the setup.
-			if (!DbCaches.TableExistCache.Instance.CheckTableExists(Database, DatabaseObjects.SystemTables.History))
+			if (!DbCaches.TableExistCache.Instance.CheckTableExists(Database, DatabaseObjects.SystemTables.UpdatesHistory))
 				return;
 
 			var query = DOQueries.UpdateHistory.InsertUpdateHistoryRecordBuilder.BuildInsertQuery(Database, this._historyRecord);

@@ -36,6 +36,7 @@ using SelroLia.DOCs.Model.References.XmlElements;
 using SelroLia.DOCs.RuntimeEnvironment;
 using SelroLia.DOCs.Server.Common;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

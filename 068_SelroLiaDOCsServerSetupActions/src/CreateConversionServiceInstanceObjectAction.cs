@@ -5,6 +5,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.FileConversionServiceConfig;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

@@ -14,6 +14,7 @@ using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.Server.Common.Validators;
+using Repository = SelroLia.DOCs.Queries.Repository;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

@@ -5,6 +5,7 @@ using SelroLia.DOCs.DatabaseToolkit;
 using SelroLia.DOCs.Resources;
 using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.ServerSetup.Actions;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

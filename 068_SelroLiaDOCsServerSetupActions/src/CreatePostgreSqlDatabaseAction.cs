@@ -6,6 +6,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseToolkit;
 using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

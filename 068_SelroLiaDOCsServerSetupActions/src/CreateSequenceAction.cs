@@ -47,7 +47,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
                 // Only BigInteger selects a 64-bit sequence; every other type gives the non-big
                 // variant.
-                var queryBuilder = CreateSequenceQueryBuilder.Create(session.Database, sequence, _sequenceType == ParameterTypeId.BigInteger, true);
+                var queryBuilder = CreateSequenceQueryBuilder.Create(session.Database, sequence, _sequenceType == ParameterTypeId.BigInt, true);
                 queryBuilder.ExecuteNonQuery(false);
             }
             else

@@ -4,6 +4,7 @@ using SelroLia.DOCs.Common.Log;
 using SelroLia.DOCs.DatabaseToolkit;
 using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.ServerSetup.Actions;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

@@ -9,6 +9,7 @@ using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.Queries;
 using SelroLia.DOCs.ServerSetup;
+using Repository = SelroLia.DOCs.Queries.Repository;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -30,7 +31,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                         // access types keep their ObjectID.
                         UpdateQueryBuilder.Create(SystemTables.xAccessRights, database)
                             .SetFieldValue(xAccessRights.ObjectID, 0)
-                            .WithTerm(xAccessRights.AccessType, OperationType.Equal, 5)
+                            .WithTerm(xAccessRights.AccessTypeID, OperationType.Equal, 5)
                             .ExecuteNonQuery(false);
                     }));
         }

@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			if ( DatabaseServer == DatabaseServerType.SqlServer )
 			{
-				object result = Database.ExecuteScalar( string.Format( "SELECT OBJECT_ID('[dbo].[{0}]')", _functionName ), commandTimeout: -1 );
+				object result = Database.ExecuteScalar( string.Format( "SELECT OBJECT_ID('[dbo].[{0}]')", _functionName ), timeout: -1 );
 				return result != null ? string.Format( "DROP FUNCTION [dbo].[{0}]", _functionName ) : null;
 			}
 

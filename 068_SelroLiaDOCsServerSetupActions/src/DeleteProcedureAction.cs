@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			if ( DatabaseServer == DatabaseServerType.SqlServer )
 			{
-				object result = Database.ExecuteScalar( string.Format( "SELECT OBJECT_ID('[dbo].[{0}]')", _procName ), commandTimeout: -1 );
+				object result = Database.ExecuteScalar( string.Format( "SELECT OBJECT_ID('[dbo].[{0}]')", _procName ), timeout: -1 );
 				return result != null ? string.Format( "DROP PROCEDURE [dbo].[{0}]", _procName ) : null;
 			}
 

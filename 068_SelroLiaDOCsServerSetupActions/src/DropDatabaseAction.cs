@@ -9,6 +9,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using SelroLia.DOCs.Common.Log;
 	using SelroLia.DOCs.Database.Exceptions;
 	using SelroLia.DOCs.ServerResources;
+	using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 	/// <summary>
 	/// Drops the whole target database. This cannot be undone.

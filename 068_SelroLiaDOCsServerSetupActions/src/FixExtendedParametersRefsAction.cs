@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 .WhenIsNull(_aliasParGroups, Fields.ParameterGroups.Id);
             // The match is on the group's Guid column, not its numeric id, because links store the
             // group GUID in ParGroupId.
-            parGroupsSubQuery.AddJoin(DatabaseObjects.SystemTables.TablesInfo, _aliasParGroups, JoinType.Inner).On
+            parGroupsSubQuery.AddJoin(DatabaseObjects.SystemTables.ParameterGroups, _aliasParGroups, JoinType.Inner).On
                 .AddTerm(parGroupsSubQuery.Field(_aliasParGroups, Fields.ParameterGroups.Guid), "=",
                         parGroupsSubQuery.Field(_aliasExtParRefLinks, ExtParFields.ExtendedParameterRefLinks.ParGroupId));
             var deleteQueryExtParRefLinks = DeleteQueryBuilder.Create(ExtParTables.ExtendedParameterRefLinks, database);

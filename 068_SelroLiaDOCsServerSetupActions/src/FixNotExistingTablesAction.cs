@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
         private static void FixNotExistingTables(DatabaseGateway database)
         {
-            if (!TableExistCache.Instance.CheckTableExists(database, DatabaseObjects.SystemTables.TablesInfo))
+            if (!TableExistCache.Instance.CheckTableExists(database, DatabaseObjects.SystemTables.ParameterGroups))
                 return;
 
             // The cache is reloaded first so the checks below see tables created or dropped
@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             // Skips entries already of type 1 and those with base type 5 or 6, so the update below
             // never touches them.
-            var tables = SelectQueryBuilder.Create(DatabaseObjects.SystemTables.TablesInfo, database)
+            var tables = SelectQueryBuilder.Create(DatabaseObjects.SystemTables.ParameterGroups, database)
                 .AddFields(new []{Fields.ParameterGroups.Id, Fields.ParameterGroups.TableName})
                 .WithTerm(Fields.ParameterGroups.ParameterGroupType, "<>", 1)
                 .WithNotOneOfTerm(Fields.ParameterGroups.BaseTypeId, new[] {5, 6})
@@ -56,7 +56,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // them again; with no misses no update is issued.
             if (notExistsTablesPk.Any())
             {
-                UpdateQueryBuilder.Create(DatabaseObjects.SystemTables.TablesInfo, database)
+                UpdateQueryBuilder.Create(DatabaseObjects.SystemTables.ParameterGroups, database)
                     .WithOneOfTerm(Fields.ParameterGroups.Id, notExistsTablesPk)
                     .SetFieldValue(Fields.ParameterGroups.ParameterGroupType, 1, ParameterTypeId.Int)
                     .ExecuteNonQuery();

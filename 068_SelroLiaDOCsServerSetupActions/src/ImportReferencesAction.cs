@@ -18,6 +18,7 @@ using SelroLia.DOCs.Resources;
 using SelroLia.DOCs.ServerResources;
 using SelroLia.DOCs.ServerSetup.Configuration;
 using AppendModeOverride = SelroLia.DOCs.DatabaseObjects.Import.AppendModeOverride;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

@@ -97,7 +97,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // it those steps do nothing.
             if (_numbers == null || _numbers.Count != 1 || _numbers[0] != 0)
             {
-                if (!TableExistCache.Instance.CheckTableExists(session.Database, DatabaseObjects.SystemTables.TablesInfo))
+                if (!TableExistCache.Instance.CheckTableExists(session.Database, DatabaseObjects.SystemTables.ParameterGroups))
                     return;
             }
 

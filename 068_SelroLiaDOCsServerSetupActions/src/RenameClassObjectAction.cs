@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var updateQuery = UpdateQueryBuilder.Create(SystemTables.Classes, Database);
 			updateQuery
 				.SetFieldValue(Classes.Name, updateQuery.Escape(_newName))
-				.Where.AddTerm(Classes.Id, "=", updateQuery.Escape(_classId));
+				.Where.AddTerm(Classes.PK, "=", updateQuery.Escape(_classId));
 
 			updateQuery.ExecuteNonQuery();
 			// The cache is cleared after the update so later steps do not read the old class name

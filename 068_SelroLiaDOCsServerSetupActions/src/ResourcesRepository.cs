@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// lowered assembly-name prefix removed, and its values are the full names. For
 			// example, for an assembly named A.B, a resource "A.B.Sql.Q.sql" is found under
 			// "sql.q.sql". ToDictionary throws if two resource names differ only by case.
-			if (!_assemblyResources.GetOrAdd(executingAssembly, () => new Dictionary<string, string>(assemblyResourceNames.ToDictionary(c => StringsHelper.ExtractFrom(c.ToLowerInvariant(), assemblyName), g => g))).TryGetValue(resourceNameWithoutPrefix, out string resourceName))
+			if (!_assemblyResources.GetOrAdd(executingAssembly, () => new Dictionary<string, string>(assemblyResourceNames.ToDictionary(c => StringsHelper.ExtractFrom(c.ToLowerInvariant(), assemblyName, ""), g => g))).TryGetValue(resourceNameWithoutPrefix, out string resourceName))
 			{
 				return null;
 			}

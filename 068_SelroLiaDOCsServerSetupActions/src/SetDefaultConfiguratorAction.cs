@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// One update covers all selected catalogues by id.
 			UpdateQueryBuilder.Create(SystemTables.ParameterGroups, Database)
 				.SetFieldValue(ParameterGroupFields.ConfiguratorGuid, Database.Escape(_defaultConfiguratorGuid))
-				.WithOneOfTerm(ParameterGroupFields.Id, groups.Select(g => g.Key.Id))
+				.WithOneOfTerm(ParameterGroupFields.PK, groups.Select(g => g.Key.Id))
 				.ExecuteNonQuery();
 		}
 	}

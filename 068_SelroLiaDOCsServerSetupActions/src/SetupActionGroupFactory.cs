@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			{
 				var value = (TActionEnum)(object)i;
 
-				if (!value.CanAutoCreate() || !value.Supports(engine))
+				if (!AutoCreationHelper.CanAutoCreate(value) || !AutoCreationHelper.Supports(value, engine))
 				{
 					continue;
 				}

@@ -13,6 +13,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.Resources;
 using Strings = SelroLia.DOCs.ServerResources.Strings;
+using SelroLia.DOCs.Data.Search;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

@@ -70,8 +70,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var setupActions = new SetupActionGroup(Texts.ExtendedParameters + ": " + Texts.CreatingSequences);
 			actions.Add(setupActions);
 
-			setupActions.Add(new CreateSequenceAction("Parameters", ParameterTypeId.Group, "SQ_"));
-			setupActions.Add(new CreateSequenceAction("ParameterValues", ParameterTypeId.ValueSetInfo, "SQ_"));
+			setupActions.Add(new CreateSequenceAction("Parameters", ParameterTypeId.Int, "SQ_"));
+			setupActions.Add(new CreateSequenceAction("ParameterValues", ParameterTypeId.Int, "SQ_"));
 		}
 
 		/// <summary>

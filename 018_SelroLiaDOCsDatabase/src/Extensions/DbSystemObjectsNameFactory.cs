@@ -389,7 +389,7 @@ namespace SelroLia.DOCs.Database.Extensions
 		/// <summary>
 		/// Создает имя последовательности
 		/// </summary>
-		public static string GenerateSequenceName( string schema, DatabaseServerType platform, Version platformVersion,
+		public static string GenerateSequenceName( this string schema, DatabaseServerType platform, Version platformVersion,
 			string name, string prefix = "SQ_" )
 		{
 			return GenerateSystemName( schema, platform, platformVersion, name, prefix );

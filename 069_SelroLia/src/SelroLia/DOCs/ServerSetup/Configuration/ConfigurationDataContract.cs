@@ -285,6 +285,12 @@ namespace SelroLia.DOCs.ServerSetup.Configuration
 		/// </summary>
 		[EnumMember]
 		NavigationPanel = 7,
+
+		/// <summary>
+		/// Роботы (xml-боты).
+		/// </summary>
+		[EnumMember]
+		Robots = 8,
 	}
 	#endregion
 
