@@ -38,8 +38,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			UpdateQueryBuilder
 				.Create( SystemTables.ClassGroups, Database )
-				.SetFieldValue( ClassGroups.Guid, Database.Escape( _refNewGuid ) )
-				.WithTerm( ClassGroups.Guid, "=", Database.Escape( _refOldGuid ) )
+				.SetFieldValue( ClassGroups.GroupGuid, Database.Escape( _refNewGuid ) )
+				.WithTerm( ClassGroups.GroupGuid, "=", Database.Escape( _refOldGuid ) )
 				.ExecuteNonQuery();
 		}
 

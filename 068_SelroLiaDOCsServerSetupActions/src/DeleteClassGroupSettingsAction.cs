@@ -6,6 +6,7 @@ using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.ServerResources;
 using Strings = SelroLia.DOCs.ServerResources.Strings;
+using ClassGroupSettings = SelroLia.DOCs.Data.ClassGroupSettings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -41,7 +42,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             var classesGateway = new ClassesGateway(Database, DefaultSession);
             // The class id is looked up from its Guid.
-            int classId = classesGateway.GetRecordId(SystemTables.Classes, Classes.Id, Classes.Guid, _classGuid); 
+            int classId = classesGateway.GetRecordId(SystemTables.Classes, Classes.PK, Classes.Guid, _classGuid); 
 
             // Data set to null is what clears the settings stored under this settings id.
             var settings = new ClassGroupSettings()

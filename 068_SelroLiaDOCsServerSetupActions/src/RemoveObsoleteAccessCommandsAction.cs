@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				return;
 
 			var removeQueryBuilder = DeleteQueryBuilder.Create(SystemTables.AccessGroupCommands, session.Database)
-				.WithOneOfTerm(Fields.AccessGroupCommands.CommandId, _obsoleteCommandIds);
+				.WithOneOfTerm(Fields.AccessGroupCommands.CommandID, _obsoleteCommandIds);
 			removeQueryBuilder.ExecuteNonQuery();
 		}
 		public override bool Visible => false;

@@ -22,6 +22,10 @@ using SelroLia.DOCs.ServerSetup.Actions.Setup.ActionsFactory;
 using Strings = SelroLia.DOCs.ServerResources.Strings;
 using ServiceStartMode = SelroLia.DOCs.Common.Enums.ServiceStartMode;
 using ServiceAccount = SelroLia.DOCs.Common.Enums.ServiceAccount;
+using UserAccount = SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices.UserAccount;
+using DirectoryServices = SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices.DirectoryServices;
+using FileSystemAccessRights = SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices.FileSystemAccessRights;
+using ServerConfiguration = SelroLia.DOCs.ServerConfig.ServerConfiguration;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -60,7 +64,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             }
 
 			UserAccount account =
-				DirectoryServices.ImpersonateAccount(setting.AccountType, setting.UserName, setting.Password);
+				DirectoryServices.ImpersonateAccount((System.ServiceProcess.ServiceAccount)setting.AccountType, setting.UserName, setting.Password);
 
 			// Архивация базы данных выполняется сервером базы данных, если сервер приложений установлен на той же машине,
 			// значит сервер БД имеет доступ к папке для резервного архива. Проверка актуальна только для локального сервера БД,

@@ -16,7 +16,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         /// it is built, not when it runs.
         /// </summary>
         public UpdateDatabaseObjectAction(TObjectEnum updateAction, DatabaseEngine engine) :
-            base(updateAction, engine)
+            base(updateAction, string.Empty, engine)
         {
             ParseParameters();
         }
@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var updateParams = CreatedObject.ToString().Split('_');
 
             UpdateName = updateParams[0];
-            UpdateVersion = Convert.ToInt32(updateParams[1]);
+            UpdateVersion = System.Convert.ToInt32(updateParams[1]);
         }
 
         public override string ActionComment => string.Format(ServerResources.Strings.Texts.UpdatingVersion,

@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         /// </summary>
         private static bool Analyzer15057(DatabaseSession session)
         {
-            return TableExistCache.Instance.CheckTableExists(session.Database, SystemTables.Notifications);
+            return TableExistCache.Instance.CheckTableExists(session.Database, "Notifications");
         }
     }
 }

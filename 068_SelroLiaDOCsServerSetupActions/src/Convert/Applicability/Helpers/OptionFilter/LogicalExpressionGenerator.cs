@@ -124,7 +124,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Helpers.Option
         {
             // A GUID missing from the dictionary renders as an empty string, so the output can
             // hold an empty operand.
-            return optionValuesDictionary.GetDictValueOrDefault(valueGuid, (string.Empty, string.Empty)).Value;
+            return optionValuesDictionary.GetDictValueOrDefault(valueGuid, (Value: string.Empty, OptionName: string.Empty)).Value;
         }
     }
 }

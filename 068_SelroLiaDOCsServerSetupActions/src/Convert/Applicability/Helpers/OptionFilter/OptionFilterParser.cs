@@ -303,7 +303,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Helpers.Option
         /// <returns>Value to find in the dictionary with option value names.</returns>
         private static string GetValueString(Guid valueGuid, Dictionary<Guid, (string Value, string OptionName)> optionValuesDictionary)
         {
-            return optionValuesDictionary.GetDictValueOrDefault(valueGuid, (string.Empty, string.Empty)).Value;
+            return optionValuesDictionary.GetDictValueOrDefault(valueGuid, (Value: string.Empty, OptionName: string.Empty)).Value;
         }
     }
 }
