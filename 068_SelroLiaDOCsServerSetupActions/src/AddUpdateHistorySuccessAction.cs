@@ -4,6 +4,7 @@ using SelroLia.DOCs.Data.Logging;
 using SelroLia.DOCs.Database;
 
 using DbCaches = SelroLia.DOCs.Database.Caches;
+using UpdatesLog = SelroLia.DOCs.Data.Logging.UpdatesLog;
 
 using DatabaseObjects = SelroLia.DOCs.DatabaseObjects;
 using DOQueries = SelroLia.DOCs.DatabaseObjects.Queries.DatabaseObjects;
@@ -24,7 +25,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			using (DatabaseGateway gateway = DatabaseGateway.CreateDefaultGateway(false))
 			using (DatabaseSession session = new DatabaseSession(gateway))
 			{
-				if (!DbCaches.TableExistCache.Instance.CheckTableExists(gateway, DatabaseObjects.SystemTables.History))
+				if (!DbCaches.TableExistCache.Instance.CheckTableExists(gateway, DatabaseObjects.SystemTables.UpdatesHistory))
 					return;
 
 				// The shared initial-version record is cloned so that changing the event type,
@@ -33,9 +34,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				// A previous database version of "0" marks a first installation. Any other value
 				// is logged as an update.
 				if (record.PrevDBVersion == "0")
-					record.EventType = UpdatesLog.UpdatesLogEventType.Installation;
+					record.EventType = UpdatesLog.UpdatesLogEventType.CreateFinish;
 				else
-					record.EventType = UpdatesLog.UpdatesLogEventType.Update;
+					record.EventType = UpdatesLog.UpdatesLogEventType.UpdateFinish;
 
 				record.EventTime = DateTime.UtcNow;
 				// The success text is appended to the record's existing comment, so that comment

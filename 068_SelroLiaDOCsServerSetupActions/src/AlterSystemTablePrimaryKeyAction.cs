@@ -68,7 +68,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var batch = new Batch(Database);
 			// The drop has to come before the create in the batch, because a table can hold only
 			// one primary key.
-			batch.AddQuery(new DropPrimaryKeyQueryBuilder(TableName, tableInfo.PrimaryKey, Database));
+			batch.AddQuery(new DeletePrimaryKeyQueryBuilder(TableName, tableInfo.PrimaryKey, Database));
 			batch.AddQuery(CreatePrimaryKeyQueryBuilder.Create(Database, TableName, actPK.KeyName, actPK.Fields));
 			batch.Execute();
 		}

@@ -31,12 +31,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// The subquery selects the constant 1, so NOT EXISTS depends only on whether some row
 			// matches the new GUID.
 			var checkDuplicateSelect = SelectQueryBuilder.Create(SystemTables.Classes, this.Database).AddValueField(1, string.Empty, true)
-			.WithTerm(Fields.Classes.ClassGUID, Data.Search.OperationType.Equal, newGuid);
+			.WithTerm(Fields.Classes.Guid, Data.Search.OperationType.Equal, newGuid);
 
 			// When the old and new GUIDs are equal, the NOT EXISTS test blocks the update.
-			updateQueryBuilder.WithTerm(Fields.Classes.ClassGUID, Data.Search.OperationType.Equal, updateQueryBuilder.Escape(_oldGuid));
+			updateQueryBuilder.WithTerm(Fields.Classes.Guid, Data.Search.OperationType.Equal, updateQueryBuilder.Escape(_oldGuid));
 			updateQueryBuilder.Where.AddOneOfNotExistsTerm(checkDuplicateSelect);
-			updateQueryBuilder.SetFieldValue(Fields.Classes.ClassGUID, newGuid);
+			updateQueryBuilder.SetFieldValue(Fields.Classes.Guid, newGuid);
 
 			updateQueryBuilder.ExecuteNonQuery();
 		}

@@ -70,8 +70,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // earlier in the loop is not renamed again, and a repeat run changes nothing.
             foreach (var item in actionNames)
             {
-                string escapedValue = Database.Escape(item.Key) as string;
-                string escapedNewValue = Database.Escape(item.Value) as string;
+                string escapedValue = Database.Escape(item.Key).Value;
+                string escapedNewValue = Database.Escape(item.Value).Value;
 
                 UpdateQueryBuilder updateQueryBuilder = UpdateQueryBuilder.Create(Database.Naming.GetTableName(tableName), Database);
                 updateQueryBuilder

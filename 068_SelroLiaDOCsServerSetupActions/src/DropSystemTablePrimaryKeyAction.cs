@@ -9,6 +9,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using SelroLia.DOCs.DatabaseToolkit.Helpers;
 	using SelroLia.DOCs.ServerResources;
 	using Strings = SelroLia.DOCs.ServerResources.Strings;
+	using ArgumentsValidator = SelroLia.DOCs.DatabaseObjects.Gateways.ArgumentsValidator;
 
 	/// <summary>
 	/// Drops the primary key of one system table, found through its stored structure description.
@@ -53,7 +54,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			if (CheckTableExistence && !TableExistCache.Instance.CheckTableExists(Database, tableInfo.Name))
 				throw new System.Exception(string.Format(Strings.Texts.SystemTableNotFound, tableInfo.Name));
 
-			new DropPrimaryKeyQueryBuilder(_tableName, tableInfo.PrimaryKey, Database)
+			new DeletePrimaryKeyQueryBuilder(_tableName, tableInfo.PrimaryKey, Database)
 				.ExecuteNonQuery();
 		}
 
