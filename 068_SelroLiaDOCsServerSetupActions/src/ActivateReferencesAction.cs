@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		protected override void Run(DatabaseSession session)
 		{
 			SelectQueryBuilder groupsSelect = SelectQueryBuilder.Create(SystemTables.ParameterGroups, _pgAlias, Database);
-			groupsSelect.AddField(_pgAlias, ParameterGroups.ParameterGroupID);
+			groupsSelect.AddField(_pgAlias, ParameterGroups.PK);
 			BuildSelectGroupsQuery(groupsSelect);
 
 			List<int> referenceIds = new List<int>();
@@ -59,11 +59,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		}
 
 		/// <summary>
-		/// Base filter selects only hierarchy groups; overrides should call base to keep it.
+		/// Base filter selects only hierarchy groups (HierarchyType not None); overrides should call base to keep it.
 		/// </summary>
 		protected virtual void BuildSelectGroupsQuery(SelectQueryBuilder groupsSelect)
 		{
-			groupsSelect.Where.AddTerm(_pgAlias, ParameterGroups.IsHierarchy, "=", 1);
+			groupsSelect.Where.AddTerm(_pgAlias, ParameterGroups.HierarchyType, "<>", 0);
 		}
 		#endregion
 

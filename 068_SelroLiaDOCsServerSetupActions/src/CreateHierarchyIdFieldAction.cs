@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         /// </summary>
         protected override void Run(DatabaseSession session)
         {
-            var groups = new ParameterGroupsGateway(Database, DefaultSession).GetParameterGroups(ParameterGroupType.Hierarchical);
+            var groups = new ParameterGroupsGateway(Database, DefaultSession).GetParameterGroups(ParameterGroupType.HierarchyTable);
             foreach (ParameterGroup group in groups)
             {
                 // Groups whose table is missing are logged and skipped, so one absent table does

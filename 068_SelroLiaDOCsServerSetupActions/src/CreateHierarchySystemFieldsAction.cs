@@ -24,7 +24,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         protected override void Run(DatabaseSession session)
         {
             var groupGateway = new ParameterGroupsGateway(Database, DefaultSession);
-            var groups = groupGateway.GetParameterGroups(ParameterGroupType.Hierarchical);
+            var groups = groupGateway.GetParameterGroups(ParameterGroupType.HierarchyTable);
 
             // On Oracle the current-time function is wrapped in parentheses before it is used as a
             // column default.

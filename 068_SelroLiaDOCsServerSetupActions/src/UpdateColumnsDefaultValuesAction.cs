@@ -3,6 +3,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseToolkit.Tables;
 using SelroLia.DOCs.ServerResources;
+using SelroLia.DOCs.ServerSetup.Common;
 using QueryRepository = SelroLia.DOCs.Queries.Repository;
 using Strings = SelroLia.DOCs.ServerResources.Strings;
 
