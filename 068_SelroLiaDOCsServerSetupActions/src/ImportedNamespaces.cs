@@ -336,10 +336,6 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Setup.ActionsFactory
 {
 }
 
-namespace SelroLia.DOCs.ServerSetup.Common
-{
-}
-
 namespace SelroLia.DOCs.ServerSetup.WindowsServices.Interop.Convert
 {
 }

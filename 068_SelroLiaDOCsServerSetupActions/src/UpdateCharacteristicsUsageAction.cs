@@ -19,7 +19,6 @@ using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseToolkit.Common.SqlBuilding;
 using SelroLia.DOCs.DatabaseToolkit.Tables;
-using SelroLia.DOCs.ServerSetup.Common;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

@@ -3,7 +3,6 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseToolkit.Tables;
 using SelroLia.DOCs.ServerResources;
-using SelroLia.DOCs.ServerSetup.Common;
 using QueryRepository = SelroLia.DOCs.Queries.Repository;
 using Strings = SelroLia.DOCs.ServerResources.Strings;
 
