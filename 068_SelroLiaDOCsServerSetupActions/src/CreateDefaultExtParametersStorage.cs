@@ -23,8 +23,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var db = session.Database;
             var existingStoragesCount = SelectQueryBuilder
                 .Create(DatabaseObjects.SystemTables.ExtendedParametersStorages, db)
-                .AddField(ExtendedParametersStorages.Id)
-                .WithTerm(ExtendedParametersStorages.Id, "=", 0)
+                .AddField(ExtendedParametersStorages.PK)
+                .WithTerm(ExtendedParametersStorages.PK, "=", 0)
                 .First()
                 .ExecuteInt();
 
@@ -45,7 +45,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// storage has the same key on every installation.
 			InsertQueryBuilder
 				.Create(DatabaseObjects.SystemTables.ExtendedParametersStorages, db)
-				.SetFieldValue(ExtendedParametersStorages.Id, db.Escape(0))
+				.SetFieldValue(ExtendedParametersStorages.PK, db.Escape(0))
 				.SetFieldValue(ExtendedParametersStorages.Guid, db.Escape(Consts.DefaultValuesStorageGuid))
 				.SetFieldValue(ExtendedParametersStorages.Name, db.Escape(Texts.ExtendedParameterDefaultStorageName))
 				.SetFieldValue(ExtendedParametersStorages.Comment, db.Escape(Texts.ExtendedParameterDefaultStorageComment))
