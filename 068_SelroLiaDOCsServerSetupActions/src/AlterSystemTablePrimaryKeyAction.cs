@@ -10,6 +10,7 @@ using SelroLia.DOCs.Database.Structure.TableModel;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseToolkit.Helpers;
+using ArgumentsValidator = SelroLia.DOCs.DatabaseObjects.Gateways.ArgumentsValidator;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -67,7 +68,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var batch = new Batch(Database);
 			// The drop has to come before the create in the batch, because a table can hold only
 			// one primary key.
-			batch.AddQuery(new DropPrimaryKeyQueryBuilder(TableName, tableInfo.PrimaryKey, Database));
+			batch.AddQuery(new DeletePrimaryKeyQueryBuilder(TableName, tableInfo.PrimaryKey, Database));
 			batch.AddQuery(CreatePrimaryKeyQueryBuilder.Create(Database, TableName, actPK.KeyName, actPK.Fields));
 			batch.Execute();
 		}
