@@ -359,7 +359,7 @@ namespace SelroLia.DOCs.Server.Services
                 var gateway = new ClientConfigurationsGateway(session.Database, SessionData);
                 // Windows client configurations with an empty Guid are left out of the list. The
                 // web list below applies no such filter.
-                return new ValueTask<List<ClientConfiguration>>(gateway.GetConfigurations(type: ConfigurationType.WindowsClient).Values
+                return new ValueTask<List<ClientConfiguration>>(gateway.GetConfigurations(type: ConfigurationType.ClientConfiguration).Values
                     .Where(c => c.Guid != Guid.Empty).ToList());
             }
         }
@@ -369,7 +369,7 @@ namespace SelroLia.DOCs.Server.Services
             using (DatabaseClientMethodSession session = new DatabaseClientMethodSession(SessionData, context))
             {
                 var gateway = new ClientConfigurationsGateway(session.Database, SessionData);
-                return new ValueTask<List<ClientConfiguration>>(gateway.GetConfigurations(type: ConfigurationType.Web).Values.ToList());
+                return new ValueTask<List<ClientConfiguration>>(gateway.GetConfigurations(type: ConfigurationType.WebConfiguration).Values.ToList());
             }
         }
 
@@ -530,7 +530,7 @@ namespace SelroLia.DOCs.Server.Services
             // Only administrators may close other users' connections. The check runs before any
             // session is touched, so a refused call changes nothing.
             if (!SessionData.Access.IsAdministrator)
-                throw Fault.Build(FaultType.DatabaseAccessDenied, null);
+                throw Fault.Build(FaultType.AccessDenied, null);
 
             // ToArray takes a snapshot of the matching sessions first, so closing connections
             // inside the loop does not change the sequence being walked. Ids with no matching

@@ -70,7 +70,7 @@ namespace SelroLia.DOCs.Server.Services
 
             // View details are loaded in one call for all collected ids, not once per session.
             // User options are skipped because only the view itself is reported.
-            foreach (var clientView in gateway.GetClientViews(connections.Keys, loadUserOptions: false))
+            foreach (var clientView in gateway.GetClientViews(connections.Keys, skip: false))
             {
                 // The indexer expects every returned view id to be a key collected above, and it
                 // throws if one is not. An id the gateway does not return keeps a null ClientView
@@ -159,7 +159,7 @@ namespace SelroLia.DOCs.Server.Services
             using var client = new DatabaseClientMethodSession(this.SessionData, context);
             var gateway = new ClientViewsGateway(client.Database, this.SessionData);
 
-            return new ValueTask<List<ClientView>>(gateway.GetClientViews(skip, loadUserOptions: true));
+            return new ValueTask<List<ClientView>>(gateway.GetClientViews(skip, skip: true));
         }
 
         /// <summary>Обновить опции представлений</summary>
@@ -237,7 +237,7 @@ namespace SelroLia.DOCs.Server.Services
                 // Runs only after the import has finished without an exception, so clients are
                 // asked to refresh their reference catalogs only for data that was actually
                 // imported.
-                EventServerConnection.RefreshReferenceCatalog(0, ChangeType.Empty);
+                EventServerConnection.RefreshReferenceCatalog(0, ChangeType.None);
             }
         }
 
@@ -380,7 +380,7 @@ namespace SelroLia.DOCs.Server.Services
             // The whole subtree under the group is loaded, so indexes are rebuilt for all nested
             // groups, not just the given one.
             var group = new ParameterGroupsGateway(client.Database, this.SessionData).
-                                           GetParameterGroupTree(groupId, LoadChildParameterGroupsMode.LoadAllGroupTree, tree:true);
+                                           GetParameterGroupTree(groupId, LoadChildParameterGroupsMode.All, true);
 
             FullTextSearchFactory.
                 CreateReferenceGroupService(client.Database, ApplicationServerService.Config).
@@ -489,7 +489,7 @@ namespace SelroLia.DOCs.Server.Services
             var gateway = new DesignContextsGateway(client.Database, referenceId, this.SessionData);
             // Confirming marks the substitutes as no longer in conflict with their substituted
             // originals. The third argument is passed as true.
-            gateway.SetConflictWithSubstitutedObjects(substituteIds, ConflictWithOriginal.No, true);
+            gateway.SetConflictWithSubstitutedObjects(substituteIds, ConflictWithOriginal.None, true);
             return new ValueTask();
         }
 

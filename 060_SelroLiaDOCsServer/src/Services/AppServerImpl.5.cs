@@ -626,7 +626,7 @@ namespace SelroLia.DOCs.Server.Services
                 if (resultData == null)
                     return;
 
-                var data = new DynamicDataSet(SystemDataSetTables.LinkDataTable, resultData);
+                var data = new DynamicDataSet(SystemDataSetTables.LinkDataTable, new List<DynamicDataTable> { resultData });
                 await response.WriteAsync(data).ConfigureAwait(false);
             }
         }

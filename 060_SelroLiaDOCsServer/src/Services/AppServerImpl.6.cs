@@ -20,6 +20,7 @@ using SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging;
 using SelroLia.DOCs.DatabaseObjects.Logging;
 using SelroLia.DOCs.RPC.Server;
 using SelroLia.DOCs.Server.Services.App;
+using AccessRightsMode = SelroLia.DOCs.DatabaseObjects.AccessRightsMode;
 
 #nullable enable
 
@@ -69,7 +70,7 @@ namespace SelroLia.DOCs.Server.Services
 			var sessionContext = session.CreateContext(SessionData);
 
 			var gateway = new ReferenceGateway(session.Database, SessionData, groupId);
-			var referenceDataObject = gateway.GetRecord(objectKey, settings, lockObject, AccessRightsMode.Read, sessionContext);
+			var referenceDataObject = gateway.GetRecord(objectKey, settings, lockObject, AccessRightsMode.CheckRights, sessionContext);
 
 			return new ValueTask<ReferenceDataObject>(referenceDataObject);
 		}
@@ -81,7 +82,7 @@ namespace SelroLia.DOCs.Server.Services
 			session.SetProfilerRequestData(new MethodParameters { ReferenceId = groupId });
 
 			var gateway = new ReferenceGateway(session.Database, SessionData, groupId);
-			var referenceDataObjects = gateway.GetRecords(objectKeys, settings, lockObject, AccessRightsMode.Read);
+			var referenceDataObjects = gateway.GetRecords(objectKeys, settings, lockObject, AccessRightsMode.CheckRights);
 
 			return new ValueTask<Dictionary<int, ReferenceDataObject>>(referenceDataObjects.GetDataDictionary());
 		}
@@ -273,7 +274,7 @@ namespace SelroLia.DOCs.Server.Services
 			if (resultData == null)
 				return;
 
-			var linksToSend = new DynamicDataSet(SystemDataSetTables.LinkDataTable, resultData);
+			var linksToSend = new DynamicDataSet(SystemDataSetTables.LinkDataTable, new List<DynamicDataTable> { resultData });
 			await response.WriteAsync(linksToSend).ConfigureAwait(false);
 		}
 

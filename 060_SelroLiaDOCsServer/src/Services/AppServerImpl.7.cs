@@ -102,7 +102,7 @@ namespace SelroLia.DOCs.Server.Services
 		{
 			using (DatabaseClientMethodSession session = new DatabaseClientMethodSession(SessionData, context))
 			{
-				var gateway = DatabaseObjects.Gateways.ParametersGatewayFactory.Create(false, session.Database, SessionData) as IExtendedParametersGateway;
+				var gateway = ParametersGatewayFactory.Create(false, session.Database, SessionData) as IExtendedParametersGateway;
                 return new ValueTask<ParameterInfoCollection>(gateway.ReadExtendedParameters());
 			}
         }
@@ -111,7 +111,7 @@ namespace SelroLia.DOCs.Server.Services
 		{
 			using (DatabaseClientMethodSession session = new DatabaseClientMethodSession(SessionData, context))
 			{
-				var gateway = DatabaseObjects.Gateways.ParametersGatewayFactory.Create(false, session.Database, SessionData) as IExtendedParametersGateway;
+				var gateway = ParametersGatewayFactory.Create(false, session.Database, SessionData) as IExtendedParametersGateway;
 				return new ValueTask<List<ExtendedParameterReferenceLink>>(gateway.ReadExtendedParametersAliases());
 			}
 		}
@@ -518,7 +518,7 @@ namespace SelroLia.DOCs.Server.Services
 					// listeners are told, so a client reacting to the event rebuilds from fresh
 					// data.
 					ParameterGroupTreeCache.RemoveUsingTypeGroups(result.Id);
-                    EventServer.EventServerConnection.OnSignatureTypeChanged(result.Id, ChangeType.New);
+                    EventServer.EventServerConnection.OnSignatureTypeChanged(result.Id, ChangeType.Added);
 				}
 				return new ValueTask<GuidKey>(result);
 			}
@@ -533,7 +533,7 @@ namespace SelroLia.DOCs.Server.Services
                     // The cache is invalidated and the event raised using the id from the key the
                     // caller sent, and only when the edit succeeded.
                     ParameterGroupTreeCache.RemoveUsingTypeGroups(signType.Key.Id);
-                    EventServer.EventServerConnection.OnSignatureTypeChanged(signType.Key.Id, ChangeType.Modified);
+                    EventServer.EventServerConnection.OnSignatureTypeChanged(signType.Key.Id, ChangeType.Changed);
 					return new ValueTask<bool>(true);
 				}
 				else

@@ -173,7 +173,7 @@ namespace SelroLia.DOCs.Server.Services
 				if (gateway.DeleteScheme(schemeId))
 				{
 					((IStagesLogger)new StagesLogger()).LogEvent(
-						StagesLog.StagesLogEventType.SchemeDeleted,
+						StagesLog.StagesLogEventType.StageSchemeDelete,
 						SessionData.UserId,
 						SessionData.HostId,
 						null,
@@ -248,14 +248,14 @@ namespace SelroLia.DOCs.Server.Services
 					// Clients are notified before the log entry is written; a new stage goes out
 					// as ObjectAdded and an existing one as ObjectUpdated, following the flag from
 					// SaveStage.
-					EventServerConnection.OnStageChanged(key.Id, isNewStage ? ChangeType.ObjectAdded : ChangeType.ObjectUpdated);
+					EventServerConnection.OnStageChanged(key.Id, isNewStage ? ChangeType.Added : ChangeType.Changed);
 
 					IStagesLogger logger = new StagesLogger();
 
 					if (isNewStage)
 					{
 						logger.LogEvent(
-							StagesLog.StagesLogEventType.StageCreated,
+							StagesLog.StagesLogEventType.StageCreate,
 							SessionData.UserId,
 							SessionData.HostId,
 							key.Id,
@@ -266,7 +266,7 @@ namespace SelroLia.DOCs.Server.Services
 					else
 					{
 						logger.LogEvent(
-							StagesLog.StagesLogEventType.StageChanged,
+							StagesLog.StagesLogEventType.StageUpdate,
 							SessionData.UserId,
 							SessionData.HostId,
 							key.Id,
@@ -298,10 +298,10 @@ namespace SelroLia.DOCs.Server.Services
 				// deleting an absent stage returns false with no side effects.
 				if (gateway.DeleteStage(stageId))
 				{
-					EventServerConnection.OnStageChanged(stageId, ChangeType.ObjectDeleted);
+					EventServerConnection.OnStageChanged(stageId, ChangeType.Deleted);
 
 					((IStagesLogger)new StagesLogger()).LogEvent(
-						StagesLog.StagesLogEventType.StageDeleted,
+						StagesLog.StagesLogEventType.StageDelete,
 						SessionData.UserId,
 						SessionData.HostId,
 						stageId,
@@ -484,7 +484,7 @@ namespace SelroLia.DOCs.Server.Services
 			// client gets an error instead of false.
 			if (gateway.CheckObjectExistence(key))
 			{
-				throw Fault.Build(FaultType.DeleteNonEmptyReferenceClass);
+				throw Fault.Build(FaultType.ObjectOfClassExistsError);
 			}
 
 			return new ValueTask<bool>(gateway.DeleteClassObject(key));
@@ -548,7 +548,7 @@ namespace SelroLia.DOCs.Server.Services
 				// Child groups are loaded recursively, so the whole subtree under the root group
 				// is returned in one call.
 				return new ValueTask<ParameterGroupCollection>(new ParameterGroupsGateway(session.Database, SessionData).
-					GetParameterGroupTree(rootGroupKey, LoadChildParameterGroupsMode.Recursion, parameters, false));
+					GetParameterGroupTree(rootGroupKey, LoadChildParameterGroupsMode.All, parameters, false));
 			}
 		}
 
@@ -567,7 +567,7 @@ namespace SelroLia.DOCs.Server.Services
 						SessionData).
 					GetParameterGroupsTree(
 						rootGroupKeys,
-						LoadChildParameterGroupsMode.Recursion,
+						LoadChildParameterGroupsMode.All,
 						parameters,
 						false));
 			}
@@ -589,9 +589,9 @@ namespace SelroLia.DOCs.Server.Services
 
 				// Clients refresh the catalog only for a newly created component group with a
 				// valid id; edits to existing groups send no catalog notification here.
-				if (groupId > 0 && isNewGroup && group.GroupType == ParameterGroupType.Component)
+				if (groupId > 0 && isNewGroup && group.GroupType == ParameterGroupType.Reference)
 				{
-					EventServerConnection.RefreshReferenceCatalog(groupId, ChangeType.ObjectAdded);
+					EventServerConnection.RefreshReferenceCatalog(groupId, ChangeType.Added);
 				}
 
 				// A non-positive id means the save did not produce a group, and null is returned
@@ -617,9 +617,9 @@ namespace SelroLia.DOCs.Server.Services
 
 				// Only component groups appear in the reference catalog, so only their deletion is
 				// pushed to clients.
-				if (group.GroupType == ParameterGroupType.Component)
+				if (group.GroupType == ParameterGroupType.Reference)
 				{
-					EventServerConnection.RefreshReferenceCatalog(groupId, ChangeType.ObjectDeleted);
+					EventServerConnection.RefreshReferenceCatalog(groupId, ChangeType.Deleted);
 				}
 
 				return default;
@@ -662,7 +662,7 @@ namespace SelroLia.DOCs.Server.Services
 				gateway.SetReferenceActivityStatus(groupId, active, null);
 
 				// Every activity change is announced as an update of that catalog entry.
-				EventServerConnection.RefreshReferenceCatalog(groupId, ChangeType.ObjectUpdated);
+				EventServerConnection.RefreshReferenceCatalog(groupId, ChangeType.Changed);
 
 				return default;
 			}
@@ -696,7 +696,7 @@ namespace SelroLia.DOCs.Server.Services
 
 				// The catalog refresh is keyed by the handler's group and sent regardless of the
 				// returned id.
-				EventServerConnection.RefreshReferenceCatalog(handler.GroupId, ChangeType.ObjectUpdated);
+				EventServerConnection.RefreshReferenceCatalog(handler.GroupId, ChangeType.Changed);
 
 				return new ValueTask<int>(id);
 			}
@@ -718,7 +718,7 @@ namespace SelroLia.DOCs.Server.Services
 				// Clients are notified only when something was actually removed.
 				if (result)
 				{
-					EventServerConnection.RefreshReferenceCatalog(groupId, ChangeType.ObjectUpdated);
+					EventServerConnection.RefreshReferenceCatalog(groupId, ChangeType.Changed);
 				}
 
 				return new ValueTask<bool>(result);

@@ -105,7 +105,7 @@ namespace SelroLia.DOCs.Server.Services
 				// The change event is raised only after the save has returned, so listeners never
 				// hear about a group that failed to save; the created flag picks Create or Modify
 				// for the same call.
-				EventServerConnection.OnAccessGroupChanged( result.Id, created ? ChangeType.Create : ChangeType.Modify );
+				EventServerConnection.OnAccessGroupChanged( result.Id, created ? ChangeType.Added : ChangeType.Changed );
 				return new ValueTask<GuidKey>( result );
 			}
 		}
@@ -118,7 +118,7 @@ namespace SelroLia.DOCs.Server.Services
 				// missing group gives false and no event.
 				if ( new AccessGateway( operation.Database, SessionData ).DeleteGroup( groupId ) )
 				{
-					EventServerConnection.OnAccessGroupChanged( groupId, ChangeType.Delete );
+					EventServerConnection.OnAccessGroupChanged( groupId, ChangeType.Deleted );
 					return new ValueTask<bool>( true );
 				}
 				else
@@ -276,7 +276,7 @@ namespace SelroLia.DOCs.Server.Services
 			{
 				// Stage refresh is done for the SelectObject command only; other commands' cached
 				// stage rights are left as they are.
-				AccessRightsCacheGateway.RefreshStages( operation.Database, AccessCommandId.SelectObject );
+				AccessRightsCacheGateway.RefreshStages( operation.Database, AccessCommandId.ObjectRead );
 				return default;
 			}
 		}
@@ -299,7 +299,7 @@ namespace SelroLia.DOCs.Server.Services
 				// The cache for the reference is rebuilt first with an empty object list, and only
 				// then are the reference's stored access rights restored, so the restore works
 				// against the refreshed cache.
-				AccessRightsCacheGateway.RefreshReference( operation.Database, AccessCommandId.SelectObject, referenceId, Array.Empty<int>() );
+				AccessRightsCacheGateway.RefreshReference( operation.Database, AccessCommandId.ObjectRead, referenceId, Array.Empty<int>() );
 
 				new AccessGateway( operation.Database, SessionData ).RestoreReferenceAccessRights( referenceId );
 
