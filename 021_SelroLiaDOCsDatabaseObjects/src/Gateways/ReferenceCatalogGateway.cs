@@ -218,5 +218,87 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			return folder.Key;
 		}
+
+		/// <summary>
+		/// Deletes the folder (found by id, or by Guid when the key has no id). The references filed
+		/// in it become unfiled and its subfolders move up to its parent. False when there is no
+		/// such folder.
+		/// </summary>
+		public bool DeleteFolder(GuidKey key)
+		{
+			if (key == null)
+				throw new ArgumentNullException(nameof(key));
+
+			using (new DatabaseSession(Database, "DeleteReferenceCatalogFolder", true))
+			{
+				SelectQueryBuilder select = SelectQueryBuilder.Create(SystemTables.ReferenceCatalog, Database)
+					.AddField(Fields.ReferenceCatalog.PK)
+					.AddField(Fields.ReferenceCatalog.ParentID);
+				if (key.Id > 0)
+					select.WithTerm(Fields.ReferenceCatalog.PK, OperationType.Equal, key.Id);
+				else
+					select.WithTerm(Fields.ReferenceCatalog.Guid, OperationType.Equal, key.Guid);
+
+				int folderId, parentId;
+				using (DbDataReader reader = select.ExecuteReader())
+				{
+					if (!reader.Read())
+						return false;
+					folderId = reader.GetInt32(0);
+					parentId = reader.IsDBNull(1) ? 0 : reader.GetInt32(1);
+				}
+
+				UpdateQueryBuilder children = UpdateQueryBuilder.Create(SystemTables.ReferenceCatalog, Database);
+				children.SetFieldValue(Fields.ReferenceCatalog.ParentID, parentId);
+				children.Where.AddTerm(Fields.ReferenceCatalog.ParentID, "=", folderId);
+				children.ExecuteNonQuery();
+
+				DeleteQueryBuilder items = DeleteQueryBuilder.Create(SystemTables.ReferenceCatalogItems, Database);
+				items.Where.AddTerm(Fields.ReferenceCatalogItems.ReferenceCatalogID, "=", folderId);
+				items.ExecuteNonQuery();
+
+				DeleteQueryBuilder folder = DeleteQueryBuilder.Create(SystemTables.ReferenceCatalog, Database);
+				folder.Where.AddTerm(Fields.ReferenceCatalog.PK, "=", folderId);
+				return folder.ExecuteNonQuery() > 0;
+			}
+		}
+
+		/// <summary>
+		/// Puts the folder under newParentFolderId (0: the top level). A folder can't be moved
+		/// into itself or into one of its own subfolders.
+		/// </summary>
+		public void MoveFolder(int folderId, int newParentFolderId)
+		{
+			var visited = new HashSet<int>();
+			for (int id = newParentFolderId; id > 0 && visited.Add(id);)
+			{
+				if (id == folderId)
+					throw Fault.Build(SelroLia.DOCs.Common.FaultType.MovingCatalogFolderInItselfError);
+				id = GetReferenceCatalog(id, false)?.ParentId ?? 0;
+			}
+
+			UpdateQueryBuilder query = UpdateQueryBuilder.Create(SystemTables.ReferenceCatalog, Database);
+			query.SetFieldValue(Fields.ReferenceCatalog.ParentID, newParentFolderId);
+			query.Where.AddTerm(Fields.ReferenceCatalog.PK, "=", folderId);
+
+			using (new DatabaseSession(Database, "MoveReferenceCatalogFolder", true))
+				query.ExecuteNonQuery();
+		}
+
+		/// <summary>
+		/// Files the reference groupId in the folder folderId only (folderId 0: in no folder).
+		/// </summary>
+		public void MoveReferenceCatalogItem(int groupId, int folderId)
+		{
+			using (new DatabaseSession(Database, "MoveReferenceCatalogItem", true))
+			{
+				DeleteQueryBuilder delete = DeleteQueryBuilder.Create(SystemTables.ReferenceCatalogItems, Database);
+				delete.Where.AddTerm(Fields.ReferenceCatalogItems.GroupID, "=", groupId);
+				delete.ExecuteNonQuery();
+
+				if (folderId > 0)
+					CreateReferenceCatalogItemQuery(Database, groupId, folderId).ExecuteNonQuery();
+			}
+		}
 	}
 }
