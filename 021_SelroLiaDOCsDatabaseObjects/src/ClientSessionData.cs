@@ -156,6 +156,37 @@ namespace SelroLia.DOCs.DatabaseObjects
         /// </summary>
         public CertificateSessionItemsCollection Certificates { get; set; }
 
+        /// <summary>The certificate opened in this session under the Guid, or null.</summary>
+        public CertificateSessionItem GetCertificate(Guid certificateGuid)
+        {
+            lock (_certificatesLock)
+                return Certificates?.GetCertificate(certificateGuid);
+        }
+
+        /// <summary>Closes the certificate in this session; an unknown Guid changes nothing.</summary>
+        public void RemoveCertificate(Guid certificateGuid)
+        {
+            lock (_certificatesLock)
+                Certificates?.Remove(certificateGuid);
+        }
+
+        /// <summary>Opens the given certificates in this session, replacing ones with the same Guid.</summary>
+        public void ApplyCertificates(CertificateSessionItemsCollection certificates)
+        {
+            if (certificates == null)
+                return;
+
+            lock (_certificatesLock)
+            {
+                if (Certificates == null)
+                    Certificates = new CertificateSessionItemsCollection();
+                foreach (var item in certificates)
+                    Certificates[item.Key] = item.Value;
+            }
+        }
+
+        private readonly object _certificatesLock = new object();
+
         /// <summary>
         /// Лицензии, занятые сессией.
         /// </summary>
