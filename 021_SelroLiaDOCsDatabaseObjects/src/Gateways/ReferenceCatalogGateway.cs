@@ -229,7 +229,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (key == null)
 				throw new ArgumentNullException(nameof(key));
 
-			using (new DatabaseSession(Database, "DeleteReferenceCatalogFolder", true))
+			using (var session = new DatabaseSession(Database, "DeleteReferenceCatalogFolder", true))
 			{
 				SelectQueryBuilder select = SelectQueryBuilder.Create(SystemTables.ReferenceCatalog, Database)
 					.AddField(Fields.ReferenceCatalog.PK)
@@ -237,7 +237,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				if (key.Id > 0)
 					select.WithTerm(Fields.ReferenceCatalog.PK, OperationType.Equal, key.Id);
 				else
-					select.WithTerm(Fields.ReferenceCatalog.Guid, OperationType.Equal, key.Guid);
+					select.WithTerm(Fields.ReferenceCatalog.Guid, OperationType.Equal, select.Escape(key.Guid));
 
 				int folderId, parentId;
 				using (DbDataReader reader = select.ExecuteReader())
@@ -259,7 +259,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				DeleteQueryBuilder folder = DeleteQueryBuilder.Create(SystemTables.ReferenceCatalog, Database);
 				folder.Where.AddTerm(Fields.ReferenceCatalog.PK, "=", folderId);
-				return folder.ExecuteNonQuery() > 0;
+				bool deleted = folder.ExecuteNonQuery() > 0;
+				session.Commit();
+				return deleted;
 			}
 		}
 
@@ -281,8 +283,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			query.SetFieldValue(Fields.ReferenceCatalog.ParentID, newParentFolderId);
 			query.Where.AddTerm(Fields.ReferenceCatalog.PK, "=", folderId);
 
-			using (new DatabaseSession(Database, "MoveReferenceCatalogFolder", true))
+			using (var session = new DatabaseSession(Database, "MoveReferenceCatalogFolder", true))
+			{
 				query.ExecuteNonQuery();
+				session.Commit();
+			}
 		}
 
 		/// <summary>
@@ -290,7 +295,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		/// </summary>
 		public void MoveReferenceCatalogItem(int groupId, int folderId)
 		{
-			using (new DatabaseSession(Database, "MoveReferenceCatalogItem", true))
+			using (var session = new DatabaseSession(Database, "MoveReferenceCatalogItem", true))
 			{
 				DeleteQueryBuilder delete = DeleteQueryBuilder.Create(SystemTables.ReferenceCatalogItems, Database);
 				delete.Where.AddTerm(Fields.ReferenceCatalogItems.GroupID, "=", groupId);
@@ -298,6 +303,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				if (folderId > 0)
 					CreateReferenceCatalogItemQuery(Database, groupId, folderId).ExecuteNonQuery();
+				session.Commit();
 			}
 		}
 	}
