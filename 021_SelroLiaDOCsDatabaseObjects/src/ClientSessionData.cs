@@ -188,6 +188,34 @@ namespace SelroLia.DOCs.DatabaseObjects
         private readonly object _certificatesLock = new object();
 
         /// <summary>
+        /// Registers a connection's application service with this session (a resumed session can
+        /// be served by several connections). Returns the id that RemoveApplicationServerCallback
+        /// takes when that connection closes.
+        /// </summary>
+        public string SetApplicationServerCallback(SelroLia.DOCs.RPC.Services.ServiceServer server, SelroLia.DOCs.RPC.Server.ServerCallContext context)
+        {
+            string id = Guid.NewGuid().ToString("N");
+            lock (_callbacks)
+                _callbacks[id] = server;
+            return id;
+        }
+
+        public void RemoveApplicationServerCallback(string internalSessionId)
+        {
+            lock (_callbacks)
+                _callbacks.Remove(internalSessionId);
+        }
+
+        /// <summary>The application services of the connections serving this session now.</summary>
+        public List<SelroLia.DOCs.RPC.Services.ServiceServer> GetAssociatedCallbacks()
+        {
+            lock (_callbacks)
+                return new List<SelroLia.DOCs.RPC.Services.ServiceServer>(_callbacks.Values);
+        }
+
+        private readonly Dictionary<string, SelroLia.DOCs.RPC.Services.ServiceServer> _callbacks = new Dictionary<string, SelroLia.DOCs.RPC.Services.ServiceServer>();
+
+        /// <summary>
         /// Лицензии, занятые сессией.
         /// </summary>
         public List<IProductUsage> Products { get; set; }
