@@ -156,6 +156,65 @@ namespace SelroLia.DOCs.DatabaseObjects
         /// </summary>
         public CertificateSessionItemsCollection Certificates { get; set; }
 
+        /// <summary>The certificate opened in this session under the Guid, or null.</summary>
+        public CertificateSessionItem GetCertificate(Guid certificateGuid)
+        {
+            lock (_certificatesLock)
+                return Certificates?.GetCertificate(certificateGuid);
+        }
+
+        /// <summary>Closes the certificate in this session; an unknown Guid changes nothing.</summary>
+        public void RemoveCertificate(Guid certificateGuid)
+        {
+            lock (_certificatesLock)
+                Certificates?.Remove(certificateGuid);
+        }
+
+        /// <summary>Opens the given certificates in this session, replacing ones with the same Guid.</summary>
+        public void ApplyCertificates(CertificateSessionItemsCollection certificates)
+        {
+            if (certificates == null)
+                return;
+
+            lock (_certificatesLock)
+            {
+                if (Certificates == null)
+                    Certificates = new CertificateSessionItemsCollection();
+                foreach (var item in certificates)
+                    Certificates[item.Key] = item.Value;
+            }
+        }
+
+        private readonly object _certificatesLock = new object();
+
+        /// <summary>
+        /// Registers a connection's application service with this session (a resumed session can
+        /// be served by several connections). Returns the id that RemoveApplicationServerCallback
+        /// takes when that connection closes.
+        /// </summary>
+        public string SetApplicationServerCallback(SelroLia.DOCs.RPC.Services.ServiceServer server, SelroLia.DOCs.RPC.Server.ServerCallContext context)
+        {
+            string id = Guid.NewGuid().ToString("N");
+            lock (_callbacks)
+                _callbacks[id] = server;
+            return id;
+        }
+
+        public void RemoveApplicationServerCallback(string internalSessionId)
+        {
+            lock (_callbacks)
+                _callbacks.Remove(internalSessionId);
+        }
+
+        /// <summary>The application services of the connections serving this session now.</summary>
+        public List<SelroLia.DOCs.RPC.Services.ServiceServer> GetAssociatedCallbacks()
+        {
+            lock (_callbacks)
+                return new List<SelroLia.DOCs.RPC.Services.ServiceServer>(_callbacks.Values);
+        }
+
+        private readonly Dictionary<string, SelroLia.DOCs.RPC.Services.ServiceServer> _callbacks = new Dictionary<string, SelroLia.DOCs.RPC.Services.ServiceServer>();
+
         /// <summary>
         /// Лицензии, занятые сессией.
         /// </summary>
