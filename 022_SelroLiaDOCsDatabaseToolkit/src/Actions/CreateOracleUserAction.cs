@@ -6,6 +6,8 @@ using SelroLia.DOCs.Queries;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
+    using Resources = SelroLia.DOCs.DatabaseToolkit.Properties.Resources;
+
     public class CreateOracleUserAction : CreateDatabaseAction
     {
         public CreateOracleUserAction(DatabaseInfo info, string folder, bool drop)
@@ -31,11 +33,11 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                 // use while it is dropped.
                 DatabaseInfo.Database.ClearAllPools();
                 if (!DatabaseInfo.DropDatabase(Common.Log.CommonLoggerCollection.CreateEmpty()))
-                    throw new Exception(string.Format(Properties.Resources.IsNotADatabase, DatabaseInfo.Database, "T-FLEX DOCs"));
+                    throw new Exception(string.Format(Resources.IsNotADatabase, DatabaseInfo.Database, "T-FLEX DOCs"));
             }
 
             if (!DatabaseInfo.CreateDatabase(Folder))
-                throw new Exception(string.Format(Properties.Resources.IsNotADatabase, DatabaseInfo.Database, "T-FLEX DOCs"));
+                throw new Exception(string.Format(Resources.IsNotADatabase, DatabaseInfo.Database, "T-FLEX DOCs"));
 
             // It connects as the new database user, so the functions and types below are created
             // in that schema.
@@ -105,7 +107,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
         {
             // The label reads "creating" when the version is 0 or Drop is set, and "updating"
             // otherwise.
-            return (DatabaseInfo.DatabaseVersion == 0 || Drop ? Properties.Resources.CreatingUser : Properties.Resources.UpdatingUser) + " " + ((OracleDatabaseInfo)DatabaseInfo).DatabaseUser;
+            return (DatabaseInfo.DatabaseVersion == 0 || Drop ? Resources.CreatingUser : Resources.UpdatingUser) + " " + ((OracleDatabaseInfo)DatabaseInfo).DatabaseUser;
         }
     }
 }

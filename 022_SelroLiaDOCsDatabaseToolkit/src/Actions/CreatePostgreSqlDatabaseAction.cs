@@ -7,6 +7,8 @@ using SelroLia.DOCs.Queries;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
+    using Resources = SelroLia.DOCs.DatabaseToolkit.Properties.Resources;
+
     public class CreatePostgreSqlDatabaseAction : CreateDatabaseAction
     {
         public CreatePostgreSqlDatabaseAction(DatabaseInfo info, string folder, bool drop)
@@ -27,14 +29,14 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
                 DatabaseInfo.Database.ClearAllPools();
                 if (!DatabaseInfo.DropDatabase(CommonLoggerCollection.CreateEmpty()))
-                    throw new Exception(string.Format(Properties.Resources.IsNotADatabase, DatabaseInfo.Database, "T-FLEX DOCs"));
+                    throw new Exception(string.Format(Resources.IsNotADatabase, DatabaseInfo.Database, "T-FLEX DOCs"));
             }
 
             PostgreSqlDatabaseGateway.AllowUsePooling = true;
             // Failure is tolerated when the database already exists, as it does after an upgrade
             // without Drop.
             if (!DatabaseInfo.CreateDatabase(Folder) && !DatabaseInfo.Exists)
-                throw new Exception(Properties.Resources.CreateDatabaseError);
+                throw new Exception(Resources.CreateDatabaseError);
 
             PostgreSqlDatabaseInfo info = (PostgreSqlDatabaseInfo)DatabaseInfo;
             // Reconnect comes before opening, so the parent connection targets the newly created
@@ -50,7 +52,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
         }
 
 
-        public override string ToString() => string.Format(DatabaseInfo.DatabaseVersion == 0 || Drop ? Properties.Resources.CreatingDataBase : Properties.Resources.UpdatingDatabase, DatabaseInfo.DatabaseName);
+        public override string ToString() => string.Format(DatabaseInfo.DatabaseVersion == 0 || Drop ? Resources.CreatingDataBase : Resources.UpdatingDatabase, DatabaseInfo.DatabaseName);
 
         private void CreateScalarFunction(string name)
         {

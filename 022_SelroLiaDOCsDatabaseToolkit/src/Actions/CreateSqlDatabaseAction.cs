@@ -16,6 +16,8 @@ using SelroLia.DOCs.Database.Terms;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
+    using Resources = SelroLia.DOCs.DatabaseToolkit.Properties.Resources;
+
     public class CreateSqlDatabaseAction : CreateDatabaseAction
     {
         public CreateSqlDatabaseAction(DatabaseInfo info, string folder, bool drop) : base(info, folder, drop) { }
@@ -25,7 +27,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             // Fails early when the target folder is missing, before any existing database is
             // dropped.
             if (!DatabaseInfo.DirectoryExists(Folder, true))
-                throw new ApplicationException(string.Format("{0} : '{1}'", Properties.Resources.ErrorDirectoryNotExists, Folder));
+                throw new ApplicationException(string.Format("{0} : '{1}'", Resources.ErrorDirectoryNotExists, Folder));
             if (Drop)
             {
                 // The drop needs no open connections to the database, so this session's connection
@@ -33,7 +35,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                 Parent.CloseConnection();
                 DatabaseInfo.Database.ClearAllPools();
                 if (!DatabaseInfo.DropDatabase(Common.Log.CommonLoggerCollection.CreateEmpty()))
-                    throw new Exception(string.Format(Properties.Resources.IsNotADatabase,
+                    throw new Exception(string.Format(Resources.IsNotADatabase,
                         DatabaseInfo.Database.DatabaseName, "T-FLEX DOCs"));
 
                 // The database name is held at null only while reconnecting, so the reconnect goes
@@ -47,7 +49,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             // Runs on both paths, so after a drop the database is created again in the same
             // folder.
             if (!DatabaseInfo.CreateDatabase(Folder))
-                throw new Exception(string.Format(Properties.Resources.IsNotADatabase,
+                throw new Exception(string.Format(Resources.IsNotADatabase,
                                DatabaseInfo.Database, "T-FLEX DOCs"));
             // Later setup actions use the parent's connection, which now points to the new
             // database.
@@ -60,15 +62,15 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             // holds.
             if (DatabaseInfo.DatabaseVersion == 0)
             {
-                return string.Format(Properties.Resources.CreatingDataBase, DatabaseInfo.DatabaseName);
+                return string.Format(Resources.CreatingDataBase, DatabaseInfo.DatabaseName);
             }
             if (Drop)
             {
-                return string.Format(Properties.Resources.ReplacingDatabase, DatabaseInfo.DatabaseName);
+                return string.Format(Resources.ReplacingDatabase, DatabaseInfo.DatabaseName);
             }
             else
             {
-                return string.Format(Properties.Resources.UpdatingDatabase, DatabaseInfo.DatabaseName);
+                return string.Format(Resources.UpdatingDatabase, DatabaseInfo.DatabaseName);
             }
         }
     }
