@@ -76,11 +76,11 @@ namespace SelroLia.DOCs.DatabaseToolkit
 						.AddField(_aliasParameterGroups, ParameterGroups.PK)
 						.AddField(_aliasParameterGroups, ParameterGroups.Guid)
 						.AddField(_aliasParameterGroups, ParameterGroups.Caption)
-						.AddField(_aliasParameterGroups, ParameterGroups.ObjectsTable)
-						.AddField(_aliasParameterGroups, ParameterGroups.Icons)
+						.AddField(_aliasParameterGroups, ParameterGroups.TableName)
+						.AddField(_aliasParameterGroups, ParameterGroups.Icon)
 						.AddField(_aliasParameters, Parameters.FieldName)
 						.WithOneOfTerm(session.Database.Naming.GetFieldName(_aliasParameterGroups, ParameterGroups.Guid), _undoCheckOutReferenceGuids)
-						.WithTerm(session.Database.Naming.GetFieldName(_aliasParameterGroups, ParameterGroups.ShowInDesktop), "=", 1);
+						.WithTerm(session.Database.Naming.GetFieldName(_aliasParameterGroups, ParameterGroups.SupportsDesktop), "=", 1);
 
 					// Left join keeps groups that have no default parameter; their default field
 					// name then reads as null.
@@ -122,10 +122,10 @@ namespace SelroLia.DOCs.DatabaseToolkit
 						queryBuilder = SelectQueryBuilder.Create(session.Database.Naming.GetTableName(referenceInfo.ReferenceTableName, _aliasReferenceTableName), session.Database);
 						queryBuilder
 							.AddJoin(SystemTables.ClientViews, _aliasClientViews, JoinType.Inner).On
-							.AddTerm(_aliasClientViews, ClientViews.Id, "=", _aliasReferenceTableName, SystemFields.ClientViewID);
+							.AddTerm(_aliasClientViews, ClientViews.s_ClientViewID, "=", _aliasReferenceTableName, SystemFields.ClientViewID);
 						queryBuilder
 							.AddJoin(SystemTables.Classes, _aliasClasses, JoinType.Inner).On
-							.AddTerm(_aliasClasses, Classes.ID, "=", _aliasReferenceTableName, SystemFields.ClassID);
+							.AddTerm(_aliasClasses, Fields.Classes.PK, "=", _aliasReferenceTableName, SystemFields.ClassID);
 						queryBuilder.AddField(_aliasReferenceTableName, SystemFields.ID);
 
 						if (referenceInfo.ReferenceDefaultFieldName != null)
@@ -145,12 +145,12 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
 						queryBuilder
 							.AddField(_aliasReferenceTableName, SystemFields.ClassID)
-							.AddField(_aliasClasses, Classes.Caption)
-							.AddField(_aliasClientViews, ClientViews.Name)
+							.AddField(_aliasClasses, Fields.Classes.Name)
+							.AddField(_aliasClientViews, ClientViews.s_Name)
 							.WithTerm(_aliasReferenceTableName, SystemFields.LinkType, "=", 0)
 							.WithTerm(_aliasReferenceTableName, SystemFields.ClientViewID, ">", 0)
-							.AddOrder(_aliasClientViews, ClientViews.Name)
-							.AddOrder(_aliasClasses, Classes.Caption);
+							.AddOrder(_aliasClientViews, ClientViews.s_Name)
+							.AddOrder(_aliasClasses, Fields.Classes.Name);
 
 						// For the Users group only the administrator object is selected.
 						if (referenceInfo.ReferenceGuid == SystemParameterGroups.Users)
@@ -200,18 +200,18 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
 							queryBuilder.RecursiveQuery.RecursiveUnion
 								.AddSelect(SystemTables.Classes)
-								.AddField(Classes.ID)
-								.AddField(Classes.ExtendedIcons)
-								.WithTerm(Classes.BaseClassID, "=", 0)
-								.WithTerm(Classes.ParameterGroupID, "=", referenceInfo.ReferenceID);
+								.AddField(Fields.Classes.PK)
+								.AddField(Fields.Classes.Icon)
+								.WithTerm(Fields.Classes.BaseClassID, "=", 0)
+								.WithTerm(Fields.Classes.GroupID, "=", referenceInfo.ReferenceID);
 
 							queryBuilder.RecursiveQuery.RecursiveUnion
 								.AddSelect(SystemTables.Classes, _aliasChild)
-								.AddField(_aliasChild, Classes.ID)
-								.AddField(session.Database.SystemFunctions.IsNull(session.Database.Naming.GetFieldName(_aliasChild, Classes.ExtendedIcons), session.Database.Naming.GetFieldName(_aliaseBase, _fieldIcon)))
-								.WithTerm(_aliasChild, Classes.ParameterGroupID, "=", referenceInfo.ReferenceID)
+								.AddField(_aliasChild, Fields.Classes.PK)
+								.AddField(session.Database.SystemFunctions.IsNull(session.Database.Naming.GetFieldName(_aliasChild, Fields.Classes.Icon), session.Database.Naming.GetFieldName(_aliaseBase, _fieldIcon)))
+								.WithTerm(_aliasChild, Fields.Classes.GroupID, "=", referenceInfo.ReferenceID)
 								.AddTemporaryTableJoin(_aliasClassIcons, _aliaseBase, JoinType.Inner).On
-								.AddTerm(_aliaseBase, _fieldId, "=", _aliasChild, Classes.BaseClassID);
+								.AddTerm(_aliaseBase, _fieldId, "=", _aliasChild, Fields.Classes.BaseClassID);
 
 							SelectQueryBuilder queryBuilderTmp = queryBuilder;
 
