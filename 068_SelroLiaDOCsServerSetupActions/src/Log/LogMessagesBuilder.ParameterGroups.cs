@@ -4,6 +4,8 @@ using SelroLia.DOCs.ServerSetup.Actions.Properties;
 
 namespace SelroLia.DOCs.ServerSetup.Actions.Log
 {
+	using Resources = SelroLia.DOCs.ServerSetup.Actions.Properties.Resources;
+
 	internal static partial class LogMessagesBuilder
 	{
 		public static class ParameterGroups
@@ -27,15 +29,15 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Log
 						message = string.Format(Resources.ReferenceTableNotFound, additionInfo, tableName, groupName);
 						break;
 
-					case ParameterGroupType.ParameterGroup:
+					case ParameterGroupType.Table:
 						message = string.Format(Resources.ParameterGroupTableNotFound, additionInfo, tableName, groupName);
 						break;
 
-					case ParameterGroupType.Link1N:
+					case ParameterGroupType.TableOneToMany:
 						message = string.Format(Resources.Link1NTableNotFound, additionInfo, tableName, groupName);
 						break;
 
-					case ParameterGroupType.Hierarchy:
+					case ParameterGroupType.HierarchyTable:
 						message = string.Format(Resources.HirarchyTableNotFound, additionInfo, tableName, groupName);
 						break;
 
