@@ -111,7 +111,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Maintenance
                 return null;
             }
 
-            return tableInfo.BuildCreateTableBatch(database, TableInfoCreateOptions.Table | TableInfoCreateOptions.Indexes | TableInfoCreateOptions.ForeignKeys, checkExistence, true, null);
+            return tableInfo.BuildCreateTableBatch(database, TableInfoCreateOptions.CreateTable | TableInfoCreateOptions.CreateIndexes | TableInfoCreateOptions.CreateForeignKeys, checkExistence, true, null);
         }
 
         #region - Static methods -
