@@ -72,7 +72,7 @@ namespace SelroLia.DOCs.Server
 
 				if (viewId < 1)
 				{
-					viewId = viewsGateway.GetClientViewId(userId, hostId, parameters.Sid, !String.IsNullOrEmpty(parameters.Login), parameters.IsWebServer ? parameters.ConfigurationGuid : Guid.Empty);
+					viewId = viewsGateway.GetClientViewId(userId, hostId, parameters.Sid, !String.IsNullOrEmpty(parameters.Login), parameters.IsWebServer ? parameters.ConfigurationGuid : Guid.Empty, false);
 					if (viewId < 1)
 						throw new ApplicationException(String.Format("Client view '{0} : {1}' not found", userId, hostId));
 				}
@@ -210,7 +210,7 @@ namespace SelroLia.DOCs.Server
 			}
 
 			if (String.IsNullOrEmpty(parameters.Login))
-				throw Fault.Build(FaultType.UserNotFoundInBaseError);
+				throw Fault.Build(FaultType.WrongLogin);
 
 			if (parameters.Sid == null)
 				parameters.Sid = String.Empty;
@@ -227,8 +227,8 @@ namespace SelroLia.DOCs.Server
 			if (usersGroup == null || userParametersGroup == null)
 				return null;
 
-			if (usersGroup.ActivityStatus != GroupActivityStatus.Active)
-				throw Fault.Build(FaultType.ParameterGroupInactiveError, usersGroup.Caption);
+			if (usersGroup.ActivityStatus != GroupActivityStatus.Normal)
+				throw Fault.Build(FaultType.ReferenceIsNotActiveError, usersGroup.Caption);
 
 			SelectQueryBuilder select = SelectQueryBuilder.Create(usersGroup, "u", database);
 			select.Top = 1;
@@ -238,38 +238,38 @@ namespace SelroLia.DOCs.Server
 
 			select.RecursiveQuery = new CTEQueryBuilder(select.Table("ClassTree"), select);
 
-			select.RecursiveQuery.AddField(Classes.Class);
+			select.RecursiveQuery.AddField(Classes.PK);
 
 			var minSelect = select.RecursiveQuery.RecursiveUnion.AddSelect(SystemTables.Classes);
-			minSelect.AddField(Classes.Class);
+			minSelect.AddField(Classes.PK);
 			minSelect.Where.AddTerm(Classes.Guid, "=", select.Escape(SystemObjects.DisconnectedUserClass));
 
 			var maxSelect = select.RecursiveQuery.RecursiveUnion.AddSelect(SystemTables.Classes, "child");
-			maxSelect.AddField("child", Classes.Class);
+			maxSelect.AddField("child", Classes.PK);
 			maxSelect.AddTemporaryTableJoin("ClassTree", "base").On
-				.AddTerm("base", Classes.Class, "=", "child", Classes.Object);
+				.AddTerm("base", Classes.PK, "=", "child", Classes.BaseClassID);
 
 			SelectQueryBuilder disabledGroups = SelectQueryBuilder.Create(select.Table("ClassTree"), database);
-			disabledGroups.AddField(Classes.Class);
+			disabledGroups.AddField(Classes.PK);
 
 			select.Where.AddOneOfTerm("u", SystemFields.ParentClass, disabledGroups).Not = true;
 
-			Join hostsJoin = select.AddJoin(SystemTables.Hosts, "h", JoinType.LeftOuterJoin, false);
+			Join hostsJoin = select.AddJoin(SystemTables.Hosts, "h", JoinType.LeftOuter, false);
 			hostsJoin.On.AddTerm("h", Hosts.HostName, "LIKE", select.Escape(parameters.Host, 255));
 
-			Join viewsJoin = select.AddJoin(SystemTables.ClientViews, "cv", JoinType.LeftOuterJoin, false);
-			viewsJoin.On.AddTerm("cv", ClientViews.UserId, "=", "u", SystemFields.Id);
-			viewsJoin.On.AddTerm("cv", ClientViews.HostId, "=", "h", Hosts.Id);
-			viewsJoin.On.AddTerm("cv", ClientViews.ConfigurationGuid, "=", select.Escape(parameters.IsWebServer ? parameters.ConfigurationGuid : Guid.Empty));
+			Join viewsJoin = select.AddJoin(SystemTables.ClientViews, "cv", JoinType.LeftOuter, false);
+			viewsJoin.On.AddTerm("cv", ClientViews.UserID, "=", "u", SystemFields.Id);
+			viewsJoin.On.AddTerm("cv", ClientViews.HostID, "=", "h", Hosts.HostID);
+			viewsJoin.On.AddTerm("cv", ClientViews.WebConfigurationGuid, "=", select.Escape(parameters.IsWebServer ? parameters.ConfigurationGuid : Guid.Empty));
 
 			if (authorize)
 			{
-				viewsJoin.On.AddOneOfTerm("cv", ClientViews.UserSid, new String[] { String.Empty, parameters.Sid });
-				select.AddOrder("cv", ClientViews.UserSid);
+				viewsJoin.On.AddOneOfTerm("cv", ClientViews.ClientSID, new String[] { String.Empty, parameters.Sid });
+				select.AddOrder("cv", ClientViews.ClientSID);
 			}
 			else
 			{
-				viewsJoin.On.AddTerm("cv", ClientViews.UserSid, "=", select.Escape(parameters.Sid));
+				viewsJoin.On.AddTerm("cv", ClientViews.ClientSID, "=", select.Escape(parameters.Sid));
 			}
 
 			if (authorize)
@@ -279,7 +279,7 @@ namespace SelroLia.DOCs.Server
 					if (!EventServerConnection.IsConnecting(parameters.Password))
 						return null;
 
-					select.Where.AddTerm("u", SystemFields.Id, "=", AccessCache.EvreTroId);
+					select.Where.AddTerm("u", SystemFields.Id, "=", UsersGateway.EvreTroId);
 				}
 				else
 				{
@@ -311,8 +311,8 @@ namespace SelroLia.DOCs.Server
 			}
 
 			select.AddField("u", SystemFields.Id, "UserID");
-			select.AddField("h", Hosts.Id, "HostID");
-			select.AddField("cv", ClientViews.Id, "ClientViewID");
+			select.AddField("h", Hosts.HostID, "HostID");
+			select.AddField("cv", ClientViews.s_ClientViewID, "ClientViewID");
 
 			return select;
 		}

@@ -134,5 +134,6 @@ namespace SelroLia.DOCs.Common
         StructureVariantInUse = 99, // The structure variant is in use
         UnlimitedApplicabilityExists = 100, // An unlimited applicability already exists
         WrongLogin = 101, // The login or user is not known
+        LicenseIsBusy = 102, // No free licence of the required product is left
     }
 }

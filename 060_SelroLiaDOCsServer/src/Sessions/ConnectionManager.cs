@@ -44,7 +44,7 @@ namespace SelroLia.DOCs.Server.Sessions
                 // An empty access token means the credentials or versions were refused. The caller
                 // gets the same version details that connection faults use.
                 return string.IsNullOrEmpty(data.AccessToken) 
-                    ? throw Fault.Build(FaultType.BadRequest, GetVersionErrorDetails(parameters, context)) 
+                    ? throw Fault.Build(FaultType.AccessDenied, GetVersionErrorDetails(parameters, context)) 
                     : new ValueTask<AuthTokenData>(data);
             }
         }
@@ -59,7 +59,7 @@ namespace SelroLia.DOCs.Server.Sessions
             ConnectionParameters parameters, ServerCallContext context, List<Subscription> subscriptions, ServiceServer server)
         {
             if (parameters == null)
-                throw Fault.Build(FaultType.InvalidParameters, $"{nameof(parameters)} is null");
+                throw Fault.Build(FaultType.UnsupportedValue, $"{nameof(parameters)} is null");
 
             var connectionResult = new ConnectionResult
             {
@@ -116,7 +116,7 @@ namespace SelroLia.DOCs.Server.Sessions
                             .Append($"Plugin: {pluginName}, Reason: {message}")
                             .ToArray();
 
-                        throw Fault.Build(FaultType.BadRequest, details);
+                        throw Fault.Build(FaultType.AccessDenied, details);
                     }
                 }
 
@@ -144,10 +144,10 @@ namespace SelroLia.DOCs.Server.Sessions
                             // configuration was found, 1 means one was found but access to it is
                             // denied.
                             if (connectionResult.Configuration == null)
-                                throw Fault.Build(FaultType.ConfigurationIsInaccessible, 0);
+                                throw Fault.Build(FaultType.ConfigurationNotFound, 0);
 
                             if (!clientConfigurationsGateway.IsConfigurationAccessible(connectionResult.Configuration.Guid))
-                                throw Fault.Build(FaultType.ConfigurationIsInaccessible, 1);
+                                throw Fault.Build(FaultType.ConfigurationNotFound, 1);
 
                             sessionData.ConfigurationId = configurationId;
 
@@ -193,10 +193,10 @@ namespace SelroLia.DOCs.Server.Sessions
                     }
 
                     // GetSession returns null for an unknown session id, and OpenSession can
-                    // return null for a refused login. Both are reported as a bad request carrying
+                    // return null for a refused login. Both are reported as access denied, carrying
                     // the version details.
                     if (sessionData == null)
-                        throw Fault.Build(FaultType.BadRequest, GetVersionErrorDetails(parameters, context));
+                        throw Fault.Build(FaultType.AccessDenied, GetVersionErrorDetails(parameters, context));
 
                     // Проверка версии контракта
                     if (parameters.ContractVersion != ApplicationServerService.ContractVersion)
@@ -214,7 +214,7 @@ namespace SelroLia.DOCs.Server.Sessions
                             autoUpdate = true;
                         }
 
-                        throw Fault.Build(FaultType.SecureContractMismatch, ApplicationServerService.ContractVersion.ToString(), GetVersionErrorDetails(parameters, context), null, autoUpdate);
+                        throw Fault.Build(FaultType.VersionError, ApplicationServerService.ContractVersion.ToString(), GetVersionErrorDetails(parameters, context), null, autoUpdate);
                     }
                 }
             }
@@ -235,7 +235,7 @@ namespace SelroLia.DOCs.Server.Sessions
                 if (exception is ServiceDetailException)
                     throw;
 
-                throw Fault.Build(InernalError.UnknownError, exception);
+                throw Fault.Build(InernalError.Unknown, exception);
             }
 
             return (sessionData, removeSessionOnClose, openNewConnection);
@@ -259,13 +259,13 @@ namespace SelroLia.DOCs.Server.Sessions
             try
             {
                 var xmlDescription = new SessionEventBaseXMLDescription(sessionData.IpAddress, sessionData.MacAddress);
-                sessionsLogger.LogEvent(SessionLogEventType.SessionStarted, sessionData, xmlDescription);
+                sessionsLogger.LogEvent(SessionLogEventType.LoginSuccessful, sessionData, xmlDescription);
             }
             catch (Exception exception)
             {
                 // A failed log write is turned into a fault, so the connect call fails even though
                 // the session is already open.
-                throw Fault.Build(InernalError.SessionsLogWriteFailed, exception);
+                throw Fault.Build(InernalError.WriteSessionLog, exception);
             }
         }
 
@@ -294,7 +294,7 @@ namespace SelroLia.DOCs.Server.Sessions
             if (hostId == _unknownConfigurationId && !string.IsNullOrEmpty(parameters.Host))
             {
                 using var methodSession = new DatabaseClientMethodSession(context);
-                hostId = new HostsGateway(methodSession.Database).GetHostIdAddIfNotExist(parameters.Host);
+                hostId = new HostsGateway(methodSession.Database, null).GetHostIdAddIfNotExist(parameters.Host);
             }
 
             // When no configuration was resolved, the id is looked up from the requested guid. An
@@ -305,12 +305,12 @@ namespace SelroLia.DOCs.Server.Sessions
                 // The connection is opened explicitly here before the gateway is used.
                 methodSession.Database.Connection.Open();
 
-                var clientConfigurationsGateway = new ClientConfigurationsGateway(methodSession.Database);
+                var clientConfigurationsGateway = new ClientConfigurationsGateway(methodSession.Database, null);
                 if (parameters.ConfigurationGuid != Guid.Empty)
                     configurationId = clientConfigurationsGateway.GetConfigurationId(parameters.ConfigurationGuid);
             }
 
-            sessionsLogger.LogEvent(SessionLogEventType.SessionDenied, sessionId, userId, hostId, configurationId, xmlDescription);
+            sessionsLogger.LogEvent(SessionLogEventType.LoginFailed, sessionId, userId, hostId, configurationId, xmlDescription);
         }
 
         /// <summary>
