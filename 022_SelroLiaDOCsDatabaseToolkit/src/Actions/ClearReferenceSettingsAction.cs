@@ -24,7 +24,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 		{
 			ParameterGroupsGateway gateway = new ParameterGroupsGateway(session.Database, DefaultSession);
 			var parameters = gateway
-				.GetParameterGroupTree(new GuidKey(0, _guid), ParameterGroupsGateway.IncludeSlaveLinks.SlaveLoseLinksWithoutChildClasses, true);
+				.GetParameterGroupTree(new GuidKey(0, _guid), LoadChildParameterGroupsMode.All, true);
 
 			if (parameters.Count == 0)
 				return;

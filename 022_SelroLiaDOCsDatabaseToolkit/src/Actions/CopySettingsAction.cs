@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			if (groupId < 1)
 				return;
 
-			var settingsCollection = settingsGateway.GetViews(groupId, _sourceInterface);
+			var settingsCollection = settingsGateway.GetViews(groupId, _sourceInterface, null, null, 0, Guid.Empty, 0, true);
 
 			foreach (var settings in settingsCollection)
 			{

@@ -6,7 +6,6 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
-using SelroLia.DOCs.DatabaseToolkit.Utilities;
 using System.Collections.Generic;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
@@ -41,7 +40,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             {
                 SelectQueryBuilder paramsSQ = SelectQueryBuilder.Create(
                     SystemTables.Parameters, Database);
-                paramsSQ.AddField(Parameters.ParameterGroup);
+                paramsSQ.AddField(Parameters.GroupID);
                 paramsSQ.Where.AddTerm(
                     Parameters.Guid, "=", paramsSQ.Escape(_guidParameters[0]));
 
@@ -49,7 +48,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                     SystemTables.ParameterGroups, Database);
                 groupsSQ.AddField(ParameterGroups.Guid);
                 groupsSQ.Where.AddOneOfTerm(
-                    ParameterGroups.Id, paramsSQ);
+                    ParameterGroups.PK, paramsSQ);
 
                 // If no group is found this stays Guid.Empty, and the lookup below returns null
                 // and ends the action.
@@ -70,19 +69,19 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                 ParameterInfo parameter = group.Parameters.Find(parameterGuid);
                 if (parameter != null)
                 {
-                    // An active hierarchy is turned off once, before its first deletion; the
+                    // An active reference is turned off once, before its first deletion; the
                     // status change stops it being turned off again.
-                    if (group.ActivityStatus == GroupActivityStatus.Hierarchy)
+                    if (group.ActivityStatus == GroupActivityStatus.Normal)
                     {
                         parameterGroupGateway.SetReferenceActivityStatus(masterId, false);
-                        group.ActivityStatus = GroupActivityStatus.HierarchyReference;
+                        group.ActivityStatus = GroupActivityStatus.NeedRegenerate;
                     }
                     parametersGateway.DeleteParameterInfo(parameter.Key.Id);
                 }
             }
-            // Re-activates when any deletion happened in a hierarchy, or when the group was not a
-            // hierarchy at all; a hierarchy with no matching parameters is left as it was.
-            if (group.ActivityStatus != GroupActivityStatus.Hierarchy)
+            // Re-activates when any deletion turned the reference off, or when it was not active
+            // at all; an active reference with no matching parameters is left as it was.
+            if (group.ActivityStatus != GroupActivityStatus.Normal)
             {
                 parameterGroupGateway.SetReferenceActivityStatus(masterId, true);
             }

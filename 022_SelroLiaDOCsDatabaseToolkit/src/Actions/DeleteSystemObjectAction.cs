@@ -187,7 +187,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
             ReferenceGateway refGateway = new ReferenceGateway(paramGroupGateway, masterGroup);
 
-            int refObjectId = refGateway.GetObjectId(Guid, masterGroup);
+            int refObjectId = refGateway.GetObjectIdByGuid(Guid, masterGroup);
 
             if (refObjectId > 0)
             {

@@ -30,13 +30,13 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 						ParameterGroup pg = parameterGroupsGateway.GetParameterGroup(processedGroupId, false, true);
 						// Walks up the master groups until it reaches a group of type Class; no
 						// such ancestor means the parameter is not saved.
-						while (pg != null && pg.GroupType != ParameterGroupType.Class)
+						while (pg != null && pg.GroupType != ParameterGroupType.Reference)
 							pg = parameterGroupsGateway.GetParameterGroup(pg.MasterGroupId, false, true);
 						if (pg == null)
 							continue;
-						// A disabled class is made active for the save and recorded, so it can be
-						// disabled again after all parameters are done.
-						if (pg.ActivityStatus == GroupActivityStatus.Disabled)
+						// An active class is deactivated for the save and recorded, so it can be
+						// activated again after all parameters are done.
+						if (pg.ActivityStatus == GroupActivityStatus.Normal)
 						{
 							parameterGroupsGateway.SetReferenceActivityStatus(pg.Key.Id, false);
 							nomenclatureClassIds.Add(pg.Key.Id);
