@@ -7,6 +7,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
+using Settings = SelroLia.DOCs.DatabaseObjects.Fields.Settings;
 
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
@@ -36,7 +37,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			update.SetFieldValue(Field(alias, newParameter), Field<SystemTables, Settings>(SystemTables.Settings, Settings.Name));
 			// With a left join, an old GUID that has no matching settings row yields null for the
 			// new name.
-			update.AddJoin(update.Table(SystemTables.Settings), JoinType.LeftOuter, "").On.AddTerm(Field<SystemTables, Settings>(SystemTables.Settings, Settings.ID), "=", Field(alias, oldParameter));
+			update.AddJoin(update.Table(SystemTables.Settings), JoinType.LeftOuter, "").On.AddTerm(Field<SystemTables, Settings>(SystemTables.Settings, Settings.Guid), "=", Field(alias, oldParameter));
 			update.ExecuteNonQuery();
 
 			// The old parameter is deleted only after the copy has run; running this action again

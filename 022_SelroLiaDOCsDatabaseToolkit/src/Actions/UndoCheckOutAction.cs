@@ -20,12 +20,13 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 		protected override void Run(DatabaseSession session)
 		{
-			DesktopGateway context = new DesktopGateway(Database, DefaultSession);
+			DesktopUndoCheckOutGateway context = new DesktopUndoCheckOutGateway(Database, DefaultSession);
 			PacketOperationInfo packet = new PacketOperationInfo();
-			packet.Objects = new List<GroupObjects<int>>(_references.Count);
 			foreach (UndoCheckOutInfo info in _references)
 			{
-				packet.Objects.Add(new GroupObjects<int>(info.ReferenceID, info.Objects.Select(o => o.Id)));
+				if (!packet.Objects.TryGetValue(info.ReferenceID, out HashSet<int> ids))
+					packet.Objects.Add(info.ReferenceID, ids = new HashSet<int>());
+				ids.UnionWith(info.Objects.Select(o => o.Id));
 			}
 
 			context.UndoCheckOut(packet);
