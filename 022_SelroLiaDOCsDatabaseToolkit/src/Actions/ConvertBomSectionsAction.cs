@@ -29,13 +29,13 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             // With no nomenclature groups there is nothing to convert, so the action stops before
             // loading anything else.
             ParameterGroupCollection nomenclatureGroups = parameterGroupsGateway.GetParameterGroupTree(
-                new GuidKey(0, Nomenclature), ParameterGroupsGateway.IncludeSlaveLinks.EnableAndAllowInheritance, true);
+                new GuidKey(0, Nomenclature), LoadChildParameterGroupsMode.All, true);
 
             if (nomenclatureGroups.Count == 0)
                 return;
 
             ParameterGroupCollection documentGroups = parameterGroupsGateway.GetParameterGroupTree(
-                new GuidKey(0, Documents), ParameterGroupsGateway.IncludeSlaveLinks.EnableAndAllowInheritance, true);
+                new GuidKey(0, Documents), LoadChildParameterGroupsMode.All, true);
 
             // The documents master group is only used for the fallback lookup, and it is dropped
             // below when the file group is absent, because that lookup reads sections from the
@@ -67,7 +67,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             var references = referenceGateway.GetReferenceData(dataLoadSettings);
             var nomenclatureIds = references.Select(obj => ((PrimaryKey)obj.Key).Id).ToList();
             
-            var linksInfo = hierarchicalReferenceGateway.GetLinks(nomenclatureIds, ComplexHierarchyReferenceGateway.LinksRelation.ParentChild);
+            var linksInfo = hierarchicalReferenceGateway.GetLinks(nomenclatureIds, ComplexHierarchyReferenceGateway.LinksRelation.Parents).ToList();
             // Only objects that have at least one parent link get an entry, so objects without
             // parents are never converted.
             var nomenclatures = new Dictionary<int, NomenclatureObject>(references.Count);
@@ -144,7 +144,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                                 PathToParameter = new List<int> { ((PrimaryKey)documentsReferenceGroup.Key).Id },
                                 SystemField = SystemFields.Id
                             },
-                            Operation = OperationType.OneOf,
+                            Operation = OperationType.IsOneOf,
                             Second = ValueListOperand.Create(documentIds)
                         }
                     }
@@ -178,7 +178,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             var bomSectionParamter = hierarchicalReferenceGateway.HierarchyGroup.Parameters.Find(new Guid("7e2425f7-15ea-4921-be03-b60db93fbe28"));
             // The list is rebuilt so that only links of objects with a resolved section are saved,
             // and the other links stay untouched.
-            linksInfo = new List<LinkInfo>(linksInfo.Count);
+            linksInfo = new List<HierarchyLinkData>(linksInfo.Count);
 
             foreach (var nomenclature in nomenclatures.Values)
             {
@@ -207,7 +207,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
         private static Dictionary<int, BomSection> LoadBomSections(ParameterGroupsGateway parameterGroupsGateway)
         {
             ParameterGroupCollection bomSectionGroups = parameterGroupsGateway.GetParameterGroupTree(
-                new GuidKey(0, BomSections), ParameterGroupsGateway.IncludeSlaveLinks.EnableAndAllowInheritance, true);
+                new GuidKey(0, BomSections), LoadChildParameterGroupsMode.All, true);
 
             var referenceGateway = new ReferenceGateway(parameterGroupsGateway, bomSectionGroups.GetMasterGroup());
             var dataLoadSettings = new DataLoadSettings(bomSectionGroups);
@@ -266,7 +266,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
         private class NomenclatureObject
         {
-            public List<LinkInfo> Parents = new List<LinkInfo>();
+            public List<HierarchyLinkData> Parents = new List<HierarchyLinkData>();
             public int LinkedObjectId;
             public BomSection Section;
         }
