@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			Update(SystemTables.MailAttachedObjects, MailAttachedObjects.PK, 1);
 		}
 
-		private void Update<TEnum>(SystemTables table, TEnum idField, int type) where TEnum : struct, IComparable, IFormattable, IConvertible
+		private void Update<TEnum>(SystemTables table, TEnum idField, int type) where TEnum : struct, Enum, IComparable, IFormattable, IConvertible
 		{
 			// When the ExtendedType column is absent, this table has already been migrated, so
 			// running the action again does nothing.
@@ -61,12 +61,12 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			foreach (var item in list)
 			{
 				var updateQuery = UpdateQueryBuilder.Create(SystemTables.MailAttachments, Database);
-				updateQuery.SetFieldValue(MailAttachments.Extension, updateQuery.Escape(item.Type));
-				updateQuery.SetFieldValue(MailAttachments.AttachmentType, updateQuery.Escape(item.Data));
+				updateQuery.SetFieldValue(MailAttachments.ExtendedType, updateQuery.Escape(item.Type));
+				updateQuery.SetFieldValue(MailAttachments.ExtendedData, updateQuery.Escape(item.Data));
 				// The type argument tells attachment kinds apart: 0 is passed for attached files
 				// and 1 for attached objects, so ids from the two tables don't collide.
-				updateQuery.Where.AddTerm(MailAttachments.Type, "=", type);
-				updateQuery.Where.AddTerm(MailAttachments.AttachedObjectId, "=", item.Id);
+				updateQuery.Where.AddTerm(MailAttachments.AttachmentType, "=", type);
+				updateQuery.Where.AddTerm(MailAttachments.AttachmentID, "=", item.Id);
 				updateQuery.ExecuteNonQuery(false);
 			}
 
