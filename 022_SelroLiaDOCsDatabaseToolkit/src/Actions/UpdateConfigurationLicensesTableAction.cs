@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			// Получить Id конфигурации по умолчанию в ClientConfigurations
 			configurationId = SelectQueryBuilder.Create(SystemTables.ClientConfigurations, Database).
 				AddField(ClientConfigurations.PK).
-				WithTerm(ClientConfigurations.SessionId, "=", Database.Escape(Guid.Empty), LogicalOperatorType.And).
+				WithTerm(ClientConfigurations.Guid, "=", Database.Escape(Guid.Empty), LogicalOperatorType.And).
 				ExecuteInt();
 
 			if (configurationId < 0)
@@ -48,15 +48,15 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 				InsertQueryBuilder insertQuery = InsertQueryBuilder.Create(SystemTables.ClientConfigurationLicenses, Database);
 
 				insertQuery.
-					SetFieldValue(ClientConfigurationLicenses.ConfigurationId, configurationId).
-					SetFieldValue(ClientConfigurationLicenses.LicenseId, license.Key).
-					SetFieldValue(ClientConfigurationLicenses.UserId, license.Value);
+					SetFieldValue(ClientConfigurationLicenses.ConfigurationID, configurationId).
+					SetFieldValue(ClientConfigurationLicenses.LicenseID, license.Key).
+					SetFieldValue(ClientConfigurationLicenses.UserID, license.Value);
 
 				//Если не существует такой пары:
 				insertQuery.CheckNotExistsSelect = SelectQueryBuilder.Create(SystemTables.ClientConfigurationLicenses, Database).
-					WithTerm(ClientConfigurationLicenses.ConfigurationId, "=", configurationId, LogicalOperatorType.And).
-					WithTerm(ClientConfigurationLicenses.LicenseId, "=", license.Key, LogicalOperatorType.And).
-					WithTerm(ClientConfigurationLicenses.UserId, "=", license.Value, LogicalOperatorType.And);
+					WithTerm(ClientConfigurationLicenses.ConfigurationID, "=", configurationId, LogicalOperatorType.And).
+					WithTerm(ClientConfigurationLicenses.LicenseID, "=", license.Key, LogicalOperatorType.And).
+					WithTerm(ClientConfigurationLicenses.UserID, "=", license.Value, LogicalOperatorType.And);
 
 				insertQuery.ExecuteNonQuery();
 			}
