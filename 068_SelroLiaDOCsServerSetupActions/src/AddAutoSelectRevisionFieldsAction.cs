@@ -25,7 +25,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		protected override void Run(DatabaseSession session)
 		{
 			ParameterGroupsGateway parameterGroupsGateway = new ParameterGroupsGateway(Database, DefaultSession);
-			foreach (var reference in parameterGroupsGateway.GetParameterGroups(ParameterGroupType.User).Where(gr => {
+			foreach (var reference in parameterGroupsGateway.GetParameterGroups(ParameterGroupType.Reference).Where(gr => {
 				return gr.SupportsRevisions && gr.SupportsConfigurationSettings && gr.HierarchyType == ParameterGroupHierarchyType.Hierarchy;
 			}))
 			{
@@ -63,8 +63,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			parameterGroupsGateway.AppendCreateSystemIntIndexedFieldQueriesToBatch(SystemFields.AutoSelectRevision, hierarchyGroup, batch);
 			parameterGroupsGateway.AppendCreateSystemFieldQueriesToBatch(
 				SystemFields.LogicalObjectGuidValue,
-				ParameterTypeId.Reference,
-				"'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Reference) + "'",
+				ParameterTypeId.UniqueIdentifier,
+				"'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.UniqueIdentifier) + "'",
 				false,
 				false,
 				hierarchyGroup,

@@ -40,7 +40,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			Batch batch = new Batch(Database);
 			// On Oracle the column is added as nullable so existing rows can be added before they
 			// receive values; it is made NOT NULL at the end.
-			FieldInfo pkInfo = new FieldInfo(){ Name = Field(_primaryKeyName), Type = ParameterTypeId.Long, Nullable = isOracle, Identity = true };
+			FieldInfo pkInfo = new FieldInfo(){ Name = Field(_primaryKeyName), Type = ParameterTypeId.BigInt, Nullable = isOracle, Identity = true };
 
 			if (!pkCheck)
 			{

@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			ParameterGroupsGateway parameterGroupsGateway = new ParameterGroupsGateway(Database, DefaultSession);
 
 			List<ParameterGroup> referenceGroups = parameterGroupsGateway.
-				GetParameterGroups(ParameterGroupType.User).FindAll(d => d.SupportsRevisions);
+				GetParameterGroups(ParameterGroupType.Reference).FindAll(d => d.SupportsRevisions);
 
 			foreach (ParameterGroup referenceGroup in referenceGroups)
 			{

@@ -25,7 +25,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var gateway = new ParameterGroupsGateway(database, DefaultSession);
 
 			var instanceTables = gateway
-				.GetParameterGroups(ParameterGroupType.Object, 0, false, true)
+				.GetParameterGroups(ParameterGroupType.Reference, 0, false, true)
 				.Where(reference => reference.IsObjectsInstancesImpl && reference.SupportsStructureTypes);
 
 			if (instanceTables.IsNullOrEmpty())

@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			ParameterGroupsGateway parameterGroupsGateway = new ParameterGroupsGateway(Database, DefaultSession);
 			var referenceGroups = parameterGroupsGateway.
-				GetParameterGroups(ParameterGroupType.User).
+				GetParameterGroups(ParameterGroupType.Reference).
 				Where((reference) => reference.SupportsObjectsInstances);
 
 			// No references with instance support means no batch is built or run.

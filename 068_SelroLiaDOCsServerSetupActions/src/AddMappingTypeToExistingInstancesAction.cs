@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         protected override void Run(DatabaseSession session)
         {
             var gateway = new ParameterGroupsGateway(Database, DefaultSession);
-            var objectsGroups = gateway.GetParameterGroups(ParameterGroupType.ObjectsGroup)
+            var objectsGroups = gateway.GetParameterGroups(ParameterGroupType.Reference)
                 .Where(reference => reference.IsObjectsInstancesImpl && reference.SupportsStructureTypes);
 
             if (objectsGroups.IsNullOrEmpty())

@@ -23,9 +23,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			new List<ParameterGroupType>
 			{
 				ParameterGroupType.Reference,
-				ParameterGroupType.Hierarchy,
+				ParameterGroupType.HierarchyTable,
 				ParameterGroupType.Stored,
-				ParameterGroupType.Document
+				ParameterGroupType.Reference
 			};
 
 		/// <summary>

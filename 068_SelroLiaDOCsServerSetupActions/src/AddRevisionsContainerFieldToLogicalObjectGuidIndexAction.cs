@@ -18,7 +18,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		protected override void Run(DatabaseSession session)
 		{
 			var gateway = new ParameterGroupsGateway(session.Database, DefaultSession);
-			var parameterGroups = gateway.GetParameterGroups(ParameterGroupType.Object);
+			var parameterGroups = gateway.GetParameterGroups(ParameterGroupType.Reference);
 
 			var deleteBatch = new Batch(session.Database);
 			var createBatch = new Batch(session.Database);

@@ -22,7 +22,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         protected override void Run(DatabaseSession session)
         {
             var gateway = new ParameterGroupsGateway(session.Database, DefaultSession);
-            var affectedParameterGroups = gateway.GetParameterGroups(ParameterGroupType.ObjectsGroup).
+            var affectedParameterGroups = gateway.GetParameterGroups(ParameterGroupType.Reference).
                 Where(x => x.SupportsConfigurationSettings && !x.SupportsActivityDates).ToList();
             foreach (var reference in affectedParameterGroups)
             {

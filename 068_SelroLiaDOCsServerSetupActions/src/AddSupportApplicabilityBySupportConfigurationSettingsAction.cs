@@ -22,7 +22,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         protected override void Run(DatabaseSession session)
         {
             var gateway = new ParameterGroupsGateway(session.Database, DefaultSession);
-            var affectedParameterGroups = gateway.GetParameterGroups(ParameterGroupType.ObjectsGroup).
+            var affectedParameterGroups = gateway.GetParameterGroups(ParameterGroupType.Reference).
                 Where(x => x.SupportsConfigurationSettings && !x.SupportsApplicability && 
                 x.Key.Guid != SystemParameterGroups.ApplicabilityInProducts).ToList();
             // Each group is switched off, reloaded, saved with the flag set, and then switched

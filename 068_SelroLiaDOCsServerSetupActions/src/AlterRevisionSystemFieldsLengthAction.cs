@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         protected override void Run(DatabaseSession session)
         {
             var gateway = new ParameterGroupsGateway(Database, DefaultSession);
-            var allGroups = gateway.GetParameterGroups(ParameterGroupType.ObjectsGroup);
+            var allGroups = gateway.GetParameterGroups(ParameterGroupType.Reference);
             // Tables that don't exist are skipped silently. Otherwise the index check runs first
             // and throws, which stops the whole action before that table is changed.
             foreach (var group in allGroups.Where(x => x.SupportsRevisions))

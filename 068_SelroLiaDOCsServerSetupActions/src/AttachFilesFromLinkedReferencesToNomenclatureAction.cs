@@ -89,7 +89,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				.Distinct(!autoDistinct)
 				.AddField(masterAlias, SystemFields.LINKED_OBJECT_ID)
 				.AddField(linkAlias, LinkSystemFields.ChildObjectId)
-				.AddField(linkAlias, LinkSystemFields.MasterObjectId)
+				.AddField(linkAlias, LinkSystemFields.MasterID)
 				.AddField(linkAlias, LinkSystemFields.VERSION_START)
 				.AddField(linkAlias, LinkSystemFields.VERSION_END)
 				.AddField(linkAlias, LinkSystemFields.DELETED)
@@ -113,7 +113,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			query.AddInsertField(dataQuery.Field(LinkSystemFields.ParentObjectId))
 				.AddInsertField(dataQuery.Field(LinkSystemFields.ChildObjectId))
-				.AddInsertField(dataQuery.Field(LinkSystemFields.MasterObjectId))
+				.AddInsertField(dataQuery.Field(LinkSystemFields.MasterID))
 				.AddInsertField(dataQuery.Field(LinkSystemFields.VERSION_START))
 				.AddInsertField(dataQuery.Field(LinkSystemFields.VERSION_END))
 				.AddInsertField(dataQuery.Field(LinkSystemFields.DELETED))

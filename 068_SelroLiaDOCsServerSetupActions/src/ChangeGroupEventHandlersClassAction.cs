@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			int classId = query.ExecuteInt();
 			if( classId > 0 )
 			{
-				query = SelectQueryBuilder.Create( SystemTables.ParameterGroups, Database ).AddField( ParameterGroups.Id )
+				query = SelectQueryBuilder.Create( SystemTables.ParameterGroups, Database ).AddField( ParameterGroups.PK )
 					.WithTerm( ParameterGroups.Guid, "=", Database.Escape( _groupGuid ) );
 				// The group is matched through a subquery on its Guid, so an unknown group updates
 				// no rows. Handlers whose class is already set (not 0) are left unchanged, so

@@ -24,7 +24,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			// Valid parameter group ids that links may still point to.
 			SelectQueryBuilder query = SelectQueryBuilder.Create(SystemTables.ParameterGroups, session.Database);
-			query.AddField(Fields.ParameterGroups.Id);
+			query.AddField(Fields.ParameterGroups.PK);
 
 			// Deletes links whose parameter group id is not in that list, so links left behind
 			// after a parameter group is removed go away.

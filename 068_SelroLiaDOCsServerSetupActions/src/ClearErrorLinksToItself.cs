@@ -36,10 +36,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // columns, not a column with a constant.
             SelectQueryBuilder query = SelectQueryBuilder
                 .Create<SystemTables>(SystemTables.ParameterGroups, Database)
-                .AddFields(ParameterGroups.Id, ParameterGroups.MasterGroup)
-                .WithTerm(ParameterGroups.GroupType, "=", (int)ParameterGroupType.Link)
-                .WithTerm(Database.Naming.GetFieldName(ParameterGroups.MasterGroup), "=",
-                    Database.Naming.GetFieldName(ParameterGroups.SlaveGroup));
+                .AddFields(ParameterGroups.PK, ParameterGroups.MasterGroupID)
+                .WithTerm(ParameterGroups.Type, "=", (int)ParameterGroupType.Link)
+                .WithTerm(Database.Naming.GetFieldName(ParameterGroups.MasterGroupID), "=",
+                    Database.Naming.GetFieldName(ParameterGroups.SlaveGroupID));
             var groupIds = new List<int>();
 
             Dictionary<int, ParameterGroup> groups;
@@ -102,8 +102,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 DeleteQueryBuilder deleteByGroupQuery = DeleteQueryBuilder.Create(slaveGroup, Database);
                 deleteByGroupQuery.Where.LogicalOperator = LogicalOperatorType.Or;
 
-                deleteByGroupQuery.Where.AddOneOfTerm(LinkSystemFields.MasterObjectId, selectByGroupQuery).Not = true;
-                deleteByGroupQuery.Where.AddOneOfTerm(LinkSystemFields.SlaveObjectId, selectByGroupQuery).Not = true;
+                deleteByGroupQuery.Where.AddOneOfTerm(LinkSystemFields.MasterID, selectByGroupQuery).Not = true;
+                deleteByGroupQuery.Where.AddOneOfTerm(LinkSystemFields.SlaveID, selectByGroupQuery).Not = true;
 
                 deleteByGroupQuery.ExecuteNonQuery();
 

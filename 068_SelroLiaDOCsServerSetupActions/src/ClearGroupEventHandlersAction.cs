@@ -44,8 +44,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // Folder guids are resolved to ids by a subquery, so unknown guids simply match
             // nothing.
             SelectQueryBuilder parameterGroupsQuery = SelectQueryBuilder.Create(SystemTables.ParameterGroups, Database);
-            parameterGroupsQuery.AddField(ParameterGroups.Id);
-            parameterGroupsQuery.WithOneOfTerm(ParameterGroups.ParameterGroupGuid, _groupGuids);
+            parameterGroupsQuery.AddField(ParameterGroups.PK);
+            parameterGroupsQuery.WithOneOfTerm(ParameterGroups.Guid, _groupGuids);
 
             DeleteQueryBuilder deleteQuery = DeleteQueryBuilder.Create(SystemTables.EventHandlers, Database);
             // The event type filter is added only when EventType is set; otherwise handlers of

@@ -90,11 +90,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // The subquery selects the constant 1 because only row existence is tested. It is
             // correlated to the link row through MasterObjectId.
             var masterQuery = SelectQueryBuilder.Create(masterGroup, this._database).AddField("1");
-			masterQuery.Where.AddTermEquals(masterGroup.TableName, SystemFields.ObjectId, link.TableName, LinkSystemFields.MasterObjectId);
+			masterQuery.Where.AddTermEquals(masterGroup.TableName, SystemFields.ObjectId, link.TableName, LinkSystemFields.MasterID);
 			termBlock.AddOneOfNotExistsTerm(masterQuery);
 
 			var slaveQuery = SelectQueryBuilder.Create(slaveGroup, this._database).AddField("1");
-			slaveQuery.Where.AddTermEquals(slaveGroup.TableName, SystemFields.ObjectId, link.TableName, LinkSystemFields.SlaveObjectId);
+			slaveQuery.Where.AddTermEquals(slaveGroup.TableName, SystemFields.ObjectId, link.TableName, LinkSystemFields.SlaveID);
 			termBlock.AddOneOfNotExistsTerm(slaveQuery);
 
 			delete.ExecuteNonQuery();

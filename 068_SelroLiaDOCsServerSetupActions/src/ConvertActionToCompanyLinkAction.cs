@@ -27,12 +27,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (actionToCompanyLink == null || companyToActionLink == null)
                 return;
             var actionToCompanyLinkSelectQuery = SelectQueryBuilder.Create(actionToCompanyLink, Database)
-                .AddField(LinkSystemFields.Master)
-                .AddField(LinkSystemFields.Slave)
-                .AddField(LinkSystemFields.AddedClientView)
-                .AddField(LinkSystemFields.DeletedClientView)
-                .AddField(LinkSystemFields.CreatedChangelist)
-                .AddField(LinkSystemFields.DeletedChangelist)
+                .AddField(LinkSystemFields.MasterID)
+                .AddField(LinkSystemFields.SlaveID)
+                .AddField(LinkSystemFields.AddedClientViewID)
+                .AddField(LinkSystemFields.DeletedClientViewID)
+                .AddField(LinkSystemFields.CreatedChangelistID)
+                .AddField(LinkSystemFields.DeletedChangelistID)
                 .AddField(LinkSystemFields.Context);
             // All rows are read into memory before any insert, so the reader is closed before the
             // next queries run on the same database.
@@ -59,20 +59,20 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             foreach (var linkInfo in linksInfo)
             {
                 var alreadyExistsQuery = SelectQueryBuilder.Create(companyToActionLink, Database)
-                    .WithTerm(LinkSystemFields.Master, "=", linkInfo.MasterID)
-                    .WithTerm(LinkSystemFields.Slave, "=", linkInfo.SlaveID);
+                    .WithTerm(LinkSystemFields.MasterID, "=", linkInfo.MasterID)
+                    .WithTerm(LinkSystemFields.SlaveID, "=", linkInfo.SlaveID);
                 int alreadyExistsCount = alreadyExistsQuery.ExecuteInt();
                 // Only a count of zero leads to an insert; any existing row with the same master
                 // and slave pair is left unchanged.
                 if (alreadyExistsCount <= 0)
                 {
                     var insertQuery = InsertQueryBuilder.Create(companyToActionLink, Database)
-                        .SetFieldValue(LinkSystemFields.Master, linkInfo.MasterID)
-                        .SetFieldValue(LinkSystemFields.Slave, linkInfo.SlaveID)
-                        .SetFieldValue(LinkSystemFields.AddedClientView, linkInfo.AddedClientViewID)
-                        .SetFieldValue(LinkSystemFields.DeletedClientView, linkInfo.DeletedClientViewID)
-                        .SetFieldValue(LinkSystemFields.CreatedChangelist, linkInfo.CreatedChangelistID)
-                        .SetFieldValue(LinkSystemFields.DeletedChangelist, linkInfo.DeletedChangelistID);
+                        .SetFieldValue(LinkSystemFields.MasterID, linkInfo.MasterID)
+                        .SetFieldValue(LinkSystemFields.SlaveID, linkInfo.SlaveID)
+                        .SetFieldValue(LinkSystemFields.AddedClientViewID, linkInfo.AddedClientViewID)
+                        .SetFieldValue(LinkSystemFields.DeletedClientViewID, linkInfo.DeletedClientViewID)
+                        .SetFieldValue(LinkSystemFields.CreatedChangelistID, linkInfo.CreatedChangelistID)
+                        .SetFieldValue(LinkSystemFields.DeletedChangelistID, linkInfo.DeletedChangelistID);
                     // The context goes in through Escape, unlike the integer fields, because it
                     // holds free text.
                     insertQuery.SetFieldValue(LinkSystemFields.Context, insertQuery.Escape(linkInfo.Context, ParameterTypeId.NVarChar));

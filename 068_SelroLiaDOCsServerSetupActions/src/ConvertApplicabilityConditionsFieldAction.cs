@@ -185,7 +185,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             UpdateQueryBuilder
                 .Create<SystemTables>(SystemTables.ParameterGroups, Database)
                 .SetFieldValue(ParameterGroups.SupportsConfigurationSettings, 1)
-                .WithTerm(ParameterGroups.Id, "=", ((PrimaryKey)hierarchyGroup.Key).Id)
+                .WithTerm(ParameterGroups.PK, "=", ((PrimaryKey)hierarchyGroup.Key).Id)
                 .ExecuteNonQuery(false, IsolationLevel.Unspecified);
         }
 

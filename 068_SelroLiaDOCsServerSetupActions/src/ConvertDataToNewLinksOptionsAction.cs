@@ -645,14 +645,14 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// option link.
 			query.AddJoin(context.ProductsClassifierOptionsToOptionLink, sourceProductLinkTable, JoinType.Inner)
 				.On
-				.AddTerm(sourceTable, SystemFields.Id, OperationType.Equal, sourceProductLinkTable, LinkSystemFields.MasterObjectId);
+				.AddTerm(sourceTable, SystemFields.Id, OperationType.Equal, sourceProductLinkTable, LinkSystemFields.MasterID);
 
 			// The join to product options is inner when their fields are loaded and left
 			// otherwise. With a left join, column 6 can be NULL, and GetInt32 would fail on it.
 			Join linkTableJoin = query.AddJoin(context.ProductOptionsReference, productOptionTable, loadProductOptionData ? JoinType.Inner : JoinType.Left);
 
 			linkTableJoin.On
-				.AddTerm(sourceProductLinkTable, LinkSystemFields.SlaveObjectId, OperationType.Equal, productOptionTable, SystemFields.Id);
+				.AddTerm(sourceProductLinkTable, LinkSystemFields.SlaveID, OperationType.Equal, productOptionTable, SystemFields.Id);
 
 			using (DbDataReader reader = query.ExecuteReader())
 			{
@@ -723,15 +723,15 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			const string productLinkProjectTable = "prodProjLink";
 
 			var query = SelectQueryBuilder.Create(context.ProductsClassifierOptionsToOptionLink, optionLinkTable, Database)
-				.AddField(optionLinkTable, LinkSystemFields.MasterObjectId)
-				.AddField(productLinkProjectTable, LinkSystemFields.MasterObjectId)
-				.WithOneOfTerm(optionLinkTable, LinkSystemFields.MasterObjectId, optionListObjectIds);
+				.AddField(optionLinkTable, LinkSystemFields.MasterID)
+				.AddField(productLinkProjectTable, LinkSystemFields.MasterID)
+				.WithOneOfTerm(optionLinkTable, LinkSystemFields.MasterID, optionListObjectIds);
 
 			// The two link tables are joined on their slave id, which is the product option in
 			// both.
 			query.AddJoin(context.ProjectOptionsProductOptionsLink, productLinkProjectTable, JoinType.Inner)
 				.On
-				.AddTerm(optionLinkTable, LinkSystemFields.SlaveObjectId, OperationType.Equal, productLinkProjectTable, LinkSystemFields.SlaveObjectId);
+				.AddTerm(optionLinkTable, LinkSystemFields.SlaveID, OperationType.Equal, productLinkProjectTable, LinkSystemFields.SlaveID);
 	
 			using (DbDataReader reader = query.ExecuteReader())
 			{
@@ -1061,8 +1061,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			const string valueLinkTable = "vl";
 
 			using (DbDataReader reader = SelectQueryBuilder.Create(context.ProductsClassifierOptionsToOptionValuesLink, valueLinkTable, Database)
-				.AddField(valueLinkTable, LinkSystemFields.SlaveObjectId)
-				.WithTerm(valueLinkTable, LinkSystemFields.MasterObjectId, OperationType.Equal, optionListObjectId)
+				.AddField(valueLinkTable, LinkSystemFields.SlaveID)
+				.WithTerm(valueLinkTable, LinkSystemFields.MasterID, OperationType.Equal, optionListObjectId)
 				.ExecuteReader())
 			{
 				while (reader.Read())
@@ -1098,7 +1098,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				.AddField(optionValuesTable, SystemFields.Id)
 				.AddField(optionValuesTable, context.ProductOptionsValuesCodeParameter)
 				.AddField(optionValuesTable, context.ProductOptionsValuesNameParameter)
-				.WithTerm(valueLinkTable, LinkSystemFields.MasterObjectId, OperationType.Equal, optionListObjectId);
+				.WithTerm(valueLinkTable, LinkSystemFields.MasterID, OperationType.Equal, optionListObjectId);
 
 			// Column positions are fixed. Link fields take 4 to 8 whenever link info or a project
 			// option is requested. projValId is added after them at 9, and that index holds only
@@ -1106,39 +1106,39 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// given.
 			if (includeLinkInfo || projectOptionObjectId.HasValue)
 			{
-				query.AddField(valueLinkTable, LinkSystemFields.AddedByClientViewId)
-					.AddField(valueLinkTable, LinkSystemFields.DeletedByClientViewId)
-					.AddField(valueLinkTable, LinkSystemFields.CreatedByChangelistId)
-					.AddField(valueLinkTable, LinkSystemFields.DeletedByChangelistId)
+				query.AddField(valueLinkTable, LinkSystemFields.AddedClientViewID)
+					.AddField(valueLinkTable, LinkSystemFields.DeletedClientViewID)
+					.AddField(valueLinkTable, LinkSystemFields.CreatedChangelistID)
+					.AddField(valueLinkTable, LinkSystemFields.DeletedChangelistID)
 					.AddField(valueLinkTable, LinkSystemFields.Context);
 			}
 
 			if (projectOptionObjectId.HasValue)
 			{
-				query.AddField(projectValueToProjTable, LinkSystemFields.MasterObjectId, "projValId");
+				query.AddField(projectValueToProjTable, LinkSystemFields.MasterID, "projValId");
 
 				// Left joins keep product values that have no project value yet. Their projValId
 				// reads as 0 and is left out of the map.
 				query.AddJoin(context.ProjectOptionValueToProductOptionValueLink, projectToProductValueTable, JoinType.Left)
 					.On
-					.AddTermEquals(valueLinkTable, LinkSystemFields.SlaveObjectId, projectToProductValueTable, LinkSystemFields.SlaveObjectId);
+					.AddTermEquals(valueLinkTable, LinkSystemFields.SlaveID, projectToProductValueTable, LinkSystemFields.SlaveID);
 
 				Join projectValueToProjJoin = query.AddJoin(context.ProjectOptionValuesProjectOptionsLink, projectValueToProjTable, JoinType.Left);
 				projectValueToProjJoin.On
-					.AddTerm(projectToProductValueTable, LinkSystemFields.MasterObjectId, OperationType.Equal, projectValueToProjTable, LinkSystemFields.MasterObjectId);
+					.AddTerm(projectToProductValueTable, LinkSystemFields.MasterID, OperationType.Equal, projectValueToProjTable, LinkSystemFields.MasterID);
 				// This extra join term restricts matches to project values of the given project
 				// option, so values under other project options are ignored.
-				projectValueToProjJoin.On.AddTerm(projectValueToProjTable, LinkSystemFields.SlaveObjectId, OperationType.Equal, projectOptionObjectId.Value);
+				projectValueToProjJoin.On.AddTerm(projectValueToProjTable, LinkSystemFields.SlaveID, OperationType.Equal, projectOptionObjectId.Value);
 
 				query.AddJoin(context.ProjectOptionsValuesReference, projectOptionValuesTable, JoinType.Left)
 					.On
-					.AddTermEquals(projectValueToProjTable, LinkSystemFields.MasterObjectId, projectOptionValuesTable, SystemFields.Id);
+					.AddTermEquals(projectValueToProjTable, LinkSystemFields.MasterID, projectOptionValuesTable, SystemFields.Id);
 			}
 			
 			// The inner join drops links whose product value row no longer exists.
 			Join joinNav = query.AddJoin(context.ProductOptionsValuesReference, optionValuesTable, JoinType.Inner);
 			joinNav.On
-				.AddTermEquals(valueLinkTable, LinkSystemFields.SlaveObjectId, optionValuesTable, SystemFields.Id);
+				.AddTermEquals(valueLinkTable, LinkSystemFields.SlaveID, optionValuesTable, SystemFields.Id);
 
 			using (DbDataReader reader = query.ExecuteReader())
 			{
@@ -1273,8 +1273,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				return;
 
 			InsertQueryBuilder.Create(productsClassifierProjectOptionValuesLink, Database)
-				.SetFieldValue(LinkSystemFields.MasterObjectId, projectOptionValueId)
-				.SetFieldValue(LinkSystemFields.SlaveObjectId, classifierObjectId)
+				.SetFieldValue(LinkSystemFields.MasterID, projectOptionValueId)
+				.SetFieldValue(LinkSystemFields.SlaveID, classifierObjectId)
 				.ExecuteNonQuery();
 		}
 		
@@ -1297,14 +1297,14 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				return result;
 
 			using (DbDataReader reader = SelectQueryBuilder.Create(context.ProductsClassifierOptionsToOptionLink, Database)
-				.AddField(LinkSystemFields.MasterObjectId)
-				.AddField(LinkSystemFields.SlaveObjectId)
-				.AddField(LinkSystemFields.AddedByClientViewId)
-				.AddField(LinkSystemFields.DeletedByClientViewId)
-				.AddField(LinkSystemFields.CreatedByChangelistId)
-				.AddField(LinkSystemFields.DeletedByChangelistId)
+				.AddField(LinkSystemFields.MasterID)
+				.AddField(LinkSystemFields.SlaveID)
+				.AddField(LinkSystemFields.AddedClientViewID)
+				.AddField(LinkSystemFields.DeletedClientViewID)
+				.AddField(LinkSystemFields.CreatedChangelistID)
+				.AddField(LinkSystemFields.DeletedChangelistID)
 				.AddField(LinkSystemFields.Context)
-				.WithOneOfTerm(LinkSystemFields.MasterObjectId, optionObjectIds)
+				.WithOneOfTerm(LinkSystemFields.MasterID, optionObjectIds)
 				.ExecuteReader())
 			{
 				while (reader.Read())
@@ -1346,13 +1346,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			const string optionSetTable = "os";
 
 			SelectQueryBuilder query = SelectQueryBuilder.Create(linkClassifierOptionSetRef, optionLinkTable, Database)
-				.AddField(optionLinkTable, LinkSystemFields.SlaveObjectId)
-				.AddField(optionLinkTable, LinkSystemFields.MasterObjectId)
-				.WithOneOfTerm(optionLinkTable, LinkSystemFields.SlaveObjectId, classifierObjectIds);
+				.AddField(optionLinkTable, LinkSystemFields.SlaveID)
+				.AddField(optionLinkTable, LinkSystemFields.MasterID)
+				.WithOneOfTerm(optionLinkTable, LinkSystemFields.SlaveID, classifierObjectIds);
 
 			Join joinNav = query.AddJoin(optionsSetRef, optionSetTable, JoinType.Inner);
 			joinNav.On
-				.AddTermEquals(optionLinkTable, LinkSystemFields.MasterObjectId, optionSetTable, SystemFields.Id);
+				.AddTermEquals(optionLinkTable, LinkSystemFields.MasterID, optionSetTable, SystemFields.Id);
 
 			using (DbDataReader reader = query.ExecuteReader())
 			{
@@ -1373,10 +1373,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		private bool CheckSelectedValueLinkExists(int classifierObjectId, int projectOptionValueId, ParameterGroup productsClassifierProjectOptionValuesLink)
 		{
 			SelectQueryBuilder query = SelectQueryBuilder.Create(productsClassifierProjectOptionValuesLink, Database)
-				.AddField(LinkSystemFields.MasterObjectId);
+				.AddField(LinkSystemFields.MasterID);
 
-			query.WithTerm(LinkSystemFields.MasterObjectId, OperationType.Equal, projectOptionValueId);
-			query.WithTerm(LinkSystemFields.SlaveObjectId, OperationType.Equal, classifierObjectId);
+			query.WithTerm(LinkSystemFields.MasterID, OperationType.Equal, projectOptionValueId);
+			query.WithTerm(LinkSystemFields.SlaveID, OperationType.Equal, classifierObjectId);
 
 			using (DbDataReader reader = query.ExecuteReader())
 			{
@@ -1606,8 +1606,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			{
 				InsertQueryBuilder insertQuery = InsertQueryBuilder.Create(context.ProductsClassifierOptionsToOptionValuesLink, Database);
 				insertQuery.UseMultipleOptions(valueLinksToCreate.Count);
-				insertQuery.SetFieldValues(LinkSystemFields.MasterObjectId, valueLinksToCreate.Select(v => v.Item1));
-				insertQuery.SetFieldValues(LinkSystemFields.SlaveObjectId, valueLinksToCreate.Select(v => v.Item2));
+				insertQuery.SetFieldValues(LinkSystemFields.MasterID, valueLinksToCreate.Select(v => v.Item1));
+				insertQuery.SetFieldValues(LinkSystemFields.SlaveID, valueLinksToCreate.Select(v => v.Item2));
 				insertQuery.ExecuteNonQuery();
 			}
 		}
@@ -1625,9 +1625,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				return result;
 
 			using (DbDataReader reader = SelectQueryBuilder.Create(context.ProductsClassifierOptionsToOptionValuesLink, Database)
-				.AddField(LinkSystemFields.MasterObjectId)
-				.AddField(LinkSystemFields.SlaveObjectId)
-				.WithOneOfTerm(LinkSystemFields.MasterObjectId, optionListIds)
+				.AddField(LinkSystemFields.MasterID)
+				.AddField(LinkSystemFields.SlaveID)
+				.WithOneOfTerm(LinkSystemFields.MasterID, optionListIds)
 				.ExecuteReader())
 			{
 				while (reader.Read())
@@ -1668,13 +1668,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			SelectQueryBuilder query = SelectQueryBuilder.Create(context.OptionsListReference, navParameterGroupAlias, Database)
 				.AddField(navParameterGroupAlias, SystemFields.Id, "parentOptionListId")
-				.AddField(plcgLinkAlias, LinkSystemFields.SlaveObjectId, "productOptionId")
+				.AddField(plcgLinkAlias, LinkSystemFields.SlaveID, "productOptionId")
 				.WithTerm(navParameterGroupAlias, SystemFields.ParentObjectId, OperationType.Equal, parentObjectId)
 				.WithTerm(navParameterGroupAlias, SystemFields.ObjectDeleted, OperationType.Equal, 0)
-				.WithOneOfTerm(plcgLinkAlias, LinkSystemFields.SlaveObjectId, productOptionIdsHashSet);
+				.WithOneOfTerm(plcgLinkAlias, LinkSystemFields.SlaveID, productOptionIdsHashSet);
 
 			Join joinLink = query.AddJoin(context.ProductsClassifierOptionsToOptionLink, plcgLinkAlias, JoinType.Inner);
-			joinLink.On.AddTerm(navParameterGroupAlias, SystemFields.Id, OperationType.Equal, plcgLinkAlias, LinkSystemFields.MasterObjectId);
+			joinLink.On.AddTerm(navParameterGroupAlias, SystemFields.Id, OperationType.Equal, plcgLinkAlias, LinkSystemFields.MasterID);
 
 			using (DbDataReader reader = query.ExecuteReader())
 			{
@@ -1704,16 +1704,16 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			SelectQueryBuilder query = SelectQueryBuilder.Create(context.OptionsListReference, optionListAlias, Database)
 				.AddField(optionListAlias, SystemFields.Id, "optionListId")
-				.AddField(productsClassifierOptionsToOptionLinkAlias, LinkSystemFields.SlaveObjectId, "productOptionId")
-				.AddField(productsClassifierOptionsToOptionValuesLinkAlias, LinkSystemFields.SlaveObjectId, "valueId")
+				.AddField(productsClassifierOptionsToOptionLinkAlias, LinkSystemFields.SlaveID, "productOptionId")
+				.AddField(productsClassifierOptionsToOptionValuesLinkAlias, LinkSystemFields.SlaveID, "valueId")
 				.WithTerm(optionListAlias, SystemFields.ParentObjectId, OperationType.Equal, parentObjectId)
 				.WithTerm(optionListAlias, SystemFields.ObjectDeleted, OperationType.Equal, 0);
 
 			Join joinLink = query.AddJoin(context.ProductsClassifierOptionsToOptionLink, productsClassifierOptionsToOptionLinkAlias, JoinType.Inner);
-			joinLink.On.AddTerm(optionListAlias, SystemFields.Id, OperationType.Equal, productsClassifierOptionsToOptionLinkAlias, LinkSystemFields.MasterObjectId);
+			joinLink.On.AddTerm(optionListAlias, SystemFields.Id, OperationType.Equal, productsClassifierOptionsToOptionLinkAlias, LinkSystemFields.MasterID);
 
 			Join joinValueLink = query.AddJoin(context.ProductsClassifierOptionsToOptionValuesLink, productsClassifierOptionsToOptionValuesLinkAlias, JoinType.Left);
-			joinValueLink.On.AddTerm(optionListAlias, SystemFields.Id, OperationType.Equal, productsClassifierOptionsToOptionValuesLinkAlias, LinkSystemFields.MasterObjectId);
+			joinValueLink.On.AddTerm(optionListAlias, SystemFields.Id, OperationType.Equal, productsClassifierOptionsToOptionValuesLinkAlias, LinkSystemFields.MasterID);
 
 			using (DbDataReader reader = query.ExecuteReader())
 			{
@@ -1750,9 +1750,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				return new HashSet<(int, int)>(_defaultCapacity);
 			
 			var query = SelectQueryBuilder.Create(context.ProductsClassifierOptionsToOptionValuesLink, Database)
-				.AddField(LinkSystemFields.MasterObjectId)
-				.AddField(LinkSystemFields.SlaveObjectId)
-				.WithOneOfTerm(LinkSystemFields.MasterObjectId, parentOptionListIds);
+				.AddField(LinkSystemFields.MasterID)
+				.AddField(LinkSystemFields.SlaveID)
+				.WithOneOfTerm(LinkSystemFields.MasterID, parentOptionListIds);
 			
 			var result = new HashSet<(int, int)>();
 			foreach ((int masterObjectId, int slaveObjectId) in query.ExecuteListTuple<int, int>())
@@ -1812,8 +1812,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				return 0;
 
 			InsertQueryBuilder plcgNavigationQuery = InsertQueryBuilder.Create(context.ProductsClassifierOptionsToOptionLink, Database);
-			plcgNavigationQuery.SetFieldValue(LinkSystemFields.MasterObjectId, newOptionObjectId);
-			plcgNavigationQuery.SetFieldValue(LinkSystemFields.SlaveObjectId, productOptionId);
+			plcgNavigationQuery.SetFieldValue(LinkSystemFields.MasterID, newOptionObjectId);
+			plcgNavigationQuery.SetFieldValue(LinkSystemFields.SlaveID, productOptionId);
 			plcgNavigationQuery.ExecuteNonQuery();
 
 			return newOptionObjectId;

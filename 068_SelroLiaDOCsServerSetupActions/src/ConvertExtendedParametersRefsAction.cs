@@ -148,7 +148,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			string groupsJoinAlias = selectQuery.Table(_aliasParGroups, true);
 			selectQuery.AddJoin(selectQuery.Table(SystemTables.ParameterGroups), groupsJoinAlias, JoinType.LeftOuter)
-					.On.AddTerm(selectQuery.Field(groupsJoinAlias, ParameterGroupColumns.Id), "=", selectQuery.Field(_aliasExtRefs, _fieldGroupID));
+					.On.AddTerm(selectQuery.Field(groupsJoinAlias, ParameterGroupColumns.PK), "=", selectQuery.Field(_aliasExtRefs, _fieldGroupID));
 
 			if (hasClassInRefTable)
 			{
@@ -193,7 +193,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			string groupsJoinAlias = selectQuery.Table(_aliasParGroups, true);
 			selectQuery.AddJoin(selectQuery.Table(SystemTables.ParameterGroups), groupsJoinAlias, JoinType.LeftOuter)
-					.On.AddTerm(selectQuery.Field(groupsJoinAlias, ParameterGroupColumns.Id), "=", selectQuery.Field(_aliasExtAliases, _fieldGroupID));
+					.On.AddTerm(selectQuery.Field(groupsJoinAlias, ParameterGroupColumns.PK), "=", selectQuery.Field(_aliasExtAliases, _fieldGroupID));
 
 			if (hasClassInRefTable)
 			{

@@ -24,14 +24,14 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 return;
 
             SelectQueryBuilder query = SelectQueryBuilder.Create(Table(SystemTables.ParameterGroups), Database);
-            query.AddField(ParameterGroups.Id);
+            query.AddField(ParameterGroups.PK);
             query.AddField(_isRequiredColumnName);
 
             // Rows are keyed by group Id. Each group gets its own update.
             foreach (var item in query.ExecuteDictionary<int, int>(LogicalOperatorType.And, 1, true, false))
             {
                 UpdateQueryBuilder updateQueryBuilder = UpdateQueryBuilder.Create(Table(SystemTables.ParameterGroups), Database);
-                updateQueryBuilder.Where.AddTerm(ParameterGroups.Id, "=", updateQueryBuilder.Escape(item.Key));
+                updateQueryBuilder.Where.AddTerm(ParameterGroups.PK, "=", updateQueryBuilder.Escape(item.Key));
 
                 updateQueryBuilder
                     .SetFieldValue(ParameterGroups.RequiredLink, updateQueryBuilder.Escape(ConvertFromIsRequiredLink(item.Value)))

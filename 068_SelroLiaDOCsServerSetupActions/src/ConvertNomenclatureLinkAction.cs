@@ -59,13 +59,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			//
 			// Добавление полей ReferenceId и ReferenceVersionId в группу номенклатуры.
 			//
-			var alterQueryBuilder = new AlterFieldQueryBuilder(nomenclature.TableName, SystemFields.ReferenceId, ParameterTypeId.Int32, session.Database);
+			var alterQueryBuilder = new AlterFieldQueryBuilder(nomenclature.TableName, SystemFields.ReferenceId, ParameterTypeId.Int, session.Database);
 			// The default of 0 fills existing rows, so records that never get a link read as 0
 			// rather than null.
 			alterQueryBuilder.DefaultValue = 0.ToString();
             alterQueryBuilder.ExecuteNonQuery(false);
 
-			alterQueryBuilder = new AlterFieldQueryBuilder(nomenclature.TableName, SystemFields.ReferenceVersionId, ParameterTypeId.Int32, session.Database);
+			alterQueryBuilder = new AlterFieldQueryBuilder(nomenclature.TableName, SystemFields.ReferenceVersionId, ParameterTypeId.Int, session.Database);
 			alterQueryBuilder.DefaultValue = 0.ToString();
 			alterQueryBuilder.ExecuteNonQuery(false);
 
@@ -92,7 +92,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					continue;
 				}
 
-				alterQueryBuilder = new AlterFieldQueryBuilder(constructorGroup.TableName, SystemFields.ParentReferenceId, ParameterTypeId.Int32, session.Database);
+				alterQueryBuilder = new AlterFieldQueryBuilder(constructorGroup.TableName, SystemFields.ParentReferenceId, ParameterTypeId.Int, session.Database);
 				alterQueryBuilder.DefaultValue = 0.ToString();
 				alterQueryBuilder.ExecuteNonQuery(false);
 
@@ -124,7 +124,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			string field = Field("SupportsNomenclature");
 			UpdateQueryBuilder classesGroupUpdateQueryBuilder = UpdateQueryBuilder.Create(SystemTables.ParameterGroups, Database);
 			classesGroupUpdateQueryBuilder.SetFieldValue(field, 1);
-			classesGroupUpdateQueryBuilder.Where.AddOneOfTerm(ParameterGroups.Id, constructorGroupIds);
+			classesGroupUpdateQueryBuilder.Where.AddOneOfTerm(ParameterGroups.PK, constructorGroupIds);
 			classesGroupUpdateQueryBuilder.ExecuteNonQuery(false);
 
 			//

@@ -45,7 +45,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// drop classes whose LinkedClassID matches no class. The reader ordinals below follow
 			// the AddField order, so the two must change together.
 			var query = SelectQueryBuilder.Create(SystemTables.Classes, nomenclatureClass, database).Distinct()
-				.AddField(nomenclatureLinkClass, ParameterGroups.Id)
+				.AddField(nomenclatureLinkClass, ParameterGroups.PK)
 				.AddField(nomenclatureLinkClass, ParameterGroups.ObjectGuid)
 				.AddField(nomenclatureLinkClass, ParameterGroups.Name)
 				.AddField(nomenclatureLinkClass, ParameterGroups.Caption)
@@ -58,7 +58,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			query.AddJoin(SystemTables.Classes, linkedFieldClass, JoinType.Inner, false).On
 				.AddTerm(linkedFieldClass, Classes.Id, OperationType.Equal, nomenclatureClass, linkedClassIdField);
 			query.AddJoin(SystemTables.ParameterGroups, nomenclatureLinkClass, JoinType.Inner, false).On
-				.AddTerm(nomenclatureLinkClass, ParameterGroups.Id, OperationType.Equal, linkedFieldClass, Classes.ParameterGroupId);
+				.AddTerm(nomenclatureLinkClass, ParameterGroups.PK, OperationType.Equal, linkedFieldClass, Classes.ParameterGroupId);
 			query.WithTerm(nomenclatureClass, Classes.ParameterGroupId, OperationType.Equal, nomenclatureGroup.Key.Id);
 
 			var links = new List<LinkedTypeSettings>();
@@ -106,7 +106,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					LinkVisibility = LinkVisibility.Both,
 					MasterGroupId = nomenclatureGroup.Key.Id,
 					SlaveGroupId = linkedReferenceId,
-					ActivityStatus = GroupActivityStatus.Active,
+					ActivityStatus = GroupActivityStatus.Normal,
 				};
 
 				// Documents, materials and electronic components get fixed link guids and table

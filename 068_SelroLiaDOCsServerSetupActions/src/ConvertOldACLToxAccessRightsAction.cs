@@ -63,7 +63,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			var selectObject = SelectQueryBuilder.Create(SystemTables.AccessGroups, Database);
 			selectObject.AddField(db.Naming.GetFieldName(Fields.AccessGroups.ObjectId));
-			selectObject.Where.AddTerm(db.Naming.GetFieldName(Fields.AccessRights.AccessGroupId), "=", insert.Field(db.Naming.GetFieldName(Fields.ParameterGroups.Id)));
+			selectObject.Where.AddTerm(db.Naming.GetFieldName(Fields.AccessRights.AccessGroupId), "=", insert.Field(db.Naming.GetFieldName(Fields.ParameterGroups.PK)));
 
 			// Select columns must match the insert field order above one to one; reordering either
 			// list shifts values into wrong columns.
@@ -86,7 +86,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			insert.Select.AddField("7");
 			insert.Select.AddField(db.Naming.GetFieldName(Fields.ParameterGroups.ClassId));
-			insert.Select.AddField(db.Naming.GetFieldName(Fields.ParameterGroups.Id));
+			insert.Select.AddField(db.Naming.GetFieldName(Fields.ParameterGroups.PK));
 			insert.Select.Where.AddTerm(Fields.ParameterGroups.ClassId, "<>", 0);
 
 			insert.ExecuteNonQuery();

@@ -50,7 +50,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 .WithTerm(parameterGroupsAlias, ParameterGroups.Type, OperationType.Equal, database.Escape(1));
 
             query.AddJoin(SystemTables.ParameterGroups, parameterGroupsAlias, JoinType.Inner).On
-                .AddTerm(parameterGroupsAlias, ParameterGroups.Id, OperationType.Equal, classesAlias, Classes.ParameterGroupId);
+                .AddTerm(parameterGroupsAlias, ParameterGroups.PK, OperationType.Equal, classesAlias, Classes.ParameterGroupId);
 
             var signingParametersByClasses = new Dictionary<int, string>();
             using (DbDataReader reader = query.ExecuteReader())

@@ -189,11 +189,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				var currentWorkflowID = execitem.Value[0].WorkflowId;
 
 				var query2 = SelectQueryBuilder.Create(elementExecutorsLink, "executor", Database)
-					.AddField("executor", LinkSystemFields.SlaveObjectId)
-					.AddField("executor", LinkSystemFields.AddedClientViewId)
-					.AddField("executor", LinkSystemFields.DeletedClientViewId)
-					.AddField("executor", LinkSystemFields.CreatedChangelistId)
-					.AddField("executor", LinkSystemFields.DeletedChangelistId)
+					.AddField("executor", LinkSystemFields.SlaveID)
+					.AddField("executor", LinkSystemFields.AddedClientViewID)
+					.AddField("executor", LinkSystemFields.DeletedClientViewID)
+					.AddField("executor", LinkSystemFields.CreatedChangelistID)
+					.AddField("executor", LinkSystemFields.DeletedChangelistID)
 					.AddField("addedVer", ChangelistObjects.RevisionNumber)
 					.AddField("deletedVer", ChangelistObjects.RevisionNumber)
 					.WithTerm("executor", LinkSystemFields.ReferenceId, "=", linkID);
@@ -203,12 +203,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				var addedJoin = query2.AddJoin(SystemTables.Changelist, "addedVer", JoinType.LeftOuter);
 				addedJoin.On.AddTerm("addedVer", ChangelistObjects.ObjectId, "=", workflowReference.Key.Id);
 				addedJoin.On.AddTerm("addedVer", ChangelistObjects.ParameterId, "=", currentWorkflowID);
-				addedJoin.On.AddTerm("addedVer", ChangelistObjects.RevisionId, "=", "executor", LinkSystemFields.CreatedChangelistId);
+				addedJoin.On.AddTerm("addedVer", ChangelistObjects.RevisionId, "=", "executor", LinkSystemFields.CreatedChangelistID);
 
 				var deletedJoin = query2.AddJoin(SystemTables.Changelist, "deletedVer", JoinType.LeftOuter);
 				deletedJoin.On.AddTerm("deletedVer", ChangelistObjects.ObjectId, "=", workflowReference.Key.Id);
 				deletedJoin.On.AddTerm("deletedVer", ChangelistObjects.ParameterId, "=", currentWorkflowID);
-				deletedJoin.On.AddTerm("deletedVer", ChangelistObjects.RevisionId, "=", "executor", LinkSystemFields.DeletedChangelistId);
+				deletedJoin.On.AddTerm("deletedVer", ChangelistObjects.RevisionId, "=", "executor", LinkSystemFields.DeletedChangelistID);
 
 				var links = new List<ElementLink>();
 				using (var reader2 = query2.ExecuteReader())
@@ -271,11 +271,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 						continue;
 					InsertQueryBuilder.Create(executorObjectLink, Database)
 						.SetFieldValue(LinkSystemFields.ReferenceId, link.ExecutorId)
-						.SetFieldValue(LinkSystemFields.SlaveObjectId, link.SlaveID)
-						.SetFieldValue(LinkSystemFields.AddedClientViewId, link.AddedClientViewId)
-						.SetFieldValue(LinkSystemFields.DeletedClientViewId, link.DeletedClientViewId)
-						.SetFieldValue(LinkSystemFields.CreatedChangelistId, link.CreatedChangelist)
-						.SetFieldValue(LinkSystemFields.DeletedChangelistId, link.DeletedChangelist)
+						.SetFieldValue(LinkSystemFields.SlaveID, link.SlaveID)
+						.SetFieldValue(LinkSystemFields.AddedClientViewID, link.AddedClientViewId)
+						.SetFieldValue(LinkSystemFields.DeletedClientViewID, link.DeletedClientViewId)
+						.SetFieldValue(LinkSystemFields.CreatedChangelistID, link.CreatedChangelist)
+						.SetFieldValue(LinkSystemFields.DeletedChangelistID, link.DeletedChangelist)
 						.ExecuteNonQuery();
 				}
 			}

@@ -40,7 +40,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				.Distinct(!autoDistinct)
 				.AddField(childLinkAlias, LinkSystemFields.ParentObjectId)
 				.AddField(parenLinkAlias, LinkSystemFields.ChildObjectId)
-				.AddField(parenLinkAlias, LinkSystemFields.MasterObjectId)
+				.AddField(parenLinkAlias, LinkSystemFields.MasterID)
 				.AddField(parenLinkAlias, LinkSystemFields.VERSION_START)
 				.AddField(parenLinkAlias, LinkSystemFields.VERSION_END)
 				.AddField(parenLinkAlias, LinkSystemFields.DELETED)
@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			insertQueryBuilder.AddInsertField(selectQuery.Field(LinkSystemFields.ParentObjectId))
 				.AddInsertField(selectQuery.Field(LinkSystemFields.ChildObjectId))
-				.AddInsertField(selectQuery.Field(LinkSystemFields.MasterObjectId))
+				.AddInsertField(selectQuery.Field(LinkSystemFields.MasterID))
 				.AddInsertField(selectQuery.Field(LinkSystemFields.VERSION_START))
 				.AddInsertField(selectQuery.Field(LinkSystemFields.VERSION_END))
 				.AddInsertField(selectQuery.Field(LinkSystemFields.DELETED))

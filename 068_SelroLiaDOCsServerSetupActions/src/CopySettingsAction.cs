@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // Copies every saved view of one parameter group from the source interface to the
             // destination interface. The source views stay in place.
             var settingsGateway = new SettingsGateway(session.Database, DefaultSession);
-            var groupId = settingsGateway.GetRecordId(SystemTables.ParameterGroups, ParameterGroups.Id,
+            var groupId = settingsGateway.GetRecordId(SystemTables.ParameterGroups, ParameterGroups.PK,
                 ParameterGroups.Guid, _groupGuid);
 
             // An id below 1 means the group was not found, so there is nothing to copy.

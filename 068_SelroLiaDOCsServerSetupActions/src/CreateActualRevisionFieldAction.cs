@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             ParameterGroupsGateway parameterGroupService = new ParameterGroupsGateway(Database, DefaultSession);
 
             var revisableTypes =
-                parameterGroupService.GetParameterGroups(ParameterGroupType.Card, 0, false, true)
+                parameterGroupService.GetParameterGroups(ParameterGroupType.Reference, 0, false, true)
                     .Where(gr => gr.SupportsRevisions);
 
             var batch = new Batch(Database);
@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     continue;
                 }
 
-                parameterGroupService.AppendCreateSystemFieldQueriesToBatch(SystemFields.ActualRevisionNumber, ParameterTypeId.FloatNumber, "1", false, false, group, batch);
+                parameterGroupService.AppendCreateSystemFieldQueriesToBatch(SystemFields.ActualRevisionNumber, ParameterTypeId.Float, "1", false, false, group, batch);
             }
             
             // All column queries run in one batch after the loop. An empty batch is executed when

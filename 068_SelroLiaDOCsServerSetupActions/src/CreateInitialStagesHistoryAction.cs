@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var parameterGroups = groupsGateway.GetParameterGroups(ParameterGroupType.Reference, 0, false, true);
 
             var batch = new Batch(Database);
-            var allStagesGroups = parameterGroups.Where(x => x.SupportsStages && x.ActivityStatus == GroupActivityStatus.Active);
+            var allStagesGroups = parameterGroups.Where(x => x.SupportsStages && x.ActivityStatus == GroupActivityStatus.Normal);
             foreach (var group in allStagesGroups)
             {
                 // Groups whose table is missing are logged and skipped, so one missing table does

@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         protected override void Run(DatabaseSession session)
         {
             var groupGateway = new ParameterGroupsGateway(this.Database, this.DefaultSession);
-            var groups = groupGateway.GetParameterGroups(ParameterGroupType.Documents);
+            var groups = groupGateway.GetParameterGroups(ParameterGroupType.Reference);
 
             var batch = new Batch(this.Database);
 
@@ -40,7 +40,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 }
                 // onlyNonExisting makes repeated runs add no second column to tables that already
                 // have it.
-                groupGateway.AppendCreateSystemFieldQueriesToBatch(SystemFields.LastRevisionName, ParameterTypeId.Reference, this.Database.ValuesManager.NullValueString,
+                groupGateway.AppendCreateSystemFieldQueriesToBatch(SystemFields.LastRevisionName, ParameterTypeId.NVarChar, this.Database.ValuesManager.NullValueString,
                     onlyNonExisting: true, addPrimaryKey: false, dg, batch);
             }
 

@@ -53,8 +53,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // since the cross-link table was handled above.
             var selectQueryBuilder = SelectQueryBuilder.Create(SystemTables.ParameterGroups, Database)
                 .AddField(Fields.ParameterGroups.TableName);
-            selectQueryBuilder.Where.AddTerm(Fields.ParameterGroups.ParameterGroupType, "=", (int)Data.ParameterGroupType.Information);
-            selectQueryBuilder.Where.AddOneOfTerm(Fields.ParameterGroups.Id, new[] { Data.ParameterGroupId.Link, Data.ParameterGroupId.CrossLink }).Not = true;
+            selectQueryBuilder.Where.AddTerm(Fields.ParameterGroups.Type, "=", (int)Data.ParameterGroupType.Information);
+            selectQueryBuilder.Where.AddOneOfTerm(Fields.ParameterGroups.PK, new[] { Data.ParameterGroupId.Link, Data.ParameterGroupId.CrossLink }).Not = true;
 
             // Names are read into a list before any ALTER runs so the reader is closed before DDL
             // is sent on the same database.
@@ -74,15 +74,15 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 // The columns are renamed from the literal old names to the names the link system
                 // fields map to, before the key that refers to the new names is added.
                 var renameQueryBuilder = new RenameFieldQueryBuilder(Database.Naming.GetTableName(tableName),
-                    Database.Naming.GetFieldName("CreatededChangelist"), Database.Naming.GetFieldName(LinkSystemFields.CreatededChangelist), Database);
+                    Database.Naming.GetFieldName("CreatededChangelist"), Database.Naming.GetFieldName(LinkSystemFields.CreatedChangelistID), Database);
                 renameQueryBuilder.ExecuteNonQuery(false);
 
                 renameQueryBuilder = new RenameFieldQueryBuilder(Database.Naming.GetTableName(tableName),
-                    Database.Naming.GetFieldName("DeletedChangelist"), Database.Naming.GetFieldName(LinkSystemFields.DeletedChangelist), Database);
+                    Database.Naming.GetFieldName("DeletedChangelist"), Database.Naming.GetFieldName(LinkSystemFields.DeletedChangelistID), Database);
                 renameQueryBuilder.ExecuteNonQuery(false);
 
                 query = GetAddPrimaryKeyQuery(tableName, LinkSystemFields.Id, LinkSystemFields.GroupId, LinkSystemFields.UserId, 
-                    LinkSystemFields.Salt, LinkSystemFields.CreatededChangelist, LinkSystemFields.DeletedChangelist);
+                    LinkSystemFields.Salt, LinkSystemFields.CreatedChangelistID, LinkSystemFields.DeletedChangelistID);
                 Database.ExecuteNonQuery(query);
             }
         }

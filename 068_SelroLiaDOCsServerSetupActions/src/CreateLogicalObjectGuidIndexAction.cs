@@ -20,7 +20,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		protected override void Run(DatabaseSession session)
 		{
 			var gateway = new ParameterGroupsGateway(session.Database, DefaultSession);
-			ParameterGroupCollection parameterGroups = gateway.GetParameterGroups(ParameterGroupType.Object, sort: false, includeSystem: true);
+			ParameterGroupCollection parameterGroups = gateway.GetParameterGroups(ParameterGroupType.Reference, sort: false, includeSystem: true);
 			var batch = new Batch(session.Database);
 			foreach (ParameterGroup parameterGroup in parameterGroups)
 			{

@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // run.
             var parameterGroupIds = new System.Collections.Generic.List<int>();
             using (DbDataReader reader = SelectQueryBuilder.Create(SystemTables.ParameterGroups, session.Database)
-                .AddField(Fields.ParameterGroups.Id).WithTerm(Fields.ParameterGroups.ParameterGroupType, "=", (int)ParameterGroupType.Object).ExecuteReader())
+                .AddField(Fields.ParameterGroups.PK).WithTerm(Fields.ParameterGroups.Type, "=", (int)ParameterGroupType.Reference).ExecuteReader())
             {
                 while (reader.Read())
                     parameterGroupIds.Add(reader.GetInt32(0));

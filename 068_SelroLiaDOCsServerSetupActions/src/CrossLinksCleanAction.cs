@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	{
 		protected override void Run(DatabaseSession session)
 		{
-			SelectQueryBuilder subquery = SelectQueryBuilder.Create(SystemTables.ParameterGroups, Database).AddField(ParameterGroups.ID);
+			SelectQueryBuilder subquery = SelectQueryBuilder.Create(SystemTables.ParameterGroups, Database).AddField(ParameterGroups.PK);
 
 			DeleteQueryBuilder deleteQuery = DeleteQueryBuilder.Create(SystemTables.CrossLinks, Database);
 			TermBlock block = deleteQuery.Where.AddBlock();

@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				selectQueryBuilder.AddField(LinkSystemFields.ID);
 				// The ids are joined straight into an IN list; the caller returns early when the
 				// list is empty, so "()" is never sent.
-				selectQueryBuilder.Where.AddTerm(LinkSystemFields.MasterId, OperationType.IsOneOf, $"({string.Join(", ", masterIds)})");
+				selectQueryBuilder.Where.AddTerm(LinkSystemFields.MasterID, OperationType.IsOneOf, $"({string.Join(", ", masterIds)})");
 				var linksids = selectQueryBuilder.Distinct().Get<List<int>>();
 				if (linksids.Count == 0)
 				{
@@ -152,7 +152,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			}
 			var selectQuery = SelectQueryBuilder.Create(SystemTables.ParameterGroups, Database);
 			selectQuery.AddField(ParameterGroups.Guid);
-			selectQuery.Where.AddTerm(ParameterGroups.MasterId, OperationType.Equal, masterGroup.Key.Id);
+			selectQuery.Where.AddTerm(ParameterGroups.MasterGroupID, OperationType.Equal, masterGroup.Key.Id);
 			selectQuery.Where.AddTerm(ParameterGroups.DetailId, OperationType.Equal, detailGroup.Key.Id);
 			selectQuery.Where.AddTerm(ParameterGroups.HierarchyType, OperationType.Equal, (int)ParameterGroupHierarchyType.Source);
 			selectQuery.Where.AddTerm(ParameterGroups.Guid, OperationType.NotEqual, selectQuery.Escape(Guids.NSI.DeliveryUnderdeterminedSTILink));

@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				// Rows whose master id is not in the subquery are removed, and errors are not
 				// thrown.
 				DeleteQueryBuilder.Create(usingInStructuresParameterGroup, Database)
-					.WithNotOneOfTerm(LinkSystemFields.MasterId, subQueryBuilder)
+					.WithNotOneOfTerm(LinkSystemFields.MasterID, subQueryBuilder)
 					.ExecuteNonQuery(throwException: false);
 			}
 
@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					.AddField(SystemFields.LinkId);
 
 				DeleteQueryBuilder.Create(categoriesParameterGroup, Database)
-					.WithNotOneOfTerm(LinkSystemFields.MasterId, subQueryBuilder)
+					.WithNotOneOfTerm(LinkSystemFields.MasterID, subQueryBuilder)
 					.ExecuteNonQuery(throwException: false);
 			}
 		}

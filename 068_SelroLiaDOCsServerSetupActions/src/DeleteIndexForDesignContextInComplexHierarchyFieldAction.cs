@@ -16,7 +16,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			ParameterGroupsGateway gateway = new ParameterGroupsGateway(Database, DefaultSession);
 			// Only target hierarchies that support design contexts are checked, and only when
 			// their table exists.
-			foreach (ParameterGroup complexHierarchy in gateway.GetParameterGroups(ParameterGroupType.Hierarchy, 0, false, true)
+			foreach (ParameterGroup complexHierarchy in gateway.GetParameterGroups(ParameterGroupType.HierarchyTable, 0, false, true)
 				.FindAll(g => g.HierarchyType == ParameterGroupHierarchyType.Target && g.SupportsDesignContexts))
 			{
 				if (TableExistCache.Instance.CheckTableExists(Database, complexHierarchy.TableName))

@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				var selectBuilder2 = SelectQueryBuilder.Create( SystemTables.ParameterGroups, Database );
 				selectBuilder2.AddField( ParameterGroups.Guid );
-				selectBuilder2.Where.AddOneOfTerm( ParameterGroups.Id, selectBuilder );
+				selectBuilder2.Where.AddOneOfTerm( ParameterGroups.PK, selectBuilder );
 
 				// If no group is found, this becomes Guid.Empty and the lookup below returns null,
 				// which ends the run.
@@ -70,7 +70,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				{
 					// Deactivation happens at most once: the in-memory status is flipped so later
 					// parameters skip this step.
-					if ( group.ActivityStatus == GroupActivityStatus.Active )
+					if ( group.ActivityStatus == GroupActivityStatus.Normal )
 					{
 						groupsGateway.SetReferenceActivityStatus( groupId, false );
 						group.ActivityStatus = GroupActivityStatus.Inactive;
@@ -83,7 +83,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			// Reactivation also runs when the group was already inactive before the run, because
 			// only Active skips it.
-			if ( group.ActivityStatus != GroupActivityStatus.Active )
+			if ( group.ActivityStatus != GroupActivityStatus.Normal )
 				groupsGateway.SetReferenceActivityStatus( groupId );
 		}
 

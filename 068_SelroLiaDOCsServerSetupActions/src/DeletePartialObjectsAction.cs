@@ -45,7 +45,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 var parameterTreeInfo = parameterGroupsGateway.GetParameterGroupTree(parameterGroup.Key.Id);
                 // Link groups are handled below as link tables of their master or slave, not as
                 // object tables.
-                foreach (var treeItemParameterGroup in parameterTreeInfo.FindAll(p => p.GroupType != ParameterGroupType.MasterSlave))
+                foreach (var treeItemParameterGroup in parameterTreeInfo.FindAll(p => p.GroupType != ParameterGroupType.Link))
                 {
                     if (!_cache.CheckTableExists(Database, treeItemParameterGroup.TableName))
                     {
@@ -67,22 +67,22 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
                     // Rows in link tables where this group is the master point to the partial
                     // object as slave.
-                    foreach (var parameterGroupForLinkWithMaster in parameterTreeInfo.FindAll(p => p.GroupType == ParameterGroupType.MasterSlave 
+                    foreach (var parameterGroupForLinkWithMaster in parameterTreeInfo.FindAll(p => p.GroupType == ParameterGroupType.Link 
                         && p.MasterGroupId == treeItemParameterGroup.Key.Id && p.LinkType != LinkType.MasterSlave))
                     {
                         var deleteLinkWithMaster = DeleteQueryBuilder.Create(parameterGroupForLinkWithMaster, Database)
-                            .WithOneOfTerm(LinkSystemFields.SlaveObjectId, partialObjectsJoins);
+                            .WithOneOfTerm(LinkSystemFields.SlaveID, partialObjectsJoins);
 
                         batch.AddQuery(deleteLinkWithMaster);
                     }
 
                     // Rows in link tables where this group is the slave point to the partial
                     // object as master.
-                    foreach (var parameterGroupForLinkWithSlave in parameterTreeInfo.FindAll(p => p.GroupType == ParameterGroupType.MasterSlave
+                    foreach (var parameterGroupForLinkWithSlave in parameterTreeInfo.FindAll(p => p.GroupType == ParameterGroupType.Link
                         && p.SlaveGroupId == treeItemParameterGroup.Key.Id && p.LinkType != LinkType.MasterSlave))
                     {
                         var deleteLinkWithSlave = DeleteQueryBuilder.Create(parameterGroupForLinkWithSlave, Database)
-                            .WithOneOfTerm(LinkSystemFields.MasterObjectId, partialObjectsJoins);
+                            .WithOneOfTerm(LinkSystemFields.MasterID, partialObjectsJoins);
 
                         batch.AddQuery(deleteLinkWithSlave);
                     }
@@ -95,11 +95,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
                     var directBlock = crossLinksBlock.AddBlock();
                     directBlock.AddTerm(CrossLinks.ParameterGroupId, OperationType.Equal, treeItemParameterGroup.Key.Id);
-                    directBlock.AddOneOfTerm(LinkSystemFields.SlaveObjectId, partialObjectsJoins);
+                    directBlock.AddOneOfTerm(LinkSystemFields.SlaveID, partialObjectsJoins);
 
                     var invertedBlock = crossLinksBlock.AddBlock();
                     invertedBlock.AddTerm(CrossLinks.InvertedParameterGroupId, OperationType.Equal, treeItemParameterGroup.Key.Id);
-                    invertedBlock.AddOneOfTerm(LinkSystemFields.MasterObjectId, partialObjectsJoins);
+                    invertedBlock.AddOneOfTerm(LinkSystemFields.MasterID, partialObjectsJoins);
 
                     batch.AddQuery(deleteCrossLinks);
 

@@ -58,7 +58,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             {
                 UpdateQueryBuilder.Create(SystemTables.ObjectParameterGroups, Database)
                     .SetFieldValue(ParameterGroups.StructureTypeSupport, "0")
-                    .WithOneOfTerm(ParameterGroups.ID, parameterGroupIdsToUpdate, LogicalOperatorType.And)
+                    .WithOneOfTerm(ParameterGroups.PK, parameterGroupIdsToUpdate, LogicalOperatorType.And)
                     .ExecuteNonQuery();
             }
         }

@@ -48,11 +48,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// All joins are inner, so a history row is copied only when its user, its host, a
 			// macro link and a macro all match.
 			selectBuilder.AddJoin(macroReferenceParameterGroup, "l", JoinType.Inner)
-				.On.AddTerm("l", LinkSystemFields.MasterId, OperationType.Equal, "h", SystemFields.Id);
+				.On.AddTerm("l", LinkSystemFields.MasterID, OperationType.Equal, "h", SystemFields.Id);
 
 			var linkParameterGroupTerm = selectBuilder.AddJoin(macrosParameterGroup, "m", JoinType.Inner)
 					.On.AddBlock(LogicalOperatorType.And, "", "");
-			linkParameterGroupTerm.AddTerm("l", LinkSystemFields.SlaveId, OperationType.Equal, "m", SystemFields.Id);
+			linkParameterGroupTerm.AddTerm("l", LinkSystemFields.SlaveID, OperationType.Equal, "m", SystemFields.Id);
 			// Only macros whose MainSystemFloatAttribute equals 1 are copied; the rest are dropped
 			// by this join condition.
 			linkParameterGroupTerm.AddTerm("m", SystemFields.MainSystemFloatAttribute, OperationType.Equal, "1");

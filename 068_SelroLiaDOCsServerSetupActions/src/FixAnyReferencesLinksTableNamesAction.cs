@@ -18,7 +18,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// Every AnyReferencesLinks group is updated in one statement. The value is an SQL
 			// expression, so each row gets its own ID: group 42 becomes NoTableRequired_42.
 			// Rerunning writes the same names.
-			var tableNameField = Database.SystemFunctions.CastToString(Database.Naming.GetFieldName(ParameterGroups.ID));
+			var tableNameField = Database.SystemFunctions.CastToString(Database.Naming.GetFieldName(ParameterGroups.PK));
 			var tableNameValue = Database.SystemFunctions.Concat(new[] { (string) Database.Escape("NoTableRequired_"), tableNameField });
 			var script = UpdateQueryBuilder.Create(SystemTables.ObjectParameterGroups, Database);
 			script.SetFieldValue(ParameterGroups.TableName, tableNameValue);

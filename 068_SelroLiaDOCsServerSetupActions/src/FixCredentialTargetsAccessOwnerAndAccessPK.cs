@@ -491,7 +491,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 .AddField( naming.GetFieldName( _aliasCredentialTargets, SystemFields.ObjectID ) )
                 .AddField( naming.GetFieldName( _aliasCredentialTargets, SystemFields.ID ) )
                 .AddField( naming.GetFieldName( _aliasCredentialTargets, SystemFields.ClassID ) )
-                .AddField( naming.GetFieldName( _aliasParameterGroups, ParameterGroups.ID ) )
+                .AddField( naming.GetFieldName( _aliasParameterGroups, ParameterGroups.PK ) )
                 .AddField( naming.GetFieldName( _aliasCrossLinks, CrossLinks.ObjectId2 ) )
                 .AddField( naming.GetFieldName( _aliasAccessGroups, AccessGroups.ID ) )
                 .AddField( naming.GetFieldName( _aliasParameterGroups, ParameterGroups.SupportOwner ) )

@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // ParGroupId matched no group.
             var parGroupsSubQuery = SelectQueryBuilder.Create(ExtParTables.ExtendedParameterRefLinks, _aliasExtParRefLinks, database)
                 .AddField(_aliasExtParRefLinks, ExtParFields.ExtendedParameterRefLinks.Id)
-                .WhenIsNull(_aliasParGroups, Fields.ParameterGroups.Id);
+                .WhenIsNull(_aliasParGroups, Fields.ParameterGroups.PK);
             // The match is on the group's Guid column, not its numeric id, because links store the
             // group GUID in ParGroupId.
             parGroupsSubQuery.AddJoin(DatabaseObjects.SystemTables.ParameterGroups, _aliasParGroups, JoinType.Inner).On

@@ -39,8 +39,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // Skips entries already of type 1 and those with base type 5 or 6, so the update below
             // never touches them.
             var tables = SelectQueryBuilder.Create(DatabaseObjects.SystemTables.ParameterGroups, database)
-                .AddFields(new []{Fields.ParameterGroups.Id, Fields.ParameterGroups.TableName})
-                .WithTerm(Fields.ParameterGroups.ParameterGroupType, "<>", 1)
+                .AddFields(new []{Fields.ParameterGroups.PK, Fields.ParameterGroups.TableName})
+                .WithTerm(Fields.ParameterGroups.Type, "<>", 1)
                 .WithNotOneOfTerm(Fields.ParameterGroups.BaseTypeId, new[] {5, 6})
                 .ExecuteDictionary<int, string>();
 
@@ -57,8 +57,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (notExistsTablesPk.Any())
             {
                 UpdateQueryBuilder.Create(DatabaseObjects.SystemTables.ParameterGroups, database)
-                    .WithOneOfTerm(Fields.ParameterGroups.Id, notExistsTablesPk)
-                    .SetFieldValue(Fields.ParameterGroups.ParameterGroupType, 1, ParameterTypeId.Int)
+                    .WithOneOfTerm(Fields.ParameterGroups.PK, notExistsTablesPk)
+                    .SetFieldValue(Fields.ParameterGroups.Type, 1, ParameterTypeId.Int)
                     .ExecuteNonQuery();
             }
         }

@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			var referenceCatalogGateway = new ReferenceCatalogGateway(Database, DefaultSession);
 
-			var referenceId = referenceCatalogGateway.GetRecordId(SystemTables.ParameterGroups, ParameterGroups.Id, ParameterGroups.Guid, _referenceGuid);
+			var referenceId = referenceCatalogGateway.GetRecordId(SystemTables.ParameterGroups, ParameterGroups.PK, ParameterGroups.Guid, _referenceGuid);
 
 			// A reference absent from this database is not an error; the action does nothing.
 			if (referenceId <= 0)

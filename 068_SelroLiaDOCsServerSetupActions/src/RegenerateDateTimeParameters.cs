@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			{
 				(int)ParameterTypeId.DateTime,
 				(int)ParameterTypeId.YearMonth,
-				(int)ParameterTypeId.TimeDate
+				(int)ParameterTypeId.DateTime
 			};
 
 			var selectQuery = SelectQueryBuilder.Create(SystemTables.Parameters, Database)
@@ -106,7 +106,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				// Each active master is deactivated once; collected IDs are reactivated after all
 				// groups, which regenerates their views.
-				if (master != null && !masterGroupsId.Contains(master.Key.Id) && master.ActivityStatus == GroupActivityStatus.Active)
+				if (master != null && !masterGroupsId.Contains(master.Key.Id) && master.ActivityStatus == GroupActivityStatus.Normal)
 				{
 					groupsGateway.SetReferenceActivityStatus(master.Key.Id, false, null);
 					masterGroupsId.Add(master.Key.Id);

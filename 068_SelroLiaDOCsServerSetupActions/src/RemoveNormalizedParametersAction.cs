@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             // Only groups with at least one parameter that can be normalized are taken. Union
             // removes an ID that appears in more than one group type.
-            var groupIds = gateway.GetParameterGroups(ParameterGroupType.Document, 0, true, true)
+            var groupIds = gateway.GetParameterGroups(ParameterGroupType.Reference, 0, true, true)
                 .Where(x => x.Parameters?.Any() == true && x.Parameters.Exists(parameter => parameter.CanBeNormalized)).Select(x => x.Key.Id)
                 .Union(gateway.GetParameterGroups(ParameterGroupType.File, 0, true, true)
                         .Where(x => x.Parameters?.Any() == true && x.Parameters.Exists(parameter => parameter.CanBeNormalized)).Select(x => x.Key.Id)

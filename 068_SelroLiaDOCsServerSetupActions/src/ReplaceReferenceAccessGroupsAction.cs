@@ -112,7 +112,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// The inner join ties ObjectID to the parameter group row and keeps only rows of the
 			// given reference.
 			var joinTerms = query.AddJoin(SystemTables.ParameterGroups, secondTableAlias, JoinType.Inner).On;
-			joinTerms.AddTerm(naming.GetFieldName(tableAlias, xAccessRights.ObjectID), OperationType.Equal, naming.GetFieldName(secondTableAlias, ParameterGroups.Id));
+			joinTerms.AddTerm(naming.GetFieldName(tableAlias, xAccessRights.ObjectID), OperationType.Equal, naming.GetFieldName(secondTableAlias, ParameterGroups.PK));
 			joinTerms.AddTerm(naming.GetFieldName(secondTableAlias, ParameterGroups.Guid), OperationType.Equal, database.Escape(_referenceGUID));
 
 			return query.ExecuteListTuple<int, int>();

@@ -98,13 +98,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			classesSelectQuery.AddJoin(SystemTables.ParameterGroups, "linkedClassGroup", JoinType.LeftOuterJoin, false).On
 				.AddTerm(
 					"linkedClassGroup",
-					ParameterGroups.Id,
+					ParameterGroups.PK,
 					"=",
 					"linkedClass",
 					Classes.DataTableId
 				);
 
-			classesSelectQuery.AddField("linkedClassGroup", ParameterGroups.Id);
+			classesSelectQuery.AddField("linkedClassGroup", ParameterGroups.PK);
 			classesSelectQuery.AddField("linkedClassGroup", ParameterGroups.TableName);
 
 			classesSelectQuery.Where.AddTerm(
@@ -238,8 +238,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// column is compared with the MainGroup column.
 			var query = UpdateQueryBuilder.Create(SystemTables.ParameterGroups, Database)
 				.SetFieldValue(ParameterGroups.SwappedLinks, 3)
-				.WithTerm(Database.Naming.GetFieldName(ParameterGroups.Id), "=", Database.Naming.GetFieldName(ParameterGroups.MainGroup))
-				.WithTerm(ParameterGroups.GroupType, "=", (int)ParameterGroupType.Relation);
+				.WithTerm(Database.Naming.GetFieldName(ParameterGroups.PK), "=", Database.Naming.GetFieldName(ParameterGroups.MainGroup))
+				.WithTerm(ParameterGroups.Type, "=", (int)ParameterGroupType.Link);
 
 			query.QueryName = nameof(TurnOnSwappedLinksAction);
 			using (new DatabaseSession(Database))
@@ -368,7 +368,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			var gateway = new ParameterGroupsGateway(Database, DefaultSession);
 			var relationGroups = gateway.GetParameterGroups(
-				ParameterGroupType.Relation, 
+				ParameterGroupType.Link, 
 				0,
 				false,
 				true

@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// run changes nothing.
 			var references = gateway
 				.GetParameterGroups(ParameterGroupType.Reference, 0, true, false)
-				.Where(x => x.ActivityStatus == GroupActivityStatus.Active && !TableColumnsExistCache.Instance.CheckColumnExists(Database, x.TableName, SystemFields.CredentialsId))
+				.Where(x => x.ActivityStatus == GroupActivityStatus.Normal && !TableColumnsExistCache.Instance.CheckColumnExists(Database, x.TableName, SystemFields.CredentialsId))
 				.ToList();
 
 			foreach (var reference in references)

@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			using (DbDataReader reader = FluentApiWithTerm
 				.WithTerm(SelectQueryBuilderAddFieldExtension.AddField(SelectQueryBuilderAddFieldExtension
 							.AddField(SelectQueryBuilder.Create(SystemTables.ParameterGroups, database),
-								ParameterGroups.ParameterGroupID), ParameterGroups.TableName), ParameterGroups.SupportsStages, "=", database.Escape(true))
+								ParameterGroups.PK), ParameterGroups.TableName), ParameterGroups.SupportsStages, "=", database.Escape(true))
 				.WithTerm(ParameterGroups.HierarchyType, "=", database.Escape(ParameterGroupHierarchyType.Hierarchy)).ExecuteReader())
 			{
 				while (reader.Read())

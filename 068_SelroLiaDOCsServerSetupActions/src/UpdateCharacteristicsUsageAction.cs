@@ -64,17 +64,17 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // Kind 5 groups with a table name that are slaved to the characteristic objects group.
             SelectQueryBuilder selectQueryBuilder01 = SelectQueryBuilder
                 .Create( SystemTables.ServiceParameterGroups, this.Database )
-                .AddFields( ParameterGroups.Id, ParameterGroups.TableName )
+                .AddFields( ParameterGroups.PK, ParameterGroups.TableName )
                 .AddField( "MasterTableName" )
                 .WithTerm( ParameterGroups.KindId, OperationType.Equal, 5 )
                 .WithTerm( ParameterGroups.TableName, OperationType.NotEqual, Database.ValuesManager.EmptyStringValue )
-                .WithTerm( ParameterGroups.SlavePK, OperationType.Equal, charClassGroup.Key.Id );
+                .WithTerm( ParameterGroups.SlaveGroupID, OperationType.Equal, charClassGroup.Key.Id );
 
             // Candidate master groups, of kind 1 or 3. The aliases let the outer query match
             // MasterPK and read MasterTableName.
             SelectQueryBuilder selectQueryBuilder02 = SelectQueryBuilder
                 .Create( SystemTables.ServiceParameterGroups, this.Database )
-                .AddField( string.Empty, ParameterGroups.Id, "MasterPK" )
+                .AddField( string.Empty, ParameterGroups.PK, "MasterPK" )
                 .AddField( string.Empty, ParameterGroups.TableName, "MasterTableName" )
                 .WithOneOfTerm( ParameterGroups.KindId, new int[] { 1, 3 } );
 
@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             DatabaseNaming naming = Database.Naming;
             // An inner join, so a link group whose master is not of kind 1 or 3 is dropped.
             selectQueryBuilder01.AddJoinQuery( selectQueryBuilder02, charGroupsJoin, JoinType.InnerJoin )
-                .On.AddTerm( naming.GetFieldName( "MasterPK" ), OperationType.Equal, naming.GetFieldName( ParameterGroups.MasterPK ) );
+                .On.AddTerm( naming.GetFieldName( "MasterPK" ), OperationType.Equal, naming.GetFieldName( ParameterGroups.MasterGroupID ) );
 
             // Column order follows the fields added above: Id, TableName, then MasterTableName.
             using( DbDataReader dataReader = selectQueryBuilder01.ExecuteReader() )

@@ -86,15 +86,15 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // Each selected resource id becomes the master id and the constant category id becomes
             // the slave id of a new link row.
             selectQueryBuilder
-                .AddField(tableName, SystemFields.Id, Field<LinkSystemFields>(LinkSystemFields.MasterId))
-                .AddValueField(planningCategoriesId, Field<LinkSystemFields>(LinkSystemFields.SlaveId), true)
+                .AddField(tableName, SystemFields.Id, Field<LinkSystemFields>(LinkSystemFields.MasterID))
+                .AddValueField(planningCategoriesId, Field<LinkSystemFields>(LinkSystemFields.SlaveID), true)
                 .WithTerm(parameter, OperationType.Equal, Database.Escape(masterIsActual));
 
             // Running the step again inserts the same links again, as the select does not exclude
             // existing links.
             return InsertSelectQueryBuilder.Create(linkGroup, selectQueryBuilder, Database)
-                .AddInsertField(Field<LinkSystemFields>(LinkSystemFields.MasterId))
-                .AddInsertField(Field<LinkSystemFields>(LinkSystemFields.SlaveId));
+                .AddInsertField(Field<LinkSystemFields>(LinkSystemFields.MasterID))
+                .AddInsertField(Field<LinkSystemFields>(LinkSystemFields.SlaveID));
         }
 
         public override bool Visible => false;

@@ -119,7 +119,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Maintenance
 
 					// The update has no filter here, so every existing row gets its key computed
 					// from its own Version, Row and Column.
-					updateQueryBuilder.SetFieldValue(updateQueryBuilder.Field(_objectKeyFieldName), objectKeyCalcValue, ParameterTypeId.Numeric);
+					updateQueryBuilder.SetFieldValue(updateQueryBuilder.Field(_objectKeyFieldName), objectKeyCalcValue, ParameterTypeId.Decimal);
 					batch.AddQuery(updateQueryBuilder);
 
 					// Добавляем BIU триггер на изменение таблицы
