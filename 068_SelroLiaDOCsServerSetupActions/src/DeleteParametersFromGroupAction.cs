@@ -73,7 +73,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					if ( group.ActivityStatus == GroupActivityStatus.Normal )
 					{
 						groupsGateway.SetReferenceActivityStatus( groupId, false );
-						group.ActivityStatus = GroupActivityStatus.Inactive;
+						group.ActivityStatus = GroupActivityStatus.NeedRegenerate;
 					}
 
 					// Parameter GUIDs not found in the group are ignored.
