@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.Common
 			return new StringBuilder(capacity);
 		}
 
-		public static string GetString(StringBuilder builder)
+		public static string GetString(this StringBuilder builder)
 		{
 			string result = builder.ToString();
 			if (builder.Capacity <= MaxCachedCapacity)

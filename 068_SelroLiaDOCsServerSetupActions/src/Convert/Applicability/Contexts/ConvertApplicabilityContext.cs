@@ -91,19 +91,19 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Contexts
             GuidKey baseApplicabilityClassGuidKey = classesKeysList.FirstOrDefault( k => k.Guid == Classes.BaseApplicabilityType );
             // Each missing class throws at once, so the error names only the first missing one.
             if ( baseApplicabilityClassGuidKey == null )
-                throw Fault.Build( FaultType.CLASSIFIER, $"Class = {Classes.BaseApplicabilityType}" );
+                throw Fault.Build( FaultType.ObjectNotFound, $"Class = {Classes.BaseApplicabilityType}" );
 
             GuidKey changedApplicabilityClassGuidKey = classesKeysList.FirstOrDefault( k => k.Guid == Classes.ChangedApplicabilityType );
             if ( changedApplicabilityClassGuidKey == null )
-                throw Fault.Build( FaultType.CLASSIFIER, $"Class = {Classes.ChangedApplicabilityType}" );
+                throw Fault.Build( FaultType.ObjectNotFound, $"Class = {Classes.ChangedApplicabilityType}" );
 
             GuidKey applicabilityRecordClassGuidKey = classesKeysList.FirstOrDefault( k => k.Guid == Classes.ApplicabilityRecordsType );
             if ( applicabilityRecordClassGuidKey == null )
-                throw Fault.Build( FaultType.CLASSIFIER, $"Class = {Classes.ApplicabilityRecordsType}" );
+                throw Fault.Build( FaultType.ObjectNotFound, $"Class = {Classes.ApplicabilityRecordsType}" );
 
             GuidKey optionRecordClassGuidKey = classesKeysList.FirstOrDefault( k => k.Guid == Classes.OptionRecordsType );
             if ( optionRecordClassGuidKey == null )
-                throw Fault.Build( FaultType.CLASSIFIER, $"Class = {Classes.OptionRecordsType}" );
+                throw Fault.Build( FaultType.ObjectNotFound, $"Class = {Classes.OptionRecordsType}" );
 
             // Ids are assigned only after all four checks pass, so a failed lookup leaves none of
             // them set.
@@ -123,7 +123,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Contexts
             // true for every flag.
             var structureVariantGroup = parameterGroupsGateway.GetParameterGroup( SystemParameterGroups.StructureVariants, false );
             if ( structureVariantGroup == null )
-                throw Fault.Build( FaultType.ENTITY_NOT_FOUND, $"parameterGroup = {SystemParameterGroups.StructureVariants}" );
+                throw Fault.Build( FaultType.ParameterGroupNotFound, $"parameterGroup = {SystemParameterGroups.StructureVariants}" );
 
             // Finds the key of the structure variant whose name equals the fixed GUID; the GUID is
             // escaped through the database values manager before it goes into the term.
@@ -134,7 +134,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Contexts
 
             // ExecuteInt yielding 0 is taken as "no such row", so 0 is never kept as a valid id.
             if ( BaseStructureVariantId == 0 )
-                throw Fault.Build( FaultType.CLASSIFIER, $"object = {Objects.BaseStructureVariantId}" );
+                throw Fault.Build( FaultType.ObjectNotFound, $"object = {Objects.BaseStructureVariantId}" );
         }
 
         private void LoadParameterGroups(ParameterGroupsGateway parameterGroupsGateway)
@@ -143,27 +143,27 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Contexts
             // loaded.
             ProductsClassifierGroup = parameterGroupsGateway.GetParameterGroup( SystemParameterGroups.ProductsClassifier, true, true, true, true );
             if ( ProductsClassifierGroup == null )
-                throw Fault.Build( FaultType.ENTITY_NOT_FOUND, $"guid = {SystemParameterGroups.ProductsClassifier}" );
+                throw Fault.Build( FaultType.ParameterGroupNotFound, $"guid = {SystemParameterGroups.ProductsClassifier}" );
 
             ProductOptionValuesGroup = parameterGroupsGateway.GetParameterGroup( SystemParameterGroups.ProductOptionValues, true, true, true, true );
             if ( ProductOptionValuesGroup == null )
-                throw Fault.Build( FaultType.ENTITY_NOT_FOUND, $"guid = {SystemParameterGroups.ProductOptionValues}" );
+                throw Fault.Build( FaultType.ParameterGroupNotFound, $"guid = {SystemParameterGroups.ProductOptionValues}" );
 
             ProductOptionsGroup = parameterGroupsGateway.GetParameterGroup( SystemParameterGroups.ProductOptions, true, true, true, true );
             if ( ProductOptionsGroup == null )
-                throw Fault.Build( FaultType.ENTITY_NOT_FOUND, $"guid = {SystemParameterGroups.ProductOptions}" );
+                throw Fault.Build( FaultType.ParameterGroupNotFound, $"guid = {SystemParameterGroups.ProductOptions}" );
 
             ProductOptionValuesToOptionLink = parameterGroupsGateway.GetParameterGroup( SystemParameterGroups.ProductOptionValuesToOptionLink, true, true, true, true );
             if ( ProductOptionValuesToOptionLink == null )
-                throw Fault.Build( FaultType.ENTITY_NOT_FOUND, $"guid = {SystemParameterGroups.ProductOptionValuesToOptionLink}" );
+                throw Fault.Build( FaultType.ParameterGroupNotFound, $"guid = {SystemParameterGroups.ProductOptionValuesToOptionLink}" );
 
             ApplicabilityRecordsGroup = parameterGroupsGateway.GetParameterGroup( SystemParameterGroups.ApplicabilityRecords, true, true, true, true );
             if ( ApplicabilityRecordsGroup == null )
-                throw Fault.Build( FaultType.ENTITY_NOT_FOUND, $"guid = {SystemParameterGroups.ApplicabilityRecords}" );
+                throw Fault.Build( FaultType.ParameterGroupNotFound, $"guid = {SystemParameterGroups.ApplicabilityRecords}" );
 
             OptionRecordsGroup = parameterGroupsGateway.GetParameterGroup( SystemParameterGroups.OptionRecords, true, true, true, true );
             if ( OptionRecordsGroup == null )
-                throw Fault.Build( FaultType.ENTITY_NOT_FOUND, $"guid = {SystemParameterGroups.OptionRecords}" );
+                throw Fault.Build( FaultType.ParameterGroupNotFound, $"guid = {SystemParameterGroups.OptionRecords}" );
         }
 
         /// <summary>
@@ -183,19 +183,19 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Contexts
 
             GuidKey projectClassGuidKey = classesKeysList.FirstOrDefault( c => c.Guid == Classes.ProjectClassId );
             if ( projectClassGuidKey == null )
-                throw Fault.Build( FaultType.CLASSIFIER, $"Class = {Classes.ProjectClassId}" );
+                throw Fault.Build( FaultType.ObjectNotFound, $"Class = {Classes.ProjectClassId}" );
 
             GuidKey productClassGuidKey = classesKeysList.FirstOrDefault( c => c.Guid == Classes.ProductClassId );
             if ( productClassGuidKey == null )
-                throw Fault.Build( FaultType.CLASSIFIER, $"Class = {Classes.ProductClassId}" );
+                throw Fault.Build( FaultType.ObjectNotFound, $"Class = {Classes.ProductClassId}" );
 
             GuidKey configurationClassGuidKey = classesKeysList.FirstOrDefault( c => c.Guid == Classes.ConfigurationClassId );
             if ( configurationClassGuidKey == null )
-                throw Fault.Build( FaultType.CLASSIFIER, $"Class = {Classes.ConfigurationClassId}" );
+                throw Fault.Build( FaultType.ObjectNotFound, $"Class = {Classes.ConfigurationClassId}" );
 
             GuidKey modificationClassGuidKey = classesKeysList.FirstOrDefault( c => c.Guid == Classes.ModificationClassId );
             if ( modificationClassGuidKey == null )
-                throw Fault.Build( FaultType.CLASSIFIER, $"Class = {Classes.ModificationClassId}" );
+                throw Fault.Build( FaultType.ObjectNotFound, $"Class = {Classes.ModificationClassId}" );
 
             return new ProductClassesContext(
                 projectClassGuidKey.Id,

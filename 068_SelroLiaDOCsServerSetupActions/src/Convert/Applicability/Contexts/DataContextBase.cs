@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Contexts
 
             // The message lists every missing GUID, e.g. "guids = {a} {b}"; the ?? "" keeps the
             // message non-null.
-            throw Fault.Build( FaultType.ARGUMENT_IS_NULL, CacheStringBuilder.GetString(stringBuilder) ?? "" );
+            throw Fault.Build( FaultType.ParameterNotFound, CacheStringBuilder.GetString(stringBuilder) ?? "" );
         }
     }
 }

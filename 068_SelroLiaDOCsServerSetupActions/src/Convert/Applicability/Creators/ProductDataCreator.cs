@@ -7,6 +7,7 @@ using SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.DataObjects;
 using SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Helpers;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using Database = SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Data.Search;
 using System.Data.Common;
 using SelroLia.DOCs.Common.Extensions;
@@ -224,8 +225,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Creators
                 .AddField(SystemFields.DeletionMark)
                 .AddField(denotationParameter)
                 .WithTerm(SystemFields.SubType, OperationType.Equal, 0, Database.Terms.LogicalOperatorType.And)
-                .WithTerm(SystemFields.DeletionMark, OperationType.Equal, 0, Database.Terms.LogicalOperatorType.And)
-                .Query;
+                .WithTerm(SystemFields.DeletionMark, OperationType.Equal, 0, Database.Terms.LogicalOperatorType.And);
 
             using DbDataReader reader = query.ExecuteReader();
             // Columns are read by position, so their order must match the AddField calls above.

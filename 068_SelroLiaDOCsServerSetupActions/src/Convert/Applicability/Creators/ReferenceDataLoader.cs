@@ -7,6 +7,8 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using Database = SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database.Select;
 
 namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Creators
 {
@@ -108,7 +110,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Creators
                 SystemFields valuesParameterKey = SystemFields.ObjectID;
 
                 // Однодельные справочники могут быть иерархическими
-                if (group.HierarchyType == ParameterGroupHierarchyType.MultiLevel)
+                if (group.HierarchyType == ParameterGroupHierarchyType.Complex)
                 {
                     ParameterGroup hierarchyGroup = gat.GetHierarchyGroup(referenceId, true);
                     // Without a hierarchy group the reference is skipped before any group type is
@@ -137,7 +139,6 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Creators
                         SystemFields.ObjectGuid,
                         data.Value,
                         Database.Terms.LogicalOperatorType.And)
-                    .Query
                     .ExecuteDictionary<Guid, int>();
 
                 // A reference with no matching objects gets a group type but no reference id, so

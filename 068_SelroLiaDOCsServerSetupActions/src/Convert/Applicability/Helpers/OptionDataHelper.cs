@@ -184,8 +184,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Helpers
 				.WithTerm(values, SystemFields.IsHidden, OperationType.Equal.GetOperation(), 0)
 				.WithTerm(values, SystemFields.State, OperationType.Equal.GetOperation(), 0);
 
-			queryBuilder.AddJoin(context.ProductOptionValuesToOptionLink, link).On.AddTermEquals(values, SystemFields.ObjectId, link, LinkSystemFields.PrimaryObjectId);
-			queryBuilder.AddJoin(context.ProductOptionsGroup, options).On.AddTermEquals(link, LinkSystemFields.ForeignObjectId, options, SystemFields.ObjectId);
+			queryBuilder.AddJoin(context.ProductOptionValuesToOptionLink, link).On.AddTermEquals(values, SystemFields.ObjectId, link, LinkSystemFields.MasterID);
+			queryBuilder.AddJoin(context.ProductOptionsGroup, options).On.AddTermEquals(link, LinkSystemFields.SlaveID, options, SystemFields.ObjectId);
 
 			using (var r = queryBuilder.ExecuteReader())
 			{

@@ -170,7 +170,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Helpers.Option
         private static string GetLogicalOperationString(string logicalOperator)
         {
             // Operator words come from localized resources and are padded with spaces.
-            return logicalOperator == "And" ? " " + Strings.Texts.AndText + " " : $" {Strings.Texts.OrText} ";
+            return logicalOperator == "And" ? " " + ServerResources.Strings.Texts.AndText + " " : $" {ServerResources.Strings.Texts.OrText} ";
         }
 
         private static void AppendTermString(OptionTerm optionTerm, StringBuilder builder, Dictionary<Guid, (string Value, string OptionName)> optionValuesDictionary)
@@ -211,11 +211,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Helpers.Option
             {
                 if (inverse)
                 {
-                    builder.Append(grouping.Key + " " + Strings.Texts.IsNotOneOf + " ");
+                    builder.Append(grouping.Key + " " + ServerResources.Strings.Texts.IsNotOneOf + " ");
                 }
                 else
                 {
-                    builder.Append(grouping.Key + " " + Strings.Texts.IsOneOf + " ");
+                    builder.Append(grouping.Key + " " + ServerResources.Strings.Texts.IsOneOf + " ");
                 }
 
                 builder.Append("'");
