@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
     /// </summary>
     class ConvertApplicabilityAction : SetupAction
     {
-        public override string ActionComment => Resources.Strings.Texts.ConvertApplicabilityActionText;
+        public override string ActionComment => ServerResources.Strings.Texts.ConvertApplicabilityActionText;
 
         protected override void Run(DatabaseSession session)
         {

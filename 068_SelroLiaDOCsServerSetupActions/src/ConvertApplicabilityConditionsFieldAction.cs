@@ -18,6 +18,7 @@ using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.ServerResources.Strings;
+using PrimaryKey = SelroLia.DOCs.Data.PrimaryKey;
 using SelroLia.DOCs.ServerSetup.Actions.Log;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
@@ -81,7 +82,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         {
             // Link hierarchies keep their fields in the hierarchy group table, so work switches to
             // it.
-            if (group.HierarchyType == ParameterGroupHierarchyType.Links)
+            if (group.HierarchyType == ParameterGroupHierarchyType.Complex)
             {
                 group = parameterGroupsGateway.GetHierarchyGroup(group.Key.Id, false);
             }
@@ -155,7 +156,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         {
             // Drops dependent objects first, except on Postgres, then the column itself.
             string fieldName = session.Database.Naming.GetFieldName(applicabilityField);
-            var storedProcedure = new StoredProcedureBuilder(StoredProcedures.DropColumnObjects, Database);
+            var storedProcedure = new StoredProcedureBuilder(DatabaseObjects.StoredProcedures.DropColumnObjects, Database);
             storedProcedure.SetParameters(new[]
             {
                 storedProcedure.Escape(group.TableName),

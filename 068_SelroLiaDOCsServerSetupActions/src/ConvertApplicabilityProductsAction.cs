@@ -70,7 +70,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             // Results are keyed by product id, so every row sharing an id gets one update.
             // Duplicate ids collapse into a single dictionary entry.
-            foreach (KeyValuePair<int, Guid> pair in queryBuilderForApplicabilityTable.ExecuteDictionary<int, Guid>(LogicalOperatorType.And, 1, true, false))
+            foreach (KeyValuePair<int, Guid> pair in queryBuilderForApplicabilityTable.ExecuteDictionary<int, Guid>(0, 1, true, false))
             {
                 UpdateQueryBuilder queryBuilder = UpdateQueryBuilder.Create(_applicabilityReferenceGroup, Database);
                 queryBuilder
@@ -92,7 +92,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             queryBuilderForApplicabilityTable.AddJoin(_productsReferenceGroup, _productsAlias, JoinType.LeftOuter).On
                 .AddTerm(_applicabilityAlias, _endProductIdFieldName, OperationType.Equal, _productsAlias, SystemFields.Id);
 
-            foreach (KeyValuePair<int, Guid> pair in queryBuilderForApplicabilityTable.ExecuteDictionary<int, Guid>(LogicalOperatorType.And, 1, true, false))
+            foreach (KeyValuePair<int, Guid> pair in queryBuilderForApplicabilityTable.ExecuteDictionary<int, Guid>(0, 1, true, false))
             {
                 UpdateQueryBuilder queryBuilder = UpdateQueryBuilder.Create(_applicabilityReferenceGroup, Database);
                 queryBuilder

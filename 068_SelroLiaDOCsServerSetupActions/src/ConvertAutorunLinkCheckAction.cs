@@ -91,8 +91,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             string classAlias = AliasBuilder.BuildForEnumTable(SystemTables.Classes);
             var classExistQuery = SelectQueryBuilder.Create(SystemTables.Classes, classAlias, Database)
                 .AddValueField(1)
-                .WithTerm(classAlias, Classes.Id, OperationType.Equal, mainReferenceAlias, SystemFields.Guid)
-                .WithTerm(classAlias, Classes.ClassGuid, OperationType.Equal, mainQuery.Escape(classGuid));
+                .WithTerm(classAlias, Classes.PK, OperationType.Equal, mainReferenceAlias, SystemFields.Guid)
+                .WithTerm(classAlias, Classes.Guid, OperationType.Equal, mainQuery.Escape(classGuid));
 
             mainQuery.Where.AddOneOfExistsTerm(classExistQuery);
             return mainQuery;

@@ -171,7 +171,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 complexHierarchyReferenceGateway.GetLinks(
                    nomenclatureIds,
                    ComplexHierarchyReferenceGateway
-                      .LinksRelation.ObjectToChild).TakeList();
+                      .LinksRelation.Parents).TakeList();
             var nomenclatureObjectsById =
                 new Dictionary<int, NomenclatureObject>(nomenclatureObjects.Count);
             foreach (var link in links)
@@ -243,7 +243,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 nomenclatureDataLoadSettings = new DataLoadSettings(
                     loadParameterGroups)
                 {
-                    SearchTerms = new TermGroup(TermGroupItemType.And)
+                    SearchTerms = new TermGroup(TermGroupItemType.Default)
                     {
                         Items = new List<TermGroupItem> {
                             new SearchTerm
@@ -323,11 +323,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             }
             complexHierarchyReferenceGateway.SaveLinks(
                 links,
-                needApprove: false,
-                needHistoryMessage: true,
                 importContext: null,
-                linksExportedIds: null,
-                referenceDataCache: null);
+                dataCache: null);
         }
 
         public override bool Visible { get { return false; } }

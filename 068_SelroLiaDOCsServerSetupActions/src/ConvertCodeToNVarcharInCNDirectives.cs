@@ -42,9 +42,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var naming = session.Database.Naming;
 
             var parametersQueryBuilder = SelectQueryBuilder.Create(naming.GetTableName("Parameters"), Database);
-            parametersQueryBuilder.AddField(naming.GetFieldName(Parameters.ParameterTypeId));
-            parametersQueryBuilder.Where.AddTerm(naming.GetFieldName(Parameters.ParameterGroupId), OperationType.Equal, group.Key.Id);
-            parametersQueryBuilder.Where.AddTerm(naming.GetFieldName(Parameters.TableFieldName), OperationType.Equal, parametersQueryBuilder.Escape(_parameterCodeName));
+            parametersQueryBuilder.AddField(naming.GetFieldName(Parameters.Type));
+            parametersQueryBuilder.Where.AddTerm(naming.GetFieldName(Parameters.GroupID), OperationType.Equal, group.Key.Id);
+            parametersQueryBuilder.Where.AddTerm(naming.GetFieldName(Parameters.FieldName), OperationType.Equal, parametersQueryBuilder.Escape(_parameterCodeName));
 
             // The step runs only while Parameters still records Code as Integer. Once the metadata
             // is set to String at the end, later runs skip everything.
@@ -78,10 +78,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 // The metadata must agree with the new column: type String and size 255, as in the
                 // alter above.
                 var upDateParametersQueryBuilder = UpdateQueryBuilder.Create(naming.GetTableName("Parameters"), Database);
-                upDateParametersQueryBuilder.SetFieldValue(naming.GetFieldName(Parameters.ParameterTypeId), ((int)ParameterTypeId.NVarChar));
-                upDateParametersQueryBuilder.SetFieldValue(naming.GetFieldName(Parameters.ColumnSize), 255);
-                upDateParametersQueryBuilder.Where.AddTerm(naming.GetFieldName(Parameters.ParameterGroupId), OperationType.Equal, group.Key.Id);
-                upDateParametersQueryBuilder.Where.AddTerm(naming.GetFieldName(Parameters.TableFieldName), OperationType.Equal, upDateParametersQueryBuilder.Escape(_parameterCodeName));
+                upDateParametersQueryBuilder.SetFieldValue(naming.GetFieldName(Parameters.Type), ((int)ParameterTypeId.NVarChar));
+                upDateParametersQueryBuilder.SetFieldValue(naming.GetFieldName(Parameters.Length), 255);
+                upDateParametersQueryBuilder.Where.AddTerm(naming.GetFieldName(Parameters.GroupID), OperationType.Equal, group.Key.Id);
+                upDateParametersQueryBuilder.Where.AddTerm(naming.GetFieldName(Parameters.FieldName), OperationType.Equal, upDateParametersQueryBuilder.Escape(_parameterCodeName));
 
                 upDateParametersQueryBuilder.ExecuteNonQuery();
             }

@@ -141,7 +141,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 		private void DropField(string tableName, string fieldName)
 		{
-			StoredProcedureBuilder dropColumnObjects = new StoredProcedureBuilder(StoredProcedures.DropColumnObjects, Database);
+			StoredProcedureBuilder dropColumnObjects = new StoredProcedureBuilder(DatabaseObjects.StoredProcedures.DropColumnObjects, Database);
 			dropColumnObjects.SetParameters(dropColumnObjects.Escape(tableName), dropColumnObjects.Escape(fieldName));
 			// Column-dependent objects are removed first, except on PostgreSQL, where the
 			// procedure is not run.

@@ -18,7 +18,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		protected override void Run(DatabaseSession session)
 		{
 			ParameterGroupCollection parameterGroupTree = new ParameterGroupsGateway(Database, DefaultSession)
-				.GetParameterGroupTree(new GuidKey(0, Keys.ProjectManagementReference), LoadChildParameterGroupsMode.ForceLoadFromDataBase, true, true);
+				.GetParameterGroupTree(new GuidKey(0, Keys.ProjectManagementReference), LoadChildParameterGroupsMode.All, true, true);
 			// The parameter tree is missing or empty on databases without project management, so
 			// there is nothing to convert.
 			if (parameterGroupTree == null || !parameterGroupTree.Any())
@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// escaped 0.
 			string falseString = Database.DatabaseServer == DatabaseServerType.PostgreSql ? "false" : (string)updateQuery.Escape(0);
 
-			BoolCaseField boolCase = CaseFieldBuilder.BuildBoolCaseTemplate(updateQuery);
+			BoolCaseField boolCase = CaseFieldBuilder.BuildBoolCaseTemplate(updateQuery, null, BoolCaseFieldUsedType.Boolean);
 			// The case yields true only where HideFigure is false, so the new flag becomes the
 			// inverse of the old setting for every row, since the update has no filter.
 			boolCase.Terms.AddTerm(updateQuery.Field("HideFigure"), "=", falseString);

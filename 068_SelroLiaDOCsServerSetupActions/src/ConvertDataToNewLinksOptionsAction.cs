@@ -649,7 +649,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			// The join to product options is inner when their fields are loaded and left
 			// otherwise. With a left join, column 6 can be NULL, and GetInt32 would fail on it.
-			Join linkTableJoin = query.AddJoin(context.ProductOptionsReference, productOptionTable, loadProductOptionData ? JoinType.Inner : JoinType.Left);
+			Join linkTableJoin = query.AddJoin(context.ProductOptionsReference, productOptionTable, loadProductOptionData ? JoinType.Inner : JoinType.LeftOuter);
 
 			linkTableJoin.On
 				.AddTerm(sourceProductLinkTable, LinkSystemFields.SlaveID, OperationType.Equal, productOptionTable, SystemFields.Id);
@@ -1119,18 +1119,18 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				// Left joins keep product values that have no project value yet. Their projValId
 				// reads as 0 and is left out of the map.
-				query.AddJoin(context.ProjectOptionValueToProductOptionValueLink, projectToProductValueTable, JoinType.Left)
+				query.AddJoin(context.ProjectOptionValueToProductOptionValueLink, projectToProductValueTable, JoinType.LeftOuter)
 					.On
 					.AddTermEquals(valueLinkTable, LinkSystemFields.SlaveID, projectToProductValueTable, LinkSystemFields.SlaveID);
 
-				Join projectValueToProjJoin = query.AddJoin(context.ProjectOptionValuesProjectOptionsLink, projectValueToProjTable, JoinType.Left);
+				Join projectValueToProjJoin = query.AddJoin(context.ProjectOptionValuesProjectOptionsLink, projectValueToProjTable, JoinType.LeftOuter);
 				projectValueToProjJoin.On
 					.AddTerm(projectToProductValueTable, LinkSystemFields.MasterID, OperationType.Equal, projectValueToProjTable, LinkSystemFields.MasterID);
 				// This extra join term restricts matches to project values of the given project
 				// option, so values under other project options are ignored.
 				projectValueToProjJoin.On.AddTerm(projectValueToProjTable, LinkSystemFields.SlaveID, OperationType.Equal, projectOptionObjectId.Value);
 
-				query.AddJoin(context.ProjectOptionsValuesReference, projectOptionValuesTable, JoinType.Left)
+				query.AddJoin(context.ProjectOptionsValuesReference, projectOptionValuesTable, JoinType.LeftOuter)
 					.On
 					.AddTermEquals(projectValueToProjTable, LinkSystemFields.MasterID, projectOptionValuesTable, SystemFields.Id);
 			}
@@ -1712,7 +1712,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			Join joinLink = query.AddJoin(context.ProductsClassifierOptionsToOptionLink, productsClassifierOptionsToOptionLinkAlias, JoinType.Inner);
 			joinLink.On.AddTerm(optionListAlias, SystemFields.Id, OperationType.Equal, productsClassifierOptionsToOptionLinkAlias, LinkSystemFields.MasterID);
 
-			Join joinValueLink = query.AddJoin(context.ProductsClassifierOptionsToOptionValuesLink, productsClassifierOptionsToOptionValuesLinkAlias, JoinType.Left);
+			Join joinValueLink = query.AddJoin(context.ProductsClassifierOptionsToOptionValuesLink, productsClassifierOptionsToOptionValuesLinkAlias, JoinType.LeftOuter);
 			joinValueLink.On.AddTerm(optionListAlias, SystemFields.Id, OperationType.Equal, productsClassifierOptionsToOptionValuesLinkAlias, LinkSystemFields.MasterID);
 
 			using (DbDataReader reader = query.ExecuteReader())

@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var contextsGateway = new ReferenceGateway(_groupsGateway, contextsGroup);
 			// Only the excluded-users link group is loaded, so each context's Links holds at most
 			// that one link and FirstOrDefault picks it.
-			var loadSettings = new DataLoadSettings(_groupsGateway.GetParameterGroupTree(SystemParameterGroups.DesignContexts).Where(g => g.Key.Guid == _excludedUsersLinkGuid));
+			var loadSettings = new DataLoadSettings(_groupsGateway.GetParameterGroupTree(SystemParameterGroups.DesignContexts, LoadChildParameterGroupsMode.All).Where(g => g.Key.Guid == _excludedUsersLinkGuid));
 			loadSettings.LoadParameters.Parameters.Add(allowForAllUsersParameter.Key.Id);
 
 

@@ -28,13 +28,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             query.AddField(_isRequiredColumnName);
 
             // Rows are keyed by group Id. Each group gets its own update.
-            foreach (var item in query.ExecuteDictionary<int, int>(LogicalOperatorType.And, 1, true, false))
+            foreach (var item in query.ExecuteDictionary<int, int>(0, 1, true, false))
             {
                 UpdateQueryBuilder updateQueryBuilder = UpdateQueryBuilder.Create(Table(SystemTables.ParameterGroups), Database);
                 updateQueryBuilder.Where.AddTerm(ParameterGroups.PK, "=", updateQueryBuilder.Escape(item.Key));
 
                 updateQueryBuilder
-                    .SetFieldValue(ParameterGroups.RequiredLink, updateQueryBuilder.Escape(ConvertFromIsRequiredLink(item.Value)))
+                    .SetFieldValue(ParameterGroups.LinkRequired, updateQueryBuilder.Escape(ConvertFromIsRequiredLink(item.Value)))
                     .ExecuteNonQuery();
             }
         }

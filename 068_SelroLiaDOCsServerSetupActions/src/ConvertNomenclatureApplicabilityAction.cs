@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			SelectQueryBuilder applicabilityInProductsQuery =
 				SelectQueryBuilder.Create(nomenclatureHierarchyParameterGroup, _nomenclatureHierarchyAlias, Database)
-					.AddField(_applicabilityLinkAlias, LinkSystemFields.ObjectId)
+					.AddField(_applicabilityLinkAlias, SystemFields.ObjectId)
 					.AddField(_nomenclatureHierarchyAlias, SystemFields.ObjectGuid);
 
 			applicabilityInProductsQuery.AddJoin(applicabilityByDesignContextParameterGroup, _applicabilityLinkAlias, JoinType.Inner).On
@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			{
 				// One update per link: the row in the applicability table whose ObjectId equals
 				// the link id receives the entry's GUID. An empty result runs no updates.
-				UpdateQueryBuilder query =
+				var query =
 					UpdateQueryBuilder.Create(applicabilityInProductsParameterGroup, Database)
 						.SetFieldValue(Database.Naming.GetFieldName(_objectGuidFieldName),
 									   Database.ValuesManager.Escape(applicability.Value))

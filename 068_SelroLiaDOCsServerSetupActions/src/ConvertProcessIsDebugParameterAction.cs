@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			
 			// Nothing to migrate when the procedure reference has no parameter groups, so the
 			// action ends without changes.
-			ParameterGroupCollection parameterGroups = parameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, Keys.ProcedureReference), LoadChildParameterGroupsMode.ParametersAndReferences, true, true);
+			ParameterGroupCollection parameterGroups = parameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, Keys.ProcedureReference), LoadChildParameterGroupsMode.All, true, true);
 			if (parameterGroups is null || !parameterGroups.Any())
 			{
 				return;

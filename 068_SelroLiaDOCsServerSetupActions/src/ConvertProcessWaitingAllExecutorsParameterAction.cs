@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			ParameterGroupsGateway parameterGroupsGateway = new ParameterGroupsGateway(Database, DefaultSession);
 			
-			ParameterGroupCollection parameterGroups = parameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, Keys.ProcedureReference), LoadChildParameterGroupsMode.ParametersAndReferences, true, true);
+			ParameterGroupCollection parameterGroups = parameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, Keys.ProcedureReference), LoadChildParameterGroupsMode.All, true, true);
 			if (parameterGroups is null || !parameterGroups.Any())
 			{
 				return;

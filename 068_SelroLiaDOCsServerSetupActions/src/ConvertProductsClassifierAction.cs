@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
       var objectCountQuery = SelectQueryBuilder.Create(productParameterGroup, database)
         .AddField(SystemFields.ObjectId)
         .WithTerm(SystemFields.ParentId, 0);
-      objectCountQuery.SelectMode = SelectMode.Count;
+      objectCountQuery.SelectMode = SelectMode.CountOnly;
 
       int objectCount = objectCountQuery.ExecuteInt();
 
@@ -57,7 +57,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
       var rootObjects = SelectQueryBuilder.Create(productParameterGroup, database)
                                                                      .AddField(SystemFields.ObjectId)
                                                                      .AddField(SystemFields.ObjectOrder)
-                                                                     .WithTerm(specificStructureParameter, database.Escape(true))
+                                                                     .WithTerm(specificStructureParameter, OperationType.Equal, database.Escape(true))
                                                                      .WithTerm(SystemFields.ParentId, 0)
                                                                      .AddOrder(SystemFields.ObjectOrder)
                                                                      .ExecuteDictionary<int, int>(0, 1, true);
@@ -70,7 +70,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
       {
         var copyObjectsParameters = new CopyObjectsParameters()
         {
-          Mode = CopyObjectsMode.Includeroot,
+          Mode = CopyObjectsMode.Copy,
           CopyChildren = false,
           CopyLinkedObjects = false,
           ReferenceId = productParameterGroup.Key.Id,
@@ -138,7 +138,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
       var specificStructureUpdatableObjects = SelectQueryBuilder.Create(productParameterGroup, database)
                                                                                            .AddField(SystemFields.ObjectId)
-                                                                                           .WithTerm(specificStructureParameter, database.Escape(true))
+                                                                                           .WithTerm(specificStructureParameter, OperationType.Equal, database.Escape(true))
                                                                                            .ExecuteList<int>();
 
       if (specificStructureUpdatableObjects.Count > 0)
@@ -193,13 +193,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
       UpdateQueryBuilder.Create(productParameterGroup, database)
                         .SetFieldValue(SystemFields.ClassId, modificationClass.Key.Id)
                         .WithTerm(SystemFields.ParentId, OperationType.NotEqual.GetOperation(), 0, LogicalOperatorType.And)
-                        .WithTerm(specificStructureParameter, database.Escape(false))
+                        .WithTerm(specificStructureParameter, OperationType.Equal, database.Escape(false))
                         .ExecuteNonQuery();
 
       var configurationClass = referenceClasses.FirstOrDefault(cl => cl.Key.Guid == Guids.ConfigurationType);
       UpdateQueryBuilder.Create(productParameterGroup, database)
                         .SetFieldValue(SystemFields.ClassId, configurationClass.Key.Id)
-                        .WithTerm(specificStructureParameter, database.Escape(true))
+                        .WithTerm(specificStructureParameter, OperationType.Equal, database.Escape(true))
                         .ExecuteNonQuery();
 
       var projectClass = referenceClasses.FirstOrDefault(cl => cl.Key.Guid == Guids.ProjectType);
@@ -216,7 +216,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
       var rootCopyObjectsParameters = new CopyObjectsParameters()
       {
-        Mode = CopyObjectsMode.Includeroot,
+        Mode = CopyObjectsMode.Copy,
         CopyChildren = false,
         CopyLinkedObjects = false,
         ReferenceId = productParameterGroup.Key.Id,

@@ -60,7 +60,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // Both the text names and the digit strings "1" to "4" map to the same codes, so rows
             // that already hold digits keep their value. Any other text, for example "UNKNOWN",
             // becomes 0.
-            var updatedValue = CaseFieldBuilder.BuildTemplateForField(updateQuery, sessionLogEventTypeFieldName)
+            var updatedValue = CaseFieldBuilder.BuildTemplateForField(updateQuery, sessionLogEventTypeFieldName, "")
                 .When(string.Format(templatePattern, _loginSuccessful)).Then(1)
                 .When(string.Format(templatePattern, _loginFailed)).Then(2)
                 .When(string.Format(templatePattern, _logout)).Then(3)

@@ -42,15 +42,15 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // Only root classes (ParentId 0) with non-empty attributes are read, and only from
             // parameter groups whose Type is 1.
             var query = SelectQueryBuilder.Create(SystemTables.Classes, classesAlias, database)
-                .AddField(classesAlias, Classes.ParameterGroupId)
-                .AddField(classesAlias, Classes.ClassAttributes)
+                .AddField(classesAlias, Classes.GroupID)
+                .AddField(classesAlias, Classes.Attributes)
                 .AddField(parameterGroupsAlias, ParameterGroups.Guid)
-                .WithTerm(classesAlias, Classes.ParentId, OperationType.Equal, 0)
-                .WithTerm(classesAlias, Classes.ClassAttributes, OperationType.NotEqual, database.ValuesManager.EmptyStringValue)
+                .WithTerm(classesAlias, Classes.BaseClassID, OperationType.Equal, 0)
+                .WithTerm(classesAlias, Classes.Attributes, OperationType.NotEqual, database.ValuesManager.EmptyStringValue)
                 .WithTerm(parameterGroupsAlias, ParameterGroups.Type, OperationType.Equal, database.Escape(1));
 
             query.AddJoin(SystemTables.ParameterGroups, parameterGroupsAlias, JoinType.Inner).On
-                .AddTerm(parameterGroupsAlias, ParameterGroups.PK, OperationType.Equal, classesAlias, Classes.ParameterGroupId);
+                .AddTerm(parameterGroupsAlias, ParameterGroups.PK, OperationType.Equal, classesAlias, Classes.GroupID);
 
             var signingParametersByClasses = new Dictionary<int, string>();
             using (DbDataReader reader = query.ExecuteReader())
@@ -95,9 +95,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // One insert carries all rows. The keys and the values are enumerated from the same
             // dictionary, so the pairs stay aligned.
             insertQuery.UseMultipleOptions(signingParametersByClasses.Count);
-            insertQuery.SetFieldValues(SigningParameters.RecordId,
+            insertQuery.SetFieldValues(SigningParameters.GroupID,
                     signingParametersByClasses.Select(kvp => kvp.Key))
-                .SetFieldValues(SigningParameters.ClassString,
+                .SetFieldValues(SigningParameters.Data,
                     signingParametersByClasses.Select(kvp => insertQuery.Escape(kvp.Value)));
 
             insertQuery.ExecuteNonQuery(false);

@@ -72,7 +72,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // Codes 1 to 13 follow the order of the constants, from CREATE_REFERENCE up to
             // CLEAR_ACCESS. Any other text, including "Undefined", becomes 0. Unlike the session
             // log, rows that already hold digits are not mapped.
-            var updatedValue = CaseFieldBuilder.BuildTemplateForField(updateQuery, structureLogEventTypeFieldName)
+            var updatedValue = CaseFieldBuilder.BuildTemplateForField(updateQuery, structureLogEventTypeFieldName, "")
                 .When(string.Format(templatePattern, Create))
                 .Then(1)
                 .When(string.Format(templatePattern, Update))

@@ -85,7 +85,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var referenceGateway = new ReferenceGateway(_groupsGateway, structuresGroup);
 
 			// Loads only the excluded-users link and the all-users flag for each structure.
-			var loadSettings = new DataLoadSettings(_groupsGateway.GetParameterGroupTree(SystemParameterGroups.StructureTypes, LoadChildParameterGroupsMode.LinksOnly, true).Where(g => g.Key.Guid == _excludedUsersLinkGuid));
+			var loadSettings = new DataLoadSettings(_groupsGateway.GetParameterGroupTree(SystemParameterGroups.StructureTypes, LoadChildParameterGroupsMode.All, true).Where(g => g.Key.Guid == _excludedUsersLinkGuid));
 			loadSettings.LoadParameters.Parameters.Add(allowForAllUsersParameter.Key.Id);
 
 			var allStructures = referenceGateway.GetReferenceData(loadSettings);

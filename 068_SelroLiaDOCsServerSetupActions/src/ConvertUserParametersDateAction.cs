@@ -73,8 +73,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// Each update targets one user by Guid, so there is one statement per row read.
 			var updateQuery = UpdateQueryBuilder.Create(reference, Database);
 			updateQuery
-				.SetFieldValue(SystemFields.ActivityStartDate, updateQuery.Escape(startDateValue, true))
-				.SetFieldValue(SystemFields.ActivityEndDate, updateQuery.Escape(endDateValue, true))
+				.SetFieldValue(SystemFields.ActivityStartDate, updateQuery.Escape(startDateValue, ParameterTypeId.DateTime, true))
+				.SetFieldValue(SystemFields.ActivityEndDate, updateQuery.Escape(endDateValue, ParameterTypeId.DateTime, true))
 				.WithTerm(SystemFields.Guid, OperationType.Equal, updateQuery.Escape(objectGuid));
 			updateQuery.ExecuteNonQuery();
 		}

@@ -9,6 +9,7 @@ using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.ServerResources.Strings;
 using SelroLia.DOCs.ServerSetup.Configuration;
+using Settings = SelroLia.DOCs.DatabaseObjects.Fields.Settings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -49,8 +50,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			query.FromTable = query.Table(assignmentFolderReferenceParameterGroup, attribute);
 			// Inner join: rows whose stored identifier has no matching settings entry are not
 			// updated and keep their previous view name.
-			query.SetFieldValue(Field(attribute, newViewNameParameterInfo), Field<SystemTables, Settings>(SystemTables.Settings, Settings.ColumnName));
-			query.AddJoin(query.Table<SystemTables>(SystemTables.Settings), JoinType.Inner).On.AddTerm(Field<SystemTables, Settings>(SystemTables.Settings, Settings.GuidColumn), "=", Field(attribute, oldViewGuidParameterInfo));
+			query.SetFieldValue(Field(attribute, newViewNameParameterInfo), Field<SystemTables, Settings>(SystemTables.Settings, Settings.Name));
+			query.AddJoin(query.Table<SystemTables>(SystemTables.Settings), JoinType.Inner).On.AddTerm(Field<SystemTables, Settings>(SystemTables.Settings, Settings.Guid), "=", Field(attribute, oldViewGuidParameterInfo));
 			query.ExecuteNonQuery();
 
 			// Runs only after the update has executed, because the join reads the old identifier

@@ -43,9 +43,9 @@ internal class OrNode : LogicalNode
 
     private static void ExtractConjuctions(LogicalNode node, List<LogicalNode> conjunctions)
     {
-        // Descends only through nodes typed And and keeps every other node whole as one item of
-        // the list.
-        if (node.NodeType == NodeTypes.And)
+        // Descends through the Or nodes of a normal form and keeps each conjunction (an And
+        // node, a variable or a negated variable) whole as one item of the list.
+        if (node.NodeType == NodeTypes.Or)
         {
             ExtractConjuctions(node.Left!, conjunctions);
             ExtractConjuctions(node.Right!, conjunctions);
