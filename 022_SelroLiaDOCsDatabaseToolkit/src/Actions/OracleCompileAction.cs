@@ -1,10 +1,11 @@
-using AutoCreationHelper = SelroLia.DOCs.Database.AutoCreationHelper;
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
 	using System;
 	using Common;
 	using Common.CustomAttributes;
 	using Database;
+	using AutoCreationHelper = SelroLia.DOCs.Database.AutoCreationHelper;
+	using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
 
 	/// <summary>
 	/// Recompiles in Oracle each enum value of TEnum that can be created automatically for Oracle

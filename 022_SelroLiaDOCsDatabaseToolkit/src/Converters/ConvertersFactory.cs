@@ -1,6 +1,7 @@
 using System;
 using System.Security.Principal;
 using System.Threading;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Enums;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
