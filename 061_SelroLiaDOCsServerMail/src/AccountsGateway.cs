@@ -706,10 +706,10 @@ namespace SelroLia.DOCs.Server.Mail
             ParameterGroupCollection parameterGroups =
                     new ParameterGroupsGateway( database, null ).GetParameterGroupTree(
                             new GuidKey( 0, SystemParameterGroups.Users ),
-                            LoadChildParameterGroupsMode.LoadPartialTree, false, true );
+                            LoadChildParameterGroupsMode.None, false, true );
 
             ParameterGroup usersGroup = parameterGroups.Find( SystemParameterGroups.Users );
-            ParameterGroup groupsGroup = parameterGroups.FirstOrDefault( g => g.GroupType == ParameterGroupType.UserGroups );
+            ParameterGroup groupsGroup = parameterGroups.FirstOrDefault( g => g.GroupType == ParameterGroupType.HierarchyTable );
 
             string tableUsersUsersGroups = database.Naming.GetTableName( "UserGroups", true );
             SelectQueryBuilder query = null;
@@ -924,7 +924,7 @@ namespace SelroLia.DOCs.Server.Mail
                 ;
 
             var subQueryUserParam = SelectQueryBuilder.Create( SystemTables.MailMessageUserParams, Database )
-                .AddField( MailMessageUserParams.RecordId )
+                .AddField( MailMessageUserParams.ItemID )
                 .WithOneOfTerm( MailMessageUserParams.FolderID, subQueryFolders )
                 ;
 
@@ -934,19 +934,19 @@ namespace SelroLia.DOCs.Server.Mail
                 .First()
                 ;
             var subQueryOutboxUserParams = SelectQueryBuilder.Create( SystemTables.MailMessageUserParams, Database )
-                .AddField( MailMessageUserParams.RecordId )
+                .AddField( MailMessageUserParams.ItemID )
                 .WithOneOfTerm( MailMessageUserParams.FolderID, subQueryOutbox )
                 ;
 
-            // Selects attachments with OwnerType 0 that are owned by message records in the
-            // account's folders or in the Outbox folder.
+            // Selects the file ids of file attachments (AttachmentType 0) of the message records in
+            // the account's folders or in the Outbox folder.
             var deleteAttachmentsSelect = SelectQueryBuilder.Create( SystemTables.MailAttachments, Database )
-                .AddField( MailAttachments.PK )
-                .WithTerm( MailAttachments.OwnerType, OperationType.Equal, 0 );
+                .AddField( MailAttachments.AttachmentID )
+                .WithTerm( MailAttachments.AttachmentType, OperationType.Equal, 0 );
 
             TermBlock deleteAttachmentsBlock = deleteAttachmentsSelect.Where.AddBlock( LogicalOperatorType.Or );
-            deleteAttachmentsBlock.AddOneOfTerm( MailAttachments.OwnerId, subQueryUserParam );
-            deleteAttachmentsBlock.AddOneOfTerm( MailAttachments.OwnerId, subQueryOutboxUserParams );
+            deleteAttachmentsBlock.AddOneOfTerm( MailAttachments.ItemID, subQueryUserParam );
+            deleteAttachmentsBlock.AddOneOfTerm( MailAttachments.ItemID, subQueryOutboxUserParams );
 
             if ( isFilesDataOnDisk && Directory.Exists( folderPath ) )
             {
@@ -963,7 +963,7 @@ namespace SelroLia.DOCs.Server.Mail
 
             DeleteQueryBuilder deleteAttachedFiles = DeleteQueryBuilder.Create( SystemTables.MailAttachedFiles, Database )
                 .DeleteWithRowLock();
-            deleteAttachedFiles.Where.AddOneOfTerm( MailAttachedFiles.AttachmentId, deleteAttachmentsSelect );
+            deleteAttachedFiles.Where.AddOneOfTerm( MailAttachedFiles.PK, deleteAttachmentsSelect );
             batch.AddQuery( deleteAttachedFiles );
 
             DeleteQueryBuilder deleteMailItemsQuery = DeleteQueryBuilder.Create( SystemTables.MailItems, Database )
@@ -998,16 +998,16 @@ namespace SelroLia.DOCs.Server.Mail
             minUid = 0;
             maxUid = 0;
             SelectQueryBuilder query = SelectQueryBuilder.Create( SystemTables.MailMessageUserParams, _aliasMup, Database )
-                .AddField( MailMessageUserParams.RecordId )
+                .AddField( MailMessageUserParams.ItemID )
                 .WithTerm( _aliasMup, MailMessageUserParams.FolderID, OperationType.Equal, folderId )
-                .WithOneOfTerm( _aliasMup, MailMessageUserParams.UserID, 0, userId );
+                .WithOneOfTerm( _aliasMup, MailMessageUserParams.UserID, new[] { 0, userId } );
 
             // Column 0 is Max and column 1 is Min.
             SelectQueryBuilder messagesQuery = SelectQueryBuilder.Create( SystemTables.MailMessageParameters, _aliasMmp, Database )
                 .AddField( SysFunc.Max( Field( _aliasMmp, MailMessageParameters.UID ) ) )
                 .AddField( SysFunc.Min( Field( _aliasMmp, MailMessageParameters.UID ) ) )
                 .WithTerm( MailMessageParameters.UID, OperationType.GreaterThan, 0 )
-                .WithOneOfTerm( MailMessageParameters.RecordId, query );
+                .WithOneOfTerm( MailMessageParameters.PK, query );
 
             using ( new DatabaseSession( Database ) )
             using ( var reader = messagesQuery.ExecuteReader() )
@@ -1107,13 +1107,13 @@ namespace SelroLia.DOCs.Server.Mail
         private void AddMessageCountQueries( SelectQueryBuilder query, int userId, string foldersAlias = _aliasF )
         {
             SelectQueryBuilder messagesCountQuery = SelectQueryBuilder.Create( SystemTables.MailMessageUserParams, _aliasMup, Database )
-                .AddField( SysFunc.Count( Field( _aliasMup, MailMessageUserParams.RecordId ) ) )
+                .AddField( SysFunc.Count( Field( _aliasMup, MailMessageUserParams.ItemID ) ) )
                 .WithTerm( _aliasMup, MailMessageUserParams.UserID, OperationType.Equal, userId )
                 .WithTerm( _aliasMup, MailMessageUserParams.FolderID, OperationType.Equal, foldersAlias, MailFolders.PK );
             query.AddFieldQuery( messagesCountQuery, null );
 
             SelectQueryBuilder unreadQuery = SelectQueryBuilder.Create( SystemTables.MailMessageUserParams, _aliasMup, Database )
-                .AddField( SysFunc.Count( Field( _aliasMup, MailMessageUserParams.RecordId ) ) )
+                .AddField( SysFunc.Count( Field( _aliasMup, MailMessageUserParams.ItemID ) ) )
                 .WithTerm( _aliasMup, MailMessageUserParams.UserID, OperationType.Equal, userId )
                 .WithTerm( _aliasMup, MailMessageUserParams.FolderID, OperationType.Equal, foldersAlias, MailFolders.PK )
                 .WhenIsNull( _aliasMup, MailMessageUserParams.ReadDate );
@@ -1122,8 +1122,8 @@ namespace SelroLia.DOCs.Server.Mail
 
         /// <summary>
         /// Counts sent mail items of Type 0 for which this user has a MailMessageUsers row with
-        /// Status not 0 and ReceiveDate 0. Items for which the user has a user params row with
-        /// IsIncoming 0 are left out. Callers add the result to the Inbox as both total and unread.
+        /// Type not 0 and Deleted 0. Items for which the user has a user params row with
+        /// IsSender 0 are left out. Callers add the result to the Inbox as both total and unread.
         /// </summary>
         private int GetUnreceivedMessageCount( int userId )
         {
@@ -1134,16 +1134,16 @@ namespace SelroLia.DOCs.Server.Mail
                 ;
 
             var subQuery2 = SelectQueryBuilder.Create( SystemTables.MailMessageUsers, Database )
-                .AddField( MailMessageUsers.RecordId )
+                .AddField( MailMessageUsers.ItemID )
                 .WithTerm( MailMessageUsers.UserID, OperationType.Equal, userId )
-                .WithTerm( MailMessageUsers.Status, OperationType.NotEqual, 0 )
-                .WithTerm( MailMessageUsers.ReceiveDate, OperationType.Equal, 0 );
+                .WithTerm( MailMessageUsers.Type, OperationType.NotEqual, 0 )
+                .WithTerm( MailMessageUsers.Deleted, OperationType.Equal, 0 );
 
             unreceivedCountQuery.Where.AddOneOfTerm( MailItems.PK, subQuery2 );
 
             var subQuery3 = SelectQueryBuilder.Create( SystemTables.MailMessageUserParams, Database )
-                .AddField( MailMessageUserParams.RecordId )
-                .WithTerm( MailMessageUserParams.IsIncoming, OperationType.Equal, 0 )
+                .AddField( MailMessageUserParams.ItemID )
+                .WithTerm( MailMessageUserParams.IsSender, OperationType.Equal, 0 )
                 .WithTerm( MailMessageUserParams.UserID, OperationType.Equal, userId );
 
             unreceivedCountQuery.Where.AddOneOfTerm( MailItems.PK, subQuery3 ).Not = true;
@@ -1284,27 +1284,27 @@ namespace SelroLia.DOCs.Server.Mail
                 SelectQueryBuilder child = SelectQueryBuilder.Create( Table( _childrenTableName, true ), Database )
                     .AddField( MailFolders.PK );
 
-                // Sets ReceiveDate to 1 on the user's message rows in the deleted subtree.
-                // GetUnreceivedMessageCount counts rows with ReceiveDate 0, so without this step
+                // Sets Deleted to 1 on the user's message rows in the deleted subtree.
+                // GetUnreceivedMessageCount counts rows with Deleted 0, so without this step
                 // messages from the removed folders would still be added to the Inbox counts.
                 var updateMessageUsers = UpdateQueryBuilder.Create( SystemTables.MailMessageUsers, Database )
                     .UpdateWithRowLock();
 
                 updateMessageUsers.RecursiveQuery = BuildChildFoldersQuery( folderId, updateMessageUsers );
-                updateMessageUsers.SetFieldValue( MailMessageUsers.ReceiveDate, 1 );
+                updateMessageUsers.SetFieldValue( MailMessageUsers.Deleted, 1 );
                 updateMessageUsers.Where.AddTerm( MailMessageUsers.UserID, OperationType.Equal, userId );
 
                 // A row qualifies through either group below. The first group is a record in the
-                // subtree with IsIncoming 0 and Status not 0. The second is a record in the
-                // subtree with IsIncoming 1 and Status 0.
+                // subtree with IsSender 0 and Type not 0. The second is a record in the
+                // subtree with IsSender 1 and Type 0.
                 TermBlock orBlock = updateMessageUsers.Where.AddBlockInversed();
                 TermBlock userFoldersSelectBlock = orBlock.AddBlockInversed();
-                userFoldersSelectBlock.AddOneOfTerm( MailMessageUsers.RecordId, BuidGetFolderMessagesSelect( child, userId, false ) );
-                userFoldersSelectBlock.AddTerm( MailMessageUsers.Status, OperationType.NotEqual, 0 );
+                userFoldersSelectBlock.AddOneOfTerm( MailMessageUsers.ItemID, BuidGetFolderMessagesSelect( child, userId, false ) );
+                userFoldersSelectBlock.AddTerm( MailMessageUsers.Type, OperationType.NotEqual, 0 );
 
                 TermBlock outBlock = orBlock.AddBlockInversed();
-                outBlock.AddOneOfTerm( MailMessageUsers.RecordId, BuidGetFolderMessagesSelect( child, userId, true ) );
-                outBlock.AddTerm( MailMessageUsers.Status, OperationType.Equal, 0 );
+                outBlock.AddOneOfTerm( MailMessageUsers.ItemID, BuidGetFolderMessagesSelect( child, userId, true ) );
+                outBlock.AddTerm( MailMessageUsers.Type, OperationType.Equal, 0 );
 
                 // The update is queued before the folder delete. Both find their rows through the
                 // subtree, which is built from MailFolders and would be empty once the folders are
@@ -1327,9 +1327,9 @@ namespace SelroLia.DOCs.Server.Mail
         private SelectQueryBuilder BuidGetFolderMessagesSelect( SelectQueryBuilder folderIdsSelect, int userId, bool isSender )
         {
             return SelectQueryBuilder.Create( SystemTables.MailMessageUserParams, Database )
-                .AddField( MailMessageUserParams.RecordId )
+                .AddField( MailMessageUserParams.ItemID )
                 .WithTerm( MailMessageUserParams.UserID, OperationType.Equal, userId )
-                .WithTerm( MailMessageUserParams.IsIncoming, OperationType.Equal, isSender ? 1 : 0 )
+                .WithTerm( MailMessageUserParams.IsSender, OperationType.Equal, isSender ? 1 : 0 )
                 .WithOneOfTerm( MailMessageUserParams.FolderID, folderIdsSelect );
         }
 

@@ -16,6 +16,7 @@ using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.Server.Mail.Cache;
 using MailFolderFields = SelroLia.DOCs.DatabaseObjects.Fields.MailFolders;
 using MailMessageUserParamsFields = SelroLia.DOCs.DatabaseObjects.Fields.MailMessageUserParams;
+using RegisterKnownTypes = SelroLia.DOCs.Data.Mail.RegisterKnownTypes;
 
 namespace SelroLia.DOCs.Server.Mail
 {
@@ -98,17 +99,17 @@ namespace SelroLia.DOCs.Server.Mail
 
         private static void AddMessageUserParameters(DatabaseGateway database, int key, int messageKey, int folderId)
         {
-            InsertQueryBuilder insertQueryBuilder = InsertQueryBuilder.Create(SystemTables.MailMessageUsersParams, database);
-            insertQueryBuilder.CheckNotExistsSelect = SelectQueryBuilder.Create(SystemTables.MailMessageUsersParams, database);
+            InsertQueryBuilder insertQueryBuilder = InsertQueryBuilder.Create(SystemTables.MailMessageUserParams, database);
+            insertQueryBuilder.CheckNotExistsSelect = SelectQueryBuilder.Create(SystemTables.MailMessageUserParams, database);
             insertQueryBuilder.CheckNotExistsSelect.AddValueField(1, String.Empty, true)
-                .WithTerm(MailMessageUserParamsFields.MessageId, OperationType.Equal, messageKey)
-                .WithTerm(MailMessageUserParamsFields.UserId, OperationType.Equal, key)
-                .WithTerm(MailMessageUserParamsFields.IsRead, OperationType.Equal, 0);
+                .WithTerm(MailMessageUserParamsFields.ItemID, OperationType.Equal, messageKey)
+                .WithTerm(MailMessageUserParamsFields.UserID, OperationType.Equal, key)
+                .WithTerm(MailMessageUserParamsFields.IsSender, OperationType.Equal, 0);
 
-            insertQueryBuilder.SetFieldValue(MailMessageUserParamsFields.MessageId, messageKey)
-                .SetFieldValue(MailMessageUserParamsFields.UserId, key)
-                .SetFieldValue(MailMessageUserParamsFields.IsRead, 0)
-                .SetFieldValue(MailMessageUserParamsFields.FolderId, folderId);
+            insertQueryBuilder.SetFieldValue(MailMessageUserParamsFields.ItemID, messageKey)
+                .SetFieldValue(MailMessageUserParamsFields.UserID, key)
+                .SetFieldValue(MailMessageUserParamsFields.IsSender, 0)
+                .SetFieldValue(MailMessageUserParamsFields.FolderID, folderId);
             insertQueryBuilder.ExecuteNonQuery();
         }
 
@@ -117,12 +118,12 @@ namespace SelroLia.DOCs.Server.Mail
         {
             int folderId = MailCache.Folders[MailFolders.Inbox];
 
-            var rules = AccountsGateway.GetRules(database, userId: userId);
+            var rules = AccountsGateway.GetRules(database, null, userId);
             if (rules == null || rules.Count == 0)
                 return folderId;
 
             foreach (MailRule rule in rules
-                .Where(r => r.RuleType == MailRuleType.AtReceived && r.IsActive)
+                .Where(r => r.RuleType == MailRuleType.Sort && r.IsActive)
                 .OrderBy(r => r.PriorityIndex))
             {
                 if (rule.Actions == null || rule.Actions.Length == 0)
@@ -136,9 +137,9 @@ namespace SelroLia.DOCs.Server.Mail
                     int checkFolder = action.FolderId;
 
                     SelectQueryBuilder selectQueryBuilder = SelectQueryBuilder.Create(SystemTables.MailFolders, database);
-                    selectQueryBuilder.AddField(MailFolderFields.Id);
-                    selectQueryBuilder.Where.AddTerm(MailFolderFields.Id, "=", checkFolder);
-                    selectQueryBuilder.Where.AddOneOfTerm(MailFolderFields.UserId, new int[] { 0, userId });
+                    selectQueryBuilder.AddField(MailFolderFields.PK);
+                    selectQueryBuilder.Where.AddTerm(MailFolderFields.PK, "=", checkFolder);
+                    selectQueryBuilder.Where.AddOneOfTerm(MailFolderFields.UserID, new int[] { 0, userId });
 
                     if (selectQueryBuilder.ExecuteInt() > 0)
                         return checkFolder;
