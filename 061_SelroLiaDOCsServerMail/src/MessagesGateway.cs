@@ -76,7 +76,7 @@ namespace SelroLia.DOCs.Server.Mail
         {
             // Access is checked first. Without access the caller gets null, as when no message is
             // found.
-            if (!CheckUserAttachmentAccess(messageId, AttachmentType.Message))
+            if (!CheckUserAttachmentAccess(messageId, AttachmentType.MailItem))
             {
                 return null;
             }
@@ -110,11 +110,11 @@ namespace SelroLia.DOCs.Server.Mail
 		    SelectQueryBuilder selectQuery =
 		        SelectQueryBuilder.Create(SystemTables.MailMessageUserParams, Database)
 		            .Distinct(true)
-		            .AddField(MailMessageUserParams.UserItemId)
+		            .AddField(MailMessageUserParams.PK)
 		            .AddField(MailMessageUserParams.ItemID)
 		            .WithTerm(MailMessageUserParams.UserID, OperationType.Equal, userId)
 		            .WithTerm(MailMessageUserParams.FolderID, OperationType.NotEqual, folderId)
-		            .WithOneOfTerm(MailMessageUserParams.UserItemId, userMessageIds.Select(t => t.Item1));
+		            .WithOneOfTerm(MailMessageUserParams.PK, userMessageIds.Select(t => t.Item1));
 
             using (new DatabaseSession(Database))
             using (DbDataReader reader = selectQuery.ExecuteReader())
@@ -133,7 +133,7 @@ namespace SelroLia.DOCs.Server.Mail
 		                    UpdateQueryBuilder.Create(SystemTables.MailMessageParameters, Database)
 		                        .UpdateWithRowLock();
 		                parametersQuery.SetFieldValue(MailMessageParameters.UID, ids.Item2);
-		                parametersQuery.Where.AddTerm(MailMessageParameters.DataId, OperationType.Equal, messageId);
+		                parametersQuery.Where.AddTerm(MailMessageParameters.PK, OperationType.Equal, messageId);
 		                batch.AddQuery(parametersQuery);
 
 		                UpdateQueryBuilder itemQuery =
@@ -152,14 +152,14 @@ namespace SelroLia.DOCs.Server.Mail
 		    updateQuery.SetFieldValue(MailMessageUserParams.FolderID, folderId);
 		    updateQuery.Where.AddTerm(MailMessageUserParams.UserID, OperationType.Equal, userId);
 		    updateQuery.Where.AddTerm(MailMessageUserParams.FolderID, OperationType.NotEqual, folderId);
-		    updateQuery.Where.AddOneOfTerm(MailMessageUserParams.UserItemId, userMessageIds.Select(t => t.Item1));
+		    updateQuery.Where.AddOneOfTerm(MailMessageUserParams.PK, userMessageIds.Select(t => t.Item1));
 		    batch.AddQuery(updateQuery);
 
             SelectQueryBuilder folderQuery =
                 SelectQueryBuilder.Create(SystemTables.MailFolders, Database)
                     .AddField(MailFolders.PK)
                     .WithTerm(MailFolders.PK, OperationType.Equal, folderId)
-                    .WithOneOfTerm(MailFolders.Owner, new[] { 0, userId });
+                    .WithOneOfTerm(MailFolders.UserID, new[] { 0, userId });
 
             using (DatabaseSession session = new DatabaseSession(Database, "MoveMessagesToSentFolder"))
             {
@@ -198,8 +198,8 @@ namespace SelroLia.DOCs.Server.Mail
                 .Create(SystemTables.MailMessageParameters, "mmp", Database)
                 .WithTerm("mmp", MailMessageParameters.UID, OperationType.Equal, message.Uid)
                 .WithTerm("mmp", MailMessageParameters.AccountID, OperationType.Equal, message.AccountId)
-                .WithOneOfTerm("mmp", MailMessageParameters.DataId, subSelect)
-                .AddField("mmp", MailMessageParameters.DataId, true)
+                .WithOneOfTerm("mmp", MailMessageParameters.PK, subSelect)
+                .AddField("mmp", MailMessageParameters.PK, true)
                 .ExecuteInt(true);
         }
 
@@ -283,18 +283,18 @@ namespace SelroLia.DOCs.Server.Mail
                 itemKey = BuildNewMessageQuery(message, batch);
 
                 InsertQueryBuilder parametersQuery = InsertQueryBuilder.Create(SystemTables.MailMessageParameters, Database);
-                parametersQuery.SetFieldValue(MailMessageParameters.InternetAddress,
+                parametersQuery.SetFieldValue(MailMessageParameters.Users,
                     parametersQuery.Escape(message.Addresses == null ? string.Empty : message.Addresses.Serialize()));
                 parametersQuery.SetFieldValue(MailMessageParameters.UID, parametersQuery.Escape(message.Uid));
                 parametersQuery.SetFieldValue(MailMessageParameters.AccountID, parametersQuery.Escape(message.AccountId));
-                itemKey.AddIdentityDependentQuery(parametersQuery, MailMessageParameters.DataId);
+                itemKey.AddIdentityDependentQuery(parametersQuery, MailMessageParameters.PK);
 
                 InsertQueryBuilder userQuery = InsertQueryBuilder.Create(SystemTables.MailMessageUserParams, Database);
                 userQuery.ReturnIdentity = true;
                 userQuery.SetFieldValue(MailMessageUserParams.UserID, userId);
-                // AddressType 0 marks the user's copy as received and 1 as sent.
+                // IsSender 0 marks the user's copy as received and 1 as sent.
                 // BuildSelectMessageIdsQuery filters on the same values.
-                userQuery.SetFieldValue(MailMessageUserParams.AddressType, incoming ? 0 : 1);
+                userQuery.SetFieldValue(MailMessageUserParams.IsSender, incoming ? 0 : 1);
                 userQuery.SetFieldValue(MailMessageUserParams.FolderID, message.FolderId);
                 userQuery.SetFieldValue(MailMessageUserParams.ReceivedDate, userQuery.Escape(message.ReceivedDate.Value));
                 userQuery.SetFieldValue(MailMessageUserParams.ReadDate, message.ReadDate.HasValue ? (string)userQuery.Escape(message.ReadDate.Value) : Database.ValuesManager.NullValueString);
@@ -315,10 +315,10 @@ namespace SelroLia.DOCs.Server.Mail
 		            UpdateQueryBuilder parametersQuery =
 		                UpdateQueryBuilder.Create(SystemTables.MailMessageParameters, Database)
 		                    .UpdateWithRowLock();
-		            parametersQuery.SetFieldValue(MailMessageParameters.InternetAddress, parametersQuery.Escape(message.Addresses == null ? string.Empty : message.Addresses.Serialize()));
+		            parametersQuery.SetFieldValue(MailMessageParameters.Users, parametersQuery.Escape(message.Addresses == null ? string.Empty : message.Addresses.Serialize()));
 		            parametersQuery.SetFieldValue(MailMessageParameters.UID, parametersQuery.Escape(message.Uid));
 		            parametersQuery.SetFieldValue(MailMessageParameters.AccountID, parametersQuery.Escape(message.AccountId));
-		            parametersQuery.Where.AddTerm(MailMessageParameters.DataId, OperationType.Equal, message.Key.Id);
+		            parametersQuery.Where.AddTerm(MailMessageParameters.PK, OperationType.Equal, message.Key.Id);
 		            batch.AddQuery(parametersQuery);
 		        }
 
@@ -341,7 +341,7 @@ namespace SelroLia.DOCs.Server.Mail
                 DeleteQueryBuilder deleteAttachmentsQuery =
                     DeleteQueryBuilder.Create(SystemTables.MailAttachments, Database)
                         .DeleteWithRowLock();
-                deleteAttachmentsQuery.Where.AddTerm(MailAttachments.MessageId, OperationType.Equal, message.Key.Id);
+                deleteAttachmentsQuery.Where.AddTerm(MailAttachments.ItemID, OperationType.Equal, message.Key.Id);
                 batch.AddQuery(deleteAttachmentsQuery);
 		    }
 
@@ -370,7 +370,7 @@ namespace SelroLia.DOCs.Server.Mail
 		                }
 
 		                InsertQueryBuilder insertQuery = InsertQueryBuilder.Create(SystemTables.MailMessageUsers, Database);
-		                insertQuery.SetFieldValue(MailMessageUsers.Address, insertQuery.Escape(item.Name, 255));
+		                insertQuery.SetFieldValue(MailMessageUsers.Name, insertQuery.Escape(item.Name, 255));
 		                insertQuery.SetFieldValue(MailMessageUsers.UserID, item.UserId);
 		                insertQuery.SetFieldValue(MailMessageUsers.Type, (int) item.Type);
 		                 
@@ -487,13 +487,13 @@ namespace SelroLia.DOCs.Server.Mail
                     }
 
                     InsertQueryBuilder parametersQuery = InsertQueryBuilder.Create(SystemTables.MailMessageParameters, Database);
-                    parametersQuery.SetFieldValue(MailMessageParameters.InternetAddress, parametersQuery.Escape(message.Addresses == null ? string.Empty : message.Addresses.Serialize()));
-                    itemKey.AddIdentityDependentQuery(parametersQuery, MailMessageParameters.DataId);
+                    parametersQuery.SetFieldValue(MailMessageParameters.Users, parametersQuery.Escape(message.Addresses == null ? string.Empty : message.Addresses.Serialize()));
+                    itemKey.AddIdentityDependentQuery(parametersQuery, MailMessageParameters.PK);
 
                     InsertQueryBuilder userQuery = InsertQueryBuilder.Create(SystemTables.MailMessageUserParams, Database);
                     userQuery.ReturnIdentity = true;
                     userQuery.SetFieldValue(MailMessageUserParams.UserID, ownerId);
-                    userQuery.SetFieldValue(MailMessageUserParams.AddressType, 1);
+                    userQuery.SetFieldValue(MailMessageUserParams.IsSender, 1);
                     userQuery.SetFieldValue(MailMessageUserParams.FolderID, message.FolderId);
                     userQuery.SetFieldValue(MailMessageUserParams.ReceivedDate, userQuery.Escape(message.ReceivedDate.Value));
                     // The owner's copy is stored as sent (AddressType 1).
@@ -509,9 +509,9 @@ namespace SelroLia.DOCs.Server.Mail
                         UpdateQueryBuilder query =
                             UpdateQueryBuilder.Create(SystemTables.MailMessageParameters, Database)
                                 .UpdateWithRowLock();
-                        query.SetFieldValue(MailMessageParameters.InternetAddress, query.Escape(message.Addresses.Serialize()));
+                        query.SetFieldValue(MailMessageParameters.Users, query.Escape(message.Addresses.Serialize()));
                          
-                        query.Where.AddTerm(MailMessageParameters.DataId, OperationType.Equal, message.Key.Id);
+                        query.Where.AddTerm(MailMessageParameters.PK, OperationType.Equal, message.Key.Id);
 
                         batch.AddQuery(query);
                     }
@@ -523,7 +523,7 @@ namespace SelroLia.DOCs.Server.Mail
                                 .UpdateWithRowLock();
                         query.SetFieldValue(MailMessageUserParams.FolderID, message.FolderId);
 
-                        query.Where.AddTerm(MailMessageUserParams.UserItemId, OperationType.Equal, message.UserItemId);
+                        query.Where.AddTerm(MailMessageUserParams.PK, OperationType.Equal, message.UserItemId);
 
                         batch.AddQuery(query);
                     }
@@ -540,7 +540,7 @@ namespace SelroLia.DOCs.Server.Mail
                     DeleteQueryBuilder.Create(SystemTables.MailAttachments, Database)
                         .DeleteWithRowLock();
 
-                    deleteQuery2.Where.AddTerm(MailAttachments.MessageId, OperationType.Equal, message.Key.Id);
+                    deleteQuery2.Where.AddTerm(MailAttachments.ItemID, OperationType.Equal, message.Key.Id);
                     batch.AddQuery(deleteQuery2);
                 }
 
@@ -571,7 +571,7 @@ namespace SelroLia.DOCs.Server.Mail
                             }
 
                             InsertQueryBuilder insertQuery = InsertQueryBuilder.Create(SystemTables.MailMessageUsers, Database);
-                            insertQuery.SetFieldValue(MailMessageUsers.Address, insertQuery.Escape(item.Name, 255));
+                            insertQuery.SetFieldValue(MailMessageUsers.Name, insertQuery.Escape(item.Name, 255));
                             insertQuery.SetFieldValue(MailMessageUsers.UserID, item.UserId);
                             insertQuery.SetFieldValue(MailMessageUsers.Type, (int)item.Type);
                        
@@ -673,14 +673,14 @@ namespace SelroLia.DOCs.Server.Mail
             List<MailAddress> addresses = new List<MailAddress>();
             foreach (MailAddress messageAddress in message.Addresses)
             {
-                if (messageAddress.Type == MessageAddressType.Cc || messageAddress.Type == MessageAddressType.To)
+                if (messageAddress.Type == MessageAddressType.Copy || messageAddress.Type == MessageAddressType.To)
                 {
                     if (messageAddress.UserId > 0)
                     {
                         List<MailRule> rules = AccountsGateway.GetRules(Database, null, messageAddress.UserId);
                         if (rules != null && rules.Count > 0)
                         {
-                            foreach (MailRule rule in rules.Where(r => r.RuleType == MailRuleType.ForMessage && r.IsActive).OrderBy(r => r.PriorityIndex))
+                            foreach (MailRule rule in rules.Where(r => r.RuleType == MailRuleType.Redirect && r.IsActive).OrderBy(r => r.PriorityIndex))
                             {
                                 if (rule.Actions != null && rule.Actions.Length > 0)
                                 {
@@ -743,14 +743,14 @@ namespace SelroLia.DOCs.Server.Mail
             Batch batch = new Batch(Database);
 
             SelectQueryBuilder selectQuery = SelectQueryBuilder.Create(SystemTables.MailMessageUserParams, "mup", Database);
-            selectQuery.AddJoin(SystemTables.MailMessageParameters, "mmp").On.AddTerm("mup", MailMessageUserParams.ItemID, OperationType.Equal, "mmp", MailMessageParameters.DataId);
-            selectQuery.AddField("mup", MailMessageUserParams.UserItemId, true);
+            selectQuery.AddJoin(SystemTables.MailMessageParameters, "mmp").On.AddTerm("mup", MailMessageUserParams.ItemID, OperationType.Equal, "mmp", MailMessageParameters.PK);
+            selectQuery.AddField("mup", MailMessageUserParams.PK, true);
             selectQuery.Where.AddTerm("mup", MailMessageUserParams.FolderID, OperationType.Equal, folderId);
             selectQuery.Where.AddOneOfTerm("mmp", MailMessageParameters.UID, unreadUids);
 
             SelectQueryBuilder selectQuery2 = SelectQueryBuilder.Create(SystemTables.MailMessageUserParams, "mup", Database);
-            selectQuery2.AddJoin(SystemTables.MailMessageParameters, "mmp").On.AddTerm("mup", MailMessageUserParams.ItemID, OperationType.Equal, "mmp", MailMessageParameters.DataId);
-            selectQuery2.AddField("mup", MailMessageUserParams.UserItemId, true);
+            selectQuery2.AddJoin(SystemTables.MailMessageParameters, "mmp").On.AddTerm("mup", MailMessageUserParams.ItemID, OperationType.Equal, "mmp", MailMessageParameters.PK);
+            selectQuery2.AddField("mup", MailMessageUserParams.PK, true);
             selectQuery2.Where.AddTerm("mup", MailMessageUserParams.FolderID, OperationType.Equal, folderId);
             selectQuery2.Where.AddOneOfTerm("mmp", MailMessageParameters.UID, unreadUids).Not = true;
 
@@ -759,7 +759,7 @@ namespace SelroLia.DOCs.Server.Mail
                     .UpdateWithRowLock();
             updateQuery.SetFieldValue(MailMessageUserParams.ReadDate, Database.ValuesManager.NullValueString);
             updateQuery.Where.AddTerm(MailMessageUserParams.UserID, OperationType.Equal, userId);
-            updateQuery.Where.AddOneOfTerm(MailMessageUserParams.UserItemId, selectQuery);
+            updateQuery.Where.AddOneOfTerm(MailMessageUserParams.PK, selectQuery);
 
             batch.AddQuery(updateQuery);
 
@@ -768,7 +768,7 @@ namespace SelroLia.DOCs.Server.Mail
                     .UpdateWithRowLock();
             updateQuery2.SetFieldValue(MailMessageUserParams.ReadDate, updateQuery2.Escape(DateTime.Now));
             updateQuery2.Where.AddTerm(MailMessageUserParams.UserID, OperationType.Equal, userId);
-            updateQuery2.Where.AddOneOfTerm(MailMessageUserParams.UserItemId, selectQuery2);
+            updateQuery2.Where.AddOneOfTerm(MailMessageUserParams.PK, selectQuery2);
 
             batch.AddQuery(updateQuery2);
 
@@ -803,9 +803,9 @@ namespace SelroLia.DOCs.Server.Mail
             Batch batch = new Batch(Database);
 
 			SelectQueryBuilder selectQuery = SelectQueryBuilder.Create(SystemTables.MailMessageUserParams, "mup", Database);
-			selectQuery.AddJoin(SystemTables.MailMessageParameters, "mmp").On.AddTerm("mup", MailMessageUserParams.ItemID, OperationType.Equal, "mmp", MailMessageParameters.DataId);
+			selectQuery.AddJoin(SystemTables.MailMessageParameters, "mmp").On.AddTerm("mup", MailMessageUserParams.ItemID, OperationType.Equal, "mmp", MailMessageParameters.PK);
 			selectQuery.AddField("mmp", MailMessageParameters.UID, true);
-			selectQuery.AddField("mmp", MailMessageParameters.DataId, true);
+			selectQuery.AddField("mmp", MailMessageParameters.PK, true);
 			selectQuery.Where.AddTerm("mup", MailMessageUserParams.FolderID, OperationType.Equal, folderId);
 
 		    List<Tuple<int, int>> notInUid = new List<Tuple<int, int>>();
@@ -942,7 +942,7 @@ namespace SelroLia.DOCs.Server.Mail
                 DeleteQueryBuilder deleteQuery =
                     DeleteQueryBuilder.Create(SystemTables.MailMessageUserParams, Database)
                         .DeleteWithRowLock();
-                deleteQuery.Where.AddOneOfTerm(MailMessageUserParams.UserItemId, readOnlyList);
+                deleteQuery.Where.AddOneOfTerm(MailMessageUserParams.PK, readOnlyList);
                 deleteQuery.Where.AddTerm(MailMessageUserParams.UserID, OperationType.Equal, userId);
 
                 if (deletedMessagesFolderId > 0)
@@ -971,9 +971,9 @@ namespace SelroLia.DOCs.Server.Mail
             SelectQueryBuilder selectQuery =
                 SelectQueryBuilder.Create(SystemTables.MailMessageUserParams, Database)
                     .AddField(MailMessageUserParams.ItemID)
-                    .WithOneOfTerm(MailMessageUserParams.UserItemId, userMessageIds)
+                    .WithOneOfTerm(MailMessageUserParams.PK, userMessageIds)
                     .WithTerm(MailMessageUserParams.UserID, OperationType.Equal, userId)
-                    .WithTerm(MailMessageUserParams.AddressType, OperationType.Equal, sender ? 1 : 0);
+                    .WithTerm(MailMessageUserParams.IsSender, OperationType.Equal, sender ? 1 : 0);
 
             if (folderId > 0)
             {
@@ -1001,7 +1001,7 @@ namespace SelroLia.DOCs.Server.Mail
                 // Rows already in the target folder are excluded, so the count covers only real
                 // moves.
                 update.Where.AddTerm(MailMessageUserParams.FolderID, OperationType.NotEqual, folderId);
-                update.Where.AddOneOfTerm(MailMessageUserParams.UserItemId, readOnlyList);
+                update.Where.AddOneOfTerm(MailMessageUserParams.PK, readOnlyList);
 
                 batch.AddQuery(update);
             }
@@ -1010,7 +1010,7 @@ namespace SelroLia.DOCs.Server.Mail
                 SelectQueryBuilder.Create(SystemTables.MailFolders, Database)
                     .AddField(MailFolders.PK)
                     .WithTerm(MailFolders.PK, OperationType.Equal, folderId)
-                    .WithOneOfTerm(MailFolders.Owner, new [] {0, userId});
+                    .WithOneOfTerm(MailFolders.UserID, new [] {0, userId});
 
             using (DatabaseSession session = new DatabaseSession(Database, nameof(MoveMessages)))
             {
@@ -1044,7 +1044,7 @@ namespace SelroLia.DOCs.Server.Mail
                         .UpdateWithRowLock();
                 update.SetFieldValue(MailMessageUserParams.ReadDate, readDate.HasValue ? (string)update.Escape(readDate.Value) : Database.ValuesManager.NullValueString);
                 update.Where.AddTerm(MailMessageUserParams.UserID, OperationType.Equal, ownerId);
-                update.Where.AddOneOfTerm(MailMessageUserParams.UserItemId, readOnlyList);
+                update.Where.AddOneOfTerm(MailMessageUserParams.PK, readOnlyList);
                 update.Where.AddTerm(MailMessageUserParams.ReadDate, compareType, Database.ValuesManager.NullValueString);
 
                 batch.AddQuery(update);
@@ -1129,12 +1129,12 @@ namespace SelroLia.DOCs.Server.Mail
                 .WithTerm(MailItems.Type, OperationType.Equal, 0);
 
             selectQuery.AddJoinQuery(messagesInUseSelect, "messagesInUseSelect").On.AddTerm(MailMessageUsers.ItemID, OperationType.Equal, selectQuery.Field(MailItems.PK));
-            selectQuery.AddJoinQuery(messagesAsAttachmentsSelect, "messagesAsAttachmentsSelect").On.AddTerm(MailAttachments.PK, OperationType.Equal, selectQuery.Field(MailItems.PK));
+            selectQuery.AddJoinQuery(messagesAsAttachmentsSelect, "messagesAsAttachmentsSelect").On.AddTerm(MailAttachments.AttachmentID, OperationType.Equal, selectQuery.Field(MailItems.PK));
 
             // An item is selected only when both joined lookups give null, meaning no undeleted
             // user row and no attachment row.
             selectQuery.WhenIsNull(selectQuery.Field("messagesInUseSelect", MailMessageUsers.ItemID))
-                .WhenIsNull(selectQuery.Field("messagesAsAttachmentsSelect", MailAttachments.PK));
+                .WhenIsNull(selectQuery.Field("messagesAsAttachmentsSelect", MailAttachments.AttachmentID));
 
             return selectQuery;
         }
@@ -1142,8 +1142,8 @@ namespace SelroLia.DOCs.Server.Mail
         private static SelectQueryBuilder BuildMessagesAsAttachmentsSelectQuery(DatabaseGateway database)
         {
             return SelectQueryBuilder.Create(SystemTables.MailAttachments, database)
-                .AddField(MailAttachments.PK)
-                .WithTerm(MailAttachments.Type, OperationType.Equal, (int)AttachmentType.Message);
+                .AddField(MailAttachments.AttachmentID)
+                .WithTerm(MailAttachments.AttachmentType, OperationType.Equal, (int)AttachmentType.MailItem);
         }
 
         private static SelectQueryBuilder BuildMessagesInUseSelectQuery(DatabaseGateway database)
