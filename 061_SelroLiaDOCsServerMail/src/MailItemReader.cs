@@ -437,14 +437,14 @@ namespace SelroLia.DOCs.Server.Mail
 		protected SelectQueryBuilder BuildAttachmentFilterSelect()
 		{
 			var query = SelectQueryBuilder.Create(SystemTables.MailAttachments, alias_a, Database);
-			query.AddField(alias_a, MailAttachments.MailMessageId);
+			query.AddField(alias_a, MailAttachments.ItemID);
 
 			query.AddJoin(SystemTables.MailAttachedObjects, alias_o).On
-				.AddTerm(alias_o, MailAttachedObjects.Guid, TermOperators.Equal, alias_a, MailAttachments.AttachedObjectGuid);
+				.AddTerm(alias_o, MailAttachedObjects.PK, TermOperators.Equal, alias_a, MailAttachments.AttachmentID);
 
 			// Only attached-object attachments are matched, which is type 1 here.
-			query.Where.AddTerm(alias_a, MailAttachments.AttachedObjectType, TermOperators.Equal, 1);
-			query.Where.AddTerm(alias_o, MailAttachedObjects.ObjectType, TermOperators.Equal, Settings.Object.ReferenceId);
+			query.Where.AddTerm(alias_a, MailAttachments.AttachmentType, TermOperators.Equal, 1);
+			query.Where.AddTerm(alias_o, MailAttachedObjects.GroupID, TermOperators.Equal, Settings.Object.ReferenceId);
 			query.Where.AddTerm(alias_o, MailAttachedObjects.ObjectID, TermOperators.Equal, Settings.Object.ObjectId);
 
 			return query;
@@ -544,10 +544,10 @@ namespace SelroLia.DOCs.Server.Mail
 			using (new DatabaseSession(copyToDatabase, $"ReadCategories"))
 			{
 				var query = SelectQueryBuilder.Create(SystemTables.MailTaskParameters, "mtp", copyToDatabase);
-				query.AddField("mtp", MailTaskParameters.MailMessageId);
+				query.AddField("mtp", MailTaskParameters.PK);
 				query.AddField("mtp", MailTaskParameters.ExtendedData);
 
-				query.Where.AddOneOfTerm("mtp", MailTaskParameters.MailMessageId, ids);
+				query.Where.AddOneOfTerm("mtp", MailTaskParameters.PK, ids);
 
 				AddXmlNotNull(query, "mtp", MailTaskParameters.ExtendedData.EnumToString());
 
