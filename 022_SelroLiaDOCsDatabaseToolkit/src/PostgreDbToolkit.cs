@@ -220,7 +220,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 				pgDumpFullName, gateway.ServerName, gateway.Port, gateway.UserName,
 				string.Format(_backupOptions, backupTypeAsString),
                 "\"" + Path.Combine(backupFolder, backupFileName) + "\"",
-				databaseName).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+				databaseName).Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
 
 			// The script resource must give the executable on its first line and its arguments on
 			// the second.
@@ -322,7 +322,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 				parameters = Repository.GetFile(DatabaseServerType.PostgreSql, _restoreNotPlainBackupFileName,
 					psqlFullName, gateway.ServerName, gateway.Port, pgRestoreFullName,
 					databaseName, backupTypeAsString, absoluteFileName)
-					.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+					.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
 
 				length = 6;
 			}
@@ -330,7 +330,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			{
 				parameters = Repository.GetFile(DatabaseServerType.PostgreSql, _restoreScriptFileName,
 					psqlFullName, gateway.ServerName, gateway.Port, gateway.UserName, _restoreOptions, absoluteFileName)
-					.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+					.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
 			}
 
 			if (parameters.Length < length)
