@@ -23,9 +23,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			var config = SetupConfigurationFile.LoadFromFile(fileName, serverSetupConfigurationFilePath, callFromConsoleSetup);
 
-			// A missing or unreadable file yields a fresh template, so callers never receive null
-			// from here.
-			if (config is null)
+			// A missing or unreadable file yields a fresh template, except for the setup console,
+			// which receives null and stops.
+			if (config is null && !callFromConsoleSetup)
 			{
 				config = CreateTemplate(fileName, serverSetupConfigurationFilePath);
 			}

@@ -22,6 +22,8 @@ namespace ServerSetup.Console
     using SelroLia.DOCs.ServerResources;
     using SelroLia.DOCs.ServerSetup.Actions;
     using SelroLia.DOCs.ServerSetup.Actions.Extensions;
+    using Strings = SelroLia.DOCs.ServerResources.Strings;
+    using UpdateHistory = SelroLia.DOCs.DatabaseObjects.Queries.DatabaseObjects.UpdateHistory;
 
     public class ServerSetupApplication
     {
