@@ -20,18 +20,22 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             builder.ReturnIdentity = true;
 
             builder.SetFieldValue(SettingParameterNames.Name, builder.Escape("CalendarCategories_AllUsersOnly", 255));
-            builder.SetFieldValue(SettingParameterNames.Type, this.Database.Escape((int) SelroLia.DOCs.Data.ParameterTypeId.Identifier));
+            builder.SetFieldValue(SettingParameterNames.Type, this.Database.Escape((int) SettingParameterNameType.Interface));
 
             // A non-positive id means the insert returned no identity, so the setting below would
             // point at nothing. The step stops here rather than writing an orphan row.
             var nameId = builder.ExecuteInt();
-            if (nameId <= 0) throw new System.InvalidOperationException(string.Format("Name '{0}' of type {1} not added in SettingParameterNames", "CalendarCategories_AllUsersOnly", (int) SelroLia.DOCs.Data.ParameterTypeId.Identifier));
+            if (nameId <= 0) throw new System.InvalidOperationException(string.Format("Name '{0}' of type {1} not added in SettingParameterNames", "CalendarCategories_AllUsersOnly", (int) SettingParameterNameType.Interface));
 
             // The setting value is the XML built by GenerateXml. It is linked only through nameId,
             // so the two inserts must stay in this order.
             InsertQueryBuilder.Create(SystemTables.Settings, Database)
-                .SetFieldValue(Settings.Value, Database.Escape(GenerateXml()))
-                .SetFieldValue(Settings.NameId, Database.Escape(nameId))
+                .SetFieldValue(Settings.Guid, Database.Escape(System.Guid.NewGuid()))
+                .SetFieldValue(Settings.UserID, 0)
+                .SetFieldValue(Settings.GroupID, 0)
+                .SetFieldValue(Settings.ObjectID, 0)
+                .SetFieldValue(Settings.Data, Database.Escape(GenerateXml()))
+                .SetFieldValue(Settings.InterfaceID, Database.Escape(nameId))
                 .ExecuteNonQuery();
 
             base.Run(session);
@@ -52,7 +56,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var doc = new System.Xml.XmlDocument();
             var categories = doc.CreateElement("CalendarCategories");
             var category = doc.CreateElement("CalendarCategoryDescription");
-            category.SetAttribute("Text", SelroLia.DOCs.Resources.Strings.Texts.Tasks);
+            category.SetAttribute("Text", Strings.Texts.Tasks);
             categories.AppendChild(category);
             var id = doc.CreateElement("Id");
             // Ids are fixed literals, so every installation gets the same category and setting
@@ -64,7 +68,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var calendarSettingDescription = doc.CreateElement("CalendarSettingDescription");
             // Display names come from localized resources, so the stored XML depends on the
             // culture active while setup runs.
-            calendarSettingDescription.SetAttribute("Name", SelroLia.DOCs.Resources.Strings.Texts.Mail + ":" + SelroLia.DOCs.Resources.Strings.Texts.TaskBodyText);
+            calendarSettingDescription.SetAttribute("Name", Strings.Texts.Mail + ":" + Strings.Texts.TaskBodyText);
             calendarSettingDescription.SetAttribute("Type", "CalendarMailFolderSetting");
             calendarSettingDescription.SetAttribute("Id", "9b713eb4-d396-44ca-b515-bb0c7e767033");
             // Colors are stored as signed integer strings, as the attribute values show.
@@ -79,7 +83,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             description.AppendChild(calendarSettingDescription);
 
             category = doc.CreateElement("CalendarCategoryDescription");
-            category.SetAttribute("Text", SelroLia.DOCs.Resources.Strings.Texts.Reminders);
+            category.SetAttribute("Text", Strings.Texts.Reminders);
             categories.AppendChild(category);
             id = doc.CreateElement("Id");
             id.InnerText = "5ae336d4-e004-4afc-ab71-98b1aaa43faa";
@@ -87,7 +91,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             description = doc.CreateElement("Settings");
             category.AppendChild(description);
             calendarSettingDescription = doc.CreateElement("CalendarSettingDescription");
-            calendarSettingDescription.SetAttribute("Name", SelroLia.DOCs.Resources.Strings.Texts.Reminders);
+            calendarSettingDescription.SetAttribute("Name", Strings.Texts.Reminders);
             calendarSettingDescription.SetAttribute("Type", "CalendarReminderSetting");
             calendarSettingDescription.SetAttribute("Id", "32c3b3b6-ebe0-4eba-abe9-182bc9fb420d");
             calendarSettingDescription.SetAttribute("Color", "-4128852");
@@ -95,7 +99,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             description.AppendChild(calendarSettingDescription);
 
             category = doc.CreateElement("CalendarCategoryDescription");
-            category.SetAttribute("Text", SelroLia.DOCs.Resources.Strings.Texts.Reference + ":" + SelroLia.DOCs.Resources.Strings.Texts.Assignments);
+            category.SetAttribute("Text", Strings.Texts.Reference + ":" + Strings.Texts.Assignments);
             categories.AppendChild(category);
             id = doc.CreateElement("Id");
             id.InnerText = "181b68dc-4cf3-4ff4-9d0f-2936f86c4cfb";
@@ -103,7 +107,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             description = doc.CreateElement("Settings");
             category.AppendChild(description);
             calendarSettingDescription = doc.CreateElement("CalendarSettingDescription");
-            calendarSettingDescription.SetAttribute("Name", SelroLia.DOCs.Resources.Strings.Texts.Mail + ":" + SelroLia.DOCs.Resources.Strings.Texts.TaskBodyText);
+            calendarSettingDescription.SetAttribute("Name", Strings.Texts.Mail + ":" + Strings.Texts.TaskBodyText);
             calendarSettingDescription.SetAttribute("Type", "CalendarReferenceSetting");
             calendarSettingDescription.SetAttribute("Id", "ecb06a7d-2695-4807-88ab-f6c4c75cb6bf");
             calendarSettingDescription.SetAttribute("Color", "-1376320");

@@ -175,13 +175,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			// TryExecuteNonQuery is used because the index may not exist on a fresh or partly
 			// upgraded database, and a missing index must not stop the setup.
-			new DropIndexQueryBuilder(tableName, name, isPrimaryKey: false, db: Database).TryExecuteNonQuery(false, false, IsolationLevel.Unspecified);
+			new DropIndexQueryBuilder(tableName, name, isUnique: false, database: Database).TryExecuteNonQuery(false, false, IsolationLevel.Unspecified);
 
 			if (oldNames.IsNullOrEmpty())
 				return;
 
 			foreach (var oldName in oldNames)
-				new DropIndexQueryBuilder(tableName, oldName, isPrimaryKey: false, db: Database).TryExecuteNonQuery(false, false, IsolationLevel.Unspecified);
+				new DropIndexQueryBuilder(tableName, oldName, isUnique: false, database: Database).TryExecuteNonQuery(false, false, IsolationLevel.Unspecified);
 		}
 
 		// НУЖНО ВЫПОЛНИТЬ ПОСЛЕ ВСЕХ ПЕРЕСТРОЕК ИНДЕКСОВ, так как кластеризация сбрасывается даже при CREATE INDEX 

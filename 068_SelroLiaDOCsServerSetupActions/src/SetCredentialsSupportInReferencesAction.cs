@@ -22,7 +22,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		protected override void Run(DatabaseSession session)
 		{
 			// Without the reference templates table there is nothing to convert.
-			if (!TableExistCache.Instance.CheckTableExists(session.Database, SystemTables.ReferenceTemplates))
+			if (!TableExistCache.Instance.CheckTableExists(session.Database, "ReferenceTemplates"))
 			{
 				return;
 			}
@@ -40,12 +40,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			{
 				// Deactivation is forced. The group is then reloaded so that the save uses its
 				// deactivated state rather than the stale instance.
-				gateway.SetReferenceActivityStatus(reference, importContext: null, activate: false, forceUpdate: true);
+				gateway.SetReferenceActivityStatus(reference, importContext: null, activate: false);
 
 				var deactivatedReference = gateway.GetParameterGroup(reference.Key.Id, true);
 				gateway.SaveParameterGroup(deactivatedReference);
 
-				gateway.SetReferenceActivityStatus(deactivatedReference, importContext: null, activate: true, forceUpdate: false);
+				gateway.SetReferenceActivityStatus(deactivatedReference, importContext: null, activate: true);
 			}
 		}
 
