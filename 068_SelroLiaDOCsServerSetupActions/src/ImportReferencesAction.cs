@@ -73,7 +73,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			ActionLogger.Info("ImportReferencesAction.Run(): Filename: {fileName}", _fileName);
 
-			ImportMode importMode = _isOverrideUserData ? ImportMode.DifferenceWithOverrideUserData : ImportMode.DifferenceOnly;
+			ImportMode importMode = ImportMode.Setup;
 			
 			var context = new ImportContext(Database,importMode, _override, _loopMode, _fileName, _isOverrideUserData)
 			{
@@ -83,7 +83,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			try
 			{
-				if (_loopMode == SetupLoopMode.ContinueLoop)
+				if (_loopMode == SetupLoopMode.SecondStage)
 				{
 					// The first-stage action must already have run, since its groups are kept only
 					// after a StartLoop run.
@@ -106,7 +106,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				// Briefcase imports always take files; the source is a folder beside the file
 				// named after it, unless the file is a package.
-				if (_specialReference == SpecialReference.Briefcase)
+				if (_specialReference == SpecialReference.Files)
 				{
 					_destinationFileProvidersHolder.Initialize(context, _importGateway, ActionLogger);
 
@@ -154,7 +154,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				_importGateway = null;
 
 				// Updated groups are kept even after a failure, for the ContinueLoop stage.
-				if (context.LoopMode == SetupLoopMode.StartLoop)
+				if (context.LoopMode == SetupLoopMode.FirstStage)
 				{
 					_updatedLoopGroups = context.UpdatedLoopGroups;
 				}
@@ -263,14 +263,14 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				switch (importType)
 				{
-					case ReferenceImportType.Install:
+					case ReferenceImportType.Create:
 						string installMessage = string.Format(Strings.Texts.InstallReference, keyValue.Key);
 
-						if (loopMode != SetupLoopMode.Normal)
+						if (loopMode != SetupLoopMode.None)
 						{
 							// Looping imports label each message with its stage: 1 for StartLoop,
 							// 2 for ContinueLoop.
-							installMessage = string.Format(Strings.Texts.Stage, installMessage, loopMode == SetupLoopMode.StartLoop ? 1 : 2);
+							installMessage = string.Format(Strings.Texts.Stage, installMessage, loopMode == SetupLoopMode.FirstStage ? 1 : 2);
 						}
 						messages.Add(installMessage);
 						ActionLogger.Trace(installMessage);
@@ -278,21 +278,21 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 					case ReferenceImportType.Update:
 						string updateMessage = string.Format(Strings.Texts.UpdateReference, keyValue.Key);
-						if (loopMode != SetupLoopMode.Normal)
+						if (loopMode != SetupLoopMode.None)
 						{
-							updateMessage = string.Format(Strings.Texts.Stage, updateMessage, loopMode == SetupLoopMode.StartLoop ? 1 : 2);
+							updateMessage = string.Format(Strings.Texts.Stage, updateMessage, loopMode == SetupLoopMode.FirstStage ? 1 : 2);
 						}
 						messages.Add(updateMessage);
 						ActionLogger.Trace(updateMessage);
 
 						// An update on a fresh install outside the second stage is only logged as
 						// a warning; the import goes on.
-						if (oldDatabseVersion == 0 && loopMode != SetupLoopMode.ContinueLoop)
+						if (oldDatabseVersion == 0 && loopMode != SetupLoopMode.SecondStage)
 						{
 							ActionLogger.Warn("Неправильно подготовлены данные для установки - повторное обновление структуры. Нужно экспортировать в режиме без структуры");
 						}
 						break;
-					case ReferenceImportType.Addition:
+					case ReferenceImportType.AddObjects:
 						string toReferenceMessage = string.Format(Strings.Texts.AddObjectsToReference, keyValue.Key);
 						messages.Add(toReferenceMessage);
 						ActionLogger.Trace(toReferenceMessage);
@@ -322,7 +322,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					case ReferenceImportType.Update:
 						message += " - " + Strings.Texts.NoRightsToChangeAccessRefinement;
 						break;
-					case ReferenceImportType.Addition:
+					case ReferenceImportType.AddObjects:
 						message += " - " + Strings.Texts.ObjectNotFoundRefinement;
 						break;
 				}
@@ -341,7 +341,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// One progress unit per 100,000 bytes, so a 5,000,000-byte file gives 50.
 			args.TotalCount = (int)(_stream.Length / 100000);
 
-			if (_importGateway.Stage == ImportStage.SaveReferences && !_isPackageStream)
+			if (_importGateway.ObjectsTotal == 0 && !_isPackageStream)
 			{
 				// While saving references the position is divided by 200,000, so the counter fills
 				// only the first half of the total.

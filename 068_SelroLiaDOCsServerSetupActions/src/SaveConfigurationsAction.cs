@@ -26,11 +26,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             {
                 // A fresh insert query is built per name, so one name's existence check never
                 // carries over to the next.
-                var query = InsertQueryBuilder.Create(SystemTables.SettingParameters, Database);
+                var query = InsertQueryBuilder.Create(SystemTables.SettingParameterNames, Database);
                 query.SetFieldValue(query.Field("Name"), query.Escape(configuration));
 
                 // The insert runs only if this select returns no row with the same name.
-                query.CheckNotExistsSelect = SelectQueryBuilder.Create(SystemTables.SettingParameters, Database);
+                query.CheckNotExistsSelect = SelectQueryBuilder.Create(SystemTables.SettingParameterNames, Database);
                 query.CheckNotExistsSelect.AddField(query.Field("Name"));
                 query.CheckNotExistsSelect.Where.AddTerm(query.Field("Name"), "=", query.CheckNotExistsSelect.Escape(configuration));
                 query.ExecuteNonQuery();

@@ -2,6 +2,8 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Helpers;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database.ChangingData;
+using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using static SelroLia.DOCs.DatabaseObjects.SystemObjects;
 
@@ -29,7 +31,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			int operatorsId = -1, operatorKey = -1;
 			var parameterGroups = new ParameterGroupsGateway(session.Database, DefaultSession)
-				.GetParameterGroupTree(SystemParameterGroups.Users);
+				.GetParameterGroupTree(SystemParameterGroups.Users, LoadChildParameterGroupsMode.All);
 			var parameterGroup = parameterGroups.Find(UserParameters);
 			var userParameterGroup = parameterGroups.Find(SystemParameterGroups.Users);
 			var userSidField = parameterGroup.Parameters.Find(UserSidField);
@@ -40,8 +42,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				.AddField(SystemFields.ObjectId)
 				.AddField(SystemFields.Key);
 			query
-				.WithTerm(SystemFields.Name, OperationType.Equal, query.Escape(AdiministratorObject))
-				.WithTerm(SystemFields.Version, OperationType.Equal, 1);
+				.WithTerm(SystemFields.Name, "=", query.Escape(AdiministratorObject))
+				.WithTerm(SystemFields.Version, "=", 1);
 
 			using (var reader = query.ExecuteReader())
 			{
@@ -69,9 +71,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			fieldValues.SetFieldValue(SystemFields.ActivityStatus, 0);
 
 			fieldValues
-				.WithTerm(SystemFields.ObjectId, OperationType.Equal, operatorsId)
-				.WithTerm(SystemFields.Key, OperationType.Equal, operatorKey)
-				.WithTerm(SystemFields.Version, OperationType.Equal, 1)
+				.WithTerm(SystemFields.ObjectId, "=", operatorsId)
+				.WithTerm(SystemFields.Key, "=", operatorKey)
+				.WithTerm(SystemFields.Version, "=", 1)
 				.ExecuteNonQuery();
 		}
 	}

@@ -21,5 +21,10 @@ namespace SelroLia.DOCs.Common.Extensions
 			}
 			return buffer;
 		}
+
+		/// <summary>
+		/// True when the stream holds a package (a ZIP container); see ProductConfiguration.IsPackageStream.
+		/// </summary>
+		public static bool IsPackageStream(this Stream stream) => ProductConfiguration.IsPackageStream(stream);
 	}
 }

@@ -9,6 +9,11 @@ namespace SelroLia.DOCs.Common.TextSerializers
 	/// </summary>
 	public static class TextDataManager
 	{
+		/// <summary>
+		/// Reader of a data file in the default (XML) format.
+		/// </summary>
+		public static TextDataReader CreateReader(Stream input) => CreateReader(input, TextFormats.Xml);
+
 		public static TextDataReader CreateReader(Stream input, TextFormats format)
 		{
 			switch (format)
