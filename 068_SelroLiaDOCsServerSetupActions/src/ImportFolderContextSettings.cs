@@ -12,6 +12,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
+using Settings = SelroLia.DOCs.DatabaseObjects.Fields.Settings;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -79,18 +80,18 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		private void ReadSettings()
 		{
 			SelectQueryBuilder query = SelectQueryBuilder.Create( SystemTables.Settings, _session.Database )
-				.AddField( Settings.PK )
-				.AddField( Settings.ReferenceGuid )
-				.AddField( Settings.ObjectId )
-				.AddField( Settings.SettingParameterNameId )
-				.AddField( Settings.Value );
+				.AddField( Settings.Guid )
+				.AddField( Settings.FolderGUID )
+				.AddField( Settings.ObjectID )
+				.AddField( Settings.InterfaceID )
+				.AddField( Settings.Data );
 
 			// Only settings bound to a real reference (non-empty GUID) and a nonzero object id are
 			// read.
 			query
-				.WithTerm( Settings.ReferenceGuid, "<>", query.Escape( Guid.Empty ), LogicalOperatorType.And )
-				.WithTerm( Settings.ObjectId, "<>", query.Escape( 0 ), LogicalOperatorType.And )
-				.WithTerm( Settings.SettingParameterNameId, "=", query.Escape( _explorerInterfaceId ), LogicalOperatorType.And );
+				.WithTerm( Settings.FolderGUID, "<>", query.Escape( Guid.Empty ), LogicalOperatorType.And )
+				.WithTerm( Settings.ObjectID, "<>", query.Escape( 0 ), LogicalOperatorType.And )
+				.WithTerm( Settings.InterfaceID, "=", query.Escape( _explorerInterfaceId ), LogicalOperatorType.And );
 
 			using ( DbDataReader reader = query.ExecuteReader() )
 			{
@@ -119,11 +120,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			foreach ( KeyValuePair<string, string> setting in _settings )
 			{
 				UpdateQueryBuilder query = UpdateQueryBuilder.Create( SystemTables.Settings, _session.Database );
-				query.SetFieldValue( Settings.Value, query.Escape( setting.Value ), default( ParameterTypeId? ) );
+				query.SetFieldValue( Settings.Data, query.Escape( setting.Value ), default( ParameterTypeId? ) );
 				// The same row is moved to the grid interface, so its explorer setting is replaced
 				// rather than copied.
-				query.SetFieldValue( Settings.SettingParameterNameId, query.Escape( _gridInterfaceId ), default( ParameterTypeId? ) );
-				query.Where.AddTerm( Settings.PK, "=", query.Escape( setting.Key ) );
+				query.SetFieldValue( Settings.InterfaceID, query.Escape( _gridInterfaceId ), default( ParameterTypeId? ) );
+				query.Where.AddTerm( Settings.Guid, "=", query.Escape( setting.Key ) );
 				query.ExecuteNonQuery( false, IsolationLevel.Unspecified );
 			}
 		}

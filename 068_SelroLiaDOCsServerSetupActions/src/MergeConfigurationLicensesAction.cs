@@ -82,9 +82,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		protected override void Run(DatabaseSession session)
 		{
 			var selectQuery = SelectQueryBuilder.Create(SystemTables.ClientConfigurationLicenses, Database)
-			   .AddField(ClientConfigurationLicenses.ConfigurationId)
-			   .AddField(ClientConfigurationLicenses.UserId)
-			   .AddField(ClientConfigurationLicenses.LicenseId);
+			   .AddField(ClientConfigurationLicenses.ConfigurationID)
+			   .AddField(ClientConfigurationLicenses.UserID)
+			   .AddField(ClientConfigurationLicenses.LicenseID);
 
 			var currentLicenses = new List<LicenseInfo>();
 			using (var reader = selectQuery.ExecuteReader())
@@ -147,9 +147,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// The table is emptied before the inserts, so a failure between the delete and the
 			// insert leaves it without rows unless the surrounding session rolls back.
 			var insertQuery = new InsertMultipleRowsQueryBuilder(SystemTables.ClientConfigurationLicenses, Database, 9, 4);
-			insertQuery.AddField(ClientConfigurationLicenses.ConfigurationId);
-			insertQuery.AddField(ClientConfigurationLicenses.LicenseId);
-			insertQuery.AddField(ClientConfigurationLicenses.UserId);
+			insertQuery.AddField(ClientConfigurationLicenses.ConfigurationID);
+			insertQuery.AddField(ClientConfigurationLicenses.LicenseID);
+			insertQuery.AddField(ClientConfigurationLicenses.UserID);
 
 			foreach (LicenseInfo licInfo in newLicenses)
 			{
