@@ -47,12 +47,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// Only groups whose type supports extended parameters are collected here. Their ids
 			// are then used to load full groups with view building enabled.
 			IEnumerable<int> parameterGroupTypes = parameterGroupsGateway
-				.GetParameterGroups(ParameterGroupType.Any)
+				.GetParameterGroups((ParameterGroupType[])System.Enum.GetValues(typeof(ParameterGroupType)))
 				.Where(x => x.SupportsExtendedParameters)
 				.Select(x => x.Key.Id);
 
 			List<ParameterGroup> parameterGroups = parameterGroupsGateway
-				.GetParameterGroups(parameterGroupTypes, autoBuildViews: true, needBatch: true);
+				.GetParameterGroups(parameterGroupTypes, parameters: true).ToList();
 			var earlierUsedExtendedParameterStorages = new HashSet<int>();
 
 			foreach (ParameterGroup parameterGroup in parameterGroups)
