@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		}
 
 		/// <summary>
-		/// Must be set for ContinueLoop mode; the second stage takes the groups updated by this
+		/// Must be set for SecondStage mode; the second stage takes the groups updated by this
 		/// first-stage action.
 		/// </summary>
 		public ImportReferencesAction UpdateLoopFirstStageAction { get; set; }
@@ -86,7 +86,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				if (_loopMode == SetupLoopMode.SecondStage)
 				{
 					// The first-stage action must already have run, since its groups are kept only
-					// after a StartLoop run.
+					// after a FirstStage run.
 					context.UpdatedLoopGroups = UpdateLoopFirstStageAction._updatedLoopGroups;
 				}
 				
@@ -153,7 +153,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				// gateway.
 				_importGateway = null;
 
-				// Updated groups are kept even after a failure, for the ContinueLoop stage.
+				// Updated groups are kept even after a failure, for the SecondStage stage.
 				if (context.LoopMode == SetupLoopMode.FirstStage)
 				{
 					_updatedLoopGroups = context.UpdatedLoopGroups;
@@ -268,8 +268,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 						if (loopMode != SetupLoopMode.None)
 						{
-							// Looping imports label each message with its stage: 1 for StartLoop,
-							// 2 for ContinueLoop.
+							// Looping imports label each message with its stage: 1 for FirstStage,
+							// 2 for SecondStage.
 							installMessage = string.Format(Strings.Texts.Stage, installMessage, loopMode == SetupLoopMode.FirstStage ? 1 : 2);
 						}
 						messages.Add(installMessage);

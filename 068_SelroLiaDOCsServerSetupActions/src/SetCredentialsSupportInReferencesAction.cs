@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			foreach (var reference in references)
 			{
-				// Deactivation is forced. The group is then reloaded so that the save uses its
+				// The catalogue is deactivated, then reloaded so that the save uses its
 				// deactivated state rather than the stale instance.
 				gateway.SetReferenceActivityStatus(reference, importContext: null, activate: false);
 
