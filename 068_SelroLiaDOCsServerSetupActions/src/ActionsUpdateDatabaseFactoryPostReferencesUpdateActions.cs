@@ -349,9 +349,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 actions.Add(new ConvertNomenclatureLinkedTypeSettingsAction());
                 actions.Add(new AttachLinkedDocumentsFromDocumentsToNomenclatureAction());
                 actions.Add(new AttachMainMaterialFromDocumentsToNomenclatureAction());
-                actions.Add(new DeleteSystemTableFieldAction(SystemTables.RevisionNames, "LinkedClassID"));
-                actions.Add(new DeleteSystemTableFieldAction(SystemTables.RevisionNames, "LinkedInheritClasses"));
-                actions.Add(new DeleteSystemTableFieldAction(SystemTables.NomenclatureTypes, "SupportsNomenclature"));
+                actions.Add(new DeleteSystemTableFieldAction("RevisionNames", "LinkedClassID"));
+                actions.Add(new DeleteSystemTableFieldAction("RevisionNames", "LinkedInheritClasses"));
+                actions.Add(new DeleteSystemTableFieldAction("NomenclatureTypes", "SupportsNomenclature"));
                 actions.Add(new DeleteSystemTableAction("NomenclatureRules"));
                 actions.Add(new DeleteObsoleteNomenclatureDataAction());
             }
