@@ -387,6 +387,9 @@ namespace SelroLia.DOCs.Data
         ExceptDefaultValue = 1 << 11,
         [EnumMember]
         WindowsClient_LinkedObjectsRecursiveSearch = 1 << 12,
+        /// <summary>Links are read as a hierarchy (no flat pass of the rows).</summary>
+        [EnumMember]
+        UseSuperHierarchy = 1 << 13,
     }
 
     #endregion

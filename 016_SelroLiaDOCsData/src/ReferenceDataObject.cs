@@ -55,6 +55,9 @@ namespace SelroLia.DOCs.Data
 			Unactual = 4096,
 			[EnumMember]
 			AllUsers = 8192,
+			/// <summary>The object is approved (loaded with the normal objects).</summary>
+			[EnumMember]
+			Approved = 16384,
 		}
 
 		/// <summary>

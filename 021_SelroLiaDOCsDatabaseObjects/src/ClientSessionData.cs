@@ -32,6 +32,7 @@ namespace SelroLia.DOCs.DatabaseObjects
             ClientViewId = clientViewId;
             Access = new UserAccessInfo();
             Access.Initialize(userId, database);
+            IsSystem = userId == UsersGateway.EvreTroId;
         }
 
         /// <summary>

@@ -47,7 +47,7 @@ internal sealed partial class ApplicationServerService : IServiceImplementation
         VersionAvailableForUpdate = GetVersionAvailableForUpdate();
 
         // Reads the protection key; sessions then take their licences from it.
-        Connections.ConnectionManager.Initialize();
+        Licenses.LicenseManager.Initialize();
         PluginManager.RegisterPlugins();
         FullTextSearchEventSubscription.Create();
 

@@ -196,14 +196,14 @@ namespace SelroLia.DOCs.Server
 				_sessions.Remove(session.Id);
 			}
 
-			ConnectionManager.Release(session.HostId, session.Products);
+			Licenses.LicenseManager.Release(session.HostId, session.Products);
 
 			session.Dispose();
 		}
 
 		private static void Prepare(ConnectionParameters parameters)
 		{
-			if (OperationContext.Current.ServiceSecurityContext != null && OperationContext.Current.ServiceSecurityContext.WindowsIdentity != null)
+			if (OperationContext.Current?.ServiceSecurityContext?.WindowsIdentity != null)
 			{
 				parameters.Sid = OperationContext.Current.ServiceSecurityContext.WindowsIdentity.User.ToString();
 				return;

@@ -25,6 +25,9 @@ namespace SelroLia.DOCs.ServerConfig
         [EnumMember]
         DisableUnusedIndexes = 16,
         [EnumMember]
-        GatherStatistics = 32
+        GatherStatistics = 32,
+        /// <summary>Every task: they run at 02:00 on the chosen days.</summary>
+        [EnumMember]
+        OverAll = Backup | RegenerateIndexes | Shrink | RefreshAccesses | DisableUnusedIndexes | GatherStatistics
     }
 }

@@ -9,6 +9,7 @@ using SelroLia.DOCs.ServerConfig;
 using SelroLia.DOCs.ServerResources;
 
 using Logger = NLog.Logger;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.Server.MaintenanceDatabase
 {
@@ -32,26 +33,26 @@ namespace SelroLia.DOCs.Server.MaintenanceDatabase
         {
             List<MaintenanceTask> maintenanceTasks = new List<MaintenanceTask>();
 
-            if (taskConfig.Tasks.HasFlag(TaskType.UpdateAccessRights))
+            if (taskConfig.Tasks.HasFlag(TaskType.RefreshAccesses))
                 maintenanceTasks.Add(new RefreshAccessesTask(database, logger));
 
-            if (taskConfig.Tasks.HasFlag(TaskType.RebuildIndexes))
+            if (taskConfig.Tasks.HasFlag(TaskType.RegenerateIndexes))
                 maintenanceTasks.Add(new RebuildDatabaseIndexesTask(database, logger));
 
-            if (database.DatabaseServer == Common.DatabaseServerType.SqlServer && SqlDatabaseGateway.AllowDisableInefficientIndexes)
+            if (database.DatabaseServer == SelroLia.DOCs.Common.DatabaseServerType.SqlServer && SqlDatabaseGateway.AllowDisableInefficientIndexes)
                 maintenanceTasks.Add(new DisableUnusedIndexesTask(database, logger));
 
-            if (database.DatabaseServer == Common.DatabaseServerType.SqlServer
-                && taskConfig.Tasks.HasFlag(TaskType.GatherDatabaseStatistics)
+            if (database.DatabaseServer == SelroLia.DOCs.Common.DatabaseServerType.SqlServer
+                && taskConfig.Tasks.HasFlag(TaskType.GatherStatistics)
                 && !string.IsNullOrEmpty(taskConfig.BackupPath))
             {
                 maintenanceTasks.Add(new GatherStatisticsTask(database, logger, taskConfig.BackupPath));
             }
 
-            if (taskConfig.Tasks.HasFlag(TaskType.CompactDatabase))
+            if (taskConfig.Tasks.HasFlag(TaskType.Shrink))
                 maintenanceTasks.Add(new ShrinkDatabaseTask(database, logger));
 
-            if (taskConfig.Tasks.HasFlag(TaskType.BackupDatabase) && !string.IsNullOrEmpty(taskConfig.BackupPath))
+            if (taskConfig.Tasks.HasFlag(TaskType.Backup) && !string.IsNullOrEmpty(taskConfig.BackupPath))
                 maintenanceTasks.Add(new BackupTask(database, logger, taskConfig));
 
             maintenanceTasks.Add(new SystemMaintenanceTask(database, logger, taskConfig));
@@ -91,7 +92,7 @@ namespace SelroLia.DOCs.Server.MaintenanceDatabase
                     };
 
                     CommonLoggerCollection loggers = new CommonLoggerCollection(
-                        new NLogCommonLogger(NLog.LogLevel.Info, _logger));
+                        new NLogCommonLogger(global::NLog.LogLevel.Info, _logger));
 
                     databaseInfo.BackupDatabase(backupParameters, loggers);
                 }
@@ -114,7 +115,7 @@ namespace SelroLia.DOCs.Server.MaintenanceDatabase
             try
             {
                 System.Collections.Generic.List<InefficentIndexInfo> ineffectiveIndexesList = IndexesToolkit.ReadIneffectiveIndexesListSqlServer(_database, _database.DatabaseName);
-                if (_database.DatabaseServer == Common.DatabaseServerType.SqlServer && ineffectiveIndexesList != null)
+                if (_database.DatabaseServer == SelroLia.DOCs.Common.DatabaseServerType.SqlServer && ineffectiveIndexesList != null)
                     IndexesToolkit.DisableIneffectiveIndexesSqlServer(_database, _database.DatabaseName, ineffectiveIndexesList, true);
             }
             catch (Exception exception)

@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.Server.MaintenanceDatabase
 			instance.CalcNextRun(DateTime.Now, true);
 			instance._database.CommandTimeout = 36000;
 
-			if (config.CanRun && database.DatabaseServer != DatabaseServerType.MsSql2008)
+			if (config.CanRun && database.DatabaseServer != DatabaseServerType.Unknown)
 			{
 				ThreadPool.QueueUserWorkItem(instance.MaintenanceTaskThread);
 			}

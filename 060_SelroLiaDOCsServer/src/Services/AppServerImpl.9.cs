@@ -115,7 +115,7 @@ namespace SelroLia.DOCs.Server.Services
 			// Reads the parameter group with the flag set, then decides by whether its table
 			// already has the CounterpartGuid column; the answer comes from the column cache and
 			// the group's table name, not from the link rows.
-			return new ValueTask<bool>(TableColumnsExistCache.Instance.CheckColumnExists<LinkSystemFields>(command.Database, referenceInfo.TableName, LinkSystemFields.CounterpartGuid, true));
+			return new ValueTask<bool>(TableColumnsExistCache.Instance.CheckColumnExists(command.Database, referenceInfo.TableName, "CounterpartGuid", true));
 		}
 
 		public override ValueTask<string> GetSigningParametersData(int groupId, int classId, ServerCallContext context)

@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.Server.Services
             {
                 WriteToLog($"Download update request received. AppId: {request.AppId}, Platform: {request.Platform}, LocationOnly: {request.LocationOnly}, Skip: {request.Skip}");
 
-                using (SessionManager.GetUserInfo(request.Parameters, session.Database, context) ?? throw Fault.Build(FaultType.WrongUserNameOrPassword, (Exception)null))
+                using (SessionManager.GetUserInfo(request.Parameters, session.Database, context) ?? throw Fault.Build(FaultType.WrongLogin, (Exception)null))
                 {
                     if (!ApplicationServerService.Config.AutoUpdate.Enabled)
                     {

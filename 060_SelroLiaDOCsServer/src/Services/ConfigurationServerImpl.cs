@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.Server.Services
         {
             if (parameters == null || parameters.ContractVersion != 180003000)
             {
-                throw Fault.Build(FaultType.WrongContractVersion, 180003000.ToString(), ConnectionManager.GetVersionErrorDetails(parameters, context));
+                throw Fault.Build(FaultType.VersionError, 180003000.ToString(), ConnectionManager.GetVersionErrorDetails(parameters, context));
             }
 
             using (var methodSession = new DatabaseClientMethodSession(context))
@@ -50,7 +50,7 @@ namespace SelroLia.DOCs.Server.Services
                 {
                     LogConnectException(_accessDeniedKey, session, parameters, context);
 
-                    throw Fault.Build(FaultType.WrongUserNameOrPassword, ConnectionManager.GetVersionErrorDetails(parameters, context), (Exception)null);
+                    throw Fault.Build(FaultType.WrongLogin, ConnectionManager.GetVersionErrorDetails(parameters, context), (Exception)null);
                 }
 
                 return new ValueTask<List<KeyValuePair<Guid, string>>>(new ClientConfigurationsGateway(methodSession.Database, sessionData).GetAvailableConfigurations(configurationType));
@@ -67,12 +67,12 @@ namespace SelroLia.DOCs.Server.Services
 
         public override ValueTask<List<KeyValuePair<Guid, string>>> GetConfigurations(ConnectionParameters parameters, ServerCallContext context)
         {
-            return GetConfigurationsCore(parameters, ConfigurationType.Base, context);
+            return GetConfigurationsCore(parameters, ConfigurationType.ClientConfiguration, context);
         }
 
         public override ValueTask<List<KeyValuePair<Guid, string>>> GetWebConfigurations(ConnectionParameters parameters, ServerCallContext context)
         {
-            return GetConfigurationsCore(parameters, ConfigurationType.Web, context);
+            return GetConfigurationsCore(parameters, ConfigurationType.WebConfiguration, context);
         }
     }
 }

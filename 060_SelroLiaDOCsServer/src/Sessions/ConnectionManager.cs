@@ -167,21 +167,21 @@ namespace SelroLia.DOCs.Server.Sessions
                             else if (sessionData.Access.IsAdministrator)
                             {
                                 var acquired = false;
-                                try { sessionData.Products = LicenseManager.Acquire(sessionData.HostId, sessionData.UserId, LicenseId.SelroLiaDeveloper); acquired = true; }
+                                try { sessionData.Products = LicenseManager.Acquire(sessionData.HostId, sessionData.UserId, LicenseId.SetDeveloper); acquired = true; }
                                 catch (Exception exception) { _logger.Error(exception); }
 
                                 if (!acquired)
                                 {
-                                    try { sessionData.Products = LicenseManager.Acquire(sessionData.HostId, sessionData.UserId, LicenseId.DocsAPI); acquired = true; }
+                                    try { sessionData.Products = LicenseManager.Acquire(sessionData.HostId, sessionData.UserId, LicenseId.Development); acquired = true; }
                                     catch (Exception exception) { _logger.Error(exception); }
                                 }
 
                                 if (!acquired)
-                                    throw Fault.Build(FaultType.LicenseIsBusy, "0", LicenseId.Unknown);
+                                    throw Fault.Build(FaultType.LicenseIsBusy, "0", LicenseId.NotDefined);
                             }
                             else
                             {
-                                throw Fault.Build(FaultType.LicenseIsBusy, "0", LicenseId.Unknown);
+                                throw Fault.Build(FaultType.LicenseIsBusy, "0", LicenseId.NotDefined);
                             }
 
                             _logger.Debug("New client connected. {SessionId}.", context.SessionId);

@@ -690,5 +690,11 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string SourceAltRepObjectInstance => ResourceManager.GetString("SourceAltRepObjectInstance", Culture);
         public static string SourceStructureInstance => ResourceManager.GetString("SourceStructureInstance", Culture);
         public static string TargetStructureInstance => ResourceManager.GetString("TargetStructureInstance", Culture);
+        public static string BackupError => ResourceManager.GetString("BackupError", Culture);
+        public static string IndexRegeneration => ResourceManager.GetString("IndexRegeneration", Culture);
+        public static string IndexRegenerationError => ResourceManager.GetString("IndexRegenerationError", Culture);
+        public static string RefreshAccessesError => ResourceManager.GetString("RefreshAccessesError", Culture);
+        public static string ShrinkingDatabase => ResourceManager.GetString("ShrinkingDatabase", Culture);
+        public static string ShrinkError => ResourceManager.GetString("ShrinkError", Culture);
     }
 }

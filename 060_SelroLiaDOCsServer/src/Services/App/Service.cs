@@ -93,15 +93,18 @@ namespace SelroLia.DOCs.Server.Services.App
 
             switch (type)
             {
-                case NotificationType.ObjectCreated:
-                case NotificationType.ObjectModified:
-                case NotificationType.ObjectDeleted:
-                case NotificationType.ObjectMoved:
+                case NotificationType.Objects:
+                case NotificationType.ObjectsWithDescendants:
+                case NotificationType.ObjectsExceptAreas:
+                case NotificationType.AllObjects:
+                case NotificationType.HierarchyItems:
+                case NotificationType.HierarchyItemsWithDescendants:
+                case NotificationType.HierarchyAreas:
                     if (objects.Count == 0)
                         return 0;
                     break;
-                case NotificationType.ReferenceCatalogChanged:
-                case NotificationType.AccessRightsChanged:
+                case NotificationType.ReferenceCatalog:
+                case NotificationType.AccessRights:
                     break;
                 default:
                     return 0;
@@ -118,10 +121,13 @@ namespace SelroLia.DOCs.Server.Services.App
 
                 switch (type)
                 {
-                    case NotificationType.ObjectCreated:
-                    case NotificationType.ObjectModified:
-                    case NotificationType.ObjectDeleted:
-                    case NotificationType.ObjectMoved:
+                    case NotificationType.Objects:
+                    case NotificationType.ObjectsWithDescendants:
+                    case NotificationType.ObjectsExceptAreas:
+                    case NotificationType.AllObjects:
+                    case NotificationType.HierarchyItems:
+                    case NotificationType.HierarchyItemsWithDescendants:
+                    case NotificationType.HierarchyAreas:
                         foreach (var objectKey in objects)
                         {
                             var key = new ObjectWatchKey(type, objectKey.ReferenceId, objectKey.ObjectId);
@@ -130,7 +136,7 @@ namespace SelroLia.DOCs.Server.Services.App
                             subscription.WatcherId = watcherId;
                         }
                         break;
-                    case NotificationType.ReferenceCatalogChanged:
+                    case NotificationType.ReferenceCatalog:
                         {
                             var key = new ReferenceCatalogWatchKey(type);
                             var item = new ReferenceCatalogWatcherItem(writer, watcherId, type);
@@ -138,7 +144,7 @@ namespace SelroLia.DOCs.Server.Services.App
                             subscription.WatcherId = watcherId;
                         }
                         break;
-                    case NotificationType.AccessRightsChanged:
+                    case NotificationType.AccessRights:
                         {
                             var key = new AccessChangedNotificationWatchKey(type, sessionData.UserId);
                             var item = new ObjectWatcherItem(writer, watcherId, type);

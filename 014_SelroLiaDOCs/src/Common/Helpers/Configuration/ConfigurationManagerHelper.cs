@@ -32,6 +32,11 @@ namespace SelroLia.DOCs.Common.Helpers.Configuration
 			}
 		}
 
+		/// <summary>
+		/// The application settings of the assembly's configuration file; null when it has none.
+		/// </summary>
+		public KeyValueConfigurationCollection AppConfig => _assemblySettings;
+
 		public string GetStringSetting(string key, string defaultValue = null)
 		{
 			if (String.IsNullOrEmpty(key))
