@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.Server.Profiler
 		#region private methods
 		internal static string GetServerAddress(ref CommunicationMode communication, ref string server)
 		{
-			ServiceSpecification specification = ServiceManager.AnalyzeAddress(server, ServiceTypes.App);
+			ServiceSpecification specification = ServiceManager.AnalyzeAddress(server, "App", ServerDefaultPort.ApplicationServer);
 			server = specification.Address;
 
 			// The caller's mode is replaced only when the address itself names one.

@@ -4,7 +4,7 @@ namespace Microsoft.CodeAnalysis
     /// <summary>
     /// This is a marker attribute with no members. Only its presence on a type carries meaning.
     /// </summary>
-    internal sealed class EmbeddedAttribute : System.Attribute 
+    internal sealed partial class EmbeddedAttribute : System.Attribute 
     { 
     }
 }
