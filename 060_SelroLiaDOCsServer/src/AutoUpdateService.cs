@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.Server
 
                     if (sessionData == null)
                     {
-                        throw Fault.Build(FaultType.UserNotFoundByTokenId);
+                        throw Fault.Build(FaultType.WrongLogin);
                     }
                     if (!ApplicationServerService.Config.AutoUpdate.Enabled)
                     {
@@ -80,7 +80,7 @@ namespace SelroLia.DOCs.Server
             }
             catch (Exception exception)
             {
-                throw Fault.Build(InernalError.AutoUpdateService_DownloadUpdately, exception);
+                throw Fault.Build(nameof(DownloadUpdate), exception);
             }
         }
         #endregion
