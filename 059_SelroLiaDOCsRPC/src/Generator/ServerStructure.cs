@@ -66,18 +66,18 @@ namespace SelroLia.DOCs.RPC.Generator
 
                         if (writerType == ServiceTypes.NotifyWriterType)
                         {
-                            result.Add(new ServiceMethod(name, ServiceTypes.VoidType, OperationType.Notify, (Type)null, info, true));
+                            result.Add(new ServiceMethod(name, ServiceTypes.VoidType, OperationType.Notify, (Type)null, info, true) { SetupMethod = info });
                         }
                         else if (writerType.IsGenericType && writerType.GetGenericTypeDefinition() == ServiceTypes.TNotifyWriterType)
                         {
-                            result.Add(new ServiceMethod(name, writerType.GetGenericArguments()[0], OperationType.Notify, (Type)null, info, true));
+                            result.Add(new ServiceMethod(name, writerType.GetGenericArguments()[0], OperationType.Notify, (Type)null, info, true) { SetupMethod = info });
                         }
                         else if (writerType.IsGenericType && writerType.GetGenericTypeDefinition() == ServiceTypes.FeedbackWriterType)
                         {
                             // As on the client, the value is what the server sends (TRequest) and
                             // the parameter is the client's answer (TResponse).
                             Type[] arguments = writerType.GetGenericArguments();
-                            result.Add(new ServiceMethod(name, arguments[0], OperationType.Feedback, arguments[1], info, true));
+                            result.Add(new ServiceMethod(name, arguments[0], OperationType.Feedback, arguments[1], info, true) { SetupMethod = info });
                         }
                     }
 
