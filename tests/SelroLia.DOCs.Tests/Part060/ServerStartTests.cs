@@ -1,0 +1,129 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Npgsql;
+using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Common.Helpers;
+using SelroLia.DOCs.ServerConfig;
+using SelroLia.DOCs.Tests.Helpers;
+using Xunit;
+
+namespace SelroLia.DOCs.Tests.Part060
+{
+    public class ServerStartTests
+    {
+        private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
+
+        // The server program, run as a user runs it, reads its settings file, connects to its
+        // database, finds no protection key and serves its services on the configured port.
+        [Fact]
+        public void ServerStartsOnItsSettingsAndListens()
+        {
+            string name = "docs_srv060_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            Execute(Server, "CREATE DATABASE " + name);
+            try
+            {
+                using (var settings = new SettingsFileScope("ApplicationServerService.config", PathHelper.AppDataFolderType.Local))
+                {
+                    int port = GetFreePort();
+                    new ServerConfiguration
+                    {
+                        Platform = DatabaseServerType.PostgreSql,
+                        Server = "127.0.0.1",
+                        DatabasePort = 5432,
+                        Database = name,
+                        UseWindowsIdentity = false,
+                        Login = "postgres",
+                        Password = "postgres",
+                        Port = port,
+                        HttpEnabled = false,
+                    }.Save();
+
+                    var output = new StringBuilder();
+                    string program = Path.Combine(Path.GetDirectoryName(typeof(ServerStartTests).Assembly.Location), "SelroLia.DOCs.Server.exe");
+                    var startInfo = new ProcessStartInfo("mono", "\"" + program + "\"")
+                    {
+                        UseShellExecute = false,
+                        RedirectStandardInput = true,
+                        RedirectStandardOutput = true,
+                        RedirectStandardError = true,
+                        WorkingDirectory = settings.TempFolder,
+                    };
+
+                    using (var process = Process.Start(startInfo))
+                    {
+                        process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                        process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                        process.BeginOutputReadLine();
+                        process.BeginErrorReadLine();
+                        try
+                        {
+                            bool listening = WaitForPort(port, process, TimeSpan.FromSeconds(90));
+                            string log;
+                            lock (output) log = output.ToString();
+
+                            Assert.True(listening, log);
+                            Assert.Contains("No protection key found", log);
+                        }
+                        finally
+                        {
+                            if (!process.HasExited)
+                                process.Kill();
+                            process.WaitForExit(10000);
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                NpgsqlConnection.ClearAllPools();
+                Execute(Server, "DROP DATABASE IF EXISTS " + name + " WITH (FORCE)");
+            }
+        }
+
+        private static bool WaitForPort(int port, Process process, TimeSpan timeout)
+        {
+            var stopwatch = Stopwatch.StartNew();
+            while (stopwatch.Elapsed < timeout && !process.HasExited)
+            {
+                try
+                {
+                    using (var client = new TcpClient())
+                    {
+                        client.Connect(IPAddress.Loopback, port);
+                        return true;
+                    }
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(500);
+                }
+            }
+
+            return false;
+        }
+
+        private static int GetFreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static void Execute(string connectionString, string sql)
+        {
+            using (var connection = new NpgsqlConnection(connectionString))
+            {
+                connection.Open();
+                using (var command = new NpgsqlCommand(sql, connection))
+                    command.ExecuteNonQuery();
+            }
+        }
+    }
+}
