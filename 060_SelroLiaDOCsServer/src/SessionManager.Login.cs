@@ -75,6 +75,26 @@ public static partial class SessionManager
     }
 
     /// <summary>
+    /// The open session that the parameters' session id names, when the credentials are those
+    /// of its user on the same workspace; otherwise null.
+    /// </summary>
+    internal static ClientSessionData GetSession(ConnectionParameters parameters, DatabaseGateway database, ServerCallContext context)
+    {
+        var login = Login(parameters, context, database);
+        if (login == null || !login.Successful || login.ClientViewId < 1)
+            return null;
+
+        ClientSessionData session;
+        lock ((_sessions as ICollection).SyncRoot)
+        {
+            if (!_sessions.TryGetValue(parameters.SessionId, out session))
+                return null;
+        }
+
+        return session.ClientViewId == login.ClientViewId ? session : null;
+    }
+
+    /// <summary>
     /// The user the credentials name, with no session kept (null when they are refused).
     /// </summary>
     internal static ClientSessionData GetUserInfo(ConnectionParameters parameters, DatabaseGateway database, ServerCallContext context)

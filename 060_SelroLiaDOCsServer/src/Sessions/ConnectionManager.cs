@@ -189,7 +189,7 @@ namespace SelroLia.DOCs.Server.Sessions
                     }
                     else
                     {
-                        sessionData = SessionManager.GetSession(parameters, methodSession.Database);
+                        sessionData = SessionManager.GetSession(parameters, methodSession.Database, context);
                     }
 
                     // GetSession returns null for an unknown session id, and OpenSession can
