@@ -8,6 +8,11 @@ using System.Threading;
 using Npgsql;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Helpers;
+using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Data.Services;
+using SelroLia.DOCs.RPC.Client;
+using SelroLia.DOCs.RPC.Exceptions;
+using SelroLia.DOCs.RPC.Services;
 using SelroLia.DOCs.ServerConfig;
 using SelroLia.DOCs.Tests.Helpers;
 using Xunit;
@@ -19,9 +24,10 @@ namespace SelroLia.DOCs.Tests.Part060
         private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
 
         // The server program, run as a user runs it, reads its settings file, connects to its
-        // database, finds no protection key and serves its services on the configured port.
+        // database, finds no protection key and serves its services over gRPC on the configured
+        // port.
         [Fact]
-        public void ServerStartsOnItsSettingsAndListens()
+        public void ServerStartsOnItsSettingsAndServesClients()
         {
             string name = "docs_srv060_" + Guid.NewGuid().ToString("N").Substring(0, 12);
             Execute(Server, "CREATE DATABASE " + name);
@@ -68,6 +74,21 @@ namespace SelroLia.DOCs.Tests.Part060
 
                             Assert.True(listening, log);
                             Assert.Contains("No protection key found", log);
+
+                            // A client of another contract version gets the server's version
+                            // fault over gRPC, before any login.
+                            var client = ServiceManager.Create<ConfigurationClient>(new ClientSettings("127.0.0.1:" + port,
+                                CommunicationMode.GRPC, DataSerializerAlgorithm.Default, CompressionAlgorithm.None));
+                            try
+                            {
+                                var fault = Assert.Throws<ServiceDetailException>(() => client.GetConfigurations(
+                                    new ConnectionParameters { ContractVersion = 1, Login = "user", Host = "test" }));
+                                Assert.Contains(nameof(FaultType.VersionError), fault.Type);
+                            }
+                            finally
+                            {
+                                ((IDisposable)client).Dispose();
+                            }
                         }
                         finally
                         {

@@ -7,6 +7,8 @@ using System.ServiceModel.Description;
 using System.Text;
 using System.Xml;
 
+using SelroLia.DOCs.Common.Helpers;
+
 namespace SelroLia.DOCs.Common.DataSerializers
 {
 	/// <summary>
@@ -70,7 +72,12 @@ namespace SelroLia.DOCs.Common.DataSerializers
 			{
 				var stream = new MemoryStream();
 				Write(serializer, stream, value);
-				return new ArraySegment<byte>(stream.GetBuffer(), 0, (int)stream.Length);
+				// The segment's array goes back to the shared pool once the transport has sent it,
+				// so the bytes are handed over in a pooled array.
+				var length = (int)stream.Length;
+				var buffer = ArrayBuffers<byte>.RentCheck(length);
+				Buffer.BlockCopy(stream.GetBuffer(), 0, buffer, 0, length);
+				return new ArraySegment<byte>(buffer, 0, length);
 			};
 		}
 
