@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			ParameterGroupsGateway parameterGroupsGateway = new ParameterGroupsGateway(Database, DefaultSession);
 			foreach (var reference in parameterGroupsGateway.GetParameterGroups(ParameterGroupType.Reference).Where(gr => {
-				return gr.SupportsRevisions && gr.SupportsConfigurationSettings && gr.HierarchyType == ParameterGroupHierarchyType.Hierarchy;
+				return gr.SupportsRevisions && gr.SupportsConfigurationSettings && gr.HierarchyType == ParameterGroupHierarchyType.Complex;
 			}))
 			{
 				// A missing table is logged as a warning and skipped so the other references are

@@ -12,14 +12,14 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	{
 		/// <summary>
 		/// Copies every access-group row whose command is 3 into a new row with command 38, keeping
-		/// its access type and visibility, so the new command starts with the same grants.
+		/// its access group and enable flag, so the new command starts with the same grants.
 		/// </summary>
 		protected override void Run(DatabaseSession session) =>
 			InsertSelectQueryBuilder.Create(SystemTables.AccessGroupCommands, Database)
-				.SetFieldValue(AccessGroupCommands.AccessType)
-				.SetFieldValue(AccessGroupCommands.Visible)
-				.SetFieldValue(AccessGroupCommands.Command, 38.ToString())
-				.WithTerm(AccessGroupCommands.Command, "=", 3)
+				.SetFieldValue(AccessGroupCommands.GroupID)
+				.SetFieldValue(AccessGroupCommands.Enable)
+				.SetFieldValue(AccessGroupCommands.CommandID, 38.ToString())
+				.WithTerm(AccessGroupCommands.CommandID, "=", 3)
 				.ExecuteNonQuery();
 
 		public override bool Visible => false;

@@ -25,7 +25,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	internal sealed class AddFileHistoryPrimaryKeyAction : SetupAction
 	{
 		private readonly string _tableName = SystemTables.FilesHistory.EnumToString();
-		private readonly string _primaryKeyName = FilesHistory.ID.EnumToString();
+		private readonly string _primaryKeyName = FilesHistory.PK.EnumToString();
 
 		public override bool Visible => true;
 		public override string ActionComment => Strings.Texts.AddFileHistoryPrimaryKeyAction;
@@ -62,12 +62,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			if (!pkCheck)
 			{
-				string pkName = Database.Schema.GeneratePkConstraintName(DatabaseServer, Database.ServerVersion, _tableName);
+				string pkName = DbSystemObjectsNameFactory.GeneratePkConstraintName(Database.Schema, DatabaseServer, Database.ServerVersion, _tableName);
 
 				batch.AddQuery(
 					CreatePrimaryKeyQueryBuilder.Create(
 						Database,
-						SystemTables.FilesHistory,
+						_tableName,
 						pkName,
 						new[] { Field(_primaryKeyName) }));
 			}
@@ -99,7 +99,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				.ExecuteInt(true);
 
 			CreateSequenceQueryBuilder
-				.Create(Database, sequenceName, max)
+				.Create(Database, sequenceName, max, 1, true, true)
 				.ExecuteNonQuery(true);
 
 			SequencesBuilder.AttachSequenceToTableColumn(Database, _tableName, pkName, sequenceName, false);

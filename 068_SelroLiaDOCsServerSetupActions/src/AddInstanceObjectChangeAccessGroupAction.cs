@@ -25,11 +25,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				AllValues.Where(val => val != SystemObjectType.ApplicationSetup
 									&& val != SystemObjectType.TaskScheduler).Select(val => (int)val);
 			SelectQueryBuilder selectQueryBuilder = AccessGateway.
-				BuildGetGroupsQuery(Database, 2).
-				WithOneOfTerm(AccessGroups.ObjectType, objectTypes);
+				BuildGetGroupsQuery(Database, 2, -1, -1).
+				WithOneOfTerm(AccessGroups.SystemType, objectTypes);
 
 			using (Database.CreateSession(
-				transactionIsolationLevel: System.Data.IsolationLevel.Unspecified))
+				isolationLevel: System.Data.IsolationLevel.Unspecified))
 			{
 				using (var reader = selectQueryBuilder.ExecuteReader())
 				{

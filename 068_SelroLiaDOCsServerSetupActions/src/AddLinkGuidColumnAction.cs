@@ -22,7 +22,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			foreach (var table in DataLogTableDescriptionReader.GetExistsTableDescriptions(Database, true))
 			{
 				var checkCreate = !TableColumnsExistCache.Instance.CheckColumnExists(Database, table.DataLogTableName,
-					DataLog.Link_Guid, true);
+					DataLog.LinkGuid, true);
 				// When the column is absent it is added; otherwise it is altered to the same
 				// definition.
 				CreateDataLogLinkGuidField(table.DataLogTableName, checkCreate);
@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			var linkGuidField = new FieldInfo()
 			{
-				Name = DataLog.Link_Guid.EnumToString(),
+				Name = DataLog.LinkGuid.EnumToString(),
 				Type = ParameterTypeId.Guid,
 				Nullable = true,
 			};

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseObjects.Gateways;

@@ -50,7 +50,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			// An undiffered group is first made inactive, then reloaded so that the save below
 			// works on its current state.
-			if( masterDataServers.ActivityStatus == GroupActivityStatus.Undiffered )
+			if( masterDataServers.ActivityStatus == GroupActivityStatus.Normal )
 			{
 				parameterGroupsGateway.SetReferenceActivityStatus( masterDataServers, null, false, true );
 				masterDataServers = parameterGroupsGateway.GetParameterGroup( masterDataServers.Key.Id, true );

@@ -67,7 +67,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var linkIdsToDelete = dictionaryAttachmentIdDictionaryLinkId.Values.Distinct().Where(id => !actualLinks.Contains(id)).ToArray();
 
             var groupTree = gateway.GetParameterGroupTree(nomenclatureHierarchyGroup.Key, LoadChildParameterGroupsMode.None, false, true);
-            new LinkQueriesBuilder(Database, DefaultSession, nomenclatureHierarchyGroup).BuildDeleteLinksQueries(batch, nomenclatureHierarchyGroup.Key.Id, linkIdsToDelete, groupTree, false, true);
+            new LinkQueriesBuilder(Database, DefaultSession, nomenclatureHierarchyGroup, 0, false).BuildDeleteLinksQueries(batch, nomenclatureHierarchyGroup.Key.Id, linkIdsToDelete, groupTree, false, true);
             batch.Execute();
         }
 

@@ -37,13 +37,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 {
                     session.Database
                         .ValuesManager
-                        .CreateParameter(ParameterTypeId.DateTime, -1, _oldMailAttachmentsDate)
+                        .CreateParameter(ParameterTypeId.DateTime, -1, _oldMailAttachmentsDate, false, ParameterTypeId.DateTime, false)
                 };
                 
                 // The procedure call text is built with the parameter's own name so the
                 // placeholder matches the bound value.
                 var procedureName = session.Database.Naming.GetProcedure(
-                    StoredProcedures.MailRemoveunusedAttachments,
+                    DatabaseObjects.StoredProcedures.MailRemoveunusedAttachments,
                     parameters[0].ParameterName
                 );
                     

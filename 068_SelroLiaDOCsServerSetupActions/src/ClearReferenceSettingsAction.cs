@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // Loads the folder with all nested children so their settings are cleared too; an
             // unknown guid yields an empty collection and nothing is done.
             ParameterGroupCollection groups = parameterGroupGateway.GetParameterGroupTree(new GuidKey(0, _guid),
-                LoadChildParameterGroupsMode.Nested, true, true);
+                LoadChildParameterGroupsMode.All, true, true);
 
             if (groups.Count == 0)
             {

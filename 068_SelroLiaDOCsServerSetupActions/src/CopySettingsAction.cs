@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
@@ -37,7 +38,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 return;
             }
 
-            var settingsForCopy = settingsGateway.GetViews(groupId, _sourceInterface);
+            var settingsForCopy = settingsGateway.GetExportSettings(groupId).Where(s => s.IsView && s.Interface == _sourceInterface).ToList();
 
             foreach (var settings in settingsForCopy)
             {

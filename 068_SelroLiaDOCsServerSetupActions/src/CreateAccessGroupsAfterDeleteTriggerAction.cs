@@ -20,20 +20,20 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// "deleted" is the trigger's pseudo-table of removed rows and only resolves inside the
 			// trigger body.
 			var selectDeletedAccessGropus = SelectQueryBuilder.Create("deleted", session.Database);
-			selectDeletedAccessGropus.AddField(Fields.AccessGroups.Id);
+			selectDeletedAccessGropus.AddField(Fields.AccessGroups.PK);
 
 			var deleteAccessGroupsQueryBuilder = DeleteQueryBuilder.Create(SystemTables.xAccessRights.EnumToString(), session.Database).DeleteWithRowLock();
 
-			deleteAccessGroupsQueryBuilder.Where.AddOneOfTerm(Fields.xAccessRights.AccessGroupId, selectDeletedAccessGropus);
-			// Execution order First makes this cleanup run before other delete triggers on the
-			// table.
+			deleteAccessGroupsQueryBuilder.Where.AddOneOfTerm(Fields.xAccessRights.AccessGroupID, selectDeletedAccessGropus);
+			// An AFTER DELETE trigger: the cleanup runs once the group rows are gone.
 			new CreateTriggerQueryBuilder(session.Database,
 					SystemTables.AccessGroups.EnumToString(),
 					SystemTables.AccessGroups.EnumToString() + "_AfterDelete",
-					executionOrder: TriggerExecutionOrder.First,
-					dmlType: TriggerDMLType.AfterDelete,
-					executeQuery : deleteAccessGroupsQueryBuilder,
-					referringQuery: selectDeletedAccessGropus)
+					creationMode: true,
+					triggerBody: deleteAccessGroupsQueryBuilder,
+					order: TriggerExecutionOrder.After,
+					dmlType: TriggerDMLType.Delete,
+					dependentQueries: selectDeletedAccessGropus)
 				.ExecuteNonQuery();
 		}
 

@@ -38,10 +38,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     DatabaseAction.ActionLogger.Warn(LogMessagesBuilder.ParameterGroups.BuildTableNotFoundMessage(dg, nameof(CreateLastRevisionNameFieldAction)));
                     continue;
                 }
-                // onlyNonExisting makes repeated runs add no second column to tables that already
-                // have it.
+                // The gateway skips tables that already have the column, so repeated runs add no
+                // second column; the NULL default needs a nullable column.
                 groupGateway.AppendCreateSystemFieldQueriesToBatch(SystemFields.LastRevisionName, ParameterTypeId.NVarChar, this.Database.ValuesManager.NullValueString,
-                    onlyNonExisting: true, addPrimaryKey: false, dg, batch);
+                    nullable: true, createIndex: false, dg, batch);
             }
 
             // All queued column additions run together here, after every group has been examined.

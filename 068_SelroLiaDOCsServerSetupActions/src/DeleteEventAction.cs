@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 		public override string ActionComment
 		{
-			get { return SelroLia.DOCs.Resources.Strings.Texts.RemoveEventHandlerCommandDescriptionText; }
+			get { return SelroLia.DOCs.ServerResources.Strings.Texts.RemoveEventHandlerCommandDescriptionText; }
 		}
 
 		#endregion

@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// Structure rows whose master no longer exists in the hierarchy are deleted, and
 			// errors are not thrown.
 			DeleteQueryBuilder.Create(SystemTables.UsingInStructures, Database)
-				.WithNotOneOfTerm(UsingInStructures.StructureMasterId, subQueryBuilder)
+				.WithNotOneOfTerm(UsingInStructures.NomenclatureLinkId, subQueryBuilder)
 				.ExecuteNonQuery(throwException: false);
 		}
 

@@ -58,7 +58,7 @@ public class DeleteSystemTableFieldAction : SetupAction
 	{
 		// Objects that depend on the column are dropped first, because a column with dependents
 		// cannot be dropped.
-		var dropColumnTextQuery = new StoredProcedureBuilder(StoredProcedures.DropColumnObjects, Database);
+		var dropColumnTextQuery = new StoredProcedureBuilder(DatabaseObjects.StoredProcedures.DropColumnObjects, Database);
 		
 		dropColumnTextQuery.SetParameters(dropColumnTextQuery.Escape(_tableName), dropColumnTextQuery.Escape(_fieldName));
 

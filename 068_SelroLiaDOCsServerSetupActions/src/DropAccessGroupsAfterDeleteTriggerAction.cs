@@ -12,7 +12,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			const string триггер = "AccessGroups_AfterDelete";
 			new DropTriggerQueryBuilder(session.Database,
 					триггер,
-					triggerType: TriggerType.DropTable)
+					triggerType: TriggerType.DML)
 				.ExecuteNonQuery();
 		}
 

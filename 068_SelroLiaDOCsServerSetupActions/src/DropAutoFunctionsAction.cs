@@ -20,7 +20,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             for (int i = 0; i < autoFunctionNames.Count; i++)
             {
                 var autoFunctionName = autoFunctionNames[i];
-                Database.ExecuteNonQuery(string.Concat("DROP FUNCTION ", autoFunctionName), DefaultSession);
+                Database.ExecuteNonQuery(string.Concat("DROP FUNCTION ", autoFunctionName));
             }
         }
 

@@ -20,7 +20,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 		protected override void Run(DatabaseSession session)
 		{
-			new DropTriggerQueryBuilder(Database, _triggerName, TriggerType.BeforeInsert)
+			new DropTriggerQueryBuilder(Database, _triggerName, TriggerType.DML)
 				.ExecuteNonQuery();
 		}
 
