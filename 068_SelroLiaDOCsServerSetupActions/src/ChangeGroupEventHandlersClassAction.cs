@@ -30,7 +30,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			SelectQueryBuilder query = SelectQueryBuilder
 				.Create( SystemTables.Classes, Database )
-				.AddField( Classes.Id ).WithTerm( Classes.TableGuid, "=", Database.Escape( _classGuid ) );
+				.AddField( Classes.PK ).WithTerm( Classes.Guid, "=", Database.Escape( _classGuid ) );
 			// A class that is not found yields no positive id, and then nothing is updated.
 			int classId = query.ExecuteInt();
 			if( classId > 0 )
@@ -41,8 +41,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				// no rows. Handlers whose class is already set (not 0) are left unchanged, so
 				// running this again changes nothing.
 				UpdateQueryBuilder.Create( SystemTables.EventHandlers, Database )
-					.SetFieldValue( EventHandlers.Class, classId ).WithOneOfTerm( EventHandlers.Group, query )
-						.WithTerm( EventHandlers.Class, "=", 0 )
+					.SetFieldValue( EventHandlers.ClassID, classId ).WithOneOfTerm( EventHandlers.GroupID, query )
+						.WithTerm( EventHandlers.ClassID, "=", 0 )
 							.ExecuteNonQuery();
 			}
 		}

@@ -75,14 +75,14 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			SelectQueryBuilder classClause = SelectQueryBuilder
 			   .Create( SystemTables.Classes, Database )
-			   .AddField( Classes.Id )
-			   .WithOneOfTerm( Classes.TableGuid, _forClasses );
+			   .AddField( Classes.PK )
+			   .WithOneOfTerm( Classes.Guid, _forClasses );
 			SelectQueryBuilder objectClause = SelectQueryBuilder
 				.Create( referenceGroup, Database )
-				.AddField( SystemFields.Id )
+				.AddField( SystemFields.ObjectId )
 				.WithOneOfTerm( SystemFields.ClassId, classClause );
 
-			where.AddOneOfTerm( LinkSystemFields.ObjectId1, objectClause );
+			where.AddOneOfTerm( LinkSystemFields.MasterID, objectClause );
 		}
 
 		public override bool Visible

@@ -42,11 +42,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// report is linked to dialogs of two different classes.
 			SelectQueryBuilder select = SelectQueryBuilder.Create( link, "udl", Database );
 			select.Distinct = true;
-			select.AddJoin( reports, "reports", JoinType.LeftOuter ).On.AddTerm( "reports", SystemFields.Id, "=", "udl", LinkSystemFields.ObjectId1 );
-			select.AddJoin( userDialogs, "userDialogs", JoinType.LeftOuter ).On.AddTerm( "userDialogs", SystemFields.Id, "=", "udl", LinkSystemFields.ObjectId2 );
-			select.AddJoin( SystemTables.Classes, "linkedClass", JoinType.LeftOuter, false ).On.AddTerm( "linkedClass", Classes.Id, "=", "userDialogs", SystemFields.ClassId );
-			select.AddField( "reports", SystemFields.Id );
-			select.AddField( "linkedClass", Classes.TableGuid );
+			select.AddJoin( reports, "reports", JoinType.LeftOuter ).On.AddTerm( "reports", SystemFields.ObjectId, "=", "udl", LinkSystemFields.MasterID );
+			select.AddJoin( userDialogs, "userDialogs", JoinType.LeftOuter ).On.AddTerm( "userDialogs", SystemFields.ObjectId, "=", "udl", LinkSystemFields.SlaveID );
+			select.AddJoin( SystemTables.Classes, "linkedClass", JoinType.LeftOuter, false ).On.AddTerm( "linkedClass", Classes.PK, "=", "userDialogs", SystemFields.ClassId );
+			select.AddField( "reports", SystemFields.ObjectId );
+			select.AddField( "linkedClass", Classes.Guid );
 
 			Dictionary<int, Guid> dictionary = new Dictionary<int, Guid>();
 			using( System.Data.Common.DbDataReader reader = select.ExecuteReader() )
@@ -67,7 +67,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			{
 				UpdateQueryBuilder update = UpdateQueryBuilder.Create( parameters, Database );
 				update.SetFieldValue( param, update.Escape( pair.Value ) );
-				update.Where.AddTerm( SystemFields.Id, "=", update.Escape( pair.Key ) );
+				update.Where.AddTerm( SystemFields.ObjectId, "=", update.Escape( pair.Key ) );
 				update.ExecuteNonQuery();
 			}
 

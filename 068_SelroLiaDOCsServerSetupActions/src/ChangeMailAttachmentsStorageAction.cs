@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				if( String.IsNullOrEmpty( _oldFolderPath ) )
 				{
 					using( var read = SelectQueryBuilder.Create( SystemTables.MailAttachedFiles, Database )
-					   .AddFields( MailAttachedFiles.Id, MailAttachedFiles.Name, MailAttachedFiles.Content ).ExecuteReader() )
+					   .AddFields( MailAttachedFiles.PK, MailAttachedFiles.Name, MailAttachedFiles.Data ).ExecuteReader() )
 					{
 						while( read.Read() )
 						{
@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					{
 						UpdateQueryBuilder
 							.Create( SystemTables.MailAttachedFiles, Database ).UpdateWithRowLock()
-								.SetFieldValue( MailAttachedFiles.Content, Database.ValuesManager.NullValueString )
+								.SetFieldValue( MailAttachedFiles.Data, Database.ValuesManager.NullValueString )
 									.ExecuteNonQuery();
 					}
 				}
@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			else
 			{
 				var select = SelectQueryBuilder.Create( SystemTables.MailAttachedFiles, Database )
-					.AddFields( MailAttachedFiles.Id, MailAttachedFiles.Name, MailAttachedFiles.Content );
+					.AddFields( MailAttachedFiles.PK, MailAttachedFiles.Name, MailAttachedFiles.Data );
 
 				List<string> attachedPaths = new List<string>();
 				List<int> attachedIds = new List<int>();
@@ -103,8 +103,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 						UpdateQueryBuilder update = UpdateQueryBuilder
 							.Create( SystemTables.MailAttachedFiles, Database ).UpdateWithRowLock();
 						update
-							.SetFieldValue( MailAttachedFiles.Content, update.Escape( fileContent ) )
-								.WithTerm( MailAttachedFiles.Id, OperationType.Equal, id )
+							.SetFieldValue( MailAttachedFiles.Data, update.Escape( fileContent ) )
+								.WithTerm( MailAttachedFiles.PK, OperationType.Equal, id )
 								.ExecuteNonQuery();
 					}
 				}

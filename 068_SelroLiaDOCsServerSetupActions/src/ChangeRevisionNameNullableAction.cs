@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // Only root groups that support revisions are read; each one is then checked against
             // its actual table before anything is queued.
             var parameterGroupGateway = new ParameterGroupsGateway(Database, DefaultSession);
-            var allGroups = parameterGroupGateway.GetParameterGroups(ParameterGroupType.RootElement)
+            var allGroups = parameterGroupGateway.GetParameterGroups(ParameterGroupType.Reference)
                 .Where(d => d.SupportsRevisions);
             var alterFieldsBatch = new Batch(Database);
             var updateValuesBatch = new Batch(Database);
@@ -63,7 +63,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             const bool useFieldAliases = true;
             TableInfo info;
 
-            info = DatabaseTablesToolkit.ReadTableInfo(Database, parameterGroup.TableName, useFieldAliases: useFieldAliases);
+            info = DatabaseTablesToolkit.ReadTableInfo(Database, parameterGroup.TableName);
 
             if (info == null)
             {

@@ -48,11 +48,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var groupsGateway = new ParameterGroupsGateway(Database, DefaultSession);
 
             var configurationParameterGroups = new List<ParameterGroup>();
-            groupsGateway.GetParameterGroups(ParameterGroupType.RootElement)
+            groupsGateway.GetParameterGroups(ParameterGroupType.Reference)
                 .Where(d => d.SupportsActivityDates)
                 .ForEach(d =>
                 {
-                    if (d.HierarchyType == ParameterGroupHierarchyType.Hierarchy)
+                    if (d.HierarchyType == ParameterGroupHierarchyType.Complex)
                     {
                         configurationParameterGroups.Add(groupsGateway.GetHierarchyGroup(d.Key.Id, false));
                     }
@@ -157,8 +157,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         {
             TableInfo info = DatabaseTablesToolkit.ReadTableInfo(
                 Database,
-                parameterGroup.TableName,
-                useFieldAliases: true);
+                parameterGroup.TableName);
 
             if (info == null)
             {
@@ -329,7 +328,7 @@ where t.name = '{EscapeSqlLiteral(tableName)}'
 
                     foreach (var field in index.Fields)
                     {
-                        queryBuilder.AddField(field.FieldName, field.SortOrder, putBrackets: true);
+                        queryBuilder.AddField(field.FieldName, field.SortOrder, needPrepareFieldName: true);
                     }
 
                     if (!index.IncludedFields.IsNullOrEmpty())

@@ -44,7 +44,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             {
                 // This runs as a nested action against the same database and not through the
                 // action group.
-                new AddSystemTableFieldAction(SystemTables.ParameterGroups, DatabaseObjectsFields.ParameterGroups.IsObjectsInstancesImplementationGroup, true)
+                new AddSystemTableFieldAction(SystemTables.ParameterGroups, DatabaseObjectsFields.ParameterGroups.IsObjectsInstancesImpl, true)
                 {
                     Database = session.Database,
                 }.Run();
@@ -52,7 +52,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				return;
 			}
 
-			String correctParameterGroupColumnName = DatabaseObjectsFields.ParameterGroups.IsObjectsInstancesImplementationGroup.EnumToString();
+			String correctParameterGroupColumnName = DatabaseObjectsFields.ParameterGroups.IsObjectsInstancesImpl.EnumToString();
 
 			String wrongParameterGroupOwnColumnName = fieldsNmes.Find(x => x.Contains(_isObjectsInstancesImplementationNamePart, StringComparison.CurrentCultureIgnoreCase));
 			// When the name already matches the expected spelling exactly, nothing is renamed.

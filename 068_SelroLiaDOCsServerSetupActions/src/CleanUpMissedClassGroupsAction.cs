@@ -22,15 +22,15 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		/// <inheritdoc/>
 		protected override void Run(DatabaseSession session)
 		{
-			// Valid parameter group ids that links may still point to.
+			// Valid parameter group guids that class groups may still point to.
 			SelectQueryBuilder query = SelectQueryBuilder.Create(SystemTables.ParameterGroups, session.Database);
-			query.AddField(Fields.ParameterGroups.PK);
+			query.AddField(Fields.ParameterGroups.Guid);
 
-			// Deletes links whose parameter group id is not in that list, so links left behind
-			// after a parameter group is removed go away.
-			DeleteQueryBuilder deleteQuery = DeleteQueryBuilder.Create(SystemTables.ClassGroupParameterGroupsLinks, session.Database);
-			deleteQuery.Where.AddOneOfTerm(Fields.ClassGroups.ParameterGroupId, query).Not = true;
-			// An empty parameter group table makes every link match and be deleted.
+			// Deletes class groups whose parameter group guid is not in that list, so those left
+			// behind after a parameter group is removed go away.
+			DeleteQueryBuilder deleteQuery = DeleteQueryBuilder.Create(SystemTables.ClassGroups, session.Database);
+			deleteQuery.Where.AddOneOfTerm(Fields.ClassGroups.GroupGuid, query).Not = true;
+			// An empty parameter group table makes every class group match and be deleted.
 			deleteQuery.ExecuteNonQuery();
 		}
 

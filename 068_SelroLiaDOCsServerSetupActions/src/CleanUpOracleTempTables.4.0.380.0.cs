@@ -21,9 +21,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				return;
 			}
 
-			// Temp and system tables are listed too, so the prefix filter below also covers them.
+			// Every kind of table is listed, so the prefix filter below covers them all.
 			List<string> tempTables = DatabaseTablesToolkit.ReadTablesList(
-				Database, ReadTablesOptions.IncludeRegularTables | ReadTablesOptions.IncludeTempTables | ReadTablesOptions.IncludeSystemTables);
+				Database, ReadTablesOptions.Default);
 
 			// The prefix match is case sensitive, so names in other casing are kept.
 			tempTables = tempTables.Where(x => x.StartsWith("_TT_TEMP_")).ToList();

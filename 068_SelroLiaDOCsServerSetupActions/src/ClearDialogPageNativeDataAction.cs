@@ -35,11 +35,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         /// <inheritdoc/>
         protected override void Run(DatabaseSession session)
 		{
-            // The update has no condition, so every dialog page row gets an empty signature and
-            // page type zero, not only stale ones.
+            // The update has no condition, so every dialog page row gets empty native data and
+            // the has-native-data flag zero, not only stale ones.
             UpdateQueryBuilder query = UpdateQueryBuilder.Create(SystemTables.DialogPages, session.Database);
-            query.SetFieldValue(DialogPages.XmlSignature, query.Escape(string.Empty));
-            query.SetFieldValue(DialogPages.PageType, 0);
+            query.SetFieldValue(DialogPages.NativeData, query.Escape(string.Empty));
+            query.SetFieldValue(DialogPages.HasNativeData, 0);
             query.ExecuteNonQuery(false, IsolationLevel.Unspecified);
         }
 	}

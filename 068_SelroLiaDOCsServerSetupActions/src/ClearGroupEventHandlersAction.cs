@@ -50,8 +50,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             DeleteQueryBuilder deleteQuery = DeleteQueryBuilder.Create(SystemTables.EventHandlers, Database);
             // The event type filter is added only when EventType is set; otherwise handlers of
             // every type for these folders are deleted.
-            deleteQuery.WithOneOfTerm(EventHandlers.ParameterGroupId, parameterGroupsQuery)
-                .WithTermIf(EventType.HasValue, EventHandlers.EventType, "=", () => (int)EventType)
+            deleteQuery.WithOneOfTerm(EventHandlers.GroupID, parameterGroupsQuery)
+                .WithTermIf(EventType.HasValue, EventHandlers.Type, "=", () => (int)EventType)
                 .ExecuteNonQuery();
         }
 

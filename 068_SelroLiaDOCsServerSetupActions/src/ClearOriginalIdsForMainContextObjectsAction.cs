@@ -33,12 +33,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         {
             var gateway = new ParameterGroupsGateway(Database, DefaultSession);
 
-            var groups = gateway.GetParameterGroups(ParameterGroupType.Reference, (int)ReferenceAttributes.None, false, true);
+            var groups = gateway.GetParameterGroups(ParameterGroupType.Reference, 0, false, true);
             foreach (var group in groups.FindAll(g => g.SupportsDesignContexts))
             {
                 // For link hierarchies the rows live in the hierarchy group table, so that table
                 // is updated instead of the reference table.
-                var hierarchyGroup = group.HierarchyType != ParameterGroupHierarchyType.Links ? group : gateway.GetHierarchyGroup(group.Key.Id);
+                var hierarchyGroup = group.HierarchyType != ParameterGroupHierarchyType.Complex ? group : gateway.GetHierarchyGroup(group.Key.Id);
 
                 if (TableExistCache.Instance.CheckTableExists(Database, hierarchyGroup.TableName))
                 {

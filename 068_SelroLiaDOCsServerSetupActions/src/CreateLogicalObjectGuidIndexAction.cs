@@ -20,7 +20,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		protected override void Run(DatabaseSession session)
 		{
 			var gateway = new ParameterGroupsGateway(session.Database, DefaultSession);
-			ParameterGroupCollection parameterGroups = gateway.GetParameterGroups(ParameterGroupType.Reference, sort: false, includeSystem: true);
+			ParameterGroupCollection parameterGroups = gateway.GetParameterGroups(ParameterGroupType.Reference);
 			var batch = new Batch(session.Database);
 			foreach (ParameterGroup parameterGroup in parameterGroups)
 			{
@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 						nameof(CreateLogicalObjectGuidIndexAction)));
 					continue;
 				}
-				ParameterGroupIndexesBuilder.AddLogicalObjectGuidIndex(session.Database, parameterGroup, batch, SystemFields.Id);
+				ParameterGroupIndexesBuilder.AddLogicalObjectGuidIndex(session.Database, parameterGroup, batch, new[] { SystemFields.Id });
 			}
 			// All index statements are sent together in one batch after the loop; nothing runs if
 			// no table exists.

@@ -19,14 +19,14 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			DeleteQueryBuilder deleteQuery = DeleteQueryBuilder.Create(SystemTables.CrossLinks, Database);
 			TermBlock block = deleteQuery.Where.AddBlock();
-			block.AddOneOfTerm(CrossLinks.FileId, subquery);
-			block.AddOneOfTerm(CrossLinks.ParameterGroupId, subquery);
+			block.AddOneOfTerm(CrossLinks.MasterGroupID, subquery);
+			block.AddOneOfTerm(CrossLinks.SlaveGroupID, subquery);
 			// Negating the whole block turns "both ids are known groups" into "at least one id is
 			// not a known group", so a link with either side missing is deleted.
 			block.Not = true;
 
 			// Failures are not thrown; the count returned is written to the log as is.
-			int affrectedRecords = deleteQuery.ExecuteNonQuery(throwException: false);
+			int affrectedRecords = deleteQuery.TryExecuteNonQuery();
 
 			ActionLogger.Info("CrossLinksCleaner::Delete {affrectedRecords} links", affrectedRecords);
 		}

@@ -50,13 +50,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // Looks up the class id by its Guid; every record whose ClassId equals that id is then
             // selected.
             int classId = SelectQueryBuilder.Create(database.Naming.GetTableName(SystemTables.Classes), database)
-                .AddField(Classes.Id)
-                .WithTerm(Classes.Guid, OperationType.Exist, database.Escape(_applicabilitySetTypeGuid))
+                .AddField(Classes.PK)
+                .WithTerm(Classes.Guid, OperationType.Equal, database.Escape(_applicabilitySetTypeGuid))
                 .ExecuteInt();
 
             List<int> result = SelectQueryBuilder.Create(parameterGroup, database)
                 .AddField(SystemFields.Id)
-                .WithTerm(SystemFields.ClassId, OperationType.Exist, classId)
+                .WithTerm(SystemFields.ClassId, OperationType.Equal, classId)
                 .ExecuteList<int>();
 
             return result;

@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         protected override void Run(DatabaseSession session)
         {
             string joinTableAlias =
-                AliasBuilder.BuildForEnumTable(SystemTables.CharacteristicObjectsCharacteristicObjectsUsage);
+                AliasBuilder.BuildForEnumTable(SystemTables.CharacteristicsUsage);
 
             var pGateway = new ParameterGroupsGateway(Database, DefaultSession);
             ParameterGroup characteristicObjects =
@@ -43,15 +43,15 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // inner join leaves out objects without usages.
             var selectQuery = SelectQueryBuilder
                 .Create(characteristicObjects, characteristicObjectsAlias, Database)
-                .AddField(joinTableAlias, CharacteristicsUsage.UsageId)
-                .WithTerm(isVariableParameter, OperationType.Exist, Database.Escape(true));
+                .AddField(joinTableAlias, CharacteristicsUsage.PK)
+                .WithTerm(isVariableParameter, OperationType.Equal, Database.Escape(true));
 
             selectQuery.Distinct = true;
 
-            selectQuery.AddJoin(SystemTables.CharacteristicObjectsCharacteristicObjectsUsage, joinTableAlias,
+            selectQuery.AddJoin(SystemTables.CharacteristicsUsage, joinTableAlias,
                 JoinType.Inner, false)
                 .On
-                .AddTerm(joinTableAlias, CharacteristicsUsage.ObjectId, OperationType.Exist,
+                .AddTerm(joinTableAlias, CharacteristicsUsage.CharacteristicID, OperationType.Equal,
                     characteristicObjectsAlias, SystemFields.Id);
 
             List<long> usageIds = selectQuery.Get<List<long>>();
@@ -61,15 +61,15 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 return;
             }
 
-            string fieldName = Field(CharacteristicsUsage.UsageId);
+            string fieldName = Field(CharacteristicsUsage.PK);
             // Deletes go in segments no larger than the database's row limit per delete, so a long
             // id list never exceeds it; for example 2500 ids with a limit of 1000 give three
             // statements.
-            IReadOnlyList<IReadOnlyList<long>> usageIdSegments =
+            IEnumerable<IReadOnlyList<long>> usageIdSegments =
                 usageIds.SplitBySegments(Database.Features.MaxRowsPerDelete);
             foreach (IReadOnlyList<long> usageIdSegment in usageIdSegments)
             {
-                var deleteQuery = DeleteQueryBuilder.Create(SystemTables.CharacteristicObjectsCharacteristicObjectsUsage, Database);
+                var deleteQuery = DeleteQueryBuilder.Create(SystemTables.CharacteristicsUsage, Database);
 
                 // An empty alias is passed because the delete targets a single table with no
                 // alias.

@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				// thrown.
 				DeleteQueryBuilder.Create(usingInStructuresParameterGroup, Database)
 					.WithNotOneOfTerm(LinkSystemFields.MasterID, subQueryBuilder)
-					.ExecuteNonQuery(throwException: false);
+					.TryExecuteNonQuery();
 			}
 
 			ParameterGroup categoriesParameterGroup = gateway.GetParameterGroup(_categories);
@@ -49,7 +49,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				DeleteQueryBuilder.Create(categoriesParameterGroup, Database)
 					.WithNotOneOfTerm(LinkSystemFields.MasterID, subQueryBuilder)
-					.ExecuteNonQuery(throwException: false);
+					.TryExecuteNonQuery();
 			}
 		}
 

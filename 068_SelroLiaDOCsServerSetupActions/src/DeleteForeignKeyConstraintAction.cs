@@ -31,12 +31,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	    /// <param name="session">Сессия соединения с БД.</param>
 	    protected override void Run(DatabaseSession session)
 	    {
-		    // Both the table and key names pass through the database naming rules before the drop
-		    // statement is built, so callers pass logical names.
-		    var table = Database.Naming.GetTableName(_tableName);
-		    var foreignKey = Database.Naming.GetForeignKeyConstraintName(_foreignKeyName); 
-
-			var query = new DropForeignKeyConstraintQueryBuilder(table, foreignKey, Database);
+		    // The drop builder passes both the table and key names through the database naming
+		    // rules, so callers pass logical names.
+			var query = new DropForeignKeyQueryBuilder(_tableName, _foreignKeyName, Database);
 			
 			query.ExecuteNonQuery();
 	    }

@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// Only target hierarchies that support design contexts are checked, and only when
 			// their table exists.
 			foreach (ParameterGroup complexHierarchy in gateway.GetParameterGroups(ParameterGroupType.HierarchyTable, 0, false, true)
-				.FindAll(g => g.HierarchyType == ParameterGroupHierarchyType.Target && g.SupportsDesignContexts))
+				.FindAll(g => g.HierarchyType == ParameterGroupHierarchyType.Complex && g.SupportsDesignContexts))
 			{
 				if (TableExistCache.Instance.CheckTableExists(Database, complexHierarchy.TableName))
 				{
@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 						// so unchanged indexes are never written.
 						if (!(indexParameter is null) && index.Parameters.Remove(indexParameter))
 						{
-							indexGateway.SaveIndex(index);
+							indexGateway.SaveIndex(index, null);
 						}
 					}
 				}

@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         protected override void Run(DatabaseSession session)
         {
             var gateway = new ParameterGroupsGateway(session.Database, DefaultSession);
-            var list = gateway.GetParameterGroups(ParameterGroupType.System);
+            var list = gateway.GetParameterGroups(ParameterGroupType.Reference);
             // Capacity is the group count because at most every group is removed.
             var forRemove = new List<int>(list.Count);
             foreach (var parameterGroup in list)
@@ -43,10 +43,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 return;
             }
 
-            // Signatures are matched by SignedObjectId against parameter-group IDs, not against
+            // Signatures are matched by ReferenceID against parameter-group IDs, not against
             // object IDs.
             DeleteQueryBuilder.Create(SystemTables.Signatures, session.Database)
-                .WithOneOfTerm(Signatures.SignedObjectId, forRemove)
+                .WithOneOfTerm(Signatures.ReferenceID, forRemove)
                 .ExecuteNonQuery(false);
         }
     }

@@ -33,12 +33,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			else
 				gateway.SetReferenceActivityStatus( master.Key.Id, false );
 
-			gateway.DeleteParameterGroup( group.Key.Id );
+			gateway.DeleteParameterGroup( group.Key.Id, true );
 
 			// The master is reactivated only when it is a different group. A group deleted as its
 			// own master stays inactive.
 			if ( master != null && group.Key.Id != master.Key.Id )
-				gateway.SetReferenceActivityStatus( master.Key.Id );
+				gateway.SetReferenceActivityStatus( master.Key.Id, true );
 		}
 
 		public override bool Visible => false;

@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// SaveListValues call.
 			var updatedValues = _parameterListValueGuids.Select( guid => new UpdatedParameterListValue { Key = guid, Deleted = true } ).ToArray();
 
-			gateway.SaveListValues( info, updatedValues );
+			gateway.ListValuesGateway.SaveListValues( info, updatedValues, null );
 		}
 
 		public override bool Visible => false;

@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			if ( _guidGroup == Guid.Empty && _guidParameters.Count > 0 )
 			{
 				var selectBuilder = SelectQueryBuilder.Create( SystemTables.Parameters, Database );
-				selectBuilder.AddField( Parameters.ParameterGroupId );
+				selectBuilder.AddField( Parameters.GroupID );
 				selectBuilder.Where.AddTerm( Parameters.Guid, "=", selectBuilder.Escape( _guidParameters[ 0 ] ) );
 
 				var selectBuilder2 = SelectQueryBuilder.Create( SystemTables.ParameterGroups, Database );
@@ -84,7 +84,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// Reactivation also runs when the group was already inactive before the run, because
 			// only Active skips it.
 			if ( group.ActivityStatus != GroupActivityStatus.Normal )
-				groupsGateway.SetReferenceActivityStatus( groupId );
+				groupsGateway.SetReferenceActivityStatus( groupId, true );
 		}
 
 		public override bool Visible => false;

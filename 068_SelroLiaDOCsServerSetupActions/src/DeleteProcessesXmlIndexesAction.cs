@@ -1,6 +1,7 @@
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.ServerResources.Strings;
 
@@ -22,8 +23,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			ParameterGroupsGateway groupsGateway = new ParameterGroupsGateway( session.Database, DefaultSession );
 			Batch batch = new Batch( session.Database );
 
-			ParameterGroup proceduresGroup = groupsGateway.GetParameterGroup( SystemParameterGroups.Procedures, tryGetFromCache: false,
-				ensureSystemFields: false, fillParameters: true, initializeActiveObjectsSite: true );
+			ParameterGroup proceduresGroup = groupsGateway.GetParameterGroup( SystemParameterGroups.Procedures, parameters: true );
 			if ( proceduresGroup != null )
 			{
 				// Each PATH index is queued before the index with the same base name. Keep this
@@ -32,8 +32,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				AddDeleteIndexQuery( batch, proceduresGroup.TableName, _iX_Procedures_xml_Index );
 			}
 
-			ParameterGroup processesGroup = groupsGateway.GetParameterGroup( SystemParameterGroups.Processes, tryGetFromCache: false,
-				ensureSystemFields: false, fillParameters: true, initializeActiveObjectsSite: true );
+			ParameterGroup processesGroup = groupsGateway.GetParameterGroup( SystemParameterGroups.Processes, parameters: true );
 			// A missing group only skips its own two indexes. The other group is still handled.
 			if ( processesGroup != null )
 			{

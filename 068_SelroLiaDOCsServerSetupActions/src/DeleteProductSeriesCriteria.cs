@@ -44,13 +44,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// Resolves the class id from its GUID. That id is then the filter value for the
 			// records to delete.
 			int existenceId = SelectQueryBuilder.Create( tableName, database )
-				.AddField( Classes.Id )
+				.AddField( Classes.PK )
 				.WithTerm( Classes.Guid, OperationType.Equal, database.Escape( _productSeriasTypeGuid ) )
 				.ExecuteInt();
 
 			return SelectQueryBuilder.Create( parameterGroup, database )
 				.AddField( Common.SystemFields.Id )
-				.WithTerm( Common.SystemFields.ExistenceObjectClassID, OperationType.Equal, existenceId )
+				.WithTerm( Common.SystemFields.ClassId, OperationType.Equal, existenceId )
 				.ExecuteList<int>();
 		}
 	}

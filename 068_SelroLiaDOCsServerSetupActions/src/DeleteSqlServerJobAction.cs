@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     Guid jobId = Guid.Empty;
                     int jobCount = 0;
 
-                    using ( var reader = database.ExecuteReader( database.Naming.GetProcedure( "sp_help_job" ), commandTimeout: -1, comment: "" ) )
+                    using ( var reader = database.ExecuteReader( database.Naming.GetProcedure( "sp_help_job" ), timeout: -1, shortDescription: "" ) )
                     {
                         // The expected job name is the prefix followed by the database name. Other
                         // jobs that share the prefix are only counted.
@@ -56,12 +56,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     if ( jobId == Guid.Empty )
                         return;
 
-                    database.ExecuteNonQuery( database.Naming.GetProcedure( "sp_delete_job", database.Escape( jobId ) ), commandTimeout: -1, comment: "" );
+                    database.ExecuteNonQuery( database.Naming.GetProcedure( "sp_delete_job", database.Escape( jobId ) ), timeout: -1, shortDescription: "" );
 
                     // A count of 1 means the deleted job was the only one with the prefix, so the
                     // shared login is no longer needed.
                     if ( jobCount == 1 )
-                        database.ExecuteNonQuery( _dropLoginQuery, commandTimeout: -1, comment: "" );
+                        database.ExecuteNonQuery( _dropLoginQuery, timeout: -1, shortDescription: "" );
                 }
             }
         }

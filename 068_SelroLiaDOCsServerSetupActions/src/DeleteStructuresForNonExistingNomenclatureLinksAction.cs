@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// errors are not thrown.
 			DeleteQueryBuilder.Create(SystemTables.UsingInStructures, Database)
 				.WithNotOneOfTerm(UsingInStructures.NomenclatureLinkId, subQueryBuilder)
-				.ExecuteNonQuery(throwException: false);
+				.TryExecuteNonQuery();
 		}
 
 		public override bool Visible => false;

@@ -84,7 +84,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					DeleteParameter();
 					break;
 
-				case DeleteObjectType.Dialog:
+				case DeleteObjectType.DialogGroup:
 					DeleteDialogGroup();
 					break;
 
@@ -92,7 +92,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					DeleteDialogPage();
 					break;
 
-				case DeleteObjectType.TypedDialog:
+				case DeleteObjectType.Dialog:
 					DeleteDialog();
 					break;
 
@@ -112,7 +112,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					DeleteClassGroupSettings();
 					break;
 
-				case DeleteObjectType.ChangeScheme:
+				case DeleteObjectType.SchemeStages:
 					DeleteSchemeStages();
 					break;
 
@@ -120,7 +120,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					DeleteChildClassObject();
 					break;
 
-				case DeleteObjectType.EventRegistration:
+				case DeleteObjectType.Event:
 					DeleteEvent();
 					break;
 
@@ -136,11 +136,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					DeleteCatalog();
 					break;
 
-				case DeleteObjectType.Folder:
+				case DeleteObjectType.CatalogFolder:
 					DeleteCatalogFolder(false);
 					break;
 
-				case DeleteObjectType.FolderRecursive:
+				case DeleteObjectType.CatalogFolderRecursive:
 					DeleteCatalogFolder(true);
 					break;
 

@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			if (fileServerGroup == null)
 				return;
 
-			var settings = new DataLoadSettings(parameterGroupGateway.GetParameterGroupTree(fileServerGroup.Key, LoadChildParameterGroupsMode.DirectFromDatabase));
+			var settings = new DataLoadSettings(parameterGroupGateway.GetParameterGroupTree(fileServerGroup.Key, LoadChildParameterGroupsMode.All));
 
 			var referenceGateway = new ReferenceGateway(parameterGroupGateway, fileServerGroup);
 			ReferenceDataObjectCollection storages = referenceGateway.GetReferenceData(settings);

@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // supporting structure types, table present, column absent.
             foreach (var parameterGroup in parameterGroups)
             {
-                if (parameterGroup.HierarchyType != ParameterGroupHierarchyType.Dictionary)
+                if (parameterGroup.HierarchyType != ParameterGroupHierarchyType.None)
                 {
                     if (parameterGroup.SupportsStructureTypes)
                     {
@@ -52,13 +52,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 }
             }
 
-            // All matching groups are switched off in one UPDATE filtered by their IDs; when none
+            // All matching groups are switched off in one UPDATE filtered by their GUIDs; when none
             // match, no statement is sent.
             if (!parameterGroupIdsToUpdate.IsNullOrEmpty())
             {
-                UpdateQueryBuilder.Create(SystemTables.ObjectParameterGroups, Database)
-                    .SetFieldValue(ParameterGroups.StructureTypeSupport, "0")
-                    .WithOneOfTerm(ParameterGroups.PK, parameterGroupIdsToUpdate, LogicalOperatorType.And)
+                UpdateQueryBuilder.Create(SystemTables.ParameterGroups, Database)
+                    .SetFieldValue(ParameterGroups.SupportsStructureTypes, "0")
+                    .WithOneOfTerm(ParameterGroups.Guid, parameterGroupIdsToUpdate, LogicalOperatorType.And)
                     .ExecuteNonQuery();
             }
         }
