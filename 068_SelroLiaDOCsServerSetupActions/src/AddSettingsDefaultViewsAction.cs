@@ -1,4 +1,5 @@
 using System;
+using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.DatabaseObjects;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
@@ -8,7 +9,7 @@ using Strings = SelroLia.DOCs.ServerResources.Strings;
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
     /// <summary>
-    /// Marks every view setting flagged IsDefault as a default view, keyed by the empty Guid.
+    /// Marks every view setting flagged IsDefault as a default view, keyed by the empty configuration Guid.
     /// </summary>
     public class AddSettingsDefaultViewsAction : SetupAction
     {
@@ -17,9 +18,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // A single INSERT ... SELECT copies matching Settings rows straight into
             // SettingsDefaultViews, with no per-row loop.
             var builder = InsertSelectQueryBuilder.Create(Table(SystemTables.SettingsDefaultViews), Table(SystemTables.Settings), Database);
-            builder.SetFieldValue(SettingsDefaultViews.Guid, builder.Escape(Guid.Empty));
-            builder.SetFieldValue(SettingsDefaultViews.SettingId, Settings.Id);
-            builder.Where.AddTerm(Settings.Type, "=", (int) SettingType.View);
+            builder.SetFieldValue(SettingsDefaultViews.ConfigurationGuid, builder.Escape(Guid.Empty));
+            builder.SetFieldValue(SettingsDefaultViews.SettingsGuid, Settings.Guid);
+            builder.Where.AddTerm(Settings.IsView, "=", 1);
             // IsDefault is addressed by its raw column name rather than a typed field, so it must
             // exist on Settings when this step runs.
             builder.Where.AddTerm(builder.Field("IsDefault"), "=", 1);

@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			var database = session.Database;
 
-			var valueField = Field(ParameterListValues.ParameterListValue);
+			var valueField = Field(ParameterListValues.Value);
 			// The value column is compared as text: on Oracle it is read out of the blob,
 			// elsewhere cast to string, so grouping and equality work on both servers.
 			var value = Database.DatabaseServer == DatabaseServerType.Oracle
@@ -41,10 +41,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				: SysFunc.CastToString(valueField);
 
 			var duplicatesQuery = SelectQueryBuilder.Create(SystemTables.ParameterListValues, database)
-				.AddField(ParameterListValues.ParameterDefinitionId)
+				.AddField(ParameterListValues.ParameterID)
 				.AddField(value)
 				.AddField(ParameterListValues.Name)
-				.AddGroup(ParameterListValues.ParameterDefinitionId)
+				.AddGroup(ParameterListValues.ParameterID)
 				.AddGroup(value)
 				.AddGroup(ParameterListValues.Name);
 
@@ -74,15 +74,15 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			// A null icon is replaced by an empty blob so that two rows without icons compare as
 			// equal instead of failing the comparison on null.
-			var toBlobIsEmptyExpr = SysFunc.IsNull(Field(to, ParameterListValues.ParameterListValueIcon), "EMPTY_BLOB()");
-			var delFromBlobIsEmptyExpr = SysFunc.IsNull(Field(delFrom, ParameterListValues.ParameterListValueIcon), "EMPTY_BLOB()");
+			var toBlobIsEmptyExpr = SysFunc.IsNull(Field(to, ParameterListValues.Icon), "EMPTY_BLOB()");
+			var delFromBlobIsEmptyExpr = SysFunc.IsNull(Field(delFrom, ParameterListValues.Icon), "EMPTY_BLOB()");
 
 			foreach (var pair in dublicates)
 			{
 				var subQuery = SelectQueryBuilder.Create(SystemTables.ParameterListValues, to, database)
 					.AddField("1");
 
-				subQuery.Where.AddTerm(ParameterListValues.ParameterDefinitionId, "=", pair.id);
+				subQuery.Where.AddTerm(ParameterListValues.ParameterID, "=", pair.id);
 				subQuery.Where.AddTerm(value, OperationType.Equal, database.Escape(pair.value.Value));
 				subQuery.Where.AddTerm(ParameterListValues.Name, "=", database.Escape(pair.value.Name));
 				subQuery.Where.AddTerm(SysFunc.TextBlobCompare(toBlobIsEmptyExpr, delFromBlobIsEmptyExpr), OperationType.Equal, 0);
@@ -93,7 +93,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				var deleteQuery = DeleteQueryBuilder.Create(SystemTables.ParameterListValues, database);
 				deleteQuery.TableAlias = delFrom;
-				deleteQuery.Where.AddTerm(ParameterListValues.ParameterDefinitionId, "=", pair.id);
+				deleteQuery.Where.AddTerm(ParameterListValues.ParameterID, "=", pair.id);
 				deleteQuery.Where.AddTerm(value, OperationType.Equal, database.Escape(pair.value.Value));
 				deleteQuery.Where.AddTerm(ParameterListValues.Name, "=", database.Escape(pair.value.Name));
 
@@ -133,7 +133,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				return;
 
 			// Получаем список значений параметра
-			var valueField = Field(ParameterListValues.ParameterListValue);
+			var valueField = Field(ParameterListValues.Value);
 			string value = Database.DatabaseServer == DatabaseServerType.Oracle
 				? SysFunc.GetTextFromBlob(valueField)
 				: SysFunc.CastToString(valueField);
@@ -141,8 +141,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var database = session.Database;
 
 			var selectFullDublicatesQuery = SelectQueryBuilder.Create(SystemTables.ParameterListValues, database)
-				.AddFields(ParameterListValues.Id, ParameterListValues.ParameterListValue, ParameterListValues.ParameterListValueIcon)
-				.WithTerm(ParameterListValues.ParameterDefinitionId, "=", defParameterId)
+				.AddFields(ParameterListValues.Guid, ParameterListValues.Value, ParameterListValues.Icon)
+				.WithTerm(ParameterListValues.ParameterID, "=", defParameterId)
 				.WithOneOfTerm(value, new[] { "0", "1", "2" });
 
 			var dubList = new List<(Guid id, ParameterListValue value)>();
@@ -180,8 +180,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			// Удаляем полные дубликаты без картинок
 			var deleteQuery = DeleteQueryBuilder.Create(SystemTables.ParameterListValues, database)
-				.WithTerm(ParameterListValues.ParameterDefinitionId, "=", defParameterId)
-				.WithOneOfTerm(ParameterListValues.Id, byGuids);
+				.WithTerm(ParameterListValues.ParameterID, "=", defParameterId)
+				.WithOneOfTerm(ParameterListValues.Guid, byGuids);
 			// Runs even when byGuids is empty.
 			deleteQuery.ExecuteNonQuery();
 
@@ -197,7 +197,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			if (defParameterId < 0)
 				return;
 
-			var valueField = Field(ParameterListValues.ParameterListValue);
+			var valueField = Field(ParameterListValues.Value);
 			string value = Database.DatabaseServer == DatabaseServerType.Oracle
 				? SysFunc.GetTextFromBlob(valueField)
 				: SysFunc.CastToString(valueField);
@@ -208,7 +208,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// deleted, and only if its name is a single space.
 			var qyeryDublicate = SelectQueryBuilder.Create(SystemTables.ParameterListValues, database)
 				.AddField(value)
-				.WithTerm(ParameterListValues.ParameterDefinitionId, "=", defParameterId).AddGroup(value)
+				.WithTerm(ParameterListValues.ParameterID, "=", defParameterId).AddGroup(value)
 				.AddField(SysFunc.Min(database.Naming.GetFieldName(ParameterListValues.Order)));
 
 			qyeryDublicate.Having.AddTerm(SysFunc.Count("1"), ">", "1");
@@ -227,7 +227,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			foreach (var pair in pairs)
 			{
 				DeleteQueryBuilder.Create(SystemTables.ParameterListValues, database)
-					.WithTerm(ParameterListValues.ParameterDefinitionId, "=", defParameterId)
+					.WithTerm(ParameterListValues.ParameterID, "=", defParameterId)
 					.WithTerm(ParameterListValues.Name, "=", "' '")
 					.WithTerm(value, "=", database.Escape(pair.value))
 					.WithTerm(ParameterListValues.Order, "=", pair.order)
@@ -246,7 +246,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			if (defParameterId < 0)
 				return;
 
-			var valueField = Field(ParameterListValues.ParameterListValue);
+			var valueField = Field(ParameterListValues.Value);
 			string value = Database.DatabaseServer == DatabaseServerType.Oracle
 				? SysFunc.GetTextFromBlob(valueField)
 				: SysFunc.CastToString(valueField);
@@ -255,7 +255,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			var qyeryDublicate = SelectQueryBuilder.Create(SystemTables.ParameterListValues, database)
 				.AddField(value)
-				.WithTerm(ParameterListValues.ParameterDefinitionId, "=", defParameterId).AddGroup(value);
+				.WithTerm(ParameterListValues.ParameterID, "=", defParameterId).AddGroup(value);
 
 			qyeryDublicate.Having.AddTerm(SysFunc.Count("1"), ">", "1");
 
@@ -282,7 +282,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				}
 
 				var deleteQuery = DeleteQueryBuilder.Create(SystemTables.ParameterListValues, database)
-					.WithTerm(ParameterListValues.ParameterDefinitionId, "=", defParameterId)
+					.WithTerm(ParameterListValues.ParameterID, "=", defParameterId)
 					.WithTerm(ParameterListValues.Name, "=", database.Escape(name))
 					.WithTerm(value, "=", database.Escape(duplicateValue));
 
@@ -290,7 +290,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				// and value is deleted.
 				if (duplicateValue == "0")
 				{
-					deleteQuery.WithTerm(ParameterListValues.Id, "!=", database.Escape(Guid.Parse("ed87ac4a-632d-4629-a40b-a4ab4f8f9786")));
+					deleteQuery.WithTerm(ParameterListValues.Guid, "!=", database.Escape(Guid.Parse("ed87ac4a-632d-4629-a40b-a4ab4f8f9786")));
 				}
 
 				deleteQuery.ExecuteNonQuery();
@@ -306,7 +306,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var database = session.Database;
 
 			var query = SelectQueryBuilder.Create(SystemTables.Parameters, database)
-				.AddField(Parameters.__id);
+				.AddField(Parameters.PK);
 			query.Where.AddTerm(Parameters.Guid, "=", query.Escape(guid));
 
 			// ExecuteInt(false) is relied on to return a negative value when no row matches, which

@@ -55,8 +55,8 @@ public class DeleteTempClassGroupsAction : SetupAction
 			if (deletedGroups.Length > 0)
 			{
 				var query = DeleteQueryBuilder.Create(SystemTables.ClassGroups, database);
-				query.Where.AddTerm(ClassGroupFields.ClassId, "=", this.Id);
-				query.Where.AddOneOfTerm(ClassGroupFields.ParameterGroupGuid, deletedGroups);
+				query.Where.AddTerm(ClassGroupFields.ClassID, "=", this.Id);
+				query.Where.AddOneOfTerm(ClassGroupFields.GroupGuid, deletedGroups);
 				query.ExecuteNonQuery();
 				// The in-memory set is kept in step with the deleted rows, so later Contains
 				// checks on derived classes see the current state.
@@ -82,8 +82,8 @@ public class DeleteTempClassGroupsAction : SetupAction
 		// Reads every class with its base and its depth in the tree. The recursive CTE starts at
 		// Level 0 for classes with BaseClass 0 and adds one per step down.
 		var hierarchyQuery = SelectQueryBuilder.Create(SystemTables.Classes, "c", Database)
-			.AddField("c", Classes.Id)
-			.AddField("c", Classes.BaseClass)
+			.AddField("c", Classes.PK)
+			.AddField("c", Classes.BaseClassID)
 			.AddField("c", Classes.Name);
 		// ReSharper disable once PossibleNullReferenceException
 		hierarchyQuery.RecursiveQuery = new CTEQueryBuilder("ClassTree", hierarchyQuery)
@@ -94,18 +94,18 @@ public class DeleteTempClassGroupsAction : SetupAction
 		hierarchyQuery.RecursiveQuery
 			.RecursiveUnion
 			.AddSelect(SystemTables.Classes)
-			.AddField(Classes.Id)
+			.AddField(Classes.PK)
 			.AddField("0")
-			.WithTerm(Classes.BaseClass, "=", 0);
+			.WithTerm(Classes.BaseClassID, "=", 0);
 		
 		var childQuery = hierarchyQuery.RecursiveQuery
 			.RecursiveUnion.AddSelect(SystemTables.Classes, "child");
-		childQuery.AddTemporaryTableJoin("ClassTree", "base", JoinType.LeftOuter).On.AddTerm("base", "ID", "=", "child", Classes.BaseClass);
+		childQuery.AddTemporaryTableJoin("ClassTree", "base", JoinType.LeftOuter).On.AddTerm("base", "ID", "=", "child", Classes.BaseClassID);
 		childQuery
-			.AddField("child", Classes.Id)
+			.AddField("child", Classes.PK)
 			.AddField(childQuery.Field("base", "Level") + " + 1");
 		
-		hierarchyQuery.AddTemporaryTableJoin("ClassTree", "ct", JoinType.LeftOuter).On.AddTerm("ct", "ID", "=", "c", Classes.Id);
+		hierarchyQuery.AddTemporaryTableJoin("ClassTree", "ct", JoinType.LeftOuter).On.AddTerm("ct", "ID", "=", "c", Classes.PK);
 		// ReSharper disable once PossibleNullReferenceException
 		hierarchyQuery.AddOrder("c", Classes.Guid).AddOrder("ct", "Level");
 
@@ -125,7 +125,7 @@ public class DeleteTempClassGroupsAction : SetupAction
 		}
 
 		var groupsQuery = SelectQueryBuilder.Create(SystemTables.ClassGroups, Database)
-			.AddFields(ClassGroupFields.ClassId, ClassGroupFields.ParameterGroupGuid);
+			.AddFields(ClassGroupFields.ClassID, ClassGroupFields.GroupGuid);
 		using (var reader = groupsQuery.ExecuteReader())
 		{
 			while (reader.Read())

@@ -53,20 +53,20 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 		protected override void Run(DatabaseSession session)
 		{
-			// Returns the codes of listed types that have no matching signature, since SignerName
-			// is null on the unmatched side of the outer join.
+			// Returns the ids of listed types that have no matching signature, since the signature
+			// key is null on the unmatched side of the left outer join.
 			var selectQuery = SelectQueryBuilder.Create(SystemTables.SignatureTypes, "st", Database)
-				.AddField("st", SignatureTypes.Code)
-				.WhenIsNull("s", Signatures.SignerName)
+				.AddField("st", SignatureTypes.PK)
+				.WhenIsNull("s", Signatures.PK)
 				.WithOneOfTerm("st", SignatureTypes.Guid, _guids);
 
-			selectQuery.AddJoin(SystemTables.Signatures, "s", JoinType.Right).On
-				.AddTerm("s", Signatures.TypeId, "=", "st", SignatureTypes.Code);
+			selectQuery.AddJoin(SystemTables.Signatures, "s", JoinType.LeftOuter).On
+				.AddTerm("s", Signatures.SignatureID, "=", "st", SignatureTypes.PK);
 
-			// Rows are deleted by code rather than by Guid, so a type that still has signatures
+			// Rows are deleted by id rather than by Guid, so a type that still has signatures
 			// keeps its row.
 			DeleteQueryBuilder.Create(SystemTables.SignatureTypes, Database)
-				.WithOneOfTerm(SignatureTypes.Code, selectQuery)
+				.WithOneOfTerm(SignatureTypes.PK, selectQuery)
 				.ExecuteNonQuery();
 		}
 

@@ -34,8 +34,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
         {
             SelectQueryBuilder classesQuery = SelectQueryBuilder
                 .Create(SystemTables.Classes, Database)
-                .AddField(Classes.Id)
-                .WithTerm(Classes.Guid, "=", Database.Escape(_classGuid), LogicalOperatorType.And);
+                .AddField(Fields.Classes.PK)
+                .WithTerm(Fields.Classes.Guid, "=", Database.Escape(_classGuid), LogicalOperatorType.And);
 
             // A class that is not found yields no positive id, and then nothing is updated.
             var classId = classesQuery.ExecuteInt();
@@ -46,14 +46,14 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                     .AddField(ParameterGroups.PK)
                     .WithTerm(ParameterGroups.Guid, "=", Database.Escape(_groupGuid), LogicalOperatorType.And);
 
-                // Only handlers of the group that still have EventClass 0 are changed; handlers
+                // Only handlers of the group that still have class 0 are changed; handlers
                 // already bound to a class keep their binding, so rerunning is harmless.
                 UpdateQueryBuilder.Create(SystemTables.EventHandlers, Database)
-                    .SetFieldValue(EventHandlers.EventClass, classId)
+                    .SetFieldValue(EventHandlers.ClassID, classId)
                     .WithOneOfTerm(
-                        EventHandlers.ParameterGroup, groupQuery,
+                        EventHandlers.GroupID, groupQuery,
                         LogicalOperatorType.And)
-                    .WithTerm(EventHandlers.EventClass, "=", 0, LogicalOperatorType.And)
+                    .WithTerm(EventHandlers.ClassID, "=", 0, LogicalOperatorType.And)
                     .ExecuteNonQuery();
             }
 

@@ -69,15 +69,15 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 			var forClassesBuilder = SelectQueryBuilder.Create(SystemTables.Classes, Database)
 				.AddField<Fields.Classes>(Fields.Classes.PK)
-				.WithOneOfTerm<Fields.Classes>(Fields.Classes.Guid, _forClasses);
+				.WithOneOfTerm(Fields.Classes.Guid, _forClasses);
 
 			// Restricts rows to those whose parent belongs to the reference group and has one of
 			// the given classes.
 			var subSelect = SelectQueryBuilder.Create(referenceGroup, Database)
-				.AddField<SystemFields>(SystemFields.Guid)
-				.WithOneOfTerm<SystemFields>(SystemFields.ClassId, forClassesBuilder);
+				.AddField<SystemFields>(SystemFields.ObjectId)
+				.WithOneOfTerm(SystemFields.ClassId, forClassesBuilder);
 
-			where.AddOneOfTerm<LinkSystemFields>(LinkSystemFields.ParentGuid, subSelect);
+			where.AddOneOfTerm<LinkSystemFields>(LinkSystemFields.MasterID, subSelect);
 		}
 
 		public override bool Visible { get { return false; } }

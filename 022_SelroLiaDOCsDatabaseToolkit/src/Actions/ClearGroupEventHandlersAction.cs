@@ -32,11 +32,11 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 			var parameterGroupIdsSelect = SelectQueryBuilder.Create(SystemTables.ParameterGroups, Database)
 				.AddField<Fields.ParameterGroups>(Fields.ParameterGroups.PK)
-				.WithOneOfTerm<Fields.ParameterGroups>(Fields.ParameterGroups.Guid, _groupGuids);
+				.WithOneOfTerm(Fields.ParameterGroups.Guid, _groupGuids);
 
 			DeleteQueryBuilder.Create(SystemTables.EventHandlers, Database)
-				.WithOneOfTerm<Fields.EventHandlers>(Fields.EventHandlers.ObjectId, parameterGroupIdsSelect)
-				.WithTermIf<Fields.EventHandlers>(EventType != null, Fields.EventHandlers.EventType, "=", () => (int)EventType)
+				.WithOneOfTerm(Fields.EventHandlers.GroupID, parameterGroupIdsSelect)
+				.WithTermIf(EventType != null, Fields.EventHandlers.Type, "=", () => (int)EventType)
 				.ExecuteNonQuery();
 		}
 

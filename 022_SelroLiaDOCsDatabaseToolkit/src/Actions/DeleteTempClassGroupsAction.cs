@@ -26,27 +26,27 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
         protected override void Run(DatabaseSession session)
         {
             SelectQueryBuilder query = SelectQueryBuilder.Create(SystemTables.Classes, "c", Database)
-                .AddField("c", Classes.Id)
-                .AddField("c", Classes.Parent)
-                .AddField("c", Classes.Name);
+                .AddField("c", Fields.Classes.PK)
+                .AddField("c", Fields.Classes.BaseClassID)
+                .AddField("c", Fields.Classes.Name);
 
             // The recursive query gives each class its depth in the tree, roots at level zero, so
             // a parent is always read before its children.
             query.RecursiveQuery = new CTEQueryBuilder("ClassTree", query).AddField("ID").AddField("Level");
             SelectQueryBuilder anchor = query.RecursiveQuery.RecursiveUnion.AddSelect(SystemTables.Classes)
-                .AddField(Classes.Id).AddField("0").WithTerm(Classes.Parent, "=", 0);
+                .AddField(Fields.Classes.PK).AddField("0").WithTerm(Fields.Classes.BaseClassID, "=", 0);
             SelectQueryBuilder recursiveSelect = query.RecursiveQuery.RecursiveUnion.AddSelect(SystemTables.Classes, "child");
 
-            recursiveSelect.AddTemporaryTableJoin("ClassTree", "base").On.AddTerm("base", "ID", "=", "child", Classes.Parent);
+            recursiveSelect.AddTemporaryTableJoin("ClassTree", "base").On.AddTerm("base", "ID", "=", "child", Fields.Classes.BaseClassID);
 
             recursiveSelect
-                .AddField("child", Classes.Id)
+                .AddField("child", Fields.Classes.PK)
                 .AddField(recursiveSelect.Field("base", "Level") + " + 1")
                 ;
 
-            query.AddTemporaryTableJoin("ClassTree", "ct").On.AddTerm("ct", "ID", "=", "c", Classes.Id);
+            query.AddTemporaryTableJoin("ClassTree", "ct").On.AddTerm("ct", "ID", "=", "c", Fields.Classes.PK);
 
-            query.AddOrder("c", Classes.Caption);
+            query.AddOrder("c", Fields.Classes.Name);
             query.AddOrder("ct", "Level");
 
             Dictionary<int, ClassGroups> id2classGroups = new Dictionary<int, ClassGroups>(500);
@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             }
 
             query = SelectQueryBuilder.Create(SystemTables.ClassGroups, Database)
-                .AddFields(ClassGroupFields.ClassId, ClassGroupFields.ParameterGroupGuid);
+                .AddFields(ClassGroupFields.ClassID, ClassGroupFields.GroupGuid);
 
             using (DbDataReader reader = query.ExecuteReader())
             {
@@ -131,8 +131,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
                 DeleteQueryBuilder query = DeleteQueryBuilder.Create(SystemTables.ClassGroups, database);
 
-                query.Where.AddTerm(ClassGroupFields.ClassId, "=", Id);
-                query.Where.AddOneOfTerm(ClassGroupFields.ParameterGroupGuid, parameterGroups);
+                query.Where.AddTerm(ClassGroupFields.ClassID, "=", Id);
+                query.Where.AddOneOfTerm(ClassGroupFields.GroupGuid, parameterGroups);
 
                 query.ExecuteNonQuery(false);
 

@@ -60,18 +60,18 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 		{
 			var subSelect = SelectQueryBuilder.Create(SystemTables.SignatureTypes, "st", Database)
 				.AddField<Fields.SignatureTypes>("st", Fields.SignatureTypes.PK)
-				.WithTerm<Fields.Signatures>("s", Fields.Signatures.PK, "IS", "NULL", LogicalOperatorType.And)
-				.WithOneOfTerm<Fields.SignatureTypes>("st", Fields.SignatureTypes.Guid, _guids, LogicalOperatorType.And);
+				.WithTerm("s", Fields.Signatures.PK, "IS", "NULL", LogicalOperatorType.And)
+				.WithOneOfTerm("st", Fields.SignatureTypes.Guid, _guids, LogicalOperatorType.And);
 
 			// The join is full rather than inner so that types without signatures still appear in
 			// the sub-select; with an inner join nothing would be deleted.
-			subSelect.AddJoin<SystemTables>(SystemTables.Signatures, "s", JoinType.Full, false)
-				.On.AddTerm<Fields.Signatures, Fields.SignatureTypes>("s", Fields.Signatures.LinkId, "=", "st", Fields.SignatureTypes.PK);
+			subSelect.AddJoin<SystemTables>(SystemTables.Signatures, "s", JoinType.FullOuter, false)
+				.On.AddTerm<Fields.Signatures, Fields.SignatureTypes>("s", Fields.Signatures.SignatureID, "=", "st", Fields.SignatureTypes.PK);
 
 			// The delete reads its ids from the sub-select, so a listed type still used by a
 			// signature is kept, and a type not present is ignored.
 			DeleteQueryBuilder.Create(SystemTables.SignatureTypes, Database)
-				.WithOneOfTerm<Fields.SignatureTypes>(Fields.SignatureTypes.PK, subSelect)
+				.WithOneOfTerm(Fields.SignatureTypes.PK, subSelect)
 				.ExecuteNonQuery();
 		}
 
