@@ -31,9 +31,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	    /// <param name="session">Сессия соединения с БД.</param>
 	    protected override void Run(DatabaseSession session)
 	    {
-		    // The drop builder passes both the table and key names through the database naming
-		    // rules, so callers pass logical names.
-			var query = new DropForeignKeyQueryBuilder(_tableName, _foreignKeyName, Database);
+		    // Both the table and key names pass through the database naming rules before the drop
+		    // statement is built, so callers pass logical names.
+		    var foreignKey = Database.Naming.GetConstraintName(_foreignKeyName);
+
+			var query = new DropForeignKeyQueryBuilder(_tableName, foreignKey, Database);
 			
 			query.ExecuteNonQuery();
 	    }
