@@ -14,8 +14,8 @@ using SelroLia.DOCs.DatabaseToolkit.Properties;
 namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
     /// <summary>
-    /// Adds a non-null Boolean ObjectVersion field, defaulting to 0, with an index, to every class
-    /// table of ClassType 1 that lacks it.
+    /// Adds a non-null Boolean ObjectVersion field, defaulting to 0, with an index, to every
+    /// reference group table that lacks it.
     /// </summary>
     public class CreateSourceVersionAction : SetupAction
     {
@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                 // All ids are read and the reader is closed before any schema change, so no open
                 // reader remains during the alters.
                 reader = SelectQueryBuilder.Create(SystemTables.ParameterGroups, session.Database).AddField(ParameterGroups.PK).
-                    WithTerm(ParameterGroups.ClassType, "=", 1).
+                    WithTerm(ParameterGroups.Type, "=", (int)ParameterGroupType.Reference).
                     ExecuteReader();
 
                 while (reader.Read())
