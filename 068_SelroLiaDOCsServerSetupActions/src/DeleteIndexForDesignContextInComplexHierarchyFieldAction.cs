@@ -14,10 +14,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			IndexesGateway indexGateway = new IndexesGateway(Database, DefaultSession);
 			ParameterGroupsGateway gateway = new ParameterGroupsGateway(Database, DefaultSession);
-			// Only target hierarchies that support design contexts are checked, and only when
-			// their table exists.
+			// Only hierarchy tables (stored with hierarchy type None) that support design
+			// contexts are checked, and only when their table exists.
 			foreach (ParameterGroup complexHierarchy in gateway.GetParameterGroups(ParameterGroupType.HierarchyTable, 0, false, true)
-				.FindAll(g => g.HierarchyType == ParameterGroupHierarchyType.Complex && g.SupportsDesignContexts))
+				.FindAll(g => g.HierarchyType == ParameterGroupHierarchyType.None && g.SupportsDesignContexts))
 			{
 				if (TableExistCache.Instance.CheckTableExists(Database, complexHierarchy.TableName))
 				{
