@@ -33,10 +33,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	    {
 		    // Both the table and key names pass through the database naming rules before the drop
 		    // statement is built, so callers pass logical names.
-		    var table = Database.Naming.GetTableName(_tableName);
-		    var foreignKey = Database.Naming.GetForeignKeyConstraintName(_foreignKeyName); 
+		    var foreignKey = Database.Naming.GetConstraintName(_foreignKeyName);
 
-			var query = new DropForeignKeyConstraintQueryBuilder(table, foreignKey, Database);
+			var query = new DropForeignKeyQueryBuilder(_tableName, foreignKey, Database);
 			
 			query.ExecuteNonQuery();
 	    }

@@ -28,8 +28,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// Structure rows whose master no longer exists in the hierarchy are deleted, and
 			// errors are not thrown.
 			DeleteQueryBuilder.Create(SystemTables.UsingInStructures, Database)
-				.WithNotOneOfTerm(UsingInStructures.StructureMasterId, subQueryBuilder)
-				.ExecuteNonQuery(throwException: false);
+				.WithNotOneOfTerm(UsingInStructures.NomenclatureLinkId, subQueryBuilder)
+				.TryExecuteNonQuery();
 		}
 
 		public override bool Visible => false;
