@@ -21,8 +21,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		/// </summary>
 		protected override void Run(DatabaseSession session)
 		{
-			var accessTypeId = AccessTypeID.Document;
-			var commandID = AccessCommandId.ObjectModify;
+			var accessTypeId = AccessTypeID.Object;
+			var commandID = AccessCommandId.ObjectEdit;
 
 			var batch = new Batch(session.Database);
 			var accessGroupIds = GetAccessGroupsWithoutCommand(session.Database, accessTypeId, commandID);
@@ -50,9 +50,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// matching command row.
 			var queryBuilder = SelectQueryBuilder
 				.Create(SystemTables.AccessGroups, accessGroupsSystemTable, database)
-				.AddField(AccessGroups.ID)
-				.WithTerm(AccessGroups.SubjectTypeID, OperationType.Equal, (int) accessTypeID)
-				.WithTerm(AccessGroupCommands.AccessCommandId, OperationType.Is, database.ValuesManager.NullValueString);
+				.AddField(AccessGroups.PK)
+				.WithTerm(AccessGroups.TypeID, OperationType.Equal, (int) accessTypeID)
+				.WithTerm(AccessGroupCommands.CommandID, OperationType.Is, database.ValuesManager.NullValueString);
 
 			TermBlock blockTerm = queryBuilder.AddJoin(
 					SystemTables.AccessGroupCommands,
@@ -62,14 +62,14 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				).On;
 
 			blockTerm.AddTerm(
-				naming.GetFieldName(accessGroupsSystemTable, AccessGroups.ID),
+				naming.GetFieldName(accessGroupsSystemTable, AccessGroups.PK),
 				OperationType.Equal,
-				naming.GetFieldName(accessGroupCommandsSystemTable, AccessGroupCommands.AccessGroupId));
+				naming.GetFieldName(accessGroupCommandsSystemTable, AccessGroupCommands.GroupID));
 
 			// The command filter belongs in the ON clause: in WHERE it would contradict the IS
 			// NULL test and no group would ever be returned.
 			blockTerm.AddTerm(
-				naming.GetFieldName(accessGroupCommandsSystemTable, AccessGroupCommands.AccessCommandId),
+				naming.GetFieldName(accessGroupCommandsSystemTable, AccessGroupCommands.CommandID),
 				OperationType.Equal,
 				(int) commandId);
 
@@ -82,9 +82,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		private static InsertQueryBuilder BuildCreateAccessCommandQuery(DatabaseGateway database, int accessGroupId, AccessCommandId commandId, bool enable)
 		{
 			var result = InsertQueryBuilder.Create(SystemTables.AccessGroupCommands, database);
-			result.SetFieldValue(AccessGroupCommands.AccessGroupId, accessGroupId);
-			result.SetFieldValue(AccessGroupCommands.AccessCommandId, (int) commandId);
-			result.SetFieldValue(AccessGroupCommands.Enabled, enable ? 1 : 0);
+			result.SetFieldValue(AccessGroupCommands.GroupID, accessGroupId);
+			result.SetFieldValue(AccessGroupCommands.CommandID, (int) commandId);
+			result.SetFieldValue(AccessGroupCommands.Enable, enable ? 1 : 0);
 
 			return result;
 		}

@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 						if (parameterGroup == null)
 							continue;
 
-						if (parameterGroup.ActivityStatus == GroupActivityStatus.System)
+						if (parameterGroup.ActivityStatus == GroupActivityStatus.Normal)
 						{
 							parameterGroupsGateway.SetReferenceActivityStatus(parameterGroup.Key.Id, false);
 							unlockedSystemParameters.Add(parameterGroup.Key.Id);

@@ -20,14 +20,14 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			DatabaseGateway database = session.Database;
 			// Raises the command timeout for the long refresh and restores the old value on
 			// dispose.
-			using(new FixValue<int>(database, "CommandTimeout", Timeouts.LongSetupOperationTimeout, revert: true))
+			using(new FixValue<int>(database, "CommandTimeout", Timeouts.LongSetupOperationTimeout))
 			{
 				// The cache is forced on for the refresh and its previous state restored
 				// afterwards. An exception skips the restore.
 				var canUseCache = AccessRightsCacheGateway.Enabled;
 				AccessRightsCacheGateway.Enabled = true;
 				AccessRightsCacheGateway.RefreshCache(database);
-				AccessRightsCacheGateway.RefreshStages(database);
+				AccessRightsCacheGateway.RefreshStages(database, AccessCommandId.Any);
 				AccessRightsCacheGateway.Enabled = canUseCache;
 
 				// The purge query can be null, in which case nothing is purged.

@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 		protected override void Run(DatabaseSession session)
 		{
-			AccessRightsCacheGateway.RefreshStages(Database);
+			AccessRightsCacheGateway.RefreshStages(Database, AccessCommandId.Any);
 		}
 	}
 }

@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (!TableExistCache.Instance.CheckTableExists(database, "Users"))
                 return false;
 
-            if (!TableExistCache.Instance.CheckTableExists(database, SystemTables.MandatoryAccessUsersLevels))
+            if (!TableExistCache.Instance.CheckTableExists(database, SystemTables.MandatoryAccessUserLevels))
                 return false;
 
             return true;
@@ -54,7 +54,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var naming = database.Naming;
             var mulTable = naming.GetTableName("Users", "usr");
             var insert = InsertSelectQueryBuilder
-                .Create(SystemTables.MandatoryAccessUsersLevels, mulTable, database)
+                .Create(SystemTables.MandatoryAccessUserLevels, mulTable, database)
                 .AddInsertField(naming.GetFieldName(Fields.MandatoryAccessUserLevels.UserID))
                 .AddInsertField(naming.GetFieldName(Fields.MandatoryAccessUserLevels.Level));
             // Distinct keeps one row per user even if the joins return duplicates. The "mul" user
@@ -63,7 +63,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             insert
                 .Select
                 .Distinct(true)
-                .AddField(naming.GetFieldName("usr", Fields.Users.ID.EnumToString()))
+                .AddField(naming.GetFieldName("usr", Fields.Users.s_ObjectID.EnumToString()))
                 .AddValueField(0, Fields.MandatoryAccessUserLevels.Level.EnumToString(), true)
                 .WhenIsNotNull("usp", "Login")
                 .WhenIsNull(insert.Field<Fields.MandatoryAccessUserLevels>("mul", Fields.MandatoryAccessUserLevels.UserID));
@@ -72,20 +72,20 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             insert.Select.AddJoin(
                     naming.GetTableName("UserParameters"),
                     "usp",
-                    JoinType.Outer,
+                    JoinType.LeftOuter,
                     false)
                 .On
-                .AddTerm(insert.Field<SystemFields>("usp", SystemFields.Id), OperationTypeExtensions.GetOperation(OperationType.Equal), insert.Field<Fields.Users>("usr", Fields.Users.ID));
+                .AddTerm(insert.Field<SystemFields>("usp", SystemFields.Id), OperationTypeExtensions.GetOperation(OperationType.Equal), insert.Field<Fields.Users>("usr", Fields.Users.s_ObjectID));
 
             // A left join to the target table itself is what lets the null check above pick out
             // users still missing a level.
             insert.Select.AddJoin(
-                    naming.GetTableName(SystemTables.MandatoryAccessUsersLevels),
+                    naming.GetTableName(SystemTables.MandatoryAccessUserLevels),
                     "mul",
                     JoinType.LeftOuter,
                     false)
                 .On
-                .AddTerm(insert.Field<Fields.MandatoryAccessUserLevels>("mul", Fields.MandatoryAccessUserLevels.UserID), OperationTypeExtensions.GetOperation(OperationType.Equal), insert.Field<Fields.Users>("usr", Fields.Users.ID));
+                .AddTerm(insert.Field<Fields.MandatoryAccessUserLevels>("mul", Fields.MandatoryAccessUserLevels.UserID), OperationTypeExtensions.GetOperation(OperationType.Equal), insert.Field<Fields.Users>("usr", Fields.Users.s_ObjectID));
 
             return insert;
         }

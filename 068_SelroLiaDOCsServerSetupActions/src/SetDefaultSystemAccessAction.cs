@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				new AccessObject { GroupId = AccessCache.Instance.AccessGroups[SystemAccessGroups.SystemGroups.User] },
 				new AccessObject { UserId = UsersGateway.AdministratorsGroupId, GroupId = AccessCache.Instance.AccessGroups[SystemAccessGroups.SystemGroups.Administrate] }
 			};
-			accessGateway.SetAccess(0, 0, 0, accessObjects, forceUpdate: true);
+			accessGateway.SetAccess(0, 0, 0, accessObjects, null, force: true);
 		}
 
 		public override bool Visible => false;

@@ -34,13 +34,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			{
 				// Each catalogue is deactivated and reloaded before the flag is set, then saved
 				// and reactivated.
-				gateway.SetReferenceActivityStatus(reference, importContext: null, activate: false, forceUpdate: true);
+				gateway.SetReferenceActivityStatus(reference, importContext: null, activate: false, refreshAccessRights: true);
 
 				var deactivatedReference = gateway.GetParameterGroup(reference.Key.Id, true);
 				deactivatedReference.SupportsMandatoryAccess = true;
 				gateway.SaveParameterGroup(deactivatedReference);
 
-				gateway.SetReferenceActivityStatus(deactivatedReference, importContext: null, activate: true, forceUpdate: false);
+				gateway.SetReferenceActivityStatus(deactivatedReference, importContext: null, activate: true, refreshAccessRights: false);
 			}
 
 			// Access rights are refreshed once, and only for the catalogues that changed.

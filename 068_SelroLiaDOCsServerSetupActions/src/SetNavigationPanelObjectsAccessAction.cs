@@ -24,11 +24,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			var accessGateway = new AccessGateway(session.Database, DefaultSession);
 
-			// Both entries count as inherited from the workstation table security matrix.
+			// Both entries are the records' own object access.
 			var accessObjects = new[]
 			{
-				new AccessObject { AccessTypeID = AccessTypeID.Access, InheritedFrom = AccessInheritedFrom.WorkstationTableSecrurityMatrix, GroupId = AccessCache.Instance.AccessGroups[SystemAccessGroups.ReferenceObject.View] },
-				new AccessObject { AccessTypeID = AccessTypeID.Access, InheritedFrom = AccessInheritedFrom.WorkstationTableSecrurityMatrix, UserId = UsersGateway.AdministratorsGroupId, GroupId = AccessCache.Instance.AccessGroups[SystemAccessGroups.ReferenceObject.Administrate] }
+				new AccessObject { AccessTypeID = AccessTypeID.Object, InheritedFrom = AccessInheritedFrom.Own, GroupId = AccessCache.Instance.AccessGroups[SystemAccessGroups.ReferenceObject.View] },
+				new AccessObject { AccessTypeID = AccessTypeID.Object, InheritedFrom = AccessInheritedFrom.Own, UserId = UsersGateway.AdministratorsGroupId, GroupId = AccessCache.Instance.AccessGroups[SystemAccessGroups.ReferenceObject.Administrate] }
 			};
 
 			var gateway = new ParameterGroupsGateway(session.Database, DefaultSession);
@@ -38,12 +38,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// The root panel is looked up only among records in the Actual state, while the main
 			// panel uses default load settings.
 			var rootPanelLoadSettings = new DataLoadSettings();
-			rootPanelLoadSettings.AddState(ReferenceDataObject.States.Actual);
+			rootPanelLoadSettings.AddState(ReferenceDataObject.States.Normal);
 			var rootPanel = navPanelGateway.GetRecord(new GuidKey(new Guid("e8036c0b-76f0-4a36-b93a-ff33060bb738")), rootPanelLoadSettings);
 			// The same access list is written to both records; forceUpdate rewrites existing
 			// entries.
-			accessGateway.SetAccess(navPanel.Key.Id, mainPanel.Key.Id, 0, accessObjects, forceUpdate: true);
-			accessGateway.SetAccess(navPanel.Key.Id, rootPanel.Key.Id, 0, accessObjects, forceUpdate: true);
+			accessGateway.SetAccess(navPanel.Key.Id, mainPanel.Key.Id, 0, accessObjects, null, force: true);
+			accessGateway.SetAccess(navPanel.Key.Id, rootPanel.Key.Id, 0, accessObjects, null, force: true);
 		}
 
 		public override bool Visible => false;

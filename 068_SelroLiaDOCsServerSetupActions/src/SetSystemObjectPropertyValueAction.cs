@@ -97,9 +97,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			property.SetValue(group, value);
 
 			//Сохранение, активация зависимых объектов
-			group.ActivityStatus = GroupActivityStatus.Unlocked;
+			group.ActivityStatus = GroupActivityStatus.NeedRegenerate;
 			gateway.SaveParameterGroup(group, 0, 0);
-			gateway.SetReferenceActivityStatus(masterGroup.Key.Id);
+			gateway.SetReferenceActivityStatus(masterGroup.Key.Id, true);
 		}
 	}
 }

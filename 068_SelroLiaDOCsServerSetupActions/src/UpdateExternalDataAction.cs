@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var gateway = new XmlImportGateway(session.Database, DefaultSession);
             // The override flag is handed to the import context unchanged, so the import decides
             // how conflicting user values are treated.
-            var importContext = new ImportContext(Database, ImportMode.Update, _isOverrideUserData);
+            var importContext = new ImportContext(Database, ImportMode.Setup, _isOverrideUserData);
             gateway.UpdateExternalData(importContext, _externalData);
         }
 

@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			matches = matches.Where(x => x.storage != null).ToList();
 
 			var classesGateway = new ClassesGateway(session.Database, DefaultSession);
-			var context = new ImportContext(Database, ImportMode.UpdateObjects);
+			var context = new ImportContext(Database, ImportMode.ConvertFromPreviousVersion);
 
 			// If no configured storage is marked default, the first one written is forced to be
 			// the default, so one default always exists.

@@ -43,6 +43,42 @@ namespace SelroLia.DOCs.Common.Helpers
 		}
 
 		/// <summary>
+		/// Converts value to type as Convert does (enums by name, Guids, invariant culture);
+		/// false and a null result when it cannot be converted.
+		/// </summary>
+		public static bool TryConvert(object value, Type type, out object result)
+		{
+			result = null;
+			if (value == null || value is DBNull)
+				return !type.IsValueType || Nullable.GetUnderlyingType(type) != null;
+
+			if (type.IsInstanceOfType(value))
+			{
+				result = value;
+				return true;
+			}
+
+			var target = Nullable.GetUnderlyingType(type) ?? type;
+			try
+			{
+				if (target.IsEnum)
+					result = value is string text ? Enum.Parse(target, text, true) : Enum.ToObject(target, value);
+				else if (target == typeof(Guid))
+					result = value is byte[] bytes ? new Guid(bytes) : Guid.Parse(value.ToString());
+				else if (target == typeof(string))
+					result = System.Convert.ToString(value, CultureInfo.InvariantCulture);
+				else
+					result = System.Convert.ChangeType(value, target, CultureInfo.InvariantCulture);
+				return true;
+			}
+			catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException || ex is ArgumentException)
+			{
+				result = null;
+				return false;
+			}
+		}
+
+		/// <summary>
 		/// True when the value is the default of its type: null, DBNull, an empty string, or a
 		/// value type equal to its zero value (0, false, Guid.Empty, DateTime.MinValue...).
 		/// </summary>

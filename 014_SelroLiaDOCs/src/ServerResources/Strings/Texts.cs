@@ -471,6 +471,7 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string SavingFileServer => ResourceManager.GetString("SavingFileServer", Culture);
         public static string SavingNotificationServer => ResourceManager.GetString("SavingNotificationServer", Culture);
         public static string SavingSetupConfiguration => ResourceManager.GetString("SavingSetupConfiguration", Culture);
+        public static string SavingViews => ResourceManager.GetString("SavingViews", Culture);
         public static string SequenceNotExists => ResourceManager.GetString("SequenceNotExists", Culture);
         public static string SequencesNotSupported => ResourceManager.GetString("SequencesNotSupported", Culture);
         public static string SequencesNotSupportedInThisDbVersion => ResourceManager.GetString("SequencesNotSupportedInThisDbVersion", Culture);
