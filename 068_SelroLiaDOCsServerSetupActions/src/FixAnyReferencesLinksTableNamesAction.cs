@@ -20,9 +20,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// Rerunning writes the same names.
 			var tableNameField = Database.SystemFunctions.CastToString(Database.Naming.GetFieldName(ParameterGroups.PK));
 			var tableNameValue = Database.SystemFunctions.Concat(new[] { (string) Database.Escape("NoTableRequired_"), tableNameField });
-			var script = UpdateQueryBuilder.Create(SystemTables.ObjectParameterGroups, Database);
+			var script = UpdateQueryBuilder.Create(SystemTables.ParameterGroups, Database);
 			script.SetFieldValue(ParameterGroups.TableName, tableNameValue);
-			script.Where.AddTerm(ParameterGroups.Type, "=", (int) ParameterGroupType.AnyReferencesLinks);
+			script.Where.AddTerm(ParameterGroups.LinkType, "=", (int) LinkType.AnyReference);
 
 			int rows = script.ExecuteNonQuery(false);
 			DatabaseAction.ActionLogger.Info($"{nameof(FixAnyReferencesLinksTableNamesAction)} fix {rows} rows");

@@ -22,7 +22,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			string getGroupPrimaryKeyNamesQueryText = Repository.GetQuery(DatabaseServer, "Utilities.GetGroupPrimaryKeyNames", SqlValidatorMode.None);
 			var primaryKeys = new List<PrimaryKey>();
-			using (var reader = Database.ExecuteReader(getGroupPrimaryKeyNamesQueryText, DefaultSession))
+			using (var reader = Database.ExecuteReader(getGroupPrimaryKeyNamesQueryText))
 			{
 				while (reader.Read())
 				{
@@ -78,7 +78,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 						throw new InvalidOperationException($"Database.DatabaseServer = {Database.DatabaseServer}");
 				}
 
-				Database.ExecuteNonQuery(getGroupPrimaryKeyNamesQueryText, DefaultSession);
+				Database.ExecuteNonQuery(getGroupPrimaryKeyNamesQueryText);
 			}
 		}
 

@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var tables = SelectQueryBuilder.Create(DatabaseObjects.SystemTables.ParameterGroups, database)
                 .AddFields(new []{Fields.ParameterGroups.PK, Fields.ParameterGroups.TableName})
                 .WithTerm(Fields.ParameterGroups.Type, "<>", 1)
-                .WithNotOneOfTerm(Fields.ParameterGroups.BaseTypeId, new[] {5, 6})
+                .WithNotOneOfTerm(Fields.ParameterGroups.LinkType, new[] {5, 6})
                 .ExecuteDictionary<int, string>();
 
             // Names starting with "NoTableRequired" (any case) have no table by design and are

@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			Dictionary<int, ParameterGroup> groups = new ParameterGroupsGateway(Database, DefaultSession)
 				.GetAllParameterGroups(false, false, false)
-				.Where(x => x.GroupType != ParameterGroupType.Virtual)
+				.Where(x => x.IsTable || x.IsPlainLink)
 				.ToDictionary(x => ((PrimaryKey)x.Key).Id, x => x);
 
 			var parametersGateway = ParametersGatewayFactory.Create(true, Database, DefaultSession);

@@ -45,7 +45,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				{
 					// Hierarchy groups are reloaded through GetHierarchyGroup before use rather
 					// than taken from the list as they are.
-					if (x.HierarchyType == ParameterGroupHierarchyType.Hierarchy)
+					if (x.HierarchyType == ParameterGroupHierarchyType.Complex)
 						groups.Add(groupsGateway.GetHierarchyGroup(((PrimaryKey)x.Key).Id, false));
 					else
 						groups.Add(x);

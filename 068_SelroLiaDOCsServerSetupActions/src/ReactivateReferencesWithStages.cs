@@ -19,8 +19,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// The base query defines alias "pg"; the extra terms rely on it.
 			base.BuildSelectGroupsQuery(groupsSelect);
 
-			groupsSelect.Where.AddTerm("pg", ParameterGroups.Type, "=", (int)SelroLia.DOCs.Data.ParameterGroupType.Registry);
-			groupsSelect.Where.AddTerm("pg", ParameterGroups.RegistryType, "=", (int)SelroLia.DOCs.Data.RegistryType.StandardParameters);
+			groupsSelect.Where.AddTerm("pg", ParameterGroups.Type, "=", (int)SelroLia.DOCs.Data.ParameterGroupType.Reference);
+			groupsSelect.Where.AddTerm("pg", ParameterGroups.SupportsStages, "=", 1);
 		}
 
 		public override string ActionComment

@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			var parameterGroupGateway = new ParameterGroupsGateway(session.Database, DefaultSession);
 
-			List<ParameterGroup> grooupsWithMandatorySupport = parameterGroupGateway.GetParameterGroups(ParameterGroupType.Registry, 0, false, true)
+			List<ParameterGroup> grooupsWithMandatorySupport = parameterGroupGateway.GetParameterGroups(ParameterGroupType.Reference, 0, false, true)
 				.Where(x => x.SupportsMandatoryAccess)
 				.ToList();
 

@@ -90,7 +90,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // this to rows that contain the criterion.
             var renameGateway = new RenameSettingsAction<SystemTables>(UniqueNaming.GenerateGlobalUniqueAlias(""), new List<(SystemTables, string oldName, string newName, ParameterTypeId type)>
             {
-                (SystemTables.Settings, Fields.Settings.Value.EnumToString(), Fields.Settings.Name.EnumToString(), ParameterTypeId.NVarChar)
+                (SystemTables.Settings, Fields.Settings.Data.EnumToString(), Fields.Settings.Guid.EnumToString(), ParameterTypeId.UniqueIdentifier)
             }, false)
             {
                 Database = Database,

@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// table.
 			var tableNames = SelectQueryBuilder.Create(SystemTables.ParameterGroups, session.Database)
 				.AddField(ParameterGroups.TableName)
-				.WithTerm(ParameterGroups.ParentId, "<>", "0")
+				.WithTerm(ParameterGroups.PrivateFolderPrototypeID, "<>", "0")
 				.ExecuteList<string>(0);
 
 			var batch = new Batch(session.Database);

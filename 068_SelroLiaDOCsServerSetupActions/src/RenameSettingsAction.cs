@@ -36,6 +36,18 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         private readonly bool _replaceNamespaces;
         private readonly IEnumerable<(TTable, string, string, ParameterTypeId)> _targetTablesFields;
 
+        /// <summary>
+        /// settingsMapFileName names the embedded map of 'old','new' lines; each target is a table,
+        /// its code field, its key field and the key's parameter type. The fields are qualified
+        /// when the targets are enumerated, once Database is set.
+        /// </summary>
+        public RenameSettingsAction(string settingsMapFileName, IEnumerable<(TTable, string, string, ParameterTypeId)> targetTablesFields, bool replaceNamespaces)
+        {
+            _settingsMapFileName = settingsMapFileName;
+            _replaceNamespaces = replaceNamespaces;
+            _targetTablesFields = targetTablesFields.Select(QualifyTableFieldData);
+        }
+
         protected override void Run(DatabaseSession session)
         {
             var assembly = Assembly.GetExecutingAssembly();
@@ -161,7 +173,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                                         else
                                         {
                                             settingId = 0;
-                                            typeId = SettingParameterNameType.Original;
+                                            typeId = SettingParameterNameType.Application;
                                         }
 
                                         // More than one duplicate for a single renamed row is
@@ -182,9 +194,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                                             .ExecuteNonQuery();
                                         var settingFiled = typeId switch
                                         {
-                                            SettingParameterNameType.Original => Settings.SettingParameterNameOriginal,
-                                            SettingParameterNameType.Object => Settings.SettingParameterNameObject,
-                                            SettingParameterNameType.ObjectType => Settings.SettingParameterNameObjectType,
+                                            SettingParameterNameType.Application => Fields.Settings.ApplicationID,
+                                            SettingParameterNameType.Interface => Fields.Settings.InterfaceID,
+                                            SettingParameterNameType.Context => Fields.Settings.ContextID,
                                             _ => throw new InvalidOperationException("typeId")
                                         };
                                         UpdateQueryBuilder.Create(SystemTables.Settings, Database).

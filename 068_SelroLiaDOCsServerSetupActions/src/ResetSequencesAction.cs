@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using SelroLia.DOCs.Common.Errors;
+using DatabaseErrorType = SelroLia.DOCs.Data.DatabaseErrorType;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Sequences;

@@ -17,8 +17,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// A row lock is taken while assembly names are rewritten.
 			var query = UpdateQueryBuilder.Create(SystemTables.MailTaskParameters, Database).UpdateWithRowLock();
 			query
-				.SetFieldValue(MailTaskParameters.AssemblyName, query.Escape("SelroLia.DOCs.Model.References.RecordControlCards.Mail.MailResolution, SelroLia.DOCs.Model, Version=14.0.2.364, Culture=neutral, PublicKeyToken=null"))
-				.Where.AddTerm(MailTaskParameters.AssemblyName, "LIKE", query.Escape("SelroLia.DOCs.Model.References.RecordControlCards.Mail.MailResolution, SelroLia.DOCs.Office%"));
+				.SetFieldValue(MailTaskParameters.ExtendedType, query.Escape("SelroLia.DOCs.Model.References.RecordControlCards.Mail.MailResolution, SelroLia.DOCs.Model, Version=14.0.2.364, Culture=neutral, PublicKeyToken=null"))
+				.Where.AddTerm(MailTaskParameters.ExtendedType, "LIKE", query.Escape("SelroLia.DOCs.Model.References.RecordControlCards.Mail.MailResolution, SelroLia.DOCs.Office%"));
 			query.ExecuteNonQuery();
 		}
 

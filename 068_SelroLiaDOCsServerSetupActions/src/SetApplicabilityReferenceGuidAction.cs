@@ -54,7 +54,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					}
 
 					var hierarchyGroup = group;
-					if (group.HierarchyType == ParameterGroupHierarchyType.HierarchyGroup)
+					if (group.HierarchyType == ParameterGroupHierarchyType.Complex)
 					{
 						// Hierarchy groups are read through their hierarchy group so that the
 						// object query targets the table holding the objects.

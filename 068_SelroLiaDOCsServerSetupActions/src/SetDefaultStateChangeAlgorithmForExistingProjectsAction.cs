@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			if (projectManagementGroup is null)
 				return;
 
-			var projectManagementTree = (List<ParameterGroup>)gateway.GetParameterGroupTree(projectManagementGroup.Key, LoadChildParameterGroupsMode.OwnedAndStaticGroupsWithObjects);
+			var projectManagementTree = (List<ParameterGroup>)gateway.GetParameterGroupTree(projectManagementGroup.Key, LoadChildParameterGroupsMode.All);
 
 			// If several groups in the tree carry the parameter, the last one found wins.
 			Tuple<ParameterGroup, ParameterInfo> nextStadiumRule = null;
@@ -52,7 +52,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// The group exists but no group in its tree has the flag parameter, so the step fails
 			// rather than silently doing nothing.
 			if (nextStadiumRule is null)
-				throw new InvalidOperationException(string.Format(Strings.Messages.ParameterNotFoundInReference, _useDefaultStateChangeAlgorithmParamGuid, projectManagementGuid));
+				throw new InvalidOperationException(string.Format(SelroLia.DOCs.Resources.Strings.Messages.ParameterNotFoundInReference, _useDefaultStateChangeAlgorithmParamGuid, projectManagementGuid));
 
 			// No filter is added to this update, so it writes true to the parameter on the rows
 			// the builder targets.

@@ -33,8 +33,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 // Для того, чтобы при запуске любого клиента показывалось обновление типа
                 gateway.SetReferenceActivityStatus(hierarchyGroup,
                                                    null,
-                                                   isActive: false,
-                                                   setForEditor: true);
+                                                   activate: false,
+                                                   refreshAccessRights: true);
                 // The group is read again after the editor-side change so the second call works on
                 // its current state and not on the stale object from the list.
                 var reference = gateway.GetParameterGroup(hierarchyGroup.Key.Id);
@@ -43,8 +43,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 // net effect is the refreshed editor side.
                 gateway.SetReferenceActivityStatus(reference,
                                                    null,
-                                                   isActive: true,
-                                                   setForEditor: false);
+                                                   activate: true,
+                                                   refreshAccessRights: false);
             }
         }
 

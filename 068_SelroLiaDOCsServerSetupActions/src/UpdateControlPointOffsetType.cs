@@ -30,7 +30,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         protected override void Run(DatabaseSession session)
         {
             var parameterGroupsGateway = new ParameterGroupsGateway(Database, DefaultSession);
-            var commonParameters = parameterGroupsGateway.GetParameterGroup(SystemParameterGroups.ProjectManagementCommonParameters, loadParameters: true);
+            var commonParameters = parameterGroupsGateway.GetParameterGroup(SystemParameterGroups.ProjectManagementCommonParameters, parameters: true);
             // Each missing group or parameter ends the step silently, so databases without project
             // management data pass through unchanged.
             if (commonParameters == null)
@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 return;
             }
 
-            var controlPointParameters = parameterGroupsGateway.GetParameterGroup(SystemParameterGroups.ProjectManagementControlPointParameters, loadParameters: true);
+            var controlPointParameters = parameterGroupsGateway.GetParameterGroup(SystemParameterGroups.ProjectManagementControlPointParameters, parameters: true);
             if (controlPointParameters == null)
             {
                 return;

@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             {
                 // Only part-specification references carry these columns; other reference types
                 // are skipped.
-                if (reference.HierarchyType == ParameterGroupHierarchyType.PartSpecifications)
+                if (reference.HierarchyType == ParameterGroupHierarchyType.Complex)
                 {
                     _fieldsForRename.ForEach(x =>
                                              {

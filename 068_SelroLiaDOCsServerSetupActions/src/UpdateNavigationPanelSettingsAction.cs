@@ -76,7 +76,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         {
             var updateQuery = UpdateQueryBuilder.Create(SystemTables.SettingParameterNames, database);
             updateQuery.SetFieldValue(DatabaseObjects.Fields.SettingParameterNames.Name, updateQuery.Escape(newName));
-            updateQuery.WithTerm(DatabaseObjects.Fields.SettingParameterNames.Identifier, "=",
+            updateQuery.WithTerm(DatabaseObjects.Fields.SettingParameterNames.PK, "=",
                 updateQuery.Escape(interfaceId));
             updateQuery.ExecuteNonQuery();
         }

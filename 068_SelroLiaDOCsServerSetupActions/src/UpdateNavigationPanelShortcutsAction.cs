@@ -59,7 +59,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         {
             var parameterGroupsGateway = new ParameterGroupsGateway(database, session);
             var parameterGroup = parameterGroupsGateway.GetParameterGroup(Keys.NavigationPanelParameterGroup, true,
-                loadParameters: true, loadObjectsTree: true, loadReferences: true);
+                signatureTypes: true, checkEmptyTableName: true, logIfNotFound: true);
             if (parameterGroup == null)
                 return;
 

@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         {
             ParameterGroupsGateway pGroupGw = new ParameterGroupsGateway(this.Database, DefaultSession);
 
-            ParameterGroup pGroup = pGroupGw.GetParameterGroup(_elementStylesGroupGuid, includeParameters: true, includeParameterTypes: true, includeTypeSettingsGroups: true, includeTypeRequisites: true);
+            ParameterGroup pGroup = pGroupGw.GetParameterGroup(_elementStylesGroupGuid, parameters: true);
 
             if (pGroup == null)
                 return;

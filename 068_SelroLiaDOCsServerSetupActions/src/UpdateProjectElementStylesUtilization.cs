@@ -1,5 +1,6 @@
 using System;
 using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
@@ -38,7 +39,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         {
             ParameterGroupsGateway parameterGroupsGateway = new ParameterGroupsGateway(Database, DefaultSession);
 
-            ParameterGroup parameterGroup = parameterGroupsGateway.GetParameterGroup(_elementStylesGroupGuid, includeParameters: true, includeParameterTypes: true, includeTypeSettingsGroups: true, includeTypeRequisites: true);
+            ParameterGroup parameterGroup = parameterGroupsGateway.GetParameterGroup(_elementStylesGroupGuid, parameters: true);
             
             if (parameterGroup == null)
             {

@@ -40,8 +40,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 return;
 
             Dictionary<Guid, string> source = SelectQueryBuilder.Create(DOCs.DatabaseObjects.SystemTables.Settings, Database)
-                .AddFields(DOCs.DatabaseObjects.Fields.Settings.Guid, DOCs.DatabaseObjects.Fields.Settings.ConfigurationsData)
-                .WithTerm(DOCs.DatabaseObjects.Fields.Settings.Interface, OperationType.Equal, interfaceId)
+                .AddFields(DOCs.DatabaseObjects.Fields.Settings.Guid, DOCs.DatabaseObjects.Fields.Settings.Data)
+                .WithTerm(DOCs.DatabaseObjects.Fields.Settings.InterfaceID, OperationType.Equal, interfaceId)
                 .ExecuteDictionary<Guid, string>();
 
             Dictionary<Guid, string> newSettingsData = new Dictionary<Guid, string>();
@@ -58,7 +58,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             {
                 UpdateQueryBuilder updateQuery = UpdateQueryBuilder.Create(DOCs.DatabaseObjects.SystemTables.Settings, Database);
                 ((FieldValuesQueryBuilder)updateQuery)
-                    .SetFieldValue(DOCs.DatabaseObjects.Fields.Settings.ConfigurationsData, updateQuery.Escape(item.Value))
+                    .SetFieldValue(DOCs.DatabaseObjects.Fields.Settings.Data, updateQuery.Escape(item.Value))
                     .WithTerm(DOCs.DatabaseObjects.Fields.Settings.Guid, OperationType.Equal, updateQuery.Escape(item.Key))
                     .ExecuteNonQuery();
             }

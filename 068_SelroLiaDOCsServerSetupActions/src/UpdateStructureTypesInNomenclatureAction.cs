@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			int defaultStructureTypeIdHierarchylink = referenceGateway.GetObjectIdByGuid(_defaultStructureTypeGuid);
 
 			string nomenclatureHierarchyPgTable = Database.Naming.GetTableName(nomenclatureHierarchyParameterGroup.TableName);
-			string structurntypelinkTable = Database.Naming.GetTableName(SystemTables.StructureTypeLink);
+			string structurntypelinkTable = Database.Naming.GetTableName(SystemTables.UsingInStructures);
 
 			string query;
 			switch (DatabaseServer)

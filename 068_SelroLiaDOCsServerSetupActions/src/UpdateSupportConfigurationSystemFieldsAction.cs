@@ -29,12 +29,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// UpdateSupportsDesignContextsForHierarchyGroupsAction.
 			var pgGateway = new ParameterGroupsGateway(session.Database, DefaultSession);
 			var parameterGroups = pgGateway.GetParameterGroups(SelroLia.DOCs.Data.ParameterGroupType.Reference)
-				.Where(x => x.SupportsConfigurationSettings && x.HierarchyType != SelroLia.DOCs.Data.ParameterGroupHierarchyType.EditableStructure)
+				.Where(x => x.SupportsConfigurationSettings && x.HierarchyType != SelroLia.DOCs.Data.ParameterGroupHierarchyType.Complex)
 				.ToList();
 
 			foreach (var pg in parameterGroups)
 			{
-				pgGateway.SetReferenceActivityStatus(pg);
+				pgGateway.SetReferenceActivityStatus(pg, null, false);
 				// The group is read again after the first status call, so the second call works on
 				// the stored state and not on the copy taken before it.
 				var refreshedPg = pgGateway.GetParameterGroup(((PrimaryKey)pg.Key).Id);

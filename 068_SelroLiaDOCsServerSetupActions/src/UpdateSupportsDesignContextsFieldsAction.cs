@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			foreach (var pg in parameterGroups)
 			{
-				pgGateway.SetReferenceActivityStatus(pg);
+				pgGateway.SetReferenceActivityStatus(pg, null, false);
 				// The flag is set on the freshly read group and saved before the final status
 				// call, so that call sees the flag.
 				var refreshedPg = pgGateway.GetParameterGroup(((PrimaryKey)pg.Key).Id);

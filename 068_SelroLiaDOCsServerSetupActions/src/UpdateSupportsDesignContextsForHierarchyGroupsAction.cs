@@ -28,12 +28,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// selected. Each one is re-read and saved unchanged, then its status is set again.
 			var pgGateway = new ParameterGroupsGateway(session.Database, DefaultSession);
 			var parameterGroups = pgGateway.GetParameterGroups(SelroLia.DOCs.Data.ParameterGroupType.Reference)
-				.Where(x => x.SupportsDesignContexts && x.HierarchyType == SelroLia.DOCs.Data.ParameterGroupHierarchyType.EditableStructure)
+				.Where(x => x.SupportsDesignContexts && x.HierarchyType == SelroLia.DOCs.Data.ParameterGroupHierarchyType.Complex)
 				.ToList();
 
 			foreach (var pg in parameterGroups)
 			{
-				pgGateway.SetReferenceActivityStatus(pg);
+				pgGateway.SetReferenceActivityStatus(pg, null, false);
 				var refreshedPg = pgGateway.GetParameterGroup(((PrimaryKey)pg.Key).Id);
 				pgGateway.SaveParameterGroup(refreshedPg);
 				pgGateway.SetReferenceActivityStatus(refreshedPg, null, true, false);

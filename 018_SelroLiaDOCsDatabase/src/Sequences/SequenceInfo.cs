@@ -42,6 +42,13 @@ namespace SelroLia.DOCs.Database.Sequences
 		public long MaxColumnValue { get; set; }
 
 		/// <summary>
+		/// The sequence lags behind its columns: a known column maximum (not 0) that the last
+		/// value has not reached yet, so the next values could collide with existing rows. For a
+		/// descending sequence the comparison is reversed.
+		/// </summary>
+		public bool IsLagged => MaxColumnValue != 0 && (Increment < 0 ? LastValue > MaxColumnValue : LastValue < MaxColumnValue);
+
+		/// <summary>
 		/// Имя первой таблицы последовательности.
 		/// </summary>
 		public string TableName => _tables.Keys.FirstOrDefault()?.Name;

@@ -17,12 +17,12 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
 		protected override void Run(DatabaseSession session)
 		{
-			UpdateQueryBuilder queryUpdateTable = UpdateQueryBuilder.Create(SystemTables.TasksTable, Database);
+			UpdateQueryBuilder queryUpdateTable = UpdateQueryBuilder.Create(SystemTables.MailTaskParameters, Database);
 
 			queryUpdateTable.
-				SetFieldValue(MailTaskParameters.TaskStringParameter1, queryUpdateTable.Escape("SelroLia.DOCs.Model.References.RecordControlCards.Mail.MailResolution, SelroLia.DOCs.Model, Version=14.0.2.364, Culture=neutral, PublicKeyToken=null"));
+				SetFieldValue(MailTaskParameters.ExtendedType, queryUpdateTable.Escape("SelroLia.DOCs.Model.References.RecordControlCards.Mail.MailResolution, SelroLia.DOCs.Model, Version=14.0.2.364, Culture=neutral, PublicKeyToken=null"));
 
-			queryUpdateTable.Where.AddTerm(MailTaskParameters.TaskStringParameter1, "LIKE",
+			queryUpdateTable.Where.AddTerm(MailTaskParameters.ExtendedType, "LIKE",
 				queryUpdateTable.Escape("SelroLia.DOCs.Model.References.RecordControlCards.Mail.MailResolution, SelroLia.DOCs.Office%"));
 
 			queryUpdateTable.ExecuteNonQuery();

@@ -563,6 +563,9 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string UpdateCatalogFolderCustomIconFieldAction => ResourceManager.GetString("UpdateCatalogFolderCustomIconFieldAction", Culture);
         public static string UpdateColumnsDefaultValuesAction => ResourceManager.GetString("UpdateColumnsDefaultValuesAction", Culture);
         public static string UpdateConfigurationLicensesTableAction => ResourceManager.GetString("UpdateConfigurationLicensesTableAction", Culture);
+        public static string UpdateConfigurationSettingsFieldsAction => ResourceManager.GetString("UpdateConfigurationSettingsFieldsAction", Culture);
+        public static string UpdateControlPointOffsetType => ResourceManager.GetString("UpdateControlPointOffsetType", Culture);
+        public static string UpdateDesignContextFieldsAction => ResourceManager.GetString("UpdateDesignContextFieldsAction", Culture);
         public static string UpdateInstancesInfoAction => ResourceManager.GetString("UpdateInstancesInfoAction", Culture);
         public static string UpdateInstancesReferencesAccessAction => ResourceManager.GetString("UpdateInstancesReferencesAccessAction", Culture);
         public static string UpdateInstancesTableFieldNamesAction => ResourceManager.GetString("UpdateInstancesTableFieldNamesAction", Culture);

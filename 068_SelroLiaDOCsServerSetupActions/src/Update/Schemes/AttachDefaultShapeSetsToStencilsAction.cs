@@ -16,7 +16,7 @@ using SelroLia.DOCs.ServerSetup.Actions;
 namespace SelroLia.DOCs.ServerSetup.Actions.Update.Schemes
 {
     /// <summary>
-    /// Links every non-deleted stencil in normal or released state to the basic shapes set and the
+    /// Links every non-deleted stencil in normal state to the basic shapes set and the
     /// basic containers set.
     /// </summary>
     public class AttachDefaultShapeSetsToStencilsAction : SetDefaultShapeObjectsBaseAction
@@ -75,16 +75,16 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Update.Schemes
         private void AttachShapesSet(ReferenceDataObject @object, int setId)
         {
             if (SelectQueryBuilder.Create(_stencilShapesLinkParameterGroup, Database)
-                                  .WithTerm(LinkSystemFields.StencilsLink_Stencil, "=", @object.Key.Id, LogicalOperatorType.And)
-                                  .WithTerm(LinkSystemFields.StencilsLink_ShapeSet, "=", setId, LogicalOperatorType.And)
+                                  .WithTerm(LinkSystemFields.MasterID, "=", @object.Key.Id, LogicalOperatorType.And)
+                                  .WithTerm(LinkSystemFields.SlaveID, "=", setId, LogicalOperatorType.And)
                                   .ExecuteInt(false) > 0)
             {
                 return;
             }
 
             InsertQueryBuilder.Create(_stencilShapesLinkParameterGroup, Database)
-                       .SetFieldValue(LinkSystemFields.StencilsLink_Stencil, @object.Key.Id)
-                       .SetFieldValue(LinkSystemFields.StencilsLink_ShapeSet, setId)
+                       .SetFieldValue(LinkSystemFields.MasterID, @object.Key.Id)
+                       .SetFieldValue(LinkSystemFields.SlaveID, setId)
                        .ExecuteNonQuery();
         }
 
@@ -108,8 +108,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Update.Schemes
             // ends the scan.
             return new DataLoadSettings(ParameterGroupsGateway.GetParameterGroups(new List<Guid> { _schemeStencilsParameterGroupGuid }, false, false, true, true, false))
             {
-                Deleted = DeletedLoadSettings.OnlyNotDeleted,
-                States = new List<ReferenceDataObject.States> { ReferenceDataObject.States.Normal, ReferenceDataObject.States.Released },
+                Deleted = DeletedLoadSettings.NotLoad,
+                States = new List<ReferenceDataObject.States> { ReferenceDataObject.States.Normal },
                 PageSize = 500
             };
         }

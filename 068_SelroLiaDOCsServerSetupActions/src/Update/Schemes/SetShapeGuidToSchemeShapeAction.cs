@@ -63,8 +63,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Update.Schemes
 
             return new DataLoadSettings(ParameterGroupsGateway.GetParameterGroups(parameterGroups, true, false, true, true, false))
             {
-                Deleted = DeletedLoadSettings.OnlyNotDeleted,
-                States = new List<ReferenceDataObject.States> { ReferenceDataObject.States.Normal, ReferenceDataObject.States.Released },
+                Deleted = DeletedLoadSettings.NotLoad,
+                States = new List<ReferenceDataObject.States> { ReferenceDataObject.States.Normal },
                 PageSize = 500
             };
         }

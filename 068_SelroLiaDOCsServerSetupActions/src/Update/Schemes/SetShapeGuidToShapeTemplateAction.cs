@@ -6,6 +6,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
+using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 
 namespace SelroLia.DOCs.ServerSetup.Actions.Update.Schemes
@@ -50,15 +51,15 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Update.Schemes
 				_shapeTemplateParameterGroupGuid
 			};
 			
-			// Deleted objects are excluded and only Normal and Draft states are loaded, in pages
+			// Deleted objects are excluded and only Normal and Prototype states are loaded, in pages
 			// of 500.
 			return new DataLoadSettings(ParameterGroupsGateway.GetParameterGroups(ids, true, false))
 			{
-				Deleted = DeletedLoadSettings.ExcludeDeleted,
+				Deleted = DeletedLoadSettings.NotLoad,
 				States = new List<ReferenceDataObject.States>
 				{
 					ReferenceDataObject.States.Normal,
-					ReferenceDataObject.States.Draft
+					ReferenceDataObject.States.Prototype
 				},
 				PageSize = 500
 			};
