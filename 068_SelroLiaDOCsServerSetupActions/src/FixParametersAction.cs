@@ -19,6 +19,7 @@ using SelroLia.DOCs.Database.Queries.Results;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Terms;
+using PrimaryKey = SelroLia.DOCs.Data.PrimaryKey;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {

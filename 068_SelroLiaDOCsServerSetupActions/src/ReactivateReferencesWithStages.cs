@@ -1,3 +1,4 @@
+using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.ServerResources.Strings;
@@ -5,7 +6,7 @@ using SelroLia.DOCs.ServerResources.Strings;
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
 	/// <summary>
-	/// Reactivates only references that are registries with the standard parameters registry type,
+	/// Reactivates only references that support stages,
 	/// narrowing the base selection.
 	/// </summary>
 	internal class ReactivateReferencesWithStages : ActivateReferencesAction

@@ -16,7 +16,7 @@ using SelroLia.DOCs.Database.Caches;
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
     /// <summary>
-    /// Drops the LinkToInstanceID column from persistent settings and then deletes the parameter
+    /// Drops the LinkToInstanceID column from the objects instances table and then deletes the parameter
     /// groups that the column referred to.
     /// </summary>
     public class RemoveInstancesLinksAction : SetupAction
@@ -33,20 +33,20 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var database = session.Database;
             // If the column is already gone, the action has run before, so it returns without
             // doing anything.
-            if (!TableColumnsExistCache.Instance.CheckColumnExists(database, SystemTables.PersistentSetting, _linkToInstanceIDField, true))
+            if (!TableColumnsExistCache.Instance.CheckColumnExists(database, SystemTables.ObjectsInstances, _linkToInstanceIDField, true))
                 return;
 
             // The group IDs must be read before the column is dropped, because afterwards they
             // cannot be recovered.
-            List<int> groupIds = SelectQueryBuilder.Create(SystemTables.PersistentSetting, database)
-                .AddField(SystemTables.PersistentSetting, _linkToInstanceIDField)
+            List<int> groupIds = SelectQueryBuilder.Create(SystemTables.ObjectsInstances, database)
+                .AddField(SystemTables.ObjectsInstances, _linkToInstanceIDField)
                 .Get<List<int>>();
 
             // Objects that depend on the column are removed first, then the column itself.
-            var query = new DropColumnObjectsQuery(SystemTables.PersistentSetting.EnumToString(), _linkToInstanceIDField, Database);
+            var query = new DropColumnObjectsQuery(SystemTables.ObjectsInstances.EnumToString(), _linkToInstanceIDField, Database);
             query.ExecuteNonQuery();
 
-            string table = Table(SystemTables.PersistentSetting);
+            string table = Table(SystemTables.ObjectsInstances);
             string field = Field(_linkToInstanceIDField);
             var queryBuilder = new SelroLia.DOCs.Database.Structure.DropFieldQueryBuilder(table, field, Database);
             queryBuilder.ExecuteNonQuery();

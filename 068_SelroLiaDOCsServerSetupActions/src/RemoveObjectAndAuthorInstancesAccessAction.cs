@@ -32,10 +32,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				return;
 
 			// Both filters must match: the instance type is one of these groups, and the access
-			// type is ACL or full access.
+			// type is object or owner (author) access.
 			DeleteQueryBuilder.Create(SystemTables.xAccessRights, Database)
-				.WithOneOfTerm(xAccessRights.InstanceTypeId, parameterGroups.Select(x => x.Key.Id))
-				.WithOneOfTerm(xAccessRights.AccessTypeId, new List<int> { (int) AccessType.Acl, (int) AccessType.FullAccess })
+				.WithOneOfTerm(xAccessRights.ReferenceID, parameterGroups.Select(x => x.Key.Id))
+				.WithOneOfTerm(xAccessRights.AccessTypeID, new List<int> { (int) AccessTypeID.Object, (int) AccessTypeID.Owner })
 				.ExecuteNonQuery(true);
 		}
 

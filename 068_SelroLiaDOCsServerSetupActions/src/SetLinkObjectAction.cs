@@ -63,15 +63,15 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             var linkSelectQuery = SelectQueryBuilder
                 .Create(link, targetLinkTableAlias, Database)
-                .AddField(link, LinkSystemFields.Id);
+                .AddField(link, LinkSystemFields.MasterID);
 
             var insertQuery = InsertSelectQueryBuilder.Create(link, selectQuery, Database);
 
             // Only the slave with the item Guid is used, and masters already present in the link
             // table are skipped, so running the step again inserts nothing new.
             insertQuery
-                .AddInsertFields(new[] { LinkSystemFields.Id, LinkSystemFields.ItemGuid })
-                .WithTerm(sourceSlaveTableAlias, SystemFields.Guid, OperationType.Exist, insertQuery.Escape(_itemGuid))
+                .AddInsertFields(new[] { LinkSystemFields.MasterID, LinkSystemFields.SlaveID })
+                .WithTerm(sourceSlaveTableAlias, SystemFields.Guid, OperationType.Equal, insertQuery.Escape(_itemGuid))
                 .WithNotOneOfTerm(master, SystemFields.Id, linkSelectQuery);
 
             insertQuery.ExecuteNonQuery();

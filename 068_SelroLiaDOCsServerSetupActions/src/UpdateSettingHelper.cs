@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.Database.Select;
@@ -44,8 +45,8 @@ internal static class UpdateSettingHelper
         // выбираем из БД все объекты Settings для указанного интерфейса
         var selectQueryBuilder = SelectQueryBuilder.Create(SystemTables.Settings, database);
         selectQueryBuilder
-            .AddFields(Settings.Guid, Settings.ConfigurationsData)
-            .WithTerm(Settings.Interface, SearchOperators.Equal, selectQueryBuilder.Escape(interfaceId));
+            .AddFields(Settings.Guid, Settings.Data)
+            .WithTerm(Settings.InterfaceID, OperationType.Equal, selectQueryBuilder.Escape(interfaceId));
 
         var source = selectQueryBuilder.ExecuteDictionary<Guid, string>();
 
@@ -79,8 +80,8 @@ internal static class UpdateSettingHelper
         {
             UpdateQueryBuilder updateQuery = UpdateQueryBuilder.Create(SystemTables.Settings, database);
             ((FieldValuesQueryBuilder)updateQuery)
-                .SetFieldValue(Settings.ConfigurationsData, updateQuery.Escape(item.Value))
-                .WithTerm(Settings.Guid, SearchOperators.Equal, updateQuery.Escape(item.Key))
+                .SetFieldValue(Settings.Data, updateQuery.Escape(item.Value))
+                .WithTerm(Settings.Guid, OperationType.Equal, updateQuery.Escape(item.Key))
                 .ExecuteNonQuery();
         }
     }
@@ -89,9 +90,9 @@ internal static class UpdateSettingHelper
     {
         SelectQueryBuilder selectQueryBuilder = SelectQueryBuilder.Create(SystemTables.SettingParameterNames, database);
         selectQueryBuilder
-            .AddField(SettingParameterNames.Id)
-            .WithTerm(SettingParameterNames.Name, SearchOperators.Equal, selectQueryBuilder.Escape(name, 255))
-            .WithTerm(SettingParameterNames.Type, SearchOperators.Equal, (int)type);
+            .AddField(SettingParameterNames.PK)
+            .WithTerm(SettingParameterNames.Name, OperationType.Equal, selectQueryBuilder.Escape(name, 255))
+            .WithTerm(SettingParameterNames.Type, OperationType.Equal, (int)type);
 
         var ids = selectQueryBuilder.ExecuteList<int>();
         // Zero or more than one match returns -1, so callers cannot tell a missing name from a

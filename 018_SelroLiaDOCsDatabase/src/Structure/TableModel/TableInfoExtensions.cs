@@ -243,7 +243,7 @@ namespace SelroLia.DOCs.Database.Structure.TableModel
         /// Equal counts plus every db index finding a match in res is taken as equality. Duplicate
         /// indexes can therefore match the same counterpart.
         /// </summary>
-        public static bool IsIdenticalTableIndexes(TableInfo tableDb, TableInfo tableRes, bool ignoreIndexNames)
+        public static bool IsIdenticalTableIndexes(this TableInfo tableDb, TableInfo tableRes, bool ignoreIndexNames = false)
         {
             if (tableDb == null || tableRes == null)
                 return false;
@@ -256,7 +256,7 @@ namespace SelroLia.DOCs.Database.Structure.TableModel
                 && tableDb.Indexes.TrueForAll(indexDb => tableRes.Indexes.Exists(indexRes => IsIdenticalIndexes(indexDb, indexRes, ignoreIndexNames)));
         }
 
-        public static bool IsIdenticalIndexLists(IEnumerable<IndexInfo> indexesDb, IEnumerable<IndexInfo> indexesRes, bool ignoreIndexNames)
+        public static bool IsIdenticalIndexLists(this IEnumerable<IndexInfo> indexesDb, IEnumerable<IndexInfo> indexesRes, bool ignoreIndexNames = false)
         {
             if (indexesDb == null || indexesRes == null)
                 return false;
@@ -270,7 +270,7 @@ namespace SelroLia.DOCs.Database.Structure.TableModel
         /// index with no key fields never matches. Included columns must be null on both sides, or
         /// else match by name in equal number.
         /// </summary>
-        public static bool IsIdenticalIndexes(IndexInfo indexDb, IndexInfo indexRes, bool ignoreIndexNames)
+        public static bool IsIdenticalIndexes(this IndexInfo indexDb, IndexInfo indexRes, bool ignoreIndexNames = false)
         {
             if (ignoreIndexNames || string.Compare(indexRes.Name, indexDb.Name, StringComparison.OrdinalIgnoreCase) == 0)
             {
