@@ -38,20 +38,20 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // Groups of the given type are the base table, and the left join keeps groups that
             // lack the command; the null checks below drop those rows.
             var query = SelectQueryBuilder.Create(SystemTables.AccessGroups, database)
-                .AddField(dn.GetFieldName(Fields.AccessGroupCommands.CommandId))
-                .AddField(dn.GetFieldName(Fields.AccessGroups.Id))
+                .AddField(dn.GetFieldName(Fields.AccessGroupCommands.CommandID))
+                .AddField(dn.GetFieldName(Fields.AccessGroups.PK))
                 .AddField(dn.GetFieldName(Fields.AccessGroupCommands.Enable))
-                .WithTerm(dn.GetFieldName(Fields.AccessGroups.Type), "=", (int)this._accessType);
+                .WithTerm(dn.GetFieldName(Fields.AccessGroups.TypeID), "=", (int)this._accessType);
 
             var joinBlock = query.AddJoin(dn.GetTableName(SystemTables.AccessGroupCommands), JoinType.LeftOuter).On;
-            joinBlock.AddTerm(dn.GetFieldName(Fields.AccessGroups.Id), "=",
-                dn.GetFieldName(Fields.AccessGroupCommands.AccessGroupId));
+            joinBlock.AddTerm(dn.GetFieldName(Fields.AccessGroups.PK), "=",
+                dn.GetFieldName(Fields.AccessGroupCommands.GroupID));
             // The command filter sits in the join condition rather than WHERE, so it narrows the
             // joined rows without turning the left join into an inner one.
-            joinBlock.AddTerm(dn.GetFieldName(Fields.AccessGroupCommands.CommandId), "=", (int)this._accessCommand);
+            joinBlock.AddTerm(dn.GetFieldName(Fields.AccessGroupCommands.CommandID), "=", (int)this._accessCommand);
 
-            var colAccessCommandId = dn.GetFieldName(Fields.AccessGroupCommands.CommandId);
-            var colAccessGroupId = dn.GetFieldName(Fields.AccessGroupCommands.AccessGroupId);
+            var colAccessCommandId = dn.GetFieldName(Fields.AccessGroupCommands.CommandID);
+            var colAccessGroupId = dn.GetFieldName(Fields.AccessGroupCommands.GroupID);
             var colEnable = dn.GetFieldName(Fields.AccessGroupCommands.Enable);
 
             // All rows are read and the reader closed before any update runs, so no update

@@ -86,9 +86,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			const int valueFieldIndex = 1;
 
 			return SelectQueryBuilder.Create(SystemTables.AccessGroups, tableAlias, database)
-				.AddField(tableAlias, AccessGroups.GUID)
-				.AddField(tableAlias, AccessGroups.Id)
-				.WithOneOfTerm(naming.GetFieldName(tableAlias, AccessGroups.GUID), accessGroups)
+				.AddField(tableAlias, AccessGroups.Guid)
+				.AddField(tableAlias, AccessGroups.PK)
+				.WithOneOfTerm(naming.GetFieldName(tableAlias, AccessGroups.Guid), accessGroups)
 				.ExecuteDictionary<Guid, int>(keyFieldIndex, valueFieldIndex, true);
 		}
 
@@ -104,9 +104,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var naming = database.Naming;
 
 			var query = SelectQueryBuilder.Create(SystemTables.xAccessRights, tableAlias, database)
-				.AddField(tableAlias, xAccessRights.Id)
+				.AddField(tableAlias, xAccessRights.PrimaryKey)
 				.AddField(tableAlias, xAccessRights.AccessGroupID)
-				.WithOneOfTerm(xAccessRights.AccessType, new[] { 1, 2 })
+				.WithOneOfTerm(xAccessRights.AccessTypeID, new[] { 1, 2 })
 				.WithTerm(xAccessRights.UserID, OperationType.Equal, 0);
 
 			// The inner join ties ObjectID to the parameter group row and keeps only rows of the
@@ -121,7 +121,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		private static UpdateQueryBuilder BuildChangeAccessGroupQuery(DatabaseGateway database, int accessGroupPrimaryKey, int newGroupId)
 		{
 			var query = UpdateQueryBuilder.Create(SystemTables.xAccessRights, database)
-				.WithTerm(xAccessRights.Id, OperationType.Equal, accessGroupPrimaryKey);
+				.WithTerm(xAccessRights.PrimaryKey, OperationType.Equal, accessGroupPrimaryKey);
 
 			query.SetFieldValue(xAccessRights.AccessGroupID, newGroupId);
 

@@ -19,11 +19,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	{
 		protected override void Run(DatabaseSession session)
 		{
-			var selectQuery = SelectQueryBuilder.Create(SystemTables.SettingParameters, session.Database);
+			var selectQuery = SelectQueryBuilder.Create(SystemTables.SettingParameterNames, session.Database);
 			// Only setting parameters whose name starts with the mail task visual representation
 			// prefix are selected.
 			selectQuery.Where.AddTerm(
-					$"PATINDEX('SelroLia.DOCs.UI.Objects.MailUI.MailTaskVisualRepresenatation%', {Field(SettingParameterNames.ParameterName)})", ">",
+					$"PATINDEX('SelroLia.DOCs.UI.Objects.MailUI.MailTaskVisualRepresenatation%', {Field(SettingParameterNames.Name)})", ">",
 					selectQuery.Escape(0));
 
 			var updateQueries = new List<UpdateQueryBuilder>();
@@ -38,9 +38,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					if (valueName.Length != 130)
 						continue;
 
-					var updateQuery = UpdateQueryBuilder.Create(SystemTables.SettingParameters, session.Database);
-					updateQuery.SetFieldValue(SettingParameterNames.ParameterName, updateQuery.Escape(valueName.Remove(58, 36)));
-					updateQuery.Where.AddTerm(SettingParameterNames.Session, "=", reader.GetInt32(0));
+					var updateQuery = UpdateQueryBuilder.Create(SystemTables.SettingParameterNames, session.Database);
+					updateQuery.SetFieldValue(SettingParameterNames.Name, updateQuery.Escape(valueName.Remove(58, 36)));
+					updateQuery.Where.AddTerm(SettingParameterNames.PK, "=", reader.GetInt32(0));
 
 					updateQueries.Add(updateQuery);
 				}

@@ -34,13 +34,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			var naming = database.Naming;
 			var accessGroupCommandsSelect =
-				SelectQueryBuilder.Create(SystemTables.AccessGroups, database).AddField(naming.GetFieldName(AccessGroups.Id)).AddField(naming.GetFieldName(AccessGroupCommands.Allow))
-				.WithTerm(naming.GetFieldName(AccessGroups.Type), "=", (int)_accessType)
-				.WhenIsNull(naming.GetFieldName(AccessGroupCommands.Allow));
+				SelectQueryBuilder.Create(SystemTables.AccessGroups, database).AddField(naming.GetFieldName(AccessGroups.PK)).AddField(naming.GetFieldName(AccessGroupCommands.Enable))
+				.WithTerm(naming.GetFieldName(AccessGroups.TypeID), "=", (int)_accessType)
+				.WhenIsNull(naming.GetFieldName(AccessGroupCommands.Enable));
 
 			var joinTerms = accessGroupCommandsSelect.AddJoin(naming.GetTableName(SystemTables.AccessGroupCommands), JoinType.LeftOuter).On;
-			joinTerms.AddTerm(naming.GetFieldName(AccessGroups.Id), "=", naming.GetFieldName(AccessGroupCommands.AccessGroupId));
-			joinTerms.AddTerm(naming.GetFieldName(AccessGroupCommands.CommandId), "=", (int)_accessCommand);
+			joinTerms.AddTerm(naming.GetFieldName(AccessGroups.PK), "=", naming.GetFieldName(AccessGroupCommands.GroupID));
+			joinTerms.AddTerm(naming.GetFieldName(AccessGroupCommands.CommandID), "=", (int)_accessCommand);
 
 			var accessGroupCommandsRecords = accessGroupCommandsSelect.ExecuteListTuple<int, int>();
 
@@ -50,9 +50,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				if (groupId > 0 && allowValue < 0)
 				{
 					InsertQueryBuilder.Create(SystemTables.AccessGroupCommands, database).
-						SetFieldValue(naming.GetFieldName(AccessGroupCommands.CommandId), (int)_accessCommand).
-						SetFieldValue(naming.GetFieldName(AccessGroupCommands.AccessGroupId), groupId).
-						SetFieldValue(naming.GetFieldName(AccessGroupCommands.Allow), _allow ? 1 : 0).
+						SetFieldValue(naming.GetFieldName(AccessGroupCommands.CommandID), (int)_accessCommand).
+						SetFieldValue(naming.GetFieldName(AccessGroupCommands.GroupID), groupId).
+						SetFieldValue(naming.GetFieldName(AccessGroupCommands.Enable), _allow ? 1 : 0).
 						ExecuteNonQuery();
 				}
 			}

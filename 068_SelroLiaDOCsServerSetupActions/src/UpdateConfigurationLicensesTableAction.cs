@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 return;
 
             Int32 clientConfigurationId = SelectQueryBuilder.Create( SystemTables.ClientConfigurations, Database )
-                .AddField( ClientConfigurations.Id )
+                .AddField( ClientConfigurations.PK )
                 .WithTerm( ClientConfigurations.Guid, "=", Database.Escape( Guid.Empty ) )
                 .ExecuteInt( false );
 
@@ -56,16 +56,16 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             foreach( KeyValuePair<Int32, Int32> license in licenses )
             {
                 InsertQueryBuilder insertQueryBuilder = InsertQueryBuilder.Create( SystemTables.ClientConfigurationLicenses, Database );
-                insertQueryBuilder.SetFieldValue( ClientConfigurationLicenses.ClientConfigurationId, clientConfigurationId );
-                insertQueryBuilder.SetFieldValue( ClientConfigurationLicenses.LicenseId, license.Key );
-                insertQueryBuilder.SetFieldValue( ClientConfigurationLicenses.UserId, license.Value );
+                insertQueryBuilder.SetFieldValue( ClientConfigurationLicenses.ConfigurationID, clientConfigurationId );
+                insertQueryBuilder.SetFieldValue( ClientConfigurationLicenses.LicenseID, license.Key );
+                insertQueryBuilder.SetFieldValue( ClientConfigurationLicenses.UserID, license.Value );
                 
                 // Rows that already exist for this configuration, licence and user are skipped, so
                 // running the action again adds no duplicates.
                 insertQueryBuilder.CheckNotExistsSelect = SelectQueryBuilder.Create( SystemTables.ClientConfigurationLicenses, Database )
-                .WithTerm( ClientConfigurationLicenses.ClientConfigurationId, "=", clientConfigurationId )
-                .WithTerm( ClientConfigurationLicenses.LicenseId, "=", license.Key )
-                .WithTerm( ClientConfigurationLicenses.UserId, "=", license.Value );
+                .WithTerm( ClientConfigurationLicenses.ConfigurationID, "=", clientConfigurationId )
+                .WithTerm( ClientConfigurationLicenses.LicenseID, "=", license.Key )
+                .WithTerm( ClientConfigurationLicenses.UserID, "=", license.Value );
 
                 insertQueryBuilder.ExecuteNonQuery( false, IsolationLevel.Unspecified );
             }

@@ -24,8 +24,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         protected override void Run(DatabaseSession session)
         {
             // The default configuration is the one whose EnterpriseId equals Guid.Empty.
-            var query = SelectQueryBuilder.Create(SystemTables.ClientConfigurations, Database).AddField(ClientConfigurations.Id).
-                                                                                                WithTerm(ClientConfigurations.EnterpriseId, OperationType.Equal, Database.Escape(Guid.Empty));
+            var query = SelectQueryBuilder.Create(SystemTables.ClientConfigurations, Database).AddField(ClientConfigurations.PK).
+                                                                                                WithTerm(ClientConfigurations.Guid, OperationType.Equal, Database.Escape(Guid.Empty));
 
             var defaultConfigurationId = query.ExecuteInt();
 
@@ -35,16 +35,16 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             { 
                 // Only rows with an empty ConfigurationEnterpriseId are relinked, so rows that
                 // belong to a real enterprise keep their ConfigurationId.
-                UpdateQueryBuilder.Create(SystemTables.DialogPageConfigurations, Database).SetFieldValue(DialogPageConfigurations.ConfigurationId, defaultConfigurationId).
-                                                                                            WithTerm(DialogPageConfigurations.ConfigurationEnterpriseId, "=", Database.Escape(Guid.Empty)).
+                UpdateQueryBuilder.Create(SystemTables.DialogPageConfigurations, Database).SetFieldValue(DialogPageConfigurations.ConfigurationID, defaultConfigurationId).
+                                                                                            WithTerm(DialogPageConfigurations.ConfigurationGuid, "=", Database.Escape(Guid.Empty)).
                                                                                             ExecuteNonQuery();
 
-                UpdateQueryBuilder.Create(SystemTables.WorkingPageConfigurations, Database).SetFieldValue(WorkingPageConfigurations.ConfigurationId, defaultConfigurationId).
-                                                                                            WithTerm(WorkingPageConfigurations.ConfigurationEnterpriseId, "=", Database.Escape(Guid.Empty)).
+                UpdateQueryBuilder.Create(SystemTables.WorkingPageConfigurations, Database).SetFieldValue(WorkingPageConfigurations.ConfigurationID, defaultConfigurationId).
+                                                                                            WithTerm(WorkingPageConfigurations.ConfigurationGuid, "=", Database.Escape(Guid.Empty)).
                                                                                             ExecuteNonQuery();
 
-                UpdateQueryBuilder.Create(SystemTables.SettingsConfigurations, Database).SetFieldValue(SettingsConfigurations.ConfigurationId, defaultConfigurationId).
-                                                                                        WithTerm(SettingsConfigurations.ConfigurationEnterpriseId, "=", Database.Escape(Guid.Empty)).
+                UpdateQueryBuilder.Create(SystemTables.SettingsConfigurations, Database).SetFieldValue(SettingsConfigurations.ConfigurationID, defaultConfigurationId).
+                                                                                        WithTerm(SettingsConfigurations.ConfigurationGuid, "=", Database.Escape(Guid.Empty)).
                                                                                         ExecuteNonQuery();
             }
 

@@ -41,23 +41,23 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 return;
 
             var query = SelectQueryBuilder.Create(SystemTables.MailTaskParameters, this.Database);
-            query.AddField(MailTaskParameters.Identifier);
+            query.AddField(MailTaskParameters.PK);
 
             if (this.Database.DatabaseServer == DatabaseServerType.SqlServer)
             {
                 // В MSSQL параметр Data имеет тип NTEXT, поэтому его нельзя сравнивать со строкой
-                query.AddField("", $"CONVERT(NVARCHAR(Max), {Field(SystemTables.MailTaskParameters, MailTaskParameters.Data)})",
-                    DatabaseEntityNameCreator.Alias(SystemTables.MailTaskParameters.ToString(), MailTaskParameters.Data));
+                query.AddField("", $"CONVERT(NVARCHAR(Max), {Field(SystemTables.MailTaskParameters, MailTaskParameters.ExtendedData)})",
+                    DatabaseEntityNameCreator.Alias(SystemTables.MailTaskParameters.ToString(), MailTaskParameters.ExtendedData));
             }
             else
             {
                 // В других СУБД данные с типом TEXT можно сравнивать со строкой
-                query.AddField(MailTaskParameters.Data);
+                query.AddField(MailTaskParameters.ExtendedData);
             }
 
             // Rows with empty data are excluded; on MSSQL the comparison works because of the
             // NVARCHAR conversion above.
-            query.Where.AddTerm(MailTaskParameters.Data, "<>", query.Escape(string.Empty));
+            query.Where.AddTerm(MailTaskParameters.ExtendedData, "<>", query.Escape(string.Empty));
 
             // Rows are buffered and the reader is closed before any per-row select or update runs
             // on the same connection.
@@ -168,8 +168,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                             .Create(SystemTables.MailTaskParameters, this.Database)
                             .UpdateWithRowLock();
 
-                        updateQuery.SetFieldValue(MailTaskParameters.Data, updateQuery.Escape(builder.ToString()));
-                        updateQuery.Where.AddTerm(MailTaskParameters.Identifier, "=", kvp.Key);
+                        updateQuery.SetFieldValue(MailTaskParameters.ExtendedData, updateQuery.Escape(builder.ToString()));
+                        updateQuery.Where.AddTerm(MailTaskParameters.PK, "=", kvp.Key);
 
                         updateQuery.ExecuteNonQuery();
                     }

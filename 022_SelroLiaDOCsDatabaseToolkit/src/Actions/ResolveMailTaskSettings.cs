@@ -13,11 +13,11 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 	{
 		protected override void Run(DatabaseSession session)
 		{
-			var sqlData = SelectQueryBuilder.Create(SystemTables.SettingParameters, session.Database);
+			var sqlData = SelectQueryBuilder.Create(SystemTables.SettingParameterNames, session.Database);
 			// PATINDEX keeps only rows whose value contains this type name; the name is spelled
 			// exactly as it is stored and must not be corrected.
 			sqlData.Where.AddTerm(
-				$"PATINDEX('SelroLia.DOCs.UI.Objects.MailUI.MailTaskVisualRepresenatation%', {Field(SettingParameterNames.Value)})",
+				$"PATINDEX('SelroLia.DOCs.UI.Objects.MailUI.MailTaskVisualRepresenatation%', {Field(SettingParameterNames.Name)})",
 				">",
 				sqlData.Escape(0));
 			var updates = new List<UpdateQueryBuilder>();
@@ -32,9 +32,9 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 					// from position 58 leaves 94.
 					if (value.Length == 130)
 					{
-						var updateQueryBuilder = UpdateQueryBuilder.Create(SystemTables.SettingParameters, session.Database);
+						var updateQueryBuilder = UpdateQueryBuilder.Create(SystemTables.SettingParameterNames, session.Database);
 						updateQueryBuilder
-							.SetFieldValue(SettingParameterNames.Value, updateQueryBuilder.Escape(value.Remove(58, 36)))
+							.SetFieldValue(SettingParameterNames.Name, updateQueryBuilder.Escape(value.Remove(58, 36)))
 							.Where.AddTerm(SettingParameterNames.PK, "=", dataReader.GetInt32(0));
 						// Updates are collected first and run after the reader is closed.
 						updates.Add(updateQueryBuilder);

@@ -565,6 +565,7 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string UpdateConfigurationLicensesTableAction => ResourceManager.GetString("UpdateConfigurationLicensesTableAction", Culture);
         public static string UpdateConfigurationSettingsFieldsAction => ResourceManager.GetString("UpdateConfigurationSettingsFieldsAction", Culture);
         public static string UpdateControlPointOffsetType => ResourceManager.GetString("UpdateControlPointOffsetType", Culture);
+        public static string UpdateDefaultConfigurationLinksAction => ResourceManager.GetString("UpdateDefaultConfigurationLinksAction", Culture);
         public static string UpdateDesignContextFieldsAction => ResourceManager.GetString("UpdateDesignContextFieldsAction", Culture);
         public static string UpdateInstancesInfoAction => ResourceManager.GetString("UpdateInstancesInfoAction", Culture);
         public static string UpdateInstancesReferencesAccessAction => ResourceManager.GetString("UpdateInstancesReferencesAccessAction", Culture);
