@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				.WithTerm(SelectQueryBuilderAddFieldExtension.AddField(SelectQueryBuilderAddFieldExtension
 							.AddField(SelectQueryBuilder.Create(SystemTables.ParameterGroups, database),
 								ParameterGroups.PK), ParameterGroups.TableName), ParameterGroups.SupportsStages, "=", database.Escape(true))
-				.WithTerm(ParameterGroups.HierarchyType, "=", database.Escape(ParameterGroupHierarchyType.Hierarchy)).ExecuteReader())
+				.WithTerm(ParameterGroups.HierarchyType, "=", database.Escape(ParameterGroupHierarchyType.Complex)).ExecuteReader())
 			{
 				while (reader.Read())
 					referenceDictionary[reader.GetInt32(0)] = reader.GetString(1);
@@ -84,31 +84,31 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				// The CTE yields one row per object: its ID and the maximum history date, limited
 				// to the current parameter group.
 				CTEQueryBuilder stageHistoryLastDateQuery = new CTEQueryBuilder(databaseNaming.GetTableName(srcAlias, true), update);
-				stageHistoryLastDateQuery.AddField(databaseNaming.GetFieldName(StagesHistory.ObjectID));
-				stageHistoryLastDateQuery.AddField(databaseNaming.GetFieldName(StagesHistory.Date));
+				stageHistoryLastDateQuery.AddField(databaseNaming.GetFieldName(StagesHistory.ObjectId));
+				stageHistoryLastDateQuery.AddField(databaseNaming.GetFieldName(StagesHistory.StartDate));
 				stageHistoryLastDateQuery.RecursiveUnion
 					.AddSelect(databaseNaming.GetTableName(SystemTables.StagesHistory))
-					.AddField(databaseNaming.GetFieldName(StagesHistory.ObjectID))
-					.AddField("", update.SysFunc.Max(databaseNaming.GetFieldName(StagesHistory.Date)), StagesHistory.Date.EnumToString())
-					.WithTerm(StagesHistory.ParameterGroupID, "=", parameterGroupID)
-					.AddGroup(databaseNaming.GetFieldName(StagesHistory.ObjectID));
+					.AddField(databaseNaming.GetFieldName(StagesHistory.ObjectId))
+					.AddField("", update.SysFunc.Max(databaseNaming.GetFieldName(StagesHistory.StartDate)), StagesHistory.StartDate.EnumToString())
+					.WithTerm(StagesHistory.ReferenceId, "=", parameterGroupID)
+					.AddGroup(databaseNaming.GetFieldName(StagesHistory.ObjectId));
 
-				update.UpdateModel = UpdateQueryBuilderModels.Recursive;
+				update.UpdateModel = UpdateQueryBuilderModels.UpdateFromCte;
 				update.RecursiveQuery = stageHistoryLastDateQuery;
 				// The edit date is taken from the CTE row, so objects with no history row keep
 				// their current value.
-				update.SetFieldValue(databaseNaming.GetFieldName(SystemFields.EditDate), databaseNaming.GetFieldName(srcAlias, StagesHistory.Date));
+				update.SetFieldValue(databaseNaming.GetFieldName(SystemFields.EditDate), databaseNaming.GetFieldName(srcAlias, StagesHistory.StartDate));
 
 				// On Oracle the CTE join goes through a separate link term, and the rows are
 				// restricted to IDs found in stage history for this group.
 				if (database.DatabaseServer == DatabaseServerType.Oracle)
 				{
 					update.LinkToCteTerm = new TermBlock(update, "LinkToCTE");
-					update.LinkToCteTerm.AddTerm(databaseNaming.GetFieldName("", SystemFields.ID), "=", databaseNaming.GetFieldName(StagesHistory.ObjectID));
+					update.LinkToCteTerm.AddTerm(databaseNaming.GetFieldName("", SystemFields.ID), "=", databaseNaming.GetFieldName(StagesHistory.ObjectId));
 
 					SelectQueryBuilder document = FluentApiWithTerm
 						.WithTerm(SelectQueryBuilderAddFieldExtension.AddField(SelectQueryBuilder.Create(databaseNaming.GetTableName(SystemTables.StagesHistory), database),
-							databaseNaming.GetFieldName(StagesHistory.ObjectID)), StagesHistory.ParameterGroupID, "=", parameterGroupID);
+							databaseNaming.GetFieldName(StagesHistory.ObjectId)), StagesHistory.ReferenceId, "=", parameterGroupID);
 					document.Distinct = true;
 
 					update.WithOneOfTerm(databaseNaming.GetFieldName(SystemFields.ID), document);
@@ -116,7 +116,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				else
 				{
 					// Elsewhere the update matches rows by ID against the CTE's object ID.
-					update.WithTerm(databaseNaming.GetFieldName(SystemFields.ID), "=", databaseNaming.GetFieldName(srcAlias, StagesHistory.ObjectID));
+					update.WithTerm(databaseNaming.GetFieldName(SystemFields.ID), "=", databaseNaming.GetFieldName(srcAlias, StagesHistory.ObjectId));
 				}
 
 				update.ExecuteNonQuery(false, IsolationLevel.Unspecified);

@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 				{
 					// Only updates that changed a row are written to the trace.
 					if (update.ExecuteNonQuery(false) > 0)
-						System.Diagnostics.Trace.WriteLine(update.ToString());
+						global::System.Diagnostics.Trace.WriteLine(update.ToString());
 				}
 			}
 		}

@@ -16,11 +16,11 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 		}
 
 		/// <summary>
-		/// Imports the given external data in Import mode through the XML import gateway.
+		/// Writes the given external data in Setup mode through the XML import gateway.
 		/// </summary>
 		protected override void Run(DatabaseSession session)
 		{
-			new XmlImportGateway(session.Database, DefaultSession).UpdateExternalData(new ImportContext(ImportMode.Import), _externalData);
+			new XmlImportGateway(session.Database, DefaultSession).UpdateExternalData(new ImportContext(session.Database, ImportMode.Setup), _externalData);
 		}
 
 		public override string ToString()
