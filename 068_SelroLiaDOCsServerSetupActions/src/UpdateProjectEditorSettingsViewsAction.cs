@@ -92,12 +92,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         {
             // Устанавливает привязку настроек к проектному менеджементу для настроек проектного редактора.
             UpdateQueryBuilder update = UpdateQueryBuilder.Create<SystemTables>(SystemTables.Settings, _database);
-            update.SetFieldValue(SettingsFields.ParameterGroupId, update.Escape(projectManagementParameterGroupId));
+            update.SetFieldValue(SettingsFields.GroupID, update.Escape(projectManagementParameterGroupId));
 
-            update.Where.AddTerm(SettingsFields.ParameterNameId, "=", update.Escape(projectEditorInterfaceId));
+            update.Where.AddTerm(SettingsFields.InterfaceID, "=", update.Escape(projectEditorInterfaceId));
             // Only rows not yet bound to a group change. Rows already bound to another group keep
             // that binding, so running the action again changes nothing.
-            update.Where.AddTerm(SettingsFields.ParameterGroupId, "=", update.Escape(0));
+            update.Where.AddTerm(SettingsFields.GroupID, "=", update.Escape(0));
             update.ExecuteNonQuery();
         }
 
@@ -107,8 +107,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             Dictionary<Guid, string> settingsDatas = new Dictionary<Guid, string>();
 
             SelectQueryBuilder select = SelectQueryBuilder.Create<SystemTables>(SystemTables.Settings, _database)
-                .AddFields(SettingsFields.SettingsGuid, SettingsFields.SettingsData);
-            select.WithTerm(SettingsFields.ParameterNameId, "=", select.Escape(projectTimeChartInterfaceId));
+                .AddFields(SettingsFields.Guid, SettingsFields.Data);
+            select.WithTerm(SettingsFields.InterfaceID, "=", select.Escape(projectTimeChartInterfaceId));
 
             // The rows are read in full before any update, so the reader is closed before writes
             // on the same connection start.
@@ -136,10 +136,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 UpdateQueryBuilder update = UpdateQueryBuilder.Create<SystemTables>(SystemTables.Settings, _database);
                 // Moving the row to the editor interface also means a second run finds nothing
                 // under the time-chart id. Without that, the text would be wrapped a second time.
-                update.SetFieldValue(SettingsFields.ParameterNameId, update.Escape(projectEditorInterfaceId));
-                update.SetFieldValue(SettingsFields.SettingsData, update.Escape(pair.Value));
+                update.SetFieldValue(SettingsFields.InterfaceID, update.Escape(projectEditorInterfaceId));
+                update.SetFieldValue(SettingsFields.Data, update.Escape(pair.Value));
 
-                update.Where.AddTerm(SettingsFields.SettingsGuid, "=", update.Escape(pair.Key));
+                update.Where.AddTerm(SettingsFields.Guid, "=", update.Escape(pair.Key));
                 update.ExecuteNonQuery();
             }
         }
@@ -150,8 +150,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             Dictionary<Guid, string> settingsDatas = new Dictionary<Guid, string>();
 
             SelectQueryBuilder select = SelectQueryBuilder.Create<SystemTables>(SystemTables.Settings, _database)
-                .AddFields(SettingsFields.SettingsGuid, SettingsFields.SettingsData);
-            select.WithTerm(SettingsFields.ParameterNameId, "=", select.Escape(projectEditorInterfaceId));
+                .AddFields(SettingsFields.Guid, SettingsFields.Data);
+            select.WithTerm(SettingsFields.InterfaceID, "=", select.Escape(projectEditorInterfaceId));
 
             using (DbDataReader reader = select.ExecuteReader())
             {
@@ -176,9 +176,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             foreach (KeyValuePair<Guid, string> pair in updatedSettingsDatas)
             {
                 UpdateQueryBuilder update = UpdateQueryBuilder.Create<SystemTables>(SystemTables.Settings, _database);
-                update.SetFieldValue(SettingsFields.SettingsData, update.Escape(pair.Value));
+                update.SetFieldValue(SettingsFields.Data, update.Escape(pair.Value));
 
-                update.Where.AddTerm(SettingsFields.SettingsGuid, "=", update.Escape(pair.Key));
+                update.Where.AddTerm(SettingsFields.Guid, "=", update.Escape(pair.Key));
 
                 update.ExecuteNonQuery();
             }
@@ -196,9 +196,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         int FindOrAddInterface(SettingParameterNameType type, string name)
         {
             SelectQueryBuilder select = SelectQueryBuilder.Create(SystemTables.SettingParameterNames, Database);
-            select.AddField(SettingParameterNameFields.Id);
+            select.AddField(SettingParameterNameFields.PK);
             select.WithTerm(SettingParameterNameFields.Name, "=", select.Escape(name, 255)).
-                WithTerm(SettingParameterNameFields.TypeId, "=", (int)type);
+                WithTerm(SettingParameterNameFields.Type, "=", (int)type);
 
             // The session wraps only the insert. Commit is skipped on a failed insert, so nothing
             // half-made is kept.
@@ -213,7 +213,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     InsertQueryBuilder insert = InsertQueryBuilder.Create(SystemTables.SettingParameterNames, Database);
                     insert.ReturnIdentity = true;
                     insert.SetFieldValue(SettingParameterNameFields.Name, insert.Escape(name, 255));
-                    insert.SetFieldValue(SettingParameterNameFields.TypeId, (int)type);
+                    insert.SetFieldValue(SettingParameterNameFields.Type, (int)type);
 
                     id = insert.ExecuteInt();
                     if (id <= 0)
