@@ -29,13 +29,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		protected override void Run(DatabaseSession session)
 		{
 			var parameterGroupsGateway = new ParameterGroupsGateway(Database, DefaultSession);
-			var parameterGroups = parameterGroupsGateway.GetParameterGroups(ParameterGroupType.AnyReferencesLinks, 0, false, true);
+			var parameterGroups = parameterGroupsGateway.GetParameterGroups(ParameterGroupType.Link, 0, false, true);
 			var historyMacroParameterGroup = parameterGroupsGateway.GetParameterGroup(SystemParameterGroups.MacroRunHistoryReference, true);
 
 			var selectBuilder = SelectQueryBuilder.Create(historyMacroParameterGroup, "h", Database);
 			var userParameterGroup = parameterGroupsGateway.GetParameterGroup(SystemParameterGroups.Users, true);
-			selectBuilder.AddJoin(userParameterGroup, "u", JoinType.Inner).On.AddTerm("u", Users.ID, OperationType.Equal, "h", Field("User"));
-			selectBuilder.AddJoin(SystemTables.Hosts, "hs", JoinType.Inner, false).On.AddTerm("hs", Hosts.HostId, OperationType.Equal, "h", Field("ClientView"));
+			selectBuilder.AddJoin(userParameterGroup, "u", JoinType.Inner).On.AddTerm("u", Users.s_ObjectID, OperationType.Equal, "h", Field("User"));
+			selectBuilder.AddJoin(SystemTables.Hosts, "hs", JoinType.Inner, false).On.AddTerm("hs", Hosts.HostID, OperationType.Equal, "h", Field("ClientView"));
 
 			var macrosParameterGroup = parameterGroupsGateway.GetParameterGroup(SystemParameterGroups.Macros, true);
 
@@ -76,17 +76,17 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// without the other writes values into the wrong columns.
 			insertSelectBuilder
 				.AddInsertField(Field(MacroRunLog.EventType))
-				.AddInsertField(Field(MacroRunLog.Id))
-				.AddInsertField(Field(MacroRunLog.HostObjectId))
-				.AddInsertField(Field(MacroRunLog.UserGuid))
-				.AddInsertField(Field(MacroRunLog.ProcedureId))
-				.AddInsertField(Field(MacroRunLog.ProcedureGuid))
-				.AddInsertField(Field(MacroRunLog.ProcedureName))
-				.AddInsertField(Field(MacroRunLog.EntryPoint))
+				.AddInsertField(Field(MacroRunLog.PK))
+				.AddInsertField(Field(MacroRunLog.HostId))
+				.AddInsertField(Field(MacroRunLog.UserId))
+				.AddInsertField(Field(MacroRunLog.MacroId))
+				.AddInsertField(Field(MacroRunLog.MacroVersion))
+				.AddInsertField(Field(MacroRunLog.MacroName))
+				.AddInsertField(Field(MacroRunLog.MacroMethod))
 				.AddInsertField(Field(MacroRunLog.Duration))
-				.AddInsertField(Field(MacroRunLog.Error))
-				.AddInsertField(Field(MacroRunLog.StartDate))
-				.AddInsertField(Field(MacroRunLog.EndDate));
+				.AddInsertField(Field(MacroRunLog.ErrorText))
+				.AddInsertField(Field(MacroRunLog.StartTime))
+				.AddInsertField(Field(MacroRunLog.EndTime));
 
 			insertSelectBuilder.ExecuteNonQuery();
 		}

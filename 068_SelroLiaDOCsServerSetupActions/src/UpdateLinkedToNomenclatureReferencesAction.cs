@@ -3,6 +3,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using DatabaseObjects;
 	using static DatabaseObjects.Fields;
 	using Database.ChangingData;
+	using Database.Select;
 	using Common;
 	using Data;
 
@@ -20,9 +21,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// The Disabled = 0 condition limits the update to rows that still need it, so a
 			// repeated run touches no rows.
 			UpdateQueryBuilder.Create(SystemTables.ParameterGroups, Database)
-				.SetFieldValue(ParameterGroups.Disabled, 1)
+				.SetFieldValue(Field("Disabled"), 1)
 				.WithTerm(supportsNomenclatureFieldName, "=", 1)
-				.WithTerm(ParameterGroups.Disabled, "=", 0)
+				.WithTerm(Field("Disabled"), "=", 0)
 				.ExecuteNonQuery();
 		}
 

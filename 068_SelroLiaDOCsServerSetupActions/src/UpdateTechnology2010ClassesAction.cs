@@ -27,32 +27,32 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		protected override void Run(DatabaseSession session)
 		{
 			//Операция, переводящая устаревшие классы в современные
-			var query = InsertSelectQueryBuilder.Create(Table(SystemTables.ClassesMasters), Table(SystemTables.Classes, "slave"), Database);
+			var query = InsertSelectQueryBuilder.Create(Table(SystemTables.ClassMasters), Table(SystemTables.Classes, "slave"), Database);
 
 			//FROM
 			query.Select.AddJoin(SystemTables.Classes, "master", JoinType.LeftOuter, false).On
-				.AddOneOfTerm("master", Classes.GUID, new[] { new Guid("3899f303-8004-4f01-a8a0-93a082e1cd8e"), new Guid("8e0760ec-8522-49eb-896d-1b3c406c8acb") });
+				.AddOneOfTerm("master", Classes.Guid, new[] { new Guid("3899f303-8004-4f01-a8a0-93a082e1cd8e"), new Guid("8e0760ec-8522-49eb-896d-1b3c406c8acb") });
 			// This join finds any existing master link from the slave class to the master class.
-			// The WHERE test on a null ChildObjectId keeps only pairs that have no such link, so
+			// The WHERE test on a null ClassID keeps only pairs that have no such link, so
 			// no duplicate rows are inserted on a rerun.
-			var joinClassMaster = query.Select.AddJoin(SystemTables.ClassesMasters, "cm", JoinType.LeftOuter, false);
+			var joinClassMaster = query.Select.AddJoin(SystemTables.ClassMasters, "cm", JoinType.LeftOuter, false);
 			joinClassMaster.On
-				.AddTerm("cm", ClassMasters.ChildObjectId, "=", "slave", Classes.Identifier);
+				.AddTerm("cm", ClassMasters.ClassID, "=", "slave", Classes.PK);
 			joinClassMaster.On
-				.AddTerm("cm", ClassMasters.ParentObjectId, "=", "master", Classes.GUID);
+				.AddTerm("cm", ClassMasters.MasterClassGuid, "=", "master", Classes.Guid);
 
 			//WHERE
-			query.WhenIsNull("cm", ClassMasters.ChildObjectId);
+			query.WhenIsNull("cm", ClassMasters.ClassID);
 			// Every selected slave class is paired with every matching master class, so each pair
 			// that is not yet linked gets its own row.
 			query.Where
-				.AddOneOfTerm("slave", Classes.GUID, new[] { new Guid("d248d630-dfa6-4ecc-8be1-e3fb3e5b6423"), new Guid("b5b0f65d-2040-4a32-866a-bb7f30fe17cf") });
+				.AddOneOfTerm("slave", Classes.Guid, new[] { new Guid("d248d630-dfa6-4ecc-8be1-e3fb3e5b6423"), new Guid("b5b0f65d-2040-4a32-866a-bb7f30fe17cf") });
 
 			//SET
-			query.SetFieldValue(ClassMasters.ChildObjectId, Field("slave", Classes.Identifier));
-			// ParentObjectId holds the master class guid, while ChildObjectId holds the slave
+			query.SetFieldValue(ClassMasters.ClassID, Field("slave", Classes.PK));
+			// MasterClassGuid holds the master class guid, while ClassID holds the slave
 			// class identifier.
-			query.SetFieldValue(ClassMasters.ParentObjectId, Field("master", Classes.GUID));
+			query.SetFieldValue(ClassMasters.MasterClassGuid, Field("master", Classes.Guid));
 
 			query.ExecuteNonQuery();
 		}
