@@ -86,7 +86,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var loadSettings = new DataLoadSettings
 			{
 				LoadChildrenCount = true,
-				Deleted = DeletedLoadSettings.OnlyNonDeleted,
+				Deleted = DeletedLoadSettings.NotLoad,
 			};
 
 			loadSettings.LoadParameters.Parameters.AddRange(
@@ -133,7 +133,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		private void CreateStructureTypesHierarchyLinksInNomenclature(
 			DatabaseGateway database, ParameterGroupsGateway parameterGroupsGateway)
 		{
-			var structureTypesQueryAlias = AliasBuilder.BuildForEnumTable(SystemTables.StructureTypes);
+			var structureTypesQueryAlias = AliasBuilder.BuildForEnumTable(SystemTables.UsingInStructures);
 			ParameterGroup nomenclatureReference = GetPreparedNomenclatureReference(database, parameterGroupsGateway);
 			if (nomenclatureReference == null)
 			{
@@ -156,10 +156,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// supported, the id of the link it substitutes.
 			SelectQueryBuilder BuildMainQuery() =>
               SelectQueryBuilder.Create(
-                  SystemTables.StructureTypes, structureTypesQueryAlias,
+                  SystemTables.UsingInStructures, structureTypesQueryAlias,
                   database)
-                  .AddField(structureTypesQueryAlias, UsingInStructures.Primary)
-                  .AddField(structureTypesQueryAlias, UsingInStructures.StructureTypes)
+                  .AddField(structureTypesQueryAlias, UsingInStructures.NomenclatureLinkId)
+                  .AddField(structureTypesQueryAlias, UsingInStructures.StructureTypeId)
                   .AddFieldIf(supportsDesignContexts, hierarchyJoinAlias, SystemFields.SubstitutedLink);
 
 			// The forTrueCase branch keeps links that some other link substitutes, that is
@@ -181,7 +181,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				query.AddJoin(hierarchyLinksGroup, hierarchyJoinAlias, JoinType.LeftOuter)
 					 .On.AddTerm(
-						 structureTypesQueryAlias, UsingInStructures.Primary, OperationType.Equal, hierarchyJoinAlias,
+						 structureTypesQueryAlias, UsingInStructures.NomenclatureLinkId, OperationType.Equal, hierarchyJoinAlias,
 						 SystemFields.LinkId);
 
 				if (forTrueCase)
@@ -536,7 +536,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		private static void WriteConvertedLinks(ComplexHierarchyReferenceGateway hierarchyGateway, DatabaseGateway database, IEnumerable<HierarchyLinkCreationData> hierarchyLinksToCreateDictionary, Dictionary<int, CommonLinkUpdateData> linksPKToUpdate)
 		{
 			var hierarchyLinksGroup = hierarchyGateway.HierarchyGroup;
-			var importContextForStructureTypesCreation = new ImportContext(database, ImportMode.CopyGuids, false)
+			var importContextForStructureTypesCreation = new ImportContext(database, ImportMode.ConvertFromPreviousVersion, false)
 			{
 				SendVersionAndDates = true,
 			};
@@ -620,7 +620,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			if (!hierarchyGateway.MasterGroup.SupportsStructureTypes)
 			{
 				UpdateQueryBuilder.Create(SystemTables.ParameterGroups, database)
-					.SetFieldValue(ParameterGroups.StructureTypes, 1)
+					.SetFieldValue(ParameterGroups.SupportsStructureTypes, 1)
 					.WithOneOfTerm(ParameterGroups.Guid, new[]
 					{
 						hierarchyGateway.MasterGroup.Key.Guid, hierarchyLinksGroup.Key.Guid
@@ -777,7 +777,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					.AddFieldIf(isSequencedPrimaryKeyDatabase, "NewPk")
 					.RecursiveUnion.AddSelectQuery(constantSelectQueryBuilder, true);
 
-				selecQueryToCreateCopies.AddTemporaryTableJoin(applicabilityTableName, applicabilityTableName, JoinType.Left)
+				selecQueryToCreateCopies.AddTemporaryTableJoin(applicabilityTableName, applicabilityTableName, JoinType.LeftOuter)
 					.On.AddTerm(applicabilityGateway.Field(SystemFields.ObjectId), OperationType.Equal,
 					  applicabilityGateway.Field(applicabilityTableName, "OldId"));
 				// The left join combined with this filter keeps only the source rows that have a
