@@ -63,25 +63,25 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 return new List<CharacteristicsOwnersData>();
             // Kind 5 groups with a table name that are slaved to the characteristic objects group.
             SelectQueryBuilder selectQueryBuilder01 = SelectQueryBuilder
-                .Create( SystemTables.ServiceParameterGroups, this.Database )
+                .Create( SystemTables.ParameterGroups, this.Database )
                 .AddFields( ParameterGroups.PK, ParameterGroups.TableName )
                 .AddField( "MasterTableName" )
-                .WithTerm( ParameterGroups.KindId, OperationType.Equal, 5 )
+                .WithTerm( ParameterGroups.Type, OperationType.Equal, 5 )
                 .WithTerm( ParameterGroups.TableName, OperationType.NotEqual, Database.ValuesManager.EmptyStringValue )
                 .WithTerm( ParameterGroups.SlaveGroupID, OperationType.Equal, charClassGroup.Key.Id );
 
             // Candidate master groups, of kind 1 or 3. The aliases let the outer query match
             // MasterPK and read MasterTableName.
             SelectQueryBuilder selectQueryBuilder02 = SelectQueryBuilder
-                .Create( SystemTables.ServiceParameterGroups, this.Database )
+                .Create( SystemTables.ParameterGroups, this.Database )
                 .AddField( string.Empty, ParameterGroups.PK, "MasterPK" )
                 .AddField( string.Empty, ParameterGroups.TableName, "MasterTableName" )
-                .WithOneOfTerm( ParameterGroups.KindId, new int[] { 1, 3 } );
+                .WithOneOfTerm( ParameterGroups.Type, new int[] { 1, 3 } );
 
             string charGroupsJoin = "MasterJoin";
             DatabaseNaming naming = Database.Naming;
             // An inner join, so a link group whose master is not of kind 1 or 3 is dropped.
-            selectQueryBuilder01.AddJoinQuery( selectQueryBuilder02, charGroupsJoin, JoinType.InnerJoin )
+            selectQueryBuilder01.AddJoinQuery( selectQueryBuilder02, charGroupsJoin, JoinType.Inner )
                 .On.AddTerm( naming.GetFieldName( "MasterPK" ), OperationType.Equal, naming.GetFieldName( ParameterGroups.MasterGroupID ) );
 
             // Column order follows the fields added above: Id, TableName, then MasterTableName.
@@ -121,11 +121,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             SelectQueryBuilder selectQueryBuilder01 =
             SelectQueryBuilder.Create( parameterGroupsGateway.FindParameterGroup( tableName ), Database )
                 .AddFields( SystemFields.PK, SystemFields.TypeID )
-                .AddField( LinkSystemFields.LinkId );
+                .AddField( LinkSystemFields.SlaveID );
 
             SelectQueryBuilder selectQueryBuilder02 =
                 SelectQueryBuilder.Create( charLinkGroup, Database )
-                    .AddFields( LinkSystemFields.SourceId, LinkSystemFields.LinkId );
+                    .AddFields( LinkSystemFields.MasterID, LinkSystemFields.SlaveID );
 
             SelectQueryBuilder selectQueryBuilder03 =
                 SelectQueryBuilder.Create( charClassGroup, Database )
@@ -134,12 +134,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             DatabaseNaming naming = Database.Naming;
             // Characteristic objects flagged as variable are left out by this inner join.
-            selectQueryBuilder02.AddJoinQuery( selectQueryBuilder03, "CharacteristicObjectsJoin", JoinType.InnerJoin )
-                .On.AddTerm( naming.GetFieldName( LinkSystemFields.LinkId ), OperationType.Equal, naming.GetFieldName( "CharacteristicObjectsJoin", SystemFields.PK ) );
+            selectQueryBuilder02.AddJoinQuery( selectQueryBuilder03, "CharacteristicObjectsJoin", JoinType.Inner )
+                .On.AddTerm( naming.GetFieldName( LinkSystemFields.SlaveID ), OperationType.Equal, naming.GetFieldName( "CharacteristicObjectsJoin", SystemFields.PK ) );
             // Master rows with no link to a non-variable characteristic object produce no usage
             // row.
-            selectQueryBuilder01.AddJoinQuery( selectQueryBuilder02, "CharacteristicsLinkJoin", JoinType.InnerJoin )
-                .On.AddTerm( naming.GetFieldName( SystemFields.PK ), OperationType.Equal, naming.GetFieldName( "CharacteristicsLinkJoin", LinkSystemFields.SourceId ) );
+            selectQueryBuilder01.AddJoinQuery( selectQueryBuilder02, "CharacteristicsLinkJoin", JoinType.Inner )
+                .On.AddTerm( naming.GetFieldName( SystemFields.PK ), OperationType.Equal, naming.GetFieldName( "CharacteristicsLinkJoin", LinkSystemFields.MasterID ) );
 
             using( DbDataReader dataReader = selectQueryBuilder01.ExecuteReader() )
             {
@@ -162,10 +162,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // All rows are sent in one multi-row insert, so the value sequences below must have
             // the same length and order.
             insertQueryBuilder.UseMultipleOptions( characteristicsUsageDataCollection.Count );
-            insertQueryBuilder.SetFieldValues( CharacteristicsUsage.ObjectId, characteristicsUsageDataCollection.Select( d => d.CharacteristicId ), ParameterTypeId.Int );
-            insertQueryBuilder.SetFieldValues( CharacteristicsUsage.DocStructureId, characteristicsUsageDataCollection.Select( d => d.LinkGroupId ), ParameterTypeId.Int );
-            insertQueryBuilder.SetFieldValues( CharacteristicsUsage.DataId, characteristicsUsageDataCollection.Select( d => d.ObjectId ), ParameterTypeId.Int );
-            insertQueryBuilder.SetFieldValues( CharacteristicsUsage.ClassId, characteristicsUsageDataCollection.Select( d => d.ClassId ), ParameterTypeId.Int );
+            insertQueryBuilder.SetFieldValues( CharacteristicsUsage.CharacteristicID, characteristicsUsageDataCollection.Select( d => d.CharacteristicId ), ParameterTypeId.Int );
+            insertQueryBuilder.SetFieldValues( CharacteristicsUsage.LinkGroupID, characteristicsUsageDataCollection.Select( d => d.LinkGroupId ), ParameterTypeId.Int );
+            insertQueryBuilder.SetFieldValues( CharacteristicsUsage.ObjectID, characteristicsUsageDataCollection.Select( d => d.ObjectId ), ParameterTypeId.Int );
+            insertQueryBuilder.SetFieldValues( CharacteristicsUsage.ClassID, characteristicsUsageDataCollection.Select( d => d.ClassId ), ParameterTypeId.Int );
 
             // The first argument is true here and false in the licence copy action.
             insertQueryBuilder.ExecuteNonQuery( true, IsolationLevel.Unspecified );
