@@ -357,27 +357,27 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             SelectQueryBuilder select = SelectQueryBuilder.Create( "CredentialTargets", _aliasCredentialTargets, database, false, false )
                 .AddField( naming.GetFieldName( _aliasCredentialTargets, SystemFields.ObjectID ) )
-                .AddField( naming.GetFieldName( _aliasCredentialOwnerUsers, CrossLinks.ObjectId2 ) )
+                .AddField( naming.GetFieldName( _aliasCredentialOwnerUsers, CrossLinks.SlaveID ) )
                 .AddField( naming.GetFieldName( _aliasUsers, SystemFields.ObjectGuid ) )
-                .AddOrder( naming.GetFieldName( _aliasCredentialOwnerUsers, CrossLinks.ObjectId2 ) );
+                .AddOrder( naming.GetFieldName( _aliasCredentialOwnerUsers, CrossLinks.SlaveID ) );
 
             select.Distinct = true;
 
             TermBlock crossLinksJoinOn = select.AddJoin( credentialOwnerUsersTableName, _aliasCredentialOwnerUsers, JoinType.Inner ).On;
-            crossLinksJoinOn.AddTerm( naming.GetFieldName( _aliasCredentialOwnerUsers, CrossLinks.ObjectId1 ), "=", naming.GetFieldName( _aliasCredentialTargets, SystemFields.ObjectID ) );
+            crossLinksJoinOn.AddTerm( naming.GetFieldName( _aliasCredentialOwnerUsers, CrossLinks.MasterID ), "=", naming.GetFieldName( _aliasCredentialTargets, SystemFields.ObjectID ) );
             // Only real users are kept. A zero link entry carries no user.
-            crossLinksJoinOn.AddTerm( naming.GetFieldName( _aliasCredentialOwnerUsers, CrossLinks.ObjectId2 ), ">", 0 );
+            crossLinksJoinOn.AddTerm( naming.GetFieldName( _aliasCredentialOwnerUsers, CrossLinks.SlaveID ), ">", 0 );
 
             TermBlock usersJoinOn = select.AddJoin( _tableNameUsers, _aliasUsers, JoinType.Inner ).On;
-            usersJoinOn.AddTerm( naming.GetFieldName( _aliasUsers, SystemFields.ID ), "=", naming.GetFieldName( _aliasCredentialOwnerUsers, CrossLinks.ObjectId2 ) );
+            usersJoinOn.AddTerm( naming.GetFieldName( _aliasUsers, SystemFields.ID ), "=", naming.GetFieldName( _aliasCredentialOwnerUsers, CrossLinks.SlaveID ) );
 
             TermBlock classesJoinOn = select.AddJoin( SystemTables.Classes, _aliasClasses, JoinType.Inner ).On;
-            classesJoinOn.AddTerm( naming.GetFieldName( _aliasClasses, Classes.ID ), "=", naming.GetFieldName( _aliasUsers, SystemFields.ClassID ) );
+            classesJoinOn.AddTerm( naming.GetFieldName( _aliasClasses, Classes.PK ), "=", naming.GetFieldName( _aliasUsers, SystemFields.ClassID ) );
 
             CaseField isAdmin = CaseFieldBuilder.BuildTemplate( select, naming.GetFieldName( _tmpFieldIsAdmin ) );
             // IsAdmin is 1 only when the user's class guid equals the admin class guid. It is read
             // once, from the first row of each user.
-            isAdmin.When( new Term( naming.GetFieldName( Classes.ObjectGuid ), "=", select.Escape( _сlassAdminGuid ) ) ).Then( 1 ).Else( 0 );
+            isAdmin.When( new Term( naming.GetFieldName( Classes.Guid ), "=", select.Escape( _сlassAdminGuid ) ) ).Then( 1 ).Else( 0 );
 
             select.AddCaseField( isAdmin );
 
@@ -427,14 +427,14 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             DatabaseNaming naming = database.Naming;
 
             SelectQueryBuilder select = SelectQueryBuilder.Create( SystemTables.xAccessRights, _aliasxAccessRights, database )
-                .AddField( xAccessRights.ID )
+                .AddField( xAccessRights.PrimaryKey )
                 .AddField( xAccessRights.AccessTypeID )
                 .AddField( xAccessRights.ReferenceID )
                 .AddField( xAccessRights.ObjectID )
                 .AddField( xAccessRights.UserID )
-                .AddField( Users.ObjectGuid )
-                .WithTerm( naming.GetFieldName( _aliasxAccessRights, xAccessRights.Expired ), OperationType.GreaterThan, database.SystemFunctions.Now() )
-                .WithTerm( naming.GetFieldName( _aliasxAccessRights, xAccessRights.BeginDate ), OperationType.LessThan, database.SystemFunctions.Now() );
+                .AddField( Users.s_Guid )
+                .WithTerm( naming.GetFieldName( _aliasxAccessRights, xAccessRights.EndDate ), OperationType.GreaterThan, database.SystemFunctions.Now() )
+                .WithTerm( naming.GetFieldName( _aliasxAccessRights, xAccessRights.StartDate ), OperationType.LessThan, database.SystemFunctions.Now() );
 
             // A right qualifies either by being granted to a user on a target reference, or, for
             // owner-supporting classes, by having UserID 0, which is the owner-style entry used
@@ -460,7 +460,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // The inner join on users means that rights whose UserID has no user row, including
             // UserID 0 unless such a row exists, are dropped.
             select.AddJoin( _tableNameUsers, _aliasUsers, JoinType.Inner ).On
-                .AddTerm( naming.GetFieldName( xAccessRights.UserID ), "=", naming.GetFieldName( Users.ID ) );
+                .AddTerm( naming.GetFieldName( xAccessRights.UserID ), "=", naming.GetFieldName( Users.s_ObjectID ) );
 
             List<InternalAccessRight> accessRights = new List<InternalAccessRight>();
 
@@ -492,25 +492,25 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 .AddField( naming.GetFieldName( _aliasCredentialTargets, SystemFields.ID ) )
                 .AddField( naming.GetFieldName( _aliasCredentialTargets, SystemFields.ClassID ) )
                 .AddField( naming.GetFieldName( _aliasParameterGroups, ParameterGroups.PK ) )
-                .AddField( naming.GetFieldName( _aliasCrossLinks, CrossLinks.ObjectId2 ) )
-                .AddField( naming.GetFieldName( _aliasAccessGroups, AccessGroups.ID ) )
-                .AddField( naming.GetFieldName( _aliasParameterGroups, ParameterGroups.SupportOwner ) )
+                .AddField( naming.GetFieldName( _aliasCrossLinks, CrossLinks.SlaveID ) )
+                .AddField( naming.GetFieldName( _aliasAccessGroups, AccessGroups.PK ) )
+                .AddField( naming.GetFieldName( _aliasParameterGroups, ParameterGroups.SupportsOwner ) )
                 .AddField( naming.GetFieldName( _aliasParameterGroups, ParameterGroups.TableName ) );
 
             // Resolves the target's item guid to a parameter group that gives the reference id,
             // SupportOwner and the object table; an unmatched guid leaves these null.
             select.AddJoin( SystemTables.ParameterGroups, _aliasParameterGroups, JoinType.LeftOuter ).On
-                .AddTerm( naming.GetFieldName( _aliasParameterGroups, ParameterGroups.ObjectGuid ), "=", naming.GetFieldName( _aliasCredentialTargets, this._fieldItemGuid ) );
+                .AddTerm( naming.GetFieldName( _aliasParameterGroups, ParameterGroups.Guid ), "=", naming.GetFieldName( _aliasCredentialTargets, this._fieldItemGuid ) );
 
             select.AddJoin( SystemTables.AccessGroups, _aliasAccessGroups, JoinType.LeftOuter ).On
-                .AddTerm( naming.GetFieldName( _aliasAccessGroups, AccessGroups.ObjectGuid ), "=", naming.GetFieldName( _aliasCredentialTargets, this._fieldAccessGroupGuid ) );
+                .AddTerm( naming.GetFieldName( _aliasAccessGroups, AccessGroups.Guid ), "=", naming.GetFieldName( _aliasCredentialTargets, this._fieldAccessGroupGuid ) );
 
 
             // The left join finds the linked object through the cross-link of the
             // credential-targets group, so a target without a link gets a null ObjectId.
             TermBlock join = select.AddJoin( SystemTables.CrossLinks.EnumToString(), _aliasCrossLinks, JoinType.LeftOuter ).On;
-            join.AddTerm( naming.GetFieldName( _aliasCrossLinks, CrossLinks.ParameterGroupId ), "=", credentialTargetsRefId );
-            join.AddTerm( naming.GetFieldName( _aliasCrossLinks, CrossLinks.ObjectId1 ), "=", naming.GetFieldName( _aliasCredentialTargets, SystemFields.ID ) );
+            join.AddTerm( naming.GetFieldName( _aliasCrossLinks, CrossLinks.LinkID ), "=", credentialTargetsRefId );
+            join.AddTerm( naming.GetFieldName( _aliasCrossLinks, CrossLinks.MasterID ), "=", naming.GetFieldName( _aliasCredentialTargets, SystemFields.ID ) );
 
             return select;
         }
@@ -598,9 +598,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var naming = database.Naming;
 
             return SelectQueryBuilder.Create(SystemTables.Classes, database)
-                .AddField(naming.GetFieldName(Classes.ID))
-                .AddField(naming.GetFieldName(Classes.ObjectGuid))
-                .WithOneOfTerm(naming.GetFieldName(Classes.ObjectGuid), classesGuids);
+                .AddField(naming.GetFieldName(Classes.PK))
+                .AddField(naming.GetFieldName(Classes.Guid))
+                .WithOneOfTerm(naming.GetFieldName(Classes.Guid), classesGuids);
         }
     }
 }
