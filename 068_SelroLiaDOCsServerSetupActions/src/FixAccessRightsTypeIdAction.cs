@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         {
             // Both tables must exist, since the queries join them; on an older schema the step
             // does nothing.
-            if (!TableExistCache.Instance.CheckTableExists(Database, SystemTables.xAccessGroups) ||
+            if (!TableExistCache.Instance.CheckTableExists(Database, "xAccessGroups") ||
                 !TableExistCache.Instance.CheckTableExists(Database, SystemTables.xAccessRights))
             {
                 return;
@@ -81,19 +81,19 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // match the alias in BuildSelectInvalidAcrQuery.
             var selectDuplicateReferenceAcr = SelectQueryBuilder.Create(SystemTables.xAccessRights, _aliasxAccessRightsInner, database)
                 .AddValueField(1, _aliasExistsField)
-                .WithTerm(_aliasxAccessRightsInner, xAccessRights.AccessType, OperationType.NotEqual, _aliasxAccessRights, xAccessRights.AccessType)
-                .WithTerm(_aliasxAccessRightsInner, xAccessRights.STRID, OperationType.Equal, _aliasxAccessRights, xAccessRights.STRID)
-                .WithTerm(_aliasAccessGroupsInner, AccessGroups.Type, OperationType.Equal, 2)
-                .WithTerm(_aliasxAccessRightsInner, xAccessRights.AccessType, OperationType.Equal, 2)
-                .WithTerm(_aliasxAccessRightsInner, xAccessRights.Equal_ACR_ID, OperationType.Equal, _aliasxAccessRights, xAccessRights.Equal_ACR_ID)
-                .WithTerm(_aliasxAccessRightsInner, xAccessRights.ParameterGroupID, OperationType.Equal, 0)
+                .WithTerm(_aliasxAccessRightsInner, "AccessType", OperationType.NotEqual, _aliasxAccessRights, "AccessType")
+                .WithTerm(_aliasxAccessRightsInner, "STRID", OperationType.Equal, _aliasxAccessRights, "STRID")
+                .WithTerm(_aliasAccessGroupsInner, "Type", OperationType.Equal, 2)
+                .WithTerm(_aliasxAccessRightsInner, "AccessType", OperationType.Equal, 2)
+                .WithTerm(_aliasxAccessRightsInner, "Equal_ACR_ID", OperationType.Equal, _aliasxAccessRights, "Equal_ACR_ID")
+                .WithTerm(_aliasxAccessRightsInner, "ParameterGroupID", OperationType.Equal, 0)
                 .WithTerm(_aliasxAccessRightsInner, xAccessRights.ObjectID, OperationType.Equal, 0)
-                .WithTerm(_aliasxAccessRightsInner, xAccessRights.ParameterGroupType, OperationType.Equal, 0);
+                .WithTerm(_aliasxAccessRightsInner, "ParameterGroupType", OperationType.Equal, 0);
 
             // The inner AccessGroups join uses its own alias "ag2" so it is not mixed up with the
             // outer "ag" join.
             selectDuplicateReferenceAcr.AddJoin(SystemTables.AccessGroups, _aliasAccessGroupsInner, JoinType.Inner, false).On
-                .AddTerm(_aliasAccessGroupsInner, AccessGroups.TableId, OperationType.Equal, _aliasxAccessRightsInner, xAccessRights.STRID);
+                .AddTerm(_aliasAccessGroupsInner, "TableId", OperationType.Equal, _aliasxAccessRightsInner, "STRID");
             return selectDuplicateReferenceAcr;
         }
 
@@ -109,17 +109,17 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         private static SelectQueryBuilder BuildSelectInvalidAcrQuery(DatabaseGateway database)
         {
             var selectInvalidReferenceAcr = SelectQueryBuilder.Create(SystemTables.xAccessRights, _aliasxAccessRights, database)
-                .AddField(_aliasxAccessRights, xAccessRights.ID)
-                .WithTerm(_aliasAccessGroups, AccessGroups.Type, OperationType.Equal, 2)
-                .WithTerm(_aliasxAccessRights, xAccessRights.AccessType, OperationType.Equal, 1)
-                .WithTerm(_aliasxAccessRights, xAccessRights.ParameterGroupID, OperationType.Equal, 0)
+                .AddField(_aliasxAccessRights, "ID")
+                .WithTerm(_aliasAccessGroups, "Type", OperationType.Equal, 2)
+                .WithTerm(_aliasxAccessRights, "AccessType", OperationType.Equal, 1)
+                .WithTerm(_aliasxAccessRights, "ParameterGroupID", OperationType.Equal, 0)
                 .WithTerm(_aliasxAccessRights, xAccessRights.ObjectID, OperationType.Equal, 0)
-                .WithTerm(_aliasxAccessRights, xAccessRights.ParameterGroupType, OperationType.Equal, 0);
+                .WithTerm(_aliasxAccessRights, "ParameterGroupType", OperationType.Equal, 0);
 
             // The inner join drops rights whose STRID matches no access group, so those are never
             // converted.
             selectInvalidReferenceAcr.AddJoin(SystemTables.AccessGroups, _aliasAccessGroups, JoinType.Inner, false).On
-                .AddTerm(_aliasAccessGroups, AccessGroups.TableId, OperationType.Equal, _aliasxAccessRights, xAccessRights.STRID);
+                .AddTerm(_aliasAccessGroups, "TableId", OperationType.Equal, _aliasxAccessRights, "STRID");
             return selectInvalidReferenceAcr;
         }
 
@@ -131,8 +131,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         {
             // The cast is needed because WithOneOfTerm returns the base builder type.
             return (UpdateQueryBuilder)UpdateQueryBuilder.Create(SystemTables.xAccessRights, selectInvalidReferenceAcr.Database)
-                .SetFieldValue(xAccessRights.AccessType, 2)
-                .WithOneOfTerm(xAccessRights.ID, selectInvalidReferenceAcr);
+                .SetFieldValue("AccessType", 2)
+                .WithOneOfTerm("ID", selectInvalidReferenceAcr);
         }
     }
 }
