@@ -5,6 +5,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	using DatabaseObjects;
 	using static DatabaseObjects.Fields;
 	using Database.ChangingData;
+	using Database.Select;
 	using Data;
 	using Data.Dialogs;
     using DatabaseObjects.Gateways;
@@ -23,20 +24,20 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var RunnerId = new Guid("CA7B7E47-85EB-42B9-B2DE-06FF117460F5");
             var NamesId = new[] { BuilderId, RunnerId };
 
-            var type = DialogPageType.Client;
+            var type = DialogPageType.External;
 		        
-            var oldClientType = DialogPageClient.Both;
-            var newClientType = DialogPageClient.Client;
+            var oldClientType = DialogPageClient.Default;
+            var newClientType = DialogPageClient.SelroLiaDOCsClient;
 
 			// Only pages named by one of the two ids, attached to the macros group, of client page
 			// type and still marked for both clients are switched to the client-only value; pages
 			// already changed no longer match.
 			UpdateQueryBuilder.Create(SystemTables.DialogPages, Database)
-				.SetFieldValue(DialogPages.ClientType, (int)newClientType)
+				.SetFieldValue(DialogPages.UsedInClient, (int)newClientType)
 				.WithOneOfTerm(string.Empty, Field(DialogPages.Name), NamesId, ParameterTypeId.Guid)
-				.WithTerm(DialogPages.Parameter, QueryConstants.Operation.Equal, macrosGroupId)
+				.WithTerm(DialogPages.GroupID, QueryConstants.Operation.Equal, macrosGroupId)
 				.WithTerm(DialogPages.Type, QueryConstants.Operation.Equal, (int)type)
-				.WithTerm(DialogPages.ClientType, QueryConstants.Operation.Equal, (int)oldClientType)
+				.WithTerm(DialogPages.UsedInClient, QueryConstants.Operation.Equal, (int)oldClientType)
 				.ExecuteNonQuery();
 		}
 
