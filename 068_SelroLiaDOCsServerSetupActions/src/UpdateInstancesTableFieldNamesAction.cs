@@ -1,6 +1,7 @@
 using System.Data.Common;
 using System.Linq;
 using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.Database;
 using DatabaseEngine = SelroLia.DOCs.Database.DatabaseEngine;
@@ -33,26 +34,26 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 		protected override void Run(DatabaseSession session)
 		{
-			// Each rename uses the same table; the old names are literal strings because the enum
-			// now holds only the new names.
+			// Each rename uses the same table; old and new names are literal strings (this schema's
+			// enum has neither), and a rename is skipped where the old column is absent.
 			string tableName = SystemTables.ObjectsInstances.EnumToString();
 
-			new RenameFieldAction(tableName, "SourceReferenceID", ObjectsInstances.SourceReferenceID.EnumToString(), isSystemField: true)
+			new RenameFieldAction(tableName, "SourceReferenceID", "SourceReferenceID", true)
 			{
 				Database = session.Database
 			}.Run();
 
-			new RenameFieldAction(tableName, "ObjectsInstancesReferenceID", ObjectsInstances.ObjectInstanceReferenceID.EnumToString(), isSystemField: true)
+			new RenameFieldAction(tableName, "ObjectsInstancesReferenceID", "ObjectInstanceReferenceID", true)
 			{
 				Database = session.Database
 			}.Run();
 
-			new RenameFieldAction(tableName, "LinkToInstanceID", ObjectsInstances.ObjectHierarchyReferenceID.EnumToString(), isSystemField: true)
+			new RenameFieldAction(tableName, "LinkToInstanceID", "ObjectHierarchyReferenceID", true)
 			{
 				Database = session.Database
 			}.Run();
 
-			new RenameFieldAction(tableName, "InstanceToHierarchyLinkID", ObjectsInstances.InstanceToHierarchyLinkID.EnumToString(), isSystemField: true)
+			new RenameFieldAction(tableName, "InstanceToHierarchyLinkID", "InstanceToHierarchyLinkID", true)
 			{
 				Database = session.Database
 			}.Run();
