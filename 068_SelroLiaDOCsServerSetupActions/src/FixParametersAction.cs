@@ -19,6 +19,7 @@ using SelroLia.DOCs.Database.Queries.Results;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Terms;
+using PrimaryKey = SelroLia.DOCs.Data.PrimaryKey;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -53,7 +54,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			Dictionary<int, ParameterGroup> groups = new ParameterGroupsGateway(Database, DefaultSession)
 				.GetAllParameterGroups(false, false, false)
-				.Where(x => x.GroupType != ParameterGroupType.Virtual)
+				.Where(x => x.IsTable || x.IsPlainLink)
 				.ToDictionary(x => ((PrimaryKey)x.Key).Id, x => x);
 
 			var parametersGateway = ParametersGatewayFactory.Create(true, Database, DefaultSession);

@@ -471,6 +471,7 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string SavingFileServer => ResourceManager.GetString("SavingFileServer", Culture);
         public static string SavingNotificationServer => ResourceManager.GetString("SavingNotificationServer", Culture);
         public static string SavingSetupConfiguration => ResourceManager.GetString("SavingSetupConfiguration", Culture);
+        public static string SavingViews => ResourceManager.GetString("SavingViews", Culture);
         public static string SequenceNotExists => ResourceManager.GetString("SequenceNotExists", Culture);
         public static string SequencesNotSupported => ResourceManager.GetString("SequencesNotSupported", Culture);
         public static string SequencesNotSupportedInThisDbVersion => ResourceManager.GetString("SequencesNotSupportedInThisDbVersion", Culture);
@@ -562,6 +563,10 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string UpdateCatalogFolderCustomIconFieldAction => ResourceManager.GetString("UpdateCatalogFolderCustomIconFieldAction", Culture);
         public static string UpdateColumnsDefaultValuesAction => ResourceManager.GetString("UpdateColumnsDefaultValuesAction", Culture);
         public static string UpdateConfigurationLicensesTableAction => ResourceManager.GetString("UpdateConfigurationLicensesTableAction", Culture);
+        public static string UpdateConfigurationSettingsFieldsAction => ResourceManager.GetString("UpdateConfigurationSettingsFieldsAction", Culture);
+        public static string UpdateControlPointOffsetType => ResourceManager.GetString("UpdateControlPointOffsetType", Culture);
+        public static string UpdateDefaultConfigurationLinksAction => ResourceManager.GetString("UpdateDefaultConfigurationLinksAction", Culture);
+        public static string UpdateDesignContextFieldsAction => ResourceManager.GetString("UpdateDesignContextFieldsAction", Culture);
         public static string UpdateInstancesInfoAction => ResourceManager.GetString("UpdateInstancesInfoAction", Culture);
         public static string UpdateInstancesReferencesAccessAction => ResourceManager.GetString("UpdateInstancesReferencesAccessAction", Culture);
         public static string UpdateInstancesTableFieldNamesAction => ResourceManager.GetString("UpdateInstancesTableFieldNamesAction", Culture);
