@@ -154,7 +154,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 var queryBuilder = InsertQueryBuilder.Create(tableName, Database);
                 for (int i = 0; i < headers.Length; i++)
                 {
-                    queryBuilder.SetFieldValue(fields[i].Name, queryBuilder.Escape(values[i], fields[i].Type,
+                    queryBuilder.SetFieldValue(fields[i].Name, queryBuilder.Escape(SelroLia.DOCs.Data.ParameterTypeInfo.TryParseString(fields[i].Type, values[i], out object value) ? value : values[i], fields[i].Type,
                         fields[i].Nullable, fields[i].Length, fields[i].Type, false));
                 }
                 queryBuilder.ExecuteNonQuery(false);

@@ -13,7 +13,7 @@ namespace SelroLia.DOCs.Common.Extensions
 			where T : Enum
 			where TAttribute : Attribute
 		{
-			var member = typeof(T).GetMember(value.ToString()).FirstOrDefault();
+			var member = value.GetType().GetMember(value.ToString()).FirstOrDefault();
 			return member?.GetCustomAttributes(typeof(TAttribute), false).OfType<TAttribute>().FirstOrDefault();
 		}
 	}

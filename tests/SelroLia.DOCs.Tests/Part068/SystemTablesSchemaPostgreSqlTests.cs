@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Npgsql;
+using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.DatabaseObjects;
+using SelroLia.DOCs.ServerSetup.Actions;
+using Xunit;
+
+namespace SelroLia.DOCs.Tests.Part068
+{
+    /// <summary>
+    /// The schema and system data shipped in 057: each system table's create step, run through the
+    /// setup's own action, makes the table on PostgreSQL and lands its initial rows.
+    /// </summary>
+    public class SystemTablesSchemaPostgreSqlTests
+    {
+        private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
+
+        private sealed class SetupRoot : SetupAction
+        {
+        }
+
+        [Fact]
+        public void EverySystemTableIsCreatedFromItsStructure()
+        {
+            WithDatabase(name =>
+            {
+                var tables = Enum.GetValues(typeof(SystemTables)).Cast<SystemTables>().Where(t => t != SystemTables.Count).ToList();
+                RunSteps(name, tables.Select(t => (SetupAction)new CreateSystemTableAction(t)));
+
+                var existing = new HashSet<string>(Query(name, "SELECT lower(table_name) FROM information_schema.tables WHERE table_schema = 'dbo'").Select(r => (string)r[0]));
+                Assert.Empty(tables.Select(t => t.ToString()).Where(t => !existing.Contains(t.ToLowerInvariant())));
+            });
+        }
+
+        [Fact]
+        public void InitializationRowsLandInTheNewTable()
+        {
+            WithDatabase(name =>
+            {
+                RunSteps(name, new SetupAction[] { new CreateSystemTableAction(SystemTables.MailFolders) });
+
+                var rows = Query(name, "SELECT count(*) FROM dbo.\"MailFolders\"");
+                Assert.True(Convert.ToInt32(rows[0][0]) > 0);
+            });
+        }
+
+        private static void RunSteps(string name, IEnumerable<SetupAction> steps)
+        {
+            var root = new SetupRoot();
+            root.OpenConnection(DatabaseServerType.PostgreSql, "127.0.0.1", name, "postgres", "postgres", 5432);
+            try
+            {
+                foreach (var step in steps)
+                {
+                    step.Parent = root;
+                    step.Run();
+                }
+            }
+            finally
+            {
+                root.CloseConnection();
+            }
+        }
+
+        private static List<object[]> Query(string name, string sql)
+        {
+            var rows = new List<object[]>();
+            using (var connection = new NpgsqlConnection(Server + ";Database=" + name))
+            {
+                connection.Open();
+                using (var command = new NpgsqlCommand(sql, connection))
+                using (var reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        var values = new object[reader.FieldCount];
+                        reader.GetValues(values);
+                        rows.Add(values);
+                    }
+                }
+            }
+            return rows;
+        }
+
+        private static void WithDatabase(Action<string> job)
+        {
+            string name = "docs_db068s_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            Execute(Server, "CREATE DATABASE " + name);
+            try
+            {
+                Execute(Server + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
+                job(name);
+            }
+            finally
+            {
+                NpgsqlConnection.ClearAllPools();
+                Execute(Server, "DROP DATABASE IF EXISTS " + name);
+            }
+        }
+
+        private static void Execute(string connectionString, string sql)
+        {
+            using (var connection = new NpgsqlConnection(connectionString))
+            {
+                connection.Open();
+                using (var command = new NpgsqlCommand(sql, connection))
+                    command.ExecuteNonQuery();
+            }
+        }
+    }
+}
