@@ -5,6 +5,8 @@ using Npgsql;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseObjects;
+using SelroLia.DOCs.DatabaseToolkit;
+using SelroLia.DOCs.Server.Common.Validators;
 using SelroLia.DOCs.ServerSetup.Actions;
 using Xunit;
 
@@ -42,8 +44,29 @@ namespace SelroLia.DOCs.Tests.Part068
             {
                 RunSteps(name, new SetupAction[] { new CreateSystemTableAction(SystemTables.MailFolders) });
 
-                var rows = Query(name, "SELECT count(*) FROM dbo.\"MailFolders\"");
-                Assert.True(Convert.ToInt32(rows[0][0]) > 0);
+                var guids = Query(name, "SELECT \"Guid\" FROM dbo.\"MailFolders\"").Select(r => (Guid)r[0]).ToList();
+                Assert.Empty(SelroLia.DOCs.Common.Mail.MailFolders.GetFolders().Except(guids));
+            });
+        }
+
+        [Fact]
+        public void NewDatabaseReportsTheVersionTheSetupWrote()
+        {
+            WithDatabase(name =>
+            {
+                var engine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(DatabaseServerType.PostgreSql);
+                RunSteps(name, new SetupAction[]
+                {
+                    new CreateSystemTableAction(SystemTables.UpdatesHistory),
+                    SetupActionGroupFactory.CreateSetupActionGroup<ScalarFunctions>(9, "Programmability.Functions.Scalar", engine),
+                    new QueryAction("Update.UpdateDatabaseVersion", SqlValidatorMode.None, "version") { DatabaseVersion = "180003001" },
+                });
+
+                using (var info = new PostgreSqlDatabaseInfo("127.0.0.1", "postgres", "postgres", name))
+                {
+                    Assert.Equal(180003001, info.DatabaseVersion);
+                    Assert.Equal(new Version(18, 0, 3, 0), info.ProgramVersion);
+                }
             });
         }
 

@@ -1,0 +1,1 @@
+DROP FUNCTION IF EXISTS dbo.{0}({1});

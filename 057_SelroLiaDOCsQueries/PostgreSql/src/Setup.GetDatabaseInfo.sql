@@ -1,0 +1,1 @@
+SELECT dbo.f_GetDatabaseVersion(), dbo.f_GetProgramVersion(), 'MachineName';
