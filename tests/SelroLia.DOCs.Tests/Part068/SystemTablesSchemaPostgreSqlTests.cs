@@ -70,6 +70,25 @@ namespace SelroLia.DOCs.Tests.Part068
             });
         }
 
+        [Fact]
+        public void ClassWithoutSchemeTakesItsBaseClassStages()
+        {
+            WithDatabase(name =>
+            {
+                var engine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(DatabaseServerType.PostgreSql);
+                var tables = Enum.GetValues(typeof(SystemTables)).Cast<SystemTables>().Where(t => t != SystemTables.Count);
+                RunSteps(name, tables.Select(t => (SetupAction)new CreateSystemTableAction(t)).Concat(new SetupAction[]
+                {
+                    SetupActionGroupFactory.CreateSetupActionGroup<TableFunctions>(30, "Programmability.Functions.Table", engine),
+                }));
+
+                Query(name, "INSERT INTO dbo.\"Classes\" (\"PK\", \"GroupID\", \"BaseClassID\", \"SchemeID\", \"DefaultStageID\") VALUES (1, 5, 0, 7, 3), (2, 5, 1, NULL, NULL), (3, 6, 0, 8, 4) RETURNING 0");
+                var rows = Query(name, "SELECT \"ClassID\", \"SchemeID\", \"DefaultStageID\" FROM dbo.f_GetClassStages(5) ORDER BY 1");
+
+                Assert.Equal(new[] { "1 7 3", "2 7 3" }, rows.Select(r => string.Join(" ", r)).ToArray());
+            });
+        }
+
         private static void RunSteps(string name, IEnumerable<SetupAction> steps)
         {
             var root = new SetupRoot();
