@@ -13,10 +13,12 @@ using Xunit;
 namespace SelroLia.DOCs.Tests.Part068
 {
     /// <summary>
-    /// The schema and system data shipped in 057: each system table's create step, run through the
-    /// setup's own action, makes the table on PostgreSQL and lands its initial rows.
+    /// The schema, system data and PostgreSQL scripts shipped in 057, run through the setup's own
+    /// actions: the database and its schema are created and dropped, each system table is made from
+    /// its structure with its initial rows, the stored logic is created and the version written by
+    /// the setup is read back.
     /// </summary>
-    public class SystemTablesSchemaPostgreSqlTests
+    public class SetupResourcesPostgreSqlTests
     {
         private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
 
@@ -87,6 +89,27 @@ namespace SelroLia.DOCs.Tests.Part068
 
                 Assert.Equal(new[] { "1 7 3", "2 7 3" }, rows.Select(r => string.Join(" ", r)).ToArray());
             });
+        }
+
+        [Fact]
+        public void DatabaseIsCreatedWithItsSchemaAndDropped()
+        {
+            string name = "docs_db068c_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            try
+            {
+                using (var info = new PostgreSqlDatabaseInfo("127.0.0.1", "postgres", "postgres", name))
+                {
+                    Assert.True(info.CreateDatabase());
+                    Assert.Single(Query(name, "SELECT nspname::text FROM pg_namespace WHERE nspname = 'dbo'"));
+                    Assert.True(info.DropDatabase(SelroLia.DOCs.Common.Log.CommonLoggerCollection.CreateEmpty()));
+                }
+                Assert.Empty(Query("postgres", "SELECT 1 FROM pg_database WHERE datname = '" + name + "'"));
+            }
+            finally
+            {
+                NpgsqlConnection.ClearAllPools();
+                Execute(Server, "DROP DATABASE IF EXISTS " + name);
+            }
         }
 
         private static void RunSteps(string name, IEnumerable<SetupAction> steps)

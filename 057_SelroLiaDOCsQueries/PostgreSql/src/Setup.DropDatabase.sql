@@ -1,0 +1,4 @@
+-- {0}: database name. Sessions still open on it are ended first.
+SELECT pg_terminate_backend(pid) FROM pg_stat_activity WHERE datname = '{0}' AND pid <> pg_backend_pid();
+-- ###
+DROP DATABASE IF EXISTS "{0}";
