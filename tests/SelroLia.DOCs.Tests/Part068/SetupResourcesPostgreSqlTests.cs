@@ -82,6 +82,9 @@ namespace SelroLia.DOCs.Tests.Part068
                 RunSteps(name, tables.Select(t => (SetupAction)new CreateSystemTableAction(t)).Concat(new SetupAction[]
                 {
                     SetupActionGroupFactory.CreateSetupActionGroup<TableFunctions>(30, "Programmability.Functions.Table", engine),
+                    // The update run drops and rebuilds the function by its PostgreSQL signature.
+                    new HiddenQueryAction("Setup.DropFunction", SqlValidatorMode.None, "f_GetClassStages", "integer"),
+                    new UpdateFunctionAction<TableFunctions>(TableFunctions.f_GetClassStages, "Programmability.Functions.Table", engine),
                 }));
 
                 Query(name, "INSERT INTO dbo.\"Classes\" (\"PK\", \"GroupID\", \"BaseClassID\", \"SchemeID\", \"DefaultStageID\") VALUES (1, 5, 0, 7, 3), (2, 5, 1, NULL, NULL), (3, 6, 0, 8, 4) RETURNING 0");
