@@ -48,12 +48,12 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
         // several releases behind collects the steps of every release it skipped.
         if (configuration.Context.DatabaseVersion < 15054)
         {
-            updateActions.Add(new CreateSystemTableAction(SystemTables.UpdateLog));
+            updateActions.Add(new CreateSystemTableAction("UpdateLog"));
         }
 
         if (configuration.Context.DatabaseVersion < 15055)
         {
-            updateActions.Add(new DeleteColumnAction(SystemTables.UpdateLog.EnumToString(), "UpdateSuccessful"));
+            updateActions.Add(new DeleteColumnAction("UpdateLog", "UpdateSuccessful"));
         }
 
         // The version numbers here are compared as plain integers, and the longer nine-digit
@@ -61,7 +61,7 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
         // this check and the check below it.
         if (configuration.Context.DatabaseVersion < 170002047)
         {
-            updateActions.Add(new CreateSystemTableAction(SystemTables.ExtParamsSignatures)
+            updateActions.Add(new CreateSystemTableAction("ExtParamsSignatures")
             {
                 SkipCreationIfExists = true
             });
@@ -70,7 +70,7 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
         // Only databases below 17043 get GroupK added here as not null.
         if (configuration.Context.DatabaseVersion < 17043)
         {
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, Fields.ParameterGroups.GroupK, notNull: true));
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, "GroupK"));
         }
 
         if (configuration.Context.DatabaseVersion < 14051)
@@ -83,7 +83,7 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
 
         // Runs on every update, so AddSystemTableFieldAction has to tolerate a column that already
         // exists.
-        updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRights, Fields.xAccessRights.ActualAccessRights, notNull: true));
+        updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRights, "ActualAccessRights"));
         updateActions.Add(new CleanUpOracleTempTables());
 
         // The user-group functions are dropped and then recreated so their definitions are
@@ -123,20 +123,20 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
 
         if (configuration.Context.DatabaseVersion < 14082)
         {
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ClientWorkplaces, Fields.ClientViews.UserAccesses, notNull: true));
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ClientWorkplaces, Fields.ClientViews.ViewAccesses, notNull: true));
+            updateActions.Add(new AddSystemTableFieldAction("ClientWorkplaces", "UserAccesses"));
+            updateActions.Add(new AddSystemTableFieldAction("ClientWorkplaces", "ViewAccesses"));
 
-            updateActions.Add(new AddIndexAction(SystemTables.ClientWorkplaces, "IX_ClientViews_UserVisits"));
-            updateActions.Add(new AddIndexAction(SystemTables.ClientWorkplaces, "IX_ClientViews_ViewVisits"));
-            updateActions.Add(new AddIndexAction(SystemTables.ClientWorkplaces, "IX_ClientViews_UserLastVisit"));
-            updateActions.Add(new AddIndexAction(SystemTables.ClientWorkplaces, "IX_ClientViews_ViewLastVisit"));
+            updateActions.Add(new AddIndexAction("ClientWorkplaces", "IX_ClientViews_UserVisits"));
+            updateActions.Add(new AddIndexAction("ClientWorkplaces", "IX_ClientViews_ViewVisits"));
+            updateActions.Add(new AddIndexAction("ClientWorkplaces", "IX_ClientViews_UserLastVisit"));
+            updateActions.Add(new AddIndexAction("ClientWorkplaces", "IX_ClientViews_ViewLastVisit"));
         }
 
         // PermittedStageId is added without indexes; the cache indexes are built later by
         // AddActualizeAccessRightsCacheIndexesActions under the same version check below 17003.
         if (configuration.Context.DatabaseVersion < 17003)
         {
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRightsCache, Fields.AccessRightsCache.PermittedStageId)
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRightsCache, "PermittedStageId")
             {
                 CreateIndexes = false
             });
@@ -144,25 +144,25 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
 
         if (configuration.Context.DatabaseVersion < 180002001)
         {
-            AddActualizeAccessRightsCacheIndexesActions.Add(updateActions, "IX_ARC_RefAuth", indexUnique: false);
+            AddActualizeAccessRightsCacheIndexesActions.Add(updateActions, "IX_ARC_RefAuth");
         }
 
         // On Oracle the cache record types are rebuilt after the new integer date columns are
         // added.
         if (configuration.Context.DatabaseVersion < 170500053)
         {
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRightsCache, Fields.AccessRightsCache.DateBeginInt, defaultValue: "0")
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRightsCache, "DateBeginInt", defaultValue: "0")
             {
                 CreateIndexes = false
             });
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRightsCache, Fields.AccessRightsCache.DateEndInt, defaultValue: "0")
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRightsCache, "DateEndInt", defaultValue: "0")
             {
                 CreateIndexes = false
             });
             if (isOraSql)
             {
-                updateActions.Add(new QueryAction("Setup.Types.T_ACCESSFORCACHE", SqlValidatorMode.None));
-                updateActions.Add(new QueryAction("Setup.Types.T_TABLEACCESSFORCACHE", SqlValidatorMode.None));
+                updateActions.Add(new QueryAction("Setup.Types.T_ACCESSFORCACHE", SqlValidatorMode.None, string.Empty));
+                updateActions.Add(new QueryAction("Setup.Types.T_TABLEACCESSFORCACHE", SqlValidatorMode.None, string.Empty));
             }
         }
 
@@ -172,14 +172,14 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
         {
             // These defaults act as open-ended bounds, 1753-01-01 to 3000-12-31, so existing rows
             // stay valid for any date.
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRightsCache, Fields.AccessRightsCache.DateBegin, defaultValue: "1753-01-01"));
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRightsCache, Fields.AccessRightsCache.DateEnd, defaultValue: "3000-12-31"));
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRightsCache, "DateBegin", defaultValue: "1753-01-01"));
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRightsCache, "DateEnd", defaultValue: "3000-12-31"));
             if (isOraSql)
             {
                 updateActions.Add(new DeleteOraclePackage("ARC"));
                 updateActions.Add(new DeleteOracleType("T_TABLEACCESSFORCACHE"));
-                updateActions.Add(new QueryAction("Setup.Types.T_ACCESSFORCACHE", SqlValidatorMode.None));
-                updateActions.Add(new QueryAction("Setup.Types.T_TABLEACCESSFORCACHE", SqlValidatorMode.None));
+                updateActions.Add(new QueryAction("Setup.Types.T_ACCESSFORCACHE", SqlValidatorMode.None, string.Empty));
+                updateActions.Add(new QueryAction("Setup.Types.T_TABLEACCESSFORCACHE", SqlValidatorMode.None, string.Empty));
             }
         }
 
@@ -224,25 +224,25 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
             SystemLogicActionsFactory.CreateOraclePackagesActions(configuration, updateActions);
         }
 
-        updateActions.Add(new AddSystemTableFieldAction(SystemTables.Parameters, Fields.Parameters.Attributes));
+        updateActions.Add(new AddSystemTableFieldAction(SystemTables.Parameters, "Attributes"));
         updateActions.Add(new FixNotExistingTablesAction());
         updateActions.Add(new FixAccessRightsTypeIdAction());
 
-        updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, Fields.ParameterGroups.Context));
-        updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, Fields.ParameterGroups.CollectionID));
-        updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, Fields.ParameterGroups.TechnicalGroup));
-        updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, Fields.ParameterGroups.GroupUsage));
-        updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, Fields.ParameterGroups.GroupFlag));
-        updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, Fields.ParameterGroups.FormatterInfo));
+        updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, "Context"));
+        updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, "CollectionID"));
+        updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, "TechnicalGroup"));
+        updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, "GroupUsage"));
+        updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, "GroupFlag"));
+        updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, "FormatterInfo"));
 
         if (configuration.Context.DatabaseVersion < 180001009)
         {
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ClassGroups, Fields.ClassGroups.ParentGroups));
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ClassGroups, "ParentGroups"));
         }
 
         if (configuration.Context.DatabaseVersion < 14063)
         {
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.Classes, Fields.Classes.DefaultValueSourceID));
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.Classes, "DefaultValueSourceID"));
         }
 
         if (configuration.Context.DatabaseVersion < 14089)
@@ -254,7 +254,7 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
         // at 15054 or later.
         if (configuration.Context.DatabaseVersion >= 15054)
         {
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ConfigurationSettings, "ConfigurationName"));
+            updateActions.Add(new AddSystemTableFieldAction("ConfigurationSettings", "ConfigurationName"));
         }
 
         RenameDesktopfieldIdToObjectPK(updateActions);
@@ -283,19 +283,19 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
         // The extended-parameter tables are created before the value-set and value tables that
         // come after them.
         SystemLogicActionsFactory.CreateExtParamsTablesActions(updateActions);
-        SystemLogicActionsFactory.CreateExtParamsValueSetsTablesActions(updateActions, updateMandatorySupport: false);
+        SystemLogicActionsFactory.CreateExtParamsValueSetsTablesActions(updateActions, false);
         SystemLogicActionsFactory.CreateExtParamsValueTablesActions(updateActions);
 
         AddSequencesToSystemTables(updateActions);
 
         if (configuration.Context.DatabaseVersion < 170003018)
         {
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.Parameters, Fields.Parameters.ObjectKey));
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.Parameters, "ObjectKey"));
         }
 
         if (configuration.Context.DatabaseVersion < 170003029)
         {
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, Fields.ParameterGroups.CustomTemplate));
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, "CustomTemplate"));
         }
 
         updateActions.Add(new FixExtendedParametersTypeAction());
@@ -305,11 +305,11 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
         // ParameterTypes table and its Comment column.
         if (configuration.Context.DatabaseVersion <= 170100006)
         {
-            updateActions.Add(new CreateSystemTableAction(ExtendedParameterTables.ParameterTypes)
+            updateActions.Add(new CreateSystemTableAction("ParameterTypes")
             {
                 SkipCreationIfExists = true
             });
-            updateActions.Add(new AddSystemTableFieldAction(ExtendedParameterTables.ParameterTypes, "Comment"));
+            updateActions.Add(new AddSystemTableFieldAction("ParameterTypes", "Comment"));
         }
 
         // The Oracle constraint name is dropped in addition to the generic one, because the
@@ -345,11 +345,11 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
         if (configuration.Context.DatabaseVersion >= 170004007 &&
             configuration.Context.DatabaseVersion <= 170300008)
         {
-            updateActions.Add(new AddIndexAction(SystemTables.WorkflowInstances, "IX_StagesHistory_OptA01"));
+            updateActions.Add(new AddIndexAction("WorkflowInstances", "IX_StagesHistory_OptA01"));
             // The second history index is skipped on Oracle.
             if (!isOraSql)
             {
-                updateActions.Add(new AddIndexAction(SystemTables.WorkflowInstances, "IX_StagesHistory_OptA02"));
+                updateActions.Add(new AddIndexAction("WorkflowInstances", "IX_StagesHistory_OptA02"));
             }
         }
 
@@ -367,9 +367,9 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
         // This check queries the live database through a new gateway while the list is being
         // built, instead of deciding by version.
         if (configuration.IsNomenclatureIncluded() &&
-            !IsTableExists(configuration, SystemTables.Nomenclature))
+            !IsTableExists(configuration, "Nomenclature"))
         {
-            updateActions.Add(new CreateSystemTableAction(SystemTables.Nomenclature));
+            updateActions.Add(new CreateSystemTableAction("Nomenclature"));
         }
 
         if (configuration.Context.DatabaseVersion < 170400037)
@@ -379,8 +379,8 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
 
         if (configuration.Context.DatabaseVersion < 170400038)
         {
-            updateActions.Add(new SetAccessRightIfNeedAction(AccessCommandType.Stage, AccessCommandId.TransitionToStage, false));
-            updateActions.Add(new InvertAccessRightAction(AccessCommandId.TransitionToStage, AccessCommandType.Stage));
+            updateActions.Add(new SetAccessRightIfNeedAction(AccessCommandType.Object, AccessCommandId.ObjectChangeStage, false));
+            updateActions.Add(new InvertAccessRightAction(AccessCommandId.ObjectChangeStage, AccessCommandType.Object));
         }
 
         // The Oracle package step is added here too, so on Oracle it can appear twice in one run.
@@ -391,19 +391,19 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
 
         if (configuration.Context.DatabaseVersion < 170500037)
         {
-            updateActions.Add(new AddIndexAction(SystemTables.MailMsgUsrs, "IX_MailMsgUsrs_FkMailItems"));
+            updateActions.Add(new AddIndexAction("MailMsgUsrs", "IX_MailMsgUsrs_FkMailItems"));
         }
 
         if (configuration.Context.DatabaseVersion < 180000007)
         {
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, Fields.ParameterGroups.NewVersion));
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, "NewVersion"));
         }
 
         if (configuration.Context.DatabaseVersion < 180000033)
         {
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, Fields.ParameterGroups.LowImage));
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, Fields.ParameterGroups.NominationFlags));
-            updateActions.Add(new CreateSystemTableAction(SystemTables.InstancesInstances)
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, "LowImage"));
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, "NominationFlags"));
+            updateActions.Add(new CreateSystemTableAction(SystemTables.ObjectsInstances)
             {
                 SkipCreationIfExists = true
             });
@@ -420,12 +420,12 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
 
         if (configuration.Context.DatabaseVersion < 180000043)
         {
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, Fields.ParameterGroups.ParametrizableEntity));
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, "ParametrizableEntity"));
         }
 
         if (configuration.Context.DatabaseVersion < 180000045)
         {
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, Fields.ParameterGroups.MainEntity));
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, "MainEntity"));
         }
 
         if (isAfterVersion180000032 && configuration.Context.DatabaseVersion < 180000046)
@@ -435,7 +435,7 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
 
         if (configuration.Context.DatabaseVersion < 180000064)
         {
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, Fields.ParameterGroups.Source));
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, "Source"));
         }
 
         // FixParametersAction decides for itself from the version whether to add a step.
@@ -453,7 +453,7 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
 
         if (configuration.Context.DatabaseVersion < 180000099)
         {
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.InstancesInstances, Fields.ObjectsInstances.InstanceMainClassID)
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ObjectsInstances, Fields.ObjectsInstances.InstanceMainClassID)
             {
                 ActionGuid = new Guid("75707F1E-C8F1-4D31-B3EB-3EF8F035B0DA"),
                 ActionName = "AddSystemTableFieldAction InstanceMainClassID",
@@ -478,7 +478,7 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
 
         if (configuration.Context.DatabaseVersion < 180001032)
         {
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.InstancesInstances, Fields.ObjectsInstances.LinkToInstancesMappingID)
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ObjectsInstances, Fields.ObjectsInstances.LinkToInstancesMappingID)
             {
                 ActionGuid = new Guid("43C5F901-1C6D-46FF-B548-FD65538A4FEB"),
                 ActionName = "AddSystemTableFieldAction LinkToInstancesMappingID",
@@ -487,7 +487,7 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
 
         if (configuration.Context.DatabaseVersion < 180001033)
         {
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.InstancesInstances, Fields.ObjectsInstances.LinkToAltRepID)
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.ObjectsInstances, Fields.ObjectsInstances.LinkToAltRepID)
             {
                 ActionGuid = new Guid("CFE25386-4540-48FD-9E24-77CD67A39223"),
                 ActionName = "AddSystemTableFieldAction LinkToAltRepID",
@@ -496,7 +496,7 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
 
         if (configuration.Context.DatabaseVersion < 180002003)
         {
-            updateActions.Add(new AddSystemTableFieldAction(SystemTables.AutorunLinks, Fields.ClientConfigurations.RequiredCondition));
+            updateActions.Add(new AddSystemTableFieldAction("AutorunLinks", "RequiredCondition"));
         }
 
         if (configuration.Context.DatabaseVersion < 180002005)
@@ -558,7 +558,7 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
     private static void RenameDesktopfieldIdToObjectPK(SetupActionGroup updateActions)
     {
         updateActions.Add(new RenameFieldAction("Desktop", "ID", "ObjectPK", true));
-        updateActions.Add(new DeleteIndexAction("Desktop", "IX_Desktop_ID", emulateMode: false));
+        updateActions.Add(new DeleteIndexAction("Desktop", "IX_Desktop_ID"));
         updateActions.Add(new AddIndexAction(SystemTables.Desktop, "IX_Desktop_ObjectPK"));
         updateActions.Add(new RenameDefaultConstraintAction("Desktop", "ObjectPK", "DF_Desktop_ObjectPK", "0"));
     }
@@ -569,26 +569,25 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
     private static void AddSequencesToSystemTables(SetupActionGroup updateActions)
     {
         updateActions.Add(new CreateSequenceAction("Classes", ParameterTypeId.Int, "SQ_"));
-        updateActions.Add(new AttachSequenceToTableAction("Classes", Fields.Classes.ID.EnumToString(), emulateMode: true));
+        updateActions.Add(new AttachSequenceToTableAction("Classes", "ID", true));
     }
 
     private static void FixAccessRightsTables(SetupActionGroup updateActions)
     {
-        updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRights, Fields.xAccessRights.AccessType));
-        updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRights, Fields.xAccessRights.RefClassID));
-        updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRights, Fields.xAccessRights.RefObjectID));
-        updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRights, Fields.xAccessRights.TableAccessType));
+        updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRights, "AccessType"));
+        updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRights, "RefClassID"));
+        updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRights, "RefObjectID"));
+        updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRights, "TableAccessType"));
 
-        updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRights, Fields.xAccessRights.IsRepObject));
-        updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRights, Fields.xAccessRights.IsRepUserObject));
+        updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRights, "IsRepObject"));
+        updateActions.Add(new AddSystemTableFieldAction(SystemTables.AccessRights, "IsRepUserObject"));
     }
 
     /// <summary>
     /// The database info and the gateway are disposed when the method returns;
     /// TableExistCache.Instance is used for the check.
     /// </summary>
-    private static bool IsTableExists<TEnum>(SetupConfiguration setupConfiguration, TEnum tableItem)
-        where TEnum : Enum
+    private static bool IsTableExists(SetupConfiguration setupConfiguration, string tableItem)
     {
         using var databaseInfo = setupConfiguration.Database.CreateDatabaseInfo();
 

@@ -275,7 +275,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 // Handlers attached to group 61d922d0-… are cleared first. The same group is
                 // deleted by the < 13009 block below, and that block is appended later. A database
                 // below 13005 therefore gets the clear before the delete.
-                updateActions.Add( new ClearGroupEventHandlersAction( Guid.Parse( "61d922d0-4d60-49f1-a6a0-9b6d22d3d8b3" ), Guid.Parse( "de0cdb34-aee3-459a-bf97-74094270cef9" ), Guid.Parse( "4f26d906-cdce-4cdd-aa1d-e621cfa8b6f5" ) ) { EventType = EventType.Client } );
+                updateActions.Add( new ClearGroupEventHandlersAction( Guid.Parse( "61d922d0-4d60-49f1-a6a0-9b6d22d3d8b3" ), Guid.Parse( "de0cdb34-aee3-459a-bf97-74094270cef9" ), Guid.Parse( "4f26d906-cdce-4cdd-aa1d-e621cfa8b6f5" ) ) { EventType = EventType.Macro } );
             }
 
             if( configuration.Context.DatabaseVersion < 13009 )
@@ -610,9 +610,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 var renameSettingsAction = new RenameSettingsAction<SystemTables>( "Actions.Maintenance.RenameSettingsTypes.TypesSet.001.txt", new List<(SystemTables table, string newParameterName, string oldNameParameter, ParameterTypeId oldTypeId)>
                 {
                     (
-                        SystemTables.SettingParameters,
-                        SettingParameterNames.XColumn.EnumToString(),
-                        SettingParameterNames.ColumnX.EnumToString(),
+                        SystemTables.SettingParameterNames,
+                        "XColumn",
+                        "ColumnX",
                         ParameterTypeId.Int
                     )
                 }, true )
@@ -629,9 +629,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 {
                     (
                         SystemTables.Settings,
-                        Settings.LastOpenedFilePath.EnumToString(),
-                        Settings.MainWindowGeometry.EnumToString(),
-                        ParameterTypeId.Reference
+                        "LastOpenedFilePath",
+                        "MainWindowGeometry",
+                        ParameterTypeId.UniqueIdentifier
                     )
                 }, false )
                 { ActionGuid = Guid.Parse( "D58330A4-EC63-4053-913C-9C4ABD1C1C90" ) };
@@ -660,9 +660,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 var renameSettingsAction = new RenameSettingsAction<SystemTables>("Actions.Maintenance.RenameSettingsTypes.TypesSet.001.txt", new List<(SystemTables table, string newParameterName, string oldNameParameter, ParameterTypeId oldTypeId)>
                 {
                     (
-                        SystemTables.SettingParameters,
-                        SettingParameterNames.XColumn.EnumToString(),
-                        SettingParameterNames.ColumnX.EnumToString(),
+                        SystemTables.SettingParameterNames,
+                        "XColumn",
+                        "ColumnX",
                         ParameterTypeId.Int
                     )
                 }, true)
@@ -785,9 +785,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 var renameSettingsAction = new RenameSettingsAction<SystemTables>("Actions.Maintenance.RenameSettingsTypes.TypesSet.003.txt", new List<(SystemTables table, string newParameterName, string oldNameParameter, ParameterTypeId oldTypeId)>
                 {
                     (
-                        SystemTables.SettingParameters,
-                        SettingParameterNames.XColumn.EnumToString(),
-                        SettingParameterNames.ColumnX.EnumToString(),
+                        SystemTables.SettingParameterNames,
+                        "XColumn",
+                        "ColumnX",
                         ParameterTypeId.Int
                     )
                 }, true)
@@ -802,9 +802,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 {
                     (
                         SystemTables.Settings,
-                        Settings.LastOpenedFilePath.EnumToString(),
-                        Settings.MainWindowGeometry.EnumToString(),
-                        ParameterTypeId.Reference
+                        "LastOpenedFilePath",
+                        "MainWindowGeometry",
+                        ParameterTypeId.UniqueIdentifier
                     )
                 }, false)
                 { ActionGuid = Guid.Parse("6676E3A1-466F-4D2B-A278-05BC8BCB9243") };

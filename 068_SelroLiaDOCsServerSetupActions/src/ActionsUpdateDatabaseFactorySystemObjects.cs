@@ -52,20 +52,20 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             if (configuration.Context.DatabaseVersion < 138)
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.Settings, Fields.Settings.ValueComparisonOperator));
+                    SystemTables.Settings, "ValueComparisonOperator"));
 
             if (configuration.Context.DatabaseVersion < 140)
             {
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.ParameterGroups, Fields.ParameterGroups.IsCreateProjects));
+                    SystemTables.ParameterGroups, "IsCreateProjects"));
 
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.Classes, Fields.Classes.ShowFolderAlways));
+                    SystemTables.Classes, "ShowFolderAlways"));
             }
 
             if (configuration.Context.DatabaseVersion < 146)
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.ParameterGroups, Fields.ParameterGroups.LinkParameterNameFormat));
+                    SystemTables.ParameterGroups, "LinkParameterNameFormat"));
 
             if (CheckDbVersion13(configuration.Context.DatabaseVersion, 155, 13002))
                 updateActions.Add(new CreateDatabaseObjectAction<StoredProcedures>(
@@ -78,7 +78,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     SystemTables.ParameterGroups, "SupportsHierarchyDuplication"));
 
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.ParameterGroups, Fields.ParameterGroups.SupportsHierarchyDesignContexts));
+                    SystemTables.ParameterGroups, "SupportsHierarchyDesignContexts"));
             }
 
             if (CheckDbVersion13(configuration.Context.DatabaseVersion, 161, 13010))
@@ -104,7 +104,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 { SkipCreationIfExists = true });
 
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.xAccessRights, Fields.xAccessRights.AccessGroupId));
+                    SystemTables.xAccessRights, "AccessGroupId"));
 
                 // On Oracle these two table functions are not created here.
                 if (msSql || postgreSql)
@@ -150,16 +150,16 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (configuration.Context.DatabaseVersion < 13018)
             {
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.DialogPages, Fields.DialogPages.AllowRemovePage));
+                    SystemTables.DialogPages, "AllowRemovePage"));
 
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.WorkingPages, Fields.WorkingPages.PageNativeType));
+                    SystemTables.WorkingPages, "PageNativeType"));
 
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.WorkingPages, Fields.WorkingPages.IsInitiated));
+                    SystemTables.WorkingPages, "IsInitiated"));
 
-                updateActions.Add(new CreateSystemTableAction(SystemTables.PagesSettingsHistory));
-                updateActions.Add(new CreateSystemTableAction(SystemTables.DialogPagesLastUsers));
+                updateActions.Add(new CreateSystemTableAction("PagesSettingsHistory"));
+                updateActions.Add(new CreateSystemTableAction("DialogPagesLastUsers"));
             }
 
             // Creates ServerTasks again after the drop at version 13000 above.
@@ -173,12 +173,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             {
                 updateActions.Add(new CreateSystemTableAction(SystemTables.SettingsDefaultViews));
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.Settings, Fields.Settings.IsDefault));
+                    SystemTables.Settings, "IsDefault"));
             }
 
             if (configuration.Context.DatabaseVersion < 13021)
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.Settings, Fields.Settings.IsCustomized));
+                    SystemTables.Settings, "IsCustomized"));
 
             // IsDefault is added under 13020 and removed here under 13022.
             // AddSettingsDefaultViewsAction is queued before the field is deleted, so that it
@@ -186,7 +186,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (configuration.Context.DatabaseVersion < 13022)
             {
                 updateActions.Add(new CreateSystemTableAction(SystemTables.MailTaskUsers));
-                updateActions.Add(new CreateSystemTableAction(SystemTables.Notices));
+                updateActions.Add(new CreateSystemTableAction("Notices"));
                 updateActions.Add(new AddSettingsDefaultViewsAction());
                 updateActions.Add(new DeleteSystemTableFieldAction(
                     SystemTables.Settings, "IsDefault"));
@@ -195,13 +195,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (configuration.Context.DatabaseVersion < 13024)
             {
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.Classes, Fields.Classes.ShowTrashFolder));
+                    SystemTables.Classes, "ShowTrashFolder"));
 
-                updateActions.Add(new CreateSystemTableAction(SystemTables.ClassHierarchyGroups));
+                updateActions.Add(new CreateSystemTableAction("ClassHierarchyGroups"));
             }
 
             if (configuration.Context.DatabaseVersion < 13026)
-                updateActions.Add(new CreateSystemTableAction(SystemTables.Dependencies));
+                updateActions.Add(new CreateSystemTableAction("Dependencies"));
 
             if (configuration.Context.DatabaseVersion < 13030)
                 updateActions.Add(new UpdateFunctionAction<ScalarFunctions>(
@@ -213,30 +213,30 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // when the table was there before this upgrade.
             if (configuration.Context.DatabaseVersion < 13033)
             {
-                updateActions.Add(new CreateSystemTableAction(SystemTables.ClassRevisionSettings));
+                updateActions.Add(new CreateSystemTableAction("ClassRevisionSettings"));
 
                 // The version check keeps the field adds away from a ClientConfigurations table
                 // that this same run has just created.
                 if (configuration.Context.DatabaseVersion >= 13004)
                 {
                     updateActions.Add(new AddSystemTableFieldAction(
-                        SystemTables.ClientConfigurations, Fields.ClientConfigurations.Environment));
+                        SystemTables.ClientConfigurations, "Environment"));
 
                     updateActions.Add(new AddSystemTableFieldAction(
-                        SystemTables.ClientConfigurations, Fields.ClientConfigurations.FileCache));
+                        SystemTables.ClientConfigurations, "FileCache"));
                 }
 
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.Classes, Fields.Classes.RevisionSettingsCacheStatus));
+                    SystemTables.Classes, "RevisionSettingsCacheStatus"));
             }
 
             if (configuration.Context.DatabaseVersion < 13035)
             {
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.WorkingPages, Fields.WorkingPages.IsRestored));
+                    SystemTables.WorkingPages, "IsRestored"));
 
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.WorkingPages, Fields.WorkingPages.IsFavorite));
+                    SystemTables.WorkingPages, "IsFavorite"));
             }
 
             if (configuration.Context.DatabaseVersion < 13037)
@@ -257,35 +257,35 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             {
                 updateActions.Add(new DeleteTablesAction(new[]
                 {
-                    SystemTables.DataLog_PerRow,
-                    SystemTables.DataLog_PerColumn,
+                    "DataLog_PerRow",
+                    "DataLog_PerColumn",
                 }, ""));
 
-                updateActions.Add(new CreateSystemTableAction(SystemTables.DataLog_PerColumn));
-                updateActions.Add(new CreateSystemTableAction(SystemTables.DataLog_PerRow));
+                updateActions.Add(new CreateSystemTableAction("DataLog_PerColumn"));
+                updateActions.Add(new CreateSystemTableAction("DataLog_PerRow"));
             }
 
             // Runs after the tables are created again under 13042. Any database below 13042 also
             // passes this check, so the field delete follows the recreation.
             if (configuration.Context.DatabaseVersion < 13043)
                 updateActions.Add(new DeleteSystemTableFieldAction(
-                    SystemTables.DataLog_PerColumn, "Autostart"));
+                    "DataLog_PerColumn", "Autostart"));
 
             if (configuration.Context.DatabaseVersion < 13044)
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.ParameterGroups, Fields.ParameterGroups.FileHeader));
+                    SystemTables.ParameterGroups, "FileHeader"));
 
             if (configuration.Context.DatabaseVersion < 13046)
             {
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.WorkingPages, Fields.WorkingPages.DesignContextId));
+                    SystemTables.WorkingPages, "DesignContextId"));
 
-                updateActions.Add(new CreateSystemTableAction(SystemTables.DesignContexts));
+                updateActions.Add(new CreateSystemTableAction("DesignContexts"));
             }
 
             if (configuration.Context.DatabaseVersion < 13047)
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.DialogPages, Fields.DialogPages.WindowCommand));
+                    SystemTables.DialogPages, "WindowCommand"));
 
             if (configuration.Context.DatabaseVersion < 13048)
                 updateActions.Add(new DeleteIndexAction(
@@ -296,16 +296,16 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (configuration.Context.DatabaseVersion < 13054)
             {
                 updateActions.Add(new AddSystemTableFieldAction(
-                     SystemTables.Dialogs, Fields.Dialogs.DefaultProject));
+                     SystemTables.Dialogs, "DefaultProject"));
 
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.SchemeStagesGraph, Fields.SchemeStagesGraph.IsOnExecute));
+                    SystemTables.SchemeStagesGraph, "IsOnExecute"));
 
                 updateActions.Add(new CreateSystemTableAction(SystemTables.xAccessRights)
                 { SkipCreationIfExists = true });
 
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.xAccessRights, Fields.xAccessRights.AccessGroupId));
+                    SystemTables.xAccessRights, "AccessGroupId"));
 
                 // The PostgreSQL argument lists below must match the signatures of the functions
                 // that exist now. The drop looks the function up by these types.
@@ -401,20 +401,20 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (configuration.Context.DatabaseVersion < 15010)
             {
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.DialogPages, Fields.DialogPages.HiddenPageProperties));
+                    SystemTables.DialogPages, "HiddenPageProperties"));
             }
 
             if (configuration.Context.DatabaseVersion < 15011)
             {
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.RaisedServerEvents, Fields.RaisedServerEvents.IsForced));
+                    SystemTables.RaisedServerEvents, "IsForced"));
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.ServerEventHandlerConditions, Fields.ServerEventHandlerConditions.SkipIfRun));
+                    SystemTables.ServerEventHandlerConditions, "SkipIfRun"));
             }
 
             if (configuration.Context.DatabaseVersion < 15019)
             {
-                updateActions.Add(new CreateSystemTableAction(SystemTables.ObjectDesignContextSettings));
+                updateActions.Add(new CreateSystemTableAction("ObjectDesignContextSettings"));
             }
 
             // No version check here. On Oracle the package steps are queued on every upgrade,
@@ -496,7 +496,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (configuration.Context.DatabaseVersion < 15040)
             {
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.ClientConfigurations, Fields.ClientConfigurations.SaveSearchTextHistory));
+                    SystemTables.ClientConfigurations, "SaveSearchTextHistory"));
             }
 
             // f_GetTableRowsCount is dropped and created again here under 15041. It is dropped and
@@ -534,7 +534,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (configuration.Context.DatabaseVersion < 15047)
             {
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.EventHandlers, Fields.EventHandlers.StagesGraph));
+                    SystemTables.EventHandlers, "StagesGraph"));
             }
 
             if (configuration.Context.DatabaseVersion < 15048)
@@ -587,7 +587,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             if (configuration.Context.DatabaseVersion < 15062)
             {
-                updateActions.Add(new CreateSystemTableAction(SystemTables.ProjectModel));
+                updateActions.Add(new CreateSystemTableAction("ProjectModel"));
             }
         }
 
@@ -605,7 +605,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 // above. SkipCreationIfExists keeps ProjectModel from failing when it was created
                 // a moment before.
                 updateActions.Add(new CreateHierarchyIdFieldAction());
-                updateActions.Add(new CreateSystemTableAction(SystemTables.ProjectModel)
+                updateActions.Add(new CreateSystemTableAction("ProjectModel")
                 { SkipCreationIfExists = true });
 
             }
@@ -632,13 +632,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // ProjectModel is dropped and created again, and its rows are not kept.
             if (configuration.Context.DatabaseVersion < 16007)
             {
-                updateActions.Add(new DeleteTablesAction(new[] { SystemTables.ProjectModel }, ""));
-                updateActions.Add(new CreateSystemTableAction(SystemTables.ProjectModel));
+                updateActions.Add(new DeleteTablesAction(new[] { "ProjectModel" }, ""));
+                updateActions.Add(new CreateSystemTableAction("ProjectModel"));
             }
 
             if (configuration.Context.DatabaseVersion < 16010)
             {
-                updateActions.Add(new CreateSystemTableAction(SystemTables.CommandLines)
+                updateActions.Add(new CreateSystemTableAction("CommandLines")
                 { SkipCreationIfExists = true });
             }
 
@@ -707,10 +707,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (configuration.Context.DatabaseVersion < 17010)
             {
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.Signatures, Fields.Signatures.CertificateThumbprint));
+                    SystemTables.Signatures, "CertificateThumbprint"));
 
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.Signatures, Fields.Signatures.ChainValidationFailureReasons));
+                    SystemTables.Signatures, "ChainValidationFailureReasons"));
             }
 
             if (configuration.Context.DatabaseVersion < 17011)
@@ -738,7 +738,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // dropped and created again, so they are rebuilt against the new table.
             if (configuration.Context.DatabaseVersion < 17015) // Связь таблиц расширенных параметров и значений
             {
-                SystemLogicActionsFactory.RecreateSystemTableAction(updateActions, ExtendedParametersTables.ClassLinksParameterValues);
+                SystemLogicActionsFactory.RecreateSystemTableAction(updateActions, "ClassLinksParameterValues");
                 SystemLogicActionsFactory.DropExtParamsValueTablesActions(updateActions);
                 SystemLogicActionsFactory.CreateExtParamsValueTablesActions(updateActions);
             }
@@ -771,14 +771,14 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 // The unique index on TableName is put back under 17040, and again under
                 // 170002050.
                 updateActions.Add(new AlterSystemTableFieldAction(SystemTables.ParameterGroups, Fields.ParameterGroups.TableName));
-                updateActions.Add(new AlterSystemTableFieldAction(SystemTables.ParameterGroups, Fields.ParameterGroups.SuggestionsTableName));
+                updateActions.Add(new AlterSystemTableFieldAction(SystemTables.ParameterGroups, "SuggestionsTableName"));
             }
 
             // A database below 17015 also passes this check, so it gets the
             // ClassLinksParameterValues rebuild a second time.
             if (configuration.Context.DatabaseVersion < 17019) // Новый тип структуры имени параметров расширенных значений
             {
-                SystemLogicActionsFactory.RecreateSystemTableAction(updateActions, ExtendedParametersTables.ClassLinksParameterValues);
+                SystemLogicActionsFactory.RecreateSystemTableAction(updateActions, "ClassLinksParameterValues");
             }
 
             if (configuration.Context.DatabaseVersion < 17020)
@@ -794,7 +794,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             if (configuration.Context.DatabaseVersion < 17027)
             {
-                updateActions.Add(new CreateSystemTableAction(SystemTables.SyncBindings));
+                updateActions.Add(new CreateSystemTableAction("SyncBindings"));
             }
 
             if (postgreSql && configuration.Context.DatabaseVersion < 17033)
@@ -901,13 +901,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // queues the SessionsLog.Name add and the event type conversion more than once.
             if (configuration.Context.DatabaseVersion < 170003016) // Ревизия 8785
             {
-                updateActions.Add(new AddSystemTableFieldAction(SystemTables.SessionsLog, Fields.SessionsLog.Name));
+                updateActions.Add(new AddSystemTableFieldAction(SystemTables.SessionsLog, "Name"));
                 updateActions.Add(new ConvertSessionLogEventTypeAction());
             }
 
             if (configuration.Context.DatabaseVersion < 170003017) // Ревизия 8775
             {
-                updateActions.Add(new AddSystemTableFieldAction(SystemTables.UpdatesHistory, Fields.UpdatesHistory.IsLongProcess));
+                updateActions.Add(new AddSystemTableFieldAction(SystemTables.UpdatesHistory, "IsLongProcess"));
             }
             
             if (postgreSql && configuration.Context.DatabaseVersion < 170003019)
@@ -922,7 +922,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             if (configuration.Context.DatabaseVersion < 170003023)  // Ревизия 8675
             {
-                updateActions.Add(new AddSystemTableFieldAction(SystemTables.SessionsLog, Fields.SessionsLog.Name));
+                updateActions.Add(new AddSystemTableFieldAction(SystemTables.SessionsLog, "Name"));
                 updateActions.Add(new ConvertSessionLogEventTypeAction());
             }
             
@@ -935,13 +935,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             {
                 // The table is created if missing, so that the Comment field and the reference
                 // conversion have something to act on.
-                updateActions.Add(new CreateSystemTableAction(ExtendedParametersTables.ClassLinksParameterValues)
+                updateActions.Add(new CreateSystemTableAction("ClassLinksParameterValues")
                 {
                     SkipCreationIfExists = true
                 });
 
                 // Comment is added before ConvertExtendedParametersRefsAction runs.
-                updateActions.Add(new AddSystemTableFieldAction(ExtendedParametersTables.ClassLinksParameterValues, "Comment"));
+                updateActions.Add(new AddSystemTableFieldAction("ClassLinksParameterValues", "Comment"));
                 updateActions.Add(new ConvertExtendedParametersRefsAction());
             }
             
@@ -961,7 +961,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             
             if (configuration.Context.DatabaseVersion < 170003036) // Ревизия 8725
             {
-                updateActions.Add(new DeleteIndexAction(ExtendedParametersTables.ClassLinksParameterValues.EnumToString(), "UK_ExtParRefLinks_Link", true));
+                updateActions.Add(new DeleteIndexAction("ClassLinksParameterValues", "UK_ExtParRefLinks_Link", true));
             }
 
             if (configuration.Context.DatabaseVersion < 170004004)
@@ -972,8 +972,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             
             if (configuration.Context.DatabaseVersion < 170004005) // Ревизия 8770
             {
-                updateActions.Add(new DeleteSystemTableFieldAction(SystemTables.ReferenceObject, "RequireModificationNotice"));
-                updateActions.Add(new DeleteSystemTableFieldAction(SystemTables.ReferenceObject, "SetModificationNoticeReady"));
+                updateActions.Add(new DeleteSystemTableFieldAction("ReferenceObject", "RequireModificationNotice"));
+                updateActions.Add(new DeleteSystemTableFieldAction("ReferenceObject", "SetModificationNoticeReady"));
             }
             
             // The table is created if missing before the initial history is written into it.
@@ -995,12 +995,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             
             if (configuration.Context.DatabaseVersion < 170100006)
             {
-                updateActions.Add(new CreateSystemTableAction(ExtendedParametersValueTables.ExtendedParameterIntegerValues)
+                updateActions.Add(new CreateSystemTableAction("ExtendedParameterIntegerValues")
                 {
                     SkipCreationIfExists = true
                 });
 
-                updateActions.Add(new CreateSystemTableAction(ExtendedParametersValueTables.ExtendedParameterStringValues)
+                updateActions.Add(new CreateSystemTableAction("ExtendedParameterStringValues")
                 {
                     SkipCreationIfExists = true
                 });
@@ -1008,12 +1008,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             if (configuration.Context.DatabaseVersion < 170110012) // Ревизия 8818
             {
-                updateActions.Add(new AddSystemTableFieldAction(SystemTables.SessionsLog, Fields.SessionsLog.Name));
+                updateActions.Add(new AddSystemTableFieldAction(SystemTables.SessionsLog, "Name"));
             }
 
             if (configuration.Context.DatabaseVersion < 170110025) // Ревизия 8953
             {
-                updateActions.Add(new CreateSystemTableAction(SystemTables.ExtensionLibraries));
+                updateActions.Add(new CreateSystemTableAction("ExtensionLibraries"));
             }
 
             if (configuration.Context.DatabaseVersion < 170200003) // Ревизия 8931
@@ -1186,7 +1186,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (configuration.Context.DatabaseVersion < 170200018) // Ревизия 8808
             {
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.ParameterGroups, Fields.ParameterGroups.DocumentSetType));
+                    SystemTables.ParameterGroups, "DocumentSetType"));
             }
 
             if (configuration.Context.DatabaseVersion < 170200020)
@@ -1201,10 +1201,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             {
                 updateActions.Add(new RenameFieldAction("StagesLog", "SchemeStageId",
                     "SchemeId", true));
-                updateActions.Add(new AlterSystemTableFieldAction(SystemTables.StagesLog, Fields.StagesLog.StageGuid));
-                updateActions.Add(new AlterSystemTableFieldAction(SystemTables.StagesLog, Fields.StagesLog.SchemeGuid));
+                updateActions.Add(new AlterSystemTableFieldAction(SystemTables.StagesLog, "StageGuid"));
+                updateActions.Add(new AlterSystemTableFieldAction(SystemTables.StagesLog, "SchemeGuid"));
                 updateActions.Add(new AddSystemTableFieldAction(SystemTables.StagesLog, Fields.StagesLog.StageId));
-                updateActions.Add(new AddSystemTableFieldAction(SystemTables.StagesLog, Fields.StagesLog.SchemeStageGuid));
+                updateActions.Add(new AddSystemTableFieldAction(SystemTables.StagesLog, "SchemeStageGuid"));
             }
             
             if (configuration.Context.DatabaseVersion < 170200029 && (msSql || postgreSql))
@@ -1277,17 +1277,17 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             
             if (configuration.Context.DatabaseVersion < 170300010)
             {
-                updateActions.Add(new AddSystemTableFieldAction(SystemTables.StagesHistory, Fields.StagesHistory.NeverShow));
+                updateActions.Add(new AddSystemTableFieldAction(SystemTables.StagesHistory, "NeverShow"));
             }
 
             if (configuration.Context.DatabaseVersion < 170300014)
             {
-                updateActions.Add(new AddSystemTableFieldAction(SystemTables.FilesHistory, Fields.FilesHistory.IsRemoved, true, "0"));
+                updateActions.Add(new AddSystemTableFieldAction(SystemTables.FilesHistory, "IsRemoved", true, "0"));
             }
 
             if (configuration.Context.DatabaseVersion < 170300016)
             {
-                updateActions.Add(new AddSystemTableFieldAction(SystemTables.UsersPasswordHistory, Fields.UsersPasswordHistory.PreviousHashedPassword));
+                updateActions.Add(new AddSystemTableFieldAction(SystemTables.UsersPasswordHistory, "PreviousHashedPassword"));
             }
 
             // Not gated on the platform here. Whether anything is queued for a non-Oracle database
@@ -1299,7 +1299,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             
             if (configuration.Context.DatabaseVersion < 170400004)
             {
-                updateActions.Add(new CreateSystemTableAction(SystemTables.BackgroundTasks)
+                updateActions.Add(new CreateSystemTableAction("BackgroundTasks")
                 { SkipCreationIfExists = true });
             }
 
@@ -1332,13 +1332,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (configuration.Context.DatabaseVersion < 170400035) // Служебная Ревизия 9293
             {
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.SessionsLog, Fields.SessionsLog.ObjectDisplay));
+                    SystemTables.SessionsLog, "ObjectDisplay"));
 
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.SessionsLog, Fields.SessionsLog.UserDisplay));
+                    SystemTables.SessionsLog, "UserDisplay"));
 
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.SessionsLog, Fields.SessionsLog.Name));
+                    SystemTables.SessionsLog, "Name"));
 
                 updateActions.Add(new AddIndexAction(
                     SystemTables.SessionsLog, "IX_SessionsLog_EventTime"));
@@ -1355,12 +1355,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             if (configuration.Context.DatabaseVersion < 170400044)
             {
-                updateActions.Add(new AddSystemTableFieldAction(SystemTables.Classes, Fields.Classes.ShowChangeCommandButton));
+                updateActions.Add(new AddSystemTableFieldAction(SystemTables.Classes, "ShowChangeCommandButton"));
             }
 
             if (configuration.Context.DatabaseVersion < 170400045)
             {
-                updateActions.Add(new CreateSystemTableAction(SystemTables.WebApiClientTokens)
+                updateActions.Add(new CreateSystemTableAction("WebApiClientTokens")
                 { SkipCreationIfExists = true });
             }
 
@@ -1370,7 +1370,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             {
                 updateActions.Add(new DeleteSystemTableFieldAction(SystemTables.Classes, "ShowChangeCommandInObjectProperties"));
                 updateActions.Add(new DeleteSystemTableFieldAction(SystemTables.Classes, "ChangeCommandVisible"));
-                updateActions.Add(new AddSystemTableFieldAction(SystemTables.Classes, Fields.Classes.ShowChangeCommandButton));
+                updateActions.Add(new AddSystemTableFieldAction(SystemTables.Classes, "ShowChangeCommandButton"));
             }
 
             if (configuration.Context.DatabaseVersion < 170400048)
@@ -1441,7 +1441,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // only after ConvertLinkRequiredAction has read it.
             if (configuration.Context.DatabaseVersion < 170400057) // Ревизия 9424
             {
-                updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, Fields.ParameterGroups.GenitiveObjectName));
+                updateActions.Add(new AddSystemTableFieldAction(SystemTables.ParameterGroups, "GenitiveObjectName"));
                 updateActions.Add(new ConvertLinkRequiredAction());
                 updateActions.Add(new DeleteSystemTableFieldAction(SystemTables.ParameterGroups, "IsRequiredLink"));
             }
@@ -1488,7 +1488,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             if (configuration.Context.DatabaseVersion < 170400076)
             {
-                updateActions.Add(new CreateSystemTableAction(SystemTables.ApplicationMessageQueue)
+                updateActions.Add(new CreateSystemTableAction("ApplicationMessageQueue")
                 { SkipCreationIfExists = true });
             }
 
@@ -1521,7 +1521,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (configuration.Context.DatabaseVersion < 170500025)
             {
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.DialogPages, Fields.DialogPages.AllowShowMenu));
+                    SystemTables.DialogPages, "AllowShowMenu"));
             }
 
             if (configuration.Context.DatabaseVersion < 170500026)
@@ -1569,7 +1569,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (configuration.Context.DatabaseVersion < 170500030)
             {
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.WorkingPages, Fields.WorkingPages.PageIcon));
+                    SystemTables.WorkingPages, "PageIcon"));
             }
             
             if (configuration.Context.DatabaseVersion < 170500033)
@@ -1584,13 +1584,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             if (configuration.Context.DatabaseVersion < 170500036)
             {
-                updateActions.Add(new AddSystemTableFieldAction(SystemTables.Signatures, Fields.Signatures.OnBehalfOf)
+                updateActions.Add(new AddSystemTableFieldAction(SystemTables.Signatures, Fields.Signatures.s_OnBehalfOf)
                 {
                     ActionGuid = Guid.Parse("C1C1B227-2EDF-4BA5-B6D8-323BC062F546"),
                     ActionName = "AddSystemTableFieldAction Signatures.s_OnBehalfOf"
                 });
 
-                updateActions.Add(new AddSystemTableFieldAction(SystemTables.Signatures, Fields.Signatures.CredentialId)
+                updateActions.Add(new AddSystemTableFieldAction(SystemTables.Signatures, Fields.Signatures.s_CredentialId)
                 {
                     ActionGuid = Guid.Parse("15142366-9E72-465B-9D77-D237726275C3"),
                     ActionName = "AddSystemTableFieldAction Signatures.s_CredentialId"
@@ -1679,7 +1679,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             if (configuration.Context.DatabaseVersion < 180000062) // Служебная Ревизия 9764
             {
-                updateActions.Add(new AddSystemTableFieldAction(SystemTables.Settings, Fields.Settings.IsDisabled));
+                updateActions.Add(new AddSystemTableFieldAction(SystemTables.Settings, "IsDisabled"));
             }
 
             if (configuration.Context.DatabaseVersion < 180000065) // Ревизия 9771
@@ -1701,11 +1701,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             if (configuration.Context.DatabaseVersion < 180000077)
             {
-                updateActions.Add(new CreateSystemTableAction(SystemTables.ReservedReferences)
+                updateActions.Add(new CreateSystemTableAction("ReservedReferences")
                 { SkipCreationIfExists = true });
 
                 updateActions.Add(new AddSystemTableFieldAction(SystemTables.Settings,
-                    Fields.Settings.OverwriteSystemParameters));
+                    "OverwriteSystemParameters"));
             }
 
             // The order matters. The old access functions are dropped before the new ones are
@@ -1750,7 +1750,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     ActionName = "CreateSystemTableAction ParameterRanges"
                 });
 
-                updateActions.Add(new AddSystemTableFieldAction(SystemTables.Parameters, Fields.Parameters.RangeId)
+                updateActions.Add(new AddSystemTableFieldAction(SystemTables.Parameters, Fields.Parameters.RangeID)
                 {
                     ActionGuid = Guid.Parse("791D1D7B-A587-4A78-8C7F-71C774A3FABE"),
                     ActionName = "AddSystemTableFieldAction RangeID"
@@ -1773,7 +1773,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (configuration.Context.DatabaseVersion < 180000093)
             {
                 updateActions.Add(new AddSystemTableFieldAction(
-                    SystemTables.Dialogs, Fields.Dialogs.ShowToolbarWhenCustomize)
+                    SystemTables.Dialogs, "ShowToolbarWhenCustomize")
                 {
                     ActionGuid = Guid.Parse("784195A9-F0BE-4878-80FF-B43E65829A07"),
                     ActionName = "AddSystemTableFieldAction HideToolbarInSeparateWindow"
@@ -1807,7 +1807,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (configuration.Context.DatabaseVersion < 180000098)
             {
                 updateActions.Add(new AddSystemTableFieldAction(SystemTables.DialogPages, Fields.DialogPages.NativeData));
-                updateActions.Add(new AddSystemTableFieldAction(SystemTables.DialogPages, Fields.DialogPages.NativeType));
+                updateActions.Add(new AddSystemTableFieldAction(SystemTables.DialogPages, "NativeType"));
             }
 
             if (configuration.Context.DatabaseVersion < 180000099)
@@ -1848,7 +1848,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // The table is created if missing before FillMacroRunLogAction writes to it.
             if (configuration.Context.DatabaseVersion < 180001012)
             {
-                updateActions.Add(new CreateSystemTableAction(SystemTables.MacroRunningLog)
+                updateActions.Add(new CreateSystemTableAction(SystemTables.MacroRunLog)
                 {
                     SkipCreationIfExists = true,
                     ActionGuid = Guid.Parse("722525EF-19FF-474B-8850-75CDF74BF9A3"),
@@ -1906,7 +1906,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             if (configuration.Context.DatabaseVersion < 180001035)
             {
-                updateActions.Add(new CreateSystemTableAction(SystemTables.NomenclatureSettings)
+                updateActions.Add(new CreateSystemTableAction("NomenclatureSettings")
                 {
                     SkipCreationIfExists = true,
                     ActionGuid = Guid.Parse("6BA67AFD-AF19-4185-8286-53BCE6ABCBA9"),
@@ -1915,7 +1915,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             if (configuration.Context.DatabaseVersion < 180001036)
             {
-                updateActions.Add(new CreateSystemTableAction(SystemTables.CommandGroups)
+                updateActions.Add(new CreateSystemTableAction("CommandGroups")
                 {
                     SkipCreationIfExists = true,
                     ActionGuid = Guid.Parse("3A030B9E-D60C-422A-AD5B-2708E5B195DD"),

@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (session.Database.Features.IsSupported_Sequences)
             {
                 DatabaseAction.ActionLogger.Trace($@"AttachSequenceToTableAction: '{_sequenceName ?? "[Auto generated sequence name]"}' TO '{_tableName}'.'{_fieldName}' (with reset: {_resetSequence.AsCheckable()})");
-                SequencesBuilder.AttachSequenceToTableColumn(session.Database, _tableName, _fieldName, _sequenceName, _resetSequence);
+                SequencesBuilder.AttachSequenceToTableColumn(session.Database, _tableName, _fieldName, _sequenceName ?? SelroLia.DOCs.Database.Extensions.DbSystemObjectsNameFactory.GenerateSequenceName(session.Database.Schema, session.Database.DatabaseServer, session.Database.ServerVersion, _tableName, "SQ_"), _resetSequence);
             }
             else
             {

@@ -86,22 +86,22 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var classesSelectQuery = SelectQueryBuilder.Create(SystemTables.Classes, "c", Database);
 			classesSelectQuery.Distinct = true;
 
-			classesSelectQuery.AddJoin(SystemTables.Classes, "linkedClass", JoinType.LeftOuterJoin, false).On
+			classesSelectQuery.AddJoin(SystemTables.Classes, "linkedClass", JoinType.LeftOuter, false).On
 				.AddTerm(
 					"linkedClass",
-					Classes.Id,
+					Classes.PK,
 					"=",
 					"c",
 					linkedClassIdFieldName
 				);
 
-			classesSelectQuery.AddJoin(SystemTables.ParameterGroups, "linkedClassGroup", JoinType.LeftOuterJoin, false).On
+			classesSelectQuery.AddJoin(SystemTables.ParameterGroups, "linkedClassGroup", JoinType.LeftOuter, false).On
 				.AddTerm(
 					"linkedClassGroup",
 					ParameterGroups.PK,
 					"=",
 					"linkedClass",
-					Classes.DataTableId
+					Classes.GroupID
 				);
 
 			classesSelectQuery.AddField("linkedClassGroup", ParameterGroups.PK);
@@ -109,7 +109,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			classesSelectQuery.Where.AddTerm(
 				"c",
-				Classes.DataTableId,
+				Classes.GroupID,
 				"=",
 				nomenclatureGroup.Key.Id
 			);
@@ -118,7 +118,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// Stages column to copy from.
 			classesSelectQuery.Where.AddTerm(
 				"linkedClassGroup",
-				ParameterGroups.Kind,
+				ParameterGroups.Type,
 				"=",
 				(int)ParameterGroupType.Reference
 			);
@@ -163,33 +163,33 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					// The join to cross links is restricted to links from the nomenclature
 					// reference to the linked-objects reference in this linked group, matched on
 					// the nomenclature row's Id.
-					var join = updateQuery.AddJoin(updateQuery.Table(SystemTables.CrossLinks, "c"), JoinType.LeftOuterJoin);
+					var join = updateQuery.AddJoin(updateQuery.Table(SystemTables.CrossLinks, "c"), JoinType.LeftOuter);
 
 					join.On
 						.AddTerm(
 							"c",
-							CrossLinks.ReferenceId,
+							CrossLinks.MasterGroupID,
 							"=",
 							nomenclatureGroup.Key.Id
 						);
 					join.On
 						.AddTerm(
 							"c",
-							CrossLinks.LinkedReferenceId,
+							CrossLinks.SlaveGroupID,
 							"=",
 							linkedObjects.Key.Id
 						);
 					join.On
 						.AddTerm(
 							"c",
-							CrossLinks.LinkedGroupId,
+							CrossLinks.LinkID,
 							"=",
 							reader.GetInt32(0)
 						);
 					join.On
 						.AddTerm(
 							"c",
-							CrossLinks.ReferenceObjectId,
+							CrossLinks.MasterID,
 							"=",
 							"ref",
 							SystemFields.Id
@@ -202,7 +202,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 						SystemFields.Id,
 						"=",
 						"c",
-						CrossLinks.LinkedObjectId
+						CrossLinks.SlaveID
 					);
 
 					updateQueries.Add(updateQuery);
@@ -237,8 +237,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// Only relation groups that are their own main group are changed, because the Id
 			// column is compared with the MainGroup column.
 			var query = UpdateQueryBuilder.Create(SystemTables.ParameterGroups, Database)
-				.SetFieldValue(ParameterGroups.SwappedLinks, 3)
-				.WithTerm(Database.Naming.GetFieldName(ParameterGroups.PK), "=", Database.Naming.GetFieldName(ParameterGroups.MainGroup))
+				.SetFieldValue("SwappedLinks", 3)
+				.WithTerm(Database.Naming.GetFieldName(ParameterGroups.PK), "=", Database.Naming.GetFieldName("MainGroup"))
 				.WithTerm(ParameterGroups.Type, "=", (int)ParameterGroupType.Link);
 
 			query.QueryName = nameof(TurnOnSwappedLinksAction);
@@ -389,9 +389,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 		private bool NeedUpdateIndex(ParameterGroup group)
 		{
-			return TableColumnsExistCache.Instance.CheckColumnExists(Database, group.TableName, LinkSystemFields.AsymmetricAndDesktopLinkFilePrimaryKeyId, true) ||
-				TableColumnsExistCache.Instance.CheckColumnExists(Database, group.TableName, LinkSystemFields.AsymmetricAndDesktopLinkXMLPrimaryKeyId, true) ||
-				TableColumnsExistCache.Instance.CheckColumnExists(Database, group.TableName, LinkSystemFields.AsymmetricAndDesktopLinkSignaturesPrimaryKeyId, true);
+			return TableColumnsExistCache.Instance.CheckColumnExists(Database, group.TableName, "AsymmetricAndDesktopLinkFilePrimaryKeyId", true) ||
+				TableColumnsExistCache.Instance.CheckColumnExists(Database, group.TableName, "AsymmetricAndDesktopLinkXMLPrimaryKeyId", true) ||
+				TableColumnsExistCache.Instance.CheckColumnExists(Database, group.TableName, "AsymmetricAndDesktopLinkSignaturesPrimaryKeyId", true);
 		}
 
 		public override bool Visible => false;
@@ -411,7 +411,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// keep their current value.
 			var query = UpdateQueryBuilder.Create(SystemTables.Catalogs, Database)
 				.SetFieldValue(CatalogFolders.CustomIcon, 1)
-				.WhenIsNotNull(CatalogFolders.IconName);
+				.WhenIsNotNull("IconName");
 
 			query.ExecuteNonQuery();
 

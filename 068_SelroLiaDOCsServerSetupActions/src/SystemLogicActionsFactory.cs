@@ -203,6 +203,18 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			actionGroup.Add(action);
 		}
 
+		/// <summary>
+		/// The same drop and create for a table known only by name.
+		/// </summary>
+		internal static void RecreateSystemTableAction(SetupActionGroup actions, string systemTable)
+		{
+			var actionGroup = new SetupActionGroup(Texts.ExtendedParameters + ": " + Texts.CreatingTables, false);
+			actions.Add(actionGroup);
+
+			actionGroup.Add(new DeleteSystemTableAction(systemTable));
+			actionGroup.Add(new CreateSystemTableAction(systemTable) { SkipCreationIfExists = true });
+		}
+
 		internal static void CreateExtParamsValueTablesActions(SetupActionGroup actions)
 		{
 			var actionGroup = new SetupActionGroup(Texts.ExtendedParameters + ": " + Texts.CreatingTables, false);
