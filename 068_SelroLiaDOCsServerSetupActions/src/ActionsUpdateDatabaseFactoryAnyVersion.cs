@@ -345,11 +345,11 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
         if (configuration.Context.DatabaseVersion >= 170004007 &&
             configuration.Context.DatabaseVersion <= 170300008)
         {
-            updateActions.Add(new AddIndexAction("WorkflowInstances", "IX_StagesHistory_OptA01"));
+            updateActions.Add(new AddIndexAction(SystemTables.StagesHistory, "IX_StagesHistory_OptA01"));
             // The second history index is skipped on Oracle.
             if (!isOraSql)
             {
-                updateActions.Add(new AddIndexAction("WorkflowInstances", "IX_StagesHistory_OptA02"));
+                updateActions.Add(new AddIndexAction(SystemTables.StagesHistory, "IX_StagesHistory_OptA02"));
             }
         }
 
