@@ -35,7 +35,15 @@ namespace SelroLia.DOCs.Database.Select.Fields
 			CheckArguments(database, builder);
 			// Produces e.g. "WHEN 'A' THEN 1". A null THEN value writes "WHEN 'A' THEN " with
 			// nothing after it.
-			builder.Append($@"WHEN {WhenValue} THEN {ResultValue}");
+			// A term (such as an EXISTS sub-query) is written as its SQL text, not its type name.
+			if (WhenValue is EscapedValue { SourceValue: TermBlockItem term })
+			{
+				builder.Append("WHEN ");
+				term.GetText(database, builder);
+				builder.Append($" THEN {ResultValue}");
+			}
+			else
+				builder.Append($@"WHEN {WhenValue} THEN {ResultValue}");
 			// When the escaped WHEN value wraps a OneOfTerm with a select sub-query, that
 			// sub-query's parameters are added to the owning query each time the text is built.
 			if (WhenValue is EscapedValue escapedValue)
