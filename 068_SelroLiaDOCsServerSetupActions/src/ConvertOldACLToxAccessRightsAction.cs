@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			var tblOurAccesses = SystemTables.xAccessRights;
 
-			if (!TableExistCache.Instance.CheckTableExists(session.Database, SystemTables.xACLList))
+			if (!TableExistCache.Instance.CheckTableExists(session.Database, "xACLList"))
 				return;
 			if (!TableExistCache.Instance.CheckTableExists(session.Database, tblOurAccesses))
 				return;
@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// Clears every migrated row but keeps AccessCommand 5 rows, which this action never
 			// inserts, so running it again does not duplicate rights.
 			var dataDelete = DeleteQueryBuilder.Create(tblOurAccesses, db).DeleteWithRowLock();
-			dataDelete.Where.AddTerm(Fields.xAccessRights.AccessCommand, "<>", 5);
+			dataDelete.Where.AddTerm(db.Naming.GetFieldName("AccessCommand"), "<>", 5);
 			dataDelete.ExecuteNonQuery();
 
 			#endregion
@@ -52,42 +52,42 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			// Copies each xACLList row. The first selected column is a subquery on AccessGroups,
 			// so AccessCommand receives the group's ObjectId, not a column of xACLList.
-			var insert = InsertSelectQueryBuilder.Create(db.Naming.GetTableName(tblOurAccesses), db.Naming.GetTableName(SystemTables.xACLList), db);
-			insert.AddInsertField(db.Naming.GetFieldName(Fields.xAccessRights.AccessCommand));
-			insert.AddInsertField(db.Naming.GetFieldName(Fields.xAccessRights.AccessGroupId));
-			insert.AddInsertField(db.Naming.GetFieldName(Fields.xAccessRights.Id));
-			insert.AddInsertField(db.Naming.GetFieldName(Fields.xAccessRights.ObjectId));
-			insert.AddInsertField(db.Naming.GetFieldName(Fields.xAccessRights.Allow));
-			insert.AddInsertField(db.Naming.GetFieldName(Fields.xAccessRights.ObjectType));
-			insert.AddInsertField(db.Naming.GetFieldName(Fields.xAccessRights.TimeStamp));
+			var insert = InsertSelectQueryBuilder.Create(db.Naming.GetTableName(tblOurAccesses), db.Naming.GetTableName("xACLList"), db);
+			insert.AddInsertField(db.Naming.GetFieldName("AccessCommand"));
+			insert.AddInsertField(db.Naming.GetFieldName(Fields.xAccessRights.AccessGroupID));
+			insert.AddInsertField(db.Naming.GetFieldName("Id"));
+			insert.AddInsertField(db.Naming.GetFieldName(Fields.xAccessRights.ObjectID));
+			insert.AddInsertField(db.Naming.GetFieldName("Allow"));
+			insert.AddInsertField(db.Naming.GetFieldName("ObjectType"));
+			insert.AddInsertField(db.Naming.GetFieldName("TimeStamp"));
 
 			var selectObject = SelectQueryBuilder.Create(SystemTables.AccessGroups, Database);
-			selectObject.AddField(db.Naming.GetFieldName(Fields.AccessGroups.ObjectId));
-			selectObject.Where.AddTerm(db.Naming.GetFieldName(Fields.AccessRights.AccessGroupId), "=", insert.Field(db.Naming.GetFieldName(Fields.ParameterGroups.PK)));
+			selectObject.AddField(db.Naming.GetFieldName("ObjectId"));
+			selectObject.Where.AddTerm(db.Naming.GetFieldName(Fields.AccessRights.AccessGroupID), "=", insert.Field(db.Naming.GetFieldName(Fields.ParameterGroups.PK)));
 
 			// Select columns must match the insert field order above one to one; reordering either
 			// list shifts values into wrong columns.
 			insert.Select.AddFieldQuery(selectObject, null);
-			insert.Select.AddField(db.Naming.GetFieldName(Fields.AccessRights.AccessGroupId));
-			insert.Select.AddField(db.Naming.GetFieldName(Fields.AccessRights.Id));
-			insert.Select.AddField(db.Naming.GetFieldName(Fields.AccessRights.ObjectId));
-			insert.Select.AddField(db.Naming.GetFieldName(Fields.AccessRights.Allow));
-			insert.Select.AddField(db.Naming.GetFieldName(Fields.AccessRights.ObjectType));
-			insert.Select.AddField(db.Naming.GetFieldName(Fields.AccessRights.TimeStamp));
+			insert.Select.AddField(db.Naming.GetFieldName(Fields.AccessRights.AccessGroupID));
+			insert.Select.AddField(db.Naming.GetFieldName("Id"));
+			insert.Select.AddField(db.Naming.GetFieldName(Fields.AccessRights.ObjectID));
+			insert.Select.AddField(db.Naming.GetFieldName("Allow"));
+			insert.Select.AddField(db.Naming.GetFieldName("ObjectType"));
+			insert.Select.AddField(db.Naming.GetFieldName("TimeStamp"));
 
 			insert.ExecuteNonQuery();
 
 			// Adds one command 7 row per parameter group that has a class, with the class id
 			// stored as the access group. Groups with ClassId 0 are skipped.
 			insert = InsertSelectQueryBuilder.Create(db.Naming.GetTableName(tblOurAccesses), db.Naming.GetTableName(SystemTables.ParameterGroups), db);
-			insert.AddInsertField(db.Naming.GetFieldName(Fields.xAccessRights.AccessCommand));
-			insert.AddInsertField(db.Naming.GetFieldName(Fields.xAccessRights.AccessGroupId));
-			insert.AddInsertField(db.Naming.GetFieldName(Fields.xAccessRights.ObjectId));
+			insert.AddInsertField(db.Naming.GetFieldName("AccessCommand"));
+			insert.AddInsertField(db.Naming.GetFieldName(Fields.xAccessRights.AccessGroupID));
+			insert.AddInsertField(db.Naming.GetFieldName(Fields.xAccessRights.ObjectID));
 
 			insert.Select.AddField("7");
-			insert.Select.AddField(db.Naming.GetFieldName(Fields.ParameterGroups.ClassId));
+			insert.Select.AddField(db.Naming.GetFieldName("ClassId"));
 			insert.Select.AddField(db.Naming.GetFieldName(Fields.ParameterGroups.PK));
-			insert.Select.Where.AddTerm(Fields.ParameterGroups.ClassId, "<>", 0);
+			insert.Select.Where.AddTerm(db.Naming.GetFieldName("ClassId"), "<>", 0);
 
 			insert.ExecuteNonQuery();
 

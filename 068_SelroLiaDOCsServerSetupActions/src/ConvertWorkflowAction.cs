@@ -60,7 +60,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var parametersGateway = new DatabaseObjects.Gateways.ParametersGateway(Database, DefaultSession);
 			var classesGateway = new DatabaseObjects.Gateways.ClassesGateway(Database, DefaultSession);
 			
-			var groups = parameterGroupsGateway.GetParameterGroupTree(new GuidKey(SystemParameterGroups.Workflow), DatabaseObjects.Gateways.LoadChildParameterGroupsMode.OnlyFirstLevelGroups, true, true);
+			var groups = parameterGroupsGateway.GetParameterGroupTree(new GuidKey(SystemParameterGroups.Workflow), DatabaseObjects.Gateways.LoadChildParameterGroupsMode.All, true, true);
 			// No workflow parameter group means there is nothing to migrate, so the step does
 			// nothing.
 			if (groups.Count == 0)
@@ -194,21 +194,21 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					.AddField("executor", LinkSystemFields.DeletedClientViewID)
 					.AddField("executor", LinkSystemFields.CreatedChangelistID)
 					.AddField("executor", LinkSystemFields.DeletedChangelistID)
-					.AddField("addedVer", ChangelistObjects.RevisionNumber)
-					.AddField("deletedVer", ChangelistObjects.RevisionNumber)
-					.WithTerm("executor", LinkSystemFields.ReferenceId, "=", linkID);
+					.AddField("addedVer", "RevisionNumber")
+					.AddField("deletedVer", "RevisionNumber")
+					.WithTerm("executor", "ReferenceId", "=", linkID);
 
 				// Left joins keep links that have no matching changelist row; their revision
 				// columns come back as DBNull and are read as 0.
-				var addedJoin = query2.AddJoin(SystemTables.Changelist, "addedVer", JoinType.LeftOuter);
-				addedJoin.On.AddTerm("addedVer", ChangelistObjects.ObjectId, "=", workflowReference.Key.Id);
-				addedJoin.On.AddTerm("addedVer", ChangelistObjects.ParameterId, "=", currentWorkflowID);
-				addedJoin.On.AddTerm("addedVer", ChangelistObjects.RevisionId, "=", "executor", LinkSystemFields.CreatedChangelistID);
+				var addedJoin = query2.AddJoin("Changelist", "addedVer", JoinType.LeftOuter);
+				addedJoin.On.AddTerm("addedVer", "ObjectId", "=", workflowReference.Key.Id);
+				addedJoin.On.AddTerm("addedVer", "ParameterId", "=", currentWorkflowID);
+				addedJoin.On.AddTerm("addedVer", "RevisionId", "=", "executor", LinkSystemFields.CreatedChangelistID);
 
-				var deletedJoin = query2.AddJoin(SystemTables.Changelist, "deletedVer", JoinType.LeftOuter);
-				deletedJoin.On.AddTerm("deletedVer", ChangelistObjects.ObjectId, "=", workflowReference.Key.Id);
-				deletedJoin.On.AddTerm("deletedVer", ChangelistObjects.ParameterId, "=", currentWorkflowID);
-				deletedJoin.On.AddTerm("deletedVer", ChangelistObjects.RevisionId, "=", "executor", LinkSystemFields.DeletedChangelistID);
+				var deletedJoin = query2.AddJoin("Changelist", "deletedVer", JoinType.LeftOuter);
+				deletedJoin.On.AddTerm("deletedVer", "ObjectId", "=", workflowReference.Key.Id);
+				deletedJoin.On.AddTerm("deletedVer", "ParameterId", "=", currentWorkflowID);
+				deletedJoin.On.AddTerm("deletedVer", "RevisionId", "=", "executor", LinkSystemFields.DeletedChangelistID);
 
 				var links = new List<ElementLink>();
 				using (var reader2 = query2.ExecuteReader())
@@ -270,7 +270,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					if (link.ExecutorId == 0)
 						continue;
 					InsertQueryBuilder.Create(executorObjectLink, Database)
-						.SetFieldValue(LinkSystemFields.ReferenceId, link.ExecutorId)
+						.SetFieldValue("ReferenceId", link.ExecutorId)
 						.SetFieldValue(LinkSystemFields.SlaveID, link.SlaveID)
 						.SetFieldValue(LinkSystemFields.AddedClientViewID, link.AddedClientViewId)
 						.SetFieldValue(LinkSystemFields.DeletedClientViewID, link.DeletedClientViewId)
@@ -294,7 +294,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				.SetFieldValue(SystemFields.CreatorUserId, version.AuthorId)
 				.SetFieldValue(SystemFields.CreationDate, query.Escape(DateTime.Now))
 				.SetFieldValue(SystemFields.EditorUserId, version.EditorId)
-				.SetFieldValue(SystemFields.EditDate, query.Escape(ValuesHelper.Correct(version.EditDate)));
+				.SetFieldValue(SystemFields.EditDate, query.Escape(version.EditDate.Correct()));
 
 			// The first version for a link generates the Id and looks it up by the link's Guid;
 			// later versions reuse that Id with their own version number, giving one versioned
@@ -330,7 +330,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			var query = SelectQueryBuilder.Create(SystemTables.Classes, Database)
 				.AddField(Classes.Guid)
-				.AddField(Classes.Id)
+				.AddField(Classes.PK)
 				.WithOneOfTerm(Classes.Guid, classNames);
 
 			using (var reader = query.ExecuteReader())

@@ -94,7 +94,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			ClassesGateway classesGateway = new ClassesGateway(Database, DefaultSession);
 
 			var oldReference = parameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, Keys.OldReference),
-				LoadChildParameterGroupsMode.Full, true, true);
+				LoadChildParameterGroupsMode.All, true, true);
 
 			// When the old reference does not exist, or is empty, there is nothing to convert and
 			// the action ends quietly.
@@ -104,7 +104,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			}
 
 			var newReference = parameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, Keys.NewReference),
-				LoadChildParameterGroupsMode.Recursively, true, true);
+				LoadChildParameterGroupsMode.All, true, true);
 
 			ParameterGroup oldMaster = oldReference.GetMasterGroup();
 			var oldBaseClasses = classesGateway.GetClassTree(Keys.OldBaseClass, oldMaster.Key.Id);
@@ -237,16 +237,16 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				// The old link's owner-side and search-side columns appear in swapped roles here.
 				// The process object is looked up through the old SearchReferenceId, and the old
 				// OwnerReferenceId is written to the new SearchReferenceId.
-				AddOldToNewIdJoin(copyQuery, LinkSystemFields.SearchReferenceId, oldMaster, newMaster);
+				AddOldToNewIdJoin(copyQuery, "SearchReferenceId", oldMaster, newMaster);
 
 				copyQuery
-					.SetFieldValue(LinkSystemFields.OwnerReferenceId, Field("new", SystemFields.Id))
-					.SetFieldValue(LinkSystemFields.SearchReferenceId, Field("source", LinkSystemFields.OwnerReferenceId))
-					.SetFieldValue(LinkSystemFields.OwnerObjectId, Field("source", LinkSystemFields.OwnerObjectId))
-					.SetFieldValue(LinkSystemFields.SearchObjectId, Field("source", LinkSystemFields.SearchObjectId))
-					.SetFieldValue(LinkSystemFields.Category, Field("source", LinkSystemFields.Category))
-					.SetFieldValue(LinkSystemFields.OwnerFields, Field("source", LinkSystemFields.OwnerFields))
-					.SetFieldValue(LinkSystemFields.Fields, Field("source", LinkSystemFields.Fields));
+					.SetFieldValue("OwnerReferenceId", Field("new", SystemFields.Id))
+					.SetFieldValue("SearchReferenceId", Field("source", "OwnerReferenceId"))
+					.SetFieldValue("OwnerObjectId", Field("source", "OwnerObjectId"))
+					.SetFieldValue("SearchObjectId", Field("source", "SearchObjectId"))
+					.SetFieldValue("Category", Field("source", "Category"))
+					.SetFieldValue("OwnerFields", Field("source", "OwnerFields"))
+					.SetFieldValue("Fields", Field("source", "Fields"));
 
 				copyQuery.ExecuteNonQuery();
 			}
@@ -263,21 +263,21 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				// id.
 				copyQuery = InsertSelectQueryBuilder.Create(Table(SystemTables.CrossLinks), Table(SystemTables.CrossLinks, "source"), Database);
 
-				AddOldToNewIdJoin(copyQuery, CrossLinks.ClassIdA, oldMaster, newMaster);
+				AddOldToNewIdJoin(copyQuery, "ClassIdA", oldMaster, newMaster);
 
 				copyQuery
-					.SetFieldValue(CrossLinks.IdA, newResourcesLink.Key.Id.ToString())
-					.SetFieldValue(CrossLinks.IdB, newMaster.Key.Id.ToString())
-					.SetFieldValue(CrossLinks.ClassIdA, Field("new", SystemFields.Id))
-					.SetFieldValue(CrossLinks.ClassIdB, Field("source", CrossLinks.ClassIdB))
-					.SetFieldValue(CrossLinks.Name, Field("source", CrossLinks.Name))
-					.SetFieldValue(CrossLinks.ShotName, Field("source", CrossLinks.ShotName))
-					.SetFieldValue(CrossLinks.Sequence, Field("source", CrossLinks.Sequence))
-					.SetFieldValue(CrossLinks.Integer, Field("source", CrossLinks.Integer))
-					.SetFieldValue(CrossLinks.LinkFilter, Field("source", CrossLinks.LinkFilter))
-					.SetFieldValue(CrossLinks.Description, Field("source", CrossLinks.Description))
-					.WithTerm("source", CrossLinks.IdA, OperationType.Equal, oldResourcesLink.Key.Id)
-					.WithTerm("source", CrossLinks.IdB, OperationType.Equal, oldMaster.Key.Id);
+					.SetFieldValue("IdA", newResourcesLink.Key.Id.ToString())
+					.SetFieldValue("IdB", newMaster.Key.Id.ToString())
+					.SetFieldValue("ClassIdA", Field("new", SystemFields.Id))
+					.SetFieldValue("ClassIdB", Field("source", "ClassIdB"))
+					.SetFieldValue("Name", Field("source", "Name"))
+					.SetFieldValue("ShotName", Field("source", "ShotName"))
+					.SetFieldValue("Sequence", Field("source", "Sequence"))
+					.SetFieldValue("Integer", Field("source", "Integer"))
+					.SetFieldValue("LinkFilter", Field("source", "LinkFilter"))
+					.SetFieldValue("Description", Field("source", "Description"))
+					.WithTerm("source", "IdA", OperationType.Equal, oldResourcesLink.Key.Id)
+					.WithTerm("source", "IdB", OperationType.Equal, oldMaster.Key.Id);
 
 				copyQuery.ExecuteNonQuery();
 			}
@@ -327,16 +327,16 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 					// The owner of each performer link is translated through the performer tables,
 					// old to new by Guid, and not through the master tables.
-					AddOldToNewIdJoin(copyQuery, LinkSystemFields.OwnerReferenceId, oldExecuters, newExecuters);
+					AddOldToNewIdJoin(copyQuery, "OwnerReferenceId", oldExecuters, newExecuters);
 
 					copyQuery
-						.SetFieldValue(LinkSystemFields.OwnerReferenceId, Field("new", SystemFields.Id))
-						.SetFieldValue(LinkSystemFields.SearchReferenceId, Field("source", LinkSystemFields.SearchReferenceId))
-						.SetFieldValue(LinkSystemFields.OwnerObjectId, Field("source", LinkSystemFields.OwnerObjectId))
-						.SetFieldValue(LinkSystemFields.SearchObjectId, Field("source", LinkSystemFields.SearchObjectId))
-						.SetFieldValue(LinkSystemFields.Category, Field("source", LinkSystemFields.Category))
-						.SetFieldValue(LinkSystemFields.OwnerFields, Field("source", LinkSystemFields.OwnerFields))
-						.SetFieldValue(LinkSystemFields.Fields, Field("source", LinkSystemFields.Fields));
+						.SetFieldValue("OwnerReferenceId", Field("new", SystemFields.Id))
+						.SetFieldValue("SearchReferenceId", Field("source", "SearchReferenceId"))
+						.SetFieldValue("OwnerObjectId", Field("source", "OwnerObjectId"))
+						.SetFieldValue("SearchObjectId", Field("source", "SearchObjectId"))
+						.SetFieldValue("Category", Field("source", "Category"))
+						.SetFieldValue("OwnerFields", Field("source", "OwnerFields"))
+						.SetFieldValue("Fields", Field("source", "Fields"));
 
 					copyQuery.ExecuteNonQuery();
 
@@ -346,8 +346,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					ParameterGroup usersReference = parameterGroupsGateway.GetParameterGroup(SystemParameterGroups.Users, true, true, true, true);
 
 					var rightsQuery = SelectQueryBuilder.Create(newExecuterLink, "link", Database)
-						.AddField("link", LinkSystemFields.SearchReferenceId)
-						.WithTerm("link", LinkSystemFields.OwnerReferenceId, OperationType.Equal, Table(newExecuters), SystemFields.Id);
+						.AddField("link", "SearchReferenceId")
+						.WithTerm("link", "OwnerReferenceId", OperationType.Equal, Table(newExecuters), SystemFields.Id);
 
 					UpdateQueryBuilder namesQuery = UpdateQueryBuilder.Create(newExecuters, Database);
 					namesQuery.FromTable = Table(usersReference, "u");
@@ -425,6 +425,25 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// Both sides of the join must be current rows (timestamp 1), so only live versions of
 			// an object are paired by Guid; older versions never create extra target rows.
 			copyQuery.Where.AddTerm("new" + suffix, SystemFields.Timestamp, OperationType.Equal, 1);
+		}
+
+		/// <summary>
+		/// The same joins for an id column of the old link tables, which is named by its old column name.
+		/// </summary>
+		private static void AddOldToNewIdJoin(
+			InsertSelectQueryBuilder copyQuery,
+			string oldIdField,
+			ParameterGroup oldReference,
+			ParameterGroup newReference)
+		{
+			copyQuery.Select.AddJoin(oldReference, "old")
+				.On.AddTerm("old", SystemFields.Id, OperationType.Equal, "source", oldIdField);
+
+			copyQuery.Select.AddJoin(newReference, "new")
+				.On.AddTerm("new", SystemFields.Guid, OperationType.Equal, "old", SystemFields.Guid);
+
+			copyQuery.Where.AddTerm("old", SystemFields.Timestamp, OperationType.Equal, 1);
+			copyQuery.Where.AddTerm("new", SystemFields.Timestamp, OperationType.Equal, 1);
 		}
 
 		public override bool Visible
