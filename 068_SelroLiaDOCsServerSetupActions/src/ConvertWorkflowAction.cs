@@ -270,7 +270,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					if (link.ExecutorId == 0)
 						continue;
 					InsertQueryBuilder.Create(executorObjectLink, Database)
-						.SetFieldValue("ReferenceId", link.ExecutorId)
+						.SetFieldValue(Field("ReferenceId"), link.ExecutorId)
 						.SetFieldValue(LinkSystemFields.SlaveID, link.SlaveID)
 						.SetFieldValue(LinkSystemFields.AddedClientViewID, link.AddedClientViewId)
 						.SetFieldValue(LinkSystemFields.DeletedClientViewID, link.DeletedClientViewId)

@@ -240,13 +240,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				AddOldToNewIdJoin(copyQuery, "SearchReferenceId", oldMaster, newMaster);
 
 				copyQuery
-					.SetFieldValue("OwnerReferenceId", Field("new", SystemFields.Id))
-					.SetFieldValue("SearchReferenceId", Field("source", "OwnerReferenceId"))
-					.SetFieldValue("OwnerObjectId", Field("source", "OwnerObjectId"))
-					.SetFieldValue("SearchObjectId", Field("source", "SearchObjectId"))
-					.SetFieldValue("Category", Field("source", "Category"))
-					.SetFieldValue("OwnerFields", Field("source", "OwnerFields"))
-					.SetFieldValue("Fields", Field("source", "Fields"));
+					.SetFieldValue(Field("OwnerReferenceId"), Field("new", SystemFields.Id))
+					.SetFieldValue(Field("SearchReferenceId"), Field("source", "OwnerReferenceId"))
+					.SetFieldValue(Field("OwnerObjectId"), Field("source", "OwnerObjectId"))
+					.SetFieldValue(Field("SearchObjectId"), Field("source", "SearchObjectId"))
+					.SetFieldValue(Field("Category"), Field("source", "Category"))
+					.SetFieldValue(Field("OwnerFields"), Field("source", "OwnerFields"))
+					.SetFieldValue(Field("Fields"), Field("source", "Fields"));
 
 				copyQuery.ExecuteNonQuery();
 			}
@@ -266,16 +266,16 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				AddOldToNewIdJoin(copyQuery, "ClassIdA", oldMaster, newMaster);
 
 				copyQuery
-					.SetFieldValue("IdA", newResourcesLink.Key.Id.ToString())
-					.SetFieldValue("IdB", newMaster.Key.Id.ToString())
-					.SetFieldValue("ClassIdA", Field("new", SystemFields.Id))
-					.SetFieldValue("ClassIdB", Field("source", "ClassIdB"))
-					.SetFieldValue("Name", Field("source", "Name"))
-					.SetFieldValue("ShotName", Field("source", "ShotName"))
-					.SetFieldValue("Sequence", Field("source", "Sequence"))
-					.SetFieldValue("Integer", Field("source", "Integer"))
-					.SetFieldValue("LinkFilter", Field("source", "LinkFilter"))
-					.SetFieldValue("Description", Field("source", "Description"))
+					.SetFieldValue(Field("IdA"), newResourcesLink.Key.Id.ToString())
+					.SetFieldValue(Field("IdB"), newMaster.Key.Id.ToString())
+					.SetFieldValue(Field("ClassIdA"), Field("new", SystemFields.Id))
+					.SetFieldValue(Field("ClassIdB"), Field("source", "ClassIdB"))
+					.SetFieldValue(Field("Name"), Field("source", "Name"))
+					.SetFieldValue(Field("ShotName"), Field("source", "ShotName"))
+					.SetFieldValue(Field("Sequence"), Field("source", "Sequence"))
+					.SetFieldValue(Field("Integer"), Field("source", "Integer"))
+					.SetFieldValue(Field("LinkFilter"), Field("source", "LinkFilter"))
+					.SetFieldValue(Field("Description"), Field("source", "Description"))
 					.WithTerm("source", "IdA", OperationType.Equal, oldResourcesLink.Key.Id)
 					.WithTerm("source", "IdB", OperationType.Equal, oldMaster.Key.Id);
 
@@ -330,13 +330,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					AddOldToNewIdJoin(copyQuery, "OwnerReferenceId", oldExecuters, newExecuters);
 
 					copyQuery
-						.SetFieldValue("OwnerReferenceId", Field("new", SystemFields.Id))
-						.SetFieldValue("SearchReferenceId", Field("source", "SearchReferenceId"))
-						.SetFieldValue("OwnerObjectId", Field("source", "OwnerObjectId"))
-						.SetFieldValue("SearchObjectId", Field("source", "SearchObjectId"))
-						.SetFieldValue("Category", Field("source", "Category"))
-						.SetFieldValue("OwnerFields", Field("source", "OwnerFields"))
-						.SetFieldValue("Fields", Field("source", "Fields"));
+						.SetFieldValue(Field("OwnerReferenceId"), Field("new", SystemFields.Id))
+						.SetFieldValue(Field("SearchReferenceId"), Field("source", "SearchReferenceId"))
+						.SetFieldValue(Field("OwnerObjectId"), Field("source", "OwnerObjectId"))
+						.SetFieldValue(Field("SearchObjectId"), Field("source", "SearchObjectId"))
+						.SetFieldValue(Field("Category"), Field("source", "Category"))
+						.SetFieldValue(Field("OwnerFields"), Field("source", "OwnerFields"))
+						.SetFieldValue(Field("Fields"), Field("source", "Fields"));
 
 					copyQuery.ExecuteNonQuery();
 
