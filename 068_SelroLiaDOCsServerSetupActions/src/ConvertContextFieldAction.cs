@@ -31,10 +31,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			// Finds tables that have a context column whose type is not yet the new one, so tables
 			// already converted are skipped when the step runs again.
-			var selectTablesWithContextField = SelectQueryBuilder.Create(SystemTables.InformationSchemaColumns, Database)
+			var selectTablesWithContextField = SelectQueryBuilder.Create("[INFORMATION_SCHEMA].[COLUMNS]", Database)
 				.AddField(ParameterGroups.TableName)
-				.WithTerm(ParameterGroups.ColumnName, "=", 5)
-				.WithTerm(ParameterGroups.DataType, "<>", 5);
+				.WithTerm("COLUMN_NAME", "=", 5)
+				.WithTerm("DATA_TYPE", "<>", 5);
 			// Keeps only names that resolve to user tables in dbo, because the column list also
 			// includes views and other schemas.
 			selectTablesWithContextField.Where.Add(new Term(String.Format("OBJECT_ID(N'[dbo].' + [{0}], N'U')", ParameterGroups.TableName), "IS NOT", Database.ValuesManager.NullValueString));
@@ -75,12 +75,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				CreateContextField(tableName);
 
 				var selectLinks = SelectQueryBuilder.Create(tableName, Database)
-					.AddField(LinkSystemFields.Link1)
-					.AddField(LinkSystemFields.Link2)
-					.AddField(LinkSystemFields.Link3)
-					.AddField(LinkSystemFields.Link4)
-					.AddField(LinkSystemFields.Link5)
-					.AddField(LinkSystemFields.Link6)
+					.AddField("Link1")
+					.AddField("Link2")
+					.AddField("Link3")
+					.AddField("Link4")
+					.AddField("Link5")
+					.AddField("Link6")
 					.AddField("OldContext")
 					.WithTerm("OldContext", "<>", "N''");
 
@@ -92,12 +92,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					while (reader.Read())
 					{
 						var updateNewContext = UpdateQueryBuilder.Create(tableName, Database)
-							.WithTerm(LinkSystemFields.Link1, "=", reader.GetInt32(0))
-							.WithTerm(LinkSystemFields.Link2, "=", reader.GetInt32(1))
-							.WithTerm(LinkSystemFields.Link3, "=", reader.GetInt32(2))
-							.WithTerm(LinkSystemFields.Link4, "=", reader.GetInt32(3))
-							.WithTerm(LinkSystemFields.Link5, "=", reader.GetInt32(4))
-							.WithTerm(LinkSystemFields.Link6, "=", reader.GetInt32(5));
+							.WithTerm("Link1", "=", reader.GetInt32(0))
+							.WithTerm("Link2", "=", reader.GetInt32(1))
+							.WithTerm("Link3", "=", reader.GetInt32(2))
+							.WithTerm("Link4", "=", reader.GetInt32(3))
+							.WithTerm("Link5", "=", reader.GetInt32(4))
+							.WithTerm("Link6", "=", reader.GetInt32(5));
 						string oldContextVal = reader.GetString(6);
 						byte[] oldContextBytes;
 						// The stream starts at the string length only as a capacity hint, and it
@@ -131,7 +131,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 		private void CreateContextField(string tableName)
 		{
-			var alterFieldQuery = new AlterFieldQueryBuilder(tableName, LinkSystemFields.Context.EnumToString(), ParameterTypeId.Context, Database)
+			var alterFieldQuery = new AlterFieldQueryBuilder(tableName, LinkSystemFields.Context.EnumToString(), ParameterTypeId.VarBinary, Database)
 			{
 				Add = true,
 				Nullable = true

@@ -46,20 +46,20 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// the AddField order, so the two must change together.
 			var query = SelectQueryBuilder.Create(SystemTables.Classes, nomenclatureClass, database).Distinct()
 				.AddField(nomenclatureLinkClass, ParameterGroups.PK)
-				.AddField(nomenclatureLinkClass, ParameterGroups.ObjectGuid)
-				.AddField(nomenclatureLinkClass, ParameterGroups.Name)
+				.AddField(nomenclatureLinkClass, ParameterGroups.Guid)
+				.AddField(nomenclatureLinkClass, "Name")
 				.AddField(nomenclatureLinkClass, ParameterGroups.Caption)
-				.AddField(nomenclatureClass, Classes.Id)
-				.AddField(nomenclatureClass, Classes.ObjectGuid)
+				.AddField(nomenclatureClass, Classes.PK)
+				.AddField(nomenclatureClass, Classes.Guid)
 				.AddField(nomenclatureClass, linkedClassIdField)
-				.AddField(linkedFieldClass, Classes.ObjectGuid)
+				.AddField(linkedFieldClass, Classes.Guid)
 				.AddField(nomenclatureClass, Classes.Attributes)
 				.AddField(nomenclatureClass, linkedInheritedClassesField);
 			query.AddJoin(SystemTables.Classes, linkedFieldClass, JoinType.Inner, false).On
-				.AddTerm(linkedFieldClass, Classes.Id, OperationType.Equal, nomenclatureClass, linkedClassIdField);
+				.AddTerm(linkedFieldClass, Classes.PK, OperationType.Equal, nomenclatureClass, linkedClassIdField);
 			query.AddJoin(SystemTables.ParameterGroups, nomenclatureLinkClass, JoinType.Inner, false).On
-				.AddTerm(nomenclatureLinkClass, ParameterGroups.PK, OperationType.Equal, linkedFieldClass, Classes.ParameterGroupId);
-			query.WithTerm(nomenclatureClass, Classes.ParameterGroupId, OperationType.Equal, nomenclatureGroup.Key.Id);
+				.AddTerm(nomenclatureLinkClass, ParameterGroups.PK, OperationType.Equal, linkedFieldClass, Classes.GroupID);
+			query.WithTerm(nomenclatureClass, Classes.GroupID, OperationType.Equal, nomenclatureGroup.Key.Id);
 
 			var links = new List<LinkedTypeSettings>();
 			using (var reader = query.ExecuteReader())
@@ -101,9 +101,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				ParameterGroup parameterGroup = new ParameterGroup
 				{
-					GroupType = ParameterGroupType.BusinessObject,
+					GroupType = ParameterGroupType.Link,
 					LinkType = LinkType.ManyToMany,
-					LinkVisibility = LinkVisibility.Both,
+					LinkVisibility = LinkVisibility.Anywhere,
 					MasterGroupId = nomenclatureGroup.Key.Id,
 					SlaveGroupId = linkedReferenceId,
 					ActivityStatus = GroupActivityStatus.Normal,
@@ -130,7 +130,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				
 				parameterGroup.Caption = Texts.LinkedObject + " (" + linksData.LinkedReferenceCaption + ")<->" + Texts.NomenclatureObject;
 
-				_parameterGroupsGateway.SaveParameterGroup(parameterGroup, layout: true);
+				_parameterGroupsGateway.SaveParameterGroup(parameterGroup);
 
 				var batch = new Batch(database);
 				var addedClassesIds = new HashSet<Guid>();
@@ -145,13 +145,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					if (!addedClassesIds.Contains(creatingLink.NomenclatureClassGuid))
 					{
 						var insert = InsertQueryBuilder.Create(SystemTables.ClassGroups, database);
-						insert.SetFieldValue(ClassGroups.ClassId, creatingLink.NomenclatureClassId);
-						insert.SetFieldValue(ClassGroups.ParameterGroupObjectGuid, insert.Escape(parameterGroup.Key.Guid));
+						insert.SetFieldValue(ClassGroups.ClassID, creatingLink.NomenclatureClassId);
+						insert.SetFieldValue(ClassGroups.GroupGuid, insert.Escape(parameterGroup.Key.Guid));
 
 						var select = SelectQueryBuilder.Create(SystemTables.ClassGroups, database);
-						select.AddField(ClassGroups.ClassId)
-							.WithTerm(ClassGroups.ClassId, OperationType.Equal, creatingLink.NomenclatureClassId)
-							.WithTerm(ClassGroups.ParameterGroupObjectGuid, OperationType.Equal, select.Escape(parameterGroup.Key.Guid));
+						select.AddField(ClassGroups.ClassID)
+							.WithTerm(ClassGroups.ClassID, OperationType.Equal, creatingLink.NomenclatureClassId)
+							.WithTerm(ClassGroups.GroupGuid, OperationType.Equal, select.Escape(parameterGroup.Key.Guid));
 
 						// The insert runs only if the select finds no matching row, so running the
 						// action again adds no duplicate class-to-link rows.
@@ -181,13 +181,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					if (!addedClassesIds.Contains(linkedTypeSetting.NomenclatureClassGuid))
 					{
 						var insert = InsertQueryBuilder.Create(SystemTables.ClassGroups, database);
-						insert.SetFieldValue(ClassGroups.ClassId, linkedTypeSetting.LinkedClassId);
-						insert.SetFieldValue(ClassGroups.ParameterGroupObjectGuid, insert.Escape(parameterGroup.Key.Guid));
+						insert.SetFieldValue(ClassGroups.ClassID, linkedTypeSetting.LinkedClassId);
+						insert.SetFieldValue(ClassGroups.GroupGuid, insert.Escape(parameterGroup.Key.Guid));
 
 						var select = SelectQueryBuilder.Create(SystemTables.ClassGroups, database);
-						select.AddField(ClassGroups.ClassId)
-							.WithTerm(ClassGroups.ClassId, OperationType.Equal, linkedTypeSetting.LinkedClassId)
-							.WithTerm(ClassGroups.ParameterGroupObjectGuid, OperationType.Equal, select.Escape(parameterGroup.Key.Guid));
+						select.AddField(ClassGroups.ClassID)
+							.WithTerm(ClassGroups.ClassID, OperationType.Equal, linkedTypeSetting.LinkedClassId)
+							.WithTerm(ClassGroups.GroupGuid, OperationType.Equal, select.Escape(parameterGroup.Key.Guid));
 						insert.CheckNotExistsSelect = select;
 					}
 				}
@@ -270,9 +270,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			}
 
 			var parametersQuery = SelectQueryBuilder.Create(SystemTables.Parameters, database)
-				.AddField(Parameters.Id)
-				.AddField(Parameters.ObjectGuid)
-				.WithOneOfTerm(Parameters.Id, guidDictionary.Keys);
+				.AddField(Parameters.PK)
+				.AddField(Parameters.Guid)
+				.WithOneOfTerm(Parameters.PK, guidDictionary.Keys);
 
 			using (var reader = parametersQuery.ExecuteReader())
 			{

@@ -30,10 +30,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // The deleted-changelist column is dropped and then re-added as a nullable integer, so
             // existing values in that column are not kept.
             var dropQueryBuilder = new DropFieldQueryBuilder(Database.Naming.GetTableName(SystemTables.CrossLinks),
-                Database.Naming.GetFieldName(Fields.CrossLinks.DeletedChangelist), Database);
+                Database.Naming.GetFieldName("DeletedChangelist"), Database);
             dropQueryBuilder.ExecuteNonQuery(false);
 
-            var alterQueryBuilder = new AlterFieldQueryBuilder(SystemTables.CrossLinks, Fields.CrossLinks.DeletedChangelist,
+            var alterQueryBuilder = new AlterFieldQueryBuilder(SystemTables.CrossLinks.EnumToString(), "DeletedChangelist",
                 Data.ParameterTypeId.Int, Database)
             {
                 Nullable = true
@@ -43,18 +43,18 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             // The composite key order follows the argument order: link type, parent, child,
             // created and deleted changelists, set number, set id, child computer.
-            query = GetAddPrimaryKeyQuery(SystemTables.CrossLinks.ToString(), Fields.CrossLinks.LinkType, Fields.CrossLinks.ParentId,
-                Fields.CrossLinks.ChildId, Fields.CrossLinks.CreatededChangelist, Fields.CrossLinks.DeletedChangelist,
-                Fields.CrossLinks.SetNum, Fields.CrossLinks.SetId, Fields.CrossLinks.ChildComputerId);
+            query = GetAddPrimaryKeyQuery(SystemTables.CrossLinks.ToString(), "LinkType", "ParentId",
+                "ChildId", "CreatededChangelist", "DeletedChangelist",
+                "SetNum", "SetId", "ChildComputerId");
 
             Database.ExecuteNonQuery(query);
 
-            // Only information groups are read, except the Link and CrossLink groups themselves,
-            // since the cross-link table was handled above.
+            // Only link groups are read, except the cross-link table's own group, since that table
+            // was handled above.
             var selectQueryBuilder = SelectQueryBuilder.Create(SystemTables.ParameterGroups, Database)
                 .AddField(Fields.ParameterGroups.TableName);
-            selectQueryBuilder.Where.AddTerm(Fields.ParameterGroups.Type, "=", (int)Data.ParameterGroupType.Information);
-            selectQueryBuilder.Where.AddOneOfTerm(Fields.ParameterGroups.PK, new[] { Data.ParameterGroupId.Link, Data.ParameterGroupId.CrossLink }).Not = true;
+            selectQueryBuilder.Where.AddTerm(Fields.ParameterGroups.Type, "=", (int)Data.ParameterGroupType.Link);
+            selectQueryBuilder.Where.AddOneOfTerm(Fields.ParameterGroups.TableName, new[] { SystemTables.CrossLinks.ToString() }).Not = true;
 
             // Names are read into a list before any ALTER runs so the reader is closed before DDL
             // is sent on the same database.
@@ -81,8 +81,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     Database.Naming.GetFieldName("DeletedChangelist"), Database.Naming.GetFieldName(LinkSystemFields.DeletedChangelistID), Database);
                 renameQueryBuilder.ExecuteNonQuery(false);
 
-                query = GetAddPrimaryKeyQuery(tableName, LinkSystemFields.Id, LinkSystemFields.GroupId, LinkSystemFields.UserId, 
-                    LinkSystemFields.Salt, LinkSystemFields.CreatedChangelistID, LinkSystemFields.DeletedChangelistID);
+                query = GetAddPrimaryKeyQuery(tableName, "Id", "GroupId", "UserId", 
+                    "Salt", LinkSystemFields.CreatedChangelistID, LinkSystemFields.DeletedChangelistID);
                 Database.ExecuteNonQuery(query);
             }
         }
@@ -91,9 +91,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         /// The constraint is named "PK_" plus the unmapped table name, for example "PK_CrossLinks",
         /// and then passed through the naming rules.
         /// </summary>
-        private string GetAddPrimaryKeyQuery(string tableName, params Enum[] fields)
+        private string GetAddPrimaryKeyQuery(string tableName, params object[] fields)
         {
-            var fieldsString = String.Join(", ", fields.Select(f => Database.Naming.GetFieldName(f.EnumToString())));
+            var fieldsString = String.Join(", ", fields.Select(f => Database.Naming.GetFieldName(f is Enum e ? e.EnumToString() : (string)f)));
             return String.Format("ALTER TABLE {0} ADD CONSTRAINT {1} PRIMARY KEY ({2})", Database.Naming.GetTableName(tableName),
                 Database.Naming.GetConstraintName("PK_" + tableName), fieldsString);
         }

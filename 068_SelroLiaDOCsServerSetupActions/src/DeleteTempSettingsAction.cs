@@ -29,24 +29,24 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// Groups only shared rows (UserId 0) that belong to a group (GroupId above 0), and
 			// returns only the key combinations that occur more than once.
 			var query = SelectQueryBuilder.Create(SystemTables.Settings, Database)
-				.AddField(Settings.GroupId)
-				.AddField(Settings.GroupIndex)
-				.AddField(Settings.ModeTypeId)
-				.AddField(Settings.ObjectId)
-				.AddField(Settings.ReportTypeId)
-				.AddField(Settings.ObjectTypeID)
-				.AddField(Settings.Type)
-				.AddField(SysFunc.Count(Field<Settings>(Settings.Id)))
-				.WithTerm(Settings.GroupId, ">", 0)
-				.WithTerm(Settings.UserId, "=", 0)
-				.AddGroup(Settings.GroupId)
-				.AddGroup(Settings.GroupIndex)
-				.AddGroup(Settings.ModeTypeId)
-				.AddGroup(Settings.ObjectId)
-				.AddGroup(Settings.ReportTypeId)
-				.AddGroup(Settings.ObjectTypeID)
-				.AddGroup(Settings.Type);
-			query.Having.AddTerm(SysFunc.Count(Field<Settings>(Settings.Id)), ">", 1);
+				.AddField(Settings.GroupID)
+				.AddField("GroupIndex")
+				.AddField("ModeTypeId")
+				.AddField(Settings.ObjectID)
+				.AddField("ReportTypeId")
+				.AddField("ObjectTypeID")
+				.AddField("Type")
+				.AddField(SysFunc.Count(Field("Id")))
+				.WithTerm(Settings.GroupID, ">", 0)
+				.WithTerm(Settings.UserID, "=", 0)
+				.AddGroup(Settings.GroupID)
+				.AddGroup("GroupIndex")
+				.AddGroup("ModeTypeId")
+				.AddGroup(Settings.ObjectID)
+				.AddGroup("ReportTypeId")
+				.AddGroup("ObjectTypeID")
+				.AddGroup("Type");
+			query.Having.AddTerm(SysFunc.Count(Field("Id")), ">", 1);
 
 			var batch = new Batch(Database);
 
@@ -56,21 +56,21 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					// The reader's columns follow the order of the AddField calls above, so
 					// ordinal 7 is the row count.
 					var select = SelectQueryBuilder.Create(SystemTables.Settings, Database)
-						.AddField(Settings.Id)
-						.WithTerm(Settings.GroupId, "=", reader.GetInt32(0))
-						.WithTerm(Settings.GroupIndex, "=", reader.GetInt32(1))
-						.WithTerm(Settings.ModeTypeId, "=", reader.GetInt32(2))
-						.WithTerm(Settings.ObjectId, "=", reader.GetInt32(3))
-						.WithTerm(Settings.ReportTypeId, "=", reader.GetInt32(4))
-						.WithTerm(Settings.ObjectTypeID, "=", reader.GetInt32(5))
-						.WithTerm(Settings.Type, "=", Database.Escape(reader.GetGuid(6)))
-						.AddOrder(Settings.Id, SortOrder.Ascending, null);
+						.AddField("Id")
+						.WithTerm(Settings.GroupID, "=", reader.GetInt32(0))
+						.WithTerm("GroupIndex", "=", reader.GetInt32(1))
+						.WithTerm("ModeTypeId", "=", reader.GetInt32(2))
+						.WithTerm(Settings.ObjectID, "=", reader.GetInt32(3))
+						.WithTerm("ReportTypeId", "=", reader.GetInt32(4))
+						.WithTerm("ObjectTypeID", "=", reader.GetInt32(5))
+						.WithTerm("Type", "=", Database.Escape(reader.GetGuid(6)))
+						.AddOrder("Id", SortOrder.Ascending, null);
 					// With ascending Id order, Top of count minus one picks every row but the
 					// newest. For example, a count of 3 deletes the two lowest Ids and keeps one.
 					select.Top = reader.GetInt32(7) - 1;
 
 					var delete = DeleteQueryBuilder.Create(SystemTables.Settings, Database);
-					delete.Where.AddOneOfTerm(Settings.Id, select);
+					delete.Where.AddOneOfTerm("Id", select);
 
 					batch.AddQuery(delete);
 				}

@@ -146,6 +146,7 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string ConvertNomenclatureApplicabilityAction => ResourceManager.GetString("ConvertNomenclatureApplicabilityAction", Culture);
         public static string ConvertNomenclatureLinkAction => ResourceManager.GetString("ConvertNomenclatureLinkAction", Culture);
         public static string ConvertNomenclatureLinkConfigurationFieldsAction => ResourceManager.GetString("ConvertNomenclatureLinkConfigurationFieldsAction", Culture);
+        public static string ConvertNomenclatureLinkedTypeSettingsAction => ResourceManager.GetString("ConvertNomenclatureLinkedTypeSettingsAction", Culture);
         public static string ConvertNomenclatureStructureTypesAction => ResourceManager.GetString("ConvertNomenclatureStructureTypesAction", Culture);
         public static string ConvertOldACLToxAccessRightsAction => ResourceManager.GetString("ConvertOldACLToxAccessRightsAction", Culture);
         public static string ConvertProductsClassifierObjects => ResourceManager.GetString("ConvertProductsClassifierObjects", Culture);
