@@ -64,13 +64,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 						.WithTerm("ReportTypeId", "=", reader.GetInt32(4))
 						.WithTerm("ObjectTypeID", "=", reader.GetInt32(5))
 						.WithTerm("Type", "=", Database.Escape(reader.GetGuid(6)))
-						.AddOrder("Id", SortOrder.Ascending, null);
+						.AddOrder(Field("Id"), SortOrder.Ascending);
 					// With ascending Id order, Top of count minus one picks every row but the
 					// newest. For example, a count of 3 deletes the two lowest Ids and keeps one.
 					select.Top = reader.GetInt32(7) - 1;
 
 					var delete = DeleteQueryBuilder.Create(SystemTables.Settings, Database);
-					delete.Where.AddOneOfTerm("Id", select);
+					delete.Where.AddOneOfTerm(delete.Field("Id"), select);
 
 					batch.AddQuery(delete);
 				}
