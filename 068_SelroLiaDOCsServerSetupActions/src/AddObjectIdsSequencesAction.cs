@@ -24,7 +24,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			{
 				ParameterGroupType.Reference,
 				ParameterGroupType.HierarchyTable,
-				ParameterGroupType.Stored,
+				ParameterGroupType.Reference,
 				ParameterGroupType.Reference
 			};
 

@@ -16,15 +16,20 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 	/// </summary>
 	internal class CleanUpEventHandlersInheritance : SetupAction
 	{
+		// Columns of the older EventHandlersInheritance table this step converts.
+		private const string _fieldId = "Id";
+		private const string _fieldHandlerInheritance = "HandlerInheritance";
+		private const string _fieldHandlerId = "HandlerId";
+
 		protected override void Run(DatabaseSession session)
 		{
 			using (new DatabaseSession(Database))
 			{
 				string idFieldName = Database
 					.SystemFunctions
-					.Abs(Fields.EventHandlersInheritance.HandlerInheritance);
+					.Abs(Field(_fieldHandlerInheritance));
 
-				string inheritanceFieldName = Field(Fields.EventHandlersInheritance.HandlerInheritance);
+				string inheritanceFieldName = Field(_fieldHandlerInheritance);
 
 				// One more than the value read from the absolute-value field, so every shifted
 				// value lands at or beyond this bound. Example: a read of 7 gives 8, and 3 becomes
@@ -38,9 +43,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				InsertSelectQueryBuilder query = InsertSelectQueryBuilder.Create(
 						SystemTables.EventHandlersInheritance, Database)
-					.AddInsertField(Field(Fields.EventHandlersInheritance.Id))
+					.AddInsertField(Field(_fieldId))
 					.AddInsertField(inheritanceFieldName)
-					.AddInsertField(Field(Fields.EventHandlersInheritance.HandlerId));
+					.AddInsertField(Field(_fieldHandlerId));
 
 				SelectQueryBuilder selectQuery = query.Select;
 
@@ -48,9 +53,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				// rows within this copy.
 				selectQuery
 					.Distinct(true)
-					.AddField(Fields.EventHandlersInheritance.Id)
+					.AddField(_fieldId)
 					.AddCaseField(BuildCaseField(selectQuery, currentMaxEventId, true))
-					.AddField(Fields.EventHandlersInheritance.HandlerId);
+					.AddField(_fieldHandlerId);
 
 				// Runs before the delete, because the delete keys on the shifted range to tell
 				// copies from originals.
@@ -95,7 +100,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				sign2 = '+';
 			}
 
-			string fieldName = query.Field(Fields.EventHandlersInheritance.HandlerInheritance);
+			string fieldName = query.Field(_fieldHandlerInheritance);
 			return CaseFieldBuilder.BuildTemplate(query)
 				.WhenField(fieldName, OperationType.GreaterThan.GetOperation(), 0)
 				.Then($"{fieldName}{sign1}{maxAbsEventId}")

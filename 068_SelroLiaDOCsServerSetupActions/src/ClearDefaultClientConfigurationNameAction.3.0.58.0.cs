@@ -14,16 +14,22 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 {
 	internal class ClearDefaultClientConfigurationNameAction : SetupAction
 	{
+		// The table and columns of the older version this step converts.
+		private const string _tableClientConfigurationsForAutomaticUpdate = "ClientConfigurationsForAutomaticUpdate";
+		private const string _fieldClientConfigurationName = "ClientConfigurationName";
+		private const string _fieldClientConfigurationId = "ClientConfigurationId";
+
 		#region Methods
 
 		protected override void Run(DatabaseSession session)
 		{
 			DatabaseGateway database = session.Database;
-			UpdateQueryBuilder
-				.Create(SystemTables.ClientConfigurationsForAutomaticUpdate, database)
-				.SetQueryName("ClearDefaultClientConfigurationName")
-				.WithSetFieldValue(Fields.ClientConfigurations.ClientConfigurationName, database.Escape(string.Empty))
-				.WithTerm(Fields.ClientConfigurations.ClientConfigurationId, "=", database.Escape(Guid.Empty))
+			UpdateQueryBuilder query = UpdateQueryBuilder
+				.Create(_tableClientConfigurationsForAutomaticUpdate, database)
+				.SetQueryName("ClearDefaultClientConfigurationName");
+			query.SetFieldValue(_fieldClientConfigurationName, database.Escape(string.Empty));
+			query
+				.WithTerm(database.Naming.GetFieldName(_fieldClientConfigurationId), "=", database.Escape(Guid.Empty))
 				.ExecuteNonQuery();
 		}
 

@@ -27,6 +27,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
     {
         #region Приватные поля
 
+        // Columns of the older Settings table this step converts.
+        private const string _fieldKey = "Key";
+        private const string _fieldParentBinaryKey = "ParentBinaryKey";
+        private const string _fieldValue = "Value";
+
         /// <summary>
         /// Type names matched by substring inside the old Type attribute; the value written back is
         /// the bare name.
@@ -94,9 +99,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 UpdateQueryBuilder updateQueryBuilder = UpdateQueryBuilder.Create(SystemTables.Settings, Database);
 
                 // The parent binary key is reset to 0 on every converted row.
-                updateQueryBuilder.SetFieldValue(Fields.Settings.ParentBinaryKey, 0);
-                updateQueryBuilder.SetFieldValue(Fields.Settings.Value, updateQueryBuilder.Escape(item.Value));
-                updateQueryBuilder.Where.AddTerm(Fields.Settings.Key, "=", updateQueryBuilder.Escape(item.Key));
+                updateQueryBuilder.SetFieldValue(_fieldParentBinaryKey, 0);
+                updateQueryBuilder.SetFieldValue(_fieldValue, updateQueryBuilder.Escape(item.Value));
+                updateQueryBuilder.Where.AddTerm(Database.Naming.GetFieldName(_fieldKey), "=", updateQueryBuilder.Escape(item.Key));
 
                 updateQueryBuilder.ExecuteNonQuery();
             }
@@ -112,7 +117,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             selectQueryBuilder.AddAllFields();
             // Only the row with this one fixed key is converted.
-            selectQueryBuilder.Where.AddTerm(Fields.Settings.Key, "=", Database.Escape(new BinaryKey("{77B669EE-59DA-45A6-AB1C-DB67F78D8B7B}")));
+            selectQueryBuilder.Where.AddTerm(Database.Naming.GetFieldName(_fieldKey), "=", Database.Escape(new global::System.Guid("{77B669EE-59DA-45A6-AB1C-DB67F78D8B7B}")));
 
             return selectQueryBuilder;
         }
@@ -195,7 +200,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     // conversion stops with this exception.
                     if (oldTypeParser == null)
                     {
-                        throw new System.InvalidOperationException("It is impossible to create parser for XML settings");
+                        throw new global::System.InvalidOperationException("It is impossible to create parser for XML settings");
                     }
 
                     oldTypeParser.Parse(value).FillElement(newChild, newXmlDocument);

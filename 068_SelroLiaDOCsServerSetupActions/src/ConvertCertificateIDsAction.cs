@@ -1,5 +1,6 @@
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
+    using SelroLia.DOCs.Common.Extensions;
     using SelroLia.DOCs.Database;
     using SelroLia.DOCs.Database.Caches;
     using SelroLia.DOCs.Database.ChangingData;
@@ -21,12 +22,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             if (!TableColumnsExistCache.Instance.CheckColumnExists(session.Database, "Certificates", "CertificateID", true))
                 return;
 
-            if (!TableColumnsExistCache.Instance.CheckColumnExists(session.Database, SystemTables.Parameters, Fields.Parameters.ObjectTypeId, true))
+            if (!TableColumnsExistCache.Instance.CheckColumnExists(session.Database, SystemTables.Parameters.EnumToString(), "ObjectTypeId", true))
                 return;
 
             UpdateQueryBuilder queryBuilder = UpdateQueryBuilder.Create(SystemTables.Parameters, session.Database);
 
-            queryBuilder.SetFieldValue(session.Database.Naming.GetFieldName(Fields.Parameters.ObjectTypeId), session.Database.Naming.GetFieldName(Fields.Certificates.CertificateTypeId));
+            queryBuilder.SetFieldValue(session.Database.Naming.GetFieldName("ObjectTypeId"), session.Database.Naming.GetFieldName("CertificateTypeId"));
 
             queryBuilder.FromTable = session.Database.Naming.GetTableName(SystemTables.Parameters);
 
@@ -36,7 +37,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 .On.AddTerm(
                     session.Database.Naming.GetFieldName("CertificateID"),
                     "=",
-                    (object)session.Database.Naming.GetFieldName(Fields.Certificates.CertificateId));
+                    (object)session.Database.Naming.GetFieldName("CertificateId"));
 
             // Parameters whose CertificateID is 0 are not touched.
             queryBuilder.Where.AddTerm(

@@ -40,9 +40,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             {
                 UpdateQueryBuilder
                     .Create(SystemTables.Classes, session.Database)
-                    .SetFieldValue(Classes.IdBl, group.Key)
-                    .WithTerm(Classes.Id, "=", group.Value)
-                    .WithTerm(Classes.IdBl, "=", 0)
+                    .SetFieldValue(Classes.UniqueIndexID, group.Key)
+                    .WithTerm(Classes.PK, "=", group.Value)
+                    .WithTerm(Classes.UniqueIndexID, "=", 0)
                     .ExecuteNonQuery();
             }
 

@@ -37,6 +37,7 @@ using SelroLia.DOCs.RuntimeEnvironment;
 using SelroLia.DOCs.Server.Common;
 using SelroLia.DOCs.ServerResources;
 using Strings = SelroLia.DOCs.ServerResources.Strings;
+using AccessRightsMode = SelroLia.DOCs.DatabaseObjects.AccessRightsMode;
 
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
@@ -108,8 +109,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             List<ReferenceDataObject.States> states = new List<ReferenceDataObject.States>
             {
-                ReferenceDataObject.States.Active,
-                ReferenceDataObject.States.System
+                ReferenceDataObject.States.Normal,
+                ReferenceDataObject.States.PrivateFolder
             };
 
             DataLoadSettings dataLoadSettings = new DataLoadSettings(parameterGroups)
@@ -235,7 +236,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             };
             // System-state folders get a fixed localized desktop name instead of their stored
             // Name.
-            if (folderObject.State == ReferenceDataObject.States.System)
+            if (folderObject.State == ReferenceDataObject.States.PrivateFolder)
                 folder.Name = Strings.Texts.Desktop + " (14)";
             else
                 folder.Name = folderObject.Parameters.FirstOrDefault(p => FoldersParameterGroup.Parameters.Find("Name").Key.Id == p.ParameterId).Value.ToString();
@@ -271,7 +272,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                         new GuidKey(_navPanelCommonFolderGuid),
                         new DataLoadSettings(),
                         false,
-                        AccessRightsMode.Read);
+                        AccessRightsMode.ReadObjects);
 
                 navigationPanelGroup.ParentId = parentCommonFolder.Key.Id;
             }
@@ -341,7 +342,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                                     new GuidKey(folderShortcutObjectLink.ObjectId, Guid.Empty),
                                     new DataLoadSettings(folderShortcutObjectParameterGroups),
                                     false,
-                                    AccessRightsMode.Read);
+                                    AccessRightsMode.ReadObjects);
 
                             shortcut.FolderShortcutObject = folderShortcutObjectActual;
                         }
@@ -447,7 +448,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 if (waShortcut.FolderShortcutObject != null)
                 {
                     // Определим, относится ли объект к иерархическому списку
-                    ClassObjectCollection nvClassObjectCollection = ClassesGateway.GetFolderClasses(waShortcut.FolderShortcutObject.GroupId);
+                    List<int> nvClassObjectCollection = ClassesGateway.GetFolderClasses(waShortcut.FolderShortcutObject.GroupId);
                     // A linked object whose class is one of the reference's folder classes opens
                     // as a list rooted at that object. Any other object opens as a single
                     // reference object.
@@ -525,7 +526,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
             SelectQueryBuilder queryBuilder = SelectQueryBuilder.Create(SystemTables.Settings, Database);
 
-            queryBuilder.AddField(DatabaseObjects.Fields.Settings.UserId);
+            queryBuilder.AddField(DatabaseObjects.Fields.Settings.UserID);
             queryBuilder.AddField(DatabaseObjects.Fields.Settings.Data);
 
             queryBuilder.Where.AddTerm(DatabaseObjects.Fields.Settings.Data, "like", "'%LeftActionBarSettings%'");
@@ -564,7 +565,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                             continue;
                         if (!string.IsNullOrEmpty(desktopImageElement.Value))
                         {
-                            folder.Icon = Convert.FromBase64String(desktopImageElement.Value);
+                            folder.Icon = global::System.Convert.FromBase64String(desktopImageElement.Value);
                         }
                     }
                     catch { };

@@ -30,14 +30,14 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
       var insertSelect = InsertSelectQueryBuilder
         .Create(Table(SystemTables.UsingInStructures), Table(usingInStructuresLinkTableName), Database)
-        .AddInsertField(Field(UsingInStructures.ReferenceId))
-        .AddInsertField(Field(UsingInStructures.ObjectId))
+        .AddInsertField(Field("ReferenceId"))
+        .AddInsertField(Field("ObjectId"))
       ;
 
       // Select fields pair up with insert fields by position: the link's reference object id goes
       // to ReferenceId and the linked object id to ObjectId.
-      insertSelect.Select.AddField(LinkSystemFields.ReferenceObjectId);
-      insertSelect.Select.AddField(LinkSystemFields.LinkedObjectId);
+      insertSelect.Select.AddField("ReferenceObjectId");
+      insertSelect.Select.AddField("LinkedObjectId");
 
       insertSelect.ExecuteNonQuery();
     }

@@ -32,10 +32,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		{
 			var database = session.Database;
 
-			var usersTableName = SystemTables.Users.EnumToString();
+			var usersTableName = SystemTables.Parameters.EnumToString();
 			var unitsTableName = "Units";
 
-			var unitIdFieldName = Parameters.UnitId.EnumToString();
+			var unitIdFieldName = Parameters.UnitGuid.EnumToString();
 			var unitGuidFieldName = SystemFields.Guid.EnumToString();
 			var idFieldName = SystemFields.Id.EnumToString();
 			

@@ -68,7 +68,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			void DeleteDataBindings(ParameterGroupsGateway gateway, List<int> masterIds)
 			{
 				var selectQueryBuilder = SelectQueryBuilder.Create(gateway.GetParameterGroup(Guids.LibraryElementsUsageRules.UsageRuleLink, true, false, true), Database);
-				selectQueryBuilder.AddField(LinkSystemFields.ID);
+				selectQueryBuilder.AddField(SystemFields.LinkId);
 				// The ids are joined straight into an IN list; the caller returns early when the
 				// list is empty, so "()" is never sent.
 				selectQueryBuilder.Where.AddTerm(LinkSystemFields.MasterID, OperationType.IsOneOf, $"({string.Join(", ", masterIds)})");
@@ -125,7 +125,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			}
 			// The group's reference state is changed before its parameters are deleted and set
 			// back with true once the default is saved.
-			groupsGateway.SetReferenceActivityStatus(desctiptionsParameterGroup);
+			groupsGateway.SetReferenceActivityStatus(desctiptionsParameterGroup, null, false);
 			var gateway = new ParametersGateway(Database, DefaultSession);
 			foreach (var parameterInfo in deletedParams)
 			{
@@ -153,8 +153,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var selectQuery = SelectQueryBuilder.Create(SystemTables.ParameterGroups, Database);
 			selectQuery.AddField(ParameterGroups.Guid);
 			selectQuery.Where.AddTerm(ParameterGroups.MasterGroupID, OperationType.Equal, masterGroup.Key.Id);
-			selectQuery.Where.AddTerm(ParameterGroups.DetailId, OperationType.Equal, detailGroup.Key.Id);
-			selectQuery.Where.AddTerm(ParameterGroups.HierarchyType, OperationType.Equal, (int)ParameterGroupHierarchyType.Source);
+			selectQuery.Where.AddTerm(ParameterGroups.SlaveGroupID, OperationType.Equal, detailGroup.Key.Id);
+			selectQuery.Where.AddTerm(ParameterGroups.HierarchyType, OperationType.Equal, (int)ParameterGroupHierarchyType.None);
 			selectQuery.Where.AddTerm(ParameterGroups.Guid, OperationType.NotEqual, selectQuery.Escape(Guids.NSI.DeliveryUnderdeterminedSTILink));
 			// The trailing % makes this a prefix match for LIKE, so every table starting with
 			// udc_link_ is included.

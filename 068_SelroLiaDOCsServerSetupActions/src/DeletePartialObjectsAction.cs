@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var parameterGroupsGateway = new ParameterGroupsGateway(Database, DefaultSession);
             var parameterGroups = parameterGroupsGateway.GetAllParameterGroups(true, false, true);
 
-            foreach (var parameterGroup in parameterGroups.FindAll(g => g.GroupType == ParameterGroupType.System))
+            foreach (var parameterGroup in parameterGroups.FindAll(g => g.GroupType == ParameterGroupType.Reference))
             {
                 // Groups without a table name, or whose table does not exist, are skipped before
                 // any query is built.
@@ -42,7 +42,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 // end.
                 var batch = new Batch(Database);
 
-                var parameterTreeInfo = parameterGroupsGateway.GetParameterGroupTree(parameterGroup.Key.Id);
+                var parameterTreeInfo = parameterGroupsGateway.GetParameterGroupTree(parameterGroup.Key.Id, LoadChildParameterGroupsMode.All);
                 // Link groups are handled below as link tables of their master or slave, not as
                 // object tables.
                 foreach (var treeItemParameterGroup in parameterTreeInfo.FindAll(p => p.GroupType != ParameterGroupType.Link))
@@ -68,7 +68,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     // Rows in link tables where this group is the master point to the partial
                     // object as slave.
                     foreach (var parameterGroupForLinkWithMaster in parameterTreeInfo.FindAll(p => p.GroupType == ParameterGroupType.Link 
-                        && p.MasterGroupId == treeItemParameterGroup.Key.Id && p.LinkType != LinkType.MasterSlave))
+                        && p.MasterGroupId == treeItemParameterGroup.Key.Id && p.LinkType != LinkType.OneToMany))
                     {
                         var deleteLinkWithMaster = DeleteQueryBuilder.Create(parameterGroupForLinkWithMaster, Database)
                             .WithOneOfTerm(LinkSystemFields.SlaveID, partialObjectsJoins);
@@ -79,7 +79,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     // Rows in link tables where this group is the slave point to the partial
                     // object as master.
                     foreach (var parameterGroupForLinkWithSlave in parameterTreeInfo.FindAll(p => p.GroupType == ParameterGroupType.Link
-                        && p.SlaveGroupId == treeItemParameterGroup.Key.Id && p.LinkType != LinkType.MasterSlave))
+                        && p.SlaveGroupId == treeItemParameterGroup.Key.Id && p.LinkType != LinkType.OneToMany))
                     {
                         var deleteLinkWithSlave = DeleteQueryBuilder.Create(parameterGroupForLinkWithSlave, Database)
                             .WithOneOfTerm(LinkSystemFields.MasterID, partialObjectsJoins);
@@ -94,11 +94,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     var crossLinksBlock = deleteCrossLinks.Where.AddBlock(LogicalOperatorType.Or);
 
                     var directBlock = crossLinksBlock.AddBlock();
-                    directBlock.AddTerm(CrossLinks.ParameterGroupId, OperationType.Equal, treeItemParameterGroup.Key.Id);
+                    directBlock.AddTerm(CrossLinks.SlaveGroupID, OperationType.Equal, treeItemParameterGroup.Key.Id);
                     directBlock.AddOneOfTerm(LinkSystemFields.SlaveID, partialObjectsJoins);
 
                     var invertedBlock = crossLinksBlock.AddBlock();
-                    invertedBlock.AddTerm(CrossLinks.InvertedParameterGroupId, OperationType.Equal, treeItemParameterGroup.Key.Id);
+                    invertedBlock.AddTerm(CrossLinks.MasterGroupID, OperationType.Equal, treeItemParameterGroup.Key.Id);
                     invertedBlock.AddOneOfTerm(LinkSystemFields.MasterID, partialObjectsJoins);
 
                     batch.AddQuery(deleteCrossLinks);

@@ -19,6 +19,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
     {
         private const string _aliasExtParRefLinks = "extParRefLinks";
         private const string _aliasParGroups = "parGroups";
+        private const string _fieldValueRefTableId = "ValueRefTableId";
+        private const string _fieldParentRefTableId = "ParentRefTableId";
 
         public FixExtendedParametersRefsAction()
         {
@@ -40,19 +42,19 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 return;
 
             // Selects link ids whose parameter-group row has a null id, meaning the link's
-            // ParGroupId matched no group.
+            // GroupGuid matched no group.
             var parGroupsSubQuery = SelectQueryBuilder.Create(ExtParTables.ExtendedParameterRefLinks, _aliasExtParRefLinks, database)
-                .AddField(_aliasExtParRefLinks, ExtParFields.ExtendedParameterRefLinks.Id)
+                .AddField(_aliasExtParRefLinks, ExtParFields.ExtendedParameterRefLinks.PK)
                 .WhenIsNull(_aliasParGroups, Fields.ParameterGroups.PK);
             // The match is on the group's Guid column, not its numeric id, because links store the
-            // group GUID in ParGroupId.
+            // group GUID in GroupGuid.
             parGroupsSubQuery.AddJoin(DatabaseObjects.SystemTables.ParameterGroups, _aliasParGroups, JoinType.Inner).On
                 .AddTerm(parGroupsSubQuery.Field(_aliasParGroups, Fields.ParameterGroups.Guid), "=",
-                        parGroupsSubQuery.Field(_aliasExtParRefLinks, ExtParFields.ExtendedParameterRefLinks.ParGroupId));
+                        parGroupsSubQuery.Field(_aliasExtParRefLinks, ExtParFields.ExtendedParameterRefLinks.GroupGuid));
             var deleteQueryExtParRefLinks = DeleteQueryBuilder.Create(ExtParTables.ExtendedParameterRefLinks, database);
             // Deletes through an IN over the subquery, so only the ids it returned are removed; an
             // empty result deletes nothing.
-            deleteQueryExtParRefLinks.Where.AddOneOfTerm(ExtParFields.ExtendedParameterRefLinks.Id, parGroupsSubQuery);
+            deleteQueryExtParRefLinks.Where.AddOneOfTerm(ExtParFields.ExtendedParameterRefLinks.PK, parGroupsSubQuery);
             deleteQueryExtParRefLinks.ExecuteNonQuery();
         }
 
@@ -65,9 +67,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // The terms are joined by OR, so a row is deleted when any one of the three references
             // is the empty GUID, not only when all are.
             var termBlock = deleteQueryExtParRefLinks.Where.AddBlock(LogicalOperatorType.Or, "", "");
-            termBlock.AddTerm(ExtParFields.ExtendedParameterRefLinks.ValueRefTableId, "=", ValuesToEscapedConverter.EscapeGuid(deleteQueryExtParRefLinks, System.Guid.Empty));
-            termBlock.AddTerm(ExtParFields.ExtendedParameterRefLinks.ParentRefTableId, "=", ValuesToEscapedConverter.EscapeGuid(deleteQueryExtParRefLinks, System.Guid.Empty));
-            termBlock.AddTerm(ExtParFields.ExtendedParameterRefLinks.ParGroupId, "=", ValuesToEscapedConverter.EscapeGuid(deleteQueryExtParRefLinks, System.Guid.Empty));
+            termBlock.AddTerm(database.Naming.GetFieldName(_fieldValueRefTableId), "=", ValuesToEscapedConverter.EscapeGuid(deleteQueryExtParRefLinks, System.Guid.Empty));
+            termBlock.AddTerm(database.Naming.GetFieldName(_fieldParentRefTableId), "=", ValuesToEscapedConverter.EscapeGuid(deleteQueryExtParRefLinks, System.Guid.Empty));
+            termBlock.AddTerm(ExtParFields.ExtendedParameterRefLinks.GroupGuid, "=", ValuesToEscapedConverter.EscapeGuid(deleteQueryExtParRefLinks, System.Guid.Empty));
             deleteQueryExtParRefLinks.ExecuteNonQuery();
         }
 

@@ -10,6 +10,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 {
     public class FixExtendedParametersTypeAction : SetupAction
     {
+        private const string _fieldTypeId = "TypeId";
+        private const string _fieldValueTypeId = "ValueTypeId";
+
         public FixExtendedParametersTypeAction()
         {
         }
@@ -31,9 +34,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             var query = UpdateQueryBuilder.Create(ExtParTables.ExtendedParameters, database);
             // Only the zero type is matched; the new values come from the two SetFieldValue calls
             // below.
-            query.Where.AddTerm(Fields.ExtendedParameters.TypeId, "=", ValuesToEscapedConverter.EscapeInt(query, 0));
-            query.SetFieldValue(Fields.ExtendedParameters.TypeId, ValuesToEscapedConverter.EscapeInt(query, 24));
-            query.SetFieldValue(Fields.ExtendedParameters.ValueTypeId, ValuesToEscapedConverter.EscapeInt(query, 800));
+            query.Where.AddTerm(database.Naming.GetFieldName(_fieldTypeId), "=", ValuesToEscapedConverter.EscapeInt(query, 0));
+            query.SetFieldValue(_fieldTypeId, ValuesToEscapedConverter.EscapeInt(query, 24));
+            query.SetFieldValue(_fieldValueTypeId, ValuesToEscapedConverter.EscapeInt(query, 800));
             query.ExecuteNonQuery();
         }
 

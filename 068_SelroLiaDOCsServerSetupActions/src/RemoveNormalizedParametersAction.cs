@@ -40,10 +40,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // removes an ID that appears in more than one group type.
             var groupIds = gateway.GetParameterGroups(ParameterGroupType.Reference, 0, true, true)
                 .Where(x => x.Parameters?.Any() == true && x.Parameters.Exists(parameter => parameter.CanBeNormalized)).Select(x => x.Key.Id)
-                .Union(gateway.GetParameterGroups(ParameterGroupType.File, 0, true, true)
+                .Union(gateway.GetParameterGroups(ParameterGroupType.Reference, 0, true, true)
                         .Where(x => x.Parameters?.Any() == true && x.Parameters.Exists(parameter => parameter.CanBeNormalized)).Select(x => x.Key.Id)
 
-                ).Union(gateway.GetParameterGroups(ParameterGroupType.Folder, 0, true, true)
+                ).Union(gateway.GetParameterGroups(ParameterGroupType.Reference, 0, true, true)
                         .Where(x => x.Parameters?.Any() == true && x.Parameters.Exists(parameter => parameter.CanBeNormalized)).Select(x => x.Key.Id));
 
             var parameterGroups = gateway.GetParameterGroups(groupIds, true, true, true, false);

@@ -12,6 +12,7 @@ using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Database.Structure.TableModel;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.Resources;
+using ArgumentsValidator = SelroLia.DOCs.DatabaseObjects.Gateways.ArgumentsValidator;
 
 namespace SelroLia.DOCs.ServerSetup.Actions.Maintenance
 {
@@ -113,9 +114,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Maintenance
 					// and Column fit in 16 bits, because wider values overlap the neighbouring
 					// field.
 					string objectKeyCalcValue =
-						$"(({updateQueryBuilder.Field(Fields.Values.Version)}::bit(64) << {32}) | " +
-						$"({updateQueryBuilder.Field(Fields.Values.Row)}::bit(64) << {16}) | " +
-						$"{updateQueryBuilder.Field(Fields.Values.Column)}::bit(64))::bigint";
+						$"(({updateQueryBuilder.Field("Version")}::bit(64) << {32}) | " +
+						$"({updateQueryBuilder.Field("Row")}::bit(64) << {16}) | " +
+						$"{updateQueryBuilder.Field("Column")}::bit(64))::bigint";
 
 					// The update has no filter here, so every existing row gets its key computed
 					// from its own Version, Row and Column.
