@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			UpdateQueryBuilder query = UpdateQueryBuilder
 				.Create(_tableClientConfigurationsForAutomaticUpdate, database)
 				.SetQueryName("ClearDefaultClientConfigurationName");
-			query.SetFieldValue(_fieldClientConfigurationName, database.Escape(string.Empty));
+			query.SetFieldValue(query.Field(_fieldClientConfigurationName), database.Escape(string.Empty));
 			query
 				.WithTerm(database.Naming.GetFieldName(_fieldClientConfigurationId), "=", database.Escape(Guid.Empty))
 				.ExecuteNonQuery();

@@ -99,8 +99,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 UpdateQueryBuilder updateQueryBuilder = UpdateQueryBuilder.Create(SystemTables.Settings, Database);
 
                 // The parent binary key is reset to 0 on every converted row.
-                updateQueryBuilder.SetFieldValue(_fieldParentBinaryKey, 0);
-                updateQueryBuilder.SetFieldValue(_fieldValue, updateQueryBuilder.Escape(item.Value));
+                updateQueryBuilder.SetFieldValue(updateQueryBuilder.Field(_fieldParentBinaryKey), 0);
+                updateQueryBuilder.SetFieldValue(updateQueryBuilder.Field(_fieldValue), updateQueryBuilder.Escape(item.Value));
                 updateQueryBuilder.Where.AddTerm(Database.Naming.GetFieldName(_fieldKey), "=", updateQueryBuilder.Escape(item.Key));
 
                 updateQueryBuilder.ExecuteNonQuery();

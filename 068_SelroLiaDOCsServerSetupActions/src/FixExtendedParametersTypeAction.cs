@@ -35,8 +35,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // Only the zero type is matched; the new values come from the two SetFieldValue calls
             // below.
             query.Where.AddTerm(database.Naming.GetFieldName(_fieldTypeId), "=", ValuesToEscapedConverter.EscapeInt(query, 0));
-            query.SetFieldValue(_fieldTypeId, ValuesToEscapedConverter.EscapeInt(query, 24));
-            query.SetFieldValue(_fieldValueTypeId, ValuesToEscapedConverter.EscapeInt(query, 800));
+            query.SetFieldValue(query.Field(_fieldTypeId), ValuesToEscapedConverter.EscapeInt(query, 24));
+            query.SetFieldValue(query.Field(_fieldValueTypeId), ValuesToEscapedConverter.EscapeInt(query, 800));
             query.ExecuteNonQuery();
         }
 

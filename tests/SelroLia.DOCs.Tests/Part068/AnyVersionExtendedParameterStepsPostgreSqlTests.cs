@@ -7,6 +7,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.ServerSetup.Actions;
+using SelroLia.DOCs.ServerSetup.Actions.Maintenance;
 using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part068
@@ -15,7 +16,7 @@ namespace SelroLia.DOCs.Tests.Part068
     /// The extended-parameter repair steps that every update runs, on tables created from the
     /// shipped structures: the type repair rewrites only rows whose TypeId is 0 (a Date parameter
     /// keeps its Type 0), and the link repair drops links with an empty group GUID while a link
-    /// without a class stays.
+    /// without a class stays; the value-table key step finds the key column on new value tables.
     /// </summary>
     public class AnyVersionExtendedParameterStepsPostgreSqlTests
     {
@@ -53,6 +54,28 @@ namespace SelroLia.DOCs.Tests.Part068
 
                 var links = Query(name, "SELECT \"PK\" FROM dbo.\"ExtendedParameterRefLinks\" ORDER BY 1").Select(r => Convert.ToInt32(r[0])).ToArray();
                 Assert.Equal(new[] { 1 }, links);
+            });
+        }
+
+        [Fact]
+        public void ObjectKeyStepFindsTheKeyOnValueTablesCreatedFromTheShippedStructures()
+        {
+            WithDatabase(name =>
+            {
+                bool built = false;
+                Batch keyBatch = null;
+                RunSteps(name, new SetupAction[]
+                {
+                    new CreateExtParametersValueTables(0, true),
+                    new DatabaseDelegateAction(database =>
+                    {
+                        keyBatch = CreateExtParametersValueTablesKeyBatchBuilder.Build(database, 0);
+                        built = true;
+                    }),
+                });
+
+                Assert.True(built);
+                Assert.Null(keyBatch);
             });
         }
 
