@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 		#endregion
 
-		public override string ActionComment => ServerResources.AttachFilesFromLinkedReferencesToNomenclatureAction;
+		public override string ActionComment => ServerResources.Strings.Texts.AttachFilesFromLinkedReferencesToNomenclatureAction;
 
 		/// <summary>
 		/// This rebuilds the file links of product-structure items from document and material file
@@ -88,12 +88,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				.Create(masterGroup, masterAlias, database)
 				.Distinct(!autoDistinct)
 				.AddField(masterAlias, SystemFields.LINKED_OBJECT_ID)
-				.AddField(linkAlias, LinkSystemFields.ChildObjectId)
+				.AddField(linkAlias, "ChildObjectId")
 				.AddField(linkAlias, LinkSystemFields.MasterID)
-				.AddField(linkAlias, LinkSystemFields.VERSION_START)
-				.AddField(linkAlias, LinkSystemFields.VERSION_END)
-				.AddField(linkAlias, LinkSystemFields.DELETED)
-				.AddField(linkAlias, LinkSystemFields.ID)
+				.AddField(linkAlias, "VERSION_START")
+				.AddField(linkAlias, "VERSION_END")
+				.AddField(linkAlias, "DELETED")
+				.AddField(linkAlias, "ID")
 				.WithTerm(masterAlias, SystemFields.LINKED_OBJECT_ID, Data.Search.OperationType.GreaterThan, 0);
 
 			result.AddJoin(fromLink, linkAlias)
@@ -112,12 +112,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var query = InsertSelectQueryBuilder.Create(database.Naming.GetTableName(toLink.TableName), dataQuery, database);
 
 			query.AddInsertField(dataQuery.Field(LinkSystemFields.ParentObjectId))
-				.AddInsertField(dataQuery.Field(LinkSystemFields.ChildObjectId))
+				.AddInsertField(dataQuery.Field("ChildObjectId"))
 				.AddInsertField(dataQuery.Field(LinkSystemFields.MasterID))
-				.AddInsertField(dataQuery.Field(LinkSystemFields.VERSION_START))
-				.AddInsertField(dataQuery.Field(LinkSystemFields.VERSION_END))
-				.AddInsertField(dataQuery.Field(LinkSystemFields.DELETED))
-				.AddInsertField(dataQuery.Field(LinkSystemFields.ID));
+				.AddInsertField(dataQuery.Field("VERSION_START"))
+				.AddInsertField(dataQuery.Field("VERSION_END"))
+				.AddInsertField(dataQuery.Field("DELETED"))
+				.AddInsertField(dataQuery.Field("ID"));
 
 			return query;
 		}

@@ -131,20 +131,20 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// AddInsertFields; adding, removing or reordering fields here breaks the column
 			// mapping.
 			selectQuery
-				.AddField(selectQuery.Field(_aliasExtRefs, ExtendedParametersColumns.Id))
+				.AddField(selectQuery.Field(_aliasExtRefs, ExtendedParametersColumns.PK))
 				.AddField(selectQuery.Field(_aliasExtRefs, ExtendedParametersColumns.Guid))
 				.AddField(selectQuery.Field(_aliasExtPars, ExtendedParametersColumns.Guid))
 				.AddField(selectQuery.Field(_aliasParGroups, ExtendedParametersColumns.Guid))
-				.AddFieldIf(hasClassInRefTable, database.SystemFunctions.IsNull(selectQuery.Field(_aliasClassesTbl, ExtendedParametersColumns.Guid), (string)selectQuery.EscapeGuid(Guid.Empty, false)))
+				.AddFieldIf(hasClassInRefTable, database.SystemFunctions.IsNull(selectQuery.Field(_aliasClassesTbl, ExtendedParametersColumns.Guid), (string)selectQuery.Escape(Guid.Empty, false)))
 				.AddValueFieldIf(!hasClassInRefTable, selectQuery.EscapeGuid(Guid.Empty), selectQuery.Field(ExtendedParametersColumns.Guid), true)
-				.AddValueField(selectQuery.EscapeString(string.Empty), selectQuery.Field(ExtendedParametersColumns.SubReferenceValueGuids), false)
-				.AddValueField(selectQuery.EscapeString(string.Empty), selectQuery.Field(ExtendedParametersColumns.SubReferenceValues), false);
+				.AddValueField(selectQuery.EscapeString(string.Empty), selectQuery.Field(ExtendedParametersColumns.Alias), false)
+				.AddValueField(selectQuery.EscapeString(string.Empty), selectQuery.Field(ExtendedParametersColumns.Comment), false);
 
 			// хотим видеть в запросе SelroLia.DOCs.ExtendedParameterRefLinks, а не SelroLia.DOCs.SelroLia.DOCs.ExtendedParameterRefLinks
 			string extendedLinksJoinAlias = selectQuery.Table(_aliasExtRefs, true);
 			// Left joins keep every extended parameter, including ones with no ref row.
 			selectQuery.AddJoin(selectQuery.Table(_tableExtendedParameterRefs), extendedLinksJoinAlias, JoinType.LeftOuter)
-				.On.AddTerm(selectQuery.Field(extendedLinksJoinAlias, _fieldParameterID), "=", selectQuery.Field(_aliasExtPars, ExtendedParametersColumns.Id));
+				.On.AddTerm(selectQuery.Field(extendedLinksJoinAlias, _fieldParameterID), "=", selectQuery.Field(_aliasExtPars, ExtendedParametersColumns.PK));
 
 			string groupsJoinAlias = selectQuery.Table(_aliasParGroups, true);
 			selectQuery.AddJoin(selectQuery.Table(SystemTables.ParameterGroups), groupsJoinAlias, JoinType.LeftOuter)
@@ -155,7 +155,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				string classesJoinAlias = selectQuery.Table(_aliasClassesTbl, true);
 				// An inner join drops ref rows whose ClassID has no matching class.
 				selectQuery.AddJoin(selectQuery.Table(SystemTables.Classes), classesJoinAlias, JoinType.Inner)
-				  .On.AddTerm(selectQuery.Field(classesJoinAlias, SystemColumns.Id), "=", selectQuery.Field(_aliasExtRefs, _fieldClassID));
+				  .On.AddTerm(selectQuery.Field(classesJoinAlias, SystemColumns.PK), "=", selectQuery.Field(_aliasExtRefs, _fieldClassID));
 			}
 
 			return selectQuery;
@@ -163,7 +163,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 		/// <summary>
 		/// Same shape as the refs query, but taken from the aliases table, which also supplies
-		/// SubReferenceValueGuids; SubReferenceValues is written as an empty string.
+		/// Alias; Comment is written as an empty string.
 		/// </summary>
 		private static SelectQueryBuilder BuildSelectParameterAliasesQuery(DatabaseGateway database)
 		{
@@ -177,19 +177,19 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			selectQuery.DisabledToAddParameters = true;
 
 			selectQuery
-				.AddField(selectQuery.Field(_aliasExtAliases, ExtendedParametersColumns.Id))
+				.AddField(selectQuery.Field(_aliasExtAliases, ExtendedParametersColumns.PK))
 				.AddField(selectQuery.Field(_aliasExtAliases, ExtendedParametersColumns.Guid))
 				.AddField(selectQuery.Field(_aliasExtPars, ExtendedParametersColumns.Guid))
 				.AddField(selectQuery.Field(_aliasParGroups, ExtendedParametersColumns.Guid))
-				.AddFieldIf(hasClassInRefTable, database.SystemFunctions.IsNull(selectQuery.Field(_aliasClassesTbl, ExtendedParametersColumns.Guid), (string)selectQuery.EscapeGuid(Guid.Empty, false)))
-				.AddValueFieldIf(!hasClassInRefTable, selectQuery.EscapeGuid(Guid.Empty, false), selectQuery.Field(ExtendedParametersColumns.Guid), true)
-				.AddField(selectQuery.Field(_aliasExtAliases, ExtendedParametersColumns.SubReferenceValueGuids))
-				.AddValueField(selectQuery.EscapeString(string.Empty), selectQuery.Field(ExtendedParametersColumns.SubReferenceValues), false);
+				.AddFieldIf(hasClassInRefTable, database.SystemFunctions.IsNull(selectQuery.Field(_aliasClassesTbl, ExtendedParametersColumns.Guid), (string)selectQuery.Escape(Guid.Empty, false)))
+				.AddValueFieldIf(!hasClassInRefTable, selectQuery.Escape(Guid.Empty, false), selectQuery.Field(ExtendedParametersColumns.Guid), true)
+				.AddField(selectQuery.Field(_aliasExtAliases, ExtendedParametersColumns.Alias))
+				.AddValueField(selectQuery.EscapeString(string.Empty), selectQuery.Field(ExtendedParametersColumns.Comment), false);
 
 			// хотим видеть в запросе SelroLia.DOCs.ExtendedParameterRefLinks, а не SelroLia.DOCs.SelroLia.DOCs.ExtendedParameterRefLinks
 			string extendedAliasesJoinAlias = selectQuery.Table(_aliasExtAliases, true);
 			selectQuery.AddJoin(selectQuery.Table(_tableExtendedParametersAliases), extendedAliasesJoinAlias, JoinType.LeftOuter)
-				.On.AddTerm(selectQuery.Field(extendedAliasesJoinAlias, _fieldParameterID), "=", selectQuery.Field(_aliasExtPars, ExtendedParametersColumns.Id));
+				.On.AddTerm(selectQuery.Field(extendedAliasesJoinAlias, _fieldParameterID), "=", selectQuery.Field(_aliasExtPars, ExtendedParametersColumns.PK));
 
 			string groupsJoinAlias = selectQuery.Table(_aliasParGroups, true);
 			selectQuery.AddJoin(selectQuery.Table(SystemTables.ParameterGroups), groupsJoinAlias, JoinType.LeftOuter)
@@ -199,7 +199,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			{
 				string classesJoinAlias = selectQuery.Table(_aliasClassesTbl, true);
 				selectQuery.AddJoin(selectQuery.Table(SystemTables.Classes), classesJoinAlias, JoinType.Inner)
-				  .On.AddTerm(selectQuery.Field(classesJoinAlias, SystemColumns.Id), "=", selectQuery.Field(_aliasExtAliases, _fieldClassID));
+				  .On.AddTerm(selectQuery.Field(classesJoinAlias, SystemColumns.PK), "=", selectQuery.Field(_aliasExtAliases, _fieldClassID));
 			}
 
 			return selectQuery;
@@ -224,7 +224,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// When identity insert is switched off, the identity seed is reset, presumably so new
 			// rows get ids after the copied ones.
 			if (!IsInsertOn)
-				IdentityManager.ResetIdentity(database, ExtendedParametersTables.ExtendedParameterRefLinks.EnumToString(), ExtendedParametersColumns.Id.EnumToString());
+				IdentityManager.ResetIdentity(database, ExtendedParametersTables.ExtendedParameterRefLinks.EnumToString(), ExtendedParametersColumns.PK.EnumToString());
 		}
 
 		public override bool Visible

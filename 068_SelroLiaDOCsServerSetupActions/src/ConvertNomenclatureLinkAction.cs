@@ -98,13 +98,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				var updateQueryBuilder = UpdateQueryBuilder.Create(constructorGroup, Database);
 				updateQueryBuilder.FromTable = updateQueryBuilder.Table(SystemTables.CrossLinks, "cl");
-				updateQueryBuilder.SetFieldValue(SystemFields.ParentReferenceId, updateQueryBuilder.Field("cl", CrossLinks.SubjectId));
-				updateQueryBuilder.Where.AddTerm("cl", CrossLinks.ClassGroupId, "=", linkedObjects.Key.Id);
-				updateQueryBuilder.Where.AddTerm("cl", CrossLinks.SubjectGroupId, "=", constructorGroup.Key.Id);
+				updateQueryBuilder.SetFieldValue(SystemFields.ParentReferenceId, updateQueryBuilder.Field("cl", "SubjectId"));
+				updateQueryBuilder.Where.AddTerm("cl", "ClassGroupId", "=", linkedObjects.Key.Id);
+				updateQueryBuilder.Where.AddTerm("cl", "SubjectGroupId", "=", constructorGroup.Key.Id);
 				// The empty string with SystemFields.Id as the trailing argument appears to
 				// compare ClassTypeGuid against the target row's Id column, not against a literal,
 				// so each record is matched to its own cross link.
-				updateQueryBuilder.Where.AddTerm("cl", CrossLinks.ClassTypeGuid, "=", string.Empty, SystemFields.Id);
+				updateQueryBuilder.Where.AddTerm("cl", "ClassTypeGuid", "=", string.Empty, SystemFields.Id);
 				updateQueryBuilder.ExecuteNonQuery(false);
 
 				updateQueryBuilder = UpdateQueryBuilder.Create(nomenclature, Database);
@@ -133,10 +133,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			Guid newObjectGuid = new Guid("B03E8129-63D1-4410-9ADD-ED6D17C744D0");
 
 			SelectQueryBuilder classesGroupSelectQueryBuilder = SelectQueryBuilder.Create(SystemTables.ClassGroupSettings, Database);
-			classesGroupSelectQueryBuilder.AddField(ClassGroupSettings.ClassId);
-			classesGroupSelectQueryBuilder.AddField(ClassGroupSettings.Settings);
-			classesGroupSelectQueryBuilder.Where.AddTerm(ClassGroupSettings.SettingGroupId, "=", linkedObjects.Key.Id);
-			classesGroupSelectQueryBuilder.Where.AddTerm(ClassGroupSettings.SettingType, "=", classesGroupSelectQueryBuilder.Escape(newObjectGuid));
+			classesGroupSelectQueryBuilder.AddField(Fields.ClassGroupSettings.ClassID);
+			classesGroupSelectQueryBuilder.AddField(Fields.ClassGroupSettings.Data);
+			classesGroupSelectQueryBuilder.Where.AddTerm(Fields.ClassGroupSettings.GroupID, "=", linkedObjects.Key.Id);
+			classesGroupSelectQueryBuilder.Where.AddTerm(Fields.ClassGroupSettings.SettingsID, "=", classesGroupSelectQueryBuilder.Escape(newObjectGuid));
 
 			XmlReaderSettings readerSettings = new XmlReaderSettings
 			{
@@ -259,7 +259,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			{
 				UpdateQueryBuilder classesUpdateQueryBuilder = UpdateQueryBuilder.Create(SystemTables.Classes, Database);
 				classesUpdateQueryBuilder.SetFieldValue(Classes.Attributes, classesUpdateQueryBuilder.Escape(classObject.Attributes));
-				classesUpdateQueryBuilder.Where.AddTerm(Classes.Id, "=", classObject.Key.Id);
+				classesUpdateQueryBuilder.Where.AddTerm(Classes.PK, "=", classObject.Key.Id);
 				classesUpdateQueryBuilder.ExecuteNonQuery(false);
 			}
 

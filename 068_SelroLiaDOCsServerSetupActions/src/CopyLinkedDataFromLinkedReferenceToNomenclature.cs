@@ -39,17 +39,17 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var selectQuery = SelectQueryBuilder.Create(fromReferenceLink, parenLinkAlias, database)
 				.Distinct(!autoDistinct)
 				.AddField(childLinkAlias, LinkSystemFields.ParentObjectId)
-				.AddField(parenLinkAlias, LinkSystemFields.ChildObjectId)
+				.AddField(parenLinkAlias, "ChildObjectId")
 				.AddField(parenLinkAlias, LinkSystemFields.MasterID)
-				.AddField(parenLinkAlias, LinkSystemFields.VERSION_START)
-				.AddField(parenLinkAlias, LinkSystemFields.VERSION_END)
-				.AddField(parenLinkAlias, LinkSystemFields.DELETED)
-				.AddField(parenLinkAlias, LinkSystemFields.ID);
+				.AddField(parenLinkAlias, "VERSION_START")
+				.AddField(parenLinkAlias, "VERSION_END")
+				.AddField(parenLinkAlias, "DELETED")
+				.AddField(parenLinkAlias, "ID");
 
 			// The join matches bridge.ChildObjectId = source.ParentObjectId. If a source parent is
 			// reached by two bridge rows, the row is selected once per bridge parent.
 			selectQuery.AddJoin(linkToReference, childLinkAlias, JoinType.LeftOuter)
-				.On.AddTermEquals(childLinkAlias, LinkSystemFields.ChildObjectId, parenLinkAlias, LinkSystemFields.ParentObjectId);
+				.On.AddTermEquals(childLinkAlias, "ChildObjectId", parenLinkAlias, LinkSystemFields.ParentObjectId);
 
 			return selectQuery;
 		}
@@ -60,12 +60,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var insertQueryBuilder = InsertSelectQueryBuilder.Create(database.Naming.GetTableName(toLink.TableName), selectQuery, database);
 
 			insertQueryBuilder.AddInsertField(selectQuery.Field(LinkSystemFields.ParentObjectId))
-				.AddInsertField(selectQuery.Field(LinkSystemFields.ChildObjectId))
+				.AddInsertField(selectQuery.Field("ChildObjectId"))
 				.AddInsertField(selectQuery.Field(LinkSystemFields.MasterID))
-				.AddInsertField(selectQuery.Field(LinkSystemFields.VERSION_START))
-				.AddInsertField(selectQuery.Field(LinkSystemFields.VERSION_END))
-				.AddInsertField(selectQuery.Field(LinkSystemFields.DELETED))
-				.AddInsertField(selectQuery.Field(LinkSystemFields.ID));
+				.AddInsertField(selectQuery.Field("VERSION_START"))
+				.AddInsertField(selectQuery.Field("VERSION_END"))
+				.AddInsertField(selectQuery.Field("DELETED"))
+				.AddInsertField(selectQuery.Field("ID"));
 
 			return insertQueryBuilder;
 		}

@@ -31,15 +31,15 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var replaceParameterTypes = new[]
 			{
 				(int)ParameterTypeId.DateTime,
-				(int)ParameterTypeId.YearMonth,
+				(int)ParameterTypeId.Date,
 				(int)ParameterTypeId.DateTime
 			};
 
 			var selectQuery = SelectQueryBuilder.Create(SystemTables.Parameters, Database)
-				.AddField(Parameters.ReferenceId)
-				.WithOneOfTerm(Parameters.ParameterType, replaceParameterTypes)
+				.AddField(Parameters.GroupID)
+				.WithOneOfTerm(Parameters.Type, replaceParameterTypes)
 				.WithTerm(Parameters.FieldName, "<>", Database.Escape(string.Empty))
-				.WithTerm(Parameters.SqlType, "=", (int)ParameterSqlTypeId.SqlDate); // Обрабатываем только те параметры, тип данных которых DATE
+				.WithTerm(Database.Naming.GetFieldName("SqlType"), "=", (int)ParameterTypeId.Date); // Обрабатываем только те параметры, тип данных которых DATE
 
 			selectQuery.Distinct = true;
 
@@ -56,10 +56,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			}
 
 			UpdateQueryBuilder.Create(SystemTables.Parameters, Database)
-				.SetFieldValue(Parameters.SqlType, (int)ParameterSqlTypeId.SqlDateTimeOffset)
-				.WithOneOfTerm(Parameters.ParameterType, replaceParameterTypes)
+				.SetFieldValue("SqlType", (int)ParameterTypeId.DateTimeWithOffset)
+				.WithOneOfTerm(Parameters.Type, replaceParameterTypes)
 				.WithTerm(Parameters.FieldName, "<>", Database.Escape(string.Empty))
-				.WithTerm(Parameters.SqlType, "=", (int)ParameterSqlTypeId.SqlDate)
+				.WithTerm(Database.Naming.GetFieldName("SqlType"), "=", (int)ParameterTypeId.Date)
 				.ExecuteNonQuery();
 
 			ParameterGroupCache.Clear();
@@ -87,7 +87,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 						// TimeDate parameters only have their SQL type changed; their column
 						// values are not converted.
 						case ParameterTypeId.DateTime:
-						case ParameterTypeId.YearMonth:
+						case ParameterTypeId.Date:
 							{
 								UpdateQueryBuilder update = UpdateQueryBuilder.Create(group, Database);
 								update.CheckFieldExistence = parameter.FieldName;

@@ -33,10 +33,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
         protected override void Run(DatabaseSession session)
         {
-            // The entity type codes 0 for files and 1 for objects must match EntityTypeId in
+            // The entity type codes 0 for files and 1 for objects must match AttachmentType in
             // MailAttachments, or the data is written to the wrong attachment rows.
-            Update(SystemTables.MailAttachedFiles, MailAttachedFiles.Id, 0);
-            Update(SystemTables.MailAttachedObjects, MailAttachedObjects.Id, 1);
+            Update(SystemTables.MailAttachedFiles, MailAttachedFiles.PK, 0);
+            Update(SystemTables.MailAttachedObjects, MailAttachedObjects.PK, 1);
         }
 
         /// <summary>
@@ -87,10 +87,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 // Each row lock covers a single row for the duration of one attachment's update.
                 var updateLink = UpdateQueryBuilder.Create(SystemTables.MailAttachments, Database)
                                                    .UpdateWithRowLock()
-                                                   .SetFieldValue(MailAttachments.ReferencedObjectType, Database.Escape(item.Type))
-                                                   .SetFieldValue(MailAttachments.ReferencedSimpleObjectType, Database.Escape(item.Data))
-                                                   .WithTerm(MailAttachments.EntityTypeId, "=", type)
-                                                   .WithTerm(MailAttachments.EntityId, "=", item.Id);
+                                                   .SetFieldValue(MailAttachments.ExtendedType, Database.Escape(item.Type))
+                                                   .SetFieldValue(MailAttachments.ExtendedData, Database.Escape(item.Data))
+                                                   .WithTerm(MailAttachments.AttachmentType, "=", type)
+                                                   .WithTerm(MailAttachments.AttachmentID, "=", item.Id);
                 updateLink.ExecuteNonQuery();
             }
 
@@ -104,12 +104,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         {
             // Objects bound to the column, such as default constraints, are removed first, because
             // the column cannot be dropped while they remain.
-            var defaultConstraintRemover = new StoredProcedureBuilder(StoredProcedures.DropColumnObjects, Database);
+            var defaultConstraintRemover = new StoredProcedureBuilder(DatabaseObjects.StoredProcedures.DropColumnObjects, Database);
             defaultConstraintRemover.SetParameters(defaultConstraintRemover.Escape(table.ToString()),
                                                    defaultConstraintRemover.Escape(fieldName));
 
             // SQLite is skipped, so only the plain drop runs there.
-            if (Database.DatabaseServer != Common.DatabaseServerType.SqLite)
+            if (Database.DatabaseServer != Common.DatabaseServerType.Sqlite)
             {
                 defaultConstraintRemover.ExecuteNonQuery();
             }
@@ -120,7 +120,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
         public override bool Visible => false;
 
-        public override string ActionComment => ServerResources.UpdateExtendedTypeAttachments;
+        public override string ActionComment => ServerResources.Strings.Texts.UpdateExtendedTypeAttachments;
 
         private class Item
         {

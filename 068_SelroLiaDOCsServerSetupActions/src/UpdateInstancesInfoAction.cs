@@ -95,7 +95,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					// The same parameter-group map rewrites both the group's own Guid and the
 					// references to it in class groups.
 					ExecuteUpdate(SystemTables.ParameterGroups, chunk, Fields.ParameterGroups.Guid);
-					ExecuteUpdate(SystemTables.ClassGroups, chunk, Fields.ClassGroups.ObjectInstanceGroupID);
+					ExecuteUpdate(SystemTables.ClassGroups, chunk, Fields.ClassGroups.GroupGuid);
 				}
 			}
 
@@ -106,8 +106,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					// The class-group map is keyed by the Guid field of the Classes table, then
 					// applied to the child and master link tables.
 					ExecuteUpdate(SystemTables.Classes, chunk, Fields.ParameterGroups.Guid);
-					ExecuteUpdate(SystemTables.ClassChildren, chunk, Fields.ClassChildren.ObjectInstanceGroupID);
-					ExecuteUpdate(SystemTables.ClassMasters, chunk, Fields.ClassMasters.ObjectInstanceGroupID);
+					ExecuteUpdate(SystemTables.ClassChildren, chunk, Fields.ClassChildren.ChildClassGuid);
+					ExecuteUpdate(SystemTables.ClassMasters, chunk, Fields.ClassMasters.MasterClassGuid);
 				}
 			}
 
@@ -115,7 +115,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			{
 				foreach (var chunk in parametersGuidMap.SplitBySegments(chunkSize))
 				{
-					ExecuteUpdate(SystemTables.Parameters, chunk, Fields.Parameters.ObjectInstancesGroupID);
+					ExecuteUpdate(SystemTables.Parameters, chunk, Fields.Parameters.Guid);
 				}
 			}
 
@@ -123,13 +123,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			{
 				foreach (var chunk in objectInstancesIdsMap.SplitBySegments(chunkSize))
 				{
-					// Each pair sets TargetID for the row whose ID is the key.
+					// Each pair sets InstanceMainClassID for the row whose InstancesReferenceID is the key.
 					ExecuteMultipleFieldsUpdate(
 						SystemTables.ObjectsInstances,
 						chunk.Select(l => l.Key),
-						Fields.ObjectsInstances.ID,
+						Fields.ObjectsInstances.InstancesReferenceID,
 						chunk.Select(l => l.Value),
-						Fields.ObjectsInstances.TargetID);
+						Fields.ObjectsInstances.InstanceMainClassID);
 				}
 			}
 
@@ -164,7 +164,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			var builder = UpdateQueryBuilder.Create(table, Database);
 			var firstFieldSql = Field(firstField.EnumToString());
-			CaseField caseField = CaseFieldBuilder.BuildTemplateForField(builder, firstFieldSql);
+			CaseField caseField = CaseFieldBuilder.BuildTemplateForField(builder, firstFieldSql, string.Empty);
 			foreach (var pair in valuesMap)
 			{
 				caseField.When(pair.Key, true)
@@ -172,7 +172,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			}
 
 			caseField.ElseField(firstFieldSql);
-			builder.SetFieldValue(firstFieldSql, caseField, ParameterTypeId.PrimaryKeyField);
+			builder.SetFieldValue(firstFieldSql, caseField, ParameterTypeId.UniqueIdentifier);
 			builder.ExecuteNonQuery();
 		}
 

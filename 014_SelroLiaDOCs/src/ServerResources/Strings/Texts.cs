@@ -66,6 +66,7 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string ApplicationServerInstallerDescription => ResourceManager.GetString("ApplicationServerInstallerDescription", Culture);
         public static string ApplyInProjectText => ResourceManager.GetString("ApplyInProjectText", Culture);
         public static string Assignments => ResourceManager.GetString("Assignments", Culture);
+        public static string AttachFilesFromLinkedReferencesToNomenclatureAction => ResourceManager.GetString("AttachFilesFromLinkedReferencesToNomenclatureAction", Culture);
         public static string AttachLinkedDocumentsFromDocumentsToNomenclatureAction => ResourceManager.GetString("AttachLinkedDocumentsFromDocumentsToNomenclatureAction", Culture);
         public static string AttachMainMaterialFromDocumentsToNomenclatureAction => ResourceManager.GetString("AttachMainMaterialFromDocumentsToNomenclatureAction", Culture);
         public static string AttachSequenceToTableAction => ResourceManager.GetString("AttachSequenceToTableAction", Culture);
@@ -567,6 +568,7 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string UpdateControlPointOffsetType => ResourceManager.GetString("UpdateControlPointOffsetType", Culture);
         public static string UpdateDefaultConfigurationLinksAction => ResourceManager.GetString("UpdateDefaultConfigurationLinksAction", Culture);
         public static string UpdateDesignContextFieldsAction => ResourceManager.GetString("UpdateDesignContextFieldsAction", Culture);
+        public static string UpdateExtendedTypeAttachments => ResourceManager.GetString("UpdateExtendedTypeAttachments", Culture);
         public static string UpdateInstancesInfoAction => ResourceManager.GetString("UpdateInstancesInfoAction", Culture);
         public static string UpdateInstancesReferencesAccessAction => ResourceManager.GetString("UpdateInstancesReferencesAccessAction", Culture);
         public static string UpdateInstancesTableFieldNamesAction => ResourceManager.GetString("UpdateInstancesTableFieldNamesAction", Culture);
