@@ -67,13 +67,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// The legacy tables are dropped only after both inserts succeed; an exception above
 			// leaves them in place for another run.
 			new DropTableQueryBuilder(
-				_tableExtendedParametersAliases,
+				session.Database.GetTableName(_tableExtendedParametersAliases),
 				session.Database,
 				false,
 				false).ExecuteNonQuery();
 
 			new DropTableQueryBuilder(
-				_tableExtendedParameterRefs,
+				session.Database.GetTableName(_tableExtendedParameterRefs),
 				session.Database,
 				false,
 				false).ExecuteNonQuery();
