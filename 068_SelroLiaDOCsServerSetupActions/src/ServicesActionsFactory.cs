@@ -63,7 +63,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				setting.Password = null;
             }
 
-			UserAccount account =
+			// Windows accounts and folder ACLs exist only on Windows (as in ImpersonateAccountImitation):
+			// elsewhere no account is looked up and the backup-folder check below is skipped.
+			UserAccount account = !RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? null :
 				DirectoryServices.ImpersonateAccount((System.ServiceProcess.ServiceAccount)setting.AccountType, setting.UserName, setting.Password);
 
 			// Архивация базы данных выполняется сервером базы данных, если сервер приложений установлен на той же машине,
