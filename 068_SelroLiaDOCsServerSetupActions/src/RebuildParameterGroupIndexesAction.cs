@@ -225,11 +225,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var includeList = new List<SystemFields> { SystemFields.ID, SystemFields.ObjVersion, SystemFields.ObjDeleted, SystemFields.ObjVerDate, SystemFields.ModificationNumber, SystemFields.LastProcessRunningStage, SystemFields.ObjLocked }
 				.Select(x => x.EnumToString()).ToList();
 
-			var includeFieldArchive = parametersGateway.GetParameter(new Guid("45E0D244-55F3-4091-869C-FCF0BB643765"));
+			var includeFieldArchive = parametersGateway.TryGetParameter(new Guid("45E0D244-55F3-4091-869C-FCF0BB643765"));
 			if (includeFieldArchive != null)
 				includeList.Add(includeFieldArchive.FieldName);
 
-			var includeFieldRelease = parametersGateway.GetParameter(new Guid("DAB2C5D2-2063-4018-BA88-ABE038F52557"));
+			var includeFieldRelease = parametersGateway.TryGetParameter(new Guid("DAB2C5D2-2063-4018-BA88-ABE038F52557"));
 			if (includeFieldRelease != null)
 				includeList.Add(includeFieldRelease.FieldName);
 
@@ -250,7 +250,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			}
 				.Select(x => x.EnumToString()).ToList();
 
-			var includeFieldArchive = parametersGateway.GetParameter(new Guid("45E0D244-55F3-4091-869C-FCF0BB643765"));
+			var includeFieldArchive = parametersGateway.TryGetParameter(new Guid("45E0D244-55F3-4091-869C-FCF0BB643765"));
 			// The archive column goes first in the include list. On servers without INCLUDE
 			// support, the list becomes key columns, so this order sets the key order.
 			if (includeFieldArchive != null)
@@ -435,7 +435,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// Capacity 1 matches the single optional design context column. When that parameter is
 			// missing, an empty include list gives a plain index.
 			var includeList = new List<string>(1);
-			var applicabilityIncludeFieldDesignContext = parametersGateway.GetParameter(new Guid("1F3DD480-A241-476A-BA99-63D51F776B7B"));
+			var applicabilityIncludeFieldDesignContext = parametersGateway.TryGetParameter(new Guid("1F3DD480-A241-476A-BA99-63D51F776B7B"));
 			if (applicabilityIncludeFieldDesignContext != null)
 				includeList.Add(applicabilityIncludeFieldDesignContext.FieldName);
 
@@ -486,7 +486,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			// The full name column is included only if its parameter exists. No old names are
 			// passed, so only the current generated name is dropped before the rebuild.
 			var includeList = new List<string>(1);
-			var fieldUserFullName = parametersGateway.GetParameter(SystemObjects.UserFullName);
+			var fieldUserFullName = parametersGateway.TryGetParameter(SystemObjects.UserFullName);
 			if (fieldUserFullName != null)
 				includeList.Add(fieldUserFullName.FieldName);
 
@@ -561,7 +561,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var includeList = new List<SystemFields> { SystemFields.ID, SystemFields.ObjVersion, SystemFields.ObjDeleted, SystemFields.ObjVerDate, SystemFields.ObjCreateDate, SystemFields.ModificationNumber, SystemFields.LastProcessRunningStage }
 				.Select(x => x.EnumToString()).ToList();
 
-			var includeFieldPath = parametersGateway.GetParameter(SystemFileReferenceFields.Path);
+			var includeFieldPath = parametersGateway.TryGetParameter(SystemFileReferenceFields.Path);
 			if (includeFieldPath != null)
 				includeList.Add(includeFieldPath.FieldName);
 
@@ -579,7 +579,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			if (DatabaseServer != DatabaseServerType.PostgreSql || !Database.Features.IsSupported_IndexesOnExpressions)
 				return;
 
-			var parameter = parametersGateway.GetParameter(SystemFileReferenceFields.Path);
+			var parameter = parametersGateway.TryGetParameter(SystemFileReferenceFields.Path);
 			if (parameter == null)
 				return;
 
@@ -594,7 +594,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			if (DatabaseServer != DatabaseServerType.PostgreSql || !Database.Features.IsSupported_IndexesOnExpressions)
 				return;
 
-			var parameter = parametersGateway.GetParameter(SystemFileReferenceFields.Name);
+			var parameter = parametersGateway.TryGetParameter(SystemFileReferenceFields.Name);
 			if (parameter == null)
 				return;
 
@@ -622,8 +622,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		private void DropFilesOptA6(ParameterGroupsGateway parameterGroupsGateway)
 		{
 			var parameterGroup = parameterGroupsGateway.GetParameterGroup(SystemParameterGroups.Files, false);
-			// A null group reaches GenerateIndexName before the null check in DropNonUniqueIndex,
-			// so this expects the Files group to exist.
+			if (parameterGroup == null)
+				return;
+
 			DropNonUniqueIndex(parameterGroup, Database.GenerateIndexName(parameterGroup, "OptA06", isIndex: true), new[] { "IX_Files_OptA6" });
 		}
 	}

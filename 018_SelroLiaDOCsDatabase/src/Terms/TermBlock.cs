@@ -117,8 +117,9 @@ namespace SelroLia.DOCs.Database.Terms
 
 		public T Add<T>(T item) where T : TermBlockItem
 		{
+			// Callers write optional terms as "condition ? null : term" in initializers: a null item adds nothing.
 			if (item == null)
-				throw new ArgumentNullException(nameof(item));
+				return null;
 			if (ReferenceEquals(item, this))
 				throw new InvalidOperationException("Term block cannot contain itself");
 
