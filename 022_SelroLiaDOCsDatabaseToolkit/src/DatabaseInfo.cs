@@ -299,7 +299,8 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			var selectQuery = SelectQueryBuilder.Create(SystemTables.InstalledConfigurations, db)
 				.AddField(InstalledConfigurations.Name);
 
-			return selectQuery.Get<List<string>>();
+			// Read in its own session, as the other readers here: callers hold none.
+			return selectQuery.Get<List<string>>(inSeparateSession: true);
 		}
 
 		public void RefreshAccesses() => AccessRightsCacheGateway.RefreshCache(Database);

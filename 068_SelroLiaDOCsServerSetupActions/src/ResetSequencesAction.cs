@@ -95,6 +95,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					// Each parallel worker uses its own cloned gateway, so concurrent resets do
 					// not share one connection.
 					using (var concurentDatabaseGateway = database.Clone())
+					using (new DatabaseSession(concurentDatabaseGateway))
 					{
 						try
 						{
