@@ -564,12 +564,12 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
     }
 
     /// <summary>
-    /// The sequence has to exist before it can be attached to Classes.ID.
+    /// The sequence has to exist before it can be attached to Classes.PK.
     /// </summary>
     private static void AddSequencesToSystemTables(SetupActionGroup updateActions)
     {
         updateActions.Add(new CreateSequenceAction("Classes", ParameterTypeId.Int, "SQ_"));
-        updateActions.Add(new AttachSequenceToTableAction("Classes", "ID", true));
+        updateActions.Add(new AttachSequenceToTableAction("Classes", Fields.Classes.PK.EnumToString(), true));
     }
 
     private static void FixAccessRightsTables(SetupActionGroup updateActions)
