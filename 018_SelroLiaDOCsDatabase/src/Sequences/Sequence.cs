@@ -18,6 +18,8 @@ namespace SelroLia.DOCs.Database.Sequences
 		public Sequence(string name, long minValue, long maxValue, long increment, long maxColumnValue, string tableName, string columnName, bool isPrimaryKey)
 			: base(name, minValue, maxValue, increment)
 		{
+			// The value read is the sequence's last value: IsLagged compares it with the column maximum calculated later.
+			LastValue = maxColumnValue;
 			MaxColumnValue = maxColumnValue;
 			if (!string.IsNullOrWhiteSpace(tableName) && !string.IsNullOrWhiteSpace(columnName))
 				AddTable(tableName, columnName, isPrimaryKey);
