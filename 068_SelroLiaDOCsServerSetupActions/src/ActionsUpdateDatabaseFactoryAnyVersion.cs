@@ -254,7 +254,7 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
         // at 15054 or later.
         if (configuration.Context.DatabaseVersion >= 15054)
         {
-            updateActions.Add(new AddSystemTableFieldAction("ConfigurationSettings", "ConfigurationName"));
+            updateActions.Add(new AddSystemTableFieldAction(SystemTables.SettingsConfigurations, "ConfigurationName"));
         }
 
         RenameDesktopfieldIdToObjectPK(updateActions);
