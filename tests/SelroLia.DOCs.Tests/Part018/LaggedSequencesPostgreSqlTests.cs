@@ -1,0 +1,64 @@
+using System;
+using System.Linq;
+using Npgsql;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database.Sequences;
+using Xunit;
+
+namespace SelroLia.DOCs.Tests.Part018
+{
+    /// <summary>
+    /// The rule the setup's sequence reset rests on: a sequence lags only when its last value is
+    /// below the largest key its table holds. A sequence that handed out every key is left alone
+    /// (resetting it would restart it at the table's maximum and repeat that key).
+    /// </summary>
+    public class LaggedSequencesPostgreSqlTests
+    {
+        private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
+
+        [Fact]
+        public void SequenceLagsOnlyBehindItsTablesLargestKey()
+        {
+            string name = "docs_seq018_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            Execute(Server, "CREATE DATABASE " + name);
+            try
+            {
+                string db = Server + ";Database=" + name;
+                Execute(db, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
+                Execute(db, "CREATE SEQUENCE dbo.\"SQ_Items\"; CREATE TABLE dbo.\"Items\" (\"PK\" integer NOT NULL DEFAULT nextval('dbo.\"SQ_Items\"'), \"Name\" text);" +
+                    " INSERT INTO dbo.\"Items\" (\"Name\") VALUES ('a'), ('b'), ('c');");
+
+                PostgreSqlDatabaseGateway database = DatabaseGateway.CreatePostgreSqlGateway("127.0.0.1", name, "postgres", "postgres");
+                using (database.CreateSession())
+                {
+                    var current = SequencesInfoReader.GetLaggedSequences(database);
+                    SequencesInfoReader.CalcMaxColumnValues(database, current);
+                    Assert.Equal(3L, current.Single().LastValue);
+                    Assert.False(current.Single().IsLagged);
+
+                    // Rows written with keys the sequence never gave (a restore, an import).
+                    database.ExecuteNonQuery("INSERT INTO dbo.\"Items\" (\"PK\", \"Name\") VALUES (10, 'd')");
+                    var behind = SequencesInfoReader.GetLaggedSequences(database);
+                    SequencesInfoReader.CalcMaxColumnValues(database, behind);
+                    Assert.Equal(10L, behind.Single().MaxColumnValue);
+                    Assert.True(behind.Single().IsLagged);
+                }
+            }
+            finally
+            {
+                NpgsqlConnection.ClearAllPools();
+                Execute(Server, "DROP DATABASE IF EXISTS " + name);
+            }
+        }
+
+        private static void Execute(string connectionString, string sql)
+        {
+            using (var connection = new NpgsqlConnection(connectionString))
+            {
+                connection.Open();
+                using (var command = new NpgsqlCommand(sql, connection))
+                    command.ExecuteNonQuery();
+            }
+        }
+    }
+}
