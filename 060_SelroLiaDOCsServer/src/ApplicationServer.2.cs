@@ -768,7 +768,6 @@ namespace SelroLia.DOCs.Server
             }
         }
 
-#if false // Subscribe(WatchKey, WatcherItem) is built from ApplicationServer.7.cs (this copy needs a Subscription(key, item) constructor)
         /// <summary>
         /// The subscription is added to the local list under the lock, but the notification manager
         /// is called outside it, so a slow manager does not hold up other threads using
@@ -785,7 +784,6 @@ namespace SelroLia.DOCs.Server
 
             return subscription;
         }
-#endif
         #endregion
 
         #region Unsubscribe

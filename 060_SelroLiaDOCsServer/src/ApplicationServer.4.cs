@@ -787,7 +787,7 @@ namespace SelroLia.DOCs.Server
 		/// <param name="asymmMethod">Метод асимметричного шифрования.</param>
 		/// <param name="symmMethod">Метод симметричного шифрования.</param>
 		/// <returns>Имена ассиметричных ключей, первый - открытый, второй - закрытый.</returns>
-		public Tuple<string, string> CreateKeysPair(Guid certificateID, string passwordHash, AsymmEncryptionMethod asymmMethod = AsymmEncryptionMethod.RSA_1024, SymmEncryptionMethod symmMethod = SymmEncryptionMethod.TRIPLE_DES)
+		public Tuple<string, string> CreateKeysPair(Guid certificateID, string passwordHash, AsymmEncryptionMethod asymmMethod = AsymmEncryptionMethod.Rsa1024, SymmEncryptionMethod symmMethod = SymmEncryptionMethod.TripleDes)
 		{
 			try
 			{

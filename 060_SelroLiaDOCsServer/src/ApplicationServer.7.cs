@@ -12,6 +12,7 @@ using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Logging;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Readers;
+using SelroLia.DOCs.DatabaseObjects.Gateways.WebClients;
 using SelroLia.DOCs.Server.Mail;
 
 namespace SelroLia.DOCs.Server
