@@ -765,6 +765,7 @@ namespace SelroLia.DOCs.Database
 					return NpgsqlDbType.Varchar;
 
 				case ParameterTypeId.UniqueIdentifier:
+				case ParameterTypeId.Guid:
 					return NpgsqlDbType.Uuid;
 
 				case ParameterTypeId.Decimal:

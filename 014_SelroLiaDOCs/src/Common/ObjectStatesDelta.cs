@@ -14,13 +14,15 @@ namespace SelroLia.DOCs.Common
 		private readonly Dictionary<string, Tuple<object, object>> _items = new Dictionary<string, Tuple<object, object>>();
 
 		/// <summary>
-		/// The previous value of the property (previous = true, the default) or its current value.
+		/// The previous value of the property (previous = true, the default) or its current value;
+		/// null for a property that did not change (callers then take their own default).
 		/// </summary>
 		public object this[string name, bool previous = true]
 		{
 			get
 			{
-				var item = _items[name];
+				if (!_items.TryGetValue(name, out var item))
+					return null;
 				return previous ? item.Item1 : item.Item2;
 			}
 		}

@@ -669,7 +669,9 @@ namespace SelroLia.DOCs.Database.Structure
                 return;
 
             var columnName = SequenceColumnName;
-            var sequenceName = _identityField?.SequenceName ?? SequenceName;
+            // The same name InternalCreateTableSequences created: the identity's own, else the one
+            // the column definitions name.
+            var sequenceName = _identityField?.SequenceName ?? GetTableSequences().FirstOrDefault() ?? SequenceName;
 
             if (!string.IsNullOrEmpty(columnName))
                 SequencesBuilder.AttachSequenceToTableColumn(Database, TableName, columnName, sequenceName, true);

@@ -80,7 +80,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             else
             {
                 slavesRecursiveComplexQuery
-                    .AddTemporaryTableJoin("tmp_Groups", "master", JoinType.LeftOuter)
+                    .AddTemporaryTableJoin("tmp_Groups", "master", JoinType.Inner)
                     .On
                     .AddTerm("master", "ID", OperationType.Equal, "slave", Fields.ParameterGroups.MasterGroupID);
             }
@@ -372,8 +372,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         private void ActivateReferenceGroup(ImportContext importContext, ParameterGroup group, ParameterGroupCollection groups, List<Batch> batches)
         {
             // Tables already marked Activated are skipped, so repeated activation does not change
-            // their structure; links are always processed.
-            if (group.IsTable && (group.ActivityStatus == GroupActivityStatus.Normal))
+            // their structure; links are always processed. A saved group is marked Normal before
+            // its table exists, so a missing table is still made.
+            if (group.IsTable && (group.ActivityStatus == GroupActivityStatus.Normal) && _tablesCache.CheckTableExists(Database, group.TableName))
             {
                 return;
             }

@@ -371,7 +371,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// When no list is passed, all non-extended, not-yet-active parameters that are not of
 			// the ExpressionS calculation type are processed, and the group is then marked active.
 			// An explicit list skips that activation step.
-			var modifiedParameters = parameters ?? group.Parameters
+			var modifiedParameters = parameters ?? ( group.Parameters ?? new ParameterInfoCollection() )
 				.Where( x => !x.IsExtended && x.ActivityStatus != ParameterActivityStatus.Normal && x.CalculationType != ParameterCalculationType.ExpressionS )
 				.ToList();
 

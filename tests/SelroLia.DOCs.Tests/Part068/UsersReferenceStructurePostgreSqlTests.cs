@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Npgsql;
+using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.DatabaseObjects;
+using SelroLia.DOCs.DatabaseObjects.Cache;
+using SelroLia.DOCs.DatabaseObjects.Gateways;
+using SelroLia.DOCs.ServerSetup.Actions;
+using Xunit;
+
+namespace SelroLia.DOCs.Tests.Part068
+{
+    /// <summary>
+    /// The Users system reference made on PostgreSQL the way the reference import saves a structure:
+    /// its parameter groups and parameters through 021's gateways, then the reference activated, which
+    /// makes its tables; the reference reads back with its full-name parameter.
+    /// </summary>
+    public class UsersReferenceStructurePostgreSqlTests
+    {
+        private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
+
+        private sealed class SetupRoot : SetupAction
+        {
+        }
+
+        [Fact]
+        public void ActivatedUsersReferenceGetsItsTablesAndReadsBack()
+        {
+            string name = "docs_db068u_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            Execute(Server, "CREATE DATABASE " + name);
+            try
+            {
+                // As CreatePostgreSqlDatabaseAction leaves a new database: the schema with pgcrypto in it.
+                Execute(Server + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema +
+                    "; CREATE EXTENSION IF NOT EXISTS pgcrypto SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
+
+                var root = new SetupRoot();
+                root.OpenConnection(DatabaseServerType.PostgreSql, "127.0.0.1", name, "postgres", "postgres", 5432);
+                try
+                {
+                    var steps = new List<SetupAction> { new CreateCaseInsensitiveCollationForPostgreSqlAction() };
+                    steps.AddRange(Enum.GetValues(typeof(SystemTables)).Cast<SystemTables>().Where(t => t != SystemTables.Count)
+                        .Select(t => (SetupAction)new CreateSystemTableAction(t)));
+                    var extended = new SetupActionGroup("extended parameters");
+                    SystemLogicActionsFactory.CreateExtParamsTablesActions(extended);
+                    SystemLogicActionsFactory.CreateExtParamsValueSetsTablesActions(extended, false);
+                    steps.Add(extended);
+                    foreach (var step in steps)
+                    {
+                        step.Parent = root;
+                        step.Run();
+                    }
+
+                    var database = root.Database;
+                    var groups = new ParameterGroupsGateway(database, null);
+                    var parameters = new ParametersGateway(database, null);
+
+                    var users = new ParameterGroup
+                    {
+                        Key = new GuidKey(SystemParameterGroups.Users),
+                        GroupType = ParameterGroupType.Reference,
+                        TableName = "Users",
+                        Caption = "Users",
+                        HierarchyType = ParameterGroupHierarchyType.Complex,
+                        SupportsClasses = true,
+                        SystemType = SystemObjectType.System,
+                        Parameters = new ParameterInfoCollection(),
+                    };
+                    groups.SaveParameterGroup(users);
+                    parameters.SaveParameterInfo(new ParameterInfo(ParameterTypeId.NVarChar)
+                    {
+                        Key = new GuidKey(SystemObjects.UserFullName),
+                        GroupId = users.Key.Id,
+                        FieldName = "FullName",
+                        Caption = "Full name",
+                        Length = 255,
+                        SystemType = SystemObjectType.System,
+                    });
+                    groups.SaveParameterGroup(new ParameterGroup
+                    {
+                        Key = new GuidKey(SystemObjects.UserParameters),
+                        GroupType = ParameterGroupType.CommonTableOneToOne,
+                        TableName = "UserParameters",
+                        Caption = "User parameters",
+                        MasterGroupId = users.Key.Id,
+                        SystemType = SystemObjectType.System,
+                        Parameters = new ParameterInfoCollection(),
+                    });
+
+                    groups.SetReferenceActivityStatus(groups.GetParameterGroup(users.Key.Id, true), null, true, false);
+
+                    var columns = Query(name, "SELECT table_name || '.' || column_name FROM information_schema.columns WHERE table_schema = 'dbo'")
+                        .Select(r => (string)r[0]).ToList();
+                    Assert.Contains("Users.FullName", columns);
+                    Assert.Contains("UserParameters.ObjectId", columns);
+
+                    // Read back as UsersGateway.InitSystemPropperties reads it.
+                    ParameterGroupCache.Clear();
+                    var read = new ParameterGroupsGateway(database, null).GetParameterGroup(SystemParameterGroups.Users, true, true, true, true);
+                    Assert.NotNull(read);
+                    Assert.Equal("FullName", read.Parameters.Find(SystemObjects.UserFullName).FieldName);
+                }
+                finally
+                {
+                    root.CloseConnection();
+                }
+            }
+            finally
+            {
+                NpgsqlConnection.ClearAllPools();
+                Execute(Server, "DROP DATABASE IF EXISTS " + name);
+            }
+        }
+
+        private static List<object[]> Query(string name, string sql)
+        {
+            var rows = new List<object[]>();
+            using (var connection = new NpgsqlConnection(Server + ";Database=" + name))
+            {
+                connection.Open();
+                using (var command = new NpgsqlCommand(sql, connection))
+                using (var reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        var values = new object[reader.FieldCount];
+                        reader.GetValues(values);
+                        rows.Add(values);
+                    }
+                }
+            }
+            return rows;
+        }
+
+        private static void Execute(string connectionString, string sql)
+        {
+            using (var connection = new NpgsqlConnection(connectionString))
+            {
+                connection.Open();
+                using (var command = new NpgsqlCommand(sql, connection))
+                    command.ExecuteNonQuery();
+            }
+        }
+    }
+}
