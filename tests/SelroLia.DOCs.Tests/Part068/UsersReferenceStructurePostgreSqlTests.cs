@@ -16,7 +16,8 @@ namespace SelroLia.DOCs.Tests.Part068
     /// <summary>
     /// The Users system reference made on PostgreSQL the way the reference import saves a structure:
     /// its parameter groups and parameters through 021's gateways, then the reference activated, which
-    /// makes its tables; the reference reads back with its full-name parameter.
+    /// makes its tables; the reference reads back with its full-name parameter, and the access cache
+    /// finds it and stops at the missing administrators group.
     /// </summary>
     public class UsersReferenceStructurePostgreSqlTests
     {
@@ -102,6 +103,11 @@ namespace SelroLia.DOCs.Tests.Part068
                     var read = new ParameterGroupsGateway(database, null).GetParameterGroup(SystemParameterGroups.Users, true, true, true, true);
                     Assert.NotNull(read);
                     Assert.Equal("FullName", read.Parameters.Find(SystemObjects.UserFullName).FieldName);
+
+                    // The access cache finds the reference; with no administrators group among its
+                    // objects it refuses to start.
+                    Assert.Throws<GroupAdministratorsNotFoundException>(() => AccessCache.Instance.Initialize(database, -1, true));
+                    Assert.False(AccessCache.Instance.IsValid);
                 }
                 finally
                 {
