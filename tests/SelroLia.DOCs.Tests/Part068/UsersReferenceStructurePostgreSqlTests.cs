@@ -116,6 +116,11 @@ namespace SelroLia.DOCs.Tests.Part068
             }
             finally
             {
+                // The gateways' caches are process-wide: leave none of this database's groups behind.
+                ParameterGroupCache.Clear();
+                ParameterGroupTreeCache.Clear();
+                ParameterInfoCache.Clear();
+                AccessCache.Instance.Clear();
                 NpgsqlConnection.ClearAllPools();
                 Execute(Server, "DROP DATABASE IF EXISTS " + name);
             }
