@@ -18,7 +18,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 		/// Object ids always come from the system object id column, so every table passed here must
 		/// have a sequence bound to that column.
 		/// </summary>
-		internal static readonly string FieldObjectId = SystemFields.OBJECT_ID.EnumToString();
+		internal static readonly string FieldObjectId = SystemFields.ObjectId.EnumToString();
 
 		/// <summary>
 		/// Generates a range of sequential identifiers of objects of the tables.

@@ -564,6 +564,9 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
             // The version rows copied in from the master table right after creation
             // (ActivateReferenceGroupStandardTable) fill these columns.
             table.AddField(SystemFields.Guid, ParameterTypeId.Guid, -1, false, SysFunc.NewGuid());
+            // The object's own Guid, which the record writer fills (its Uid system parameter) and
+            // the readers look objects up by.
+            table.AddField(SystemFields.ObjectGuid, ParameterTypeId.Guid, -1, false, SysFunc.NewGuid());
             intFields.AddRange(new[]
             {
                 SystemFields.ParentIterationId, SystemFields.BaseRevisionGuid, SystemFields.IterationId, SystemFields.LastVersion,
@@ -621,12 +624,12 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         }
 
         // Guid and text columns added above are not added twice.
-        var added = new HashSet<SystemFields> { SystemFields.Id, SystemFields.Guid, SystemFields.ObjectClassificationCode, SystemFields.DesignContextPath,
+        var added = new HashSet<SystemFields> { SystemFields.Id, SystemFields.Guid, SystemFields.ObjectGuid, SystemFields.ObjectClassificationCode, SystemFields.DesignContextPath,
             SystemFields.ActionStartTime, SystemFields.ActionFinishTime };
         if (isHierarchyTable && group.SupportsRevisions)
             added.Add(SystemFields.LogicalObjectGuid);
 
-        foreach (SystemFields field in guidFields.Where(added.Add))
+        foreach (SystemFields field in guidFields.Select(f => f == SystemFields.Uid ? SystemFields.ObjectGuid : f).Where(added.Add))
             table.AddField(field, ParameterTypeId.Guid, -1, false, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Guid) + "'");
 
         foreach (SystemFields field in textFields.Where(added.Add))

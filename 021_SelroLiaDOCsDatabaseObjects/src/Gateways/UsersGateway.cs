@@ -49,10 +49,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var parameterGroup = gateway.GetParameterGroup(SystemParameterGroups.Users, true, true, true, true) ?? throw new InvalidOperationException("Users");
 
             using (var reader = SelectQueryBuilder.Create(parameterGroup, database)
-                .AddField(SystemFields.Guid)
+                .AddField(SystemFields.ObjectGuid)
                 .AddField(SystemFields.Id)
                 .AddField(parameterGroup.Parameters.Find(SystemObjects.UserFullName))
-                .WithOneOfTerm(SystemFields.Guid, new[] { SystemObjects.AdiministratorsGroup, SystemObjects.EvreTro })
+                .WithOneOfTerm(SystemFields.ObjectGuid, new[] { SystemObjects.AdiministratorsGroup, SystemObjects.EvreTro })
                 .ExecuteReader())
             {
                 while (reader.Read())

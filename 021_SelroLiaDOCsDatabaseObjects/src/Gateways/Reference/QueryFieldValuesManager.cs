@@ -73,7 +73,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 						{
 							if ( dataObject.Key.Guid == Guid.Empty )
 								dataObject.Key.Guid = Guid.NewGuid();
-							query.SetFieldValue( itemField, query.Escape( dataObject.Key.Guid ) );
+							query.SetFieldValue( SystemFields.ObjectGuid, query.Escape( dataObject.Key.Guid ) );
 						}
 						break;
 
@@ -446,7 +446,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					if ( guidKey.Guid == Guid.Empty )
 						guidKey.Guid = Guid.NewGuid();
 				}
-				query.SetFieldValues( SystemFields.Uid, tempDataObjects.Select( d => query.Escape( d.DataObject.Key.Guid ) ) );
+				query.SetFieldValues( SystemFields.ObjectGuid, tempDataObjects.Select( d => query.Escape( d.DataObject.Key.Guid ) ) );
 			}
 
 			if ( isInsertOrUpdateQuery && systemParameters.Contains( SystemFields.AuthorId ) )

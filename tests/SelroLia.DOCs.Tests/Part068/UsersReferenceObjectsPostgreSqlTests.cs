@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Npgsql;
+using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.DatabaseObjects;
+using SelroLia.DOCs.DatabaseObjects.Cache;
+using SelroLia.DOCs.DatabaseObjects.Gateways;
+using SelroLia.DOCs.ServerSetup.Actions;
+using Xunit;
+
+namespace SelroLia.DOCs.Tests.Part068
+{
+    /// <summary>
+    /// Objects added to the Users system reference on PostgreSQL through ReferenceGateway.AddRecord
+    /// (as the reference import adds them): each is written under its own object Guid, which the
+    /// unique check and the users gateway read, so the users gateway finds the administrators group
+    /// and the system user that the access cache starts from.
+    /// </summary>
+    public class UsersReferenceObjectsPostgreSqlTests
+    {
+        private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
+
+        private sealed class SetupRoot : SetupAction
+        {
+        }
+
+        [Fact]
+        public void UsersGatewayFindsTheAdministratorsGroupAndSystemUserAddedToTheUsersReference()
+        {
+            string name = "docs_db068u_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            Execute(Server, "CREATE DATABASE " + name);
+            try
+            {
+                // As CreatePostgreSqlDatabaseAction leaves a new database: the schema with pgcrypto in it.
+                Execute(Server + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema +
+                    "; CREATE EXTENSION IF NOT EXISTS pgcrypto SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
+
+                var root = new SetupRoot();
+                root.OpenConnection(DatabaseServerType.PostgreSql, "127.0.0.1", name, "postgres", "postgres", 5432);
+                try
+                {
+                    var steps = new List<SetupAction> { new CreateCaseInsensitiveCollationForPostgreSqlAction() };
+                    steps.AddRange(Enum.GetValues(typeof(SystemTables)).Cast<SystemTables>().Where(t => t != SystemTables.Count)
+                        .Select(t => (SetupAction)new CreateSystemTableAction(t)));
+                    var extended = new SetupActionGroup("extended parameters");
+                    SystemLogicActionsFactory.CreateExtParamsTablesActions(extended);
+                    SystemLogicActionsFactory.CreateExtParamsValueSetsTablesActions(extended, false);
+                    steps.Add(extended);
+                    foreach (var step in steps)
+                    {
+                        step.Parent = root;
+                        step.Run();
+                    }
+
+                    var database = root.Database;
+                    var groups = new ParameterGroupsGateway(database, null);
+                    var parameters = new ParametersGateway(database, null);
+
+                    var users = new ParameterGroup
+                    {
+                        Key = new GuidKey(SystemParameterGroups.Users),
+                        GroupType = ParameterGroupType.Reference,
+                        TableName = "Users",
+                        Caption = "Users",
+                        HierarchyType = ParameterGroupHierarchyType.None,
+                        SupportsClasses = true,
+                        SystemType = SystemObjectType.System,
+                        Parameters = new ParameterInfoCollection(),
+                        SystemParameters = new List<SystemFields> { SystemFields.Uid },
+                    };
+                    groups.SaveParameterGroup(users);
+                    parameters.SaveParameterInfo(new ParameterInfo(ParameterTypeId.NVarChar)
+                    {
+                        Key = new GuidKey(SystemObjects.UserFullName),
+                        GroupId = users.Key.Id,
+                        FieldName = "FullName",
+                        Caption = "Full name",
+                        Length = 255,
+                        SystemType = SystemObjectType.System,
+                    });
+                    groups.SaveParameterGroup(new ParameterGroup
+                    {
+                        Key = new GuidKey(SystemObjects.UserParameters),
+                        GroupType = ParameterGroupType.CommonTableOneToOne,
+                        TableName = "UserParameters",
+                        Caption = "User parameters",
+                        MasterGroupId = users.Key.Id,
+                        SystemType = SystemObjectType.System,
+                        Parameters = new ParameterInfoCollection(),
+                    });
+
+                    groups.SetReferenceActivityStatus(groups.GetParameterGroup(users.Key.Id, true), null, true, false);
+                    ParameterGroupCache.Clear();
+                    var read = new ParameterGroupsGateway(database, null).GetParameterGroup(SystemParameterGroups.Users, true, true, true, true);
+                    // The record writer writes an object's Guid for the Uid system parameter; groups read
+                    // back from the database carry no system parameters (nothing loads them yet).
+                    read.SystemParameters = new List<SystemFields> { SystemFields.Uid };
+                    var refGateway = new ReferenceGateway(database, ClientSessionData.CreateAdministratorSession(), read.Key.Id);
+                    foreach (var g in new[] { Tuple.Create(SystemObjects.AdiministratorsGroup, "Administrators"), Tuple.Create(SystemObjects.EvreTro, "System user"), Tuple.Create(SystemObjects.AdiministratorObject, "Administrator") })
+                    {
+                        var obj = new ReferenceDataObject(g.Item1) { GroupId = read.Key.Id };
+                        obj.Parameters.Add(new Parameter(read.Parameters.Find(SystemObjects.UserFullName).Key.Id, g.Item2));
+                        refGateway.AddRecord(obj, checkAccess: false);
+                    }
+
+                    // The objects are written under their own Guid and the id generator reads the
+                    // object id column: the access cache finds the administrators group and the
+                    // system user by those Guids.
+                    using (new DatabaseSession(database))
+                        Assert.True(UsersGateway.InitSystemPropperties(-1, database));
+                    Assert.True(UsersGateway.AdministratorsGroupId > 0);
+                    Assert.True(UsersGateway.EvreTroId > 0);
+                    Assert.NotEqual(UsersGateway.AdministratorsGroupId, UsersGateway.EvreTroId);
+                }
+                finally
+                {
+                    root.CloseConnection();
+                }
+            }
+            finally
+            {
+                // The gateways' caches are process-wide: leave none of this database's groups behind.
+                ParameterGroupCache.Clear();
+                ParameterGroupTreeCache.Clear();
+                ParameterInfoCache.Clear();
+                AccessCache.Instance.Clear();
+                NpgsqlConnection.ClearAllPools();
+                Execute(Server, "DROP DATABASE IF EXISTS " + name);
+            }
+        }
+
+        private static List<object[]> Query(string name, string sql)
+        {
+            var rows = new List<object[]>();
+            using (var connection = new NpgsqlConnection(Server + ";Database=" + name))
+            {
+                connection.Open();
+                using (var command = new NpgsqlCommand(sql, connection))
+                using (var reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        var values = new object[reader.FieldCount];
+                        reader.GetValues(values);
+                        rows.Add(values);
+                    }
+                }
+            }
+            return rows;
+        }
+
+        private static void Execute(string connectionString, string sql)
+        {
+            using (var connection = new NpgsqlConnection(connectionString))
+            {
+                connection.Open();
+                using (var command = new NpgsqlCommand(sql, connection))
+                    command.ExecuteNonQuery();
+            }
+        }
+    }
+}
