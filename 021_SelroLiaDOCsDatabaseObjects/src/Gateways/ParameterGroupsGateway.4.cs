@@ -570,7 +570,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
             intFields.AddRange(new[]
             {
                 SystemFields.ParentIterationId, SystemFields.BaseRevisionGuid, SystemFields.IterationId, SystemFields.LastVersion,
-                SystemFields.ActualVersion, SystemFields.OwnerID, SystemFields.AuthorID,
+                SystemFields.ActualVersion, SystemFields.OwnerID, SystemFields.AuthorID, SystemFields.State, SystemFields.IsDeleted,
             });
             dateFields.AddRange(new[] { SystemFields.CreationDate, SystemFields.LastEditDate });
 

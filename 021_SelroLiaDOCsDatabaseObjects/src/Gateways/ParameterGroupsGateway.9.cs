@@ -112,6 +112,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             FillReferenceParameters( group, groupsParameters, groupsIndexes, groupsWithEvents );
             break;
 
+          case ParameterGroupType.CommonTableOneToOne:
           case ParameterGroupType.Table:
             FillGroupParameters( group, groupsParameters );
             break;

@@ -114,6 +114,13 @@ namespace SelroLia.DOCs.Tests.Part068
                     Assert.True(UsersGateway.AdministratorsGroupId > 0);
                     Assert.True(UsersGateway.EvreTroId > 0);
                     Assert.NotEqual(UsersGateway.AdministratorsGroupId, UsersGateway.EvreTroId);
+
+                    // The reference tree (as the exporter and the import read it) carries the
+                    // parameters of its one-to-one user parameters table too.
+                    ParameterGroupCollection tree;
+                    using (new DatabaseSession(database))
+                        tree = new ParameterGroupsGateway(database, null).GetParameterGroupTree(read.Key.Id, LoadChildParameterGroupsMode.All, true);
+                    Assert.NotNull(tree.Find(SystemObjects.UserParameters).Parameters);
                 }
                 finally
                 {
