@@ -956,6 +956,7 @@ namespace SelroLia.DOCs.Data
                 case SystemFields.IsFolder:
                 case SystemFields.StorageID:
                 case SystemFields.ObjectID:
+                case SystemFields.Id:
                 case SystemFields.FirstRevisionID:
                 case SystemFields.LifeStageID:
                 case SystemFields.Size:
@@ -987,6 +988,7 @@ namespace SelroLia.DOCs.Data
                     return ParameterTypeId.Int;
 
                 case SystemFields.Guid:
+                case SystemFields.ObjectGuid:
                 case SystemFields.SecurityGroup:
                 case SystemFields.WorkflowRoute:
                     return ParameterTypeId.UniqueIdentifier;

@@ -137,7 +137,9 @@ namespace SelroLia.DOCs.Database.DataRead
 		public override string GetName(int ordinal) => _reader.GetName(ordinal);
 		public override int GetOrdinal(string name) => _reader.GetOrdinal(name);
 		public override DataTable GetSchemaTable() => _reader.GetSchemaTable();
-		public override string GetString(int ordinal) => _reader.GetString(ordinal);
+		// A NULL text column reads as null: the server reads nullable text columns (Classes.Attributes,
+		// ObjectFormat...) with GetString.
+		public override string GetString(int ordinal) => _reader.IsDBNull(ordinal) ? null : _reader.GetString(ordinal);
 		public override object GetValue(int ordinal) => _reader.GetValue(ordinal);
 		public override int GetValues(object[] values) => _reader.GetValues(values);
 		public override bool IsDBNull(int ordinal) => _reader.IsDBNull(ordinal);

@@ -448,9 +448,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 		private static void FillLoadSettings(ParameterGroup group, DataLoadSettings loadSettings, List<int> range)
 		{
-			// Replaces any earlier SearchTerms, so only the RealId range filter applies.
+			// Replaces any earlier SearchTerms, so only the id range filter (the ids among the range) applies.
 			loadSettings.SearchTerms = new TermGroup(TermGroupItemType.Default);
-			loadSettings.SearchTerms.AddTerm(group.Key.Id, SystemFields.RealId, OperationType.Contains, range);
+			loadSettings.SearchTerms.AddTerm(group.Key.Id, SystemFields.Id, OperationType.Equal, range);
 		}
 
 		private void WriteProductsStructuresObjects(TextDataWriter writer, IReadOnlyCollection<int> objectsIds)

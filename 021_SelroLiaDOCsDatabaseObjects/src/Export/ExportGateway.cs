@@ -463,7 +463,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
         {
             ArgumentsValidator.ThrowIfParameterGroupIsNull(group);
             var type = group.GroupType;
-            return type != ParameterGroupType.Table && type != ParameterGroupType.Reference;
+            return type != ParameterGroupType.TableOneToMany && type != ParameterGroupType.Table;
         }
 
         /// <summary>

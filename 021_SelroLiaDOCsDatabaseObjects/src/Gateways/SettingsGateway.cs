@@ -741,8 +741,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			SelectQueryBuilder query = SelectQueryBuilder.Create<SystemTables>(SystemTables.SettingsViewUsers, "viewUsers", Database);
 			query.AddField(Fields.SettingsViewUsers.SettingsGuid);
 			// The inner join drops links to users missing from the Users group.
-			query.AddJoin(usersGroup, "users", JoinType.Inner).On.AddTerm("users", SystemFields.PK, "=", "viewUsers", Fields.SettingsViewUsers.UserID);
-			query.AddField("users", SystemFields.Guid);
+			query.AddJoin(usersGroup, "users", JoinType.Inner).On.AddTerm("users", SystemFields.Id, "=", "viewUsers", Fields.SettingsViewUsers.UserID);
+			query.AddField("users", SystemFields.ObjectGuid);
 			query.Where.AddOneOfTerm(Fields.SettingsViewUsers.SettingsGuid, settingsList.Select(x => x.Id));
 
 			Settings settings = null;
