@@ -34,6 +34,8 @@ namespace SelroLia.DOCs.Data
 		[EnumMember] ManyToOne = 4,
 		[EnumMember] AnyReference = 5,
 		[EnumMember] SearchQuery = 6,
+		// A link by date and time, whose table the structure save always renames (ParameterGroupsGateway).
+		[EnumMember] DateTime = 7,
 	}
 
 	/// <summary>

@@ -314,7 +314,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // DateTime links always go through the rename query, even when the name is
                     // unchanged. Otherwise a rename runs only for a non-empty name that differs
                     // ignoring case, so a change of letter case alone does not rename.
-                    if (group.LinkType == LinkType.Undefined || (!string.IsNullOrEmpty(newName) && !string.Equals(newName, oldName, StringComparison.OrdinalIgnoreCase)))
+                    if (group.LinkType == LinkType.DateTime || (!string.IsNullOrEmpty(newName) && !string.Equals(newName, oldName, StringComparison.OrdinalIgnoreCase)))
                     {
                         var renameQuery = new RenameParameterGroupTableQuery(group, oldName, this)
                             .SetQueryName("695E3982-2E0C-4D21-8754-A5E7A53804BC");

@@ -28,9 +28,11 @@ namespace SelroLia.DOCs.Tests.Part068
         {
         }
 
-        // The import saves the package's groups and then reads the new table's indexes with the
-        // "IndexesInfoScript" query resource, which no resource assembly ships yet.
-        [Fact(Skip = "needs the IndexesInfoScript query resource (PostgreSQL)")]
+        // The import saves the package's structure and classes; it stops at the objects: the
+        // existing-objects query (ImportObjectAction) names system columns the reference table is not
+        // made with (ObjectCreationDate, ObjectModificationDate, ClassId, VersionNumber), and outside
+        // the console no default connection is set for the class cache.
+        [Fact(Skip = "the import's object queries name columns the reference table builder does not make")]
         public void ShippedUsersPackageImportsAndTheUsersGatewayFindsItsSystemObjects()
         {
             string name = "docs_db068u_" + Guid.NewGuid().ToString("N").Substring(0, 12);
