@@ -112,7 +112,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 				if (group.SupportsClasses)
 				{
-					builder = CreateIndexQueryBuilder.Create(group, SystemFields.ObjectClass, databaseGateway);
+					builder = CreateIndexQueryBuilder.Create(group, SystemFields.ClassId, databaseGateway);
 					batch.AddQuery(builder);
 				}
 
@@ -218,7 +218,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					var sttParClsObjlist01Index = CreateIndexQueryBuilder.CreateIndexTemplate(group, "AverDelSttParCls", databaseGateway)
 						.AddFields(SystemFields.ObjectCreationTime, SystemFields.ObjectDeleted,
 						SystemFields.ObjectLastEditor, SystemFields.ParentId,
-						SystemFields.ObjectClass);
+						SystemFields.ClassId);
 
 					batch.AddQuery(sttParClsObjlist01Index);
 				}

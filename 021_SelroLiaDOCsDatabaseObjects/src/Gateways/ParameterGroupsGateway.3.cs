@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             .AddInsertField(Field(SystemFields.OwnerID))
                             .AddInsertField(Field(SystemFields.AuthorID))
                             .AddInsertField(Field(SystemFields.CreationDate))
-                            .AddInsertField(Field(SystemFields.LastEditDate))
+                            .AddInsertField(Field(SystemFields.EditDate))
                             .Select.AddValueField(SysFunc.NewGuid(), string.Empty, false)
                                    .AddField(SystemFields.IterationId)
                                    .AddField(SystemFields.BaseRevisionGuid)
@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                                    .AddField(SystemFields.OwnerID)
                                    .AddField(SystemFields.AuthorID)
                                    .AddField(SystemFields.CreationDate)
-                                   .AddField(SystemFields.LastEditDate)
+                                   .AddField(SystemFields.EditDate)
                                    .WithTerm(SystemFields.BaseRevisionGuid, OperationType.GreaterThanOrEqual, 0);
 
                         if (group.SupportsDesignContexts)

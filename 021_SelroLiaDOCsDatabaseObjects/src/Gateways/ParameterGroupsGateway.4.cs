@@ -528,7 +528,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         }
 
         if (group.SupportsClasses || isComplex)
-            intFields.Add(SystemFields.ObjectClass);
+            intFields.Add(SystemFields.ClassId);
 
         if (isComplex || isLink)
             intFields.Add(SystemFields.ParentId);
@@ -572,7 +572,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
                 SystemFields.ParentIterationId, SystemFields.BaseRevisionGuid, SystemFields.IterationId, SystemFields.LastVersion,
                 SystemFields.ActualVersion, SystemFields.OwnerID, SystemFields.AuthorID, SystemFields.State, SystemFields.IsDeleted,
             });
-            dateFields.AddRange(new[] { SystemFields.CreationDate, SystemFields.LastEditDate });
+            dateFields.AddRange(new[] { SystemFields.CreationDate, SystemFields.EditDate });
 
             if (group.SupportsDesignContexts)
             {

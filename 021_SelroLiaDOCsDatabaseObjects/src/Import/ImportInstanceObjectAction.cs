@@ -455,9 +455,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
         {
             return SelectQueryBuilder.Create(Group, MainGroupAlias, Database).WithNoLock()
                 .AddField(MainGroupAlias, SystemFields.ObjectId)
-                .AddField(MainGroupAlias, SystemFields.ObjectCreationDate)
+                .AddField(MainGroupAlias, SystemFields.CreationDate)
                 .AddField(MainGroupAlias, SystemFields.ObjectGuid)
-                .AddField(MainGroupAlias, SystemFields.ObjectModificationDate)
+                .AddField(MainGroupAlias, SystemFields.EditDate)
                 .AddField(MainGroupAlias, SystemFields.ClassId)
                 .AddFieldIf(defaultParameter != null, MainGroupAlias, defaultParameter?.FieldName);
         }

@@ -122,9 +122,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 			SelectQueryBuilder query = SelectQueryBuilder.Create(group, alias, ReferenceGateway.Database).WithNoLock()
 				.AddField(alias, SystemFields.ObjectId)
-				.AddField(alias, SystemFields.ObjectCreationDate)
+				.AddField(alias, SystemFields.CreationDate)
 				.AddField(alias, SystemFields.ObjectGuid)
-				.AddField(alias, SystemFields.ObjectModificationDate)
+				.AddField(alias, SystemFields.EditDate)
 				.AddField(alias, SystemFields.ClassId)
 				.AddFieldIf(defaultParameter != null, alias, defaultParameter?.FieldName);
 
@@ -132,7 +132,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 				query.AddField(alias, KeyParameterInfo.FieldName);
 
 			query
-				.AddField(alias, SystemFields.VersionNumber)
+				.AddField(alias, SystemFields.Version)
 				.AddField(alias, SystemFields.ClientViewId);
 
 			if (FileServerParameterInfo != null)
@@ -190,7 +190,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			if (defaultParameterIndex >= 0 && defaultParameterIndex < reader.FieldCount && !reader.IsDBNull(defaultParameterIndex))
 				objectDb.NameInDB = reader.GetValue(defaultParameterIndex).ToString();
 
-			int versionIndex = reader.GetFieldIndex(SystemFields.VersionNumber);
+			int versionIndex = reader.GetFieldIndex(SystemFields.Version);
 			if (versionIndex >= 0 && !reader.IsDBNull(versionIndex))
 				objectDb.Version = Convert.ToInt32(reader.GetValue(versionIndex));
 
