@@ -488,6 +488,34 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
     }
 
     /// <summary>
+    /// The system parameters of a group's records (its <see cref="ParameterGroup.SystemParameters"/>),
+    /// which the record writer fills and the readers select: those of the system columns that the
+    /// table builder below makes by group type, hierarchy type and Supports* flags. The builder
+    /// makes a column for every one of them.
+    /// </summary>
+    internal static List<SystemFields> GetSystemParameters(ParameterGroup group)
+    {
+        var fields = new List<SystemFields>();
+        bool isLink = group.GroupType == ParameterGroupType.Link;
+        bool isComplex = group.HierarchyType == ParameterGroupHierarchyType.Complex;
+
+        if (group.GroupType == ParameterGroupType.Reference)
+        {
+            fields.AddRange(new[] { SystemFields.Uid, SystemFields.AuthorId, SystemFields.OwnerId, SystemFields.CreationDate, SystemFields.EditDate, SystemFields.State });
+            if (group.SupportsStructureTypes)
+                fields.Add(SystemFields.StructureTypeId);
+        }
+
+        if (group.SupportsClasses || isComplex)
+            fields.Add(SystemFields.ClassId);
+
+        if (isComplex || isLink)
+            fields.Add(SystemFields.ParentId);
+
+        return fields;
+    }
+
+    /// <summary>
     /// Creates a new group's table: the identity key, the object, version and view columns every
     /// record carries and the system columns its group type needs (the ones the system indexes,
     /// the master foreign key and the version copy queued after it name); then queues, as for an
@@ -594,7 +622,8 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         // (QueryFieldValuesManager), typed as it writes them.
         var guidFields = new List<SystemFields>();
         var textFields = new List<SystemFields>();
-        foreach (SystemFields field in group.SystemParameters ?? new List<SystemFields>())
+        group.SystemParameters = group.SystemParameters ?? GetSystemParameters(group);
+        foreach (SystemFields field in group.SystemParameters)
         {
             switch (field)
             {

@@ -334,6 +334,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         SearchQueryLinkFilter = fieldsOrders.TryGetValue( Fields.ParameterGroups.SearchQueryLinkFilter, out index ) ? reader.GetString( index ) : string.Empty,
         SearchQueryLinkPathToFilter = fieldsOrders.TryGetValue( Fields.ParameterGroups.SearchQueryLinkPathToFilter, out index ) ? reader.GetString( index ) : string.Empty
       };
+      group.SystemParameters = GetSystemParameters( group );
 
       // The column checks run on a cloned database with a session of their own, so that no query
       // is sent on the connection that the open reader is still using.
