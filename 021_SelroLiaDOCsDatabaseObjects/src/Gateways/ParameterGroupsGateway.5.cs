@@ -184,7 +184,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         private int SaveParameterGroup(ParameterGroup group, int? classId, int? catalogFolderId, ImportContext importContext, bool renameTableIfExists,
             out bool isAdded)
         {
-            if (group.GroupType == ParameterGroupType.HierarchyTable && group.ActivityStatus == GroupActivityStatus.Normal) // для иерархии - только несуществующая
+            if (group.GroupType == ParameterGroupType.HierarchyTable && group.ActivityStatus == GroupActivityStatus.AccessDenied) // для иерархии - только несуществующая
                 throw Fault.Build(FaultType.DataObjectGroupCanNotBeUsed, null);
 
             bool createNewGroup = group.Key.IsEmpty;
@@ -211,7 +211,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             // The same Used check applies here, but the caller states whether the group is new
             // instead of having it derived from an empty key.
-            if (group.GroupType == ParameterGroupType.HierarchyTable && group.ActivityStatus == GroupActivityStatus.Normal) // для иерархии - только несуществующая
+            if (group.GroupType == ParameterGroupType.HierarchyTable && group.ActivityStatus == GroupActivityStatus.AccessDenied) // для иерархии - только несуществующая
                 throw Fault.Build(FaultType.DataObjectGroupCanNotBeUsed, null);
 
             SaveParameterGroupToDB(group, classGuidKey, catalogFolderId, importContext, renameTableIfExists, ref createNewGroup);

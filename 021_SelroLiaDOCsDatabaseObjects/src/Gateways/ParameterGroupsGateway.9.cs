@@ -109,6 +109,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         switch( group.GroupType )
         {
           case ParameterGroupType.Reference:
+          case ParameterGroupType.TableOneToMany:
+          case ParameterGroupType.HierarchyTable:
             FillReferenceParameters( group, groupsParameters, groupsIndexes, groupsWithEvents );
             break;
 

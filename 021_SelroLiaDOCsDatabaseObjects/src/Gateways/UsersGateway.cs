@@ -168,8 +168,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var result = new List<int> { 0, userID };
 
             var query = SelectQueryBuilder.Create(Database);
-            var cteTableName = query.Table("UserGroups");
-            query.TableName = query.Table(cteTableName);
+            var cteTableName = query.Table("UserGroups", true);
+            query.TableName = cteTableName;
             query.AddField(CteFieldID);
             query.Distinct = true;
 
