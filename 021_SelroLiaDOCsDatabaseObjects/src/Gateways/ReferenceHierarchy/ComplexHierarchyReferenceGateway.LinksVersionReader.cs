@@ -41,8 +41,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 				{
 					using (var reader = query.ExecuteReader())
 					{
-						var objectIdIndex = reader.GetOrdinal("s_ObjectID");
-						var versionIndex = reader.GetOrdinal("s_Version");
+						// The query's two fields, in the order it adds them (ObjectId, Version).
+						var objectIdIndex = 0;
+						var versionIndex = 1;
 
 						while (reader.Read())
 							linksVersionMap[reader.GetInt32(objectIdIndex)] = reader.GetInt32(versionIndex);
