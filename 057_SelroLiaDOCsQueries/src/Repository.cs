@@ -241,16 +241,6 @@ namespace SelroLia.DOCs.Queries {
 				return hasArgs ? string.Format( originalSql, formatArgs ) : originalSql;
 			}
 		}
-		
-		/// <summary>
-		/// Text of the platform's data resource "name.extension" (default platform as fallback);
-		/// null when there is none.
-		/// </summary>
-		public static string GetData( DatabaseServerType platform, string name, string extension ) {
-			using ( Stream resourceStream = LoadResourceStream( platform, name, extension ) ) {
-				return resourceStream == null ? null : new StreamReader( resourceStream ).ReadToEnd();
-			}
-		}
 
 		/// <summary>
 		/// Looks the script up in the platform's assembly and, if absent, retries once against the

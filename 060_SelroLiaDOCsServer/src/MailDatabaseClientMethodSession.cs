@@ -27,12 +27,6 @@ internal class MailDatabaseClientMethodSession : DatabaseClientMethodSession
         Method = context.OperationName;
     }
 
-    public MailDatabaseClientMethodSession(int clientViewId, string method, params object[] parameters)
-        : base(clientViewId, string.Concat(Preffix, method), parameters)
-    {
-        Method = method;
-    }
-
     #endregion
 
     public string Method { get; }

@@ -380,9 +380,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 using (new DatabaseSession(Database))
                 {
+                    var segments = objectIds.SplitBySegments(Database.Features.MaxInListItemsCount).ToList();
                     if (reference != null)
                     {
-                        foreach (var segment in objectIds.ToArray().SplitBySegments(Database.Features.MaxInListItemsCount))
+                        foreach (var segment in segments)
                         {
                             var query = SelectQueryBuilder.Create(reference, Database)
                                 .AddField(SystemFields.Id)
@@ -410,7 +411,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // when only the object's own rights are asked for.
                     if (!options.HasFlag(AccessRightsLoadOptions.Objects) && !options.HasFlag(AccessRightsLoadOptions.DirectAccessRightsOnly))
                     {
-                        foreach (var segment in objectIds.ToArray().SplitBySegments(Database.Features.MaxInListItemsCount))
+                        foreach (var segment in segments)
                         {
                             var query = SelectQueryBuilder.Create<SystemTables>(SystemTables.xAccessRights, Database).SetQueryName(nameof(GetObjectsInfo))
                                 .AddField(Fields.xAccessRights.ObjectID)

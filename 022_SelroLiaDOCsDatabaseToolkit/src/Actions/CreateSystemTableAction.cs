@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 				table.CreateTable(Database);
 			}
 				
-			string data = Repository.GetData(Database.DatabaseServer, Resource, "txt");
+			string data = Repository.GetFile(Database.DatabaseServer, Resource + ".txt");
 			// Both a missing and an empty data resource leave the table without rows.
 			if (!string.IsNullOrEmpty(data))
 			{
