@@ -6,7 +6,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseObjects;
 
-namespace SelroLia.DOCs.DatabaseToolkit
+namespace SelroLia.DOCs.DatabaseToolkit.Actions
 {
 	public delegate void ActionCompletedEventHandler(ActionEventArgs args);
 	public delegate void ActionFailedEventHandler(ActionEventArgs args);
