@@ -20,7 +20,7 @@ namespace SelroLia.DOCs.Data
 	}
 
 	/// <summary>
-	/// How a parameter may be changed. Same numbers as the client's Model.Structure.ParameterEditType.
+	/// How a parameter may be changed. Same numbers as the client's Model.Structure.ParameterEditType; Calculated is the server's own.
 	/// </summary>
 	[DataContract]
 	public enum ParameterEditType
@@ -30,6 +30,8 @@ namespace SelroLia.DOCs.Data
 		[EnumMember] AnyChangeDenied = 2,
 		[EnumMember] ChangeFromGridAllowed = 3,
 		[EnumMember] ChangeFromGridDenied = 4,
+		/// <summary>A calculated parameter: its value is not written with the record (UserParametersWriter).</summary>
+		[EnumMember] Calculated = 5,
 	}
 
 	/// <summary>

@@ -64,15 +64,18 @@ namespace SelroLia.DOCs.Database
 				// Scans all pending assemblies under the lock so concurrent lookups never see a
 				// half-filled dictionary. GetTypes can throw if a type fails to load, leaving the
 				// pending set uncleared.
-				if (_needLoadAssemblies.Count > 0)
+				// A static member read while scanning may add another assembly: the scan repeats
+				// on the pending set taken at each pass until none is left.
+				while (_needLoadAssemblies.Count > 0)
 				{
-					foreach (var assembly in _needLoadAssemblies)
+					var pending = _needLoadAssemblies.ToList();
+					foreach (var assembly in pending)
 					{
 						foreach (var type in assembly.GetTypes())
 							AddAssemblyType(type);
 					}
-					_assemblies.AddRange(_needLoadAssemblies);
-					_needLoadAssemblies.Clear();
+					_assemblies.AddRange(pending);
+					_needLoadAssemblies.ExceptWith(pending);
 				}
 			}
 

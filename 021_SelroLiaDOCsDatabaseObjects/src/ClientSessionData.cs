@@ -27,11 +27,11 @@ namespace SelroLia.DOCs.DatabaseObjects
         {
             Id = Guid.NewGuid();
             SessionGuid = Id;
-            UserId = userId;
+            _userId = userId;
             HostId = hostId;
             ClientViewId = clientViewId;
-            Access = new UserAccessInfo();
-            Access.Initialize(userId, database);
+            _access = new UserAccessInfo();
+            _access.Initialize(userId, database);
             IsSystem = userId == UsersGateway.EvreTroId;
         }
 
@@ -87,7 +87,13 @@ namespace SelroLia.DOCs.DatabaseObjects
         /// </summary>
         public Guid SessionGuid { get; set; }
 
-        public int UserId { get; }
+        private readonly int _userId;
+
+        /// <summary>
+        /// The session's user; a system session made before the Users reference gave the system
+        /// user's id (a new database's setup) is that user's once it is known.
+        /// </summary>
+        public int UserId => _userId == 0 && IsSystem ? UsersGateway.EvreTroId : _userId;
 
         public int HostId { get; }
 
@@ -96,7 +102,20 @@ namespace SelroLia.DOCs.DatabaseObjects
         /// <summary>
         /// Права и группы пользователя сессии.
         /// </summary>
-        public UserAccessInfo Access { get; }
+        public UserAccessInfo Access
+        {
+            get
+            {
+                // A system session made before the system user was known keeps the administrator's
+                // rights it was made with (also when a save re-reads them from the database before
+                // that user is known), for that user once the Users reference gives its id.
+                if (IsSystem && _userId == 0 && (_access.UserId != UserId || !_access.IsAdministrator))
+                    _access.Initialize(UserId, null);
+                return _access;
+            }
+        }
+
+        private readonly UserAccessInfo _access;
 
         /// <summary>
         /// Признак системной сессии (от имени системного пользователя).

@@ -113,11 +113,11 @@ namespace SelroLia.DOCs.DatabaseObjects
             var query = SelectQueryBuilder
                 .Create(userReference, "u", database)
                 .AddField("c", Fields.Classes.Guid)
-                .WithTerm("u", SystemFields.PK, "=", userId, LogicalOperatorType.And);
+                .WithTerm("u", SystemFields.Id, "=", userId, LogicalOperatorType.And);
             // The join is left, so the user row is still selected when it has no matching class
             // row.
             query.AddJoin(SystemTables.Classes, "c", JoinType.LeftOuter, false)
-                .On.AddTerm("c", Fields.Classes.PK, "=", "u", SystemFields.CLASSES);
+                .On.AddTerm("c", Fields.Classes.PK, "=", "u", SystemFields.ClassId);
             return query;
         }
     }

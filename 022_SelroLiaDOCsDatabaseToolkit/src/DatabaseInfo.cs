@@ -265,7 +265,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 				.AddField(FileServers.ServerAddress)
 				.AddField(FileServers.Storage)
 				.AddField(FileServers.DefaultServer)
-				.AddField(SystemFields.PrimaryKey);
+				.AddField(SystemFields.Id);
 
 			using (new DatabaseSession(database))
 			{

@@ -33,6 +33,8 @@ internal static class ActionsCreateDatabaseFactory
         SystemLogicActionsFactory.CreateExtParamsValueTablesActions(createSystemObjectsActionGroup);
         SystemLogicActionsFactory.CreateStoredLogicActions(configuration, createSystemObjectsActionGroup, false);
         SystemLogicActionsFactory.CreateMandatoryAccessTablesActions(createSystemObjectsActionGroup);
+        // The access-rights cache that the imports and default access below refresh reads the credential views.
+        DatabaseDelegateActions.AddRebuildCredentialViewsAction(createSystemObjectsActionGroup);
         // An empty identifier array is passed, so no groups are named in this call.
         createSystemObjectsActionGroup.Add(new ImportAccessGroupsAction(filesDirectory, true, Array.Empty<Guid>()));
         createSystemObjectsActionGroup.Add(new ImportWindowsInCompatibilityModeAction(filesDirectory, configuration));

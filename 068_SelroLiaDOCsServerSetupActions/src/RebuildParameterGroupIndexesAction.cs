@@ -490,7 +490,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			if (fieldUserFullName != null)
 				includeList.Add(fieldUserFullName.FieldName);
 
-			CreateNonUniqueIndex(parameterGroup, "ObjAver", new[] { SystemFields.ID.EnumToString(), SystemFields.ObjVersion.EnumToString() }, includeList.ToArray());
+			CreateNonUniqueIndex(parameterGroup, "ObjAver", new[] { SystemFields.ID.EnumToString(), SystemFields.ObjectVersion.EnumToString() }, includeList.ToArray());
 		}
 
 		private void CreateChangeNotificationsOptA04(ParameterGroupsGateway parameterGroupsGateway)

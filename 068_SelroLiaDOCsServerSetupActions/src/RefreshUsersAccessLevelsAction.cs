@@ -63,7 +63,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             insert
                 .Select
                 .Distinct(true)
-                .AddField(naming.GetFieldName("usr", Fields.Users.s_ObjectID.EnumToString()))
+                .AddField(naming.GetFieldName("usr", SystemFields.Id.EnumToString()))
                 .AddValueField(0, Fields.MandatoryAccessUserLevels.Level.EnumToString(), true)
                 .WhenIsNotNull("usp", "Login")
                 .WhenIsNull(insert.Field<Fields.MandatoryAccessUserLevels>("mul", Fields.MandatoryAccessUserLevels.UserID));
@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     JoinType.LeftOuter,
                     false)
                 .On
-                .AddTerm(insert.Field<SystemFields>("usp", SystemFields.Id), OperationTypeExtensions.GetOperation(OperationType.Equal), insert.Field<Fields.Users>("usr", Fields.Users.s_ObjectID));
+                .AddTerm(insert.Field<SystemFields>("usp", SystemFields.Id), OperationTypeExtensions.GetOperation(OperationType.Equal), insert.Field<SystemFields>("usr", SystemFields.Id));
 
             // A left join to the target table itself is what lets the null check above pick out
             // users still missing a level.
@@ -85,7 +85,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     JoinType.LeftOuter,
                     false)
                 .On
-                .AddTerm(insert.Field<Fields.MandatoryAccessUserLevels>("mul", Fields.MandatoryAccessUserLevels.UserID), OperationTypeExtensions.GetOperation(OperationType.Equal), insert.Field<Fields.Users>("usr", Fields.Users.s_ObjectID));
+                .AddTerm(insert.Field<Fields.MandatoryAccessUserLevels>("mul", Fields.MandatoryAccessUserLevels.UserID), OperationTypeExtensions.GetOperation(OperationType.Equal), insert.Field<SystemFields>("usr", SystemFields.Id));
 
             return insert;
         }

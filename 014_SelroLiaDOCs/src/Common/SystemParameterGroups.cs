@@ -239,7 +239,7 @@ namespace SelroLia.DOCs.Common
 
 		public static readonly Guid UserDialogs = new Guid("DAC5DE86-3A87-528B-A344-25238358FFB4");
 
-		public static readonly Guid UserParameters = new Guid("E7BEE777-079A-53B2-8720-FD904A4B168C");
+		public static readonly Guid UserParameters = new Guid("1A78CC76-8DD0-4263-98E7-D6525813E89C"); // the group SystemObjects.UserParameters names
 
 		public static readonly Guid Users = new Guid("B39DB670-4A9D-5447-B310-3DBBBD3DA769");
 

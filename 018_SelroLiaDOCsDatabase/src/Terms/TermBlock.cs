@@ -377,6 +377,9 @@ namespace SelroLia.DOCs.Database.Terms
 					text.Append(separator);
 
 				int itemStart = text.Length;
+				// A value list made without a database takes the IN-list limit of the one its text is for.
+				if (item is OneOfTerm oneOf && (database ?? Query?.Database) != null)
+					oneOf.InitInternals(database ?? Query.Database);
 				if (item.GetText(database ?? Query?.Database, text))
 					written++;
 				else

@@ -15,10 +15,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 	internal static class ObjectIdsCacheReader
 	{
 		/// <summary>
-		/// Object ids always come from the system object id column, so every table passed here must
+		/// Object ids always come from the record id column (Id, where the record writer puts the object id), so every table passed here must
 		/// have a sequence bound to that column.
 		/// </summary>
-		internal static readonly string FieldObjectId = SystemFields.ObjectId.EnumToString();
+		internal static readonly string FieldObjectId = SystemFields.Id.EnumToString();
 
 		/// <summary>
 		/// Generates a range of sequential identifiers of objects of the tables.

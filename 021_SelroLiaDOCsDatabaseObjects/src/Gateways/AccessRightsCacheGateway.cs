@@ -250,7 +250,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			bool async = false,
 			bool checkExists = false)
 		{
-			RefreshObject(database, commandId, referenceId, new HashSet<int>(accessObjectIds), userIds, async, checkExists);
+			// No users given: every user's rows (the queries leave out the user filter for an empty list).
+			RefreshObject(database, commandId, referenceId, new HashSet<int>(accessObjectIds), userIds ?? new int[0], async, checkExists);
 		}
 
 		private static void RefreshObject(

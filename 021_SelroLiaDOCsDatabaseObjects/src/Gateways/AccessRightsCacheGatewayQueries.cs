@@ -605,7 +605,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             var accessRightsCacheTempTableFieldNames = GetAccessRightsCacheFieldNames(database, true);
 
-            var deleteNotInTempTableQuery = SelectQueryBuilder.Create(cacheTempTableName, string.Empty, database)
+            var deleteNotInTempTableQuery = SelectQueryBuilder.Create(cacheTempTableName, string.Empty, database, isTemporaryTable: true)
                 .AddValueField(1);
             for (var i = 0; i < accessRightsCacheFieldNames.Length; i++)
             {
@@ -831,9 +831,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var query = SelectQueryBuilder.Create(usersParamGroup, usersParamAlias, database)
                 .SetQueryName("D613C698-5323-4919-9668-901BD41B024E")
                 .WithNoLock()
-                .AddField(usersParamAlias, SystemFields.Code, fieldNames[0])
+                .AddField(usersParamAlias, SystemFields.Id, fieldNames[0])
                 .WithOneOfTermIf(userIds != null && userIds.Any() && !userIds.Contains(_allUsers),
-                    usersParamAlias, SystemFields.Code, userIds);
+                    usersParamAlias, SystemFields.Id, userIds);
 
             //пользователи
             var userClass = query.Escape(SystemObjects.UserClass);
@@ -841,7 +841,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var classesJoinOn = query.AddJoin(SystemTables.Classes, classesAlias, JoinType.Inner)
                 .JoinWithNoLock()
                 .On;
-            classesJoinOn.AddTermEquals(classesAlias, Fields.Classes.PK, usersParamAlias, SystemFields.Class);
+            classesJoinOn.AddTermEquals(classesAlias, Fields.Classes.PK, usersParamAlias, SystemFields.ClassId);
             // Accounts whose class is the disconnected-user class are excluded by the inner join.
             classesJoinOn.AddTerm(classesAlias, Fields.Classes.Guid, OperationType.NotEqual, query.Escape(SystemObjects.DisconnectedUserClass));
 
@@ -855,12 +855,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             query.AddJoin(SystemTables.ClientViews, clientViewsAlias, JoinType.LeftOuter)
                 .JoinWithNoLock()
                 .On
-                .AddTermEquals(clientViewsAlias, Fields.ClientViews.UserID, usersParamAlias, SystemFields.Code);
+                .AddTermEquals(clientViewsAlias, Fields.ClientViews.UserID, usersParamAlias, SystemFields.Id);
 
             var useParametersJoinOn = query.AddJoin(userParamsParamGroup, userParamsParamAlias, JoinType.LeftOuter)
                 .JoinWithNoLock()
                 .On;
-            useParametersJoinOn.AddTermEquals(userParamsParamAlias, SystemFields.Code, usersParamAlias, SystemFields.Code);
+            useParametersJoinOn.AddTermEquals(userParamsParamAlias, SystemFields.Id, usersParamAlias, SystemFields.Id);
             // The user-parameter row must agree on the access-group fields as well as on the code.
             // Otherwise the left join yields nulls and block 1 fails on Login.
             useParametersJoinOn.AddTermEquals(userParamsParamAlias, SystemFields.UseAccessGroupID, usersParamAlias, SystemFields.UseAccessGroupID);
@@ -962,7 +962,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             //Для таблиц доступа из PARAMETER_GROUPS создается временная таблица id
             //с помощью которой исключаются многочисленные OR.
-            var accessFilterQuery = SelectQueryBuilder.Create(referenceIdsCteName, referenceIdsCteName, database)
+            var accessFilterQuery = SelectQueryBuilder.Create(referenceIdsCteName, referenceIdsCteName, database, isTemporaryTable: true)
                 .AddValueField(1);
 
             //добавление в запрос критериев для таблиц параметров
@@ -1054,7 +1054,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             AddAccessGroupCommandsJoin(query, accessGroupCommandsAlias, baseAccessRightsAlias, (int)commandId);
 
-            var accessFilterQuery = SelectQueryBuilder.Create(referenceIdsCteName, referenceIdsCteName, database)
+            var accessFilterQuery = SelectQueryBuilder.Create(referenceIdsCteName, referenceIdsCteName, database, isTemporaryTable: true)
                 .AddValueField(1)
                 .WithTerm(referenceIdsCteName, Fields.ParameterGroups.PK, OperationType.Equal, baseAccessRightsAlias, Fields.xAccessRights.ReferenceID);
 
@@ -1131,7 +1131,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             AddActiveUsersExistsTerm(query, userIds, baseAccessRightsAlias);
 
             //для данного типа прав доступа также требуются таблицы доступа из QueryGroups, поэтому также оставим и тут подзапрос с ReferenceIds
-            var accessFilterQuery = SelectQueryBuilder.Create(referenceIdsCteName, referenceIdsCteName, database)
+            var accessFilterQuery = SelectQueryBuilder.Create(referenceIdsCteName, referenceIdsCteName, database, isTemporaryTable: true)
                 .AddValueField(1)
                 .WithTerm(referenceIdsCteName, Fields.ParameterGroups.PK, OperationType.Equal, activeCredentialAccessGroupsAlias,
                     CredentialAccessRightsViews.ActiveCredentials.ReferenceID);
@@ -1300,7 +1300,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // The right's user must appear in the active-users CTE, so inactive accounts never get
             // cache rows.
-            var activeUsersExistsQuery = SelectQueryBuilder.Create(activeUsersCteName, string.Empty, database)
+            var activeUsersExistsQuery = SelectQueryBuilder.Create(activeUsersCteName, string.Empty, database, isTemporaryTable: true)
                 .AddValueField(1)
                 .WithTerm(activeUsersCteName, _userIdAlias, OperationType.Equal, xAccessRightsAlias, Fields.xAccessRights.UserID);
 

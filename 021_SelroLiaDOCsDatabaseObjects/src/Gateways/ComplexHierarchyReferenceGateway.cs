@@ -286,25 +286,24 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         #endregion
 
         /// <summary>
-        /// Базовые системные поля
+        /// Базовые системные поля: the columns of a hierarchy link that the link reader and writer handle, in the order they are read.
         /// </summary>
         public static readonly SystemFields[] DefaultSystemFields =
         {
             SystemFields.Id,
             SystemFields.ParentId,
             SystemFields.Guid,
-            SystemFields.Name,
-            SystemFields.Description,
-            SystemFields.Status,
-            SystemFields.Revision,
-            SystemFields.LifeCyclePoint,
-            SystemFields.LifeCycleStage,
-            SystemFields.DeleteTime,
-            SystemFields.ModifyTime,
-            SystemFields.HasImage,
-            SystemFields.LifeCycleId,
-            SystemFields.PictureInfo,
-            SystemFields.AggregatedData
+            SystemFields.ObjectId,
+            SystemFields.Version,
+            SystemFields.ClientViewId,
+            SystemFields.Deleted,
+            SystemFields.IsMain,
+            SystemFields.AuthorId,
+            SystemFields.CreationDate,
+            SystemFields.EditorId,
+            SystemFields.EditDate,
+            SystemFields.OnBehalfOf,
+            SystemFields.CredentialId
         };
 
         /// <summary>

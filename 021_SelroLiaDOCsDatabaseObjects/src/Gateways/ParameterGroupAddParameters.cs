@@ -58,7 +58,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							continue;
 						}
 
-						query.AddField(link, mainGroup, currentSystParam, isTable);
+						// The object's Guid (Uid) is stored in the ObjectGuid column, where the record writer puts it.
+						query.AddField(link, mainGroup, currentSystParam == SystemFields.Uid ? SystemFields.ObjectGuid : currentSystParam, isTable);
 					}
 					else
 					{

@@ -491,7 +491,8 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
     /// The system parameters of a group's records (its <see cref="ParameterGroup.SystemParameters"/>),
     /// which the record writer fills and the readers select: those of the system columns that the
     /// table builder below makes by group type, hierarchy type and Supports* flags. The builder
-    /// makes a column for every one of them.
+    /// makes a column for every one of them. A reference's records start with their id and Guid,
+    /// the first two columns the record reader (DataObjectReader) takes.
     /// </summary>
     internal static List<SystemFields> GetSystemParameters(ParameterGroup group)
     {
@@ -501,7 +502,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
 
         if (group.GroupType == ParameterGroupType.Reference)
         {
-            fields.AddRange(new[] { SystemFields.Uid, SystemFields.AuthorId, SystemFields.OwnerId, SystemFields.CreationDate, SystemFields.EditDate, SystemFields.State });
+            fields.AddRange(new[] { SystemFields.Id, SystemFields.Uid, SystemFields.AuthorId, SystemFields.OwnerId, SystemFields.CreationDate, SystemFields.EditDate, SystemFields.State });
             if (group.SupportsStructureTypes)
                 fields.Add(SystemFields.StructureTypeId);
         }
@@ -574,6 +575,21 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         if (isHierarchyTable)
         {
             table.AddField(SystemFields.ObjectClassificationCode, ParameterTypeId.NVarChar, 255, true);
+            // The link columns the hierarchy link writer, readers and primary-link builder name
+            // (ComplexHierarchyReferenceGateway.DefaultSystemFields and the flags' extra columns).
+            table.AddField(SystemFields.Guid, ParameterTypeId.Guid, -1, false, SysFunc.NewGuid());
+            intFields.AddRange(new[] { SystemFields.ParentId, SystemFields.Deleted, SystemFields.Local, SystemFields.IsMain, SystemFields.FirstUse, SystemFields.AuthorId, SystemFields.EditorId });
+            dateFields.AddRange(new[] { SystemFields.CreationDate, SystemFields.EditDate });
+            if (group.SupportsStructureTypes)
+                intFields.Add(SystemFields.StructureType);
+            if (group.Key.Guid == SystemParameterGroups.NomenclatureHierarchy)
+                intFields.AddRange(new[] { SystemFields.ObjectStructure, SystemFields.InsertedObjectStructure, SystemFields.StructureTranslator });
+            if (group.SupportsRevisions && group.SupportsConfigurationSettings)
+                intFields.Add(SystemFields.AutoSelectRevision);
+            if (group.SupportsDesignContexts)
+                intFields.AddRange(new[] { SystemFields.DesignContextId, SystemFields.SubstitutedLinkId, SystemFields.DeletedInDesignContext, SystemFields.ConflictWithSubstitutedLink });
+            if (group.SupportsActivityDates)
+                dateFields.AddRange(new[] { SystemFields.StartDate, SystemFields.EndDate });
             if (group.PrivateFolderPrototypeId != 0)
                 intFields.Add(SystemFields.LocationInFolder);
             if (group.SupportsStages)
@@ -616,7 +632,15 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
 
             if (group.SupportsStructureTypes)
                 intFields.Add(SystemFields.StructureTypeId);
+
+            // The access object of a record, which the access gateway reads and sets (0: none).
+            intFields.Add(SystemFields.AccessId);
         }
+
+        // The access-group settings of user accounts, on which the access-rights cache joins the
+        // users table to their parameters (AccessRightsCacheGatewayQueries).
+        if (group.Key.Guid == SystemParameterGroups.Users || group.Key.Guid == SystemParameterGroups.UserParameters)
+            intFields.AddRange(new[] { SystemFields.UseAccessGroupID, SystemFields.AccessGroupConjuction });
 
         // The system parameters the group's records carry, which the record writer fills
         // (QueryFieldValuesManager), typed as it writes them.

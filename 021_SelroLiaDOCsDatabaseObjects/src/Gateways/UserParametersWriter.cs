@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						continue;
 				}
 
-				if (parameterInfo.EditType == ParameterEditType.ChangeFromUIDenied ||
+				if (parameterInfo.EditType == ParameterEditType.Calculated ||
 					parameterInfo.ActivityStatus != ParameterActivityStatus.Normal)
 				{
 					continue;
@@ -184,7 +184,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var filteredParameterInfos = group.Parameters.Where(
 				p => 
 					!p.IsExtended &&
-					p.EditType != ParameterEditType.ChangeFromUIDenied &&	
+					p.EditType != ParameterEditType.Calculated &&	
 					p.ActivityStatus == ParameterActivityStatus.Normal &&
 					(notUseObjectsAppendMode || importContext.IsObjectUpdated(p.Key.Guid)));
 			

@@ -177,20 +177,20 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             query.RecursiveQuery.AddField(CteFieldID);
 
             var firstSelect = query.RecursiveQuery.RecursiveUnion.AddSelect(MasterGroup, "u");
-            firstSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.Id);
-            firstSelect.AddJoin(MasterGroup, "u2").On.AddTerm("u2", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.ParentGroupId)
-                                                           .Parent.AddTerm("u2", SystemFields.Deleted, OperationType.Equal, 0);
+            firstSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.ObjectId);
+            firstSelect.AddJoin(MasterGroup, "u2").On.AddTerm("u2", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.ParentId)
+                                                           .Parent.AddTerm("u2", SystemFields.IsDeleted, OperationType.Equal, 0);
             firstSelect.Where.AddTerm("u", SystemFields.Id, OperationType.Equal, userID)
-                             .Parent.AddTerm("u", SystemFields.ObjectTypeID, OperationType.Equal, (int)ClientTypes.User)
-                             .Parent.AddTerm("u", SystemFields.Deleted, OperationType.Equal, 0);
-            firstSelect.AddField(CTE_ID, SystemFields.ParentGroupId);
+                             .Parent.AddTerm("u", SystemFields.ObjectType, OperationType.Equal, (int)ClientTypes.User)
+                             .Parent.AddTerm("u", SystemFields.IsDeleted, OperationType.Equal, 0);
+            firstSelect.AddField(CTE_ID, SystemFields.ParentId);
 
             var secondSelect = query.RecursiveQuery.RecursiveUnion.AddSelect(MasterGroup, "u");
             secondSelect.AddTemporaryTableJoin(cteTableName, "parent").On.AddTerm("u", SystemFields.Id, OperationType.Equal, "parent", CteFieldID);
-            secondSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.Id);
-            secondSelect.Where.AddTerm("u", SystemFields.ObjectTypeID, OperationType.Equal, (int)ClientTypes.User)
-                              .Parent.AddTerm("u", SystemFields.Deleted, OperationType.Equal, 0);
-            secondSelect.AddField(CTE_ID, SystemFields.ParentGroupId);
+            secondSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.ObjectId);
+            secondSelect.Where.AddTerm("u", SystemFields.ObjectType, OperationType.Equal, (int)ClientTypes.User)
+                              .Parent.AddTerm("u", SystemFields.IsDeleted, OperationType.Equal, 0);
+            secondSelect.AddField(CTE_ID, SystemFields.ParentId);
 
             using (var reader = query.ExecuteReader())
             {
@@ -228,22 +228,22 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             query.RecursiveQuery.AddField("GroupId");
 
             var firstSelect = query.RecursiveQuery.RecursiveUnion.AddSelect(MasterGroup, "u");
-            firstSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.Id);
-            firstSelect.AddJoin(MasterGroup, "u2").On.AddTerm("u2", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.ParentGroupId)
-                                                                .Parent.AddTerm("u2", SystemFields.Deleted, OperationType.Equal, 0);
+            firstSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.ObjectId);
+            firstSelect.AddJoin(MasterGroup, "u2").On.AddTerm("u2", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.ParentId)
+                                                                .Parent.AddTerm("u2", SystemFields.IsDeleted, OperationType.Equal, 0);
             firstSelect.Where.AddOneOfTerm("u", SystemFields.Id, userIDsQuery)
-                              .Parent.AddTerm("u", SystemFields.ObjectTypeID, OperationType.Equal, (int)ClientTypes.User)
-                              .Parent.AddTerm("u", SystemFields.Deleted, OperationType.Equal, 0);
+                              .Parent.AddTerm("u", SystemFields.ObjectType, OperationType.Equal, (int)ClientTypes.User)
+                              .Parent.AddTerm("u", SystemFields.IsDeleted, OperationType.Equal, 0);
             firstSelect.AddField("u", SystemFields.Id);
-            firstSelect.AddField(CTE_ID, SystemFields.ParentGroupId);
+            firstSelect.AddField(CTE_ID, SystemFields.ParentId);
 
             var secondSelect = query.RecursiveQuery.RecursiveUnion.AddSelect(MasterGroup, "u");
             secondSelect.AddTemporaryTableJoin(cteTableName, "parent").On.AddTerm("u", SystemFields.Id, OperationType.Equal, "parent", "GroupId");
-            secondSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.Id);
-            secondSelect.Where.AddTerm("u", SystemFields.ObjectTypeID, OperationType.Equal, (int)ClientTypes.User)
-                              .Parent.AddTerm("u", SystemFields.Deleted, OperationType.Equal, 0);
+            secondSelect.AddJoin(HierarchyGroup, CTE_ID).On.AddTerm("u", SystemFields.Id, OperationType.Equal, CTE_ID, SystemFields.ObjectId);
+            secondSelect.Where.AddTerm("u", SystemFields.ObjectType, OperationType.Equal, (int)ClientTypes.User)
+                              .Parent.AddTerm("u", SystemFields.IsDeleted, OperationType.Equal, 0);
             secondSelect.AddField("parent", "UserId");
-            secondSelect.AddField(CTE_ID, SystemFields.ParentGroupId);
+            secondSelect.AddField(CTE_ID, SystemFields.ParentId);
 
             using (Database.CreateSession())
             using (var reader = query.ExecuteReader())

@@ -41,17 +41,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // Direct children of the given users and groups.
             var firstSelect = query.RecursiveQuery.RecursiveUnion.AddSelect(hierarchyGroup, "h");
-            firstSelect.AddJoin(masterGroup, "u").On.AddTerm("u", SystemFields.Id, OperationType.Equal, "h", SystemFields.Id)
-                                                 .Parent.AddTerm("u", SystemFields.Deleted, OperationType.Equal, 0);
-            firstSelect.Where.AddOneOfTerm("h", SystemFields.ParentGroupId, userIds.ToList());
-            firstSelect.AddField("h", SystemFields.Id);
+            firstSelect.AddJoin(masterGroup, "u").On.AddTerm("u", SystemFields.Id, OperationType.Equal, "h", SystemFields.ObjectId)
+                                                 .Parent.AddTerm("u", SystemFields.IsDeleted, OperationType.Equal, 0);
+            firstSelect.Where.AddOneOfTerm("h", SystemFields.ParentId, userIds.ToList());
+            firstSelect.AddField("h", SystemFields.ObjectId);
 
             // Children of the rows already found.
             var secondSelect = query.RecursiveQuery.RecursiveUnion.AddSelect(hierarchyGroup, "h");
-            secondSelect.AddTemporaryTableJoin(cteTableName, "parent").On.AddTerm("h", SystemFields.ParentGroupId, OperationType.Equal, "parent", cteFieldId);
-            secondSelect.AddJoin(masterGroup, "u").On.AddTerm("u", SystemFields.Id, OperationType.Equal, "h", SystemFields.Id)
-                                                  .Parent.AddTerm("u", SystemFields.Deleted, OperationType.Equal, 0);
-            secondSelect.AddField("h", SystemFields.Id);
+            secondSelect.AddTemporaryTableJoin(cteTableName, "parent").On.AddTerm("h", SystemFields.ParentId, OperationType.Equal, "parent", cteFieldId);
+            secondSelect.AddJoin(masterGroup, "u").On.AddTerm("u", SystemFields.Id, OperationType.Equal, "h", SystemFields.ObjectId)
+                                                  .Parent.AddTerm("u", SystemFields.IsDeleted, OperationType.Equal, 0);
+            secondSelect.AddField("h", SystemFields.ObjectId);
 
             return query;
         }

@@ -112,7 +112,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 		}
 
 		/// <summary>
-		/// The query of the existing records: object id, creation date, Guid, modification date,
+		/// The query of the existing records: object id (the Id column the record writer fills), creation date, Guid, modification date,
 		/// class and default parameter, then the key parameter and the version columns.
 		/// </summary>
 		protected virtual SelectQueryBuilder BuildExistingDBObjectsInfoQuery(IReadOnlyList<ReferenceDataObject> importedObjects, ParameterInfo defaultParameter)
@@ -121,7 +121,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			string alias = AliasBuilder.BuildForGroup(group);
 
 			SelectQueryBuilder query = SelectQueryBuilder.Create(group, alias, ReferenceGateway.Database).WithNoLock()
-				.AddField(alias, SystemFields.ObjectId)
+				.AddField(alias, SystemFields.Id)
 				.AddField(alias, SystemFields.CreationDate)
 				.AddField(alias, SystemFields.ObjectGuid)
 				.AddField(alias, SystemFields.EditDate)

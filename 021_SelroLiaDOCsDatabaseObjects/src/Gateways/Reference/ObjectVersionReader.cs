@@ -125,9 +125,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			query.EncryptionSupported = gateway.EncryptionSupported;
 
 			query
-				.AddField(groupAlias, SystemFields.ObjectId)
+				.AddField(groupAlias, SystemFields.Id)
 				.AddField(groupAlias, SystemFields.ClientViewId)
-				.AddField(groupAlias, SystemFields.VersionNumber)
+				.AddField(groupAlias, SystemFields.Version)
 				.AddField(groupAlias, SystemFields.State);
 
 			// ParentObjectId is selected only when access control is enabled, matching the
@@ -144,13 +144,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				var incrementedGroup = SelectQueryBuilder.Create(group, groupIncrementedAlias, gateway.Database);
 				incrementedGroup.EncryptionSupported = gateway.EncryptionSupported;
 
-				// The subquery gives the incremented maximum VersionNumber among all rows with the
-				// same ObjectId. It is returned as NextVersion.
-				var incrementedMax = gateway.SysFunc.IncrementedMax(gateway.Field(groupIncrementedAlias, SystemFields.VersionNumber));
+				// The subquery gives the incremented maximum Version among all rows with the
+				// same object id. It is returned as NextVersion.
+				var incrementedMax = gateway.SysFunc.IncrementedMax(gateway.Field(groupIncrementedAlias, SystemFields.Version));
 
 				incrementedGroup
 					.AddField(incrementedMax)
-					.WithTerm(groupIncrementedAlias, SystemFields.ObjectId, OperationType.Equal, groupAlias, SystemFields.ObjectId);
+					.WithTerm(groupIncrementedAlias, SystemFields.Id, OperationType.Equal, groupAlias, SystemFields.Id);
 
 				query
 					.AddFieldQuery(incrementedGroup, "NextVersion");
@@ -198,7 +198,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			}
 
 			query
-				.WithOneOfTerm(groupAlias, SystemFields.ObjectId, objectIds);
+				.WithOneOfTerm(groupAlias, SystemFields.Id, objectIds);
 
 			gateway.AddAdditionalTerms(group, null, query, query.Where, gateway.SupportsDesktop);
 

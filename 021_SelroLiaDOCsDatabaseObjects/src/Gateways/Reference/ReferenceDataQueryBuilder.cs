@@ -85,7 +85,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 						// The column matched against the main key depends on which end of the link
 						// the main group is.
-						join0.On.AddTerm(mainGroup, SystemFields.PrimaryKey, _equal, toOneLink, masterLink ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID);
+						join0.On.AddTerm(mainGroup, SystemFields.Id, _equal, toOneLink, masterLink ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID);
 						join0.On.AddTerm(toOneLink, LinkSystemFields.DeletedChangelistID, _equal, 0);
 
 						if (clientViewId > 0)
@@ -145,7 +145,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 					Join join1 = query.AddJoin(reference, gateway.Alias(toOneLink, reference), JoinType.LeftOuter);
 					join1.On.AddTerm(null, toOneLink, toOneLink.MasterGroupId == mainGroupId ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID, _equal,
-						toOneLink, reference, SystemFields.PrimaryKey);
+						toOneLink, reference, SystemFields.Id);
 					QueryTermsManager.AddAdditionalTerms(gateway, reference, gateway.Alias(toOneLink, reference), query, join1.On, reference.SupportsDesktop, AccessRightsMode.CheckRights, loadSettings.Deleted, null, 0);
 
 					AddGetReferenceDataQueryParameters(gateway, reference, toOneLink, joinInfo.LoadParameters, loadSettings.SkipBinaryData, loadInfo, groups, query);
@@ -162,7 +162,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 				itemsFilter.EncryptionSupported = gateway.EncryptionSupported;
 
-				query.WithOneOfTerm(mainGroup, SystemFields.PrimaryKey, itemsFilter);
+				query.WithOneOfTerm(mainGroup, SystemFields.Id, itemsFilter);
 			}
 
 			if (!loadSettings.Sorting.IsNullOrEmpty())
@@ -244,7 +244,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			// the primary key when the group has none.
 			if (!query.HasSorting)
 			{
-				query.AddOrder(mainGroup, mainGroup.SupportsOrder ? SystemFields.Order : SystemFields.PrimaryKey);
+				query.AddOrder(mainGroup, mainGroup.SupportsOrder ? SystemFields.Order : SystemFields.Id);
 			}
 
 			switch(loadSettings.LoadMode)
@@ -313,7 +313,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 				// A one-to-one row must match on key, deletion flag and version, so rows of other
 				// versions or other deletion states are not joined.
-				join.On.AddTerm(link, mainGroup, SystemFields.PrimaryKey, _equal, link, oneToOneTable, SystemFields.PrimaryKey);
+				join.On.AddTerm(link, mainGroup, SystemFields.Id, _equal, link, oneToOneTable, SystemFields.Id);
 				join.On.AddTerm(link, mainGroup, SystemFields.IsDeleted, _equal, link, oneToOneTable, SystemFields.IsDeleted);
 				join.On.AddTerm(link, mainGroup, SystemFields.Version, _equal, link, oneToOneTable, SystemFields.Version);
 
@@ -321,7 +321,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				// loadInfo entries.
 				if (oneToOneTable.Parameters.Count > 0)
 				{
-					query.AddField(link, oneToOneTable, SystemFields.PrimaryKey, true);
+					query.AddField(link, oneToOneTable, SystemFields.Id, true);
 
 					// This entry stands for the key column added just above, keeping loadInfo
 					// aligned with the selected fields.
@@ -358,7 +358,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			if (extendedParametersOnly)
 			{
-				query.AddField(group, SystemFields.PrimaryKey);
+				query.AddField(group, SystemFields.Id);
 			}
 
 			int currentIndex = -1;

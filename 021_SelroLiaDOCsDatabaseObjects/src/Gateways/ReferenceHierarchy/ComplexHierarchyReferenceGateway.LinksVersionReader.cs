@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 				{
 					using (var reader = query.ExecuteReader())
 					{
-						// The query's two fields, in the order it adds them (ObjectId, Version).
+						// The query's two fields, in the order it adds them (the parent's id, Version).
 						var objectIdIndex = 0;
 						var versionIndex = 1;
 
@@ -81,9 +81,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 					gateway.Database)
 				.SetQueryName("E1097663-C919-46BF-93C3-BA61E09724DB")
 				.AddFields(
-					SystemFields.ObjectId,
+					SystemFields.Id,
 					SystemFields.Version)
-				.WithOneOfTerm(SystemFields.ObjectId, parentIds);
+				.WithOneOfTerm(SystemFields.Id, parentIds);
 
 			query.EncryptionSupported = gateway.EncryptionSupported;
 

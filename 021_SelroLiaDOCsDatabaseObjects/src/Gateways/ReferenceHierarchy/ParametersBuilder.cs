@@ -125,7 +125,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             {
                 switch (systemField)
                 {
-                    case SystemFields.LinkId:
+                    case SystemFields.Id:
                         if (!insert)
                         {
                             continue;
@@ -135,7 +135,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                         // is written back into link.Id, so after the insert the caller's object
                         // carries the same identifier that was stored.
                         link.Id = HierarchyRecordsIdGenerator.GetNewLinkId(gateway.HierarchyGroup, gateway);
-                        query.SetFieldValue(SystemFields.LinkId, link.Id);
+                        query.SetFieldValue(SystemFields.Id, link.Id);
                         continue;
 
                     case SystemFields.ObjectId:
@@ -176,7 +176,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                         query.SetFieldValue(SystemFields.ParentId, link.ParentId);
                         continue;
 
-                    case SystemFields.Author:
+                    case SystemFields.AuthorId:
                         if (!insert)
                         {
                             continue;
@@ -189,7 +189,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                             link.AuthorId = userId;
                         }
 
-                        query.SetFieldValue(SystemFields.Author, link.AuthorId);
+                        query.SetFieldValue(SystemFields.AuthorId, link.AuthorId);
                         continue;
 
                     case SystemFields.CreationDate:
@@ -212,7 +212,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                         query.SetFieldValue(SystemFields.CreationDate, query.Escape(now));
                         continue;
 
-                    case SystemFields.Editor:
+                    case SystemFields.EditorId:
                         // The editor is defaulted on every write, not only on insert. A nonzero
                         // EditorId on the link is kept.
                         if (link.EditorId == 0 && fillUsers)
@@ -220,7 +220,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                             link.EditorId = userId;
                         }
 
-                        query.SetFieldValue(SystemFields.Editor, link.EditorId);
+                        query.SetFieldValue(SystemFields.EditorId, link.EditorId);
                         continue;
 
                     case SystemFields.EditDate:
@@ -306,6 +306,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
         /// <param name="addedLinks">Множество идентификаторов добавленных связей.</param>
         private static void FillDesktopParameters(ComplexHierarchyReferenceGateway gateway, FieldValuesQueryBuilder query, HierarchyLinkData link, HashSet<Guid> addedLinks)
         {
+            // Desktop values belong to a desktop (a client view of a reference that supports them), as
+            // ExistingLinkChecker finds added links; elsewhere a link is written live (Deleted 0, Local 0).
+            if (!gateway.MasterGroup.SupportsDesktop || gateway.ClientViewId == 0)
+                return;
+
             // A link on the added set is visible (Deleted 0) and is tied to this client view
             // through Local. Any other link is hidden (Deleted 1) with Local 0.
             if (ExistingLinkChecker.IsAddedLink(addedLinks, link))
@@ -333,6 +338,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
         /// <param name="addedLinks">Множество идентификаторов добавленных связей.</param>
         private static void FillDesktopParameters(ComplexHierarchyReferenceGateway gateway, FieldValuesQueryBuilder query, List<HierarchyLinkData> links, HashSet<Guid> addedLinks)
         {
+            // Desktop values belong to a desktop (a client view of a reference that supports them), as
+            // ExistingLinkChecker finds added links; elsewhere a link is written live (Deleted 0, Local 0).
+            if (!gateway.MasterGroup.SupportsDesktop || gateway.ClientViewId == 0)
+                return;
+
             if (links.IsNullOrEmpty())
             {
                 query.SetFieldOneValues(SystemFields.Deleted, 1, links.Count);
@@ -686,7 +696,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             {
                 switch (systemField)
                 {
-                    case SystemFields.LinkId:
+                    case SystemFields.Id:
                         if (!insert || skipAddingIdAndGuidParameters)
                         {
                             continue;
@@ -696,7 +706,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                         // assigns a fresh identifier to each link and writes it back into l.Id, so
                         // the links hold their stored identifiers only after SetFieldValues has
                         // consumed the sequence.
-                        query.SetFieldValues(SystemFields.LinkId, 
+                        query.SetFieldValues(SystemFields.Id, 
                             links.Select(l =>
                             {
                                 l.Id = HierarchyRecordsIdGenerator.GetNewLinkId(gateway.HierarchyGroup, gateway);
@@ -749,7 +759,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                         query.SetFieldValues(SystemFields.ParentId, links.Select(l => l.ParentId));
                         continue;
 
-                    case SystemFields.Author:
+                    case SystemFields.AuthorId:
                         if (!insert)
                         {
                             continue;
@@ -757,7 +767,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 
                         // In the batch path the author of every link is the current user, whatever
                         // AuthorId each link carries.
-                        query.SetFieldValues(SystemFields.Author, links.Select(l => userId));
+                        query.SetFieldValues(SystemFields.AuthorId, links.Select(l => userId));
                         continue;
 
                     case SystemFields.CreationDate:
@@ -780,9 +790,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                             continue;
                         }
 
-                    case SystemFields.Editor: 
+                    case SystemFields.EditorId: 
                         // In the batch path the editor of every link is the current user.
-                        query.SetFieldValues(SystemFields.Editor, links.Select(l => userId));
+                        query.SetFieldValues(SystemFields.EditorId, links.Select(l => userId));
                         continue;
 
                     case SystemFields.EditDate:

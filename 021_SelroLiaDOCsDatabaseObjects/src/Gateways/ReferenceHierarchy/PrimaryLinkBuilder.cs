@@ -500,9 +500,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy {
 			var defaultPrimaryLinks = new Dictionary<int, HierarchyLinkData>(objectIdMap.Count);
 			using (new DatabaseSession(gateway.Database)) { // Postgre needs a transaction for reading BLOBs.
 				using (var reader = query.ExecuteReader()) {
-					int parentIndex = reader.GetFieldIndex("s_ObjectID");
-					int endDateIndex = reader.GetFieldIndex("s_EndDate");
-					int designContextIdIndex = reader.GetFieldIndex("s_DesignContextId");
+					int parentIndex = reader.GetFieldIndex(SystemFields.ObjectID);
+					int endDateIndex = reader.GetFieldIndex(SystemFields.EndDate);
+					int designContextIdIndex = reader.GetFieldIndex(SystemFields.DesignContextId);
 
 					bool endDateExist = endDateIndex >= 0;
 					bool designContextIdExist = designContextIdIndex >= 0;

@@ -486,8 +486,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             using (new DatabaseSession(query.Database))
             using (DbDataReader reader = query.ExecuteReader())
             {
-                int pkOrdinal = reader.GetOrdinal("s_PK");
-                int idOrdinal = reader.GetOrdinal("s_HierarchyLinkID");
+                int pkOrdinal = reader.GetOrdinal(SystemFields.Id.EnumToString());
+                int idOrdinal = reader.GetOrdinal(SystemFields.Id.EnumToString());
 
                 while (reader.Read())
                 {
@@ -508,9 +508,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             using (new DatabaseSession(query.Database))
             using (DbDataReader reader = query.ExecuteReader())
             {
-                int pkOrdinal = reader.GetOrdinal("s_PK");
-                int idOrdinal = reader.GetOrdinal("s_HierarchyLinkID");
-                int guidOrdinal = reader.GetOrdinal("s_Guid");
+                int pkOrdinal = reader.GetOrdinal(SystemFields.Id.EnumToString());
+                int idOrdinal = reader.GetOrdinal(SystemFields.Id.EnumToString());
+                int guidOrdinal = reader.GetOrdinal(SystemFields.Guid.EnumToString());
 
                 while (reader.Read())
                 {
@@ -532,8 +532,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             var alias = gateway.Alias(gateway.HierarchyGroup);
             var query = SelectQueryBuilder.Create(gateway.HierarchyGroup, alias, gateway.Database)
                                         .SetQueryName("A0DAFB24-3DB5-4E9B-8230-8ECB27B28BF7")
-                                        .AddField(alias, SystemFields.PK)
-                                        .AddField(alias, SystemFields.HierarchyLinkId)
+                                        .AddField(alias, SystemFields.Id)
                                         .WithContext();
 
             // Deleted rows are included so removed links are still found and their state read.
@@ -565,7 +564,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
 
             var join = query.AddJoinQuery(data, "d", JoinType.LeftOuter);
 
-            join.On.AddTerm(alias, SystemFields.SourceObjectId, logicalOperation, "d", SystemFields.SourceObjectId);
+            join.On.AddTerm(alias, SystemFields.ParentId, logicalOperation, "d", SystemFields.SourceObjectId);
             join.On.AddTerm(alias, SystemFields.ObjectId, logicalOperation, "d", SystemFields.ObjectId);
 
             return query;
@@ -575,7 +574,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
         {
             var query = BuildLinkStateQueryCore(gateway);
             var alias = query.SelectAlias;
-            query.WithOneOfTerm(alias, SystemFields.HierarchyLinkId, ids, LogicalOperatorType.And);
+            query.WithOneOfTerm(alias, SystemFields.Id, ids, LogicalOperatorType.And);
 
             return query;
         }
