@@ -26,9 +26,10 @@ internal sealed partial class ApplicationServerService : IServiceImplementation
     private MaintenanceTaskExecutor _maintenanceTaskExecutor;
 
     /// <summary>
-    /// A new connection to the server's database, with the parameters set at start.
+    /// A new connection to the server's database, with the parameters set at start; the
+    /// connection opens with the first database session on it (a session opens its own).
     /// </summary>
-    public static DatabaseGateway CreateDatabaseConnection() => DatabaseGateway.CreateDefaultGateway(true);
+    public static DatabaseGateway CreateDatabaseConnection() => DatabaseGateway.CreateDefaultGateway(false);
 
     public void Start()
     {

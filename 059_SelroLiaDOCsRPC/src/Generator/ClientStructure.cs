@@ -54,10 +54,11 @@ namespace SelroLia.DOCs.RPC.Generator
 
                         Type handlerType = info.GetParameters()[0].ParameterType;
                         // Handlers built on the TaskEventHandler generic definition mark
-                        // asynchronous feedback. Any other handler type is treated as synchronous
-                        // feedback.
+                        // asynchronous feedback; any other handler type, synchronous feedback or a notification.
                         OperationType operationType = handlerType.IsGenericType && handlerType.GetGenericTypeDefinition() ==
-                            ServiceTypes.TaskEventHandlerType ? OperationType.AsyncFeedback : OperationType.Feedback;
+                            ServiceTypes.TaskEventHandlerType ? OperationType.AsyncFeedback :
+                            // A raise method that returns nothing gets no answer: a notification, as the server's NotifyWriter sends.
+                            raiseMethod.ReturnType == ServiceTypes.VoidType ? OperationType.Notify : OperationType.Feedback;
 
                         // Synchronous feedback takes its result type from the first generic
                         // argument of the raise method's return type, so that return type must be

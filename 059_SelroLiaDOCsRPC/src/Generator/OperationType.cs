@@ -18,8 +18,9 @@ namespace SelroLia.DOCs.RPC.Generator
         Notify,
         /// <summary>Server-to-client call that the client answers.</summary>
         Feedback,
-        /// <summary>Feedback whose client handler runs asynchronously.</summary>
-        AsyncFeedback,
+        /// <summary>Feedback whose client handler runs asynchronously: carried as feedback, the kind the
+        /// transports build and the server's feedback writer sends.</summary>
+        AsyncFeedback = Feedback,
         /// <summary>The request carries a Stream.</summary>
         RequestMessage,
         /// <summary>The response carries a Stream (Message).</summary>

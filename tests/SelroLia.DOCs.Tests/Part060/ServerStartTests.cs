@@ -33,76 +33,125 @@ namespace SelroLia.DOCs.Tests.Part060
             Execute(Server, "CREATE DATABASE " + name);
             try
             {
-                using (var settings = new SettingsFileScope("ApplicationServerService.config", PathHelper.AppDataFolderType.Local))
+                WithServer(name, (port, log) =>
                 {
-                    int port = GetFreePort();
-                    new ServerConfiguration
+                    Assert.Contains("No protection key found", log);
+
+                    // A client of another contract version gets the server's version
+                    // fault over gRPC, before any login.
+                    var client = ServiceManager.Create<ConfigurationClient>(new ClientSettings("127.0.0.1:" + port,
+                        CommunicationMode.GRPC, DataSerializerAlgorithm.Default, CompressionAlgorithm.None));
+                    try
                     {
-                        Platform = DatabaseServerType.PostgreSql,
-                        Server = "127.0.0.1",
-                        DatabasePort = 5432,
-                        Database = name,
-                        UseWindowsIdentity = false,
-                        Login = "postgres",
-                        Password = "postgres",
-                        Port = port,
-                        HttpEnabled = false,
-                    }.Save();
-
-                    var output = new StringBuilder();
-                    string program = Path.Combine(Path.GetDirectoryName(typeof(ServerStartTests).Assembly.Location), "SelroLia.DOCs.Server.exe");
-                    var startInfo = new ProcessStartInfo("mono", "\"" + program + "\"")
-                    {
-                        UseShellExecute = false,
-                        RedirectStandardInput = true,
-                        RedirectStandardOutput = true,
-                        RedirectStandardError = true,
-                        WorkingDirectory = settings.TempFolder,
-                    };
-
-                    using (var process = Process.Start(startInfo))
-                    {
-                        process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-                        process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-                        process.BeginOutputReadLine();
-                        process.BeginErrorReadLine();
-                        try
-                        {
-                            bool listening = WaitForPort(port, process, TimeSpan.FromSeconds(90));
-                            string log;
-                            lock (output) log = output.ToString();
-
-                            Assert.True(listening, log);
-                            Assert.Contains("No protection key found", log);
-
-                            // A client of another contract version gets the server's version
-                            // fault over gRPC, before any login.
-                            var client = ServiceManager.Create<ConfigurationClient>(new ClientSettings("127.0.0.1:" + port,
-                                CommunicationMode.GRPC, DataSerializerAlgorithm.Default, CompressionAlgorithm.None));
-                            try
-                            {
-                                var fault = Assert.Throws<ServiceDetailException>(() => client.GetConfigurations(
-                                    new ConnectionParameters { ContractVersion = 1, Login = "user", Host = "test" }));
-                                Assert.Contains(nameof(FaultType.VersionError), fault.Type);
-                            }
-                            finally
-                            {
-                                ((IDisposable)client).Dispose();
-                            }
-                        }
-                        finally
-                        {
-                            if (!process.HasExited)
-                                process.Kill();
-                            process.WaitForExit(10000);
-                        }
+                        var fault = Assert.Throws<ServiceDetailException>(() => client.GetConfigurations(
+                            new ConnectionParameters { ContractVersion = 1, Login = "user", Host = "test" }));
+                        Assert.Contains(nameof(FaultType.VersionError), fault.Type);
                     }
-                }
+                    finally
+                    {
+                        ((IDisposable)client).Dispose();
+                    }
+                });
             }
             finally
             {
                 NpgsqlConnection.ClearAllPools();
                 Execute(Server, "DROP DATABASE IF EXISTS " + name + " WITH (FORCE)");
+            }
+        }
+
+        // On the product database the setup made, a client of the current contract (016's App
+        // client over 059's gRPC transport) that gives a password no user has is refused.
+        [Fact]
+        public void ALoginWithAWrongPasswordIsRefused()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "docs-login-" + Guid.NewGuid().ToString("N"));
+            string name = "docs_login_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var (exitCode, output) = SetupConsole.CreateProductDatabase(folder, name);
+                Assert.True(exitCode == 0, output);
+
+                WithServer(name, (port, log) =>
+                {
+                    var client = ServiceManager.Create<AppClient>(new ClientSettings("127.0.0.1:" + port,
+                        CommunicationMode.GRPC, DataSerializerAlgorithm.Default, CompressionAlgorithm.None));
+                    try
+                    {
+                        var fault = Assert.Throws<ServiceDetailException>(() => client.Connect(new ConnectionParameters
+                        {
+                            ContractVersion = FormatVersion.Server, Login = "Administrator", Password = "wrong", Host = "test",
+                        }));
+                        Assert.Equal(nameof(FaultType.AccessDenied), fault.Type);
+                    }
+                    finally
+                    {
+                        ((IDisposable)client).Dispose();
+                    }
+                });
+            }
+            finally
+            {
+                NpgsqlConnection.ClearAllPools();
+                Execute(Server, "DROP DATABASE IF EXISTS " + name + " WITH (FORCE)");
+                Directory.Delete(folder, true);
+            }
+        }
+
+        // Runs the server program on the database with its settings file written for a free port,
+        // and calls test with the port and the program's output once it listens.
+        private static void WithServer(string database, Action<int, string> test)
+        {
+            using (var settings = new SettingsFileScope("ApplicationServerService.config", PathHelper.AppDataFolderType.Local))
+            {
+                int port = GetFreePort();
+                new ServerConfiguration
+                {
+                    Platform = DatabaseServerType.PostgreSql,
+                    Server = "127.0.0.1",
+                    DatabasePort = 5432,
+                    Database = database,
+                    UseWindowsIdentity = false,
+                    Login = "postgres",
+                    Password = "postgres",
+                    Port = port,
+                    HttpEnabled = false,
+                }.Save();
+
+                var output = new StringBuilder();
+                string program = Path.Combine(Path.GetDirectoryName(typeof(ServerStartTests).Assembly.Location), "SelroLia.DOCs.Server.exe");
+                var startInfo = new ProcessStartInfo("mono", "\"" + program + "\"")
+                {
+                    UseShellExecute = false,
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true,
+                    WorkingDirectory = settings.TempFolder,
+                };
+
+                using (var process = Process.Start(startInfo))
+                {
+                    process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                    process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                    process.BeginOutputReadLine();
+                    process.BeginErrorReadLine();
+                    try
+                    {
+                        bool listening = WaitForPort(port, process, TimeSpan.FromSeconds(90));
+                        string log;
+                        lock (output) log = output.ToString();
+
+                        Assert.True(listening, log);
+                        test(port, log);
+                    }
+                    finally
+                    {
+                        if (!process.HasExited)
+                            process.Kill();
+                        process.WaitForExit(10000);
+                    }
+                }
             }
         }
 

@@ -10,8 +10,6 @@ namespace SelroLia.DOCs.Common.TextSerializers
 	/// </summary>
 	internal sealed class TextDataAction<T>
 	{
-		public static TextDataAction<T> Instance { get; } = new TextDataAction<T>();
-
 		private static readonly Dictionary<Type, Delegate> _readers = new Dictionary<Type, Delegate>
 		{
 			{ typeof(string), new Func<TextDataReader, string, string>((r, n) => r.ReadStringAttribute(n)) },
@@ -49,6 +47,9 @@ namespace SelroLia.DOCs.Common.TextSerializers
 			{ typeof(TimeSpan?), new Func<TextDataReader, string, TimeSpan?>((r, n) => r.ReadNullableTimeSpanAttribute(n)) },
 			{ typeof(byte[]), new Func<TextDataReader, string, byte[]>((r, n) => r.ReadBytesAttribute(n)) },
 		};
+
+		// Made after the reader table above: static fields are set in the order they are written.
+		public static TextDataAction<T> Instance { get; } = new TextDataAction<T>();
 
 		private readonly Func<TextDataReader, string, T> _read;
 

@@ -92,8 +92,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Authorization
 			SelectQueryBuilder userQuery = BuildSelectUserQuery(parameters, userGroup, userParametersGroup, userGuidFromToken);
 
 			userQuery
-				.AddField(userGroup, Fields.Users.s_Guid)
-				.AddField(userGroup, Fields.Users.s_ObjectID)
+				.AddField(userGroup, SystemFields.ObjectGuid)
+				.AddField(userGroup, SystemFields.Id)
 				.AddField(userGroup, Fields.Users.FullName)
 				.AddField(userParametersGroup, Fields.UserParameters.SharedWorkspace);
 
@@ -120,7 +120,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Authorization
 
 			// Inner join: a user without a row in the user parameters group is never found.
 			query.AddJoin(userParametersGroup, JoinType.Inner).On
-				.AddTerm(userParametersGroup, SystemFields.PrimaryKey, OperationType.Equal, usersGroup, SystemFields.PrimaryKey);
+				.AddTerm(userParametersGroup, SystemFields.Id, OperationType.Equal, usersGroup, SystemFields.Id);
 
 			AddNotDisconnectedUserClause(query, usersGroup);
 
@@ -131,7 +131,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Authorization
 				// A token that is not a valid GUID throws instead of falling back to other
 				// credentials.
 				_ = Guid.TryParse(userGuidFromToken, out Guid userGuid) ?
-					query.WithTerm(usersGroup, SystemFields.Guid, OperationType.Equal, query.Escape(userGuid)) :
+					query.WithTerm(usersGroup, SystemFields.ObjectGuid, OperationType.Equal, query.Escape(userGuid)) :
 					throw new InvalidOperationException("userGuidFromToken");
 			}
 			else if (!string.IsNullOrEmpty(parameters.Login))
@@ -188,7 +188,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Authorization
 			{
 				if (_eventServerConnection.IsConnecting(password))
 				{
-					query.Where.AddTerm(usersGroup, SystemFields.PrimaryKey, OperationType.Equal, UsersGateway.EvreTroId);
+					query.Where.AddTerm(usersGroup, SystemFields.Id, OperationType.Equal, UsersGateway.EvreTroId);
 				}
 				else
 				{
