@@ -30,11 +30,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		/// </summary>
 		public ReferenceCatalogFolder GetReferenceCatalog(int folderId, bool root)
 		{
-			SelectQueryBuilder select = SelectQueryBuilder.Create(SystemTables.ReferenceCatalog, Database)
-				.AddField(Fields.ReferenceCatalog.PK)
-				.AddField(Fields.ReferenceCatalog.Guid)
-				.AddField(Fields.ReferenceCatalog.Name)
-				.AddField(Fields.ReferenceCatalog.ParentID);
+			SelectQueryBuilder select = BuildFoldersQuery();
 			select.Top = 1;
 
 			if (root)
@@ -53,12 +49,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				if (!reader.Read())
 					return null;
 
-				return new ReferenceCatalogFolder
-				{
-					Key = new GuidKey(reader.GetInt32(0), reader.IsDBNull(1) ? Guid.Empty : reader.GetGuid(1)),
-					Name = reader.IsDBNull(2) ? string.Empty : reader.GetString(2),
-					ParentId = reader.IsDBNull(3) ? 0 : reader.GetInt32(3),
-				};
+				return ReadFolder(reader);
 			}
 		}
 
@@ -74,11 +65,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var foldersById = new Dictionary<int, ReferenceCatalogFolder>();
 			var items = new List<ReferenceCatalogItem>();
 
-			SelectQueryBuilder foldersQuery = SelectQueryBuilder.Create(SystemTables.ReferenceCatalog, Database)
-				.AddField(Fields.ReferenceCatalog.PK)
-				.AddField(Fields.ReferenceCatalog.Guid)
-				.AddField(Fields.ReferenceCatalog.Name)
-				.AddField(Fields.ReferenceCatalog.ParentID);
+			SelectQueryBuilder foldersQuery = BuildFoldersQuery();
 			foldersQuery.AddOrder(Fields.ReferenceCatalog.PK);
 
 			SelectQueryBuilder itemsQuery = SelectQueryBuilder.Create(SystemTables.ReferenceCatalogItems, Database)
@@ -91,13 +78,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					while (reader.Read())
 					{
-						var folder = new ReferenceCatalogFolder
-						{
-							Key = new GuidKey(reader.GetInt32(0), reader.IsDBNull(1) ? Guid.Empty : reader.GetGuid(1)),
-							Name = reader.IsDBNull(2) ? string.Empty : reader.GetString(2),
-							ParentId = reader.IsDBNull(3) ? 0 : reader.GetInt32(3),
-							Items = new List<ReferenceCatalogItem>(),
-						};
+						var folder = ReadFolder(reader);
+						folder.Items = new List<ReferenceCatalogItem>();
 						folders.Add(folder);
 						foldersById[folder.Key.Id] = folder;
 					}
@@ -146,6 +128,22 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			return folders;
 		}
+
+		/// <summary>
+		/// The folders' id, Guid, name and parent, in the order ReadFolder reads them.
+		/// </summary>
+		private SelectQueryBuilder BuildFoldersQuery() => SelectQueryBuilder.Create(SystemTables.ReferenceCatalog, Database)
+			.AddField(Fields.ReferenceCatalog.PK)
+			.AddField(Fields.ReferenceCatalog.Guid)
+			.AddField(Fields.ReferenceCatalog.Name)
+			.AddField(Fields.ReferenceCatalog.ParentID);
+
+		private static ReferenceCatalogFolder ReadFolder(DbDataReader reader) => new ReferenceCatalogFolder
+		{
+			Key = new GuidKey(reader.GetInt32(0), reader.IsDBNull(1) ? Guid.Empty : reader.GetGuid(1)),
+			Name = reader.IsDBNull(2) ? string.Empty : reader.GetString(2),
+			ParentId = reader.IsDBNull(3) ? 0 : reader.GetInt32(3),
+		};
 
 		private static bool FillItem(ReferenceCatalogItem item, Dictionary<int, ParameterGroup> references)
 		{
