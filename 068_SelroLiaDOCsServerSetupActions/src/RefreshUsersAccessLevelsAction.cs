@@ -67,7 +67,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                 .AddValueField(0, Fields.MandatoryAccessUserLevels.Level.EnumToString(), true)
                 .WhenIsNotNull("usp", "Login")
                 .WhenIsNull(insert.Field<Fields.MandatoryAccessUserLevels>("mul", Fields.MandatoryAccessUserLevels.UserID));
-            // The parameters row shares its ID with the user; only users whose Login is not null
+            // The parameters row names its user in LinkedInstanceId; only users whose Login is not null
             // get a level.
             insert.Select.AddJoin(
                     naming.GetTableName("UserParameters"),
@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                     JoinType.LeftOuter,
                     false)
                 .On
-                .AddTerm(insert.Field<SystemFields>("usp", SystemFields.Id), OperationTypeExtensions.GetOperation(OperationType.Equal), insert.Field<SystemFields>("usr", SystemFields.Id));
+                .AddTerm(insert.Field<SystemFields>("usp", SystemFields.LinkedInstanceId), OperationTypeExtensions.GetOperation(OperationType.Equal), insert.Field<SystemFields>("usr", SystemFields.Id));
 
             // A left join to the target table itself is what lets the null check above pick out
             // users still missing a level.

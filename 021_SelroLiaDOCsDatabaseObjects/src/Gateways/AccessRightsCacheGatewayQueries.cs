@@ -860,7 +860,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var useParametersJoinOn = query.AddJoin(userParamsParamGroup, userParamsParamAlias, JoinType.LeftOuter)
                 .JoinWithNoLock()
                 .On;
-            useParametersJoinOn.AddTermEquals(userParamsParamAlias, SystemFields.Id, usersParamAlias, SystemFields.Id);
+            useParametersJoinOn.AddTermEquals(userParamsParamAlias, SystemFields.LinkedInstanceId, usersParamAlias, SystemFields.Id);
             // The user-parameter row must agree on the access-group fields as well as on the code.
             // Otherwise the left join yields nulls and block 1 fails on Login.
             useParametersJoinOn.AddTermEquals(userParamsParamAlias, SystemFields.UseAccessGroupID, usersParamAlias, SystemFields.UseAccessGroupID);

@@ -291,7 +291,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             ParameterGroupsGateway pGGateway = new ParameterGroupsGateway(this);
             // Deleted and historical users are included so that views of removed users still list.
             // A missing group or full-name parameter throws InvalidOperationException.
-            ParameterGroup userParameterGroup = pGGateway.GetParameterGroup(SystemParameterGroups.Users, true) ?? throw new InvalidOperationException();
+            ParameterGroup userParameterGroup = pGGateway.GetParameterGroup(SystemParameterGroups.Users, parameters: true) ?? throw new InvalidOperationException();
             ParameterInfo fullNameParameter = userParameterGroup.Parameters.Find(SystemObjects.UserFullName) ?? throw new InvalidOperationException();
 
             selectQuery.AddJoin(userParameterGroup, _usersAlias, JoinType.Inner).On.AddTerm(_usersAlias, SystemFields.Id, "=", _clientViewsAlias, Fields.ClientViews.UserID);

@@ -637,10 +637,18 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
             intFields.Add(SystemFields.AccessId);
         }
 
+        // A one-to-one table's rows: the master group and object the record writer links them to,
+        // and the deletion flag the record reader joins them on.
+        if (group.GroupType == ParameterGroupType.CommonTableOneToOne)
+            intFields.AddRange(new[] { SystemFields.LinkedParameterGroupId, SystemFields.LinkedInstanceId, SystemFields.IsDeleted });
+
         // The access-group settings of user accounts, on which the access-rights cache joins the
-        // users table to their parameters (AccessRightsCacheGatewayQueries).
+        // users table to their parameters (AccessRightsCacheGatewayQueries), and the users' flag the
+        // client configurations' user lists filter on (ClientConfigurationsGateway).
         if (group.Key.Guid == SystemParameterGroups.Users || group.Key.Guid == SystemParameterGroups.UserParameters)
             intFields.AddRange(new[] { SystemFields.UseAccessGroupID, SystemFields.AccessGroupConjuction });
+        if (group.Key.Guid == SystemParameterGroups.Users)
+            intFields.Add(SystemFields.IsIPAddress);
 
         // The system parameters the group's records carry, which the record writer fills
         // (QueryFieldValuesManager), typed as it writes them.

@@ -1,10 +1,12 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Xml.Linq;
 using Npgsql;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Helpers;
@@ -61,9 +63,11 @@ namespace SelroLia.DOCs.Tests.Part060
         }
 
         // On the product database the setup made, a client of the current contract (016's App
-        // client over 059's gRPC transport) that gives a password no user has is refused.
+        // client over 059's gRPC transport) is refused when it gives a password no user has, and,
+        // with the administrator's own password, for want of the licence its configuration needs:
+        // no protection key is present.
         [Fact]
-        public void ALoginWithAWrongPasswordIsRefused()
+        public void LoginsAreRefusedForAWrongPasswordAndForWantOfALicence()
         {
             string folder = Path.Combine(Path.GetTempPath(), "docs-login-" + Guid.NewGuid().ToString("N"));
             string name = "docs_login_" + Guid.NewGuid().ToString("N").Substring(0, 12);
@@ -72,6 +76,9 @@ namespace SelroLia.DOCs.Tests.Part060
             {
                 var (exitCode, output) = SetupConsole.CreateProductDatabase(folder, name);
                 Assert.True(exitCode == 0, output);
+                // The base client configuration the setup imports.
+                var configuration = new Guid(XDocument.Load(Path.Combine(Path.GetDirectoryName(SetupConsole.SamplePath), "..", "ServerSetup", "ru", "ClientConfigurations.xml"))
+                    .Descendants("Guid").First().Value);
 
                 WithServer(name, (port, log) =>
                 {
@@ -79,11 +86,13 @@ namespace SelroLia.DOCs.Tests.Part060
                         CommunicationMode.GRPC, DataSerializerAlgorithm.Default, CompressionAlgorithm.None));
                     try
                     {
-                        var fault = Assert.Throws<ServiceDetailException>(() => client.Connect(new ConnectionParameters
+                        ServiceDetailException Login(string password) => Assert.Throws<ServiceDetailException>(() => client.Connect(new ConnectionParameters
                         {
-                            ContractVersion = FormatVersion.Server, Login = "Administrator", Password = "wrong", Host = "test",
+                            ContractVersion = FormatVersion.Server, Login = "Administrator", Password = password, Host = "test", ConfigurationGuid = configuration,
                         }));
-                        Assert.Equal(nameof(FaultType.AccessDenied), fault.Type);
+
+                        Assert.Equal(nameof(FaultType.AccessDenied), Login("wrong").Type);
+                        Assert.Equal(nameof(FaultType.LicenseIsBusy), Login(string.Empty).Type);
                     }
                     finally
                     {

@@ -120,7 +120,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Authorization
 
 			// Inner join: a user without a row in the user parameters group is never found.
 			query.AddJoin(userParametersGroup, JoinType.Inner).On
-				.AddTerm(userParametersGroup, SystemFields.Id, OperationType.Equal, usersGroup, SystemFields.Id);
+				.AddTerm(userParametersGroup, SystemFields.LinkedInstanceId, OperationType.Equal, usersGroup, SystemFields.Id);
 
 			AddNotDisconnectedUserClause(query, usersGroup);
 

@@ -313,7 +313,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 				// A one-to-one row must match on key, deletion flag and version, so rows of other
 				// versions or other deletion states are not joined.
-				join.On.AddTerm(link, mainGroup, SystemFields.Id, _equal, link, oneToOneTable, SystemFields.Id);
+				// The record writer links a one-to-one row to its object by LinkedInstanceId.
+				join.On.AddTerm(link, mainGroup, SystemFields.Id, _equal, link, oneToOneTable, SystemFields.LinkedInstanceId);
 				join.On.AddTerm(link, mainGroup, SystemFields.IsDeleted, _equal, link, oneToOneTable, SystemFields.IsDeleted);
 				join.On.AddTerm(link, mainGroup, SystemFields.Version, _equal, link, oneToOneTable, SystemFields.Version);
 
