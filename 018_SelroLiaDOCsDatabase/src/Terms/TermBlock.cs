@@ -368,6 +368,7 @@ namespace SelroLia.DOCs.Database.Terms
 		internal override bool GetText(DatabaseGateway database, StringBuilder builder)
 		{
 			var separator = LogicalOperator == LogicalOperatorType.Or ? " OR " : " AND ";
+			var itemsDatabase = database ?? Query?.Database;
 			var text = new StringBuilder();
 			int written = 0;
 			foreach (var item in _items)
@@ -378,9 +379,9 @@ namespace SelroLia.DOCs.Database.Terms
 
 				int itemStart = text.Length;
 				// A value list made without a database takes the IN-list limit of the one its text is for.
-				if (item is OneOfTerm oneOf && (database ?? Query?.Database) != null)
-					oneOf.InitInternals(database ?? Query.Database);
-				if (item.GetText(database ?? Query?.Database, text))
+				if (item is OneOfTerm oneOf && itemsDatabase != null)
+					oneOf.InitInternals(itemsDatabase);
+				if (item.GetText(itemsDatabase, text))
 					written++;
 				else
 					text.Length = start;

@@ -3,6 +3,7 @@ using Npgsql;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Extensions;
 using Xunit;
+using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
 
 namespace SelroLia.DOCs.Tests.Part014
 {
@@ -13,16 +14,14 @@ namespace SelroLia.DOCs.Tests.Part014
     /// </summary>
     public class DataRowReadActionTests
     {
-        private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
-
         [Fact]
         public void SelectResultBecomesTypedColumnsWithNulls()
         {
             string database = "docs_rowread_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            Execute(Server + ";Database=postgres", "CREATE DATABASE " + database);
+            Execute(ServerConnectionString + ";Database=postgres", "CREATE DATABASE " + database);
             try
             {
-                using (var connection = new NpgsqlConnection(Server + ";Database=" + database))
+                using (var connection = new NpgsqlConnection(ServerConnectionString + ";Database=" + database))
                 {
                     connection.Open();
                     using (var command = new NpgsqlCommand(
@@ -60,18 +59,9 @@ namespace SelroLia.DOCs.Tests.Part014
             }
             finally
             {
-                Execute(Server + ";Database=postgres", "DROP DATABASE IF EXISTS " + database);
+                Execute(ServerConnectionString + ";Database=postgres", "DROP DATABASE IF EXISTS " + database);
             }
         }
 
-        private static void Execute(string connectionString, string sql)
-        {
-            using (var connection = new NpgsqlConnection(connectionString))
-            {
-                connection.Open();
-                using (var command = new NpgsqlCommand(sql, connection))
-                    command.ExecuteNonQuery();
-            }
-        }
     }
 }

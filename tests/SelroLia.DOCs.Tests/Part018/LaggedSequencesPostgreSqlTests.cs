@@ -4,6 +4,7 @@ using Npgsql;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Sequences;
 using Xunit;
+using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
 
 namespace SelroLia.DOCs.Tests.Part018
 {
@@ -14,16 +15,14 @@ namespace SelroLia.DOCs.Tests.Part018
     /// </summary>
     public class LaggedSequencesPostgreSqlTests
     {
-        private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
-
         [Fact]
         public void SequenceLagsOnlyBehindItsTablesLargestKey()
         {
             string name = "docs_seq018_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            Execute(Server, "CREATE DATABASE " + name);
+            Execute(ServerConnectionString, "CREATE DATABASE " + name);
             try
             {
-                string db = Server + ";Database=" + name;
+                string db = ServerConnectionString + ";Database=" + name;
                 Execute(db, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
                 Execute(db, "CREATE SEQUENCE dbo.\"SQ_Items\"; CREATE TABLE dbo.\"Items\" (\"PK\" integer NOT NULL DEFAULT nextval('dbo.\"SQ_Items\"'), \"Name\" text);" +
                     " INSERT INTO dbo.\"Items\" (\"Name\") VALUES ('a'), ('b'), ('c');");
@@ -47,18 +46,9 @@ namespace SelroLia.DOCs.Tests.Part018
             finally
             {
                 NpgsqlConnection.ClearAllPools();
-                Execute(Server, "DROP DATABASE IF EXISTS " + name);
+                Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name);
             }
         }
 
-        private static void Execute(string connectionString, string sql)
-        {
-            using (var connection = new NpgsqlConnection(connectionString))
-            {
-                connection.Open();
-                using (var command = new NpgsqlCommand(sql, connection))
-                    command.ExecuteNonQuery();
-            }
-        }
     }
 }

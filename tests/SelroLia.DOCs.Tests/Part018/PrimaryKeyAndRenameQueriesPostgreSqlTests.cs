@@ -7,6 +7,7 @@ using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
 using Xunit;
 using PrimaryKey = SelroLia.DOCs.Database.Structure.PrimaryKey;
+using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
 
 namespace SelroLia.DOCs.Tests.Part018
 {
@@ -16,8 +17,6 @@ namespace SelroLia.DOCs.Tests.Part018
     /// </summary>
     public class PrimaryKeyAndRenameQueriesPostgreSqlTests
     {
-        private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
-
         [Fact]
         public void KeyIsReadDroppedAndRebuiltOverOtherColumns()
         {
@@ -74,10 +73,10 @@ namespace SelroLia.DOCs.Tests.Part018
         private static void WithDatabase(Action<PostgreSqlDatabaseGateway> job)
         {
             string name = "docs_db018pk_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            Execute(Server, "CREATE DATABASE " + name);
+            Execute(ServerConnectionString, "CREATE DATABASE " + name);
             try
             {
-                Execute(Server + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
+                Execute(ServerConnectionString + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
 
                 PostgreSqlDatabaseGateway database = DatabaseGateway.CreatePostgreSqlGateway("127.0.0.1", name, "postgres", "postgres");
                 using (database.CreateSession())
@@ -86,18 +85,9 @@ namespace SelroLia.DOCs.Tests.Part018
             finally
             {
                 NpgsqlConnection.ClearAllPools();
-                Execute(Server, "DROP DATABASE IF EXISTS " + name);
+                Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name);
             }
         }
 
-        private static void Execute(string connectionString, string sql)
-        {
-            using (var connection = new NpgsqlConnection(connectionString))
-            {
-                connection.Open();
-                using (var command = new NpgsqlCommand(sql, connection))
-                    command.ExecuteNonQuery();
-            }
-        }
     }
 }

@@ -10,6 +10,7 @@ using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using Xunit;
+using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
 
 namespace SelroLia.DOCs.Tests.Part021
 {
@@ -20,8 +21,6 @@ namespace SelroLia.DOCs.Tests.Part021
     /// </summary>
     public class WorkingPagesGatewayTests
     {
-        private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
-
         [Fact]
         public void PageIsSavedReadMovedAndDeleted()
         {
@@ -95,10 +94,10 @@ namespace SelroLia.DOCs.Tests.Part021
         private static void WithDatabase(Action<PostgreSqlDatabaseGateway> job)
         {
             string name = "docs_wp021_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            Execute(Server, "CREATE DATABASE " + name);
+            Execute(ServerConnectionString, "CREATE DATABASE " + name);
             try
             {
-                Execute(Server + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
+                Execute(ServerConnectionString + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
                 PostgreSqlDatabaseGateway database = DatabaseGateway.CreatePostgreSqlGateway("127.0.0.1", name, "postgres", "postgres");
                 using (database.CreateSession())
                     job(database);
@@ -106,18 +105,9 @@ namespace SelroLia.DOCs.Tests.Part021
             finally
             {
                 NpgsqlConnection.ClearAllPools();
-                Execute(Server, "DROP DATABASE IF EXISTS " + name);
+                Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name);
             }
         }
 
-        private static void Execute(string connectionString, string sql)
-        {
-            using (var connection = new NpgsqlConnection(connectionString))
-            {
-                connection.Open();
-                using (var command = new NpgsqlCommand(sql, connection))
-                    command.ExecuteNonQuery();
-            }
-        }
     }
 }

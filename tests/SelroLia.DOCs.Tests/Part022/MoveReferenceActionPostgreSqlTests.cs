@@ -10,6 +10,7 @@ using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseToolkit.Actions;
 using Xunit;
+using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
 
 namespace SelroLia.DOCs.Tests.Part022
 {
@@ -19,8 +20,6 @@ namespace SelroLia.DOCs.Tests.Part022
     /// </summary>
     public class MoveReferenceActionPostgreSqlTests
     {
-        private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
-
         private sealed class SetupRoot : DatabaseAction
         {
         }
@@ -29,11 +28,11 @@ namespace SelroLia.DOCs.Tests.Part022
         public void ReferenceIsMovedIntoPathCreatingOnlyMissingFolders()
         {
             string name = "docs_db022_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            Execute(Server, "CREATE DATABASE " + name);
+            Execute(ServerConnectionString, "CREATE DATABASE " + name);
             try
             {
-                Execute(Server + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
-                Execute(Server + ";Database=" + name, "CREATE SEQUENCE " + PostgreSqlDatabaseGateway.DefaultSchema + ".\"ReferenceCatalogSequence\"");
+                Execute(ServerConnectionString + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
+                Execute(ServerConnectionString + ";Database=" + name, "CREATE SEQUENCE " + PostgreSqlDatabaseGateway.DefaultSchema + ".\"ReferenceCatalogSequence\"");
                 Guid referenceGuid = Guid.NewGuid();
                 PostgreSqlDatabaseGateway database = DatabaseGateway.CreatePostgreSqlGateway("127.0.0.1", name, "postgres", "postgres");
                 using (database.CreateSession())
@@ -92,18 +91,9 @@ namespace SelroLia.DOCs.Tests.Part022
             finally
             {
                 NpgsqlConnection.ClearAllPools();
-                Execute(Server, "DROP DATABASE IF EXISTS " + name);
+                Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name);
             }
         }
 
-        private static void Execute(string connectionString, string sql)
-        {
-            using (var connection = new NpgsqlConnection(connectionString))
-            {
-                connection.Open();
-                using (var command = new NpgsqlCommand(sql, connection))
-                    command.ExecuteNonQuery();
-            }
-        }
     }
 }

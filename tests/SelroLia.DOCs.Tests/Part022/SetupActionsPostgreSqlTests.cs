@@ -6,6 +6,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseToolkit;
 using SelroLia.DOCs.DatabaseToolkit.Actions;
 using Xunit;
+using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
 
 namespace SelroLia.DOCs.Tests.Part022
 {
@@ -17,8 +18,6 @@ namespace SelroLia.DOCs.Tests.Part022
     /// </summary>
     public class SetupActionsPostgreSqlTests
     {
-        private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
-
         private sealed class ScriptStep : QueryAction
         {
             private readonly string _script;
@@ -61,7 +60,7 @@ namespace SelroLia.DOCs.Tests.Part022
                     root.CloseConnection();
                 }
 
-                using (var connection = new NpgsqlConnection(Server + ";Database=" + name))
+                using (var connection = new NpgsqlConnection(ServerConnectionString + ";Database=" + name))
                 {
                     connection.Open();
                     using (var command = new NpgsqlCommand("SELECT Id::text || ' ' || Db FROM steps", connection))
@@ -86,27 +85,18 @@ namespace SelroLia.DOCs.Tests.Part022
         private static void WithDatabase(Action<string> job)
         {
             string name = "docs_db022_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            Execute(Server, "CREATE DATABASE " + name);
+            Execute(ServerConnectionString, "CREATE DATABASE " + name);
             try
             {
-                Execute(Server + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
+                Execute(ServerConnectionString + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
                 job(name);
             }
             finally
             {
                 NpgsqlConnection.ClearAllPools();
-                Execute(Server, "DROP DATABASE IF EXISTS " + name);
+                Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name);
             }
         }
 
-        private static void Execute(string connectionString, string sql)
-        {
-            using (var connection = new NpgsqlConnection(connectionString))
-            {
-                connection.Open();
-                using (var command = new NpgsqlCommand(sql, connection))
-                    command.ExecuteNonQuery();
-            }
-        }
     }
 }

@@ -18,13 +18,12 @@ using SelroLia.DOCs.RPC.Services;
 using SelroLia.DOCs.ServerConfig;
 using SelroLia.DOCs.Tests.Helpers;
 using Xunit;
+using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
 
 namespace SelroLia.DOCs.Tests.Part060
 {
     public class ServerStartTests
     {
-        private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
-
         // The server program, run as a user runs it, reads its settings file, connects to its
         // database, finds no protection key and serves its services over gRPC on the configured
         // port.
@@ -32,7 +31,7 @@ namespace SelroLia.DOCs.Tests.Part060
         public void ServerStartsOnItsSettingsAndServesClients()
         {
             string name = "docs_srv060_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            Execute(Server, "CREATE DATABASE " + name);
+            Execute(ServerConnectionString, "CREATE DATABASE " + name);
             try
             {
                 WithServer(name, (port, log) =>
@@ -58,7 +57,7 @@ namespace SelroLia.DOCs.Tests.Part060
             finally
             {
                 NpgsqlConnection.ClearAllPools();
-                Execute(Server, "DROP DATABASE IF EXISTS " + name + " WITH (FORCE)");
+                Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name + " WITH (FORCE)");
             }
         }
 
@@ -103,7 +102,7 @@ namespace SelroLia.DOCs.Tests.Part060
             finally
             {
                 NpgsqlConnection.ClearAllPools();
-                Execute(Server, "DROP DATABASE IF EXISTS " + name + " WITH (FORCE)");
+                Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name + " WITH (FORCE)");
                 Directory.Delete(folder, true);
             }
         }
@@ -195,14 +194,5 @@ namespace SelroLia.DOCs.Tests.Part060
             return port;
         }
 
-        private static void Execute(string connectionString, string sql)
-        {
-            using (var connection = new NpgsqlConnection(connectionString))
-            {
-                connection.Open();
-                using (var command = new NpgsqlCommand(sql, connection))
-                    command.ExecuteNonQuery();
-            }
-        }
     }
 }

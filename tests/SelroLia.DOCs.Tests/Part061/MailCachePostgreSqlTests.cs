@@ -7,6 +7,7 @@ using SelroLia.DOCs.Database.Structure;
 using SelroLia.DOCs.Server.Mail.Cache;
 using Xunit;
 using MailFolders = SelroLia.DOCs.Common.Mail.MailFolders;
+using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
 
 namespace SelroLia.DOCs.Tests.Part061
 {
@@ -17,8 +18,6 @@ namespace SelroLia.DOCs.Tests.Part061
     [Collection("MailCache")]
     public class MailCachePostgreSqlTests
     {
-        private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
-
         [Fact]
         public void InitializeSystemCacheMapsSystemFolderGuidsToRowIds()
         {
@@ -50,10 +49,10 @@ namespace SelroLia.DOCs.Tests.Part061
         private static void WithMailFolders(Guid[] folders, Action<DatabaseGateway> job)
         {
             string name = "docs_db061_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            Execute(Server, "CREATE DATABASE " + name);
+            Execute(ServerConnectionString, "CREATE DATABASE " + name);
             try
             {
-                Execute(Server + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
+                Execute(ServerConnectionString + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
                 PostgreSqlDatabaseGateway database = DatabaseGateway.CreatePostgreSqlGateway("127.0.0.1", name, "postgres", "postgres");
                 using (database.CreateSession())
                 {
@@ -75,7 +74,7 @@ namespace SelroLia.DOCs.Tests.Part061
             finally
             {
                 NpgsqlConnection.ClearAllPools();
-                Execute(Server, "DROP DATABASE IF EXISTS " + name);
+                Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name);
             }
         }
 
@@ -87,14 +86,5 @@ namespace SelroLia.DOCs.Tests.Part061
             insert.ExecuteNonQuery();
         }
 
-        private static void Execute(string connectionString, string sql)
-        {
-            using (var connection = new NpgsqlConnection(connectionString))
-            {
-                connection.Open();
-                using (var command = new NpgsqlCommand(sql, connection))
-                    command.ExecuteNonQuery();
-            }
-        }
     }
 }

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.ServerSetup.Actions;
 using Xunit;
+using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
 
 namespace SelroLia.DOCs.Tests.Part068
 {
@@ -18,8 +19,6 @@ namespace SelroLia.DOCs.Tests.Part068
     /// </summary>
     public class AccessSetupPostgreSqlTests
     {
-        private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
-
         private sealed class SetupRoot : SetupAction
         {
         }
@@ -88,10 +87,10 @@ namespace SelroLia.DOCs.Tests.Part068
         private static void WithSystemTables(Action<string, SetupConfiguration> job)
         {
             string name = "docs_db068a_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            Execute(Server, "CREATE DATABASE " + name);
+            Execute(ServerConnectionString, "CREATE DATABASE " + name);
             try
             {
-                Execute(Server + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
+                Execute(ServerConnectionString + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
                 var tables = Enum.GetValues(typeof(SystemTables)).Cast<SystemTables>().Where(t => t != SystemTables.Count);
                 RunSteps(name, tables.Select(t => (SetupAction)new CreateSystemTableAction(t)));
 
@@ -107,7 +106,7 @@ namespace SelroLia.DOCs.Tests.Part068
             finally
             {
                 NpgsqlConnection.ClearAllPools();
-                Execute(Server, "DROP DATABASE IF EXISTS " + name);
+                Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name);
             }
         }
 
@@ -129,34 +128,5 @@ namespace SelroLia.DOCs.Tests.Part068
             }
         }
 
-        private static List<object[]> Query(string name, string sql)
-        {
-            var rows = new List<object[]>();
-            using (var connection = new NpgsqlConnection(Server + ";Database=" + name))
-            {
-                connection.Open();
-                using (var command = new NpgsqlCommand(sql, connection))
-                using (var reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        var values = new object[reader.FieldCount];
-                        reader.GetValues(values);
-                        rows.Add(values);
-                    }
-                }
-            }
-            return rows;
-        }
-
-        private static void Execute(string connectionString, string sql)
-        {
-            using (var connection = new NpgsqlConnection(connectionString))
-            {
-                connection.Open();
-                using (var command = new NpgsqlCommand(sql, connection))
-                    command.ExecuteNonQuery();
-            }
-        }
     }
 }

@@ -4,6 +4,7 @@ using Npgsql;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.ServerSetup.Actions;
 using Xunit;
+using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
 
 namespace SelroLia.DOCs.Tests.Part068
 {
@@ -15,8 +16,6 @@ namespace SelroLia.DOCs.Tests.Part068
     /// </summary>
     public class ConvertExtendedParametersRefsActionPostgreSqlTests
     {
-        private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
-
         private static readonly Guid Parameter1 = new Guid("11111111-0000-0000-0000-000000000001");
         private static readonly Guid Parameter2 = new Guid("11111111-0000-0000-0000-000000000002");
         private static readonly Guid Group = new Guid("22222222-0000-0000-0000-000000000001");
@@ -114,10 +113,10 @@ namespace SelroLia.DOCs.Tests.Part068
         private static void WithDatabase(Action<PostgreSqlDatabaseGateway, string> job)
         {
             string name = "docs_db068ep_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            Execute(Server, "CREATE DATABASE " + name);
+            Execute(ServerConnectionString, "CREATE DATABASE " + name);
             try
             {
-                string connectionString = Server + ";Database=" + name;
+                string connectionString = ServerConnectionString + ";Database=" + name;
                 Execute(connectionString, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
 
                 PostgreSqlDatabaseGateway database = DatabaseGateway.CreatePostgreSqlGateway("127.0.0.1", name, "postgres", "postgres");
@@ -127,18 +126,9 @@ namespace SelroLia.DOCs.Tests.Part068
             finally
             {
                 NpgsqlConnection.ClearAllPools();
-                Execute(Server, "DROP DATABASE IF EXISTS " + name);
+                Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name);
             }
         }
 
-        private static void Execute(string connectionString, string sql)
-        {
-            using (var connection = new NpgsqlConnection(connectionString))
-            {
-                connection.Open();
-                using (var command = new NpgsqlCommand(sql, connection))
-                    command.ExecuteNonQuery();
-            }
-        }
     }
 }

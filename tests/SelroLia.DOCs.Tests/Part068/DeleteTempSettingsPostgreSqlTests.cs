@@ -4,6 +4,7 @@ using Npgsql;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.ServerSetup.Actions;
 using Xunit;
+using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
 
 namespace SelroLia.DOCs.Tests.Part068
 {
@@ -14,8 +15,6 @@ namespace SelroLia.DOCs.Tests.Part068
     /// </summary>
     public class DeleteTempSettingsPostgreSqlTests
     {
-        private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
-
         [Fact]
         public void DuplicateSharedRowsKeepOnlyTheHighestId()
         {
@@ -58,10 +57,10 @@ namespace SelroLia.DOCs.Tests.Part068
         private static void WithDatabase(Action<PostgreSqlDatabaseGateway, string> job)
         {
             string name = "docs_db068ts_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            Execute(Server, "CREATE DATABASE " + name);
+            Execute(ServerConnectionString, "CREATE DATABASE " + name);
             try
             {
-                string connectionString = Server + ";Database=" + name;
+                string connectionString = ServerConnectionString + ";Database=" + name;
                 Execute(connectionString, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
 
                 PostgreSqlDatabaseGateway database = DatabaseGateway.CreatePostgreSqlGateway("127.0.0.1", name, "postgres", "postgres");
@@ -71,18 +70,9 @@ namespace SelroLia.DOCs.Tests.Part068
             finally
             {
                 NpgsqlConnection.ClearAllPools();
-                Execute(Server, "DROP DATABASE IF EXISTS " + name);
+                Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name);
             }
         }
 
-        private static void Execute(string connectionString, string sql)
-        {
-            using (var connection = new NpgsqlConnection(connectionString))
-            {
-                connection.Open();
-                using (var command = new NpgsqlCommand(sql, connection))
-                    command.ExecuteNonQuery();
-            }
-        }
     }
 }

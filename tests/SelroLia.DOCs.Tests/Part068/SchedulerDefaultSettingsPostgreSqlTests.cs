@@ -5,6 +5,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.ServerSetup.Actions;
 using Xunit;
+using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
 
 namespace SelroLia.DOCs.Tests.Part068
 {
@@ -15,8 +16,6 @@ namespace SelroLia.DOCs.Tests.Part068
 	/// </summary>
 	public class SchedulerDefaultSettingsPostgreSqlTests
 	{
-		private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
-
 		private sealed class SetupRoot : SetupActionGroup
 		{
 			public SetupRoot() : base("root") { }
@@ -26,10 +25,10 @@ namespace SelroLia.DOCs.Tests.Part068
 		public void StoresCalendarCategoriesAsAllUsersInterfaceSetting()
 		{
 			string name = "docs_db068_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-			Execute(Server, "CREATE DATABASE " + name);
+			Execute(ServerConnectionString, "CREATE DATABASE " + name);
 			try
 			{
-				string db = Server + ";Database=" + name;
+				string db = ServerConnectionString + ";Database=" + name;
 				Execute(db, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
 				Execute(db, "CREATE TABLE dbo.\"SettingParameterNames\" (\"PK\" serial PRIMARY KEY, \"Name\" varchar(255), \"Type\" int)");
 				Execute(db, "CREATE TABLE dbo.\"Settings\" (\"Guid\" uuid PRIMARY KEY, \"UserID\" int, \"GroupID\" int, \"ObjectID\" int, \"InterfaceID\" int, \"Data\" text)");
@@ -65,18 +64,9 @@ namespace SelroLia.DOCs.Tests.Part068
 			finally
 			{
 				NpgsqlConnection.ClearAllPools();
-				Execute(Server, "DROP DATABASE IF EXISTS " + name);
+				Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name);
 			}
 		}
 
-		private static void Execute(string connectionString, string sql)
-		{
-			using (var connection = new NpgsqlConnection(connectionString))
-			{
-				connection.Open();
-				using (var command = new NpgsqlCommand(sql, connection))
-					command.ExecuteNonQuery();
-			}
-		}
 	}
 }

@@ -10,6 +10,7 @@ using SelroLia.DOCs.DatabaseObjects.Cache;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.ServerSetup.Actions;
 using Xunit;
+using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
 
 namespace SelroLia.DOCs.Tests.Part068
 {
@@ -21,8 +22,6 @@ namespace SelroLia.DOCs.Tests.Part068
     /// </summary>
     public class UsersReferenceStructurePostgreSqlTests
     {
-        private const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
-
         private sealed class SetupRoot : SetupAction
         {
         }
@@ -31,11 +30,11 @@ namespace SelroLia.DOCs.Tests.Part068
         public void ActivatedUsersReferenceGetsItsTablesAndReadsBack()
         {
             string name = "docs_db068u_" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            Execute(Server, "CREATE DATABASE " + name);
+            Execute(ServerConnectionString, "CREATE DATABASE " + name);
             try
             {
                 // As CreatePostgreSqlDatabaseAction leaves a new database: the schema with pgcrypto in it.
-                Execute(Server + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema +
+                Execute(ServerConnectionString + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema +
                     "; CREATE EXTENSION IF NOT EXISTS pgcrypto SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
 
                 var root = new SetupRoot();
@@ -122,38 +121,9 @@ namespace SelroLia.DOCs.Tests.Part068
                 ParameterInfoCache.Clear();
                 AccessCache.Instance.Clear();
                 NpgsqlConnection.ClearAllPools();
-                Execute(Server, "DROP DATABASE IF EXISTS " + name);
+                Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name);
             }
         }
 
-        private static List<object[]> Query(string name, string sql)
-        {
-            var rows = new List<object[]>();
-            using (var connection = new NpgsqlConnection(Server + ";Database=" + name))
-            {
-                connection.Open();
-                using (var command = new NpgsqlCommand(sql, connection))
-                using (var reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        var values = new object[reader.FieldCount];
-                        reader.GetValues(values);
-                        rows.Add(values);
-                    }
-                }
-            }
-            return rows;
-        }
-
-        private static void Execute(string connectionString, string sql)
-        {
-            using (var connection = new NpgsqlConnection(connectionString))
-            {
-                connection.Open();
-                using (var command = new NpgsqlCommand(sql, connection))
-                    command.ExecuteNonQuery();
-            }
-        }
     }
 }

@@ -6,6 +6,7 @@ using Npgsql;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.DatabaseToolkit;
 using SelroLia.DOCs.Tests.Helpers;
+using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
 using Xunit;
 using Texts = SelroLia.DOCs.ServerResources.Strings.Texts;
 
@@ -15,8 +16,6 @@ namespace SelroLia.DOCs.Tests.Part070
     // the product database, a second run on it updates it and leaves what is current as it was.
     public class ProductDatabaseTests : IDisposable
     {
-        const string Server = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
-
         readonly string _folder = Path.Combine(Path.GetTempPath(), "docs-setup-" + Guid.NewGuid().ToString("N"));
         readonly string _database = "docs_setup_" + Guid.NewGuid().ToString("N").Substring(0, 12);
 
@@ -25,7 +24,7 @@ namespace SelroLia.DOCs.Tests.Part070
         public void Dispose()
         {
             NpgsqlConnection.ClearAllPools();
-            Execute("postgres", $"DROP DATABASE IF EXISTS \"{_database}\" WITH (FORCE)");
+            Execute(ServerConnectionString, $"DROP DATABASE IF EXISTS \"{_database}\" WITH (FORCE)");
             Directory.Delete(_folder, true);
         }
 
@@ -65,34 +64,6 @@ namespace SelroLia.DOCs.Tests.Part070
         Dictionary<string, long> RowCounts(IEnumerable<string> tables) =>
             tables.ToDictionary(t => t, t => (long)Rows($"SELECT count(*) FROM dbo.\"{t}\"").Single()[0]);
 
-        List<object[]> Rows(string sql)
-        {
-            using (var connection = new NpgsqlConnection(Server + ";Database=" + _database))
-            using (var command = new NpgsqlCommand(sql, connection))
-            {
-                connection.Open();
-                var rows = new List<object[]>();
-                using (var reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        var row = new object[reader.FieldCount];
-                        reader.GetValues(row);
-                        rows.Add(row);
-                    }
-                }
-                return rows;
-            }
-        }
-
-        static void Execute(string database, string sql)
-        {
-            using (var connection = new NpgsqlConnection(Server + ";Database=" + database))
-            using (var command = new NpgsqlCommand(sql, connection))
-            {
-                connection.Open();
-                command.ExecuteNonQuery();
-            }
-        }
+        List<object[]> Rows(string sql) => Query(_database, sql);
     }
 }

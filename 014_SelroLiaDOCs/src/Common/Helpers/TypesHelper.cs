@@ -24,17 +24,7 @@ namespace SelroLia.DOCs.Common.Helpers
 			var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
 			try
 			{
-				object result;
-				if (type.IsEnum)
-					result = value is string text ? Enum.Parse(type, text, true) : Enum.ToObject(type, value);
-				else if (type == typeof(Guid))
-					result = value is byte[] bytes ? new Guid(bytes) : Guid.Parse(value.ToString());
-				else if (type == typeof(string))
-					result = System.Convert.ToString(value, CultureInfo.InvariantCulture);
-				else
-					result = System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
-
-				return (T)result;
+				return (T)ConvertTo(value, type);
 			}
 			catch (Exception) when (!throwOnError)
 			{
@@ -61,14 +51,7 @@ namespace SelroLia.DOCs.Common.Helpers
 			var target = Nullable.GetUnderlyingType(type) ?? type;
 			try
 			{
-				if (target.IsEnum)
-					result = value is string text ? Enum.Parse(target, text, true) : Enum.ToObject(target, value);
-				else if (target == typeof(Guid))
-					result = value is byte[] bytes ? new Guid(bytes) : Guid.Parse(value.ToString());
-				else if (target == typeof(string))
-					result = System.Convert.ToString(value, CultureInfo.InvariantCulture);
-				else
-					result = System.Convert.ChangeType(value, target, CultureInfo.InvariantCulture);
+				result = ConvertTo(value, target);
 				return true;
 			}
 			catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException || ex is ArgumentException)
@@ -76,6 +59,19 @@ namespace SelroLia.DOCs.Common.Helpers
 				result = null;
 				return false;
 			}
+		}
+
+		// The conversion both Convert and TryConvert make: enums by name or number, Guids from text
+		// or bytes, everything else in the invariant culture.
+		private static object ConvertTo(object value, Type type)
+		{
+			if (type.IsEnum)
+				return value is string text ? Enum.Parse(type, text, true) : Enum.ToObject(type, value);
+			if (type == typeof(Guid))
+				return value is byte[] bytes ? new Guid(bytes) : Guid.Parse(value.ToString());
+			if (type == typeof(string))
+				return System.Convert.ToString(value, CultureInfo.InvariantCulture);
+			return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>

@@ -21,7 +21,7 @@ internal static class ExistingLinkChecker
 	{
 		// The check is skipped with null when desktops are unsupported, there is no client view,
 		// or there are no links.
-		if (!gateway.MasterGroup.SupportsDesktop || gateway.ClientViewId == 0 || links.Count == 0)
+		if (!WorksOnDesktop(gateway) || links.Count == 0)
 		{
 			return null;
 		}
@@ -76,6 +76,12 @@ internal static class ExistingLinkChecker
 		// false.
 		return addedLinks.Count == 0 ? null : addedLinks;
 	}
+
+	/// <summary>
+	/// True when the gateway works on a desktop: a client view of a reference that supports them.
+	/// </summary>
+	public static bool WorksOnDesktop(ComplexHierarchyReferenceGateway gateway) =>
+		gateway.MasterGroup.SupportsDesktop && gateway.ClientViewId != 0;
 
 	public static bool IsAddedLink(HashSet<Guid>? addedLinks, HierarchyLinkData link)
 	{

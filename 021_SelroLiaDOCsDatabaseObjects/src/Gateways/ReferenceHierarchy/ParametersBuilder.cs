@@ -306,9 +306,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
         /// <param name="addedLinks">Множество идентификаторов добавленных связей.</param>
         private static void FillDesktopParameters(ComplexHierarchyReferenceGateway gateway, FieldValuesQueryBuilder query, HierarchyLinkData link, HashSet<Guid> addedLinks)
         {
-            // Desktop values belong to a desktop (a client view of a reference that supports them), as
-            // ExistingLinkChecker finds added links; elsewhere a link is written live (Deleted 0, Local 0).
-            if (!gateway.MasterGroup.SupportsDesktop || gateway.ClientViewId == 0)
+            // Desktop values belong to a desktop; elsewhere a link is written live (Deleted 0, Local 0).
+            if (!ExistingLinkChecker.WorksOnDesktop(gateway))
                 return;
 
             // A link on the added set is visible (Deleted 0) and is tied to this client view
@@ -338,9 +337,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
         /// <param name="addedLinks">Множество идентификаторов добавленных связей.</param>
         private static void FillDesktopParameters(ComplexHierarchyReferenceGateway gateway, FieldValuesQueryBuilder query, List<HierarchyLinkData> links, HashSet<Guid> addedLinks)
         {
-            // Desktop values belong to a desktop (a client view of a reference that supports them), as
-            // ExistingLinkChecker finds added links; elsewhere a link is written live (Deleted 0, Local 0).
-            if (!gateway.MasterGroup.SupportsDesktop || gateway.ClientViewId == 0)
+            // Desktop values belong to a desktop; elsewhere a link is written live (Deleted 0, Local 0).
+            if (!ExistingLinkChecker.WorksOnDesktop(gateway))
                 return;
 
             if (links.IsNullOrEmpty())
