@@ -37,6 +37,8 @@ public sealed class GrpcServerCallContext : RPC.Server.ServerCallContext
 
     internal ServerCallContext GrpcContext { get; }
 
+    internal SessionChannel? Session => _wrapper;
+
     public sealed override string SessionId => _wrapper!.SessionId;
     public sealed override TimeSpan OperationTimeout => GrpcContext.Deadline - _operationStart;
     public sealed override CancellationToken CancellationToken => GrpcContext.CancellationToken;

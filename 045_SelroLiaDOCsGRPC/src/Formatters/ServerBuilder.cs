@@ -28,6 +28,13 @@ namespace SelroLia.DOCs.GRPC.Formatters
     {
         private static readonly Type _writerTableType = typeof(ConditionalWeakTable<ServiceServer, object>);
 
+        /// <summary>
+        /// Whether the service being built has notify or feedback operations: its handlers then
+        /// share the session's writers with their channel (SessionWriters).
+        /// </summary>
+        [ThreadStatic]
+        private static bool _sharesWriters;
+
         private static readonly string[] _systemOperations =
         {
             nameof(GrpcChannelService<ServiceServer>.S_IsAlive),
@@ -69,6 +76,7 @@ namespace SelroLia.DOCs.GRPC.Formatters
             }
 
             var writerTables = new List<(ServiceMethod Method, FieldBuilder Table)>();
+            _sharesWriters = methods.Any(m => m.Type is OperationType.Notify or OperationType.Feedback);
 
             foreach (var method in methods)
             {
@@ -110,6 +118,8 @@ namespace SelroLia.DOCs.GRPC.Formatters
 
             var ctor = BuildConstructor(cache, writerTables);
             BuildSetupNotify(cache, serverBaseType, writerTables);
+            if (_sharesWriters)
+                BuildCopyWriters(cache, writerTables);
             BuildCreateServerDefinition(cache, ctor, registrations);
             BuildBind(cache, ctor, registrations);
 
@@ -150,6 +160,15 @@ namespace SelroLia.DOCs.GRPC.Formatters
             il.Emit(OpCodes.Ldloc_0);
             il.Emit(OpCodes.Call, cache.GetChannelMethod);
             il.Emit(OpCodes.Stloc_1);
+
+            // SessionWriters.Share(this, context, channel)
+            if (_sharesWriters)
+            {
+                il.Emit(OpCodes.Ldarg_0);
+                il.Emit(OpCodes.Ldloc_0);
+                il.Emit(OpCodes.Ldloc_1);
+                il.Emit(OpCodes.Call, typeof(SessionWriters).GetMethod(nameof(SessionWriters.Share)).MakeGenericMethod(cache.BaseType.GetGenericArguments()[0]));
+            }
             return il;
         }
 
@@ -421,6 +440,53 @@ namespace SelroLia.DOCs.GRPC.Formatters
             }
 
             il.Emit(OpCodes.Ret);
+        }
+
+        /// <summary>
+        /// ISessionWriters.CopyWriters: each writer of the first channel is set up on the other and
+        /// kept for it.
+        /// </summary>
+        private static void BuildCopyWriters(ServerBuildCache cache, List<(ServiceMethod Method, FieldBuilder Table)> writerTables)
+        {
+            cache.Builder.AddInterfaceImplementation(typeof(ISessionWriters));
+            var method = cache.Builder.DefineMethod(nameof(ISessionWriters.CopyWriters),
+                MethodAttributes.Public | MethodAttributes.Virtual | MethodAttributes.Final | MethodAttributes.HideBySig | MethodAttributes.NewSlot,
+                null, new[] { typeof(ServiceServer), typeof(ServiceServer) });
+            var il = method.GetILGenerator();
+            var writer = il.DeclareLocal(typeof(object));
+
+            foreach (var (serviceMethod, table) in writerTables)
+            {
+                // if (table.TryGetValue(from, out writer)) { to.SetupName(writer); table.Remove(to); table.Add(to, writer); }
+                var next = il.DefineLabel();
+                il.Emit(OpCodes.Ldarg_0);
+                il.Emit(OpCodes.Ldfld, table);
+                il.Emit(OpCodes.Ldarg_1);
+                il.Emit(OpCodes.Ldloca_S, writer);
+                il.Emit(OpCodes.Callvirt, _writerTableType.GetMethod(nameof(ConditionalWeakTable<ServiceServer, object>.TryGetValue)));
+                il.Emit(OpCodes.Brfalse, next);
+
+                il.Emit(OpCodes.Ldarg_2);
+                il.Emit(OpCodes.Castclass, serviceMethod.Method.DeclaringType);
+                il.Emit(OpCodes.Ldloc, writer);
+                il.Emit(OpCodes.Castclass, serviceMethod.Method.GetParameters()[0].ParameterType);
+                il.Emit(OpCodes.Callvirt, serviceMethod.Method);
+
+                il.Emit(OpCodes.Ldarg_0);
+                il.Emit(OpCodes.Ldfld, table);
+                il.Emit(OpCodes.Ldarg_2);
+                il.Emit(OpCodes.Callvirt, _writerTableType.GetMethod(nameof(ConditionalWeakTable<ServiceServer, object>.Remove)));
+                il.Emit(OpCodes.Pop);
+                il.Emit(OpCodes.Ldarg_0);
+                il.Emit(OpCodes.Ldfld, table);
+                il.Emit(OpCodes.Ldarg_2);
+                il.Emit(OpCodes.Ldloc, writer);
+                il.Emit(OpCodes.Callvirt, _writerTableType.GetMethod(nameof(ConditionalWeakTable<ServiceServer, object>.Add)));
+                il.MarkLabel(next);
+            }
+
+            il.Emit(OpCodes.Ret);
+            cache.Builder.DefineMethodOverride(method, typeof(ISessionWriters).GetMethod(nameof(ISessionWriters.CopyWriters)));
         }
 
         #endregion

@@ -11,6 +11,7 @@ using Npgsql;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Helpers;
 using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Data.Plugins;
 using SelroLia.DOCs.Data.Services;
 using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.RPC.Exceptions;
@@ -64,9 +65,71 @@ namespace SelroLia.DOCs.Tests.Part060
         // On the product database the setup made, a client of the current contract (016's App
         // client over 059's gRPC transport) is refused when it gives a password no user has, and,
         // with the administrator's own password, for want of the licence its configuration needs:
-        // no protection key is present.
+        // no protection key is present. The system login is the event service's: the server asks
+        // the event service whether the token is its own, and with none reached it is refused.
         [Fact]
         public void LoginsAreRefusedForAWrongPasswordAndForWantOfALicence()
+        {
+            WithProductDatabase((name, configuration) => WithServer(name, (port, log) =>
+            {
+                var client = ServiceManager.Create<AppClient>(new ClientSettings("127.0.0.1:" + port,
+                    CommunicationMode.GRPC, DataSerializerAlgorithm.Default, CompressionAlgorithm.None));
+                try
+                {
+                    ServiceDetailException Login(string password, string login = "Administrator") => Assert.Throws<ServiceDetailException>(() => client.Connect(new ConnectionParameters
+                    {
+                        ContractVersion = FormatVersion.Server, Login = login, Password = password, Host = "test", ConfigurationGuid = configuration,
+                    }));
+
+                    Assert.Equal(nameof(FaultType.AccessDenied), Login("wrong").Type);
+                    Assert.Equal(nameof(FaultType.LicenseIsBusy), Login(string.Empty).Type);
+                    Assert.Equal(nameof(FaultType.ServiceConnectionError), Login(GetFreePort().ToString(), "$System").Type);
+                }
+                finally
+                {
+                    ((IDisposable)client).Dispose();
+                }
+            }));
+        }
+
+        // A server plug-in lets a connection in only when its client side answers "yes"; the server
+        // asks it through the client's plug-in channel and refuses the login with the plug-in's
+        // reason before the password is checked. The GuardNT plug-in listed first finds no guard
+        // driver here: it is left out with a warning and the server goes on.
+        [Fact]
+        public void APluginRefusesAConnectionItsClientSideDoesNotAnswerFor()
+        {
+            string folder = Path.GetDirectoryName(typeof(ServerStartTests).Assembly.Location);
+            WithProductDatabase((name, configuration) => WithServer(name, (port, log) =>
+            {
+                Assert.Contains("SelroLia.DOCs.Server.GuardNT.dll", log);
+                foreach (string answer in new[] { "no", "yes" })
+                {
+                    var client = ServiceManager.Create<AppClient>(new ClientSettings("127.0.0.1:" + port,
+                        CommunicationMode.GRPC, DataSerializerAlgorithm.Default, CompressionAlgorithm.None));
+                    client.NotifyPlugin += (sender, request) => new System.Threading.Tasks.ValueTask<PluginNotificationData>(
+                        new PluginNotificationData { Plugin = request.Plugin, Data = answer });
+                    try
+                    {
+                        var fault = Assert.Throws<ServiceDetailException>(() => client.Connect(new ConnectionParameters
+                        {
+                            ContractVersion = FormatVersion.Server, Login = "Administrator", Password = "wrong", Host = "test", ConfigurationGuid = configuration,
+                        }));
+                        // Let in, the login goes on and is refused for its password.
+                        Assert.Equal(nameof(FaultType.AccessDenied), fault.Type);
+                        Assert.Equal(answer == "no", (fault.Error?.ToString() ?? string.Empty).Contains("Reason: client answered no"));
+                    }
+                    finally
+                    {
+                        ((IDisposable)client).Dispose();
+                    }
+                }
+            }, Path.Combine(folder, "SelroLia.DOCs.Server.GuardNT.dll") + ";" + typeof(ClientAnswerPlugin).Assembly.Location));
+        }
+
+        // Makes a product database with the setup console and calls test with its name and the
+        // base client configuration the setup imports.
+        private static void WithProductDatabase(Action<string, Guid> test)
         {
             string folder = Path.Combine(Path.GetTempPath(), "docs-login-" + Guid.NewGuid().ToString("N"));
             string name = "docs_login_" + Guid.NewGuid().ToString("N").Substring(0, 12);
@@ -75,29 +138,8 @@ namespace SelroLia.DOCs.Tests.Part060
             {
                 var (exitCode, output) = SetupConsole.CreateProductDatabase(folder, name);
                 Assert.True(exitCode == 0, output);
-                // The base client configuration the setup imports.
-                var configuration = new Guid(XDocument.Load(Path.Combine(Path.GetDirectoryName(SetupConsole.SamplePath), "..", "ServerSetup", "ru", "ClientConfigurations.xml"))
-                    .Descendants("Guid").First().Value);
-
-                WithServer(name, (port, log) =>
-                {
-                    var client = ServiceManager.Create<AppClient>(new ClientSettings("127.0.0.1:" + port,
-                        CommunicationMode.GRPC, DataSerializerAlgorithm.Default, CompressionAlgorithm.None));
-                    try
-                    {
-                        ServiceDetailException Login(string password) => Assert.Throws<ServiceDetailException>(() => client.Connect(new ConnectionParameters
-                        {
-                            ContractVersion = FormatVersion.Server, Login = "Administrator", Password = password, Host = "test", ConfigurationGuid = configuration,
-                        }));
-
-                        Assert.Equal(nameof(FaultType.AccessDenied), Login("wrong").Type);
-                        Assert.Equal(nameof(FaultType.LicenseIsBusy), Login(string.Empty).Type);
-                    }
-                    finally
-                    {
-                        ((IDisposable)client).Dispose();
-                    }
-                });
+                test(name, new Guid(XDocument.Load(Path.Combine(Path.GetDirectoryName(SetupConsole.SamplePath), "..", "ServerSetup", "ru", "ClientConfigurations.xml"))
+                    .Descendants("Guid").First().Value));
             }
             finally
             {
@@ -109,10 +151,21 @@ namespace SelroLia.DOCs.Tests.Part060
 
         // Runs the server program on the database with its settings file written for a free port,
         // and calls test with the port and the program's output once it listens.
-        private static void WithServer(string database, Action<int, string> test)
+        private static void WithServer(string database, Action<int, string> test, string plugins = null)
         {
+            string program = Path.Combine(Path.GetDirectoryName(typeof(ServerStartTests).Assembly.Location), "SelroLia.DOCs.Server.exe");
+            string programSettings = File.ReadAllText(program + ".config");
             using (var settings = new SettingsFileScope("ApplicationServerService.config", PathHelper.AppDataFolderType.Local))
+            try
             {
+                // The server's plug-ins are named by its program's Plugins setting.
+                if (plugins != null)
+                {
+                    var config = XDocument.Parse(programSettings);
+                    config.Root.Element("appSettings").Add(new XElement("add", new XAttribute("key", "Plugins"), new XAttribute("value", plugins)));
+                    config.Save(program + ".config");
+                }
+
                 int port = GetFreePort();
                 new ServerConfiguration
                 {
@@ -128,7 +181,6 @@ namespace SelroLia.DOCs.Tests.Part060
                 }.Save();
 
                 var output = new StringBuilder();
-                string program = Path.Combine(Path.GetDirectoryName(typeof(ServerStartTests).Assembly.Location), "SelroLia.DOCs.Server.exe");
                 var startInfo = new ProcessStartInfo("mono", "\"" + program + "\"")
                 {
                     UseShellExecute = false,
@@ -160,6 +212,10 @@ namespace SelroLia.DOCs.Tests.Part060
                         process.WaitForExit(10000);
                     }
                 }
+            }
+            finally
+            {
+                File.WriteAllText(program + ".config", programSettings);
             }
         }
 
@@ -194,5 +250,21 @@ namespace SelroLia.DOCs.Tests.Part060
             return port;
         }
 
+    }
+
+    // The plug-in the server program loads from the test assembly (its Plugins setting names it).
+    public sealed class ClientAnswerPlugin : IAppServerPlugin
+    {
+        public void Register()
+        {
+        }
+
+        public async System.Threading.Tasks.Task<PluginResult> OnOpeningConnection(ConnectionParameters connectionParameters, IClientPluginCallback callback)
+        {
+            string answer = await callback.NotifyClientPlugin(connectionParameters.Login).ConfigureAwait(false);
+            return new PluginResult { Success = answer == "yes", Reason = "client answered " + answer };
+        }
+
+        public byte[] GetClientSideAssembly() => null;
     }
 }
