@@ -26,8 +26,8 @@ namespace SelroLia.DOCs.Tests.Part060
     public class ServerStartTests
     {
         // The server program, run as a user runs it, reads its settings file, connects to its
-        // database, finds no protection key and serves its services over gRPC on the configured
-        // port.
+        // database, finds no protection key, serves its services over gRPC on the configured port
+        // and stops on Ctrl+C.
         [Fact]
         public void ServerStartsOnItsSettingsAndServesClients()
         {
@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.Tests.Part060
             Execute(ServerConnectionString, "CREATE DATABASE " + name);
             try
             {
-                WithServer(name, (port, log) =>
+                var (exitCode, output) = WithServer(name, (port, log) =>
                 {
                     Assert.Contains("No protection key found", log);
 
@@ -54,6 +54,10 @@ namespace SelroLia.DOCs.Tests.Part060
                         ((IDisposable)client).Dispose();
                     }
                 });
+
+                // Ctrl+C in its terminal stops the services and ends the program.
+                Assert.True(exitCode == 0, output);
+                Assert.Contains("Services successfully stopped", output);
             }
             finally
             {
@@ -150,8 +154,9 @@ namespace SelroLia.DOCs.Tests.Part060
         }
 
         // Runs the server program on the database with its settings file written for a free port,
-        // and calls test with the port and the program's output once it listens.
-        private static void WithServer(string database, Action<int, string> test, string plugins = null)
+        // calls test with the port and the program's output once it listens, then stops it with
+        // Ctrl+C and gives its exit code and output.
+        private static (int ExitCode, string Output) WithServer(string database, Action<int, string> test, string plugins = null)
         {
             string program = Path.Combine(Path.GetDirectoryName(typeof(ServerStartTests).Assembly.Location), "SelroLia.DOCs.Server.exe");
             string programSettings = File.ReadAllText(program + ".config");
@@ -181,7 +186,8 @@ namespace SelroLia.DOCs.Tests.Part060
                 }.Save();
 
                 var output = new StringBuilder();
-                var startInfo = new ProcessStartInfo("mono", "\"" + program + "\"")
+                // In a terminal (script's pseudo-terminal), where Ctrl+C stops it.
+                var startInfo = new ProcessStartInfo("script", "-qfec \"mono '" + program + "'\" /dev/null")
                 {
                     UseShellExecute = false,
                     RedirectStandardInput = true,
@@ -204,6 +210,13 @@ namespace SelroLia.DOCs.Tests.Part060
 
                         Assert.True(listening, log);
                         test(port, log);
+
+                        process.StandardInput.Write('\u0003');
+                        process.StandardInput.Flush();
+                        Assert.True(process.WaitForExit(60000), "The server did not stop on Ctrl+C");
+                        process.WaitForExit();
+                        lock (output)
+                            return (process.ExitCode, output.ToString());
                     }
                     finally
                     {
