@@ -85,6 +85,21 @@ namespace SelroLia.DOCs.Tests.Part060
                         ContractVersion = FormatVersion.Server, Login = login, Password = password, Host = "test", ConfigurationGuid = configuration,
                     }));
 
+                    // Before its login a client lists the configurations it may choose.
+                    var configurations = ServiceManager.Create<ConfigurationClient>(new ClientSettings("127.0.0.1:" + port,
+                        CommunicationMode.GRPC, DataSerializerAlgorithm.Default, CompressionAlgorithm.None));
+                    try
+                    {
+                        Assert.Contains(configurations.GetConfigurations(new ConnectionParameters
+                        {
+                            ContractVersion = FormatVersion.Server, Login = "Administrator", Password = string.Empty, Host = "test",
+                        }), c => c.Key == configuration);
+                    }
+                    finally
+                    {
+                        ((IDisposable)configurations).Dispose();
+                    }
+
                     Assert.Equal(nameof(FaultType.AccessDenied), Login("wrong").Type);
                     Assert.Equal(nameof(FaultType.LicenseIsBusy), Login(string.Empty).Type);
                     Assert.Equal(nameof(FaultType.ServiceConnectionError), Login(GetFreePort().ToString(), "$System").Type);
