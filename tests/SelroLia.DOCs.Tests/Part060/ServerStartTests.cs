@@ -69,7 +69,8 @@ namespace SelroLia.DOCs.Tests.Part060
         // On the product database the setup made, a client of the current contract (016's App
         // client over 059's gRPC transport) is refused when it gives a password no user has, and,
         // with the administrator's own password, for want of the licence its configuration needs:
-        // no protection key is present. The system login is the event service's: the server asks
+        // no protection key is present; so is a login with an access token the server issued for
+        // that password, and a token it did not issue is refused. The system login is the event service's: the server asks
         // the event service whether the token is its own, and with none reached it is refused.
         [Fact]
         public void LoginsAreRefusedForAWrongPasswordAndForWantOfALicence()
@@ -80,9 +81,9 @@ namespace SelroLia.DOCs.Tests.Part060
                     CommunicationMode.GRPC, DataSerializerAlgorithm.Default, CompressionAlgorithm.None));
                 try
                 {
-                    ServiceDetailException Login(string password, string login = "Administrator") => Assert.Throws<ServiceDetailException>(() => client.Connect(new ConnectionParameters
+                    ServiceDetailException Login(string password, string login = "Administrator", string token = null) => Assert.Throws<ServiceDetailException>(() => client.Connect(new ConnectionParameters
                     {
-                        ContractVersion = FormatVersion.Server, Login = login, Password = password, Host = "test", ConfigurationGuid = configuration,
+                        ContractVersion = FormatVersion.Server, Login = login, Password = password, Host = "test", ConfigurationGuid = configuration, AccessToken = token,
                     }));
 
                     // Before its login a client lists the configurations it may choose.
@@ -102,6 +103,13 @@ namespace SelroLia.DOCs.Tests.Part060
 
                     Assert.Equal(nameof(FaultType.AccessDenied), Login("wrong").Type);
                     Assert.Equal(nameof(FaultType.LicenseIsBusy), Login(string.Empty).Type);
+                    // An access token the server issued for the password logs the same user in.
+                    var tokens = client.GenerateAuthToken("test", new ConnectionParameters
+                    {
+                        ContractVersion = FormatVersion.Server, Login = "Administrator", Password = string.Empty, Host = "test",
+                    });
+                    Assert.Equal(nameof(FaultType.LicenseIsBusy), Login(null, null, tokens.AccessToken).Type);
+                    Assert.Equal(nameof(FaultType.AccessDenied), Login(null, null, tokens.AccessToken + "x").Type);
                     Assert.Equal(nameof(FaultType.ServiceConnectionError), Login(GetFreePort().ToString(), "$System").Type);
                 }
                 finally
