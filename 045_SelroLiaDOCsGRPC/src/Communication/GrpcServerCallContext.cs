@@ -37,7 +37,7 @@ public sealed class GrpcServerCallContext : RPC.Server.ServerCallContext
 
     internal ServerCallContext GrpcContext { get; }
 
-    internal SessionChannel? Session => _wrapper;
+    internal SessionChannel? SessionChannel => _wrapper;
 
     public sealed override string SessionId => _wrapper!.SessionId;
     public sealed override TimeSpan OperationTimeout => GrpcContext.Deadline - _operationStart;

@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.GRPC.Formatters
         public static void Share<TChannel>(GrpcChannelService<TChannel> server, GrpcServerCallContext context, TChannel channel)
             where TChannel : ServiceServer
         {
-            SessionChannel? session = context.Session;
+            SessionChannel? session = context.SessionChannel;
             if (session == null || channel == null)
                 return;
 
