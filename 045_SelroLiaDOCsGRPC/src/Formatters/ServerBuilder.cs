@@ -421,25 +421,34 @@ namespace SelroLia.DOCs.GRPC.Formatters
                 il.Emit(OpCodes.Newobj, writerType.GetConstructors()[0]);
                 il.Emit(OpCodes.Stloc, writer);
 
-                // channel.SetupName(writer)
-                il.Emit(OpCodes.Ldarg_1);
-                il.Emit(OpCodes.Ldloc, writer);
-                il.Emit(OpCodes.Callvirt, serviceMethod.Method);
-
-                // table.Remove(channel); table.Add(channel, writer)
-                il.Emit(OpCodes.Ldarg_0);
-                il.Emit(OpCodes.Ldfld, table);
-                il.Emit(OpCodes.Ldarg_1);
-                il.Emit(OpCodes.Callvirt, _writerTableType.GetMethod(nameof(ConditionalWeakTable<ServiceServer, object>.Remove)));
-                il.Emit(OpCodes.Pop);
-                il.Emit(OpCodes.Ldarg_0);
-                il.Emit(OpCodes.Ldfld, table);
-                il.Emit(OpCodes.Ldarg_1);
-                il.Emit(OpCodes.Ldloc, writer);
-                il.Emit(OpCodes.Callvirt, _writerTableType.GetMethod(nameof(ConditionalWeakTable<ServiceServer, object>.Add)));
+                EmitSetupWriter(il, serviceMethod, table, OpCodes.Ldarg_1, writer);
             }
 
             il.Emit(OpCodes.Ret);
+        }
+
+        /// <summary>
+        /// channel.SetupName(writer); table.Remove(channel); table.Add(channel, writer): the channel
+        /// is the argument loadChannel loads, the writer a local.
+        /// </summary>
+        private static void EmitSetupWriter(ILGenerator il, ServiceMethod serviceMethod, FieldInfo table, OpCode loadChannel, LocalBuilder writer)
+        {
+            il.Emit(loadChannel);
+            il.Emit(OpCodes.Castclass, serviceMethod.Method.DeclaringType);
+            il.Emit(OpCodes.Ldloc, writer);
+            il.Emit(OpCodes.Castclass, serviceMethod.Method.GetParameters()[0].ParameterType);
+            il.Emit(OpCodes.Callvirt, serviceMethod.Method);
+
+            il.Emit(OpCodes.Ldarg_0);
+            il.Emit(OpCodes.Ldfld, table);
+            il.Emit(loadChannel);
+            il.Emit(OpCodes.Callvirt, _writerTableType.GetMethod(nameof(ConditionalWeakTable<ServiceServer, object>.Remove)));
+            il.Emit(OpCodes.Pop);
+            il.Emit(OpCodes.Ldarg_0);
+            il.Emit(OpCodes.Ldfld, table);
+            il.Emit(loadChannel);
+            il.Emit(OpCodes.Ldloc, writer);
+            il.Emit(OpCodes.Callvirt, _writerTableType.GetMethod(nameof(ConditionalWeakTable<ServiceServer, object>.Add)));
         }
 
         /// <summary>
@@ -465,23 +474,7 @@ namespace SelroLia.DOCs.GRPC.Formatters
                 il.Emit(OpCodes.Ldloca_S, writer);
                 il.Emit(OpCodes.Callvirt, _writerTableType.GetMethod(nameof(ConditionalWeakTable<ServiceServer, object>.TryGetValue)));
                 il.Emit(OpCodes.Brfalse, next);
-
-                il.Emit(OpCodes.Ldarg_2);
-                il.Emit(OpCodes.Castclass, serviceMethod.Method.DeclaringType);
-                il.Emit(OpCodes.Ldloc, writer);
-                il.Emit(OpCodes.Castclass, serviceMethod.Method.GetParameters()[0].ParameterType);
-                il.Emit(OpCodes.Callvirt, serviceMethod.Method);
-
-                il.Emit(OpCodes.Ldarg_0);
-                il.Emit(OpCodes.Ldfld, table);
-                il.Emit(OpCodes.Ldarg_2);
-                il.Emit(OpCodes.Callvirt, _writerTableType.GetMethod(nameof(ConditionalWeakTable<ServiceServer, object>.Remove)));
-                il.Emit(OpCodes.Pop);
-                il.Emit(OpCodes.Ldarg_0);
-                il.Emit(OpCodes.Ldfld, table);
-                il.Emit(OpCodes.Ldarg_2);
-                il.Emit(OpCodes.Ldloc, writer);
-                il.Emit(OpCodes.Callvirt, _writerTableType.GetMethod(nameof(ConditionalWeakTable<ServiceServer, object>.Add)));
+                EmitSetupWriter(il, serviceMethod, table, OpCodes.Ldarg_2, writer);
                 il.MarkLabel(next);
             }
 
