@@ -56,7 +56,7 @@ namespace SelroLia.DOCs.Tests.Part060
                 });
 
                 // Ctrl+C in its terminal stops the services and ends the program.
-                Assert.True(exitCode == 0, output);
+                Assert.True(exitCode == 0, "exit code " + exitCode + "\n" + output);
                 Assert.Contains("Services successfully stopped", output);
             }
             finally
@@ -209,8 +209,9 @@ namespace SelroLia.DOCs.Tests.Part060
                 }.Save();
 
                 var output = new StringBuilder();
-                // In a terminal (script's pseudo-terminal), where Ctrl+C stops it.
-                var startInfo = new ProcessStartInfo("script", "-qfec \"mono '" + program + "'\" /dev/null")
+                // In a terminal (script's pseudo-terminal), where Ctrl+C stops it; script's shell is
+                // replaced by the program (exec), so the exit code is the program's.
+                var startInfo = new ProcessStartInfo("script", "-qfec \"exec mono '" + program + "'\" /dev/null")
                 {
                     UseShellExecute = false,
                     RedirectStandardInput = true,
@@ -218,6 +219,7 @@ namespace SelroLia.DOCs.Tests.Part060
                     RedirectStandardError = true,
                     WorkingDirectory = settings.TempFolder,
                 };
+                startInfo.EnvironmentVariables["SHELL"] = "/bin/sh";
 
                 using (var process = Process.Start(startInfo))
                 {
