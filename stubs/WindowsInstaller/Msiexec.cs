@@ -1,5 +1,5 @@
-// Stand-in for msiexec.exe, the Windows Installer host program. This assembly is also copied as
-// msiexec.exe (Mono starts a managed .exe found in the working folder or on PATH). It accepts
+// Stand-in for msiexec.exe, the Windows Installer host program. The script msiexec.sh, copied as
+// msiexec.exe, starts this assembly (Mono finds the script in the working folder or on PATH). It accepts
 // "/i<package> [PROPERTY=value ...]", checks that the package opens, reports what it would
 // install and exits with the installer's codes: 0 success, 1619 package cannot be opened,
 // 1639 bad command line. It installs nothing.

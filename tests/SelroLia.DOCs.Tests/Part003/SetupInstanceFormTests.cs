@@ -230,12 +230,14 @@ namespace SelroLia.DOCs.Tests.Part003
             File.WriteAllText(Path.Combine(_folder, "SetupInstanceForm.conf"),
                 "<Configuration InstanceName=\"Srv1\" ProductName=\"\" MsiExecParameters=\"/qn\" />");
 
-            var start = new ProcessStartInfo("mono", "SetupInstanceForm.exe")
+            // Started from another folder, as the README does: msiexec is found on PATH.
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(_folder, "SetupInstanceForm.exe") + "\"")
             {
-                WorkingDirectory = _folder,
+                WorkingDirectory = Path.GetTempPath(),
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
             };
+            start.EnvironmentVariables["PATH"] = _folder + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH");
             string output;
             using (var process = Process.Start(start))
             {
