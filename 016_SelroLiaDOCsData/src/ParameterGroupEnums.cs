@@ -4,19 +4,19 @@ using System.Xml.Serialization;
 namespace SelroLia.DOCs.Data
 {
 	/// <summary>
-	/// Kind of a parameter group, stored with the group. Reference is 0 (access rights of a whole
-	/// reference are stored with group type 0) and HierarchyTable is 4; the order is the client's
-	/// (Model.Structure.ParameterGroupType). TableOneToOne is the other name of Table.
+	/// Kind of a parameter group, stored with the group (ParameterGroups.Type): the numbers of 014's
+	/// CommonParameterGroupType, which reads the same column (references 1 and links 5 are the groups
+	/// whose rights the access-rights cache holds). TableOneToOne is the other name of Table.
 	/// </summary>
 	[DataContract]
 	public enum ParameterGroupType
 	{
-		[EnumMember] Reference = 0,
-		[EnumMember] Table = 1,
-		[EnumMember] TableOneToMany = 2,
-		[EnumMember] Link = 3,
+		[EnumMember] Reference = 1,
+		[EnumMember] Table = 2,
+		[EnumMember] TableOneToMany = 3,
 		[EnumMember] HierarchyTable = 4,
-		[EnumMember] CommonTableOneToOne = 5,
+		[EnumMember] Link = 5,
+		[EnumMember] CommonTableOneToOne = 6,
 
 		[XmlIgnore] TableOneToOne = Table,
 	}

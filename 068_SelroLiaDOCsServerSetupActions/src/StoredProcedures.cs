@@ -31,10 +31,15 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		[DatabasePlatform(DatabaseEngine.MSSQL)]
 		ObjectHasLink,
 
-		[DatabasePlatform(DatabaseEngine.MSSQL)]
+		/// <summary>
+		/// The stage rows of the access-rights cache: 021's AccessRightsCacheGateway calls these two on
+		/// every platform, and the access-rights factories create and drop them on SQL Server and
+		/// PostgreSQL.
+		/// </summary>
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.PostgreSql)]
 		accessCache_RefreshStage,
 
-		[DatabasePlatform(DatabaseEngine.MSSQL)]
+		[DatabasePlatform(DatabaseEngine.MSSQL | DatabaseEngine.PostgreSql)]
 		accessCache_DeleteStage,
 
 		[DatabasePlatform(DatabaseEngine.MSSQL)]

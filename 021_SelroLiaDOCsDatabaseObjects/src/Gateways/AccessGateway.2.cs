@@ -107,23 +107,25 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             || groupKey.Guid == SystemParameterGroups.RegistrationJournal;
 
             var viewGroupGuid = SystemAccessGroups.Reference.View;
-            // For system catalogues the forbid row targets the object view group; otherwise it
-            // targets the object edit group.
+            // For system catalogues the objects' row gives the object view group; otherwise it
+            // gives the object edit group.
             var editGroupGuid = isSystem ? SystemAccessGroups.ReferenceObject.View : SystemAccessGroups.ReferenceObject.Edit;
 
-            // The capacity of six covers the largest case: the view row, the forbid row, two
+            // The capacity of six covers the largest case: the view row, the objects' row, two
             // author rows and two system rows.
             var defaultAccess = new List<AccessObject>(6)
             {
                 new AccessObject { GroupId = AccessCache.Instance.AccessGroups[viewGroupGuid], AccessTypeID = AccessTypeID.Allow }
             };
 
-            // The flag holds the negation of IsObjectsInstancesImpl, so the forbid row and the
+            // The flag holds the negation of IsObjectsInstancesImpl, so the objects' row and the
             // author rows below are added only when the group does not implement object instances.
+            // The objects' row is an object right (on all objects, ObjectID 0), as its group is an
+            // object access group; the access-rights cache holds its rows.
             bool isObjectsInstancesImpl = !group.IsObjectsInstancesImpl;
             if (isObjectsInstancesImpl)
             {
-                var allowReferenceEdit = new AccessObject { GroupId = AccessCache.Instance.AccessGroups[editGroupGuid], AccessTypeID = AccessTypeID.Deny };
+                var allowReferenceEdit = new AccessObject { GroupId = AccessCache.Instance.AccessGroups[editGroupGuid], AccessTypeID = AccessTypeID.Object };
                 defaultAccess.Add(allowReferenceEdit);
             }
 
@@ -330,10 +332,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 // The CASE yields one AccessInheritedFrom value per row, checked top-down so the
                 // first match wins: a negative primary key means inherited from the catalogue, a
-                // forbid row with a stage and no link means inherited from a link, and the
+                // object-rights row with a stage and no link means inherited from a link, and the
                 // remaining branches separate group-level and stage-level inheritance by ObjectID
                 // versus xAccessObjectID and the link and catalogue columns.
-                var inheritedField = $@"(CASE  WHEN ({query.Field(Fields.xAccessRights.PrimaryKey)} < 0) THEN {(int)AccessInheritedFrom.Reference}  WHEN ({query.Field(Fields.xAccessRights.StageID)} > 0 AND {query.Field(Fields.xAccessRights.LinkID)} = 0 AND {query.Field(Fields.xAccessRights.AccessTypeID)} = {(int)AccessTypeID.Deny}) THEN {(int)AccessInheritedFrom.Link}  WHEN ({query.Field(Fields.xAccessRights.ObjectID)} <> {query.Field(Fields.xAccessRights.xAccessObjectID)} AND {query.Field(Fields.xAccessRights.LinkID)} = 0 AND {query.Field(Fields.xAccessRights.AccessTypeID)} = {(int)AccessTypeID.Deny}) THEN {(int)AccessInheritedFrom.ParentObjects}  WHEN ({query.Field(Fields.xAccessRights.ObjectID)} <> {query.Field(Fields.xAccessRights.xAccessObjectID)} AND {query.Field(Fields.xAccessRights.ObjectID)} > 0 AND {query.Field(Fields.xAccessRights.StageID)} = 0 AND {query.Field(Fields.xAccessRights.LinkID)} > 0 AND {query.Field(Fields.xAccessRights.ReferenceID)} > 0 AND {query.Field(Fields.xAccessRights.AccessTypeID)} = {(int)AccessTypeID.All}) THEN {(int)AccessInheritedFrom.ParentObjects}  WHEN ({query.Field(Fields.xAccessRights.ObjectID)} <> {query.Field(Fields.xAccessRights.xAccessObjectID)} AND {query.Field(Fields.xAccessRights.LinkID)} > 0 AND {query.Field(Fields.xAccessRights.ReferenceID)} > 0 AND {query.Field(Fields.xAccessRights.AccessTypeID)} = {(int)AccessTypeID.All}) THEN {(int)AccessInheritedFrom.LinkedObjectStage}  ELSE {(int)AccessInheritedFrom.Own} END)";
+                var inheritedField = $@"(CASE  WHEN ({query.Field(Fields.xAccessRights.PrimaryKey)} < 0) THEN {(int)AccessInheritedFrom.Reference}  WHEN ({query.Field(Fields.xAccessRights.StageID)} > 0 AND {query.Field(Fields.xAccessRights.LinkID)} = 0 AND {query.Field(Fields.xAccessRights.AccessTypeID)} = {(int)AccessTypeID.Object}) THEN {(int)AccessInheritedFrom.Link}  WHEN ({query.Field(Fields.xAccessRights.ObjectID)} <> {query.Field(Fields.xAccessRights.xAccessObjectID)} AND {query.Field(Fields.xAccessRights.LinkID)} = 0 AND {query.Field(Fields.xAccessRights.AccessTypeID)} = {(int)AccessTypeID.Object}) THEN {(int)AccessInheritedFrom.ParentObjects}  WHEN ({query.Field(Fields.xAccessRights.ObjectID)} <> {query.Field(Fields.xAccessRights.xAccessObjectID)} AND {query.Field(Fields.xAccessRights.ObjectID)} > 0 AND {query.Field(Fields.xAccessRights.StageID)} = 0 AND {query.Field(Fields.xAccessRights.LinkID)} > 0 AND {query.Field(Fields.xAccessRights.ReferenceID)} > 0 AND {query.Field(Fields.xAccessRights.AccessTypeID)} = {(int)AccessTypeID.All}) THEN {(int)AccessInheritedFrom.ParentObjects}  WHEN ({query.Field(Fields.xAccessRights.ObjectID)} <> {query.Field(Fields.xAccessRights.xAccessObjectID)} AND {query.Field(Fields.xAccessRights.LinkID)} > 0 AND {query.Field(Fields.xAccessRights.ReferenceID)} > 0 AND {query.Field(Fields.xAccessRights.AccessTypeID)} = {(int)AccessTypeID.All}) THEN {(int)AccessInheritedFrom.LinkedObjectStage}  ELSE {(int)AccessInheritedFrom.Own} END)";
                 query.AddField(Field(string.Empty, inheritedField, "Inherited"));
                 // The computed column is added after every xAccessRights field, so its ordinal
                 // equals the field count; with, say, 17 mapped fields it is read at ordinal 17.

@@ -60,6 +60,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					return;
 				}
 
+				// The task and async paths hand over a clone of the caller's database (the
+				// scheduler's, or one made for the call), whose connection only a session opens.
+				using var session = new DatabaseSession(database);
+
 				// Db2 skips the existence check even when checkExists is set.
 				if (checkExists && database.DatabaseServer != DatabaseServerType.Db2 && !ItemExistsQuery.ItemExists(procName, database, RDBMSItemType.IsProcedure))
 				{
