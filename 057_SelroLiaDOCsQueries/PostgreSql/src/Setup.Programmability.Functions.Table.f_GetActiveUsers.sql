@@ -12,7 +12,7 @@ BEGIN
 	)
 	SELECT a.value
 	FROM dbo.f_GetAllUsers(groupId) a
-	JOIN dbo."Users" u ON u."s_ObjectID" = a.value
-	WHERE u."s_ClassID" NOT IN (SELECT d.id FROM disconnected d);
+	JOIN dbo."Users" u ON u."Id" = a.value
+	WHERE u."ClassID" NOT IN (SELECT d.id FROM disconnected d);
 END
 $$ LANGUAGE plpgsql STABLE;

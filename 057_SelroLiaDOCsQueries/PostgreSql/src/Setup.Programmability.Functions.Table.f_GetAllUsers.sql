@@ -7,10 +7,10 @@ BEGIN
 	WITH RECURSIVE tree(id) AS (
 		SELECT groupId
 		UNION
-		SELECT h."s_ObjectID"
+		SELECT h."ObjectId"
 		FROM dbo."UsersHierarchy" h
-		JOIN tree ON h."s_ParentID" = tree.id
-		JOIN dbo."Users" u ON u."s_ObjectID" = h."s_ObjectID" AND COALESCE(u."s_Deleted"::int, 0) = 0
+		JOIN tree ON h."ParentId" = tree.id
+		JOIN dbo."Users" u ON u."Id" = h."ObjectId" AND u."IsDeleted" = 0 AND h."Deleted" = 0
 	)
 	SELECT tree.id FROM tree;
 END

@@ -1,5 +1,5 @@
 -- The user (or group) itself and every group above it in the Users reference hierarchy (UsersHierarchy
--- s_ObjectID -> s_ParentID), deleted groups left out; 0 stands for "everybody". Column "value", as
+-- ObjectId -> ParentId), deleted groups left out; 0 stands for "everybody". Column "value", as
 -- AccessRightsCommonQueries joins it.
 CREATE OR REPLACE FUNCTION dbo.f_GetUserGroups(userId integer)
 RETURNS TABLE(value integer)
@@ -9,10 +9,10 @@ BEGIN
 	WITH RECURSIVE tree(id) AS (
 		SELECT userId
 		UNION
-		SELECT h."s_ParentID"
+		SELECT h."ParentId"
 		FROM dbo."UsersHierarchy" h
-		JOIN tree ON h."s_ObjectID" = tree.id
-		JOIN dbo."Users" u ON u."s_ObjectID" = h."s_ParentID" AND COALESCE(u."s_Deleted"::int, 0) = 0
+		JOIN tree ON h."ObjectId" = tree.id
+		JOIN dbo."Users" u ON u."Id" = h."ParentId" AND u."IsDeleted" = 0 AND h."Deleted" = 0
 	)
 	SELECT 0 UNION SELECT tree.id FROM tree;
 END
