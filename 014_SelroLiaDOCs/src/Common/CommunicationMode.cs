@@ -7,7 +7,8 @@ namespace SelroLia.DOCs.Common
         /// </summary>
         WCF = 0,
         GRPC = 1,
-        // Web transports; ServiceManager has no library for them (it refuses them).
+        // Web transports; ServiceManager has no library for Http and TCPOverHTTP11 (it refuses them),
+        // HttpNet it carries over gRPC.
         Http = 2,
         HttpNet = 3,
         TCPOverHTTP11 = 4

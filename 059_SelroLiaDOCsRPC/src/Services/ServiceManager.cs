@@ -22,7 +22,9 @@ namespace SelroLia.DOCs.RPC.Services
         private static readonly Dictionary<CommunicationMode, string> _assemblies = new Dictionary<CommunicationMode, string>
         {
             { CommunicationMode.WCF, AdditionalAssemblies.WCF },
-            { CommunicationMode.GRPC, AdditionalAssemblies.GRPC }
+            { CommunicationMode.GRPC, AdditionalAssemblies.GRPC },
+            // The product's HttpNet transport is not shipped: its mode (HTTP/2 on a port) is carried by gRPC.
+            { CommunicationMode.HttpNet, AdditionalAssemblies.GRPC }
         };
 
         public static ServerContainment Create(
@@ -312,7 +314,7 @@ namespace SelroLia.DOCs.RPC.Services
             {
                 if (_services.TryGetValue(mode, out value))
                     return value;
-                // Only the WCF and GRPC modes have a library entry; any other mode throws
+                // Only the WCF, GRPC and HttpNet modes have a library entry; any other mode throws
                 // NotSupportedException.
                 if (!_assemblies.TryGetValue(mode, out var fileName))
                     throw new NotSupportedException($"{mode.EnumToString()} library not found");

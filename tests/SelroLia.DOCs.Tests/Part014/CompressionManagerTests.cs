@@ -5,6 +5,7 @@ using System.Text;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Compression;
+using SelroLia.DOCs.Common.Helpers;
 
 using Xunit;
 
@@ -32,6 +33,24 @@ namespace SelroLia.DOCs.Tests.Part014
 
 			var restored = CompressionManager.DecompressBuffer(compressed, pool, algorithm);
 			Assert.Equal(message, restored.Array.Skip(restored.Offset).Take(restored.Count).ToArray());
+		}
+
+		// The gRPC transport's path: a serialized payload compressed as a segment, whose array the
+		// transport gives back to the shared pool once sent, and decompressed on receipt.
+		[Theory]
+		[InlineData(CompressionAlgorithm.GZip)]
+		[InlineData(CompressionAlgorithm.ZSTD)]
+		[InlineData(CompressionAlgorithm.LZ4)]
+		public void Segment_RoundTrips_AndIsSentInAPooledArray(CompressionAlgorithm algorithm)
+		{
+			byte[] payload = Encoding.UTF8.GetBytes(string.Concat(Enumerable.Repeat("payload", 300)));
+
+			var compressed = CompressionManager.GetSegmentCompressor(algorithm)(new ArraySegment<byte>(payload));
+			var restored = CompressionManager.GetSegmentDecompressor(algorithm)(compressed);
+			ArrayBuffers<byte>.ReturnSegment(compressed);
+
+			Assert.True(compressed.Count < payload.Length);
+			Assert.Equal(payload, restored.Array.Skip(restored.Offset).Take(restored.Count).ToArray());
 		}
 
 		[Fact]

@@ -4,6 +4,8 @@ using System.IO;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.DataSerializers;
 using SelroLia.DOCs.Common.Errors;
+using SelroLia.DOCs.Common.Helpers;
+using SelroLia.DOCs.Data;
 using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.RPC.Errors;
 using SelroLia.DOCs.RPC.Exceptions;
@@ -84,6 +86,26 @@ namespace SelroLia.DOCs.Tests.Part014
 			Assert.Equal("SaveFile", clientSide.Message);
 			var rethrow = Assert.IsType<RethrowErrorData>(clientSide.Error);
 			Assert.Contains("System.InvalidOperationException: disk is full", rethrow.Message);
+		}
+
+		// The event service link (060 and 029) serializes with MessagePack, in the segment form the
+		// gRPC transport sends: a contract type read by its DataMember order (this one has no
+		// parameterless constructor) keeps its values and its DateTime's kind, and the bytes come in
+		// a pooled array, which the transport gives back once sent.
+		[Fact]
+		public void MessagePack_RoundTripsAContractType_AsTheTransportSendsIt()
+		{
+			var sent = new TaskExecutedData(Guid.NewGuid(), true, new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Unspecified), "done");
+
+			var segment = DataSerializerManager.GetSegmentSerializer<TaskExecutedData>(DataSerializerAlgorithm.MessagePack)(sent);
+			var received = DataSerializerManager.GetSegmentDeserializer<TaskExecutedData>(DataSerializerAlgorithm.MessagePack)(segment);
+			ArrayBuffers<byte>.ReturnSegment(segment);
+
+			Assert.Equal(sent.Guid, received.Guid);
+			Assert.True(received.Success);
+			Assert.Equal("done", received.Result);
+			Assert.Equal(sent.ExecuteTime, received.ExecuteTime);
+			Assert.Equal(DateTimeKind.Unspecified, received.ExecuteTime.Kind);
 		}
 
 		[Theory]

@@ -11,7 +11,7 @@ namespace SelroLia.DOCs.Common.Compression
 {
 	/// <summary>
 	/// The compressions of the RPC wire and of data files: one ICompressionManager per
-	/// CompressionAlgorithm. GZip and ZSTD are built in; other algorithms come from the
+	/// CompressionAlgorithm. GZip, ZSTD and LZ4 are built in; other algorithms come from the
 	/// ICompressionRegistrator classes of the loaded product assemblies. The delegate getters give
 	/// null for None or an algorithm no manager serves (callers then send the bytes as they are);
 	/// the stream and buffer methods pass the data through for None and refuse an unserved
@@ -26,6 +26,7 @@ namespace SelroLia.DOCs.Common.Compression
 		{
 			_managers[CompressionAlgorithm.GZip] = new GZipCompressionManager();
 			_managers[CompressionAlgorithm.ZSTD] = new ZstdCompressionManager();
+			_managers[CompressionAlgorithm.LZ4] = new Lz4CompressionManager();
 		}
 
 		public static Func<byte[], byte[]> GetCompressor(CompressionAlgorithm algorithm) => FindManager(algorithm)?.GetCompressor();
@@ -106,7 +107,7 @@ namespace SelroLia.DOCs.Common.Compression
 
 						foreach (var manager in ((ICompressionRegistrator)Activator.CreateInstance(type)).GetManagers() ?? Enumerable.Empty<ICompressionManager>())
 						{
-							if (manager != null && manager.Algorithm != CompressionAlgorithm.GZip && manager.Algorithm != CompressionAlgorithm.ZSTD)
+							if (manager != null && manager.Algorithm != CompressionAlgorithm.GZip && manager.Algorithm != CompressionAlgorithm.ZSTD && manager.Algorithm != CompressionAlgorithm.LZ4)
 								_managers[manager.Algorithm] = manager;
 						}
 					}

@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.ServiceModel.Channels;
+using K4os.Compression.LZ4;
+using K4os.Compression.LZ4.Streams;
+using SelroLia.DOCs.Common.Helpers;
 using SelroLia.DOCs.DataFormatters.Compression;
 
 namespace SelroLia.DOCs.Common.Compression
@@ -26,8 +29,20 @@ namespace SelroLia.DOCs.Common.Compression
 
 		public Func<byte[], byte[]> GetDecompressor() => bytes => Decompress(bytes, 0, bytes.Length);
 
+		/// <summary>
+		/// The transport gives a sent segment's array back to the shared pool, so the compressed
+		/// bytes are handed over in a pooled array.
+		/// </summary>
 		public Func<ArraySegment<byte>, ArraySegment<byte>> GetSegmentCompressor()
-			=> segment => new ArraySegment<byte>(Compress(segment.Array, segment.Offset, segment.Count));
+		{
+			return segment =>
+			{
+				byte[] compressed = Compress(segment.Array, segment.Offset, segment.Count);
+				byte[] buffer = ArrayBuffers<byte>.RentCheck(compressed.Length);
+				Buffer.BlockCopy(compressed, 0, buffer, 0, compressed.Length);
+				return new ArraySegment<byte>(buffer, 0, compressed.Length);
+			};
+		}
 
 		public Func<ArraySegment<byte>, ArraySegment<byte>> GetSegmentDecompressor()
 			=> segment => new ArraySegment<byte>(Decompress(segment.Array, segment.Offset, segment.Count));
@@ -119,5 +134,22 @@ namespace SelroLia.DOCs.Common.Compression
 		public override Stream GetCompressStream(Stream stream) => ZSTDHelper.GetCompressStream(stream);
 
 		public override Stream GetDecompressStream(Stream stream) => ZSTDHelper.GetDecompressStream(stream);
+	}
+
+	/// <summary>
+	/// LZ4 at its fast level (the K4os.Compression.LZ4 packages): a block is pickled with its
+	/// length, a stream is LZ4's frame format.
+	/// </summary>
+	internal sealed class Lz4CompressionManager : ByteCompressionManager
+	{
+		public override CompressionAlgorithm Algorithm => CompressionAlgorithm.LZ4;
+
+		protected override byte[] Compress(byte[] bytes, int offset, int count) => LZ4Pickler.Pickle(bytes, offset, count, LZ4Level.L00_FAST);
+
+		protected override byte[] Decompress(byte[] bytes, int offset, int count) => LZ4Pickler.Unpickle(bytes, offset, count);
+
+		public override Stream GetCompressStream(Stream stream) => LZ4Stream.Encode(stream, LZ4Level.L00_FAST);
+
+		public override Stream GetDecompressStream(Stream stream) => LZ4Stream.Decode(stream);
 	}
 }
