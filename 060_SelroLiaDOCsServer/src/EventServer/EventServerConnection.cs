@@ -85,11 +85,13 @@ internal static class EventServerConnection
 			return;
 
 		// Handlers are detached before cancelling so a replaced client can no longer write task
-		// results into the database.
+		// results into the database. Its channel is closed, which ends its notification calls
+		// (open calls keep the process from exiting).
 		_service.Client.OnTaskExecuted -= OnTaskExecuted;
 		_service.Client.OnServerEventProcessed -= OnServerEventProcessed;
 		_service.Client.UpdateOnsetDateRaisedEvents -= UpdateOnsetDateRaisedEvents;
 		_service.Cancel();
+		_service.Client.Channel.Close();
 	}
 
 	private static void OnTaskExecuted(object sender, TaskExecutedData data)

@@ -23,7 +23,7 @@ using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
 
 namespace SelroLia.DOCs.Tests.Part060
 {
-    public class ServerStartTests
+    public partial class ServerStartTests
     {
         // The server program, run as a user runs it, reads its settings file, connects to its
         // database, finds no protection key, serves its services over gRPC on the configured port
@@ -156,10 +156,10 @@ namespace SelroLia.DOCs.Tests.Part060
 
         // Makes a product database with the setup console and calls test with its name and the
         // base client configuration the setup imports.
-        private static void WithProductDatabase(Action<string, Guid> test)
+        private static void WithProductDatabase(Action<string, Guid> test, string prefix = "docs_login_")
         {
             string folder = Path.Combine(Path.GetTempPath(), "docs-login-" + Guid.NewGuid().ToString("N"));
-            string name = "docs_login_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            string name = prefix + Guid.NewGuid().ToString("N").Substring(0, 12);
             Directory.CreateDirectory(folder);
             try
             {

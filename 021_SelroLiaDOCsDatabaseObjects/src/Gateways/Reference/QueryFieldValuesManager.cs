@@ -857,13 +857,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			}
 
 			// DataInstance rows link back to the parent context's group id and to each object's
-			// own id.
+			// own id; the row's object id is its object's too (the writer finds and updates one-to-one
+			// rows by it, and its version index is unique).
 			if ( isInsertQuery && parameterGroup.GroupType == ParameterGroupType.CommonTableOneToOne )
 			{
 				query.SetFieldValues( SystemFields.LinkedParameterGroupId,
 					tempDataObjects.Select( d => context.Parent.ParameterGroup.Key.Id ) );
 
 				query.SetFieldValues( SystemFields.LinkedInstanceId,
+					tempDataObjects.Select( d => d.DataObject.Key.Id ) );
+
+				query.SetFieldValues( SystemFields.ObjectId,
 					tempDataObjects.Select( d => d.DataObject.Key.Id ) );
 			}
 
