@@ -20,7 +20,7 @@ namespace SelroLia.DOCs.FileServer
 	        // Account, credentials and start mode come from the saved configuration, so it has to
 	        // be complete before installation.
 	        config.Load();
-			serviceProcessInstaller.Account = config.AuthorizationSettings.AccountType;
+			serviceProcessInstaller.Account = (ServiceAccount)config.AuthorizationSettings.AccountType;
             // Username and password are applied only for a user account; built-in accounts take no
             // credentials.
             if (serviceProcessInstaller.Account == ServiceAccount.User)
@@ -30,7 +30,7 @@ namespace SelroLia.DOCs.FileServer
             }
             serviceInstaller.ServiceName = FileServerConfiguration.ServiceName;
             serviceInstaller.Description = string.Format(StringsTexts.FileServerDescription, ProductConfiguration.GetSetupPlatformName());
-            serviceInstaller.StartType = config.StartMode;
+            serviceInstaller.StartType = (ServiceStartMode)config.StartMode;
             // Both installers are required: one registers the service, the other sets the process
             // account it runs under.
             Installers.Add(serviceInstaller);

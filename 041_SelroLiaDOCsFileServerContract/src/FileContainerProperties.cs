@@ -13,7 +13,7 @@ namespace SelroLia.DOCs.FileServer.Contract
 	{
 		public FileContainerProperties(FileInfo info) : base(info) { }
 
-		public FileContainerProperties(FileInfo info, uint conainerChecksum) : base(info, conainerChecksum) { }
+		public FileContainerProperties(FileInfo info, uint checksum) : base(info, checksum) { }
 
 		public FileContainerProperties(
             DateTime creationTime, 

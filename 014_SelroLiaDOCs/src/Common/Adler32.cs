@@ -7,11 +7,26 @@ namespace SelroLia.DOCs.Common
 {
     /// <summary>
     /// Adler-32 checksums of files and of directory trees, as the file server and its clients
-    /// compare them.
+    /// compare them; an instance sums the bytes it is given piece by piece.
     /// </summary>
-    public static class Adler32
+    public class Adler32
     {
         private const uint _modulus = 65521;
+
+        /// <summary>
+        /// The checksum of the bytes given so far (1 for none).
+        /// </summary>
+        public uint Value { get; private set; } = 1;
+
+        public void Update(byte[] buffer, int offset, int count)
+        {
+            Value = Update(Value, new ReadOnlySpan<byte>(buffer, offset, count));
+        }
+
+        public void Update(ReadOnlySpan<byte> data)
+        {
+            Value = Update(Value, data);
+        }
 
         public static uint CalculateChecksum(FileInfo file)
         {
@@ -39,7 +54,7 @@ namespace SelroLia.DOCs.Common
             foreach (var entry in files)
             {
                 byte[] name = Encoding.UTF8.GetBytes(entry.RelativePath);
-                checksum = Update(checksum, name, 0, name.Length);
+                checksum = Update(checksum, name);
                 using (FileStream stream = entry.File.OpenRead())
                     checksum = Update(checksum, stream);
             }
@@ -52,15 +67,17 @@ namespace SelroLia.DOCs.Common
             byte[] buffer = new byte[81920];
             int read;
             while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
-                checksum = Update(checksum, buffer, 0, read);
+                checksum = Update(checksum, new ReadOnlySpan<byte>(buffer, 0, read));
 
             return checksum;
         }
 
-        private static uint Update(uint checksum, byte[] buffer, int offset, int count)
+        private static uint Update(uint checksum, ReadOnlySpan<byte> buffer)
         {
             uint a = checksum & 0xFFFF;
             uint b = checksum >> 16;
+            int offset = 0;
+            int count = buffer.Length;
             while (count > 0)
             {
                 // 5552 bytes is the most that can be summed before the sums may overflow.

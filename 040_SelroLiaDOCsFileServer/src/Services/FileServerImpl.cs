@@ -173,7 +173,7 @@ namespace SelroLia.DOCs.FileServer.Services
 
                     if (checksum != containerProperties.ContentChecksum)
                     {
-                        return RequestResultErrorBuilder.Build(RequestErrorCode.FileUploadingError);
+                        return RequestResultErrorBuilder.Build(RequestErrorCode.UploadError);
                     }
                 }
 
@@ -181,7 +181,7 @@ namespace SelroLia.DOCs.FileServer.Services
             }
             else
             {
-                return RequestResultErrorBuilder.Build(RequestErrorCode.FileUploadingError);
+                return RequestResultErrorBuilder.Build(RequestErrorCode.UploadError);
             }
 
             OnFileUploaded(fileId, fileVersion, storage, path);
@@ -217,7 +217,7 @@ namespace SelroLia.DOCs.FileServer.Services
 
             if (version != 19)
             {
-                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.VersionMismatch, 19);
+                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.VersionNotSupported, 19);
             }
 
             return new ValueTask<RequestResult>(result);
@@ -271,7 +271,7 @@ namespace SelroLia.DOCs.FileServer.Services
             }
             catch (StorageNotFoundException error)
             {
-                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.InvalidStorage, error.StorageName);
+                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.StorageNotFound, error.StorageName);
             }
             catch (Exception error)
             {
@@ -312,7 +312,7 @@ namespace SelroLia.DOCs.FileServer.Services
             }
             catch (StorageNotFoundException error)
             {
-                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.InvalidStorage, error.StorageName);
+                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.StorageNotFound, error.StorageName);
             }
             catch (Exception error)
             {
@@ -360,7 +360,7 @@ namespace SelroLia.DOCs.FileServer.Services
             }
             catch (StorageNotFoundException error)
             {
-                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.InvalidStorage, error.StorageName);
+                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.StorageNotFound, error.StorageName);
             }
             catch (Exception error)
             {
@@ -395,7 +395,7 @@ namespace SelroLia.DOCs.FileServer.Services
             }
             catch (StorageNotFoundException error)
             {
-                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.InvalidStorage, error.StorageName);
+                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.StorageNotFound, error.StorageName);
             }
             catch (Exception error)
             {
@@ -446,7 +446,7 @@ namespace SelroLia.DOCs.FileServer.Services
             }
             catch (StorageNotFoundException error)
             {
-                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.InvalidStorage, error.StorageName);
+                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.StorageNotFound, error.StorageName);
             }
             catch (Exception error)
             {
@@ -505,7 +505,7 @@ namespace SelroLia.DOCs.FileServer.Services
             }
             catch (StorageNotFoundException error)
             {
-                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.InvalidStorage, error.StorageName);
+                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.StorageNotFound, error.StorageName);
             }
             catch (Exception error)
             {
@@ -540,7 +540,7 @@ namespace SelroLia.DOCs.FileServer.Services
             }
             catch (StorageNotFoundException error)
             {
-                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.InvalidStorage, error.StorageName);
+                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.StorageNotFound, error.StorageName);
             }
             catch (Exception error)
             {
@@ -563,7 +563,7 @@ namespace SelroLia.DOCs.FileServer.Services
             }
             catch (StorageNotFoundException error)
             {
-                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.InvalidStorage, error.StorageName);
+                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.StorageNotFound, error.StorageName);
             }
             catch (Exception error)
             {
@@ -605,7 +605,7 @@ namespace SelroLia.DOCs.FileServer.Services
             }
             catch (StorageNotFoundException error)
             {
-                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.InvalidStorage, error.StorageName);
+                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.StorageNotFound, error.StorageName);
             }
             catch (Exception error)
             {
@@ -627,7 +627,7 @@ namespace SelroLia.DOCs.FileServer.Services
             }
             catch (StorageNotFoundException error)
             {
-                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.InvalidStorage, error.StorageName);
+                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.StorageNotFound, error.StorageName);
             }
             catch (Exception error)
             {
@@ -657,7 +657,7 @@ namespace SelroLia.DOCs.FileServer.Services
             }
             catch (StorageNotFoundException error)
             {
-                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.InvalidStorage, error.StorageName);
+                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.StorageNotFound, error.StorageName);
             }
             catch (Exception error)
             {
@@ -681,7 +681,7 @@ namespace SelroLia.DOCs.FileServer.Services
             }
             catch (StorageNotFoundException error)
             {
-                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.InvalidStorage, error.StorageName);
+                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.StorageNotFound, error.StorageName);
             }
             catch (Exception error)
             {
@@ -708,7 +708,7 @@ namespace SelroLia.DOCs.FileServer.Services
             }
             catch (StorageNotFoundException error)
             {
-                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.InvalidStorage, error.StorageName);
+                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.StorageNotFound, error.StorageName);
             }
             catch (Exception error)
             {
@@ -751,7 +751,7 @@ namespace SelroLia.DOCs.FileServer.Services
             }
             catch (StorageNotFoundException error)
             {
-                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.InvalidStorage, error.StorageName);
+                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.StorageNotFound, error.StorageName);
             }
             catch (Exception error)
             {
@@ -813,12 +813,12 @@ namespace SelroLia.DOCs.FileServer.Services
                 }
                 else
                 {
-                    result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.NoError);
+                    result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.UploadError);
                 }
             }
             catch (StorageNotFoundException error)
             {
-                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.InvalidStorage, error.StorageName);
+                result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.StorageNotFound, error.StorageName);
             }
             catch (Exception error)
             {

@@ -79,6 +79,10 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string BuildDenormalizeGroupParameters => ResourceManager.GetString("BuildDenormalizeGroupParameters", Culture);
         public static string BuildNormalizeGroupParameters => ResourceManager.GetString("BuildNormalizeGroupParameters", Culture);
         public static string CachingFileServerDescription => ResourceManager.GetString("CachingFileServerDescription", Culture);
+        public static string CachingFileServerInitailizationError => ResourceManager.GetString("CachingFileServerInitailizationError", Culture);
+        public static string CachingFileServerStarted => ResourceManager.GetString("CachingFileServerStarted", Culture);
+        public static string CachingFileServerStopError => ResourceManager.GetString("CachingFileServerStopError", Culture);
+        public static string CachingFileServerStoped => ResourceManager.GetString("CachingFileServerStoped", Culture);
         public static string Calendar2010 => ResourceManager.GetString("Calendar2010", Culture);
         public static string CancelTaskNotificationSubject => ResourceManager.GetString("CancelTaskNotificationSubject", Culture);
         public static string CancelTaskNotificationText => ResourceManager.GetString("CancelTaskNotificationText", Culture);
@@ -274,6 +278,7 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string ErrorAliasedParameterEdit => ResourceManager.GetString("ErrorAliasedParameterEdit", Culture);
         public static string ErrorCopyingStorage => ResourceManager.GetString("ErrorCopyingStorage", Culture);
         public static string ErrorDefaultParameterValueParsing => ResourceManager.GetString("ErrorDefaultParameterValueParsing", Culture);
+        public static string ErrorLoadingFileFromServer => ResourceManager.GetString("ErrorLoadingFileFromServer", Culture);
         public static string ErrorWhileLoadingPlugin => ResourceManager.GetString("ErrorWhileLoadingPlugin", Culture);
         public static string ErrorDigitalStructureQueriesNotInitialized => ResourceManager.GetString("ErrorDigitalStructureQueriesNotInitialized", Culture);
         public static string ErrorDirectoryNotExists => ResourceManager.GetString("ErrorDirectoryNotExists", Culture);
@@ -301,6 +306,13 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string FailedToAssignAccesses => ResourceManager.GetString("FailedToAssignAccesses", Culture);
         public static string FailedToCheckExistenceOfIndexMessage => ResourceManager.GetString("FailedToCheckExistenceOfIndexMessage", Culture);
         public static string FailedToConnectToFullTextSearchServerError => ResourceManager.GetString("FailedToConnectToFullTextSearchServerError", Culture);
+        public static string FileServerDoesNotContainASection => ResourceManager.GetString("FileServerDoesNotContainASection", Culture);
+        public static string FileServerDousNotContainAFile => ResourceManager.GetString("FileServerDousNotContainAFile", Culture);
+        public static string FileServerInitailizationError => ResourceManager.GetString("FileServerInitailizationError", Culture);
+        public static string FileServerIsNotSupportedVersion => ResourceManager.GetString("FileServerIsNotSupportedVersion", Culture);
+        public static string FileServerStarted => ResourceManager.GetString("FileServerStarted", Culture);
+        public static string FileServerStopError => ResourceManager.GetString("FileServerStopError", Culture);
+        public static string FileServerStoped => ResourceManager.GetString("FileServerStoped", Culture);
         public static string FullTextSearchIsDisabled => ResourceManager.GetString("FullTextSearchIsDisabled", Culture);
         public static string FullTextSearchIsDisabledForParameter => ResourceManager.GetString("FullTextSearchIsDisabledForParameter", Culture);
         public static string FailedToExtractTextFromFileForIndexing => ResourceManager.GetString("FailedToExtractTextFromFileForIndexing", Culture);
@@ -478,6 +490,7 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string SequencesNotSupported => ResourceManager.GetString("SequencesNotSupported", Culture);
         public static string SequencesNotSupportedInThisDbVersion => ResourceManager.GetString("SequencesNotSupportedInThisDbVersion", Culture);
         public static string SequencesSupportedInThisDbVersion => ResourceManager.GetString("SequencesSupportedInThisDbVersion", Culture);
+        public static string ServerErrorFormat => ResourceManager.GetString("ServerErrorFormat", Culture);
         public static string ServerLicenseExpirationError => ResourceManager.GetString("ServerLicenseExpirationError", Culture);
         public static string SupportPeriodExpiredError => ResourceManager.GetString("SupportPeriodExpiredError", Culture);
         public static string ServerComponentsSetup => ResourceManager.GetString("ServerComponentsSetup", Culture);

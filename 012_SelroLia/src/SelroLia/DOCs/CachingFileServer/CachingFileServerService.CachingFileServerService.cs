@@ -9,7 +9,7 @@ using SelroLia.DOCs.NLog.Extensions;
 using SelroLia.DOCs.RPC.Server;
 using SelroLia.DOCs.Server.Common;
 using SelroLia.DOCs.Server.Common.Hosting;
-using SelroLia.DOCs.ServerResources.Strings;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.CachingFileServer
 {

@@ -11,7 +11,7 @@ using SelroLia.DOCs.FileServer.Contract;
 using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.RPC.Server;
 using SelroLia.DOCs.RPC.Services;
-using SelroLia.DOCs.ServerResources.Strings;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.CachingFileServer
 {
@@ -182,7 +182,7 @@ namespace SelroLia.DOCs.CachingFileServer
 			var key = serverAddress.ToUpperInvariant();
 
 			if (_fileServers.TryGetValue(key, out var fileServer) &&
-				fileServer.Channel.State is ServiceState.Create or ServiceState.Open)
+				fileServer.Channel.State is ServiceState.Unknown or ServiceState.Opened)
 			{
 				return (fileServer, null);
 			}
@@ -220,7 +220,7 @@ namespace SelroLia.DOCs.CachingFileServer
 		{
 			var reqError = (RequestResultError)error;
 			string errorMessage;
-			if (reqError.Code == RequestErrorCode.UnsupportedVersion)
+			if (reqError.Code == RequestErrorCode.VersionNotSupported)
 			{
 				errorMessage = string.Format(Strings.Texts.FileServerIsNotSupportedVersion, serviceName);
 			}
@@ -238,7 +238,7 @@ namespace SelroLia.DOCs.CachingFileServer
 			string errorMessage;
 			switch (reqError.Code)
 			{
-				case RequestErrorCode.SectionNotFound:
+				case RequestErrorCode.StorageNotFound:
 					errorMessage = string.Format(Strings.Texts.FileServerDoesNotContainASection, serverAddress, storage);
 					break;
 				case RequestErrorCode.FileNotFound:

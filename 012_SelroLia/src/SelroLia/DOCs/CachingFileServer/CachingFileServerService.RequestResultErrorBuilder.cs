@@ -3,6 +3,7 @@ using System.Diagnostics;
 
 using NLog;
 
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Errors;
 using SelroLia.DOCs.FileServer.Contract;
 using SelroLia.DOCs.NLog.Extensions;

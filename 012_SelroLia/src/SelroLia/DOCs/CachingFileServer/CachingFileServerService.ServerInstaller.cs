@@ -3,7 +3,7 @@ using System.ServiceProcess;
 
 using SelroLia.DOCs.CachingFileServerConfig;
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.ServerResources.Strings;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.CachingFileServer
 {
@@ -23,7 +23,7 @@ namespace SelroLia.DOCs.CachingFileServer
 			CachingFileServerConfiguration config = new CachingFileServerConfiguration();
 			config.Load();
 
-			_processInstaller.Account = config.AuthorizationSettings.AccountType;
+			_processInstaller.Account = (ServiceAccount)config.AuthorizationSettings.AccountType;
 
 			if (_processInstaller.Account == ServiceAccount.User)
 			{
@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.CachingFileServer
 
 			_serviceInstaller.ServiceName = CachingFileServerConfiguration.ServiceName;
 			_serviceInstaller.Description = string.Format(Strings.Texts.CachingFileServerDescription, ProductConfiguration.GetSetupPlatformName());
-			_serviceInstaller.StartType = config.StartMode;
+			_serviceInstaller.StartType = (ServiceStartMode)config.StartMode;
 
 			Installers.Add(_serviceInstaller);
 			Installers.Add(_processInstaller);

@@ -1,4 +1,5 @@
 using SelroLia.DOCs.CachingFileServer.Services;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.RPC.Server;
 using SelroLia.DOCs.RPC.Services;
 
@@ -12,6 +13,10 @@ namespace SelroLia.DOCs.CachingFileServer
 	{
 		public static ServerContainment InitializeServiceHosts()
 		{
+			var assembly = typeof(CachingFileServiceHostsInitializer).Assembly;
+			DataFormatterSettings.InitializeClientAppSettings(assembly);
+			SessionSettings.InitializeSettings(assembly);
+
 			var config = CachingFileServerService.Config;
 			return new ServerSettings(typeof(CachingFileServerImpl), config.Port, config.HttpEnabled).Run();
 		}

@@ -17,7 +17,7 @@ namespace Microsoft.CodeAnalysis
     /// <summary>
     /// Marker attribute with no members.
     /// </summary>
-    internal sealed class EmbeddedAttribute : System.Attribute
+    internal sealed partial class EmbeddedAttribute : System.Attribute
     {
         public EmbeddedAttribute()
         {

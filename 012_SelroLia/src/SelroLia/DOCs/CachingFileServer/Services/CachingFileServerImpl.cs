@@ -58,7 +58,7 @@ namespace SelroLia.DOCs.CachingFileServer.Services
 				// Only protocol version 19 is accepted. The error carries the expected version so
 				// the client can report it.
 				if (version != 19)
-					result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.UnknownVersion, 19);
+					result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.VersionNotSupported, 19);
 
 				return new ValueTask<FileContracts.RequestResult>(result);
 			}
