@@ -26,8 +26,17 @@ namespace SelroLia.DOCs.Common.Compression
 
 		public Func<byte[], byte[]> GetDecompressor() => bytes => Decompress(bytes, 0, bytes.Length);
 
+		/// <summary>
+		/// The result is in a pool array: the transports give a sent segment back to the pool.
+		/// </summary>
 		public Func<ArraySegment<byte>, ArraySegment<byte>> GetSegmentCompressor()
-			=> segment => new ArraySegment<byte>(Compress(segment.Array, segment.Offset, segment.Count));
+			=> segment =>
+			{
+				byte[] compressed = Compress(segment.Array, segment.Offset, segment.Count);
+				byte[] result = Helpers.ArrayBuffers<byte>.RentCheck(compressed.Length);
+				Buffer.BlockCopy(compressed, 0, result, 0, compressed.Length);
+				return new ArraySegment<byte>(result, 0, compressed.Length);
+			};
 
 		public Func<ArraySegment<byte>, ArraySegment<byte>> GetSegmentDecompressor()
 			=> segment => new ArraySegment<byte>(Decompress(segment.Array, segment.Offset, segment.Count));

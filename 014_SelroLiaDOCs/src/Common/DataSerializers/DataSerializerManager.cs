@@ -10,7 +10,8 @@ namespace SelroLia.DOCs.Common.DataSerializers
 {
 	/// <summary>
 	/// The RPC wire formats: one IDataSerializerManager per DataSerializerAlgorithm. Text, XmlFxc,
-	/// SystemBinary and Json are built in (data contract serializers); other algorithms come from
+	/// SystemBinary and Json are built in (data contract serializers), and MessagePack (the same
+	/// contracts in MessagePack, MessagePackDataSerializerManager); other algorithms come from
 	/// the IDataSerializerRegistrator classes of the loaded product assemblies. Before the first
 	/// serializer is made, every IRegisterKnownTypes class of those assemblies is run, so the
 	/// subclasses they register are known to the contracts.
@@ -36,6 +37,8 @@ namespace SelroLia.DOCs.Common.DataSerializers
 				_managers[algorithm] = new DataContractDataSerializerManager(algorithm);
 				_builtIn.Add(algorithm);
 			}
+
+			_managers[DataSerializerAlgorithm.MessagePack] = new MessagePackDataSerializerManager();
 		}
 
 		#region Algorithms

@@ -327,7 +327,7 @@ namespace SelroLia.DOCs.CachingFileServer
 			else
 			{
 				result.Value = new FileProperties(file);
-				CachingFileServerService.Checksums.AddChecksum(request.Id, request.Version, request.Storage, checksum);
+				CachingFileServerService.Checksums.AddChecksum(request.Id, request.Version, request.Storage, result.Value.Checksum);
 			}
 
 			return true;
