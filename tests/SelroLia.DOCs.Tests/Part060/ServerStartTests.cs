@@ -1,11 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using System.Xml.Linq;
 using Npgsql;
 using SelroLia.DOCs.Common;
@@ -110,7 +105,7 @@ namespace SelroLia.DOCs.Tests.Part060
                     });
                     Assert.Equal(nameof(FaultType.LicenseIsBusy), Login(null, null, tokens.AccessToken).Type);
                     Assert.Equal(nameof(FaultType.AccessDenied), Login(null, null, tokens.AccessToken + "x").Type);
-                    Assert.Equal(nameof(FaultType.ServiceConnectionError), Login(GetFreePort().ToString(), "$System").Type);
+                    Assert.Equal(nameof(FaultType.ServiceConnectionError), Login(ConsoleProgram.GetFreePort().ToString(), "$System").Type);
                 }
                 finally
                 {
@@ -194,7 +189,7 @@ namespace SelroLia.DOCs.Tests.Part060
                     config.Save(program + ".config");
                 }
 
-                int port = GetFreePort();
+                int port = ConsoleProgram.GetFreePort();
                 new ServerConfiguration
                 {
                     Platform = DatabaseServerType.PostgreSql,
@@ -208,47 +203,11 @@ namespace SelroLia.DOCs.Tests.Part060
                     HttpEnabled = false,
                 }.Save();
 
-                var output = new StringBuilder();
-                // In a terminal (script's pseudo-terminal), where Ctrl+C stops it; script's shell is
-                // replaced by the program (exec), so the exit code is the program's.
-                var startInfo = new ProcessStartInfo("script", "-qfec \"exec mono '" + program + "'\" /dev/null")
+                // In a terminal (script's pseudo-terminal), where Ctrl+C stops it.
+                using (var server = ConsoleProgram.Start(program, port, settings.TempFolder))
                 {
-                    UseShellExecute = false,
-                    RedirectStandardInput = true,
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true,
-                    WorkingDirectory = settings.TempFolder,
-                };
-                startInfo.EnvironmentVariables["SHELL"] = "/bin/sh";
-
-                using (var process = Process.Start(startInfo))
-                {
-                    process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-                    process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-                    process.BeginOutputReadLine();
-                    process.BeginErrorReadLine();
-                    try
-                    {
-                        bool listening = WaitForPort(port, process, TimeSpan.FromSeconds(90));
-                        string log;
-                        lock (output) log = output.ToString();
-
-                        Assert.True(listening, log);
-                        test(port, log);
-
-                        process.StandardInput.Write('\u0003');
-                        process.StandardInput.Flush();
-                        Assert.True(process.WaitForExit(60000), "The server did not stop on Ctrl+C");
-                        process.WaitForExit();
-                        lock (output)
-                            return (process.ExitCode, output.ToString());
-                    }
-                    finally
-                    {
-                        if (!process.HasExited)
-                            process.Kill();
-                        process.WaitForExit(10000);
-                    }
+                    test(port, server.Output);
+                    return server.Stop();
                 }
             }
             finally
@@ -256,38 +215,6 @@ namespace SelroLia.DOCs.Tests.Part060
                 File.WriteAllText(program + ".config", programSettings);
             }
         }
-
-        private static bool WaitForPort(int port, Process process, TimeSpan timeout)
-        {
-            var stopwatch = Stopwatch.StartNew();
-            while (stopwatch.Elapsed < timeout && !process.HasExited)
-            {
-                try
-                {
-                    using (var client = new TcpClient())
-                    {
-                        client.Connect(IPAddress.Loopback, port);
-                        return true;
-                    }
-                }
-                catch (SocketException)
-                {
-                    Thread.Sleep(500);
-                }
-            }
-
-            return false;
-        }
-
-        private static int GetFreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
     }
 
     // The plug-in the server program loads from the test assembly (its Plugins setting names it).
