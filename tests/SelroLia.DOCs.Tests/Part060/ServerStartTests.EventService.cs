@@ -8,6 +8,7 @@ using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.RPC.Exceptions;
 using SelroLia.DOCs.RPC.Server;
 using SelroLia.DOCs.RPC.Services;
+using SelroLia.DOCs.Tests.Helpers;
 using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part060
@@ -22,7 +23,7 @@ namespace SelroLia.DOCs.Tests.Part060
         [Fact]
         public void TheSystemLoginIsLetInWhenTheEventServiceOwnsTheToken()
         {
-            int exchangePort = GetFreePort();
+            int exchangePort = ConsoleProgram.GetFreePort();
             EventServiceExchange.Token = exchangePort.ToString();
             using (new ServerSettings(typeof(EventServiceExchange), CommunicationMode.HttpNet,
                 new[] { DataSerializerAlgorithm.MessagePack }, new[] { CompressionAlgorithm.LZ4 }, exchangePort).Run())

@@ -30,19 +30,16 @@ namespace SelroLia.DOCs.Common.Compression
 		public Func<byte[], byte[]> GetDecompressor() => bytes => Decompress(bytes, 0, bytes.Length);
 
 		/// <summary>
-		/// The transport gives a sent segment's array back to the shared pool, so the compressed
-		/// bytes are handed over in a pooled array.
+		/// The result is in a pool array: the transports give a sent segment back to the pool.
 		/// </summary>
 		public Func<ArraySegment<byte>, ArraySegment<byte>> GetSegmentCompressor()
-		{
-			return segment =>
+			=> segment =>
 			{
 				byte[] compressed = Compress(segment.Array, segment.Offset, segment.Count);
-				byte[] buffer = ArrayBuffers<byte>.RentCheck(compressed.Length);
-				Buffer.BlockCopy(compressed, 0, buffer, 0, compressed.Length);
-				return new ArraySegment<byte>(buffer, 0, compressed.Length);
+				byte[] result = Helpers.ArrayBuffers<byte>.RentCheck(compressed.Length);
+				Buffer.BlockCopy(compressed, 0, result, 0, compressed.Length);
+				return new ArraySegment<byte>(result, 0, compressed.Length);
 			};
-		}
 
 		public Func<ArraySegment<byte>, ArraySegment<byte>> GetSegmentDecompressor()
 			=> segment => new ArraySegment<byte>(Decompress(segment.Array, segment.Offset, segment.Count));
