@@ -50,6 +50,15 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		MailRemoveUnusedAttachments,
 
 		/// <summary>
+		/// Storage maintenance procedures the database converter (025) recreates after a copy.
+		/// </summary>
+		[DatabasePlatform(DatabaseEngine.MSSQL)]
+		StorageManagementDropAllTempTables,
+
+		[DatabasePlatform(DatabaseEngine.MSSQL)]
+		StorageManagementEntityListExcludeUnreferenced,
+
+		/// <summary>
 		/// Count is excluded from auto-creation, so it never turns into a procedure.
 		/// </summary>
 		[AutoCreation(false)]

@@ -53,6 +53,25 @@ namespace SelroLia.DOCs.Common
 		}
 
 		/// <summary>
+		/// Writes the value to the file (created or replaced) as an XML document of the value's
+		/// type, which DeserializeFromFile reads back.
+		/// </summary>
+		public static void Serialize(string fileName, object value)
+		{
+			if (value == null)
+				throw new ArgumentNullException(nameof(value));
+
+			XmlWriterSettings settings = CreateWriterSettings();
+			settings.Indent = true;
+
+			using (FileStream stream = new FileStream(fileName, FileMode.Create, FileAccess.Write, FileShare.None))
+			using (XmlWriter writer = XmlWriter.Create(stream, settings))
+			{
+				new XmlSerializer(value.GetType()).Serialize(writer, value);
+			}
+		}
+
+		/// <summary>
 		/// Reads the whole file as one document of type T.
 		/// </summary>
 		public static T DeserializeFromFile<T>(string fileName)

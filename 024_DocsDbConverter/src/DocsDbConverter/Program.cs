@@ -19,6 +19,7 @@ using SelroLia.DOCs.Server.Common;
 
 using ChecksHelper = DocsDbConverter.Helpers.ChecksHelper;
 using OutputHelper = DocsDbConverter.Helpers.OutputHelper;
+using Engine = DocsDbConverter.Helpers.Engine;
 
 namespace DocsDbConverter
 {

@@ -39,6 +39,15 @@ namespace SelroLia.DOCs.Common.Helpers
 			return builder.ToString().TrimEnd();
 		}
 
+		/// <summary>
+		/// The whole exception chain with its stack traces, under a header with the time and the
+		/// process (ExceptionToString with no message).
+		/// </summary>
+		public static string ToStringCustom(this Exception exception)
+		{
+			return ExceptionToString(exception);
+		}
+
 		private static void AppendHeader(StringBuilder builder, string messageType, string message, bool withoutTime, bool withoutMachineInfo)
 		{
 			if (!withoutTime)

@@ -704,5 +704,6 @@ namespace SelroLia.DOCs.ServerResources.Strings {
         public static string RefreshAccessesError => ResourceManager.GetString("RefreshAccessesError", Culture);
         public static string ShrinkingDatabase => ResourceManager.GetString("ShrinkingDatabase", Culture);
         public static string ShrinkError => ResourceManager.GetString("ShrinkError", Culture);
+        public static string TableNotExists => ResourceManager.GetString("TableNotExists", Culture);
     }
 }

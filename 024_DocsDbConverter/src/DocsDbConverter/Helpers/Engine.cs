@@ -7,12 +7,10 @@ namespace DocsDbConverter.Helpers
 	using System.Threading;
 	using Autofac;
 	using ConsoleCommons.Helpers;
-	using ConsoleCommons.Helpers.ArgsParser;
 	using NLog;
 	using SelroLia.DOCs.Common;
 	using SelroLia.DOCs.Common.Helpers;
 	using SelroLia.DOCs.Database;
-	using SelroLia.DOCs.Database.DatabaseConnectionProviders;
 	using SelroLia.DOCs.DatabaseObjects;
 	using SelroLia.DOCs.DatabaseToolkit;
 	using SelroLia.DOCs.DatabaseToolkit.Enums;
@@ -55,7 +53,7 @@ namespace DocsDbConverter.Helpers
 			ILogger                  logger       = DI.Container.Resolve<ILogger>();
 
 			DatabaseConverterOptions databaseConverterOptions =
-				DatabaseConverterOptions.None;
+				DatabaseConverterOptions.Empty;
 
 
 			// Settings are printed and logged before any check, so a failed version check still
@@ -139,7 +137,7 @@ namespace DocsDbConverter.Helpers
 
 				// A freshly created database already has its objects, so the converter is told not
 				// to expect them to exist beforehand.
-				databaseConverterOptions |= DatabaseConverterOptions.DbObjectsCreated;
+				databaseConverterOptions |= DatabaseConverterOptions.CreateObligatoryLogic;
 
 				outputHelper.SetValue(3, 3);
 			}
@@ -174,8 +172,10 @@ namespace DocsDbConverter.Helpers
 						"/",
 						settings.DestinationDatabase.DatabaseName));
 
-				List<string> fromTableNames = sourceDatabaseInfo.Database.ReadTablesList();
-				List<string> toTableNames   = destinationDatabaseGateway.ReadTablesList();
+				// The tables each database holds (the system tables' names are listed only where
+				// they exist, so the ones still to copy are found).
+				List<string> fromTableNames = DatabaseTablesToolkit.ReadTablesList(sourceDatabaseInfo.Database, ReadTablesOptions.DocsTables | ReadTablesOptions.UserTables);
+				List<string> toTableNames   = DatabaseTablesToolkit.ReadTablesList(destinationDatabaseGateway, ReadTablesOptions.DocsTables | ReadTablesOptions.UserTables);
 
 				// отфильтровать уже сконвертированные
 				List<string> missingTableNames = fromTableNames.Except(toTableNames, StringComparer.OrdinalIgnoreCase).ToList();
@@ -188,27 +188,27 @@ namespace DocsDbConverter.Helpers
 
 				if (settings.CreateStoredProcs)
 				{
-					databaseConverterOptions |= DatabaseConverterOptions.StoredProceduresCreated;
+					databaseConverterOptions |= DatabaseConverterOptions.CreateStoredProcs;
 				}
 
 				if (settings.PerformMaintenanceActions)
 				{
-					databaseConverterOptions |= DatabaseConverterOptions.MaintenanceActionsPerformed;
+					databaseConverterOptions |= DatabaseConverterOptions.PerformMaintenanceActions;
 				}
 
 				if (settings.ResetSequences)
 				{
-					databaseConverterOptions |= DatabaseConverterOptions.SequencesReset;
+					databaseConverterOptions |= DatabaseConverterOptions.ResetSequences;
 				}
 
 				if (settings.CopyTableData)
 				{
-					databaseConverterOptions |= DatabaseConverterOptions.DataCopied;
+					databaseConverterOptions |= DatabaseConverterOptions.ConvertTables;
 				}
 
 				if (settings.UseBulkCopy)
 				{
-					databaseConverterOptions |= DatabaseConverterOptions.BulkCopy;
+					databaseConverterOptions |= DatabaseConverterOptions.UseBulkCopy;
 				}
 
 				// The token source is never cancelled here; it only supplies a token the converter

@@ -27,6 +27,10 @@ using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseToolkit;
 using SelroLia.DOCs.Server.Common.Validators;
 using SelroLia.DOCs.ServerResources;
+using Strings = SelroLia.DOCs.ServerResources.Strings;
+using Consts = ConsoleCommons.Consts;
+using StoredProcedures = SelroLia.DOCs.ServerSetup.Actions.StoredProcedures;
+using ArgumentsValidator = SelroLia.DOCs.DatabaseObjects.Gateways.ArgumentsValidator;
 using SelroLia.DOCs.ServerSetup.Actions;
 using ConsoleCommons;
 using DdxTablesInfoReader.Commons.Structure;
@@ -56,7 +60,7 @@ namespace SelroLia.DOCs.DbConverter.Commons
 			Progress?.Invoke(new ProgressChangedInfo("Чтение информации о справочниках и группах параметров из исходной базы"));
 			// Parameter groups are loaded only when the system table has the required columns,
 			// which warms the gateway cache before the parallel work.
-			if (TableColumnsExistCache.Instance.CheckColumnExists<SystemTables, SelroLia.DOCs.DatabaseObjects.Fields.ParameterGroups>(Database, SystemTables.SystemTables))
+			if (TableColumnsExistCache.Instance.CheckColumnExists<SystemTables, SelroLia.DOCs.DatabaseObjects.Fields.ParameterGroups>(Database, SystemTables.ParameterGroups, SelroLia.DOCs.DatabaseObjects.Fields.ParameterGroups.SupportsStructureTypes))
 			{
 				ParameterGroupsGateway parameterGroupsGateway = new ParameterGroupsGateway(Database);
 				parameterGroupsGateway.GetAllParameterGroups(true, false, true);
@@ -111,7 +115,6 @@ namespace SelroLia.DOCs.DbConverter.Commons
 					CreateSequences(toDatabase, tableName);
 				});
 			}
-			Debugger.Launch();
 			List<TableInfo> copiedTables = new List<TableInfo>(fromDatabaseAllTables.Count);
 			Parallel.ForEach(fromDatabaseAllTables, options, tableName =>
 			{
@@ -286,7 +289,7 @@ namespace SelroLia.DOCs.DbConverter.Commons
 					// messages.
 					string orderByField = identityField?.Name ?? "*";
 					SelectQueryBuilder query = SelectQueryBuilder.Create(from.Naming.GetTableName(sourceTable.Name), from);
-					query.SelectMode = SelectMode.Quantitative;
+					query.SelectMode = SelectMode.CountOnly;
 					query.SelectAllField = from.Naming.GetFieldName(orderByField);
 					long totalRows = query.ExecuteScalar<long>(false);
 					string strTotalRows = totalRows == 0 ? totalRows.ToString() : totalRows.ToString(Consts.ConsoleOutputSeparatorFormat, System.Globalization.CultureInfo.CurrentCulture);
@@ -605,7 +608,7 @@ namespace SelroLia.DOCs.DbConverter.Commons
 					// size 0.
 					insertParameter.Size = stringValue.Length;
 				}
-				else if (insertField.Type == ParameterTypeId.ComplexIdentifier && isFromOracle && !isSameDatabaseServer)
+				else if (insertField.Type == ParameterTypeId.UniqueIdentifier && isFromOracle && !isSameDatabaseServer)
 				{
 					object originalCiValue = reader.GetCastNotNullTerminatedString(i, insertField.Nullable);
 					Guid notNullValue = ValuesHelper.GetGuidValue(originalCiValue, Guid.Empty);
@@ -618,7 +621,7 @@ namespace SelroLia.DOCs.DbConverter.Commons
 						insertParameter.Value = notNullValue;
 					}
 				}
-				else if (insertField.Type == ParameterTypeId.Logical && isFromOracle && !isSameDatabaseServer)
+				else if (insertField.Type == ParameterTypeId.Boolean && isFromOracle && !isSameDatabaseServer)
 				{
 					object originalLValue = reader.GetCastNotNullTerminatedString(i, insertField.Nullable);
 					bool notNullValue = ValuesHelper.GetBooleanValue(originalLValue, false);
@@ -653,20 +656,20 @@ namespace SelroLia.DOCs.DbConverter.Commons
 								{
 									switch (insertField.Type)
 									{
-										case ParameterTypeId.Integer:
+										case ParameterTypeId.Int:
 											insertValue = ValuesHelper.GetInt32Value(insertValue, 0);
 											break;
-										case ParameterTypeId.BigInteger:
+										case ParameterTypeId.BigInt:
 											insertValue = ValuesHelper.GetInt64Value(insertValue, 0);
 											break;
-										case ParameterTypeId.Numeric:
+										case ParameterTypeId.Number:
 											insertValue = ValuesHelper.GetDecimalValue(insertValue, 0m);
 											break;
-										case ParameterTypeId.DoublePrecision:
+										case ParameterTypeId.Double:
 										case ParameterTypeId.Float:
 											insertValue = ValuesHelper.GetDoubleValue(insertValue, 0d);
 											break;
-										case ParameterTypeId.DecimalNumber:
+										case ParameterTypeId.Decimal:
 											insertValue = ValuesHelper.GetDecimalValue(insertValue, 0m);
 											break;
 										default:
@@ -703,7 +706,7 @@ namespace SelroLia.DOCs.DbConverter.Commons
 							{
 								// PostgreSQL receives a UTC value for time-with-zone columns;
 								// other targets get the local wall-clock part and lose the offset.
-								if (isToPostgreSql && insertField.Type == ParameterTypeId.TimeWithZone)
+								if (isToPostgreSql && insertField.Type == ParameterTypeId.DateTimeWithOffset)
 								{
 									insertValue = ((DateTimeOffset)reader.GetValue(i)).UtcDateTime;
 								}
@@ -715,7 +718,7 @@ namespace SelroLia.DOCs.DbConverter.Commons
 							}
 							else if (fieldType.Equals(typeof(DateTime)))
 							{
-								if (isFromOracle && insertField.Type == ParameterTypeId.TimeWithZone)
+								if (isFromOracle && insertField.Type == ParameterTypeId.DateTimeWithOffset)
 								{
 									insertValue = reader.GetDateTimeWithTz(i, DatabaseServerType.Oracle);
 								}
@@ -750,26 +753,26 @@ namespace SelroLia.DOCs.DbConverter.Commons
 								// insertValue null.
 								if (!isToOracle)
 								{
-									if (insertField.Type == ParameterTypeId.Integer)
+									if (insertField.Type == ParameterTypeId.Int)
 									{
 										insertValue = ValuesHelper.GetInt32Value(parsedValue, 0);
 									}
-									else if (insertField.Type == ParameterTypeId.BigInteger)
+									else if (insertField.Type == ParameterTypeId.BigInt)
 									{
 										insertValue = ValuesHelper.GetInt64Value(parsedValue, 0);
 									}
-									else if (insertField.Type == ParameterTypeId.RealNumber)
+									else if (insertField.Type == ParameterTypeId.Real)
 									{
 										insertValue = ValuesHelper.GetSingleValue(parsedValue, 0f);
 									}
-									else if (insertField.Type == ParameterTypeId.DoublePrecision)
+									else if (insertField.Type == ParameterTypeId.Double)
 									{
 										insertValue = ValuesHelper.GetDoubleValue(parsedValue, 0d);
 									}
 									else
 									{
 										ParameterTypeId type = insertField.Type;
-										if (type == ParameterTypeId.DecimalNumber || type == ParameterTypeId.Money)
+										if (type == ParameterTypeId.Decimal || type == ParameterTypeId.Money)
 										{
 											insertValue = parsedValue;
 										}
@@ -826,7 +829,7 @@ namespace SelroLia.DOCs.DbConverter.Commons
 			int res = query.ExecuteInt();
 			// Sequence starts at MAX(field)+1. ExecuteInt returning -1 is treated as an empty
 			// table; for example MAX=41 gives start 42, and empty gives 1.
-			batch.AddQuery(CreateSequenceQuery(toDatabase, sequenceName, 1L, (res == -1 ? 0 : res) + 1, field.Type == ParameterTypeId.BigInteger));
+			batch.AddQuery(CreateSequenceQuery(toDatabase, sequenceName, 1L, (res == -1 ? 0 : res) + 1, field.Type == ParameterTypeId.BigInt));
 		}
 		private static CreateSequenceQueryBuilder CreateSequenceQuery(DatabaseGateway database, string sequenceName, long minValue, long startValue, bool isBigint)
 		{
@@ -858,7 +861,7 @@ namespace SelroLia.DOCs.DbConverter.Commons
 						var oraDropTableQuery = new DropTableQueryBuilder(toNaming.GetTableName(sourceTableNameOnly), toDatabase);
 						if (toDbType == DatabaseServerType.Oracle)
 						{
-							oraDropTableQuery.ExecuteOracle();
+							oraDropTableQuery.ExecuteOracle(ExecuteType.NonQuery);
 						}
 						else
 						{
@@ -952,7 +955,7 @@ namespace SelroLia.DOCs.DbConverter.Commons
 								{
 									sequenceNameOnly = cleanSequenceName;
 								}
-								bool isSequenceForIdentityWithShouldBeBigintTypeDueToReferenceColumn = tableInfo.Fields.Any(f => f.Identity && f.Type == ParameterTypeId.BigInteger);
+								bool isSequenceForIdentityWithShouldBeBigintTypeDueToReferenceColumn = tableInfo.Fields.Any(f => f.Identity && f.Type == ParameterTypeId.BigInt);
 								createSequenceBatch.AddQuery(CreateSequenceQuery(destDatabase, sequenceNameOnly, x.MinValue, x.MinValue, isSequenceForIdentityWithShouldBeBigintTypeDueToReferenceColumn));
 							});
 						}
@@ -960,7 +963,7 @@ namespace SelroLia.DOCs.DbConverter.Commons
 						{
 							// Without source sequences, only Reference parameter groups get an
 							// "SQI_" sequence on their Id field.
-							ParameterGroupInfo paramGroup = (new ParameterGroupsGateway(sourceDatabase.Clone())).FindParameterGroup(tableName);
+							ParameterGroup paramGroup = (new ParameterGroupsGateway(sourceDatabase.Clone())).FindParameterGroup(tableName);
 							if (paramGroup?.GroupType == ParameterGroupType.Reference)
 							{
 								FieldInfo identityField1 = tableInfo.Fields.Where(x => string.Equals(x.Name, SystemFields.Id.EnumToString(), StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
@@ -1005,7 +1008,7 @@ namespace SelroLia.DOCs.DbConverter.Commons
 						{
 							string indexTableName = DatabaseObjectExistQueries.GetIndexTable(toDatabase, index.Name);
 							if (string.Equals(tableName, indexTableName))
-								index.Name = DbSystemObjectsNameFactory.GenerateIndexName(toDatabase, sourceTable, index, normalize: true);
+								index.Name = DbSystemObjectsNameFactory.GenerateIndexName(toDatabase, sourceTable, index, normalizeName: true);
 						}
 					});
 					// Indexes are temporarily narrowed to those whose columns exist in the target;
@@ -1158,7 +1161,9 @@ namespace SelroLia.DOCs.DbConverter.Commons
 					return;
 				}
 				SequencesCache.Clear();
-				List<string> sequenceNames = SequencesInfoReader.GetAllSequenceNames(toDatabase);
+				List<string> sequenceNames;
+				using (toDatabase.CreateSession())
+					sequenceNames = SequencesInfoReader.GetAllSequenceNames(toDatabase);
 				ResetSequencesAction.ResetSequences(toDatabase, sequenceNames);
 			}
 			catch (Exception err)
@@ -1268,7 +1273,7 @@ namespace SelroLia.DOCs.DbConverter.Commons
 					Token = Token,
 					Database = toDatabase.Clone()
 				};
-				var engine = configuration.Database.Platform.GetDatabaseEngine();
+				var engine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(configuration.Database.Platform);
 				systemObjectsAction.Add(SetupActionGroupFactory.CreateSetupActionGroup<ScalarFunctions>(9, "Programmability.Functions.Scalar", engine));
 				ExecuteActions(systemObjectsAction, toDatabase);
 				session.Commit();
@@ -1323,7 +1328,7 @@ namespace SelroLia.DOCs.DbConverter.Commons
 				if (isSS || isPG)
 				{
 					AccessRightsActionsFactory.DeleteARFunctionActions(configuration, systemObjectsAction);
-					systemObjectsAction.CreateTemplateActions();
+					MaintenanceActionsFactory.CreateTemplateActions(systemObjectsAction);
 					AccessRightsActionsFactory.CreateARFunctionActions(configuration, systemObjectsAction);
 					MaintenanceActionsFactory.AddRequiredMaintenanceActions(configuration, systemObjectsAction);
 					AccessRightsActionsFactory.CreateSpecialARFunctionActions(configuration, systemObjectsAction);
@@ -1346,15 +1351,15 @@ namespace SelroLia.DOCs.DbConverter.Commons
 					Token = Token,
 					Database = toDatabase.Clone()
 				};
-				var engine = configuration.Database.Platform.GetDatabaseEngine();
+				var engine = SelroLia.DOCs.Database.Extensions.DatabaseServerTypeExtension.GetDatabaseEngine(configuration.Database.Platform);
 				bool isSs = configuration.Database.Platform == DatabaseServerType.SqlServer;
 				bool isPg = configuration.Database.Platform == DatabaseServerType.PostgreSql;
 				if (isSs || isPg)
 				{
 					setupActionGroup.Add(new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.None, StoredProcedures.StorageManagementEntityListExcludeUnreferenced.ToString(), string.Empty));
 					setupActionGroup.Add(new HiddenQueryAction("Setup.DropProcedure", SqlValidatorMode.None, StoredProcedures.StorageManagementDropAllTempTables.ToString(), isPg ? "varchar, varchar, varchar, varchar" : string.Empty));
-					setupActionGroup.Add(new CreateDatabaseObjectAction<StoredProcedures>(StoredProcedures.StorageManagementDropAllTempTables, "Programmability.StoredProcedures", engine, defaultType: RDBMSItemType.Procedure));
-					setupActionGroup.Add(new CreateDatabaseObjectAction<StoredProcedures>(StoredProcedures.StorageManagementEntityListExcludeUnreferenced, "Programmability.StoredProcedures", engine, defaultType: RDBMSItemType.Procedure));
+					setupActionGroup.Add(new CreateDatabaseObjectAction<StoredProcedures>(StoredProcedures.StorageManagementDropAllTempTables, "Programmability.StoredProcedures", engine, itemType: RDBMSItemType.IsProcedure));
+					setupActionGroup.Add(new CreateDatabaseObjectAction<StoredProcedures>(StoredProcedures.StorageManagementEntityListExcludeUnreferenced, "Programmability.StoredProcedures", engine, itemType: RDBMSItemType.IsProcedure));
 				}
 				MaintenanceActionsFactory.AddRequiredMaintenanceActions(configuration, setupActionGroup);
 				if (configuration.Switches.RefreshAccesses)
@@ -1365,8 +1370,8 @@ namespace SelroLia.DOCs.DbConverter.Commons
 				{
 					setupActionGroup.Add(new RefreshStagesAccesses(Strings.Texts.RefreshingStagesAccesses));
 				}
-				setupActionGroup.SetMandatorySupportInReferences();
-				setupActionGroup.SetCredentialsSupportInReferences();
+				AccessRightsActionsFactory.SetMandatorySupportInReferences(setupActionGroup);
+				AccessRightsActionsFactory.SetCredentialsSupportInReferences(setupActionGroup);
 				setupActionGroup.Add(new RefreshUsersAccessLevelsAction());
 				setupActionGroup.Add(new RebuildExtParametersViewsAction());
 				ExecuteActions(setupActionGroup, toDatabase);

@@ -44,7 +44,7 @@ namespace SelroLia.DOCs.DbConverter.Commons
 			return database.DatabaseServer.OneOf
 			(
 				DatabaseServerType.SqlServer,
-				DatabaseServerType.MySQLServer,
+				DatabaseServerType.MySql,
 				DatabaseServerType.PostgreSql
 			) ?
 			new CommonDatabaseConverter(database, token, maxDegreeOfParallelism, options, progress, localProgress, canConvertTable, ddxTablesInfo, restoreFromTable, skipRows, preserveSourceDatabaseTablesStructure) :
@@ -119,6 +119,9 @@ namespace SelroLia.DOCs.DbConverter.Commons
 			// that LoadDatabaseDetails overwrites with what is read from the server.
 			configuration.Context.SelectedDatabaseExists = true;
 			configuration.Context.DatabaseVersion = 180_003_000;
+			// The setup description (ServerSetup.conf) the update actions read: the setup's own, beside
+			// its assembly.
+			configuration.Context.ConfigurationFilePath = DatabaseSetup.ConfigurationFilePath;
 
 			return configuration;
 		}

@@ -9,13 +9,11 @@ namespace SelroLia.DOCs.DbConverter.Commons
 	using SelroLia.DOCs.Model;
 	using SelroLia.DOCs.ServerSetup.Actions;
 	using SelroLia.DOCs.DatabaseObjects.Gateways;
-	using SelroLia.DOCs.Model.Notifications;
 	using DdxTablesInfoReader.Commons;
 	using DdxTablesInfoReader.Commons.Structure;
 	using System.Diagnostics;
 	using SelroLia.DOCs.Model.Structure;
 	using SelroLia.DOCs.DatabaseToolkit;
-	using SelroLia.DOCs.Model.References.Users;
 	using SelroLia.DOCs.ServerResources.Strings;
 	using SelroLia.DOCs.Common;
 	using SelroLia.DOCs.Common.Extensions;
