@@ -13,6 +13,9 @@ using SelroLia.DOCs.DbObfuscatorCore.Enums;
 
 namespace SelroLia.DOCs.DbObfuscator
 {
+	// Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+	using Resources = SelroLia.DOCs.DbObfuscator.Properties.Resources;
+
 	/// <summary>
 	/// Builds, loads and saves DdoSettings. Load never throws: any failure is printed and logged,
 	/// and a fresh default instance is returned instead.
@@ -34,7 +37,7 @@ namespace SelroLia.DOCs.DbObfuscator
 			DdoSettings settings = Create();
 
 			settings.Name = "[Configuration name]";
-			settings.ObfuscateMode = ObfuscateMode.DbImportedDump;
+			settings.ObfuscateMode = ObfuscateMode.Default;
 			settings.BackupFolder = "[Backup folder]";
 			settings.DdoDatabaseName = "[Ddo_DatabaseName]";
 			settings.DropBackup = false;

@@ -6,7 +6,6 @@ using SelroLia.DOCs.DbObfuscator.Properties;
 using NLog;
 using SelroLia.DOCs.NLog.Extensions;
 using SelroLia.DOCs.Server.Common;
-using SelroLia.DOCs.SqlServerObfuscators;
 using Autofac;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseObjects;
@@ -18,6 +17,9 @@ using SelroLia.DOCs.DbObfuscatorCore;
 
 namespace SelroLia.DOCs.DbObfuscator
 {
+	// Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+	using Resources = SelroLia.DOCs.DbObfuscator.Properties.Resources;
+
 	/// <summary>
 	/// Main runs the switches in a fixed order. "silent" is handled first, the switches that need
 	/// no settings come next, and "info" and "go" run only after a database connection exists.

@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.DbObfuscatorCore
         /// <summary>
         /// Логгер
         /// </summary>
-        protected NLog.ILogger Logger { get; private set; }
+        protected global::NLog.ILogger Logger { get; private set; }
 
         /// <summary>
         /// Отправитель сообщений о ходе обфусцирования в клиентский процесс.
@@ -92,7 +92,7 @@ namespace SelroLia.DOCs.DbObfuscatorCore
         /// All four arguments are required. ReferencesInfo is not set here and stays null until
         /// LoadReferencesInfo runs.
         /// </summary>
-        internal DatabaseObfuscator(DatabaseInfo databaseInfo, DdoSettings settings, NLog.ILogger logger, IProcessMessageSender processMessageSender)
+        internal DatabaseObfuscator(DatabaseInfo databaseInfo, DdoSettings settings, global::NLog.ILogger logger, IProcessMessageSender processMessageSender)
         {
             if (databaseInfo == null)
             {
@@ -148,12 +148,13 @@ namespace SelroLia.DOCs.DbObfuscatorCore
                             // Иначе при обфусцировании больших баз команды на 1000+ строк будут обрываться по таймаут-ошибке
                             using (new FixValue<int>(ddoDatabase, "CommandTimeout", (int)TimeSpan.FromHours(10).TotalSeconds))
                             {
-                                // On Oracle a second connection is opened for every write
+                                // On Oracle and PostgreSQL (whose connection runs one command at
+                                // a time) a second connection is opened for every write
                                 // (truncate, delete, sequence reset, row updates), while the
-                                // reader below always stays on ddoDatabase. On other servers this
+                                // reader below always stays on ddoDatabase. On SQL Server this
                                 // is null, and every `?? ddoDatabase` sends the writes through the
                                 // same connection as the reader.
-                                using (DatabaseGateway servicingDdoDatabase = ddoDatabase.DatabaseServer == DatabaseServerType.Oracle ? CloneDdoDatabaseConnection() : null)
+                                using (DatabaseGateway servicingDdoDatabase = ddoDatabase.DatabaseServer != DatabaseServerType.SqlServer ? CloneDdoDatabaseConnection() : null)
                                 {
                                     if (reference.TruncateOnly)
                                     {

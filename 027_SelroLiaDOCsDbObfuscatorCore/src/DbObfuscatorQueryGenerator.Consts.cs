@@ -23,39 +23,39 @@ namespace SelroLia.DOCs.DbObfuscatorCore
 
 		public static readonly HashSet<ParameterTypeId> SupportedParameterTypes = new HashSet<ParameterTypeId>
 		{
-		  ParameterTypeId.Integer,
-		  ParameterTypeId.Long,
+		  ParameterTypeId.Int,
+		  ParameterTypeId.BigInt,
 		  ParameterTypeId.Date,
 		  ParameterTypeId.Time,
 		  ParameterTypeId.DateTime,
 		  ParameterTypeId.Decimal,
-		  ParameterTypeId.Currency,
+		  ParameterTypeId.Money,
 		  ParameterTypeId.Double,
-		  ParameterTypeId.Weight,
+		  ParameterTypeId.Float,
 
 		  ParameterTypeId.Char,
-		  ParameterTypeId.String,
-		  ParameterTypeId.Formatted,
+		  ParameterTypeId.NVarChar,
+		  ParameterTypeId.Rtf,
 		  ParameterTypeId.Text,
-		  ParameterTypeId.Inscription
+		  ParameterTypeId.VarChar
 		};
 
 		public static readonly Dictionary<ParameterTypeId, string> ObfuscateFunctions = new Dictionary<ParameterTypeId, string>{
-		  { ParameterTypeId.Integer, "ObfuscateInt" },
-		  { ParameterTypeId.Long, "ObfuscateLong" },
+		  { ParameterTypeId.Int, "ObfuscateInt" },
+		  { ParameterTypeId.BigInt, "ObfuscateLong" },
 		  { ParameterTypeId.Date, "ObfuscateDateTime" },
 		  { ParameterTypeId.Time, "ObfuscateDateTime" },
 		  { ParameterTypeId.DateTime, "ObfuscateDateTime" },
 		  { ParameterTypeId.Decimal, "ObfuscateDecimal" },
-		  { ParameterTypeId.Currency, "ObfuscateLong" },
+		  { ParameterTypeId.Money, "ObfuscateLong" },
 		  { ParameterTypeId.Double, "ObfuscateDouble" },
-		  { ParameterTypeId.Weight, "ObfuscateDouble" },
+		  { ParameterTypeId.Float, "ObfuscateDouble" },
 
 		  { ParameterTypeId.Char, ObfuscateStringFunc },
-		  { ParameterTypeId.String, ObfuscateStringFunc },
-		  { ParameterTypeId.Formatted, ObfuscateStringFunc },
+		  { ParameterTypeId.NVarChar, ObfuscateStringFunc },
+		  { ParameterTypeId.Rtf, ObfuscateStringFunc },
 		  { ParameterTypeId.Text, ObfuscateStringFunc },
-		  { ParameterTypeId.Inscription, ObfuscateStringFunc }
+		  { ParameterTypeId.VarChar, ObfuscateStringFunc }
 		};
 
 		/// <summary>

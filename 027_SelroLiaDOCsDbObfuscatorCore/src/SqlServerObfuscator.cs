@@ -8,7 +8,7 @@ using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.Database.ChangingData;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseToolkit;
 using SelroLia.DOCs.DbObfuscatorCore.Classes;
 using SelroLia.DOCs.DbObfuscatorCore.Properties;
@@ -16,6 +16,9 @@ using SelroLia.DOCs.DbObfuscatorCore.QueryBuilders;
 
 namespace SelroLia.DOCs.DbObfuscatorCore
 {
+    // Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+    using Resources = SelroLia.DOCs.DbObfuscatorCore.Properties.Resources;
+
     /// <summary>
     /// Класс обфускации баз данных SqlServer
     /// </summary>
@@ -199,7 +202,7 @@ namespace SelroLia.DOCs.DbObfuscatorCore
                 // Logs are cleaned only when the ParameterGroups table with its ID column exists,
                 // so databases without it are left untouched.
                 if (!TableColumnsExistCache.Instance.CheckColumnExists<SystemTables, ParameterGroups>(
-                    databaseClone, SystemTables.ParameterGroups, ParameterGroups.ParameterGroupID, true))
+                    databaseClone, SystemTables.ParameterGroups, ParameterGroups.PK, true))
                 {
                     return;
                 }

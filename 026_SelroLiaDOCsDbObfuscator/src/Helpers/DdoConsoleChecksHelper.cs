@@ -9,6 +9,9 @@ using SelroLia.DOCs.Server.Common;
 
 namespace SelroLia.DOCs.DbObfuscator.Helpers
 {
+	// Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+	using Resources = SelroLia.DOCs.DbObfuscator.Properties.Resources;
+
 	/// <summary>
 	/// Settings checks for this tool: the settings must be DdoSettings with a DdoDatabaseName set,
 	/// and the platform must be supported.

@@ -8,6 +8,9 @@ using SelroLia.DOCs.Server.Common;
 
 namespace SelroLia.DOCs.DbObfuscator.Helpers
 {
+	// Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+	using Resources = SelroLia.DOCs.DbObfuscator.Properties.Resources;
+
 	internal class DdoOutputHelper : OutputHelper
 	{
 		public override void WriteArgumentsInfo(bool closeApp)

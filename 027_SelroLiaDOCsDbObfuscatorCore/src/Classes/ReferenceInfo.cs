@@ -11,6 +11,9 @@ using SelroLia.DOCs.DbObfuscatorCore.Properties;
 
 namespace SelroLia.DOCs.DbObfuscatorCore.Classes
 {
+    // Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+    using Resources = SelroLia.DOCs.DbObfuscatorCore.Properties.Resources;
+
     internal class ReferenceInfo
     {
         #region Constructors
@@ -19,8 +22,8 @@ namespace SelroLia.DOCs.DbObfuscatorCore.Classes
             ArgumentsValidator.ThrowIfDatabaseIsNull(database);
             ArgumentsValidator.ThrowIfParameterGroupIsNull(parameterGroup);
 
-            // Cached read; a null result means the table is missing from the copy.
-            TableInfo = DatabaseTablesToolkit.ReadTableInfo(database, parameterGroup.TableName, needCache: true, needUpdateState: true);
+            // The table as the copy holds it; a null result means the table is missing from the copy.
+            TableInfo = DatabaseTablesToolkit.ReadTableInfo(database, parameterGroup.TableName);
 
             if (TableInfo is null)
                 throw new InvalidOperationException(Resources.TableInfoNotFound + " '" + parameterGroup.TableName + "'");

@@ -26,17 +26,18 @@ namespace SelroLia.DOCs.DbObfuscatorCore.Extensions
                 return true;
 
             // Every condition must hold: no encryption, certificate, calculation or list, and a
-            // type that has a masking function.
+            // type that has a masking function; a user's (not system) parameter whose value is
+            // stored (any edit type but Calculated).
             if (parameter.Encrypted == false &&
                 parameter.IsExtended == false &&
                 parameter.IsVirtual == false && 
                 parameter.CertificateGuid == Guid.Empty &&
-                parameter.CalculationType == ParameterCalculationType.Constant &&
-                parameter.ListType == ObjectListType.Empty &&
+                parameter.CalculationType == ParameterCalculationType.None &&
+                parameter.ListType == ParameterValueListType.None &&
                 Consts.SupportedParameterTypes.Contains(parameter.ParameterType) &&
                 Consts.ObfuscateFunctions.ContainsKey(parameter.ParameterType) &&
-                new[] {SystemObjectType.ComputerObject, SystemObjectType.SystemObjectsGateway, SystemObjectType.User}.OneOf(parameter.SystemType) &&
-                new[] {ParameterEditType.Auto, ParameterEditType.Dynamic, ParameterEditType.None}.OneOf(parameter.EditType))
+                parameter.SystemType.OneOf(SystemObjectType.NotSystem) &&
+                parameter.EditType.OneOf(ParameterEditType.ChangeFromUIDenied, ParameterEditType.ChangeFromUIAllowed, ParameterEditType.AnyChangeDenied, ParameterEditType.ChangeFromGridAllowed, ParameterEditType.ChangeFromGridDenied))
                     return true;
 
             return false;

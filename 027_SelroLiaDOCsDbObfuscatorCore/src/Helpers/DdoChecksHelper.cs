@@ -6,6 +6,9 @@ using SelroLia.DOCs.DbObfuscatorCore.Properties;
 
 namespace SelroLia.DOCs.DbObfuscatorCore.Helpers
 {
+    // Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+    using Resources = SelroLia.DOCs.DbObfuscatorCore.Properties.Resources;
+
     internal static class DdoChecksHelper
     {
         internal static void CheckSettings(object settings)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using DdxTablesInfoReader.Commons.Extensions;
 using NLog;
 using SelroLia.DOCs.Data;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseToolkit;
 using SelroLia.DOCs.Database;
@@ -18,6 +18,9 @@ using SelroLia.DOCs.Database.Structure.TableModel;
 
 namespace SelroLia.DOCs.DbObfuscatorCore.Helpers
 {
+   // Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+   using Resources = SelroLia.DOCs.DbObfuscatorCore.Properties.Resources;
+
    /// <summary>
    /// Builds the list of reference tables and link titles to mask, after include and exclude
    /// filtering and truncate marking.
@@ -142,7 +145,7 @@ namespace SelroLia.DOCs.DbObfuscatorCore.Helpers
             using (var databaseGateway = databaseInfo.Database.Clone(ddoDatabaseName, ddoDatabasePassword))
                 using (databaseGateway.CreateSession("GetAllReferencesId"))
                 {
-                    var getReferencesQuery = SelectQueryBuilder.Create(SystemTables.Tables, databaseGateway).AddField(ParameterGroups.Id);
+                    var getReferencesQuery = SelectQueryBuilder.Create(SystemTables.ParameterGroups, databaseGateway).AddField(ParameterGroups.PK);
                     return getReferencesQuery.ExecuteList<int>();
                 }
         }

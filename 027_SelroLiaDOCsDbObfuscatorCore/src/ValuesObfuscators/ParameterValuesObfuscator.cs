@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.DbObfuscatorCore.ValuesObfuscators
                     ? database.ValuesManager.BasicEmptyStringValue
                     : valuesObfuscator.ObfuscateString(rawString.ToString(), isUnique, fieldInfo.Length);
             }
-            else if (parameterInfo.ParameterType == ParameterTypeId.GuidParameterTypeID && isOracle)
+            else if (parameterInfo.ParameterType == ParameterTypeId.UniqueIdentifier && isOracle)
             {
                 //Так как GetString не работает, считываем guid как строку
                 //все равно value получаем в виде байт, сразу пробуем преобразовать в гуид

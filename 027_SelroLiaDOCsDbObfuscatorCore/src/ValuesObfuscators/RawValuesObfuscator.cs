@@ -62,6 +62,41 @@ namespace SelroLia.DOCs.DbObfuscatorCore.ValuesObfuscators
         }
 
         /// <summary>
+        /// The masked value of a parameter: by the value's own type, for the parameter types that
+        /// have a masking function (Consts.ObfuscateFunctions); NULL, other types and other values
+        /// stay as they are. Unique parameters get unique values (GUIDs by mapping).
+        /// </summary>
+        internal object Obfuscate(object rawValue, SelroLia.DOCs.Data.ParameterTypeId parameterType, int maxLength, bool isUnique)
+        {
+            if (rawValue == null || rawValue is DBNull || !Consts.ObfuscateFunctions.ContainsKey(parameterType))
+                return rawValue;
+
+            switch (rawValue)
+            {
+                case int intValue:
+                    return ObfuscateInt(intValue, isUnique);
+                case long longValue:
+                    return ObfuscateLong(longValue, isUnique);
+                case short shortValue:
+                    return (short)Math.Max(short.MinValue, Math.Min(short.MaxValue, ObfuscateInt(shortValue, isUnique)));
+                case float floatValue:
+                    return ObfuscateFloat(floatValue, isUnique);
+                case double doubleValue:
+                    return ObfuscateDouble(doubleValue, isUnique);
+                case decimal decimalValue:
+                    return ObfuscateDecimal(decimalValue, isUnique);
+                case DateTime dateTimeValue:
+                    return ObfuscateDateTime(dateTimeValue, isUnique);
+                case string stringValue:
+                    return ObfuscateString(stringValue, isUnique, maxLength);
+                case Guid guidValue:
+                    return ObfuscateGuid(guidValue, isUnique);
+                default:
+                    return rawValue;
+            }
+        }
+
+        /// <summary>
         /// With mapping on, equal input GUIDs always get the same new GUID, which keeps unique and
         /// linked values consistent; with it off each call gives a fresh GUID.
         /// </summary>

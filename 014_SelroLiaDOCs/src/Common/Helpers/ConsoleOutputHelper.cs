@@ -124,6 +124,49 @@ namespace SelroLia.DOCs.Common.Helpers
 			Console.ReadKey(true);
 		}
 
+		/// <summary>
+		/// Shows the actions a worker reports (IConsoleActionsOutput): an action's line when it
+		/// starts, then the same text marked done or failed; inactive actions greyed; a progress
+		/// bar line with its message. The worker's UnsubscribeOutput detaches these handlers.
+		/// </summary>
+		public virtual void SubscribeOutput(IConsoleActionsOutput output)
+		{
+			if (output == null)
+				throw new ArgumentNullException(nameof(output));
+
+			OnActionInactiveDelegate inactive = (sender, message) => WriteLn(message, ConsoleColor.DarkGray);
+			OnActionStartedDelegate started = (sender, message) =>
+			{
+				WriteLn(message, ConsoleColor.White);
+				return message;
+			};
+			OnActionShowProgressDelegate showProgress = (sender, progressBar, message) =>
+			{
+				WriteLn(progressBar + " " + message, ConsoleColor.Gray);
+				return message;
+			};
+			OnActionHideProgressDelegate hideProgress = (sender, tag) => { };
+			OnActionFinishedDelegate finished = (sender, tag) => WriteLn(tag + ": OK", ConsoleColor.Green);
+			OnActionFailedDelegate failed = (sender, tag) => WriteError(tag + ": ошибка", false);
+
+			output.OnActionInactiveEventHandler += inactive;
+			output.OnActionStartedEventHandler += started;
+			output.OnActionShowProgressEventHandler += showProgress;
+			output.OnActionHideProgressEventHandler += hideProgress;
+			output.OnActionFinishedEventHandler += finished;
+			output.OnActionFailedEventHandler += failed;
+
+			output.UnsubscribeOutput = () =>
+			{
+				output.OnActionInactiveEventHandler -= inactive;
+				output.OnActionStartedEventHandler -= started;
+				output.OnActionShowProgressEventHandler -= showProgress;
+				output.OnActionHideProgressEventHandler -= hideProgress;
+				output.OnActionFinishedEventHandler -= finished;
+				output.OnActionFailedEventHandler -= failed;
+			};
+		}
+
 		private static void WriteColored(System.IO.TextWriter writer, string message, ConsoleColor? color)
 		{
 			if (color == null)

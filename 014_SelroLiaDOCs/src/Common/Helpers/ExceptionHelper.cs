@@ -48,6 +48,34 @@ namespace SelroLia.DOCs.Common.Helpers
 			return ExceptionToString(exception);
 		}
 
+		/// <summary>
+		/// The messages of the exception and of its inner exceptions (all of an AggregateException),
+		/// one a line, each inner one indented under the one that holds it.
+		/// </summary>
+		public static string GetMessagesAsTree(Exception exception)
+		{
+			var builder = new StringBuilder();
+			AppendMessages(builder, exception, 0);
+			return builder.ToString().TrimEnd();
+		}
+
+		private static void AppendMessages(StringBuilder builder, Exception exception, int level)
+		{
+			if (exception == null)
+				return;
+
+			builder.Append(' ', level * 2).AppendLine(exception.Message);
+			if (exception is AggregateException aggregate)
+			{
+				foreach (var inner in aggregate.InnerExceptions)
+					AppendMessages(builder, inner, level + 1);
+			}
+			else
+			{
+				AppendMessages(builder, exception.InnerException, level + 1);
+			}
+		}
+
 		private static void AppendHeader(StringBuilder builder, string messageType, string message, bool withoutTime, bool withoutMachineInfo)
 		{
 			if (!withoutTime)
