@@ -28,6 +28,9 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace SelroLia.DOCs.DatabaseDiagnostics
 {
+    // Properties.Resources of 020, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+    using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
     /// <summary>
     /// Служба диагностики БД.
     /// </summary>
@@ -65,7 +68,7 @@ namespace SelroLia.DOCs.DatabaseDiagnostics
             // The cast assumes ConfigureServices registers NLogger as the ILogger singleton;
             // registering another implementation makes this throw.
             var logger = (NLogger)DOCsIoC.GetRequired<ILogger>();
-            logger.ConfigureLogging(applicationName: "SelroLia DOCs Database Diagnostics", "DatabaseDiagnostics", typeof(DatabaseDiagnosticsCommon.Core.DatabaseDiagnostics));
+            logger.ConfigureLogging(appName: "SelroLia DOCs Database Diagnostics", "DatabaseDiagnostics", typeof(DatabaseDiagnosticsCommon.Core.DatabaseDiagnostics));
             logger.TraceAppStart();
 
             // Информационный блок.

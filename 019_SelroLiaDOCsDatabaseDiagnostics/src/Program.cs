@@ -24,9 +24,13 @@ using ConsoleCommons;
 using ConsoleCommons.Helpers;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using Consts = ConsoleCommons.Consts;
 
 namespace SelroLia.DOCs.DatabaseDiagnostics
 {
+    // Properties.Resources of 020, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+    using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
     /// <summary>
     /// Класс головного класса приложения.
     /// </summary>
@@ -49,7 +53,7 @@ namespace SelroLia.DOCs.DatabaseDiagnostics
             DOCsIoC.ConfigureServices(ConfigureServices());
             // The cast relies on ConfigureServices registering NLogger as the ILogger singleton.
             var logger = (NLogger)DOCsIoC.GetRequired<ILogger>();
-            logger.ConfigureLogging(applicationName: "SelroLia DOCs Database Diagnostics", "DatabaseDiagnostics", typeof(DatabaseDiagnosticsCommon.Core.DatabaseDiagnostics));
+            logger.ConfigureLogging(appName: "SelroLia DOCs Database Diagnostics", "DatabaseDiagnostics", typeof(DatabaseDiagnosticsCommon.Core.DatabaseDiagnostics));
             logger.TraceAppStart();
 
             var informer = DI.Container.Resolve<ConsoleInformer>();

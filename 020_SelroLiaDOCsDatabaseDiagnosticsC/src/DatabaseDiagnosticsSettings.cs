@@ -1,5 +1,8 @@
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon
 {
+	// Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+	using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
 	using ServerResources.Attributes;
 
 	using System;

@@ -6,6 +6,9 @@ using System.Runtime.Serialization;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon
 {
+	// Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+	using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
 	/// <summary>
 	/// Each member is a single bit, so values can be combined as flags, but the factory accepts
 	/// only single members. With EnumMember, data contract serialization writes member names, so

@@ -112,7 +112,9 @@ namespace ConsoleCommons.Helpers
         {
             if (switches.IsNullOrEmpty())
             {
-                DI.Container.Resolve<OutputHelper>().WriteArgumentsInfo(true);
+                // The usage is written without closing the app (a tool's WriteArgumentsInfo(true) ends
+                // it with 0), so the run ends with -12.
+                DI.Container.Resolve<OutputHelper>().WriteArgumentsInfo(false);
                 DI.Container.Resolve<AppTerminateHelper>().Quit(-12);
             }
         }

@@ -21,7 +21,7 @@ namespace ConsoleCommons.Helpers
         /// <param name="checkIsDocsDatabase">Проверять, является ли база данных базой SelroLiaDOCs</param>
         /// <returns>Класс-обертка для подключения к базе данных</returns>
         /// <exception cref="ArgumentNullException">Database is null</exception>
-        public virtual DatabaseInfo Connect(SetupDatabaseInfo database, bool checkIsDocsDatabase)
+        public virtual DatabaseInfo Connect(SetupDatabaseInfo database, bool checkIsDocsDatabase = true)
         {
             // Data sources are initialized before creating the database info, on every call.
             SqlDataSources.Initialize();

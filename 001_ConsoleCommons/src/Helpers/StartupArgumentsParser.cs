@@ -34,10 +34,6 @@ namespace ConsoleCommons.Helpers
 				{
 					configurationFilePath = argument;
 				}
-				else
-				{
-					LoggerHelper.LogWarning("Неизвестный ключ '{0}' пропущен", argument);
-				}
 			}
 
 			return configurationFilePath;

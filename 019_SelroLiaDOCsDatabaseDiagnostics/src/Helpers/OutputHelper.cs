@@ -14,6 +14,9 @@ using SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseDiagnostics.Helpers
 {
+	// Properties.Resources of 020, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+	using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
 	/// <summary>
 	/// Представляет инструментарий для вывода текста в консоль.
 	/// </summary>

@@ -10,6 +10,9 @@ using SelroLia.DOCs.DatabaseDiagnosticsCommon;
 
 namespace SelroLia.DOCs.DatabaseDiagnostics.Informing
 {
+    // Properties.Resources of 020, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+    using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
     /// <summary>
     /// Класс информирования о ходе работы приложения "SelroLia DOCs Database Diagnostics".
     /// </summary>

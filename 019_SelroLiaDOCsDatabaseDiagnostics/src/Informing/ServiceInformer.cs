@@ -10,6 +10,9 @@ using SelroLia.DOCs.ServerResources.Strings;
 
 namespace SelroLia.DOCs.DatabaseDiagnostics.Informing
 {
+	// Properties.Resources of 020, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+	using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
 	/// <summary>
 	/// Сервисный информер для работы без UI.
 	/// </summary>

@@ -5,6 +5,9 @@ using SelroLia.DOCs.ServerResources.Attributes;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core
 {
+	// Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+	using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
 	/// <summary>
 	/// Each check supplies its type once through the constructor. The instance helpers pass that
 	/// type to the static reporters.

@@ -1,5 +1,8 @@
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core
 {
+    // Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+    using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
     using System;
     using System.Collections.Generic;
     using System.Data;
@@ -13,10 +16,11 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core
     using DatabaseDiagnosticsCommon.Helpers;
     using Other;
     using DatabaseDiagnosticsCommon.Properties;
-    using DatabaseObjects.Fields;
+    using static DatabaseObjects.Fields;
     using DatabaseToolkit;
     using Common;
     using Common.Extensions;
+    using Database;
     using Database.Select;
     using ParameterGroupsFields = DatabaseObjects.Fields.ParameterGroups;
 
@@ -159,13 +163,73 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core
                     session = DatabaseInfo.Database.CreateSession();
                 }
 
-                TablesInfo[tableName] = DatabaseToolkit.DatabaseTablesToolkit.ReadTableInfo(DatabaseInfo.Database, tableName);
+                TablesInfo[tableName] = DatabaseTablesToolkit.ReadTableInfo(DatabaseInfo.Database, tableName);
 
                 session?.Dispose();
             }
         }
 
 
+
+        /// <summary>
+        /// Loads the parameter groups (references, tables, links) once: for each group, by its id, a
+        /// document Root/Info holding the group's row of the parameter-groups table, one attribute
+        /// per column.
+        /// </summary>
+        internal void LoadParameterGroups()
+        {
+            if (ParameterGroups != null)
+            {
+                return;
+            }
+
+            var parameterGroups = new Dictionary<int, XDocument>();
+            var query = SelectQueryBuilder.Create(DatabaseObjects.SystemTables.ParameterGroups, DatabaseInfo.Database);
+            foreach (XElement info in ReadItems(query, "Info"))
+            {
+                parameterGroups[int.Parse(info.Attribute(ParameterGroupsFields.PK.EnumToString()).Value)] = new XDocument(new XElement("Root", info));
+            }
+
+            ParameterGroups = parameterGroups;
+        }
+
+        /// <summary>
+        /// Loads the rows of the cross-links table (links of any-reference link groups) once, as
+        /// Root/Item elements, one attribute per column.
+        /// </summary>
+        internal void LoadCrossLinks()
+        {
+            if (CrossLinks == null)
+            {
+                var query = SelectQueryBuilder.Create(DatabaseObjects.SystemTables.CrossLinks, DatabaseInfo.Database);
+                CrossLinks = new XDocument(new XElement("Root", ReadItems(query, "Item")));
+            }
+        }
+
+        /// <summary>
+        /// The query's rows as elements named elementName, one attribute per column (a column
+        /// without a value gives an empty text).
+        /// </summary>
+        private List<XElement> ReadItems(SelectQueryBuilder query, string elementName)
+        {
+            var items = new List<XElement>();
+            using (DatabaseInfo.Database.CreateSession())
+            using (var reader = query.ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    var item = new XElement(elementName);
+                    for (int i = 0; i < reader.FieldCount; i++)
+                    {
+                        item.Add(new XAttribute(reader.GetName(i), reader.IsDBNull(i) ? string.Empty : reader.GetValue(i)));
+                    }
+
+                    items.Add(item);
+                }
+            }
+
+            return items;
+        }
 
         /// <summary>
         /// Загружает список существующих в БД таблиц
@@ -176,8 +240,9 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core
             // diagnostics run.
             if (ExistentTables == null)
             {
-                // The flags are combined: plain tables plus references.
-                ExistentTables = DatabaseToolkit.DatabaseTablesToolkit.ReadTablesList(DatabaseInfo.Database, DatabaseToolkit.Enums.ReadTablesOptions.TableOnly | DatabaseToolkit.Enums.ReadTablesOptions.WithReferences);
+                // The flags are combined: the tables the database holds (system and user tables) plus
+                // the references' tables.
+                ExistentTables = DatabaseTablesToolkit.ReadTablesList(DatabaseInfo.Database, global::SelroLia.DOCs.DatabaseToolkit.Enums.ReadTablesOptions.UserTables | global::SelroLia.DOCs.DatabaseToolkit.Enums.ReadTablesOptions.DocsTables);
             }
         }
 
@@ -276,16 +341,16 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core
                     new XElement(
                         "Root",
                         new XAttribute(ParameterGroupsFields.TableName.EnumToString(), parameterGroup.TableName),
-                        new XAttribute(ParameterGroupsFields.ID.EnumToString(), parameterGroup.Key.Id),
-                        new XAttribute(ParameterGroupsFields.GUID.EnumToString(), parameterGroup.Key.Guid),
+                        new XAttribute(ParameterGroupsFields.PK.EnumToString(), parameterGroup.Key.Id),
+                        new XAttribute(ParameterGroupsFields.Guid.EnumToString(), parameterGroup.Key.Guid),
                         new XAttribute(ParameterGroupsFields.Caption.EnumToString(), parameterGroup.Caption)));
 
                 // Only rows with Disabled = 0 and System = 1 are selected, and only their Id and
                 // Caption columns.
                 var query = SelectQueryBuilder.Create(parameterGroup.TableName, DatabaseInfo.Database);
                 query.AddFields(SystemFields.Id, SystemFields.Caption);
-                query.Where.AddTermEquals(parameterGroup.TableName, SystemFields.Disabled, 0);
-                query.Where.AddTermEquals(parameterGroup.TableName, SystemFields.System, 1);
+                query.Where.AddTerm(parameterGroup.TableName, SystemFields.Disabled.EnumToString(), "=", 0);
+                query.Where.AddTerm(parameterGroup.TableName, SystemFields.System.EnumToString(), "=", 1);
 
                 // Each row is appended under Root as an Item with one attribute per column, named
                 // after the column. Duplicate column names would make XElement.Add throw.
@@ -346,15 +411,16 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core
         internal void LoadReferencesClasses()
         {
             // Reads every column of the classifier table into Item elements under Root.
-            using (var query =
-                    SelectQueryBuilder.Create(Databases.Classes, DatabaseInfo.Database)
-                    .AddAllTableFields())
             {
+                var query =
+                    SelectQueryBuilder.Create(DatabaseObjects.SystemTables.Classes, DatabaseInfo.Database);
                 XDocument referencesClasses = new XDocument();
                 referencesClasses.Add(new XElement("Root"));
 
                 //ExecuteReader
-                var dataReader = DatabaseInfo.DatabaseServer == Common.DatabaseServerType.Sqlite ? query.ExecuteReader() : DatabaseInfo.Database.CreateSession().ExecuteReader(query);
+                if (DatabaseInfo.DatabaseServer != Common.DatabaseServerType.Sqlite)
+                    DatabaseInfo.Database.CreateSession();
+                var dataReader = query.ExecuteReader();
 
                 using (var reader = dataReader)
                 {
@@ -389,17 +455,16 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core
             // Both queries run through this one session.
             using (var session = DatabaseInfo.Database.CreateSession())
             {
-                using (var query =
-                        SelectQueryBuilder.Create(Databases.Classes, session.Database)
-                            .AddAllTableFields())
                 {
+                    var query =
+                        SelectQueryBuilder.Create(DatabaseObjects.SystemTables.Classes, session.Database);
                     // All classifier rows are held in memory first, because every parameter group
                     // is matched against the full list.
                     referencesClasses = new XDocument();
                     referencesClasses.Add(new XElement("Root"));
 
                     //ExecuteReader
-                    using (var reader = session.ExecuteReader(query))
+                    using (var reader = query.ExecuteReader())
                     {
                         while (reader.Read())
                         {
@@ -415,17 +480,17 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core
                     }
                 }
 
-                using (var query = SelectQueryBuilder.Create(Databases.ParameterGroups, session.Database))
                 {
-                    // Only parameter groups with ClassID = 0 are taken.
-                    query.AddFields(ParameterGroupsFields.TableName, ParameterGroupsFields.ID, ParameterGroupsFields.Caption, ParameterGroupsFields.GUID)
-                        .Where.AddTermEquals(Databases.ParameterGroups, ParameterGroupsFields.ClassID, 0);
+                    var query = SelectQueryBuilder.Create(DatabaseObjects.SystemTables.ParameterGroups, session.Database);
+                    // Only parameter groups without classes (SupportsClasses = 0) are taken.
+                    query.AddFields(ParameterGroupsFields.TableName, ParameterGroupsFields.PK, ParameterGroupsFields.Caption, ParameterGroupsFields.Guid)
+                        .Where.AddTerm(DatabaseObjects.SystemTables.ParameterGroups.EnumToString(), ParameterGroupsFields.SupportsClasses.EnumToString(), "=", 0);
 
-                    using (var reader = session.ExecuteReader(query))
+                    using (var reader = query.ExecuteReader())
                     {
-                        reader.ForEach(x =>
+                        reader.Cast<IDataRecord>().ForEach(x =>
                         {
-                            var key = x.GetInt32(ParameterGroupsFields.ID);
+                            var key = x.GetInt32(x.GetOrdinal(ParameterGroupsFields.PK.EnumToString()));
 
                             var xDoc = new XDocument();
 
@@ -453,8 +518,8 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core
                                     xElemClasses.Add(
                                         new XElement(
                                             "Item",
-                                            new XAttribute(Classes.RootID.EnumToString(), y.Attribute(Classes.RootID).Value),
-                                            new XAttribute(Classes.BaseID.EnumToString(), y.Attribute(Classes.BaseID).Value)));
+                                            new XAttribute(Classes.Root.EnumToString(), y.Attribute(Classes.Root).Value),
+                                            new XAttribute(Classes.BaseClassID.EnumToString(), y.Attribute(Classes.BaseClassID).Value)));
                                     // ReSharper restore PossibleNullReferenceException
                                 });
 

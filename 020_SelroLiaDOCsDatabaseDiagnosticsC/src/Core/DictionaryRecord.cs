@@ -66,13 +66,13 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core
         /// Typed getters convert rather than cast, falling back to null, 0 or false; a missing name
         /// still throws.
         /// </summary>
-        public string GetString(string name) => _dictionaryRecord[name].Convert<string>(null);
+        public string GetString(string name) => ValuesHelper.Convert<string>(_dictionaryRecord[name], null);
 
-        public int GetInt32(string name) => _dictionaryRecord[name].Convert(0);
+        public int GetInt32(string name) => ValuesHelper.Convert(_dictionaryRecord[name], 0);
 
-        public long GetInt64(string name) => _dictionaryRecord[name].Convert(0L);
+        public long GetInt64(string name) => ValuesHelper.Convert(_dictionaryRecord[name], 0L);
 
-        public bool GetBoolean(string name) => _dictionaryRecord[name].Convert(false);
+        public bool GetBoolean(string name) => ValuesHelper.Convert(_dictionaryRecord[name], false);
 
         private readonly Dictionary<string, object> _dictionaryRecord;
     }

@@ -38,11 +38,11 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core
         /// </summary>
         public string GetString(string name) => _dataRecord.GetString(_dataRecord.GetOrdinal(name));
 
-        public int GetInt32(string name) => _dataRecord.GetValue(_dataRecord.GetOrdinal(name)).Convert(0);
+        public int GetInt32(string name) => ValuesHelper.Convert(_dataRecord.GetValue(_dataRecord.GetOrdinal(name)), 0);
 
         public long GetInt64(string name) => _dataRecord.GetInt64(_dataRecord.GetOrdinal(name));
 
-        public bool GetBoolean(string name) => _dataRecord.GetValue(_dataRecord.GetOrdinal(name)).Convert(false);
+        public bool GetBoolean(string name) => ValuesHelper.Convert(_dataRecord.GetValue(_dataRecord.GetOrdinal(name)), false);
 
         private readonly IDataRecord _dataRecord;
     }

@@ -14,12 +14,14 @@ using SelroLia.DOCs.DatabaseDiagnosticsCommon.Other;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseToolkit;
-using SelroLia.DOCs.ServerResources.Helper;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Data
 {
+	// Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+	using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
 	public static class Ddx
 	{
 		#region Constants
@@ -57,7 +59,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Data
 			XElement rootElement = new XElement(RootTag);
 			// An Item counts as unbound only when no attribute starts with PG_, which
 			// JoinParameterGroupsFromParameterGroupsTable adds for matched rows.
-			initialParameterGroupsStructure.Root.Element(SystemTables.T_ParameterGroups).Elements(ItemTag)
+			initialParameterGroupsStructure.Root.Element(SystemTables.ParameterGroups).Elements(ItemTag)
 				.Where(x => !x.Attributes().Where(y => y.Name.LocalName.StartsWith(PgPrefix)).Any())
 				.ForEach(x =>
 				{
@@ -93,7 +95,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Data
 			// Each child of T_Parameters is one group element named by its table, holding Item
 			// elements; a parameter is unbound when JoinParametersFromParametersTable gave it no
 			// P_ attribute.
-			fullStructure.Root.Element(SystemTables.T_Parameters).Elements()
+			fullStructure.Root.Element(SystemTables.Parameters).Elements()
 				.SelectMany(y => y.Elements(ItemTag), (y, x) => new { y, x })
 				.Where(a => !a.x.Attributes().Where(z => z.Name.LocalName.StartsWith(PPrefix)).Any())
 				.Select(a => a.x)
@@ -144,8 +146,8 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Data
 			XDocument xDocument = new XDocument();
 			XElement rootElement = new XElement(RootTag);
 
-			XElement parameterGroupsElement = new XElement(SystemTables.T_ParameterGroups.EnumToString());
-			XElement parametersElement = new XElement(SystemTables.T_Parameters.EnumToString());
+			XElement parameterGroupsElement = new XElement(SystemTables.ParameterGroups.EnumToString());
+			XElement parametersElement = new XElement(SystemTables.Parameters.EnumToString());
 
 			// Загружаем информацию о начальных группах параметров
 			DdxTablesInfo ddxTablesInfo = new DdxTablesInfo();
@@ -204,16 +206,16 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Data
 			ddxTablesInfo.ParameterGroups.ForEach(x =>
 			{
 				parameterGroupsElement.Add(new XElement(ItemTag,
-					new XAttribute(ParameterGroups.GuidParameterGroup.EnumToString(), x.Guid),
+					new XAttribute(ParameterGroups.Guid.EnumToString(), x.Guid),
 					new XAttribute(ParameterGroups.TableName.EnumToString(), x.TableName),
-					new XAttribute(ParameterGroups.Description.EnumToString(), x.Caption)
+					new XAttribute(ParameterGroups.Caption.EnumToString(), x.Caption)
 				));
 
 				// The table name becomes an XML element name, so it has to be a valid XML name or
 				// XElement throws.
 				XElement parameterGroupElement = new XElement(x.TableName, 
-					new XAttribute(ParameterGroups.GuidParameterGroup.EnumToString(), x.Guid),
-					new XAttribute(ParameterGroups.Description.EnumToString(), x.Caption));
+					new XAttribute(ParameterGroups.Guid.EnumToString(), x.Guid),
+					new XAttribute(ParameterGroups.Caption.EnumToString(), x.Caption));
 
 				// Fields without a Guid are left out because the parameter join parses this
 				// identifier as a Guid.
@@ -221,9 +223,9 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Data
 					.ForEach(y =>
 				{
 					parameterGroupElement.Add(new XElement(ItemTag,
-						new XAttribute(Parameters.Identifier.EnumToString(), y.Guid),
-						new XAttribute(Parameters.DefaultName.EnumToString(), y.FieldName),
-						new XAttribute(Parameters.Description.EnumToString(), y.Caption)
+						new XAttribute(Parameters.Guid.EnumToString(), y.Guid),
+						new XAttribute(Parameters.FieldName.EnumToString(), y.FieldName),
+						new XAttribute(Parameters.Caption.EnumToString(), y.Caption)
 					));
 				});
 
@@ -254,14 +256,14 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Data
 			// the case the database returns.
 			Dictionary<string, string> columns = new Dictionary<string, string>
 			{
-				{ParameterGroups.GuidParameter.EnumToString().ToLower(), ParameterGroups.GuidParameter.EnumToString()},
-				{ParameterGroups.GuidParameterGroup.EnumToString().ToLower(), ParameterGroups.GuidParameterGroup.EnumToString()},
+				{ParameterGroups.DefaultParameterID.EnumToString().ToLower(), ParameterGroups.DefaultParameterID.EnumToString()},
+				{ParameterGroups.Guid.EnumToString().ToLower(), ParameterGroups.Guid.EnumToString()},
 				{ParameterGroups.TableName.EnumToString().ToLower(), ParameterGroups.TableName.EnumToString()},
-				{ParameterGroups.Description.EnumToString().ToLower(), ParameterGroups.Description.EnumToString()},
-				{ParameterGroups.Notification.EnumToString().ToLower(), ParameterGroups.Notification.EnumToString() }
+				{ParameterGroups.Caption.EnumToString().ToLower(), ParameterGroups.Caption.EnumToString()},
+				{ParameterGroups.Comment.EnumToString().ToLower(), ParameterGroups.Comment.EnumToString() }
 			};
 
-			var q = Database.Select.SelectQueryBuilder.Create(SystemTables.T_ParameterGroups, databaseInfo.Database)
+			var q = Database.Select.SelectQueryBuilder.Create(SystemTables.ParameterGroups, databaseInfo.Database)
 				.AddFields(columns.Values.ToArray());
 			
 			var records = DatabaseDiagnosticsHelper.GetSelectQueryResultData(q, false);
@@ -270,8 +272,8 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Data
 			// database row get no PG_ attributes. Guid.Parse throws on an empty or malformed
 			// identifier in either source, and a Guid present in several rows adds the same PG_
 			// attribute twice, which XElement.Add rejects.
-			rootElement.Element(SystemTables.T_ParameterGroups).Elements(ItemTag)
-				.GroupJoin(records, a => Guid.Parse(a.Attribute(ParameterGroups.GuidParameterGroup).Value), b => Guid.Parse(b.GetValue(ParameterGroups.GuidParameterGroup).ToString()),
+			rootElement.Element(SystemTables.ParameterGroups).Elements(ItemTag)
+				.GroupJoin(records, a => Guid.Parse(a.Attribute(ParameterGroups.Guid).Value), b => Guid.Parse(b.GetValue(ParameterGroups.Guid).ToString()),
 				(a, rt) => new { a, rt })
 				.SelectMany(a => a.rt.DefaultIfEmpty(), (a, r) => new { a, r })
 				.Where(a => a.r != null)
@@ -282,8 +284,8 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Data
 				});
 
 			// Группы параметров внутри элемента параметров
-			rootElement.Element(SystemTables.T_Parameters).Elements()
-				.GroupJoin(records, a => Guid.Parse(a.Attribute(ParameterGroups.GuidParameterGroup).Value), b => Guid.Parse(b.GetValue(ParameterGroups.GuidParameterGroup).ToString()),
+			rootElement.Element(SystemTables.Parameters).Elements()
+				.GroupJoin(records, a => Guid.Parse(a.Attribute(ParameterGroups.Guid).Value), b => Guid.Parse(b.GetValue(ParameterGroups.Guid).ToString()),
 				(a, rt) => new { a, rt })
 				.SelectMany(a => a.rt.DefaultIfEmpty(), (a, r) => new { a, r })
 				.Where(a => a.r != null)
@@ -303,14 +305,14 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Data
 		{
 			Dictionary<string, string> columns = new Dictionary<string, string>
 			{
-				{Parameters.GuidParameterGroup.EnumToString().ToLower(), Parameters.GuidParameterGroup.EnumToString()},
-				{Parameters.Identifier.EnumToString().ToLower(), Parameters.Identifier.EnumToString()},
-				{Parameters.TableName.EnumToString().ToLower(), Parameters.TableName.EnumToString()},
-				{Parameters.DefaultName.EnumToString().ToLower(), Parameters.DefaultName.EnumToString()},
-				{Parameters.Description.EnumToString().ToLower(), Parameters.Description.EnumToString()}
+				{Parameters.GroupID.EnumToString().ToLower(), Parameters.GroupID.EnumToString()},
+				{Parameters.Guid.EnumToString().ToLower(), Parameters.Guid.EnumToString()},
+				{Parameters.Comment.EnumToString().ToLower(), Parameters.Comment.EnumToString()},
+				{Parameters.FieldName.EnumToString().ToLower(), Parameters.FieldName.EnumToString()},
+				{Parameters.Caption.EnumToString().ToLower(), Parameters.Caption.EnumToString()}
 			};
 
-			var q = Database.Select.SelectQueryBuilder.Create(SystemTables.T_Parameters, databaseInfo.Database)
+			var q = Database.Select.SelectQueryBuilder.Create(SystemTables.Parameters, databaseInfo.Database)
 				.AddFields(columns.Values.ToArray());
 			
 			var records = DatabaseDiagnosticsHelper.GetSelectQueryResultData(q, false);
@@ -319,7 +321,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Data
 			// listed under another group still counts as bound.
 			parametersElement.Elements()
 				.SelectMany(x => x.Elements(ItemTag), (x,a) => new {x,a})
-				.GroupJoin(records, a => Guid.Parse(a.a.Attribute(Parameters.Identifier).Value), b => Guid.Parse(b.GetValue(Parameters.Identifier).ToString()),
+				.GroupJoin(records, a => Guid.Parse(a.a.Attribute(Parameters.Guid).Value), b => Guid.Parse(b.GetValue(Parameters.Guid).ToString()),
 				(a, rt) => new { a, rt })
 				.SelectMany(a => a.rt.DefaultIfEmpty(), (a, r) => new { a, r })
 				.Where(a => a.r != null)

@@ -12,6 +12,9 @@ using SelroLia.DOCs.DatabaseToolkit;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 {
+	// Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+	using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
 	public class ChecksHelper : ConsoleCommons.Helpers.ChecksHelper
 	{
 		/// <summary>
@@ -112,7 +115,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 			if (!(gateway.Features.SystemVariables is SqlSystemVariables variables) 
 				|| variables.ClrVersion is null || variables.ClrVersion < new Version(Resources.ValueVersion))
 			{
-				throw new PlatformNotSupportedException(string.Format(Resources.FormatSqlServerNeedSupportNETFramework4, Resources.SqlServerNeedSupportNETFramework4, Environment.NewLine, Resources.AvaliableVersion, variables?.ClrVersion));
+				throw new PlatformNotSupportedException(string.Format(Resources.FormatSqlServerNeedSupportNETFramework4, Resources.SqlServerNeedSupportNETFramework4, Environment.NewLine, Resources.AvaliableVersion, (gateway.Features.SystemVariables as SqlSystemVariables)?.ClrVersion));
 			}
 		}
 

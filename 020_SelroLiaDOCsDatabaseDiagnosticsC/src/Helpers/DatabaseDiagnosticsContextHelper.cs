@@ -9,7 +9,7 @@ using SelroLia.DOCs.Database.Structure.TableModel;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Core;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Other;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 {
@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 	{
 		private const string InfoElementName = "Info";
 
-		internal static bool IsTableExist(DatabaseDiagnosticsContext context, string tableName)
+		internal static bool IsTableExist(this DatabaseDiagnosticsContext context, string tableName)
 		{
 			if (context.ExistentTables == null)
 			{
@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 			return context.ExistentTables.Where(x => x.ToLower().Equals(tableName.ToLower())).Any();
 		}
 
-		internal static bool IsTableExist(DatabaseDiagnosticsContext context, int parameterGroupId)
+		internal static bool IsTableExist(this DatabaseDiagnosticsContext context, int parameterGroupId)
 		{
 			var parameterGroupTableName = GetTableName(context, parameterGroupId);
 
@@ -36,12 +36,12 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 			return parameterGroupTableName != null && IsTableExist(context, parameterGroupTableName);
 		}
 
-		internal static bool IsTableExist(DatabaseDiagnosticsContext context, SystemTables systemTables)
+		internal static bool IsTableExist(this DatabaseDiagnosticsContext context, SystemTables systemTables)
 		{
 			return IsTableExist(context, systemTables.EnumToString());
 		}
 
-		internal static bool? IsTableHasColumn(DatabaseDiagnosticsContext context, string tableName, string columnName)
+		internal static bool? IsTableHasColumn(this DatabaseDiagnosticsContext context, string tableName, string columnName)
 		{
 			var tableInfo = GetTableInfo(context, tableName);
 
@@ -49,7 +49,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 			return tableInfo?.Fields.Where(x => x.Name.ToLower().Equals(columnName.ToLower())).Any();
 		}
 
-		internal static string GetTableName(DatabaseDiagnosticsContext context, int parameterGroupId)
+		internal static string GetTableName(this DatabaseDiagnosticsContext context, int parameterGroupId)
 		{
 			if (context.ParameterGroups == null)
 			{
@@ -62,10 +62,10 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 			}
 
 			// Throws if the Info element or its table attribute is absent.
-			return parameterGroup.Root.Element(InfoElementName).Attribute(ParameterGroups.Table).Value;
+			return parameterGroup.Root.Element(InfoElementName).Attribute(ParameterGroups.TableName).Value;
 		}
 
-		internal static TableInfo GetTableInfo(DatabaseDiagnosticsContext context, string tableName)
+		internal static TableInfo GetTableInfo(this DatabaseDiagnosticsContext context, string tableName)
 		{
 			// The loaded info is then read by the exact tableName key, so the lookup here is
 			// case-sensitive.
@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 			return context.TablesInfo[tableName];
 		}
 
-		internal static XDocument GetParameterGroupObjectsKeys(DatabaseDiagnosticsContext context, int parameterGroupId)
+		internal static XDocument GetParameterGroupObjectsKeys(this DatabaseDiagnosticsContext context, int parameterGroupId)
 		{
 			if (context.ParameterGroupsObjectsKeys == null)
 			{
@@ -90,7 +90,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 			return context.ParameterGroupsObjectsKeys[parameterGroupId];
 		}
 
-		internal static XElement GetTopReference(DatabaseDiagnosticsContext context, int parameterGroupId)
+		internal static XElement GetTopReference(this DatabaseDiagnosticsContext context, int parameterGroupId)
 		{
 			if (context.ParameterGroups == null)
 			{
@@ -104,24 +104,24 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 			{
 				parameterGroup = context.ParameterGroups[parameterGroupId].Root.Element(InfoElementName);
 
-				parameterGroupId = Int32.Parse(parameterGroup.Attribute(ParameterGroups.ParentGroup).Value);
+				parameterGroupId = Int32.Parse(parameterGroup.Attribute(ParameterGroups.MasterGroupID).Value);
 			}
 
 			return parameterGroup;
 		}
 
 
-		internal static System.Collections.Generic.IEnumerable<XElement> GetParameterGroups(DatabaseDiagnosticsContext context, ParameterGroupType parameterGroupType, LinkType[] linkTypes = null, ParameterGroupHierarchyType[] hierarchyTypes = null)
+		internal static System.Collections.Generic.IEnumerable<XElement> GetParameterGroups(this DatabaseDiagnosticsContext context, ParameterGroupType parameterGroupType, LinkType[] linkTypes = null, ParameterGroupHierarchyType[] hierarchyTypes = null)
 		{
 			return GetParameterGroups(context, new[] { parameterGroupType }, linkTypes, hierarchyTypes);
 		}
 
-		internal static System.Collections.Generic.IEnumerable<XElement> GetParameterGroups(DatabaseDiagnosticsContext context, ParameterGroupType parameterGroupType, ParameterGroupHierarchyType hierarchyType)
+		internal static System.Collections.Generic.IEnumerable<XElement> GetParameterGroups(this DatabaseDiagnosticsContext context, ParameterGroupType parameterGroupType, ParameterGroupHierarchyType hierarchyType)
 		{
 			return GetParameterGroups(context, parameterGroupType, null, new[] { hierarchyType });
 		}
 
-		internal static System.Collections.Generic.IEnumerable<XElement> GetParameterGroups(DatabaseDiagnosticsContext context, ParameterGroupType[] parameterGroupTypes, LinkType[] linkTypes = null, ParameterGroupHierarchyType[] hierarchyTypes = null)
+		internal static System.Collections.Generic.IEnumerable<XElement> GetParameterGroups(this DatabaseDiagnosticsContext context, ParameterGroupType[] parameterGroupTypes, LinkType[] linkTypes = null, ParameterGroupHierarchyType[] hierarchyTypes = null)
 		{
 			if (parameterGroupTypes == null)
 			{
@@ -136,7 +136,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 			// Link types filter only when Link groups are requested and the list is non-empty;
 			// otherwise all link types pass.
 			var needsToSelectByLinkType = parameterGroupTypes.Contains(ParameterGroupType.Link) && linkTypes?.Any() == true;
-			var needsToSelectByHierarchyType = parameterGroupTypes.Contains(ParameterGroupType.Hierarchical) && hierarchyTypes?.Any() == true;
+			var needsToSelectByHierarchyType = parameterGroupTypes.Contains(ParameterGroupType.Reference) && hierarchyTypes?.Any() == true;
 
 			// Every group must carry numeric Type, LinkType and HierarchyType attributes, or
 			// parsing throws when the result is enumerated.
@@ -152,7 +152,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 				.Where(x =>
 					parameterGroupTypes.Contains(x.Type) &&
 					(!needsToSelectByLinkType || x.Type != ParameterGroupType.Link || linkTypes.Contains(x.LinkType)) &&
-					(!needsToSelectByHierarchyType || x.Type != ParameterGroupType.Hierarchical || hierarchyTypes.Contains(x.HierarchyType)))
+					(!needsToSelectByHierarchyType || x.Type != ParameterGroupType.Reference || hierarchyTypes.Contains(x.HierarchyType)))
 				.Select(x => x.ParameterGroup);
 
 		}

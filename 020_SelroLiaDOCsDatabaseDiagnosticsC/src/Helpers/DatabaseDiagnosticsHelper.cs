@@ -13,12 +13,13 @@ using SelroLia.DOCs.DatabaseDiagnosticsCommon.Core;
 using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Gateways.Parameters;
+using ParameterInfo = SelroLia.DOCs.Data.ParameterInfo;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 {
 	internal static class DatabaseDiagnosticsHelper
 	{
-		internal static List<IQueryResultRecord> GetSelectQueryResultData(Query query, bool asDictionaryRecord = false)
+		internal static List<IQueryResultRecord> GetSelectQueryResultData(this Query query, bool asDictionaryRecord = false)
 		{
 			// The session stays open until every row has been read; ToList copies the rows out
 			// first, so the reader and session can both be disposed before the list is returned.
@@ -49,18 +50,16 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 		{
 			using (ClientSessionData sessionData = ClientSessionData.CreateLightweightAdministratorSession())
 			{
-				// Permission and deleted-state checks are turned off, so groups the current user
-				// could not see, or ones marked deleted, are still returned for diagnosis.
-				return new ParameterGroupsGateway(databaseGateway, sessionData).GetParameterGroup(parameterGroupGuid, checkPermissions: false, checkIfDeleted: false, checkEmptyTableName: checkEmptyTableName);
+				// The group with its parameters, read with the administrator's session.
+				return new ParameterGroupsGateway(databaseGateway, sessionData).GetParameterGroup(parameterGroupGuid, parameters: true, checkEmptyTableName: checkEmptyTableName);
 			}
 		}
 
-		internal static ParameterGroup GetParameterGroup(DatabaseGateway databaseGateway, int parameterGroupId)
+		internal static ParameterGroup GetParameterGroup(this DatabaseGateway databaseGateway, int parameterGroupId)
 		{
 			using (ClientSessionData sessionData = ClientSessionData.CreateLightweightAdministratorSession())
 			{
-				// Unlike the Guid overload, this lookup by id keeps the permission check on.
-				return new ParameterGroupsGateway(databaseGateway, sessionData).GetParameterGroup(parameterGroupId, checkPermissions: true);
+				return new ParameterGroupsGateway(databaseGateway, sessionData).GetParameterGroup(parameterGroupId);
 			}
 		}
 
@@ -68,9 +67,9 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 		{
 			using (ClientSessionData sessionData = ClientSessionData.CreateLightweightAdministratorSession())
 			{
-				// Templates are loaded here; the overload that takes several types does not ask
+				// Parameters are loaded here; the overload that takes several types does not ask
 				// for them.
-				return new ParameterGroupsGateway(databaseGateway, sessionData).GetParameterGroups(parameterGroupType, checkPermissions: false, loadTemplates: true);
+				return new ParameterGroupsGateway(databaseGateway, sessionData).GetParameterGroups(parameterGroupType, loadParameterDescriptions: true);
 			}
 		}
 
@@ -78,7 +77,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 		{
 			using (ClientSessionData sessionData = ClientSessionData.CreateLightweightAdministratorSession())
 			{
-				return new ParameterGroupsGateway(databaseGateway, sessionData).GetParameterGroups(parameterGroupTypes, checkPermissions: false);
+				return new ParameterGroupsGateway(databaseGateway, sessionData).GetParameterGroups(parameterGroupTypes);
 			}
 		}
 

@@ -12,9 +12,12 @@ using SelroLia.DOCs.DatabaseObjects;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 {
+	// Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+	using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
 	internal static class DatabaseDiagnosticsInformingHelper
 	{
-		internal static void InformAboutSkippingBecauseOfNonexistentTable(DatabaseDiagnosticsContext context, int parameterGroupId, string tableName, string extraIndent = "")
+		internal static void InformAboutSkippingBecauseOfNonexistentTable(this DatabaseDiagnosticsContext context, int parameterGroupId, string tableName, string extraIndent = "")
 		{
 			// When only errors are shown, the parent heading is absent, so the base four-space
 			// indent is dropped and only extraIndent remains.
@@ -26,7 +29,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 			WriteInfo(context, System.Drawing.Color.Gray, Resources.WarningSkipDiagnosticsNoTableDetails, indent, parameterGroupId, tableName, Environment.NewLine);
 		}
 
-		internal static void InformAboutSkippingBecauseOfUnboundParameterGroup(DatabaseDiagnosticsContext context, int parameterGroupId, string extraIndent = "")
+		internal static void InformAboutSkippingBecauseOfUnboundParameterGroup(this DatabaseDiagnosticsContext context, int parameterGroupId, string extraIndent = "")
 		{
 			string indent = (!context.Settings.OutputOnlyErrors ? "    " : string.Empty) + extraIndent;
 
@@ -34,7 +37,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 			WriteInfo(context, System.Drawing.Color.Gray, Resources.WarningSkipDiagnosticsNoParameterGroupDetails, indent, parameterGroupId);
 		}
 
-		internal static void VerifyAndInformIfNoTableOfSystemParameterGroup(DatabaseDiagnosticsContext context, ParameterGroup parameterGroup, out bool stop)
+		internal static void VerifyAndInformIfNoTableOfSystemParameterGroup(this DatabaseDiagnosticsContext context, ParameterGroup parameterGroup, out bool stop)
 		{
 			// stop is always assigned; callers should end the current check when it is true.
 			stop = !context.IsTableExist(parameterGroup.TableName);
@@ -46,7 +49,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 			}
 		}
 
-		internal static void VerifyAndInformIfNoSystemTable(DatabaseDiagnosticsContext context, SystemTables systemTable, out bool stop)
+		internal static void VerifyAndInformIfNoSystemTable(this DatabaseDiagnosticsContext context, SystemTables systemTable, out bool stop)
 		{
 			// Same contract as the parameter group check above, applied to a fixed system table.
 			stop = !context.IsTableExist(systemTable);
@@ -57,12 +60,12 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 			}
 		}
 
-		internal static void InformAboutNoSystemTable(DatabaseDiagnosticsContext context, SystemTables systemTable)
+		internal static void InformAboutNoSystemTable(this DatabaseDiagnosticsContext context, SystemTables systemTable)
 		{
 			InformAboutNoSystemTable(context, systemTable.EnumToString());
 		}
 
-		internal static void InformAboutNoTableOfSystemParameterGroup(DatabaseDiagnosticsContext context, ParameterGroup group)
+		internal static void InformAboutNoTableOfSystemParameterGroup(this DatabaseDiagnosticsContext context, ParameterGroup group)
 		{
 			GuidKey key = group.Key;
 
@@ -70,13 +73,13 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 			WriteError(context, Resources.ErrorNoSystemParameterGroupTableDetails, key.Id, key.Guid, group.TableName, group.Caption, Environment.NewLine);
 		}
 
-		internal static void InformAboutNoSystemTable(DatabaseDiagnosticsContext context, string tableName)
+		internal static void InformAboutNoSystemTable(this DatabaseDiagnosticsContext context, string tableName)
 		{
 			WriteError(context, Resources.ErrorNoSystemTable);
 			WriteError(context, Resources.ErrorNoSystemTableDetails, tableName);
 		}
 
-		internal static void WriteError(DatabaseDiagnosticsContext context, string message, params object[] args)
+		internal static void WriteError(this DatabaseDiagnosticsContext context, string message, params object[] args)
 		{
 			// With no args the message is written as it is, so braces in it need no escaping.
 			string msg = args.IsNullOrEmpty() ? message : string.Format(message, args);
@@ -85,7 +88,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers
 			context.Logger.LogError(msg);
 		}
 
-		internal static void WriteInfo(DatabaseDiagnosticsContext context, string message, params object[] args)
+		internal static void WriteInfo(this DatabaseDiagnosticsContext context, string message, params object[] args)
 		{
 			WriteInfo(context, null, message, args);
 		}

@@ -5,7 +5,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Other
 	using Database.Terms;
 
 	using Data;
-	using Data.Search;
+	using SelroLia.DOCs.Data.Search;
 
 	using Common.Extensions;
 

@@ -14,6 +14,9 @@ using System.Linq;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Factory
 {
+	// Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+	using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
 	/// <summary>
 	/// Creates, loads, saves and derives diagnostics session settings.
 	/// </summary>
@@ -66,7 +69,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Factory
 			{
 				if (File.Exists(fileName))
 				{
-					DatabaseDiagnosticsSessionSettings result = binary ? fileName.OpenBinary<DatabaseDiagnosticsSessionSettings>() : fileName.DeserializeFromFile<DatabaseDiagnosticsSessionSettings>();
+					DatabaseDiagnosticsSessionSettings result = binary ? BinarySerializerHelper.OpenBinary<DatabaseDiagnosticsSessionSettings>(fileName) : XmlHelper.DeserializeFromFile<DatabaseDiagnosticsSessionSettings>(fileName);
 
 					if (result.TargetDatabase!.UseWindowsIdentity)
 					{

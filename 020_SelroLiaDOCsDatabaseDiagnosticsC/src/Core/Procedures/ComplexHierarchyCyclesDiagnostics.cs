@@ -16,10 +16,13 @@ using SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Platforms.Procedures;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Other;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 {
+    // Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+    using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
     using SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties;
 
     internal abstract partial class ComplexHierarchyCyclesDiagnostics : DatabaseDiagnostics
@@ -62,7 +65,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 
                 // Each hierarchy gets its own ok, invalid and cycle sets inside Process, so a
                 // cycle is reported once per hierarchy, not once per run.
-                context.GetParameterGroups(ParameterGroupType.Hierarchy).ForEach(x => Process(context, x));
+                context.GetParameterGroups(ParameterGroupType.HierarchyTable).ForEach(x => Process(context, x));
             }
             finally
             {
@@ -81,7 +84,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
             var informer = context.Informer;
             var logger = context.Logger;
 
-            string hierarchyTableName = hierarchyTable.Attribute(ParameterGroups.ParameterGroupTableName).Value;
+            string hierarchyTableName = hierarchyTable.Attribute(ParameterGroups.TableName).Value;
 
             informer.ObjectNameForRunningNote = hierarchyTableName;
 
@@ -99,7 +102,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
             logger.LogInformation(runningMessage);
 
             // int.Parse throws if the attribute is missing or not numeric.
-            int ruleMasterTableId = int.Parse(hierarchyTable.Attribute(ParameterGroups.RuleObjectGroupID).Value);
+            int ruleMasterTableId = int.Parse(hierarchyTable.Attribute(ParameterGroups.MasterGroupID).Value);
 
             if (!context.IsTableExist(ruleMasterTableId))
             {
@@ -108,7 +111,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                 return;
             }
 
-            int masterGroupId = int.Parse(hierarchyTable.Attribute(ParameterGroups.MasterParameterGroupID).Value);
+            int masterGroupId = int.Parse(hierarchyTable.Attribute(ParameterGroups.MasterGroupID).Value);
 
             XElement? master = null;
 
@@ -134,7 +137,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                 }
                 else
                 {
-                    context.InformAboutSkippingBecauseOfNonexistentTable(masterGroupId, master.Attribute(ParameterGroups.ParameterGroupTableName).Value, "    ");
+                    context.InformAboutSkippingBecauseOfNonexistentTable(masterGroupId, master.Attribute(ParameterGroups.TableName).Value, "    ");
                 }
 
                 runningMessage = string.Format(Resources.InfoTableDiagnosticsEnd, hierarchyTableName);
@@ -145,7 +148,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                 return;
             }
 
-            string masterTableName = master.Attribute(ParameterGroups.ParameterGroupTableName).Value;
+            string masterTableName = master.Attribute(ParameterGroups.TableName).Value;
 
             var data = GetPreparedData(context, hierarchyTableName, masterTableName);
 
@@ -467,6 +470,32 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
     partial class ComplexHierarchyCyclesDiagnostics
     {
         private HashAlgorithm _hashAlgorithm;
+
+        /// <summary>
+        /// The master table's rows of a cycle, by their row key: object id, GUID and, when the
+        /// table has the Name column, the name.
+        /// </summary>
+        private static Dictionary<int, ExtendedGuidKey> GetDataForCycled(DatabaseDiagnosticsContext context, string masterTableName, bool hasName, IEnumerable<int> cycledPathPks)
+        {
+            var pks = new HashSet<int>(cycledPathPks);
+            var naming = context.DatabaseInfo.Database.Naming;
+
+            var query = Database.Select.SelectQueryBuilder.Create(naming.GetTableName(masterTableName), context.DatabaseInfo.Database);
+            query.AddFields(masterTableName, new[] { SystemFields.TableRow_Pk, SystemFields.IdentifierNumber, SystemFields.Guid });
+            if (hasName)
+            {
+                query.AddField(masterTableName, "Name");
+            }
+
+            return DatabaseDiagnosticsHelper.GetSelectQueryResultData(query)
+                .Where(record => pks.Contains(record.GetInt32(SystemFields.TableRow_Pk)))
+                .ToDictionary(
+                    record => record.GetInt32(SystemFields.TableRow_Pk),
+                    record => new ExtendedGuidKey(
+                        record.GetInt32(SystemFields.IdentifierNumber),
+                        ValuesHelper.Convert(record.GetValue(SystemFields.Guid), Guid.Empty),
+                        hasName ? record.GetString("Name") : string.Empty));
+        }
 
         private static Database.Select.SelectQueryBuilder GetQuery(DatabaseDiagnosticsContext context, string hierarchyTableName, string masterTableName)
         {

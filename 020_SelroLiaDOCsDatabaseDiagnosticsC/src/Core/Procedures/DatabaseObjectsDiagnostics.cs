@@ -18,10 +18,13 @@ using SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Other;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 {
+	// Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+	using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
 	internal abstract class DatabaseObjectsDiagnostics : DatabaseDiagnostics
 	{
 		/// <summary>
@@ -57,33 +60,34 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 		protected virtual SelectQueryBuilder GetParameterGroupsWithTablesQuery(DatabaseDiagnosticsContext context)
 		{
 			DatabaseNaming naming = context.DatabaseInfo.Database.Naming;
-			String operation = OperationTypeExtensions.GetOperation(OperationType.Equals);
+			String operation = OperationTypeExtensions.GetOperation(OperationType.IsNot);
 			String nullValueString = context.DatabaseInfo.Database.ValuesManager.NullValueString;
 			String fullTableName = naming.GetFieldName("IST", "table_name");
 
 			SelectQueryBuilder result = SelectQueryBuilder
 				.Create(SystemTables.ParameterGroups, "PG", context.DatabaseInfo.Database)
-				.AddField("PG", ParameterGroups.Id)
+				.AddField("PG", ParameterGroups.PK)
 				.AddField("PG", ParameterGroups.Guid)
-				.AddField("PG", ParameterGroups.Name)
-				.AddField("PG", ParameterGroups.ParentId)
+				.AddField("PG", ParameterGroups.TableName)
+				.AddField("PG", ParameterGroups.MasterGroupID)
 				.AddField("PG", ParameterGroups.Type)
-				.AddField("PG", ParameterGroups.ReferenceTableType)
+				.AddField("PG", ParameterGroups.LinkType)
 				.AddField("IST", "table_name", String.Join("_", "IST", "table_name"));
 
-			// The computed "exists" flag comes from the joined table_name being compared with the
-			// null value string, so it is false when no base table matched the group name.
+			// The computed "exists" flag is true when the joined table_name IS NOT NULL, so it is
+			// false when no base table matched the group name.
 			BoolCaseField tableExistsCaseField = CaseFieldBuilder
-				.BuildBoolCaseTemplate(result, "exists", BoolCaseFieldUsedType.IfThenOtherwiseTrue, "termCase_");
+				.BuildBoolCaseTemplate(result, "exists", BoolCaseFieldUsedType.Boolean, "termCase_");
 
 			tableExistsCaseField.Terms.AddTerm(fullTableName, operation, nullValueString);
 			result.AddCaseField(tableExistsCaseField);
 
-			// The full outer join also yields information-schema rows with no matching group; the
+			// A left outer join keeps every group row, with no table name when no table matches (a
+			// full join also gave the tables of no group, whose group GUID Run cannot read); the
 			// ON clause matches the group name to table_name and keeps only rows whose table_type
 			// is 'BASE TABLE', so a view with the group's name leaves the group without a table.
-			TermBlock joinOnTermBlock = result.AddJoin(InformationSchemaTablesView, "IST", JoinType.FullOuterJoin, true).On.AddBlock(LogicalOperatorType.Nothing);
-			joinOnTermBlock.AddTermEquals(naming.GetFieldName("PG", ParameterGroups.Name), fullTableName);
+			TermBlock joinOnTermBlock = result.AddJoin(InformationSchemaTablesView, "IST", JoinType.LeftOuter, true).On.AddBlock(LogicalOperatorType.And);
+			joinOnTermBlock.AddTermEquals(naming.GetFieldName("PG", ParameterGroups.TableName), fullTableName);
 			joinOnTermBlock.AddTermEquals(naming.GetFieldName("IST", "table_type"), "'BASE TABLE'");
 
 			return result;
@@ -109,8 +113,8 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 				String detail = String.Format(
 					Resources.ErrorUnboundInitialParameterGroupDetails,
 					x.Attribute(ParameterGroups.Guid).Value.ToUpper(),
-					x.Attribute(ParameterGroups.Name).Value,
-					x.Attribute(ParameterGroups.ParentId).Value,
+					x.Attribute(ParameterGroups.TableName).Value,
+					x.Attribute(ParameterGroups.MasterGroupID).Value,
 					Environment.NewLine);
 
 				informer.WriteLine(Resources.ErrorInitialDatabaseObjectsDiagnosticsUnboundGroup, Color.Gray)
@@ -144,11 +148,11 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 				String detail = String.Format(
 					Resources.ErrorUnboundInitialParameterDetails,
 					x.Attribute(Parameters.Guid).Value.ToUpper(),
-					x.Attribute(Parameters.Name).Value,
-					x.Attribute(Parameters.DataType).Value,
+					x.Attribute(Parameters.FieldName).Value,
+					x.Attribute(Parameters.Type).Value,
 					x.Attribute(prefix + ParameterGroups.Guid.EnumToString()).Value,
-					x.Attribute(prefix + ParameterGroups.Name.EnumToString()).Value,
-					x.Attribute(prefix + ParameterGroups.ParentId.EnumToString()).Value,
+					x.Attribute(prefix + ParameterGroups.TableName.EnumToString()).Value,
+					x.Attribute(prefix + ParameterGroups.MasterGroupID.EnumToString()).Value,
 					Environment.NewLine);
 
 				informer.WriteLine(Resources.ErrorInitialDatabaseObjectsDiagnosticsUnboundParameter, Color.Gray)
@@ -192,19 +196,19 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 				.SelectMany(a => a.rt.DefaultIfEmpty(), (a, r) => new { Record = a.a, Element = r })
 				.ForEach(x =>
 				{
-					String tableName = (String)x.Record.GetValue(ParameterGroups.Name);
+					String tableName = (String)x.Record.GetValue(ParameterGroups.TableName);
 					informer.ObjectNameForRunningNote = tableName;
 
-					Int32 groupId = x.Record.GetInt32(ParameterGroups.Id);
+					Int32 groupId = x.Record.GetInt32(ParameterGroups.PK);
 
 					// Groups with Type 5 and ReferenceTableType 5 need no table of their own, so
 					// they are reported as skipped and their parameters are not checked against
 					// columns.
-					if (x.Record.GetInt32(ParameterGroups.Type) == 5 && x.Record.GetInt32(ParameterGroups.ReferenceTableType) == 5)
+					if (x.Record.GetInt32(ParameterGroups.Type) == 5 && x.Record.GetInt32(ParameterGroups.LinkType) == 5)
 					{
 						// Shows the initial group's name when a matching initial item exists, and
 						// otherwise the database table name twice.
-						String detail = String.Format(Resources.InfoSkipNoTableRequired, x.Element != null ? x.Element.Attribute(ParameterGroups.Name).Value : tableName, tableName, Environment.NewLine);
+						String detail = String.Format(Resources.InfoSkipNoTableRequired, x.Element != null ? x.Element.Attribute(ParameterGroups.TableName).Value : tableName, tableName, Environment.NewLine);
 
 						informer.WriteLine(detail, Color.Gray);
 						logger.LogInformation(detail);
@@ -230,7 +234,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 							groupId,
 							x.Record.GetValue(ParameterGroups.Guid).ToString().ToUpper(),
 							tableName,
-							x.Record.GetValue(ParameterGroups.ParentId),
+							x.Record.GetValue(ParameterGroups.MasterGroupID),
 							Environment.NewLine);
 
 						return;
@@ -259,9 +263,9 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 								// missing, Element returns null and the chain throws.
 								initialGroupExists = context.InitialParameterGroupsStructure.Root
 									.Element(SystemTables.Parameters.ToString())
-									.Element(x.Element.Attribute(ParameterGroups.Name.ToString()).Value)
+									.Element(x.Element.Attribute(ParameterGroups.TableName.ToString()).Value)
 									.Elements("Item")
-									.Where(z => String.Equals(z.Attribute(Parameters.Name.ToString()).Value, y.FieldName, StringComparison.OrdinalIgnoreCase)
+									.Where(z => String.Equals(z.Attribute(Parameters.FieldName.ToString()).Value, y.FieldName, StringComparison.OrdinalIgnoreCase)
 										|| Guid.Parse(z.Attribute(Parameters.Guid.ToString()).Value) == y.Key.Guid)
 									.Any();
 							}
@@ -281,8 +285,8 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 								y.FieldName,
 								y.Caption,
 								y.GroupId,
-								x.Record.GetValue(ParameterGroups.Name),
-								x.Record.GetValue(ParameterGroups.ParentId),
+								x.Record.GetValue(ParameterGroups.TableName),
+								x.Record.GetValue(ParameterGroups.MasterGroupID),
 								Environment.NewLine);
 						});
 				});

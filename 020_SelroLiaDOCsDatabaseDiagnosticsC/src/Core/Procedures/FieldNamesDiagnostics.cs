@@ -8,7 +8,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Platforms.Procedures;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Other;
@@ -16,6 +16,9 @@ using SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 {
+    // Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+    using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
     /// <summary>
     /// Диагностика корректности имен полей системных таблиц БД
     /// </summary>
@@ -58,7 +61,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
         {
             // Without the fields-parameters system table neither pass below has anything to read,
             // so the check stops after reporting the missing table.
-            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.FieldsParameters, out var isNoTable);
+            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.Parameters, out var isNoTable);
             if (isNoTable)
                 return;
 
@@ -69,14 +72,14 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
             // First pass: items in the initial structure whose group GUID attribute (prefixed
             // "P_") is blank, meaning no column name can be derived for them.
             context.InitialParameterGroupsStructure.Root
-                .Element(SystemTables.FieldsParameters)
+                .Element(SystemTables.Parameters)
                 .Elements()
                 .SelectMany(y => y.Elements("Item"), (y, x) => new
                   {
                       y,
                       x
                   })
-                .Where(a => a.x.Attributes().Where(y => y.Name.LocalName.Equals($@"P_{Parameters.ParameterGroupGuid.EnumToString()}") && string.IsNullOrWhiteSpace(y.Value)).Any())
+                .Where(a => a.x.Attributes().Where(y => y.Name.LocalName.Equals($@"P_{Parameters.GroupID.EnumToString()}") && string.IsNullOrWhiteSpace(y.Value)).Any())
                 .Select(a => a.x)
                 .ForEach(x =>
                 {
@@ -84,29 +87,29 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 
                     // Guid.Parse throws FormatException if the item has no valid parameter GUID,
                     // which aborts the whole check.
-                    var parameterGuid = Guid.Parse(x.Attribute($@"P_{Parameters.ParameterGuid.EnumToString()}").Value);
+                    var parameterGuid = Guid.Parse(x.Attribute($@"P_{Parameters.Guid.EnumToString()}").Value);
 
                     // нет значения
                     DatabaseDiagnosticsInformingHelper.WriteError(context, Resources.ErrorFieldNamesDiagnosticsNoValue);
-                    DatabaseDiagnosticsInformingHelper.WriteInfo(context, Resources.ErrorFieldNamesDiagnosticsNoValueDetails1, x.Attribute($@"P_{ParameterGroups.SystemIdentificator.EnumToString()}").Value,
-                        parameterGuid.ToString().ToUpper(), x.Attribute(Parameters.Length).Value, x.Attribute(Parameters.ParameterGroupGuid).Value, GetFriendlyFieldName(context, parameterGuid), Environment.NewLine);
+                    DatabaseDiagnosticsInformingHelper.WriteInfo(context, Resources.ErrorFieldNamesDiagnosticsNoValueDetails1, x.Attribute($@"P_{Parameters.FieldName.EnumToString()}").Value,
+                        parameterGuid.ToString().ToUpper(), x.Attribute(Parameters.Length).Value, x.Attribute(Parameters.GroupID).Value, GetFriendlyFieldName(context, parameterGuid), Environment.NewLine);
                 });
 
             // Second pass: rows in the database table that have no matching item in the initial
             // structure and an empty group GUID.
             DatabaseDiagnosticsHelper
                 .GetSelectQueryResultData(SelectQueryBuilder
-                    .Create(SystemTables.FieldsParameters, ((DatabaseEntityNameCreator)context.DatabaseInfo).Database)
-                    .AddField(Parameters.SystemIdentificator)
-                    .AddField(Parameters.ParameterGuid)
-                    .AddField(Parameters.ParameterGroupGuid)
+                    .Create(SystemTables.Parameters, ((DatabaseEntityNameCreator)context.DatabaseInfo).Database)
+                    .AddField(Parameters.FieldName)
+                    .AddField(Parameters.Guid)
+                    .AddField(Parameters.GroupID)
                     .AddField(Parameters.Length), false)
                 .GroupJoin(context.InitialParameterGroupsStructure.Root
-                    .Element(SystemTables.FieldsParameters)
+                    .Element(SystemTables.Parameters)
                     .Elements()
                     .SelectMany(x => x.Elements("Item"), (x, y) => y),
-                    a => Guid.Parse(a.GetValue(Parameters.ParameterGuid).ToString()),
-                    b => Guid.Parse(b.Attribute(Parameters.ParameterGuid).Value),
+                    a => Guid.Parse(a.GetValue(Parameters.Guid).ToString()),
+                    b => Guid.Parse(b.Attribute(Parameters.Guid).Value),
                     (a, rt) => new
                     {
                         a,
@@ -118,7 +121,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                         a,
                         r
                     })
-                .Where(a => (a.r == null) && string.IsNullOrWhiteSpace((string)a.a.a.GetValue(Parameters.ParameterGroupGuid)))
+                .Where(a => (a.r == null) && string.IsNullOrWhiteSpace(a.a.a.GetValue(Parameters.GroupID)?.ToString()))
                 .Select(a => a.a.a)
                 .ForEach(x =>
                 {
@@ -127,8 +130,8 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                     // нет значения
                     DatabaseDiagnosticsInformingHelper.WriteError(context, Resources.ErrorFieldNamesDiagnosticsNoValue);
                     DatabaseDiagnosticsInformingHelper.WriteInfo(context, Resources.ErrorFieldNamesDiagnosticsNoValueDetails2,
-                        x.GetValue(Parameters.SystemIdentificator), x.GetValue(Parameters.ParameterGuid), x.GetValue(Parameters.Length),
-                        GetFriendlyFieldName(context, (Guid)x.GetValue(Parameters.ParameterGuid)), Environment.NewLine);
+                        x.GetValue(Parameters.FieldName), x.GetValue(Parameters.Guid), x.GetValue(Parameters.Length),
+                        GetFriendlyFieldName(context, (Guid)x.GetValue(Parameters.Guid)), Environment.NewLine);
                 });
         }
     }

@@ -5,7 +5,7 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Platforms.Procedures;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Other;
@@ -13,6 +13,9 @@ using SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 {
+    // Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+    using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
     /// <summary>
     /// Диагностика отсутствия индексов для FK системных таблиц БД
     /// </summary>

@@ -3,7 +3,7 @@ using System.Xml.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Platforms.Procedures;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Other;
@@ -11,6 +11,9 @@ using SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 {
+    // Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+    using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
     /// <summary>
     /// Диагностика корректности группы параметров
     /// </summary>
@@ -44,7 +47,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
         internal override void Run(DatabaseDiagnosticsContext context)
         {
             // Only the parameter-groups table is checked; the unbound list is derived from it.
-            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.FieldsParameterGroups, out var isNoTable);
+            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.ParameterGroups, out var isNoTable);
             if (isNoTable)
                 return;
 
@@ -63,8 +66,8 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                 // The item must carry GUID, path and default-value attributes, or the Value access
                 // throws NullReferenceException.
                 DatabaseDiagnosticsInformingHelper.WriteInfo(context, Resources.ErrorUnboundInitialParameterGroupDetails,
-                    x.Attribute(ParameterGroups.ParameterGroupGuid).Value.ToUpper(), x.Attribute(ParameterGroups.GroupPath).Value,
-                    x.Attribute(ParameterGroups.DefaultValue).Value, Environment.NewLine);
+                    x.Attribute(ParameterGroups.Guid).Value.ToUpper(), x.Attribute(ParameterGroups.TableName).Value,
+                    x.Attribute(ParameterGroups.Caption).Value, Environment.NewLine);
             });
         }
     }

@@ -9,7 +9,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Platforms.Procedures;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Other;
@@ -17,6 +17,9 @@ using SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 {
+    // Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+    using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
     /// <summary>
     /// Диагностика корректности корректности параметров
     /// </summary>
@@ -49,11 +52,11 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
         internal override void Run(DatabaseDiagnosticsContext context)
         {
             // Both system tables are needed; a missing one ends the check after its own message.
-            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.FieldsParameterGroups, out var isNoTable);
+            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.ParameterGroups, out var isNoTable);
             if (isNoTable)
                 return;
 
-            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.FieldsParameters, out isNoTable);
+            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.Parameters, out isNoTable);
             if (isNoTable)
                 return;
 
@@ -83,8 +86,8 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                 // Every attribute read here must exist under the chosen prefix, or Value throws
                 // NullReferenceException.
                 DatabaseDiagnosticsInformingHelper.WriteInfo(context, Resources.ErrorUnboundInitialParameterDetails,
-                    x.Attribute(Parameters.ParameterGuid).Value.ToUpper(), x.Attribute(Parameters.ParameterGroupGuid).Value, x.Attribute(Parameters.Length).Value,
-                    x.Attribute($@"{prefix}{ParameterGroups.ParameterGroupGuid.EnumToString()}").Value.ToUpper(), x.Attribute($@"{prefix}{ParameterGroups.GroupPath.EnumToString()}").Value, x.Attribute($@"{prefix}{ParameterGroups.DefaultValue.EnumToString()}").Value, Environment.NewLine);
+                    x.Attribute(Parameters.Guid).Value.ToUpper(), x.Attribute(Parameters.GroupID).Value, x.Attribute(Parameters.Length).Value,
+                    x.Attribute($@"{prefix}{ParameterGroups.Guid.EnumToString()}").Value.ToUpper(), x.Attribute($@"{prefix}{ParameterGroups.TableName.EnumToString()}").Value, x.Attribute($@"{prefix}{ParameterGroups.Caption.EnumToString()}").Value, Environment.NewLine);
 
             });
         }

@@ -5,7 +5,6 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.Functions;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Sequences;
 using SelroLia.DOCs.Database.Terms;
@@ -16,6 +15,9 @@ using SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 {
+	// Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+	using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
 	/// <summary>
 	/// Base for the per-server checks that report sequences whose last value is below the largest
 	/// value in their column.

@@ -1,25 +1,56 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Xml.Linq;
 using Microsoft.Extensions.Logging;
+using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database.Select;
+using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Core;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Other;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 {
+	// Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+	using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
 	internal abstract partial class LinkTableRelationsDiagnostics
 	{
+		/// <summary>
+		/// The link groups whose links must be unique on a side (one-to-one, one-to-many,
+		/// many-to-one), each as an element with the group's Id, TableName and LinkType.
+		/// </summary>
+		private static IEnumerable<XElement> GetLinkTablesData(DatabaseGateway database)
+		{
+			var query = SelectQueryBuilder.Create(SystemTables.ParameterGroups, database)
+				.AddFields(ParameterGroups.PK, ParameterGroups.TableName, ParameterGroups.LinkType);
+			query.Where.AddTermEquals(SystemTables.ParameterGroups.EnumToString(), ParameterGroups.Type.EnumToString(), (int)ParameterGroupType.Link);
+
+			return query.GetSelectQueryResultData()
+				.Where(record => ((LinkType)record.GetInt32(ParameterGroups.LinkType)).OneOf(LinkType.OneToOne, LinkType.OneToMany, LinkType.ManyToOne))
+				.Select(record => new XElement("Item",
+					new XAttribute(ParameterGroups.PK.EnumToString(), record.GetInt32(ParameterGroups.PK)),
+					new XAttribute(ParameterGroups.TableName.EnumToString(), record.GetValue(ParameterGroups.TableName)),
+					new XAttribute(ParameterGroups.LinkType.EnumToString(), record.GetInt32(ParameterGroups.LinkType))))
+				.ToList();
+		}
+
 		internal override void Run(DatabaseDiagnosticsContext context)
 		{
+			var informer = context.Informer;
+			var logger = context.Logger;
+
 			// Parsing has no guard, so a missing or non-numeric Id or LinkType attribute throws
 			// and stops the whole run.
 			var linkTables = GetLinkTablesData(context.DatabaseInfo.Database).Select(element => new
 			{
-				Id = int.Parse(element.Attribute(ParameterGroups.Id).Value),
+				Id = int.Parse(element.Attribute(ParameterGroups.PK).Value),
 				TableName = element.Attribute(ParameterGroups.TableName).Value,
 				LinkType = (LinkType)int.Parse(element.Attribute(ParameterGroups.LinkType).Value)
 			});
@@ -62,7 +93,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 						informed = true;
 					}
 
-					// Two rows can only come from the ObjectAndObject union, meaning both the
+					// Two rows can only come from the OneToOne union, meaning both the
 					// Right and Left sides are violated.
 					if (rowKeysDuplicationCount == 2)
 					{
@@ -71,7 +102,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 					}
 					else if (rowKeysDuplicationCount == 1)
 					{
-						if (x.LinkType == LinkType.ObjectAndObject)
+						if (x.LinkType == LinkType.OneToOne)
 						{
 							// Flag 0 means the duplicate came from the Left branch.
 							var master0Slave1Value = rowKeysDuplication.First().GetInt32("master_0_slave_1");
@@ -84,7 +115,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 								DatabaseDiagnosticsInformingHelper.WriteError(context, Resources.ErrorLinkTableRelationsDiagnosticsOneToOneSlaveViolation);
 							}
 						}
-						else if (x.LinkType == LinkType.OneToOne)
+						else if (x.LinkType == LinkType.OneToMany)
 						{
 							DatabaseDiagnosticsInformingHelper.WriteError(context, string.Format(Resources.ErrorLinkTableRelationsDiagnosticsOneToManyViolation));
 						}

@@ -7,14 +7,13 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
-using SelroLia.DOCs.Database.Functions;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Platforms.Procedures;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Other;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 {
@@ -60,19 +59,19 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 			// Calls .Value directly, so a missing answer throws instead of being treated as "no
 			// Direction column".
 			var linkHasDirection = context.IsTableHasColumn(tableName, "Direction").Value;
-			// ObjectAndObject and OneToOne check the Right key and every other link type checks
+			// OneToOne and OneToMany check the slave (Right) key and every other link type checks
 			// Left. The flag is 1 for Right and 0 for Left, and Run uses it to tell master from
 			// slave violations.
-			var linkSystemField = linkType.OneOf(LinkType.ObjectAndObject, LinkType.OneToOne) ? LinkSystemFields.Right : LinkSystemFields.Left;
-			var master0Slave1Value = (linkSystemField == LinkSystemFields.Right) ? 1 : 0;
+			var linkSystemField = linkType.OneOf(LinkType.OneToOne, LinkType.OneToMany) ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID;
+			var master0Slave1Value = (linkSystemField == LinkSystemFields.SlaveID) ? 1 : 0;
 
 			var query = BuildLinkFieldDuplicationQuery(database, tableName, linkSystemField, master0Slave1Value, linkHasDirection);
 
-			// ObjectAndObject also checks Left with flag 0, so each table can return up to two
+			// OneToOne also checks the master (Left) key with flag 0, so each table can return up to two
 			// rows, one per side.
-			if (linkType == LinkType.ObjectAndObject)
+			if (linkType == LinkType.OneToOne)
 			{
-				query.AddUnion().AddSelectQuery(BuildLinkFieldDuplicationQuery(database, tableName, LinkSystemFields.Left, 0, linkHasDirection));
+				query.AddUnion().AddSelectQuery(BuildLinkFieldDuplicationQuery(database, tableName, LinkSystemFields.MasterID, 0, linkHasDirection));
 			}
 
 			return query;
@@ -92,7 +91,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 			var systemFunctions = database.SystemFunctions;
 
 			var tableDatabaseName = databaseNaming.GetTableName(tableName);
-			var equalsOperation = OperationType.Equals.GetOperation();
+			var equalsOperation = OperationType.Equal.GetOperation();
 			var linkFieldDatabaseName = databaseNaming.GetFieldName(tableName, linkSystemField);
 
 			var query = SelectQueryBuilder.Create(tableDatabaseName, database);
@@ -104,7 +103,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 				.AddGroup(tableName, linkSystemField)
 				.Having.AddTerm(systemFunctions.Count(linkFieldDatabaseName), OperationType.GreaterThan.GetOperation(), 1);
 
-			query.Where.AddTerm(LinkSystemFields.ParentObjectId, equalsOperation, 0).AddTerm(LinkSystemFields.ParentId, equalsOperation, 0);
+			query.Where.AddTerm(LinkSystemFields.ParentObjectId, equalsOperation, 0).AddTerm(LinkSystemFields.ParentObjectId, equalsOperation, 0);
 
 			// With a Direction column, rows are also grouped by direction. The per-key minimum
 			// direction is used, unless that minimum is 0 and NullIfNot turns it to null, in which
@@ -118,9 +117,9 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 					.AddGroup(tableName, linkSystemField);
 				// These filters must match the outer query, or the minimum would be taken over a
 				// different set of rows.
-				minDirectionQuery.Where.AddTerm(LinkSystemFields.ParentObjectId, equalsOperation, 0).AddTerm(LinkSystemFields.ParentId, equalsOperation, 0);
+				minDirectionQuery.Where.AddTerm(LinkSystemFields.ParentObjectId, equalsOperation, 0).AddTerm(LinkSystemFields.ParentObjectId, equalsOperation, 0);
 
-				query.AddJoinQuery(minDirectionQuery, minDirectionTableAlias, JoinType.Left)
+				query.AddJoinQuery(minDirectionQuery, minDirectionTableAlias, JoinType.LeftOuter)
 					.On.AddTermEquals(tableName, linkSystemField, minDirectionTableAlias, LinkField);
 				query.AddGroup(systemFunctions.IsNull(databaseNaming.GetFieldName(minDirectionTableAlias, _minDirection),
 					databaseNaming.GetFieldName(tableName, directionColumnFieldName)));

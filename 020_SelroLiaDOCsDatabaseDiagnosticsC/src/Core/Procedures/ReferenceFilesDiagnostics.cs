@@ -9,17 +9,21 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Platforms.Procedures;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Other;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using SelroLia.DOCs.FileServerConfig;
 using SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 {
+    // Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+    using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
     internal abstract partial class ReferenceFilesDiagnostics : DatabaseDiagnostics
     {
         protected internal ReferenceFilesDiagnostics() : base(DatabaseDiagnosticsTypes.ReferenceFilesDiagnostics) { }
@@ -40,17 +44,17 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
         {
             // Each required system table and parameter group is checked in turn. Execution stops
             // at the first one that is absent, because the query below depends on all of them.
-            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.Object, out bool breakExecution);
+            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.ParameterGroups, out bool breakExecution);
 
             if (breakExecution)
                 return;
 
-            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.SystemTypes, out breakExecution);
+            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.Classes, out breakExecution);
 
             if (breakExecution)
                 return;
 
-            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.File, out breakExecution);
+            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.FilesHistory, out breakExecution);
 
             if (breakExecution)
                 return;
@@ -91,7 +95,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
             {
                 // A missing or DBNull server type means the file has no file server defined. That
                 // case is reported separately and counts as an error.
-                object serverValue = x.Record.GetValue(FileServers.Type);
+                object serverValue = x.Record.GetValue(FileServers.ServerAddress);
                 bool isFileServerPresent = serverValue != null && !(serverValue is DBNull);
 
                 if (!isFileServerPresent)
@@ -109,7 +113,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                     if (!File.Exists(localPath))
                     {
                         string workingFolderPath = string.Empty;
-                        object remotesValue = x.Record.GetValue(ClientViews.Value_Text);
+                        object remotesValue = x.Record.GetValue(ClientViews.WorkingFolder);
                         bool isRemotePresent = remotesValue != null && !(remotesValue is DBNull);
                         bool hasReferenceFiles = false;
                         string message;
@@ -120,7 +124,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                             // The working-folder candidate is the client remote root plus the
                             // file's relative path. A null relative path throws here, because the
                             // cast succeeds but Path.Combine rejects null.
-                            workingFolderPath = Path.Combine(remoteValue, (string)x.Record.GetValue(Files.RelativePath));
+                            workingFolderPath = Path.Combine(remoteValue, (string)x.Record.GetValue(Files.Path));
                             hasReferenceFiles = File.Exists(workingFolderPath);
 
                             if (hasReferenceFiles)
@@ -196,7 +200,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 
                     var message = string.Format(
                         Resources.ErrorReferenceFilesDiagnosticsNotLocalStorageDetails, x.Record.GetValue(SystemFields.Name), x.Record.GetValue(SystemFields.ServerName).ToString().ToUpper(), x.Record.GetValue(Files.Name),
-                        x.Record.GetValue(SystemFields.Folder), x.Record.GetValue(FileServers.Name), x.Record.GetValue(FileServers.Type), Environment.MachineName.ToUpper(), Environment.NewLine);
+                        x.Record.GetValue(SystemFields.Folder), x.Record.GetValue(FileServers.Name), x.Record.GetValue(FileServers.ServerAddress), Environment.MachineName.ToUpper(), Environment.NewLine);
 
                     informer.WriteLine(message, Color.Gray);
                     logger.LogInformation(message);
@@ -210,7 +214,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
         /// </summary>
         private static void InformAboutUndefinedFileServer(DatabaseDiagnosticsContext context, IQueryResultRecord fileDataRecord)
         {
-            object remotesValue = fileDataRecord.GetValue(ClientViews.Value_Text);
+            object remotesValue = fileDataRecord.GetValue(ClientViews.WorkingFolder);
             bool isRemotePresent = remotesValue != null && !(remotesValue is DBNull);
 
             DatabaseDiagnosticsInformingHelper.WriteError(context, Resources.ErrorReferenceFilesDiagnosticsNoFileServer);
@@ -225,6 +229,33 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                 DatabaseDiagnosticsInformingHelper.WriteInfo(
                     context, Resources.ErrorReferenceFilesDiagnosticsFilePossibleWorkingFolder, remotesValue);
             }
+        }
+
+        /// <summary>
+        /// The file records with their file server: each row of the files reference's table (its
+        /// name, path and folder) joined to the file servers reference by the record's file server,
+        /// giving the server's address (ServerAddress, ServerName). Files are not shared here
+        /// (IsShared 0), and no client working folder is recorded with them (WorkingFolder NULL).
+        /// </summary>
+        private static Database.Select.SelectQueryBuilder GetQuery(DatabaseDiagnosticsContext context, ParameterGroup fileParameterGroup, ParameterGroup fileServerParameterGroup)
+        {
+            var database = context.DatabaseInfo.Database;
+            var naming = database.Naming;
+            string filesTable = fileParameterGroup.TableName;
+            string fileServersTable = fileServerParameterGroup.TableName;
+
+            var query = Database.Select.SelectQueryBuilder.Create(naming.GetTableName(filesTable), database);
+            query.AddField(filesTable, Files.Name.EnumToString())
+                .AddField(filesTable, Files.Path.EnumToString())
+                .AddField(filesTable, Files.Path.EnumToString(), SystemFields.Folder.EnumToString())
+                .AddField(fileServersTable, FileServers.ServerAddress.EnumToString())
+                .AddField(fileServersTable, FileServers.ServerAddress.EnumToString(), SystemFields.ServerName.EnumToString())
+                .AddValueField(0, SystemFields.IsShared.EnumToString(), false)
+                .AddValueField(database.ValuesManager.NullValueString, ClientViews.WorkingFolder.EnumToString(), false);
+            query.AddJoin(naming.GetTableName(fileServersTable), Database.Select.JoinType.LeftOuter).On
+                .AddTermEquals(filesTable, Files.FileServerID.EnumToString(), fileServersTable, SystemFields.Id.EnumToString());
+
+            return query;
         }
 
         private static readonly Guid _fileFolderType = new Guid("5DC9C6C0-42E4-4D93-A36B-13641771C57C");

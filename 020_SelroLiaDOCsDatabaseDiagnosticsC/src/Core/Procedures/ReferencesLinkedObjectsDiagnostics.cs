@@ -14,13 +14,13 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 	using DatabaseDiagnosticsCommon.Core.Platforms.Procedures;
 	using DatabaseDiagnosticsCommon.Helpers;
 	using DatabaseDiagnosticsCommon.Other;
-	using Data;
-	using Data.Search;
+	using SelroLia.DOCs.Data;
+	using SelroLia.DOCs.Data.Search;
 	using Database;
 	using Database.Select;
 	using Resources = Properties.Resources;
 	using DatabaseObjects;
-	using DatabaseObjects.Fields;
+	using static DatabaseObjects.Fields;
 
 	internal abstract class ReferencesLinkedObjectsDiagnostics : DatabaseDiagnostics
 	{
@@ -60,7 +60,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 		{
 			// Both the parameter-group and cross-links system tables are required; if either is
 			// absent the whole step is skipped.
-			DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.ParameterGroup, out var noTable);
+			DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.ParameterGroups, out var noTable);
 			if (noTable)
 			{
 				return;
@@ -83,9 +83,9 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 				.GetParameterGroups(ParameterGroupType.Link)
 				.ForEach(x =>
 				{
-					var id = int.Parse(x.Attribute(ParameterGroups.ID).Value);
+					var id = int.Parse(x.Attribute(ParameterGroups.PK).Value);
 					var tableName = x.Attribute(ParameterGroups.TableName).Value;
-					bool isAnyReference = int.Parse(x.Attribute(ParameterGroups.TableType).Value).Equals((int)TableTypes.AnyReferenceTable);
+					bool isAnyReference = int.Parse(x.Attribute(ParameterGroups.LinkType).Value).Equals((int)LinkType.AnyReference);
 
 					// Any-reference groups may have no table of their own because their rows sit
 					// in the cross-links table, so a missing table is an error only for ordinary
@@ -112,7 +112,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 
 					informer.ObjectNameForRunningNote = tableName;
 
-					var masterGroupId = int.Parse(x.Attribute(ParameterGroups.MasterParameterGroupId).Value);
+					var masterGroupId = int.Parse(x.Attribute(ParameterGroups.MasterGroupID).Value);
 
 					XElement masterGroup = null;
 					if (context.ParameterGroups.TryGetValue(masterGroupId, out var masterGroupDocument))
@@ -149,8 +149,8 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 						return;
 					}
 
-					var isMasterHierarchyTable = int.Parse(masterGroup.Attribute(ParameterGroups.GroupType).Value)
-						.Equals((int)ParameterGroupType.Hierarchial);
+					var isMasterHierarchyTable = int.Parse(masterGroup.Attribute(ParameterGroups.Type).Value)
+						.Equals((int)ParameterGroupType.HierarchyTable);
 
 					var topReference = context.GetTopReference(masterGroupId);
 
@@ -162,8 +162,8 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 						// slave groups 5, 5 and 7 give 5 and 7. An ordinary link group has exactly
 						// one slave.
 						slaveGroupIds = context.CrossLinks.Root.Elements("Item")
-							.Where(z => int.Parse(z.Attribute(CrossLinks.ParameterGroupId).Value).Equals(id))
-							.Select(z => int.Parse(z.Attribute(CrossLinks.SlaveParameterGroupId).Value))
+							.Where(z => int.Parse(z.Attribute(CrossLinks.LinkID).Value).Equals(id))
+							.Select(z => int.Parse(z.Attribute(CrossLinks.SlaveGroupID).Value))
 							.GroupBy(z => z)
 							.Select(z => z.Key).ToList();
 					}
@@ -171,7 +171,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 					{
 						slaveGroupIds = new NavigatingValue[]
 						{
-							int.Parse(x.Attribute(ParameterGroups.SlaveParameterGroupId).Value)
+							int.Parse(x.Attribute(ParameterGroups.SlaveGroupID).Value)
 						};
 					}
 
@@ -232,7 +232,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 									// A nonzero master group id on the top reference means the
 									// master belongs to a nested reference, so an extra note warns
 									// that the top reference may be involved.
-									if (int.Parse(topReference.Attribute(ParameterGroups.MasterParameterGroupId).Value) != 0)
+									if (int.Parse(topReference.Attribute(ParameterGroups.MasterGroupID).Value) != 0)
 									{
 										informer.WriteLine(
 											Resources.ErrorReferencesLinkedObjectsDiagnosticsInvalidTopReference, Color.Yellow);
@@ -243,9 +243,9 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 									context.WriteInfo(
 										Resources.ErrorReferencesLinkedObjectsDiagnosticsNoMasterDetails,
 										@as[_masterOrSlaveId],
-										masterGroup.Attribute(ParameterGroups.SystemName).Value,
+										masterGroup.Attribute(ParameterGroups.Caption).Value,
 										masterGroup.Attribute(ParameterGroups.TableName).Value,
-										topReference.Attribute(ParameterGroups.SystemName).Value,
+										topReference.Attribute(ParameterGroups.Caption).Value,
 										topReference.Attribute(ParameterGroups.TableName).Value,
 										tableName,
 										Environment.NewLine);
@@ -262,7 +262,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 									context.WriteInfo(
 										Resources.ErrorReferencesLinkedObjectsDiagnosticsNoSlaveDetails,
 										@as[_masterOrSlaveId],
-										slaveGroup.Attribute(ParameterGroups.SystemName).Value,
+										slaveGroup.Attribute(ParameterGroups.Caption).Value,
 										slaveGroup.Attribute(ParameterGroups.TableName).Value,
 										tableName,
 										Environment.NewLine);
@@ -360,21 +360,21 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 			if (isAnyReference)
 			{
 				linkQuery.TableName = naming.GetTableName(SystemTables.CrossLinks);
-				linkQuery.Where.AddTermEquals(linkQuery.TableName, CrossLinks.ParameterGroupId, linkGroupId);
-				linkQuery.Where.AddTermEquals(linkQuery.TableName, CrossLinks.MasterParameterGroupId, masterGroupId);
-				linkQuery.Where.AddTermEquals(linkQuery.TableName, CrossLinks.SlaveParameterGroupId, slaveGroupId);
+				linkQuery.Where.AddTermEquals(linkQuery.TableName, CrossLinks.LinkID, linkGroupId);
+				linkQuery.Where.AddTermEquals(linkQuery.TableName, CrossLinks.MasterGroupID, masterGroupId);
+				linkQuery.Where.AddTermEquals(linkQuery.TableName, CrossLinks.SlaveGroupID, slaveGroupId);
 
 				linkQuery
-					.AddField(linkQuery.TableName, CrossLinks.MasterParameterObjectId,
-						LinkSystemFields.MasterId.EnumToString())
-					.AddField(linkQuery.TableName, CrossLinks.SlaveParameterObjectId,
-						LinkSystemFields.SlaveId.EnumToString());
+					.AddField(linkQuery.TableName, CrossLinks.MasterID,
+						LinkSystemFields.MasterID.EnumToString())
+					.AddField(linkQuery.TableName, CrossLinks.SlaveID,
+						LinkSystemFields.SlaveID.EnumToString());
 			}
 			else
 			{
 				linkQuery.TableName = naming.GetTableName(linkTableName);
 				linkQuery
-					.AddFields(LinkSystemFields.MasterId, LinkSystemFields.SlaveId);
+					.AddFields(LinkSystemFields.MasterID, LinkSystemFields.SlaveID);
 			}
 
 			// The clone is taken before the alias fields and joins are added, so the master and
@@ -390,24 +390,24 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 			// The constant 0 in master_0_slave_1 tags rows from the master check; Run reads it to
 			// choose between the master and slave error messages. Distinct reports each missing id
 			// once, even when many link rows point at it.
-			result.AddField(_linkAlias, LinkSystemFields.MasterId, _masterOrSlaveId).AddValueField(0, "master_0_slave_1", true)
+			result.AddField(_linkAlias, LinkSystemFields.MasterID, _masterOrSlaveId).AddValueField(0, "master_0_slave_1", true)
 				.Distinct = true;
-			linkQuery.AddJoinQuery(masterQuery, _masterAlias, JoinType.Left).On
-				.AddTermEquals(_masterAlias, _masterId, linkQuery.TableName, LinkSystemFields.MasterId);
+			linkQuery.AddJoinQuery(masterQuery, _masterAlias, JoinType.LeftOuter).On
+				.AddTermEquals(_masterAlias, _masterId, linkQuery.TableName, LinkSystemFields.MasterID);
 			// Keeps only link rows whose master id found no match in the master subquery, so each
 			// result row is a link pointing at a missing master record.
-			result.Where.AddTerm(_linkAlias, _masterId, OperationType.Equals, nullValue);
+			result.Where.AddTerm(_linkAlias, _masterId, OperationType.Equal, nullValue);
 
 			var result2 = SelectQueryBuilder.Create(slaveLinkQuery, _linkAlias, database);
 			// The constant 1 tags slave-side rows so they can share one union with the master
 			// check.
-			result2.AddField(_linkAlias, LinkSystemFields.SlaveId, _masterOrSlaveId).AddValueField(1, "master_0_slave_1", true)
+			result2.AddField(_linkAlias, LinkSystemFields.SlaveID, _masterOrSlaveId).AddValueField(1, "master_0_slave_1", true)
 				.Distinct = true;
-			slaveLinkQuery.AddJoinQuery(slaveQuery, _slaveAlias, JoinType.Left).On
-				.AddTermEquals(_slaveAlias, _slaveId, slaveLinkQuery.TableName, LinkSystemFields.SlaveId);
+			slaveLinkQuery.AddJoinQuery(slaveQuery, _slaveAlias, JoinType.LeftOuter).On
+				.AddTermEquals(_slaveAlias, _slaveId, slaveLinkQuery.TableName, LinkSystemFields.SlaveID);
 			// Same as the master half: a null slave id from the left join means the link's slave
 			// record is missing.
-			result2.Where.AddTerm(_linkAlias, _slaveId, OperationType.Equals, nullValue);
+			result2.Where.AddTerm(_linkAlias, _slaveId, OperationType.Equal, nullValue);
 
 			result.AddUnion(true).AddSelectQuery(result2, true);
 

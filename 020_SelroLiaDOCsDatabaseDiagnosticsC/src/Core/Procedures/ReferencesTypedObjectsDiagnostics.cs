@@ -6,21 +6,24 @@ using System.Xml.Linq;
 using Microsoft.Extensions.Logging;
 
 using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
-using SelroLia.DoingDisk.Console.Output;
 using SelroLia.DOCs.Database.Terms;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Platforms.Procedures;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Other;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 {
+    // Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+    using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
     /// <summary>
     /// Класс библиотекарного теста для проверки ссылочных полей типизированных таблиц.
     /// </summary>
@@ -80,14 +83,14 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
             Boolean isExist;
             // The returned flag stops the whole run as soon as it is set; the parameter-group
             // table is checked first because every later step reads it.
-            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.TableParameterGroups, out isExist);
+            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.ParameterGroups, out isExist);
             if (isExist)
             {
                 return;
             }
             // The classes table is required because the query left-joins it to detect owners whose
             // class row is missing.
-            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.TableClasses, out isExist);
+            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.Classes, out isExist);
             if (isExist)
             {
                 return;
@@ -99,10 +102,10 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
             var logger = context.Logger;
 
             // Получение необходимых групп параметров.
-            DatabaseDiagnosticsContextHelper.GetParameterGroups(context, new ParameterGroupType[2] { ParameterGroupType.Types, ParameterGroupType.ReferenceLinks }).ForEach(x =>
+            DatabaseDiagnosticsContextHelper.GetParameterGroups(context, new ParameterGroupType[2] { ParameterGroupType.Table, ParameterGroupType.TableOneToMany }).ForEach(x =>
             {
                 // Получение информации о группе параметров.
-                Int32 parameterGroupId = Int32.Parse(x.Attribute(ParameterGroups.ID).Value);
+                Int32 parameterGroupId = Int32.Parse(x.Attribute(ParameterGroups.PK).Value);
                 String tableName = x.Attribute(ParameterGroups.TableName).Value;
                 if (!DatabaseDiagnosticsContextHelper.IsTableExist(context, tableName))
                 {
@@ -124,7 +127,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                 informer.ObjectNameForRunningNote = tableName;
 
                 // Получение информации об объекте ссылки.
-                Int32 masterGroupId = Int32.Parse(x.Attribute(ParameterGroups.MasterGroupId).Value);
+                Int32 masterGroupId = Int32.Parse(x.Attribute(ParameterGroups.MasterGroupID).Value);
                 XElement masterGroup = null;
                 // The owner group may be absent from the loaded groups; in that case masterGroup
                 // stays null and the table is reported as unbound instead of being queried.
@@ -159,7 +162,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                 }
 
                 // Проверка ссылочных полей типизированной таблицы.
-                Boolean isTableOneToMany = Int32.Parse(x.Attribute(ParameterGroups.Hierarchy).Value) == (Int32)ParameterGroupHierarchyType.HierarchyMany;
+                Boolean isTableOneToMany = Int32.Parse(x.Attribute(ParameterGroups.Type).Value) == (Int32)ParameterGroupType.TableOneToMany;
                 SelectQueryBuilder query = GetQuery(context, parameterGroupId, masterGroupId, isTableOneToMany);
                 DatabaseDiagnosticsHelper.GetSelectQueryResultData(query).ForEach(a =>
                 {
@@ -187,9 +190,9 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                         DatabaseDiagnosticsInformingHelper.WriteError(context, Resources.ErrorReferencesTypedObjectsDiagnosticsNoMaster);
                         DatabaseDiagnosticsInformingHelper.WriteError(context, Resources.ErrorReferencesTypedObjectsDiagnosticsNoMasterDetails
                             , a.GetValue(SystemFields.ID)
-                            , masterGroup.Attribute(ParameterGroups.Name).Value
                             , masterGroup.Attribute(ParameterGroups.TableName).Value
-                            , referenceLink.Attribute(ParameterGroups.Name).Value
+                            , masterGroup.Attribute(ParameterGroups.TableName).Value
+                            , referenceLink.Attribute(ParameterGroups.TableName).Value
                             , referenceLink.Attribute(ParameterGroups.TableName).Value
                             , Environment.NewLine);
                     }
@@ -200,9 +203,9 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                             , a[_masterId]
                             , a[_masterGuid].ToString().ToUpper()
                             , a[_masterClassId]
-                            , masterGroup.Attribute(ParameterGroups.Name).Value
                             , masterGroup.Attribute(ParameterGroups.TableName).Value
-                            , referenceLink.Attribute(ParameterGroups.Name).Value
+                            , masterGroup.Attribute(ParameterGroups.TableName).Value
+                            , referenceLink.Attribute(ParameterGroups.TableName).Value
                             , referenceLink.Attribute(ParameterGroups.TableName).Value
                             , Environment.NewLine);
                     }
@@ -245,17 +248,17 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                         .AddField(masterTableName, SystemFields.ID, _masterId)
                         .AddField(masterTableName, SystemFields.UniqueNumber, _masterGuid)
                         .AddField(masterTableName, SystemFields.ClassID, _masterClassId)
-                        .AddField(SystemTables.TableClasses, Classes.ID, _classesId);
+                        .AddField(SystemTables.Classes, Classes.PK, _classesId);
 
             // These conditions keep rows with a verified, undeleted owner id; the OR block adds
             // rows whose owner object id or class is null.
-            queryBuilder.Where.AddTermEquals(masterTableName, SystemFields.Deleted, 0)
-                              .AddTermEquals(masterTableName, SystemFields.NotVerified, 1);
+            queryBuilder.Where.AddTermEquals(masterTableName, SystemFields.Deleted, 0);
+            queryBuilder.Where.AddTermEquals(masterTableName, SystemFields.NotVerified, 1);
             TermBlock termBlock = queryBuilder.Where.AddBlock(LogicalOperatorType.Or, String.Empty, String.Empty);
-            termBlock.AddTerm(masterTableName, SystemFields.ObjectID, OperationType.IsNull, nullValueString);
-            termBlock.AddTerm(SystemTables.TableClasses, Classes.ID, OperationType.IsNull, nullValueString, false);
+            termBlock.AddTerm(masterTableName, SystemFields.ObjectID, OperationType.Is, nullValueString);
+            termBlock.AddTerm(SystemTables.Classes, Classes.PK, OperationType.Is, nullValueString, false);
 
-            Join join = queryBuilder.AddJoin(naming.GetTableName(masterTableName), JoinType.LeftJoin);
+            Join join = queryBuilder.AddJoin(naming.GetTableName(masterTableName), JoinType.LeftOuter);
             // The verified and undeleted filters sit in the join condition rather than in WHERE,
             // so unmatched rows still come back with null owner columns.
             join.On.AddTermEquals(tableName, objectField, masterTableName, SystemFields.ID);
@@ -264,7 +267,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 
             // Left join, so an owner whose class id matches no class row yields a null classes_id,
             // which Run reports as a missing class.
-            queryBuilder.AddJoin(naming.GetTableName(SystemTables.TableClasses), JoinType.LeftJoin).On.AddTermEquals(masterTableName, SystemFields.ClassID, SystemTables.TableClasses, Classes.ID);
+            queryBuilder.AddJoin(naming.GetTableName(SystemTables.Classes), JoinType.LeftOuter).On.AddTermEquals(masterTableName, SystemFields.ClassID, SystemTables.Classes, Classes.PK);
 
             return queryBuilder;
         }

@@ -5,6 +5,7 @@ using System.Linq;
 using Microsoft.Extensions.Logging;
 
 using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
@@ -14,11 +15,13 @@ using SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Platforms.Procedures;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
-using SelroLia.DoingDisk.Console.Output;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 {
+    // Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+    using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
     /// <summary>
     /// Класс библиотекарного теста для проверки иерархии обычных групп параметров.
     /// </summary>
@@ -59,7 +62,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
             Boolean isExist;
             // Only the parameter-group table is required; this check does not join the classes
             // table.
-            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.TableParameterGroups, out isExist);
+            DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoSystemTable(context, SystemTables.ParameterGroups, out isExist);
             if (isExist)
             {
                 return;
@@ -74,11 +77,11 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
             context.LoadParameterGroups();
 
             // Получение необходимых групп параметров.
-            DatabaseDiagnosticsContextHelper.GetParameterGroups(context, ParameterGroupType.Simple, ParameterGroupHierarchyType.HierarchySimple).Select(x =>
+            DatabaseDiagnosticsContextHelper.GetParameterGroups(context, ParameterGroupType.Reference, ParameterGroupHierarchyType.Simple).Select(x =>
             {
                 return new
                 {
-                    Id = Int32.Parse(x.Attribute(ParameterGroups.ID).Value),
+                    Id = Int32.Parse(x.Attribute(ParameterGroups.PK).Value),
                     TableName = x.Attribute(ParameterGroups.TableName).Value
                 };
             }).ForEach(x =>
@@ -192,16 +195,16 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
             // Идентификаторы действительных и не удалённых объектов.
             var query = SelectQueryBuilder.Create(dataServer);
             query.AddTable(tableName, tableName, false).AddField(SystemFields.ID);
-            query.Where.AddTermEquals(tableName, SystemFields.Deleted, 0)
-                       .AddTermEquals(tableName, SystemFields.NotVerified, 1);
+            query.Where.AddTermEquals(tableName, SystemFields.Deleted, 0);
+            query.Where.AddTermEquals(tableName, SystemFields.NotVerified, 1);
 
             // Родители, указанные у действительных и не удалённых объектов, которых нет среди действительных и не удалённых объектов.
             var parentQuery = SelectQueryBuilder.Create(dataServer);
             parentQuery.Distinct = true;
             parentQuery.AddTable(tableName, tableName, false)
                        .AddField(SystemFields.Parent);
-            parentQuery.Where.AddTermEquals(tableName, SystemFields.Deleted, 0)
-                             .AddTermEquals(tableName, SystemFields.NotVerified, 1);
+            parentQuery.Where.AddTermEquals(tableName, SystemFields.Deleted, 0);
+            parentQuery.Where.AddTermEquals(tableName, SystemFields.NotVerified, 1);
             // Parent 0 marks a root object and is excluded from the missing-parent search.
             parentQuery.Where.AddTerm(tableName, SystemFields.Parent, OperationType.NotEqual, 0);
             // NOT IN over verified, undeleted IDs: for example, if IDs 5 and 7 are live and one
@@ -224,7 +227,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                      .AddField(String.Empty, dataServer.SystemFunctions.Max(naming.GetFieldName(objectsAlias, SystemFields.Deleted)), SystemFields.Deleted.ToString())
                      .AddGroup(parentFieldName);
 
-            queryData.AddJoin(tableName, objectsAlias, JoinType.LeftJoin, false).On.AddTermEquals(objectsAlias, SystemFields.ID, parentAlias, SystemFields.Parent);
+            queryData.AddJoin(tableName, objectsAlias, JoinType.LeftOuter, false).On.AddTermEquals(objectsAlias, SystemFields.ID, parentAlias, SystemFields.Parent);
 
             return queryData;
         }

@@ -16,6 +16,9 @@ using Res = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 {
+    // Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+    using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
     /// <summary>
     /// A type of diagnostics that a service runs in a specific database server 
     /// to check vital for the whole PDM system database system columns 
@@ -64,9 +67,9 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 
             var parameterGroups = new List<ParameterGroupType>
             {
-                ParameterGroupType.Main,
-                ParameterGroupType.DocAttr,
-                ParameterGroupType.Files
+                ParameterGroupType.Reference,
+                ParameterGroupType.Table,
+                ParameterGroupType.TableOneToMany
             };
             var parameterGroupList = DatabaseDiagnosticsHelper
                 .GetParameterGroups(context.DatabaseInfo.Database, parameterGroups);

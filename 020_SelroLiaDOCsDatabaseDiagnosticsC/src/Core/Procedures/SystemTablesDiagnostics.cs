@@ -42,9 +42,9 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
         {
             // Existing tables must be loaded first, since the join below reads ExistentTables.
             context.LoadExistentTables();
-            // Left outer join of every SystemTables value except Constants against existing
+            // Left outer join of every SystemTables value except Count (no table) against existing
             // tables, ignoring case; each value with no match is a missing table.
-            AdvancedEnumsExtensions.EnumHelper<SystemTables>.AllValues.Where(x => !x.Equals(SystemTables.Constants))
+            AdvancedEnumsExtensions.EnumHelper<SystemTables>.AllValues.Where(x => !x.Equals(SystemTables.Count))
                 .Select(x => x.EnumToString()).GroupJoin(
                     context.ExistentTables,
                     st => st.ToLower(),

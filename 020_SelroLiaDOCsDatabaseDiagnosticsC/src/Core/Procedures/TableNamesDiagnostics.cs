@@ -10,11 +10,14 @@ using SelroLia.DOCs.DatabaseDiagnosticsCommon.Helpers;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Other;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.DatabaseObjects.Fields;
+using static SelroLia.DOCs.DatabaseObjects.Fields;
 using Res = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 {
+    // Properties.Resources, not the namespace SelroLia.DOCs.Resources (058), which the name finds first.
+    using Resources = SelroLia.DOCs.DatabaseDiagnosticsCommon.Properties.Resources;
+
     /// <summary>
     /// A type of diagnostics that a service runs in a specific database server 
     /// to check table names in the PDM system database.
@@ -75,11 +78,11 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                     context.NoErrors = false;
                     // Parse throws if the object id attribute is missing or not a GUID, ending the
                     // whole run.
-                    Guid parameterGroupId = Guid.Parse(x.Attribute("PG_" + ParameterGroups.ObjectId.EnumToString()).Value);
+                    Guid parameterGroupId = Guid.Parse(x.Attribute("PG_" + ParameterGroups.Guid.EnumToString()).Value);
                     DatabaseDiagnosticsInformingHelper.WriteError(context, Resources.ErrorTableNamesDiagnosticsNoValue);
                     DatabaseDiagnosticsInformingHelper.WriteError(
                         context, Resources.ErrorTableNamesDiagnosticsNoValueDetails1,
-                        x.Attribute("PG_" + ParameterGroups.Main.EnumToString()).Value,
+                        x.Attribute("PG_" + ParameterGroups.DefaultParameterID.EnumToString()).Value,
                         parameterGroupId.ToString().ToUpper(),
                         x.Attribute(ParameterGroups.Caption).Value,
                         x.Attribute(ParameterGroups.TableName).Value,
@@ -93,8 +96,8 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
             // initial structure were covered by the first pass.
             context.ParameterGroups.Values.Select(x => x.Root.Element("Info"))
                 .GroupJoin(context.InitialParameterGroupsStructure.Root.Element(SystemTables.ParameterGroups).Elements("Item"),
-                    pgs => Guid.Parse(pgs.Attribute(ParameterGroups.ObjectId).Value),
-                    e => Guid.Parse(e.Attribute(ParameterGroups.ObjectId).Value), (a, rt) => new { ParameterGroupsInfo = a,
+                    pgs => Guid.Parse(pgs.Attribute(ParameterGroups.Guid).Value),
+                    e => Guid.Parse(e.Attribute(ParameterGroups.Guid).Value), (a, rt) => new { ParameterGroupsInfo = a,
                         Entries = rt.DefaultIfEmpty() }).SelectMany(a => a.Entries, (a, r) => 
                         new { a.ParameterGroupsInfo, InitialParameterGroupsInfo = r })
                 .Where(a => a.InitialParameterGroupsInfo == null && string.IsNullOrWhiteSpace(a.ParameterGroupsInfo.Attribute(
@@ -102,12 +105,12 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                 .Select(x => x.ParameterGroupsInfo).ForEach(x =>
                 {
                     context.NoErrors = false;
-                    Guid parameterGroupId = Guid.Parse(x.Attribute(ParameterGroups.ObjectId).Value);
+                    Guid parameterGroupId = Guid.Parse(x.Attribute(ParameterGroups.Guid).Value);
                     DatabaseDiagnosticsInformingHelper.WriteError(context, Resources.ErrorTableNamesDiagnosticsNoValue);
                     DatabaseDiagnosticsInformingHelper.WriteError(
                         context, Resources.ErrorTableNamesDiagnosticsNoValueDetails2,
-                        x.Attribute(ParameterGroups.Main).Value,
-                        x.Attribute(ParameterGroups.ObjectId).Value,
+                        x.Attribute(ParameterGroups.DefaultParameterID).Value,
+                        x.Attribute(ParameterGroups.Guid).Value,
                         x.Attribute(ParameterGroups.Caption).Value,
                         GetFriendlyTableName(context, parameterGroupId),
                         Environment.NewLine);

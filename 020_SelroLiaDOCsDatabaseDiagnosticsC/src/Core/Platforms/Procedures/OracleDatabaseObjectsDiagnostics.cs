@@ -6,7 +6,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Platforms.Procedures
 	using SelroLia.DOCs.Database.Select.Fields;
 	using SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures;
 	using SelroLia.DOCs.DatabaseObjects;
-	using SelroLia.DOCs.DatabaseObjects.Fields;
+	using static SelroLia.DOCs.DatabaseObjects.Fields;
 
 	/// <inheritdoc />
 	/// <summary>Подчиненная процедура диагностики обнаружения таблиц, которых не хватает в базе данных по записям в системной таблице параметров, реализованной Oracle Database.</summary>
@@ -31,29 +31,29 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Platforms.Procedures
 			string caseFieldName = naming.GetFieldName("IST", "table_name");
 
 			var query = SelectQueryBuilder.Create(SystemTables.ParameterGroups, "PG", context.DatabaseInfo.Database)
-				.AddField("PG", ParameterGroups.ID)
+				.AddField("PG", ParameterGroups.PK)
 				.AddField("PG", ParameterGroups.Guid)
-				.AddField("PG", ParameterGroups.Name)
-				.AddField("PG", ParameterGroups.Description)
-				.AddField("PG", ParameterGroups.ParentID)
-				.AddField("PG", ParameterGroups.InternalID)
+				.AddField("PG", ParameterGroups.TableName)
+				.AddField("PG", ParameterGroups.Caption)
+				.AddField("PG", ParameterGroups.MasterGroupID)
+				.AddField("PG", ParameterGroups.Type)
 				.AddField("IST", "table_name", string.Join("_", "IST", "table_name"));
 
 			// The exists flag is built as a string-valued case over the joined table name.
-			var @case = CaseFieldBuilder.BuildBoolCaseTemplate(query, "exists", BoolCaseFieldUsedType.String, "termCase_");
-			@case.Terms.AddTerm(caseFieldName, equalsOperator, nullString);
+			var @case = CaseFieldBuilder.BuildBoolCaseTemplate(query, "exists", BoolCaseFieldUsedType.Int, "termCase_");
+			@case.Terms.AddTerm(caseFieldName, OperationTypeExtensions.GetOperation(OperationType.IsNot), nullString);
 			query.AddCaseField(@case);
 
 			// Left outer join keeps every parameter group row even when no table matches; such
 			// rows carry a null table name, which the case field below turns into the exists flag.
-			var block = query.AddJoin(InformationSchemaTablesView, "IST", JoinType.LeftOuter, hidden: true).On
+			var block = query.AddJoin(InformationSchemaTablesView, "IST", JoinType.LeftOuter, isTemporary: true).On
 				.AddBlock();
 			// The group name is upper-cased before comparing it with the table name from
 			// ALL_TABLES, so a group whose name differs only in letter case still finds its table.
-			block.AddTermEquals(context.DatabaseInfo.Database.SystemFunctions.Upper(naming.GetFieldName("PG", ParameterGroups.Name)), caseFieldName, isExpression2: false);
+			block.AddTermEquals(context.DatabaseInfo.Database.SystemFunctions.Upper(naming.GetFieldName("PG", ParameterGroups.TableName)), caseFieldName);
 			// ALL_TABLES lists every table the user can see in any schema, so the owner condition
 			// keeps a same-named table in another schema from counting as present.
-			block.AddTermEquals(naming.GetFieldName("IST"), naming.GetFieldName("owner"), context.DatabaseInfo.User, isExpression2: true);
+			block.AddTermEquals(naming.GetFieldName("IST"), naming.GetFieldName("owner"), context.DatabaseInfo.User, escapeValue: true);
 
 			return query;
 		}
