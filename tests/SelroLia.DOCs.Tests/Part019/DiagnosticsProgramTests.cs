@@ -1,0 +1,88 @@
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using SelroLia.DOCs.Tests.Helpers;
+using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
+using Xunit;
+
+namespace SelroLia.DOCs.Tests.Part019
+{
+    // The diagnostics program (019 with 020's checks) on a product database the setup console made:
+    // its settings written by "new", then "info" and "go".
+    public class DiagnosticsProgramTests
+    {
+        // The checks that run on the setup console's database (README: the reference-files and
+        // complex-hierarchy checks need what that database lacks), by their settings name and
+        // the description the report shows.
+        static readonly (string Type, string Description)[] Checks =
+        {
+            ("SystemTablesDiagnostics", "System tables"),
+            ("SystemColumnsDiagnostics", "System columns"),
+            ("DatabaseObjectsDiagnostics", "Database objects"),
+            ("TableNamesDiagnostics", "Table names"),
+            ("ReferencesLinkedObjectsDiagnostics", "Linked objects of references"),
+            ("LinkTableRelationsDiagnostics", "Link table relations"),
+            ("ForeignKeysIndexingDiagnostics", "Indexing of foreign keys"),
+        };
+
+        static string WriteSettings(ConsoleTool tool, string database)
+        {
+            var path = Path.Combine(tool.Folder, "diagnostics.xml");
+            var (exitCode, output) = tool.Run(path, "new");
+            Assert.True(exitCode == 0, output);
+
+            var settings = XDocument.Load(path);
+            var target = settings.Root.Element("TargetDatabase");
+            target.SetAttributeValue("platform", "PostgreSql");
+            target.SetAttributeValue("server", "127.0.0.1");
+            target.SetAttributeValue("port", "5432");
+            target.SetAttributeValue("database", database);
+            target.SetAttributeValue("user", "postgres");
+            target.SetAttributeValue("password", "postgres");
+            target.SetAttributeValue("databasepassword", "postgres");
+            settings.Root.Element("DiagnosticProcedures").Elements("Diagnostics")
+                .Where(x => !Checks.Any(c => c.Type == (string)x.Attribute("type"))).Remove();
+            settings.Save(path);
+            return path;
+        }
+
+        [Fact]
+        public void InfoShowsTheDatabaseAndGoReportsEveryCheckTheSettingsList()
+        {
+            using (var tool = new ConsoleTool(ConsoleTool.Diagnostics))
+            {
+                var database = tool.CreateProductDatabase();
+                var settings = WriteSettings(tool, database);
+
+                var (exitCode, output) = tool.Run(settings, "info", "go");
+
+                Assert.True(exitCode == 0, output);
+                Assert.Contains(database, output);
+                Assert.Contains("180003000", output);
+                // Each check is reported with a begin and an end line.
+                foreach (var (_, description) in Checks)
+                    Assert.True(output.Split('\n').Count(l => l.Contains(": " + description)) >= 2, description + "\n" + output);
+            }
+        }
+
+        [Fact]
+        public void ADatabaseOfAnotherFormatVersionIsRefusedWithItsVersions()
+        {
+            using (var tool = new ConsoleTool(ConsoleTool.Diagnostics))
+            {
+                var database = tool.CreateProductDatabase();
+                Execute(ServerConnectionString + ";Database=" + database,
+                    "CREATE OR REPLACE FUNCTION dbo.f_GetDatabaseVersion() RETURNS integer AS $$ SELECT 170001000 $$ LANGUAGE sql IMMUTABLE");
+                var settings = WriteSettings(tool, database);
+
+                var (exitCode, output) = tool.Run(settings, "go");
+
+                // The refusal ends the program as an unhandled error (-255; Unix shows 1).
+                Assert.True(exitCode == 1, output);
+                Assert.Contains("170001000", output);
+                Assert.Contains("180003000", output);
+                Assert.DoesNotContain(": System tables", output);
+            }
+        }
+    }
+}
