@@ -141,6 +141,9 @@ namespace SelroLia.DOCs.Database.DataRead
 		// ObjectFormat...) with GetString.
 		public override string GetString(int ordinal) => _reader.IsDBNull(ordinal) ? null : _reader.GetString(ordinal);
 		public override object GetValue(int ordinal) => _reader.GetValue(ordinal);
+		// Typed reads go to the provider's reader: PostgreSQL's timestamptz reads as DateTimeOffset there
+		// (GetDateTimeWithTz), where the base class would cast the value GetValue gives.
+		public override T GetFieldValue<T>(int ordinal) => _reader.GetFieldValue<T>(ordinal);
 		public override int GetValues(object[] values) => _reader.GetValues(values);
 		public override bool IsDBNull(int ordinal) => _reader.IsDBNull(ordinal);
 		public override bool NextResult() => _reader.NextResult();
