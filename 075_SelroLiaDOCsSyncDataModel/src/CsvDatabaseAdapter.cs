@@ -12,6 +12,7 @@ using SelroLia.DOCs.SqlMapper.CSV;
 using SelroLia.DOCs.SqlMapper.Databases;
 using SelroLia.DOCs.SqlMapper.Queries;
 using SelroLia.DOCs.SyncData.Model.Service;
+using ConnectionParameters = SelroLia.DOCs.SqlMapper.Databases.ConnectionParameters;
 
 namespace SelroLia.DOCs.SyncData.Model
 {
@@ -184,7 +185,7 @@ namespace SelroLia.DOCs.SyncData.Model
 				// the process settings.
 				if (Int32.TryParse(value, out var _))
 				{
-					type = DataTypes.Int32;
+					type = DataTypes.Int;
 				}
 				else if (Double.TryParse(value, out var _))
 				{

@@ -13,6 +13,7 @@ using SelroLia.DOCs.SqlMapper;
 using SelroLia.DOCs.SqlMapper.Databases;
 using SelroLia.DOCs.SqlMapper.Queries;
 using SelroLia.DOCs.SyncData.Model.Service;
+using ConnectionParameters = SelroLia.DOCs.SqlMapper.Databases.ConnectionParameters;
 
 namespace SelroLia.DOCs.SyncData.Model
 {
@@ -147,15 +148,15 @@ namespace SelroLia.DOCs.SyncData.Model
 			var is64Bit = IntPtr.Size == 8;
 			if (proxyAdapter)
 			{
-				if (platform == ProcessPlatforms.Any)
+				if (platform == ProcessPlatforms.AnyCPU)
 				{
-					platform = is64Bit ? ProcessPlatforms.X64 : ProcessPlatforms.X86;
+					platform = is64Bit ? ProcessPlatforms.x64 : ProcessPlatforms.x32;
 				}
 				return new ProxyDatabaseAdapter(communication, dataSerializer, connectionString, platform, createNewDatabase, advancedLogging, isOnClientSide);
 			}
 			else
 			{
-				if (platform == ProcessPlatforms.Any)
+				if (platform == ProcessPlatforms.AnyCPU)
 				{
 					return new SyncDatabaseAdapter(connectionString, createNewDatabase, advancedLogging, isOnClientSide);
 				}
@@ -163,7 +164,7 @@ namespace SelroLia.DOCs.SyncData.Model
 				{
 					switch (platform)
 					{
-						case ProcessPlatforms.X86:
+						case ProcessPlatforms.x32:
 							if (is64Bit)
 							{
 								return new ProxyDatabaseAdapter(communication, dataSerializer, connectionString, platform, createNewDatabase, advancedLogging, isOnClientSide);
@@ -172,7 +173,7 @@ namespace SelroLia.DOCs.SyncData.Model
 							{
 								return new SyncDatabaseAdapter(connectionString, createNewDatabase, advancedLogging, isOnClientSide);
 							}
-						case ProcessPlatforms.X64:
+						case ProcessPlatforms.x64:
 							if (is64Bit)
 							{
 								return new SyncDatabaseAdapter(connectionString, createNewDatabase, advancedLogging, isOnClientSide);

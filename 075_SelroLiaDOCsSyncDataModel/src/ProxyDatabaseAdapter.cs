@@ -189,7 +189,7 @@ namespace SelroLia.DOCs.SyncData.Model
 
 				var fileName = Platform switch
 				{
-					ProcessPlatforms.x86 => "SelroLia.DOCs.SyncData.Provider.exe",
+					ProcessPlatforms.x32 => "SelroLia.DOCs.SyncData.Provider.exe",
 					ProcessPlatforms.x64 => "SelroLia.DOCs.SyncData.Provider.x64.exe",
 					_ => throw new NotSupportedException(Platform.EnumToString())
 				};
@@ -263,10 +263,10 @@ namespace SelroLia.DOCs.SyncData.Model
 		}
 
 		/// <summary>
-		/// True only while the channel state is Opening or earlier; anything later, such as faulted
-		/// or closed, forces a fresh helper on the next call.
+		/// True while the channel exists (any state up to Watchdog: opened, running); a closing,
+		/// closed or faulted channel forces a fresh helper on the next call.
 		/// </summary>
-		private bool IsServiseOpened() => _service != null && _service.Client.Channel.State <= ServiceState.Opening;
+		private bool IsServiseOpened() => _service != null && _service.Client.IsServiceExists();
 
 		private sealed class ServiceInfo
 		{

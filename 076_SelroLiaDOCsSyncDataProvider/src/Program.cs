@@ -27,6 +27,8 @@ namespace SelroLia.DOCs.SyncData.Provider
 
         private const string _messageType = "SyncData.Provider";
 
+        private static readonly TimeSpan _parentCheckInterval = TimeSpan.FromSeconds(1);
+
         private static string _serviceGuid;
 
         private static ServerContainment _server;
@@ -113,7 +115,11 @@ namespace SelroLia.DOCs.SyncData.Provider
             {
                 ProductConfiguration.SetCurrentThreadCulture();
 
-                ((Process)state).WaitForExit();
+                // Mono's WaitForExit returns at once for a process this one did not start, so the
+                // parent is watched by polling.
+                var process = (Process)state;
+                while (!process.HasExited)
+                    Thread.Sleep(_parentCheckInterval);
             }
             catch (Exception ex)
             {

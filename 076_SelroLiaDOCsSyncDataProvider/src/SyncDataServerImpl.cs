@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Model.Plugins;
 using SelroLia.DOCs.RPC.Server;
 using SelroLia.DOCs.RPC.Services;
 using SelroLia.DOCs.SyncData.Model.Service;

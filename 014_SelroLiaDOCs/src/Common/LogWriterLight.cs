@@ -13,6 +13,7 @@ namespace SelroLia.DOCs.Common
 	public sealed class LogWriterLight
 	{
 		private readonly object _sync = new object();
+		private string _owner;
 
 		public static LogWriterLight Instance { get; } = new LogWriterLight();
 
@@ -31,6 +32,14 @@ namespace SelroLia.DOCs.Common
 			}
 
 			LogFilePath = Path.Combine(Path.GetTempPath(), "SelroLia", "Logs", name + ".log");
+		}
+
+		/// <summary>
+		/// The process this one works for (a helper process's parent), named in each entry from now on.
+		/// </summary>
+		public void Register(Process owner)
+		{
+			_owner = owner == null ? null : owner.ProcessName + " (" + owner.Id + ")";
 		}
 
 		public void WriteToLogFile(string text, string messageType = null)
@@ -55,6 +64,8 @@ namespace SelroLia.DOCs.Common
 			entry.Append(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"));
 			if (!string.IsNullOrEmpty(messageType))
 				entry.Append(" [").Append(messageType).Append(']');
+			if (_owner != null)
+				entry.Append(" {").Append(_owner).Append('}');
 			if (sender != null)
 				entry.Append(' ').Append(sender.GetType().FullName);
 			entry.Append(' ').AppendLine(text);

@@ -42,6 +42,15 @@ namespace SelroLia.DOCs.Model.Plugins
 			}
 		}
 
+		/// <summary>
+		/// Collects at once, on the calling thread, and waits for the finalizers it leaves.
+		/// </summary>
+		public static void CollectSync()
+		{
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+		}
+
 		private static void CheckCollect()
 		{
 			if (_timer != null)

@@ -162,7 +162,7 @@ namespace SelroLia.DOCs.RPC.Client
 			string instanceName,
 			CommunicationMode communication,
 			DataSerializerAlgorithm dataSerializer,
-			CompressionAlgorithm compression,
+			CompressionAlgorithm compression = CompressionAlgorithm.None,
 			DateTimeKind dateTimeKindToSerialize = DateTimeKind.Unspecified,
 			DateTimeKind dateTimeKindToDeserialize = DateTimeKind.Unspecified,
 			ITrafficMeter trafficMeter = null,

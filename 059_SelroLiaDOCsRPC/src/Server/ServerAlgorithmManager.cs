@@ -30,6 +30,10 @@ namespace SelroLia.DOCs.RPC.Server
                     set.Remove(DataSerializerAlgorithm.XmlFxc);
                     set.Add(DataSerializerManager.GetDefaultDataSerializerAlgorithm(communicationMode));
                 }
+                // None (no algorithm chosen) is the mode's default, as a client takes it
+                // (DataSerializerManager.SelectDataSerializerAlgorithm).
+                if (set.Remove(DataSerializerAlgorithm.None))
+                    set.Add(DataSerializerManager.GetDefaultDataSerializerAlgorithm(communicationMode));
                 return set;
             }
         }

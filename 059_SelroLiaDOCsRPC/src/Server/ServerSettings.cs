@@ -73,7 +73,7 @@ namespace SelroLia.DOCs.RPC.Server
 				0, false, 0, dateTimeKindToSerialize, dateTimeKindToDeserialize, trafficMeter, instanceName, maxConnections);
 		}
 
-		public static ServerSettings NamedPipe(Type serviceType, string instanceName, CommunicationMode communication, DataSerializerAlgorithm dataSerializerAlgorithm, CompressionAlgorithm compressionAlgorithm, DateTimeKind dateTimeKindToSerialize = DateTimeKind.Unspecified, DateTimeKind dateTimeKindToDeserialize = DateTimeKind.Unspecified,
+		public static ServerSettings NamedPipe(Type serviceType, string instanceName, CommunicationMode communication, DataSerializerAlgorithm dataSerializerAlgorithm, CompressionAlgorithm compressionAlgorithm = CompressionAlgorithm.None, DateTimeKind dateTimeKindToSerialize = DateTimeKind.Unspecified, DateTimeKind dateTimeKindToDeserialize = DateTimeKind.Unspecified,
 			ITrafficMeter trafficMeter = null, int maxConnections = 1)
 		{
 			return new ServerSettings(new ServiceConfiguration[] { new ServiceConfiguration(serviceType) }, namedPipeMode: true,

@@ -63,14 +63,27 @@ namespace SelroLia.DOCs.SqlMapper.Databases
 				append(builder, dbType, size, precision);
 		}
 
-		public override DataTypes GetType(object dbType) => GetType((TDbType)dbType);
+		/// <summary>
+		/// The type as a schema collection gives it: the provider's type, or its name (PostgreSQL's
+		/// and SQL Server's DATA_TYPE column).
+		/// </summary>
+		public override DataTypes GetType(object dbType) => dbType is string name ? GetType(name) : GetType((TDbType)dbType);
 
 		public override DataTypes GetType(string stringDbType)
 		{
 			return stringDbType != null && _nameTypes.TryGetValue(stringDbType, out var dbType) ? GetType(dbType) : DataTypes.Unknown;
 		}
 
-		public override string GetDbTypeName(object dbType) => GetDbTypeName((TDbType)dbType);
+		/// <summary>
+		/// A type name the provider's table does not know is kept as the server gives it.
+		/// </summary>
+		public override string GetDbTypeName(object dbType)
+		{
+			if (dbType is string name)
+				return _nameTypes.TryGetValue(name, out var type) ? GetDbTypeName(type) : name;
+
+			return GetDbTypeName((TDbType)dbType);
+		}
 
 		public override string GetDbTypeName(string stringDbType) => GetDbTypeName(GetDbType(stringDbType));
 

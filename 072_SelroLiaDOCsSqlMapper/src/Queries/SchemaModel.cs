@@ -184,6 +184,16 @@ namespace SelroLia.DOCs.SqlMapper.Queries
 			AddTableInternal(table);
 		}
 
+		/// <summary>
+		/// Adds a new empty table of that name and returns it.
+		/// </summary>
+		public TableInfo AddTable(string tableName)
+		{
+			var table = new TableInfo(tableName);
+			AddTable(table);
+			return table;
+		}
+
 		internal void AddTableInternal(TableInfo table)
 		{
 			if (table == null)

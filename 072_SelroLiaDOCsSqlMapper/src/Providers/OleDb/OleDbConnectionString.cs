@@ -35,15 +35,17 @@ namespace SelroLia.DOCs.SqlMapper.Providers.OleDb
 			}
 
 			// Built after the removal so a "csv" or "txt" provider value never reaches the OLE DB
-			// builder.
-			var builder = new OleDbConnectionStringBuilder(dbBuilder.ConnectionString);
+			// builder. Reading the keys needs no OLE DB: a plain builder (Mono has no
+			// OleDbConnectionStringBuilder; Build, for the OLE DB driver, makes one).
+			var builder = new DbConnectionStringBuilder { ConnectionString = dbBuilder.ConnectionString };
+			var dataSource = DatabaseFactory.GetBuilderValue(builder, "Data Source");
 
 			// For the SelroLia.DOCs Tables Editor's convenience as well as for other cases:
 			// if the dataSource is not specified (in connection string file extension is not set),
 			// turn a name of the current provider into a virtual name of a data source.
 			// The Tables Editor uses this file name as the default name of an exported file.
 
-			string databaseAlias = Path.GetFileNameWithoutExtension(builder.DataSource);
+			string databaseAlias = Path.GetFileNameWithoutExtension(dataSource);
 			string userName = DatabaseFactory.GetBuilderValue(builder, "User ID");
 			string password = DatabaseFactory.GetBuilderValue(builder, "Password");
 
@@ -56,8 +58,8 @@ namespace SelroLia.DOCs.SqlMapper.Providers.OleDb
 				databaseAlias = "#" + fileExtension;
 			}
 
-			var parameters = ConnectionStringParameters.Create(databaseProvider, databaseAlias, builder.DataSource, userName, password, builder.ConnectionString, false, 0, 0, null);
-			parameters.Provider = builder.Provider;
+			var parameters = ConnectionStringParameters.Create(databaseProvider, databaseAlias, dataSource, userName, password, builder.ConnectionString, false, 0, 0, null);
+			parameters.Provider = DatabaseFactory.GetBuilderValue(builder, "Provider");
 
 			// These keys are not OLE DB keywords; they are carried in ConnectionParameters and
 			// stripped again by Build.
