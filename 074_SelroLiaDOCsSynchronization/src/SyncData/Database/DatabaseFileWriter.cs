@@ -8,6 +8,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.SqlMapper.Databases;
 using SelroLia.DOCs.SqlMapper.Queries;
 using SelroLia.DOCs.SyncData.Model;
+using ConnectionParameters = SelroLia.DOCs.SqlMapper.Databases.ConnectionParameters;
 
 namespace SelroLia.DOCs.Synchronization.SyncData.Database
 {
