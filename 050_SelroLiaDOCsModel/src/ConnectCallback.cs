@@ -191,7 +191,7 @@ namespace SelroLia.DOCs.Model
 			}
 		}
 
-		private sealed class ProgressAdapter : Common.Connection.IProgress
+		private sealed class ProgressAdapter : IProgress
 		{
 			private readonly ILoginProgress _loginView;
 

@@ -12,6 +12,9 @@ using SelroLia.DOCs.Model.Security;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Structure.Builders;
 using SelroLia.DOCs.Resources.Strings;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using GroupActivityStatus = SelroLia.DOCs.Model.Structure.GroupActivityStatus;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model
 {

@@ -54,6 +54,7 @@ using SignatureType = SelroLia.DOCs.Model.Signatures.SignatureType;
 using Stage = SelroLia.DOCs.Model.Stages.Stage;
 using User = SelroLia.DOCs.Model.References.Users.User;
 using VariableCollection = SelroLia.DOCs.Model.Configuration.Variables.VariableCollection;
+using ConfigurationType = SelroLia.DOCs.Model.Configuration.ConfigurationType;
 
 
 #pragma warning disable CS0618

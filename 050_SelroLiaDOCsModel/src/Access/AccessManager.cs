@@ -19,6 +19,7 @@ namespace SelroLia.DOCs.Model.Access
 	using SelroLia.DOCs.RPC.Client;
 	using DataTransferObjects = SelroLia.DOCs.Data;
 	using Strings = SelroLia.DOCs.Resources.Strings.Messages;
+	using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
     /// <summary>
     /// Represents a manager of access rights, working with access rights on reference, reference object or stage.

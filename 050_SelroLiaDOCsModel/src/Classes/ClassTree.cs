@@ -13,6 +13,7 @@ using SelroLia.DOCs.Model.Internal;
 using SelroLia.DOCs.Model.Structure.Builders;
 
 using SelroLia.DOCs.Resources.Strings;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.Classes
 {

@@ -12,6 +12,7 @@ using SelroLia.DOCs.Model.Diagnostics;
 using SelroLia.DOCs.Model.Internal.Configuration;
 using SelroLia.DOCs.RPC.Api;
 using SelroLia.DOCs.Resources.Strings;
+using NotNull = JetBrains.Annotations.NotNullAttribute;
 
 namespace SelroLia.DOCs.Model.Configuration
 {

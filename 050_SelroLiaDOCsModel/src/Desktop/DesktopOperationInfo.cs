@@ -14,6 +14,7 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.Resources;
 using SelroLia.DOCs.Model.Structure;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.Desktop
 {

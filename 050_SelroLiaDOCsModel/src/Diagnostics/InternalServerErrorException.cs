@@ -6,6 +6,7 @@ using SelroLia.DOCs.Common.Errors;
 using SelroLia.DOCs.RPC;
 using SelroLia.DOCs.RPC.Exceptions;
 using SelroLia.DOCs.Resources.Strings;
+using SelroLia.DOCs.Data;
 
 namespace SelroLia.DOCs.Model.Diagnostics
 {

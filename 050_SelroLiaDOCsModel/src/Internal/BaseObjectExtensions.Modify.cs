@@ -9,6 +9,7 @@ using SelroLia.DOCs.Model.Internal.Loaders;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 // ReSharper disable once CheckNamespace
 

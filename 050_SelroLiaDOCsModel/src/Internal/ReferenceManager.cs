@@ -386,7 +386,7 @@ namespace SelroLia.DOCs.Model.Internal
             FindType( settings.MasterGroup.Guid )?.Factory.LoadRequiredParameters( settings, oneToOneLink );
         }
 
-        public static Search.Filter GetSpecialFilter( SpecialFilterArgs args )
+        public static Model.Search.Filter GetSpecialFilter( SpecialFilterArgs args )
         {
             // Null args are rejected up front. A group with no factory then gives a null filter,
             // meaning no special filter applies.

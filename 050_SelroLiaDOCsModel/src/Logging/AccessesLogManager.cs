@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using SelroLia.DOCs.Data.Logging;
 using SelroLia.DOCs.Model.Internal.Loaders;
 using SelroLia.DOCs.Model.Internal.Loaders.Logging;
-using static SelroLia.DOCs.Data.Logging.AccessesLog;
+using SelroLia.DOCs.Data.Logging.AccessesLog;
 
 namespace SelroLia.DOCs.Model.Logging
 {

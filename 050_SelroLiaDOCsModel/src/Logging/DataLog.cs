@@ -2,7 +2,7 @@ using System;
 using SelroLia.DOCs.Data.Logging;
 using SelroLia.DOCs.Model.Internal.Loaders;
 using SelroLia.DOCs.RPC.Client;
-using static SelroLia.DOCs.Data.Logging.DataLog;
+using SelroLia.DOCs.Data.Logging.DataLog;
 
 namespace SelroLia.DOCs.Model.Logging
 {

@@ -59,98 +59,98 @@ namespace SelroLia.DOCs.Model.Logging
         /// <param name="eventType">Тип события</param>
         /// <param name="xmlDescription">Xml строка</param>
         /// <returns>Объект с информацией о логировании</returns>
-        public object GetDescriptionObject(DataLog.DataLogEventType eventType, string xmlDescription)
+        public object GetDescriptionObject(Data.Logging.DataLog.DataLogEventType eventType, string xmlDescription)
         {
             // Each case deserializes into the class for that event type. Keep these pairs in step
             // with the XmlInclude list on DataLogBaseXmlDescription.
             object descriptionObject;
             switch (eventType)
             {
-                case DataLog.DataLogEventType.Create:
+                case Data.Logging.DataLog.DataLogEventType.Create:
                     descriptionObject = new ObjectCreateLogDescription(xmlDescription.Deserialize<ObjectCreateXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.Update:
+                case Data.Logging.DataLog.DataLogEventType.Update:
                     descriptionObject = new ObjectUpdateLogDescription(xmlDescription.Deserialize<ObjectUpdateXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.CheckIn:
+                case Data.Logging.DataLog.DataLogEventType.CheckIn:
                     descriptionObject = new ObjectCheckInLogDescription(xmlDescription.Deserialize<ObjectCheckInXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.CheckOut:
+                case Data.Logging.DataLog.DataLogEventType.CheckOut:
                     descriptionObject = new ObjectCheckOutLogDescription(xmlDescription.Deserialize<ObjectCheckOutXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.CheckOutUndo:
+                case Data.Logging.DataLog.DataLogEventType.CheckOutUndo:
                     descriptionObject = new ObjectCheckOutUndoLogDescription(xmlDescription.Deserialize<ObjectCheckOutUndoXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.Delete:
+                case Data.Logging.DataLog.DataLogEventType.Delete:
                     descriptionObject = new ObjectDeleteLogDescription(xmlDescription.Deserialize<ObjectDeleteXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.CreateLink:
+                case Data.Logging.DataLog.DataLogEventType.CreateLink:
                     descriptionObject = new ObjectCreateLinkLogDescription(xmlDescription.Deserialize<ObjectCreateLinkXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.UpdateLink:
+                case Data.Logging.DataLog.DataLogEventType.UpdateLink:
                     descriptionObject = new ObjectUpdateLinkLogDescription(xmlDescription.Deserialize<ObjectUpdateLinkXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.DeleteLink:
+                case Data.Logging.DataLog.DataLogEventType.DeleteLink:
                     descriptionObject = new ObjectDeleteLinkLogDescription(xmlDescription.Deserialize<ObjectDeleteLinkXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.MoveToRecycleBin:
+                case Data.Logging.DataLog.DataLogEventType.MoveToRecycleBin:
                     descriptionObject = new ObjectMoveToRecycleBinLogDescription(xmlDescription.Deserialize<ObjectMoveToRecycleBinXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.DeleteFromRecycleBin:
+                case Data.Logging.DataLog.DataLogEventType.DeleteFromRecycleBin:
                     descriptionObject = new ObjectDeleteFromRecycleBinLogDescription(xmlDescription.Deserialize<ObjectDeleteFromRecycleBinXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.RestoreFromRecycleBin:
+                case Data.Logging.DataLog.DataLogEventType.RestoreFromRecycleBin:
                     descriptionObject = new ObjectRestoreFromRecycleBinLogDescription(xmlDescription.Deserialize<ObjectRestoreFromRecycleBinXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.SignatureAdd:
+                case Data.Logging.DataLog.DataLogEventType.SignatureAdd:
                     descriptionObject = new SignatureAddLogDescription(xmlDescription.Deserialize<SignatureAddXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.SignatureUpdate:
+                case Data.Logging.DataLog.DataLogEventType.SignatureUpdate:
                     descriptionObject = new SignatureUpdateLogDescription(xmlDescription.Deserialize<SignatureUpdateXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.SignatureDelete:
+                case Data.Logging.DataLog.DataLogEventType.SignatureDelete:
                     descriptionObject = new SignatureDeleteLogDescription(xmlDescription.Deserialize<SignatureDeleteXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.SignatureSet:
+                case Data.Logging.DataLog.DataLogEventType.SignatureSet:
                     descriptionObject = new SignatureSetLogDescription(xmlDescription.Deserialize<SignatureSetXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.SignatureUpdateDate:
+                case Data.Logging.DataLog.DataLogEventType.SignatureUpdateDate:
                     descriptionObject = new SignatureUpdateDateLogDescription(xmlDescription.Deserialize<SignatureUpdateDateXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.SignatureCreateNewVersion:
+                case Data.Logging.DataLog.DataLogEventType.SignatureCreateNewVersion:
                     descriptionObject = new SignatureCreateNewVersionLogDescription(xmlDescription.Deserialize<SignatureCreateNewVersionXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.ObjectTransition:
+                case Data.Logging.DataLog.DataLogEventType.ObjectTransition:
                     descriptionObject = new SignatureCreateNewVersionLogDescription(xmlDescription.Deserialize<SignatureCreateNewVersionXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.UpdateObjectAccess:
+                case Data.Logging.DataLog.DataLogEventType.UpdateObjectAccess:
                     descriptionObject = new SetObjectAccessLogDescription(xmlDescription.Deserialize<SetObjectAccessXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.ClearObjectAccess:
+                case Data.Logging.DataLog.DataLogEventType.ClearObjectAccess:
                     descriptionObject = new ClearObjectAccessLogDescription(xmlDescription.Deserialize<ClearObjectAccessXmlDescription>(), Connection);
                     break;
 
-                case DataLog.DataLogEventType.ChangeObjectOwner:
+                case Data.Logging.DataLog.DataLogEventType.ChangeObjectOwner:
                     descriptionObject = new ObjectChangeOwnerLogDescription(xmlDescription.Deserialize<ObjectChangeOwnerXmlDescription>(), Connection);
                     break;
 

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Macros.ObjectModel;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Layout;
+using Types = SelroLia.DOCs.Model.Macros.ObjectModel.Types;
 
 namespace SelroLia.DOCs.Model.Macros
 {

@@ -3,6 +3,7 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Search;
 using Strings = SelroLia.DOCs.Resources.Strings;
+using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
 
 namespace SelroLia.DOCs.Model.Mail
 {

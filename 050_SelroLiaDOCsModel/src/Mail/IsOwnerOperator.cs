@@ -5,6 +5,7 @@ using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Search;
 using Strings = SelroLia.DOCs.Resources.Strings;
+using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
 
 namespace SelroLia.DOCs.Model.Mail
 {

@@ -11,6 +11,7 @@ namespace SelroLia.DOCs.Model.Parameters
     using RPC.Client;
 
     using Structure;
+    using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 	public class BooleanParameter : StructParameter<bool>
 	{

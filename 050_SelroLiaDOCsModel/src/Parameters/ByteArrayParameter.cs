@@ -7,6 +7,7 @@ namespace SelroLia.DOCs.Model.Parameters
 	using Data;
 
 	using Structure;
+	using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 	public class ByteArrayParameter : Parameter<byte[]>
 	{

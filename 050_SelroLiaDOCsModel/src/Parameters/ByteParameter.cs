@@ -7,6 +7,7 @@ namespace SelroLia.DOCs.Model.Parameters
     using RPC.Client;
 
     using Structure;
+    using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 	public class ByteParameter : StructParameter<byte>
 	{

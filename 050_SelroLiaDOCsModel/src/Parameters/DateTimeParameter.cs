@@ -9,6 +9,7 @@ namespace SelroLia.DOCs.Model.Parameters
 	using Exceptions;
 
 	using Structure;
+	using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 	public class DateTimeParameter : StructParameter<DateTime>
 	{

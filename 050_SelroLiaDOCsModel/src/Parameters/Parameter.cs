@@ -10,6 +10,7 @@ using SelroLia.DOCs.Model.Undo;
 using SelroLia.DOCs.Resources.Strings;
 
 using ServerParameter = SelroLia.DOCs.Data.Parameter;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 // ReSharper disable InconsistentNaming
 

@@ -9,6 +9,8 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Internal.Structure;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
+using ParameterInfoCollection = SelroLia.DOCs.Model.Structure.ParameterInfoCollection;
 
 namespace SelroLia.DOCs.Model.Parameters
 {

@@ -5,6 +5,7 @@ using SelroLia.DOCs.Common.Encryption;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.Parameters
 {

@@ -18,6 +18,7 @@ using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.References.StructureTypes;
 using SelroLia.DOCs.Model.Internal;
+using SignatureCollection = SelroLia.DOCs.Model.Signatures.SignatureCollection;
 
 namespace SelroLia.DOCs.Model.Parameters
 {

@@ -5,6 +5,7 @@ using SelroLia.DOCs.Model.Description.Expressions;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Icons;
 using SelroLia.DOCs.Resources.Strings;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.Parameters
 {

@@ -4,6 +4,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Exceptions;
 using SelroLia.DOCs.Extensions;
 using SelroLia.DOCs.Model.Structure;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.Parameters
 {

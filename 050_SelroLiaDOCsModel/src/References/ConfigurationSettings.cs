@@ -27,6 +27,7 @@ using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.RPC.Client.Async;
 
 using LoadSettingsFilter = SelroLia.DOCs.Data.Search.LoadSettingsFilter;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.References
 {

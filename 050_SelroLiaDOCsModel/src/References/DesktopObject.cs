@@ -109,7 +109,7 @@ namespace SelroLia.DOCs.Model.References {
 		/// <param name="path">Путь.</param>
 		/// <param name="throwOnError">Нужно ли бросать исключение при возникновении ошибки или нет.</param>
 		/// <returns>Значение свойства объекта.</returns>
-		public ObjectValue GetObjectValue(Search.Path.ReferencePath path, bool throwOnError = false) {
+		public ObjectValue GetObjectValue(Model.Search.Path.ReferencePath path, bool throwOnError = false) {
 			// Null settings are passed on to the abstract overload.
 			return GetObjectValue(path, null, throwOnError);
 		}
@@ -121,7 +121,7 @@ namespace SelroLia.DOCs.Model.References {
 		/// <param name="throwOnError">Нужно ли бросать исключение при возникновении ошибки или нет.</param>
 		/// <param name="settings">Параметры расчета значения по пути.</param>
 		/// <returns>Значение свойства объекта.</returns>
-		public abstract ObjectValue GetObjectValue(Search.Path.ReferencePath path, Search.Path.PathCalculationSettings settings, bool throwOnError = false);
+		public abstract ObjectValue GetObjectValue(Model.Search.Path.ReferencePath path, Model.Search.Path.PathCalculationSettings settings, bool throwOnError = false);
 		
 		/// <summary>
 		/// Объект редактируется или формируется?

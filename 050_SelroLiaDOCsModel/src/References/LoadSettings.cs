@@ -14,6 +14,9 @@ using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Security;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
+using ParameterInfoCollection = SelroLia.DOCs.Model.Structure.ParameterInfoCollection;
 
 namespace SelroLia.DOCs.Model.References
 {
@@ -57,7 +60,7 @@ namespace SelroLia.DOCs.Model.References
 		/// Конструктор типа ссылки по фильтру.
 		/// </summary>
 		/// <param name="filter">Фильтр</param>
-		public LoadSettings(Search.Filter filter)
+		public LoadSettings(Model.Search.Filter filter)
 		{
 			// Unlike the ParameterGroup constructor, this one adds no default parameters. Only the
 			// parameters named by the filter terms are added.
@@ -213,7 +216,7 @@ namespace SelroLia.DOCs.Model.References
 		/// Добавляет в параметры перечисленные в фильтре или подфильтрах.
 		/// </summary>
 		/// <param name="filter">Фильтр.</param>
-		public void Add(Search.Filter filter)
+		public void Add(Model.Search.Filter filter)
 		{
 			Add(filter?.Terms);
 		}
@@ -222,7 +225,7 @@ namespace SelroLia.DOCs.Model.References
 		/// Добавляет в параметры перечисленные в группе терминов или подгруппах.
 		/// </summary>
 		/// <param name="termGroup">Группа терминов фильтра.</param>
-		public void Add(Search.TermGroup termGroup)
+		public void Add(Model.Search.TermGroup termGroup)
 		{
 			if (termGroup == null)
 				return;
@@ -1199,7 +1202,7 @@ namespace SelroLia.DOCs.Model.References
 		/// </summary>
 		/// <param name="parameter">Параметр.</param>
 		/// <param name="order">Порядок сортировки.</param>
-		public SortField AddSortField(ParameterInfo parameter, Search.SortOrder order = Search.SortOrder.Unspecified)
+		public SortField AddSortField(ParameterInfo parameter, Model.Search.SortOrder order = Model.Search.SortOrder.Unspecified)
 		{
 			return AddSortField(null, parameter, order);
 		}
@@ -1210,7 +1213,7 @@ namespace SelroLia.DOCs.Model.References
 		/// <param name="linkGroup">Тип связанного объекта, в котором находится параметр.</param>
 		/// <param name="parameter">Параметр.</param>
 		/// <param name="order">Порядок сортировки.</param>
-		public SortField AddSortField(ParameterGroup linkGroup, ParameterInfo parameter, Search.SortOrder order = Search.SortOrder.Unspecified)
+		public SortField AddSortField(ParameterGroup linkGroup, ParameterInfo parameter, Model.Search.SortOrder order = Model.Search.SortOrder.Unspecified)
 		{
 			if (parameter == null)
 				throw new ArgumentNullException(nameof(parameter));
@@ -1888,7 +1891,7 @@ namespace SelroLia.DOCs.Model.References
 		/// </summary>
 		public class SortField
 		{
-			internal SortField(ParameterGroup linkGroup, ParameterInfo parameter, Search.SortOrder order)
+			internal SortField(ParameterGroup linkGroup, ParameterInfo parameter, Model.Search.SortOrder order)
 			{
 				LinkGroup = linkGroup;
 				Parameter = parameter;
@@ -1908,7 +1911,7 @@ namespace SelroLia.DOCs.Model.References
 			/// <summary>
 			/// Содержит значение, определяющее порядок сортировки.
 			/// </summary>
-			public Search.SortOrder SortOrder { get; }
+			public Model.Search.SortOrder SortOrder { get; }
 
 			internal Sorting.SortField ToServerSortField()
 			{

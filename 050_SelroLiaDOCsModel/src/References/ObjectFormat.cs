@@ -8,6 +8,8 @@ using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Configuration;
 using SelroLia.DOCs.Model.Search.Path;
 using SelroLia.DOCs.Model.Structure;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.References
 {

@@ -589,12 +589,12 @@ namespace SelroLia.DOCs.Model.References
             return FindWithMaxCountAsync(parameter, Search.ComparisonOperator.Equal, value, -1, null, token);
         }
 
-        public List<ReferenceObject> Find(ParameterInfo parameter, Search.ComparisonOperator op, object value)
+        public List<ReferenceObject> Find(ParameterInfo parameter, Model.Search.ComparisonOperator op, object value)
 		{
 			return FindWithMaxCount(parameter, op, value, -1);
 		}
 
-        public ValueTask<List<ReferenceObject>> FindAsync(ParameterInfo parameter, Search.ComparisonOperator op, object value, CancellationToken token = default)
+        public ValueTask<List<ReferenceObject>> FindAsync(ParameterInfo parameter, Model.Search.ComparisonOperator op, object value, CancellationToken token = default)
         {
             return FindWithMaxCountAsync(parameter, op, value, -1, null, token);
         }
@@ -614,27 +614,27 @@ namespace SelroLia.DOCs.Model.References
 
 		#region Поиск по фильтру
 
-		public List<ReferenceObject> Find(Search.Filter filter, Macros.MacroContext formulaContext = null)
+		public List<ReferenceObject> Find(Model.Search.Filter filter, Model.Macros.MacroContext formulaContext = null)
 		{
 			return Find(filter, (ReferenceObject)null, formulaContext);
 		}
 
-		public ValueTask<List<ReferenceObject>> FindAsync(Search.Filter filter, Macros.MacroContext formulaContext = null, CancellationToken token = default)
+		public ValueTask<List<ReferenceObject>> FindAsync(Model.Search.Filter filter, Model.Macros.MacroContext formulaContext = null, CancellationToken token = default)
 		{
 			return FindAsync(filter, null, formulaContext, token);
 		}
 
-		public List<ReferenceObject> Find(Search.Filter filter, int maxCount, Macros.MacroContext formulaContext = null)
+		public List<ReferenceObject> Find(Model.Search.Filter filter, int maxCount, Model.Macros.MacroContext formulaContext = null)
 		{
 			return Find(filter, maxCount, null, formulaContext);
 		}
 		
-		public ValueTask<List<ReferenceObject>> FindAsync(Search.Filter filter, int maxCount, Macros.MacroContext formulaContext = null, CancellationToken token = default)
+		public ValueTask<List<ReferenceObject>> FindAsync(Model.Search.Filter filter, int maxCount, Model.Macros.MacroContext formulaContext = null, CancellationToken token = default)
 		{
 			return FindAsync(filter, maxCount, null, formulaContext, null, token);
 		}
 		
-		public List<ReferenceObject> Find(Search.Filter filter, int maxCount, bool searchInCache, Macros.MacroContext formulaContext = null)
+		public List<ReferenceObject> Find(Model.Search.Filter filter, int maxCount, bool searchInCache, Model.Macros.MacroContext formulaContext = null)
 		{
 			// The cache is consulted only when a single object is wanted. Any other count, or a
 			// stale or missing cache hit, goes to the normal loader.
@@ -648,7 +648,7 @@ namespace SelroLia.DOCs.Model.References
 			return Find(filter, maxCount, null, formulaContext);
 		}
 
-		public async ValueTask<List<ReferenceObject>> FindAsync(Search.Filter filter, int maxCount, bool searchInCache, Macros.MacroContext formulaContext = null, CancellationToken token = default)
+		public async ValueTask<List<ReferenceObject>> FindAsync(Model.Search.Filter filter, int maxCount, bool searchInCache, Model.Macros.MacroContext formulaContext = null, CancellationToken token = default)
 		{
 			if (searchInCache && filter != null && maxCount == 1)
 			{
@@ -660,14 +660,14 @@ namespace SelroLia.DOCs.Model.References
 			return await FindAsync(filter, maxCount, null, formulaContext, token: token).ConfigureAwait(false);
 		}
 
-		public List<ReferenceObject> Find(Search.Filter filter, ReferenceObject parent, Macros.MacroContext formulaContext = null)
+		public List<ReferenceObject> Find(Model.Search.Filter filter, ReferenceObject parent, Model.Macros.MacroContext formulaContext = null)
 		{
 			var loader = CreateLoader(filter, parent, formulaContext);
 			// A null loader means there is nothing to query, and an empty list is returned.
 			return loader != null ? loader.RecursiveLoad() : new List<ReferenceObject>();
 		}
 
-		public async ValueTask<List<ReferenceObject>> FindAsync(Search.Filter filter, ReferenceObject parent, Macros.MacroContext formulaContext = null, CancellationToken token = default)
+		public async ValueTask<List<ReferenceObject>> FindAsync(Model.Search.Filter filter, ReferenceObject parent, Model.Macros.MacroContext formulaContext = null, CancellationToken token = default)
 		{
 			// The loader is created synchronously. Only the loading itself is awaited.
 			var loader = CreateLoader(filter, parent, formulaContext);
@@ -678,13 +678,13 @@ namespace SelroLia.DOCs.Model.References
 		}
 
 		/// <summary>Создает объект загрузчика по заданному фильтру и родителю и запрашивает объекты, используя метод RecursiveLoad.</summary>
-		public List<ReferenceObject> Find(Search.Filter filter, int maxCount, ReferenceObject parent, Macros.MacroContext formulaContext = null, LoadSettings loadSettings = null)
+		public List<ReferenceObject> Find(Model.Search.Filter filter, int maxCount, ReferenceObject parent, Model.Macros.MacroContext formulaContext = null, LoadSettings loadSettings = null)
 		{
 			var loader = CreateLoader(filter, parent, formulaContext);
 			return loader != null ? loader.RecursiveLoad(maxCount, loadSettings) : new List<ReferenceObject>();
 		}
 
-		public async ValueTask<List<ReferenceObject>> FindAsync(Search.Filter filter, int maxCount, ReferenceObject parent, Macros.MacroContext formulaContext = null, LoadSettings loadSettings = null, CancellationToken token = default)
+		public async ValueTask<List<ReferenceObject>> FindAsync(Model.Search.Filter filter, int maxCount, ReferenceObject parent, Model.Macros.MacroContext formulaContext = null, LoadSettings loadSettings = null, CancellationToken token = default)
 		{
 			var loader = CreateLoader(filter, parent, formulaContext);
 			if (loader is null)
@@ -694,7 +694,7 @@ namespace SelroLia.DOCs.Model.References
 		}
 		#endregion
 
-		public List<ReferenceObject> Find([NotNull] ParameterGroup anyReferenceLink, [NotNull] ReferenceObject slaveObject, Search.Filter filter = null, Macros.MacroContext formulaContext = null)
+		public List<ReferenceObject> Find([NotNull] ParameterGroup anyReferenceLink, [NotNull] ReferenceObject slaveObject, Model.Search.Filter filter = null, Model.Macros.MacroContext formulaContext = null)
 		{
 			// Finds master objects that link to the slave object through the given link group,
 			// narrowed by the optional filter.

@@ -15,6 +15,7 @@ using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Common;
 
 using Strings = SelroLia.DOCs.Resources.Strings;
+using Filter = SelroLia.DOCs.Model.Search.Filter;
 
 namespace SelroLia.DOCs.Model.References
 {

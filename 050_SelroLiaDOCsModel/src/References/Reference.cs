@@ -16,6 +16,9 @@ using SelroLia.DOCs.Model.References.Reporting;
 using SelroLia.DOCs.Model.References.Search;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
+using Filter = SelroLia.DOCs.Model.Search.Filter;
+using LinkInfo = SelroLia.DOCs.Model.References.Links.LinkInfo;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.References
 {

@@ -17,6 +17,7 @@ using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.Resources.Strings;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
 
 namespace SelroLia.DOCs.Model.References
 {

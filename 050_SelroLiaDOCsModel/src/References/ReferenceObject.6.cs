@@ -22,6 +22,9 @@ namespace SelroLia.DOCs.Model.References
 	using SelroLia.DOCs.Model.Structure;
 	using SelroLia.DOCs.References.StructureTypes;
     using SelroLia.DOCs.Resources.Strings;
+    using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+    using SignatureCollection = SelroLia.DOCs.Model.Signatures.SignatureCollection;
+    using SignatureType = SelroLia.DOCs.Model.Signatures.SignatureType;
 
     #endregion
 

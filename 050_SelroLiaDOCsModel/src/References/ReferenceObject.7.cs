@@ -18,6 +18,11 @@ using SelroLia.DOCs.Model.Stages;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Undo;
 using SelroLia.DOCs.RPC.Client;
+using LinkInfo = SelroLia.DOCs.Model.References.Links.LinkInfo;
+using Parameter = SelroLia.DOCs.Model.Parameters.Parameter;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
+using Signature = SelroLia.DOCs.Model.Signatures.Signature;
+using SignatureType = SelroLia.DOCs.Model.Signatures.SignatureType;
 
 namespace SelroLia.DOCs.Model.References
 {

@@ -23,6 +23,7 @@ using SelroLia.DOCs.RPC.Exceptions;
 namespace SelroLia.DOCs.Model.References
 {
     using static SelroLia.DOCs.Resources.Strings.Messages;
+    using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 	internal static class ReferenceObjectStaticSaveSet
 	{

@@ -12,6 +12,7 @@ using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.Data.Search;
+using TermGroup = SelroLia.DOCs.Model.Search.TermGroup;
 
 namespace SelroLia.DOCs.Model.References
 {

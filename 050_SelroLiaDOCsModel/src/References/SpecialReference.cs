@@ -325,7 +325,7 @@ namespace SelroLia.DOCs.Model.References
 		/// <returns>
 		/// Найденный объект справочника или <code>null</code> в случае, когда объект не найден.
 		/// </returns>
-		new public TObject FindOne(ParameterInfo parameter, Search.ComparisonOperator op, object value)
+		new public TObject FindOne(ParameterInfo parameter, Model.Search.ComparisonOperator op, object value)
 		{
 			return base.FindOne(parameter, op, value) as TObject;
 		}
@@ -338,7 +338,7 @@ namespace SelroLia.DOCs.Model.References
 		/// <param name="value">Значение, с которым сравнивается значение указанного параметра.</param>
 		/// <param name="token">Токен отмены.</param>
 		/// <returns>Задача, по завершению которой можно получить найденный объект справочника.</returns>
-		new public async ValueTask<TObject> FindOneAsync(ParameterInfo parameter, Search.ComparisonOperator op, object value, CancellationToken token = default)
+		new public async ValueTask<TObject> FindOneAsync(ParameterInfo parameter, Model.Search.ComparisonOperator op, object value, CancellationToken token = default)
 		{
 			return await base.FindOneAsync(parameter, op, value, token).ConfigureAwait(false) as TObject;
 		}
@@ -444,7 +444,7 @@ namespace SelroLia.DOCs.Model.References
 		/// <returns>
 		/// Найденный объект справочника или <code>null</code> в случае, когда объект не найден.
 		/// </returns>
-		new public TObject FindOne(Search.Filter filter, Macros.MacroContext formulaContext = null)
+		new public TObject FindOne(Model.Search.Filter filter, Model.Macros.MacroContext formulaContext = null)
 		{
 			return base.FindOne(filter, formulaContext) as TObject;
 		}
@@ -456,7 +456,7 @@ namespace SelroLia.DOCs.Model.References
 		/// <param name="formulaContext">Настройки среды, в которой выполнялись внешние формулы, использованные в условиях.</param>
 		/// <param name="token">Токен отмены.</param>
 		/// <returns>Задача, по завершению которой можно получить найденный объект справочника.</returns>
-		new public async ValueTask<TObject> FindOneAsync(Search.Filter filter, Macros.MacroContext formulaContext = null, CancellationToken token = default)
+		new public async ValueTask<TObject> FindOneAsync(Model.Search.Filter filter, Model.Macros.MacroContext formulaContext = null, CancellationToken token = default)
 		{
 			return await base.FindOneAsync(filter, formulaContext, token).ConfigureAwait(false) as TObject;
 		}

@@ -26,6 +26,8 @@ using SelroLia.DOCs.Model.Search.Rules;
 using SelroLia.DOCs.Model.Structure;
 
 using Strings = SelroLia.DOCs.Resources.Strings.Messages;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using ParameterInfoCollection = SelroLia.DOCs.Model.Structure.ParameterInfoCollection;
 
 namespace SelroLia.DOCs.Model.Search
 {

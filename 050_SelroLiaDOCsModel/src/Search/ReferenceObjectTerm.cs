@@ -25,6 +25,8 @@ using SelroLia.DOCs.Model.Search.Path.LoadOptions;
 using SelroLia.DOCs.Model.Stages;
 using SelroLia.DOCs.Model.Structure;
 using Strings = SelroLia.DOCs.Resources.Strings;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.Search
 {

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.RPC.Client;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.Signatures
 {

@@ -5,6 +5,7 @@ using System.Linq;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Resources;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
 
 namespace SelroLia.DOCs.Model.Structure
 {

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Classes;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
 
 namespace SelroLia.DOCs.Model.Structure
 {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 
 using SelroLia.DOCs.Data;
+using Index = SelroLia.DOCs.Data.Index;
 
 namespace SelroLia.DOCs.Model.Structure
 {

@@ -9,6 +9,8 @@ using SelroLia.DOCs.Data.Dialogs;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.Configuration.Dialogs
 {

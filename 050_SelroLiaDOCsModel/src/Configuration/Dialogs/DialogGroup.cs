@@ -9,6 +9,7 @@ using SelroLia.DOCs.Model.Internal.Connection;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.Configuration.Dialogs
 {

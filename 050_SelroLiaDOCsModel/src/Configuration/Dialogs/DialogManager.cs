@@ -10,6 +10,8 @@ using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.Configuration.Dialogs
 {

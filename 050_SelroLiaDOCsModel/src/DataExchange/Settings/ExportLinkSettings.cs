@@ -6,6 +6,7 @@ using System.Linq;
 using Data;
 using Structure;
 using XmlReport;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 /// <summary>
 /// Chooses which link properties are exported for one link group.

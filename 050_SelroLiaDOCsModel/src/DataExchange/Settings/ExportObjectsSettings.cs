@@ -6,6 +6,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.DataExchange.Settings
 {

@@ -6,6 +6,7 @@ using System.Linq;
 using Data;
 using Structure;
 using XmlReport;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 /// <summary>
 /// Chooses which properties of one parameter are exported.

@@ -17,6 +17,9 @@ namespace SelroLia.DOCs.Model.DataExchange.Settings
     using Structure;
     using Classes;
     using Signatures;
+    using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+    using ParameterGroupEventHandler = SelroLia.DOCs.Model.References.Events.ParameterGroupEventHandler;
+    using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
     public sealed class ExportReferenceSettings
     {

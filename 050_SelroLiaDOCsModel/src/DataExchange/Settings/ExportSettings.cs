@@ -8,6 +8,8 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.Structure;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.DataExchange.Settings
 {

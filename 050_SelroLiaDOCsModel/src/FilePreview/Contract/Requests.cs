@@ -5,6 +5,7 @@ using System.Runtime.Serialization;
 using SelroLia.DOCs.Common.Errors;
 using SelroLia.DOCs.Model.FilePreview.CADService;
 using SelroLia.DOCs.Model.FilePreview.Contract.Models;
+using SelroLia.DOCs.Data;
 
 namespace SelroLia.DOCs.Model.FilePreview.Contract
 {

@@ -15,6 +15,7 @@ using System;
 using SelroLia.DOCs.Data.Catalogs;
 using SelroLia.DOCs.Data.Encryption;
 using SelroLia.DOCs.Data.Logging;
+using Index = SelroLia.DOCs.Data.Index;
 
 namespace SelroLia.DOCs.Model.Internal.Connection
 {

@@ -42,7 +42,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             server.NotifyPlugin -= NotifyPlugin;
         }
 
-        private void Notify(object sender, Notification.NotificationData data)
+        private void Notify(object sender, Data.Notification.NotificationData data)
         {
             _connection.EventWatcher.DoCallback(data);
         }

@@ -6,6 +6,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.RPC.Client;
+using AnyReferenceLink = SelroLia.DOCs.Model.References.Links.AnyReferenceLink;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders
 {

@@ -10,6 +10,7 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Catalogs;
 using SelroLia.DOCs.Model.References.Reference;
 using SelroLia.DOCs.Model.Search;
+using Filter = SelroLia.DOCs.Model.Search.Filter;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders
 {

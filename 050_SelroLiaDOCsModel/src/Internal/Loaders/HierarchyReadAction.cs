@@ -7,6 +7,7 @@ using SelroLia.DOCs.Model.Internal.Mapping;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Structure.Fields;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders
 {

@@ -15,6 +15,10 @@ using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.References.Links.RelationTree;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.RPC.Client;
+using AnyReferenceLink = SelroLia.DOCs.Model.References.Links.AnyReferenceLink;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using static SelroLia.DOCs.Model.References.Links.RelationTree;
 
 #nullable enable
 

@@ -16,6 +16,9 @@ using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.RPC.Client;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using Filter = SelroLia.DOCs.Model.Search.Filter;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders
 {
@@ -27,13 +30,13 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
     {
         #region Fields
 
-        private readonly Macros.MacroContext _filterContext;
+        private readonly Model.Macros.MacroContext _filterContext;
 
         #endregion
 
         #region Constructors
 
-        public MultipleLinkLoader(IEnumerable<ReferenceObject> rootObjects, IEnumerable<DesktopObject> masterObjects, ParameterGroup link, List<int> pathToRoot, Macros.MacroContext filterContext)
+        public MultipleLinkLoader(IEnumerable<ReferenceObject> rootObjects, IEnumerable<DesktopObject> masterObjects, ParameterGroup link, List<int> pathToRoot, Model.Macros.MacroContext filterContext)
             : base(rootObjects, link, masterObjects, pathToRoot)
         {
             _filterContext = filterContext;
@@ -108,7 +111,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
             return new ValueTask<LoadSettingsFilter>();
         }
 
-        private Macros.MacroContext GetFilterContext()
+        private Model.Macros.MacroContext GetFilterContext()
         {
             // Without a context from the constructor, a new one is built for the slave group on
             // every call.

@@ -11,6 +11,8 @@ using SelroLia.DOCs.Model.References.Children;
 using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.RPC.Client;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders
 {

@@ -10,6 +10,9 @@ using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.Structure;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using LinkInfo = SelroLia.DOCs.Model.References.Links.LinkInfo;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders
 {

@@ -11,11 +11,10 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 	using Data.Search;
 	using Data.Search.Rules;
 	using Macros;
-	using Model.Builders;
 	using Model.References;
-	using Nomenclature;
+	using Model.References.Nomenclature;
 	using Structure;
-	using Structure.Builders;
+	using Model.Structure.Builders;
 
 	internal abstract class ObjectLoaderBase
 	{

@@ -3,6 +3,7 @@ using System.Threading;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Notification.ServerTasks;
+using ServerTask = SelroLia.DOCs.Model.Notification.ServerTasks.ServerTask;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders;
 

@@ -4,6 +4,7 @@ using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Structure;
+using SystemObjectType = SelroLia.DOCs.Model.Structure.SystemObjectType;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders
 {

@@ -3,6 +3,7 @@ namespace SelroLia.DOCs.Model.Internal.Plugins
 	using System;
 
 	using SelroLia.DOCs.Model.Plugins;
+	using SelroLia.DOCs.Common.Plugins;
 
 	/// <summary>
 	/// This class is used to create an interface.

@@ -1,6 +1,7 @@
 namespace SelroLia.DOCs.Model.Internal.Plugins
 {
 	using SelroLia.DOCs.Model.Plugins;
+	using SelroLia.DOCs.Common.Plugins;
 
 	/// <summary>
 	/// This is a basic helper class for the classes created for the <see cref="SessionBase"/> derived classes

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using SelroLia.DOCs.Model.Plugins;
+using SelroLia.DOCs.Common.Plugins;
 
 namespace SelroLia.DOCs.Model.Internal.Plugins
 {

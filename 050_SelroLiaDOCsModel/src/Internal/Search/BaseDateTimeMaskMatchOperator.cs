@@ -8,6 +8,7 @@ using SelroLia.DOCs.Model.Configuration;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Macros.ObjectModel;
 using SelroLia.DOCs.Model.Search;
+using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
 
 namespace SelroLia.DOCs.Model.Internal.Search
 {

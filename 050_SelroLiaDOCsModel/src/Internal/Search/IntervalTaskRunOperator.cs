@@ -6,6 +6,7 @@ using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Notification.ServerTasks;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Resources.Strings;
+using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
 
 namespace SelroLia.DOCs.Model.Internal.Search
 {

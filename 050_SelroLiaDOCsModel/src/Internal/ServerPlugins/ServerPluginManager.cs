@@ -11,7 +11,6 @@ using SelroLia.DOCs.RPC.Client;
 
 namespace SelroLia.DOCs.Model.Internal.ServerPlugins
 {
-    using Model.ServerPlugins;
 
     /// <summary>
     /// Loads the client-side plugins that the server reports, once per manager.

@@ -2,6 +2,8 @@ using System;
 
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Structure;
+using ExtendedParameterReferenceLink = SelroLia.DOCs.Model.Structure.ExtendedParameterReferenceLink;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.Internal.Structure
 {

@@ -7,6 +7,9 @@ using SelroLia.DOCs.Common.Helpers;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.References.Certificate;
 using SelroLia.DOCs.Model.References.Units;
+using ParameterEditType = SelroLia.DOCs.Model.Structure.ParameterEditType;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.Internal.Structure
 {

@@ -94,7 +94,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
 			return false;
 		}
 
-		internal override bool IsValidTermValue(object value, Search.Term term, bool throwOnError)
+		internal override bool IsValidTermValue(object value, Model.Search.Term term, bool throwOnError)
 		{
 			if (value is ReferencePath)
 				return base.IsValidTermValue(value, term, throwOnError);
@@ -155,7 +155,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
 
 		#region MacroCode
 
-		internal override Data.Search.TermGroupItem GetTermGroupItem(Search.Term term, MacroContext formulaContext)
+		internal override Data.Search.TermGroupItem GetTermGroupItem(Model.Search.Term term, MacroContext formulaContext)
 		{
 			var searchTerm = term.CreateSearchTerm();
 			// The value is either a literal bool or a variable holding one; any other type fails
@@ -351,7 +351,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
 
 		#region MacroCode
 
-		internal override Data.Search.TermGroupItem GetTermGroupItem(Search.Term term, MacroContext formulaContext)
+		internal override Data.Search.TermGroupItem GetTermGroupItem(Model.Search.Term term, MacroContext formulaContext)
 		{
 			var searchTerm = term.CreateSearchTerm();
 			// Same numeric mapping as the deleted flag: true means "not 0". Here the value must be
@@ -411,7 +411,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
 
 		#region MacroCode
 
-		internal override Data.Search.TermGroupItem GetTermGroupItem(Search.Term term, MacroContext formulaContext)
+		internal override Data.Search.TermGroupItem GetTermGroupItem(Model.Search.Term term, MacroContext formulaContext)
 		{
 			return Model.Structure.ParameterInfo.GetPreparedTermGroupItem(term, formulaContext);
 		}
@@ -546,7 +546,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
 			return false;
 		}
 
-		internal override bool IsValidTermValue(object value, Search.Term term, bool throwOnError)
+		internal override bool IsValidTermValue(object value, Model.Search.Term term, bool throwOnError)
 		{
 			if (value is ReferencePath)
 				return base.IsValidTermValue(value, term, throwOnError);

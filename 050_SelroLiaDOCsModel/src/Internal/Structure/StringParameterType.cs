@@ -4,6 +4,8 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
+using Parameter = SelroLia.DOCs.Model.Parameters.Parameter;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.Internal.Structure
 {

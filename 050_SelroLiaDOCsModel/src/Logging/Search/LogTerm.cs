@@ -14,6 +14,8 @@ using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Internal.Search;
 using Path = SelroLia.DOCs.Model.Search.Path;
 using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
+using LogicalOperator = SelroLia.DOCs.Model.Search.LogicalOperator;
+using TermGroup = SelroLia.DOCs.Model.Search.TermGroup;
 
 namespace SelroLia.DOCs.Model.Logging.Search
 {

@@ -6,7 +6,6 @@ using System.Linq;
 
 namespace SelroLia.DOCs.Model.Macros.ObjectModel
 {
-    using ProxyTypes;
 
     partial class DataExchangeAccessor
     {

@@ -3,7 +3,6 @@ namespace SelroLia.DOCs.Model.Plugins.Applications
     using System;
     using System.Diagnostics;
 
-    using Properties;
 
     /// <summary>
     /// The debugger shows the name followed by the executable path.

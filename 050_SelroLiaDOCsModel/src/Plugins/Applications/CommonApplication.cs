@@ -11,6 +11,7 @@ namespace SelroLia.DOCs.Model.Plugins.Applications
 
 	using References.Files;
 	using References.Macros;
+	using ConfigurationUseType = SelroLia.DOCs.Model.Configuration.ConfigurationUseType;
 
 	/// <summary>
 	/// Application kept on the server as a file object; the assembly is downloaded into its own

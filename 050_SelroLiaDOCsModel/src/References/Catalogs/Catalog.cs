@@ -15,6 +15,7 @@ using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Resources.Strings;
+using ItemListUseType = SelroLia.DOCs.Model.Configuration.ItemListUseType;
 
 namespace SelroLia.DOCs.Model.References.Catalogs
 {

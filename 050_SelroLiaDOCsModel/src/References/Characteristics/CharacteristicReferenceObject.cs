@@ -11,6 +11,7 @@ using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.Signatures;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
+using LinkInfo = SelroLia.DOCs.Model.References.Links.LinkInfo;
 
 namespace SelroLia.DOCs.Model.References.Characteristics
 {

@@ -2,6 +2,7 @@ using System;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References.Users;
+using SelroLia.DOCs.Model.Classes;
 
 namespace SelroLia.DOCs.Model.References.Credentials
 {

@@ -9,6 +9,7 @@ using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
 using ReferenceStrings = SelroLia.DOCs.Resources.Strings.References;
+using SelroLia.DOCs.Model.Internal;
 
 namespace SelroLia.DOCs.Model.References.Documents
 {

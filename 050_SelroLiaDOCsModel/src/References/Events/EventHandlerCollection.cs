@@ -14,6 +14,8 @@ using SelroLia.DOCs.Model.References.Macros;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.Resources.Strings;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.References.Events
 {

@@ -27,6 +27,7 @@ using SelroLia.DOCs.Model.References.Nomenclature.DesignContexts;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.References.TypicalRepresentations;
+using LinkInfo = SelroLia.DOCs.Model.References.Links.LinkInfo;
 
 namespace SelroLia.DOCs.Model.References.Files
 {

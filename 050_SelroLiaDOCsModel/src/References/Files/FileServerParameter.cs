@@ -4,10 +4,12 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References.FileServers;
 using SelroLia.DOCs.Model.Structure;
+using Parameter = SelroLia.DOCs.Model.Parameters.Parameter;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.References.Files
 {
-	public class FileServerParameter : Parameter<FileServerObject>
+	public class FileServerParameter : Parameters.Parameter<FileServerObject>
 	{
 		internal FileServerParameter( ParameterCollection owner, ParameterInfo info )
 				: base( owner, info )

@@ -11,6 +11,7 @@ using SelroLia.DOCs.Model.Internal.Loaders;
 using SelroLia.DOCs.Model.Structure;
 
 using ResourceStrings = SelroLia.DOCs.Resources.Strings;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.References.Links
 {

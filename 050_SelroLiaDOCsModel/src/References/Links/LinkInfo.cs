@@ -16,6 +16,7 @@ using SelroLia.DOCs.Model.Internal.Loaders;
 using SelroLia.DOCs.Model.Internal.References;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.References.Links
 {

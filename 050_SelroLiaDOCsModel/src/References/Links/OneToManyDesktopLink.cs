@@ -3,6 +3,7 @@ using SelroLia.DOCs.Model.References.Objects;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Structure.Hierarchy;
 using System;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.References.Links
 {

@@ -13,6 +13,7 @@ using SelroLia.DOCs.Model.References.Characteristics;
 using SelroLia.DOCs.Model.References.Links.Extensions;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.RPC.Client;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.References.Links
 {

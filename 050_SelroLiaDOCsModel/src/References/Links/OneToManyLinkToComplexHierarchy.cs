@@ -13,6 +13,7 @@ using SelroLia.DOCs.Model.References.System;
 using SelroLia.DOCs.Model.Structure;
 
 using SelroLia.DOCs.Resources.Strings;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.References.Links
 {

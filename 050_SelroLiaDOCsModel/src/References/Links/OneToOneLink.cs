@@ -17,6 +17,7 @@ using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References.Links.Extensions;
 using SelroLia.DOCs.Model.Undo;
 using SelroLia.DOCs.Model.References.Files;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.References.Links
 {

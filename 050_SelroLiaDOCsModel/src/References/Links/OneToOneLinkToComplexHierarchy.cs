@@ -7,6 +7,7 @@ using SelroLia.DOCs.Model.Internal.Loaders;
 using SelroLia.DOCs.Model.Structure;
 
 using Messages = SelroLia.DOCs.Resources.Strings.Messages;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.References.Links
 {

@@ -15,6 +15,7 @@ using SelroLia.DOCs.Model.Search.Path;
 using SelroLia.DOCs.Model.Structure;
 
 using SelroLia.DOCs.Resources.Strings;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.References.Links
 {

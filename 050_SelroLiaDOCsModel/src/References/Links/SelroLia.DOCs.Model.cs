@@ -10,33 +10,33 @@ namespace SelroLia.DOCs.Model.References.Links
     #region SelroLia.DOCs.Model.References.Links.OneToManyLinkKey
     internal sealed class OneToManyLinkKey
     {
-        public System.Collections.Generic.List<SelroLia.DOCs.Model.VersionKey> SourceObjectKeys;
+        public System.Collections.Generic.List<SelroLia.DOCs.Model.References.VersionKey> SourceObjectKeys;
         public bool IsPartialLoadObjectKeys;
     }
     #endregion
     #region SelroLia.DOCs.Model.References.Links.OneToManyRelation
-    public abstract class OneToManyRelation : SelroLia.DOCs.Model.References.Links.LinkInfo, System.Collections.Generic.IEnumerable<SelroLia.DOCs.Model.ReferenceObject>
+    public abstract class OneToManyRelation : SelroLia.DOCs.Model.References.Links.LinkInfo, System.Collections.Generic.IEnumerable<SelroLia.DOCs.Model.References.ReferenceObject>
     {
-        private SelroLia.DOCs.Model.Reference _linkReference;
+        private SelroLia.DOCs.Model.References.Reference _linkReference;
 
         internal abstract void UpdateModified(SelroLia.DOCs.Data.ReferenceDataObject data);
         internal abstract void ResetState();
-        public abstract System.Collections.Generic.IEnumerable<TReferenceObject> GetLinkedObjects<TReferenceObject>() where TReferenceObject: SelroLia.DOCs.Model.ReferenceObject;
-        public abstract System.Threading.Tasks.ValueTask<System.Collections.Generic.IEnumerable<TReferenceObject>> GetLinkedObjectsAsync<TReferenceObject>(System.Threading.CancellationToken token= default) where TReferenceObject: SelroLia.DOCs.Model.ReferenceObject;
+        public abstract System.Collections.Generic.IEnumerable<TReferenceObject> GetLinkedObjects<TReferenceObject>() where TReferenceObject: SelroLia.DOCs.Model.References.ReferenceObject;
+        public abstract System.Threading.Tasks.ValueTask<System.Collections.Generic.IEnumerable<TReferenceObject>> GetLinkedObjectsAsync<TReferenceObject>(System.Threading.CancellationToken token= default) where TReferenceObject: SelroLia.DOCs.Model.References.ReferenceObject;
 
         protected OneToManyRelation(SelroLia.DOCs.Model.Structure.ParameterGroup linkGroup, SelroLia.DOCs.Model.References.Links.OneToManyRelationManager manager) : base(linkGroup, manager.OwnerDesktopObject)
         {
             Swapped = manager.Swapped;
         }
 
-        public override SelroLia.DOCs.Model.Reference LinkReference
+        public override SelroLia.DOCs.Model.References.Reference LinkReference
         {
             get
             {
                 return _linkReference ?? (_linkReference = CreateLinkReference());
             }
         }
-        public SelroLia.DOCs.Model.ReferenceObjectCollection Objects
+        public SelroLia.DOCs.Model.References.ReferenceObjectCollection Objects
         {
             get { return LinkReference.Objects; } 
         }
@@ -50,15 +50,15 @@ namespace SelroLia.DOCs.Model.References.Links
         }
         public sealed override bool IsLoaded
         {
-            get { return IsModified || (_linkReference != null && _linkReference.Objects.State != SelroLia.DOCs.Model.LoadState.NotLoaded); } 
+            get { return IsModified || (_linkReference != null && _linkReference.Objects.State != SelroLia.DOCs.Model.References.LoadState.NotLoaded); } 
         }
-        public sealed override SelroLia.DOCs.Model.LoadState State
+        public sealed override SelroLia.DOCs.Model.References.LoadState State
         {
             get
             {
                 if (IsLinkedReferenceInitialized == false)
                 {
-                    return SelroLia.DOCs.Model.LoadState.NotLoaded;
+                    return SelroLia.DOCs.Model.References.LoadState.NotLoaded;
                 }
                 
                 return LinkReference.Objects.State;
@@ -79,13 +79,13 @@ namespace SelroLia.DOCs.Model.References.Links
                 // unloaded reference does not count as empty.
                 return _linkReference is var linkReference
                     && linkReference != null
-                    && linkReference.Objects.State == SelroLia.DOCs.Model.LoadState.Loaded
+                    && linkReference.Objects.State == SelroLia.DOCs.Model.References.LoadState.Loaded
                     && linkReference.Objects.CountLoaded == 0;
             }
         }
-        private SelroLia.DOCs.Model.Reference CreateLinkReference()
+        private SelroLia.DOCs.Model.References.Reference CreateLinkReference()
         {
-            var linkReference = SelroLia.DOCs.Model.Reference.GetLinkReference(this, null);
+            var linkReference = SelroLia.DOCs.Model.References.Reference.GetLinkReference(this, null);
 
             // The loader is given the manager's Swapped flag so that it reads the link in the same
             // direction as the relation.
@@ -100,7 +100,7 @@ namespace SelroLia.DOCs.Model.References.Links
             {
                 if (linkReference.Objects._loader is SelroLia.DOCs.Model.Internal.Loaders.ObjectLoader loader)
                 {
-                    loader.SetObjects(new System.Collections.Generic.List<SelroLia.DOCs.Model.ReferenceObject>(0));
+                    loader.SetObjects(new System.Collections.Generic.List<SelroLia.DOCs.Model.References.ReferenceObject>(0));
                 }
             }
 
@@ -125,7 +125,7 @@ namespace SelroLia.DOCs.Model.References.Links
             }
         }
 
-        public System.Collections.Generic.IEnumerator<SelroLia.DOCs.Model.ReferenceObject> GetEnumerator()
+        public System.Collections.Generic.IEnumerator<SelroLia.DOCs.Model.References.ReferenceObject> GetEnumerator()
         {
             return Objects.GetEnumerator();
         }
@@ -139,7 +139,7 @@ namespace SelroLia.DOCs.Model.References.Links
     #region SelroLia.DOCs.Model.References.Links.OneToManyRelationManager
     public sealed class OneToManyRelationManager : SelroLia.DOCs.Model.References.Links.RelationManager<SelroLia.DOCs.Model.References.Links.OneToManyRelation>
     {
-        internal OneToManyRelationManager(SelroLia.DOCs.Model.DesktopObject owner, bool swapped = false) : base(owner)
+        internal OneToManyRelationManager(SelroLia.DOCs.Model.References.DesktopObject owner, bool swapped = false) : base(owner)
         {
             Swapped = swapped;
         }
@@ -205,7 +205,7 @@ namespace SelroLia.DOCs.Model.References.Links
         /// Устанавливает загруженные объекты
         /// </summary>
         /// <param name="objects">Объекты</param>
-        internal void SetObjects(System.Collections.Generic.List<SelroLia.DOCs.Model.ReferenceObject> objects)
+        internal void SetObjects(System.Collections.Generic.List<SelroLia.DOCs.Model.References.ReferenceObject> objects)
         {
             _isEmptyLinkedObjects = objects.Count == 0;
             Loader.SetObjects(objects);
@@ -235,24 +235,24 @@ namespace SelroLia.DOCs.Model.References.Links
             return System.Linq.Enumerable.OfType<TReferenceObject>(objects);
         }
 
-        internal override void OnObjectAdded(SelroLia.DOCs.Model.ReferenceObject referenceObject)
+        internal override void OnObjectAdded(SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
         {
             _isEmptyLinkedObjects = false;
         }
-        internal override void OnObjectDeleted(SelroLia.DOCs.Model.ReferenceObject referenceObject)
+        internal override void OnObjectDeleted(SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
         {
             if (IsLinkedReferenceInitialized)
             {
                 LinkReference.Cache.Remove(referenceObject);
             }
         }
-        internal override void CopyTo(SelroLia.DOCs.Model.References.Links.LinkInfo relation, SelroLia.DOCs.Model.CopyReferenceObjectsContext context)
+        internal override void CopyTo(SelroLia.DOCs.Model.References.Links.LinkInfo relation, SelroLia.DOCs.Model.References.CopyReferenceObjectsContext context)
         {
             var table = (OneToManyTable)relation;
             if (context == null)
             {
                 // Для последующего обновления id новых объектов
-                System.Collections.Generic.Dictionary<System.Guid, SelroLia.DOCs.Model.ReferenceObject> newAdddedObjects = null;
+                System.Collections.Generic.Dictionary<System.Guid, SelroLia.DOCs.Model.References.ReferenceObject> newAdddedObjects = null;
                 // The target's unsaved rows are keyed by Guid before the target is reloaded, so
                 // CreateCopy can refill those same instances instead of making new ones; entries
                 // left over at the end are marked deleted below.
@@ -265,7 +265,7 @@ namespace SelroLia.DOCs.Model.References.Links
                 // When the source rows were never loaded, only the source's unsaved rows and its
                 // modified cached rows are carried over, so the target keeps rows it loads later
                 // from the database.
-                if (State == SelroLia.DOCs.Model.LoadState.NotLoaded)
+                if (State == SelroLia.DOCs.Model.References.LoadState.NotLoaded)
                 {
                     if (table.IsLinkedReferenceInitialized)
                     {
@@ -298,7 +298,7 @@ namespace SelroLia.DOCs.Model.References.Links
                 {
                     var linkedReference = Objects;
                     linkedReference.Load();
-                    var objects = new System.Collections.Generic.List<SelroLia.DOCs.Model.ReferenceObject>(linkedReference.CountLoaded);
+                    var objects = new System.Collections.Generic.List<SelroLia.DOCs.Model.References.ReferenceObject>(linkedReference.CountLoaded);
                     foreach (var source in linkedReference)
                     {
                         objects.Add(CreateCopy(table, newAdddedObjects, source));
@@ -320,7 +320,7 @@ namespace SelroLia.DOCs.Model.References.Links
                 {
                     foreach (var i in table._deletedObjects)
                     {
-                        if (table.LinkReference.Cache.TryGetObjectUnsafe(i, out SelroLia.DOCs.Model.ReferenceObject ro))
+                        if (table.LinkReference.Cache.TryGetObjectUnsafe(i, out SelroLia.DOCs.Model.References.ReferenceObject ro))
                         {
                             ro.IsDeleted = false;
                         }
@@ -328,7 +328,7 @@ namespace SelroLia.DOCs.Model.References.Links
                 }
 
                 // after objects created!!!
-                if (State == SelroLia.DOCs.Model.LoadState.Loaded)
+                if (State == SelroLia.DOCs.Model.References.LoadState.Loaded)
                 {
                     table.OrderObjects();
                 }
@@ -371,12 +371,12 @@ namespace SelroLia.DOCs.Model.References.Links
             }
         }
 
-        private static SelroLia.DOCs.Model.ReferenceObject CreateCopy(
+        private static SelroLia.DOCs.Model.References.ReferenceObject CreateCopy(
             OneToManyTable table,
-            System.Collections.Generic.Dictionary<System.Guid, SelroLia.DOCs.Model.ReferenceObject> newAdddedObjects,
-            SelroLia.DOCs.Model.ReferenceObject source)
+            System.Collections.Generic.Dictionary<System.Guid, SelroLia.DOCs.Model.References.ReferenceObject> newAdddedObjects,
+            SelroLia.DOCs.Model.References.ReferenceObject source)
         {
-            SelroLia.DOCs.Model.ReferenceObject referenceObject;
+            SelroLia.DOCs.Model.References.ReferenceObject referenceObject;
             // A source row whose Guid matches an unsaved target row is copied into that row, and
             // the key is removed so the row is not marked deleted afterwards.
             if (newAdddedObjects == null || newAdddedObjects.TryGetValue(source._baseObject.Guid, out referenceObject) == false)
@@ -426,7 +426,7 @@ namespace SelroLia.DOCs.Model.References.Links
 
                         // When the list is not fully loaded, the loader only holds new rows, so a
                         // row that now has an id is taken out of it.
-                        if (Loader.State != SelroLia.DOCs.Model.LoadState.Loaded)
+                        if (Loader.State != SelroLia.DOCs.Model.References.LoadState.Loaded)
                         {// удаляем из списка новых
                             Loader.RemoveObject(ro);
                         }
@@ -498,7 +498,7 @@ namespace SelroLia.DOCs.Model.References.Links
         /// A row with id 0 exists only in memory and has nothing to delete in the database, so it
         /// is not recorded.
         /// </summary>
-        internal void DeleteObject(SelroLia.DOCs.Model.ReferenceObject @object)
+        internal void DeleteObject(SelroLia.DOCs.Model.References.ReferenceObject @object)
         {
             if (@object._baseObject.Id == 0)
             {
@@ -562,7 +562,7 @@ namespace SelroLia.DOCs.Model.References.Links
             _deletedObjects = null;
         }
 
-        internal override void OnLinkedObjectLoaded(SelroLia.DOCs.Model.ReferenceObject linkedObject)
+        internal override void OnLinkedObjectLoaded(SelroLia.DOCs.Model.References.ReferenceObject linkedObject)
         {
             throw new System.InvalidOperationException();
         }
@@ -624,7 +624,7 @@ namespace SelroLia.DOCs.Model.References.Links
                 if (IsLinkedReferenceInitialized)
                 {
                     var loader = Loader;
-                    if (loader.State != SelroLia.DOCs.Model.LoadState.NotLoaded && loader.CountLoaded > 0)
+                    if (loader.State != SelroLia.DOCs.Model.References.LoadState.NotLoaded && loader.CountLoaded > 0)
                     {
                         return false;
                     }
@@ -686,13 +686,13 @@ namespace SelroLia.DOCs.Model.References.Links
             _isEmptyLinkedObjects = false;
         }
 
-        public override bool IsObjectAdded(SelroLia.DOCs.Model.ReferenceObject @object)
+        public override bool IsObjectAdded(SelroLia.DOCs.Model.References.ReferenceObject @object)
         {
             // A row counts as added only while it is unsaved, belongs to this group, is not
             // deleted and is held in this table's objects.
             return @object._baseObject.Id == 0 && @object.Reference.Id == LinkGroup.Id && @object.IsDeleted == false && Objects.Contains(@object);
         }
-        public override bool IsObjectRemoved(SelroLia.DOCs.Model.ReferenceObject @object)
+        public override bool IsObjectRemoved(SelroLia.DOCs.Model.References.ReferenceObject @object)
         {
             return _deletedObjects != null && _deletedObjects.Contains(@object._baseObject.Id) && @object.Reference.Id == LinkGroup.Id;
         }
@@ -701,7 +701,7 @@ namespace SelroLia.DOCs.Model.References.Links
         /// Returns null, not an empty list, when the reference is not created or the loader is
         /// empty; callers check for null.
         /// </summary>
-        internal override System.Collections.Generic.List<SelroLia.DOCs.Model.ReferenceObject> GetAddedObjects()
+        internal override System.Collections.Generic.List<SelroLia.DOCs.Model.References.ReferenceObject> GetAddedObjects()
         {
             if (IsLinkedReferenceInitialized && Loader.CountLoaded != 0)
             {
@@ -709,7 +709,7 @@ namespace SelroLia.DOCs.Model.References.Links
             }
             return null;
         }
-        internal override SelroLia.DOCs.Model.Reference GetReference(SelroLia.DOCs.Data.ReferenceDataObject dataObject)
+        internal override SelroLia.DOCs.Model.References.Reference GetReference(SelroLia.DOCs.Data.ReferenceDataObject dataObject)
         {
             throw new System.InvalidOperationException();
         }

@@ -9,6 +9,8 @@ using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.Security;
+using Parameter = SelroLia.DOCs.Model.Parameters.Parameter;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature
 {

@@ -22,6 +22,7 @@ using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
 using IndexParameter = SelroLia.DOCs.Model.Structure.UniqueIndex.Parameter;
+using Filter = SelroLia.DOCs.Model.Search.Filter;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature
 {

@@ -12,6 +12,7 @@ using SelroLia.DOCs.Model.References.Materials;
 using SelroLia.DOCs.Model.References.ObjectsInstances;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.RPC.Client;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature
 {

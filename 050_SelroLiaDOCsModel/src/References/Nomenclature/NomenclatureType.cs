@@ -12,6 +12,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 {
 	using Data;
 	using Structure;
+	using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 	/// <summary>
 	/// Представляет вид объекта в справочнике "Номенклатура"

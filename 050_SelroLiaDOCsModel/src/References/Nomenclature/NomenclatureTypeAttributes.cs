@@ -9,7 +9,8 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 	using Data;
 	using Parameters;
 	using Structure;
-	using Structure.Builders;
+	using Model.Structure.Builders;
+	using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 	public class NomenclatureTypeAttributes : ClassObjectAttributes
 	{

@@ -3,6 +3,8 @@ namespace SelroLia.DOCs.Model.References.ObjectsInstances
 	using Classes;
 	using Data;
 	using Model.Structure;
+	using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+	using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 	public class ObjectsInstancesReference : SpecialReference<ReferenceObjectInstance>
     {

@@ -10,6 +10,7 @@ namespace SelroLia.DOCs.Model.References.PacketSets
 	using Classes;
 	using Data;
 	using RPC.Client;
+	using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
 
 	/// <summary>
 	/// Batches deletes: PrepareDeleting queues objects, then Delete or DeleteAsync sends every

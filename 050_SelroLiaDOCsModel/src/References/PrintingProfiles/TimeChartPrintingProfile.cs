@@ -2,7 +2,7 @@ using System;
 
 namespace SelroLia.DOCs.Model.References.PrintingProfiles
 {
-	using Drawing;
+	using System.Drawing;
 	using Model.Parameters;
 
 	public class TimeChartPrintingProfile : SpecialReferenceObject<PrintingProfileReference>

@@ -713,7 +713,7 @@ namespace SelroLia.DOCs.Model.References.Reporting
         private DataRow UpdateObjectRow(DataTable dataTable,
                                         ReferenceObject obj, ComplexHierarchyLink link,
                                         bool? selected, List<DataRow> addedRows,
-                                        Search.Filter filter)
+                                        Model.Search.Filter filter)
         {
             return UpdateObjectRow(dataTable, obj, link, null, null, selected, addedRows, filter);
         }
@@ -728,7 +728,7 @@ namespace SelroLia.DOCs.Model.References.Reporting
                                         ReferenceObject obj, ComplexHierarchyLink link,
                                         ComplexHierarchyLink parentLink, DataRow parentRow,
                                         bool? selected, List<DataRow> addedRows,
-                                        Search.Filter filter)
+                                        Model.Search.Filter filter)
         {
             if (filter != null)
             {
@@ -1432,7 +1432,7 @@ namespace SelroLia.DOCs.Model.References.Reporting
             }
         }
 
-        private void FillObjectsTree(DataTable dataTable, ReferenceObject parent, ComplexHierarchyLink parentLink, DataRow parentRow, int level, int maxLevel, bool recursive, List<DataRow> addedRows, Search.Filter filter)
+        private void FillObjectsTree(DataTable dataTable, ReferenceObject parent, ComplexHierarchyLink parentLink, DataRow parentRow, int level, int maxLevel, bool recursive, List<DataRow> addedRows, Model.Search.Filter filter)
         {
             // When not recursive, depth is capped at maxLevel, and maxLevel 0 means no cap. Once a
             // branch recurses, recursive is true, so the cap is checked only at the first level.

@@ -215,7 +215,7 @@ namespace SelroLia.DOCs.Model.References.Users
             return user;
         }
 
-        private Search.Filter CreateUserFilter(string fullName)
+        private Model.Search.Filter CreateUserFilter(string fullName)
         {
             var filter = new Search.Filter(ParameterGroup);
             filter.Terms.AddTerm(ParameterGroup.ClassParameterInfo, Search.ComparisonOperator.IsInheritFrom, Classes.UserBaseType);

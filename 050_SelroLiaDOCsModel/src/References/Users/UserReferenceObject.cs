@@ -1,6 +1,5 @@
 namespace SelroLia.DOCs.Model.References.Users
 {
-    using Internal.References.Users;
     using Macros;
     using Parameters;
     using References;
@@ -14,6 +13,7 @@ namespace SelroLia.DOCs.Model.References.Users
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
+    using SelroLia.DOCs.Model.Search;
 
     public class UserReferenceObject : SpecialReferenceObject<UserReference>
     {

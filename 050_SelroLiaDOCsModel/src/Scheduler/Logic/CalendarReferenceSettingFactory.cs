@@ -5,7 +5,6 @@ using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Model.Scheduler.Logic
 {
-	using Scheduler.Exceptions;
 	using Search;
 	using Search.Path;
 

@@ -18,6 +18,8 @@ using SelroLia.DOCs.Model.Search.Path;
 using SelroLia.DOCs.Model.Search.Rules;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.Search.Extensions
 {

@@ -1,6 +1,7 @@
 using System;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Classes;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
 
 namespace SelroLia.DOCs.Model.Structure.Builders
 {

@@ -13,6 +13,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 	using SelroLia.DOCs.Model.Search;
 	using SelroLia.DOCs.Model.Stages;
 	using SelroLia.DOCs.Resources;
+	using PropertiesDisplayType = SelroLia.DOCs.Model.Classes.PropertiesDisplayType;
 	
 	public class ClassObjectBuilder
 	{

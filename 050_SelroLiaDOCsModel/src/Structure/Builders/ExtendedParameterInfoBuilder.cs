@@ -4,6 +4,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Internal.Structure;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
 
 namespace SelroLia.DOCs.Model.Structure.Builders
 {

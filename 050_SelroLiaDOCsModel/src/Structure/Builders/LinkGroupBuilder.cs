@@ -8,6 +8,7 @@ using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.Model.Internal.Structure;
 
 using SelroLia.DOCs.Resources.Strings;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
 
 namespace SelroLia.DOCs.Model.Structure.Builders
 {

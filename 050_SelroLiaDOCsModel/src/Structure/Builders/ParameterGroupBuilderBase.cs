@@ -10,6 +10,7 @@ using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Internal;
 using SelroLia.DOCs.Model.Internal.Connection;
 using SelroLia.DOCs.Resources;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
 
 namespace SelroLia.DOCs.Model.Structure.Builders
 {

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Resources.Strings;
+using Index = SelroLia.DOCs.Data.Index;
 
 namespace SelroLia.DOCs.Model.Structure.Builders
 {

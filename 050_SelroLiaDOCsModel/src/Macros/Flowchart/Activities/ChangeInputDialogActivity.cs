@@ -9,6 +9,7 @@ using SelroLia.DOCs.Model.Macros.Flowchart.Helpers;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.Model.Macros.ObjectModel;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types;
+using SelroLia.DOCs.Model.Macros.Flowchart.Classes;
 
 namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
 {

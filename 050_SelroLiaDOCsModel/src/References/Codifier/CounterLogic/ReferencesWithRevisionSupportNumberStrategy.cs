@@ -55,7 +55,7 @@ namespace SelroLia.DOCs.Model.References.Codifier.CounterLogic
 			}
 		}
 
-		private static Search.Filter CreateFilter(Reference reference, ReferenceInfo referenceInfo, Guid logicalGuid)
+		private static Model.Search.Filter CreateFilter(Reference reference, ReferenceInfo referenceInfo, Guid logicalGuid)
 		{
 			var filter = new Search.Filter(referenceInfo);
 			using (var filterTerm = new Search.ReferenceObjectTerm(filter.Terms))

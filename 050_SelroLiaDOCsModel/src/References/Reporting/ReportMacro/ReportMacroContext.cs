@@ -8,6 +8,7 @@ using SelroLia.DOCs.Model.Properties;
 using SelroLia.Reporting;
 using SelroLia.DOCs.Model.References.UserDialogs;
 using SelroLia.DOCs.Model.Macros.ObjectModel;
+using SelroLia.DOCs.Model.References.Reporting.ReportsKit;
 
 namespace SelroLia.DOCs.Model.References.Reporting.ReportMacro
 {

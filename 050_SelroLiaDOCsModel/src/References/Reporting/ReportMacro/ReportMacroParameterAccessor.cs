@@ -4,6 +4,7 @@ using System.Linq;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Macros.ObjectModel;
 using SelroLia.Reporting;
+using SelroLia.DOCs.Model.References.Reporting.ReportsKit;
 
 namespace SelroLia.DOCs.Model.References.Reporting.ReportMacro
 {

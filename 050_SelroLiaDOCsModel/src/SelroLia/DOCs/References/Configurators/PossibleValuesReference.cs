@@ -1,5 +1,6 @@
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Structure;
+using SelroLia.DOCs.Model.References;
 
 namespace SelroLia.DOCs.References.Configurators
 {

@@ -10,6 +10,7 @@ using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
+using SelroLia.DOCs.Model;
 
 namespace SelroLia.DOCs.References.StructureVariants
 {
