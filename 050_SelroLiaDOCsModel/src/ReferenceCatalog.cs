@@ -10,6 +10,7 @@ using SelroLia.DOCs.Model.References.Events;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Structure.Builders;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model
 {

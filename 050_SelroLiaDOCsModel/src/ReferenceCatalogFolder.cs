@@ -9,6 +9,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Internal.Connection;
 using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model
 {

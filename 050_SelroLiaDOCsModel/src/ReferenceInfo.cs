@@ -15,6 +15,7 @@ using SelroLia.DOCs.Resources.Strings;
 using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
 using GroupActivityStatus = SelroLia.DOCs.Model.Structure.GroupActivityStatus;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model
 {

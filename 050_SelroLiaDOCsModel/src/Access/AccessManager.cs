@@ -20,6 +20,7 @@ namespace SelroLia.DOCs.Model.Access
 	using DataTransferObjects = SelroLia.DOCs.Data;
 	using Strings = SelroLia.DOCs.Resources.Strings.Messages;
 	using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+	using ParameterGroupEvent = SelroLia.DOCs.Model.References.Events.ParameterGroupEvent;
 
     /// <summary>
     /// Represents a manager of access rights, working with access rights on reference, reference object or stage.

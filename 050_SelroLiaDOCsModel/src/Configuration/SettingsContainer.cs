@@ -13,6 +13,7 @@ using SelroLia.DOCs.Model.Internal.Configuration;
 using SelroLia.DOCs.RPC.Api;
 using SelroLia.DOCs.Resources.Strings;
 using NotNull = JetBrains.Annotations.NotNullAttribute;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Configuration
 {

@@ -20,6 +20,17 @@ using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.Signatures;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Utils;
+using ConfigurationUseType = SelroLia.DOCs.Model.Configuration.ConfigurationUseType;
+using ExtendedParameterInfoOptions = SelroLia.DOCs.Model.Structure.ExtendedParameterInfoOptions;
+using ItemListUseType = SelroLia.DOCs.Model.Configuration.ItemListUseType;
+using LinkType = SelroLia.DOCs.Model.Structure.LinkType;
+using LinkVisibility = SelroLia.DOCs.Model.Structure.LinkVisibility;
+using ParameterEditType = SelroLia.DOCs.Model.Structure.ParameterEditType;
+using ParameterGroupType = SelroLia.DOCs.Model.Structure.ParameterGroupType;
+using PropertiesDisplayType = SelroLia.DOCs.Model.Classes.PropertiesDisplayType;
+using SettingsViewAccessType = SelroLia.DOCs.Model.Configuration.SettingsViewAccessType;
+using SignatureState = SelroLia.DOCs.Model.Signatures.SignatureState;
+using SystemObjectType = SelroLia.DOCs.Model.Structure.SystemObjectType;
 
 namespace SelroLia.DOCs.Model.DataExchange
 {

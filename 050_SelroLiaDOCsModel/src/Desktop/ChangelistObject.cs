@@ -9,6 +9,7 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Resources;
 
 using DataObject = SelroLia.DOCs.Data.ChangelistObject;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Desktop
 {

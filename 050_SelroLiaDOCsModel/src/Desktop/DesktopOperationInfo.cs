@@ -15,6 +15,9 @@ using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.Resources;
 using SelroLia.DOCs.Model.Structure;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using AnyReferenceLink = SelroLia.DOCs.Model.References.Links.AnyReferenceLink;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using Parameter = SelroLia.DOCs.Model.Parameters.Parameter;
 
 namespace SelroLia.DOCs.Model.Desktop
 {

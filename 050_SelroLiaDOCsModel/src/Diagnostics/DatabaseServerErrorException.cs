@@ -3,6 +3,7 @@ using System.Runtime.Serialization;
 
 using SelroLia.DOCs.Resources;
 using SelroLia.DOCs.RPC.Exceptions;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Diagnostics
 {

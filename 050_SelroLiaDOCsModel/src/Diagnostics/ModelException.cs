@@ -3,6 +3,7 @@ using System.Runtime.Serialization;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Diagnostics
 {

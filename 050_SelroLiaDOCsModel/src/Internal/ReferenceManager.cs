@@ -23,6 +23,7 @@ using SelroLia.DOCs.References.ProductStructure;
 using SelroLia.DOCs.References.StructureTypes;
 using SelroLia.DOCs.References.WorkTime;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Internal
 {

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 
 using SelroLia.DOCs.Resources;
 using SelroLia.DOCs.Model.References.Users;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Licensing
 {

@@ -5,6 +5,7 @@ using System.Text;
 using SelroLia.DOCs.Model.Diagnostics;
 using SelroLia.DOCs.Model.References.Macros.MacroFlowchart;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Macros
 {

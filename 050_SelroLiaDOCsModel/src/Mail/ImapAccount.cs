@@ -10,6 +10,7 @@ using SelroLia.DOCs.Data.Mail;
 using SelroLia.DOCs.Model.Internal.Collections;
 using SelroLia.DOCs.Resources;
 using RequestProcessor = SelroLia.DOCs.Model.Internal.Connection.RequestProcessor;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Mail
 {

@@ -4,6 +4,9 @@ using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Search;
 using Strings = SelroLia.DOCs.Resources.Strings;
 using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
+using LogicalOperator = SelroLia.DOCs.Model.Search.LogicalOperator;
+using TermGroup = SelroLia.DOCs.Model.Search.TermGroup;
+using TermGroupItemType = SelroLia.DOCs.Model.Search.TermGroupItemType;
 
 namespace SelroLia.DOCs.Model.Mail
 {

@@ -10,6 +10,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Mail;
 using SelroLia.DOCs.Model.Internal.Connection;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Mail
 {

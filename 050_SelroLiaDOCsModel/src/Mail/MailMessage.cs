@@ -12,6 +12,7 @@ using SelroLia.DOCs.RPC.Client;
 namespace SelroLia.DOCs.Model.Mail
 {
     using Data = SelroLia.DOCs.Data.Mail;
+    using Strings = SelroLia.DOCs.Resources.Strings;
 
     public partial class MailMessage : MailItem
     {

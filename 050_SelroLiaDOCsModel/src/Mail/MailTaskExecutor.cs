@@ -3,6 +3,7 @@ using System;
 using SelroLia.DOCs.Common.Instrumentation;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Mail
 {

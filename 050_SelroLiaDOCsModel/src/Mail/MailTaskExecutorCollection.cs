@@ -8,6 +8,7 @@ using SelroLia.DOCs.Common.Instrumentation;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Resources;
 using SelroLia.DOCs.Common;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Mail
 {

@@ -1,6 +1,7 @@
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Resources;
 using SelroLia.DOCs.Model.Search;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Mail
 {

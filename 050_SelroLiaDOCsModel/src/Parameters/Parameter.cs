@@ -11,6 +11,7 @@ using SelroLia.DOCs.Resources.Strings;
 
 using ServerParameter = SelroLia.DOCs.Data.Parameter;
 using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 // ReSharper disable InconsistentNaming
 

@@ -11,6 +11,7 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
 using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 using ParameterInfoCollection = SelroLia.DOCs.Model.Structure.ParameterInfoCollection;
+using ParameterEditType = SelroLia.DOCs.Model.Structure.ParameterEditType;
 
 namespace SelroLia.DOCs.Model.Parameters
 {

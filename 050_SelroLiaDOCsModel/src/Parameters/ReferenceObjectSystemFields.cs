@@ -19,6 +19,8 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.References.StructureTypes;
 using SelroLia.DOCs.Model.Internal;
 using SignatureCollection = SelroLia.DOCs.Model.Signatures.SignatureCollection;
+using Strings = SelroLia.DOCs.Resources.Strings;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.Parameters
 {

@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.Model.References
 			var masterGroup = owner.MasterGroup.Connection.ReferenceCatalog.Find( SystemParameterGroups.ApplicabilityInProducts )?.Description;
 
 			if ( masterGroup is null )
-				throw new InvalidOperationException( string.Format( Messages.ReferenceNotFoundFormat, SystemParameterGroups.ApplicabilityInProducts ) );
+				throw new InvalidOperationException( string.Format( Texts.ReferenceNotFoundFormat, SystemParameterGroups.ApplicabilityInProducts ) );
 
 			return masterGroup;
 

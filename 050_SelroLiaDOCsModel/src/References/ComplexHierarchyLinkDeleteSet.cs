@@ -10,6 +10,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Resources;
 
 using ComplexHierarchyLinkDataDictionary = System.Collections.Generic.Dictionary< System.Int32, System.Collections.Generic.List< SelroLia.DOCs.Data.HierarchyLinkData > >;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References
 {

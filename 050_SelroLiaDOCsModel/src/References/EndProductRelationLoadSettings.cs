@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.Model.References
 			var masterGroup = owner.MasterGroup.Connection.ReferenceCatalog.Find( SystemParameterGroups.ProductsClassifier )?.Description;
 
 			if ( masterGroup is null )
-				throw new InvalidOperationException( string.Format( Messages.ReferenceNotFoundFormat, SystemParameterGroups.ProductsClassifier ) );
+				throw new InvalidOperationException( string.Format( Texts.ReferenceNotFoundFormat, SystemParameterGroups.ProductsClassifier ) );
 
 			return masterGroup;
 		}

@@ -17,6 +17,7 @@ using SelroLia.DOCs.Resources;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 using ParameterInfoCollection = SelroLia.DOCs.Model.Structure.ParameterInfoCollection;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References
 {

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Model.Diagnostics;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.RPC.Exceptions;
+using GroupActivityStatus = SelroLia.DOCs.Model.Structure.GroupActivityStatus;
 
 namespace SelroLia.DOCs.Model.References
 {

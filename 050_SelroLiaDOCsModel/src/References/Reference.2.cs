@@ -11,6 +11,7 @@ using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources;
 using DataAccess = SelroLia.DOCs.Data.Search;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References
 {

@@ -20,6 +20,7 @@ using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Tasks;
 using SelroLia.DOCs.Model.Work;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References
 {

@@ -16,6 +16,7 @@ using SelroLia.DOCs.Common;
 
 using Strings = SelroLia.DOCs.Resources.Strings;
 using Filter = SelroLia.DOCs.Model.Search.Filter;
+using LogicalOperator = SelroLia.DOCs.Model.Search.LogicalOperator;
 
 namespace SelroLia.DOCs.Model.References
 {

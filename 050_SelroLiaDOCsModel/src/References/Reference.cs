@@ -19,6 +19,7 @@ using SelroLia.DOCs.Model.Structure;
 using Filter = SelroLia.DOCs.Model.Search.Filter;
 using LinkInfo = SelroLia.DOCs.Model.References.Links.LinkInfo;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using ParameterGroupType = SelroLia.DOCs.Model.Structure.ParameterGroupType;
 
 namespace SelroLia.DOCs.Model.References
 {

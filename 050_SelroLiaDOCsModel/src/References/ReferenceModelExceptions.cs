@@ -8,6 +8,7 @@ using SelroLia.DOCs.Model.Diagnostics;
 using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References
 {

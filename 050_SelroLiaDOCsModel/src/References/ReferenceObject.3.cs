@@ -19,6 +19,9 @@ using SelroLia.DOCs.Model.Undo;
 using SelroLia.DOCs.Resources;
 
 using SelroLia.DOCs.Model.References.Nomenclature.DesignContexts.Events;
+using Strings = SelroLia.DOCs.Resources.Strings;
+using GroupActivityStatus = SelroLia.DOCs.Model.Structure.GroupActivityStatus;
+using ParameterGroupEvent = SelroLia.DOCs.Model.References.Events.ParameterGroupEvent;
 
 namespace SelroLia.DOCs.Model.References
 {

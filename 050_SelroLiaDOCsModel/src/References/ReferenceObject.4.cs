@@ -15,6 +15,12 @@ using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Undo;
 using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
+using AnyReferenceLink = SelroLia.DOCs.Model.References.Links.AnyReferenceLink;
+using GroupActivityStatus = SelroLia.DOCs.Model.Structure.GroupActivityStatus;
+using LinkType = SelroLia.DOCs.Model.Structure.LinkType;
+using ParameterGroupEvent = SelroLia.DOCs.Model.References.Events.ParameterGroupEvent;
+using RequestHandler = SelroLia.DOCs.Model.Internal.Connection.RequestHandler;
 
 namespace SelroLia.DOCs.Model.References
 {

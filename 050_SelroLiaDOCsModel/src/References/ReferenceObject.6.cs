@@ -25,6 +25,8 @@ namespace SelroLia.DOCs.Model.References
     using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
     using SignatureCollection = SelroLia.DOCs.Model.Signatures.SignatureCollection;
     using SignatureType = SelroLia.DOCs.Model.Signatures.SignatureType;
+    using Strings = SelroLia.DOCs.Resources.Strings;
+    using ParameterGroupEvent = SelroLia.DOCs.Model.References.Events.ParameterGroupEvent;
 
     #endregion
 

@@ -23,6 +23,8 @@ using Parameter = SelroLia.DOCs.Model.Parameters.Parameter;
 using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 using Signature = SelroLia.DOCs.Model.Signatures.Signature;
 using SignatureType = SelroLia.DOCs.Model.Signatures.SignatureType;
+using ParameterGroupEvent = SelroLia.DOCs.Model.References.Events.ParameterGroupEvent;
+using SignatureState = SelroLia.DOCs.Model.Signatures.SignatureState;
 
 namespace SelroLia.DOCs.Model.References
 {

@@ -36,6 +36,10 @@ using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.Tools;
 using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using Strings = SelroLia.DOCs.Resources.Strings;
+using AnyReferenceLink = SelroLia.DOCs.Model.References.Links.AnyReferenceLink;
+using LinkType = SelroLia.DOCs.Model.Structure.LinkType;
+using ParameterGroupEvent = SelroLia.DOCs.Model.References.Events.ParameterGroupEvent;
 
 namespace SelroLia.DOCs.Model.References
 {

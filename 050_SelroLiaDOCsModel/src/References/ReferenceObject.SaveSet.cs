@@ -24,6 +24,7 @@ namespace SelroLia.DOCs.Model.References
 {
     using static SelroLia.DOCs.Resources.Strings.Messages;
     using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+    using ParameterGroupType = SelroLia.DOCs.Model.Structure.ParameterGroupType;
 
 	internal static class ReferenceObjectStaticSaveSet
 	{

@@ -13,6 +13,8 @@ using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.Model.Internal;
 using SelroLia.DOCs.Model.Internal.Connection;
+using Strings = SelroLia.DOCs.Resources.Strings;
+using RequestHandler = SelroLia.DOCs.Model.Internal.Connection.RequestHandler;
 
 namespace SelroLia.DOCs.Model.References
 {

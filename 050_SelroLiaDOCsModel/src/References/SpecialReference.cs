@@ -7,6 +7,7 @@ using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Internal.Loaders;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References
 {

@@ -28,6 +28,7 @@ using SelroLia.DOCs.Model.Structure;
 using Strings = SelroLia.DOCs.Resources.Strings.Messages;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 using ParameterInfoCollection = SelroLia.DOCs.Model.Structure.ParameterInfoCollection;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.Search
 {

@@ -8,6 +8,7 @@ namespace SelroLia.DOCs.Model.Search
 	using SelroLia.DOCs.Resources;
 	using ParameterInfo = Model.Structure.ParameterInfo;
 	using SearchTerm = Data.Search.SearchTerm;
+	using Strings = SelroLia.DOCs.Resources.Strings;
 
 	[Obsolete("Use ReferenceObjectTerm")]
 	public class ParameterTerm : Term

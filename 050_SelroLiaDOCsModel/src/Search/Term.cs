@@ -17,6 +17,7 @@ using SelroLia.DOCs.Model.Search.Path.LoadOptions;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources;
 using SelroLia.DOCs.Resources.Extensions;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Search
 {

@@ -17,6 +17,7 @@ using SelroLia.DOCs.Resources.Strings;
 
 using DataTerm = SelroLia.DOCs.Data.Search.Term;
 using DataTermGroup = SelroLia.DOCs.Data.Search.TermGroup;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Search
 {

@@ -14,6 +14,7 @@ using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Search.Path;
 using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Signatures
 {

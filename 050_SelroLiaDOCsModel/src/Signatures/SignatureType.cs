@@ -9,6 +9,7 @@ using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.RPC.Client;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Signatures
 {

@@ -9,6 +9,7 @@ using SelroLia.DOCs.Model.Licensing;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.RPC.Client;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Signatures
 {

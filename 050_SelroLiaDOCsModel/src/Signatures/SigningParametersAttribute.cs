@@ -3,6 +3,7 @@ using System.Xml;
 
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Signatures
 {

@@ -13,6 +13,7 @@ using SchemeData = SelroLia.DOCs.Data.Stages.Scheme;
 using SchemeStageData = SelroLia.DOCs.Data.Stages.SchemeStage;
 using StageTransitionData = SelroLia.DOCs.Data.Stages.Transition;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Stages
 {

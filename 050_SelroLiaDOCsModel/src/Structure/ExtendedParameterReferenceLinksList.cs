@@ -6,6 +6,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Resources;
 using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Structure
 {

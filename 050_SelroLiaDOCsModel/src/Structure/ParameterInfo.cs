@@ -23,6 +23,8 @@ using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Search.Path;
 using SelroLia.DOCs.Model.Utilities;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
+using SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Structure
 {

@@ -7,6 +7,7 @@ using SelroLia.DOCs.Model.Internal.Structure;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Structure
 {

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Resources;
 using SelroLia.DOCs.Model.Structure;
 using ReferenceObject = SelroLia.DOCs.Model.References.ReferenceObject;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Undo
 {

@@ -7,6 +7,7 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using GroupActivityStatus = SelroLia.DOCs.Model.Structure.GroupActivityStatus;
 
 namespace SelroLia.DOCs.Model.DataExchange.Settings
 {

@@ -20,6 +20,7 @@ namespace SelroLia.DOCs.Model.DataExchange.Settings
     using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
     using ParameterGroupEventHandler = SelroLia.DOCs.Model.References.Events.ParameterGroupEventHandler;
     using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
+    using GroupActivityStatus = SelroLia.DOCs.Model.Structure.GroupActivityStatus;
 
     public sealed class ExportReferenceSettings
     {

@@ -7,6 +7,7 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.RPC.Client;
 using AnyReferenceLink = SelroLia.DOCs.Model.References.Links.AnyReferenceLink;
+using LinkInfo = SelroLia.DOCs.Model.References.Links.LinkInfo;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders
 {

@@ -11,6 +11,7 @@ using SelroLia.DOCs.Model.References.Catalogs;
 using SelroLia.DOCs.Model.References.Reference;
 using SelroLia.DOCs.Model.Search;
 using Filter = SelroLia.DOCs.Model.Search.Filter;
+using LogicalOperator = SelroLia.DOCs.Model.Search.LogicalOperator;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders
 {

@@ -3,6 +3,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.Structure;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders;
 

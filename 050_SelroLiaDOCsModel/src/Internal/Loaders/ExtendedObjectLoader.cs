@@ -7,6 +7,7 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
+using Filter = SelroLia.DOCs.Model.Search.Filter;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders
 {

@@ -9,6 +9,7 @@ using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.RPC.Client;
 using ReferenceObject = SelroLia.DOCs.Model.References.ReferenceObject;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders;
 

@@ -19,6 +19,9 @@ using SelroLia.DOCs.RPC.Client;
 using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
 using Filter = SelroLia.DOCs.Model.Search.Filter;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using Strings = SelroLia.DOCs.Resources.Strings;
+using LinkInfo = SelroLia.DOCs.Model.References.Links.LinkInfo;
+using LogicalOperator = SelroLia.DOCs.Model.Search.LogicalOperator;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders
 {

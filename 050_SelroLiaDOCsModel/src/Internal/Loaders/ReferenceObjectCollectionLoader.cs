@@ -11,6 +11,7 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Structure.Builders;
 using SelroLia.DOCs.RPC.Exceptions;
+using GroupActivityStatus = SelroLia.DOCs.Model.Structure.GroupActivityStatus;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders;
 

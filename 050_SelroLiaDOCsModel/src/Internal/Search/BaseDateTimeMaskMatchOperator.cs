@@ -9,6 +9,7 @@ using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Macros.ObjectModel;
 using SelroLia.DOCs.Model.Search;
 using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
+using SearchTerm = SelroLia.DOCs.Model.Macros.ObjectModel.SearchTerm;
 
 namespace SelroLia.DOCs.Model.Internal.Search
 {

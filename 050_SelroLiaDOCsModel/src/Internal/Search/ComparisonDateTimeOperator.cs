@@ -6,6 +6,9 @@ using SelroLia.DOCs.Model.Configuration;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Search;
 using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
+using LogicalOperator = SelroLia.DOCs.Model.Search.LogicalOperator;
+using TermGroup = SelroLia.DOCs.Model.Search.TermGroup;
+using TermGroupItemType = SelroLia.DOCs.Model.Search.TermGroupItemType;
 
 namespace SelroLia.DOCs.Model.Internal.Search
 {

@@ -7,6 +7,9 @@ using SelroLia.DOCs.Model.Notification.ServerTasks;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Resources.Strings;
 using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
+using LogicalOperator = SelroLia.DOCs.Model.Search.LogicalOperator;
+using TermGroup = SelroLia.DOCs.Model.Search.TermGroup;
+using TermGroupItemType = SelroLia.DOCs.Model.Search.TermGroupItemType;
 
 namespace SelroLia.DOCs.Model.Internal.Search
 {

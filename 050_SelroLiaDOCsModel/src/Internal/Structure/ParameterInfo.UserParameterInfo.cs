@@ -10,6 +10,7 @@ using SelroLia.DOCs.Model.References.Units;
 using ParameterEditType = SelroLia.DOCs.Model.Structure.ParameterEditType;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
+using GroupActivityStatus = SelroLia.DOCs.Model.Structure.GroupActivityStatus;
 
 namespace SelroLia.DOCs.Model.Internal.Structure
 {

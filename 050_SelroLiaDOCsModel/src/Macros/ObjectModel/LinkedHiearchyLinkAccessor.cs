@@ -6,6 +6,7 @@ using SelroLia.DOCs.Model.Macros.ObjectModel.Types;
 using SelroLia.DOCs.Model.Search.Path;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Macros.ObjectModel
 {

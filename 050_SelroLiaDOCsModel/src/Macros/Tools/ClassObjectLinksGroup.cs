@@ -4,6 +4,7 @@ using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Search.Path;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Macros.Tools
 {

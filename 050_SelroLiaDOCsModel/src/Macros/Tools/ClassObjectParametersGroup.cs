@@ -3,6 +3,7 @@ using System.Linq;
 
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Macros.Tools
 {

@@ -14,6 +14,7 @@ using SelroLia.DOCs.Model.Macros.ObjectModel.Types;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Macros.Tools
 {

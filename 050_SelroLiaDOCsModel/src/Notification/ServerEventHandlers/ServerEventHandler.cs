@@ -17,6 +17,7 @@ using SelroLia.DOCs.RPC.Client;
 
 using DataServerEventHandler = SelroLia.DOCs.Data.ServerEventHandler;
 using Strings = SelroLia.DOCs.Resources.Strings;
+using ServerTask = SelroLia.DOCs.Model.Notification.ServerTasks.ServerTask;
 
 namespace SelroLia.DOCs.Model.Notification.ServerEventHandlers
 {

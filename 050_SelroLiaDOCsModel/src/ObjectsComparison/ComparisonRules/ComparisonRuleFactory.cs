@@ -3,6 +3,7 @@ using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.References.Links.Extensions;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.ObjectsComparison.ComparisonRules
 {

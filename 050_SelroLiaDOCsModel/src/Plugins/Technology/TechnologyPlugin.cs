@@ -9,6 +9,8 @@ namespace SelroLia.DOCs.Model.Plugins.Technology
     using Model.Structure;
     using Resources;
     using RPC.Client;
+    using Strings = SelroLia.DOCs.Resources.Strings;
+    using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
     /// <summary>
     /// Предоставляет операции с технологическими процессами и операциями.

@@ -19,6 +19,7 @@ using System.Threading.Tasks;
 using System.Threading;
 using SelroLia.DOCs.Model.References.GlobalParameters;
 using SelroLia.DOCs.Enums;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Assignments
 {

@@ -25,6 +25,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 
 	using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 	using System.Text.RegularExpressions;
+	using Strings = SelroLia.DOCs.Resources.Strings;
 
 	#endregion
 

@@ -16,6 +16,7 @@ using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Resources.Strings;
 using ItemListUseType = SelroLia.DOCs.Model.Configuration.ItemListUseType;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Catalogs
 {

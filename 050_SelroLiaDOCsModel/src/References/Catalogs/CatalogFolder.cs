@@ -12,6 +12,7 @@ using SelroLia.DOCs.Model.Internal.Loaders;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Catalogs
 {

@@ -28,6 +28,8 @@ using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.References.TypicalRepresentations;
 using LinkInfo = SelroLia.DOCs.Model.References.Links.LinkInfo;
+using Parameter = SelroLia.DOCs.Model.Parameters.Parameter;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.References.Files
 {

@@ -1,6 +1,7 @@
 using System.Xml;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Files
 {

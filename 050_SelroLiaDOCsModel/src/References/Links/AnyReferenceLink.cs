@@ -12,6 +12,7 @@ using SelroLia.DOCs.Model.Structure;
 
 using ResourceStrings = SelroLia.DOCs.Resources.Strings;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using GroupActivityStatus = SelroLia.DOCs.Model.Structure.GroupActivityStatus;
 
 namespace SelroLia.DOCs.Model.References.Links
 {

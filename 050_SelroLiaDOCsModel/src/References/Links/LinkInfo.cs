@@ -17,6 +17,7 @@ using SelroLia.DOCs.Model.Internal.References;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Links
 {

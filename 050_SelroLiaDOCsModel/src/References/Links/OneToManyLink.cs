@@ -14,6 +14,7 @@ using SelroLia.DOCs.Model.References.Links.Extensions;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.RPC.Client;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using LinkType = SelroLia.DOCs.Model.Structure.LinkType;
 
 namespace SelroLia.DOCs.Model.References.Links
 {

@@ -14,6 +14,7 @@ using SelroLia.DOCs.Model.Structure;
 
 using SelroLia.DOCs.Resources.Strings;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using LinkType = SelroLia.DOCs.Model.Structure.LinkType;
 
 namespace SelroLia.DOCs.Model.References.Links
 {

@@ -18,6 +18,7 @@ using SelroLia.DOCs.Model.References.Links.Extensions;
 using SelroLia.DOCs.Model.Undo;
 using SelroLia.DOCs.Model.References.Files;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using LinkType = SelroLia.DOCs.Model.Structure.LinkType;
 
 namespace SelroLia.DOCs.Model.References.Links
 {

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Model.Structure;
 
 using Messages = SelroLia.DOCs.Resources.Strings.Messages;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using LinkType = SelroLia.DOCs.Model.Structure.LinkType;
 
 namespace SelroLia.DOCs.Model.References.Links
 {

@@ -7,6 +7,7 @@ namespace SelroLia.DOCs.Model.References.Links
     using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
+    using Strings = SelroLia.DOCs.Resources.Strings;
 
     public abstract partial class RelationManager<T> : IEnumerable<T>
         where T : LinkInfo

@@ -6,6 +6,7 @@ using SelroLia.DOCs.Model.Diagnostics;
 using SelroLia.DOCs.Model.References.Events;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Macros
 {

@@ -13,6 +13,7 @@ using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.References.Reporting;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature
 {

@@ -28,6 +28,7 @@ using SelroLia.DOCs.Model.ChangesDocumentation.ChangeBehaviors;
 using SelroLia.DOCs.Model.Objects;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.Model.References.ApplicabilityMatrix;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature
 {

@@ -10,6 +10,7 @@ using SelroLia.DOCs.References.Nomenclature.ApplicabilityRecords;
 using SelroLia.DOCs.References.Nomenclature.OptionRecords;
 using SelroLia.DOCs.References.StructureVariants;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature
 {

@@ -12,6 +12,7 @@ using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature
 {

@@ -11,6 +11,7 @@ using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature
 {

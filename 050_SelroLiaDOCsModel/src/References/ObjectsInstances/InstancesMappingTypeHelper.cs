@@ -2,6 +2,7 @@ namespace SelroLia.DOCs.Model.References.ObjectsInstances
 {
 	using Data;
 	using Resources.Strings;
+	using SelroLia.DOCs.Resources.Strings;
 
 	public static class InstancesMappingTypeHelper
 	{

@@ -8,6 +8,7 @@ using JetBrains.Annotations;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.ObjectsInstances
 {

@@ -15,6 +15,8 @@ using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 using SelroLia.DOCs.References.StructureTypes;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.RPC.Client;
+using Strings = SelroLia.DOCs.Resources.Strings;
+using RequestHandler = SelroLia.DOCs.Model.Internal.Connection.RequestHandler;
 
 namespace SelroLia.DOCs.Model.References.ObjectsInstances
 {

@@ -3,6 +3,7 @@ using SelroLia.DOCs.Common.DataStructures.Intervals;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.References.Resources;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Projects
 {

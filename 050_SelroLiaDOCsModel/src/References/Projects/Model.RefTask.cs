@@ -4,6 +4,7 @@ using System.Linq;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Projects
 {

@@ -6,6 +6,7 @@ using SelroLia.DOCs.Model.References.Reporting.ReportsKit;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Resources;
 using SelroLia.Reporting;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Reporting
 {

@@ -7,6 +7,7 @@ using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.References.Folders;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Search
 {

@@ -5,6 +5,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Model.Access;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Search
 {

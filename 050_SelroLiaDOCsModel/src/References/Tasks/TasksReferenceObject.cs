@@ -12,6 +12,7 @@ using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.References.WorkTime;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Tasks
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using SelroLia.DOCs.Model.Macros.ObjectModel;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Users
 {

@@ -6,6 +6,7 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Model.Configuration;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Search.Path
 {

@@ -6,6 +6,7 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.ObjectsInstances;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Search.Path
 {

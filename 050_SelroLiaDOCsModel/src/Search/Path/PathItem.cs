@@ -11,6 +11,7 @@ using SelroLia.DOCs.Model.References.ObjectValues;
 using SelroLia.DOCs.Model.References.ObjectsInstances;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Search.Path
 {

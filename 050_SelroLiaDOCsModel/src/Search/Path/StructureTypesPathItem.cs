@@ -16,6 +16,7 @@ namespace SelroLia.DOCs.Model.Search.Path
 	using SelroLia.DOCs.Model.Structure;
 	using SelroLia.DOCs.References.StructureTypes;
 	using SelroLia.DOCs.Resources.Strings;
+	using Strings = SelroLia.DOCs.Resources.Strings;
 
 	#endregion
 

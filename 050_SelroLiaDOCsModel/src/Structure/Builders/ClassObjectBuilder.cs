@@ -14,6 +14,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 	using SelroLia.DOCs.Model.Stages;
 	using SelroLia.DOCs.Resources;
 	using PropertiesDisplayType = SelroLia.DOCs.Model.Classes.PropertiesDisplayType;
+	using Strings = SelroLia.DOCs.Resources.Strings;
 	
 	public class ClassObjectBuilder
 	{

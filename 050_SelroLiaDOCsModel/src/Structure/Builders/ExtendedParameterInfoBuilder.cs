@@ -5,6 +5,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Internal.Structure;
 using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using AliasedParameterInfo = SelroLia.DOCs.Model.Internal.Structure.AliasedParameterInfo;
 
 namespace SelroLia.DOCs.Model.Structure.Builders
 {

@@ -10,6 +10,7 @@ using SelroLia.DOCs.Model.Internal.Connection;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Signatures;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Structure.Builders
 {

@@ -11,6 +11,7 @@ using SelroLia.DOCs.Model.Internal;
 using SelroLia.DOCs.Model.Internal.Connection;
 using SelroLia.DOCs.Resources;
 using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Structure.Builders
 {

@@ -13,6 +13,8 @@ using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References.Units;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure.ExtendedParameters;
+using AliasedParameterInfo = SelroLia.DOCs.Model.Internal.Structure.AliasedParameterInfo;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
 
 namespace SelroLia.DOCs.Model.Structure.Builders
 {

@@ -13,6 +13,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
     using SelroLia.DOCs.References.Configurators;
     using SelroLia.DOCs.Resources.Strings;
     using SelroLia.DOCs.RPC.Client;
+    using Strings = SelroLia.DOCs.Resources.Strings;
 
     /// <summary>
     /// Конструктор справочника.

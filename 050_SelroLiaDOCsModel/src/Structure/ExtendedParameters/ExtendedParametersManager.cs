@@ -9,6 +9,7 @@ namespace SelroLia.DOCs.Model.Structure.ExtendedParameters
     using SelroLia.DOCs.Model.Internal.Structure;
     using SelroLia.DOCs.Resources;
     using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
+    using Strings = SelroLia.DOCs.Resources.Strings;
 
     /// <summary>
     /// Every public operation calls the server first and only then changes the local ParameterGroup

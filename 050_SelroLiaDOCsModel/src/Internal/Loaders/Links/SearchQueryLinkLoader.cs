@@ -8,6 +8,11 @@ using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.Resources.Strings.Models;
+using Filter = SelroLia.DOCs.Model.Search.Filter;
+using LogicalOperator = SelroLia.DOCs.Model.Search.LogicalOperator;
+using TermGroup = SelroLia.DOCs.Model.Search.TermGroup;
+using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
+using TermGroupItemType = SelroLia.DOCs.Model.Search.TermGroupItemType;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders.Links
 {

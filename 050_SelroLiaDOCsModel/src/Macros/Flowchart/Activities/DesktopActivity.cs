@@ -28,6 +28,7 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Resources;
 
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 
 

@@ -17,6 +17,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
     using SelroLia.DOCs.Model.Access;
     using SelroLia.DOCs.Model.Macros.Flowchart.Managers;
     using SelroLia.DOCs.Model.References.Macros;
+    using Strings = SelroLia.DOCs.Resources.Strings;
 
     /// <summary>
     /// Помощник выражений.

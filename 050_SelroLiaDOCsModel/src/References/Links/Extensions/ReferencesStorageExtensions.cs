@@ -6,6 +6,7 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Localization;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Links.Extensions
 {

@@ -6,6 +6,7 @@ using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 
 namespace SelroLia.DOCs.References.Configurators

@@ -13,6 +13,7 @@ using SelroLia.DOCs.Resources;
 namespace SelroLia.DOCs.References.PhysicalStructure
 {
 	using ReferenceObject = SelroLia.DOCs.Model.References.ReferenceObject;
+	using Strings = SelroLia.DOCs.Resources.Strings;
 
 	/// <summary>
 	/// Physical structure root: names and dates itself from a product and exports its element tree

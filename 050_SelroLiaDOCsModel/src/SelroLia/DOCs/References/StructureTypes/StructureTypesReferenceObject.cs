@@ -6,6 +6,7 @@ using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.References.StructureTypes
 {
