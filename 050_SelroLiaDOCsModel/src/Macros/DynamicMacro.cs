@@ -364,9 +364,9 @@ namespace SelroLia.DOCs.Model.Macros
                 // Environment.CurrentDirectory, so the directory is pointed at this assembly's
                 // folder for the whole compile and restored in the finally block, even when the
                 // compile throws.
-                Environment.CurrentDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                Environment.CurrentDirectory = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
-                var compilation = GetCompilation(trees.Select(st => st.Tree), Path.GetFileName(filePaths.tempAssemblyPath));
+                var compilation = GetCompilation(trees.Select(st => st.Tree), System.IO.Path.GetFileName(filePaths.tempAssemblyPath));
 
                 var emitResult = GetEmitResult(compilation, utf8Encoding, filePaths);
 
@@ -574,7 +574,7 @@ namespace SelroLia.DOCs.Model.Macros
 
                 // Dynamic assemblies are excluded because Assembly.Location throws for them.
                 Assembly referenceAssembly = loadedAssemblies
-                    .FirstOrDefault(a => !a.IsDynamic && Path.GetFileName(a.Location)
+                    .FirstOrDefault(a => !a.IsDynamic && System.IO.Path.GetFileName(a.Location)
                     .Equals(sourceReference, StringComparison.OrdinalIgnoreCase));
 
                 if (referenceAssembly != null)
@@ -590,14 +590,14 @@ namespace SelroLia.DOCs.Model.Macros
                     continue;
                 }
 
-                var currentDirectoryPath = Path.Combine(Environment.CurrentDirectory, sourceReference);
+                var currentDirectoryPath = System.IO.Path.Combine(Environment.CurrentDirectory, sourceReference);
                 if (File.Exists(currentDirectoryPath))
                 {
                     result.Add(MetadataReference.CreateFromFile(currentDirectoryPath));
                     continue;
                 }
 
-                var dllPath = Path.Combine(runtimeDirectoryPath, sourceReference);
+                var dllPath = System.IO.Path.Combine(runtimeDirectoryPath, sourceReference);
                 if (File.Exists(dllPath))
                     result.Add(MetadataReference.CreateFromFile(dllPath));
             }
@@ -760,7 +760,7 @@ namespace SelroLia.DOCs.Model.Macros
 
                 if (string.IsNullOrWhiteSpace(_name))
                 {
-                    tempFileName = Path.GetRandomFileName();
+                    tempFileName = System.IO.Path.GetRandomFileName();
                 }
                 else
                 {
@@ -773,10 +773,10 @@ namespace SelroLia.DOCs.Model.Macros
                         tempFileName += attemptNumber.ToString();
 
                     if (tempFileName.Length >= 260)
-                        tempFileName = Path.GetRandomFileName();
+                        tempFileName = System.IO.Path.GetRandomFileName();
                 }
 
-                tempFileName = Path.Combine(Path.GetTempPath(), tempFileName);
+                tempFileName = System.IO.Path.Combine(System.IO.Path.GetTempPath(), tempFileName);
 
                 tempFilePaths.tempAssemblyPath = tempFileName + ".dll";
                 tempFilePaths.tempSymbolsPath = tempFileName + ".pdb";
@@ -1036,8 +1036,8 @@ namespace SelroLia.DOCs.Model.Macros
                 var comparison = StringComparison.OrdinalIgnoreCase;
 
                 var dllPath = References
-                    .Where(reference => string.Equals(Path.GetExtension(reference), ".dll", comparison))
-                    .FirstOrDefault(dll => string.Equals(Path.GetFileName(dll), assemblyName, comparison));
+                    .Where(reference => string.Equals(System.IO.Path.GetExtension(reference), ".dll", comparison))
+                    .FirstOrDefault(dll => string.Equals(System.IO.Path.GetFileName(dll), assemblyName, comparison));
 
                 if (dllPath != null)
                     return AppDomain.CurrentDomain.Load(AssemblyName.GetAssemblyName(dllPath));
@@ -1076,7 +1076,7 @@ namespace SelroLia.DOCs.Model.Macros
         static DynamicMacro()
         {
             var invalidNameChars = new HashSet<char>();
-            foreach (var invalidChar in Path.GetInvalidFileNameChars())
+            foreach (var invalidChar in System.IO.Path.GetInvalidFileNameChars())
                 invalidNameChars.Add(invalidChar);
             _invalidNameChars = invalidNameChars;
         }
@@ -1121,7 +1121,7 @@ namespace SelroLia.DOCs.Model.Macros
                     // Only the first DLL in the chosen group is taken.
                     var dllFileInItems = targetFrameworkGroups
                         .FirstOrDefault(x => x.TargetFramework == nearestFramework)
-                        ?.Items.FirstOrDefault(file => Path.GetExtension(file).Equals(".dll", StringComparison.OrdinalIgnoreCase));
+                        ?.Items.FirstOrDefault(file => System.IO.Path.GetExtension(file).Equals(".dll", StringComparison.OrdinalIgnoreCase));
 
                     if (dllFileInItems == null)
                         return default;
@@ -1140,7 +1140,7 @@ namespace SelroLia.DOCs.Model.Macros
                         var isDotNetStandard = nearestFramework.Framework == ".NETStandard"
                             && nearestFramework.Version <= _netStandardThresholdVersion;
 
-                        return (memoeryStream, Path.GetFileName(dllFileInItems), isDotNetStandard);
+                        return (memoeryStream, System.IO.Path.GetFileName(dllFileInItems), isDotNetStandard);
                     }
                 }
             }

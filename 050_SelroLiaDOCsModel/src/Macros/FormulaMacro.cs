@@ -161,7 +161,7 @@ namespace SelroLia.DOCs.Model.Macros
 						// found by file name.
 						string location = type.Assembly.Location;
 						if (String.IsNullOrEmpty(location) == false)
-							AssemblyResolver.Instance.AddDirectory(Path.GetDirectoryName(location));
+							AssemblyResolver.Instance.AddDirectory(System.IO.Path.GetDirectoryName(location));
 					}
 				}
 				_returnType = value;

@@ -253,14 +253,14 @@ namespace SelroLia.DOCs.Model.Macros
 			if (withModelTypes)
 			{
 				if (type.Assembly.Location == _modelAssemblyLocation ||
-					Path.GetFileName(type.Assembly.Location) == Path.GetFileName(_modelAssemblyLocation))
+					System.IO.Path.GetFileName(type.Assembly.Location) == System.IO.Path.GetFileName(_modelAssemblyLocation))
 					return true;
 			}
 
 			if (_systemAssemblies.Contains(type.Assembly.Location))
 				return false;
 
-			if (_systemAssemblies.Contains(Path.GetFileName(type.Assembly.Location)))
+			if (_systemAssemblies.Contains(System.IO.Path.GetFileName(type.Assembly.Location)))
 				return false;
 
 			return true;

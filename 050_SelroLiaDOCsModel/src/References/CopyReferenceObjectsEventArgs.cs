@@ -147,7 +147,7 @@ namespace SelroLia.DOCs.Model.References
 				// into another reference's classes.
 				if (value.Classes.Owner != _classObject.Classes.Owner)
 				{
-					throw new ArgumentException(string.Format(Resources.Strings.Messages.ClassIsNotClassOfReferenceError, value, _classObject.Classes.Owner), "value");
+					throw new ArgumentException(string.Format(DOCs.Resources.Strings.Messages.ClassIsNotClassOfReferenceError, value, _classObject.Classes.Owner), "value");
 				}
 
 				_classObject = value;

@@ -856,7 +856,7 @@ namespace SelroLia.DOCs.Model.References {
 			// An unknown Guid throws ArgumentException naming the Guid here. Otherwise the null
 			// relation would reach GetObjects and surface as ArgumentNullException.
 			var relation = FindRelation(linkGuid) ?? throw new ArgumentException(string.Format(
-				Resources.Strings.Messages.RelationNotFoundError, linkGuid), nameof(linkGuid));
+				DOCs.Resources.Strings.Messages.RelationNotFoundError, linkGuid), nameof(linkGuid));
 			return GetObjects<TReferenceObject>(relation, true);
 		}
 		/// <summary>
@@ -873,7 +873,7 @@ namespace SelroLia.DOCs.Model.References {
 		public ValueTask<List<TReferenceObject>> GetObjectsAsync<TReferenceObject>(Guid linkGuid, 
 			CancellationToken token = default) where TReferenceObject : ReferenceObject {
 			var relation = FindRelation(linkGuid) ?? throw new ArgumentException(string.Format(
-				Resources.Strings.Messages.RelationNotFoundError, linkGuid), nameof(linkGuid));
+				DOCs.Resources.Strings.Messages.RelationNotFoundError, linkGuid), nameof(linkGuid));
 			return GetObjectsAsync<TReferenceObject>(relation, true, token);
 		}
 
@@ -989,7 +989,7 @@ namespace SelroLia.DOCs.Model.References {
 								return null;
 							}
 
-							throw new ArgumentException(string.Format(Resources.Strings.Messages.ObjectNotContainsLinkError,
+							throw new ArgumentException(string.Format(DOCs.Resources.Strings.Messages.ObjectNotContainsLinkError,
 								this, relation), nameof(relation));
 						}
 
@@ -1006,7 +1006,7 @@ namespace SelroLia.DOCs.Model.References {
 								return null;
 							}
 
-							throw new ArgumentException(string.Format(Resources.Strings.Messages.ObjectNotContainsLinkError,
+							throw new ArgumentException(string.Format(DOCs.Resources.Strings.Messages.ObjectNotContainsLinkError,
 								this, relation), nameof(relation));
 						}
 
@@ -1024,7 +1024,7 @@ namespace SelroLia.DOCs.Model.References {
 								return null;
 							}
 
-							throw new ArgumentException(string.Format(Resources.Strings.Messages.ObjectNotContainsLinkError,
+							throw new ArgumentException(string.Format(DOCs.Resources.Strings.Messages.ObjectNotContainsLinkError,
 								this, relation), nameof(relation));
 						}
 
@@ -1046,7 +1046,7 @@ namespace SelroLia.DOCs.Model.References {
 						return null;
 					}
 					
-					throw new ArgumentException(string.Format(Resources.Strings.Messages.RelationIsNotOneToManyError, relation),
+					throw new ArgumentException(string.Format(DOCs.Resources.Strings.Messages.RelationIsNotOneToManyError, relation),
 						nameof(relation));
 			}
 		}
@@ -1073,7 +1073,7 @@ namespace SelroLia.DOCs.Model.References {
 							return null;
 						}
 
-						throw new ArgumentException(string.Format(Resources.Strings.Messages.ObjectNotContainsLinkError,
+						throw new ArgumentException(string.Format(DOCs.Resources.Strings.Messages.ObjectNotContainsLinkError,
 							this, relation), nameof(relation));
 					}
 
@@ -1090,7 +1090,7 @@ namespace SelroLia.DOCs.Model.References {
 							return null;
 						}
 
-						throw new ArgumentException(string.Format(Resources.Strings.Messages.ObjectNotContainsLinkError,
+						throw new ArgumentException(string.Format(DOCs.Resources.Strings.Messages.ObjectNotContainsLinkError,
 							this, relation), nameof(relation));
 					}
 
@@ -1108,7 +1108,7 @@ namespace SelroLia.DOCs.Model.References {
 								return null;
 							}
 
-							throw new ArgumentException(string.Format(Resources.Strings.Messages.ObjectNotContainsLinkError,
+							throw new ArgumentException(string.Format(DOCs.Resources.Strings.Messages.ObjectNotContainsLinkError,
 								this, relation), nameof(relation));
 						}
 
@@ -1129,7 +1129,7 @@ namespace SelroLia.DOCs.Model.References {
 						return null;
 					}
 
-					throw new ArgumentException(string.Format(Resources.Strings.Messages.RelationIsNotOneToManyError, relation),
+					throw new ArgumentException(string.Format(DOCs.Resources.Strings.Messages.RelationIsNotOneToManyError, relation),
 						nameof(relation));
 			}
 		}
@@ -1321,17 +1321,17 @@ namespace SelroLia.DOCs.Model.References {
 			// The group is looked up among to-many link groups only, and it must be a table
 			// one-to-many list.
 			var relation = Links.ToMany.LinkGroups.Find(objectList) ?? throw new ArgumentException(string.Format(
-				Resources.Strings.Messages.ObjectListNotFoundError, objectList), nameof(objectList));
+				DOCs.Resources.Strings.Messages.ObjectListNotFoundError, objectList), nameof(objectList));
 
 			if (!relation.IsTableOneToMany) {
-				throw new ArgumentException(string.Format(Resources.Strings.Messages.RelationIsNotObjectListError, relation),
+				throw new ArgumentException(string.Format(DOCs.Resources.Strings.Messages.RelationIsNotObjectListError, relation),
 					nameof(objectList));
 			}
 
 			// The class is the first non-abstract class in the order GetNotAbstractClasses returns
 			// it. A list with only abstract classes throws InvalidOperationException.
 			var listObjectClass = relation.Classes.GetNotAbstractClasses().FirstOrDefault() ?? throw new InvalidOperationException(
-				Resources.Strings.Messages.BaseClassNotFoundError);
+				DOCs.Resources.Strings.Messages.BaseClassNotFoundError);
 
 			return CreateListObject(relation, listObjectClass);
 		}
@@ -1344,17 +1344,17 @@ namespace SelroLia.DOCs.Model.References {
 		public ReferenceObject CreateListObject(Guid objectList, Guid listObjectClass) {
 			// The same list lookup rules apply as in the single-argument overload.
 			var relation = Links.ToMany.LinkGroups.Find(objectList) ?? throw new ArgumentException(string.Format(
-				Resources.Strings.Messages.ObjectListNotFoundError, objectList), nameof(objectList));
+				DOCs.Resources.Strings.Messages.ObjectListNotFoundError, objectList), nameof(objectList));
 
 			if (!relation.IsTableOneToMany) {
-				throw new ArgumentException(string.Format(Resources.Strings.Messages.RelationIsNotObjectListError, relation),
+				throw new ArgumentException(string.Format(DOCs.Resources.Strings.Messages.RelationIsNotObjectListError, relation),
 					nameof(objectList));
 			}
 
 			// The class Guid must belong to this list's own classes. A class that is not among
 			// them throws ArgumentException.
 			var @class = relation.Classes.Find(listObjectClass) ?? throw new ArgumentException(string.Format(
-				Resources.Strings.Messages.ClassObjectNotFoundError, listObjectClass), nameof(listObjectClass));
+				DOCs.Resources.Strings.Messages.ClassObjectNotFoundError, listObjectClass), nameof(listObjectClass));
 
 			return CreateListObject(relation, @class);
 		}
@@ -1376,7 +1376,7 @@ namespace SelroLia.DOCs.Model.References {
 			}
 
 			if (!objectList.IsTableOneToMany) {
-				throw new ArgumentException(string.Format(Resources.Strings.Messages.RelationIsNotObjectListError, objectList), 
+				throw new ArgumentException(string.Format(DOCs.Resources.Strings.Messages.RelationIsNotObjectListError, objectList), 
 					nameof(objectList));
 			}
 
@@ -1392,10 +1392,10 @@ namespace SelroLia.DOCs.Model.References {
 			// The group is looked up among to-many link groups only, and an unknown Guid throws
 			// ArgumentException.
 			var relation = Links.ToMany.LinkGroups.Find(objectList) ?? throw new ArgumentException(string.Format(
-				Resources.Strings.Messages.ObjectListNotFoundError, objectList), nameof(objectList));
+				DOCs.Resources.Strings.Messages.ObjectListNotFoundError, objectList), nameof(objectList));
 
 			if (!relation.IsTableOneToMany) {
-				throw new ArgumentException(string.Format(Resources.Strings.Messages.RelationIsNotObjectListError, relation),
+				throw new ArgumentException(string.Format(DOCs.Resources.Strings.Messages.RelationIsNotObjectListError, relation),
 					nameof(objectList));
 			}
 			
@@ -1415,7 +1415,7 @@ namespace SelroLia.DOCs.Model.References {
 			// holds. Entries are cleared through DeleteAll, not through the RemoveAll that
 			// ClearLinks uses.
 			if (!objectList.IsTableOneToMany) {
-				throw new ArgumentException(string.Format(Resources.Strings.Messages.RelationIsNotObjectListError, objectList), 
+				throw new ArgumentException(string.Format(DOCs.Resources.Strings.Messages.RelationIsNotObjectListError, objectList), 
 					nameof(objectList));
 			}
 			
@@ -1455,7 +1455,7 @@ namespace SelroLia.DOCs.Model.References {
 			// An unknown Guid throws ArgumentException naming the Guid, before the group-based
 			// overload runs.
 			var relation = FindRelation(linkGuid) ?? throw new ArgumentException(string.Format(
-				Resources.Strings.Messages.RelationNotFoundError, linkGuid), nameof(linkGuid));
+				DOCs.Resources.Strings.Messages.RelationNotFoundError, linkGuid), nameof(linkGuid));
 
 			return AddLinkedObject(relation, newLinkedObject);
 		}
@@ -1492,7 +1492,7 @@ namespace SelroLia.DOCs.Model.References {
 					return Links.AnyReference[linkGroup].AddLinkedObject(newLinkedObject);
 				default:
 					throw new ArgumentException(string.Format(
-						Resources.Strings.Messages.RelationIsNotLinkToManyOrAnyReference, linkGroup), 
+						DOCs.Resources.Strings.Messages.RelationIsNotLinkToManyOrAnyReference, linkGroup), 
 						nameof(linkGroup));
 			}
 		}
@@ -1546,7 +1546,7 @@ namespace SelroLia.DOCs.Model.References {
 		/// <exception cref="ArgumentException"></exception>
 		public bool RemoveLinkedObject(Guid linkGuid, ReferenceObject linkedObject) {
 			var relation = FindRelation(linkGuid) ?? throw new ArgumentException(string.Format(
-				Resources.Strings.Messages.RelationNotFoundError, linkGuid), nameof(linkGuid));
+				DOCs.Resources.Strings.Messages.RelationNotFoundError, linkGuid), nameof(linkGuid));
 
 			return RemoveLinkedObject(relation, linkedObject);
 		}
@@ -1574,7 +1574,7 @@ namespace SelroLia.DOCs.Model.References {
 					return Links.AnyReference[linkGroup].RemoveLinkedObject(linkedObject);
 				default:
 					throw new ArgumentException(string.Format(
-						Resources.Strings.Messages.RelationIsNotLinkToManyOrAnyReference, linkGroup), 
+						DOCs.Resources.Strings.Messages.RelationIsNotLinkToManyOrAnyReference, linkGroup), 
 						nameof(linkGroup));
 			}
 		}
@@ -1593,7 +1593,7 @@ namespace SelroLia.DOCs.Model.References {
 			}
 
 			return (Links.ToManyToComplexHierarchy[linkGuid] ?? throw new ArgumentException(string.Format(
-				Resources.Strings.Messages.RelationNotFoundError, linkGuid), 
+				DOCs.Resources.Strings.Messages.RelationNotFoundError, linkGuid), 
 				nameof(linkGuid))).RemoveLinkedComplexLink(link);
 		}
 
@@ -1610,7 +1610,7 @@ namespace SelroLia.DOCs.Model.References {
 			}
 
 			return (Links.FindToManyToComplexHierarchyLink(linkGroup) ?? throw new ArgumentException(string.Format(
-				Resources.Strings.Messages.RelationNotFoundError, linkGroup), 
+				DOCs.Resources.Strings.Messages.RelationNotFoundError, linkGroup), 
 				nameof(linkGroup))).RemoveLinkedComplexLink(link);
 		}
 
@@ -1623,7 +1623,7 @@ namespace SelroLia.DOCs.Model.References {
 			// An unknown Guid throws ArgumentException naming the Guid instead of passing null to
 			// the overload below.
 			var relation = FindRelation(linkGuid) ?? throw new ArgumentException(string.Format(
-				Resources.Strings.Messages.RelationNotFoundError, linkGuid), nameof(linkGuid));
+				DOCs.Resources.Strings.Messages.RelationNotFoundError, linkGuid), nameof(linkGuid));
 
 			ClearLinks(relation);
 		}
@@ -1650,7 +1650,7 @@ namespace SelroLia.DOCs.Model.References {
 					break;
 				default:
 					throw new ArgumentException(string.Format(
-						Resources.Strings.Messages.RelationIsNotLinkToManyOrAnyReference, linkGroup), 
+						DOCs.Resources.Strings.Messages.RelationIsNotLinkToManyOrAnyReference, linkGroup), 
 						nameof(linkGroup));
 			}
 		}

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Resources.Strings;
 namespace SelroLia.DOCs.Model.References
 {
     using System.Collections.Generic;
+    using Strings = SelroLia.DOCs.Resources.Strings;
 
     /// <summary>
     /// Editing state of one object: the copies applied to it and the guard against overlapping edit
@@ -133,12 +134,12 @@ namespace SelroLia.DOCs.Model.References
             {
                 case LockType.ApplyChanges:
                 case LockType.EndChanges:
-                    throw new InvalidOperationException(Messages.WrongChangingObjectDuringSaving);
+                    throw new InvalidOperationException(Strings.Messages.WrongChangingObjectDuringSaving);
                 case LockType.CancelChanges:
-                    throw new InvalidOperationException(Messages.WrongChangingObjectDuringCancellingChanges);
+                    throw new InvalidOperationException(Strings.Messages.WrongChangingObjectDuringCancellingChanges);
                 case LockType.BeginChanges:
                     if (type != LockType.BeginChanges && type != LockType.ApplyChanges && (type != LockType.EndChanges || Copies.Count <= 1))
-                        throw new InvalidOperationException(Messages.WrongCompleteEditingDuringInitializationEditing);
+                        throw new InvalidOperationException(Strings.Messages.WrongCompleteEditingDuringInitializationEditing);
                     break;
             }
 

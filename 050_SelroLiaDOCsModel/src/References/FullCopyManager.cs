@@ -195,7 +195,7 @@ namespace SelroLia.DOCs.Model.References
             }
             else
             {
-                throw new ArgumentException(string.Format(Resources.Strings.Messages.ItemNotSupportedError, sourceObject), nameof(sourceObject));
+                throw new ArgumentException(string.Format(DOCs.Resources.Strings.Messages.ItemNotSupportedError, sourceObject), nameof(sourceObject));
             }
 
             foreach (var link in sourceObject.Links.ToMany.Where(o => o.IsLinkOneToMany))

@@ -6,6 +6,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Model.Access;
 using SelroLia.DOCs.Model.Desktop;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References
 {
@@ -25,7 +26,7 @@ namespace SelroLia.DOCs.Model.References
 			// The rights check uses the connection of the first changing object.
 			if (!AccessRights.IsCommandAllowed(changingObjects[0].Reference.Connection, AccessType.System.ObjectChangeMasterServer))
 			{
-				throw new InvalidOperationException(Messages.NoAccessObjectChangeMasterServer);
+				throw new InvalidOperationException(Strings.Messages.NoAccessObjectChangeMasterServer);
 			}
 
 			if (desktopObjects.Count > 0)
@@ -58,7 +59,7 @@ namespace SelroLia.DOCs.Model.References
 
 			if (!await AccessRights.IsCommandAllowedAsync(changingObjects[0].Reference.Connection, AccessType.System.ObjectChangeMasterServer, token).ConfigureAwait(false))
 			{
-				throw new InvalidOperationException(Messages.NoAccessObjectChangeMasterServer);
+				throw new InvalidOperationException(Strings.Messages.NoAccessObjectChangeMasterServer);
 			}
 
 			if (desktopObjects.Count > 0)

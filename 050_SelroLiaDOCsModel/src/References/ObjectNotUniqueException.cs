@@ -9,6 +9,7 @@ using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.RPC.Exceptions;
 using GroupActivityStatus = SelroLia.DOCs.Model.Structure.GroupActivityStatus;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References
 {
@@ -25,7 +26,7 @@ namespace SelroLia.DOCs.Model.References
         }
 
         internal ObjectNotUniqueException(ServerConnection connection, ObjectNotUniqueError error)
-            : base(Messages.ObjectNotUniqueExceptionMessage)
+            : base(Strings.Messages.ObjectNotUniqueExceptionMessage)
         {
             // An incomplete error still yields the exception with its generic message, but
             // CheckObject, CheckResult and ErrorDetails stay empty.
@@ -79,7 +80,7 @@ namespace SelroLia.DOCs.Model.References
         /// of a parent object.
         /// </summary>
         internal ObjectNotUniqueException(ReferenceObject ro, UniqueIndexCheckResult checkResult, ReferenceObject parentObject)
-            : base(Messages.ObjectNotUniqueExceptionMessage)
+            : base(Strings.Messages.ObjectNotUniqueExceptionMessage)
         {
             CheckObject = ro;
             CheckResult = checkResult;
@@ -151,17 +152,17 @@ namespace SelroLia.DOCs.Model.References
                 .Where(p => p.Info.SystemType != SystemParameterType.Parent)
                 .Select(p => $"{p} = '{CheckObject.ParameterValues.GetParameter(p.Info.Id)}'");
 
-            sb.AppendLine(string.Format(Messages.ObjectNotUniqueExceptionObjectDetails, objectType, objectName, string.Join(", ", indexParameters.ToArray())));
+            sb.AppendLine(string.Format(Strings.Messages.ObjectNotUniqueExceptionObjectDetails, objectType, objectName, string.Join(", ", indexParameters.ToArray())));
 
             // A deleted duplicate takes priority over a duplicate added by another client view; at
             // most one of the two notes is added.
             if (CheckResult.IsObjectDeleted)
             {
-                sb.AppendLine(Messages.UniqueObjectObjectInRecycleBinMessage);
+                sb.AppendLine(Strings.Messages.UniqueObjectObjectInRecycleBinMessage);
             }
             else if (CheckResult.AddedClientView != null)
             {
-                sb.AppendLine(string.Format(Messages.UniqueObjectAddedMessage, CheckResult.AddedClientView.ToString()));
+                sb.AppendLine(string.Format(Strings.Messages.UniqueObjectAddedMessage, CheckResult.AddedClientView.ToString()));
             }
 
             return sb.ToString();
@@ -175,7 +176,7 @@ namespace SelroLia.DOCs.Model.References
     public class CanNotChangeObjectClassException : ModelException
     {
         internal CanNotChangeObjectClassException(Classes.ClassObject @class, Classes.ClassObject newClass)
-            : base(string.Format(Messages.CanNotChangeObjectClassError, @class, newClass))
+            : base(string.Format(Strings.Messages.CanNotChangeObjectClassError, @class, newClass))
         {
         }
     }
@@ -184,7 +185,7 @@ namespace SelroLia.DOCs.Model.References
     public class EditNotActualCopyOfObjectException : ModelException
     {
         internal EditNotActualCopyOfObjectException()
-            : base(Messages.EditNotActualCopyOfObjectError)
+            : base(Strings.Messages.EditNotActualCopyOfObjectError)
         {
         }
     }

@@ -262,9 +262,9 @@ namespace SelroLia.DOCs.Model.References
 			if (objectId < 1)
 				return null;
 
-			using (var filter = new Search.Filter(ParameterGroup))
+			using (var filter = new Model.Search.Filter(ParameterGroup))
 			{
-				filter.Terms.AddTerm(GetIdParameter(), Search.ComparisonOperator.Equal, objectId);
+				filter.Terms.AddTerm(GetIdParameter(), Model.Search.ComparisonOperator.Equal, objectId);
 
 				// The cache is bypassed here, and at most one object is requested.
 				return CreateLoader(filter, null, null, null, ignoreLinks).RecursiveLoad(1).FirstOrDefault();
@@ -276,9 +276,9 @@ namespace SelroLia.DOCs.Model.References
 			if (objectId < 1)
 				return null;
 
-			using (var filter = new Search.Filter(ParameterGroup))
+			using (var filter = new Model.Search.Filter(ParameterGroup))
 			{
-				filter.Terms.AddTerm(GetIdParameter(), Search.ComparisonOperator.Equal, objectId);
+				filter.Terms.AddTerm(GetIdParameter(), Model.Search.ComparisonOperator.Equal, objectId);
 
 				var loader = await CreateLoaderAsync(filter, null, null, null, ignoreLinks, token).ConfigureAwait(false);
 				return (await loader.RecursiveLoadAsync(1, token: token).ConfigureAwait(false)).FirstOrDefault();
@@ -291,9 +291,9 @@ namespace SelroLia.DOCs.Model.References
 			if (objectIds.IsNullOrEmpty())
 				return new List<ReferenceObject>();
 
-			using (var filter = new Search.Filter(ParameterGroup))
+			using (var filter = new Model.Search.Filter(ParameterGroup))
 			{
-				filter.Terms.AddTerm(GetIdParameter(), Search.ComparisonOperator.IsOneOf, objectIds);
+				filter.Terms.AddTerm(GetIdParameter(), Model.Search.ComparisonOperator.IsOneOf, objectIds);
 
 				// The max count equals the number of Ids requested, so duplicate Ids lower the
 				// limit.
@@ -306,9 +306,9 @@ namespace SelroLia.DOCs.Model.References
 			if (objectIds.IsNullOrEmpty())
 				return new List<ReferenceObject>();
 
-			using (var filter = new Search.Filter(ParameterGroup))
+			using (var filter = new Model.Search.Filter(ParameterGroup))
 			{
-				filter.Terms.AddTerm(GetIdParameter(), Search.ComparisonOperator.IsOneOf, objectIds);
+				filter.Terms.AddTerm(GetIdParameter(), Model.Search.ComparisonOperator.IsOneOf, objectIds);
 
 				var loader = await CreateLoaderAsync(filter, null, null, null, ignoreLinks, token).ConfigureAwait(false);
 				return await loader.RecursiveLoadAsync(objectIds.Count, token: token).ConfigureAwait(false);
@@ -429,7 +429,7 @@ namespace SelroLia.DOCs.Model.References
 			{
 				// Only the Guids missing from the cache are queried, and their count is used as
 				// the limit.
-				var objects = FindWithMaxCount(GetGuidParameter(), Search.ComparisonOperator.IsOneOf, notLoaded, notLoaded.Count, loadSettings);
+				var objects = FindWithMaxCount(GetGuidParameter(), Model.Search.ComparisonOperator.IsOneOf, notLoaded, notLoaded.Count, loadSettings);
 				result.AddRange(objects);
 			}
 			else
@@ -496,7 +496,7 @@ namespace SelroLia.DOCs.Model.References
 
 			if (ParameterGroup.IsReference)
 			{
-				var objects = await FindWithMaxCountAsync(GetGuidParameter(), Search.ComparisonOperator.IsOneOf, notLoaded, notLoaded.Count, loadSettings, token).ConfigureAwait(false);
+				var objects = await FindWithMaxCountAsync(GetGuidParameter(), Model.Search.ComparisonOperator.IsOneOf, notLoaded, notLoaded.Count, loadSettings, token).ConfigureAwait(false);
 				result.AddRange(objects);
 			}
 			else
@@ -567,7 +567,7 @@ namespace SelroLia.DOCs.Model.References
             var parameter = ParameterGroup.OneToOneParameters.Find(parameterGuid) ?? throw new ArgumentException(string.Format(Strings.Messages.ParameterNotFoundInReference, parameterGuid, Name), nameof(parameterGuid));
 
             // The same -1 max count is passed by all the value overloads.
-            return FindWithMaxCount(parameter, Search.ComparisonOperator.Equal, value, -1);
+            return FindWithMaxCount(parameter, Model.Search.ComparisonOperator.Equal, value, -1);
         }
 
         public ValueTask<List<ReferenceObject>> FindAsync(Guid parameterGuid, object value, CancellationToken token = default)
@@ -577,17 +577,17 @@ namespace SelroLia.DOCs.Model.References
 
             var parameter = ParameterGroup.OneToOneParameters.Find(parameterGuid) ?? throw new ArgumentException(string.Format(Strings.Messages.ParameterNotFoundInReference, parameterGuid, Name), nameof(parameterGuid));
 
-            return FindWithMaxCountAsync(parameter, Search.ComparisonOperator.Equal, value, -1, null, token);
+            return FindWithMaxCountAsync(parameter, Model.Search.ComparisonOperator.Equal, value, -1, null, token);
         }
 
         public List<ReferenceObject> Find(ParameterInfo parameter, object value)
         {
-            return FindWithMaxCount(parameter, Search.ComparisonOperator.Equal, value, -1);
+            return FindWithMaxCount(parameter, Model.Search.ComparisonOperator.Equal, value, -1);
         }
 
         public ValueTask<List<ReferenceObject>> FindAsync(ParameterInfo parameter, object value, CancellationToken token = default)
         {
-            return FindWithMaxCountAsync(parameter, Search.ComparisonOperator.Equal, value, -1, null, token);
+            return FindWithMaxCountAsync(parameter, Model.Search.ComparisonOperator.Equal, value, -1, null, token);
         }
 
         public List<ReferenceObject> Find(ParameterInfo parameter, Model.Search.ComparisonOperator op, object value)
@@ -604,12 +604,12 @@ namespace SelroLia.DOCs.Model.References
 		{
 			// Searches by the system Class parameter with IsOneOf. A null class list throws before
 			// any search starts.
-			return Find(ParameterGroup.Parameters.Find(SystemParameterType.Class), Search.ComparisonOperator.IsOneOf, classes ?? throw new ArgumentNullException(nameof(classes)));
+			return Find(ParameterGroup.Parameters.Find(SystemParameterType.Class), Model.Search.ComparisonOperator.IsOneOf, classes ?? throw new ArgumentNullException(nameof(classes)));
 		}
 
         public ValueTask<List<ReferenceObject>> FindAsync(IEnumerable<Model.Classes.ClassObject> classes, CancellationToken token = default)
 		{
-			return FindAsync(ParameterGroup.Parameters.Find(SystemParameterType.Class), Search.ComparisonOperator.IsOneOf, classes ?? throw new ArgumentNullException(nameof(classes)), token);
+			return FindAsync(ParameterGroup.Parameters.Find(SystemParameterType.Class), Model.Search.ComparisonOperator.IsOneOf, classes ?? throw new ArgumentNullException(nameof(classes)), token);
 		}
 		#endregion
 

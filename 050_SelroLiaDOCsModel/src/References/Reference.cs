@@ -108,7 +108,7 @@ namespace SelroLia.DOCs.Model.References
 			if (referenceType == typeof(ObjectsInstancesReference) && referenceGroup.IsObjectsInstancesImpl)
 				return;
 
-			throw new InvalidOperationException(string.Format(Resources.Strings.Messages.ReferenceClassTreeAlreadyRegisteredError,
+			throw new InvalidOperationException(string.Format(DOCs.Resources.Strings.Messages.ReferenceClassTreeAlreadyRegisteredError,
 				referenceType, referenceGroup, ReferenceManager.GetReferenceType(referenceGroup.Guid)));
 		}
 
@@ -142,7 +142,7 @@ namespace SelroLia.DOCs.Model.References
 			// is rejected after it is created.
 			if (ParameterGroup.HierarchyType != ReferenceHierarchyType.Complex)
             {
-                throw new InvalidOperationException(Resources.Strings.Messages.ParentsGettingError);
+                throw new InvalidOperationException(DOCs.Resources.Strings.Messages.ParentsGettingError);
             }
 
             var coll = CreateLoader(filter, referenceObject, formulaContext);
@@ -155,7 +155,7 @@ namespace SelroLia.DOCs.Model.References
 			}
 			else
             {
-				throw new InvalidOperationException(string.Format(Resources.Strings.Messages.ItemNotSupportedError, coll._loader));
+				throw new InvalidOperationException(string.Format(DOCs.Resources.Strings.Messages.ItemNotSupportedError, coll._loader));
 			}
 
 			return coll;
@@ -165,7 +165,7 @@ namespace SelroLia.DOCs.Model.References
 		{
 			if (ParameterGroup.HierarchyType != ReferenceHierarchyType.Complex)
             {
-                throw new InvalidOperationException(Resources.Strings.Messages.ParentsGettingError);
+                throw new InvalidOperationException(DOCs.Resources.Strings.Messages.ParentsGettingError);
             }
 
             var coll = await CreateLoaderAsync(filter, referenceObject, formulaContext, token).ConfigureAwait(false);
@@ -176,7 +176,7 @@ namespace SelroLia.DOCs.Model.References
 			}
 			else
             {
-				throw new InvalidOperationException(string.Format(Resources.Strings.Messages.ItemNotSupportedError, coll._loader));
+				throw new InvalidOperationException(string.Format(DOCs.Resources.Strings.Messages.ItemNotSupportedError, coll._loader));
 			}
 
 			return coll;
@@ -210,7 +210,7 @@ namespace SelroLia.DOCs.Model.References
             // The filter must be built for this catalogue's parameter group.
             if (filter.MasterGroup != ParameterGroup)
             {
-                throw new ArgumentException(string.Format(Resources.Strings.Messages.UnexpectedFilterMasterGroupError, ParameterGroup), nameof(filter));
+                throw new ArgumentException(string.Format(DOCs.Resources.Strings.Messages.UnexpectedFilterMasterGroupError, ParameterGroup), nameof(filter));
             }
 
             // When no formula context is given, one is created for the filter's group so the terms
@@ -249,7 +249,7 @@ namespace SelroLia.DOCs.Model.References
 					if (sourceObject == null)
 						continue;
 					if (sourceObject.Reference.Id != serverFilter.SourceGroupId)
-						throw new ArgumentException(string.Format(Resources.Strings.Messages.ObjectIsNotObjectOfReferenceError, sourceObject, filter.SourceReference));
+						throw new ArgumentException(string.Format(DOCs.Resources.Strings.Messages.ObjectIsNotObjectOfReferenceError, sourceObject, filter.SourceReference));
 					if (sourceObject.Id > 0)
 						serverFilter.SourceObjects.Add(sourceObject.Id);
 				}
@@ -397,13 +397,13 @@ namespace SelroLia.DOCs.Model.References
 				if (value != null)
 				{
 					if (_storage != null)
-						throw new InvalidOperationException(Resources.Strings.Messages.ReferenceStorageInReferenceError);
+						throw new InvalidOperationException(DOCs.Resources.Strings.Messages.ReferenceStorageInReferenceError);
 
 					if (LinkInfo != null)
-						throw new InvalidOperationException(Resources.Strings.Messages.ReferenceStorageLinkError);
+						throw new InvalidOperationException(DOCs.Resources.Strings.Messages.ReferenceStorageLinkError);
 
 					if (IsStatic)
-						throw new InvalidOperationException(Resources.Strings.Messages.ReferenceStorageStaticError);
+						throw new InvalidOperationException(DOCs.Resources.Strings.Messages.ReferenceStorageStaticError);
 				}
 
 				OnStorageChanging(value);
@@ -457,7 +457,7 @@ namespace SelroLia.DOCs.Model.References
 
 		public bool IsSlave => LinkInfo != null;
 
-		public virtual string Name => IsSlave ? string.Format(Resources.Strings.Texts.ReferenceWithLinkInfoName, ParameterGroup.Name, LinkInfo.MasterObject) : ParameterGroup.Name;
+		public virtual string Name => IsSlave ? string.Format(DOCs.Resources.Strings.Texts.ReferenceWithLinkInfoName, ParameterGroup.Name, LinkInfo.MasterObject) : ParameterGroup.Name;
 
 		public virtual IconImage Icon => ParameterGroup.Icon;
 
@@ -654,7 +654,7 @@ namespace SelroLia.DOCs.Model.References
 		{
 			// Deleted objects can be requested only from a standalone, non-prototype catalogue.
 			if (IsSlave || PrototypeMode)
-				throw new InvalidOperationException(Resources.Strings.Messages.DeletedObjectsError);
+				throw new InvalidOperationException(DOCs.Resources.Strings.Messages.DeletedObjectsError);
 
 			var settings = CreateSettingsForDeletedObjects(false);
 
@@ -694,7 +694,7 @@ namespace SelroLia.DOCs.Model.References
 		public async ValueTask<List<ReferenceObject>> GetDeletedObjectsAsync(Filter filter, int count = -1, int offset = 0, MacroContext formulaContext = null, CancellationToken token = default)
 		{
 			if (IsSlave || PrototypeMode)
-				throw new InvalidOperationException(Resources.Strings.Messages.DeletedObjectsError);
+				throw new InvalidOperationException(DOCs.Resources.Strings.Messages.DeletedObjectsError);
 
 			var settings = CreateSettingsForDeletedObjects(false);
 
@@ -732,7 +732,7 @@ namespace SelroLia.DOCs.Model.References
 		public int GetDeletedObjectsCount(Filter filter)
 		{
 			if (IsSlave || PrototypeMode)
-				throw new InvalidOperationException(Resources.Strings.Messages.DeletedObjectsError);
+				throw new InvalidOperationException(DOCs.Resources.Strings.Messages.DeletedObjectsError);
 
 			var settings = CreateSettingsForDeletedObjects(false);
 

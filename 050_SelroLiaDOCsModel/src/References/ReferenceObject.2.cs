@@ -18,6 +18,7 @@ using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.Resources.Strings;
 using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References
 {
@@ -331,7 +332,7 @@ namespace SelroLia.DOCs.Model.References
                 // not updated.
                 if (!throwOnError) return false;
 
-                throw new ObjectNotFoundException(Messages.LoadObjectFromServerError);
+                throw new ObjectNotFoundException(Strings.Messages.LoadObjectFromServerError);
             }
 
             //Если класс изменился во время загрузки объекта внутри attempt'а
@@ -412,7 +413,7 @@ namespace SelroLia.DOCs.Model.References
             {
                 if (!throwOnError) return null;
 
-                throw new InvalidOperationException(Messages.CantCreateCopyOfObjectNotInEditModeError);
+                throw new InvalidOperationException(Strings.Messages.CantCreateCopyOfObjectNotInEditModeError);
             }
 
             if (IsNotActual)
@@ -568,7 +569,7 @@ namespace SelroLia.DOCs.Model.References
                 // still unlocks the object.
                 if (!ValidateChangeClass(newClass)) return null;
 
-                if (newClass == Class) throw new ArgumentException(Messages.ChangeClassError);
+                if (newClass == Class) throw new ArgumentException(Strings.Messages.ChangeClassError);
 
                 // Changing the class needs an object that is not already being edited. A
                 // stand-alone copy cannot change class.
@@ -578,7 +579,7 @@ namespace SelroLia.DOCs.Model.References
 
                 referenceObject = Reference.CreateInstanceOfReferenceObject(newClass);
 
-                referenceObject = referenceObject ?? throw new ArgumentException(string.Format(Messages.ClassObjectIsNotSupportedError, newClass), nameof(newClass));
+                referenceObject = referenceObject ?? throw new ArgumentException(string.Format(Strings.Messages.ClassObjectIsNotSupportedError, newClass), nameof(newClass));
 
                 referenceObject.Class = newClass;
 
@@ -646,7 +647,7 @@ namespace SelroLia.DOCs.Model.References
             {
                 if (!ValidateChangeClass(newClass)) return null;
 
-                if (newClass == Class) throw new ArgumentException(Messages.ChangeClassError);
+                if (newClass == Class) throw new ArgumentException(Strings.Messages.ChangeClassError);
 
                 if (_editData != null) throw new InvalidOperationException();
 
@@ -654,7 +655,7 @@ namespace SelroLia.DOCs.Model.References
 
                 referenceObject = Reference.CreateInstanceOfReferenceObject(newClass);
 
-                referenceObject = referenceObject ?? throw new ArgumentException(string.Format(Messages.ClassObjectIsNotSupportedError, newClass), nameof(newClass));
+                referenceObject = referenceObject ?? throw new ArgumentException(string.Format(Strings.Messages.ClassObjectIsNotSupportedError, newClass), nameof(newClass));
 
                 referenceObject.Class = newClass;
 
@@ -704,7 +705,7 @@ namespace SelroLia.DOCs.Model.References
             // Only saved objects can change class.
             if (_baseObject.IsAdded)
             {
-                throw new InvalidOperationException(Messages.ChangeNotSavedObjectClassError);
+                throw new InvalidOperationException(Strings.Messages.ChangeNotSavedObjectClassError);
             }
 
             // For hierarchical references, every parent must accept the new class as a child. In
@@ -795,17 +796,17 @@ namespace SelroLia.DOCs.Model.References
         {
             if (!Reference.ParameterGroup.SupportsClasses)
             {
-                throw new ArgumentException(string.Format(Messages.ReferenceNotSupportsClassesError, Reference.ParameterGroup), nameof(newClass));
+                throw new ArgumentException(string.Format(Strings.Messages.ReferenceNotSupportsClassesError, Reference.ParameterGroup), nameof(newClass));
             }
 
             if (!Reference.Classes.AllClasses.Contains(newClass))
             {
-                throw new ArgumentException(string.Format(Messages.NotContainsClassError, Reference.ParameterGroup, newClass), nameof(newClass));
+                throw new ArgumentException(string.Format(Strings.Messages.NotContainsClassError, Reference.ParameterGroup, newClass), nameof(newClass));
             }
 
             if (newClass.IsAbstract)
             {
-                throw new ArgumentException(Messages.CreateObjectWithAbstractClassError, nameof(newClass));
+                throw new ArgumentException(Strings.Messages.CreateObjectWithAbstractClassError, nameof(newClass));
             }
         }
 
@@ -821,7 +822,7 @@ namespace SelroLia.DOCs.Model.References
             // stored object exists to refer to.
             if (!(IsMaster && _baseObject.IsAdded))
             {
-                throw new InvalidOperationException(string.Format(Messages.ObjectIsNotReferenceObjectError, this));
+                throw new InvalidOperationException(string.Format(Strings.Messages.ObjectIsNotReferenceObjectError, this));
             }
 
             // The object is marked partial before the server creates it. ApplyChanges does not
@@ -863,7 +864,7 @@ namespace SelroLia.DOCs.Model.References
         {
             if (!(IsMaster && _baseObject.IsAdded))
             {
-                throw new InvalidOperationException(string.Format(Messages.ObjectIsNotReferenceObjectError, this));
+                throw new InvalidOperationException(string.Format(Strings.Messages.ObjectIsNotReferenceObjectError, this));
             }
 
             _baseObject.ObjectInfo.Partial = true;
@@ -906,7 +907,7 @@ namespace SelroLia.DOCs.Model.References
             // through that set, not applied alone.
             if (_editData.Copies.Count == 1 && !_baseObject.ObjectInfo.Partial && _editData.SaveSet != null)
             {
-                throw new InvalidOperationException(Messages.ReferenceObjectIsInSaveSetError);
+                throw new InvalidOperationException(Strings.Messages.ReferenceObjectIsInSaveSetError);
             }
 
             // A copy whose class differs from its source cannot be applied here.
@@ -958,7 +959,7 @@ namespace SelroLia.DOCs.Model.References
 
             if (_editData.Copies.Count == 1 && !_baseObject.ObjectInfo.Partial && _editData.SaveSet != null)
             {
-                throw new InvalidOperationException(Messages.ReferenceObjectIsInSaveSetError);
+                throw new InvalidOperationException(Strings.Messages.ReferenceObjectIsInSaveSetError);
             }
 
             if (ChangingObject.Class != Class) throw new InvalidOperationException();

@@ -25,6 +25,7 @@ namespace SelroLia.DOCs.Model.References
     using static SelroLia.DOCs.Resources.Strings.Messages;
     using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
     using ParameterGroupType = SelroLia.DOCs.Model.Structure.ParameterGroupType;
+    using Strings = SelroLia.DOCs.Resources.Strings;
 
 	internal static class ReferenceObjectStaticSaveSet
 	{
@@ -105,12 +106,12 @@ namespace SelroLia.DOCs.Model.References
 		{
 			if (!referenceObject.IsMaster)
 			{
-				throw new ArgumentException(string.Format(Messages.ObjectIsNotReferenceObjectError, referenceObject), nameof(referenceObject));
+				throw new ArgumentException(string.Format(Strings.Messages.ObjectIsNotReferenceObjectError, referenceObject), nameof(referenceObject));
 			}
 
 			if (!referenceObject.Changing)
 			{
-				throw new ArgumentException(string.Format(Messages.ObjectNotInEditModeError, referenceObject), nameof(referenceObject));
+				throw new ArgumentException(string.Format(Strings.Messages.ObjectNotInEditModeError, referenceObject), nameof(referenceObject));
 			}
 		}
 
@@ -309,14 +310,14 @@ namespace SelroLia.DOCs.Model.References
 		{
 			if (referenceObject.SaveSet != null)
 			{
-				throw new InvalidOperationException(Messages.ReferenceObjectIsInSaveSetError);
+				throw new InvalidOperationException(Strings.Messages.ReferenceObjectIsInSaveSetError);
 			}
 
 			// More than one open change session on an object is refused, because the batch would
 			// end only one of them.
 			if (referenceObject.ChangesCounter > 1)
 			{
-				throw new InvalidOperationException(string.Format(Messages.ChangesCounterFormat, referenceObject, referenceObject.ChangesCounter));
+				throw new InvalidOperationException(string.Format(Strings.Messages.ChangesCounterFormat, referenceObject, referenceObject.ChangesCounter));
 			}
 
 			// Unchanged objects skip the Saving event. New objects were already marked modified in
@@ -328,12 +329,12 @@ namespace SelroLia.DOCs.Model.References
 		{
 			if (referenceObject.SaveSet != null)
 			{
-				throw new InvalidOperationException(Messages.ReferenceObjectIsInSaveSetError);
+				throw new InvalidOperationException(Strings.Messages.ReferenceObjectIsInSaveSetError);
 			}
 
 			if (referenceObject.ChangesCounter > 1)
 			{
-				throw new InvalidOperationException(string.Format(Messages.ChangesCounterFormat, referenceObject, referenceObject.ChangesCounter));
+				throw new InvalidOperationException(string.Format(Strings.Messages.ChangesCounterFormat, referenceObject, referenceObject.ChangesCounter));
 			}
 
 			return !referenceObject.IsChanged || await referenceObject.RaiseSavingAsync(true, token).ConfigureAwait(false);
@@ -652,7 +653,7 @@ namespace SelroLia.DOCs.Model.References
 				// saving its child is refused.
 				if (!objectsMap.ContainsKey(parent.Guid))
 				{
-					throw new InvalidOperationException(string.Format(Messages.CreateObjectWithAddedParentError, parent));
+					throw new InvalidOperationException(string.Format(Strings.Messages.CreateObjectWithAddedParentError, parent));
 				}
 
 				referenceObject.SetParentCore(parent);

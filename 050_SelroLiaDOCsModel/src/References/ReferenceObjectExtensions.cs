@@ -785,7 +785,7 @@ namespace SelroLia.DOCs.Model.References
 
                     if (referenceObject == null)
                     {
-                        message = Resources.Strings.Messages.ObjectNotFoundException;
+                        message = DOCs.Resources.Strings.Messages.ObjectNotFoundException;
                         return (false, referenceObject, message);
                     }
                 }
@@ -811,7 +811,7 @@ namespace SelroLia.DOCs.Model.References
                         }
                         else
                         {
-                            message = string.Format(Resources.Strings.Messages.ObjectLockedByUserErrorFormat, referenceObject, referenceObject.SystemFields.ClientView);
+                            message = string.Format(DOCs.Resources.Strings.Messages.ObjectLockedByUserErrorFormat, referenceObject, referenceObject.SystemFields.ClientView);
                             return (false, referenceObject, message);
                         }
                     case ReferenceObjectLockState.CheckedOutForDelete:
@@ -876,7 +876,7 @@ namespace SelroLia.DOCs.Model.References
             // Covers every path above that could end with no object.
             if (referenceObject == null)
             {
-                message = Resources.Strings.Messages.ObjectNotFoundException;
+                message = DOCs.Resources.Strings.Messages.ObjectNotFoundException;
                 return (false, referenceObject, message);
             }
 
@@ -893,7 +893,7 @@ namespace SelroLia.DOCs.Model.References
                            parameterGroup.SupportsDesignContexts &&
                            referenceObject.SystemFields.DeletedInDesignContext)
                 {
-                    message = Resources.Strings.Messages.EditDeletedInDesignContextObjectError;
+                    message = DOCs.Resources.Strings.Messages.EditDeletedInDesignContextObjectError;
                     return (false, referenceObject, message);
 
                 }
@@ -921,7 +921,7 @@ namespace SelroLia.DOCs.Model.References
 
             static string GetChangeClassErrorMessage(ReferenceObject referenceObject, ClassObject classObject, Exception exception)
             {
-                return $"{string.Format(Resources.Strings.Texts.ChangeObjectClassErrorFormat, referenceObject, referenceObject.Class, classObject)}. {exception.Message}";
+                return $"{string.Format(DOCs.Resources.Strings.Texts.ChangeObjectClassErrorFormat, referenceObject, referenceObject.Class, classObject)}. {exception.Message}";
             }
 
             static Filter GetObjectFilter(Reference reference, int id)
@@ -1016,7 +1016,7 @@ namespace SelroLia.DOCs.Model.References
                     else
                     {
                         throw new InvalidOperationException(
-                            string.Format(Resources.Strings.Messages.CanNotDeleteHierarchyLink, hierarchyLink));
+                            string.Format(DOCs.Resources.Strings.Messages.CanNotDeleteHierarchyLink, hierarchyLink));
                     }
                 }
             }

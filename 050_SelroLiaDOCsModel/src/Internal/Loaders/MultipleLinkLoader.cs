@@ -25,6 +25,7 @@ using LogicalOperator = SelroLia.DOCs.Model.Search.LogicalOperator;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders
 {
+	using Macros = SelroLia.DOCs.Model.Macros;
     /// <summary>
     /// Loads the slave objects of one relation for many masters in one server request, then stores
     /// either the objects or their keys in each master's link.

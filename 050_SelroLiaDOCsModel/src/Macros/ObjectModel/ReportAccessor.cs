@@ -10,6 +10,7 @@ using SelroLia.Reporting;
 
 namespace SelroLia.DOCs.Model.Macros.ObjectModel
 {
+	using Path = System.IO.Path;
     /// <summary>
     /// Script-facing wrapper over one report template; it holds the output settings that each
     /// Generate call copies into a fresh generation context.

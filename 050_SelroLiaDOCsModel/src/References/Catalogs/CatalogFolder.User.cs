@@ -9,6 +9,7 @@ using SelroLia.DOCs.RPC.Client ;
 
 namespace SelroLia.DOCs.Model.References.Catalogs
 {
+	using Resources = SelroLia.DOCs.Resources;
 	/// <summary>
 	/// Пользовательская папка
 	/// </summary>

@@ -9,6 +9,7 @@ using SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Catalogs
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
     /// <summary>
     /// Read-only list view over a reference's catalogs, loaded lazily from the server on first
     /// access; the type catalog is always appended last on each load.

@@ -9,6 +9,7 @@ using SelroLia.DOCs.Model.Search;
 
 namespace SelroLia.DOCs.Model.References.Catalogs
 {
+	using Resources = SelroLia.DOCs.Resources;
     /// <summary>
     /// Catalog built from the reference's class tree instead of server data; it has id -1 and a
     /// fixed Guid so it can be found by Guid like any other catalog.

@@ -6,6 +6,7 @@ using SelroLia.DOCs.Model.Parameters;
 
 namespace SelroLia.DOCs.Model.References.Characteristics
 {
+	using Resources = SelroLia.DOCs.Resources;
 	/// <summary>
 	/// Group class entry. ForVariables decides whether its characteristic classes must be variable
 	/// or non-variable.

@@ -15,6 +15,7 @@ using LinkInfo = SelroLia.DOCs.Model.References.Links.LinkInfo;
 
 namespace SelroLia.DOCs.Model.References.Characteristics
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
     /// <summary>
     /// A characteristic record with typed value fields, tolerances and limits, an optional measure
     /// link and a group link. Edits and deletes need change rights on the master object and on the

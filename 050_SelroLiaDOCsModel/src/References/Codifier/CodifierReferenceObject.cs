@@ -15,6 +15,7 @@ using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Model.References.Codifier
 {
+	using Search = SelroLia.DOCs.Model.Search;
     /// <summary>
     /// A codifier record: an ordered list of number elements linked to it, the record parameter
     /// that receives the number, and the registry counters it owns.

@@ -19,6 +19,7 @@ using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.References.Events
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
     /// <summary>
     /// Handlers of one parameter group, kept sorted. Handler lists for each event are cached in
     /// _handlersByEvent and filled lazily.

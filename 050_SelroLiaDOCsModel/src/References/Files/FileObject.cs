@@ -33,6 +33,7 @@ using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.References.Files
 {
+	using Resources = SelroLia.DOCs.Resources;
 	/// <summary>
 	/// Объект, представляющий файл в DOCs.
 	/// </summary>

@@ -21,6 +21,7 @@ using File = System.IO.File;
 
 namespace SelroLia.DOCs.Model.References.Files
 {
+	using Resources = SelroLia.DOCs.Resources;
 	/// <summary>
 	/// Base for file, folder and file-container objects; the Is* flags are all false here and each
 	/// subclass turns on its own.

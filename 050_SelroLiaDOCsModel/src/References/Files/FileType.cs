@@ -12,6 +12,7 @@ using SelroLia.DOCs.ShellExtension;
 
 namespace SelroLia.DOCs.Model.References.Files
 {
+	using Resources = SelroLia.DOCs.Resources;
 	public class FileType : ClassObject
 	{
 		#region Поля

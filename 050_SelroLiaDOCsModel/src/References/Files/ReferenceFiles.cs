@@ -13,6 +13,7 @@ using SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Files
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
 	/// <summary>
 	/// Groups file transfers by file server so each server gets one batch request; files checked
 	/// out by the current user are read from the local working folder instead.

@@ -18,6 +18,7 @@ using LinkType = SelroLia.DOCs.Model.Structure.LinkType;
 
 namespace SelroLia.DOCs.Model.References.Links
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
 	/// <summary>
 	/// One-to-many link to complex hierarchy entries. Pending changes are kept as sets of link ids,
 	/// _addedComplexLinks and _deletedComplexLinks, and are copied into the data objects when

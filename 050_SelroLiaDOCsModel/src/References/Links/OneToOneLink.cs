@@ -22,6 +22,7 @@ using LinkType = SelroLia.DOCs.Model.Structure.LinkType;
 
 namespace SelroLia.DOCs.Model.References.Links
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
     /// <summary>
     /// Single-valued link from the master record to one record of the slave group. Before save it
     /// tracks a source (saved) state and a pending state, and reports the difference as an added,

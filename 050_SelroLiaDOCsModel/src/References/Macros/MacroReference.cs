@@ -8,6 +8,7 @@ using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Model.References.Macros
 {
+	using Resources = SelroLia.DOCs.Resources;
     /// <summary>
     /// Справочник "Макросы"
     /// </summary>

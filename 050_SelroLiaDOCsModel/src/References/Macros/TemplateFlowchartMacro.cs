@@ -3,6 +3,7 @@ using SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Macros
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
     /// <summary>
     /// Шаблонный макрос на языке блок-схем, используемый для реализации расширений рабочего пространства
     /// </summary>

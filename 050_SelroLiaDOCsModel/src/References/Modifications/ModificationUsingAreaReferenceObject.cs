@@ -9,6 +9,7 @@ using SelroLia.DOCs.Model.References.Nomenclature;
 
 namespace SelroLia.DOCs.Model.References.Modifications
 {
+	using Resources = SelroLia.DOCs.Resources;
     /// <summary>
     /// <inheritdoc cref="ModificationUsingAreaReference" path="/summary" />
     /// </summary>

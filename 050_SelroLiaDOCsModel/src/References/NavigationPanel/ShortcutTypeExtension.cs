@@ -5,6 +5,7 @@ using SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.NavigationPanel
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
 	public static class ShortcutTypeExtension
 	{
 		/// <summary>

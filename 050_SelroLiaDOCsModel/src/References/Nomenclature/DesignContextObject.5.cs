@@ -20,6 +20,7 @@ using DataEvents = SelroLia.DOCs.Data.DesignContexts.Events;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
 	public partial class DesignContextObject : SpecialReferenceObject<DesignContextsReference>
 	{
 		#region Текущий конфигуратор

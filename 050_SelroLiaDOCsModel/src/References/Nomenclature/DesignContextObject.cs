@@ -27,6 +27,7 @@ using SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
     public partial class DesignContextObject : SpecialReferenceObject<DesignContextsReference>
     {
         private const int _emptyDesignContextId = 0;

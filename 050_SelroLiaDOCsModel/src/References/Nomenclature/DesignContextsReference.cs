@@ -14,6 +14,7 @@ using SelroLia.DOCs.Model.References.Users;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature
 {
+	using Resources = SelroLia.DOCs.Resources;
     /// <summary>
     /// Справочник контекстов проекта.
     /// </summary>

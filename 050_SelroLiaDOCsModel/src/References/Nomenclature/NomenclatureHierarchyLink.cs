@@ -14,6 +14,7 @@ using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature
 {
+	using Resources = SelroLia.DOCs.Resources;
     /// <summary>
     /// НоменклатураВСоставеСпецификации
     /// </summary>

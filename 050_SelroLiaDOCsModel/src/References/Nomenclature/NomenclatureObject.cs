@@ -26,6 +26,7 @@ using Filter = SelroLia.DOCs.Model.Search.Filter;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
 	/// <summary>
 	/// Класс для работы с объектами произвольных типов, представленными в виде номенклатурной справочной объекта.
 	/// </summary>

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
     /// <summary>
     /// Creates or edits a catalogue object whose class is linked to a source reference. It reuses
     /// existing or similar objects, otherwise it creates or finds the linked source record. Dispose

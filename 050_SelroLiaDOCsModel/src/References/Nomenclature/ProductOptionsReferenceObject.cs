@@ -12,6 +12,7 @@ using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature
 {
+	using Resources = SelroLia.DOCs.Resources;
 	/// <summary>
 	/// Объект справочника "Опции".
 	/// </summary>

@@ -17,6 +17,7 @@ using ApplicabilityConditions = SelroLia.DOCs.Model.References.Nomenclature.Appl
 
 namespace SelroLia.DOCs.Model.References.Nomenclature
 {
+	using Search = SelroLia.DOCs.Model.Search;
     /// <summary>
     ///     Справочник о применяемости объекта Номенклатуры (в изделиях).
     /// </summary>

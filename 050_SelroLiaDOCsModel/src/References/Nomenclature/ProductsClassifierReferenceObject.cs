@@ -7,6 +7,8 @@ using SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
+	using Search = SelroLia.DOCs.Model.Search;
 	/// <summary>
 	/// Реализует доступ к данным справочника классификатора изделий.
 	/// Представляет объект справочника классификатора изделий.

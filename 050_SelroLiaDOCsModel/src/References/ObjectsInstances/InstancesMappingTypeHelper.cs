@@ -1,5 +1,6 @@
 namespace SelroLia.DOCs.Model.References.ObjectsInstances
 {
+	using Resources = SelroLia.DOCs.Resources;
 	using Data;
 	using Resources.Strings;
 	using SelroLia.DOCs.Resources.Strings;

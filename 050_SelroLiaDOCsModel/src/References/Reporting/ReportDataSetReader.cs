@@ -21,6 +21,7 @@ using SelroLiaParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.References.Reporting
 {
+	using Resources = SelroLia.DOCs.Resources;
     /// <summary>
     /// Fills a report DataSet from catalogue objects. The master table is driven by the report
     /// content type, and child tables are driven by relation extended properties: ContentType,

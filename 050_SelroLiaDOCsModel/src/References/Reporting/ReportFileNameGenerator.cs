@@ -12,6 +12,7 @@ using SelroLia.Reporting;
 
 namespace SelroLia.DOCs.Model.References.Reporting
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
     internal static class ReportFileNameGenerator
     {
         private const Char MacroBeginChar = '{';

@@ -25,6 +25,7 @@ using SelroLia.DOCs.Model.References.Reporting.ReportsKit;
 
 namespace SelroLia.DOCs.Model.References.Reporting
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
     [XmlInclude(typeof(ReportGenerationContextWithConfigurationSettings))]
     [XmlInclude(typeof(ReportPreviewContext))]
     [XmlInclude(typeof(ReportPreviewContextWithConfigurationSettings))]

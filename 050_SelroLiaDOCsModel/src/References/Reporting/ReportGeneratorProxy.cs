@@ -5,6 +5,7 @@ using SelroLia.DOCs.Model.FilePreview.Service;
 
 namespace SelroLia.DOCs.Model.References.Reporting
 {
+	using Resources = SelroLia.DOCs.Resources;
 	/// <summary>
 	/// Runs a generator in an external viewer process: it sends the serialized context and copies
 	/// the returned context back.

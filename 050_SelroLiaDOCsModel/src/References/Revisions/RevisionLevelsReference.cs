@@ -7,6 +7,7 @@ using SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Revisions
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
 	public class RevisionLevelsReference : SpecialReference<RevisionLevelObject>
 	{
         /// <summary>

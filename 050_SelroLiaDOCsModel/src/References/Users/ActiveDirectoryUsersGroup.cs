@@ -12,6 +12,7 @@ using SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Users
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
 	#region Контейнер организации пользователей.
     /// <summary>
     /// Контейнер организации пользователей.

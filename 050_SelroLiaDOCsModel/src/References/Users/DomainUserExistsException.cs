@@ -8,6 +8,7 @@ using SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Users
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
     /// <summary>
     /// Исключение, возникающее когда попытались создать пользователя с существующим Sid
     /// </summary>

@@ -9,6 +9,7 @@ using SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Users
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
     public class PasswordPolicySettings : SettingsContainer<PasswordPolicySettingsData>
     {
         private readonly ServerConnection _connection;

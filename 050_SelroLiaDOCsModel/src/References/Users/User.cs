@@ -18,6 +18,7 @@ using SelroLia.DOCs.Model.Classes;
 
 namespace SelroLia.DOCs.Model.References.Users
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
 	public class User : UserReferenceObject
 	{
 		#region Static

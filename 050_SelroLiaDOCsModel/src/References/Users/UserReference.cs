@@ -1,5 +1,7 @@
 namespace SelroLia.DOCs.Model.References.Users
 {
+	using Resources = SelroLia.DOCs.Resources;
+	using Search = SelroLia.DOCs.Model.Search;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -8,6 +8,7 @@ using SelroLia.DOCs.References.CachingFileServer;
 
 namespace SelroLia.DOCs.Model.References.Users
 {
+	using Resources = SelroLia.DOCs.Resources;
 	[Subject("{08BDBD42-8D63-42C3-B632-27FD7083CD20}")]
 	public class UsersGroup : UserReferenceObject
 	{

@@ -3,6 +3,7 @@ using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Model.References.WorkingAreas
 {
+	using Resources = SelroLia.DOCs.Resources;
 	public class WorkingAreaReference : SpecialReference<WorkingAreaReferenceObject>
 	{
 		private static WorkingAreaReference _instance;

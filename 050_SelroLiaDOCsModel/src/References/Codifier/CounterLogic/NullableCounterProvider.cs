@@ -2,6 +2,7 @@ using System;
 
 namespace SelroLia.DOCs.Model.References.Codifier.CounterLogic
 {
+	using Resources = SelroLia.DOCs.Resources;
 	/// <summary>
 	/// Decides whether a restartable counter resets to StartWith or advances by Step, and records
 	/// the decision in NeedRestart.

@@ -4,6 +4,7 @@ using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Model.References.Codifier.CounterLogic
 {
+	using Search = SelroLia.DOCs.Model.Search;
 	/// <summary>
 	/// Revisions of one logical object share a number; numbers are cached per object guid for the
 	/// strategy's lifetime.

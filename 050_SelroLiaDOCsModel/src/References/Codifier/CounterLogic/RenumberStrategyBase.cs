@@ -5,6 +5,7 @@ using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Model.References.Codifier.CounterLogic
 {
+	using Resources = SelroLia.DOCs.Resources;
 	/// <summary>
 	/// Base for renumbering; subclasses decide which objects are passed to ChangeCode.
 	/// </summary>

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Model.References.Codifier.CounterLogic
 {
+	using Resources = SelroLia.DOCs.Resources;
 	/// <summary>
 	/// Catches all exceptions only to undo the check-out, then rethrows.
 	/// </summary>

@@ -4,6 +4,7 @@ using SelroLia.DOCs.Model.References.Codifier.NumberElements;
 
 namespace SelroLia.DOCs.Model.References.Codifier.Interfaces
 {
+	using Resources = SelroLia.DOCs.Resources;
 	/// <summary>
 	/// Computes the next counter value from the stored counter and the element's settings without
 	/// persisting anything.

@@ -4,6 +4,7 @@ using SelroLia.DOCs.Model.References.Codifier.Interfaces;
 
 namespace SelroLia.DOCs.Model.References.Codifier.NumberElements
 {
+	using Resources = SelroLia.DOCs.Resources;
     /// <summary>
     /// A counter in the shared registry. It is either backed by an existing registry record or only
     /// carries a key, in which case a record is created on the first update. The Value and date

@@ -3,6 +3,7 @@ using SelroLia.DOCs.Model.Parameters;
 
 namespace SelroLia.DOCs.Model.References.Codifier.NumberElements
 {
+	using Resources = SelroLia.DOCs.Resources;
 	public class NumberElementsReferenceObject : SpecialReferenceObject<NumberElementsReference>
 	{
 		#region Fields

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Files.Storages
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
     /// <summary>
     /// Сервис, который копирует или удаляет тело файла с указанного хранилища.
     /// </summary>

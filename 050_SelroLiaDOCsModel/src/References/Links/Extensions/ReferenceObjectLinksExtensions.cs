@@ -14,6 +14,7 @@ using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Model.References.Links.Extensions
 {
+	using Resources = SelroLia.DOCs.Resources;
 	/// <summary>
 	/// Extension methods that read and change record links. They prefer objects held in the shared
 	/// ReferencesStorage or resolved from a static reference, and fall back to the regular link

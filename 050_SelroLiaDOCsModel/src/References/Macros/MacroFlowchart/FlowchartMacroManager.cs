@@ -10,6 +10,7 @@ using SelroLia.DOCs.Model.Macros.Flowchart.Managers.Activities;
 
 namespace SelroLia.DOCs.Model.References.Macros.MacroFlowchart
 {
+	using Resources = SelroLia.DOCs.Resources;
 	public sealed class FlowchartMacroManager : IDisposable
 	{
 		private static readonly string Result = "Result";

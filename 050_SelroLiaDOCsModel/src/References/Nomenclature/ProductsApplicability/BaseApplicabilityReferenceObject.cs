@@ -6,6 +6,7 @@ using SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature.ProductsApplicability
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
     public class BaseApplicabilityReferenceObject : IntervalReferenceObject
     {
         public BaseApplicabilityReferenceObject(ProductsApplicabilityReference reference)

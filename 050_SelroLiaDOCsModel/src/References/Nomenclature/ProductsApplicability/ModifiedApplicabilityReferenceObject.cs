@@ -8,6 +8,7 @@ using SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature.ProductsApplicability
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
     public class ModifiedApplicabilityReferenceObject : IntervalReferenceObject
     {
         public ModifiedApplicabilityReferenceObject(ProductsApplicabilityReference reference) : base(reference)

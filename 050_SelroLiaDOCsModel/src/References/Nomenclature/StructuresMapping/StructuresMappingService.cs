@@ -13,6 +13,7 @@ using SelroLia.DOCs.Model.References.Universal;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature.StructuresMapping
 {
+	using Resources = SelroLia.DOCs.Resources;
 	/// <summary>
 	/// Imports source structure instances under a target object. Keeps mapping links from target
 	/// instances back to their source instances.

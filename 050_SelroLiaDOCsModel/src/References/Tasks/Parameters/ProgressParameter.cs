@@ -7,6 +7,7 @@ using SelroLia.DOCs.Model.References.Tasks;
 using SelroLia.DOCs.Model.Structure;
 #endregion
 namespace SelroLia.DOCs.Model.References.Tasks.Parameters {
+	using Resources = SelroLia.DOCs.Resources;
     public sealed class ProgressParameter : PercentParameter {
         public ProgressParameter(ParameterCollection owner, ParameterInfo info) : base(owner, info) {
             

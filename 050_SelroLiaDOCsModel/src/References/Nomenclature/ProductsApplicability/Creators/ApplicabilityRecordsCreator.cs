@@ -11,6 +11,7 @@ using SelroLia.DOCs.References.StructureVariants;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature.ProductsApplicability.Creators
 {
+	using Search = SelroLia.DOCs.Model.Search;
     #region ApplicabilityRecordsCreator
     /// <summary>
     /// Builds applicability records under a design item's applicability object. The records carry

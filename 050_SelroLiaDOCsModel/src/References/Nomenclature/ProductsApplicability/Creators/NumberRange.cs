@@ -7,6 +7,7 @@ using SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature.ProductsApplicability.Creators
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
     #region NumberRange
     /// <summary>
     /// An inclusive range of numbers or versions. An end equal to MaxNumberValue means unbounded.

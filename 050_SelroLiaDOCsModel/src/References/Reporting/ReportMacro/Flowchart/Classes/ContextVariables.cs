@@ -11,6 +11,7 @@ using SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Reporting.ReportMacro.Flowchart.Classes
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
 	/// <summary>
 	/// Context variables available to report flowcharts.
 	/// </summary>
