@@ -22,7 +22,7 @@ namespace SelroLia.DOCs.Model
 		/// </summary>
 		/// <param name="code">Код ошибки.</param>
 		public ConfigurationAccessException(string code)
-			: base(Messages.ServerConnectionError, Common.FaultType.ConfigurationAccessException)
+			: base(Messages.ServerConnectionError, Common.FaultType.ConfigurationAccessError)
 		{
 			int.TryParse(code, out _code);
 		}

@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.Model
 		/// Конструктор.
 		/// </summary>
 		public CreateConfigurationException()
-			: base(Messages.CreateConfigurationDeniedError, Common.FaultType.CreateConfigurationException)
+			: base(Messages.CreateConfigurationDeniedError, Common.FaultType.CreateConfigurationDeniedError)
 		{
 		}
 	}

@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.Model
 		/// Конструктор.
 		/// </summary>
 		public DeleteConfigurationException()
-			: base(Messages.DeleteConfigurationDeniedError, Common.FaultType.DeleteConfigurationException)
+			: base(Messages.DeleteConfigurationDeniedError, Common.FaultType.DeleteConfigurationDeniedError)
 		{
 		}
 	}

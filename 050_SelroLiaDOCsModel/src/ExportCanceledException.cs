@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.Model
 		/// Has no extra state, so base serialization is enough.
 		/// </summary>
 		internal ExportCanceledException()
-			: base(Messages.ExportCanceledExceptionMessage, FaultType.ExportCanceledException)
+			: base(Messages.ExportCanceledExceptionMessage, FaultType.ExportCanceled)
 		{
 		}
 	}

@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.Model
 		private readonly string _info = null;
 
 		internal ExportErrorException()
-			: base(Messages.ExportErrorExceptionMessage, Common.FaultType.ExportErrorException)
+			: base(Messages.ExportErrorExceptionMessage, Common.FaultType.ExportError)
 		{
 		}
 

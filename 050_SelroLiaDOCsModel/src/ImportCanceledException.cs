@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.Model
 		/// Has no extra state, so base serialization is enough.
 		/// </summary>
 		internal ImportCanceledException()
-			: base(Messages.ImportCanceledExceptionMessage, FaultType.ImportCanceledException)
+			: base(Messages.ImportCanceledExceptionMessage, FaultType.ImportCanceled)
 		{
 		}
 	}

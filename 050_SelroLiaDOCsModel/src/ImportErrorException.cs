@@ -22,7 +22,7 @@ namespace SelroLia.DOCs.Model
 		}
 
 		internal ImportErrorException(Version importFileVersion)
-			: base(Messages.ImportErrorExceptionMessage, FaultType.ImportErrorException)
+			: base(Messages.ImportErrorExceptionMessage, FaultType.UnsupportedImportFileFormatError)
 		{
 			ImportFileVersion = importFileVersion;
 		}

@@ -25,7 +25,7 @@ namespace SelroLia.DOCs.Model
 		/// </summary>
 		/// <param name="code">Код ошибки.</param>
 		public LicenseException(string code)
-			: base(Messages.LicenseExceptionMessage, Common.FaultType.LicenseException)
+			: base(Messages.LicenseExceptionMessage, Common.FaultType.LicenseIsBusy)
 		{
 			// Convert.ToInt32 returns 0 for a null code, which is "not found", and throws on a
 			// non-numeric code.

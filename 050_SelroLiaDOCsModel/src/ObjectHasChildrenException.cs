@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.Model
 		/// Has no extra state, so base serialization is enough.
 		/// </summary>
 		internal ObjectHasChildrenException()
-			: base(Messages.ObjectHasChildrenExceptionMessage, FaultType.ObjectHasChildrenException)
+			: base(Messages.ObjectHasChildrenExceptionMessage, FaultType.ObjectHasChildren)
 		{
 		}
 	}

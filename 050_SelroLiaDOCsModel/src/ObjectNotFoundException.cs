@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.Model
 		private readonly string _message;
 
 		internal ObjectNotFoundException(string message)
-			: base(Messages.ObjectNotFoundException, Common.FaultType.ObjectNotFoundException)
+			: base(Messages.ObjectNotFoundException, Common.FaultType.ObjectNotFound)
 		{
 			_message = message;
 		}

@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.Model
 		/// Has no extra state, so base serialization is enough.
 		/// </summary>
 		internal ParameterGroupNotFoundException()
-			: base(Messages.ParameterGroupNotFoundExceptionMessage, Common.FaultType.ParameterGroupNotFoundException)
+			: base(Messages.ParameterGroupNotFoundExceptionMessage, Common.FaultType.ParameterGroupNotFound)
 		{
 		}
 	}

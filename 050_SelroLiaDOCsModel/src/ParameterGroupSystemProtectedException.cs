@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.Model
 		/// Has no extra state, so base serialization is enough.
 		/// </summary>
 		internal ParameterGroupSystemProtectedException()
-			: base(Messages.ParameterGroupSystemProtectedExceptionMessage, Common.FaultType.ParameterGroupSystemProtectedException)
+			: base(Messages.ParameterGroupSystemProtectedExceptionMessage, Common.FaultType.ParameterGroupSystemProtected)
 		{
 		}
 	}

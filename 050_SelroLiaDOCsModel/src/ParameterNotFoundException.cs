@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.Model
 		/// Has no extra state, so base serialization is enough.
 		/// </summary>
 		internal ParameterNotFoundException()
-			: base(Messages.ParameterNotFoundExceptionMessage, Common.FaultType.ParameterNotFoundException)
+			: base(Messages.ParameterNotFoundExceptionMessage, Common.FaultType.ParameterNotFound)
 		{
 		}
 	}

@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.Model
 		/// Has no extra state, so base serialization is enough.
 		/// </summary>
 		internal ParameterNotSavedException()
-			: base(Messages.ParameterNotSavedExceptionMessage, Common.FaultType.ParameterNotSavedException)
+			: base(Messages.ParameterNotSavedExceptionMessage, Common.FaultType.ParameterNotSaved)
 		{
 		}
 	}

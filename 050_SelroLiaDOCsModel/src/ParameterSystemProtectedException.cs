@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.Model
 		/// Has no extra state, so base serialization is enough.
 		/// </summary>
 		internal ParameterSystemProtectedException()
-			: base(Messages.ParameterSystemProtectedExceptionMessage, Common.FaultType.ParameterSystemProtectedException)
+			: base(Messages.ParameterSystemProtectedExceptionMessage, Common.FaultType.ParameterSystemProtected)
 		{
 		}
 	}

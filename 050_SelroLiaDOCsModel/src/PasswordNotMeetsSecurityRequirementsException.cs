@@ -13,7 +13,7 @@ namespace SelroLia.DOCs.Model
 		/// The message comes straight from the caller, not from localized resources.
 		/// </summary>
 		internal PasswordNotMeetsSecurityRequirementsException(string message)
-			: base(message, Common.FaultType.PasswordNotMeetsSecurityRequirementException)
+			: base(message, Common.FaultType.PasswordNotMeetsSecurityRequirements)
 		{
 		}
 	}

@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.Model
 		/// Has no extra state, so base serialization is enough.
 		/// </summary>
 		internal TableNameReservedException()
-			: base(Messages.TableNameReservedExceptionMessage, Common.FaultType.TableNameReservedException)
+			: base(Messages.TableNameReservedExceptionMessage, Common.FaultType.TableNameReserved)
 		{
 		}
 	}

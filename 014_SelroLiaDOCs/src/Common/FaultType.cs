@@ -135,5 +135,25 @@ namespace SelroLia.DOCs.Common
         UnlimitedApplicabilityExists = 100, // An unlimited applicability already exists
         WrongLogin = 101, // The login or user is not known
         LicenseIsBusy = 102, // No free licence of the required product is left
+        ConcurrencyException = 103, // The object was changed by another user since it was loaded
+        ConfigurationAccessError = 104, // The configuration cannot be used by this user or client
+        ChangeVaultError = 105, // The file storage of the objects cannot be changed
+        CreateFileDenied = 106, // No rights to create the file
+        CreateFileErrors = 107, // No rights to create some of the files
+        EditFileDenied = 108, // No rights to change the file
+        EditFilesDenied = 109, // No rights to change some of the files
+        EditReferencesDenied = 110, // No rights to change some of the references
+        FileLockError = 111, // The file is locked
+        FileSegmentNotFound = 112, // The file segment was not found
+        FileSegmentPropertiesError = 113, // The file segment properties cannot be read
+        FileSegmentStoreCreationError = 114, // The file segment store cannot be created
+        OperationNotAvailable = 115, // The operation is not available
+        ReadOnlyDatasetError = 116, // The dataset is read-only
+        ReferenceNotAvailable = 117, // The reference is not available
+        SetFileVersionDenied = 118, // No rights to set the file version
+        SourceApplyingSubstituteIntervalsChanged = 119, // The applicability intervals of the substitute source changed
+        User = 120, // An error the user is shown as it is
+        ViewFileDenied = 121, // No rights to read the file
+        ViewReferenceDenied = 122, // No rights to read the reference
     }
 }

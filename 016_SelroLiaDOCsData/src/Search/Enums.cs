@@ -147,6 +147,32 @@ namespace SelroLia.DOCs.Data.Search
 		Between,
 		[EnumMember]
 		NotBetween,
+		/// <summary>
+		/// The object is in the hierarchy under the given object (any level).
+		/// </summary>
+		[EnumMember]
+		AllChildren,
+		/// <summary>
+		/// A date's text form contains (or does not contain) the given text.
+		/// </summary>
+		[EnumMember]
+		ContainsDateTime,
+		[EnumMember]
+		NotContainsDateTime,
+		/// <summary>
+		/// A mail item is (is not) in the given category.
+		/// </summary>
+		[EnumMember]
+		ContainsMailCategory,
+		[EnumMember]
+		NotContainsMailCategory,
+		/// <summary>
+		/// A flag is set (not set).
+		/// </summary>
+		[EnumMember]
+		IsTrue,
+		[EnumMember]
+		IsFalse,
 	}
 	#endregion
 

@@ -101,7 +101,7 @@ namespace SelroLia.DOCs.Model.Desktop
 	public class CheckInErrorObjectsException : ServerErrorException
 	{
 		public CheckInErrorObjectsException()
-			: base(Resources.Strings.Messages.CheckInErrorObjectsExceptionMessage, FaultType.FileServiceOperationError)
+			: base(Resources.Strings.Messages.CheckInErrorObjectsExceptionMessage, FaultType.CheckInErrorObjects)
 		{
 		}
 	}
@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.Model.Desktop
 	public class CheckInErrorException : ServerErrorException
 	{
 		public CheckInErrorException()
-			: base(Resources.Strings.Messages.CheckInErrorExceptionMessage, FaultType.FileServiceCommitFileError)
+			: base(Resources.Strings.Messages.CheckInErrorExceptionMessage, FaultType.CheckInError)
 		{
 		}
 	}
@@ -119,7 +119,7 @@ namespace SelroLia.DOCs.Model.Desktop
 	public class UndoCheckOutErrorException : ServerErrorException
 	{
 		public UndoCheckOutErrorException()
-			: base(Resources.Strings.Messages.UndoCheckOutErrorExceptionMessage, FaultType.FileServiceCancelOperationError)
+			: base(Resources.Strings.Messages.UndoCheckOutErrorExceptionMessage, FaultType.UndoCheckOutError)
 		{
 		}
 	}
@@ -128,7 +128,7 @@ namespace SelroLia.DOCs.Model.Desktop
 	public class RestoreRecycleBinError : ServerErrorException
 	{
 		public RestoreRecycleBinError()
-			: base(Resources.Strings.Messages.RestoreRecycleBinErrorMessage, FaultType.FileServiceCancelOperationError)
+			: base(Resources.Strings.Messages.RestoreRecycleBinErrorMessage, FaultType.UndoCheckOutError)
 		{
 		}
 	}
@@ -159,7 +159,7 @@ namespace SelroLia.DOCs.Model.Desktop
 	public class FileCheckInErrorException : ServerErrorException
 	{
 		public FileCheckInErrorException()
-			: base(Resources.Strings.Messages.FileCheckInErrorExceptionMessage, FaultType.WorkspaceCheckInError)
+			: base(Resources.Strings.Messages.FileCheckInErrorExceptionMessage, FaultType.FileCheckInError)
 		{
 		}
 	}

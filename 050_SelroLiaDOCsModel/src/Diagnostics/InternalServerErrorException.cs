@@ -63,9 +63,9 @@ namespace SelroLia.DOCs.Model.Diagnostics
 
 		internal InternalServerErrorException( string code,ServiceDetailException innerException ) : this( Messages.InternalServerErrorExceptionMessage,code,innerException ) { }
 
-		internal InternalServerErrorException( string message,string code,ServiceDetailException innerException ) : base( message,FaultType.InternalError,code,GetInnerException( innerException ) ) { }
+		internal InternalServerErrorException( string message,string code,ServiceDetailException innerException ) : base( message,FaultType.InternalServerError,code,GetInnerException( innerException ) ) { }
 
-		internal InternalServerErrorException( string code,InternalErrorData errorData ) : base( Messages.InternalServerErrorExceptionMessage,FaultType.InternalError,code,GetInnerException( errorData ) ) { }
+		internal InternalServerErrorException( string code,InternalErrorData errorData ) : base( Messages.InternalServerErrorExceptionMessage,FaultType.InternalServerError,code,GetInnerException( errorData ) ) { }
 
 		protected InternalServerErrorException( SerializationInfo info,StreamingContext context ) : base( info,context ) { }
 

@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.Model.Exceptions
         /// Создание нового экземпляра класса
         /// </summary>
         internal WindowsAuthorizationNotSupportedException()
-            : base(Messages.WindowsAuthenticationNotSupportedException, FaultType.WindowsAuthenticationNotSupported)
+            : base(Messages.WindowsAuthenticationNotSupportedException, FaultType.WindowsAuthorizationNotSupported)
         {
 
         }

@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.Model.Mail
 				Items = new List<TermGroupItem>( 2 )
 			};
 			SearchTerm operand = source.CreateSearchTerm();
-			operand.Operation = OperationType.IsNull;
+			operand.Operation = OperationType.Is;
 			operand.Second = new ValueOperand();
 			searchTerm.Items.Add( operand );
 			searchTerm.Items.Add( base.GetServerItem( source, formulaContext ) );

@@ -437,7 +437,7 @@ namespace SelroLia.DOCs.Model.Mail
 
 		internal override OperationType ServerOperationType
 		{
-			get { return OperationType.IsNotOneOfMailCategory; }
+			get { return OperationType.IsNotOneOf; }
 		}
 
 		#endregion

@@ -151,7 +151,7 @@ namespace SelroLia.DOCs.Model.References
 	[Serializable]
 	public class ObjectLockErrorException : ServerErrorException
 	{
-		public ObjectLockErrorException() : base(Strings.Messages.ObjectLockErrorExceptionMessage, FaultType.ObjectLockError)
+		public ObjectLockErrorException() : base(Strings.Messages.ObjectLockErrorExceptionMessage, FaultType.LockReferenceObjectError)
 		{
 		}
 

@@ -48,9 +48,9 @@ namespace SelroLia.DOCs.Model.Search
         /// </summary>
         internal virtual object GetServerTermValue( object value )
         {
-            bool listAsSeparateValues = Operator.ServerOperationType == OperationType.In || Operator.ServerOperationType == OperationType.NotIn;
+            bool listAsSeparateValues = Operator.ServerOperationType == OperationType.IsOneOf || Operator.ServerOperationType == OperationType.IsNotOneOf;
 
-            if ( Operator.ServerOperationType == OperationType.InRange || Operator.ServerOperationType == OperationType.NotInRange )
+            if ( Operator.ServerOperationType == OperationType.Between || Operator.ServerOperationType == OperationType.NotBetween )
             {
                 if ( value is ICollection collection )
                 {

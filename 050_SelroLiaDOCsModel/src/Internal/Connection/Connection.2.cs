@@ -113,7 +113,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             }
             catch (FaultException ex)
             {
-                if (ex.Code.Name == FaultType.UserReferenceNotAvailable.ToString())
+                if (ex.Code.Name == FaultType.ReferenceNotAvailable.ToString())
                     throw new UserReferenceNotAvailableException();
                 
                 ServerConnection.OnError(ex);

@@ -301,7 +301,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             }
             catch (ServiceDetailException e)
             {
-                if (e.Code == AdvancedEnumExtensions.EnumToString(FaultType.UserReferenceNotAvailable))
+                if (e.Code == AdvancedEnumExtensions.EnumToString(FaultType.ReferenceNotAvailable))
                 {
                     throw new UserReferenceNotAvailableException();
                 }
@@ -384,7 +384,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             }
             catch (ServiceDetailException e)
             {
-                if (e.Code == AdvancedEnumExtensions.EnumToString(FaultType.UserReferenceNotAvailable))
+                if (e.Code == AdvancedEnumExtensions.EnumToString(FaultType.ReferenceNotAvailable))
                 {
                     throw new UserReferenceNotAvailableException();
                 }

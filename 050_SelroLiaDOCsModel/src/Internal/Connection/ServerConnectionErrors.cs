@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             // With no type name there is nothing to parse, so a generic server error is raised
             // with the custom fault type.
             if( exceptionType == null )
-                throw new ServerErrorException( Messages.ServerError, FaultType.Custom, exception );
+                throw new ServerErrorException( Messages.ServerError, FaultType.Unknown, exception );
 
             try
             {
@@ -73,16 +73,16 @@ namespace SelroLia.DOCs.Model.Internal.Connection
                 FaultType type = (FaultType)Enum.Parse( typeof( FaultType ), exceptionType, true );
                 switch( type )
                 {
-                    case FaultType.AuthorizationError:
+                    case FaultType.WrongLogin:
                         throw new AuthorizationErrorException();
                     case FaultType.InternalServerError:
                         if( exception.Error is SelroLia.DOCs.Common.Errors.InternalErrorData errorData )
                             throw new InternalServerErrorException( exception.Code, errorData );
                         else
                             throw new InternalServerErrorException( exception.Code );
-                    case FaultType.DatabaseServerError:
+                    case FaultType.DatabaseError:
                         throw new DatabaseServerErrorException( exception.Code, exception );
-                    case FaultType.ImportError:
+                    case FaultType.UnsupportedImportFileFormatError:
                         // The detail carries the product version that wrote the file. It is used
                         // only when it parses, so "10.2.1" becomes Version 10.2.1, and anything
                         // else gives the plain import error.
@@ -142,21 +142,21 @@ namespace SelroLia.DOCs.Model.Internal.Connection
                         throw new CheckInErrorException();
                     case FaultType.UndoCheckOutError:
                         throw new UndoCheckOutErrorException();
-                    case FaultType.CheckParameterGroupActivation:
+                    case FaultType.ParameterGroupActivationError:
                         if( exception.Error is StringErrorData activationData )
                             throw new ParameterGroupActivationException( activationData.Data );
                         else
                             throw new ParameterGroupActivationException();
-                    case FaultType.CheckReferenceDeactivation:
+                    case FaultType.ReferenceDeactivationError:
                         throw new ReferenceDeactivationException();
                     case FaultType.FileSegmentNotFound:
                         throw new FileSegmentNotFoundException( exception.Code );
-                    case FaultType.TableExists:
+                    case FaultType.TableExistsError:
                         if( exception.Error is StringErrorData tableExistsData )
                             throw new TableExistsException( tableExistsData.Data );
                         else
                             throw new TableExistsException( "%error%" );
-                    case FaultType.ParameterExists:
+                    case FaultType.ParameterInfoExistsError:
                         throw new ParameterInfoExistsError();
                     case FaultType.FileSegmentStoreCreationError:
                         throw new FileSegmentStoreCreationException( exception.Code );
@@ -168,7 +168,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
                         throw new AccessDeniedException( Messages.NoRightsToEditFile, type );
                     case FaultType.EditFilesDenied:
                         throw new AccessDeniedException( Messages.NoRightsToEditFiles, type );
-                    case FaultType.ChangeExtendedParametersError:
+                    case FaultType.ChangeReferenceExtendedParametersDenied:
                         throw new AccessDeniedException( Messages.NoRightsToChangeExtendedParameters, type );
                     case FaultType.SetFileVersionDenied:
                         // Setting a file version is treated as editing the file, so it reuses the
@@ -176,32 +176,32 @@ namespace SelroLia.DOCs.Model.Internal.Connection
                         throw new AccessDeniedException( Messages.NoRightsToEditFile, type );
                     case FaultType.ViewFileDenied:
                         throw new AccessDeniedException( Messages.NoRightsToReadFile, type );
-                    case FaultType.CreateObjectsErrors:
+                    case FaultType.CreateReferenceObjectDeniedError:
                         // For the object-level denials, a non-blank fault code becomes the
                         // message, and otherwise the default text is used.
                         throw new AccessDeniedException( GetExceptionMessage( exception, Messages.NoRightsToCreateObject ), type );
-                    case FaultType.EditObjectsErrors:
+                    case FaultType.ChangeReferenceObjectDeniedError:
                         throw new AccessDeniedException( GetExceptionMessage( exception, Messages.NoRightsToEditObject ), type );
-                    case FaultType.DeleteObjectsErrors:
+                    case FaultType.DeleteReferenceObjectDeniedError:
                         throw new AccessDeniedException( GetExceptionMessage( exception, Messages.NoRightsToDeleteObject ), type );
-                    case FaultType.ChangeUserSettingsDenied:
+                    case FaultType.ChangeAccessDeniedError:
                         throw new AccessDeniedException( Messages.NoRightsToChangeAccess, type );
-                    case FaultType.EditRemarksDenied:
+                    case FaultType.EditingObjectRemarksDeniedError:
                         throw new AccessDeniedException( Messages.EditingObjectRemarksDeniedError, type );
-                    case FaultType.ChangeObjectOwnerErrors:
+                    case FaultType.ChangeObjectOwnerDeniedError:
                         throw new AccessDeniedException( GetExceptionMessage( exception, Messages.NoRightsToChangeObjectOwner ), type );
                     case FaultType.FileLockError:
                         throw new FileLockErrorException();
-                    case FaultType.ObjectLockError:
+                    case FaultType.LockReferenceObjectError:
                         throw new ObjectLockErrorException();
-                    case FaultType.LicenseError:
+                    case FaultType.LicenseIsBusy:
                         if( exception.Error is StringErrorData licenseErrorData && Enum.TryParse( licenseErrorData.Data, out LicenseId licenseId ) )
                             throw new LicenseException( exception.Code, licenseId );
                         else
                             throw new LicenseException( exception.Code );
-                    case FaultType.CreateReferenceDenied:
+                    case FaultType.CreateReferenceDeniedError:
                         throw new AccessDeniedException( Messages.NoRightsToCreateReference, type );
-                    case FaultType.EditReferenceDenied:
+                    case FaultType.ChangeReferenceStructureDeniedError:
                         throw new AccessDeniedException( Messages.NoRightsToEditReference, type );
                     case FaultType.EditReferencesDenied:
                         throw new AccessDeniedException( Messages.NoRightsToEditReference, type );
@@ -220,7 +220,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
                         }
 
                         break;
-                    case FaultType.UserKeyNotFound:
+                    case FaultType.ReferenceIsNotActiveError:
                         // A missing key in the Users group means the user reference itself is
                         // unavailable. That is a different error from an inactive reference
                         // elsewhere.
@@ -235,50 +235,50 @@ namespace SelroLia.DOCs.Model.Internal.Connection
                             throw new ReferenceIsNotActiveException( exception.Code );
                     case FaultType.RestoreRecycleBinError:
                         throw new RestoreRecycleBinError();
-                    case FaultType.ExistingFileSegmentVersion:
+                    case FaultType.ObjectOfClassExistsError:
                         throw new ObjectOfClassExistsException();
-                    case FaultType.ParameterNotFoundError:
+                    case FaultType.ParameterNotFound:
                         throw new ParameterNotFoundException();
-                    case FaultType.ParameterGroupNotFoundError:
+                    case FaultType.ParameterGroupNotFound:
                         throw new ParameterGroupNotFoundException();
-                    case FaultType.ParameterSystemProtectedError:
+                    case FaultType.ParameterSystemProtected:
                         throw new ParameterSystemProtectedException();
-                    case FaultType.ParameterGroupSystemProtectedError:
+                    case FaultType.ParameterGroupSystemProtected:
                         throw new ParameterGroupSystemProtectedException();
-                    case FaultType.ParameterNotSavedError:
+                    case FaultType.ParameterNotSaved:
                         throw new ParameterNotSavedException();
-                    case FaultType.ParameterGroupNotSavedError:
+                    case FaultType.ParameterGroupNotSaved:
                         throw new ParameterGroupNotSavedException();
                     case FaultType.ObjectHasChildren:
                         throw new ObjectHasChildrenException();
                     case FaultType.TableNameReserved:
                         throw new TableNameReservedException();
-                    case FaultType.AccessGroupInUse:
-                        throw new AccessDeniedException( Messages.AccessGroupIsInUseError, FaultType.AccessGroupInUse );
+                    case FaultType.AccessGroupIsInUseError:
+                        throw new AccessDeniedException( Messages.AccessGroupIsInUseError, FaultType.AccessGroupIsInUseError );
                     case FaultType.ReferenceContainsLockedObjects:
                         throw new InvalidOperationException( Messages.ReferenceContainsLockedObjects );
-                    case FaultType.FolderContainsCheckedOutObjects:
+                    case FaultType.FolderContainsCheckedOutObjectsError:
                         throw new InvalidOperationException( Messages.FolderContainsCheckedOutObjects );
-                    case FaultType.MovingFolderInsideItself:
+                    case FaultType.MovingFolderIntoItselfError:
                         throw new InvalidOperationException( Messages.MovingFolderIntoItself );
-                    case FaultType.ChangeReferenceObjectSignatureDenied:
+                    case FaultType.ChangeReferenceObjectSignatureDeniedError:
                         throw new InvalidOperationException( Messages.ChangeReferenceObjectSignatureDenied );
                     case FaultType.ConfigurationAccessError:
                         throw new ConfigurationAccessException( exception.Code );
-                    case FaultType.FileRecordNotFound:
+                    case FaultType.ObjectNotFound:
                         // Without a code there is no object to name, so the fault falls through to
                         // the generic server error.
                         if( !string.IsNullOrEmpty( exception.Code ) )
                             throw new ObjectNotFoundException( exception.Code );
 
                         break;
-                    case FaultType.PasswordNotMeetSecurityRequirements:
+                    case FaultType.PasswordNotMeetsSecurityRequirements:
                         throw new PasswordNotMeetsSecurityRequirementsException( exception.Code );
-                    case FaultType.CreateConfigurationError:
+                    case FaultType.CreateConfigurationDeniedError:
                         throw new CreateConfigurationException();
-                    case FaultType.ChangeConfigurationError:
+                    case FaultType.ChangeConfigurationDeniedError:
                         throw new ChangeConfigurationException();
-                    case FaultType.DeleteConfigurationError:
+                    case FaultType.DeleteConfigurationDeniedError:
                         throw new DeleteConfigurationException();
                     case FaultType.WindowsAuthorizationNotSupported:
                         throw new WindowsAuthorizationNotSupportedException();
@@ -286,40 +286,40 @@ namespace SelroLia.DOCs.Model.Internal.Connection
                         throw new ConnectRateLimitExceededException();
                     case FaultType.SubstituteAlreadyExists:
                         throw new SubstituteAlreadyExistsException();
-                    case FaultType.ApplicabilityByIntervalsIsNotLoaded:
+                    case FaultType.ApplicabilityByIntervalsIsNotLoadedYet:
                         throw new InvalidOperationException( Messages.ApplicabilityByIntervalsIsNotLoadedMessage );
                     case FaultType.ApplicabilityWasReloaded:
                         throw new InvalidOperationException( Messages.ApplicabilityWasReloadedMessage );
-                    case FaultType.ChangeClassDenied:
+                    case FaultType.ChangeReferenceObjectClassDeniedError:
                         throw new AccessDeniedException( GetExceptionMessage( exception, Messages.NoRightsToChangeClass ), type );
                     case FaultType.SourceApplyingSubstituteIntervalsChanged:
                         throw new InvalidOperationException( Messages.SourceApplicabilityIntervalsChangedMessage );
-                    case FaultType.ReferenceCatalogFolderNotFoundError:
+                    case FaultType.ReferenceCatalogFolderNotFound:
                         throw new ReferenceCatalogFolderNotFoundException( ( exception.Error as StringErrorData )?.Data ?? string.Empty );
-                    case FaultType.ChangeObjectIndexDenied:
+                    case FaultType.ChangeOrderIndexAccessDeniedError:
                         throw new AccessDeniedException( Messages.ChangeOrderIndexAccessDeniedError, type );
-                    case FaultType.InstancesDatasetAccessDenied:
+                    case FaultType.InstancesDatasetAccessDeniedError:
                         throw new InstancesDatasetAccessDeniedException( ( exception.Error as StringErrorData )?.Data ?? string.Empty );
                     case FaultType.AssociatedApplicabilityObjectIsNotAvailableInTargetDesignContext:
                         throw new InvalidOperationException( Messages.AssociatedApplicabilityObjectIsNotAvailableInTargetDesignContext );
                     case FaultType.InstancesReferenceNotFound:
                         throw new InvalidOperationException( Messages.InstancesReferenceNotFoundError );
-                    case FaultType.OriginalApplyingSubstituteIsLocked:
+                    case FaultType.OriginalOfApplyingSubstituteIsLocked:
                         // Enum.TryParse here is case-sensitive, unlike the fault type parse above.
                         // A license name that does not match falls back to the code-only
                         // exception.
                         throw new InvalidOperationException( Messages.OriginalOfApplyingSubstituteIsLocked );
-                    case FaultType.AttemptToChangeLinkOnDesktop:
+                    case FaultType.AttemptToDeleteLinkOnDesktop:
                         throw new InvalidOperationException( Messages.AttemptToChangeLinkOnDesktop );
                     case FaultType.MultipleLoginsNotAllowed:
                         throw new MultipleLoginsNotAllowedException( ( exception.Error as StringErrorData ).Data );
-                    case FaultType.StructureApplicabilityConditionIsUsed:
+                    case FaultType.DeleteCharacteristicWithUsages:
                         throw new DeleteCharacteristicWithUsagesException();
-                    case FaultType.CheckCanDropStructureVariantError:
+                    case FaultType.CannotDeleteStructureVariantsError:
                         throw new InvalidOperationException( Messages.CannotDeleteStructureVariantsError );
-                    case FaultType.RestrictSecuritySettingsChangeIfHasInstancesReference:
+                    case FaultType.CannotChangeAccessInstancesReference:
                         throw new InvalidOperationException( Messages.CannotChangeAccessInstancesReferenceError );
-                    case FaultType.CheckCanDisableInstancesSupportError:
+                    case FaultType.CannotDisableInstancesSupportError:
                         throw new InvalidOperationException( Messages.CannotDisableInstancesSupportError );
                     case FaultType.FileCheckInError:
                         throw new FileCheckInErrorException();

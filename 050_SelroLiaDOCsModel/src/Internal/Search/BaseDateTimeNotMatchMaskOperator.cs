@@ -25,7 +25,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 			return !base.Compare(firstOperand, secondOperand);
 		}
 
-		internal override OperationType ServerOperationType => OperationType.DateTimeNotMatchMask;
+		internal override OperationType ServerOperationType => OperationType.NotMatchMask;
 
 		public override string ToString()
 		{

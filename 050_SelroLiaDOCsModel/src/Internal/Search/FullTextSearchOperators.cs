@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 		/// <summary>
 		/// Maps this operator to the server's exact-phrase search.
 		/// </summary>
-		internal override OperationType ServerOperationType { get { return OperationType.ExactPhrase; } }
+		internal override OperationType ServerOperationType { get { return OperationType.FullTextSearchByExactPhrase; } }
 
 		public override bool Compare(object firstOperand, object secondOperand)
 		{
@@ -42,7 +42,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 		/// <summary>
 		/// Maps this operator to the server's phrase search.
 		/// </summary>
-		internal override OperationType ServerOperationType { get { return OperationType.Phrase; } }
+		internal override OperationType ServerOperationType { get { return OperationType.FullTextSearchByPhrase; } }
 
 		public override bool Compare(object firstOperand, object secondOperand)
 		{
@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 		/// <summary>
 		/// Maps this operator to the server's word search.
 		/// </summary>
-		internal override OperationType ServerOperationType { get { return OperationType.Word; } }
+		internal override OperationType ServerOperationType { get { return OperationType.FullTextSearchByWord; } }
 
 		public override bool Compare(object firstOperand, object secondOperand)
 		{
@@ -88,7 +88,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 		/// <summary>
 		/// Maps this operator to the server's general full-text search.
 		/// </summary>
-		internal override OperationType ServerOperationType { get { return OperationType.FullTextSearch; } }
+		internal override OperationType ServerOperationType { get { return OperationType.FullTextSearchMatch; } }
 
 		public override bool Compare(object firstOperand, object secondOperand)
 		{

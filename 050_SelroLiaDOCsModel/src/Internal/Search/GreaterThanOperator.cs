@@ -15,6 +15,6 @@ namespace SelroLia.DOCs.Model.Internal.Search
 
         public override string ToString() => ">";
 
-        internal override OperationType ServerOperationType => OperationType.Greater;
+        internal override OperationType ServerOperationType => OperationType.GreaterThan;
     }
 }

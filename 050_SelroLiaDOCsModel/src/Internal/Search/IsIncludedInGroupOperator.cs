@@ -104,14 +104,14 @@ namespace SelroLia.DOCs.Model.Internal.Search
 			UserReferenceObject user = source.GetValueForSearch(formulaContext) as UserReferenceObject;
 			if (user != null)
 			{
-				term.Operation = OperationType.InList;
+				term.Operation = OperationType.IsOneOf;
 				// The server term lists the ids of every nested member, so the filtered field must
 				// hold a user or group id.
 				term.Second = ValueListOperand.Create(user.GetAllInternalUsersAndGroups().Select(u => u.Id).ToList());
 			}
 			else
 			{
-				term.Operation = OperationType.Equality;
+				term.Operation = OperationType.Equal;
 				term.Second = ValueOperand.Create(0);
 			}
 

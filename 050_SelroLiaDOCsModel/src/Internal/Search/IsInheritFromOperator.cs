@@ -76,7 +76,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 			List<int> classIds = @class.GetAllChildClasses().Select(c => c.Id).Union(new[] { @class.Id }).ToList();
 
 			SearchTerm term = source.CreateSearchTerm();
-			term.Operation = OperationType.InList;
+			term.Operation = OperationType.IsOneOf;
 			term.Second = ValueListOperand.Create(classIds);
 			return term;
 		}

@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 				.ToList();
 
 			SearchTerm term = source.CreateSearchTerm();
-			term.Operation = OperationType.InList;
+			term.Operation = OperationType.IsOneOf;
 			term.Second = ValueListOperand.Create(clientViewIds);
 			return term;
 		}

@@ -86,12 +86,12 @@ namespace SelroLia.DOCs.Model.Internal.Search
 					.Select(cv => cv.Id)
 					.ToList();
 
-				term.Operation = OperationType.InList;
+				term.Operation = OperationType.IsOneOf;
 				term.Second = ValueListOperand.Create(clientViewIds);
 			}
 			else
 			{
-				term.Operation = OperationType.Equality;
+				term.Operation = OperationType.Equal;
 				// With no user value the term matches a lock id of zero.
 				term.Second = ValueOperand.Create(0);
 			}

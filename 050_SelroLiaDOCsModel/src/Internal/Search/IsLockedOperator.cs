@@ -62,7 +62,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 		{
 			SearchTerm term = source.CreateSearchTerm();
 			// On the server a lock counts as present when its value is not zero.
-			term.Operation = OperationType.Inequality;
+			term.Operation = OperationType.NotEqual;
 			term.Second = ValueOperand.Create(0);
 			return term;
 		}

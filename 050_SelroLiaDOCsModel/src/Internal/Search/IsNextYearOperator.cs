@@ -54,7 +54,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 		{
 			// The lower bound is inclusive. For example, if today is in 2024, the range starts at
 			// 2025-01-01 00:00.
-			from.Operation = OperationType.GreaterOrEqual;
+			from.Operation = OperationType.GreaterThanOrEqual;
 			from.Second = ValueOperand.Create(new DateTime(DateTime.Today.Year + 1, 1, 1));
 		}
 

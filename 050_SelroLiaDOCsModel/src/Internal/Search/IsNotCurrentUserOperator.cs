@@ -62,13 +62,13 @@ namespace SelroLia.DOCs.Model.Internal.Search
 		internal override TermGroupItem GetServerItem(Term source, MacroContext formulaContext)
 		{
 			SearchTerm term = source.CreateSearchTerm();
-			term.Operation = OperationType.Inequality;
+			term.Operation = OperationType.NotEqual;
 			SearchField field = term.First as SearchField;
 			if (field != null && field.SystemField == SystemFields.ProtectionLockState)
 			{
 				// For the protection lock field the operation becomes a null test, replacing the
 				// inequality set just above.
-				term.Operation = OperationType.IsNull;
+				term.Operation = OperationType.Is;
 			}
 
 			if (term.First is MailSearchField)

@@ -66,12 +66,12 @@ namespace SelroLia.DOCs.Model.Internal.Search
 			if (user != null)
 			{
 				// Excludes every nested member id of the group from the results.
-				term.Operation = OperationType.NotInList;
+				term.Operation = OperationType.IsNotOneOf;
 				term.Second = ValueListOperand.Create(user.GetAllInternalUsersAndGroups().Select(u => u.Id).ToList());
 			}
 			else
 			{
-				term.Operation = OperationType.Equality;
+				term.Operation = OperationType.Equal;
 				// With no group value the term matches a value of zero, as in the base operator.
 				term.Second = ValueOperand.Create(0);
 			}
@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 		/// <summary>
 		/// Reported as not-contains, mirroring the contains type of the base operator.
 		/// </summary>
-		internal override OperationType ServerOperationType { get { return OperationType.NotContains; } }
+		internal override OperationType ServerOperationType { get { return OperationType.NotContain; } }
 		#endregion
 	}
 	#endregion

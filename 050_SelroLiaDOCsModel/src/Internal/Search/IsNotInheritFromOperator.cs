@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 			List<int> classIds = @class.GetAllChildClasses().Select(c => c.Id).Union(new[] { @class.Id }).ToList();
 
 			SearchTerm term = source.CreateSearchTerm();
-			term.Operation = OperationType.NotInList;
+			term.Operation = OperationType.IsNotOneOf;
 			term.Second = ValueListOperand.Create(classIds);
 
 			return term;

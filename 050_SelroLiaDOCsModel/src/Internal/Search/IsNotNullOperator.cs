@@ -24,7 +24,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 
         public override string ToString() => ContainsDataOperationText;
 
-        internal override Data.Search.OperationType ServerOperationType => Data.Search.OperationType.IsNotNull;
+        internal override Data.Search.OperationType ServerOperationType => Data.Search.OperationType.IsNot;
 
         internal override TermGroupItem GetServerItem( Term source, MacroContext formulaContext )
         {

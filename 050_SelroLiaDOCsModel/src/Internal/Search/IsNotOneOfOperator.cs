@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 
         public override ComparisonOperatorType Type => ComparisonOperatorType.IsNotOneOf;
 
-        internal override Data.Search.OperationType ServerOperationType => Data.Search.OperationType.NotInValueList;
+        internal override Data.Search.OperationType ServerOperationType => Data.Search.OperationType.IsNotOneOf;
 
         public override string ToString() => Texts.IsNotOneOf;
     }

@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 
         public override string ToString() => NotContainsDataOperationText;
 
-        internal override Data.Search.OperationType ServerOperationType => Data.Search.OperationType.IsNull;
+        internal override Data.Search.OperationType ServerOperationType => Data.Search.OperationType.Is;
 
         internal override TermGroupItem GetServerItem( Term source, MacroContext formulaContext )
         {

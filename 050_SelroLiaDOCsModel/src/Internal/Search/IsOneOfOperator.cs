@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 
         public override ComparisonOperatorType Type => ComparisonOperatorType.IsOneOf;
 
-        internal override Data.Search.OperationType ServerOperationType => Data.Search.OperationType.InValueList;
+        internal override Data.Search.OperationType ServerOperationType => Data.Search.OperationType.IsOneOf;
 
         public override string ToString() => Texts.IsOneOf;
     }

@@ -58,7 +58,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 
 		protected override void FillFromTerm(SearchTerm from)
 		{
-			from.Operation = OperationType.GreaterOrEqual;
+			from.Operation = OperationType.GreaterThanOrEqual;
 			var nowMonth = DateTime.Today;
 			nowMonth = nowMonth.AddDays(1 - DateTime.Today.Day);
 			// The inclusive start is the first day of the previous month.

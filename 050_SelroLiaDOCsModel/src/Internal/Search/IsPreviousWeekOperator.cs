@@ -54,7 +54,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 
 		protected override void FillFromTerm(SearchTerm from)
 		{
-			from.Operation = OperationType.GreaterOrEqual;
+			from.Operation = OperationType.GreaterThanOrEqual;
 			// The inclusive start is last week's Monday. This lines up with the Compare window.
 			from.Second = ValueOperand.Create(GetThisWeekMonday().AddDays(-7));
 		}

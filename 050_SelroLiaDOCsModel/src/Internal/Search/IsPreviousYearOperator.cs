@@ -52,7 +52,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 
 		protected override void FillFromTerm(SearchTerm from)
 		{
-			from.Operation = OperationType.GreaterOrEqual;
+			from.Operation = OperationType.GreaterThanOrEqual;
 			// The inclusive lower bound is 1 January of last year.
 			from.Second = ValueOperand.Create(new DateTime(DateTime.Today.Year - 1, 1, 1));
 		}

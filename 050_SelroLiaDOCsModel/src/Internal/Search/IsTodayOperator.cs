@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 
 		protected override void FillFromTerm(SearchTerm from)
 		{
-			from.Operation = OperationType.GreaterOrEqual;
+			from.Operation = OperationType.GreaterThanOrEqual;
 			// Today is midnight, which makes this inclusive bound the start of the day.
 			from.Second = ValueOperand.Create(DateTime.Today);
 		}

@@ -50,7 +50,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 
 		protected override void FillFromTerm(SearchTerm from)
 		{
-			from.Operation = OperationType.GreaterOrEqual;
+			from.Operation = OperationType.GreaterThanOrEqual;
 			// The inclusive start is tomorrow at midnight.
 			from.Second = ValueOperand.Create(DateTime.Today.AddDays(1));
 		}

@@ -157,7 +157,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 			return term;
 		}
 
-		internal override OperationType ServerOperationType { get { return OperationType.Equality; } }
+		internal override OperationType ServerOperationType { get { return OperationType.Equal; } }
 	}
 	#endregion
 	#region Class IsNotEmptyStringOperator
@@ -217,7 +217,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 			return term;
 		}
 
-		internal override OperationType ServerOperationType { get { return OperationType.Inequality; } }
+		internal override OperationType ServerOperationType { get { return OperationType.NotEqual; } }
 	}
 	#endregion
 	#region Class MatchMaskOperator
@@ -358,7 +358,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 			return Resources.Strings.Texts.NotContainsOperationText;
 		}
 
-		internal override OperationType ServerOperationType { get { return OperationType.NotContains; } }
+		internal override OperationType ServerOperationType { get { return OperationType.NotContain; } }
 	}
 	#endregion
 	#region NotMatchMaskOperator

@@ -10,7 +10,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 		/// Raised when a class cannot be deleted because objects of it still exist.
 		/// </summary>
 		public ObjectOfClassExistsException()
-			: base(Messages.CannotDeleteTypeBecauseOfObjects, FaultType.ObjectsOfClassExists)
+			: base(Messages.CannotDeleteTypeBecauseOfObjects, FaultType.ObjectOfClassExistsError)
 		{
 		}
 	}

@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
         /// Null groupName is allowed and yields the generic activation error.
         /// </summary>
         public ParameterGroupActivationException(string groupName)
-            : base(GetMessage(groupName), FaultType.ErrorActivatingParameterGroup)
+            : base(GetMessage(groupName), FaultType.ParameterGroupActivationError)
 		{
 		}
 

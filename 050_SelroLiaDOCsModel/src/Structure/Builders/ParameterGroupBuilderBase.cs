@@ -532,7 +532,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 					{
 						// A ReferenceIsActive fault becomes ReferenceIsActiveException, except
 						// when a reference itself is being created.
-						if (type == FaultType.ReferenceIsActiveException)
+						if (type == FaultType.ReferenceIsActiveError)
 						{
 							if (!(IsAdded && Type.IsReference))
 							{
@@ -624,7 +624,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 					null,
 					(type, ex) =>
 					{
-						if (type == FaultType.ReferenceIsActiveException)
+						if (type == FaultType.ReferenceIsActiveError)
 						{
 							if (!(IsAdded && Type.IsReference))
 							{
@@ -683,7 +683,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 					null,
 					(type, ex) =>
 					{
-						if (type == FaultType.ReferenceIsActiveException)
+						if (type == FaultType.ReferenceIsActiveError)
 						{
 							throw new ReferenceIsActiveException(group.ReferenceGroup.ReferenceInfo);
 						}
@@ -703,7 +703,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 					null,
 					(type, ex) =>
 					{
-						if (type == FaultType.ReferenceIsActiveException)
+						if (type == FaultType.ReferenceIsActiveError)
 						{
 							throw new ReferenceIsActiveException(group.ReferenceGroup.ReferenceInfo);
 						}

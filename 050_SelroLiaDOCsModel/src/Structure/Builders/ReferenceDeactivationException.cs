@@ -10,7 +10,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 	public class ReferenceDeactivationException : ServerErrorException
 	{
 		public ReferenceDeactivationException()
-            : base(Messages.ErrorDeactivatingReference, FaultType.DeactivationOfReferenceIsNotAllowed)
+            : base(Messages.ErrorDeactivatingReference, FaultType.ReferenceDeactivationError)
 		{
 		}
 	}

@@ -12,7 +12,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 		/// first.
 		/// </summary>
 		public ReferenceIsActiveException(ReferenceInfo reference)
-            : base(GetMessage(reference), FaultType.ReferenceIsActive)
+            : base(GetMessage(reference), FaultType.ReferenceIsActiveError)
 		{
 			if (reference == null)
 				throw new ArgumentNullException(nameof(reference));

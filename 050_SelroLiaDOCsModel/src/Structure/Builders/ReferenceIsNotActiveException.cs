@@ -7,7 +7,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 	public class ReferenceIsNotActiveException : ServerErrorException
 	{
 		public ReferenceIsNotActiveException(string referenceName)
-			: base(Messages.ErrorReferenceDeactivated, FaultType.ReferenceIsNotActive)
+			: base(Messages.ErrorReferenceDeactivated, FaultType.ReferenceIsNotActiveError)
         {
 			ReferenceName = referenceName;
 		}

@@ -10,7 +10,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 		/// The table name is formatted into the message; a null name gives an empty slot.
 		/// </summary>
 		public TableExistsException(string tableName)
-			: base(string.Format(Messages.TableAlreadyExists, tableName), FaultType.TableExists)
+			: base(string.Format(Messages.TableAlreadyExists, tableName), FaultType.TableExistsError)
 		{
 		}
 	}

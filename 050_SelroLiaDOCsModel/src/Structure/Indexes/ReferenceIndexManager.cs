@@ -23,7 +23,7 @@ namespace SelroLia.DOCs.Model.Structure.Indexes
 			// call.
 			if (!referenceInfo.Connection.IsAdministrator)
 			{
-				throw new AccessDeniedException(Messages.NoRightsAdmin, FaultType.AccessDeniedException);
+				throw new AccessDeniedException(Messages.NoRightsAdmin, FaultType.AccessDenied);
 			}
 
 			// The reference's description group roots the group lookup in each TableIndex.
@@ -47,7 +47,7 @@ namespace SelroLia.DOCs.Model.Structure.Indexes
 
 			if (!referenceInfo.Connection.IsAdministrator)
 			{
-				throw new AccessDeniedException(Messages.NoRightsAdmin, FaultType.AccessDeniedException);
+				throw new AccessDeniedException(Messages.NoRightsAdmin, FaultType.AccessDenied);
 			}
 
 			// The async path loads the description asynchronously instead of reading the property.
