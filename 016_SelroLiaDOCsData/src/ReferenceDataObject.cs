@@ -58,6 +58,16 @@ namespace SelroLia.DOCs.Data
 			/// <summary>The object is approved (loaded with the normal objects).</summary>
 			[EnumMember]
 			Approved = 16384,
+			/// <summary>
+			/// Load filter: the loaded objects already hold their base information (only the rest is sent).
+			/// </summary>
+			[EnumMember]
+			BaseInfoLoaded = 32768,
+			/// <summary>
+			/// Load filter: objects deleted when their prototype is converted are loaded too.
+			/// </summary>
+			[EnumMember]
+			DeleteOnConvertPrototype = 65536,
 		}
 
 		/// <summary>

@@ -434,7 +434,7 @@ namespace SelroLia.DOCs.Model
 					return _group.Icon;
 
 				if (!_iconHolder.IsLoaded)
-					_iconHolder.Set(IconLoader.Load(_connection, IconType.Group, _id));
+					_iconHolder.Set(IconLoader.Load(_connection, IconType.ParameterGroup, _id));
 
 				// A missing icon, or icon data that is absent, falls back to the default group
 				// icon.
@@ -452,7 +452,7 @@ namespace SelroLia.DOCs.Model
 
 			if (!_iconHolder.IsLoaded)
 			{
-				byte[] data = await IconLoader.LoadAsync(Connection, IconType.Group, Id, token).ConfigureAwait(true);
+				byte[] data = await IconLoader.LoadAsync(Connection, IconType.ParameterGroup, Id, token).ConfigureAwait(true);
 				_iconHolder.Set(data);
 			}
 

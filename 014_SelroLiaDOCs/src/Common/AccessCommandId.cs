@@ -11,6 +11,7 @@ namespace SelroLia.DOCs.Common
     {
         Any = 0, // любая команда (задача пересчета прав не привязана к одной команде)
         ObjectRead = 1, // команда чтения объекта
+        AttributeRead = 2, // reading the attributes (parameters) of an object
         ObjectEdit = 3, // команда сохранения изменений объекта
         ObjectCreateChildren = 4, // команда создания вложенного объекта
         ObjectPrint = 5, // команда печати объекта

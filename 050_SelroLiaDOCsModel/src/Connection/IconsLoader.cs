@@ -19,32 +19,32 @@ namespace SelroLia.DOCs.Model.Connection
 
 		public static Dictionary<int, IconImage> LoadParameterGroupIcons( ServerConnection connection, ICollection<int> objectIds )
 		{
-			return Load( connection, IconType.ParameterGroupIcon, objectIds );
+			return Load( connection, IconType.ParameterGroup, objectIds );
 		}
 
 		public static Dictionary<int, IconImage> LoadClassObjectIcons( ServerConnection connection, ICollection<int> objectIds )
 		{
-			return Load( connection, IconType.ClassObjectIcon, objectIds );
+			return Load( connection, IconType.ClassObject, objectIds );
 		}
 
 		public static Dictionary<int, IconImage> LoadCatalogFolderIcons( ServerConnection connection, ICollection<int> objectIds )
 		{
-			return Load( connection, IconType.CatalogFolderIcon, objectIds );
+			return Load( connection, IconType.CatalogFolder, objectIds );
 		}
 
 		public static Dictionary<int, IconImage> LoadDialogGroupIcons( ServerConnection connection, ICollection<int> objectIds )
 		{
-			return Load( connection, IconType.DialogGroupIcon, objectIds );
+			return Load( connection, IconType.DialogGroup, objectIds );
 		}
 
 		public static Dictionary<int, IconImage> LoadDialogPageIcons( ServerConnection connection, ICollection<int> objectIds )
 		{
-			return Load( connection, IconType.DialogPageIcon, objectIds );
+			return Load( connection, IconType.DialogPage, objectIds );
 		}
 
 		public static Dictionary<int, IconImage> LoadWorkingPageIcons( ServerConnection connection, ICollection<int> objectIds )
 		{
-			return Load( connection, IconType.WorkingPageIcon, objectIds );
+			return Load( connection, IconType.WorkingPage, objectIds );
 		}
 
 		#endregion
@@ -53,32 +53,32 @@ namespace SelroLia.DOCs.Model.Connection
 
 		public static Dictionary<Guid, IconImage> LoadParameterGroupIcons( ServerConnection connection, ICollection<Guid> objectGuids )
 		{
-			return Load( connection, IconType.ParameterGroupIcon, objectGuids );
+			return Load( connection, IconType.ParameterGroup, objectGuids );
 		}
 
 		public static Dictionary<Guid, IconImage> LoadClassObjectIcons( ServerConnection connection, ICollection<Guid> objectGuids )
 		{
-			return Load( connection, IconType.ClassObjectIcon, objectGuids );
+			return Load( connection, IconType.ClassObject, objectGuids );
 		}
 
 		public static Dictionary<Guid, IconImage> LoadCatalogFolderIcons( ServerConnection connection, ICollection<Guid> objectGuids )
 		{
-			return Load( connection, IconType.CatalogFolderIcon, objectGuids );
+			return Load( connection, IconType.CatalogFolder, objectGuids );
 		}
 
 		public static Dictionary<Guid, IconImage> LoadDialogGroupIcons( ServerConnection connection, ICollection<Guid> objectGuids )
 		{
-			return Load( connection, IconType.DialogGroupIcon, objectGuids );
+			return Load( connection, IconType.DialogGroup, objectGuids );
 		}
 
 		public static Dictionary<Guid, IconImage> LoadDialogPageIcons( ServerConnection connection, ICollection<Guid> objectGuids )
 		{
-			return Load( connection, IconType.DialogPageIcon, objectGuids );
+			return Load( connection, IconType.DialogPage, objectGuids );
 		}
 
 		public static Dictionary<Guid, IconImage> LoadWorkingPageIcons( ServerConnection connection, ICollection<Guid> objectGuids )
 		{
-			return Load( connection, IconType.WorkingPageIcon, objectGuids );
+			return Load( connection, IconType.WorkingPage, objectGuids );
 		}
 
 		#endregion
@@ -118,32 +118,32 @@ namespace SelroLia.DOCs.Model.Connection
 
 		public static Task<Dictionary<int, IconImage>> LoadParameterGroupIconsAsync( ServerConnection connection, ICollection<int> objectIds )
 		{
-			return LoadAsync( connection, IconType.ParameterGroupIcon, objectIds );
+			return LoadAsync( connection, IconType.ParameterGroup, objectIds );
 		}
 
 		public static Task<Dictionary<int, IconImage>> LoadClassObjectIconsAsync( ServerConnection connection, ICollection<int> objectIds )
 		{
-			return LoadAsync( connection, IconType.ClassObjectIcon, objectIds );
+			return LoadAsync( connection, IconType.ClassObject, objectIds );
 		}
 
 		public static Task<Dictionary<int, IconImage>> LoadCatalogFolderIconsAsync( ServerConnection connection, ICollection<int> objectIds )
 		{
-			return LoadAsync( connection, IconType.CatalogFolderIcon, objectIds );
+			return LoadAsync( connection, IconType.CatalogFolder, objectIds );
 		}
 
 		public static Task<Dictionary<int, IconImage>> LoadDialogGroupIconsAsync( ServerConnection connection, ICollection<int> objectIds )
 		{
-			return LoadAsync( connection, IconType.DialogGroupIcon, objectIds );
+			return LoadAsync( connection, IconType.DialogGroup, objectIds );
 		}
 
 		public static Task<Dictionary<int, IconImage>> LoadDialogPageIconsAsync( ServerConnection connection, ICollection<int> objectIds )
 		{
-			return LoadAsync( connection, IconType.DialogPageIcon, objectIds );
+			return LoadAsync( connection, IconType.DialogPage, objectIds );
 		}
 
 		public static Task<Dictionary<int, IconImage>> LoadWorkingPageIconsAsync( ServerConnection connection, ICollection<int> objectIds )
 		{
-			return LoadAsync( connection, IconType.WorkingPageIcon, objectIds );
+			return LoadAsync( connection, IconType.WorkingPage, objectIds );
 		}
 
 		#endregion
@@ -152,32 +152,32 @@ namespace SelroLia.DOCs.Model.Connection
 
 		public static Task<Dictionary<Guid, IconImage>> LoadParameterGroupIconsAsync( ServerConnection connection, ICollection<Guid> objectGuids )
 		{
-			return LoadAsync( connection, IconType.ParameterGroupIcon, objectGuids );
+			return LoadAsync( connection, IconType.ParameterGroup, objectGuids );
 		}
 
 		public static Task<Dictionary<Guid, IconImage>> LoadClassObjectIconsAsync( ServerConnection connection, ICollection<Guid> objectGuids )
 		{
-			return LoadAsync( connection, IconType.ClassObjectIcon, objectGuids );
+			return LoadAsync( connection, IconType.ClassObject, objectGuids );
 		}
 
 		public static Task<Dictionary<Guid, IconImage>> LoadCatalogFolderIconsAsync( ServerConnection connection, ICollection<Guid> objectGuids )
 		{
-			return LoadAsync( connection, IconType.CatalogFolderIcon, objectGuids );
+			return LoadAsync( connection, IconType.CatalogFolder, objectGuids );
 		}
 
 		public static Task<Dictionary<Guid, IconImage>> LoadDialogGroupIconsAsync( ServerConnection connection, ICollection<Guid> objectGuids )
 		{
-			return LoadAsync( connection, IconType.DialogGroupIcon, objectGuids );
+			return LoadAsync( connection, IconType.DialogGroup, objectGuids );
 		}
 
 		public static Task<Dictionary<Guid, IconImage>> LoadDialogPageIconsAsync( ServerConnection connection, ICollection<Guid> objectGuids )
 		{
-			return LoadAsync( connection, IconType.DialogPageIcon, objectGuids );
+			return LoadAsync( connection, IconType.DialogPage, objectGuids );
 		}
 
 		public static Task<Dictionary<Guid, IconImage>> LoadWorkingPageIconsAsync( ServerConnection connection, ICollection<Guid> objectGuids )
 		{
-			return LoadAsync( connection, IconType.WorkingPageIcon, objectGuids );
+			return LoadAsync( connection, IconType.WorkingPage, objectGuids );
 		}
 
 		#endregion

@@ -415,7 +415,7 @@ namespace SelroLia.DOCs.Model.Notification
 			var watchItem = CreateWatchItem( synchronizeInvoke, callback, objects, type );
 			// The server call is made before the item is stored and outside the lock. If it
 			// throws, nothing is added to the list and no handle is returned.
-			var id = Connection.Server.Subscribe( watchItem.Type, watchItem.Objects, default );
+			var id = Connection.Server.Subscribe( watchItem.Type.ToServer( watchItem.Objects ), watchItem.Objects, default );
 			return AddWatchItem( watchItem, id );
 		}
 
@@ -427,7 +427,7 @@ namespace SelroLia.DOCs.Model.Notification
 			var watchItem = CreateWatchItem( synchronizeInvoke, callback, objects, type );
 			// Same order as the synchronous path: the item is only added once the server has
 			// accepted the subscription and returned an id.
-			var id = await Connection.Server.SubscribeAsync( watchItem.Type, watchItem.Objects, token )
+			var id = await Connection.Server.SubscribeAsync( watchItem.Type.ToServer( watchItem.Objects ), watchItem.Objects, token )
 				.ConfigureAwait( false )
 				;
 
@@ -535,7 +535,7 @@ namespace SelroLia.DOCs.Model.Notification
 				// so a notification or StopWatching on another thread cannot see a half-renewed
 				// list. If the connection is down, nothing is sent and the stale ids stay in
 				// place.
-				_watchItems.ForEach( item => item.Id = Connection.Server.Subscribe( item.Type, item.Objects, default ) );
+				_watchItems.ForEach( item => item.Id = Connection.Server.Subscribe( item.Type.ToServer( item.Objects ), item.Objects, default ) );
 			}
 		}
 

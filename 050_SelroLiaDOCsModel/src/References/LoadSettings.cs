@@ -131,20 +131,20 @@ namespace SelroLia.DOCs.Model.References
 			get
 			{
 #pragma warning disable 612
-				return _deletedLoadSettings == DeletedLoadSettings.LoadDeleted;
+				return _deletedLoadSettings == DeletedLoadSettings.Load;
 #pragma warning restore 612
 			}
 			set
 			{
 				// LoadOnlyDeleted cannot be changed through this property, so any assignment
 				// throws in that state. The getter reports false for it.
-				if (_deletedLoadSettings == DeletedLoadSettings.LoadOnlyDeleted)
+				if (_deletedLoadSettings == DeletedLoadSettings.DeletedOnly)
 					throw new NotSupportedException();
 
 #pragma warning disable 612
 				// Setting false selects NoLoadDeleted and true selects LoadDeleted.
 				// LoadOnlyDeleted is never reached from here.
-				_deletedLoadSettings = value ? DeletedLoadSettings.LoadDeleted : DeletedLoadSettings.NoLoadDeleted;
+				_deletedLoadSettings = value ? DeletedLoadSettings.Load : DeletedLoadSettings.NotLoad;
 #pragma warning restore 612
 			}
 		}
@@ -1397,17 +1397,17 @@ namespace SelroLia.DOCs.Model.References
 				serverSettings.States = new List<ReferenceDataObject.States>(1)
 				{
 					_prototypeMode
-						? ReferenceDataObject.States.Acceptance
-						: ReferenceDataObject.States.Working
+						? ReferenceDataObject.States.Prototype
+						: ReferenceDataObject.States.Normal
 				};
 
 				if (_partialMode)
-					serverSettings.States.Add(ReferenceDataObject.States.Partially);
+					serverSettings.States.Add(ReferenceDataObject.States.Partial);
 
 				// Private objects are requested only outside prototype mode, and only for groups
 				// that support private folders.
 				if (!_prototypeMode && MasterGroup.SupportsPrivateFolders)
-					serverSettings.States.Add(ReferenceDataObject.States.Private);
+					serverSettings.States.Add(ReferenceDataObject.States.PrivateFolder);
 			}
 
 			return serverSettings;
@@ -1567,16 +1567,16 @@ namespace SelroLia.DOCs.Model.References
 			result.States = new List<ReferenceDataObject.States>(1)
 			{
 				_prototypeMode
-					? ReferenceDataObject.States.Acceptance
-					: ReferenceDataObject.States.Working
+					? ReferenceDataObject.States.Prototype
+					: ReferenceDataObject.States.Normal
 			};
 #pragma warning restore 612
 
 			if (_partialMode)
-				result.States.Add(ReferenceDataObject.States.Partially);
+				result.States.Add(ReferenceDataObject.States.Partial);
 
 			if (!_prototypeMode && masterGroup?.SupportsPrivateFolders == true)
-				result.States.Add(ReferenceDataObject.States.Private);
+				result.States.Add(ReferenceDataObject.States.PrivateFolder);
 
 			return result;
 		}

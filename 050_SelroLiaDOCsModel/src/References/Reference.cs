@@ -191,7 +191,7 @@ namespace SelroLia.DOCs.Model.References
 		{
 			var loadSettings = LoadSettings.Clone();
 			loadSettings._prototypeMode         = prototype;
-			loadSettings._deletedLoadSettings   = DeletedLoadSettings.OnlyDeletedObjects;
+			loadSettings._deletedLoadSettings   = DeletedLoadSettings.DeletedOnly;
 			loadSettings.UseConfigurationSettings = false;
 			loadSettings.OmitHasChildrenCheck = false;
 

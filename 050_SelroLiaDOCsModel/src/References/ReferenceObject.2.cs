@@ -304,7 +304,7 @@ namespace SelroLia.DOCs.Model.References
             dataSettings.LoadChildrenCount = _baseObject.ObjectInfo.HasChildren != null;
 
             // An obsolete or non-actual object must be found in exactly its own state and version.
-            if (_baseObject.ObjectInfo.State == ReferenceDataObject.States.Obsolete || !_baseObject.ObjectInfo.IsActualVersion)
+            if (_baseObject.ObjectInfo.State == ReferenceDataObject.States.Unactual || !_baseObject.ObjectInfo.IsActualVersion)
             {
                 dataSettings.LoadVersion = _baseObject.ObjectInfo.Version;
 

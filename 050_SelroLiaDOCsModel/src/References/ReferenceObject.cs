@@ -284,8 +284,8 @@ namespace SelroLia.DOCs.Model.References
 							Reference.Connection, Id, Reference.ParameterGroup.Id,
 						new SelroLia.DOCs.Data.ObjectLoadSettings 
 						{
-							LoadDeleted = Children.LoadSettings.LoadDeleted ? SelroLia.DOCs.Data.DeletedLoadSettings.Mixed :
-								SelroLia.DOCs.Data.DeletedLoadSettings.OnlyNotDeleted
+							LoadDeleted = Children.LoadSettings.LoadDeleted ? SelroLia.DOCs.Data.DeletedLoadSettings.Load :
+								SelroLia.DOCs.Data.DeletedLoadSettings.NotLoad
 						});
 					}
 				}

@@ -148,7 +148,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 				{
 					// Loaded from the server on first read and cached by the holder until Refresh
 					// resets it.
-					_iconHolder.Set(IconLoader.Load(Dialog.ParameterGroup.Connection, Data.IconType.Group, Id));
+					_iconHolder.Set(IconLoader.Load(Dialog.ParameterGroup.Connection, Data.IconType.DialogGroup, Id));
 				}
 
 				return _iconHolder.Icon;
@@ -581,7 +581,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 		{
 			if (!_iconHolder.IsLoaded)
 			{
-				var icon = await IconLoader.LoadAsync(Dialog.ParameterGroup.Connection, Data.IconType.Group, Id, token).ConfigureAwait(false);
+				var icon = await IconLoader.LoadAsync(Dialog.ParameterGroup.Connection, Data.IconType.DialogGroup, Id, token).ConfigureAwait(false);
 				_iconHolder.Set(icon);
 			}
 

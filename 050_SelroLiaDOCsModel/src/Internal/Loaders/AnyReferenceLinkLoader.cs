@@ -77,7 +77,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
             // A deleted master still loads its own links.
             if ( ( ReferenceObject?._baseObject.ObjectInfo.Deleted ?? false ) )
             {
-                settings.Deleted = DeletedLoadSettings.LoadOnlySelectedObject;
+                settings.Deleted = DeletedLoadSettings.Load;
             }
 
             if ( loadSettings._prototypeMode )

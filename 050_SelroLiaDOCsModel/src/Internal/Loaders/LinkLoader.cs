@@ -74,22 +74,22 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 
             // Under a deleted master, only objects that are still present are loaded, unless the
             // caller asked for all objects.
-            if (result.LoadDeleted != DeletedLoadSettings.LoadAll && Object.MasterObject?._baseObject.ObjectInfo.Deleted == true)
-                result.LoadDeleted = DeletedLoadSettings.LoadOnlyPresent;
+            if (result.LoadDeleted != DeletedLoadSettings.Load && Object.MasterObject?._baseObject.ObjectInfo.Deleted == true)
+                result.LoadDeleted = DeletedLoadSettings.NotLoad;
 
             if (loadSettings._prototypeMode)
-                result.AddState(ReferenceDataObject.States.IsNotPrototype);
+                result.AddState(ReferenceDataObject.States.Normal);
 
             // A partial master, or one built from a prototype, limits the load to partial linked
             // objects.
             if (Object.MasterObject is ReferenceObject)
             {
                 if (Object.MasterObject._baseObject.ObjectInfo.Partial || Object.MasterObject.Prototype != null)
-                    result.AddState(ReferenceDataObject.States.IsPartial);
+                    result.AddState(ReferenceDataObject.States.Partial);
             }
 
             if (Object.MasterObject?.IsPrototype == true)
-                result.AddState(ReferenceDataObject.States.IsPrototype);
+                result.AddState(ReferenceDataObject.States.Prototype);
 
             return result;
         }
@@ -101,20 +101,20 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
         {
             var result = await base.CreateLoadSettingsAsync(loadSettings, count, offset, token).ConfigureAwait(false);
 
-            if (result.LoadDeleted != DeletedLoadSettings.LoadAll && Object.MasterObject?._baseObject.ObjectInfo.Deleted == true)
-                result.LoadDeleted = DeletedLoadSettings.LoadOnlyPresent;
+            if (result.LoadDeleted != DeletedLoadSettings.Load && Object.MasterObject?._baseObject.ObjectInfo.Deleted == true)
+                result.LoadDeleted = DeletedLoadSettings.NotLoad;
 
             if (loadSettings._prototypeMode)
-                result.AddState(ReferenceDataObject.States.IsNotPrototype);
+                result.AddState(ReferenceDataObject.States.Normal);
 
             if (Object.MasterObject is ReferenceObject)
             {
                 if (Object.MasterObject._baseObject.ObjectInfo.Partial || Object.MasterObject.Prototype != null)
-                    result.AddState(ReferenceDataObject.States.IsPartial);
+                    result.AddState(ReferenceDataObject.States.Partial);
             }
 
             if (Object.MasterObject?.IsPrototype == true)
-                result.AddState(ReferenceDataObject.States.IsPrototype);
+                result.AddState(ReferenceDataObject.States.Prototype);
 
             return result;
         }

@@ -104,10 +104,10 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 
             // In prototype mode the None state is requested as well as any other.
             if (loadSettings._prototypeMode)
-                settings.AddState(ReferenceDataObject.States.None);
+                settings.AddState(ReferenceDataObject.States.Normal);
 
             if (loadPrototypes)
-                settings.AddState(ReferenceDataObject.States.IsPrototype);
+                settings.AddState(ReferenceDataObject.States.Prototype);
 
             // Declared before linkInfo, so linkInfo is disposed first and the converter after it.
             using var converter = new Converter(loadSettings, this);
@@ -132,10 +132,10 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
             settings.Filter = null; // фильтр для списков не требуется
 
             if (loadSettings._prototypeMode)
-                settings.AddState(ReferenceDataObject.States.None);
+                settings.AddState(ReferenceDataObject.States.Normal);
 
             if (loadPrototypes)
-                settings.AddState(ReferenceDataObject.States.IsPrototype);
+                settings.AddState(ReferenceDataObject.States.Prototype);
 
             using var converter = new Converter(loadSettings, this, token);
             using var linkInfo = await Relation.Connection.Server.GetLinkedObjectsAsync(

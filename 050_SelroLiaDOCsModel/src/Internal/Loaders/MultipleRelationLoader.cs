@@ -73,7 +73,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
             var result = CreateLoadSettings(loadSettings, -1);
 
             if (loadSettings._prototypeMode)
-                result.AddState(ReferenceDataObject.States.IsPrototype);
+                result.AddState(ReferenceDataObject.States.Prototype);
 
             // An explicit loadPrototypes wins; otherwise the prototype mode of the first master's
             // reference decides.
@@ -94,7 +94,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
             var result = await CreateLoadSettingsAsync(loadSettings, -1, token: token).ConfigureAwait(false);
 
             if (loadSettings._prototypeMode)
-                result.AddState(ReferenceDataObject.States.IsPrototype);
+                result.AddState(ReferenceDataObject.States.Prototype);
 
             var prototype = loadPrototypes ?? GetPrototypeMode();
 

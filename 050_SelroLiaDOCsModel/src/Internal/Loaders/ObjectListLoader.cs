@@ -95,7 +95,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 			// Links of a deleted owner are stored as deleted, so they must be requested
 			// explicitly.
 			if (Object.MasterObject._baseObject.ObjectInfo.Deleted)
-				settings.LoadDeleted = DeletedLoadSettings.DoLoad;
+				settings.LoadDeleted = DeletedLoadSettings.Load;
 
 			if (loadSettings._prototypeMode)
 				settings.AddState(ReferenceDataObject.States.Prototype);
@@ -109,7 +109,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 			var settings = await base.CreateLoadSettingsAsync(loadSettings, count, offset, token).ConfigureAwait(false);
 
 			if (Object.MasterObject._baseObject.ObjectInfo.Deleted)
-				settings.LoadDeleted = DeletedLoadSettings.DoLoad;
+				settings.LoadDeleted = DeletedLoadSettings.Load;
 
 			if (loadSettings._prototypeMode)
 				settings.AddState(ReferenceDataObject.States.Prototype);

@@ -107,12 +107,12 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 			// object is checked out.
 			if( Object._baseObject.ObjectInfo.Deleted && !Object.IsCheckedOut )
 			{
-				referenceSettings.LoadDeleted = DeletedLoadSettings.Yes;
+				referenceSettings.LoadDeleted = DeletedLoadSettings.Load;
 			}
 
 			if( LoadPrototypes )
 			{
-				loadObjectSettings.AddState( ReferenceDataObject.States.IsPrototype );
+				loadObjectSettings.AddState( ReferenceDataObject.States.Prototype );
 			}
 
 			return loadObjectSettings;
@@ -132,12 +132,12 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 
 			if( Object._baseObject.ObjectInfo.Deleted && !Object.IsCheckedOut )
 			{
-				referenceSettings.LoadDeleted = DeletedLoadSettings.Yes;
+				referenceSettings.LoadDeleted = DeletedLoadSettings.Load;
 			}
 
 			if( LoadPrototypes )
 			{
-				loadObjectSettings.AddState( ReferenceDataObject.States.IsPrototype );
+				loadObjectSettings.AddState( ReferenceDataObject.States.Prototype );
 			}
 
 			return loadObjectSettings;
@@ -165,7 +165,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 		{
 			// The project order is applied only when the caller gave no sort fields and is not
 			// loading only deleted entries.
-			if( reference is ProjectReference && objects != null && loadSettings.SortFields.Count == 0 && loadSettings._deletedLoadSettings != DeletedLoadSettings.Only )
+			if( reference is ProjectReference && objects != null && loadSettings.SortFields.Count == 0 && loadSettings._deletedLoadSettings != DeletedLoadSettings.DeletedOnly )
 			{
 				objects.Sort( new ProjectReference.AfterLoadComparer() );
 			}

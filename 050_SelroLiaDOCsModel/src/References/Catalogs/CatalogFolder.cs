@@ -190,7 +190,7 @@ namespace SelroLia.DOCs.Model.References.Catalogs
             // The icon is fetched at most once, and only when the server reports a custom icon.
             if (_customIcon && !_iconHolder.IsLoaded)
             {
-                _iconHolder.Set(IconLoader.Load(Catalog.Manager.ReferenceInfo.Connection, IconType.ListItem, Id));
+                _iconHolder.Set(IconLoader.Load(Catalog.Manager.ReferenceInfo.Connection, IconType.CatalogFolder, Id));
             }
 
             return _iconHolder.Icon;

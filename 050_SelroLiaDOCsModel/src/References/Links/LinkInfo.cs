@@ -270,7 +270,7 @@ namespace SelroLia.DOCs.Model.References.Links
             var loadSettings = LinkReference.LoadSettings.Clone();
             // The settings are cloned so that only the copy is switched to deleted records and the
             // link reference's own settings stay as they are.
-            loadSettings._deletedLoadSettings = DeletedLoadSettings.OnlyDeleted;
+            loadSettings._deletedLoadSettings = DeletedLoadSettings.DeletedOnly;
             var loader = new LinkLoader(LinkReference.Root, null);
 
             // A one-to-one link loads at most one object; -1 requests all of them.
@@ -298,7 +298,7 @@ namespace SelroLia.DOCs.Model.References.Links
             }
 
             var loadSettings = LinkReference.LoadSettings.Clone();
-            loadSettings._deletedLoadSettings = DeletedLoadSettings.OnlyDeleted;
+            loadSettings._deletedLoadSettings = DeletedLoadSettings.DeletedOnly;
             var loader = new LinkLoader(LinkReference.Root, null);
 
             if (LinkReference.LinkInfo.IsOneToOne)

@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.Model.References.ObjectsInstances
                 ParameterGroup.InstancesGroupInfo.LinkToObject.SlaveGroup.Source.DefaultParameterId));
 
             // Only deleted records are loaded for this reference.
-            settings.LoadDeleted = DeletedLoadSettings.OnlyDeleted;
+            settings.LoadDeleted = DeletedLoadSettings.DeletedOnly;
         }
 
         #endregion
