@@ -1689,7 +1689,7 @@ namespace SelroLia.DOCs.Model.DataExchange
 			ReadParameter(parameters, SystemParameterType.IsPrimary, reader.ReadIntAttribute("IsMain"));
 			ReadParameter(parameters, SystemParameterType.Version, reader.ReadIntAttribute("Version"));
 			ReadParameter(parameters, SystemFields.ProductStructure, reader.ReadIntAttribute("ProductStructure"));
-			ReadParameter(parameters, SystemFields.InsertedProductStructure, reader.ReadIntAttribute("InsertedProductStructure"));
+			ReadParameter(parameters, SystemFields.s_InsertedStructureID, reader.ReadIntAttribute("InsertedProductStructure"));
 			ReadParameter(parameters, SystemParameterType.Author, reader.ReadIntAttribute("AuthorId"));
 			ReadParameter(parameters, SystemParameterType.CreationDate, reader.ReadDateTimeAttribute("CreationDate"));
 			ReadParameter(parameters, SystemParameterType.Editor, reader.ReadIntAttribute("EditorId"));

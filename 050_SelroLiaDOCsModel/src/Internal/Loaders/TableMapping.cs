@@ -174,7 +174,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 
 		public Boolean GetIsFirstUse(Int32 row)
 		{
-			return GetBooleanValue(SystemFields.IsFirstUse, row);
+			return GetBooleanValue(SystemFields.s_FirstUse, row);
 		}
 
 		public Int32 GetOrder(Int32 row)
@@ -184,7 +184,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 
 		public Int32 GetSourceVersion(Int32 row)
 		{
-			return GetInt32Value(SystemFields.SourceVersionID, row);
+			return GetInt32Value(SystemFields.s_SourceVersion, row);
 		}
 
 		public Int32 GetOwnerId(Int32 row)
@@ -199,28 +199,28 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 
 		public Int32 GetNomenclatureObjectId(Int32 row)
 		{
-			return GetInt32Value(SystemFields.NomenclatureObjectID, row);
+			return GetInt32Value(SystemFields.s_NomenclatureObjectID, row);
 		}
 
 		public Int32 GetLinkedObjectId(Int32 row)
 		{
-			return GetInt32Value(SystemFields.LinkedObjectID, row);
+			return GetInt32Value(SystemFields.s_LinkedObjectID, row);
 		}
 
 		public Int32 GetLinkedObjectClassId(Int32 row)
 		{
-			return GetInt32Value(SystemFields.LinkedObjectClassID, row);
+			return GetInt32Value(SystemFields.s_LinkedObjectClassID, row);
 		}
 
 		public Int32 GetProductStructureID(Int32 row)
 		{
-			Int32DynamicDataColumn productStructureIDColumn = GetColumn<Int32DynamicDataColumn>(SystemFields.ProductStructureID);
+			Int32DynamicDataColumn productStructureIDColumn = GetColumn<Int32DynamicDataColumn>(SystemFields.s_ProductStructureID);
 			return productStructureIDColumn == null ? -1 : productStructureIDColumn.GetValue(row);
 		}
 
 		public Int32 GetInsertedStructureID(Int32 row)
 		{
-			return GetInt32Value(SystemFields.InsertedStructureID, row);
+			return GetInt32Value(SystemFields.s_InsertedStructureID, row);
 		}
 
 		public Int32? GetOriginalLinkId(Int32 row)
