@@ -12,6 +12,10 @@ using SelroLia.DOCs.Model.Security;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Structure.Builders;
 using SelroLia.DOCs.Resources.Strings;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using GroupActivityStatus = SelroLia.DOCs.Model.Structure.GroupActivityStatus;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model
 {
@@ -430,7 +434,7 @@ namespace SelroLia.DOCs.Model
 					return _group.Icon;
 
 				if (!_iconHolder.IsLoaded)
-					_iconHolder.Set(IconLoader.Load(_connection, IconType.Group, _id));
+					_iconHolder.Set(IconLoader.Load(_connection, IconType.ParameterGroup, _id));
 
 				// A missing icon, or icon data that is absent, falls back to the default group
 				// icon.
@@ -448,7 +452,7 @@ namespace SelroLia.DOCs.Model
 
 			if (!_iconHolder.IsLoaded)
 			{
-				byte[] data = await IconLoader.LoadAsync(Connection, IconType.Group, Id, token).ConfigureAwait(true);
+				byte[] data = await IconLoader.LoadAsync(Connection, IconType.ParameterGroup, Id, token).ConfigureAwait(true);
 				_iconHolder.Set(data);
 			}
 

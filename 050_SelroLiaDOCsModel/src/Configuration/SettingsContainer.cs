@@ -12,6 +12,8 @@ using SelroLia.DOCs.Model.Diagnostics;
 using SelroLia.DOCs.Model.Internal.Configuration;
 using SelroLia.DOCs.RPC.Api;
 using SelroLia.DOCs.Resources.Strings;
+using NotNull = JetBrains.Annotations.NotNullAttribute;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Configuration
 {

@@ -23,6 +23,7 @@ using SelroLia.DOCs.References.ProductStructure;
 using SelroLia.DOCs.References.StructureTypes;
 using SelroLia.DOCs.References.WorkTime;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Internal
 {
@@ -386,7 +387,7 @@ namespace SelroLia.DOCs.Model.Internal
             FindType( settings.MasterGroup.Guid )?.Factory.LoadRequiredParameters( settings, oneToOneLink );
         }
 
-        public static Search.Filter GetSpecialFilter( SpecialFilterArgs args )
+        public static Model.Search.Filter GetSpecialFilter( SpecialFilterArgs args )
         {
             // Null args are rejected up front. A group with no factory then gives a null filter,
             // meaning no special filter applies.

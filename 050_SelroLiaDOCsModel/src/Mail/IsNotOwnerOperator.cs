@@ -3,6 +3,10 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Search;
 using Strings = SelroLia.DOCs.Resources.Strings;
+using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
+using LogicalOperator = SelroLia.DOCs.Model.Search.LogicalOperator;
+using TermGroup = SelroLia.DOCs.Model.Search.TermGroup;
+using TermGroupItemType = SelroLia.DOCs.Model.Search.TermGroupItemType;
 
 namespace SelroLia.DOCs.Model.Mail
 {
@@ -47,7 +51,7 @@ namespace SelroLia.DOCs.Model.Mail
 				Items = new List<TermGroupItem>( 2 )
 			};
 			SearchTerm operand = source.CreateSearchTerm();
-			operand.Operation = OperationType.IsNull;
+			operand.Operation = OperationType.Is;
 			operand.Second = new ValueOperand();
 			searchTerm.Items.Add( operand );
 			searchTerm.Items.Add( base.GetServerItem( source, formulaContext ) );

@@ -10,6 +10,8 @@ using SelroLia.DOCs.Model.Undo;
 using SelroLia.DOCs.Resources.Strings;
 
 using ServerParameter = SelroLia.DOCs.Data.Parameter;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 // ReSharper disable InconsistentNaming
 

@@ -14,6 +14,10 @@ using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Security;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
+using ParameterInfoCollection = SelroLia.DOCs.Model.Structure.ParameterInfoCollection;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References
 {
@@ -57,7 +61,7 @@ namespace SelroLia.DOCs.Model.References
 		/// Конструктор типа ссылки по фильтру.
 		/// </summary>
 		/// <param name="filter">Фильтр</param>
-		public LoadSettings(Search.Filter filter)
+		public LoadSettings(Model.Search.Filter filter)
 		{
 			// Unlike the ParameterGroup constructor, this one adds no default parameters. Only the
 			// parameters named by the filter terms are added.
@@ -127,20 +131,20 @@ namespace SelroLia.DOCs.Model.References
 			get
 			{
 #pragma warning disable 612
-				return _deletedLoadSettings == DeletedLoadSettings.LoadDeleted;
+				return _deletedLoadSettings == DeletedLoadSettings.Load;
 #pragma warning restore 612
 			}
 			set
 			{
 				// LoadOnlyDeleted cannot be changed through this property, so any assignment
 				// throws in that state. The getter reports false for it.
-				if (_deletedLoadSettings == DeletedLoadSettings.LoadOnlyDeleted)
+				if (_deletedLoadSettings == DeletedLoadSettings.DeletedOnly)
 					throw new NotSupportedException();
 
 #pragma warning disable 612
 				// Setting false selects NoLoadDeleted and true selects LoadDeleted.
 				// LoadOnlyDeleted is never reached from here.
-				_deletedLoadSettings = value ? DeletedLoadSettings.LoadDeleted : DeletedLoadSettings.NoLoadDeleted;
+				_deletedLoadSettings = value ? DeletedLoadSettings.Load : DeletedLoadSettings.NotLoad;
 #pragma warning restore 612
 			}
 		}
@@ -213,7 +217,7 @@ namespace SelroLia.DOCs.Model.References
 		/// Добавляет в параметры перечисленные в фильтре или подфильтрах.
 		/// </summary>
 		/// <param name="filter">Фильтр.</param>
-		public void Add(Search.Filter filter)
+		public void Add(Model.Search.Filter filter)
 		{
 			Add(filter?.Terms);
 		}
@@ -222,7 +226,7 @@ namespace SelroLia.DOCs.Model.References
 		/// Добавляет в параметры перечисленные в группе терминов или подгруппах.
 		/// </summary>
 		/// <param name="termGroup">Группа терминов фильтра.</param>
-		public void Add(Search.TermGroup termGroup)
+		public void Add(Model.Search.TermGroup termGroup)
 		{
 			if (termGroup == null)
 				return;
@@ -1199,7 +1203,7 @@ namespace SelroLia.DOCs.Model.References
 		/// </summary>
 		/// <param name="parameter">Параметр.</param>
 		/// <param name="order">Порядок сортировки.</param>
-		public SortField AddSortField(ParameterInfo parameter, Search.SortOrder order = Search.SortOrder.Unspecified)
+		public SortField AddSortField(ParameterInfo parameter, Model.Search.SortOrder order = Model.Search.SortOrder.Unspecified)
 		{
 			return AddSortField(null, parameter, order);
 		}
@@ -1210,7 +1214,7 @@ namespace SelroLia.DOCs.Model.References
 		/// <param name="linkGroup">Тип связанного объекта, в котором находится параметр.</param>
 		/// <param name="parameter">Параметр.</param>
 		/// <param name="order">Порядок сортировки.</param>
-		public SortField AddSortField(ParameterGroup linkGroup, ParameterInfo parameter, Search.SortOrder order = Search.SortOrder.Unspecified)
+		public SortField AddSortField(ParameterGroup linkGroup, ParameterInfo parameter, Model.Search.SortOrder order = Model.Search.SortOrder.Unspecified)
 		{
 			if (parameter == null)
 				throw new ArgumentNullException(nameof(parameter));
@@ -1393,17 +1397,17 @@ namespace SelroLia.DOCs.Model.References
 				serverSettings.States = new List<ReferenceDataObject.States>(1)
 				{
 					_prototypeMode
-						? ReferenceDataObject.States.Acceptance
-						: ReferenceDataObject.States.Working
+						? ReferenceDataObject.States.Prototype
+						: ReferenceDataObject.States.Normal
 				};
 
 				if (_partialMode)
-					serverSettings.States.Add(ReferenceDataObject.States.Partially);
+					serverSettings.States.Add(ReferenceDataObject.States.Partial);
 
 				// Private objects are requested only outside prototype mode, and only for groups
 				// that support private folders.
 				if (!_prototypeMode && MasterGroup.SupportsPrivateFolders)
-					serverSettings.States.Add(ReferenceDataObject.States.Private);
+					serverSettings.States.Add(ReferenceDataObject.States.PrivateFolder);
 			}
 
 			return serverSettings;
@@ -1563,16 +1567,16 @@ namespace SelroLia.DOCs.Model.References
 			result.States = new List<ReferenceDataObject.States>(1)
 			{
 				_prototypeMode
-					? ReferenceDataObject.States.Acceptance
-					: ReferenceDataObject.States.Working
+					? ReferenceDataObject.States.Prototype
+					: ReferenceDataObject.States.Normal
 			};
 #pragma warning restore 612
 
 			if (_partialMode)
-				result.States.Add(ReferenceDataObject.States.Partially);
+				result.States.Add(ReferenceDataObject.States.Partial);
 
 			if (!_prototypeMode && masterGroup?.SupportsPrivateFolders == true)
-				result.States.Add(ReferenceDataObject.States.Private);
+				result.States.Add(ReferenceDataObject.States.PrivateFolder);
 
 			return result;
 		}
@@ -1888,7 +1892,7 @@ namespace SelroLia.DOCs.Model.References
 		/// </summary>
 		public class SortField
 		{
-			internal SortField(ParameterGroup linkGroup, ParameterInfo parameter, Search.SortOrder order)
+			internal SortField(ParameterGroup linkGroup, ParameterInfo parameter, Model.Search.SortOrder order)
 			{
 				LinkGroup = linkGroup;
 				Parameter = parameter;
@@ -1908,7 +1912,7 @@ namespace SelroLia.DOCs.Model.References
 			/// <summary>
 			/// Содержит значение, определяющее порядок сортировки.
 			/// </summary>
-			public Search.SortOrder SortOrder { get; }
+			public Model.Search.SortOrder SortOrder { get; }
 
 			internal Sorting.SortField ToServerSortField()
 			{

@@ -20,6 +20,7 @@ using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Tasks;
 using SelroLia.DOCs.Model.Work;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References
 {
@@ -261,9 +262,9 @@ namespace SelroLia.DOCs.Model.References
 			if (objectId < 1)
 				return null;
 
-			using (var filter = new Search.Filter(ParameterGroup))
+			using (var filter = new Model.Search.Filter(ParameterGroup))
 			{
-				filter.Terms.AddTerm(GetIdParameter(), Search.ComparisonOperator.Equal, objectId);
+				filter.Terms.AddTerm(GetIdParameter(), Model.Search.ComparisonOperator.Equal, objectId);
 
 				// The cache is bypassed here, and at most one object is requested.
 				return CreateLoader(filter, null, null, null, ignoreLinks).RecursiveLoad(1).FirstOrDefault();
@@ -275,9 +276,9 @@ namespace SelroLia.DOCs.Model.References
 			if (objectId < 1)
 				return null;
 
-			using (var filter = new Search.Filter(ParameterGroup))
+			using (var filter = new Model.Search.Filter(ParameterGroup))
 			{
-				filter.Terms.AddTerm(GetIdParameter(), Search.ComparisonOperator.Equal, objectId);
+				filter.Terms.AddTerm(GetIdParameter(), Model.Search.ComparisonOperator.Equal, objectId);
 
 				var loader = await CreateLoaderAsync(filter, null, null, null, ignoreLinks, token).ConfigureAwait(false);
 				return (await loader.RecursiveLoadAsync(1, token: token).ConfigureAwait(false)).FirstOrDefault();
@@ -290,9 +291,9 @@ namespace SelroLia.DOCs.Model.References
 			if (objectIds.IsNullOrEmpty())
 				return new List<ReferenceObject>();
 
-			using (var filter = new Search.Filter(ParameterGroup))
+			using (var filter = new Model.Search.Filter(ParameterGroup))
 			{
-				filter.Terms.AddTerm(GetIdParameter(), Search.ComparisonOperator.IsOneOf, objectIds);
+				filter.Terms.AddTerm(GetIdParameter(), Model.Search.ComparisonOperator.IsOneOf, objectIds);
 
 				// The max count equals the number of Ids requested, so duplicate Ids lower the
 				// limit.
@@ -305,9 +306,9 @@ namespace SelroLia.DOCs.Model.References
 			if (objectIds.IsNullOrEmpty())
 				return new List<ReferenceObject>();
 
-			using (var filter = new Search.Filter(ParameterGroup))
+			using (var filter = new Model.Search.Filter(ParameterGroup))
 			{
-				filter.Terms.AddTerm(GetIdParameter(), Search.ComparisonOperator.IsOneOf, objectIds);
+				filter.Terms.AddTerm(GetIdParameter(), Model.Search.ComparisonOperator.IsOneOf, objectIds);
 
 				var loader = await CreateLoaderAsync(filter, null, null, null, ignoreLinks, token).ConfigureAwait(false);
 				return await loader.RecursiveLoadAsync(objectIds.Count, token: token).ConfigureAwait(false);
@@ -428,7 +429,7 @@ namespace SelroLia.DOCs.Model.References
 			{
 				// Only the Guids missing from the cache are queried, and their count is used as
 				// the limit.
-				var objects = FindWithMaxCount(GetGuidParameter(), Search.ComparisonOperator.IsOneOf, notLoaded, notLoaded.Count, loadSettings);
+				var objects = FindWithMaxCount(GetGuidParameter(), Model.Search.ComparisonOperator.IsOneOf, notLoaded, notLoaded.Count, loadSettings);
 				result.AddRange(objects);
 			}
 			else
@@ -495,7 +496,7 @@ namespace SelroLia.DOCs.Model.References
 
 			if (ParameterGroup.IsReference)
 			{
-				var objects = await FindWithMaxCountAsync(GetGuidParameter(), Search.ComparisonOperator.IsOneOf, notLoaded, notLoaded.Count, loadSettings, token).ConfigureAwait(false);
+				var objects = await FindWithMaxCountAsync(GetGuidParameter(), Model.Search.ComparisonOperator.IsOneOf, notLoaded, notLoaded.Count, loadSettings, token).ConfigureAwait(false);
 				result.AddRange(objects);
 			}
 			else
@@ -566,7 +567,7 @@ namespace SelroLia.DOCs.Model.References
             var parameter = ParameterGroup.OneToOneParameters.Find(parameterGuid) ?? throw new ArgumentException(string.Format(Strings.Messages.ParameterNotFoundInReference, parameterGuid, Name), nameof(parameterGuid));
 
             // The same -1 max count is passed by all the value overloads.
-            return FindWithMaxCount(parameter, Search.ComparisonOperator.Equal, value, -1);
+            return FindWithMaxCount(parameter, Model.Search.ComparisonOperator.Equal, value, -1);
         }
 
         public ValueTask<List<ReferenceObject>> FindAsync(Guid parameterGuid, object value, CancellationToken token = default)
@@ -576,25 +577,25 @@ namespace SelroLia.DOCs.Model.References
 
             var parameter = ParameterGroup.OneToOneParameters.Find(parameterGuid) ?? throw new ArgumentException(string.Format(Strings.Messages.ParameterNotFoundInReference, parameterGuid, Name), nameof(parameterGuid));
 
-            return FindWithMaxCountAsync(parameter, Search.ComparisonOperator.Equal, value, -1, null, token);
+            return FindWithMaxCountAsync(parameter, Model.Search.ComparisonOperator.Equal, value, -1, null, token);
         }
 
         public List<ReferenceObject> Find(ParameterInfo parameter, object value)
         {
-            return FindWithMaxCount(parameter, Search.ComparisonOperator.Equal, value, -1);
+            return FindWithMaxCount(parameter, Model.Search.ComparisonOperator.Equal, value, -1);
         }
 
         public ValueTask<List<ReferenceObject>> FindAsync(ParameterInfo parameter, object value, CancellationToken token = default)
         {
-            return FindWithMaxCountAsync(parameter, Search.ComparisonOperator.Equal, value, -1, null, token);
+            return FindWithMaxCountAsync(parameter, Model.Search.ComparisonOperator.Equal, value, -1, null, token);
         }
 
-        public List<ReferenceObject> Find(ParameterInfo parameter, Search.ComparisonOperator op, object value)
+        public List<ReferenceObject> Find(ParameterInfo parameter, Model.Search.ComparisonOperator op, object value)
 		{
 			return FindWithMaxCount(parameter, op, value, -1);
 		}
 
-        public ValueTask<List<ReferenceObject>> FindAsync(ParameterInfo parameter, Search.ComparisonOperator op, object value, CancellationToken token = default)
+        public ValueTask<List<ReferenceObject>> FindAsync(ParameterInfo parameter, Model.Search.ComparisonOperator op, object value, CancellationToken token = default)
         {
             return FindWithMaxCountAsync(parameter, op, value, -1, null, token);
         }
@@ -603,38 +604,38 @@ namespace SelroLia.DOCs.Model.References
 		{
 			// Searches by the system Class parameter with IsOneOf. A null class list throws before
 			// any search starts.
-			return Find(ParameterGroup.Parameters.Find(SystemParameterType.Class), Search.ComparisonOperator.IsOneOf, classes ?? throw new ArgumentNullException(nameof(classes)));
+			return Find(ParameterGroup.Parameters.Find(SystemParameterType.Class), Model.Search.ComparisonOperator.IsOneOf, classes ?? throw new ArgumentNullException(nameof(classes)));
 		}
 
         public ValueTask<List<ReferenceObject>> FindAsync(IEnumerable<Model.Classes.ClassObject> classes, CancellationToken token = default)
 		{
-			return FindAsync(ParameterGroup.Parameters.Find(SystemParameterType.Class), Search.ComparisonOperator.IsOneOf, classes ?? throw new ArgumentNullException(nameof(classes)), token);
+			return FindAsync(ParameterGroup.Parameters.Find(SystemParameterType.Class), Model.Search.ComparisonOperator.IsOneOf, classes ?? throw new ArgumentNullException(nameof(classes)), token);
 		}
 		#endregion
 
 		#region Поиск по фильтру
 
-		public List<ReferenceObject> Find(Search.Filter filter, Macros.MacroContext formulaContext = null)
+		public List<ReferenceObject> Find(Model.Search.Filter filter, Model.Macros.MacroContext formulaContext = null)
 		{
 			return Find(filter, (ReferenceObject)null, formulaContext);
 		}
 
-		public ValueTask<List<ReferenceObject>> FindAsync(Search.Filter filter, Macros.MacroContext formulaContext = null, CancellationToken token = default)
+		public ValueTask<List<ReferenceObject>> FindAsync(Model.Search.Filter filter, Model.Macros.MacroContext formulaContext = null, CancellationToken token = default)
 		{
 			return FindAsync(filter, null, formulaContext, token);
 		}
 
-		public List<ReferenceObject> Find(Search.Filter filter, int maxCount, Macros.MacroContext formulaContext = null)
+		public List<ReferenceObject> Find(Model.Search.Filter filter, int maxCount, Model.Macros.MacroContext formulaContext = null)
 		{
 			return Find(filter, maxCount, null, formulaContext);
 		}
 		
-		public ValueTask<List<ReferenceObject>> FindAsync(Search.Filter filter, int maxCount, Macros.MacroContext formulaContext = null, CancellationToken token = default)
+		public ValueTask<List<ReferenceObject>> FindAsync(Model.Search.Filter filter, int maxCount, Model.Macros.MacroContext formulaContext = null, CancellationToken token = default)
 		{
 			return FindAsync(filter, maxCount, null, formulaContext, null, token);
 		}
 		
-		public List<ReferenceObject> Find(Search.Filter filter, int maxCount, bool searchInCache, Macros.MacroContext formulaContext = null)
+		public List<ReferenceObject> Find(Model.Search.Filter filter, int maxCount, bool searchInCache, Model.Macros.MacroContext formulaContext = null)
 		{
 			// The cache is consulted only when a single object is wanted. Any other count, or a
 			// stale or missing cache hit, goes to the normal loader.
@@ -648,7 +649,7 @@ namespace SelroLia.DOCs.Model.References
 			return Find(filter, maxCount, null, formulaContext);
 		}
 
-		public async ValueTask<List<ReferenceObject>> FindAsync(Search.Filter filter, int maxCount, bool searchInCache, Macros.MacroContext formulaContext = null, CancellationToken token = default)
+		public async ValueTask<List<ReferenceObject>> FindAsync(Model.Search.Filter filter, int maxCount, bool searchInCache, Model.Macros.MacroContext formulaContext = null, CancellationToken token = default)
 		{
 			if (searchInCache && filter != null && maxCount == 1)
 			{
@@ -660,14 +661,14 @@ namespace SelroLia.DOCs.Model.References
 			return await FindAsync(filter, maxCount, null, formulaContext, token: token).ConfigureAwait(false);
 		}
 
-		public List<ReferenceObject> Find(Search.Filter filter, ReferenceObject parent, Macros.MacroContext formulaContext = null)
+		public List<ReferenceObject> Find(Model.Search.Filter filter, ReferenceObject parent, Model.Macros.MacroContext formulaContext = null)
 		{
 			var loader = CreateLoader(filter, parent, formulaContext);
 			// A null loader means there is nothing to query, and an empty list is returned.
 			return loader != null ? loader.RecursiveLoad() : new List<ReferenceObject>();
 		}
 
-		public async ValueTask<List<ReferenceObject>> FindAsync(Search.Filter filter, ReferenceObject parent, Macros.MacroContext formulaContext = null, CancellationToken token = default)
+		public async ValueTask<List<ReferenceObject>> FindAsync(Model.Search.Filter filter, ReferenceObject parent, Model.Macros.MacroContext formulaContext = null, CancellationToken token = default)
 		{
 			// The loader is created synchronously. Only the loading itself is awaited.
 			var loader = CreateLoader(filter, parent, formulaContext);
@@ -678,13 +679,13 @@ namespace SelroLia.DOCs.Model.References
 		}
 
 		/// <summary>Создает объект загрузчика по заданному фильтру и родителю и запрашивает объекты, используя метод RecursiveLoad.</summary>
-		public List<ReferenceObject> Find(Search.Filter filter, int maxCount, ReferenceObject parent, Macros.MacroContext formulaContext = null, LoadSettings loadSettings = null)
+		public List<ReferenceObject> Find(Model.Search.Filter filter, int maxCount, ReferenceObject parent, Model.Macros.MacroContext formulaContext = null, LoadSettings loadSettings = null)
 		{
 			var loader = CreateLoader(filter, parent, formulaContext);
 			return loader != null ? loader.RecursiveLoad(maxCount, loadSettings) : new List<ReferenceObject>();
 		}
 
-		public async ValueTask<List<ReferenceObject>> FindAsync(Search.Filter filter, int maxCount, ReferenceObject parent, Macros.MacroContext formulaContext = null, LoadSettings loadSettings = null, CancellationToken token = default)
+		public async ValueTask<List<ReferenceObject>> FindAsync(Model.Search.Filter filter, int maxCount, ReferenceObject parent, Model.Macros.MacroContext formulaContext = null, LoadSettings loadSettings = null, CancellationToken token = default)
 		{
 			var loader = CreateLoader(filter, parent, formulaContext);
 			if (loader is null)
@@ -694,7 +695,7 @@ namespace SelroLia.DOCs.Model.References
 		}
 		#endregion
 
-		public List<ReferenceObject> Find([NotNull] ParameterGroup anyReferenceLink, [NotNull] ReferenceObject slaveObject, Search.Filter filter = null, Macros.MacroContext formulaContext = null)
+		public List<ReferenceObject> Find([NotNull] ParameterGroup anyReferenceLink, [NotNull] ReferenceObject slaveObject, Model.Search.Filter filter = null, Model.Macros.MacroContext formulaContext = null)
 		{
 			// Finds master objects that link to the slave object through the given link group,
 			// narrowed by the optional filter.

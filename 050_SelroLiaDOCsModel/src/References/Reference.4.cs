@@ -15,6 +15,8 @@ using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Common;
 
 using Strings = SelroLia.DOCs.Resources.Strings;
+using Filter = SelroLia.DOCs.Model.Search.Filter;
+using LogicalOperator = SelroLia.DOCs.Model.Search.LogicalOperator;
 
 namespace SelroLia.DOCs.Model.References
 {

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Model.Diagnostics;
 using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References
 {
@@ -150,7 +151,7 @@ namespace SelroLia.DOCs.Model.References
 	[Serializable]
 	public class ObjectLockErrorException : ServerErrorException
 	{
-		public ObjectLockErrorException() : base(Strings.Messages.ObjectLockErrorExceptionMessage, FaultType.ObjectLockError)
+		public ObjectLockErrorException() : base(Strings.Messages.ObjectLockErrorExceptionMessage, FaultType.LockReferenceObjectError)
 		{
 		}
 

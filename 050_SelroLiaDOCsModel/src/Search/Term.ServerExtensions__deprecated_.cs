@@ -11,6 +11,7 @@ using SelroLia.DOCs.Model.Search.Path.LoadOptions;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources;
 using SelroLia.DOCs.Resources.Extensions;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Search
 {
@@ -47,9 +48,9 @@ namespace SelroLia.DOCs.Model.Search
         /// </summary>
         internal virtual object GetServerTermValue( object value )
         {
-            bool listAsSeparateValues = Operator.ServerOperationType == OperationType.In || Operator.ServerOperationType == OperationType.NotIn;
+            bool listAsSeparateValues = Operator.ServerOperationType == OperationType.IsOneOf || Operator.ServerOperationType == OperationType.IsNotOneOf;
 
-            if ( Operator.ServerOperationType == OperationType.InRange || Operator.ServerOperationType == OperationType.NotInRange )
+            if ( Operator.ServerOperationType == OperationType.Between || Operator.ServerOperationType == OperationType.NotBetween )
             {
                 if ( value is ICollection collection )
                 {

@@ -5,6 +5,8 @@ using System.Linq;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Resources;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Structure
 {

@@ -6,6 +6,8 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.RPC.Client;
+using AnyReferenceLink = SelroLia.DOCs.Model.References.Links.AnyReferenceLink;
+using LinkInfo = SelroLia.DOCs.Model.References.Links.LinkInfo;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders
 {
@@ -75,7 +77,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
             // A deleted master still loads its own links.
             if ( ( ReferenceObject?._baseObject.ObjectInfo.Deleted ?? false ) )
             {
-                settings.Deleted = DeletedLoadSettings.LoadOnlySelectedObject;
+                settings.Deleted = DeletedLoadSettings.Load;
             }
 
             if ( loadSettings._prototypeMode )

@@ -10,6 +10,9 @@ using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.Structure;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using LinkInfo = SelroLia.DOCs.Model.References.Links.LinkInfo;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders
 {
@@ -70,7 +73,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
             var result = CreateLoadSettings(loadSettings, -1);
 
             if (loadSettings._prototypeMode)
-                result.AddState(ReferenceDataObject.States.IsPrototype);
+                result.AddState(ReferenceDataObject.States.Prototype);
 
             // An explicit loadPrototypes wins; otherwise the prototype mode of the first master's
             // reference decides.
@@ -91,7 +94,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
             var result = await CreateLoadSettingsAsync(loadSettings, -1, token: token).ConfigureAwait(false);
 
             if (loadSettings._prototypeMode)
-                result.AddState(ReferenceDataObject.States.IsPrototype);
+                result.AddState(ReferenceDataObject.States.Prototype);
 
             var prototype = loadPrototypes ?? GetPrototypeMode();
 

@@ -7,6 +7,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 	using SelroLia.DOCs.Model.Macros;
 	using SelroLia.DOCs.Model.Search;
 	using SelroLia.DOCs.Model.Classes;
+	using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
 
 	#region Class IsInheritFromOperator
 	/// <summary>
@@ -75,7 +76,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 			List<int> classIds = @class.GetAllChildClasses().Select(c => c.Id).Union(new[] { @class.Id }).ToList();
 
 			SearchTerm term = source.CreateSearchTerm();
-			term.Operation = OperationType.InList;
+			term.Operation = OperationType.IsOneOf;
 			term.Second = ValueListOperand.Create(classIds);
 			return term;
 		}

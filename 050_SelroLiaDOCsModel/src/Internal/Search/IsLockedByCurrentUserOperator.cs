@@ -6,6 +6,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 	using SelroLia.DOCs.Data.Search;
 	using SelroLia.DOCs.Model.Macros;
 	using SelroLia.DOCs.Model.Search;
+	using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
 
 	#region Class IsLockedByCurrentUserOperator
 	/// <summary>
@@ -73,7 +74,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 				.ToList();
 
 			SearchTerm term = source.CreateSearchTerm();
-			term.Operation = OperationType.InList;
+			term.Operation = OperationType.IsOneOf;
 			term.Second = ValueListOperand.Create(clientViewIds);
 			return term;
 		}

@@ -3,6 +3,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 	using SelroLia.DOCs.Data.Search;
 	using SelroLia.DOCs.Model.Macros;
 	using SelroLia.DOCs.Model.Search;
+	using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
 
 	#region Class IsLockedOperator
 	/// <summary>
@@ -61,7 +62,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 		{
 			SearchTerm term = source.CreateSearchTerm();
 			// On the server a lock counts as present when its value is not zero.
-			term.Operation = OperationType.Inequality;
+			term.Operation = OperationType.NotEqual;
 			term.Second = ValueOperand.Create(0);
 			return term;
 		}

@@ -7,6 +7,7 @@ using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Search;
 using static SelroLia.DOCs.Resources.Strings.Texts;
+using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
 
 namespace SelroLia.DOCs.Model.Internal.Search
 {
@@ -23,7 +24,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 
         public override string ToString() => ContainsDataOperationText;
 
-        internal override Data.Search.OperationType ServerOperationType => Data.Search.OperationType.IsNotNull;
+        internal override Data.Search.OperationType ServerOperationType => Data.Search.OperationType.IsNot;
 
         internal override TermGroupItem GetServerItem( Term source, MacroContext formulaContext )
         {

@@ -4,6 +4,7 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Search;
 using static SelroLia.DOCs.Resources.Strings.Texts;
+using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
 
 namespace SelroLia.DOCs.Model.Internal.Search
 {
@@ -20,7 +21,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 
         public override string ToString() => NotContainsDataOperationText;
 
-        internal override Data.Search.OperationType ServerOperationType => Data.Search.OperationType.IsNull;
+        internal override Data.Search.OperationType ServerOperationType => Data.Search.OperationType.Is;
 
         internal override TermGroupItem GetServerItem( Term source, MacroContext formulaContext )
         {

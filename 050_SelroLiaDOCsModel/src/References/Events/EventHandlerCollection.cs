@@ -14,9 +14,12 @@ using SelroLia.DOCs.Model.References.Macros;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.Resources.Strings;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.References.Events
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
     /// <summary>
     /// Handlers of one parameter group, kept sorted. Handler lists for each event are cached in
     /// _handlersByEvent and filled lazily.

@@ -13,9 +13,12 @@ using SelroLia.DOCs.Model.References.System;
 using SelroLia.DOCs.Model.Structure;
 
 using SelroLia.DOCs.Resources.Strings;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using LinkType = SelroLia.DOCs.Model.Structure.LinkType;
 
 namespace SelroLia.DOCs.Model.References.Links
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
 	/// <summary>
 	/// One-to-many link to complex hierarchy entries. Pending changes are kept as sets of link ids,
 	/// _addedComplexLinks and _deletedComplexLinks, and are copied into the data objects when

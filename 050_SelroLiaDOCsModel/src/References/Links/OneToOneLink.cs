@@ -17,9 +17,12 @@ using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References.Links.Extensions;
 using SelroLia.DOCs.Model.Undo;
 using SelroLia.DOCs.Model.References.Files;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using LinkType = SelroLia.DOCs.Model.Structure.LinkType;
 
 namespace SelroLia.DOCs.Model.References.Links
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
     /// <summary>
     /// Single-valued link from the master record to one record of the slave group. Before save it
     /// tracks a source (saved) state and a pending state, and reports the difference as an added,

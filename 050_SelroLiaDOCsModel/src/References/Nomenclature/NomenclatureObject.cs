@@ -22,9 +22,11 @@ using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
 using IndexParameter = SelroLia.DOCs.Model.Structure.UniqueIndex.Parameter;
+using Filter = SelroLia.DOCs.Model.Search.Filter;
 
 namespace SelroLia.DOCs.Model.References.Nomenclature
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
 	/// <summary>
 	/// Класс для работы с объектами произвольных типов, представленными в виде номенклатурной справочной объекта.
 	/// </summary>

@@ -1,7 +1,9 @@
 namespace SelroLia.DOCs.Model.References.ObjectsInstances
 {
+	using Resources = SelroLia.DOCs.Resources;
 	using Data;
 	using Resources.Strings;
+	using SelroLia.DOCs.Resources.Strings;
 
 	public static class InstancesMappingTypeHelper
 	{

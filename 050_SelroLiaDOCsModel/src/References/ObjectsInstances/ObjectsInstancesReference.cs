@@ -3,6 +3,8 @@ namespace SelroLia.DOCs.Model.References.ObjectsInstances
 	using Classes;
 	using Data;
 	using Model.Structure;
+	using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+	using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 	public class ObjectsInstancesReference : SpecialReference<ReferenceObjectInstance>
     {
@@ -34,7 +36,7 @@ namespace SelroLia.DOCs.Model.References.ObjectsInstances
                 ParameterGroup.InstancesGroupInfo.LinkToObject.SlaveGroup.Source.DefaultParameterId));
 
             // Only deleted records are loaded for this reference.
-            settings.LoadDeleted = DeletedLoadSettings.OnlyDeleted;
+            settings.LoadDeleted = DeletedLoadSettings.DeletedOnly;
         }
 
         #endregion

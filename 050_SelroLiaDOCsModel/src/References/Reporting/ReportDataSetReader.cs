@@ -21,6 +21,7 @@ using SelroLiaParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.References.Reporting
 {
+	using Resources = SelroLia.DOCs.Resources;
     /// <summary>
     /// Fills a report DataSet from catalogue objects. The master table is driven by the report
     /// content type, and child tables are driven by relation extended properties: ContentType,
@@ -713,7 +714,7 @@ namespace SelroLia.DOCs.Model.References.Reporting
         private DataRow UpdateObjectRow(DataTable dataTable,
                                         ReferenceObject obj, ComplexHierarchyLink link,
                                         bool? selected, List<DataRow> addedRows,
-                                        Search.Filter filter)
+                                        Model.Search.Filter filter)
         {
             return UpdateObjectRow(dataTable, obj, link, null, null, selected, addedRows, filter);
         }
@@ -728,7 +729,7 @@ namespace SelroLia.DOCs.Model.References.Reporting
                                         ReferenceObject obj, ComplexHierarchyLink link,
                                         ComplexHierarchyLink parentLink, DataRow parentRow,
                                         bool? selected, List<DataRow> addedRows,
-                                        Search.Filter filter)
+                                        Model.Search.Filter filter)
         {
             if (filter != null)
             {
@@ -1432,7 +1433,7 @@ namespace SelroLia.DOCs.Model.References.Reporting
             }
         }
 
-        private void FillObjectsTree(DataTable dataTable, ReferenceObject parent, ComplexHierarchyLink parentLink, DataRow parentRow, int level, int maxLevel, bool recursive, List<DataRow> addedRows, Search.Filter filter)
+        private void FillObjectsTree(DataTable dataTable, ReferenceObject parent, ComplexHierarchyLink parentLink, DataRow parentRow, int level, int maxLevel, bool recursive, List<DataRow> addedRows, Model.Search.Filter filter)
         {
             // When not recursive, depth is capped at maxLevel, and maxLevel 0 means no cap. Once a
             // branch recurses, recursive is true, so the cap is checked only at the first level.

@@ -21,9 +21,11 @@ using SelroLia.Reporting;
 
 using ProductStructureReference = SelroLia.DOCs.References.ProductStructure.ProductStructureReference;
 using ProductStructureReferenceObject = SelroLia.DOCs.References.ProductStructure.ProductStructureReferenceObject;
+using SelroLia.DOCs.Model.References.Reporting.ReportsKit;
 
 namespace SelroLia.DOCs.Model.References.Reporting
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
     [XmlInclude(typeof(ReportGenerationContextWithConfigurationSettings))]
     [XmlInclude(typeof(ReportPreviewContext))]
     [XmlInclude(typeof(ReportPreviewContextWithConfigurationSettings))]

@@ -1,5 +1,7 @@
 namespace SelroLia.DOCs.Model.References.Users
 {
+	using Resources = SelroLia.DOCs.Resources;
+	using Search = SelroLia.DOCs.Model.Search;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -215,7 +217,7 @@ namespace SelroLia.DOCs.Model.References.Users
             return user;
         }
 
-        private Search.Filter CreateUserFilter(string fullName)
+        private Model.Search.Filter CreateUserFilter(string fullName)
         {
             var filter = new Search.Filter(ParameterGroup);
             filter.Terms.AddTerm(ParameterGroup.ClassParameterInfo, Search.ComparisonOperator.IsInheritFrom, Classes.UserBaseType);

@@ -10,6 +10,8 @@ using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Internal;
 using SelroLia.DOCs.Model.Internal.Connection;
 using SelroLia.DOCs.Resources;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Structure.Builders
 {
@@ -530,7 +532,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 					{
 						// A ReferenceIsActive fault becomes ReferenceIsActiveException, except
 						// when a reference itself is being created.
-						if (type == FaultType.ReferenceIsActiveException)
+						if (type == FaultType.ReferenceIsActiveError)
 						{
 							if (!(IsAdded && Type.IsReference))
 							{
@@ -622,7 +624,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 					null,
 					(type, ex) =>
 					{
-						if (type == FaultType.ReferenceIsActiveException)
+						if (type == FaultType.ReferenceIsActiveError)
 						{
 							if (!(IsAdded && Type.IsReference))
 							{
@@ -681,7 +683,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 					null,
 					(type, ex) =>
 					{
-						if (type == FaultType.ReferenceIsActiveException)
+						if (type == FaultType.ReferenceIsActiveError)
 						{
 							throw new ReferenceIsActiveException(group.ReferenceGroup.ReferenceInfo);
 						}
@@ -701,7 +703,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 					null,
 					(type, ex) =>
 					{
-						if (type == FaultType.ReferenceIsActiveException)
+						if (type == FaultType.ReferenceIsActiveError)
 						{
 							throw new ReferenceIsActiveException(group.ReferenceGroup.ReferenceInfo);
 						}

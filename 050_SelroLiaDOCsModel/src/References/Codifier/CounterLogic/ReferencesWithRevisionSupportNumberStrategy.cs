@@ -4,6 +4,7 @@ using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Model.References.Codifier.CounterLogic
 {
+	using Search = SelroLia.DOCs.Model.Search;
 	/// <summary>
 	/// Revisions of one logical object share a number; numbers are cached per object guid for the
 	/// strategy's lifetime.
@@ -55,7 +56,7 @@ namespace SelroLia.DOCs.Model.References.Codifier.CounterLogic
 			}
 		}
 
-		private static Search.Filter CreateFilter(Reference reference, ReferenceInfo referenceInfo, Guid logicalGuid)
+		private static Model.Search.Filter CreateFilter(Reference reference, ReferenceInfo referenceInfo, Guid logicalGuid)
 		{
 			var filter = new Search.Filter(referenceInfo);
 			using (var filterTerm = new Search.ReferenceObjectTerm(filter.Terms))
