@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using SelroLia.DOCs.Common.Helpers;
+using SelroLia.DOCs.ShellExtension;
 
 namespace SelroLia.PdmFramework.Repository
 {
@@ -84,12 +84,12 @@ namespace SelroLia.PdmFramework.Repository
 
 
 		/// <summary>
-		/// Only fromPath, toPath and makeCanonical are used; the two directory flags have no
-		/// effect.
+		/// The two directory flags tell whether each path is a folder; null when the paths share no
+		/// root.
 		/// </summary>
 		public static string RelativePath(string fromPath, bool fromPathIsDirectory, string toPath, bool toPathIsDirectory, bool makeCanonical)
 		{
-			return PathBuilder.RelativePath(fromPath, toPath, makeCanonical);
+			return PathBuilder.RelativePath(fromPath, fromPathIsDirectory, toPath, toPathIsDirectory, makeCanonical);
 		}
 
 	}

@@ -37,7 +37,7 @@ namespace SelroLia.PdmFramework.Repository
     /// <summary>
     /// Команда репозитария для элемента репозитория (открепленная).
     /// </summary>
-    [Obsolete("Will be removed in next version. To work with commands use " + nameof(UiControls.IPdmCommand) + " interface.")]
+    [Obsolete("Will be removed in next version. To work with commands use " + nameof(Commands.IPdmCommand) + " interface.")]
     public interface IRepositoryCommand
     {
         /// <summary>Обработчик.

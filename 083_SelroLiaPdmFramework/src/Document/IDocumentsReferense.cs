@@ -1,0 +1,9 @@
+namespace SelroLia.PdmFramework.Document
+{
+    /// <summary>
+    /// Provider API PDMDocumentsReferences (IServiceSet.DocumentsReferense).
+    /// </summary>
+    public interface IDocumentsReferense
+    {
+    }
+}
