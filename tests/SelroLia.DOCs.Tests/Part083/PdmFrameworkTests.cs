@@ -1,0 +1,116 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using SelroLia.PdmFramework;
+using SelroLia.PdmFramework.Nomenclature;
+using Xunit;
+
+namespace SelroLia.DOCs.Tests.Part083
+{
+    // 083 is the contract CAD integrations reach the PDM through; the first commit holds no
+    // implementation of IServiceSet, so ServiceCollection.Load is followed up to the point where it
+    // would create one. The rest are its rules that run without a session.
+    public class PdmFrameworkTests
+    {
+        [Fact]
+        public void LoadingAPathThatHoldsNoServiceSet()
+        {
+            // An assembly with no exported IServiceSet type: nothing is created or registered.
+            string path = typeof(SelroLia.PdmFramework.Resolve.AssemblyResolver).Assembly.Location;
+            int registered = ServiceCollection.Collection.Count;
+
+            Assert.Null(ServiceCollection.Load(path, false));
+            Assert.Null(ServiceCollection.Load(path, true));
+            Assert.Equal(registered, ServiceCollection.Collection.Count);
+
+            // No file there: the loader's error reaches the caller.
+            Assert.Throws<FileNotFoundException>(() => ServiceCollection.Load(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dll"), false));
+        }
+
+        // A CAD object identifier as an integration writes it: compared by value, stored by XmlSerializer.
+        public class CadId : ICADObjectIdentifier
+        {
+            [XmlAttribute]
+            public string Id { get; set; }
+
+            public override bool Equals(object obj) => obj is CadId other && other.Id == Id;
+
+            public override int GetHashCode() => Id.GetHashCode();
+        }
+
+        private static NomenclatureTreeNode Node(string id, string name, NomenclatureTreeNode parent)
+        {
+            var node = new NomenclatureTreeNode(id == null ? null : new CadId { Id = id })
+            {
+                Data = new NomenclatureObjectData { Name = name, Denotation = name + ".001" },
+            };
+            node.Parent = parent;
+            return node;
+        }
+
+        [Fact]
+        public void TheNomenclatureTreeIsWrittenAndReadBack()
+        {
+            var root = Node("A", "Assembly", null);
+            root.Amount = 2;
+            root.Data.PDMType = new DocsTypeBase { TypeGuid = Guid.NewGuid() };
+            root.Data.Parameters.Add(new PDMParameterValue { Value = "steel", Relation = new PDMParameterRelation { CADParameter = "material" } });
+            var part = Node("B", "Part", root);
+            part.AddAdditionalIdentifier(new CadId { Id = "C" });
+            Node(null, "Unbound", root);
+            Node(null, "Made by the user", root).Marker = NomenclatureTreeNode.NodeMarker.Created;
+
+            var stream = new MemoryStream();
+            root.Write(stream);
+            var read = new NomenclatureTreeNode(null);
+            read.Read(new MemoryStream(stream.ToArray()));
+
+            Assert.Equal(new CadId { Id = "A" }, read.Identifier);
+            Assert.Equal(2, read.Amount);
+            Assert.Equal("Assembly.001", read.Data.Denotation);
+            Assert.Equal(((DocsTypeBase)root.Data.PDMType).TypeGuid, ((DocsTypeBase)read.Data.PDMType).TypeGuid);
+            Assert.Equal("steel", read.Data.Parameters.Single().Value);
+            Assert.Equal("material", read.Data.Parameters.Single().Relation.CADParameter);
+
+            // A child bound to no CAD object is dropped, unless the user made it.
+            Assert.Equal(new[] { "Part", "Made by the user" }, read.Children.Select(c => c.Data.Name));
+            var readPart = read.Children[0];
+            Assert.Same(read, readPart.Parent);
+            Assert.Equal(new[] { "B", "C" }, readPart.AllLinkedIdentifiers.Cast<CadId>().Select(i => i.Id));
+            Assert.Same(readPart, read.FindChild(new CadId { Id = "C" }));
+            Assert.Null(read.FindChild(new CadId { Id = "D" }));
+        }
+
+        [Fact]
+        public void ANodeIsNeverItsOwnAncestor()
+        {
+            var root = Node("A", "Assembly", null);
+            var part = Node("B", "Part", root);
+
+            root.Parent = part;
+            part.Parent = part;
+
+            Assert.Null(root.Parent);
+            Assert.Same(root, part.Parent);
+            Assert.Single(root.Children);
+        }
+
+        [Theory]
+        // A type relation matches on the CAD parameter alone.
+        [InlineData(PDMParameterRelationType.DocsObjectTypeDescription, "", "p1", "p2", true)]
+        // A parameter relation with a path matches on the path, whatever the parameter names.
+        [InlineData(PDMParameterRelationType.DocsParameterDescription, "Doc/Mass", "p1", "p2", true)]
+        // Without a path the PDM parameter must match.
+        [InlineData(PDMParameterRelationType.DocsParameterDescription, "", "p1", "p2", false)]
+        public void ParameterRelationsMatch(PDMParameterRelationType type, string path, string pdmParameter, string otherPdmParameter, bool equal)
+        {
+            var relation = new PDMParameterRelation { RelationType = type, CADParameter = "mass", CADParameterType = "real", PDMParameterPath = path, PDMParameter = pdmParameter };
+            var other = new PDMParameterRelation { RelationType = type, CADParameter = "mass", CADParameterType = "real", PDMParameterPath = path, PDMParameter = otherPdmParameter };
+
+            Assert.Equal(equal, relation.Equals(other));
+            other.CADParameter = "weight";
+            Assert.False(relation.Equals(other));
+        }
+    }
+}
