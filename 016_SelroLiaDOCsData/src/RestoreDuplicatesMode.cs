@@ -10,6 +10,8 @@ namespace SelroLia.DOCs.Data
 		Prompt = 0,
 		Rename = 1,
 		DoNotRestore = 2,
-		AlwaysCreateNewCopy = 3
+		AlwaysCreateNewCopy = 3,
+		/// <summary>The client's user cancelled the restore; never sent to the server.</summary>
+		Cancel = 4
 	}
 }

@@ -16,6 +16,8 @@ namespace SelroLia.DOCs.Data
 	{
 		[EnumMember] NotSystem = 0,
 		[EnumMember] System = 1,
+		/// <summary>The client's ReadOnly (2): the item may not be changed by users.</summary>
+		[EnumMember] ReadOnly = 2,
 		[EnumMember] NotReplace = 3,
 		[EnumMember] NotChange_ForExport = 4,
 		[EnumMember] MasterServer = 5,

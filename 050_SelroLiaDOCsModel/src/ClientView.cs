@@ -33,13 +33,13 @@ namespace SelroLia.DOCs.Model
 		[Obsolete("Use ServerConnection.IsSystem")]
 		public static bool IsSystem => ServerGateway.ConnectionParameters.UserName == "$System";
 
-		internal static ClientView GetClientView( ServerConnection connection, int id, bool options )
+		internal static ClientView GetClientView( ServerConnection connection, int id = -1, bool options = true )
 		{
 			var clientView = connection.Server.GetClientView( id, options );
 			return CreateClientView( connection, id, clientView );
 		}
 
-		internal static async ValueTask<ClientView> GetClientViewAsync( ServerConnection connection, int id, bool options, CancellationToken token )
+		internal static async ValueTask<ClientView> GetClientViewAsync( ServerConnection connection, int id = -1, bool options = true, CancellationToken token = default )
 		{
 			var clientView = await connection.Server.GetClientViewAsync( id, options, token ).ConfigureAwait( false );
 			return CreateClientView( connection, id, clientView );

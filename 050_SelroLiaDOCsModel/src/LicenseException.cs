@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.Model
 					case 0:
 						// Codes 0, 4 and 5 name the module only when a license id is known;
 						// otherwise they use the generic text.
-						if (_licenseId != LicenseId.Unknown)
+						if (_licenseId != LicenseId.NotDefined)
 							return string.Format(Messages.LicenseNotFoundExceptionDetailFormat, ModuleLicense.GetLicense(_licenseId).GetFullName());
 
 						return Messages.LicenseNotFoundExceptionDetails;
@@ -90,13 +90,13 @@ namespace SelroLia.DOCs.Model
 						return Messages.SupportPeriodExpiredErrorDetails;
 
 					case 4:
-						if (_licenseId != LicenseId.Unknown)
+						if (_licenseId != LicenseId.NotDefined)
 							return string.Format(Messages.LicenseExpiredExceptionDetailFormat, ModuleLicense.GetLicense(_licenseId).GetFullName());
 
 						return Messages.LicenseExpiredExceptionDetail;
 
 					case 5:
-						if (_licenseId != LicenseId.Unknown)
+						if (_licenseId != LicenseId.NotDefined)
 							return string.Format(Messages.SupportPeriodExpiredErrorDetailsFromat, ModuleLicense.GetLicense(_licenseId).GetFullName());
 
 						return Messages.SupportPeriodExpiredErrorDetails;

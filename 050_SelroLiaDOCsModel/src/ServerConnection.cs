@@ -985,7 +985,7 @@ namespace SelroLia.DOCs.Model
 				compression,
 				ClientCallHandlerProvider.Instance,
 				windowsAuthentication: parameters.WindowsAuthentication,
-				serverName: server);
+				name: server);
 
 			var client = ServiceManager.Create<ConfigurationClient>(clientSettings);
 			client.Channel.OperationTimeout = ConnectionTimeouts.Login;

@@ -71,6 +71,25 @@ namespace SelroLia.DOCs.Common
         ReferenceAndObject = 17,
 
         [EnumMember]
-        ObjectLink = 18
+        ObjectLink = 18,
+
+        // The kinds the client's rights editor (050 AccessInfo) tells apart and keeps read-only.
+        [EnumMember]
+        StageTransition = 19,
+
+        [EnumMember]
+        AutomaticInheritance = 20,
+
+        [EnumMember]
+        SubjectField = 21,
+
+        [EnumMember]
+        InheritedParameter = 22,
+
+        [EnumMember]
+        StageRoles = 23,
+
+        [EnumMember]
+        Role = 24
     }
 }

@@ -27,6 +27,10 @@ namespace SelroLia.DOCs.Common
         [EnumMember] IncludeHiddenAccessRights = 8192,
         [EnumMember] UseAccessDirection = 16384,
         [EnumMember] DeleteRestrictionDirection = 32768,
-        [EnumMember] ConsiderUserGroupsObjectRestrictionState = 65536
+        [EnumMember] ConsiderUserGroupsObjectRestrictionState = 65536,
+        /// <summary>
+        /// The client's rights editors ask for the default rights when an item has none of its own.
+        /// </summary>
+        [EnumMember] IncludeDefaultIfAccessRightsEmpty = 131072
     }
 }

@@ -11,8 +11,8 @@ namespace SelroLia.DOCs.Model.Access
 		/// <summary>
 		/// Internal, so only this assembly can raise it; other callers just catch it.
 		/// </summary>
-		internal AccessDeniedException( string message, FaultType type )
-			: base( message, type )
+		internal AccessDeniedException( string message, FaultType error )
+			: base( message, error )
 		{
 		}
 	}

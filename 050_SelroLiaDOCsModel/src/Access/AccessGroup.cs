@@ -86,7 +86,7 @@ namespace SelroLia.DOCs.Model.Access
 				// commands are then rebuilt against that previous type.
 				switch ((AccessTypeID)_source.TypeId)
 				{
-					case AccessTypeID.DomainObject:
+					case AccessTypeID.Object:
 						_type = AccessType.Object;
 						break;
 					case AccessTypeID.Reference:
@@ -95,7 +95,7 @@ namespace SelroLia.DOCs.Model.Access
 					case AccessTypeID.Link:
 						_type = AccessType.Link;
 						break;
-					case AccessTypeID.Menu:
+					case AccessTypeID.System:
 						_type = AccessType.System;
 						break;
 				}
@@ -303,7 +303,7 @@ namespace SelroLia.DOCs.Model.Access
 		/// </summary>
 		public bool CanDelete
 		{
-			get => Source.SystemType == SystemObjectType.Default &&
+			get => Source.SystemType == SystemObjectType.NotSystem &&
 			       Connection.HasLicense(LicenseFunction.Configuration);
 		}
 
@@ -496,7 +496,7 @@ namespace SelroLia.DOCs.Model.Access
 		/// <exception cref="InvalidOperationException">Системную группу нельзя удалить.</exception>
 		public void Delete()
 		{
-			if (Source.SystemType != SystemObjectType.Default)
+			if (Source.SystemType != SystemObjectType.NotSystem)
 				throw new InvalidOperationException(string.Format(Messages.RemoveSystemObjectError, ToString()));
 
 			if (!Connection.HasLicense(LicenseFunction.Configuration))

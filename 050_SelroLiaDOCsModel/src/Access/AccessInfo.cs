@@ -23,7 +23,7 @@ namespace SelroLia.DOCs.Model.Access
         /// <param name="accessDirection"></param>
         /// <param name="accessTypeID"></param>
         /// <param name="commandType"></param>
-        public AccessInfo(UserReferenceObject owner, AccessGroup access, ParameterGroup link, AccessInheritedFrom inheritedFrom = AccessInheritedFrom.Main, int xAccessObjectID = 0, int xReferenceID = 0, AccessDirection accessDirection = AccessDirection.Both, AccessCommandType commandType = AccessCommandType.None, AccessTypeID accessTypeID = default(AccessTypeID), DateTime? startDate = null, DateTime? endDate = null, int primaryKey = 0, bool autoGeneratePK = false, bool editable = false)
+        public AccessInfo(UserReferenceObject owner, AccessGroup access, ParameterGroup link, AccessInheritedFrom inheritedFrom = AccessInheritedFrom.Own, int xAccessObjectID = 0, int xReferenceID = 0, AccessDirection accessDirection = AccessDirection.Default, AccessCommandType commandType = AccessCommandType.All, AccessTypeID accessTypeID = default(AccessTypeID), DateTime? startDate = null, DateTime? endDate = null, int primaryKey = 0, bool autoGeneratePK = false, bool editable = false)
         {
             this.Owner = owner;
             this.Access = access;
@@ -116,11 +116,11 @@ namespace SelroLia.DOCs.Model.Access
             this.StageID = 0;
             this.IsAdded = false;
             this.IsModified = false;
-            this.InheritedFrom = AccessInheritedFrom.Main;
+            this.InheritedFrom = AccessInheritedFrom.Own;
             this.xAccessObjectID = 0;
             this.xReferenceID = 0;
-            this.AccessDirection = AccessDirection.Both;
-            this.CommandType = AccessCommandType.None;
+            this.AccessDirection = AccessDirection.Default;
+            this.CommandType = AccessCommandType.All;
             this.AccessTypeID = default(AccessTypeID);
             this.PrimaryKey = 0;
             this.AutoGeneratePK = false;
@@ -191,7 +191,7 @@ namespace SelroLia.DOCs.Model.Access
         /// </summary>
         public bool CanBeEditable(AccessTypeID editorTypeID, bool isInherited, bool isStageEditor)
         {
-            if (InheritedFrom == AccessInheritedFrom.Subfolders || // Нельзя менять наследованные права
+            if (InheritedFrom == AccessInheritedFrom.ParentObjects || // Нельзя менять наследованные права
                 InheritedFrom == AccessInheritedFrom.AutomaticInheritance ||
                 InheritedFrom == AccessInheritedFrom.SubjectField ||
                 InheritedFrom == AccessInheritedFrom.Stage ||
@@ -201,23 +201,23 @@ namespace SelroLia.DOCs.Model.Access
                 return false;
             }
 
-            if (this.CommandType == AccessCommandType.Deny && this.AccessTypeID == AccessTypeID.Deny && this.AccessTypeID == editorTypeID)
+            if (this.CommandType == AccessCommandType.Reference && this.AccessTypeID == AccessTypeID.System && this.AccessTypeID == editorTypeID)
             {
                 return true;
             }
 
-            if (this.CommandType == AccessCommandType.None && this.AccessTypeID == AccessTypeID.Reader && this.AccessTypeID == editorTypeID)
+            if (this.CommandType == AccessCommandType.All && this.AccessTypeID == AccessTypeID.Reference && this.AccessTypeID == editorTypeID)
             {
                 return true;
             }
 
-            if (this.CommandType == AccessCommandType.None && this.AccessTypeID == AccessTypeID.SetState && editorTypeID == AccessTypeID.Reader)
+            if (this.CommandType == AccessCommandType.All && this.AccessTypeID == AccessTypeID.Owner && editorTypeID == AccessTypeID.Reference)
             {
                 return true;
             }
 
-            if (this.CommandType == AccessCommandType.Grant && this.AccessTypeID == AccessTypeID.Reader &&
-                (editorTypeID == AccessTypeID.Reader || editorTypeID == AccessTypeID.Editor))
+            if (this.CommandType == AccessCommandType.Object && this.AccessTypeID == AccessTypeID.Reference &&
+                (editorTypeID == AccessTypeID.Reference || editorTypeID == AccessTypeID.Object))
             {
                 // Even with isInherited set, InheritedParameter and StageRoles grants of Reader
                 // stay read-only.
@@ -226,13 +226,13 @@ namespace SelroLia.DOCs.Model.Access
 
             // Only non-stage entries (StageID 0) are handled here. Stage entries fall to the next
             // check and need isStageEditor.
-            if (this.CommandType == AccessCommandType.Grant && editorTypeID == AccessTypeID.Editor && StageID == 0 &&
-                (this.AccessTypeID == editorTypeID || this.AccessTypeID == AccessTypeID.SetState))
+            if (this.CommandType == AccessCommandType.Object && editorTypeID == AccessTypeID.Object && StageID == 0 &&
+                (this.AccessTypeID == editorTypeID || this.AccessTypeID == AccessTypeID.Owner))
             {
                 return true;
             }
 
-            if (this.CommandType == AccessCommandType.Grant && this.AccessTypeID == AccessTypeID.Editor && this.StageID != 0 &&
+            if (this.CommandType == AccessCommandType.Object && this.AccessTypeID == AccessTypeID.Object && this.StageID != 0 &&
                 isStageEditor && this.AccessTypeID == editorTypeID)
             {
                 return true;
@@ -250,11 +250,11 @@ namespace SelroLia.DOCs.Model.Access
             if (!CanBeEditable(editorTypeID, inherited, isStageEditor))
                 return false;
 
-            if (this.CommandType == AccessCommandType.Grant && editorTypeID == AccessTypeID.Editor)
+            if (this.CommandType == AccessCommandType.Object && editorTypeID == AccessTypeID.Object)
             {
-                if (inherited || this.AccessTypeID == AccessTypeID.Reader)
+                if (inherited || this.AccessTypeID == AccessTypeID.Reference)
                     return true;
-                if (this.AccessTypeID == AccessTypeID.SetState && this.InheritedFrom != AccessInheritedFrom.Role && this.InheritedFrom != AccessInheritedFrom.Main)
+                if (this.AccessTypeID == AccessTypeID.Owner && this.InheritedFrom != AccessInheritedFrom.Role && this.InheritedFrom != AccessInheritedFrom.Own)
                     return true;
                 if (this.InheritedFrom == AccessInheritedFrom.InheritedParameter)
                 {

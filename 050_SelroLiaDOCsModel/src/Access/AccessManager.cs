@@ -314,7 +314,7 @@ namespace SelroLia.DOCs.Model.Access
 					// inherited origin only when isInherit is true.
 					if (isInherit.HasValue && isInherit.HasValue && isInherit.Value)
 					{
-						a.InheritedFrom = AccessInheritedFrom.None;
+						a.InheritedFrom = AccessInheritedFrom.Own;
 					}
 				}
 			});
@@ -388,7 +388,7 @@ namespace SelroLia.DOCs.Model.Access
 
 			if (IsInherit == inherit) return;
 
-			if (Reference.Description.CheckAccess == AccessRightsMode.None)
+			if (Reference.Description.CheckAccess == AccessRightsMode.Disabled)
 			{
 				throw new InvalidOperationException(string.Format(Strings.ReferenceDoesNotSupportObjectAccessError, Reference));
 			}
@@ -536,7 +536,7 @@ namespace SelroLia.DOCs.Model.Access
 			          null,
 			          CommandType,
 			          AccessTypeID,
-			          AccessDirection.Get,
+			          AccessDirection.Default,
 			          null,
 			          startDate,
 			          endDate);
@@ -637,7 +637,7 @@ namespace SelroLia.DOCs.Model.Access
 				accessInfo = new AccessInfo(owner, group, link)
 				{
 					AccessDirection = accessDirection,
-					InheritedFrom = AccessInheritedFrom.None,
+					InheritedFrom = AccessInheritedFrom.Own,
 					CommandType = commandType,
 					AccessTypeID = accessTypeID,
 					PrimaryKey = primaryKey,
@@ -665,7 +665,7 @@ namespace SelroLia.DOCs.Model.Access
 				accessInfo.IsModified = true;
 				accessInfo.Editable = true;
 				accessInfo.AccessTypeID = accessTypeID;
-				accessInfo.InheritedFrom = AccessInheritedFrom.None;
+				accessInfo.InheritedFrom = AccessInheritedFrom.Own;
 				accessInfo.StartDate = startDate;
 				accessInfo.EndDate = endDate;
 			}
@@ -781,7 +781,7 @@ namespace SelroLia.DOCs.Model.Access
 					throw new ArgumentException(string.Format(Strings.LinkIsNotSupportedError, link), nameof(link));
 				}
 
-				if (link.CheckAccess == AccessRightsMode.None)
+				if (link.CheckAccess == AccessRightsMode.Disabled)
 				{
 					throw new ArgumentException(string.Format(Strings.LinkDoesNotSupportAccessError, link), nameof(link));
 				}
@@ -792,7 +792,7 @@ namespace SelroLia.DOCs.Model.Access
 			{
 				switch (type.Type)
 				{
-					case AccessCommandType.Global:
+					case AccessCommandType.System:
 						if (Object != null)
 						{
 							throw new ArgumentException(string.Format(Strings.ItemNotSupportedError, type), paramName);
@@ -1233,7 +1233,7 @@ namespace SelroLia.DOCs.Model.Access
 				throw new ArgumentNullException(nameof(reference));
 			}
 
-			AccessManager accessManager = new AccessManager(reference.Connection, reference, null, null, AccessCommandType.Any, AccessTypeID.Reference, AccessRightsLoadOptions.None);
+			AccessManager accessManager = new AccessManager(reference.Connection, reference, null, null, AccessCommandType.All, AccessTypeID.Reference, AccessRightsLoadOptions.None);
 
 			accessManager.Initialize(false);
 
@@ -1247,7 +1247,7 @@ namespace SelroLia.DOCs.Model.Access
 				throw new ArgumentNullException(nameof(reference));
 			}
 
-			AccessManager accessManager = new AccessManager(reference.Connection, reference, null, null, AccessCommandType.Any, AccessTypeID.Reference, AccessRightsLoadOptions.None);
+			AccessManager accessManager = new AccessManager(reference.Connection, reference, null, null, AccessCommandType.All, AccessTypeID.Reference, AccessRightsLoadOptions.None);
 
 			await accessManager.InitializeAsync(false, token).ConfigureAwait(false);
 
@@ -1299,7 +1299,7 @@ namespace SelroLia.DOCs.Model.Access
 				throw new ArgumentNullException(nameof(reference));
 			}
 
-			AccessManager accessManager = new AccessManager(reference.Connection, reference, null, null, AccessCommandType.Any, AccessTypeID.Any, AccessRightsLoadOptions.IncludeDefaultIfAccessRightsEmpty);
+			AccessManager accessManager = new AccessManager(reference.Connection, reference, null, null, AccessCommandType.All, AccessTypeID.All, AccessRightsLoadOptions.IncludeDefaultIfAccessRightsEmpty);
 
 			accessManager.Initialize(false);
 
@@ -1313,7 +1313,7 @@ namespace SelroLia.DOCs.Model.Access
 				throw new ArgumentNullException(nameof(reference));
 			}
 
-			AccessManager accessManager = new AccessManager(reference.Connection, reference, null, null, AccessCommandType.Any, AccessTypeID.Any, AccessRightsLoadOptions.IncludeDefaultIfAccessRightsEmpty);
+			AccessManager accessManager = new AccessManager(reference.Connection, reference, null, null, AccessCommandType.All, AccessTypeID.All, AccessRightsLoadOptions.IncludeDefaultIfAccessRightsEmpty);
 
 			await accessManager.InitializeAsync(false, token).ConfigureAwait(false);
 
@@ -1553,7 +1553,7 @@ namespace SelroLia.DOCs.Model.Access
                         // The parent lookup can return null, in which case nothing is cached and
                         // the lookup is tried again on the next read.
                         if (ParentAccessObject != null)
-						    _inheritAccessManager = GetReferenceObjectAccess(ParentAccessObject, _options | AccessRightsLoadOptions.ForInheritance);
+						    _inheritAccessManager = GetReferenceObjectAccess(ParentAccessObject, _options | AccessRightsLoadOptions.InheritedMode);
 					}
 					else
 					{

@@ -468,12 +468,12 @@ namespace SelroLia.DOCs.Model.Classes
 		/// <summary>
 		/// Получает значение, определяющее, можно ли редактировать класс.
 		/// </summary>
-		public bool CanEdit => Source.SystemType != SystemObjectType.System;
+		public bool CanEdit => Source.SystemType != Data.SystemObjectType.System;
 
 		/// <summary>
 		/// Получает значение, определяющее, можно ли удалить класс.
 		/// </summary>
-		public bool CanDelete => Source.SystemType == SystemObjectType.Normal;
+		public bool CanDelete => Source.SystemType == Data.SystemObjectType.NotSystem;
 
 		/// <summary>
 		/// Определяет, можно ли для текущего класса создать дочерний объект класса, заданного в параметре <paramref name="classObject"/>.

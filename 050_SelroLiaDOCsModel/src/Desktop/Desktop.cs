@@ -193,7 +193,7 @@ namespace SelroLia.DOCs.Model.Desktop
                 return Array.Empty<DesktopObject>();
             }
 
-            var operation = DesktopOperationInfo.Create(delete ? DesktopOperationType.CheckOutAndDeleteFromServer : DesktopOperationType.CheckOut, objects, packetSize);
+            var operation = DesktopOperationInfo.Create(delete ? DesktopOperationType.CheckOutForDelete : DesktopOperationType.CheckOut, objects, packetSize);
 
             // With no callback registered the operation always proceeds. A callback returning
             // false cancels silently with an empty result rather than throwing.
@@ -292,7 +292,7 @@ namespace SelroLia.DOCs.Model.Desktop
                 return Array.Empty<DesktopObject>();
             }
 
-            var operation = await DesktopOperationInfo.CreateAsync(delete ? DesktopOperationType.CheckOutAndDeleteFromServer : DesktopOperationType.CheckOut, objects, packetSize, token).ConfigureAwait(false);
+            var operation = await DesktopOperationInfo.CreateAsync(delete ? DesktopOperationType.CheckOutForDelete : DesktopOperationType.CheckOut, objects, packetSize, token).ConfigureAwait(false);
 
             if (ServerConnection.Callback != null && !await ServerConnection.Callback.OnDesktopOperationAsync(operation, context).ConfigureAwait(false))
             {
@@ -1683,7 +1683,7 @@ namespace SelroLia.DOCs.Model.Desktop
                 filters.FromChangelistNumber,
                 filters.ToChangelistNumber,
                 filters.HostName,
-                withLabel ? SelroLia.DOCs.Data.ChangelistLoadType.Full : SelroLia.DOCs.Data.ChangelistLoadType.Short);
+                withLabel ? SelroLia.DOCs.Data.ChangelistLoadType.All : SelroLia.DOCs.Data.ChangelistLoadType.WithoutLabel);
             var collect = new List<Changelist>(changelists.Count);
 
             foreach (var changelist in changelists)
@@ -1722,7 +1722,7 @@ namespace SelroLia.DOCs.Model.Desktop
             var changelists = referenceObject.Reference.Connection.Server.GetObjectChangelists(
                 referenceObject.Reference.Id,
                 referenceObject.Id,
-                withLabel ? SelroLia.DOCs.Data.ChangelistLoadType.Full : SelroLia.DOCs.Data.ChangelistLoadType.Short);
+                withLabel ? SelroLia.DOCs.Data.ChangelistLoadType.All : SelroLia.DOCs.Data.ChangelistLoadType.WithoutLabel);
 
             // A null server result is passed through as null rather than as an empty list.
             if (changelists == null)
@@ -2159,7 +2159,7 @@ namespace SelroLia.DOCs.Model.Desktop
             // the error, so partial success still updates the local state.
             if (processedRecycleBinInfo.errorDesktopObjects.Count != 0)
             {
-                operation.Connection.Logging.AccessesLog.WriteLogEvent(AccessesLogEventType.ErrorEmptyRecycleBin);
+                operation.Connection.Logging.AccessesLog.WriteLogEvent(AccessesLogEventType.ClearRecycleBinDenied);
                 throw new EmptyRecycleBinError(processedRecycleBinInfo.errorDesktopObjects);
             }
 
@@ -2232,7 +2232,7 @@ namespace SelroLia.DOCs.Model.Desktop
             await Reference.UpdateLastRevisionNamesAsync(processedRecycleBinInfo.toUpdateLastRevisionNames, token).ConfigureAwait(false);
             if (processedRecycleBinInfo.errorDesktopObjects.Count != 0)
             {
-                await operation.Connection.Logging.AccessesLog.WriteLogEventAsync(AccessesLogEventType.ErrorEmptyRecycleBin, token: token).ConfigureAwait(false);
+                await operation.Connection.Logging.AccessesLog.WriteLogEventAsync(AccessesLogEventType.ClearRecycleBinDenied, token: token).ConfigureAwait(false);
                 throw new EmptyRecycleBinError(processedRecycleBinInfo.errorDesktopObjects);
             }
 
@@ -2331,7 +2331,7 @@ namespace SelroLia.DOCs.Model.Desktop
                 ServerConnection.Callback == null ||
                 ServerConnection.Callback != null && !ServerConnection.Callback.OnDesktopOperation(operation, null))
             {
-                return RestoreDuplicatesMode.Overwrite;
+                return RestoreDuplicatesMode.AlwaysCreateNewCopy;
             }
 
             var packetParameters = operation.CreatePacketOperation();
@@ -2352,7 +2352,7 @@ namespace SelroLia.DOCs.Model.Desktop
                 ServerConnection.Callback == null ||
                 ServerConnection.Callback != null && !ServerConnection.Callback.OnDesktopOperation(operation, null))
             {
-                return RestoreDuplicatesMode.Overwrite;
+                return RestoreDuplicatesMode.AlwaysCreateNewCopy;
             }
 
             var packetParameters = operation.CreatePacketOperation();
@@ -2361,14 +2361,14 @@ namespace SelroLia.DOCs.Model.Desktop
         }
 
         /// <summary>
-        /// Turns the server's duplicate list into a restore mode. None when the list is empty. If
+        /// Turns the server's duplicate list into a restore mode. Prompt when the list is empty. If
         /// any duplicate can be restored under a new name, the user chooses: Yes renames, No
         /// overwrites, Cancel aborts. Otherwise the user is only told about the duplicates and they
         /// are overwritten.
         /// </summary>
         private static RestoreDuplicatesMode CalculateRestoreDuplicateMode(List<DuplicateInfo> duplicatedObjects)
         {
-            var returnMode = RestoreDuplicatesMode.None;
+            var returnMode = RestoreDuplicatesMode.Prompt;
 
             // This is true whenever the list has at least one entry, even if that entry's object
             // collection is empty, because Select yields one element per list item.
@@ -2382,12 +2382,12 @@ namespace SelroLia.DOCs.Model.Desktop
 
                     if (dialogResult == CallbackDialogResult.Yes)
                     {
-                        returnMode = RestoreDuplicatesMode.RestoreWithNewName;
+                        returnMode = RestoreDuplicatesMode.Rename;
                     }
 
                     else if (dialogResult == CallbackDialogResult.No)
                     {
-                        returnMode = RestoreDuplicatesMode.Overwrite;
+                        returnMode = RestoreDuplicatesMode.AlwaysCreateNewCopy;
                     }
 
                     else if (dialogResult == CallbackDialogResult.Cancel)
@@ -2398,7 +2398,7 @@ namespace SelroLia.DOCs.Model.Desktop
                 else
                 {
                     ServerConnection.Callback.ShowMessage(Messages.RestoreFromRecycleDuplicates, MessageDialogType.Information);
-                    returnMode = RestoreDuplicatesMode.Overwrite;
+                    returnMode = RestoreDuplicatesMode.AlwaysCreateNewCopy;
                 }
             }
 

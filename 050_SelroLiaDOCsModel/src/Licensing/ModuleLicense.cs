@@ -227,7 +227,7 @@ namespace SelroLia.DOCs.Model.Licensing
             );
 
             public static readonly ModuleLicense CRM = new ModuleLicense(
-                LicenseId.CRM,
+                LicenseId.Crm,
                 "CRM",
                 LicenseFunction.EditCRM,
                 LicenseFunction.EditFiles
@@ -263,7 +263,7 @@ namespace SelroLia.DOCs.Model.Licensing
             );
 
             public static readonly ModuleLicense ProjectManagement = new ModuleLicense(
-                LicenseId.Projects,
+                LicenseId.ProjectManagement,
                 Strings.Texts.ProjectsLicense,
                 LicenseFunction.EditProjects
             );
@@ -283,7 +283,7 @@ namespace SelroLia.DOCs.Model.Licensing
             );
 
             public static readonly ModuleLicense CreoIntegration = new ModuleLicense(
-                LicenseId.CreoIntegration,
+                LicenseId.ProEIntegration,
                 "PTC Creo",
                 LicenseFunction.CreoIntegration
             );
@@ -339,20 +339,20 @@ namespace SelroLia.DOCs.Model.Licensing
             /// be declared above it. A module declared further down would still be null here.
             /// </summary>
             public static readonly ModuleSetLicense StandardSet = new ModuleSetLicense(
-                LicenseId.StandardSet,
+                LicenseId.SetStandard,
                 Strings.Texts.StandardSet,
                 Client
             );
 
             public static readonly ModuleSetLicense OfficeSet = new ModuleSetLicense(
-                LicenseId.OfficeSet,
+                LicenseId.SetOffice,
                 Strings.Texts.OfficeSet,
                 Client,
                 CRM
             );
 
             public static readonly ModuleSetLicense ProfessionalSet = new ModuleSetLicense(
-                LicenseId.PDMSet,
+                LicenseId.SetProfessional,
                 Strings.Texts.ProfessionalSet,
                 Client,
                 ReportDesigner,
@@ -366,7 +366,7 @@ namespace SelroLia.DOCs.Model.Licensing
             /// This bundle contains every module of ProfessionalSet plus CRM and ProjectManagement.
             /// </summary>
             public static readonly ModuleSetLicense EnterpriseSet = new ModuleSetLicense(
-                LicenseId.EnterpriseSet,
+                LicenseId.SetCorporate,
                 Strings.Texts.EnterpriseSet,
                 Client,
                 CRM,
@@ -379,7 +379,7 @@ namespace SelroLia.DOCs.Model.Licensing
             );
 
             public static readonly ModuleSetLicense АdministratorSet = new ModuleSetLicense(
-                LicenseId.AministratorSet,
+                LicenseId.SetAdministrator,
                 Strings.Texts.AdministratorSet,
                 Client,
                 ReportDesigner,
@@ -389,7 +389,7 @@ namespace SelroLia.DOCs.Model.Licensing
             );
 
             public static readonly ModuleSetLicense DeveloperSet = new ModuleSetLicense(
-                LicenseId.DevelopmentSet,
+                LicenseId.SetDeveloper,
                 Strings.Texts.DeveloperSet,
                 Client,
                 Development
@@ -438,7 +438,7 @@ namespace SelroLia.DOCs.Model.Licensing
             );
 
             public static readonly ModuleLicense CRM = new ModuleLicense(
-                LicenseId.CRM,
+                LicenseId.Crm,
                 "CRM",
                 LicenseFunction.EditFiles,
                 LicenseFunction.EditCRM
@@ -489,7 +489,7 @@ namespace SelroLia.DOCs.Model.Licensing
             /// above this line.
             /// </summary>
             public static readonly ModuleSetLicense OfficeSet = new ModuleSetLicense(
-                LicenseId.OfficeSet,
+                LicenseId.SetOffice,
                 Strings.Texts.OfficeSet,
                 Client,
                 CRM,
@@ -497,7 +497,7 @@ namespace SelroLia.DOCs.Model.Licensing
             );
 
             public static readonly ModuleSetLicense ProfessionalSet = new ModuleSetLicense(
-                LicenseId.PDMSet,
+                LicenseId.SetProfessional,
                 Strings.Texts.ProfessionalSet,
                 Client,
                 CRM,
@@ -511,7 +511,7 @@ namespace SelroLia.DOCs.Model.Licensing
             /// Development.
             /// </summary>
             public static readonly ModuleSetLicense AdministratorSet = new ModuleSetLicense(
-                LicenseId.AministratorSet,
+                LicenseId.SetAdministrator,
                 Strings.Texts.AdministratorSet,
                 Client,
                 CRM,
@@ -599,7 +599,7 @@ namespace SelroLia.DOCs.Model.Licensing
                 );
 
                 DataEditing = new ModuleLicense(
-                        LicenseId.DataEditing,
+                        LicenseId.Editing,
                         Strings.Texts.DataEditingLic,
                         LicenseFunction.EditReferenceObjects,
                         LicenseFunction.EditFiles,
@@ -615,7 +615,7 @@ namespace SelroLia.DOCs.Model.Licensing
                 );
 
                 CRM = new ModuleLicense(
-                    LicenseId.CRM,
+                    LicenseId.Crm,
                     "CRM",
                     LicenseFunction.EditFiles,
                     LicenseFunction.EditCRM
@@ -644,7 +644,7 @@ namespace SelroLia.DOCs.Model.Licensing
                 );
 
                 Projects = new ModuleLicense(
-                    LicenseId.Projects,
+                    LicenseId.ProjectManagement,
                     Strings.Texts.ProjectsLicense,
                     LicenseFunction.EditFiles,
                     LicenseFunction.EditProjects,
@@ -673,25 +673,25 @@ namespace SelroLia.DOCs.Model.Licensing
                 );
 
                 StructuredDocuments = new ModuleLicense(
-                    LicenseId.StructuredDocuments,
+                    LicenseId.StructuredDocumentsManagement,
                     Strings.Texts.StructuredDocumentsLicense,
                     LicenseFunction.StructuredDocuments
                 );
 
                 RequirementsManagement = new ModuleLicense(
-                    LicenseId.RequirementsManagementAddIn,
+                    LicenseId.ModuleRequirementsManagement,
                     Strings.Texts.RequirementsManagementLicense,
                     LicenseFunction.RequirementsManagement
                 );
 
                 RisksManagement = new ModuleLicense(
-                            LicenseId.RisksManagementAddIn,
+                            LicenseId.RisksManagement,
                             Strings.Texts.RisksManagementLicense,
                             LicenseFunction.RisksManagement
                         );
 
                 CreoIntegration = new ModuleLicense(
-                    LicenseId.CreoIntegration,
+                    LicenseId.ProEIntegration,
                     "PTC Creo",
                     LicenseFunction.CreoIntegration
                 );
@@ -746,20 +746,20 @@ namespace SelroLia.DOCs.Model.Licensing
 
                 // This is the smallest bundle, with Client only. StandardSet adds DataEditing.
                 BasicSet = new ModuleSetLicense(
-                    LicenseId.BasicSet,
+                    LicenseId.SetBasic,
                     Strings.Texts.BasicLic,
                     Client
                 );
 
                 StandardSet = new ModuleSetLicense(
-                    LicenseId.StandardSet,
+                    LicenseId.SetStandard,
                     Strings.Texts.StandartLic,
                     Client,
                     DataEditing
                 );
 
                 ECMSet = new ModuleSetLicense(
-                    LicenseId.ECMSet,
+                    LicenseId.SetEcmMinimal,
                     Strings.Texts.ECMSet,
                     Client,
                     DataEditing,
@@ -767,7 +767,7 @@ namespace SelroLia.DOCs.Model.Licensing
                 );
 
                 PDMSet = new ModuleSetLicense(
-                    LicenseId.PDMSet,
+                    LicenseId.SetProfessional,
                     "PDM",
                     Client,
                     DataEditing,
@@ -777,7 +777,7 @@ namespace SelroLia.DOCs.Model.Licensing
                 );
 
                 ChancellerySet = new ModuleSetLicense(
-                    LicenseId.ChancellerySet,
+                    LicenseId.SetChancellery,
                     Strings.Texts.CancellerySet,
                     Client,
                     Chancellery
@@ -786,7 +786,7 @@ namespace SelroLia.DOCs.Model.Licensing
                 // Display name "CRM" matches the CRM module's name. They still sort apart because
                 // one is a bundle and one is a module.
                 CRMSet = new ModuleSetLicense(
-                    LicenseId.CRMSet,
+                    LicenseId.SetManager,
                     "CRM",
                     Client,
                     Chancellery,
@@ -794,7 +794,7 @@ namespace SelroLia.DOCs.Model.Licensing
                 );
 
                 ProjectManagementSet = new ModuleSetLicense(
-                    LicenseId.ProjectManagementSet,
+                    LicenseId.SetProjectManager,
                     Strings.Texts.ProjectManagementSet,
                     Client,
                     DataEditing,
@@ -802,7 +802,7 @@ namespace SelroLia.DOCs.Model.Licensing
                 );
 
                 АdministratorSet = new ModuleSetLicense(
-                    LicenseId.AministratorSet,
+                    LicenseId.SetAdministrator,
                     Strings.Texts.AdministratorSetLic,
                     Client,
                     DataEditing,
@@ -811,7 +811,7 @@ namespace SelroLia.DOCs.Model.Licensing
                 );
 
                 RequirementsManagementSet = new ModuleSetLicense(
-                    LicenseId.RequirementsManagementSet,
+                    LicenseId.SetRequirementsManagement,
                     Strings.Texts.RequirementsManagementSetLicense,
                     Client,
                     DataEditing,
@@ -822,7 +822,7 @@ namespace SelroLia.DOCs.Model.Licensing
                 // This uses the same display text as the RisksManagement module. Only the type
                 // difference separates the two in the sorted list.
                 RisksManagementSet = new ModuleSetLicense(
-                                   LicenseId.RisksManagementSet,
+                                   LicenseId.SetRisksManagement,
                                    Strings.Texts.RisksManagementLicense,
                                    Client,
                                    RisksManagement
@@ -855,7 +855,7 @@ namespace SelroLia.DOCs.Model.Licensing
                 );
 
                 TechnologySet = new ModuleSetLicense(
-                    LicenseId.TechnologySet,
+                    LicenseId.SetTechnology,
                     Strings.Texts.TechnologySet,
                     Client,
                     DataEditing,
@@ -880,7 +880,7 @@ namespace SelroLia.DOCs.Model.Licensing
                 );
 
                 Metrology = new ModuleLicense(
-                    LicenseId.Metrology,
+                    LicenseId.MetrologyModule,
                     Strings.Texts.MetrologyLicense,
                     LicenseFunction.Metrology
                 );
@@ -897,7 +897,7 @@ namespace SelroLia.DOCs.Model.Licensing
                 // This overload takes the modules and a separate array of functions, so Mdm is
                 // given directly to the bundle rather than through one of its modules.
                 MdmBasicSet = new ModuleSetLicense(
-                    LicenseId.MdmBasicSet,
+                    LicenseId.MdmModule,
                     Strings.Texts.MdmBasicLicense,
                     new ModuleLicense[] { Client, DataEditing, Materials },
                     new LicenseFunction[] { LicenseFunction.Mdm }
@@ -936,7 +936,7 @@ namespace SelroLia.DOCs.Model.Licensing
                     );
 
                 KanbanBoardsSet = new ModuleSetLicense(
-                    LicenseId.KanbanBoardsSet,
+                    LicenseId.SetKanbanBoards,
                     Strings.Texts.KanbanBoards,
                     Client,
                     KanbanBoards
@@ -999,7 +999,7 @@ namespace SelroLia.DOCs.Model.Licensing
                 // Built after the array is complete, so DevelopmentSet holds every other entry but
                 // not itself.
                 DevelopmentSet = new ModuleSetLicense(
-                    LicenseId.DevelopmentSet,
+                    LicenseId.SetDeveloper,
                     Strings.Texts.DevelopmentSetLic,
                     licenses
                 );

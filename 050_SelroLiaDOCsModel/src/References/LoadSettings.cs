@@ -1523,7 +1523,7 @@ namespace SelroLia.DOCs.Model.References
 			// The flag for omitted binary values must match AddParameters, which already leaves
 			// blob parameters out in this case.
 			if (!LoadBinaryParameters)
-				result.Flags |= AdditionalFlags.OmittedBinaryValues;
+				result.Flags |= AdditionalFlags.SkipBinaryData;
 
 			// A hierarchy parameter list exists only when not all hierarchy parameters are loaded
 			// and a hierarchy group exists. A null list sends no restriction.

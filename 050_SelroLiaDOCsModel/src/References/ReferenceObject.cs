@@ -803,7 +803,7 @@ namespace SelroLia.DOCs.Model.References
 					SelroLia.DOCs.Resources.Strings.Messages.NeedActivateReferenceBeforeEditObjectError);
 			}
 
-			if (_baseObject.ObjectInfo.SystemType == Data.SystemObjectType.SystemObject)
+			if (_baseObject.ObjectInfo.SystemType == Data.SystemObjectType.System)
 			{
 				if (!throwOnError)
 					return false;
@@ -1035,9 +1035,9 @@ namespace SelroLia.DOCs.Model.References
 					SelroLia.DOCs.Resources.Strings.Messages.RemoveObjectOfInnactiveReferenceError);
 			}
 
-			// Deletion rejects every non-Regular system type, while editing rejects only
-			// SystemObject.
-			if (_baseObject.ObjectInfo.SystemType != Data.SystemObjectType.Regular)
+			// Deletion rejects every system type but NotSystem, while editing rejects only
+			// System.
+			if (_baseObject.ObjectInfo.SystemType != Data.SystemObjectType.NotSystem)
 			{
 				//Удаление системного объекта недопустимо.
 				if (!throwOnError)

@@ -910,7 +910,7 @@ namespace SelroLia.DOCs.Model.Structure
         /// Получает признак того, что можно удалить группу параметров.
         /// Запись <see langword="true"/> возвращается для пользовательских групп параметров.
         /// </summary>
-        public bool CanDelete => Source.SystemType == Data.SystemObjectType.User;
+        public bool CanDelete => Source.SystemType == Data.SystemObjectType.NotSystem;
 
         public ParameterInfoCollection Parameters { get; private set; }
 

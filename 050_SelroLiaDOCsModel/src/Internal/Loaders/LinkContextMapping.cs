@@ -25,10 +25,10 @@ internal sealed class LinkContextMapping
         // masters.
         var contextRows = new Dictionary<int, List<int>>(dataTable.RowCount);
 
-        var masterIdColumn = dataTable.Find<int>(LinkSystem.MasterId.EnumToString());
+        var masterIdColumn = dataTable.Find<int>(LinkSystem.MasterID.EnumToString());
 
-        _slaveIdColumn = dataTable.Find<int>(LinkSystem.SlaveId.EnumToString()).ToFrozen();
-        _contextColumn = dataTable.Find<byte[]>(LinkSystem.ValuesContext.EnumToString()).ToFrozen();
+        _slaveIdColumn = dataTable.Find<int>(LinkSystem.SlaveID.EnumToString()).ToFrozen();
+        _contextColumn = dataTable.Find<byte[]>(LinkSystem.Context.EnumToString()).ToFrozen();
 
         for (int row = 0; row < dataTable.RowCount; row++)
         {

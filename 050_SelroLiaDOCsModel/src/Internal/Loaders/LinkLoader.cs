@@ -168,7 +168,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
                     isPartialLoad = false;
 
                 _objects = objects;
-                State = isPartialLoad ? LoadState.PartialResult : LoadState.Result;
+                State = isPartialLoad ? LoadState.PartLoaded : LoadState.Loaded;
             }
         }
 

@@ -26,9 +26,9 @@ internal class LinkMapping
     public LinkMapping(DynamicDataTable linksTable)
     {
         _linksTable = linksTable;
-        _masterIdColumn = linksTable.Find<int>(LinkSystemFields.MasterObjectId.EnumToString()).ToFrozen();
-        _slaveIdColumn = linksTable.Find<int>(LinkSystemFields.SlaveObjectId.EnumToString()).ToFrozen();
-        _contextColumn = linksTable.Find<byte[]>(LinkSystemFields.LinkContext.EnumToString()).ToFrozen();
+        _masterIdColumn = linksTable.Find<int>(LinkSystemFields.MasterID.EnumToString()).ToFrozen();
+        _slaveIdColumn = linksTable.Find<int>(LinkSystemFields.SlaveID.EnumToString()).ToFrozen();
+        _contextColumn = linksTable.Find<byte[]>(LinkSystemFields.Context.EnumToString()).ToFrozen();
 
         // The version column may be absent; then every key is built with version 0 or without a
         // version.

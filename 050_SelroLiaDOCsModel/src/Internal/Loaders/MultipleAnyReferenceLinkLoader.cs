@@ -209,11 +209,11 @@ internal class MultipleAnyReferenceLinkLoader : MultipleRelationLoader
         // considered only in that case.
         if (useStaticReference && relationLoadSettings!.StaticReferenceSettings.HasFlag(StaticReferenceLoadSettings.ForbidFullLoading))
         {
-            settings.Flags |= AdditionalFlags.OnlyStaticReferenceObjects;
+            settings.Flags |= AdditionalFlags.NotLoadObjects;
 
             if (relationLoadSettings.StaticReferenceSettings.HasFlag(StaticReferenceLoadSettings.CheckVersion))
             {
-                settings.Flags |= AdditionalFlags.CheckObjectVersion;
+                settings.Flags |= AdditionalFlags.CheckVersion;
             }
         }
 
@@ -250,11 +250,11 @@ internal class MultipleAnyReferenceLinkLoader : MultipleRelationLoader
 
         if (useStaticReference && relationLoadSettings!.StaticReferenceSettings.HasFlag(StaticReferenceLoadSettings.ForbidFullLoading))
         {
-            settings.Flags |= AdditionalFlags.OnlyStaticReferenceObjects;
+            settings.Flags |= AdditionalFlags.NotLoadObjects;
 
             if (relationLoadSettings.StaticReferenceSettings.HasFlag(StaticReferenceLoadSettings.CheckVersion))
             {
-                settings.Flags |= AdditionalFlags.CheckObjectVersion;
+                settings.Flags |= AdditionalFlags.CheckVersion;
             }
         }
 

@@ -313,10 +313,10 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
             // holds a loaded object. Only then does CheckVersion add LoadAllVersions.
             if (useStaticReference && (relationLoadSettings.StaticReferenceSettings.HasFlag(StaticReferenceLoadSettings.ForbidFullLoading) || relationLoadSettings.StaticReference.Cache.HasLoadedObject))
             {
-                settings.Flags |= AdditionalFlags.ForbidFullLoading;
+                settings.Flags |= AdditionalFlags.NotLoadObjects;
 
                 if (relationLoadSettings.StaticReferenceSettings.HasFlag(StaticReferenceLoadSettings.CheckVersion))
-                    settings.Flags |= AdditionalFlags.LoadAllVersions;
+                    settings.Flags |= AdditionalFlags.CheckVersion;
             }
 
             // System and administrator connections load with no access filter.
@@ -411,10 +411,10 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 
             if (useStaticReference && (relationLoadSettings.StaticReferenceSettings.HasFlag(StaticReferenceLoadSettings.ForbidFullLoading) || relationLoadSettings.StaticReference.Cache.HasLoadedObject))
             {
-                settings.Flags |= AdditionalFlags.ForbidFullLoading;
+                settings.Flags |= AdditionalFlags.NotLoadObjects;
 
                 if (relationLoadSettings.StaticReferenceSettings.HasFlag(StaticReferenceLoadSettings.CheckVersion))
-                    settings.Flags |= AdditionalFlags.LoadAllVersions;
+                    settings.Flags |= AdditionalFlags.CheckVersion;
             }
 
             var filter = Object.Reference.Connection.IsSystem || Object.Reference.Connection.IsAdministrator ? null : await Relation.SlaveGroup.GetAccessFilterAsync(token).ConfigureAwait(false);
@@ -900,17 +900,17 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
                 relationLoadSettings?.StaticReferenceSettings.HasFlag(StaticReferenceLoadSettings.ForbidFullLoading) is true ||
                 relationLoadSettings?.StaticReference.Cache.HasLoadedObject is true))
             {
-                settings.Flags |= AdditionalFlags.ForbidFullLoading;
+                settings.Flags |= AdditionalFlags.NotLoadObjects;
 
                 if (relationLoadSettings.StaticReferenceSettings.HasFlag(StaticReferenceLoadSettings.CheckVersion))
-                    settings.Flags |= AdditionalFlags.LoadAllVersions;
+                    settings.Flags |= AdditionalFlags.CheckVersion;
             }
 
             // A hierarchy-table load that is not a hierarchy request always forbids full loading,
             // whatever the static-reference settings say.
             if (!hierarchy && hierarchyLoading)
             {
-                settings.Flags |= AdditionalFlags.ForbidFullLoading;
+                settings.Flags |= AdditionalFlags.NotLoadObjects;
             }
         }
 

@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
     {
       // A loader that has not loaded yet starts a fresh list; an already loaded one keeps its
       // links and only grows capacity for the incoming batch.
-      if( _links == null || State == LoadState.None )
+      if( _links == null || State == LoadState.NotLoaded )
         _links = new List<ComplexHierarchyLink>(linksCount);
       else
         _links.Capacity = _links.Count + linksCount;

@@ -603,7 +603,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 				throw new InvalidOperationException(String.Format(Strings.Messages.ShouldDeactivateReference, classObject.Classes.Owner));
 			if (classObject.ChildClasses.Count > 0)
 				throw new ArgumentException(Strings.Messages.CannotDeleteType, nameof(classObject));
-			if (classObject.Source.SystemType != SystemObjectType.User)
+			if (classObject.Source.SystemType != SelroLia.DOCs.Data.SystemObjectType.NotSystem)
 				throw new InvalidOperationException(String.Format(Strings.Messages.CannotDeleteSystemObject, classObject));
 			if (classObject.Classes.AllClasses.Count == 1)
 				throw new InvalidOperationException(classObject.Classes.Owner.IsReference ? Strings.Messages.NoTypesInReference : Strings.Messages.NoTypesInObjectList);

@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace SelroLia.DOCs.Model
+{
+	/// <summary>
+	/// Small helpers the model's own code uses: awaits that do not return to the captured
+	/// context, a wait handle set after it may have been disposed, and tuple-style reading of
+	/// dictionary entries.
+	/// </summary>
+	internal static class ModelExtensions
+	{
+		public static ConfiguredTaskAwaitable DontCapture(this Task task) => task.ConfigureAwait(false);
+
+		public static ConfiguredTaskAwaitable<T> DontCapture<T>(this Task<T> task) => task.ConfigureAwait(false);
+
+		public static ConfiguredValueTaskAwaitable DontCapture(this ValueTask task) => task.ConfigureAwait(false);
+
+		public static ConfiguredValueTaskAwaitable<T> DontCapture<T>(this ValueTask<T> task) => task.ConfigureAwait(false);
+
+		/// <summary>
+		/// Sets the event; an event already disposed is left alone.
+		/// </summary>
+		public static void SafeSet(this EventWaitHandle waitHandle)
+		{
+			try
+			{
+				waitHandle.Set();
+			}
+			catch (ObjectDisposedException)
+			{
+			}
+		}
+
+		public static void Deconstruct<TKey, TValue>(this KeyValuePair<TKey, TValue> pair, out TKey key, out TValue value)
+		{
+			key = pair.Key;
+			value = pair.Value;
+		}
+	}
+}
