@@ -382,7 +382,51 @@ namespace SelroLia.DOCs.Data
 
 		public bool IsAccessDisabled() => !IsAccessEnabled();
 
-		public string GetCaption() => string.IsNullOrEmpty(Caption) ? TableName : Caption;
+		public string GetCaption()
+		{
+			if (string.IsNullOrEmpty(Caption))
+				return TableName;
+
+			// A link stores both names as "master<->slave" (the client's LinkGroupBuilder); a
+			// swapped group is the link seen from its slave, so it is named by the second part.
+			if (GroupType == ParameterGroupType.Link && SplitLinkCaption() is string[] names)
+				return Swapped ? names[1] : names[0];
+
+			return Caption;
+		}
+
+		/// <summary>
+		/// The name of a link as seen from its other side; empty when the link has one name only.
+		/// </summary>
+		public string GetSecondCaption()
+		{
+			if (SplitLinkCaption() is string[] names)
+				return Swapped ? names[0] : names[1];
+
+			return string.Empty;
+		}
+
+		/// <summary>
+		/// Trims the caption, and each name of a link's "master&lt;-&gt;slave" caption.
+		/// </summary>
+		public void NormalizeCaption()
+		{
+			if (Caption == null)
+				return;
+
+			Caption = SplitLinkCaption() is string[] names
+				? names[0].Trim() + LinkCaptionSeparator + names[1].Trim()
+				: Caption.Trim();
+		}
+
+		private string[] SplitLinkCaption()
+		{
+			int separator = Caption?.IndexOf(LinkCaptionSeparator, StringComparison.Ordinal) ?? -1;
+
+			return separator < 0 ? null : new[] { Caption.Substring(0, separator), Caption.Substring(separator + LinkCaptionSeparator.Length) };
+		}
+
+		private const string LinkCaptionSeparator = "<->";
 
 		public string GetTableNamePrefix()
 		{
@@ -427,6 +471,84 @@ namespace SelroLia.DOCs.Data
 					return LinkType.OneToMany;
 				default:
 					return LinkType;
+			}
+		}
+
+		/// <summary>
+		/// Sets the cardinality as seen from the side the group is shown from (see GetLinkType).
+		/// </summary>
+		public void SetLinkType(LinkType linkType)
+		{
+			if (Swapped && linkType == LinkType.OneToMany)
+				linkType = LinkType.ManyToOne;
+			else if (Swapped && linkType == LinkType.ManyToOne)
+				linkType = LinkType.OneToMany;
+
+			LinkType = linkType;
+		}
+
+		/// <summary>
+		/// Sets where the link is shown, as seen from the side the group is shown from.
+		/// </summary>
+		public void SetLinkVisibility(LinkVisibility linkVisibility)
+		{
+			if (Swapped && linkVisibility == LinkVisibility.MasterOnly)
+				linkVisibility = LinkVisibility.SlaveOnly;
+			else if (Swapped && linkVisibility == LinkVisibility.SlaveOnly)
+				linkVisibility = LinkVisibility.MasterOnly;
+
+			LinkVisibility = linkVisibility;
+		}
+
+		/// <summary>
+		/// Sets where the link is required, as seen from the side the group is shown from.
+		/// </summary>
+		public void SetLinkRequired(LinkRequired linkRequired)
+		{
+			if (Swapped && linkRequired == LinkRequired.MasterOnly)
+				linkRequired = LinkRequired.SlaveOnly;
+			else if (Swapped && linkRequired == LinkRequired.SlaveOnly)
+				linkRequired = LinkRequired.MasterOnly;
+
+			LinkRequired = linkRequired;
+		}
+
+		/// <summary>
+		/// Where the link is shown, as seen from the side the group is shown from: a swapped link
+		/// reads master-only as slave-only and back.
+		/// </summary>
+		public LinkVisibility GetLinkVisibility()
+		{
+			if (!Swapped)
+				return LinkVisibility;
+
+			switch (LinkVisibility)
+			{
+				case LinkVisibility.MasterOnly:
+					return LinkVisibility.SlaveOnly;
+				case LinkVisibility.SlaveOnly:
+					return LinkVisibility.MasterOnly;
+				default:
+					return LinkVisibility;
+			}
+		}
+
+		/// <summary>
+		/// Where the link is required, as seen from the side the group is shown from.
+		/// </summary>
+		public LinkRequired GetLinkRequired()
+		{
+			if (!Swapped)
+				return LinkRequired;
+
+			switch (LinkRequired)
+			{
+				case LinkRequired.MasterOnly:
+					return LinkRequired.SlaveOnly;
+				case LinkRequired.SlaveOnly:
+					return LinkRequired.MasterOnly;
+				default:
+					return LinkRequired;
 			}
 		}
 

@@ -48,6 +48,8 @@ namespace SelroLia.DOCs.Data
 		[EnumMember] Expandable = 4,
 		/// <summary>The parameter takes one value of the list, not several.</summary>
 		[EnumMember] SingleValue = 8,
+		/// <summary>The list itself may be edited (its values added and removed) by users.</summary>
+		[EnumMember] EditableList = 16,
 	}
 
 	/// <summary>

@@ -54,5 +54,11 @@ namespace SelroLia.DOCs.Data
 		[EnumMember] Document = 31,
 		[EnumMember] File = 32,
 		[EnumMember] Hyperlink = 33,
+		// Types of the client model's own: an extended parameter, a parameter referring to an
+		// extended parameter (an alias), and arrays of floating point values.
+		[EnumMember] Extended = 38,
+		[EnumMember] ExtendedParameterReference = 39,
+		[EnumMember] RealArray = 40,
+		[EnumMember] DoubleArray = 41,
 	}
 }

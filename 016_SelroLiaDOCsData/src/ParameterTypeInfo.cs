@@ -23,11 +23,11 @@ namespace SelroLia.DOCs.Data
 
         /// <summary>
         /// Size of both dimensions of the compatibility table. Every ParameterTypeId value is used
-        /// as an index into it, so each enum value must lie in 0..40. A larger value makes the
+        /// as an index into it, so each enum value must lie in 0..41. A larger value makes the
         /// static constructor throw, and the whole class then fails with
         /// TypeInitializationException.
         /// </summary>
-        private const int ParameterTypesCount = 41;
+        private const int ParameterTypesCount = 42;
 
         /// <summary>
         /// Indexed as [source, destination]. Cells that no step below assigns keep the default
@@ -56,7 +56,7 @@ namespace SelroLia.DOCs.Data
             HashSet<ParameterTypeId> parameterTypeIds = new HashSet<ParameterTypeId>();
             // порядковые значения, для которых нет несистемного типа
             HashSet<int> indexesOfParameterTypeIds = new HashSet<int> { };
-            // Starts with every index 0..40. The loop below removes the ones backed by a
+            // Starts with every index 0..41. The loop below removes the ones backed by a
             // non-system type, so whatever is left has no usable type behind it.
             for (int i = 0; i < ParameterTypesCount; ++i)
                 indexesOfParameterTypeIds.Add(i);
@@ -301,7 +301,7 @@ namespace SelroLia.DOCs.Data
         }
 
         /// <summary>
-        /// No range check. An enum value outside 0..40 throws IndexOutOfRangeException. Values with
+        /// No range check. An enum value outside 0..41 throws IndexOutOfRangeException. Values with
         /// no non-system type behind them give Incompatible.
         /// </summary>
         public static TypesCompatibility GetTypesCompatibility(ParameterTypeId sourceType, ParameterTypeId destType)

@@ -13,6 +13,7 @@ using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.RPC.Discovery;
 using SelroLia.DOCs.RPC.Services;
+using ServerDescription = SelroLia.DOCs.Common.Connection.ServerDescription;
 
 namespace SelroLia.DOCs.Model
 {
@@ -52,7 +53,7 @@ namespace SelroLia.DOCs.Model
 			{
 				return new ConnectionResultInternal
 				{
-					Result = ConnectionResultInternalType.UserNotFound,
+					Result = ConnectionResultInternalType.AuthorizationError,
 					Message = e.Message,
 					Information = e.ErrorDetails,
 				};
@@ -70,7 +71,7 @@ namespace SelroLia.DOCs.Model
 			{
 				return new ConnectionResultInternal
 				{
-					Result = ConnectionResultInternalType.ServerProtocolVersionNotMatch,
+					Result = ConnectionResultInternalType.ConcurrencyError,
 					Message = e.Message,
 					Information = e.ErrorDetails,
 					UpdateVersion = e.UpdateVersion,
@@ -81,7 +82,7 @@ namespace SelroLia.DOCs.Model
 			{
 				return new ConnectionResultInternal
 				{
-					Result = ConnectionResultInternalType.ServerDBError,
+					Result = ConnectionResultInternalType.ServerError,
 					Message = e.Message,
 					Information = e.ErrorDetails,
 				};
@@ -232,7 +233,7 @@ namespace SelroLia.DOCs.Model
 			return _loadingCallback( Connection, new ProgressAdapter( loginView ), cancellationToken );
 		}
 
-		private void OnServerFound( object sender, ServerFoundEventArgs e )
+		private void OnServerFound( object sender, RPC.Discovery.ServerFoundEventArgs e )
 		{
 			var discovery = (NetworkDiscoverySearcher)sender;
 			var loginForm = (IServerList)e.UserState;

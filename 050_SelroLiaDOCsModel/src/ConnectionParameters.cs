@@ -210,7 +210,7 @@ namespace SelroLia.DOCs.Model
 				Sid = RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? GetSid() : connection.DomainUserId,
 				ContractVersion = 180003000,
 				ClientVersion = "18.0.3.0",
-				ClientApplication = Data.ClientApplicationType.DotNet,
+				ClientApplication = Data.ClientApplicationType.Default,
 				SessionId = connection.SessionId,
 				ConfigurationGuid = ConfigurationGuid ?? Guid.Empty,
 				IsWebServer = ServerConnection.IsWebServer,

@@ -123,6 +123,8 @@ namespace SelroLia.DOCs.Model
 					Add(item);
 			}
 
+			public void AddRange(params T[] items) => AddRange((IEnumerable<T>)items);
+
 			public T Find(int id) => TryGetValue(id, out T item) ? item : null;
 
 			public bool Contains(T item) => item != null && ContainsKey(item.Id);

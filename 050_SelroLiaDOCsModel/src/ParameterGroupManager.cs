@@ -288,6 +288,11 @@ namespace SelroLia.DOCs.Model
 
         #endregion
 
+        /// <summary>
+        /// A group just made by a builder has no relations yet.
+        /// </summary>
+        internal void Initialize() => Initialize(Enumerable.Empty<ParameterGroup>());
+
         internal void Initialize(IEnumerable<ParameterGroup> groups)
         {
             // A link group or a one-to-one table gets no relations at all, so every relation query

@@ -261,7 +261,7 @@ namespace SelroLia.DOCs.Model
 				folderId: _id,
 				newParentId: newParent.Id,
 				context: new ModelCallContext(
-					faultCallback: (type, ex) =>
+					onFault: (type, ex) =>
 					{
 						// The server may also reject a move into the folder's own subtree; that
 						// fault is reported as the same ArgumentException as the local check.
@@ -292,8 +292,8 @@ namespace SelroLia.DOCs.Model
 				folderId: _id,
 				newParentId: newParent.Id,
 				context: new ModelCallContext(
-					cancellationToken: token,
-					faultCallback: (type, ex) =>
+					token: token,
+					onFault: (type, ex) =>
 					{
 						if (type == FaultType.ArgumentException)
 							throw new ArgumentException(Strings.Messages.InsertFolderInInselfError, nameof(newParent));

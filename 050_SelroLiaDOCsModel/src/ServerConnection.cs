@@ -971,7 +971,7 @@ namespace SelroLia.DOCs.Model
 				Sid = ConnectionParameters.GetSid(),
 				ContractVersion = 180003000,
 				ClientVersion = "18.0.3.0",
-				ClientApplication = ClientApplicationType.Application,
+				ClientApplication = ClientApplicationType.Default,
 				MacAddress = Networks.GetCurrentMacAddress().ToString(),
 			};
 		}

@@ -12,7 +12,6 @@ using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Links;
-using SelroLia.DOCs.Model.Resources;
 using SelroLia.DOCs.Model.Structure;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 using AnyReferenceLink = SelroLia.DOCs.Model.References.Links.AnyReferenceLink;

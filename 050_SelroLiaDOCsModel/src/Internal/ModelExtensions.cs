@@ -8,8 +8,8 @@ namespace SelroLia.DOCs.Model
 {
 	/// <summary>
 	/// Small helpers the model's own code uses: awaits that do not return to the captured
-	/// context, a wait handle set after it may have been disposed, and tuple-style reading of
-	/// dictionary entries.
+	/// context, a wait handle set after it may have been disposed, a value set up in place, and
+	/// tuple-style reading of dictionary entries.
 	/// </summary>
 	internal static class ModelExtensions
 	{
@@ -33,6 +33,24 @@ namespace SelroLia.DOCs.Model
 			catch (ObjectDisposedException)
 			{
 			}
+		}
+
+		/// <summary>
+		/// Runs the action on the value and returns the value.
+		/// </summary>
+		public static T Apply<T>(this T value, Action<T> action)
+		{
+			action(value);
+			return value;
+		}
+
+		/// <summary>
+		/// Awaits the action on the value and returns the value.
+		/// </summary>
+		public static async ValueTask<T> ApplyAsync<T>(this T value, Func<T, Task> action)
+		{
+			await action(value).ConfigureAwait(false);
+			return value;
 		}
 
 		public static void Deconstruct<TKey, TValue>(this KeyValuePair<TKey, TValue> pair, out TKey key, out TValue value)

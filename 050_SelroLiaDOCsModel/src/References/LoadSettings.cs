@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Exceptions;
-using SelroLia.DOCs.Model.Common;
 using SelroLia.DOCs.Model.Internal;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Security;

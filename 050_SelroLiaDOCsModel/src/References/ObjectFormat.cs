@@ -50,7 +50,7 @@ namespace SelroLia.DOCs.Model.References
 
         public ParameterGroup MasterGroup => _masterGroup;
 
-        public ObjectFormatType Type => Source.Type;
+        public ObjectFormatType Type => (ObjectFormatType)Source.Type;
 
         public string Format => Source.Format;
 
@@ -58,7 +58,7 @@ namespace SelroLia.DOCs.Model.References
         {
             // A global format, or none at all, is stored as an empty string, which deserializes
             // back to no description.
-            if (Source == null || Source.Type == ObjectFormatType.Global)
+            if (Source == null || Source.Type == SelroLia.DOCs.Data.ObjectFormatType.Global)
             {
                 return string.Empty;
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using JetBrains.Annotations;
 using SelroLia.DOCs.Annotations;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Remoting.Serialization;
@@ -67,6 +68,35 @@ namespace SelroLia.DOCs.Model.References
 
 			foreach (var obj in objects)
 				obj._baseObject.ObjectInfo.OwnerId = ownerId;
+		}
+
+		/// <summary>
+		/// The reference must support owners, and every object must belong to this reference.
+		/// </summary>
+		private void ValidateSetObjectsOwner(IEnumerable<ReferenceObject> objects, UserReferenceObject owner)
+		{
+			if (objects == null)
+				throw new ArgumentNullException(nameof(objects));
+
+			if (owner == null)
+				throw new ArgumentNullException(nameof(owner));
+
+			if (!ParameterGroup.SupportsOwner)
+				throw new InvalidOperationException(String.Format(Strings.Messages.ReferenceDoesNotSupportOwnerParameter, Name));
+
+			foreach (var obj in objects)
+			{
+				if (obj.Reference.Id != Id)
+					throw new InvalidOperationException(string.Format(Strings.Messages.SetObjectsOwnerObjectFromAnotherReferenceError, obj));
+			}
+		}
+
+		/// <summary>
+		/// References are ordered by name.
+		/// </summary>
+		public int CompareTo(Reference other)
+		{
+			return String.Compare(Name, other?.Name);
 		}
 
         /// <summary>

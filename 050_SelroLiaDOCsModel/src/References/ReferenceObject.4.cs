@@ -20,7 +20,7 @@ using AnyReferenceLink = SelroLia.DOCs.Model.References.Links.AnyReferenceLink;
 using GroupActivityStatus = SelroLia.DOCs.Model.Structure.GroupActivityStatus;
 using LinkType = SelroLia.DOCs.Model.Structure.LinkType;
 using ParameterGroupEvent = SelroLia.DOCs.Model.References.Events.ParameterGroupEvent;
-using RequestHandler = SelroLia.DOCs.Model.Internal.Connection.RequestHandler;
+using RequestHandler = SelroLia.DOCs.RPC.Client.RequestHandler;
 
 namespace SelroLia.DOCs.Model.References
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Model.Classes;
-using SelroLia.DOCs.Model.Data;
 using SelroLia.DOCs.Model.Desktop;
 using SelroLia.DOCs.Model.Internal;
 using SelroLia.DOCs.Model.Parameters;

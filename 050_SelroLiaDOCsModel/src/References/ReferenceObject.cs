@@ -18,7 +18,6 @@ using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.References.Nomenclature;
 using SelroLia.DOCs.Model.References.Objects;
 using SelroLia.DOCs.Model.References.Users;
-using SelroLia.DOCs.Model.Resources;
 using SelroLia.DOCs.Model.Revisions;
 using SelroLia.DOCs.Model.Server;
 using SelroLia.DOCs.Model.Stages;

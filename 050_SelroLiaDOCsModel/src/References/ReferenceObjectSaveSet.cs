@@ -14,7 +14,7 @@ using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.Model.Internal;
 using SelroLia.DOCs.Model.Internal.Connection;
 using Strings = SelroLia.DOCs.Resources.Strings;
-using RequestHandler = SelroLia.DOCs.Model.Internal.Connection.RequestHandler;
+using RequestHandler = SelroLia.DOCs.RPC.Client.RequestHandler;
 
 namespace SelroLia.DOCs.Model.References
 {

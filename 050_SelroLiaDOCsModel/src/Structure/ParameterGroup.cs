@@ -11,7 +11,6 @@ using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Configuration;
 using SelroLia.DOCs.Model.Configuration.Dialogs;
 using SelroLia.DOCs.Model.Internal;
-using SelroLia.DOCs.Model.Internal.Common;
 using SelroLia.DOCs.Model.Internal.Connection;
 using SelroLia.DOCs.Model.Internal.ObjectModel;
 using SelroLia.DOCs.Model.Internal.Serialization;
@@ -55,7 +54,7 @@ namespace SelroLia.DOCs.Model.Structure
 
         public override Guid Guid => _guid;
 
-        public SystemObjectType SystemObjectType => Source.SystemType;
+        public SystemObjectType SystemObjectType => (SystemObjectType)Source.SystemType;
 
         private readonly object _groupSettingsStorageLock = new object();
 
@@ -87,7 +86,7 @@ namespace SelroLia.DOCs.Model.Structure
             // Only plain groups (LinkType.None) get user and system parameters and unique indexes.
             // Search-query links get a fixed set of system fields, and other links get no
             // parameters.
-            if (source.LinkType == Data.LinkType.None)
+            if (source.LinkType == Data.LinkType.Undefined)
             {
                 parameters = new DomainObjectCollection<ParameterInfo>.CreationHelper(0);
 
@@ -391,15 +390,15 @@ namespace SelroLia.DOCs.Model.Structure
 
         internal static ParameterGroup GetReferenceDescription(ServerConnection connection, int groupId)
         {
-            // A GuidKey with Guid.Empty looks the group up by id alone; loadAll asks for the
-            // related groups too, which GetReferenceDescriptionCore needs.
+            // A GuidKey with Guid.Empty looks the group up by id alone; parameters asks for the
+            // whole description with the related groups, which GetReferenceDescriptionCore needs.
             return GetReferenceDescriptionCore(
-                connection.Server.GetReferenceDescription(new Data.GuidKey(groupId, Guid.Empty), loadAll: true), connection, groupId);
+                connection.Server.GetReferenceDescription(new Data.GuidKey(groupId, Guid.Empty), parameters: true), connection, groupId);
         }
 
         internal static async Task<ParameterGroup> GetReferenceDescriptionAsync(ServerConnection connection, int groupId, CancellationToken token)
         {
-            Data.ParameterGroupCollection groupsData = await connection.Server.GetReferenceDescriptionAsync(new Data.GuidKey(groupId, Guid.Empty), loadAll: true, token).ConfigureAwait(false);
+            Data.ParameterGroupCollection groupsData = await connection.Server.GetReferenceDescriptionAsync(new Data.GuidKey(groupId, Guid.Empty), parameters: true, token).ConfigureAwait(false);
             return GetReferenceDescriptionCore(groupsData, connection, groupId);
         }
 
@@ -557,7 +556,7 @@ namespace SelroLia.DOCs.Model.Structure
         /// <summary>
         /// Получает доступ к ограничению действий над группой параметров.
         /// </summary>
-        public GroupActivityStatus ActivityStatus => Source.ActivityStatus;
+        public GroupActivityStatus ActivityStatus => (GroupActivityStatus)Source.ActivityStatus;
 
         /// <summary>
         /// Получает тип группы параметров.
@@ -567,7 +566,7 @@ namespace SelroLia.DOCs.Model.Structure
         /// <summary>
         /// Получает тип подчиненности связанных таблиц.
         /// </summary>
-        public ReferenceHierarchyType HierarchyType => Source.HierarchyType;
+        public ReferenceHierarchyType HierarchyType => (ReferenceHierarchyType)Source.HierarchyType;
 
         /// <summary>
         /// Получает master-группу параметров.
@@ -747,7 +746,7 @@ namespace SelroLia.DOCs.Model.Structure
         /// </summary>
         public string Comment => Source.Description;
 
-        public ReferenceVisibility Visibility => IsReference ? Source.Visibility : ReferenceVisibility.Invisible;
+        public ReferenceVisibility Visibility => IsReference ? (ReferenceVisibility)Source.Visibility : ReferenceVisibility.Invisible;
 
         private IconImageHolder _iconHolder;
 
@@ -851,9 +850,9 @@ namespace SelroLia.DOCs.Model.Structure
         public bool LinkToSameReference => IsLinkGroup && MasterGroup?.Id == SlaveGroupId;
 
 
-        public LinkType LinkType => IsLinkGroup ? Source.GetLinkType() : LinkType.Undefined;
+        public LinkType LinkType => IsLinkGroup ? (LinkType)Source.GetLinkType() : LinkType.Undefined;
 
-        public LinkVisibility LinkVisibility => IsLinkGroup ? Source.GetLinkVisibility() : LinkVisibility.Invisible;
+        public LinkVisibility LinkVisibility => IsLinkGroup ? (LinkVisibility)Source.GetLinkVisibility() : LinkVisibility.Invisible;
 
         public LinkRequired LinkRequired => IsLinkGroup ? Source.GetLinkRequired() : LinkRequired.NotRequired;
 
@@ -1348,8 +1347,8 @@ namespace SelroLia.DOCs.Model.Structure
             {
                 switch (LinkType)
                 {
-                    case LinkType.To:
-                    case LinkType.ToAlways:
+                    case LinkType.ManyToOne:
+                    case LinkType.OneToOne:
                         return true;
                     default: return false;
                 }
@@ -1364,8 +1363,8 @@ namespace SelroLia.DOCs.Model.Structure
             {
                 switch (LinkType)
                 {
-                    case LinkType.ToMany:
-                    case LinkType.ToManyOrdered:
+                    case LinkType.ManyToMany:
+                    case LinkType.OneToMany:
                         return true;
                     default: return false;
                 }
@@ -1386,10 +1385,10 @@ namespace SelroLia.DOCs.Model.Structure
             {
                 switch (LinkType)
                 {
-                    case LinkType.To:
-                    case LinkType.ToAlways:
-                    case LinkType.ToMany:
-                    case LinkType.ToManyOrdered:
+                    case LinkType.ManyToOne:
+                    case LinkType.OneToOne:
+                    case LinkType.ManyToMany:
+                    case LinkType.OneToMany:
                         return true;
                     default: return false;
 

@@ -635,7 +635,7 @@ namespace SelroLia.DOCs.Model.Structure
 		/// <summary>
 		/// Получает тип системной сущности, если параметр является соответствующим полем, либо тип `None`, в противном случае.
 		/// </summary>
-		public SystemObjectType SystemObjectType => Source.SystemType;
+		public SystemObjectType SystemObjectType => (SystemObjectType)Source.SystemType;
 
 		/// <summary>
 		/// Получает пиктограмму, поясняющую тип параметра.

@@ -41,6 +41,12 @@ namespace SelroLia.DOCs.Common.Encryption
 		[DataMember(Order = 4)]
 		public DateTime OpenedUtc { get; set; }
 
+		/// <summary>
+		/// The certificate's name as the client shows it among the session's opened certificates.
+		/// </summary>
+		[DataMember(Order = 5)]
+		public string Name { get; set; }
+
 		public bool IsReadOnly() => ReadOnly;
 
 		/// <summary>
@@ -65,7 +71,7 @@ namespace SelroLia.DOCs.Common.Encryption
 				using (ICryptoTransform decryptor = aes.CreateDecryptor())
 				{
 					string plain = Encoding.UTF8.GetString(decryptor.TransformFinalBlock(data, 0, data.Length));
-					return new CertificateSessionItem { CertificateGuid = CertificateGuid, Hash = plain, ReadOnly = ReadOnly, OpenedUtc = OpenedUtc };
+					return new CertificateSessionItem { CertificateGuid = CertificateGuid, Hash = plain, ReadOnly = ReadOnly, OpenedUtc = OpenedUtc, Name = Name };
 				}
 			}
 			catch (FormatException)

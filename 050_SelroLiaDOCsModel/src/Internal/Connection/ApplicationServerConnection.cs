@@ -57,7 +57,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             return new ValueTask<PluginNotificationData?>(_pluginManager.NotifyPlugin(e));
         }
 
-        protected override ConnectionResult Connect(AppClient server, ConnectionParameters parameters, ClientCallContext context)
+        protected override ConnectionResult Connect(AppClient server, Data.ConnectionParameters parameters, ClientCallContext context)
         {
             _pluginManager.RegisterPlugins(server);
 
@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             return server.Connect(parameters, context);
         }
 
-        protected override async ValueTask<ConnectionResult?> ConnectAsync(AppClient server, ConnectionParameters parameters, ClientCallContext context)
+        protected override async ValueTask<ConnectionResult?> ConnectAsync(AppClient server, Data.ConnectionParameters parameters, ClientCallContext context)
         {
             await _pluginManager.RegisterPluginsAsync(server, context.CancellationToken).ConfigureAwait(false);
 
@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             return await server.ConnectAsync(parameters, context).ConfigureAwait(false);
         }
 
-        protected override AuthToken GenerateAuthToken(AppClient server, string clientId, ConnectionParameters parameters,
+        protected override AuthToken GenerateAuthToken(AppClient server, string clientId, Data.ConnectionParameters parameters,
             ClientCallContext context)
         {
             var data = server.GenerateAuthToken(clientId, parameters, context);
@@ -84,7 +84,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
         }
 
         protected override async ValueTask<AuthToken?> GenerateAuthTokenAsync(AppClient server, string clientId,
-            ConnectionParameters parameters,
+            Data.ConnectionParameters parameters,
             ClientCallContext context)
         {
             var data = await server.GenerateAuthTokenAsync(clientId, parameters, context).ConfigureAwait(false);
@@ -93,7 +93,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
         }
 
         protected override AuthToken RefreshAuthToken(string refreshToken, string clientId, AppClient server,
-            ConnectionParameters parameters,
+            Data.ConnectionParameters parameters,
             ClientCallContext context)
         {
             var data = server.RefreshAuthToken(refreshToken, clientId, parameters, context);
@@ -102,7 +102,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
         }
 
         protected override async ValueTask<AuthToken?> RefreshAuthTokenAsync(string refreshToken, string clientId, AppClient server,
-            ConnectionParameters parameters,
+            Data.ConnectionParameters parameters,
             ClientCallContext context)
         {
             var data = await server.RefreshAuthTokenAsync(refreshToken, clientId, parameters, context).ConfigureAwait(false);
@@ -139,9 +139,9 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             else
             {
                 _connection.ConnectionParameters.ConfigurationGuid = ConnectionResult.Configuration.Guid;
-                _connection.CurrentConfiguration = ConnectionResult.Configuration.Type == ConfigurationType.Client
-                    ? (Configuration.BaseConfiguration)new Configuration.ClientConfiguration(_connection, ConnectionResult.Configuration)
-                    : new Configuration.WebConfiguration(_connection, ConnectionResult.Configuration);
+                _connection.CurrentConfiguration = ConnectionResult.Configuration.Type == ConfigurationType.ClientConfiguration
+                    ? (Model.Configuration.BaseConfiguration)new Model.Configuration.ClientConfiguration(_connection, ConnectionResult.Configuration)
+                    : new Model.Configuration.WebConfiguration(_connection, ConnectionResult.Configuration);
             }
         }
 

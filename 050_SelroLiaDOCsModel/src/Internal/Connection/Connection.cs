@@ -59,7 +59,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
 
         public virtual void Connect()
         {
-            void connection(T server, ConnectionParameters d, ModelCallContext context)
+            void connection(T server, Data.ConnectionParameters d, ModelCallContext context)
             {
                 ConnectionResult = Connect(server, d, context);
             }
@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
 
         public virtual Task ConnectAsync(CancellationToken token)
         {
-            async ValueTask connection(T server, ConnectionParameters d, ModelCallContext context)
+            async ValueTask connection(T server, Data.ConnectionParameters d, ModelCallContext context)
             {
                 ConnectionResult = await ConnectAsync(server, d, context).ConfigureAwait(false);
             }
@@ -77,12 +77,12 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             return ConnectionCoreAsync(connection, token);
         }
 
-        protected virtual ConnectionResult? Connect(T server, ConnectionParameters parameters, ClientCallContext context)
+        protected virtual ConnectionResult? Connect(T server, Data.ConnectionParameters parameters, ClientCallContext context)
         {
             return null;
         }
 
-        protected virtual ValueTask<ConnectionResult?> ConnectAsync(T server, ConnectionParameters parameters, ClientCallContext context)
+        protected virtual ValueTask<ConnectionResult?> ConnectAsync(T server, Data.ConnectionParameters parameters, ClientCallContext context)
         {
             return default;
         }
@@ -99,7 +99,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             {
                 AuthToken? authToken = null;
 
-                void connection(T server, ConnectionParameters d, ModelCallContext context)
+                void connection(T server, Data.ConnectionParameters d, ModelCallContext context)
                 {
                     authToken = GenerateAuthToken(server, clientId, d, context);
                 }
@@ -112,7 +112,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             }
         }
 
-        protected virtual AuthToken? GenerateAuthToken(T server, string clientId, ConnectionParameters parameters, ClientCallContext? context)
+        protected virtual AuthToken? GenerateAuthToken(T server, string clientId, Data.ConnectionParameters parameters, ClientCallContext? context)
         {
             return null;
         }
@@ -129,7 +129,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             {
                 AuthToken? authToken = null;
 
-                async ValueTask connection(T server, ConnectionParameters d, ModelCallContext context)
+                async ValueTask connection(T server, Data.ConnectionParameters d, ModelCallContext context)
                 {
                     authToken = await GenerateAuthTokenAsync(server, clientId, d, context).ConfigureAwait(false);
                 }
@@ -142,7 +142,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             }
         }
 
-        protected virtual ValueTask<AuthToken?> GenerateAuthTokenAsync(T server, string clientId, ConnectionParameters parameters, ClientCallContext? context)
+        protected virtual ValueTask<AuthToken?> GenerateAuthTokenAsync(T server, string clientId, Data.ConnectionParameters parameters, ClientCallContext? context)
         {
             return default;
         }
@@ -159,7 +159,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             {
                 AuthToken? authToken = null;
 
-                void connection(T server, ConnectionParameters d, ModelCallContext context)
+                void connection(T server, Data.ConnectionParameters d, ModelCallContext context)
                 {
                     authToken = RefreshAuthToken(refreshToken, clientId, server, d, context);
                 }
@@ -172,7 +172,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             }
         }
 
-        protected virtual AuthToken? RefreshAuthToken(string refreshToken, string clientId, T server, ConnectionParameters parameters, ClientCallContext? context)
+        protected virtual AuthToken? RefreshAuthToken(string refreshToken, string clientId, T server, Data.ConnectionParameters parameters, ClientCallContext? context)
         {
             return null;
         }
@@ -189,7 +189,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             {
                 AuthToken? authToken = null;
 
-                async ValueTask connection(T server, ConnectionParameters d, ModelCallContext context)
+                async ValueTask connection(T server, Data.ConnectionParameters d, ModelCallContext context)
                 {
                     authToken = await RefreshAuthTokenAsync(refreshToken, clientId, server, d, context).ConfigureAwait(false);
                 }
@@ -202,7 +202,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             }
         }
 
-        protected virtual ValueTask<AuthToken?> RefreshAuthTokenAsync(string refreshToken, string clientId, T server, ConnectionParameters parameters, ClientCallContext? context)
+        protected virtual ValueTask<AuthToken?> RefreshAuthTokenAsync(string refreshToken, string clientId, T server, Data.ConnectionParameters parameters, ClientCallContext? context)
         {
             return default;
         }
@@ -241,7 +241,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
 
         protected abstract T CreateConnection(ClientSettings settings);
 
-        private void ConnectionCore(Action<T, ConnectionParameters, ModelCallContext> executableMethod)
+        private void ConnectionCore(Action<T, Data.ConnectionParameters, ModelCallContext> executableMethod)
         {
             var server = Server?.Channel.SupportRestore == true ? Server : null;
             var parameters = _connection.ConnectionParameters;
@@ -301,7 +301,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             }
             catch (ServiceDetailException e)
             {
-                if (e.Code == AdvancedEnumExtensions.EnumToString(FaultType.ReferenceNotAvailable))
+                if (e.Code == AdvancedEnumsExtensions.EnumToString(FaultType.ReferenceNotAvailable))
                 {
                     throw new UserReferenceNotAvailableException();
                 }
@@ -324,7 +324,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             }
         }
 
-        private async Task ConnectionCoreAsync(Func<T, ConnectionParameters, ModelCallContext, ValueTask> executableMethod, CancellationToken token)
+        private async Task ConnectionCoreAsync(Func<T, Data.ConnectionParameters, ModelCallContext, ValueTask> executableMethod, CancellationToken token)
         {
             T? server = Server?.Channel.SupportRestore == true ? Server : null;
             var parameters = _connection.ConnectionParameters;
@@ -384,7 +384,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             }
             catch (ServiceDetailException e)
             {
-                if (e.Code == AdvancedEnumExtensions.EnumToString(FaultType.ReferenceNotAvailable))
+                if (e.Code == AdvancedEnumsExtensions.EnumToString(FaultType.ReferenceNotAvailable))
                 {
                     throw new UserReferenceNotAvailableException();
                 }

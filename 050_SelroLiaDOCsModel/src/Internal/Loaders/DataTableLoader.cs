@@ -7,7 +7,7 @@ using SelroLia.DOCs.Data.Services;
 using SelroLia.DOCs.Model.Internal.Connection;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.RPC.Client;
-using RequestHandler = SelroLia.DOCs.Model.Internal.Connection.RequestHandler;
+using RequestHandler = SelroLia.DOCs.RPC.Client.RequestHandler;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders
 {

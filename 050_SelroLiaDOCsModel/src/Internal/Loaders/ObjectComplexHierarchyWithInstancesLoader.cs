@@ -8,7 +8,6 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Internal;
 using SelroLia.DOCs.Data.Search;
-using SelroLia.DOCs.Model.Nomenclature;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Nomenclature;
 using SelroLia.DOCs.Model.References.ObjectsInstances;

@@ -180,7 +180,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
 
             // An alias cannot carry aliases of its own (IsSupportedAliases is false), so every
             // update replaces the list with an empty one.
-            SetAliases(new ExtendedParameterReferenceLinksList(Connection));
+            SetAliases(new ExtendedParameterReferenceLinksList(Connection, System.Linq.Enumerable.Empty<ExtendedParameterReferenceLink>()));
             // сбрасываем список псевдонимов
         }
 

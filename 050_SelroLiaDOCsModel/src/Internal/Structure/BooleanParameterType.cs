@@ -67,7 +67,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
 
 		/// <summary>
 		/// The localized yes and no texts are checked before numbers, then "true" or "false"; other
-		/// text makes Boolean.Parse throw.
+		/// text makes bool.Parse throw.
 		/// </summary>
 		internal override Object ParseString( String s, IFormatProvider provider, ComparisonOperator @operator )
 		{
@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
 			if ( Int32.TryParse( s, NumberStyles.Any, provider, out int intValue ) )
 				return intValue != 0;
 
-			return Boolean.Parse( s );
+			return bool.Parse( s );
 		}
 
 		internal override bool TryParseString( string s, IFormatProvider provider, out Object result )
@@ -102,7 +102,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
 			// Here "true" and "false" are tried before numbers, unlike ParseString; the outcome is
 			// the same since numbers never parse as Boolean.
 			if ( !converted )
-				converted = Boolean.TryParse( s, out value );
+				converted = bool.TryParse( s, out value );
 
 			if ( !converted )
 			{

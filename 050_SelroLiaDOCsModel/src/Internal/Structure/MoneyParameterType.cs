@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
 
 		internal override object ParseString(string s, IFormatProvider provider, SelroLia.DOCs.Model.Search.ComparisonOperator @operator)
 		{
-			return Decimal.Parse(s, provider);
+			return decimal.Parse(s, provider);
 		}
 
 		internal override bool TryParseString(string s, IFormatProvider provider, out object result)
@@ -78,7 +78,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
 
 			// This is more permissive than ParseString, so a string can pass TryParseString and
 			// then fail ParseString.
-			if (Decimal.TryParse(s, NumberStyles.Any, provider, out value))
+			if (decimal.TryParse(s, NumberStyles.Any, provider, out value))
 			{
 				result = value;
 				return true;

@@ -11,6 +11,7 @@ using ParameterEditType = SelroLia.DOCs.Model.Structure.ParameterEditType;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 using GroupActivityStatus = SelroLia.DOCs.Model.Structure.GroupActivityStatus;
+using SystemObjectType = SelroLia.DOCs.Model.Structure.SystemObjectType;
 
 namespace SelroLia.DOCs.Model.Internal.Structure
 {
@@ -111,7 +112,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
 
         public override bool IsVisible => Source.IsVisible;
 
-        public override ParameterEditType EditType => Source.EditType;
+        public override ParameterEditType EditType => (ParameterEditType)Source.EditType;
 
         public override bool Nullable => _nullable;
 
@@ -213,7 +214,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
             {
                 // List values live in the connection-wide storage keyed by Guid, not on this
                 // object.
-                if ( Source.ListType != Data.ParameterListType.NonList )
+                if ( Source.ListType != Data.ParameterValueListType.None )
                     return Connection.ValueListStorage.GetOrCreate( this );
 
                 return null;
@@ -272,7 +273,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
             _defaultValue = null;
             _certificate = null;
 
-            if ( source.ListType != Data.ParameterListType.NonList )
+            if ( source.ListType != Data.ParameterValueListType.None )
                 Group.Connection.ValueListStorage.ResetCache( this );
         }
 

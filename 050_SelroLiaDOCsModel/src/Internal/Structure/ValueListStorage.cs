@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
             if ( _cache.IsEmpty )
                 return;
 
-            foreach ( Model.Structure.ParameterInfo parameterInfo in group.OneToOneParameters.Where( x => !x.IsSystem && x.Source.ListType != Data.ParameterListType.NonList ) )
+            foreach ( Model.Structure.ParameterInfo parameterInfo in group.OneToOneParameters.Where( x => !x.IsSystem && x.Source.ListType != Data.ParameterValueListType.None ) )
             {
                 if ( _cache.TryGetValue( parameterInfo.Guid, out Model.Structure.ParameterValueList previousValueList ) )
                 {

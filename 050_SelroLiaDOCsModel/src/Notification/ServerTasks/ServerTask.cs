@@ -9,7 +9,7 @@ using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.RPC.Client;
 
 using Strings = SelroLia.DOCs.Resources.Strings.Messages;
-using RequestHandler = SelroLia.DOCs.Model.Internal.Connection.RequestHandler;
+using RequestHandler = SelroLia.DOCs.RPC.Client.RequestHandler;
 
 namespace SelroLia.DOCs.Model.Notification.ServerTasks
 {

@@ -16,7 +16,7 @@ using SelroLia.DOCs.References.StructureTypes;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.RPC.Client;
 using Strings = SelroLia.DOCs.Resources.Strings;
-using RequestHandler = SelroLia.DOCs.Model.Internal.Connection.RequestHandler;
+using RequestHandler = SelroLia.DOCs.RPC.Client.RequestHandler;
 
 namespace SelroLia.DOCs.Model.References.ObjectsInstances
 {

@@ -28,11 +28,11 @@ namespace SelroLia.DOCs.Model.Structure.Builders
             // until a copy fills them in.
             return new AliasedParameterInfo( ParameterTypeId.ExtendedParameterReference )
             {
-                Alias = ExtendedParameterReferenceLink.Create(
+                Alias = SelroLia.DOCs.Data.ExtendedParameterReferenceLink.Create(
                     new GuidKey( Guid.NewGuid() ),
-                    ExtendedParameterOwnerType.Parameter,
+                    0,
                     groupId,
-                    ExtendedParameterSourceType.Undefined,
+                    0,
                     Guid.Empty,
                     "",
                     "" ),
@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
             {
                 if ( aliasedBuilder?.Source is AliasedParameterInfo source )
                 {
-                    aliasedParameterInfo.Alias = source.Alias.Clone() as ExtendedParameterReferenceLink;
+                    aliasedParameterInfo.Alias = source.Alias.Clone() as SelroLia.DOCs.Data.ExtendedParameterReferenceLink;
                     aliasedParameterInfo.MasterAttributeKey = source.MasterAttributeKey;
                 }
             }

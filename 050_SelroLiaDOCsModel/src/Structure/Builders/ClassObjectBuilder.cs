@@ -13,6 +13,8 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 	using SelroLia.DOCs.Model.Search;
 	using SelroLia.DOCs.Model.Stages;
 	using SelroLia.DOCs.Resources;
+	using GroupActivityStatus = SelroLia.DOCs.Model.Structure.GroupActivityStatus;
+	using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 	using PropertiesDisplayType = SelroLia.DOCs.Model.Classes.PropertiesDisplayType;
 	using Strings = SelroLia.DOCs.Resources.Strings;
 	
@@ -760,13 +762,13 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 		{
 			get
 			{
-				return Data.PropertiesDisplayType;
+				return (PropertiesDisplayType)Data.PropertiesDisplayType;
 			}
 			set
 			{
 				if (PropertiesDisplayType != value)
 				{
-					Data.PropertiesDisplayType = value;
+					Data.PropertiesDisplayType = (SelroLia.DOCs.Data.PropertiesDisplayType)value;
 					SetModified();
 				}
 			}
@@ -902,15 +904,15 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 		
 		public bool InheritCanChange
 		{
-			get { return Data.CanChange == ChangeClassType.Inherit; }
+			get { return Data.CanChange == ChangeClassType.Default; }
 			set
 			{
 				if (value == InheritCanChange)
 					return;
 				if (value)
-					Data.CanChange = ChangeClassType.Inherit;
+					Data.CanChange = ChangeClassType.Default;
 				else
-					Data.CanChange = CanChange ? ChangeClassType.True : ChangeClassType.False;
+					Data.CanChange = CanChange ? ChangeClassType.Allowed : ChangeClassType.Forbidden;
 				SetModified();
 			}
 		}
@@ -925,7 +927,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 						return Base.CanChange;
 					return Classes.Owner.CanChangeClass;
 				}
-				return Data.CanChange == ChangeClassType.True;
+				return Data.CanChange == ChangeClassType.Allowed;
 			}
 			set
 			{
@@ -933,7 +935,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 				// and so ends inheritance.
 				if (!InheritCanChange && CanChange == value)
 					return;
-				Data.CanChange = value ? ChangeClassType.True : ChangeClassType.False;
+				Data.CanChange = value ? ChangeClassType.Allowed : ChangeClassType.Forbidden;
 				SetModified();
 			}
 		}

@@ -202,7 +202,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 
 		public LinkType LinkType
 		{
-			get => Data.GetLinkType();
+			get => (LinkType)Data.GetLinkType();
 			set
 			{
 				if (LinkType != value)
@@ -222,7 +222,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 						}
 					}
 
-					Data.SetLinkType(value);
+					Data.SetLinkType((SelroLia.DOCs.Data.LinkType)value);
 					SetModified();
 				}
 			}
@@ -230,12 +230,12 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 
 		public LinkVisibility LinkVisibility
 		{
-			get => Data.GetLinkVisibility();
+			get => (LinkVisibility)Data.GetLinkVisibility();
 			set
 			{
 				if (LinkVisibility != value)
                 {
-					Data.SetLinkVisibility(value);
+					Data.SetLinkVisibility((SelroLia.DOCs.Data.LinkVisibility)value);
 					SetModified();
 				}
 			}

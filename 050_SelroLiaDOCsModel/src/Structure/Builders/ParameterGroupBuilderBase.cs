@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 			_data = new Data.ParameterGroup
 			{
 				GroupType = type.TypeId,
-				Visibility = ParameterGroupVisibility.Normal,
+				Visibility = ParameterGroupVisibility.Visible,
 				TableName = string.Empty,
 				Caption = string.Empty,
 				Description = string.Empty,
@@ -549,7 +549,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 			{
 				// A master reference is reloaded by its key as a full reference description. Any
 				// other group wraps the returned data directly.
-				if (_data.GroupType == SelroLia.DOCs.Data.ParameterGroupType.Reference && _data.HierarchyType == ParameterGroupHierarchyType.Master)
+				if (_data.GroupType == SelroLia.DOCs.Data.ParameterGroupType.Reference && _data.HierarchyType == ParameterGroupHierarchyType.Complex)
 				{
 					ParameterGroup = ParameterGroup.GetReferenceDescription(Connection, _data.Key.Id);
 				}
@@ -576,7 +576,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 			{
 				// An existing master reference without a HierarchyGroup is replaced by a fresh
 				// reference description before the refresh.
-				if (_data.GroupType == SelroLia.DOCs.Data.ParameterGroupType.Reference && _data.HierarchyType == ParameterGroupHierarchyType.Master && ParameterGroup.HierarchyGroup == null)
+				if (_data.GroupType == SelroLia.DOCs.Data.ParameterGroupType.Reference && _data.HierarchyType == ParameterGroupHierarchyType.Complex && ParameterGroup.HierarchyGroup == null)
 				{
 					ParameterGroup = ParameterGroup.GetReferenceDescription(Connection, _data.Key.Id);
 				}
@@ -639,7 +639,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 
 			if (IsAdded)
 			{
-				if (_data.GroupType == SelroLia.DOCs.Data.ParameterGroupType.Reference && _data.HierarchyType == ParameterGroupHierarchyType.Master)
+				if (_data.GroupType == SelroLia.DOCs.Data.ParameterGroupType.Reference && _data.HierarchyType == ParameterGroupHierarchyType.Complex)
 				{
 					ParameterGroup = await ParameterGroup.GetReferenceDescriptionAsync(Connection, _data.Key.Id, token).ConfigureAwait(false);
 				}
@@ -660,7 +660,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 			}
 			else
 			{
-				if (_data.GroupType == SelroLia.DOCs.Data.ParameterGroupType.Reference && _data.HierarchyType == ParameterGroupHierarchyType.Master && ParameterGroup.HierarchyGroup == null)
+				if (_data.GroupType == SelroLia.DOCs.Data.ParameterGroupType.Reference && _data.HierarchyType == ParameterGroupHierarchyType.Complex && ParameterGroup.HierarchyGroup == null)
 				{
 					ParameterGroup = await ParameterGroup.GetReferenceDescriptionAsync(Connection, _data.Key.Id, token).ConfigureAwait(false);
 				}
@@ -817,7 +817,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 			}
 
 			// Editing is blocked only for System, while deletion blocks any value other than None.
-			if (group.Source.SystemType == SystemObjectType.System)
+			if (group.Source.SystemType == SelroLia.DOCs.Data.SystemObjectType.System)
 			{
 				throw new InvalidOperationException(string.Format(Strings.Messages.CannotEditSystemObject, group));
 			}
@@ -858,7 +858,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 				throw new ReferenceIsActiveException(group.ReferenceGroup.ReferenceInfo);
 			}
 
-			if (group.Source.SystemType != SystemObjectType.None)
+			if (group.Source.SystemType != SelroLia.DOCs.Data.SystemObjectType.None)
 			{
 				throw new InvalidOperationException(string.Format(Strings.Messages.CannotDeleteSystemObject, group));
 			}

@@ -76,7 +76,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
             if (sourceParameter == null) throw new ArgumentNullException(nameof(sourceParameter));
 
             _parameterInfo = BuildParameterInfo(sourceParameter.Source);
-            _parameterInfo.SystemType = SystemObjectType.None;
+            _parameterInfo.SystemType = SelroLia.DOCs.Data.SystemObjectType.None;
             // A builder made from a group or a copy has no ParameterInfo yet, so it gets a fresh
             // key; when copying onto an existing field the field keeps its own key so the save
             // updates it.
@@ -167,7 +167,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
             ResetParameterInfo(parameterInfo, ParameterType.NVarChar);
 
             parameterInfo.IsVisible = true;
-            parameterInfo.EditType = ParameterEditType.Allowed;
+            parameterInfo.EditType = SelroLia.DOCs.Data.ParameterEditType.ChangeFromUIAllowed;
             parameterInfo.FieldName = string.Empty;
             parameterInfo.Caption = string.Empty;
             parameterInfo.Format = string.Empty;
@@ -672,9 +672,9 @@ namespace SelroLia.DOCs.Model.Structure.Builders
             get
             {
                 return Data.EditType
-                        is ParameterEditType.Allowed or
-                        ParameterEditType.AllowedForNotRequired or
-                        ParameterEditType.AllowedForNewRecord;
+                        is SelroLia.DOCs.Data.ParameterEditType.ChangeFromUIAllowed or
+                        SelroLia.DOCs.Data.ParameterEditType.ChangeFromGridAllowed or
+                        SelroLia.DOCs.Data.ParameterEditType.ChangeFromGridDenied;
             }
             set
             {
@@ -683,8 +683,8 @@ namespace SelroLia.DOCs.Model.Structure.Builders
                     // Turning editing on always stores Allowed, dropping any grid or new-record
                     // variant.
                     Data.EditType = value
-                        ? ParameterEditType.Allowed
-                        : ParameterEditType.Forbidden;
+                        ? SelroLia.DOCs.Data.ParameterEditType.ChangeFromUIAllowed
+                        : SelroLia.DOCs.Data.ParameterEditType.ChangeFromUIDenied;
                     SetModified();
                 }
             }
@@ -695,15 +695,15 @@ namespace SelroLia.DOCs.Model.Structure.Builders
         {
             get
             {
-                return Data.EditType == ParameterEditType.AllowedForNotRequired;
+                return Data.EditType == SelroLia.DOCs.Data.ParameterEditType.ChangeFromGridAllowed;
             }
             set
             {
                 if (AllowChangeFromGrid != value)
                 {
                     Data.EditType = value
-                        ? ParameterEditType.AllowedForNotRequired
-                        : ParameterEditType.Allowed;
+                        ? SelroLia.DOCs.Data.ParameterEditType.ChangeFromGridAllowed
+                        : SelroLia.DOCs.Data.ParameterEditType.ChangeFromUIAllowed;
                     SetModified();
                 }
             }
@@ -722,10 +722,10 @@ namespace SelroLia.DOCs.Model.Structure.Builders
                 Data.EditType = value switch
                 {
                     InplaceEditType.Allowed
-                        => ParameterEditType.AllowedForNotRequired,
+                        => SelroLia.DOCs.Data.ParameterEditType.ChangeFromGridAllowed,
                     InplaceEditType.Forbidden
-                        => ParameterEditType.AllowedForNewRecord,
-                    _ => ParameterEditType.Allowed
+                        => SelroLia.DOCs.Data.ParameterEditType.ChangeFromGridDenied,
+                    _ => SelroLia.DOCs.Data.ParameterEditType.ChangeFromUIAllowed
                 };
 
                 SetModified();
@@ -1045,8 +1045,8 @@ namespace SelroLia.DOCs.Model.Structure.Builders
                 set
                 {
                     if (IsEditableList == value) return;
-                    if (value) { _type |= ParameterValueListType.ExternalEditable; }
-                    else _type &= ~ParameterValueListType.ExternalEditable;
+                    if (value) { _type |= ParameterValueListType.EditableList; }
+                    else _type &= ~ParameterValueListType.EditableList;
                     Builder.SetModified();
                 }
             }
