@@ -79,6 +79,9 @@ namespace SelroLia.DOCs.Data
         Missing = 0,
         [EnumMember]
         Deadlock = 1,
+        /// <summary>The server's database connection was lost and has been restored; the call can be retried.</summary>
+        [EnumMember]
+        DatabaseConnectionRestored = 2,
     }
 
     /// <summary>

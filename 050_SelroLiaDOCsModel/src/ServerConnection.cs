@@ -2654,6 +2654,44 @@ namespace SelroLia.DOCs.Model
 		/// <summary>Был-ли уже получен каталог ссылок от сервера для данного подключения</summary>
 		public bool IsReferenceCatalogLoaded => _referenceCatalog != null;
 
+		/// <summary>Новый экземпляр справочника с указанным номером.</summary>
+		public Reference CreateReference(int referenceId)
+		{
+			var info = ReferenceCatalog.Find(referenceId)
+				?? throw new InvalidOperationException(string.Format(Messages.ReferenceNotFoundFormat, referenceId));
+
+			return info.CreateReference();
+		}
+
+		/// <summary>Новый экземпляр специального справочника указанного типа.</summary>
+		public TReference CreateReference<TReference>() where TReference : Reference
+		{
+			var referenceGuid = ReferenceManager.GetReferenceGuid<TReference>();
+			var info = ReferenceCatalog.Find(referenceGuid)
+				?? throw new InvalidOperationException(string.Format(Messages.ReferenceNotFoundFormat, referenceGuid));
+
+			return (TReference)info.CreateReference();
+		}
+
+		public async ValueTask<TReference> CreateReferenceAsync<TReference>(CancellationToken token = default) where TReference : Reference
+		{
+			var referenceGuid = ReferenceManager.GetReferenceGuid<TReference>();
+			var catalog = await GetReferenceCatalogAsync(token).DontCapture();
+			var info = catalog.Find(referenceGuid)
+				?? throw new InvalidOperationException(string.Format(Messages.ReferenceNotFoundFormat, referenceGuid));
+
+			return (TReference)await info.CreateReferenceAsync(token).DontCapture();
+		}
+
+		/// <summary>
+		/// The reference with the given number from the storage when one is given (created there
+		/// for a load), otherwise a new instance.
+		/// </summary>
+		internal Reference GetReference(int referenceId, ReferencesStorage storage, bool forLoad)
+		{
+			return storage != null ? storage.Get(referenceId, forLoad) : CreateReference(referenceId);
+		}
+
 		/// <summary>Ссылки SelroLia DOCs</summary>
 		public SystemReferences References { get; }
 

@@ -36,6 +36,14 @@ namespace SelroLia.DOCs.Model
 		}
 
 		/// <summary>
+		/// The value itself; a null value throws ArgumentNullException.
+		/// </summary>
+		public static T CheckNull<T>(this T value) where T : class
+		{
+			return value ?? throw new ArgumentNullException(nameof(value));
+		}
+
+		/// <summary>
 		/// Runs the action on the value and returns the value.
 		/// </summary>
 		public static T Apply<T>(this T value, Action<T> action)

@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -8,7 +7,7 @@ namespace SelroLia.DOCs.Model.References
 	/// The values of a path that leads to several objects or values (a list of linked objects, of
 	/// child objects, of signatures...).
 	/// </summary>
-	public class ListObjectValueCollection : ObjectValue, IEnumerable<ObjectValue>
+	public class ListObjectValueCollection : ObjectValueCollection
 	{
 		private readonly List<ObjectValue> _values;
 
@@ -20,9 +19,7 @@ namespace SelroLia.DOCs.Model.References
 		/// <summary>
 		/// The values, in the order the path gave them.
 		/// </summary>
-		public IReadOnlyList<ObjectValue> Values => _values;
-
-		public int Count => _values.Count;
+		public override IReadOnlyList<ObjectValue> Values => _values;
 
 		public override bool IsObject => _values.Count > 0 && _values.All(v => v.IsObject);
 
@@ -32,9 +29,5 @@ namespace SelroLia.DOCs.Model.References
 		protected override object GetValue() => _values.Select(v => v.Value).ToList();
 
 		public override string ToString() => string.Join("; ", _values.Select(v => v.ToString()));
-
-		public IEnumerator<ObjectValue> GetEnumerator() => _values.GetEnumerator();
-
-		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 	}
 }

@@ -1,3 +1,6 @@
+using System;
+using System.Globalization;
+
 namespace SelroLia.DOCs.Model.References
 {
 	/// <summary>
@@ -22,7 +25,33 @@ namespace SelroLia.DOCs.Model.References
 		/// </summary>
 		public virtual bool IsObject => false;
 
+		/// <summary>
+		/// Whether the value is a list of values (<see cref="ObjectValueCollection"/>).
+		/// </summary>
+		public virtual bool IsCollection => false;
+
+		/// <summary>
+		/// Whether the value is a parameter of an object (<see cref="ParameterObjectValue"/>).
+		/// </summary>
+		public virtual bool IsParameter => false;
+
+		/// <summary>
+		/// Whether the value is a hierarchy link (<see cref="ComplexHierarchyLinkValue"/>).
+		/// </summary>
+		public virtual bool IsHierarchyLink => false;
+
 		protected abstract object GetValue();
+
+		/// <summary>
+		/// The value held as T; default(T) when it is of another type.
+		/// </summary>
+		public T GetValue<T>() => GetValue() is T value ? value : default;
+
+		public DateTime ToDateTime() => Convert.ToDateTime(GetValue(), CultureInfo.CurrentCulture);
+
+		public double ToDouble() => Convert.ToDouble(GetValue(), CultureInfo.CurrentCulture);
+
+		public int ToInt32() => Convert.ToInt32(GetValue(), CultureInfo.CurrentCulture);
 
 		public override string ToString() => GetValue()?.ToString() ?? string.Empty;
 	}

@@ -19,6 +19,8 @@ namespace SelroLia.DOCs.Model.References
 		/// </summary>
 		public Parameter Parameter { get; }
 
+		public override bool IsParameter => true;
+
 		protected override object GetValue() => Parameter.Value;
 	}
 }

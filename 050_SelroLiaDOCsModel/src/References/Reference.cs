@@ -66,10 +66,10 @@ namespace SelroLia.DOCs.Model.References
 			{
 				switch (linkInfo.LinkGroup.Type.TypeId)
 				{
-					case ParameterGroupType.TableOneToMany:
+					case Data.ParameterGroupType.TableOneToMany:
 						masterGroup = linkInfo.LinkGroup;
 						break;
-					case ParameterGroupType.Link:
+					case Data.ParameterGroupType.Link:
 						masterGroup = linkInfo.LinkGroup.SlaveGroup;
 						break;
 					default:
@@ -568,7 +568,7 @@ namespace SelroLia.DOCs.Model.References
 		{
 			foreach (var referenceObject in loadedObjects)
 			{
-				referenceObject.SetNotActual();
+				referenceObject.SetNotActual(null);
 			}
 		}
 

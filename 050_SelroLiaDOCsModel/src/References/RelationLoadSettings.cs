@@ -114,6 +114,17 @@ namespace SelroLia.DOCs.Model.References
 		public Func<int, Reference>? StaticReferenceFunc { get; set; }
 
 		/// <summary>
+		/// Restricts the linked objects loaded to those the filter passes (a partial load of the
+		/// link); null loads them all.
+		/// </summary>
+		public SelroLia.DOCs.Model.Search.Filter? Filter { get; set; }
+
+		/// <summary>
+		/// Whether the linked objects are loaded together with their hierarchy.
+		/// </summary>
+		public bool LoadHierarchy { get; set; }
+
+		/// <summary>
 		/// How the static reference is used.
 		/// </summary>
 		public StaticReferenceLoadSettings StaticReferenceSettings { get; set; }
@@ -123,6 +134,12 @@ namespace SelroLia.DOCs.Model.References
 		/// the one <see cref="StaticReferenceFunc"/> gives.
 		/// </summary>
 		internal Reference? GetStaticReference(int referenceId) => _staticReference ?? StaticReferenceFunc?.Invoke(referenceId);
+
+		/// <summary>
+		/// The reference <see cref="StaticReferenceFunc"/> gives for the linked reference with the
+		/// given number.
+		/// </summary>
+		internal Reference? GetStaticReferenceByFunc(int referenceId) => StaticReferenceFunc?.Invoke(referenceId);
 
 		/// <summary>
 		/// Binds the settings to the same link of another master group (the owner's group changed).

@@ -2,6 +2,7 @@
 using System;
 using Microsoft.Extensions.Logging;
 using SelroLia.DOCs.Common.Errors;
+using SelroLia.DOCs.Data;
 using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.RPC.Exceptions;
 

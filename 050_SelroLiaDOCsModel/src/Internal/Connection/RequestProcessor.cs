@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Errors;
+using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Diagnostics;
 using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.RPC.Services;
@@ -34,9 +35,9 @@ namespace SelroLia.DOCs.Model.Internal.Connection
       if (error.IsDatabaseError)
       {
         // Database errors carry the database name, message and debug info at positions 0, 1 and 2.
-        string databaseName = ((StringErrorData)error.Data[0]).Data;
-        string message = ((StringErrorData)error.Data[1]).Data;
-        string debugInfo = ((StringErrorData)error.Data[2]).Data;
+        string databaseName = ((StringErrorData)error.Data[0]).Message;
+        string message = ((StringErrorData)error.Data[1]).Message;
+        string debugInfo = ((StringErrorData)error.Data[2]).Message;
 
         throw new DatabaseServerErrorException(databaseName, message, debugInfo);
       }
@@ -44,7 +45,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
       if (error.IsInternalError)
       {
         // Internal errors carry the message at position 0 and InternalErrorData at position 1.
-        string message = ((StringErrorData)error.Data[0]).Data;
+        string message = ((StringErrorData)error.Data[0]).Message;
         InternalErrorData data = (InternalErrorData)error.Data[1];
 
         throw new InternalServerErrorException(message, data);

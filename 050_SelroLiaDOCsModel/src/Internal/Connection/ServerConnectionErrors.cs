@@ -76,10 +76,10 @@ namespace SelroLia.DOCs.Model.Internal.Connection
                     case FaultType.WrongLogin:
                         throw new AuthorizationErrorException();
                     case FaultType.InternalServerError:
-                        if( exception.Error is SelroLia.DOCs.Common.Errors.InternalErrorData errorData )
+                        if( exception.Error is InternalErrorData errorData )
                             throw new InternalServerErrorException( exception.Code, errorData );
                         else
-                            throw new InternalServerErrorException( exception.Code );
+                            throw new InternalServerErrorException( exception.Code, exception );
                     case FaultType.DatabaseError:
                         throw new DatabaseServerErrorException( exception.Code, exception );
                     case FaultType.UnsupportedImportFileFormatError:
@@ -144,7 +144,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
                         throw new UndoCheckOutErrorException();
                     case FaultType.ParameterGroupActivationError:
                         if( exception.Error is StringErrorData activationData )
-                            throw new ParameterGroupActivationException( activationData.Data );
+                            throw new ParameterGroupActivationException( activationData.Message );
                         else
                             throw new ParameterGroupActivationException();
                     case FaultType.ReferenceDeactivationError:
@@ -153,7 +153,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
                         throw new FileSegmentNotFoundException( exception.Code );
                     case FaultType.TableExistsError:
                         if( exception.Error is StringErrorData tableExistsData )
-                            throw new TableExistsException( tableExistsData.Data );
+                            throw new TableExistsException( tableExistsData.Message );
                         else
                             throw new TableExistsException( "%error%" );
                     case FaultType.ParameterInfoExistsError:
@@ -195,7 +195,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
                     case FaultType.LockReferenceObjectError:
                         throw new ObjectLockErrorException();
                     case FaultType.LicenseIsBusy:
-                        if( exception.Error is StringErrorData licenseErrorData && Enum.TryParse( licenseErrorData.Data, out LicenseId licenseId ) )
+                        if( exception.Error is StringErrorData licenseErrorData && Enum.TryParse( licenseErrorData.Message, out LicenseId licenseId ) )
                             throw new LicenseException( exception.Code, licenseId );
                         else
                             throw new LicenseException( exception.Code );
@@ -230,7 +230,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
                         // The payload, if present, names the inactive reference; otherwise the
                         // fault code is used.
                         if( exception.Error is StringErrorData keyNotFoundData )
-                            throw new ReferenceIsNotActiveException( keyNotFoundData.Data );
+                            throw new ReferenceIsNotActiveException( keyNotFoundData.Message );
                         else
                             throw new ReferenceIsNotActiveException( exception.Code );
                     case FaultType.RestoreRecycleBinError:
@@ -295,11 +295,11 @@ namespace SelroLia.DOCs.Model.Internal.Connection
                     case FaultType.SourceApplyingSubstituteIntervalsChanged:
                         throw new InvalidOperationException( Messages.SourceApplicabilityIntervalsChangedMessage );
                     case FaultType.ReferenceCatalogFolderNotFound:
-                        throw new ReferenceCatalogFolderNotFoundException( ( exception.Error as StringErrorData )?.Data ?? string.Empty );
+                        throw new ReferenceCatalogFolderNotFoundException( ( exception.Error as StringErrorData )?.Message ?? string.Empty );
                     case FaultType.ChangeOrderIndexAccessDeniedError:
                         throw new AccessDeniedException( Messages.ChangeOrderIndexAccessDeniedError, type );
                     case FaultType.InstancesDatasetAccessDeniedError:
-                        throw new InstancesDatasetAccessDeniedException( ( exception.Error as StringErrorData )?.Data ?? string.Empty );
+                        throw new InstancesDatasetAccessDeniedException( ( exception.Error as StringErrorData )?.Message ?? string.Empty );
                     case FaultType.AssociatedApplicabilityObjectIsNotAvailableInTargetDesignContext:
                         throw new InvalidOperationException( Messages.AssociatedApplicabilityObjectIsNotAvailableInTargetDesignContext );
                     case FaultType.InstancesReferenceNotFound:
@@ -312,7 +312,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
                     case FaultType.AttemptToDeleteLinkOnDesktop:
                         throw new InvalidOperationException( Messages.AttemptToChangeLinkOnDesktop );
                     case FaultType.MultipleLoginsNotAllowed:
-                        throw new MultipleLoginsNotAllowedException( ( exception.Error as StringErrorData ).Data );
+                        throw new MultipleLoginsNotAllowedException( ( exception.Error as StringErrorData ).Message );
                     case FaultType.DeleteCharacteristicWithUsages:
                         throw new DeleteCharacteristicWithUsagesException();
                     case FaultType.CannotDeleteStructureVariantsError:

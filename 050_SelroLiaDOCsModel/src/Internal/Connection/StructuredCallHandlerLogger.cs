@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
         /// </summary>
         public override bool RecordStackTrace => true;
 
-        public override void OnComplete( in LogData log )
+        public override void OnComplete( LogData log )
         {
             // The stack is processed before logging, because some call sites suppress the whole
             // entry.

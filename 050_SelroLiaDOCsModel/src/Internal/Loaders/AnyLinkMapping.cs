@@ -4,7 +4,7 @@ using System.Linq;
 
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.References;
-using SelroLia.DOCs.Model.References.Links.RelationTree;
+using static SelroLia.DOCs.Model.References.Links.RelationTree;
 using static SelroLia.DOCs.Model.References.Links.RelationTree;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders

@@ -8,7 +8,7 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Catalogs;
-using SelroLia.DOCs.Model.References.Reference;
+using static SelroLia.DOCs.Model.References.Reference;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders
 {

@@ -8,7 +8,7 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Catalogs;
-using SelroLia.DOCs.Model.References.Reference;
+using static SelroLia.DOCs.Model.References.Reference;
 using SelroLia.DOCs.Model.Search;
 using Filter = SelroLia.DOCs.Model.Search.Filter;
 using LogicalOperator = SelroLia.DOCs.Model.Search.LogicalOperator;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Resources;
@@ -31,6 +32,27 @@ internal class ChildObjectsInfoLoader
 			return value > 0;
 		}
 		return false;
+	}
+
+	/// <summary>
+	/// Asks the server, per object of the group, whether it has children: the result maps each
+	/// object id to the server's child information (0 for none).
+	/// </summary>
+	internal Dictionary<int, int> Load(int groupId, ObjectLoadSettings settings, List<int> objectIds)
+	{
+		var table = _connection.Server.GetObjectsHasChildren(groupId, settings, objectIds);
+		var result = new Dictionary<int, int>(objectIds.Count);
+
+		if (table == null)
+			return result;
+
+		var idColumn = table.Find<int>(GetSystemFieldColumnName(SystemFields.Id)).ToFrozen();
+		var hasChildrenColumn = table.Find<byte>(ColumnHasChildren).ToFrozen();
+
+		for (var row = 0; row < table.RowCount; row++)
+			result[idColumn.GetValue(ref row)] = hasChildrenColumn.GetValue(ref row);
+
+		return result;
 	}
 
 	/// <summary>

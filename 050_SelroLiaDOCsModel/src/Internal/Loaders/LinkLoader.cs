@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
             if (MasterId == 0)
                 return null;
 
-            return Object.Reference.Connection.Server.GetLinkedObjects(Object.Reference.Id, false, settings, new int[] { MasterId }, new int[] { GetLinkGroupId() }, context);
+            return Object.Reference.Connection.Server.GetLinkedObjects(Object.Reference.Id, false, settings, new int[] { MasterId }, new List<int> { GetLinkGroupId() }, context);
         }
         protected override ValueTask<ResponseReader<DynamicDataSet>> GetReaderAsync(ObjectLoadSettings settings, ClientCallContext context = null)
         {
@@ -50,7 +50,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
             if (MasterId == 0)
                 return default;
 
-            return Object.Reference.Connection.Server.GetLinkedObjectsAsync(Object.Reference.Id, false, settings, new int[] { MasterId }, new int[] { GetLinkGroupId() }, context);
+            return Object.Reference.Connection.Server.GetLinkedObjectsAsync(Object.Reference.Id, false, settings, new int[] { MasterId }, new List<int> { GetLinkGroupId() }, context);
         }
 
         protected override int LoadCount(ObjectLoadSettings settings)
@@ -58,14 +58,14 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
             if (MasterId == 0)
                 return 0;
 
-            return Object.Reference.Connection.Server.GetLinkedObjectsCount(Object.Reference.Id, false, settings, new int[] { MasterId }, new int[] { GetLinkGroupId() });
+            return Object.Reference.Connection.Server.GetLinkedObjectsCount(Object.Reference.Id, false, settings, new int[] { MasterId }, new List<int> { GetLinkGroupId() });
         }
         protected override ValueTask<int> LoadCountAsync(ObjectLoadSettings settings, CancellationToken token)
         {
             if (MasterId == 0)
                 return default;
 
-            return Object.Reference.Connection.Server.GetLinkedObjectsCountAsync(Object.Reference.Id, false, settings, new int[] { MasterId }, new int[] { GetLinkGroupId() }, token);
+            return Object.Reference.Connection.Server.GetLinkedObjectsCountAsync(Object.Reference.Id, false, settings, new int[] { MasterId }, new List<int> { GetLinkGroupId() }, token);
         }
 
         protected override ObjectLoadSettings CreateLoadSettings(LoadSettings loadSettings, int count, int offset)

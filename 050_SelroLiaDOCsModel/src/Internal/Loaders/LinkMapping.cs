@@ -5,7 +5,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.References;
-using SelroLia.DOCs.Model.References.Links.RelationTree;
+using static SelroLia.DOCs.Model.References.Links.RelationTree;
 using static SelroLia.DOCs.Model.References.Links.RelationTree;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders;

@@ -78,7 +78,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
                 LoadMessageCount = settings.Count > 0 && settings.Startindex == 0,
                 Object = settings.ObjectKey,
                 UserId = _account.OwnerId,
-                Filter = settings.Filter?.ToLoadSettingsFilter(),
+                Filter = settings.Filter?.ToLoadSettingsFilter(null),
             };
 
             // Without a folder, FolderId keeps its default and the request is not narrowed to one

@@ -12,7 +12,7 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Links;
-using SelroLia.DOCs.Model.References.Links.RelationTree;
+using static SelroLia.DOCs.Model.References.Links.RelationTree;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.RPC.Client;
 using AnyReferenceLink = SelroLia.DOCs.Model.References.Links.AnyReferenceLink;

@@ -73,6 +73,20 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 				reference.Id, reference.ParameterGroup.HierarchyGroup.Id, settings, GetRootIds(), InheritanceLevel, context);
 		}
 
+		/// <summary>
+		/// The reader for a load with the given model settings; the plain hierarchy query unless a
+		/// loader reads another way (objects instances).
+		/// </summary>
+		protected virtual ResponseReader<DynamicDataSet> GetReader(LoadSettings modelLoadSettings, ObjectLoadSettings settings, ClientCallContext context = null)
+		{
+			return GetReader(settings, context);
+		}
+
+		protected virtual ValueTask<ResponseReader<DynamicDataSet>> GetReaderAsync(LoadSettings modelLoadSettings, ObjectLoadSettings settings, ClientCallContext context = null)
+		{
+			return GetReaderAsync(settings, context);
+		}
+
 		private List<int> GetRootIds() => RootObjects.Select(o => o.IsRoot ? 0 : o.Id).Distinct().ToList();
 
 		/// <summary>
@@ -105,9 +119,10 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 		}
 
 		/// <summary>
-		/// The loaded hierarchy links.
+		/// The loaded hierarchy links; none for loaders that keep only objects (the root objects) or
+		/// write the links into the objects' own collections.
 		/// </summary>
-		public abstract List<ComplexHierarchyLink> GetLinks();
+		public virtual List<ComplexHierarchyLink> GetLinks() => new List<ComplexHierarchyLink>();
 
 		/// <summary>
 		/// The loaded objects' instances (references with objects instances); none by default.
@@ -134,7 +149,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 
 				var settings = CreateLoadSettings(loadSettings, count, offset);
 				using var converter = CreateConverter(loadSettings);
-				using var reader = GetReader(settings, new ModelCallContext(ConnectionTimeouts.Load));
+				using var reader = GetReader(loadSettings, settings, new ModelCallContext(ConnectionTimeouts.Load));
 				if (reader != null)
 					converter.Read(reader);
 
@@ -158,7 +173,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 
 			var settings = await CreateLoadSettingsAsync(loadSettings, count, offset, token).ConfigureAwait(false);
 			using var converter = CreateConverter(loadSettings, token);
-			using var reader = await GetReaderAsync(settings, new ModelCallContext(ConnectionTimeouts.Load, token)).ConfigureAwait(false);
+			using var reader = await GetReaderAsync(loadSettings, settings, new ModelCallContext(ConnectionTimeouts.Load, token)).ConfigureAwait(false);
 			if (reader != null)
 				await converter.ReadAsync(reader).ConfigureAwait(false);
 

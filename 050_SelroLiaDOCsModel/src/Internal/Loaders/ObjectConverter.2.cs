@@ -49,7 +49,7 @@ internal abstract class ObjectConverter<TResult> : LoaderConverter<DynamicDataSe
 		return _parentObject!.Reference.Id;
 	}
 
-	protected sealed override List<TResult> Convert(DynamicDataSet part)
+	protected override List<TResult> Convert(DynamicDataSet part)
 	{
 		var referenceId = GetReferenceId(part);
 		// The main table is the one named after the reference id; when it is missing the result is
@@ -97,7 +97,7 @@ internal abstract class ObjectConverter<TResult> : LoaderConverter<DynamicDataSe
 		return Convert(result, part);
 	}
 
-	protected sealed override async ValueTask<List<TResult>> ConvertAsync(DynamicDataSet part)
+	protected override async ValueTask<List<TResult>> ConvertAsync(DynamicDataSet part)
 	{
 		var referenceId = GetReferenceId(part);
 		var mainTable = part.Find(referenceId.ToString());

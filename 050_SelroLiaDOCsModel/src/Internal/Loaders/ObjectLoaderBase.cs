@@ -10,11 +10,12 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 	using Data;
 	using Data.Search;
 	using Data.Search.Rules;
-	using Macros;
+	using Model.Macros;
 	using Model.References;
 	using Model.References.Nomenclature;
-	using Structure;
+	using Model.Structure;
 	using Model.Structure.Builders;
+	using GroupActivityStatus = Model.Structure.GroupActivityStatus;
 
 	internal abstract class ObjectLoaderBase
 	{
@@ -35,7 +36,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 		protected virtual bool IsCatalog => false;
 		protected virtual bool IsSystemCatalog => false;
 
-		protected virtual ObjectLoadSettings CreateLoadSettings(LoadSettings loadSettings, int count, int offset)
+		protected virtual ObjectLoadSettings CreateLoadSettings(LoadSettings loadSettings, int count, int offset = 0)
 		{
 			var settings = loadSettings.ToServer(this.LoadRelations, this.IsCatalog, this.IsSystemCatalog, this.ForceLoadRequiredParametersAndIndexes);
 
@@ -73,7 +74,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 			return settings;
 		}
 
-		protected virtual async ValueTask<ObjectLoadSettings> CreateLoadSettingsAsync(LoadSettings loadSettings, int count, int offset, CancellationToken token)
+		protected virtual async ValueTask<ObjectLoadSettings> CreateLoadSettingsAsync(LoadSettings loadSettings, int count, int offset = 0, CancellationToken token = default)
 		{
 			var settings = await loadSettings.ToServerAsync(this.LoadRelations, this.IsCatalog, this.IsSystemCatalog, this.ForceLoadRequiredParametersAndIndexes, token).ConfigureAwait(false);
 
@@ -403,13 +404,13 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 				default:
 					result = new LoadSettingsFilter
 					{
-						Terms = new TermGroup(TermGroupItemType.SearchCriterion) { Operator = LogicalOperator.And },
+						Terms = new TermGroup(TermGroupItemType.Default) { Operator = LogicalOperator.AND },
 					};
 
 					// Filters with no term items are dropped, so the And group only holds groups
 					// that constrain something.
 					result.Terms.Items = filters.Where(f => f.Terms?.Items != null && f.Terms.Items.Count > 0)
-						.Select(f => f.Terms)
+						.Select(f => (TermGroupItem)f.Terms)
 						.ToList();
 
 					result.ConfigurationSettingsTerms =
@@ -437,7 +438,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 
 					var filtersWithSearchRules = filters.Where(x => x.Terms != null
 						&& (!x.Terms.SearchRules.IsNullOrEmpty()
-							|| (x.Terms.Operator == LogicalOperator.Or
+							|| (x.Terms.Operator == LogicalOperator.OR
 								&& x.Terms.GetTermGroups().Any(a => !a.SearchRules.IsNullOrEmpty()))))
 						.ToList();
 

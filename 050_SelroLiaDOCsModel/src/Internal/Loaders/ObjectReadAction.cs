@@ -2,8 +2,9 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 {
 	using System;
 	using Data;
-	using Structure;
+	using SelroLia.DOCs.Model.Structure;
 	using Parameters;
+	using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 	/// <summary>
 	/// Decorator chain that copies one server row into an object's info; each link sets its own

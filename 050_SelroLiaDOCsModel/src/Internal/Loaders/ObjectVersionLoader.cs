@@ -16,7 +16,7 @@ internal class ObjectVersionLoader : ObjectLoader
 	private readonly int _version;
 
 	public ObjectVersionLoader(Reference reference, int objectId, int version)
-		: base(reference.Root, loadRelations: true)
+		: base(reference.Root, null)
 	{
 		_objectId = objectId;
 		_version = version;

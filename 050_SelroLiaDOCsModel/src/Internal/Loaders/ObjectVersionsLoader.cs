@@ -11,7 +11,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders;
 internal class ObjectVersionsLoader : ObjectLoader
 {
 	public ObjectVersionsLoader(ReferenceObject @object)
-		: base(@object, loadRelations: true)
+		: base(@object, null)
 	{
 	}
 

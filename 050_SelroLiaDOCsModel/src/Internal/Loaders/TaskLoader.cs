@@ -127,7 +127,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
                 Count = settings.Count,
                 Object = settings.ObjectKey,
                 UserId = _account.OwnerId,
-                Filter = settings.Filter?.ToLoadSettingsFilter()
+                Filter = settings.Filter?.ToLoadSettingsFilter(null)
             };
 
             return readerSettings;

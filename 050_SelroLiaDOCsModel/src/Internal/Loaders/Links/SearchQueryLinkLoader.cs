@@ -9,10 +9,10 @@ using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.Resources.Strings.Models;
 using Filter = SelroLia.DOCs.Model.Search.Filter;
-using LogicalOperator = SelroLia.DOCs.Model.Search.LogicalOperator;
-using TermGroup = SelroLia.DOCs.Model.Search.TermGroup;
-using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
-using TermGroupItemType = SelroLia.DOCs.Model.Search.TermGroupItemType;
+using LogicalOperator = SelroLia.DOCs.Data.Search.LogicalOperator;
+using TermGroup = SelroLia.DOCs.Data.Search.TermGroup;
+using TermGroupItem = SelroLia.DOCs.Data.Search.TermGroupItem;
+using TermGroupItemType = SelroLia.DOCs.Data.Search.TermGroupItemType;
 
 namespace SelroLia.DOCs.Model.Internal.Loaders.Links
 {
@@ -52,10 +52,10 @@ namespace SelroLia.DOCs.Model.Internal.Loaders.Links
                     var searchRules = termGroup.SearchRules;
                     return new LoadSettingsFilter
                     {
-                        Terms = new TermGroup(TermGroupItemType.Filter)
+                        Terms = new TermGroup(TermGroupItemType.Default)
                         {
                             Items = new List<TermGroupItem>(2) { backwardFilter.Terms, termGroup },
-                            Operator = LogicalOperator.And,
+                            Operator = LogicalOperator.AND,
                             SearchRules = searchRules
                         }
                     };
@@ -86,7 +86,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders.Links
                 if (!String.IsNullOrEmpty(textValue))
                 {
                     queryFilter = SelroLia.DOCs.Model.Search.Filter.Deserialize(textValue, Object.Reference.Connection);
-                    if (queryFilter.MainReference != backwardLink.LinkGroup.SlaveGroup)
+                    if (queryFilter.MainReference != backwardLink.LinkGroup.SlaveGroup.ReferenceInfo)
                     {
                         throw new InvalidOperationException();
                     }

@@ -61,6 +61,16 @@ namespace SelroLia.DOCs.Model.References
 		{
 		}
 
+		/// <summary>
+		/// The access filter of this reference instance, added to every load of its objects for
+		/// users other than the system and administrators; null when there is none. With clone the
+		/// caller gets a copy of its own.
+		/// </summary>
+		internal SelroLia.DOCs.Model.Search.Filter GetAccessFilterInternal(bool clone = true)
+		{
+			return clone ? _accessFilter?.Clone() : _accessFilter;
+		}
+
 		private static MacroContext CreateEventContext(ObjectChangedEventArgs args)
 		{
 			var hierarchyLink = args.HierarchyLink;
