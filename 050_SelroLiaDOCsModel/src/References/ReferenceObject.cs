@@ -18,7 +18,6 @@ using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.References.Nomenclature;
 using SelroLia.DOCs.Model.References.Objects;
 using SelroLia.DOCs.Model.References.Users;
-using SelroLia.DOCs.Model.Resources;
 using SelroLia.DOCs.Model.Revisions;
 using SelroLia.DOCs.Model.Server;
 using SelroLia.DOCs.Model.Stages;
@@ -803,7 +802,7 @@ namespace SelroLia.DOCs.Model.References
 					SelroLia.DOCs.Resources.Strings.Messages.NeedActivateReferenceBeforeEditObjectError);
 			}
 
-			if (_baseObject.ObjectInfo.SystemType == Data.SystemObjectType.SystemObject)
+			if (_baseObject.ObjectInfo.SystemType == Data.SystemObjectType.System)
 			{
 				if (!throwOnError)
 					return false;
@@ -1035,9 +1034,9 @@ namespace SelroLia.DOCs.Model.References
 					SelroLia.DOCs.Resources.Strings.Messages.RemoveObjectOfInnactiveReferenceError);
 			}
 
-			// Deletion rejects every non-Regular system type, while editing rejects only
-			// SystemObject.
-			if (_baseObject.ObjectInfo.SystemType != Data.SystemObjectType.Regular)
+			// Deletion rejects every system type but NotSystem, while editing rejects only
+			// System.
+			if (_baseObject.ObjectInfo.SystemType != Data.SystemObjectType.NotSystem)
 			{
 				//Удаление системного объекта недопустимо.
 				if (!throwOnError)

@@ -12,7 +12,7 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Links;
-using SelroLia.DOCs.Model.References.Links.RelationTree;
+using static SelroLia.DOCs.Model.References.Links.RelationTree;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.RPC.Client;
 using AnyReferenceLink = SelroLia.DOCs.Model.References.Links.AnyReferenceLink;
@@ -209,11 +209,11 @@ internal class MultipleAnyReferenceLinkLoader : MultipleRelationLoader
         // considered only in that case.
         if (useStaticReference && relationLoadSettings!.StaticReferenceSettings.HasFlag(StaticReferenceLoadSettings.ForbidFullLoading))
         {
-            settings.Flags |= AdditionalFlags.OnlyStaticReferenceObjects;
+            settings.Flags |= AdditionalFlags.NotLoadObjects;
 
             if (relationLoadSettings.StaticReferenceSettings.HasFlag(StaticReferenceLoadSettings.CheckVersion))
             {
-                settings.Flags |= AdditionalFlags.CheckObjectVersion;
+                settings.Flags |= AdditionalFlags.CheckVersion;
             }
         }
 
@@ -250,11 +250,11 @@ internal class MultipleAnyReferenceLinkLoader : MultipleRelationLoader
 
         if (useStaticReference && relationLoadSettings!.StaticReferenceSettings.HasFlag(StaticReferenceLoadSettings.ForbidFullLoading))
         {
-            settings.Flags |= AdditionalFlags.OnlyStaticReferenceObjects;
+            settings.Flags |= AdditionalFlags.NotLoadObjects;
 
             if (relationLoadSettings.StaticReferenceSettings.HasFlag(StaticReferenceLoadSettings.CheckVersion))
             {
-                settings.Flags |= AdditionalFlags.CheckObjectVersion;
+                settings.Flags |= AdditionalFlags.CheckVersion;
             }
         }
 
