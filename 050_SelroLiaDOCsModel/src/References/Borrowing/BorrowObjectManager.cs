@@ -24,6 +24,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 	using SelroLia.DOCs.Resources;
 
 	using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
+	using FolderObject = SelroLia.DOCs.Model.References.Files.FolderObject;
 	using System.Text.RegularExpressions;
 	using Strings = SelroLia.DOCs.Resources.Strings;
 

@@ -16,6 +16,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Desktop;
 using SelroLia.DOCs.Model.FileServers;
 using SelroLia.DOCs.Model.Internal;
+using SelroLia.DOCs.Model.Internal.Connection;
 using SelroLia.DOCs.Model.Internal.Loaders;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References.Documents;
@@ -325,7 +326,7 @@ namespace SelroLia.DOCs.Model.References.Files
 
 			_baseObject.CheckExistence( true );
 
-			FileServer server = Reference.GetFileServer( Server );
+			FileServerConnection server = Reference.GetFileServer( Server );
 			return server.IsActual( Server.Value.Storage, Id, GetSafePath(), ServerFileVersion, false );
 		}
 
@@ -336,7 +337,7 @@ namespace SelroLia.DOCs.Model.References.Files
 
 			await _baseObject.CheckExistenceAsync( true, token ).ConfigureAwait( false );
 
-			FileServer server = await Reference.GetFileServerAsync( Server, token ).ConfigureAwait( false );
+			FileServerConnection server = await Reference.GetFileServerAsync( Server, token ).ConfigureAwait( false );
 			return await server.IsActualAsync( Server.Value.Storage, Id, GetSafePath(), ServerFileVersion, false, token ).ConfigureAwait( false );
 		}
 
@@ -426,7 +427,7 @@ namespace SelroLia.DOCs.Model.References.Files
 					}
 				}
 
-				FileServer server = Reference.GetFileServer( Server );
+				FileServerConnection server = Reference.GetFileServer( Server );
 				server.GetHeadRevision( Server.Value.Storage, Id, GetSafePath(), ServerFileVersion, IsActualVersion );
 			}
 			else
@@ -489,7 +490,7 @@ namespace SelroLia.DOCs.Model.References.Files
 					}
 				}
 
-				FileServer server = await Reference.GetFileServerAsync( Server, token ).ConfigureAwait( false );
+				FileServerConnection server = await Reference.GetFileServerAsync( Server, token ).ConfigureAwait( false );
 				await server.GetHeadRevisionAsync( Server.Value.Storage, Id, GetSafePath(), ServerFileVersion, IsActualVersion, token )
 					.ConfigureAwait( false );
 			}
@@ -534,7 +535,7 @@ namespace SelroLia.DOCs.Model.References.Files
 				GetFileVersion( destinationPath, _baseObject.ObjectInfo.Version );
 			else
 			{
-				FileServer server = Reference.GetFileServer( Server );
+				FileServerConnection server = Reference.GetFileServer( Server );
 				return server.GetHeadRevision( Server.Value.Storage, Id, destinationPath, ServerFileVersion, IsActualVersion );
 			}
 
@@ -552,7 +553,7 @@ namespace SelroLia.DOCs.Model.References.Files
 				await GetFileVersionAsync( destinationPath, _baseObject.ObjectInfo.Version, token ).ConfigureAwait( false );
 			else
 			{
-				FileServer server = await Reference.GetFileServerAsync( Server, token ).ConfigureAwait( false );
+				FileServerConnection server = await Reference.GetFileServerAsync( Server, token ).ConfigureAwait( false );
 				return await server.GetHeadRevisionAsync( Server.Value.Storage, Id, destinationPath, ServerFileVersion, IsActualVersion, token )
 					.ConfigureAwait( false );
 			}
@@ -649,7 +650,7 @@ namespace SelroLia.DOCs.Model.References.Files
 				);
 			}
 
-			FileServer server = Reference.GetFileServer( Server );
+			FileServerConnection server = Reference.GetFileServer( Server );
 
 			server.GetFileVersion( Server.Value.Storage, Id, version, destinationPath, version == ServerFileVersion );
 		}
@@ -669,7 +670,7 @@ namespace SelroLia.DOCs.Model.References.Files
 				);
 			}
 
-			FileServer server = await Reference.GetFileServerAsync( Server, token ).ConfigureAwait( false );
+			FileServerConnection server = await Reference.GetFileServerAsync( Server, token ).ConfigureAwait( false );
 
 			await server.GetFileVersionAsync( Server.Value.Storage, Id, version, destinationPath, version == ServerFileVersion, token )
 				.ConfigureAwait( false );
@@ -720,7 +721,7 @@ namespace SelroLia.DOCs.Model.References.Files
 				);
 			}
 
-			FileServer server = await Reference.GetFileServerAsync( Server, token ).ConfigureAwait( false );
+			FileServerConnection server = await Reference.GetFileServerAsync( Server, token ).ConfigureAwait( false );
 
 			return await server.DeleteFileVersionAsync( Server.Value.Storage, Id, version, token ).ConfigureAwait( false );
 		}

@@ -285,7 +285,7 @@ namespace SelroLia.DOCs.Model.References.Files
 				if (!map.TryGetValue(fileServerId, out var tuple))
 				{
 					connection ??= file.Reference.Connection;
-					ReferenceCollection<FileServerObject> fileServers = connection.References.FileServers;
+					SpecialReference<FileServerObject> fileServers = connection.References.FileServers;
 					FileServerObject fileServer = fileServers.Find(fileServerId);
 					FileServerConnection fsConnection = file.Reference.GetFileServer(fileServer, path);
 
@@ -335,7 +335,7 @@ namespace SelroLia.DOCs.Model.References.Files
 				{
 					connection ??= file.Reference.Connection;
 					await connection.References.GetFileServersAsync(token).ConfigureAwait(false);
-					ReferenceCollection<FileServerObject> fileServers = connection.References.FileServers;
+					SpecialReference<FileServerObject> fileServers = connection.References.FileServers;
 
 					FileServerObject fileServer = await fileServers.FindAsync(fileServerId, token).ConfigureAwait(false);
 					FileServerConnection fsConnection = await file.Reference.GetFileServerAsync(fileServer, path, token).ConfigureAwait(false);

@@ -1626,13 +1626,13 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                 // whole name.
                 fileNameWtExt = (fileNameWtExt ?? sourceFileObject.Name.Value) + "(" + String.Join(String.Empty, specChars) + ")" + (fileNameWtExt == null ? String.Empty : "." + sourceFileObject.Class.Extension);
 
-                FolderObject copiedFilesParent = null;
+                Files.FolderObject copiedFilesParent = null;
 
                 if (copyFilesNewFolderPath != null)
                 {
                     // A path that is not found or is not a folder falls back to the source file's
                     // own folder.
-                    copiedFilesParent = sourceFileObject.Reference.FindByRelativePath(copyFilesNewFolderPath) as FolderObject;
+                    copiedFilesParent = sourceFileObject.Reference.FindByRelativePath(copyFilesNewFolderPath) as Files.FolderObject;
                 }
 
                 FileObject copiedfileObject = sourceFileObject.CreateCopy(fileNameWtExt, copiedFilesParent ?? sourceFileObject.Parent, saveSet);

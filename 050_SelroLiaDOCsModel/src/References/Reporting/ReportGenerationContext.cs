@@ -26,6 +26,7 @@ using SelroLia.DOCs.Model.References.Reporting.ReportsKit;
 namespace SelroLia.DOCs.Model.References.Reporting
 {
 	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
+	using FolderObject = SelroLia.DOCs.Model.References.Files.FolderObject;
     [XmlInclude(typeof(ReportGenerationContextWithConfigurationSettings))]
     [XmlInclude(typeof(ReportPreviewContext))]
     [XmlInclude(typeof(ReportPreviewContextWithConfigurationSettings))]

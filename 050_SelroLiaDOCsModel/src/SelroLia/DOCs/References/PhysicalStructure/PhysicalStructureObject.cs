@@ -13,6 +13,7 @@ using SelroLia.DOCs.Resources;
 namespace SelroLia.DOCs.References.PhysicalStructure
 {
 	using ReferenceObject = SelroLia.DOCs.Model.References.ReferenceObject;
+	using FolderObject = SelroLia.DOCs.Model.References.Files.FolderObject;
 	using Strings = SelroLia.DOCs.Resources.Strings;
 
 	/// <summary>
