@@ -19,4 +19,4 @@ using SelroLia.DOCs.Model.Structure.Tasks;
 using SelroLia.DOCs.Model.Workspaces;
 using SelroLia.DOCs.Modules.Versions;
 using SelroLia.DOCs.Resources.Strings;
-using RefMessages = SelroLia.DOCs.Resources.Strings.RefMessages;
+using RefMessages = SelroLia.DOCs.Resources.Strings.Messages;

@@ -16,6 +16,17 @@ namespace SelroLia.DOCs.Common
         LZ4High = 4,
         ZSTD = 5,
 
-        Uncompressed = None
+        /// <summary>
+        /// Deflate (RFC 1951), as in zip entries.
+        /// </summary>
+        Deflate = 6,
+        Brotli = 7,
+
+        Uncompressed = None,
+
+        /// <summary>
+        /// Stored without compression, as a zip entry names it.
+        /// </summary>
+        Store = None
     }
 }

@@ -50,14 +50,14 @@ namespace SelroLia.DOCs.Model.DataExchange
 		public bool IncludeSigningParameters { get; set; }
 
 		/// <summary>
-		/// Kept for callers that still set a flag. True maps to All and false to Structure, so
+		/// Kept for callers that still set a flag. True maps to All and false to None, so
 		/// reading it back after DialogsMode was set to anything other than All yields false.
 		/// </summary>
 		[Obsolete("Use DialogsMode field")]
 		public bool IncludeDialogs
 			{
 			get => DialogsMode == ExportDialogsMode.All;
-			set => DialogsMode = value ? ExportDialogsMode.All : ExportDialogsMode.Structure;
+			set => DialogsMode = value ? ExportDialogsMode.All : ExportDialogsMode.None;
 			}
 
 		public bool IncludeAccesses { get; set; }

@@ -27,6 +27,8 @@ namespace SelroLia.DOCs.Common.Compression
 			_managers[CompressionAlgorithm.GZip] = new GZipCompressionManager();
 			_managers[CompressionAlgorithm.ZSTD] = new ZstdCompressionManager();
 			_managers[CompressionAlgorithm.LZ4] = new Lz4CompressionManager();
+			_managers[CompressionAlgorithm.Deflate] = new DeflateCompressionManager();
+			_managers[CompressionAlgorithm.Brotli] = new BrotliCompressionManager();
 		}
 
 		public static Func<byte[], byte[]> GetCompressor(CompressionAlgorithm algorithm) => FindManager(algorithm)?.GetCompressor();

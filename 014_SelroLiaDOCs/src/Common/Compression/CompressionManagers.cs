@@ -97,6 +97,52 @@ namespace SelroLia.DOCs.Common.Compression
 		public override Stream GetDecompressStream(Stream stream) => new GZipStream(stream, CompressionMode.Decompress);
 	}
 
+	internal sealed class DeflateCompressionManager : ByteCompressionManager
+	{
+		public override CompressionAlgorithm Algorithm => CompressionAlgorithm.Deflate;
+
+		protected override byte[] Compress(byte[] bytes, int offset, int count)
+		{
+			using (var output = new MemoryStream())
+			{
+				using (var deflate = new DeflateStream(output, CompressionLevel.Optimal, true))
+					deflate.Write(bytes, offset, count);
+				return output.ToArray();
+			}
+		}
+
+		protected override byte[] Decompress(byte[] bytes, int offset, int count)
+		{
+			using (var input = new MemoryStream(bytes, offset, count, false))
+			using (var deflate = new DeflateStream(input, CompressionMode.Decompress))
+			using (var output = new MemoryStream())
+			{
+				deflate.CopyTo(output);
+				return output.ToArray();
+			}
+		}
+
+		public override Stream GetCompressStream(Stream stream) => new DeflateStream(stream, CompressionLevel.Optimal);
+
+		public override Stream GetDecompressStream(Stream stream) => new DeflateStream(stream, CompressionMode.Decompress);
+	}
+
+	/// <summary>
+	/// Brotli, by the BrotliSharpLib package.
+	/// </summary>
+	internal sealed class BrotliCompressionManager : ByteCompressionManager
+	{
+		public override CompressionAlgorithm Algorithm => CompressionAlgorithm.Brotli;
+
+		protected override byte[] Compress(byte[] bytes, int offset, int count) => BrotliSharpLib.Brotli.CompressBuffer(bytes, offset, count);
+
+		protected override byte[] Decompress(byte[] bytes, int offset, int count) => BrotliSharpLib.Brotli.DecompressBuffer(bytes, offset, count);
+
+		public override Stream GetCompressStream(Stream stream) => new BrotliSharpLib.BrotliStream(stream, CompressionMode.Compress);
+
+		public override Stream GetDecompressStream(Stream stream) => new BrotliSharpLib.BrotliStream(stream, CompressionMode.Decompress);
+	}
+
 	/// <summary>
 	/// Zstandard, through the helpers of part 023.
 	/// </summary>

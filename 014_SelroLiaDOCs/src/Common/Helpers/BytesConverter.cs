@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace SelroLia.DOCs.Common.Helpers
 {
@@ -15,6 +17,43 @@ namespace SelroLia.DOCs.Common.Helpers
         {
             var result = new byte[values.Length * sizeof(int)];
             Buffer.BlockCopy(values, 0, result, 0, result.Length);
+            return result;
+        }
+
+        public static byte[] Get(int value) => BitConverter.GetBytes(value);
+
+        public static byte[] Get(IReadOnlyList<int> values) => Get(values.ToArray());
+
+        /// <summary>
+        /// Eight bytes per value, in the list's order.
+        /// </summary>
+        public static byte[] Get(IReadOnlyList<long> values)
+        {
+            var result = new byte[values.Count * sizeof(long)];
+            for (int i = 0; i < values.Count; i++)
+                BitConverter.GetBytes(values[i]).CopyTo(result, i * sizeof(long));
+            return result;
+        }
+
+        public static int ReadInt32(ref byte[] buffer, int offset) => BitConverter.ToInt32(buffer, offset);
+
+        /// <summary>
+        /// count values of four bytes each, from offset on.
+        /// </summary>
+        public static int[] ReadInt32Array(ref byte[] buffer, int count, int offset)
+        {
+            var result = new int[count];
+            Buffer.BlockCopy(buffer, offset, result, 0, count * sizeof(int));
+            return result;
+        }
+
+        /// <summary>
+        /// count values of eight bytes each, from offset on.
+        /// </summary>
+        public static long[] ReadInt64Array(ref byte[] buffer, int count, int offset)
+        {
+            var result = new long[count];
+            Buffer.BlockCopy(buffer, offset, result, 0, count * sizeof(long));
             return result;
         }
 

@@ -189,7 +189,7 @@ namespace SelroLia.DOCs.Common.Helpers
 			File.Move(tempName, filePath);
 		}
 
-		internal static bool IsSymbolicLink(string localPath)
+		public static bool IsSymbolicLink(string localPath)
 		{
 			// File.Exists is false for directories, so directory links always give false here.
 			if (string.IsNullOrEmpty(localPath) || !File.Exists(localPath))

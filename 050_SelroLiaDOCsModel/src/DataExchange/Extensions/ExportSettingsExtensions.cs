@@ -41,8 +41,8 @@ namespace SelroLia.DOCs.Model.DataExchange.Extensions
                     else if (s.IncludeAllParameters)
                         res += " AllParameters";
 
-                    // Direct is the default direction and is omitted to keep lines short.
-                    if (s.LoadDirection != ExportSettingsLoadDirection.Direct)
+                    // None (the direct load) is the default direction and is omitted to keep lines short.
+                    if (s.LoadDirection != ExportSettingsLoadDirection.None)
                         res += " " + s.LoadDirection.EnumToString();
 
                     // AllLinks is shown only when no explicit links exist and the flag is set.

@@ -40,10 +40,10 @@ namespace SelroLia.DOCs.Model.DataExchange.Settings
 
 				// The array is sized from the set count so the counter fills it exactly, one slot
 				// per chosen property.
-				serverSettings.Properties = new ClassProperties[_properties.Count];
+				serverSettings.Properties = new Data.ClassProperties[_properties.Count];
 				foreach(var property in _properties)
 				{
-					serverSettings.Properties[propertiesCounter++] = property;
+					serverSettings.Properties[propertiesCounter++] = (Data.ClassProperties)property;
 				}
 			}
 

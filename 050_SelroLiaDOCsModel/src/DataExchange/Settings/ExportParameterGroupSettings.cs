@@ -39,7 +39,7 @@ public sealed class ExportParameterGroupSettings
 			settings.Properties = new Data.ParameterGroupProperties[_properties.Count];
 			
 			foreach (var property in _properties)
-				settings.Properties[i++] = property;
+				settings.Properties[i++] = (Data.ParameterGroupProperties)property;
 		}
 		
 		return settings;

@@ -36,7 +36,7 @@ public sealed class ExportParameterSettings
 			settings.Properties = new Data.ParameterProperties[_properties.Count];
 
 			foreach (var property in _properties)
-				settings.Properties[i++] = property;
+				settings.Properties[i++] = (Data.ParameterProperties)property;
 		}
 		
 		return settings;

@@ -1186,7 +1186,7 @@ namespace SelroLia.DOCs.Model.DataExchange.Settings
                 settings.Properties = new SelroLia.DOCs.Data.ParameterGroupProperties[_properties.Count];
                 var i = 0;
                 foreach (var property in _properties)
-                    settings.Properties[i++] = property;
+                    settings.Properties[i++] = (SelroLia.DOCs.Data.ParameterGroupProperties)property;
             }
             // Each class entry carries its own server settings, including its own nested
             // selections.

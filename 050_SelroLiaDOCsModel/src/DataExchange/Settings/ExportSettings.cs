@@ -450,7 +450,7 @@ namespace SelroLia.DOCs.Model.DataExchange.Settings
 			settings.Parameters = CreateParameterSettings(settings);
 
 			settings.IncludeSignatures = IncludeSignatures;
-			settings.LoadDirection = LoadDirection;
+			settings.LoadDirection = (SelroLia.DOCs.Data.ExportSettingsLoadDirection)LoadDirection;
 			settings.DontChangeObjects = DontChangeObjects;
 
 			IReadOnlyCollection<LinkExportSettings> links = Links;
@@ -509,16 +509,16 @@ namespace SelroLia.DOCs.Model.DataExchange.Settings
 
 		/// <summary>
 		/// The special slot types are checked before the hierarchy test, so they never fall through
-		/// to Hierarchy or Relations.
+		/// to HierarchyGroup or Link.
 		/// </summary>
 		private static ExportDataLinkType GetLinkType(LinkExportSettings settings)
 		{
 			if (settings is StructureTypesExportSettings) return ExportDataLinkType.StructureTypes;
-			if (settings is ProductsApplilcabilityExportSettings) return ExportDataLinkType.ApplicabilityProducts;
+			if (settings is ProductsApplilcabilityExportSettings) return ExportDataLinkType.ProductsApplilcability;
 			if (settings is StartProductExportSettings) return ExportDataLinkType.StartProduct;
 			if (settings is EndProductExportSettings) return ExportDataLinkType.EndProduct;
 
-			return settings.LinkGroup.IsHierarchyTable ? ExportDataLinkType.Hierarchy : ExportDataLinkType.Relations;
+			return settings.LinkGroup.IsHierarchyTable ? ExportDataLinkType.HierarchyGroup : ExportDataLinkType.Link;
 		}
 
 		#endregion

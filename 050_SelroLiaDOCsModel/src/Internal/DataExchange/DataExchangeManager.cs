@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
         /// <summary>
         /// Метод читает пакет и возвращает Package и Stream магазина
         /// </summary>
-        public static (Package Package, Stream PackageContent) ReadPackage(Stream stream)
+        public static (Package Package, Stream Stream) ReadPackage(Stream stream)
         {
             Package package = Package.Open(stream, FileMode.Open, FileAccess.Read);
             Stream packageContent = package.GetPart(ExportMessageProcessor.ContentPartUri).GetStream();
@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
         /// <param name="headerLength"> Длина заголовка, после которого начиниается сервисная информация: алгоритм сжатия, количество файлов, длины файлов, имена файлов  </param>
         /// <param name="readFiles">Если false, то возвращает только основной поток без файлов </param>
         /// <exception cref="NotSupportedException"></exception>
-        public static (Stream dataStream, Dictionary<int, Stream> filesNameIdDictionary) ReadPlain(Stream stream, int headerLength, bool readFiles = true)
+        public static (Stream Stream, Dictionary<int, Stream> Files) ReadPlain(Stream stream, int headerLength, bool readFiles = true)
         {
             // Заголовки в plain стриме.
             // Короткий заголовок, всегда есть, содержит сервисную информацию (5 байт):
@@ -101,7 +101,7 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
                     using Stream uncompressStream = CompressionManager.GetDecompressStream(compressedStream, algorithm);
                     // The output buffer starts at twice the compressed length and grows as needed.
                     using var streamCopy = new ConcatenatedStream(compressedStream.Length * 2);
-                    StreamHelper.Copy(uncompressStream, streamCopy, leaveReaderOpen: false);
+                    StreamHelper.Copy(uncompressStream, streamCopy);
                     decompressedStreams[i] = streamCopy.TryGetBufferStream(out var ms) ? ms : streamCopy;
                 }
 

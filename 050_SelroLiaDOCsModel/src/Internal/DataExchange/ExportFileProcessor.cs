@@ -234,7 +234,7 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
 				return;
 			}
 
-			stream.Copy(_outputStream);
+			StreamHelper.Copy(stream, _outputStream);
 		}
 	}
 
@@ -265,7 +265,7 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
 
 				var newStream = ConcatenatedStream.Create(size);
 				var compressStream = CompressionManager.GetCompressStream(newStream, _plainCompression);
-				pair.Value.Copy(compressStream);
+				StreamHelper.Copy(pair.Value, compressStream);
 				// The compressor is flushed so its buffered output reaches the new stream before
 				// that stream replaces the source.
 				compressStream.Flush();
@@ -399,7 +399,7 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
 
 			using (var packageStream = packagePart.GetStream())
 			{
-				stream.Copy(packageStream, throwOnEndOfStream: false);
+				StreamHelper.Copy(stream, packageStream);
 			}
 
 			// Each part gets a package-level relationship of the required-resource type pointing

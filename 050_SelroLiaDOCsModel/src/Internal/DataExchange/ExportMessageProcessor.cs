@@ -83,7 +83,7 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
 
 			// For a count part with names, the callback gets a title line, the names and a
 			// trailing empty line, e.g. two names give four lines; otherwise it gets null.
-			var messages = message.ObjectNameType == ExportPartObjectNames.Count && !message.ObjectNames.IsNullOrEmpty()
+			var messages = message.ObjectNameType == ExportPartObjectNames.References && !message.ObjectNames.IsNullOrEmpty()
 				? new[] { Texts.ReferencesToExport }.Concat( message.ObjectNames ).Concat( new[] { string.Empty } ).ToArray()
 				: null;
 

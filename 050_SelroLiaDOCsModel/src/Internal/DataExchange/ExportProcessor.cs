@@ -69,18 +69,18 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
 				_message = new ExportMessage();
 			}
 
-			_message.ExportMode = options.ExportMode;
-			_message.ObjectsMode = options.ObjectsMode;
-			_message.DialogsMode = options.DialogsMode;
-			_message.EncryptionMode = options.EncryptionMode;
+			_message.ExportMode = (SelroLia.DOCs.Data.ExportMode)options.ExportMode;
+			_message.ObjectsMode = (SelroLia.DOCs.Data.ExportObjectsMode)options.ObjectsMode;
+			_message.DialogsMode = (SelroLia.DOCs.Data.ExportDialogsMode)options.DialogsMode;
+			_message.EncryptionMode = (SelroLia.DOCs.Data.ExportEncryptionMode)options.EncryptionMode;
 			// Translates the model enum into the data-layer enum sent to the server. Any value
 			// without an arm here throws NotSupportedException, so a new member of the model enum
 			// needs a matching arm.
 			_message.LinkedObjectsMode = options.LinkedObjectsMode switch
 			{
 				Model.DataExchange.ExportLinkedObjectsMode.None => SelroLia.DOCs.Data.ExportLinkedObjectsMode.None,
-				Model.DataExchange.ExportLinkedObjectsMode.DependentObjects => SelroLia.DOCs.Data.ExportLinkedObjectsMode.DependentObjects,
-				Model.DataExchange.ExportLinkedObjectsMode.DependentObjectsAndStructure => SelroLia.DOCs.Data.ExportLinkedObjectsMode.DependentObjectsAndStructure,
+				Model.DataExchange.ExportLinkedObjectsMode.DependentObjects => SelroLia.DOCs.Data.ExportLinkedObjectsMode.Dependencies,
+				Model.DataExchange.ExportLinkedObjectsMode.DependentObjectsAndStructure => SelroLia.DOCs.Data.ExportLinkedObjectsMode.DependenciesWithStructure,
 				Model.DataExchange.ExportLinkedObjectsMode.All => SelroLia.DOCs.Data.ExportLinkedObjectsMode.All,
 				_ => throw new NotSupportedException(options.LinkedObjectsMode.EnumToString())
 			};
@@ -108,7 +108,7 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
 			// the export starts.
 			_message.DataFormat = options.DataFormat switch
 			{
-				TextFormats.Xml => SelroLia.DOCs.Common.TextSerializers.TextFormats.XML,
+				TextFormats.Xml => SelroLia.DOCs.Common.TextSerializers.TextFormats.Xml,
 				TextFormats.Json => SelroLia.DOCs.Common.TextSerializers.TextFormats.Json,
 				_ => throw new NotSupportedException(options.DataFormat.EnumToString())
 			};
@@ -229,12 +229,12 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
         {
             switch (message.State)
             {
-                case ExportPartState.Message:
+                case ExportPartState.Stream:
                     // The message processor is created on the first message part and reused
                     // afterwards. If creation yields null, the part counts as failed.
                     return (_messageProcessor ??= ExportMessageProcessor.Create(this))?.Process(message) == true;
 
-                case ExportPartState.FilePart:
+                case ExportPartState.Files:
                     return _fileProcessor.Process(message);
 
                 default:
@@ -248,10 +248,10 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
         {
             switch (message.State)
             {
-                case ExportPartState.Message:
+                case ExportPartState.Stream:
                     return (_messageProcessor ??= ExportMessageProcessor.Create(this))?.Process(message) == true;
 
-                case ExportPartState.FilePart:
+                case ExportPartState.Files:
                     return await _fileProcessor.ProcessAsync(message, token).ConfigureAwait(false);
 
                 default:

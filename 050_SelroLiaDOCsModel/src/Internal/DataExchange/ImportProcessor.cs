@@ -288,7 +288,7 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
 
                         _referenceImportStarted = true;
                         return referenceMessages;
-                    case ImportPartObjectNames.UnresolvedObjectLinks:
+                    case ImportPartObjectNames.UnresolvedLinks:
                         // Each block is framed by a blank line before and after, with every entry
                         // indented by four spaces. That is why the capacity is the count plus 2.
                         List<string> unresolvedLinksMessages = new(message.ObjectNames.Length + 2) { string.Empty };
@@ -299,7 +299,7 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
                         unresolvedLinksMessages.Add(string.Empty);
 
                         return unresolvedLinksMessages;
-                    case ImportPartObjectNames.FailedToAssignAccesses:
+                    case ImportPartObjectNames.Accesses:
                         List<string> resultList = new(message.ObjectNames.Length + 2) { string.Empty };
 
                         foreach (string s in message.ObjectNames)
@@ -428,7 +428,7 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
                         using (FileStream destinationFileStream = new FileStream(destinationPath, FileMode.Create, FileAccess.Write, FileShare.None))
                         {
                             using Stream partStream = filePart.GetStream();
-                            partStream.Copy(destinationFileStream, 262144, true, false);
+                            StreamHelper.Copy(partStream, destinationFileStream, 262144, true, false);
                         }
                     }
                 }
@@ -675,7 +675,7 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
             if (message.State == ImportPartState.Done)
             {
                 if (_objectsAsyncCallback is not null)
-                    TaskNoLockCall.Execute(_objectsAsyncCallback.Invoke(message.ImportedObjects, CancellationToken.None));
+                    TaskSyncCall.Execute(_objectsAsyncCallback.Invoke(message.ImportedObjects, CancellationToken.None));
                 else if (_objectsCallback is not null)
                 {
                     // Callbacks are marshalled through ISynchronizeInvoke when it reports that an

@@ -8,7 +8,8 @@ using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
-using ReferenceStrings = SelroLia.DOCs.Resources.Strings.References;
+using ReferenceStrings = SelroLia.DOCs.Resources.Strings.Texts;
+using PropertyDescription = SelroLia.DOCs.Resources.Strings.Texts;
 using SelroLia.DOCs.Model.Internal;
 
 namespace SelroLia.DOCs.Model.References.Documents
@@ -17,16 +18,43 @@ namespace SelroLia.DOCs.Model.References.Documents
     /// Представляет справочник изделий, сборок, деталей, проектных и конструкторских документов.
     /// </summary>
     [PdmResource("Reference_DocumentReferenceText", typeof(ReferenceStrings))]
-    public class DocumentReference : SpecialReference<DocumentReferenceObject, EngineeringDocumentObject, DocumentTypes>
+    public class DocumentReference : SpecialReference<DocumentReferenceObject>
     {
+        public class Factory : SpecialReferenceFactory<DocumentReference, DocumentTypes>
+        {
+            internal Factory()
+            {
+            }
+
+            public override DocumentReference CreateReference(ParameterGroup masterGroup)
+            {
+                return new DocumentReference(masterGroup);
+            }
+
+            public override DocumentTypes CreateClassTree(ParameterGroup masterGroup)
+            {
+                return new DocumentTypes(masterGroup);
+            }
+        }
+
         internal DocumentReference(ServerConnection connection)
-            : base(connection, ObjectTypes.Document)
+            : base(connection, SystemParameterGroups.Documents)
         {
         }
 
-        protected override EngineeringDocumentObject CreateObject(ReferenceObjectInfo info)
+        private DocumentReference(ParameterGroup masterGroup)
+            : base(masterGroup)
         {
-            return new EngineeringDocumentObject(this);
+        }
+
+        public new DocumentTypes Classes => (DocumentTypes)base.Classes;
+
+        protected override DocumentReferenceObject CreateReferenceObjectForClass(ClassObject classObject)
+        {
+            if (classObject is not DocumentType documentType)
+                return null;
+
+            return documentType.IsProductDocument ? new ProductDocumentObject(this) : new EngineeringDocumentObject(this);
         }
     }
 

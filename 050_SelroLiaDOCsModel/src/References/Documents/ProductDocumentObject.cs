@@ -97,14 +97,14 @@ namespace SelroLia.DOCs.Model.References.Documents
                         // are not opened for editing.
                         if (!(bool)materialDocument[MaterialFields.Basic].Value)
                         {
-                            materialDocument.BeginChanges(beginEditing: true);
+                            materialDocument.BeginChanges(true);
                             materialDocument[MaterialFields.Basic].Value = true;
                             materialDocument.EndChanges();
                         }
                     }
                     else if ((bool)materialDocument[MaterialFields.Basic].Value)
                     {
-                        materialDocument.BeginChanges(beginEditing: true);
+                        materialDocument.BeginChanges(true);
                         materialDocument[MaterialFields.Basic].Value = false;
                         materialDocument.EndChanges();
                     }

@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.Model.References.Files
             {
                 // The accessor is converted to a reference object here, so a formula may return an
                 // object wrapper rather than a folder.
-                ReferenceObject folder = value as ObjectAccessor;  
+                ReferenceObject folder = (ReferenceObject)(value as ObjectAccessor);  
                 defaultFolder = folder as FolderObject;
                 if (defaultFolder == null)
                 {
@@ -100,7 +100,7 @@ namespace SelroLia.DOCs.Model.References.Files
                         }
                         // A newly created path is checked in right away with the auto-create
                         // comment.
-                        Desktop.CheckIn(defaultFolder, Texts.AutoCreateText);
+                        Desktop.CheckIn(defaultFolder, Texts.AutoCreateText, false);
                     }
                 }
             }
@@ -141,7 +141,7 @@ namespace SelroLia.DOCs.Model.References.Files
             {
                 userSubfolder = parentFolder.CreateFolder(string.Empty, userSubfolderName);
                 var comment = string.Format(Messages.CreatingFolderForLinkedObjectsMessage, link.LinkGroup, link.MasterObject.Class);
-                var result = Desktop.CheckIn(userSubfolder, comment);
+                var result = Desktop.CheckIn(userSubfolder, comment, false);
 
                 // An empty check-in result is reported as no folder, not as an error.
                 if (!result.Any())

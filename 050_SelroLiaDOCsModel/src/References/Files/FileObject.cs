@@ -850,7 +850,7 @@ namespace SelroLia.DOCs.Model.References.Files
 				var gri = Parent.Children.OfType<FileObject>().FirstOrDefault( file => file.Name.Value == System.IO.Path.ChangeExtension( Name.Value, "gri" ) );
 
 				if ( gri != null && gri.CanCheckIn )
-					info.AddItem( gri, result );
+					info.AddItem( gri.Reference.Id, gri.Id, result );
 			}
 
 			return result;
@@ -1578,7 +1578,7 @@ namespace SelroLia.DOCs.Model.References.Files
 
 			File.Copy( LocalPath, destinationFile.LocalPath, true );
 			destinationFile.UpdateDynamicParameters();
-			Links.CopyTo( destinationFile.Links );
+			Links.CopyTo( destinationFile.Links, null );
 		}
 
 		public override Byte[] GetSigningReferenceObjectData()

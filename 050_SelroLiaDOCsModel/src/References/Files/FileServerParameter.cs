@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.Model.References.Files
 		protected internal override void SetTo( DynamicDataColumn dataColumn, int row )
 		{
 			if( dataColumn is Int32DynamicDataColumn intDataColumn )
-				intDataColumn.SetValue( ref row, _value?.Id ?? 0 );
+				intDataColumn.SetValue( row, _value?.Id ?? 0 );
 			else
 				dataColumn.SetWrappedValue( ref row, _value );
 		}

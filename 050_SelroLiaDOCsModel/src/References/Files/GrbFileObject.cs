@@ -70,7 +70,7 @@ namespace SelroLia.DOCs.Model.References.Files
 		/// </summary>
 		public System.Collections.Generic.ICollection<String> LoadTfrFiles()
 		{
-			var directoryInfo = new DirectoryInfo( Path.GetDirectoryName( LocalPath ) );
+			var directoryInfo = new DirectoryInfo( System.IO.Path.GetDirectoryName( LocalPath ) );
 			if( !directoryInfo.Exists )
 				directoryInfo.Create();
 			
@@ -98,12 +98,12 @@ namespace SelroLia.DOCs.Model.References.Files
 		/// </summary>
 		internal (string, string, string) GetTfrFileInfo()
 		{
-			var directoryInfo = new DirectoryInfo( Path.GetDirectoryName( LocalPath ) );
+			var directoryInfo = new DirectoryInfo( System.IO.Path.GetDirectoryName( LocalPath ) );
 			
 			var fileKey = $"{Id}_tfr";
 			
-			var tfrFileName = Path.GetFileName( LocalPath ) + ".tfr";
-			var tfrFilePath = Path.Combine( directoryInfo.FullName, tfrFileName );
+			var tfrFileName = System.IO.Path.GetFileName( LocalPath ) + ".tfr";
+			var tfrFilePath = System.IO.Path.Combine( directoryInfo.FullName, tfrFileName );
 			
 			return ( fileKey, tfrFileName, tfrFilePath );
 		}

@@ -181,8 +181,9 @@ namespace SelroLia.DOCs.Model.References.Files
 
 				// Cancellation is checked between files, so files already written stay on disk and
 				// are left out of the returned map when cancelled.
-				foreach ((string key, Stream stream) in connectionData.Item1.GetFilesByKeysAsStream(connectionData.Item3))
+				foreach (var pair in connectionData.Item1.GetFilesByKeysAsStream(connectionData.Item3))
 				{
+					(string key, Stream stream) = (pair.Key, pair.Value);
 					cancellationToken.ThrowIfCancellationRequested();
 
 					int id = fileIdToKeyMap[key].Id;
