@@ -444,7 +444,7 @@ namespace SelroLia.DOCs.Model.References.ConversionTaskQueue
                 status = ConversionStatusType.Completed;
             }
 
-            Modify(t =>
+            this.Modify(t =>
             {
                 t.ConversionStatus = status;
             }, true);

@@ -119,7 +119,7 @@ namespace SelroLia.DOCs.Model.References.Files
 			if( dataColumn is Int32DynamicDataColumn intDataColumn )
 				intDataColumn.SetValue( row, _value?.Id ?? 0 );
 			else
-				dataColumn.SetWrappedValue( ref row, _value );
+				dataColumn.SetWrappedValue( row, _value );
 		}
 
 		public override int GetInt32()
