@@ -25,6 +25,19 @@ namespace SelroLia.DOCs.ShellExtension
 			return image;
 		}
 
+		/// <summary>
+		/// An icon of size x size pixels drawn from the bitmap.
+		/// </summary>
+		public static Icon GetIconFromBitmap(Bitmap bitmap, int size)
+		{
+			if (bitmap == null)
+				throw new ArgumentNullException(nameof(bitmap));
+
+			using (var resized = new Bitmap(bitmap, new Size(size, size)))
+			using (var icon = Icon.FromHandle(resized.GetHicon()))
+				return (Icon)icon.Clone();
+		}
+
 		public static Image GetGrayscaleImage(Icon sourceIcon, Size size, bool deleteSourceIcon)
 		{
 			// The intermediate bitmap is always disposed after conversion. A null icon ends in

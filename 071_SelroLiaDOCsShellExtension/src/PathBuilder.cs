@@ -13,6 +13,15 @@ namespace SelroLia.DOCs.ShellExtension
 													[In] string pszTo,
 													[In] int dwAttrTo);
 
+		/// <summary>
+		/// The path of toPath relative to fromPath; a path that names an existing folder counts as
+		/// a folder, any other as a file.
+		/// </summary>
+		public static string RelativePath(string fromPath, string toPath, bool makeCanonical)
+		{
+			return RelativePath(fromPath, System.IO.Directory.Exists(fromPath), toPath, System.IO.Directory.Exists(toPath), makeCanonical);
+		}
+
 		public static string RelativePath(string fromPath, bool fromPathIsDirectory, string toPath, bool toPathIsDirectory, bool makeCanonical)
 		{
 			if (fromPath == null)

@@ -14,6 +14,10 @@ namespace SelroLia.DOCs.RPC.Services
         Opened,
         WaitRun,
         Run,
+        /// <summary>
+        /// The channel is being restored after a fault.
+        /// </summary>
+        Recovering,
         Watchdog,
         Closing,
         Closed,

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using SelroLia.DOCs.Common.Helpers;
+using SelroLia.DOCs.ShellExtension;
 using SelroLia.DOCs.Model.FilePreview.Service;
 
 namespace SelroLia.DOCs.Model.FilePreview.CADExchange
@@ -148,7 +149,7 @@ namespace SelroLia.DOCs.Model.FilePreview.CADExchange
                 Type = connection.FilePreviewers.GetFilePreviewType(Guid.Empty, Guid.Empty, "grb")
             };
 
-            IFilePreviewCallback callback = connection.ViewerService.GetCallback(term);
+            var callback = connection.ViewerService.GetCallback(term);
             // The serialized object is the only payload sent; the plugin rebuilds its input from
             // these bytes.
             callback.ExchangePluginData(PluginModuleName, PluginClassName, 0, this.Serialize());

@@ -19,5 +19,7 @@ namespace SelroLia.DOCs.Model.FilePreview.CADInteraction
         SelroLiaCAD = 0,
         AutoDeskInventor = 1,
         EDrawings = 2,
+        AutoCAD = 3,
+        KOMPAS = 4,
     }
 }

@@ -126,6 +126,6 @@ namespace SelroLia.DOCs.Model.FilePreview.Contract
         /// Registers the service under the name "CAD" with one global instance and
         /// TransferMode.None.
         /// </summary>
-        public static ServiceInfo Info { get; } = new ServiceInfo("SelroLia.DOCs.Model.FilePreview.Contract", "CAD", InstanceMode.Global, TransferMode.None);
+        public static ServiceInfo Info { get; } = new ServiceInfo("SelroLia.DOCs.Model.FilePreview.Contract", "CAD", InstanceMode.Single, TransferMode.None);
     }
 }

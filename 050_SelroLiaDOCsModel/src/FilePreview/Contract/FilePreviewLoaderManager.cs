@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Reflection;
 
+using SelroLia.DOCs.ShellExtension;
 using SelroLia.DOCs.Model.FilePreview.Contract;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Helpers;

@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.Drawing.Imaging;
 
+using SelroLia.DOCs.ShellExtension;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Helpers;
 

@@ -303,7 +303,7 @@ namespace SelroLia.DOCs.Model.FilePreview.Service
             }
             catch (ServiceDetailException ex) when (ex.Type == "NotSupportedException")
             {
-                throw new NotSupportedException((ex.Error as StringErrorData)?.Data);
+                throw new NotSupportedException((ex.Error as SelroLia.DOCs.Data.StringErrorData)?.Message);
             }
         }
 

@@ -203,15 +203,15 @@ namespace SelroLia.DOCs.Model.FilePreview.Settings
 
             static InternalFilePreviewers()
             {
-                IconTypeFilePreviewer = new FilePreviewer() { AssemblyName = "icon", AssemblyPath = string.Empty, Guid = new Guid( "1CF84148-148C-44C6-9182-AF457C8A7EDA" ), ErrorMessage = Texts.ErrorPreviewMessageText, Name = Texts.IcoPreviewModuleText, Extensions = new List<string> { "ico" }, Platform = CPUDigitCapacity.Default };
+                IconTypeFilePreviewer = new FilePreviewer() { AssemblyName = "icon", AssemblyPath = string.Empty, Guid = new Guid( "1CF84148-148C-44C6-9182-AF457C8A7EDA" ), ErrorMessage = Texts.ErrorPreviewMessageText, Name = Texts.IcoPreviewModuleText, Extensions = new List<string> { "ico" }, Platform = CPUDigitCapacity.AnyCPU };
 
-                PictureTypeFilePreviewer = new FilePreviewer() { AssemblyName = "picture", AssemblyPath = string.Empty, Guid = new Guid( "C8E57DDE-8CC8-4ACE-BC94-1307B5FFE956" ), ErrorMessage = Texts.ErrorPreviewMessageText, Name = Texts.ImagePreviewModuleText, Extensions = new List<string> { "bmp", "jpeg", "jpg", "wmf", "emf", "png", "gif", "tif", "tiff", "svg" }, Platform = CPUDigitCapacity.Default };
+                PictureTypeFilePreviewer = new FilePreviewer() { AssemblyName = "picture", AssemblyPath = string.Empty, Guid = new Guid( "C8E57DDE-8CC8-4ACE-BC94-1307B5FFE956" ), ErrorMessage = Texts.ErrorPreviewMessageText, Name = Texts.ImagePreviewModuleText, Extensions = new List<string> { "bmp", "jpeg", "jpg", "wmf", "emf", "png", "gif", "tif", "tiff", "svg" }, Platform = CPUDigitCapacity.AnyCPU };
 
-                WebTypeFilePreviewer = new FilePreviewer() { AssemblyName = "web", AssemblyPath = string.Empty, Guid = new Guid( "8377BF5D-94B5-4F46-8BAD-2C0377D07C95" ), ErrorMessage = Texts.ErrorPreviewMessageText, Name = Texts.HtmlPreviewModuleText, Extensions = new List<string> { "htm", "html" }, Platform = CPUDigitCapacity.Default };
+                WebTypeFilePreviewer = new FilePreviewer() { AssemblyName = "web", AssemblyPath = string.Empty, Guid = new Guid( "8377BF5D-94B5-4F46-8BAD-2C0377D07C95" ), ErrorMessage = Texts.ErrorPreviewMessageText, Name = Texts.HtmlPreviewModuleText, Extensions = new List<string> { "htm", "html" }, Platform = CPUDigitCapacity.AnyCPU };
 
-                TextTypeFilePreviewer = new FilePreviewer() { AssemblyName = "text", AssemblyPath = string.Empty, Guid = new Guid( "1C4C3F76-F556-4FBA-AD7E-293118A1F2B9" ), ErrorMessage = Texts.ErrorPreviewMessageText, Name = Texts.TextPreviewModuleText, Extensions = new List<string> { "ini", "txt", "cs", "log", "c", "cpp", "h", "inf" }, Platform = CPUDigitCapacity.Default };
+                TextTypeFilePreviewer = new FilePreviewer() { AssemblyName = "text", AssemblyPath = string.Empty, Guid = new Guid( "1C4C3F76-F556-4FBA-AD7E-293118A1F2B9" ), ErrorMessage = Texts.ErrorPreviewMessageText, Name = Texts.TextPreviewModuleText, Extensions = new List<string> { "ini", "txt", "cs", "log", "c", "cpp", "h", "inf" }, Platform = CPUDigitCapacity.AnyCPU };
 
-                RichTextTypeFilePreviewer = new FilePreviewer() { AssemblyName = "richtext", AssemblyPath = string.Empty, Guid = new Guid( "CCA22E6A-CCC7-4364-ADF7-5F9BD118A7D8" ), ErrorMessage = Texts.ErrorPreviewMessageText, Name = Texts.RtfPreviewModuleText, Extensions = new List<string> { "rtf" }, Platform = CPUDigitCapacity.Default };
+                RichTextTypeFilePreviewer = new FilePreviewer() { AssemblyName = "richtext", AssemblyPath = string.Empty, Guid = new Guid( "CCA22E6A-CCC7-4364-ADF7-5F9BD118A7D8" ), ErrorMessage = Texts.ErrorPreviewMessageText, Name = Texts.RtfPreviewModuleText, Extensions = new List<string> { "rtf" }, Platform = CPUDigitCapacity.AnyCPU };
 
                 // List order decides which built-in previewer wins if two of them ever claim the
                 // same extension.

@@ -126,7 +126,7 @@ namespace SelroLia.DOCs.Model.References.Files
 				FolderName  = folderName,
 			};
 
-			FileExists?.Raise( this, eventArgs );
+			FileExists?.Invoke( this, eventArgs );
 
 			overwrite   = eventArgs.Overwrite;
 			newFileName = eventArgs.NewFileName;

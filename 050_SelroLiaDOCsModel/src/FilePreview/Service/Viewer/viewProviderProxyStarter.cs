@@ -185,7 +185,7 @@ namespace SelroLia.DOCs.Model.FilePreview.Service.Viewer
                     var communication = ServerConnection.IsWebServer ? CommunicationMode.Http : parameters.Communication;
                     var service = ServiceManager.Create<FilePreviewClient>(
                         ClientSettings.NamedPipe(address, communication, parameters.DataSerializer));
-                    service.BackwardExchangePluginData += (s, e) => OnBackwardExchangePluginData(info.OwnerInfo.Owner, e);
+                    service.BackwardExchangePluginData += (s, e) => OnBackwardExchangePluginData(info.OwnerInfo.Owner, e, new PluginCallback(service));
 
                     service.Channel.Faulted += ViewerServiceCallbackFaulted;
                     service.Channel.Closed += ViewerServiceCallbackFaulted;
@@ -214,7 +214,7 @@ namespace SelroLia.DOCs.Model.FilePreview.Service.Viewer
         /// with its folder registered for resolving; any other value is treated as an assembly
         /// name.
         /// </summary>
-        private static ValueTask<byte[]> OnBackwardExchangePluginData(IViewerServiceOwner owner, ExchangePluginData e)
+        private static ValueTask<byte[]> OnBackwardExchangePluginData(IViewerServiceOwner owner, ExchangePluginData e, IFilePreviewPluginCallback callback)
         {
             lock (_syncRoot)
             {
@@ -239,7 +239,7 @@ namespace SelroLia.DOCs.Model.FilePreview.Service.Viewer
                     _plugins.Add(item);
                 }
 
-                return new ValueTask<byte[]>(item.Instance.ExchangeData(owner?.Control, e.Data));
+                return new ValueTask<byte[]>(item.Instance.ExchangeData(owner?.Control, e.Data, callback));
             }
         }
 
@@ -286,6 +286,24 @@ namespace SelroLia.DOCs.Model.FilePreview.Service.Viewer
                         break;
                     }
                 } while (repeated);
+            }
+        }
+
+        /// <summary>
+        /// Lets a plugin send data back to its counterpart in the preview process.
+        /// </summary>
+        private sealed class PluginCallback : IFilePreviewPluginCallback
+        {
+            private readonly FilePreviewClient _service;
+
+            public PluginCallback(FilePreviewClient service)
+            {
+                _service = service;
+            }
+
+            public Task<byte[]> BackwardExchangeData(string pluginModuleName, string pluginClassName, byte[] data)
+            {
+                return _service.ExchangePluginDataAsync(pluginModuleName, pluginClassName, 0, data).AsTask();
             }
         }
 
