@@ -18,6 +18,7 @@ namespace SelroLia.DOCs.Model
 	using SelroLia.DOCs.Common.Helpers;
 	using SelroLia.DOCs.Resources;
 	using SelroLia.DOCs.ShellExtension;
+	using SelroLia.DOCs.Resources.Icons;
 
 	using ImageList = System.Windows.Forms.ImageList;
 	using ColorDepth = System.Windows.Forms.ColorDepth;

@@ -169,16 +169,16 @@ namespace SelroLia.DOCs.Model.Mail
             switch (Type)
             {
                 case MailFolderType.Inbox:
-                    return Resources.Icons.Inbox;
+                    return Resources.Icons.Icons.Inbox;
 
                 case MailFolderType.SentItems:
-                    return Resources.Icons.Outbox;
+                    return Resources.Icons.Icons.Outbox;
 
                 case MailFolderType.DeletedItems:
-                    return Resources.Icons.RecycleBin;
+                    return Resources.Icons.Icons.RecycleBin;
 
                 case MailFolderType.Drafts:
-                    return Resources.Icons.Drafts;
+                    return Resources.Icons.Icons.Drafts;
 
                 default:
                     return base.GetSystemIcon();
@@ -190,19 +190,19 @@ namespace SelroLia.DOCs.Model.Mail
             switch (Type)
             {
                 case MailFolderType.Inbox:
-                    return Resources.Icons.Inbox_small;
+                    return Resources.Icons.Icons.Inbox_small;
 
                 case MailFolderType.SentItems:
-                    return Resources.Icons.Sent_small;
+                    return Resources.Icons.Icons.Sent_small;
 
                 case MailFolderType.DeletedItems:
-                    return Resources.Icons.Deleted_small;
+                    return Resources.Icons.Icons.Deleted_small;
 
                 case MailFolderType.Drafts:
-                    return Resources.Icons.Drafts_small;
+                    return Resources.Icons.Icons.Drafts_small;
 
                 case MailFolderType.Outbox:
-                    return Resources.Icons.Outbox_small;
+                    return Resources.Icons.Icons.Outbox_small;
 
                 default:
                     return base.GetSystemSvgIcon();
@@ -211,7 +211,7 @@ namespace SelroLia.DOCs.Model.Mail
 
         internal override System.Drawing.Icon GetDefaultIcon()
         {
-            return Resources.Icons.FolderClosed;
+            return Resources.Icons.Icons.FolderClosed;
         }
         
         public MailFolder GetParent()

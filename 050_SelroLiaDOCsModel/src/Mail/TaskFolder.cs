@@ -7,6 +7,7 @@ using SelroLia.DOCs.Common.Mail;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Resources;
+using SelroLia.DOCs.Resources.Icons;
 using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Mail

@@ -4,6 +4,7 @@ using System.Linq;
 using SelroLia.DOCs.Model.Mail;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Resources;
+using SelroLia.DOCs.Resources.Icons;
 using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Scheduler.Logic
