@@ -53,6 +53,28 @@ namespace SelroLia.DOCs.Tests.Part014
 			Assert.Equal(payload, restored.Array.Skip(restored.Offset).Take(restored.Count).ToArray());
 		}
 
+		// The client model's plain data-exchange files: each stream written through the
+		// algorithm's compressing stream and read back through its decompressing one.
+		[Theory]
+		[InlineData(CompressionAlgorithm.Deflate)]
+		[InlineData(CompressionAlgorithm.Brotli)]
+		public void ExchangeFileStream_RoundTrips(CompressionAlgorithm algorithm)
+		{
+			byte[] payload = Encoding.UTF8.GetBytes(string.Concat(Enumerable.Repeat("<Object Id=\"1\"/>", 300)));
+
+			var output = new System.IO.MemoryStream();
+			using (var stream = CompressionManager.GetCompressStream(output, algorithm))
+				stream.Write(payload, 0, payload.Length);
+			byte[] compressed = output.ToArray();
+
+			var restored = new System.IO.MemoryStream();
+			using (var stream = CompressionManager.GetDecompressStream(new System.IO.MemoryStream(compressed), algorithm))
+				stream.CopyTo(restored);
+
+			Assert.True(compressed.Length < payload.Length);
+			Assert.Equal(payload, restored.ToArray());
+		}
+
 		[Fact]
 		public void Uncompressed_HasNoCompressor_AndBuffersPassThrough()
 		{
