@@ -181,8 +181,9 @@ namespace SelroLia.DOCs.Model.References.Files
 
 				// Cancellation is checked between files, so files already written stay on disk and
 				// are left out of the returned map when cancelled.
-				foreach ((string key, Stream stream) in connectionData.Item1.GetFilesByKeysAsStream(connectionData.Item3))
+				foreach (var pair in connectionData.Item1.GetFilesByKeysAsStream(connectionData.Item3))
 				{
+					(string key, Stream stream) = (pair.Key, pair.Value);
 					cancellationToken.ThrowIfCancellationRequested();
 
 					int id = fileIdToKeyMap[key].Id;
@@ -285,7 +286,7 @@ namespace SelroLia.DOCs.Model.References.Files
 				if (!map.TryGetValue(fileServerId, out var tuple))
 				{
 					connection ??= file.Reference.Connection;
-					ReferenceCollection<FileServerObject> fileServers = connection.References.FileServers;
+					SpecialReference<FileServerObject> fileServers = connection.References.FileServers;
 					FileServerObject fileServer = fileServers.Find(fileServerId);
 					FileServerConnection fsConnection = file.Reference.GetFileServer(fileServer, path);
 
@@ -335,7 +336,7 @@ namespace SelroLia.DOCs.Model.References.Files
 				{
 					connection ??= file.Reference.Connection;
 					await connection.References.GetFileServersAsync(token).ConfigureAwait(false);
-					ReferenceCollection<FileServerObject> fileServers = connection.References.FileServers;
+					SpecialReference<FileServerObject> fileServers = connection.References.FileServers;
 
 					FileServerObject fileServer = await fileServers.FindAsync(fileServerId, token).ConfigureAwait(false);
 					FileServerConnection fsConnection = await file.Reference.GetFileServerAsync(fileServer, path, token).ConfigureAwait(false);
