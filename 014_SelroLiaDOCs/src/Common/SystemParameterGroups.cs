@@ -109,7 +109,7 @@ namespace SelroLia.DOCs.Common
 
 		public static readonly Guid NavigationPanel = new Guid("2FB55C2F-0C6D-5475-A675-F1E583C8934A");
 
-		public static readonly Guid NomParametersSynchroReference = new Guid("B26C87EF-08EE-53FB-8C59-BC2CD91B3990");
+		public static readonly Guid NomParametersSynchroReference = new Guid("0CC624AE-B443-43F7-A8C2-89570AF75530");
 
 		public static readonly Guid Nomenclature = new Guid("F366817C-228D-5550-9A69-A1EB0084F31C");
 

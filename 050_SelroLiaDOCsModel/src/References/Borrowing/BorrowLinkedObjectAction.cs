@@ -1,11 +1,12 @@
 namespace SelroLia.DOCs.Model.References.Borrowing
 {
     /// <summary>
-    /// Borrowing either copies the linked object or links to it.
+    /// Borrowing copies the linked object, links to it, or leaves the link alone (None).
     /// </summary>
     public enum BorrowLinkedObjectAction
     {
         Copy,
-        Link
+        Link,
+        None
     }
 }

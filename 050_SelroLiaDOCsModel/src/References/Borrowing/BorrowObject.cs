@@ -242,7 +242,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 			LoadChildrenInternal(recalcTreeStatuses: true, linksToLoad);
 		}
 
-		internal void LoadChildrenInternal(bool recalcTreeStatuses, HashSet<BorrowLinkInfo> linksToLoad = null)
+		internal void LoadChildrenInternal(bool recalcTreeStatuses = true, HashSet<BorrowLinkInfo> linksToLoad = null)
 		{
 			// linksToLoad: явно указанные, иначе сохраненные в LInksToLoad
 
@@ -280,7 +280,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 						if (IsValid(oneToOneLink.LinkedObject))
 						{
 							objs.Add(Factory.CreateLinked(oneToOneLink.LinkedObject, this));
-							objs.ForEach(x => x.SetAction(action, asIs: true));
+							objs.ForEach(x => x.SetAction(action, forceCalcStatus: true));
 						}
 						return;
 					}
@@ -295,7 +295,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 							// загрузка только id'шников, это ок
 							cfother.Objects.Load();
 							objs.AddRange(cfother.Where(x => { return IsValid(x); }).Select(linkedObject => Factory.CreateLinked(linkedObject, this)));
-							objs.ForEach(x => x.SetAction(action, asIs: true));
+							objs.ForEach(x => x.SetAction(action, forceCalcStatus: true));
 						}
 					}
 					return;
@@ -305,7 +305,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 					var objs = new List<BorrowLinkedObject>();
 					_linkedObjects[linkKey] = objs;
 					objs.AddRange(cflinkedObjects.Where(x => { return IsValid(x); }).Select(linkedObject => Factory.CreateLinked(linkedObject, this)));
-					objs.ForEach(x => x.SetAction(action, asIs: true));
+					objs.ForEach(x => x.SetAction(action, forceCalcStatus: true));
 					return;
 				}
 				else if (ro.TryGetObject(linkKey.LinkId, out var linkedObject))
@@ -315,7 +315,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 					if (IsValid(linkedObject))
 					{
 						objs.Add(Factory.CreateLinked(linkedObject, this));
-						objs.ForEach(x => x.SetAction(action, asIs: true));
+						objs.ForEach(x => x.SetAction(action, forceCalcStatus: true));
 					}
 					return;
 				}
@@ -328,7 +328,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 						if (IsValid(oneToOneLink.LinkedComplexLink))
 						{
 							objs.Add(Factory.CreateLinked(oneToOneLink.LinkedComplexLink, this));
-							objs.ForEach(x => x.SetAction(action, asIs: true));
+							objs.ForEach(x => x.SetAction(action, forceCalcStatus: true));
 						}
 					}
 					else if (ro.Links.FindToManyToComplexHierarchyLink(parameterGroup) is { } oneToManyLink)
@@ -338,7 +338,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 							if (IsValid(ccflink))
 							{
 								objs.Add(Factory.CreateLinked(ccflink, this));
-								objs.ForEach(x => x.SetAction(action, asIs: true));
+								objs.ForEach(x => x.SetAction(action, forceCalcStatus: true));
 							}
 						}
 					}

@@ -23,6 +23,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 	using SelroLia.DOCs.Model.Structure;
 	using SelroLia.DOCs.Resources;
 
+	using FolderObject = SelroLia.DOCs.Model.References.Files.FolderObject;
 	using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 	using System.Text.RegularExpressions;
 	using Strings = SelroLia.DOCs.Resources.Strings;
@@ -1323,7 +1324,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 							{
 								foreach (var linkSetting in Struct.LinkActions)
 								{
-									if (linkSetting.Action == BorrowLinkAction.None)
+									if (linkSetting.Action == BorrowLinkedObjectAction.None)
 										continue;
 
 									var linkInfo = newObject.FindRelation(linkSetting.Key.LinkId);

@@ -5,10 +5,10 @@ namespace SelroLia.DOCs.Model.References.Borrowing
         /// <summary>
         /// Создает <see cref="BorrowObject"/> для <see cref="ReferenceObject"/>.
         /// </summary>
-        /// <param name="obj">Стандартизованный объект.</param>
+        /// <param name="referenceObject">Стандартизованный объект.</param>
         /// <param name="parent">Иерархический объект.</param>
         BorrowObject Create(
-            ReferenceObject obj,
+            ReferenceObject referenceObject,
             ComplexHierarchyLink link,
             BorrowObject parent);
 

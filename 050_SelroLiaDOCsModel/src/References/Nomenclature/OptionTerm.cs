@@ -99,6 +99,26 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 		}
 
 		/// <summary>
+		/// Проверяет выбранные значения опций: <paramref name="obj"/> — значение опции или значения комплектации.
+		/// Сравниваются только значения опции элемента; Equal и IsOneOf требуют, чтобы одно из них было значением элемента,
+		/// NotEqual и IsNotOneOf — чтобы ни одно не было.
+		/// </summary>
+		protected override bool MatchCore(object obj, MacroContext formulaContext = null)
+		{
+			if(!IsValid(formulaContext, false))
+				return false;
+
+			IEnumerable<ReferenceObject> chosenValues = obj is IEnumerable<ReferenceObject> list ? list : new[] { obj as ReferenceObject };
+			IEnumerable<ReferenceObject> termValues = Value is IEnumerable values ? values.OfType<ReferenceObject>() : new[] { Value as ReferenceObject };
+
+			bool found = chosenValues.OfType<ProductOptionValuesReferenceObject>()
+				.Where(v => v.Option == Option)
+				.Any(v => termValues.Contains(v));
+
+			return Operator == ComparisonOperator.Equal || Operator == ComparisonOperator.IsOneOf ? found : !found;
+		}
+
+		/// <summary>
 		/// Проверка параметра элемента.
 		/// </summary>
 		protected override bool ValidateParameter()

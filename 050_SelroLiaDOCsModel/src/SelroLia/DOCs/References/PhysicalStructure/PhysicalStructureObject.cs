@@ -12,6 +12,7 @@ using SelroLia.DOCs.Resources;
 
 namespace SelroLia.DOCs.References.PhysicalStructure
 {
+	using FolderObject = SelroLia.DOCs.Model.References.Files.FolderObject;
 	using ReferenceObject = SelroLia.DOCs.Model.References.ReferenceObject;
 	using Strings = SelroLia.DOCs.Resources.Strings;
 
