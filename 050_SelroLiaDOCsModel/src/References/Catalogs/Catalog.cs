@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.Model.References.Catalogs
             // Any positive owner id in the server record marks the catalog as private.
             _isPrivate = source.UserId > 0;
 
-            _usersUseType = source.UsersUseType;
+            _usersUseType = (ItemListUseType)source.UsersUseType;
             // A null user list from the server becomes an empty set.
             _users = new HashSet<Guid>(source.Users ?? new List<Guid>());
         }
@@ -481,7 +481,7 @@ namespace SelroLia.DOCs.Model.References.Catalogs
             }
             else
             {
-                serverObj.UsersUseType = _usersUseType;
+                serverObj.UsersUseType = (Data.ItemListUseType)_usersUseType;
                 serverObj.Users = _users.ToList();
             }
 
@@ -580,9 +580,9 @@ namespace SelroLia.DOCs.Model.References.Catalogs
             // them.
             var allowed = GetAccessUsers().Any(userObj => userObj.GetAllInternalUsers().Contains(currentUser));
 
-            // With type No: listed gives false, unlisted gives true. With any other type: listed
+            // With type Exclude: listed gives false, unlisted gives true. With any other type: listed
             // gives true, unlisted gives false.
-            return (AccessUsersUseType != ItemListUseType.No) == allowed;
+            return (AccessUsersUseType != ItemListUseType.Exclude) == allowed;
         }
 
         /// <summary>

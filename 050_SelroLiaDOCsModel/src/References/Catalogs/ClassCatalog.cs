@@ -45,7 +45,7 @@ namespace SelroLia.DOCs.Model.References.Catalogs
             }
         }
 
-        internal override async ValueTask<(List<CatalogFolder> allFolders, List<CatalogFolder> rootFolders)> LoadFoldersAsync(CancellationToken token)
+        internal override async ValueTask<(List<CatalogFolder> AllFolders, List<CatalogFolder> RootFolders)> LoadFoldersAsync(CancellationToken token)
         {
             // Same walk as the synchronous LoadFolders but with the class tree loaded
             // asynchronously; keep the two in step.

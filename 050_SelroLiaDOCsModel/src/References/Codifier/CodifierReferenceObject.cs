@@ -133,7 +133,7 @@ namespace SelroLia.DOCs.Model.References.Codifier
             {
                 // Stops at the first counter that is locked or not editable and returns false.
                 // Counters met before it in the list have already been reset and stay reset.
-                if (counterRegistryReferenceObject.LockState != LockState.Unlocked || !counterRegistryReferenceObject.CanEdit)
+                if (counterRegistryReferenceObject.LockState != ReferenceObjectLockState.None || !counterRegistryReferenceObject.CanEdit)
                 {
                     unlocked = false;
                     break;

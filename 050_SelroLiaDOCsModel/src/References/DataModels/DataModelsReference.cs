@@ -70,13 +70,13 @@ namespace SelroLia.DOCs.Model.References.DataModels
         
         public ReferenceObjectCollection GetDefaultReferenceDataModelsCollection(Guid reference)
         {
-            return CreateLoader(GetDefaultReferenceDataModelsFilter(reference));
+            return CreateLoader(GetDefaultReferenceDataModelsFilter(reference), null);
         }
 
         public ValueTask<ReferenceObjectCollection> GetDefaultReferenceDataModelsCollectionAsync(
             Guid reference, CancellationToken token = default)
         {
-            return CreateLoaderAsync(GetDefaultReferenceDataModelsFilter(reference), token: token);
+            return CreateLoaderAsync(GetDefaultReferenceDataModelsFilter(reference), null, token: token);
         }
 
         /// <summary>

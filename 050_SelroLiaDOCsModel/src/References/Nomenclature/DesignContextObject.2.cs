@@ -135,7 +135,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 				return;
 
 			ValidateCopyMoveChangesInCustomContext();
-			ValidateHierarchyLinksForMoveChanges( links.Keys, needNomenclature: true );
+			ValidateHierarchyLinksForMoveChanges( links.Keys );
 			ValidateCanEditInStructureType( this, links.Keys );
 
 			var copyMoveLinkIds = new Dictionary<int, bool>();
@@ -157,7 +157,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 				return;
 
 			ValidateCopyMoveChangesInCustomContext();
-			ValidateHierarchyLinksForMoveChanges( links.Keys, needNomenclature: true );
+			ValidateHierarchyLinksForMoveChanges( links.Keys );
 			ValidateCanEditInStructureType( this, links.Keys );
 
 			var copyMoveLinkIds = new Dictionary<int, bool>();
@@ -180,9 +180,9 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 				return;
 
 			ValidateCopyMoveChangesInCustomContext();
-			ValidateReferenceObjectsForMoveChanges( objects.Keys, needNomenclature: true );
-			ValidateParentsForCopyMove( objects.Keys, needNomenclature: true );
-			ValidateLockState( objects.Keys, needNomenclature: true );
+			ValidateReferenceObjectsForMoveChanges( objects.Keys );
+			ValidateParentsForCopyMove( objects.Keys );
+			ValidateLockState( objects.Keys );
 			ValidateCanEditInStructureType( this, objects.Keys );
 
 			var copyMoveObjectsIds = new Dictionary<int, bool>();
@@ -190,7 +190,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 			// call before the server is reached.
 			objects.ForEach( o => copyMoveObjectsIds.Add( o.Key.Id, o.Value ) );
 
-			var targetReference = GetReference( objects.Keys, skipNomenclatures: false, forEditing: true );
+			var targetReference = GetReference( objects.Keys, createNewInstance: false, throwOnError: true );
 
 			int destDesignContextId = GetObjectDesignContextId( this );
 			// Uniqueness is checked before the server call, so a conflict raises here and no
@@ -212,15 +212,15 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 				return;
 
 			ValidateCopyMoveChangesInCustomContext();
-			ValidateReferenceObjectsForMoveChanges( objects.Keys, needNomenclature: true );
-			ValidateParentsForCopyMove( objects.Keys, needNomenclature: true );
-			ValidateLockState( objects.Keys, needNomenclature: true );
+			ValidateReferenceObjectsForMoveChanges( objects.Keys );
+			ValidateParentsForCopyMove( objects.Keys );
+			ValidateLockState( objects.Keys );
 			ValidateCanEditInStructureType( this, objects.Keys );
 
 			var copyMoveObjectsIds = new Dictionary<int, bool>();
 			objects.ForEach( o => copyMoveObjectsIds.Add( o.Key.Id, o.Value ) );
 
-			var targetReference = GetReference( objects.Keys, skipNomenclatures: false, forEditing: true );
+			var targetReference = GetReference( objects.Keys, createNewInstance: false, throwOnError: true );
 
 			int destDesignContextId = GetObjectDesignContextId( this );
 			CheckUnique( objects.Keys, destDesignContextId );
@@ -273,7 +273,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 			if ( hierarchyLinks.IsNullOrEmpty() )
 				return;
 
-			ValidateHierarchyLinksForMoveChanges( hierarchyLinks, needNomenclature: true );
+			ValidateHierarchyLinksForMoveChanges( hierarchyLinks );
 			// Deletion is limited to changes owned by this context; the move/copy paths do not
 			// make this check.
 			ValidateChangesBelongToCurrentContext( hierarchyLinks );
@@ -291,7 +291,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 			if ( hierarchyLinks.IsNullOrEmpty() )
 				return;
 
-			ValidateHierarchyLinksForMoveChanges( hierarchyLinks, needNomenclature: true );
+			ValidateHierarchyLinksForMoveChanges( hierarchyLinks );
 			ValidateChangesBelongToCurrentContext( hierarchyLinks );
 			ValidateCanEditInStructureType( this, hierarchyLinks );
 
@@ -307,14 +307,14 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 			if ( referenceObjects.IsNullOrEmpty() )
 				return;
 
-			ValidateReferenceObjectsForMoveChanges( referenceObjects, needNomenclature: true );
+			ValidateReferenceObjectsForMoveChanges( referenceObjects );
 			ValidateChangesBelongToCurrentContext( referenceObjects );
 			// Deletion checks only for locks held by another user, while move/copy runs the
 			// broader lock state check.
-			ValidateLockedByOtherUser( referenceObjects, needNomenclature: true );
+			ValidateLockedByOtherUser( referenceObjects );
 			ValidateCanEditInStructureType( this, referenceObjects );
 
-			var targetReference = GetReference( referenceObjects, skipNomenclatures: false, forEditing: true );
+			var targetReference = GetReference( referenceObjects, createNewInstance: false, throwOnError: true );
 			Reference.Connection.Server.DeleteDesignContextChanges( targetReference.Id, referenceObjects.Select( l => l.Id ).ToList() );
 
 			// After the server deletes the changes, each object is dropped from both the loader
@@ -336,12 +336,12 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 			if ( referenceObjects.IsNullOrEmpty() )
 				return;
 
-			ValidateReferenceObjectsForMoveChanges( referenceObjects, needNomenclature: true );
+			ValidateReferenceObjectsForMoveChanges( referenceObjects );
 			ValidateChangesBelongToCurrentContext( referenceObjects );
-			ValidateLockedByOtherUser( referenceObjects, needNomenclature: true );
+			ValidateLockedByOtherUser( referenceObjects );
 			ValidateCanEditInStructureType( this, referenceObjects );
 
-			var targetReference = GetReference( referenceObjects, skipNomenclatures: false, forEditing: true );
+			var targetReference = GetReference( referenceObjects, createNewInstance: false, throwOnError: true );
 			await Reference.Connection.Server.DeleteDesignContextChangesAsync( targetReference.Id, referenceObjects.Select( l => l.Id ).ToList(), token ).ConfigureAwait( false );
 
 			foreach ( var referenceObject in referenceObjects )
@@ -393,7 +393,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 				return;
 
 			ValidateCanEditInStructureType( this, referenceObjects );
-			var targetReference = GetReference( referenceObjects, skipNomenclatures: false, forEditing: true );
+			var targetReference = GetReference( referenceObjects, createNewInstance: false, throwOnError: true );
 			Reference.Connection.Server.ConfirmConflictChanges( targetReference.Id, referenceObjects.Select( l => l.Id ).ToList() );
 		}
 
@@ -417,7 +417,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 			ValidateCanEditInStructureType( this, referenceObjects );
 			// The reference is resolved with forEditing false here, while the blocking object
 			// variant passes true.
-			var targetReference = GetReference( referenceObjects, skipNomenclatures: false, forEditing: false );
+			var targetReference = GetReference( referenceObjects, createNewInstance: false, throwOnError: false );
 			return Reference.Connection.Server.ConfirmConflictChangesAsync( targetReference.Id, referenceObjects.Select( l => l.Id ).ToList(), token );
 		}
 

@@ -812,7 +812,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 
             ReadOnlyCollection<ReferenceObject> LoadSimpleHierarchy(Reference reference, Filter filter, bool loadChildren)
             {
-                var recursiveCollection = reference.CreateRecursiveLoader(filter);
+                var recursiveCollection = reference.CreateRecursiveLoader(filter, null);
                 recursiveCollection.Load();
                 var result = recursiveCollection.GetObjects();
                 if (!loadChildren)
@@ -832,7 +832,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 
             ReadOnlyCollection<ReferenceObject> LoadList(Reference reference, Filter filter)
             {
-                var collectionBase = reference.CreateLoader(filter);
+                var collectionBase = reference.CreateLoader(filter, null);
                 collectionBase.Load();
                 return collectionBase.GetObjects();
             }

@@ -45,8 +45,8 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 					// Simple hierarchies are searched directly with optional children; other
 					// hierarchy types go through the independent chain lookup.
 					var search = await (mainGroup.HierarchyType == ReferenceHierarchyType.Simple
-						? FindReferenceObjectsAsync(reference, filter, loadChildren, cancellationToken)
-						: GetSimpleHierarchyIndependentChainAsync(reference, filter, cancellationToken)).ConfigureAwait(false);
+						? LoadObjectsAsync(reference, filter, loadChildren, cancellationToken)
+						: LoadFilteredObjectsAsync(reference, filter, cancellationToken)).ConfigureAwait(false);
 
 					return search.ToList();
 				}
@@ -80,7 +80,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 			{
 				// Loads each matching link together with one level of parents, which is what
 				// yields the hierarchy link records.
-				var loader = @ref.CreateRecursiveLoader(filter, relationLoadDirection: RelationLoadSettings.RecursiveLoadDirection.ParentsOneLevel);
+				var loader = @ref.CreateRecursiveLoader(filter, null, loadDirection: RelationLoadSettings.RecursiveLoadDirection.ParentsOneLevel);
 				loader.Load();
 
 				return loader.GetLoadedHierarchyLinks();
@@ -94,7 +94,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 			{
 				// Unlike the synchronous version, this filter is not disposed after loading.
 				var filter = CreateHierarchyLinkFilter(substitutes.Where(l => l.OriginalId != 0).Select(l => l.OriginalId), reference.ParameterGroup);
-				return await LoadHierarchyLinksAsync(reference, filter, cancellationToken).ConfigureAwait(false);
+				return await LoadHierarchyLinksWithParentsAsync(reference, filter, cancellationToken).ConfigureAwait(false);
 			}
 		}
 
@@ -133,7 +133,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 			ValidateHierarchyLinksForMoveChanges(changes, true);
 			ValidateChangesBelongToCurrentContext(changes);
 			ValidateChangesHaveNoConflictWithOriginal(changes);
-			ValidateCanEditInStructureType(structureObject: this, changes);
+			ValidateCanEditInStructureType(this, changes);
 
 			var applyingReference = GetReference(changes);
 			var serverConnection = applyingReference.Connection;
@@ -151,7 +151,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 			ValidateHierarchyLinksForMoveChanges(changes, true);
 			ValidateChangesBelongToCurrentContext(changes);
 			ValidateChangesHaveNoConflictWithOriginal(changes);
-			ValidateCanEditInStructureType(structureObject: this, changes);
+			ValidateCanEditInStructureType(this, changes);
 
 			var applyingReference = GetReference(changes);
 			var serverConnection = applyingReference.Connection;
@@ -175,7 +175,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 			ValidateChangesHaveNoConflictWithOriginal(changes);
 			ValidateApplyingChangesAreNotLocked(changes);
 			ValidateApplyingChildrenWithParents(changes);
-			ValidateCanEditInStructureType(structureObject: this, changes);
+			ValidateCanEditInStructureType(this, changes);
 
 			// Changes go into the direct parent context, so this context must have a parent that
 			// is a design context; otherwise the cast throws.
@@ -207,7 +207,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 			ValidateChangesHaveNoConflictWithOriginal(changes);
 			ValidateApplyingChangesAreNotLocked(changes);
 			ValidateApplyingChildrenWithParents(changes);
-			ValidateCanEditInStructureType(structureObject: this, changes);
+			ValidateCanEditInStructureType(this, changes);
 
 			var targetDesignContext = (DesignContextObject)Parent;
 			CheckApplyingChangesUniqueness(changes, targetDesignContext);
@@ -253,7 +253,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 		private static void ValidateApplyingChangesAreNotLocked(IEnumerable<ReferenceObject> changes)
 		{
 			// Any lock state other than None blocks the whole batch, not just the locked object.
-			if (changes.Any(o => o.LockState != LockState.None))
+			if (changes.Any(o => o.LockState != ReferenceObjectLockState.None))
 				throw new InvalidOperationException(Messages.CanNotApplyLockedDesignContextChange);
 		}
 
@@ -276,7 +276,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 			// queried once; a record with a null ReferenceGuid or ObjectGuid throws here.
 			foreach (var referenceGroup in applicabilityObjectChanges.GroupBy(c => c.ReferenceGuid!.Value))
 			{
-				var reference = await GetAssociatedReferenceAsync(referenceGroup.Key, connection, token).ConfigureAwait(false);
+				var reference = await CreateReferenceAsync(referenceGroup.Key, connection, token).ConfigureAwait(false);
 				// The associated objects are loaded without configuration settings, so they are
 				// found whatever context or date they belong to.
 				reference.LoadSettings.UseConfigurationSettings = false;
@@ -285,7 +285,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 				// loaded instead of objects.
 				if (reference.ParameterGroup.HierarchyType == ReferenceHierarchyType.Complex)
 				{
-					var associatedLinks = await FindHierarchyLinksAsync(reference, objectGuids, token).ConfigureAwait(false);
+					var associatedLinks = await LoadHierarchyLinksAsync(reference, objectGuids, token).ConfigureAwait(false);
 					ValidateApplicabilityTargetContextIsSameOrDescendantOfAssociatedObjectContext(targetDesignContext, associatedLinks);
 					ValidateCanEditInStructureType(targetDesignContext, associatedLinks);
 
@@ -432,7 +432,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 			mainRef.LoadSettings.UseConfigurationSettings = false;
 			// Here the set holds link objects instead of ids, so membership depends on how the
 			// link type defines equality.
-			var loadedOriginalIds = (await FindHierarchyLinksAsync(mainRef, originals.Select(o => o.Id), cancellationToken).ConfigureAwait(false)).ToHashSet();
+			var loadedOriginalIds = (await LoadHierarchyLinksAsync(mainRef, originals.Select(o => o.Id), cancellationToken).ConfigureAwait(false)).ToHashSet();
 			foreach (var original in originals.Where(o => !loadedOriginalIds.Contains(o)))
 			{
 				throw new ObjectNotFoundException($"{original.Reference.Name}:{original.Id}");

@@ -486,7 +486,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                                 {
                                     ChildObject.UndoCheckOut();
                                 }
-                                if (ChildObject.LockState == ReferenceObjectLockState.NotLocked)
+                                if (ChildObject.LockState == ReferenceObjectLockState.None)
                                 {
                                     // Still locked at this point means someone else holds the
                                     // child, so deletion is refused with an exception.

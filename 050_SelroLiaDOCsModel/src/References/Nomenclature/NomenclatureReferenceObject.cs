@@ -187,12 +187,12 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 
 			// The server returns one result per pair; the first non-normal result wins. A null or
 			// empty result counts as Normal.
-			if( checkResult?.Any( x => x.CheckLinkResult != CheckLinkResult.Normal ) == true )
+			if( checkResult?.Any( x => x.CheckLinkResult != CheckLinkResult.NoError ) == true )
 			{
-				return checkResult.First( x => x.CheckLinkResult != CheckLinkResult.Normal ).CheckLinkResult;
+				return checkResult.First( x => x.CheckLinkResult != CheckLinkResult.NoError ).CheckLinkResult;
 			}
 
-			return CheckLinkResult.Normal;
+			return CheckLinkResult.NoError;
 		}
 	}
 

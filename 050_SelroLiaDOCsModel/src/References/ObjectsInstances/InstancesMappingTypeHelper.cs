@@ -2,7 +2,6 @@ namespace SelroLia.DOCs.Model.References.ObjectsInstances
 {
 	using Resources = SelroLia.DOCs.Resources;
 	using Data;
-	using Resources.Strings;
 	using SelroLia.DOCs.Resources.Strings;
 
 	public static class InstancesMappingTypeHelper
@@ -12,13 +11,13 @@ namespace SelroLia.DOCs.Model.References.ObjectsInstances
 			// Returns null for values not listed here, so callers have to handle a missing text.
 			switch (mappingType)
 			{
-				case InstancesMappingType.Empty:
+				case InstancesMappingType.None:
 					return Texts.EmptyDataOneText;
 
 				case InstancesMappingType.Direct:
 					return Texts.DirectMappingText;
 
-				case InstancesMappingType.Replaced:
+				case InstancesMappingType.Replacement:
 					return Texts.ReplacementText;
 
 				case InstancesMappingType.Decomposition:
@@ -27,7 +26,7 @@ namespace SelroLia.DOCs.Model.References.ObjectsInstances
 				case InstancesMappingType.Aggregation:
 					return Texts.AggregationText;
 
-				case InstancesMappingType.Deleted:
+				case InstancesMappingType.SourceDeleted:
 					return Texts.SourceInstanceDeletedText;
 
 				default:

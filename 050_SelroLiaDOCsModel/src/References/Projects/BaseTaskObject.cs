@@ -750,7 +750,7 @@ namespace SelroLia.DOCs.Model.References.Projects
 		/// </summary>
 		public void StartTask()
 		{
-			SetGlobalValue(this[Fields.State], TaskState.Perform);
+			SetGlobalValue(this[Fields.State], TaskState.Started);
 		}
 
 		public void SetStartMailTask(Guid mailTaskGuid)

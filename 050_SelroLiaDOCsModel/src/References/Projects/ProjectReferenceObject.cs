@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.Model.References.Projects
         /// </summary>
         protected override bool OnBeginingChanges()
         {
-            if ( AutoCheckOut && Reference.ParameterGroup.SupportsDesktop && LockState == LockState.NotLocked )
+            if ( AutoCheckOut && Reference.ParameterGroup.SupportsDesktop && LockState == ReferenceObjectLockState.None )
                 Desktop.Desktop.CheckOut( this, false );
 
             return base.OnBeginingChanges();

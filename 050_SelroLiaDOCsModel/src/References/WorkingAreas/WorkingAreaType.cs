@@ -1,5 +1,5 @@
 using SelroLia.DOCs.Model.Classes;
-using SelroLia.DOCs.Model.Internal.Classes.SystemClasses;
+using static SelroLia.DOCs.Model.Internal.Classes.SystemClasses;
 
 namespace SelroLia.DOCs.Model.References.WorkingAreas
 {

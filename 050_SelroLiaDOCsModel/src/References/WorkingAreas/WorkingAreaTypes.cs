@@ -1,6 +1,6 @@
 using System;
 using SelroLia.DOCs.Model.Classes;
-using SelroLia.DOCs.Model.Internal.Classes.SystemClasses;
+using static SelroLia.DOCs.Model.Internal.Classes.SystemClasses;
 using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Model.References.WorkingAreas

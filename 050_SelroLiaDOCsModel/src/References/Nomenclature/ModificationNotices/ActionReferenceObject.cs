@@ -51,10 +51,10 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.ModificationNotices
         {
             needCheckIn = false;
 
-            if ( @object.LockState == ReferenceObjectLockState.Unlocked && !@object.IsAvailable() )
+            if ( @object.LockState == ReferenceObjectLockState.None && !@object.IsAvailable() )
                 return false;
 
-            if ( @object.LockState == ReferenceObjectLockState.Unlocked )
+            if ( @object.LockState == ReferenceObjectLockState.None )
             {
                 Desktop.Desktop.CheckOut( @object, false );
                 needCheckIn = true;
@@ -193,11 +193,11 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.ModificationNotices
         }
 
         /// <summary>
-        /// Does nothing unless the action is Active, so repeated calls cannot step the state back.
+        /// Does nothing unless the action is ReadyToApply, so repeated calls cannot step the state back.
         /// </summary>
         public void SetApplyingState()
         {
-            if ( (int)ActionState != (int)ModificationNoticeState.Active )
+            if ( (int)ActionState != (int)ModificationNoticeState.ReadyToApply )
                 return;
 
             ChangeStatus( ModificationNoticeState.Applying );

@@ -89,7 +89,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.StructuresMapping
 						// The found parent is mapped one-to-one to the parent of the source
 						// instance.
 						await SetLinkBetweenInstancesAsync(
-								InstancesMappingType.Сопоставление1К1,
+								InstancesMappingType.Direct,
 								targetReferenceObject.Reference.ParameterGroup.InstancesGroupInfo.LinkToSourceStructureInstances.Guid,
 								new List<ReferenceObject>() { sourceInstanceObject.Parent },
 								storage,
@@ -149,15 +149,15 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.StructuresMapping
 			InstancesMappingType mappingType;
 			if (sourceStructureInstancesCount == 1 && targetStructureInstancesCount == 1)
 			{
-				mappingType = InstancesMappingType.Сопоставление1К1;
+				mappingType = InstancesMappingType.Direct;
 			}
 			else if (sourceStructureInstancesCount > 1 && targetStructureInstancesCount == 1)
 			{
-				mappingType = InstancesMappingType.СопоставлениеМногоКо1;
+				mappingType = InstancesMappingType.Aggregation;
 			}
 			else if (sourceStructureInstancesCount == 1 && targetStructureInstancesCount > 1)
 			{
-				mappingType = InstancesMappingType.Сопоставление1КоМногим;
+				mappingType = InstancesMappingType.Decomposition;
 			}
 			else
 			{
@@ -194,7 +194,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.StructuresMapping
 
 				using var storage = new ReferencesStorage(target.Reference.Connection);
 
-				target.SystemFields.InstanceMappingType = InstancesMappingType.НеСопоставлено;
+				target.SystemFields.InstanceMappingType = InstancesMappingType.None;
 				
 				target.RemoveAllLinkedObjects(linkToSourceStructureInstancesGuid, storage);
 
@@ -239,7 +239,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.StructuresMapping
 				if (alreadyImportedInstance != null)
 				{
 					await SetLinkBetweenInstancesAsync(
-						InstancesMappingType.Сопоставление1К1,
+						InstancesMappingType.Direct,
 						linkToSourceStructureInstancesGuid,
 						new List<ReferenceObject> { child },
 						storage,
