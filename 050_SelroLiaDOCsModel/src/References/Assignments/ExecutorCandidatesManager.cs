@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 		public bool IsModified
 		{
-			get => _executorCandidates.Any(ec => ec.Status != ExecutorCandidateStatus.None);
+			get => _executorCandidates.Any(ec => ec.Status != ExecutorCandidateStatus.Existing);
 		}
 
 		public ExecutorCandidate Add(User user)
@@ -132,7 +132,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 		public List<ExecutorCandidate> GetChanges()
 		{
-			return _executorCandidates.Where(ec => ec.Status != ExecutorCandidateStatus.None).ToList();
+			return _executorCandidates.Where(ec => ec.Status != ExecutorCandidateStatus.Existing).ToList();
 		}
 
 		public void CancelChanges()
