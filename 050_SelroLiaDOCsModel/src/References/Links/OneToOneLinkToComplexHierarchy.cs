@@ -6,12 +6,13 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Internal.Loaders;
 using SelroLia.DOCs.Model.Structure;
 
-using Messages = SelroLia.DOCs.Resources.Strings.Messages;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 using LinkType = SelroLia.DOCs.Model.Structure.LinkType;
 
 namespace SelroLia.DOCs.Model.References.Links
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
+
 	/// <summary>
 	/// Связь один к одному с иерархической связью.
 	/// </summary>

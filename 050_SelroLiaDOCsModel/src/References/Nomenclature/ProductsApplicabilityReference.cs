@@ -140,7 +140,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                         foreach (var group in Find(filter).OfType<ApplicabilityInterval>().GroupBy(a => a.ObjectGuid.Value))
                         {
                             // нам нужно найти все интервалы, которые относятся к одному объекту, но нет гарантии, что это отсортировано
-                            var path = FindMaxRankContext(group.AsEnumerable(), ranks);
+                            var path = FindMaxRankContext(Enumerable.AsEnumerable(group), ranks);
                             // Only records of the winning context survive, and those marked
                             // deleted in that context are dropped, so a deletion in a child
                             // context hides the parent's record.
@@ -212,7 +212,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                         foreach (var group in Find(filter).OfType<IntervalReferenceObject>().GroupBy(a => a.ObjectGuid.Value))
                         {
                             // нам нужно найти все интервалы, которые относятся к одному объекту, но нет гарантии, что это отсортировано
-                            var path = FindMaxRankContext(group.AsEnumerable(), ranks);
+                            var path = FindMaxRankContext(Enumerable.AsEnumerable(group), ranks);
                             result.AddRange(group.Where(o => o.SystemFields.DesignContextId == path && !o.SystemFields.DeletedInDesignContext));
                         }
                     }
@@ -264,7 +264,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                         foreach (var group in (await FindAsync(filter, null, cancellationToken).ConfigureAwait(false)).OfType<IntervalReferenceObject>().GroupBy(a => a.ObjectGuid.Value))
                         {
                             // нам нужно найти все интервалы, которые относятся к одному объекту, но нет гарантии, что это отсортировано
-                            var path = FindMaxRankContext(group.AsEnumerable(), ranks);
+                            var path = FindMaxRankContext(Enumerable.AsEnumerable(group), ranks);
                             result.AddRange(group.Where(o => o.SystemFields.DesignContextId == path && !o.SystemFields.DeletedInDesignContext));
                         }
                     }

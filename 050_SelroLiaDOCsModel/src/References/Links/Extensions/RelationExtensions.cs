@@ -374,7 +374,7 @@ namespace SelroLia.DOCs.Model.References.Links.Extensions
             if (linkGroup.LinkType == LinkType.OneToOne || linkGroup.LinkType == LinkType.ManyToOne)
             {
                 var o = await mainReferenceObject.GetObjectAsync(linkGroup).ConfigureAwait(false);
-                return o == null ? Array.Empty<ReferenceObject>() : new al<ReferenceObject>(o);
+                return o == null ? Array.Empty<ReferenceObject>() : new SingleItemCollection<ReferenceObject>(o);
             }
             else
             {
@@ -391,7 +391,7 @@ namespace SelroLia.DOCs.Model.References.Links.Extensions
             if (linkGroup.LinkType == LinkType.OneToOne || linkGroup.LinkType == LinkType.ManyToOne)
             {
                 var o = mainReferenceObject.GetObject(linkGroup);
-                return o == null ? Array.Empty<ReferenceObject>() : new al<ReferenceObject>(o);
+                return o == null ? Array.Empty<ReferenceObject>() : new SingleItemCollection<ReferenceObject>(o);
             }
             else
             {
@@ -446,7 +446,7 @@ namespace SelroLia.DOCs.Model.References.Links.Extensions
         /// <summary>
         /// Placeholder text node shown for a link known to have no linked objects.
         /// </summary>
-        private static IEnumerable<object> EmptyLink(LinkInfo link) => new al<object>($"[{link.LinkGroup}] Empty");
+        private static IEnumerable<object> EmptyLink(LinkInfo link) => new SingleItemCollection<object>($"[{link.LinkGroup}] Empty");
         private static List<object> LoadedObjectLinksNextLevelGetter(object obj, ReferencesStorage storage, HashSet<ExpandedLink> expandedObjects)
         {
             IEnumerable<object> linkedObjects;
@@ -502,7 +502,7 @@ namespace SelroLia.DOCs.Model.References.Links.Extensions
                         // cached objects.
                         if (id == null || !reference.Cache.TryGetObject(id.Value, out var o))
                             return Array.Empty<object>();
-                        return new al<object>(o);
+                        return new SingleItemCollection<object>(o);
                     }
                 }
                 else

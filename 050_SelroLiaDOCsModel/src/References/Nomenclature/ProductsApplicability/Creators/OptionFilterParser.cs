@@ -62,7 +62,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.ProductsApplicability.Crea
             var expressionString = GetBuilder();
             node.Append(expressionString);
 
-            return GetConjuctions(GetString(expressionString));
+            return GetConjuctions(CacheStringBuilder.GetString(expressionString));
         }
 
         private static List<List<string>> GetConjuctions(string normalizedExpressionString)
@@ -191,7 +191,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.ProductsApplicability.Crea
 
             // Removes double negation, which can come from a NotEqual term inside an IsNotOneOf
             // group.
-            return GetString(builder.Replace($"{LogicalNotSymbol}{LogicalNotSymbol}", ""));
+            return CacheStringBuilder.GetString(builder.Replace($"{LogicalNotSymbol}{LogicalNotSymbol}", ""));
         }
 
         private static void AppendGroupString(TermGroup termGroup, StringBuilder builder)

@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.References.Configurators
             // always has something to apply.
             if (IsRequired.Value && DefaultValue.IsEmpty)
             {
-                throw new InvalidOperationException(Resources.Messages.RequiredConfigurationCriteriaMustHaveDefaultValueError);
+                throw new InvalidOperationException(Resources.Strings.Messages.RequiredConfigurationCriteriaMustHaveDefaultValueError);
             }
 
             return base.OnSaving();
