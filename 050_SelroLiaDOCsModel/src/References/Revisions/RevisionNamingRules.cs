@@ -423,7 +423,7 @@ namespace SelroLia.DOCs.Model.References.Revisions
 		/// </summary>
 		private readonly Lazy<Task<RevisionNamingRuleObject>> _defaultRevisionNamingRule;
 		public RevisionNamingRuleObject DefaultRevisionNamingRule =>
-			TaskNoLockCall.Execute(_defaultRevisionNamingRule.Value);
+			TaskSyncCall.Execute(_defaultRevisionNamingRule.Value);
 
 		/// <summary>
 		/// The token is not passed on: the shared lookup runs without cancellation.
