@@ -257,7 +257,7 @@ namespace SelroLia.DOCs.Model.Macros
         public static bool IsDefineServer
         {
             get => ExecutionPlace == ExecutionPlace.Server;
-            set => ExecutionPlace = value ? ExecutionPlace.Server : ExecutionPlace.Client;
+            set => ExecutionPlace = value ? ExecutionPlace.Server : ExecutionPlace.WinFormsClient;
         }
 
         /// <summary>
@@ -338,7 +338,7 @@ namespace SelroLia.DOCs.Model.Macros
 
             // Checked after AddFiles, so attached .cs files count toward the sources.
             if (SourceCodes.Count == 0)
-                throw new InvalidOperationException(Strings.Messages.MissingCompilationCodeError);
+                throw new InvalidOperationException(Resources.Strings.Messages.MissingCompilationCodeError);
 
             // The main source is the first entry with no Source name, or else the first entry; it
             // is given a file name from Name and placed first in the compile order.
@@ -693,7 +693,7 @@ namespace SelroLia.DOCs.Model.Macros
                         {
                             var processesString = string.Join(", ", lockerProcesses.Select(p => p.ProcessName));
                             throw new InvalidOperationException(string.Format(
-                                lockerProcesses.Count == 1 ? Strings.Messages.FileLockedByProcess : Strings.Messages.FileLockedByProcesses,
+                                lockerProcesses.Count == 1 ? Resources.Strings.Messages.FileLockedByProcess : Resources.Strings.Messages.FileLockedByProcesses,
                                 processesString), ex);
                         }
                     }
@@ -711,7 +711,7 @@ namespace SelroLia.DOCs.Model.Macros
                 diagnostic.Id, diagnostic.GetMessage())
             {
 
-                Severity = diagnostic.DefaultSeverity
+                Severity = (CompilationResultElementSeverity)diagnostic.DefaultSeverity
             };
         }
 

@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 
 namespace SelroLia.DOCs.Model.Macros

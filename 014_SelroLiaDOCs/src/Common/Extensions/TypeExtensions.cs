@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace SelroLia.DOCs.Common.Extensions
 {
@@ -33,6 +34,44 @@ namespace SelroLia.DOCs.Common.Extensions
                 name = name.Substring(0, tick);
 
             return name + "<" + string.Join(", ", Array.ConvertAll(type.GetGenericArguments(), argument => argument.GetDisplayName())) + ">";
+        }
+
+        /// <summary>
+        /// True when the type is baseType, derives from it or implements it. An open generic
+        /// baseType (List&lt;&gt;, IEnumerable&lt;&gt;) matches any of its constructed forms.
+        /// </summary>
+        public static bool IsInherit( this Type type, Type baseType )
+        {
+            if (type == null || baseType == null)
+                return false;
+
+            if (baseType.IsAssignableFrom(type))
+                return true;
+
+            if (!baseType.IsGenericTypeDefinition)
+                return false;
+
+            for (var current = type; current != null; current = current.BaseType)
+            {
+                if (current.IsGenericType && current.GetGenericTypeDefinition() == baseType)
+                    return true;
+            }
+
+            return baseType.IsInterface && type.GetInterfaces().Any(i => i.IsGenericType && i.GetGenericTypeDefinition() == baseType);
+        }
+
+        /// <summary>
+        /// The type's name as Type.GetType reads it back, without spaces: the full name followed by
+        /// the assembly's simple name (left out for the framework's core types), generic arguments
+        /// named the same way.
+        /// </summary>
+        public static string GetCompressedTypeName( this Type type )
+        {
+            var name = type.IsGenericType && !type.IsGenericTypeDefinition
+                ? type.GetGenericTypeDefinition().FullName + "[" + string.Join(",", type.GetGenericArguments().Select(argument => "[" + argument.GetCompressedTypeName() + "]")) + "]"
+                : type.FullName;
+
+            return type.Assembly == typeof(object).Assembly ? name : name + "," + type.Assembly.GetName().Name;
         }
     }
 }

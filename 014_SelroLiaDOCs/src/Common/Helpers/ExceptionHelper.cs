@@ -14,6 +14,12 @@ namespace SelroLia.DOCs.Common.Helpers
 	{
 		private const int ShortStackTraceLines = 10;
 
+		/// <summary>
+		/// Key in <see cref="Exception.Data"/> under which an error of a macro carries the fragment of
+		/// macro code it came from.
+		/// </summary>
+		public const string CodeFragmentKey = "CodeFragment";
+
 		public static string FormatLogMessage(string messageType, string message, bool withoutTime = false)
 		{
 			var builder = new StringBuilder();

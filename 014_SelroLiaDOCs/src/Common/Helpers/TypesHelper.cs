@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 
 namespace SelroLia.DOCs.Common.Helpers
@@ -89,5 +90,103 @@ namespace SelroLia.DOCs.Common.Helpers
 			var type = value.GetType();
 			return type.IsValueType && value.Equals(Activator.CreateInstance(type));
 		}
+
+		/// <summary>
+		/// Converts value to type as Convert does; a failed conversion throws when throwOnError is
+		/// set and gives the type's default value otherwise.
+		/// </summary>
+		public static object Convert(this object value, Type type, bool throwOnError = true)
+		{
+			if (value == null || value is DBNull)
+				return type.GetDefaultValue();
+
+			if (type.IsInstanceOfType(value))
+				return value;
+
+			try
+			{
+				return ChangeType(value, type);
+			}
+			catch (Exception) when (!throwOnError)
+			{
+				return type.GetDefaultValue();
+			}
+		}
+
+		/// <summary>
+		/// Converts a value that is not null to type (or to the underlying type of Nullable&lt;T&gt;),
+		/// throwing when it cannot be converted.
+		/// </summary>
+		public static object ChangeType(object value, Type type)
+		{
+			return ConvertTo(value, Nullable.GetUnderlyingType(type) ?? type);
+		}
+
+		/// <summary>
+		/// default(T) for the given type (see ObjectHelper.GetDefaultValue).
+		/// </summary>
+		public static object GetDefaultValue(this Type type)
+		{
+			return ObjectHelper.GetDefaultValue(type);
+		}
+
+		/// <summary>
+		/// The value a parameter of the type holds when it is not set: the empty string for text,
+		/// no bytes for binary data, default(T) for the others (null for Nullable&lt;T&gt;).
+		/// </summary>
+		public static object GetDOCsDefaultValue(this Type type)
+		{
+			if (type == typeof(string))
+				return string.Empty;
+
+			if (type == typeof(byte[]))
+				return Array.Empty<byte>();
+
+			return ObjectHelper.GetDefaultValue(type);
+		}
+
+		/// <summary>
+		/// True when a value of type from is itself a value of type to (the same type, a derived
+		/// type, an implemented interface or a boxing to object), so it needs no conversion.
+		/// </summary>
+		public static bool IsImplicitReferenceConversion(this Type from, Type to)
+		{
+			return from != null && to != null && to.IsAssignableFrom(from);
+		}
+
+		/// <summary>
+		/// True when a value of type source may be assigned to type destination without an
+		/// explicit conversion: as C# allows it (the same or a base type, an interface, a widening
+		/// numeric conversion, a value into its Nullable&lt;T&gt;).
+		/// </summary>
+		public static bool AreTypesCompatible(this Type source, Type destination)
+		{
+			if (source == null || destination == null)
+				return false;
+
+			if (destination.IsAssignableFrom(source))
+				return true;
+
+			var underlyingDestination = Nullable.GetUnderlyingType(destination);
+			if (underlyingDestination != null)
+				return AreTypesCompatible(Nullable.GetUnderlyingType(source) ?? source, underlyingDestination);
+
+			return _implicitNumericConversions.TryGetValue(source, out var targets) && Array.IndexOf(targets, destination) >= 0;
+		}
+
+		// The implicit numeric conversions of C#.
+		private static readonly Dictionary<Type, Type[]> _implicitNumericConversions = new Dictionary<Type, Type[]>
+		{
+			{ typeof(sbyte), new[] { typeof(short), typeof(int), typeof(long), typeof(float), typeof(double), typeof(decimal) } },
+			{ typeof(byte), new[] { typeof(short), typeof(ushort), typeof(int), typeof(uint), typeof(long), typeof(ulong), typeof(float), typeof(double), typeof(decimal) } },
+			{ typeof(short), new[] { typeof(int), typeof(long), typeof(float), typeof(double), typeof(decimal) } },
+			{ typeof(ushort), new[] { typeof(int), typeof(uint), typeof(long), typeof(ulong), typeof(float), typeof(double), typeof(decimal) } },
+			{ typeof(int), new[] { typeof(long), typeof(float), typeof(double), typeof(decimal) } },
+			{ typeof(uint), new[] { typeof(long), typeof(ulong), typeof(float), typeof(double), typeof(decimal) } },
+			{ typeof(long), new[] { typeof(float), typeof(double), typeof(decimal) } },
+			{ typeof(ulong), new[] { typeof(float), typeof(double), typeof(decimal) } },
+			{ typeof(char), new[] { typeof(ushort), typeof(int), typeof(uint), typeof(long), typeof(ulong), typeof(float), typeof(double), typeof(decimal) } },
+			{ typeof(float), new[] { typeof(double) } },
+		};
 	}
 }

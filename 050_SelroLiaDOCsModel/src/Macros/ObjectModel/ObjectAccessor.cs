@@ -52,7 +52,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 		/// </summary>
 		/// <param name="object">Объект</param>
 		/// <param name="context">Контекст</param>
-		protected ObjectAccessor( ReferenceObject @object, MacroContext context, ComplexHierarchyLink hierarchyLink )
+		protected ObjectAccessor( ReferenceObject @object, MacroContext context, ComplexHierarchyLink hierarchyLink = null )
 		{
 			this.Initialize( @object, context, hierarchyLink );
 		}

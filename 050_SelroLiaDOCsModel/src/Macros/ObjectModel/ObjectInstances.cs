@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 		public RefObj SourceObject => RefObj.CreateInstance(Object.ReferenceObject, Context);
 
 		[Info(Language.EN, "Source Hierarchy Link")]
-		public HierarchyLink SourceHierarchyLink => HierarchyLink.CreateInstance(Object.ComplexHierarchyLink, Context);
+		public HierarchyLink SourceHierarchyLink => ObjectModel.HierarchyLink.CreateInstance(Object.ComplexHierarchyLink, Context);
 
 		[Info(Language.RU, "Исходный объект", Key="SourceObject")]
 		public Объект ИсходныйОбъект => Объект.CreateInstance(Object.ReferenceObject, Context);

@@ -12,7 +12,6 @@ using SelroLia.DOCs.Model.References.Objects;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Search.Path;
 using SelroLia.DOCs.Model.Structure;
-using SelroLia.DOCs.Model.Tasks;
 
 namespace SelroLia.DOCs.Model.Macros.ObjectModel
 {

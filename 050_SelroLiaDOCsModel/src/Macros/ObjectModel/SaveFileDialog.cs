@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel.Design;
 using System.IO;
-using SelroLia.DOCs.Common.Extensions.AdvancedEnumsExtensions;
+using static SelroLia.DOCs.Common.Extensions.AdvancedEnumsExtensions;
 using SelroLia.DOCs.Model.Macros.ObjectModel;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types;
 using SelroLia.DOCs.Model.Search;

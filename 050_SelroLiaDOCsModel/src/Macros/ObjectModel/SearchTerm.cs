@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using SelroLia.DOCs.Common.Extensions.AdvancedEnumsExtensions;
+using static SelroLia.DOCs.Common.Extensions.AdvancedEnumsExtensions;
 using SelroLia.DOCs.Common.Helpers;
 using SelroLia.DOCs.Model.Internal.Search;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types;

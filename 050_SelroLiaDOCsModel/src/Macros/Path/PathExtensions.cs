@@ -6,10 +6,8 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Connection.Sessions;
 using SelroLia.DOCs.Model.Lif;
 using SelroLia.DOCs.Model.Macros.ObjectModel.DatabaseService;
-using SelroLia.DOCs.Model.Macros.ObjectModel.References;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
-using static SelroLia.DOCs.Model.Macros.Creator.StandardCreator;
 
 namespace SelroLia.DOCs.Model.Macros.Path
 {

@@ -461,11 +461,11 @@ namespace SelroLia.DOCs.Model.Macros.Tools
                 if (attribute == null)
                     return type;
 
-                if (attribute.Language == Language.None)
+                if (attribute.Language == Language.Neutral)
                     return type;
 
                 // An annotated localized type must derive from a neutral ancestor, meaning one
-                // with no annotation or with Language.None. Reaching the root without one throws.
+                // with no annotation or with Language.Neutral. Reaching the root without one throws.
                 if (type.BaseType == null)
                     throw new InvalidOperationException();
 

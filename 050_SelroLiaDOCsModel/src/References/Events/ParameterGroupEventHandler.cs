@@ -6,10 +6,11 @@ using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Licensing;
-using Messages = SelroLia.DOCs.Resources.Strings.Messages;
 
 namespace SelroLia.DOCs.Model.References.Events
 {
+	using Messages = SelroLia.DOCs.Resources.Strings.Messages;
+
 	/// <summary>
 	/// Представляет обработчик события объекта Parameter Group (справочника).
 	/// </summary>

@@ -62,7 +62,7 @@ namespace SelroLia.DOCs.Model.References.Events
 					return Strings.Texts.UserEventEndInMenuPosition;
 
 				default:
-					throw new NotSupportedException(AdvancedEnumExtensions.EnumToString(positionInMenu));
+					throw new NotSupportedException(AdvancedEnumsExtensions.EnumToString(positionInMenu));
 			}
 		}
 	}

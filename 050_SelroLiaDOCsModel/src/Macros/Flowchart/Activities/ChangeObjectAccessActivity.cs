@@ -128,11 +128,11 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
 		{
 			try
 			{
-				// Objects whose parameter group has CheckAccess set to None are skipped entirely,
+				// Objects whose parameter group has CheckAccess set to Disabled are skipped entirely,
 				// so an input with only such objects changes nothing.
 				var objects = context
 					.GetReferenceObjectValues(Object, Reference)
-					.Where(obj => obj.Reference.ParameterGroup.CheckAccess != ParameterAccessOption.None)
+					.Where(obj => obj.Reference.ParameterGroup.CheckAccess != AccessRightsMode.Disabled)
 					.ToArray();
 
 				var isInherit = IsInherit.Get(context);

@@ -12,7 +12,7 @@ using SelroLia.DOCs.Model.Macros.ObjectModel.Types.Extensions;
 using SelroLia.DOCs.Model.Plugins;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Resources.Strings;
-using MacroContext = SelroLia.DOCs.Model.Macros.ObjectModel.MacroContext;
+using MacroContext = SelroLia.DOCs.Model.Macros.MacroContext;
 
 namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
 {

@@ -134,7 +134,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Extensions
             constraints.Add(constraint);
         }
 
-        internal static string NotSpecifiedArgumentMessage(string argument)
+        internal static string NotSpecifiedArgumentMessage(this string argument)
         {
             // The argument name fills the first format item of the localized message.
             return string.Format(Messages.NotSpecifiedArgumentError, argument);
@@ -144,7 +144,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Extensions
         /// Returns false when the argument counts as unset. The workflow is not executed; only the
         /// design-time expression is inspected.
         /// </summary>
-        public static bool AssertExpression<T>(InArgument<T> argument)
+        public static bool AssertExpression<T>(this InArgument<T> argument)
         {
             // A missing argument and an argument with no expression both count as unset.
             if (argument?.Expression == null) return false;

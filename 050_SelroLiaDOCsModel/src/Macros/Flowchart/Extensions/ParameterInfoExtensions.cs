@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Extensions
 		/// <summary>
 		/// Assumes text holds at least one part; null text throws here, unlike DeSerialize.
 		/// </summary>
-		public static string DeSerilizeParameterGuid(string text)
+		public static string DeSerilizeParameterGuid(this string text)
 		{
 			return text.Split('|')[0];
 		}

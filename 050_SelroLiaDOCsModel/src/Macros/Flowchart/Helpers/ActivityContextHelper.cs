@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
 		/// <param name="context">ќбрабатываемый контекст.</param>
 		/// <param name="count">счЄтчик активностей.</param>
 		/// <param name="onCompleted">действие (делегат), если завершились все активности.</param>
-		public static void CheckAllActivityCompleted(NativeActivityContext context, Variable<int> count, Action<NativeActivityContext> onCompleted)
+		public static void CheckAllActivityCompleted(this NativeActivityContext context, Variable<int> count, Action<NativeActivityContext> onCompleted)
 		{
 			// The counter is decremented before the check, so it must start at the number of
 			// running activities; onCompleted fires exactly when it reaches zero.
@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
 			}
 		}
 
-        public static bool CycleMoveNext( NativeActivityContext context, ActivityInstance completedInstance, Func<bool> moveNext, Action dispose )
+        public static bool CycleMoveNext( this NativeActivityContext context, ActivityInstance completedInstance, Func<bool> moveNext, Action dispose = null )
         {
 			// moveNext advances the enumeration; false means nothing is left to schedule and the
 			// loop ends.

@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
 		/// Returns null when the variable holds neither an object nor a hierarchy link, including
 		/// when it holds a collection of them.
 		/// </summary>
-		public static ParameterObjectValue GetParameterValue( ActivityContext context, InArgument<string> variable, InArgument<string> parameter,
+		public static ParameterObjectValue GetParameterValue( this ActivityContext context, InArgument<string> variable, InArgument<string> parameter,
 			bool autoChanging = false, bool throwOnError = true )
 		{
 			var value = GetVariableValue( context, variable );
@@ -47,7 +47,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
 		/// null, for anything else. Items that yield no value are skipped, but with throwOnError a
 		/// failure stops the whole loop.
 		/// </summary>
-		public static ParameterObjectValue[] GetParameterValues( ActivityContext context, InArgument<string> variable, InArgument<string> parameter,
+		public static ParameterObjectValue[] GetParameterValues( this ActivityContext context, InArgument<string> variable, InArgument<string> parameter,
 			bool autoChanging = false, bool throwOnError = true )
 		{
 			var value = GetVariableValue( context, variable );
@@ -228,7 +228,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
 		/// A variable that cannot be resolved throws ArgumentNullException unless throwOnError is
 		/// false, in which case null is returned.
 		/// </summary>
-		public static object GetVariableValue( ActivityContext context, InArgument<string> variable, bool throwOnError = true )
+		public static object GetVariableValue( this ActivityContext context, InArgument<string> variable, bool throwOnError = true )
 		{
 			var variableInfo = VariableInfo.Create( variable, context );
 			if ( variableInfo == null )
@@ -242,7 +242,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
 			return variableInfo.GetAccessorValue( context );
 		}
 
-		public static ObjectAccessor GetObjectAccessorValue( ActivityContext context, InArgument<string> variable, bool throwOnError = true )
+		public static ObjectAccessor GetObjectAccessorValue( this ActivityContext context, InArgument<string> variable, bool throwOnError = true )
 		{
 			return GetVariableValue( context, variable, throwOnError ) as ObjectAccessor;
 		}
@@ -251,7 +251,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
 		/// Null entries in a sequence are dropped; a non-matching variable yields an empty array
 		/// rather than null.
 		/// </summary>
-		public static ObjectAccessor[] GetObjectAccessorValues( ActivityContext context, InArgument<string> variable, bool throwOnError = true )
+		public static ObjectAccessor[] GetObjectAccessorValues( this ActivityContext context, InArgument<string> variable, bool throwOnError = true )
 		{
 			var objects = GetVariableValue( context, variable, throwOnError );
 
@@ -264,7 +264,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
 			return Array.Empty<ObjectAccessor>();
 		}
 
-		public static ObjectAccessor GetObjectAccessorValue( ActivityContext context, InArgument<string> variable, InArgument<string> reference, bool throwOnError = true )
+		public static ObjectAccessor GetObjectAccessorValue( this ActivityContext context, InArgument<string> variable, InArgument<string> reference, bool throwOnError = true )
 		{
 			var objAccessor = GetObjectAccessorValue( context, variable, throwOnError );
 			if ( objAccessor == null )
@@ -278,7 +278,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
 			return objAccessor;
 		}
 
-		public static ObjectAccessor[] GetObjectAccessorValues( ActivityContext context, InArgument<string> variable, InArgument<string> reference, bool throwOnError = true )
+		public static ObjectAccessor[] GetObjectAccessorValues( this ActivityContext context, InArgument<string> variable, InArgument<string> reference, bool throwOnError = true )
 		{
 			var objAccessors = GetObjectAccessorValues( context, variable, throwOnError );
 			// Skips reading the reference argument when there is nothing to filter.
@@ -290,23 +290,23 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
 			return objAccessors.Where(obj => IsObjectMatchesReference(obj.Object, referenceString) ).ToArray();
 		}
 
-		public static ReferenceObject GetReferenceObjectValue( ActivityContext context, InArgument<string> variable, bool throwOnError = true )
+		public static ReferenceObject GetReferenceObjectValue( this ActivityContext context, InArgument<string> variable, bool throwOnError = true )
 		{
 			return GetObjectAccessorValue( context, variable, throwOnError )?.Object;
 		}
 
-		public static ReferenceObject[] GetReferenceObjectValues( ActivityContext context, InArgument<string> variable, bool throwOnError = true )
+		public static ReferenceObject[] GetReferenceObjectValues( this ActivityContext context, InArgument<string> variable, bool throwOnError = true )
 		{
 			return GetObjectAccessorValues( context, variable, throwOnError )
 				.Select( obj => obj.Object ).ToArray();
 		}
 
-		public static ReferenceObject GetReferenceObjectValue( ActivityContext context, InArgument<string> variable, InArgument<string> reference, bool throwOnError = true )
+		public static ReferenceObject GetReferenceObjectValue( this ActivityContext context, InArgument<string> variable, InArgument<string> reference, bool throwOnError = true )
 		{
 			return GetObjectAccessorValue( context, variable, reference, throwOnError )?.Object;
 		}
 
-		public static ReferenceObject[] GetReferenceObjectValues( ActivityContext context, InArgument<string> variable, InArgument<string> reference, bool throwOnError = true )
+		public static ReferenceObject[] GetReferenceObjectValues( this ActivityContext context, InArgument<string> variable, InArgument<string> reference, bool throwOnError = true )
 		{
 			return GetObjectAccessorValues( context, variable, reference, throwOnError )
 				.Select( obj => obj.Object ).ToArray();
@@ -338,12 +338,12 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
 		#endregion
 
 
-		public static HierarchyLinkAccessor GetHierarchyLinkAccessorValue( ActivityContext context, InArgument<string> variable, bool throwOnError = true )
+		public static HierarchyLinkAccessor GetHierarchyLinkAccessorValue( this ActivityContext context, InArgument<string> variable, bool throwOnError = true )
 		{
 			return GetVariableValue( context, variable, throwOnError ) as HierarchyLinkAccessor;
 		}
 
-		public static ComplexHierarchyLink GetComplexHierarchyLinkValue( ActivityContext context, InArgument<string> variable, bool throwOnError = true )
+		public static ComplexHierarchyLink GetComplexHierarchyLinkValue( this ActivityContext context, InArgument<string> variable, bool throwOnError = true )
 		{
 			return GetHierarchyLinkAccessorValue( context, variable, throwOnError )?.HierarchyLink;
 		}

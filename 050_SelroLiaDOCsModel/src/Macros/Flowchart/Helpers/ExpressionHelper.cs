@@ -30,7 +30,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
         /// Reads the argument text and resolves it by name on the connection of the running macro;
         /// throws when no reference matches, so callers never receive null.
         /// </summary>
-        public static ReferenceInfo FindReference(ActivityContext context, InArgument<string> reference)
+        public static ReferenceInfo FindReference(this ActivityContext context, InArgument<string> reference)
         {
             string referenceName = reference.Get(context);
             return Helpers.ReferenceHelper.Find(context.GetConnection(), referenceName) ?? 
@@ -196,7 +196,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
 
         #region Класс объекта
 
-        public static ClassObject FindClass(ActivityContext context, InArgument<string> classObject, ReferenceInfo referenceInfo)
+        public static ClassObject FindClass(this ActivityContext context, InArgument<string> classObject, ReferenceInfo referenceInfo)
         {
             // Delegates using the reference description, which is the root parameter group.
             return FindClass(context, classObject, referenceInfo.Description);
@@ -209,7 +209,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
         /// <param name="classObject">Класс объектов.</param>
         /// <param name="parameterGroup">Группа, класс которой мы ищем.</param>
         /// <returns>Класс.</returns>
-        public static ClassObject FindClass(ActivityContext context, InArgument<string> classObject, ParameterGroup parameterGroup)
+        public static ClassObject FindClass(this ActivityContext context, InArgument<string> classObject, ParameterGroup parameterGroup)
         {
             string classObjectValue = classObject.Get(context);
             // Empty or null text falls back to the first non-abstract class of the group.
@@ -276,7 +276,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
         /// <param name="referenceName">Наименование справочника.</param>
         /// <param name="classObject">Класс.</param>
         /// <returns>True, если это выражение, иначе False.</returns>
-        public static bool IsClassObjectExpression(ServerConnection connection, string value, string referenceName, out ClassObject classObject)
+        public static bool IsClassObjectExpression(this ServerConnection connection, string value, string referenceName, out ClassObject classObject)
         {
             return IsClassObjectExpression(connection, value, referenceName, out ReferenceInfo _, out classObject);
         }
@@ -328,7 +328,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
         /// </summary>
         /// <param name="value">Текст узла.</param>
         /// <returns>True, если это выражение, иначе False.</returns>
-        public static bool IsParameterExpression(string value)
+        public static bool IsParameterExpression(this string value)
         {
             // Null counts as "not an expression", which is the opposite of what a malformed string
             // gets.
@@ -673,7 +673,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
         /// <param name="context">Контекст.</param>
         /// <param name="accessGroup">Группа прав.</param>
         /// <returns>Группа прав.</returns>
-        public static AccessGroup FindAccessGroup(ActivityContext context, InArgument<string> accessGroup)
+        public static AccessGroup FindAccessGroup(this ActivityContext context, InArgument<string> accessGroup)
         {
             string accessGroupSer = accessGroup.Get(context) ??
                 throw new ArgumentNullException(nameof(accessGroup), Strings.Messages.AccessGroupNotSetError);

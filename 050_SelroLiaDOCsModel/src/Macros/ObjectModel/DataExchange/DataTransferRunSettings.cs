@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using SelroLia.DOCs.Model.References;
-using SelroLia.DOCs.Model.Settings;
 
 namespace SelroLia.DOCs.Model.Macros.ObjectModel.DataExchange
 {

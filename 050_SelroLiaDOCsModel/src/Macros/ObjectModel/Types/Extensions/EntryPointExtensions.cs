@@ -18,7 +18,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Extensions
         /// <summary>
         /// Serialized entry points without parentheses are treated as expressions.
         /// </summary>
-        public static bool IsExpression(string serEntryPoint)
+        public static bool IsExpression(this string serEntryPoint)
         {
             return serEntryPoint.IndexOf('(') == -1;
         }
@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Extensions
         /// Counts commas between the first "(" and the first ")": "F(int a, string b)" gives 2 and
         /// "F()" gives 0. The text must contain both.
         /// </summary>
-        public static int GetParametersCount(string serEntryPoint)
+        public static int GetParametersCount(this string serEntryPoint)
         {
             int index = serEntryPoint.IndexOf('(');
             int closeIndex = serEntryPoint.IndexOf(')');

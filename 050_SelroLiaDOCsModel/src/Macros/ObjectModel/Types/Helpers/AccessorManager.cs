@@ -31,10 +31,10 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers
         {
             get
             {
-                // Language.None marks the culture as not yet resolved. It is resolved once and
+                // Language.Neutral marks the culture as not yet resolved. It is resolved once and
                 // cached, so a later change of ProductConfiguration.UICulture does not switch the
                 // naming variant. Every language other than "en" maps to RU.
-                if (_culture == Language.None)
+                if (_culture == Language.Neutral)
                     _culture = ProductConfiguration.UICulture.TwoLetterISOLanguageName == "en" ? Language.EN : Language.RU;
                 return _culture;
             }
@@ -87,7 +87,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers
 
             foreach (var language in AdvancedEnumsExtensions.EnumHelper<Language>.AllValues)
             {
-                if (language == Language.None)
+                if (language == Language.Neutral)
                     continue;
 
                 var types = new Dictionary<DefaultSupportedType, Tuple<Type, Func<Object, Object>>>(count);
@@ -216,7 +216,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers
 
         public static Type GetDefaultTypeClass(DefaultSupportedType defaultType, Language macrolanguage)
         {
-            // Only EN and RU are present, so Language.None throws ArgumentException.
+            // Only EN and RU are present, so Language.Neutral throws ArgumentException.
             if(!_allAccessorDefaultTypes.TryGetValue(macrolanguage, out var types))
                 throw new ArgumentException(macrolanguage.ToString());
 

@@ -108,7 +108,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers
                         // Null is rejected only for non-nullable value types, and only when
                         // throwing; in every other case null becomes the default value of the
                         // type.
-                        if (throwOnError && type.IsValueType && !type.IsNullableType())
+                        if (throwOnError && type.IsValueType && !type.IsNullable())
                             throw new InvalidCastException(string.Format("Cannot convert object: {0} to type: {1}", value, type));
                         result = type.GetDefaultValue();
                     }
