@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.Common
 			return new TSource[] { source };
 		}
 
-		public static TSource[] AsArray<TSource>( TSource source )
+		public static TSource[] AsArray<TSource>( this TSource source )
 		{
 			if( source == null )
 				return Array.Empty<TSource>();

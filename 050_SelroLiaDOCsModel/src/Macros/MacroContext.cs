@@ -305,6 +305,16 @@ namespace SelroLia.DOCs.Model.Macros
             UserInteraction?.RefreshReferenceObjects(referenceObjects);
         }
 
+        internal void RefreshReferenceObjects<T, TList>(TList objects)
+            where T : ObjectAccessor
+            where TList : ObjectAccessorList<T>
+        {
+            if (objects == null || objects.Count == 0)
+                return;
+
+            RefreshReferenceObjects(objects.Select(o => o.Object).ToList());
+        }
+
         /// <summary>
         /// Retrieves current window.
         /// </summary>

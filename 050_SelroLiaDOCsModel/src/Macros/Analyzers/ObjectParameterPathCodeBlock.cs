@@ -9,6 +9,8 @@ namespace SelroLia.DOCs.Model.Macros.Analyzers
 {
 	internal sealed partial class ObjectParameterPathCodeBlock : StringPathCodeBlock
 	{
+		private readonly CodeBlock _objectCodeBlock;
+
 		/// <summary>
 		/// A parameter path applied to the result of another code block rather than to the current
 		/// object.

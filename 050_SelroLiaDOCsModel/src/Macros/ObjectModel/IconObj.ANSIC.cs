@@ -3,7 +3,6 @@ using System.Data.SqlTypes;
 using System.Drawing;
 
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types;
-using SelroLia.DOCs.Model.Resources;
 
 namespace SelroLia.DOCs.Model.Macros.ObjectModel
 {

@@ -389,7 +389,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 			if( Object.Reference.ParameterGroup.HierarchyType != ReferenceHierarchyType.None )
 			{
 				// A non-hierarchical reference gives an empty list, not an exception.
-				Object.Reference.RecursiveLoad( new ObjectSet<ReferenceObject>( Object ), RelationLoadSettings.RecursiveLoadDirection.Parents, null )
+				Object.Reference.RecursiveLoad( new[] { Object }, RelationLoadSettings.RecursiveLoadDirection.Parents, null )
 					.ForEach( p => result.Add( result.CreateAccessor( p, null, this.Context ) ) );
 			}
 

@@ -61,10 +61,18 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 		}
 
 		[Info(Language.EN, "List objects")]
-		public TList ListObjects => CreateListInstance(Dialog.ListObjects, Context);
+		public TList ListObjects
+		{
+			get => CreateListInstance(Dialog.ListObjects, Context);
+			set => Dialog.ListObjects = value?.Select(o => o.Object).ToList();
+		}
 
 		[Info(Language.EN, "Selected objects")]
-		public TList SelectedObjects => CreateListInstance(Dialog.SelectedObjects, Context);
+		public TList SelectedObjects
+		{
+			get => CreateListInstance(Dialog.SelectedObjects, Context);
+			set => Dialog.SelectedObjects = value?.Select(o => o.Object).ToArray();
+		}
 
 		[Info(Language.EN, "Show")]
 		public bool Show()
@@ -176,8 +184,6 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 		[Info(Language.RU, "Набор объектов")]
 		public Объекты НаборОбъектов
 		{
-			// The setter targets the read-only ListObjects property; this accessor forwards to it
-			// just as the getter does.
 			get => ListObjects;
 			set => ListObjects = value;
 		}

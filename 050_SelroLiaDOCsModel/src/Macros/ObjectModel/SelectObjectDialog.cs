@@ -79,7 +79,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 			get { return CreateObjectInstance(_dialog.FocusedObject, _context); }
 			// Setting focus clears the current selection so the focused object is not mixed with
 			// an earlier multi-selection.
-			set { _dialog.FocusedObject = value; _dialog.SelectedObjects = null; }
+			set { _dialog.FocusedObject = (ReferenceObject)value; _dialog.SelectedObjects = null; }
 		}
 
 		[Info(Language.EN, "Selected Objects")]
@@ -87,6 +87,9 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 		{
 			get {
 				return CreateObjectsListInstance(_dialog.SelectedObjects, _context);
+			}
+			set {
+				_dialog.SelectedObjects = value?.Select(o => o.Object).ToArray();
 			}
 		}
 
@@ -100,9 +103,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 		public T RootObject
 		{
 			get { return CreateObjectInstance(_dialog.RootObject, _context); }
-			// The wrapper is assigned straight to the dialog, relying on a conversion from T to
-			// the dialog's object type.
-			set { _dialog.RootObject = value; }
+			set { _dialog.RootObject = (ReferenceObject)value; }
 		}
 
 		/// <summary>
@@ -259,7 +260,6 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 		public Объекты ВыбранныеОбъекты
 		{
 			get => SelectedObjects;
-			// The setter forwards to the get-only SelectedObjects in the base.
 			set => SelectedObjects = value;
 		}
 

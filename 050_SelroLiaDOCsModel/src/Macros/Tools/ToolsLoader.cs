@@ -49,7 +49,7 @@ namespace SelroLia.DOCs.Model.Macros.Tools
             if (!TryFillHeaderName(header, groupType, currentLanguageAttribute, linkedType, language, ref headerName))
                 return null;
 
-            var group = new ToolGroup(headerName, nonParameterized: true);
+            var group = new ToolGroup(headerName);
 
             if (header.Icon != null)
                 group.Icon = header.Icon;
@@ -67,7 +67,7 @@ namespace SelroLia.DOCs.Model.Macros.Tools
 
             // Sorting happens after subgroups are added, so tools and subgroups are ordered
             // together.
-            group.SortChildren(recursive: false);
+            group.SortChildren(sortLowChildren: false);
 
             return group;
         }

@@ -296,7 +296,7 @@ namespace SelroLia.DOCs.Model.References.Macros
             var stopWatch = new Stopwatch();
             var logRecord = new MacroRunLogEventObject();
             stopWatch.Start();
-            logRecord.EventType = MacroRunLogEventType.Start;
+            logRecord.EventType = MacroRunLogEventType.Run;
             logRecord.StartTime = DateTime.UtcNow;
             // Identity and version are read at start, so the record reflects the macro as it was
             // when the call began.

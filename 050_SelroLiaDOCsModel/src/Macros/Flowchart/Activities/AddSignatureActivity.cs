@@ -64,9 +64,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
 
 		protected override void CacheMetadata(CodeActivityMetadata metadata)
 		{
-            // checkParameterGroup asks the check to also look at the parameter group of the
-            // object, not only its type.
-            metadata.VerifyAccessorVariable(Object, DefaultSupportedType.ReferenceObject, checkParameterGroup: true);
+            metadata.VerifyAccessorVariable(Object, DefaultSupportedType.ReferenceObject);
 
 			base.CacheMetadata(metadata);
 		}

@@ -25,7 +25,6 @@ using SelroLia.DOCs.Model.Macros.ObjectModel.Types.Extensions;
 
 using SelroLia.DOCs.Model.References;
 
-using SelroLia.DOCs.Model.Resources;
 
 using SelroLia.DOCs.Resources;
 using Strings = SelroLia.DOCs.Resources.Strings;

@@ -7,6 +7,7 @@ using SelroLia.DOCs.Model.Macros.Flowchart.Helpers;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types;
+using SelroLia.DOCs.Model.Macros.ObjectModel.Types.Extensions;
 
 namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
 {

@@ -68,8 +68,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
 
 		protected override void CacheMetadata(CodeActivityMetadata metadata)
 		{
-            // The object check also covers its parameter group.
-            metadata.VerifyAccessorVariable(Object, DefaultSupportedType.ReferenceObject, checkParameterGroup: true);
+            metadata.VerifyAccessorVariable(Object, DefaultSupportedType.ReferenceObject);
             // Unlike the obsolete add activity, this one requires a user at design time.
             metadata.VerifyAccessorVariable(User, Texts.User);
 

@@ -98,7 +98,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Classes
 		/// <summary>
 		/// nameof gives "CurrentObject", so the script name is "Context.CurrentObject".
 		/// </summary>
-		public CurrentObjectContextVariableInfo() : base(Texts.CurrentObjectText, nameof(CurrentObject), DefaultSupportedType.ReferenceObject, Messages.CurrentObjectActivityDescription)
+		public CurrentObjectContextVariableInfo() : base(Texts.CurrentObjectText, nameof(ContextVariables.CurrentObject), DefaultSupportedType.ReferenceObject, Messages.CurrentObjectActivityDescription)
 		{
 		}
 
@@ -127,7 +127,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Classes
 
 	internal sealed class CurrentHierarchyLinkContextVariableInfo : ContextVariableInfo
 	{
-		public CurrentHierarchyLinkContextVariableInfo() : base(Texts.CurrentHierarchyLinkText, nameof(CurrentHierarchyLink), DefaultSupportedType.HierarchyLink,  Messages.CurrentHierarchyLinkActivityDescription)
+		public CurrentHierarchyLinkContextVariableInfo() : base(Texts.CurrentHierarchyLinkText, nameof(ContextVariables.CurrentHierarchyLink), DefaultSupportedType.HierarchyLink,  Messages.CurrentHierarchyLinkActivityDescription)
 		{
 		}
 
@@ -160,7 +160,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Classes
 		/// Reference and Classes are set before EndInitialize runs, so they are not replaced by the
 		/// accessor defaults, which only fill empty values.
 		/// </summary>
-		public CurrentUserContextVariableInfo() : base(Texts.CurrentUserText, nameof(CurrentUser), DefaultSupportedType.ReferenceObject, Messages.CurrentUserActivityDescription)
+		public CurrentUserContextVariableInfo() : base(Texts.CurrentUserText, nameof(ContextVariables.CurrentUser), DefaultSupportedType.ReferenceObject, Messages.CurrentUserActivityDescription)
 		{
 			ImageResource = "UserIcon";
 			Reference = SystemParameterGroups.Users;

@@ -200,7 +200,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
 			if (!( objectValue is ParameterObjectValue parameterObjectValue ) || parameterObjectValue.Parameter == null )
 			{
 				if ( throwOnError )
-					throw new ParameterNotFoundException( parameterString );
+					throw new Parameters.ParameterNotFoundException( parameterString );
 
 				return null;
 			}

@@ -550,7 +550,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
         /// <param name="referenceObjectName">Текст объекта справочника.</param>
         /// <param name="referenceObject">Объект справочника.</param>
         /// <returns>Удалось ли найти объект справочника по тексту.</returns>
-        public static bool TryParseSpecialReferenceObject<T>(Reference reference, string referenceObjectName, out T referenceObject)
+        public static bool TryParseSpecialReferenceObject<T>(this Reference reference, string referenceObjectName, out T referenceObject)
             where T : ReferenceObject
         {
             referenceObject = default;

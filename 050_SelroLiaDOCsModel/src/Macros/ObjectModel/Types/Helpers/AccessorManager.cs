@@ -109,13 +109,13 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers
                         DefaultSupportedType.ReferenceObject, "Icons.Object_small"),
 
                         new AccessorDefaultType(Texts.ObjectsText, types[DefaultSupportedType.ReferenceObjectList].Item1, types[DefaultSupportedType.ReferenceObjectList].Item2, typeof(IEnumerable<ReferenceObject>),
-                        DefaultSupportedType.ReferenceObjectList, "Icons.Object_small", elementType: DefaultSupportedType.ReferenceObject),
+                        DefaultSupportedType.ReferenceObjectList, "Icons.Object_small", enumerableDefaultType: DefaultSupportedType.ReferenceObject),
 
                         new AccessorDefaultType(Texts.HierarchyLinkText, types[DefaultSupportedType.HierarchyLink].Item1, types[DefaultSupportedType.HierarchyLink].Item2, typeof(ComplexHierarchyLink),
                         DefaultSupportedType.HierarchyLink, "Icons.Structures_small"),
 
                         new AccessorDefaultType(Texts.HierarchyLinks, types[DefaultSupportedType.HierarchyLinkList].Item1, types[DefaultSupportedType.HierarchyLinkList].Item2, typeof(IEnumerable<ComplexHierarchyLink>),
-                        DefaultSupportedType.HierarchyLinkList, "Icons.Structures_small", elementType: DefaultSupportedType.HierarchyLink),
+                        DefaultSupportedType.HierarchyLinkList, "Icons.Structures_small", enumerableDefaultType: DefaultSupportedType.HierarchyLink),
 
                         new AccessorDefaultType(Texts.InputDialogText, types[DefaultSupportedType.InputDialog].Item1, types[DefaultSupportedType.InputDialog].Item2, typeof(InputDialog), typeof(InputDialog),
                         DefaultSupportedType.InputDialog, "Icons.InputDialog_small"),
@@ -124,13 +124,13 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers
                         DefaultSupportedType.SignatureObject, "Icons.SignatureTypes_small"),
 
                         new AccessorDefaultType(Texts.SignaturesText, types[DefaultSupportedType.SignatureObjectList].Item1, types[DefaultSupportedType.SignatureObjectList].Item2, typeof(IEnumerable<Signature>),
-                        DefaultSupportedType.SignatureObjectList, "Icons.SignatureTypes_small", elementType: DefaultSupportedType.SignatureObject),
+                        DefaultSupportedType.SignatureObjectList, "Icons.SignatureTypes_small", enumerableDefaultType: DefaultSupportedType.SignatureObject),
 
                         new AccessorDefaultType(Texts.SignatureTypeText, types[DefaultSupportedType.SignatureType].Item1, types[DefaultSupportedType.SignatureType].Item2, typeof(SignatureType),
                         DefaultSupportedType.SignatureType, "Icons.SignatureTypes_small"),
 
                         new AccessorDefaultType(Texts.SignatureTypesText, types[DefaultSupportedType.SignatureTypeList].Item1, types[DefaultSupportedType.SignatureTypeList].Item2, typeof(IEnumerable<SignatureType>),
-                        DefaultSupportedType.SignatureTypeList, "Icons.SignatureTypes_small", elementType: DefaultSupportedType.SignatureType),
+                        DefaultSupportedType.SignatureTypeList, "Icons.SignatureTypes_small", enumerableDefaultType: DefaultSupportedType.SignatureType),
 
                         new AccessorDefaultType(Texts.AccessDirectionText, types[DefaultSupportedType.AccessDirection].Item1, types[DefaultSupportedType.AccessDirection].Item2, typeof(IEnumerable<AccessDirection>),
                         DefaultSupportedType.AccessDirection, "Icons.Accesses_small"),
