@@ -49,7 +49,7 @@ namespace SelroLia.DOCs.Model.Macros.Tools
             if (!TryFillHeaderName(header, groupType, currentLanguageAttribute, linkedType, language, ref headerName))
                 return null;
 
-            var group = new ToolGroup(headerName, nonParameterized: true);
+            var group = new ToolGroup(headerName);
 
             if (header.Icon != null)
                 group.Icon = header.Icon;
@@ -67,7 +67,7 @@ namespace SelroLia.DOCs.Model.Macros.Tools
 
             // Sorting happens after subgroups are added, so tools and subgroups are ordered
             // together.
-            group.SortChildren(recursive: false);
+            group.SortChildren(sortLowChildren: false);
 
             return group;
         }
@@ -461,11 +461,11 @@ namespace SelroLia.DOCs.Model.Macros.Tools
                 if (attribute == null)
                     return type;
 
-                if (attribute.Language == Language.None)
+                if (attribute.Language == Language.Neutral)
                     return type;
 
                 // An annotated localized type must derive from a neutral ancestor, meaning one
-                // with no annotation or with Language.None. Reaching the root without one throws.
+                // with no annotation or with Language.Neutral. Reaching the root without one throws.
                 if (type.BaseType == null)
                     throw new InvalidOperationException();
 

@@ -31,10 +31,10 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers
         {
             get
             {
-                // Language.None marks the culture as not yet resolved. It is resolved once and
+                // Language.Neutral marks the culture as not yet resolved. It is resolved once and
                 // cached, so a later change of ProductConfiguration.UICulture does not switch the
                 // naming variant. Every language other than "en" maps to RU.
-                if (_culture == Language.None)
+                if (_culture == Language.Neutral)
                     _culture = ProductConfiguration.UICulture.TwoLetterISOLanguageName == "en" ? Language.EN : Language.RU;
                 return _culture;
             }
@@ -87,7 +87,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers
 
             foreach (var language in AdvancedEnumsExtensions.EnumHelper<Language>.AllValues)
             {
-                if (language == Language.None)
+                if (language == Language.Neutral)
                     continue;
 
                 var types = new Dictionary<DefaultSupportedType, Tuple<Type, Func<Object, Object>>>(count);
@@ -109,13 +109,13 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers
                         DefaultSupportedType.ReferenceObject, "Icons.Object_small"),
 
                         new AccessorDefaultType(Texts.ObjectsText, types[DefaultSupportedType.ReferenceObjectList].Item1, types[DefaultSupportedType.ReferenceObjectList].Item2, typeof(IEnumerable<ReferenceObject>),
-                        DefaultSupportedType.ReferenceObjectList, "Icons.Object_small", elementType: DefaultSupportedType.ReferenceObject),
+                        DefaultSupportedType.ReferenceObjectList, "Icons.Object_small", enumerableDefaultType: DefaultSupportedType.ReferenceObject),
 
                         new AccessorDefaultType(Texts.HierarchyLinkText, types[DefaultSupportedType.HierarchyLink].Item1, types[DefaultSupportedType.HierarchyLink].Item2, typeof(ComplexHierarchyLink),
                         DefaultSupportedType.HierarchyLink, "Icons.Structures_small"),
 
                         new AccessorDefaultType(Texts.HierarchyLinks, types[DefaultSupportedType.HierarchyLinkList].Item1, types[DefaultSupportedType.HierarchyLinkList].Item2, typeof(IEnumerable<ComplexHierarchyLink>),
-                        DefaultSupportedType.HierarchyLinkList, "Icons.Structures_small", elementType: DefaultSupportedType.HierarchyLink),
+                        DefaultSupportedType.HierarchyLinkList, "Icons.Structures_small", enumerableDefaultType: DefaultSupportedType.HierarchyLink),
 
                         new AccessorDefaultType(Texts.InputDialogText, types[DefaultSupportedType.InputDialog].Item1, types[DefaultSupportedType.InputDialog].Item2, typeof(InputDialog), typeof(InputDialog),
                         DefaultSupportedType.InputDialog, "Icons.InputDialog_small"),
@@ -124,13 +124,13 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers
                         DefaultSupportedType.SignatureObject, "Icons.SignatureTypes_small"),
 
                         new AccessorDefaultType(Texts.SignaturesText, types[DefaultSupportedType.SignatureObjectList].Item1, types[DefaultSupportedType.SignatureObjectList].Item2, typeof(IEnumerable<Signature>),
-                        DefaultSupportedType.SignatureObjectList, "Icons.SignatureTypes_small", elementType: DefaultSupportedType.SignatureObject),
+                        DefaultSupportedType.SignatureObjectList, "Icons.SignatureTypes_small", enumerableDefaultType: DefaultSupportedType.SignatureObject),
 
                         new AccessorDefaultType(Texts.SignatureTypeText, types[DefaultSupportedType.SignatureType].Item1, types[DefaultSupportedType.SignatureType].Item2, typeof(SignatureType),
                         DefaultSupportedType.SignatureType, "Icons.SignatureTypes_small"),
 
                         new AccessorDefaultType(Texts.SignatureTypesText, types[DefaultSupportedType.SignatureTypeList].Item1, types[DefaultSupportedType.SignatureTypeList].Item2, typeof(IEnumerable<SignatureType>),
-                        DefaultSupportedType.SignatureTypeList, "Icons.SignatureTypes_small", elementType: DefaultSupportedType.SignatureType),
+                        DefaultSupportedType.SignatureTypeList, "Icons.SignatureTypes_small", enumerableDefaultType: DefaultSupportedType.SignatureType),
 
                         new AccessorDefaultType(Texts.AccessDirectionText, types[DefaultSupportedType.AccessDirection].Item1, types[DefaultSupportedType.AccessDirection].Item2, typeof(IEnumerable<AccessDirection>),
                         DefaultSupportedType.AccessDirection, "Icons.Accesses_small"),
@@ -216,7 +216,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers
 
         public static Type GetDefaultTypeClass(DefaultSupportedType defaultType, Language macrolanguage)
         {
-            // Only EN and RU are present, so Language.None throws ArgumentException.
+            // Only EN and RU are present, so Language.Neutral throws ArgumentException.
             if(!_allAccessorDefaultTypes.TryGetValue(macrolanguage, out var types))
                 throw new ArgumentException(macrolanguage.ToString());
 
