@@ -22,6 +22,7 @@ using SelroLia.Reporting;
 using ProductStructureReference = SelroLia.DOCs.References.ProductStructure.ProductStructureReference;
 using ProductStructureReferenceObject = SelroLia.DOCs.References.ProductStructure.ProductStructureReferenceObject;
 using SelroLia.DOCs.Model.References.Reporting.ReportsKit;
+using SetOfReportsParameter = SelroLia.Reporting.SetOfReportsParameter;
 
 namespace SelroLia.DOCs.Model.References.Reporting
 {

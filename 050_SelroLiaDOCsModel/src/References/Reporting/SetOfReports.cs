@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.Model.References.Reporting
 						if ( filter.MasterGroup.Guid != contentReferenceGuid )
 							return true;
 
-						return !context.Objects.Any( o => !filter.Match( o.Link ?? o.ReferenceObject ) );
+						return !context.Objects.Any( o => !filter.Match( o.Link ?? (Object)o.ReferenceObject ) );
 					} )
 				.Select( obj => obj.Report )
 				.Where( o => !o.Class.IsInherit( ReportTypes.Keys.SetOfReports ) )

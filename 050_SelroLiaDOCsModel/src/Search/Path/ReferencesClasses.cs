@@ -1209,6 +1209,16 @@ namespace SelroLia.DOCs.Model.Search.Path
 		}
 
 		/// <summary>
+		/// Сериализует путь в строку с корневым элементом и по уникальным идентификаторам, так что
+		/// <see cref="TryParse(string, ServerConnection, out ReferencePath)"/> читает его снова
+		/// </summary>
+		/// <returns>Строковое представление пути</returns>
+		public string Serialize()
+		{
+			return Serialize(ObjectSerializationMode.Guid, true);
+		}
+
+		/// <summary>
 		/// Сериализует путь в строку по заданным правилам
 		/// </summary>
 		/// <param name="mode">Правило сериализации</param>

@@ -9,6 +9,7 @@ using SelroLia.Reporting;
 using SelroLia.DOCs.Model.References.UserDialogs;
 using SelroLia.DOCs.Model.Macros.ObjectModel;
 using SelroLia.DOCs.Model.References.Reporting.ReportsKit;
+using SetOfReportsParameter = SelroLia.Reporting.SetOfReportsParameter;
 
 namespace SelroLia.DOCs.Model.References.Reporting.ReportMacro
 {

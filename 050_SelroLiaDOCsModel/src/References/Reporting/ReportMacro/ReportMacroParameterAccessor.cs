@@ -5,6 +5,7 @@ using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Macros.ObjectModel;
 using SelroLia.Reporting;
 using SelroLia.DOCs.Model.References.Reporting.ReportsKit;
+using SetOfReportsParameter = SelroLia.Reporting.SetOfReportsParameter;
 
 namespace SelroLia.DOCs.Model.References.Reporting.ReportMacro
 {
