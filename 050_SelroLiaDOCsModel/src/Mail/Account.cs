@@ -179,6 +179,14 @@ namespace SelroLia.DOCs.Model.Mail
 		/// <returns>Сообщение.</returns>
 		public abstract MailMessage FindMessage( Int32 globalId, Int32 folderId );
 
+		/// <summary>
+		/// Поиск сообщения во всех почтовых папках по его глобальному идентификатору.
+		/// </summary>
+		public MailMessage FindMessage( Int32 globalId )
+		{
+			return FindMessage( globalId, 0 );
+		}
+
         /// <summary>
         /// Загрузить вложение.
         /// </summary>
@@ -489,7 +497,7 @@ namespace SelroLia.DOCs.Model.Mail
                         var folderData = itor.Current;
                         
                         // интересуемся только сообщениями, а не прочими типами папок
-                        if ( folderData.Type != MailItemType.Item )
+                        if ( folderData.Type != MailItemType.Message )
                         {
                             continue;
                         }
@@ -540,7 +548,7 @@ namespace SelroLia.DOCs.Model.Mail
             foreach ( var folderData in foldersData )
             {
                 // интересуемся только сообщениями, а не прочими типами папок
-                if ( folderData.Type != MailItemType.Item )
+                if ( folderData.Type != MailItemType.Message )
                 {
                     continue;
                 }

@@ -58,6 +58,15 @@ namespace SelroLia.DOCs.Model.Mail
 
         #region Публичные методы
 
+        /// <summary>
+        /// The server data a subclass constructor gets must be of the subclass's data type.
+        /// </summary>
+        protected static T ValidateData<T>(object attachmentData)
+            where T : Data.Mail.Attachment
+        {
+            return attachmentData as T ?? throw new ArgumentException(typeof(T).FullName, nameof(attachmentData));
+        }
+
         public override string ToString()
         {
             return Name;

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Mail;
 using SelroLia.DOCs.Model.Internal.Collections;
@@ -1354,7 +1355,7 @@ namespace SelroLia.DOCs.Model.Mail
 				{
 					switch (((RequestResultError)error).Code)
 					{
-						case RequestErrorCode.UploadedFileNotFoundInStorage:
+						case RequestErrorCode.NoFileToAttach:
 							throw new InvalidOperationException(string.Format(Strings.Messages.FileNotUploadedError, error.Data[0]));
 						case RequestErrorCode.AccountNotFound:
 							throw new InvalidOperationException(string.Format(Strings.Messages.AccountNotFound, Name));
@@ -1587,7 +1588,7 @@ namespace SelroLia.DOCs.Model.Mail
 			{
 				if (SaveOnServer)
 				{
-					return RequestProcessor.Handle(Connection.MailServer.GetFolders(_id, OwnerId, new List<MailItemType> { MailItemType.MailMessage })).Objects;
+					return RequestProcessor.Handle(Connection.MailServer.GetFolders(_id, OwnerId, new List<MailItemType> { MailItemType.Message })).Objects;
 				}
 				else
 				{
@@ -1611,7 +1612,7 @@ namespace SelroLia.DOCs.Model.Mail
 			{
 				if (SaveOnServer)
 				{
-					return RequestProcessor.Handle(await Connection.MailServer.GetFoldersAsync(_id, OwnerId, new List<MailItemType> { MailItemType.MailMessage }, token).ConfigureAwait(false)).Objects;
+					return RequestProcessor.Handle(await Connection.MailServer.GetFoldersAsync(_id, OwnerId, new List<MailItemType> { MailItemType.Message }, token).ConfigureAwait(false)).Objects;
 				}
 				else
 				{
@@ -1680,7 +1681,7 @@ namespace SelroLia.DOCs.Model.Mail
 						AccountId = Id,
 						Key = new GuidKey(treeFolder.Id, Guid.NewGuid()),
 						Name = folder,
-						Type = MailItemType.MailMessage,
+						Type = MailItemType.Message,
 						ParentId = folderParentId
 					};
 
@@ -1829,7 +1830,7 @@ namespace SelroLia.DOCs.Model.Mail
 
 			SelroLia.DOCs.Data.Mail.MailMessage message = new SelroLia.DOCs.Data.Mail.MailMessage();
 
-			message.Addresses = new MailAddressCollection();
+			message.Addresses = new SelroLia.DOCs.Data.Mail.MailAddressCollection();
 			message.Addresses.Add(CreateFromAddress().ToServerAddress(MessageAddressType.From));
 			message.Addresses.Add(CreateFromAddress().ToServerAddress(MessageAddressType.To));
 			message.Subject = String.Format(Strings.Texts.TestMailMessageText, Email);
@@ -1884,14 +1885,14 @@ namespace SelroLia.DOCs.Model.Mail
 			SelroLia.DOCs.Data.Mail.MailMessage data = new SelroLia.DOCs.Data.Mail.MailMessage();
 			Dictionary<Guid, Attachment> resentLoadAttachments = message.FillItemData(data, false);
 
-			data.Addresses = new MailAddressCollection();
+			data.Addresses = new SelroLia.DOCs.Data.Mail.MailAddressCollection();
 			data.Addresses.Add(CreateFromAddress().ToServerAddress(MessageAddressType.From));
 			foreach (var address in addresses.Select(address => address.ToServerAddress(MessageAddressType.To)))
 			{
 				data.Addresses.Add(address);
 			}
 
-			foreach (var address in message.Copy.OfType<EMailAddress>().Select(address => address.ToServerAddress(MessageAddressType.CC)))
+			foreach (var address in message.Copy.OfType<EMailAddress>().Select(address => address.ToServerAddress(MessageAddressType.Copy)))
 			{
 				data.Addresses.Add(address);
 			}
@@ -1901,7 +1902,7 @@ namespace SelroLia.DOCs.Model.Mail
 				data.Addresses.Add(new SelroLia.DOCs.Data.Mail.MailAddress()
 				{
 					UserId = Connection.ClientView.UserId,
-					Type = MessageAddressType.Owner
+					Type = MessageAddressType.Sender
 				});
 			}
 
@@ -1911,7 +1912,7 @@ namespace SelroLia.DOCs.Model.Mail
 			var result = RequestProcessor.Handle(Connection.MailServer.SaveReceivedMessage(data, OwnerId, false),
 				error =>
 				{
-					if (((RequestResultError)error).Code == RequestErrorCode.UploadedFileNotFoundInStorage)
+					if (((RequestResultError)error).Code == RequestErrorCode.NoFileToAttach)
 					{
 						throw new InvalidOperationException(string.Format(Strings.Messages.FileNotUploadedError, error.Data[0]));
 					}
@@ -2000,14 +2001,14 @@ namespace SelroLia.DOCs.Model.Mail
 					SelroLia.DOCs.Data.Mail.MailMessage data = new SelroLia.DOCs.Data.Mail.MailMessage();
 					FillMailMessageData(data, message, true);
 
-					data.Addresses = new MailAddressCollection();
+					data.Addresses = new SelroLia.DOCs.Data.Mail.MailAddressCollection();
 					data.Addresses.Add(message.From.ToServerAddress(MessageAddressType.From));
 					foreach (var address in message.To.Select(address => address.ToServerAddress(MessageAddressType.To)))
 					{
 						data.Addresses.Add(address);
 					}
 
-					foreach (var address in message.Copy.Select(address => address.ToServerAddress(MessageAddressType.CC)))
+					foreach (var address in message.Copy.Select(address => address.ToServerAddress(MessageAddressType.Copy)))
 					{
 						data.Addresses.Add(address);
 					}
@@ -2104,7 +2105,7 @@ namespace SelroLia.DOCs.Model.Mail
 
 			data.Subject = message.Subject;
 			data.Body = message.Body;
-			data.BodyType = message.BodyType;
+			data.BodyType = (SelroLia.DOCs.Data.Mail.MailBodyType)message.BodyType;
 			data.ThreadGuid = message.ThreadGuid;
 			data.ParentId = message.ParentItemId;
 
@@ -2505,6 +2506,16 @@ namespace SelroLia.DOCs.Model.Mail
 		public override Boolean SetMessagesRead(IEnumerable<MailMessage> messages)
 		{
 			return SetMessagesReadDate(messages, DateTime.Now);
+		}
+
+		public override Boolean SetFolderRead(MailItemFolder mailItemFolder)
+		{
+			return mailItemFolder is MailFolder folder && SetMessagesRead(folder.GetMessages());
+		}
+
+		public override Boolean SetFolderUnread(MailItemFolder mailItemFolder)
+		{
+			return mailItemFolder is MailFolder folder && SetMessagesUnread(folder.GetMessages());
 		}
 
 		public override Boolean SetMessagesUnread(IEnumerable<MailMessage> messages)

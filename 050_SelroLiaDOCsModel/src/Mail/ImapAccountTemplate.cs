@@ -23,7 +23,7 @@ namespace SelroLia.DOCs.Model.Mail
         private int _parentId;
         private int _id;
         private string _name;
-        private Account _data;
+        private Data.Mail.Account _data;
         private Smtp _smtp;
         private IMap _imap;
         private bool _isModified;
@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.Model.Mail
         /// Builds a template from server data, so data must not be null. Because the CopyAccount
         /// setters call ValidateEdit, a connection without administrator rights throws here.
         /// </summary>
-        internal ImapAccountTemplate(ServerConnection connection, Account data)
+        internal ImapAccountTemplate(ServerConnection connection, Data.Mail.Account data)
         {
             if (connection == null) throw new ArgumentNullException(nameof(connection));
 
@@ -465,10 +465,10 @@ namespace SelroLia.DOCs.Model.Mail
 
         #region Внутренние методы
 
-        private Account ToServerSettings()
+        private Data.Mail.Account ToServerSettings()
         {
             // Null strings are sent as empty strings.
-            return new Account
+            return new Data.Mail.Account
             {
                 Key = new GuidKey { Id = _id, Guid = _guid },
                 Name = _name ?? String.Empty,
@@ -485,7 +485,7 @@ namespace SelroLia.DOCs.Model.Mail
             };
         }
 
-        private List<Account> GetDependentAccounts()
+        private List<Data.Mail.Account> GetDependentAccounts()
         {
             return Internal.Connection.RequestProcessor.Handle(Connection.MailServer.GetDependentAccounts(Id)).Objects;
         }

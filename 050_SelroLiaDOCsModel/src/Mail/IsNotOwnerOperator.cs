@@ -3,10 +3,10 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Search;
 using Strings = SelroLia.DOCs.Resources.Strings;
-using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
-using LogicalOperator = SelroLia.DOCs.Model.Search.LogicalOperator;
-using TermGroup = SelroLia.DOCs.Model.Search.TermGroup;
-using TermGroupItemType = SelroLia.DOCs.Model.Search.TermGroupItemType;
+using TermGroupItem = SelroLia.DOCs.Data.Search.TermGroupItem;
+using LogicalOperator = SelroLia.DOCs.Data.Search.LogicalOperator;
+using TermGroup = SelroLia.DOCs.Data.Search.TermGroup;
+using TermGroupItemType = SelroLia.DOCs.Data.Search.TermGroupItemType;
 
 namespace SelroLia.DOCs.Model.Mail
 {
@@ -45,9 +45,9 @@ namespace SelroLia.DOCs.Model.Mail
 		/// </summary>
 		internal override TermGroupItem GetServerItem( Search.Term source, Macros.MacroContext formulaContext )
 		{
-			TermGroup searchTerm = new TermGroup( TermGroupItemType.Term )
+			TermGroup searchTerm = new TermGroup( TermGroupItemType.Default )
 			{
-				Operator = LogicalOperator.And,
+				Operator = LogicalOperator.AND,
 				Items = new List<TermGroupItem>( 2 )
 			};
 			SearchTerm operand = source.CreateSearchTerm();

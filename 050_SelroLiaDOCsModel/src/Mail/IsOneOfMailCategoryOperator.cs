@@ -8,7 +8,7 @@ using SelroLia.DOCs.Common.Helpers;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Search;
 using Strings = SelroLia.DOCs.Resources.Strings;
-using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
+using TermGroupItem = SelroLia.DOCs.Data.Search.TermGroupItem;
 
 namespace SelroLia.DOCs.Model.Mail
 {

@@ -1,11 +1,10 @@
 using System;
-using SelroLia.DOCs.Data.References.Parameters;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Search;
 using Strings = SelroLia.DOCs.Resources.Strings;
-using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
+using TermGroupItem = SelroLia.DOCs.Data.Search.TermGroupItem;
 
 namespace SelroLia.DOCs.Model.Mail
 {
@@ -72,7 +71,7 @@ namespace SelroLia.DOCs.Model.Mail
 			searchTerm.Operation = ServerOperationType;
 			// The cast assumes the term's first operand is a SearchField.
 			int ownerId =
-				( searchTerm.First as SearchField ).ParameterId == (int)SystemParameter.Client
+				( searchTerm.First as SearchField ).ParameterId == -(int)Structure.SystemParameterType.ClientView
 				? source.Owner.Filter.Connection.ClientView.Id
 				: source.Owner.Filter.Connection.ClientView.UserId;
 			searchTerm.Second = ValueOperand.Create( ownerId );

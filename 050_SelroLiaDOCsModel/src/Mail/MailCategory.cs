@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using SelroLia.DOCs.Common.Helpers;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Resources.Strings;
+using SelroLia.DOCs.ShellExtension;
 using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.Mail

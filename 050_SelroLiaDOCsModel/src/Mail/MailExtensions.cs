@@ -35,5 +35,24 @@ namespace SelroLia.DOCs.Model.Mail
                     throw new NotImplementedException("Unknown RuleType type");
             }
         }
+
+        /// <summary>
+        /// Returns the value, or throws <see cref="ArgumentNullException"/> when it is null; lets a
+        /// constructor check its argument before the base call reads it.
+        /// </summary>
+        internal static T CheckNull<T>(this T value)
+            where T : class
+        {
+            return value ?? throw new ArgumentNullException(typeof(T).Name);
+        }
+
+        /// <summary>
+        /// Runs the action on the value and returns the value, so the call can stand in a chain.
+        /// </summary>
+        internal static T Call<T>(this T value, Action<T> action)
+        {
+            action(value);
+            return value;
+        }
     }
 }

@@ -262,7 +262,7 @@ namespace SelroLia.DOCs.Model.Mail
 
         internal override void OnSaving(SelroLia.DOCs.Data.Mail.MailFolder folderData)
         {
-            folderData.Type = MailItemType.Folder;
+            folderData.Type = MailItemType.Message;
             folderData.ParentId = _parentId;
         }
 
@@ -308,13 +308,13 @@ namespace SelroLia.DOCs.Model.Mail
                 {
                     switch (((RequestResultError) error).Code)
                     {
-                        case RequestErrorCode.SystemFolder:
+                        case RequestErrorCode.MoveSystemFolder:
                            throw new InvalidOperationException(String.Format(Strings.Messages.MoveSystemFolderError, this));
 
-                        case RequestErrorCode.FolderNotExist:
+                        case RequestErrorCode.NewParentFolderNotFound:
                             throw new ArgumentException(String.Format(Strings.Messages.FolderNotExistOrDeletedError, newParentFolder), nameof(newParentFolder));
 
-                        case RequestErrorCode.IdenticFolders:
+                        case RequestErrorCode.MoveFolderIntoItself:
                             throw new ArgumentException(String.Format(Strings.Messages.MoveFolderToItselfError, this), nameof(newParentFolder));
                     }
 
@@ -540,7 +540,7 @@ namespace SelroLia.DOCs.Model.Mail
         /// Collects per-folder count deltas so several message changes apply as one update per
         /// folder, raising each change event at most once.
         /// </summary>
-        internal class CountManager
+        internal class CountManager : IDisposable
         {
             private Dictionary<MailFolder, Int32> _messageCount = new Dictionary<MailFolder, Int32>();
             private Dictionary<MailFolder, Int32> _unreadMessageCount = new Dictionary<MailFolder, Int32>();
@@ -598,6 +598,14 @@ namespace SelroLia.DOCs.Model.Mail
                     }
                     _unreadMessageCount[folder] += count;
                 }
+            }
+
+            /// <summary>
+            /// Applies the counted changes when the block the manager wraps ends.
+            /// </summary>
+            public void Dispose()
+            {
+                UpdateCount();
             }
 
             public void UpdateCount()

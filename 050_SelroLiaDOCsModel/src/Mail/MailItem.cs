@@ -124,7 +124,7 @@ namespace SelroLia.DOCs.Model.Mail
 
             _subject = itemData.Subject;
             _body = itemData.Body;
-            _bodyType = itemData.BodyType;
+            _bodyType = (MailBodyType)itemData.BodyType;
             _threadGuid = itemData.ThreadGuid;
             _parentItemId = itemData.ParentId;
 
@@ -543,7 +543,7 @@ namespace SelroLia.DOCs.Model.Mail
 
             itemData.Subject = _subject;
             itemData.Body = _body;
-            itemData.BodyType = _bodyType;
+            itemData.BodyType = (DataMail.MailBodyType)_bodyType;
             itemData.ThreadGuid = _threadGuid;
             itemData.ParentId = _parentItemId;
 

@@ -100,66 +100,66 @@ namespace SelroLia.DOCs.Model.Mail
 		/// Идентификатор объекта.
 		/// </summary>
 		public static readonly MailField Guid =
-			new MailFields.SystemMailFields( MailItem.FieldNames.Guid, "Guid", ParameterType.UniqueIdentifier, TryGetGuid );
+			new MailFields.SystemMailFields( Data.Mail.MailItem.FieldNames.Guid, "Guid", ParameterType.UniqueIdentifier, TryGetGuid );
 		/// <summary>
 		/// Владелец письма.
 		/// </summary>
 		public static readonly MailField Owner =
-			new OwnerMailField( MailItem.FieldNames.Owner, Strings.Texts.OwnerText, ParameterType.NVarChar, false, TryGetOwner );
+			new OwnerMailField( Data.Mail.MailItem.FieldNames.Owner, Strings.Texts.OwnerText, ParameterType.NVarChar, false, TryGetOwner );
 		/// <summary>
 		/// Категория письма.
 		/// </summary>
 		public static readonly MailField Category =
-			new CategoryMailField( MailItem.FieldNames.Category, Strings.Texts.CategoryText, ParameterType.NVarChar, false, TryGetCategory );
+			new CategoryMailField( Data.Mail.MailItem.FieldNames.Category, Strings.Texts.CategoryText, ParameterType.NVarChar, false, TryGetCategory );
 		/// <summary>
 		/// От (E-Mail)
 		/// </summary>
 		public static readonly MailField From =
-			new FromMailField( MailItem.FieldNames.From, Strings.Texts.FromText, ParameterType.NVarChar, false, TryGetFrom );
+			new FromMailField( Data.Mail.MailItem.FieldNames.From, Strings.Texts.FromText, ParameterType.NVarChar, false, TryGetFrom );
 		/// <summary>
 		/// Дата отправки
 		/// </summary>
 		public static readonly MailField SentDate =
-			new MailField( MailItem.FieldNames.SentDate, Strings.Texts.SentText, ParameterType.DateTime, true, TryGetSentDate );
+			new MailField( Data.Mail.MailItem.FieldNames.SentDate, Strings.Texts.SentText, ParameterType.DateTime, true, TryGetSentDate );
 		/// <summary>
 		/// Дата получения
 		/// </summary>
 		public static readonly MailField ReceivedDate =
-			new MailField( MailItem.FieldNames.ReceivedDate, Strings.Texts.ReceivedText, ParameterType.DateTime, true, TryGetReceivedDate );
+			new MailField( Data.Mail.MailItem.FieldNames.ReceivedDate, Strings.Texts.ReceivedText, ParameterType.DateTime, true, TryGetReceivedDate );
 		/// <summary>
 		/// Дата прочтения
 		/// </summary>
 		public static readonly MailField ReadDate =
-			new MailField( MailItem.FieldNames.ReadDate, Strings.Texts.ReadText, ParameterType.DateTime, true, TryGetReadDate );
+			new MailField( Data.Mail.MailItem.FieldNames.ReadDate, Strings.Texts.ReadText, ParameterType.DateTime, true, TryGetReadDate );
 		/// <summary>
 		/// Тема
 		/// </summary>
 		public static readonly MailField Subject =
-			new MailField( MailItem.FieldNames.Subject, Strings.Texts.SubjectText, ParameterType.NVarChar, false, TryGetSubject );
+			new MailField( Data.Mail.MailItem.FieldNames.Subject, Strings.Texts.SubjectText, ParameterType.NVarChar, false, TryGetSubject );
 		/// <summary>
 		/// Вложения
 		/// </summary>
 		public static readonly MailField HasAttachments =
-			new MailField( MailItem.FieldNames.HasAttachments, Strings.Texts.AttachmentsText, ParameterType.Boolean, false, TryGetHasAttachments );
+			new MailField( Data.Mail.MailItem.FieldNames.HasAttachments, Strings.Texts.AttachmentsText, ParameterType.Boolean, false, TryGetHasAttachments );
 		/// <summary>
 		/// Кому
 		/// </summary>
 		public static readonly MailField To =
-			new ToMailField( MailItem.FieldNames.To, Strings.Texts.ToMailFieldText, ParameterType.NVarChar, false, TryGetTo );
+			new ToMailField( Data.Mail.MailItem.FieldNames.To, Strings.Texts.ToMailFieldText, ParameterType.NVarChar, false, TryGetTo );
 		/// <summary>
 		/// Отправитель
 		/// </summary>
 		public static readonly MailField RealSender =
-			new MailField( MailItem.FieldNames.RealSender, Strings.Texts.RealSenderText, ParameterType.NVarChar, false, TryGetRealSender );
+			new MailField( Data.Mail.MailItem.FieldNames.RealSender, Strings.Texts.RealSenderText, ParameterType.NVarChar, false, TryGetRealSender );
 		/// <summary>
 		/// Идентификатор письма в почтовом сервере.
 		/// </summary>
 		public static readonly MailField GlobalId =
-			new MailFields.SystemMailFields( MailItem.FieldNames.GlobalId, "GlobalId", ParameterType.Int, TryGetGlobalId );
+			new MailFields.SystemMailFields( Data.Mail.MailItem.FieldNames.GlobalId, "GlobalId", ParameterType.Int, TryGetGlobalId );
 		/// <summary>
 		/// Идентификатор письма в базе данных.
 		/// </summary>
 		public static readonly MailField Id =
-			new MailFields.SystemMailFields( MailItem.FieldNames.Id, "Id", ParameterType.Int, TryGetId );
+			new MailFields.SystemMailFields( Data.Mail.MailItem.FieldNames.Id, "Id", ParameterType.Int, TryGetId );
 	}
 }

@@ -264,7 +264,7 @@ namespace SelroLia.DOCs.Model.Mail
                 {
                     // The server's read-only refusal surfaces as the same error the local
                     // read-only check throws.
-                    if (((DataMail.RequestResultError)error).Code == DataMail.RequestErrorCode.MailFolderReadOnly)
+                    if (((DataMail.RequestResultError)error).Code == DataMail.RequestErrorCode.ChangeSystemFolder)
                         throw new InvalidOperationException(String.Format(Resources.Strings.Messages.CannotEditSystemObject, this));
 
                     return false;
@@ -321,7 +321,7 @@ namespace SelroLia.DOCs.Model.Mail
             var result = RequestProcessor.Handle(Account.Connection.MailServer.DeleteFolder(_id, Account.OwnerId, null),
                 error =>
                 {
-                    if (((DataMail.RequestResultError)error).Code == DataMail.RequestErrorCode.MailFolderIsSystem)
+                    if (((DataMail.RequestResultError)error).Code == DataMail.RequestErrorCode.DeleteSystemFolder)
                         throw new InvalidOperationException(String.Format(Resources.Strings.Messages.CannotEditSystemObject, this));
 
                     return false;

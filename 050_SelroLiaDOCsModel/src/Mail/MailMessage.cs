@@ -103,7 +103,7 @@ namespace SelroLia.DOCs.Model.Mail
                     case Data.MessageAddressType.Copy:
                         Copy.AddAddress(address);
                         break;
-                    case Data.MessageAddressType.RealSender:
+                    case Data.MessageAddressType.Sender:
                         // A RealSender that is not a MailUser becomes null.
                         RealSender = address as MailUser;
                         break;
@@ -225,7 +225,7 @@ namespace SelroLia.DOCs.Model.Mail
 
         internal override void ValidateReply()
         {
-            if (this.Account.MessagesAccess == MailMessagesAccess.None)
+            if (this.Account.MessagesAccess == MailMessagesAccess.Forbidden)
             {
                 throw new InvalidOperationException(SelroLia.DOCs.Resources.Strings.Messages.NoRightsForOperation);
             }
@@ -293,7 +293,7 @@ namespace SelroLia.DOCs.Model.Mail
             // client view account.
             if (send && !this.Account.IsClientViewAccount)
             {
-                serverMessage.Addresses.Add(new Data.MailAddress { UserId = Account.Connection.ClientView.UserId, Type = Data.MessageAddressType.RealSender });
+                serverMessage.Addresses.Add(new Data.MailAddress { UserId = Account.Connection.ClientView.UserId, Type = Data.MessageAddressType.Sender });
             }
 
             serverMessage.FolderId = this._folder.Id;
@@ -305,11 +305,11 @@ namespace SelroLia.DOCs.Model.Mail
                 this.Account.Connection.Mail.DOCsAccount.SendEmailMessage(this);
             }
 
-            var saveResult = this.Account.Connection.MailServer.SaveMessage(serverMessage, this.Account.OwnerId).Handle(error =>
+            var saveResult = RequestProcessor.Handle(this.Account.Connection.MailServer.SaveMessage(serverMessage, this.Account.OwnerId), error =>
             {
                 // A missing attachment upload becomes a readable error naming the file; other
                 // errors only make the result false.
-                if (((Data.RequestResultError)error).Code == Data.RequestErrorCode.FileNotUploaded)
+                if (((Data.RequestResultError)error).Code == Data.RequestErrorCode.NoFileToAttach)
                 {
                     throw new InvalidOperationException(string.Format(Strings.Messages.FileNotUploadedError, error.Data[0]));
                 }
@@ -451,7 +451,7 @@ namespace SelroLia.DOCs.Model.Mail
             {
                 // The server returns a count; any count above zero means at least one message
                 // changed.
-                changed = account.Connection.MailServer.SetMessageReadDate(idList, readDate, account.OwnerId).Handle().Value > 0;
+                changed = RequestProcessor.Handle(account.Connection.MailServer.SetMessageReadDate(idList, readDate, account.OwnerId)).Value > 0;
             }
 
             foreach (var message in messages)
@@ -515,7 +515,7 @@ namespace SelroLia.DOCs.Model.Mail
                 return false;
             }
 
-            if (!account.Connection.MailServer.DeleteMessages(idList, account.OwnerId).Handle().Value)
+            if (!RequestProcessor.Handle(account.Connection.MailServer.DeleteMessages(idList, account.OwnerId)).Value)
             {
                 return false;
             }

@@ -33,6 +33,6 @@ namespace SelroLia.DOCs.Model.Mail
 		/// Папка.
 		/// </summary>
 		public static readonly MailField Folder =
-			new MailMessageField( MailMessage.FieldNames.Folder, Strings.Texts.Folder, ParameterType.NVarChar, false, TryGetFolder ) { VisibleInEditor = false };
+			new MailMessageField( Data.Mail.MailMessage.FieldNames.Folder, Strings.Texts.Folder, ParameterType.NVarChar, false, TryGetFolder ) { VisibleInEditor = false };
 	}
 }

@@ -9,6 +9,8 @@ using SelroLia.DOCs.Data.Mail;
 using SelroLia.DOCs.Model.Internal;
 using SelroLia.DOCs.Model.Mail.Reminders;
 
+using RequestProcessor = SelroLia.DOCs.Model.Internal.Connection.RequestProcessor;
+
 namespace SelroLia.DOCs.Model.Mail
 {
 	/// <summary>

@@ -301,7 +301,7 @@ namespace SelroLia.DOCs.Model.Mail
 			{
 				if (this._executors == null && this.GlobalId > 0)
 				{
-					var result = Connection.RequestProcessor.Handle<Data.Mail.TaskExecutorCollectionResult>(this._account.Connection.MailServer.GetTaskExecutors(this.GlobalId, this.IsAttachment ? -1 : this.Account.OwnerId, null));
+					var result = Internal.Connection.RequestProcessor.Handle<Data.Mail.TaskExecutorCollectionResult>(this._account.Connection.MailServer.GetTaskExecutors(this.GlobalId, this.IsAttachment ? -1 : this.Account.OwnerId, null));
 					this._executors = new MailTaskExecutorCollection(this, result.Objects);
 				}
 
@@ -562,12 +562,12 @@ namespace SelroLia.DOCs.Model.Mail
 			mailTask.EndDate = this._endDate;
 			mailTask.CheckDate = this._checkDate;
 			mailTask.PercentComplete = this._percentComplete;
-			mailTask.Priority = this._priority;
+			mailTask.Priority = (Data.Mail.TaskPriorityType)this._priority;
 			// Once sent, the status is computed by the server, so a resave passes the stored value
 			// back instead of resetting it to New.
 			if (this.IsSent)
 			{
-				mailTask.Status = this._status;
+				mailTask.Status = (Data.Mail.TaskStatus)this._status;
 			}
 			else
 			{
@@ -611,10 +611,10 @@ namespace SelroLia.DOCs.Model.Mail
 				}
 			}
 
-			var result = Connection.RequestProcessor.Handle<Data.Mail.TaskSaveRequestResult>(this._account.Connection.MailServer.SaveTask(mailTask, this.Account.OwnerId),
+			var result = Internal.Connection.RequestProcessor.Handle<Data.Mail.TaskSaveRequestResult>(this._account.Connection.MailServer.SaveTask(mailTask, this.Account.OwnerId),
 				error =>
 			{
-				if (((Data.Mail.RequestResultError)error).Code == Data.Mail.RequestErrorCode.UploadedFileNotFound)
+				if (((Data.Mail.RequestResultError)error).Code == Data.Mail.RequestErrorCode.NoFileToAttach)
 				{
 					throw new InvalidOperationException(string.Format(message.FileNotUploadedError, error.Data[0]));
 				}
@@ -748,7 +748,7 @@ namespace SelroLia.DOCs.Model.Mail
 			// With FirstExecutor the server may give the task to whoever accepts first. A status
 			// other than InProgress in the result means this acceptance did not take effect.
 			Data.Mail.ChangeTaskStatusResult result = this._account.Connection.MailServer.AcceptTask(this.Id, this.Account.OwnerId,
-				DateTime.Now, this.AcceptType == MailTaskAcceptType.FirstExecutor).Value;
+				DateTime.Now, this.AcceptType == MailTaskAcceptType.FirstExecutor, null).Value;
 
 			if (!this.ReadDate.HasValue)
 			{
@@ -1129,7 +1129,7 @@ namespace SelroLia.DOCs.Model.Mail
 				return false;
 			}
 
-			Data.Mail.ChangeTaskStatusResult result = this._account.Connection.MailServer.RestoreTask(this.Id, this.Account.OwnerId).Value;
+			Data.Mail.ChangeTaskStatusResult result = this._account.Connection.MailServer.RestoreTask(this.Id, this.Account.OwnerId, null).Value;
 
 			if (!this.ReadDate.HasValue)
 			{
@@ -1347,7 +1347,7 @@ namespace SelroLia.DOCs.Model.Mail
 			if (idList.Count > 0)
 			{
 				// Отметить как прочитанные/непрочитанные серверные объекты.
-				result = Connection.RequestProcessor.Handle<Data.Mail.Int32RequestResult>(account.Connection.MailServer.SetTaskReadDate(idList, account.OwnerId, readDate)).Value > 0;
+				result = Internal.Connection.RequestProcessor.Handle<Data.Mail.Int32RequestResult>(account.Connection.MailServer.SetTaskReadDate(idList, account.OwnerId, readDate)).Value > 0;
 			}
 
 			foreach (MailTask task in tasks)
@@ -1465,7 +1465,7 @@ namespace SelroLia.DOCs.Model.Mail
 			// All tasks are deleted through the first task's account and owner.
 			DOCsAccount account = taskList[0]._account;
 			// Удалить серверные объекты.
-			if (!Connection.RequestProcessor.Handle<Data.Mail.BooleanRequestResult>(account.Connection.MailServer.DeleteTasks(taskList.Select(t => t.Id).ToList(), account.OwnerId)).Value)
+			if (!Internal.Connection.RequestProcessor.Handle<Data.Mail.BooleanRequestResult>(account.Connection.MailServer.DeleteTasks(taskList.Select(t => t.Id).ToList(), account.OwnerId)).Value)
 			{
 				return false;
 			}

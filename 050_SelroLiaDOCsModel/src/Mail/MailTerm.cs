@@ -326,12 +326,12 @@ namespace SelroLia.DOCs.Model.Mail
 
 		internal override Data.Search.TermGroupItem ToServerItem(MacroContext formulaContext, ref References.ConfigurationSettings configurationSettings)
 		{
-			// For the recipient field with no value, Contains and NotContains get a one-item list
+			// For the recipient field with no value, IsNotNull and IsNull get a one-item list
 			// in place of null. This sets Value on the term itself, so it remains after the call.
 			if (Field.Name == Data.Mail.MailItem.FieldNames.To)
 			{
 				if (Value == null &&
-					Operator.Type is ComparisonOperatorType.Contains or ComparisonOperatorType.NotContains)
+					Operator.Type is ComparisonOperatorType.IsNotNull or ComparisonOperatorType.IsNull)
 				{
 					Value = new List<int> { 2147483646 };
 				}

@@ -1,6 +1,5 @@
 using System.Linq;
 using SelroLia.DOCs.Data.Mail;
-using SelroLia.DOCs.Model.Internal.Mail;
 
 namespace SelroLia.DOCs.Model.Mail
 {

@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.Model.Mail
                 {
                     // Every recipient is sent with the RedirectTo type, whatever type it was
                     // loaded with.
-                    serverAction.Addresses.Add(address.ToServerAddress(Data.Mail.MessageAddressType.RedirectTo));
+                    serverAction.Addresses.Add(address.ToServerAddress(Data.Mail.MessageAddressType.Redirect));
                 }
             }
 

@@ -293,7 +293,7 @@ namespace SelroLia.DOCs.Model.Search
         /// Only operators that take a second operand can use this default. Operators with
         /// SupportsSecondOperand false must override it, or conversion throws.
         /// </summary>
-        internal virtual TermGroupItem GetServerItem(Term source, MacroContext formulaContext)
+        internal virtual Data.Search.TermGroupItem GetServerItem(Term source, MacroContext formulaContext)
         {
             if (SupportsSecondOperand == false)
                 throw new NotImplementedException();
@@ -337,7 +337,7 @@ namespace SelroLia.DOCs.Model.Search
         /// Custom operators have no server form, so any attempt to send them to the server search
         /// fails.
         /// </summary>
-        internal override TermGroupItem GetServerItem(Term source, MacroContext formulaContext)
+        internal override Data.Search.TermGroupItem GetServerItem(Term source, MacroContext formulaContext)
         {
             throw new NotSupportedException();
         }

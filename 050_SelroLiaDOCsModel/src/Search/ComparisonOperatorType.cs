@@ -94,13 +94,15 @@ namespace SelroLia.DOCs.Model.Search
         IsLocked,
 
         /// <summary>
-        /// Custom and full-text operators come last. IntervalTaskRun is the highest value.
+        /// Custom and full-text operators come last, then IntervalTaskRun and AllChildren (all
+        /// descendants of an object).
         /// </summary>
         Custom, 
         FullTextSearchMatch, 
         FullTextSearchByWord, 
         FullTextSearchByExactPhrase,
         FullTextSearchByPhrase,
-        IntervalTaskRun
+        IntervalTaskRun,
+        AllChildren
     }
 }

@@ -8,8 +8,8 @@ using SelroLia.DOCs.Model.Configuration;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Macros.ObjectModel;
 using SelroLia.DOCs.Model.Search;
-using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
-using SearchTerm = SelroLia.DOCs.Model.Macros.ObjectModel.SearchTerm;
+using TermGroupItem = SelroLia.DOCs.Data.Search.TermGroupItem;
+using SearchTerm = SelroLia.DOCs.Data.Search.SearchTerm;
 
 namespace SelroLia.DOCs.Model.Internal.Search
 {

@@ -5,10 +5,10 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Model.Configuration;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Search;
-using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
-using LogicalOperator = SelroLia.DOCs.Model.Search.LogicalOperator;
-using TermGroup = SelroLia.DOCs.Model.Search.TermGroup;
-using TermGroupItemType = SelroLia.DOCs.Model.Search.TermGroupItemType;
+using TermGroupItem = SelroLia.DOCs.Data.Search.TermGroupItem;
+using LogicalOperator = SelroLia.DOCs.Data.Search.LogicalOperator;
+using TermGroup = SelroLia.DOCs.Data.Search.TermGroup;
+using TermGroupItemType = SelroLia.DOCs.Data.Search.TermGroupItemType;
 
 namespace SelroLia.DOCs.Model.Internal.Search
 {
@@ -27,9 +27,9 @@ namespace SelroLia.DOCs.Model.Internal.Search
 
 		internal override TermGroupItem GetServerItem(Term source, MacroContext formulaContext)
 		{
-			TermGroup extTermGroup = new TermGroup(TermGroupItemType.And)
+			TermGroup extTermGroup = new TermGroup(TermGroupItemType.Default)
 			{
-				Operator = LogicalOperator.Auto,
+				Operator = LogicalOperator.AND,
 				Items = new List<TermGroupItem>(2),
 			};
 

@@ -5,7 +5,7 @@ using SelroLia.DOCs.Model.Configuration;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Resources.Strings;
-using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
+using TermGroupItem = SelroLia.DOCs.Data.Search.TermGroupItem;
 
 namespace SelroLia.DOCs.Model.Internal.Search
 {

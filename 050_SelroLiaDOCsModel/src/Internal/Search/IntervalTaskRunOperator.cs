@@ -6,10 +6,10 @@ using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Notification.ServerTasks;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Resources.Strings;
-using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
-using LogicalOperator = SelroLia.DOCs.Model.Search.LogicalOperator;
-using TermGroup = SelroLia.DOCs.Model.Search.TermGroup;
-using TermGroupItemType = SelroLia.DOCs.Model.Search.TermGroupItemType;
+using TermGroupItem = SelroLia.DOCs.Data.Search.TermGroupItem;
+using LogicalOperator = SelroLia.DOCs.Data.Search.LogicalOperator;
+using TermGroup = SelroLia.DOCs.Data.Search.TermGroup;
+using TermGroupItemType = SelroLia.DOCs.Data.Search.TermGroupItemType;
 
 namespace SelroLia.DOCs.Model.Internal.Search
 {
@@ -57,9 +57,9 @@ namespace SelroLia.DOCs.Model.Internal.Search
 		{
 			if (TryGetServerTaskContext(formulaContext, out var serverTaskContext))
 			{
-				var extTermGroup = new TermGroup(TermGroupItemType.And)
+				var extTermGroup = new TermGroup(TermGroupItemType.Default)
 				{
-					Operator = LogicalOperator.Auto,
+					Operator = LogicalOperator.AND,
 					Items = new List<TermGroupItem>(2),
 				};
 

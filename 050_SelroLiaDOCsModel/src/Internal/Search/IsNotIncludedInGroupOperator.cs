@@ -6,7 +6,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 	using SelroLia.DOCs.Model.Macros;
 	using SelroLia.DOCs.Model.Search;
 	using SelroLia.DOCs.Model.References.Users;
-	using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
+	using TermGroupItem = SelroLia.DOCs.Data.Search.TermGroupItem;
 
 	#region Class IsNotIncludedInGroupOperator
 	/// <summary>

@@ -9,7 +9,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 	using SelroLia.DOCs.Model.Search;
 	using SelroLia.DOCs.Model.References;
 	using SelroLia.DOCs.Model.Classes;
-	using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
+	using TermGroupItem = SelroLia.DOCs.Data.Search.TermGroupItem;
 
 	#region Class IsNotInheritFromOperator
 	/// <summary>

@@ -7,7 +7,7 @@ using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Search;
 using static SelroLia.DOCs.Resources.Strings.Texts;
-using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
+using TermGroupItem = SelroLia.DOCs.Data.Search.TermGroupItem;
 
 namespace SelroLia.DOCs.Model.Internal.Search
 {

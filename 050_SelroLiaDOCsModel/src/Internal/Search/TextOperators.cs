@@ -6,7 +6,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 	using SelroLia.DOCs.Data.Search;
 	using SelroLia.DOCs.Model.Macros;
 	using SelroLia.DOCs.Model.Search;
-	using TermGroupItem = SelroLia.DOCs.Model.Search.TermGroupItem;
+	using TermGroupItem = SelroLia.DOCs.Data.Search.TermGroupItem;
 
 	#region Class ContainsSubstringOperator
 	/// <summary>

@@ -2,6 +2,7 @@ using System.Drawing;
 using System.IO;
 
 using SelroLia.DOCs.Common.Helpers;
+using SelroLia.DOCs.ShellExtension;
 
 namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
 {

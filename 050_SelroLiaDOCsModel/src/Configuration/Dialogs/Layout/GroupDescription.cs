@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Xml.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Helpers;
+using SelroLia.DOCs.ShellExtension;
 
 namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
 {
