@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.Model.Configuration
         {
             Id = settings.Id;
             Name = settings.Name;
-            ConfigurationUseType = settings.ConfigurationUseType;
+            ConfigurationUseType = (ConfigurationUseType)settings.ConfigurationUseType;
             // AsReadOnly wraps the list rather than copying it, so later changes to
             // settings.Configurations still show through this view.
             Configurations = settings.Configurations.AsReadOnly();

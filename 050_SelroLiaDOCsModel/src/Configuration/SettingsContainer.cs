@@ -427,7 +427,7 @@ namespace SelroLia.DOCs.Model.Configuration
 			data.Name = name;
 			data.Comment = comment;
 			Connection.SettingsManager.SetViewType(type, data, inSettingsContext, SharingType);
-			data.ConfigurationUseType = configurationUseType;
+			data.ConfigurationUseType = (SelroLia.DOCs.Data.ConfigurationUseType)configurationUseType;
 			data.Configurations = configurations;
 			data.ShowOpenAsCommand = showOpenAsCommand;
 
@@ -439,7 +439,7 @@ namespace SelroLia.DOCs.Model.Configuration
 			}
 			else
 			{
-				data.AccessType = accessType;
+				data.AccessType = (SelroLia.DOCs.Data.SettingsViewAccessType)accessType;
 				data.Users = users;
 			}
 
@@ -468,7 +468,7 @@ namespace SelroLia.DOCs.Model.Configuration
 			data.Name = name;
 			data.Comment = comment;
 			Connection.SettingsManager.SetViewType(type, data, inSettingsContext, SharingType);
-			data.ConfigurationUseType = configurationUseType;
+			data.ConfigurationUseType = (SelroLia.DOCs.Data.ConfigurationUseType)configurationUseType;
 			data.Configurations = configurations;
 			data.ShowOpenAsCommand = showOpenAsCommand;
 
@@ -479,7 +479,7 @@ namespace SelroLia.DOCs.Model.Configuration
 			}
 			else
 			{
-				data.AccessType = accessType;
+				data.AccessType = (SelroLia.DOCs.Data.SettingsViewAccessType)accessType;
 				data.Users = users;
 			}
 
@@ -665,7 +665,7 @@ namespace SelroLia.DOCs.Model.Configuration
 			// admits everything.
 			List<Guid> configurations = viewData.Configurations ?? new List<Guid>();
 
-			switch (viewData.ConfigurationUseType)
+			switch ((ConfigurationUseType)viewData.ConfigurationUseType)
 			{
 				case ConfigurationUseType.AllowedOnlyForConfigurationList:
 					return configurations.Contains(configuration.Guid);

@@ -234,7 +234,7 @@ namespace SelroLia.DOCs.Model.Configuration
             // depends on the UserId and DefaultConfigurations that it produced.
             settings.Name = viewName;
             SetViewType(type, settings, inSettingsContext, sharingType);
-            settings.ConfigurationUseType = configurationUseType;
+            settings.ConfigurationUseType = (SelroLia.DOCs.Data.ConfigurationUseType)configurationUseType;
             settings.Configurations = configurations;
 
             ValueTask<System.Guid> task = _connection.Server.SaveSettingsAsync(settings, true, cancellationToken);
@@ -294,7 +294,7 @@ namespace SelroLia.DOCs.Model.Configuration
             // Name, UserId, DefaultConfigurations and Id changed.
             settings.Name = viewName;
             SetViewType(type, settings, inSettingsContext, sharingType);
-            settings.ConfigurationUseType = configurationUseType;
+            settings.ConfigurationUseType = (SelroLia.DOCs.Data.ConfigurationUseType)configurationUseType;
             settings.Configurations = configurations;
 
             // The save passes true for copying, as the asynchronous creation does.
@@ -344,7 +344,7 @@ namespace SelroLia.DOCs.Model.Configuration
             {
                 settings.Name = viewName;
                 @this.SetViewType(type, settings, inSettingsContext, sharingType);
-                settings.ConfigurationUseType = configurationUseType;
+                settings.ConfigurationUseType = (SelroLia.DOCs.Data.ConfigurationUseType)configurationUseType;
                 settings.Configurations = configurations;
 
                 ValueTask<System.Guid> task = @this._connection.Server.SaveSettingsAsync(settings, true, cancellationToken);
@@ -391,7 +391,7 @@ namespace SelroLia.DOCs.Model.Configuration
             {
                 settings.Name = viewName;
                 @this.SetViewType(type, settings, inSettingsContext, sharingType);
-                settings.ConfigurationUseType = configurationUseType;
+                settings.ConfigurationUseType = (SelroLia.DOCs.Data.ConfigurationUseType)configurationUseType;
                 settings.Configurations = configurations;
 
                 // This overload passes false, unlike the overload that takes data, which passes
@@ -480,7 +480,7 @@ namespace SelroLia.DOCs.Model.Configuration
             // here, unlike in CreateView.
             settings.Name = viewName;
             SetViewType(type, settings, inSettingsContext, sharingType);
-            settings.ConfigurationUseType = configurationUseType;
+            settings.ConfigurationUseType = (SelroLia.DOCs.Data.ConfigurationUseType)configurationUseType;
             settings.Configurations = configurations;
 
             System.Guid savedViewId = _connection.Server.SaveSettings(settings, copySettings);

@@ -21,6 +21,11 @@ namespace SelroLia.DOCs.Model.Configuration
         /// Каждый может видеть свои представления и общие, созданные другими пользователями.
         /// При редактировании существующего представления привязка к текущему пользователю не может быть изменена.
         /// </summary>
-        Mixed = 2
+        Mixed = 2,
+
+        /// <summary>
+        /// Views loaded for one given user: never shared, handled as the user's own.
+        /// </summary>
+        ExplicitUserOnly = 3
     }
 }

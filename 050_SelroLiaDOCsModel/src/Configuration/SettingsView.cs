@@ -30,7 +30,7 @@ public class SettingsView<TSettings> : ISettingsView, IComparable<ISettingsView>
             SettingsContainer<TSettings>.Compare(settings.Context, Owner.Context) && 
             settings.GroupId == Owner.ParameterGroupId && 
             settings.ObjectId == Owner.ObjectId;
-        _configurationUseType = settings.ConfigurationUseType;
+        _configurationUseType = (ConfigurationUseType)settings.ConfigurationUseType;
         // Missing lists become empty lists, so Configurations and Users never return null after
         // Initialize. DefaultConfigurations is still checked for null because SetType may run
         // before Initialize has filled it.
@@ -41,7 +41,7 @@ public class SettingsView<TSettings> : ISettingsView, IComparable<ISettingsView>
         Type = GetViewType(_defaultConfigurations, currentConfigurationGuid, settings.UserId);
 
         ShowOpenAsCommand = settings.ShowOpenAsCommand;
-        AccessType = settings.AccessType;
+        AccessType = (SettingsViewAccessType)settings.AccessType;
         _users = settings.Users ?? new List<Guid>();
     }
 
@@ -127,8 +127,8 @@ public class SettingsView<TSettings> : ISettingsView, IComparable<ISettingsView>
 
         switch (this.ConfigurationUseType)
         {
-            case ConfigurationUseType.AllowedForAllConfigurations:
-                // Under AllowedForAllConfigurations the list holds exclusions: a configuration is
+            case ConfigurationUseType.DeniedForConfigurationList:
+                // Under DeniedForConfigurationList the list holds exclusions: a configuration is
                 // usable unless its Guid is listed. Under AllowedOnlyForConfigurationList the same
                 // list holds inclusions instead.
                 return !_configurations.Contains(configuration.Guid);

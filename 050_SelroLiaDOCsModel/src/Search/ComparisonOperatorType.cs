@@ -94,8 +94,8 @@ namespace SelroLia.DOCs.Model.Search
         IsLocked,
 
         /// <summary>
-        /// Custom and full-text operators come last, then IntervalTaskRun and AllChildren (all
-        /// descendants of an object).
+        /// Custom and full-text operators come last, then IntervalTaskRun, AllChildren (all
+        /// descendants of an object) and the checked-in state of an object.
         /// </summary>
         Custom, 
         FullTextSearchMatch, 
@@ -103,6 +103,8 @@ namespace SelroLia.DOCs.Model.Search
         FullTextSearchByExactPhrase,
         FullTextSearchByPhrase,
         IntervalTaskRun,
-        AllChildren
+        AllChildren,
+        HasCheckedIn,
+        HasNotCheckedIn
     }
 }

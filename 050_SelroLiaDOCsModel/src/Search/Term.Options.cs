@@ -25,13 +25,13 @@ namespace SelroLia.DOCs.Model.Search
                 return true;
             }
 
-            // On string parameters the option is offered except for Contain, StartWith, EndWith
-            // and custom operators.
+            // On string parameters the option is offered except for the contains, starts-with,
+            // ends-with and custom operators.
             if ( path.CurrentItem is ParameterPathItem parameterPathItem && parameterPathItem.Parameter is ParameterInfo parameter && parameter.Type is ParameterType parameterType && parameterType.IsString )
             {
-                if ( type == ComparisonOperatorType.Contain ||
-                     type == ComparisonOperatorType.StartWith ||
-                     type == ComparisonOperatorType.EndWith ||
+                if ( type == ComparisonOperatorType.ContainsSubstring ||
+                     type == ComparisonOperatorType.StartsWithSubstring ||
+                     type == ComparisonOperatorType.EndsWithSubstring ||
                      type == ComparisonOperatorType.Custom )
                 {
                     return false;
@@ -42,8 +42,8 @@ namespace SelroLia.DOCs.Model.Search
 
             // On non-string parameters only the emptiness and checked-in operators allow it;
             // everything else, including a missing operator, does not.
-            if ( type == ComparisonOperatorType.IsEmpty ||
-                 type == ComparisonOperatorType.IsNotEmpty ||
+            if ( type == ComparisonOperatorType.IsNull ||
+                 type == ComparisonOperatorType.IsNotNull ||
                  type == ComparisonOperatorType.HasCheckedIn ||
                  type == ComparisonOperatorType.HasNotCheckedIn )
             {

@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 
 			_source.Key.Guid = Guid.NewGuid();
 			_source.GroupId = owner.Id;
-			_source.Type = type;
+			_source.Type = (SelroLia.DOCs.Data.Dialogs.DialogType)type;
 
 			ParameterGroup = owner;
 			_groups = new List<DialogGroup>();

@@ -44,17 +44,17 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 		#region Properties
 
 		/// <summary>
-		/// DialogType.None is passed to the server and to new dialogs and pages; a subclass can
-		/// override it to load and create another kind of dialog.
+		/// DialogType.Windows (the default kind) is passed to the server and to new dialogs and
+		/// pages; a subclass can override it to load and create another kind of dialog.
 		/// </summary>
-		internal virtual DialogType Type => DialogType.None;
+		internal virtual DialogType Type => DialogType.Windows;
 
 		/// <summary>
 		/// Обновление данных диалогов и страниц.
 		/// </summary>
 		public void Refresh()
 		{
-			ParameterGroupDialogData data = ParameterGroup.Connection.Server.GetDialogData(ParameterGroup.Id, Type);
+			ParameterGroupDialogData data = ParameterGroup.Connection.Server.GetDialogData(ParameterGroup.Id, (SelroLia.DOCs.Data.Dialogs.DialogType)Type);
 			FillData(data);
 		}
 
@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 		/// <returns>ValueTask.</returns>
 		public async ValueTask RefreshAsync(CancellationToken token = default)
 		{
-			ParameterGroupDialogData data = await ParameterGroup.Connection.Server.GetDialogDataAsync(ParameterGroup.Id, Type, token).ConfigureAwait(false);
+			ParameterGroupDialogData data = await ParameterGroup.Connection.Server.GetDialogDataAsync(ParameterGroup.Id, (SelroLia.DOCs.Data.Dialogs.DialogType)Type, token).ConfigureAwait(false);
 			FillData(data);
 		}
 

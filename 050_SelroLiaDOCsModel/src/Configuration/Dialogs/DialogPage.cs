@@ -45,7 +45,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 			_source = _editableSource = new SelroLia.DOCs.Data.Dialogs.DialogPage();
 			_source.Key.Guid = Guid.NewGuid();
 			_source.GroupId = owner.Id;
-			_source.DialogType = type;
+			_source.DialogType = (SelroLia.DOCs.Data.Dialogs.DialogType)type;
 
 			ParameterGroup = owner;
 			IsAdded = true;
@@ -148,14 +148,14 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 
 		public DialogPageType Type
 		{
-			get { return Source.Type; }
+			get { return (DialogPageType)Source.Type; }
 			set
 			{
 				ValidateChanging();
 
 				if (Type != value)
 				{
-					_editableSource.Type = value;
+					_editableSource.Type = (SelroLia.DOCs.Data.Dialogs.DialogPageType)value;
 					IsModified = true;
 				}
 			}
@@ -163,7 +163,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 
 		public DialogType DialogType
 		{
-			get { return Source.DialogType; }
+			get { return (DialogType)Source.DialogType; }
 		}
 
 		public IconImage Icon
@@ -304,14 +304,14 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 
 		public DialogPageClient UsedInClient
 		{
-			get { return Source.UsedInClient; }
+			get { return (DialogPageClient)Source.UsedInClient; }
 			set
 			{
 				ValidateChanging();
 
 				if (UsedInClient != value)
 				{
-					_editableSource.UsedInClient = value;
+					_editableSource.UsedInClient = (SelroLia.DOCs.Data.Dialogs.DialogPageClient)value;
 					IsModified = true;
 				}
 			}
@@ -366,14 +366,14 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 
 		public DialogPageAccessType AccessType
 		{
-			get { return Source.AccessType; }
+			get { return (DialogPageAccessType)Source.AccessType; }
 			set
 			{
 				ValidateChanging();
 
 				if (AccessType != value)
 				{
-					_editableSource.AccessType = value;
+					_editableSource.AccessType = (SelroLia.DOCs.Data.Dialogs.DialogPageAccessType)value;
 					IsModified = true;
 				}
 			}
@@ -381,14 +381,14 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 
 		public ConfigurationUseType ConfigurationUseType
 		{
-			get { return Source.ConfigurationUseType; }
+			get { return (ConfigurationUseType)Source.ConfigurationUseType; }
 			set
 			{
 				ValidateChanging();
 
 				if (ConfigurationUseType != value)
 				{
-					_editableSource.ConfigurationUseType = value;
+					_editableSource.ConfigurationUseType = (SelroLia.DOCs.Data.ConfigurationUseType)value;
 					IsModified = true;
 				}
 			}
@@ -419,7 +419,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 				? false
 				: ConfigurationUseType switch
 				{
-					ConfigurationUseType.RestrictedForConfigurationList => !Configurations.Contains(configuration.Guid),
+					ConfigurationUseType.DeniedForConfigurationList => !Configurations.Contains(configuration.Guid),
 					ConfigurationUseType.AllowedOnlyForConfigurationList => Configurations.Contains(configuration.Guid),
 					_ => false
 				};

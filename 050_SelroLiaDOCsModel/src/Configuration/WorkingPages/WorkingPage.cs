@@ -111,13 +111,13 @@ namespace SelroLia.DOCs.Model.Configuration.WorkingPages
             // is shared.
             _isPrivate = source.UserId != 0;
             _alwaysVisible = source.AlwaysVisible;
-            _configurationUseType = source.ConfigurationUseType;
-            _accessType = source.AccessType;
+            _configurationUseType = (ConfigurationUseType)source.ConfigurationUseType;
+            _accessType = (WorkingPageAccessType)source.AccessType;
             _lastEditorId = source.LastEditorId;
             // The cached editor is cleared so that LastEditor looks it up again for the new id.
             _lastEditor = null;
             _lastEditDate = source.LastEditDate;
-            _pageType = source.Type;
+            _pageType = (WorkingPageType)source.Type;
 
             List<UserReferenceObject> startUsers;
             bool allUsers = false;
@@ -347,7 +347,7 @@ namespace SelroLia.DOCs.Model.Configuration.WorkingPages
 			// every configuration.
 			switch ( this.ConfigurationUseType )
 			{
-				case ConfigurationUseType.ForbiddenOnlyForConfigurationList:
+				case ConfigurationUseType.DeniedForConfigurationList:
 					return !this.Configurations.Contains( configuration.Guid );
 				case ConfigurationUseType.AllowedOnlyForConfigurationList:
 					return this.Configurations.Contains( configuration.Guid );
@@ -487,10 +487,10 @@ namespace SelroLia.DOCs.Model.Configuration.WorkingPages
 				Data = _data,
                 Icon = _iconSource,
 				AlwaysVisible = _alwaysVisible,
-				ConfigurationUseType = _configurationUseType,
-				AccessType = _accessType,
+				ConfigurationUseType = (SelroLia.DOCs.Data.ConfigurationUseType)_configurationUseType,
+				AccessType = (SelroLia.DOCs.Data.Dialogs.WorkingPageAccessType)_accessType,
 				AccessUsers = this.AccessUsers.GetUserIds(),
-                Type = this.Type,
+                Type = (SelroLia.DOCs.Data.Dialogs.PageType)this.Type,
 			};
 
 			if ( _isPrivate )

@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.Model.Configuration.WorkingPages
             if ( connection == null )
                 throw new ArgumentNullException( nameof(connection) );
 
-            List<SelroLia.DOCs.Data.Dialogs.WorkingPage> collection = connection.Server.GetWorkingPages( new List<PageType>() { PageType.Website } );
+            List<SelroLia.DOCs.Data.Dialogs.WorkingPage> collection = connection.Server.GetWorkingPages( new List<PageType>() { PageType.Web } );
             return Convert( connection, collection );
         }
         
