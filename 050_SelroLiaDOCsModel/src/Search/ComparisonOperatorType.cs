@@ -94,13 +94,17 @@ namespace SelroLia.DOCs.Model.Search
         IsLocked,
 
         /// <summary>
-        /// Custom and full-text operators come last. IntervalTaskRun is the highest value.
+        /// Custom and full-text operators come last, then IntervalTaskRun, AllChildren (all
+        /// descendants of an object) and the checked-in state of an object.
         /// </summary>
         Custom, 
         FullTextSearchMatch, 
         FullTextSearchByWord, 
         FullTextSearchByExactPhrase,
         FullTextSearchByPhrase,
-        IntervalTaskRun
+        IntervalTaskRun,
+        AllChildren,
+        HasCheckedIn,
+        HasNotCheckedIn
     }
 }
