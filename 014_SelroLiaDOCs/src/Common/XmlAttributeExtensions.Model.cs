@@ -6,7 +6,6 @@ namespace SelroLia.DOCs.Common
 {
 	/// <summary>
 	/// The attribute forms the client model's IXmlSerializable settings use (050, 054).
-	/// Guid and string attributes and raw XML fragments, as the client model reads and writes them.
 	/// </summary>
 	public static partial class XmlAttributeExtensions
 	{
@@ -88,19 +87,6 @@ namespace SelroLia.DOCs.Common
 		public static void WriteStringAttribute(this XmlWriter writer, string name, string value)
 		{
 			if (value != null)
-		/// The attribute as a guid; Guid.Empty when the attribute is absent, empty or not a guid.
-		/// </summary>
-		public static Guid GetGuidAttribute(this XmlReader reader, string name)
-		{
-			return Guid.TryParse(reader.GetAttribute(name), out var result) ? result : Guid.Empty;
-		}
-
-		/// <summary>
-		/// Writes the attribute when value is not null or empty, so it reads back as null.
-		/// </summary>
-		public static void WriteStringAttribute(this XmlWriter writer, string name, string value)
-		{
-			if (!string.IsNullOrEmpty(value))
 				writer.WriteAttributeString(name, value);
 		}
 
@@ -131,6 +117,10 @@ namespace SelroLia.DOCs.Common
 				case Enum e: return e.ToString();
 				case IFormattable f: return f.ToString(null, CultureInfo.InvariantCulture);
 				default: return value.ToString();
+			}
+		}
+
+		/// <summary>
 		/// Writes a well-formed XML fragment (as ReadOuterXml returns it) into the current element.
 		/// </summary>
 		public static void WriteOuterXml(this XmlWriter writer, string outerXml)
