@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 
 namespace SelroLia.DOCs.Common
@@ -65,6 +66,14 @@ namespace SelroLia.DOCs.Common
 		public static string FormatWith(this string format, params object[] args)
 		{
 			return string.Format(format, args);
+		}
+
+		/// <summary>
+		/// string.Format with the text as the format and the given format provider.
+		/// </summary>
+		public static string FormatWith(this string format, IFormatProvider provider, params object[] args)
+		{
+			return string.Format(provider, format, args);
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 
 namespace SelroLia.DOCs.ServerProfiler.Common.Contracts

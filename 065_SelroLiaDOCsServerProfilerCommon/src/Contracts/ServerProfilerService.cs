@@ -135,12 +135,12 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Contracts
                 throw new InvalidOperationException(Resources.Strings.Messages.CommunicationErrorExceptionMessage + " " + exception.Message, exception);
             }
 
-            if (result.Status == RegisterStatus.AccessDenied)
+            if (result.Status == RegisterStatus.AuthorizationError)
             {
                 throw new InvalidOperationException(Resources.Strings.Messages.AuthorizationErrorExceptionMessage + System.Environment.NewLine + Resources.Strings.Messages.AuthorizationErrorExceptionDetails);
             }
 
-            if (result.Status == RegisterStatus.NotEnoughRights)
+            if (result.Status == RegisterStatus.NotAdministrator)
             {
                 throw new InvalidOperationException(Resources.Strings.Messages.AuthorizationErrorExceptionMessage + System.Environment.NewLine + Resources.Strings.Messages.AdminRightsRequired);
             }

@@ -184,6 +184,71 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Services
         }
 
         /// <summary>
+        /// Заполнить описание запроса: the query's comments are read by ParseComment (a DOCs banner
+        /// opens a description for the current request, a reader-closed comment fills the last
+        /// reader's times), each table read after FROM or JOIN adds a reader result numbered by
+        /// the SELECT it belongs to.
+        /// </summary>
+        /// <param name="query">Запрос</param>
+        private static void GetQueryDescription(DatabaseQueryInfo query)
+        {
+            if (string.IsNullOrEmpty(query?.Text))
+                return;
+
+            IList<TSqlParserToken> tokens;
+            using (var reader = new StringReader(query.Text))
+                tokens = _parser.GetTokenStream(reader, out _);
+
+            StringBuilder tableName = null;
+            foreach (var token in tokens)
+            {
+                switch (token.TokenType)
+                {
+                    case TSqlTokenType.SingleLineComment:
+                    case TSqlTokenType.MultilineComment:
+                        var count = _queryDescriptions.Count;
+                        ParseComment(token.Text);
+                        if (_queryDescriptions.Count > count)
+                        {
+                            _queryDescriptions[count].RequestName = _currentRequestName;
+                            _queryDescriptions[count].ParamsCount = query.ParametersCount;
+                        }
+                        continue;
+                    case TSqlTokenType.WhiteSpace:
+                        if (tableName == null || tableName.Length == 0)
+                            continue;
+                        break;
+                    case TSqlTokenType.Select:
+                        _queryCounter++;
+                        break;
+                    case TSqlTokenType.From:
+                    case TSqlTokenType.Join:
+                        tableName = new StringBuilder();
+                        continue;
+                }
+
+                if (tableName == null)
+                    continue;
+
+                if (token.TokenType == TSqlTokenType.Dot)
+                {
+                    tableName.Append(token.Text);
+                    continue;
+                }
+
+                var length = tableName.Length;
+                GetQuotedIdentifier(token, tableName);
+                if (tableName.Length > length)
+                    continue;
+
+                if (tableName.Length > 0 && _queryDescriptions.Count > 0)
+                    _queryDescriptions.Last().DbReaderResults.Add(new DbDataReaderResult(tableName.ToString(), _queryCounter));
+
+                tableName = null;
+            }
+        }
+
+        /// <summary>
         /// Получить статистику по таблицам
         /// </summary>
         /// <param name="profiler">Профайлер</param>

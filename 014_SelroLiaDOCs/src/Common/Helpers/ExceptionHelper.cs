@@ -39,6 +39,14 @@ namespace SelroLia.DOCs.Common.Helpers
 			return builder.ToString().TrimEnd();
 		}
 
+		/// <summary>
+		/// The exception's text with the full header.
+		/// </summary>
+		public static string ToStringCustom(this Exception exception)
+		{
+			return ExceptionToString(exception);
+		}
+
 		private static void AppendHeader(StringBuilder builder, string messageType, string message, bool withoutTime, bool withoutMachineInfo)
 		{
 			if (!withoutTime)
