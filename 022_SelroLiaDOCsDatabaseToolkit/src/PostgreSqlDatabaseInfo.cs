@@ -39,6 +39,11 @@ namespace SelroLia.DOCs.DatabaseToolkit
         #region Static
 
         /// <summary>
+        /// The server's own database, connected to when no product database is named.
+        /// </summary>
+        public const String PostgreDefaultDatabase = "postgres";
+
+        /// <summary>
         /// Names listed here are refused as DOCs database names; the check is case-sensitive.
         /// </summary>
         private static readonly HashSet<String> _forbiddenDatabaseNames = new HashSet<String>

@@ -16,7 +16,7 @@ namespace SelroLia.DOCs.ServerSetup
         {
             SetupLogger.NLog.Info($"ApplicationPorts: Check port: #{port}");
             var busy = NetworkConnectionsHelper.GetAllTcpConnections().Any(x =>
-                x.LocalPort == port && x.State == NetworkConnectionsHelper.MibTcpState.MIB_TCP_STATE_LISTEN);
+                x.LocalPort == port && x.State == NetworkConnectionsHelper.MibTcpState.LISTENING);
             SetupLogger.NLog.Info($"ApplicationPorts: Port busy: {busy}");
             return busy;
         }

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using DevExpress.XtraWizard;
-using SelroLia.DOCs.Database.Serializers;
 using SelroLia.DOCs.ServerSetup.Actions;
 using SelroLia.DOCs.DatabaseToolkit;
 

@@ -18,6 +18,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Common.Helpers;
 using SelroLia.DOCs.Data.Logging;
+using UpdatesLog = SelroLia.DOCs.Data.Logging.UpdatesLog;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Caches;
 using SelroLia.DOCs.DatabaseObjects;
@@ -425,7 +426,7 @@ namespace SelroLia.DOCs.ServerSetup
             using (var gateway = DatabaseGateway.CreateDefaultGateway(false))
             using (var session = new DatabaseSession(gateway))
             {
-                if (!TableExistCache.Instance.CheckTableExists(gateway, SystemTables.UpdateHistory))
+                if (!TableExistCache.Instance.CheckTableExists(gateway, SystemTables.UpdatesHistory))
                 {
                     return;
                 }
@@ -796,7 +797,7 @@ namespace SelroLia.DOCs.ServerSetup
 
         private void _workingFolderBtnEdit_EditValueChanged(object sender, EventArgs e)
         {
-            _wpDatabase.AllowNext = _workingFolderBtnEdit.Text.Length > 0;
+            _wpEventServer.AllowNext = _workingFolderBtnEdit.Text.Length > 0;
         }
 
         private void _workingFolderBtnEdit_ButtonPressed(object sender, ButtonPressedEventArgs e)

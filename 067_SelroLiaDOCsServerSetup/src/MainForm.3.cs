@@ -19,6 +19,8 @@ using SelroLia.DOCs.ServerSetup.Properties;
 
 namespace SelroLia.DOCs.ServerSetup
 {
+    using Resources = SelroLia.DOCs.ServerSetup.Properties.Resources;
+
 	public sealed partial class MainForm : XtraForm, IMainForm
 	{
 		private void _asDefaultInstanceCheck_CheckedChanged( object sender, EventArgs e )
@@ -263,7 +265,7 @@ namespace SelroLia.DOCs.ServerSetup
       {
         // silent: true keeps this check from showing dialogs while the user types. A non-empty
         // result is shown as a tooltip, and errors are only logged.
-        string existingDatabase = _pages.Database.OnDatabaseNameChanged( silent : true );
+        string existingDatabase = _pages.Database.OnDatabaseNameChanged( canClearDropFlag : true, showValidateMessage : false );
         _dbDatabaseSelect.ShowToolTips = !string.IsNullOrWhiteSpace( existingDatabase );
         _dbDatabaseSelect.ToolTip = existingDatabase;
       }
@@ -275,7 +277,7 @@ namespace SelroLia.DOCs.ServerSetup
 
     private void _dbBackupDatabaseCheck_CheckedChanged( object sender, EventArgs e )
     {
-      _pages.Database.UpdateBackupSettingsState( silent : false );
+      _pages.Database.UpdateBackupSettingsState( canChangeBackupFlag : false );
     }
 
     private void SetMaxProgress( int max )
@@ -600,7 +602,7 @@ namespace SelroLia.DOCs.ServerSetup
 
     private void _dbCompressionBackupCheck_CheckedChanged( object sender, EventArgs e )
     {
-      _pages.Database.UpdateBackupSettingsState( silent : false );
+      _pages.Database.UpdateBackupSettingsState( canChangeBackupFlag : false );
     }
 
     protected override void Dispose( bool disposing )

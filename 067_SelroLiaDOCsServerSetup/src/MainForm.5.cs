@@ -15,28 +15,24 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Configuration;
 using SelroLia.DOCs.Common.DataSerializers;
 using SelroLia.DOCs.Common.Helpers;
-using SelroLia.DOCs.Common.Tools;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseToolkit;
 using SelroLia.DOCs.DatabaseToolkit.Helpers;
 using SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices;
-using SelroLia.DOCs.Databases;
+using UserAccount = SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices.UserAccount;
+using DirectoryServices = SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices.DirectoryServices;
+using FileSystemAccessRights = SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices.FileSystemAccessRights;
+using ServerConfiguration = SelroLia.DOCs.ServerConfig.ServerConfiguration;
 using SelroLia.DOCs.EventServiceConfig;
 using SelroLia.DOCs.Model;
-using SelroLia.DOCs.Model.Caching;
-using SelroLia.DOCs.Model.DataTypes;
-using SelroLia.DOCs.Model.DataTypes.Sql;
 using SelroLia.DOCs.Model.InstanceFinder;
-using SelroLia.DOCs.Model.Internal;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Server.Common;
 using SelroLia.DOCs.ServerConfig;
 using SelroLia.DOCs.ServerResources.Strings;
 using SelroLia.DOCs.ServerSetup.Actions;
 using SelroLia.DOCs.ServerSetup.Configuration;
-using SelroLia.DOCs.ServerSetup.Tasks;
 using SelroLia.DOCs.ServerSetup.UI;
-using SelroLia.DOCs.ServerSetup.Options;
 using SelroLia.DOCs.Queries;
 
 namespace SelroLia.DOCs.ServerSetup
@@ -364,7 +360,7 @@ namespace SelroLia.DOCs.ServerSetup
                 {
                     if (ApplicationPorts.PortBusy(Port))
                     {
-                        if (!ApplicationPorts.PortBusyItself(ProductConfiguration.GetDefaultProductName(), Instance, Port, ServerConfigurationTypes.Database))
+                        if (!ApplicationPorts.PortBusyItself(ProductConfiguration.GetDefaultProductName(), Instance, Port, ServerConfigurationTypes.ApplicationServer))
                         {
                             string message = string.Format(Properties.Resources.SelectedPortBusy, Port);
                             XtraMessageBox.Show(MainForm, message, MainForm.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -624,10 +620,9 @@ namespace SelroLia.DOCs.ServerSetup
                     MainForm._asAuthorizationSettings.FillSettings(applicationServerAccountSettings);
 
                     var applicationServerAccount = DirectoryServices.ImpersonateAccount(
-                        applicationServerAccountSettings.AccountType,
+                        (ServiceAccount)applicationServerAccountSettings.AccountType,
                         applicationServerAccountSettings.UserName,
-                        applicationServerAccountSettings.Password,
-                        createIfNotExists: true);
+                        applicationServerAccountSettings.Password);
                     
 
                     // The folder check is skipped unless the database is set up here on a local
@@ -674,15 +669,15 @@ namespace SelroLia.DOCs.ServerSetup
                 var universalOs = OperatingSystems.Linux.ToString();
                 // The MSI names use only the major version, the part before the first dot; the
                 // universal archives use the full version string.
-                var version = SelroLia.DOCs.Common.Version.Version.Current.Split(".")[0];
+                var version = ProductDetails.Version.Split(".")[0];
 
                 var updatingFiles = new List<(string, string, string)>
                 {
                     ("client", platformOs, $"T-FLEX DOCs {version}.msi"),
                     ("client-net8", platformOs, $"T-FLEX DOCs {version} (net8).msi"),
 
-                    ("uni-client", platformOs, $"t-flex-docs-universal-win-{SelroLia.DOCs.Common.Version.Version.Current}.zip"),
-                    ("uni-client", universalOs, $"t-flex-docs-universal-linux-{SelroLia.DOCs.Common.Version.Version.Current}.tar.gz")
+                    ("uni-client", platformOs, $"t-flex-docs-universal-win-{ProductDetails.Version}.zip"),
+                    ("uni-client", universalOs, $"t-flex-docs-universal-linux-{ProductDetails.Version}.tar.gz")
                 };
 
                 var clientFiles = new List<ClientUpdateInfo>();
@@ -694,7 +689,7 @@ namespace SelroLia.DOCs.ServerSetup
 
                 if (clientFiles.Count > 0)
                 {
-                    var updateVersionInfo = new VersionUpdateInfo(SelroLia.DOCs.Common.Version.Version.Current, clientFiles);
+                    var updateVersionInfo = new VersionUpdateInfo(ProductDetails.Version, clientFiles);
                     JsonDataSerializer.SerializeToFile<VersionUpdateInfo>(updateVersionInfo, Path.Combine(InstallPackagePath, ProductConfiguration.GetUpdateClientConfigurationFileName()));
 
                     return true;

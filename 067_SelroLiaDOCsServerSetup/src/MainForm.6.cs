@@ -27,6 +27,9 @@ namespace SelroLia.DOCs.ServerSetup
         #region class DatabasePage
         private partial class DatabasePage : SetupWizardPage
         {
+            // The names this page gives the three platforms.
+            private const DatabaseServerType MSSQL = DatabaseServerType.SqlServer, PostgreSQL = DatabaseServerType.PostgreSql, Oracle = DatabaseServerType.Oracle;
+
             private const string _cryptoKey = "CRYPTO_KEY_PLACEHOLDER";
             public  bool GatherStatistics { get; set; } = true;
 
@@ -263,7 +266,7 @@ namespace SelroLia.DOCs.ServerSetup
                         case MSSQL:
                             // MS SQL has no choice of compression type here, so it always reports
                             // the default type and the check box only turns compression on or off.
-                            return SqlServerBackupCompressionType.Default.EnumToString();
+                            return SqlServerBackupCompressionType.MS_XPRESS.EnumToString();
                         case Oracle:
                         {
                             if (_mainForm._dbCompressionBackupCombo.SelectedIndex < 0)

@@ -11,21 +11,18 @@ namespace SelroLia.DOCs.ServerSetup
 
 	using SelroLia.DOCs.Common;
 	using SelroLia.DOCs.Common.Extensions;
-	using SelroLia.DOCs.Common.Logging;
 	using SelroLia.DOCs.Database;
 	using SelroLia.DOCs.DatabaseToolkit;
 	using SelroLia.DOCs.DatabaseToolkit.Classes;
 	using SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices;
+	using FileSystemAccessRights = SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices.FileSystemAccessRights;
 	using SelroLia.DOCs.ServerSetup.Actions;
-	using SelroLia.DOCs.ServerSetup.Actions.Tests;
 	using SelroLia.DOCs.ServerSetup.Configuration;
 	using SelroLia.DOCs.ServerSetup.Properties;
-	using SelroLia.DOCs.ServerSetup.Threads;
 
 	using DevExpress.XtraEditors;
 	using DevExpress.XtraWizard;
 	using DevExpress.Utils;
-	using DevExpress.Utils.CodedUISupport;
 	using DevExpress.XtraGrid.Columns;
 	using DevExpress.XtraEditors.Repository;
 	using System.Data.Common;
@@ -272,7 +269,7 @@ namespace SelroLia.DOCs.ServerSetup
 						return false;
 					}
 
-					if (sqlDatabaseInfo.DatabaseState != SqlServerDatabaseState.Normal)
+					if (sqlDatabaseInfo.DatabaseState != SqlServerDatabaseState.Online)
 					{
 						String message = String.Format(Resources.InvalidDatabaseState, databaseInfo.DatabaseName, sqlDatabaseInfo.DatabaseState);
 						XtraMessageBox.Show(MainForm, message, Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);

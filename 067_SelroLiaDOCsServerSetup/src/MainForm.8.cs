@@ -22,6 +22,8 @@ using static SelroLia.DOCs.ServerSetup.ApplicationPorts;
 
 namespace SelroLia.DOCs.ServerSetup
 {
+    using Resources = SelroLia.DOCs.ServerSetup.Properties.Resources;
+
     public sealed partial class MainForm : XtraForm, IMainForm
     {
         private partial class FileReferenceStoragesPage : SetupWizardPage

@@ -37,6 +37,8 @@ namespace SelroLia.DOCs.ServerSetup
 	using SelroLia.DOCs.RPC;
 	using SelroLia.DOCs.Server.Common;
 	using SelroLia.DOCs.ServerConfig;
+	using ServerConfiguration = SelroLia.DOCs.ServerConfig.ServerConfiguration;
+	using Strings = SelroLia.DOCs.ServerResources.Strings;
 	using SelroLia.DOCs.ServerResources;
 	using SelroLia.DOCs.ServerSetup.Actions;
 	using SelroLia.DOCs.ServerSetup.Configuration;
@@ -47,6 +49,9 @@ namespace SelroLia.DOCs.ServerSetup
 		private abstract class SetupWizardPage
 		{
 			protected MainForm MainForm { get; private set; }
+
+			// The name some pages give the main form.
+			protected MainForm _mainForm => MainForm;
 
 			public int Index
 			{
@@ -163,7 +168,7 @@ namespace SelroLia.DOCs.ServerSetup
 						Pages.DatabaseServer.UpdateDatabaseInfo();
 						// An existing database that is not a DOCs database blocks the step. SQL
 						// Server CE is exempt from this check.
-						if (Pages.DatabaseServer.DatabaseInfo.Exists && !Pages.DatabaseServer.DatabaseInfo.IsDOCsDatabase && Pages.DatabaseServer.DatabaseInfo.DatabaseServer != DatabaseServerType.SQLServerCE)
+						if (Pages.DatabaseServer.DatabaseInfo.Exists && !Pages.DatabaseServer.DatabaseInfo.IsDOCsDatabase && Pages.DatabaseServer.DatabaseInfo.DatabaseServer != DatabaseServerType.MSSQLCE)
 						{
 							XtraMessageBox.Show( this.MainForm, string.Format( Strings.Texts.IsNotADatabase, Pages.Database.Database, "T-FLEX DOCs" ), this.MainForm.Text, MessageBoxButtons.OK, MessageBoxIcon.Error );
 							return false;
@@ -438,7 +443,7 @@ namespace SelroLia.DOCs.ServerSetup
 
 			public IEnumerator<SetupWizardPage> GetEnumerator()
 			{
-				return _pages.AsEnumerable().GetEnumerator();
+				return ((IEnumerable<SetupWizardPage>)_pages).GetEnumerator();
 			}
 
 			System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
@@ -467,11 +472,11 @@ namespace SelroLia.DOCs.ServerSetup
 
 			public override void Initialize()
 			{
-				Backup				= this.ServerConfig.Tasks.Tasks.HasFlag(TaskType.UpdateBackup);
-				Reindex				= this.ServerConfig.Tasks.Tasks.HasFlag(TaskType.UpdateReindex);
-				Shrink              = this.ServerConfig.Tasks.Tasks.HasFlag(TaskType.UpdateShrink);
-				RefreshAccesses		= this.ServerConfig.Tasks.Tasks.HasFlag(TaskType.UpdateActualAccessRights);
-				GatherStatistics	= this.ServerConfig.Tasks.Tasks.HasFlag(TaskType.UpdateGatherStatistics);
+				Backup				= this.ServerConfig.Tasks.Tasks.HasFlag(TaskType.Backup);
+				Reindex				= this.ServerConfig.Tasks.Tasks.HasFlag(TaskType.RegenerateIndexes);
+				Shrink              = this.ServerConfig.Tasks.Tasks.HasFlag(TaskType.Shrink);
+				RefreshAccesses		= this.ServerConfig.Tasks.Tasks.HasFlag(TaskType.RefreshAccesses);
+				GatherStatistics	= this.ServerConfig.Tasks.Tasks.HasFlag(TaskType.GatherStatistics);
 				TimeOfDay			= this.ServerConfig.Tasks.TimeOfDay;
 
 				foreach (var day in AdvancedEnumsExtensions.EnumHelper<DayOfWeek>.AllValues)
@@ -493,7 +498,7 @@ namespace SelroLia.DOCs.ServerSetup
 				
 				if (this.Backup)
 				{
-					settings.AppServerConfig.Tasks.Tasks |= TaskType.UpdateBackup;
+					settings.AppServerConfig.Tasks.Tasks |= TaskType.Backup;
 					// Backup path, format and compression are written only when backup is on.
 					// Otherwise the previous values in the settings stay as they were.
 					settings.AppServerConfig.Tasks.BackupPath = this.Pages.Database.DatabasePath;
@@ -504,22 +509,22 @@ namespace SelroLia.DOCs.ServerSetup
 
 				if (this.Reindex)
 				{
-					settings.AppServerConfig.Tasks.Tasks |= TaskType.UpdateReindex;
+					settings.AppServerConfig.Tasks.Tasks |= TaskType.RegenerateIndexes;
 				}
 
 				if (this.Shrink)
 				{
-					settings.AppServerConfig.Tasks.Tasks |= TaskType.UpdateShrink;
+					settings.AppServerConfig.Tasks.Tasks |= TaskType.Shrink;
 				}
 
 				if (this.RefreshAccesses)
 				{
-					settings.AppServerConfig.Tasks.Tasks |= TaskType.UpdateActualAccessRights;
+					settings.AppServerConfig.Tasks.Tasks |= TaskType.RefreshAccesses;
 				}
 
 				if (this.GatherStatistics)
 				{
-					settings.AppServerConfig.Tasks.Tasks |= TaskType.UpdateGatherStatistics;
+					settings.AppServerConfig.Tasks.Tasks |= TaskType.GatherStatistics;
 				}
 
 				// Every day of the week is written, so days that are unchecked are stored as false
@@ -536,7 +541,7 @@ namespace SelroLia.DOCs.ServerSetup
 				{
 					var supportedSqlServerTypes = new List<DatabaseServerType>
 					{
-						DatabaseServerType.SQLServerCS,
+						DatabaseServerType.SqlServer,
 						DatabaseServerType.AzureSql,
 					};
 
@@ -601,7 +606,7 @@ namespace SelroLia.DOCs.ServerSetup
 
 				switch ( Pages.DatabaseServer.Platform )
 				{
-					case DatabaseServerType.SQLServerCS:
+					case DatabaseServerType.SqlServer:
 					case DatabaseServerType.AzureSql:
 						break;
 					default:
@@ -610,7 +615,7 @@ namespace SelroLia.DOCs.ServerSetup
 
 				// The old job is looked for only on SQL Server with a database version below 152,
 				// and only while no earlier read has taken place.
-				if ( _checkLegacyJob && Pages.DatabaseServer.Platform == DatabaseServerType.SQLServerCS && Pages.DatabaseServer.DatabaseInfo.DatabaseVersion < 152 )
+				if ( _checkLegacyJob && Pages.DatabaseServer.Platform == DatabaseServerType.SqlServer && Pages.DatabaseServer.DatabaseInfo.DatabaseVersion < 152 )
 				{
 					ReadLegacyJob();
 				}

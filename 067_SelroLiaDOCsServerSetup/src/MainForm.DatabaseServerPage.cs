@@ -14,6 +14,8 @@ using DevExpress.XtraEditors;
 
 namespace SelroLia.DOCs.ServerSetup
 {
+    using Resources = SelroLia.DOCs.ServerSetup.Properties.Resources;
+
 	public sealed partial class MainForm
 	{
 		#region Класс DatabaseServerPage
@@ -142,7 +144,7 @@ namespace SelroLia.DOCs.ServerSetup
 					DatabaseInfo = null;
 				}
 
-				if (MainForm.CheckErrorMessageNotEmpty(MainForm._pages.DatabaseServer.GetDatabaseInfoParametersErrorMessage()))
+				if (MainForm.CheckErrorMessageNotEmpty(MainForm._pages.DatabaseServer.GetDatabaseInfoParametersErrorMessage(), true))
 					return;
 
 				switch (Platform)

@@ -15,6 +15,7 @@ using SelroLia.DOCs.EventServiceConfig;
 using SelroLia.DOCs.FileConversionServiceConfig;
 using SelroLia.DOCs.FileServerConfig;
 using SelroLia.DOCs.ServerConfig;
+using ServerConfiguration = SelroLia.DOCs.ServerConfig.ServerConfiguration;
 using SelroLia.DOCs.ServerSetup.Actions;
 using SelroLia.DOCs.ServerSetup.Configuration;
 using SelroLia.DOCs.ServerSetup.Properties;
@@ -22,6 +23,8 @@ using SelroLia.DOCs.ServerSetup.UI;
 
 namespace SelroLia.DOCs.ServerSetup
 {
+    using Resources = SelroLia.DOCs.ServerSetup.Properties.Resources;
+
     public sealed partial class MainForm : XtraForm, IMainForm
     {
         const string _exceptionPrefix = "[x] ";

@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.ServerSetup
 
                 // Event service ports are left out of the list, so only the database, application
                 // server and file server ports are shown.
-                foreach (var configuration in returnedInstance.ServersConfiguration.Where(x => x.ServerType != ServerConfigurationTypes.EventService))
+                foreach (var configuration in returnedInstance.ServersConfiguration.Where(x => x.ServerType != ServerConfigurationTypes.EventsServer))
                 {
                     ports.AddRange(configuration.AllPorts.ToList());
                 }
@@ -320,7 +320,7 @@ namespace SelroLia.DOCs.ServerSetup
                 }
 
                 
-                var eventServiceInfo = returnedInstance.ServersConfiguration.Where(x => x.ServerType == ServerConfigurationTypes.EventService)
+                var eventServiceInfo = returnedInstance.ServersConfiguration.Where(x => x.ServerType == ServerConfigurationTypes.EventsServer)
                     .FirstOrDefault();
 
                 if (eventServiceInfo != null)

@@ -6,10 +6,13 @@ using DevExpress.XtraEditors;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Enums;
 using SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices;
+using DirectoryServices = SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices.DirectoryServices;
 using SelroLia.DOCs.ServerSetup.Properties;
 
 namespace SelroLia.DOCs.ServerSetup
 {
+    using Resources = SelroLia.DOCs.ServerSetup.Properties.Resources;
+
     public partial class ServiceAuthorizationSettingsControl : XtraUserControl
     {
         public ServiceAuthorizationSettingsControl()
@@ -18,7 +21,7 @@ namespace SelroLia.DOCs.ServerSetup
 
             // The order sets the drop-down order and makes LocalSystemAccount the default at index
             // 0. SetSettings matches items by Type, so reordering does not change that matching.
-            _cbSystemAccount.Items.Add(new SystemAccountType(ServiceAccount.LocalSystemAccount, Resources.LocalSystemAccountName));
+            _cbSystemAccount.Items.Add(new SystemAccountType(ServiceAccount.LocalSystem, Resources.LocalSystemAccountName));
             _cbSystemAccount.Items.Add(new SystemAccountType(ServiceAccount.NetworkService, Resources.NetworkServiceAccountName));
             _cbSystemAccount.Items.Add(new SystemAccountType(ServiceAccount.LocalService, Resources.LocalServiceAccountName));
 
@@ -98,7 +101,7 @@ namespace SelroLia.DOCs.ServerSetup
             FillSettings(currentSettings);
 
             // A null result means the account could not be impersonated.
-            if (DirectoryServices.ImpersonateAccount(currentSettings.AccountType, currentSettings.UserName, currentSettings.Password, false) == null)
+            if (DirectoryServices.ImpersonateAccount((System.ServiceProcess.ServiceAccount)currentSettings.AccountType, currentSettings.UserName, currentSettings.Password, false) == null)
             {
                 var message = string.Format(Resources.UserNameOrPasswordIsInvalidMessage, currentSettings.UserName);
                 XtraMessageBox.Show(ParentForm, message, ParentForm.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);

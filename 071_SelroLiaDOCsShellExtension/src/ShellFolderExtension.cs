@@ -13,7 +13,7 @@ namespace SelroLia.DOCs.ShellExtension
         /// </summary>
         /// <param name="folderName">Путь к открываемой папке</param>
         /// <exception cref="ArgumentException">Папка должна быть задана</exception>
-        public static void OpenFolder(string folderName)
+        public static void OpenFolder(this string folderName)
         {
             // Whitespace-only paths are rejected along with null and empty.
             if (folderName == null || string.IsNullOrWhiteSpace(folderName))

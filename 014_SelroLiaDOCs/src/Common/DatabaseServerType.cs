@@ -18,6 +18,8 @@ namespace SelroLia.DOCs.Common
         [EnumMember] Db2 = 6,
         [EnumMember] Sybase = 7,
         [EnumMember] MSAccessJet = 8,
-        [EnumMember] MSSQLCE = 9
+        [EnumMember] MSSQLCE = 9,
+        [EnumMember] AzureSql = 10,
+        [EnumMember] Dot = 11
     }
 }

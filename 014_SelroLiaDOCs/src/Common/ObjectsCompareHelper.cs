@@ -36,6 +36,14 @@ namespace SelroLia.DOCs.Common
 			return CompareTo(left, right) == 0;
 		}
 
+		/// <summary>
+		/// Equal texts, a null text counting as an empty one; case-sensitive unless ignoreCase.
+		/// </summary>
+		public static bool EquivalentTo(string left, string right, bool ignoreCase)
+		{
+			return string.Equals(left ?? string.Empty, right ?? string.Empty, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
+		}
+
 		private static bool IsNumber(object value)
 		{
 			switch (value)

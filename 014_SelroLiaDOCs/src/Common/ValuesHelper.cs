@@ -12,7 +12,7 @@ namespace SelroLia.DOCs.Common
     /// </summary>
     public static partial class ValuesHelper
     {
-        public static T Convert<T>( object value, T defaultValue )
+        public static T Convert<T>( this object value, T defaultValue )
         {
             if ( value == null || value is DBNull )
                 return defaultValue;

@@ -6,6 +6,8 @@ using SelroLia.DOCs.ServerSetup.Properties;
 
 namespace SelroLia.DOCs.ServerSetup.UI
 {
+    using Resources = SelroLia.DOCs.ServerSetup.Properties.Resources;
+
     public partial class FullTextSearchConnectionSettingsControl : DevExpress.XtraEditors.XtraUserControl
     {
         public FullTextSearchConnectionSettingsControl()

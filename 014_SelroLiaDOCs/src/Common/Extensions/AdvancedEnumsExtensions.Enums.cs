@@ -131,7 +131,7 @@ namespace SelroLia.DOCs.Common.Extensions
         /// The member's key of the given kind (the default key for a null keyType), or its name
         /// when it has none.
         /// </summary>
-        public static string ToDescription( this Enum value, string keyType )
+        public static string ToDescription( this Enum value, string keyType = null )
         {
             var descriptions = GetKeyDescriptions(value);
             var description = keyType == null

@@ -29,5 +29,17 @@ namespace SelroLia.DOCs.Common.Extensions
 			}
 			return string.Join(Path.DirectorySeparatorChar.ToString(), segments);
 		}
+
+		/// <summary>
+		/// The path with both kinds of slash turned into this system's separator and no separator at
+		/// its end: "C:/Data/" gives @"C:\Data" on Windows.
+		/// </summary>
+		public static string NormalizePath(this string path)
+		{
+			if (string.IsNullOrEmpty(path))
+				return path;
+
+			return path.Replace('\\', Path.DirectorySeparatorChar).Replace('/', Path.DirectorySeparatorChar).TrimEnd(Path.DirectorySeparatorChar);
+		}
 	}
 }

@@ -20,6 +20,10 @@ namespace SelroLia.DOCs.Data.Logging.UpdatesLog
 		CreateStart = 3,
 		[EnumMember]
 		CreateFinish = 4,
+		[EnumMember]
+		Uninstall = 5,
+		[EnumMember]
+		InstallFailure = 6,
 	}
 
 	/// <summary>

@@ -36,6 +36,16 @@ namespace SelroLia.DOCs.Model.InstanceFinder
         public string Database { get; }
 
         /// <summary>
+        /// The database platform the server's registry entry names (value Platform).
+        /// </summary>
+        public string Platform { get; }
+
+        /// <summary>
+        /// The known ports the server uses.
+        /// </summary>
+        public int[] AllPorts => Ports.Where(port => port > 0).ToArray();
+
+        /// <summary>
         /// The Windows service; null for a process that no service stands behind.
         /// </summary>
         public ServiceInfo ServiceInfo { get; }
@@ -78,6 +88,7 @@ namespace SelroLia.DOCs.Model.InstanceFinder
                         Port = port;
                     SqlServer = subsystem.GetValue("Server")?.ToString();
                     Database = subsystem.GetValue("Database")?.ToString();
+                    Platform = subsystem.GetValue("Platform")?.ToString();
                     serviceName = subsystem.GetValue("ServiceName")?.ToString();
                 }
             }
