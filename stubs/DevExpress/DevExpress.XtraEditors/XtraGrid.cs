@@ -111,6 +111,17 @@ namespace DevExpress.XtraGrid
 
 		public void RefreshDataSource() => (_mainView as ColumnView)?.RefreshData();
 
+		/// <summary>
+		/// The grid shows its rows as the data source holds them when it comes into view (a list
+		/// that tells nothing of its changes is read again).
+		/// </summary>
+		protected override void OnVisibleChanged(EventArgs e)
+		{
+			base.OnVisibleChanged(e);
+			if (Visible && !Initializing)
+				RefreshDataSource();
+		}
+
 		public void BeginInit() => _initCount++;
 
 		public void EndInit()
