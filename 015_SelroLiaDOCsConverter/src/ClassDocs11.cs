@@ -2,8 +2,8 @@ using System;
 using System.Linq;
 
 using SelroLia.DOCs.Converter.Legacy;
-using SelroLia.DOCs.Converter.Legacy.LegacyClasses;
-using SelroLia.DOCs.Converter.ComareRefrence;
+using static SelroLia.DOCs.Converter.Legacy.LegacyClasses;
+using static SelroLia.DOCs.Converter.ComareRefrence;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Common;
 

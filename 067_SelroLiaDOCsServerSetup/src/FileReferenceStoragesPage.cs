@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using DevExpress.XtraWizard;
+using SelroLia.DOCs.Database.Serializers;
 using SelroLia.DOCs.ServerSetup.Actions;
 using SelroLia.DOCs.DatabaseToolkit;
 

@@ -11,18 +11,22 @@ namespace SelroLia.DOCs.ServerSetup
 
 	using SelroLia.DOCs.Common;
 	using SelroLia.DOCs.Common.Extensions;
+	using SelroLia.DOCs.Common.Logging;
 	using SelroLia.DOCs.Database;
 	using SelroLia.DOCs.DatabaseToolkit;
 	using SelroLia.DOCs.DatabaseToolkit.Classes;
 	using SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices;
 	using FileSystemAccessRights = SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices.FileSystemAccessRights;
 	using SelroLia.DOCs.ServerSetup.Actions;
+	using SelroLia.DOCs.ServerSetup.Actions.Tests;
 	using SelroLia.DOCs.ServerSetup.Configuration;
 	using SelroLia.DOCs.ServerSetup.Properties;
+	using SelroLia.DOCs.ServerSetup.Threads;
 
 	using DevExpress.XtraEditors;
 	using DevExpress.XtraWizard;
 	using DevExpress.Utils;
+	using DevExpress.Utils.CodedUISupport;
 	using DevExpress.XtraGrid.Columns;
 	using DevExpress.XtraEditors.Repository;
 	using System.Data.Common;

@@ -4,7 +4,7 @@ using System.Data.Common;
 using System.IO;
 using System.Linq;
 using SelroLia.DOCs.Converter.Legacy;
-using SelroLia.DOCs.Converter.Legacy.LegacyGroups;
+using static SelroLia.DOCs.Converter.Legacy.LegacyGroups;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.Data;

@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using SelroLia.DOCs.Converter.Legacy;
-using SelroLia.DOCs.Converter.Legacy.LegacyObjects;
+using static SelroLia.DOCs.Converter.Legacy.LegacyObjects;
 using SelroLia.DOCs.Converter.OldDatabaseMetods;
 using SelroLia.DOCs.Converter.Properties;
 using SelroLia.DOCs.Data;
@@ -20,7 +20,7 @@ using SelroLia.DOCs.DatabaseObjects.Cache.References;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.DatabaseObjects;
-using SelroLia.DOCs.Converter.Legacy.LegacyGroups;
+using static SelroLia.DOCs.Converter.Legacy.LegacyGroups;
 
 namespace SelroLia.DOCs.Converter.Actions
 {

@@ -8,7 +8,7 @@ using System.Windows.Forms;
 
 using SelroLia.DOCs.Converter;
 using SelroLia.DOCs.Converter.Legacy;
-using SelroLia.DOCs.Converter.Legacy.LegacyGroups;
+using static SelroLia.DOCs.Converter.Legacy.LegacyGroups;
 using SelroLia.DOCs.Converter.Properties;
 using SelroLia.DOCs.Converter.OldDatabaseMetods;
 using SelroLia.DOCs.Common;

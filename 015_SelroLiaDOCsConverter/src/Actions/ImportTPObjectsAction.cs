@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
-using SelroLia.DOCs.Converter.Legacy.LegacyGroups;
+using static SelroLia.DOCs.Converter.Legacy.LegacyGroups;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Import;
 using SelroLia.DOCs.Database;

@@ -1,6 +1,6 @@
 using System;
 using System.Data.Common;
-using SelroLia.DOCs.Converter.Legacy.LegacyGroups;
+using static SelroLia.DOCs.Converter.Legacy.LegacyGroups;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Import;
 using SelroLia.DOCs.Database;

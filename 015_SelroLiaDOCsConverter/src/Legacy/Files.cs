@@ -9,7 +9,6 @@ namespace SelroLia.DOCs.Converter.Legacy
     using SelroLia.DOCs.Converter.OldDatabaseMetods;
     using Model.References.Files;
     using SelroLia.DOCs.Model.Macros.ObjectModel;
-    using Catalog = Reports.Catalog;
     using Database;
     using Model;
     using Model.Structure.FileServers;

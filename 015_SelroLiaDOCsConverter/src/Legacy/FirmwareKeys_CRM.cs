@@ -4,7 +4,7 @@ namespace SelroLia.DOCs.Converter.Legacy
 	using SelroLia.DOCs.Data;
 	using SelroLia.DOCs.Database;
 	using SelroLia.DOCs.DatabaseObjects.Classes;
-	using static SelroLia.DOCs.Converter.OldDatabaseMetods;
+	using SelroLia.DOCs.Converter.OldDatabaseMetods;
 
 	/// <summary>
 	/// Fixed mapping for the CRM section of protection keys and licensed products. It lists the

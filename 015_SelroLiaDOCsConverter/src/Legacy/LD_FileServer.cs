@@ -8,7 +8,6 @@ namespace SelroLia.DOCs.Converter.Legacy
     using DatabaseObjects;
     using Model.References.Files;
     using SelroLia.DOCs.Model.Macros.ObjectModel;
-    using Catalog = Reports.Catalog;
     using Database;
     using Model;
     using Model.Structure.FileServers;

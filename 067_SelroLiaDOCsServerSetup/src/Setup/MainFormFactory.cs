@@ -5,18 +5,22 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Layout;
+using DevExpress.XtraSplashScreen;
 
 using NLog;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
+using SelroLia.DOCs.DatabaseObjects.Connection;
 using SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices;
+using SelroLia.DOCs.DatabaseToolkit.Objects;
 using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Server;
 using SelroLia.DOCs.ServerSetup.Actions;
 using SelroLia.DOCs.ServerSetup.Configuration;
 using SelroLia.DOCs.ServerSetup.Properties;
 using SelroLia.DOCs.ServerSetup.UI;
+using SelroLia.DOCs.ShellExtensions.Support;
 
 using DevExpress.XtraTreeList;
 
