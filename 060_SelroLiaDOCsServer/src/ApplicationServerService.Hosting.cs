@@ -54,6 +54,10 @@ internal sealed partial class ApplicationServerService : IServiceImplementation
 
         _maintenanceTaskExecutor = MaintenanceTaskExecutor.Start(CreateDatabaseConnection(), Config.Tasks);
 
+        // The requests the client method sessions record go to the profilers connected to the
+        // Profiler service.
+        SelroLia.DOCs.Database.Profiler.DatabaseProfiler.RegisterAndStart(typeof(Profiler.DatabaseProfilerService));
+
         var services = new[]
         {
             new ServiceConfiguration(typeof(AppServerImpl)),
@@ -80,6 +84,7 @@ internal sealed partial class ApplicationServerService : IServiceImplementation
             // If Start failed before the hosts were created there is nothing to shut down.
             _server?.ShutdownAsync().Wait();
             _maintenanceTaskExecutor?.Stop();
+            SelroLia.DOCs.Database.Profiler.DatabaseProfiler.StopService();
             EventServerConnection.Stop();
 
             NLog.Info("Services successfully stopped");

@@ -227,6 +227,21 @@ namespace SelroLia.DOCs.Server.Profiler
                         Description = group.Description,
                     })
                     .ToList();
+                // The parameters of those groups, which the profiler names in the requests it shows.
+                result.Parameters = SelroLia.DOCs.DatabaseObjects.Cache.ParameterGroupCache.GetAll()
+                    .Where(group => group.Parameters != null)
+                    .SelectMany(group => group.Parameters)
+                    .Select(parameter => new SelroLia.DOCs.Data.Profiler.SimpleParameter
+                    {
+                        Id = parameter.Key.Id,
+                        Guid = parameter.Key.Guid,
+                        FieldName = parameter.FieldName,
+                        Caption = parameter.Caption,
+                        GroupID = parameter.GroupId,
+                    })
+                    .GroupBy(parameter => parameter.Id)
+                    .Select(parameters => parameters.First())
+                    .ToList();
 
                 lock (_profilers)
                 {

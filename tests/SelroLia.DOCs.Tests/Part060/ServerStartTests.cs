@@ -156,7 +156,7 @@ namespace SelroLia.DOCs.Tests.Part060
 
         // Makes a product database with the setup console and calls test with its name and the
         // base client configuration the setup imports.
-        private static void WithProductDatabase(Action<string, Guid> test)
+        internal static void WithProductDatabase(Action<string, Guid> test)
         {
             string folder = Path.Combine(Path.GetTempPath(), "docs-login-" + Guid.NewGuid().ToString("N"));
             string name = "docs_login_" + Guid.NewGuid().ToString("N").Substring(0, 12);
@@ -179,7 +179,7 @@ namespace SelroLia.DOCs.Tests.Part060
         // Runs the server program on the database with its settings file written for a free port,
         // calls test with the port and the program's output once it listens, then stops it with
         // Ctrl+C and gives its exit code and output.
-        private static (int ExitCode, string Output) WithServer(string database, Action<int, string> test, string plugins = null)
+        internal static (int ExitCode, string Output) WithServer(string database, Action<int, string> test, string plugins = null)
         {
             string program = Path.Combine(Path.GetDirectoryName(typeof(ServerStartTests).Assembly.Location), "SelroLia.DOCs.Server.exe");
             string programSettings = File.ReadAllText(program + ".config");
