@@ -169,9 +169,9 @@ namespace SelroLia.PdmFramework.Login
 				dataSerializerAlgorithmDefault = DataSerializerManager.GetDefaultDataSerializerAlgorithm( communicationDefault );
 			}
 
-			var communicationDefaultString = string.Format( Resources.ByDefaultTemplate, communicationDefault.EnumToString() );
-			var compressionAlgorithmDefaultString = string.Format( Resources.ByDefaultTemplate, compressionAlgorithmDefault.GetName() );
-			var dataSerializerAlgorithmDefaultString = string.Format( Resources.ByDefaultTemplate, dataSerializerAlgorithmDefault.GetName() );
+			var communicationDefaultString = string.Format( Properties.Resources.ByDefaultTemplate, communicationDefault.EnumToString() );
+			var compressionAlgorithmDefaultString = string.Format( Properties.Resources.ByDefaultTemplate, compressionAlgorithmDefault.GetName() );
+			var dataSerializerAlgorithmDefaultString = string.Format( Properties.Resources.ByDefaultTemplate, dataSerializerAlgorithmDefault.GetName() );
 
 			// The first entry has no value and stands for "use the default"; Union compares
 			// references here, so it does not merge items.
@@ -223,7 +223,7 @@ namespace SelroLia.PdmFramework.Login
 			// OK with the proxy on but no address keeps the window open.
 			if ( DialogResult == true && UseProxyServer && string.IsNullOrWhiteSpace( ProxyAddress ) )
 			{
-				MessageBox.Show( this, Resources.ProxyAddressIsNotSpecifiedMessage, Title, MessageBoxButton.OK, MessageBoxImage.Hand );
+				MessageBox.Show( this, Properties.Resources.ProxyAddressIsNotSpecifiedMessage, Title, MessageBoxButton.OK, MessageBoxImage.Hand );
 				e.Cancel = true;
 			}
 		}

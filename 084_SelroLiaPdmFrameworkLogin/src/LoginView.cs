@@ -147,7 +147,7 @@ internal partial class LoginView : Window, ILoginWindow, System.Windows.Forms.IW
 		if (connectCallback is not null)
 		{
 			// The disconnect is started without waiting, so closing never blocks on the server.
-			SelroLia.DOCs.Common.Extensions.TaskNoLockCall.Execute(connectCallback.DisconnectAsync());
+			SelroLia.DOCs.Common.Extensions.TaskSyncCall.Execute(connectCallback.DisconnectAsync());
 		}
 
 		// Only the first close sets the result; once DialogResult has a value, later calls keep

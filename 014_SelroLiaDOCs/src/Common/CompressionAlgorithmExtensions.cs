@@ -8,6 +8,11 @@ namespace SelroLia.DOCs.Common
 	/// </summary>
 	public static class CompressionAlgorithmExtensions
 	{
+		/// <summary>
+		/// Name shown for the compression (the connection settings list it by the library's name).
+		/// </summary>
+		public static string GetName(this CompressionAlgorithm algorithm) => algorithm.ToString();
+
 		public static string GetPrefix(this CompressionAlgorithm algorithm)
 		{
 			switch (algorithm)

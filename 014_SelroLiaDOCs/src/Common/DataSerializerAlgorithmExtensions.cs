@@ -8,6 +8,11 @@ namespace SelroLia.DOCs.Common
 	/// </summary>
 	public static class DataSerializerAlgorithmExtensions
 	{
+		/// <summary>
+		/// Name shown for the serializer (the connection settings list it by the library's name).
+		/// </summary>
+		public static string GetName(this DataSerializerAlgorithm algorithm) => algorithm.ToString();
+
 		public static string GetPrefix(this DataSerializerAlgorithm algorithm)
 		{
 			switch (algorithm)

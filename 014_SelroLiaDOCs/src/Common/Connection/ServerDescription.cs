@@ -2,11 +2,12 @@ namespace SelroLia.DOCs.Common.Connection
 {
     /// <summary>
     /// What a found server offers: its name, its communication mode and the compression and data
-    /// serializer algorithms it accepts (the login window offers only these).
+    /// serializer algorithms it accepts (the login window offers only these); no communication mode
+    /// when the server does not fix one.
     /// </summary>
     internal sealed class ServerDescription
     {
-        public ServerDescription(string serverName, CommunicationMode communication, CompressionAlgorithm[] compressionAlgorithms, DataSerializerAlgorithm[] dataSerializerAlgorithms)
+        public ServerDescription(string serverName, CommunicationMode? communication, CompressionAlgorithm[] compressionAlgorithms, DataSerializerAlgorithm[] dataSerializerAlgorithms)
         {
             ServerName = serverName;
             Communication = communication;
@@ -16,7 +17,7 @@ namespace SelroLia.DOCs.Common.Connection
 
         public string ServerName { get; }
 
-        public CommunicationMode Communication { get; }
+        public CommunicationMode? Communication { get; }
 
         public CompressionAlgorithm[] CompressionAlgorithms { get; }
 

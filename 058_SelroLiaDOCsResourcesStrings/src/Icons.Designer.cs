@@ -1,13 +1,13 @@
-namespace SelroLia.DOCs.ServerSetup.Properties {
+namespace SelroLia.DOCs.Resources {
     using System;
 
     /// <summary>
-    ///   A strongly-typed resource class for the setup's icons.
+    ///   A strongly-typed resource class for the product's shared icons.
     /// </summary>
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Icons {
+    public class Icons {
 
         private static global::System.Resources.ResourceManager resourceMan;
 
@@ -16,16 +16,16 @@ namespace SelroLia.DOCs.ServerSetup.Properties {
         internal Icons() {
         }
 
-        internal static global::System.Resources.ResourceManager ResourceManager {
+        public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    resourceMan = new global::System.Resources.ResourceManager("SelroLia.DOCs.ServerSetup.Properties.Icons", typeof(Icons).Assembly);
+                    resourceMan = new global::System.Resources.ResourceManager("SelroLia.DOCs.Resources.Icons", typeof(Icons).Assembly);
                 }
                 return resourceMan;
             }
         }
 
-        internal static global::System.Globalization.CultureInfo Culture {
+        public static global::System.Globalization.CultureInfo Culture {
             get { return resourceCulture; }
             set { resourceCulture = value; }
         }
@@ -33,9 +33,19 @@ namespace SelroLia.DOCs.ServerSetup.Properties {
         /// <summary>
         ///   The icon of a reference (shown for objects whose class has no icon of its own).
         /// </summary>
-        internal static System.Drawing.Icon Reference {
+        public static System.Drawing.Icon Reference {
             get {
                 object obj = ResourceManager.GetObject("Reference", resourceCulture);
+                return ((System.Drawing.Icon)(obj));
+            }
+        }
+
+        /// <summary>
+        ///   The icon of an opened workflow (the login and connection settings windows).
+        /// </summary>
+        public static System.Drawing.Icon WorkflowOpen {
+            get {
+                object obj = ResourceManager.GetObject("WorkflowOpen", resourceCulture);
                 return ((System.Drawing.Icon)(obj));
             }
         }
