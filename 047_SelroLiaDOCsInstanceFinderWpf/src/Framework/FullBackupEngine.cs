@@ -18,6 +18,7 @@ using SelroLia.DOCs.Model.InstanceFinder;
 using SelroLia.DOCs.Model.InstanceFinder.Resources;
 using SelroLia.DOCs.ServerConfig;
 using SelroLia.DOCs.ShellExtension;
+using ServerConfiguration = SelroLia.DOCs.ServerConfig.ServerConfiguration;
 
 namespace SelroLia.DOCs.InstanceFinder.Wpf.Framework
 {

@@ -25,7 +25,7 @@ namespace SelroLia.DOCs.InstanceFinder.Wpf.Framework
 
 		public static void RegisterView(Type viewModelType, Type viewType)
 		{
-			FrameworkElemenelreRio factory = new FrameworkElemenelreRio(viewType);
+			FrameworkElementFactory factory = new FrameworkElementFactory(viewType);
 			ViewInfo view = new ViewInfo
 			{
 				ViewModelType = viewModelType,

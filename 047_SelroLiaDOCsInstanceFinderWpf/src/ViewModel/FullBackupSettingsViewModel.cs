@@ -86,7 +86,7 @@ namespace SelroLia.DOCs.InstanceFinder.Wpf.ViewModel
         }
 
         static void FillBackupFormats<T>(DatabaseServerType databaseServerType)
-            where T : Enum
+            where T : struct, Enum
         {
             Dictionary<DatabaseServerType, string[]>[] dictionaries = new Dictionary<DatabaseServerType, string[]>[]
             {

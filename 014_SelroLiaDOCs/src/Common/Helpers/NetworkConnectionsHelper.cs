@@ -182,6 +182,12 @@ namespace SelroLia.DOCs.Common.Helpers
 
 		public static List<TcpProcessRecord> GetAllTcpConnections()
 		{
+			// The table comes from Windows' IP helper (iphlpapi); elsewhere no connection is known.
+			if (!CurrentOperatingSystem.IsWindows())
+			{
+				return new List<TcpProcessRecord>();
+			}
+
 			var AF_INET = 2;    // NOTE: IP_v4
 			var buffSize = 0;
 
