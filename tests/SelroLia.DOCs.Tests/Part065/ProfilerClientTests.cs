@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.Tests.Part065
                         Assert.Contains(traced, request => request.Queries.Count > 0);
                 }
             });
-            });
+            }, "t22_prof_");
         }
     }
 }
