@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.Common
 		/// <summary>
 		/// Reads the whole file as one document of type T.
 		/// </summary>
-		public static T DeserializeFromFile<T>(string fileName)
+		public static T DeserializeFromFile<T>(this string fileName)
 		{
 			using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
 			using (XmlReader reader = XmlReader.Create(stream, CreateReaderSettings()))

@@ -1,6 +1,6 @@
 namespace SelroLia.DOCs.DbObfuscatorUI.Common
 {
-    using NLog;
+    using global::NLog;
 
     /// <summary>Логгер.</summary>
     public interface IDdoLogger

@@ -57,7 +57,7 @@ namespace SelroLia.DOCs.DbObfuscatorUI.Common
 		/// <summary>Кэшировать иконки.</summary>
 		private static void CacheIcons(ParameterGroupCollection parameterGroupCollection)
 		{
-			IEnumerable<ParameterGroup> nodes = parameterGroupCollection.Where(p => p.GroupType == ParameterGroupType.Node);
+			IEnumerable<ParameterGroup> nodes = parameterGroupCollection.Where(p => p.GroupType == ParameterGroupType.Reference);
 
 			foreach (ParameterGroup referenceGroup in nodes)
 			{
@@ -173,8 +173,8 @@ namespace SelroLia.DOCs.DbObfuscatorUI.Common
 			{
 				switch (group.GroupType)
 				{
-					case ParameterGroupType.SimpleParameterGroup:
-					case ParameterGroupType.MultiParameterGroup:
+					case ParameterGroupType.Table:
+					case ParameterGroupType.TableOneToMany:
 					{
 						ReferenceInfoNode parameterGroup = group.ToReferenceInfoNodeGroup();
 						

@@ -93,7 +93,7 @@ namespace SelroLia.DOCs.DbObfuscatorUI.Common
 			{
 				Name = "Obfuscation",
 				DdoDatabaseName = "ObfuscatedDB",
-				ObfuscateMode = DbObfuscatorCore.Enums.ObfuscateMode.Manual,
+				ObfuscateMode = DbObfuscatorCore.Enums.ObfuscateMode.Default,
 				DropBackup = false,
 				DropDdoDatabase = true,
 				UseExcluded = true,

@@ -5,6 +5,8 @@ using SelroLia.DOCs.DbObfuscatorUI.Properties;
 
 namespace SelroLia.DOCs.DbObfuscatorUI.Extensions
 {
+    using Resources = SelroLia.DOCs.DbObfuscatorUI.Properties.Resources;
+
     public static class DatabaseInfoExtensions
     {
         #region Methods

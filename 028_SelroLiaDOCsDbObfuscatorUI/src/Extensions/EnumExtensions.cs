@@ -4,6 +4,8 @@ using SelroLia.DOCs.DbObfuscatorUI.Properties;
 
 namespace SelroLia.DOCs.DbObfuscatorUI.Extensions
 {
+    using Resources = SelroLia.DOCs.DbObfuscatorUI.Properties.Resources;
+
     public static class EnumExtensions
     {
         #region Methods
@@ -18,10 +20,10 @@ namespace SelroLia.DOCs.DbObfuscatorUI.Extensions
                 case ObfuscateMode.CloneOnly:
                     return Resources.CloneOnlyMode;
 
-                case ObfuscateMode.Refs:
+                case ObfuscateMode.References:
                     return Resources.ReferencesMode;
 
-                case ObfuscateMode.Attachments:
+                case ObfuscateMode.Links:
                     return Resources.LinksMode;
 
                 case ObfuscateMode.Default:

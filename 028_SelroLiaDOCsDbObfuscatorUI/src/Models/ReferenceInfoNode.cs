@@ -5,6 +5,8 @@ using SelroLia.DOCs.DbObfuscatorUI.Properties;
 
 namespace SelroLia.DOCs.DbObfuscatorUI.Models
 {
+    using Resources = SelroLia.DOCs.DbObfuscatorUI.Properties.Resources;
+
     public class ReferenceInfoNode : PropertyChangedBase, IComparable<ReferenceInfoNode>
     {
         #region properties

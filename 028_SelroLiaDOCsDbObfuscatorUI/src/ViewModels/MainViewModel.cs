@@ -16,6 +16,8 @@ using SelroLia.DOCs.DbObfuscatorUI.Properties;
 
 namespace SelroLia.DOCs.DbObfuscatorUI.ViewModels
 {
+    using Resources = SelroLia.DOCs.DbObfuscatorUI.Properties.Resources;
+
     public class MainViewModel : DdoViewModel, IDisposable
     {
         private readonly StringBuilder _executionInfoBuilder = new StringBuilder();

@@ -60,9 +60,10 @@ namespace SelroLia.DOCs.DbObfuscatorUI.ViewModels
 				if (DdoSettings.ObfuscateMode != value)
 				{
 					DdoSettings.ObfuscateMode = value;
-					// AllowNoDocsDatabase is recomputed on every mode change, true only for
-					// NumbersDatesTimes, so switching away from that mode clears it again.
-					DdoSettings.AllowNoDocsDatabase = (value == ObfuscateMode.NumbersDatesTimes);
+					// AllowNoDocsDatabase is recomputed on every mode change. It was true only for a
+					// numbers/dates/times mode, which this version's ObfuscateMode does not have:
+					// every mode it offers works on a product database.
+					DdoSettings.AllowNoDocsDatabase = false;
 					RaisePropertyChanged(nameof(ObfuscateMode));
 				}
 			}

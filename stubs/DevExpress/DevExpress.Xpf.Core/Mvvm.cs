@@ -55,20 +55,166 @@ namespace DevExpress.Mvvm
 		protected void RaisePropertyChanged([CallerMemberName] string propertyName = null) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 	}
 
-	public abstract class ViewModelBase : BindableBase, ISupportServices
+	public interface ISupportParameter
 	{
+		object Parameter { get; set; }
+	}
+
+	public interface ISupportParentViewModel
+	{
+		object ParentViewModel { get; set; }
+	}
+
+	/// <summary>
+	/// The view model base: property bag values, the parameter and parent view model a view hands
+	/// down, and services found locally or through the parent.
+	/// </summary>
+	public abstract class ViewModelBase : BindableBase, ISupportServices, ISupportParameter, ISupportParentViewModel
+	{
+		private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 		private IServiceContainer _serviceContainer;
+		private object _parameter;
 
 		public IServiceContainer ServiceContainer => _serviceContainer ??= new ServiceContainer();
+
+		object ISupportParameter.Parameter
+		{
+			get => _parameter;
+			set
+			{
+				_parameter = value;
+				OnParameterChanged(value);
+			}
+		}
+
+		object ISupportParentViewModel.ParentViewModel { get; set; }
+
+		protected virtual void OnParameterChanged(object parameter)
+		{
+		}
+
+		protected T GetService<T>(ServiceSearchMode searchMode = ServiceSearchMode.PreferLocal) where T : class
+		{
+			var service = searchMode == ServiceSearchMode.PreferParents ? null : ServiceContainer.GetService<T>(searchMode);
+			var parent = ((ISupportParentViewModel)this).ParentViewModel as ISupportServices;
+			return service ?? parent?.ServiceContainer.GetService<T>(searchMode) ?? ServiceContainer.GetService<T>(searchMode);
+		}
+
+		protected T GetValue<T>([CallerMemberName] string propertyName = null)
+			=> _values.TryGetValue(propertyName, out var value) ? (T)value : default;
+
+		protected bool SetValue<T>(T value, [CallerMemberName] string propertyName = null) => SetValue(value, null, propertyName);
+
+		protected bool SetValue<T>(T value, Action changedCallback, [CallerMemberName] string propertyName = null)
+		{
+			if (EqualityComparer<T>.Default.Equals(GetValue<T>(propertyName), value))
+				return false;
+			_values[propertyName] = value;
+			RaisePropertyChanged(propertyName);
+			changedCallback?.Invoke();
+			return true;
+		}
+
+		protected void RaisePropertiesChanged(params string[] propertyNames)
+		{
+			foreach (var name in propertyNames)
+				RaisePropertyChanged(name);
+		}
+	}
+
+	public enum MessageButton
+	{
+		OK,
+		OKCancel,
+		YesNoCancel,
+		YesNo
+	}
+
+	public enum MessageIcon
+	{
+		None,
+		Error,
+		Question,
+		Warning,
+		Information
+	}
+
+	public enum MessageResult
+	{
+		None,
+		OK,
+		Cancel,
+		Yes,
+		No
+	}
+
+	public interface IMessageBoxService
+	{
+		MessageResult Show(string messageBoxText, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult);
+	}
+
+	public static class MessageBoxServiceExtensions
+	{
+		public static MessageResult ShowMessage(this IMessageBoxService service, string messageBoxText, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult = MessageResult.None)
+			=> service.Show(messageBoxText, caption, button, icon, defaultResult);
+	}
+
+	public interface IFileInfo
+	{
+		string DirectoryName { get; }
+
+		string Name { get; }
+	}
+
+	public static class FileInfoExtensions
+	{
+		public static string GetFullName(this IFileInfo fileInfo) => System.IO.Path.Combine(fileInfo.DirectoryName, fileInfo.Name);
+	}
+
+	public interface IOpenFileDialogService
+	{
+		string Filter { get; set; }
+
+		IFileInfo File { get; }
+
+		bool ShowDialog();
+	}
+
+	public interface IFolderBrowserDialogService
+	{
+		string ResultPath { get; }
+
+		bool ShowDialog();
 	}
 
 	public interface ISaveFileDialogService
 	{
 		string DefaultFileName { get; set; }
 
+		IFileInfo File { get; }
+
 		bool ShowDialog();
 
 		string GetFullFileName();
+	}
+}
+
+namespace DevExpress.Mvvm.DataAnnotations
+{
+	/// <summary>
+	/// Marks a view model method the view binds as a command (named after the method, with "Command").
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Method)]
+	public class CommandAttribute : Attribute
+	{
+		public string Name { get; set; }
+
+		public string CanExecuteMethodName { get; set; }
+	}
+
+	[AttributeUsage(AttributeTargets.Method)]
+	public class AsyncCommandAttribute : CommandAttribute
+	{
 	}
 }
 
@@ -163,6 +309,13 @@ namespace DevExpress.Mvvm.UI
 			set => SetValue(CommandParameterProperty, value);
 		}
 
+		/// <summary>
+		/// When set, the command gets what it makes of the event's sender and arguments.
+		/// </summary>
+		public IEventArgsConverter EventArgsConverter { get; set; }
+
+		public bool PassEventArgsToCommand { get; set; }
+
 		protected override void OnAttached()
 		{
 			var eventInfo = AssociatedObject.GetType().GetEvent(EventName);
@@ -172,8 +325,9 @@ namespace DevExpress.Mvvm.UI
 
 		private void OnEvent(object sender, EventArgs e)
 		{
-			if (Command != null && Command.CanExecute(CommandParameter))
-				Command.Execute(CommandParameter);
+			var parameter = EventArgsConverter != null ? EventArgsConverter.Convert(sender, e) : PassEventArgsToCommand ? e : CommandParameter;
+			if (Command != null && Command.CanExecute(parameter))
+				Command.Execute(parameter);
 		}
 	}
 
@@ -205,5 +359,90 @@ namespace DevExpress.Mvvm.UI
 		}
 
 		public string GetFullFileName() => _fileName;
+
+		public IFileInfo File => _fileName == null ? null : new FileInfoWrapper(_fileName);
+	}
+
+	internal sealed class FileInfoWrapper : IFileInfo
+	{
+		public FileInfoWrapper(string fileName)
+		{
+			DirectoryName = System.IO.Path.GetDirectoryName(fileName);
+			Name = System.IO.Path.GetFileName(fileName);
+		}
+
+		public string DirectoryName { get; }
+
+		public string Name { get; }
+	}
+
+	public class OpenFileDialogService : ServiceBase, IOpenFileDialogService
+	{
+		public string Filter { get; set; }
+
+		public IFileInfo File { get; private set; }
+
+		public bool ShowDialog()
+		{
+			var dialog = new Microsoft.Win32.OpenFileDialog { Filter = Filter ?? string.Empty };
+			if (dialog.ShowDialog() != true)
+				return false;
+			File = new FileInfoWrapper(dialog.FileName);
+			return true;
+		}
+	}
+
+	public class FolderBrowserDialogService : ServiceBase, IFolderBrowserDialogService
+	{
+		public string ResultPath { get; private set; }
+
+		public bool ShowDialog()
+		{
+			using (var dialog = new System.Windows.Forms.FolderBrowserDialog())
+			{
+				if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+					return false;
+				ResultPath = dialog.SelectedPath;
+				return true;
+			}
+		}
+	}
+
+	public class MessageBoxService : ServiceBase, IMessageBoxService
+	{
+		public MessageResult Show(string messageBoxText, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult)
+		{
+			var result = MessageBox.Show(messageBoxText, caption, (MessageBoxButton)(int)button, icon switch
+			{
+				MessageIcon.Error => MessageBoxImage.Error,
+				MessageIcon.Question => MessageBoxImage.Question,
+				MessageIcon.Warning => MessageBoxImage.Warning,
+				MessageIcon.Information => MessageBoxImage.Information,
+				_ => MessageBoxImage.None
+			});
+			return result switch
+			{
+				MessageBoxResult.OK => MessageResult.OK,
+				MessageBoxResult.Cancel => MessageResult.Cancel,
+				MessageBoxResult.Yes => MessageResult.Yes,
+				MessageBoxResult.No => MessageResult.No,
+				_ => MessageResult.None
+			};
+		}
+	}
+
+	/// <summary>
+	/// Turns an event's arguments into the command parameter of an EventToCommand.
+	/// </summary>
+	public abstract class EventArgsConverterBase<TArgs> : IEventArgsConverter
+	{
+		protected abstract object Convert(object sender, TArgs args);
+
+		object IEventArgsConverter.Convert(object sender, object args) => Convert(sender, (TArgs)args);
+	}
+
+	public interface IEventArgsConverter
+	{
+		object Convert(object sender, object args);
 	}
 }

@@ -6,6 +6,8 @@ using SelroLia.DOCs.DbObfuscatorUI.Properties;
 
 namespace SelroLia.DOCs.DbObfuscatorUI.Common.Converters
 {
+    using Resources = SelroLia.DOCs.DbObfuscatorUI.Properties.Resources;
+
     /// <summary>Конвертер типа параметра в строку.</summary>
     public class ParameterTypeIdToStringConverter : IValueConverter
     {

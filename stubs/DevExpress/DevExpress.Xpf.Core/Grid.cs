@@ -1,0 +1,152 @@
+// Compile-only stand-in for DevExpress.Xpf.Grid: the tree view control (on a WPF TreeView), its
+// node image selector and node sort event, and the tree list node the data layer gives.
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace DevExpress.Data.TreeList
+{
+	public class TreeListNodeBase
+	{
+		public object Content { get; set; }
+	}
+}
+
+namespace DevExpress.Xpf.Grid
+{
+	public class RowData
+	{
+		public object Row { get; set; }
+	}
+
+	public class TreeViewCustomNodeSortEventArgs : RoutedEventArgs
+	{
+		public object Node1 { get; set; }
+
+		public object Node2 { get; set; }
+
+		public int Result { get; set; }
+	}
+
+	public class TreeViewControl : TreeView
+	{
+		public static readonly DependencyProperty ChildNodesPathProperty = DependencyProperty.Register(nameof(ChildNodesPath), typeof(string), typeof(TreeViewControl));
+
+		public static readonly DependencyProperty TreeViewFieldNameProperty = DependencyProperty.Register(nameof(TreeViewFieldName), typeof(string), typeof(TreeViewControl));
+
+		public static readonly DependencyProperty CheckBoxFieldNameProperty = DependencyProperty.Register(nameof(CheckBoxFieldName), typeof(string), typeof(TreeViewControl));
+
+		public static readonly DependencyProperty NodeImageSelectorProperty = DependencyProperty.Register(nameof(NodeImageSelector), typeof(TreeList.TreeListNodeImageSelector), typeof(TreeViewControl));
+
+		public string ChildNodesPath
+		{
+			get => (string)GetValue(ChildNodesPathProperty);
+			set => SetValue(ChildNodesPathProperty, value);
+		}
+
+		public string TreeViewFieldName
+		{
+			get => (string)GetValue(TreeViewFieldNameProperty);
+			set => SetValue(TreeViewFieldNameProperty, value);
+		}
+
+		public string CheckBoxFieldName
+		{
+			get => (string)GetValue(CheckBoxFieldNameProperty);
+			set => SetValue(CheckBoxFieldNameProperty, value);
+		}
+
+		public bool ShowCheckBoxes { get; set; }
+
+		public bool AllowRecursiveNodeChecking { get; set; }
+
+		public TreeList.TreeListNodeImageSelector NodeImageSelector
+		{
+			get => (TreeList.TreeListNodeImageSelector)GetValue(NodeImageSelectorProperty);
+			set => SetValue(NodeImageSelectorProperty, value);
+		}
+
+		public event EventHandler<TreeViewCustomNodeSortEventArgs> CustomNodeSort;
+
+		public void ExpandAllNodes() => SetExpanded(this, true);
+
+		public void CollapseAllNodes() => SetExpanded(this, false);
+
+		/// <summary>
+		/// Clears the check field of every node (the field CheckBoxFieldName names).
+		/// </summary>
+		public void UncheckAllNodes()
+		{
+			if (ItemsSource == null || string.IsNullOrEmpty(CheckBoxFieldName))
+				return;
+			foreach (var item in ItemsSource)
+				item.GetType().GetProperty(CheckBoxFieldName)?.SetValue(item, (bool?)false);
+		}
+
+		private static void SetExpanded(ItemsControl control, bool expanded)
+		{
+			foreach (var item in control.Items)
+			{
+				if (control.ItemContainerGenerator.ContainerFromItem(item) is TreeViewItem container)
+				{
+					container.IsExpanded = expanded;
+					SetExpanded(container, expanded);
+				}
+			}
+		}
+	}
+}
+
+namespace DevExpress.Xpf.Grid.TreeList
+{
+	public class TreeListRowData : RowData
+	{
+		public bool IsExpanded { get; set; }
+	}
+
+	public abstract class TreeListNodeImageSelector
+	{
+		public abstract ImageSource Select(TreeListRowData rowData);
+	}
+}
+
+namespace DevExpress.Xpf.Grid
+{
+	public abstract class DataViewBase : Control
+	{
+	}
+
+	public class TableView : DataViewBase
+	{
+	}
+
+	public class TreeListView : DataViewBase
+	{
+	}
+
+	/// <summary>
+	/// The grid, on a WPF DataGrid; its view sets how rows are shown.
+	/// </summary>
+	public class GridControl : DataGrid
+	{
+		public DataViewBase View { get; set; }
+	}
+
+	public class TreeListControl : GridControl
+	{
+	}
+}
+
+namespace DevExpress.Xpf.Grid.LookUp
+{
+	/// <summary>
+	/// A combo box whose drop-down shows the content template given (a grid or a tree).
+	/// </summary>
+	public class LookUpEdit : ComboBox
+	{
+		public ControlTemplate PopupContentTemplate { get; set; }
+
+		public bool AutoPopulateColumns { get; set; }
+	}
+}
