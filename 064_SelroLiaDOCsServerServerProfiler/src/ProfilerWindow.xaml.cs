@@ -100,7 +100,7 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 
 		public void OpenTraceFile(string fileName)
 		{
-			ExecuteBackgroundAction(GetTraceActionMethod(fileName, true), fileName, Resources.DataLoading);
+			ExecuteBackgroundAction(GetTraceActionMethod(fileName, true), fileName, Properties.Resources.DataLoading);
 		}
 
 		#region Update controls
@@ -142,20 +142,20 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 
 			if (ConnectedToServer)
 			{
-				Title = Resources.ProfilerWindowTitle + " - " + profiler.ServerName;
+				Title = Properties.Resources.ProfilerWindowTitle + " - " + profiler.ServerName;
 			}
 
-			DataContext = new ProfilerControlVM(Resources.ProfilerControlVmMainContext, Dispatcher, ProfilerControlVMType.MainWindow, true);
+			DataContext = new ProfilerControlVM(Properties.Resources.ProfilerControlVmMainContext, Dispatcher, ProfilerControlVMType.MainWindow, true);
 
 			// The tabs are added in this order, trace first, so index 0 in WindowLoaded selects
 			// the live trace tab.
-			DynTraceTab = DxDocumentPanelFactory.CreateDynTraceTabItem(this, Dispatcher, profiler, Resources.tabTrace);
+			DynTraceTab = DxDocumentPanelFactory.CreateDynTraceTabItem(this, Dispatcher, profiler, Properties.Resources.tabTrace);
 			mainDocumentGroup.Items.Add(DynTraceTab);
 
-			DynStatistics = DxDocumentPanelFactory.CreateDynStatisticsTabItem(Dispatcher, profiler, Resources.tabStatistics);
+			DynStatistics = DxDocumentPanelFactory.CreateDynStatisticsTabItem(Dispatcher, profiler, Properties.Resources.tabStatistics);
 			mainDocumentGroup.Items.Add(DynStatistics);
 
-			DynDeadlocks = DxDocumentPanelFactory.CreateDynDeadlocksTabItem(Dispatcher, profiler, Resources.tabDeadlocks);
+			DynDeadlocks = DxDocumentPanelFactory.CreateDynDeadlocksTabItem(Dispatcher, profiler, Properties.Resources.tabDeadlocks);
 			mainDocumentGroup.Items.Add(DynDeadlocks);
 		}
 
@@ -197,7 +197,7 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 		{
 			var openFileDialog = new OpenFileDialog
 			{
-				Filter = Resources.OpenTraceFileMasks
+				Filter = Properties.Resources.OpenTraceFileMasks
 			};
 
 			if (openFileDialog.ShowDialog() != true)
@@ -222,7 +222,7 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 
 			if (tabType.OneOf(ProfilerControlVMType.DynTrace, ProfilerControlVMType.Trace))
 			{
-				ShowSaveDialog(Resources.SaveTraceFileMasks);
+				ShowSaveDialog(Properties.Resources.SaveTraceFileMasks);
 				return;
 			}
 
@@ -230,7 +230,7 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 			{
 				var saveFileDialog = new SaveFileDialog
 				{
-					Filter = Resources.StatisticsFileMasks,
+					Filter = Properties.Resources.StatisticsFileMasks,
 					FileName = $"{_profiler.ServerStatistics.Database} [{DateTime.Now.ToString(_traceFileNameDateTimeFormat)}]"
 				};
 
@@ -245,7 +245,7 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 
 		private void ExportMenuItem(object sender, DevExpress.Xpf.Bars.ItemClickEventArgs e)
 		{
-			ShowSaveDialog(Resources.ExportTraceFileMasks);
+			ShowSaveDialog(Properties.Resources.ExportTraceFileMasks);
 		}
 
 		private void ShowSaveDialog(string filter)
@@ -264,7 +264,7 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 				return;
 			}
 
-			ExecuteBackgroundAction(GetTraceActionMethod(saveFileDialog.FileName, false), saveFileDialog.FileName, Resources.DataSaving);
+			ExecuteBackgroundAction(GetTraceActionMethod(saveFileDialog.FileName, false), saveFileDialog.FileName, Properties.Resources.DataSaving);
 		}
 
 		private static string BuildDatabaseName(string fileName, ToolkitDatabaseInformation info)
@@ -338,7 +338,7 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 		{
 			var openFileDialog = new OpenFileDialog
 			{
-				Filter = Resources.StatisticsFileMasks,
+				Filter = Properties.Resources.StatisticsFileMasks,
 				CheckFileExists = true,
 				Multiselect = true
 			};
@@ -401,7 +401,7 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 			{
 				Logger.LogError(e);
 				// Every failure, whether loading or saving, shows the save-error message.
-				Dispatcher.Invoke(() => DXMessageBox.Show(Resources.Error_SaveTraceDetails, Resources.Error_SaveTrace));
+				Dispatcher.Invoke(() => DXMessageBox.Show(Properties.Resources.Error_SaveTraceDetails, Properties.Resources.Error_SaveTrace));
 			}
 
 			EnableControlsForSerialization(true);
@@ -546,7 +546,7 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 			}
 			catch (Exception ex)
 			{
-				DXMessageBox.Show(this, ex.ToStringCustom(), Resources.Error);
+				DXMessageBox.Show(this, ex.ToStringCustom(), Properties.Resources.Error);
 			}
 		}
 
@@ -605,7 +605,7 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 
 			if (DXMessageBox.Show
 				(
-					Resources.ConfirmCloseApplication,
+					Properties.Resources.ConfirmCloseApplication,
 					Title,
 					MessageBoxButton.YesNo,
 					MessageBoxImage.Question

@@ -71,16 +71,16 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
             string lockType;
             switch (itemLockType)
             {
-                case ItemLockType.FILE:
+                case ItemLockType.FileLock:
                     lockType = Properties.Resources.lockTypeFile;
                     break;
-                case ItemLockType.PAGE:
+                case ItemLockType.PageLock:
                     lockType = Properties.Resources.lockTypePage;
                     break;
-                case ItemLockType.KEY:
+                case ItemLockType.KeyLock:
                     lockType = Properties.Resources.lockTypeKey;
                     break;
-                case ItemLockType.RID:
+                case ItemLockType.RidLock:
                     lockType = Properties.Resources.lockTypeRid;
                     break;
                 default:

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SelroLia.DOCs.DatabaseToolkit;
 using SelroLia.DOCs.ServerProfiler.Common.Contracts;
 
 namespace SelroLia.DOCs.Server.ServerProfiler.UI
@@ -16,21 +17,21 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
             // Ordered by Description; every other style ends with it as a final tie-breaker.
             SortOrders = new Dictionary<SortByStyle, string>
             {
-                { SortByStyle.SortByAlpha, $"{nameof(TableTreeViewItem.Description)}, {nameof(TableTreeViewItem.Writes)} desc, {nameof(TableTreeViewItem.Reads)} desc"},
-                { SortByStyle.SortBySumWrites, $"{nameof(TableTreeViewItem.Writes)} desc, {nameof(TableTreeViewItem.Reads)} desc, {nameof(TableTreeViewItem.Description)}"},
-                { SortByStyle.SortBySumReads, $"{nameof(TableTreeViewItem.Reads)} desc, {nameof(TableTreeViewItem.Writes)} desc, {nameof(TableTreeViewItem.Description)}"},
-                { SortByStyle.SortByRatioWrites, $"{nameof(TableTreeViewItem.WritesRatio)} desc, {nameof(TableTreeViewItem.Reads)} desc, {nameof(TableTreeViewItem.Writes)} desc, {nameof(TableTreeViewItem.Description)}"},
-                { SortByStyle.SortByRatioReads, $"{nameof(TableTreeViewItem.ReadsRatio)} desc, {nameof(TableTreeViewItem.Writes)} desc, {nameof(TableTreeViewItem.Reads)} desc, {nameof(TableTreeViewItem.Description)}"},
+                { SortByStyle.TableName, $"{nameof(TableTreeViewItem.Description)}, {nameof(TableTreeViewItem.Writes)} desc, {nameof(TableTreeViewItem.Reads)} desc"},
+                { SortByStyle.Writes, $"{nameof(TableTreeViewItem.Writes)} desc, {nameof(TableTreeViewItem.Reads)} desc, {nameof(TableTreeViewItem.Description)}"},
+                { SortByStyle.Reads, $"{nameof(TableTreeViewItem.Reads)} desc, {nameof(TableTreeViewItem.Writes)} desc, {nameof(TableTreeViewItem.Description)}"},
+                { SortByStyle.WritesReads, $"{nameof(TableTreeViewItem.WritesRatio)} desc, {nameof(TableTreeViewItem.Reads)} desc, {nameof(TableTreeViewItem.Writes)} desc, {nameof(TableTreeViewItem.Description)}"},
+                { SortByStyle.ReadsWrites, $"{nameof(TableTreeViewItem.ReadsRatio)} desc, {nameof(TableTreeViewItem.Writes)} desc, {nameof(TableTreeViewItem.Reads)} desc, {nameof(TableTreeViewItem.Description)}"},
             };
 
             // Same orders keyed on TableName instead of Description.
             SortOrdersTables = new Dictionary<SortByStyle, string>
             {
-                { SortByStyle.SortByAlpha, $"{nameof(TableTreeViewItem.TableName)}, { nameof(TableTreeViewItem.Writes)} desc, { nameof(TableTreeViewItem.Reads)} desc"},
-                { SortByStyle.SortBySumWrites, $"{nameof(TableTreeViewItem.Writes)} desc, { nameof(TableTreeViewItem.Reads)} desc, { nameof(TableTreeViewItem.TableName)}"},
-                { SortByStyle.SortBySumReads, $"{nameof(TableTreeViewItem.Reads)} desc, { nameof(TableTreeViewItem.Writes)} desc, { nameof(TableTreeViewItem.TableName)}"},
-                { SortByStyle.SortByRatioWrites, $"{nameof(TableTreeViewItem.WritesRatio)} desc, { nameof(TableTreeViewItem.Reads)} desc, { nameof(TableTreeViewItem.Writes)} desc, {nameof(TableTreeViewItem.TableName)}"},
-                { SortByStyle.SortByRatioReads, $"{nameof(TableTreeViewItem.ReadsRatio)} desc, { nameof(TableTreeViewItem.Writes)} desc, { nameof(TableTreeViewItem.Reads)} desc, {nameof(TableTreeViewItem.TableName)}"},
+                { SortByStyle.TableName, $"{nameof(ToolkitTableInformation.TableName)}, { nameof(TableTreeViewItem.Writes)} desc, { nameof(TableTreeViewItem.Reads)} desc"},
+                { SortByStyle.Writes, $"{nameof(TableTreeViewItem.Writes)} desc, { nameof(TableTreeViewItem.Reads)} desc, { nameof(ToolkitTableInformation.TableName)}"},
+                { SortByStyle.Reads, $"{nameof(TableTreeViewItem.Reads)} desc, { nameof(TableTreeViewItem.Writes)} desc, { nameof(ToolkitTableInformation.TableName)}"},
+                { SortByStyle.WritesReads, $"{nameof(TableTreeViewItem.WritesRatio)} desc, { nameof(TableTreeViewItem.Reads)} desc, { nameof(TableTreeViewItem.Writes)} desc, {nameof(ToolkitTableInformation.TableName)}"},
+                { SortByStyle.ReadsWrites, $"{nameof(TableTreeViewItem.ReadsRatio)} desc, { nameof(TableTreeViewItem.Writes)} desc, { nameof(TableTreeViewItem.Reads)} desc, {nameof(ToolkitTableInformation.TableName)}"},
             };
         }
     }

@@ -30,7 +30,7 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 
         public string TableNameFilter { get; set; }
 
-        public void AddStatistics(ToolkitDatabaseInformation statistics, bool analyse)
+        public void AddStatistics(ToolkitDatabaseInformation statistics, bool analyse = false)
         {
             // Replaces the table list in place on the passed model before wrapping it in a node.
             if (analyse)
@@ -86,7 +86,7 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
         {
             switch (style)
             {
-                case SortByStyle.SortBySumWrites:
+                case SortByStyle.Writes:
                     return tables
                         .OrderBy(t => t.Table == null)
                         .ThenByDescending(t => t.Table?.Writes ?? 0)
@@ -94,7 +94,7 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
                         .ThenBy(t => t.Table?.TableName)
                         .ToList();
 
-                case SortByStyle.SortBySumReads:
+                case SortByStyle.Reads:
                     return tables
                         .OrderBy(t => t.Table == null)
                         .ThenByDescending(t => t.Table?.Reads ?? 0)

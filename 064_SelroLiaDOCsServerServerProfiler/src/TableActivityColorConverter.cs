@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
         {
             // The cast throws if the bound value is null or not a ToolkitTableActivity.
             ToolkitTableActivity tableActivity = (ToolkitTableActivity)value;
-            return tableActivity == ToolkitTableActivity.WriteExclusive ? Colors.Red : Colors.Black;
+            return tableActivity == ToolkitTableActivity.Writes ? Colors.Red : Colors.Black;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -96,13 +96,13 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 							case PredicateType.ClientViewName:
 								isItemValid = item.ClientViewName.Contains(predicate.Value);
 								break;
-							case PredicateType.DatabaseQuery:
+							case PredicateType.Queries:
 								isItemValid = item.Queries.Any(x => x.Text.Contains(predicate.Value));
 								break;
 							// The value is compared with TimeSpan ticks of 100 ns. For example,
 							// "10000000" keeps only requests lasting at least one second. An
 							// unparsable value leaves isItemValid unchanged.
-							case PredicateType.MinDuration:
+							case PredicateType.Duration:
 								if (long.TryParse(predicate.Value, out long minDuration))
 								{
 									isItemValid = item.Duration.Ticks >= minDuration;
@@ -111,7 +111,7 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 								break;
 							// The start bound is required. The end bound in Value2 is applied only
 							// when it parses.
-							case PredicateType.DateRange:
+							case PredicateType.Time:
 								if (long.TryParse(predicate.Value, out long fromDateTicks))
 								{
 									isItemValid = item.StartTime.Ticks >= fromDateTicks;

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -29,6 +30,26 @@ namespace SelroLia.DOCs.Common
 			using (var stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
 			{
 				return (T)new BinaryFormatter { Binder = binder }.Deserialize(stream);
+			}
+		}
+
+		/// <summary>
+		/// Reads a file holding several values written one after another (a value saved in parts):
+		/// each part read is joined to the ones before by the defragmentation method, which starts
+		/// the whole from the default value.
+		/// </summary>
+		public static T OpenBinary<T>(string fileName, Func<T, T, T> defragmentation, SerializationBinder binder = null)
+		{
+			using (var stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+			{
+				var formatter = new BinaryFormatter { Binder = binder };
+				T result = default;
+				while (stream.Position < stream.Length)
+				{
+					result = defragmentation(result, (T)formatter.Deserialize(stream));
+				}
+
+				return result;
 			}
 		}
 	}

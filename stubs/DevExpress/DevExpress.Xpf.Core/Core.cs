@@ -11,6 +11,49 @@ namespace DevExpress.Xpf.Core
 	{
 	}
 
+	/// <summary>
+	/// A DevExpress theme: its name and the assembly that holds it.
+	/// </summary>
+	public sealed class Theme
+	{
+		private static readonly System.Collections.Generic.List<Theme> _themes = new System.Collections.Generic.List<Theme>();
+
+		private Theme(string name)
+		{
+			Name = name;
+			AssemblyName = "DevExpress.Xpf.Themes." + name + ".v22.2, Culture=neutral";
+			_themes.Add(this);
+		}
+
+		public string Name { get; }
+
+		public string AssemblyName { get; }
+
+		public static System.Collections.Generic.IReadOnlyList<Theme> Themes => _themes;
+
+		public static readonly Theme DXStyle = new Theme(nameof(DXStyle));
+		public static readonly Theme Office2019White = new Theme(nameof(Office2019White));
+		public static readonly Theme Office2019DarkGray = new Theme(nameof(Office2019DarkGray));
+		public static readonly Theme Office2019Colorful = new Theme(nameof(Office2019Colorful));
+		public static readonly Theme Office2019Black = new Theme(nameof(Office2019Black));
+		public static readonly Theme Office2010Black = new Theme(nameof(Office2010Black));
+		public static readonly Theme Office2010Blue = new Theme(nameof(Office2010Blue));
+		public static readonly Theme Office2010Silver = new Theme(nameof(Office2010Silver));
+		public static readonly Theme VS2017Light = new Theme(nameof(VS2017Light));
+		public static readonly Theme VS2017Dark = new Theme(nameof(VS2017Dark));
+		public static readonly Theme VS2017Blue = new Theme(nameof(VS2017Blue));
+		public static readonly Theme MetropolisDark = new Theme(nameof(MetropolisDark));
+		public static readonly Theme MetropolisLight = new Theme(nameof(MetropolisLight));
+	}
+
+	/// <summary>
+	/// The theme every window of the application takes.
+	/// </summary>
+	public static class ApplicationThemeHelper
+	{
+		public static string ApplicationThemeName { get; set; }
+	}
+
 	public static class DXMessageBox
 	{
 		public static MessageBoxResult Show(string text) => MessageBox.Show(text);

@@ -17,6 +17,15 @@ namespace DevExpress.Xpf.Docking
 		public bool ShowCloseButton { get; set; } = true;
 
 		public DataTemplate CaptionTemplate { get; set; }
+
+		public bool AllowContextMenu { get; set; } = true;
+
+		public bool AllowRename { get; set; } = true;
+
+		/// <summary>
+		/// The element the item shows.
+		/// </summary>
+		public UIElement Control => Content as UIElement;
 	}
 
 	public class LayoutPanel : BaseLayoutItem

@@ -5,6 +5,7 @@ using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database.Profiler;
 using SelroLia.DOCs.ServerProfiler.Common.Contracts;
+using SelroLia.DOCs.ServerProfiler.Common.Converters;
 using SelroLia.DOCs.ServerProfiler.Common.Tracing;
 using Xunit;
 
@@ -115,6 +116,25 @@ namespace SelroLia.DOCs.Tests.Part065
             Assert.Equal("r1", opened.Single().RequestName);
             Assert.Equal(TimeSpan.FromSeconds(2), opened.Single().Duration);
             Assert.Equal("select * from Users where Id = 1", opened.Single().Queries.Single().Text);
+        }
+
+        // A trace of the older binary format: the requests written in parts one after another,
+        // opened whole as 064 opens a .trace that is no trace database.
+        [Fact]
+        public void LegacyBinaryTraceOpensWithAllItsParts()
+        {
+            string path = Path.Combine(_folder, "legacy.trace");
+            using (var stream = File.Create(path))
+            {
+                var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+                formatter.Serialize(stream, new ObservableCollection<ServerRequestInfo> { Request("r1", 1), Request("r2", 2) });
+                formatter.Serialize(stream, new ObservableCollection<ServerRequestInfo> { Request("r3", 3) });
+            }
+
+            var opened = BinarySerializerHelper.OpenBinary<ObservableCollection<ServerRequestInfo>>(path,
+                ServerRequestInfo.DefragmentationMethod, TraceTypesDeserializationConverter.Instance);
+            Assert.Equal(new[] { "r1", "r2", "r3" }, opened.Select(x => x.RequestName));
+            Assert.Equal("select * from Users where Id = 1", opened[2].Queries.Single().Text);
         }
     }
 }

@@ -84,7 +84,7 @@ namespace SelroLia.DOCs.Server.ServerProfiler
 		{
 			var exception = ExceptionHelper.ToStringCustom(e.Exception);
 			Logger.LogError(exception);
-			DXMessageBox.Show(exception, Properties.Resources.Error);
+			DXMessageBox.Show(exception, ServerProfiler.Properties.Resources.Error);
 			// Marking the exception handled keeps the application running after the message box
 			// closes.
 			e.Handled = true;
