@@ -16,6 +16,7 @@ namespace SelroLia.DOCs.ServerSetup
 	using SelroLia.DOCs.DatabaseToolkit;
 	using SelroLia.DOCs.DatabaseToolkit.Classes;
 	using SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices;
+	using FileSystemAccessRights = SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices.FileSystemAccessRights;
 	using SelroLia.DOCs.ServerSetup.Actions;
 	using SelroLia.DOCs.ServerSetup.Actions.Tests;
 	using SelroLia.DOCs.ServerSetup.Configuration;
@@ -272,7 +273,7 @@ namespace SelroLia.DOCs.ServerSetup
 						return false;
 					}
 
-					if (sqlDatabaseInfo.DatabaseState != SqlServerDatabaseState.Normal)
+					if (sqlDatabaseInfo.DatabaseState != SqlServerDatabaseState.Online)
 					{
 						String message = String.Format(Resources.InvalidDatabaseState, databaseInfo.DatabaseName, sqlDatabaseInfo.DatabaseState);
 						XtraMessageBox.Show(MainForm, message, Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -4,14 +4,15 @@ namespace SelroLia.DOCs.Common
 {
 	public static partial class StringsHelper
 	{
-		private static readonly string[] _newLines = { "\r\n", "\n", "\r" };
-
 		/// <summary>
-		/// The lines of the text, split at any line break ("\r\n", "\n" or "\r").
+		/// The text's lines, split at "\r\n", "\n" or "\r"; null gives no lines.
 		/// </summary>
 		public static string[] SplitByNewLine(this string text, StringSplitOptions options = StringSplitOptions.None)
 		{
-			return text.Split(_newLines, options);
+			if (text == null)
+				return Array.Empty<string>();
+
+			return text.Split(new[] { "\r\n", "\n", "\r" }, options);
 		}
 	}
 }
