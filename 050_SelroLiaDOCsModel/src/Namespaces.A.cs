@@ -2,7 +2,6 @@
 // this build: declared here so that those directives resolve; none of their types is used.
 namespace SelroLia.DOCs.Common.References { }
 namespace SelroLia.DOCs.Common.Tasks { }
-namespace SelroLia.DOCs.Common.Utilities { }
 namespace SelroLia.DOCs.Data.Internal { }
 namespace SelroLia.DOCs.Data.Objects { }
 namespace SelroLia.DOCs.Exceptions { }

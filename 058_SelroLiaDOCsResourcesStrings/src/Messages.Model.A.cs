@@ -30,5 +30,14 @@ namespace SelroLia.DOCs.Resources.Strings {
                 return ResourceManager.GetString("FileSegmentStoreCreationExceptionMessage", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Objects are read by an iterator in the order of their identifiers; sorting by parameters is not supported..
+        /// </summary>
+        public static string IteratorSortFieldsNotSupported {
+            get {
+                return ResourceManager.GetString("IteratorSortFieldsNotSupported", resourceCulture);
+            }
+        }
     }
 }

@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.Model.Internal
 
             // An already true HasChildren is never reset here, and an unloaded or empty collection
             // leaves the flags as they are.
-            if (children == null || children.State == ReferenceObjectCollectionState.NoItems || baseObject.ObjectInfo.HasChildren == true)
+            if (children == null || children.State == LoadState.NotLoaded || baseObject.ObjectInfo.HasChildren == true)
                 return;
 
             baseObject.ObjectInfo.HasChildren = children.CountLoaded > 0;

@@ -61,6 +61,31 @@ namespace SelroLia.DOCs.Model
 			return value;
 		}
 
+		/// <summary>
+		/// The items the asynchronous predicate accepts, tested one after another in the sequence's order.
+		/// </summary>
+		public static async IAsyncEnumerable<T> WhereAsync<T>(this IEnumerable<T> source, Func<T, CancellationToken, ValueTask<Boolean>> predicate,
+			[EnumeratorCancellation] CancellationToken token = default)
+		{
+			foreach (T item in source)
+			{
+				token.ThrowIfCancellationRequested();
+				if (await predicate(item, token).ConfigureAwait(false))
+					yield return item;
+			}
+		}
+
+		/// <summary>
+		/// Whether the two values differ by no more than floating-point rounding (relative to the
+		/// larger of them, and absolutely near zero).
+		/// </summary>
+		public static bool IsApproximatelyEqualTo(this double value, double other)
+		{
+			const double tolerance = 1e-9;
+
+			return Math.Abs(value - other) <= tolerance * Math.Max(1.0, Math.Max(Math.Abs(value), Math.Abs(other)));
+		}
+
 		public static void Deconstruct<TKey, TValue>(this KeyValuePair<TKey, TValue> pair, out TKey key, out TValue value)
 		{
 			key = pair.Key;

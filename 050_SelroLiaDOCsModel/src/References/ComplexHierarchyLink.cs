@@ -201,6 +201,11 @@ namespace SelroLia.DOCs.Model.References
 		internal ReferenceObject SaveWith { get; set; }
 
 		/// <summary>
+		/// The link a new link was copied from.
+		/// </summary>
+		internal ComplexHierarchyLink Prototype { get; set; }
+
+		/// <summary>
 		/// Набор сохранения связей экземпляров объектов, в котором участвует связь.
 		/// </summary>
 		internal ComplexHierarchyLinkSaveSet SaveSet { get; set; }

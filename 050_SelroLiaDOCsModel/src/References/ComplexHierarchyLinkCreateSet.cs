@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.Model.References
 				if( child.Reference.Id != reference.Id )
 					throw new InvalidOperationException( string.Format( @Strings.Messages.ReferenceNotContainsNamedObjectError, child, reference ) );
 
-				parents.ForEach( parent => reference.ValidateNewComplexHierarchyLink( parent, child, child.Class, validateLicense: true ) );
+				parents.ForEach( parent => reference.ValidateNewComplexHierarchyLink( parent, child, child.Class, throwOnError: true ) );
 
 				if( child.IsAdded )
 					addedChild = child;
@@ -101,12 +101,12 @@ namespace SelroLia.DOCs.Model.References
 			// per parent.
 			foreach( var pair in parents.GroupBy( x => x.Class ) )
 			{
-				reference.CheckLicense( pair.Key, validateLicense: true );
+				reference.CheckLicense( pair.Key, throwOnError: true );
 
 				foreach( var subClass in subClasses )
 				{
 					if( !pair.Key.CanCreateChildObject( subClass ) )
-						throw new ObjectClassesNotCompatibleException( parent: reference, subClass, templateObject: pair.First() );
+						throw new ObjectClassesNotCompatibleException( reference, subClass, pair.First() );
 				}
 			}
 		}
@@ -115,7 +115,7 @@ namespace SelroLia.DOCs.Model.References
 		{
 			// Only the first failed server check is reported; result codes not named below fall
 			// through and linking goes on.
-			var checkLinkError = checkLinksResult.FirstOrDefault( x => x.CheckLinkResult != Data.CheckLinkResult.Successful );
+			var checkLinkError = checkLinksResult.FirstOrDefault( x => x.CheckLinkResult != Data.CheckLinkResult.NoError );
 			if( checkLinkError is not null )
 			{
 				// Ids are looked up on both sides because the server may report a pair in either
@@ -125,10 +125,10 @@ namespace SelroLia.DOCs.Model.References
 
 				switch( checkLinkError.CheckLinkResult )
 				{
-					case Data.CheckLinkResult.HierarchyLinkAlreadyExists:
+					case Data.CheckLinkResult.Exists:
 						throw new InvalidOperationException( string.Format( @Strings.Messages.ObjectAlreadyExistsInParentError, child, parent ) );
 
-					case Data.CheckLinkResult.HierarchyLinkRecursion:
+					case Data.CheckLinkResult.Recursion:
 						throw new InvalidOperationException( string.Format( @Strings.Messages.HierarchyLinkRecursionError, child, parent ) );
 				}
 			}

@@ -40,7 +40,7 @@ namespace SelroLia.DOCs.Model.References
 				{
 					var referenceId = pair.Key;
 					var linkArray   = pair.Value.ToArray();
-					var result      = connection.Server.SaveComplexHierarchyLinks( referenceId, linkArray );
+					var result      = connection.Server.SaveComplexHierarchyLinks( referenceId, linkArray, null );
 					FillResult( referenceId, result, resultData );
 				}
 			}

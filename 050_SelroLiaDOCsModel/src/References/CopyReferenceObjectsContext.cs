@@ -134,6 +134,11 @@ namespace SelroLia.DOCs.Model.References
 		public NomenclatureHierarchyLink NomenclatureHierarchyLink { get; set; }
 
 		/// <summary>
+		/// Guids of the objects the copy started from; kept in <see cref="Parameters"/> under this name.
+		/// </summary>
+		public Guid[] SourceObjects => Parameters.TryGetValue(nameof(SourceObjects), out object ids) ? ids as Guid[] : null;
+
+		/// <summary>
 		/// Возвращает перечень параметров, значения которых пропускаются при копировании объектов.
 		/// </summary>
 		public Dictionary<string, object> Parameters

@@ -12,7 +12,7 @@ namespace SelroLia.DOCs.Model.References
 		/// <summary>
 		/// The value of a path that leads nowhere (no object, no parameter).
 		/// </summary>
-		public static readonly ObjectValue Null = new ObjectValue<object>(null);
+		public static readonly ObjectValue Null = new NullObjectValue();
 
 		/// <summary>
 		/// The value held.
@@ -54,5 +54,15 @@ namespace SelroLia.DOCs.Model.References
 		public int ToInt32() => Convert.ToInt32(GetValue(), CultureInfo.CurrentCulture);
 
 		public override string ToString() => GetValue()?.ToString() ?? string.Empty;
+	}
+
+	/// <summary>
+	/// The value of a path that leads nowhere: the type of <see cref="ObjectValue.Null"/>.
+	/// </summary>
+	public sealed class NullObjectValue : ObjectValue<object>
+	{
+		internal NullObjectValue() : base(null)
+		{
+		}
 	}
 }

@@ -50,7 +50,7 @@ namespace SelroLia.DOCs.Model.References
 
 			// Passing maxCount -1 with offset 0 loads every master object reachable through the
 			// link in a single request.
-			await loader.LoadNextAsync(LoadSettings, maxCount: -1, offset: 0, token)
+			await loader.LoadNextAsync(LoadSettings, count: -1, offset: 0, token)
 				.ConfigureAwait(false);
 
 			return loader.GetObjects(true);
@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.Model.References
 			using var filter = new Filter(ParameterGroup);
 			filter.Terms.AddTerm(parameter, op, value);
 			
-			return Find(filter, maxCount, additionalSettings: loadSettings);
+			return Find(filter, maxCount, parent: null, loadSettings: loadSettings);
 		}
 
 		/// <summary>
@@ -111,7 +111,7 @@ namespace SelroLia.DOCs.Model.References
 			using var filter = new Filter(ParameterGroup);
 			filter.Terms.AddTerm(parameter, op, value);
 			
-			return FindAsync(filter, maxCount, additionalSettings: loadSettings, token: token);
+			return FindAsync(filter, maxCount, parent: null, loadSettings: loadSettings, token: token);
 		}
 
 		/// <summary>
@@ -544,7 +544,7 @@ namespace SelroLia.DOCs.Model.References
 				// For any other group, the full set is loaded with no limit, because maxCount is
 				// -1. The cache is then probed for each missing id, and ids the load did not
 				// produce are silently left out of the result.
-				Objects.Load(loadSettingsParam: loadSettings, maxCount: -1, offset: 0);
+				Objects.Load(loadSettings: loadSettings, count: -1, offset: 0);
 
 				foreach (int id in notLoaded)
 				{
@@ -569,7 +569,7 @@ namespace SelroLia.DOCs.Model.References
 			}
 			else
 			{
-				await Objects.LoadAsync(loadSettingsParam: loadSettings, maxCount: -1, offset: 0, token)
+				await Objects.LoadAsync(loadSettings: loadSettings, count: -1, offset: 0, token)
 					.ConfigureAwait(false);
 
 				foreach (int id in notLoaded)
@@ -685,7 +685,7 @@ namespace SelroLia.DOCs.Model.References
 				// page is still limited by the caller's filter.
 				filter = Filter.Merge(filter, iteratorFilter, LogicalOperator.And);
 
-				LoadSettingsFilter serverFilter = CreateServerFilter(filter, objectsForFormula: null, formulaContext);
+				LoadSettingsFilter serverFilter = CreateServerFilter(filter, sourceObjects: null, formulaContext);
 				bool hierarchical = ParameterGroup.HasHierarchy;
 
 				// The root object is passed only in the hierarchical case. A flat reference always
@@ -694,11 +694,11 @@ namespace SelroLia.DOCs.Model.References
 				{
 					false
 					=> CreateReferenceObjectCollection(hierarchical ? rootObject : null, serverFilter,
-						recursiveChildren: false),
+						ignoreLink: false),
 
 					true
 					=> CreateRecursiveLoader(hierarchical ? rootObject : null, serverFilter, loadDirection,
-						alwaysWriteLinksFrom: true, recursiveFiltering: false),
+						iteratorMode: true),
 				};
 
 				return result;
@@ -724,7 +724,7 @@ namespace SelroLia.DOCs.Model.References
 				filter = Filter.Merge(filter, iteratorFilter, LogicalOperator.And);
 
 				LoadSettingsFilter serverFilter = await CreateServerFilterAsync(filter,
-					objectsForFormula: null, formulaContext, token).ConfigureAwait(false);
+					sourceObjects: null, formulaContext, token).ConfigureAwait(false);
 
 				bool hierarchical = ParameterGroup.HasHierarchy;
 
@@ -732,11 +732,11 @@ namespace SelroLia.DOCs.Model.References
 				{
 					false
 					=> CreateReferenceObjectCollection(hierarchical ? rootObject : null, serverFilter,
-						recursiveChildren: false),
+						ignoreLink: false),
 
 					true
 					=> CreateRecursiveLoader(hierarchical ? rootObject : null, serverFilter, loadDirection,
-						alwaysWriteLinksFrom: true, recursiveFiltering: false),
+						iteratorMode: true),
 				};
 
 				return result;

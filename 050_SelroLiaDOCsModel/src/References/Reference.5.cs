@@ -158,13 +158,13 @@ namespace SelroLia.DOCs.Model.References
                 int referenceId = data.Reference.Id;
                 // Same order as the synchronous version: load children, build the map, ask what
                 // needs updating, then write names back per reference.
-                var toUpdate = await server.NeedUpdateLastRevisionNamesAsync(referenceId, data.LogicalObjectGuids.Keys, callContext: token).ConfigureAwait(false);
+                var toUpdate = await server.NeedUpdateLastRevisionNamesAsync(referenceId, data.LogicalObjectGuids.Keys, context: token).ConfigureAwait(false);
                 if (!toUpdate.IsNullOrEmpty())
                 {
                     var lastRevNames = GetResultLastRevisionNames(toUpdate, data);
 
                     if (lastRevNames.CountMoreThan(0))
-                        await server.UpdateLastRevisionNamesAsync(referenceId, lastRevNames, callContext: token).ConfigureAwait(false);
+                        await server.UpdateLastRevisionNamesAsync(referenceId, lastRevNames, context: token).ConfigureAwait(false);
                 }
             }
         }
@@ -275,7 +275,7 @@ namespace SelroLia.DOCs.Model.References
 
         private static Dictionary<Guid, string> GetResultLastRevisionNames(List<Guid> toUpdate, UpdateLastRevisionNamesData data)
         {
-            var lastRevNamesValues = data.Reference.Connection.Server.GetExistingRevisionNames(data.Reference.Id, toUpdate, includeStoredRevisionNames: true);
+            var lastRevNamesValues = data.Reference.Connection.Server.GetExistingRevisionNames(data.Reference.Id, toUpdate, actualVersionsOnly: true);
             var lastRevNames = new Dictionary<Guid, string>(toUpdate.Count);
             foreach (var pair in lastRevNamesValues)
             {

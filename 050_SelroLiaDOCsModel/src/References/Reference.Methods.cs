@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Internal;
@@ -678,7 +679,7 @@ namespace SelroLia.DOCs.Model.References
 			{
 				switch (parentObject.CheckNewComplexLink(parentObject, childObject))
 				{
-					case SelroLia.DOCs.Data.CheckLinkResult.ExistsInParent:
+					case SelroLia.DOCs.Data.CheckLinkResult.Exists:
 						{
 							// A child may be attached to the same parent again only if its class
 							// allows multiple attachment.
@@ -694,7 +695,7 @@ namespace SelroLia.DOCs.Model.References
 						}
 						break;
 
-					case SelroLia.DOCs.Data.CheckLinkResult.ParentRecursion:
+					case SelroLia.DOCs.Data.CheckLinkResult.Recursion:
 						{
 							if (throwOnError)
 							{

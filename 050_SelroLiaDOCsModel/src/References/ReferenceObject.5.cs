@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Desktop;
@@ -313,7 +314,7 @@ namespace SelroLia.DOCs.Model.References
             // between calls.
             var manager = new FullCopyManager(linkIds, classObject, parentObject);
 
-            return manager.CreateCopy(this);
+            return manager.CreateCopy(this, Reference);
         }
 
         internal ReferenceObject Clone()
@@ -662,7 +663,7 @@ namespace SelroLia.DOCs.Model.References
             // The filter is disposed after it is matched.
             using (var filter = new Filter(relation))
             {
-                reference.ConfigurationSettings.AppendToFilter(filter, (ObjectCheckType?) null);
+                reference.ConfigurationSettings.AppendToFilter(filter, (ParameterGroup) null);
 
                 return filter.Match(this);
             }

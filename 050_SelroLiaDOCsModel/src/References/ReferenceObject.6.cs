@@ -954,7 +954,7 @@ namespace SelroLia.DOCs.Model.References
 
             // The first non-success result returned by the server wins. A null or empty answer
             // counts as Success.
-            return linkInfo?.Any(x => x.CheckLinkResult != CheckLinkResult.Success) == true ? linkInfo.First(x => x.CheckLinkResult != CheckLinkResult.Success).CheckLinkResult : CheckLinkResult.Success;
+            return linkInfo?.Any(x => x.CheckLinkResult != CheckLinkResult.NoError) == true ? linkInfo.First(x => x.CheckLinkResult != CheckLinkResult.NoError).CheckLinkResult : CheckLinkResult.NoError;
         }
         #endregion
         #region ЭЦП

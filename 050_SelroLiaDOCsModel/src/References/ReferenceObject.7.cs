@@ -104,7 +104,7 @@ namespace SelroLia.DOCs.Model.References
 				// A processed slot matches when it has no assignee, is assigned to this user, or
 				// is assigned to a group whose users include this user. The first match is filled
 				// in and locked rather than adding a new signature.
-				processedSignature = signatures.FirstOrDefault(s => (s.State == SignatureState.Processed) && s.SignatureObjectType == signatureType && ((s.UserObject == null) || ((s.UserObject.IsUser) ? s.UserObject == user : (s.UserObject.GetAllInternalUsers(false).FirstOrDefault(u => u == user) != null))));
+				processedSignature = signatures.FirstOrDefault(s => (s.State == SignatureState.AddedOnly) && s.SignatureObjectType == signatureType && ((s.UserObject == null) || ((s.UserObject.IsUser) ? s.UserObject == user : (s.UserObject.GetAllInternalUsers(false).FirstOrDefault(u => u == user) != null))));
 			}
 
 			if (processedSignature != null)

@@ -11,6 +11,7 @@ using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Model.Access;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.History;
+using SelroLia.DOCs.Model.Internal;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Macros.ObjectModel;
 using SelroLia.DOCs.Model.Parameters;

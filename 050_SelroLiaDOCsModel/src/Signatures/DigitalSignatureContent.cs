@@ -153,7 +153,7 @@ namespace SelroLia.DOCs.Model.Signatures
                 }
             }
 
-            await References.Links.RelationTree.LoadAsync(_referenceObject, loadSettings, true, false, cancellationToken: token)
+            await References.Links.RelationTree.LoadAsync(_referenceObject, loadSettings, true, false, token: token)
                 .ConfigureAwait(false);
         }
 

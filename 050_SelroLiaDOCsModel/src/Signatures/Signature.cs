@@ -5,6 +5,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
 
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Files;
@@ -60,9 +61,9 @@ namespace SelroLia.DOCs.Model.Signatures
             {
                 switch (SourceSignature.State)
                 {
-                    case Data.SignatureState.AddedOnly:
+                    case Data.SignatureState.None:
                         return SignatureState.AddedOnly;
-                    case Data.SignatureState.UserLocked:
+                    case Data.SignatureState.Signed:
                         return SignatureState.UserLocked;
                     default:
                         return SignatureState.UserLocked;
@@ -73,10 +74,10 @@ namespace SelroLia.DOCs.Model.Signatures
                 switch (value)
                 {
                     case SignatureState.AddedOnly:
-                        SourceSignature.State = Data.SignatureState.AddedOnly;
+                        SourceSignature.State = Data.SignatureState.None;
                         break;
                     case SignatureState.UserLocked:
-                        SourceSignature.State = Data.SignatureState.UserLocked;
+                        SourceSignature.State = Data.SignatureState.Signed;
                         break;
                 }
             }
@@ -157,8 +158,8 @@ namespace SelroLia.DOCs.Model.Signatures
         {
             try
             {
-                SignatureObjectType.ValidateUserAccess(UserObject, State, edit: true);
-                SignatureObjectType.ValidateParameterGroupAccess(Signatures.Object.Reference.ParameterGroup, edit: true);
+                SignatureObjectType.ValidateUserAccess(UserObject, State);
+                SignatureObjectType.ValidateParameterGroupAccess(Signatures.Object.Reference.ParameterGroup);
 
                 var nonActualSignatureWithTheSameTypeAndUser = Signatures.FirstOrDefault(signature => signature.Id != Id && signature.TypeId == TypeId && signature.UserId == UserId && signature.Actual == true);
                 if (nonActualSignatureWithTheSameTypeAndUser != null)
@@ -196,8 +197,8 @@ namespace SelroLia.DOCs.Model.Signatures
         {
             try
             {
-                SignatureObjectType.ValidateUserAccess(UserObject, State, edit: true);
-                SignatureObjectType.ValidateParameterGroupAccess(Signatures.Object.Reference.ParameterGroup, edit: true);
+                SignatureObjectType.ValidateUserAccess(UserObject, State);
+                SignatureObjectType.ValidateParameterGroupAccess(Signatures.Object.Reference.ParameterGroup);
 
                 var signature = Signatures.Object.Reference.Connection.Server.UpdateDateOfSignature(SourceSignature, null);
                 if (signature == null)
@@ -224,8 +225,8 @@ namespace SelroLia.DOCs.Model.Signatures
         {
             try
             {
-                SignatureObjectType.ValidateUserAccess(UserObject, State, edit: true);
-                SignatureObjectType.ValidateParameterGroupAccess(Signatures.Object.Reference.ParameterGroup, edit: true);
+                SignatureObjectType.ValidateUserAccess(UserObject, State);
+                SignatureObjectType.ValidateParameterGroupAccess(Signatures.Object.Reference.ParameterGroup);
 
                 var signature = Signatures.Object.Reference.Connection.Server.CreateNewVersionOfSignature(SourceSignature, null);
                 if (signature == null)

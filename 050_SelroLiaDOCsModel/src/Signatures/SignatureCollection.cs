@@ -87,7 +87,7 @@ namespace SelroLia.DOCs.Model.Signatures
             {
                 case SignatureState.AddedOnly:
                 {
-                    sourceSignature.State = Data.SignatureState.AddedOnly;
+                    sourceSignature.State = Data.SignatureState.None;
                     // Zero is stored when no user is given, leaving the added signature
                     // unassigned.
                     sourceSignature.UserId = user is object ? user.SystemFields.Id : 0;
@@ -109,7 +109,7 @@ namespace SelroLia.DOCs.Model.Signatures
                         sourceSignature.UserId = user._baseObject.Id;
                     }
 
-                    sourceSignature.State = Data.SignatureState.UserLocked;
+                    sourceSignature.State = Data.SignatureState.Signed;
                     sourceSignature.DigitalSignature = digitalSignature;
                     sourceSignature.SignedParameters = signedParameters;
                     break;

@@ -63,8 +63,8 @@ namespace SelroLia.DOCs.Model.Signatures
 
         public Configuration.ItemListUseType UsersAccessType
         {
-            get => SourceSignatureType.UsersAccessType;
-            set => SourceSignatureType.UsersAccessType = value;
+            get => (Configuration.ItemListUseType)SourceSignatureType.UsersAccessType;
+            set => SourceSignatureType.UsersAccessType = (Data.ItemListUseType)value;
         }
 
         public List<UserReferenceObject> GetAccessUsers()
@@ -96,7 +96,7 @@ namespace SelroLia.DOCs.Model.Signatures
             bool contains = SourceSignatureType.UsersList.Any(item => user.Reference.Find(item).GetAllInternalUsers(false).Contains(user));
             // When blocked, access means not being in the list; otherwise access means being in
             // the list.
-            bool result = (SourceSignatureType.UsersAccessType != ItemListUseType.Blocked) == contains;
+            bool result = (SourceSignatureType.UsersAccessType != ItemListUseType.Exclude) == contains;
 
             if (!result && throwException)
             {

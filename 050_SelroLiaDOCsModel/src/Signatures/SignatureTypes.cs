@@ -106,7 +106,7 @@ namespace SelroLia.DOCs.Model.Signatures
             return result.Where(st =>
             {
                 var inListUser = st.SourceSignatureType.UsersList.Intersect(userAndParentsGuids).Any();
-                var accessAllowed = st.SourceSignatureType.UsersAccessType == Data.ItemListUseType.Allowed;
+                var accessAllowed = st.SourceSignatureType.UsersAccessType == Data.ItemListUseType.ListOnly;
 
                 // Same rule as ValidateUserAccess: allowed lists admit members, other lists admit
                 // non-members.

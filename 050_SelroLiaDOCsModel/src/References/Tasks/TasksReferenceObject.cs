@@ -588,7 +588,7 @@ namespace SelroLia.DOCs.Model.References.Tasks
 			{
 				_recalculatingProgress = true;
 
-				Modify(o =>
+				this.Modify(o =>
 				{
 					o.Progress.Value = progress;
 				});
@@ -618,7 +618,7 @@ namespace SelroLia.DOCs.Model.References.Tasks
 			// старые обязанности, не являющиеся текущими, снимаются с исполнения и создаётся новая
 			// и в таком случае свойство автоматического создания обязанностей
 			// уже не проверяет существует ли типовая обязанность
-			Modify(t =>
+			this.Modify(t =>
 			{
 				t.Executor = newExecutor;
 			});
@@ -826,7 +826,7 @@ namespace SelroLia.DOCs.Model.References.Tasks
 		{
 			ValidateChangeAutoCalculation(true);
 
-			Modify(t =>
+			this.Modify(t =>
 			{
 				t.AutomaticCalculation.Value = autoCalculation;
 			});
@@ -934,7 +934,7 @@ namespace SelroLia.DOCs.Model.References.Tasks
 			if (Progress.Value.IsApproximatelyEqualTo(percent))
 				return;
 
-			Modify(t =>
+			this.Modify(t =>
 			{
 				t.Progress.Value = percent;
 			});
