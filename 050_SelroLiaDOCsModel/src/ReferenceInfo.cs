@@ -83,9 +83,9 @@ namespace SelroLia.DOCs.Model
 			_hierarchyGroupId = source.HierarchyGroupId;
 			_guid = source.GroupGuid;
 			_name = source.Caption;
-			_visibility = source.Visibility;
-			_activityStatus = source.ActivityStatus;
-			_hierarchyType = source.HierarchyType;
+			_visibility = (ReferenceVisibility)source.Visibility;
+			_activityStatus = (GroupActivityStatus)source.ActivityStatus;
+			_hierarchyType = (ReferenceHierarchyType)source.HierarchyType;
 			_supportsDesktop = source.SupportsDesktop;
 			_supportsRecycleBin = source.SupportsRecycleBin;
 

@@ -277,7 +277,7 @@ namespace SelroLia.DOCs.Model.Classes
 				// A class that uses its base icon never loads its own. Otherwise, a loaded but
 				// null icon falls back to the base class or table icon.
 				if ( !UseBaseClassIcon && !_iconHolder.IsLoaded )
-					_iconHolder.Set( IconLoader.Load( MainGroup.Connection, IconType.Class, Id ) );
+					_iconHolder.Set( IconLoader.Load( MainGroup.Connection, Data.IconType.ClassObject, Id ) );
 
 				return _iconHolder.Icon ?? GetClassIcon( Base, Classes.Owner, UseBaseClassIcon );
 			}
@@ -335,7 +335,7 @@ namespace SelroLia.DOCs.Model.Classes
 		{
 			if ( !UseBaseClassIcon && !_iconHolder.IsLoaded )
 			{
-				byte[] data = await IconLoader.LoadAsync( MainGroup.Connection, IconType.Class, Id, token ).ConfigureAwait( false );
+				byte[] data = await IconLoader.LoadAsync( MainGroup.Connection, Data.IconType.ClassObject, Id, token ).ConfigureAwait( false );
 				_iconHolder.Set( data );
 			}
 
@@ -440,7 +440,7 @@ namespace SelroLia.DOCs.Model.Classes
 		/// <summary>
 		/// Получает тип отображения диалогового окна <b>Свойства объекта</b> при просмотре и редактировании объекта.
 		/// </summary>
-		public PropertiesDisplayType PropertiesDisplayType => Source.PropertiesDisplayType;
+		public PropertiesDisplayType PropertiesDisplayType => (PropertiesDisplayType)Source.PropertiesDisplayType;
 
 		/// <summary>
 		/// Получает значение, позволяющее создавать новый объект на основе существующего и копирования параметров объекта на сервере.
@@ -1141,7 +1141,7 @@ namespace SelroLia.DOCs.Model.Classes
 		/// <summary>
 		/// Получает значение, указывающее, наследуется ли возможность смены класса.
 		/// </summary>
-		public bool InheritCanChange => Source.CanChange == ChangeClassType.Inherit;
+		public bool InheritCanChange => Source.CanChange == Data.ChangeClassType.Default;
 
 		/// <summary>
 		/// Получает значение, указывающее, можно ли сменить параметры класса.
@@ -1158,7 +1158,7 @@ namespace SelroLia.DOCs.Model.Classes
 					return Classes.Owner.CanChangeClass; // default value for table
 				}
 
-				return Source.CanChange == ChangeClassType.Enable;
+				return Source.CanChange == Data.ChangeClassType.Allowed;
 			}
 		}
 

@@ -157,6 +157,29 @@ namespace SelroLia.DOCs.Model.Classes
 		}
 
 		/// <summary>
+		/// Writes what ReadXml reads back: the type's name (the key of
+		/// ClassObjectAttributes.SupportedTypes that a new set creates the attribute by), the caption
+		/// and the value in the invariant culture; a null value leaves the element empty.
+		/// </summary>
+		protected override void WriteXml(XmlWriter writer)
+		{
+			foreach (var supportedType in ClassObjectAttributes.SupportedTypes)
+			{
+				if (supportedType.Value == typeof(T))
+				{
+					writer.WriteAttributeString("Type", supportedType.Key);
+					break;
+				}
+			}
+
+			if (caption != null)
+				writer.WriteAttributeString("Caption", caption);
+
+			if (value != null)
+				writer.WriteString(Convert.ToString(value, CultureInfo.InvariantCulture));
+		}
+
+		/// <summary>
 		/// The clone is detached, with no owner and no name, so it can be added to another set.
 		/// </summary>
 		public override ClassObjectAttribute Clone() => new ClassObjectAttribute<T>() { caption = caption, value = value };

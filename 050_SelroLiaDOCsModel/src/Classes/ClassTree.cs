@@ -213,7 +213,7 @@ namespace SelroLia.DOCs.Model.Classes
 		internal void RemoveParameterGroup(ParameterGroup group)
 		{
 			foreach (var classObject in AllClasses)
-				classObject.RemoveParameterGroup(group);
+				classObject.RemoveParameterGroup(group, null);
 		}
 
 		/// <summary>

@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.Model.Internal
 				// existing record. The exception itself is raised below once all errors are
 				// collected.
 				var checkResult = cache.Owner._baseObject.HandleResultForCheckUnique(
-					checkError, throwOnNotUnique: false, cache.UniqueIndex, existingObject: null);
+					checkError, throwOnNotUnique: false, cache.UniqueIndex, getParentObject: null);
 				var exception = new ObjectNotUniqueException(cache.Owner, checkResult, cache.ParentObject);
 
 				exceptions.Add(exception);
@@ -223,7 +223,7 @@ namespace SelroLia.DOCs.Model.Internal
 			using (reference.ChangeAndHoldConfigurationSettings(new ConfigurationSettings(connection)))
 			{
 				existingObjects = reload ?
-					reference.Find(ids, reload: true) :
+					reference.Find(ids, ignoreLinks: false) :
 					reference.Find(ids);
 			}
 
@@ -247,7 +247,7 @@ namespace SelroLia.DOCs.Model.Internal
 			using (reference.ChangeAndHoldConfigurationSettings(new ConfigurationSettings(connection)))
 			{
 				existingObjects = reload ?
-					await reference.FindAsync(ids, reload: true, token).ConfigureAwait(false) :
+					await reference.FindAsync(ids, ignoreLinks: false, token).ConfigureAwait(false) :
 					await reference.FindAsync(ids, token: token).ConfigureAwait(false);
 			}
 
@@ -416,7 +416,7 @@ namespace SelroLia.DOCs.Model.Internal
 				var reference = referenceObjects.Key;
 				var ids = referenceObjects.Value;
 				var existingObjects = reload ?
-					reference.Find(ids, reload: true) :
+					reference.Find(ids, ignoreLinks: false) :
 					reference.Find(ids);
 
 				foreach (var obj in existingObjects)
@@ -446,7 +446,7 @@ namespace SelroLia.DOCs.Model.Internal
 				var reference = referenceObjects.Key;
 				var ids = referenceObjects.Value;
 				var existingObjects = reload ?
-					await reference.FindAsync(ids, reload: true, token).ConfigureAwait(false) :
+					await reference.FindAsync(ids, ignoreLinks: false, token).ConfigureAwait(false) :
 					await reference.FindAsync(ids, token: token).ConfigureAwait(false);
 
 				foreach (var obj in existingObjects)

@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.Model.ObjectStructure
             return null;
         }
 
-        protected object Deserialize(string s, ParameterGroup masterGroup, bool allowUniDeser, Func<ReferencePath> additionalGetter, Filter filter)
+        protected object Deserialize(string s, ParameterGroup masterGroup, bool allowUniDeser, Func<ReferencePath> additionalGetter = null, Filter filter = null)
         {
             ReferencePath path = null;
             // When parsing fails, path may be left partly set, so it is cleared again.

@@ -18,12 +18,12 @@ namespace SelroLia.DOCs.Model.ObjectStructure
         }
 
         /// <summary>
-        /// The direction must be defined, because it becomes part of the path. Undefined throws
+        /// The direction must be defined, because it becomes part of the path. None throws
         /// ArgumentException.
         /// </summary>
         public override string AppendToPath(string path, HierarchyDirections hierarchyDirection, string pathItem)
         {
-            if (hierarchyDirection == HierarchyDirections.Undefined)
+            if (hierarchyDirection == HierarchyDirections.None)
                 throw new ArgumentException();
 
             return base.AppendToPath(path, hierarchyDirection, pathItem);

@@ -1,5 +1,6 @@
 using System;
 
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Search.Path;

@@ -225,7 +225,7 @@ namespace SelroLia.DOCs.Model.ObjectStructure
 			ReferenceObjectCollection collection;
 			if (linkGroup.MergedFilter != null)
 			{
-				collection = oneToManyRelation.LinkReference.CreateLoader(linkGroup.MergedFilter);
+				collection = oneToManyRelation.LinkReference.CreateLoader(linkGroup.MergedFilter, null);
 			}
             else
             {
@@ -260,7 +260,7 @@ namespace SelroLia.DOCs.Model.ObjectStructure
 			ReferenceObjectCollection collection;
 			if (linkGroup.MergedFilter != null)
 			{
-				collection = oneToManyRelation.LinkReference.CreateLoader(linkGroup.MergedFilter);
+				collection = oneToManyRelation.LinkReference.CreateLoader(linkGroup.MergedFilter, null);
             }
 			else
 			{

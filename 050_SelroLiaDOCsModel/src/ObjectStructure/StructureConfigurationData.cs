@@ -108,9 +108,9 @@ namespace SelroLia.DOCs.Model.ObjectStructure
 			if (parent != null && GroupAlreadyExist(type.AppendToPath(parent.Path, hierarchyDirection, parameterGroup?.Guid.ToString() ?? string.Empty)))
 				throw new InvalidOperationException("Structure already exist");
 			var result = new StructureGroup(this, parameterGroup, type, parent, userPath);
-			// Every group holds one entry per column. Dynamic columns get Formulas data and the
+			// Every group holds one entry per column. Dynamic columns get dynamic (formula) data and the
 			// rest get Parameters.
-			_columns.ForEach(c => result.GroupSettings[c.Id] = BaseColumnData.CreateEmpty(c.IsDynamic ? ColumnDataType.Formulas : ColumnDataType.Parameters));
+			_columns.ForEach(c => result.GroupSettings[c.Id] = BaseColumnData.CreateEmpty(c.IsDynamic ? ColumnDataType.Dynamic : ColumnDataType.Parameter));
 			if (parent != null && type != StructureGroupType.UserFolder)
 			{
 				// Settings are copied from an existing group with the same parameter group, parent
@@ -158,7 +158,7 @@ namespace SelroLia.DOCs.Model.ObjectStructure
 			// joins this flat list.
 			if (parentGroup.Children.Contains(group) || parentGroup.Classes.Contains(group))
 			{
-				_columns.ForEach(c => group.GroupSettings[c.Id] = BaseColumnData.CreateEmpty(c.IsDynamic ? ColumnDataType.Formulas : ColumnDataType.Parameters));
+				_columns.ForEach(c => group.GroupSettings[c.Id] = BaseColumnData.CreateEmpty(c.IsDynamic ? ColumnDataType.Dynamic : ColumnDataType.Parameter));
 				_groups.Add(group);
 			}
 			else
@@ -277,7 +277,7 @@ namespace SelroLia.DOCs.Model.ObjectStructure
 			{
 				if (!g.GroupSettings.Columns.ContainsKey(column.Id))
 				{
-					g.GroupSettings[column.Id] = BaseColumnData.CreateEmpty(column.IsDynamic ? ColumnDataType.Formulas : ColumnDataType.Parameters);
+					g.GroupSettings[column.Id] = BaseColumnData.CreateEmpty(column.IsDynamic ? ColumnDataType.Dynamic : ColumnDataType.Parameter);
 				}
 			});
 		}
@@ -370,7 +370,7 @@ namespace SelroLia.DOCs.Model.ObjectStructure
 		{
 			if (column == null)
 				throw new ArgumentNullException("column");
-			_groups.ForEach(g => g.GroupSettings[column.Id] = BaseColumnData.CreateEmpty(column.IsDynamic ? ColumnDataType.Formulas : ColumnDataType.Parameters));
+			_groups.ForEach(g => g.GroupSettings[column.Id] = BaseColumnData.CreateEmpty(column.IsDynamic ? ColumnDataType.Dynamic : ColumnDataType.Parameter));
 		}
 
 		public VariableCollection Variables
@@ -390,12 +390,12 @@ namespace SelroLia.DOCs.Model.ObjectStructure
 			UpdateColumnIndexes();
 			if (_columns.Count == 0 && _groups.Count == 0)
 				return String.Empty;
-			return XmlSerializerManager.Serialize(this, Connection, runInSync: true);
+			return XmlSerializerManager.Serialize(this, Connection);
 		}
 
 		public static StructureConfigurationData Deserialize(String xmlData, ServerConnection connection)
 		{
-			var result = XmlSerializerManager.Deserialize<StructureConfigurationData>(xmlData, connection, runInSync: true);
+			var result = XmlSerializerManager.Deserialize<StructureConfigurationData>(xmlData, connection);
 			if (result != null)
 			{
 				result.CheckSystemColumns();

@@ -312,7 +312,7 @@ namespace SelroLia.DOCs.Model.ObjectStructure
         /// </summary>
         public bool IsHidden => (ContainActiveMultipleReferenceDetalization || GroupSettings.Hidden);
 
-        public List<StructureGroup> GetDisplayChildGroups(DesktopObject referenceObject, GroupCache groupCache)
+        public List<StructureGroup> GetDisplayChildGroups(DesktopObject referenceObject, GroupCache groupCache = null)
         {
             if (Type.Type == StructureGroupTypes.NomenclatureLinkedObject && referenceObject == null)
                 return new List<StructureGroup>();
@@ -1093,7 +1093,7 @@ namespace SelroLia.DOCs.Model.ObjectStructure
 
                         return Owner.Connection.ReferenceCatalog.GetReferences()
                             .Where(x => x.ActivityStatus == GroupActivityStatus.Normal).Select(x => x.Description)
-                            .FlattenManyUnique(x => x.Classes?.AllClasses.SelectMany(y => y.ParameterGroups) ?? Array.Empty<ParameterGroup>().AsEnumerable(), x => x.Guid)
+                            .FlattenManyUnique(x => x.Classes?.AllClasses.SelectMany(y => y.ParameterGroups) ?? Enumerable.Empty<ParameterGroup>(), x => x.Guid)
                             .FirstOrDefault(x => x.Guid == GroupSettings.UniversalPathOutputGroupGuid);
                     }
 

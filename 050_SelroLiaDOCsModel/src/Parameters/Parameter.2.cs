@@ -240,7 +240,7 @@ namespace SelroLia.DOCs.Model.Parameters
             if (dataColumn is DynamicDataColumn<T> nullableColumn)
             {
                 // Writes _value by reference, even when the parameter is null.
-                nullableColumn.SetValue(ref row, ref _value);
+                nullableColumn.SetValue(ref row, _value);
                 return;
             }
             base.SetTo(dataColumn, row);

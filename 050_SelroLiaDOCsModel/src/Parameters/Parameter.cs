@@ -660,7 +660,7 @@ namespace SelroLia.DOCs.Model.Parameters
 		/// </summary>
 		protected internal virtual void SetTo( DynamicDataColumn dataColumn, int row )
 		{
-			dataColumn.SetWrappedValue( ref row, Value );
+			dataColumn.SetWrappedValue( row, Value );
 		}
 
 		#endregion Internal Methods

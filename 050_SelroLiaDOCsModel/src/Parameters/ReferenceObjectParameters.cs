@@ -23,7 +23,7 @@ namespace SelroLia.DOCs.Model.Parameters
         {
             // Fields come from the record's class when it has one, otherwise from the reference's
             // parameter group.
-            _parametersManager = Object.Class ?? Object.Reference.ParameterGroup;
+            _parametersManager = (ParameterGroupManager)Object.Class ?? Object.Reference.ParameterGroup;
         }
 
         public ReferenceObject Object => (ReferenceObject)Owner;

@@ -94,7 +94,7 @@ namespace SelroLia.DOCs.Model.Parameters
             {
                 // The null state is written as an empty T?, not as the stored empty value.
                 var value = _isNull ? default(T?) : _value;
-                nullableColumn.SetValue(ref row, ref value);
+                nullableColumn.SetValue(ref row, value);
                 return;
             }
             base.SetTo(dataColumn, row);

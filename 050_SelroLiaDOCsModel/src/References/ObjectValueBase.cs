@@ -7,7 +7,7 @@ namespace SelroLia.DOCs.Model.References
 	/// The value of a property of an object found by a path (a parameter's value, an object, a
 	/// signature, a list of such values), kept read-only so that it can be bound to.
 	/// </summary>
-	public abstract class ObjectValue
+	public abstract class ObjectValue : IFormattable
 	{
 		/// <summary>
 		/// The value of a path that leads nowhere (no object, no parameter).
@@ -53,7 +53,30 @@ namespace SelroLia.DOCs.Model.References
 
 		public int ToInt32() => Convert.ToInt32(GetValue(), CultureInfo.CurrentCulture);
 
+		public double ToDouble(IFormatProvider formatProvider) => Convert.ToDouble(GetValue(), formatProvider);
+
+		public int ToInt32(IFormatProvider formatProvider) => Convert.ToInt32(GetValue(), formatProvider);
+
 		public override string ToString() => GetValue()?.ToString() ?? string.Empty;
+
+		public string ToString(IFormatProvider formatProvider) => ToString(null, formatProvider);
+
+		/// <summary>
+		/// The value as text: through the provider's custom formatter when it has one (a parameter's
+		/// description formats its values so), else the value's own formatting; empty for null.
+		/// </summary>
+		public string ToString(string format, IFormatProvider formatProvider)
+		{
+			object value = GetValue();
+
+			if (formatProvider?.GetFormat(typeof(ICustomFormatter)) is ICustomFormatter formatter)
+				return formatter.Format(format, value, formatProvider);
+
+			if (value is IFormattable formattable)
+				return formattable.ToString(format, formatProvider);
+
+			return value?.ToString() ?? string.Empty;
+		}
 	}
 
 	/// <summary>

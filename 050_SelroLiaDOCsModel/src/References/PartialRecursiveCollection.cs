@@ -12,7 +12,7 @@ namespace SelroLia.DOCs.Model.References
 	/// <summary>
 	/// Коллекция справочных объектов, загружаемых рекурсивно и по частям.
 	/// </summary>
-	public class PartialRecursiveCollection : IReferenceObjectCollection
+	public class PartialRecursiveCollection : IReferenceObjectCollection, IList<ReferenceObject>
 	{
 		/// <summary>
 		/// Состояние загрузки коллекции.

@@ -53,21 +53,6 @@ namespace SelroLia.DOCs.Model.References
 		}
 
 		/// <summary>
-		/// Called before the handlers of an event of this reference run; false stops the event.
-		/// </summary>
-		internal virtual bool OnEventRaising(ParameterGroupEvent groupEvent, ref MacroContext context)
-		{
-			return true;
-		}
-
-		/// <summary>
-		/// Called after every handler of an event of this reference has run.
-		/// </summary>
-		internal virtual void OnEventRaised(ParameterGroupEvent groupEvent, MacroContext context)
-		{
-		}
-
-		/// <summary>
 		/// The access filter of this reference instance, added to every load of its objects for
 		/// users other than the system and administrators; null when there is none. With clone the
 		/// caller gets a copy of its own.

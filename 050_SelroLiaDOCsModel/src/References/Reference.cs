@@ -322,7 +322,7 @@ namespace SelroLia.DOCs.Model.References
 			switch (ParameterGroup.HierarchyType)
 			{
 				case ReferenceHierarchyType.Simple:
-					loader = new ObjectSimpleHierarchyRecursiveLoader(root, filter);
+					loader = new ObjectSimpleHierarchyLoader(root, filter) { Recursive = true };
 					break;
 				case ReferenceHierarchyType.Complex:
 					loader = new ObjectComplexHierarchyRecursiveLoader(root, filter, loadDirection, iteratorMode, hierarchyLinksOnly);

@@ -138,7 +138,7 @@ namespace SelroLia.DOCs.Model.References
 			var signatures = new List<Signature>(signaturesData.Count);
 			foreach (var signatureData in signaturesData)
 			{
-				signatures.Add(new Signature(signatureData));
+				signatures.Add(new Signature(signatureData, Signatures));
 			}
 
 			return signatures;
@@ -205,7 +205,7 @@ namespace SelroLia.DOCs.Model.References
 
 		internal bool CanRaiseChangingLink(LinkInfo link)
 		{
-			var args = new ObjectLinkChangingEventArgs(this, link);
+			var args = new ObjectLinkChangingEventArgs(this, link, null, null);
 			return Reference.CanRaiseObjectChanged(args);
 		}
 
@@ -215,7 +215,7 @@ namespace SelroLia.DOCs.Model.References
 			{
 				// Uniqueness is checked only while the object is being edited. Otherwise it is
 				// reported as unique with no existing object.
-				var result = _baseObject.CheckUnique(onlyNames: false);
+				var result = _baseObject.CheckUnique(throwOnNotUnique: false, force: true);
 				if (result != null)
 				{
 					existingObject = ReferenceCheckUnique.FindExistingObject(Reference, result);

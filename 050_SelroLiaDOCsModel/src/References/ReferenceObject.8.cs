@@ -707,7 +707,7 @@ namespace SelroLia.DOCs.Model.References
 							continue;
 						}
 
-						List<IntervalReferenceObject> applicability = Reference.Connection.References.ProductsApplicability.GetApplicability(link.Guid);
+						List<IntervalReferenceObject> applicability = Reference.Connection.References.ProductsApplicability.GetApplicability(new[] { link.Guid });
 
 						if (applicability.All(a => a.SystemFields.DesignContextId == 0))
 						{
@@ -736,7 +736,7 @@ namespace SelroLia.DOCs.Model.References
 					else
 					{
 						ComplexHierarchyLink revisionLink = revision.CreateChildLink(link.ChildObject);
-						revisionLink.UpdateFromLink(link, withLogicalProtection: true);
+						revisionLink.UpdateFromLink(link, copyParameters: true);
 						// A link whose original was not copied to the revision gets originalId 0;
 						// if such a link is also marked deleted in its design context, there is
 						// nothing on the revision for it to delete, so the new link is cancelled.
@@ -771,7 +771,7 @@ namespace SelroLia.DOCs.Model.References
 				return;
 			}
 
-			List<IntervalReferenceObject> applicability = Reference.Connection.References.ProductsApplicability.GetApplicability(sourceGuid);
+			List<IntervalReferenceObject> applicability = Reference.Connection.References.ProductsApplicability.GetApplicability(new[] { sourceGuid });
 
 			foreach (IntervalReferenceObject ia in applicability)
 			{

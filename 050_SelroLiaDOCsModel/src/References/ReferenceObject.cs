@@ -1263,7 +1263,7 @@ namespace SelroLia.DOCs.Model.References
 
 			try
 			{
-				isEditing = BeginChangesInternal(throwOnError, out actualObject, reload);
+				isEditing = TryBeginChanges(throwOnError, out actualObject, reload);
 			}
 			finally
 			{
@@ -1307,7 +1307,7 @@ namespace SelroLia.DOCs.Model.References
 			(bool, ReferenceObject) result = (false, null);
 			try
 			{
-				result = await BeginChangesAsyncInternal(throwOnError, reload, token).ConfigureAwait(false);
+				result = await TryBeginChangesAsync(throwOnError, reload, token).ConfigureAwait(false);
 			}
 			finally
 			{

@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.Model.References
 	/// first, so touching the indexer, Count, Contains or the enumerator may fetch everything from
 	/// the server.
 	/// </summary>
-	public class ReferenceObjectCollection : IReferenceObjectCollection
+	public class ReferenceObjectCollection : IReferenceObjectCollection, IList<ReferenceObject>
 	{
 		internal ObjectLoaderBase _loader;
 		private LoadSettings _loadSettings;

@@ -747,6 +747,155 @@ namespace SelroLia.DOCs.Model.References
         }
 
         /// <summary>
+        /// Try to get the actual copy of the object and start editing it; the synchronous form of
+        /// <see cref="TryActualBeginChangesAsync{TReferenceObject}"/>: the object used (possibly
+        /// another instance) comes back through <paramref name="referenceObject"/>, a failure's
+        /// reason through <paramref name="message"/>.
+        /// </summary>
+        public static bool TryActualBeginChanges<TReferenceObject>(
+            ref TReferenceObject referenceObject,
+            out string message,
+            ClassObject classObject = null,
+            bool unlock = false)
+            where TReferenceObject : ReferenceObject
+        {
+            message = null;
+
+            if (referenceObject == null)
+                return false;
+
+            if (referenceObject.Changing)
+                return true;
+
+            if (!referenceObject.IsActualVersion)
+            {
+                Reference reference = referenceObject.Reference;
+                using (Filter filter = GetObjectFilter(reference, referenceObject.Id))
+                {
+                    referenceObject = reference.FindOne(filter, null) as TReferenceObject;
+
+                    if (referenceObject == null)
+                    {
+                        message = DOCs.Resources.Strings.Messages.ObjectNotFoundException;
+                        return false;
+                    }
+                }
+            }
+
+            if (referenceObject.Reference.ParameterGroup.SupportsDesktop)
+            {
+                switch (referenceObject.LockState)
+                {
+                    case ReferenceObjectLockState.None:
+                        referenceObject.CheckOut(false);
+                        break;
+                    case ReferenceObjectLockState.LockedByOtherUser:
+                        if (referenceObject.CanUndoCheckOut)
+                        {
+                            goto case ReferenceObjectLockState.CheckedOutForDelete;
+                        }
+                        else
+                        {
+                            message = string.Format(DOCs.Resources.Strings.Messages.ObjectLockedByUserErrorFormat, referenceObject, referenceObject.SystemFields.ClientView);
+                            return false;
+                        }
+                    case ReferenceObjectLockState.CheckedOutForDelete:
+                        referenceObject.UndoCheckOut();
+                        referenceObject.CheckOut(false);
+                        break;
+                }
+            }
+            else if (unlock)
+            {
+                referenceObject.Unlock();
+            }
+
+            if (referenceObject.StandAloneChanging)
+            {
+                referenceObject = (TReferenceObject)referenceObject.StandAloneCopies.Last();
+                if (referenceObject.Changing)
+                    return true;
+            }
+
+            if (classObject != null && referenceObject.Class != classObject)
+            {
+                try
+                {
+                    referenceObject = referenceObject.BeginChanges(classObject) as TReferenceObject;
+                }
+                catch (Exception exception)
+                {
+                    message = $"{string.Format(DOCs.Resources.Strings.Texts.ChangeObjectClassErrorFormat, referenceObject, referenceObject.Class, classObject)}. {exception.Message}";
+                    return false;
+                }
+            }
+            else if (referenceObject.IsNotActual)
+            {
+                Reference reference = referenceObject.Reference;
+                int id = referenceObject.Id;
+
+                if (!referenceObject.TryBeginChanges(out ReferenceObject tmpObject))
+                {
+                    referenceObject = tmpObject as TReferenceObject;
+                }
+
+                if (referenceObject == null)
+                {
+                    using (Filter filter = GetObjectFilter(reference, id))
+                    {
+                        referenceObject = reference.FindOne(filter, null) as TReferenceObject;
+                    }
+                }
+            }
+
+            if (referenceObject == null)
+            {
+                message = DOCs.Resources.Strings.Messages.ObjectNotFoundException;
+                return false;
+            }
+
+            if (!referenceObject.Changing)
+            {
+                ParameterGroup parameterGroup = referenceObject.Reference.ParameterGroup;
+
+                if (parameterGroup.SupportsConfigurationSettings &&
+                           parameterGroup.HierarchyType != ReferenceHierarchyType.Complex &&
+                           parameterGroup.SupportsDesignContexts &&
+                           referenceObject.SystemFields.DeletedInDesignContext)
+                {
+                    message = DOCs.Resources.Strings.Messages.EditDeletedInDesignContextObjectError;
+                    return false;
+                }
+
+                try
+                {
+                    referenceObject.BeginChanges(false);
+                }
+                catch (EditNotActualCopyOfObjectException exception)
+                {
+                    referenceObject = referenceObject.Reference.Find(referenceObject.Id) as TReferenceObject;
+                    if (referenceObject == null)
+                    {
+                        message = exception.Message;
+                        return false;
+                    }
+
+                    referenceObject.BeginChanges(false);
+                }
+            }
+
+            return true;
+
+            static Filter GetObjectFilter(Reference reference, int id)
+            {
+                var filter = new Filter(reference.ParameterGroup);
+                filter.Terms.AddTerm(reference.ParameterGroup[SystemParameterType.ObjectId], ComparisonOperator.Equal, id,
+                    Array.Empty<ParameterGroup>());
+                return filter;
+            }
+        }
+
+        /// <summary>
         /// Try to get the actual copy of the object and start editing it. 
         /// Unlocks the object if it is locked for editing. 
         /// If the class needs to be changed, then <see cref="BeginChanges(ClassObject)" /> method is called.

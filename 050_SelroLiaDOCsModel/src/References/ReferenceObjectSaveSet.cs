@@ -381,7 +381,7 @@ namespace SelroLia.DOCs.Model.References
                 throw new InvalidOperationException(nameof(referenceObject));
 
             if (referenceObject.SaveSet != this)
-                throw new InvalidOperationException(nameof(SaveSet));
+                throw new InvalidOperationException(nameof(referenceObject.SaveSet));
         }
 
         private void CancelChangesCore(List<ReferenceObject> objects)

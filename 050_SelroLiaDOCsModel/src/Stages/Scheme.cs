@@ -327,7 +327,7 @@ namespace SelroLia.DOCs.Model.Stages
                             data.Stages.Add( new SchemeStageData
                             {
                                 StageId = stage.Stage.Id,
-                                Action = EditAction.Insert
+                                Action = EditAction.Add
                             } );
                         }
 
@@ -343,7 +343,7 @@ namespace SelroLia.DOCs.Model.Stages
                                     ToStageId = transition.ToStage.Stage.Id,
                                     Automatic = transition.IsAutomatic,
                                     Manual = transition.IsManual,
-                                    Action = EditAction.Insert
+                                    Action = EditAction.Add
                                 } );
                             }
                         }
@@ -420,7 +420,7 @@ namespace SelroLia.DOCs.Model.Stages
 							data.Stages.Add( new SchemeStageData
 							{
 								StageId = stage.Stage.Id,
-								Action = EditAction.Insert
+								Action = EditAction.Add
 							} );
 						}
 
@@ -434,7 +434,7 @@ namespace SelroLia.DOCs.Model.Stages
 									ToStageId = transition.ToStage.Stage.Id,
 									Automatic = transition.IsAutomatic,
 									Manual = transition.IsManual,
-									Action = EditAction.Insert
+									Action = EditAction.Add
 								} );
 							}
 						}

@@ -449,7 +449,7 @@ namespace SelroLia.DOCs.Model.Stages
 		/// <param name="objects">Objects.</param>
 		public List<ReferenceObject> Change(IEnumerable<ReferenceObject> objects)
 		{
-			return SetObjectsStage(Connection, this, objects, TransitionCheckType.CheckUserRights, String.Empty);
+			return SetObjectsStage(Connection, this, objects, TransitionCheckType.Manual, String.Empty);
 		}
 
 		/// <summary>
@@ -458,7 +458,7 @@ namespace SelroLia.DOCs.Model.Stages
 		/// <param name="objects">Objects.</param>
 		public ValueTask<List<ReferenceObject>> ChangeAsync(IEnumerable<ReferenceObject> objects, CancellationToken token = default)
 		{
-			return SetObjectsStageAsync(Connection, this, objects, TransitionCheckType.CheckUserRights, String.Empty, token);
+			return SetObjectsStageAsync(Connection, this, objects, TransitionCheckType.Manual, String.Empty, token);
 		}
 		#endregion
 		#region Change(IEnumberable<ReferenceObject> objects, String comment)
@@ -470,7 +470,7 @@ namespace SelroLia.DOCs.Model.Stages
 		/// <param name="comment">Comment to modification.</param>
 		public List<ReferenceObject> Change(IEnumerable<ReferenceObject> objects, string comment)
 		{
-			return SetObjectsStage(Connection, this, objects, TransitionCheckType.CheckUserRights, comment);
+			return SetObjectsStage(Connection, this, objects, TransitionCheckType.Manual, comment);
 		}
 
 		/// <summary>
@@ -480,7 +480,7 @@ namespace SelroLia.DOCs.Model.Stages
 		/// <param name="comment">Comment to modification.</param>
 		public ValueTask<List<ReferenceObject>> ChangeAsync(IEnumerable<ReferenceObject> objects, string comment, CancellationToken token = default)
 		{
-			return SetObjectsStageAsync(Connection, this, objects, TransitionCheckType.CheckUserRights, comment, token);
+			return SetObjectsStageAsync(Connection, this, objects, TransitionCheckType.Manual, comment, token);
 		}
 		#endregion
 
@@ -492,7 +492,7 @@ namespace SelroLia.DOCs.Model.Stages
 		/// <param name="objects">Objects.</param>
 		public List<ReferenceObject> AutomaticChange(IEnumerable<ReferenceObject> objects)
 		{
-			return SetObjectsStage(Connection, this, objects, TransitionCheckType.CheckRulesOnly, String.Empty);
+			return SetObjectsStage(Connection, this, objects, TransitionCheckType.Automatic, String.Empty);
 		}
 
 		/// <summary>
@@ -501,7 +501,7 @@ namespace SelroLia.DOCs.Model.Stages
 		/// <param name="objects">Objects.</param>
 		public ValueTask<List<ReferenceObject>> AutomaticChangeAsync(IEnumerable<ReferenceObject> objects, CancellationToken token = default)
 		{
-			return SetObjectsStageAsync(Connection, this, objects, TransitionCheckType.CheckRulesOnly, String.Empty, token);
+			return SetObjectsStageAsync(Connection, this, objects, TransitionCheckType.Automatic, String.Empty, token);
 		}
 		#endregion
 		#region AutomaticChange(IEnumberable<ReferenceObject> objects, String comment)
@@ -513,7 +513,7 @@ namespace SelroLia.DOCs.Model.Stages
 		/// <param name="comment">Comment to modification.</param>
 		public List<ReferenceObject> AutomaticChange(IEnumerable<ReferenceObject> objects, string comment)
 		{
-			return SetObjectsStage(Connection, this, objects, TransitionCheckType.CheckRulesOnly, comment);
+			return SetObjectsStage(Connection, this, objects, TransitionCheckType.Automatic, comment);
 		}
 
 		/// <summary>
@@ -523,7 +523,7 @@ namespace SelroLia.DOCs.Model.Stages
 		/// <param name="comment">Comment to modification.</param>
 		public ValueTask<List<ReferenceObject>> AutomaticChangeAsync(IEnumerable<ReferenceObject> objects, string comment, CancellationToken token = default)
 		{
-			return SetObjectsStageAsync(Connection, this, objects, TransitionCheckType.CheckRulesOnly, comment, token);
+			return SetObjectsStageAsync(Connection, this, objects, TransitionCheckType.Automatic, comment, token);
 		}
 
 		/// <summary>
@@ -1006,7 +1006,7 @@ namespace SelroLia.DOCs.Model.Stages
 		[Obsolete("Use Stage.Change")]
 		public static List<ReferenceObject> ChangeObjectsStage(Stage stage, IEnumerable<ReferenceObject> objects)
 		{
-			return SetObjectsStage(ServerGateway.Connection, stage, objects, TransitionCheckType.CheckUserRights, String.Empty);
+			return SetObjectsStage(ServerGateway.Connection, stage, objects, TransitionCheckType.Manual, String.Empty);
 		}
 
 		/// <summary>
@@ -1017,7 +1017,7 @@ namespace SelroLia.DOCs.Model.Stages
 		[Obsolete("Use Stage.AutomaticChange")]
 		public static List<ReferenceObject> AutomaticChangeObjectsStage(Stage stage, IEnumerable<ReferenceObject> objects)
 		{
-			return SetObjectsStage(ServerGateway.Connection, stage, objects, TransitionCheckType.CheckRulesOnly, String.Empty);
+			return SetObjectsStage(ServerGateway.Connection, stage, objects, TransitionCheckType.Automatic, String.Empty);
 		}
 		#endregion Clear/ Set
 

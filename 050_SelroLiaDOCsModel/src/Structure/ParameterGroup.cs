@@ -715,7 +715,7 @@ namespace SelroLia.DOCs.Model.Structure
             {
                 // Source.Clone() keeps the shared data out of the clone's changes, so setting
                 // Swapped on the clone does not flip this group's flag.
-                swappedLink = new ParameterGroup(Connection, Source.Clone());
+                swappedLink = new ParameterGroup(Connection, (Data.ParameterGroup)Source.Clone());
 
                 swappedLink.Source.Swapped = !Swapped;
                 // Master and slave are the same reference in this case, so the master of the copy

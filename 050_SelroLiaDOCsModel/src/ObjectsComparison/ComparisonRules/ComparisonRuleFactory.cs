@@ -54,9 +54,9 @@ namespace SelroLia.DOCs.Model.ObjectsComparison.ComparisonRules
                 var GetIcon = new System.Func<IconImage>(() =>
                 {
                     if (parameterGroup.SystemObjectType != SystemObjectType.ReadOnly)
-                        return parameterGroup.LinkVisibility.GetLinkTypeIcon(linkType, true);
+                        return LinkExtensions.GetLinkTypeIcon(parameterGroup.LinkVisibility, linkType, true);
 
-                    return linkType.GetSystemLinkTypeIcon();
+                    return LinkExtensions.GetSystemLinkTypeIcon(linkType);
                 });
 
                 // One-to-many tables keep the group's own icon.

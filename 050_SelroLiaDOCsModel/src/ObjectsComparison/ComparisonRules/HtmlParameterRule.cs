@@ -5,6 +5,7 @@ namespace SelroLia.DOCs.Model.ObjectsComparison.ComparisonRules
 
 	using HtmlAgilityPack;
 
+	using DiffMatchPatch;
 	using SelroLia.DOCs.Common;
 
 	public class HtmlParameterRule : ParameterRule

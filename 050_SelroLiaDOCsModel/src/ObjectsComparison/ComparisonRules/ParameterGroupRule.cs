@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.Model.ObjectsComparison.ComparisonRules
 				{
 					var childNode = objectsComparisonRule.Run(left, right);
 					parameterGroupNode.AddParameter((IParameterNode)childNode);
-					if (childNode.State != State.Equal)
+					if (childNode.State != State.Default)
 					{
 						// The last child that is not Equal sets the state for both the group and
 						// the right object; a later Equal child does not reset it.

@@ -3,6 +3,7 @@ namespace SelroLia.DOCs.Model.ObjectsComparison.ComparisonRules
 	using System;
 	using System.Xml.Serialization;
 
+	using DiffMatchPatch;
 	using SelroLia.DOCs.Common;
 	using SelroLia.DOCs.Model.References;
 	using SelroLia.DOCs.Model.Structure;
@@ -66,7 +67,7 @@ namespace SelroLia.DOCs.Model.ObjectsComparison.ComparisonRules
 
 			// Any difference is reported as ModifiedDifferently, and the node keeps the comparison
 			// side's raw value.
-			var state = areEqual ? State.Equal : State.ModifiedDifferently;
+			var state = areEqual ? State.Default : State.Changed;
 			var objectsComparisonNode = new ParameterNode(comparison.Value, this.Name, this.Key)
 											{
 												State = state,

@@ -120,7 +120,7 @@ namespace SelroLia.DOCs.Model.ObjectsComparison.ComparisonRules
 
 		internal virtual void AddToLoadSettings(LoadSettings loadSettings, ParameterGroup parameterGroup)
 		{
-			ReferencePath path = ReferencePath.Parse(ReferencePath, parameterGroup);
+			ReferencePath path = Search.Path.ReferencePath.Parse(ReferencePath, parameterGroup);
 
 			// Load settings change only when the path resolves to a group item.
 			if (path.CurrentItem is GroupPathItem groupPathItem)

@@ -549,7 +549,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 			{
 				// A master reference is reloaded by its key as a full reference description. Any
 				// other group wraps the returned data directly.
-				if (_data.GroupType == SelroLia.DOCs.Data.ParameterGroupType.Reference && _data.HierarchyType == ParameterGroupHierarchyType.Complex)
+				if (_data.GroupType == SelroLia.DOCs.Data.ParameterGroupType.Reference && _data.HierarchyType == SelroLia.DOCs.Data.ParameterGroupHierarchyType.Complex)
 				{
 					ParameterGroup = ParameterGroup.GetReferenceDescription(Connection, _data.Key.Id);
 				}
@@ -576,7 +576,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 			{
 				// An existing master reference without a HierarchyGroup is replaced by a fresh
 				// reference description before the refresh.
-				if (_data.GroupType == SelroLia.DOCs.Data.ParameterGroupType.Reference && _data.HierarchyType == ParameterGroupHierarchyType.Complex && ParameterGroup.HierarchyGroup == null)
+				if (_data.GroupType == SelroLia.DOCs.Data.ParameterGroupType.Reference && _data.HierarchyType == SelroLia.DOCs.Data.ParameterGroupHierarchyType.Complex && ParameterGroup.HierarchyGroup == null)
 				{
 					ParameterGroup = ParameterGroup.GetReferenceDescription(Connection, _data.Key.Id);
 				}
@@ -639,7 +639,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 
 			if (IsAdded)
 			{
-				if (_data.GroupType == SelroLia.DOCs.Data.ParameterGroupType.Reference && _data.HierarchyType == ParameterGroupHierarchyType.Complex)
+				if (_data.GroupType == SelroLia.DOCs.Data.ParameterGroupType.Reference && _data.HierarchyType == SelroLia.DOCs.Data.ParameterGroupHierarchyType.Complex)
 				{
 					ParameterGroup = await ParameterGroup.GetReferenceDescriptionAsync(Connection, _data.Key.Id, token).ConfigureAwait(false);
 				}
@@ -660,7 +660,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 			}
 			else
 			{
-				if (_data.GroupType == SelroLia.DOCs.Data.ParameterGroupType.Reference && _data.HierarchyType == ParameterGroupHierarchyType.Complex && ParameterGroup.HierarchyGroup == null)
+				if (_data.GroupType == SelroLia.DOCs.Data.ParameterGroupType.Reference && _data.HierarchyType == SelroLia.DOCs.Data.ParameterGroupHierarchyType.Complex && ParameterGroup.HierarchyGroup == null)
 				{
 					ParameterGroup = await ParameterGroup.GetReferenceDescriptionAsync(Connection, _data.Key.Id, token).ConfigureAwait(false);
 				}

@@ -119,13 +119,13 @@ namespace SelroLia.DOCs.Model.Structure.Builders
         /// </summary>
         public ReferenceVisibility Visibility
         {
-            get => this.Data.Visibility;
+            get => (ReferenceVisibility)this.Data.Visibility;
 
             set
             {
                 if (this.Visibility != value)
                 {
-                    this.Data.Visibility = value;
+                    this.Data.Visibility = (ParameterGroupVisibility)value;
                     this.SetModified();
                 }
             }
@@ -307,9 +307,9 @@ namespace SelroLia.DOCs.Model.Structure.Builders
                 if (this.SupportsStages != value)
                 {
                     // Если добавляем поддержку стадий, то нужно добавить поддержку контроля доступа
-                    if (value && this.CheckAccess == AccessRightsMode.None)
+                    if (value && this.CheckAccess == AccessRightsMode.Disabled)
                     {
-                        this.CheckAccess = AccessRightsMode.MainAndExtended;
+                        this.CheckAccess = AccessRightsMode.AccessEnabled;
                     }
 
                     this.Data.SupportsStages = value;
@@ -669,7 +669,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
             {
                 if (this.CheckAccess != value)
                 {
-                    if (this.SupportsStages && value == AccessRightsMode.None)
+                    if (this.SupportsStages && value == AccessRightsMode.Disabled)
                     {
                         throw new InvalidOperationException(Strings.Messages.CanNotRemoveCheckAccessAndSupportStagesError);
                     }
@@ -1084,16 +1084,16 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 
             // Only an activation with access control on refreshes the access cache here; the async
             // variant never does, so the two paths differ after activation.
-            if (active && this.CheckAccess != AccessRightsMode.None)
+            if (active && this.CheckAccess != AccessRightsMode.Disabled)
             {
                 this.Connection.Server.AccessCacheRefreshReference(this.ReferenceInfo.Id);
             }
 
-            // After deactivation the cached source is marked Dirty before the description is
+            // After deactivation the cached source is marked as needing regeneration before the description is
             // reloaded, so stale state is not taken as current.
             if (!active)
             {
-                this.ParameterGroup.Source.ActivityStatus = SelroLia.DOCs.Data.GroupActivityStatus.Dirty;
+                this.ParameterGroup.Source.ActivityStatus = SelroLia.DOCs.Data.GroupActivityStatus.NeedRegenerate;
             }
 
             // The description is always reread from the server and the builder reinitialized, so
@@ -1116,7 +1116,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 
             if (!active)
             {
-                this.ParameterGroup.Source.ActivityStatus = SelroLia.DOCs.Data.GroupActivityStatus.Dirty;
+                this.ParameterGroup.Source.ActivityStatus = SelroLia.DOCs.Data.GroupActivityStatus.NeedRegenerate;
             }
 
             var parameterGroup = await this.ReferenceInfo.RefreshDescriptionAsync(token).ConfigureAwait(false);

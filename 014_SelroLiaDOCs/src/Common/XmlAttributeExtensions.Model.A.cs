@@ -10,16 +10,6 @@ namespace SelroLia.DOCs.Common
 	public static partial class XmlAttributeExtensions
 	{
 		/// <summary>
-		/// The attribute as a Guid; Guid.Empty when the attribute is absent, empty or not a Guid.
-		/// </summary>
-		public static Guid GetGuidAttribute(this XmlReader reader, string name)
-		{
-			var value = reader.GetAttribute(name);
-
-			return Guid.TryParse(value, out var result) ? result : Guid.Empty;
-		}
-
-		/// <summary>
 		/// The attribute as a boolean; null when the attribute is absent or empty.
 		/// </summary>
 		public static bool? GetNullableBoolAttribute(this XmlReader reader, string name)
@@ -79,15 +69,6 @@ namespace SelroLia.DOCs.Common
 				return;
 
 			writer.WriteAttribute(name, value);
-		}
-
-		/// <summary>
-		/// Writes a string attribute; a null value writes nothing.
-		/// </summary>
-		public static void WriteStringAttribute(this XmlWriter writer, string name, string value)
-		{
-			if (value != null)
-				writer.WriteAttributeString(name, value);
 		}
 
 		/// <summary>
