@@ -104,7 +104,7 @@ namespace SelroLia.DOCs.Model.References
 				// A processed slot matches when it has no assignee, is assigned to this user, or
 				// is assigned to a group whose users include this user. The first match is filled
 				// in and locked rather than adding a new signature.
-				processedSignature = signatures.FirstOrDefault(s => (s.State == SignatureState.Processed) && s.SignatureObjectType == signatureType && ((s.UserObject == null) || ((s.UserObject.IsUser) ? s.UserObject == user : (s.UserObject.GetAllInternalUsers(false).FirstOrDefault(u => u == user) != null))));
+				processedSignature = signatures.FirstOrDefault(s => (s.State == SignatureState.AddedOnly) && s.SignatureObjectType == signatureType && ((s.UserObject == null) || ((s.UserObject.IsUser) ? s.UserObject == user : (s.UserObject.GetAllInternalUsers(false).FirstOrDefault(u => u == user) != null))));
 			}
 
 			if (processedSignature != null)
@@ -138,7 +138,7 @@ namespace SelroLia.DOCs.Model.References
 			var signatures = new List<Signature>(signaturesData.Count);
 			foreach (var signatureData in signaturesData)
 			{
-				signatures.Add(new Signature(signatureData));
+				signatures.Add(new Signature(signatureData, Signatures));
 			}
 
 			return signatures;
@@ -205,7 +205,7 @@ namespace SelroLia.DOCs.Model.References
 
 		internal bool CanRaiseChangingLink(LinkInfo link)
 		{
-			var args = new ObjectLinkChangingEventArgs(this, link);
+			var args = new ObjectLinkChangingEventArgs(this, link, null, null);
 			return Reference.CanRaiseObjectChanged(args);
 		}
 
@@ -215,7 +215,7 @@ namespace SelroLia.DOCs.Model.References
 			{
 				// Uniqueness is checked only while the object is being edited. Otherwise it is
 				// reported as unique with no existing object.
-				var result = _baseObject.CheckUnique(onlyNames: false);
+				var result = _baseObject.CheckUnique(throwOnNotUnique: false, force: true);
 				if (result != null)
 				{
 					existingObject = ReferenceCheckUnique.FindExistingObject(Reference, result);

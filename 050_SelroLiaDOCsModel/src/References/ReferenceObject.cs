@@ -11,6 +11,7 @@ using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Model.Access;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.History;
+using SelroLia.DOCs.Model.Internal;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Macros.ObjectModel;
 using SelroLia.DOCs.Model.Parameters;
@@ -1262,7 +1263,7 @@ namespace SelroLia.DOCs.Model.References
 
 			try
 			{
-				isEditing = BeginChangesInternal(throwOnError, out actualObject, reload);
+				isEditing = TryBeginChanges(throwOnError, out actualObject, reload);
 			}
 			finally
 			{
@@ -1306,7 +1307,7 @@ namespace SelroLia.DOCs.Model.References
 			(bool, ReferenceObject) result = (false, null);
 			try
 			{
-				result = await BeginChangesAsyncInternal(throwOnError, reload, token).ConfigureAwait(false);
+				result = await TryBeginChangesAsync(throwOnError, reload, token).ConfigureAwait(false);
 			}
 			finally
 			{
