@@ -5,6 +5,5 @@ namespace SelroLia.DOCs.Model.Files { }
 namespace SelroLia.DOCs.Model.Log { }
 namespace SelroLia.DOCs.Model.Properties { }
 namespace SelroLia.DOCs.Model.References.Folders { }
-namespace SelroLia.DOCs.Model.References.Signatures { }
 namespace SelroLia.DOCs.Model.Security { }
 namespace SelroLia.DOCs.Resources.Extensions { }

@@ -58,7 +58,7 @@ namespace SelroLia.DOCs.Model.Configuration
 		public abstract ServerConnection Connection { get; }
 		[CanBeNull]
 		public virtual String Context => null;
-		[NotNull]
+		[@NotNull]
 		public abstract String Interface { get; }
 		public virtual Int32 ParameterGroupId => 0;
 
@@ -358,7 +358,7 @@ namespace SelroLia.DOCs.Model.Configuration
 				// the connection closes.
 				if (SharingType != SettingsSharingType.AllUsersOnly && Connection.SaveSettingsOnClose)
 				{
-					Connection.SettingsCache.SetSettingsData(this, new UserSettingsCacheItem(_id, _currentView, Serialize(), saveOnClose: true));
+					Connection.SettingsCache.SetSettingsData(this, new UserSettingsCacheItem(_id, _currentView, Serialize(), isModified: true));
 				}
 				else
 				{
@@ -380,7 +380,7 @@ namespace SelroLia.DOCs.Model.Configuration
 			{
 				if (SharingType != SettingsSharingType.AllUsersOnly && Connection.SaveSettingsOnClose)
 				{
-					Connection.SettingsCache.SetSettingsData(this, new UserSettingsCacheItem(_id, _currentView, Serialize(), saveOnClose: true));
+					Connection.SettingsCache.SetSettingsData(this, new UserSettingsCacheItem(_id, _currentView, Serialize(), isModified: true));
 				}
 				else
 				{
@@ -623,7 +623,7 @@ namespace SelroLia.DOCs.Model.Configuration
 		public static ICollection<Tuple<Guid, String>> GetSharedViews(ServerConnection connection, Int32 parameterGroupId, String @interface, String application, String contextName = null)
 		{
 			// Queries only common views: object 0 and an empty folder.
-			var views = connection.Server.GetViews(parameterGroupId, @interface, application, contextName, 0, Guid.Empty);
+			var views = connection.Server.GetViews(parameterGroupId, @interface, application, contextName, 0, Guid.Empty, 0);
 			return GetSharedViewsCore(views);
 		}
 
@@ -631,7 +631,7 @@ namespace SelroLia.DOCs.Model.Configuration
 		{
 			var views =
 				connection.Server
-					.GetViews(parameterGroupId, @interface, application, contextName, 0, Guid.Empty, userId: connection.ClientView.UserId, callContext: token)
+					.GetViews(parameterGroupId, @interface, application, contextName, 0, Guid.Empty, userId: connection.ClientView.UserId, context: token)
 					.Where(x => x.ShowOpenAsCommand && CanUseInConfiguration(x, connection.CurrentConfiguration))
 					.ToList();
 
@@ -648,7 +648,7 @@ namespace SelroLia.DOCs.Model.Configuration
 		public static async ValueTask<ICollection<Tuple<Guid, String>>> GetShowOpenAsCommandViewsAsync(ServerConnection connection, Int32 parameterGroupId, String @interface, String application, String contextName = null, CancellationToken token = default)
 		{
 			var views =
-				(await connection.Server.GetViewsAsync(parameterGroupId, @interface, application, contextName, 0, Guid.Empty, userId: connection.ClientView.UserId, callContext: token).ConfigureAwait(false))
+				(await connection.Server.GetViewsAsync(parameterGroupId, @interface, application, contextName, 0, Guid.Empty, userId: connection.ClientView.UserId, context: token).ConfigureAwait(false))
 					.Where(x => x.ShowOpenAsCommand && CanUseInConfiguration(x, connection.CurrentConfiguration))
 					.ToList();
 
@@ -741,8 +741,9 @@ namespace SelroLia.DOCs.Model.Configuration
 		{
 			try
 			{
-				// Wraps serialization failures in one error that reports the save failing.
-				return XmlSerializerManager.Serialize(Data, Connection, execute2Pass: true);
+				// Wraps serialization failures in one error that reports the save failing. This
+				// version's serializer writes in one pass (no execute2Pass option).
+				return XmlSerializerManager.Serialize(Data, Connection);
 			}
 			catch (Exception e)
 			{

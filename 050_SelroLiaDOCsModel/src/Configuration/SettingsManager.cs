@@ -121,7 +121,7 @@ namespace SelroLia.DOCs.Model.Configuration
             System.Guid currentConfiguration = _connection.CurrentConfiguration.Guid;
             List<RawSettingsView> rawSettingsViews = new List<RawSettingsView>();
             rawSettingsViews.AddRange(serverSettings.Select(v => new RawSettingsView(v, currentConfiguration)));
-            return rawSettingsViews.ToDocsROList();
+            return rawSettingsViews.AsReadOnly();
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace SelroLia.DOCs.Model.Configuration
             System.Guid currentConfiguration = _connection.CurrentConfiguration.Guid;
             List<RawSettingsView> rawSettingsViews = new List<RawSettingsView>();
             rawSettingsViews.AddRange(serverSettings.Select(v => new RawSettingsView(v, currentConfiguration)));
-            return rawSettingsViews.ToDocsROList();
+            return rawSettingsViews.AsReadOnly();
         }
 
         /// <summary>
@@ -172,7 +172,7 @@ namespace SelroLia.DOCs.Model.Configuration
             System.Guid currentConfiguration = _connection.CurrentConfiguration.Guid;
             List<RawSettingsView> rawSettingsViews = new List<RawSettingsView>();
             rawSettingsViews.AddRange(serverSettings.Select(v => new RawSettingsView(v, currentConfiguration)));
-            return rawSettingsViews.ToDocsROList();
+            return rawSettingsViews.AsReadOnly();
         }
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace SelroLia.DOCs.Model.Configuration
             System.Guid currentConfiguration = _connection.CurrentConfiguration.Guid;
             List<RawSettingsView> rawSettingsViews = new List<RawSettingsView>();
             rawSettingsViews.AddRange(serverSettings.Select(v => new RawSettingsView(v, currentConfiguration)));
-            return rawSettingsViews.ToDocsROList();
+            return rawSettingsViews.AsReadOnly();
         }
 
         /// <summary>

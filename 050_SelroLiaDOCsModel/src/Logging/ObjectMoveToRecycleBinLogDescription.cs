@@ -1,5 +1,4 @@
 using SelroLia.DOCs.Model.Diagnostics;
-using SelroLia.DOCs.Model.Log.Logging.DataLog.XmlDescription;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Users;
 

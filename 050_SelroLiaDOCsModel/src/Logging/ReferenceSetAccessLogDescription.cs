@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SelroLia.DOCs.Data.Logging.StructureLog;
-using SelroLia.DOCs.Model.Security.AccessControl;
 
 namespace SelroLia.DOCs.Model.Logging
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Serialization;
 
-using SelroLia.DOCs.Model.References.Signatures;
+using SelroLia.DOCs.Model.Signatures;
 
 namespace SelroLia.DOCs.Model.Logging
 {

@@ -139,7 +139,7 @@ public abstract class SpecialLogManager<TLog> : SpecialLogManager
 
         // The await keeps the converter alive until loading completes. Returning the task without
         // awaiting would dispose of it too early.
-        return await DataTableLoader.LoadAsync(converter, (s, c) => s.GetLogsAsync(Type, settings, c), token).ConfigureAwait(false);
+        return await DataTableLoader.LoadAsync(converter, (s, c) => s.GetLogsAsync(Type, settings, c), token: token).ConfigureAwait(false);
     }
 
     /// <summary>

@@ -24,6 +24,7 @@ using SelroLia.DOCs.Model.Search.Path;
 using SelroLia.DOCs.Model.Search.Path.LoadOptions;
 using SelroLia.DOCs.Model.Search.Rules;
 using SelroLia.DOCs.Model.Structure;
+using SelroLia.DOCs.WCFExtensions.DataSerializers;
 
 using Strings = SelroLia.DOCs.Resources.Strings.Messages;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
@@ -326,7 +327,7 @@ namespace SelroLia.DOCs.Model.Search
             return server;
         }
 
-        internal LoadSettingsFilter ToLoadSettingsFilter(MacroContext formulaContext)
+        internal LoadSettingsFilter ToLoadSettingsFilter(MacroContext formulaContext = null)
         {
             if (_terms == null || _terms.Count == 0)
                 return null;
@@ -497,6 +498,22 @@ namespace SelroLia.DOCs.Model.Search
         /// <summary>
         /// A missing or empty attribute gives no values table.
         /// </summary>
+        /// <summary>
+        /// The whole text of a serialized stream, read from its start (the serializer leaves the
+        /// stream at its end); DeserializeValuesTable reads the same text back.
+        /// </summary>
+        private static string ReadStreamText(Stream stream)
+        {
+            using (stream)
+            {
+                stream.Position = 0;
+                using (var reader = new StreamReader(stream))
+                {
+                    return reader.ReadToEnd();
+                }
+            }
+        }
+
         private static DynamicDataTable DeserializeValuesTable(string value)
         {
             if (string.IsNullOrEmpty(value))
@@ -524,7 +541,7 @@ namespace SelroLia.DOCs.Model.Search
 
             if (ValuesTable != null)
             {
-                string valuesTableString = StandardDataSerializer.Serialize(ValuesTable).GetStringFromStream();
+                string valuesTableString = ReadStreamText(StandardDataSerializer.Serialize(ValuesTable));
                 writer.WriteAttributeString("ValuesTable", valuesTableString);
             }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using SelroLia.DOCs.Model.Configuration;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Search.Path;
 using SelroLia.DOCs.Resources.Strings;
@@ -197,7 +198,7 @@ namespace SelroLia.DOCs.Model.Search
 			};
 		}
 
-		internal override void BuildLoadOptions(MacroContext formulaContext, ref LoadOptions.LoadOptionsParameters loadOptions)
+		internal override void BuildLoadOptions(MacroContext formulaContext, ref Path.LoadOptions.LoadOptionsParameters loadOptions)
 		{
 			// Do nothing.
 		}

@@ -256,11 +256,11 @@ namespace SelroLia.DOCs.Model.Search
 			if (Operator.SupportsSecondOperand)
 				if (Operator is ISupportSecondOperatorCustomValue supportsSecondOperatorCustomValue)
 				{
-					supportsSecondOperatorCustomValue.IsValidTermValue(value, this);
+					supportsSecondOperatorCustomValue.IsValidTermValue(value, this, true);
 				}
 				else
 				{
-					Path.CurrentItem.IsValidTermValue(value, this);
+					Path.CurrentItem.IsValidTermValue(value, this, true);
 				}
 
 			return value;
@@ -390,7 +390,7 @@ namespace SelroLia.DOCs.Model.Search
 			}
 
 			// Only items that support full search can be used in a term.
-			if( currentPath.CurrentItem.SupportSearchType != SearchType.Full )
+			if( currentPath.CurrentItem.SupportSearchType != SupportSearchTypes.Supported )
 			{
 				if( throwOnError )
 					throw new TermGroupItemNotValidException( string.Format( Strings.Messages.ItemDoesNotSupportSearchError, currentPath ), this );

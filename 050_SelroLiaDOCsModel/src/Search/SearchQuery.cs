@@ -98,7 +98,7 @@ namespace SelroLia.DOCs.Model.Search
 
 		public void SetOutput(ReferencePathCollection output)
 		{
-			var outputXml = output?.Serialize(Folder.Connection, true, true) ?? string.Empty;
+			var outputXml = output != null ? XmlSerializerManager.Serialize(output, Folder.Connection, true, true) : string.Empty;
 			// Passing null is accepted only while the stored output is already empty; otherwise it
 			// throws after the comparison.
 			if (_outputXml != outputXml)

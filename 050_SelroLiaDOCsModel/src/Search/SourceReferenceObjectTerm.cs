@@ -215,7 +215,7 @@ namespace SelroLia.DOCs.Model.Search
 				return false;
 			}
 
-			if (Path.CurrentItem.SupportSearchType != SearchType.Normal)
+			if (Path.CurrentItem.SupportSearchType != SupportSearchTypes.Supported)
 			{
 				if (throwOnError)
 					throw new TermGroupItemNotValidException(string.Format(Messages.ItemDoesNotSupportSearchError, Path), this);
@@ -241,7 +241,7 @@ namespace SelroLia.DOCs.Model.Search
 				return false;
 			}
 
-			if (SourcePath.CurrentItem.SupportSearchType != SearchType.Normal)
+			if (SourcePath.CurrentItem.SupportSearchType != SupportSearchTypes.Supported)
 			{
 				if (throwOnError)
 					throw new TermGroupItemNotValidException(string.Format(Messages.ItemDoesNotSupportSearchError, SourcePath), this);

@@ -131,10 +131,14 @@ namespace SelroLia.DOCs.Model.Search
 			{
 				Model.Structure.ParameterGroup currentGroup = PathToParameter[groupIndex];
 
+				// The server kinds stand for the older table names: the reference's main table
+				// (Reference) and its one-to-one tables (Table, CommonTableOneToOne), the table rows
+				// (TableOneToMany) and links (Link).
 				switch (currentGroup.Type.TypeId)
 				{
-					case Data.ParameterGroupType.MainTable:
-					case Data.ParameterGroupType.TypeTable:
+					case Data.ParameterGroupType.Reference:
+					case Data.ParameterGroupType.Table:
+					case Data.ParameterGroupType.CommonTableOneToOne:
 						if (currentGroup == PathToParameter.ParameterOwner)
 						{
 							// A missing object or parameter value compares as null, so operators
@@ -144,11 +148,11 @@ namespace SelroLia.DOCs.Model.Search
 						}
 						break;
 
-					case Data.ParameterGroupType.RelationTable:	// Строки таблиц
+					case Data.ParameterGroupType.TableOneToMany:	// Строки таблиц
 						// At index 0 the group is the object's own table and not a link to follow,
 						// so it is treated like a main table.
 						if (groupIndex == 0)
-							goto case Data.ParameterGroupType.MainTable;
+							goto case Data.ParameterGroupType.Reference;
 
 						if (ro == null)
 							return false;
@@ -160,9 +164,9 @@ namespace SelroLia.DOCs.Model.Search
 
 						return false;
 
-					case Data.ParameterGroupType.LinkTable:
+					case Data.ParameterGroupType.Link:
 						if (currentGroup.IsToManyRelation)
-							goto case Data.ParameterGroupType.RelationTable;
+							goto case Data.ParameterGroupType.TableOneToMany;
 						else if (currentGroup.IsLinkToOne)
 							if (ro.Links.ToOne.LinkGroups.Contains(currentGroup))
 								ro = ro.Links.ToOne[currentGroup].LinkedObject;
@@ -328,7 +332,7 @@ namespace SelroLia.DOCs.Model.Search
 
 		#region Реализация для сервера
 
-		internal override Data.Search.TermGroupItem ToServerItem(Macros.MacroContext formulaContext)
+		internal override Data.Search.TermGroupItem ToServerItem(Macros.MacroContext formulaContext, ref References.ConfigurationSettings configurationSettings)
 		{
 			return Parameter.GetTermGroupItem(this, formulaContext);
 		}

@@ -63,7 +63,34 @@ namespace SelroLia.DOCs.Model.Search
                 }
             }
 
-            return ValuesHelper.TryGetNativeValue( value, listAsSeparateValues );
+            return GetNativeServerValue( value, listAsSeparateValues );
+        }
+
+        /// <summary>
+        /// The value in the form the server compares: desktop and domain objects by their id, enums
+        /// by their number (GetServerTermValueTypeCore gives the matching types). A list sent as
+        /// separate values becomes an array of such values; any other value is passed as it is.
+        /// </summary>
+        private static object GetNativeServerValue( object value, bool listAsSeparateValues )
+        {
+            switch ( value )
+            {
+                case null:
+                    return null;
+                case DesktopObject desktopObject:
+                    return desktopObject.Id;
+                case DomainObject domainObject:
+                    return domainObject.Id;
+                case Enum enumValue:
+                    return Convert.ChangeType( enumValue, Enum.GetUnderlyingType( enumValue.GetType() ), System.Globalization.CultureInfo.InvariantCulture );
+                case string _:
+                case byte[] _:
+                    return value;
+                case IEnumerable list when listAsSeparateValues:
+                    return list.Cast<object>().Select( item => GetNativeServerValue( item, false ) ).ToArray();
+                default:
+                    return value;
+            }
         }
 
         /// <summary>

@@ -15,7 +15,6 @@ using SelroLia.DOCs.Model.Search.Rules;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
 
-using DataTerm = SelroLia.DOCs.Data.Search.Term;
 using DataTermGroup = SelroLia.DOCs.Data.Search.TermGroup;
 using Strings = SelroLia.DOCs.Resources.Strings;
 
@@ -97,7 +96,7 @@ namespace SelroLia.DOCs.Model.Search
         /// during server conversion.
         /// </summary>
         private TermGroup(Filter filter, LogicalOperator logicalOperator, TermGroupItemType itemType = TermGroupItemType.Default)
-            : this(null, logicalOperator, itemType)
+            : this((TermGroup)null, logicalOperator, itemType)
         {
             this.filter = filter.Clone();
         }
@@ -1304,7 +1303,8 @@ namespace SelroLia.DOCs.Model.Search
 
         internal static DataTermGroup BuildServerTermGroup(TermGroupItemType itemType, bool not = false)
         {
-            return new DataTermGroup(itemType)
+            // The client and server item kinds have the same members and numbers.
+            return new DataTermGroup((Data.Search.TermGroupItemType)itemType)
             {
                 Operator = Data.Search.LogicalOperator.And,
                 Items = new List<Data.Search.TermGroupItem>(),

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace SelroLia.DOCs.Common.Extensions
 {
@@ -10,6 +12,39 @@ namespace SelroLia.DOCs.Common.Extensions
         public static bool IsNullable( this Type type )
         {
             return type != null && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>);
+        }
+
+        /// <summary>
+        /// True when the type is T, derives from T or implements T; false for a null type.
+        /// </summary>
+        public static bool IsInherit<T>( this Type type )
+        {
+            return type != null && typeof(T).IsAssignableFrom(type);
+        }
+
+        /// <summary>
+        /// The most derived class that all the given types are or derive from (null types are
+        /// skipped); null when there are none. Types with no common class but object give object.
+        /// </summary>
+        public static Type GetCommonType( this IEnumerable<Type> types )
+        {
+            Type common = null;
+            foreach (var type in types.Where(t => t != null))
+            {
+                if (common == null)
+                {
+                    common = type;
+                    continue;
+                }
+
+                while (common != null && !common.IsAssignableFrom(type))
+                    common = common.BaseType;
+
+                if (common == null)
+                    return typeof(object);
+            }
+
+            return common;
         }
 
         /// <summary>

@@ -33,6 +33,33 @@ namespace SelroLia.DOCs.Common.Helpers
 		}
 
 		/// <summary>
+		/// The non-generic form of Convert&lt;T&gt;: null and DBNull give the type's default value,
+		/// a value of the type comes back unchanged, otherwise it is converted to the type (or to
+		/// the underlying type of a Nullable). A failed conversion throws when throwOnError is set
+		/// and gives the default value otherwise.
+		/// </summary>
+		public static object Convert(object value, Type type, bool throwOnError = true)
+		{
+			if (type == null)
+				throw new ArgumentNullException(nameof(type));
+
+			if (value == null || value is DBNull)
+				return ObjectHelper.GetDefaultValue(type);
+
+			if (type.IsInstanceOfType(value))
+				return value;
+
+			try
+			{
+				return ConvertTo(value, Nullable.GetUnderlyingType(type) ?? type);
+			}
+			catch (Exception) when (!throwOnError)
+			{
+				return ObjectHelper.GetDefaultValue(type);
+			}
+		}
+
+		/// <summary>
 		/// Converts value to type as Convert does (enums by name, Guids, invariant culture);
 		/// false and a null result when it cannot be converted.
 		/// </summary>

@@ -137,7 +137,7 @@ namespace SelroLia.DOCs.Model.Configuration.ControlSettings
         {
             // A reference guid is required. With throwOnError false the method returns false
             // instead of throwing, and the base checks run only after this one passes.
-            if (ReferenceGuid.IsNullOrEmpty())
+            if (string.IsNullOrEmpty(ReferenceGuid))
             {
                 if (!throwOnError)
                 {

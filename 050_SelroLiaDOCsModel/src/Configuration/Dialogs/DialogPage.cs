@@ -557,7 +557,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
                 _editableSource.NativeData = string.Empty;
                 _editableSource.HasNativeData = false;
 
-                var key = ParameterGroup.Connection.Server.SaveDialogPage(_editableSource);
+                var key = ParameterGroup.Connection.Server.SaveDialogPage(_editableSource, ParameterGroup.Id);
                 if (IsAdded)
                 {
                     // Only a new page takes the server key, since before saving it has a client
@@ -601,7 +601,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 					_editableSource.Configurations = _configurations.ToList();
 				}
 
-                var key = await ParameterGroup.Connection.Server.SaveDialogPageAsync(_editableSource, default, token).ConfigureAwait(false);
+                var key = await ParameterGroup.Connection.Server.SaveDialogPageAsync(_editableSource, ParameterGroup.Id, token).ConfigureAwait(false);
 				if (IsAdded)
 				{
 					_editableSource.Key = key;

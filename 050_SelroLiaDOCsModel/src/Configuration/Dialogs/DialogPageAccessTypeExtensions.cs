@@ -18,7 +18,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 			{
 				DialogPageAccessType.DeniedForPageUsers => Texts.DialogPageAccessTypeDeniedForPageUsers,
 				DialogPageAccessType.AllowedOnlyForPageUsers => Texts.DialogPageAccessTypeAllowedOnlyForPageUsers,
-				_ => throw new NotSupportedException(AdvancedEnumExtensions.EnumToString(type)),
+				_ => throw new NotSupportedException(AdvancedEnumsExtensions.EnumToString(type)),
 			};
 		}
 	}

@@ -20,7 +20,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 				DialogPageClient.Default => Texts.DialogPageClientDefault,
 				DialogPageClient.SelroLiaDOCs => Texts.DialogPageClientSelroLiaDOCs,
 				DialogPageClient.SelroLiaDOCsClient => Texts.DialogPageClientSelroLiaDOCsClient,
-				_ => throw new NotSupportedException(AdvancedEnumExtensions.EnumToString(client)),
+				_ => throw new NotSupportedException(AdvancedEnumsExtensions.EnumToString(client)),
 			};
 		}
 	}

@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 				DialogPageType.User => Texts.DialogPageTypeUser,
 				DialogPageType.System => Texts.DialogPageTypeSystem,
 				DialogPageType.External => Texts.DialogPageTypeExternal,
-				_ => throw new NotSupportedException(AdvancedEnumExtensions.EnumToString(type))
+				_ => throw new NotSupportedException(AdvancedEnumsExtensions.EnumToString(type))
 			};
 		}
 	}

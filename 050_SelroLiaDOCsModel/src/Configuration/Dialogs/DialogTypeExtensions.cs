@@ -18,7 +18,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 			{
 				DialogType.Windows => Texts.DialogTypeWindows,
 				DialogType.Web => Texts.DialogTypeWeb,
-				_ => throw new NotSupportedException(AdvancedEnumExtensions.EnumToString(type)),
+				_ => throw new NotSupportedException(AdvancedEnumsExtensions.EnumToString(type)),
 			};
 		}
 	}

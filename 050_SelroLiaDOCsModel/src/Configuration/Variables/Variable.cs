@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Model.Configuration;
-using SelroLia.DOCs.Model.References.SystemFields;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.References.PartsLibrary;
 

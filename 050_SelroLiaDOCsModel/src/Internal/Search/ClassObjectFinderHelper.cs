@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
             if ( group == null )
                 throw new InvalidOperationException();
 
-            ClassReference classes = group.Classes;
+            Model.Classes.ClassTree classes = group.Classes;
 
             if ( value is int id )
                 return classes.Find( id );

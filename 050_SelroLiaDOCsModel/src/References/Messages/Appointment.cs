@@ -538,7 +538,9 @@ namespace SelroLia.DOCs.Model.References.Messages
 				if (EmbeddedFiles.Objects.State != LoadState.Loaded)
 					EmbeddedFiles.Objects.Load();
 
-				EmbeddedFilesCount.Value = EmbeddedFiles.Objects.Where(o => !((bool)o.IsEmbeddedImage)).Count();
+				// The collection enumerates both as ReferenceObject and as its own type, so the element
+				// type is given explicitly.
+				EmbeddedFilesCount.Value = EmbeddedFiles.Objects.Cast<AppointmentEmbeddedFile>().Count(o => !((bool)o.IsEmbeddedImage));
 			}
 
 			if (Links.AnyReference[AppointmentsReferenceGroups.AppointmentsEmbeddedObjects].IsModified)

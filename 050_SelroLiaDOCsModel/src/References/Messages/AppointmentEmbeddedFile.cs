@@ -14,9 +14,9 @@ namespace SelroLia.DOCs.Model.References.Messages
         {
         }
 
-        public StringParameter FileName => ParameterValues[Fields.FileName];
-        public ByteArrayParameter FileData => ParameterValues[Fields.FileData];
-        public BooleanParameter IsEmbeddedImage => ParameterValues[Fields.IsEmbeddedMessage];
+        public StringParameter FileName => (StringParameter)ParameterValues[Fields.FileName];
+        public ByteArrayParameter FileData => (ByteArrayParameter)ParameterValues[Fields.FileData];
+        public BooleanParameter IsEmbeddedImage => (BooleanParameter)ParameterValues[Fields.IsEmbeddedMessage];
 
         public bool Equals(string fileName, byte[] binaryData)
         {

@@ -27,6 +27,6 @@ namespace SelroLia.DOCs.Model.References.Messages
             return Name;
         }
 
-        public Parameters.StringParameter Name => ParameterValues[Fields.Name];
+        public Parameters.StringParameter Name => (Parameters.StringParameter)ParameterValues[Fields.Name];
     }
 }

@@ -844,6 +844,23 @@ namespace SelroLia.DOCs.Model.References.Reporting
         /// Non-string columns get the raw value, or the parameter's image for Image columns. String
         /// columns get formatted text, which is never null.
         /// </summary>
+        /// <summary>
+        /// The value's text with the column's format and provider when it can be formatted, its
+        /// plain text otherwise; an empty string for null.
+        /// </summary>
+        private static string FormatValue(object value, string format, IFormatProvider formatProvider)
+        {
+            switch (value)
+            {
+                case null:
+                    return string.Empty;
+                case IFormattable formattable:
+                    return formattable.ToString(format, formatProvider);
+                default:
+                    return value.ToString();
+            }
+        }
+
         private object PrepareValue(DataColumn destColumn, ObjectValue value)
         {
             if (destColumn.DataType != typeof(string))
@@ -869,7 +886,7 @@ namespace SelroLia.DOCs.Model.References.Reporting
                     if (parameterInfo == null || parameterInfo.ValueList == null)
                     {
                         // Guids are formatted in upper case so they read the same across rows.
-                        text = value.ToString(formatProvider);
+                        text = FormatValue(value.Value, null, formatProvider);
                         if (value.Value is Guid) text = text.ToUpper();
                     }
                     else
@@ -885,11 +902,11 @@ namespace SelroLia.DOCs.Model.References.Reporting
                     {
                         // An invalid format string falls back to unformatted text rather than
                         // failing the row.
-                        text = value.ToString(format, formatProvider);
+                        text = FormatValue(value.Value, format, formatProvider);
                     }
                     catch (Exception)
                     {
-                        text = value.ToString(formatProvider);
+                        text = FormatValue(value.Value, null, formatProvider);
                     }
                 }
                 if (text == null)

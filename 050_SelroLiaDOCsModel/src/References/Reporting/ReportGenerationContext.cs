@@ -9,7 +9,6 @@ using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.Configuration;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Nomenclature;
-using SelroLia.DOCs.Model.References.ProductStructure;
 using SelroLia.DOCs.Model.References.Reporting.ReportMacro;
 using SelroLia.DOCs.Model.References.UserDialogs;
 using SelroLia.DOCs.Model.Search;
@@ -264,13 +263,13 @@ namespace SelroLia.DOCs.Model.References.Reporting
                             filter.Terms.AddTerm(Reference.ParameterGroup[SystemParameterType.ObjectId], ComparisonOperator.IsOneOf, objectsDictionary.Keys);
 
                             var hierarchyType = ParameterGroup.HierarchyType;
-                            // Recursive and linear hierarchies load one level of parents as well,
-                            // so that ParentLinkId can be matched against the loaded object's
-                            // parent links below.
-                            var loadSubordinateObjects = hierarchyType == ReferenceHierarchyType.Recursive || hierarchyType == ReferenceHierarchyType.Linear;
+                            // Hierarchical references (simple or complex hierarchy) load one level of
+                            // parents as well, so that ParentLinkId can be matched against the loaded
+                            // object's parent links below.
+                            var loadSubordinateObjects = hierarchyType != ReferenceHierarchyType.None;
                             var loader = loadSubordinateObjects ?
-                                Reference.CreateRecursiveLoader(filter, direction: RelationLoadSettings.RecursiveLoadDirection.ParentsOneLevel) :
-                                Reference.CreateLoader(filter);
+                                Reference.CreateRecursiveLoader(filter, null, loadDirection: RelationLoadSettings.RecursiveLoadDirection.ParentsOneLevel) :
+                                Reference.CreateLoader(filter, null);
 
                             if (loader == null)
                             {
@@ -401,7 +400,7 @@ namespace SelroLia.DOCs.Model.References.Reporting
                 {
                     filter.Terms.AddTerm(this.Reference.ParameterGroup[SystemParameterType.ObjectId], ComparisonOperator.IsOneOf, objectsDictionary.Select(g => g.Key));
 
-                    var loader = this.Reference.CreateRecursiveLoader(filter, direction: RelationLoadSettings.RecursiveLoadDirection.ParentsOneLevel);
+                    var loader = this.Reference.CreateRecursiveLoader(filter, null, loadDirection: RelationLoadSettings.RecursiveLoadDirection.ParentsOneLevel);
 
                     if (loader == null)
                     {

@@ -77,7 +77,7 @@ namespace SelroLia.DOCs.Model.References.Search
                 {
                     // Validation runs before anything is stored, so a filter that fails it leaves
                     // the old settings untouched.
-                    value.Validate(new Macros.MacroContext(value.MasterGroup));
+                    value.Validate(new Model.Macros.MacroContext(value.MasterGroup));
 
                     filter = value.Clone();
                     filter.SerializationMode = ObjectSerializationMode.Guid;

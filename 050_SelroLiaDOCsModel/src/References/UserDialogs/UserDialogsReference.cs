@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Search;

@@ -70,7 +70,8 @@ namespace SelroLia.DOCs.Model.References.Users
 		}
 
         [Subject(@"{0208F642-B0F6-4EB1-B05E-A61570F792FC}  DescriptionAndMethodsSubjects\{74AC9983-3450-44ED-880E-1DD066D88F18} Group Property, Method, and Event #\{D9374EC5-3B20-479D-9214-B5FF27D50B8A}  CachingFileServer")]
-        [Caption(typeof(Resources.Strings), "UserProperties.General.CachingFileServer.Caption")]
+        // Caption key "UserProperties.General.CachingFileServer.Caption": no caption attribute or
+        // resource of that name exists in this build, so only the subject marks the property.
         public CachingFileServerObject CachingFileServer
         {
             // The "as" cast yields null when nothing is linked or the linked object is not a

@@ -350,10 +350,9 @@ namespace SelroLia.DOCs.Model.Search.Extensions
             // merged into one IsOneOf term with distinct values. For example, x=1 OR x=2 OR x=1
             // becomes x IsOneOf [1, 2].
             FilterTransformationHelper.Transform(tree, FilterTransformationHelper.MergeChildren<ReferencePath>(
-                                                           (p, c) => p.Operator == LogicalOperator.Or && c.Item is ReferenceObjectTerm
-                                                                     {
-                                                                         Operator: ComparisonOperator.Equal,
-                                                                     } term && term.Value is not ReferencePath,
+                                                           (p, c) => p.Operator == LogicalOperator.Or && c.Item is ReferenceObjectTerm term
+                                                                     && term.Operator == ComparisonOperator.Equal
+                                                                     && term.Value is not ReferencePath,
                                                            c => ((ReferenceObjectTerm)c.Item).Path,
                                                            (children, path) =>
                                                            {
@@ -368,10 +367,9 @@ namespace SelroLia.DOCs.Model.Search.Extensions
                                                                });
                                                            }),
                                                        FilterTransformationHelper.MergeChildren<(ReferencePath, object)>(
-                                                           (p, c) => p.Operator == LogicalOperator.Or && c.Item is ReferenceObjectTerm
-                                                                     {
-                                                                         Operator: ComparisonOperator.Equal,
-                                                                     } term && term.Value is ReferencePath,
+                                                           (p, c) => p.Operator == LogicalOperator.Or && c.Item is ReferenceObjectTerm term
+                                                                     && term.Operator == ComparisonOperator.Equal
+                                                                     && term.Value is ReferencePath,
                                                            c => (((ReferenceObjectTerm)c.Item).Path, ((ReferenceObjectTerm)c.Item).Value),
                                                            (children, _) => children.First()));
             // The rebuilt filter keeps the original master group.
@@ -863,7 +861,7 @@ namespace SelroLia.DOCs.Model.Search.Extensions
                     // default value rather than rejected.
                     if (valueObject is null || !TypeHelper.TryConvert(valueObject, type, out var convertedObject))
                     {
-                        valueObject = TypesHelper.GetDOCsDefaultValue(type);
+                        valueObject = ObjectHelper.GetDefaultValue(type);
                     }
                     else
                     {
@@ -871,7 +869,7 @@ namespace SelroLia.DOCs.Model.Search.Extensions
                     }
 
                     var rowIndex = rowCount++;
-                    column.SetWrappedValue(ref rowIndex, valueObject);
+                    column.SetWrappedValue(rowIndex, valueObject);
                 }
 
                 parameterIndex++;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Model.Configuration;
 using SelroLia.DOCs.Model.References;
@@ -108,7 +109,7 @@ namespace SelroLia.DOCs.Model.Search.Path
 			var recursive = searchField as RecursiveSearchField;
 
 			if (recursive != null)
-				recursive.RecursiveSearchType = RecursiveSearchType.All;
+				recursive.RecursiveSearchType = RecursiveSearchType.AllChildren;
 		}
 
 		internal override string Serialize(ObjectSerializationMode mode)

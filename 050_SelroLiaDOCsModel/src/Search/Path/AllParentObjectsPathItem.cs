@@ -92,7 +92,7 @@ namespace SelroLia.DOCs.Model.Search.Path
 				searchField.ParameterId = -2;
 
 			if ( searchField is RecursiveSearchField recursive )
-				recursive.RecursiveSearchType = RecursiveSearchType.Parent;
+				recursive.RecursiveSearchType = RecursiveSearchType.AllParents;
 		}
 
 		internal override string Serialize( ObjectSerializationMode mode )
@@ -207,7 +207,7 @@ namespace SelroLia.DOCs.Model.Search.Path
 						return false;
 				}
 			}
-			else if ( referenceObject.Parent != null && !Path[ index + 1 ].IsLoaded( index + 1, referenceObject.Parent ) )
+			else if ( referenceObject.Parent != null && !Path[ index + 1 ].IsLoaded( index + 1, referenceObject.Parent, null ) )
 				return false;
 
 			return true;

@@ -115,7 +115,7 @@ namespace SelroLia.DOCs.Model.Search.Path
 			searchField.ParameterId = CharacteristicsType.Id;
 			// The search runs on the characteristics table with the characteristic type id used as
 			// the parameter id.
-			searchField.SearchTarget = SearchTargets.CharacteristicsTable;
+			searchField.SearchTarget = SearchTargets.Characteristics;
 		}
 
 		internal override PathItem FindCopyInParent( PathItem parent )

@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.Model.Search.Path
 		}
 
 		internal GroupPathItem(ReferencePath path, ParameterGroup group)
-			: this(null, group)
+			: this((PathItem)null, group)
 		{
 			_path = path;
 		}

@@ -374,14 +374,14 @@ namespace SelroLia.DOCs.Model.Search.Path
             // goes to the IXmlSerializable reader.
             if (xml.Contains("IndirectLinkPathXML"))
             {
-                var linkSelectionXML = XmlSerializerManager.Deserialize<IndirectLinkPathXML>(xml, connection, ignoreClientVersion: true);
+                var linkSelectionXML = XmlSerializerManager.Deserialize<IndirectLinkPathXML>(xml, connection);
 
                 return linkSelectionXML is not null
                     ? new IndirectLinkPath(linkSelectionXML, connection)
                     : null;
             }
 
-            return XmlSerializerManager.Deserialize<IndirectLinkPath>(xml, connection, ignoreClientVersion: true);
+            return XmlSerializerManager.Deserialize<IndirectLinkPath>(xml, connection);
         }
     }
 }

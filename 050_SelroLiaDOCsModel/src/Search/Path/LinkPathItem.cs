@@ -320,8 +320,9 @@ namespace SelroLia.DOCs.Model.Search.Path
 
         public override bool IsOneToMany()
         {
-            return Group.LinkType == LinkType.ManyToOne || Group.LinkType == LinkType.OneToMany
-                || Group.LinkType == LinkType.ManyToComplexHierarchy || Group.LinkType == LinkType.ParentToMany;
+            // Links to complex hierarchies carry the same link kinds in this version (no separate
+            // ManyToComplexHierarchy/ParentToMany members).
+            return Group.LinkType == LinkType.ManyToOne || Group.LinkType == LinkType.OneToMany;
         }
 
         private OneToOneLink FindToOneLink(ReferenceObject @object, ComplexHierarchyLink link)

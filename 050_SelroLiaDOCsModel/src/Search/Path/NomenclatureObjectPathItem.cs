@@ -26,6 +26,23 @@ namespace SelroLia.DOCs.Model.Search.Path
         internal static string ObsoleteDefaultName => Resources.Strings.Texts.ObsoleteNomenclatureObject;
         #endregion
 
+        #region Constructors
+
+        /// <summary>
+        /// The step stands for the nomenclature reference's group, looked up in the catalogue of
+        /// the parent group's connection.
+        /// </summary>
+        internal NomenclatureObjectPathItem(GroupPathItem parent)
+            : base(parent, parent?.Group.Connection.ReferenceCatalog.Find(SelroLia.DOCs.Common.SystemParameterGroups.Nomenclature)?.Description)
+        {
+            if (parent is null)
+            {
+                throw new ArgumentNullException(nameof(parent));
+            }
+        }
+
+        #endregion
+
         #region PathItem members
 
         public override string Name => DefaultName;

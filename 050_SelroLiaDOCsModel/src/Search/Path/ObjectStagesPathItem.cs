@@ -137,7 +137,7 @@ namespace SelroLia.DOCs.Model.Search.Path
 			searchField.PathToParameter.Add(Group.Id);
 			// The group id is added to the path, and the search is switched to stage records for
 			// the parameter child to use.
-			searchField.SearchTarget = SearchTargets.Stages;
+			searchField.SearchTarget = SearchTargets.ObjectStages;
 		}
 
 		/// <summary>

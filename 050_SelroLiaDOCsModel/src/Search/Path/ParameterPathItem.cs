@@ -107,7 +107,7 @@ namespace SelroLia.DOCs.Model.Search.Path
             return parent.FindChildItem<ParameterPathItem>(Parameter, items => items.FirstOrDefault(i => i.Parameter == Parameter)) ?? throw new InvalidOperationException(Parameter.Name);
         }
 
-        internal override TermGroupItem ToTermGroupItem(Term term, Macros.MacroContext formulaContext)
+        internal override Data.Search.TermGroupItem ToTermGroupItem(Term term, Macros.MacroContext formulaContext)
         {
             return Parameter.GetTermGroupItem(term, formulaContext);
         }
@@ -206,7 +206,7 @@ namespace SelroLia.DOCs.Model.Search.Path
                     parameter = link.ParameterValues.GetParameter(Parameter.Id);
                 }
             }
-            else if (Parameter.Group.IsAnyReferenceLink && Parameter.SystemType != SystemParameterType.None)
+            else if (Parameter.Group.IsAnyReferenceLink && Parameter.SystemType != SystemParameterType.NotSystem)
             {
                 parameter = @object.ParameterValues.FirstOrDefault(x => x.ParameterInfo.SystemType == Parameter.SystemType);
             }

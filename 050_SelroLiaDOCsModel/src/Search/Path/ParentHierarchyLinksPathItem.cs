@@ -50,7 +50,7 @@ namespace SelroLia.DOCs.Model.Search.Path
 
 			foreach (var loadedParentLink in @object.Parents.GetHierarchyLinks())
 			{
-				AddValues(index, settings, values, parentLink: null, loadedParentLink);
+				AddValues(index, settings, values, null, loadedParentLink);
 			}
 
 			return new ListObjectValueCollection(values);

@@ -98,7 +98,8 @@ namespace SelroLia.DOCs.Model.Search.Path
                 if (Group.HierarchyType == ReferenceHierarchyType.Complex)
                 {
                     searchField.PathToParameter.Add(-Group.Id);
-                    searchField.ParameterId = -(int)SystemParameterType.ComplexMasterObject;
+                    // The link table's master column (s_MasterID); the client enum has no member for it.
+                    searchField.ParameterId = -(int)SelroLia.DOCs.Common.SystemFields.s_MasterID;
                 }
                 else
                 {

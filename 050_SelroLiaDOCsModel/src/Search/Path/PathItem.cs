@@ -286,7 +286,7 @@ namespace SelroLia.DOCs.Model.Search.Path
             }
         }
 
-        internal virtual TermGroupItem ToTermGroupItem(Term term, MacroContext formulaContext)
+        internal virtual Data.Search.TermGroupItem ToTermGroupItem(Term term, MacroContext formulaContext)
         {
             return term.Operator.GetServerItem(term, formulaContext);
         }

@@ -25,7 +25,7 @@ namespace SelroLia.DOCs.Model.Search.Path
         internal SignatureParameterItem(
           SignatureTypeItem parent,
           SignatureParameter parameter,
-          int index)
+          int index = -1)
           : base((PathItem)parent)
         {
             if (parent == null)
@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.Model.Search.Path
             this.SignatureIndex = index;
         }
 
-        internal SignatureParameterItem(SignaturePathItem parent, SignatureParameter parameter, int index)
+        internal SignatureParameterItem(SignaturePathItem parent, SignatureParameter parameter, int index = -1)
           : base(parent)
         {
             if (parent == null)

@@ -225,7 +225,8 @@ namespace SelroLia.DOCs.Model.Search.Path
 			// InvalidCastException.
 			searchField.PathToParameter.Add(((HierarchyGroupPathItem)Parent).Group.Id);
 
-			searchField.SearchTarget = SearchTargets.ParameterGroup | SearchTargets.ObjectNoReplacing;
+			// The server reads structure types through its own join (SearchTargets.StructureTypes).
+			searchField.SearchTarget = SearchTargets.StructureTypes;
 		}
 
 		// Преобразование значения в строку для передачи в внутренний запрос/XML

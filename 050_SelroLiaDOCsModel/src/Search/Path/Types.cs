@@ -273,7 +273,45 @@ namespace SelroLia.DOCs.Model.Search.Path
         /// Задаёт ссылку к контейнеру ревизий.
         /// </summary>
         [SerializationTag(41)]
-        Revisions
+        Revisions,
+
+        // The members below were named by their callers only (ReferencePathExtensions,
+        // ReferencePathCache, PathPerformerSettings); their tags follow the last known one.
+
+        /// <summary>
+        /// Задаёт ссылку к группе параметров; то же, что <see cref="Group"/>.
+        /// </summary>
+        ParameterGroup = Group,
+
+        /// <summary>
+        /// Задаёт ссылку к любому справочнику (группа справочника без указания конкретного).
+        /// </summary>
+        [SerializationTag(42)]
+        AnyReference = 42,
+
+        /// <summary>
+        /// Устаревший тип: параметр сравнения состава. Пути с ним считаются устаревшими.
+        /// </summary>
+        [SerializationTag(43)]
+        ComponentComparisonParameter,
+
+        /// <summary>
+        /// Устаревший тип: параметр сравнения состава объекта. Пути с ним считаются устаревшими.
+        /// </summary>
+        [SerializationTag(44)]
+        ObjectComponentComparisonParameter,
+
+        /// <summary>
+        /// Задаёт ссылку к таблице родительских объектов (корень пути публикации).
+        /// </summary>
+        [SerializationTag(45)]
+        ParentObjectsTable,
+
+        /// <summary>
+        /// Задаёт ссылку к таблице дочерних объектов (корень пути публикации).
+        /// </summary>
+        [SerializationTag(46)]
+        ChildObjectsTable
     }
 
     /// <summary>

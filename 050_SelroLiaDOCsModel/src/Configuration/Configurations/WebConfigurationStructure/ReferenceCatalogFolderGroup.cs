@@ -72,7 +72,7 @@ namespace SelroLia.DOCs.Model.Configuration.Configurations.WebConfigurationStruc
                 foreach (var r in ReferenceCatalogFolder.References.OrderBy(x => x.Name))
                     Children.Insert(0, new ReferenceLink { Reference = r, Address = r.Description.TableName });
                 foreach (var f in ReferenceCatalogFolder.Folders.OrderBy(x => x.Name))
-                    Children.Insert(0, new ReferenceCatalogFolderGroup(f.FullName, f.Name.ToTranslit(), this));
+                    Children.Insert(0, new ReferenceCatalogFolderGroup(f.FullName, SelroLia.DOCs.Common.Helpers.Transliterator.TransliterateString(f.Name), this));
 
                 this.ChildLinksLoaded = true;
             }

@@ -45,7 +45,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
 		/// Writes nothing when the value equals the given default, so defaults are implied by a
 		/// missing element.
 		/// </summary>
-		protected void AddGuidXmlElement(XElement parent, Guid value, string elementName, Guid defaultValue)
+		protected void AddGuidXmlElement(XElement parent, Guid value, string elementName, Guid defaultValue = default)
 		{
 			if (value == defaultValue) return;
 			AddToXmlElement(parent, value, elementName);

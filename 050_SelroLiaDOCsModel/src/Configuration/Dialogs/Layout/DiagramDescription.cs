@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
         {
             // Null or empty settings text yields null rather than a default DiagramSettings
             // instance, so callers must handle a missing diagram configuration.
-            if (Settings.IsNullOrEmpty())
+            if (string.IsNullOrEmpty(Settings))
                 return null;
 
             return XmlSerializerManager.Deserialize<DiagramSettings>(Settings, connection, true);

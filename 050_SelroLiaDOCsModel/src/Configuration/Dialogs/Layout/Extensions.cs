@@ -9,9 +9,17 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
     public static class Extensions
     {
         /// <summary>
+        /// The image's bytes as ImageOperations encodes them; null for a null image.
+        /// </summary>
+        public static byte[] ConvertImageToByteArray(this Image image)
+        {
+            return image != null ? ImageOperations.ConvertImageToByteArray(image) : null;
+        }
+
+        /// <summary>
         /// Returns null for a null image or when the conversion yields no bytes.
         /// </summary>
-        public static string ConvertToString64(Image image)
+        public static string ConvertToString64(this Image image)
         {
             if (image != null)
             {
@@ -23,7 +31,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
             return null;
         }
 
-        public static Image ConvertFromString64(string value)
+        public static Image ConvertFromString64(this string value)
         {
             if (string.IsNullOrEmpty(value))
                 return null;

@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
             // on the same ", " when read.
             element.Add(new XElement(HeaderVisibleString, HeaderVisible));
             element.Add(new XElement(HeaderTextSizeString, String.Format("{0}, {1}", HeaderSize.Width, HeaderSize.Height)));
-            if (HeaderTextAligment != HeaderTextAligment.Left)
+            if (HeaderTextAligment != HeaderTextAligment.UseParentOptions)
                 element.Add(new XElement(HeaderTextAlignmentString, HeaderTextAligment));
 
             if (HeaderLocation != Location.Left)
@@ -145,11 +145,11 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
             if (Margin != null)
                 element.Add(new XElement(MarginString, Margin.ToString()));
 
-            // Each alignment is written only when it differs from its default: Left, Top, Center
-            // and Center.
-            if (ControlTextHAlignment != HorizontalAlignment.Left)
+            // Each alignment is written only when it differs from the value it reads back as when
+            // missing: Default for the control text (Layout enums), Center for the item.
+            if (ControlTextHAlignment != HorizontalAlignment.Default)
                 element.Add(new XElement(ControlTextHAlignmentString, ControlTextHAlignment));
-            if (ControlTextVAlignment != VerticalAlignment.Top)
+            if (ControlTextVAlignment != VerticalAlignment.Default)
                 element.Add(new XElement(ControlTextVAlignmentString, ControlTextVAlignment));
             if (ItemHALignment != Model.Configuration.Dialogs.HorizontalAlignment.Center)
                 element.Add(new XElement(ItemHAlignmentString, ItemHALignment));

@@ -11,6 +11,9 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
     {
         public LinkToManyDescription()
         {
+            // Stretch is the value left unwritten, so it is also the value a new description starts with.
+            ButtonTextHAligment = Dialogs.HorizontalAlignment.Stretch;
+            ButtonTextVAligment = Dialogs.VerticalAlignment.Stretch;
         }
 
         public const string ShowChildComplexLinksString = "ShowChildComplexLinks";
@@ -64,12 +67,12 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
         /// <summary>
         /// Выравнивание заголовка добавленной группы
         /// </summary>
-        public HorizontalAlignment ButtonTextHAligment { get; set; }
+        public Dialogs.HorizontalAlignment ButtonTextHAligment { get; set; }
 
         /// <summary>
         /// Выравнивание заголовка добавленной группы
         /// </summary>
-        public VerticalAlignment ButtonTextVAligment { get; set; }
+        public Dialogs.VerticalAlignment ButtonTextVAligment { get; set; }
 
         /// <summary>
         /// Saved and read back as a plain integer without range checks.
@@ -110,10 +113,10 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
             element.Add(new XElement(ButtonToTextDistanceString, this.ButtonToTextDistance));
             // Stretch is not written, so a layout without this element must default to Stretch
             // when read. Any other value is written by its enum name.
-            if(this.ButtonTextHAligment != HorizontalAlignment.Stretch)
+            if(this.ButtonTextHAligment != Dialogs.HorizontalAlignment.Stretch)
                 element.Add(new XElement(ButtonTextHAligmentString, this.ButtonTextHAligment));
 
-            if(this.ButtonTextVAligment != VerticalAlignment.Stretch)
+            if(this.ButtonTextVAligment != Dialogs.VerticalAlignment.Stretch)
                 element.Add(new XElement(ButtonTextVAligmentString, this.ButtonTextVAligment));
 
             element.Add(new XElement(ReadOnlyStatusString, this.ReadOnlyStatus));
@@ -153,12 +156,12 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
                     case ButtonTextHAligmentString:
                         // Enum.TryParse also accepts numbers and values outside the defined range,
                         // so these may hold any integer.
-                        if (Enum.TryParse(xItem.Value, out HorizontalAlignment ButtonTextHAligment))
+                        if (Enum.TryParse(xItem.Value, out Dialogs.HorizontalAlignment ButtonTextHAligment))
                             this.ButtonTextHAligment = ButtonTextHAligment;
 
                         break;
                     case ButtonTextVAligmentString:
-                        if (Enum.TryParse(xItem.Value, out VerticalAlignment ButtonTextVAligment))
+                        if (Enum.TryParse(xItem.Value, out Dialogs.VerticalAlignment ButtonTextVAligment))
                             this.ButtonTextVAligment = ButtonTextVAligment;
 
                         break;

@@ -95,10 +95,10 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
         {
             base.FillXmlElement(element);
 
-            // Each setting is written only when it differs from its default: Standalone, false, an
-            // empty string or Guid.Empty. When one is missing on read, the property keeps its
+            // Each setting is written only when it differs from its default: Unknown (the unset
+            // MdiType), false, an empty string or Guid.Empty. When one is missing on read, the property keeps its
             // current value, so reading into a fresh instance gives back those defaults.
-            if (MdiControlType != MdiType.Standalone)
+            if (MdiControlType != MdiType.Unknown)
                 element.Add(new XElement(MdiControlTypeString, MdiControlType));
             if (ShowHeader)
                 element.Add(new XElement(ShowHeaderString, ShowHeader));

@@ -5,7 +5,7 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Common.IO.Serialization;
 using SelroLia.DOCs.Model.Configuration;
 using SelroLia.DOCs.Model.References;
-using SelroLia.DOCs.Model.References.LoadSettings;
+using static SelroLia.DOCs.Model.References.LoadSettings;
 using SelroLia.DOCs.Model.References.ObjectsInstances;
 using SelroLia.DOCs.Model.Structure;
 

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using SelroLia.DOCs.Model.References;
-using SelroLia.DOCs.Model.References.LoadSettings;
+using static SelroLia.DOCs.Model.References.LoadSettings;
 using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Model.Search.Path.LoadOptions

@@ -15,10 +15,10 @@ namespace SelroLia.DOCs.Model.Search.Path.Performers
     {
         public AllChildrenPathPerformer(PathPerformerSettings settings) : base(settings) { }
 
-        public sealed override (Type, ParameterType) GetValueLanguageType() =>
+        public sealed override (Type DataType, ParameterType ParameterType) GetValueLanguageType() =>
             (typeof(DesktopObject[]), null);
 
-        public sealed override (Type, ParameterType) GetOneValueLanguageType() =>
+        public sealed override (Type DataType, ParameterType ParameterType) GetOneValueLanguageType() =>
             (typeof(DesktopObject), null);
 
         public sealed override object GetValue(ReferenceObject referenceObject, ComplexHierarchyLink hierarchyLink = null)

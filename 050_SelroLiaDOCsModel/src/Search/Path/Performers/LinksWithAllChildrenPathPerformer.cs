@@ -21,9 +21,9 @@ namespace SelroLia.DOCs.Model.Search.Path.Performers
             _performer = new AllChildrenPathPerformer(settings);
         }
 
-        public sealed override (Type, ParameterType) GetValueLanguageType() => (typeof(DesktopObject[]), null);
+        public sealed override (Type DataType, ParameterType ParameterType) GetValueLanguageType() => (typeof(DesktopObject[]), null);
 
-        public sealed override (Type, ParameterType) GetOneValueLanguageType() => (typeof(DesktopObject), null);
+        public sealed override (Type DataType, ParameterType ParameterType) GetOneValueLanguageType() => (typeof(DesktopObject), null);
 
         public sealed override object GetValue(ReferenceObject referenceObject, ComplexHierarchyLink hierarchyLink = null)
         {

@@ -24,9 +24,9 @@ namespace SelroLia.DOCs.Model.Search.Path.Performers
             _parameterType = (_parameterInfo.GetRealType(), _parameterInfo.GetRealParameterType());
         }
 
-        public sealed override (Type, ParameterType) GetValueLanguageType() => _parameterType;
+        public sealed override (Type DataType, ParameterType ParameterType) GetValueLanguageType() => _parameterType;
 
-        public sealed override (Type, ParameterType) GetOneValueLanguageType() => _parameterType;
+        public sealed override (Type DataType, ParameterType ParameterType) GetOneValueLanguageType() => _parameterType;
 
         /// <summary>
         /// Returns null when the object holds no value for this parameter id.

@@ -14,9 +14,9 @@ namespace SelroLia.DOCs.Model.Search.Path.Performers
     {
         protected readonly Func<ReferenceObject, ComplexHierarchyLink, DesktopObject> _getMaster;
 
-        public abstract (Type, Structure.ParameterType) GetValueLanguageType();
+        public abstract (Type DataType, Structure.ParameterType ParameterType) GetValueLanguageType();
 
-        public abstract (Type, Structure.ParameterType) GetOneValueLanguageType();
+        public abstract (Type DataType, Structure.ParameterType ParameterType) GetOneValueLanguageType();
 
         public abstract object GetOneValue(ReferenceObject referenceObject, ComplexHierarchyLink hierarchyLink = null);
 

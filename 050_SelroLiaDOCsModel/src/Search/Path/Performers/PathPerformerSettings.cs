@@ -40,9 +40,10 @@ namespace SelroLia.DOCs.Model.Search.Path.Performers
                 }
                 else if (item is GroupPathItem groupItem)
                 {
-                    switch (groupItem.Group.Type)
+                    // The model's group kind is a class; its server enum (TypeId) gives the constants.
+                    switch (groupItem.Group.Type.TypeId)
                     {
-                        case ParameterGroupType.Reference:
+                        case Data.ParameterGroupType.Reference:
                             {
                                 // A reference group is only allowed when it stands for any
                                 // reference.
@@ -53,13 +54,13 @@ namespace SelroLia.DOCs.Model.Search.Path.Performers
                             }
                             break;
 
-                        case ParameterGroupType.HierarchyTable:
+                        case Data.ParameterGroupType.HierarchyTable:
                             {
                                 fromHierarchy ??= true;
                             }
                             break;
 
-                        case ParameterGroupType.TableOneToOne:
+                        case Data.ParameterGroupType.TableOneToOne:
                             {
                                 break;
                             }

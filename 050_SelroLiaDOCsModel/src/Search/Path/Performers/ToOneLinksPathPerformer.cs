@@ -20,12 +20,12 @@ namespace SelroLia.DOCs.Model.Search.Path.Performers
 			_linkIds = settings.LinkIds;
 		}
 
-		public override (Type type, ParameterType? parameterType) GetValueLanguageType()
+		public override (Type DataType, ParameterType ParameterType) GetValueLanguageType()
 		{
-			return (GetOneValueLanguageType().type, null);
+			return (GetOneValueLanguageType().DataType, null);
 		}
 
-		public override (Type type, ParameterType? parameterType) GetOneValueLanguageType()
+		public override (Type DataType, ParameterType ParameterType) GetOneValueLanguageType()
 		{
 			return (typeof(ReferenceObject), null);
 		}
