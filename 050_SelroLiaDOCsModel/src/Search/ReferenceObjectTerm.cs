@@ -327,7 +327,7 @@ namespace SelroLia.DOCs.Model.Search
 			}
 
 			// Terms whose current item is root-only must stand in the root group without a logical
-			// operator. The term before them must not be a reference term with a non-root-only
+			// operator (the default And, which is not written to XML). The term before them must not be a reference term with a non-root-only
 			// item.
 			if( TermValidate.IsOnlyRootItem( Path.CurrentItem ) )
 			{
@@ -337,7 +337,7 @@ namespace SelroLia.DOCs.Model.Search
 				if( ruleIndex >= 0
 					&& Owner[ruleIndex] is ReferenceObjectTerm objectTerm
 					&& !TermValidate.IsOnlyRootItem( objectTerm )
-					|| LogicalOperator != LogicalOperator.Undefined
+					|| LogicalOperator != LogicalOperator.And
 					|| !TermValidate.IsRootTerm( Owner )
 					)
 				{
@@ -353,7 +353,7 @@ namespace SelroLia.DOCs.Model.Search
 				if( ruleIndex >= 0
 					&& Owner[ruleIndex] is ReferenceObjectTerm objectTerm
 					&& TermValidate.IsOnlyRootItem( objectTerm )
-					&& LogicalOperator != LogicalOperator.Undefined
+					&& LogicalOperator != LogicalOperator.And
 					|| !TermValidate.IsRootTerm( Owner )
 					)
 				{

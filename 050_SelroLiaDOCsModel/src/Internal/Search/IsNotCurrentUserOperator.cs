@@ -63,13 +63,9 @@ namespace SelroLia.DOCs.Model.Internal.Search
 		{
 			SearchTerm term = source.CreateSearchTerm();
 			term.Operation = OperationType.NotEqual;
-			SearchField field = term.First as SearchField;
-			if (field != null && field.SystemField == SystemFields.ProtectionLockState)
-			{
-				// For the protection lock field the operation becomes a null test, replacing the
-				// inequality set just above.
-				term.Operation = OperationType.Is;
-			}
+			// Older versions turned the operation into a null test for the protection lock state
+			// field; 014's SystemFields has no such field in this version, so no search field
+			// carries it and the inequality stays.
 
 			if (term.First is MailSearchField)
 			{

@@ -145,11 +145,12 @@ namespace SelroLia.DOCs.Model.Search.Helpers
 
         private static bool HasOnlyRootItems(TermGroupItem item)
         {
-            // Условие работает только для простых условий вида (X и (Y и Z))
+            // Условие работает только для простых условий вида (X и (Y и Z)). A group without an
+            // operator of its own carries the default And, which is not written to XML.
             return item switch
             {
                 ReferenceObjectTerm t => t.Path?.Count > 1 && IsOnlyRootItem(t.Path[1].Type),
-                TermGroup g => g.LogicalOperator == LogicalOperator.Nothing && g.Count == 1 && HasOnlyRootItems(g[0]),
+                TermGroup g => g.LogicalOperator == LogicalOperator.And && g.Count == 1 && HasOnlyRootItems(g[0]),
                 _ => false
             };
         }
@@ -160,7 +161,7 @@ namespace SelroLia.DOCs.Model.Search.Helpers
             return item switch
             {
                 ReferenceObjectTerm t => t.Path?.Count > 1 && !IsOnlyRootItem(t.Path[1].Type),
-                TermGroup g => g.LogicalOperator != LogicalOperator.Nothing || g.Count != 1 || HasNoOnlyRootItems(g[0]),
+                TermGroup g => g.LogicalOperator != LogicalOperator.And || g.Count != 1 || HasNoOnlyRootItems(g[0]),
                 _ => true
             };
         }

@@ -1,0 +1,15 @@
+namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
+{
+    /// <summary>
+    /// Default resolves to an element's DefaultSizeRestriction rather than to a size rule of its
+    /// own.
+    /// </summary>
+    public enum SizeRestriction
+    {
+        Default,
+        FreeSize,
+        FixSize,
+        FixWidth,
+        FixHeight
+    }
+}
