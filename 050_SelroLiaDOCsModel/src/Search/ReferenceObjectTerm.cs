@@ -256,11 +256,11 @@ namespace SelroLia.DOCs.Model.Search
 			if (Operator.SupportsSecondOperand)
 				if (Operator is ISupportSecondOperatorCustomValue supportsSecondOperatorCustomValue)
 				{
-					supportsSecondOperatorCustomValue.IsValidTermValue(value, this);
+					supportsSecondOperatorCustomValue.IsValidTermValue(value, this, true);
 				}
 				else
 				{
-					Path.CurrentItem.IsValidTermValue(value, this);
+					Path.CurrentItem.IsValidTermValue(value, this, true);
 				}
 
 			return value;
@@ -327,7 +327,7 @@ namespace SelroLia.DOCs.Model.Search
 			}
 
 			// Terms whose current item is root-only must stand in the root group without a logical
-			// operator. The term before them must not be a reference term with a non-root-only
+			// operator (the default And, which is not written to XML). The term before them must not be a reference term with a non-root-only
 			// item.
 			if( TermValidate.IsOnlyRootItem( Path.CurrentItem ) )
 			{
@@ -337,7 +337,7 @@ namespace SelroLia.DOCs.Model.Search
 				if( ruleIndex >= 0
 					&& Owner[ruleIndex] is ReferenceObjectTerm objectTerm
 					&& !TermValidate.IsOnlyRootItem( objectTerm )
-					|| LogicalOperator != LogicalOperator.Undefined
+					|| LogicalOperator != LogicalOperator.And
 					|| !TermValidate.IsRootTerm( Owner )
 					)
 				{
@@ -353,7 +353,7 @@ namespace SelroLia.DOCs.Model.Search
 				if( ruleIndex >= 0
 					&& Owner[ruleIndex] is ReferenceObjectTerm objectTerm
 					&& TermValidate.IsOnlyRootItem( objectTerm )
-					&& LogicalOperator != LogicalOperator.Undefined
+					&& LogicalOperator != LogicalOperator.And
 					|| !TermValidate.IsRootTerm( Owner )
 					)
 				{
@@ -390,7 +390,7 @@ namespace SelroLia.DOCs.Model.Search
 			}
 
 			// Only items that support full search can be used in a term.
-			if( currentPath.CurrentItem.SupportSearchType != SearchType.Full )
+			if( currentPath.CurrentItem.SupportSearchType != SupportSearchTypes.Supported )
 			{
 				if( throwOnError )
 					throw new TermGroupItemNotValidException( string.Format( Strings.Messages.ItemDoesNotSupportSearchError, currentPath ), this );
