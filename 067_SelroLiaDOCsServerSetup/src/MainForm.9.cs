@@ -34,6 +34,7 @@ namespace SelroLia.DOCs.ServerSetup
 	using SelroLia.DOCs.FileServerConfig;
 	using SelroLia.DOCs.Model.InstanceFinder;
 	using SelroLia.DOCs.Resources;
+	using SelroLia.DOCs.Resources.Icons;
 	using SelroLia.DOCs.RPC;
 	using SelroLia.DOCs.Server.Common;
 	using SelroLia.DOCs.ServerConfig;

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System;
 using SelroLia.DOCs.Resources;
+using SelroLia.DOCs.Resources.Icons;
 using SelroLia.DOCs.ShellExtension;
 using SelroLia.DOCs.UI.Utils.Images;
 

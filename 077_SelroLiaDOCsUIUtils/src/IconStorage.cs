@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Media;
 using SelroLia.DOCs.Resources;
+using SelroLia.DOCs.Resources.Icons;
 using SelroLia.DOCs.UI.Utils.Images;
 
 namespace SelroLia.DOCs.UI.Utils

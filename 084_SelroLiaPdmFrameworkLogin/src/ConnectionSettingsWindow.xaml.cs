@@ -8,6 +8,7 @@ using SelroLia.DOCs.Common.Connection;
 using SelroLia.DOCs.Common.DataSerializers;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Resources;
+using SelroLia.DOCs.Resources.Icons;
 using SelroLia.PdmFramework.Login.Properties;
 
 namespace SelroLia.PdmFramework.Login

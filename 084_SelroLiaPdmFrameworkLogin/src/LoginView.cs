@@ -14,6 +14,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using SelroLia.DOCs.Common.Connection;
 using SelroLia.DOCs.Resources;
+using SelroLia.DOCs.Resources.Icons;
 using Bitmap = System.Drawing.Bitmap;
 using Image = System.Windows.Controls.Image;
 

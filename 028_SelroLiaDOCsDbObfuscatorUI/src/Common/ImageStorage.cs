@@ -8,6 +8,7 @@ using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Core.Native;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Resources;
+using SelroLia.DOCs.Resources.Icons;
 using SelroLia.DOCs.UI.Utils;
 
 namespace SelroLia.DOCs.DbObfuscatorUI.Common

@@ -3,6 +3,7 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using SelroLia.DOCs.Resources;
+using SelroLia.DOCs.Resources.Icons;
 using SelroLia.DOCs.UI.Utils;
 
 namespace SelroLia.DOCs.InstanceFinder.Wpf.ViewModel

@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.Common.Helpers
 		/// the underlying type of a Nullable). A failed conversion throws when throwOnError is set
 		/// and gives the default value otherwise.
 		/// </summary>
-		public static object Convert(object value, Type type, bool throwOnError = true)
+		public static object Convert(this object value, Type type, bool throwOnError = true)
 		{
 			if (type == null)
 				throw new ArgumentNullException(nameof(type));
@@ -116,28 +116,6 @@ namespace SelroLia.DOCs.Common.Helpers
 
 			var type = value.GetType();
 			return type.IsValueType && value.Equals(Activator.CreateInstance(type));
-		}
-
-		/// <summary>
-		/// Converts value to type as Convert does; a failed conversion throws when throwOnError is
-		/// set and gives the type's default value otherwise.
-		/// </summary>
-		public static object Convert(this object value, Type type, bool throwOnError = true)
-		{
-			if (value == null || value is DBNull)
-				return type.GetDefaultValue();
-
-			if (type.IsInstanceOfType(value))
-				return value;
-
-			try
-			{
-				return ChangeType(value, type);
-			}
-			catch (Exception) when (!throwOnError)
-			{
-				return type.GetDefaultValue();
-			}
 		}
 
 		/// <summary>
