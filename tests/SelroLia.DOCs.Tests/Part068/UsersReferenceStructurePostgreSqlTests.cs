@@ -119,6 +119,8 @@ namespace SelroLia.DOCs.Tests.Part068
                 ParameterGroupCache.Clear();
                 ParameterGroupTreeCache.Clear();
                 ParameterInfoCache.Clear();
+                ClassesCache.Clear();
+                GroupClassesCache.Clear();
                 AccessCache.Instance.Clear();
                 NpgsqlConnection.ClearAllPools();
                 Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name);
