@@ -49,6 +49,22 @@ namespace SelroLia.DOCs.Data
 
 		public T GetValue(ref int row) => (uint)row < (uint)_values.Length ? _values[row] : _tailValue;
 
+		/// <summary>
+		/// The distinct values of the first count rows (rows past the stored ones give the column's
+		/// value for such rows), as DynamicDataColumn.GetNonRepeatingValues gives them.
+		/// </summary>
+		public ICollection<T> GetNonRepeatingValues(int count)
+		{
+			if (count < 0)
+				throw new ArgumentException(nameof(count));
+
+			var result = new HashSet<T>();
+			for (int row = 0; row < count; row++)
+				result.Add(GetValue(ref row));
+
+			return result;
+		}
+
 		public override object GetWrappedValue(ref int row) => GetValue(ref row);
 
 		public override bool IsNull(ref int row) => GetValue(ref row) == null;

@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.Model
 			if ( connection == null )
 				throw new ArgumentNullException( nameof( connection ) );
 
-			var clientViewList = await connection.Server.GetClientViewsAsync( token: token ).ConfigureAwait( false );
+			var clientViewList = await connection.Server.GetClientViewsAsync( context: token ).ConfigureAwait( false );
 
 			var result = new List<ClientView>( clientViewList.Count );
 

@@ -259,13 +259,13 @@ namespace SelroLia.DOCs.Model
 
 			_catalog.Connection.Server.MoveReferenceCatalogFolder(
 				folderId: _id,
-				newParentId: newParent.Id,
+				newParentFolderId: newParent.Id,
 				context: new ModelCallContext(
 					onFault: (type, ex) =>
 					{
 						// The server may also reject a move into the folder's own subtree; that
 						// fault is reported as the same ArgumentException as the local check.
-						if (type == FaultType.ArgumentException)
+						if (type == FaultType.MovingCatalogFolderInItselfError)
 							throw new ArgumentException(Strings.Messages.InsertFolderInInselfError, nameof(newParent));
 					}));
 
@@ -290,12 +290,12 @@ namespace SelroLia.DOCs.Model
 
 			await _catalog.Connection.Server.MoveReferenceCatalogFolderAsync(
 				folderId: _id,
-				newParentId: newParent.Id,
+				newParentFolderId: newParent.Id,
 				context: new ModelCallContext(
 					token: token,
 					onFault: (type, ex) =>
 					{
-						if (type == FaultType.ArgumentException)
+						if (type == FaultType.MovingCatalogFolderInItselfError)
 							throw new ArgumentException(Strings.Messages.InsertFolderInInselfError, nameof(newParent));
 					}))
 				.ConfigureAwait(false);

@@ -42,6 +42,24 @@ namespace SelroLia.DOCs.Common
 			_owner = owner == null ? null : owner.ProcessName + " (" + owner.Id + ")";
 		}
 
+		/// <summary>
+		/// Makes sure the log file's folder exists and returns the file's path, so that a message
+		/// can point at the details written there.
+		/// </summary>
+		public string InitLogFile()
+		{
+			try
+			{
+				Directory.CreateDirectory(Path.GetDirectoryName(LogFilePath));
+			}
+			catch (Exception)
+			{
+				// as for writing: the path is still returned
+			}
+
+			return LogFilePath;
+		}
+
 		public void WriteToLogFile(string text, string messageType = null)
 		{
 			Write(null, messageType, text);

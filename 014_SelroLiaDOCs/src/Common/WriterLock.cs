@@ -29,6 +29,18 @@ namespace SelroLia.DOCs.Common
 			return new WriterLock(rwLock);
 		}
 
+		/// <summary>
+		/// Acquires the writer lock, waiting as long as the timeout given.
+		/// </summary>
+		public static WriterLock Lock(ReaderWriterLock rwLock, TimeSpan timeout)
+		{
+			if (rwLock == null)
+				throw new ArgumentNullException(nameof(rwLock));
+
+			rwLock.AcquireWriterLock(timeout);
+			return new WriterLock(rwLock);
+		}
+
 		public void Dispose()
 		{
 			if (_lock != null && _lock.IsWriterLockHeld)

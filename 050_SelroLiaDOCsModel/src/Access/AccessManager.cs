@@ -998,7 +998,7 @@ namespace SelroLia.DOCs.Model.Access
 			{
 				// Ссылка на изменение прав доступа ссылок - поиск по описанию объекта (а не по описанию ссылки) при вызове обработчика события.
 				MacroContext context = Object != null ? new MacroContext(Object) : new MacroContext(Reference.Description);
-				Reference.Description.EventHandlers.RaiseEvent(ParameterGroupEvent.AccessChanged, context);
+				Reference.Description.EventHandlers.RaiseEvent(ParameterGroupEvent.AccessChanged, context, null);
 			}
 
 			// Returns true also when nothing was written, so an inherit-only change or a change
@@ -1149,7 +1149,7 @@ namespace SelroLia.DOCs.Model.Access
 			{
 				// Ссылка на изменение прав доступа ссылок - поиск по описанию объекта (а не по описанию ссылки) при вызове обработчика события.
 				MacroContext context = Object != null ? new MacroContext(Object) : new MacroContext(Reference.Description);
-				Reference.Description.EventHandlers.RaiseEvent(ParameterGroupEvent.AccessChanged, context);
+				Reference.Description.EventHandlers.RaiseEvent(ParameterGroupEvent.AccessChanged, context, null);
 			}
 
 			return updated || writes == 0;

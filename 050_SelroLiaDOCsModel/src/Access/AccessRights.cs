@@ -3,9 +3,12 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 
+using SelroLia.DOCs.Model.Access;
 using SelroLia.DOCs.Model.References;
 
-namespace SelroLia.DOCs.Model.Access
+// In the model's root namespace: the files that check commands import SelroLia.DOCs.Data too,
+// whose AccessRights (an object's rights record) this name would otherwise clash with.
+namespace SelroLia.DOCs.Model
 {
 	/// <summary>
 	/// Проверка прав текущего пользователя на выполнение команд; ответ даёт сервер.

@@ -2087,7 +2087,7 @@ namespace SelroLia.DOCs.Model.Desktop
             if (data != null)
             {
                 var loadSettings = referenceObject.Reference.GetLoadObjectSettings();
-                referenceObject._baseObject.UpdateFromReferenceDataObject(data, loadSettings, false);
+                referenceObject._baseObject.UpdateFromReferenceDataObject(data, loadSettings, false, false);
                 referenceObject.RaiseCheckOutVersion(version);
             }
 
@@ -2159,7 +2159,7 @@ namespace SelroLia.DOCs.Model.Desktop
             // the error, so partial success still updates the local state.
             if (processedRecycleBinInfo.errorDesktopObjects.Count != 0)
             {
-                operation.Connection.Logging.AccessesLog.WriteLogEvent(AccessesLogEventType.ClearRecycleBinDenied);
+                operation.Connection.Logging.AccessesLog.WriteLogEvent(AccessesLogEventType.ClearRecycleBinDenied, Guid.Empty, 0);
                 throw new EmptyRecycleBinError(processedRecycleBinInfo.errorDesktopObjects);
             }
 
@@ -2232,7 +2232,7 @@ namespace SelroLia.DOCs.Model.Desktop
             await Reference.UpdateLastRevisionNamesAsync(processedRecycleBinInfo.toUpdateLastRevisionNames, token).ConfigureAwait(false);
             if (processedRecycleBinInfo.errorDesktopObjects.Count != 0)
             {
-                await operation.Connection.Logging.AccessesLog.WriteLogEventAsync(AccessesLogEventType.ClearRecycleBinDenied, token: token).ConfigureAwait(false);
+                await operation.Connection.Logging.AccessesLog.WriteLogEventAsync(AccessesLogEventType.ClearRecycleBinDenied, Guid.Empty, 0, token).ConfigureAwait(false);
                 throw new EmptyRecycleBinError(processedRecycleBinInfo.errorDesktopObjects);
             }
 

@@ -25,6 +25,7 @@ namespace SelroLia.DOCs.Model.Desktop
 	public enum DesktopOperationInfoContextType
 	{
 		Print,
+		MoveFileReferenceObjectToStorage,
 	}
 
 	#endregion Перечисления: DesktopOperationInfoContextType
@@ -91,7 +92,7 @@ namespace SelroLia.DOCs.Model.Desktop
 			{
 				foreach (DesktopObject item in items)
 				{
-					item.OnDesktopOperation(operation);
+					item.OnDesktopOperation(operation, null);
 				}
 			}
 		}
@@ -402,7 +403,7 @@ namespace SelroLia.DOCs.Model.Desktop
 			OnLoad(referenceObjects);
 			foreach (ReferenceObject referenceObject in referenceObjects)
 			{
-				DesktopOperationItem item = referenceObject.OnDesktopOperation(this);
+				DesktopOperationItem item = referenceObject.OnDesktopOperation(this, null);
 				if (item != null)
 				{
 					addedItems.Add(item);

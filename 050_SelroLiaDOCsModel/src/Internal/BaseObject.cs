@@ -199,7 +199,7 @@ namespace SelroLia.DOCs.Model.Internal
             dataLoadSettings.Links = null;
             dataLoadSettings.LoadChildrenCount = false;
 
-            return Reference.Connection.Server.GetReferenceDataObject(referenceId, GetServerKey(), dataLoadSettings);
+            return Reference.Connection.Server.GetReferenceDataObject(referenceId, GetServerKey(), dataLoadSettings, false);
         }
 
         internal ValueTask<ReferenceDataObject> GetDataObjectAsync(CancellationToken token = default)
@@ -213,7 +213,7 @@ namespace SelroLia.DOCs.Model.Internal
             dataLoadSettings.Links = null;
             dataLoadSettings.LoadChildrenCount = false;
 
-            return Reference.Connection.Server.GetReferenceDataObjectAsync(referenceId, GetServerKey(), dataLoadSettings, token: token);
+            return Reference.Connection.Server.GetReferenceDataObjectAsync(referenceId, GetServerKey(), dataLoadSettings, false, token);
         }
 
         internal bool CheckExists()
@@ -229,7 +229,7 @@ namespace SelroLia.DOCs.Model.Internal
             var referenceId = Reference.ParameterGroup.Id;
             var isPrototype = ObjectInfo.Prototype;
 
-            return Reference.Connection.Server.CheckExistsReferenceDataObjectAsync(referenceId, GetServerKey(), isPrototype, token: token);
+            return Reference.Connection.Server.CheckExistsReferenceDataObjectAsync(referenceId, GetServerKey(), isPrototype, token);
         }
 
         public ReferenceDataObject ToReferenceDataObject()

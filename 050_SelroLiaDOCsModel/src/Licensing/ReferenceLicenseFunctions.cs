@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.Model.Licensing
 		{
 			{ Reports, new ReferenceFunctionInfo(LicenseFunction.CreateReports) },
 			{ Users, new ReferenceFunctionInfo(LicenseFunction.Configuration) },
-			{ Macros, new ReferenceFunctionInfo(LicenseFunction.MacroDevelopment) },
+			{ SystemParameterGroups.Macros, new ReferenceFunctionInfo(LicenseFunction.MacroDevelopment) },
 			{ TechnologicalProcesses, new ReferenceFunctionInfo(LicenseFunction.Technology) },
 			{ Files, new ReferenceFunctionInfo(LicenseFunction.EditFiles) },
 			{ GlobalParameters, new ReferenceFunctionInfo(LicenseFunction.Connect) },
@@ -196,7 +196,7 @@ namespace SelroLia.DOCs.Model.Licensing
 			{ ProductsClassifier, new ReferenceFunctionInfo(LicenseFunction.EditNomenclature) },
 
 			// Расчётные характеристики
-			{ DesignContexts, new ReferenceFunctionInfo(LicenseFunction.EditNomenclature) },
+			{ SystemParameterGroups.DesignContexts, new ReferenceFunctionInfo(LicenseFunction.EditNomenclature) },
 
 			// Опции
 			{ ProductOptions, new ReferenceFunctionInfo(LicenseFunction.EditNomenclature) },
@@ -337,7 +337,7 @@ namespace SelroLia.DOCs.Model.Licensing
 			},
 
 			// Задачи
-			{ Tasks, new ReferenceFunctionInfo(LicenseFunction.EditTasks) },
+			{ SystemParameterGroups.Tasks, new ReferenceFunctionInfo(LicenseFunction.EditTasks) },
 
 			// Справочник "Структурированные документы"
 			{

@@ -180,9 +180,9 @@ namespace SelroLia.DOCs.Model.Notification
                 // The argument order must match the ReferenceChangedCallback signature, because
                 // Invoke binds it by position.
                 if ( SynchronizeInvoke != null && SynchronizeInvoke.InvokeRequired )
-                    SynchronizeInvoke.Invoke( Callback, new object[] { data.ReferenceId, data.ChangeType, data.ClientView } );
+                    SynchronizeInvoke.Invoke( Callback, new object[] { data.ReferenceId, (ChangeType)data.ChangeType, data.ClientView } );
                 else
-                    Callback( data.ReferenceId, data.ChangeType, data.ClientView );
+                    Callback( data.ReferenceId, (ChangeType)data.ChangeType, data.ClientView );
             }
         }
 	}

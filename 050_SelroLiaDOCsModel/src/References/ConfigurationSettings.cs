@@ -726,7 +726,7 @@ namespace SelroLia.DOCs.Model.References
         /// </summary>
         private static int[] GetDesignContextHierarchy(Nomenclature.DesignContextObject designContext)
         {
-            var hierarchyArrayTemp = designContext.Flatten(p => p.Parent, c => c.Parent != null)
+            var hierarchyArrayTemp = designContext.Flatten(p => p.Parent as Nomenclature.DesignContextObject, c => c.Parent != null)
                 .Select(p => p.Id)
                 .ToArray();
 
@@ -1090,7 +1090,7 @@ namespace SelroLia.DOCs.Model.References
             {
                 Terms = new SelroLia.DOCs.Data.Search.TermGroup(SelroLia.DOCs.Data.Search.TermGroupItemType.Default)
                 {
-                    Operator = SelroLia.DOCs.Data.Search.LogicalOperator.And,
+                    Operator = SelroLia.DOCs.Data.Search.LogicalOperator.AND,
                     Items = new List<SelroLia.DOCs.Data.Search.TermGroupItem>()
                 }
             };
@@ -1107,7 +1107,7 @@ namespace SelroLia.DOCs.Model.References
             {
                 Terms = new SelroLia.DOCs.Data.Search.TermGroup(SelroLia.DOCs.Data.Search.TermGroupItemType.Default)
                 {
-                    Operator = SelroLia.DOCs.Data.Search.LogicalOperator.And,
+                    Operator = SelroLia.DOCs.Data.Search.LogicalOperator.AND,
                     Items = new List<SelroLia.DOCs.Data.Search.TermGroupItem>()
                 }
             };

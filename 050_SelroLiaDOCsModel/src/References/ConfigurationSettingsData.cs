@@ -468,7 +468,7 @@ namespace SelroLia.DOCs.Model.References
 			configuration.ProductDesignNumber = data.ProductDesignNumber;
 			configuration.SerialNumber = await serialNumbersReference.FindAsync( data.SerialNumberGuid, token ).ConfigureAwait( false );
 			configuration.OptionValues = ( await optionValuesReference
-				.FindAsync( data.OptionValues, cancellationToken: token ).ConfigureAwait(false)).OfType<ProductOptionValuesReferenceObject>().ToList();
+				.FindAsync( data.OptionValues, token: token ).ConfigureAwait(false)).OfType<ProductOptionValuesReferenceObject>().ToList();
 
 			if ( data.StructureVariants != null )
 			{

@@ -696,7 +696,7 @@ namespace SelroLia.DOCs.Model.References {
 			try {
 				Reference.RaiseObjectChanged(new ObjectLinkChangingEventArgs(this, link, addObject, removeObject));
 			}
-			catch (Macros.MacroException e) {
+			catch (Model.Macros.MacroException e) {
 				if (e.Cancel && !e.ShowMessage) {
 					return false;
 				}
@@ -788,7 +788,7 @@ namespace SelroLia.DOCs.Model.References {
 					// single LoadSettings, and one loader run covers all of them.
 					var referenceObject = this as ReferenceObject;
 					if (referenceObject != null) {
-						var settings = new Internal.Query.LoadSettings(Reference.ParameterGroup, false);
+						var settings = new LoadSettings(Reference.ParameterGroup, false);
 						foreach (var link in notLoadedLinks) {
 							settings.CheckLink(link.LinkGroup);
 						}
@@ -817,7 +817,7 @@ namespace SelroLia.DOCs.Model.References {
 			linksWithoutObject.AddRange(mandatoryToManyToComplexHierarchyLinks.Where(x => x.IsEmptyLinkedObjects));
 			linksWithoutObject.AddRange(mandatoryReferenceLinks.Where(x => x.IsEmptyLinkedObjects));
 			if (linksWithoutObject.Count > 0) {
-				throw new Errors.RequiredLinksException(linksWithoutObject);
+				throw new RequiredLinksException(linksWithoutObject);
 			}
 		}
 

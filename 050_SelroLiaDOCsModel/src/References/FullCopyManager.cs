@@ -248,7 +248,7 @@ namespace SelroLia.DOCs.Model.References
             var newObject = reference.CreateReferenceObject(_parentObject, _classObject ?? sourceObject.Class);
             var copyContext = new CopyReferenceObjectsContext();
 
-            sourceObject.CopyToNew(newObject, copyContext);
+            sourceObject.CopyToNew(newObject, copyContext, _parentObject);
 
             // Table rows belong to their owner, so they are copied right away instead of being
             // queued as pending links.

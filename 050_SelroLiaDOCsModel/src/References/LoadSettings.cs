@@ -1920,7 +1920,7 @@ namespace SelroLia.DOCs.Model.References
 					LinkId = LinkGroup?.Id ?? 0,
 					GroupId = Parameter.Group.Id,
 					ParameterId = Parameter.IsSystem ? -(int) Parameter.SystemType : Parameter.Id,
-					Order = SortOrder
+					Order = (SelroLia.DOCs.Data.Search.SortOrder)SortOrder
 				};
 			}
 
@@ -1931,7 +1931,7 @@ namespace SelroLia.DOCs.Model.References
 					LinkId = LinkGroup?.Id ?? 0,
 					GroupId = Parameter.Group.Id,
 					ParameterId = Parameter.IsSystem ? -(int) Parameter.SystemType : Parameter.Id,
-					Order = SortOrder
+					Order = (SelroLia.DOCs.Data.Search.SortOrder)SortOrder
 				};
 			}
 		}

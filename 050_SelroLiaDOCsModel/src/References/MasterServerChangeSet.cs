@@ -139,7 +139,7 @@ namespace SelroLia.DOCs.Model.References
 
 				// Raises the change event with the old value for the master server system
 				// parameter.
-				forProcessing.RaiseParameterChanged(forProcessing.ParameterValues[forProcessing.Reference.ParameterGroup[SystemParameterType.MasterServer]], oldValue);
+				forProcessing.RaiseParameterChanged(forProcessing.ParameterValues[forProcessing.Reference.ParameterGroup[SelroLia.DOCs.Model.Structure.SystemParameterType.MasterServer]], oldValue);
 			}
 		}
 

@@ -263,16 +263,16 @@ namespace SelroLia.DOCs.Model.Scheduler
             if (startTimeParameter?.CurrentItem is ParameterPathItem start1 && start1.Parameter is {Nullable: true} && endTimeParameter?.CurrentItem is ParameterPathItem end1 && end1.Parameter is {Nullable: true})
             {
                 var tg = filter.Terms.AddGroup(LogicalOperator.Or);
-                tg.AddTerm(startTimeParameter, ComparisonOperator.IsNotNull);
-                tg.AddTerm(endTimeParameter, ComparisonOperator.IsNotNull);
+                tg.AddTerm(startTimeParameter, ComparisonOperator.IsNotNull, null);
+                tg.AddTerm(endTimeParameter, ComparisonOperator.IsNotNull, null);
             }
             else if (startTimeParameter?.CurrentItem is ParameterPathItem param && param.Parameter is {Nullable: true})
             {
-                filter.Terms.AddTerm(startTimeParameter, ComparisonOperator.IsNotNull);
+                filter.Terms.AddTerm(startTimeParameter, ComparisonOperator.IsNotNull, null);
             }
             else if (endTimeParameter?.CurrentItem is ParameterPathItem item && item.Parameter is {Nullable : true})
             {
-                filter.Terms.AddTerm(endTimeParameter, ComparisonOperator.IsNotNull);
+                filter.Terms.AddTerm(endTimeParameter, ComparisonOperator.IsNotNull, null);
             }
 
             if (start.HasValue)

@@ -114,13 +114,18 @@ namespace SelroLia.DOCs.Common.Plugins
 			return type;
 		}
 
+		/// <summary>
+		/// The directory bare file names are taken from: that of SelroLia.DOCs.Common.dll.
+		/// </summary>
+		public static string CurrentAssemblyDirectory =>
+			Path.GetDirectoryName(typeof(AssemblyLoader).Assembly.Location) ?? AppDomain.CurrentDomain.BaseDirectory;
+
 		private static string GetFilePath(string fileName)
 		{
 			if (Path.IsPathRooted(fileName))
 				return fileName;
 
-			string directory = Path.GetDirectoryName(typeof(AssemblyLoader).Assembly.Location);
-			return Path.Combine(directory ?? AppDomain.CurrentDomain.BaseDirectory, fileName);
+			return Path.Combine(CurrentAssemblyDirectory, fileName);
 		}
 
 		public override string ToString()

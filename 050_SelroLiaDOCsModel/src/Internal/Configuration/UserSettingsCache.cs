@@ -96,7 +96,7 @@ namespace SelroLia.DOCs.Model.Internal.Configuration
                                 // The returned id is stored back on the item, so an item saved for
                                 // the first time learns its server id. A failed save is ignored so
                                 // that the remaining entries still get saved.
-                                pair.Value.Id = connection.Server.SaveSettings( serverSettings );
+                                pair.Value.Id = connection.Server.SaveSettings( serverSettings, true );
                             }
                             catch( Exception )
                             {
@@ -182,11 +182,11 @@ namespace SelroLia.DOCs.Model.Internal.Configuration
                 return base.Equals( obj );
             }
 
-            public Settings CreateServerSettings( ServerConnection connection )
+            public SelroLia.DOCs.Data.Settings CreateServerSettings( ServerConnection connection )
             {
                 // Null application and context become empty strings for the server, while the key
                 // still tells null apart from empty.
-                return new Settings
+                return new SelroLia.DOCs.Data.Settings
                 {
                     GroupId = _parameterGroupId,
                     Interface = _interface,

@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
     {
         private readonly AnyReferenceLink _link;
         public AnyReferenceLinkLoader( AnyReferenceLink link )
-            : base( link.Master )
+            : base( link.Master, null )
         {
             _link = link;
         }
@@ -25,7 +25,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
         /// _link.
         /// </summary>
         protected AnyReferenceLinkLoader( DesktopObject @object )
-            : base( @object )
+            : base( @object, null )
         {
         }
 

@@ -79,7 +79,7 @@ internal class MultipleAnyReferenceLinkLoader : MultipleRelationLoader
     /// </summary>
     public override int GetCount(LoadSettings loadSettings)
     {
-        var parameters = this.GetOptimizeRequestParameters(allowEmpty: true);
+        var parameters = this.GetOptimizeRequestParameters();
         if (parameters == null)
             return 0;
 
@@ -91,7 +91,7 @@ internal class MultipleAnyReferenceLinkLoader : MultipleRelationLoader
 
     public override async ValueTask<int> GetCountAsync(LoadSettings loadSettings, CancellationToken token = default)
     {
-        var parameters = this.GetOptimizeRequestParameters(allowEmpty: true);
+        var parameters = this.GetOptimizeRequestParameters();
         if (parameters == null)
             return 0;
 
@@ -135,7 +135,7 @@ internal class MultipleAnyReferenceLinkLoader : MultipleRelationLoader
 
                     var anyReference = master.LinkInfo.GetReference(ro.Reference.Id);
 
-                    var newObj = ro.CopyTo(anyReference, optimizedMode: true);
+                    var newObj = ro.CopyTo(anyReference);
                     master.Objects.Add(newObj);
                     newObjectsList.Add(newObj);
                 }
@@ -180,7 +180,7 @@ internal class MultipleAnyReferenceLinkLoader : MultipleRelationLoader
         useStaticReference = false;
         settings = null;
 
-        parameters = this.GetOptimizeRequestParameters(allowEmpty: true);
+        parameters = this.GetOptimizeRequestParameters();
         if (parameters == null)
             return false;
 
@@ -226,7 +226,7 @@ internal class MultipleAnyReferenceLinkLoader : MultipleRelationLoader
     private async ValueTask<(bool Success, RequestParameters? parameters, Func<int, Reference>? getReference, bool useStaticReference, ObjectLoadSettings? settings)>
         TryFillAsync(LoadSettings loadSettings, bool setObjectsInLinks, CancellationToken token)
     {
-        var parameters = this.GetOptimizeRequestParameters(allowEmpty: true);
+        var parameters = this.GetOptimizeRequestParameters();
         if (parameters == null)
             return (false, null, null, false, null);
 

@@ -131,7 +131,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
             if (filter is null)
                 filter = relationFilter;
             else if (relationFilter is not null)
-                filter = Filter.Merge(filter, relationFilter, LogicalOperator.And);
+                filter = SelroLia.DOCs.Model.Search.Filter.Merge(filter, relationFilter, LogicalOperator.And);
         }
 
         public override int GetCount(LoadSettings loadSettings)
@@ -714,7 +714,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
             if (settings.Filter is not null)
                 filters.Add(settings.Filter);
 
-            settings.Filter = BuildFilter(filters);
+            settings.Filter = BuildFilter(filters, settings.Filter, true);
         }
 
         private async ValueTask TryApplyConfigurationSettingsAsync(LoadSettings loadSettings, Reference reference, bool hierarchyLoading, ObjectLoadSettings settings, CancellationToken token)
@@ -735,7 +735,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
             if (settings.Filter is not null)
                 filters.Add(settings.Filter);
 
-            settings.Filter = BuildFilter(filters);
+            settings.Filter = BuildFilter(filters, settings.Filter, true);
         }
 
         private (bool, ConfigurationSettings) ShouldApplyConfigurationSettings(LoadSettings loadSettings, Reference reference, bool hierarchyLoading)

@@ -168,7 +168,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 				return;
 
 			if (loadSettings.SortFields.Count == 1 &&
-			    loadSettings.SortFields[0].Parameter.SystemType != Structure.SystemParameterType.Order)
+			    loadSettings.SortFields[0].Parameter.SystemType != Model.Structure.SystemParameterType.Order)
 				return;
 
 			// A partial list is sorted only when it contains locally added links, which otherwise

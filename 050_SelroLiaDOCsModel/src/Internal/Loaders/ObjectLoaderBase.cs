@@ -181,9 +181,9 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 				// If this reference is configurable, its settings are applied to the linked group;
 				// otherwise the linked group's default configuration is used.
 				if (this.Object.Reference.ParameterGroup.SupportsConfigurationSettings)
-					links[groupId] = this.Object.Reference.ConfigurationSettings.ToLoadSettingsFilter(parameterGroup);
+					links[groupId] = this.Object.Reference.ConfigurationSettings.ToLoadSettingsFilter(parameterGroup, null);
 				else if (parameterGroup?.Configurator != null)
-					links[groupId] = parameterGroup.Configurator.GetDefaultConfigurationSettings().ToLoadSettingsFilter(parameterGroup);
+					links[groupId] = parameterGroup.Configurator.GetDefaultConfigurationSettings().ToLoadSettingsFilter(parameterGroup, null);
 			}
 		}
 
@@ -234,9 +234,9 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 					continue;
 
 				if (this.Object.Reference.ParameterGroup.SupportsConfigurationSettings)
-					links[groupId] = await this.Object.Reference.ConfigurationSettings.ToLoadSettingsFilterAsync(parameterGroup, token: token).ConfigureAwait(false);
+					links[groupId] = await this.Object.Reference.ConfigurationSettings.ToLoadSettingsFilterAsync(parameterGroup, null, token).ConfigureAwait(false);
 				else if (parameterGroup?.Configurator != null)
-					links[groupId] = await parameterGroup.Configurator.GetDefaultConfigurationSettings().ToLoadSettingsFilterAsync(parameterGroup, token: token).ConfigureAwait(false);
+					links[groupId] = await parameterGroup.Configurator.GetDefaultConfigurationSettings().ToLoadSettingsFilterAsync(parameterGroup, null, token).ConfigureAwait(false);
 			}
 		}
 

@@ -37,7 +37,8 @@ internal static class ObjectsTableMapper
 			row++;
 		}
 
-		versionNumberColumn.Optimize(result.RowCount);
+		int rowCount = result.RowCount;
+		versionNumberColumn.Optimize(ref rowCount);
 
 		return (dict, result);
 	}

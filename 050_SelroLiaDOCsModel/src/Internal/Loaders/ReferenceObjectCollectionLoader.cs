@@ -225,7 +225,7 @@ internal abstract class ReferenceObjectCollectionLoader<T>
 
 	protected virtual DataLoadSettings CreateLoadSettings(LoadSettings? loadSettings)
 	{
-		var settings = loadSettings.ToServerSettings();
+		var settings = loadSettings.ToServerSettings(false);
 
 		// Binary data is skipped for collection pages.
 		settings.SkipBinaryData = true;

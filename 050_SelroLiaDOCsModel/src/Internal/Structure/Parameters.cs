@@ -160,7 +160,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
 			var searchTerm = term.CreateSearchTerm();
 			// The value is either a literal bool or a variable holding one; any other type fails
 			// the cast.
-			bool isDeleted = (bool)(term.Value is bool ? term.Value : (term.Value as Configuration.Variables.Variable).Value);
+			bool isDeleted = (bool)(term.Value is bool ? term.Value : (term.Value as Model.Configuration.Variables.Variable).Value);
 			// The flag is stored as a number, so true is searched as "not 0" and false as "equals
 			// 0", which also matches any non-zero stored value as deleted.
 			searchTerm.Operation = isDeleted ? Data.Search.OperationType.NotEqual : Data.Search.OperationType.Equal;

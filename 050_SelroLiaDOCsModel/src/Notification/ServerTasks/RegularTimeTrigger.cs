@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.Model.Notification.ServerTasks
                 var timeParts = new System.Collections.Generic.List<string>();
                 if (this.Interval.Days > 0)
                 {
-                    timeParts.Add(this.Interval.Days.GetDateUnitString(Texts.DaysSingular, Texts.DaysPlural, Texts.DaysGenitive));
+                    timeParts.Add(DateTimeParameterOffsetExtensions.GetDateUnitString(this.Interval.Days, Texts.DaysSingular, Texts.DaysPlural, Texts.DaysGenitive));
                 }
                 if (this.Interval.Hours > 0)
                 {

@@ -415,7 +415,7 @@ namespace SelroLia.DOCs.Model.Notification.ServerTasks
                 {
                     return false;
                 }
-                return x.CompareTo(y) == 0;
+                return ((IComparable)x).CompareTo(y) == 0;
             }
 
             public int GetHashCode(MailAddress obj)

@@ -250,7 +250,7 @@ namespace SelroLia.DOCs.Model.Notification.ServerTasks
 					var triggerType = this.trigger!.GetType();
 					var triggerTypeName = triggerType.AssemblyQualifiedName;
 					var triggerXml = XmlSerializerManager.Serialize(this.trigger!, triggerType,
-						this.Connection, skipDefaultValues: true, useDataMemberName: true);
+						this.Connection);
 
 					if (triggerTypeName != data.TriggerType || triggerXml != data.TriggerXml)
 					{
@@ -272,7 +272,7 @@ namespace SelroLia.DOCs.Model.Notification.ServerTasks
 					var actionType = action!.GetType();
 					var actionTypeName = actionType.AssemblyQualifiedName;
 					var actionXml = XmlSerializerManager.Serialize(action!, actionType,
-						this.Connection, skipDefaultValues: true, useDataMemberName: true);
+						this.Connection);
 
 					if (actionTypeName != data.ActionType || actionXml != data.ActionXml)
 					{
@@ -408,7 +408,7 @@ namespace SelroLia.DOCs.Model.Notification.ServerTasks
 				var triggerType = this.trigger.GetType();
 				data.TriggerType = triggerType.AssemblyQualifiedName;
 				data.TriggerXml = XmlSerializerManager.Serialize(this.trigger, triggerType,
-						this.Connection, skipDefaultValues: true, useDataMemberName: true);
+						this.Connection);
 			}
 			if (this.action is ActionSource actionSource)
 			{
@@ -420,7 +420,7 @@ namespace SelroLia.DOCs.Model.Notification.ServerTasks
 				var actionType = this.action!.GetType();
 				data.ActionType = actionType.AssemblyQualifiedName;
 				data.ActionXml = XmlSerializerManager.Serialize(this.action, actionType,
-					this.Connection, skipDefaultValues: true, useDataMemberName: true);
+					this.Connection);
 			}
 
 			return data;
@@ -573,7 +573,7 @@ namespace SelroLia.DOCs.Model.Notification.ServerTasks
 					// on the client; any failure is rethrown with the XML in the message.
 					return (Trigger)XmlSerializerManager.Deserialize(this.Xml!,
 						System.Type.GetType(this.TypeName!, throwOnError: true)!,
-						_connection, useDataMemberName: true);
+						_connection);
 				}
 				catch (Exception ex)
 				{
@@ -623,7 +623,7 @@ namespace SelroLia.DOCs.Model.Notification.ServerTasks
 				{
 					var task = (TaskAction)XmlSerializerManager.Deserialize(this.Xml!,
 						System.Type.GetType(this.TypeName!, throwOnError: true)!,
-						_connection, useDataMemberName: true);
+						_connection);
 
 					// The action gets the connection after deserialization, since the serializer
 					// builds it without one.

@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.Model.Plugins.Applications
 		{
 			_dataObject = dataObject;
 
-			ConfigurationUseType = dataObject.ConfigurationUseType;
+			ConfigurationUseType = (Configuration.ConfigurationUseType)dataObject.ConfigurationUseType;
 			Configurations = dataObject.Configurations;
 		}
 
@@ -151,7 +151,7 @@ namespace SelroLia.DOCs.Model.Plugins.Applications
 			// Configuration settings live on this object, not the data object, so they are copied
 			// onto the clone before it goes to the server.
 			var serverSettings = _dataObject.Clone();
-			serverSettings.ConfigurationUseType = ConfigurationUseType;
+			serverSettings.ConfigurationUseType = (Data.ConfigurationUseType)ConfigurationUseType;
 			serverSettings.Configurations = Configurations;
 
 			return serverSettings;

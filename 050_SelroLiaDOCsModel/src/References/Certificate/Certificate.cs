@@ -115,7 +115,7 @@ namespace SelroLia.DOCs.Model.References.Certificate
 
         private Tuple<string, string> CreateKeysPair()
         {
-            return Reference.Connection.Server.CreateKeysPair(Guid, Hash.SourceValue, AsymmEncryptionMethod.CertPvk,
+            return Reference.Connection.Server.CreateKeysPair(Guid, Hash.SourceValue, AsymmEncryptionMethod.RSA_2048,
                                                               EncryptionMethodsHelper.GetSymmEncryptionMethod(
                                                                   Algorithm.Value));
         }

@@ -79,8 +79,8 @@ public class TextSetting : IXmlSerializable
 
 	void IXmlSerializable.WriteXml(XmlWriter writer)
 	{
-		// Constant is the implied source type, so it is written only when it differs.
-		if (SourceType != TextSourceType.Constant)
+		// ReferencePath (0) is the implied source type, so it is written only when it differs.
+		if (SourceType != TextSourceType.ReferencePath)
 		{
 			writer.WriteAttributeString("SourceType", SourceType.ToString());
 		}

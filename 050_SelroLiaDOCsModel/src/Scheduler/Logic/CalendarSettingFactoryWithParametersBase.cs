@@ -21,18 +21,17 @@ namespace SelroLia.DOCs.Model.Scheduler.Logic
 			// CalendarCategorySettingsWithParameters.
 			var entity = (CalendarCategorySettingsWithParameters)base.Create(description, connection);
 
-			// Server-dependent values are calculated while deserializing, so each call needs a
-			// live connection.
+			// Each setting is read with the connection, which resolves the values it names.
 			entity.StartTimeCalculatedParameter = Configuration.XmlSerializerManager
-				.Deserialize<CalculationInfo>(description.StartTimeSettings, connection, calculateServerDependentValues: true);
+				.Deserialize<CalculationInfo>(description.StartTimeSettings, connection);
 			entity.EndTimeCalculatedParameter = Configuration.XmlSerializerManager
-				.Deserialize<CalculationInfo>(description.EndTimeSettings, connection, calculateServerDependentValues: true);
+				.Deserialize<CalculationInfo>(description.EndTimeSettings, connection);
 			entity.HeaderCalculatedParameter = Configuration.XmlSerializerManager
-				.Deserialize<CalculationInfo>(description.HeaderSettings, connection, calculateServerDependentValues: true);
+				.Deserialize<CalculationInfo>(description.HeaderSettings, connection);
 			entity.DescriptionCalculatedParameter = Configuration.XmlSerializerManager
-				.Deserialize<CalculationInfo>(description.CommentSettings, connection, calculateServerDependentValues: true);
+				.Deserialize<CalculationInfo>(description.CommentSettings, connection);
 			entity.AllDayCalculatedParameter = Configuration.XmlSerializerManager
-				.Deserialize<CalculationInfo>(description.AllDaySettings, connection, calculateServerDependentValues: true);
+				.Deserialize<CalculationInfo>(description.AllDaySettings, connection);
 
 			return entity;
 		}
