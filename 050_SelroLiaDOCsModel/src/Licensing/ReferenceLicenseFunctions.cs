@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.Model.Licensing
 			{ Users, new ReferenceFunctionInfo(LicenseFunction.Configuration) },
 			{ SystemParameterGroups.Macros, new ReferenceFunctionInfo(LicenseFunction.MacroDevelopment) },
 			{ TechnologicalProcesses, new ReferenceFunctionInfo(LicenseFunction.Technology) },
-			{ Files, new ReferenceFunctionInfo(LicenseFunction.EditFiles) },
+			{ SystemParameterGroups.Files, new ReferenceFunctionInfo(LicenseFunction.EditFiles) },
 			{ GlobalParameters, new ReferenceFunctionInfo(LicenseFunction.Connect) },
 			{
 				NavigationPanel,
@@ -280,7 +280,7 @@ namespace SelroLia.DOCs.Model.Licensing
 			},
 
 			// Управление проектами
-			{ ProjectManagement, new ReferenceFunctionInfo(LicenseFunction.EditProjects) },
+			{ SystemParameterGroups.ProjectManagement, new ReferenceFunctionInfo(LicenseFunction.EditProjects) },
 
 			// Справочник "Электронное производство"
 			{

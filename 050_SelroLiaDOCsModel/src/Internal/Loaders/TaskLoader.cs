@@ -90,7 +90,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
         {
             // Handle is applied before Value is read; a null value means no task, and null is
             // returned.
-            var result = this._account.Connection.MailServer.GetTask(taskId, true, ownerId).Handle();
+            var result = SelroLia.DOCs.Model.Internal.Connection.RequestProcessor.Handle(this._account.Connection.MailServer.GetTask(taskId, true, ownerId));
 
             if (result.Value != null)
             {
@@ -105,7 +105,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 
         public async ValueTask<SelroLia.DOCs.Model.Mail.MailTask> GetTaskAsync(int taskId, int ownerId, CancellationToken token)
         {
-            var result = (await this._account.Connection.MailServer.GetTaskAsync(taskId, true, ownerId, token).ConfigureAwait(false)).Handle();
+            var result = SelroLia.DOCs.Model.Internal.Connection.RequestProcessor.Handle(await this._account.Connection.MailServer.GetTaskAsync(taskId, true, ownerId, token).ConfigureAwait(false));
 
             if (result.Value != null)
             {

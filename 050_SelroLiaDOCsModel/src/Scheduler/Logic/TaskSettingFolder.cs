@@ -73,7 +73,7 @@ namespace SelroLia.DOCs.Model.Scheduler.Logic
 		{
 			if (IsVirtual)
 			{
-				return new IconImage(Icons.Task_small);
+				return (IconImage)Icons.Task_small;
 			}
 
 			return GetMailItemFolder()?.Icon;
