@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using Npgsql;
+using SelroLia.DOCs.DatabaseObjects.Cache;
+using SelroLia.DOCs.DatabaseObjects.Gateways;
 
 namespace SelroLia.DOCs.Tests.Helpers
 {
@@ -10,6 +12,28 @@ namespace SelroLia.DOCs.Tests.Helpers
     internal static class PostgreSql
     {
         public const string ServerConnectionString = "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Pooling=false";
+
+        /// <summary>
+        /// Empties the server's process-wide caches that the gateways fill from a database, so a
+        /// test's database, dropped afterwards, leaves none of its classes, groups and system users to the next.
+        /// </summary>
+        public static void ClearServerCaches()
+        {
+            ParameterGroupCache.Clear();
+            ParameterGroupTreeCache.Clear();
+            ParameterInfoCache.Clear();
+            ParameterGroupHierarchyCache.Clear();
+            InstalledSystemParameterGroupCache.Clear();
+            ParameterGroupOptionsCache.Clear();
+            ParameterGroupDefaultStageCache.Clear();
+            ClassesCache.Clear();
+            GroupClassesCache.Clear();
+            ChildObjectsCache.Clear();
+            AccessCache.Instance.Clear();
+            UsersGateway.AdministratorsGroupId = 0;
+            UsersGateway.EvreTroId = 0;
+            UsersGateway.EvreTroName = null;
+        }
 
         public static void Execute(string connectionString, string sql)
         {

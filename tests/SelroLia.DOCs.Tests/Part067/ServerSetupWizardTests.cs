@@ -32,6 +32,7 @@ namespace SelroLia.DOCs.Tests.Part067
 
         public void Dispose()
         {
+            ClearServerCaches();
             NpgsqlConnection.ClearAllPools();
             Execute(ServerConnectionString, $"DROP DATABASE IF EXISTS \"{_database}\" WITH (FORCE)");
             Directory.Delete(_folder, true);

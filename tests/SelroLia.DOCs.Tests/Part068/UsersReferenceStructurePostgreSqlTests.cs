@@ -115,13 +115,7 @@ namespace SelroLia.DOCs.Tests.Part068
             }
             finally
             {
-                // The gateways' caches are process-wide: leave none of this database's groups behind.
-                ParameterGroupCache.Clear();
-                ParameterGroupTreeCache.Clear();
-                ParameterInfoCache.Clear();
-                ClassesCache.Clear();
-                GroupClassesCache.Clear();
-                AccessCache.Instance.Clear();
+                ClearServerCaches();
                 NpgsqlConnection.ClearAllPools();
                 Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name);
             }
