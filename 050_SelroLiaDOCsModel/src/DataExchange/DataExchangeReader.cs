@@ -2307,9 +2307,9 @@ namespace SelroLia.DOCs.Model.DataExchange
 			parameterGroup.Caption = reader.ReadStringAttribute("Caption");
 			parameterGroup.MasterGroupId = reader.ReadIntAttribute("MasterGroupId");
 			parameterGroup.SlaveGroupId = reader.ReadIntAttribute("SlaveGroupId");
-			// The attribute gives a group type id, which is mapped to its type object. A missing
-			// attribute gives no kind (0), so no type object.
-			parameterGroup.GroupType = ParameterGroupType.GetType(reader.ReadAttribute("GroupType", default(SelroLia.DOCs.Data.ParameterGroupType)));
+			// The attribute gives a group type id, which is mapped to its type object. NotStandard
+			// is the fallback.
+			parameterGroup.GroupType = ParameterGroupType.GetType(reader.ReadAttribute("GroupType", SelroLia.DOCs.Data.ParameterGroupType.NotStandard));
 			parameterGroup.Visibility = reader.ReadAttribute("Visibility", ParameterGroupVisibility.Visible);
 			parameterGroup.Description = reader.ReadStringAttribute("Description");
 			parameterGroup.DefaultParameterId = reader.ReadIntAttribute("DefaultParameterId");
@@ -2384,8 +2384,8 @@ namespace SelroLia.DOCs.Model.DataExchange
 
 			parameterInfo.GroupId = reader.ReadIntAttribute("GroupId");
 			parameterInfo.FieldName = reader.ReadStringAttribute("FieldName");
-			// ParameterType is resolved from its id. Int is the fallback.
-			parameterInfo.ParameterType = ParameterType.GetType(reader.ReadAttribute("ParameterType", SelroLia.DOCs.Data.ParameterTypeId.Int));
+			// ParameterType is resolved from its id. Integer is the fallback.
+			parameterInfo.ParameterType = ParameterType.GetType(reader.ReadAttribute("ParameterType", SelroLia.DOCs.Data.ParameterTypeId.Integer));
 			parameterInfo.Caption = reader.ReadStringAttribute("Caption");
 			parameterInfo.Comment = reader.ReadStringAttribute("Comment");
 			parameterInfo.IsRequired = reader.ReadBoolAttribute("IsRequired");

@@ -470,38 +470,38 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
         protected override bool ProcessMessageInternal(ImportPartMessage message) => message.State switch
         {
             // ProgressPart
-            ImportPartState.Progress => ProcessProgress(message),
+            ImportPartState.InProgress => ProcessProgress(message),
 
             // LinkedObjectsPart
-            ImportPartState.LinkedObjects => ProcessLinkedObjects(message),
+            ImportPartState.LinkedObjectsRefreshing => ProcessLinkedObjects(message),
 
             // LockedObjectsPart
-            ImportPartState.LockedObjects => ProcessLockedObjects(message),
+            ImportPartState.LockedObjectsImportFailed => ProcessLockedObjects(message),
 
             // FilesPart
-            ImportPartState.Files => ProcessFiles(message),
+            ImportPartState.FilesCopying => ProcessFiles(message),
 
             // ResultPart
-            ImportPartState.ImportedObjects => SendCallbackMessages(message, null),
+            ImportPartState.Done => SendCallbackMessages(message, null),
 
             _ => true,
         };
         protected override async Task<bool> ProcessMessageInternalAsync(ImportPartMessage message, CancellationToken token) => message.State switch
         {
             // ProgressPart
-            ImportPartState.Progress => await ProcessProgressAsync(message, token).ConfigureAwait(false),
+            ImportPartState.InProgress => await ProcessProgressAsync(message, token).ConfigureAwait(false),
 
             // LinkedObjectsPart
-            ImportPartState.LinkedObjects => await ProcessLinkedObjectsAsync(message, token).ConfigureAwait(false),
+            ImportPartState.LinkedObjectsRefreshing => await ProcessLinkedObjectsAsync(message, token).ConfigureAwait(false),
 
             // LockedObjectsPart
-            ImportPartState.LockedObjects => await ProcessLockedObjectsAsync(message, token).ConfigureAwait(false),
+            ImportPartState.LockedObjectsImportFailed => await ProcessLockedObjectsAsync(message, token).ConfigureAwait(false),
 
             // FilesPart
-            ImportPartState.Files => await ProcessFilesAsync(message, token).ConfigureAwait(false),
+            ImportPartState.FilesCopying => await ProcessFilesAsync(message, token).ConfigureAwait(false),
 
             // ResultPart
-            ImportPartState.ImportedObjects => await SendCallbackMessagesAsync(message, null, token).ConfigureAwait(false),
+            ImportPartState.Done => await SendCallbackMessagesAsync(message, null, token).ConfigureAwait(false),
 
             _ => true,
         };
@@ -669,10 +669,10 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
 
         private bool SendCallbackMessages(ImportPartMessage message, string[] messages)
         {
-            // The imported-objects part goes only to the imported-objects callbacks; the progress callback is
+            // The Done part goes only to the imported-objects callbacks; the progress callback is
             // not called, and the result is always true. The async callback wins when both are
             // set.
-            if (message.State == ImportPartState.ImportedObjects)
+            if (message.State == ImportPartState.Done)
             {
                 if (_objectsAsyncCallback is not null)
                     TaskSyncCall.Execute(_objectsAsyncCallback.Invoke(message.ImportedObjects, CancellationToken.None));
@@ -701,7 +701,7 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
         }
         private async ValueTask<bool> SendCallbackMessagesAsync(ImportPartMessage message, string[] messages, CancellationToken token)
         {
-            if (message.State == ImportPartState.ImportedObjects)
+            if (message.State == ImportPartState.Done)
             {
                 if (_objectsAsyncCallback is not null)
                     await _objectsAsyncCallback.Invoke(message.ImportedObjects, token).ConfigureAwait(false);

@@ -52,7 +52,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 			}
 
 			// Rights are loaded with no options here, unlike DeleteAccessesCore, which loads with
-			// EditorMode.
+			// Access.
 			var accessManager = AccessManager.GetReferenceObjectAccess(_objectAccessor.Object, AccessRightsLoadOptions.None);
 			// Inheritance is switched off before the explicit entry is set, so the record keeps
 			// its own rights list instead of following its parent. The change only persists
@@ -91,7 +91,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 		/// </summary>
 		private void DeleteAccessesCore(UserReferenceObject userReferenceObject = null, string accessName = null)
 		{
-			var accessManager = AccessManager.GetReferenceObjectAccess(_objectAccessor.Object, AccessRightsLoadOptions.EditorMode);
+			var accessManager = AccessManager.GetReferenceObjectAccess(_objectAccessor.Object, AccessRightsLoadOptions.Access);
             // Inherited rights belong to the parent, so the call refuses to delete anything while
             // inheritance is on. Setting access first turns inheritance off.
             if (accessManager.IsInherit)

@@ -483,7 +483,7 @@ namespace SelroLia.DOCs.Model.References.Links
 				return;
 			}
 
-			var idColumn = linksTable.Find<int>(LinkSystemFields.SlaveID.EnumToString());
+			var idColumn = linksTable.Find<int>(LinkSystemFields.Id.EnumToString());
 			var contextColumn = linksTable.Find<byte[]>(LinkSystemFields.Context.EnumToString());
 			for(var linkIndex = 0; linkIndex < linksTable.RowCount; linkIndex++)
 			{

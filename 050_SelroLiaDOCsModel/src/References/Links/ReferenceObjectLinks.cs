@@ -314,7 +314,7 @@ namespace SelroLia.DOCs.Model.References.Links
             {
                 foreach( var link in _anyReference.Links )
                 {
-                    if( link != null && link.State != LoadState.NotLoaded )
+                    if( link != null && link.State != LoadState.Unloaded )
                     {
                         foreach( var linkedObject in link )
                             linkedObject._baseObject.ObjectInfo.Partial = false;

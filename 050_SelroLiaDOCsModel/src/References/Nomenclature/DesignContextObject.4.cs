@@ -770,11 +770,11 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
             if (desktopObject is ReferenceObject referenceObject &&
                 (referenceObject.Parent == null || !referenceObject.Parent.IsSubstituteInActiveDesignContext()))
             {
-                referenceObject.SystemFields.ConflictWithOriginal = ConflictWithOriginal.Deleted;
+                referenceObject.SystemFields.ConflictWithOriginal = ConflictWithOriginal.ConflictOnDelete;
             }
             else if (desktopObject is ComplexHierarchyLink link)
             {
-                link.ConflictWithOriginal = ConflictWithOriginal.Deleted;
+                link.ConflictWithOriginal = ConflictWithOriginal.ConflictOnDelete;
             }
         }
 

@@ -18,7 +18,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Extensions
         /// A user keeps at most this group: every other entry of the user is rewritten in place to
         /// the new group, keeping its key, link and dates.
         /// </summary>
-        public static void Set(this AccessManager manager, UserReferenceObject user, AccessGroup accessGroup, AccessDirection accessDirection = AccessDirection.Entity)
+        public static void Set(this AccessManager manager, UserReferenceObject user, AccessGroup accessGroup, AccessDirection accessDirection = AccessDirection.Direct)
         {
             if (manager == null)
                 throw new ArgumentNullException("manager");
@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Extensions
 
             // Inherited entries are skipped, and ToArray takes a copy first because removing
             // entries changes the collection being iterated.
-            foreach (var info in manager.Where(a => a.Access.Type == type && a.InheritedFrom == AccessInheritedFrom.Own).ToArray())
+            foreach (var info in manager.Where(a => a.Access.Type == type && a.InheritedFrom == AccessInheritedFrom.None).ToArray())
                 manager.RemoveAccess(info.PrimaryKey, info.Owner, info.Access, info.Access.Type, info.Link, info.AccessDirection);
         }
     }
