@@ -12,7 +12,6 @@ using SelroLia.DOCs.Model.Diagnostics;
 using SelroLia.DOCs.Model.Help;
 using SelroLia.DOCs.Model.Intellisense;
 using SelroLia.DOCs.Model.References.Files;
-using SelroLia.DOCs.Model.Resources;
 using SelroLia.DOCs.Model.Security;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Structure.Tasks;

@@ -64,6 +64,11 @@ namespace SelroLia.DOCs.Model.Access
 		/// </summary>
 		public IEnumerable<AccessCommand> Commands => _commands;
 
+		/// <summary>
+		/// Права на объекты справочников.
+		/// </summary>
+		public bool IsObject => this == Object;
+
 		private protected AccessCommand Add(AccessCommandId commandId)
 		{
 			var command = new AccessCommand(commandId, this);

@@ -2384,8 +2384,8 @@ namespace SelroLia.DOCs.Model.DataExchange
 
 			parameterInfo.GroupId = reader.ReadIntAttribute("GroupId");
 			parameterInfo.FieldName = reader.ReadStringAttribute("FieldName");
-			// ParameterType is resolved from its id. Integer is the fallback.
-			parameterInfo.ParameterType = ParameterType.GetType(reader.ReadAttribute("ParameterType", SelroLia.DOCs.Data.ParameterTypeId.Integer));
+			// ParameterType is resolved from its id. Int is the fallback.
+			parameterInfo.ParameterType = ParameterType.GetType(reader.ReadAttribute("ParameterType", SelroLia.DOCs.Data.ParameterTypeId.Int));
 			parameterInfo.Caption = reader.ReadStringAttribute("Caption");
 			parameterInfo.Comment = reader.ReadStringAttribute("Comment");
 			parameterInfo.IsRequired = reader.ReadBoolAttribute("IsRequired");

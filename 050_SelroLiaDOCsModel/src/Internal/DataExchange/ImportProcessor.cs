@@ -470,38 +470,38 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
         protected override bool ProcessMessageInternal(ImportPartMessage message) => message.State switch
         {
             // ProgressPart
-            ImportPartState.InProgress => ProcessProgress(message),
+            ImportPartState.Progress => ProcessProgress(message),
 
             // LinkedObjectsPart
-            ImportPartState.LinkedObjectsRefreshing => ProcessLinkedObjects(message),
+            ImportPartState.LinkedObjects => ProcessLinkedObjects(message),
 
             // LockedObjectsPart
-            ImportPartState.LockedObjectsImportFailed => ProcessLockedObjects(message),
+            ImportPartState.LockedObjects => ProcessLockedObjects(message),
 
             // FilesPart
-            ImportPartState.FilesCopying => ProcessFiles(message),
+            ImportPartState.Files => ProcessFiles(message),
 
             // ResultPart
-            ImportPartState.Done => SendCallbackMessages(message, null),
+            ImportPartState.ImportedObjects => SendCallbackMessages(message, null),
 
             _ => true,
         };
         protected override async Task<bool> ProcessMessageInternalAsync(ImportPartMessage message, CancellationToken token) => message.State switch
         {
             // ProgressPart
-            ImportPartState.InProgress => await ProcessProgressAsync(message, token).ConfigureAwait(false),
+            ImportPartState.Progress => await ProcessProgressAsync(message, token).ConfigureAwait(false),
 
             // LinkedObjectsPart
-            ImportPartState.LinkedObjectsRefreshing => await ProcessLinkedObjectsAsync(message, token).ConfigureAwait(false),
+            ImportPartState.LinkedObjects => await ProcessLinkedObjectsAsync(message, token).ConfigureAwait(false),
 
             // LockedObjectsPart
-            ImportPartState.LockedObjectsImportFailed => await ProcessLockedObjectsAsync(message, token).ConfigureAwait(false),
+            ImportPartState.LockedObjects => await ProcessLockedObjectsAsync(message, token).ConfigureAwait(false),
 
             // FilesPart
-            ImportPartState.FilesCopying => await ProcessFilesAsync(message, token).ConfigureAwait(false),
+            ImportPartState.Files => await ProcessFilesAsync(message, token).ConfigureAwait(false),
 
             // ResultPart
-            ImportPartState.Done => await SendCallbackMessagesAsync(message, null, token).ConfigureAwait(false),
+            ImportPartState.ImportedObjects => await SendCallbackMessagesAsync(message, null, token).ConfigureAwait(false),
 
             _ => true,
         };
@@ -672,7 +672,7 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
             // The Done part goes only to the imported-objects callbacks; the progress callback is
             // not called, and the result is always true. The async callback wins when both are
             // set.
-            if (message.State == ImportPartState.Done)
+            if (message.State == ImportPartState.ImportedObjects)
             {
                 if (_objectsAsyncCallback is not null)
                     TaskSyncCall.Execute(_objectsAsyncCallback.Invoke(message.ImportedObjects, CancellationToken.None));
@@ -701,7 +701,7 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
         }
         private async ValueTask<bool> SendCallbackMessagesAsync(ImportPartMessage message, string[] messages, CancellationToken token)
         {
-            if (message.State == ImportPartState.Done)
+            if (message.State == ImportPartState.ImportedObjects)
             {
                 if (_objectsAsyncCallback is not null)
                     await _objectsAsyncCallback.Invoke(message.ImportedObjects, token).ConfigureAwait(false);

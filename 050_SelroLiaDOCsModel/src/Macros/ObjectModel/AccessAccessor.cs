@@ -91,7 +91,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 		/// </summary>
 		private void DeleteAccessesCore(UserReferenceObject userReferenceObject = null, string accessName = null)
 		{
-			var accessManager = AccessManager.GetReferenceObjectAccess(_objectAccessor.Object, AccessRightsLoadOptions.Access);
+			var accessManager = AccessManager.GetReferenceObjectAccess(_objectAccessor.Object, AccessRightsLoadOptions.EditorMode);
             // Inherited rights belong to the parent, so the call refuses to delete anything while
             // inheritance is on. Setting access first turns inheritance off.
             if (accessManager.IsInherit)

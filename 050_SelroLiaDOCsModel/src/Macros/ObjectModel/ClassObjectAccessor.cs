@@ -132,7 +132,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 			return (object)(ClassObject.OneToOneLinks.Find(link) ??
 				ClassObject.OneToManyLinks.Find(link) ??
 				ClassObject.OneToManyTables.Find(link) ??
-				(ParameterBaseInfo)ClassObject.AnyReferenceLinks.Find(link)) != null;
+				(ParameterGroup)ClassObject.AnyReferenceLinks.Find(link)) != null;
 		}
 
 		#endregion

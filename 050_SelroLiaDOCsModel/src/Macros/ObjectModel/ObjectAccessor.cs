@@ -529,7 +529,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 			{
 				// The root is the object that has no parent and has this object's Id among all its
 				// descendants.
-				filter.Terms.AddTerm( parameterGroup.ParentParameterInfo, ComparisonOperator.IsNull );
+				filter.Terms.AddTerm( parameterGroup.ParentParameterInfo, ComparisonOperator.IsNull, null );
 
 				ReferencePath referencePath = new ReferencePath( parameterGroup );
 				referencePath.AddAllChildObjects();

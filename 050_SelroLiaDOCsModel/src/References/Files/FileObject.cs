@@ -1405,7 +1405,7 @@ namespace SelroLia.DOCs.Model.References.Files
 
 				CopyObjectsParameters copyObjectsParameters = new()
 				{
-					Mode = CopyObjectsMode.CopyObjectsInBaseOrLinks,
+					Mode = CopyObjectsMode.Copy,
 					IsCreateDuplicate = true,
 					ReferenceId = duplicateFileReference.Id,
 					Objects = new List<Int32>( 1 ) { Id },

@@ -141,7 +141,7 @@ namespace SelroLia.DOCs.Model.FilePreview.Service.Viewer
                     
                     var webSettings = ServerConnection.IsWebServer ? WebConnectionSettings.CreateConnectionData() : string.Empty;
                     var operationKey = info.OwnerInfo.Type.PreviewKey ?? string.Empty;
-                    var isAnyExecutingPlace = (DynamicMacro.ExecutionPlace == ExecutionPlace.Debugger || DynamicMacro.ExecutionPlace == ExecutionPlace.Client).ToString();
+                    var isAnyExecutingPlace = DynamicMacro.ExecutionPlace.IsOnClientSide().ToString();
 
                     var id = Guid.NewGuid();
                     var args =

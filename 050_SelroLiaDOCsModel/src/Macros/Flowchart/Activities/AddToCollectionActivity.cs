@@ -7,6 +7,7 @@ using SelroLia.DOCs.Model.Macros.Flowchart.Classes;
 using SelroLia.DOCs.Model.Macros.Flowchart.Classes.Toolbox;
 using SelroLia.DOCs.Model.Macros.Flowchart.Extensions;
 using SelroLia.DOCs.Resources.Extensions;
+using SelroLia.DOCs.Model.Plugins;
 using SelroLia.DOCs.Resources.Icons;
 using SelroLia.DOCs.Resources.Strings;
 

@@ -4,6 +4,7 @@ using System.Activities;
 using SelroLia.DOCs.Model.Macros.Flowchart.Classes;
 using SelroLia.DOCs.Model.Macros.Flowchart.Extensions;
 using SelroLia.DOCs.Resources.Extensions;
+using SelroLia.DOCs.Model.Plugins;
 using SelroLia.DOCs.Resources.Icons;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.Common.Helpers;

@@ -9,6 +9,7 @@ using SelroLia.DOCs.Model.Macros.ObjectModel;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers;
 using SelroLia.DOCs.Resources.Extensions;
+using SelroLia.DOCs.Model.Plugins;
 using SelroLia.DOCs.Resources.Icons;
 using SelroLia.DOCs.Resources.Strings;
 

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using SelroLia.DOCs.Model.Macros.Flowchart.Classes;
 using SelroLia.DOCs.Model.Macros.Flowchart.Extensions;
 using SelroLia.DOCs.Model.Macros.Flowchart.Helpers;
+using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Nomenclature;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types;

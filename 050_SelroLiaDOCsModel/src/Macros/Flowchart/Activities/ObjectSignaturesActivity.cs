@@ -10,6 +10,7 @@ using SelroLia.DOCs.Model.Macros.ObjectModel.Types;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types.Extensions;
 using SelroLia.DOCs.Model.Signatures;
 using SelroLia.DOCs.Resources.Extensions;
+using SelroLia.DOCs.Model.Plugins;
 using SelroLia.DOCs.Resources.Icons;
 using SelroLia.DOCs.Resources.Strings;
 

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Model.Macros.Flowchart.Helpers;
 using SelroLia.DOCs.Model.Macros.ObjectModel;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types;
 using SelroLia.DOCs.Resources.Extensions;
+using SelroLia.DOCs.Model.Plugins;
 using SelroLia.DOCs.Resources.Icons;
 using SelroLia.DOCs.Resources.Strings;
 

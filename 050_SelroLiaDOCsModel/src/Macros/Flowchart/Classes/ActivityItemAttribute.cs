@@ -1,5 +1,6 @@
 using System;
 
+using SelroLia.DOCs.Model.Plugins;
 using SelroLia.DOCs.Resources.Icons;
 
 namespace SelroLia.DOCs.Model.Macros.Flowchart.Classes

@@ -18,7 +18,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Extensions
         /// A user keeps at most this group: every other entry of the user is rewritten in place to
         /// the new group, keeping its key, link and dates.
         /// </summary>
-        public static void Set(this AccessManager manager, UserReferenceObject user, AccessGroup accessGroup, AccessDirection accessDirection = AccessDirection.Direct)
+        public static void Set(this AccessManager manager, UserReferenceObject user, AccessGroup accessGroup, AccessDirection accessDirection = AccessDirection.Default)
         {
             if (manager == null)
                 throw new ArgumentNullException("manager");
@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Extensions
             // A new entry (key 0) is added only when the user had no other group; it is also added
             // when the user already holds this group and nothing else.
             if (!pkToRemove.Any())
-                manager.SetAccess(0, user, accessGroup, null, (ParameterGroup)null, manager.CommandType, manager.AccessTypeID, accessDirection);
+                manager.SetAccess(0, user, accessGroup, null, (ParameterGroup)null, manager.CommandType, manager.AccessTypeID, accessDirection, null);
         }
 
         public static void Clear(this AccessManager manager, AccessType type)
@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Extensions
 
             // Inherited entries are skipped, and ToArray takes a copy first because removing
             // entries changes the collection being iterated.
-            foreach (var info in manager.Where(a => a.Access.Type == type && a.InheritedFrom == AccessInheritedFrom.None).ToArray())
+            foreach (var info in manager.Where(a => a.Access.Type == type && a.InheritedFrom == AccessInheritedFrom.Own).ToArray())
                 manager.RemoveAccess(info.PrimaryKey, info.Owner, info.Access, info.Access.Type, info.Link, info.AccessDirection);
         }
     }

@@ -432,7 +432,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers
             types.Add(DefaultSupportedType.SignatureTypeList, CreateTypeDescription<SignatureTypeObjList>());
 
             types.Add(DefaultSupportedType.AccessDirection, CreateTypeDescription<AccessDirectionObj>(
-                obj => AccessDirectionObj.CreateInstance(AccessDirection.None)));
+                obj => AccessDirectionObj.CreateInstance(AccessDirection.Default)));
 
             types.Add(DefaultSupportedType.MaskType, CreateTypeDescription<TypeOfMask>(
                 obj => TypeOfMask.CreateInstance(MaskType.Simple)));
@@ -520,7 +520,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers
             types.Add(DefaultSupportedType.SignatureTypeList, CreateTypeDescription<ТипПодписи>());
 
             types.Add(DefaultSupportedType.AccessDirection, CreateTypeDescription<НаправлениеДоступа>(
-                obj => НаправлениеДоступа.CreateInstance(AccessDirection.None)));
+                obj => НаправлениеДоступа.CreateInstance(AccessDirection.Default)));
 
             types.Add(DefaultSupportedType.MaskType, CreateTypeDescription<ТипМаски>(
                 obj => ТипМаски.CreateInstance(MaskType.Simple)));
