@@ -7,12 +7,10 @@ namespace SelroLia.DOCs.Data
 	/// Kind of a parameter group, stored with the group (ParameterGroups.Type): the numbers of 014's
 	/// CommonParameterGroupType, which reads the same column (references 1 and links 5 are the groups
 	/// whose rights the access-rights cache holds). TableOneToOne is the other name of Table.
-	/// NotStandard (0, no kind) is the client's fallback where a group's kind is not given.
 	/// </summary>
 	[DataContract]
 	public enum ParameterGroupType
 	{
-		[EnumMember] NotStandard = 0,
 		[EnumMember] Reference = 1,
 		[EnumMember] Table = 2,
 		[EnumMember] TableOneToMany = 3,

@@ -2307,9 +2307,9 @@ namespace SelroLia.DOCs.Model.DataExchange
 			parameterGroup.Caption = reader.ReadStringAttribute("Caption");
 			parameterGroup.MasterGroupId = reader.ReadIntAttribute("MasterGroupId");
 			parameterGroup.SlaveGroupId = reader.ReadIntAttribute("SlaveGroupId");
-			// The attribute gives a group type id, which is mapped to its type object. NotStandard
-			// is the fallback.
-			parameterGroup.GroupType = ParameterGroupType.GetType(reader.ReadAttribute("GroupType", SelroLia.DOCs.Data.ParameterGroupType.NotStandard));
+			// The attribute gives a group type id, which is mapped to its type object. A missing
+			// attribute gives no kind (0), so no type object.
+			parameterGroup.GroupType = ParameterGroupType.GetType(reader.ReadAttribute("GroupType", default(SelroLia.DOCs.Data.ParameterGroupType)));
 			parameterGroup.Visibility = reader.ReadAttribute("Visibility", ParameterGroupVisibility.Visible);
 			parameterGroup.Description = reader.ReadStringAttribute("Description");
 			parameterGroup.DefaultParameterId = reader.ReadIntAttribute("DefaultParameterId");

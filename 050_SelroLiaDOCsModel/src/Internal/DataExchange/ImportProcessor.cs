@@ -669,7 +669,7 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
 
         private bool SendCallbackMessages(ImportPartMessage message, string[] messages)
         {
-            // The Done part goes only to the imported-objects callbacks; the progress callback is
+            // The imported-objects part goes only to the imported-objects callbacks; the progress callback is
             // not called, and the result is always true. The async callback wins when both are
             // set.
             if (message.State == ImportPartState.ImportedObjects)

@@ -52,7 +52,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 			}
 
 			// Rights are loaded with no options here, unlike DeleteAccessesCore, which loads with
-			// Access.
+			// EditorMode.
 			var accessManager = AccessManager.GetReferenceObjectAccess(_objectAccessor.Object, AccessRightsLoadOptions.None);
 			// Inheritance is switched off before the explicit entry is set, so the record keeps
 			// its own rights list instead of following its parent. The change only persists

@@ -18,7 +18,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Extensions
         /// A user keeps at most this group: every other entry of the user is rewritten in place to
         /// the new group, keeping its key, link and dates.
         /// </summary>
-        public static void Set(this AccessManager manager, UserReferenceObject user, AccessGroup accessGroup, AccessDirection accessDirection = AccessDirection.Default)
+        public static void Set(this AccessManager manager, UserReferenceObject user, AccessGroup accessGroup, AccessDirection accessDirection = AccessDirection.Entity)
         {
             if (manager == null)
                 throw new ArgumentNullException("manager");
