@@ -13,7 +13,7 @@ namespace SelroLia.DOCs.Model.Configuration
         /// and its Configurations list must not be null either, because AsReadOnly is called on it
         /// directly.
         /// </summary>
-        public RawSettingsView( Settings settings, Guid currentConfiguration )
+        public RawSettingsView( SelroLia.DOCs.Data.Settings settings, Guid currentConfiguration )
         {
             Id = settings.Id;
             Name = settings.Name;

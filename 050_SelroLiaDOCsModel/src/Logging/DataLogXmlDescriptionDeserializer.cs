@@ -74,15 +74,15 @@ namespace SelroLia.DOCs.Model.Logging
                     descriptionObject = new ObjectUpdateLogDescription(xmlDescription.Deserialize<ObjectUpdateXmlDescription>(), Connection);
                     break;
 
-                case Data.Logging.DataLog.DataLogEventType.CheckIn:
+                case Data.Logging.DataLog.DataLogEventType.CheckinObject:
                     descriptionObject = new ObjectCheckInLogDescription(xmlDescription.Deserialize<ObjectCheckInXmlDescription>(), Connection);
                     break;
 
-                case Data.Logging.DataLog.DataLogEventType.CheckOut:
+                case Data.Logging.DataLog.DataLogEventType.CheckoutObject:
                     descriptionObject = new ObjectCheckOutLogDescription(xmlDescription.Deserialize<ObjectCheckOutXmlDescription>(), Connection);
                     break;
 
-                case Data.Logging.DataLog.DataLogEventType.CheckOutUndo:
+                case Data.Logging.DataLog.DataLogEventType.CheckoutUndoObject:
                     descriptionObject = new ObjectCheckOutUndoLogDescription(xmlDescription.Deserialize<ObjectCheckOutUndoXmlDescription>(), Connection);
                     break;
 
@@ -114,43 +114,43 @@ namespace SelroLia.DOCs.Model.Logging
                     descriptionObject = new ObjectRestoreFromRecycleBinLogDescription(xmlDescription.Deserialize<ObjectRestoreFromRecycleBinXmlDescription>(), Connection);
                     break;
 
-                case Data.Logging.DataLog.DataLogEventType.SignatureAdd:
+                case Data.Logging.DataLog.DataLogEventType.AddSignature:
                     descriptionObject = new SignatureAddLogDescription(xmlDescription.Deserialize<SignatureAddXmlDescription>(), Connection);
                     break;
 
-                case Data.Logging.DataLog.DataLogEventType.SignatureUpdate:
+                case Data.Logging.DataLog.DataLogEventType.UpdateSignature:
                     descriptionObject = new SignatureUpdateLogDescription(xmlDescription.Deserialize<SignatureUpdateXmlDescription>(), Connection);
                     break;
 
-                case Data.Logging.DataLog.DataLogEventType.SignatureDelete:
+                case Data.Logging.DataLog.DataLogEventType.DeleteSignature:
                     descriptionObject = new SignatureDeleteLogDescription(xmlDescription.Deserialize<SignatureDeleteXmlDescription>(), Connection);
                     break;
 
-                case Data.Logging.DataLog.DataLogEventType.SignatureSet:
+                case Data.Logging.DataLog.DataLogEventType.SetSignature:
                     descriptionObject = new SignatureSetLogDescription(xmlDescription.Deserialize<SignatureSetXmlDescription>(), Connection);
                     break;
 
-                case Data.Logging.DataLog.DataLogEventType.SignatureUpdateDate:
+                case Data.Logging.DataLog.DataLogEventType.UpdateSignatureDate:
                     descriptionObject = new SignatureUpdateDateLogDescription(xmlDescription.Deserialize<SignatureUpdateDateXmlDescription>(), Connection);
                     break;
 
-                case Data.Logging.DataLog.DataLogEventType.SignatureCreateNewVersion:
+                case Data.Logging.DataLog.DataLogEventType.CreateNewVersionOfSignature:
                     descriptionObject = new SignatureCreateNewVersionLogDescription(xmlDescription.Deserialize<SignatureCreateNewVersionXmlDescription>(), Connection);
                     break;
 
-                case Data.Logging.DataLog.DataLogEventType.ObjectTransition:
-                    descriptionObject = new SignatureCreateNewVersionLogDescription(xmlDescription.Deserialize<SignatureCreateNewVersionXmlDescription>(), Connection);
+                case Data.Logging.DataLog.DataLogEventType.UpdateObjectStage:
+                    descriptionObject = new UpdateObjectStageLogDescription(xmlDescription.Deserialize<UpdateObjectStageXmlDescription>(), Connection);
                     break;
 
-                case Data.Logging.DataLog.DataLogEventType.UpdateObjectAccess:
+                case Data.Logging.DataLog.DataLogEventType.SetAccess:
                     descriptionObject = new SetObjectAccessLogDescription(xmlDescription.Deserialize<SetObjectAccessXmlDescription>(), Connection);
                     break;
 
-                case Data.Logging.DataLog.DataLogEventType.ClearObjectAccess:
+                case Data.Logging.DataLog.DataLogEventType.ClearAccess:
                     descriptionObject = new ClearObjectAccessLogDescription(xmlDescription.Deserialize<ClearObjectAccessXmlDescription>(), Connection);
                     break;
 
-                case Data.Logging.DataLog.DataLogEventType.ChangeObjectOwner:
+                case Data.Logging.DataLog.DataLogEventType.ChangeOwner:
                     descriptionObject = new ObjectChangeOwnerLogDescription(xmlDescription.Deserialize<ObjectChangeOwnerXmlDescription>(), Connection);
                     break;
 

@@ -40,13 +40,13 @@ internal class SessionLogXmlDescriptionDeserializer
     /// </summary>
     public object? GetDescriptionObject(SessionLogEventType eventType, string? xmlDescription)
     {
-        // The event type alone decides which XML schema the description is read with. Connect,
-        // Disconnect and Rejected share the base schema, and LoginFailed has its own.
+        // The event type alone decides which XML schema the description is read with. A login,
+        // a logout and an expired session share the base schema, and LoginFailed has its own.
         switch (eventType)
         {
-            case SessionLogEventType.Connect:
-            case SessionLogEventType.Disconnect:
-            case SessionLogEventType.Rejected:
+            case SessionLogEventType.LoginSuccessful:
+            case SessionLogEventType.Logout:
+            case SessionLogEventType.TimeoutExpired:
                 // Each parsed XML object is wrapped in a display description. A new event type
                 // needs its own case here, or it falls through to null.
                 return new SessionEventBaseLogDescription(XmlHelper.Deserialize<SessionEventBaseXmlDescription>(xmlDescription));
@@ -54,9 +54,9 @@ internal class SessionLogXmlDescriptionDeserializer
             case SessionLogEventType.LoginFailed:
                 return new SessionEventLoginFailedLogDescription(XmlHelper.Deserialize<SessionEventLoginFailedXmlDescription>(xmlDescription));
 
-            case SessionLogEventType.None:
+            case SessionLogEventType.Undefined:
             default:
-                // None and any unknown event type give null rather than an error, so callers must
+                // Undefined and any unknown event type give null rather than an error, so callers must
                 // accept a null description.
                 return null;
         }

@@ -44,46 +44,46 @@ namespace SelroLia.DOCs.Model.Logging
         {
             switch (eventType)
             {
-                case StructureLogEventType.CreateReference:
+                case StructureLogEventType.Create:
                     return new ReferenceCreateLogDescription(XmlHelper.Deserialize<ReferenceCreateXmlDescription>(xmlDescription));
 
-                case StructureLogEventType.UpdateReference:
+                case StructureLogEventType.Update:
                     return new ReferenceUpdateLogDescription(XmlHelper.Deserialize<ReferenceUpdateXmlDescription>(xmlDescription));
 
-                case StructureLogEventType.DeleteReference:
+                case StructureLogEventType.Delete:
                     return new ReferenceDeleteLogDescription(XmlHelper.Deserialize<ReferenceDeleteXmlDescription>(xmlDescription));
 
-                case StructureLogEventType.EnableReference:
+                case StructureLogEventType.Enable:
                     return new ReferenceEnableLogDescription(XmlHelper.Deserialize<ReferenceEnableXmlDescription>(xmlDescription));
 
-                case StructureLogEventType.DisableReference:
+                case StructureLogEventType.Disable:
                     return new ReferenceDisableLogDescription(XmlHelper.Deserialize<ReferenceDisableXmlDescription>(xmlDescription));
 
-                case StructureLogEventType.CreateReferenceParameter:
+                case StructureLogEventType.CreateParameter:
                     return new ReferenceParameterCreateLogDescription(
                         XmlHelper.Deserialize<ReferenceParameterCreateXmlDescription>(xmlDescription));
 
-                case StructureLogEventType.UpdateReferenceParameter:
+                case StructureLogEventType.UpdateParameter:
                     return new ReferenceParameterUpdateLogDescription(
                         XmlHelper.Deserialize<ReferenceParameterUpdateXmlDescription>(xmlDescription));
 
-                case StructureLogEventType.DeleteReferenceParameter:
+                case StructureLogEventType.DeleteParameter:
                     return new ReferenceParameterDeleteLogDescription(
                         XmlHelper.Deserialize<ReferenceParameterDeleteXmlDescription>(xmlDescription));
 
-                case StructureLogEventType.CreateReferenceClass:
+                case StructureLogEventType.CreateClass:
                     return new ReferenceClassCreateLogDescription(
                         XmlHelper.Deserialize<ReferenceClassCreateXmlDescription>(xmlDescription));
 
-                case StructureLogEventType.UpdateReferenceClass:
+                case StructureLogEventType.UpdateClass:
                     return new ReferenceClassUpdateLogDescription(
                         XmlHelper.Deserialize<ReferenceClassUpdateXmlDescription>(xmlDescription));
 
-                case StructureLogEventType.DeleteReferenceClass:
+                case StructureLogEventType.DeleteClass:
                     return new ReferenceClassDeleteLogDescription(
                         XmlHelper.Deserialize<ReferenceClassDeleteXmlDescription>(xmlDescription));
 
-                case StructureLogEventType.CreateReferenceLink:
+                case StructureLogEventType.CreateLink:
                     return new ReferenceCreateLinkLogDescription(
                         XmlHelper.Deserialize<ReferenceCreateLinkXmlDescription>(xmlDescription));
 
@@ -92,7 +92,7 @@ namespace SelroLia.DOCs.Model.Logging
                         XmlHelper.Deserialize<ReferenceSetAccessXmlDescription>(xmlDescription));
 
                 // The only case that passes the connection into the description.
-                case StructureLogEventType.ClearObjectAccess:
+                case StructureLogEventType.ClearAccess:
                     return new ClearObjectAccessLogDescription(
                         XmlHelper.Deserialize<ClearObjectAccessXmlDescription>(xmlDescription), Connection);
 

@@ -742,58 +742,58 @@ namespace SelroLia.DOCs.Model.Mail
 				String error = null;
 				switch (e)
 				{
-					case EmailErrorType.ImapComponentLocked:
+					case EmailErrorType.ComponentLocked:
 						error = Strings.Messages.ImapComponentLockedError;
 						isLoggedIn = false;
 						break;
 
-					case EmailErrorType.ImapConnectionFailed:
+					case EmailErrorType.ConnectionFailed:
 						error = Strings.Messages.ImapConnectionFailedError;
 						isLoggedIn = false;
 						break;
 
-                    case EmailErrorType.ImapLoginFailed:
+                    case EmailErrorType.LoginFailed:
 						error = Strings.Messages.ImapLoginFailedError;
 						isLoggedIn = false;
                         break;
 
-                    case EmailErrorType.ImapSelectMailBox:
+                    case EmailErrorType.SelectMailboxFailed:
 						error = Strings.Messages.ImapSelectMailBoxError;
                         break;
 
-					case EmailErrorType.ImapAppendMessage:
+					case EmailErrorType.AppendMessageFailed:
 						error = Strings.Messages.ImapAppendMessageError;
 						break;
 
-					case EmailErrorType.ImapMoveMessage:
+					case EmailErrorType.MoveMessageFailed:
 						error = Strings.Messages.ImapMoveMessageError;
 						break;
 
-					case EmailErrorType.ImapCreateRootFolder:
+					case EmailErrorType.CreateRootFolderFailed:
 						error = Strings.Messages.ImapCreateRootFoolderError;
 						break;
 
-					case EmailErrorType.ImapDeleteFolder:
+					case EmailErrorType.DeleteFolderFailed:
 						error = Strings.Messages.ImapDeleteFolderError;
 						break;
 
-					case EmailErrorType.ImapRenameFolder:
+					case EmailErrorType.RenameFolderFailed:
 						error = Strings.Messages.ImapRenameFolderError;
 						break;
 
-					case EmailErrorType.SmtpSendMessage:
+					case EmailErrorType.SendMessageFailed:
 						error = Strings.Messages.ImapSendMessageError;
 						break;
 
-					case EmailErrorType.ImapSetSeenFlag:
+					case EmailErrorType.SetSeenFlagFailed:
 						error = Strings.Messages.ImapSetSeenFlagError;
 						break;
 
-					case EmailErrorType.ImapSetDeletedFlag:
+					case EmailErrorType.SetDeletedFlagFailed:
 						error = Strings.Messages.ImapSetDeletedFlagError;
 						break;
 
-					case EmailErrorType.Successed:
+					case EmailErrorType.None:
 						break;
 
 					default:
@@ -2331,7 +2331,7 @@ namespace SelroLia.DOCs.Model.Mail
 
 		private Boolean ValidateEdit(Boolean throwOnError = true)
 		{
-			if (!Access.AccessRights.IsCommandAllowed(Connection, Access.AccessType.System.EditEmailAccounts))
+			if (!AccessRights.IsCommandAllowed(Connection, Access.AccessType.System.EditEmailAccounts))
 			{
 				if (throwOnError)
 				{

@@ -1150,7 +1150,7 @@ namespace SelroLia.DOCs.Model.Search
         {
             DataTermGroup serverFilterTerms = null;
             // The top-level operator for Else segments is fixed as Else.
-            const Data.Search.LogicalOperator serverFilterTermsLogicalOperator = Data.Search.LogicalOperator.Else;
+            const Data.Search.LogicalOperator serverFilterTermsLogicalOperator = Data.Search.LogicalOperator.ELSE;
             // This temporary root uses a cloned filter. The Clone calls below therefore move
             // search-rule ownership inside that copy, not inside this group's filter.
             TermGroup currentTerms = new TermGroup(Filter, LogicalOperator, ItemType);
@@ -1236,12 +1236,12 @@ namespace SelroLia.DOCs.Model.Search
                 {
                     // Mixed operators become an Or of And sub-groups. For example, A And B Or C
                     // And D becomes Or(And(A, B), And(C, D)).
-                    const Data.Search.LogicalOperator rootLogicalOperator = Data.Search.LogicalOperator.Or;
+                    const Data.Search.LogicalOperator rootLogicalOperator = Data.Search.LogicalOperator.OR;
                     root.Operator = rootLogicalOperator;
 
                     previousGroup = new DataTermGroup(Data.Search.TermGroupItemType.Default)
                     {
-                        Operator = Data.Search.LogicalOperator.And,
+                        Operator = Data.Search.LogicalOperator.AND,
                         Items = new List<Data.Search.TermGroupItem>()
                     };
                     root.Items.Add(previousGroup);
@@ -1306,7 +1306,7 @@ namespace SelroLia.DOCs.Model.Search
             // The client and server item kinds have the same members and numbers.
             return new DataTermGroup((Data.Search.TermGroupItemType)itemType)
             {
-                Operator = Data.Search.LogicalOperator.And,
+                Operator = Data.Search.LogicalOperator.AND,
                 Items = new List<Data.Search.TermGroupItem>(),
                 Not = not,
             };

@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.Resources.Icons {
         
         public static global::System.Drawing.Icon Accesses_small => (global::System.Drawing.Icon)ResourceManager.GetObject("Accesses_small", resourceCulture);
 
-        public static global::System.Drawing.Icon ActiveTasksFolder_small => (global::System.Drawing.Icon)ResourceManager.GetObject("ActiveTasksFolder_small", resourceCulture);
+        public static byte[] ActiveTasksFolder_small => (byte[])ResourceManager.GetObject("ActiveTasksFolder_small", resourceCulture);
 
         public static global::System.Drawing.Icon Application => (global::System.Drawing.Icon)ResourceManager.GetObject("Application", resourceCulture);
 
@@ -39,15 +39,15 @@ namespace SelroLia.DOCs.Resources.Icons {
 
         public static global::System.Drawing.Icon ChangeProperties => (global::System.Drawing.Icon)ResourceManager.GetObject("ChangeProperties", resourceCulture);
 
-        public static global::System.Drawing.Icon CompletedTasksFolder_small => (global::System.Drawing.Icon)ResourceManager.GetObject("CompletedTasksFolder_small", resourceCulture);
+        public static byte[] CompletedTasksFolder_small => (byte[])ResourceManager.GetObject("CompletedTasksFolder_small", resourceCulture);
 
-        public static global::System.Drawing.Icon Deleted_small => (global::System.Drawing.Icon)ResourceManager.GetObject("Deleted_small", resourceCulture);
+        public static byte[] Deleted_small => (byte[])ResourceManager.GetObject("Deleted_small", resourceCulture);
 
         public static global::System.Drawing.Icon Documents => (global::System.Drawing.Icon)ResourceManager.GetObject("Documents", resourceCulture);
 
         public static global::System.Drawing.Icon Drafts => (global::System.Drawing.Icon)ResourceManager.GetObject("Drafts", resourceCulture);
 
-        public static global::System.Drawing.Icon Drafts_small => (global::System.Drawing.Icon)ResourceManager.GetObject("Drafts_small", resourceCulture);
+        public static byte[] Drafts_small => (byte[])ResourceManager.GetObject("Drafts_small", resourceCulture);
 
         public static global::System.Drawing.Icon Filter_small => (global::System.Drawing.Icon)ResourceManager.GetObject("Filter_small", resourceCulture);
 
@@ -63,7 +63,7 @@ namespace SelroLia.DOCs.Resources.Icons {
 
         public static global::System.Drawing.Icon Inbox => (global::System.Drawing.Icon)ResourceManager.GetObject("Inbox", resourceCulture);
 
-        public static global::System.Drawing.Icon Inbox_small => (global::System.Drawing.Icon)ResourceManager.GetObject("Inbox_small", resourceCulture);
+        public static byte[] Inbox_small => (byte[])ResourceManager.GetObject("Inbox_small", resourceCulture);
 
         public static global::System.Drawing.Icon InputDialog_small => (global::System.Drawing.Icon)ResourceManager.GetObject("InputDialog_small", resourceCulture);
 
@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.Resources.Icons {
 
         public static global::System.Drawing.Icon Outbox => (global::System.Drawing.Icon)ResourceManager.GetObject("Outbox", resourceCulture);
 
-        public static global::System.Drawing.Icon Outbox_small => (global::System.Drawing.Icon)ResourceManager.GetObject("Outbox_small", resourceCulture);
+        public static byte[] Outbox_small => (byte[])ResourceManager.GetObject("Outbox_small", resourceCulture);
 
         public static global::System.Drawing.Icon RecycleBin => (global::System.Drawing.Icon)ResourceManager.GetObject("RecycleBin", resourceCulture);
 
@@ -83,7 +83,7 @@ namespace SelroLia.DOCs.Resources.Icons {
 
         public static global::System.Drawing.Icon RunSubprocess => (global::System.Drawing.Icon)ResourceManager.GetObject("RunSubprocess", resourceCulture);
 
-        public static global::System.Drawing.Icon Sent_small => (global::System.Drawing.Icon)ResourceManager.GetObject("Sent_small", resourceCulture);
+        public static byte[] Sent_small => (byte[])ResourceManager.GetObject("Sent_small", resourceCulture);
 
         public static global::System.Drawing.Icon SignatureTypes_small => (global::System.Drawing.Icon)ResourceManager.GetObject("SignatureTypes_small", resourceCulture);
 

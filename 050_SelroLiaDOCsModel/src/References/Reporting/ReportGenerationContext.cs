@@ -268,7 +268,7 @@ namespace SelroLia.DOCs.Model.References.Reporting
                             // parents as well, so that ParentLinkId can be matched against the loaded
                             // object's parent links below.
                             var loadSubordinateObjects = hierarchyType != ReferenceHierarchyType.None;
-                            var loader = loadSubordinateObjects ?
+                            IReferenceObjectCollection loader = loadSubordinateObjects ?
                                 Reference.CreateRecursiveLoader(filter, null, loadDirection: RelationLoadSettings.RecursiveLoadDirection.ParentsOneLevel) :
                                 Reference.CreateLoader(filter, null);
 

@@ -81,14 +81,14 @@ namespace SelroLia.DOCs.Model.References.Search
         {
             AccessCommand accessCommand = GetIsInPrivateFolder() ? AccessType.System.EditPersonalFilters : AccessType.System.EditCommonFilters;
 
-            return SelroLia.DOCs.Model.Access.AccessRights.IsCommandAllowed(Reference.Connection, accessCommand);
+            return SelroLia.DOCs.Model.AccessRights.IsCommandAllowed(Reference.Connection, accessCommand);
         }
 
         private bool GetAllowEditSearchQuery()
         {
             AccessCommand accessCommand = GetIsInPrivateFolder() ? AccessType.System.EditPersonalSearchConditions : AccessType.System.EditCommonSearchConditions;
 
-            return SelroLia.DOCs.Model.Access.AccessRights.IsCommandAllowed(Reference.Connection, accessCommand);
+            return SelroLia.DOCs.Model.AccessRights.IsCommandAllowed(Reference.Connection, accessCommand);
         }
 
         private void ValidateFolderObjectsOnSetParent(IEnumerable<SearchQueryReferenceObject> objects, bool allowEditFilters, bool allowEditSearchTerms)

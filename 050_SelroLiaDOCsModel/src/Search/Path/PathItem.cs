@@ -254,7 +254,7 @@ namespace SelroLia.DOCs.Model.Search.Path
                 var value = this.Path[index + 1].GetValue(index + 1, settings, @object, link, null);
                 if (value.IsCollection)
                 {
-                    result.AddRange(value);
+                    result.AddRange((ObjectValueCollection)value);
                 }
                 else
                 {
