@@ -9,7 +9,7 @@ namespace SelroLia.DOCs.Model.References
 		/// Личная папка текущего пользователя в справочнике.
 		/// </summary>
 		/// <returns>Папка или <c>null</c>, если у пользователя её нет.</returns>
-		public ReferenceObject GetPrivateFolder()
+		protected ReferenceObject GetPrivateFolder()
 		{
 			return GetPrivateFolder(Connection.ClientView.UserId);
 		}
@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.Model.References
 		/// </summary>
 		/// <param name="userId">Идентификатор пользователя.</param>
 		/// <returns>Папка или <c>null</c>, если у пользователя её нет.</returns>
-		public ReferenceObject GetPrivateFolder(int userId)
+		protected ReferenceObject GetPrivateFolder(int userId)
 		{
 			ReferenceDataObject data = Connection.Server.GetPrivateFolder(ParameterGroup.Id, userId, LoadSettings.ToServerSettings(true));
 			if (data == null)
