@@ -40,8 +40,8 @@ internal class SessionLogXmlDescriptionDeserializer
     /// </summary>
     public object? GetDescriptionObject(SessionLogEventType eventType, string? xmlDescription)
     {
-        // The event type alone decides which XML schema the description is read with. A login,
-        // a logout and an expired session share the base schema, and LoginFailed has its own.
+        // The event type alone decides which XML schema the description is read with. Login,
+        // logout and timeout share the base schema, and LoginFailed has its own.
         switch (eventType)
         {
             case SessionLogEventType.LoginSuccessful:
