@@ -139,7 +139,7 @@ namespace SelroLia.DOCs.Model.Logging
                     break;
 
                 case Data.Logging.DataLog.DataLogEventType.UpdateObjectStage:
-                    descriptionObject = new SignatureCreateNewVersionLogDescription(xmlDescription.Deserialize<SignatureCreateNewVersionXmlDescription>(), Connection);
+                    descriptionObject = new UpdateObjectStageLogDescription(xmlDescription.Deserialize<UpdateObjectStageXmlDescription>(), Connection);
                     break;
 
                 case Data.Logging.DataLog.DataLogEventType.SetAccess:

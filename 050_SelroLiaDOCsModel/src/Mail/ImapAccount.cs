@@ -2331,7 +2331,7 @@ namespace SelroLia.DOCs.Model.Mail
 
 		private Boolean ValidateEdit(Boolean throwOnError = true)
 		{
-			if (!Access.AccessRights.IsCommandAllowed(Connection, Access.AccessType.System.EditEmailAccounts))
+			if (!AccessRights.IsCommandAllowed(Connection, Access.AccessType.System.EditEmailAccounts))
 			{
 				if (throwOnError)
 				{
