@@ -8,6 +8,15 @@ namespace SelroLia.DOCs.Common
         Exclude = 1,
         Add = 2,
         InAction = 3,
-        NotInAction = 4
+        NotInAction = 4,
+
+        // The client's kinds (050 nomenclature applicability): a changing record, the default
+        // records of base and changed objects, and the object-level actions shown when an
+        // applicability object has no records.
+        Change = 5,
+        IncludeBase = 6,
+        ChangeBase = 7,
+        ObjectApplicability = 8,
+        ObjectRemoval = 9
     }
 }

@@ -161,8 +161,7 @@ namespace SelroLia.DOCs.Model.References
 			if (newOrders == null)
 				return;
 
-			foreach (KeyValuePair<int, ReferenceObject> changed in Cache.UpdateOrdersAndGetChanged(newOrders))
-				changed.Value.RaiseMoved(changed.Key);
+			OnObjectOrderChanged(Cache.UpdateOrdersAndGetChanged(newOrders));
 
 			var undoManager = UndoManager;
 			if (undoManager != null && undoManager.BlockOpened && prevOrder != order)

@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.Model.References
 	/// объектами справочника хранилища, загружаются в справочники того же хранилища, поэтому каждый
 	/// объект загружается один раз.
 	/// </summary>
-	public sealed class ReferencesStorage : IDisposable
+	public sealed partial class ReferencesStorage : IDisposable
 	{
 		private readonly Dictionary<int, Reference> _references = new Dictionary<int, Reference>();
 		private readonly object _sync = new object();

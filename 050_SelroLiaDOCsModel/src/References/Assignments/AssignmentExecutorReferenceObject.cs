@@ -217,9 +217,9 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			}
 		}
 
-		protected override bool ValidateNewReferenceObject(ReferenceObject prototype, ReferenceObject parentObject, Model.Classes.ClassObject classObject, bool throwOnError)
+		protected override bool ValidateNewReferenceObject(ReferenceObject prototype, ReferenceObject parentObject, Model.Classes.ClassObject classObject, bool throwOnError, bool? parentObjectExists = null)
 		{
-			bool r = base.ValidateNewReferenceObject(prototype, parentObject, classObject, throwOnError);
+			bool r = base.ValidateNewReferenceObject(prototype, parentObject, classObject, throwOnError, parentObjectExists);
 			// Non-system connections may add executors only to an assignment that is newly added
 			// and not yet saved.
 			if (r && !Connection.IsSystem && !LinkInfo.MasterObject.IsAdded)

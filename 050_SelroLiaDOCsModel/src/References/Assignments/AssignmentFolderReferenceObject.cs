@@ -209,7 +209,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 						// ANDed with the saved filter.
 						using (var additionalFilter = new Filter(filter.MasterGroup))
 						{
-							additionalFilter.Terms.AddTerm(filter.MasterGroup[Structure.SystemParameterType.ObjectId], ComparisonOperator.IsOneOf, parentIds);
+							additionalFilter.Terms.AddTerm(filter.MasterGroup[Model.Structure.SystemParameterType.ObjectId], ComparisonOperator.IsOneOf, parentIds);
 							filter.Merge(additionalFilter, LogicalOperator.And);
 						}
 					}

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using SelroLia.DOCs.Common;
-using SelroLia.DOCs.Model.Events;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Parameters;

@@ -1,4 +1,3 @@
-using SelroLia.DOCs.Model.Events;
 using SelroLia.DOCs.Model.Classes;
 
 namespace SelroLia.DOCs.Model.References.Assignments

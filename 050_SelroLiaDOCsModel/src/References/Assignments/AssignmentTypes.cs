@@ -1,5 +1,4 @@
 using System;
-using SelroLia.DOCs.Model.Events;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Structure;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using SelroLia.DOCs.Model.Events;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.References.Credentials;

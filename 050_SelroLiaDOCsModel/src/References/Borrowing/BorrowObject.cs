@@ -725,7 +725,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 							linkInfos.ForEach(x => loadSettings.CheckLink(x.LinkGroup));
 
 							// Load только ссылок
-							referenceObject.Load(loadSettings, true, false, RelationLoadSettings.RecursiveLoadDirection.NotLoad, null);
+							referenceObject.Load(loadSettings);
 
 							// Each collected link is resolved again from referenceObject.Links
 							// after the load, and the first non-empty one ends the search.
@@ -934,7 +934,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 						{
 							var existingRevisionNames = Reference.GetExistingRevisionNames(ReferenceObject.SystemFields.LogicalObjectGuid);
 							value = ReferenceObject.Class.RevisionNamingRule.GetNewRevisionName(existingRevisionNames, ReferenceObject.SystemFields.RevisionName,
-								serverContext: null);
+								forLevel: null);
 						}
 						else
 						{
@@ -1131,7 +1131,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 
 			ReferencePath path = new(parameter.Group.IsHierarchyTable ? parameter.Group : parameter.Group.ReferenceGroup);
 			path.AddParameter(parameter);
-			var value = ReferenceObject.GetObjectValue(path, loadParameterUIDs: false) as ParameterObjectValue;
+			var value = ReferenceObject.GetObjectValue(path) as ParameterObjectValue;
 
 			// Extended string parameters return an empty string instead of null, both when the
 			// value is missing and when it is null.

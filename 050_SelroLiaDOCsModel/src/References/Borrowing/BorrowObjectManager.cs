@@ -25,7 +25,6 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 
 	using FolderObject = SelroLia.DOCs.Model.References.Files.FolderObject;
 	using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
-	using FolderObject = SelroLia.DOCs.Model.References.Files.FolderObject;
 	using System.Text.RegularExpressions;
 	using Strings = SelroLia.DOCs.Resources.Strings;
 
@@ -752,7 +751,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 						// Kept open for editing, so parameters and links can be set before the
 						// final save in BorrowObjectImplement.
 						if (!newObject.Changing)
-							newObject.BeginChanges(linkedSaveMode: false);
+							newObject.BeginChanges();
 					}
 				}
 				else
@@ -1657,7 +1656,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 				else if (linkGroup.IsLinkToMany)
 				{
 					// An unloaded collection is loaded first, so every linked file is seen.
-					if (referenceObject.Links.ToMany[linkGroup].Objects is ReferenceObjectCollection { State: ReferenceObjectCollection.CollectionState.Unloaded } collection)
+					if (referenceObject.Links.ToMany[linkGroup].Objects is ReferenceObjectCollection { State: LoadState.NotLoaded } collection)
 							collection.Load();
 					var objects = referenceObject.Links.ToMany[linkGroup].Objects;
 					if (objects != null)
@@ -1749,7 +1748,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 
 				if (copyChildren)
 				{
-					if (fromObject.Children is ReferenceObjectCollection { State: ReferenceObjectCollection.CollectionState.Unloaded } collection)
+					if (fromObject.Children is ReferenceObjectCollection { State: LoadState.NotLoaded } collection)
 							collection.Load();
 					foreach (var child in fromObject.Children.OfType<FileReferenceObject>())
 						CopyFileObjectImplement(fileReference, child, toObject as FolderObject);

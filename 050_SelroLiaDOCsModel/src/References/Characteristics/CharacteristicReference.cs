@@ -440,7 +440,7 @@ namespace SelroLia.DOCs.Model.References.Characteristics
                else
                   saveSet.AddObjectsToDelete(characteristicsToDelete);
             }
-            , saveSet, false);
+            , saveSet, commitChange: false);
 
          // Returns true whenever at least one characteristic was linked, even if none of them were
          // deleted.
@@ -490,7 +490,7 @@ namespace SelroLia.DOCs.Model.References.Characteristics
                else
                   saveSet.AddObjectsToDelete(characteristicsToDelete);
             }
-            , saveSet, false, token: token).ConfigureAwait(false);
+            , saveSet, commitChange: false, token: token).ConfigureAwait(false);
 
          return true;
 
@@ -727,7 +727,7 @@ namespace SelroLia.DOCs.Model.References.Characteristics
          // Source groups are loaded in the same request as the characteristics, so reading each
          // group below needs no extra load (StaticReferenceLoadSettings.None).
          loadSettings.AddRelation(relationCharacteristicGroupGuid).StaticReference = srcCharacteristicGroups;
-         srcCharacteristics.Load(loadSettings);
+         srcCharacteristics.Load(loadSettings, -1);
 
          var copySet = context.CopySet;
          // When the caller supplied a copy set, the caller also finishes it. Only a locally
@@ -738,12 +738,12 @@ namespace SelroLia.DOCs.Model.References.Characteristics
             copySet = new ReferenceObjectCopySet(context, sourceLink.LinkReference.PrototypeMode);
          }
 
-         CopyReferenceObjectsContext contextCharacteristics = new CopyReferenceObjectsContext(context, ignoreAccessRights: true) { CopySet = copySet };
+         CopyReferenceObjectsContext contextCharacteristics = new CopyReferenceObjectsContext(context) { CopySet = copySet };
          // The group relation is skipped while copying a characteristic, so the copy does not
          // point to the source group. The copied group is attached afterwards.
          contextCharacteristics.Skip.Add(relationCharacteristicGroupGuid);
 
-         CopyReferenceObjectsContext contextCharacteristicGroups = new CopyReferenceObjectsContext(context, ignoreAccessRights: true) { CopySet = copySet };
+         CopyReferenceObjectsContext contextCharacteristicGroups = new CopyReferenceObjectsContext(context) { CopySet = copySet };
          // The group's list of characteristics is skipped, so copying a group does not copy all of
          // its source characteristics again.
          contextCharacteristicGroups.Skip.Add(relationLinkGroupCharacteristicsGuid);

@@ -1124,13 +1124,13 @@ namespace SelroLia.DOCs.Model.References.Links
 			if ( _addedObjects != null )
 			{
 				foreach ( var key in _addedObjects )
-					data.AddAnyReferenceLink( LinkGroup.Id, key.ReferenceId, key.ObjectId, isDeletion: false );
+					data.AddAnyReferenceLink( LinkGroup.Id, key.ReferenceId, key.ObjectId, deleted: false );
 			}
 
 			if ( _deletedObjects != null )
 			{
 				foreach ( var key in _deletedObjects )
-					data.AddAnyReferenceLink( LinkGroup.Id, key.ReferenceId, key.ObjectId, isDeletion: true );
+					data.AddAnyReferenceLink( LinkGroup.Id, key.ReferenceId, key.ObjectId, deleted: true );
 			}
 		}
 
@@ -1139,13 +1139,13 @@ namespace SelroLia.DOCs.Model.References.Links
 			if ( _addedObjects != null )
 			{
 				foreach ( var key in _addedObjects )
-					dataObject.AddAnyReferenceLink( LinkGroup.Id, key.ReferenceId, key.ObjectId, isDeletion: false );
+					dataObject.AddAnyReferenceLink( LinkGroup.Id, key.ReferenceId, key.ObjectId, deleted: false );
 			}
 
 			if ( _deletedObjects != null )
 			{
 				foreach ( var key in _deletedObjects )
-					dataObject.AddAnyReferenceLink( LinkGroup.Id, key.ReferenceId, key.ObjectId, isDeletion: true );
+					dataObject.AddAnyReferenceLink( LinkGroup.Id, key.ReferenceId, key.ObjectId, deleted: true );
 			}
 		}
 

@@ -13,7 +13,6 @@ using SelroLia.DOCs.Model.Change;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Internal;
 using SelroLia.DOCs.Model.Internal.Loaders;
-using SelroLia.DOCs.Model.Internal.References;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
 using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;

@@ -830,7 +830,7 @@ namespace SelroLia.DOCs.Model.References.Links
 		internal override void OnObjectAdded(ReferenceObject referenceObject)
 		{
 			// An empty link is not yet loaded, so there is no loader state to update.
-			if (this.State != LinkState.Empty)
+			if (this.State != LoadState.NotLoaded)
 				Loader.AddObject(referenceObject);
 
 			// Может быть применено после того, как объект был добавлен
@@ -1696,7 +1696,7 @@ namespace SelroLia.DOCs.Model.References.Links
 
 			if (context is null)
 			{
-				if (this.State != LinkState.Empty)
+				if (this.State != LoadState.NotLoaded)
 				{
 					Objects.Load();
 
@@ -2005,7 +2005,7 @@ namespace SelroLia.DOCs.Model.References.Links
 				if (!IsLinkedReferenceInitialized || Loader.CountLoaded == 0)
 					return null;
 
-				var addedObjects = Loader.GetObjects(onlyExisting: false)
+				var addedObjects = Loader.GetObjects(notNull: false)
 					.Where(ro => addedReferenceObjects.Contains(ro))
 					.ToList();
 
@@ -2067,7 +2067,7 @@ namespace SelroLia.DOCs.Model.References.Links
 				if (!IsLinkedReferenceInitialized || Loader.CountLoaded == 0)
 					return null;
 
-				return Loader.GetObjects(onlyExisting: false)
+				return Loader.GetObjects(notNull: false)
 					.Where(deletedReferenceObjects.Contains)
 					.ToList();
 			}

@@ -9,7 +9,6 @@ using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Internal.Loaders;
 using SelroLia.DOCs.Model.ObjectSets;
-using SelroLia.DOCs.Model.References.System;
 using SelroLia.DOCs.Model.Structure;
 
 using SelroLia.DOCs.Resources.Strings;
@@ -95,7 +94,7 @@ namespace SelroLia.DOCs.Model.References.Links
 				return Array.Empty<ComplexHierarchyLink>();
 			}
 
-			this.Loader.LoadNext(this.LinkReference.LoadSettings);
+			this.Loader.LoadNext(this.LinkReference.LoadSettings, count: -1);
 
 			return this.Loader.GetLinks();
 		}
@@ -107,7 +106,7 @@ namespace SelroLia.DOCs.Model.References.Links
 				return Array.Empty<ComplexHierarchyLink>();
 			}
 
-			await this.Loader.LoadNextAsync(this.LinkReference.LoadSettings, token: token).ConfigureAwait(false);
+			await this.Loader.LoadNextAsync(this.LinkReference.LoadSettings, count: -1, token: token).ConfigureAwait(false);
 
 			return this.Loader.GetLinks();
 		}
@@ -162,7 +161,7 @@ namespace SelroLia.DOCs.Model.References.Links
 
 			// Links are loaded before the duplicate check, so an entry that is already linked
 			// returns null and is not tracked a second time.
-			this.Loader.LoadNext(this.LinkReference.LoadSettings);
+			this.Loader.LoadNext(this.LinkReference.LoadSettings, count: -1);
 
 			if(this.Loader.GetLinks().Contains(linkedComplexLink))
 			{
@@ -177,7 +176,7 @@ namespace SelroLia.DOCs.Model.References.Links
 		{
 			this.ValidateAddChange(linkedComplexLink);
 
-			await this.Loader.LoadNextAsync(this.LinkReference.LoadSettings).ConfigureAwait(false);
+			await this.Loader.LoadNextAsync(this.LinkReference.LoadSettings, count: -1).ConfigureAwait(false);
 
 			if(this.Loader.GetLinks().Contains(linkedComplexLink))
 			{
@@ -242,7 +241,7 @@ namespace SelroLia.DOCs.Model.References.Links
 				return false;
 			}
 
-			this.Loader.LoadNext(this.LinkReference.LoadSettings);
+			this.Loader.LoadNext(this.LinkReference.LoadSettings, count: -1);
 
 			// CountLoaded is checked first so that RemoveLink is never called on an empty loader.
 			if(this.Loader.CountLoaded == 0 || !this.Loader.RemoveLink(linkedComplexLink))
@@ -261,7 +260,7 @@ namespace SelroLia.DOCs.Model.References.Links
 				return false;
 			}
 
-			await this.Loader.LoadNextAsync(this.LinkReference.LoadSettings).ConfigureAwait(false);
+			await this.Loader.LoadNextAsync(this.LinkReference.LoadSettings, count: -1).ConfigureAwait(false);
 
 			if(this.Loader.CountLoaded == 0 || !this.Loader.RemoveLink(linkedComplexLink))
 			{
@@ -301,7 +300,7 @@ namespace SelroLia.DOCs.Model.References.Links
 		{
 			this.Master.ValidateChanging();
 
-			this.Loader.LoadNext(this.LinkReference.LoadSettings);
+			this.Loader.LoadNext(this.LinkReference.LoadSettings, count: -1);
 
 			// Each removal goes through RemoveLinkedComplexLink, so adds that are not yet saved
 			// are cancelled rather than recorded as deletions.
@@ -314,7 +313,7 @@ namespace SelroLia.DOCs.Model.References.Links
 		public async ValueTask RemoveAllAsync()
 		{
 			this.Master.ValidateChanging();
-			await this.Loader.LoadNextAsync(this.LinkReference.LoadSettings).ConfigureAwait(false);
+			await this.Loader.LoadNextAsync(this.LinkReference.LoadSettings, count: -1).ConfigureAwait(false);
 			var links = this.Loader.GetLinks();
 			foreach(var link in links)
 			{
@@ -355,7 +354,7 @@ namespace SelroLia.DOCs.Model.References.Links
 				else
 				{
 					// Синхронизируем данные справочников линка
-					this.Loader.LoadNext(this.LinkReference.LoadSettings);
+					this.Loader.LoadNext(this.LinkReference.LoadSettings, count: -1);
 					linkInfo.SetComplexLinks(this.Loader.GetLinks());
 				}
 
@@ -381,7 +380,7 @@ namespace SelroLia.DOCs.Model.References.Links
 			}
 
 			// Синхронизируем данные справочников линка
-			this.Loader.LoadNext(this.LinkReference.LoadSettings);
+			this.Loader.LoadNext(this.LinkReference.LoadSettings, count: -1);
 
 			var linkedComplexLinks = new List<ComplexHierarchyLink>(this.Loader.CountLoaded);
 			foreach(var complexLink in this.Loader.GetLinks())
@@ -483,7 +482,7 @@ namespace SelroLia.DOCs.Model.References.Links
 				return;
 			}
 
-			var idColumn = linksTable.Find<int>(LinkSystemFields.Id.EnumToString());
+			var idColumn = linksTable.Find<int>(LinkSystemFields.SlaveID.EnumToString());
 			var contextColumn = linksTable.Find<byte[]>(LinkSystemFields.Context.EnumToString());
 			for(var linkIndex = 0; linkIndex < linksTable.RowCount; linkIndex++)
 			{

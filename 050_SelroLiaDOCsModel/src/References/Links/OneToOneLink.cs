@@ -11,7 +11,6 @@ using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Files;
 using SelroLia.DOCs.Model.Internal.Loaders;
-using SelroLia.DOCs.Model.Internal.Loaders.Data;
 using SelroLia.DOCs.Model.Internal.Loaders.Query;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References.Links.Extensions;
@@ -195,7 +194,7 @@ namespace SelroLia.DOCs.Model.References.Links
 
         private Reference CreateLinkReference()
         {
-            var linkReference = Reference.GetLinkReference(this);
+            var linkReference = Reference.GetLinkReference(this, null);
 
             if (linkReference.Objects._loader is LinkLoader linkLoader)
                 linkLoader.Swapped = Swapped;
@@ -1137,7 +1136,7 @@ namespace SelroLia.DOCs.Model.References.Links
             var list = new List<ReferenceObject>(1);
 
             if (LinkedObject != null)
-                list.Add(LinkedObject.LightCopyTo(link.LinkReference));
+                list.Add(LinkedObject.LightCopyTo(link.LinkReference, skipLightLinks: true));
 
             (link.LinkReference.Objects._loader as ObjectLoader)?.SetObjects(list);
         }

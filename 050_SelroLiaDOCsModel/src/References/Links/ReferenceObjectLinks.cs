@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Model.Internal.Loaders;
 using SelroLia.DOCs.Model.Structure;
@@ -314,7 +315,7 @@ namespace SelroLia.DOCs.Model.References.Links
             {
                 foreach( var link in _anyReference.Links )
                 {
-                    if( link != null && link.State != LoadState.Unloaded )
+                    if( link != null && link.State != LoadState.NotLoaded )
                     {
                         foreach( var linkedObject in link )
                             linkedObject._baseObject.ObjectInfo.Partial = false;
@@ -729,7 +730,7 @@ namespace SelroLia.DOCs.Model.References.Links
 
                             if( !loadOnlyUnloadedRelations || !TryCheckLinks( rootObjects, ref masterObjects, linkSettings, out objects ) )
                             {
-                                var linkLoader = new MultipleLinkLoader( rootObjects, masterObjects, linkSettings.Relation, path );
+                                var linkLoader = new MultipleLinkLoader( rootObjects, masterObjects, linkSettings.Relation, path, null );
 
                                 objects.AddRange( linkLoader.Load( linkSettings, loadPrototypes ) );
                             }
@@ -795,7 +796,7 @@ namespace SelroLia.DOCs.Model.References.Links
 
                             if( !loadOnlyUnloadedRelations || !TryCheckLinks( rootObjects, ref masterObjects, linkSettings, out objects ) )
                             {
-                                var linkLoader = new MultipleLinkLoader( rootObjects, masterObjects, linkSettings.Relation, path );
+                                var linkLoader = new MultipleLinkLoader( rootObjects, masterObjects, linkSettings.Relation, path, null );
 
                                 objects.AddRange( await linkLoader.LoadAsync( linkSettings, loadPrototypes, token ).ConfigureAwait( false ) );
                             }

@@ -2070,7 +2070,7 @@ namespace SelroLia.DOCs.Model.References.Links
             }
 
             ParameterGroup childGroup = linkSettings.Relation.SlaveGroup;
-            if (childGroup is null || childGroup.ReferenceGroup.HierarchyType == ReferenceObjectHierarchyType.None)
+            if (childGroup is null || childGroup.ReferenceGroup.HierarchyType == ReferenceHierarchyType.None)
             {
                 loadedObjects = null;
                 return false;

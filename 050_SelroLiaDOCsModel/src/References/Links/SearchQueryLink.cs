@@ -9,7 +9,6 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Internal.Loaders;
 using SelroLia.DOCs.Model.ObjectSets;
 using SelroLia.DOCs.Model.Permissions;
-using SelroLia.DOCs.Model.References.System;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Search.Path;
 using SelroLia.DOCs.Model.Structure;

@@ -495,6 +495,20 @@ namespace SelroLia.DOCs.Model.References.Links
             }
         }
         /// <summary>
+        /// A hierarchy link's data carries link ids only, not rows: the table's rows travel with the
+        /// object's data (FillReferenceDataObject); here only the deleted rows are recorded.
+        /// </summary>
+        internal override void FillComplexHierarchyLinkData(SelroLia.DOCs.Data.HierarchyLinkData dataObject)
+        {
+            if (_deletedObjects != null)
+            {
+                foreach (var i in _deletedObjects)
+                {
+                    dataObject.AddDeletedLink(LinkGroup.Id, i);
+                }
+            }
+        }
+        /// <summary>
         /// A row with id 0 exists only in memory and has nothing to delete in the database, so it
         /// is not recorded.
         /// </summary>

@@ -17,8 +17,6 @@ using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.References.Nomenclature.DesignContexts;
 using SelroLia.DOCs.Model.References.ObjectClasses;
 using SelroLia.DOCs.Model.References.Recycle;
-using SelroLia.DOCs.Model.References.References;
-using SelroLia.DOCs.Model.Relations.Typed;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.References.StructureTypes;
@@ -770,11 +768,11 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
             if (desktopObject is ReferenceObject referenceObject &&
                 (referenceObject.Parent == null || !referenceObject.Parent.IsSubstituteInActiveDesignContext()))
             {
-                referenceObject.SystemFields.ConflictWithOriginal = ConflictWithOriginal.ConflictOnDelete;
+                referenceObject.SystemFields.ConflictWithOriginal = ConflictWithOriginal.Deleted;
             }
             else if (desktopObject is ComplexHierarchyLink link)
             {
-                link.ConflictWithOriginal = ConflictWithOriginal.ConflictOnDelete;
+                link.ConflictWithOriginal = ConflictWithOriginal.Deleted;
             }
         }
 

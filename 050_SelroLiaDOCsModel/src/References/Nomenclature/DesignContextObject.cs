@@ -151,7 +151,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                 var referenceObject = reference.GenerateNewComplexHierarchyLink(hierarchyLink.ParentObject, hierarchyLink.ChildObject);
 
                 // копируем все параметры
-                referenceObject.UpdateRelevantParameters(hierarchyLink);
+                referenceObject.ParameterValues.SetValues(hierarchyLink.ParameterValues);
 
                 referenceObject.DesignContextId = Id;
                 referenceObject.DeletedInDesignContext = delete;
@@ -186,7 +186,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
             }
 
             // Applicability is copied after all links exist, using the original-to-copy map.
-            CopyApplicability(copies.ToDictionary(x => (DesktopObject) x.Key, x => x.Value), delete);
+            CopyApplicability(copies.ToDictionary(x => (DesktopObject)x.Key, x => (DesktopObject)x.Value), delete);
             return copies.Values;
         }
         
@@ -231,7 +231,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                 var referenceObject = reference.GenerateNewComplexHierarchyLink(hierarchyLink.ParentObject, hierarchyLink.ChildObject);
 
                 // копируем все параметры
-                referenceObject.UpdateRelevantParameters(hierarchyLink);
+                referenceObject.ParameterValues.SetValues(hierarchyLink.ParameterValues);
 
                 referenceObject.DesignContextId = Id;
                 referenceObject.DeletedInDesignContext = delete;
@@ -263,7 +263,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                 copies.Add(hierarchyLink, referenceObject);
             }
 
-            await CopyApplicabilityAsync(copies.ToDictionary(x => (DesktopObject)x.Key, x => x.Value), delete, token).ConfigureAwait(false);
+            await CopyApplicabilityAsync(copies.ToDictionary(x => (DesktopObject)x.Key, x => (DesktopObject)x.Value), delete, token).ConfigureAwait(false);
             return copies.Values;
         }
 
@@ -293,7 +293,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                 // parent and rely on this load.
                 if (parent == null && reference.ParameterGroup.HierarchyType == ReferenceHierarchyType.Simple)
                 {
-                    reference.RecursiveLoad(referenceObjects);
+                    reference.RecursiveLoad(referenceObjects, RelationLoadSettings.RecursiveLoadDirection.Children);
                 }
 
                 foreach (var referenceObject in referenceObjects)
@@ -404,7 +404,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                 }
             }
 
-            CopyApplicability(copies.ToDictionary(x => (DesktopObject)x.Key, x => x.Value), delete);
+            CopyApplicability(copies.ToDictionary(x => (DesktopObject)x.Key, x => (DesktopObject)x.Value), delete);
 
             substituted.AddRange(copies.Values);
             // Children created by the recursion are gathered into their parents' save sets only
@@ -438,7 +438,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
             {
                 if (parent == null && reference.ParameterGroup.HierarchyType == ReferenceHierarchyType.Simple)
                 {
-                    await reference.RecursiveLoadAsync(referenceObjects, token: token).ConfigureAwait(false);
+                    await reference.RecursiveLoadAsync(referenceObjects, RelationLoadSettings.RecursiveLoadDirection.Children, token: token).ConfigureAwait(false);
                 }
 
                 foreach (var referenceObject in referenceObjects)
@@ -532,7 +532,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                 }
             }
 
-            await CopyApplicabilityAsync(copies.ToDictionary(x => (DesktopObject)x.Key, x => x.Value), delete, token).ConfigureAwait(false);
+            await CopyApplicabilityAsync(copies.ToDictionary(x => (DesktopObject)x.Key, x => (DesktopObject)x.Value), delete, token).ConfigureAwait(false);
 
             result.AddRange(copies.Values);
             AddTreeChildrenToSaveSet(treeChildrenDictionary);

@@ -128,7 +128,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 			{
 				if (ApplicabilityRecords.IsEmpty())
 				{
-					return ApplicabilitySetMethod.ByProductStartEndNumbers;
+					return ApplicabilitySetMethod.Products;
 				}
 
 				var record = ApplicabilityRecords.First();
@@ -137,10 +137,10 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 				// number.
 				if (record.StartNumberOfRange <= 0)
 				{
-					return ApplicabilitySetMethod.ByModificationVersionStartEndNumbers;
+					return ApplicabilitySetMethod.Versions;
 				}
 
-				return ApplicabilitySetMethod.ByProductStartEndNumbers;
+				return ApplicabilitySetMethod.Products;
 			}
 		}
 
@@ -148,7 +148,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 		{
 			get
 			{
-				if (ApplicabilityRecords.IsEmpty() || ApplicabilitySetMethod != ApplicabilitySetMethod.ByModificationVersionStartEndNumbers)
+				if (ApplicabilityRecords.IsEmpty() || ApplicabilitySetMethod != ApplicabilitySetMethod.Versions)
 				{ 
 					return new List<NumberRange>();
 				}
@@ -168,7 +168,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 		{
 			get
 			{
-				if (ApplicabilityRecords.IsEmpty() || ApplicabilitySetMethod != ApplicabilitySetMethod.ByProductStartEndNumbers)
+				if (ApplicabilityRecords.IsEmpty() || ApplicabilitySetMethod != ApplicabilitySetMethod.Products)
 				{ 
 					return new List<NumberRange>();
 				}
@@ -326,12 +326,12 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 
 			// Range formats are only checked for records that have a project ID, and only for the
 			// range type chosen by the first record.
-			if (ApplicabilityRecords.Any(r => r.ProjectID != 0 && ApplicabilitySetMethod == ApplicabilitySetMethod.ByProductStartEndNumbers && !NumberRange.Validate(r.StartNumberOfRange, r.EndNumberOfRange)))
+			if (ApplicabilityRecords.Any(r => r.ProjectID != 0 && ApplicabilitySetMethod == ApplicabilitySetMethod.Products && !NumberRange.Validate(r.StartNumberOfRange, r.EndNumberOfRange)))
 			{
 				throw new InvalidOperationException(Strings.Messages.InvalidProductNumberFormatError);
 			}
 
-			if (ApplicabilityRecords.Any(r => r.ProjectID != 0 && ApplicabilitySetMethod == ApplicabilitySetMethod.ByModificationVersionStartEndNumbers && !NumberRange.Validate(r.StartVersionOfRange, r.EndVersionOfRange)))
+			if (ApplicabilityRecords.Any(r => r.ProjectID != 0 && ApplicabilitySetMethod == ApplicabilitySetMethod.Versions && !NumberRange.Validate(r.StartVersionOfRange, r.EndVersionOfRange)))
 			{
 				throw new InvalidOperationException(Strings.Messages.InvalidVersionNumberFormatError);
 			}

@@ -436,6 +436,11 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
         }
 
         /// <summary>
+        /// Тип структуры связи задан и текущий пользователь может редактировать объекты в нём.
+        /// </summary>
+        private bool HasEditableStructure => SystemFields.StructureType?.ValidateEditByCurrentUser() == true;
+
+        /// <summary>
         /// Данная связка может быть изменена?
         /// </summary>
         protected override bool OnValidateEdit(bool throwOnError)
@@ -494,7 +499,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                                     // The child is checked out for deletion and checked in; then
                                     // the checked-in objects are cleared from the recycle bin, so
                                     // the removal is final.
-                                    Desktop.Desktop.ClearRecycleBin(Desktop.Desktop.CheckIn(ChildObject, SelroLia.DOCs.Resources.Strings.Texts.RemoveFromProductStructure).ToList());
+                                    Desktop.Desktop.ClearRecycleBin(Desktop.Desktop.CheckIn(ChildObject, SelroLia.DOCs.Resources.Strings.Texts.RemoveFromProductStructure, false).ToList());
                                 }
                                 else
                                 {
@@ -582,7 +587,6 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
             // Скидываем состояние, если имеется.
             _links?.ResetState();
             ResetLinks();
-            ResetGroupingKey();
 
             var insertedStructureId = table.GetInsertedStructureId(row);
             ProductStructure = table.GetProductStructureId(row);
@@ -634,7 +638,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
             var linkInfo = ToServerLink();
             // The server saves the link under the active design context. An empty or null result
             // means nothing was saved and the link is left as it was.
-            var result = Reference.Connection.Server.SaveComplexHierarchyLinks(Reference.Id, new[] { linkInfo });
+            var result = Reference.Connection.Server.SaveComplexHierarchyLinks(Reference.Id, new[] { linkInfo }, null);
             if (result == null || result.Count == 0)
                 return false;
 

@@ -605,7 +605,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                 }
 
                 // Loads lazily on first access, so reading this property may cost a round trip.
-                if (collection.State == ReferenceObjectCollectionState.NotLoaded)
+                if (collection.State == LoadState.NotLoaded)
                 {
                     collection.Load();
                 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Structure;
+using SelroLia.DOCs.Model.Internal;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Resources.Strings;
 

@@ -731,7 +731,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
             if (designContext is null)
                 return new Dictionary<int, int> { { 0, 0 } };
 
-            var designContextParents = await designContext.Reference.RecursiveLoadAsync(new[] { designContext }, RelationLoadSettings.RecursiveLoadDirection.Parents, cancellationToken: token).ConfigureAwait(false);
+            var designContextParents = await designContext.Reference.RecursiveLoadAsync(new[] { designContext }, RelationLoadSettings.RecursiveLoadDirection.Parents, token: token).ConfigureAwait(false);
             designContextParents.Add(designContext);
 
             return designContextParents

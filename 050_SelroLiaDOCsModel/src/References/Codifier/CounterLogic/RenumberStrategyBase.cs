@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.Model.References.Codifier.CounterLogic
 						var number = getNumberStrategy.GetNumber(_codifierReferenceObject, referenceObject);
 						// Each object is opened for change with check-out before the new number is
 						// written.
-						referenceObject.BeginChanges(withCheckOut: true);
+						referenceObject.BeginChanges();
 						referenceObject[parameterToWriteCode.Guid].Value = number;
 						referenceObjectSaveSet.Add(referenceObject);
 

@@ -79,7 +79,7 @@ namespace SelroLia.DOCs.Model.References.Links.Extensions
         /// <returns>Иконка для типа связи.</returns>
         public static IconImage GetLinkTypeIcon(LinkVisibility linkVisibility, LinkType linkedType, bool throwOnError = true)
         {
-            // Anywhere selects the double-link icon set, Unknown the unknown set, and every other
+            // Anywhere selects the double-link icon set, Invisible the unknown set, and every other
             // visibility value falls through to the single-link set.
             if (linkVisibility == LinkVisibility.Anywhere)
             {
@@ -120,7 +120,7 @@ namespace SelroLia.DOCs.Model.References.Links.Extensions
                         }
                 }
             }
-            else if (linkVisibility == LinkVisibility.Unknown)
+            else if (linkVisibility == LinkVisibility.Invisible)
             {
                 switch (linkedType)
                 {

@@ -7,8 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using SelroLia.DOCs.Model.Classes;
-using SelroLia.DOCs.Model.Macros.Objects;
-using SelroLia.DOCs.Model.References.Classes;
 using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.Structure;
 

@@ -18,7 +18,6 @@ using SelroLia.DOCs.Model.Security;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
 using SelroLia.DOCs.Model.Structure;
-using SelroLia.DOCs.Model.Users;
 using SelroLia.DOCs.Model.References.Users;
 
 namespace SelroLia.DOCs.Model.References.Links.Extensions
@@ -39,7 +38,7 @@ namespace SelroLia.DOCs.Model.References.Links.Extensions
             // of id-only links with the objects already loaded elsewhere in the tree. The first
             // pass gets an empty index, so it never resolves keys itself.
             var allObjects = relationTree
-                .FlattenManyUnique(x => RelationObjectsNextLevelGetter(x, pars, new()) , x => x is DesktopObject d ? (object)d.Guid : x) // загружаем все объекты
+                .FlattenManyUnique<object, object>(x => RelationObjectsNextLevelGetter(x, pars, new()) , x => x is DesktopObject d ? (object)d.Guid : x) // загружаем все объекты
                 .OfType<DesktopObject>()
                 .GroupBy(x => x.Reference.ParameterGroup.Guid)
                 .ToDictionary(x => x.Key, x => x.ToDictionary(y => y.Id));

@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.ModificationNotices
                 {
                     nomObject.AddLinkedObject( NomenclatureObject.RelationKeys.ChangeNotices, oldLinkedObj );
                 } );
-            }, updateState: false );
+            }, reload: false );
             
             // The check-in runs only when the update actually changed some objects.
             if ( updatedObjects.Count > 0 )

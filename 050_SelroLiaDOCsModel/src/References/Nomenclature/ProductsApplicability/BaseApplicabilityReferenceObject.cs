@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.ProductsApplicability
             }
 
             if (ApplicabilityRecords
-                .Any(r => r.ApplicabilityAction != ApplicabilityActionType.Base))
+                .Any(r => r.ApplicabilityAction != ApplicabilityActionType.IncludeBase))
             {
                 throw new InvalidOperationException(Messages.BaseApplicabilityHasWrongActionKindError);
             }

@@ -35,8 +35,8 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.ProductsApplicability
             }
 
             if (recordsToCheck.Any(r =>
-                r.ApplicabilityAction != ApplicabilityActionType.Block &&
-                r.ApplicabilityAction != ApplicabilityActionType.Include))
+                r.ApplicabilityAction != ApplicabilityActionType.Exclude &&
+                r.ApplicabilityAction != ApplicabilityActionType.Add))
             {
                 throw new InvalidOperationException(Messages.ModifiedApplicabilityHasWrongActionKindError);
             }

@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.StructuresMapping
 				// starting.
 				var hLink = await Task.Run(() => parentReferenceObject.CreateChildLinkWithInstancesData(sourceInstanceObject.ReferenceObject, sourceInstanceObject, targetParent), token).ConfigureAwait(false);
 
-				await hLink.EndChangesAsync(token).ConfigureAwait(false);
+				await Reference.EndChangesAsync(new[] { hLink }, token).ConfigureAwait(false);
 
 				// With no target parent given, the parent is found as the instance whose child
 				// carries the link just created. It is then reused for the following sources.

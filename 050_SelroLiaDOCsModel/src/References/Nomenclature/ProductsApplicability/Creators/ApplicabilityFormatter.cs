@@ -77,7 +77,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.ProductsApplicability.Crea
             ProductsClassifierReferenceObject projectObject = connection.References.ProductsClassifier.Find(applicabilityRecordsObject.ProjectID);
             if (projectObject != null)
             {
-                String activityKindString = applicabilityRecordsObject.ApplicabilityAction == ApplicabilityActionType.Block
+                String activityKindString = applicabilityRecordsObject.ApplicabilityAction == ApplicabilityActionType.Exclude
                     ? Texts.NotApplyInProjectText
                     : Texts.ApplyInProjectText;
                 result.AppendLine(String.Format(activityKindString, projectObject.Denotation));
@@ -146,7 +146,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.ProductsApplicability.Crea
         {
             // The set method decides whether product numbers or modification versions are listed,
             // and also chooses the label.
-            var ranges = applicabilityObject.ApplicabilitySetMethod == ApplicabilitySetMethod.ByProductNumbers
+            var ranges = applicabilityObject.ApplicabilitySetMethod == ApplicabilitySetMethod.Products
                 ? applicabilityObject.ProductNumberRanges
                 : applicabilityObject.ModificationVersionRanges;
             if (ranges.IsEmpty())
@@ -154,7 +154,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.ProductsApplicability.Crea
                 return;
             }
 
-            if (applicabilityObject.ApplicabilitySetMethod == ApplicabilitySetMethod.ByProductNumbers)
+            if (applicabilityObject.ApplicabilitySetMethod == ApplicabilitySetMethod.Products)
             {
                 builder.Append(ranges.Count == 1 ? Texts.NumberText + ": " : Texts.NumbersText + ": ");
             }
@@ -192,11 +192,11 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.ProductsApplicability.Crea
 
         private static string GetSignString(IntervalReferenceObject applicabilityObject)
         {
-            if (applicabilityObject.ApplicabilityAction == ApplicabilityActionType.Include)
+            if (applicabilityObject.ApplicabilityAction == ApplicabilityActionType.Add)
             {
                 return "(+) ";
             }
-            if (applicabilityObject.ApplicabilityAction == ApplicabilityActionType.Block)
+            if (applicabilityObject.ApplicabilityAction == ApplicabilityActionType.Exclude)
             {
                 return "(-) ";
             }

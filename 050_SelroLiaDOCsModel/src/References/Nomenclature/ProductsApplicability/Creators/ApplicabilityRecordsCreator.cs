@@ -179,7 +179,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.ProductsApplicability.Crea
             {
                 // Only one kind of range is active at a time; the other kind is zeroed, meaning
                 // not set.
-                if (_applicabilitySetMethod == ApplicabilitySetMethod.ByVersion)
+                if (_applicabilitySetMethod == ApplicabilitySetMethod.Versions)
                 {
                     newApplicabilityRecord.StartVersionOfRange.Value = numberRange.StartNumber;
                     newApplicabilityRecord.EndVersionOfRange.Value = numberRange.EndNumber;

@@ -45,7 +45,7 @@ namespace SelroLia.DOCs.References.Configurators
 			RelationLoadSettings possibleValueSettings = (await relationSettings.AddRelationAsync(ConfigurationCriteria.RelationKeys.PossibleValues, cancellationToken).ConfigureAwait(false));
 			await possibleValueSettings.AddRelationAsync(PossibleValue.RelationKeys.ConfigurationVariables, cancellationToken).ConfigureAwait(false);
 			await possibleValueSettings.AddRelationAsync(PossibleValue.RelationKeys.ConfigurationTerms, cancellationToken).ConfigureAwait(false);
-			await Links.RelationTree.FillAsync(this, loadSettings, false, false, cancellationToken).ConfigureAwait(false);
+			await Model.References.Links.RelationTree.FillAsync(this, loadSettings, false, false, cancellationToken).ConfigureAwait(false);
 			// Options criteria read product option values, so that list is reloaded only when at
 			// least one such criterion exists.
 			if (ConfigurationCriterias.OfType<OptionsCriteria>().Any())
@@ -62,7 +62,7 @@ namespace SelroLia.DOCs.References.Configurators
 			RelationLoadSettings possibleValueSettings = relationSettings.AddRelation(ConfigurationCriteria.RelationKeys.PossibleValues);
 			possibleValueSettings.AddRelation(PossibleValue.RelationKeys.ConfigurationVariables);
 			possibleValueSettings.AddRelation(PossibleValue.RelationKeys.ConfigurationTerms);
-			Links.RelationTree.Fill(this, loadSettings, false, false);
+			Model.References.Links.RelationTree.Fill(this, loadSettings, false, false);
 
 			if (ConfigurationCriterias.OfType<OptionsCriteria>().Any())
 				Reference.Connection.References.ProductOptionValues.Objects.Reload();

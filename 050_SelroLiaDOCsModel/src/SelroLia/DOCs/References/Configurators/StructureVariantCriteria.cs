@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.References.Configurators
         internal override string SerializeValue(object value)
         {
             // Anything but filter data serializes to an empty string.
-            return value is StructureVariantFilterData valueStructure ? XmlSerializerManager.Serialize(valueStructure, Reference.Connection, serializeToXmlDocument: true, useTags:true) : string.Empty;
+            return value is StructureVariantFilterData valueStructure ? XmlSerializerManager.Serialize(valueStructure, Reference.Connection) : string.Empty;
         }
 
         public override object GetValueFromConfigurationSettings(ConfigurationSettings configurationSettings, out bool apply)

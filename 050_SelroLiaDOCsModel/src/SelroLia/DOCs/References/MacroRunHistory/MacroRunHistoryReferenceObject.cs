@@ -9,7 +9,6 @@ using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.References.Macros;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Processes;
-using SelroLia.DOCs.Model.References.Exceptions;
 
 namespace SelroLia.DOCs.References.MacroRunHistory
 {

@@ -14,7 +14,6 @@ namespace SelroLia.DOCs.References.PhysicalStructure
 {
 	using FolderObject = SelroLia.DOCs.Model.References.Files.FolderObject;
 	using ReferenceObject = SelroLia.DOCs.Model.References.ReferenceObject;
-	using FolderObject = SelroLia.DOCs.Model.References.Files.FolderObject;
 	using Strings = SelroLia.DOCs.Resources.Strings;
 
 	/// <summary>

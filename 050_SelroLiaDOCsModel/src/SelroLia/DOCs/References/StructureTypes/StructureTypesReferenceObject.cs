@@ -22,7 +22,7 @@ namespace SelroLia.DOCs.References.StructureTypes
         /// </summary>
         public bool ValidateEditByCurrentUser( bool throwOnError = false )
 		{
-			var hasAccess = SelroLia.DOCs.Model.Access.AccessRights.IsCommandAllowed( SelroLia.DOCs.Model.Access.AccessType.Object.Change, this );
+			var hasAccess = SelroLia.DOCs.Model.AccessRights.IsCommandAllowed( SelroLia.DOCs.Model.Access.AccessType.Object.Change, this );
 
 			if( !hasAccess && throwOnError )
 				throw new System.InvalidOperationException( string.Format( Strings.Messages.NoAccessForEditStructure, ToString() ) );

@@ -733,10 +733,10 @@ namespace SelroLia.DOCs.References.WorkTime
 			var wi = new WI();
 			wi.SetDate(wInterval.StartTime, wInterval.EndTime);
 
-			var interval1 = new TimeSpanIntervalC(wi.StartSpan, wi.EndSpan);
+			var interval1 = new TimeSpanInterval(wi.StartSpan, wi.EndSpan);
 			var interval2 = new TimeSpanInterval(TimeSpan.Zero, TimeSpan.FromDays(1));
 
-			interval1 = (TimeSpanIntervalC)interval1.Intersection(interval2);
+			interval1 = (TimeSpanInterval)interval1.Intersection(interval2);
 
 			DateTime start = startTime.Date + interval1.Start;
 			DateTime end = startTime.Date + interval1.End;

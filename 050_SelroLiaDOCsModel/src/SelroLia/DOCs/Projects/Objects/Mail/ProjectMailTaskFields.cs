@@ -52,7 +52,7 @@ namespace SelroLia.DOCs.Projects.Objects.Mail
 			if (task != null)
 			{
 				var users = task.Data.GetCopyTo();
-				value = users.Length > 0 ? string.Join("; ", users) : null;
+				value = users.Length > 0 ? string.Join<SelroLia.DOCs.Model.References.Users.User>("; ", users) : null;
 			}
 			else
 				value = null;

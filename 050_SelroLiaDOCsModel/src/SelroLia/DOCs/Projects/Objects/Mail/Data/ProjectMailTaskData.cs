@@ -9,6 +9,7 @@ using SelroLia.DOCs.Model.References.Projects;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Search.Path;
+using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Projects.Objects.Mail.Data
 {
