@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.GRPC.NamedPipe
 	public sealed class NamedPipeServer : IDisposable
 	{
 		private readonly string _pipeName;
-		private readonly int _maxConnections;
+		private readonly SemaphoreSlim _freeConnections;
 		private readonly Dictionary<string, Func<ServerConnection, Task>> _methods = new Dictionary<string, Func<ServerConnection, Task>>();
 		private readonly ConcurrentDictionary<ServerConnection, bool> _connections = new ConcurrentDictionary<ServerConnection, bool>();
 		private readonly CancellationTokenSource _shutdown = new CancellationTokenSource();
@@ -29,7 +29,7 @@ namespace SelroLia.DOCs.GRPC.NamedPipe
 		public NamedPipeServer(string pipeName, int maxConnections)
 		{
 			_pipeName = pipeName;
-			_maxConnections = maxConnections > 0 ? maxConnections : NamedPipeServerStream.MaxAllowedServerInstances;
+			_freeConnections = new SemaphoreSlim(maxConnections > 0 ? maxConnections : int.MaxValue);
 			ServiceBinder = new Binder(this);
 		}
 
@@ -73,9 +73,13 @@ namespace SelroLia.DOCs.GRPC.NamedPipe
 				NamedPipeServerStream pipe = null;
 				try
 				{
-					pipe = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, _maxConnections, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+					// Not limited to maxConnections instances: a client that connects while all are
+					// busy waits here for a free one (on Unix the busy pipe's socket closes with the
+					// last instance, and a client waiting on it is reset).
+					pipe = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
 					_listening = pipe;
 					await pipe.WaitForConnectionAsync(_shutdown.Token).ConfigureAwait(false);
+					await _freeConnections.WaitAsync(_shutdown.Token).ConfigureAwait(false);
 				}
 				catch (Exception) when (_shutdown.IsCancellationRequested)
 				{
@@ -84,7 +88,7 @@ namespace SelroLia.DOCs.GRPC.NamedPipe
 				}
 				catch (Exception)
 				{
-					// No free instance yet (all maxConnections busy) or a broken connect: retry.
+					// A broken connect: retry.
 					pipe?.Dispose();
 					await Task.Delay(10).ConfigureAwait(false);
 					continue;
@@ -123,6 +127,7 @@ namespace SelroLia.DOCs.GRPC.NamedPipe
 			{
 				_connections.TryRemove(connection, out _);
 				connection.Transport.Dispose();
+				_freeConnections.Release();
 			}
 		}
 
