@@ -140,7 +140,7 @@ namespace SelroLia.DOCs.Converter
 			ParameterGroup pg = groups.Find(sourceGroup.NewGuid);
 			if (pg != null)
 			{
-				pi = pg.Parameters.Find(delegate(ParameterInfo Parameter)
+				pi = ((List<ParameterInfo>)pg.Parameters).Find(delegate(ParameterInfo Parameter)
 				{
 					// The mapped Guid is looked up again for each parameter compared.
 					return Parameter.Key.Guid == GetNewParameterGuid(sourceGroup, parameterGuid);
@@ -187,7 +187,7 @@ namespace SelroLia.DOCs.Converter
 		{
 			foreach (ParameterGroup pg in groups)
 			{
-				if (pg.Parameters.Find(delegate(ParameterInfo Parameter)
+				if (((List<ParameterInfo>)pg.Parameters).Find(delegate(ParameterInfo Parameter)
 									{
 										return Parameter.Key.Id == parameterId;
 									}) != null)
@@ -201,7 +201,7 @@ namespace SelroLia.DOCs.Converter
 			ParameterInfo pi = null;
 			foreach (ParameterGroup pg in groups)
 			{
-				pi = pg.Parameters.Find(delegate(ParameterInfo Parameter)
+				pi = ((List<ParameterInfo>)pg.Parameters).Find(delegate(ParameterInfo Parameter)
 									{
 										return Parameter.Key.Guid == parameterGuid;
 									});
@@ -284,7 +284,7 @@ where RefTypeGUID in ('1345EA22-9E5F-4AFB-9882-FB963E0B2C9E','641025FC-AF20-4114
                         // group. Other group types fall through and return an empty list.
                         if (!cursor.HasRows)
                         {
-                            if (destinationGroup.GroupType == ParameterGroupType.General || destinationGroup.GroupType == ParameterGroupType.SearchServer)
+                            if (destinationGroup.GroupType == ParameterGroupType.Reference)
                             {
                                 ClassDocs11 cd11 = new ClassDocs11();
 
@@ -1215,34 +1215,24 @@ From ClassObjects WHERE Code NOT IN (700,900)";
                                                                                         switch (destinationParameter.ParameterType)
                                                                                         {
                                                                                             case ParameterTypeId.Boolean:
-                                                                                            case ParameterTypeId.Integer:
-                                                                                            case ParameterTypeId.UserAssignment:
-                                                                                            case ParameterTypeId.History:
-																							case ParameterTypeId.Id:
-																							case ParameterTypeId.Uploaded:
+                                                                                            case ParameterTypeId.Int:
                                                                                                 ff22 = ",0)";
                                                                                                 break;
-                                                                                            case ParameterTypeId.LongInteger:
-                                                                                            case ParameterTypeId.ObjectType:
-                                                                                            case ParameterTypeId.Reference:
-                                                                                            case ParameterTypeId.EmbeddedObject:
-                                                                                            case ParameterTypeId.Sequence:
+                                                                                            case ParameterTypeId.BigInt:
                                                                                                 ff22 = ",0)";
                                                                                                 break;
                                                                                             case ParameterTypeId.Double:
-                                                                                            case ParameterTypeId.TimeInterval:
+                                                                                            case ParameterTypeId.Time:
                                                                                             case ParameterTypeId.DateTime:
                                                                                                 ff21 += " case when ";
                                                                                                 ff22 = string.Format(" = '1900-01-01 00:00:00.000' then '{1}' else {0} end, '{1}') ", ff2, _sourceDatabase.ValuesManager.MinDateTimeValue);
                                                                                                 break;
-                                                                                            case ParameterTypeId.Index:
                                                                                                 ff22 = ",0)";
                                                                                                 break;
-                                                                                            case ParameterTypeId.Bolb:
+                                                                                            case ParameterTypeId.VarBinary:
                                                                                             case ParameterTypeId.File:
                                                                                             case ParameterTypeId.Image:
                                                                                             case ParameterTypeId.Binary:
-                                                                                            case ParameterTypeId.FileLink:
                                                                                                 ff22 = ",0x)";
                                                                                                 break;
                                                                                             case ParameterTypeId.Guid:
@@ -1260,7 +1250,7 @@ From ClassObjects WHERE Code NOT IN (700,900)";
                                                                                         switch (destinationParameter.ParameterType)
                                                                                         {
                                                                                             case ParameterTypeId.DateTime:
-                                                                                            case ParameterTypeId.TimeInterval:
+                                                                                            case ParameterTypeId.Time:
                                                                                             case ParameterTypeId.Double:
                                                                                                 // For nullable date or double targets only a stored
                                                                                                 // 0 is replaced by the minimum date; nulls pass
@@ -1453,15 +1443,12 @@ From ClassObjects WHERE Code NOT IN (700,900)";
 					switch (this.ParameterType)
 					{
 						case ParameterTypeId.Boolean:
-						case ParameterTypeId.Table:
-						case ParameterTypeId.Bolb:
+						case ParameterTypeId.DataTable:
+						case ParameterTypeId.VarBinary:
 						case ParameterTypeId.File:
 						case ParameterTypeId.Image:
 							return false;
-						case ParameterTypeId.String:
-						case ParameterTypeId.Index:
-						case ParameterTypeId.FileLink:
-						case ParameterTypeId.SequenceBatch:
+						case ParameterTypeId.VarChar:
 							return this.Length > 0;
 						default:
 							return true;
@@ -1586,7 +1573,7 @@ From ClassObjects WHERE Code NOT IN (700,900)";
                 }
 
                 GuidKey gk = new GuidKey(0, _sourceGroup.NewGuid);
-                _groups = _groupsGateway.GetParameterGroupTree(gk, LoadChildParameterGroupsMode.Parameters_ParameterGroups, true, true);
+                _groups = _groupsGateway.GetParameterGroupTree(gk, LoadChildParameterGroupsMode.All, true, true);
                 if (_groups.Count == 0)
                     return false;
 

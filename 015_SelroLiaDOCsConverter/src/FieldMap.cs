@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Database;
 
 namespace SelroLia.DOCs.Converter
 {
@@ -111,12 +112,12 @@ namespace SelroLia.DOCs.Converter
                     case SystemFields.AuthorId:
                         record.AuthorId = (int)value; break;
                     case SystemFields.CreationDate:
-                        // Dates pass through ValuesHelper.Correct before they are stored.
-                        record.CreationDate = ValuesHelper.Correct((DateTime)value); break;
+                        // Dates pass through Correct before they are stored.
+                        record.CreationDate = ((DateTime)value).Correct(); break;
                     case SystemFields.EditorId:
                         record.EditorId = (int)value; break;
                     case SystemFields.EditDate:
-                        record.EditDate = ValuesHelper.Correct((DateTime)value); break;
+                        record.EditDate = ((DateTime)value).Correct(); break;
                     case SystemFields.ClassId:
                         record.ClassId = (int)value; break;
                     case SystemFields.ParentId:
@@ -126,7 +127,7 @@ namespace SelroLia.DOCs.Converter
                     case SystemFields.StageId:
                         record.StageId = (int)value; break;
                     case SystemFields.StageEditDate:
-                        record.StageEditDate = ValuesHelper.Correct((DateTime)value); break;
+                        record.StageEditDate = ((DateTime)value).Correct(); break;
                     case SystemFields.Order:
                         record.Order = (int)value; break;
 
@@ -205,7 +206,7 @@ namespace SelroLia.DOCs.Converter
                         }
                         par.Caption = "Название варианта";
                         par.FieldName = "VariationDescription";
-                        par.ParameterType = ParameterTypeId.ShortText;
+                        par.ParameterType = ParameterTypeId.NVarChar;
                         par.Length = 255;
                         par.IsVisible = true;
                         par.Nullable = true;

@@ -821,7 +821,7 @@ namespace SelroLia.DOCs.Converter
 					if (!SourceImport.Skip(currentgroup.Import))
 					{
 						var gk = new GuidKey(0, currentgroup.NewGuid);
-						ParameterGroupCollection gr = pGateway.GetParameterGroupTree(gk, LoadChildParameterGroupsMode.FirstLevel, false, true);
+						ParameterGroupCollection gr = pGateway.GetParameterGroupTree(gk, LoadChildParameterGroupsMode.All, false, true);
 						// With list conversion on, automatic groups that qualify are switched to
 						// convertToList and saved, and every qualifying group is offered on the
 						// list page. With it off, an earlier convertToList choice is reverted to

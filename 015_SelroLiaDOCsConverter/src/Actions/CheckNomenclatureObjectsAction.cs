@@ -153,7 +153,7 @@ namespace SelroLia.DOCs.Converter.Actions
 
 			foreach (LegacyGroup legacyGroup in NomenclatureLegacyGroups)
 			{
-				ParameterGroupCollection oldTree = destinationParameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, legacyGroup.NewGuid), LoadChildParameterGroupsMode.Recursive, true, true);
+				ParameterGroupCollection oldTree = destinationParameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, legacyGroup.NewGuid), LoadChildParameterGroupsMode.All, true, true);
 
 				// Reference classes are collected only in non-hierarchy mode; in hierarchy mode
 				// the change map stays empty and the method returns an empty result.
@@ -174,7 +174,7 @@ namespace SelroLia.DOCs.Converter.Actions
 				}
 			}
 
-			ParameterGroupCollection nomenclatureTree = destinationParameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, SystemParameterGroups.Nomenclature), LoadChildParameterGroupsMode.Recursive, true, true);
+			ParameterGroupCollection nomenclatureTree = destinationParameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, SystemParameterGroups.Nomenclature), LoadChildParameterGroupsMode.All, true, true);
 
 			// Without a nomenclature tree there is nothing to map onto; null tells the caller to
 			// treat the check as passed.

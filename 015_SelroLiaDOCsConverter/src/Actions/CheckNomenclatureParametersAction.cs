@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.Converter.Actions
 			ParameterGroupsGateway destinationParameterGroupsGateway = new ParameterGroupsGateway(destinationDatabaseSession.Database, DefaultSession);
 			ParametersGateway destinationParametersGateway = new ParametersGateway(destinationParameterGroupsGateway);
 
-			ParameterGroupCollection nomenclatureTree = destinationParameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, SystemParameterGroups.Nomenclature), LoadChildParameterGroupsMode.Recursive, true, true);
+			ParameterGroupCollection nomenclatureTree = destinationParameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, SystemParameterGroups.Nomenclature), LoadChildParameterGroupsMode.All, true, true);
 			if (nomenclatureTree == null)
 				return;
 			ReferenceClassesInfo nomenclatureClassesInfo = destinationClassesGateway.GetReferenceClasses(nomenclatureTree.GetMasterGroup().Key.Id, true, false);
@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.Converter.Actions
 				// lengths stay as they are.
 				if (nomenclatureClass.ReferenceClassId == 0 || nomenclatureClass.ReferenceId == 0 || nomenclatureClass.Rules.Count == 0)
 					continue;
-				ParameterGroupCollection oldReference = destinationParameterGroupsGateway.GetParameterGroupTree(new GuidKey(nomenclatureClass.ReferenceId, Guid.Empty), LoadChildParameterGroupsMode.Recursive, true, true);
+				ParameterGroupCollection oldReference = destinationParameterGroupsGateway.GetParameterGroupTree(new GuidKey(nomenclatureClass.ReferenceId, Guid.Empty), LoadChildParameterGroupsMode.All, true, true);
 				if (oldReference == null)
 					continue;
 

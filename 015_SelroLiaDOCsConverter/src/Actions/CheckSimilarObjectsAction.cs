@@ -120,7 +120,7 @@ namespace SelroLia.DOCs.Converter.Actions
                     importModes.Add(SourceImport.intoExisting);
                     importModes.Add(SourceImport.convertToList);
                     ParameterGroupCollection parameterGroupCollection = groupsGateway.GetParameterGroupTree(
-                        new GuidKey(0, m.NewGuid), LoadChildParameterGroupsMode.LoadNodes, true, true);
+                        new GuidKey(0, m.NewGuid), LoadChildParameterGroupsMode.All, true, true);
                     // A destination group that is not in the tree has no indexes to clash with, so
                     // it is skipped.
                     if (parameterGroupCollection.Count == 0)
@@ -149,7 +149,7 @@ namespace SelroLia.DOCs.Converter.Actions
 
                         ReferenceClassesInfo newClasses = classesGateway.GetReferenceClasses(newGroup.Key.Id, true, false);
 
-                        groupsGateway.GetParameterGroupTree(new GuidKey(newGroupID, Guid.Empty), LoadChildParameterGroupsMode.LoadChilds, false, true);
+                        groupsGateway.GetParameterGroupTree(new GuidKey(newGroupID, Guid.Empty), LoadChildParameterGroupsMode.All, false, true);
 
 
                         LegacyGroups.LegacyGroup old = legacyGroups.FindOld(newGroup.Key.Guid, m.NewGuid, importModes);

@@ -112,7 +112,7 @@ namespace SelroLia.DOCs.Converter.Actions
 							continue;
 						}
 					}
-					ParameterGroupCollection parameterGroups = destenationGroupsGateway.GetParameterGroupTree(new GuidKey(0, newGr.NewGuid), LoadChildParameterGroupsMode.LoadToListSlaveGroup, true, true);
+					ParameterGroupCollection parameterGroups = destenationGroupsGateway.GetParameterGroupTree(new GuidKey(0, newGr.NewGuid), LoadChildParameterGroupsMode.All, true, true);
 					ComareRefrence compareReference = new ComareRefrence(newGr, _sourceDatabase, destinationDatabaseSession.Database, legacyGroups, false, 0);
 					compareReference.Prepare(true);
 					// With no master group there is nothing to attach classes to, so this group is
@@ -126,7 +126,7 @@ namespace SelroLia.DOCs.Converter.Actions
 					{
 						int nodeTypeId = parameterGroup.Key.Id;
 						ReferenceClassesInfo referenceClasses = destenationClassGateway.GetReferenceClasses(parameterGroup.Key.Id, true, false);
-						ParameterGroupCollection childParameterGroups = destenationGroupsGateway.GetParameterGroupTree(new GuidKey(nodeTypeId, Guid.Empty), LoadChildParameterGroupsMode.LoadChildGroup, false, true);
+						ParameterGroupCollection childParameterGroups = destenationGroupsGateway.GetParameterGroupTree(new GuidKey(nodeTypeId, Guid.Empty), LoadChildParameterGroupsMode.All, false, true);
 						var oldGrs = legacyGroups.FindOld(parameterGroup.Key.Guid, newGr.NewGuid, importTypes);
 						ClassObject defaultClass = null;
 						if (parameterGroup.Key.Guid == SystemParameterGroups.Nomenclature)
@@ -311,7 +311,7 @@ namespace SelroLia.DOCs.Converter.Actions
 				List<NomenclatureClassObject> referNomClasses = new List<NomenclatureClassObject>();
 				//Перелинковка для классов иерархии наменклатуры
 
-				rootGroupCollection = destenationGroupsGateway.GetParameterGroupTree(new GuidKey(0, SystemParameterGroups.Nomenclature), LoadChildParameterGroupsMode.LoadToListSlaveGroup, true, true);
+				rootGroupCollection = destenationGroupsGateway.GetParameterGroupTree(new GuidKey(0, SystemParameterGroups.Nomenclature), LoadChildParameterGroupsMode.All, true, true);
 				if (rootGroupCollection != null)
 				{
 					foreach (var nc in destenationClassGateway.GetReferenceClasses(rootGroupCollection.GetMasterGroup().Key.Id, true, false).Classes)
@@ -363,7 +363,7 @@ namespace SelroLia.DOCs.Converter.Actions
 			{
 				ParameterGroupCollection groupCollection =
 					groupsGateway.GetParameterGroupTree(new GuidKey(0, baseReferenceLegacyClass.destinaitionGroupGUID),
-					LoadChildParameterGroupsMode.LoadToListSlaveGroup, true, true);
+					LoadChildParameterGroupsMode.All, true, true);
 				if (groupCollection != null && groupCollection.Count > 0)
 				{
 					referenceId = groupCollection.GetMasterGroup().Key.Id;

@@ -77,7 +77,7 @@ namespace SelroLia.DOCs.Converter.Actions
 				return;
 
 			var fileServerParameterGroupCollection = groupsGateway.GetParameterGroupTree( fileServerParameterGroup.Key,
-					LoadChildParameterGroupsMode.TraverseAll, true, true );
+					LoadChildParameterGroupsMode.All, true, true );
 
 			var loadsettings = GetDefaultLoadSettings( fileServerParameterGroupCollection );
 			var fileservers = new ReferenceGateway( groupsGateway, fileServerParameterGroup ).GetReferenceData( loadsettings, -1, 0, false );

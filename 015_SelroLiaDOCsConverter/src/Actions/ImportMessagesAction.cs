@@ -402,7 +402,7 @@ FROM [dbo].[MessageRecipient] where [MessageID] = {0}";
                 if (_Users.Count == 0)
                 {
                     GuidKey rootGroupKey = new GuidKey(0, SystemParameterGroups.Users);
-                    ParameterGroupCollection tree = _usersGateway.GetParameterGroupTree(rootGroupKey, LoadChildParameterGroupsMode.ChildAndBackReferenceParameterGroups, true, true);
+                    ParameterGroupCollection tree = _usersGateway.GetParameterGroupTree(rootGroupKey, LoadChildParameterGroupsMode.All, true, true);
                     ReferenceGateway usersGateway = new ReferenceGateway(_usersGateway, tree.GetMasterGroup());
 
                     DataLoadSettings userloadSettings = new DataLoadSettings(tree);

@@ -1188,7 +1188,7 @@ Where ParFieldName Not Like 'Lre_%'";
             GuidKey tKey = new GuidKey(0, oldGroup.NewGuid);
             // This tree is what FindParmeterByGUID and FixParameterLength search; it reflects the
             // database before this import.
-            _destinationRefrenceGroups = groupsGateway.GetParameterGroupTree(tKey, LoadChildParameterGroupsMode.Recursive, true, true);
+            _destinationRefrenceGroups = groupsGateway.GetParameterGroupTree(tKey, LoadChildParameterGroupsMode.All, true, true);
 
             {
                 // These destination system groups are never rebuilt from legacy data, so the

@@ -564,7 +564,7 @@ from UserStruct GS join UserStructAdditional US on GS.UserID = US.UserID join [5
             // Existing destination objects are loaded up front, so RunImportUsers can tell which
             // source rows are already present.
             GuidKey groupKey = new GuidKey(_context.FindNewObject(_legacyGroup.OldGuid), _legacyGroup.OldGuid);
-            ParameterGroupCollection groups = gateway.GetParameterGroupTree(groupKey, LoadChildParameterGroupsMode.Self, true, true);
+            ParameterGroupCollection groups = gateway.GetParameterGroupTree(groupKey, LoadChildParameterGroupsMode.None, true, true);
             ReferenceGateway referenceGateway = new ReferenceGateway(gateway, groups.GetMasterGroup());
 
             if (groups.GetMasterGroup().ActivityStatus == GroupActivityStatus.Maintained)

@@ -89,7 +89,7 @@ namespace SelroLia.DOCs.Converter.Actions
             GuidKey key = new GuidKey(0, currentLegacyGroup.NewGuid);
             // The whole descendant tree is loaded at once; the branches below call Find on it and
             // expect the system groups and their named parameters to exist.
-            _destinationRefrenceGroups = groupsGateway.GetParameterGroupTree(key, LoadChildParameterGroupsMode.LoadImmediatelyAllDescendants, true, true);
+            _destinationRefrenceGroups = groupsGateway.GetParameterGroupTree(key, LoadChildParameterGroupsMode.All, true, true);
 
             #region STANDARD
             // Messages and the other system groups below map into groups that already exist, so

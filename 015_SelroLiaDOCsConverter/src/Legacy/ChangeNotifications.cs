@@ -153,10 +153,10 @@ namespace SelroLia.DOCs.Converter.Legacy
             // SourceImport.skip, so the converter has an explicit entry for them and leaves their
             // data out. Neither group has parameter rows, and their return values are not needed.
             Insert(new LegacyGroup(new Guid("24E43872-BEB4-471B-A874-F4E197A61D08"), new Guid("24E43872-BEB4-471B-A874-F4E197A61D08"),
-				OldGroupsGuid.Accounts_CRM, 0, Converter.LegacyGroups.SourceImport.skip));
+				OldGroupsGuid.Accounts_CRM, 0, SourceImport.skip));
 			
 			Insert(new LegacyGroup(new Guid("D65CA24B-F3E3-43B5-9970-774F19EA00C7"), new Guid("D65CA24B-F3E3-43B5-9970-774F19EA00C7"),
-				OldGroupsGuid.Accounts_CRM, 0, Converter.LegacyGroups.SourceImport.skip));
+				OldGroupsGuid.Accounts_CRM, 0, SourceImport.skip));
 		}
 		#endregion Реализация LegacyGroups
 	}

@@ -68,7 +68,7 @@ namespace SelroLia.DOCs.Converter.Legacy
 				return ret;
 			}
 
-			public static int GetTypeID => (int)AccessCommandType.ReferenceCommand;
+			public static int GetTypeID => (int)AccessCommandType.Reference;
 		}
 
 		private static class RefrenceObjectCommandMap
@@ -98,7 +98,7 @@ namespace SelroLia.DOCs.Converter.Legacy
 				return ret;
 			}
 
-			public static int GetTypeID => (int)AccessCommandType.DocumentObjectCommand;
+			public static int GetTypeID => (int)AccessCommandType.Object;
 		}
 
 		private static class DocumentCommandMap
@@ -126,7 +126,7 @@ namespace SelroLia.DOCs.Converter.Legacy
 				return ret;
 			}
 
-			public static int GetTypeID => (int)AccessCommandType.ReferenceCommand;
+			public static int GetTypeID => (int)AccessCommandType.Reference;
 		}
 
 		private static class DocumentObjectCommandMap
@@ -159,7 +159,7 @@ namespace SelroLia.DOCs.Converter.Legacy
 				return ret;
 			}
 
-			public static int GetTypeID => (int)AccessCommandType.DocumentObjectCommand;
+			public static int GetTypeID => (int)AccessCommandType.Object;
 		}
 		#endregion
 
@@ -181,8 +181,8 @@ namespace SelroLia.DOCs.Converter.Legacy
             _AccessGateway = new AccessGateway(_Destinationdatabase, session);
             // The full command sets are cached here because every converted group needs them to
             // fill in its forbidden commands.
-            listCommandsObjects = AccessCommandTypeExtensions.GetCommands(AccessCommandType.DocumentObjectCommand).ToList();
-            listCommandsGroups = AccessCommandTypeExtensions.GetCommands(AccessCommandType.ReferenceCommand).ToList();
+            listCommandsObjects = AccessCommandTypeExtensions.GetCommands(AccessCommandType.Object).ToList();
+            listCommandsGroups = AccessCommandTypeExtensions.GetCommands(AccessCommandType.Reference).ToList();
             // Existing groups in the destination are loaded first so converted types can reuse
             // them.
             ReloadGroups();
@@ -400,7 +400,7 @@ namespace SelroLia.DOCs.Converter.Legacy
 					GroupId = accessGroupId
 				}
 			};
-            _AccessGateway.SetAccess(referenceid, objectId, 0, accessObject);
+            _AccessGateway.SetAccess(referenceid, objectId, 0, accessObject, null);
         }
 
         private void ReloadGroups()

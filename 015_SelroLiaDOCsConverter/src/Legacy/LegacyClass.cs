@@ -142,12 +142,12 @@ namespace SelroLia.DOCs.Converter.Legacy
                    // The GUID columns are non-nullable and default to a newly generated GUID. The
                    // import and oldClassID columns are nullable and default to 0, which Load
                    // treats as well.
-                   queryBuild.AddField("SourceGroupGUID", ParameterTypeId.guid, -1, false, _database.SystemFunctions.NewGuid());
-                   queryBuild.AddField("SourceClassGUID", ParameterTypeId.guid, -1, false, _database.SystemFunctions.NewGuid());
-                   queryBuild.AddField("DestinationClassGUID", ParameterTypeId.guid, -1, false, _database.SystemFunctions.NewGuid());
-                   queryBuild.AddField("DestinaitionGroupGUID", ParameterTypeId.guid, -1, false, _database.SystemFunctions.NewGuid());
-                   queryBuild.AddField("import", ParameterTypeId.integer, -1,true,"0");
-                   queryBuild.AddField("oldClassID", ParameterTypeId.integer, -1,true,"0");
+                   queryBuild.AddField("SourceGroupGUID", ParameterTypeId.UniqueIdentifier, -1, false, _database.SystemFunctions.NewGuid());
+                   queryBuild.AddField("SourceClassGUID", ParameterTypeId.UniqueIdentifier, -1, false, _database.SystemFunctions.NewGuid());
+                   queryBuild.AddField("DestinationClassGUID", ParameterTypeId.UniqueIdentifier, -1, false, _database.SystemFunctions.NewGuid());
+                   queryBuild.AddField("DestinaitionGroupGUID", ParameterTypeId.UniqueIdentifier, -1, false, _database.SystemFunctions.NewGuid());
+                   queryBuild.AddField("import", ParameterTypeId.Int, -1,true,"0");
+                   queryBuild.AddField("oldClassID", ParameterTypeId.Int, -1,true,"0");
                    queryBuild.ExecuteNonQuery(false, IsolationLevel.Unspecified);
                }
            }
@@ -357,6 +357,11 @@ namespace SelroLia.DOCs.Converter.Legacy
            Add(legacyclass);
 
            return true;
+       }
+
+       public bool Insert(Guid sourceGroupGUID, Guid sourceClassGUID, Guid destinationClassGUID, Guid destinaitionGroupGUID, SourceImportRec import = null)
+       {
+           return Insert(sourceGroupGUID, sourceClassGUID, destinationClassGUID, destinaitionGroupGUID, import ?? SourceImport.auto, 0);
        }
 
        public bool Insert(Guid sourceGroupGUID, Guid sourceClassGUID, Guid destinationClassGUID, Guid destinaitionGroupGUID, 

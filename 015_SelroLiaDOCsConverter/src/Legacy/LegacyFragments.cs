@@ -124,12 +124,12 @@ namespace SelroLia.DOCs.Converter.Legacy
 					tableQuery.AddField("SlaveFileID", ParameterTypeId.UniqueIdentifier, -1, true, _database.SystemFunctions.NewGuid(), null, -1);					
 					// The Id columns are not nullable and default to 0, which matches the 0 the
 					// reader substitutes for a null value.
-					tableQuery.AddField("Id1", ParameterTypeId.Integer, -1, false, "0", null, -1);
-					tableQuery.AddField("Id2", ParameterTypeId.Integer, -1, false, "0", null, -1);
-					tableQuery.AddField("Id3", ParameterTypeId.Integer, -1, false, "0", null, -1);
-					tableQuery.AddField("Id4", ParameterTypeId.Integer, -1, false, "0", null, -1);
+					tableQuery.AddField("Id1", ParameterTypeId.Int, -1, false, "0", null, -1);
+					tableQuery.AddField("Id2", ParameterTypeId.Int, -1, false, "0", null, -1);
+					tableQuery.AddField("Id3", ParameterTypeId.Int, -1, false, "0", null, -1);
+					tableQuery.AddField("Id4", ParameterTypeId.Int, -1, false, "0", null, -1);
 					tableQuery.AddField("FragmentGuid", ParameterTypeId.UniqueIdentifier, -1, true, _database.SystemFunctions.NewGuid(), null, -1);
-					tableQuery.AddField("InsertContext", ParameterTypeId.BinaryHex, -1, true, "0x", null, -1);
+					tableQuery.AddField("InsertContext", ParameterTypeId.VarBinary, -1, true, "0x", null, -1);
 
 					//Создаём таблицу
 					tableQuery.ExecuteNonQuery(false, IsolationLevel.Unspecified);

@@ -106,23 +106,23 @@ namespace SelroLia.DOCs.Converter.Legacy
             {
                 CreateTableQueryBuilder createTable = new CreateTableQueryBuilder(_tableName, this._database, false);
 
-                createTable.AddIndentityField(SystemFields.Id, ParameterTypeId.INTEGER);
+                createTable.AddIndentityField(SystemFields.Id, ParameterTypeId.Int);
                 createTable.SetPrimaryKey(null, SystemFields.Id.ToString());
 
                 // The three GUID columns default to a new GUID on the server, not to an empty one.
                 // A row written without them therefore never matches a lookup by an empty GUID.
-                createTable.AddField("oldGuid", ParameterTypeId.GUID, -1, false, _database.SystemFunctions.NewGuid());
-                createTable.AddField("newGuid", ParameterTypeId.GUID, -1, false, _database.SystemFunctions.NewGuid());
+                createTable.AddField("oldGuid", ParameterTypeId.UniqueIdentifier, -1, false, _database.SystemFunctions.NewGuid());
+                createTable.AddField("newGuid", ParameterTypeId.UniqueIdentifier, -1, false, _database.SystemFunctions.NewGuid());
 
-                createTable.AddField("oldID", ParameterTypeId.INTEGER, -1, true, "0");
-                createTable.AddField("newID", ParameterTypeId.INTEGER, -1, true, "0");
+                createTable.AddField("oldID", ParameterTypeId.Int, -1, true, "0");
+                createTable.AddField("newID", ParameterTypeId.Int, -1, true, "0");
 
-                createTable.AddField("parentGuid", ParameterTypeId.GUID, -1, false, _database.SystemFunctions.NewGuid());
-                createTable.AddField("parentID", ParameterTypeId.INTEGER, -1, true, "0");
+                createTable.AddField("parentGuid", ParameterTypeId.UniqueIdentifier, -1, false, _database.SystemFunctions.NewGuid());
+                createTable.AddField("parentID", ParameterTypeId.Int, -1, true, "0");
 
-                createTable.AddField("show", ParameterTypeId.INTEGER, -1, true, "0");
-                createTable.AddField("import", ParameterTypeId.INTEGER, -1, true, "0");
-                createTable.AddField("SourceObjectCount", ParameterTypeId.INTEGER, -1, true, "0");
+                createTable.AddField("show", ParameterTypeId.Int, -1, true, "0");
+                createTable.AddField("import", ParameterTypeId.Int, -1, true, "0");
+                createTable.AddField("SourceObjectCount", ParameterTypeId.Int, -1, true, "0");
 
                 createTable.ExecuteNonQuery();
 
@@ -976,6 +976,11 @@ namespace SelroLia.DOCs.Converter.Legacy
                 _parentkey = new GuidKey(0, parent);
                 _show = ShowInterfaceType.GetByID(showInterfaceImport);
                 _import = import;
+            }
+
+            public LegacyGroup(Guid oldGuid, Guid newGuid, Guid parent, int showInterfaceImport = 1)
+                : this(oldGuid, newGuid, parent, showInterfaceImport, SourceImport.auto)
+            {
             }
 
             public LegacyGroup(Guid oldGuid, Guid newGuid, Guid parent, SourceImportRec showInterfaceImport, SourceImportRec import)

@@ -159,17 +159,17 @@ namespace SelroLia.DOCs.Converter.Legacy
 				if (!TableExistCache.Instance.CheckTableExists(_database, _tableName))
 				{
 					CreateTableQueryBuilder CreateQuery = new CreateTableQueryBuilder(_tableName, _database);
-					CreateQuery.AddIndentityField(SystemFields.Id, ParameterTypeId.Integer, 1, 0, 1);
+					CreateQuery.AddIndentityField(SystemFields.Id, ParameterTypeId.Int, 1, 0, 1);
 					CreateQuery.SetPrimaryKey(null, SystemFields.Id.ToString());
 					// Each GUID column defaults to a database-generated GUID when the insert omits
 					// it.
-					CreateQuery.AddField("sourceObjectGUID", ParameterTypeId.Uid, -1, false, _database.SystemFunctions.NewGuid());
-					CreateQuery.AddField("sourceGroupGUID", ParameterTypeId.Uid, -1, false, _database.SystemFunctions.NewGuid());
-					CreateQuery.AddField("destinaitionObjectGUID", ParameterTypeId.Uid, -1, false, _database.SystemFunctions.NewGuid());
-					CreateQuery.AddField("destinaitionGroupGUID", ParameterTypeId.Uid, -1, false, _database.SystemFunctions.NewGuid());
-					CreateQuery.AddField("sourceObjectID", ParameterTypeId.Integer, -1, false, "0");
-					CreateQuery.AddField("import", ParameterTypeId.Integer, -1, false, "0");
-					CreateQuery.AddField("AlternativeId", ParameterTypeId.Integer, -1, false, "0");
+					CreateQuery.AddField("sourceObjectGUID", ParameterTypeId.UniqueIdentifier, -1, false, _database.SystemFunctions.NewGuid());
+					CreateQuery.AddField("sourceGroupGUID", ParameterTypeId.UniqueIdentifier, -1, false, _database.SystemFunctions.NewGuid());
+					CreateQuery.AddField("destinaitionObjectGUID", ParameterTypeId.UniqueIdentifier, -1, false, _database.SystemFunctions.NewGuid());
+					CreateQuery.AddField("destinaitionGroupGUID", ParameterTypeId.UniqueIdentifier, -1, false, _database.SystemFunctions.NewGuid());
+					CreateQuery.AddField("sourceObjectID", ParameterTypeId.Int, -1, false, "0");
+					CreateQuery.AddField("import", ParameterTypeId.Int, -1, false, "0");
+					CreateQuery.AddField("AlternativeId", ParameterTypeId.Int, -1, false, "0");
 					CreateQuery.ExecuteNonQuery();
 				}
 			return true;

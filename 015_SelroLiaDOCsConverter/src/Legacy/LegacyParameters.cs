@@ -97,7 +97,7 @@ namespace SelroLia.DOCs.Converter.Legacy
 				{
 					var query = new CreateTableQueryBuilder(_tableName, _database);
 
-					query.AddIndentityField(SystemFields.Id, ParameterTypeId.Integer, 1, 0, 1);
+					query.AddIndentityField(SystemFields.Id, ParameterTypeId.Int, 1, 0, 1);
 					query.SetPrimaryKey(null, SystemFields.Id.ToString());
 					// Each GUID column gets a new GUID as its default value, so a row inserted
 					// without a value gets a random GUID rather than Guid.Empty.
@@ -108,9 +108,9 @@ namespace SelroLia.DOCs.Converter.Legacy
 					query.AddField("destinaitionGroupGUID", ParameterTypeId.Guid, -1, false, _database.SystemFunctions.NewGuid());
 					// These defaults match the fallbacks Load uses for null values: group 0,
 					// import 0 (read as auto), show 1.
-					query.AddField("legacyGroupID", ParameterTypeId.Integer, -1, false, "0");
-					query.AddField("import", ParameterTypeId.Integer, -1, false, "0");
-					query.AddField("show", ParameterTypeId.Integer, -1, false, "1");
+					query.AddField("legacyGroupID", ParameterTypeId.Int, -1, false, "0");
+					query.AddField("import", ParameterTypeId.Int, -1, false, "0");
+					query.AddField("show", ParameterTypeId.Int, -1, false, "1");
 					query.ExecuteNonQuery();
 				}
 				return true;
@@ -283,6 +283,11 @@ namespace SelroLia.DOCs.Converter.Legacy
 			// This overload keeps an existing row unchanged. The Pk passed in is replaced by the
 			// stored or newly created identity.
 			return Insert(new LegacyParameter(SourceGroupGUID, SourceParameterGUID, DestinationParameterGUID, DestinaitionGroupGUID, LegacyGroupID, Import, Show, Pk), false);
+		}
+		public LegacyParameter Insert(Guid SourceGroupGUID, Guid SourceParameterGUID, Guid DestinationParameterGUID, Guid DestinaitionGroupGUID, Int32 LegacyGroupID, SourceImportRec Import = null, Int32 Show = 1, bool hidden = false, bool skipSpecific = false)
+		{
+			// A hidden row is not shown (show 0); a row of a specific skip replaces a stored one.
+			return Insert(SourceGroupGUID, SourceParameterGUID, DestinationParameterGUID, DestinaitionGroupGUID, LegacyGroupID, Import ?? SourceImport.auto, hidden ? 0 : Show, 0, skipSpecific);
 		}
 		public LegacyParameter Insert(Guid SourceGroupGUID, Guid SourceParameterGUID, Guid DestinationParameterGUID, Guid DestinaitionGroupGUID, Int32 LegacyGroupID, SourceImportRec Import, Int32 Show, Int32 Pk, bool changeOnExists)
 		{

@@ -140,19 +140,19 @@ namespace SelroLia.DOCs.Converter.Legacy
                 CreateTableQueryBuilder createTableQueryBuilder = new CreateTableQueryBuilder(this._tableName, this._destinationDatabase, false);
                 // Id is an identity column starting at 1, so stored PKs are always positive and 0
                 // can mean not stored.
-                createTableQueryBuilder.AddIndentityField(SystemFields.Id, ParameterTypeId.INTEGER, 1L, 0L, 1L);
+                createTableQueryBuilder.AddIndentityField(SystemFields.Id, ParameterTypeId.Int, 1L, 0L, 1L);
                 createTableQueryBuilder.SetPrimaryKey(null, new string[]
                     {
                             SystemFields.Id.ToString()
                     });
-                createTableQueryBuilder.AddField("LegacyGroupId", ParameterTypeId.INTEGER, -1, true, "0", null, -1);
+                createTableQueryBuilder.AddField("LegacyGroupId", ParameterTypeId.Int, -1, true, "0", null, -1);
                 // The table default generates a new GUID whenever an insert leaves ArchiveGuid
                 // empty.
-                createTableQueryBuilder.AddField("ArchiveGuid", ParameterTypeId.GUID, -1, false, _destinationDatabase.SystemFunctions.NewGuid(), null, -1);
-                createTableQueryBuilder.AddField("Name", ParameterTypeId.MEMO, (int)byte.MaxValue, true, "0", null, -1);
-                createTableQueryBuilder.AddField("Show", ParameterTypeId.INTEGER, -1, true, "0", null, -1);
-                createTableQueryBuilder.AddField("Import", ParameterTypeId.INTEGER, -1, true, "0", null, -1);
-                createTableQueryBuilder.AddField("DocId", ParameterTypeId.INTEGER, -1, true, "0", null, -1);
+                createTableQueryBuilder.AddField("ArchiveGuid", ParameterTypeId.UniqueIdentifier, -1, false, _destinationDatabase.SystemFunctions.NewGuid(), null, -1);
+                createTableQueryBuilder.AddField("Name", ParameterTypeId.NVarChar, (int)byte.MaxValue, true, "0", null, -1);
+                createTableQueryBuilder.AddField("Show", ParameterTypeId.Int, -1, true, "0", null, -1);
+                createTableQueryBuilder.AddField("Import", ParameterTypeId.Int, -1, true, "0", null, -1);
+                createTableQueryBuilder.AddField("DocId", ParameterTypeId.Int, -1, true, "0", null, -1);
                 createTableQueryBuilder.ExecuteNonQuery(false, System.Data.IsolationLevel.Unspecified);
                 return true;
               }

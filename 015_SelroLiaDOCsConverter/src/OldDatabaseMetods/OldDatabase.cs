@@ -954,7 +954,7 @@ namespace SelroLia.DOCs.Converter.OldDatabaseMetods
                 // Only groups present in NomenclatureLegacyGroups are checked; others never block.
                 if (group != null)
                 {
-                  ComareRefrence declassifier = new ComareRefrence(group, _sourceDatabase, destinationDatabase);
+                  ComareRefrence declassifier = new ComareRefrence(group, _sourceDatabase, destinationDatabase, new LegacyGroups(destinationDatabase), false, 0);
                   declassifier.Prepare();
                   // Для групп которые содержат поле "Типы объектов" проверяем что бы этот тип обекта не был использхван в группе
                   if (declassifier.MasterGroup.TypeField != string.Empty)
@@ -1034,18 +1034,15 @@ namespace SelroLia.DOCs.Converter.OldDatabaseMetods
       {
         case ParameterTypeId.DateTime:
         case ParameterTypeId.Boolean:
-        case ParameterTypeId.Formula:
-        case ParameterTypeId.Reference:
-        case ParameterTypeId.List:
+        case ParameterTypeId.Document:
+        case ParameterTypeId.Array:
         case ParameterTypeId.Guid:
         case ParameterTypeId.Time:
-        case ParameterTypeId.Color:
-        case ParameterTypeId.OLE:
           {
             // These types always report false; no query is run for them.
             return ret;
           }
-        case ParameterTypeId.Integer:
+        case ParameterTypeId.Int:
         case ParameterTypeId.Double:
         case ParameterTypeId.Money:
           {
@@ -1056,7 +1053,7 @@ namespace SelroLia.DOCs.Converter.OldDatabaseMetods
             break;
           }
         case ParameterTypeId.Image:
-        case ParameterTypeId.BLOB:
+        case ParameterTypeId.VarBinary:
           {
             if (length == 0)
             {
@@ -1073,7 +1070,7 @@ namespace SelroLia.DOCs.Converter.OldDatabaseMetods
             break;
           }
         case ParameterTypeId.Char:
-        case ParameterTypeId.String:
+        case ParameterTypeId.VarChar:
         case ParameterTypeId.Text:
         default:
           {

@@ -122,6 +122,10 @@ namespace DevExpress.XtraGrid
 				RefreshDataSource();
 		}
 
+		public void BeginUpdate() => BeginInit();
+
+		public void EndUpdate() => EndInit();
+
 		public void BeginInit() => _initCount++;
 
 		public void EndInit()
@@ -939,6 +943,11 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public GridOptionsMenu OptionsMenu { get; } = new GridOptionsMenu();
 
 		public GridOptionsCustomization OptionsCustomization { get; } = new GridOptionsCustomization();
+
+		/// <summary>
+		/// Sizes each column to its shown cells.
+		/// </summary>
+		public void BestFitColumns() => GridControl?.Grid.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.DisplayedCells);
 	}
 }
 
