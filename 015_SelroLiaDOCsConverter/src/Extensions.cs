@@ -12,5 +12,17 @@ namespace SelroLia.DOCs.Converter
         {
             return String.Compare(reader.GetName(fieldIndex), fieldName, true) == 0;
         }
+
+        /// <summary>
+        /// Marks a group that already exists in the destination, with its parameters, as existing
+        /// for the import: their ids are given as negative numbers.
+        /// </summary>
+        public static void MakeIdsNegative(this Data.ParameterGroup group)
+        {
+            group.Key.Id = -Math.Abs(group.Key.Id);
+            if (group.Parameters != null)
+                foreach (var parameter in group.Parameters)
+                    parameter.Key.Id = -Math.Abs(parameter.Key.Id);
+        }
     }
 }

@@ -1118,7 +1118,7 @@ namespace SelroLia.DOCs.Converter
             actions.OpenConnection(platform, serverName, databaseName, _destinationLogin, _destinationPassword, port);
 
             var sourceDataBase = DatabaseGateway.CreateSqlGateway(this.cbSourceServer.Text, this.cbSourceDatabase.Text, _sourceLogin, _sourcePassword);
-            ImportContext context = new ImportContext(sourceDataBase, ImportMode.DontContinueOnError, false);
+            ImportContext context = new ImportContext(sourceDataBase, ImportMode.ConvertFromPreviousVersion, false);
             context.LegacyLinks = new LegacyObjectLinks();
             // Makes sure the Documents entry matches _importDocuments before the actions are built
             // from the reference list.
@@ -1199,7 +1199,7 @@ namespace SelroLia.DOCs.Converter
             }
             if (_importDrafts)
                 actions.Add(new Actions.ImportDraftObjectsAction(sourceDataBase, 0, OldDatabaseMetods.OldGroupsGuid.Drafts, "Эскизы",
-					context, this.beDatabasePath.Text, String.Empty, _fileServers, chExtractfiles.Checked, _archivators, chImportObjectAccess.Checked, SystemParameterGroups.Files));
+					context, this.beDatabasePath.Text, String.Empty, _fileServers, chExtractfiles.Checked, _archivators, chImportObjectAccess.Checked, SystemParameterGroups.Files, 0));
             
             var impRefAccorject = new PrepareImportRefrenceObjects(sourceDataBase, chImportObjectAccess.Checked, actions.Database, wpSelectArchivesStorage.Visible, cSelectArchiveDestination1.SelectArchives, listDocIds);
             impRefAccorject.Run(context, actions, this.beDatabasePath.Text, _refrenceList);

@@ -7,6 +7,7 @@ using SelroLia.DOCs.Converter.Actions;
 using SelroLia.DOCs.Converter.Legacy;
 using SelroLia.DOCs.Converter.OldDatabaseMetods;
 using SelroLia.DOCs.Database;
+using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.ServerSetup.Actions;

@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.Converter.Actions
 					nParameter.Value.Length = refParameter.Value.Length;
 					// The nomenclature reference is deactivated before the first parameter change
 					// and only once, since the flag makes later checks see it inactive.
-					if (nomenclatureTree.GetMasterGroup().ActivityStatus == GroupActivityStatus.Active)
+					if (nomenclatureTree.GetMasterGroup().ActivityStatus == GroupActivityStatus.Normal)
 					{
 						destinationParameterGroupsGateway.SetReferenceActivityStatus(nomenclatureTree.GetMasterGroup().Key.Id, false, null);
 

@@ -1,4 +1,5 @@
 using System;
+using Index = SelroLia.DOCs.Data.Index;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
@@ -152,7 +153,7 @@ namespace SelroLia.DOCs.Converter.Actions
                         groupsGateway.GetParameterGroupTree(new GuidKey(newGroupID, Guid.Empty), LoadChildParameterGroupsMode.All, false, true);
 
 
-                        LegacyGroups.LegacyGroup old = legacyGroups.FindOld(newGroup.Key.Guid, m.NewGuid, importModes);
+                        LegacyGroups.LegacyGroup old = legacyGroups.FindOld(newGroup.Key.Guid, m.NewGuid, importModes).FirstOrDefault();
 
                         ReferenceClassesInfo newStages = new ReferenceClassesInfo();
                         ReferenceClassesInfo oldStages = new ReferenceClassesInfo();

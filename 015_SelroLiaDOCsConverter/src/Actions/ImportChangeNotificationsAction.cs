@@ -122,7 +122,7 @@ namespace SelroLia.DOCs.Converter.Actions
                 LegacyGroups.LegacyGroup lg = _legacyGroups.Find(referenceId);
                 if(lg != null)
                 {
-                    newReferenceID = _context.FindNewObject(lg.PK, ImportedObjectType.Group);
+                    newReferenceID = _context.FindNewObject(lg.PK, ImportedObjectType.ParameterGroup);
                     // The group id is passed negated for this lookup, e.g. group 12 is looked up
                     // as -12.
                     newObjectId = _context.FindNewObject(objectId, -Math.Abs(newReferenceID), ImportedObjectType.Object);

@@ -225,7 +225,7 @@ namespace SelroLia.DOCs.Converter.Actions
 											// master, or when it is its slave with list conversion
 											// visible.
 											if (childGroup.MasterGroupId == parameterGroup.Key.Id || (childGroup.SlaveGroupId == parameterGroup.Key.Id &&
-												(childGroup.LinkVisibility == LinkVisibility.AllLinksAndListConversion || childGroup.LinkVisibility == LinkVisibility.ListConversion)))
+												(childGroup.LinkVisibility == LinkVisibility.Anywhere || childGroup.LinkVisibility == LinkVisibility.SlaveOnly)))
 											{
 												classObject.ParameterGroups.Add(childGroup.Key.Guid);
 											}
@@ -377,7 +377,7 @@ namespace SelroLia.DOCs.Converter.Actions
 
 		public override string ToString()
 		{
-			return string.Format(Resources.TypesImpot);
+			return string.Format(Properties.Resources.TypesImpot);
 		}
 	}
 }

@@ -90,7 +90,7 @@ namespace SelroLia.DOCs.Converter.Actions
 				{
 					int oldFileId = Refsreader.GetInt32(FileFieldNameOrdinal);
 					// Returns 0 when the old file was not imported. In that case no link is made.
-					int newFileId = _context.FindNewObject(oldFileId, -_files.Key.Id, ImportedObjectType.File);
+					int newFileId = _context.FindNewObject(oldFileId, -_files.Key.Id, ImportedObjectType.Object);
 					if ((newFileId != 0) && (fileGroupID < 0))
 					{
 						dataObject.AddLink(fileGroupID, -newFileId, false);//Не проверяем (это бы замедлило выполнение)

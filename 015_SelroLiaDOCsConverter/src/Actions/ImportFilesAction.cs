@@ -366,9 +366,9 @@ namespace SelroLia.DOCs.Converter.Actions
 
 							if( alreadyImportedObject != null )
 							{
-								if( this._context.FindNewObject( alreadyImportedObject.Key.Id, -this._parameterGroup.Key.Id, ImportedObjectType.Array ) == 0 )
+								if( this._context.FindNewObject( alreadyImportedObject.Key.Id, -this._parameterGroup.Key.Id, ImportedObjectType.Object ) == 0 )
 								{
-									this._context.RegisterCompleteImportedObject( new GuidKey( id1, alreadyImportedObject.Key.Guid ), -this._parameterGroup.Key.Id, alreadyImportedObject.Key.Id, ImportedObjectType.Array );
+									this._context.RegisterCompleteImportedObject( new GuidKey( id1, alreadyImportedObject.Key.Guid ), -this._parameterGroup.Key.Id, alreadyImportedObject.Key.Id, ImportedObjectType.Object );
 								}
 							}
 							else if( newComplexFileDataObject.ClassId != -1 )
@@ -414,12 +414,12 @@ namespace SelroLia.DOCs.Converter.Actions
 
 			Guid newclassguid = Guid.NewGuid();
 			ImportOneFilesClassAction importOneFiles = new ImportOneFilesClassAction(
-					   _sourceDatabase, GroupId, _sourceGroupGuid, Resources.Type, new ImportContext( Database, ImportMode.NewObjects, fileName, false )
+					   _sourceDatabase, GroupId, _sourceGroupGuid, Properties.Resources.Type, new ImportContext( Database, ImportMode.NewInstance, fileName, false )
 					   {
 						   LegacyLinks = this._context.LegacyLinks
 					   }, this._objectAccess, SystemParameterGroups.Files );
 
-			importOneFiles.SetClassParameters( newclassguid, 0, string.Format( "{0}.\"{1}\"", Resources.File, Extension ), string.Format( "{0}.{1}", Resources.File, Extension ),
+			importOneFiles.SetClassParameters( newclassguid, 0, string.Format( "{0}.\"{1}\"", Properties.Resources.File, Extension ), string.Format( "{0}.{1}", Properties.Resources.File, Extension ),
 				true, Extension, "", 0, 0, false, false, 0, true );
 			// The class list is replaced with the one returned by the import, so later lookups in
 			// this run see the new class.
@@ -814,7 +814,7 @@ namespace SelroLia.DOCs.Converter.Actions
 
 			var savePortionList = new List<ReferenceDataObject>( WriteCollectionPageSize );
 
-			this.subCaptionMessage = string.Format( Resources.CreateObjectsMessage, groups.GetMasterGroup().Caption ) + Resources.CountMessage;
+			this.subCaptionMessage = string.Format( Properties.Resources.CreateObjectsMessage, groups.GetMasterGroup().Caption ) + Properties.Resources.CountMessage;
 			int counter = 0;
             _importPageNumber = 0;
 			subTotalCount = importedDataObjects.Count();
@@ -1094,9 +1094,9 @@ WHERE ISNULL(a.ParentID,0) = @ParentID AND a.docid > 0 AND
 
                                 if( existingDataObject != null )
                                 {
-                                    if( this._context.FindNewObject( existingDataObject.Key.Id, -this._parameterGroup.Key.Id, ImportedObjectType.Array ) == 0 )
+                                    if( this._context.FindNewObject( existingDataObject.Key.Id, -this._parameterGroup.Key.Id, ImportedObjectType.Object ) == 0 )
                                     {
-                                        this._context.RegisterCompleteImportedObject( new GuidKey( s_ObjectID, alternateKeyGuid ), -this._parameterGroup.Key.Id, existingDataObject.Key.Id, ImportedObjectType.Array );
+                                        this._context.RegisterCompleteImportedObject( new GuidKey( s_ObjectID, alternateKeyGuid ), -this._parameterGroup.Key.Id, existingDataObject.Key.Id, ImportedObjectType.Object );
                                     }
                                 }
                                 else
@@ -1195,9 +1195,9 @@ WHERE ISNULL(a.ParentID,0) = @ParentID AND a.docid > 0 AND
                                         existingDataObject = FindExistingByPath( newDataObject, referenceGateway );
                                         if( existingDataObject != null )
                                         {
-                                            if( this._context.FindNewObject( existingDataObject.Key.Id, -this._parameterGroup.Key.Id, ImportedObjectType.Array ) == 0 )
+                                            if( this._context.FindNewObject( existingDataObject.Key.Id, -this._parameterGroup.Key.Id, ImportedObjectType.Object ) == 0 )
                                             {
-                                                this._context.RegisterCompleteImportedObject( new GuidKey( s_ObjectID, existingDataObject.Key.Guid ), -this._parameterGroup.Key.Id, existingDataObject.Key.Id, ImportedObjectType.Array );
+                                                this._context.RegisterCompleteImportedObject( new GuidKey( s_ObjectID, existingDataObject.Key.Guid ), -this._parameterGroup.Key.Id, existingDataObject.Key.Id, ImportedObjectType.Object );
                                             }
                                             // When a record with the same path already exists in
                                             // the destination, it is only mapped, and its children
@@ -1294,7 +1294,7 @@ WHERE ISNULL(a.ParentID,0) = @ParentID AND a.docid > 0 AND
 			var parameter = referenceGateway.Group.Parameters.Find( SystemFileReferenceFields.Path );
 			var loadSettings = GetDefaultLoadSettings( referenceGateway.Group );
 
-			loadSettings.SearchTerms = new TermGroup( TermGroupItemType.And )
+			loadSettings.SearchTerms = new TermGroup( TermGroupItemType.Default )
 			{
 				Items = new List<TermGroupItem>
 				{
@@ -1347,7 +1347,7 @@ WHERE ISNULL(a.ParentID,0) = @ParentID AND a.docid > 0 AND
 
 
 			this.subTotalCount = 0;
-			this.subCaptionMessage = string.Format( Resources.CreateObjectsMessage, "Файлы" ) + Resources.CountMessage;
+			this.subCaptionMessage = string.Format( Properties.Resources.CreateObjectsMessage, "Файлы" ) + Properties.Resources.CountMessage;
 
 			RunByObject( session );
 		}

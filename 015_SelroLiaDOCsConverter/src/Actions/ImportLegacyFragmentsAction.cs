@@ -7,12 +7,13 @@ using SelroLia.DOCs.DatabaseObjects;
 using SelroLia.DOCs.DatabaseObjects.Gateways;
 using SelroLia.DOCs.DatabaseObjects.Import;
 using SelroLia.DOCs.Queries;
+using SelroLia.DOCs.Server.Common.Validators;
 
 namespace SelroLia.DOCs.Converter.Actions
 {
   class ImportLegacyFragmentsAction : ImportRefrenceObjectsAction
   {
-    public ImportLegacyFragmentsAction( DatabaseGateway SourceDatabase, string Caption, ImportContext context ) : base( SourceDatabase, 0, SystemParameterGroups.Files, Caption, context )
+    public ImportLegacyFragmentsAction( DatabaseGateway SourceDatabase, string Caption, ImportContext context ) : base( SourceDatabase, 0, SystemParameterGroups.Files, Caption, context, false, SystemParameterGroups.Files, 1 )
     {
     }
 
@@ -46,7 +47,7 @@ namespace SelroLia.DOCs.Converter.Actions
       {
         System.Data.Common.DbDataReader reader = null;
 
-        string sqlQuery = Repository.GetQuery( DatabaseServerType, "Converter.Fragments.CountFragments", DatabaseSqlQueryProcessor.Production );
+        string sqlQuery = Queries.Repository.GetQuery( _sourceDatabase.DatabaseServer, "Converter.Fragments.CountFragments", SqlValidatorMode.None );
 
         try
         {
@@ -71,7 +72,7 @@ namespace SelroLia.DOCs.Converter.Actions
       {
         int subCount = 0;
 
-        string sqlQuery = Repository.GetQuery( DatabaseServerType, "Converter.Fragments.ReadFragments", DatabaseSqlQueryProcessor.Production );
+        string sqlQuery = Queries.Repository.GetQuery( _sourceDatabase.DatabaseServer, "Converter.Fragments.ReadFragments", SqlValidatorMode.None );
 
         using( DbDataReader reader = localSourceSession.Database.ExecuteReader( sqlQuery, -1 ) )
         {

@@ -353,7 +353,7 @@ FROM [dbo].[MessageRecipient] where [MessageID] = {0}";
                 messageloadSettings.States.Clear();
 
                 ReferenceDataObject privateFolder = MailGateway.GetPrivateFolder(user.Key.Id, messageloadSettings);
-                messageloadSettings.States.Add(ReferenceDataObject.States.Active);
+                messageloadSettings.States.Add(ReferenceDataObject.States.Normal);
 
                 foreach (ReferenceDataObject obj in MailGateway.GetReferenceData(messageloadSettings, privateFolder.Key.Id, 0, false))
                 {
@@ -409,7 +409,7 @@ FROM [dbo].[MessageRecipient] where [MessageID] = {0}";
                     userloadSettings.States.Add(ReferenceDataObject.States.Normal);
 
                     DataLoadSettings messageloadSettings = new DataLoadSettings(_groups);
-                    userloadSettings.TreeMode = DataLoadSettings.LoadTreeMode.Definition;
+                    userloadSettings.TreeMode = DataLoadSettings.LoadTreeMode.Default;
 
                     foreach (ParameterGroup e in tree)
                     {
@@ -553,8 +553,8 @@ ON user1.UserID = AuthorID WHERE isNull(Mi.Deleted,0) = 0 order by Mi.MessageID"
 
                     // The progress total counts MessageRecipient rows, one per incoming item.
                     subTotalCount = GetObjectsCount("MessageID", "MessageRecipient");
-                    subCaptionMessage = string.Format(Resources.ReadObjectsMessage, ParPlaces.Caption)
-                        + Resources.CountMessage;
+                    subCaptionMessage = string.Format(Properties.Resources.ReadObjectsMessage, ParPlaces.Caption)
+                        + Properties.Resources.CountMessage;
                     subCounter = 1;
 
                     DbDataReader sourceReader = null;
@@ -581,13 +581,13 @@ ON user1.UserID = AuthorID WHERE isNull(Mi.Deleted,0) = 0 order by Mi.MessageID"
                             oldMessage = FindDestinationObject(referenceGateway, loadSettings, guid);
                             if (oldMessage != null)
                             {
-                                if (_context.FindNewObject(oldMessage.Key.Id, -SourceGroup.NewId, ImportedObjectType.ReferenceObject) == 0)
+                                if (_context.FindNewObject(oldMessage.Key.Id, -SourceGroup.NewId, ImportedObjectType.Object) == 0)
                                 {
                                     _context.RegisterCompleteImportedObject(
                                         new GuidKey(oldMessage.Key.Id, oldMessage.Key.Guid),
                                         -SourceGroup.NewId,
                                         -oldMessage.Key.Id,
-                                        ImportedObjectType.ReferenceObject);
+                                        ImportedObjectType.Object);
 
                                 }
                             }
@@ -823,7 +823,7 @@ Select m.rowguid, d1.DocID, 0 RefrenceID from AttachedDoc d1 join MessageRecipie
                                         // For a reference object, the parent is the destination
                                         // element mapped from the old RefrenceID. If no mapping
                                         // exists, the row yields no link.
-                                        oldParrentId = _context.FindNewObject(oldMessageId, 0, ImportedObjectType.Element);
+                                        oldParrentId = _context.FindNewObject(oldMessageId, 0, ImportedObjectType.Object);
                                         if (oldParrentId != 0)
                                         {
                                             parrents.Add(-oldParrentId);
@@ -834,7 +834,7 @@ Select m.rowguid, d1.DocID, 0 RefrenceID from AttachedDoc d1 join MessageRecipie
                                     {
                                         // The attachment is linked only when the attached object
                                         // itself was imported under that parent.
-                                        int newId = _context.FindNewObject(oldRejister, parentId, ImportedObjectType.ReferenceObject);
+                                        int newId = _context.FindNewObject(oldRejister, parentId, ImportedObjectType.Object);
                                         if ( newId > 0)
                                         {
                                             // Regestered objects
@@ -990,8 +990,8 @@ FROM [dbo].[MessageInfo] Mi join UserStruct user1 ON user1.UserID = AuthorID WHE
                     subCounter = 1;
                     // The progress total counts MessageInfo rows.
                     subTotalCount = GetObjectsCount("MessageID", "MessageInfo");
-                    subCaptionMessage = string.Format(Resources.ReadObjectsMessage, ParPlaces.Caption)
-                        + Resources.CountMessage;
+                    subCaptionMessage = string.Format(Properties.Resources.ReadObjectsMessage, ParPlaces.Caption)
+                        + Properties.Resources.CountMessage;
 
                     DbDataReader sourceReader = null;
 
@@ -1014,7 +1014,7 @@ FROM [dbo].[MessageInfo] Mi join UserStruct user1 ON user1.UserID = AuthorID WHE
                             oldMessage = oldMessage = FindDestinationObject(referenceGateway, loadSettings, guid);
                             if (oldMessage != null)
                             {
-                                if (_context.FindNewObject(oldMessage.Key.Id, -SourceGroup.NewId, ImportedObjectType.ReferenceObject) == 0)
+                                if (_context.FindNewObject(oldMessage.Key.Id, -SourceGroup.NewId, ImportedObjectType.Object) == 0)
                                 {
                                     // The source MessageID is registered as the key id here,
                                     // whereas CreateInMessages registers the destination id.
@@ -1022,7 +1022,7 @@ FROM [dbo].[MessageInfo] Mi join UserStruct user1 ON user1.UserID = AuthorID WHE
                                         new GuidKey(refrenceId, oldMessage.Key.Guid),
                                         -SourceGroup.NewId,
                                         -oldMessage.Key.Id,
-                                        ImportedObjectType.ReferenceObject);
+                                        ImportedObjectType.Object);
                                 }
                             }
                             else
@@ -1165,7 +1165,7 @@ FROM [dbo].[MessageInfo] Mi join UserStruct user1 ON user1.UserID = AuthorID WHE
 
         public override string ToString()
         {
-            return string.Format(Resources.CreateObjectsMessage, _caption);
+            return string.Format(Properties.Resources.CreateObjectsMessage, _caption);
         }
     }
 }

@@ -72,7 +72,7 @@ namespace SelroLia.DOCs.Converter.Actions
 				// mapped to a new user through that group.
 				if (UsersscidOLD == 0)
 				{
-					throw new ArgumentException(Resources.UsersReferenceWillBeImported);
+					throw new ArgumentException(Properties.Resources.UsersReferenceWillBeImported);
 				}
 
 				int UsersIDNew = ((PrimaryKey)gateway.GetParameterGroup(SystemParameterGroups.Users, true).Key).Id;
@@ -127,14 +127,14 @@ namespace SelroLia.DOCs.Converter.Actions
 										// The negated new key of the Users group is passed as the
 										// owner argument of the lookup; a result of 0 means the
 										// old user has no new counterpart and the row is skipped.
-										int UIDNew = _context.FindNewObject(cedr.GetInt32(1), -UsersIDNew, ImportedObjectType.Person);
+										int UIDNew = _context.FindNewObject(cedr.GetInt32(1), -UsersIDNew, ImportedObjectType.Object);
 										int DOCOBJNew = cedr.GetInt32(2);
 										// A nonzero DocID marks a right on a single object, zero
 										// marks a right on the whole group.
 										if (DOCOBJNew != 0)
 										{
 											int ACCID = _legacyAccess.Find(cedr.GetInt32(0), LegacyAccessTypes.AccessType.CommandObjects);
-											DOCOBJNew = _context.FindNewObject(DOCOBJNew, -DatainsID, ImportedObjectType.Person);
+											DOCOBJNew = _context.FindNewObject(DOCOBJNew, -DatainsID, ImportedObjectType.Object);
 											if (ACCID != 0 && UIDNew != 0 && DatainsID != 0 && DOCOBJNew != 0)
 											{
 												_legacyAccess.AddObjectAccess(DatainsID, DOCOBJNew, UIDNew, ACCID);
@@ -160,7 +160,7 @@ namespace SelroLia.DOCs.Converter.Actions
 		}
 		public override string ToString()
 		{
-			return Resources.ReferenceAccessImport;
+			return Properties.Resources.ReferenceAccessImport;
 		}
 	}
 }

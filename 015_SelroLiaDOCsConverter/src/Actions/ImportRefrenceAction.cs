@@ -1,4 +1,5 @@
 using System;
+using Index = SelroLia.DOCs.Data.Index;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Globalization;
@@ -433,19 +434,14 @@ Where ParFieldName Not Like 'Lre_%'";
                                             {
                                                 case ParameterTypeId.Date:
                                                 case ParameterTypeId.Image:
-                                                case ParameterTypeId.Table:
+                                                case ParameterTypeId.DataTable:
                                                 case ParameterTypeId.Text:
                                                 case ParameterTypeId.Time:
-                                                case ParameterTypeId.UserFunction:
-                                                case ParameterTypeId.UserReferenceList:
-                                                case ParameterTypeId.UserReferenceTree:
                                                     tmp = "0";
                                                     parameter.DefaultValue = tmp;
                                                     break;
-                                                case ParameterTypeId.Integer:
-                                                case ParameterTypeId.Integer64:
-                                                case ParameterTypeId.Long:
-                                                case ParameterTypeId.Celling:
+                                                case ParameterTypeId.Int:
+                                                case ParameterTypeId.BigInt:
                                                     int sint = 0;
                                                     // Example: "12" stays "12"; "abc" becomes "0"; a
                                                     // value beyond Int32 range also fails to parse and
@@ -456,9 +452,8 @@ Where ParFieldName Not Like 'Lre_%'";
                                                         parameter.DefaultValue = "0";
                                                     break;
                                                 case ParameterTypeId.Float:
-                                                case ParameterTypeId.Currency:
-                                                case ParameterTypeId.BigDecimal:
-                                                case ParameterTypeId.Duration:
+                                                case ParameterTypeId.Money:
+                                                case ParameterTypeId.Decimal:
                                                     double sfloat = 0;
                                                     if (Double.TryParse(tmp, NumberStyles.Any, CultureInfo.InvariantCulture, out sfloat))
                                                         parameter.DefaultValue = sfloat.ToString();
@@ -467,7 +462,6 @@ Where ParFieldName Not Like 'Lre_%'";
                                                     break;
                                                 case ParameterTypeId.Binary:
                                                 case ParameterTypeId.Guid:
-                                                case ParameterTypeId.View:
                                                     parameter.DefaultValue = "";
                                                     break;
                                                 case ParameterTypeId.Boolean:
@@ -504,15 +498,15 @@ Where ParFieldName Not Like 'Lre_%'";
                                         {
                                             switch ((ParameterTypeId)parameterType)
                                             {
-                                                case ParameterTypeId.Ansichar:
-                                                case ParameterTypeId.String:
-                                                    parameter.ParameterType = ParameterTypeId.Utf8Char;
+                                                case ParameterTypeId.VarChar:
+                                                case ParameterTypeId.Char:
+                                                    parameter.ParameterType = ParameterTypeId.NVarChar;
                                                     break;
-                                                case ParameterTypeId.Blob:
-                                                    parameter.ParameterType = ParameterTypeId.Blob;
+                                                case ParameterTypeId.VarBinary:
+                                                    parameter.ParameterType = ParameterTypeId.VarBinary;
                                                     break;
                                                 case ParameterTypeId.Image:
-                                                    parameter.ParameterType = ParameterTypeId.PngImage;
+                                                    parameter.ParameterType = ParameterTypeId.Image;
                                                     break;
                                                 default:
                                                     parameter.ParameterType = (ParameterTypeId)parameterType;
@@ -523,14 +517,14 @@ Where ParFieldName Not Like 'Lre_%'";
                                         {
                                             switch ((ParameterTypeId)parameterType)
                                             {
-                                                case ParameterTypeId.Ansichar:
-                                                    parameter.ParameterType = ParameterTypeId.String;
+                                                case ParameterTypeId.VarChar:
+                                                    parameter.ParameterType = ParameterTypeId.Char;
                                                     break;
                                                 case ParameterTypeId.Text:
-                                                    parameter.ParameterType = ParameterTypeId.Utf8Char;
+                                                    parameter.ParameterType = ParameterTypeId.NVarChar;
                                                     break;
-                                                case ParameterTypeId.Blob:
-                                                    parameter.ParameterType = ParameterTypeId.Blob;
+                                                case ParameterTypeId.VarBinary:
+                                                    parameter.ParameterType = ParameterTypeId.VarBinary;
                                                     break;
                                                 default:
                                                     parameter.ParameterType = (ParameterTypeId)parameterType;
@@ -562,7 +556,7 @@ Where ParFieldName Not Like 'Lre_%'";
                                 if (revertParameter)
                                     parameter.ListType = ParameterValueListType.None;
 
-                                parameter.ActivityStatus = ParameterActivityStatus.ReadWrite;
+                                parameter.ActivityStatus = Model.Structure.ParameterActivityStatus.Normal;
                                 parameter.UnitGuid = Guid.Empty;
                                 parameter.IsIndexed = false;
                                 // String lengths over 4000 become -1 (unlimited). For example,
@@ -824,7 +818,7 @@ Where ParFieldName Not Like 'Lre_%'";
                                             if (goupType == 34 || goupType == 35 || goupType == 36)
                                             {
                                                 parameterGroup.GroupType = ParameterGroupType.Link;
-                                                parameterGroup.LinkVisibility = LinkVisibility.NotTreeNotFilter;
+                                                parameterGroup.LinkVisibility = LinkVisibility.Anywhere;
 
                                                 if (linkedGroup != 0)
                                                 {
@@ -838,7 +832,7 @@ Where ParFieldName Not Like 'Lre_%'";
                                             {
                                                 case 0:
                                                 case 3:
-                                                    parameterGroup.GroupType = ParameterGroupType.Group;
+                                                    parameterGroup.GroupType = ParameterGroupType.Table;
                                                     break;
                                                 case 1:
                                                 case 2:
@@ -847,7 +841,7 @@ Where ParFieldName Not Like 'Lre_%'";
                                                 case 31:
                                                 case 40:
                                                 case 110:
-                                                    parameterGroup.GroupType = ParameterGroupType.List;
+                                                    parameterGroup.GroupType = ParameterGroupType.TableOneToMany;
                                                     break;
                                                 case 5:
                                                 case 13:
@@ -863,46 +857,46 @@ Where ParFieldName Not Like 'Lre_%'";
                                                 case 332:
                                                 case 333:
                                                 case 334:
-                                                    parameterGroup.GroupType = ParameterGroupType.HierarchyList;
+                                                    parameterGroup.GroupType = ParameterGroupType.HierarchyTable;
                                                     break;
                                                 case 33:
                                                 case 38:
                                                     parameterGroup.Caption = " Документы";
                                                     parameterGroup.GroupType = ParameterGroupType.Link;
-                                                    parameterGroup.LinkType = LinkType.MasterToChild;
-                                                    parameterGroup.LinkVisibility = LinkVisibility.Invisible;
+                                                    parameterGroup.LinkType = LinkType.OneToMany;
+                                                    parameterGroup.LinkVisibility = LinkVisibility.None;
                                                     break;
                                                 case 37:
                                                     parameterGroup.GroupType = ParameterGroupType.Link;
-                                                    parameterGroup.LinkType = LinkType.OutsideToChild;
-                                                    parameterGroup.LinkVisibility = LinkVisibility.Invisible;
+                                                    parameterGroup.LinkType = LinkType.ManyToMany;
+                                                    parameterGroup.LinkVisibility = LinkVisibility.None;
                                                     break;
                                                 case 128:
                                                     parameterGroup.GroupType = ParameterGroupType.Link;
-                                                    parameterGroup.LinkType = LinkType.OutsideToChild;
-                                                    parameterGroup.LinkVisibility = LinkVisibility.Invisible;
+                                                    parameterGroup.LinkType = LinkType.ManyToMany;
+                                                    parameterGroup.LinkVisibility = LinkVisibility.None;
                                                     break;
                                                 case 34:
                                                     parameterGroup.GroupType = ParameterGroupType.Link;
-                                                    parameterGroup.LinkVisibility = LinkVisibility.NotTreeNotFilter;
+                                                    parameterGroup.LinkVisibility = LinkVisibility.Anywhere;
                                                     // linkedMasterTable stays 0 when there is no
                                                     // counterpart, so 34 < 0 is false and the link
                                                     // becomes MasterToOutside. For type 35 the same case
                                                     // gives ChildToMaster.
-                                                    parameterGroup.LinkType = goupType < linkedMasterTable ? LinkType.OutsideToChild : LinkType.MasterToOutside;
+                                                    parameterGroup.LinkType = goupType < linkedMasterTable ? LinkType.ManyToMany : LinkType.ManyToMany;
                                                     break;
                                                 case 35:
                                                     parameterGroup.GroupType = ParameterGroupType.Link;
-                                                    parameterGroup.LinkVisibility = LinkVisibility.NotTreeNotFilter;
-                                                    parameterGroup.LinkType = goupType < linkedMasterTable ? LinkType.MasterToChild : LinkType.ChildToMaster;
+                                                    parameterGroup.LinkVisibility = LinkVisibility.Anywhere;
+                                                    parameterGroup.LinkType = goupType < linkedMasterTable ? LinkType.OneToMany : LinkType.ManyToOne;
                                                     break;
                                                 case 36:
                                                     parameterGroup.GroupType = ParameterGroupType.Link;
-                                                    parameterGroup.LinkType = LinkType.MasterToChild;
-                                                    parameterGroup.LinkVisibility = LinkVisibility.NotTreeNotFilter;
+                                                    parameterGroup.LinkType = LinkType.OneToMany;
+                                                    parameterGroup.LinkVisibility = LinkVisibility.Anywhere;
                                                     break;
                                                 default:
-                                                    parameterGroup.GroupType = ParameterGroupType.Group;
+                                                    parameterGroup.GroupType = ParameterGroupType.Table;
                                                     break;
                                             }
                                         }
@@ -963,7 +957,7 @@ Where ParFieldName Not Like 'Lre_%'";
                                         }
                                     }
                                     else if (reader.GetName(i) == "IsVisible")
-                                        parameterGroup.Visibility = parameterGroup.Key.Guid == SystemParameterGroups.Documents || reader.GetInt32(i) != 0 ? ParameterGroupVisibility.VisibleAndSearchable : ParameterGroupVisibility.NotVisible;
+                                        parameterGroup.Visibility = parameterGroup.Key.Guid == SystemParameterGroups.Documents || reader.GetInt32(i) != 0 ? Model.Structure.ParameterGroupVisibility.Visible : Model.Structure.ParameterGroupVisibility.Invisible;
                                     else if (reader.GetName(i) == "LinkedGroup")
                                     {
                                         if (reader.GetInt32(i) > 0)
@@ -1070,7 +1064,7 @@ Where ParFieldName Not Like 'Lre_%'";
                                     else if (reader.GetName(i) == "SupportsDesktop")
                                         parameterGroup.SupportsDesktop = parameterGroup.Key.Guid == SystemParameterGroups.Documents || reader.GetInt32(i) != 0;
                                     else if (reader.GetName(i) == "SupportsNodeType")
-                                        parameterGroup.SupportsClasses = parameterGroup.Key.Guid == SystemParameterGroups.Documents || parameterGroup.GroupType == ParameterGroupType.Group || parameterGroup.GroupType == ParameterGroupType.HierarchyList || reader.GetInt32(i) != 0;
+                                        parameterGroup.SupportsClasses = parameterGroup.Key.Guid == SystemParameterGroups.Documents || parameterGroup.GroupType == ParameterGroupType.Table || parameterGroup.GroupType == ParameterGroupType.HierarchyTable || reader.GetInt32(i) != 0;
                                     else if (reader.GetName(i) == "SupportsSystemObjects")
                                         parameterGroup.SupportsSystemObjects = reader.GetInt32(i) != 0;
                                     else if (reader.GetName(i) == "DirectAccess")
@@ -1249,7 +1243,7 @@ Where ParFieldName Not Like 'Lre_%'";
 
         public override string ToString()
         {
-            return String.Format(Resources.ReferenceStructureImport, _caption);
+            return String.Format(Properties.Resources.ReferenceStructureImport, _caption);
         }
     }
 }

@@ -152,7 +152,7 @@ namespace SelroLia.DOCs.Converter.Actions
 
         public override string ToString()
         {
-            return string.Format(Resources.ImportObjectsMessage, _caption);
+            return string.Format(Properties.Resources.ImportObjectsMessage, _caption);
         }
 
         #endregion
@@ -212,11 +212,11 @@ namespace SelroLia.DOCs.Converter.Actions
         protected virtual void SaveHierarchy(ReferenceGateway referenceGateway, ParameterGroupCollection groups)
         {
             var group = groups.GetMasterGroup();
-            if (group.HierarchyType == ParameterGroupHierarchyType.ComplexHierarchy)
+            if (group.HierarchyType == ParameterGroupHierarchyType.Complex)
             {
                 subTotalCount = 0;
                 RaiseMessage(0, 0);
-                subCaptionMessage = string.Format(Resources.CreateComplexHierarchy, group.Caption) + Resources.CountMessage;
+                subCaptionMessage = string.Format(Properties.Resources.CreateComplexHierarchy, group.Caption) + Properties.Resources.CountMessage;
                 var importGateway = new ImportGateway(referenceGateway.Database, DefaultSession);
                 var links = new List<HierarchyLinkData>();
                 int count = _hierarchyLinks.Count();
@@ -915,7 +915,7 @@ namespace SelroLia.DOCs.Converter.Actions
                                     // хоть и идут дефолтными при создании пустого объекта, то связанную с ним группу не добавляем.
                                     // И соответственно не добавляем классу в ChildGroups через Changes.AddedParameterGroup.
                                     // ChildObjectClasses добавляется далее, т.к. классы вноситься из других групп.
-                                    if (parameterGroup.GroupType != ParameterGroupType.ReferenceObject)//Flex-73576 2) Не добавляю к классу системные группы
+                                    if (parameterGroup.GroupType != ParameterGroupType.Reference)//Flex-73576 2) Не добавляю к классу системные группы
                                         if (!classUsedGroups.ContainsKey(parameterGroup.Key.Guid))
                                             classUsedGroups.Add(parameterGroup.Key.Guid, parameterGroup);
                             }
@@ -938,7 +938,7 @@ namespace SelroLia.DOCs.Converter.Actions
                                 // хоть и идут дефолтными при создании пустого объекта, то связанную с ним группу не добавляем.
                                 // И соответственно не добавляем классу в ChildGroups через Changes.AddedParameterGroup.
                                 // ChildObjectClasses добавляется далее, т.к. классы вноситься из других групп.
-                                if (parameterGroup.GroupType != ParameterGroupType.ReferenceObject)//Flex-73576 2) Не добавляю к классу системные группы
+                                if (parameterGroup.GroupType != ParameterGroupType.Reference)//Flex-73576 2) Не добавляю к классу системные группы
                                     if (!classUsedGroups.ContainsKey(parameterGroup.Key.Guid))
                                         classUsedGroups.Add(parameterGroup.Key.Guid, parameterGroup);
 
@@ -1047,7 +1047,7 @@ namespace SelroLia.DOCs.Converter.Actions
                 // The mapped class id is stored negated; when there is no legacy mapping the
                 // context lookup is used, and a result of 0 falls back to the default class of the
                 // group.
-                createddataObject.ClassId = newClassId > 0 ? -newClassId : -_context.FindNewObject(createddataObject.ClassId, OldGroupID, ImportedObjectType.ObjectClass);
+                createddataObject.ClassId = newClassId > 0 ? -newClassId : -_context.FindNewObject(createddataObject.ClassId, OldGroupID, ImportedObjectType.Class);
 
                 if (createddataObject.ClassId == 0)
                     createddataObject.ClassId = defaultGroupclassID;
@@ -1123,7 +1123,7 @@ namespace SelroLia.DOCs.Converter.Actions
                     #region Создать запрос
 
                     string sqlQuery = "";
-                    subCaptionMessage = string.Format(Resources.QueryExecution, ParPlaces.Caption) + Resources.CountMessage;
+                    subCaptionMessage = string.Format(Properties.Resources.QueryExecution, ParPlaces.Caption) + Properties.Resources.CountMessage;
                     RaiseMessage(1, 1);
 
                     if (ParPlaces.hasQueryParameter == 1)
@@ -1192,9 +1192,9 @@ namespace SelroLia.DOCs.Converter.Actions
                                     // An object already in the destination is only registered in
                                     // the context, once, so later lookups of its old id find it;
                                     // it is not created again.
-                                    if (_context.FindNewObject(id, -(int)NewGroupId, ImportedObjectType.ReferenceObject) == 0)
+                                    if (_context.FindNewObject(id, -(int)NewGroupId, ImportedObjectType.Object) == 0)
                                     {
-                                        _context.RegisterCompleteImportedObject(new GuidKey(id, rdo.Key.Guid), -(int)NewGroupId, rdo.Key.Id, ImportedObjectType.ReferenceObject);
+                                        _context.RegisterCompleteImportedObject(new GuidKey(id, rdo.Key.Guid), -(int)NewGroupId, rdo.Key.Id, ImportedObjectType.Object);
                                     }
                                     continue;
                                 }
@@ -1237,7 +1237,7 @@ namespace SelroLia.DOCs.Converter.Actions
                                         {
                                             if (PG.IsLink)
                                             {
-                                                if (PG.LinkType == LinkType.Association)
+                                                if (PG.LinkType == LinkType.ManyToMany)
                                                 {
                                                     int classKey = dataObject.LinkedObjectClassId;
                                                     int objectKey = dataObject.LinkedObjectId;
@@ -1428,8 +1428,8 @@ namespace SelroLia.DOCs.Converter.Actions
                     // Progress for each row is shown only once a total has been set.
                     if (subTotalCount > 0)
                     {
-                        subCaptionMessage = String.Format(Resources.ReadObjectsMessage, ParPlaces.Caption)
-                            + Resources.CountMessage;
+                        subCaptionMessage = String.Format(Properties.Resources.ReadObjectsMessage, ParPlaces.Caption)
+                            + Properties.Resources.CountMessage;
                         RaiseMessage(SourceGroup.SourceObjectCount, 0);
                     }
                 }
@@ -1456,7 +1456,7 @@ namespace SelroLia.DOCs.Converter.Actions
                     nextGuid = Refsreader.GetGuid(guidOrdinal);
 
                     sourceGuid = nextGuid;
-                    if (PG.GroupType == ParameterGroupType.ReferenceObject)
+                    if (PG.GroupType == ParameterGroupType.Reference)
                     {
                         legacyObject = FindNewObject(SourceGroup, new GuidKey(priorId, Refsreader.GetGuid(guidOrdinal)));
                         // A GUID found through the legacy mapping means the object was imported
@@ -1484,9 +1484,9 @@ namespace SelroLia.DOCs.Converter.Actions
                 if (dataObject != null)
                 {//данные ранее уже были загружены и не нуждаются в новом создании
                     // Existing objects are registered in the context once and skipped.
-                    if (_context.FindNewObject(priorId, -(int)NewGroupId, ImportedObjectType.ReferenceObject) == 0)
+                    if (_context.FindNewObject(priorId, -(int)NewGroupId, ImportedObjectType.Object) == 0)
                     {
-                        _context.RegisterCompleteImportedObject(new GuidKey(priorId, dataObject.Key.Guid), -(int)NewGroupId, dataObject.Key.Id, ImportedObjectType.ReferenceObject);
+                        _context.RegisterCompleteImportedObject(new GuidKey(priorId, dataObject.Key.Guid), -(int)NewGroupId, dataObject.Key.Id, ImportedObjectType.Object);
                     }
                     continue;
                 }
@@ -1512,7 +1512,7 @@ namespace SelroLia.DOCs.Converter.Actions
 
                             // Class updates run only for tree or complex hierarchies, or when the
                             // row used extra groups.
-                            if (PG.HierarchyType == ParameterGroupHierarchyType.Tree || PG.HierarchyType == ParameterGroupHierarchyType.ComplexHierarchy || classUsedGroups.Count > 0)
+                            if (PG.HierarchyType == ParameterGroupHierarchyType.Simple || PG.HierarchyType == ParameterGroupHierarchyType.Complex || classUsedGroups.Count > 0)
                             {
                                 // Only real classes are handled: class ids below -1 are negated
                                 // new ids; each object id is handled once.
@@ -1521,7 +1521,7 @@ namespace SelroLia.DOCs.Converter.Actions
                                     var classObject = classes.Classes.Find(delegate (ClassObject ClassObject) { return ClassObject.Key.Id == Math.Abs((int)createddataObject.ClassId); });
                                     if (classObject != null)
                                     {
-                                        if (PG.HierarchyType == ParameterGroupHierarchyType.Tree || PG.HierarchyType == ParameterGroupHierarchyType.ComplexHierarchy)
+                                        if (PG.HierarchyType == ParameterGroupHierarchyType.Simple || PG.HierarchyType == ParameterGroupHierarchyType.Complex)
                                         {
                                             classesByDataObjectId.Add(createddataObject.Key.Id, classObject);
 
@@ -1550,7 +1550,7 @@ namespace SelroLia.DOCs.Converter.Actions
                         {
                             //Сохраняем в соответствии как связь GUID импортируемого объекта с его уже существующим. 
 
-                            if (PG.IsTable && (PG.GroupType == ParameterGroupType.ReferenceObject) )
+                            if (PG.IsTable && (PG.GroupType == ParameterGroupType.Reference) )
                                 legacyObject = SourceGroup.importedObjects.Insert(new LegacyObject(
                                      nextGuid, SourceGroup.OldGuid,
                                     priorId, SourceGroup.NewGuid, sourceGuid, SourceImport.auto, 0));
@@ -1558,7 +1558,7 @@ namespace SelroLia.DOCs.Converter.Actions
 
                         // current holds objects read so far, so complex-hierarchy parents are
                         // found only when they come before the child.
-                        if (PG.HierarchyType == ParameterGroupHierarchyType.ComplexHierarchy)
+                        if (PG.HierarchyType == ParameterGroupHierarchyType.Complex)
                         {
                             current.Add(createddataObject);
                         }
@@ -1572,7 +1572,7 @@ namespace SelroLia.DOCs.Converter.Actions
         {
             // The default extra step records complex-hierarchy links and always returns 0; a
             // return of -1 drops the row.
-            if (PG.HierarchyType == ParameterGroupHierarchyType.ComplexHierarchy)
+            if (PG.HierarchyType == ParameterGroupHierarchyType.Complex)
             {
                 Guid parenetGuid = Guid.Empty;
                 var parent = dataObjects.FirstOrDefault(r => r.Key.Id == dataObject.ParentId);
@@ -1670,7 +1670,7 @@ namespace SelroLia.DOCs.Converter.Actions
                             string sqlQuery = "";
                             if (raiseMessage)
                             {
-                                subCaptionMessage = string.Format(Resources.ReadObjectsMessage, ParPlaces.Caption) + Resources.CountMessage;
+                                subCaptionMessage = string.Format(Properties.Resources.ReadObjectsMessage, ParPlaces.Caption) + Properties.Resources.CountMessage;
                                 RaiseMessage(1, 1);
                             }
 
@@ -1785,7 +1785,7 @@ namespace SelroLia.DOCs.Converter.Actions
 
                                 if (raiseMessage)
                                 {
-                                    subCaptionMessage = string.Format(Resources.ReadObjectsMessage, ParPlaces.Caption) + Resources.CountMessage;
+                                    subCaptionMessage = string.Format(Properties.Resources.ReadObjectsMessage, ParPlaces.Caption) + Properties.Resources.CountMessage;
                                     RaiseMessage(1, 1);
                                 }
 
@@ -1824,8 +1824,8 @@ namespace SelroLia.DOCs.Converter.Actions
                         {//Сигнатуры
                             Dictionary<int, List<Data.Signature>> Signatures = new Dictionary<int, List<Data.Signature>>();
                             ImportSignature(linked.ObjID, linked, null, Signatures);
-                            subCaptionMessage = String.Format(Resources.RegisterObjectLiks, ParPlaces.Caption, linked.Caption)
-                                + Resources.CountMessage;
+                            subCaptionMessage = String.Format(Properties.Resources.RegisterObjectLiks, ParPlaces.Caption, linked.Caption)
+                                + Properties.Resources.CountMessage;
                             // Progress counts signature owners but steps once per master group, so
                             // the counter may not reach the total.
                             int count = Signatures.Count();
@@ -1871,8 +1871,8 @@ namespace SelroLia.DOCs.Converter.Actions
                                 linkGroup = _groupsGateway.GetParameterGroup(linkParameterGroup.SlaveGroupId, true);
                             }
 
-                            subCaptionMessage = String.Format(Resources.RegisterObjectLiks, ParPlaces.Caption, linked.Caption)
-                                + Resources.CountMessage;
+                            subCaptionMessage = String.Format(Properties.Resources.RegisterObjectLiks, ParPlaces.Caption, linked.Caption)
+                                + Properties.Resources.CountMessage;
                             // The total is the number of master groups, which is also what the
                             // counter steps through.
                             int count = result.Count();
@@ -1896,7 +1896,7 @@ namespace SelroLia.DOCs.Converter.Actions
                                             {
                                                 if (linkParameterGroup != null && linkParameterGroup.IsLink)
                                                 {
-                                                    if (linkParameterGroup.LinkType == LinkType.Association)
+                                                    if (linkParameterGroup.LinkType == LinkType.ManyToMany)
                                                     {
                                                         int classKey = item3.LinkedObjectClassId;
                                                         int objectKey = item3.LinkedObjectId;
@@ -1964,8 +1964,8 @@ namespace SelroLia.DOCs.Converter.Actions
                 // when it is above zero.
                 subTotalCount = parPlaces.ObjectsCount;
 
-                subCaptionMessage = String.Format(Resources.ReadObjectsMessage, parPlaces.Caption)
-                           + Resources.CountMessage;
+                subCaptionMessage = String.Format(Properties.Resources.ReadObjectsMessage, parPlaces.Caption)
+                           + Properties.Resources.CountMessage;
 
                 return ImportObject(SourceGroup, parPlaces, null, referenceGateway, groups, classes, loadSettings);
             }
@@ -2043,7 +2043,7 @@ namespace SelroLia.DOCs.Converter.Actions
             // gateway is never null after construction, so this check is never taken.
             if (gateway == null)
                 return;
-            if (groups.GetMasterGroup().ActivityStatus == GroupActivityStatus.Actual)
+            if (groups.GetMasterGroup().ActivityStatus == GroupActivityStatus.Normal)
             {
                 var classes = new ClassesGateway(_groupsGateway).GetReferenceClasses(groups.Find(_legacyGroup.NewGuid).Key.Id, true, false);
 
@@ -2076,8 +2076,8 @@ namespace SelroLia.DOCs.Converter.Actions
                     sqlQuery = ParPlaces.SelectQuery;
                     #endregion
 
-                    subCaptionMessage = String.Format(Resources.ReadObjectsMessage, ParPlaces.Caption)
-                                                    + Resources.CountMessage;
+                    subCaptionMessage = String.Format(Properties.Resources.ReadObjectsMessage, ParPlaces.Caption)
+                                                    + Properties.Resources.CountMessage;
                     RaiseMessage(1, 1);
 
                     #region Получить список типов свойств из справочника свойств
@@ -2147,7 +2147,7 @@ namespace SelroLia.DOCs.Converter.Actions
         private bool SetParameterListObjects(ParameterInfo parameter, List<ReferenceDataObject> importedDataObjects, ParametersGateway parametersGateway)
         {
             // A parameter that is not a list cannot take values.
-            if (parameter.ListType == ParameterListType.None)
+            if (parameter.ListType == ParameterValueListType.None)
             {//вроде как некуда значения вносить  
                 return false;
             }
@@ -2200,8 +2200,8 @@ namespace SelroLia.DOCs.Converter.Actions
 
             // The search terms are set for this one query and cleared afterwards, so the shared
             // settings can be used again.
-            loadSettings.SearchTerms = new TermGroup(TermGroupItemType.And);
-            loadSettings.SearchTerms.AddTerm(referenceGateway.Group.Key.Id, SystemFields.ObjectId, OperationType.EqualTo, guid);
+            loadSettings.SearchTerms = new TermGroup(TermGroupItemType.Default);
+            loadSettings.SearchTerms.AddTerm(referenceGateway.Group.Key.Id, SystemFields.ObjectId, OperationType.Equal, guid);
             var objects = referenceGateway.GetReferenceData(loadSettings, 0, 0, false);
             loadSettings.SearchTerms = null;
 
@@ -2283,14 +2283,14 @@ namespace SelroLia.DOCs.Converter.Actions
 
                     if (gateway == null)
                         return;
-                    if (groups.GetMasterGroup().ActivityStatus == GroupActivityStatus.Actual)
+                    if (groups.GetMasterGroup().ActivityStatus == GroupActivityStatus.Normal)
                     {
                         // Stage schemes are loaded only for groups that support stages; if they
                         // are absent, PrepareDataObject ignores life-cycle columns.
                         if (groups.GetMasterGroup().SupportsStages)
                         {
                             schemeStageGateway = new SchemeStageGateway(destinationDatabaseSession.Database, DefaultSession);
-                            schemeData = schemeStageGateway.GetSchemes();
+                            schemeData = schemeStageGateway.GetSchemes(null);
                         }
 
                         var importedDataObjects = RunImportRefrenceObjects(_legacyGroup, destinationDatabaseSession, gateway, groups
@@ -2311,9 +2311,9 @@ namespace SelroLia.DOCs.Converter.Actions
                             }
                         }
 
-                        subCaptionMessage = String.Format(Resources.CreateObjectsMessage
+                        subCaptionMessage = String.Format(Properties.Resources.CreateObjectsMessage
                             , groups.GetMasterGroup().Caption)
-                            + Resources.CountMessage;
+                            + Properties.Resources.CountMessage;
 
                         subTotalCount = 0;
                         RaiseMessage(0, 0);
@@ -2443,7 +2443,7 @@ namespace SelroLia.DOCs.Converter.Actions
             {
                 loadSettings.LoadParameters.Parameters.Add(parameter.Key.Id);
             }
-            loadSettings.States.Add(ReferenceDataObject.States.Actual);
+            loadSettings.States.Add(ReferenceDataObject.States.Normal);
 
             return loadSettings;
         }
@@ -2455,7 +2455,7 @@ namespace SelroLia.DOCs.Converter.Actions
             {
                 loadSettings.LoadParameters.Parameters.Add(parameter.Key.Id);
             }
-            loadSettings.States.Add(ReferenceDataObject.States.Actual);
+            loadSettings.States.Add(ReferenceDataObject.States.Normal);
 
             return loadSettings;
         }
@@ -2466,8 +2466,8 @@ namespace SelroLia.DOCs.Converter.Actions
             // An empty result means no duplicates were found.
             if (result != string.Empty)
             {
-                result = string.Format(Resources.NotUniqueidentifierExists, parplaces.Caption) + "\r\n" + result ;
-                DialogResult dialogResult = MessageBox.Show(result + "\r\n" + Resources.ChangeSourceDatabase, Resources.CheckSimilarObjects.ToString(), MessageBoxButtons.OKCancel, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
+                result = string.Format(Properties.Resources.NotUniqueidentifierExists, parplaces.Caption) + "\r\n" + result ;
+                DialogResult dialogResult = MessageBox.Show(result + "\r\n" + Properties.Resources.ChangeSourceDatabase, Properties.Resources.CheckSimilarObjects.ToString(), MessageBoxButtons.OKCancel, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
 
                 if (dialogResult == DialogResult.Cancel)
                 {

@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.Converter.Actions
             using (var sourceDatabaseGateway = DatabaseGateway.CreateSqlGateway(this._sourceDatabase.ServerName, this._sourceDatabase.DatabaseName, this._sourceDatabase.UserName, this._sourceDatabase.Password, 1433, 600))
             {
                 var destinationSchemeGateway = new SchemeStageGateway(this._destinationDatabaseSession.Database, this.DefaultSession);
-                var destinationSchemeData = destinationSchemeGateway.GetSchemes();
+                var destinationSchemeData = destinationSchemeGateway.GetSchemes(null);
                 // The access cache must be loaded before new stages get their access group below.
                 if (!AccessCache.Instance.IsValid)
                     AccessCache.Instance.Initialize(this._destinationDatabaseSession.Database);
@@ -104,9 +104,9 @@ union Select 0,StatusCaption,'',0,0,0,0,0,0,0,'',rowguid From RefrenceStatus";
                                             new[]{new AccessObject{StageId = result.Id, GroupId = canEdit || canEditInclude ?
                                             AccessCache.Instance.AccessGroups[Common.SystemAccessGroups.ReferenceObject.Edit]:
                                             AccessCache.Instance.AccessGroups[Common.SystemAccessGroups.ReferenceObject.ReadOnly],
-                                                AccessTypeID = Common.AccessTypeID.Read,
-                                                 InheritedFrom = Common.AccessInheritedFrom.User
-                                       }});
+                                                AccessTypeID = Common.AccessTypeID.Stage,
+                                                 InheritedFrom = Common.AccessInheritedFrom.Own
+                                       }}, null);
                             }
                             // The scheme is saved after every row, so a failure part way through
                             // leaves the stages imported up to that point already linked to it.

@@ -58,7 +58,7 @@ namespace SelroLia.DOCs.Converter.Actions
             const String PostRoleClassGuid = "ea7c8581-c329-48bc-9e54-9becdccc5ae7";
             Guid secondParameterGuid = new Guid("7ac986dd-cbb4-4c0b-819e-7bdaa756c6a8");
 
-            int secondParameterId = GetParameter(groups, secondParameterGuid).Id;
+            int secondParameterId = GetParameter(groups, secondParameterGuid).Key.Id;
 
             const String PostQueryString = @"Select TypeID,isnull(name,''),IsNull(Comment,''),rowguid from [5F0F8D7C7D0D44C4BC0FC3F7D9F80776] 
 Where TypeID in (Select Post From UserStructAdditional)";
@@ -116,13 +116,13 @@ Where TypeID in (Select Post From UserStructAdditional)";
                                     refDataObject.Parameters.Add(new Parameter<string>(PostNameParameter, PostFullNameValue));
                                 }
                                 HierarchyLinkData linkData = new HierarchyLinkData();
-                                linkData.ObjectId = refDataObject.Id;
+                                linkData.ObjectId = refDataObject.Key.Id;
                                 linkData.ObjectId = refDataObject.ParentId;
                                 // Links are stored by guid because ids are not final before
                                 // import. RegisterHierarchyProfiles resolves them once the objects
                                 // are saved.
                                 HierarchyList.Add(new GuidLinkInfo(refDataObject.Key.Guid, rootPostObject.Key.Guid, linkData));
-                                refDataObject.ParentId = rootPostObject.Id;
+                                refDataObject.ParentId = rootPostObject.Key.Id;
                                 refDataObject.GroupId = PostGroupId;
                                 refDataObject.Parameters.Add(new Parameter(secondParameterId, null));
                                 importedDataObjects.Add(refDataObject);
@@ -132,9 +132,9 @@ Where TypeID in (Select Post From UserStructAdditional)";
                                 // The context is written only if it has no entry for this id in
                                 // this group yet. This keeps repeated runs from registering the
                                 // same object twice.
-                                if (_context.FindNewObject(PostId, -groups.Find(_legacyGroup.NewGuid).Id, ImportedObjectType.Reference) == 0)
+                                if (_context.FindNewObject(PostId, -groups.Find(_legacyGroup.NewGuid).Id, ImportedObjectType.Object) == 0)
                                 {
-                                    _context.RegisterCompleteImportedObject(new GuidKey(PostId, OldGuid), -groups.Find(_legacyGroup.NewGuid).Id, serverKey.Id, ImportedObjectType.Reference);
+                                    _context.RegisterCompleteImportedObject(new GuidKey(PostId, OldGuid), -groups.Find(_legacyGroup.NewGuid).Id, serverKey.Id, ImportedObjectType.Object);
                                 }
                                 AddExistingGuid(OldGuid, serverKey.Guid);
                             }
@@ -201,9 +201,9 @@ FROM [UserProfiles] Where UserProfilesID in (Select Profile From UserStructAddit
                                 {
                                     refDataObject.Parameters.Add(new Parameter<string>(ProfileNameParameter, ProfileFullNameValue));
                                 }
-                                refDataObject.ParentId = rootRoleObject.Id;
+                                refDataObject.ParentId = rootRoleObject.Key.Id;
                                 HierarchyLinkData linkData = new HierarchyLinkData();
-                                linkData.ObjectId = refDataObject.Id;
+                                linkData.ObjectId = refDataObject.Key.Id;
                                 linkData.ObjectId = refDataObject.ParentId;
                                 HierarchyList.Add(new GuidLinkInfo(refDataObject.Key.Guid, rootRoleObject.Key.Guid, linkData));
                                 refDataObject.GroupId = ProfileGroupId;
@@ -212,9 +212,9 @@ FROM [UserProfiles] Where UserProfilesID in (Select Profile From UserStructAddit
                             }
                             else
                             {
-                                if (_context.FindNewObject(ProfileId, -groups.Find(_legacyGroup.NewGuid).Id, ImportedObjectType.Reference) == 0)
+                                if (_context.FindNewObject(ProfileId, -groups.Find(_legacyGroup.NewGuid).Id, ImportedObjectType.Object) == 0)
                                 {
-                                    _context.RegisterCompleteImportedObject(new GuidKey(ProfileId, OldGuid), -groups.Find(_legacyGroup.NewGuid).Id, serverKey.Id, ImportedObjectType.Reference);
+                                    _context.RegisterCompleteImportedObject(new GuidKey(ProfileId, OldGuid), -groups.Find(_legacyGroup.NewGuid).Id, serverKey.Id, ImportedObjectType.Object);
                                 }
                                 AddExistingGuid(OldGuid, serverKey.Guid);
                             }
@@ -401,9 +401,9 @@ FROM UserStruct left OUTER JOIN UserStructAdditional ON UserStruct.UserID = User
                                     {
                                         // The id returned by the collision check becomes the
                                         // destination counterpart of this source user.
-                                        if (_context.FindNewObject(UserId, -groups.Find(_legacyGroup.NewGuid).Id, ImportedObjectType.Reference) == 0)
+                                        if (_context.FindNewObject(UserId, -groups.Find(_legacyGroup.NewGuid).Id, ImportedObjectType.Object) == 0)
                                         {
-                                            _context.RegisterCompleteImportedObject(new GuidKey(UserId, OldGuid), -groups.Find(_legacyGroup.NewGuid).Id, error.ObjectId, ImportedObjectType.Reference);
+                                            _context.RegisterCompleteImportedObject(new GuidKey(UserId, OldGuid), -groups.Find(_legacyGroup.NewGuid).Id, error.ObjectId, ImportedObjectType.Object);
                                         }
                                         AddExistingGuid(OldGuid, error.ObjectGuid);
                                     }
@@ -412,9 +412,9 @@ FROM UserStruct left OUTER JOIN UserStructAdditional ON UserStruct.UserID = User
                             else
                             {
 
-                                if (_context.FindNewObject(UserId, -groups.Find(_legacyGroup.NewGuid).Id, ImportedObjectType.Reference) == 0)
+                                if (_context.FindNewObject(UserId, -groups.Find(_legacyGroup.NewGuid).Id, ImportedObjectType.Object) == 0)
                                 {
-                                    _context.RegisterCompleteImportedObject(new GuidKey(UserId, OldGuid), -groups.Find(_legacyGroup.NewGuid).Id, serverKey.Id, ImportedObjectType.Reference);
+                                    _context.RegisterCompleteImportedObject(new GuidKey(UserId, OldGuid), -groups.Find(_legacyGroup.NewGuid).Id, serverKey.Id, ImportedObjectType.Object);
                                 }
                                 AddExistingGuid(OldGuid, serverKey.Guid);
                             }
@@ -567,12 +567,12 @@ from UserStruct GS join UserStructAdditional US on GS.UserID = US.UserID join [5
             ParameterGroupCollection groups = gateway.GetParameterGroupTree(groupKey, LoadChildParameterGroupsMode.None, true, true);
             ReferenceGateway referenceGateway = new ReferenceGateway(gateway, groups.GetMasterGroup());
 
-            if (groups.GetMasterGroup().ActivityStatus == GroupActivityStatus.Maintained)
+            if (groups.GetMasterGroup().ActivityStatus == GroupActivityStatus.Normal)
             {
                 ReferenceClassesInfo restrictions = new ClassesGateway(gateway).GetReferenceClasses(groups.Find(_sourceGroupGuid).Id, true, false);
 
                 DataLoadSettings dataSettings = new DataLoadSettings(groups);
-                dataSettings.TreeMode = DataLoadSettings.LoadTreeMode.LoadFullTree;
+                dataSettings.TreeMode = DataLoadSettings.LoadTreeMode.Force;
 
                 ReferenceDataObjectCollection objects = referenceGateway.GetReferenceData(dataSettings, -1, 0, false);
                 List<ReferenceDataObject> importedObjects = new List<ReferenceDataObject>();
@@ -586,7 +586,7 @@ from UserStruct GS join UserStructAdditional US on GS.UserID = US.UserID join [5
                 }
                 // The objects are reloaded with the extra state included, so that the objects just
                 // imported are visible when their guids are resolved for hierarchy links.
-                dataSettings.States.Add(ReferenceDataObject.States.NotNotMaintained);
+                dataSettings.States.Add(ReferenceDataObject.States.Unactual);
                 objects = referenceGateway.GetReferenceData(dataSettings, -1, 0, false);
                 RegisterUsersHierarchy(DestinationDatabaseSession, referenceGateway, groups, gateway, objects);
             }

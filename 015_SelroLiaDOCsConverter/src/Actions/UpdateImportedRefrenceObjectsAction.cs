@@ -50,7 +50,7 @@ namespace SelroLia.DOCs.Converter.Actions
         {
             // The caption joins the step name with the count pattern that
             // SubActionEventArgs.ToString fills in.
-            subCaptionMessage = Resources.UpdateObjectLinks + " " + Resources.CountMessage;
+            subCaptionMessage = Properties.Resources.UpdateObjectLinks + " " + Properties.Resources.CountMessage;
             var importGateway = new ImportGateway(DestinationDatabaseSession.Database, this.DefaultSession);
             importGateway.ObjectsProcess += new ObjectsProcessCallback(UpdateLinksProcess);
             // The callback is subscribed before the update starts so that all progress is
@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.Converter.Actions
 
         public override String ToString()
         {
-            return Resources.UpdateObjectLinks;
+            return Properties.Resources.UpdateObjectLinks;
         }
     }
 }

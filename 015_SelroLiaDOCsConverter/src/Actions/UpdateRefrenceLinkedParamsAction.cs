@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.Converter.Actions
 
         public override String ToString()
         {
-            return Resources.UpdateReferenceLinks;
+            return Properties.Resources.UpdateReferenceLinks;
         }
     }
 }

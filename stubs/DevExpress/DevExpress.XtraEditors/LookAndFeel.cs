@@ -12,7 +12,7 @@ namespace DevExpress.LookAndFeel
 
 		public bool UseDefaultLookAndFeel { get; set; } = true;
 
-		public string SkinName { get; private set; }
+		public string SkinName { get; set; }
 
 		public void SetSkinStyle(string skinName) => SkinName = skinName;
 	}

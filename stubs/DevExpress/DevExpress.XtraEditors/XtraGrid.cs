@@ -200,7 +200,7 @@ namespace DevExpress.XtraGrid.Columns
 
 		public bool AllowMoveToCustomizationForm { get; set; } = true;
 
-		public bool AllowGroup { get; set; } = true;
+		public DevExpress.Utils.DefaultBoolean AllowGroup { get; set; } = DevExpress.Utils.DefaultBoolean.Default;
 
 		public bool ShowCaption { get; set; } = true;
 	}

@@ -218,6 +218,8 @@ namespace DevExpress.XtraWizard
 
 	public class WizardControl : Control, ISupportInitialize
 	{
+		public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel();
+
 		private const int ButtonRowHeight = 46;
 		private const int HeaderHeight = 56;
 
