@@ -821,7 +821,7 @@ namespace SelroLia.DOCs.Converter
 					if (!SourceImport.Skip(currentgroup.Import))
 					{
 						var gk = new GuidKey(0, currentgroup.NewGuid);
-						ParameterGroupCollection gr = pGateway.GetParameterGroupTree(gk, LoadChildParameterGroupsMode.FirstLevel, false, true);
+						ParameterGroupCollection gr = pGateway.GetParameterGroupTree(gk, LoadChildParameterGroupsMode.All, false, true);
 						// With list conversion on, automatic groups that qualify are switched to
 						// convertToList and saved, and every qualifying group is offered on the
 						// list page. With it off, an earlier convertToList choice is reverted to
@@ -1118,7 +1118,7 @@ namespace SelroLia.DOCs.Converter
             actions.OpenConnection(platform, serverName, databaseName, _destinationLogin, _destinationPassword, port);
 
             var sourceDataBase = DatabaseGateway.CreateSqlGateway(this.cbSourceServer.Text, this.cbSourceDatabase.Text, _sourceLogin, _sourcePassword);
-            ImportContext context = new ImportContext(sourceDataBase, ImportMode.DontContinueOnError, false);
+            ImportContext context = new ImportContext(sourceDataBase, ImportMode.ConvertFromPreviousVersion, false);
             context.LegacyLinks = new LegacyObjectLinks();
             // Makes sure the Documents entry matches _importDocuments before the actions are built
             // from the reference list.
@@ -1199,7 +1199,7 @@ namespace SelroLia.DOCs.Converter
             }
             if (_importDrafts)
                 actions.Add(new Actions.ImportDraftObjectsAction(sourceDataBase, 0, OldDatabaseMetods.OldGroupsGuid.Drafts, "Эскизы",
-					context, this.beDatabasePath.Text, String.Empty, _fileServers, chExtractfiles.Checked, _archivators, chImportObjectAccess.Checked, SystemParameterGroups.Files));
+					context, this.beDatabasePath.Text, String.Empty, _fileServers, chExtractfiles.Checked, _archivators, chImportObjectAccess.Checked, SystemParameterGroups.Files, 0));
             
             var impRefAccorject = new PrepareImportRefrenceObjects(sourceDataBase, chImportObjectAccess.Checked, actions.Database, wpSelectArchivesStorage.Visible, cSelectArchiveDestination1.SelectArchives, listDocIds);
             impRefAccorject.Run(context, actions, this.beDatabasePath.Text, _refrenceList);
