@@ -105,7 +105,9 @@ namespace DevExpress.Utils
 		{
 			if (_font != null)
 				control.Font = _font;
-			if (!_backColor.IsEmpty)
+			// A see-through colour only where the control can show one (plain editors cannot:
+			// they keep their own background).
+			if (!_backColor.IsEmpty && (_backColor.A == 255 || control is Label))
 				control.BackColor = _backColor;
 			if (!_foreColor.IsEmpty)
 				control.ForeColor = _foreColor;

@@ -95,8 +95,12 @@ namespace DevExpress.XtraEditors
 		public AppearanceObject Appearance { get; } = new AppearanceObject();
 	}
 
-	public class PanelControl : Panel
+	public class PanelControl : Panel, ISupportInitialize
 	{
+		public void BeginInit() => SuspendLayout();
+
+		public void EndInit() => ResumeLayout();
+
 		private BorderStyles _borderStyle;
 
 		public new BorderStyles BorderStyle

@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DevExpress.XtraEditors;
+using DevExpress.XtraWizard;
+using SelroLia.DOCs.Converter;
+using Xunit;
+
+namespace SelroLia.DOCs.Tests.Part015
+{
+    using Application = System.Windows.Forms.Application;
+    using Resources = SelroLia.DOCs.Converter.Properties.Resources;
+
+    // The legacy database import wizard opened as a host would open it (new LegacyForm run as the
+    // application's form) and driven through its own controls. Its destination and source are
+    // Microsoft SQL Server (or Oracle) databases, which do not run here, so the walk stays on the
+    // first page (Next tests the destination's connection; see the README) and Cancel closes it.
+    public class LegacyFormTests
+    {
+        static T Find<T>(Control parent, string name) where T : Control =>
+            parent.Controls.Find(name, true).OfType<T>().Single();
+
+        // The text of a Windows Forms message box (Mono keeps it in a field of its form).
+        static string MessageText(Form box) =>
+            box.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                .Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(box))
+                .Where(t => t != null && t != box.Text).OrderByDescending(t => t.Length).FirstOrDefault();
+
+        // Runs the wizard; each step is tried on a timer until it says it is done. Message boxes are
+        // closed and their texts kept.
+        static void Drive(Form wizard, List<string> messages, params Func<bool>[] steps)
+        {
+            Exception failure = null;
+            int index = 0;
+            bool busy = false;
+            using (var closer = new Timer { Interval = 200 })
+            using (var timer = new Timer { Interval = 250 })
+            {
+                closer.Tick += (s, e) =>
+                {
+                    foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f != wizard).ToArray())
+                    {
+                        messages.Add(MessageText(box));
+                        box.Close();
+                    }
+                };
+                timer.Tick += (s, e) =>
+                {
+                    if (busy)
+                        return;
+                    busy = true;
+                    try
+                    {
+                        if (index >= steps.Length)
+                            throw new InvalidOperationException("The wizard stayed open after its last step");
+                        if (steps[index]())
+                            index++;
+                    }
+                    catch (Exception exception)
+                    {
+                        failure = exception;
+                        timer.Stop();
+                        closer.Stop();
+                        Application.ExitThread();
+                    }
+                    busy = false;
+                };
+                wizard.Shown += (s, e) =>
+                {
+                    closer.Start();
+                    timer.Start();
+                };
+                Application.Run(wizard);
+            }
+            if (failure != null)
+                throw new Xunit.Sdk.XunitException("Step " + index + ": " + failure);
+        }
+
+        [Fact]
+        public void OpensOnTheDestinationPageAndCancelCloses()
+        {
+            var wizard = new LegacyForm();
+            var pages = Find<WizardControl>(wizard, "wizardControl");
+            var cancel = pages.Controls.OfType<Button>().Single(b => b.Text == pages.CancelText);
+            var messages = new List<string>();
+
+            Assert.Equal(new[] { "wpDestinationServer", "wpSource", "wpOptions", "wpRefrences", "wpSelectArchivesStorage",
+                "wpSetReferenceConvertToList", "wpFileServer", "wpArchvators", "wpProcess", "wpComplete" },
+                pages.Pages.Cast<BaseWizardPage>().Select(p => p.Name));
+
+            Drive(wizard, messages,
+                () =>
+                {
+                    if (pages.SelectedPage?.Name != "wpDestinationServer")
+                        return false;
+                    // The destination is a SQL Server or Oracle database, as the source is.
+                    Assert.Equal(new object[] { "Microsoft SQL Server", "Oracle" }, Find<ComboBoxEdit>(wizard, "cbPlatform").Properties.Items.Cast<object>());
+                    Assert.Equal("18.0.3.0", Find<LabelControl>(wizard, "lcBuildNumber").Text);
+                    // Server authentication opens the login fields.
+                    var user = Find<TextEdit>(wizard, "teUser");
+                    Find<RadioGroup>(wizard, "rbLogin").SelectedIndex = 1;
+                    Assert.True(user.Enabled);
+                    Find<RadioGroup>(wizard, "rbLogin").SelectedIndex = 0;
+                    Assert.False(user.Enabled);
+                    cancel.PerformClick();
+                    return true;
+                });
+
+            Assert.Empty(messages);
+            Assert.True(wizard.IsDisposed);
+        }
+
+        // The folder the wizard keeps its temporary files in (its first page) and each old file
+        // storage's local path must be folders that exist.
+        [Fact]
+        public void FolderThatDoesNotExistIsRefused()
+        {
+            var missing = Path.Combine(Path.GetTempPath(), "t22_legacy_" + Guid.NewGuid().ToString("N"));
+
+            Assert.False(PreviousVersionFileServers.FileServer.IsValidDirectory(missing, out var message, true));
+            Assert.Equal(string.Format(Resources.FolderNotFound, missing), message);
+            Assert.True(PreviousVersionFileServers.FileServer.IsValidDirectory(Path.GetTempPath(), out message, true));
+            Assert.Null(message);
+        }
+    }
+}
