@@ -40,10 +40,12 @@ namespace SelroLia.DOCs.Tests.Part076
 
         string ConnectionString => "Provider=PostgreSql;ServerName=127.0.0.1:5432;UserName=postgres;Password=postgres;SchemaName=public;DatabaseName=" + _database + ";ProxyAdapter=True";
 
-        // The providers running now, by their command lines.
+        // The providers this process runs now, by their command lines (the first argument is the
+        // parent's id): other test runs on the machine have providers of their own.
         static HashSet<int> ProviderProcesses() => new HashSet<int>(Directory.GetDirectories("/proc")
             .Select(d => int.TryParse(Path.GetFileName(d), out var pid) ? pid : 0)
-            .Where(pid => pid > 0 && CommandLine(pid).Contains("SelroLia.DOCs.SyncData.Provider")));
+            .Where(pid => pid > 0 && CommandLine(pid) is var line && line.Contains("SelroLia.DOCs.SyncData.Provider")
+                && line.Contains("\0" + Process.GetCurrentProcess().Id + "|")));
 
         static string CommandLine(int pid)
         {
