@@ -184,13 +184,16 @@ internal static class EventServerConnection
 	}
 
 	/// <summary>
-	/// _connectEvent wakes the watchdog at once instead of after its one-minute wait.
+	/// _connectEvent wakes the watchdog at once instead of after its one-minute wait. The client is
+	/// closed under the lock the watchdog's check takes, as every other close is, so the check
+	/// cannot run during the close.
 	/// </summary>
 	public static void Stop()
 	{
 		_stopped = true;
 		_connectEvent.Set();
-		CloseClient();
+		lock (_rootSync)
+			CloseClient();
 	}
 
 	public static bool GetUseTransactions()
