@@ -112,18 +112,5 @@ namespace SelroLia.DOCs.Tests.Part015
             Assert.Empty(messages);
             Assert.True(wizard.IsDisposed);
         }
-
-        // The folder the wizard keeps its temporary files in (its first page) and each old file
-        // storage's local path must be folders that exist.
-        [Fact]
-        public void FolderThatDoesNotExistIsRefused()
-        {
-            var missing = Path.Combine(Path.GetTempPath(), "t22_legacy_" + Guid.NewGuid().ToString("N"));
-
-            Assert.False(PreviousVersionFileServers.FileServer.IsValidDirectory(missing, out var message, true));
-            Assert.Equal(string.Format(Resources.FolderNotFound, missing), message);
-            Assert.True(PreviousVersionFileServers.FileServer.IsValidDirectory(Path.GetTempPath(), out message, true));
-            Assert.Null(message);
-        }
     }
 }

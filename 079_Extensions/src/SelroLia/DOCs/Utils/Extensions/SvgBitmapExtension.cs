@@ -21,7 +21,7 @@ public static class SvgBitmapExtension
 	/// </summary>
 	/// <param name="svgBitmap">Преобразуемый <see cref="SvgBitmap"/>.</param>
 	/// <param name="maxIconSize">Максимальный размер преобразуемой иконки.</param>
-	public static Icon ToIcon(this SvgBitmap svgBitmap, IconSize maxIconSize = IconSize.Large)
+	public static Icon ToIcon(this SvgBitmap svgBitmap, IconSize maxIconSize = IconSize.Size32)
 	{
 		List<Bitmap> bitmaps = new();
 		int maxIconSizeValue = (int)maxIconSize;
@@ -29,7 +29,7 @@ public static class SvgBitmapExtension
 		try
 		{
 			// Renders every enum size up to maxIconSize, so the icon holds several square frames,
-			// for example all sizes up to Large.
+			// for example all sizes up to 32 x 32 (the model's large icon size).
 			foreach (var iconSize in Enum.GetValues(typeof(IconSize)))
 			{
 				int iconSizeValue = (int)(IconSize)iconSize;
