@@ -1,4 +1,5 @@
 using SelroLia.DOCs.IoC.Infrastructure.Enums.Columns;
+using SelroLia.DOCs.Model.Search;
 
 namespace SelroLia.DOCs.IoC.Infrastructure.Interfaces.ViewModels.Columns
 {

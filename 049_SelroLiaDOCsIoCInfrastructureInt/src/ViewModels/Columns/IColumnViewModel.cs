@@ -1,6 +1,8 @@
 using System;
 using System.Threading;
 using SelroLia.DOCs.IoC.Infrastructure.Enums.Columns;
+using SelroLia.DOCs.Model.Configuration.Dialogs.Layout;
+using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.IoC.Infrastructure.Enums.Common;
 using SelroLia.DOCs.IoC.Infrastructure.Enums.Controls.RepositoryManager;
 using SelroLia.DOCs.IoC.Infrastructure.Interfaces.Controls.RepositoryManager;

@@ -1,6 +1,7 @@
 using System.Threading;
 using System.Threading.Tasks;
 using SelroLia.DOCs.IoC.Infrastructure.Enums.References;
+using SelroLia.DOCs.Data.Catalogs;
 using SelroLia.DOCs.IoC.Infrastructure.Interfaces.ViewModels.Base;
 
 namespace SelroLia.DOCs.IoC.Infrastructure.Interfaces.ViewModels.References

@@ -3,6 +3,7 @@ using SelroLia.DOCs.IoC.Infrastructure.Interfaces.ViewModels.Base;
 using SelroLia.DOCs.IoC.Infrastructure.Interfaces.ViewModels.Commands;
 using SelroLia.DOCs.IoC.Infrastructure.Enums.Commands;
 using SelroLia.DOCs.Model.References.Reporting;
+using SelroLia.DOCs.Model.References;
 
 namespace SelroLia.DOCs.IoC.Infrastructure.Interfaces.ViewModels.References
 {
