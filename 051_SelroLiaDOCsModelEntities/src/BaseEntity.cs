@@ -14,6 +14,8 @@ using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources;
 
 using SystemFields = SelroLia.DOCs.Common.SystemFields;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 #pragma warning disable CS0618 // Type or member is obsolete
 

@@ -25,6 +25,9 @@ using SelroLia.DOCs.Model.Search.Path;
 using SelroLia.DOCs.Model.Stages;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 namespace SelroLia.DOCs.Model.Entities
 {
     /// <summary>

@@ -14,6 +14,10 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
 using SortField = SelroLia.DOCs.Model.References.LoadSettings.SortField;
+using GroupActivityStatus = SelroLia.DOCs.Model.Structure.GroupActivityStatus;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
+using ParameterInfoCollection = SelroLia.DOCs.Model.Structure.ParameterInfoCollection;
 
 namespace SelroLia.DOCs.Model.Entities
 {

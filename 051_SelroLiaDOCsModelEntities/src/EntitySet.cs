@@ -27,6 +27,7 @@ using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.RPC.Client;
 
 using DataLoadSettings = SelroLia.DOCs.Data.EntityLoadSettings;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.Entities
 {

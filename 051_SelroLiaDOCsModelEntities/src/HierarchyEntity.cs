@@ -11,6 +11,8 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.RPC.Client;
 using SelroLia.DOCs.Model.Entities.Internal;
 using SelroLia.DOCs.Model.Entities.Path;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.Entities
 {

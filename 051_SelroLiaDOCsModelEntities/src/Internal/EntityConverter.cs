@@ -9,6 +9,7 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Structure.Extensions;
 using SelroLia.DOCs.RPC.Client;
+using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.Entities.Internal
 {

@@ -1,3 +1,6 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
 namespace SelroLia.DOCs.Model.Entities.Internal;
 
 /// <summary>

@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
 namespace SelroLia.DOCs.Model.Entities.Internal;
 
 /// <summary>

@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 namespace SelroLia.DOCs.Model.Entities.Internal;
 
 /// <summary>

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
 namespace SelroLia.DOCs.Model.Entities.Internal;
 
 /// <summary>

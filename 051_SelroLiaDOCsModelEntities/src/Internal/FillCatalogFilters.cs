@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using CatalogFolder = SelroLia.DOCs.Model.References.Catalogs.CatalogFolder;
 
 namespace SelroLia.DOCs.Model.Entities.Internal;

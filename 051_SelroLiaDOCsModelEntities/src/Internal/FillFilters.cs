@@ -1,3 +1,4 @@
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 namespace SelroLia.DOCs.Model.Entities.Internal
 {
 	using System;

@@ -3,6 +3,7 @@ using System.Runtime.CompilerServices;
 
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Structure;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.Entities.Internal
 {

@@ -7,6 +7,7 @@ using SelroLia.DOCs.Model.Entities.Extensions;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Nomenclature;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 namespace SelroLia.DOCs.Model.Entities.Internal
 {
