@@ -9,6 +9,7 @@ using SelroLia.DOCs.Model.References.Libraries.References.Creators;
 using SelroLia.DOCs.References.MasterDataBindings;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.Model.References.Libraries
 {

@@ -1,5 +1,3 @@
-using SelroLia.DOCs.Application;
-using SelroLia.DOCs.Model.Folders.RecentlyUsed;
 using SelroLia.DOCs.Model.Macros.ObjectModel;
 using SelroLia.DOCs.Model.References.Libraries.References;
 using SelroLia.DOCs.Model.Structure;
