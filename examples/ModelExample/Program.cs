@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using SelroLia.DOCs.Model;
+
+namespace SelroLia.DOCs.Model.Example
+{
+    // Runs a client program's connection calls against the application server given as
+    // "host:port" (127.0.0.1:21321 by default): the configurations, the administrator's login
+    // and a wrong password, an access token, an empty server name and the servers' search.
+    // No protection key is present here: the administrator's login stays refused with the
+    // licence error.
+    internal static class Program
+    {
+        private static int Main(string[] args)
+        {
+            string server = args.Length > 0 ? args[0] : "127.0.0.1:21321";
+            Run("GetConfigurations", () => string.Join(", ", ServerConnection.GetConfigurations(server).Select(c => c.Key + " " + c.Value)));
+            Run("Open Administrator", () => ServerConnection.Open("Administrator", string.Empty, server).ToString());
+            Run("Open wrong password", () => ServerConnection.Open("Administrator", "wrong", server).ToString());
+            Run("Open empty server", () => ServerConnection.Open("Administrator", string.Empty, string.Empty).ToString());
+            string token = null;
+            Run("GenerateToken", () => token = ServerConnection.GenerateToken("Administrator", string.Empty, server, "example").AccessToken);
+            Run("OpenWithToken issued", () => ServerConnection.OpenWithToken(server, token).ToString());
+            Run("OpenWithToken not issued", () => ServerConnection.OpenWithToken(server, token + "x").ToString());
+            Run("FindServers", () =>
+            {
+                using (var searcher = new ServerSearcher())
+                    return string.Join(", ", searcher.FindServers().Select(s => s.ToString()));
+            });
+            return 0;
+        }
+
+        private static void Run(string job, Func<string> call)
+        {
+            try
+            {
+                Console.WriteLine(job + ": " + call());
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(job + ": " + e.GetType().Name + ": " + e.Message);
+            }
+        }
+    }
+}
