@@ -92,7 +92,8 @@ namespace SelroLia.DOCs.Model
 		private Image?        _small;
 		private Image?        _medium;
 		private Image?        _large;
-		private ImageSource?  _imageSource;
+		// Typed object so that the class loads where WPF's PresentationCore is missing (Mono).
+		private object        _imageSource;
 		private readonly Icon _icon;
 
 		/// <summary>
@@ -309,7 +310,7 @@ namespace SelroLia.DOCs.Model
 				if (IsSvgImage)
 					return null;
 
-				return _imageSource ??= ConvertToImageSource();
+				return (ImageSource)(_imageSource ??= ConvertToImageSource());
 			}
 		}
 		#endregion

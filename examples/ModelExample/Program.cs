@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Model;
 
 namespace SelroLia.DOCs.Model.Example
@@ -14,7 +15,8 @@ namespace SelroLia.DOCs.Model.Example
         private static int Main(string[] args)
         {
             string server = args.Length > 0 ? args[0] : "127.0.0.1:21321";
-            Run("GetConfigurations", () => string.Join(", ", ServerConnection.GetConfigurations(server).Select(c => c.Key + " " + c.Value)));
+            DataFormatterSettings.InitializeClientAppSettings(typeof(Program).Assembly);
+            Run("GetConfigurations", () => string.Join(", ", ServerConnection.GetConfigurations("Administrator", string.Empty, server).Select(c => c.Key + " " + c.Value)));
             Run("Open Administrator", () => ServerConnection.Open("Administrator", string.Empty, server).ToString());
             Run("Open wrong password", () => ServerConnection.Open("Administrator", "wrong", server).ToString());
             Run("Open empty server", () => ServerConnection.Open("Administrator", string.Empty, string.Empty).ToString());
@@ -38,7 +40,7 @@ namespace SelroLia.DOCs.Model.Example
             }
             catch (Exception e)
             {
-                Console.WriteLine(job + ": " + e.GetType().Name + ": " + e.Message);
+                Console.WriteLine(job + ": " + e);
             }
         }
     }
