@@ -16,14 +16,20 @@ namespace SelroLia.DOCs.Model.Example
         {
             string server = args.Length > 0 ? args[0] : "127.0.0.1:21321";
             DataFormatterSettings.InitializeClientAppSettings(typeof(Program).Assembly);
-            Run("GetConfigurations", () => string.Join(", ", ServerConnection.GetConfigurations("Administrator", string.Empty, server).Select(c => c.Key + " " + c.Value)));
-            Run("Open Administrator", () => ServerConnection.Open("Administrator", string.Empty, server).ToString());
-            Run("Open wrong password", () => ServerConnection.Open("Administrator", "wrong", server).ToString());
-            Run("Open empty server", () => ServerConnection.Open("Administrator", string.Empty, string.Empty).ToString());
+            Guid? configuration = null;
+            Run("GetConfigurations", () =>
+            {
+                var configurations = ServerConnection.GetConfigurations("Administrator", string.Empty, server);
+                configuration = configurations.FirstOrDefault().Key;
+                return string.Join(", ", configurations.Select(c => c.Key + " " + c.Value));
+            });
+            Run("Open Administrator", () => ServerConnection.Open("Administrator", string.Empty, server, configuration).ToString());
+            Run("Open wrong password", () => ServerConnection.Open("Administrator", "wrong", server, configuration).ToString());
+            Run("Open empty server", () => ServerConnection.Open("Administrator", string.Empty, string.Empty, configuration).ToString());
             string token = null;
-            Run("GenerateToken", () => token = ServerConnection.GenerateToken("Administrator", string.Empty, server, "example").AccessToken);
-            Run("OpenWithToken issued", () => ServerConnection.OpenWithToken(server, token).ToString());
-            Run("OpenWithToken not issued", () => ServerConnection.OpenWithToken(server, token + "x").ToString());
+            Run("GenerateToken", () => token = ServerConnection.GenerateToken("Administrator", string.Empty, server, "example", configuration).AccessToken);
+            Run("OpenWithToken issued", () => ServerConnection.OpenWithToken(server, token, configuration).ToString());
+            Run("OpenWithToken not issued", () => ServerConnection.OpenWithToken(server, token + "x", configuration).ToString());
             Run("FindServers", () =>
             {
                 using (var searcher = new ServerSearcher())
@@ -40,7 +46,7 @@ namespace SelroLia.DOCs.Model.Example
             }
             catch (Exception e)
             {
-                Console.WriteLine(job + ": " + e);
+                Console.WriteLine(job + ": " + e.GetType().Name + ": " + e.Message);
             }
         }
     }

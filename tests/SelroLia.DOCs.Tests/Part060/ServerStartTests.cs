@@ -88,7 +88,7 @@ namespace SelroLia.DOCs.Tests.Part060
                     {
                         Assert.Contains(configurations.GetConfigurations(new ConnectionParameters
                         {
-                            ContractVersion = FormatVersion.Server, Login = "Administrator", Password = string.Empty, Host = "test",
+                            ContractVersion = FormatVersion.Server, Login = "Administrator", Password = SelroLia.DOCs.Common.Encryption.MD5HashString.EmptyStringHash, Host = "test",
                         }), c => c.Key == configuration);
                     }
                     finally
@@ -97,11 +97,11 @@ namespace SelroLia.DOCs.Tests.Part060
                     }
 
                     Assert.Equal(nameof(FaultType.AccessDenied), Login("wrong").Type);
-                    Assert.Equal(nameof(FaultType.LicenseIsBusy), Login(string.Empty).Type);
+                    Assert.Equal(nameof(FaultType.LicenseIsBusy), Login(SelroLia.DOCs.Common.Encryption.MD5HashString.EmptyStringHash).Type);
                     // An access token the server issued for the password logs the same user in.
                     var tokens = client.GenerateAuthToken("test", new ConnectionParameters
                     {
-                        ContractVersion = FormatVersion.Server, Login = "Administrator", Password = string.Empty, Host = "test",
+                        ContractVersion = FormatVersion.Server, Login = "Administrator", Password = SelroLia.DOCs.Common.Encryption.MD5HashString.EmptyStringHash, Host = "test",
                     });
                     Assert.Equal(nameof(FaultType.LicenseIsBusy), Login(null, null, tokens.AccessToken).Type);
                     Assert.Equal(nameof(FaultType.AccessDenied), Login(null, null, tokens.AccessToken + "x").Type);

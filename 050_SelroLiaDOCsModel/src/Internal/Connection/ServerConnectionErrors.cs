@@ -73,6 +73,8 @@ namespace SelroLia.DOCs.Model.Internal.Connection
                 FaultType type = (FaultType)Enum.Parse( typeof( FaultType ), exceptionType, true );
                 switch( type )
                 {
+                    // The server refuses a login it finds no user for with AccessDenied.
+                    case FaultType.AccessDenied:
                     case FaultType.WrongLogin:
                         throw new AuthorizationErrorException();
                     case FaultType.InternalServerError:
