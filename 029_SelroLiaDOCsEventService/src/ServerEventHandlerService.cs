@@ -13,6 +13,8 @@ using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.EventService.Services;
+using ServerEventHandler = SelroLia.DOCs.Model.Notification.ServerEventHandlers.ServerEventHandler;
+using ServerEventHandlerCondition = SelroLia.DOCs.Model.Notification.ServerEventHandlers.ServerEventHandlerCondition;
 
 namespace SelroLia.DOCs.EventService
 {

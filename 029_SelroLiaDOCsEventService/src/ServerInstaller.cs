@@ -24,7 +24,7 @@ namespace SelroLia.DOCs.EventService
          config.Load();
 
          // A user name and password are only set for the User account type.
-         _processInstaller.Account = config.AuthorizationSettings.AccountType;
+         _processInstaller.Account = (ServiceAccount)config.AuthorizationSettings.AccountType;
          if(_processInstaller.Account == ServiceAccount.User)
             {
             _processInstaller.Username = config.AuthorizationSettings.UserName;
@@ -32,8 +32,8 @@ namespace SelroLia.DOCs.EventService
             }
 
          _serviceInstaller.ServiceName = EventServiceConfiguration.ServiceName;
-         _serviceInstaller.Description = String.Format(ServerResources.Texts.EventServiceDescription, ProductConfiguration.GetSetupPlatformName());
-         _serviceInstaller.StartType = config.StartMode;
+         _serviceInstaller.Description = String.Format(ServerResources.Strings.Texts.EventServiceDescription, ProductConfiguration.GetSetupPlatformName());
+         _serviceInstaller.StartType = (ServiceStartMode)config.StartMode;
 
          List<string> dependedServices = new List<string>(_serviceInstaller.ServicesDependedOn);
          var services = ServiceController.GetServices();

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using SelroLia.DOCs.Common.Collections;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Model.Notification.ServerTasks;

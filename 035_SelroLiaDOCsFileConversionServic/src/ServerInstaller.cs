@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.FileConversionService
             var config = new FileConversionServiceConfiguration();
             config.Load();
 
-            _processInstaller.Account = config.AuthorizationSettings.AccountType;
+            _processInstaller.Account = (ServiceAccount)config.AuthorizationSettings.AccountType;
             // A user name and password only apply to a User account. Other account types are
             // installed without credentials.
             if (_processInstaller.Account == ServiceAccount.User)

@@ -10,6 +10,7 @@ using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.FileConversionService.Services
 {
+    using Resources = SelroLia.DOCs.FileConversionService.Properties.Resources;
 	/// <summary>
 	/// Links converted files to the file link of a context object; returns false when nothing was
 	/// linked or the object is locked by another user.

@@ -14,6 +14,7 @@ using SelroLia.DOCs.Server.Common.Hosting;
 
 namespace SelroLia.DOCs.FileConversionService.Services
 {
+    using Resources = SelroLia.DOCs.FileConversionService.Properties.Resources;
     /// <summary>
     /// Hosts the conversion service: opens the server connection, resolves this service's instance
     /// record, watches the task queue and that record, and optionally runs a one-shot retry timer.

@@ -133,6 +133,8 @@ namespace SelroLia.DOCs.Common.Collections
 
         public T[] ToArray() => _items.Keys.ToArray();
 
+        public T[] WhereToArray( Func<T, bool> predicate ) => _items.Keys.Where(predicate).ToArray();
+
         public IEnumerator<T> GetEnumerator() => _items.Keys.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -5,5 +5,5 @@ namespace Microsoft.CodeAnalysis
     /// <summary>
     /// Empty marker attribute; it declares no members or usage restrictions.
     /// </summary>
-    internal sealed class EmbeddedAttribute : Attribute {}
+    internal sealed partial class EmbeddedAttribute : Attribute {}
 }

@@ -18,6 +18,7 @@ using SelroLia.DOCs.Common;
 
 namespace SelroLia.DOCs.FileConversionService.Services.ConversionModules
 {
+    using Resources = SelroLia.DOCs.FileConversionService.Properties.Resources;
     record DocumentContextParameters(string LocalPath, Guid ReferenceObject, int Reference, string ConfigurationSettings);
 
     internal class ConversionWorkerManager : IDisposable

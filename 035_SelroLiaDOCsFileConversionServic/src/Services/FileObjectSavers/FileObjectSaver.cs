@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.FileConversionService.Services.FileObjectSavers
             destFileObject.Modify(f =>
             {
                 // Here we set our file to be a secondary representation.
-                f.RepresentationType = RepresentationType.SecondaryRepresentation;
+                f.RepresentationType = RepresentationType.Secondary;
                 f.SetMasterFile(_masterFile);
                 if (representationTemplate != null)
                     f.SetRepresentationTemplate(representationTemplate);

@@ -8,6 +8,7 @@ using SelroLia.DOCs.RPC.Exceptions;
 
 namespace SelroLia.DOCs.FileConversionService.Services.FileObjectSavers
 {
+    using Resources = SelroLia.DOCs.FileConversionService.Properties.Resources;
 	/// <summary>
 	///  базовый класс , содерармт основные методы сохранения файла приообразовании 
 	/// </summary>
