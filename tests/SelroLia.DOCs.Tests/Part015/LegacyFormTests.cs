@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.XtraWizard;
 using SelroLia.DOCs.Converter;
+using SelroLia.DOCs.Tests.Helpers;
 using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part015
@@ -29,55 +30,16 @@ namespace SelroLia.DOCs.Tests.Part015
                 .Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(box))
                 .Where(t => t != null && t != box.Text).OrderByDescending(t => t.Length).FirstOrDefault();
 
-        // Runs the wizard; each step is tried on a timer until it says it is done. Message boxes are
-        // closed and their texts kept.
-        static void Drive(Form wizard, List<string> messages, params Func<bool>[] steps)
-        {
-            Exception failure = null;
-            int index = 0;
-            bool busy = false;
-            using (var closer = new Timer { Interval = 200 })
-            using (var timer = new Timer { Interval = 250 })
+        // Runs the wizard; message boxes are closed and their texts kept.
+        static void Drive(Form wizard, List<string> messages, params Func<bool>[] steps) =>
+            WizardDriver.Drive(wizard, () =>
             {
-                closer.Tick += (s, e) =>
+                foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f != wizard).ToArray())
                 {
-                    foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f != wizard).ToArray())
-                    {
-                        messages.Add(MessageText(box));
-                        box.Close();
-                    }
-                };
-                timer.Tick += (s, e) =>
-                {
-                    if (busy)
-                        return;
-                    busy = true;
-                    try
-                    {
-                        if (index >= steps.Length)
-                            throw new InvalidOperationException("The wizard stayed open after its last step");
-                        if (steps[index]())
-                            index++;
-                    }
-                    catch (Exception exception)
-                    {
-                        failure = exception;
-                        timer.Stop();
-                        closer.Stop();
-                        Application.ExitThread();
-                    }
-                    busy = false;
-                };
-                wizard.Shown += (s, e) =>
-                {
-                    closer.Start();
-                    timer.Start();
-                };
-                Application.Run(wizard);
-            }
-            if (failure != null)
-                throw new Xunit.Sdk.XunitException("Step " + index + ": " + failure);
-        }
+                    messages.Add(MessageText(box));
+                    box.Close();
+                }
+            }, steps);
 
         [Fact]
         public void OpensOnTheDestinationPageAndCancelCloses()

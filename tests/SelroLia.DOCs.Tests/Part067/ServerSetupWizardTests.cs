@@ -41,56 +41,17 @@ namespace SelroLia.DOCs.Tests.Part067
         static T Find<T>(Control parent, string name) where T : Control =>
             parent.Controls.Find(name, true).OfType<T>().Single();
 
-        // Runs the wizard as its host does; each step is tried on a timer until it says it is done.
-        // The message boxes the wizard shows are answered with their default button and their texts
-        // kept in messages.
-        static void Drive(Form wizard, List<string> messages, params Func<bool>[] steps)
-        {
-            Exception failure = null;
-            int index = 0;
-            bool busy = false;
-            using (var closer = new Timer { Interval = 200 })
-            using (var timer = new Timer { Interval = 250 })
+        // Runs the wizard as its host does. The message boxes the wizard shows are answered with their
+        // default button and their texts kept in messages.
+        static void Drive(Form wizard, List<string> messages, params Func<bool>[] steps) =>
+            WizardDriver.Drive(wizard, () =>
             {
-                closer.Tick += (s, e) =>
+                foreach (var message in Application.OpenForms.OfType<XtraMessageBoxForm>().ToArray())
                 {
-                    foreach (var message in Application.OpenForms.OfType<XtraMessageBoxForm>().ToArray())
-                    {
-                        messages.Add(message.MessageText);
-                        message.DialogResult = message.AcceptButton?.DialogResult ?? DialogResult.OK;
-                    }
-                };
-                timer.Tick += (s, e) =>
-                {
-                    if (busy)
-                        return;
-                    busy = true;
-                    try
-                    {
-                        if (index >= steps.Length)
-                            throw new InvalidOperationException("The wizard stayed open after its last step");
-                        if (steps[index]())
-                            index++;
-                    }
-                    catch (Exception exception)
-                    {
-                        failure = exception;
-                        timer.Stop();
-                        closer.Stop();
-                        Application.ExitThread();
-                    }
-                    busy = false;
-                };
-                wizard.Shown += (s, e) =>
-                {
-                    closer.Start();
-                    timer.Start();
-                };
-                Application.Run(wizard);
-            }
-            if (failure != null)
-                throw new Xunit.Sdk.XunitException("Step " + index + ": " + failure);
-        }
+                    messages.Add(message.MessageText);
+                    message.DialogResult = message.AcceptButton?.DialogResult ?? DialogResult.OK;
+                }
+            }, steps);
 
         [Fact]
         public void PagesShowTheSettingsAnEmptyDatabaseNameStopsNextAndFinishMakesTheDatabase()
