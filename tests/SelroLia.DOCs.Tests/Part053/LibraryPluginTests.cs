@@ -1,41 +1,39 @@
 using System;
-using System.IO;
-using System.Reflection;
-using SelroLia.DOCs.Common.Plugins;
+using System.Linq;
+using SelroLia.DOCs.Model.Internal;
+using SelroLia.DOCs.Model.Plugins;
+using SelroLia.DOCs.Model.Plugins.Applications;
+using SelroLia.DOCs.Model.References.Libraries;
 using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part053
 {
-    // 053's plug-in library loaded as 050's plug-in loader (Internal/Plugins/ModelAssemblyCache,
-    // left out of 050's build) does it: the loader finds the assembly's IPluginLibrary type, creates
-    // it and calls RegisterPlugin; the libraries' references are then known to 050's reference
-    // manager, with no session.
+    // 053's plug-in loaded as a session loads its system applications (ApplicationsManager.LoadApplication:
+    // the model's AssemblyLoader on the application's file): the model's assembly cache finds the
+    // assembly's PluginLibrary and registers it; no session is needed for that.
     public class LibraryPluginTests
     {
-        static string BinDir => AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
+        [Fact]
+        public void LibrariesApplication_LoadedByTheModel_RegistersItsReferences()
+        {
+            var application = ApplicationsManager.GetSystemApplicationsModels()
+                .Single(a => a.AssemblyPath == "SelroLia.DOCs.Model.Libraries.dll");
 
-        static string PartBin => Path.Combine(Path.GetFullPath(Path.Combine(BinDir, "..", "..", "..", "..")),
-            "053_SelroLiaDOCsModelReferencesLibra", "bin", Path.GetFileName(BinDir));
+            new AssemblyLoader(application.AssemblyPath).LoadAssembly();
+
+            Assert.Equal(typeof(LibraryReference), ReferenceManager.GetReferenceType(LibraryReference.ReferenceId));
+            Assert.Equal(typeof(RestrictiveListsReference), ReferenceManager.GetReferenceType(RestrictiveListsReference.ReferenceId));
+            Assert.Equal(typeof(LibraryElementsUsageRulesReference), ReferenceManager.GetReferenceType(LibraryElementsUsageRulesReference.ReferenceId));
+        }
 
         [Fact]
-        public void RegisterPlugin_MakesTheLibraryReferencesKnownToTheModel()
+        public void PluginLibrary_IsKeptOncePerType_AndAssembliesWithoutOneAreSkipped()
         {
-            var model = Assembly.LoadFrom(Path.Combine(PartBin, "SelroLia.DOCs.Model.dll"));
-            var pluginInterface = model.GetType("SelroLia.DOCs.Model.Plugins.IPluginLibrary", true);
+            new AssemblyLoader("SelroLia.DOCs.Model.Libraries.dll").LoadAssembly();
+            new AssemblyLoader("SelroLia.DOCs.Model.Libraries.dll").LoadAssembly();
+            new AssemblyLoader("SelroLia.DOCs.Common.dll").LoadAssembly();
 
-            var loader = new AssemblyLoader(Path.Combine(PartBin, "SelroLia.DOCs.Model.Libraries.dll"));
-            var pluginType = loader.GetInterfaceInAssembly(pluginInterface, true);
-            var plugin = pluginType.Assembly.CreateInstance(pluginType.FullName);
-            pluginInterface.GetMethod("RegisterPlugin").Invoke(plugin, null);
-
-            var getReferenceType = model.GetType("SelroLia.DOCs.Model.Internal.ReferenceManager", true)
-                .GetMethod("GetReferenceType", BindingFlags.Public | BindingFlags.Static);
-            foreach (var name in new[] { "LibraryReference", "RestrictiveListsReference", "LibraryElementsUsageRulesReference" })
-            {
-                var referenceType = pluginType.Assembly.GetType("SelroLia.DOCs.Model.References.Libraries." + name, true);
-                var referenceId = (Guid)referenceType.GetField("ReferenceId").GetValue(null);
-                Assert.Same(referenceType, getReferenceType.Invoke(null, new object[] { referenceId }));
-            }
+            Assert.Single(AssemblyLoader.Cache.Plugins.OfType<PluginLibrary>());
         }
     }
 }

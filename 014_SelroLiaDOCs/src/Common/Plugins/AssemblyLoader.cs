@@ -70,8 +70,8 @@ namespace SelroLia.DOCs.Common.Plugins
 
 		/// <summary>
 		/// The class named ClassName when one is given, else the first public non-abstract class
-		/// that implements (or derives from) interfaceType. Null when nothing is found, unless
-		/// throwOnNotFound is set.
+		/// that implements (or derives from) interfaceType; null when the assembly has none. A
+		/// missing assembly file gives null too, unless throwOnNotFound is set.
 		/// </summary>
 		public Type GetInterfaceInAssembly(Type interfaceType, bool throwOnNotFound)
 		{
@@ -107,9 +107,6 @@ namespace SelroLia.DOCs.Common.Plugins
 
 				type = types.FirstOrDefault(t => t.IsClass && !t.IsAbstract && interfaceType.IsAssignableFrom(t));
 			}
-
-			if (type == null && throwOnNotFound)
-				throw new TypeLoadException($"{interfaceType.FullName} not found in {FilePath}");
 
 			return type;
 		}
