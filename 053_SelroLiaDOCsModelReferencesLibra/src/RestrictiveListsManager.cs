@@ -47,7 +47,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
             {
                 restrictiveListsReference.ParameterGroup.FindRelation(RestrictiveListsReferenceObject.RelationKeys.Users);
 
-                return (await restrictiveListsReference.FindAsync(userFilter, cancellationToken: cancellationToken).ConfigureAwait(false)).OfType<RestrictiveListsReferenceObject>();
+                return (await restrictiveListsReference.FindAsync(userFilter, token: cancellationToken).ConfigureAwait(false)).OfType<RestrictiveListsReferenceObject>();
             }
         }
 
@@ -57,7 +57,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
             // change the reference's own settings.
             var loadSettingsForFind = restrictiveListsReference.LoadSettings.Clone();
             await loadSettingsForFind.AddRelationAsync(RestrictiveListsReferenceObject.RelationKeys.LibraryElements, cancellationToken).ConfigureAwait(false);
-            await restrictiveListsReference.Objects.LoadAsync(loadSettingsForFind, cancellationToken: cancellationToken).ConfigureAwait(false);
+            await restrictiveListsReference.Objects.LoadAsync(loadSettingsForFind, -1, token: cancellationToken).ConfigureAwait(false);
 
             foreach (RestrictiveListsReferenceObject restrictiveList in restrictiveListsReference.Objects)
             {
@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
         {
             var loadSettingsForFind = restrictiveListsReference.LoadSettings.Clone();
             loadSettingsForFind.AddRelation(RestrictiveListsReferenceObject.RelationKeys.LibraryElements);
-            restrictiveListsReference.Objects.Load(loadSettingsForFind);
+            restrictiveListsReference.Objects.Load(loadSettingsForFind, -1);
 
             foreach (var restrictiveList in restrictiveListsReference.Objects)
             {
@@ -118,7 +118,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
         private async ValueTask<IEnumerable<RestrictiveListsReferenceObject>> GetRestrictiveListsForReferenceWithoutConfiguratorAsync(RestrictiveListsReference restrictiveListsReference, CancellationToken cancellationToken)
         {
             using (Filter userRestrictiveListFilter = GetCurrentUserFilter(restrictiveListsReference))
-                return (await restrictiveListsReference.FindAsync(userRestrictiveListFilter, cancellationToken: cancellationToken).ConfigureAwait(false)).OfType<RestrictiveListsReferenceObject>();
+                return (await restrictiveListsReference.FindAsync(userRestrictiveListFilter, token: cancellationToken).ConfigureAwait(false)).OfType<RestrictiveListsReferenceObject>();
         }
 
         /// <summary>
@@ -137,14 +137,14 @@ namespace SelroLia.DOCs.Model.References.Libraries
 
             var term = new ReferenceObjectTerm
             {
-                Path = new Path.ReferencePath(restrictiveListsReference.ParameterGroup.ReferenceInfo),
+                Path = new Model.Search.Path.ReferencePath(restrictiveListsReference.ParameterGroup.ReferenceInfo),
                 Operator = ComparisonOperator.IsCurrentUser
             };
             term.Path.AddGroup(groupUsers);
 
             var chlidrenUsersTerm = new ReferenceObjectTerm(LogicalOperator.Or)
             {
-                Path = new Path.ReferencePath(restrictiveListsReference.ParameterGroup.ReferenceInfo),
+                Path = new Model.Search.Path.ReferencePath(restrictiveListsReference.ParameterGroup.ReferenceInfo),
                 Operator = ComparisonOperator.IsCurrentUser
             };
             chlidrenUsersTerm.Path.AddGroup(groupUsers);
@@ -155,7 +155,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
             // An empty users relation means the list is not restricted to particular users.
             var emptyTerm = new ReferenceObjectTerm(LogicalOperator.Or)
             {
-                Path = new Path.ReferencePath(restrictiveListsReference.ParameterGroup.ReferenceInfo),
+                Path = new Model.Search.Path.ReferencePath(restrictiveListsReference.ParameterGroup.ReferenceInfo),
                 Operator = ComparisonOperator.IsNull
             };
             emptyTerm.Path.AddGroup(groupUsers);
@@ -178,7 +178,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
             if (configurationSettings == null || libraryObject == null || restrictiveLists.IsNullOrEmpty())
                 return Array.Empty<ReferenceObject>();
 
-            var libraryElementsReference = await _connection.CreateReferenceAsync(libraryObject.Library, cancellationToken).ConfigureAwait(false);
+            var libraryElementsReference = await (await _connection.GetReferenceCatalogAsync(cancellationToken).ConfigureAwait(false)).Find(libraryObject.Library).CreateReferenceAsync(cancellationToken).ConfigureAwait(false);
             var productsParameterGroup = configurationSettings.Product;
             
             var restrictiveListsGuids = restrictiveLists.Select(rl => rl.Guid);
@@ -204,7 +204,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
                 // share one reference. The input was checked to be non-empty above, so
                 // FirstOrDefault does not yield null here.
                 ParameterGroup applicabilityParameterGroup = restrictiveLists.FirstOrDefault().Reference.ParameterGroup;
-                List<int> exceptRestrictiveListsIds = await configurationSettings.GetExcludedByApplicabilityObjectIdsAsync(applicabilityParameterGroup, ApplicabilityGroupType.Product, cancellationToken).ConfigureAwait(false);
+                List<int> exceptRestrictiveListsIds = await configurationSettings.GetExcludedByApplicabilityObjectIdsAsync(applicabilityParameterGroup, ApplicabilityGroupType.Object, cancellationToken).ConfigureAwait(false);
 
                 // Lists whose ids are excluded by the product applicability are dropped only when
                 // the product filter is switched on and a product is chosen.
@@ -224,7 +224,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
         {
             using (Filter currentConfigurationSettingsFilter = new Filter(parameterGroup))
             {
-                await configurationSettings.AppendToFilterAsync(currentConfigurationSettingsFilter, cancellationToken: cancellationToken).ConfigureAwait(false);
+                await configurationSettings.AppendToFilterAsync(currentConfigurationSettingsFilter, (ParameterGroup)null, cancellationToken).ConfigureAwait(false);
 
                 foreach (var applicability in applicabilities)
                 {
@@ -238,7 +238,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
         {
             using (Filter currentConfigurationSettingsFilter = new Filter(parameterGroup))
             {
-                configurationSettings.AppendToFilter(currentConfigurationSettingsFilter);
+                configurationSettings.AppendToFilter(currentConfigurationSettingsFilter, (ParameterGroup)null);
 
                 foreach (var applicability in applicabilities)
                 {
@@ -257,7 +257,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
             if (libraryObject == null || restrictiveLists.IsNullOrEmpty())
                 return Array.Empty<ReferenceObject>();
 
-            var libraryElementsReference = _connection.CreateReference(libraryObject.Library);
+            var libraryElementsReference = _connection.ReferenceCatalog.Find(libraryObject.Library).CreateReference();
 
             return GetObjectsFromRestrictiveLists(restrictiveLists, libraryElementsReference, configurationSettings);
         }
@@ -286,7 +286,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
             if (configurationSettings.ApplyProductFilter && configurationSettings.Product != null)
             {
                 ParameterGroup applicabilityParameterGroup = restrictiveLists.FirstOrDefault().Reference.ParameterGroup;
-                List<int> exceptRestrictiveListsIds = configurationSettings.GetExcludedByApplicabilityObjectIds(applicabilityParameterGroup, ApplicabilityGroupType.Product);
+                List<int> exceptRestrictiveListsIds = configurationSettings.GetExcludedByApplicabilityObjectIds(applicabilityParameterGroup, ApplicabilityGroupType.Object);
 
                 allRestrictiveLists.RemoveAll(rl => exceptRestrictiveListsIds.Contains(rl.Id));
             }
