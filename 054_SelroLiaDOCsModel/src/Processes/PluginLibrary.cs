@@ -28,7 +28,6 @@ using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.References.ActiveActions;
 using SelroLia.DOCs.Model.References.Assignments;
 using SelroLia.DOCs.Model.References.ProcessActions;
-using SelroLia.DOCs.Model.References.ProcessActions.Executors;
 using SelroLia.DOCs.Model.References.ProcessActions.Executors.Comments;
 using SelroLia.DOCs.Model.References.Processes;
 using SelroLia.DOCs.Model.References.Procedures;

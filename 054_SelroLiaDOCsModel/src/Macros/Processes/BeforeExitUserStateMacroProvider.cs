@@ -37,20 +37,20 @@ namespace SelroLia.DOCs.Model.Macros.Processes
         /// Executor and Исполнитель pass the same backing field to GetOrAddObj, so both language
         /// names go through one cached slot.
         /// </summary>
-        [Info(Language.English)]
+        [Info(Language.EN)]
         public UserRefObj Executor => GetOrAddObj(ref _executor, () => CreateExecutor(UserRefObj.CreateInstance));
 
         /// <summary>
         /// Writes go straight to the context data, so a script can change the comment that is
         /// stored on exit.
         /// </summary>
-        [Info(Language.English)]
+        [Info(Language.EN)]
         public string Comment { get => Data.Comment; set => Data.Comment = value; }
 
-        [Info(Language.Russian, Key = "Executor")]
+        [Info(Language.RU, Key = "Executor")]
         public Пользователь Исполнитель => GetOrAddObj(ref _executor, () => CreateExecutor(Пользователь.CreateInstance));
 
-        [Info(Language.Russian, Key = "Comment")]
+        [Info(Language.RU, Key = "Comment")]
         public string Комментарий { get => Comment; set => Comment = value; }
     }
 }

@@ -35,16 +35,16 @@ namespace SelroLia.DOCs.Model.Macros.Processes
         /// The English and Russian properties share _executor, so both names use one cache slot in
         /// GetOrAddObj.
         /// </summary>
-        [Info(Language.English)]
+        [Info(Language.EN)]
         public UserRefObj Executor => GetOrAddObj(ref _executor, () => CreateExecutor(UserRefObj.CreateInstance));
 
-        [Info(Language.English)]
+        [Info(Language.EN)]
         public string Comment { get => Data.Comment; set => Data.Comment = value; }
 
-        [Info(Language.Russian, Key = "Executor")]
+        [Info(Language.RU, Key = "Executor")]
         public Пользователь Исполнитель => GetOrAddObj(ref _executor, () => CreateExecutor(Пользователь.CreateInstance));
 
-        [Info(Language.Russian, Key = "Comment")]
+        [Info(Language.RU, Key = "Comment")]
         public string Комментарий { get => Comment; set => Comment = value; }
     }
 }

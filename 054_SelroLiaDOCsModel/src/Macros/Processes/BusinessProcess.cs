@@ -54,37 +54,37 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// <summary>
 		/// Объект, к которому привязан бизнес-процесс.
 		/// </summary>
-		[Info(Language.English)]
+		[Info(Language.EN)]
 		public RefObj Object => MacroProvider.GetOrAddObj(ref _object, () => CreateAttachedObject(RefObj.CreateInstance));
 
 		/// <summary>
 		/// Набор объектов, к которым привязан бизнес-процесс.
 		/// </summary>
-		[Info(Language.English)]
+		[Info(Language.EN)]
 		public RefObjList Objects => Data.CreateProxyAttachedObjects(RefObjList.CreateInstance, Context);
 
 		/// <summary>
 		/// Набор дополнительных объектов, к которым привязан бизнес-процесс.
 		/// </summary>
-		[Info(Language.English, "Auxiliary objects")]
+		[Info(Language.EN, "Auxiliary objects")]
 		public RefObjList AppendantObjects => Data.CreateProxyAppendantObjects(RefObjList.CreateInstance, Context);
 
 		/// <summary>
 		/// Объект, к которому привязан бизнес-процесс.
 		/// </summary>
-		[Info(Language.Russian, Key = "Object")]
+		[Info(Language.RU, Key = "Object")]
 		public SelroLia.DOCs.Model.Macros.ObjectModel.Объект Объект => MacroProvider.GetOrAddObj(ref _object, () => CreateAttachedObject(SelroLia.DOCs.Model.Macros.ObjectModel.Объект.CreateInstance));
 
 		/// <summary>
 		/// Набор объектов, к которым привязан бизнес-процесс.
 		/// </summary>
-		[Info(Language.Russian, Key = "Objects")]
+		[Info(Language.RU, Key = "Objects")]
 		public SelroLia.DOCs.Model.Macros.ObjectModel.Объекты Объекты => Data.CreateProxyAttachedObjects(SelroLia.DOCs.Model.Macros.ObjectModel.Объекты.CreateInstance, Context);
 
 		/// <summary>
 		/// Набор дополнительных объектов, к которым привязан бизнес-процесс.
 		/// </summary>
-		[Info(Language.Russian, "Вспомогательные объекты", Key = "AppendantObjects")]
+		[Info(Language.RU, "Вспомогательные объекты", Key = "AppendantObjects")]
 		public SelroLia.DOCs.Model.Macros.ObjectModel.Объекты ВспомогательныеОбъекты => Data.CreateProxyAppendantObjects(SelroLia.DOCs.Model.Macros.ObjectModel.Объекты.CreateInstance, Context);
 	}
 
@@ -129,20 +129,20 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// <summary>
 		/// Задание.
 		/// </summary>
-		[Info(Language.English)]
+		[Info(Language.EN)]
 		public MailTaskObj MailTask => MacroProvider.GetOrAddObj(ref _mailTask, () => CreateMailTask(MailTaskObj.CreateInstance));
 
 		/// <summary>
 		/// Поручение.
 		/// </summary>
-		[Info(Language.English)]
+		[Info(Language.EN)]
 		public RefObj Assignment => MacroProvider.GetOrAddObj(ref _assignment,
 			() => CreateAssignment(RefObj.CreateInstance));
 
 		/// <summary>
 		/// Тема задания.
 		/// </summary>
-		[Info(Language.English)]
+		[Info(Language.EN)]
 		public string Subject
 		{
 			get
@@ -166,7 +166,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// <summary>
 		/// Текст задания.
 		/// </summary>
-		[Info(Language.English)]
+		[Info(Language.EN)]
 		public string Body
 		{
 			get
@@ -190,7 +190,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// <summary>
 		/// Список исполнителей задания.
 		/// </summary>
-		[Info(Language.English)]
+		[Info(Language.EN)]
 		public RefObjList Executors
 		{
 			get
@@ -221,32 +221,32 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// <summary>
 		/// Задание.
 		/// </summary>
-		[Info(Language.Russian, Key = "MailTask")]
+		[Info(Language.RU, Key = "MailTask")]
 		public ObjectModel.Задание Задание => MacroProvider.GetOrAddObj(ref _mailTask, () => CreateMailTask(ObjectModel.Задание.CreateInstance));
 
 		/// <summary>
 		/// Поручение.
 		/// </summary>
-		[Info(Language.Russian, Key = "Assignment")]
+		[Info(Language.RU, Key = "Assignment")]
 		public ObjectModel.Объект Поручение => MacroProvider.GetOrAddObj(ref _assignment,
 			() => CreateAssignment(ObjectModel.Объект.CreateInstance));
 
 		/// <summary>
 		/// Тема задания.
 		/// </summary>
-		[Info(Language.Russian, Key = nameof(Subject))]
+		[Info(Language.RU, Key = nameof(Subject))]
 		public string Тема => Subject;
 
 		/// <summary>
 		/// Текст задания.
 		/// </summary>
-		[Info(Language.Russian, Key = "Body")]
+		[Info(Language.RU, Key = "Body")]
 		public string Текст => Body;
 
 		/// <summary>
 		/// Список исполнителей.
 		/// </summary>
-		[Info(Language.Russian, Key = "Executors")]
+		[Info(Language.RU, Key = "Executors")]
 		public ObjectModel.Объекты Исполнители
 		{
 			get

@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
         /// Local clock time, set once when the provider is created rather than each time it is
         /// read.
         /// </summary>
-        [Info(Language.English, Summary = "Moment of event occurrence")]
+        [Info(Language.EN, Summary = "Moment of event occurrence")]
         public DateTime RaiseEventTime { get; } = DateTime.Now;
 
         protected BusinessProcessMacroProvider(EventContext context)
@@ -56,21 +56,21 @@ namespace SelroLia.DOCs.Model.Macros.Processes
         /// Registered twice, once for this process's variables and once for the parent's under
         /// ParentVariables.
         /// </summary>
-        [Info(Language.English, FullName = "Variable", ShortHelp = "Variables[\"variableName\"]")]
+        [Info(Language.EN, FullName = "Variable", ShortHelp = "Variables[\"variableName\"]")]
         [RegisterProperty(Type = PropertyType.Variable)]
         [RegisterProperty(parentContext: "ParentVariables", Type = PropertyType.ParentVariable)]
-        public ProcessVariableAccessor Variables => GetVariables(Language.English);
+        public ProcessVariableAccessor Variables => GetVariables(Language.EN);
 
-        [Info(Language.English, Summary = "Run Linear Subprocess")]
+        [Info(Language.EN, Summary = "Run Linear Subprocess")]
         public bool RunLinearSubprocess(string prototypeName) => Context.RunLinearSubprocess(prototypeName);
 
-        [Info(Language.Russian, FullName = "Переменная", ShortHelp = "Переменные[\"имяПеременной\"]", Key = "Variables")]
-        public ProcessVariableAccessor Переменные => GetVariables(Language.Russian);
+        [Info(Language.RU, FullName = "Переменная", ShortHelp = "Переменные[\"имяПеременной\"]", Key = "Variables")]
+        public ProcessVariableAccessor Переменные => GetVariables(Language.RU);
 
-        [Info(Language.Russian, Summary = "Момент наступления события", Key = "RaiseEventTime")]
+        [Info(Language.RU, Summary = "Момент наступления события", Key = "RaiseEventTime")]
         public DateTime МоментНаступленияСобытия => RaiseEventTime;
 
-        [Info(Language.Russian, Summary = "Запустить линейный подпроцесс", ShortHelp = "ЗапуститьЛинейныйПодпроцесс(имяПрототипа)", Key = "RunLinearSubprocess")]
+        [Info(Language.RU, Summary = "Запустить линейный подпроцесс", ShortHelp = "ЗапуститьЛинейныйПодпроцесс(имяПрототипа)", Key = "RunLinearSubprocess")]
         public bool ЗапуститьЛинейныйПодпроцесс(string прототип) => RunLinearSubprocess(прототип);
     }
 }

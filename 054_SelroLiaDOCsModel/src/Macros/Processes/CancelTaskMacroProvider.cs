@@ -17,10 +17,10 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 
         }
 
-        [Info(Language.English, Summary = "Moment of task cancellation")]
+        [Info(Language.EN, Summary = "Moment of task cancellation")]
         public DateTime CancelationTime => ExecutorData.AcceptingTime;
 
-        [Info(Language.Russian, Summary = "Момент аннулирования задания", Key = "CancelationTime")]
+        [Info(Language.RU, Summary = "Момент аннулирования задания", Key = "CancelationTime")]
         public DateTime МоментАннулированияЗадания => CancelationTime;
     }
 }

@@ -35,10 +35,10 @@ namespace SelroLia.DOCs.Model.Macros.Processes
         /// <summary>
         /// Shares _creatingObject with the Russian property, so one cache slot serves both names.
         /// </summary>
-        [Info(Language.English, Summary = "Creating object")]
+        [Info(Language.EN, Summary = "Creating object")]
         public RefObj CreatingObject => GetOrAddObj(ref _creatingObject, () => CreateObject(RefObj.CreateInstance));
 
-        [Info(Language.Russian, Summary = "Создаваемый объект", Key = "CreatingObject")]
+        [Info(Language.RU, Summary = "Создаваемый объект", Key = "CreatingObject")]
         public Объект СоздаваемыйОбъект => GetOrAddObj(ref _creatingObject, () => CreateObject(Объект.CreateInstance));
     }
 }

@@ -43,16 +43,16 @@ namespace SelroLia.DOCs.Model.Macros.Processes
         private T CreateSolution<T>(Func<ReferenceObject, MacroContext, T> createAccessor)
             where T : ObjectAccessor => Data.CreateProxySolution(createAccessor, Context);
 
-        [Info(Language.English, Summary = "Target state")]
+        [Info(Language.EN, Summary = "Target state")]
         public RefObj TargetState => GetOrAddObj(ref _targetState, () => CreateTargetState(RefObj.CreateInstance));
 
-        [Info(Language.English)]
+        [Info(Language.EN)]
         public RefObj Solution => GetOrAddObj(ref _solution, () => CreateSolution(RefObj.CreateInstance));
 
-        [Info(Language.Russian, Summary = "Целевое состояние", Key = "TargetState")]
+        [Info(Language.RU, Summary = "Целевое состояние", Key = "TargetState")]
         public Объект ЦелевоеСостояние => GetOrAddObj(ref _targetState, () => CreateTargetState(Объект.CreateInstance));
 
-        [Info(Language.Russian, Key = "Solution")]
+        [Info(Language.RU, Key = "Solution")]
         public Объект Решение => GetOrAddObj(ref _solution, () => CreateSolution(Объект.CreateInstance));
     }
 }

@@ -24,10 +24,10 @@ namespace SelroLia.DOCs.Model.Macros.Processes
         /// Not cached: every read builds a new proxy list, so keep one reference when using it more
         /// than once.
         /// </summary>
-        [Info(Language.English)]
+        [Info(Language.EN)]
         public RefObjList Executors => Data.CreateProxyExecutors(RefObjList.CreateInstance, Context);
 
-        [Info(Language.Russian, Key = "Executors")]
+        [Info(Language.RU, Key = "Executors")]
         public Объекты Исполнители => Data.CreateProxyExecutors(Объекты.CreateInstance, Context);
     }
 }

@@ -27,21 +27,21 @@ namespace SelroLia.DOCs.Model.Macros.Processes
         /// </summary>
         private string GetExceptionType(Language language) => ActiveActionManager.GetHandler(Data.ActiveAction.GetData<SelroLia.DOCs.Model.References.ActiveActions.ActiveActionExceptionData>()).HandlerType.GetName(language);
 
-        [Info(Language.English, Summary = "Exception type")]
-        public string ExceptionType => GetExceptionType(Language.English);
+        [Info(Language.EN, Summary = "Exception type")]
+        public string ExceptionType => GetExceptionType(Language.EN);
 
         /// <summary>
         /// A null state is passed through to ExitToStateCore, which chooses the target.
         /// </summary>
-        [Info(Language.English, Summary = "Exit")]
+        [Info(Language.EN, Summary = "Exit")]
         public bool Exit(RefObjList objects = null, Dictionary<string, object> localVariables = null, string comment = null)
             => Data.ExitToStateCore(Context, null, objects, localVariables, comment);
 
-        [Info(Language.English, Summary = "Exit (state)")]
+        [Info(Language.EN, Summary = "Exit (state)")]
         public bool Exit(string state, RefObjList objects = null, Dictionary<string, object> localVariables = null, string comment = null)
             => Data.ExitToStateCore(Context, state, objects, localVariables, comment);
 
-        [Info(Language.English, Summary = "Exit (states)")]
+        [Info(Language.EN, Summary = "Exit (states)")]
         public bool Exit(ICollection<string> states, RefObjList objects = null, Dictionary<string, object> localVariables = null, string comment = null)
         {
             // A null collection behaves like the no-state overload and makes one call.
@@ -60,11 +60,11 @@ namespace SelroLia.DOCs.Model.Macros.Processes
             return result;
         }
 
-        [Info(Language.English, Summary = "Complete")]
+        [Info(Language.EN, Summary = "Complete")]
         public bool Complete(RefObjList objects = null, string comment = null)
             => Data.Complete(null, objects, comment);
 
-        [Info(Language.English, Summary = "Complete (transition)")]
+        [Info(Language.EN, Summary = "Complete (transition)")]
         public bool Complete(string transition, RefObjList objects = null, string comment = null)
         {
             // A null, empty or whitespace transition is sent as null, which matches calling
@@ -73,25 +73,25 @@ namespace SelroLia.DOCs.Model.Macros.Processes
             return Data.Complete(transitions, objects, comment);
         }
 
-        [Info(Language.English, Summary = "Complete (transitions)")]
+        [Info(Language.EN, Summary = "Complete (transitions)")]
         public bool Complete(ICollection<string> transitions, RefObjList objects = null, string comment = null)
             => Data.Complete(transitions, objects, comment);
 
-        [Info(Language.Russian, Summary = "Тип исключения", Key = "ExceptionType")]
-        public string ТипИсключения => GetExceptionType(Language.Russian);
+        [Info(Language.RU, Summary = "Тип исключения", Key = "ExceptionType")]
+        public string ТипИсключения => GetExceptionType(Language.RU);
 
         /// <summary>
         /// Russian overloads pass their arguments to the same data calls as the English ones.
         /// </summary>
-        [Info(Language.Russian, Summary = "Выйти", Key = "Exit")]
+        [Info(Language.RU, Summary = "Выйти", Key = "Exit")]
         public bool Выйти(Объекты объекты = null, Dictionary<string, object> локальныеПеременные = null, string комментарий = null)
             => Data.ExitToStateCore(Context, null, объекты, локальныеПеременные, комментарий);
 
-        [Info(Language.Russian, Summary = "Выйти (состояние)", Key = "Exit")]
+        [Info(Language.RU, Summary = "Выйти (состояние)", Key = "Exit")]
         public bool Выйти(string состояние, Объекты объекты = null, Dictionary<string, object> локальныеПеременные = null, string комментарий = null)
             => Data.ExitToStateCore(Context, состояние, объекты, локальныеПеременные, комментарий);
 
-        [Info(Language.Russian, Summary = "Выйти (состояния)", Key = "Exit")]
+        [Info(Language.RU, Summary = "Выйти (состояния)", Key = "Exit")]
         public bool Выйти(ICollection<string> состояния, Объекты объекты = null, Dictionary<string, object> локальныеПеременные = null, string комментарий = null)
         {
             // A null collection leads to one exit with no state, the same as the English overload.
@@ -108,11 +108,11 @@ namespace SelroLia.DOCs.Model.Macros.Processes
             return result;
         }
 
-        [Info(Language.Russian, Summary = "Завершить", Key = "Complete")]
+        [Info(Language.RU, Summary = "Завершить", Key = "Complete")]
         public bool Завершить(Объекты объекты = null, string комментарий = null)
             => Data.Complete(null, объекты, комментарий);
 
-        [Info(Language.Russian, Summary = "Завершить (переход)", Key = "Complete")]
+        [Info(Language.RU, Summary = "Завершить (переход)", Key = "Complete")]
         public bool Завершить(string переход, Объекты объекты = null, string комментарий = null)
         {
             // A blank transition is turned into null before completing, as in the English
@@ -121,7 +121,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
             return Data.Complete(переходы, объекты, комментарий);
         }
 
-        [Info(Language.Russian, Summary = "Завершить (переходы)", Key = "Complete")]
+        [Info(Language.RU, Summary = "Завершить (переходы)", Key = "Complete")]
         public bool Завершить(ICollection<string> переходы, Объекты объекты = null, string комментарий = null)
             => Data.Complete(переходы, объекты, комментарий);
     }

@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// </param>
 		/// <param name="комментарий">Комментарий.</param>
 		/// <param name="датаВыхода">Начальная дата исполнения исходящих переходов состояния задания процесса.</param>
-		[Info(Language.Ru, "Выйти", Key = "Exit")]
+		[Info(Language.RU, "Выйти", Key = "Exit")]
 		public bool Выйти(Объекты объекты = null, Dictionary<string, object> локальныеПеременные = null, string комментарий = null, DateTime датаВыхода = default(DateTime))
 		{
 			// Passing null transitions leaves the choice of outgoing transition to ExitCore, the
@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// </param>
 		/// <param name="комментарий">Комментарий.</param>
 		/// <param name="датаВыхода">Начальная дата исполнения исходящих переходов состояния задания процесса.</param>
-		[Info(Language.Ru, "Выйти (переход)", Key = "Exit")]
+		[Info(Language.RU, "Выйти (переход)", Key = "Exit")]
 		public bool Выйти(string переход, Объекты объекты = null, Dictionary<string, object> локальныеПеременные = null, string комментарий = null, DateTime датаВыхода = default(DateTime))
 		{
 			// A null, empty or whitespace-only name becomes null rather than a one-element array,
@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// </param>
 		/// <param name="комментарий">Комментарий.</param>
 		/// <param name="датаВыхода">Начальная дата исполнения исходящих переходов состояния задания процесса.</param>
-		[Info(Language.Ru, "Выйти (переходы)", Key = "Exit")]
+		[Info(Language.RU, "Выйти (переходы)", Key = "Exit")]
 		public bool Выйти(ICollection<string> переходы, Объекты объекты = null, Dictionary<string, object> локальныеПеременные = null, string комментарий = null, DateTime датаВыхода = default(DateTime))
 		{
 			// The collection goes through as given, with no blank-name filtering, unlike the
@@ -87,7 +87,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// </param>
 		/// <param name="comment">Комментарий.</param>
 		/// <param name="exitDate">Начальная дата исполнения исходящих переходов состояния задания процесса.</param>
-		[Info(Language.En, "Exit")]
+		[Info(Language.EN, "Exit")]
 		public bool Exit(RefObjList objects = null, Dictionary<string, object> localVariables = null, string comment = null, DateTime exitDate = default(DateTime))
 		{
 			// English twin of the parameterless Выйти; RefObjList plays the part of Объекты.
@@ -103,7 +103,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// </param>
 		/// <param name="comment">Комментарий.</param>
 		/// <param name="exitDate">Начальная дата исполнения исходящих переходов состояния задания процесса.</param>
-		[Info(Language.En, "Exit (transition)")]
+		[Info(Language.EN, "Exit (transition)")]
 		public bool Exit(string transition, RefObjList objects = null, Dictionary<string, object> localVariables = null, string comment = null, DateTime exitDate = default(DateTime))
 		{
 			// Same blank-name rule as Выйти(string): null, "" and "  " all turn into null
@@ -121,7 +121,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// </param>
 		/// <param name="comment">Комментарий.</param>
 		/// <param name="exitDate">Начальная дата исполнения исходящих переходов состояния задания процесса.</param>
-		[Info(Language.En, "Exit (transitions)")]
+		[Info(Language.EN, "Exit (transitions)")]
 		public bool Exit(ICollection<string> transitions, RefObjList objects = null, Dictionary<string, object> localVariables = null, string comment = null, DateTime exitDate = default(DateTime))
 		{
 			// As with Выйти(ICollection), names are neither trimmed nor filtered before ExitCore.

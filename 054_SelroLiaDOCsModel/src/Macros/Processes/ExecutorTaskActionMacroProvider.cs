@@ -47,7 +47,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		}
 
 		/// <summary>Исполнитель.</summary>
-		[Info(Language.En)]
+		[Info(Language.EN)]
 		public UserRefObj Executor
 		{
 			get
@@ -57,7 +57,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 			}
 		}
 		/// <summary>Исполнитель.</summary>
-		[Info(Language.Ru, Key = "Executor")]
+		[Info(Language.RU, Key = "Executor")]
 		public Пользователь Исполнитель
 		{
 			get

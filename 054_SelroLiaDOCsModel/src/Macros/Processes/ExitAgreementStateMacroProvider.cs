@@ -30,32 +30,32 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// <summary>
 		/// Исполнители, которые должны принять решение.
 		/// </summary>
-		[Info(Language.En)]
+		[Info(Language.EN)]
 		public RefObjList Executors => Data.CreateProxyExecutors(RefObjList.CreateInstance, Context);
 		/// <summary>
 		/// Варианты решения которые доступны исполнителям.
 		/// </summary>
-		[Info(Language.En, "Accepted solutions")]
+		[Info(Language.EN, "Accepted solutions")]
 		public RefObjList Solutions => Data.CreateProxySolutions(RefObjList.CreateInstance, Context);
 		/// <summary>
 		/// Условия принятия решения в состоянии согласования.
 		/// </summary>
-		[Info(Language.En, "Condition of decision-making")]
+		[Info(Language.EN, "Condition of decision-making")]
 		public int SolutionCondition => Data.SolutionCondition;
 		/// <summary>
 		/// Исполнители, которые должны принять решение.
 		/// </summary>
-		[Info(Language.Ru, Key = "Executors")]
+		[Info(Language.RU, Key = "Executors")]
 		public Объекты Исполнители => Data.CreateProxyExecutors(Объекты.CreateInstance, Context);
 		/// <summary>
 		/// Принятые решения.
 		/// </summary>
-		[Info(Language.Ru, "Принятые решения", Key = "Solutions")]
+		[Info(Language.RU, "Принятые решения", Key = "Solutions")]
 		public Объекты Решения => Data.CreateProxySolutions(Объекты.CreateInstance, Context);
 		/// <summary>
 		/// Условия принятия решения в состоянии согласования.
 		/// </summary>
-		[Info(Language.Ru, "Условие принятия решения", Key = "SolutionCondition")]
+		[Info(Language.RU, "Условие принятия решения", Key = "SolutionCondition")]
 		public int УсловиеПринятияРешения => SolutionCondition;
 
 	}

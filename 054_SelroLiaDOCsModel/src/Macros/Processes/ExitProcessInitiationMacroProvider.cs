@@ -35,11 +35,11 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// </summary>
 		private ProcessVariableAccessor _childVariables;
 		/// <summary>Переменная дочерней процедуры.</summary>
-		[Info(Language.En, "Variable of child procedure", "ChildVariables[\"variableName\"]")]
+		[Info(Language.EN, "Variable of child procedure", "ChildVariables[\"variableName\"]")]
 		[RegisterProperty(Type = PropertyType.ChildVariable)]
 		public ProcessVariableAccessor ChildVariables => _childVariables ?? (_childVariables = Data.CreateProxyChildVariables(ProcessVariableAccessor.CreateInstance, Context));
 		/// <summary>Переменная дочерней процедуры.</summary>
-		[Info(Language.Ru, "Переменная дочерней процедуры", "ДочерниеПеременные[\"имяПеременной\"]", Key = "ChildVariables")]
+		[Info(Language.RU, "Переменная дочерней процедуры", "ДочерниеПеременные[\"имяПеременной\"]", Key = "ChildVariables")]
 		public ProcessVariableAccessor ДочерниеПеременные => ChildVariables;
 	}
 }

@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// <summary>
 		/// Принятое решение.
 		/// </summary>
-		[Info(Language.En, "Accepted solution")]
+		[Info(Language.EN, "Accepted solution")]
 		public RefObj Solution
 		{
 			get
@@ -54,12 +54,12 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// <summary>
 		/// Принятые решения.
 		/// </summary>
-		[Info(Language.En, "Accepted solutions")]
+		[Info(Language.EN, "Accepted solutions")]
 		public RefObjList Solutions => Data.CreateProxySolutions(RefObjList.CreateInstance, Context);
 		/// <summary>
 		/// Принятое решение.
 		/// </summary>
-		[Info(Language.Ru, "Принятое решение", Key = "Solution")]
+		[Info(Language.RU, "Принятое решение", Key = "Solution")]
 		public Объект Решение
 		{
 			get
@@ -70,7 +70,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// <summary>
 		/// Принятые решения.
 		/// </summary>
-		[Info(Language.Ru, "Принятые решения", Key = "Solutions")]
+		[Info(Language.RU, "Принятые решения", Key = "Solutions")]
 		public Объекты Решения => Data.CreateProxySolutions(Объекты.CreateInstance, Context);
 	}
 }

@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		}
 
 		/// <summary>Исполнитель.</summary>
-		[Info(Language.En)]
+		[Info(Language.EN)]
 		public UserRefObj Executor
 		{
 			get
@@ -45,7 +45,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 			}
 		}
 		/// <summary>Исполнитель.</summary>
-		[Info(Language.Ru, Key = "Executor")]
+		[Info(Language.RU, Key = "Executor")]
 		public Пользователь Исполнитель
 		{
 			get
@@ -57,22 +57,22 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// <summary>
 		/// Комментарий, введенный при принятии решения в состоянии которого находится вошедший в состояние процесса пользователь.
 		/// </summary>
-		[Info(Language.En)]
+		[Info(Language.EN)]
 		public string Comment => Data.GetUserComment();
 		/// <summary>
 		/// Комментарий.
 		/// </summary>
-		[Info(Language.Ru, Key = "Comment")]
+		[Info(Language.RU, Key = "Comment")]
 		public string Комментарий => Comment;
 		/// <summary>
 		/// Момент принятия решения.
 		/// </summary>
-		[Info(Language.En, "Moment of making decision")]
+		[Info(Language.EN, "Moment of making decision")]
 		public DateTime MakeDecisionTime => Data.MakeDecisionTime;
 		/// <summary>
 		/// Момент принятия решения.
 		/// </summary>
-		[Info(Language.Ru, "Момент принятия решения", Key = "MakeDecisionTime")]
+		[Info(Language.RU, "Момент принятия решения", Key = "MakeDecisionTime")]
 		public DateTime МоментПринятияРешения => MakeDecisionTime;
 	}
 }

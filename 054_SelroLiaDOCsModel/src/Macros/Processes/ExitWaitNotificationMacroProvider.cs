@@ -31,12 +31,12 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// <summary>
 		/// Комментарий, введенный по кнопке "Прочитано" на закладке уведомлений в почтовом клиенте.
 		/// </summary>
-		[Info(Language.En)]
+		[Info(Language.EN)]
 		public string Comment => Data.Comment;
 		/// <summary>
 		/// Комментарий, введенный по кнопке "Прочитано" на закладке уведомлений в почтовом клиенте.
 		/// </summary>
-		[Info(Language.Ru, Key = "Comment")]
+		[Info(Language.RU, Key = "Comment")]
 		public string Комментарий => Comment;
 	}
 }

@@ -30,12 +30,12 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// <summary>
 		/// Комментарий, введенный при снятии отметки о выполнении в состоянии процесса в котором сейчас находится пользователь.
 		/// </summary>
-		[Info(Language.En)]
+		[Info(Language.EN)]
 		public string Comment => Data.Comment;
 		/// <summary>
 		/// Комментарий.
 		/// </summary>
-		[Info(Language.Ru, Key = "Comment")]
+		[Info(Language.RU, Key = "Comment")]
 		public string Комментарий => Comment;
 	}
 }

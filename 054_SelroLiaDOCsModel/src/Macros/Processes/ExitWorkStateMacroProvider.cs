@@ -23,12 +23,12 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// <summary>
 		/// Показывает, что выполнение работ в рамках задания в состоянии процесса из которого осуществлен выход завершит это задание.
 		/// </summary>
-		[Info(Language.En, "If completes the task")]
+		[Info(Language.EN, "If completes the task")]
 		public bool IsCompleteTask => Data.IsCompleteTask;
 		/// <summary>
 		/// Завершает ли задание.
 		/// </summary>
-		[Info(Language.Ru, "Завершает ли задание", Key = "IsCompleteTask")]
+		[Info(Language.RU, "Завершает ли задание", Key = "IsCompleteTask")]
 		public bool ЗавершаетЛиЗадание => IsCompleteTask;
 	}
 }

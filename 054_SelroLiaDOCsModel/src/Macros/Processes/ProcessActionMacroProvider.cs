@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
         private MailTaskAccessor _currentMailTask;
         private ObjectAccessor _currentAssignment;
 
-        [Info(Language.En, "Current action")]
+        [Info(Language.EN, "Current action")]
         public RefObj CurrentActiveAction
         {
             get
@@ -122,7 +122,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
             }
         }
 
-        [Info(Language.En, "Current mail task")]
+        [Info(Language.EN, "Current mail task")]
         public MailTaskObj CurrentMailTask
         {
             get
@@ -134,7 +134,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
             }
         }
 
-        [Info(Language.En, "Current assignment")]
+        [Info(Language.EN, "Current assignment")]
         public RefObj CurrentAssignment
         {
             get
@@ -150,7 +150,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
         /// Unlike the current-action members, attached objects are not cached: each read asks Data
         /// for a fresh proxy, so it reflects includes and detaches done earlier.
         /// </summary>
-        [Info(Language.En)]
+        [Info(Language.EN)]
         public RefObj Object
         {
             get
@@ -159,7 +159,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
             }
         }
 
-        [Info(Language.En)]
+        [Info(Language.EN)]
         public RefObjList Objects
         {
             get
@@ -168,7 +168,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
             }
         }
 
-        [Info(Language.En, "Auxiliary objects")]
+        [Info(Language.EN, "Auxiliary objects")]
         public RefObjList AppendantObjects
         {
             get
@@ -183,13 +183,13 @@ namespace SelroLia.DOCs.Model.Macros.Processes
         /// Exposes the same cached accessor as ЛокальныеПеременные; only its CurrentLanguage is
         /// switched on each read.
         /// </summary>
-        [Info(Language.En, "Local variable", @"LocalVariables[""variableName""]")]
+        [Info(Language.EN, "Local variable", @"LocalVariables[""variableName""]")]
         [RegisterProperty(Type = PropertyType.LocalVariable)]
         public ChangeableProcessVariableAccessor LocalVariables
         {
             get
             {
-                return GetLocalVariables(Language.En);
+                return GetLocalVariables(Language.EN);
             }
         }
 
@@ -206,55 +206,55 @@ namespace SelroLia.DOCs.Model.Macros.Processes
             return localVariables;
         }
 
-        [Info(Language.En, "Include object")]
+        [Info(Language.EN, "Include object")]
         public void IncludeObject(RefObj refObj)
         {
             this.Data.IncludeObject(refObj);
         }
 
-        [Info(Language.En, "Include objects")]
+        [Info(Language.EN, "Include objects")]
         public void IncludeObjects(IEnumerable<RefObj> refObjs)
         {
             this.Data.IncludeObjects(refObjs);
         }
 
-        [Info(Language.En, "Include appendant object")]
+        [Info(Language.EN, "Include appendant object")]
         public void IncludeAppendantObject(RefObj refObj)
         {
             this.Data.IncludeAppendantObject(refObj);
         }
 
-        [Info(Language.En, "Include appendant objects")]
+        [Info(Language.EN, "Include appendant objects")]
         public void IncludeAppendantObjects(IEnumerable<RefObj> refObjs)
         {
             this.Data.IncludeAppendantObjects(refObjs);
         }
 
-        [Info(Language.En, "Detach object")]
+        [Info(Language.EN, "Detach object")]
         public void DetachObject(RefObj refObj)
         {
             this.Data.DetachObject(refObj);
         }
 
-        [Info(Language.En, "Detach objects")]
+        [Info(Language.EN, "Detach objects")]
         public void DetachObjects(IEnumerable<RefObj> refObjs)
         {
             this.Data.DetachObjects(refObjs);
         }
 
-        [Info(Language.En, "Detach appendant object")]
+        [Info(Language.EN, "Detach appendant object")]
         public void DetachAppendantObject(RefObj refObj)
         {
             this.Data.DetachAppendantObject(refObj);
         }
 
-        [Info(Language.En, "Detach appendant objects")]
+        [Info(Language.EN, "Detach appendant objects")]
         public void DetachAppendantObjects(IEnumerable<RefObj> refObjs)
         {
             this.Data.DetachAppendantObjects(refObjs);
         }
 
-        [Info(Language.En, "Detach all objects")]
+        [Info(Language.EN, "Detach all objects")]
         public void DetachAllObjects()
         {
             this.Data.DetachAllObjects();
@@ -266,7 +266,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
         /// Key ties this Russian member to its English counterpart, CurrentActiveAction, and both
         /// read the same cached field.
         /// </summary>
-        [Info(Language.Ru, "Текущее действие", Key = "CurrentActiveAction", AdditionalName = "Действие")]
+        [Info(Language.RU, "Текущее действие", Key = "CurrentActiveAction", AdditionalName = "Действие")]
         public Объект ТекущееДействиеПроцесса
         {
             get
@@ -276,7 +276,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
             }
         }
 
-        [Info(Language.Ru, "Текущее задание", Key = "CurrentMailTask")]
+        [Info(Language.RU, "Текущее задание", Key = "CurrentMailTask")]
         public Задание ТекущееЗадание
         {
             get
@@ -287,7 +287,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
             }
         }
 
-        [Info(Language.Ru, "Текущее поручение", Key = "CurrentAssignment")]
+        [Info(Language.RU, "Текущее поручение", Key = "CurrentAssignment")]
         public Объект ТекущееПоручение
         {
             get
@@ -298,7 +298,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
             }
         }
 
-        [Info(Language.Ru, Key = "Object")]
+        [Info(Language.RU, Key = "Object")]
         public Объект Объект
         {
             get
@@ -307,7 +307,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
             }
         }
 
-        [Info(Language.Ru, Key = "Objects")]
+        [Info(Language.RU, Key = "Objects")]
         public Объекты Объекты
         {
             get
@@ -316,7 +316,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
             }
         }
 
-        [Info(Language.Ru, "Вспомогательные объекты", Key = "AppendantObjects")]
+        [Info(Language.RU, "Вспомогательные объекты", Key = "AppendantObjects")]
         public Объекты ВспомогательныеОбъекты
         {
             get
@@ -325,64 +325,64 @@ namespace SelroLia.DOCs.Model.Macros.Processes
             }
         }
 
-        [Info(Language.Ru, "Локальная переменная", @"ЛокальныеПеременные[""имяПеременной""]", Key = "LocalVariables")]
+        [Info(Language.RU, "Локальная переменная", @"ЛокальныеПеременные[""имяПеременной""]", Key = "LocalVariables")]
         public ChangeableProcessVariableAccessor ЛокальныеПеременные
         {
             get
             {
-                return GetLocalVariables(Language.Ru);
+                return GetLocalVariables(Language.RU);
             }
         }
 
-        [Info(Language.Ru, "Подключить объект", Key = "IncludeObject")]
+        [Info(Language.RU, "Подключить объект", Key = "IncludeObject")]
         public void ПодключитьОбъект(Объект объект)
         {
             this.Data.IncludeObject(объект);
         }
 
-        [Info(Language.Ru, "Подключить объекты", Key = "IncludeObjects")]
+        [Info(Language.RU, "Подключить объекты", Key = "IncludeObjects")]
         public void ПодключитьОбъекты(IEnumerable<Объект> объекты)
         {
             this.Data.IncludeObjects(объекты);
         }
 
-        [Info(Language.Ru, "Подключить вспомогательный объект", Key = "IncludeAppendantObject")]
+        [Info(Language.RU, "Подключить вспомогательный объект", Key = "IncludeAppendantObject")]
         public void ПодключитьВспомогательныйОбъект(Объект объект)
         {
             this.Data.IncludeAppendantObject(объект);
         }
 
-        [Info(Language.Ru, "Подключить вспомогательные объекты", Key = "IncludeAppendantObjects")]
+        [Info(Language.RU, "Подключить вспомогательные объекты", Key = "IncludeAppendantObjects")]
         public void ПодключитьВспомогательныеОбъекты(IEnumerable<Объект> объекты)
         {
             this.Data.IncludeAppendantObjects(объекты);
         }
 
-        [Info(Language.Ru, "Отключить объект", Key = "DetachObject")]
+        [Info(Language.RU, "Отключить объект", Key = "DetachObject")]
         public void ОтключитьОбъект(Объект объект)
         {
             this.Data.DetachObject(объект);
         }
 
-        [Info(Language.Ru, "Отключить объекты", Key = "DetachObjects")]
+        [Info(Language.RU, "Отключить объекты", Key = "DetachObjects")]
         public void ОтключитьОбъекты(IEnumerable<Объект> объекты)
         {
             this.Data.DetachObjects(объекты);
         }
 
-        [Info(Language.Ru, "Отключить вспомогательный объект", Key = "DetachAppendantObject")]
+        [Info(Language.RU, "Отключить вспомогательный объект", Key = "DetachAppendantObject")]
         public void ОтключитьВспомогательныйОбъект(Объект объект)
         {
             this.Data.DetachAppendantObject(объект);
         }
 
-        [Info(Language.Ru, "Отключить вспомогательные объекты", Key = "DetachAppendantObjects")]
+        [Info(Language.RU, "Отключить вспомогательные объекты", Key = "DetachAppendantObjects")]
         public void ОтключитьВспомогательныеОбъекты(IEnumerable<Объект> объекты)
         {
             this.Data.DetachAppendantObjects(объекты);
         }
 
-        [Info(Language.Ru, "Отключить все объекты", Key = "DetachAllObjects")]
+        [Info(Language.RU, "Отключить все объекты", Key = "DetachAllObjects")]
         public void ОтключитьВсеОбъекты()
         {
             this.Data.DetachAllObjects();

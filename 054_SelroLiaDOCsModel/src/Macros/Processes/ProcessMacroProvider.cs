@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// </summary>
 		private ObjectAccessor _currentProcess;
 
-		[Info(Language.En, Description = "Current process", AdditionalName = "Process")]
+		[Info(Language.EN, Description = "Current process", AdditionalName = "Process")]
 		public ProcessObj CurrentProcess
 		{
 			// GetOrAddObj fills the shared field once; if the Russian property ran first, the
@@ -78,7 +78,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// </summary>
 		private ObjectAccessor _workflowAuthor;
 
-		[Info(Language.En, Description = "Workflow author")]
+		[Info(Language.EN, Description = "Workflow author")]
 		public UserRefObj WorkflowAuthor
 		{
 			get { return GetOrAddObj(ref _workflowAuthor, () => CreateWorkflowAuthor(UserRefObj.CreateInstance)); }
@@ -88,21 +88,21 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 
 		#region Methods
 
-		[Info(Language.En, Description = "Raise error")]
+		[Info(Language.EN, Description = "Raise error")]
 		public void RaiseError(string message, string exceptionState = null)
 		{
 			// Errors pass false as the warning flag and never carry an execution date.
 			Context.RaiseException(message, exceptionState, null, false, null);
 		}
 
-		[Info(Language.En, Description = "Raise error (message, exception)")]
+		[Info(Language.EN, Description = "Raise error (message, exception)")]
 		public void RaiseError(string message, Exception exception, string exceptionState = null)
 		{
 			// Same as the plain error, but the caught exception is passed along with the message.
 			Context.RaiseException(message, exceptionState, null, false, exception);
 		}
 
-		[Info(Language.En, Description = "Raise warning")]
+		[Info(Language.EN, Description = "Raise warning")]
 		public void RaiseWarning(string message, string exceptionState = null, DateTime? executionDate = null)
 		{
 			// Warnings pass true as the warning flag and may carry an execution date; a null date
@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 			Context.RaiseException(message, exceptionState, executionDate, true, null);
 		}
 
-		[Info(Language.En, Description = "Raise warning (message, exception)")]
+		[Info(Language.EN, Description = "Raise warning (message, exception)")]
 		public void RaiseWarning(string message, Exception exception, string exceptionState = null, DateTime? executionDate = null)
 		{
 			Context.RaiseException(message, exceptionState, executionDate, true, exception);
@@ -128,7 +128,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// The Key ties this Russian member to its English counterpart, so both are described as
 		/// one macro entry.
 		/// </summary>
-		[Info(Language.Ru, Key = "CurrentProcess", Description = "Текущий процесс", AdditionalName = "Процесс")]
+		[Info(Language.RU, Key = "CurrentProcess", Description = "Текущий процесс", AdditionalName = "Процесс")]
 		public Процесс ТекущийПроцесс
 		{
 			// Writes into the same cache as CurrentProcess, so the two properties return one
@@ -136,7 +136,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 			get { return GetOrAddObj(ref _currentProcess, () => CreateProcess(Процесс.CreateInstance)); }
 		}
 
-		[Info(Language.Ru, Key = "WorkflowAuthor", Description = "Автор бизнес-процесса")]
+		[Info(Language.RU, Key = "WorkflowAuthor", Description = "Автор бизнес-процесса")]
 		public Пользователь АвторБизнесПроцесса
 		{
 			get { return GetOrAddObj(ref _workflowAuthor, () => CreateWorkflowAuthor(Пользователь.CreateInstance)); }
@@ -149,25 +149,25 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// <summary>
 		/// Both Russian overloads share one Key, matching the two English overloads of RaiseError.
 		/// </summary>
-		[Info(Language.Ru, Key = "RaiseError", Description = "Создать ошибку")]
+		[Info(Language.RU, Key = "RaiseError", Description = "Создать ошибку")]
 		public void СоздатьОшибку(string сообщение, string состояниеИсключения = null)
 		{
 			Context.RaiseException(сообщение, состояниеИсключения, null, false, null);
 		}
 
-		[Info(Language.Ru, Key = "RaiseError", Description = "Создать ошибку (сообщение, исключение)")]
+		[Info(Language.RU, Key = "RaiseError", Description = "Создать ошибку (сообщение, исключение)")]
 		public void СоздатьОшибку(string сообщение, Exception исключение, string состояниеИсключения = null)
 		{
 			Context.RaiseException(сообщение, состояниеИсключения, null, false, исключение);
 		}
 
-		[Info(Language.Ru, Key = "RaiseWarning", Description = "Создать предупреждение")]
+		[Info(Language.RU, Key = "RaiseWarning", Description = "Создать предупреждение")]
 		public void СоздатьПредупреждение(string сообщение, string состояниеИсключения = null, DateTime? датаВыполнения = null)
 		{
 			Context.RaiseException(сообщение, состояниеИсключения, датаВыполнения, true, null);
 		}
 
-		[Info(Language.Ru, Key = "RaiseWarning", Description = "Создать предупреждение (сообщение, исключение)")]
+		[Info(Language.RU, Key = "RaiseWarning", Description = "Создать предупреждение (сообщение, исключение)")]
 		public void СоздатьПредупреждение(string сообщение, Exception исключение, string состояниеИсключения = null, DateTime? датаВыполнения = null)
 		{
 			Context.RaiseException(сообщение, состояниеИсключения, датаВыполнения, true, исключение);

@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 
 		private ProcessVariableAccessor _childVariables;
 
-		[Info(Language.En, Description = "Variable of child procedure", Example = "ChildVariables[\"variableName\"]")]
+		[Info(Language.EN, Description = "Variable of child procedure", Example = "ChildVariables[\"variableName\"]")]
 		[RegisterProperty(Type = PropertyType.ChildVariable)]
 		public ProcessVariableAccessor ChildVariables
 		{
@@ -54,7 +54,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 
 		#region Properties
 
-		[Info(Language.Ru, Key = "ChildVariables", Description = "Переменная дочерней процедуры", Example = "ДочерниеПеременные[\"имяПеременной\"]")]
+		[Info(Language.RU, Key = "ChildVariables", Description = "Переменная дочерней процедуры", Example = "ДочерниеПеременные[\"имяПеременной\"]")]
 		public ProcessVariableAccessor ДочерниеПеременные
 		{
 			get { return ChildVariables; }

@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 
 		#region Properties
 
-		[Info(Language.En, Description = "Moment of task acceptance")]
+		[Info(Language.EN, Description = "Moment of task acceptance")]
 		public DateTime AcceptingTime
 		{
 			// Read on every access with no caching, so it reflects the current executor data.
@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 
 		#region Properties
 
-		[Info(Language.Ru, Key = "AcceptingTime", Description = "Момент принятия задания")]
+		[Info(Language.RU, Key = "AcceptingTime", Description = "Момент принятия задания")]
 		public DateTime МоментПринятияЗадания
 		{
 			get { return AcceptingTime; }

@@ -44,19 +44,19 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 		/// </summary>
 		private ObjectAccessor _assignment;
 
-		[Info(Language.En)]
+		[Info(Language.EN)]
 		public MailTaskObj MailTask
 		{
 			get { return GetOrAddObj(ref _mailTask, () => CreateMailTask(MailTaskObj.CreateInstance)); }
 		}
 
-		[Info(Language.En)]
+		[Info(Language.EN)]
 		public RefObj Assignment
 		{
 			get { return GetOrAddObj(ref _assignment, () => CreateAssignment(RefObj.CreateInstance)); }
 		}
 
-		[Info(Language.En, Description = "Show dialog")]
+		[Info(Language.EN, Description = "Show dialog")]
 		public bool ShowDialog
 		{
 			get { return Data.ShowDialog; }
@@ -70,19 +70,19 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 
 		#region Properties
 
-		[Info(Language.Ru, Key = "MailTask")]
+		[Info(Language.RU, Key = "MailTask")]
 		public Задание Задание
 		{
 			get { return GetOrAddObj(ref _mailTask, () => CreateMailTask(Задание.CreateInstance)); }
 		}
 
-		[Info(Language.Ru, Key = "Assignment")]
+		[Info(Language.RU, Key = "Assignment")]
 		public Объект Поручение
 		{
 			get { return GetOrAddObj(ref _assignment, () => CreateAssignment(Объект.CreateInstance)); }
 		}
 
-		[Info(Language.Ru, Key = "ShowDialog", Description = "Показать диалог")]
+		[Info(Language.RU, Key = "ShowDialog", Description = "Показать диалог")]
 		public bool ПоказатьДиалог
 		{
 			get { return Data.ShowDialog; }

@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 
 		#region Properties
 
-		[Info(Language.En)]
+		[Info(Language.EN)]
 		public string ProcessName
 		{
 			get { return Data.ProcessName; }
@@ -50,7 +50,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
 
 		#region Properties
 
-		[Info(Language.Ru, Key = "ProcessName", Description = "Имя процесса")]
+		[Info(Language.RU, Key = "ProcessName", Description = "Имя процесса")]
 		public string ИмяПроцесса
 		{
 			get { return ProcessName; }

@@ -18,7 +18,7 @@ using SelroLia.DOCs.Model.Processes.Events;
 using SelroLia.DOCs.Model.Processes.Events.Subscribers;
 using SelroLia.DOCs.Model.Processes.Mail.Data;
 using SelroLia.DOCs.Model.Processes.Mail.Extensions;
-using SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers;
+using SelroLia.DOCs.Model.Processes.Events.Handlers;
 using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.Processes.Objects.Interfaces;
 using SelroLia.DOCs.Model.References.Processes;

@@ -3,7 +3,7 @@ using System;
 using SelroLia.DOCs.Model.Mail;
 using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.Processes.Mail;
-using SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers;
+using SelroLia.DOCs.Model.Processes.Events.Handlers;
 using SelroLia.DOCs.Model.Processes.Objects.Interfaces;
 
 namespace SelroLia.DOCs.Model.Processes.Mail

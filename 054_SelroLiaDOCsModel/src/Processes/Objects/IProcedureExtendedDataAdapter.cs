@@ -8,11 +8,9 @@ using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.References.ParameterEditors;
 using SelroLia.DOCs.Model.References.ProcessActions;
 using SelroLia.DOCs.Model.References.Procedures;
-using SelroLia.DOCs.Model.References.Roles;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Expressions;
 using SelroLia.DOCs.Model.Parameters;
-using SelroLia.DOCs.Model.Processes.Actions;
 using SelroLia.DOCs.Model.Processes.Classifications;
 using SelroLia.DOCs.Model.Processes.Ddl;
 using SelroLia.DOCs.Model.Processes.Dialogs;
@@ -22,7 +20,6 @@ using SelroLia.DOCs.Model.Processes.Events.Handlers;
 using SelroLia.DOCs.Model.Processes.Objects.Exceptions;
 using SelroLia.DOCs.Model.Processes.Parameters;
 using SelroLia.DOCs.Model.Processes.Variables;
-using SelroLia.DOCs.Model.Processes.Model;
 using SelroLia.DOCs.Model.Processes.Variables.Actions;
 
 namespace SelroLia.DOCs.Model.Processes.Objects

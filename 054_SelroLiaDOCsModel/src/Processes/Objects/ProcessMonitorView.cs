@@ -4,7 +4,6 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.References.ActiveReport;
 using SelroLia.DOCs.Model.References.Artifacts;
-using SelroLia.DOCs.Model.References.Classes;
 using SelroLia.DOCs.Model.References.Documents;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Procedures.Codes;
@@ -14,7 +13,6 @@ using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.File;
 using SelroLia.DOCs.Model.References.Reports;
-using SelroLia.DOCs.Model.Processes.Model;
 
 using NativeStatistics = Native.Statistics;
 

@@ -23,7 +23,6 @@ using SelroLia.DOCs.Model.Macros.MathScript.TypeSystem;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers;
 using SelroLia.DOCs.Model.Objects;
 using SelroLia.DOCs.Model.Processes.Automation;
-using SelroLia.DOCs.Model.Processes.Events.Conditions;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
 using SelroLia.DOCs.Model.Processes.Events.Initiators;
 using SelroLia.DOCs.Model.Processes.Events.Initiators.BaseImplementation;

@@ -1,7 +1,7 @@
 using System;
 
 using SelroLia.DOCs.Model.Processes.Events.Contexts;
-using SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers;
+using SelroLia.DOCs.Model.Processes.Events.Handlers;
 using SelroLia.DOCs.Model.Processes.Objects.Interfaces;
 using SelroLia.DOCs.Model.References.Users;
 

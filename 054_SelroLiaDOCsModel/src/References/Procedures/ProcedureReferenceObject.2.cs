@@ -4,7 +4,6 @@ using System.Dynamic;
 
 using Native;
 
-using SelroLia.DOCs.Model.References.Classes;
 using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.References.ReportList;
 using SelroLia.DOCs.Model.References.Users;
@@ -22,7 +21,6 @@ using SelroLia.DOCs.Model.References.EventViewers;
 using SelroLia.DOCs.Model.References.Images;
 using SelroLia.DOCs.Model.References.Maps;
 using SelroLia.DOCs.Model.References.Processes;
-using SelroLia.DOCs.Model.References.Processes.Events;
 using SelroLia.DOCs.Model.References.Procedures.Exceptions;
 using SelroLia.DOCs.Model.References.StoragePlaces;
 using SelroLia.DOCs.Model.References.Structures;
@@ -47,7 +45,6 @@ using SelroLia.DOCs.Model.References.Procedures.Codes;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Processes.Events;
 using SelroLia.DOCs.Model.Processes.Events.Handlers;
-using SelroLia.DOCs.Model.Processes.Model;
 using SelroLia.DOCs.Model.Processes.Variables.Actions;
 
 namespace SelroLia.DOCs.Model.References.Procedures

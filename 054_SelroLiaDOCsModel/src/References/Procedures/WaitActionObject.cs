@@ -14,7 +14,6 @@ using SelroLia.DOCs.Model.References.Calendar;
 using SelroLia.DOCs.Model.References.Processes;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Structure;
-using SelroLia.DOCs.Model.Processes.Actions;
 using SelroLia.DOCs.Model.Processes.Dialogs;
 using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;

@@ -1,5 +1,4 @@
 using SelroLia.DOCs.Model.Parameters;
-using SelroLia.DOCs.Model.References.Classes;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Structures;
 

@@ -9,7 +9,6 @@ using SelroLia.DOCs.Model.Processes.Events;
 using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.References.Links;
-using SelroLia.DOCs.Model.References.ProcessActions.Executors;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Processes;
 using SelroLia.DOCs.Model.Search;

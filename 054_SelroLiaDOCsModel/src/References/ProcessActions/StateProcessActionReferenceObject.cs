@@ -4,7 +4,6 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.Processes.Resources;
 using SelroLia.DOCs.Model.References.Links;
-using SelroLia.DOCs.Model.References.ProcessActions.Executors;
 
 namespace SelroLia.DOCs.Model.References.ProcessActions
 {

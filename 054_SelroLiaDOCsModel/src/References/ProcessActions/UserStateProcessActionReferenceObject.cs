@@ -3,7 +3,6 @@ using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Parameters;
-using SelroLia.DOCs.Model.References.ProcessActions.Executors;
 using SelroLia.DOCs.Model.References.Users;
 
 namespace SelroLia.DOCs.Model.References.ProcessActions

@@ -24,7 +24,6 @@ using SelroLia.DOCs.Model.References.ActiveActions;
 using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.References.Links.Extensions;
 using SelroLia.DOCs.Model.References.ProcessActions;
-using SelroLia.DOCs.Model.References.ProcessActions.Executors;
 using SelroLia.DOCs.Model.References.ProcessActions.UserState;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Users;

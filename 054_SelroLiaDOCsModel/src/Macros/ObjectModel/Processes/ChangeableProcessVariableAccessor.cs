@@ -52,25 +52,25 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Processes
             }
         }
 
-        [Info(Language.English)]
+        [Info(Language.EN)]
         public void Add(string variableName, Type type, object value = null)
         {
             VariableHelper.AddVariable(Variables, Context, variableName, type, value);
         }
 
-        [Info(Language.English)]
+        [Info(Language.EN)]
         public void Add(string variableName, object value)
         {
             Add(variableName, value?.GetType(), value);
         }
 
-        [Info(Language.English)]
+        [Info(Language.EN)]
         public void Remove(string variableName)
         {
             VariableHelper.RemoveVariable(Variables, variableName);
         }
 
-        [Info(Language.English)]
+        [Info(Language.EN)]
         public void Clear()
         {
             Variables.Clear();
@@ -80,25 +80,25 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Processes
         /// The Russian aliases only forward to the English members. Key names the member they
         /// mirror.
         /// </summary>
-        [Info(Language.Russian, Key = "Add")]
+        [Info(Language.RU, Key = "Add")]
         public void Добавить(string имяПеременной, Type тип, object значение = null)
         {
             Add(имяПеременной, тип, значение);
         }
 
-        [Info(Language.Russian, Key = "Add")]
+        [Info(Language.RU, Key = "Add")]
         public void Добавить(string имяПеременной, object значение)
         {
             Add(имяПеременной, значение);
         }
 
-        [Info(Language.Russian, Key = "Remove")]
+        [Info(Language.RU, Key = "Remove")]
         public void Удалить(string имяПеременной)
         {
             Remove(имяПеременной);
         }
 
-        [Info(Language.Russian, Key = "Clear")]
+        [Info(Language.RU, Key = "Clear")]
         public void Очистить()
         {
             Clear();

@@ -5,7 +5,6 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts
 	using System.Linq;
 
 	using SelroLia.DOCs.Common;
-	using SelroLia.DOCs.Model.Common;
 	using SelroLia.DOCs.Model.Processes.Dispatching;
 	using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
 	using SelroLia.DOCs.Model.Processes.Notification.ServerTasks;

@@ -7,7 +7,6 @@ using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.Processes.Variables;
 using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.References.Procedures;
-using SelroLia.DOCs.Model.References.Procedures.ProceduresClasses;
 using SelroLia.DOCs.Model.References.Processes;
 
 namespace SelroLia.DOCs.Model.Processes.Events.Handlers

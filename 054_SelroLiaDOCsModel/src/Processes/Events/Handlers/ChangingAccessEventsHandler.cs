@@ -12,7 +12,7 @@ using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
-using SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers;
+using SelroLia.DOCs.Model.Processes.Events.Handlers;
 using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.Search.Path;
 

@@ -6,7 +6,7 @@ using SelroLia.DOCs.Model.Mail;
 using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
 using SelroLia.DOCs.Model.Processes.Mail.Extensions;
-using SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers;
+using SelroLia.DOCs.Model.Processes.Events.Handlers;
 using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.ActiveActions;

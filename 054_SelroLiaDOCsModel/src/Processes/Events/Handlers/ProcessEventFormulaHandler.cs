@@ -88,7 +88,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                 // inside an edit. Otherwise writing throws.
                 if (NeedDeserialization && !IsEditing)
                 {
-                    throw new InvalidOperationException(Strings.Messages.ObjectIsNotEditingException);
+                    throw new InvalidOperationException(DOCs.Resources.Strings.Messages.ObjectIsNotEditingException);
                 }
 
                 if (_formula == value)
@@ -180,7 +180,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
         {
             // The "{{{0}}}" pattern wraps the placeholder in braces. For a resource text "Formula"
             // it gives "{Formula}".
-            return Expression?.ToString() ?? String.Format("{{{0}}}", Strings.Texts.Formula);
+            return Expression?.ToString() ?? String.Format("{{{0}}}", Resources.Strings.Texts.Formula);
         }
 
         private FormulaData CreateData()

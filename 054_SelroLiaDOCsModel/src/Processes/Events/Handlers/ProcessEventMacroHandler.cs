@@ -243,7 +243,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
             else
             {
                 // An unresolved macro is still identified by its GUID.
-                builder.Append(String.Format(Strings.Messages.MacroNotFound, MacroGuid));
+                builder.Append(String.Format(DOCs.Resources.Strings.Messages.MacroNotFound, MacroGuid));
             }
 
             return builder.ToString();

@@ -262,7 +262,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 
             // Any other context data ends here, including the case where the context is not a
             // ProcessEventContext.
-            throw new InvalidOperationException(Strings.Texts.WrongTypeOfContextText);
+            throw new InvalidOperationException(Resources.Strings.Texts.WrongTypeOfContextText);
         }
         #region Представление
 

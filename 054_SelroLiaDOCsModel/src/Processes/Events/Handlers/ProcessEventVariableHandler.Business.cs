@@ -118,7 +118,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
         {
             var processContext = context as ProcessEventContext;
             if (processContext == null)
-                throw new InvalidOperationException(Strings.Texts.WrongTypeOfContextText);
+                throw new InvalidOperationException(Resources.Strings.Texts.WrongTypeOfContextText);
 
             // The data is either business-process data itself or wraps it as SubData of
             // registration data. Anything else throws.
@@ -130,7 +130,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                     contextData = internalData.SubData;
             }
             if (contextData == null)
-                throw new InvalidOperationException(Strings.Texts.WrongTypeOfContextText);
+                throw new InvalidOperationException(Resources.Strings.Texts.WrongTypeOfContextText);
 
             // IsChild is a plain property that does not deserialize on its own. Deserializing
             // first makes it and Variable reflect the stored settings.
@@ -225,7 +225,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
             // chosen, and "<variable> (<type>[ / <list text>])" otherwise.
             if (IsChild.HasValue)
             {
-                var procedureString = IsChild.Value ? Strings.Texts.ChildProcedureText : Strings.Texts.ParentProcedureText;
+                var procedureString = IsChild.Value ? Resources.Strings.Texts.ChildProcedureText : Resources.Strings.Texts.ParentProcedureText;
                 return $"{variable} ({typeString}; {procedureString})";
             }
 

@@ -13,7 +13,7 @@ using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data.Internal;
 using SelroLia.DOCs.Model.Processes.Mail;
 using SelroLia.DOCs.Model.Processes.Mail.Extensions;
-using SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers;
+using SelroLia.DOCs.Model.Processes.Events.Handlers;
 using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.Processes.Objects.Exceptions;
 using SelroLia.DOCs.Model.Processes.Resources;

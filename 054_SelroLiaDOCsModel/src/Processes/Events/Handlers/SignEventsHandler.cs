@@ -9,8 +9,7 @@ using SelroLia.DOCs.Model.Notifications;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
-using SelroLia.DOCs.Model.Processes.Model;
-using SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers;
+using SelroLia.DOCs.Model.Processes.Events.Handlers;
 using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.Processes.Resources;
 using SelroLia.DOCs.Model.References;
@@ -19,7 +18,7 @@ using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Search.Path;
 using SelroLia.DOCs.Model.Signatures;
 
-using static SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers.EventHandlerHelper;
+using static SelroLia.DOCs.Model.Processes.Events.Handlers.EventHandlerHelper;
 
 namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 {

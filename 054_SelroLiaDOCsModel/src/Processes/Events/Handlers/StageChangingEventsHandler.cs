@@ -20,7 +20,7 @@ using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
 using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal;
 using SelroLia.DOCs.Model.Processes.Dispatching;
-using SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers;
+using SelroLia.DOCs.Model.Processes.Events.Handlers;
 using SelroLia.DOCs.Model.Processes.Events.Handlers.Exceptions;
 using SelroLia.DOCs.Model.Stages;
 

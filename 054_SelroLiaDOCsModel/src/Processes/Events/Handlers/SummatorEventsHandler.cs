@@ -3,7 +3,7 @@ using System.Linq;
 using SelroLia.DOCs.Model.Notification.ServerTasks;
 using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
-using SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers;
+using SelroLia.DOCs.Model.Processes.Events.Handlers;
 using SelroLia.DOCs.Model.Processes.Notification.ServerTasks.ProcessTasks;
 using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.Processes.Resources.Strings;

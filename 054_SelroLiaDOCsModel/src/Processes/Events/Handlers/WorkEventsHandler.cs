@@ -13,7 +13,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
     using SelroLia.DOCs.Model.Processes.Dispatching;
     using SelroLia.DOCs.Model.Processes.Mail;
     using SelroLia.DOCs.Model.Processes.Mail.Extensions;
-    using SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers;
+    using SelroLia.DOCs.Model.Processes.Events.Handlers;
     using SelroLia.DOCs.Model.Processes.Notification;
     using SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal;
     using SelroLia.DOCs.Model.References.ActiveAction;

@@ -43,13 +43,13 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel
                    new ProcessObjectAccessor(@object, context);
         }
 
-        [Info(Language.EnUs)]
+        [Info(Language.EN)]
         public string Name
         {
             get { return (string)Context.Data.Process.Name; }
         }
 
-		[Info(Language.EnUs)]
+		[Info(Language.EN)]
         public bool Terminate()
         {
             return Context.Data.Process.Terminate(null);
@@ -58,20 +58,20 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel
         /// <summary>
         /// Key ties each Russian member to its English counterpart, which does the actual work.
         /// </summary>
-        [Info(Language.RuRu, Key = "Name")]
+        [Info(Language.RU, Key = "Name")]
         public string Наименование
         {
             get { return this.Name; }
         }
 
-        [Info(Language.RuRu, "Прерывает работу процесса", Key = "Terminate")]
+        [Info(Language.RU, "Прерывает работу процесса", Key = "Terminate")]
         public bool Прервать()
         {
             return this.Terminate();
         }
 	}
 
-    [TypeInfo(Language.EnUs, "Process object")]
+    [TypeInfo(Language.EN, "Process object")]
     public class ProcessObj : ProcessObjectAccessor
     {
         private ProcessObj(ProcessReferenceObject @object, EventContext context) : base(@object, context)

@@ -8,7 +8,7 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel
 	/// <summary>
 	/// Представляет объект-обертку для объекта модели процесса в контексте макроса.
 	/// </summary>
-	[TypeInfo( Language.English, Key = "ProcessObj" )]
+	[TypeInfo( Language.EN, Key = "ProcessObj" )]
 	public class Процесс : ProcessObjectAccessor
 	{
 		#region Конструкторы

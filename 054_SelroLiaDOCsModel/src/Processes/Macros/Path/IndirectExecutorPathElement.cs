@@ -3,7 +3,7 @@ using System.Linq;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types;
 using SelroLia.DOCs.Model.Macros.Path;
 using SelroLia.DOCs.Model.Processes.Events.Contexts;
-using SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers;
+using SelroLia.DOCs.Model.Processes.Events.Handlers;
 using SelroLia.DOCs.Model.Processes.Resources.Strings;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Procedures;

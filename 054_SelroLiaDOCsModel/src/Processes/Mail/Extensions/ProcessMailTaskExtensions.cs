@@ -17,7 +17,7 @@ using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.References.Macros;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.Model.Processes.Variables;
-using SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers;
+using SelroLia.DOCs.Model.Processes.Events.Handlers;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Configuration;
@@ -468,7 +468,7 @@ namespace SelroLia.DOCs.Model.Processes.Mail.Extensions
 
                 if (!mailTask.IsSent)
                 {
-                    Exception exception = new InvalidOperationException(Strings.Texts.TaskIsNotSendText);
+                    Exception exception = new InvalidOperationException(Resources.Strings.Texts.TaskIsNotSendText);
 
                     // The exception is thrown here only if the exceptions handler does not take
                     // it. Otherwise the failure is reported as false.

@@ -24,7 +24,7 @@ using SelroLia.DOCs.Model.Processes.Logs;
 using SelroLia.DOCs.Model.Processes.Mail;
 using SelroLia.DOCs.Model.Processes.Mail.Data;
 using SelroLia.DOCs.Model.Processes.Mail.Extensions;
-using SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers;
+using SelroLia.DOCs.Model.Processes.Events.Handlers;
 using SelroLia.DOCs.Model.Processes.Resources.Strings;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.ActiveAction;

@@ -10,8 +10,6 @@ using SelroLia.DOCs.Model.Processes.Mail;
 using SelroLia.DOCs.Model.Processes.Mail.Data;
 using SelroLia.DOCs.Model.Processes.Criteria;
 using SelroLia.DOCs.Model.Processes.Events;
-using SelroLia.DOCs.Model.Processes.Model;
-using SelroLia.DOCs.Model.Processes.States;
 
 using ProcessState = SelroLia.DOCs.Model.Processes.States.State;
 

@@ -4,7 +4,6 @@ using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.Processes.Mail;
 using SelroLia.DOCs.Model.References;
-using SelroLia.DOCs.Model.References.Classes;
 using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.ReferenceTables;

@@ -1,4 +1,3 @@
-using StatusTags = SelroLia.DOCs.Model.Processes.Resources.Strings.StatusTags;
 using Texts = SelroLia.DOCs.Model.Processes.Resources.Strings.Texts;
 using System;
 using System.Linq;

@@ -10,7 +10,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 	internal class ReferenceObjectStateResultDetail : ReferenceObjectResultDetail
 	{
 		public ReferenceObjectStateResultDetail(ReferenceObject referenceObject) :
-			base(referenceObject, Strings.Texts.ReferenceObjectStateFail)
+			base(referenceObject, Resources.Strings.Texts.ReferenceObjectStateFail)
 		{
 		}
 	}

@@ -9,7 +9,6 @@ using SelroLia.DOCs.Model.Processes.Objects.Rules;
 using SelroLia.DOCs.Model.Processes.Validation;
 using SelroLia.DOCs.Model.Procedures.Events;
 using SelroLia.DOCs.Model.References;
-using SelroLia.DOCs.Model.References.Roles;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Processes.Resources;

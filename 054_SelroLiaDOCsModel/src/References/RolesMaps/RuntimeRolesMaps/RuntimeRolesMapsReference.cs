@@ -7,7 +7,6 @@ using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.References.History;
 
 using SelroLia.DOCs.Model.References;
-using SelroLia.DOCs.Model.References.Roles;
 using SelroLia.DOCs.Model.References.Bookmarks;
 using SelroLia.DOCs.Model.Projects;
 using SelroLia.DOCs.Model.References.Links;

@@ -9,7 +9,6 @@ using SelroLia.DOCs.Model.ObjectModel;
 using SelroLia.DOCs.Model.References.History;
 
 using SelroLia.DOCs.Model.References;
-using SelroLia.DOCs.Model.References.Roles;
 using SelroLia.DOCs.Model.References.Bookmarks;
 using SelroLia.DOCs.Model.Projects;
 using SelroLia.DOCs.Model.References.Links;

@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel.Types.Extensions
                 return null;
             // AccessorManager.Culture picks which property is read: English reads the
             // English-named member, every other culture reads the Russian-named one.
-            return AccessorManager.Culture == Language.English ? instance.CurrentProcess : instance.ТекущийПроцесс;
+            return AccessorManager.Culture == Language.EN ? instance.CurrentProcess : instance.ТекущийПроцесс;
         }
 
         #endregion
@@ -42,7 +42,7 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel.Types.Extensions
                 return null;
             // Same culture switch as the current process; a null provider yields null rather than
             // throwing.
-            return AccessorManager.Culture == Language.English ? instance.WorkflowAuthor : instance.АвторБизнесПроцесса;
+            return AccessorManager.Culture == Language.EN ? instance.WorkflowAuthor : instance.АвторБизнесПроцесса;
         }
 
         #endregion
@@ -55,7 +55,7 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel.Types.Extensions
             if (instance == null)
                 return null;
             // Returns null unless the event carries a ProcessActionMacroProvider.
-            return AccessorManager.Culture == Language.English ? instance.CurrentActiveAction : instance.ТекущееДействиеПроцесса;
+            return AccessorManager.Culture == Language.EN ? instance.CurrentActiveAction : instance.ТекущееДействиеПроцесса;
         }
 
         public static ObjectAccessor GetAttachedObject(this System.Activities.ActivityContext context)
@@ -63,7 +63,7 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel.Types.Extensions
             var instance = context.GetProcessMacroProvider<ProcessActionMacroProvider>();
             if (instance == null)
                 return null;
-            return AccessorManager.Culture == Language.English ? instance.Object : instance.Объект;
+            return AccessorManager.Culture == Language.EN ? instance.Object : instance.Объект;
         }
 
         public static IEnumerable<ObjectAccessor> GetAttachedObjects(this System.Activities.ActivityContext context)
@@ -73,7 +73,7 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel.Types.Extensions
             // no objects. Callers must tell these apart.
             if (instance == null)
                 return null;
-            return AccessorManager.Culture == Language.English ? instance.Objects : instance.Объекты;
+            return AccessorManager.Culture == Language.EN ? instance.Objects : instance.Объекты;
         }
 
         public static IEnumerable<ObjectAccessor> GetAppendantObjects(this System.Activities.ActivityContext context)
@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel.Types.Extensions
             var instance = context.GetProcessMacroProvider<ProcessActionMacroProvider>();
             if (instance == null)
                 return null;
-            return AccessorManager.Culture == Language.English ? instance.AppendantObjects : instance.ВспомогательныеОбъекты;
+            return AccessorManager.Culture == Language.EN ? instance.AppendantObjects : instance.ВспомогательныеОбъекты;
         }
 
         #endregion
@@ -138,7 +138,7 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel.Types.Extensions
             var instance = context.GetProcessMacroProvider<DoBranchMacroProvider>();
             if (instance == null)
                 return null;
-            return AccessorManager.Culture == Language.English ? instance.TargetState : instance.ЦелевоеСостояние;
+            return AccessorManager.Culture == Language.EN ? instance.TargetState : instance.ЦелевоеСостояние;
         }
 
         #endregion
@@ -155,14 +155,14 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel.Types.Extensions
                 var instance = context.GetProcessMacroProvider<DoBranchMacroProvider>();
                 if (instance == null)
                     return null;
-                return AccessorManager.Culture == Language.English ? instance.Solution : instance.Решение;
+                return AccessorManager.Culture == Language.EN ? instance.Solution : instance.Решение;
             }
             if (eventContextData is ExitStateContextData)
             {
                 var instance = context.GetProcessMacroProvider<ExitStateMacroProvider>();
                 if (instance == null)
                     return null;
-                return AccessorManager.Culture == Language.English ? instance.Solution : instance.Решение;
+                return AccessorManager.Culture == Language.EN ? instance.Solution : instance.Решение;
             }
             return null;
         }
@@ -178,14 +178,14 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel.Types.Extensions
                 var instance = context.GetProcessMacroProvider<ExitAgreementStateMacroProvider>();
                 if (instance == null)
                     return null;
-                return AccessorManager.Culture == Language.English ? instance.Solutions : instance.Решения;
+                return AccessorManager.Culture == Language.EN ? instance.Solutions : instance.Решения;
             }
             if (eventContextData is ExitStateContextData)
             {
                 var instance = context.GetProcessMacroProvider<ExitStateMacroProvider>();
                 if (instance == null)
                     return null;
-                return AccessorManager.Culture == Language.English ? instance.Solutions : instance.Решения;
+                return AccessorManager.Culture == Language.EN ? instance.Solutions : instance.Решения;
             }
             return null;
         }
@@ -204,21 +204,21 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel.Types.Extensions
                 var instance = context.GetProcessMacroProvider<ExecutorTaskActionMacroProvider>();
                 if (instance == null)
                     return null;
-                return AccessorManager.Culture == Language.English ? instance.Executor : instance.Исполнитель;
+                return AccessorManager.Culture == Language.EN ? instance.Executor : instance.Исполнитель;
             }
             if (eventContextData is BeforeExitUserStateContextData)
             {
                 var instance = context.GetProcessMacroProvider<BeforeExitUserStateMacroProvider>();
                 if (instance == null)
                     return null;
-                return AccessorManager.Culture == Language.English ? instance.Executor : instance.Исполнитель;
+                return AccessorManager.Culture == Language.EN ? instance.Executor : instance.Исполнитель;
             }
             if (eventContextData is ExitUserStateContextData)
             {
                 var instance = context.GetProcessMacroProvider<ExitUserStateMacroProvider>();
                 if (instance == null)
                     return null;
-                return AccessorManager.Culture == Language.English ? instance.Executor : instance.Исполнитель;
+                return AccessorManager.Culture == Language.EN ? instance.Executor : instance.Исполнитель;
             }
             return null;
         }
@@ -233,14 +233,14 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel.Types.Extensions
                 var instance = context.GetProcessMacroProvider<EnterAgreementStateMacroProvider>();
                 if (instance == null)
                     return null;
-                return AccessorManager.Culture == Language.English ? instance.Executors : instance.Исполнители;
+                return AccessorManager.Culture == Language.EN ? instance.Executors : instance.Исполнители;
             }
             if (eventContextData is ExitAgreementStateContextDataEx)
             {
                 var instance = context.GetProcessMacroProvider<ExitAgreementStateMacroProvider>();
                 if (instance == null)
                     return null;
-                return AccessorManager.Culture == Language.English ? instance.Executors : instance.Исполнители;
+                return AccessorManager.Culture == Language.EN ? instance.Executors : instance.Исполнители;
             }
             return null;
         }

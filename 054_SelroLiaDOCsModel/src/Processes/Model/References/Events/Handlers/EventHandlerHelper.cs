@@ -20,7 +20,7 @@ using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Processes;
 using SelroLia.DOCs.Model.References.Users;
 
-namespace SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers
+namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 {
 	/// <summary>
 	/// Shared helpers for event handlers: resolving a step's executors, documents, sender and

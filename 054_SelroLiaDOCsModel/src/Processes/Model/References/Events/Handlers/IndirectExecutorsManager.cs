@@ -11,7 +11,7 @@ using SelroLia.DOCs.Resources;
 
 using Strings = SelroLia.DOCs.Model.Processes.Resources.Strings.Texts;
 
-namespace SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers
+namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 {
 	using Resources.Settings;
 	using SelroLia.DOCs.Model.Parameters;

@@ -7,7 +7,7 @@ using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Resources;
 
-namespace SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers
+namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 {
 	using System.Diagnostics;
 	using SelroLia.DOCs.Model.Notification.ServerTasks;
@@ -179,4 +179,4 @@ namespace SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers
 			return tree.IsValid();
 		}
 	} // internal static class SummatorHandlerHelper
-} // namespace SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers
+} // namespace SelroLia.DOCs.Model.Processes.Events.Handlers

@@ -12,8 +12,8 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules.RuleResults.Details.Intern
 		/// Конструктор класса
 		/// </summary>
 		public NoSetFailureRuleResultDetail()
-			: base(Strings.Texts.DoNotSpecifySetOfRolesText,
-				  Strings.Texts.SomeParametersOfInterestProceduresReferToMissingSetOfRolesText)
+			: base(Resources.Strings.Texts.DoNotSpecifySetOfRolesText,
+				  Resources.Strings.Texts.SomeParametersOfInterestProceduresReferToMissingSetOfRolesText)
 		{
 		}
 	}

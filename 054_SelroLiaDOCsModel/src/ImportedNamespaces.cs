@@ -1,0 +1,503 @@
+// The processes plug-in's files import these namespaces without using a type of them (nothing in the
+// first commit declares them). Declaring the namespaces here lets those imports resolve; imports of
+// names that would hide the model's own namespaces (Classes, Roles, Common...) are dropped instead.
+
+namespace SelroLia.DOCs.Common.Processes
+{
+}
+
+namespace SelroLia.DOCs.Model.ActiveActions
+{
+}
+
+namespace SelroLia.DOCs.Model.Activeds
+{
+}
+
+namespace SelroLia.DOCs.Model.Activities
+{
+}
+
+namespace SelroLia.DOCs.Model.Activities.Notifications
+{
+}
+
+namespace SelroLia.DOCs.Model.Bookmarks
+{
+}
+
+namespace SelroLia.DOCs.Model.Cache
+{
+}
+
+namespace SelroLia.DOCs.Model.Classes.Components
+{
+}
+
+namespace SelroLia.DOCs.Model.Classes.Fields
+{
+}
+
+namespace SelroLia.DOCs.Model.Common.Extensions
+{
+}
+
+namespace SelroLia.DOCs.Model.Configuration.Privilege
+{
+}
+
+namespace SelroLia.DOCs.Model.Configuration.Security
+{
+}
+
+namespace SelroLia.DOCs.Model.Conversions
+{
+}
+
+namespace SelroLia.DOCs.Model.Dictionaries
+{
+}
+
+namespace SelroLia.DOCs.Model.DropdownListValues
+{
+}
+
+namespace SelroLia.DOCs.Model.Expressions.Template
+{
+}
+
+namespace SelroLia.DOCs.Model.Expressions.Tokens
+{
+}
+
+namespace SelroLia.DOCs.Model.File
+{
+}
+
+namespace SelroLia.DOCs.Model.Macros.CodeAnalysis.LanguageProperty
+{
+}
+
+namespace SelroLia.DOCs.Model.Macros.MathScript.TypeSystem
+{
+}
+
+namespace SelroLia.DOCs.Model.Macros.ObjectModel.Compilation
+{
+}
+
+namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Native
+{
+}
+
+namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.References
+{
+}
+
+namespace SelroLia.DOCs.Model.Notifications.Notifications
+{
+}
+
+namespace SelroLia.DOCs.Model.Options
+{
+}
+
+namespace SelroLia.DOCs.Model.Parameters.ParameterService
+{
+}
+
+namespace SelroLia.DOCs.Model.Platform.Services
+{
+}
+
+namespace SelroLia.DOCs.Model.Portal
+{
+}
+
+namespace SelroLia.DOCs.Model.Procedures
+{
+}
+
+namespace SelroLia.DOCs.Model.Procedures.Events
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Assignment.Data
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Assignments
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Automation
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Businesses
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Classifications
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Client.TaskProcessors
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.CommandPanel
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Conditions
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Criteria
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Criteria.Operations
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Data
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Ddl
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Enums
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Events.Extensions
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Events.Handlers.Exceptions
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Events.Initiators
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Events.Initiators.BaseImplementation
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Events.Subscribers
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Exceptions
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Executors
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.ExtensionMethods
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Logs
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Macros.Analyzers
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Macros.Classes
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Macros.Expressions
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Messages.Data
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Methodology
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Objects.ExceptionHandling
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Raml
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Raml.ObjectModel
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Serialization
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Service
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Tasks
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Timers
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Validation
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Variables.Actions
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Variables.Serialization
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Variables.Support
+{
+}
+
+namespace SelroLia.DOCs.Model.Projects
+{
+}
+
+namespace SelroLia.DOCs.Model.ReferenceTables
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Actions
+{
+}
+
+namespace SelroLia.DOCs.Model.References.ActiveReport
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Artifacts
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Assignments.Assignees
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Constants
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Diagrams
+{
+}
+
+namespace SelroLia.DOCs.Model.References.DistributedActions.Actions
+{
+}
+
+namespace SelroLia.DOCs.Model.References.DynamicProperties
+{
+}
+
+namespace SelroLia.DOCs.Model.References.EventViewers
+{
+}
+
+namespace SelroLia.DOCs.Model.References.File
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Files.Extensions
+{
+}
+
+namespace SelroLia.DOCs.Model.References.History
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Images
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Maps
+{
+}
+
+namespace SelroLia.DOCs.Model.References.ObjectTypes
+{
+}
+
+namespace SelroLia.DOCs.Model.References.PDM
+{
+}
+
+namespace SelroLia.DOCs.Model.References.ParameterEditors
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Procedures.Codes
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Procedures.Codes.Events
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Procedures.Exceptions
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Procedures.Parameters
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Procedures.Rules
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Procedures.States.Simples
+{
+}
+
+namespace SelroLia.DOCs.Model.References.ProcessActions.Executors.Comments
+{
+}
+
+namespace SelroLia.DOCs.Model.References.ProcessActions.UserState
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Processes.Access
+{
+}
+
+namespace SelroLia.DOCs.Model.References.ProductStructureVariants
+{
+}
+
+namespace SelroLia.DOCs.Model.References.ReceiveTimers
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Recipients
+{
+}
+
+namespace SelroLia.DOCs.Model.References.ReportList
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Reports
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Signatures
+{
+}
+
+namespace SelroLia.DOCs.Model.References.StoragePlaces
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Structures
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Styles.Procedures
+{
+}
+
+namespace SelroLia.DOCs.Model.References.TaskInbox
+{
+}
+
+namespace SelroLia.DOCs.Model.References.TaskInboxNetwork
+{
+}
+
+namespace SelroLia.DOCs.Model.References.TechnologicalProcesses
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Users.Accounts
+{
+}
+
+namespace SelroLia.DOCs.Model.Resources
+{
+}
+
+namespace SelroLia.DOCs.Model.Root
+{
+}
+
+namespace SelroLia.DOCs.Model.Security.Permissions
+{
+}
+
+namespace SelroLia.DOCs.Model.Special.NumberFormat
+{
+}
+
+namespace SelroLia.DOCs.Model.Structure.ObjectModel
+{
+}
+
+namespace SelroLia.DOCs.Model.Terms
+{
+}
+
+namespace SelroLia.DOCs.Model.Tools.RightsEditor
+{
+}
+
+namespace SelroLia.DOCs.Model.Tools.Treeview
+{
+}
+
+namespace SelroLia.DOCs.Model.Transactions
+{
+}
+
+namespace SelroLia.DOCs.Model.Tunnels
+{
+}
+
+namespace SelroLia.DOCs.Model.Users
+{
+}
+
+namespace SelroLia.DOCs.Resources.Culture.Assignments
+{
+}
+
+namespace SelroLia.DOCs.Resources.Enums
+{
+}
+
+namespace SelroLia.DOCs.Resources.Enums.ProcessEvents
+{
+}
+
+namespace SelroLia.DOCs.Resources.Images.ProcessEvents
+{
+}
+
+namespace SelroLia.DOCs.Structure.Model
+{
+}
