@@ -1,14 +1,6 @@
 // The processes plug-in's files import these namespaces without using a type of them (nothing in the
 // first commit declares them). Declaring the namespaces here lets those imports resolve; imports of
-// names that would hide the model's own namespaces (Classes, Roles, Common...) are dropped instead.
-
-namespace SelroLia.DOCs.Common.Processes
-{
-}
-
-namespace SelroLia.DOCs.Model.ActiveActions
-{
-}
+// names that would hide other names its files use (Classes, Roles, Common, Resources...) are dropped instead.
 
 namespace SelroLia.DOCs.Model.Activeds
 {
@@ -31,14 +23,6 @@ namespace SelroLia.DOCs.Model.Cache
 }
 
 namespace SelroLia.DOCs.Model.Classes.Components
-{
-}
-
-namespace SelroLia.DOCs.Model.Classes.Fields
-{
-}
-
-namespace SelroLia.DOCs.Model.Common.Extensions
 {
 }
 
@@ -90,10 +74,6 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Native
 {
 }
 
-namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.References
-{
-}
-
 namespace SelroLia.DOCs.Model.Notifications.Notifications
 {
 }
@@ -111,18 +91,6 @@ namespace SelroLia.DOCs.Model.Platform.Services
 }
 
 namespace SelroLia.DOCs.Model.Portal
-{
-}
-
-namespace SelroLia.DOCs.Model.Procedures
-{
-}
-
-namespace SelroLia.DOCs.Model.Procedures.Events
-{
-}
-
-namespace SelroLia.DOCs.Model.Processes.Assignment.Data
 {
 }
 
@@ -150,19 +118,11 @@ namespace SelroLia.DOCs.Model.Processes.CommandPanel
 {
 }
 
-namespace SelroLia.DOCs.Model.Processes.Conditions
-{
-}
-
 namespace SelroLia.DOCs.Model.Processes.Criteria
 {
 }
 
 namespace SelroLia.DOCs.Model.Processes.Criteria.Operations
-{
-}
-
-namespace SelroLia.DOCs.Model.Processes.Data
 {
 }
 
@@ -178,10 +138,6 @@ namespace SelroLia.DOCs.Model.Processes.Events.Extensions
 {
 }
 
-namespace SelroLia.DOCs.Model.Processes.Events.Handlers.Exceptions
-{
-}
-
 namespace SelroLia.DOCs.Model.Processes.Events.Initiators
 {
 }
@@ -191,14 +147,6 @@ namespace SelroLia.DOCs.Model.Processes.Events.Initiators.BaseImplementation
 }
 
 namespace SelroLia.DOCs.Model.Processes.Events.Subscribers
-{
-}
-
-namespace SelroLia.DOCs.Model.Processes.Exceptions
-{
-}
-
-namespace SelroLia.DOCs.Model.Processes.Executors
 {
 }
 
@@ -214,15 +162,7 @@ namespace SelroLia.DOCs.Model.Processes.Macros.Analyzers
 {
 }
 
-namespace SelroLia.DOCs.Model.Processes.Macros.Classes
-{
-}
-
 namespace SelroLia.DOCs.Model.Processes.Macros.Expressions
-{
-}
-
-namespace SelroLia.DOCs.Model.Processes.Messages.Data
 {
 }
 
@@ -242,15 +182,7 @@ namespace SelroLia.DOCs.Model.Processes.Raml.ObjectModel
 {
 }
 
-namespace SelroLia.DOCs.Model.Processes.Serialization
-{
-}
-
 namespace SelroLia.DOCs.Model.Processes.Service
-{
-}
-
-namespace SelroLia.DOCs.Model.Processes.Tasks
 {
 }
 
@@ -259,14 +191,6 @@ namespace SelroLia.DOCs.Model.Processes.Timers
 }
 
 namespace SelroLia.DOCs.Model.Processes.Validation
-{
-}
-
-namespace SelroLia.DOCs.Model.Processes.Variables.Actions
-{
-}
-
-namespace SelroLia.DOCs.Model.Processes.Variables.Serialization
 {
 }
 
@@ -279,10 +203,6 @@ namespace SelroLia.DOCs.Model.Projects
 }
 
 namespace SelroLia.DOCs.Model.ReferenceTables
-{
-}
-
-namespace SelroLia.DOCs.Model.References.Actions
 {
 }
 
@@ -358,14 +278,6 @@ namespace SelroLia.DOCs.Model.References.Procedures.Codes.Events
 {
 }
 
-namespace SelroLia.DOCs.Model.References.Procedures.Exceptions
-{
-}
-
-namespace SelroLia.DOCs.Model.References.Procedures.Parameters
-{
-}
-
 namespace SelroLia.DOCs.Model.References.Procedures.Rules
 {
 }
@@ -374,15 +286,7 @@ namespace SelroLia.DOCs.Model.References.Procedures.States.Simples
 {
 }
 
-namespace SelroLia.DOCs.Model.References.ProcessActions.Executors.Comments
-{
-}
-
 namespace SelroLia.DOCs.Model.References.ProcessActions.UserState
-{
-}
-
-namespace SelroLia.DOCs.Model.References.Processes.Access
 {
 }
 
@@ -406,19 +310,11 @@ namespace SelroLia.DOCs.Model.References.Reports
 {
 }
 
-namespace SelroLia.DOCs.Model.References.Signatures
-{
-}
-
 namespace SelroLia.DOCs.Model.References.StoragePlaces
 {
 }
 
 namespace SelroLia.DOCs.Model.References.Structures
-{
-}
-
-namespace SelroLia.DOCs.Model.References.Styles.Procedures
 {
 }
 
@@ -438,10 +334,6 @@ namespace SelroLia.DOCs.Model.References.Users.Accounts
 {
 }
 
-namespace SelroLia.DOCs.Model.Resources
-{
-}
-
 namespace SelroLia.DOCs.Model.Root
 {
 }
@@ -451,10 +343,6 @@ namespace SelroLia.DOCs.Model.Security.Permissions
 }
 
 namespace SelroLia.DOCs.Model.Special.NumberFormat
-{
-}
-
-namespace SelroLia.DOCs.Model.Structure.ObjectModel
 {
 }
 
@@ -478,10 +366,6 @@ namespace SelroLia.DOCs.Model.Tunnels
 {
 }
 
-namespace SelroLia.DOCs.Model.Users
-{
-}
-
 namespace SelroLia.DOCs.Resources.Culture.Assignments
 {
 }
@@ -495,9 +379,5 @@ namespace SelroLia.DOCs.Resources.Enums.ProcessEvents
 }
 
 namespace SelroLia.DOCs.Resources.Images.ProcessEvents
-{
-}
-
-namespace SelroLia.DOCs.Structure.Model
 {
 }

@@ -5,6 +5,24 @@ namespace SelroLia.DOCs.Resources.Strings {
     public partial class Messages {
         
         /// <summary>
+        ///   Looks up a localized string similar to Change sent assignment end date error.
+        /// </summary>
+        public static string ChangeSentAssignmentEndDateError {
+            get {
+                return ResourceManager.GetString("ChangeSentAssignmentEndDateError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Change sent assignment property error.
+        /// </summary>
+        public static string ChangeSentAssignmentPropertyError {
+            get {
+                return ResourceManager.GetString("ChangeSentAssignmentPropertyError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Change sent task end date error.
         /// </summary>
         public static string ChangeSentTaskEndDateError {

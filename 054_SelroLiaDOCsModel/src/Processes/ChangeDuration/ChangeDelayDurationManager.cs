@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using SelroLia.DOCs.Model.Notification.ServerTasks;
 using SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
-using SelroLia.DOCs.Model.Procedures;
 using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Processes;

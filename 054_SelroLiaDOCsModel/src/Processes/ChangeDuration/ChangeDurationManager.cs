@@ -465,7 +465,7 @@ namespace SelroLia.DOCs.Model.Processes.ChangeDuration
 	{
 		public ChangeProcedureGlobalDurationManager( ProcessReferenceObject process ) : base( process ) { }
 
-		public override string Description => Strings.Texts.ChangeNormativeDurationText;
+		public override string Description => Resources.Strings.Texts.ChangeNormativeDurationText;
 
 		protected override Type GetDataType()
 		{

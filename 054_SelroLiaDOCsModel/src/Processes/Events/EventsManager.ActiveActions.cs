@@ -361,7 +361,7 @@ namespace SelroLia.DOCs.Model.Processes.Events
 					activeAction.StorageProcess = process;
 					activeAction.ActiveStepType = ActiveActionReferenceObject.StepTypes.State;
 					activeAction.StepGuid.Value = newState.Guid;
-					activeAction.Name.Value = Strings.Texts.ActiveActionDefaultName;
+					activeAction.Name.Value = Resources.Strings.Texts.ActiveActionDefaultName;
 					if( !activeAction.SaveData( activeActionData ) )
 					{
 						throw new InvalidOperationException();

@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.Model.Processes.Events
 				ServerConnection connection = executor.Reference.Connection;
 				Guid[] executorGuids = new Guid[] { executor.Guid };
 				ActiveActionReferenceObject activeAction = ProcessesReferencesStorage.GetActiveActionsIfSystem( connection, processGuid, null ).Find( activeActionGuid )
-					?? throw new InvalidOperationException( string.Format( Strings.Texts.ActiveActionNotFoundAndGuidObjectFormat, activeActionGuid ) );
+					?? throw new InvalidOperationException( string.Format( Resources.Strings.Texts.ActiveActionNotFoundAndGuidObjectFormat, activeActionGuid ) );
 
 				// The state object is left null and only its guid is passed, taken from the active
 				// action's current step.
@@ -106,7 +106,7 @@ namespace SelroLia.DOCs.Model.Processes.Events
 					}
 
 					ActiveActionReferenceObject activeAction = ProcessesReferencesStorage.GetActiveActionsIfSystem( connection, processGuid, null ).Find( activeActionGuid )
-						?? throw new InvalidOperationException( string.Format( Strings.Texts.ActiveActionNotFoundAndGuidObjectFormat, activeActionGuid ) );
+						?? throw new InvalidOperationException( string.Format( Resources.Strings.Texts.ActiveActionNotFoundAndGuidObjectFormat, activeActionGuid ) );
 
 					Register( activeAction, executorGuid, transitionStateGuid, transitionGuid );
 				}
@@ -282,7 +282,7 @@ namespace SelroLia.DOCs.Model.Processes.Events
 				RegisterExecutorAction action = new RegisterExecutorAction( data ) { EventGuid = eventGuid };
 				if( !WorkflowDispatcher.Register( data.Connection, action, null ) )
 				{
-					throw new InvalidOperationException( Strings.Texts.FailedToCreateTaskException );
+					throw new InvalidOperationException( Resources.Strings.Texts.FailedToCreateTaskException );
 				}
 			}
 

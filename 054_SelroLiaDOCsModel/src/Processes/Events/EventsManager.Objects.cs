@@ -56,7 +56,7 @@ namespace SelroLia.DOCs.Model.Processes.Events
 				} );
 				if( !WorkflowDispatcher.Register( connection, action, null ) )
 				{
-					throw new InvalidOperationException( Strings.Texts.FailedToCreateTaskException );
+					throw new InvalidOperationException( Resources.Strings.Texts.FailedToCreateTaskException );
 				}
 			}
 

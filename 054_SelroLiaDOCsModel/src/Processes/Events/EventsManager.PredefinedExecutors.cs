@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.Model.Processes.Events
 				} );
 				if( !WorkflowDispatcher.Register( process.Reference.Connection, action, null ) )
 				{
-					throw new Exception( Strings.Texts.FailedToCreateTaskException );
+					throw new Exception( Resources.Strings.Texts.FailedToCreateTaskException );
 				}
 			}
 

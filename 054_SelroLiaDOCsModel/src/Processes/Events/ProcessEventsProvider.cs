@@ -138,40 +138,40 @@ namespace SelroLia.DOCs.Model.Processes.Events
             // The identifiers below are persistent keys matched by Find; changing one breaks any
             // lookup stored under the old value.
             StartProcessWizardEvent = new UIProcessEvent(
-                Strings.Texts.StartProcessWizardEventName, new Guid("97B27F14-E87E-4DD4-A115-53FF541989C7"), ProceduresClasses.Procedure);
+                Resources.Strings.Texts.StartProcessWizardEventName, new Guid("97B27F14-E87E-4DD4-A115-53FF541989C7"), ProceduresClasses.Procedure);
             BeginEditVariablesProcessWizardEvent = new UIProcessEvent(
-                Strings.Texts.BeginSetParametersInProcessWizardEventName, new Guid("A5120D9C-EA30-40D8-A6D3-A4E596FCD150"), ProceduresClasses.Procedure);
+                Resources.Strings.Texts.BeginSetParametersInProcessWizardEventName, new Guid("A5120D9C-EA30-40D8-A6D3-A4E596FCD150"), ProceduresClasses.Procedure);
             FinishProcessWizardEvent = new UIProcessEvent(
-                Strings.Texts.FinishSetParametersInProcessWizardEventName, new Guid("BB233E55-3CC0-4EE3-AED6-15A5BAAE9954"), ProceduresClasses.Procedure);
+                Resources.Strings.Texts.FinishSetParametersInProcessWizardEventName, new Guid("BB233E55-3CC0-4EE3-AED6-15A5BAAE9954"), ProceduresClasses.Procedure);
             EnterStartProcessEvent = new UIProcessEvent(
-                Strings.Texts.EnterStartProcessEventName, new Guid("019C1EED-ABC2-4047-9348-BC520A0378EB"), ProceduresClasses.Procedure);
+                Resources.Strings.Texts.EnterStartProcessEventName, new Guid("019C1EED-ABC2-4047-9348-BC520A0378EB"), ProceduresClasses.Procedure);
             StartProcessEvent = new ProcessEvent(
-                Strings.Texts.StartProcessEventName, new Guid("1FB10625-9BD6-48B0-BBBF-CBF1D4E520DC"), ProceduresClasses.Procedure);
+                Resources.Strings.Texts.StartProcessEventName, new Guid("1FB10625-9BD6-48B0-BBBF-CBF1D4E520DC"), ProceduresClasses.Procedure);
             PauseProcessEvent = new ProcessEvent(
-                Strings.Texts.PauseProcessEventName, new Guid("1A39C94C-6463-4A3F-B837-A479F14457FE"), ProceduresClasses.Procedure);
+                Resources.Strings.Texts.PauseProcessEventName, new Guid("1A39C94C-6463-4A3F-B837-A479F14457FE"), ProceduresClasses.Procedure);
             ResumeProcessEvent = new ProcessEvent(
-                Strings.Texts.ResumeProcessEventName, new Guid("AA6BA85F-30E5-43AB-B4D9-94F337FFD34F"), ProceduresClasses.Procedure);
+                Resources.Strings.Texts.ResumeProcessEventName, new Guid("AA6BA85F-30E5-43AB-B4D9-94F337FFD34F"), ProceduresClasses.Procedure);
             FinishProcessEvent = new ProcessEvent(
-                Strings.Texts.FinishProcessEventName, new Guid("CE5910F8-EEA9-4F7B-AD53-2011B753071F"), ProceduresClasses.Procedure);
+                Resources.Strings.Texts.FinishProcessEventName, new Guid("CE5910F8-EEA9-4F7B-AD53-2011B753071F"), ProceduresClasses.Procedure);
             TerminateProcessEvent = new ProcessEvent(
-                Strings.Texts.TerminateProcessEventName, new Guid("8FDE9C6F-CD9A-4E0C-AB7A-8B09146E9982"), ProceduresClasses.Procedure);
+                Resources.Strings.Texts.TerminateProcessEventName, new Guid("8FDE9C6F-CD9A-4E0C-AB7A-8B09146E9982"), ProceduresClasses.Procedure);
             // Applies to all states except the ones in _beginStates, which have their own more
             // specific enter events.
             EnterStateEvent = new ProcessEvent(
-                Strings.Texts.BeginningOfExecutionStateText, new Guid("282BF8E5-2D5B-4986-860A-B48E4909AD6B"), 
+                Resources.Strings.Texts.BeginningOfExecutionStateText, new Guid("282BF8E5-2D5B-4986-860A-B48E4909AD6B"), 
                 StateTypes.Keys.State) { IgnoredClassObjects = _beginStates };
             // BaseEvent is assigned from EnterStateEvent, so EnterStateEvent has to be created
             // first.
             EnterPlainStateEvent = new ProcessEvent(
-                Strings.Texts.BeginningOfExecutionStateText, new Guid("1CF725BC-2C0D-44F0-98AA-9F3D7C691019"), 
+                Resources.Strings.Texts.BeginningOfExecutionStateText, new Guid("1CF725BC-2C0D-44F0-98AA-9F3D7C691019"), 
                 _beginPlainStates) { BaseEvent = EnterStateEvent };
             EnterExceptionStateEvent = new ProcessEvent(
-                Strings.Texts.BeginningOfExecutionStateText, new Guid("2C3376D8-66AB-4571-9F4C-F8D23ECE75F9"),
+                Resources.Strings.Texts.BeginningOfExecutionStateText, new Guid("2C3376D8-66AB-4571-9F4C-F8D23ECE75F9"),
                 StateTypes.Keys.Exception) { BaseEvent = EnterStateEvent };
             // Work, agreement and initiation are left out because WorkExitStateEvent,
             // ExitAgreementStateEvent and ProcessInitiationExitEvent cover leaving them.
             ExitStateEvent = new ProcessEvent(
-                Strings.Texts.CompletionOfExecutionStateText, new Guid("6E270B92-540F-4531-996E-67B77EDC7F86"),
+                Resources.Strings.Texts.CompletionOfExecutionStateText, new Guid("6E270B92-540F-4531-996E-67B77EDC7F86"),
                 StateTypes.Keys.State) { IgnoredClassObjects = new Guid[]
                 {
                     StateTypes.Keys.ProcessInitiation,
@@ -179,73 +179,73 @@ namespace SelroLia.DOCs.Model.Processes.Events
                     StateTypes.Keys.Agreement
                 } };
             EnterAgreementStateEvent = new ProcessEvent(
-                Strings.Texts.BeginningOfExecutionStateText, new Guid("2D732F79-F0EC-4B57-B11A-D2A756345171"),
+                Resources.Strings.Texts.BeginningOfExecutionStateText, new Guid("2D732F79-F0EC-4B57-B11A-D2A756345171"),
                 StateTypes.Keys.Agreement);
             NoDecisionStateEvent = new ProcessEvent(
-                Strings.Texts.UsersWereNotAbleToMakeDecisionText, new Guid("6E40056F-1DBE-4644-8EE8-7D394FDBA904"),
+                Resources.Strings.Texts.UsersWereNotAbleToMakeDecisionText, new Guid("6E40056F-1DBE-4644-8EE8-7D394FDBA904"),
                 StateTypes.Keys.Agreement);
             ExitAgreementStateEvent = new ProcessEvent(
-                Strings.Texts.CompletionOfExecutionStateText, new Guid("8A568412-F422-4235-B031-991BE742F6E7"),
+                Resources.Strings.Texts.CompletionOfExecutionStateText, new Guid("8A568412-F422-4235-B031-991BE742F6E7"),
                 StateTypes.Keys.Agreement);
             ProcessInitiationEnterEvent = new ProcessEvent(
-                Strings.Texts.BeginningOfExecutionStateText, new Guid("BDBECA32-B9ED-4330-B7ED-186DECED95B2"),
+                Resources.Strings.Texts.BeginningOfExecutionStateText, new Guid("BDBECA32-B9ED-4330-B7ED-186DECED95B2"),
                 StateTypes.Keys.ProcessInitiation);
             ProcessInitiationExitEvent = new ProcessEvent(
-                Strings.Texts.CompletionOfExecutionStateText, new Guid("DA916D12-9D5B-4629-B9F0-D1293DB305D2"),
+                Resources.Strings.Texts.CompletionOfExecutionStateText, new Guid("DA916D12-9D5B-4629-B9F0-D1293DB305D2"),
                 StateTypes.Keys.ProcessInitiation);
             SummatorAddObjectsEvent = new ProcessEvent(
-                Strings.Texts.AddingObjectsText, new Guid("4A91BEF1-09FB-4914-BDB4-3CF9F0F7FFCF"),
+                Resources.Strings.Texts.AddingObjectsText, new Guid("4A91BEF1-09FB-4914-BDB4-3CF9F0F7FFCF"),
                 StateTypes.Keys.Summator);
             WaitActionAddObjectsEvent = new ProcessEvent(
-                Strings.Texts.AddingObjectsText, new Guid("58827A20-EDD4-4FBD-9E6D-9FE90DFE44EA"),
+                Resources.Strings.Texts.AddingObjectsText, new Guid("58827A20-EDD4-4FBD-9E6D-9FE90DFE44EA"),
                 StateTypes.Keys.WaitAction);
             WaitActionDoEvent = new ProcessEvent(
-                Strings.Texts.UserHasPerformedActionText, new Guid("04514632-BB28-4457-A432-DA4DE55FA218"),
+                Resources.Strings.Texts.UserHasPerformedActionText, new Guid("04514632-BB28-4457-A432-DA4DE55FA218"),
                 StateTypes.Keys.WaitAction);
             // ExitStateEvent ignores Work, so this event takes its place there and names it as its
             // base.
             WorkExitStateEvent = new ProcessEvent(
-                Strings.Texts.CompletionOfExecutionStateText, new Guid("0981BA0D-C3C7-478D-91A0-A70CA29CF1AD"),
+                Resources.Strings.Texts.CompletionOfExecutionStateText, new Guid("0981BA0D-C3C7-478D-91A0-A70CA29CF1AD"),
                 StateTypes.Keys.Work) { BaseEvent = ExitStateEvent };
             CreatingObjectSavingEvent = new ProcessEvent(
                 SelroLia.DOCs.Resources.Strings.Texts.ObjectSavingEventName, new Guid("5719F6FF-96F4-4D8D-8656-22D858D8F2E7"),
                 StateTypes.Keys.CreatingObject);
             ReplanExceptionEvent = new ProcessEvent(
-                Strings.Texts.ReplanEvent, new Guid("F28BC00C-E959-4302-A579-7E94C2920624"),
+                Resources.Strings.Texts.ReplanEvent, new Guid("F28BC00C-E959-4302-A579-7E94C2920624"),
                 StateTypes.Keys.Exception);
             BranchDoEvent = new ProcessEvent(
-                Strings.Texts.TransitionText, new Guid("2A7241EF-4EE7-44F5-AB52-22F03C2021B6"),
+                Resources.Strings.Texts.TransitionText, new Guid("2A7241EF-4EE7-44F5-AB52-22F03C2021B6"),
                 BranchClasses.Branch);
             BeforeCreatingTaskEvent = new ProcessEvent(
-                Strings.Texts.BeforeCreatingTaskText, new Guid("4A9C0B16-B5E6-48AA-A7B0-D65C00B7B59D"),
+                Resources.Strings.Texts.BeforeCreatingTaskText, new Guid("4A9C0B16-B5E6-48AA-A7B0-D65C00B7B59D"),
                 _userDecisionStates);
             TaskAcceptedEvent = new ProcessEvent(
-                Strings.Texts.UserHasAcceptedTaskText, new Guid("61D2B061-DA1A-4D16-BC95-EF3081E275AE"),
+                Resources.Strings.Texts.UserHasAcceptedTaskText, new Guid("61D2B061-DA1A-4D16-BC95-EF3081E275AE"),
                 _acceptStates);
             BeforeMakeDecisionUIStateEvent = new UIProcessEvent(
-                Strings.Texts.BeforeUserDecidedUIText, new Guid("459E2998-233D-4764-8321-50763CBC3CE5"),
+                Resources.Strings.Texts.BeforeUserDecidedUIText, new Guid("459E2998-233D-4764-8321-50763CBC3CE5"),
                 _decisionStates);
             // Raised on a branch and limited by OwnerClassObjects to branches whose owner is one
             // of the _decisionStates kinds; the base is the state-level event built just above.
             BeforeMakeDecisionUIBranchEvent = new UIProcessEvent(
-                Strings.Texts.BeforeUserDecidedUIText, new Guid("79B3D911-2F54-4C1D-ACAF-E75C95D51B0A"),
+                Resources.Strings.Texts.BeforeUserDecidedUIText, new Guid("79B3D911-2F54-4C1D-ACAF-E75C95D51B0A"),
                 BranchClasses.Branch) { OwnerClassObjects = _decisionStates, BaseEvent = BeforeMakeDecisionUIStateEvent };
             MakeDecisionUIStateEvent = new UIProcessEvent(
-                Strings.Texts.UserDecidedUIText, new Guid("E9688995-5A4A-4909-A6C8-A5B5E0D083E5"),
+                Resources.Strings.Texts.UserDecidedUIText, new Guid("E9688995-5A4A-4909-A6C8-A5B5E0D083E5"),
                 _decisionStates);
             MakeDecisionUIBranchEvent = new UIProcessEvent(
-                Strings.Texts.UserDecidedUIText, new Guid("08847CD6-7521-48F7-949E-FDC4F49ECF3A"),
+                Resources.Strings.Texts.UserDecidedUIText, new Guid("08847CD6-7521-48F7-949E-FDC4F49ECF3A"),
                 BranchClasses.Branch) { OwnerClassObjects = _decisionStates, BaseEvent = MakeDecisionUIStateEvent };
             // Unlike the UI decision events, this state-level one is bound to agreement states
             // only, while its branch counterpart accepts branches from all _decisionStates kinds.
             MakeDecisionStateEvent = new ProcessEvent(
-                Strings.Texts.UserDecidedText, new Guid("CDAFF6DB-0BBA-4108-BAD1-28085D2E48E4"),
+                Resources.Strings.Texts.UserDecidedText, new Guid("CDAFF6DB-0BBA-4108-BAD1-28085D2E48E4"),
                 StateTypes.Keys.Agreement);
             MakeDecisionBranchEvent = new ProcessEvent(
-                Strings.Texts.UserDecidedText, new Guid("E8A1B429-3467-4756-9EAD-8403678D3BD1"),
+                Resources.Strings.Texts.UserDecidedText, new Guid("E8A1B429-3467-4756-9EAD-8403678D3BD1"),
                 BranchClasses.Branch) { OwnerClassObjects = _decisionStates, BaseEvent = MakeDecisionStateEvent };
             TaskCanceledEvent = new ProcessEvent(
-                Strings.Texts.UserCancelledTaskText, new Guid("3AB9AC77-DAC7-40E3-988F-6CA0AC31482E"),
+                Resources.Strings.Texts.UserCancelledTaskText, new Guid("3AB9AC77-DAC7-40E3-988F-6CA0AC31482E"),
                 StateTypes.Keys.Work);
 
             // Стартовые процедуры и вариабли процесса

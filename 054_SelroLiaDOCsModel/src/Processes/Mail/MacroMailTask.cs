@@ -4,7 +4,6 @@ using SelroLia.DOCs.Model.Processes.Mail.Data;
 using SelroLia.DOCs.Model.Processes.Objects.Interfaces;
 using SelroLia.DOCs.Model.Processes.Variables;
 using SelroLia.DOCs.Model.References.Procedures;
-using SelroLia.DOCs.Model.Resources;
 
 namespace SelroLia.DOCs.Model.Processes.Mail
 {

@@ -4,12 +4,10 @@ using System.Linq;
 
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Model.Mail;
-using SelroLia.DOCs.Model.Processes.Messages.Data;
 using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.Processes.Objects.Interfaces;
 using SelroLia.DOCs.Model.Processes.Variables;
 using SelroLia.DOCs.Model.References.Procedures;
-using SelroLia.DOCs.Model.Resources;
 
 #if !WEBCLIENT
 using SelroLia.DOCs.Model.Processes.Client.TaskProcessors;

@@ -8,7 +8,6 @@ using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.Processes.Objects.Interfaces;
 using SelroLia.DOCs.Model.Processes.Variables;
 using SelroLia.DOCs.Model.References.Procedures;
-using SelroLia.DOCs.Model.Resources;
 
 #if !WEBCLIENT
 using SelroLia.DOCs.Model.Processes.Client.TaskProcessors;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SelroLia.DOCs.Model.Mail;
 using SelroLia.DOCs.Model.Parameters;
-using SelroLia.DOCs.Model.Processes.Data;
 using SelroLia.DOCs.Model.Processes.Resources.Strings;
 using SelroLia.DOCs.Model.References.Processes;
 using SelroLia.DOCs.Model.Root;

@@ -9,7 +9,6 @@ using SelroLia.DOCs.Model.Processes.Events.Serialization;
 using SelroLia.DOCs.Model.Processes.Parameters.Serialization;
 using SelroLia.DOCs.Model.Processes.Dialogs.Serialization;
 using SelroLia.DOCs.Model.Processes.Variables;
-using SelroLia.DOCs.Model.Processes.Variables.Serialization;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Resources;
 

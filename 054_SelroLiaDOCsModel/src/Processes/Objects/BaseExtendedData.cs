@@ -11,7 +11,6 @@ using SelroLia.DOCs.Model.Processes.Events.Serialization;
 using SelroLia.DOCs.Model.Processes.Parameters.Serialization;
 using SelroLia.DOCs.Model.Processes.Variables;
 using SelroLia.DOCs.Model.References.Procedures;
-using SelroLia.DOCs.Model.Processes.Variables.Serialization;
 
 #pragma warning disable CS1591
 

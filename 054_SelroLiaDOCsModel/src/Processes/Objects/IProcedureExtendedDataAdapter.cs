@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Model.References;
-using SelroLia.DOCs.Model.References.Actions;
 using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.References.ParameterEditors;
 using SelroLia.DOCs.Model.References.ProcessActions;
@@ -20,7 +19,6 @@ using SelroLia.DOCs.Model.Processes.Events.Handlers;
 using SelroLia.DOCs.Model.Processes.Objects.Exceptions;
 using SelroLia.DOCs.Model.Processes.Parameters;
 using SelroLia.DOCs.Model.Processes.Variables;
-using SelroLia.DOCs.Model.Processes.Variables.Actions;
 
 namespace SelroLia.DOCs.Model.Processes.Objects
 {

@@ -15,7 +15,6 @@ using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
 using SelroLia.DOCs.Model.Processes.Objects;
-using SelroLia.DOCs.Model.Processes.Serialization;
 using SelroLia.DOCs.Model.Processes.Variables;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Links.Extensions;

@@ -19,7 +19,6 @@ using SelroLia.DOCs.Model.Processes.Enums;
 using SelroLia.DOCs.Model.Processes.Mail;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Templates;
-using SelroLia.DOCs.Model.Users;
 using SelroLia.DOCs.Model.References.Structures;
 using SelroLia.DOCs.Model.Processes.Ddl;
 using SelroLia.DOCs.Model.Processes.Variables;

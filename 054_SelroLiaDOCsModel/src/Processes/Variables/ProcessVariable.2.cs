@@ -35,7 +35,6 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.References.Processes;
 using SelroLia.DOCs.Model.References.Procedures;
-using SelroLia.DOCs.Model.Resources;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
 

@@ -22,7 +22,6 @@ using SelroLia.DOCs.Model.Macros.ObjectModel.Types;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types.Extensions;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types.Native;
-using SelroLia.DOCs.Model.Macros.ObjectModel.Types.References;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Processes.Events;

@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.Model.Processes.Variables
         public ProcessVariableArray()
         {
             if (!SupportedTypes.Contains(Type) && !SupportedTypesEx.Contains(Type))
-                throw new NotSupportedException(string.Format(Resources.Strings.Messages.TypeNotSupportedException, Type.FullName));
+                throw new NotSupportedException(string.Format(DOCs.Resources.Strings.Messages.TypeNotSupportedException, Type.FullName));
 
             SetDefaultValue();
         }

@@ -246,7 +246,7 @@ namespace SelroLia.DOCs.Model.Processes.Variables
         {
             // The context part appears only when a context procedure is set; null names are shown
             // as empty text.
-            return string.Format(Strings.Texts.ProcedureVariablesText + " \"{0}\"{1}", OwnerProcedureName, ContextProcedureID != Guid.Empty ? string.Format(" ([\"{0}\"].[\"{1}\"])", ContextProcedureName ?? string.Empty, ContextStateName ?? string.Empty) : string.Empty);
+            return string.Format(Resources.Strings.Texts.ProcedureVariablesText + " \"{0}\"{1}", OwnerProcedureName, ContextProcedureID != Guid.Empty ? string.Format(" ([\"{0}\"].[\"{1}\"])", ContextProcedureName ?? string.Empty, ContextStateName ?? string.Empty) : string.Empty);
         }
 
         internal ProcessVariableCollectionContext Clone()

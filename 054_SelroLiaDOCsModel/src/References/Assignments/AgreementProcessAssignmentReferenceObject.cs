@@ -1,6 +1,5 @@
 using SelroLia.DOCs.Model.Dictionaries;
 using SelroLia.DOCs.Model.References.Assignments.Assignees;
-using SelroLia.DOCs.Model.References.Processes.Access;
 
 namespace SelroLia.DOCs.Model.References.Assignments
 {

@@ -84,7 +84,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
         {
             var result = base.ValidateNewReferenceObject( prototype, parentObject, classObject, throwOnError, parentObjectExists );
             if( result && !Connection.IsSystem && !LinkInfo.MasterObject.IsAdded )
-                throw new ArgumentException( string.Format( Strings.Messages.CreateObjectsOfTypeDeniedError, classObject.Name ), nameof( classObject ) );
+                throw new ArgumentException( string.Format( DOCs.Resources.Strings.Messages.CreateObjectsOfTypeDeniedError, classObject.Name ), nameof( classObject ) );
 
             return result;
         }
@@ -281,7 +281,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
         {
             var assignment = MasterObject;
             if( assignment?.Changing == false )
-                throw new InvalidOperationException( string.Format( Strings.Messages.AssignmentNotInEditModeError, assignment ) );
+                throw new InvalidOperationException( string.Format( DOCs.Resources.Strings.Messages.AssignmentNotInEditModeError, assignment ) );
 
             return base.OnBeginingChanges();
         }
@@ -295,7 +295,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
             if( IsAutorEditingDraft() )
                 return true;
 
-            throw new InvalidOperationException( string.Format( Strings.Messages.CannotDeleteExecutorError ) );
+            throw new InvalidOperationException( string.Format( DOCs.Resources.Strings.Messages.CannotDeleteExecutorError ) );
         }
 
         public override bool CanChangeParameter( Parameters.Parameter p, object newValue )

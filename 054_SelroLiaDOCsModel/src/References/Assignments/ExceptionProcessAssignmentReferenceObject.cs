@@ -7,7 +7,6 @@ using SelroLia.DOCs.Model.Notifications.Notifications;
 using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.References.ActiveActions;
 using SelroLia.DOCs.Model.References.Assignments.Assignees;
-using SelroLia.DOCs.Model.References.Processes.Access;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
 

@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Model.Classes;
-using SelroLia.DOCs.Model.Classes.Fields;
 using SelroLia.DOCs.Model.Configuration;
 using SelroLia.DOCs.Model.Files;
 using SelroLia.DOCs.Model.Licensing;
@@ -247,7 +246,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			if (!CanEdit)
 			{
 				if (throwOnError)
-					throw new InvalidOperationException(Strings.Messages.NoRightsForOperation);
+					throw new InvalidOperationException(DOCs.Resources.Strings.Messages.NoRightsForOperation);
 
 				return false;
 			}
@@ -259,7 +258,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			if (GetLicenses().Any(license => !connection.HasLicense(license)))
 			{
 				if (throwOnError)
-					throw new InvalidOperationException(String.Format(Strings.Messages.NoReferenceObjectLicenseError, ToString()));
+					throw new InvalidOperationException(String.Format(DOCs.Resources.Strings.Messages.NoReferenceObjectLicenseError, ToString()));
 
 				return false;
 			}
@@ -431,7 +430,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			if (StatusType != AssignmentStatus.WithoutProcessing || !IsExecutorCurrentUser(s => s == AssignmentStatus.WithoutProcessing))
 			{
 				if (throwOnError)
-					throw new InvalidOperationException(Strings.Messages.AssignmentIsAcceptedOrRejectedError);
+					throw new InvalidOperationException(DOCs.Resources.Strings.Messages.AssignmentIsAcceptedOrRejectedError);
 
 				return false;
 			}
@@ -519,7 +518,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			}
 
 			if (!canSuspend && throwOnError)
-				throw new InvalidOperationException(Strings.Messages.CantChangeAssignmentStateError);
+				throw new InvalidOperationException(DOCs.Resources.Strings.Messages.CantChangeAssignmentStateError);
 
 			return canSuspend;
 		}
@@ -531,7 +530,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			if (Executors.AsList.Count == 1)
 				StatusType = AssignmentStatus.Suspended;
 
-			CreateCommentToChangeStatus(Strings.Texts.SuspendedTaskStatusText, false);
+			CreateCommentToChangeStatus(SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.SuspendedTaskStatusText, false);
 
 			ChangeExecutor(e => e.StatusType = AssignmentStatus.Suspended);
 
@@ -545,7 +544,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 				&& IsExecutorCurrentUser(s => s == AssignmentStatus.Suspended);
 
 			if (!canResume && throwOnError)
-				throw new InvalidOperationException(Strings.Messages.CantChangeAssignmentStateError);
+				throw new InvalidOperationException(DOCs.Resources.Strings.Messages.CantChangeAssignmentStateError);
 
 			return canResume;
 		}
@@ -570,7 +569,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			var result = (status == AssignmentStatus.WithoutProcessing || status == AssignmentStatus.InProgress || status == AssignmentStatus.Suspended) && Connection.IsSystem;
 
 			if (!result && throwOnError)
-				throw new InvalidOperationException(Strings.Messages.CantChangeAssignmentStateError);
+				throw new InvalidOperationException(DOCs.Resources.Strings.Messages.CantChangeAssignmentStateError);
 
 			return result;
 		}
@@ -631,7 +630,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 					if (AcceptType == AssignmentAcceptType.ToOneOfTheExecutors)
 					{
 						if (throwOnError)
-							throw new InvalidOperationException(Strings.Messages.AssignmentNotAcceptedError);
+							throw new InvalidOperationException(DOCs.Resources.Strings.Messages.AssignmentNotAcceptedError);
 
 						return false;
 					}
@@ -656,7 +655,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			}
 
 			if (!result && throwOnError)
-				throw new InvalidOperationException(Strings.Messages.CantChangeAssignmentStateError);
+				throw new InvalidOperationException(DOCs.Resources.Strings.Messages.CantChangeAssignmentStateError);
 
 			return result;
 		}
@@ -678,7 +677,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 				StatusType = AssignmentStatus.Completed;
 			}
 
-			CreateCommentToChangeStatus(Strings.Texts.CompletedTaskStatusText, false, comment, description);
+			CreateCommentToChangeStatus(SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.CompletedTaskStatusText, false, comment, description);
 		}
 
 		protected BranchObject[] ValidateComplete(IEnumerable<Guid> solutionGuids)
@@ -764,7 +763,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			if (StatusType != AssignmentStatus.WithoutProcessing || !IsExecutorCurrentUser(s => s == AssignmentStatus.WithoutProcessing))
 			{
 				if (throwOnError)
-					throw new InvalidOperationException(Strings.Messages.CantChangeAssignmentStateError);
+					throw new InvalidOperationException(DOCs.Resources.Strings.Messages.CantChangeAssignmentStateError);
 
 				return false;
 			}
@@ -811,7 +810,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 		{
 			// Closing is never allowed for process tasks.
 			if (throwOnError)
-				throw new InvalidOperationException(Strings.Messages.CantChangeAssignmentStateError);
+				throw new InvalidOperationException(DOCs.Resources.Strings.Messages.CantChangeAssignmentStateError);
 
 			return false;
 		}
@@ -824,7 +823,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 		{
 			// Sending back for elaboration is never allowed for process tasks.
 			if (throwOnError)
-				throw new InvalidOperationException(Strings.Messages.CantChangeAssignmentStateError);
+				throw new InvalidOperationException(DOCs.Resources.Strings.Messages.CantChangeAssignmentStateError);
 
 			return false;
 		}
@@ -838,7 +837,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			bool available = InProgress && IsExecutorCurrentUser(s => s == AssignmentStatus.InProgress);
 
 			if (!available && throwOnError)
-				throw new InvalidOperationException(Strings.Messages.CantChangeAssignmentStateError);
+				throw new InvalidOperationException(DOCs.Resources.Strings.Messages.CantChangeAssignmentStateError);
 
 			return available;
 		}
@@ -1128,7 +1127,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 					return true;
 
 				if (throwOnError)
-					throw new InvalidOperationException(Strings.Messages.ChangeSentAssignmentPropertyError);
+					throw new InvalidOperationException(DOCs.Resources.Strings.Messages.ChangeSentAssignmentPropertyError);
 
 				return false;
 			}
@@ -1138,7 +1137,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 				if (!assignment.IsAdded && assignment.SystemFields.AuthorId != assignment.Reference.Connection.ClientView.UserId)
 				{
 					if (throwOnError)
-						throw new InvalidOperationException(Strings.Messages.ChangeSentAssignmentEndDateError);
+						throw new InvalidOperationException(DOCs.Resources.Strings.Messages.ChangeSentAssignmentEndDateError);
 
 					return false;
 				}

@@ -70,8 +70,8 @@ namespace SelroLia.DOCs.Model.References.Procedures
 			if (TransitionGuid == Guid.Empty)
 			{
 				return CheckRuleResult.Get(
-				   new FailureRuleResultDetail(string.Format(Strings.Texts.StateFailureRuleDetailNameFormat, agreement, agreement.OwnerProcedure),
-					string.Format(Strings.Texts.InvalidListObjectNoParameterException, agreement.SolutionsLink.LinkGroup.Name, this, TransitionGuid.ParameterInfo.Name), DetailTypes.Parameter, false));
+				   new FailureRuleResultDetail(string.Format(SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.StateFailureRuleDetailNameFormat, agreement, agreement.OwnerProcedure),
+					string.Format(SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.InvalidListObjectNoParameterException, agreement.SolutionsLink.LinkGroup.Name, this, TransitionGuid.ParameterInfo.Name), DetailTypes.Parameter, false));
 			}
 
 			// A GUID that no longer matches any transition of the agreement, for example after
@@ -79,7 +79,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 			if (agreement.BranchesReference.Find(TransitionGuid) == null)
 			{
 				return CheckRuleResult.Get(new SystemFailureRuleDetail(
-					string.Format(Strings.Texts.InvalidListObjectParameterException, agreement.SolutionsLink.LinkGroup.Name, this, TransitionGuid.ParameterInfo.Name)));
+					string.Format(SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.InvalidListObjectParameterException, agreement.SolutionsLink.LinkGroup.Name, this, TransitionGuid.ParameterInfo.Name)));
 			}
 
 			return CheckRuleResult.Success;

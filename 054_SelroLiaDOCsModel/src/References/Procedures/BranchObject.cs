@@ -175,7 +175,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 			}
 
 			CancelChanges();
-			throw new InvalidOperationException(Strings.Texts.NoTargetStateExceptionText);
+			throw new InvalidOperationException(SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.NoTargetStateExceptionText);
 		}
 
 		/// <summary>

@@ -4,7 +4,6 @@ using System.Linq;
 
 using SelroLia.DOCs.Model.Access;
 using SelroLia.DOCs.Model.References.Links;
-using SelroLia.DOCs.Model.References.Procedures.Parameters;
 using SelroLia.DOCs.Model.References.Procedures.Rules;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.References.Versions;

@@ -12,7 +12,6 @@ using SelroLia.DOCs.Model.Activeds;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Expressions;
 using SelroLia.DOCs.Model.Parameters;
-using SelroLia.DOCs.Model.References.Actions;
 using SelroLia.DOCs.Model.References.Artifacts;
 using SelroLia.DOCs.Model.References.Diagrams;
 using SelroLia.DOCs.Model.References.DistributedActions.Actions;
@@ -21,11 +20,9 @@ using SelroLia.DOCs.Model.References.EventViewers;
 using SelroLia.DOCs.Model.References.Images;
 using SelroLia.DOCs.Model.References.Maps;
 using SelroLia.DOCs.Model.References.Processes;
-using SelroLia.DOCs.Model.References.Procedures.Exceptions;
 using SelroLia.DOCs.Model.References.StoragePlaces;
 using SelroLia.DOCs.Model.References.Structures;
 using SelroLia.DOCs.Model.References.Styles;
-using SelroLia.DOCs.Model.References.Styles.Procedures;
 using SelroLia.DOCs.Model.References.Tables;
 using SelroLia.DOCs.Model.References.TaskInbox;
 using SelroLia.DOCs.Model.References.TaskInboxNetwork;
@@ -45,7 +42,6 @@ using SelroLia.DOCs.Model.References.Procedures.Codes;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Processes.Events;
 using SelroLia.DOCs.Model.Processes.Events.Handlers;
-using SelroLia.DOCs.Model.Processes.Variables.Actions;
 
 namespace SelroLia.DOCs.Model.References.Procedures
 {

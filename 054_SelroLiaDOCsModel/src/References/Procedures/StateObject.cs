@@ -19,7 +19,6 @@ using SelroLia.DOCs.Model.Processes.Events;
 using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
 using SelroLia.DOCs.Model.Processes.Events.Handlers;
-using SelroLia.DOCs.Model.Processes.Executors;
 using SelroLia.DOCs.Model.Processes.Notification;
 using SelroLia.DOCs.Model.Processes.Notification.ServerTasks;
 using SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal;
@@ -569,7 +568,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 			// Branches are returned in their stored order, which requires the link group to
 			// support ordering; otherwise the call fails instead of returning an arbitrary order.
 			if ( !BranchesLink.LinkGroup.SupportsOrder )
-				throw new InvalidOperationException( Strings.Texts.TransitionReferenceOrderError );
+				throw new InvalidOperationException( SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.TransitionReferenceOrderError );
 
 			// The order is applied before filtering, so the result keeps the diagram order of the
 			// branches this action may take.
@@ -1014,7 +1013,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 			{
 				CancelChanges ();
 
-				throw new InvalidOperationException ( Strings.Texts.MaxExitsOrEntriesValidationException );
+				throw new InvalidOperationException ( SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.MaxExitsOrEntriesValidationException );
 			}
 
 			// The base save runs only after the limits pass; a rejected edit never reaches it.

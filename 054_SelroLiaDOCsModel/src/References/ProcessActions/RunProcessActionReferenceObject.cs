@@ -13,7 +13,7 @@ namespace SelroLia.DOCs.Model.References.ProcessActions
             // The name is rebuilt only when the process link changes and is trimmed to the name
             // parameter's length.
             if (link.LinkGroup.Guid == ProcessActionReferenceObject.RelationKeys.Process)
-                Name.Value = StringsHelper.TrimMax(string.Format("{0}: {1}", Strings.Texts.RunProcessActionDefaultName, addedObject), Name.ParameterInfo.Length, string.Empty);
+                Name.Value = StringsHelper.TrimMax(string.Format("{0}: {1}", SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.RunProcessActionDefaultName, addedObject), Name.ParameterInfo.Length, string.Empty);
         }
 
         internal RunProcessActionReferenceObject(ProcessActionsReference reference) : base(reference) { }

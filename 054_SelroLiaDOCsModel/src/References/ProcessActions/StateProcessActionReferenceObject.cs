@@ -78,7 +78,7 @@ namespace SelroLia.DOCs.Model.References.ProcessActions
 
         protected virtual string GetDefaultActionName()
         {
-            return Strings.Texts.StateActionDefaultName;
+            return SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.StateActionDefaultName;
         }
     }
 }

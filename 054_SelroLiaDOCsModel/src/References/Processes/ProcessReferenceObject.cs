@@ -13,7 +13,6 @@ using SelroLia.DOCs.Model.Processes.Events;
 using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
 using SelroLia.DOCs.Model.Processes.Events.Handlers;
-using SelroLia.DOCs.Model.Processes.Exceptions;
 using SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Data.Internal;
 using SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal;
 using SelroLia.DOCs.Model.Processes.Objects;
@@ -343,7 +342,7 @@ namespace SelroLia.DOCs.Model.References.Processes
 			// The licence is checked before the null check, so an unlicensed connection throws
 			// even when data is null.
 			if (!Reference.Connection.HasLicense(Licensing.LicenseFunction.UseProcesses))
-				throw new InvalidOperationException(Strings.Texts.NoLicenseForRunProcessException);
+				throw new InvalidOperationException(SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.NoLicenseForRunProcessException);
 
 			if (data == null)
 				return false;
@@ -1006,12 +1005,12 @@ namespace SelroLia.DOCs.Model.References.Processes
 				if (!connection.IsSystem)
 				{
 					if (!WorkflowDispatcher.Register(connection, action))
-						throw new InvalidOperationException(Strings.Texts.FailedToAbortEntireChainOfBusinessProcessesText);
+						throw new InvalidOperationException(SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.FailedToAbortEntireChainOfBusinessProcessesText);
 					continue;
 				}
 
 				if (!WorkflowDispatcher.RegisterSequence(connection, action))
-					throw new InvalidOperationException(Strings.Texts.FailedToAbortEntireChainOfBusinessProcessesText);
+					throw new InvalidOperationException(SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.FailedToAbortEntireChainOfBusinessProcessesText);
 			}
 			return true;
 		}
@@ -1035,12 +1034,12 @@ namespace SelroLia.DOCs.Model.References.Processes
 				if (!connection.IsSystem)
 				{
 					if (!await WorkflowDispatcher.RegisterAsync(connection, action, token: token).ConfigureAwait(false))
-						throw new InvalidOperationException(Strings.Texts.FailedToAbortEntireChainOfBusinessProcessesText);
+						throw new InvalidOperationException(SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.FailedToAbortEntireChainOfBusinessProcessesText);
 					continue;
 				}
 
 				if (!await WorkflowDispatcher.RegisterSequenceAsync(connection, action, token: token).ConfigureAwait(false))
-					throw new InvalidOperationException(Strings.Texts.FailedToAbortEntireChainOfBusinessProcessesText);
+					throw new InvalidOperationException(SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.FailedToAbortEntireChainOfBusinessProcessesText);
 			}
 			return true;
 		}

@@ -31,11 +31,11 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
 
                 AssignmentType type = AssignmentReferenceHelper.GetClass<TAssignment>( references );
                 if ( type == null )
-                    throw new InvalidOperationException( string.Format( Resources.Strings.Messages.ClassObjectNotFoundError, typeof( TAssignment ).FullName ) );
+                    throw new InvalidOperationException( string.Format( DOCs.Resources.Strings.Messages.ClassObjectNotFoundError, typeof( TAssignment ).FullName ) );
 
                 TAssignment result = references.CreateReferenceObject( type ) as TAssignment;
                 if ( result == null )
-                    throw new InvalidOperationException( Resources.Strings.Messages.ObjectNotCreatedError );
+                    throw new InvalidOperationException( DOCs.Resources.Strings.Messages.ObjectNotCreatedError );
 
                 result.SetSystemParameters( data );
 

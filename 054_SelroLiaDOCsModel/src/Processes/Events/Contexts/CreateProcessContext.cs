@@ -738,18 +738,18 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts
             // the run condition alone. The result reads "<ProcessCannotBeRun>. <reason>".
             if (withObject)
             {
-                reason = Strings.Texts.AlreadyRunningProcessWithSuchObject;
+                reason = Resources.Strings.Texts.AlreadyRunningProcessWithSuchObject;
             }
             else if (withObjects)
             {
-                reason = Strings.Texts.AlreadyRunningProcessWithSuchObjects;
+                reason = Resources.Strings.Texts.AlreadyRunningProcessWithSuchObjects;
             }
             else
             {
-                reason = Strings.Texts.FilterNotMatchRunConditions;
+                reason = Resources.Strings.Texts.FilterNotMatchRunConditions;
             }
 
-            return $"{Strings.Texts.ProcessCannotBeRun}. {reason}";
+            return $"{Resources.Strings.Texts.ProcessCannotBeRun}. {reason}";
         }
     }
 }

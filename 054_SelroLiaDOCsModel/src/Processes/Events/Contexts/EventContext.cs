@@ -10,7 +10,6 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts
 	using SelroLia.DOCs.Common;
 
 	using SelroLia.DOCs.Common.Extensions;
-	using SelroLia.DOCs.Model.ActiveActions;
 	using SelroLia.DOCs.Model.Macros;
 	using SelroLia.DOCs.Model.Parameters;
 	using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;

@@ -4,7 +4,6 @@ using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Processes.Dispatching;
 using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
-using SelroLia.DOCs.Model.Processes.Events.Handlers.Exceptions;
 using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.Processes.Objects.Exceptions;
 using SelroLia.DOCs.Model.References.ActiveAction;

@@ -9,7 +9,6 @@ using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
-using SelroLia.DOCs.Model.Processes.Events.Handlers.Exceptions;
 using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.Processes.Parameters.Converters;
 using SelroLia.DOCs.Model.References;

@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 			var targetState = GetTransitionState(data, subprocessState, guid);
 			if (targetState == null)
 			{
-				Exception exception = new InvalidOperationException(Strings.Texts.NotFoundTargetStageOfSubprocessException);
+				Exception exception = new InvalidOperationException(Resources.Strings.Texts.NotFoundTargetStageOfSubprocessException);
 				// When the exception manager accepts the exception, the stage stops quietly here;
 				// otherwise the exception propagates to the caller.
 				if (!EventsManager.Exceptions.Throw(data, exception))
@@ -131,7 +131,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 
 				if (!subprocedure.CreateProcess(context2))
 				{
-					Exception exception = new InvalidOperationException(Strings.Texts.CreateProcessProcessExceptionText);
+					Exception exception = new InvalidOperationException(Resources.Strings.Texts.CreateProcessProcessExceptionText);
 					if (!EventsManager.Exceptions.Throw(data, exception))
 						throw exception;
 

@@ -7,7 +7,6 @@ using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Macros.ObjectModel;
 using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
-using SelroLia.DOCs.Model.Processes.Events.Handlers.Exceptions;
 using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.Processes.Objects.Exceptions;
 using SelroLia.DOCs.Model.Processes.Resources;
@@ -42,7 +41,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 
 		public Guid Guid => _id;
 
-		public string HandlerName => Strings.Texts.ProcessesEventHandlersProviderName;
+		public string HandlerName => Resources.Strings.Texts.ProcessesEventHandlersProviderName;
 
 		#region Методы
 
@@ -111,7 +110,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 						info.Info.Method(context);
 					}
 					else
-						throw new InvalidOperationException(string.Format(Strings.Texts.EventsHandlerProvider_NoEntryPointExceptionFormat, entryPoint, HandlerName));
+						throw new InvalidOperationException(string.Format(Resources.Strings.Texts.EventsHandlerProvider_NoEntryPointExceptionFormat, entryPoint, HandlerName));
 				}
 				finally
 				{
@@ -125,7 +124,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 			{
 				// Wraps the error together with every exception collected on the stack during the
 				// run, then leaves the wrapped one as the only registered exception.
-				exc = new SystemExceptions.CompositeException(Strings.Texts.HandlerExceptionText, exc, ExceptionManager.ExtractExceptions());
+				exc = new SystemExceptions.CompositeException(Resources.Strings.Texts.HandlerExceptionText, exc, ExceptionManager.ExtractExceptions());
 				ExceptionManager.ClearExceptionStack();
 				ExceptionManager.RegisterException(exc);
 

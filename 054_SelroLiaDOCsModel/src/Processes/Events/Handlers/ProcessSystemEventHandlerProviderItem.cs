@@ -12,7 +12,6 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.ActiveActions;
 using SelroLia.DOCs.Model.References.Events;
 using SelroLia.DOCs.Model.References.Procedures;
-using SelroLia.DOCs.Model.References.Signatures;
 using SelroLia.DOCs.Model.Stages;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Transactions;
@@ -58,7 +57,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 		{
 			// Fails also when registration succeeded but exceptions were left on the stack.
 			if (!EventsManager.Register() || ExceptionManager.HasExceptions)
-				throw new InvalidOperationException(Strings.Texts.StateHandlerRegistrationException);
+				throw new InvalidOperationException(Resources.Strings.Texts.StateHandlerRegistrationException);
 		}
 
 

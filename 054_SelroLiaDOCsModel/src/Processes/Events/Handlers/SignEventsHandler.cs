@@ -411,7 +411,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                 Signature = signature;
                 // An empty or null resolution is replaced by the default signature comment, so a
                 // stored resolution is never empty.
-                Resolution = string.IsNullOrEmpty(resolution) ? Strings.Texts.SetSignatureComment : resolution;
+                Resolution = string.IsNullOrEmpty(resolution) ? Resources.Strings.Texts.SetSignatureComment : resolution;
             }
 
             public User User { get; }

@@ -21,7 +21,6 @@ using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal;
 using SelroLia.DOCs.Model.Processes.Dispatching;
 using SelroLia.DOCs.Model.Processes.Events.Handlers;
-using SelroLia.DOCs.Model.Processes.Events.Handlers.Exceptions;
 using SelroLia.DOCs.Model.Stages;
 
 namespace SelroLia.DOCs.Model.Processes.Events.Handlers

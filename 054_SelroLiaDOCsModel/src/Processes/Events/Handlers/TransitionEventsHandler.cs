@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
             // exceptions stop the transition with an exception.
             if (ExceptionManager.HasExceptions)
             {
-                throw new InvalidOperationException(Strings.Texts.StateHandlerRegistrationException);
+                throw new InvalidOperationException(Resources.Strings.Texts.StateHandlerRegistrationException);
             }
 
             #endregion

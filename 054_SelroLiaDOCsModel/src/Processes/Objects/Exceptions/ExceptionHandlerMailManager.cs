@@ -6,14 +6,12 @@ using System.Xml.Serialization;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
-using SelroLia.DOCs.Common.Processes;
 using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Model.Activities.Notifications;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Configuration;
 using SelroLia.DOCs.Model.Mail;
 using SelroLia.DOCs.Model.Parameters;
-using SelroLia.DOCs.Model.Processes.Assignment.Data;
 using SelroLia.DOCs.Model.Processes.Assignment.Extensions;
 using SelroLia.DOCs.Model.Processes.Dispatching;
 using SelroLia.DOCs.Model.Processes.Events;

@@ -1,6 +1,5 @@
 using System;
 using SelroLia.DOCs.Model.References;
-using SelroLia.DOCs.Model.References.Actions;
 using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.References.Users;

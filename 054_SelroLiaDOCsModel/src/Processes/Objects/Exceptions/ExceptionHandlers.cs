@@ -5,7 +5,6 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Exceptions
 	using System.Linq;
 
 	using SelroLia.DOCs.Common.Extensions;
-	using SelroLia.DOCs.Model.Common.Extensions;
 	using SelroLia.DOCs.Model.Configuration;
 	using SelroLia.DOCs.Model.Conversions;
 	using SelroLia.DOCs.Model.Macros.ObjectModel.Types;

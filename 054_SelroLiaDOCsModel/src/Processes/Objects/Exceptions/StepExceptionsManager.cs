@@ -5,7 +5,6 @@ using SelroLia.DOCs.Model.Notification.ServerTasks;
 using SelroLia.DOCs.Model.Processes.Events;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
 using SelroLia.DOCs.Model.Processes.Mail.Data;
-using SelroLia.DOCs.Model.Processes.Tasks;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.References.ActiveActions;

@@ -7,7 +7,6 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.ReferenceTables;
-using SelroLia.DOCs.Model.Users;
 using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.Objects;
 using SelroLia.DOCs.Model.References.Artifacts;
@@ -18,7 +17,6 @@ using SelroLia.DOCs.Model.Processes.Variables;
 using SelroLia.DOCs.Model.Processes.Parameters;
 using SelroLia.DOCs.Model.References.Assignments;
 using SelroLia.DOCs.Model.Processes.Objects.Exceptions;
-using SelroLia.DOCs.Model.Processes.Variables.Actions;
 
 using Exception = System.Exception;
 

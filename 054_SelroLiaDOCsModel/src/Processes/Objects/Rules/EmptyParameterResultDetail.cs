@@ -30,7 +30,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 				throw new ArgumentNullException(nameof(parameter));
 			}
 
-			return string.Format(Strings.Texts.EmptyParameterDetailTextFormat, parameter.Name);
+			return string.Format(Resources.Strings.Texts.EmptyParameterDetailTextFormat, parameter.Name);
 		}
 	}
 }

@@ -30,23 +30,23 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 			// plain group.
 			if (!group.IsToManyRelation)
 			{
-				throw new ArgumentException(string.Format(Strings.Texts.EmptyToManyRelationDetailErrorFormat, group));
+				throw new ArgumentException(string.Format(Resources.Strings.Texts.EmptyToManyRelationDetailErrorFormat, group));
 			}
 
 			// Link-to-many is tested before table one-to-many, so a group flagged as both gets the
 			// link text.
 			if (group.IsLinkToMany)
 			{
-				return string.Format(Strings.Texts.EmptyToManyLinkDetailTextFormat, group);
+				return string.Format(Resources.Strings.Texts.EmptyToManyLinkDetailTextFormat, group);
 			}
 
 			if (group.IsTableOneToMany)
 			{
-				return string.Format(Strings.Texts.EmptyToManyTableDetailTextFormat, group);
+				return string.Format(Resources.Strings.Texts.EmptyToManyTableDetailTextFormat, group);
 			}
 
 			// Any other to-many kind falls back to the generic to-many text.
-			return string.Format(Strings.Texts.EmptyToManyDetailTextFormat, group);
+			return string.Format(Resources.Strings.Texts.EmptyToManyDetailTextFormat, group);
 		}
 	}
 }

@@ -28,10 +28,10 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 
 			if (!group.IsLinkToOne)
 			{
-				throw new ArgumentException(string.Format(Strings.Texts.EmptyToOneRelationDetailErrorFormat, group));
+				throw new ArgumentException(string.Format(Resources.Strings.Texts.EmptyToOneRelationDetailErrorFormat, group));
 			}
 
-			return string.Format(Strings.Texts.EmptyToOneDetailTextFormat, group);
+			return string.Format(Resources.Strings.Texts.EmptyToOneDetailTextFormat, group);
 		}
 	}
 }

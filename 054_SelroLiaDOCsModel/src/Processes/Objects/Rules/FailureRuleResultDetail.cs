@@ -8,6 +8,7 @@ using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.Model.Processes.Resources.Strings;
+using Texts = SelroLia.DOCs.Model.Processes.Resources.Strings.Texts;
 
 namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 {

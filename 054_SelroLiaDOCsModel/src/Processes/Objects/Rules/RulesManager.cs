@@ -147,7 +147,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 
 						checkRuleResult = new
 							FailureRuleResult(new
-							FailureRuleResultDetail(Strings.Texts.SystemFailureRuleDeatailName,
+							FailureRuleResultDetail(Resources.Strings.Texts.SystemFailureRuleDeatailName,
 							description));
 					}
 

@@ -17,9 +17,9 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 
 		public override Guid Guid => RuleGuid;
 
-		public override String Name => Strings.Texts.TestSetsOfRolesText;
+		public override String Name => Resources.Strings.Texts.TestSetsOfRolesText;
 
-		public override String Comment => Strings.Texts.ProcessMustBeSpecifiedSetOfRolesText;
+		public override String Comment => Resources.Strings.Texts.ProcessMustBeSpecifiedSetOfRolesText;
 
 		public override CheckRuleResult CheckRule(CreateWorkflowContext context)
 		{

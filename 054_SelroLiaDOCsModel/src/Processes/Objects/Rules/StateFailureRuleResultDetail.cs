@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 				throw new ArgumentNullException(nameof(state));
 			}
 
-			return string.Format(Strings.Texts.StateFailureRuleDetailNameFormat, state, state.OwnerProcedure);
+			return string.Format(Resources.Strings.Texts.StateFailureRuleDetailNameFormat, state, state.OwnerProcedure);
 		}
 	}
 }

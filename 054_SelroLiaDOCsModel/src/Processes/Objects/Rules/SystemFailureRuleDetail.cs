@@ -10,7 +10,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
         /// varies.
         /// </summary>
         public SystemFailureRuleDetail(String text)
-            : base(Strings.Texts.SystemFailureRuleDeatailName, text, DetailTypes.System)
+            : base(Resources.Strings.Texts.SystemFailureRuleDeatailName, text, DetailTypes.System)
         {
         }
     }

@@ -7,7 +7,6 @@ using SelroLia.DOCs.Model.Platform.Services;
 using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.Processes.Objects.Rules;
 using SelroLia.DOCs.Model.Processes.Validation;
-using SelroLia.DOCs.Model.Procedures.Events;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Structure;
@@ -26,9 +25,9 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 
 		public override Guid Guid => RuleGuid;
 
-		public override String Name => Strings.Texts.Rules_UsedExecutorsExistenceRule_Name;
+		public override String Name => Resources.Strings.Texts.Rules_UsedExecutorsExistenceRule_Name;
 
-		public override String Comment => Strings.Texts.Rules_UsedExecutorsExistenceRule_Comment;
+		public override String Comment => Resources.Strings.Texts.Rules_UsedExecutorsExistenceRule_Comment;
 
 		private static readonly PredefinedExecutorsExistenceRule _additionalRule =
 			new PredefinedExecutorsExistenceRule();
@@ -58,13 +57,13 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 						if (user == null)
 						{
 							failDetails.Add(new SystemFailureRuleDetail(
-								String.Format(Strings.Texts.Rules_UsedExecutorsExistenceRule_NoExecutorFail_Format,
+								String.Format(Resources.Strings.Texts.Rules_UsedExecutorsExistenceRule_NoExecutorFail_Format,
 									role)));
 						}
 						else if (user.Class.IsDisconnectedUser)
 						{
 							failDetails.Add(new SystemFailureRuleDetail(
-								String.Format(Strings.Texts.ForRoleDisabledUserSpecifiedText,
+								String.Format(Resources.Strings.Texts.ForRoleDisabledUserSpecifiedText,
 									role)));
 						}
 					}
@@ -73,7 +72,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 				if (!roleFound)
 				{
 					failDetails.Add(new SystemFailureRuleDetail(
-						String.Format(Strings.Texts.Rules_UsedExecutorsExistenceRule_NoExecutorFail_Format,
+						String.Format(Resources.Strings.Texts.Rules_UsedExecutorsExistenceRule_NoExecutorFail_Format,
 							role)));
 				}
 			}
@@ -108,7 +107,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 						if (user == null)
 						{
 							failDetails.Add(new SystemFailureRuleDetail(String.Format(
-								Strings.Texts.Rules_UsedExecutorsExistenceRule_NoExecutorFail_Format,
+								Resources.Strings.Texts.Rules_UsedExecutorsExistenceRule_NoExecutorFail_Format,
 								roleExecutor.Role)));
 							// Only the first matching executor item for a role is examined; break
 							// ends the search after it.
@@ -121,7 +120,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 						}
 
 						failDetails.Add(new SystemFailureRuleDetail(
-							String.Format(Strings.Texts.ForRoleDisabledUserSpecifiedText,roleExecutor.Role)));
+							String.Format(Resources.Strings.Texts.ForRoleDisabledUserSpecifiedText,roleExecutor.Role)));
 						break;
 					}
 				}

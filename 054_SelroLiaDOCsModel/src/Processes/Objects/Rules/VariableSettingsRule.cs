@@ -6,8 +6,6 @@ using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.Processes.Objects.Rules;
 using SelroLia.DOCs.Model.Processes.Resources;
 using SelroLia.DOCs.Model.Processes.Service;
-using SelroLia.DOCs.Model.Procedures;
-using SelroLia.DOCs.Model.Procedures.Events;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.Structure;
 
@@ -22,9 +20,9 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 
 		public override Guid Guid => RuleGuid;
 
-        public override String Name => Strings.Texts.Rules_VariableSettingsRule_Name;
+        public override String Name => Resources.Strings.Texts.Rules_VariableSettingsRule_Name;
 
-        public override String Comment => Strings.Texts.Rules_VariableSettingsRule_Comment;
+        public override String Comment => Resources.Strings.Texts.Rules_VariableSettingsRule_Comment;
 
         /// <summary>
         /// A null context or procedure is reported as a failure detail instead of throwing.
@@ -49,8 +47,8 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 				if(!VerifyVariableName(variable.Name))
 				{
 					(failDetails ?? (failDetails = new List<FailureRuleResultDetail>())).Add(new FailureRuleResultDetail
-						(String.Format(Strings.Texts.VariableNameError, variable.Name),
-						String.Format(Strings.Texts.VariableNameDescriptionError, variable.Name)));
+						(String.Format(Resources.Strings.Texts.VariableNameError, variable.Name),
+						String.Format(Resources.Strings.Texts.VariableNameDescriptionError, variable.Name)));
 				}
 			}
 			return CheckRuleResult.Get(failDetails);

@@ -8,14 +8,12 @@ using SelroLia.DOCs.Model.Configuration;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.Processes.Objects;
-using SelroLia.DOCs.Model.Processes.Serialization;
 using SelroLia.DOCs.Model.Processes.Variables;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Structure.Extensions;
 using SelroLia.DOCs.Model.Tools.RightsEditor;
 using SelroLia.DOCs.Model.Tools.Treeview;
-using SelroLia.DOCs.Model.Users;
 
 namespace SelroLia.DOCs.Model.Processes.Parameters.Converters
 {

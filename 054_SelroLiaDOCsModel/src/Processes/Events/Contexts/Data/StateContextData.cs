@@ -293,13 +293,13 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts.Data
 				if (Guid.TryParse(transitionName, out transition))
 				{
 					if (!stateBranches.Any(b => b.Guid == transition))
-						throw new ArgumentException(string.Format(Strings.Texts.StateNotContainsBranchFormat, transitionName));
+						throw new ArgumentException(string.Format(Resources.Strings.Texts.StateNotContainsBranchFormat, transitionName));
 				}
 				else
 				{
 					var branch = stateBranches.FirstOrDefault(b => b.GetName(ActiveAction) == transitionName);
 					if (branch == null)
-						throw new ArgumentException(string.Format(Strings.Texts.StateNotContainsBranchFormat, transitionName));
+						throw new ArgumentException(string.Format(Resources.Strings.Texts.StateNotContainsBranchFormat, transitionName));
 
 					transition = branch.Guid;
 				}

@@ -1,5 +1,4 @@
 using SelroLia.DOCs.Model.Macros.Flowchart.Classes;
-using SelroLia.DOCs.Model.Processes.Macros.Classes;
 
 namespace SelroLia.DOCs.Model.Processes.Macros.Flowchart.Classes
 {

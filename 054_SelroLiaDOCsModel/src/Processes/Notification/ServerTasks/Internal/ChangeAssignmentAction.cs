@@ -16,7 +16,6 @@ using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Processes;
 using SelroLia.DOCs.Model.References.ProcessActions;
 using SelroLia.DOCs.Model.References.Users;
-using SelroLia.DOCs.Model.Structure.ObjectModel;
 
 namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
 {

@@ -12,7 +12,6 @@ using SelroLia.DOCs.Model.References.Configurations;
 using SelroLia.DOCs.Model.References.Constants;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Processes;
-using SelroLia.DOCs.Structure.Model;
 
 namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
 {

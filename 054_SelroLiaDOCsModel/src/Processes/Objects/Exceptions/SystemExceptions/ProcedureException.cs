@@ -5,7 +5,6 @@ using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.References.Configurations;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Processes;
-using SelroLia.DOCs.Model.Structure.ObjectModel;
 
 namespace SelroLia.DOCs.Model.Processes.Objects.Exceptions.SystemExceptions
 {

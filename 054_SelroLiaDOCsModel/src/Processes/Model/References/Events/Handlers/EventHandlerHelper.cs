@@ -305,7 +305,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 			// A refusal from CreateProcess is turned into an exception, so a true result always
 			// means the process was created.
 			if (!businessProcedure.CreateProcess(ctx))
-				throw new InvalidOperationException(Strings.Texts.CreateProcessProcessExceptionText);
+				throw new InvalidOperationException(Resources.Strings.Texts.CreateProcessProcessExceptionText);
 
 			return true;
 		}

@@ -1,5 +1,4 @@
 using SelroLia.DOCs.Model.Processes.Resources;
-using SelroLia.DOCs.Model.Procedures;
 
 namespace SelroLia.DOCs.Model.Processes.Objects.Rules.RuleResults.Details.Internal
 {
