@@ -1,6 +1,10 @@
-// The processes plug-in's files import these namespaces without using a type of them (nothing in the
-// first commit declares them). Declaring the namespaces here lets those imports resolve; imports of
+// The processes plug-in's files import these namespaces: some nothing in the first commit declares, others only
+// its files not yet in the build declare. Declaring the namespaces here lets those imports resolve; imports of
 // names that would hide other names its files use (Classes, Roles, Common, Resources...) are dropped instead.
+
+namespace SelroLia.DOCs.Model.AccessControl
+{
+}
 
 namespace SelroLia.DOCs.Model.Activeds
 {
@@ -11,6 +15,10 @@ namespace SelroLia.DOCs.Model.Activities
 }
 
 namespace SelroLia.DOCs.Model.Activities.Notifications
+{
+}
+
+namespace SelroLia.DOCs.Model.Authentication
 {
 }
 
@@ -58,6 +66,14 @@ namespace SelroLia.DOCs.Model.File
 {
 }
 
+namespace SelroLia.DOCs.Model.Files
+{
+}
+
+namespace SelroLia.DOCs.Model.History
+{
+}
+
 namespace SelroLia.DOCs.Model.Macros.CodeAnalysis.LanguageProperty
 {
 }
@@ -66,7 +82,15 @@ namespace SelroLia.DOCs.Model.Macros.MathScript.TypeSystem
 {
 }
 
+namespace SelroLia.DOCs.Model.Macros.ObjectModel
+{
+}
+
 namespace SelroLia.DOCs.Model.Macros.ObjectModel.Compilation
+{
+}
+
+namespace SelroLia.DOCs.Model.Macros.ObjectModel.Processes
 {
 }
 
@@ -74,7 +98,23 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Native
 {
 }
 
+namespace SelroLia.DOCs.Model.Macros.Processes
+{
+}
+
+namespace SelroLia.DOCs.Model.Macros.Processes.Properties
+{
+}
+
 namespace SelroLia.DOCs.Model.Notifications.Notifications
+{
+}
+
+namespace SelroLia.DOCs.Model.Objects
+{
+}
+
+namespace SelroLia.DOCs.Model.Objects.Procedure
 {
 }
 
@@ -86,11 +126,23 @@ namespace SelroLia.DOCs.Model.Parameters.ParameterService
 {
 }
 
+namespace SelroLia.DOCs.Model.Permissions
+{
+}
+
 namespace SelroLia.DOCs.Model.Platform.Services
 {
 }
 
 namespace SelroLia.DOCs.Model.Portal
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Assignment
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
 {
 }
 
@@ -118,6 +170,10 @@ namespace SelroLia.DOCs.Model.Processes.CommandPanel
 {
 }
 
+namespace SelroLia.DOCs.Model.Processes.ControlSettings
+{
+}
+
 namespace SelroLia.DOCs.Model.Processes.Criteria
 {
 }
@@ -130,11 +186,43 @@ namespace SelroLia.DOCs.Model.Processes.Ddl
 {
 }
 
+namespace SelroLia.DOCs.Model.Processes.Dialogs
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Dialogs.Serialization
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Dispatching
+{
+}
+
 namespace SelroLia.DOCs.Model.Processes.Enums
 {
 }
 
+namespace SelroLia.DOCs.Model.Processes.Events
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Events.Contexts
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Events.Contexts.Data
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Events.Contexts.Data.Internal
+{
+}
+
 namespace SelroLia.DOCs.Model.Processes.Events.Extensions
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 {
 }
 
@@ -143,6 +231,10 @@ namespace SelroLia.DOCs.Model.Processes.Events.Initiators
 }
 
 namespace SelroLia.DOCs.Model.Processes.Events.Initiators.BaseImplementation
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Events.Serialization
 {
 }
 
@@ -166,11 +258,115 @@ namespace SelroLia.DOCs.Model.Processes.Macros.Expressions
 {
 }
 
+namespace SelroLia.DOCs.Model.Processes.Macros.Flowchart.Activities
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Macros.Flowchart.Classes
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Macros.Flowchart.Extensions
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Macros.Internal
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel.Types
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel.Types.Extensions
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Macros.Path
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Mail
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Mail.Data
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Mail.Extensions
+{
+}
+
 namespace SelroLia.DOCs.Model.Processes.Methodology
 {
 }
 
+namespace SelroLia.DOCs.Model.Processes.Notification
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Data
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Data.Internal
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.ProcessTasks
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Objects
+{
+}
+
 namespace SelroLia.DOCs.Model.Processes.Objects.ExceptionHandling
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Objects.Exceptions
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Objects.Exceptions.SystemExceptions
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Objects.Interfaces
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Objects.Rules
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Objects.Rules.RuleResults.Details.Internal
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Parameters
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Parameters.Converters
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Parameters.Serialization
 {
 }
 
@@ -179,6 +375,14 @@ namespace SelroLia.DOCs.Model.Processes.Raml
 }
 
 namespace SelroLia.DOCs.Model.Processes.Raml.ObjectModel
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Resources
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Resources.Strings
 {
 }
 
@@ -194,6 +398,14 @@ namespace SelroLia.DOCs.Model.Processes.Validation
 {
 }
 
+namespace SelroLia.DOCs.Model.Processes.Variables
+{
+}
+
+namespace SelroLia.DOCs.Model.Processes.Variables.Converters
+{
+}
+
 namespace SelroLia.DOCs.Model.Processes.Variables.Support
 {
 }
@@ -206,6 +418,14 @@ namespace SelroLia.DOCs.Model.ReferenceTables
 {
 }
 
+namespace SelroLia.DOCs.Model.References.ActiveAction
+{
+}
+
+namespace SelroLia.DOCs.Model.References.ActiveActions
+{
+}
+
 namespace SelroLia.DOCs.Model.References.ActiveReport
 {
 }
@@ -214,7 +434,15 @@ namespace SelroLia.DOCs.Model.References.Artifacts
 {
 }
 
+namespace SelroLia.DOCs.Model.References.Assignments
+{
+}
+
 namespace SelroLia.DOCs.Model.References.Assignments.Assignees
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Configurations
 {
 }
 
@@ -270,6 +498,10 @@ namespace SelroLia.DOCs.Model.References.ParameterEditors
 {
 }
 
+namespace SelroLia.DOCs.Model.References.Procedures
+{
+}
+
 namespace SelroLia.DOCs.Model.References.Procedures.Codes
 {
 }
@@ -286,11 +518,23 @@ namespace SelroLia.DOCs.Model.References.Procedures.States.Simples
 {
 }
 
+namespace SelroLia.DOCs.Model.References.ProcessActions
+{
+}
+
 namespace SelroLia.DOCs.Model.References.ProcessActions.UserState
 {
 }
 
+namespace SelroLia.DOCs.Model.References.Processes
+{
+}
+
 namespace SelroLia.DOCs.Model.References.ProductStructureVariants
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Products
 {
 }
 
@@ -310,11 +554,35 @@ namespace SelroLia.DOCs.Model.References.Reports
 {
 }
 
+namespace SelroLia.DOCs.Model.References.RolesMaps.RuntimeRolesMaps
+{
+}
+
+namespace SelroLia.DOCs.Model.References.RolesMaps.RuntimeRolesMaps.Collisions
+{
+}
+
+namespace SelroLia.DOCs.Model.References.RolesMaps.RuntimeRolesMaps.Roles
+{
+}
+
 namespace SelroLia.DOCs.Model.References.StoragePlaces
 {
 }
 
 namespace SelroLia.DOCs.Model.References.Structures
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Styles
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Styles.ProcessMonitor
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Tables
 {
 }
 
@@ -334,7 +602,15 @@ namespace SelroLia.DOCs.Model.References.Users.Accounts
 {
 }
 
+namespace SelroLia.DOCs.Model.References.Versions
+{
+}
+
 namespace SelroLia.DOCs.Model.Root
+{
+}
+
+namespace SelroLia.DOCs.Model.Search.Processes
 {
 }
 
@@ -343,6 +619,10 @@ namespace SelroLia.DOCs.Model.Security.Permissions
 }
 
 namespace SelroLia.DOCs.Model.Special.NumberFormat
+{
+}
+
+namespace SelroLia.DOCs.Model.Templates
 {
 }
 
@@ -366,6 +646,22 @@ namespace SelroLia.DOCs.Model.Tunnels
 {
 }
 
+namespace SelroLia.DOCs.References.ProcedureDialogs
+{
+}
+
+namespace SelroLia.DOCs.References.RolesMaps.TypicalRolesMaps
+{
+}
+
+namespace SelroLia.DOCs.References.RolesMaps.TypicalRolesMaps.Conditions
+{
+}
+
+namespace SelroLia.DOCs.References.RolesMaps.TypicalRolesMaps.RolesSelroLia.DOCs.Model.References.Bookmarks
+{
+}
+
 namespace SelroLia.DOCs.Resources.Culture.Assignments
 {
 }
@@ -378,6 +674,6 @@ namespace SelroLia.DOCs.Resources.Enums.ProcessEvents
 {
 }
 
-namespace SelroLia.DOCs.Resources.Images.ProcessEvents
+namespace SelroLia.DOCs.Resources.Images.ProcessEventsSelroLia.DOCs.Model
 {
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Model.Processes;
 using SelroLia.DOCs.Model.Search.Path;
-using SelroLia.DOCs.Model.Types;
 
 namespace SelroLia.DOCs.Model.Processes
 {

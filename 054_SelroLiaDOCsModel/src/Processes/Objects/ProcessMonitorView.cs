@@ -14,7 +14,6 @@ using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.File;
 using SelroLia.DOCs.Model.References.Reports;
 
-using NativeStatistics = Native.Statistics;
 
 namespace SelroLia.DOCs.Model.Processes.Objects
 {

@@ -1038,6 +1038,12 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 		#endregion
 
 		#region Переопределяемые члены
+		/// <summary>
+		/// True when the variable counts as unchanged against the variable of the original
+		/// collection (ProcessVariableCollection.GetChanges leaves it out).
+		/// </summary>
+		internal abstract bool CompareValueForGetChanges( ProcessVariable variable );
+
 		protected virtual ProcessVariableCollection GetVariableCollection( )
 		{
 			return ( ProcessVariableCollection )base.Variables;

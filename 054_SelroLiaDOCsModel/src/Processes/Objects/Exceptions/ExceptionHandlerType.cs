@@ -10,7 +10,6 @@ using SelroLia.DOCs.Model.Processes.Mail.Data;
 using SelroLia.DOCs.Model.Processes.Criteria;
 using SelroLia.DOCs.Model.Processes.Events;
 
-using ProcessState = SelroLia.DOCs.Model.Processes.States.State;
 
 namespace SelroLia.DOCs.Model.Processes.Objects.Exceptions
 {

@@ -5,7 +5,6 @@ using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.History;
 using SelroLia.DOCs.Model.Classes;
-using SelroLia.DOCs.Model.ObjectModel;
 using SelroLia.DOCs.Model.References.History;
 
 using SelroLia.DOCs.Model.References;
