@@ -167,7 +167,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 		/// <summary>
 		/// Путь, состоящий из имен.
 		/// </summary>
-		public string NamePath => ReferencePath.Serialize(ObjectSerializationMode.Alias, false);
+		public string NamePath => ReferencePath.Serialize(ObjectSerializationMode.Name, false);
 
 		/// <summary>
 		/// Путь, состоящий из идентификаторов.

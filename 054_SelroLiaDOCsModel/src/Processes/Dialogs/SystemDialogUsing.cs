@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
+using SelroLia.DOCs.Common;
 
 using SelroLia.DOCs.Model.References;
 

@@ -283,7 +283,7 @@ namespace SelroLia.DOCs.Model.Processes.Parameters
 					BuildPath(ReferenceObject, ref path);
 
 				if (path != null && !ReferenceObject.IsMaster)
-					writer.WriteAttribute(_pathString, path.Serialize(ObjectSerializationMode.Local, false));
+					writer.WriteAttribute(_pathString, path.Serialize(ObjectSerializationMode.Guid, false));
 			}
 			writer.WriteAttribute(_objectString, ObjectGuid);
 

@@ -427,7 +427,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 				{
 					if (!ReferenceObject.IsMaster)
 					{
-						writer.WriteAttribute(PathString, path.Serialize(ObjectSerializationMode.File, false));
+						writer.WriteAttribute(PathString, path.Serialize(ObjectSerializationMode.Guid, false));
 					}
 
 					writer.WriteAttribute(ObjectString, ReferenceObject.Guid);
@@ -465,7 +465,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 
 					if (!ReferenceObject.IsMaster)
 					{
-						writer.WriteAttribute(PathString, path.Serialize(ObjectSerializationMode.File, false));
+						writer.WriteAttribute(PathString, path.Serialize(ObjectSerializationMode.Guid, false));
 						writer.WriteAttribute(ObjectString, ReferenceObject.Guid);
 					}
 

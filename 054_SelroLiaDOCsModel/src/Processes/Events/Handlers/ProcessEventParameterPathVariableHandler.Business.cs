@@ -110,8 +110,8 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                 {
                     // The identifier form is what the getter parses back into a path. The name
                     // form feeds ToString, and both are saved.
-                    _referencePathGuid = _path.Serialize(ObjectSerializationMode.ObjectIdentifier, true);
-                    _referencePathName = _path.Serialize(ObjectSerializationMode.ObjectPath, false);
+                    _referencePathGuid = _path.Serialize(ObjectSerializationMode.Guid, true);
+                    _referencePathName = _path.Serialize(ObjectSerializationMode.Name, false);
                 }
 
                 // Changes made inside an edit session are judged later by VerifyChanges against

@@ -33,9 +33,9 @@ namespace SelroLia.DOCs.Model.Processes.Variables.Converters.Serialization
 			if (!(value is ReferencePath path))
 				throw new ArgumentException(nameof(value));
 
-			// Binary mode is used here, and ParameterPath text must be read back through
+			// Guid mode is used here, and ParameterPath text must be read back through
 			// ReferencePath.TryParse with the same connection.
-			return path.Serialize(ObjectSerializationMode.Binary, true);
+			return path.Serialize(ObjectSerializationMode.Guid, true);
 		}
 
 		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)

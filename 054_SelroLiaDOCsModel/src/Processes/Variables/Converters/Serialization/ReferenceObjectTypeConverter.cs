@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.Model.Processes.Variables.Converters.Serialization
 			{
 				ReferenceGuid = referenceObject.Reference.ParameterGroup.Guid,
 				ObjectGuid = referenceObject.Guid,
-				Path = path?.Serialize(ObjectSerializationMode.Binary, false)
+				Path = path?.Serialize(ObjectSerializationMode.Guid, false)
 			};
 
 			// The inner type name is stored with the data, so loading can resolve it through
