@@ -658,7 +658,11 @@ namespace SelroLia.DOCs.References.RolesMaps.TypicalRolesMaps.Conditions
 {
 }
 
-namespace SelroLia.DOCs.References.RolesMaps.TypicalRolesMaps.RolesSelroLia.DOCs.Model.References.Bookmarks
+namespace SelroLia.DOCs.References.RolesMaps.TypicalRolesMaps.Roles
+{
+}
+
+namespace SelroLia.DOCs.Model.References.Bookmarks
 {
 }
 

@@ -10,6 +10,11 @@ namespace SelroLia.DOCs.Common.Helpers
 	public static class TypesHelper
 	{
 		/// <summary>
+		/// typeof(string), which the type converters compare with.
+		/// </summary>
+		public static readonly Type StringType = typeof(string);
+
+		/// <summary>
 		/// null and DBNull give default(T), a value of type T comes back unchanged, otherwise the
 		/// value is converted to T (or to the underlying type of Nullable&lt;T&gt;). A failed
 		/// conversion throws when throwOnError is set and gives default(T) otherwise.

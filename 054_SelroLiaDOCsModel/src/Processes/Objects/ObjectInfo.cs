@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 				return null;
 
 			if (checkState && (referenceObject.IsAdded || referenceObject.IsDeleted || referenceObject.IsInRecycleBin ||
-				referenceObject.LockState == ReferenceObjectLockState.Locked || referenceObject.LockState == ReferenceObjectLockState.LockedBySubstitution))
+				referenceObject.LockState == ReferenceObjectLockState.LockedByOtherUser || referenceObject.LockState == ReferenceObjectLockState.LockedByCurrentUser))
 			{
 				return null;
 			}

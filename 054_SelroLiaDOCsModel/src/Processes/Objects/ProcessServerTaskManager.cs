@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Model.Notification.ServerTasks;
+using ServerTask = SelroLia.DOCs.Model.Notification.ServerTasks.ServerTask;
 
 namespace SelroLia.DOCs.Model.Processes.Objects
 {

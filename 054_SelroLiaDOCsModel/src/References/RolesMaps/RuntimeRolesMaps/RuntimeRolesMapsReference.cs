@@ -2,7 +2,6 @@ using System;
 
 using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Model.Classes;
-using SelroLia.DOCs.Model.ObjectModel;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.References.History;
 
