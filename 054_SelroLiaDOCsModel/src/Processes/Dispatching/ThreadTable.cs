@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Model.Notification.ServerTasks;
+using SelroLia.DOCs.Model.Plugins;
 using SelroLia.DOCs.Model.References;
 
 namespace SelroLia.DOCs.Model.Processes.Dispatching

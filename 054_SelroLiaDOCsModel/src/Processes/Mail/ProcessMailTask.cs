@@ -207,7 +207,7 @@ namespace SelroLia.DOCs.Model.Processes.Mail
         /// <param name="storage">
         /// Хранилище ссылочных объектов.
         /// </param>
-        protected internal sealed override void SetReferencesStorage(ReferencesStorage storage)
+        protected sealed override void SetReferencesStorage(ReferencesStorage storage)
         {
             _storage = storage;
         }

@@ -50,7 +50,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 	/// </summary>
 	internal sealed class ProcedureEventHandlerResultDetail : FailureRuleResultDetail
 	{
-		public ProcedureEventHandlerResultDetail( ProcessEventHandler handler, ReferenceObject referenceObject, Macros.MacroValidationResults results ) : base( GetName( referenceObject ), GetText( handler, results ), false )
+		public ProcedureEventHandlerResultDetail( ProcessEventHandler handler, ReferenceObject referenceObject, Model.Macros.MacroValidationResults results ) : base( GetName( referenceObject ), GetText( handler, results ), false )
 		{
 			if(handler == null)
 				throw new ArgumentNullException(nameof(handler));
@@ -72,7 +72,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 			throw new ArgumentException(nameof(referenceObject));
 		}
 		
-		private static String GetText( ProcessEventHandler handler, Macros.MacroValidationResults results )
+		private static String GetText( ProcessEventHandler handler, Model.Macros.MacroValidationResults results )
 		{
 			if(handler == null)
 				throw new ArgumentNullException(nameof(handler));
