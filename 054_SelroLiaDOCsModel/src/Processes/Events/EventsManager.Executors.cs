@@ -5,7 +5,7 @@ using System.Linq;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Processes.Dispatching;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
-using SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers;
+using SelroLia.DOCs.Model.Processes.Events.Handlers;
 using SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Data.Internal;
 using SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal;
 using SelroLia.DOCs.Model.Processes.Objects;
@@ -14,7 +14,6 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.References.ActiveActions;
 using SelroLia.DOCs.Model.References.ProcessActions;
-using SelroLia.DOCs.Model.References.ProcessActions.Executors;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Search;
@@ -66,7 +65,7 @@ namespace SelroLia.DOCs.Model.Processes.Events
 				ServerConnection connection = executor.Reference.Connection;
 				Guid[] executorGuids = new Guid[] { executor.Guid };
 				ActiveActionReferenceObject activeAction = ProcessesReferencesStorage.GetActiveActionsIfSystem( connection, processGuid, null ).Find( activeActionGuid )
-					?? throw new InvalidOperationException( string.Format( Strings.Texts.ActiveActionNotFoundAndGuidObjectFormat, activeActionGuid ) );
+					?? throw new InvalidOperationException( string.Format( Resources.Strings.Texts.ActiveActionNotFoundAndGuidObjectFormat, activeActionGuid ) );
 
 				// The state object is left null and only its guid is passed, taken from the active
 				// action's current step.
@@ -107,7 +106,7 @@ namespace SelroLia.DOCs.Model.Processes.Events
 					}
 
 					ActiveActionReferenceObject activeAction = ProcessesReferencesStorage.GetActiveActionsIfSystem( connection, processGuid, null ).Find( activeActionGuid )
-						?? throw new InvalidOperationException( string.Format( Strings.Texts.ActiveActionNotFoundAndGuidObjectFormat, activeActionGuid ) );
+						?? throw new InvalidOperationException( string.Format( Resources.Strings.Texts.ActiveActionNotFoundAndGuidObjectFormat, activeActionGuid ) );
 
 					Register( activeAction, executorGuid, transitionStateGuid, transitionGuid );
 				}
@@ -283,7 +282,7 @@ namespace SelroLia.DOCs.Model.Processes.Events
 				RegisterExecutorAction action = new RegisterExecutorAction( data ) { EventGuid = eventGuid };
 				if( !WorkflowDispatcher.Register( data.Connection, action, null ) )
 				{
-					throw new InvalidOperationException( Strings.Texts.FailedToCreateTaskException );
+					throw new InvalidOperationException( Resources.Strings.Texts.FailedToCreateTaskException );
 				}
 			}
 

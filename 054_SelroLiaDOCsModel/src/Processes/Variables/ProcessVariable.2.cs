@@ -23,7 +23,6 @@ using SelroLia.DOCs.Model.Macros.MathScript.TypeSystem;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers;
 using SelroLia.DOCs.Model.Objects;
 using SelroLia.DOCs.Model.Processes.Automation;
-using SelroLia.DOCs.Model.Processes.Events.Conditions;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
 using SelroLia.DOCs.Model.Processes.Events.Initiators;
 using SelroLia.DOCs.Model.Processes.Events.Initiators.BaseImplementation;
@@ -36,7 +35,6 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.References.Processes;
 using SelroLia.DOCs.Model.References.Procedures;
-using SelroLia.DOCs.Model.Resources;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
 

@@ -22,7 +22,6 @@ using SelroLia.DOCs.Model.Macros.ObjectModel.Types;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types.Extensions;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types.Native;
-using SelroLia.DOCs.Model.Macros.ObjectModel.Types.References;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Processes.Events;
@@ -1039,6 +1038,12 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 		#endregion
 
 		#region Переопределяемые члены
+		/// <summary>
+		/// True when the variable counts as unchanged against the variable of the original
+		/// collection (ProcessVariableCollection.GetChanges leaves it out).
+		/// </summary>
+		internal abstract bool CompareValueForGetChanges( ProcessVariable variable );
+
 		protected virtual ProcessVariableCollection GetVariableCollection( )
 		{
 			return ( ProcessVariableCollection )base.Variables;

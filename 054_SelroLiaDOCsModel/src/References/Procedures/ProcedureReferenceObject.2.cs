@@ -4,7 +4,6 @@ using System.Dynamic;
 
 using Native;
 
-using SelroLia.DOCs.Model.References.Classes;
 using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.References.ReportList;
 using SelroLia.DOCs.Model.References.Users;
@@ -13,7 +12,6 @@ using SelroLia.DOCs.Model.Activeds;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Expressions;
 using SelroLia.DOCs.Model.Parameters;
-using SelroLia.DOCs.Model.References.Actions;
 using SelroLia.DOCs.Model.References.Artifacts;
 using SelroLia.DOCs.Model.References.Diagrams;
 using SelroLia.DOCs.Model.References.DistributedActions.Actions;
@@ -22,12 +20,9 @@ using SelroLia.DOCs.Model.References.EventViewers;
 using SelroLia.DOCs.Model.References.Images;
 using SelroLia.DOCs.Model.References.Maps;
 using SelroLia.DOCs.Model.References.Processes;
-using SelroLia.DOCs.Model.References.Processes.Events;
-using SelroLia.DOCs.Model.References.Procedures.Exceptions;
 using SelroLia.DOCs.Model.References.StoragePlaces;
 using SelroLia.DOCs.Model.References.Structures;
 using SelroLia.DOCs.Model.References.Styles;
-using SelroLia.DOCs.Model.References.Styles.Procedures;
 using SelroLia.DOCs.Model.References.Tables;
 using SelroLia.DOCs.Model.References.TaskInbox;
 using SelroLia.DOCs.Model.References.TaskInboxNetwork;
@@ -47,8 +42,6 @@ using SelroLia.DOCs.Model.References.Procedures.Codes;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Processes.Events;
 using SelroLia.DOCs.Model.Processes.Events.Handlers;
-using SelroLia.DOCs.Model.Processes.Model;
-using SelroLia.DOCs.Model.Processes.Variables.Actions;
 
 namespace SelroLia.DOCs.Model.References.Procedures
 {

@@ -9,7 +9,6 @@ using SelroLia.DOCs.Model.Processes.Events;
 using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.References.Links;
-using SelroLia.DOCs.Model.References.ProcessActions.Executors;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Processes;
 using SelroLia.DOCs.Model.Search;
@@ -401,7 +400,7 @@ namespace SelroLia.DOCs.Model.References.ProcessActions
         /// Requests on this reference may be retried on a deadlock, so queued actions must tolerate
         /// being run again.
         /// </summary>
-        protected internal sealed override bool CanRetryRequestOnDeadlock
+        protected sealed override bool CanRetryRequestOnDeadlock
         {
             get { return true; }
         }

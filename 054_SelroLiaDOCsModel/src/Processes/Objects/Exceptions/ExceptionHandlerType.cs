@@ -1,6 +1,5 @@
 using System;
 using SelroLia.DOCs.Model.References;
-using SelroLia.DOCs.Model.References.Actions;
 using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.References.Users;
@@ -10,10 +9,7 @@ using SelroLia.DOCs.Model.Processes.Mail;
 using SelroLia.DOCs.Model.Processes.Mail.Data;
 using SelroLia.DOCs.Model.Processes.Criteria;
 using SelroLia.DOCs.Model.Processes.Events;
-using SelroLia.DOCs.Model.Processes.Model;
-using SelroLia.DOCs.Model.Processes.States;
 
-using ProcessState = SelroLia.DOCs.Model.Processes.States.State;
 
 namespace SelroLia.DOCs.Model.Processes.Objects.Exceptions
 {

@@ -8,6 +8,7 @@ using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCs.Model.Processes.Resources.Strings;
+using Texts = SelroLia.DOCs.Model.Processes.Resources.Strings.Texts;
 
 namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 {
@@ -49,7 +50,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 	/// </summary>
 	internal sealed class ProcedureEventHandlerResultDetail : FailureRuleResultDetail
 	{
-		public ProcedureEventHandlerResultDetail( ProcessEventHandler handler, ReferenceObject referenceObject, Macros.MacroValidationResults results ) : base( GetName( referenceObject ), GetText( handler, results ), false )
+		public ProcedureEventHandlerResultDetail( ProcessEventHandler handler, ReferenceObject referenceObject, Model.Macros.MacroValidationResults results ) : base( GetName( referenceObject ), GetText( handler, results ), false )
 		{
 			if(handler == null)
 				throw new ArgumentNullException(nameof(handler));
@@ -71,7 +72,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 			throw new ArgumentException(nameof(referenceObject));
 		}
 		
-		private static String GetText( ProcessEventHandler handler, Macros.MacroValidationResults results )
+		private static String GetText( ProcessEventHandler handler, Model.Macros.MacroValidationResults results )
 		{
 			if(handler == null)
 				throw new ArgumentNullException(nameof(handler));

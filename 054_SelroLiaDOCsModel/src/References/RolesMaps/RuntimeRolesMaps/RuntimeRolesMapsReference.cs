@@ -2,12 +2,10 @@ using System;
 
 using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Model.Classes;
-using SelroLia.DOCs.Model.ObjectModel;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.References.History;
 
 using SelroLia.DOCs.Model.References;
-using SelroLia.DOCs.Model.References.Roles;
 using SelroLia.DOCs.Model.References.Bookmarks;
 using SelroLia.DOCs.Model.Projects;
 using SelroLia.DOCs.Model.References.Links;

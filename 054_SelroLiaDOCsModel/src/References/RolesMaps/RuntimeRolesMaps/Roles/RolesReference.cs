@@ -5,11 +5,9 @@ using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.History;
 using SelroLia.DOCs.Model.Classes;
-using SelroLia.DOCs.Model.ObjectModel;
 using SelroLia.DOCs.Model.References.History;
 
 using SelroLia.DOCs.Model.References;
-using SelroLia.DOCs.Model.References.Roles;
 using SelroLia.DOCs.Model.References.Bookmarks;
 using SelroLia.DOCs.Model.Projects;
 using SelroLia.DOCs.Model.References.Links;

@@ -20,7 +20,7 @@ using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Processes;
 using SelroLia.DOCs.Model.References.Users;
 
-namespace SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers
+namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 {
 	/// <summary>
 	/// Shared helpers for event handlers: resolving a step's executors, documents, sender and
@@ -305,7 +305,7 @@ namespace SelroLia.DOCs.Model.Processes.Model.References.Events.Handlers
 			// A refusal from CreateProcess is turned into an exception, so a true result always
 			// means the process was created.
 			if (!businessProcedure.CreateProcess(ctx))
-				throw new InvalidOperationException(Strings.Texts.CreateProcessProcessExceptionText);
+				throw new InvalidOperationException(Resources.Strings.Texts.CreateProcessProcessExceptionText);
 
 			return true;
 		}

@@ -1,5 +1,4 @@
 using SelroLia.DOCs.Model.Processes.Resources;
-using SelroLia.DOCs.Model.Procedures;
 
 namespace SelroLia.DOCs.Model.Processes.Objects.Rules.RuleResults.Details.Internal
 {
@@ -12,8 +11,8 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules.RuleResults.Details.Intern
 		/// Конструктор класса
 		/// </summary>
 		public NoSetFailureRuleResultDetail()
-			: base(Strings.Texts.DoNotSpecifySetOfRolesText,
-				  Strings.Texts.SomeParametersOfInterestProceduresReferToMissingSetOfRolesText)
+			: base(Resources.Strings.Texts.DoNotSpecifySetOfRolesText,
+				  Resources.Strings.Texts.SomeParametersOfInterestProceduresReferToMissingSetOfRolesText)
 		{
 		}
 	}
