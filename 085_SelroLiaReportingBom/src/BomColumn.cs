@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Xml.Serialization;
+using SelroLia.DOCs.Model.ObjectModel;
 
 namespace SelroLia.Reporting.Bom
 {

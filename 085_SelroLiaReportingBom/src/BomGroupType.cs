@@ -37,5 +37,17 @@ namespace SelroLia.Reporting.Bom
         /// Ресурсы.
         /// </summary>
         Resources,
+        /// <summary>
+        /// Объекты, связанные с объектом зависимостями.
+        /// </summary>
+        DependRelations,
+        /// <summary>
+        /// Объекты, ссылающиеся на объект обратными зависимостями.
+        /// </summary>
+        BackDependRelations,
+        /// <summary>
+        /// Исполнения объектов обратных зависимостей.
+        /// </summary>
+        BackDependRelationsVersions,
     }
 }

@@ -13,6 +13,7 @@ using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.Reporting.Bom.Resources;
 using SelroLia.Reporting.Bom.Versions;
+using BomColumnMergeKind = SelroLia.Reporting.Bom.MergeKind;
 
 namespace SelroLia.Reporting.Bom
 {
@@ -1588,6 +1589,22 @@ namespace SelroLia.Reporting.Bom
 
 				table.AcceptChanges();
 				return column;
+			}
+
+			/// <summary>
+			/// A column read from the object's parameter of that name (the version helpers' columns);
+			/// a default given as text is converted to the column type.
+			/// </summary>
+			protected static DataColumn AppendColumn(DataTable table, string name, Type type, string format = null, object defaultValue = null)
+			{
+				return defaultValue is string text
+					? AppendColumn(table, name, type, format, text, ReportColumnType.ObjectParameter, false)
+					: AppendColumn(table, name, type, format, defaultValue, ReportColumnType.ObjectParameter, false);
+			}
+
+			protected static DataColumn GetPrimaryKeyColumn(DataTable table)
+			{
+				return DataSetReportGenerator.GetPrimaryKeyColumn(table);
 			}
 
 			protected static DataColumn AppendColumn(DataTable table, string name, Type type, string format, object defaultValue, ReportColumnType columnType, bool processName)

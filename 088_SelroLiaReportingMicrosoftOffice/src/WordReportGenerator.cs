@@ -17,7 +17,7 @@ using SelroLia.DOCs.UI.Objects.References.Files.Commands;
 using SelroLia.Reporting.Model;
 
 using OpenXmlElement = DocumentFormat.OpenXml.OpenXmlElement;
-using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.Reporting.MicrosoftOffice
 {
@@ -72,7 +72,7 @@ namespace SelroLia.Reporting.MicrosoftOffice
                 return false;
             }
             var helper = new ImportFilesUIHelper(referenceObject, null, false);
-            helper.ParentWndow = owner == IntPtr.Zero ? null : Control.FromHandle(owner);
+            helper.ParentWndow = owner == IntPtr.Zero ? null : System.Windows.Forms.Control.FromHandle(owner);
             return helper.OpenFile(referenceFileObject, true, false);
         }
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 using SelroLia.Reporting.Odt.DocumentNodes;
 using SelroLia.Reporting.Odt.TemplateNodes;
 

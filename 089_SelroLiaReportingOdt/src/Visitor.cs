@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 using SelroLia.Reporting.Odt.DocumentNodes;
 using SelroLia.Reporting.Odt.TemplateNodes;
 

@@ -1,0 +1,13 @@
+namespace SelroLia.DOCs.Resources.Strings {
+    public partial class Messages {
+        
+        /// <summary>
+        ///   Looks up a localized string similar to An error occurred while getting the value of parameter '{0}'.
+        /// </summary>
+        public static string ParameterValueGettingError {
+            get {
+                return ResourceManager.GetString("ParameterValueGettingError", resourceCulture);
+            }
+        }
+    }
+}
