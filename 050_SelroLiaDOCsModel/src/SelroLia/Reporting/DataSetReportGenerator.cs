@@ -122,7 +122,9 @@ namespace SelroLia.Reporting
 		}
 
 		/// <summary>
-		/// The key column of the table, added (auto-numbered from 1) when the table has none.
+		/// The key column of the table, added (auto-numbered from 1) when the table has none. It is
+		/// no primary key (no index), so the rows keep the order they were added in: a Select()
+		/// without a sort gives that order, which the BOM generator's merging reads.
 		/// </summary>
 		public static DataColumn GetPrimaryKeyColumn(DataTable table)
 		{
@@ -146,7 +148,6 @@ namespace SelroLia.Reporting
 			}
 
 			column.AllowDBNull = false;
-			table.PrimaryKey = new[] { column };
 			table.AcceptChanges();
 
 			return column;
