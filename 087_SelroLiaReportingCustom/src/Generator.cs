@@ -22,7 +22,7 @@ namespace SelroLia.Reporting.Custom
 
 		#region Public Properties
 
-		public new GeneratorHelper Helper => base.Helper as GeneratorHelper;
+		public new SelroLia.Reporting.Custom.GeneratorHelper Helper => base.Helper as SelroLia.Reporting.Custom.GeneratorHelper;
 
 		#endregion
 
@@ -52,7 +52,7 @@ namespace SelroLia.Reporting.Custom
 
 		protected override DataSetBomGenerator.GeneratorHelper CreateGeneratorHelper()
 		{
-			return new GeneratorHelper(this);
+			return new SelroLia.Reporting.Custom.GeneratorHelper(this);
 		}
 
 		#endregion

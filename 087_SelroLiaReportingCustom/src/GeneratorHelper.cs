@@ -24,7 +24,7 @@ namespace SelroLia.Reporting.Custom
 	{
 		#region Class Constants
 
-		private static string ParametersTable => Strings.Texts.ReportParameters;
+		private static string ParametersTable => SelroLia.Reporting.Custom.Properties.Resources.ReportParameters;
 
 		#endregion
 

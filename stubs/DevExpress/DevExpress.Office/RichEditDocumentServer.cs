@@ -11,7 +11,7 @@ using DevExpress.XtraRichEdit.API.Native;
 
 namespace DevExpress.XtraRichEdit
 {
-	public class RichEditDocumentServer : IDisposable
+	public partial class RichEditDocumentServer : IDisposable
 	{
 		public Document Document { get; } = new Document();
 
