@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Reflection;
 using System.Threading.Tasks;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.NLog.Extensions;
@@ -19,6 +20,9 @@ namespace SelroLia.DOCs.FileConversionService
                 ProductConfiguration.SetCurrentThreadCulture();
 
                 NLogConfigure.Configure(NLogConstants.EventLogSources.FileConversionService, "FileConversionService", false);
+                // The transport of the connection to the application server (App.config's
+                // CommunicationMode), as the event service reads it.
+                DataFormatterSettings.InitializeClientAppSettings(Assembly.GetExecutingAssembly());
 
                 var config = new FileConversionServiceConfiguration();
                 config.Load();
