@@ -21,7 +21,6 @@ using SelroLia.DOCs.Server.Common.Hosting;
 
 using NLog;
 
-using ServerResources = SelroLia.DOCs.ServerResources.Strings;
 using ServerTask = SelroLia.DOCs.Model.Notification.ServerTasks.ServerTask;
 using SelroLia.DOCs.Model.Notification.ServerTasks;
 using SelroLia.DOCs.Data;
@@ -146,14 +145,14 @@ namespace SelroLia.DOCs.EventService
             NLog.Info("Start project management service");
             _projectManagementService.Start();
 
-            NLog.Info(String.Format(ServerResources.Texts.EventServerStarted, @"\\" + Environment.MachineName + @"\'" + _serviceName + @"'"));
+            NLog.Info(String.Format(Properties.Resources.EventServerStarted, @"\\" + Environment.MachineName + @"\'" + _serviceName + @"'"));
             }
          catch (Exception ex)
             {
             NLog.Info(ex, ex.Message);
 
             throw new EventServiceException(
-               string.Format(ServerResources.Texts.ServiceInitializationError + ex.Message)
+               string.Format(Properties.Resources.ServiceInitializationError + ex.Message)
                );
             }
          }
@@ -176,12 +175,12 @@ namespace SelroLia.DOCs.EventService
             _server.ShutdownAsync().Wait();
             ServerGateway.Disconnect();
 
-            NLog.Info(@"'" + _serviceName + @"' : " + ServerResources.Texts.EventServerStoped);
+            NLog.Info(@"'" + _serviceName + @"' : " + Properties.Resources.EventServerStoped);
             }
 
          catch (Exception ex)
             {
-            string message = ServerResources.Texts.ServiceStopError + @" " + ex.Message;
+            string message = Properties.Resources.ServiceStopError + @" " + ex.Message;
 
             NLog.Info(ex, message);
 
@@ -263,7 +262,7 @@ namespace SelroLia.DOCs.EventService
                      {
                      NLog.Info("    Open connection...");
 
-                     connectTask = ServerConnection.OpenAsync("$System", new MD5HashString(ServerExchangeToken.Get()), server, null, null, tokenSource.Token);
+                     connectTask = ServerConnection.OpenAsync("$System", new MD5HashString(ServerExchangeToken.Get(), false), server, null, null, tokenSource.Token);
                      _serverConnection = connectTask.GetAwaiter().GetResult();
                      NLog.Info("    Connected");
 

@@ -54,10 +54,10 @@ namespace SelroLia.DOCs.EventService
 					if ( Connect() )
 					{
 						var pmReferenceInfo = ServerGateway.Connection.ReferenceCatalog.Find( ProjectManagementReference.ReferenceId );
-						if ( pmReferenceInfo != null && pmReferenceInfo.ActivityStatus == GroupActivityStatus.Active )
+						if ( pmReferenceInfo != null && pmReferenceInfo.ActivityStatus == GroupActivityStatus.Normal )
 						{
 							var dpReferenceInfo = ServerGateway.Connection.ReferenceCatalog.Find( DependenciesReference.ReferenceId );
-							if ( dpReferenceInfo is { ActivityStatus: GroupActivityStatus.Active } )
+							if ( dpReferenceInfo is { ActivityStatus: GroupActivityStatus.Normal } )
 							{
 								ProcessReference( pmReferenceInfo.CreateReference(), dpReferenceInfo.CreateReference() );
 							}

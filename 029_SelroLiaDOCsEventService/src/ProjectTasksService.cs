@@ -13,7 +13,6 @@ using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Projects.Objects.Mail;
 using SelroLia.DOCs.Projects.Objects.Mail.Data;
-using SelroLia.DOCs.ServerResources;
 
 namespace SelroLia.DOCs.EventService
 {
@@ -87,7 +86,7 @@ namespace SelroLia.DOCs.EventService
                         return;
 
                     if (referenceObject is not BaseTaskObject baseTask) continue;
-                    if (baseTask.State != TaskState.Planned || !baseTask.AutoSendMessage)
+                    if (baseTask.State != TaskState.Plan || !baseTask.AutoSendMessage)
                         continue;
 
                     // Tasks whose start date is today or earlier are due; the time of day is
@@ -138,8 +137,8 @@ namespace SelroLia.DOCs.EventService
 
                 if (baseTask is ProjectObject)
                 {
-                    mailTask.Subject = string.Format(Strings.Texts.ProjectTaskSubject, ((ProjectReferenceObject)baseTask).Name);
-                    mailTask.Body = string.Format(Strings.Texts.ProjectTaskBody, ((ProjectReferenceObject)baseTask).Name);
+                    mailTask.Subject = string.Format(Properties.Resources.ProjectTaskSubject, ((ProjectReferenceObject)baseTask).Name);
+                    mailTask.Body = string.Format(Properties.Resources.ProjectTaskBody, ((ProjectReferenceObject)baseTask).Name);
                 }
                 else
                 {
@@ -151,11 +150,11 @@ namespace SelroLia.DOCs.EventService
                         ? ((ProjectReferenceObject)baseTask).Name
                         : string.Format("{0}. {1}", baseTask.Order, ((ProjectReferenceObject)baseTask).Name);
 
-                    mailTask.Subject = string.Format(Strings.Texts.ProjectWorkTaskSubject, orderName, projectName);
-                    mailTask.Body = string.Format(Strings.Texts.ProjectWorkTaskBody, orderName, projectName);
+                    mailTask.Subject = string.Format(Properties.Resources.ProjectWorkTaskSubject, orderName, projectName);
+                    mailTask.Body = string.Format(Properties.Resources.ProjectWorkTaskBody, orderName, projectName);
                 }
 
-                mailTask.BodyType = MailBodyType.Plain;
+                mailTask.BodyType = MailBodyType.Text;
                 // Falls back to the task itself when no enclosing project is found.
                 mailTask.Project = projectObject as ProjectReferenceObject ?? baseTask;
 
@@ -168,7 +167,7 @@ namespace SelroLia.DOCs.EventService
             // The task is started and checked in even when its owner is not a user, in which case
             // no mail is sent.
             baseTask.StartTask();
-            Model.Desktop.Desktop.CheckIn(baseTask, Strings.Texts.AutoStart, false);
+            Model.Desktop.Desktop.CheckIn(baseTask, Properties.Resources.AutoStart, false);
         }
 
         public void Dispose()

@@ -15,6 +15,9 @@ using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.EventService.Services;
 using ServerEventHandler = SelroLia.DOCs.Model.Notification.ServerEventHandlers.ServerEventHandler;
 using ServerEventHandlerCondition = SelroLia.DOCs.Model.Notification.ServerEventHandlers.ServerEventHandlerCondition;
+using GroupActivityStatus = SelroLia.DOCs.Model.Structure.GroupActivityStatus;
+using EventType = SelroLia.DOCs.Model.Notification.ServerEventHandlers.EventType;
+using SelroLia.DOCs.Model.Plugins;
 
 namespace SelroLia.DOCs.EventService
 {
@@ -102,7 +105,7 @@ namespace SelroLia.DOCs.EventService
                     Id = re.Id,
                     ChangedLinks = re.GetChangedLinks()
                 })
-                .Where(o => o.Handler is { Reference.ActivityStatus: GroupActivityStatus.Enabled })
+                .Where(o => o.Handler is { Reference.ActivityStatus: GroupActivityStatus.Normal })
                 .GroupBy(o => o.Handler.Reference);
 
                 foreach (var group in groupedList)
@@ -179,7 +182,7 @@ namespace SelroLia.DOCs.EventService
             {
                 Handler = _taskManager.GetEventHandler(re.Handler),
                 RaisedEvent = re
-            }).Where(o => o.Handler is { Reference: not null, Reference.ActivityStatus: GroupActivityStatus.Enabled })
+            }).Where(o => o.Handler is { Reference: not null, Reference.ActivityStatus: GroupActivityStatus.Normal })
                 .GroupBy(o => o.Handler.Reference);
 
             foreach (var group in groupedOnsetList)

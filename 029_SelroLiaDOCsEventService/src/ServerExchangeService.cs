@@ -129,7 +129,7 @@ namespace SelroLia.DOCs.EventService
             // were already loaded.
             if (referenceId > 0)
             {
-                if (changeType == ChangeType.Refresh)
+                if (changeType == ChangeType.Changed)
                 {
                     ReferenceInfo info = catalog.Find(referenceId);
 

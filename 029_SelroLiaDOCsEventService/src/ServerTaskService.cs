@@ -12,6 +12,7 @@ using SelroLia.DOCs.EventService.Services;
 using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Notification.ServerTasks;
+using SelroLia.DOCs.Model.Plugins;
 using ServerTask = SelroLia.DOCs.Model.Notification.ServerTasks.ServerTask;
 
 namespace SelroLia.DOCs.EventService

@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.EventService.Services
             // the whole catalog.
             if (referenceId > 0)
             {
-                if (changeType == ChangeType.Updated)
+                if (changeType == ChangeType.Changed)
                     catalog.Find(referenceId)?.RefreshDescription();
                 else
                     catalog.Load();

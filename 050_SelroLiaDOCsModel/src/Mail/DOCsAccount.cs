@@ -115,6 +115,13 @@ namespace SelroLia.DOCs.Model.Mail
 		/// </summary>
 		public event EventHandler UnreadTaskCountChanged;
 
+		/// <summary>
+		/// Sending a task's e-mail failed (the task is still handled as its HandleSendEMailErrors says).
+		/// </summary>
+		public event EventHandler<SendEMailErrorEventArgs> SendEMailError;
+
+		internal void RaiseSendEMailError(Exception error) => SendEMailError?.Invoke(this, new SendEMailErrorEventArgs(error));
+
 		internal void RaiseTaskSent(MailTask task) => TaskSent?.Invoke(this, new MailTaskEventArgs(task));
 		internal void RaiseTaskAccepted(MailTask task) => TaskAccepted?.Invoke(this, new MailTaskEventArgs(task));
 		internal void RaiseTaskRejected(MailTask task) => TaskRejected?.Invoke(this, new MailTaskEventArgs(task));

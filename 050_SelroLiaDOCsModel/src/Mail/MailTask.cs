@@ -604,6 +604,7 @@ namespace SelroLia.DOCs.Model.Mail
 				}
 				catch (Exception exception)
 				{
+					this._account.RaiseSendEMailError(exception);
 					if (this.HandleSendEMailErrors(exception))
 					{
 						throw;

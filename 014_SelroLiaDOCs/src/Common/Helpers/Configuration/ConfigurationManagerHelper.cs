@@ -15,6 +15,13 @@ namespace SelroLia.DOCs.Common.Helpers.Configuration
 	{
 		private readonly KeyValueConfigurationCollection _assemblySettings;
 
+		/// <summary>
+		/// Reads the running program's config file only.
+		/// </summary>
+		public ConfigurationManagerHelper() : this(null)
+		{
+		}
+
 		public ConfigurationManagerHelper(Assembly assembly)
 		{
 			if (assembly == null || assembly.IsDynamic)
