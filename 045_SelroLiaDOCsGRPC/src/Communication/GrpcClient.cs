@@ -63,12 +63,13 @@ namespace SelroLia.DOCs.GRPC.Communication
 		}
 
 		/// <summary>
-		/// Подключен
+		/// Подключен: the channel is open (the envelope marks it Opened once the session is set and
+		/// the notify streams run) and carries a session.
 		/// </summary>
 		public bool IsConnected
 		{
 			[MethodImpl(MethodImplOptions.AggressiveInlining)]
-			get { return _envelope.State == ServiceState.Run && _envelope.SessionId != null; }
+			get { return (_envelope.State == ServiceState.Run || _envelope.State == ServiceState.Opened) && _envelope.SessionId != null; }
 		}
 
 		private DedicatedThreadExecutor ThreadExecutor => _threadExecutor ?? (_threadExecutor = new DedicatedThreadExecutor("GRPC client", -1));
