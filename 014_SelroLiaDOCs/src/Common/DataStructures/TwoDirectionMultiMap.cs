@@ -59,6 +59,16 @@ namespace SelroLia.DOCs.Common.DataStructures
             return true;
         }
 
+        /// <summary>
+        /// Removes every pair in both directions.
+        /// </summary>
+        public void Clear()
+        {
+            _byT1.Clear();
+            _byT2.Clear();
+            Count = 0;
+        }
+
         public IEnumerable<T2> GetByT1Values(T1 t1) => _byT1.TryGetValue(t1, out var t2s) ? t2s : Enumerable.Empty<T2>();
 
         public IEnumerable<T1> GetByT2Values(T2 t2) => _byT2.TryGetValue(t2, out var t1s) ? t1s : Enumerable.Empty<T1>();

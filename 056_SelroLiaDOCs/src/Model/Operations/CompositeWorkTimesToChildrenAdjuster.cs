@@ -245,7 +245,7 @@ namespace SelroLia.DOCs.Model.Operations
 			// The milestone pass runs only if the tree contains at least one absolute-date
 			// milestone.
 			bool includeControlPoints =
-				objectsTree.Objects.Any(x => x is ControlPointReferenceObject c && c.OffsetType.Value == (int)CalendarOffsetType.AbsoluteDate);
+				objectsTree.Objects.Any(x => x is ControlPointReferenceObject c && c.OffsetType.Value == (int)ControlPointReferenceObject.OffsetTypeEnum.Date);
 			Dictionary<Guid, DateTime> startTimes = objectsTree.Objects.ToDictionary(x => x.Guid, x => x.StartDate.Value);
 			Dictionary<Guid, DateTime> endTimes = objectsTree.Objects.ToDictionary(x => x.Guid, x => x.EndDate.Value);
 
@@ -301,7 +301,7 @@ namespace SelroLia.DOCs.Model.Operations
 			// Only relative milestones of elements that change are repositioned. Distinct is
 			// needed because the same parent can appear in both passes.
 			ControlPointReferenceObject[] controlPoints = changes.SelectMany(x => x.Element.Children.OfType<ControlPointReferenceObject>()
-					.Where(a => (CalendarOffsetType)a.OffsetType.Value != CalendarOffsetType.AbsoluteDate))
+					.Where(a => (ControlPointReferenceObject.OffsetTypeEnum)a.OffsetType.Value != ControlPointReferenceObject.OffsetTypeEnum.Date))
 				.Distinct()
 				.ToArray();
 			foreach (ControlPointReferenceObject controlPoint in controlPoints)
@@ -329,7 +329,7 @@ namespace SelroLia.DOCs.Model.Operations
 			if (includeControlPoints)
 			{
 				controlPoints = element.Children.OfType<ControlPointReferenceObject>()
-					.Where(x => x.OffsetType.Value == (int)CalendarOffsetType.AbsoluteDate)
+					.Where(x => x.OffsetType.Value == (int)ControlPointReferenceObject.OffsetTypeEnum.Date)
 					.ToArray();
 			}
 
@@ -469,7 +469,7 @@ namespace SelroLia.DOCs.Model.Operations
 		{
 			return rootElement is { HasChildren: true } && HasAccess(rootElement, ProjectAccesses.Parameters) &&
 			       rootElement.Children.OfType<ProjectElement>().Any(x =>
-				       x.Class.IsControlPoint ? x is ControlPointReferenceObject c && (CalendarOffsetType) c.OffsetType.Value == CalendarOffsetType.AbsoluteDate : true);
+				       x.Class.IsControlPoint ? x is ControlPointReferenceObject c && (ControlPointReferenceObject.OffsetTypeEnum) c.OffsetType.Value == ControlPointReferenceObject.OffsetTypeEnum.Date : true);
 		}
 
 		private static bool HasAccess(ProjectElement projectElement, ProjectAccesses access)

@@ -552,7 +552,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 			{
 				var groupLinkGuid = (Guid)actualGroupRelationAttribute.Attributes.ResourceLink.Value;
 				var resourceGroup = resGroups.MasterGroup.GetRelations().Find(groupLinkGuid);
-				if (resourceGroup?.SlaveGroup == null || resourceGroup.SlaveGroup.ReferenceGroup.ReferenceInfo.ActivityStatus != GroupActivityStatus.Actual)
+				if (resourceGroup?.SlaveGroup == null || resourceGroup.SlaveGroup.ReferenceGroup.ReferenceInfo.ActivityStatus != GroupActivityStatus.Normal)
 				{
 					continue;
 				}

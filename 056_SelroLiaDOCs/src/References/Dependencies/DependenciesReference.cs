@@ -305,7 +305,7 @@ namespace SelroLia.DOCs.References.Dependencies
 					// projects are not queued again, which also stops cycles.
 					projects.AddRange( elementsToExport );
 					elementsToExport = dependencies
-							.Where( d => d.Type != DependencyType.Synchronization )
+							.Where( d => ((IDependency)d).Type != DependencyType.Synchronization )
 							.SelectMany( o => new Guid[] { o.MasterProject, o.SlaveProject } )
 							.Distinct()
 							.Where( o => !projects.Contains( o ) ).ToArray();

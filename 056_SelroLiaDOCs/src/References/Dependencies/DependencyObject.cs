@@ -369,7 +369,7 @@ namespace SelroLia.DOCs.References.Dependencies
 		{
 			var info = Reference.Connection.ReferenceCatalog.Find(ProjectManagementReference.ReferenceId);
 
-			if (info == null || info.ActivityStatus != GroupActivityStatus.Actual)
+			if (info == null || info.ActivityStatus != GroupActivityStatus.Normal)
 			{
 				return null;
 			}
@@ -591,7 +591,7 @@ namespace SelroLia.DOCs.References.Dependencies
 				};
 			}
 
-			Modify(
+			this.Modify(
 				dependency =>
 				{
 					if(Reference.CanUseDelayRange)

@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.References.PlanningCategories
                 throw new InvalidOperationException(string.Format(Messages.ReferenceNotFoundException, referenceId));
             }
 
-            if (referenceInfo.ActivityStatus != Model.Structure.GroupActivityStatus.Active)
+            if (referenceInfo.ActivityStatus != Model.Structure.GroupActivityStatus.Normal)
             {
                 throw new InvalidOperationException(string.Format(Messages.OpenInnactiveReferenceError, referenceInfo));
             }

@@ -153,7 +153,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 			ControlPointReferenceObject controlPoint = task.Task as ControlPointReferenceObject;
 
 			if (controlPoint != null &&
-				controlPoint.OffsetType.Value == (int)ControlPointEventType.Custom &&
+				controlPoint.OffsetType.Value == (int)ControlPointReferenceObject.OffsetTypeEnum.Date &&
 				controlPoint.StartFixed)
 			{
 				return;
@@ -255,7 +255,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 
 			// With resource-based timing, the parent only widens to cover its children here.
 			// Shrinking is left to ComplyParentToChildDependency.
-			foreach (IDependency dependency in _dependencies.Where(parentTask.Guid, dependencyType: DependencyType.ParentToChild))
+			foreach (IDependency dependency in _dependencies.Where(parentTask.Guid, null, DependencyType.ParentToChild))
 			{
 				var childTask = dependencyTree.CreateWrapper(dependency.SlaveTask);
 
@@ -327,7 +327,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 						slaveTask.StartDate,
 						slaveTask.Project?.PlanInDays ?? false,
 						planStepUnit: slaveTask.Project?.PlanStepUnit,
-						schedule: slaveTask.WorkTimeManager);
+						timeManager: slaveTask.WorkTimeManager);
 			}
 
 			return isModified;
@@ -439,7 +439,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 						masterTask.StartDate,
 						masterTask.Project?.PlanInDays ?? false,
 						planStepUnit: masterTask.Project?.PlanStepUnit,
-						schedule: masterTask.WorkTimeManager);
+						timeManager: masterTask.WorkTimeManager);
 			}
 
 			return isModified;
@@ -452,7 +452,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 			DependencyTree dependencyTree,
 			List<TaskWrapper> modified)
 		{
-			foreach (var dependency in _dependencies.Where(parentTask.Guid, dependencyType: DependencyType.ParentToChild))
+			foreach (var dependency in _dependencies.Where(parentTask.Guid, null, DependencyType.ParentToChild))
 			{
 				var childTask = dependencyTree.CreateWrapper(dependency.SlaveTask);
 
@@ -462,7 +462,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 
 					// Если ведомая задача является контрольной точкой с типом, задаваемым пользователем,
 					// дата родительской задачи не распространяется
-					if (controlPoint != null && controlPoint.OffsetType.Value != (int)ControlPointEventType.Custom)
+					if (controlPoint != null && controlPoint.OffsetType.Value != (int)ControlPointReferenceObject.OffsetTypeEnum.Date)
 					{
 						childTask.StartDate = childTask.EndDate = controlPoint.CalcTimeFromParent(
 							parentTask.StartDate,
@@ -492,7 +492,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 			// again later then does not move its own subtree a second time.
 			parentTask.LastShift = new WorkTimeCalculator.DurationValue() { Days = 0, TimeSpan = TimeSpan.Zero };
 
-			foreach (var dependency in _dependencies.Where(parentTask.Guid, dependencyType: DependencyType.ParentToChild))
+			foreach (var dependency in _dependencies.Where(parentTask.Guid, null, DependencyType.ParentToChild))
 			{
 				var childTask = dependencyTree.CreateWrapper(dependency.SlaveTask);
 
@@ -519,8 +519,8 @@ namespace SelroLia.DOCs.References.ProjectManagement
 			DependencyTree dependencyTree, List<TaskWrapper> modified)
 		{
 			var dependencies = _dependencies.Where(
-				slaveTask: childTask.Guid,
-				dependencyType: DependencyType.ParentToChild);
+				null, childTask.Guid,
+				DependencyType.ParentToChild);
 
 			// A child should have at most one parent-to-child link. Extra links are repaired
 			// first, and the query is run again so that a single parent is used.
@@ -529,8 +529,8 @@ namespace SelroLia.DOCs.References.ProjectManagement
 				_owner.DependencyService.RepairDependencies(new ProjectElement[] { childTask.Task }, false);
 
 				dependencies = _dependencies.Where(
-					slaveTask: childTask.Guid,
-					dependencyType: DependencyType.ParentToChild);
+					null, childTask.Guid,
+					DependencyType.ParentToChild);
 			}
 
 			var dependency = dependencies.FirstOrDefault();
@@ -587,7 +587,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 				}
 				else if (parentTask.StartDate < childTask.StartDate && parentTask.StartDate == originalStartDate)
 				{
-					var newStartDate = _dependencies.Where(parentTask.Guid, dependencyType: DependencyType.ParentToChild)
+					var newStartDate = _dependencies.Where(parentTask.Guid, null, DependencyType.ParentToChild)
 						.Select(d => dependencyTree.CreateWrapper(d.SlaveTask))
 						.SkipNulls()
 						.Where(x => !x.Task.Class.IsControlPoint)
@@ -610,7 +610,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 				}
 				else if (parentTask.EndDate > childTask.EndDate && parentTask.EndDate == originalEndDate)
 				{
-					var newEndDate = _dependencies.Where(parentTask.Guid, dependencyType: DependencyType.ParentToChild)
+					var newEndDate = _dependencies.Where(parentTask.Guid, null, DependencyType.ParentToChild)
 						.Select(d => dependencyTree.CreateWrapper(d.SlaveTask))
 						.SkipNulls()
 						.Where(x => !x.Task.Class.IsControlPoint)
@@ -643,7 +643,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 				if (taskWrapper.Task.Class.IsControlPoint || taskWrapper.EndFixed)
 				{
 					var controlPoint = taskWrapper.Task as ControlPointReferenceObject;
-					return controlPoint != null && controlPoint.OffsetType.Value == (int)ControlPointEventType.Custom;
+					return controlPoint != null && controlPoint.OffsetType.Value == (int)ControlPointReferenceObject.OffsetTypeEnum.Date;
 				}
 
 				return true;
@@ -664,7 +664,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 				wrapper.OriginalStartDate = element.LastOriginalStartDate;
 				wrapper.OriginalEndDate = element.LastOriginalEndDate;
 				wrapper.LastShift = WorkTimeCalculator.CalculateDuration(element.LastOriginalStartDate, wrapper.StartDate,
-					wrapper.Project?.PlanInDays ?? false, planStepUnit: wrapper.Project?.PlanStepUnit, schedule: wrapper.WorkTimeManager);
+					wrapper.Project?.PlanInDays ?? false, planStepUnit: wrapper.Project?.PlanStepUnit, timeManager: wrapper.WorkTimeManager);
 			}
 
 			return wrapper;

@@ -15,6 +15,8 @@ using SelroLia.DOCs.References.Dependencies;
 using SelroLia.DOCs.Utils;
 using SelroLia.DOCs.References.WorkTime;
 using System.Threading.Tasks;
+using AccessRights = SelroLia.DOCs.Model.AccessRights;
+using ReferenceCache = SelroLia.DOCs.Utils.ReferenceCache;
 
 namespace SelroLia.DOCs.References.ProjectManagement
 {
@@ -156,7 +158,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
                     .SkipNulls()
                     .ToList();
 
-                if (mode == DeleteDependenciesMode.DoubleSided)
+                if (mode == DeleteDependenciesMode.All)
                 {
                     var outLinks = GetOutLinkElements(projectElementGuids)
                         .Select(_owner.GetProjectElement)
@@ -435,8 +437,8 @@ namespace SelroLia.DOCs.References.ProjectManagement
                     // no comply.
                     if (args.Dependency.Type == DependencyType.Synchronization || _owner.PreventChanges)
                         return;
-                    _owner.ComplyService.RaiseOnComplyDependency(_owner.GetProjectElement(args.Dependency.MasterTask),
-                        _owner.GetProjectElement(args.Dependency.SlaveTask));
+                    _owner.ComplyService.RaiseOnComplyDependency(new[] { _owner.GetProjectElement(args.Dependency.MasterTask),
+                        _owner.GetProjectElement(args.Dependency.SlaveTask) });
 
                     return;
                 }
@@ -463,7 +465,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
                     if (item == null) // in data base only
                         return;
 
-                    _owner.ComplyService.RaiseOnComplyDependency(item);
+                    _owner.ComplyService.RaiseOnComplyDependency(new[] { item });
                 }
             }
 
@@ -989,7 +991,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 		internal bool VerifyLinkDependencies(ProjectElement projectElement)
 		{
 			// The check is skipped until the dependencies parameter group is initialized.
-			if (projectElement == null || DependenciesReference.ParameterGroup.ActivityStatus != GroupActivityStatus.Initialized)
+			if (projectElement == null || DependenciesReference.ParameterGroup.ActivityStatus != GroupActivityStatus.Normal)
 				return false;
 
 			List<IDependency> reloadDependencies = DependenciesReference

@@ -7,6 +7,7 @@ using SelroLia.DOCs.Model.References.Links.Extensions;
 using SelroLia.DOCs.References.ProjectResources;
 using SelroLia.DOCs.References.ResourcesUsed;
 using SelroLia.DOCs.Utils;
+using ReferenceCache = SelroLia.DOCs.Utils.ReferenceCache;
 
 namespace SelroLia.DOCs.References.ProjectManagement
 {
@@ -184,7 +185,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
             {
                 // Linked resources may be groups; their descendants are loaded and the linked
                 // objects themselves are added, so both levels count.
-                var list = predefinedRes.First().Reference.RecursiveLoad(predefinedRes);
+                var list = predefinedRes.First().Reference.RecursiveLoad(predefinedRes, RelationLoadSettings.RecursiveLoadDirection.Children);
                 list.AddRange(predefinedRes);
                 return FillResourcesTypeCache(list);
             }

@@ -46,6 +46,11 @@ using SelroLia.DOCs.Resources;
 using SelroLia.DOCs.Utils;
 
 // ReSharper disable once CheckNamespace
+using GroupActivityStatus = SelroLia.DOCs.Model.Structure.GroupActivityStatus;
+using LinkInfo = SelroLia.DOCs.Model.References.Links.LinkInfo;
+using Parameter = SelroLia.DOCs.Model.Parameters.Parameter;
+using ReferenceCache = SelroLia.DOCs.Utils.ReferenceCache;
+
 namespace SelroLia.DOCs.References.ProjectManagement
 {
 	public class Project : ProjectElement, IProject, ITask
@@ -337,7 +342,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 			var controlPoints =
 				Children.RecursiveLoad()
 				        .OfType<ControlPointReferenceObject>()
-				        .Where(x => x.OffsetType.Value != (int) ControlPointOffsetType.MilestoneCentricrically)
+				        .Where(x => x.OffsetType.Value != (int) ControlPointReferenceObject.OffsetTypeEnum.Date)
 				        .ToArray();
 
 			if (controlPoints.Length == 0)
@@ -458,7 +463,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 			if (_planSpaceObject == null)
 			{
 				ReferenceInfo ri = Reference.Connection.ReferenceCatalog.Find(_planningSpaceReferenceId);
-				if (ri != null && ri.ActivityStatus == GroupActivityStatus.Active)
+				if (ri != null && ri.ActivityStatus == GroupActivityStatus.Normal)
 					_planSpaceObject = ri.CreateReference().Find(_planPlanningSpaceObjectId);
 			}
 			// Returns Guid.Empty when the planning space reference is missing or inactive or the

@@ -269,6 +269,13 @@ namespace SelroLia.DOCs.References.ProjectManagement
 		}
 
 		/// <summary>
+		/// Связи объекта "один ко многим" и "один к одному" (краткая запись Links.ToMany и Links.ToOne).
+		/// </summary>
+		protected OneToManyRelationManager ToMany => Links.ToMany;
+
+		protected OneToOneLinkManager ToOne => Links.ToOne;
+
+		/// <summary>
 		/// Same relation as ProjectElementResLinks, but filtered to ResourcesUsedReferenceObject;
 		/// linked objects of another type are not returned here.
 		/// </summary>

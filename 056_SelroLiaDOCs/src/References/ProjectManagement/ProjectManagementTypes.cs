@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 			ReferenceInfo inclusionRulesReferenceInfo = pe.Reference.Connection.ReferenceCatalog.Find(InclusionRulesReference.ReferenceId);
 			if (
 				inclusionRulesReferenceInfo == null
-				|| inclusionRulesReferenceInfo.ActivityStatus != GroupActivityStatus.Active
+				|| inclusionRulesReferenceInfo.ActivityStatus != GroupActivityStatus.Normal
 			)
 			{
 				return Enumerable.Empty<AssociatedParameterInfo>();

@@ -23,7 +23,7 @@ namespace SelroLia.DOCs.Model.Operations.Synchronization
 			if (_logReference == null)
 			{
 				var logReferenceInfo = connection.ReferenceCatalog.Find(ProjectSynchronizationLogReference.ReferenceId);
-				if (logReferenceInfo != null && logReferenceInfo.ActivityStatus == GroupActivityStatus.Active)
+				if (logReferenceInfo != null && logReferenceInfo.ActivityStatus == GroupActivityStatus.Normal)
 					_logReference = logReferenceInfo.CreateReference() as ProjectSynchronizationLogReference;
 			}
 		}
