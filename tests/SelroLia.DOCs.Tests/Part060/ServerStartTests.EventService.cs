@@ -48,6 +48,9 @@ namespace SelroLia.DOCs.Tests.Part060
                         Assert.NotEqual(Guid.Empty, session.SessionId);
                         Assert.Equal(configuration, session.Configuration.Guid);
                         Assert.Contains(EventServiceExchange.Token, EventServiceExchange.Asked);
+
+                        // The session serves the client's later calls: its own client view.
+                        Assert.NotNull(client.GetClientView());
                     }
                     finally
                     {
