@@ -18,6 +18,11 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 		}
 
 		/// <summary>
+		/// Вид "Заготовка".
+		/// </summary>
+		public NomenclatureType Piece => (NomenclatureType)Find(Keys.Piece);
+
+		/// <summary>
 		/// Коды системных видов справочника. Коды свои для этой сборки (UUID версии 5 от имени поля).
 		/// </summary>
 		public class Keys

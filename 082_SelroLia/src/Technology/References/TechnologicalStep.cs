@@ -14,6 +14,7 @@ using SelroLia.Model.Technology.Types;
 using static SelroLia.Model.Technology.References.NumerationTypes;
 using SelroLia.Model.Technology.TextTokenizer;
 using SelroLia.Model.Technology.References;
+using ParametersProvider = SelroLia.Model.Technology.References.ParametersProvider;
 
 namespace SelroLia.Technology.References
 {
@@ -823,7 +824,7 @@ namespace SelroLia.Technology.References
 
             ReferenceInfo refinfo = this.Reference.Connection.ReferenceCatalog.Find(TechnologyReferences.ProcessingModesParameters);
             if (refinfo != null &&
-                refinfo.ActivityStatus == GroupActivityStatus.Actual)
+                refinfo.ActivityStatus == GroupActivityStatus.Normal)
             {
                 ReferenceObject parent = refinfo.CreateReference().FindOne(refinfo.Description.OneToOneParameters.Find(ProcessingModesParameters.ParName), processingModeName); // Ищем в справочнике параметров режимов обработки объект с таким именем
                 if (parent != null)

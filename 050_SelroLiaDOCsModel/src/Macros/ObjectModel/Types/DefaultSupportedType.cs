@@ -82,5 +82,15 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types
 		/// </summary>
 		[CodeDefaultInfoAttribute(Language.RU, "Письмо", "MailTask object", "Письмо", "Письма")]
 		MailTask,
+
+		/// <summary>
+		/// Объект (значение пути, не являющееся объектом справочника).
+		/// </summary>
+		Object,
+
+		/// <summary>
+		/// Строка.
+		/// </summary>
+		String,
 	}
 }

@@ -38,7 +38,7 @@ namespace SelroLia.Model.Technology.References
         /// <summary>
         /// The factory builds both the reference and its class tree for the same master group.
         /// </summary>
-        public class Factory : SelroLia.DOCs.Model.SpecialReferenceFactory<TechnologicalProcessVariableDataReference, TechnologicalProcessVariableDataTypes>
+        public class Factory : SelroLia.DOCs.Model.References.SpecialReferenceFactory<TechnologicalProcessVariableDataReference, TechnologicalProcessVariableDataTypes>
         {
             internal Factory() { }
 

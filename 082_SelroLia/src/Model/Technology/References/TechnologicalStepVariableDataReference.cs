@@ -33,7 +33,7 @@ namespace SelroLia.Model.Technology.References
         /// <summary>
         /// The factory builds the reference and its class tree for one master group.
         /// </summary>
-        public class Factory : SelroLia.DOCs.Model.SpecialReferenceFactory<TechnologicalStepVariableDataReference, TechnologicalStepVariableDataTypes>
+        public class Factory : SelroLia.DOCs.Model.References.SpecialReferenceFactory<TechnologicalStepVariableDataReference, TechnologicalStepVariableDataTypes>
         {
             internal Factory() { }
 

@@ -70,7 +70,7 @@ namespace SelroLia.Model.Technology.Events.Handlers
             var referenceInfo = connection.ReferenceCatalog.Find(ComputationsReference.ReferenceGuid);
             // When the computations reference is missing or not actual, an empty list is returned
             // so callers need no null check.
-            if (referenceInfo is null || referenceInfo.ActivityStatus != GroupActivityStatus.Actual)
+            if (referenceInfo is null || referenceInfo.ActivityStatus != GroupActivityStatus.Normal)
             {
                 return Array.Empty<IEntryPoint>();
             }
@@ -95,7 +95,7 @@ namespace SelroLia.Model.Technology.Events.Handlers
             }
 
             var referenceInfo = connection.ReferenceCatalog.Find(ComputationsReference.ReferenceGuid);
-            if (referenceInfo is null || referenceInfo.ActivityStatus != GroupActivityStatus.Actual)
+            if (referenceInfo is null || referenceInfo.ActivityStatus != GroupActivityStatus.Normal)
             {
                 return Array.Empty<IEntryPoint>();
             }

@@ -87,7 +87,7 @@ namespace SelroLia.Model.Technology.References.Computations
             return new ComputationsReferenceObject(this);
         }
 
-        public new class Factory : DOCs.Model.SpecialReferenceFactory<ComputationsReference, ComputationsTypes>
+        public new class Factory : DOCs.Model.References.SpecialReferenceFactory<ComputationsReference, ComputationsTypes>
         {
             public override bool IsStatic
             {

@@ -366,7 +366,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
                 return null;
 
             ReferenceInfo ri = Reference.Connection.ReferenceCatalog.Find(TechnologyReferences.ProcessingModesParameters);
-            if (ri == null || ri.ActivityStatus != GroupActivityStatus.Active)
+            if (ri == null || ri.ActivityStatus != GroupActivityStatus.Normal)
             {
                 return null;
             }
