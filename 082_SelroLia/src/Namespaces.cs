@@ -122,9 +122,6 @@ namespace SelroLia.Model.Technology.References.Groups { }
 namespace SelroLia.Model.Technology.References.ProductStructure { }
 namespace SelroLia.Model.Technology.References.Resources { }
 namespace SelroLia.Model.Technology.References.TechnologyElements.Common.Interfaces { }
-namespace SelroLia.Model.Technology.References.TechnologyElements.TechnologicalOperation { }
-namespace SelroLia.Model.Technology.References.TechnologyElements.TechnologicalProcess { }
-namespace SelroLia.Model.Technology.References.TechnologyElements.TechnologicalStep { }
 namespace SelroLia.Model.Technology.References.TypeTrees { }
 namespace SelroLia.Model.Technology.StandardTimeSet { }
 namespace SelroLia.Model.Technology.TechObject { }

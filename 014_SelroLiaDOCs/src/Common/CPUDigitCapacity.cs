@@ -7,6 +7,10 @@ namespace SelroLia.DOCs.Common
     {
         AnyCPU = 0,
         x86 = 1,
-        x64 = 2
+        x64 = 2,
+        /// <summary>
+        /// Not known (a preview program found with no connection to ask).
+        /// </summary>
+        Unknown = 3
     }
 }

@@ -8,7 +8,7 @@ using SelroLia.DOCs.Model.FilePreview;
 using SelroLia.DOCs.Model.FilePreview.DocumentSharing;
 using SelroLia.DOCs.Model.FilePreview.Service;
 using SelroLia.DOCs.Model.References.Files;
-using SelroLia.DOCs.Model.ServerGateway;
+using static SelroLia.DOCs.Model.ServerGateway;
 using SelroLia.Model.Technology.ClientContext;
 
 namespace SelroLia.Technology.References
@@ -75,7 +75,7 @@ namespace SelroLia.Technology.References
             // The preview key must be set before the owner info is built, because the type is
             // passed by reference into it.
             filePreviewType.PreviewKey = ClientContext.Value.GetPreviewKey();
-            var serviceCallbackOwnerInfo = new ServiceCallbackOwnerInfo(ConnectionParameters.Current)
+            var serviceCallbackOwnerInfo = new ServiceCallbackOwnerInfo(ServerGateway.ConnectionParameters)
             {
                 Type = filePreviewType,
             };

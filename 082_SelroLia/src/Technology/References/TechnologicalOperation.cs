@@ -797,7 +797,7 @@ namespace SelroLia.Technology.References
             // When the desktop order changes, the new value from the parameter is used instead of
             // Order. All operations are then renumbered, because the numbers of the later ones
             // depend on this one.
-            if (p.ParameterInfo.IsSystem && p.ParameterInfo.SystemType == SystemParameterType.DesktopOrder)
+            if (p.ParameterInfo.IsSystem && p.ParameterInfo.SystemType == SystemParameterType.Order)
             {
                 if (NumerationType == NumerationType.Auto)
                 {

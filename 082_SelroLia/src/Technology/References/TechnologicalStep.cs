@@ -650,7 +650,7 @@ namespace SelroLia.Technology.References
             if (p == null)
                 return;
 
-            if (p.ParameterInfo.IsSystem && p.ParameterInfo.SystemType == SystemParameterType.TechDoc_Order)
+            if (p.ParameterInfo.IsSystem && p.ParameterInfo.SystemType == SystemParameterType.Order)
             {
                 if (NumerationType == NumerationType.Auto)
                 {

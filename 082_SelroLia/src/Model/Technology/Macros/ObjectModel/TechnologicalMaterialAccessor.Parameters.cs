@@ -11,7 +11,6 @@ using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Technology;
 using SelroLia.DOCs.Model.Technology.SystemContainers;
 using SelroLia.Model.Technology.References.ParametersProvider;
-using SchTP = SelroLia.DOCs.Model.Technology.Schemes.TechProcess;
 using TP = SelroLia.DOCs.Model.Technology;
 
 namespace SelroLia.Model.Technology.Macros.ObjectModel

@@ -112,7 +112,7 @@ namespace SelroLia.Model.Technology.References.SetOfDocuments
             int totalPageCount = 0;
             // Temporary ascending sort by object sort id so children reload in set order; removed
             // in finally.
-            LoadSettings.SortField sort = Reference.LoadSettings.AddSortField(Reference.ParameterGroup.SystemParameters.Find(SystemParameterType.ObjectSortId), SortOrder.Ascending);
+            LoadSettings.SortField sort = Reference.LoadSettings.AddSortField(Reference.ParameterGroup.SystemParameters.Find(SystemParameterType.Order), SortOrder.Ascending);
             try
             {
                 Children.Reload();

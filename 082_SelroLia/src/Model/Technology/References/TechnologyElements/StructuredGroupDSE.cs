@@ -11,10 +11,7 @@ using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.Model.Technology.Common.Interfaces;
 using SelroLia.Model.Technology.References.ParametersProvider;
-using SelroLia.Model.Technology.References.TechnologyElements.TechnologicalOperation;
 using SelroLia.Model.Technology.References.TechnologyElements.TechnologicalParameters;
-using SelroLia.Model.Technology.References.TechnologyElements.TechnologicalProcess;
-using SelroLia.Model.Technology.References.TechnologyElements.TechnologicalStep;
 using SelroLia.Technology.References;
 
 namespace SelroLia.Model.Technology.References.TechnologyElements

@@ -12,9 +12,7 @@ using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Resources;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.Model.Technology.References.ParametersProvider;
-using SelroLia.Model.Technology.References.TechnologyElements.TechnologicalOperation;
 using SelroLia.Model.Technology.References.TechnologyElements.TechnologicalParameters;
-using SelroLia.Model.Technology.References.TechnologyElements.TechnologicalProcess;
 using SelroLia.Technology.References;
 
 namespace SelroLia.Model.Technology.References.TechnologyElements

@@ -18,7 +18,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
         /// </summary>
         /// <param name="referenceObject">Справочный объект.</param>
         /// <returns>Аксессор нужного типа.</returns>
-        public static SelroLia.Model.Technology.Macros.ObjectModel.Types.PieceSelectionAccessor CreatePieceSelection(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
+        public static SelroLia.Model.Technology.Macros.ObjectModel.PieceSelectionAccessor CreatePieceSelection(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
         {
             // Only a null context throws. A null or unsuitable reference object just yields null
             // below.
@@ -32,7 +32,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
                 return null;
 
             var culture = AccessorManager.Culture;
-            SelroLia.Model.Technology.Macros.ObjectModel.Types.PieceSelectionAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Types.ВыборЗаготовки.CreateInstance(typedReferenceObject, context);
+            SelroLia.Model.Technology.Macros.ObjectModel.PieceSelectionAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.ВыборЗаготовки.CreateInstance(typedReferenceObject, context);
             // OnCreated is raised only for objects that are being edited. Wrapping an unchanged
             // stored object does not count as a creation.
             if (referenceObject.Changing)
@@ -46,7 +46,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
         /// </summary>
         /// <param name="referenceObject">Справочный объект.</param>
         /// <returns>Аксессор нужного типа.</returns>
-        public static SelroLia.Model.Technology.Macros.ObjectModel.Types.ProcessingModeAccessor CreateProcessingMode(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
+        public static SelroLia.Model.Technology.Macros.ObjectModel.ProcessingModeAccessor CreateProcessingMode(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
         {
             if (context == null)
                 throw new ArgumentNullException("context");
@@ -56,7 +56,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
                 return null;
 
             var culture = AccessorManager.Culture;
-            SelroLia.Model.Technology.Macros.ObjectModel.Types.ProcessingModeAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Types.Режим.CreateInstance(typedReferenceObject, context);
+            SelroLia.Model.Technology.Macros.ObjectModel.ProcessingModeAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Режим.CreateInstance(typedReferenceObject, context);
             if (referenceObject.Changing)
                 accessor.OnCreated();
 
@@ -68,7 +68,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
         /// </summary>
         /// <param name="referenceObject">Справочный объект.</param>
         /// <returns>Аксессор нужного типа.</returns>
-        public static SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologicalEquipmentAccessor CreateTechnologicalEquipment(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
+        public static SelroLia.Model.Technology.Macros.ObjectModel.TechnologicalEquipmentAccessor CreateTechnologicalEquipment(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
         {
             if (context == null)
                 throw new ArgumentNullException("context");
@@ -78,7 +78,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
                 return null;
 
             var culture = AccessorManager.Culture;
-            SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologicalEquipmentAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Types.Оснащение.CreateInstance(typedReferenceObject, context);
+            SelroLia.Model.Technology.Macros.ObjectModel.TechnologicalEquipmentAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Оснащение.CreateInstance(typedReferenceObject, context);
             if (referenceObject.Changing)
                 accessor.OnCreated();
 
@@ -90,7 +90,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
         /// </summary>
         /// <param name="referenceObject">Справочный объект.</param>
         /// <returns>Аксессор нужного типа.</returns>
-        public static SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologicalInstructionAccessor CreateTechnologicalInstruction(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
+        public static SelroLia.Model.Technology.Macros.ObjectModel.TechnologicalInstructionAccessor CreateTechnologicalInstruction(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
         {
             if (context == null)
                 throw new ArgumentNullException("context");
@@ -100,7 +100,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
                 return null;
 
             var culture = AccessorManager.Culture;
-            SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologicalInstructionAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Types.Инструкция.CreateInstance(typedReferenceObject, context);
+            SelroLia.Model.Technology.Macros.ObjectModel.TechnologicalInstructionAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Инструкция.CreateInstance(typedReferenceObject, context);
             if (referenceObject.Changing)
                 accessor.OnCreated();
 
@@ -112,7 +112,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
         /// </summary>
         /// <param name="referenceObject">Справочный объект.</param>
         /// <returns>Аксессор нужного типа.</returns>
-        public static SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologicalMaterialAccessor CreateTechnologicalMaterial(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
+        public static SelroLia.Model.Technology.Macros.ObjectModel.TechnologicalMaterialAccessor CreateTechnologicalMaterial(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
         {
             if (context == null)
                 throw new ArgumentNullException("context");
@@ -122,7 +122,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
                 return null;
 
             var culture = AccessorManager.Culture;
-            SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologicalMaterialAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Types.Материал.CreateInstance(typedReferenceObject, context);
+            SelroLia.Model.Technology.Macros.ObjectModel.TechnologicalMaterialAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Материал.CreateInstance(typedReferenceObject, context);
             if (referenceObject.Changing)
                 accessor.OnCreated();
 
@@ -134,7 +134,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
         /// </summary>
         /// <param name="referenceObject">Справочный объект.</param>
         /// <returns>Аксессор нужного типа.</returns>
-        public static SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologicalOperationAccessor CreateTechnologicalOperation(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
+        public static SelroLia.Model.Technology.Macros.ObjectModel.TechnologicalOperationAccessor CreateTechnologicalOperation(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
         {
             if (context == null)
                 throw new ArgumentNullException("context");
@@ -144,7 +144,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
                 return null;
 
             var culture = AccessorManager.Culture;
-            SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologicalOperationAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Types.Операция.CreateInstance(typedReferenceObject, context);
+            SelroLia.Model.Technology.Macros.ObjectModel.TechnologicalOperationAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Операция.CreateInstance(typedReferenceObject, context);
             if (referenceObject.Changing)
                 accessor.OnCreated();
 
@@ -156,7 +156,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
         /// </summary>
         /// <param name="referenceObject">Справочный объект.</param>
         /// <returns>Аксессор нужного типа.</returns>
-        public static SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologicalParameterAccessor CreateTechnologicalParameter(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
+        public static SelroLia.Model.Technology.Macros.ObjectModel.TechnologicalParameterAccessor CreateTechnologicalParameter(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
         {
             if (context == null)
                 throw new ArgumentNullException("context");
@@ -166,7 +166,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
                 return null;
 
             var culture = AccessorManager.Culture;
-            SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologicalParameterAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Types.Параметр.CreateInstance(typedReferenceObject, context);
+            SelroLia.Model.Technology.Macros.ObjectModel.TechnologicalParameterAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Параметр.CreateInstance(typedReferenceObject, context);
             if (referenceObject.Changing)
                 accessor.OnCreated();
 
@@ -178,7 +178,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
         /// </summary>
         /// <param name="referenceObject">Справочный объект.</param>
         /// <returns>Аксессор нужного типа.</returns>
-        public static SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologicalProcessAccessor CreateTechnologicalProcess(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
+        public static SelroLia.Model.Technology.Macros.ObjectModel.TechnologicalProcessAccessor CreateTechnologicalProcess(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
         {
             if (context == null)
                 throw new ArgumentNullException("context");
@@ -188,7 +188,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
                 return null;
 
             var culture = AccessorManager.Culture;
-            SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologicalProcessAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Types.ТехнологическийПроцесс.CreateInstance(typedReferenceObject, context);
+            SelroLia.Model.Technology.Macros.ObjectModel.TechnologicalProcessAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.ТехнологическийПроцесс.CreateInstance(typedReferenceObject, context);
             if (referenceObject.Changing)
                 accessor.OnCreated();
 
@@ -200,7 +200,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
         /// </summary>
         /// <param name="referenceObject">Справочный объект.</param>
         /// <returns>Аксессор нужного типа.</returns>
-        public static SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologicalStepAccessor CreateTechnologicalStep(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
+        public static SelroLia.Model.Technology.Macros.ObjectModel.TechnologicalStepAccessor CreateTechnologicalStep(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
         {
             if (context == null)
                 throw new ArgumentNullException("context");
@@ -210,7 +210,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
                 return null;
 
             var culture = AccessorManager.Culture;
-            SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologicalStepAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Types.Переход.CreateInstance(typedReferenceObject, context);
+            SelroLia.Model.Technology.Macros.ObjectModel.TechnologicalStepAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Переход.CreateInstance(typedReferenceObject, context);
             if (referenceObject.Changing)
                 accessor.OnCreated();
 
@@ -222,7 +222,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
         /// </summary>
         /// <param name="referenceObject">Справочный объект.</param>
         /// <returns>Аксессор нужного типа.</returns>
-        public static SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologicalWorkerAccessor CreateTechnologicalWorker(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
+        public static SelroLia.Model.Technology.Macros.ObjectModel.TechnologicalWorkerAccessor CreateTechnologicalWorker(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
         {
             if (context == null)
                 throw new ArgumentNullException("context");
@@ -232,7 +232,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
                 return null;
 
             var culture = AccessorManager.Culture;
-            SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologicalWorkerAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Types.Исполнитель.CreateInstance(typedReferenceObject, context);
+            SelroLia.Model.Technology.Macros.ObjectModel.TechnologicalWorkerAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Исполнитель.CreateInstance(typedReferenceObject, context);
             if (referenceObject.Changing)
                 accessor.OnCreated();
 
@@ -244,7 +244,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
         /// </summary>
         /// <param name="referenceObject">Справочный объект.</param>
         /// <returns>Аксессор нужного типа.</returns>
-        public static SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologicalElementAccessor CreateTechnologicalElement(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
+        public static SelroLia.Model.Technology.Macros.ObjectModel.TechnologicalElementAccessor CreateTechnologicalElement(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
         {
             if (context == null)
                 throw new ArgumentNullException("context");
@@ -256,7 +256,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
                 return null;
 
             var culture = AccessorManager.Culture;
-            SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologicalElementAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Types.ТехнологическийЭлемент.CreateInstance(typedReferenceObject, context);
+            SelroLia.Model.Technology.Macros.ObjectModel.TechnologicalElementAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.ТехнологическийЭлемент.CreateInstance(typedReferenceObject, context);
             if (referenceObject.Changing)
                 accessor.OnCreated();
 
@@ -268,7 +268,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
         /// </summary>
         /// <param name="referenceObject">Справочный объект.</param>
         /// <returns>Аксессор нужного типа.</returns>
-        public static SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologyInputDialogAccessor CreateTechnologyInputDialog(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
+        public static SelroLia.Model.Technology.Macros.ObjectModel.TechnologyInputDialogAccessor CreateTechnologyInputDialog(this SelroLia.DOCs.Model.Macros.MacroContext context, SelroLia.DOCs.Model.References.ReferenceObject referenceObject)
         {
             if (context == null)
                 throw new ArgumentNullException("context");
@@ -280,7 +280,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel.Types.Extensions
                 return null;
 
             var culture = AccessorManager.Culture;
-            SelroLia.Model.Technology.Macros.ObjectModel.Types.TechnologyInputDialogAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.Types.ДиалогВводаТехнологии.CreateInstance(typedReferenceObject, context);
+            SelroLia.Model.Technology.Macros.ObjectModel.TechnologyInputDialogAccessor accessor = SelroLia.Model.Technology.Macros.ObjectModel.ДиалогВводаТехнологии.CreateInstance(typedReferenceObject, context);
             // Same rule as the other wrappers: OnCreated runs only when the dialog object is being
             // edited.
             if (referenceObject.Changing)
