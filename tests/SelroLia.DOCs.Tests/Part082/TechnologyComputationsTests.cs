@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Xunit;
+
+namespace SelroLia.DOCs.Tests.Part082
+{
+    // 082's technology library as 050 takes it in, with no session: its plug-in entry point
+    // (PluginLibrary.RegisterPlugin, left out of 082's build with the process references it
+    // registers) registers the computations reference's factory with the reference catalog under
+    // the computations reference's id; from then on 050's reference manager builds that reference
+    // as the library's ComputationsReference. The computations handler and runner build on it.
+    public class TechnologyComputationsTests
+    {
+        static string BinDir => AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
+
+        static string PartBin => Path.Combine(Path.GetFullPath(Path.Combine(BinDir, "..", "..", "..", "..")),
+            "082_SelroLia", "bin", Path.GetFileName(BinDir));
+
+        static Assembly Technology => Assembly.LoadFrom(Path.Combine(PartBin, "SelroLia.Model.Technology.dll"));
+
+        [Fact]
+        public void TheComputationsFactory_MakesTheComputationsReferenceKnownToTheModel()
+        {
+            var model = Assembly.LoadFrom(Path.Combine(PartBin, "SelroLia.DOCs.Model.dll"));
+            var referenceType = Technology.GetType("SelroLia.Model.Technology.References.Computations.ComputationsReference", true);
+            var referenceId = (Guid)referenceType.GetField("ReferenceGuid").GetValue(null);
+            var getReferenceType = model.GetType("SelroLia.DOCs.Model.Internal.ReferenceManager", true)
+                .GetMethod("GetReferenceType", BindingFlags.Public | BindingFlags.Static);
+
+            var factory = Activator.CreateInstance(referenceType.GetNestedType("Factory"), nonPublic: true);
+            model.GetType("SelroLia.DOCs.Model.ReferenceCatalog", true)
+                .GetMethod("RegisterSpecialReference", new[] { typeof(Guid), model.GetType("SelroLia.DOCs.Model.SpecialReferenceFactory", true) })
+                .Invoke(null, new[] { referenceId, factory });
+
+            Assert.Same(referenceType, getReferenceType.Invoke(null, new object[] { referenceId }));
+        }
+
+        // The names of a technology element's tables are kept unique by raising the trailing
+        // number of the name among those of the same root.
+        [Theory]
+        [InlineData("Table-1", '-', "Table-4")]
+        [InlineData("Table", '\0', "Table6")]
+        [InlineData("Other-1", '-', "Other-1")]
+        public void UniqueNames_RaiseTheTrailingNumberOfTheSameRoot(string name, char separator, string expected)
+        {
+            var service = Activator.CreateInstance(Technology.GetType("SelroLia.Model.Technology.Common.Services.UniqueNameService", true));
+            var names = new List<string> { "Table-1", "Table-3", "Table", "Table5", "Tab-9" };
+
+            var next = service.GetType().GetMethod("GetNext").Invoke(service, new object[] { names, name, separator });
+
+            Assert.Equal(expected, next);
+        }
+    }
+}
