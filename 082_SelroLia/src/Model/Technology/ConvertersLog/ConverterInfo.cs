@@ -25,12 +25,12 @@ namespace SelroLia.Model.Technology.ConvertersLog
         {
             // Whitespace-only names are rejected too, though the exception type is
             // ArgumentNullException.
-            if (converterName.IsNullOrWhiteSpace())
+            if (string.IsNullOrWhiteSpace(converterName))
             {
                 throw new ArgumentNullException(nameof(converterName));
             }
 
-            if (converterFieldName.IsNullOrWhiteSpace())
+            if (string.IsNullOrWhiteSpace(converterFieldName))
             {
                 throw new ArgumentNullException(nameof(converterFieldName));
             }

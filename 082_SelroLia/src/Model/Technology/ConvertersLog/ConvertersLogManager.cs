@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using JetBrains.Annotations;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Model;
@@ -254,8 +255,8 @@ namespace SelroLia.Model.Technology.ConvertersLog
 			var referenceBuilder = new ReferenceBuilder(techCatalog.Parent)
 			{
 				Name = referenceName,
-				Visibility = ReferenceVisibility.Hidden,
-				HierarchyType = ReferenceHierarchyType.BelongsToGroup
+				Visibility = ReferenceVisibility.Invisible,
+				HierarchyType = ReferenceHierarchyType.None
 			};
 			referenceBuilder.Save();
 

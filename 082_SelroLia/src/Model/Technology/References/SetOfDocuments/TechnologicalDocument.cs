@@ -81,7 +81,7 @@ namespace SelroLia.Model.Technology.References.SetOfDocuments
                 // than just return false.
                 document.ReportObject.CanGenerateForClass(document.TechnologicalObject.Class, true);
 
-                var context = ReportGenerationContexelreRio.CreateContext(document.TechnologicalObject);
+                var context = ReportGenerationContexelreRio.CreateContext(document.TechnologicalObject, null);
                 if (context.SetOfReportsParameters == null)
                     context.SetOfReportsParameters = new List<SelroLia.Reporting.SetOfReportsParameter>();
                 // Passes this document's Guid to the report under the name "DocumentGuid".

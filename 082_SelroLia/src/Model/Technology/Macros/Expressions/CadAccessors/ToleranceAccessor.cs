@@ -260,7 +260,7 @@ namespace SelroLia.Model.Technology.Macros.Expressions.CadAccessors
 			StepParameterMacroContext = stepParameterMacroContext ?? throw new ArgumentNullException("stepParameterMacroContext");
 
 			// при указанном отсутствии формата отображения используем общий
-			DisplayFormat = (displayFormat == ToleranceDisplayFormat.NotSet) ? stepParameterMacroContext.DefaultToleranceDisplayFormat : displayFormat;
+			DisplayFormat = (displayFormat == ToleranceDisplayFormat.Default) ? stepParameterMacroContext.DefaultToleranceDisplayFormat : displayFormat;
 		}
 
 		public ToleranceAccessor(Double highDeviation, Double lowDeviation, ToleranceDisplayFormat displayFormat)

@@ -29,7 +29,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements.TechnologicalV
 					foreach (var child in element.tree.Nodes)
 						switch (child.State)
 						{
-							case SyncState.NeedCreate:
+							case SyncState.NeedAdd:
 								var variableDataReference = child.CreateVariableData(referencesStorage, parent, saveService);
 								orderDict.Add(variableDataReference, child.OrderNumber);
 								list.Add(variableDataReference);
