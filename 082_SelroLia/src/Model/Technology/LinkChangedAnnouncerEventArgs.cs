@@ -51,7 +51,7 @@ namespace SelroLia.Model.Technology
         /// Only Empty uses this. It passes the empty flag to the base class so the result can be
         /// told apart from a real change.
         /// </summary>
-        private LinkChangedAnnouncerEventArgs() : base(empty: true)
+        private LinkChangedAnnouncerEventArgs() : base(isEmpty: true)
         { }
 
         #endregion

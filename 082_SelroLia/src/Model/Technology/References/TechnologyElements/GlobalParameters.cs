@@ -1,6 +1,6 @@
 using System;
 using SelroLia.DOCs.Model.References.GlobalParameters;
-using SelroLia.DOCs.Model.ServerGateway;
+using static SelroLia.DOCs.Model.ServerGateway;
 
 
 namespace SelroLia.Model.Technology.References.TechnologyElements
@@ -199,7 +199,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
         /// </summary>
         private static int GetIntGlobalValue(string name, int defaultValue = 0)
         {
-            var gp = Connection.References.GlobalParameters[name];
+            var gp = Connection.References.GlobalParameters.Find(name);
 
             if (gp != null && gp.Class.IsInt)
                 return gp.Value.GetInt32();
