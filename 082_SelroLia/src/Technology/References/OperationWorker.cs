@@ -348,7 +348,7 @@ namespace SelroLia.Technology.References
         /// <summary>
         /// Builds the reference and its class tree from the same master parameter group.
         /// </summary>
-        internal class Factory : SelroLia.DOCs.Model.SpecialReferenceFactory
+        internal class Factory : SelroLia.DOCs.Model.References.SpecialReferenceFactory
             <TechnologicalOperationWorkerReference, TechnologyOperationWorkerTypeTree>
         {
             public Factory() : base() { }
