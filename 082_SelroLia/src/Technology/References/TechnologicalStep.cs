@@ -14,6 +14,7 @@ using SelroLia.Model.Technology.Types;
 using static SelroLia.Model.Technology.References.NumerationTypes;
 using SelroLia.Model.Technology.TextTokenizer;
 using SelroLia.Model.Technology.References;
+using ParametersProvider = SelroLia.Model.Technology.References.ParametersProvider;
 
 namespace SelroLia.Technology.References
 {
@@ -649,7 +650,7 @@ namespace SelroLia.Technology.References
             if (p == null)
                 return;
 
-            if (p.ParameterInfo.IsSystem && p.ParameterInfo.SystemType == SystemParameterType.TechDoc_Order)
+            if (p.ParameterInfo.IsSystem && p.ParameterInfo.SystemType == SystemParameterType.Order)
             {
                 if (NumerationType == NumerationType.Auto)
                 {
@@ -823,7 +824,7 @@ namespace SelroLia.Technology.References
 
             ReferenceInfo refinfo = this.Reference.Connection.ReferenceCatalog.Find(TechnologyReferences.ProcessingModesParameters);
             if (refinfo != null &&
-                refinfo.ActivityStatus == GroupActivityStatus.Actual)
+                refinfo.ActivityStatus == GroupActivityStatus.Normal)
             {
                 ReferenceObject parent = refinfo.CreateReference().FindOne(refinfo.Description.OneToOneParameters.Find(ProcessingModesParameters.ParName), processingModeName); // Ищем в справочнике параметров режимов обработки объект с таким именем
                 if (parent != null)
