@@ -189,9 +189,9 @@ namespace SelroLia.DOCs.UI.Utils.Common.SvgDrawing
 					return SvgTextDecoration.None;
 				case TextDecorations.Underline:
 					return SvgTextDecoration.Underline;
-				case TextDecorations.LineThrough:
+				case TextDecorations.Strikethrough:
 					return SvgTextDecoration.LineThrough;
-				case TextDecorations.Overline:
+				case TextDecorations.OverLine:
 					return SvgTextDecoration.Overline;
 				// SVG has no baseline decoration, so it draws nothing, like None.
 				case TextDecorations.Baseline:

@@ -11,7 +11,7 @@ using SelroLia.DOCs.UI.Utils.Common.UIFramework.Transformations;
 
 namespace SelroLia.DOCs.UI.Utils.Common.SvgDrawing
 {
-	public class SvgDrawingGroupAdapter : SvgDrawingAdapter, IDrawingGroup, System.IEquatable<SvgDrawingGroupAdapter>
+	public class SvgDrawingGroupAdapter : SvgDrawingAdapter, IDrawingGroup, IDrawingContext, System.IEquatable<SvgDrawingGroupAdapter>
 	{
 		internal SvgDrawingGroupAdapter(Svg.SvgGroup fragment, SvgIdGenerator generator)
 		: base(fragment)
