@@ -8,6 +8,7 @@ namespace SelroLia.DOCs.UI.Utils
 		Svg,
 		Icon,
 		ImageSource,
+		BitmapSource,
 		DrawingBrush
 	}
 }

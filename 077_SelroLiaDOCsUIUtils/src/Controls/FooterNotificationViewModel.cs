@@ -1,3 +1,4 @@
+using SelroLia.DOCs.IoC.Infrastructure.Enums.Dialogs;
 using SelroLia.DOCs.UI.Utils.Helpers;
 
 namespace SelroLia.DOCs.UI.Utils.Controls

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using SelroLia.DOCs.Common.Helpers;
 using SelroLia.DOCs.Common.Helpers.Timers;
 using SelroLia.DOCs.Resources;
+using SelroLia.DOCs.Resources.Icons;
 using SelroLia.DOCs.UI.Utils.Images;
 using System.Linq;
 using SelroLia.DOCs.UI.Utils.Helpers;

@@ -23,7 +23,7 @@ namespace SelroLia.DOCs.UI.Utils.Helpers
             {
                 result |= System.Drawing.FontStyle.Underline;
             }
-            if (style.HasFlag(FontStyles.StrikeThrough))
+            if (style.HasFlag(FontStyles.Strikeout))
             {
                 result |= System.Drawing.FontStyle.Strikeout;
             }
@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.UI.Utils.Helpers
             }
             if (style.HasFlag(System.Drawing.FontStyle.Strikeout))
             {
-                result |= FontStyles.StrikeThrough;
+                result |= FontStyles.Strikeout;
             }
 
             return result;

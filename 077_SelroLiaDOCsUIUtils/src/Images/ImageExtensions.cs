@@ -25,6 +25,16 @@ namespace SelroLia.DOCs.UI.Utils.Images
 		}
 
 		/// <summary>
+		/// The icon at 16 pixels.
+		/// </summary>
+		public static BitmapSource ToSmallBitmapSource(this System.Drawing.Icon icon) => icon.ToBitmapSource(16);
+
+		/// <summary>
+		/// The icon at 24 pixels.
+		/// </summary>
+		public static BitmapSource ToMediumBitmapSource(this System.Drawing.Icon icon) => icon.ToBitmapSource(24);
+
+		/// <summary>
 		/// The brush drawn on a bitmap of the given pixel size.
 		/// </summary>
 		public static BitmapSource ToBitmapSource(this DrawingBrush brush, int width, int height)
@@ -60,9 +70,9 @@ namespace SelroLia.DOCs.UI.Utils.Images
 		/// The gray image keeps no alpha: the original's transparency is put back through an
 		/// opacity mask of the image itself.
 		/// </summary>
-		public static Brush ToGrayOpacityMask(this FormatConvertedBitmap grayImage)
+		public static Brush ToGrayOpacityMask(this ImageSource grayImage)
 		{
-			var mask = new ImageBrush(grayImage.Source);
+			var mask = new ImageBrush((grayImage as FormatConvertedBitmap)?.Source ?? grayImage);
 			mask.Freeze();
 			return mask;
 		}

@@ -27,7 +27,11 @@ namespace DevExpress.Xpf.Core
 
 		public string Name { get; }
 
+		public string FullName => Name;
+
 		public string AssemblyName { get; }
+
+		public static Theme FindTheme(string name) => _themes.Find(x => x.Name == name);
 
 		public static System.Collections.Generic.IReadOnlyList<Theme> Themes => _themes;
 
@@ -67,5 +71,49 @@ namespace DevExpress.Xpf.Core
 		public static MessageBoxResult Show(Window owner, string text, string caption) => MessageBox.Show(owner, text, caption);
 
 		public static MessageBoxResult Show(Window owner, string text, string caption, MessageBoxButton button, MessageBoxImage icon) => MessageBox.Show(owner, text, caption, button, icon);
+	}
+
+	/// <summary>
+	/// The theme of an element and its children (attached properties).
+	/// </summary>
+	public static class ThemeManager
+	{
+		public static readonly DependencyProperty ThemeNameProperty = DependencyProperty.RegisterAttached("ThemeName", typeof(string), typeof(ThemeManager),
+			new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
+
+		public static readonly DependencyProperty ThemeProperty = DependencyProperty.RegisterAttached("Theme", typeof(Theme), typeof(ThemeManager));
+
+		public static readonly DependencyProperty TreeWalkerProperty = DependencyProperty.RegisterAttached("TreeWalker", typeof(ThemeTreeWalker), typeof(ThemeManager),
+			new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
+
+		public static string GetThemeName(DependencyObject obj) => (string)obj.GetValue(ThemeNameProperty);
+
+		public static void SetThemeName(DependencyObject obj, string value) => obj.SetValue(ThemeNameProperty, value);
+
+		public static void SetTheme(DependencyObject obj, Theme value) => obj.SetValue(ThemeProperty, value);
+	}
+
+	/// <summary>
+	/// The theme an element is shown in.
+	/// </summary>
+	public class ThemeTreeWalker
+	{
+		public string ThemeName { get; set; }
+	}
+
+	public class DXWindowBackgroundPanel : System.Windows.Controls.ContentControl
+	{
+	}
+
+	/// <summary>
+	/// Lays its child out on whole pixels.
+	/// </summary>
+	public class MeasurePixelSnapper : System.Windows.Controls.Decorator
+	{
+	}
+
+	public class DXTabItem : System.Windows.Controls.TabItem
+	{
+		public static readonly DependencyProperty IconProperty = DependencyProperty.Register("Icon", typeof(object), typeof(DXTabItem));
 	}
 }

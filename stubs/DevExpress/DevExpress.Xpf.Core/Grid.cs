@@ -103,6 +103,8 @@ namespace DevExpress.Xpf.Grid.TreeList
 	public class TreeListRowData : RowData
 	{
 		public bool IsExpanded { get; set; }
+
+		public TreeListNode Node { get; set; }
 	}
 
 	public abstract class TreeListNodeImageSelector
@@ -136,6 +138,16 @@ namespace DevExpress.Xpf.Grid
 	public class TreeListControl : GridControl
 	{
 	}
+
+	public class TreeListNode
+	{
+		public object Content { get; set; }
+	}
+
+	public abstract class CellEditorBase : DevExpress.Xpf.Editors.InplaceEditorBase
+	{
+		public bool IsFocusedCell { get; set; }
+	}
 }
 
 namespace DevExpress.Xpf.Grid.LookUp
@@ -143,7 +155,7 @@ namespace DevExpress.Xpf.Grid.LookUp
 	/// <summary>
 	/// A combo box whose drop-down shows the content template given (a grid or a tree).
 	/// </summary>
-	public class LookUpEdit : ComboBox
+	public class LookUpEdit : DevExpress.Xpf.Editors.LookUpEditBase
 	{
 		public ControlTemplate PopupContentTemplate { get; set; }
 

@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.UI.Utils.Helpers.DispatcherEx.Profiling
 		{
 			// Walked in the opposite order to the reverse tree, so the event's own method ends up
 			// as the leaf.
-			var dStackTrace = ev.StackTrace.Reverse();
+			var dStackTrace = Enumerable.Reverse(ev.StackTrace);
 			var top = GetNodeByStackTrace(dStackTrace, _directRoot);
 			var method = top.GetOrAddChild(ev.Method);
 			method.Events.Add(ev);

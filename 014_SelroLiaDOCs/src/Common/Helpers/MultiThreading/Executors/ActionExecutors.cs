@@ -16,9 +16,23 @@ namespace SelroLia.DOCs.Common.Helpers.MultiThreading.Executors
         private bool _running;
         private bool _disposed;
 
+        private readonly IActionExecutor _executor;
+        private readonly Action<Exception> _onError;
+
         public FifoActionExecutor( string name )
         {
             Name = name;
+        }
+
+        /// <summary>
+        /// The actions run on the given executor instead of pool threads, one at a time; an action
+        /// that throws is reported to onError.
+        /// </summary>
+        public FifoActionExecutor( string name, IActionExecutor executor, Action<Exception> onError )
+            : this(name)
+        {
+            _executor = executor ?? throw new ArgumentNullException(nameof(executor));
+            _onError = onError;
         }
 
         public string Name { get; }
@@ -38,7 +52,10 @@ namespace SelroLia.DOCs.Common.Helpers.MultiThreading.Executors
                 _running = true;
             }
 
-            Task.Run(RunQueue);
+            if ( _executor != null )
+                _executor.Add(RunQueue);
+            else
+                Task.Run(RunQueue);
         }
 
         private void RunQueue()
@@ -62,7 +79,10 @@ namespace SelroLia.DOCs.Common.Helpers.MultiThreading.Executors
                 }
                 catch ( Exception e )
                 {
-                    System.Diagnostics.Trace.TraceError("{0}: {1}", Name, e);
+                    if ( _onError != null )
+                        _onError(e);
+                    else
+                        System.Diagnostics.Trace.TraceError("{0}: {1}", Name, e);
                 }
             }
         }
@@ -135,6 +155,24 @@ namespace SelroLia.DOCs.Common.Helpers.MultiThreading.Executors
         public void Dispose()
         {
             _queue.CompleteAdding();
+        }
+    }
+
+    /// <summary>
+    /// Runs each added action on a thread-pool thread, with no order between them.
+    /// </summary>
+    public class ThreadPoolExecutor : IActionExecutor
+    {
+        public void Add( Action action )
+        {
+            if ( action == null )
+                throw new ArgumentNullException(nameof(action));
+
+            ThreadPool.QueueUserWorkItem(_ => action());
+        }
+
+        public void Dispose()
+        {
         }
     }
 }

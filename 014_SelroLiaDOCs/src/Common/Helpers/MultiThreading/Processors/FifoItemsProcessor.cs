@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using SelroLia.DOCs.Common.Helpers.MultiThreading.Executors;
 
 namespace SelroLia.DOCs.Common.Helpers.MultiThreading.Processors
 {
@@ -18,9 +19,20 @@ namespace SelroLia.DOCs.Common.Helpers.MultiThreading.Processors
 		private bool _processing;
 		private bool _disposed;
 
+		private readonly IFifoActionExecutor _executor;
+
 		public FifoItemsProcessor(Action<IEnumerable<TItem>> process)
 		{
 			_process = process ?? throw new ArgumentNullException(nameof(process));
+		}
+
+		/// <summary>
+		/// The batches run on the given FIFO executor, in order with the other work queued there.
+		/// </summary>
+		public FifoItemsProcessor(IFifoActionExecutor executor, Action<IEnumerable<TItem>> process)
+			: this(process)
+		{
+			_executor = executor ?? throw new ArgumentNullException(nameof(executor));
 		}
 
 		public void Add(TItem item)
@@ -70,7 +82,25 @@ namespace SelroLia.DOCs.Common.Helpers.MultiThreading.Processors
 				return;
 
 			_processing = true;
-			_running = Task.Run(ProcessQueue);
+			_running = _executor == null ? Task.Run(ProcessQueue) : RunOnExecutor();
+		}
+
+		private Task RunOnExecutor()
+		{
+			var done = new TaskCompletionSource<bool>();
+			_executor.Add(() =>
+			{
+				try
+				{
+					ProcessQueue();
+					done.SetResult(true);
+				}
+				catch (Exception e)
+				{
+					done.SetException(e);
+				}
+			});
+			return done.Task;
 		}
 
 		public void Dispose()

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using SelroLia.DOCs.Common;
 using System.Reflection;
 using System.Text;
 using SelroLia.DOCs.Common.Extensions;
