@@ -10,7 +10,7 @@ namespace DevExpress.Xpf.Bars
 {
 	public enum BarItemAlignment { Default, Near, Far }
 
-	public enum BarItemDisplayMode { Default, Content, ContentAndGlyph }
+	public enum BarItemDisplayMode { Default, Content, ContentAndGlyph, ContentOnlyAlways }
 
 	public class ItemClickEventArgs : RoutedEventArgs
 	{
@@ -51,7 +51,27 @@ namespace DevExpress.Xpf.Bars
 
 		public DataTemplate GlyphTemplate { get; set; }
 
+		public KeyGesture KeyGesture { get; set; }
+
+		public DevExpress.Xpf.Core.SuperTip SuperTip { get; set; }
+
+		public bool ShowScreenTip { get; set; } = true;
+
 		public event ItemClickEventHandler ItemClick;
+
+		protected virtual void OnGlyphChanged(System.Windows.Media.ImageSource oldValue, System.Windows.Media.ImageSource newValue)
+		{
+		}
+
+		/// <summary>
+		/// A new link to the item, of the link type registered for the item's type.
+		/// </summary>
+		public BarItemLink CreateLink()
+		{
+			var link = BarItemLinkCreator.Default.Create(GetType()) ?? new BarItemLink();
+			link.Item = this;
+			return link;
+		}
 
 		public void PerformClick() => ItemClick?.Invoke(this, new ItemClickEventArgs(this, null));
 	}
@@ -76,6 +96,40 @@ namespace DevExpress.Xpf.Bars
 
 	public class BarSubItem : BarLinkContainerItem
 	{
+		public ObservableCollection<BarItem> Items { get; } = new ObservableCollection<BarItem>();
+	}
+
+	/// <summary>
+	/// Which link class is made for which item class.
+	/// </summary>
+	public class BarItemLinkCreator
+	{
+		private readonly System.Collections.Generic.Dictionary<Type, Func<object, object>> _creators = new System.Collections.Generic.Dictionary<Type, Func<object, object>>();
+
+		public static BarItemLinkCreator Default { get; } = new BarItemLinkCreator();
+
+		public void RegisterObject(Type itemType, Type linkType, Func<object, object> create) => _creators[itemType] = create;
+
+		internal BarItemLink Create(Type itemType)
+		{
+			for (var type = itemType; type != null; type = type.BaseType)
+			{
+				if (_creators.TryGetValue(type, out var create))
+					return (BarItemLink)create(null);
+			}
+
+			return null;
+		}
+	}
+
+	public class BarDockInfo
+	{
+		public string ContainerName { get; set; }
+	}
+
+	public class BarCollection : ObservableCollection<Bar>
+	{
+		public Bar GetBarByCaption(string caption) => System.Linq.Enumerable.FirstOrDefault(this, x => x.Caption == caption);
 	}
 
 	public class BarItemLinkBase : FrameworkContentElement
@@ -111,6 +165,7 @@ namespace DevExpress.Xpf.Bars
 
 	public class BarItemLinkSeparator : BarItemLinkBase
 	{
+		public BarItemAlignment Alignment { get; set; }
 	}
 
 	[ContentProperty("Items")]
@@ -122,12 +177,38 @@ namespace DevExpress.Xpf.Bars
 	public class Bar : FrameworkContentElement
 	{
 		public ObservableCollection<BarItemLinkBase> ItemLinks { get; } = new ObservableCollection<BarItemLinkBase>();
+
+		public string Caption { get; set; }
+
+		public DevExpress.Utils.DefaultBoolean UseWholeRow { get; set; }
+
+		public bool ShowDragWidget { get; set; } = true;
+
+		public DevExpress.Utils.DefaultBoolean AllowQuickCustomization { get; set; }
+
+		public bool AllowCustomizationMenu { get; set; } = true;
+
+		public BarDockInfo DockInfo { get; set; }
+
+		/// <summary>
+		/// The manager whose Bars hold this bar.
+		/// </summary>
+		public BarManager Manager { get; internal set; }
 	}
 
 	public class BarManager : ContentControl
 	{
 		public ObservableCollection<BarItem> Items { get; } = new ObservableCollection<BarItem>();
 
-		public ObservableCollection<Bar> Bars { get; } = new ObservableCollection<Bar>();
+		public BarCollection Bars { get; } = new BarCollection();
+
+		public BarManager()
+		{
+			Bars.CollectionChanged += (s, e) =>
+			{
+				foreach (Bar bar in e.NewItems ?? new Bar[0])
+					bar.Manager = this;
+			};
+		}
 	}
 }

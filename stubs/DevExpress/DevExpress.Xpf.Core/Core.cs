@@ -116,4 +116,21 @@ namespace DevExpress.Xpf.Core
 	{
 		public static readonly DependencyProperty IconProperty = DependencyProperty.Register("Icon", typeof(object), typeof(DXTabItem));
 	}
+
+	/// <summary>
+	/// A tooltip of several items.
+	/// </summary>
+	public class SuperTip
+	{
+		public System.Collections.ObjectModel.ObservableCollection<SuperTipItem> Items { get; } = new System.Collections.ObjectModel.ObservableCollection<SuperTipItem>();
+	}
+
+	public class SuperTipItem : System.Windows.Controls.ContentControl
+	{
+	}
+}
+
+namespace DevExpress.Utils
+{
+	public enum DefaultBoolean { True, False, Default }
 }

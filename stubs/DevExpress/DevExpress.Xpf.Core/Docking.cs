@@ -56,6 +56,14 @@ namespace DevExpress.Xpf.Docking
 	[ContentProperty("LayoutRoot")]
 	public class DockLayoutManager : Control
 	{
+		public void SaveLayoutToStream(System.IO.Stream stream)
+		{
+		}
+
+		public void RestoreLayoutFromStream(System.IO.Stream stream)
+		{
+		}
+
 		public LayoutGroup LayoutRoot { get; set; }
 
 		public BaseLayoutItem ActiveDockItem { get; set; }
