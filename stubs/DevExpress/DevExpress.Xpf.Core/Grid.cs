@@ -115,16 +115,64 @@ namespace DevExpress.Xpf.Grid.TreeList
 
 namespace DevExpress.Xpf.Grid
 {
+	public enum ShowSearchPanelMode { Default, Always, Never, Hidden }
+
+	public enum ShowFilterPanelMode { Default, ShowAlways, Never }
+
+	public enum ScrollAnimationMode { EaseOut, EaseInOut, Linear, Custom }
+
+	public enum GridViewNavigationStyle { Row, Cell, None }
+
 	public abstract class DataViewBase : Control
 	{
+		public ScrollBarVisibility VerticalScrollbarVisibility { get; set; }
+
+		public ShowSearchPanelMode ShowSearchPanelMode { get; set; }
+
+		public ScrollAnimationMode ScrollAnimationMode { get; set; }
+
+		public bool AllowPerPixelScrolling { get; set; }
+
+		public bool IsColumnMenuEnabled { get; set; } = true;
+
+		public bool IsRowCellMenuEnabled { get; set; } = true;
+
+		public bool IsTotalSummaryMenuEnabled { get; set; } = true;
+
+		public bool AllowColumnFiltering { get; set; } = true;
+
+		public bool AllowColumnMoving { get; set; } = true;
+
+		public bool AllowSorting { get; set; } = true;
+
+		public DevExpress.Utils.DefaultBoolean AllowFilterEditor { get; set; }
+
+		public GridViewNavigationStyle NavigationStyle { get; set; }
 	}
 
-	public class TableView : DataViewBase
+	public abstract class GridDataViewBase : DataViewBase
 	{
+		public ShowFilterPanelMode ShowFilterPanelMode { get; set; }
+
+		public bool AutoWidth { get; set; }
+
+		public bool ShowVerticalLines { get; set; } = true;
+
+		public bool ShowHorizontalLines { get; set; } = true;
+
+		public bool ShowIndicator { get; set; } = true;
 	}
 
-	public class TreeListView : DataViewBase
+	public class TableView : GridDataViewBase
 	{
+		public bool ShowGroupPanel { get; set; } = true;
+	}
+
+	public class TreeListView : GridDataViewBase
+	{
+		public string KeyFieldName { get; set; }
+
+		public string ParentFieldName { get; set; }
 	}
 
 	/// <summary>

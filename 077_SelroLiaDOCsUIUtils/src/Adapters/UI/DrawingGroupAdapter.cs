@@ -4,6 +4,7 @@ using SelroLia.DOCs.UI.Utils.Common.UIFramework.Interfaces;
 using SelroLia.DOCs.UI.Utils.UIFramework;
 using System.Windows.Media;
 using SelroLia.DOCs.UI.Utils.Common.UIFramework.Transformations;
+using Transform = SelroLia.DOCs.UI.Utils.Common.UIFramework.Transformations.Transform;
 using SelroLia.DOCs.Common.Helpers;
 
 namespace SelroLia.DOCs.UI.Utils.Adapters.UI
