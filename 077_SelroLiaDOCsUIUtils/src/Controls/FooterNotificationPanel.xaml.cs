@@ -4,6 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 
 using SelroLia.DOCs.Common.Helpers;
+using SelroLia.DOCs.IoC.Infrastructure.Enums.Dialogs;
+using ValidationResult = SelroLia.DOCs.Common.Helpers.ValidationResult;
 
 namespace SelroLia.DOCs.UI.Utils.Controls
 {

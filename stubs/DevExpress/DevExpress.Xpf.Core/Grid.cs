@@ -148,6 +148,16 @@ namespace DevExpress.Xpf.Grid
 		public DevExpress.Utils.DefaultBoolean AllowFilterEditor { get; set; }
 
 		public GridViewNavigationStyle NavigationStyle { get; set; }
+
+		public DataControlBase DataControl { get; internal set; }
+
+		public bool ShowAutoFilterRow { get; set; }
+
+		public Style RowStyle { get; set; }
+
+		public string SearchString { get; set; }
+
+		public Control SearchControl { get; set; }
 	}
 
 	public abstract class GridDataViewBase : DataViewBase
@@ -173,23 +183,94 @@ namespace DevExpress.Xpf.Grid
 		public string KeyFieldName { get; set; }
 
 		public string ParentFieldName { get; set; }
+
+		public TreeListNode FocusedNode { get; set; }
+
+		public TreeListNode GetNodeByContent(object content) => throw new NotSupportedException("compile-only stand-in");
+
+		public TreeListNode GetNodeByRowHandle(int rowHandle) => throw new NotSupportedException("compile-only stand-in");
 	}
 
 	/// <summary>
 	/// The grid, on a WPF DataGrid; its view sets how rows are shown.
 	/// </summary>
-	public class GridControl : DataGrid
+	public abstract class DataControlBase : DataGrid
 	{
-		public DataViewBase View { get; set; }
+		public DevExpress.Data.Filtering.CriteriaOperator FilterCriteria { get; set; }
+	}
+
+	public class GridControl : DataControlBase
+	{
+		private DataViewBase _view;
+
+		/// <summary>
+		/// The view's DataControl is the grid it is set on.
+		/// </summary>
+		public DataViewBase View
+		{
+			get => _view;
+			set
+			{
+				_view = value;
+				if (value != null)
+					value.DataControl = this;
+			}
+		}
+
+		public new System.Collections.ObjectModel.ObservableCollection<ColumnBase> Columns { get; } = new System.Collections.ObjectModel.ObservableCollection<ColumnBase>();
+
+		public bool? AllowLiveDataShaping { get; set; }
 	}
 
 	public class TreeListControl : GridControl
 	{
 	}
 
+	public abstract class ColumnBase : FrameworkContentElement
+	{
+		public object Header { get; set; }
+
+		public string FieldName { get; set; }
+	}
+
+	public class GridColumn : ColumnBase
+	{
+	}
+
+	public class TreeListColumn : ColumnBase
+	{
+	}
+
 	public class TreeListNode
 	{
 		public object Content { get; set; }
+
+		public TreeListNode ParentNode { get; set; }
+
+		public bool IsExpanded { get; set; }
+	}
+
+	public class TreeListNodeAllowEventArgs : RoutedEventArgs
+	{
+		public TreeListNode Node { get; set; }
+
+		public bool Allow { get; set; } = true;
+	}
+
+	public class TreeListNodeFilterEventArgs : System.ComponentModel.HandledEventArgs
+	{
+		public TreeListNode Node { get; set; }
+
+		public bool Visible { get; set; }
+	}
+
+	public class FocusedRowHandleChangedEventArgs : RoutedEventArgs
+	{
+		public RowData RowData { get; set; }
+	}
+
+	public class RowDoubleClickEventArgs : RoutedEventArgs
+	{
 	}
 
 	public abstract class CellEditorBase : DevExpress.Xpf.Editors.InplaceEditorBase
@@ -208,5 +289,30 @@ namespace DevExpress.Xpf.Grid.LookUp
 		public ControlTemplate PopupContentTemplate { get; set; }
 
 		public bool AutoPopulateColumns { get; set; }
+	}
+}
+
+namespace DevExpress.Data.Filtering
+{
+	/// <summary>
+	/// A filter condition.
+	/// </summary>
+	public abstract class CriteriaOperator
+	{
+	}
+}
+
+namespace DevExpress.Data.Filtering.Helpers
+{
+	/// <summary>
+	/// Tells whether an object fits a filter condition.
+	/// </summary>
+	public class ExpressionEvaluator
+	{
+		public ExpressionEvaluator(System.ComponentModel.PropertyDescriptorCollection properties, CriteriaOperator criteria, bool caseSensitive)
+		{
+		}
+
+		public bool Fit(object theObject) => throw new System.NotSupportedException("compile-only stand-in");
 	}
 }
