@@ -27,16 +27,8 @@ namespace SelroLia.DOCs.Utils
         /// <returns>Созданное хранилище объектов.</returns>
         public static ReferencesStorage Create(ServerConnection connection)
         {
-            var settings = new ReferencesStorageSettings
-            (
-                referenceFilesCache: true,
-                porjectFilesCache: true,
-                useFileVersion: false
-                ,
-                supportTableFieldNameEscaping: true,
-                referenceFilesCacheTempLoader: true
-
-            );
+            // This version of the storage settings has no file caches to switch on: its defaults.
+            var settings = ReferencesStorageSettings.Default;
             var storage = new ReferencesStorage(connection, settings);
             
             return storage;

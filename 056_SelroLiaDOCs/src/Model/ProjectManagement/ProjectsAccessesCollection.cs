@@ -76,7 +76,7 @@ namespace SelroLia.DOCs.Model.ProjectManagement
                     wrapper.SetAccess(GetAccess(element));
                 }
 
-                if (wrapper.Access != ProjectAccesses.NoAccess)
+                if (wrapper.Access != ProjectAccesses.ReadOnly)
                 {
                     access = access.Add(wrapper.Access);
 

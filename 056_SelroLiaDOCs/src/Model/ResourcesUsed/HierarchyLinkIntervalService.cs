@@ -49,7 +49,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
         internal void Regenerate()
         {
             var notAllLoadedResources = _resourcesStorage.AllResources
-                .Where(r => r.Children.State != Model.References.LoadState.FullyLoaded)
+                .Where(r => r.Children.State != Model.References.LoadState.Loaded)
                 .ToArray();
 
             if (notAllLoadedResources.Length > 0)

@@ -52,7 +52,7 @@ namespace SelroLia.DOCs.References.PlanningCategories
         {
             Reference category = GetPlanningCategoriesReference(connection, storage);
 
-            if (category.Objects.State != Model.References.LoadState.Full)
+            if (category.Objects.State != Model.References.LoadState.Loaded)
             {
                 category.Objects.Load();
             }

@@ -1,3 +1,4 @@
+using SelroLia.DOCs.Common;
 using System;
 namespace SelroLia.DOCs.Model.Operations.Synchronization
 {

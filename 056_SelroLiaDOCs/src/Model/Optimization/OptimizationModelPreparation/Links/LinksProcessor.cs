@@ -1,3 +1,4 @@
+using SelroLia.DOCs.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
