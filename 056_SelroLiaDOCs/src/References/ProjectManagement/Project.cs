@@ -23,6 +23,7 @@ using SelroLia.DOCs.Model.References.Costs;
 using SelroLia.DOCs.Model.References.CreatableObjects;
 using SelroLia.DOCs.Model.References.Labels;
 using SelroLia.DOCs.Model.References.Links;
+using SelroLia.DOCs.Model.References.Links.Extensions;
 using SelroLia.DOCs.Model.References.Macros;
 using SelroLia.DOCs.Model.References.Nomenclature;
 using SelroLia.DOCs.Model.References.Nomenclature.Units;

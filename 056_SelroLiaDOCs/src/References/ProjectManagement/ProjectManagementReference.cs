@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 				ProjectManagementEvents.MailTaskStateChangedEvent,
 			};
 
-			protected override IEnumerable<SpecialReferenceEvent> GetSpecialEvents()
+			protected internal override IEnumerable<SpecialReferenceEvent> GetSpecialEvents()
 			{
 				return _events;
 			}
