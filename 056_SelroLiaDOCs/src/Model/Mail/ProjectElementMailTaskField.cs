@@ -97,7 +97,7 @@ namespace SelroLia.DOCs.Model.Mail
 		{
 			if (value is ReferenceObject obj)
 			{
-				return obj.SystemFields[SystemParameterType.ObjectGuid].ToString();
+				return obj.SystemFields[SystemParameterType.Guid].ToString();
 			}
 
 			return base.ConvertToString(value);

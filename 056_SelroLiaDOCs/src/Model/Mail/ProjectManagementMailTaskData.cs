@@ -60,7 +60,7 @@ namespace SelroLia.DOCs.Model.Mail
 			UserReference users = _task.Account.Connection.References.Users;
 
 			Filter filter = new Filter(users.ParameterGroup.ReferenceInfo);
-			filter.Terms.AddTerm(users.ParameterGroup.SystemParameters.Find(SystemParameterType.ObjectGuid), ComparisonOperator.IsOneOf, CopyTo);
+			filter.Terms.AddTerm(users.ParameterGroup.SystemParameters.Find(SystemParameterType.Guid), ComparisonOperator.IsOneOf, CopyTo);
 			_copyToCash = users.Find(filter, null).OfType<User>().ToList();
 
 			return _copyToCash.ToArray();

@@ -23,7 +23,7 @@ namespace SelroLia.DOCs.Model.Mail
 
             var task = new ProjectManagementMailTask(element)
             {
-                BodyType = MailBodyType.PlainText,
+                BodyType = MailBodyType.Text,
                 StartDate = element.StartDate,
                 EndDate = element.EndDate
             };

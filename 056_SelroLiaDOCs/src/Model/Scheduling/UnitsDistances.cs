@@ -34,8 +34,8 @@ namespace SelroLia.DOCs.Model.Scheduling
             Search.Filter interopTimeFilter = new Search.Filter(interopTimeRef.ParameterGroup.ReferenceInfo);
             var sourceUnitRel = interopTimeRef.ParameterGroup.OneToOneLinks.Find(InteroperationalTimeReferenceObject.RelationKeys.SourceUnit);
             var recipientUnitRel = interopTimeRef.ParameterGroup.OneToOneLinks.Find(InteroperationalTimeReferenceObject.RelationKeys.RecipienUnit);
-            var sourceUnitIdPar = sourceUnitRel.SlaveGroup[Structure.SystemParameterType.Id];
-            var recipientUnitIdPar = recipientUnitRel.SlaveGroup[Structure.SystemParameterType.Id];
+            var sourceUnitIdPar = sourceUnitRel.SlaveGroup[Structure.SystemParameterType.ObjectId];
+            var recipientUnitIdPar = recipientUnitRel.SlaveGroup[Structure.SystemParameterType.ObjectId];
             // Both ends must lie in the collected set; the two terms are added without an explicit
             // logical operator.
             interopTimeFilter.Terms.AddTerm(sourceUnitIdPar, Search.ComparisonOperator.IsOneOf, unitIdList, sourceUnitRel);

@@ -72,7 +72,7 @@ namespace SelroLia.DOCs.Model.Operations.Include
 				// search finds the resource of this type linked to the given object.
 				var term = new ReferenceObjectTerm(filter.Terms);
 				term.Path.AddGroup(oneToOneLinkGroup);
-				term.Path.AddParameter(oneToOneLinkGroup.SlaveGroup.OneToOneParameters.Find(SystemParameterType.Id));
+				term.Path.AddParameter(oneToOneLinkGroup.SlaveGroup.OneToOneParameters.Find(SystemParameterType.ObjectId));
 				term.Operator = ComparisonOperator.Equal;
 				term.Value = resourceObject.SystemFields.Guid;
 

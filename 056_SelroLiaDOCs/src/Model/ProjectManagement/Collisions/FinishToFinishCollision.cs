@@ -54,7 +54,7 @@ namespace SelroLia.DOCs.Model.ProjectManagement.Collisions
         {
             bool canUseDelayRange = Dependency.CanUseDelayRange;
 
-            yield return SolutionType.SetSlaveEndFromMasterEnd;
+            yield return SolutionType.SetNearestSlaveEndFromMasterEnd;
 
             if (canUseDelayRange)
             {

@@ -55,7 +55,7 @@ namespace SelroLia.DOCs.Model.ProjectManagement.Collisions
         {
             bool canUseDelayRange = Dependency.CanUseDelayRange;
 
-            yield return SolutionType.SetSlaveStartFromMasterEnd;
+            yield return SolutionType.SetNearestSlaveStartFromMasterEnd;
 
             if (canUseDelayRange)
             {

@@ -54,7 +54,7 @@ namespace SelroLia.DOCs.Model.ProjectManagement.Collisions
         {
             bool canUseDelayRange = Dependency.CanUseDelayRange;
 
-            yield return SolutionType.SetSlaveEndFromMasterStart;
+            yield return SolutionType.SetNearestSlaveEndFromMasterStart;
 
             if (canUseDelayRange)
             {
