@@ -437,7 +437,7 @@ namespace SelroLia.DOCsFilePreview
             
             var docsLanguage = ProductConfiguration.SelroLiaCadLanguage;
             if (!Enum.TryParse(docsLanguage, out Language language))
-                language = Language.Russian;
+                language = Language.RU;
             setup.DOCsLanguage = language;
         }
 

@@ -65,7 +65,7 @@ namespace SelroLia.Reporting.CAD.MacroGenerator.ObjectModel
 			=> _document.InsertImage(path, x, y, height, width, angle);
 	}
 
-	[TypeInfo(Language.English, "Document Page")]
+	[TypeInfo(Language.EN, "Document Page")]
 	public class DocumentPageAccessor : MarshalByRefObject
 	{
 		internal DocumentPageAccessor(string name, SelroLia.Model.PageType pageType)
@@ -76,10 +76,10 @@ namespace SelroLia.Reporting.CAD.MacroGenerator.ObjectModel
 			DocumentPageType = (DocumentPageType)Enum.ToObject(typeof(DocumentPageType), (int)pageType);
 		}
 
-		[Info(Language.English)]
+		[Info(Language.EN)]
 		public string Name { get; }
 
-		[Info(Language.English, "Document page type")]
+		[Info(Language.EN, "Document page type")]
 		public DocumentPageType DocumentPageType { get; }
 
 		public override object InitializeLifetimeService() => null;

@@ -8,10 +8,5 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types
 		Neutral,
 		RU,
 		EN,
-		// The same languages under the names the macro object models of the plug-ins use.
-		Ru = RU,
-		Rus = RU,
-		Russian = RU,
-		English = EN,
 	}
 }

@@ -55,27 +55,27 @@ namespace SelroLia.Model.Technology.Macros
                 ТекущийВыборЗаготовки = (ВыборЗаготовки)ТекущийОбъект;
         }
 
-        [Info(Language.Russian, "Текущий техпроцесс")]
+        [Info(Language.RU, "Текущий техпроцесс")]
         public ТехнологическийПроцесс ТекущийТехпроцесс { get; private set; }
 
-        [Info(Language.Russian, "Текущая операция")]
+        [Info(Language.RU, "Текущая операция")]
         public Операция ТекущаяОперация { get; private set; }
 
-        [Info(Language.Russian, "Текущий переход")]
+        [Info(Language.RU, "Текущий переход")]
         public Переход ТекущийПереход { get; private set; }
 
-        [Info(Language.Russian, "Текущий выбор заготовки")]
+        [Info(Language.RU, "Текущий выбор заготовки")]
         public ВыборЗаготовки ТекущийВыборЗаготовки { get; private set; }
 
         public ComputationRunner ComputationRunner { get; set; }
 
-        [Info(Language.Russian, "Параметры расчёта", Key = "ComputationParameters")]
+        [Info(Language.RU, "Параметры расчёта", Key = "ComputationParameters")]
         public object[] ПараметрыРасчёта
         {
             get { return ComputationParameters; }
         }
 
-        [Info(Language.English, "Computation parameters")]
+        [Info(Language.EN, "Computation parameters")]
         public object[] ComputationParameters
         {
             // Never null: when unset, the getter returns an empty array.
@@ -83,13 +83,13 @@ namespace SelroLia.Model.Technology.Macros
             set { _computationParameters = value; }
         }
 
-        [Info(Language.Russian, "Создать диалог технологии", EndsWithSemicolon = true)]
+        [Info(Language.RU, "Создать диалог технологии", EndsWithSemicolon = true)]
         public ДиалогВводаТехнологии СоздатьДиалогТехнологии(string типТехнологическогоДиалога)
         {
             return Context.GetUserDialog<ДиалогВводаТехнологии>(типТехнологическогоДиалога, ДиалогВводаТехнологии.CreateInstance);
         }
 
-        [Info(Language.Russian, "Выполнить расчёт")]
+        [Info(Language.RU, "Выполнить расчёт")]
         public void ВыполнитьРасчет(string имяРасчета, params object[] параметры)
         {
             // With no runner the computation is silently skipped, unlike the search methods below,
@@ -98,7 +98,7 @@ namespace SelroLia.Model.Technology.Macros
                 ComputationRunner.RunComputation(имяРасчета, параметры);
         }
 
-        [Info(Language.Russian, "Найти заготовки (условия)", EndsWithSemicolon = true)]
+        [Info(Language.RU, "Найти заготовки (условия)", EndsWithSemicolon = true)]
         public Объекты НайтиЗаготовки(params Условие[] условия)
         {
             if (ComputationRunner == null)
@@ -107,7 +107,7 @@ namespace SelroLia.Model.Technology.Macros
             return ComputationRunner.FindPieceSelections(условия);
         }
 
-        [Info(Language.Russian, "Найти заготовки (фильтр по номенклатуре, условия)", EndsWithSemicolon = true)]
+        [Info(Language.RU, "Найти заготовки (фильтр по номенклатуре, условия)", EndsWithSemicolon = true)]
         public Объекты НайтиЗаготовки(string фильтрПоНоменклатуре, params Условие[] условия)
         {
             if (ComputationRunner == null)

@@ -5,7 +5,7 @@ using SelroLia.DOCs.Model.References;
 
 namespace SelroLia.Model.Technology.Macros.ObjectModel
 {
-    [TypeInfo(Language.Ru)]
+    [TypeInfo(Language.RU)]
     public class Материал : TechnologicalMaterialAccessor
     {
         private Материал(ObjectAccessor source) :
@@ -33,7 +33,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             return context.GetObjectFromContext<Материал>(source) ?? new Материал(source);
         }
 
-        [Info(Language.Ru, "Единица измерения нормы расхода")]
+        [Info(Language.RU, "Единица измерения нормы расхода")]
         public Объект ЕиНормыРасхода
         {
             get
@@ -42,7 +42,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             }
         }
 
-        [Info(Language.Ru)]
+        [Info(Language.RU)]
         public Объект Поставщик
         {
             get
@@ -51,7 +51,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             }
         }
 
-        [Info(Language.Ru)]
+        [Info(Language.RU)]
         public static explicit operator Материал(Объект @object)
         {
             // The cast to object compares the reference itself, so no overloaded == is used. A

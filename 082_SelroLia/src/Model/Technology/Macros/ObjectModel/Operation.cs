@@ -11,7 +11,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 	/// <summary>
 	/// Представляет операцию технологического процесса.
 	/// </summary>
-	[TypeInfo(Language.Russian)]
+	[TypeInfo(Language.RU)]
 	public class Операция : ObjectModel.TechnologicalOperationAccessor
 	{
 		#region Constructors
@@ -76,7 +76,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		#endregion
 		#region Methods of access to parameters
 		/// <inheritdoc/>
-		[Info(Language.Russian, "Технологический процесс")]
+		[Info(Language.RU, "Технологический процесс")]
 		public ТехнологическийПроцесс ТехнологическийПроцесс
 		{
 			// None of these getters cache anything. Each read goes back to the provider and wraps
@@ -85,14 +85,14 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		}
 
 		/// <inheritdoc/>
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public SelroLia.DOCs.Model.Macros.ObjectModel.Объект Эскиз
 		{
 			get { return SelroLia.DOCs.Model.Macros.ObjectModel.Объект.CreateInstance((ReferenceObject)ParametersProvider.Sketch, Context); }
 		}
 
 		/// <inheritdoc/>
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public ObjectModel.Переход[] Переходы
 		{
 			// Each read builds a new array, so adding to or removing from the array does not
@@ -101,35 +101,35 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		}
 
 		/// <inheritdoc/>
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public Оснащение[] Оснащение
 		{
 			get { return ParametersProvider.Equipments.Select(o => ObjectModel.Оснащение.CreateInstance(o, Context)).ToArray(); }
 		}
 
 		/// <inheritdoc/>
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public Материал[] Материалы
 		{
 			get { return ParametersProvider.Materials.Select(o => ObjectModel.Материал.CreateInstance(o, Context)).ToArray(); }
 		}
 
 		/// <inheritdoc/>
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public Инструкция[] Инструкции
 		{
 			get { return ParametersProvider.Instructions.Select(o => ObjectModel.Инструкция.CreateInstance(o, Context)).ToArray(); }
 		}
 
 		/// <inheritdoc/>
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public Исполнитель[] Исполнители
 		{
 			get { return ParametersProvider.Workers.Select(o => ObjectModel.Исполнитель.CreateInstance(o, Context)).ToArray(); }
 		}
 
 		/// <inheritdoc/>
-		[Info(Language.Russian, "Производственные подразделения")]
+		[Info(Language.RU, "Производственные подразделения")]
 		public ObjectsCollection ПроизводственныеПодразделения
 		{
 			// A new collection is built on every read over the provider's current production
@@ -138,7 +138,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		}
 
 		/// <inheritdoc/>
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public SelroLia.DOCs.Model.Macros.ObjectModel.Объект Цех
 		{
 			get { return SelroLia.DOCs.Model.Macros.ObjectModel.Объект.CreateInstance(ParametersProvider.Shop, Context); }
@@ -149,7 +149,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		}
 
 		/// <inheritdoc/>
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public SelroLia.DOCs.Model.Macros.ObjectModel.Объект Участок
 		{
 			get { return SelroLia.DOCs.Model.Macros.ObjectModel.Объект.CreateInstance(ParametersProvider.Area, Context); }
@@ -157,7 +157,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		}
 
 		/// <inheritdoc/>
-		[Info(Language.Russian, "Рабочее место")]
+		[Info(Language.RU, "Рабочее место")]
 		public SelroLia.DOCs.Model.Macros.ObjectModel.Объект РабочееМесто
 		{
 			get { return SelroLia.DOCs.Model.Macros.ObjectModel.Объект.CreateInstance(ParametersProvider.Workplace, Context); }
@@ -166,7 +166,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		#endregion
 		#region Methods of creating and working with children
 		/// <inheritdoc/>
-		[Info(Language.Russian, "Создать переход", EndsWithSemicolon = true)]
+		[Info(Language.RU, "Создать переход", EndsWithSemicolon = true)]
 		public Переход СоздатьПереход()
 		{
 			// Creates a step with no source step passed on.
@@ -184,7 +184,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		}
 
 		/// <inheritdoc/>
-		[Info(Language.Russian, "Создать переход (переход)", EndsWithSemicolon = true)]
+		[Info(Language.RU, "Создать переход (переход)", EndsWithSemicolon = true)]
 		public Переход СоздатьПереход(Переход переход)
 		{
 			// OnChanging runs before the step is created, and OnCreated runs only after it is
@@ -196,7 +196,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		}
 
 		/// <inheritdoc/>
-		[Info(Language.Russian, "Создать оснащение (фильтр)", EndsWithSemicolon = true)]
+		[Info(Language.RU, "Создать оснащение (фильтр)", EndsWithSemicolon = true)]
 		public Оснащение СоздатьОснащение(string фильтр)
 		{
 			OnChanging();
@@ -206,7 +206,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		}
 
 		/// <inheritdoc/>
-		[Info(Language.Russian, "Создать оснащение (объект сто)", EndsWithSemicolon = true)]
+		[Info(Language.RU, "Создать оснащение (объект сто)", EndsWithSemicolon = true)]
 		public Оснащение СоздатьОснащение(SelroLia.DOCs.Model.Macros.ObjectModel.Объект сто)
 		{
 			OnChanging();
@@ -217,7 +217,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		#endregion
 		#region Overriden conversion operators
 		/// <inheritdoc/>
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		static public explicit operator Операция(SelroLia.DOCs.Model.Macros.ObjectModel.Объект @object)
 		{
 			// The cast to object compares by reference and bypasses any == defined on Объект. Only

@@ -31,13 +31,13 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		{
 		}
 
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public dynamic Наименование => ParametersProvider.Name;
 
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public dynamic Значение { get { return ParametersProvider.Value; } set { OnChanging(); ParametersProvider.Value = value; } }
 
-		[Info(Language.Russian, "Единица измерения")]
+		[Info(Language.RU, "Единица измерения")]
 		public dynamic ЕИ { get { return ParametersProvider.Unit; } set { OnChanging(); ParametersProvider.Unit = value; } }
    }
 }

@@ -36,7 +36,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		/// </summary>
 		protected SelroLia.Model.Technology.References.ParametersProvider.ITechnologicalParameterParametersProvider CreateParameter(TechnologicalParameterAccessor prototype = null) => ParametersProvider.CreateParameter(prototype?.ParametersProvider);
 
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public dynamic Наименование { get { return ParametersProvider.Name; } set { OnChanging(); ParametersProvider.Name = value; } }
 
    }

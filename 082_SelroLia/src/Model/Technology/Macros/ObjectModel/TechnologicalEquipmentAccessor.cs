@@ -30,13 +30,13 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		{
 		}
 
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public dynamic Наименование { get { return ParametersProvider.Name; } set { OnChanging(); ParametersProvider.Name = value; } }
 
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public dynamic Количество { get { return ParametersProvider.Amount; } set { OnChanging(); ParametersProvider.Amount = value; } }
 
-		[Info(Language.Russian, "Тип оснащения каталога")]
+		[Info(Language.RU, "Тип оснащения каталога")]
 		public dynamic ТипОснащенияКаталога => ParametersProvider.CatalogueAccessorieClass;
    }
 }

@@ -30,10 +30,10 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		{
 		}
 
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public dynamic Текст { get { return ParametersProvider.Text; } set { OnChanging(); ParametersProvider.Text = value; } }
 
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public dynamic Шифр { get { return ParametersProvider.Code; } set { OnChanging(); ParametersProvider.Code = value; } }
    }
 }

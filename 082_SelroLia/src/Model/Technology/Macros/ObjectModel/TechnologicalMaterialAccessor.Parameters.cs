@@ -33,7 +33,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
         /// Every setter follows the same order: OnChanging first, then the write. Keep that order
         /// in any property you add.
         /// </summary>
-        [Info(Language.Russian)]
+        [Info(Language.RU)]
         public object Наименование
         {
             get { return ParametersProvider.Name; }
@@ -42,14 +42,14 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             set { OnChanging(); ParametersProvider.Name = (dynamic)value; }
         }
 
-        [Info(Language.Russian)]
+        [Info(Language.RU)]
         public object Стоимость
         {
             get { return ParametersProvider.CostPerPart; }
             set { OnChanging(); ParametersProvider.CostPerPart = (dynamic)value; }
         }
 
-        [Info(Language.Russian, "Длина заготовки")]
+        [Info(Language.RU, "Длина заготовки")]
         public object ДлинаЗаготовки
         {
             // The provider member's spelling is used exactly as the provider declares it.
@@ -57,35 +57,35 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             set { OnChanging(); ParametersProvider.WorkpieceLenght = (dynamic)value; }
         }
 
-        [Info(Language.Russian, "Коэффициент использования материала")]
+        [Info(Language.RU, "Коэффициент использования материала")]
         public object КИМ
         {
             get { return ParametersProvider.UtilizationFactor; }
             set { OnChanging(); ParametersProvider.UtilizationFactor = (dynamic)value; }
         }
 
-        [Info(Language.Russian, "Масса заготовки")]
+        [Info(Language.RU, "Масса заготовки")]
         public object МассаЗаготовки
         {
             get { return ParametersProvider.WorkpieceMass; }
             set { OnChanging(); ParametersProvider.WorkpieceMass = (dynamic)value; }
         }
 
-        [Info(Language.Russian, "Норма расхода")]
+        [Info(Language.RU, "Норма расхода")]
         public object НормаРасхода
         {
             get { return ParametersProvider.ConsumptionRate; }
             set { OnChanging(); ParametersProvider.ConsumptionRate = (dynamic)value; }
         }
 
-        [Info(Language.Russian, "Ширина заготовки")]
+        [Info(Language.RU, "Ширина заготовки")]
         public object ШиринаЗаготовки
         {
             get { return ParametersProvider.WorkpieceWidth; }
             set { OnChanging(); ParametersProvider.WorkpieceWidth = (dynamic)value; }
         }
 
-        [Info(Language.Russian, "Единицы нормирования")]
+        [Info(Language.RU, "Единицы нормирования")]
         public object ЕН
         {
             get { return ParametersProvider.UnitRationing; }
@@ -96,7 +96,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
         /// The property name is what macros use, and the Info text is only its description.
         /// Renaming the property breaks existing macros.
         /// </summary>
-        [Info(Language.Russian, "Количество деталей, изготавливаемых из одной заготовки")]
+        [Info(Language.RU, "Количество деталей, изготавливаемых из одной заготовки")]
         public object КД
         {
             get { return ParametersProvider.NumberOfPartsProducedFromWorkpiece; }

@@ -74,7 +74,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
         /// Property names are the identifiers macros call. Renaming one breaks existing macro code,
         /// even when the Info text stays the same.
         /// </summary>
-        [Info(Language.Russian)]
+        [Info(Language.RU)]
         public object Номер
         {
             get { return ParametersProvider.Order; }
@@ -83,14 +83,14 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             set { OnChanging(); ParametersProvider.Order = (dynamic)value; }
         }
 
-        [Info(Language.Russian)]
+        [Info(Language.RU)]
         public object Наименование
         {
             get { return ParametersProvider.Name; }
             set { OnChanging(); ParametersProvider.Name = (dynamic)value; }
         }
 
-        [Info(Language.Russian)]
+        [Info(Language.RU)]
         public object Код
         {
             get { return ParametersProvider.Code; }
@@ -107,28 +107,28 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             set { OnChanging(); ParametersProvider.Index = (dynamic)value; }
         }
 
-        [Info(Language.Russian, "Количество одновременно изготавливаемых деталей")]
+        [Info(Language.RU, "Количество одновременно изготавливаемых деталей")]
         public object КОИД
         {
             get { return ParametersProvider.Koid; }
             set { OnChanging(); ParametersProvider.Koid = (dynamic)value; }
         }
 
-        [Info(Language.Russian, "Программа ЧПУ")]
+        [Info(Language.RU, "Программа ЧПУ")]
         public object ПрограммаЧПУ
         {
             get { return ParametersProvider.NCProgram; }
             set { OnChanging(); ParametersProvider.NCProgram = (dynamic)value; }
         }
 
-        [Info(Language.Russian, "Подготовительно-заключительное время")]
+        [Info(Language.RU, "Подготовительно-заключительное время")]
         public object Тпз
         {
             get { return ParametersProvider.PrepTime; }
             set { OnChanging(); ParametersProvider.PrepTime = (dynamic)value; }
         }
 
-        [Info(Language.Russian, "Штучное время")]
+        [Info(Language.RU, "Штучное время")]
         public object Тшт
         {
             get { return ParametersProvider.PieceTime; }
@@ -139,7 +139,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
         /// This property wraps the provider's Version member despite its Russian name. Both get and
         /// set go through the provider.
         /// </summary>
-        [Info(Language.Russian)]
+        [Info(Language.RU)]
         public object Вариант
         {
             get { return ParametersProvider.Version; }

@@ -33,7 +33,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		/// cast in each setter defers conversion to the provider property's stored type until run
 		/// time.
 		/// </summary>
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public object Наименование
 		{
 			get
@@ -53,7 +53,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 			}
 		}
 
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public object Значение
 		{
 			get
@@ -67,7 +67,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 				ParametersProvider.Value = (dynamic)value;
 			}
 		}
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public object Номинал
 		{
 			get
@@ -81,7 +81,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 				ParametersProvider.Nominal = (dynamic)value;
 			}
 		}
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public object Квалитет
 		{
 			get
@@ -99,7 +99,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		/// The second Info argument gives the full display name, since the property name is
 		/// abbreviated.
 		/// </summary>
-		[Info(Language.Russian, "Класс шероховатости")]
+		[Info(Language.RU, "Класс шероховатости")]
 		public object КлассШер
 		{
 			get
@@ -113,7 +113,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 				ParametersProvider.RoughnessClass = (dynamic)value;
 			}
 		}
-		[Info(Language.Russian, "Обозначение шероховатости")]
+		[Info(Language.RU, "Обозначение шероховатости")]
 		public object ОбозначениеШер
 		{
 			get
@@ -127,7 +127,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 				ParametersProvider.RoughnessDescription = (dynamic)value;
 			}
 		}
-		[Info(Language.Russian, "Припуск верхний")]
+		[Info(Language.RU, "Припуск верхний")]
 		public object ПрипускВ
 		{
 			get
@@ -142,7 +142,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 			}
 		}
 
-		[Info(Language.Russian, "Припуск нижний")]
+		[Info(Language.RU, "Припуск нижний")]
 		public object ПрипускН
 		{
 			// Getters return the provider value unconverted.

@@ -101,7 +101,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
         /// Name of technology
         /// <!-- ::DOC:: -->
         /// </value>
-        [Info(Language.Ru)]
+        [Info(Language.RU)]
         public dynamic Наименование
         {
             // The getter returns the provider's value typed as dynamic. Scripts therefore resolve
@@ -133,7 +133,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
         /// Denotation
         /// <!-- ::DOC:: -->
         /// </value>
-        [Info(Language.Ru)]
+        [Info(Language.RU)]
         public dynamic Обозначение
         {
             get => ParametersProvider.Denotation;
@@ -160,7 +160,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
         /// Letter
         /// <!-- ::DOC:: -->
         /// </value>
-        [Info(Language.Ru)]
+        [Info(Language.RU)]
         public dynamic Литера
         {
             get => ParametersProvider.Letter;
@@ -186,7 +186,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
         /// Package Number
         /// <!-- ::DOC:: -->
         /// </value>
-        [Info(Language.Ru, "Комплект ссылочной технологической документации")]
+        [Info(Language.RU, "Комплект ссылочной технологической документации")]
         public dynamic КомплектСсылочнойТД
         {
             get => ParametersProvider.RefPackageNum;
@@ -213,7 +213,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
         /// Package Number
         /// <!-- ::DOC:: -->
         /// </value>
-        [Info(Language.Ru, "Комплект технологической документации")]
+        [Info(Language.RU, "Комплект технологической документации")]
         public dynamic КомплектТД
         {
             get => ParametersProvider.DocPackageNum;
@@ -240,7 +240,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
         /// Integer amount
         /// <!-- ::DOC:: -->
         /// </value>
-        [Info(Language.Ru, "Объём в запуске")]
+        [Info(Language.RU, "Объём в запуске")]
         public dynamic ОбъемВЗапуске
         {
             // Reading returns the stored integer. Because the setter may have truncated a
@@ -275,7 +275,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
         /// Variant number
         /// <!-- ::DOC:: -->
         /// </value>
-        [Info(Language.Ru)]
+        [Info(Language.RU)]
         public dynamic Вариант
         {
             get => ParametersProvider.Version;
@@ -303,7 +303,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
         /// Real number
         /// <!-- ::DOC:: -->
         /// </value>
-        [Info(Language.Ru, "Масса детали")]
+        [Info(Language.RU, "Масса детали")]
         public dynamic МассаДетали
         {
             get => ParametersProvider.DseMass;
@@ -332,7 +332,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
         /// Real number
         /// <!-- ::DOC:: -->
         /// </value>
-        [Info(Language.Ru, "Суммарное штучное время")]
+        [Info(Language.RU, "Суммарное штучное время")]
         public dynamic СуммарноеТшт
         {
             get => ParametersProvider.SumPieceTime;
@@ -361,7 +361,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
         /// Real number
         /// <!-- ::DOC:: -->
         /// </value>
-        [Info(Language.Ru, "Суммарное подготовительно-заключительное время")]
+        [Info(Language.RU, "Суммарное подготовительно-заключительное время")]
         public dynamic СуммарноеТпз
         {
             get => ParametersProvider.SumPrepTime;

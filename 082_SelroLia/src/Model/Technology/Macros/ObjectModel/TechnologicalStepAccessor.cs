@@ -98,32 +98,32 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		/// <summary>
 		/// Номер перехода.
 		/// </summary>
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public Object Номер { get { return this.ParametersProvider.Order; } set { this.OnChanging(); this.ParametersProvider.Order = (dynamic) value; } } 
 		
 		/// <summary>
 		/// Текст перехода.
 		/// </summary>
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public Object Текст { get { return this.ParametersProvider.Text; } set { } } 
 
 
 		/// <summary>
 		/// Шаблон для технологического перехода.
 		/// </summary>
-		[Info(Language.Russian, "Шаблон текст")]
+		[Info(Language.RU, "Шаблон текст")]
 		public Object ШаблонТекст { get { return this.ParametersProvider.TextTemplate; } set { this.OnChanging(); this.ParametersProvider.TextTemplate = (dynamic) value; } } 
 
 		/// <summary>
 		/// Основное время.
 		/// </summary>
-		[Info(Language.Russian, "Основное время")]
+		[Info(Language.RU, "Основное время")]
 		public Object То { get { return this.ParametersProvider.BaseTime; } set { this.OnChanging(); this.ParametersProvider.BaseTime = (dynamic) value; } } 
 
 		/// <summary>
 		/// Вспомогательное время.
 		/// </summary>
-		[Info(Language.Russian, "Вспомогательное время")]
+		[Info(Language.RU, "Вспомогательное время")]
 		public Object Тв { get { return this.ParametersProvider.AdditionalTime; } set { this.OnChanging(); this.ParametersProvider.AdditionalTime = (dynamic) value; } } 
 		
 		/// <summary>
@@ -134,7 +134,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		/// <summary>
 		/// Модификация.
 		/// </summary>
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public Object Вариант { get { return this.ParametersProvider.Version; } set { this.OnChanging(); this.ParametersProvider.Version = (dynamic) value; } }  
 		#endregion
 	}

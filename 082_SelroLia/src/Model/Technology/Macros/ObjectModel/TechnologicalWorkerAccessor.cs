@@ -35,49 +35,49 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		/// <summary>
 		/// Коэффициент штучного времени
 		/// </summary>
-		[Info(Language.Russian, "Коэффициент штучного времени")]
+		[Info(Language.RU, "Коэффициент штучного времени")]
 		public Object Кшт { get { return this.ParametersProvider.PieceTimeRatio; } set { this.OnChanging(); this.ParametersProvider.PieceTimeRatio = (dynamic) value; } } 
 		
 		/// <summary>
 		/// Подготовительно-заключительное время
 		/// </summary>
-		[Info(Language.Russian, "Подготовительно-заключительное время")]
+		[Info(Language.RU, "Подготовительно-заключительное время")]
 		public Object Тпз { get { return this.ParametersProvider.PrepTime; } set { this.OnChanging(); this.ParametersProvider.PrepTime = (dynamic) value; } } 
 		
 		/// <summary>
 		/// Степень механизации
 		/// </summary>
-		[Info(Language.Russian, "Степень механизации")]
+		[Info(Language.RU, "Степень механизации")]
 		public Object СМ { get { return this.ParametersProvider.Mechanization; } set { this.OnChanging(); this.ParametersProvider.Mechanization = (dynamic) value; } } 
 		
 		/// <summary>
 		/// Штучное время исполнителя
 		/// </summary>
-		[Info(Language.Russian, "Штучное время")]
+		[Info(Language.RU, "Штучное время")]
 		public Object Тшт { get { return this.ParametersProvider.PieceTime; } set { this.OnChanging(); this.ParametersProvider.PieceTime = (dynamic) value; } } 
 						
 		/// <summary>
 		/// Единицы нормирования
 		/// </summary>
-		[Info(Language.Russian, "Единицы нормирования")]
+		[Info(Language.RU, "Единицы нормирования")]
 		public Object ЕН { get { return this.ParametersProvider.UnitRationing; } set { this.OnChanging(); this.ParametersProvider.UnitRationing = (dynamic) value; } } 
 		
 		/// <summary>
 		/// Количество рабочих
 		/// </summary>
-		[Info(Language.Russian, "Количество рабочих")]
+		[Info(Language.RU, "Количество рабочих")]
 		public Object КолРабочих { get { return this.ParametersProvider.NumberOfWorkers; } set { this.OnChanging(); this.ParametersProvider.NumberOfWorkers = (dynamic) value; } } 
 		
 		/// <summary>
 		/// Разряд рабочего
 		/// </summary>
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public Object Разряд { get { return this.ParametersProvider.CategoryOfWorker; } set { this.OnChanging(); this.ParametersProvider.CategoryOfWorker = (dynamic) value; } } 
 				
 		/// <summary>
 		/// Условия труда для рабочего
 		/// </summary>
-		[Info(Language.Russian, "Условия труда")]
+		[Info(Language.RU, "Условия труда")]
 		public Object УсловияТруда { get { return this.ParametersProvider.LabourConditions; } set { this.OnChanging(); this.ParametersProvider.LabourConditions = (dynamic) value; } }
 		#endregion
 	}

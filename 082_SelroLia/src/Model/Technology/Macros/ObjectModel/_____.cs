@@ -9,7 +9,7 @@ using SelroLia.Model.Technology.References.Resources;
 
 namespace SelroLia.Model.Technology.Macros.ObjectModel
 {
-    [TypeInfo(Language.Rus)]
+    [TypeInfo(Language.RU)]
     public class Режим : ProcessingModeAccessor
     {
         private Режим(ObjectAccessor source) : base(source)
@@ -35,7 +35,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             return context.GetObjectFromContext<Режим>(source) ?? new Режим(source);
         }
 
-        [Info(Language.Rus)]
+        [Info(Language.RU)]
         public static explicit operator Режим(Объект @object)
         {
             // A null argument, or one that is not an ObjectAccessor, yields null without reaching

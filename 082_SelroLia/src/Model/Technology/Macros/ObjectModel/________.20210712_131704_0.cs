@@ -9,7 +9,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 	/// <summary>
 	/// Представляет технологический параметр.
 	/// </summary>
-	[TypeInfo(Language.Russian)]
+	[TypeInfo(Language.RU)]
 	public class Параметр : ObjectModel.TechnologicalParameterAccessor
 	{
 		#region Constructors
@@ -72,7 +72,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		#endregion
 		#region Overriden conversion operators
 		/// <inheritdoc/>
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		static public explicit operator Параметр(SelroLia.DOCs.Model.Macros.ObjectModel.Объект @object)
 		{
 			// The cast to Object compares by reference and bypasses any == defined on Объект. Only

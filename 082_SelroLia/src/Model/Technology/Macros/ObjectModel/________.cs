@@ -13,7 +13,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 {
     #region Переход
 
-    [TypeInfo(Language.Russian)]
+    [TypeInfo(Language.RU)]
     public partial class Переход : TechnologicalStepAccessor
     {
         #region Конструкторы
@@ -47,7 +47,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 
         #region Операции
 
-        [Info(Language.Russian)]
+        [Info(Language.RU)]
         public Операция Операция
         {
             get
@@ -56,7 +56,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             }
         }
         
-        [Info(Language.Russian)]
+        [Info(Language.RU)]
         public Объект Эскиз
         {
             get
@@ -67,7 +67,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             }
         }
         
-        [Info(Language.Russian)]
+        [Info(Language.RU)]
         public Оснащение[] Оснащение
         {
             get
@@ -78,7 +78,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             }
         }
         
-        [Info(Language.Russian)]
+        [Info(Language.RU)]
         public Материал[] Материалы
         {
             get
@@ -87,7 +87,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             }
         }
         
-        [Info(Language.Russian)]
+        [Info(Language.RU)]
         public Параметр[] Параметры
         {
             get
@@ -96,7 +96,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             }
         }
         
-        [Info(Language.Russian)]
+        [Info(Language.RU)]
         public Режим[] Режимы
         {
             get
@@ -105,7 +105,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             }
         }
         
-        [Info(Language.Russian)]
+        [Info(Language.RU)]
         public Инструкция[] Инструкции
         {
             get
@@ -114,7 +114,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             }
         }
         
-        [Info(Language.Russian, "Технологический элемент перехода")]
+        [Info(Language.RU, "Технологический элемент перехода")]
         public ТехнологическийЭлемент ТехнологическийЭлемент
         {
             get
@@ -123,7 +123,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             }
         }
         
-        [Info(Language.Russian, "Создать параметр", EndsWithSemicolon = true)]
+        [Info(Language.RU, "Создать параметр", EndsWithSemicolon = true)]
         public Параметр СоздатьПараметр()
         {
             // The cast selects the Параметр overload, so every way of creating a parameter runs
@@ -138,7 +138,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             return СоздатьПараметр((Параметр)параметр);
         }
         
-        [Info(Language.Russian, "Создать параметр (параметр)", EndsWithSemicolon = true)]
+        [Info(Language.RU, "Создать параметр (параметр)", EndsWithSemicolon = true)]
         public Параметр СоздатьПараметр(Параметр параметр)
         {
             // The step is notified before the new object is created, and the new accessor gets
@@ -149,7 +149,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             return obj;
         }
         
-        [Info(Language.Russian, "Создать режим", EndsWithSemicolon = true)]
+        [Info(Language.RU, "Создать режим", EndsWithSemicolon = true)]
         public Режим СоздатьРежим(string параметрОбработки)
         {
             OnChanging();
@@ -158,7 +158,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             return obj;
         }
         
-        [Info(Language.Russian, "Создать оснащение (фильтр)", EndsWithSemicolon = true)]
+        [Info(Language.RU, "Создать оснащение (фильтр)", EndsWithSemicolon = true)]
         public Оснащение СоздатьОснащение(string фильтр)
         {
             OnChanging();
@@ -167,7 +167,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             return obj;
         }
         
-        [Info(Language.Russian, "Создать оснащение (объект сто)", EndsWithSemicolon = true)]
+        [Info(Language.RU, "Создать оснащение (объект сто)", EndsWithSemicolon = true)]
         public Оснащение СоздатьОснащение(Объект сто)
         {
             OnChanging();
@@ -184,7 +184,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 
     public partial class Переход
     {
-        [Info(Language.Russian)]
+        [Info(Language.RU)]
         public static explicit operator Переход(Объект @object)
         {
             // Null converts to null. The conversion applies only when the underlying object is a

@@ -9,7 +9,7 @@ using SelroLia.Model.Technology.References.Resources;
 
 namespace SelroLia.Model.Technology.Macros.ObjectModel
 {
-    [TypeInfo(Language.Rus)]
+    [TypeInfo(Language.RU)]
     public class Оснащение : TechnologicalEquipmentAccessor
     {
         private Оснащение(ObjectAccessor source) : base(source)
@@ -33,7 +33,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             return context.GetObjectFromContext<Оснащение>(source) ?? new Оснащение(source);
         }
 
-        [Info(Language.Rus)]
+        [Info(Language.RU)]
         public static explicit operator Оснащение(Объект @object)
         {
             return (@object as ObjectAccessor)?.CastTo(obj => obj is ITechnologicalEquipmentParametersProvider, CreateInstance);

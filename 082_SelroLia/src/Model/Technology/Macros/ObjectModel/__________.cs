@@ -10,7 +10,7 @@ using SelroLia.Model.Technology.TechnologicalElements.Instructions;
 
 namespace SelroLia.Model.Technology.Macros.ObjectModel
 {
-    [TypeInfo(Language.Rus)]
+    [TypeInfo(Language.RU)]
     public class Инструкция : TechnologicalInstructionAccessor
     {
         private Инструкция(ObjectAccessor source) : base(source)
@@ -33,7 +33,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             return context.GetObjectFromContext<Инструкция>(source) ?? new Инструкция(source);
         }
 
-        [Info(Language.Rus)]
+        [Info(Language.RU)]
         public static explicit operator Инструкция(Объект @object)
         {
             // Null or non-ObjectAccessor arguments give null before CastTo is called.

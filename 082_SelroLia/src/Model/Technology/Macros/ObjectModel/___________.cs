@@ -10,7 +10,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 	using DOCs.Model.Macros.ObjectModel.Types;
 	using DOCs.Model.References;
 	
-	[TypeInfo(Language.Russian)]
+	[TypeInfo(Language.RU)]
 	public class Исполнитель : TechnologicalWorkerAccessor
 	{
 		private Исполнитель(ObjectAccessor source) : base(source) { }
@@ -39,11 +39,11 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 			return context.GetObjectFromContext<Исполнитель>(source) ?? new Исполнитель(source);
 		}
 		
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public Объект Профессия { get { return SelroLia.DOCs.Model.Macros.ObjectModel.Объект.CreateInstance(this.ParametersProvider.Profession, this.Context); } }
 		
 		
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public static explicit operator Исполнитель(Объект @object)
 		{
 			// A null Объект yields null. The predicate admits only objects implementing

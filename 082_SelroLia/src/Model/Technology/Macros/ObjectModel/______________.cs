@@ -13,7 +13,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 	///<summary>
 	///Выбор заготовки
 	///</summary>
-	[TypeInfo(Language.Russian, "Выбор заготовки")]
+	[TypeInfo(Language.RU, "Выбор заготовки")]
 	public class ВыборЗаготовки : PieceSelectionAccessor
 	{
 		/// <summary>
@@ -44,12 +44,12 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		///<summary>
 		///Эскиз
 		///</summary>
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public Объект Эскиз { get { return Объект.CreateInstance((ReferenceObject)ParametersProvider.Sketch, Context); } }
 		///<summary>
 		///Чертеж заготовки
 		///</summary>
-		[Info(Language.Russian, "Чертеж заготовки")]
+		[Info(Language.RU, "Чертеж заготовки")]
 		public Объект ЧертежЗаготовки { get { return Объект.CreateInstance((ReferenceObject)ParametersProvider.PieceDrawing, Context); } set {
 			OnChanging();
 			// 'as' turns a value that is not a file object into a null drawing instead of
@@ -59,17 +59,17 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		///<summary>
 		///Параметры
 		///</summary>
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public Параметр[] Параметры { get { return ParametersProvider.Parameters.Select(o => SelroLia.Model.Technology.Macros.ObjectModel.Параметр.CreateInstance(o, Context)).ToArray(); } }
 		///<summary>
 		///Параметры заготовки
 		///</summary>
-		[Info(Language.Russian, "Параметры заготовки")]
+		[Info(Language.RU, "Параметры заготовки")]
 		public Параметр[] ПараметрыЗаготовки { get { return ParametersProvider.PieceParameters.Select(o => SelroLia.Model.Technology.Macros.ObjectModel.Параметр.CreateInstance(o, Context)).ToArray(); } }
 		///<summary>
 		///Создать параметр
 		///</summary>
-		[SelroLia.DOCs.Model.Macros.ObjectModel.Types.Info(Language.Russian, "Создать параметр", EndsWithSemicolon = true)]
+		[SelroLia.DOCs.Model.Macros.ObjectModel.Types.Info(Language.RU, "Создать параметр", EndsWithSemicolon = true)]
 		public Параметр СоздатьПараметр()
 		{
 			// Casting null picks the Параметр overload, so the call is not ambiguous between the
@@ -86,7 +86,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		///<summary>
 		///Создать параметр
 		///</summary>
-		[SelroLia.DOCs.Model.Macros.ObjectModel.Types.Info(Language.Russian, "Создать параметр (параметр)", EndsWithSemicolon = true)]
+		[SelroLia.DOCs.Model.Macros.ObjectModel.Types.Info(Language.RU, "Создать параметр (параметр)", EndsWithSemicolon = true)]
 		public Параметр СоздатьПараметр(Параметр параметр)
 		{
 			// OnChanging must run before the provider is modified.
@@ -100,7 +100,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		///<summary>
 		///Создать параметр заготовки
 		///</summary>
-		[SelroLia.DOCs.Model.Macros.ObjectModel.Types.Info(Language.Russian, "Создать параметр заготовки", EndsWithSemicolon = true)]
+		[SelroLia.DOCs.Model.Macros.ObjectModel.Types.Info(Language.RU, "Создать параметр заготовки", EndsWithSemicolon = true)]
 		public Параметр СоздатьПараметрЗаготовки()
 		{
 			// Casting null picks the Параметр overload, so the call is not ambiguous between the
@@ -117,7 +117,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		///<summary>
 		///Создать параметр заготовки
 		///</summary>
-		[SelroLia.DOCs.Model.Macros.ObjectModel.Types.Info(Language.Russian, "Создать параметр заготовки (параметр)", EndsWithSemicolon = true)]
+		[SelroLia.DOCs.Model.Macros.ObjectModel.Types.Info(Language.RU, "Создать параметр заготовки (параметр)", EndsWithSemicolon = true)]
 		public Параметр СоздатьПараметрЗаготовки(Параметр параметр)
 		{
 			OnChanging();
@@ -129,14 +129,14 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		/// <summary>
 		/// Подключить чертеж к документу
 		/// </summary>
-		[Info(Language.Russian, "Подключить чертеж к документу (документ)")]
+		[Info(Language.RU, "Подключить чертеж к документу (документ)")]
 		public void ПодключитьЧертежКДокументу(Объект документ)
 		{
 			OnChanging();
 			// This direct cast throws if the object is not an engineering document.
 			AttachDrawingToDocument((EngineeringDocumentObject)(ReferenceObject)(ObjectAccessor)документ);
 		}
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public static explicit operator ВыборЗаготовки(Объект @object)
 		{
 			// A null script object converts to null instead of throwing.

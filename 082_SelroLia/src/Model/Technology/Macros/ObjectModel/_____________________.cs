@@ -19,7 +19,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		protected TechnologyInputDialogAccessor(ObjectAccessor source) : base(source) { }
 	}
 	
-	[TypeInfo(Language.Russian, "Диалог ввода технологии")]
+	[TypeInfo(Language.RU, "Диалог ввода технологии")]
 	public class ДиалогВводаТехнологии : TechnologyInputDialogAccessor
 	{
 		private ДиалогВводаТехнологии(UserDialogObject @object, MacroContext context) : base(@object, context) { }
@@ -46,7 +46,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		}
 		
 
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public static explicit operator ДиалогВводаТехнологии(Объект @object)
 		{
 			// A null Объект yields null. Only UserDialogObject instances pass the predicate.

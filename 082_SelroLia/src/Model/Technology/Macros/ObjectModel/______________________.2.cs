@@ -9,7 +9,7 @@ using SelroLia.Model.Technology.Macros.ObjectModel;
 
 namespace SelroLia.Model.Technology.Macros.ObjectModel
 {
-	[TypeInfo(Language.Russian, "Технологический процесс")]
+	[TypeInfo(Language.RU, "Технологический процесс")]
 	public class ТехнологическийПроцесс : TechnologicalProcessAccessor
 	{
 	#region Объект конструкторов
@@ -64,7 +64,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 			return context.GetObjectFromContext<ТехнологическийПроцесс>(source) ?? new ТехнологическийПроцесс(source);
 		}
 
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public static explicit operator ТехнологическийПроцесс(Объект @object)
 		{
 			// The cast succeeds only for objects that implement the process parameters provider.
@@ -86,10 +86,10 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 
 	#endregion
 
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public Объект Эскиз { get { return Объект.CreateInstance((ReferenceObject)ParametersProvider.Sketch, Context); } }
 
-		[Info(Language.Russian, "Производственное подразделение")]
+		[Info(Language.RU, "Производственное подразделение")]
 		public Объект ПроизводственноеПодразделение { get { return Объект.CreateInstance((ReferenceObject)ParametersProvider.ProductionUnit, Context); } }
 
 		#region Параметры класса
@@ -97,35 +97,35 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		/// <summary>
 		/// Each read builds a new array, so changing the array does not change the process.
 		/// </summary>
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public Операция[] Операции { get { return ParametersProvider.Operations.Select(o => Операция.CreateInstance(o, Context)).ToArray(); } }
 
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public global::SelroLia.Model.Technology.Macros.ObjectModel.Оснащение[] Оснащение { get { return ParametersProvider.Equipments.Select(o => global::SelroLia.Model.Technology.Macros.ObjectModel.Оснащение.CreateInstance(o, Context)).ToArray(); } }
 
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public Материал[] Материалы { get { return ParametersProvider.Materials.Select(o => Материал.CreateInstance(o, Context)).ToArray(); } }
 
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public Инструкция[] Инструкции { get { return ParametersProvider.Instructions.Select(o => Инструкция.CreateInstance(o, Context)).ToArray(); } }
 
-		[Info(Language.Russian, "Изготавливаемые ДСЕ")]
+		[Info(Language.RU, "Изготавливаемые ДСЕ")]
 		public Объекты ИзготавливаемыеДСЕ { get { return new Объекты((IEnumerable<ReferenceObject>)ParametersProvider.ProducedDSE, Context); } }
 
-		[Info(Language.Russian, "Общий технологический процесс")]
+		[Info(Language.RU, "Общий технологический процесс")]
 		public ТехнологическийПроцесс ОбщийТехнологическийПроцесс { get { return CreateInstance(ParametersProvider.CommonTechnologicalProcess, Context); } }
 
-		[Info(Language.Russian, "Технологические элементы")]
+		[Info(Language.RU, "Технологические элементы")]
 		public ТехнологическийЭлемент[] ТехнологическиеЭлементы { get { return ParametersProvider.TechnologicalElements.Select(o => ТехнологическийЭлемент.CreateInstance(o, Context)).ToArray(); } }
 
-		[Info(Language.Russian)]
+		[Info(Language.RU)]
 		public Параметр[] Параметры { get { return ParametersProvider.Parameters.Select(o => global::SelroLia.Model.Technology.Macros.ObjectModel.Параметр.CreateInstance(o, Context)).ToArray(); } }
 
 		#endregion
 
 	#region Методы класса
 
-		[Info(Language.Russian, "Создать параметр", EndsWithSemicolon = true)]
+		[Info(Language.RU, "Создать параметр", EndsWithSemicolon = true)]
 		public Параметр СоздатьПараметр() { return СоздатьПараметр((Параметр)null); }
 
 		/// <summary>
@@ -137,10 +137,10 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		/// Call OnChanging before the parameter is created and OnCreated after it is wrapped. The
 		/// argument is passed on to CreateParameter, and the parameterless overload passes null.
 		/// </summary>
-		[Info(Language.Russian, "Создать параметр (параметр)", EndsWithSemicolon = true)]
+		[Info(Language.RU, "Создать параметр (параметр)", EndsWithSemicolon = true)]
 		public Параметр СоздатьПараметр(Параметр параметр) { OnChanging(); Параметр e = Параметр.CreateInstance(CreateParameter(параметр), Context); e.OnCreated(); return e;}
 
-		[Info(Language.Russian, "Создать операцию", EndsWithSemicolon = true)]
+		[Info(Language.RU, "Создать операцию", EndsWithSemicolon = true)]
 		public Операция СоздатьОперацию() { return СоздатьОперацию((Операция)null); }
 
 		public Операция СоздатьОперацию(SelroLia.DOCs.Model.Macros.ObjectModel.Объект операция) { return СоздатьОперацию((Операция)операция); }
@@ -149,7 +149,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		/// Same order as parameter creation: OnChanging first, then create and wrap, then
 		/// OnCreated.
 		/// </summary>
-		[Info(Language.Russian, "Создать операцию (операция)", EndsWithSemicolon = true)]
+		[Info(Language.RU, "Создать операцию (операция)", EndsWithSemicolon = true)]
 		public Операция СоздатьОперацию(Операция операция) { OnChanging(); Операция e = Операция.CreateInstance(CreateOperation(операция), Context); e.OnCreated(); return e;}
 	#endregion
 	#endregion

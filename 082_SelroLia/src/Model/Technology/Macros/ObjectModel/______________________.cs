@@ -14,7 +14,7 @@ using SelroLia.Model.Technology.References.Resources;
 
 namespace SelroLia.Model.Technology.Macros.ObjectModel
 {
-    [TypeInfo(Language.Rus, "Технологический элемент")]
+    [TypeInfo(Language.RU, "Технологический элемент")]
     public class ТехнологическийЭлемент : TechnologicalElementAccessor
     {
         #region Конструкторы
@@ -40,7 +40,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             return context.GetObjectFromContext<ТехнологическийЭлемент>(source) ?? new ТехнологическийЭлемент(source);
         }
 
-        [Info(Language.Rus)]
+        [Info(Language.RU)]
         public static explicit operator ТехнологическийЭлемент(Объект @object)
         {
             // Only ObjectAccessor arguments reach CastTo; null or any other type gives null.
@@ -55,10 +55,10 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 
         #region Свойства
 
-        [Info(Language.Rus, "Технологический процесс")]
+        [Info(Language.RU, "Технологический процесс")]
         public ТехнологическийПроцесс ТехнологическийПроцесс => ТехнологическийПроцесс.CreateInstance(ParametersProvider.TechnologicalProcess, Context);
 
-        [Info(Language.Rus)]
+        [Info(Language.RU)]
         public Параметр[] Параметры => ParametersProvider.Parameters.Select(o => Параметр.CreateInstance(o, Context)).ToArray();
         #endregion
 
@@ -66,7 +66,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 
         #region СоздатьПараметр
 
-        [Info(Language.Rus, "Создать параметр", EndsWithSemicolon = true)]
+        [Info(Language.RU, "Создать параметр", EndsWithSemicolon = true)]
         public Параметр СоздатьПараметр()
         {
             // Delegates to the main overload with a null parameter.
@@ -78,7 +78,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             return СоздатьПараметр((Параметр)параметр);
         }
 
-        [Info(Language.Rus, "Создать параметр (параметр)", EndsWithSemicolon = true)]
+        [Info(Language.RU, "Создать параметр (параметр)", EndsWithSemicolon = true)]
         public Параметр СоздатьПараметр(Параметр параметр)
         {
             // OnChanging runs before the parameter is created, and OnCreated runs only after it is
