@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using SelroLia.DOCs.Common;
@@ -15,6 +16,8 @@ using SelroLia.DOCs.RPC.Server;
 using SelroLia.DOCs.RPC.Services;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.PdmFramework.Login;
+using Application = System.Windows.Forms.Application;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCs.FilePreview.Provider
 {
@@ -242,7 +245,9 @@ namespace SelroLia.DOCs.FilePreview.Provider
             // The parent opens this handle and waits on it, so the event is set only after the
             // host runs; signalling earlier would let the parent connect to a pipe that is not
             // listening yet.
-            if (!string.IsNullOrEmpty(_owner))
+            // Mono keeps named events inside one process: elsewhere than on Windows the parent
+            // cannot see this one, and its first call waits for the pipe instead.
+            if (!string.IsNullOrEmpty(_owner) && RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
             {
                 // Сигналим параенту что мы проинициализировались и он может начинать использовать службу
                 using (var ewh = EventWaitHandle.OpenExisting("SelroLiaDOCsFilePreview_" + _owner))
@@ -313,7 +318,11 @@ namespace SelroLia.DOCs.FilePreview.Provider
             {
                 ProductConfiguration.SetCurrentThreadCulture();
 
-                ((Process)state).WaitForExit();
+                // Mono's WaitForExit returns at once for a process this one did not start, so the
+                // parent is watched by polling.
+                var owner = (Process)state;
+                while (!owner.HasExited)
+                    Thread.Sleep(1000);
             }
             catch (Exception)
             {

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Errors;
+using SelroLia.DOCs.Data;
 using SelroLia.DOCs.FilePreview.Controls;
 using SelroLia.DOCs.Model.FilePreview.Contract;
 using SelroLia.DOCs.Model.FilePreview.Contract.QueryFilePreview;

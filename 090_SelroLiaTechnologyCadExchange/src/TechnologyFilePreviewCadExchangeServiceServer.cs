@@ -7,6 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
 using SelroLia.DOCs.Common.Errors;
+using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Model.FilePreview.CADInteraction;
 using SelroLia.DOCs.Model.FilePreview.Contract.TechnologyCadExchangeService;

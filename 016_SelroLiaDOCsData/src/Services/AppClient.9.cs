@@ -120,6 +120,6 @@ namespace SelroLia.DOCs.Data.Services
         /// "SelroLia.DOCs.Data.Services", name "App". Code that reads AppClient.Info gets this
         /// value, not the base one.
         /// </summary>
-        public static new ServiceInfo Info { get; } = new ServiceInfo( "SelroLia.DOCs.Data.Services", "App", InstanceMode.PerCall, TransferMode.Streamed );
+        public static new ServiceInfo Info { get; } = new ServiceInfo( "SelroLia.DOCs.Data.Services", "App", InstanceMode.PerSession, TransferMode.Streamed );
     }
 }

@@ -38,12 +38,13 @@ namespace SelroLia.DOCs.Data.Services
     public abstract class AppServer : ServiceServer
     {
         /// <summary>
-        /// Service descriptor for this contract. It uses InstanceMode.PerCall and
+        /// Service descriptor for this contract. It uses InstanceMode.PerSession (the server's
+        /// instance keeps the session Connect opened for the calls after it) and
         /// TransferMode.Streamed, so operations below that take or return Stream, or that use
         /// RequestReader and ResponseWriter, depend on the streamed transfer mode. The static is
         /// created once and shared by all instances.
         /// </summary>
-        public static ServiceInfo Info { get; } = new ServiceInfo("SelroLia.DOCs.Data.Services", "App", InstanceMode.PerCall, TransferMode.Streamed);
+        public static ServiceInfo Info { get; } = new ServiceInfo("SelroLia.DOCs.Data.Services", "App", InstanceMode.PerSession, TransferMode.Streamed);
 
         /// <summary>
         /// Browsable(false) and EditorBrowsable(Never) hide this from designers and IntelliSense.

@@ -68,7 +68,8 @@ namespace SelroLia.DOCs.GRPC.Communication
 		public bool IsConnected
 		{
 			[MethodImpl(MethodImplOptions.AggressiveInlining)]
-			get { return _envelope.State == ServiceState.Run && _envelope.SessionId != null; }
+			// The envelope is Opened once its channel is open (S_OpenChannel); nothing sets it to Run.
+			get { return (_envelope.State == ServiceState.Opened || _envelope.State == ServiceState.Run) && _envelope.SessionId != null; }
 		}
 
 		private DedicatedThreadExecutor ThreadExecutor => _threadExecutor ?? (_threadExecutor = new DedicatedThreadExecutor("GRPC client", -1));

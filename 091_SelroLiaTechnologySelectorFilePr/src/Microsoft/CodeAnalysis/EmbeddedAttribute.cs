@@ -2,7 +2,7 @@ using System;
 
 namespace Microsoft.CodeAnalysis
 {
-    internal sealed class EmbeddedAttribute : Attribute
+    internal sealed partial class EmbeddedAttribute : Attribute
     {
     }
 }

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using SelroLia.DOCs.Common;
@@ -157,8 +158,10 @@ namespace SelroLia.DOCs.Model.FilePreview.Service.Viewer
                         info.Process = StartProcess(providerFilePath, args);
 
                         // Polls once a second so that an exited or hung process is noticed instead
-                        // of waiting for ever.
-                        while (!mutex.WaitOne(_checkExitedDelay))
+                        // of waiting for ever. Mono keeps named events inside one process: elsewhere
+                        // than on Windows the provider cannot set this one, and the pipe client's
+                        // connect waits for the provider's pipe instead.
+                        while (RuntimeInformation.IsOSPlatform(OSPlatform.Windows) && !mutex.WaitOne(_checkExitedDelay))
                         {
                             if (info.Process.HasExited || DateTime.Now - startedTime > _timeout)
                             {
