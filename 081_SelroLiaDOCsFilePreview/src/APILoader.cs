@@ -13,6 +13,7 @@ using SelroLia.DOCs.Model.Workspaces.Folders;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.Model;
 using static SelroLia.Application;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCsFilePreview
 {
@@ -163,7 +164,7 @@ namespace SelroLia.DOCsFilePreview
                 return false;
             }
 
-            SelroLia.DOCs.Common.Windows.DispatcherHelper.Initialize();
+            DispatcherHelper.Initialize();
             return true;
         }
 

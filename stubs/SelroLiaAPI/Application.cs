@@ -15,6 +15,11 @@ namespace SelroLia
         public static ApplicationSettings Settings { get; } = new ApplicationSettings();
 
         /// <summary>
+        /// How the documents' file links are refreshed when a document opens.
+        /// </summary>
+        public static FileLinksRefreshMode FileLinksAutoRefresh { get; set; }
+
+        /// <summary>
         /// Asks for a session with the licence named in the setup. No licence is present here, so
         /// the answer is always false.
         /// </summary>
@@ -50,6 +55,12 @@ namespace SelroLia
             return null;
         }
 
+        public static Document NewDocument(string prototypeFile)
+        {
+            CheckSession();
+            return null;
+        }
+
         private static void CheckSession()
         {
             if (!_sessionStarted)
@@ -62,7 +73,18 @@ namespace SelroLia
         public enum License
         {
             System,
-            IntegratedWithDOCs
+            IntegratedWithDOCs,
+            // the names of this licence pair in other API versions
+            Default = System,
+            DOCs = IntegratedWithDOCs
+        }
+
+        /// <summary>
+        /// The DOCs API the oldest CAD versions are told to use.
+        /// </summary>
+        public enum DOCsVersion
+        {
+            SelroLia90
         }
 
         public bool Enable3D { get; set; }
@@ -72,6 +94,21 @@ namespace SelroLia
         public bool EnableDOCs { get; set; }
         public string DOCsRegistryKeyName { get; set; }
         public License ProtectionLicense { get; set; }
+        public string DOCsProductName { get; set; }
+        public Language DOCsLanguage { get; set; }
+        public DOCsVersion DOCsAPIVersion { get; set; }
+    }
+
+    public enum Language
+    {
+        Russian,
+        English
+    }
+
+    public enum FileLinksRefreshMode
+    {
+        Auto,
+        Manual
     }
 
     public class ApplicationSettings

@@ -13,7 +13,7 @@ namespace SelroLia.Technology.SelectorFilePreviewPlugin.FilePreviewSide
         {
             try
             {
-                APILoader.Initialize(almFromTemp: false, clfFromTemp: false, alpFromApp: true);
+                APILoader.Initialize(false, false, true);
             }
             catch
             {

@@ -66,7 +66,7 @@ namespace SelroLia.FilePreview.Cad
             {
                 if (!_isCheckInitialized)
                 {
-                    _isInitialized = APILoader.Initialize(isAnyCPUMode: isAnyCPUMode);
+                    _isInitialized = APILoader.Initialize(anyCPUMode: isAnyCPUMode);
                     _isCheckInitialized = true;
                 }
             }
