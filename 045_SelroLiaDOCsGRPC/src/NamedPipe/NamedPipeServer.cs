@@ -29,7 +29,10 @@ namespace SelroLia.DOCs.GRPC.NamedPipe
 		public NamedPipeServer(string pipeName, int maxConnections)
 		{
 			_pipeName = pipeName;
-			_freeConnections = new SemaphoreSlim(maxConnections > 0 ? maxConnections : int.MaxValue);
+			// maxConnections counts pipe instances (clients); here every call has a connection of its
+			// own and a client's feedback and notification calls stay open for its session, so one
+			// client with one instance needs a connection for each of them and one for its calls.
+			_freeConnections = new SemaphoreSlim(maxConnections > 0 ? maxConnections + 1 : int.MaxValue);
 			ServiceBinder = new Binder(this);
 		}
 

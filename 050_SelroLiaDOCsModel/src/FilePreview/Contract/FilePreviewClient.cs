@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.Model.FilePreview.Contract
 		/// Service name and namespace must stay identical to FilePreviewServer.Info, or client and
 		/// server will not bind to the same service.
 		/// </summary>
-		public static ServiceInfo Info { get; } = new ServiceInfo("SelroLia.DOCs.Model.FilePreview.Contract", "FilePreview", InstanceMode.PerCall);
+		public static ServiceInfo Info { get; } = new ServiceInfo("SelroLia.DOCs.Model.FilePreview.Contract", "FilePreview", InstanceMode.PerSession);
 
 		/// <summary>
 		/// The AttachedTo name is the wire identifier. Renaming it without changing the server's

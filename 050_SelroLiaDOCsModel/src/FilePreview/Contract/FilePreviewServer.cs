@@ -17,11 +17,10 @@ namespace SelroLia.DOCs.Model.FilePreview.Contract
 	public abstract class FilePreviewServer : ServiceServer
 	{
 		/// <summary>
-		/// Must equal FilePreviewClient.Info. PerCall mode gives each call its own instance, so any
-		/// state that must last between calls, such as a preview tied to an id, has to be kept
-		/// outside this object.
+		/// Must equal FilePreviewClient.Info. PerSession mode keeps one instance for the owner's
+		/// session, so the previews shown by id stay for its later calls.
 		/// </summary>
-		public static ServiceInfo Info { get; } = new ServiceInfo("SelroLia.DOCs.Model.FilePreview.Contract", "FilePreview", InstanceMode.PerCall);
+		public static ServiceInfo Info { get; } = new ServiceInfo("SelroLia.DOCs.Model.FilePreview.Contract", "FilePreview", InstanceMode.PerSession);
 
 		[AttachedTo("ShowFile")]
 		public abstract ValueTask<IntPtr> ShowFile(int id, ShowFileContext fileContext, ServerCallContext context);
