@@ -438,7 +438,7 @@ namespace SelroLia.DOCsFilePreview
             
             var docsLanguage = ProductConfiguration.SelroLiaCadLanguage;
             if (!Enum.TryParse(docsLanguage, out Language language))
-                language = Language.RU;
+                language = Language.Russian;
             setup.DOCsLanguage = language;
         }
 
