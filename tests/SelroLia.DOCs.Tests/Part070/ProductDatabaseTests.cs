@@ -84,7 +84,9 @@ namespace SelroLia.DOCs.Tests.Part070
             string StageRows() => string.Join(",", Rows($"SELECT \"arc_UserID\", \"arc_Enabled\" FROM dbo.\"AccessRightsCache\" WHERE \"arc_s_StageID\" = 7 AND \"arc_CommandID\" = {(int)AccessCommandId.ObjectRead}")
                 .Select(r => r[0] + "/" + r[1]));
 
-            // As the server and the setup run them: on a database of their own, with no session open.
+            // As the server and the setup run them: on a database of their own, with no session open
+            // (and no cache of another test's database left in this process).
+            ClearServerCaches();
             using (var database = DatabaseGateway.CreatePostgreSqlGateway("127.0.0.1", _database, "postgres", "postgres"))
             {
                 AccessRightsCacheGateway.Execute(database, false, false, StoredProcedures.accessCache_RefreshStage, (int)AccessCommandId.Any, 7);

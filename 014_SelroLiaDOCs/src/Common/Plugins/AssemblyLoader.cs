@@ -105,10 +105,26 @@ namespace SelroLia.DOCs.Common.Plugins
 					types = e.Types.Where(t => t != null).ToArray();
 				}
 
-				type = types.FirstOrDefault(t => t.IsClass && !t.IsAbstract && interfaceType.IsAssignableFrom(t));
+				type = types.FirstOrDefault(t => t.IsClass && !t.IsAbstract && IsAssignableFrom(interfaceType, t));
 			}
 
 			return type;
+		}
+
+		/// <summary>
+		/// A type whose parent class or fields can't be loaded here (such as one built on WPF under
+		/// Mono) is not the one looked for.
+		/// </summary>
+		private static bool IsAssignableFrom(Type interfaceType, Type type)
+		{
+			try
+			{
+				return interfaceType.IsAssignableFrom(type);
+			}
+			catch (TypeLoadException)
+			{
+				return false;
+			}
 		}
 
 		/// <summary>
