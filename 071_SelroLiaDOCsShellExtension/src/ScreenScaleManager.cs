@@ -45,9 +45,9 @@ namespace SelroLia.DOCs.ShellExtension
         {
             int dpi;
 
-            // Reads a non-public WPF property by reflection; if it is absent the registry value is
-            // used instead.
-            var dpiInfo = typeof(SystemParameters).GetProperty("Dpi", BindingFlags.Static | BindingFlags.NonPublic);
+            // Reads a non-public WPF property by reflection; if it is absent (or WPF itself, as
+            // under Mono) the registry value is used instead.
+            var dpiInfo = Type.GetType("System.Windows.SystemParameters, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35")?.GetProperty("Dpi", BindingFlags.Static | BindingFlags.NonPublic);
             if (dpiInfo != null)
             {
                 dpi = (int)dpiInfo.GetValue(null, null);

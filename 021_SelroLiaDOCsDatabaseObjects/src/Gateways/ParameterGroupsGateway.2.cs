@@ -116,7 +116,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // Ids are sorted so groups load in a fixed order; the tree is sorted only when links
             // were requested.
-            groups = new List<int>(unionSelect.ExecuteHashSet<int>());
+            groups = new List<int>(unionSelect.ExecuteHashSet<int>(0, true));
             groups.Sort();
 
             var result = GetParameterGroups(groups, parameters);
