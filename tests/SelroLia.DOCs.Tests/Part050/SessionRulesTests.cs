@@ -95,7 +95,7 @@ namespace SelroLia.DOCs.Tests.Part050
                 _opened.Wait();
                 if (_error != null)
                 {
-                    _exchange.Dispose();
+                    Dispose();
                     throw new InvalidOperationException("The system session did not open", _error);
                 }
             }
@@ -105,6 +105,10 @@ namespace SelroLia.DOCs.Tests.Part050
                 _done.Set();
                 _server.Join();
                 _exchange.Dispose();
+                // The tokens the server asked about are left to no other test.
+                while (EventServiceExchange.Asked.TryDequeue(out _))
+                {
+                }
             }
         }
     }
