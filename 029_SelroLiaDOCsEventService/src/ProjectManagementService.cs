@@ -97,12 +97,12 @@ namespace SelroLia.DOCs.EventService
 			{
 				filter.Terms.AddTerm( prevElementParameter, ComparisonOperator.Equal, Guid.Empty );
 
-				var group = filter.Terms.AddGroup();
-				group.AddTerm( stateParameter, ComparisonOperator.Equal, ( int )ProjectElementState.InProcess );
+				var group = filter.Terms.AddGroup( LogicalOperator.And );
+				group.AddTerm( stateParameter, ComparisonOperator.Equal, ( int )ProjectElementState.Executing );
 
 				var subGroup = group.AddGroup( LogicalOperator.Or );
-				subGroup.AddTerm( stateParameter, ComparisonOperator.Equal, ( int )ProjectElementState.NotStarted );
-				subGroup.AddTerm( pmReference.ParameterGroup.OneToOneParameters.Find( ProjectManagementReferenceObject.FieldKeys.Autorun ), ComparisonOperator.IsOneOf, new[] { AutorunType.EnabledWithoutCondition, AutorunType.EnabledWithCondition } );
+				subGroup.AddTerm( stateParameter, ComparisonOperator.Equal, ( int )ProjectElementState.Planning );
+				subGroup.AddTerm( pmReference.ParameterGroup.OneToOneParameters.Find( ProjectManagementReferenceObject.FieldKeys.Autorun ), ComparisonOperator.IsOneOf, new[] { AutorunType.Enabled, AutorunType.Precheck } );
 				// Only elements due within the next polling interval are loaded, so anything due
 				// later is picked up by a following pass.
 				subGroup.AddTerm( startDateParameter, ComparisonOperator.LessThanOrEqual, DateTime.Now.Add( _waitTime ) );
@@ -135,7 +135,7 @@ namespace SelroLia.DOCs.EventService
 					int level = GetLevel( element );
 					if ( level == RootLevel )
 					{
-						if ( IsAutorunEnabled( element ) && element.State == ProjectElementState.NotStarted )
+						if ( IsAutorunEnabled( element ) && element.State == ProjectElementState.Planning )
 						{
 							tree.Add( new TreeNode( element, element.StartDate, level ) );
 						}
@@ -145,10 +145,10 @@ namespace SelroLia.DOCs.EventService
 						// A child is considered only when its parent is already running or was
 						// itself queued earlier in this pass, which relies on the topological
 						// order placing parents before children.
-						if ( parent.State == ProjectElementState.InProcess || tree.Any( x => x.Element.Guid == parent.Guid ) )
+						if ( parent.State == ProjectElementState.Executing || tree.Any( x => x.Element.Guid == parent.Guid ) )
 						{
 							IEnumerable<IDependency> elementTaskDependencies = taskDependencies.Where( d => d.SlaveTask == element.Guid );
-							if ( element.State == ProjectElementState.NotStarted
+							if ( element.State == ProjectElementState.Planning
 								 && IsPrecheckCompleted( element, GetRootAutorunElement( element ), elementTaskDependencies, tree ) )
 							{
 								tree.Add( new TreeNode( element, element.StartDate, level ) );
@@ -206,8 +206,8 @@ namespace SelroLia.DOCs.EventService
 		{
 			return element.Autorun switch
 			{
-				AutorunType.EnabledWithoutCondition or AutorunType.EnabledWithCondition => true,
-				AutorunType.InheritFromParent => element.Parent != null && IsAutorunEnabled( element.Parent ),
+				AutorunType.Enabled or AutorunType.Precheck => true,
+				AutorunType.Inherited => element.Parent != null && IsAutorunEnabled( element.Parent ),
 				_ => false
 			};
 		}
@@ -224,8 +224,8 @@ namespace SelroLia.DOCs.EventService
 
 			rootAutorunElement = element.Autorun switch
 			{
-				AutorunType.EnabledWithoutCondition or AutorunType.EnabledWithCondition => element,
-				AutorunType.InheritFromParent => ( element.Parent != null ? GetRootAutorunElement( element.Parent ) : null ),
+				AutorunType.Enabled or AutorunType.Precheck => element,
+				AutorunType.Inherited => ( element.Parent != null ? GetRootAutorunElement( element.Parent ) : null ),
 				_ => null
 			};
 			_autorunTreeCache[element.Guid] = rootAutorunElement;
@@ -284,7 +284,7 @@ namespace SelroLia.DOCs.EventService
 			}
 
 			Project rootProject = rootAutorunElement.Project;
-			if ( rootProject.Autorun != AutorunType.EnabledWithCondition )
+			if ( rootProject.Autorun != AutorunType.Precheck )
 			{
 				return true;
 			}
@@ -361,7 +361,7 @@ namespace SelroLia.DOCs.EventService
 			using ( var dependencyFilter = new Filter( dpReference.ParameterGroup ) )
 			{
 				dependencyFilter.Terms.AddTerm( dpReference.ParameterGroup.OneToOneParameters.Find( DependencyObject.FieldKeys.SlaveTask ), ComparisonOperator.IsOneOf, elements );
-				dependencyFilter.Terms.AddTerm( dpReference.ParameterGroup.OneToOneParameters.Find( DependencyObject.FieldKeys.DependencyType ), ComparisonOperator.IsOneOf, new[] { DependencyType.None, DependencyType.StartStart, DependencyType.StartFinish } );
+				dependencyFilter.Terms.AddTerm( dpReference.ParameterGroup.OneToOneParameters.Find( DependencyObject.FieldKeys.DependencyType ), ComparisonOperator.IsOneOf, new[] { DependencyType.FinishToStart, DependencyType.StartToStart, DependencyType.StartToFinish } );
 
 				// Dependencies with an empty master or slave id are dropped, since they cannot be
 				// linked to elements.

@@ -472,6 +472,15 @@ namespace SelroLia.DOCs.References.ProjectManagement
 			ParameterChanged?.Invoke(this, new ParameterChangedEventArgs(parameter.ParameterInfo));
 		}
 
+		/// <summary>
+		/// Трудоёмкость ресурсов считается при чтении; сообщает, что она изменилась.
+		/// </summary>
+		public void UpdateResourcesSummaryWorkLoad()
+		{
+			RaiseParameterChanged(SummaryPlannedResourcesWorkLoad);
+			RaiseParameterChanged(SummaryActualResourcesWorkLoad);
+		}
+
 		#region ITask
 
 		string ITask.Name => Name.Value;
