@@ -807,7 +807,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
             double value;
             // Planned and actual totals live in separate caches keyed by element Id; any type
             // other than Planned reads the actual cache.
-            ConcurrentDictionary<int, double> sourceWorkload = type == WorkloadType.Planned ? _summaryPlanWorkload : _summaryActualWorkload;
+            ConcurrentDictionary<int, double> sourceWorkload = type == WorkloadType.SummaryPlannedResources ? _summaryPlanWorkload : _summaryActualWorkload;
 
             if (sourceWorkload.TryGetValue(projectElement.SystemFields.Id, out value))
             {
@@ -884,7 +884,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
             _summaryPlanWorkload[projectElement.SystemFields.Id] = planWorkload;
             _summaryActualWorkload[projectElement.SystemFields.Id] = actualWorkload;
 
-            return type == WorkloadType.Planned ? planWorkload : actualWorkload;
+            return type == WorkloadType.SummaryPlannedResources ? planWorkload : actualWorkload;
         }
     }
     #endregion
