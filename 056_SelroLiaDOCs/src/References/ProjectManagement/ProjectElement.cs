@@ -9,6 +9,8 @@ using SelroLia.DOCs.Model.ResourcesUsed;
 using SelroLia.DOCs.Model.Types;
 using SelroLia.DOCs.References.Labels;
 using SelroLia.DOCs.References.ProjectManagementAccess;
+using SelroLia.DOCs.References.ProjectResources;
+using SelroLia.DOCs.References.ResourcesUsed;
 using SelroLia.DOCs.References.ProjectManagement.Parameters;
 using SelroLia.DOCs.References.WorkTime;
 using SelroLia.DOCs.Utils;
@@ -470,6 +472,45 @@ namespace SelroLia.DOCs.References.ProjectManagement
 		protected void RaiseParameterChanged(Parameter parameter)
 		{
 			ParameterChanged?.Invoke(this, new ParameterChangedEventArgs(parameter.ParameterInfo));
+		}
+
+		/// <summary>
+		/// Записи используемых ресурсов элемента, помеченные идентификатором группы groupUsed.
+		/// </summary>
+		public List<ResourcesUsedReferenceObject> GetGroupUsedResourceUsages(Guid groupUsed)
+		{
+			return ProjectElementResLinks.OfType<ResourcesUsedReferenceObject>()
+				.Where(x => ((x as GroupUsedResourcesUsedReferenceObject)?.GroupUsed ?? (x as NonExpendableResourcesUsedReferenceObject)?.GroupUsed)?.GetGuid() == groupUsed)
+				.ToList();
+		}
+
+		/// <summary>
+		/// Невозобновляемые ресурсы, входящие в группу groupUsed записей элемента.
+		/// </summary>
+		public List<NonExpendableResourcesReferenceObject> GetGroupUsedIncludedNonExpendableResources(Guid groupUsed)
+		{
+			return GetGroupUsedResourceUsages(groupUsed).OfType<NonExpendableResourcesUsedReferenceObject>()
+				.Select(x => x.Resource as NonExpendableResourcesReferenceObject)
+				.Where(x => x != null)
+				.Distinct()
+				.ToList();
+		}
+
+		/// <summary>
+		/// После изменения или удаления записи resourceUsed менеджер ресурсов проекта заново
+		/// упорядочивает записи элемента, если проект считает сроки по ресурсам.
+		/// </summary>
+		public void CorrectResourceUsagesOrder(ResourcesUsedReferenceObject resourceUsed, bool deleted, bool forceCorrectOrder)
+		{
+			var manager = ResourcesManager;
+			if (manager == null || Project == null || !Project.CalcTimeByResources)
+				return;
+
+			var usages = ProjectElementResLinks.OfType<ResourcesUsedReferenceObject>().Where(x => !deleted || x != resourceUsed).ToList();
+			if (!deleted && !usages.Contains(resourceUsed))
+				usages.Add(resourceUsed);
+
+			manager.CorrectResourceUsagesOrder(usages, forceCorrectOrder);
 		}
 
 		/// <summary>

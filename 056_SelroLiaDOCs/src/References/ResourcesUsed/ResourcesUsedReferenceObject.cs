@@ -65,6 +65,8 @@ namespace SelroLia.DOCs.References.ResourcesUsed
 		/// </summary>
 		public event ResourceUsingOutOfDateEventHandler ResourceUsingOutOfDate;
 
+		public new ResourcesUsedType Class => (ResourcesUsedType)base.Class;
+
 		public StringParameter Name => (StringParameter)this[FieldKeys.Name];
 
 		public DateTimeParameter StartDate => (DateTimeParameter)this[FieldKeys.StartDate];
