@@ -536,7 +536,7 @@ namespace SelroLia.DOCs.References.ResourcesUsed
             if (Project != null && Project.Project != null && Project.Project.CalcTimeByResources &&
                 this.FixNumber.Value && this.IsPlanned)
             {
-                this.EndDate.Value = ResourceManager.CalcDatesByOrderedResourceUsage(new List<ResourcesUsedReferenceObject> { this }, StartDate.GetDateTime());
+                this.EndDate.Value = ResourceManager.CalcDatesByOrderedResourceUsage(new List<ResourcesUsedReferenceObject> { this }, StartDate.GetDateTime(), true);
                 _correctResourceUsagesOrder = true;
             }
         }

@@ -10,6 +10,7 @@ using SelroLia.DOCs.References.CalendarChanges;
 using SelroLia.DOCs.References.PlanningCategories;
 using SelroLia.DOCs.References.ProjectManagement;
 using SelroLia.DOCs.References.WorkTime;
+using SelroLia.DOCs.Utils;
 
 namespace SelroLia.DOCs.References.ResourcesUsed
 {
@@ -64,6 +65,8 @@ namespace SelroLia.DOCs.References.ResourcesUsed
 		/// Сообщает о дне, выходящем за рабочее время календаря ресурса.
 		/// </summary>
 		public event ResourceUsingOutOfDateEventHandler ResourceUsingOutOfDate;
+
+		public event ParameterChangedEventHandler ParameterChanged;
 
 		public new ResourcesUsedType Class => (ResourcesUsedType)base.Class;
 
@@ -289,6 +292,11 @@ namespace SelroLia.DOCs.References.ResourcesUsed
 		protected void UpdateProjectElementResourcesWorkLoad()
 		{
 			Project?.UpdateResourcesSummaryWorkLoad();
+		}
+
+		protected void RaiseParameterChanged(Parameter parameter)
+		{
+			ParameterChanged?.Invoke(this, new ParameterChangedEventArgs(parameter.ParameterInfo));
 		}
 
 		protected void RaiseResourceUsingOutOfDate(DateTime date, Reference reference, ClassObject classObject)
