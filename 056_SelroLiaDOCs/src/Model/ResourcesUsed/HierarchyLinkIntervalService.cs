@@ -73,6 +73,18 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
                 .ToDictionary(x => x.key, x => CreateLinkInfo(x.link)));
         }
 
+        /// <summary>
+        /// Period of the link of resource under parent (an open start or end as MinValue or
+        /// MaxValue); false when there is no such link.
+        /// </summary>
+        internal bool GetHierarchyLinkInterval(ProjectResourcesReferenceObject parent, ProjectResourcesReferenceObject resource, out DateTime point1, out DateTime point2)
+        {
+            var info = GetInfo(parent, resource);
+            point1 = info?.Interval.StartTime ?? DateTime.MinValue;
+            point2 = info?.Interval.EndTime ?? DateTime.MaxValue;
+            return info != null;
+        }
+
         internal double? GetIncomingNumber(ProjectResourcesReferenceObject parent, ProjectResourcesReferenceObject resource)
         {
             return GetInfo(parent, resource)?.IncomingNumber;

@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
         {
             // Visible areas are refreshed only at the end of loading, and before subscribers are
             // told, so handlers see refreshed areas.
-            if (e.ResourceLoad == ResourceLoadEnum.End)
+            if (e.ResourceLoad == ResourceLoadEnum.WorkTimeManagersLoaded)
             {
                 _owner.RefreshVisibleAreas();
             }

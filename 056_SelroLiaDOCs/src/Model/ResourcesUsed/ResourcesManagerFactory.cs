@@ -7,6 +7,7 @@ using SelroLia.DOCs.Model.References.Links.Extensions;
 using SelroLia.DOCs.References.ProjectManagement;
 using SelroLia.DOCs.References.ProjectResources;
 using SelroLia.DOCs.Utils;
+using ReferenceCache = SelroLia.DOCs.Utils.ReferenceCache;
 
 namespace SelroLia.DOCs.Model.ResourcesUsed
 {

@@ -15,6 +15,8 @@ using SelroLia.DOCs.References.ProjectManagement;
 using SelroLia.DOCs.References.ProjectResources;
 using SelroLia.DOCs.References.ResourcesUsed;
 using Texts = SelroLia.DOCs.Resources.ProjectManagement.Texts;
+using ReferenceCache = SelroLia.DOCs.Utils.ReferenceCache;
+using Task = System.Threading.Tasks.Task;
 
 namespace SelroLia.DOCs.Model.ResourcesUsed
 {

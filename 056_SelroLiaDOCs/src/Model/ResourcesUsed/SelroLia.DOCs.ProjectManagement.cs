@@ -19,6 +19,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed {
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
+    using Task = System.Threading.Tasks.Task;
     
     /// <summary>
     /// Keeps the collisions found for resource usages (RUs). Each hit is stored twice: as a single
@@ -263,7 +264,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed {
                 // Checks the RU's own period first, full or partial. The child-level check (second
                 // argument true) is reported only when the RU itself fits its group.
                 if (this._groupsService.IsOutOfGroupTimeInclude(ru, false)) {
-                    this.Add(new ResourceCollision(element, ru, this._resourcesManager, (this._groupsService.IsFullOutOfGroupTimeInclude(ru) ? ResourceCollisionType.OutOfGroupTimeInclude : ResourceCollisionType.PartiallyOutOfGroupTimeInclude)));
+                    this.Add(new ResourceCollision(element, ru, this._resourcesManager, (this._groupsService.IsFullOutOfGroupTimeInclude(ru) ? ResourceCollisionType.OutOfGroupTimeInclude : ResourceCollisionType.PartialOutOfGroupTimeInclude)));
                 }
                 else if (this._groupsService.IsOutOfGroupTimeInclude(ru, true)) {
                     this.Add(new ResourceCollision(element, ru, this._resourcesManager, ResourceCollisionType.ChildOutOfGroupTimeInclude));

@@ -10,6 +10,7 @@ using SelroLia.DOCs.References.ProjectResources;
 using SelroLia.DOCs.References.References;
 using SelroLia.DOCs.References.WorkTime;
 using SelroLia.DOCs.Utils;
+using ReferenceCache = SelroLia.DOCs.Utils.ReferenceCache;
 
 namespace SelroLia.DOCs.Model.ResourcesUsed
 {

@@ -20,6 +20,7 @@ using SelroLia.DOCs.References.PlanningCategories;
 using SelroLia.DOCs.References.ProjectManagement;
 using SelroLia.DOCs.References.ResourcesUsed;
 using SelroLia.DOCs.References.WorkTime;
+using Task = System.Threading.Tasks.Task;
 
 namespace SelroLia.DOCs.References.ProjectResources
 {
