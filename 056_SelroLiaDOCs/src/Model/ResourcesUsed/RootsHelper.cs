@@ -9,7 +9,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
     /// </summary>
     public static class RootsHelper
     {
-        public static List<T> GetRoots<T>(IEnumerable<T> objects) where T : ReferenceObject
+        public static List<T> GetRoots<T>(this IEnumerable<T> objects) where T : ReferenceObject
         {
             // Ids must be unique, or ToDictionary throws.
             var objectsMap = objects.ToDictionary(x => x.SystemFields.Id);
