@@ -5,7 +5,6 @@ namespace SelroLia.DOCs.Common.Math { }
 namespace SelroLia.DOCs.Common.Sql { }
 namespace SelroLia.DOCs.Logging { }
 namespace SelroLia.DOCs.Model.ApplicationSettings { }
-namespace SelroLia.DOCs.Model.Charts { }
 namespace SelroLia.DOCs.Model.Classes.Describing { }
 namespace SelroLia.DOCs.Model.Links { }
 namespace SelroLia.DOCs.Model.Lists { }
