@@ -1,5 +1,6 @@
 using System;
 
+using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
