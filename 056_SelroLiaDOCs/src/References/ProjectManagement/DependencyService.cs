@@ -945,14 +945,14 @@ namespace SelroLia.DOCs.References.ProjectManagement
 
 						// In time mode, the step delays are converted into time spans using the
 						// old unit. They are stored as ticks.
-						var minDelay = SelroLia.DOCs.References.WorkTime.WorkTimeCalculator.CalculateDelay(
+						var minDelay = WorkTimeCalculator.CalculateDelay(
 							date,
 							d.MinDelayInStep,
 							mode,
 							oldUnit,
 							workTimeManager);
 
-						var maxDelay = SelroLia.DOCs.References.WorkTime.WorkTimeCalculator.CalculateDelay(
+						var maxDelay = WorkTimeCalculator.CalculateDelay(
 							date,
 							d.MaxDelayInStep,
 							mode,
@@ -995,7 +995,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 				return false;
 
 			List<IDependency> reloadDependencies = DependenciesReference
-				.FindDependencies(projectElement.SystemFields.Guid, false).ToList();
+				.FindDependencies(projectElement.SystemFields.Guid, false).ToList<IDependency>();
 			List<IDependency> cashedDependencies = _dependencies.Where(
 				projectElement.SystemFields.Guid,
 				projectElement.SystemFields.Guid,

@@ -18,7 +18,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
             return CalculateDuration(task.StartDate, endDate, task.Project?.PlanInDays == true, task.Project?.PlanInDaysCalculationMode, task.Project?.PlanStepUnit, task.WorkTimeManager);
         }
 
-		public static DurationValue CalculateDuration(DateTime startDate, DateTime endDate, bool planInDays, PlanInDaysCalculationMode? calculationMode, Unit planStepUnit, WorkTimeManager timeManager)
+		public static DurationValue CalculateDuration(DateTime startDate, DateTime endDate, bool planInDays, PlanInDaysCalculationMode? calculationMode = null, Unit planStepUnit = null, WorkTimeManager timeManager = null)
 		{
 			return CalculateDuration(startDate, endDate, planInDays, calculationMode, planStepUnit, timeManager, true, null);
 		}
@@ -58,7 +58,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 			{
 				switch (calculationMode.GetValueOrDefault())
 				{
-					case PlanInDaysCalculationMode.Classic:
+					case PlanInDaysCalculationMode.Precision:
 						break;
 					// FullRound snaps the start to its step and the end to its step boundary, so
 					// partial steps count as whole ones.
@@ -287,7 +287,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 				var durationInUnits = (int) (Math.Max(durationInDays - 1, 0)*durationMultiplier);
 				switch (task.Project.PlanInDaysCalculationMode)
 				{
-					case PlanInDaysCalculationMode.Classic:
+					case PlanInDaysCalculationMode.Precision:
 						break;
 					case PlanInDaysCalculationMode.FullRound:
                         startDate = PlanInStepWorktimeCalculator.RoundStartDate(startDate, unit);
@@ -334,7 +334,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 				var durationInUnits = (int) (Math.Max(durationInDays - 1, 0)*durationMultiplier);
 				switch (task.Project.PlanInDaysCalculationMode)
 				{
-					case PlanInDaysCalculationMode.Classic:
+					case PlanInDaysCalculationMode.Precision:
 						break;
 					case PlanInDaysCalculationMode.FullRound:
                         endDate = PlanInStepWorktimeCalculator.RoundEndDate(endDate, unit);
