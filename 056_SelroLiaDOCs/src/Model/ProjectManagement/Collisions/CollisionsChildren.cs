@@ -37,12 +37,12 @@ namespace SelroLia.DOCs.Model.ProjectManagement.Collisions
         /// Moving the child's start date is always offered. Moving the parent's start date is only
         /// offered when the collision is not critical.
         /// </summary>
-        public override IEnumerable<Collision.SolutionType> GetSolutions()
+        public override IEnumerable<SolutionType> GetSolutions()
         {
-            yield return Collision.SolutionType.SetChildStartDate;
+            yield return SolutionType.SetChildStartDate;
             if (!IsCritical)
             {
-                yield return Collision.SolutionType.SetParentStartDate;
+                yield return SolutionType.SetParentStartDate;
             }
         }
     }
