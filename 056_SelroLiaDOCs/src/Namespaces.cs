@@ -1,6 +1,5 @@
 // Namespaces that files of this part import (using directives) but that hold no type of this
 // build: declared here so that those directives resolve; none of their types is used.
-namespace SelroLia.DOCs.Common.Helpers.TextFormatters { }
 namespace SelroLia.DOCs.Common.Math { }
 namespace SelroLia.DOCs.Common.Sql { }
 namespace SelroLia.DOCs.Logging { }
