@@ -8,6 +8,7 @@ using SelroLia.DOCs.Model.References.Calendar;
 using SelroLia.DOCs.Model.ResourcesUsed;
 using SelroLia.DOCs.Model.Types;
 using SelroLia.DOCs.References.Labels;
+using SelroLia.DOCs.References.PlanningCategories;
 using SelroLia.DOCs.References.ProjectManagementAccess;
 using SelroLia.DOCs.References.ProjectResources;
 using SelroLia.DOCs.References.ResourcesUsed;
@@ -482,6 +483,15 @@ namespace SelroLia.DOCs.References.ProjectManagement
 			return ProjectElementResLinks.OfType<ResourcesUsedReferenceObject>()
 				.Where(x => ((x as GroupUsedResourcesUsedReferenceObject)?.GroupUsed ?? (x as NonExpendableResourcesUsedReferenceObject)?.GroupUsed)?.GetGuid() == groupUsed)
 				.ToList();
+		}
+
+		/// <summary>
+		/// Записи самой группы использования groupUsed (не её ресурсов) в категории планирования category.
+		/// </summary>
+		public IEnumerable<GroupUsedResourcesUsedReferenceObject> GetGroupUsedGroupUsedResourceUsages(Guid groupUsed, PlanningCategory category)
+		{
+			return GetGroupUsedResourceUsages(groupUsed).OfType<GroupUsedResourcesUsedReferenceObject>()
+				.Where(x => x.StoragePlanningCategory?.SystemFields.Guid == category?.SystemFields.Guid);
 		}
 
 		/// <summary>
