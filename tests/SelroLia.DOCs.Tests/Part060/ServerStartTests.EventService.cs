@@ -25,6 +25,7 @@ namespace SelroLia.DOCs.Tests.Part060
         {
             int exchangePort = ConsoleProgram.GetFreePort();
             EventServiceExchange.Token = exchangePort.ToString();
+            while (EventServiceExchange.Asked.TryDequeue(out _)) { } // left by other classes' system logins
             using (new ServerSettings(typeof(EventServiceExchange), CommunicationMode.HttpNet,
                 new[] { DataSerializerAlgorithm.MessagePack }, new[] { CompressionAlgorithm.LZ4 }, exchangePort).Run())
             {

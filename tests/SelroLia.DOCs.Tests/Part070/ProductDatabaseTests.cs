@@ -85,8 +85,8 @@ namespace SelroLia.DOCs.Tests.Part070
                 .Select(r => r[0] + "/" + r[1]));
 
             // As the server and the setup run them: on a database of their own, with no session open
-            // (and no cache of another test's database left in this process).
-            ClearServerCaches();
+            // (and the cache on, as the server has it: a setup run in this process switches it off).
+            AccessRightsCacheGateway.Enabled = true;
             using (var database = DatabaseGateway.CreatePostgreSqlGateway("127.0.0.1", _database, "postgres", "postgres"))
             {
                 AccessRightsCacheGateway.Execute(database, false, false, StoredProcedures.accessCache_RefreshStage, (int)AccessCommandId.Any, 7);
