@@ -95,20 +95,25 @@ namespace SelroLia.DOCs.Common.Plugins
 			}
 			else
 			{
-				Type[] types;
-				try
-				{
-					types = assembly.GetTypes();
-				}
-				catch (ReflectionTypeLoadException e)
-				{
-					types = e.Types.Where(t => t != null).ToArray();
-				}
-
-				type = types.FirstOrDefault(t => t.IsClass && !t.IsAbstract && IsAssignableFrom(interfaceType, t));
+				type = GetLoadableTypes(assembly).FirstOrDefault(t => t.IsClass && !t.IsAbstract && IsAssignableFrom(interfaceType, t));
 			}
 
 			return type;
+		}
+
+		/// <summary>
+		/// The assembly's types but those that can't be loaded here (such as ones built on WPF under Mono).
+		/// </summary>
+		public static Type[] GetLoadableTypes(Assembly assembly)
+		{
+			try
+			{
+				return assembly.GetTypes();
+			}
+			catch (ReflectionTypeLoadException e)
+			{
+				return e.Types.Where(t => t != null).ToArray();
+			}
 		}
 
 		/// <summary>

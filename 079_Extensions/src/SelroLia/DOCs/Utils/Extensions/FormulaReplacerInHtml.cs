@@ -23,8 +23,7 @@ internal class FormulaReplacerInHtml : FormulaReplacerBase
 	/// members; property accessors and other special-name methods are excluded so only user-visible
 	/// names remain.
 	/// </summary>
-	private static readonly HashSet<string> _macroConstructs = new(new AssemblyLoader(AdditionalAssemblies.Model).LoadAssembly()
-		.GetTypes()
+	private static readonly HashSet<string> _macroConstructs = new(AssemblyLoader.GetLoadableTypes(new AssemblyLoader(AdditionalAssemblies.Model).LoadAssembly())
 		.Where(t => t.IsClass
 			&& t.Namespace == "SelroLia.DOCs.Model.Macros.ObjectModel"
 			&& t.IsAbstract == false
