@@ -326,7 +326,7 @@ namespace SelroLia.Model.Technology.TextEditor
             // current position minus 7.
             var startIndex = _currentToken.StartIndex - operatorBuilder.Length;
 
-            while (_currentToken.Type == TokenType.Whitespace)
+            while (_currentToken.Type == TokenType.Space)
             {
                 operatorBuilder.Append(_currentToken.Value);
                 NextToken();
@@ -363,7 +363,7 @@ namespace SelroLia.Model.Technology.TextEditor
             }
 
             //пробелы перед знаком равенства
-            while (_currentToken.Type == TokenType.Whitespace)
+            while (_currentToken.Type == TokenType.Space)
             {
                 operatorBuilder.Append(_currentToken.Value);
                 NextToken();
@@ -384,7 +384,7 @@ namespace SelroLia.Model.Technology.TextEditor
             operatorBuilder.Append(_currentToken.Value);
             NextToken();
 
-            while (_currentToken.Type == TokenType.Whitespace)
+            while (_currentToken.Type == TokenType.Space)
             {
                 operatorBuilder.Append(_currentToken.Value);
                 NextToken();
@@ -726,7 +726,7 @@ namespace SelroLia.Model.Technology.TextEditor
 
             operatorBuilder.Append("<a");
 
-            while (_currentToken.Type == TokenType.Whitespace)
+            while (_currentToken.Type == TokenType.Space)
             {
                 operatorBuilder.Append(_currentToken.Value);
                 NextToken();
@@ -747,7 +747,7 @@ namespace SelroLia.Model.Technology.TextEditor
             }
 
             //пробелы перед знаком равенства
-            while (_currentToken.Type == TokenType.Whitespace)
+            while (_currentToken.Type == TokenType.Space)
             {
                 operatorBuilder.Append(_currentToken.Value);
                 NextToken();
@@ -762,7 +762,7 @@ namespace SelroLia.Model.Technology.TextEditor
             NextToken();
 
             //пробелы после знака равенства
-            while (_currentToken.Type == TokenType.Whitespace)
+            while (_currentToken.Type == TokenType.Space)
             {
                 operatorBuilder.Append(_currentToken.Value);
                 NextToken();
@@ -777,7 +777,7 @@ namespace SelroLia.Model.Technology.TextEditor
             NextToken();
 
             //пробелы после открывающейся кавычки
-            while (_currentToken.Type == TokenType.Whitespace)
+            while (_currentToken.Type == TokenType.Space)
             {
                 operatorBuilder.Append(_currentToken.Value);
                 NextToken();
@@ -800,7 +800,7 @@ namespace SelroLia.Model.Technology.TextEditor
             NextToken();
 
             //пробелы после закрывающейся кавычки
-            while (_currentToken.Type == TokenType.Whitespace)
+            while (_currentToken.Type == TokenType.Space)
             {
                 operatorBuilder.Append(_currentToken.Value);
                 NextToken();
@@ -814,7 +814,7 @@ namespace SelroLia.Model.Technology.TextEditor
             operatorBuilder.Append(">");
             NextToken();
 
-            while (_currentToken.Type == TokenType.Whitespace)
+            while (_currentToken.Type == TokenType.Space)
             {
                 operatorBuilder.Append(_currentToken.Value);
                 NextToken();
@@ -845,7 +845,7 @@ namespace SelroLia.Model.Technology.TextEditor
             operatorBuilder.Append("/");
             NextToken();
 
-            while (_currentToken.Type == TokenType.Whitespace)
+            while (_currentToken.Type == TokenType.Space)
             {
                 operatorBuilder.Append(_currentToken.Value);
                 NextToken();
@@ -860,7 +860,7 @@ namespace SelroLia.Model.Technology.TextEditor
             operatorBuilder.Append("a");
             NextToken();
 
-            while (_currentToken.Type == TokenType.Whitespace)
+            while (_currentToken.Type == TokenType.Space)
             {
                 operatorBuilder.Append(_currentToken.Value);
                 NextToken();
@@ -996,7 +996,7 @@ namespace SelroLia.Model.Technology.TextEditor
             operatorBuilder.Append("<img");
             var startIndex = _currentToken.StartIndex - operatorBuilder.Length;
 
-            while (_currentToken.Type == TokenType.Whitespace)
+            while (_currentToken.Type == TokenType.Space)
             {
                 operatorBuilder.Append(_currentToken.Value);
                 NextToken();
@@ -1096,7 +1096,7 @@ namespace SelroLia.Model.Technology.TextEditor
             operatorBuilder.Append("<table");
             var startIndex = _currentToken.StartIndex - operatorBuilder.Length;
 
-            while (_currentToken.Type == TokenType.Whitespace)
+            while (_currentToken.Type == TokenType.Space)
             {
                 NextToken();
             }

@@ -6,6 +6,7 @@ using SelroLia.Model.Technology.References.ParametersProvider;
 
 namespace SelroLia.Model.Technology.TextEditor
 {
+#if OLDER_TEXT_OBJECTS
     /// <summary>
     /// Объект компонованного текста: шага, операции, файла и так далее
     /// </summary>
@@ -102,6 +103,7 @@ namespace SelroLia.Model.Technology.TextEditor
 
         public abstract void Accept(IMarkdownObjectsVisitor visitor);
     }
+#endif
 
     /// <summary>
     /// Тип объекта текста: для таблиц и параграфов, например
@@ -150,6 +152,7 @@ namespace SelroLia.Model.Technology.TextEditor
         }
     }
 
+#if OLDER_TEXT_OBJECTS
     /// <summary>
     /// Слово - просто текст
     /// </summary>
@@ -161,6 +164,7 @@ namespace SelroLia.Model.Technology.TextEditor
             visitor.Visit(this);
         }
     }
+#endif
 
     /// <summary>
     /// Слово для переноса новой строки
@@ -233,6 +237,7 @@ namespace SelroLia.Model.Technology.TextEditor
         }
     }
 
+#if OLDER_TEXT_OBJECTS
     [Serializable]
     public class SpecialTableTextObject : TextObjectBase
     {
@@ -317,6 +322,7 @@ namespace SelroLia.Model.Technology.TextEditor
             visitor.Visit(this);
         }
     }
+#endif
 
     /// <summary>
     /// Формулы
