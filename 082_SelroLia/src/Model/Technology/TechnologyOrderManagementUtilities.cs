@@ -35,7 +35,7 @@ namespace SelroLia.Model.Technology
                     {
                         return 1;
                     }
-                    GlobalParameter globalParameter = ServerGateway.Connection.References.GlobalParameters["OperationInterval"];
+                    GlobalParameter globalParameter = ServerGateway.Connection.References.GlobalParameters.Find("OperationInterval");
                     if (globalParameter == null)
                     {
                         // When the Int parameter type is unavailable nothing is created or cached
@@ -81,7 +81,7 @@ namespace SelroLia.Model.Technology
                     {
                         return 1;
                     }
-                    GlobalParameter globalParameter = ServerGateway.Connection.References.GlobalParameters["StepInterval"];
+                    GlobalParameter globalParameter = ServerGateway.Connection.References.GlobalParameters.Find("StepInterval");
                     if (globalParameter == null)
                     {
                         GlobalParameterType globalParameterType = ServerGateway.Connection.References.GlobalParameters.Classes?.Int;
