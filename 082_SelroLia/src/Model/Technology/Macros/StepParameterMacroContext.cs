@@ -113,7 +113,7 @@ namespace SelroLia.Model.Technology.Macros
                         Step.StepSurfaceReferenceInstance.Objects.Load();
                         // The match is on the stored order, not the list position. With two
                         // surfaces numbered 1 and 3, index 2 throws.
-                        var surface = Step.StepSurfaceReferenceInstance.Objects.FirstOrDefault(ro => ro.SystemFields.Order == number);
+                        var surface = Step.StepSurfaceReferenceInstance.Objects.OfType<TechnologicalStepSurface>().FirstOrDefault(ro => ro.SystemFields.Order == number);
 
                         if (surface == null)
                         {
@@ -126,7 +126,7 @@ namespace SelroLia.Model.Technology.Macros
                     if (MasterTechnologyProcess != null && MasterTechnologyProcess.TPSurfaceReferenceInstance != null)
                     {
                         MasterTechnologyProcess.TPSurfaceReferenceInstance.Objects.Load();
-                        var surface = MasterTechnologyProcess.TPSurfaceReferenceInstance.Objects.FirstOrDefault(ro => ro.SystemFields.Order == number);
+                        var surface = MasterTechnologyProcess.TPSurfaceReferenceInstance.Objects.OfType<TechnologicalProcessSurface>().FirstOrDefault(ro => ro.SystemFields.Order == number);
 
                         if (surface == null)
                         {
@@ -156,7 +156,7 @@ namespace SelroLia.Model.Technology.Macros
                         Step.StepSurfaceReferenceInstance.Objects.Load();
                         // The match is an exact string equality on the surface text. When several
                         // surfaces share a name, the first in list order wins.
-                        var surface = Step.StepSurfaceReferenceInstance.Objects.FirstOrDefault(ro => ro.ParameterValues[TechnologicalStepSurface.ParametersData.SrfcTxt] == teName);
+                        var surface = Step.StepSurfaceReferenceInstance.Objects.OfType<TechnologicalStepSurface>().FirstOrDefault(ro => ro.ParameterValues[TechnologicalStepSurface.ParametersData.SrfcTxt] == teName);
 
                         if (surface == null)
                         {
@@ -171,7 +171,7 @@ namespace SelroLia.Model.Technology.Macros
                         MasterTechnologyProcess.TPSurfaceReferenceInstance.Objects.Load();
                         // The process list is searched with the step-surface key. Lookups depend
                         // on both types storing the name under the same key.
-                        var surface = MasterTechnologyProcess.TPSurfaceReferenceInstance.Objects.FirstOrDefault(ro => ro.ParameterValues[TechnologicalStepSurface.ParametersData.SrfcTxt] == teName);
+                        var surface = MasterTechnologyProcess.TPSurfaceReferenceInstance.Objects.OfType<TechnologicalProcessSurface>().FirstOrDefault(ro => ro.ParameterValues[TechnologicalStepSurface.ParametersData.SrfcTxt] == teName);
 
                         if (surface == null)
                         {
@@ -323,13 +323,13 @@ namespace SelroLia.Model.Technology.Macros
                         // Earlier operations are reversed so that the closest preceding one is
                         // checked first. For orders 1, 2, 3 and a current order of 4, the sequence
                         // is 3, 2, 1.
-                        opers = process.OperationReferenceInstance.Objects
+                        opers = process.OperationReferenceInstance.Objects.OfType<TechnologicalOperation>()
                             .Where(to => to.Order < oper.Order)
                             .Reverse();
                     }
                     else
                     {
-                        opers = process.OperationReferenceInstance.Objects
+                        opers = process.OperationReferenceInstance.Objects.OfType<TechnologicalOperation>()
                             .Where(to => to.Order > oper.Order);
                     }
 
@@ -362,11 +362,11 @@ namespace SelroLia.Model.Technology.Macros
                         {
                             // Reversed so that the step nearest the end is tried first when moving
                             // up.
-                            steps = oper.StepReferenceInstance.Objects.Reverse();
+                            steps = oper.StepReferenceInstance.Objects.OfType<TechnologicalStep>().Reverse();
                         }
                         else
                         {
-                            steps = oper.StepReferenceInstance.Objects
+                            steps = oper.StepReferenceInstance.Objects.OfType<TechnologicalStep>()
                                 .Where(ts => ts.Order < Step.Order)
                                 .Reverse();
                         }
@@ -379,7 +379,7 @@ namespace SelroLia.Model.Technology.Macros
                         }
                         else
                         {
-                            steps = oper.StepReferenceInstance.Objects.Where(ts => ts.Order > Step.Order);
+                            steps = oper.StepReferenceInstance.Objects.OfType<TechnologicalStep>().Where(ts => ts.Order > Step.Order);
                         }
                     }
 

@@ -137,7 +137,7 @@ namespace SelroLia.Model.Technology.Macros
 
                         // Matches the surface text and copy number exactly; the comparison is
                         // case-sensitive.
-                        TechnologicalProcessSurface surface = MasterTechnologyProcess.TPSurfaceReferenceInstance.Objects
+                        TechnologicalProcessSurface surface = MasterTechnologyProcess.TPSurfaceReferenceInstance.Objects.OfType<TechnologicalProcessSurface>()
                             .FirstOrDefault(ro =>
                                 string.Compare((string)(StringParameter)ro.ParameterValues[TechnologicalProcessSurface.ParametersData.SrfcTxt], teName, false) == 0
                                 && (int)(Int32Parameter)ro.ParameterValues[TechnologicalProcessSurface.ParametersData.CopyNmbr] == instance);

@@ -138,7 +138,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
 		/// argument is passed on to CreateParameter, and the parameterless overload passes null.
 		/// </summary>
 		[Info(Language.RU, "Создать параметр (параметр)", EndsWithSemicolon = true)]
-		public Параметр СоздатьПараметр(Параметр параметр) { OnChanging(); Параметр e = Параметр.CreateInstance(CreateParameter(параметр), Context); e.OnCreated(); return e;}
+		public Параметр СоздатьПараметр(Параметр параметр) { OnChanging(); Параметр e = global::SelroLia.Model.Technology.Macros.ObjectModel.Параметр.CreateInstance(CreateParameter(параметр), Context); e.OnCreated(); return e;}
 
 		[Info(Language.RU, "Создать операцию", EndsWithSemicolon = true)]
 		public Операция СоздатьОперацию() { return СоздатьОперацию((Операция)null); }

@@ -59,7 +59,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
         public ТехнологическийПроцесс ТехнологическийПроцесс => ТехнологическийПроцесс.CreateInstance(ParametersProvider.TechnologicalProcess, Context);
 
         [Info(Language.RU)]
-        public Параметр[] Параметры => ParametersProvider.Parameters.Select(o => Параметр.CreateInstance(o, Context)).ToArray();
+        public Параметр[] Параметры => ParametersProvider.Parameters.Select(o => global::SelroLia.Model.Technology.Macros.ObjectModel.Параметр.CreateInstance(o, Context)).ToArray();
         #endregion
 
         #region Методы
@@ -85,7 +85,7 @@ namespace SelroLia.Model.Technology.Macros.ObjectModel
             // wrapped. Keep this order.
             OnChanging();
 
-            var createdParameter = Параметр.CreateInstance(CreateParameter(параметр), Context);
+            var createdParameter = global::SelroLia.Model.Technology.Macros.ObjectModel.Параметр.CreateInstance(CreateParameter(параметр), Context);
 
             createdParameter.OnCreated();
 

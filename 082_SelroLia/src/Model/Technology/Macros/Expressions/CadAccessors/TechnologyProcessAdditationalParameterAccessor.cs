@@ -41,7 +41,7 @@ namespace SelroLia.Model.Technology.Macros.Expressions.CadAccessors
                 // current list.
                 TechnologyProcess.TPAdditionalParameterReferenceInstance.Objects.Load();
 
-                var parameter = TechnologyProcess.TPAdditionalParameterReferenceInstance.Objects
+                var parameter = TechnologyProcess.TPAdditionalParameterReferenceInstance.Objects.OfType<TechnologicalProcessAdditionalParameter>()
                     .FirstOrDefault(ap => ap.SystemFields.Order == number);
                 if (parameter == null)
                 {
@@ -65,7 +65,7 @@ namespace SelroLia.Model.Technology.Macros.Expressions.CadAccessors
 
                 TechnologyProcess.TPAdditionalParameterReferenceInstance.Objects.Load();
 
-                var parameter = TechnologyProcess.TPAdditionalParameterReferenceInstance.Objects
+                var parameter = TechnologyProcess.TPAdditionalParameterReferenceInstance.Objects.OfType<TechnologicalProcessAdditionalParameter>()
                     .FirstOrDefault(ap => ap.ParName == name);
 
                 if (parameter == null)

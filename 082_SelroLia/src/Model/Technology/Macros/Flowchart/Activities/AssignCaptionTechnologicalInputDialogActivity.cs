@@ -46,7 +46,7 @@ namespace SelroLia.Model.Technology.Macros.Flowchart.Activities
 			// Design time check that the dialog variable holds an input dialog accessor, and that
 			// a caption activity is present.
 			metadata.VerifyAccessorVariable(InputDialog, TechnologicalDefaultSupportedType.TechnologicalInputDialog);
-			metadata.VerifyActivity(Caption, Strings.Texts.CaptionText, false);
+			metadata.VerifyActivity(Caption, Texts.CaptionText, false);
 
 			base.CacheMetadata(metadata);
 		}

@@ -63,7 +63,7 @@ namespace SelroLia.Model.Technology.Macros.Flowchart.Activities
 		/// </summary>
 		protected override void CacheMetadata(CodeActivityMetadata metadata)
 		{
-			metadata.VerifyArgument(Action, Strings.Texts.ActionText, false);
+			metadata.VerifyArgument(Action, Texts.ActionText, false);
 			metadata.VerifyAccessorVariable(Object, TechnologicalDefaultSupportedType.TechnologicalOperation);
 
 			base.CacheMetadata(metadata);
@@ -87,10 +87,10 @@ namespace SelroLia.Model.Technology.Macros.Flowchart.Activities
 				case EquipmentSelectModeActionType.Filter:
 					// Object mode uses only Equipment and filter mode uses only Filter; the
 					// argument left unused is ignored.
-					var referenceInfo = context.GetConnection().Find(SelroLia.Technology.TechnologyReferences.TechnologicalEquipment);
+					var referenceInfo = ReferenceHelper.Find(context.GetConnection(), SelroLia.Technology.TechnologyReferences.TechnologicalEquipment);
 					// The filter is built against the equipment reference found on the current
 					// connection.
-					var filter = context.GetFilter(referenceInfo, Filter, true);
+					var filter = ExpressionHelper.GetFilter(context, referenceInfo, Filter, true);
 					return ObjectModel.Types.Extensions.TechnologicalOperationAccessorExtensions.CreateEquipment(technologicalOperationAccessor, filter);
 				// Guards enum values that have no branch here.
 				default:
