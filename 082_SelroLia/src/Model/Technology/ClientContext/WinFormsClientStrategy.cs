@@ -27,11 +27,11 @@ namespace SelroLia.Model.Technology.ClientContext
         {
             switch (propertyInfo.DataType)
             {
-                case CADObjectPropertiesTypes.Int:
+                case CADObjectPropertiesTypes.Integer:
                     return cadObject.GetIntPropertyValue(propertyInfo);
-                case CADObjectPropertiesTypes.Double:
+                case CADObjectPropertiesTypes.Real:
                     return cadObject.GetDoublePropertyValue(propertyInfo);
-                case CADObjectPropertiesTypes.String:
+                case CADObjectPropertiesTypes.Text:
                     return cadObject.GetStringPropertyValue(propertyInfo);
                 // Any other data type yields null rather than a value.
                 default:

@@ -53,7 +53,7 @@ namespace SelroLia.Model.Technology.Macros
         /// <summary>
         /// The step wins when the reference object is both a step and a piece selection.
         /// </summary>
-        public override IParametersOwnerParametersProvider ParametersOwner => MasterTechnologyStep ?? MasterPieceSelection;
+        public override IParametersOwnerParametersProvider ParametersOwner => (IParametersOwnerParametersProvider)MasterTechnologyStep ?? MasterPieceSelection;
 
         public StepParameterMacroContext(TechnologicalStepParameter parameter, TechnologicalStep step)
             : base(parameter, step)
@@ -156,7 +156,7 @@ namespace SelroLia.Model.Technology.Macros
                         Step.StepSurfaceReferenceInstance.Objects.Load();
                         // The match is an exact string equality on the surface text. When several
                         // surfaces share a name, the first in list order wins.
-                        var surface = Step.StepSurfaceReferenceInstance.Objects.OfType<TechnologicalStepSurface>().FirstOrDefault(ro => ro.ParameterValues[TechnologicalStepSurface.ParametersData.SrfcTxt] == teName);
+                        var surface = Step.StepSurfaceReferenceInstance.Objects.OfType<TechnologicalStepSurface>().FirstOrDefault(ro => (string)ro.ParameterValues[TechnologicalStepSurface.ParametersData.SrfcTxt] == teName);
 
                         if (surface == null)
                         {
@@ -171,7 +171,7 @@ namespace SelroLia.Model.Technology.Macros
                         MasterTechnologyProcess.TPSurfaceReferenceInstance.Objects.Load();
                         // The process list is searched with the step-surface key. Lookups depend
                         // on both types storing the name under the same key.
-                        var surface = MasterTechnologyProcess.TPSurfaceReferenceInstance.Objects.OfType<TechnologicalProcessSurface>().FirstOrDefault(ro => ro.ParameterValues[TechnologicalStepSurface.ParametersData.SrfcTxt] == teName);
+                        var surface = MasterTechnologyProcess.TPSurfaceReferenceInstance.Objects.OfType<TechnologicalProcessSurface>().FirstOrDefault(ro => (string)ro.ParameterValues[TechnologicalStepSurface.ParametersData.SrfcTxt] == teName);
 
                         if (surface == null)
                         {
@@ -460,7 +460,7 @@ namespace SelroLia.Model.Technology.Macros
                     {
                         ((TechnologicalStepSurface)_surface).SurfaceParametersReferenceInstance.Objects.Load();
                         var spar = ((TechnologicalStepSurface)_surface).SurfaceParameters.Objects.FirstOrDefault(
-                            sp => sp.ParameterValues[TechnologicalStepSurfaceParameter.Keys.Name] == parName) as TechnologicalStepSurfaceParameter;
+                            sp => (string)sp.ParameterValues[TechnologicalStepSurfaceParameter.Keys.Name] == parName) as TechnologicalStepSurfaceParameter;
 
                         if (spar == null)
                         {
@@ -474,7 +474,7 @@ namespace SelroLia.Model.Technology.Macros
                     {
                         ((TechnologicalProcessSurface)_surface).SurfaceParameters.Objects.Load();
                         var spar = ((TechnologicalProcessSurface)_surface).SurfaceParameters.Objects.FirstOrDefault(
-                            sp => sp.ParameterValues[TechnologicalProcessSurfaceParameter.Keys.Name] == parName) as TechnologicalProcessSurfaceParameter;
+                            sp => (string)sp.ParameterValues[TechnologicalProcessSurfaceParameter.Keys.Name] == parName) as TechnologicalProcessSurfaceParameter;
 
                         if (spar == null)
                         {

@@ -28,7 +28,7 @@ namespace SelroLia.Model.Technology.Macros.Expressions.CadAccessors
         {
             // A false result means the type was already taken, which is reported as an exception
             // at static initialization.
-            if (!RegisterCreator(CADObjectTypes.CADArea, (obj) => new CADAreaParameterAccessor((CADArea)obj)))
+            if (!RegisterCreator(CADObjectTypes.Area, (obj) => new CADAreaParameterAccessor((CADArea)obj)))
             {
                 throw new InvalidOperationException(Messages.ErrorDuringAccessorRegistering);
             }

@@ -30,7 +30,7 @@ namespace SelroLia.Model.Technology.Macros.Expressions.CadAccessors
         /// </summary>
         internal static void RegisterCreator()
         {
-            if (!RegisterCreator(CADObjectTypes.CADDim, (obj) => new CADDimParameterAccessor((CADDim)obj)))
+            if (!RegisterCreator(CADObjectTypes.Dimension, (obj) => new CADDimParameterAccessor((CADDim)obj)))
             {
                 throw new InvalidProgramException("Error during register");
             }

@@ -27,7 +27,7 @@ namespace SelroLia.Model.Technology.Macros.Expressions.CadAccessors
         internal static void RegisterCreator()
         {
             // Registration fails only if the type is already registered.
-            if (!RegisterCreator(CADObjectTypes.CADRoughness, (obj) => new CADRoughnessParameterAccessor((CADRoughness)obj)))
+            if (!RegisterCreator(CADObjectTypes.RoughnessSymbol, (obj) => new CADRoughnessParameterAccessor((CADRoughness)obj)))
             {
                 throw new InvalidProgramException(Messages.ErrorDuringAccessorRegistering);
             }

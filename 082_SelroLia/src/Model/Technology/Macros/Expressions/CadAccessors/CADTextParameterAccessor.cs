@@ -30,7 +30,7 @@ namespace SelroLia.Model.Technology.Macros.Expressions.CadAccessors
             if (!RegisterCreator(CADObjectTypes.Text, obj => new CADTextParameterAccessor((CADText)obj)))
                 throw new InvalidProgramException("Error during register");
 
-            if (!RegisterCreator(CADObjectTypes.AssociativeText, obj => new CADTextParameterAccessor((CADText)obj)))
+            if (!RegisterCreator(CADObjectTypes.Text, obj => new CADTextParameterAccessor((CADText)obj)))
                 throw new InvalidProgramException("Error during register");
         }
 

@@ -14,5 +14,10 @@ namespace SelroLia.Model.Technology.Macros.Expressions.CadAccessors
             : base(obj)
         {
         }
+
+        /// <summary>
+        /// Объект чертежа типа, с которым работает аксессор.
+        /// </summary>
+        protected new T CADObj => (T)base.CADObj;
     }
 }
