@@ -1,0 +1,11 @@
+using SelroLia.DOCs.Model.Classes;
+
+namespace SelroLia.DOCs.Technology.References
+{
+	public class TechnologicalElementParameterType : ClassObject
+	{
+		internal TechnologicalElementParameterType(TechnologicalElementParameterTypes owner)
+			: base(owner)
+		{ }
+	}
+}
