@@ -175,7 +175,7 @@ namespace SelroLia.Model.Technology.Common.Services
             {
                 if (dependency.ToObject == null)
                 {
-                    throw new InvalidOperationException(string.Format(Strings.Messages.TechnologyFromObjectMissingInDependency, node));
+                    throw new InvalidOperationException(string.Format(SelroLia.DOCs.Resources.Strings.Messages.TechnologyFromObjectMissingInDependency, node));
                 }
                 else if (visitingState[dependency.ToObject.Guid] != VisitingState.Visited)
                 {
