@@ -28,6 +28,12 @@ namespace SelroLia.DOCs.Model.References
 		}
 
 		/// <summary>
+		/// Происходит при изменении объекта или связи иерархии справочника, до обработчиков события
+		/// параметрической группы.
+		/// </summary>
+		public event EventHandler<ObjectChangedEventArgs> ObjectChanged;
+
+		/// <summary>
 		/// Dispatches a change of an object or a hierarchy link of this reference to the handlers of
 		/// the group event the arguments stand for.
 		/// </summary>
@@ -35,6 +41,8 @@ namespace SelroLia.DOCs.Model.References
 		{
 			if (args == null)
 				return;
+
+			ObjectChanged?.Invoke(this, args);
 
 			if (args.CanRaiseObjectChanged(this))
 				args.RaiseObjectChanged(this);

@@ -35,12 +35,12 @@ namespace SelroLia.Model.Technology
                     {
                         return 1;
                     }
-                    GlobalParameter globalParameter = ServerGateway.Connection.References.GlobalParameters["OperationInterval"];
+                    GlobalParameter globalParameter = ServerGateway.Connection.References.GlobalParameters.Find("OperationInterval");
                     if (globalParameter == null)
                     {
                         // When the Int parameter type is unavailable nothing is created or cached
                         // and 1 is returned.
-                        GlobalParameterType globalParameterType = ServerGateway.Connection.References.GlobalParameters.Classes?.Int;
+                        GlobalParameterType globalParameterType = ServerGateway.Connection.References.GlobalParameters.Classes?.Find(GlobalParameterTypes.Keys.Int);
 
                         if (globalParameterType != null)
                         {
@@ -48,9 +48,6 @@ namespace SelroLia.Model.Technology
                             globalParameter = ServerGateway.Connection.References.GlobalParameters.CreateReferenceObject(globalParameterType);
                             globalParameter.Name.Value = "OperationInterval";
                             globalParameter.Value.Value = 5;
-                            globalParameter.Category.Value = "Настройки \"Технологии\"";
-                            globalParameter.Comment.Value = "Шаг нумерации операций";
-                            globalParameter.AdministrativeAccessRequired.Value = false;
                             globalParameter.EndChanges();
 
                             _operationInterval = 5;
@@ -81,10 +78,10 @@ namespace SelroLia.Model.Technology
                     {
                         return 1;
                     }
-                    GlobalParameter globalParameter = ServerGateway.Connection.References.GlobalParameters["StepInterval"];
+                    GlobalParameter globalParameter = ServerGateway.Connection.References.GlobalParameters.Find("StepInterval");
                     if (globalParameter == null)
                     {
-                        GlobalParameterType globalParameterType = ServerGateway.Connection.References.GlobalParameters.Classes?.Int;
+                        GlobalParameterType globalParameterType = ServerGateway.Connection.References.GlobalParameters.Classes?.Find(GlobalParameterTypes.Keys.Int);
 
                         if (globalParameterType != null)
                         {
@@ -92,9 +89,6 @@ namespace SelroLia.Model.Technology
                             globalParameter = ServerGateway.Connection.References.GlobalParameters.CreateReferenceObject(globalParameterType);
                             globalParameter.Name.Value = "StepInterval";
                             globalParameter.Value.Value = 5;
-                            globalParameter.Category.Value = "Настройки \"Технологии\"";
-                            globalParameter.Comment.Value = "Шаг нумерации переходов";
-                            globalParameter.AdministrativeAccessRequired.Value = false;
                             globalParameter.EndChanges();
 
                             _stepInterval = 5;

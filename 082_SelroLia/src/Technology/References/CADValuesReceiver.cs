@@ -84,7 +84,7 @@ namespace SelroLia.Technology.References
 
             // The result is discarded. The call runs for its side effect before LocalPath is read,
             // presumably so the head revision is fetched.
-            _ = DraftFileObject.GetHeadRevision();
+            DraftFileObject.GetHeadRevision();
             return _provider.GetCadDimension(DraftFileObject.LocalPath, name);
         }
 
@@ -100,7 +100,7 @@ namespace SelroLia.Technology.References
             }
 
             // Called only for its side effect before LocalPath is read.
-            _ = DraftFileObject.GetHeadRevision();
+            DraftFileObject.GetHeadRevision();
             CadRoughnessDto roughnessDto = _provider.GetCadRoughness(DraftFileObject.LocalPath, searchString);
             if (roughnessDto == null)
             {
@@ -135,10 +135,10 @@ namespace SelroLia.Technology.References
             }
 
             // Called only for its side effect before LocalPath is read.
-            _ = DraftFileObject.GetHeadRevision();
+            DraftFileObject.GetHeadRevision();
             // The factory turns the DTO into a concrete CADObject. Its handling of a null DTO is
             // not visible here.
-            return CadExchangeService.CadObjecelreRio.Create(_provider.GetCadObject(DraftFileObject.LocalPath, name));
+            return SelroLia.Model.Technology.Common.Services.CadExchangeService.CadObjecelreRio.Create(_provider.GetCadObject(DraftFileObject.LocalPath, name));
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace SelroLia.Technology.References
             }
 
             // Called only for its side effect before LocalPath is read.
-            _ = DraftFileObject.GetHeadRevision();
+            DraftFileObject.GetHeadRevision();
             CadMeasureDto measureDto = _provider.GetMeasures(DraftFileObject.LocalPath, searchStrings, measuredParameter);
             if (measureDto == null)
             {
@@ -188,7 +188,7 @@ namespace SelroLia.Technology.References
             }
 
             // Called only for its side effect before LocalPath is read.
-            _ = DraftFileObject.GetHeadRevision();
+            DraftFileObject.GetHeadRevision();
 
             try
             {

@@ -957,6 +957,52 @@ namespace SelroLia.Technology.References
             get { return OperationEquipmentReferenceInstance.Objects; }
 		}
 
+        ITechnologicalEquipmentParametersProvider ITechnologicalOperationParametersProvider.CreateEquipment(string searchFilter)
+        {
+            var refInfo = Reference.Connection.ReferenceCatalog.Find(TechnologyReferences.TechnologicalEquipment);
+
+            Filter filter = null;
+            if (!string.IsNullOrWhiteSpace(searchFilter))
+                filter = SelroLia.DOCs.Model.References.Macros.CodeManager.IsXml(searchFilter)
+                    ? Filter.Deserialize(searchFilter, refInfo.Connection)
+                    : Filter.Parse(searchFilter, refInfo.Description);
+
+            return ((ITechnologicalOperationParametersProvider)this).CreateEquipment(filter);
+        }
+
+        /// <summary>
+        /// As the 2.0 elements do it: only the first catalog object that matches the filter is
+        /// used; with no filter or no match the entry is created unlinked.
+        /// </summary>
+        ITechnologicalEquipmentParametersProvider ITechnologicalOperationParametersProvider.CreateEquipment(Filter searchFilter)
+        {
+            ReferenceObject stoEquipment = null;
+            if (searchFilter != null)
+            {
+                Reference equipmentRef = Reference.Connection.ReferenceCatalog
+                    .Find(TechnologyReferences.TechnologicalEquipment).CreateReference();
+                stoEquipment = equipmentRef.Find(searchFilter, null).FirstOrDefault();
+            }
+
+            return ((ITechnologicalOperationParametersProvider)this).CreateEquipment(stoEquipment);
+        }
+
+        /// <summary>
+        /// The name is copied from the catalog object into EquipStr when the link is made; any other
+        /// object, or null, leaves the entry unlinked and unnamed.
+        /// </summary>
+        ITechnologicalEquipmentParametersProvider ITechnologicalOperationParametersProvider.CreateEquipment(ReferenceObject stoEquipment)
+        {
+            TechnologicalOperationEquipment equipment = OperationEquipmentReferenceInstance.CreateReferenceObject(OperationEquipmentReferenceInstance.Classes.GetTechnologicalOperationEquipmentClass());
+            if (stoEquipment is SelroLia.DOCs.Technology.References.TechnologicalEquipmentReferenceObject linkedEquipment)
+            {
+                equipment.LinkedSTOObject = linkedEquipment;
+                equipment.EquipStr.Value = linkedEquipment.Name;
+            }
+
+            return equipment;
+        }
+
         IEnumerable<ITechnologicalMaterialParametersProvider> ITechnologicalOperationParametersProvider.Materials
 		{
             get { return OperationMaterialReferenceInstance.Objects; }

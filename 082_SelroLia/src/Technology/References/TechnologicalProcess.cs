@@ -20,7 +20,7 @@ namespace SelroLia.Technology.References
     /// <summary>
     /// Объект "Технологический процесс"
     /// </summary>
-    public class TechnologicalProcess : TechnologicalReferenceObject, IChangesAnnouncer<TechnologicalProcess>, Model.Technology.Types.ITechnologicalObjectWithSketch, ITechnologicalProcessParametersProvider
+    public class TechnologicalProcess : TechnologicalReferenceObject, IChangesAnnouncer<TechnologicalProcess>, IChangesAnnouncer, Model.Technology.Types.ITechnologicalObjectWithSketch, ITechnologicalProcessParametersProvider
     {
         #region Variables
         private CADValuesReceiver sketchValuesReceiver;
@@ -1355,6 +1355,52 @@ namespace SelroLia.Technology.References
             get { return this.TPEquipmentReferenceInstance.Objects; }
         }
 
+        ITechnologicalEquipmentParametersProvider ITechnologicalProcessParametersProvider.CreateEquipment(string searchFilter)
+        {
+            var refInfo = Reference.Connection.ReferenceCatalog.Find(TechnologyReferences.TechnologicalEquipment);
+
+            Filter filter = null;
+            if (!string.IsNullOrWhiteSpace(searchFilter))
+                filter = SelroLia.DOCs.Model.References.Macros.CodeManager.IsXml(searchFilter)
+                    ? Filter.Deserialize(searchFilter, refInfo.Connection)
+                    : Filter.Parse(searchFilter, refInfo.Description);
+
+            return ((ITechnologicalProcessParametersProvider)this).CreateEquipment(filter);
+        }
+
+        /// <summary>
+        /// As the 2.0 elements do it: only the first catalog object that matches the filter is
+        /// used; with no filter or no match the entry is created unlinked.
+        /// </summary>
+        ITechnologicalEquipmentParametersProvider ITechnologicalProcessParametersProvider.CreateEquipment(Filter searchFilter)
+        {
+            ReferenceObject stoEquipment = null;
+            if (searchFilter != null)
+            {
+                Reference equipmentRef = Reference.Connection.ReferenceCatalog
+                    .Find(TechnologyReferences.TechnologicalEquipment).CreateReference();
+                stoEquipment = equipmentRef.Find(searchFilter, null).FirstOrDefault();
+            }
+
+            return ((ITechnologicalProcessParametersProvider)this).CreateEquipment(stoEquipment);
+        }
+
+        /// <summary>
+        /// The name is copied from the catalog object into EquipStr when the link is made; any other
+        /// object, or null, leaves the entry unlinked and unnamed.
+        /// </summary>
+        ITechnologicalEquipmentParametersProvider ITechnologicalProcessParametersProvider.CreateEquipment(ReferenceObject stoEquipment)
+        {
+            TechnologicalProcessEquipment equipment = TPEquipmentReferenceInstance.CreateReferenceObject(TPEquipmentReferenceInstance.Classes.GetTechnologicalProcessEquipmentClass());
+            if (stoEquipment is SelroLia.DOCs.Technology.References.TechnologicalEquipmentReferenceObject linkedEquipment)
+            {
+                equipment.LinkedSTOObject = linkedEquipment;
+                equipment.EquipStr.Value = linkedEquipment.Name;
+            }
+
+            return equipment;
+        }
+
         IEnumerable<ITechnologicalMaterialParametersProvider> ITechnologicalProcessParametersProvider.Materials
         {
             get { return this.TPMaterialReferenceInstance.Objects; }
@@ -1451,7 +1497,7 @@ namespace SelroLia.Technology.References
             operationLoadSettings.AddRelation(TechnologicalOperation.OneToManyGroups.TPOperLinksFactory);
             ((LoadSettings)((LoadSettings)operationLoadSettings.AddRelation(TechnologicalOperation.OneToManyGroups.TPOperationEquipment))
                  .AddRelation(TechnologicalOperationEquipment.EquipmentParameters.TPOperEquipmentLinksSTO))
-                 .AddRelation(TechnologicalEquipment.EquipmentObject.EquipmentFields.ProductionUnit);
+                 .AddRelation(Model.Technology.References.TechnologicalEquipment.EquipmentObject.EquipmentFields.ProductionUnit);
 
             Links.Fill(loadSettings, false);
         }

@@ -36,6 +36,19 @@ namespace SelroLia.Technology.References
 
         string IReferenceObject.Name => Name;
 
+        // Links and parents are set and read as the reference object adapter does it.
+        void IReferenceObject.AddObject(IReferenceObject referenceObject, Guid relationGuid) => CreateAdapter().AddObject(referenceObject, relationGuid);
+
+        void IReferenceObject.SetObject(IParameterGroup pg, IReferenceObject referenceObject) => CreateAdapter().SetObject(pg, referenceObject);
+
+        IReferenceObject IReferenceObject.GetObject(IParameterGroup pg) => CreateAdapter().GetObject(pg);
+
+        System.Collections.Generic.IEnumerable<IReferenceObject> IReferenceObject.GetObjects(IParameterGroup pg) => CreateAdapter().GetObjects(pg);
+
+        void IReferenceObject.SetParent(IReferenceObject parent) => CreateAdapter().SetParent(parent);
+
+        private SelroLia.Model.Technology.Common.Adapters.ReferenceObjectAdapter CreateAdapter() => new SelroLia.Model.Technology.Common.Adapters.ReferenceObjectAdapter(this);
+
         #endregion Реализация IReferenceObject
 
         /// <summary>

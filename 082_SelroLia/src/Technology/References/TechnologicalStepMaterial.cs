@@ -183,6 +183,16 @@ namespace SelroLia.Technology.References
         double ITechnologicalMaterialParametersProvider.ConsumptionRate { get => ExpenseNorm; set => ExpenseNorm.Value = value; }
         int ITechnologicalMaterialParametersProvider.UnitRationing { get => EN; set => EN.Value = value; }
         /// <summary>
+        /// The workpiece and cost data are kept by the process's materials only; an operation's or
+        /// step's material has no such fields.
+        /// </summary>
+        double ITechnologicalMaterialParametersProvider.CostPerPart { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+        double ITechnologicalMaterialParametersProvider.UtilizationFactor { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+        double ITechnologicalMaterialParametersProvider.WorkpieceMass { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+        double ITechnologicalMaterialParametersProvider.WorkpieceLenght { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+        double ITechnologicalMaterialParametersProvider.WorkpieceWidth { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+        int ITechnologicalMaterialParametersProvider.NumberOfPartsProducedFromWorkpiece { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+        /// <summary>
         /// Unit and supplier are read-only here because they come from links.
         /// </summary>
         SelroLia.DOCs.Model.References.Units.Unit ITechnologicalMaterialParametersProvider.ConsumptionRateUnit { get => LinkedUnit; }

@@ -1,4 +1,5 @@
 using SelroLia.DOCs.Model;
+using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.Structure;
@@ -85,9 +86,7 @@ namespace SelroLia.Model.Technology.References
         protected override void OnBeginChanges(bool isAdded)
         {
             base.OnBeginChanges(isAdded);
-            // The bool isAdded is passed as the args argument. This relies on a conversion of bool
-            // to ChangesBegunAnnouncerEventArgs that is not shown here.
-            RaiseChangesBegun(isAdded);
+            RaiseChangesBegun((ChangesBegunAnnouncerEventArgs)isAdded);
         }
 
         protected override void OnCancelChanges(bool isAdded, ReferenceObject prototype)
@@ -99,17 +98,14 @@ namespace SelroLia.Model.Technology.References
         protected override void OnSave(bool isAdded)
         {
             base.OnSave(isAdded);
-            // The bool isAdded is passed as the args argument. This relies on a conversion that is
-            // not shown here.
-            RaiseSaved(isAdded);
+            RaiseSaved((SavedAnnouncerEventArgs)isAdded);
         }
 
         protected override void OnParameterChanged(Parameter p, object oldValue)
         {
             base.OnParameterChanged(p, oldValue);
-            // The Parameter is passed where ParameterChangedAnnouncerEventArgs is expected. This
-            // relies on a conversion that is not shown here. The old value is not passed on.
-            RaiseParameterChanged(p);
+            // The old value is not passed on.
+            RaiseParameterChanged((ParameterChangedAnnouncerEventArgs)p);
         }
 
         protected override void OnLinkChanged(LinkInfo link, ReferenceObject addedObject, ReferenceObject removedObject)

@@ -153,7 +153,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
 				{
 					var shop = Area.Parent;
 
-					if (shop != null && shop.Class.IsShop)
+					if (shop is ProductionUnit shopUnit && shopUnit.Class.IsShop)
 						return (ProductionUnit)shop;
 				}
 				else if (ProductionUnit != null)
@@ -184,7 +184,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
 				{
 					var area = workplace.Parent;
 
-					if (area != null && area.Class.IsArea)
+					if (area is ProductionUnit areaUnit && areaUnit.Class.IsArea)
 						return (ProductionUnit)area;
 				}
 				else
@@ -257,8 +257,8 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
 
 				if (operation != null)
 				{
-					Code.Value = (string)operation.GetObjectValue("Код", false);
-					Name.Value = (string)operation.GetObjectValue("Название", false);
+					Code.Value = (string)operation.GetObjectValue("Код", false).Value;
+					Name.Value = (string)operation.GetObjectValue("Название", false).Value;
 				}
 			}
 
@@ -458,7 +458,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
 			var process = Process;
 
 			// Renumbering applies only to integer-numbered operations that have an owning process.
-			if (process == null || NumberingType.Value != (int)NumberingTypes.Integer)
+			if (process == null || NumberingType.Value != (int)NumerationTypes.NumerationType.Auto)
 				return;
 
 			var packetSet = PacketSet;
@@ -481,7 +481,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
 					{
 						var operation = o as StructuredTechnologicalOperation;
 
-						if (operation != null && operation.NumberingType.Value == (int)NumberingTypes.Integer)
+						if (operation != null && operation.NumberingType.Value == (int)NumerationTypes.NumerationType.Auto)
 						{
 							var operationProcess = operation.Process;
 
@@ -527,9 +527,9 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
 			if (!Version.IsEmpty)
 			{
 				// порядок нумерации элемента меняется с цифрового на текстовый, при чём порядок остаётся пустой
-				if (NumberingType.Value == (int)NumberingTypes.Integer)
+				if (NumberingType.Value == (int)NumerationTypes.NumerationType.Auto)
 				{
-					NumberingType.Value = (int)NumberingTypes.String;
+					NumberingType.Value = (int)NumerationTypes.NumerationType.Manually;
 					Order.Value = string.Empty;
 				}
 			}

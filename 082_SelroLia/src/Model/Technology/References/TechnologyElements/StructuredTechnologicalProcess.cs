@@ -30,8 +30,8 @@ using SelroLia.Model.Technology.Common.Interfaces;
 using SelroLia.Model.Technology.References.ParametersProvider;
 using SelroLia.Technology;
 using SelroLia.Technology.References;
-using SelroLia.Technology.References.TechnologicalProcess;
-using SelroLia.Technology.References.TechnologicalProcessEquipment;
+using static SelroLia.Technology.References.TechnologicalProcess;
+using static SelroLia.Technology.References.TechnologicalProcessEquipment;
 using Interfaces = SelroLia.Model.Technology.Common.Interfaces;
 using TechnologicalProcessOneToOne = SelroLia.Technology.References.TechnologicalProcess.OneToOneGroups;
 using TechnologicalProcessOneToMany = SelroLia.Technology.References.TechnologicalProcess.OneToManyGroups;
@@ -141,20 +141,20 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
 				{
 					if (needChangeNumberingType)
 					{
-						if (operation.NumberingType.GetInt32() == (int)NumberingType.Automatic)
+						if (operation.NumberingType.GetInt32() == (int)NumerationTypes.NumerationType.Auto)
 						{
 							operation.BeginChanges(true);
-							operation.NumberingType.Value = (int)NumberingType.Manual;
+							operation.NumberingType.Value = (int)NumerationTypes.NumerationType.Manually;
 							operation.EndChanges();
 						}
 
 						// Only steps still numbered automatically are edited, and each edit is
 						// wrapped in BeginChanges/EndChanges so that the new numbering type is
 						// saved.
-						foreach (StructuredTechnologicalStep step in operation.GetSteps(false).Where(st => st.NumberingType.GetInt32() == (int)NumberingType.Automatic).OrderByDescending(st => st.SystemFields.Order))
+						foreach (StructuredTechnologicalStep step in operation.GetSteps(false).Where(st => st.NumberingType.GetInt32() == (int)NumerationTypes.NumerationType.Auto).OrderByDescending(st => st.SystemFields.Order))
 						{
 							step.BeginChanges(true);
-							step.NumberingType.Value = (int)NumberingType.Manual;
+							step.NumberingType.Value = (int)NumerationTypes.NumerationType.Manually;
 							step.EndChanges();
 						}
 					}

@@ -103,7 +103,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
         {
             if (p != null && p.ParameterInfo.Guid == FieldKeys.NumberingType)
             {
-                if (p.GetInt32() == (int)NumberingType.AsIs)
+                if (p.GetInt32() == (int)NumerationTypes.NumerationType.Disabled)
                 {
                     // Switching numbering to AsIs clears the stored order string, so an element
                     // numbered as-is keeps no leftover order value from an earlier numbering type.
@@ -257,7 +257,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
                 throw new InvalidOperationException(Messages.TechnologyNeedPartsLink);
             }
 
-            Modify(_ =>
+            this.Modify(_ =>
             {
                 MaterialObjectsGroup.AddLinkedComplexLink(link.Link);
             });
@@ -271,7 +271,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
             }
 
             // All parts are added within a single Modify call, not one call per part.
-            Modify(_ =>
+            this.Modify(_ =>
             {
                 foreach(IComplexHierarchyLink materialObject in materialObjects)
                 {
@@ -287,7 +287,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
                 throw new InvalidOperationException(Messages.TechnologyNeedPartsLink);
             }
 
-            Modify(op =>
+            this.Modify(op =>
             {
                 MaterialObjectsGroup.RemoveLinkedComplexLink(link.Link);
             });
@@ -300,7 +300,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
                 throw new InvalidOperationException(Messages.TechnologyNeedPartsLink);
             }
 
-            Modify(op =>
+            this.Modify(op =>
             {
                 MaterialObjectsGroup.RemoveAll();
             });
@@ -350,7 +350,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
         {
             // The node link is set before applicability is copied. When the info carries no
             // hierarchy link, only the node is linked.
-            Modify(op =>
+            this.Modify(op =>
             {
                 op.SetAssemblyNode(assemblyNodeInfo.Object.GetCoreObject());
             });
@@ -418,7 +418,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
 
                 // The assembly node link is set only after the new object has been committed, so
                 // the element never points at an unsaved node.
-                Modify(_ =>
+                this.Modify(_ =>
                 {
                     SetAssemblyNode(assemblyNodeObject);
                 });

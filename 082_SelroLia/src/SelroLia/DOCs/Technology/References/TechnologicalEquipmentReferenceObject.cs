@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References;
 
@@ -11,19 +12,32 @@ namespace SelroLia.DOCs.Technology.References
 	public class TechnologicalEquipmentReferenceObject : SpecialReferenceObject<TechnologicalEquipmentReference>
 	{
 		/// <summary>
-		/// Link ids of this build's own (version 5 UUIDs, URL namespace, of the member's full name).
+		/// Links of the equipment.
 		/// </summary>
 		public static class Relations
 		{
 			/// <summary>
-			/// Производственные подразделения, в которых есть оснащение.
+			/// Производственные подразделения, в которых есть оснащение (the link
+			/// EquipmentObject.EquipmentFields.ProductionUnit names).
 			/// </summary>
-			public static readonly Guid ProductionUnits = new Guid("e361389b-4daf-5460-b940-ce6a74f671c4");
+			public static readonly Guid ProductionUnits = new Guid("e619155b-e4a6-4618-8351-f7f5830a749d");
 		}
 
 		internal protected TechnologicalEquipmentReferenceObject(TechnologicalEquipmentReference reference)
 			: base(reference)
 		{ }
+
+		/// <summary>
+		/// Наименование оснащения: the object's text by its class's template.
+		/// </summary>
+		public string Name => ToString();
+
+		/// <summary>
+		/// Производственные подразделения, в которых есть оснащение; none when the object's class
+		/// has no such link.
+		/// </summary>
+		public IEnumerable<ReferenceObject> ProductionUnits =>
+			TryGetObjects(Relations.ProductionUnits, out var objects) ? objects : Enumerable.Empty<ReferenceObject>();
 
 		/// <summary>
 		/// The object's parameter with the given id.
