@@ -40,7 +40,7 @@ namespace SelroLia.Model.Technology
                     {
                         // When the Int parameter type is unavailable nothing is created or cached
                         // and 1 is returned.
-                        GlobalParameterType globalParameterType = ServerGateway.Connection.References.GlobalParameters.Classes?.Find(GlobalParameterTypes.Keys.Int);
+                        GlobalParameterType globalParameterType = ServerGateway.Connection.References.GlobalParameters.Classes?.Int;
 
                         if (globalParameterType != null)
                         {
@@ -48,6 +48,9 @@ namespace SelroLia.Model.Technology
                             globalParameter = ServerGateway.Connection.References.GlobalParameters.CreateReferenceObject(globalParameterType);
                             globalParameter.Name.Value = "OperationInterval";
                             globalParameter.Value.Value = 5;
+                            globalParameter.Category.Value = "Настройки \"Технологии\"";
+                            globalParameter.Comment.Value = "Шаг нумерации операций";
+                            globalParameter.AdministrativeAccessRequired.Value = false;
                             globalParameter.EndChanges();
 
                             _operationInterval = 5;
@@ -81,7 +84,7 @@ namespace SelroLia.Model.Technology
                     GlobalParameter globalParameter = ServerGateway.Connection.References.GlobalParameters.Find("StepInterval");
                     if (globalParameter == null)
                     {
-                        GlobalParameterType globalParameterType = ServerGateway.Connection.References.GlobalParameters.Classes?.Find(GlobalParameterTypes.Keys.Int);
+                        GlobalParameterType globalParameterType = ServerGateway.Connection.References.GlobalParameters.Classes?.Int;
 
                         if (globalParameterType != null)
                         {
@@ -89,6 +92,9 @@ namespace SelroLia.Model.Technology
                             globalParameter = ServerGateway.Connection.References.GlobalParameters.CreateReferenceObject(globalParameterType);
                             globalParameter.Name.Value = "StepInterval";
                             globalParameter.Value.Value = 5;
+                            globalParameter.Category.Value = "Настройки \"Технологии\"";
+                            globalParameter.Comment.Value = "Шаг нумерации переходов";
+                            globalParameter.AdministrativeAccessRequired.Value = false;
                             globalParameter.EndChanges();
 
                             _stepInterval = 5;
