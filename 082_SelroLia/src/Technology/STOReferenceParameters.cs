@@ -1,6 +1,7 @@
 using System;
 
 using SelroLia.DOCs.Model.Classes;
+using SelroLia.Technology.References;
 
 namespace SelroLia.Technology
 {

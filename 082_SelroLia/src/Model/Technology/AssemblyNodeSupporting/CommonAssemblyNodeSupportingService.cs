@@ -33,7 +33,7 @@ namespace SelroLia.Model.Technology.AssemblyNodeSupporting
                 // Each part is moved into the node and the new link copies the relevant parameters
                 // from the old one.
                 var link = assemblyNodeSupportingObject.AddPartToAssemblyNode(part);
-                link.Link.ParameterValues.SetValues(part.Link.Link.ParameterValues);
+                link.Link.UpdateFromLink(part.Link.Link, true);
                 assemblyNodeSupportingObject.AddPart(link);
             }
             // The original links are removed only after all parts have been added to the node, so

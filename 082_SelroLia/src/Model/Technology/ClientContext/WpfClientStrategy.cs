@@ -1,5 +1,6 @@
 using SelroLia.DOCs.Model.FilePreview.CADInteraction;
 using SelroLia.Model.Technology.References;
+using CADObject = SelroLia.Model.Technology.References.CADObject;
 
 namespace SelroLia.Model.Technology.ClientContext
 {

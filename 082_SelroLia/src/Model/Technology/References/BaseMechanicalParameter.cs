@@ -1,37 +1,33 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 using SelroLia.DOCs.Model.References;
-using SelroLia.Model.Technology.Macros;
 
 namespace SelroLia.Model.Technology.References
 {
 	/// <summary>
 	/// Computable parameter of a machined size or surface: its value is computed by a macro formula
-	/// from its expression, and it has a tolerance grade (квалитет) and a roughness, stated in the
+	/// from its expression (<see cref="MacroComputableParameter{TReference}"/>), and it has a tolerance grade (квалитет) and a roughness, stated in the
 	/// parameter itself or else taken from its parent parameter or from the owner's defaults.
 	/// </summary>
-	public abstract class BaseMechanicalParameter<TReference> : BaseComputableParameter<TReference>, IMechanicalParameter, IMacroComputableParameter
+	public abstract class BaseMechanicalParameter<TReference> : MacroComputableParameter<TReference>, IMechanicalParameter
 		where TReference : Reference
 	{
 		/// <summary>
 		/// A grade stated in the value after the nominal and its letters, e.g. "25H7" gives 7.
 		/// </summary>
-		private static readonly Regex _valueKvalitetParser = new Regex(@"^\d+([\.,]\d+)?[a-zA-Z]+(?<qualitet>\d+)", RegexOptions.Compiled);
+		private static readonly Regex _valueKvalitetParser = new Regex(@"^\d+([\.,]\d+)?(?<tolerance>[a-zA-Z]+(?<qualitet>\d+))", RegexOptions.Compiled);
+		/// <summary>
+		/// Deviations written in the value as &lt;&lt;upper^lower&gt;&gt;, e.g. "25&lt;&lt;+0.1^-0.2&gt;&gt;".
+		/// </summary>
+		private static readonly Regex _deviationParser = new Regex(@"\<\<(?<upper>([+-]\d+([\.,]\d+)?)?)\^(?<lower>([+-]\d+([\.,]\d+)?)?)\>\>", RegexOptions.Compiled);
 		private static readonly Regex _numberParser = new Regex(@"\d+", RegexOptions.Compiled);
-
-		private IParameterMacro _formula;
 
 		protected BaseMechanicalParameter(TReference reference)
 			: base(reference)
 		{
 		}
-
-		/// <summary>
-		/// Creates the formula that computes the value from <paramref name="expression"/>;
-		/// <paramref name="defaultValue"/> is the value of an empty expression.
-		/// </summary>
-		protected abstract IParameterMacro CreateParameterMacro(string expression, string defaultValue);
 
 		/// <summary> The owner's default tolerance grade, as its text field holds it. </summary>
 		protected abstract string GetDefaultKvalitetString();
@@ -88,6 +84,25 @@ namespace SelroLia.Model.Technology.References
 			}
 		}
 
+		/// <summary>
+		/// The tolerance zone stated in the value after the nominal ("25H7" gives "H7") or in the
+		/// expression's tolerance term; empty when neither states one.
+		/// </summary>
+		public string Tolerance
+		{
+			get
+			{
+				Match match = _valueKvalitetParser.Match(Value.Value ?? string.Empty);
+				return match.Success ? match.Groups["tolerance"].Value : ParameterExpressionParser.GetToleranceFromExpression(Expression.Value);
+			}
+		}
+
+		/// <summary> The upper deviation the value states; 0 when it states none. </summary>
+		public double DeviationUp => GetDeviation("upper");
+
+		/// <summary> The lower deviation the value states; 0 when it states none. </summary>
+		public double DeviationDown => GetDeviation("lower");
+
 		/// <summary> The parent's roughness class, else the owner's default. </summary>
 		public int RoughnessClass
 		{
@@ -106,31 +121,17 @@ namespace SelroLia.Model.Technology.References
 		/// <summary> The roughness may be set only while the expression states none. </summary>
 		public bool AllowChangeRoughness => string.IsNullOrEmpty(RoughnessText);
 
-		/// <summary>
-		/// Computes the value by the formula of the current expression; the formula is built once
-		/// and given the new expression when it changes.
-		/// </summary>
-		public override string CalculateValue()
+		private double GetDeviation(string side)
 		{
-			string expression = Expression.Value ?? string.Empty;
-			string defaultValue = Value.Value ?? string.Empty;
-			if (_formula == null)
+			Match match = _deviationParser.Match(Value.Value ?? string.Empty);
+			double deviation;
+			if (match.Success && (double.TryParse(match.Groups[side].Value, out deviation)
+				|| double.TryParse(match.Groups[side].Value, NumberStyles.Number, CultureInfo.InvariantCulture, out deviation)))
 			{
-				_formula = CreateParameterMacro(expression, defaultValue);
-			}
-			else
-			{
-				_formula.ReplaceExpression(expression, defaultValue);
+				return deviation;
 			}
 
-			return _formula.Calculate();
-		}
-
-		/// <summary> Releases the compiled formula; the next calculation builds it again. </summary>
-		public void DisposeFormula()
-		{
-			_formula?.Dispose();
-			_formula = null;
+			return 0d;
 		}
 
 		private static int ParseNumber(string text)

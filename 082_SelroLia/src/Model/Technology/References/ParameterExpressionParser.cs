@@ -9,7 +9,7 @@ namespace SelroLia.Model.Technology.References
 	public static class ParameterExpressionParser
 	{
 		private static readonly Regex _roughnessParser = new Regex("Шер\\[\"(?<text>[^\"]*)\"", RegexOptions.Compiled);
-		private static readonly Regex _kvalitetParser = new Regex("Доп\\[\"[a-zA-Z]+(?<qualitet>\\d+)\"", RegexOptions.Compiled);
+		private static readonly Regex _toleranceParser = new Regex("Доп\\[\"(?<tolerance>[a-zA-Z]+(?<qualitet>\\d+))\"", RegexOptions.Compiled);
 
 		/// <summary> The roughness text of the expression's roughness term; empty when it has none. </summary>
 		public static string GetRoughnessTextFromExpression(string expression)
@@ -18,10 +18,17 @@ namespace SelroLia.Model.Technology.References
 			return match.Success ? match.Groups["text"].Value : string.Empty;
 		}
 
+		/// <summary> The tolerance zone of the expression's tolerance term ("h7"); empty when it has none. </summary>
+		public static string GetToleranceFromExpression(string expression)
+		{
+			Match match = _toleranceParser.Match(expression ?? string.Empty);
+			return match.Success ? match.Groups["tolerance"].Value : string.Empty;
+		}
+
 		/// <summary> The grade of the expression's tolerance term; -1 when it has none. </summary>
 		public static int GetKvalitetFromExpression(string expression)
 		{
-			Match match = _kvalitetParser.Match(expression ?? string.Empty);
+			Match match = _toleranceParser.Match(expression ?? string.Empty);
 			return match.Success ? int.Parse(match.Groups["qualitet"].Value) : -1;
 		}
 	}

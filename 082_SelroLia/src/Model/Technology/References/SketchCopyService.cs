@@ -7,6 +7,8 @@ using SelroLia.DOCs.Model.Desktop;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Model.Search;
+using SelroLia.Model.Technology.References.TechnologyElements;
+using SelroLia.Technology.References;
 
 namespace SelroLia.Model.Technology.References
 {

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using SelroLia.DOCs.Model.FilePreview.CADInteraction;
 using SelroLia.DOCs.Model.FilePreview.Contract.TechnologyCadExchangeService.Dto;
 using SelroLia.Model.Technology.References;
+using CADObject = SelroLia.Model.Technology.References.CADObject;
 
 namespace SelroLia.Model.Technology.Common.Interfaces
 {

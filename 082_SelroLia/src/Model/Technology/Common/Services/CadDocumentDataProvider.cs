@@ -11,6 +11,7 @@ using SelroLia.DOCs.Model.FilePreview.Contract.TechnologyCadExchangeService.Dto;
 using SelroLia.DOCs.Model.FilePreview.Service;
 using SelroLia.Model.Technology.Common.Interfaces;
 using SelroLia.Model.Technology.References;
+using CADObject = SelroLia.Model.Technology.References.CADObject;
 using SelroLia.Technology.CadExchange;
 
 namespace SelroLia.Model.Technology.Common.Services
@@ -154,8 +155,8 @@ namespace SelroLia.Model.Technology.Common.Services
                 throw new ArgumentNullException(nameof(connection));
             }
 
-            // The revision value is fetched but not used further in this method.
-            var revision = fileObject.GetHeadRevision();
+            // The head revision is fetched (the local copy made current) before the path is read.
+            fileObject.GetHeadRevision();
 
             var ext = Path.GetExtension(fileObject.LocalPath);
             // An argument name is reported that is not a parameter of this method; a path with no
@@ -277,7 +278,7 @@ namespace SelroLia.Model.Technology.Common.Services
 
             var dtoCadObjectProperty = new CadObjectPropertyDto
             {
-                Name = propertyInfo.Name, DataType = (int) propertyInfo.DataType, Description = propertyInfo.Description, MeasureUnit = propertyInfo.MeasureUnit, Value = propertyInfo.Value
+                Name = propertyInfo.Name, DataType = (int) propertyInfo.DataType, Description = propertyInfo.Description, MeasureUnit = propertyInfo.MeasureUnit, Value = propertyInfo.Value?.ToString()
             };
             // The service returns the property as read from the document, and a new info is built
             // from that answer rather than from the passed-in property.

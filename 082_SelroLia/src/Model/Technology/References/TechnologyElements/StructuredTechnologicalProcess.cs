@@ -35,6 +35,7 @@ using static SelroLia.Technology.References.TechnologicalProcessEquipment;
 using Interfaces = SelroLia.Model.Technology.Common.Interfaces;
 using TechnologicalProcessOneToOne = SelroLia.Technology.References.TechnologicalProcess.OneToOneGroups;
 using TechnologicalProcessOneToMany = SelroLia.Technology.References.TechnologicalProcess.OneToManyGroups;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.Model.Technology.References.TechnologyElements
 {

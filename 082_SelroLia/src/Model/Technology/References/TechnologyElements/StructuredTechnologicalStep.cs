@@ -755,7 +755,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
             if (tp != null)
                 return tp.CreateCopy(TechnologicalParametersGroup as OneToManyTable) as ITechnologicalParameterParametersProvider;
 
-            return Parameters.CreateReferenceObject();
+            return (ITechnologicalParameterParametersProvider)Parameters.CreateReferenceObject();
         }
 
         IEnumerable<IProcessingModeParametersProvider> ITechnologicalStepParametersProvider.ProcessingModes

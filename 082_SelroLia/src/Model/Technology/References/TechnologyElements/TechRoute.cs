@@ -11,6 +11,7 @@ using SelroLia.Model.Technology.Common.Adapters;
 using SelroLia.Model.Technology.Common.Interfaces;
 using SelroLia.Technology;
 using SelroLia.Technology.References;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.Model.Technology.References.TechnologyElements
 {
@@ -160,7 +161,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
 					using ( var term = new ReferenceObjectTerm( filter.Terms ) )
 					{
 						term.Path.AddGroup( ProducedDSEGroup.LinkGroup );
-						term.Path.AddParameter( ProducedDSEGroup.LinkGroup.SlaveGroup[SystemParameterType.SystemFields] );
+						term.Path.AddParameter( ProducedDSEGroup.LinkGroup.SlaveGroup[SystemParameterType.Guid] );
 						term.Operator = ComparisonOperator.Equal;
 						term.Value = producedProduct.Guid;
 

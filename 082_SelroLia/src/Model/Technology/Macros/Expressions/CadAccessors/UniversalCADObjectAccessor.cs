@@ -5,6 +5,7 @@ using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.References;
 
 using SelroLia.Model.Technology.References;
+using CADObject = SelroLia.Model.Technology.References.CADObject;
 using SelroLia.Model.Technology.Common.Services;
 
 namespace SelroLia.Model.Technology.Macros.Expressions.CadAccessors

@@ -122,7 +122,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements.ProcessingMode
             {
                 if (Unit != null)
                 {
-                    return Unit.Name.Value;
+                    return Unit.Name;
                 }
 
                 return String.Empty;

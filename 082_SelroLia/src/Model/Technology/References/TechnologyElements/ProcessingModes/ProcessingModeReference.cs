@@ -7,6 +7,7 @@ using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Resources;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.Model.Technology.References.TechnologyElements.ProcessingModes
 {

@@ -10,6 +10,7 @@ using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Resources;
 using SelroLia.Model.Technology.Common.Services;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.Model.Technology.References.TechnologyElements.Tables
 {

@@ -488,6 +488,37 @@ namespace SelroLia.Model.Technology.References.TechnologyElements.TechnologicalP
 			Master.Modify(master => this.Modify(p => p.Value.Value = newValue));
 		}
 
+		/// <summary>
+		/// The value is built from the component's data and the template, not computed from an
+		/// expression.
+		/// </summary>
+		public string CalculateValueFromExpression(string newExpression, string defaultValue)
+		{
+			throw new NotSupportedException();
+		}
+
+		/// <summary>
+		/// As a technological parameter does it: an edit is started only if none is open, and any
+		/// failure cancels the whole edit.
+		/// </summary>
+		public void Change(string expression, string value)
+		{
+			try
+			{
+				if (!Changing)
+				{
+					BeginChanges(true);
+				}
+				Expression.Value = expression;
+				Value.Value = value;
+				EndChanges();
+			}
+			catch (Exception)
+			{
+				CancelChanges();
+			}
+		}
+
 		public Guid GetUnitObjectGuid()
         {
 			return this[TechnologicalParameter.TechnologicalParameterParameters.MeasureUnit].GetGuid();

@@ -5,6 +5,7 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Resources;
 using SelroLia.Model.Technology.References.ParametersProvider;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.Model.Technology.References.TechnologyElements.TechnologicalParameters
 {

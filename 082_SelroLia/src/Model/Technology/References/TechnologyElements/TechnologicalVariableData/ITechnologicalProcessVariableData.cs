@@ -2,7 +2,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements.TechnologicalV
 {
 	using System.Collections.Generic;
 
-	using Common.Interfaces;
+	using SelroLia.Model.Technology.Common.Interfaces;
 
 	/// <summary>
 	/// Edits run in a bracket. BeginChanges opens it, EndChanges or CancelChanges closes it, and

@@ -5,7 +5,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements.TechnologicalV
 
 	using SelroLia.DOCs.Model.References;
 
-	using Common.Interfaces;
+	using SelroLia.Model.Technology.Common.Interfaces;
 
 	/// <summary>
 	/// Nodes holds infos of this same type, so the structure is a tree and any walk over it must

@@ -4,7 +4,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements.TechnologicalV
 
 	using SelroLia.DOCs.Model.References;
 
-	using Common.Interfaces;
+	using SelroLia.Model.Technology.Common.Interfaces;
 
 	/// <summary>
 	/// Guid is get-only, so identity cannot be reassigned through this interface.

@@ -105,7 +105,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements.TechnologicalV
 		{
 			var product = GetProduct();
 			return product != null
-				? Common.Adapters.CompositionObjectAdapterFactory.Create(product as SelroLia.DOCs.Model.References.Nomenclature.MaterialObject)
+				? SelroLia.Model.Technology.Common.Adapters.CompositionObjectAdapterFactory.Create(product as SelroLia.DOCs.Model.References.Nomenclature.MaterialObject)
 				: null;
 		}
 
@@ -141,7 +141,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements.TechnologicalV
 
 			using (var packetSet = new VariableDataSaveService(new ReferenceObjectSaveSet()))
 			{
-				var enableReferenceObjectSaving = new ReferencesStorageSettings(true, true, false, false, false);
+				var enableReferenceObjectSaving = new ReferencesStorageSettings(true, true, false, false, false, null, false, false);
 
 				using (var referencesStorage = new ReferencesStorage(Reference.Connection, enableReferenceObjectSaving))
 					data.SynchronizeVariableData(groupElementsInfo, this, packetSet, referencesStorage,
