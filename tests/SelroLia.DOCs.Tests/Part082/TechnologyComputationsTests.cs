@@ -7,10 +7,11 @@ using Xunit;
 namespace SelroLia.DOCs.Tests.Part082
 {
     // 082's technology library as 050 takes it in, with no session: its plug-in entry point
-    // (PluginLibrary.RegisterPlugin, left out of 082's build with the process references it
-    // registers) registers the computations reference's factory with the reference catalog under
-    // the computations reference's id; from then on 050's reference manager builds that reference
-    // as the library's ComputationsReference. The computations handler and runner build on it.
+    // (PluginLibrary.RegisterPlugin, which first asks the server's catalog for the process reference
+    // and so runs only in a session) registers the computations reference's factory with the
+    // reference catalog under the computations reference's id; from then on 050's reference manager
+    // builds that reference as the library's ComputationsReference. The computations handler and
+    // runner build on it.
     public class TechnologyComputationsTests
     {
         static string BinDir => AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
@@ -35,6 +36,27 @@ namespace SelroLia.DOCs.Tests.Part082
                 .Invoke(null, new[] { referenceId, factory });
 
             Assert.Same(referenceType, getReferenceType.Invoke(null, new object[] { referenceId }));
+        }
+
+        // The flowchart's context variables of the library (RegisterPlugin adds them to 050's
+        // variable manager after registering the references, which needs a session): the manager
+        // takes them as the entry point hands them over, and finds the current process by its value,
+        // typed as the process's macro accessor that the technology accessor manager registers.
+        [Fact]
+        public void TheContextVariables_BecomeKnownToTheFlowchart()
+        {
+            var model = Assembly.LoadFrom(Path.Combine(PartBin, "SelroLia.DOCs.Model.dll"));
+            var variables = Technology.GetType("SelroLia.Model.Technology.Macros.Flowchart.Classes.ContextVariables", true)
+                .GetProperty("Variables").GetValue(null);
+            var manager = model.GetType("SelroLia.DOCs.Model.Macros.Flowchart.Managers.EmbedVariableManager", true)
+                .GetProperty("Instance").GetValue(null);
+
+            manager.GetType().GetMethod("AddVariables").Invoke(manager, new[] { variables });
+
+            var process = manager.GetType().GetMethod("GetVariable").Invoke(manager, new object[] { "CurrentTechnologicalProcess" });
+            Assert.NotNull(process);
+            Assert.Same(Technology.GetType("SelroLia.Model.Technology.Macros.ObjectModel.ТехнологическийПроцесс", true),
+                process.GetType().GetProperty("Type").GetValue(process));
         }
 
         // The names of a technology element's tables are kept unique by raising the trailing
