@@ -7,8 +7,8 @@ using Xunit;
 namespace SelroLia.DOCs.Tests.Part082
 {
     // 082's technology library as 050 takes it in, with no session: its plug-in entry point
-    // (PluginLibrary.RegisterPlugin, left out of 082's build with the process references it
-    // registers) registers the computations reference's factory with the reference catalog under
+    // (PluginLibrary.RegisterPlugin, which first asks a session's catalog for the process
+    // reference) registers the computations reference's factory with the reference catalog under
     // the computations reference's id; from then on 050's reference manager builds that reference
     // as the library's ComputationsReference. The computations handler and runner build on it.
     public class TechnologyComputationsTests
