@@ -7,11 +7,10 @@ using Xunit;
 namespace SelroLia.DOCs.Tests.Part082
 {
     // 082's technology library as 050 takes it in, with no session: its plug-in entry point
-    // (PluginLibrary.RegisterPlugin, which first asks the server's catalog for the process reference
-    // and so runs only in a session) registers the computations reference's factory with the
-    // reference catalog under the computations reference's id; from then on 050's reference manager
-    // builds that reference as the library's ComputationsReference. The computations handler and
-    // runner build on it.
+    // (PluginLibrary.RegisterPlugin, which first asks a session's catalog for the process
+    // reference) registers the computations reference's factory with the reference catalog under
+    // the computations reference's id; from then on 050's reference manager builds that reference
+    // as the library's ComputationsReference. The computations handler and runner build on it.
     public class TechnologyComputationsTests
     {
         static string BinDir => AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
