@@ -18,5 +18,14 @@ namespace SelroLia.DOCs.Resources.Strings {
                 return ResourceManager.GetString("ReportFileLocationText", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Documentation (the name of a bill of materials' documentation section).
+        /// </summary>
+        public static string Documentation {
+            get {
+                return ResourceManager.GetString("Documentation", resourceCulture);
+            }
+        }
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using SelroLia.DOCs.Model.References;
-using SelroLia.DOCs.Model.ServerGateway;
+using static SelroLia.DOCs.Model.ServerGateway;
 using SelroLia.DOCs.References.ApplicationsRelationsProfile;
 using SelroLiaCad.ApiIntegration.Settings;
 

@@ -372,13 +372,13 @@ namespace SelroLia.DOCsFilePreview
 
         private CADObjectPropertyInfo GetPropertiesValueWithUnit(CADObjectPropertyInfo cadObjectPropertyInfo, ModelObject modelObject)
         {
-            if (cadObjectPropertyInfo.DataType == CADObjectPropertiesTypes.IntType)
+            if (cadObjectPropertyInfo.DataType == CADObjectPropertiesTypes.Integer)
             {
                 // The caller's property info is filled in and returned, not copied. Any type other
                 // than Int or Real is read as text.
                 cadObjectPropertyInfo.Value = modelObject.GetIntProperty(cadObjectPropertyInfo.Name);
             }
-            else if (cadObjectPropertyInfo.DataType == CADObjectPropertiesTypes.RealType)
+            else if (cadObjectPropertyInfo.DataType == CADObjectPropertiesTypes.Real)
             {
                 RealProperty dimension = modelObject.GetRealPropertyWithUnit(cadObjectPropertyInfo.Name);
                 // Unit and value stay null when the real property cannot be read with a unit.
@@ -395,11 +395,11 @@ namespace SelroLia.DOCsFilePreview
         
         private object GetPropertiesValue(string propertyName, CADObjectPropertiesTypes type, ModelObject modelObject)
         {
-            if (type == CADObjectPropertiesTypes.IntType)
+            if (type == CADObjectPropertiesTypes.Integer)
             {
                 return modelObject.GetIntProperty(propertyName);
             }
-            else if (type == CADObjectPropertiesTypes.RealType)
+            else if (type == CADObjectPropertiesTypes.Real)
             {
                 return modelObject.GetRealProperty(propertyName);
             }

@@ -85,15 +85,15 @@ namespace SelroLia.Reporting.CAD
         {
             switch (Properties.BomType)
             {
-                case BomReportType.BomV12:
+                case BomReportType.Single:
                     return new OutputHelper(this);
-                case BomReportType.BomV17x:
+                case BomReportType.GroupFormA:
                     return new OutputHelperGroupA(this, false);
-                case BomReportType.BomV18xV1:
+                case BomReportType.GroupFormB:
                     return new OutputHelperGroupB(this);
-                case BomReportType.BomV18xV4:
+                case BomReportType.GroupFormV:
                     return new OutputHelperGroupV(this);
-                case BomReportType.BomCustomCross:
+                case BomReportType.GroupFormABasePosition:
                     return new OutputHelperGroupA(this, true); // true => Состав с перекрестками
                 default: throw new NotSupportedException();
             }

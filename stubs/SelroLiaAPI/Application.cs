@@ -19,6 +19,13 @@ namespace SelroLia
         /// </summary>
         public static FileLinksRefreshMode FileLinksAutoRefresh { get; set; }
 
+        public enum FileLinksRefreshMode
+        {
+            Auto,
+            Manual,
+            IterationNumber
+        }
+
         /// <summary>
         /// Asks for a session with the licence named in the setup. No licence is present here, so
         /// the answer is always false.
@@ -35,6 +42,55 @@ namespace SelroLia
         public static void ExitSession()
         {
             _sessionStarted = false;
+        }
+
+        /// <summary>
+        /// The older setting names (up to 15.0).
+        /// </summary>
+        public static ApplicationOptions Options { get; } = new ApplicationOptions();
+
+        public static Document OpenDocument(string fileName)
+        {
+            CheckSession();
+            return null;
+        }
+
+        public static Document OpenDocument(string fileName, bool visible)
+        {
+            CheckSession();
+            return null;
+        }
+
+        public static Document OpenDocument(FileLink fileLink, bool visible)
+        {
+            CheckSession();
+            return null;
+        }
+
+        public static Document OpenDocument(string fileName, OpenDocumentOptions options)
+        {
+            CheckSession();
+            return null;
+        }
+
+        public static Document OpenDocumentFromDOCs(Guid virtualAssembly, OpenDocumentOptions options)
+        {
+            CheckSession();
+            return null;
+        }
+
+        public static Document NewDocument(bool visible)
+        {
+            CheckSession();
+            return null;
+        }
+
+        /// <summary>
+        /// Adds an assembly the CAD's macros may reference.
+        /// </summary>
+        public static void AddMacrosIndirectAssembly(string path)
+        {
+            CheckSession();
         }
 
         public static Document OpenDocument(string fileName, bool visible, bool readOnly)
@@ -105,19 +161,35 @@ namespace SelroLia
         English
     }
 
-    public enum FileLinksRefreshMode
-    {
-        Auto,
-        Manual
-    }
-
     public class ApplicationSettings
     {
         public DOCsSettings DOCs { get; } = new DOCsSettings();
+
+        public SelroLiaCad.ApiIntegration.Settings.ControlSettings Control { get; } = new SelroLiaCad.ApiIntegration.Settings.ControlSettings();
     }
 
     public class DOCsSettings
     {
         public string RelationsProfile { get; set; }
+
+        public bool AutoUpdateNomenclature { get; set; }
+    }
+
+    public class ApplicationOptions
+    {
+        public string DOCsIntegrationRule { get; set; }
+
+        public bool AutoUpdateNomenclature { get; set; }
+    }
+}
+
+namespace SelroLiaCad.ApiIntegration.Settings
+{
+    public class ControlSettings
+    {
+        /// <summary>
+        /// Seconds before the CAD shows its cancellation window.
+        /// </summary>
+        public int CancellationWindowDelay { get; set; }
     }
 }

@@ -4,7 +4,7 @@ using System.Data;
 using System.Linq;
 using SelroLia.Model.Model2D;
 using SelroLia.Reporting.Bom;
-using SelroLia.Reporting.Bom.DataSetBomGenerator;
+using static SelroLia.Reporting.Bom.DataSetBomGenerator;
 
 namespace SelroLia.Reporting.CAD.Output
 {

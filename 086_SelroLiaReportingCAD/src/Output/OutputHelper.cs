@@ -204,8 +204,8 @@ namespace SelroLia.Reporting.CAD.Output
 			// Only the first tag of each special parameter is recorded. totalPages is the page
 			// count of the whole document.
 			Context.PagesNumerationInfo.AddNumerationInfo(((IReportGenerationContext)Context).ReportFilePath,
-				DataHelper.GetSpecialParameterTags(BomSpecialParameterType.CurrentPageNumber).FirstOrDefault(),
-				DataHelper.GetSpecialParameterTags(BomSpecialParameterType.TotalPagesCount).FirstOrDefault(),
+				DataHelper.GetSpecialParameterTags(BomSpecialParameterType.PageNumber).FirstOrDefault(),
+				DataHelper.GetSpecialParameterTags(BomSpecialParameterType.PageCount).FirstOrDefault(),
 				totalPages);
 		}
 
@@ -534,13 +534,13 @@ namespace SelroLia.Reporting.CAD.Output
 
 		private bool ShouldOutputEmptyGroupSummary(BomGroup group, string[] summaryTags)
 		{
-			return group.Columns.Any(c => c.SingleRowSummaryOutputMode == SingleRowSummaryMode.LastRow
+			return group.Columns.Any(c => c.SingleRowSummaryOutputMode == SingleRowSummaryMode.OutputEmptySummary
 				&& summaryTags.Contains(c.SummaryTag));
 		}
 
 		private bool ShouldOutputSummaryEmptyRow(BomGroup group, string[] summaryTags)
 		{
-			return group.Columns.Any(c => c.SingleRowSummaryOutputMode == SingleRowSummaryMode.EmptyRow
+			return group.Columns.Any(c => c.SingleRowSummaryOutputMode == SingleRowSummaryMode.OutputEmptyRow
 				&& summaryTags.Contains(c.SummaryTag));
 		}
 
@@ -841,7 +841,7 @@ namespace SelroLia.Reporting.CAD.Output
 			{
 				if (!template.ContainsKey(masterGroupRow)) continue;
 				var group = DataSetBomGenerator.GeneratorHelper.GetGroupRowBomGroup(childGroup) as BomGroup;
-				if ((group == null) || group.Type != BomGroupType.ParentObjectsList) continue;
+				if ((group == null) || group.Type != BomGroupType.ParentGroupObjects) continue;
 				
 				// Records of a parent list are kept only when their s_ObjectId belongs to one of
 				// the master records. Tables without that column are left out.
@@ -855,7 +855,7 @@ namespace SelroLia.Reporting.CAD.Output
 		private bool OutputMasterRowChildGroup(OutputContext context, DataRow childGroup, DataRow masterRow)
 		{
 			BomGroup group = DataSetBomGenerator.GeneratorHelper.GetGroupRowBomGroup(childGroup) as BomGroup;
-			if (group == null || group.IsRelation || group.IsChildObjectsList || group.Type == BomGroupType.ParentObjectsList) return false;
+			if (group == null || group.IsRelation || group.IsChildObjectsList || group.Type == BomGroupType.ParentGroupObjects) return false;
 			return OutputGroupData(context, childGroup, masterRow);
 		}
 
@@ -1480,13 +1480,13 @@ namespace SelroLia.Reporting.CAD.Output
 			string variableValueString = string.Empty;
 			switch (DataHelper.GetSpecialParameterType(variableName))
 			{
-				case BomSpecialParameterType.CurrentPageNumber:
+				case BomSpecialParameterType.PageNumber:
 					// Only positive values are written, so the calls with 0 from UpdateVariables
 					// leave page tags empty.
 					if (pageIndex > 0) variableValueString = pageIndex.ToString();
 					break;
 
-				case BomSpecialParameterType.TotalPagesCount:
+				case BomSpecialParameterType.PageCount:
 					if (pageCount > 0) variableValueString = pageCount.ToString();
 					break;
 

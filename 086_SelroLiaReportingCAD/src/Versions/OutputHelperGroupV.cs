@@ -8,7 +8,7 @@ using SelroLia.DOCsFilePreview;
 using SelroLia.Model;
 using SelroLia.Model.Model2D;
 using SelroLia.Reporting.Bom;
-using SelroLia.Reporting.Bom.DataSetBomGenerator;
+using static SelroLia.Reporting.Bom.DataSetBomGenerator;
 using SelroLia.Reporting.Bom.Versions;
 using SelroLia.Reporting.CAD.Output;
 

@@ -20,7 +20,59 @@ namespace SelroLia.Model
 
         public bool IsClosed { get; private set; }
 
-        public IEnumerable<Page> GetPages() => Pages;
+        public List<Page> GetPages() => Pages;
+
+        public Page ActivePage { get; set; }
+
+        public bool IsDisposed => IsClosed;
+
+        public bool Changed { get; private set; }
+
+        // The document's objects by kind (the older API's collections and the newer one's Get* calls).
+        public List<ModelObject> Objects { get; } = new List<ModelObject>();
+
+        public DocumentAttributes Attributes { get; } = new DocumentAttributes();
+        public DocumentAttributes GetAttributes() => Attributes;
+        public IEnumerable<Model2D.Fragment> Fragments => Objects.OfType<Model2D.Fragment>();
+        public IEnumerable<Model2D.Fragment> GetFragments() => Fragments;
+        public IEnumerable<Variable> Variables => Objects.OfType<Variable>();
+        public IEnumerable<Variable> GetVariables() => Variables;
+        public IEnumerable<Model2D.Text> Texts => Objects.OfType<Model2D.Text>();
+        public IEnumerable<Model2D.Text> GetTexts() => Texts;
+        public IEnumerable<Model2D.Picture> Pictures => Objects.OfType<Model2D.Picture>();
+        public IEnumerable<Model2D.Picture> GetPictures() => Pictures;
+        public IEnumerable<Model3D.Operation> Operations => Model3D.Document3D.GetOperations(this);
+        public IEnumerable<ModelObject> Workplanes => Model3D.Document3D.GetWorkplanes(this);
+        public IEnumerable<ModelObject> Nodes3D => Model3D.Document3D.GetNodes3D(this);
+        public IEnumerable<Model3D.LCS> LCSs => Model3D.Document3D.GetLCSs(this);
+        public IEnumerable<Model3D.Fragment3D> Fragments3D => Model3D.Document3D.GetFragments3D(this);
+        public IEnumerable<ModelObject> FixingVectors => Enumerable.Empty<ModelObject>();
+        public IEnumerable<ModelObject> GetFixingVectors() => FixingVectors;
+        public Structure.StructureElements StructureElements { get; } = new Structure.StructureElements();
+
+        public ModelObject GetObjectByID(uint id) => Objects.FirstOrDefault(o => o.ID == id);
+        public ModelObject GetObjectById(ObjectId id) => GetObjectByID((uint)id);
+        public ModelObject GetObjectByName(string name) => Objects.FirstOrDefault(o => o.Name == name);
+        public Variable FindVariable(string name) => Variables.FirstOrDefault(v => v.Name == name);
+
+        public void Save()
+        {
+            SaveAs(FileName);
+        }
+
+        public void ApplyChanges()
+        {
+            Changed = false;
+        }
+
+        public void CancelChanges()
+        {
+        }
+
+        public void Dispose()
+        {
+            Close();
+        }
 
         public void Regenerate(RegenerateOptions options)
         {
@@ -59,20 +111,29 @@ namespace SelroLia.Model
         Text,
         BillOfMaterials,
         Circuit,
-        Projection
+        Projection,
+        Drawing = Normal,
+        Fragment2D = Auxiliary
     }
 
-    public class Page
+    public class Page : ModelObject
     {
-        public Page(string name, PageType pageType)
+        public Page(string name, PageType pageType) : base(null)
         {
             Name = name;
             PageType = pageType;
         }
 
-        public string Name { get; }
-
         public PageType PageType { get; }
+
+        public double Left { get; set; }
+        public double Top { get; set; }
+        public double Right { get; set; }
+        public double Bottom { get; set; }
+        public System.Drawing.RectangleF Rectangle => System.Drawing.RectangleF.FromLTRB((float)Left, (float)Top, (float)Right, (float)Bottom);
+        public int Rank { get; set; }
+        public System.Drawing.SizeF DrawingLimits => new System.Drawing.SizeF((float)(Right - Left), (float)(Top - Bottom));
+        public bool Visible { get; set; } = true;
     }
 
     public class Body
@@ -92,14 +153,42 @@ namespace SelroLia.Model
     public enum ObjectType
     {
         Unknown,
-        ModelImportedOper
+        ModelImportedOper,
+        Element,
+        Fragment,
+        Fragment3D,
+        LCS,
+        Connector
     }
 
     public class ObjectArray : List<object>
     {
+        public ObjectArray()
+        {
+        }
+
+        public ObjectArray(IEnumerable<object> objects) : base(objects)
+        {
+        }
+
+        public ObjectArray(IEnumerable<ModelObject> objects) : base(objects)
+        {
+        }
+
+        public void Add(ModelObject modelObject) => base.Add(modelObject);
     }
 
     public class DeleteOptions
     {
+        public DeleteOptions()
+        {
+        }
+
+        public DeleteOptions(bool deleteDependentObjects)
+        {
+            DeleteDependentObjects = deleteDependentObjects;
+        }
+
+        public bool DeleteDependentObjects { get; set; }
     }
 }

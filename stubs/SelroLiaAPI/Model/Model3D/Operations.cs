@@ -6,28 +6,39 @@ namespace SelroLia.Model.Model3D
 {
     public static class Document3D
     {
-        public static IEnumerable<Operation> GetOperations(Document document) => Enumerable.Empty<Operation>();
+        public static IEnumerable<Operation> GetOperations(Document document) => document.Objects.OfType<Operation>();
+
+        public static IEnumerable<ModelObject> GetWorkplanes(Document document) => Enumerable.Empty<ModelObject>();
+
+        public static IEnumerable<ModelObject> GetNodes3D(Document document) => Enumerable.Empty<ModelObject>();
+
+        public static IEnumerable<LCS> GetLCSs(Document document) => document.Objects.OfType<LCS>();
+
+        public static IEnumerable<Fragment3D> GetFragments3D(Document document) => document.Objects.OfType<Fragment3D>();
     }
 
-    public abstract class Operation
+    public abstract class Operation : ModelObject
     {
-        protected Operation(Document document)
+        protected Operation(Document document) : base(null)
         {
-            Document = document;
+            OperationDocument = document;
         }
 
-        public Document Document { get; }
+        // The operations of the import stand-in are not kept in the document's objects.
+        private Document OperationDocument { get; }
 
-        public virtual ObjectType GroupType => ObjectType.Unknown;
+        public new Document Document => OperationDocument;
 
-        public Geometry Geometry { get; } = new Geometry();
+        public bool Suppression { get; set; }
+
+        public OperationGeometry Geometry { get; } = new OperationGeometry();
 
         public void Regenerate(bool full)
         {
         }
     }
 
-    public class Geometry
+    public class OperationGeometry
     {
         public Body[] Solid { get; internal set; } = new Body[0];
     }
@@ -59,5 +70,75 @@ namespace SelroLia.Model.Model3D
         }
 
         public Operation Source { get; set; }
+    }
+}
+
+namespace SelroLia.Model.Model3D
+{
+    /// <summary>
+    /// A local coordinate system (a connector when it carries connector parameters).
+    /// </summary>
+    public class LCS : ModelObject
+    {
+        public LCS(Document document) : base(document)
+        {
+        }
+
+        public object ConnectorParameters { get; set; }
+
+        public bool IsConnector() => ConnectorParameters != null;
+
+        public override ObjectType GroupType => ObjectType.LCS;
+    }
+
+    /// <summary>
+    /// A 3D fragment: another document inserted through a file link and fixed by coordinate systems.
+    /// </summary>
+    public class Fragment3D : ModelObject
+    {
+        public Fragment3D(FileLink fileLink) : base(fileLink?.Document)
+        {
+            FileLink = fileLink;
+        }
+
+        public FileLink FileLink { get; set; }
+
+        public bool Suppression { get; set; }
+
+        public System.Collections.Generic.List<Model2D.FragmentVariableValue> VariableValues { get; } = new System.Collections.Generic.List<Model2D.FragmentVariableValue>();
+
+        public System.Collections.Generic.List<Model2D.FragmentVariableValue> GetVariables() => VariableValues;
+
+        public string SourceLCS { get; private set; }
+
+        public LCS TargetLCS { get; private set; }
+
+        public void FixByFragmentLCS(string sourceLCS, LCS targetLCS)
+        {
+            SourceLCS = sourceLCS;
+            TargetLCS = targetLCS;
+        }
+
+        public void FixByFragmentLCSToConnector(string sourceLCS, LCS targetLCS) => FixByFragmentLCS(sourceLCS, targetLCS);
+
+        public override ObjectType GroupType => ObjectType.Fragment3D;
+    }
+}
+
+namespace SelroLia.Model.Model3D.Geometry
+{
+    public class ModelTopol
+    {
+        public string Identify { get; set; }
+
+        public ModelObject Reference { get; set; }
+    }
+
+    public class ModelBody : Body
+    {
+        public ModelTopol[] Edges { get; set; } = new ModelTopol[0];
+        public ModelTopol[] Faces { get; set; } = new ModelTopol[0];
+        public ModelTopol[] Loops { get; set; } = new ModelTopol[0];
+        public ModelTopol[] Vertices { get; set; } = new ModelTopol[0];
     }
 }
