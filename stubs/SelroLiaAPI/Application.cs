@@ -11,6 +11,7 @@ namespace SelroLia
     public static class Application
     {
         private static bool _sessionStarted;
+        private static ApplicationSessionSetup.License? _refusedLicense;
 
         public static ApplicationSettings Settings { get; } = new ApplicationSettings();
 
@@ -35,6 +36,7 @@ namespace SelroLia
             if (setup == null)
                 throw new ArgumentNullException(nameof(setup));
 
+            _refusedLicense = setup.ProtectionLicense;
             _sessionStarted = false;
             return _sessionStarted;
         }
@@ -120,7 +122,9 @@ namespace SelroLia
         private static void CheckSession()
         {
             if (!_sessionStarted)
-                throw new InvalidOperationException("The CAD session is not initialized");
+                throw new InvalidOperationException(_refusedLicense.HasValue
+                    ? $"The CAD session is not initialized: the protection licence {(_refusedLicense == ApplicationSessionSetup.License.System ? "System (Default)" : "IntegratedWithDOCs (DOCs)")} is not granted"
+                    : "The CAD session is not initialized");
         }
     }
 

@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.Tests.Part039
         }
 
         // A server session on a product database: the system login (see above).
-        private static void WithSystemConnection(Action<ServerConnection> test)
+        internal static void WithSystemConnection(Action<ServerConnection> test)
         {
             int exchangePort = ConsoleProgram.GetFreePort();
             EventServiceExchange.Token = exchangePort.ToString();

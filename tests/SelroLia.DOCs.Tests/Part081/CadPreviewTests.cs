@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using SelroLia.DOCs.Model.FilePreview.Service;
+using SelroLia.DOCs.Model.FilePreview.Service.Viewer;
+using SelroLia.DOCs.Model.FilePreview.Service.Viewer.Extensions;
+using SelroLia.DOCs.Tests.Helpers;
+using Xunit;
+using static SelroLia.DOCs.Tests.Part039.FilePreviewProviderTests;
+
+namespace SelroLia.DOCs.Tests.Part081
+{
+    /// <summary>
+    /// 081's CAD preview plug-in, loaded by the file preview provider (039) as 050's viewer service
+    /// starts it for a CAD document's type (the plug-in's assembly, no built-in preview type). The
+    /// plug-in's preview manager asks 081's loader for the CAD session, with the protection licence;
+    /// the CAD stand-in grants none, so the viewer service finds no usable CAD program, and opening
+    /// the document stops there.
+    /// </summary>
+    [Collection(CadProgramCollection.Name)]
+    public class CadPreviewTests
+    {
+        [Fact]
+        public void ProviderLoadsTheCadPreviewPluginWhichStopsAtTheCadLicence()
+        {
+            string drawing = Path.Combine(Path.GetTempPath(), "preview081_" + Guid.NewGuid().ToString("N") + ".grb");
+            File.WriteAllText(drawing, "grb");
+            try
+            {
+                using (new CadProgramScope())
+                {
+                    WithSystemConnection(connection =>
+                    {
+                        var owner = new ServiceCallbackOwnerInfo(connection.ConnectionParameters)
+                        {
+                            Type = new FilePreviewType("grb", string.Empty, string.Empty, "SelroLia.FilePreview.Cad.dll", string.Empty, "CAD preview")
+                        };
+                        // Started as the viewer service starts it, the provider's plug-in stops
+                        // where it opens the document: the CAD session was refused.
+                        var info = new ProviderProcessInfo(owner, owner.GetTypeName());
+                        var timeout = TimeSpan.FromMinutes(1);
+                        var provider = new ViewProviderProxyStarter(new Dictionary<string, ProviderProcessInfo> { [info.TypeName] = info }, timeout, timeout, timeout)
+                            .StartProviderImplementation(info);
+                        try
+                        {
+                            Assert.False(provider.IsInstalledPreviewProgram(owner.OwnerId, "grb", false));
+                            var error = Assert.ThrowsAny<Exception>(() => provider.GetImagePageCount(owner.OwnerId, drawing));
+                            Assert.Contains("protection licence", error.ToString());
+                        }
+                        finally
+                        {
+                            ViewerService.CloseProcess(info.Process);
+                        }
+                    });
+                }
+            }
+            finally
+            {
+                File.Delete(drawing);
+            }
+        }
+    }
+}
