@@ -63,6 +63,12 @@ namespace SelroLia
             return null;
         }
 
+        public static Document OpenDocument(FileLink fileLink, bool visible, bool readOnly)
+        {
+            CheckSession();
+            return null;
+        }
+
         public static Document OpenDocument(FileLink fileLink, bool visible)
         {
             CheckSession();

@@ -55,6 +55,21 @@ namespace SelroLia.Model
         public ModelObject GetObjectByName(string name) => Objects.FirstOrDefault(o => o.Name == name);
         public Variable FindVariable(string name) => Variables.FirstOrDefault(v => v.Name == name);
 
+        // The document's exporters (the older API's properties).
+        public ExportToBitmap ExportToBitmap => new ExportToBitmap(this);
+        public ExportToBMF ExportToBMF => new ExportToBMF(this);
+        public ExportToMetafile ExportToMetafile => new ExportToMetafile(this);
+        public ExportToMetafileWMF ExportToMetafileWMF => new ExportToMetafileWMF(this);
+        public ExportToDWG ExportToDWG => new ExportToDWG(this);
+        public ExportToDXF ExportToDXF => new ExportToDXF(this);
+        public ExportToDXF3D ExportToDXF3D => new ExportToDXF3D(this);
+        public ExportToIGES ExportToIGES => new ExportToIGES(this);
+        public ExportToInventor ExportToInventor => new ExportToInventor(this);
+        public ExportToParasolid ExportToParasolid => new ExportToParasolid(this);
+        public ExportToRhino ExportToRhino => new ExportToRhino(this);
+        public ExportToSTL ExportToSTL => new ExportToSTL(this);
+        public ExportToVRML ExportToVRML => new ExportToVRML(this);
+
         public void Save()
         {
             SaveAs(FileName);
@@ -118,6 +133,11 @@ namespace SelroLia.Model
 
     public class Page : ModelObject
     {
+        public Page(Document document) : this(null, PageType.Normal)
+        {
+            document?.Pages.Add(this);
+        }
+
         public Page(string name, PageType pageType) : base(null)
         {
             Name = name;

@@ -76,6 +76,8 @@ namespace SelroLia.Model
 
         public List<Page> ExportPages { get; set; } = new List<Page>();
 
+        public bool ConvertToRaster { get; set; }
+
         protected override string Describe() => ExportPages.Count == 0 ? null : DescribePages(ExportPages);
     }
 
@@ -102,6 +104,95 @@ namespace SelroLia.Model
     public class ExportToGRB : ExportTo
     {
         public ExportToGRB(Document document) : base(document)
+        {
+        }
+
+        public FacetParameters FacetParameters { get; set; }
+    }
+
+    /// <summary>
+    /// The facet accuracy a document is saved with.
+    /// </summary>
+    public class FacetParameters
+    {
+        public SelroLia.Configuration.FacetType Type { get; private set; }
+
+        public static FacetParameters Create(SelroLia.Configuration.FacetType type) => new FacetParameters { Type = type };
+    }
+
+    /// <summary>
+    /// Export of one page to a vector picture (the CAD's own, EMF or WMF).
+    /// </summary>
+    public abstract class ExportToPicture : ExportTo
+    {
+        protected ExportToPicture(Document document) : base(document)
+        {
+        }
+
+        public Page Page { get; set; }
+
+        protected override string Describe() => Page == null ? null : DescribePages(new[] { Page });
+    }
+
+    public class ExportToBMF : ExportToPicture
+    {
+        public ExportToBMF(Document document) : base(document)
+        {
+        }
+    }
+
+    public class ExportToMetafile : ExportToPicture
+    {
+        public ExportToMetafile(Document document) : base(document)
+        {
+        }
+    }
+
+    public class ExportToMetafileWMF : ExportToPicture
+    {
+        public ExportToMetafileWMF(Document document) : base(document)
+        {
+        }
+    }
+
+    public class ExportToDXF3D : ExportToACAD
+    {
+        public ExportToDXF3D(Document document) : base(document)
+        {
+        }
+    }
+
+    public class ExportToInventor : ExportTo3dCommon
+    {
+        public ExportToInventor(Document document) : base(document)
+        {
+        }
+    }
+
+    public class ExportToParasolid : ExportTo3dCommon
+    {
+        public ExportToParasolid(Document document) : base(document)
+        {
+        }
+    }
+
+    public class ExportToRhino : ExportTo3dCommon
+    {
+        public ExportToRhino(Document document) : base(document)
+        {
+        }
+    }
+
+    public class ExportToVRML : ExportTo3dCommon
+    {
+        public ExportToVRML(Document document) : base(document)
+        {
+        }
+    }
+
+    public class ExportToX3D : ExportTo3dCommon
+    {
+        public ExportToX3D(Document document) : base(document)
         {
         }
     }
@@ -213,5 +304,16 @@ namespace SelroLia.Model
         public bool Edges { get; set; }
 
         protected override string Describe() => Document.Bodies.Count == 0 ? null : Document.Bodies.Count + " bodies";
+    }
+}
+
+namespace SelroLia.Configuration
+{
+    public enum FacetType
+    {
+        Default,
+        Low,
+        Medium,
+        High
     }
 }

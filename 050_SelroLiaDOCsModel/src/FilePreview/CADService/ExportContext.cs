@@ -40,7 +40,7 @@ namespace SelroLia.DOCs.Model.FilePreview.CADService
 		/// Returns null for a missing key or for no parameters. The setter creates the dictionary
 		/// on first use.
 		/// </summary>
-		public object this[string key]
+		public dynamic this[string key]
 		{
 			get
 			{
@@ -68,7 +68,7 @@ namespace SelroLia.DOCs.Model.FilePreview.CADService
 
 		public bool ContainsParameter(string key) => Parameters?.ContainsKey(key) ?? false;
 
-		public IEnumerable<(string, object)> GetParametersEnumerator()
+		public IEnumerable<(string Key, object Value)> GetParametersEnumerator()
 		{
 			if (Parameters == null)
 			{

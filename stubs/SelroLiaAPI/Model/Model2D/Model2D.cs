@@ -274,6 +274,8 @@ namespace SelroLia.Model.Model2D
 
         public bool UseAssemblyStatus { get; set; }
 
+        public bool Constant { get; set; }
+
         public double StartX { get; set; }
 
         public double StartY { get; set; }
