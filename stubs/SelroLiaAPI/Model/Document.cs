@@ -70,6 +70,17 @@ namespace SelroLia.Model
         public ExportToSTL ExportToSTL => new ExportToSTL(this);
         public ExportToVRML ExportToVRML => new ExportToVRML(this);
 
+        // The document's macros (by full name: namespace, class and method).
+        public List<string> MacroNames { get; } = new List<string>();
+
+        public bool MacroExists(string name) => MacroNames.Contains(name);
+
+        public void RunMacro(string name)
+        {
+            if (!MacroExists(name))
+                throw new ArgumentException(name);
+        }
+
         public void Save()
         {
             SaveAs(FileName);
