@@ -15,8 +15,9 @@ namespace SelroLia.DOCs.Tests.Part081
     /// 081's CAD preview plug-in, loaded by the file preview provider (039) as 050's viewer service
     /// starts it for a CAD document's type (the plug-in's assembly, no built-in preview type). The
     /// plug-in's preview manager asks 081's loader for the CAD session, with the protection licence;
-    /// the CAD stand-in grants none, so the viewer service finds no usable CAD program, and opening
-    /// the document stops there.
+    /// the CAD stand-in grants none, so the plug-in answers the viewer service's question that no
+    /// CAD program is usable (the viewer service then closes the provider), and opening a drawing
+    /// stops with the refused licence.
     /// </summary>
     [Collection(CadProgramCollection.Name)]
     public class CadPreviewTests
@@ -36,8 +37,8 @@ namespace SelroLia.DOCs.Tests.Part081
                         {
                             Type = new FilePreviewType("grb", string.Empty, string.Empty, "SelroLia.FilePreview.Cad.dll", string.Empty, "CAD preview")
                         };
-                        // Started as the viewer service starts it, the provider's plug-in stops
-                        // where it opens the document: the CAD session was refused.
+                        // The provider, started as the viewer service's starter starts it, before the
+                        // starter's question (the viewer service would close it on the answer).
                         var info = new ProviderProcessInfo(owner, owner.GetTypeName());
                         var timeout = TimeSpan.FromMinutes(1);
                         var provider = new ViewProviderProxyStarter(new Dictionary<string, ProviderProcessInfo> { [info.TypeName] = info }, timeout, timeout, timeout)
