@@ -1,4 +1,5 @@
-// Stand-in for SelroLiaAPI (the CAD program's API): 3D operations used after an import.
+// Stand-in for SelroLiaAPI (the CAD program's API): 3D operations used after an import, 3D fragments,
+// coordinate systems and the bodies' topology.
 using System.Collections.Generic;
 using System.Linq;
 
