@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.Model.Entities
     {
         #region Properties
 
-        internal override LoadSettingsType Type => LoadSettingsType.ApplyabilityEntities;
+        internal override LoadSettingsType Type => LoadSettingsType.Applicability;
 
         #endregion
 

@@ -96,7 +96,7 @@ namespace SelroLia.DOCs.Model.Entities
         /// <summary>
         /// Возвращает глобальный идентификатор
         /// </summary>
-        public Guid Guid => Get<Guid>(SystemParameterType.UniqueIdentifier);
+        public Guid Guid => Get<Guid>(SystemParameterType.Guid);
 
         #endregion
 

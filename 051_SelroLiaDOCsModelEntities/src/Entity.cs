@@ -102,7 +102,7 @@ namespace SelroLia.DOCs.Model.Entities
         /// Gets the identifier of the user who created the object.
         /// </summary>
         /// <seealso cref="SelroLia.DOCs.Model.Entities.Entity.Author" />
-        public int AuthorId => this.Get<int>(SystemParameterType.AuthorId);
+        public int AuthorId => this.Get<int>(SystemParameterType.Author);
         
         /// <summary>
         /// Gets the user who created the object.
@@ -115,7 +115,7 @@ namespace SelroLia.DOCs.Model.Entities
         /// Gets the identifier of the user or user group that owns the object.
         /// </summary>
         /// <seealso cref="SelroLia.DOCs.Model.Entities.Entity.Owner" />
-        public int OwnerId => this.Get<int>(SystemParameterType.OwnerId);
+        public int OwnerId => this.Get<int>(SystemParameterType.Owner);
 
         /// <summary>
         /// Gets the user or user group that owns the object.
@@ -126,7 +126,7 @@ namespace SelroLia.DOCs.Model.Entities
         /// <summary>
         /// Gets the identifier of the user to whom the user is acting on behalf of.
         /// </summary>
-        public int OnBehalfOfId => this.Get<int>(SystemParameterType.OnBehalfOfId);
+        public int OnBehalfOfId => this.Get<int>(SystemParameterType.OnBehalfOf);
 
         /// <summary>
         /// Gets the user to whom the user is acting on behalf of.
@@ -160,7 +160,7 @@ namespace SelroLia.DOCs.Model.Entities
 		/// <seealso cref="SelroLia.DOCs.Model.Entities.Entity.Editor" />
         /// <seealso cref="SelroLia.DOCs.Model.Entities.Entity.Author" />
         /// <seealso cref="SelroLia.DOCs.Model.Entities.Entity.CreationDate" />
-        public int EditorId => this.Get<int>(SystemParameterType.EditorId);
+        public int EditorId => this.Get<int>(SystemParameterType.Editor);
 
         /// <summary>
 		/// Gets the user modified the object last time.
@@ -184,7 +184,7 @@ namespace SelroLia.DOCs.Model.Entities
 		/// Gets the identifier of a workspace where the object is checked out.
 		/// </summary>
 		/// <seealso cref="SelroLia.DOCs.Model.Entities.Entity.ClientView" />
-		public int ClientViewId => this.Get<int>(SystemParameterType.ClientViewId);
+		public int ClientViewId => this.Get<int>(SystemParameterType.ClientView);
 
         /// <summary>
         /// Gets the workspace where the object is checked out.
@@ -226,7 +226,7 @@ namespace SelroLia.DOCs.Model.Entities
 		{
 			get
 			{
-				int stageId = this.Get<int>(SystemParameterType.StageId);
+				int stageId = this.Get<int>(SystemParameterType.Stage);
 				// A stage Id of zero or below means no stage.
 				if (stageId <= 0)
 					return null;
@@ -278,12 +278,12 @@ namespace SelroLia.DOCs.Model.Entities
         /// <summary>
         /// Gets the object start date in design context.
         /// </summary>
-        public DateTime? StartDate => this.Get<DateTime?>(SystemParameterType.IntervalStartDate);
+        public DateTime? StartDate => this.Get<DateTime?>(SystemParameterType.StartDate);
 
         /// <summary>
         /// Gets the object end date in design context.
         /// </summary>
-        public DateTime? EndDate => this.Get<DateTime?>(SystemParameterType.IntervalEndDate);
+        public DateTime? EndDate => this.Get<DateTime?>(SystemParameterType.EndDate);
 
         /// <summary>
         /// Gets the object design context identifier.
@@ -308,7 +308,7 @@ namespace SelroLia.DOCs.Model.Entities
         /// <summary>
         /// Returns master server Id.
         /// </summary>
-        public int MasterServerId => this.Get<int>(SystemParameterType.MasterServerId);
+        public int MasterServerId => this.Get<int>(SystemParameterType.MasterServer);
 
         /// <summary>
         /// Returns master server.
@@ -765,7 +765,7 @@ namespace SelroLia.DOCs.Model.Entities
         {
             switch (systemType)
             {
-                case SystemParameterType.Id:
+                case SystemParameterType.ObjectId:
                     value = Id;
                     return true;
 
@@ -773,35 +773,35 @@ namespace SelroLia.DOCs.Model.Entities
                     value = Version;
                     return true;
 
-                case SystemParameterType.ClientViewId:
+                case SystemParameterType.ClientView:
                     value = ClientView;
                     return true;
 
-                case SystemParameterType.AuthorId:
+                case SystemParameterType.Author:
                     value = Author;
                     return true;
 
-                case SystemParameterType.EditorId:
+                case SystemParameterType.Editor:
                     value = Editor;
                     return true;
 
-                case SystemParameterType.ClassId:
+                case SystemParameterType.Class:
                     value = Class;
                     return true;
 
-                case SystemParameterType.ParentId:
+                case SystemParameterType.Parent:
                     value = Parent;
                     return true;
 
-                case SystemParameterType.StageId:
+                case SystemParameterType.Stage:
                     value = Stage;
                     return true;
 
-                case SystemParameterType.OwnerId:
+                case SystemParameterType.Owner:
                     value = Owner;
                     return true;
 
-                case SystemParameterType.OnBehalfOfId:
+                case SystemParameterType.OnBehalfOf:
                     value = OnBehalfOf;
                     return true;
 
@@ -809,11 +809,11 @@ namespace SelroLia.DOCs.Model.Entities
                     value = Credential;
                     return true;
 
-                case SystemParameterType.IntervalStartDate:
+                case SystemParameterType.StartDate:
                     value = StartDate;
                     return true;
 
-                case SystemParameterType.IntervalEndDate:
+                case SystemParameterType.EndDate:
                     value = EndDate;
                     return true;
 
@@ -837,7 +837,7 @@ namespace SelroLia.DOCs.Model.Entities
                     value = StageEditDate;
                     return true;
 
-                case SystemParameterType.MasterServerId:
+                case SystemParameterType.MasterServer:
                     value = MasterServer;
                     return true;
 
@@ -873,7 +873,7 @@ namespace SelroLia.DOCs.Model.Entities
             // The filter selects exactly the parent's Id and is disposed after the load.
             using (Filter filter = new Filter(masterLoadSettings.MasterGroup))
             {
-                filter.Terms.AddTerm(masterLoadSettings.MasterGroup[SystemParameterType.Id], ComparisonOperator.Equal, parentId);
+                filter.Terms.AddTerm(masterLoadSettings.MasterGroup[SystemParameterType.ObjectId], ComparisonOperator.Equal, parentId);
                 SelroLia.DOCs.Data.EntityLoadSettings entityLoadSettings = FillLoadSettings.CreateLoadSettings(masterLoadSettings, filter, null, null, false, false, null, 0, 1);
                 // Hierarchy-table links are left out of this load.
                 EntitySet loadedEntitySet = EntityLoader.Find(masterLoadSettings, entityLoadSettings, entitySet.ConfigurationSettings, null, GetLinksWithoutHierarchy(masterLoadSettings));
@@ -1013,7 +1013,7 @@ namespace SelroLia.DOCs.Model.Entities
 
             ObjectLoadSettings loadSettings = new ObjectLoadSettings
             {
-                LoadDeleted = _table.EntitySet.LoadSettings.LoadDeleted ? DeletedLoadSettings.WhereNotDeleted : DeletedLoadSettings.All
+                LoadDeleted = _table.EntitySet.LoadSettings.LoadDeleted ? DeletedLoadSettings.NotLoad : DeletedLoadSettings.Load
             };
             // This server query runs only when neither of the above is available.
             hasChildren = ChildObjectsInfoLoader.LoadHasChildren(ParameterGroup.Connection, Id, ParameterGroup.Id, loadSettings);

@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.Model.Entities
         /// <summary>
         /// This tag identifies these settings as links to any counterpart type.
         /// </summary>
-        internal override LoadSettingsType Type => LoadSettingsType.EntityAnyLink;
+        internal override LoadSettingsType Type => LoadSettingsType.AnyReference;
 
         /// <inheritdoc />
         protected override ParameterGroup FindLink(int relationId, bool swapped = false)

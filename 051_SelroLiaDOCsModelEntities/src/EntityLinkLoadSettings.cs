@@ -56,7 +56,7 @@ namespace SelroLia.DOCs.Model.Entities
 
         #endregion
 
-        internal override LoadSettingsType Type => LoadSettingsType.LinkEntities;
+        internal override LoadSettingsType Type => LoadSettingsType.Relation;
 
         #endregion
 

@@ -704,18 +704,18 @@ namespace SelroLia.DOCs.Model.Entities
 		{
 			get
 			{
-				return _deletedLoadSettings == DeletedLoadSettings.Loaded;
+				return _deletedLoadSettings == DeletedLoadSettings.Load;
 			}
 			set
 			{
 				// Once the state is Exported it can no longer be switched through this property. A
 				// derived or internal path has to change it.
-				if (_deletedLoadSettings == DeletedLoadSettings.Exported)
+				if (_deletedLoadSettings == DeletedLoadSettings.DeletedOnly)
 				{
 					throw new NotSupportedException();
 				}
 
-				_deletedLoadSettings = value ? DeletedLoadSettings.Loaded : DeletedLoadSettings.NotLoaded;
+				_deletedLoadSettings = value ? DeletedLoadSettings.Load : DeletedLoadSettings.NotLoad;
 			}
 		}
 		#endregion
@@ -1097,7 +1097,7 @@ namespace SelroLia.DOCs.Model.Entities
 
 			// Only active references can be opened. Inactive ones throw, instead of producing
 			// settings that are useless.
-			if (referenceInfo.ActivityStatus != GroupActivityStatus.Active)
+			if (referenceInfo.ActivityStatus != GroupActivityStatus.Normal)
 			{
 				throw new InvalidOperationException(string.Format(Resources.Strings.Messages.OpenInnactiveReferenceError, referenceInfo.Name));
 			}
@@ -1112,7 +1112,7 @@ namespace SelroLia.DOCs.Model.Entities
 				throw new ArgumentNullException(nameof(referenceInfo));
 			}
 
-			if (referenceInfo.ActivityStatus != GroupActivityStatus.Active)
+			if (referenceInfo.ActivityStatus != GroupActivityStatus.Normal)
 			{
 				throw new InvalidOperationException(string.Format(Resources.Strings.Messages.OpenInnactiveReferenceError, referenceInfo.Name));
 			}
@@ -1134,7 +1134,7 @@ namespace SelroLia.DOCs.Model.Entities
 				throw new ArgumentException(string.Format(Resources.Strings.Messages.ParameterGroupIsNotReference, referenceGroup), nameof(referenceGroup));
 			}
 
-			if (referenceGroup.ActivityStatus != GroupActivityStatus.Active)
+			if (referenceGroup.ActivityStatus != GroupActivityStatus.Normal)
 			{
 				throw new InvalidOperationException(string.Format(Resources.Strings.Messages.OpenInnactiveReferenceError, referenceGroup.Name));
 			}
@@ -1145,7 +1145,7 @@ namespace SelroLia.DOCs.Model.Entities
 		#endregion
 		#region Tools
 
-		internal virtual LoadSettingsType Type => LoadSettingsType.Default;
+		internal virtual LoadSettingsType Type => LoadSettingsType.Root;
 
 		private Filter _accessFilter;
 

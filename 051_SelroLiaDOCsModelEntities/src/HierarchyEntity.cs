@@ -83,7 +83,7 @@ namespace SelroLia.DOCs.Model.Entities
         /// <summary>
         /// Is the link primary?
         /// </summary>
-        public bool IsPrimary => this.Get<bool>(SystemParameterType.IsMainLink);
+        public bool IsPrimary => this.Get<bool>(SystemParameterType.IsPrimary);
 
         #endregion
 
@@ -102,12 +102,12 @@ namespace SelroLia.DOCs.Model.Entities
         /// <summary>
         /// Date and time of link creation.
         /// </summary>
-        public DateTime CreationDate => this.Get<DateTime>(SystemParameterType.CreationTime);
+        public DateTime CreationDate => this.Get<DateTime>(SystemParameterType.CreationDate);
 
         /// <summary>
         /// Identifier of the author of the last link change.
         /// </summary>
-        public int EditorId => this.Get<int>(SystemParameterType.ModificationAuthor);
+        public int EditorId => this.Get<int>(SystemParameterType.Editor);
 
         ///<summary> 
         ///Author of the last link change. 
@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.Model.Entities
         ///<summary> 
         /// Date and time of the last change to the link. 
         ///</summary> 
-        public DateTime EditDate => this.Get<DateTime>(SystemParameterType.ModificationTime);
+        public DateTime EditDate => this.Get<DateTime>(SystemParameterType.EditDate);
 
         /// <summary>
         /// Start date of the link.
@@ -132,7 +132,7 @@ namespace SelroLia.DOCs.Model.Entities
         /// <summary>
         /// Design version ID.
         /// </summary>
-        public int DesignContextId => this.Get<int>(SystemParameterType.DesignContext);
+        public int DesignContextId => this.Get<int>(SystemParameterType.DesignContextId);
 
         /// <summary>
         /// Original object id.
@@ -314,13 +314,13 @@ namespace SelroLia.DOCs.Model.Entities
             // null value.
             switch (systemType)
             {
-                case SystemParameterType.ID:
+                case SystemParameterType.HierarchyLinkId:
                     value = Id;
                     return true;
                 case SystemParameterType.Author:
                     value = Author;
                     return true;
-                case SystemParameterType.ModificationAuthor:
+                case SystemParameterType.Editor:
                     value = Editor;
                     return true;
                 case SystemParameterType.StartDate:
@@ -329,7 +329,7 @@ namespace SelroLia.DOCs.Model.Entities
                 case SystemParameterType.EndDate:
                     value = EndDate;
                     return true;
-                case SystemParameterType.DesignContext:
+                case SystemParameterType.DesignContextId:
                     value = DesignContextId;
                     return true;
                 case SystemParameterType.OriginalId:

@@ -18,7 +18,7 @@ internal static class FillCatalogLoadSettings
 
 		var parameterGroup = loadSettings.MasterGroup;
 		// Loading from a group that is not active is refused before any filter is built.
-		if (parameterGroup.ActivityStatus != GroupActivityStatus.Active)
+		if (parameterGroup.ActivityStatus != GroupActivityStatus.Normal)
 			throw new ReferenceIsNotActiveException(parameterGroup.Name);
 
 		var catalogServerFilter = FillCatalogFilters.CreateFullServerFilter(loadSettings, catalogFolder);

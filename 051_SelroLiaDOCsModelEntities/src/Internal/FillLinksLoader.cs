@@ -174,7 +174,7 @@ namespace SelroLia.DOCs.Model.Entities.Internal
             var referenceId = group.Id;
 
             var filter = new Filter(group);
-            filter.Terms.AddTerm(group[SystemParameterType.Id], ComparisonOperator.IsOneOf, ids);
+            filter.Terms.AddTerm(group[SystemParameterType.ObjectId], ComparisonOperator.IsOneOf, ids);
 
             // Child settings whose master group is the reference group take priority; fresh
             // settings are built only when none match.

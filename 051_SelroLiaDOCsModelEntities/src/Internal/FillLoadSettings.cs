@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.Model.Entities.Internal
 
             var masterGroup = loadSettings.MasterGroup;
 
-            if (masterGroup.ActivityStatus != GroupActivityStatus.Active)
+            if (masterGroup.ActivityStatus != GroupActivityStatus.Normal)
                 throw new ReferenceIsNotActiveException(masterGroup.Name);
 
             // A catalogue without hierarchy ignores any root, so every caller loads flat. With
@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.Model.Entities.Internal
 
             var masterGroup = loadSettings.MasterGroup;
 
-            if (masterGroup.ActivityStatus != GroupActivityStatus.Active)
+            if (masterGroup.ActivityStatus != GroupActivityStatus.Normal)
                 throw new ReferenceIsNotActiveException(masterGroup.Name);
 
             if (!masterGroup.HasHierarchy)
@@ -184,9 +184,9 @@ namespace SelroLia.DOCs.Model.Entities.Internal
             settings.OrderParameters = loadSettings.GetSortFields().Select(f => f.ToServerOrderParameter()).ToList();
             // When deleted records are loaded too, both common and prototype states are requested.
             // Otherwise only one state is requested, chosen by PrototypeMode.
-            settings.States = deleted != DeletedLoadSettings.All ?
-                new List<ReferenceDataObject.States>() { loadSettings.PrototypeMode ? ReferenceDataObject.States.Prototype : ReferenceDataObject.States.Common } :
-                new List<ReferenceDataObject.States>() { ReferenceDataObject.States.Common , ReferenceDataObject.States.Prototype };
+            settings.States = deleted != DeletedLoadSettings.Load ?
+                new List<ReferenceDataObject.States>() { loadSettings.PrototypeMode ? ReferenceDataObject.States.Prototype : ReferenceDataObject.States.Normal } :
+                new List<ReferenceDataObject.States>() { ReferenceDataObject.States.Normal , ReferenceDataObject.States.Prototype };
 
             // Private folders are added only outside prototype mode. The list is always freshly
             // created above, so adding to it is never shared.
@@ -377,7 +377,7 @@ namespace SelroLia.DOCs.Model.Entities.Internal
             var parameterGroup = loadSettings.ReferenceGroup;
             using (Filter filter = new Filter(parameterGroup))
             {
-                ParameterInfo idParameter = parameterGroup.Parameters.Find(SystemParameterType.Id);
+                ParameterInfo idParameter = parameterGroup.Parameters.Find(SystemParameterType.ObjectId);
                 // An IsOneOf term on the system Id restricts loading to exactly the given objects.
                 filter.Terms.AddTerm(idParameter, ComparisonOperator.IsOneOf, objectIds);
                 return filter;

@@ -157,7 +157,7 @@ namespace SelroLia.DOCs.Model.Entities.Internal
         {
             var filter = new Filter(linkSettings.MasterGroup);
             filter.Terms.AddTerm(
-                linkSettings.MasterGroup[SystemParameterType.UniqueIdentifier],
+                linkSettings.MasterGroup[SystemParameterType.Guid],
                 ComparisonOperator.IsOneOf,
                 map.Keys);
             return filter;

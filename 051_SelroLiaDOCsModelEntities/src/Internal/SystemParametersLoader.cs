@@ -113,24 +113,24 @@ namespace SelroLia.DOCs.Model.Entities.Internal
 
                     switch (((SystemParameterType)(-pair.Key)))
                     {
-                        case SystemParameterType.Session:
+                        case SystemParameterType.ClientView:
 
                             AppendValues(loadingReferences, SystemReferenceKey.ClientViews, pair.Value, entityTable);
                             break;
 
-                        case SystemParameterType.CreatorUser:
-                        case SystemParameterType.ModifierUser:
-                        case SystemParameterType.Applicant:
-                        case SystemParameterType.Executor:
+                        case SystemParameterType.Author:
+                        case SystemParameterType.Editor:
+                        case SystemParameterType.Owner:
+                        case SystemParameterType.OnBehalfOf:
                             AppendValues(loadingReferences, SystemReferenceKey.Users, pair.Value, entityTable);
                             break;
 
-                        case SystemParameterType.Credential:
+                        case SystemParameterType.CredentialId:
 
                             AppendValues(loadingReferences, SystemReferenceKey.Credentials, pair.Value, entityTable);
                             break;
 
-                        case SystemParameterType.DbSynchronizationServerKey:
+                        case SystemParameterType.MasterServer:
 
                             AppendValues(loadingReferences, SystemReferenceKey.MasterDataServers, pair.Value, entityTable);
                             break;
@@ -155,8 +155,8 @@ namespace SelroLia.DOCs.Model.Entities.Internal
 
                     switch ((SystemParameterType)(-pair.Key))
                     {
-                        case SystemParameterType.CreatorUser:
-                        case SystemParameterType.ModifierUser:
+                        case SystemParameterType.Author:
+                        case SystemParameterType.Editor:
                             AppendValues(loadingReferences, SystemReferenceKey.Users, pair.Value, entityTable);
                             break;
                     }
