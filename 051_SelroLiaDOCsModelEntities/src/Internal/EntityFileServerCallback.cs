@@ -1,6 +1,10 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using SelroLia.DOCs.Model.Internal.Connection;
+using SelroLia.DOCs.Model.References;
+using SelroLia.DOCs.Model.References.FileServers;
+using SelroLia.DOCs.References.CachingFileServer;
 namespace SelroLia.DOCs.Model.Entities.Internal;
 
 /// <summary>

@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
+using SelroLia.DOCs.Model.Internal.Connection;
+using SelroLia.DOCs.Model.References;
+using DataEntityLoadSettings = SelroLia.DOCs.Data.EntityLoadSettings;
 namespace SelroLia.DOCs.Model.Entities.Internal;
 
 /// <summary>

@@ -1,4 +1,8 @@
 using System.Runtime.CompilerServices;
+using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Model.Classes;
+using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
+using ClassObject = SelroLia.DOCs.Model.Classes.ClassObject;
 namespace SelroLia.DOCs.Model.Entities.Internal;
 
 /// <summary>

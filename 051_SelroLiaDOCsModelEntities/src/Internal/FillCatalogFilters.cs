@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using CatalogFolder = SelroLia.DOCs.Model.References.Catalogs.CatalogFolder;
+using SelroLia.DOCs.Data.Search;
+using SelroLia.DOCs.Model.Internal.Loaders;
 
 namespace SelroLia.DOCs.Model.Entities.Internal;
 

@@ -1,5 +1,10 @@
 using System;
 using CatalogFolder = SelroLia.DOCs.Model.References.Catalogs.CatalogFolder;
+using SelroLia.DOCs.Data.Search;
+using SelroLia.DOCs.Model.Internal.Loaders;
+using SelroLia.DOCs.Model.Structure;
+using SelroLia.DOCs.Model.Structure.Builders;
+using DataEntityLoadSettings = SelroLia.DOCs.Data.EntityLoadSettings;
 
 namespace SelroLia.DOCs.Model.Entities.Internal;
 
