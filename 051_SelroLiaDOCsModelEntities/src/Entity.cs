@@ -451,10 +451,10 @@ namespace SelroLia.DOCs.Model.Entities
                 // The checks are ordered from broadest to narrowest. Each later check assumes the
                 // earlier ones passed, so reordering them changes the reported state.
                 if (!IsCheckedOut)
-                    return ReferenceObjectLockState.Unlocked;
+                    return ReferenceObjectLockState.None;
 
                 if (!IsCheckedOutByCurrentUser)
-                    return ReferenceObjectLockState.LockedByAnotherUser;
+                    return ReferenceObjectLockState.LockedByOtherUser;
 
                 // Groups without desktop support stop at a plain lock. Only desktop groups tell a
                 // new file apart from a checked-out revision.
@@ -464,9 +464,9 @@ namespace SelroLia.DOCs.Model.Entities
                 // A revision number below 2, such as 1, is reported as a new file. Version 2 and
                 // above count as a checkout of an existing revision.
                 if (Version < 2)
-                    return ReferenceObjectLockState.NewFileByCurrentUser;
+                    return ReferenceObjectLockState.CheckedOutForAdd;
                 else
-                    return ReferenceObjectLockState.CheckedOutByCurrentUser;
+                    return ReferenceObjectLockState.CheckedOutForEdit;
             }
         }
 

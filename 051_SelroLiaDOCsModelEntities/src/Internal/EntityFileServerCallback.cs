@@ -61,9 +61,9 @@ internal sealed class EntityFileServerCallback : FileServerCallback
 
 		if (entity.IsCheckedOutByCurrentUser)
 		{
-			// Only the CheckedOut lock state marks the file for delete; any other state held by
+			// Only the CheckedOutForDelete lock state marks the file for delete; any other state held by
 			// the current user reports false.
-			forDelete = entity.LockState is ReferenceObjectLockState.CheckedOut;
+			forDelete = entity.LockState == ReferenceObjectLockState.CheckedOutForDelete;
 
 			return true;
 		}
