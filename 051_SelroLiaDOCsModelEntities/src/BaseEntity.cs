@@ -21,6 +21,9 @@ using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.Entities
 {
+    using ParameterNotFoundException = SelroLia.DOCs.Model.Parameters.ParameterNotFoundException;
+    using Strings = SelroLia.DOCs.Resources.Strings;
+
     /// <summary>
     /// Базовый класс, представляющий объект с параметрами
     /// </summary>

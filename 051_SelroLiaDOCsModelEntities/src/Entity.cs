@@ -30,6 +30,8 @@ using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 namespace SelroLia.DOCs.Model.Entities
 {
+    using Strings = SelroLia.DOCs.Resources.Strings;
+
     /// <summary>
     /// Represents an object in the system.
     /// </summary>

@@ -14,6 +14,15 @@ namespace SelroLia.DOCs.Resources.Strings {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Not loaded.
+        /// </summary>
+        public static string NotLoaded {
+            get {
+                return ResourceManager.GetString("NotLoaded", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Start product.
         /// </summary>
         public static string StartProductText {
