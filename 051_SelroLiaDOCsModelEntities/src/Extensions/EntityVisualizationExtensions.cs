@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.Model.Entities.Extensions
 					IEnumerable<object> links = GetEntityLinks(entity);
 					// Loaded parents are added only for composite hierarchies. Union drops those
 					// already among the links.
-					if (entity.ParameterGroup.HierarchyType == Structure.ReferenceHierarchyType.Composite && entity.IsLinkLoaded(LinkEntityKeys.Parents))
+					if (entity.ParameterGroup.HierarchyType == Structure.ReferenceHierarchyType.Complex && entity.IsLinkLoaded(LinkEntityKeys.Parents))
 						links = links.Union(entity.Parents.Hierarchy);
 					return links;
 				}

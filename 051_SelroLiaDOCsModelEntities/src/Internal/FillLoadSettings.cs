@@ -96,7 +96,7 @@ namespace SelroLia.DOCs.Model.Entities.Internal
             if (masterGroup.SupportsOrder)
                 parameters.Add(-19);
 
-            if (loadSettings.LoadHierarchy && masterGroup.HierarchyType == ReferenceHierarchyType.FromParent)
+            if (loadSettings.LoadHierarchy && masterGroup.HierarchyType == ReferenceHierarchyType.Simple)
                 parameters.Add(-15);
 
             // File records also need their name, path and file-server id, even when these were not
@@ -164,7 +164,7 @@ namespace SelroLia.DOCs.Model.Entities.Internal
             {
                 // Iterator mode is switched on only for catalogues whose hierarchy comes from
                 // children.
-                settings.IteratorMode = referenceGroup.HierarchyType == ReferenceHierarchyType.FromChildren;
+                settings.IteratorMode = referenceGroup.HierarchyType == ReferenceHierarchyType.Complex;
                 if (iterator != null)
                 {
                     settings.Offset = iterator.Offset;
@@ -179,7 +179,7 @@ namespace SelroLia.DOCs.Model.Entities.Internal
                 settings.InheritanceLevel = 1;
 
             if (referenceGroup.HasHierarchy && loadSettings.OmitHasChildrenCheck)
-                settings.Flags |= AdditionalFlags.HierarchyReferenceIteratorMode;
+                settings.Flags |= AdditionalFlags.OmitHasChildrenCheck;
 
             settings.OrderParameters = loadSettings.GetSortFields().Select(f => f.ToServerOrderParameter()).ToList();
             // When deleted records are loaded too, both common and prototype states are requested.

@@ -90,7 +90,7 @@ namespace SelroLia.DOCs.Model.Entities.Internal
 				parameterGroup = parameterGroup.MasterGroup;
 			}
 
-			if (parameterGroup.HierarchyType == ReferenceHierarchyType.HierarchyLink)
+			if (parameterGroup.HierarchyType == ReferenceHierarchyType.Complex)
 			{
 				var hierarchyEntities = entitySet.GetHierarchyEntitiesCore();
 				if (hierarchyEntities.Count == 0)

@@ -280,7 +280,7 @@ namespace SelroLia.DOCs.Model.Entities.Path
 				// In a linear hierarchy the direct hierarchy records are visited first, then all
 				// descendants. The GUID set ensures that a record appearing in both lists is
 				// matched only once.
-				if(entity._table.HierarchyType == ReferenceHierarchyType.Linear)
+				if(entity._table.HierarchyType == ReferenceHierarchyType.None)
 				{
 					var set = new HashSet<Guid>();
 					foreach (var h in entity.Children.Hierarchy)
@@ -337,7 +337,7 @@ namespace SelroLia.DOCs.Model.Entities.Path
 				var nextIndex = index + 1;
 				var nextItem = item.Path[nextIndex];
 
-				if(entity._table.HierarchyType == ReferenceHierarchyType.Linear)
+				if(entity._table.HierarchyType == ReferenceHierarchyType.None)
 				{
 					var set = new HashSet<Guid>();
 					// Same two-pass walk as for children. Direct parent records are visited first,
@@ -383,7 +383,7 @@ namespace SelroLia.DOCs.Model.Entities.Path
 				var nextIndex = index + 1;
 				var nextItem = item.Path[nextIndex];
 
-				if(entity._table.HierarchyType == ReferenceHierarchyType.Linear)
+				if(entity._table.HierarchyType == ReferenceHierarchyType.None)
 				{
 					foreach (var h in entity.Children.Hierarchy)
 					{
@@ -528,7 +528,7 @@ namespace SelroLia.DOCs.Model.Entities.Path
 			}
 			else
 			{
-				if(entity._table.HierarchyType == ReferenceHierarchyType.Linear)
+				if(entity._table.HierarchyType == ReferenceHierarchyType.None)
 				{
 					// In a linear hierarchy an entity can have several parents. A positive
 					// operator needs any one parent to match. A negative operator needs every

@@ -221,7 +221,7 @@ namespace SelroLia.DOCs.Model.Entities.Path
         {
             var path = item.Path;
 
-            var parentValues = item.Group.HierarchyType == ReferenceHierarchyType.Hierarchical
+            var parentValues = item.Group.HierarchyType == ReferenceHierarchyType.Simple
                 ? GetComplexParents(path, index, settings, entity)
                 : GetSimpleParents(path, index, settings, entity);
 
@@ -270,7 +270,7 @@ namespace SelroLia.DOCs.Model.Entities.Path
         {
             var path = item.Path;
 
-            var childValues = item.Group.HierarchyType == ReferenceHierarchyType.Hierarchical
+            var childValues = item.Group.HierarchyType == ReferenceHierarchyType.Simple
                 ? GetComplexChildren(path, index, settings, entity)
                 : GetSimpleChildren(path, index, settings, entity);
 
@@ -350,7 +350,7 @@ namespace SelroLia.DOCs.Model.Entities.Path
             // branch or when later steps fan out.
             var result = new List<ObjectValue>(entity.Children.Count);
 
-            if (item.Group.HierarchyType == ReferenceHierarchyType.Hierarchical)
+            if (item.Group.HierarchyType == ReferenceHierarchyType.Simple)
             {
                 foreach (var children in entity.Children.Hierarchy)
                     AddObjectValues(item.Path, index, settings, result, children.Child, children);

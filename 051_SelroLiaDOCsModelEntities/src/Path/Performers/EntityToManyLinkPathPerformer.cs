@@ -54,7 +54,7 @@ namespace SelroLia.DOCs.Model.Entities.Path.Performers
 
 			// A link not fully loaded is read from the slave group's storage reference when one is
 			// found.
-			if (link.State != LoadState.Final && link is OneToManyLink oneToManyLink)
+			if (link.State != LoadState.Loaded && link is OneToManyLink oneToManyLink)
 			{
 				var reference = master.Reference.FindStorageInReference()?.Get(link.LinkGroup.SlaveGroupId);
 				if (reference != null) return oneToManyLink.GetObjectsFromReference(reference);
@@ -73,7 +73,7 @@ namespace SelroLia.DOCs.Model.Entities.Path.Performers
 			var link = master.Links.ToMany.Find(_linkId) ?? master.Links.SwappedToMany.Find(_linkId);
 			if (link is null || link.IsEmptyLinkedObjectsId) return null;
 
-			if (link.State != LoadState.Final && link is OneToManyLink oneToManyLink)
+			if (link.State != LoadState.Loaded && link is OneToManyLink oneToManyLink)
 			{
 				var reference = master.Reference.FindStorageInReference()?.Get(link.LinkGroup.SlaveGroupId);
 				if (reference != null) return oneToManyLink.GetObjectsFromReference(reference).FirstOrDefault();
