@@ -21,6 +21,8 @@ namespace SelroLia.DOCs.Data
 
 		public abstract object GetWrappedValue(ref int row);
 
+		public object GetWrappedValue(int row) => GetWrappedValue(ref row);
+
 		public abstract bool IsNull(ref int row);
 
 		public override string ToString() => $"{Name} ({DataType.Name})";
@@ -48,6 +50,34 @@ namespace SelroLia.DOCs.Data
 		public int Count => _values.Length;
 
 		public T GetValue(ref int row) => (uint)row < (uint)_values.Length ? _values[row] : _tailValue;
+
+		public T GetValue(int row) => GetValue(ref row);
+
+		/// <summary>
+		/// The values of the first count rows, in row order (duplicates kept).
+		/// </summary>
+		public T[] GetValues(int count)
+		{
+			var result = new T[count];
+			for (int row = 0; row < count; row++)
+				result[row] = GetValue(ref row);
+
+			return result;
+		}
+
+		/// <summary>
+		/// Adds the values of the first count rows to the collection.
+		/// </summary>
+		public void AppendValues(ICollection<T> collection, int count)
+		{
+			for (int row = 0; row < count; row++)
+				collection.Add(GetValue(ref row));
+		}
+
+		/// <summary>
+		/// The value of the last of the first count rows, or the type's default when count is 0.
+		/// </summary>
+		public T GetLastOrDefaultValue(int count) => count > 0 ? GetValue(count - 1) : default;
 
 		/// <summary>
 		/// The distinct values of the first count rows (rows past the stored ones give the column's

@@ -335,7 +335,7 @@ namespace SelroLia.DOCs.Model.Entities
         /// <seealso cref="SelroLia.DOCs.Model.Entities.Entity.Parent" />
         /// <seealso cref="SelroLia.DOCs.Model.Entities.Entity.MasterEntity" />
         /// <seealso cref="SelroLia.DOCs.Model.Entities.Entity.MasterHierarchyEntity" />
-        public BaseEntity Master => GetSpecialLinkBaseEntityCore(LinkPotocolType.ToMaster);
+        public BaseEntity Master => GetSpecialLinkBaseEntityCore(LinkEntityKeys.Master);
 
 		/// <summary>
 		/// Gets the master object represented as an entity.
@@ -367,7 +367,7 @@ namespace SelroLia.DOCs.Model.Entities
 		{
             get => GetParents();
 			// Setting the collection replaces the cached parent link that the getters reuse.
-			internal set => SetLink(LinkPotocolType.ToParent, value);
+			internal set => SetLink(LinkEntityKeys.Parents, value);
 		}
 
 		/// <summary>
@@ -400,7 +400,7 @@ namespace SelroLia.DOCs.Model.Entities
 		public EntityCollection Children
 		{
 			get => GetChildren();
-			internal set => SetLink(LinkPotocolType.ToChild, value);
+			internal set => SetLink(LinkEntityKeys.Children, value);
 		}
 
 		/// <summary>
@@ -560,12 +560,12 @@ namespace SelroLia.DOCs.Model.Entities
 
         public bool TryGetStartProductEntity(out Entity productEntity)
         {
-            return TryGetSpecialLinkEntityCore(LinkPotocolType.ToStartProduct, out productEntity);
+            return TryGetSpecialLinkEntityCore(LinkEntityKeys.StartProduct, out productEntity);
         }
 
         public bool TryGetEndProductEntity(out Entity productEntity)
         {
-            return TryGetSpecialLinkEntityCore(LinkPotocolType.ToEndProduct, out productEntity);
+            return TryGetSpecialLinkEntityCore(LinkEntityKeys.EndProduct, out productEntity);
         }
 
         /// <summary>
@@ -628,7 +628,7 @@ namespace SelroLia.DOCs.Model.Entities
             FileServerConnection connection = _table.EntitySet.GetFileServer(fileServer, path);
             // The storage name is read from the file server's Storage parameter. That parameter
             // must be a Parameter<string>, or the cast throws.
-            string storage = ((Parameter<string>)fileServer.Storage).Value;
+            string storage = ((Parameters.Parameter<string>)fileServer.Storage).Value;
             // When checkIsActual is set and the working copy already matches serverFileVersion,
             // the working path is returned and no head revision is fetched.
             if (checkIsActual && connection.IsActual(storage, Id, path, serverFileVersion))
@@ -656,7 +656,7 @@ namespace SelroLia.DOCs.Model.Entities
             FileServerObject fileServer = await (await ParameterGroup.Connection.References.GetFileServersAsync(token).ConfigureAwait(false)).FindAsync(fileServerId, token).ConfigureAwait(false);
             FileServerConnection connection = await _table.EntitySet.GetFileServerAsync(fileServer, path, token).ConfigureAwait(false);
 
-            string storage = ((Parameter<string>)fileServer.Storage).Value;
+            string storage = ((Parameters.Parameter<string>)fileServer.Storage).Value;
             if (checkIsActual && await connection.IsActualAsync(storage, Id, path, serverFileVersion, token: token).ConfigureAwait(false))
                 return connection.GetWorkingPath(path);
 
@@ -685,7 +685,7 @@ namespace SelroLia.DOCs.Model.Entities
             FileServerObject fileServer = ParameterGroup.Connection.References.FileServers.Find(fileServerId);
             FileServerConnection connection = _table.EntitySet.GetFileServer(fileServer, path);
             // The stream is requested by file name, while the head revision methods pass the path.
-            FileLoadParameters fileParameters = new FileLoadParameters(((Parameter<string>)fileServer.Storage).Value, Id, name, serverFileVersion);
+            FileLoadParameters fileParameters = new FileLoadParameters(((Parameters.Parameter<string>)fileServer.Storage).Value, Id, name, serverFileVersion);
 
             return connection.GetFileAsStream(fileParameters);
         }
@@ -707,7 +707,7 @@ namespace SelroLia.DOCs.Model.Entities
             var fileServerId = this.GetParameter<int>(FileReferenceObject.FieldKeys.FileServerId);
             FileServerObject fileServer = await (await ParameterGroup.Connection.References.GetFileServersAsync(token).ConfigureAwait(false)).FindAsync(fileServerId, token).ConfigureAwait(false);
             FileServerConnection connection = await _table.EntitySet.GetFileServerAsync(fileServer, path, token).ConfigureAwait(false);
-            FileLoadParameters fileParameters = new FileLoadParameters(((Parameter<string>)fileServer.Storage).Value, Id, name, serverFileVersion);
+            FileLoadParameters fileParameters = new FileLoadParameters(((Parameters.Parameter<string>)fileServer.Storage).Value, Id, name, serverFileVersion);
 
             return await connection.GetFileAsStreamAsync(fileParameters, token).ConfigureAwait(false);
         }
@@ -853,7 +853,7 @@ namespace SelroLia.DOCs.Model.Entities
         {
             // A collection that is already set decides the result. A simple collection gives its
             // parent, and any other kind gives null without loading anything.
-            EntityCollection collection = GetEntityCollection(LinkPotocolType.ToParent);
+            EntityCollection collection = GetEntityCollection(LinkEntityKeys.Parents);
             if (collection is SimpleParentsEntityCollection simpleCollection)
                 return simpleCollection.Get();
             else if (collection != null)
@@ -923,7 +923,7 @@ namespace SelroLia.DOCs.Model.Entities
 
         private EntityCollection GetComplexParents(EntitySetCache cache = null)
         {
-            EntityCollection parentCollection = GetEntityCollection(LinkPotocolType.ToParent);
+            EntityCollection parentCollection = GetEntityCollection(LinkEntityKeys.Parents);
             if (parentCollection != null)
                 return parentCollection;
 
@@ -932,8 +932,8 @@ namespace SelroLia.DOCs.Model.Entities
             // Another loaded copy of the same object that already holds parents can lend its
             // collection. The predicate excludes this instance. The borrowed collection is not
             // stored here, so later calls repeat the lookup.
-            if (cache != null && cache.TryFind(entitySet, Id, out Entity cachedEntity, entity => !ReferenceEquals(this, entity) && entity.HasEntityCollection(LinkPotocolType.ToParent)))
-                return cachedEntity.GetEntityCollection(LinkPotocolType.ToParent);
+            if (cache != null && cache.TryFind(entitySet, Id, out Entity cachedEntity, entity => !ReferenceEquals(this, entity) && entity.HasEntityCollection(LinkEntityKeys.Parents)))
+                return cachedEntity.GetEntityCollection(LinkEntityKeys.Parents);
 
             EntityLoadSettings settings = entitySet.LoadSettings;
             SelroLia.DOCs.Data.EntityLoadSettings entityLoadSettings = FillLoadSettings.CreateLoadSettings(settings);
@@ -954,7 +954,7 @@ namespace SelroLia.DOCs.Model.Entities
             if (_table.HierarchyType == ReferenceHierarchyType.None)
                 return EntityCollection.Empty;
 
-            EntityCollection childCollection = GetEntityCollection(LinkPotocolType.ToChild);
+            EntityCollection childCollection = GetEntityCollection(LinkEntityKeys.Children);
             if (childCollection != null)
                 return childCollection;
 
@@ -962,8 +962,8 @@ namespace SelroLia.DOCs.Model.Entities
 
             // Children are borrowed from another cached copy in the same way as parents, and are
             // likewise not stored on this entity.
-            if (cache != null && cache.TryFind(entitySet, Id, out Entity cachedEntity, entity => !ReferenceEquals(this, entity) && entity.HasEntityCollection(LinkPotocolType.ToChild)))
-                return cachedEntity.GetEntityCollection(LinkPotocolType.ToChild);
+            if (cache != null && cache.TryFind(entitySet, Id, out Entity cachedEntity, entity => !ReferenceEquals(this, entity) && entity.HasEntityCollection(LinkEntityKeys.Children)))
+                return cachedEntity.GetEntityCollection(LinkEntityKeys.Children);
 
             EntityLoadSettings settings = entitySet.LoadSettings;
             SelroLia.DOCs.Data.EntityLoadSettings entityLoadSettings = FillLoadSettings.CreateLoadSettings(settings);
@@ -978,7 +978,7 @@ namespace SelroLia.DOCs.Model.Entities
                 ? SimpleChildrenEntityCollection.Create(loadedEntitySet.GetEntitiesCore())
                 : ComplexChildrenEntityCollection.Create(loadedEntitySet.GetLoadedHierarchyEntities().TakeReadOnlyList());
             // The collection is stored, so the next call returns it without loading.
-            SetLink(LinkPotocolType.ToChild, value);
+            SetLink(LinkEntityKeys.Children, value);
             return value;
         }
 
@@ -1004,7 +1004,7 @@ namespace SelroLia.DOCs.Model.Entities
         private bool LoadHasChildren()
         {
             // Children that are already loaded answer the question directly by their count.
-            EntityCollection children = GetEntityCollection(LinkPotocolType.ToChild);
+            EntityCollection children = GetEntityCollection(LinkEntityKeys.Children);
 
             if (children != null)
                 return children.Count > 0;

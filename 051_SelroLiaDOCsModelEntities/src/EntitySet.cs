@@ -137,13 +137,13 @@ namespace SelroLia.DOCs.Model.Entities
 		/// Возвращает коллекцию всех загруженных иерархических объектов модели.
 		/// </summary>
 		/// <returns>Коллекция загруженных объектов модели.</returns>
-		public IReadOnlyCollection<HierarchyEntity> GetLoadedHierarchyEntities() => _loadedHierarchyEntities?.Values ?? Array.Empty<HierarchyEntity>();
+		public IReadOnlyCollection<HierarchyEntity> GetLoadedHierarchyEntities() => (IReadOnlyCollection<HierarchyEntity>)_loadedHierarchyEntities?.Values ?? Array.Empty<HierarchyEntity>();
 
 		/// <summary>
 		/// Возвращает коллекцию ID всех загруженных объектов модели.
 		/// </summary>
 		/// <returns>Коллекция ID загруженных объектов модели.</returns>
-		public IReadOnlyCollection<int> GetLoadedIdHierarchyEntities() => _loadedHierarchyEntities?.Keys ?? Array.Empty<int>();
+		public IReadOnlyCollection<int> GetLoadedIdHierarchyEntities() => (IReadOnlyCollection<int>)_loadedHierarchyEntities?.Keys ?? Array.Empty<int>();
 
 		///<summary>
 		/// Количество загруженных объектов в модели.

@@ -1,4 +1,3 @@
-using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 namespace SelroLia.DOCs.Model.Entities.Internal
 {
 	using System;
@@ -11,6 +10,8 @@ namespace SelroLia.DOCs.Model.Entities.Internal
 	using SelroLia.DOCs.Model.References;
 	using SelroLia.DOCs.Model.References.Nomenclature;
 	using SelroLia.DOCs.Model.Structure;
+	using EntityLoadSettings = SelroLia.DOCs.Model.Entities.EntityLoadSettings;
+	using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 
 	/// <summary>
 	/// Combines the model filter, configuration settings, access restrictions and iterator position
