@@ -1031,6 +1031,20 @@ namespace SelroLia.DOCs.Model.Entities
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        protected T FindUser<T>(int id)
+            where T : References.Users.UserReferenceObject
+        {
+            // Ids of zero or below mean no user and return null without a lookup; an object of
+            // another user kind (a group where a user is asked for) gives null too.
+            if (id <= 0)
+            {
+                return null;
+            }
+
+            return _table.ParameterGroup.Connection.References.Users.Find(id) as T;
+        }
+
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
         protected CredentialsReferenceObject FindCredential(int id)
         {
             // Ids of zero or below mean no reference and return null without a lookup.

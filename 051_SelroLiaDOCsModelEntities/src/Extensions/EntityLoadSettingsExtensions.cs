@@ -76,7 +76,7 @@ namespace SelroLia.DOCs.Model.Entities.Extensions
 				}
 				var settings = s.GetParametersForSettings().Count + s.GetHierarchyParametersForSettings().Count;
 				return $"{name} ({settings})";
-			});
+			}, true);
 		}
 	}
 }

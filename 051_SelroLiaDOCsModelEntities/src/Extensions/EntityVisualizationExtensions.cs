@@ -18,13 +18,13 @@ namespace SelroLia.DOCs.Model.Entities.Extensions
 			// One set serves the whole tree, so each entity is expanded only once. Repeats show as
 			// leaves, which also stops cycles.
 			var expandedObjects = new HashSet<string>();
-			return TreeToTextConversionHelper<object>.TreeToText(entity, obj => LoadedLinksNextLevelGetter(obj, expandedObjects), LoadedLinksNameGetter);
+			return TreeToTextConversionHelper<object>.TreeToText(entity, obj => LoadedLinksNextLevelGetter(obj, expandedObjects), LoadedLinksNameGetter, true);
 		}
 
 		public static string GetLoadedLinksVisualization(this IEnumerable<Entity> entities)
 		{
 			var expandedObjects = new HashSet<string>();
-			return TreeToTextConversionHelper<object>.TreeToText(entities, obj => LoadedLinksNextLevelGetter(obj, expandedObjects), LoadedLinksNameGetter);
+			return TreeToTextConversionHelper<object>.TreeToText(entities, obj => LoadedLinksNextLevelGetter(obj, expandedObjects), LoadedLinksNameGetter, true);
 		}
 
 		private static IEnumerable<object> LoadedLinksNextLevelGetter(object obj, HashSet<string> expandedObjects)

@@ -253,8 +253,8 @@ namespace SelroLia.DOCs.Model.Entities.Internal
         {
             // Both columns are frozen before use because the static reference loader reads
             // slaveIdColumn lazily through a delegate.
-            var masterIdColumn = linksTable.Find<int>(LinkSystemFields.MasterId.EnumToString()).ToFrozen();
-            var slaveIdColumn = linksTable.Find<int>(LinkSystemFields.SlaveId.EnumToString()).ToFrozen();
+            var masterIdColumn = linksTable.Find<int>(LinkSystemFields.MasterID.EnumToString()).ToFrozen();
+            var slaveIdColumn = linksTable.Find<int>(LinkSystemFields.SlaveID.EnumToString()).ToFrozen();
 
             if (linkSettings.LinkGroup.IsLinkToOne)
                 FillLinks.SetToOne(idsMap, linkId, linkData, masterIdColumn, slaveIdColumn, linksTable.RowCount);
@@ -268,8 +268,8 @@ namespace SelroLia.DOCs.Model.Entities.Internal
         private static async ValueTask FillLinkEntitiesFromServerAsync<TEntity>(Dictionary<int, TEntity> idsMap, EntityLinkLoadSettings linkSettings, int linkId, EntitySet linkData, DynamicDataTable linksTable)
             where TEntity : BaseEntity
         {
-            var masterIdColumn = linksTable.Find<int>(LinkSystemFields.MasterId.EnumToString()).ToFrozen();
-            var slaveIdColumn = linksTable.Find<int>(LinkSystemFields.SlaveId.EnumToString()).ToFrozen();
+            var masterIdColumn = linksTable.Find<int>(LinkSystemFields.MasterID.EnumToString()).ToFrozen();
+            var slaveIdColumn = linksTable.Find<int>(LinkSystemFields.SlaveID.EnumToString()).ToFrozen();
 
             if (linkSettings.LinkGroup.IsLinkToOne)
                 FillLinks.SetToOne(idsMap, linkId, linkData, masterIdColumn, slaveIdColumn, linksTable.RowCount);
@@ -283,8 +283,8 @@ namespace SelroLia.DOCs.Model.Entities.Internal
         private static void FillHierarchyLinkEntities<TEntity>(Dictionary<int, TEntity> idsMap, EntityLinkLoadSettings linkSettings, int linkId, EntitySet linkData, DynamicDataTable linksTable)
             where TEntity : BaseEntity
         {
-            var masterIdColumn = linksTable.Find<int>(LinkSystemFields.MasterId.EnumToString()).ToFrozen();
-            var slaveIdColumn = linksTable.Find<int>(LinkSystemFields.SlaveId.EnumToString()).ToFrozen();
+            var masterIdColumn = linksTable.Find<int>(LinkSystemFields.MasterID.EnumToString()).ToFrozen();
+            var slaveIdColumn = linksTable.Find<int>(LinkSystemFields.SlaveID.EnumToString()).ToFrozen();
 
             // Link tables sent by the server give master and slave id pairs; the to-one or to-many
             // choice follows the link group.

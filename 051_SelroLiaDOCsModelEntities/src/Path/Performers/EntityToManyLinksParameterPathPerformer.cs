@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.Model.Entities.Path.Performers
 		/// Reports an array of the parameter's real type, since the full value is one entry per
 		/// object reached.
 		/// </summary>
-		public sealed override (Type Type, ParameterType ParameterType) GetValueLanguageType()
+		public sealed override (Type DataType, ParameterType ParameterType) GetValueLanguageType()
 		{
 			return
 				new
@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.Model.Entities.Path.Performers
 				);
 		}
 
-		public sealed override (Type Type, ParameterType ParameterType) GetOneValueLanguageType()
+		public sealed override (Type DataType, ParameterType ParameterType) GetOneValueLanguageType()
 		{
 			return _parameterType;
 		}

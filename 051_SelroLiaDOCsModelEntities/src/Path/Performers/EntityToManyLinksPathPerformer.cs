@@ -23,13 +23,13 @@ namespace SelroLia.DOCs.Model.Entities.Path.Performers
 			_linkIds = settings.LinkIds;
 		}
 
-		public sealed override (Type Type, ParameterType ParameterType) GetValueLanguageType()
+		public sealed override (Type DataType, ParameterType ParameterType) GetValueLanguageType()
 		{
 			// The parameter type part is null because the value is objects, not a parameter.
 			return (typeof(ReferenceObject[]), null);
 		}
 
-		public sealed override (Type Type, ParameterType ParameterType) GetOneValueLanguageType()
+		public sealed override (Type DataType, ParameterType ParameterType) GetOneValueLanguageType()
 		{
 			return (typeof(ReferenceObject), null);
 		}

@@ -30,13 +30,13 @@ namespace SelroLia.DOCs.Model.Entities.Path.Performers
 			_parameterType = (_parameterInfo.GetRealType(), _parameterInfo.GetRealParameterType());
 		}
 
-		public sealed override (Type Type, ParameterType ParameterType) GetValueLanguageType()
+		public sealed override (Type DataType, ParameterType ParameterType) GetValueLanguageType()
 		{
 			// A single link gives a single value, so both type queries return the parameter type.
 			return _parameterType;
 		}
 
-		public sealed override (Type Type, ParameterType ParameterType) GetOneValueLanguageType()
+		public sealed override (Type DataType, ParameterType ParameterType) GetOneValueLanguageType()
 		{
 			return _parameterType;
 		}

@@ -20,13 +20,13 @@ namespace SelroLia.DOCs.Model.Entities.Path.Performers
 			_linkId = settings.LinkId;
 		}
 
-		public sealed override (Type Type, ParameterType ParameterType) GetValueLanguageType()
+		public sealed override (Type DataType, ParameterType ParameterType) GetValueLanguageType()
 		{
 			// The parameter type is null because the value is an object, not a parameter.
 			return (typeof(ReferenceObject), null);
 		}
 
-		public sealed override (Type Type, ParameterType ParameterType) GetOneValueLanguageType()
+		public sealed override (Type DataType, ParameterType ParameterType) GetOneValueLanguageType()
 		{
 			return (typeof(ReferenceObject), null);
 		}

@@ -23,12 +23,12 @@ namespace SelroLia.DOCs.Model.Entities.Path.Performers
 			_linkIds = ((LinksPathPerformerSettings)settings).LinkIds;
 		}
 
-		public sealed override (Type Type, ParameterType ParameterType) GetValueLanguageType()
+		public sealed override (Type DataType, ParameterType ParameterType) GetValueLanguageType()
 		{
 			return (typeof(ReferenceObject), null);
 		}
 
-		public sealed override (Type Type, ParameterType ParameterType) GetOneValueLanguageType()
+		public sealed override (Type DataType, ParameterType ParameterType) GetOneValueLanguageType()
 		{
 			return (typeof(ReferenceObject), null);
 		}
