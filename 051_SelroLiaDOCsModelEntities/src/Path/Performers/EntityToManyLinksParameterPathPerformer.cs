@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Links;
+using SelroLia.DOCs.Model.References.Links.Extensions;
 using SelroLia.DOCs.Model.Search.Path.Performers;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Structure.Extensions;
@@ -177,11 +178,11 @@ namespace SelroLia.DOCs.Model.Entities.Path.Performers
 							{
 								// The storage is taken from the outer desktopObject, which this
 								// loop reassigns, not from currentDesktopObject.
-								var reference = desktopObject.Reference.FindStorageInReference()?.Get(linked.LinkGroup.SlaveGroupId, checkAccess: false);
+								var reference = desktopObject.Reference.FindStorageInReference()?.Get(linked.LinkGroup.SlaveGroupId);
 
 								if (reference is not null)
 								{
-									desktopObject = linked.GetObjectFromReference(reference, StaticReferenceLoadSettings.NoneSettings, checkAccess: false);
+									desktopObject = linked.GetObjectFromReference(reference, StaticReferenceLoadSettings.None);
 
 									if (desktopObject is null)
 									{
@@ -211,11 +212,11 @@ namespace SelroLia.DOCs.Model.Entities.Path.Performers
 					{
 						if (often.State != LoadState.Loaded && often is OneToManyLink oneToManyLink)
 						{
-							var reference = desktopObject.Reference.FindStorageInReference()?.Get(often.LinkGroup.SlaveGroupId, checkAccess: false);
+							var reference = desktopObject.Reference.FindStorageInReference()?.Get(often.LinkGroup.SlaveGroupId);
 
 							if (reference is not null)
 							{
-								linkObjects.AddRange(oneToManyLink.GetObjectsFromReference(reference, StaticReferenceLoadSettings.NoneSettings, checkAccess: false));
+								linkObjects.AddRange(oneToManyLink.GetObjectsFromReference(reference, StaticReferenceLoadSettings.None));
 
 								continue;
 							}

@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Links;
+using SelroLia.DOCs.Model.References.Links.Extensions;
 using SelroLia.DOCs.Model.Search.Path.Performers;
 using SelroLia.DOCs.Model.Structure;
 
@@ -92,11 +93,11 @@ namespace SelroLia.DOCs.Model.Entities.Path.Performers
 							{
 								// The storage lookup uses the outer desktopObject, which is
 								// reassigned inside the loop.
-								var reference = desktopObject.Reference.FindStorageInReference()?.Get(linked.LinkGroup.SlaveGroupId, checkAccess: false);
+								var reference = desktopObject.Reference.FindStorageInReference()?.Get(linked.LinkGroup.SlaveGroupId);
 
 								if (reference is not null)
 								{
-									desktopObject = linked.GetObjectFromReference(reference, StaticReferenceLoadSettings.NoneSettings, checkAccess: false);
+									desktopObject = linked.GetObjectFromReference(reference, StaticReferenceLoadSettings.None);
 
 									if (desktopObject is null)
 									{
@@ -128,11 +129,11 @@ namespace SelroLia.DOCs.Model.Entities.Path.Performers
 						// their Objects as they are.
 						if (often.State != LoadState.Loaded && often is OneToManyLink oneToManyLink)
 						{
-							var reference = desktopObject.Reference.FindStorageInReference()?.Get(often.LinkGroup.SlaveGroupId, checkAccess: false);
+							var reference = desktopObject.Reference.FindStorageInReference()?.Get(often.LinkGroup.SlaveGroupId);
 
 							if (reference is not null)
 							{
-								linkObjects.AddRange(oneToManyLink.GetObjectsFromReference(reference, StaticReferenceLoadSettings.NoneSettings, checkAccess: false));
+								linkObjects.AddRange(oneToManyLink.GetObjectsFromReference(reference, StaticReferenceLoadSettings.None));
 
 								continue;
 							}

@@ -3,6 +3,7 @@ using System.Runtime.CompilerServices;
 
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Links;
+using SelroLia.DOCs.Model.References.Links.Extensions;
 using SelroLia.DOCs.Model.Search.Path.Performers;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Structure.Extensions;
@@ -78,11 +79,11 @@ namespace SelroLia.DOCs.Model.Entities.Path.Performers
 			{
 				// If the slave group's storage is not found, the code falls back to the cached
 				// LinkedObject.
-				var reference = desktopObject.Reference.FindStorageInReference()?.Get(linked.LinkGroup.SlaveGroupId, checkAccess: false);
+				var reference = desktopObject.Reference.FindStorageInReference()?.Get(linked.LinkGroup.SlaveGroupId);
 
 				if (reference is not null)
 				{
-					desktopObject = linked.GetObjectFromReference(reference, StaticReferenceLoadSettings.NoneSettings, checkAccess: false);
+					desktopObject = linked.GetObjectFromReference(reference, StaticReferenceLoadSettings.None);
 
 					return desktopObject?.ParameterValues.GetParameter(_parameterId)?.Value;
 				}

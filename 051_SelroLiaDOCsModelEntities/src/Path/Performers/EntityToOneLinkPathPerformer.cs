@@ -3,6 +3,7 @@ using System.Runtime.CompilerServices;
 
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Links;
+using SelroLia.DOCs.Model.References.Links.Extensions;
 using SelroLia.DOCs.Model.Search.Path.Performers;
 using SelroLia.DOCs.Model.Structure;
 
@@ -62,11 +63,11 @@ namespace SelroLia.DOCs.Model.Entities.Path.Performers
 			// otherwise the cached LinkedObject is used.
 			if (linked.State != LoadState.Loaded)
 			{
-				var reference = desktopObject.Reference.FindStorageInReference()?.Get(linked.LinkGroup.SlaveGroupId, checkAccess: false);
+				var reference = desktopObject.Reference.FindStorageInReference()?.Get(linked.LinkGroup.SlaveGroupId);
 
 				if (reference is not null)
 				{
-					return linked.GetObjectFromReference(reference, StaticReferenceLoadSettings.NoneSettings, checkAccess: false);
+					return linked.GetObjectFromReference(reference, StaticReferenceLoadSettings.None);
 				}
 			}
 

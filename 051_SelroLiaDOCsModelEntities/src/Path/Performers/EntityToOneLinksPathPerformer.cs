@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Links;
+using SelroLia.DOCs.Model.References.Links.Extensions;
 using SelroLia.DOCs.Model.Search.Path.Performers;
 using SelroLia.DOCs.Model.Structure;
 
@@ -71,11 +72,11 @@ namespace SelroLia.DOCs.Model.Entities.Path.Performers
 				// missing storage uses LinkedObject.
 				if (linked.State != LoadState.Loaded)
 				{
-					var reference = desktopObject.Reference.FindStorageInReference()?.Get(linked.LinkGroup.SlaveGroupId, checkAccess: false);
+					var reference = desktopObject.Reference.FindStorageInReference()?.Get(linked.LinkGroup.SlaveGroupId);
 
 					if (reference is not null)
 					{
-						desktopObject = linked.GetObjectFromReference(reference, StaticReferenceLoadSettings.NoneSettings, checkAccess: false);
+						desktopObject = linked.GetObjectFromReference(reference, StaticReferenceLoadSettings.None);
 
 						if (desktopObject is not null)
 						{
