@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.Model.Entities.Internal
                 RowCount = objects.Count
             };
 
-            var dataSet = new DynamicDataSet(dataTable);
+            var dataSet = new DynamicDataSet(new List<DynamicDataTable> { dataTable });
 
             // Column names are the parameter ids as text, for example "-2" for the object id.
             var objectIdColumn = dataTable.AddInt32Column(ObjectIdParameterId.ToString());

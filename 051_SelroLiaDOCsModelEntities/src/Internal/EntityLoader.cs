@@ -14,14 +14,15 @@ namespace SelroLia.DOCs.Model.Entities.Internal;
 internal static class EntityLoader
 {
 	public static EntitySet Find(EntityLoadSettings loadSettings, DataEntityLoadSettings settings,
-		References.ConfigurationSettings configurationSettings, ObjectIterator? iterator,
-		IReadOnlyCollection<EntityLinkLoadSettings>? linkSettingsList,
-		RelationLoadSettings.RecursiveLoadDirection loadDirection, bool canRecursiveLoad, bool isSlave)
+		References.ConfigurationSettings configurationSettings = null, ObjectIterator? iterator = null,
+		IReadOnlyCollection<EntityLinkLoadSettings>? linkSettingsList = null,
+		RelationLoadSettings.RecursiveLoadDirection hierarchyDirection = RelationLoadSettings.RecursiveLoadDirection.NotLoad,
+		bool canRecursiveLoad = true, bool isSlave = false)
 	{
 		// The converter is built before the request so that its settings are fixed before any rows
 		// arrive.
 		var converter =
-			new EntityConverter(loadSettings, settings, iterator, canRecursiveLoad, isSlave, loadDirection, linkSettingsList, configurationSettings);
+			new EntityConverter(loadSettings, settings, iterator, canRecursiveLoad, isSlave, hierarchyDirection, linkSettingsList, configurationSettings);
 
 		// The response is disposed only after the converter has read it, so reading must finish
 		// inside this method.
@@ -31,13 +32,13 @@ internal static class EntityLoader
 	}
 
 	public static async ValueTask<EntitySet> FindAsync(EntityLoadSettings loadSettings,
-		DataEntityLoadSettings settings, References.ConfigurationSettings configurationSettings,
-		ObjectIterator? iterator, IReadOnlyCollection<EntityLinkLoadSettings>? linkSettingsList,
-		RelationLoadSettings.RecursiveLoadDirection loadDirection, bool canRecursiveLoad, bool isSlave,
-		CancellationToken token)
+		DataEntityLoadSettings settings, References.ConfigurationSettings configurationSettings = null,
+		ObjectIterator? iterator = null, IReadOnlyCollection<EntityLinkLoadSettings>? linkSettingsList = null,
+		RelationLoadSettings.RecursiveLoadDirection hierarchyDirection = RelationLoadSettings.RecursiveLoadDirection.NotLoad,
+		bool canRecursiveLoad = true, bool isSlave = false, CancellationToken token = default)
 	{
 		var converter =
-			new EntityConverter(loadSettings, settings, iterator, canRecursiveLoad, isSlave, loadDirection, linkSettingsList, configurationSettings, token);
+			new EntityConverter(loadSettings, settings, iterator, canRecursiveLoad, isSlave, hierarchyDirection, linkSettingsList, configurationSettings, token);
 
 		using var response =
 			await loadSettings.Connection.Server.GetEntitiesAsync(settings, CreateContext(token)).ConfigureAwait(false);

@@ -23,7 +23,7 @@ internal static class FillCatalogFilters
 		{
 			FillFilters.AddFilter(parameterGroup, serverFilterList, parameterGroup.GetAccessFilter());
 			FillFilters.AddFilter(parameterGroup, serverFilterList,
-				loadSettings.GetAccessFilter(isFileAccessFilter: false));
+				loadSettings.GetAccessFilter(isSlave: false));
 		}
 
 		var serverFilter = ObjectLoaderBase.BuildFilter(serverFilterList, catalogServerFilter, loadSettings.UseConfigurationSettings);

@@ -11,7 +11,6 @@ using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Files;
-using SelroLia.DOCs.Model.References.LoadSettings;
 using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Structure.Builders;
