@@ -8,6 +8,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
+using SelroLia.DOCs.Model.Entities.Extensions;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Files;

@@ -146,7 +146,7 @@ namespace SelroLia.DOCs.Model.Entities.Internal
 		{
 			foreach (var entity in map.Values)
 			{
-				entity.SetEmptyLinkSpecials((int)LinkSpecialId.ApplicableConfigurations);
+				entity.SetEmptyLinkSpecials(LinkEntityKeys.Applicability);
 			}
 
 			return null;
@@ -182,7 +182,7 @@ namespace SelroLia.DOCs.Model.Entities.Internal
 			{
 				intervalsMap.TryGetValue(pair.Key, out var list);
 				// Entities without intervals receive a null list here, not an empty one.
-				pair.Value.SetLinkSpecials((int)LinkSpecialId.ApplicableConfigurations, list);
+				pair.Value.SetLinkSpecials(LinkEntityKeys.Applicability, list);
 			}
 
 			var linkSettingsList = linkSettings.GetLinks();

@@ -98,11 +98,11 @@ namespace SelroLia.DOCs.Model.Entities.Internal
 					// still grouped.
 					if (entityInfo is Entity masterEntity)
 					{
-						linkInfo.SetLinkEntity((int)LinkSpecialId.MasterEntity, masterEntity);
+						linkInfo.SetLinkEntity(LinkEntityKeys.Master, masterEntity);
 					}
 					else if (entityInfo is HierarchyEntity hierarchyEntity)
 					{
-						linkInfo.SetLinkEntity((int)LinkSpecialId.MasterEntity, hierarchyEntity);
+						linkInfo.SetLinkEntity(LinkEntityKeys.Master, hierarchyEntity);
 					}
 				}
 			}
