@@ -54,7 +54,7 @@ namespace SelroLia.DOCs.Model.Entities.Extensions
 
 			var converter = new EntityConverter(settings, entityLoadSettings, null, false, false, RelationLoadSettings.RecursiveLoadDirection.None, settings.GetLinks(), null);
 			var entitySet = converter.Read(new[] { referenceObject });
-			entitySet.Init(loadRelatedLinks: true);
+			entitySet.Init(fullLoad: true);
 
 			return entitySet.GetEntitiesCore()[0];
 		}
@@ -70,7 +70,7 @@ namespace SelroLia.DOCs.Model.Entities.Extensions
 			// The owner's settings are synced in after Read and before Init. The async overload
 			// keeps the same order.
 			settings.SyncFrom(ownerLoadSettings);
-			entitySet.Init(loadRelatedLinks: true);
+			entitySet.Init(fullLoad: true);
 
 			return entitySet.GetEntitiesCore()[0];
 		}
@@ -143,7 +143,7 @@ namespace SelroLia.DOCs.Model.Entities.Extensions
 			var entityLoadSettings = FillLoadSettings.CreateLoadSettings(settings, null, null, null, false, false, null, 0);
 			var converter = new EntityConverter(settings, entityLoadSettings, null, false, false, RelationLoadSettings.RecursiveLoadDirection.None, settings.GetLinks(), null);
 			var entitySet = converter.Read(objects);
-			entitySet.Init(loadRelatedLinks: true);
+			entitySet.Init(fullLoad: true);
 			return entitySet;
 		}
 
