@@ -1261,7 +1261,7 @@ namespace SelroLia.DOCs.Model.Entities
 		{
 			// Only the first part is searched for a table. Later parts added by extra loads are
 			// not considered.
-			return _tempData.Parts.FirstOrDefault()?.ContainsTable(id.ToString()) ?? false;
+			return _tempData.Parts.FirstOrDefault()?.Find(id.ToString()) != null;
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -1736,7 +1736,7 @@ namespace SelroLia.DOCs.Model.Entities
 		{
 			// A count needs only ids, so no fields are requested. The count is computed by the
 			// server and no entities are built.
-			var settings = FillLoadSettings.CreateLoadSettings(loadSettings, filter, rootObject, formulaContext, false, objectsOnly, idOnly: true);
+			var settings = FillLoadSettings.CreateLoadSettings(loadSettings, filter, rootObject, formulaContext, false, objectsOnly, countOnlyMode: true);
 			ModelCallContext context = new ModelCallContext(ConnectionTimeouts.Load);
 
 			// The call uses the load timeout of the group's own connection.
@@ -1758,7 +1758,7 @@ namespace SelroLia.DOCs.Model.Entities
 			MacroContext formulaContext = null, bool objectsOnly = false, CancellationToken token = default)
 		{
 			var settings = await FillLoadSettings.CreateLoadSettingsAsync(loadSettings, filter, rootObject, formulaContext,
-				false, token, objectsOnly, idOnly: true).ConfigureAwait(false);
+				false, token, objectsOnly, countOnlyMode: true).ConfigureAwait(false);
 
 			// The token is passed to the server call through the context.
 			ModelCallContext context = new ModelCallContext(ConnectionTimeouts.Load, token);

@@ -115,7 +115,7 @@ namespace SelroLia.DOCs.Model.Entities.Internal
             // must not depend on it afterwards.
             using (var filter = CreateFilter(linkSettings, map))
             {
-                var loadSettings = FillLoadSettings.CreateLoadSettings(linkSettings, filter);
+                var loadSettings = FillLoadSettings.CreateLoadSettings(linkSettings, filter, null, null, false);
                 var loadingEntitySet = EntityLoader.Find(linkSettings, loadSettings, entitySet.ConfigurationSettings);
                 loadingEntitySet.Init();
                 return loadingEntitySet;
@@ -133,8 +133,8 @@ namespace SelroLia.DOCs.Model.Entities.Internal
             try
             {
                 var loadSettings = await FillLoadSettings.CreateLoadSettingsAsync(linkSettings,
-                    filter,
-                    token: entitySet.CancellationToken).ConfigureAwait(false);
+                    filter, null, null, false,
+                    entitySet.CancellationToken).ConfigureAwait(false);
                 var loadingEntitySet = await EntityLoader.FindAsync(linkSettings,
                     loadSettings,
                     entitySet.ConfigurationSettings,
