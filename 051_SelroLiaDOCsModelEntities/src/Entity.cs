@@ -635,7 +635,7 @@ namespace SelroLia.DOCs.Model.Entities
                 return connection.GetWorkingPath(path);
 
             // Otherwise the head revision for that version is obtained and saved locally.
-            return connection.GetHeadRevision(storage, Id, path, serverFileVersion, saveHeadRevision: true);
+            return connection.GetHeadRevision(storage, Id, path, serverFileVersion, IsActualRevision);
         }
 
         public async ValueTask<string> GetFileHeadRevisionAsync(bool checkIsActual = false, CancellationToken token = default)
@@ -660,7 +660,7 @@ namespace SelroLia.DOCs.Model.Entities
             if (checkIsActual && await connection.IsActualAsync(storage, Id, path, serverFileVersion, token: token).ConfigureAwait(false))
                 return connection.GetWorkingPath(path);
 
-            return await connection.GetHeadRevisionAsync(storage, Id, path, serverFileVersion, saveHeadRevision: true, token).ConfigureAwait(false);
+            return await connection.GetHeadRevisionAsync(storage, Id, path, serverFileVersion, IsActualRevision, token).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -936,7 +936,7 @@ namespace SelroLia.DOCs.Model.Entities
                 return cachedEntity.GetEntityCollection(LinkEntityKeys.Parents);
 
             EntityLoadSettings settings = entitySet.LoadSettings;
-            SelroLia.DOCs.Data.EntityLoadSettings entityLoadSettings = FillLoadSettings.CreateLoadSettings(settings);
+            SelroLia.DOCs.Data.EntityLoadSettings entityLoadSettings = FillLoadSettings.CreateLoadSettings(settings, null, null, null, false);
             // Only this object is loaded.
             entityLoadSettings.ObjectIds = new[] { Id };
             entityLoadSettings.InheritanceLevel = -1;
@@ -966,7 +966,7 @@ namespace SelroLia.DOCs.Model.Entities
                 return cachedEntity.GetEntityCollection(LinkEntityKeys.Children);
 
             EntityLoadSettings settings = entitySet.LoadSettings;
-            SelroLia.DOCs.Data.EntityLoadSettings entityLoadSettings = FillLoadSettings.CreateLoadSettings(settings);
+            SelroLia.DOCs.Data.EntityLoadSettings entityLoadSettings = FillLoadSettings.CreateLoadSettings(settings, null, null, null, false);
             entityLoadSettings.ObjectIds = new[] { Id };
             entityLoadSettings.InheritanceLevel = 1;
             EntitySet loadedEntitySet = EntityLoader.Find(settings, entityLoadSettings, entitySet.ConfigurationSettings, null, GetLinksWithoutHierarchy(settings));
