@@ -1010,7 +1010,7 @@ namespace SelroLia.DOCs.Model.Entities
                 return children.Count > 0;
 
             // A HasChildren value stored earlier is reused before the server is asked.
-            if (this.TryGetParameterCore(ParameterId.HasChildren, out bool hasChildren))
+            if (this.TryGetParameterCore(LinkEntityKeys.HasChildren, out bool hasChildren))
                 return hasChildren;
 
             ObjectLoadSettings loadSettings = new ObjectLoadSettings
@@ -1020,7 +1020,7 @@ namespace SelroLia.DOCs.Model.Entities
             // This server query runs only when neither of the above is available.
             hasChildren = ChildObjectsInfoLoader.LoadHasChildren(ParameterGroup.Connection, Id, ParameterGroup.Id, loadSettings);
             // The result is stored so that the next call is answered at the previous check.
-            AppendParameter(ParameterId.HasChildren, hasChildren);
+            AppendParameter(LinkEntityKeys.HasChildren, hasChildren);
             return hasChildren;
         }
 
