@@ -18,7 +18,7 @@ namespace SelroLia.DOCs.Model.Entities.Macros.Analyzers
 		/// Only the parameterless overload returns this shared instance; the other overloads build
 		/// a new analyzer per call.
 		/// </summary>
-		private static readonly FormulaAnalyzer _instance = new(contexts: _contexts);
+		private static readonly FormulaAnalyzer _instance = new(null, _contexts);
 
 		public static FormulaAnalyzer Create()
 		{
@@ -28,12 +28,12 @@ namespace SelroLia.DOCs.Model.Entities.Macros.Analyzers
 		public static FormulaAnalyzer Create(ReferenceInfo referenceInfo)
 		{
 			// A null reference info passes a null description rather than failing.
-			return new FormulaAnalyzer(referenceInfo?.Description, contexts: _contexts);
+			return new FormulaAnalyzer(referenceInfo?.Description, null, _contexts);
 		}
 
 		public static FormulaAnalyzer Create(ParameterGroup parameterGroup)
 		{
-			return new FormulaAnalyzer(parameterGroup, contexts: _contexts);
+			return new FormulaAnalyzer(parameterGroup, null, _contexts);
 		}
 
 		public static MacroContext CreateMacroContext(Entity entity)
