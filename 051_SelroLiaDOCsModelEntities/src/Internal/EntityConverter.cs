@@ -55,6 +55,16 @@ namespace SelroLia.DOCs.Model.Entities.Internal
             return _data;
         }
 
+        /// <summary>
+        /// Takes one received part, as the chunk loader reads a response part by part.
+        /// </summary>
+        public EntitySet ReadPart(DynamicDataSet part)
+        {
+            _parts.Add(part);
+
+            return _data;
+        }
+
         public async ValueTask<EntitySet> ReadAsync(ResponseReader<DynamicDataSet> reader)
         {
             if (reader is not null)
