@@ -21,6 +21,9 @@ using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 
 namespace SelroLia.DOCs.Model.Entities
 {
+    using ParameterNotFoundException = SelroLia.DOCs.Model.Parameters.ParameterNotFoundException;
+    using Strings = SelroLia.DOCs.Resources.Strings;
+
     /// <summary>
     /// Базовый класс, представляющий объект с параметрами
     /// </summary>
@@ -96,7 +99,7 @@ namespace SelroLia.DOCs.Model.Entities
         /// <summary>
         /// Возвращает глобальный идентификатор
         /// </summary>
-        public Guid Guid => Get<Guid>(SystemParameterType.UniqueIdentifier);
+        public Guid Guid => Get<Guid>(SystemParameterType.Guid);
 
         #endregion
 
@@ -1025,6 +1028,20 @@ namespace SelroLia.DOCs.Model.Entities
             // lookup is still returned. true can therefore come back with default(T).
             value = objectValue is T t ? t : default;
             return result;
+        }
+
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        protected T FindUser<T>(int id)
+            where T : References.Users.UserReferenceObject
+        {
+            // Ids of zero or below mean no user and return null without a lookup; an object of
+            // another user kind (a group where a user is asked for) gives null too.
+            if (id <= 0)
+            {
+                return null;
+            }
+
+            return _table.ParameterGroup.Connection.References.Users.Find(id) as T;
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]

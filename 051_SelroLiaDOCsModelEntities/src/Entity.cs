@@ -30,6 +30,8 @@ using ParameterGroup = SelroLia.DOCs.Model.Structure.ParameterGroup;
 using ParameterInfo = SelroLia.DOCs.Model.Structure.ParameterInfo;
 namespace SelroLia.DOCs.Model.Entities
 {
+    using Strings = SelroLia.DOCs.Resources.Strings;
+
     /// <summary>
     /// Represents an object in the system.
     /// </summary>
@@ -102,7 +104,7 @@ namespace SelroLia.DOCs.Model.Entities
         /// Gets the identifier of the user who created the object.
         /// </summary>
         /// <seealso cref="SelroLia.DOCs.Model.Entities.Entity.Author" />
-        public int AuthorId => this.Get<int>(SystemParameterType.AuthorId);
+        public int AuthorId => this.Get<int>(SystemParameterType.Author);
         
         /// <summary>
         /// Gets the user who created the object.
@@ -115,7 +117,7 @@ namespace SelroLia.DOCs.Model.Entities
         /// Gets the identifier of the user or user group that owns the object.
         /// </summary>
         /// <seealso cref="SelroLia.DOCs.Model.Entities.Entity.Owner" />
-        public int OwnerId => this.Get<int>(SystemParameterType.OwnerId);
+        public int OwnerId => this.Get<int>(SystemParameterType.Owner);
 
         /// <summary>
         /// Gets the user or user group that owns the object.
@@ -126,7 +128,7 @@ namespace SelroLia.DOCs.Model.Entities
         /// <summary>
         /// Gets the identifier of the user to whom the user is acting on behalf of.
         /// </summary>
-        public int OnBehalfOfId => this.Get<int>(SystemParameterType.OnBehalfOfId);
+        public int OnBehalfOfId => this.Get<int>(SystemParameterType.OnBehalfOf);
 
         /// <summary>
         /// Gets the user to whom the user is acting on behalf of.
@@ -160,7 +162,7 @@ namespace SelroLia.DOCs.Model.Entities
 		/// <seealso cref="SelroLia.DOCs.Model.Entities.Entity.Editor" />
         /// <seealso cref="SelroLia.DOCs.Model.Entities.Entity.Author" />
         /// <seealso cref="SelroLia.DOCs.Model.Entities.Entity.CreationDate" />
-        public int EditorId => this.Get<int>(SystemParameterType.EditorId);
+        public int EditorId => this.Get<int>(SystemParameterType.Editor);
 
         /// <summary>
 		/// Gets the user modified the object last time.
@@ -184,7 +186,7 @@ namespace SelroLia.DOCs.Model.Entities
 		/// Gets the identifier of a workspace where the object is checked out.
 		/// </summary>
 		/// <seealso cref="SelroLia.DOCs.Model.Entities.Entity.ClientView" />
-		public int ClientViewId => this.Get<int>(SystemParameterType.ClientViewId);
+		public int ClientViewId => this.Get<int>(SystemParameterType.ClientView);
 
         /// <summary>
         /// Gets the workspace where the object is checked out.
@@ -226,7 +228,7 @@ namespace SelroLia.DOCs.Model.Entities
 		{
 			get
 			{
-				int stageId = this.Get<int>(SystemParameterType.StageId);
+				int stageId = this.Get<int>(SystemParameterType.Stage);
 				// A stage Id of zero or below means no stage.
 				if (stageId <= 0)
 					return null;
@@ -278,12 +280,12 @@ namespace SelroLia.DOCs.Model.Entities
         /// <summary>
         /// Gets the object start date in design context.
         /// </summary>
-        public DateTime? StartDate => this.Get<DateTime?>(SystemParameterType.IntervalStartDate);
+        public DateTime? StartDate => this.Get<DateTime?>(SystemParameterType.StartDate);
 
         /// <summary>
         /// Gets the object end date in design context.
         /// </summary>
-        public DateTime? EndDate => this.Get<DateTime?>(SystemParameterType.IntervalEndDate);
+        public DateTime? EndDate => this.Get<DateTime?>(SystemParameterType.EndDate);
 
         /// <summary>
         /// Gets the object design context identifier.
@@ -308,7 +310,7 @@ namespace SelroLia.DOCs.Model.Entities
         /// <summary>
         /// Returns master server Id.
         /// </summary>
-        public int MasterServerId => this.Get<int>(SystemParameterType.MasterServerId);
+        public int MasterServerId => this.Get<int>(SystemParameterType.MasterServer);
 
         /// <summary>
         /// Returns master server.
@@ -333,7 +335,7 @@ namespace SelroLia.DOCs.Model.Entities
         /// <seealso cref="SelroLia.DOCs.Model.Entities.Entity.Parent" />
         /// <seealso cref="SelroLia.DOCs.Model.Entities.Entity.MasterEntity" />
         /// <seealso cref="SelroLia.DOCs.Model.Entities.Entity.MasterHierarchyEntity" />
-        public BaseEntity Master => GetSpecialLinkBaseEntityCore(LinkPotocolType.ToMaster);
+        public BaseEntity Master => GetSpecialLinkBaseEntityCore(LinkEntityKeys.Master);
 
 		/// <summary>
 		/// Gets the master object represented as an entity.
@@ -365,7 +367,7 @@ namespace SelroLia.DOCs.Model.Entities
 		{
             get => GetParents();
 			// Setting the collection replaces the cached parent link that the getters reuse.
-			internal set => SetLink(LinkPotocolType.ToParent, value);
+			internal set => SetLink(LinkEntityKeys.Parents, value);
 		}
 
 		/// <summary>
@@ -398,7 +400,7 @@ namespace SelroLia.DOCs.Model.Entities
 		public EntityCollection Children
 		{
 			get => GetChildren();
-			internal set => SetLink(LinkPotocolType.ToChild, value);
+			internal set => SetLink(LinkEntityKeys.Children, value);
 		}
 
 		/// <summary>
@@ -451,10 +453,10 @@ namespace SelroLia.DOCs.Model.Entities
                 // The checks are ordered from broadest to narrowest. Each later check assumes the
                 // earlier ones passed, so reordering them changes the reported state.
                 if (!IsCheckedOut)
-                    return ReferenceObjectLockState.Unlocked;
+                    return ReferenceObjectLockState.None;
 
                 if (!IsCheckedOutByCurrentUser)
-                    return ReferenceObjectLockState.LockedByAnotherUser;
+                    return ReferenceObjectLockState.LockedByOtherUser;
 
                 // Groups without desktop support stop at a plain lock. Only desktop groups tell a
                 // new file apart from a checked-out revision.
@@ -464,9 +466,9 @@ namespace SelroLia.DOCs.Model.Entities
                 // A revision number below 2, such as 1, is reported as a new file. Version 2 and
                 // above count as a checkout of an existing revision.
                 if (Version < 2)
-                    return ReferenceObjectLockState.NewFileByCurrentUser;
+                    return ReferenceObjectLockState.CheckedOutForAdd;
                 else
-                    return ReferenceObjectLockState.CheckedOutByCurrentUser;
+                    return ReferenceObjectLockState.CheckedOutForEdit;
             }
         }
 
@@ -558,12 +560,12 @@ namespace SelroLia.DOCs.Model.Entities
 
         public bool TryGetStartProductEntity(out Entity productEntity)
         {
-            return TryGetSpecialLinkEntityCore(LinkPotocolType.ToStartProduct, out productEntity);
+            return TryGetSpecialLinkEntityCore(LinkEntityKeys.StartProduct, out productEntity);
         }
 
         public bool TryGetEndProductEntity(out Entity productEntity)
         {
-            return TryGetSpecialLinkEntityCore(LinkPotocolType.ToEndProduct, out productEntity);
+            return TryGetSpecialLinkEntityCore(LinkEntityKeys.EndProduct, out productEntity);
         }
 
         /// <summary>
@@ -626,14 +628,14 @@ namespace SelroLia.DOCs.Model.Entities
             FileServerConnection connection = _table.EntitySet.GetFileServer(fileServer, path);
             // The storage name is read from the file server's Storage parameter. That parameter
             // must be a Parameter<string>, or the cast throws.
-            string storage = ((Parameter<string>)fileServer.Storage).Value;
+            string storage = ((Parameters.Parameter<string>)fileServer.Storage).Value;
             // When checkIsActual is set and the working copy already matches serverFileVersion,
             // the working path is returned and no head revision is fetched.
             if (checkIsActual && connection.IsActual(storage, Id, path, serverFileVersion))
                 return connection.GetWorkingPath(path);
 
             // Otherwise the head revision for that version is obtained and saved locally.
-            return connection.GetHeadRevision(storage, Id, path, serverFileVersion, saveHeadRevision: true);
+            return connection.GetHeadRevision(storage, Id, path, serverFileVersion, IsActualRevision);
         }
 
         public async ValueTask<string> GetFileHeadRevisionAsync(bool checkIsActual = false, CancellationToken token = default)
@@ -654,11 +656,11 @@ namespace SelroLia.DOCs.Model.Entities
             FileServerObject fileServer = await (await ParameterGroup.Connection.References.GetFileServersAsync(token).ConfigureAwait(false)).FindAsync(fileServerId, token).ConfigureAwait(false);
             FileServerConnection connection = await _table.EntitySet.GetFileServerAsync(fileServer, path, token).ConfigureAwait(false);
 
-            string storage = ((Parameter<string>)fileServer.Storage).Value;
+            string storage = ((Parameters.Parameter<string>)fileServer.Storage).Value;
             if (checkIsActual && await connection.IsActualAsync(storage, Id, path, serverFileVersion, token: token).ConfigureAwait(false))
                 return connection.GetWorkingPath(path);
 
-            return await connection.GetHeadRevisionAsync(storage, Id, path, serverFileVersion, saveHeadRevision: true, token).ConfigureAwait(false);
+            return await connection.GetHeadRevisionAsync(storage, Id, path, serverFileVersion, IsActualRevision, token).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -683,7 +685,7 @@ namespace SelroLia.DOCs.Model.Entities
             FileServerObject fileServer = ParameterGroup.Connection.References.FileServers.Find(fileServerId);
             FileServerConnection connection = _table.EntitySet.GetFileServer(fileServer, path);
             // The stream is requested by file name, while the head revision methods pass the path.
-            FileLoadParameters fileParameters = new FileLoadParameters(((Parameter<string>)fileServer.Storage).Value, Id, name, serverFileVersion);
+            FileLoadParameters fileParameters = new FileLoadParameters(((Parameters.Parameter<string>)fileServer.Storage).Value, Id, name, serverFileVersion);
 
             return connection.GetFileAsStream(fileParameters);
         }
@@ -705,7 +707,7 @@ namespace SelroLia.DOCs.Model.Entities
             var fileServerId = this.GetParameter<int>(FileReferenceObject.FieldKeys.FileServerId);
             FileServerObject fileServer = await (await ParameterGroup.Connection.References.GetFileServersAsync(token).ConfigureAwait(false)).FindAsync(fileServerId, token).ConfigureAwait(false);
             FileServerConnection connection = await _table.EntitySet.GetFileServerAsync(fileServer, path, token).ConfigureAwait(false);
-            FileLoadParameters fileParameters = new FileLoadParameters(((Parameter<string>)fileServer.Storage).Value, Id, name, serverFileVersion);
+            FileLoadParameters fileParameters = new FileLoadParameters(((Parameters.Parameter<string>)fileServer.Storage).Value, Id, name, serverFileVersion);
 
             return await connection.GetFileAsStreamAsync(fileParameters, token).ConfigureAwait(false);
         }
@@ -765,7 +767,7 @@ namespace SelroLia.DOCs.Model.Entities
         {
             switch (systemType)
             {
-                case SystemParameterType.Id:
+                case SystemParameterType.ObjectId:
                     value = Id;
                     return true;
 
@@ -773,35 +775,35 @@ namespace SelroLia.DOCs.Model.Entities
                     value = Version;
                     return true;
 
-                case SystemParameterType.ClientViewId:
+                case SystemParameterType.ClientView:
                     value = ClientView;
                     return true;
 
-                case SystemParameterType.AuthorId:
+                case SystemParameterType.Author:
                     value = Author;
                     return true;
 
-                case SystemParameterType.EditorId:
+                case SystemParameterType.Editor:
                     value = Editor;
                     return true;
 
-                case SystemParameterType.ClassId:
+                case SystemParameterType.Class:
                     value = Class;
                     return true;
 
-                case SystemParameterType.ParentId:
+                case SystemParameterType.Parent:
                     value = Parent;
                     return true;
 
-                case SystemParameterType.StageId:
+                case SystemParameterType.Stage:
                     value = Stage;
                     return true;
 
-                case SystemParameterType.OwnerId:
+                case SystemParameterType.Owner:
                     value = Owner;
                     return true;
 
-                case SystemParameterType.OnBehalfOfId:
+                case SystemParameterType.OnBehalfOf:
                     value = OnBehalfOf;
                     return true;
 
@@ -809,11 +811,11 @@ namespace SelroLia.DOCs.Model.Entities
                     value = Credential;
                     return true;
 
-                case SystemParameterType.IntervalStartDate:
+                case SystemParameterType.StartDate:
                     value = StartDate;
                     return true;
 
-                case SystemParameterType.IntervalEndDate:
+                case SystemParameterType.EndDate:
                     value = EndDate;
                     return true;
 
@@ -837,7 +839,7 @@ namespace SelroLia.DOCs.Model.Entities
                     value = StageEditDate;
                     return true;
 
-                case SystemParameterType.MasterServerId:
+                case SystemParameterType.MasterServer:
                     value = MasterServer;
                     return true;
 
@@ -851,7 +853,7 @@ namespace SelroLia.DOCs.Model.Entities
         {
             // A collection that is already set decides the result. A simple collection gives its
             // parent, and any other kind gives null without loading anything.
-            EntityCollection collection = GetEntityCollection(LinkPotocolType.ToParent);
+            EntityCollection collection = GetEntityCollection(LinkEntityKeys.Parents);
             if (collection is SimpleParentsEntityCollection simpleCollection)
                 return simpleCollection.Get();
             else if (collection != null)
@@ -873,7 +875,7 @@ namespace SelroLia.DOCs.Model.Entities
             // The filter selects exactly the parent's Id and is disposed after the load.
             using (Filter filter = new Filter(masterLoadSettings.MasterGroup))
             {
-                filter.Terms.AddTerm(masterLoadSettings.MasterGroup[SystemParameterType.Id], ComparisonOperator.Equal, parentId);
+                filter.Terms.AddTerm(masterLoadSettings.MasterGroup[SystemParameterType.ObjectId], ComparisonOperator.Equal, parentId);
                 SelroLia.DOCs.Data.EntityLoadSettings entityLoadSettings = FillLoadSettings.CreateLoadSettings(masterLoadSettings, filter, null, null, false, false, null, 0, 1);
                 // Hierarchy-table links are left out of this load.
                 EntitySet loadedEntitySet = EntityLoader.Find(masterLoadSettings, entityLoadSettings, entitySet.ConfigurationSettings, null, GetLinksWithoutHierarchy(masterLoadSettings));
@@ -921,7 +923,7 @@ namespace SelroLia.DOCs.Model.Entities
 
         private EntityCollection GetComplexParents(EntitySetCache cache = null)
         {
-            EntityCollection parentCollection = GetEntityCollection(LinkPotocolType.ToParent);
+            EntityCollection parentCollection = GetEntityCollection(LinkEntityKeys.Parents);
             if (parentCollection != null)
                 return parentCollection;
 
@@ -930,11 +932,11 @@ namespace SelroLia.DOCs.Model.Entities
             // Another loaded copy of the same object that already holds parents can lend its
             // collection. The predicate excludes this instance. The borrowed collection is not
             // stored here, so later calls repeat the lookup.
-            if (cache != null && cache.TryFind(entitySet, Id, out Entity cachedEntity, entity => !ReferenceEquals(this, entity) && entity.HasEntityCollection(LinkPotocolType.ToParent)))
-                return cachedEntity.GetEntityCollection(LinkPotocolType.ToParent);
+            if (cache != null && cache.TryFind(entitySet, Id, out Entity cachedEntity, entity => !ReferenceEquals(this, entity) && entity.HasEntityCollection(LinkEntityKeys.Parents)))
+                return cachedEntity.GetEntityCollection(LinkEntityKeys.Parents);
 
             EntityLoadSettings settings = entitySet.LoadSettings;
-            SelroLia.DOCs.Data.EntityLoadSettings entityLoadSettings = FillLoadSettings.CreateLoadSettings(settings);
+            SelroLia.DOCs.Data.EntityLoadSettings entityLoadSettings = FillLoadSettings.CreateLoadSettings(settings, null, null, null, false);
             // Only this object is loaded.
             entityLoadSettings.ObjectIds = new[] { Id };
             entityLoadSettings.InheritanceLevel = -1;
@@ -952,7 +954,7 @@ namespace SelroLia.DOCs.Model.Entities
             if (_table.HierarchyType == ReferenceHierarchyType.None)
                 return EntityCollection.Empty;
 
-            EntityCollection childCollection = GetEntityCollection(LinkPotocolType.ToChild);
+            EntityCollection childCollection = GetEntityCollection(LinkEntityKeys.Children);
             if (childCollection != null)
                 return childCollection;
 
@@ -960,11 +962,11 @@ namespace SelroLia.DOCs.Model.Entities
 
             // Children are borrowed from another cached copy in the same way as parents, and are
             // likewise not stored on this entity.
-            if (cache != null && cache.TryFind(entitySet, Id, out Entity cachedEntity, entity => !ReferenceEquals(this, entity) && entity.HasEntityCollection(LinkPotocolType.ToChild)))
-                return cachedEntity.GetEntityCollection(LinkPotocolType.ToChild);
+            if (cache != null && cache.TryFind(entitySet, Id, out Entity cachedEntity, entity => !ReferenceEquals(this, entity) && entity.HasEntityCollection(LinkEntityKeys.Children)))
+                return cachedEntity.GetEntityCollection(LinkEntityKeys.Children);
 
             EntityLoadSettings settings = entitySet.LoadSettings;
-            SelroLia.DOCs.Data.EntityLoadSettings entityLoadSettings = FillLoadSettings.CreateLoadSettings(settings);
+            SelroLia.DOCs.Data.EntityLoadSettings entityLoadSettings = FillLoadSettings.CreateLoadSettings(settings, null, null, null, false);
             entityLoadSettings.ObjectIds = new[] { Id };
             entityLoadSettings.InheritanceLevel = 1;
             EntitySet loadedEntitySet = EntityLoader.Find(settings, entityLoadSettings, entitySet.ConfigurationSettings, null, GetLinksWithoutHierarchy(settings));
@@ -976,7 +978,7 @@ namespace SelroLia.DOCs.Model.Entities
                 ? SimpleChildrenEntityCollection.Create(loadedEntitySet.GetEntitiesCore())
                 : ComplexChildrenEntityCollection.Create(loadedEntitySet.GetLoadedHierarchyEntities().TakeReadOnlyList());
             // The collection is stored, so the next call returns it without loading.
-            SetLink(LinkPotocolType.ToChild, value);
+            SetLink(LinkEntityKeys.Children, value);
             return value;
         }
 
@@ -1002,23 +1004,23 @@ namespace SelroLia.DOCs.Model.Entities
         private bool LoadHasChildren()
         {
             // Children that are already loaded answer the question directly by their count.
-            EntityCollection children = GetEntityCollection(LinkPotocolType.ToChild);
+            EntityCollection children = GetEntityCollection(LinkEntityKeys.Children);
 
             if (children != null)
                 return children.Count > 0;
 
             // A HasChildren value stored earlier is reused before the server is asked.
-            if (this.TryGetParameterCore(ParameterId.HasChildren, out bool hasChildren))
+            if (this.TryGetParameterCore(LinkEntityKeys.HasChildren, out bool hasChildren))
                 return hasChildren;
 
             ObjectLoadSettings loadSettings = new ObjectLoadSettings
             {
-                LoadDeleted = _table.EntitySet.LoadSettings.LoadDeleted ? DeletedLoadSettings.WhereNotDeleted : DeletedLoadSettings.All
+                LoadDeleted = _table.EntitySet.LoadSettings.LoadDeleted ? DeletedLoadSettings.NotLoad : DeletedLoadSettings.Load
             };
             // This server query runs only when neither of the above is available.
             hasChildren = ChildObjectsInfoLoader.LoadHasChildren(ParameterGroup.Connection, Id, ParameterGroup.Id, loadSettings);
             // The result is stored so that the next call is answered at the previous check.
-            AppendParameter(ParameterId.HasChildren, hasChildren);
+            AppendParameter(LinkEntityKeys.HasChildren, hasChildren);
             return hasChildren;
         }
 

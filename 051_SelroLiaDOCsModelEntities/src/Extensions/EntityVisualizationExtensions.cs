@@ -18,13 +18,13 @@ namespace SelroLia.DOCs.Model.Entities.Extensions
 			// One set serves the whole tree, so each entity is expanded only once. Repeats show as
 			// leaves, which also stops cycles.
 			var expandedObjects = new HashSet<string>();
-			return TreeToTextConversionHelper<object>.TreeToText(entity, obj => LoadedLinksNextLevelGetter(obj, expandedObjects), LoadedLinksNameGetter);
+			return TreeToTextConversionHelper<object>.TreeToText(entity, obj => LoadedLinksNextLevelGetter(obj, expandedObjects), LoadedLinksNameGetter, true);
 		}
 
 		public static string GetLoadedLinksVisualization(this IEnumerable<Entity> entities)
 		{
 			var expandedObjects = new HashSet<string>();
-			return TreeToTextConversionHelper<object>.TreeToText(entities, obj => LoadedLinksNextLevelGetter(obj, expandedObjects), LoadedLinksNameGetter);
+			return TreeToTextConversionHelper<object>.TreeToText(entities, obj => LoadedLinksNextLevelGetter(obj, expandedObjects), LoadedLinksNameGetter, true);
 		}
 
 		private static IEnumerable<object> LoadedLinksNextLevelGetter(object obj, HashSet<string> expandedObjects)
@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.Model.Entities.Extensions
 					IEnumerable<object> links = GetEntityLinks(entity);
 					// Loaded parents are added only for composite hierarchies. Union drops those
 					// already among the links.
-					if (entity.ParameterGroup.HierarchyType == Structure.ReferenceHierarchyType.Composite && entity.IsLinkLoaded(LinkEntityKeys.Parents))
+					if (entity.ParameterGroup.HierarchyType == Structure.ReferenceHierarchyType.Complex && entity.IsLinkLoaded(LinkEntityKeys.Parents))
 						links = links.Union(entity.Parents.Hierarchy);
 					return links;
 				}

@@ -55,6 +55,16 @@ namespace SelroLia.DOCs.Model.Entities.Internal
             return _data;
         }
 
+        /// <summary>
+        /// Takes one received part, as the chunk loader reads a response part by part.
+        /// </summary>
+        public EntitySet ReadPart(DynamicDataSet part)
+        {
+            _parts.Add(part);
+
+            return _data;
+        }
+
         public async ValueTask<EntitySet> ReadAsync(ResponseReader<DynamicDataSet> reader)
         {
             if (reader is not null)
@@ -81,7 +91,7 @@ namespace SelroLia.DOCs.Model.Entities.Internal
                 RowCount = objects.Count
             };
 
-            var dataSet = new DynamicDataSet(dataTable);
+            var dataSet = new DynamicDataSet(new List<DynamicDataTable> { dataTable });
 
             // Column names are the parameter ids as text, for example "-2" for the object id.
             var objectIdColumn = dataTable.AddInt32Column(ObjectIdParameterId.ToString());

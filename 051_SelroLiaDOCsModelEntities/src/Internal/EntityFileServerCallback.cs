@@ -1,6 +1,10 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using SelroLia.DOCs.Model.Internal.Connection;
+using SelroLia.DOCs.Model.References;
+using SelroLia.DOCs.Model.References.FileServers;
+using SelroLia.DOCs.References.CachingFileServer;
 namespace SelroLia.DOCs.Model.Entities.Internal;
 
 /// <summary>
@@ -57,9 +61,9 @@ internal sealed class EntityFileServerCallback : FileServerCallback
 
 		if (entity.IsCheckedOutByCurrentUser)
 		{
-			// Only the CheckedOut lock state marks the file for delete; any other state held by
+			// Only the CheckedOutForDelete lock state marks the file for delete; any other state held by
 			// the current user reports false.
-			forDelete = entity.LockState is ReferenceObjectLockState.CheckedOut;
+			forDelete = entity.LockState == ReferenceObjectLockState.CheckedOutForDelete;
 
 			return true;
 		}

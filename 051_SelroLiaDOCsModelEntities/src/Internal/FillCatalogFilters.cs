@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using CatalogFolder = SelroLia.DOCs.Model.References.Catalogs.CatalogFolder;
+using SelroLia.DOCs.Data.Search;
+using SelroLia.DOCs.Model.Internal.Loaders;
 
 namespace SelroLia.DOCs.Model.Entities.Internal;
 
@@ -21,7 +23,7 @@ internal static class FillCatalogFilters
 		{
 			FillFilters.AddFilter(parameterGroup, serverFilterList, parameterGroup.GetAccessFilter());
 			FillFilters.AddFilter(parameterGroup, serverFilterList,
-				loadSettings.GetAccessFilter(isFileAccessFilter: false));
+				loadSettings.GetAccessFilter(isSlave: false));
 		}
 
 		var serverFilter = ObjectLoaderBase.BuildFilter(serverFilterList, catalogServerFilter, loadSettings.UseConfigurationSettings);

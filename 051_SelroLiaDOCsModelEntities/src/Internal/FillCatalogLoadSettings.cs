@@ -1,5 +1,10 @@
 using System;
 using CatalogFolder = SelroLia.DOCs.Model.References.Catalogs.CatalogFolder;
+using SelroLia.DOCs.Data.Search;
+using SelroLia.DOCs.Model.Internal.Loaders;
+using SelroLia.DOCs.Model.Structure;
+using SelroLia.DOCs.Model.Structure.Builders;
+using DataEntityLoadSettings = SelroLia.DOCs.Data.EntityLoadSettings;
 
 namespace SelroLia.DOCs.Model.Entities.Internal;
 
@@ -18,7 +23,7 @@ internal static class FillCatalogLoadSettings
 
 		var parameterGroup = loadSettings.MasterGroup;
 		// Loading from a group that is not active is refused before any filter is built.
-		if (parameterGroup.ActivityStatus != GroupActivityStatus.Active)
+		if (parameterGroup.ActivityStatus != GroupActivityStatus.Normal)
 			throw new ReferenceIsNotActiveException(parameterGroup.Name);
 
 		var catalogServerFilter = FillCatalogFilters.CreateFullServerFilter(loadSettings, catalogFolder);
