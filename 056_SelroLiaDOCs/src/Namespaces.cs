@@ -13,7 +13,11 @@ namespace SelroLia.DOCs.Model.Notifications { }
 namespace SelroLia.DOCs.Model.Operations.Copy { }
 namespace SelroLia.DOCs.Model.Optimization.Extensions { }
 namespace SelroLia.DOCs.Model.Optimization.Helpers { }
+namespace SelroLia.DOCs.Model.Optimization.Model.ProductionCalendars { }
+namespace SelroLia.DOCs.Model.Optimization.Model.Resources { }
+namespace SelroLia.DOCs.Model.Optimization.Model.StaticTotalInfo { }
 namespace SelroLia.DOCs.Model.Optimization.Model.Total.Calendars { }
+namespace SelroLia.DOCs.Model.Optimization.OptimizationModelDtos { }
 namespace SelroLia.DOCs.Model.Optimization.OptimizationModelPreparation.Manager { }
 namespace SelroLia.DOCs.Model.Optimization.Plan { }
 namespace SelroLia.DOCs.Model.Optimization.Plan.Limits { }

@@ -69,6 +69,15 @@ namespace SelroLia.DOCs.Common.DataStructures
             Count = 0;
         }
 
+        /// <summary>
+        /// Removes every pair of the T2 value.
+        /// </summary>
+        public void RemoveByT2(T2 t2)
+        {
+            foreach (var t1 in GetByT2Values(t2).ToArray())
+                Remove(t1, t2);
+        }
+
         public IEnumerable<T2> GetByT1Values(T1 t1) => _byT1.TryGetValue(t1, out var t2s) ? t2s : Enumerable.Empty<T2>();
 
         public IEnumerable<T1> GetByT2Values(T2 t2) => _byT2.TryGetValue(t2, out var t1s) ? t1s : Enumerable.Empty<T1>();

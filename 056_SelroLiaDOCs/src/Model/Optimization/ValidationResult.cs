@@ -5,7 +5,7 @@ using SelroLia.DOCs.Common;
 
 namespace SelroLia.DOCs.Model.Optimization
 {
-	internal class ValidationResult
+	public class ValidationResult
 	{
 		private class ValidationRecord
 		{

@@ -6,6 +6,7 @@ using JetBrains.Annotations;
 using SelroLia.DOCs.Common.DataStructures.Intervals;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Common.Helpers.TextTables;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace SelroLia.DOCs.Model.Optimization.Model.Total
 {

@@ -1,6 +1,9 @@
 namespace SelroLia.DOCs.Model.Optimization.OptimizationModelPreparation.ResourceHierarchy;
 
-using Common.Extensions;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SelroLia.DOCs.Common.Extensions;
 using Model.Total;
 using Statistic;
 

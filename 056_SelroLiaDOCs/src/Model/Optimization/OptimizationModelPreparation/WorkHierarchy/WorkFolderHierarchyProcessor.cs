@@ -5,7 +5,7 @@ namespace SelroLia.DOCs.Model.Optimization.OptimizationModelPreparation.WorkHier
 	using System.Collections.ObjectModel;
 	using System.Linq;
 	using SelroLia.DOCs.Common;
-	using Common.Extensions;
+	using SelroLia.DOCs.Common.Extensions;
 	using Extensions;
 	using Model;
 	using Model.Groups;
