@@ -33,6 +33,8 @@ namespace SelroLia.DOCs.Common.DataStructures.Intervals
 
 		public static implicit operator DateTimeIntervalC(DateTimeInterval? interval) => interval.HasValue ? new DateTimeIntervalC(interval.Value) : null;
 
+		public static implicit operator DateTimeInterval(DateTimeIntervalC interval) => interval.Interval;
+
 		public override string ToString() => Interval.ToString();
 	}
 

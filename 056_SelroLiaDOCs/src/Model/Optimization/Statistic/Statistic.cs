@@ -350,7 +350,7 @@ namespace SelroLia.DOCs.Model.Optimization.Statistic
 			// Time-choice nodes have a work selected but no start time yet. Nodes that are NotFull
 			// or Unknown are left out because their branches are not settled.
 			var timeChoiceNodes = nodes.RootNodeIndex.FlattenMany(x => nodes.Childs[x])
-				.Where(x => nodes.Type[x] is not (DecisionSearchTreeNodeType.NotFull or DecisionSearchTreeNodeType.Unknown)
+				.Where(x => nodes.Type[x] is not (DecisionSearchTreeNodeType.NotFull or DecisionSearchTreeNodeType.None)
 				            && nodes.SelectedWork[x] != null && nodes.SelectedStartTime[x].HasValue == false)
 				.Where(x => nodes.Type[x] != DecisionSearchTreeNodeType.Failed || nodes.Childs[x].Count > 0).ToArray();
 			var timeChoiceCount = timeChoiceNodes.Length;
@@ -359,13 +359,13 @@ namespace SelroLia.DOCs.Model.Optimization.Statistic
 			var avgTimeChoiceChildCountCalculator = new SequenceStatisticCalculator();
 			// Each time-choice node adds its number of children as one value.
 			timeChoiceNodes.ForEach(x => avgTimeChoiceChildCountCalculator.Add(nodes.Childs[x].Count));
-			var avgTimeChoiceChildCount = avgTimeChoiceChildCountCalculator.GetStatistic(older: false, countLast: false);
+			var avgTimeChoiceChildCount = avgTimeChoiceChildCountCalculator.GetStatistic(useCount: false, useSum: false);
 			
 			// These nodes have both a work and a start time chosen. Unsettled nodes are excluded
 			// in the same way as for time-choice nodes.
 			var multiChoiceNodes = nodes.RootNodeIndex.FlattenMany(x => nodes.Childs[x])
 				.Where(x => nodes.SelectedStartTime[x].HasValue && nodes.SelectedWork[x] != null 
-				                                                && nodes.Type[x] is not (DecisionSearchTreeNodeType.NotFull or DecisionSearchTreeNodeType.Unknown)).ToArray();
+				                                                && nodes.Type[x] is not (DecisionSearchTreeNodeType.NotFull or DecisionSearchTreeNodeType.None)).ToArray();
 			var multiChoiceCount = multiChoiceNodes.Length;
 
 			// Completed and Failed nodes end a run, so their child counts would say nothing about
@@ -376,7 +376,7 @@ namespace SelroLia.DOCs.Model.Optimization.Statistic
 			// Each node that chooses a work and has not ended a run adds its number of children as
 			// one value.
 			workChoiceNodes.ForEach(x => workBranch.Add(nodes.Childs[x].Count));
-			var workBranchCount = workBranch.GetStatistic(older: false, countLast: false);
+			var workBranchCount = workBranch.GetStatistic(useCount: false, useSum: false);
 
 			// This mixes two kinds of node into one branching sequence. Each time-choice node adds
 			// its real child count. Each node that already has both work and start time fixed adds
@@ -387,7 +387,7 @@ namespace SelroLia.DOCs.Model.Optimization.Statistic
 			// The value 1 is added whatever children the node has, so a changed definition of
 			// "fixed" node shifts this average directly.
 			multiChoiceNodes.ForEach(x => totalBranch.Add(1));
-			var totalBranchCount = totalBranch.GetStatistic(older: false, countLast: false);
+			var totalBranchCount = totalBranch.GetStatistic(useCount: false, useSum: false);
 
 			// The arguments are positional and many are ints or SequenceStatistic. A swapped pair
 			// still compiles and silently mislabels the report, so keep this order in step with
@@ -405,7 +405,7 @@ namespace SelroLia.DOCs.Model.Optimization.Statistic
 				multiChoiceCount,
 				workBranchCount,
 				preparationStatistic,
-				state.IterationTimeCalculator.GetStatistic(older: false, countLast: false),
+				state.IterationTimeCalculator.GetStatistic(useCount: false, useSum: false),
 				totalBranchCount,
 				state.IterationStaticticCalculator.GetTotalIterationPrediction());
 		}

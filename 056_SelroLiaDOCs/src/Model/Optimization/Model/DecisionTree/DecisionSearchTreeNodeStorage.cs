@@ -86,13 +86,13 @@ namespace SelroLia.DOCs.Model.Optimization.Model.DecisionTree
 		{
 			switch( type )
 			{
-				case DecisionSearchTreeNodeType.Active:
-				case DecisionSearchTreeNodeType.Unexplored:
-				case DecisionSearchTreeNodeType.Expanded:
+				case DecisionSearchTreeNodeType.None:
+				case DecisionSearchTreeNodeType.NotFull:
+				case DecisionSearchTreeNodeType.NotCompleted:
 					return false;
-				case DecisionSearchTreeNodeType.Dead:
-				case DecisionSearchTreeNodeType.Excellent:
-				case DecisionSearchTreeNodeType.Complete:
+				case DecisionSearchTreeNodeType.Failed:
+				case DecisionSearchTreeNodeType.Completed:
+				case DecisionSearchTreeNodeType.Explored:
 					return true;
 				// Unknown node types fail loudly rather than being treated as final or open.
 				default:

@@ -89,13 +89,13 @@ namespace SelroLia.DOCs.Model.Optimization.Model.State
                 yield break;
             }
 
-            // At each level the replay takes the non-failed child with the highest MaxValue and
+            // At each level the replay takes the non-failed scored child with the highest MaxValue and
             // writes its start time into the work. The caller receives the works in placement
             // order.
             while (this.AllNodes.Type[currentNodeIndex] != DecisionSearchTreeNodeType.Completed)
             {
                 int nodeIndex = this.AllNodes.Childs[currentNodeIndex]
-                    .Where(x => this.AllNodes.Type[x] != DecisionSearchTreeNodeType.Failed)
+                    .Where(x => this.AllNodes.Type[x] != DecisionSearchTreeNodeType.Failed && this.AllNodes.MaxValue[x] != 0)
                     .MaxItem(i => this.AllNodes.MaxValue[i], -1);
                 // No non-failed child is left, so the replay stops with the works returned so far.
                 if (nodeIndex == -1)
@@ -211,7 +211,7 @@ namespace SelroLia.DOCs.Model.Optimization.Model.State
             // Target is evaluated on the full run state before validation, so it sees every work
             // with its final StartTime.
             decimal rank = this.Parameters.Target(this);
-            this.AllNodes.Type[currentNodeIndex] = DecisionSearchTreeNodeType.Terminal;
+            this.AllNodes.Type[currentNodeIndex] = DecisionSearchTreeNodeType.Completed;
             this.AllNodes.MaxValue[currentNodeIndex] = rank;
             this.AllNodes.VisitedCount[currentNodeIndex] = 1;
 
@@ -318,21 +318,27 @@ namespace SelroLia.DOCs.Model.Optimization.Model.State
         private void BackProp(int currentNodeIndex, int leafIndex)
         {
             // A parent with only Failed children fails. A parent whose children are all finalized,
-            // with at least one not Failed, becomes Completed. AcceptMaxValuePath relies on this:
-            // it replays down to a Completed node.
+            // with at least one not Failed, becomes Explored; only scored leaves are Completed, and
+            // AcceptMaxValuePath replays down to one of them.
             if (this.AllNodes.Childs[currentNodeIndex].All(x => this.AllNodes.Type[x] == DecisionSearchTreeNodeType.Failed))
             {
                 this.AllNodes.Type[currentNodeIndex] = DecisionSearchTreeNodeType.Failed;
             }
             else if (this.AllNodes.Childs[currentNodeIndex].All(x => this.AllNodes.Type[x].IsFinalizedNodeType()))
             {
-                this.AllNodes.Type[currentNodeIndex] = DecisionSearchTreeNodeType.Completed;
+                this.AllNodes.Type[currentNodeIndex] = DecisionSearchTreeNodeType.Explored;
             }
 
             this.AllNodes.VisitedCount[currentNodeIndex]++;
             // MaxValue holds the best leaf score below the node, not an average. Both the replay
-            // and the priority formula compare nodes by this maximum.
-            this.AllNodes.MaxValue[currentNodeIndex] = Math.Max(this.AllNodes.MaxValue[currentNodeIndex], this.AllNodes.MaxValue[leafIndex]);
+            // and the priority formula compare nodes by this maximum. Zero marks "no scored leaf
+            // yet" (the targets are negated durations), so it never wins over a score.
+            decimal leafValue = this.AllNodes.MaxValue[leafIndex];
+            if (leafValue != 0)
+            {
+                decimal currentValue = this.AllNodes.MaxValue[currentNodeIndex];
+                this.AllNodes.MaxValue[currentNodeIndex] = currentValue == 0 ? leafValue : Math.Max(currentValue, leafValue);
+            }
         }
 
         private void TryUpdateExpandNodeByTime(int currentNodeIndex)
@@ -362,7 +368,7 @@ namespace SelroLia.DOCs.Model.Optimization.Model.State
             if (possibleStartTimes.Length == 1)
             {
                 this.AllNodes.SelectedStartTime[currentNodeIndex] = possibleStartTimes[0];
-                this.AllNodes.Type[currentNodeIndex] = DecisionSearchTreeNodeType.NotTerminal;
+                this.AllNodes.Type[currentNodeIndex] = DecisionSearchTreeNodeType.None;
                 return;
             }
 
@@ -374,12 +380,12 @@ namespace SelroLia.DOCs.Model.Optimization.Model.State
                 });
             IndexRange nodes = this.AllNodes.AddRange(newNodes);
             this.AllNodes.Childs[currentNodeIndex] = nodes;
-            this.AllNodes.Type[currentNodeIndex] = DecisionSearchTreeNodeType.Full;
+            this.AllNodes.Type[currentNodeIndex] = DecisionSearchTreeNodeType.NotCompleted;
         }
 
         private void TryExpandNodeByWork(int currentNodeIndex)
         {
-            if (this.AllNodes.Type[currentNodeIndex] != DecisionSearchTreeNodeType.NotTerminal)
+            if (this.AllNodes.Type[currentNodeIndex] != DecisionSearchTreeNodeType.None)
             {
                 return;
             }
@@ -405,7 +411,7 @@ namespace SelroLia.DOCs.Model.Optimization.Model.State
                 SelectedWork = x,
                 Type = DecisionSearchTreeNodeType.NotFull
             }));
-            this.AllNodes.Type[currentNodeIndex] = DecisionSearchTreeNodeType.Full;
+            this.AllNodes.Type[currentNodeIndex] = DecisionSearchTreeNodeType.NotCompleted;
             this.AllNodes.Childs[currentNodeIndex] = nodes;
         }
 

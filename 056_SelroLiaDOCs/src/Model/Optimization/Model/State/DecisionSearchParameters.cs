@@ -16,7 +16,7 @@ internal sealed class DecisionSearchParameters<T>
 	/// Defaults to each work's own Priority, ignoring the state; it is readonly and the constructor
 	/// never sets it.
 	/// </summary>
-	public readonly Func<SelroLia.DOCs.Model.Optimization.Model.Total.Work, DecisionSearchGlobalState<T>, double> WorkPriorityGetter = (x, _) => x.Priority;
+	public readonly Func<SelroLia.DOCs.Model.Optimization.Model.Total.Work, DecisionSearchGlobalState<T>, double> WorkPriorityGetter = (x, _) => (double)x.Priority;
 	public readonly T AdditionalInfo;
 	public readonly DateTime MinStartTime;
 	public readonly InternalDecisionSearchParameters InternalParameters;

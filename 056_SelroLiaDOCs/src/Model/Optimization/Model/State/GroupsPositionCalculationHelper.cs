@@ -84,7 +84,7 @@ internal static class GroupsPositionCalculationHelper
 				var workEndTime =
 					link.MasterWork.GetEndTime(
 						masterGroupPosition,
-						workTimeRoundMode: SelroLia.DOCs.Model.Optimization.Common.WorkTimeRoundMode.Future);
+						mode: SelroLia.DOCs.Model.Optimization.Common.WorkTimeRoundMode.Future);
 				var slaveMinStartTime = workEndTime + link.MinDelay;
 				var slaveWorkPosition = slaveMinStartTime.Value - slaveGroup.GetOffset(link.SlaveWork);
 				res.Add(slaveGroup, slaveWorkPosition);
@@ -97,7 +97,7 @@ internal static class GroupsPositionCalculationHelper
 				var workStartTime =
 					link.MasterWork.GetStartTime(
 						slaveGroupPosition - link.MinDelay.Value,
-						workTimeRoundMode: SelroLia.DOCs.Model.Optimization.Common.WorkTimeRoundMode.Past);
+						mode: SelroLia.DOCs.Model.Optimization.Common.WorkTimeRoundMode.Past);
 				DateTime masterWorkPosition = workStartTime.Value - masterGroup.GetOffset(link.MasterWork);
 				res.Add(masterGroup, masterWorkPosition);
 			}

@@ -154,7 +154,7 @@ namespace SelroLia.DOCs.Model.Optimization.OptimizationModelPreparation.Links
                 // that calendar.
                 var resource = new Resource($"Resource for {name}", 1, 1, Guid.NewGuid(), lastBufferCalendar);
 
-                var resourceUsage = new ResourceUsage(bufferWork, resource, 1m, Guid.NewGuid());
+                var resourceUsage = new ResourceUsage(bufferWork, resource, 1m, Guid.NewGuid(), false);
                 bufferWork.ResourceUsages.Add(resourceUsage);
 
                 return bufferWork;

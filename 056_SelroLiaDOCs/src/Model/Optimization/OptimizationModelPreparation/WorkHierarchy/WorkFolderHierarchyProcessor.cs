@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.Model.Optimization.OptimizationModelPreparation.WorkHier
 			auxiliaryWorks.ForEach(x => allWorks.Add(x));
 
 			//Распространим связи папок по дочерним элементам
-			Work[] newAuxiliaryCreatedWorks = WorkHierarchyPropagationHelper.PropagateFoldersLinksToChildren(allWorks, parameters.MinProfitOfAddWorkInLink, false, statCalc).newWorks;
+			Work[] newAuxiliaryCreatedWorks = WorkHierarchyPropagationHelper.PropagateFoldersLinksToChildren(allWorks, parameters.MinProfitOfAddWorkInLink, false, statCalc).AddedWorks;
 			newAuxiliaryCreatedWorks.ForEach(x => allWorks.Add(x));
 
 			statCalc.AuxiliaryWorkCount = newAuxiliaryCreatedWorks.Length;
@@ -80,7 +80,7 @@ namespace SelroLia.DOCs.Model.Optimization.OptimizationModelPreparation.WorkHier
 					fixStartWork.IsStartFixed = true;
 
 					work.Project?.AddWork(fixStartWork);
-					var link = new WorkLink(WorkLinkType.StartToStart, fixStartWork, work, null, Guid.NewGuid(), calendar: null);
+					var link = new WorkLink(WorkLinkType.StartToStart, fixStartWork, work, null, Guid.NewGuid(), minDelayCalendar: null);
 					link.AddToWorks();
 
 					yield return fixStartWork;
@@ -96,7 +96,7 @@ namespace SelroLia.DOCs.Model.Optimization.OptimizationModelPreparation.WorkHier
 					fixEndWork.IsStartFixed = true;
 
 					work.Project?.AddWork(fixEndWork);
-					var link = new WorkLink(WorkLinkType.StartToEnd, fixEndWork, work, null, Guid.NewGuid(), calendar: null);
+					var link = new WorkLink(WorkLinkType.StartToEnd, fixEndWork, work, null, Guid.NewGuid(), minDelayCalendar: null);
 					link.AddToWorks();
 
 					yield return fixEndWork;
