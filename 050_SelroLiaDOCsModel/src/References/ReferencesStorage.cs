@@ -180,6 +180,32 @@ namespace SelroLia.DOCs.Model.References
 			return referenceId.HasValue ? (TReference)Get(referenceId.Value) : Get<TReference>();
 		}
 
+		/// <summary>
+		/// Справочник указанного типа с идентификатором данного; если в хранилище его нет, при
+		/// addReference в хранилище входит данный справочник, иначе хранилище создаёт свой.
+		/// </summary>
+		public TReference Get<TReference>(TReference reference, bool addReference) where TReference : Reference
+		{
+			ValidateNotDisposed();
+
+			lock (_sync)
+			{
+				if (_references.TryGetValue(reference.Id, out Reference existing))
+					return (TReference)existing;
+
+				if (addReference)
+				{
+					if (reference.LinkInfo == null && !reference.IsStatic)
+						reference.Storage = this;
+
+					_references.Add(reference.Id, reference);
+					return reference;
+				}
+			}
+
+			return (TReference)Get(reference.Id);
+		}
+
 		public ValueTask<Reference> GetAsync(ReferenceInfo info, bool throwOnError = true, CancellationToken token = default)
 		{
 			token.ThrowIfCancellationRequested();

@@ -790,7 +790,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 
 			protected override bool OnParameterChanging(Parameter p, object newValue)
 			{
-				// Setting the task send mode to ManualStart or AutoStart is refused when the
+				// Setting the task send mode to mail tasks or assignments is refused when the
 				// default state change algorithm is off; other values and other fields pass
 				// through.
 				bool sendModeParamNowAllowed = p.ParameterInfo.Guid == ProjectManagementReferenceObject.FieldKeys.TaskSendMode
@@ -798,8 +798,8 @@ namespace SelroLia.DOCs.References.ProjectManagement
 				if (sendModeParamNowAllowed)
 				{
 					var taskSendMode = (TaskSendMode) newValue;
-					sendModeParamNowAllowed = taskSendMode == TaskSendMode.ManualStart
-					                          || taskSendMode == TaskSendMode.AutoStart;
+					sendModeParamNowAllowed = taskSendMode == TaskSendMode.MailTasks
+					                          || taskSendMode == TaskSendMode.Assignments;
 				}
 
 				if (sendModeParamNowAllowed)

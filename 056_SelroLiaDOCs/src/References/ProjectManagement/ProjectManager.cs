@@ -867,10 +867,10 @@ namespace SelroLia.DOCs.References.ProjectManagement
                 }
             }
 
-            // Own values are added when the project's method is Calculated, or as a fallback when
+            // Own values are added when the project's workload method counts all elements, or as a fallback when
             // all children sum to zero. For example, children of 3 and 5 give 8 when the method is
-            // not Calculated, and 8 plus the element's own value when it is.
-            if (_project.SummaryWorkloadSetMethod == SummaryWorkloadSetMethod.Calculated || (planWorkload == 0 && actualWorkload == 0))
+            // Leaves, and 8 plus the element's own value when it is All.
+            if ((SummaryWorkloadSetMethods)_project.WorkloadSetMethod.Value == SummaryWorkloadSetMethods.All || (planWorkload == 0 && actualWorkload == 0))
             {
                 // The flag chosen at construction decides whether resource workloads or the
                 // element's own workloads are summed, so the two caches in ProjectManager never

@@ -485,6 +485,18 @@ namespace SelroLia.DOCs.Resources.ProjectManagement {
             }
         }
         
+        public static string NonExpendableResourceDifferentTypes {
+            get {
+                return ResourceManager.GetString("NonExpendableResourceDifferentTypes", resourceCulture);
+            }
+        }
+        
+        public static string NonExpendableResourceDifferentTypesInGroupUsed {
+            get {
+                return ResourceManager.GetString("NonExpendableResourceDifferentTypesInGroupUsed", resourceCulture);
+            }
+        }
+        
         public static string NonWorkingTime {
             get {
                 return ResourceManager.GetString("NonWorkingTime", resourceCulture);

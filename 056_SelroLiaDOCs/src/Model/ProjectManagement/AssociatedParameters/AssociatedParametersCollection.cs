@@ -232,7 +232,7 @@ namespace SelroLia.DOCs.Model.ProjectManagement.AssociatedParameters
                 writer.WriteAttributeString( mSourceParameterName, element.SourceObjectParameter.ToString() );
                 // Entries are always written in the path form by local id, which GetLinked reads
                 // through its path branch.
-                writer.WriteAttributeString( mLinkedParameterPathName, element.LinkedObjectParameter.Serialize( ObjectSerializationMode.ByLocalId, true ) );
+                writer.WriteAttributeString( mLinkedParameterPathName, element.LinkedObjectParameter.Serialize( ObjectSerializationMode.Id, true ) );
 
                 writer.WriteEndElement();
             }

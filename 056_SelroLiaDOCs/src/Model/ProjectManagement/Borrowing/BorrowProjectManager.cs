@@ -894,7 +894,7 @@ namespace SelroLia.DOCs.Model.ProjectManagement.Borrowing
             Parallel.ForEach(GetCreatedElements(), (element, state) =>
             {
                 Interlocked.Increment(ref current);
-                element?.RecalcResourcesSummaryWorkLoad(false, true);
+                element?.UpdateResourcesSummaryWorkLoad();
             });
         }
 

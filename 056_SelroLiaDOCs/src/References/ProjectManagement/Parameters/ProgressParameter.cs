@@ -333,7 +333,7 @@ namespace SelroLia.DOCs.References.ProjectManagement.Parameters
 
 			// Otherwise only loaded children count. If they are not loaded yet, direct children
 			// are loaded first, so this check can trigger a load.
-			if (children.State.OneOf(LoadState.Changing, LoadState.Loaded))
+			if (children.State.OneOf(LoadState.PartLoaded, LoadState.Loaded))
 			{
 				return children.CountLoaded > 0;
 			}
