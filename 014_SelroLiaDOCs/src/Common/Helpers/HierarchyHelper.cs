@@ -5,58 +5,52 @@ using System.Linq;
 namespace SelroLia.DOCs.Common.Helpers
 {
 	/// <summary>
-	/// Roots and leaves of a hierarchy given by its items and a function of each item's next items.
+	/// Roots and leaves of hierarchies given by a children getter, items told apart by a key.
 	/// </summary>
 	public static class HierarchyHelper
 	{
 		/// <summary>
-		/// Items that no other of the items names among its next items (a hierarchy's roots when
-		/// the next items are the children), in the order given.
+		/// The items that are no child of another of the items (children outside the items are
+		/// not looked at), in the items' order.
 		/// </summary>
-		public static List<T> GetRoots<T, TKey>( IEnumerable<T> items, Func<T, TKey> keySelector, Func<T, IEnumerable<T>> nextSelector )
+		public static List<T> GetRoots<T, TKey>(this IEnumerable<T> items, Func<T, TKey> keyGetter, Func<T, IEnumerable<T>> childrenGetter)
 		{
 			var list = items.ToList();
-			var keys = new HashSet<TKey>( list.Select( keySelector ) );
-			var reached = new HashSet<TKey>();
-
-			foreach ( var item in list )
+			var keys = new HashSet<TKey>(list.Select(keyGetter));
+			var children = new HashSet<TKey>();
+			foreach (var item in list)
 			{
-				TKey key = keySelector( item );
-				foreach ( var next in nextSelector( item ) ?? Enumerable.Empty<T>() )
+				foreach (var child in childrenGetter(item) ?? Enumerable.Empty<T>())
 				{
-					TKey nextKey = keySelector( next );
-					if ( keys.Contains( nextKey ) && !EqualityComparer<TKey>.Default.Equals( nextKey, key ) )
-						reached.Add( nextKey );
+					var childKey = keyGetter(child);
+					if (keys.Contains(childKey) && !EqualityComparer<TKey>.Default.Equals(childKey, keyGetter(item)))
+						children.Add(childKey);
 				}
 			}
 
-			return list.Where( x => !reached.Contains( keySelector( x ) ) ).ToList();
+			return SelroLia.DOCs.Common.Extensions.EnumerableExtensions.Distinct(list.Where(x => !children.Contains(keyGetter(x))), keyGetter).ToList();
 		}
 
 		/// <summary>
-		/// The items and their descendants that have no children, each once, in depth-first order.
+		/// The items and their descendants that have no children, each once.
 		/// </summary>
-		public static List<T> GetLeaves<T, TKey>( IEnumerable<T> items, Func<T, TKey> keySelector, Func<T, IEnumerable<T>> childrenSelector )
+		public static List<T> GetLeaves<T, TKey>(this IEnumerable<T> items, Func<T, TKey> keyGetter, Func<T, IEnumerable<T>> childrenGetter)
 		{
 			var result = new List<T>();
 			var visited = new HashSet<TKey>();
-			var stack = new Stack<T>( items.Reverse() );
-
-			while ( stack.Count > 0 )
+			var stack = new Stack<T>(items.Reverse());
+			while (stack.Count > 0)
 			{
-				T item = stack.Pop();
-				if ( !visited.Add( keySelector( item ) ) )
+				var item = stack.Pop();
+				if (!visited.Add(keyGetter(item)))
 					continue;
 
-				var children = ( childrenSelector( item ) ?? Enumerable.Empty<T>() ).ToList();
-				if ( children.Count == 0 )
-				{
-					result.Add( item );
-					continue;
-				}
+				var children = (childrenGetter(item) ?? Enumerable.Empty<T>()).ToList();
+				if (children.Count == 0)
+					result.Add(item);
 
-				for ( int i = children.Count - 1; i >= 0; i-- )
-					stack.Push( children[ i ] );
+				for (var i = children.Count - 1; i >= 0; i--)
+					stack.Push(children[i]);
 			}
 
 			return result;
