@@ -29,6 +29,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 		public class RelationKeys
 		{
 			public static readonly Guid Executor = new Guid("93993c35-54fc-5311-9cd1-f39340cdb340");
+			public static readonly Guid Controller = new Guid("309f2971-ff28-5c05-87cd-f0a50d70700b");
 			public static readonly Guid Files = new Guid("b4cc1b04-ec3c-51a0-9777-de2aed87454c");
 			public static readonly Guid LinkedMaterials = new Guid("735fce28-791b-55b0-a46c-6d13b0fdac60");
 			public static readonly Guid DependentAssignments = new Guid("8aa7fe46-8ad2-58e7-9be5-09ccb4fd7a95");
@@ -115,6 +116,15 @@ namespace SelroLia.DOCs.Model.References.Assignments
 		{
 			get => GetObject(RelationKeys.Executor) as User;
 			set => SetLinkedObject(RelationKeys.Executor, value);
+		}
+
+		/// <summary>
+		/// Контролёр задания.
+		/// </summary>
+		public User Controller
+		{
+			get => GetObject(RelationKeys.Controller) as User;
+			set => SetLinkedObject(RelationKeys.Controller, value);
 		}
 
 		/// <summary>

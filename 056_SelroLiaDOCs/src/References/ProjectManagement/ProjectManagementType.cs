@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 		/// Информация по автоформированию наименования находится <see cref="NameFormat"/>.
 		/// Формат наименования генерируется как Наименование приявязанного объекта - Приявязанный тип.
 		/// </summary>
-		public static readonly string NameFormat = Strings.Texts.ProjectManagementTypeNameFormat;
+		public static readonly string NameFormat = SelroLia.DOCs.Resources.Strings.Texts.ProjectManagementTypeNameFormat;
 
 		/// <summary>
 		/// Конструктор объекта типа задания

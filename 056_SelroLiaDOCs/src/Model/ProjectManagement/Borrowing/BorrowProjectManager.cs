@@ -590,7 +590,7 @@ namespace SelroLia.DOCs.Model.ProjectManagement.Borrowing
             LoadSettings projectElementResLinks = (LoadSettings)settings.AddRelation(ResourcesUsedReferenceObject.RelationKeys.ProjectElementResLinks);
             // Results are sorted by the owning element's Id. The sequential creator depends on
             // this grouping to look up each master element only once per run of records.
-            projectElementResLinks.AddSortField(projectElementResLinks.MasterGroup.SystemParameters.Find(SystemParameterType.ObjectId), SortOrder.Asc);
+            projectElementResLinks.AddSortField(projectElementResLinks.MasterGroup.SystemParameters.Find(SystemParameterType.ObjectId), SortOrder.Ascending);
 
             if (!BorrowLoadLinks(reference, resourcesUsed, settings))
             {

@@ -90,8 +90,8 @@ namespace SelroLia.DOCs.Model.References.Assignments
                 // A project gets "execution of project" text; a task also names its owning
                 // project, which is expected to be non-null for non-project elements.
                 string name = ProjectElement.Class.IsProject ?
-                    string.Format( Messages.ExecutionOfProject, GetText( ProjectElement ) ) :
-                    string.Format( Messages.ExecutionOfTask, GetText( ProjectElement ), GetText( ProjectElement.Project ) );
+                    string.Format( SelroLia.DOCs.Resources.ProjectManagement.Messages.ExecutionOfProject, GetText( ProjectElement ) ) :
+                    string.Format( SelroLia.DOCs.Resources.ProjectManagement.Messages.ExecutionOfTask, GetText( ProjectElement ), GetText( ProjectElement.Project ) );
 
                 Name.Value = name;
 
