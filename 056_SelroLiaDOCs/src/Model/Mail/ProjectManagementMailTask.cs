@@ -156,7 +156,7 @@ namespace SelroLia.DOCs.Model.Mail
 
             // Without the project management license the state change is silently skipped after
             // the event has been raised.
-            if (!Account.Connection.HasLicense(LicenseFunction.ProjectManagement))
+            if (!Account.Connection.HasLicense(LicenseFunction.EditProjects))
                 return;
 
             var changeStateEvent = CanChangeElementState;

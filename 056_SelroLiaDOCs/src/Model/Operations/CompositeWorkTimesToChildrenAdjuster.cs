@@ -75,9 +75,9 @@ namespace SelroLia.DOCs.Model.Operations
 			private string[] GetChangeTextImpl(bool? fullDate)
 			{
 				string startText = GetDateDiffText(OldStart, NewStart, fullDate);
-				string startToolTip = startText == null ? null : ProjectManagementMessages.Texts.StartDatesToolTipText + " " + startText;
+				string startToolTip = startText == null ? null : ProjectManagementMessages.StartDatesToolTipText + " " + startText;
 				string endText = GetDateDiffText(OldEnd, NewEnd, fullDate);
-				string endToolTip = endText == null ? null : ProjectManagementMessages.Texts.EndDatesToolTipText + " " + endText;
+				string endToolTip = endText == null ? null : ProjectManagementMessages.EndDatesToolTipText + " " + endText;
 				switch (Mode)
 				{
 					case ChangeMode.None:

@@ -430,7 +430,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
         private static bool HasEditAccess(ResourceObject resourceObject)
         {
             // Проверяем наличие лицензии на планирование ресурсов
-            if (!resourceObject.ResourcesManager.Connection.HasLicense(LicenseFunction.PrResources))
+            if (!resourceObject.ResourcesManager.Connection.HasLicense(LicenseFunction.EditProjects))
             {
                 return false;
             }

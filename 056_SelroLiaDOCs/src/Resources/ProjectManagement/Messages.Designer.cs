@@ -1162,5 +1162,17 @@ namespace SelroLia.DOCs.Resources.ProjectManagement {
                 return ResourceManager.GetString("YouAssignResponsibilityForTask", resourceCulture);
             }
         }
+        public static string StartDatesToolTipText {
+            get {
+                return ResourceManager.GetString("StartDatesToolTipText", resourceCulture);
+            }
+        }
+
+        public static string EndDatesToolTipText {
+            get {
+                return ResourceManager.GetString("EndDatesToolTipText", resourceCulture);
+            }
+        }
+
     }
 }

@@ -1366,5 +1366,11 @@ namespace SelroLia.DOCs.Resources.ProjectManagement {
                 return ResourceManager.GetString("bySupervisor", resourceCulture);
             }
         }
+        public static string UnitsDoNotMatchError {
+            get {
+                return ResourceManager.GetString("UnitsDoNotMatchError", resourceCulture);
+            }
+        }
+
     }
 }
