@@ -36,9 +36,9 @@ namespace SelroLia.DOCs.Model.Types
 		event ParameterChangedEventHandler ParameterChanged;
 
 		/// <summary>
-		/// isMaxShift selects MaxDelay or MinDelay; changeMaster defaults to false.
+		/// isMaxShift selects MaxDelay or MinDelay (MinDelay by default); changeMaster defaults to false.
 		/// </summary>
-		DateTime ShiftDate(DateTime source, bool isMaxShift, bool changeMaster = false);
+		DateTime ShiftDate(DateTime source, bool isMaxShift = false, bool changeMaster = false);
 
 		void SetDelay(DateTime beginDate, DateTime endDate);
 

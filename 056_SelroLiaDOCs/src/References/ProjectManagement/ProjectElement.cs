@@ -524,10 +524,24 @@ namespace SelroLia.DOCs.References.ProjectManagement
 		}
 
 		/// <summary>
-		/// Трудоёмкость ресурсов считается при чтении; сообщает, что она изменилась.
+		/// Перенумеровывает записи ресурсов элемента и его потомков (номера по порядку без пропусков).
+		/// </summary>
+		public void CorrectResourceUsagesIndexes()
+		{
+			var manager = ResourcesManager;
+			if (manager == null)
+				return;
+
+			manager.CorrectResourceUsagesIndexes(manager.GetRUbyProjectWithChildren(this));
+		}
+
+		/// <summary>
+		/// Трудоёмкость ресурсов считается при чтении; сообщает, что она изменилась; суммы менеджера
+		/// проекта считаются заново.
 		/// </summary>
 		public void UpdateResourcesSummaryWorkLoad()
 		{
+			Project?.ProjectManager.ClearResourcesSummaryWorkloadCache();
 			RaiseParameterChanged(SummaryPlannedResourcesWorkLoad);
 			RaiseParameterChanged(SummaryActualResourcesWorkLoad);
 		}

@@ -58,12 +58,12 @@ namespace SelroLia.DOCs.Model.ProjectManagement.Collisions
 		}
 
 		/// <summary>
-		/// Returns nothing without the enterprise project management license. Solution types
+		/// Returns nothing without the project management license (EditProjects). Solution types
 		/// missing from the catalog are skipped.
 		/// </summary>
 		public IEnumerable<Solution> GetSolutions(Collision collision)
 		{
-			if (collision == null || !_connection.HasLicense(LicenseFunction.EnterpriseProjectManagement))
+			if (collision == null || !_connection.HasLicense(LicenseFunction.EditProjects))
 				yield break;
 
 			var solutionTypes = collision.GetSolutions();
@@ -506,9 +506,9 @@ namespace SelroLia.DOCs.Model.ProjectManagement.Collisions
 								// In batch mode an earlier "yes for all" skips the question.
 								return _manyCollisions? _yesForAll || SolutionUiProvider.AskQuestionWithYesForAll(
 									Texts.ImpossibleToPutInIntervalReplaceWithOne, ref _yesForAll,
-									helpTopicId: "ReplaceWithOneRUForManyCollisions"): 
+									showPromtOptions: true, optionIdentifier: "ReplaceWithOneRUForManyCollisions"): 
 									SolutionUiProvider.AskQuestionWithPrompt(
-										Texts.ImpossibleToPutInIntervalReplaceWithOne, helpTopicId: "ReplaceWithOneRUForOneCollision");
+										Texts.ImpossibleToPutInIntervalReplaceWithOne, showPromtOptions: true, optionIdentifier: "ReplaceWithOneRUForOneCollision");
 							}
 							manager.CorrectResourceUsingInProject(
 								resourcesCollectionCollision.ResourceId, resourcesCollectionCollision.ProjectId, Proceed);
@@ -911,7 +911,7 @@ namespace SelroLia.DOCs.Model.ProjectManagement.Collisions
 							return;
 
 						projectElement.Project.ProjectManager.DependencyService
-							.RepairDependencies(new[] { projectElement });
+							.RepairDependencies(new[] { projectElement }, true);
 					}
 				});
 			Register(

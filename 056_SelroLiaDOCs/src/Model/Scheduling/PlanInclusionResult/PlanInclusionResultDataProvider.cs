@@ -168,7 +168,7 @@ namespace SelroLia.DOCs.Model.Scheduling.PlanInclusionResult
 
             // The user-type parameter is looked up once and kept for later calls.
             if (_resourceTypeParameter == null)
-                _resourceTypeParameter = ProjectResourcesReference.ParameterGroup.OneToOneParameters.Find(SystemParameterType.UserType);
+                _resourceTypeParameter = ProjectResourcesReference.ParameterGroup.OneToOneParameters.Find(SystemParameterType.Class);
 
             // The resource type names which link of the project resource holds the pointed object;
             // the cast throws if that attribute is not a Guid.

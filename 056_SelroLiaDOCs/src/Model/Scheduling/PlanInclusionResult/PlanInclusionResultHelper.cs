@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.Model.Scheduling.PlanInclusionResult
 			}
 
 			var referenceInfo = connection.ReferenceCatalog.Find( refereceId );
-			if( referenceInfo == null || referenceInfo.ActivityStatus != SelroLia.DOCs.Model.Structure.GroupActivityStatus.ActualGroup )
+			if( referenceInfo == null || referenceInfo.ActivityStatus != SelroLia.DOCs.Model.Structure.GroupActivityStatus.Normal )
 			{
 				return null;
 			}
@@ -99,7 +99,7 @@ namespace SelroLia.DOCs.Model.Scheduling.PlanInclusionResult
 				ReferenceObjectValue resultObjectValue = ( ReferenceObjectValue )resultObject;
 				// The filter is tested against the link when there is one, otherwise against the
 				// object; an invalid filter is treated as no filter.
-				if( filter != null && filter.IsValid() && !filter.Match( resultObjectValue.Link ?? resultObjectValue.Object ) )
+				if( filter != null && filter.IsValid() && !filter.Match( ( object )resultObjectValue.Link ?? resultObjectValue.Object ) )
 				{
 					return Array.Empty<ReferenceObjectValue>();
 				}
@@ -115,7 +115,7 @@ namespace SelroLia.DOCs.Model.Scheduling.PlanInclusionResult
 			var result = ((ObjectValueCollection)resultObject).Values.OfType<ReferenceObjectValue>();
 			if( filter != null && filter.IsValid() )
 			{
-				result = result.Where( o => filter.Match( o.Link ?? o.Object ) ).ToArray();
+				result = result.Where( o => filter.Match( ( object )o.Link ?? o.Object ) ).ToArray();
 			}
 
 			return result;
