@@ -5,7 +5,6 @@ using System.Linq;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.References.ResourcesUsed;
 using SelroLia.DOCs.References.Projects;
-using SelroLia.DOCs.References.Resources;
 using SelroLia.DOCs.Model.References.DataStructure;
 
 namespace SelroLia.DOCs.Utils

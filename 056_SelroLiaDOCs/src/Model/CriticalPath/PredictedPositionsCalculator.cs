@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.Model.CriticalPath
 		/// Returns an empty dictionary when any pass finds a dependency cycle; otherwise maps every
 		/// task found in the model to its predicted start and end.
 		/// </summary>
-		public static Dictionary<ProjectElement, (DateTime start, DateTime end)> CalcPrediction(Project project, DateTime currentTime)
+		public static Dictionary<ProjectElement, (DateTime start, DateTime end)> CalcPrediction(SelroLia.DOCs.References.ProjectManagement.Project project, DateTime currentTime)
 		{
 			var planInDay = project.PlanInDays.Value;
 			var planStepUnit = project.PlanStepUnit;
@@ -46,8 +46,8 @@ namespace SelroLia.DOCs.Model.CriticalPath
 			var sourceTotal = total.Clone();
 
 			var folderHierarchy = WorkFolderHierarchyProcessor.ProcessFolderHierarchy(total, total.AllWorks, new DecisionSearchUserParameters(0, 0, 0, 0, 0, 0), statisticCalculator);
-			var allWorks = folderHierarchy.newWorks;
-			var hierarchyWorks = folderHierarchy.hierarchyWorks;
+			var allWorks = folderHierarchy.allWorks;
+			var hierarchyWorks = allWorks.Where(x => x.IsFolder).ToList();
 
 			FixLinkedMasters(allWorks, currentTime);
 
