@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.DataStructures.Intervals;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Common.Helpers.TextTables.Extensions;
@@ -21,6 +22,7 @@ using SelroLia.DOCs.References.ResourcesUsed;
 using SelroLia.DOCs.References.WorkTime;
 using SelroLia.DOCs.Resources.ProjectManagement;
 using TextTables = SelroLia.DOCs.Common.Helpers.TextTables;
+using Project = SelroLia.DOCs.References.ProjectManagement.Project;
 
 namespace SelroLia.DOCs.Model.Optimization
 {
@@ -78,7 +80,7 @@ namespace SelroLia.DOCs.Model.Optimization
 			}
 		}
 
-		private IEnumerable<Project> ProjectsToOptimizationModel(Project[] sources)
+		private IEnumerable<Model.Total.Project> ProjectsToOptimizationModel(Project[] sources)
 		{
 			// Throws if the projects disagree on PlanInDays, because Distinct().Single() requires
 			// exactly one distinct value; the cast also throws when that single value is null. The
@@ -210,7 +212,7 @@ namespace SelroLia.DOCs.Model.Optimization
 			{
 				// Indexing works throws if a child is missing from it. That cannot happen here,
 				// because removed control points were already dropped from each child list.
-				yield return new Project(p.Key.Priority, p.Key.Name, p.Value.Select(x => works[x.SystemFields.Guid]).ToList(),
+				yield return new Model.Total.Project(p.Key.Priority, p.Key.Name, p.Value.Select(x => works[x.SystemFields.Guid]).ToList(),
 					p.Key.SystemFields.Guid,
 					projectCalendars[p.Key]);
 			}
@@ -292,7 +294,7 @@ namespace SelroLia.DOCs.Model.Optimization
 				: x.ResourcesManager.GetRUbyProject(x);
 			// The work duration is the largest hour amount among its usages, or zero when there
 			// are none or WithoutResources is set.
-			var work = new Work(TimeSpan.FromHours(usages.OfType<NonExpendableResourcesUsedReferenceObject>().Select(y => y.Number.Value).MaxOrDefault(0)),
+			var work = new Work(TimeSpan.FromHours(usages.OfType<NonExpendableResourcesUsedReferenceObject>().MaxOrDefault(y => y.Number.Value, 0)),
 					x.Name,
 					x.Priority,
 					x.SystemFields.Guid,
