@@ -262,10 +262,17 @@ namespace SelroLia.DOCs.Model.References
 		}
 
 		/// <summary>
+		/// Raised when the storage starts to clear (also on disposal), before its references leave it.
+		/// </summary>
+		public event Action<ReferencesStorage> BeforeClear;
+
+		/// <summary>
 		/// Очищает хранилище.
 		/// </summary>
 		public void Clear()
 		{
+			BeforeClear?.Invoke(this);
+
 			List<Reference> references;
 			lock (_sync)
 			{

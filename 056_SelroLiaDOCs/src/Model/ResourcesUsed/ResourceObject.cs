@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 
 using SelroLia.DOCs.Model;
+using SelroLia.DOCs.Model.References;
+using SelroLia.DOCs.Model.References.Projects;
+using SelroLia.DOCs.References.PlanningCategories;
 using SelroLia.DOCs.References.ProjectManagement;
 using SelroLia.DOCs.References.ProjectResources;
 using SelroLia.DOCs.References.ResourcesUsed;
@@ -73,6 +77,88 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 		/// Узел ресурса внутри группы использования.
 		/// </summary>
 		public bool IsGroupUsedChild => Parent?.ResourceType == ResourceType.GroupUsed;
+
+		/// <summary>
+		/// Данные представления, связанные с узлом (например, класс ресурсов у узла группировки по классу).
+		/// </summary>
+		public object Tag { get; set; }
+
+		/// <summary>
+		/// Группа ресурсов, в составе которой используется ресурс узла (по его записям).
+		/// </summary>
+		public ReferenceObject Group => ResourcesUsed.Select(ru => ru.ResourceGroupLink).FirstOrDefault(g => g != null);
+
+		/// <summary>
+		/// Входят ли записи групп использования в значение узла.
+		/// </summary>
+		public bool IncludeGroupUsedInValueCalculation { get; set; } = true;
+
+		/// <summary>
+		/// Классы ресурсов, записи которых входят в значение узла; пусто - все.
+		/// </summary>
+		public HashSet<Guid> ResourceTypesIncludedInValueCalculation { get; set; }
+
+		/// <summary>
+		/// Интервалы шага от начала первой записи узла до окончания последней (без шага - один интервал).
+		/// </summary>
+		public IEnumerable<TimeInterval> GetWorkingIntervals(ChartStepEnum step)
+		{
+			var records = ResourcesUsed;
+			if (records.Count == 0)
+				yield break;
+
+			DateTime start = records.Min(ru => ru.StartDate.GetDateTime());
+			DateTime end = records.Max(ru => ru.EndDate.GetDateTime());
+			if (step == ChartStepEnum.None)
+			{
+				yield return new TimeInterval(start, end);
+				yield break;
+			}
+
+			DateTime from = start;
+			while (from < end)
+			{
+				DateTime next = GetNextStepStart(from, step);
+				yield return new TimeInterval(from, next < end ? next : end);
+				from = next;
+			}
+		}
+
+		/// <summary>
+		/// Значение записей узла в категории планирования за интервал.
+		/// </summary>
+		public double GetValue(TimeInterval interval, PlanningCategory category, CancellationToken ct = default)
+		{
+			var records = ResourcesUsed
+				.Where(ru => ru.StoragePlanningCategory == category)
+				.Where(ru => IncludeGroupUsedInValueCalculation || !(ru is GroupUsedResourcesUsedReferenceObject))
+				.Where(ru => ResourceTypesIncludedInValueCalculation == null || ResourceTypesIncludedInValueCalculation.Count == 0
+					|| ru.Resource != null && ResourceTypesIncludedInValueCalculation.Contains(ru.Resource.Class.Guid))
+				.ToList();
+
+			return ResourcesManager.GetValueForInterval(records, interval.StartTime, interval.EndTime, ct);
+		}
+
+		private static DateTime GetNextStepStart(DateTime time, ChartStepEnum step)
+		{
+			switch (step)
+			{
+				case ChartStepEnum.Hour:
+					return time.Date.AddHours(time.Hour + 1);
+				case ChartStepEnum.Day:
+					return time.Date.AddDays(1);
+				case ChartStepEnum.Week:
+					return time.Date.AddDays(7 - ((int)time.DayOfWeek + 6) % 7);
+				case ChartStepEnum.Mounth:
+					return new DateTime(time.Year, time.Month, 1).AddMonths(1);
+				case ChartStepEnum.Quarter:
+					return new DateTime(time.Year, (time.Month - 1) / 3 * 3 + 1, 1).AddMonths(3);
+				case ChartStepEnum.Year:
+					return new DateTime(time.Year + 1, 1, 1);
+				default:
+					throw new ArgumentOutOfRangeException(nameof(step), step, null);
+			}
+		}
 
 		public IEnumerable<ResourcesUsedReferenceObject> GetGroupUsedResourcesUsed()
 		{

@@ -115,6 +115,14 @@ namespace SelroLia.DOCs.References.ResourcesUsed
 		}
 
 		/// <summary>
+		/// Единица записи: единица её ресурса для стандартной единицы (нет такой у ресурса - единица снимается).
+		/// </summary>
+		public void SetUnitByStandartUnit(Model.References.Units.Unit standartUnit)
+		{
+			UnitLink = Resource?.GetUnitByStandartUnit(standartUnit);
+		}
+
+		/// <summary>
 		/// Категория планирования (плановая, фактическая или пользовательская), в которой хранится запись.
 		/// </summary>
 		public PlanningCategory StoragePlanningCategory

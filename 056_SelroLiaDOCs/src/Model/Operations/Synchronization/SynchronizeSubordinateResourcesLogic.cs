@@ -139,7 +139,7 @@ namespace SelroLia.DOCs.Model.Operations.Synchronization
 					foreach (ResourcesUsedReferenceObject resourcesUsedObject in syncObject.SourceElement.ProjectElementResLinks.RecursiveLoad().OfType<ResourcesUsedReferenceObject>())
 					{
 						UndoSetters.SetUndoManager(undoManager, resourcesUsedObject);
-						if (targetCategories.Contains(resourcesUsedObject.PlanningCategoryLink))
+						if (targetCategories.Contains(resourcesUsedObject.StoragePlanningCategory))
 							resourcesUsedObject.Delete();
 					}
 				}

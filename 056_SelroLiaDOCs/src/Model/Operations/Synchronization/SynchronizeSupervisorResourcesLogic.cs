@@ -60,7 +60,7 @@ namespace SelroLia.DOCs.Model.Operations.Synchronization
 					{
 						UndoSetters.SetUndoManager(undoManager, ru);
 						// Assignments outside the chosen categories are left in place.
-						if (planningCategory.Contains(ru.PlanningCategoryLink))
+						if (planningCategory.Contains(ru.StoragePlanningCategory))
 						{
 							// The manager drops the entry first, then the object itself is
 							// deleted.
@@ -77,7 +77,7 @@ namespace SelroLia.DOCs.Model.Operations.Synchronization
 						foreach (RU.ResourcesUsedReferenceObject ru in relInTarget.Select(x => x.CopyAllTo(sourceManager.RuReference)).OfType<RU.ResourcesUsedReferenceObject>().ToArray())
 						{
 							UndoSetters.SetUndoManager(undoManager, ru);
-							if (planningCategory.Contains(ru.PlanningCategoryLink))
+							if (planningCategory.Contains(ru.StoragePlanningCategory))
 							{
 								format = so.SourceElement.Class.IsProject ? Resources.Messages.CopyingRUToProject : Resources.Messages.CopyingRUToTask;
 								// A false result from NextStep means cancellation; copies already
