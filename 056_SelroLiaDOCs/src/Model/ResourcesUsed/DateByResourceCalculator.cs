@@ -233,7 +233,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 								yield return new WorkTimeWeightInfo(new DateTimeInterval(i.Item1.Start, i.Item1.End, true, true), infos[0].Manager, i.Item2.Sum(x => x.Weight));
 							}
 
-							foreach (var i in weighted.Except(intersectionIntervals))
+							foreach (var i in weighted.SelectMany(x => x.Except(intersectionIntervals)))
 							{
 								yield return new WorkTimeWeightInfo(new DateTimeInterval(i.Start, i.End, true, true), infos[0].Manager, i.Weight);
 							}

@@ -145,7 +145,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 
 				// When the owning task no longer holds any usage of this group, all non-expendable
 				// usages assigned through it are dropped from the list.
-				if(groupUsedResourcesUsed.Count == 0)
+				if(groupUsedResourcesUsed.Count() == 0)
 				{
 					resourcesUsed.RemoveAll(x => 
 					{

@@ -130,7 +130,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 				return true;
 
 			// The subtree is loaded first because the filter check below walks every descendant.
-			if (projectElement.Children.State == LoadState.Unloaded)
+			if (projectElement.Children.State == LoadState.NotLoaded)
 				projectElement.Reference.RecursiveLoad(new ReferenceObject[] { projectElement }, RelationLoadSettings.RecursiveLoadDirection.Down, null);
 
 			if (projectsFilter.Contains(projectElement.Id))

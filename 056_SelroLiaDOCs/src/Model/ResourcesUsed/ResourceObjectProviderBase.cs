@@ -101,9 +101,9 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
                 // The icon comes from the resource actually shown, which may differ from the group
                 // being iterated.
                 resourcesManager.GetIconForResource(
-                    resourceReference: groupForThisResources,
+                    resource: groupForThisResources,
                     icon: out IconImage icon,
-                    key: out string iconKey
+                    iconKey: out string iconKey
                 );
 
                 // The skip id is handed on only if it belongs to the allocations still unprocessed
@@ -201,7 +201,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 
             // Загружаем
             group.Children.RecursiveLoad(
-                loadHierarchyClasses: false,
+                reload: false,
                 loadSettings: null
             );
 
@@ -258,9 +258,9 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
                         );
 
                         resourcesManager.GetIconForResource(
-                            resourceReference: currentResource,
+                            resource: currentResource,
                             icon: out IconImage icon,
-                            key: out string iconKey
+                            iconKey: out string iconKey
                         );
 
                         var childResourcesObject = new ResourceObject(

@@ -90,6 +90,16 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
                 return false;
             }
 
+            public bool Equals(ResourceInterval other)
+            {
+                return Equals(Resource, other.Resource) && Interval.Equals(other.Interval) && IncomingNumber.Equals(other.IncomingNumber);
+            }
+
+            public override int GetHashCode()
+            {
+                return ((Resource?.GetHashCode() ?? 0) * 397 ^ Interval.GetHashCode()) * 397 ^ IncomingNumber.GetHashCode();
+            }
+
             public static bool operator ==(ResourceInterval left, ResourceInterval right)
             {
                 return left.Equals(right);

@@ -22,6 +22,11 @@ namespace SelroLia.DOCs.References.InclusionRules
 		public InclusionRuleElementsCollection Owner { get; }
 
 		/// <summary>
+		/// Название элемента (пункта) правила; хранится атрибутом Name его XML.
+		/// </summary>
+		public string Name { get; set; }
+
+		/// <summary>
 		/// Путь от исходного объекта к объектам, по которым работает элемент; null — сам исходный объект.
 		/// </summary>
 		public ReferencePath ObjectsPath { get; set; }
@@ -81,11 +86,14 @@ namespace SelroLia.DOCs.References.InclusionRules
 
 		void IXmlSerializable.ReadXml(XmlReader reader)
 		{
+			Name = reader.GetAttribute("Name");
 			ReadXml(reader);
 		}
 
 		void IXmlSerializable.WriteXml(XmlWriter writer)
 		{
+			if (!string.IsNullOrEmpty(Name))
+				writer.WriteAttributeString("Name", Name);
 			WriteXml(writer);
 		}
 	}

@@ -33,12 +33,12 @@ namespace SelroLia.DOCs.References.InclusionRules
             // "[groupGuid]"; all others are matched by their source reference Guid.
             if (referenceObject.Reference.IsSlave && referenceObject.Reference.LinkInfo.IsTableOneToMany == true)
             {
-                filter.Terms.AddTerm(ParameterGroup.OneToOneParameters.Find(FieldKeys.ObjectsList),
+                filter.Terms.AddTerm(ParameterGroup.OneToOneParameters.Find(InclusionRuleObjectBase.FieldKeys.ObjectsList),
                     ComparisonOperator.EndsWithSubstring, $"[{referenceObject.Reference.ParameterGroup.Guid}]");
             }
             else
             {
-                filter.Terms.AddTerm(ParameterGroup.OneToOneParameters.Find(FieldKeys.SourceReference), ComparisonOperator.Equal,
+                filter.Terms.AddTerm(ParameterGroup.OneToOneParameters.Find(InclusionRuleObjectBase.FieldKeys.SourceReference), ComparisonOperator.Equal,
                     referenceObject.Reference.ParameterGroup.Guid);
             }
             if (classObject != null)
@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.References.InclusionRules
                 filter.Terms.AddTerm(ParameterGroup.SystemParameters.Find(SystemParameterType.Class), ComparisonOperator.IsInheritFrom,
                     classObject).LogicalOperator = LogicalOperator.And;
             }
-            filter.Terms.AddTerm(ParameterGroup.OneToOneParameters.Find(FieldKeys.IsActive), ComparisonOperator.Equal, true).LogicalOperator = LogicalOperator.And;
+            filter.Terms.AddTerm(ParameterGroup.OneToOneParameters.Find(InclusionRuleObjectBase.FieldKeys.IsActive), ComparisonOperator.Equal, true).LogicalOperator = LogicalOperator.And;
 
             var rules = Find(filter).OfType<InclusionRuleObject>();
             if (rules.Any())

@@ -143,7 +143,7 @@ namespace SelroLia.DOCs.References.InclusionRules
         {
             // Parent search only makes sense for a parent-child hierarchy; for any other hierarchy
             // this reads false whatever was stored.
-            get { return _departmentParentSearch && OperationReference.HierarchyType == ReferenceHierarchyType.ParentChild; }
+            get { return _departmentParentSearch && OperationReference.HierarchyType == ReferenceHierarchyType.Simple; }
             set { _departmentParentSearch = value; }
         }
 
