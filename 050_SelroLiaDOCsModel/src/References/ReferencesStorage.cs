@@ -262,10 +262,17 @@ namespace SelroLia.DOCs.Model.References
 		}
 
 		/// <summary>
+		/// Вызывается перед очисткой хранилища (в том числе при его удалении).
+		/// </summary>
+		public event Action<ReferencesStorage> BeforeClear;
+
+		/// <summary>
 		/// Очищает хранилище.
 		/// </summary>
 		public void Clear()
 		{
+			BeforeClear?.Invoke(this);
+
 			List<Reference> references;
 			lock (_sync)
 			{

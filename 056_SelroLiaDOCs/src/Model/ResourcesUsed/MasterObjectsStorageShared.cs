@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 		internal bool TryAdd(int id, ReferenceObject value, int resourceManagerId) 
 		{
 			// Append runs before the lock, so the cache call does not hold the storage lock.
-			var cacheItem = this._referenceCache.Append(value, skipDeletenNotice: true);
+			var cacheItem = this._referenceCache.Append(value);
 
 			lock (this._locker)
 			{

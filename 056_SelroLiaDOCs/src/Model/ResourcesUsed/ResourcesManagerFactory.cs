@@ -98,7 +98,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 			// Something is wrong, if we reach here
 			var reference = objects.Select(x => x.Reference).Distinct().Single();
 			storage = ReferenceCache.Create(reference.Connection);
-			storage.Get(reference);
+			storage.Get(reference, true);
 			// Marked so that the storage is deleted once its cache empties.
 			_localStorages.Add(storage);
 

@@ -55,7 +55,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
         {
             // Runs outside the lock; the stored object is the one returned by the reference cache,
             // not the argument.
-            resource = _referenceCache.Append(resource, setReadOnly: true, isFullData: false);
+            resource = _referenceCache.Append(resource, updateIfLoaded: false);
             lock (_locker)
             {
                 var key = resource.SystemFields.Id;
