@@ -262,7 +262,7 @@ namespace SelroLia.DOCs.Model.References
 		}
 
 		/// <summary>
-		/// Raised when the storage starts to clear (also on disposal), before its references leave it.
+		/// Вызывается перед очисткой хранилища (в том числе при его удалении).
 		/// </summary>
 		public event Action<ReferencesStorage> BeforeClear;
 
