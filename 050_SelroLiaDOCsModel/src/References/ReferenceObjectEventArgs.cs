@@ -51,6 +51,25 @@ namespace SelroLia.DOCs.Model.References
         internal abstract void RaiseObjectChanged( Reference reference );
     }
 
+    /// <summary>
+    /// A non-standard change of an object (ObjectChangeType.Special) that a part of the model raises
+    /// itself as a macro event; the reference raises no ObjectChanged for it.
+    /// </summary>
+    public abstract class SpecialObjectChangedEventArgs : ObjectChangedEventArgs
+    {
+        protected SpecialObjectChangedEventArgs( ReferenceObject referenceObject ) : base( referenceObject )
+        {
+        }
+
+        public override ObjectChangeType Type => ObjectChangeType.Special;
+
+        internal override bool CanRaiseObjectChanged( Reference reference ) => false;
+
+        internal override void RaiseObjectChanged( Reference reference )
+        {
+        }
+    }
+
 
     public class ObjectDesktopChangedEventArgs : ObjectChangedEventArgs
     {

@@ -72,6 +72,8 @@ namespace SelroLia.DOCs.Model.References.GlobalParameters
 		{
 		}
 
+		public GlobalParameterType String => Find(Keys.String);
+
 		protected override GlobalParameterType CreateClassObject(Guid classGuid)
 		{
 			return new GlobalParameterType(this);
@@ -94,6 +96,9 @@ namespace SelroLia.DOCs.Model.References.GlobalParameters
 			public static readonly Guid RealValue = new Guid("53063BD5-0D45-4357-8DE5-1C031B491498");
 			public static readonly Guid BooleanValue = new Guid("30114FDB-964F-439F-BAD2-893EF406BF38");
 			public static readonly Guid DateTimeValue = new Guid("745FA011-9F02-47AF-9394-BBE9400829B5");
+			public static readonly Guid Category = new Guid("7e1abcbb-2b9d-5eaf-aef0-e2a47361ab6e");
+			public static readonly Guid Comment = new Guid("39e86bec-2e1d-58aa-89b3-35b41e78326e");
+			public static readonly Guid AdministrativeAccessRequired = new Guid("615e6029-8934-594f-aed5-57b0ed6009b5");
 		}
 
 		internal GlobalParameter(GlobalParameterReference reference) : base(reference)
@@ -111,6 +116,21 @@ namespace SelroLia.DOCs.Model.References.GlobalParameters
 		/// Значение параметра: поле, которое отвечает типу (классу) параметра.
 		/// </summary>
 		public Parameter Value => this[Class.ValueField];
+
+		/// <summary>
+		/// Категория параметра (группа в списке параметров).
+		/// </summary>
+		public StringParameter Category => (StringParameter)this[Fields.Category];
+
+		/// <summary>
+		/// Комментарий к параметру.
+		/// </summary>
+		public StringParameter Comment => (StringParameter)this[Fields.Comment];
+
+		/// <summary>
+		/// Изменять параметр может только администратор.
+		/// </summary>
+		public bool AdministrativeAccessRequired => ((BooleanParameter)this[Fields.AdministrativeAccessRequired]).Value;
 
 		/// <summary>
 		/// Асинхронно получает значение параметра.

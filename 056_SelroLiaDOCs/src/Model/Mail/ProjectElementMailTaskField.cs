@@ -46,8 +46,7 @@ namespace SelroLia.DOCs.Model.Mail
 			if (string.IsNullOrEmpty(str))
 				return null;
 
-			if (@operator is object && (@operator.Type == ComparisonOperatorType.Like || @operator.Type == ComparisonOperatorType.NotLike ||
-				@operator.Type == ComparisonOperatorType.MatchMask || @operator.Type == ComparisonOperatorType.NotMatchMask ||
+			if (@operator is object && (@operator.Type == ComparisonOperatorType.MatchMask || @operator.Type == ComparisonOperatorType.NotMatchMask ||
 				@operator.Type == ComparisonOperatorType.ContainsSubstring || @operator.Type == ComparisonOperatorType.NotContainSubstring))
 				return str;
 
@@ -64,7 +63,7 @@ namespace SelroLia.DOCs.Model.Mail
 			term.Operator = ComparisonOperator.Equal;
 			term.Value = str;
 
-			filter.Terms.GroupTerms(term);
+			filter.Terms.GroupTerms(new[] { term });
 			filter.Validate(null);
 
 			IList<ReferenceObject> objs = reference.Find(filter, null);

@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.Model.Mail
 				var users = task.Data.GetCopyTo();
 				// Recipients are joined with "; "; with none, the value is null rather than an
 				// empty string.
-				value = users.Length > 0 ? string.Join("; ", users) : null;
+				value = users.Length > 0 ? string.Join("; ", (object[])users) : null;
 			}
 			else
 			{

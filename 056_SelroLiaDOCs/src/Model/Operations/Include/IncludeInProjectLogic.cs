@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.Model.Operations.Include
         {
             // A null result from creation or a cancelled save step discards the save set and
             // cancels the undo block.
-            return waitingService.ExecuteOperation(saveSet =>
+            return ReferenceObjectSaveSetExtensions.RunWithSaveSet(saveSet =>
             {
                 List<ProjectElement> resultElements = ExecuteImpl(parentObject, inclusionResult,
                     isAmountCompute, waitingService, saveSet, projectManager);

@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.Model.Operations.Synchronization
 
 			try
 			{
-				reference.RunWithSaveSet(
+				ReferenceObjectSaveSetExtensions.RunWithSaveSet(
 				   set =>
 				   {
 					   // A final NextStep gives the user one more chance to cancel after all steps

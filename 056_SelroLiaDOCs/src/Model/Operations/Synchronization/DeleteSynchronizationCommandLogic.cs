@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.Model.Operations.Synchronization
 			}
 
 			if (elements.Count == 0)
-				userInteractionService.ShowMessage(Messages.NoSyncronizedObjects);
+				userInteractionService.ShowMessage(Messages.NoSyncronizedObjects, string.Empty);
 
 			return elements;
 		}

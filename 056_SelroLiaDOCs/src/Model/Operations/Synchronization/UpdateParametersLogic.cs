@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.Model.Operations.Synchronization
             bool res = false;
             // saveSet == null tells Modify to handle saving itself. The result is the last value
             // the callback set, or false if the callback never ran.
-            sourceElements.Modify(x => res = processor.TrySetParameters(objectsForEdit, x), saveSet, saveSet == null);
+            sourceElements.Modify<ProjectElement, List<ProjectElement>>(x => res = processor.TrySetParameters(objectsForEdit, x), saveSet);
             return res;
         }
 
@@ -514,7 +514,7 @@ namespace SelroLia.DOCs.Model.Operations.Synchronization
                     }
                 }
 
-                Log(Messages.SyncStateErrorCantMergeStates, setInfo, StringExtensions.Join(pNewStates.Select(x => x.ToString()), Environment.NewLine));
+                Log(Messages.SyncStateErrorCantMergeStates, setInfo, string.Join(Environment.NewLine, pNewStates.Select(x => x.ToString())));
                 return false;
 
                 bool IsTerminalState(ProjectElementState s)
