@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.Search.Path;

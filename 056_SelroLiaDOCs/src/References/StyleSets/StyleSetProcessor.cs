@@ -79,7 +79,7 @@ namespace SelroLia.DOCs.References.StyleSets
 			var storage = reference.FindStorageInReference();
 			if (storage != null)
 			{
-				ReferenceCache.SetStaticReferencesInLoadSettings(storage, settings);
+				SelroLia.DOCs.Utils.ReferenceCache.SetStaticReferencesInLoadSettings(storage, settings);
 			}
 
 			var objects = new List<ReferenceObject>
@@ -136,7 +136,7 @@ namespace SelroLia.DOCs.References.StyleSets
 			var connection = reference.Connection;
 
 			var globalParamsReference = connection.References.GlobalParameters;
-			if (globalParamsReference != null && globalParamsReference.ParameterGroup.ActivityStatus == GroupActivityStatus.Enabled)
+			if (globalParamsReference != null && globalParamsReference.ParameterGroup.ActivityStatus == GroupActivityStatus.Normal)
 			{
 				var globalStyleSetParameter = globalParamsReference.Find(_globalStyleSetParameterGuid);
 				if (globalStyleSetParameter != null)
@@ -144,7 +144,7 @@ namespace SelroLia.DOCs.References.StyleSets
 					Guid globalStyleSetGuid;
 					// On a parse failure the out value is Guid.Empty, which the next check
 					// ignores, so the previously cached id stays in effect.
-					if (!Guid.TryParse(globalStyleSetParameter.Value.Value, out globalStyleSetGuid))
+					if (!Guid.TryParse(globalStyleSetParameter.Value.GetString(), out globalStyleSetGuid))
 					{
 						LogWriterLight.Instance.WriteToLogFile(SelroLia.DOCs.Resources.ProjectManagement.Messages.GlobalDefaultStyleSetGuidWrongFormat, "Info");
 					}
@@ -159,7 +159,7 @@ namespace SelroLia.DOCs.References.StyleSets
 			if (_globalStyleSet == null)
 			{
 				var referenceInfo = connection.ReferenceCatalog.Find(StyleSetsReference.ReferenceId);
-				if (referenceInfo != null && referenceInfo.ActivityStatus == GroupActivityStatus.Enabled)
+				if (referenceInfo != null && referenceInfo.ActivityStatus == GroupActivityStatus.Normal)
 				{
 					if (_referenceCache == null)
 					{

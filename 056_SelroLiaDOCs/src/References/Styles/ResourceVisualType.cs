@@ -30,5 +30,15 @@ namespace SelroLia.DOCs.References.Styles
 		LesserThanComparedProject = 90,
 		// Сравнение: рбность грузков
 		DifferenceFromComparedProject = 100,
+		// Грузки вне интервала и внутри интервала, средняя грузка, перегрузка, интервалы работ 1-4
+		// (умолчания стиля ресурсов, StyleResourcesObject)
+		WorkloadBeyondInterval = 110,
+		WorkloadInsideInterval = 120,
+		WorkloadAverage = 130,
+		WorkloadOverload = 140,
+		IntervalOfJob1 = 150,
+		IntervalOfJob2 = 160,
+		IntervalOfJob3 = 170,
+		IntervalOfJob4 = 180,
     }
 }

@@ -12,6 +12,8 @@ namespace SelroLia.DOCs.References.Styles
 		Delay = 4,
 		Compare = 5,
 		CustomExpectedFact = 6,
-		PlanFootnote = 7
+		PlanFootnote = 7,
+		// Основной прямоугольник элемента дорожной карты (StyleRoadMapElementObject)
+		MainRectangle = 8
 	}
 }

@@ -1,3 +1,4 @@
+using SelroLia.DOCs.References.Styles;
 using SelroLia.DOCs.Resources.ProjectManagement;
 
 namespace SelroLia.DOCs.Model.Styles.Settings
