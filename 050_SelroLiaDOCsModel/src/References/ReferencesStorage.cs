@@ -262,7 +262,7 @@ namespace SelroLia.DOCs.Model.References
 		}
 
 		/// <summary>
-		/// Вызывается перед очисткой хранилища (в том числе при его удалении).
+		/// Raised when the storage starts to clear (also on disposal), before its references leave it.
 		/// </summary>
 		public event Action<ReferencesStorage> BeforeClear;
 
