@@ -411,6 +411,115 @@ namespace SelroLia.DOCs.References.ProjectManagement
 		#region Состояние
 
 		/// <summary>
+		/// Можно ли перевести элемент в состояние state (с учётом иерархии); иначе false или, при
+		/// throwOnError, исключение.
+		/// </summary>
+		public bool CanChangeState(ProjectElementState state, bool throwOnError)
+		{
+			return CanChangeState(this, CheckChangeStateMode.Hierarchy, state, x => x.State, throwOnError);
+		}
+
+		/// <summary>
+		/// Переводит элемент в состояние state вместе с элементами, которых смена касается (см.
+		/// <see cref="PlanChangeState"/>); начало выполнения и завершение ставят фактические даты, если их нет.
+		/// </summary>
+		public void ChangeState(ProjectElementState state)
+		{
+			foreach (var (element, newState) in PlanChangeState(state, true, this).ToArray())
+			{
+				element.Modify(e =>
+				{
+					e.State = newState;
+					if ((newState == ProjectElementState.Executing || newState == ProjectElementState.Completed) && e.ActualStartDate.IsEmpty)
+						e.ActualStartDate.Value = DateTime.Now;
+					if (newState == ProjectElementState.Completed && e.ActualEndDate.IsEmpty)
+						e.ActualEndDate.Value = DateTime.Now;
+				});
+			}
+		}
+
+		/// <summary>
+		/// Смены состояний, которые влечёт перевод source в состояние state: сам элемент; при начале
+		/// выполнения – его родители, которые ещё не выполняются; при завершении, приостановке и
+		/// прекращении – потомки, которые ещё не завершены и не прекращены. Если смена невозможна –
+		/// пусто или, при throwOnError, исключение.
+		/// </summary>
+		public static IEnumerable<(ProjectElement, ProjectElementState)> PlanChangeState(ProjectElementState state, bool throwOnError, ProjectElement source)
+		{
+			if (!CanChangeState(source, CheckChangeStateMode.Hierarchy, state, x => x.State, throwOnError))
+				return Enumerable.Empty<(ProjectElement, ProjectElementState)>();
+
+			var result = new List<(ProjectElement, ProjectElementState)> { (source, state) };
+			if (state == ProjectElementState.Executing)
+			{
+				for (var parent = source.Parent; parent != null; parent = parent.Parent)
+				{
+					if (parent.State == ProjectElementState.Planning || parent.State == ProjectElementState.Suspended)
+						result.Add((parent, ProjectElementState.Executing));
+				}
+			}
+			else if (state == ProjectElementState.Completed || state == ProjectElementState.Suspended || state == ProjectElementState.Aborted)
+			{
+				foreach (var child in GetDescendants(source, false))
+				{
+					if (child.State == state || child.State == ProjectElementState.Completed || child.State == ProjectElementState.Aborted)
+						continue;
+					// Приостанавливаются только выполняемые потомки.
+					if (state == ProjectElementState.Suspended && child.State != ProjectElementState.Executing)
+						continue;
+
+					result.Add((child, state));
+				}
+			}
+
+			return result;
+		}
+
+		/// <summary>
+		/// Можно ли перевести source в состояние state, когда текущие состояния элементов дает getState.
+		/// Local – только переход самого элемента: планирование → выполнение или прекращение; выполнение →
+		/// завершение, приостановка или прекращение; приостановка → выполнение или прекращение; завершённый
+		/// и прекращённый снова выполняются; элемент плана не меняет состояния. Hierarchy – кроме того,
+		/// выполнять можно только элемент, родитель которого не прекращён и не завершён.
+		/// </summary>
+		public static bool CanChangeState(ProjectElement source, CheckChangeStateMode mode, ProjectElementState state,
+			Func<ProjectElement, ProjectElementState> getState, bool throwOnError)
+		{
+			var current = getState(source);
+			bool allowed;
+			switch (current)
+			{
+				case ProjectElementState.Planning:
+					allowed = state == ProjectElementState.Executing || state == ProjectElementState.Aborted;
+					break;
+				case ProjectElementState.Executing:
+					allowed = state == ProjectElementState.Completed || state == ProjectElementState.Suspended || state == ProjectElementState.Aborted;
+					break;
+				case ProjectElementState.Suspended:
+					allowed = state == ProjectElementState.Executing || state == ProjectElementState.Aborted;
+					break;
+				case ProjectElementState.Completed:
+				case ProjectElementState.Aborted:
+					allowed = state == ProjectElementState.Executing;
+					break;
+				default:
+					allowed = false;
+					break;
+			}
+
+			if (allowed && mode == CheckChangeStateMode.Hierarchy && state == ProjectElementState.Executing && source.Parent != null)
+			{
+				var parentState = getState(source.Parent);
+				allowed = parentState != ProjectElementState.Completed && parentState != ProjectElementState.Aborted;
+			}
+
+			if (!allowed && throwOnError)
+				throw new InvalidOperationException(SelroLia.DOCs.Resources.ProjectManagement.Messages.TaskStateChangeNotPossible);
+
+			return allowed;
+		}
+
+		/// <summary>
 		/// Возвращает элемент в состояние планирования, сбрасывая фактические даты.
 		/// </summary>
 		public void ResetStateToPlanning()

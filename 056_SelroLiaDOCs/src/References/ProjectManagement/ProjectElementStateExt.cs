@@ -12,7 +12,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 		/// </summary>
 		/// <param name="state"></param>
 		/// <returns></returns>
-		public static string GetString(ProjectElementState state)
+		public static string GetString(this ProjectElementState state)
 		{
 			// Every value without its own case, including values added to the enum later, falls
 			// through to Texts.Undefined, so this method never returns null.
