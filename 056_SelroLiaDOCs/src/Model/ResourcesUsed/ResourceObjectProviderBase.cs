@@ -101,9 +101,9 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
                 // The icon comes from the resource actually shown, which may differ from the group
                 // being iterated.
                 resourcesManager.GetIconForResource(
-                    resourceReference: groupForThisResources,
+                    resource: groupForThisResources,
                     icon: out IconImage icon,
-                    key: out string iconKey
+                    iconKey: out string iconKey
                 );
 
                 // The skip id is handed on only if it belongs to the allocations still unprocessed
@@ -201,7 +201,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 
             // Загружаем
             group.Children.RecursiveLoad(
-                loadHierarchyClasses: false,
+                reload: false,
                 loadSettings: null
             );
 
@@ -258,9 +258,9 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
                         );
 
                         resourcesManager.GetIconForResource(
-                            resourceReference: currentResource,
+                            resource: currentResource,
                             icon: out IconImage icon,
-                            key: out string iconKey
+                            iconKey: out string iconKey
                         );
 
                         var childResourcesObject = new ResourceObject(
@@ -430,7 +430,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
         private static bool HasEditAccess(ResourceObject resourceObject)
         {
             // Проверяем наличие лицензии на планирование ресурсов
-            if (!resourceObject.ResourcesManager.Connection.HasLicense(LicenseFunction.PrResources))
+            if (!resourceObject.ResourcesManager.Connection.HasLicense(LicenseFunction.EditProjects))
             {
                 return false;
             }

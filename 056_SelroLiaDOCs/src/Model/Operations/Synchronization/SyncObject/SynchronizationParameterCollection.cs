@@ -168,7 +168,7 @@ namespace SelroLia.DOCs.Model.Operations.Synchronization.SyncObject
             {
                 // Editing needs CanEdit, and an administrator too when administrative access is
                 // required.
-                if (!globalParameter.CanEdit || (globalParameter.AdministrativeAccessRequired && !_connection.IsAdministrator))
+                if (!globalParameter.CanEdit || (globalParameter.AdministrativeAccessRequired.Value && !_connection.IsAdministrator))
                 {
                     return false;
                 }
