@@ -8,6 +8,7 @@ using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
 using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.ProcessActions;
+using SelroLia.DOCs.Model.References.ProcessActions.Executors;
 using SelroLia.DOCs.Model.References.Users;
 
 namespace SelroLia.DOCs.Model.Processes.Events

@@ -14,6 +14,7 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.References.ActiveActions;
 using SelroLia.DOCs.Model.References.ProcessActions;
+using SelroLia.DOCs.Model.References.ProcessActions.Executors;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Search;

@@ -4,6 +4,7 @@ using System.Linq;
 using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.References.Links.Extensions;
+using SelroLia.DOCs.Model.References.ProcessActions;
 using SelroLia.DOCs.Model.References.RolesMaps.RuntimeRolesMaps;
 using SelroLia.DOCs.Model.References.Users;
 

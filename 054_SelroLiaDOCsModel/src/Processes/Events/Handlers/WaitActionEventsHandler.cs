@@ -12,6 +12,7 @@ using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.References.ActiveActions;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.ProcessActions;
+using SelroLia.DOCs.Model.References.ProcessActions.Executors;
 using SelroLia.DOCs.Model.References.Processes;
 using SelroLia.DOCs.Model.References.Users;
 

@@ -40,6 +40,13 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Exceptions
 	}
 
 	/// <summary>
+	/// Marks an exception that only informs (a missed deadline): the wrapper records it as info, not as a failure.
+	/// </summary>
+	public interface ISupportInfoException
+	{
+	}
+
+	/// <summary>
 	/// Lets an exception carry extra data; the return type is object, so callers must cast it.
 	/// </summary>
 	public interface ISupportExtendedData
