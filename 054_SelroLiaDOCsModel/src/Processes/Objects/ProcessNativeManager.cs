@@ -116,7 +116,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 				UserReference users = connection.References.Users;
 				using (Filter filter = new Filter(users.ParameterGroup))
 				{
-					filter.Terms.AddTerm(users.ParameterGroup[SystemParameterType.SystemRights],
+					filter.Terms.AddTerm(users.ParameterGroup[SystemParameterType.Class],
 						ComparisonOperator.IsInheritFrom,
 						users.Classes.AdministratorType);
 
@@ -147,8 +147,8 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 			switch (mailTask.Status)
 			{
 				case MailTaskStatus.New:
-				case MailTaskStatus.Active:
-				case MailTaskStatus.Cancel:
+				case MailTaskStatus.InProgress:
+				case MailTaskStatus.Suspended:
 					return IsDamagedTaskData(mailTask.Data);
 			}
 
@@ -167,9 +167,8 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 			switch (assignment.StatusType)
 			{
 				case AssignmentStatus.New:
-				case AssignmentStatus.Active:
-				case AssignmentStatus.Accepted:
-				case AssignmentStatus.Delegated:
+				case AssignmentStatus.InProgress:
+				case AssignmentStatus.Suspended:
 					return IsDamagedTaskData(assignment.Data);
 			}
 
@@ -259,7 +258,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 				objs = objs.Where(obj => !referenceErrorObjects.Contains(obj)).ToArray();
 			}
 
-			ReferenceObject[] addedErrorObjects = objs.Where(ro => ro.IsAdded || ro.LockState == ReferenceObjectLockState.Create).ToArray();
+			ReferenceObject[] addedErrorObjects = objs.Where(ro => ro.IsAdded || ro.LockState == ReferenceObjectLockState.CheckedOutForAdd).ToArray();
 			if (addedErrorObjects.Length > 0)
 			{
 				messages.Add(FormerMessage(addedErrorObjects,
@@ -269,7 +268,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 				objs = objs.Where(obj => !addedErrorObjects.Contains(obj)).ToArray();
 			}
 
-			ReferenceObject[] deletedErrorObjects = objs.Where(ro => ro.IsDeleted || ro.LockState == ReferenceObjectLockState.Delete || ro.IsInRecycleBin).ToArray();
+			ReferenceObject[] deletedErrorObjects = objs.Where(ro => ro.IsDeleted || ro.LockState == ReferenceObjectLockState.CheckedOutForDelete || ro.IsInRecycleBin).ToArray();
 			if (deletedErrorObjects.Length > 0)
 			{
 				messages.Add(FormerMessage(deletedErrorObjects,
@@ -279,7 +278,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 				objs = objs.Where(obj => !deletedErrorObjects.Contains(obj)).ToArray();
 			}
 
-			List<ReferenceObject> lockedErrorObjects = objs.Where(ro => ro.LockState == ReferenceObjectLockState.Locked).ToList();
+			List<ReferenceObject> lockedErrorObjects = objs.Where(ro => ro.LockState == ReferenceObjectLockState.LockedByOtherUser).ToList();
 			if (lockedErrorObjects.Count > 0)
 			{
 				messages.Add(FormerMessage(lockedErrorObjects,

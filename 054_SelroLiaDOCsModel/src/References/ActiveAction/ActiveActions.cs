@@ -148,7 +148,7 @@ namespace SelroLia.DOCs.Model.References.ActiveAction
 					throw new ArgumentException(string.Format(Strings.Messages.ObjectListNotFoundFormat, ProcedureReferenceObject.RelationKeys.ProcedureStates));
 
 				statusPath.AddGroup(processGroup);
-				statusPath.AddParameter(processGroup.Parameters.Find(SystemParameterType.ClassObject));
+				statusPath.AddParameter(processGroup.Parameters.Find(SystemParameterType.Class));
 
 				var result = new Filter(activeActionsGroup);
 

@@ -1218,7 +1218,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
             StateObject owner;
             using (var filter = new Filter(parameterGroup))
             {
-                filter.Terms.AddTerm(branchRelationGroup[SystemParameterType.GuidType], ComparisonOperator.Equal, objectGuid, branchRelationGroup);
+                filter.Terms.AddTerm(branchRelationGroup[SystemParameterType.Guid], ComparisonOperator.Equal, objectGuid, branchRelationGroup);
                 owner = stateReference.Find(filter, 1, null).FirstOrDefault() as StateObject;
             }
 
@@ -1278,7 +1278,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
             StateObject owner;
             using (var filter = new Filter(parameterGroup))
             {
-                filter.Terms.AddTerm(branchRelationGroup[SystemParameterType.GuidType], ComparisonOperator.Equal, objectGuid, branchRelationGroup);
+                filter.Terms.AddTerm(branchRelationGroup[SystemParameterType.Guid], ComparisonOperator.Equal, objectGuid, branchRelationGroup);
                 owner = stateReference.Find(filter, 1, null).FirstOrDefault() as StateObject;
             }
 

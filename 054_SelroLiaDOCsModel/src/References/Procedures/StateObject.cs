@@ -425,7 +425,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 			{
 				// Both terms must match: the branch Guid and a target equal to this state, so a
 				// branch aimed at another state is not returned.
-				filter.Terms.AddTerm( relation[ SystemParameterType.ObjectGuid ], ComparisonOperator.Equal, objectGuid, relation );
+				filter.Terms.AddTerm( relation[ SystemParameterType.Guid ], ComparisonOperator.Equal, objectGuid, relation );
 				filter.Terms.AddTerm( targetStateParameter, ComparisonOperator.Equal, targetState, relation );
 
 				// At most one object is requested, since a branch Guid identifies a single owner

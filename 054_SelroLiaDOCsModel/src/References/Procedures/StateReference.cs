@@ -156,7 +156,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 				if ( classObject == null )
 					throw new ArgumentException(
 						String.Format(
-							Messages.ClassObjectNotFoundError,
+							SelroLia.DOCs.Resources.Strings.Messages.ClassObjectNotFoundError,
 							c ),
 						nameof( classObject ) );
 
@@ -166,12 +166,12 @@ namespace SelroLia.DOCs.Model.References.Procedures
 			// While the owner is being edited or all objects are already loaded, the in-memory
 			// list is filtered, so unsaved changes are included and no query is sent. The result
 			// is lazy and reflects the list when it is enumerated.
-			if ( LinkInfo.MasterObject.Changing || Objects.State == LoadState.Full )
+			if ( LinkInfo.MasterObject.Changing || Objects.State == LoadState.Loaded )
 				return Objects.AsList.Where( ro =>
 					classObjects.Any( c => ro.Class.IsInherit( c ) ) );
 
 			var classParameter = ParameterGroup.Parameters
-				.Find( (SystemParameterType) CommonSystemParameterType.Class );
+				.Find( SystemParameterType.Class );
 
 			using ( var filter = new Filter( ParameterGroup ) )
 			{
@@ -209,19 +209,19 @@ namespace SelroLia.DOCs.Model.References.Procedures
 				if ( classObject == null )
 					throw new ArgumentException(
 						String.Format(
-							Messages.ClassObjectNotFoundError,
+							SelroLia.DOCs.Resources.Strings.Messages.ClassObjectNotFoundError,
 							c ),
 						nameof( classObject ) );
 
 				return classObject;
 			} ).ToArray();
 
-			if ( LinkInfo.MasterObject.Changing || Objects.State == LoadState.Full )
+			if ( LinkInfo.MasterObject.Changing || Objects.State == LoadState.Loaded )
 				return Objects.AsList.Where( ro =>
 					classObjects.Any( c => ro.Class.IsInherit( c ) ) );
 
 			var classParameter = ParameterGroup.Parameters
-				.Find( (SystemParameterType) CommonSystemParameterType.Class );
+				.Find( SystemParameterType.Class );
 
 			using ( var filter = new Filter( ParameterGroup ) )
 			{
@@ -252,15 +252,15 @@ namespace SelroLia.DOCs.Model.References.Procedures
 			if ( classObject == null )
 				throw new ArgumentException(
 					String.Format(
-						Messages.ClassObjectNotFoundError,
+						SelroLia.DOCs.Resources.Strings.Messages.ClassObjectNotFoundError,
 						classGuid ),
 					nameof( classObject ) );
 
-			if ( LinkInfo.MasterObject.Changing || Objects.State == LoadState.Full )
+			if ( LinkInfo.MasterObject.Changing || Objects.State == LoadState.Loaded )
 				return Objects.AsList.OfType<T>().Where( ro => ro.Class.IsInherit( classObject ) );
 
 			return Find( ParameterGroup.Parameters
-					.Find( (SystemParameterType) CommonSystemParameterType.Class ),
+					.Find( SystemParameterType.Class ),
 					ComparisonOperator.IsInheritFrom,
 					classObject )
 				.OfType<T>();
@@ -277,15 +277,15 @@ namespace SelroLia.DOCs.Model.References.Procedures
 			if ( classObject == null )
 				throw new ArgumentException(
 					String.Format(
-						Messages.ClassObjectNotFoundError,
+						SelroLia.DOCs.Resources.Strings.Messages.ClassObjectNotFoundError,
 						classGuid ),
 					nameof( classObject ) );
 
-			if ( LinkInfo.MasterObject.Changing || Objects.State == LoadState.Full )
+			if ( LinkInfo.MasterObject.Changing || Objects.State == LoadState.Loaded )
 				return Objects.AsList.OfType<T>().Where( ro => ro.Class.IsInherit( classObject ) );
 
 			return ( await FindAsync( ParameterGroup.Parameters
-					.Find( (SystemParameterType) CommonSystemParameterType.Class ),
+					.Find( SystemParameterType.Class ),
 						ComparisonOperator.IsInheritFrom,
 						classObject,
 						token )
@@ -422,9 +422,8 @@ namespace SelroLia.DOCs.Model.References.Procedures
 
 				var macroSettings = loadSettings.AddRelation( AgreementObject.Relations.Macro );
 				macroSettings.TakeStaticReference();
-				// Only the method class group of the macro reference is loaded, enough to call its
-				// methods.
-				macroSettings.StaticReferenceSettings = StaticReferenceLoadSettings.OnlyMethodClassGroup;
+				// The macro reference is not loaded in full; its methods are enough to call them.
+				macroSettings.StaticReferenceSettings = StaticReferenceLoadSettings.ForbidFullLoading;
 
 				loadSettings.CheckLink( AgreementObject.Relations.Documents );
 			}
@@ -490,7 +489,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 
 				var macroSettings = loadSettings.AddRelation( WorkObject.Relations.Macro );
 				macroSettings.TakeStaticReference();
-				macroSettings.StaticReferenceSettings = StaticReferenceLoadSettings.OnlyMethodClassGroup;
+				macroSettings.StaticReferenceSettings = StaticReferenceLoadSettings.ForbidFullLoading;
 
 				loadSettings.CheckLink( WorkObject.Relations.Documents );
 			}
@@ -529,7 +528,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 
 				var macroSettings = loadSettings.AddRelation( ComplexConditionBranchingObject.Relations.Macro );
 				macroSettings.TakeStaticReference();
-				macroSettings.StaticReferenceSettings = StaticReferenceLoadSettings.OnlyMethodClassGroup;
+				macroSettings.StaticReferenceSettings = StaticReferenceLoadSettings.ForbidFullLoading;
 			}
 			else if ( stateClassObject.IsClientSideMacros )
 			{
@@ -538,7 +537,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 
 				var macroSettings = loadSettings.AddRelation( ClientSideMacrosObject.Relations.MacroForParameters );
 				macroSettings.TakeStaticReference();
-				macroSettings.StaticReferenceSettings = StaticReferenceLoadSettings.OnlyMethodClassGroup;
+				macroSettings.StaticReferenceSettings = StaticReferenceLoadSettings.ForbidFullLoading;
 
 				loadSettings.CheckLink( ClientSideMacrosObject.Relations.Documents );
 			}

@@ -1,6 +1,7 @@
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.Processes.Objects.Rules;
 using Strings = SelroLia.DOCs.Model.Processes.Resources.Strings;
+using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Structure;
 using System;
 using System.Collections.Generic;

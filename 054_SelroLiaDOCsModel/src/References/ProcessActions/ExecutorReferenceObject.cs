@@ -12,7 +12,7 @@ namespace SelroLia.DOCs.Model.References.ProcessActions
 	/// <summary>
 	/// Исполнитель действия процесса (или роли процесса): сотрудник, его роль, время принятия решения и комментарии.
 	/// </summary>
-	public class ExecutorReferenceObject : ReferenceObject
+	public class ExecutorReferenceObject : SpecialReferenceObject<Reference>
 	{
 		/// <summary>
 		/// Ключи полей исполнителя.

@@ -112,7 +112,7 @@ namespace SelroLia.DOCs.Model.References.ProcessActions
             using (Filter filter = new Filter(ParameterGroup))
             {
                 filter.Terms.AddTerm(ParameterGroup[SystemParameterType.Class], ComparisonOperator.Equal, Classes.RunProcessActionType);
-                filter.Terms.AddTerm(process.Reference.ParameterGroup[SystemParameterType.Id], ComparisonOperator.Equal, processId, group);
+                filter.Terms.AddTerm(process.Reference.ParameterGroup[SystemParameterType.ObjectId], ComparisonOperator.Equal, processId, group);
                 return Find(filter, 1, null).FirstOrDefault() as RunProcessActionReferenceObject;
             }
         }

@@ -950,7 +950,7 @@ namespace SelroLia.DOCs.Model.References.Processes
 			// extended to the owning reference object, requires that owner to be this process.
 			result.Terms.Add(new ReferenceObjectTerm(pg) { Path = rp.Clone(), Operator = ComparisonOperator.IsNotNull });
 
-			var parameter = pg.Parameters.Find(SystemParameterType.Reference);
+			var parameter = pg.Parameters.Find(SystemParameterType.Guid);
 			rp.AddParameter(parameter);
 
 			var term = new ReferenceObjectTerm(pg) { Path = rp, Operator = ComparisonOperator.Equal, Value = Guid };
@@ -974,7 +974,7 @@ namespace SelroLia.DOCs.Model.References.Processes
 			var result = new Filter(pg);
 			result.Terms.Add(new ReferenceObjectTerm(pg) { Path = rp.Clone(), Operator = ComparisonOperator.IsNotNull });
 
-			var parameter = pg.Parameters.Find(SystemParameterType.Reference);
+			var parameter = pg.Parameters.Find(SystemParameterType.Guid);
 			rp.AddParameter(parameter);
 
 			var term = new ReferenceObjectTerm(pg) { Path = rp, Operator = ComparisonOperator.Equal, Value = Guid };

@@ -67,7 +67,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 			// exchange to storage; no matching object means success.
 			var resultDetails =
 				from referenceObject in context.GetObjects()
-				let storedAndNotAdded = !referenceObject.IsAdded && referenceObject.Reference.ParameterGroup.SupportsDesktop && (referenceObject.LockState == ReferenceObjectLockState.OnStorage || referenceObject.LockState == ReferenceObjectLockState.OnExchangeToStorage)
+				let storedAndNotAdded = !referenceObject.IsAdded && referenceObject.Reference.ParameterGroup.SupportsDesktop && (referenceObject.LockState == ReferenceObjectLockState.CheckedOutForAdd || referenceObject.LockState == ReferenceObjectLockState.CheckedOutForEdit)
 				where referenceObject.IsAdded || storedAndNotAdded
 				select new ReferenceObjectStateResultDetail(referenceObject);
 

@@ -23,11 +23,10 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 			if( procedure == null )
 				return CheckRuleResult.Get( new NullReferenceObjectResultDetail( nameof( procedure ) ) );
 
-			// Other lock states are allowed; only the two below reject creation.
+			// Other lock states are allowed; only a lock by another user rejects creation.
 			var state = procedure.LockState;
 			// Процедура на согласовании - запрет
-			if( state == ReferenceObjectLockState.ByLifeCycleFull ||
-				state == ReferenceObjectLockState.Storing )
+			if( state == ReferenceObjectLockState.LockedByOtherUser )
 				return CheckRuleResult.Get( new ReferenceObjectStateResultDetail( procedure ) );
 
 			return CheckRuleResult.Success;

@@ -108,7 +108,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 		public static void CheckLockState( ReferenceObject ro, List<FailureRuleResultDetail> fails )
 		{
 			var state = ro.LockState;
-			if( state == ReferenceObjectLockState.ByLifeCycleFull || state == ReferenceObjectLockState.Storing )
+			if( state == ReferenceObjectLockState.LockedByOtherUser )
 			{
 				fails.Add( new ReferenceObjectResultDetail( ro, Texts.NormatieDocumentLockStateFailText ) );
 			}

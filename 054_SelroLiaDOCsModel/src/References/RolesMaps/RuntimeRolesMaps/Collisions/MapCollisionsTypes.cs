@@ -1,5 +1,6 @@
 using System;
 
+using SelroLia.DOCs.Model.Classes;
 using SelroLia.DOCs.Model.Structure;
 
 namespace SelroLia.DOCs.Model.References.RolesMaps.RuntimeRolesMaps.Collisions
