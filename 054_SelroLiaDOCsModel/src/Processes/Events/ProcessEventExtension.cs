@@ -25,7 +25,7 @@ namespace SelroLia.DOCs.Model.Processes.Events
         /// Registering the same event again replaces its provider. Null is rejected before it can
         /// reach the dictionary.
         /// </summary>
-        internal static void RegisterEventDefaultMacroProvider<TMacroProvider>(ProcessEvent processEvent)
+        internal static void RegisterEventDefaultMacroProvider<TMacroProvider>(this ProcessEvent processEvent)
             where TMacroProvider : ProcessMacroProvider
         {
             if (processEvent is null)

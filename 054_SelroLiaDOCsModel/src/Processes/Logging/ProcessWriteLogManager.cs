@@ -12,6 +12,7 @@ using SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal;
 using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Data.Logging;
 using DataLogging = SelroLia.DOCs.Data.Logging;
+using ServerTask = SelroLia.DOCs.Model.Notification.ServerTasks.ServerTask;
 
 namespace SelroLia.DOCs.Model.Processes.Logging
 {
@@ -149,43 +150,43 @@ namespace SelroLia.DOCs.Model.Processes.Logging
 		private static DataLogging.ProcessTaskEvent GetEvent(ProcessesTaskAction action)
 		{
 			if (action is RunProcessTaskAction)
-				return DataLogging.ProcessTaskEvent.RunProcessAction;
+				return DataLogging.ProcessTaskEvent.Run;
 			else if (action is ProcessPauseAction)
-				return DataLogging.ProcessTaskEvent.PauseAction;
+				return DataLogging.ProcessTaskEvent.Pause;
 			else if (action is ProcessResumeAction)
-				return DataLogging.ProcessTaskEvent.ResumeAction;
+				return DataLogging.ProcessTaskEvent.Resume;
 			else if (action is ProcessCompleteAction)
-				return DataLogging.ProcessTaskEvent.CompleteAction;
+				return DataLogging.ProcessTaskEvent.Complete;
 			else if (action is ProcessTerminateAction)
-				return DataLogging.ProcessTaskEvent.TerminateAction;
+				return DataLogging.ProcessTaskEvent.Terminate;
 			else if (action is ExceptionTaskAction)
-				return DataLogging.ProcessTaskEvent.ExceptionAction;
+				return DataLogging.ProcessTaskEvent.Exception;
 			else if (action is RaiseEventTaskAction raiseEventTaskAction)
 			{
 				// Any other event name falls through to None.
 				if (raiseEventTaskAction.EventName == "Enter")
-					return DataLogging.ProcessTaskEvent.EnterAction;
+					return DataLogging.ProcessTaskEvent.StateEnter;
 				else if (raiseEventTaskAction.EventName == "Exit")
-					return DataLogging.ProcessTaskEvent.ExitAction;
+					return DataLogging.ProcessTaskEvent.StateExit;
 				else if (raiseEventTaskAction.EventName == "Do")
-					return DataLogging.ProcessTaskEvent.DoAction;
+					return DataLogging.ProcessTaskEvent.Transition;
 			}
 			else if (action is ChangeProcessAction)
-				return DataLogging.ProcessTaskEvent.ChangeProcessAction;
+				return DataLogging.ProcessTaskEvent.ChangeProcess;
 			else if (action is ChangeProcessActionAction)
-				return DataLogging.ProcessTaskEvent.ChangeProcessActionAction;
+				return DataLogging.ProcessTaskEvent.ChangeActionAction;
 			else if (action is ChangeMailTaskAction)
-				return DataLogging.ProcessTaskEvent.ChangeMailTaskAction;
+				return DataLogging.ProcessTaskEvent.ChangeMailTask;
 			else if (action is ChangeAssignmentAction)
-				return DataLogging.ProcessTaskEvent.ChangeAssignmentAction;
+				return DataLogging.ProcessTaskEvent.ChangeAssignment;
 			else if (action is RegisterExecutorAction)
-				return DataLogging.ProcessTaskEvent.RegisterExecutorAction;
+				return DataLogging.ProcessTaskEvent.RegisterExecutor;
 			else if (action is RegisterObjectsAction)
-				return DataLogging.ProcessTaskEvent.RegisterObjectsAction;
+				return DataLogging.ProcessTaskEvent.RegisterObjects;
 			else if (action is RegisterPredefinedExecutorAction)
-				return DataLogging.ProcessTaskEvent.RegisterPredefinedExecutorAction;
+				return DataLogging.ProcessTaskEvent.RegisterPredefinedExecutor;
 
-			return DataLogging.ProcessTaskEvent.None;
+			return DataLogging.ProcessTaskEvent.Unknown;
 		}
 
 		/// <summary>

@@ -2583,6 +2583,28 @@ namespace SelroLia.DOCs.Model.Processes.Resources.Strings
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Start of a business process.
+        /// </summary>
+        public static string WorkflowStarterName
+        {
+            get
+            {
+                return ResourceManager.GetString("WorkflowStarterName", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Pause and resumption of business processes.
+        /// </summary>
+        public static string WorkflowStateManagerName
+        {
+            get
+            {
+                return ResourceManager.GetString("WorkflowStateManagerName", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Processes event handlers provider name.
         /// </summary>
         public static string ProcessesEventHandlersProviderName

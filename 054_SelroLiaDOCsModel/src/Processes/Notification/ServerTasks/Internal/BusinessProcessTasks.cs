@@ -88,7 +88,8 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
 		
 		public sealed override TaskActionResult Execute(MacroContext context)
 		{
-			return new TaskActionResult(WorkflowDispatcher.Dispatch((TaskActionContext)context));
+			var (success, errorText) = WorkflowDispatcher.Dispatch((TaskActionContext)context);
+			return new TaskActionResult(errorText, success);
 		}
 
 		internal (bool success, string errorText) ExecuteImplement()
