@@ -681,3 +681,7 @@ namespace SelroLia.DOCs.Resources.Enums.ProcessEvents
 namespace SelroLia.DOCs.Resources.Images.ProcessEventsSelroLia.DOCs.Model
 {
 }
+
+namespace Native
+{
+}

@@ -209,7 +209,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 				yield return license;
 
 			// порученное задание процесса
-			yield return LicenseFunction.BusinessProc;
+			yield return LicenseFunction.RunProcesses;
 		}
 
 		public bool CanAddAttachments()
@@ -223,7 +223,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 		public override bool CanRemove()
 		{
 			// Removal requires the business process license and a finished status.
-			if (!Connection.HasLicense(LicenseFunction.BusinessProc))
+			if (!Connection.HasLicense(LicenseFunction.RunProcesses))
 				return false;
 
 			// Учитывая текущий функционал добавили возможность удаления для таких статусов

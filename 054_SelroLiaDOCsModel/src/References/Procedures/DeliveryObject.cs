@@ -123,7 +123,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 					// Changes start only when there are messages to update, so an empty step opens
 					// no scope.
 					if ( !this.Changing )
-						BeginChanges( allChildren: false );
+						BeginChanges( false );
 
 					foreach ( StateMailObject child in this.Messages )
 						child.SetDefaults( set );
@@ -152,7 +152,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 				if ( this.Messages.Any() )
 				{
 					if ( !this.Changing )
-						BeginChanges( allChildren: false );
+						BeginChanges( false );
 
 					foreach ( StateMailObject child in this.Messages )
 						child.ResetEntries( set );
@@ -182,7 +182,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 				if ( this.Messages.Any() )
 				{
 					if ( !this.Changing )
-						BeginChanges( allChildren: false );
+						BeginChanges( false );
 
 					foreach ( StateMailObject child in this.Messages )
 						child.ChangeEntry( oldGuid, newGuid );

@@ -42,6 +42,7 @@ using SelroLia.DOCs.Model.References.Procedures.Codes;
 using SelroLia.DOCs.Model.Structure;
 using SelroLia.DOCs.Model.Processes.Events;
 using SelroLia.DOCs.Model.Processes.Events.Handlers;
+using SelroLia.DOCs.Model.References.ActiveAction;
 
 namespace SelroLia.DOCs.Model.References.Procedures
 {

@@ -899,7 +899,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
                 throw new InvalidOperationException("Connection");
             }
 
-            if (!this.Reference.Connection.HasLicense(LicenseFunction.Process))
+            if (!this.Reference.Connection.HasLicense(LicenseFunction.RunProcesses))
             {
                 throw new InvalidOperationException(SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.NoLicenseForRunProcessException);
             }
@@ -948,7 +948,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
         /// <returns><see cref="ProcessReferenceObject"/></returns>
         protected virtual ProcessReferenceObject GenerateProcessCore(CreateProcessContext context, bool saveProcess)
         {
-            if (!this.Reference.Connection.HasLicense(LicenseFunction.Process))
+            if (!this.Reference.Connection.HasLicense(LicenseFunction.RunProcesses))
             {
                 throw new InvalidOperationException(SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.NoLicenseForRunProcessException);
             }
@@ -1124,8 +1124,8 @@ namespace SelroLia.DOCs.Model.References.Procedures
                 {
                     switch (CommandLocationType)
                     {
-                        case CommandLocations.EesktopCommandToolbar:
-                        case CommandLocations.ServerAndDesktopCommandToolbar:
+                        case CommandLocations.Toolbar:
+                        case CommandLocations.ContextMenuAndToolbar:
                             IsTollbarText = true;
                             break;
                         default:

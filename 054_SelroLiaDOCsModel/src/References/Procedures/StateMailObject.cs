@@ -60,7 +60,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 			set { ParameterValues[ Fields.MailSendMode ].Value = (int)value; }
 		}
 
-		internal OneToManyLink AdresseesLink => Links.ToMany[ Relations.Adressees ];
+		internal OneToManyRelation AdresseesLink => Links.ToMany[ Relations.Adressees ];
 
 		/// <summary>
 		/// Адресаты-пользователи, группы и роли из хранимой связи.

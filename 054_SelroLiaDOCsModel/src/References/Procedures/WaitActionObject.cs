@@ -24,12 +24,12 @@ using SelroLia.DOCs.Model.Processes.Variables;
 namespace SelroLia.DOCs.Model.References.Procedures
 {
 	public class WaitActionObject : 
-		SelroLia.DOCs.Model.Processes.Actions.StateObject,
-		SelroLia.DOCs.Model.Processes.Dialogs.ISupportDialogs
+		StateObject,
+		ISupportDialogs
 	{
 		#region Constructors
 
-		internal WaitActionObject(SelroLia.DOCs.Model.Structure.StateReference reference)
+		internal WaitActionObject(StateReference reference)
 			: base(reference)
 		{
 		}
@@ -84,9 +84,9 @@ namespace SelroLia.DOCs.Model.References.Procedures
 		/// Typed view of CommandLocation; the stored int is cast to the enum without range
 		/// checking.
 		/// </summary>
-		public SelroLia.DOCs.Model.References.CommandLocations CommandLocationType
+		public CommandLocations CommandLocationType
 		{
-			get { return (SelroLia.DOCs.Model.References.CommandLocations)(CommandLocation.Value);}
+			get { return (CommandLocations)(CommandLocation.Value);}
 			set { CommandLocation.Value = (int)value; }
 		}
 
@@ -279,7 +279,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 			return DoEventAction(data, ExitEventName);
         }
 
-		protected virtual SelroLia.DOCs.Model.Processes.Events.Contexts.Data.StateContextData CreateExitStateContextData(SelroLia.DOCs.Model.Processes.Actions.StateObject state, SelroLia.DOCs.Model.References.ActiveAction.ActiveActionReferenceObject activeAction, IReadOnlyCollection<ReferenceObject> objects, IReadOnlyCollection<Guid> transitions, IReadOnlyCollection<NextUserInfo> nextUsers, User executor, String comment, ProcessVariableCollection variablesChanges)
+		protected virtual SelroLia.DOCs.Model.Processes.Events.Contexts.Data.StateContextData CreateExitStateContextData(StateObject state, SelroLia.DOCs.Model.References.ActiveAction.ActiveActionReferenceObject activeAction, IReadOnlyCollection<ReferenceObject> objects, IReadOnlyCollection<Guid> transitions, IReadOnlyCollection<NextUserInfo> nextUsers, User executor, String comment, ProcessVariableCollection variablesChanges)
 		{
 			// The base factory yields the context through the override below; objects and comment
 			// are added afterwards because that factory takes neither.
@@ -297,7 +297,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 			return data;
 		}
 
-		protected override SelroLia.DOCs.Model.Processes.Events.Contexts.Data.StateContextData CreateExitStateContextData(SelroLia.DOCs.Model.Processes.Actions.StateObject state, SelroLia.DOCs.Model.References.ActiveAction.ActiveActionReferenceObject activeAction, IReadOnlyCollection<Guid> transitions, IReadOnlyCollection<ObjectInfo> nextObjects, IReadOnlyCollection<NextUserInfo> nextUsers, ProcessVariableCollection variableChanges, ProcessVariableCollection localVariableChanges, User executor, IReadOnlyCollection<CommentInfo> comments)
+		protected override SelroLia.DOCs.Model.Processes.Events.Contexts.Data.StateContextData CreateExitStateContextData(StateObject state, SelroLia.DOCs.Model.References.ActiveAction.ActiveActionReferenceObject activeAction, IReadOnlyCollection<Guid> transitions, IReadOnlyCollection<ObjectInfo> nextObjects, IReadOnlyCollection<NextUserInfo> nextUsers, ProcessVariableCollection variableChanges, ProcessVariableCollection localVariableChanges, User executor, IReadOnlyCollection<CommentInfo> comments)
 			=> new ExitWaitActionContextData(state as WaitActionObject, activeAction, executor, Array.Empty<ReferenceObject>())
 			{
 				TransitionGuids = transitions?.TakeList(),

@@ -341,7 +341,7 @@ namespace SelroLia.DOCs.Model.References.Processes
 		{
 			// The licence is checked before the null check, so an unlicensed connection throws
 			// even when data is null.
-			if (!Reference.Connection.HasLicense(Licensing.LicenseFunction.UseProcesses))
+			if (!Reference.Connection.HasLicense(Licensing.LicenseFunction.RunProcesses))
 				throw new InvalidOperationException(SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.NoLicenseForRunProcessException);
 
 			if (data == null)
@@ -531,7 +531,7 @@ namespace SelroLia.DOCs.Model.References.Processes
 				data.Exception.ExceptionType = string.Empty;
 				ActiveActionManager.SaveData(ref activeAction1, data);
 
-				item.Value.Exit(activeAction1, (int)exitCode, guids, user);
+				item.Value.Exit(activeAction1, (int)exitCode, guids, user, null, null, null);
 			}
 		}
 
@@ -795,9 +795,9 @@ namespace SelroLia.DOCs.Model.References.Processes
 
 		internal void OnActiveActionChangeStep(ActiveActionReferenceObject sender)
 		{
-			// Only a move to the Finish step is reported. Every other active action of the process
-			// is notified, but not the sender itself.
-			if (sender.ActiveStepType != ActiveStepTypes.Finish)
+			// Only a move that finishes at a state is reported. Every other active action of the
+			// process is notified, but not the sender itself.
+			if (sender.ActiveStepType != ActiveActionReferenceObject.StepTypes.State)
 				return;
 
 			foreach (var aa in StorageActiveActions.Except(new[] { sender }).ToArray())
