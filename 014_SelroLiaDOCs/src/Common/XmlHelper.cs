@@ -117,5 +117,64 @@ namespace SelroLia.DOCs.Common
 				return text.ToString();
 			}
 		}
+		/// <summary>
+		/// The name of the root element of the XML text (the type name XmlSerializer gives it);
+		/// null for an empty or malformed text.
+		/// </summary>
+		public static string GetOuterXmlDataTypeName(string xml)
+		{
+			if (string.IsNullOrEmpty(xml))
+				return null;
+
+			try
+			{
+				using (XmlReader reader = XmlReader.Create(new StringReader(xml), new XmlReaderSettings { ConformanceLevel = ConformanceLevel.Fragment }))
+					return reader.MoveToContent() == XmlNodeType.Element ? reader.LocalName : null;
+			}
+			catch (XmlException)
+			{
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// The type of T's assembly, T or derived from it, named as the root element of the XML text;
+		/// T itself when none is.
+		/// </summary>
+		public static Type GetOuterXmlDataType<T>(string xml)
+		{
+			string name = GetOuterXmlDataTypeName(xml);
+			if (name != null && name != typeof(T).Name)
+			{
+				foreach (Type type in typeof(T).Assembly.GetTypes())
+				{
+					if (type.Name == name && typeof(T).IsAssignableFrom(type))
+						return type;
+				}
+			}
+
+			return typeof(T);
+		}
+
+		/// <summary>
+		/// The XML of the data inside a property element (as WritePropertyXml writes it): when the
+		/// root element names no type of T's kind, its first child element; otherwise the text as is.
+		/// </summary>
+		public static string UnwrapXmlDataType<T>(string xml)
+		{
+			string name = GetOuterXmlDataTypeName(xml);
+			if (name == null || GetOuterXmlDataType<T>(xml) != typeof(T) || name == typeof(T).Name)
+				return xml;
+
+			using (XmlReader reader = XmlReader.Create(new StringReader(xml)))
+			{
+				reader.MoveToContent();
+				if (reader.IsEmptyElement)
+					return xml;
+
+				reader.Read();
+				return reader.MoveToContent() == XmlNodeType.Element ? reader.ReadOuterXml() : xml;
+			}
+		}
 	}
 }

@@ -103,7 +103,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 			get
 			{
 				if (!Variables.IsChanged)
-					return Variables.Any(v => v.IsChanged);
+					return Variables.OfType<ProcessVariable>().Any(v => v.IsChanged);
 				return true;
 			}
 		}

@@ -221,8 +221,8 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 
 			foreach (ReferenceObject linkObject in objects)
 			{
-				IEnumerable<ProcessEventHandlerCollection> handlers = ExtendedDataManager.GetHandlers(linkObject);
-				objectHandlers.Add(linkObject, handlers);
+				IEnumerable<ProcessEventHandlerCollection> linkHandlers = ExtendedDataManager.GetHandlers(linkObject);
+				objectHandlers.Add(linkObject, linkHandlers);
 
 				ObjectParameterValueCollection values = ExtendedDataManager.GetParameterValuesInternal(linkObject);
 				objectParameterValues.Add(values);
@@ -230,7 +230,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 				// Only variables actually referenced by this object's variable handlers or
 				// variable-valued parameters are exported. The first variable seen for a name
 				// wins.
-				ProcessVariable[] handlerVariables = handlers.SelectMany(o => o).OfType<ProcessEventVariableHandler>().Select(o => o.Variable).ToArray();
+				ProcessVariable[] handlerVariables = linkHandlers.SelectMany(o => o).OfType<ProcessEventVariableHandler>().Select(o => o.Variable).ToArray();
 				String[] parameterVariableNames = values.SelectMany(o => o).OfType<ParameterVariableValue>().Select(o => o.VariableName).ToArray();
 
 				foreach (ProcessVariable variable in ExtendedDataManager.Variables.OfType<ProcessVariable>().Where(o => parameterVariableNames.Contains(o.Name)).ToArray().Union(handlerVariables))
@@ -399,7 +399,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 					}
 					else
 					{
-						ProcessVariable currentVariable = ExtendedDataManager.Variables[variable.Name];
+						ProcessVariable currentVariable = (ProcessVariable)ExtendedDataManager.Variables.Find(variable.Name);
 						if (currentVariable.IsArray != variable.IsArray
 							|| currentVariable.Type != variable.Type)
 						{

@@ -160,7 +160,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 
 			// Stores a clone, so later changes to the working collection do not change the stored
 			// data.
-			data.Variables.Variables = processVariables.Clone(false);
+			data.Variables.Variables = (ProcessVariableCollection)processVariables.Clone();
 		}
 
 		internal override string SerializeExtendedData(BaseExtendedData data)

@@ -103,7 +103,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
         /// A non-null detailedDescription makes assignment tasks cancel at once through
         /// CancelInternal with that text; mail tasks ignore the description.
         /// </summary>
-        internal static void CancelProcessActionTasksAsync(ServerConnection connection, ProcessReferenceObject process, Guid processActionGuid, DescriptionFormatType detailedFormat = DescriptionFormatType.Default, string detailedDescription = null)
+        internal static void CancelProcessActionTasksAsync(ServerConnection connection, ProcessReferenceObject process, Guid processActionGuid, DescriptionFormatType detailedFormat = DescriptionFormatType.Text, string detailedDescription = null)
         {
             if (process == null)
             {
@@ -141,7 +141,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
         /// <summary>
         /// Same routing as the single-action overload, applied to a set of action guids.
         /// </summary>
-        internal static void CancelProcessActionTasksAsync(ServerConnection connection, ProcessReferenceObject process, IEnumerable<Guid> processActionGuids, DescriptionFormatType detailedFormat = DescriptionFormatType.Default, string detailedDescription = null)
+        internal static void CancelProcessActionTasksAsync(ServerConnection connection, ProcessReferenceObject process, IEnumerable<Guid> processActionGuids, DescriptionFormatType detailedFormat = DescriptionFormatType.Text, string detailedDescription = null)
         {
             if (process == null)
             {

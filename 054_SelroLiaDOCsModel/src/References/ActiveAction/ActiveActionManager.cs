@@ -53,7 +53,10 @@ namespace SelroLia.DOCs.Model.References.ActiveAction
             {
                 // The object is refreshed first; one that is missing or already deleted is
                 // skipped.
-                if ( !ReferenceObjectExtensions.TryGetActual( ref activeAction ) || activeAction.IsDeleted )
+                if ( !activeAction.IsActualVersion )
+                    activeAction = activeAction.Reference.Find( activeAction.Id );
+
+                if ( activeAction == null || activeAction.IsDeleted )
                     return;
 
                 try

@@ -391,7 +391,7 @@ namespace SelroLia.DOCs.Model.References.ActiveAction
 				if( dataType == null )
 					dataType = XmlSerializerManager.GetType( XmlHelper.GetOuterXmlDataTypeName( xml ) ) ?? XmlHelper.GetOuterXmlDataType<ActiveActionData>(xml);
 				var instance = (ActiveActionData)Activator.CreateInstance( dataType, Reference.Connection );
-				instance.Deserialize( xml );
+				DataAdapterXmlHelper.Read( xml, instance );
 				return instance;
 			}
 			catch( Exception ex )
@@ -436,7 +436,7 @@ namespace SelroLia.DOCs.Model.References.ActiveAction
 		{
 			try
 			{
-				return data.Serialize();
+				return XmlSerializerManager.Serialize( data, data.GetType(), data.Connection );
 			}
 			catch( Exception ex )
 			{

@@ -261,7 +261,7 @@ namespace SelroLia.DOCs.Model.References.ActiveAction
 		{
 			ReferenceInfo referenceInfo = connection.ReferenceCatalog.Find(referenceGuid);
 
-			return referenceInfo != null && referenceInfo.ActivityStatus == GroupActivityStatus.Active;
+			return referenceInfo != null && referenceInfo.ActivityStatus == GroupActivityStatus.Normal;
 		}
 
 		/// <summary>

@@ -92,7 +92,7 @@ namespace SelroLia.DOCs.Model.References.ActiveActions
 
                 if (_action == null && ActionGuid != Guid.Empty)
                 {
-                    ProcessActionsReference actionsReference = Processes.Events.ProcessesReferencesStorage
+                    ProcessActionsReference actionsReference = SelroLia.DOCs.Model.Processes.Events.ProcessesReferencesStorage
                         .GetActionsIfSystem(Connection, ActiveAction?.StorageProcess);
 
                     _action = actionsReference.Find(ActionGuid);
@@ -302,7 +302,7 @@ namespace SelroLia.DOCs.Model.References.ActiveActions
             // Empty variable collections are not cloned, and the target keeps its own variables in
             // that case.
             if (data._variables != null && !data._variables.IsEmpty)
-                _variables = data._variables.Clone();
+                _variables = (ProcessVariableCollection)data._variables.Clone();
         }
 
         /// <summary>

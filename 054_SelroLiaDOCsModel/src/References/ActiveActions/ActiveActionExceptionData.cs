@@ -68,9 +68,9 @@ namespace SelroLia.DOCs.Model.References.ActiveActions
 
         protected override void ReadInnerAttributesXml( XmlReader reader )
         {
-            // A missing attribute reads as Unknown, which matches the default that the writer
+            // A missing attribute reads as Error, which matches the default that the writer
             // leaves out.
-            ExceptionType = reader.GetEnumAttribute( "ExceptionType", NativeException.Type.Unknown );
+            ExceptionType = reader.GetEnumAttribute( "ExceptionType", NativeException.Type.Error );
         }
 
         protected override void ReadInnerElementsXml( XmlReader reader )
@@ -102,7 +102,7 @@ namespace SelroLia.DOCs.Model.References.ActiveActions
 
         protected override void WriteInnerAttributesXml( XmlWriter writer )
         {
-            writer.WriteAttribute( "ExceptionType", ExceptionType, NativeException.Type.Unknown );
+            writer.WriteAttribute( "ExceptionType", ExceptionType, NativeException.Type.Error );
         }
 
         /// <summary>

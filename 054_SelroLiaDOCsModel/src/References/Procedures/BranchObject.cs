@@ -519,12 +519,12 @@ namespace SelroLia.DOCs.Model.References.Procedures
 		/// <param name="executorGuid">GUIS объекта, от имени которого запущено выполнение исключения.<br/>
 		/// По умолчанию выполняется от имени пользователя, начавшего бизнес-процесс, или менеджера процессов.</param>
 		/// <param name="detailedFormat">Формат детализированного описания.<br/>
-		/// Если параметр равен <see cref="DescriptionFormatType.None"/>, то детализированное описание не сформировано.<br/>
-		/// Если параметр равен <see cref="DescriptionFormatType.Plain"/>, то в <paramref name="detailedDescription"/> содержится открытый текст,<br/>
+		/// Если <paramref name="detailedDescription"/> равен null, то детализированное описание не сформировано.<br/>
+		/// Если параметр равен <see cref="DescriptionFormatType.Text"/>, то в <paramref name="detailedDescription"/> содержится открытый текст,<br/>
 		/// который находится в объекте действия в текущей значении языка сеанса.<br/>
 		/// Если параметр равен <see cref="DescriptionFormatType.Html"/>, то в <paramref name="detailedDescription"/> содержится html-текст.</param>
 		/// <param name="detailedDescription">Детализированное описание, которое будет показано в сообщении в очереди веб-сервера процессов.</param>
-		internal void ResolveExceptions(ActiveActionReferenceObject activeAction, Guid executorGuid = default, DescriptionFormatType detailedFormat = DescriptionFormatType.None, string detailedDescription = null)
+		internal void ResolveExceptions(ActiveActionReferenceObject activeAction, Guid executorGuid = default, DescriptionFormatType detailedFormat = DescriptionFormatType.Text, string detailedDescription = null)
 		{
 			// Passes no filter context, so the resolver is not limited to particular exception
 			// types.

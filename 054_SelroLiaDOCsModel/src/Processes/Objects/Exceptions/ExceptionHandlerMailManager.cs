@@ -185,7 +185,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Exceptions
 
             try
             {
-                FileAttachment attachment = new FileAttachment("Log.txt", wrapper.ToString());
+                FileAttachment attachment = new FileAttachment("Log.txt", new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(wrapper.ToString())));
                 mailItem.Attachments.Add(attachment);
             }
             catch (Exception exc)

@@ -22,7 +22,6 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Exceptions
 	using SelroLia.DOCs.Model.References.ActiveActions;
 	using SelroLia.DOCs.Model.References.Assignments;
 	using SelroLia.DOCs.Model.References.Files;
-	using SelroLia.DOCs.Model.References.Objects;
 	using SelroLia.DOCs.Model.References.Procedures;
 	using SelroLia.DOCs.Model.References.Processes;
 	using SelroLia.DOCs.Model.References.Users;
@@ -186,7 +185,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Exceptions
 						// The flag is read before the subclass's Handle override sends the task,
 						// so it reflects the accept type the task has at creation. Executors are
 						// registered only when the task is not accepted "as soon as possible".
-						registerExecutorsFlag = mailTask.AcceptType != MailTaskAcceptType.ASAP;
+						registerExecutorsFlag = mailTask.AcceptType != MailTaskAcceptType.FirstExecutor;
 
 						// The mail task is disposed right after this call, so the subclass must
 						// send it inside its Handle override.
@@ -204,7 +203,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Exceptions
 					assignment.SetDependentTask(nextActiveAction1);
 					assignment.SetObjects(nextObjects);
 					assignment.SetExecutors(executingUsers);
-					registerExecutorsFlag = assignment.AcceptType != AssignmentAcceptType.ASAP;
+					registerExecutorsFlag = assignment.AcceptType != AssignmentAcceptType.FirstExecutor;
 
 					Handle(assignment, contextData, data, nextObjects);
 
@@ -438,8 +437,8 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Exceptions
 				ExceptionHandlerMailManager.SendMessage(executingUsers, subject, body, process, wrapper);
 			}
 
-			// Only FatalError ends the process; other native exception types just notify.
-			if (exceptionType == NativeException.Type.FatalError)
+			// Only an error ends the process; a warning just notifies.
+			if (exceptionType == NativeException.Type.Error)
 				process.Terminate();
 		}
 

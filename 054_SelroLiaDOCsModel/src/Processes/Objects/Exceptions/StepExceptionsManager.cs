@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Exceptions
 		/// </summary>
 		public static void Resolve( StateObject state, ActiveActionReferenceObject activeAction, Guid executorGuid,
 			ResolveExceptionContext context = null,
-			DescriptionFormatType detailedFormat = DescriptionFormatType.PlainText, string detailedDescription = null )
+			DescriptionFormatType detailedFormat = DescriptionFormatType.Text, string detailedDescription = null )
 		{
 			if ( state == null )
 				throw new ArgumentNullException( nameof( state ) );
@@ -44,7 +44,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Exceptions
 		/// </summary>
 		public static void Resolve( BranchObject branch, ActiveActionReferenceObject activeAction, Guid executorGuid,
 			ResolveExceptionContext context = null,
-			DescriptionFormatType detailedFormat = DescriptionFormatType.PlainText, string detailedDescription = null )
+			DescriptionFormatType detailedFormat = DescriptionFormatType.Text, string detailedDescription = null )
 		{
 			if ( branch == null )
 				throw new ArgumentNullException( nameof( branch ) );
@@ -385,7 +385,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Exceptions
 			if ( stateActiveActions != null )
 				processActionGuids = processActionGuids.Union( stateProcessActionGuids );
 
-			TaskManager.CancelProcessActionTasksAsync( connection, process, processActionGuids.Where( p => p != Guid.Empty ).Distinct().ToList(), DescriptionFormatType.PlainText, null );
+			TaskManager.CancelProcessActionTasksAsync( connection, process, processActionGuids.Where( p => p != Guid.Empty ).Distinct().ToList(), DescriptionFormatType.Text, null );
 
 			// The action guids finished below come from the exception data itself, not from the
 			// mail data, so the two sets can differ.

@@ -5,6 +5,7 @@ using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Macros.Processes;
 using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.References;
+using SelroLia.DOCs.Model.References.Macros;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Users;
 using SelroLia.DOCs.Model.Processes.Events.Handlers;
