@@ -31,6 +31,13 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types
 		public bool EndsWithSemicolon { get; set; } = false;
 		public string AdditionalName { get; set; } = null;
 
+		// The member's help texts for the macro editor, as the processes plug-in's providers give them.
+		public string FullName { get; set; }
+		public string Summary { get; set; }
+		public string Description { get; set; }
+		public string ShortHelp { get; set; }
+		public string Example { get; set; }
+
 		/// <summary>
 		/// Returns null for a null or unmarked member. If Key is unset, the member's own name is
 		/// used.
