@@ -40,7 +40,7 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
         internal sealed override bool IsNeedBlock => true;
 
         /// <inheritdoc />
-        protected override (bool Success, string FaultMessage) OnProcessPausedExecuting()
+        protected override (bool success, string errorText) OnProcessPausedExecuting()
         {
             // Step moves are still applied after the process is paused, completed or terminated,
             // so its step list stays consistent.
@@ -48,19 +48,19 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
         }
 
         /// <inheritdoc />
-        protected override (bool Success, string FaultMessage) OnProcessCompletedExecuting()
+        protected override (bool success, string errorText) OnProcessCompletedExecuting()
         {
             return Executing();
         }
 
         /// <inheritdoc />
-        protected override (bool Success, string FaultMessage) OnProcessTerminatedExecuting()
+        protected override (bool success, string errorText) OnProcessTerminatedExecuting()
         {
             return Executing();
         }
 
         /// <inheritdoc />
-        protected override (bool Success, string FaultMessage) Executing()
+        protected override (bool success, string errorText) Executing()
         {
             // The kind of step change is chosen by the runtime type of Data. Data of any other
             // type does nothing and still reports success.

@@ -50,7 +50,7 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
         public ChangeAssignmentActionData Data => base.Data as ChangeAssignmentActionData;
 
         /// <inheritdoc />
-        protected override (bool Success, string FaultMessage) OnProcessPausedExecuting()
+        protected override (bool success, string errorText) OnProcessPausedExecuting()
         {
             // Assignment updates are still applied while the process is paused. Completed and
             // terminated processes use the base handling.
@@ -58,7 +58,7 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
         }
 
         /// <inheritdoc />
-        protected override (bool Success, string FaultMessage) Executing()
+        protected override (bool success, string errorText) Executing()
         {
             // Each flag is independent, so one action can change the end date, the progress and
             // the suspension together, in that order.

@@ -41,13 +41,13 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
         public ChangeMailActionData Data => base.Data as ChangeMailActionData;
 
         /// <inheritdoc />
-        protected override (bool Success, string FaultMessage) OnProcessPausedExecuting()
+        protected override (bool success, string errorText) OnProcessPausedExecuting()
         {
             return Executing();
         }
 
         /// <inheritdoc />
-        protected override (bool Success, string FaultMessage) Executing()
+        protected override (bool success, string errorText) Executing()
         {
             var storage = ProcessesReferencesStorage.GetStorage(Data);
             var tasks = Data.Connection.Mail.DOCsAccount.GetActiveActionTasks(Data.ActiveActionGuid, storage);

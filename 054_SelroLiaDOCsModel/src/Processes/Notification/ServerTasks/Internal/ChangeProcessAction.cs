@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
         public ChangeProcessActionData Data => base.Data as ChangeProcessActionData;
 
         /// <inheritdoc />
-        protected override (bool Success, string FaultMessage) OnProcessPausedExecuting()
+        protected override (bool success, string errorText) OnProcessPausedExecuting()
         {
             // The plan end time is still updated after the process is paused, completed or
             // terminated.
@@ -46,19 +46,19 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
         }
 
         /// <inheritdoc />
-        protected override (bool Success, string FaultMessage) OnProcessCompletedExecuting()
+        protected override (bool success, string errorText) OnProcessCompletedExecuting()
         {
             return Executing();
         }
 
         /// <inheritdoc />
-        protected override (bool Success, string FaultMessage) OnProcessTerminatedExecuting()
+        protected override (bool success, string errorText) OnProcessTerminatedExecuting()
         {
             return Executing();
         }
 
         /// <inheritdoc />
-        protected override (bool Success, string FaultMessage) Executing()
+        protected override (bool success, string errorText) Executing()
         {
             var process = Data.Process;
             // A process that no longer resolves is treated as done, not as a failure, so the task

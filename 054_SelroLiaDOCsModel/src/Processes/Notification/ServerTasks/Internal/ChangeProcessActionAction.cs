@@ -39,25 +39,25 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
         public ChangeProcessActionActionData Data => base.Data as ChangeProcessActionActionData;
 
         /// <inheritdoc />
-        protected override (bool Success, string FaultMessage) OnProcessPausedExecuting()
+        protected override (bool success, string errorText) OnProcessPausedExecuting()
         {
             return Executing();
         }
 
         /// <inheritdoc />
-        protected override (bool Success, string FaultMessage) OnProcessCompletedExecuting()
+        protected override (bool success, string errorText) OnProcessCompletedExecuting()
         {
             return Executing();
         }
 
         /// <inheritdoc />
-        protected override (bool Success, string FaultMessage) OnProcessTerminatedExecuting()
+        protected override (bool success, string errorText) OnProcessTerminatedExecuting()
         {
             return Executing();
         }
 
         /// <inheritdoc />
-        protected override (bool Success, string FaultMessage) Executing()
+        protected override (bool success, string errorText) Executing()
         {
             var processAction = Data.ProcessAction;
             // Only user steps support both the plan end time and the plan end time within the

@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
         public ExceptionContextData Data => base.Data as ExceptionContextData;
 
         /// <inheritdoc />
-        protected override (bool Success, string FaultMessage) Executing()
+        protected override (bool success, string errorText) Executing()
         {
             // Without SubData, both Guids stay empty, and the clean-up below is skipped.
             var processGuid = Data.SubData?.ProcessGuid ?? Guid.Empty;

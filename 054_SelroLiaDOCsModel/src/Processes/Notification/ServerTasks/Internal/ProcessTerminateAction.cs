@@ -79,12 +79,12 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
         /// </summary>
         /// <returns>Признак того, что задача <see cref="ProcessTerminateAction"/> должна выполняться
         /// в методе <see cref="ITaskAction.Execute"/>.</returns>
-        protected override (bool NeedExecute, string ErrorMessage) OnProcessPausedExecuting() => Executing();
+        protected override (bool success, string errorText) OnProcessPausedExecuting() => Executing();
 
         /// <summary>
         /// Прерывает выполнение процесса.
         /// </summary>
-        protected override (bool NeedExecute, string ErrorMessage) Executing()
+        protected override (bool success, string errorText) Executing()
         {
             // Captured before the process object is replaced by ModifyActual, so the
             // background-task lookup below uses the same guid either way.

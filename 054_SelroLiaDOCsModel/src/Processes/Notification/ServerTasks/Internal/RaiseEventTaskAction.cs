@@ -95,7 +95,7 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
 		/// <summary>
 		/// Контролирует запуск события процесса.
 		/// </summary>
-		protected sealed override (bool NeedExecute, string ErrorMessage) Executing()
+		protected sealed override (bool success, string errorText) Executing()
 		{
 			// Branches of the state are preloaded for the "Exit" event only.
 			if (Data is StateContextData sd &&

@@ -103,7 +103,7 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
         /// </summary>
         /// <returns>Признак того, что задача <see cref="RegisterExecutorAction"/> должна выполняться
         /// в методе <see cref="ITaskAction.Execute"/>.</returns>
-        protected override (bool NeedExecute, string ErrorMessage) OnProcessPausedExecuting() => Executing();
+        protected override (bool success, string errorText) OnProcessPausedExecuting() => Executing();
 
         /// <summary>
         /// Обрабатывает завершение процесса, возвращает признак того, что задача
@@ -111,7 +111,7 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
         /// </summary>
         /// <returns>Признак того, что задача <see cref="RegisterExecutorAction"/> должна выполняться
         /// в методе <see cref="ITaskAction.Execute"/>.</returns>
-        protected override (bool NeedExecute, string ErrorMessage) OnProcessCompletedExecuting() => Executing();
+        protected override (bool success, string errorText) OnProcessCompletedExecuting() => Executing();
 
         /// <summary>
         /// Обрабатывает прерывание процесса, возвращает признак того, что задача
@@ -119,12 +119,12 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
         /// </summary>
         /// <returns>Признак того, что задача <see cref="RegisterExecutorAction"/> должна выполняться
         /// в методе <see cref="ITaskAction.Execute"/>.</returns>
-        protected override (bool NeedExecute, string ErrorMessage) OnProcessTerminatedExecuting() => Executing();
+        protected override (bool success, string errorText) OnProcessTerminatedExecuting() => Executing();
 
         /// <summary>
         /// Выполняет регистрацию исполнителя с ожиданием финиширования.
         /// </summary>
-        protected override (bool NeedExecute, string ErrorMessage) Executing()
+        protected override (bool success, string errorText) Executing()
         {
             Process(Data, EventGuid); 
             return (true, null);

@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
         /// </summary>
         /// <returns>Признак того, что задача <see cref="RegisterObjectsAction"/> должна выполняться
         /// в методе <see cref="ITaskAction.Execute"/>.</returns>
-        protected override (bool NeedExecute, string ErrorMessage) OnProcessPausedExecuting() => Executing();
+        protected override (bool success, string errorText) OnProcessPausedExecuting() => Executing();
 
         /// <summary>
         /// Обрабатывает завершение процесса, возвращает признак того, что задача
@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
         /// </summary>
         /// <returns>Признак того, что задача <see cref="RegisterObjectsAction"/> должна выполняться
         /// в методе <see cref="ITaskAction.Execute"/>.</returns>
-        protected override (bool NeedExecute, string ErrorMessage) OnProcessCompletedExecuting() => Executing();
+        protected override (bool success, string errorText) OnProcessCompletedExecuting() => Executing();
 
         /// <summary>
         /// Обрабатывает прерывание процесса, возвращает признак того, что задача
@@ -82,12 +82,12 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
         /// </summary>
         /// <returns>Признак того, что задача <see cref="RegisterObjectsAction"/> должна выполняться
         /// в методе <see cref="ITaskAction.Execute"/>.</returns>
-        protected override (bool NeedExecute, string ErrorMessage) OnProcessTerminatedExecuting() => Executing();
+        protected override (bool success, string errorText) OnProcessTerminatedExecuting() => Executing();
 
         /// <summary>
         /// Выполняет регистрацию объектов.
         /// </summary>
-        protected override (bool NeedExecute, string ErrorMessage) Executing()
+        protected override (bool success, string errorText) Executing()
         {
             // Runs in every process state, including paused, completed and terminated, since all
             // handlers call Executing.

@@ -42,17 +42,17 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
 		public RegisterPredefinedExecutorActionData Data => (RegisterPredefinedExecutorActionData)base.Data;
 
 		/// <inheritdoc />
-		protected override (bool Success, string Message) OnProcessPausedExecuting() => Executing();
+		protected override (bool success, string errorText) OnProcessPausedExecuting() => Executing();
 
 		/// <inheritdoc />
-		protected override (bool Success, string Message) OnProcessCompletedExecuting() => Executing();
+		protected override (bool success, string errorText) OnProcessCompletedExecuting() => Executing();
 
 		/// <inheritdoc />
-		protected override (bool Success, string Message) OnProcessTerminatedExecuting() => Executing();
+		protected override (bool success, string errorText) OnProcessTerminatedExecuting() => Executing();
 
 		/// <inheritdoc />
 		[NotNull]
-		protected override (bool Success, string Message) Executing()
+		protected override (bool success, string errorText) Executing()
 		{
 			// Every process outcome (pause, completion, termination and normal execution) stores
 			// the same predefined executors for the process. The task therefore always reports

@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
 		#endregion
 
 		/// <inheritdoc />
-		protected override (bool Success, string Message) Executing()
+		protected override (bool success, string errorText) Executing()
 		{
 			var connection = Data.Connection;
 			// A task without a process cannot start anything, so it fails at once instead of
