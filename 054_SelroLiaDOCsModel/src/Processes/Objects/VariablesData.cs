@@ -33,6 +33,16 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 		/// </summary>
 		public ProcessVariableCollection Variables { get; set; }
 
+		/// <summary>
+		/// A copy with its own copy of the variables, so edits to one do not reach the other.
+		/// </summary>
+		public VariablesData Clone()
+		{
+			var copy = Connection == null ? new VariablesData() : new VariablesData(Connection);
+			copy.Variables = (ProcessVariableCollection)Variables?.Clone();
+			return copy;
+		}
+
 		#region IXmlSerializable Members
 
 		XmlSchema IXmlSerializable.GetSchema()

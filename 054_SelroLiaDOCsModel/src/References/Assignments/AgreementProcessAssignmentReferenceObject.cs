@@ -10,7 +10,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
         /// </summary>
         protected override bool IsAlwaysCompleteTask => true;
 
-        public override AssignmentAcceptType AcceptType => AssignmentAcceptType.Single;
+        public override AssignmentAcceptType AcceptType => AssignmentAcceptType.FirstExecutor;
 
         protected override bool SaveSingleExecutor => false;
 

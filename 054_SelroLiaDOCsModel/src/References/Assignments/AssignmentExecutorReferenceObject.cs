@@ -269,7 +269,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
             }
         }
 
-        public bool IsCancelled => StatusType == AssignmentStatus.Canceled;
+        public bool IsCancelled => StatusType == AssignmentStatus.Cancelled;
 
         public ProcessAssignmentReferenceObject Assignment => (ProcessAssignmentReferenceObject)MasterObject;
 
@@ -313,10 +313,10 @@ namespace SelroLia.DOCs.Model.References.Assignments
                 // into Postponed, bypassing the shared transition table.
                 if( !_isEvreTro )
                 {
-                    if( oldValue == AssignmentStatus.Postponed )
+                    if( oldValue == AssignmentStatus.Suspended )
                         return false;
 
-                    if( status == AssignmentStatus.Postponed )
+                    if( status == AssignmentStatus.Suspended )
                         return true;
                 }
 
@@ -346,7 +346,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
                     _changeDateAccess = now;
                     switch( StatusType )
                     {
-                        case AssignmentStatus.Accepted:
+                        case AssignmentStatus.InProgress:
                             AcceptDate.Value = now;
                             break;
 

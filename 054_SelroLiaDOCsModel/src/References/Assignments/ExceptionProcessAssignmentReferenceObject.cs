@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
         /// <summary>
         /// Acceptance is Single only when there is exactly one executor.
         /// </summary>
-        public override AssignmentAcceptType AcceptType => Executors.AsList.Count == 1 ? AssignmentAcceptType.Single : AssignmentAcceptType.Multiple;
+        public override AssignmentAcceptType AcceptType => Executors.AsList.Count == 1 ? AssignmentAcceptType.FirstExecutor : AssignmentAcceptType.AllExecutors;
         
         protected override bool IsAlwaysCompleteTask => true;
 

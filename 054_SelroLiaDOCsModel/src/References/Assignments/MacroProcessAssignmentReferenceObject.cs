@@ -8,7 +8,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
     /// </summary>
     public class MacroProcessAssignmentReferenceObject : ProcessAssignmentReferenceObject, ISupportMacroTask, ISupportTask
     {
-        public override AssignmentAcceptType AcceptType => AssignmentAcceptType.Always;
+        public override AssignmentAcceptType AcceptType => AssignmentAcceptType.Auto;
 
         protected override bool IsAlwaysCompleteTask => true;
 

@@ -40,7 +40,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 	{
 		private static readonly AssignmentStatus[] _checkStatuses = new AssignmentStatus[]
 		{
-			AssignmentStatus.Draft, AssignmentStatus.WithoutProcessing,
+			AssignmentStatus.Draft, AssignmentStatus.New,
 		};
 
 		private bool _needCheckStatus;
@@ -232,7 +232,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			switch (StatusType)
 			{
 				case AssignmentStatus.Completed:
-				case AssignmentStatus.Canceled:
+				case AssignmentStatus.Cancelled:
 				case AssignmentStatus.Rejected:
 					return true;
 			}
@@ -302,7 +302,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 						executor = reference.StorageExecutor;
 						break;
 
-					case AssignmentStatus.Canceled:
+					case AssignmentStatus.Cancelled:
 					case AssignmentStatus.Rejected:
 						break;
 
@@ -345,7 +345,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 		private static bool IsCompleted(AssignmentStatus status)
 		{
-			return status == AssignmentStatus.Completed || status == AssignmentStatus.Canceled;
+			return status == AssignmentStatus.Completed || status == AssignmentStatus.Cancelled;
 		}
 
 		protected override bool IsCurrentUserHasRoleByCredentials(out User credentialOwner)
@@ -385,7 +385,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 			AssignmentStatus statusType = StatusType;
 
-			if (statusType == AssignmentStatus.WithoutProcessing)
+			if (statusType == AssignmentStatus.New)
 				return true;
 
 			// Outside an edit, or in a status that is not open, only the WithoutProcessing case
@@ -415,7 +415,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			{
 				case AssignmentStatus.InProgress:
 				case AssignmentStatus.Suspended:
-				case AssignmentStatus.ToElaborate:
+				case AssignmentStatus.NeedElaboration:
 				case AssignmentStatus.Draft:
 					return true;
 			}
@@ -427,7 +427,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 		protected override bool ValidateAccept(bool throwOnError, bool reload = true)
 		{
-			if (StatusType != AssignmentStatus.WithoutProcessing || !IsExecutorCurrentUser(s => s == AssignmentStatus.WithoutProcessing))
+			if (StatusType != AssignmentStatus.New || !IsExecutorCurrentUser(s => s == AssignmentStatus.New))
 			{
 				if (throwOnError)
 					throw new InvalidOperationException(DOCs.Resources.Strings.Messages.AssignmentIsAcceptedOrRejectedError);
@@ -444,7 +444,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			User currentUser = Connection.ClientView.GetUser();
 			User executor = currentUser;
 
-			if (AcceptType == AssignmentAcceptType.ToOneOfTheExecutors)
+			if (AcceptType == AssignmentAcceptType.FirstExecutor)
 			{
 				// The executor who matches the current user directly is preferred; one whose
 				// rights the user shares is the fallback. With neither, every executor is canceled
@@ -456,7 +456,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 				foreach (AssignmentExecutorReferenceObject e in Executors)
 				{
-					AssignmentStatus status = AssignmentStatus.Canceled;
+					AssignmentStatus status = AssignmentStatus.Cancelled;
 
 					if (e.StorageExecutor == storageExecutor)
 					{
@@ -566,7 +566,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			var status = StatusType;
 			// Only a system connection may cancel, and only from WithoutProcessing, InProgress or
 			// Suspended; dependent cancellation is never allowed.
-			var result = (status == AssignmentStatus.WithoutProcessing || status == AssignmentStatus.InProgress || status == AssignmentStatus.Suspended) && Connection.IsSystem;
+			var result = (status == AssignmentStatus.New || status == AssignmentStatus.InProgress || status == AssignmentStatus.Suspended) && Connection.IsSystem;
 
 			if (!result && throwOnError)
 				throw new InvalidOperationException(DOCs.Resources.Strings.Messages.CantChangeAssignmentStateError);
@@ -574,7 +574,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			return result;
 		}
 
-		protected override void OnCancel(CancellationActionOnDependentAssignments action = CancellationActionOnDependentAssignments.None, bool isDependent = false, string comment = null, DescriptionFormatType detailedFormat = DescriptionFormatType.Raw, string detailedDescription = null)
+		protected override void OnCancel(CancellationActionOnDependentAssignments action = CancellationActionOnDependentAssignments.RemoveLinkDependentAssignments, bool isDependent = false, string comment = null, DescriptionFormatType detailedFormat = DescriptionFormatType.Text, string detailedDescription = null)
 		{
 			// Executor entries that are still open are canceled before the base cancellation runs;
 			// finished ones keep their status.
@@ -584,17 +584,17 @@ namespace SelroLia.DOCs.Model.References.Assignments
 				{
 					var status = e.StatusType;
 
-					if (status == AssignmentStatus.WithoutProcessing || status == AssignmentStatus.InProgress || status == AssignmentStatus.Suspended)
-						e.StatusType = AssignmentStatus.Canceled;
+					if (status == AssignmentStatus.New || status == AssignmentStatus.InProgress || status == AssignmentStatus.Suspended)
+						e.StatusType = AssignmentStatus.Cancelled;
 				});
 			}
 
 			base.OnCancel(action, isDependent, comment, detailedFormat, detailedDescription);
 		}
 
-		internal static void CancelInternal(ICollection<ProcessAssignmentReferenceObject> assignments, DescriptionFormatType detailedFormat = DescriptionFormatType.Raw, string detailedDescription = null)
+		internal static void CancelInternal(ICollection<ProcessAssignmentReferenceObject> assignments, DescriptionFormatType detailedFormat = DescriptionFormatType.Text, string detailedDescription = null)
 		{
-			Cancel(assignments.ToArray<AssignmentReferenceObject>(), CancellationActionOnDependentAssignments.None, false, false, null, detailedFormat, detailedDescription);
+			Cancel(assignments.ToArray<AssignmentReferenceObject>(), CancellationActionOnDependentAssignments.RemoveLinkDependentAssignments, false, false, null, detailedFormat, detailedDescription);
 		}
 
 		// выполняет часть операции по принудительному завершению, сделано для расширяемости
@@ -623,11 +623,11 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 			switch (StatusType)
 			{
-				case AssignmentStatus.WithoutProcessing:
+				case AssignmentStatus.New:
 					// A task meant for one of the executors must be accepted first; with
 					// acceptance by all executors it can be completed straight from
 					// WithoutProcessing.
-					if (AcceptType == AssignmentAcceptType.ToOneOfTheExecutors)
+					if (AcceptType == AssignmentAcceptType.FirstExecutor)
 					{
 						if (throwOnError)
 							throw new InvalidOperationException(DOCs.Resources.Strings.Messages.AssignmentNotAcceptedError);
@@ -667,7 +667,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			// With several executors, or acceptance required from all of them, the task completes
 			// only once every executor entry is Completed or Canceled; a lone executor completes
 			// it at once.
-			if (AcceptType == AssignmentAcceptType.ToAllExecutors || Executors.AsList.Count > 1)
+			if (AcceptType == AssignmentAcceptType.AllExecutors || Executors.AsList.Count > 1)
 			{
 				if (Executors.AsList.All(e => IsCompleted(e.StatusType)))
 					StatusType = AssignmentStatus.Completed;
@@ -745,8 +745,8 @@ namespace SelroLia.DOCs.Model.References.Assignments
 					{
 						var status = e.StatusType;
 
-						if (status == AssignmentStatus.WithoutProcessing || status == AssignmentStatus.InProgress || status == AssignmentStatus.Suspended)
-							e.StatusType = AssignmentStatus.Canceled;
+						if (status == AssignmentStatus.New || status == AssignmentStatus.InProgress || status == AssignmentStatus.Suspended)
+							e.StatusType = AssignmentStatus.Cancelled;
 					});
 				}
 
@@ -760,7 +760,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 		#region Reject
 		protected override bool ValidateReject(bool throwOnError)
 		{
-			if (StatusType != AssignmentStatus.WithoutProcessing || !IsExecutorCurrentUser(s => s == AssignmentStatus.WithoutProcessing))
+			if (StatusType != AssignmentStatus.New || !IsExecutorCurrentUser(s => s == AssignmentStatus.New))
 			{
 				if (throwOnError)
 					throw new InvalidOperationException(DOCs.Resources.Strings.Messages.CantChangeAssignmentStateError);
@@ -1153,12 +1153,12 @@ namespace SelroLia.DOCs.Model.References.Assignments
 						// Draft may move only to a status between WithoutProcessing and
 						// InProgress, inclusive, in enum order; other targets from Draft are
 						// refused.
-						if (newValue >= AssignmentStatus.WithoutProcessing && newValue <= AssignmentStatus.InProgress)
+						if (newValue >= AssignmentStatus.New && newValue <= AssignmentStatus.InProgress)
 							return true;
 						break;
 
-					case AssignmentStatus.WithoutProcessing:
-						if (newValue == AssignmentStatus.InProgress || newValue == AssignmentStatus.Completed || newValue == AssignmentStatus.Canceled || newValue == AssignmentStatus.Rejected)
+					case AssignmentStatus.New:
+						if (newValue == AssignmentStatus.InProgress || newValue == AssignmentStatus.Completed || newValue == AssignmentStatus.Cancelled || newValue == AssignmentStatus.Rejected)
 							return true;
 						break;
 
@@ -1166,19 +1166,19 @@ namespace SelroLia.DOCs.Model.References.Assignments
 						// From InProgress any status from Completed through ToElaborate, in enum
 						// order, is allowed, so suspending, completing, cancelling, rejecting and
 						// sending for elaboration all pass here.
-						if (newValue >= AssignmentStatus.Completed && newValue <= AssignmentStatus.ToElaborate)
+						if (newValue >= AssignmentStatus.Completed && newValue <= AssignmentStatus.NeedElaboration)
 							return true;
 						break;
 
 					case AssignmentStatus.Suspended:
-						if (newValue == AssignmentStatus.InProgress || newValue == AssignmentStatus.Canceled)
+						if (newValue == AssignmentStatus.InProgress || newValue == AssignmentStatus.Cancelled)
 							return true;
 						break;
 
-					case AssignmentStatus.ToElaborate:
+					case AssignmentStatus.NeedElaboration:
 						// From ToElaborate only statuses from Completed through Canceled, in enum
 						// order, are allowed.
-						if (newValue >= AssignmentStatus.Completed && newValue <= AssignmentStatus.Canceled)
+						if (newValue >= AssignmentStatus.Completed && newValue <= AssignmentStatus.Cancelled)
 							return true;
 						break;
 				}

@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
         {
             // A single executor lets anyone accept; zero or several executors restrict acceptance
             // to the listed executors.
-            get { return Executors.AsList.Count != 1 ? AssignmentAcceptType.Executors : AssignmentAcceptType.All; }
+            get { return Executors.AsList.Count != 1 ? AssignmentAcceptType.AllExecutors : AssignmentAcceptType.Auto; }
         }
 
         protected override bool IsAlwaysCompleteTask

@@ -17,9 +17,9 @@ namespace SelroLia.DOCs.Model.References.Assignments
                 // Open acceptance applies only to a single executor on a work state without custom
                 // acceptance.
                 if (Executors.AsList.Count == 1 && Data.State is WorkObject work && !work.CustomAccept)
-                    return AssignmentAcceptType.All;
+                    return AssignmentAcceptType.Auto;
 
-                return AssignmentAcceptType.Executors;
+                return AssignmentAcceptType.AllExecutors;
             }
         }
 
