@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 		private void CheckAccess()
 		{
 			if (Reference.PrototypeMode &&
-				!AccessRights.IsCommandAllowed(Reference.Connection, AccessType.System.DevelopmentCommonPrototypeLinearBusinessProcesses))
+				!AccessRights.IsCommandAllowed(Reference.Connection, SelroLia.DOCs.Model.Access.AccessType.System.DevelopmentCommonPrototypeLinearBusinessProcesses))
 			{
 				throw new InvalidOperationException(SelroLia.DOCs.Model.Processes.Resources.Strings.Texts.NotAccessDevelopmentCommonPrototypeLinearBusinessProcessesError);
 			}

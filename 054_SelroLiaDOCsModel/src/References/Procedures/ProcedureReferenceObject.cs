@@ -2149,7 +2149,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
                 // copied object to its original for this thread. Init throws if a map is already
                 // open on the same thread, so these calls must not be nested.
                 CreateCopyManager.Init();
-                newState = state.CreateCopy(procedure.ProcedureStatesLink) as StateObject;
+                newState = state.CreateCopy((OneToManyTable)procedure.ProcedureStatesLink) as StateObject;
                 cloningMap = CreateCopyManager.Dispose();
                 if (state is ISupportDialogs supportDialogs)
                 {
@@ -2234,7 +2234,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 
             foreach (var decoration in objects.OfType<DecoratorObject>())
             {
-                var item = decoration.CreateCopy(procedure.ProcedureDecorationsLink) as DecoratorObject;
+                var item = decoration.CreateCopy((OneToManyTable)procedure.ProcedureDecorationsLink) as DecoratorObject;
                 item.EndChanges();
                 minXofAllStates = Math.Min(minXofAllStates, item.X);
                 minYofAllStates = Math.Min(minYofAllStates, item.Y);
@@ -2284,7 +2284,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
             {
                 StateObject beginInProcedure = procedure.ProcedureStatesReference.CreateReferenceObject(procedure.ProcedureStatesReference.Classes.Find(StateTypes.Keys.Begin));
 
-                var item = branch.CreateCopy(beginInProcedure.BranchesLink) as BranchObject;
+                var item = branch.CreateCopy((OneToManyTable)beginInProcedure.BranchesLink) as BranchObject;
                 // Redirects the copied begin branch to the copy of its target. When no copy
                 // exists, the target Guid is left unchanged.
                 if (states.TryGetValue(branch.TargetState, out var val))
@@ -2351,7 +2351,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 
                 original.BeginChanges();
 
-                var branchInProcedure = branch.CreateCopy(original.BranchesLink) as BranchObject;
+                var branchInProcedure = branch.CreateCopy((OneToManyTable)original.BranchesLink) as BranchObject;
                 branchInProcedure.SetTargetState(endInProcedure);
 
                 branchInProcedure.EndChanges();
