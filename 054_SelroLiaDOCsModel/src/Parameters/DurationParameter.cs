@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.Model.Parameters
 		/// String data from the server is parsed into an offset before storing; other data forms go
 		/// to the base.
 		/// </summary>
-		protected override void UpdateValue(DynamicData data)
+		protected internal override void UpdateValue(DynamicData data)
 		{
 			var StringData = data as StringDynamicData;
 			if (StringData != null)
@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.Model.Parameters
 			}
 		}
 
-		protected override void UpdateValue(FrozenDynamicDataColumn dataColumn, int row)
+		protected internal override void UpdateValue(FrozenDynamicDataColumn dataColumn, int row)
 		{
 			var typedDataColumn = dataColumn as FrozenDynamicDataColumn<string>;
 			if (typedDataColumn != null)
@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.Model.Parameters
 		/// Returns true, storing nothing, when the cell is null and the parameter is not nullable;
 		/// otherwise stores the parsed value and returns false.
 		/// </summary>
-		protected override bool UpdateValueIfNotNull(FrozenDynamicDataColumn dataColumn, int row)
+		protected internal override bool UpdateValueIfNotNull(FrozenDynamicDataColumn dataColumn, int row)
 		{
 			var typedDataColumn = dataColumn as FrozenDynamicDataColumn<string>;
 			if (typedDataColumn != null)

@@ -169,7 +169,7 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 			this._value = newValue;
 			// Null here means equal to the type's default value. For example, assigning 0 to an
 			// int variable marks it as null, and WriteXml will then write no content for it.
-			this._isNull = TypesHelper.IsDefaultTValue<T>(newValue);
+			this._isNull = TypesHelper.IsDefaultValue(newValue);
 		}
 
 		#endregion // ProcessVariable Members
@@ -230,7 +230,7 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 			try
 			{
 				this._value = (T)this.DeserializeValue(tmp.Item1);
-				this._isNull = TypesHelper.IsDefaultTValue(this._value);
+				this._isNull = TypesHelper.IsDefaultValue(this._value);
 				this._serializedValue = null;
 			}
 			catch
@@ -457,7 +457,7 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 
 			result.Name			 = name;
 			// A null value is replaced by the type's variable default value, not by the CLR null.
-			result.Value		 = value == null ? TypesHelper.GetVariableDefaultValue(type) : value;
+			result.Value		 = value == null ? TypesHelper.GetDOCsDefaultValue(type) : value;
 			result.ReferenceGuid = referenceGuid;
 
 			return result;
@@ -469,9 +469,9 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 			{
 				case ProcessVariableType.String:
 					return ProcessVariable.Types.String;
-				case ProcessVariableType.Int:
+				case ProcessVariableType.Integer:
 					return ProcessVariable.Types.Int;
-				case ProcessVariableType.Int64:
+				case ProcessVariableType.Long:
 					return ProcessVariable.Types.Int64;
 				case ProcessVariableType.DateTime:
 					return ProcessVariable.Types.DateTime;
@@ -489,11 +489,11 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 					return ProcessVariable.Types.ReferenceObject;
 				case ProcessVariableType.HierarchyLink:
 					return ProcessVariable.Types.HierarchyLink;
-				case ProcessVariableType.DateTimeParameterOffset:
+				case ProcessVariableType.Duration:
 					return ProcessVariable.Types.DateTimeParameterOffset;
-				case ProcessVariableType.ReferenceInfo:
+				case ProcessVariableType.Reference:
 					return ProcessVariable.Types.ReferenceInfo;
-				case ProcessVariableType.ClassObject:
+				case ProcessVariableType.Class:
 					return ProcessVariable.Types.ClassObject;
 				case ProcessVariableType.Stage:
 					return ProcessVariable.Types.Stage;

@@ -819,6 +819,8 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 
 		private static Type ParseType( string name )
 		{
+			Type type = Type.GetType( name, false );
+
 			// Если тип не найден и имя содержит сборку System.Private.CoreLib, ищем тип по имени без сборки.
 			if ( type == null && name.EndsWith( ", System.Private.CoreLib" ) )
 				type = Type.GetType( name.Substring( 0, name.IndexOf( ',' ) ) );

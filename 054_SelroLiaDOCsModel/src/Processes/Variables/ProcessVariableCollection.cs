@@ -279,6 +279,32 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 			SetChanged(false);
 		}
 
+		/// <summary>
+		/// The variable of the name, or null.
+		/// </summary>
+		public new ProcessVariable Find(string variableName)
+		{
+			return (ProcessVariable)base.Find(variableName);
+		}
+
+		public new ProcessVariableCollection Clone()
+		{
+			return new ProcessVariableCollection(this);
+		}
+
+		/// <summary>
+		/// A copy of the variables and the context; the related contexts' collections are copied
+		/// only when asked for.
+		/// </summary>
+		public ProcessVariableCollection Clone(bool withRelatedCollections)
+		{
+			var clone = new ProcessVariableCollection(this);
+			if (!withRelatedCollections)
+				clone._relatedCollections.Clear();
+
+			return clone;
+		}
+
 		protected override VariableCollection CloneCore()
 		{
 			return new ProcessVariableCollection(this);

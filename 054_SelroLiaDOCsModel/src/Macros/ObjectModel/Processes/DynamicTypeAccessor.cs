@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Processes
 		private object _proxy;
 		private bool _isProxyEmpty;
 
-		internal DynamicTypeAccessor(DynamicType dynamicType, MacroContext context, Language language)
+		internal DynamicTypeAccessor(Model.Processes.Variables.DynamicType dynamicType, MacroContext context, Language language)
 		{
 			DynamicType = dynamicType;
 			Context = context;
@@ -25,7 +25,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Processes
 
         #region Свойства и методы
 
-        internal DynamicType DynamicType { get; }
+        internal Model.Processes.Variables.DynamicType DynamicType { get; }
 
 		internal MacroContext Context { get; }
 
