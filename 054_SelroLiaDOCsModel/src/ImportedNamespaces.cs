@@ -685,3 +685,19 @@ namespace SelroLia.DOCs.Resources.Images.ProcessEventsSelroLia.DOCs.Model
 namespace Native
 {
 }
+
+namespace SelroLia.DOCs.Model.Reports
+{
+}
+
+namespace SelroLia.DOCs.Model.Events
+{
+}
+
+namespace SelroLia.DOCs.Model.Notification.Mail
+{
+}
+
+namespace SelroLia.DOCs.Model.Search.ImmediateFiltering
+{
+}

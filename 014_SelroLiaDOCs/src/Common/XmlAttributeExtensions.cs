@@ -36,21 +36,6 @@ namespace SelroLia.DOCs.Common
 		}
 
 		/// <summary>
-		/// The attribute as a member of the enum (by name or number, case ignored); defaultValue when
-		/// the attribute is absent, empty or names no member.
-		/// </summary>
-		public static T GetEnumAttribute<T>(this XmlReader reader, string name, T defaultValue)
-			where T : struct
-		{
-			var value = reader.GetAttribute(name);
-
-			if (string.IsNullOrEmpty(value))
-				return defaultValue;
-
-			return System.Enum.TryParse(value, true, out T result) ? result : defaultValue;
-		}
-
-		/// <summary>
 		/// Writes the attribute when value has one; a null value writes nothing.
 		/// </summary>
 		public static void WriteNullableBoolAttribute(this XmlWriter writer, string name, bool? value)

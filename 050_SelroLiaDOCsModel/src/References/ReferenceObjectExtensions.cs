@@ -1085,6 +1085,24 @@ namespace SelroLia.DOCs.Model.References
         }
 
         /// <summary>
+        /// Takes the actual copy of the object for editing (<see cref="TryActualBeginChanges{TReferenceObject}(ref TReferenceObject, out string, ClassObject, bool)"/>,
+        /// the copy used comes back through <paramref name="referenceObject"/>), calls the action and
+        /// ends the changes (<see cref="TryEndChanges{TReferenceObject}"/>); an object that can't be
+        /// taken for editing throws with the reason.
+        /// </summary>
+        public static void ModifyActual<TReferenceObject>(ref TReferenceObject referenceObject, Action<TReferenceObject> action, bool unlock = false)
+            where TReferenceObject : ReferenceObject
+        {
+            if (referenceObject == null)
+                throw new ArgumentNullException(nameof(referenceObject));
+
+            if (!TryActualBeginChanges(ref referenceObject, out string message, null, unlock))
+                throw new InvalidOperationException(message);
+
+            referenceObject.TryEndChanges(action);
+        }
+
+        /// <summary>
         /// Modifies the object if he have <see cref="ReferenceObject.BeginChanges()" /> by calling the specified action and then ends the changes. 
         /// If the changes are cancelled with exception, then the changes are also cancelled.
         /// </summary>

@@ -163,11 +163,27 @@ namespace SelroLia.DOCs.Model.References
 		}
 
 		/// <summary>
-		/// Справочник указанного типа (специальный справочник системы).
+		/// Справочник указанного типа (специальный справочник системы); с autoLoadAndCache он
+		/// создаётся, если его ещё нет, и остаётся в хранилище, без него – только уже имеющийся
+		/// (или null).
 		/// </summary>
-		public TReference Get<TReference>(bool throwOnError = true) where TReference : Reference
+		public TReference Get<TReference>(bool autoLoadAndCache = true) where TReference : Reference
 		{
-			return (TReference)Get(ReferenceManager.GetReferenceGuid<TReference>(), true, true, throwOnError);
+			return (TReference)Get(ReferenceManager.GetReferenceGuid<TReference>(), autoLoadAndCache, true, true);
+		}
+
+		public ValueTask<TReference> GetAsync<TReference>(bool autoLoadAndCache = true, CancellationToken token = default) where TReference : Reference
+		{
+			token.ThrowIfCancellationRequested();
+			return new ValueTask<TReference>(Get<TReference>(autoLoadAndCache));
+		}
+
+		/// <summary>
+		/// Справочник указанного типа, если он уже есть в хранилище; иначе null.
+		/// </summary>
+		public TReference Find<TReference>() where TReference : Reference
+		{
+			return (TReference)Get(ReferenceManager.GetReferenceGuid<TReference>(), false, true, false);
 		}
 
 		/// <summary>

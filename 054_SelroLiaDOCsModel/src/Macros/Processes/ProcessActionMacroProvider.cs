@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
         /// </summary>
         private T CreateMailTask<T>(Func<ProcessMailTask, MacroContext, T> creator)
         {
-            if (this.Data.Process.TaskSendMode != TaskSendMode.MailMessages)
+            if (this.Data.Process.TaskSendMode != TaskSendMode.MailTasks)
             {
                 return default(T);
             }

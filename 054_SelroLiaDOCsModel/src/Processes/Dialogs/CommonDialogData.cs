@@ -99,7 +99,7 @@ namespace SelroLia.DOCs.Model.Processes.Dialogs
                     var variable = variables.Find(group.Value);
 
                     if (variable != null)
-                        return "UserColumnLayoutControl" + variable.GetUniName(!useOwner);
+                        return "UserColumnLayoutControl" + BaseVariablesHelper.GetUniName(variable, !useOwner);
                 }
 
                 // A variable reference that cannot be resolved is kept as a bracketed name, so the

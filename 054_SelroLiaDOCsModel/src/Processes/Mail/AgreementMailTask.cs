@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.Model.Processes.Mail
 
         public override MailTaskAcceptType AcceptType
         {
-            get { return MailTaskAcceptType.Executor; }
+            get { return MailTaskAcceptType.AllExecutors; }
         }
 
         /// <summary>

@@ -208,7 +208,7 @@ namespace SelroLia.DOCs.Model.Processes.Mail
         /// <summary>
         /// Mutable public array: changing its items changes every filter that uses it.
         /// </summary>
-        public static readonly MailTaskStatus[] ExecutingStatuses = new[] { MailTaskStatus.Sent, MailTaskStatus.Accepted, MailTaskStatus.Suspended };
+        public static readonly MailTaskStatus[] ExecutingStatuses = new[] { MailTaskStatus.New, MailTaskStatus.InProgress, MailTaskStatus.Suspended };
 
         /// <summary>
         /// A single static queue is shared by all accounts and callers.

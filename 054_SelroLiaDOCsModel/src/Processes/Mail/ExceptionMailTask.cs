@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.Model.Processes.Mail
         {
             // With exactly one recipient that recipient is the executor; with none or several the
             // task is accepted as a supervisor.
-            get { return To.Count == 1 ? MailTaskAcceptType.Executor : MailTaskAcceptType.Supervisor; }
+            get { return To.Count == 1 ? MailTaskAcceptType.AllExecutors : MailTaskAcceptType.FirstExecutor; }
         }
 
         protected override bool IsAlwaysCompleteTask

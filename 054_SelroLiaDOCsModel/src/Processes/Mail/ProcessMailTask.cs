@@ -170,7 +170,7 @@ namespace SelroLia.DOCs.Model.Processes.Mail
             {
                 yield return license;
             }
-            yield return LicenseFunction.Processes;
+            yield return LicenseFunction.RunProcesses;
         }
 
         /// <summary>
@@ -207,7 +207,7 @@ namespace SelroLia.DOCs.Model.Processes.Mail
         /// <param name="storage">
         /// Хранилище ссылочных объектов.
         /// </param>
-        protected sealed override void SetReferencesStorage(ReferencesStorage storage)
+        protected internal sealed override void SetReferencesStorage(ReferencesStorage storage)
         {
             _storage = storage;
         }
@@ -249,7 +249,7 @@ namespace SelroLia.DOCs.Model.Processes.Mail
 
             // Attachments are editable only while the task is a draft or still in the created
             // status.
-            if (!IsDraft && Status != MailTaskStatus.Created)
+            if (!IsDraft && Status != MailTaskStatus.New)
             {
                 return false;
             }
@@ -349,7 +349,7 @@ namespace SelroLia.DOCs.Model.Processes.Mail
 
             // Only a manual accept by a single-executor task records the user as the predefined
             // executor for its state; automatic acceptance skips this.
-            if (SaveSingleExecutor && AcceptType == MailTaskAcceptType.Manual)
+            if (SaveSingleExecutor && AcceptType == MailTaskAcceptType.FirstExecutor)
             {
                 ProcessReferenceObject process = Data.Process;
                 if (process != null)
@@ -881,7 +881,7 @@ namespace SelroLia.DOCs.Model.Processes.Mail
             {
                 // Only users who want immediate mail and have an address are added, each address
                 // at most once.
-                if ((executor.User.MailSendMode == MailSendMode.OnceImmediatelyWithMessageAndLink || executor.User.MailSendMode == MailSendMode.OneImmediately) && !string.IsNullOrEmpty(executor.User.Email) &&
+                if ((executor.User.MailSendMode == MailSendMode.EMail || executor.User.MailSendMode == MailSendMode.All) && !string.IsNullOrEmpty(executor.User.Email) &&
                     !Emails.Any(e => e.Address == executor.User.Email))
                 {
                     Emails.Add(new EMailAddress(executor.User.Email, executor.User.FullName));

@@ -199,7 +199,7 @@ namespace SelroLia.DOCs.Model.Processes.Mail
         {
             // Both a non-process item and an unset process guid come out as Guid.Empty. The two
             // cases cannot be told apart from the field value.
-            value = (item as ProcessMailTask)?.Data.ProcessGuid ?? Guid.Empty;
+            value = (item as ProcessMailTask)?.Data.ProcessGuid ?? System.Guid.Empty;
             return true; // Сейчас всегда true
         }
 
@@ -212,19 +212,19 @@ namespace SelroLia.DOCs.Model.Processes.Mail
 
         private static bool TryGetProcedureGuid(MailItem item, out object value)
         {
-            value = (item as ProcessMailTask)?.Data.Procedure?.Guid ?? Guid.Empty;
+            value = (item as ProcessMailTask)?.Data.Procedure?.Guid ?? System.Guid.Empty;
             return true; // Сейчас всегда true
         }
 
         private static bool TryGetActiveActionGuid(MailItem item, out object value)
         {
-            value = (item as ProcessMailTask)?.Data.ActiveActionGuid ?? Guid.Empty;
+            value = (item as ProcessMailTask)?.Data.ActiveActionGuid ?? System.Guid.Empty;
             return true; // Сейчас всегда true
         }
 
         private static bool TryGetProcessActionGuid(MailItem item, out object value)
         {
-            value = (item as ProcessMailTask)?.Data.ProcessActionGuid ?? Guid.Empty;
+            value = (item as ProcessMailTask)?.Data.ProcessActionGuid ?? System.Guid.Empty;
             return true; // Сейчас всегда true
         }
 
@@ -236,7 +236,7 @@ namespace SelroLia.DOCs.Model.Processes.Mail
 
         private static bool TryGetStateGuid(MailItem item, out object value)
         {
-            value = (item as ProcessMailTask)?.Data.StateGuid ?? Guid.Empty;
+            value = (item as ProcessMailTask)?.Data.StateGuid ?? System.Guid.Empty;
             return true; // Сейчас всегда true
         }
 

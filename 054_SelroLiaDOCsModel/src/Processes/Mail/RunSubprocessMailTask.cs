@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.Model.Processes.Mail
         /// <summary>
         /// Возвращает тип принятия задачи.
         /// </summary>
-        public override MailTaskAcceptType AcceptType => To.Count == 1 ? MailTaskAcceptType.Automatic : MailTaskAcceptType.Manual;
+        public override MailTaskAcceptType AcceptType => To.Count == 1 ? MailTaskAcceptType.Auto : MailTaskAcceptType.FirstExecutor;
 
         /// <summary>
         /// Если <c>True</c>, задача будет завершена только по факту перехода

@@ -47,11 +47,11 @@ namespace SelroLia.DOCs.Model.Processes.Mail
 
                     if (state != null && !state.CustomAccept)
                     {
-                        return MailTaskAcceptType.Automatic;
+                        return MailTaskAcceptType.Auto;
                     }
                 }
 
-                return MailTaskAcceptType.Manual;
+                return MailTaskAcceptType.FirstExecutor;
             }
         }
     }

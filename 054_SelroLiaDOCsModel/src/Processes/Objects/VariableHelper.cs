@@ -8,13 +8,13 @@ using SelroLia.DOCs.Model.Processes.Events.Handlers;
 using SelroLia.DOCs.Model.Processes.Parameters;
 using SelroLia.DOCs.Model.Processes.Variables;
 
-namespace SelroLia.DOCs.Model.Processes.Objects
+namespace SelroLia.DOCs.Model.Processes.Variables
 {
 	/// <summary>
 	/// Renames or removes one process variable across dialog layouts, form descriptions, templates,
 	/// event handlers and parameter values; names compare exactly, case included.
 	/// </summary>
-	internal static class VariableHelper
+	static partial class VariableHelper
 	{
 		public static Tuple<bool, string> Replace(string dialodData, string newName, string oldName)
 		{

@@ -263,7 +263,7 @@ namespace SelroLia.DOCs.Model.Processes.Parameters
                 .Find(ProcessInitiationObject.Relations.Procedure);
             path.AddGroup(parentProceduresRelation);
             // И $ReferenceInfo$ReferenceObjectID из SlaveGroup этой связи
-            path.AddParameter(parentProceduresRelation.SlaveGroup.OneToOneParameters.Find(SystemParameterType.ParentObjectID));
+            path.AddParameter(parentProceduresRelation.SlaveGroup.OneToOneParameters.Find(SystemParameterType.ObjectId));
 
             var parentProceduresFilterTerm = new ReferenceObjectTerm(proceduresGroup)
             {

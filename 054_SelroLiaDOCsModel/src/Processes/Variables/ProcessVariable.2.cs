@@ -442,7 +442,7 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 
 	}
 
-	public static class VariableHelper
+	public static partial class VariableHelper
 	{
 		public static ProcessVariable Create(ServerConnection connection, String name, Type type, Boolean isArray, Guid referenceGuid = new Guid(), Object value = null)
 		{

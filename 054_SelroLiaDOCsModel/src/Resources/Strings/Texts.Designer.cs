@@ -2583,6 +2583,39 @@ namespace SelroLia.DOCs.Model.Processes.Resources.Strings
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to The routing table of the process gives no state to begin with.
+        /// </summary>
+        public static string RunProcessTaskAction_RoutingTable_Error
+        {
+            get
+            {
+                return ResourceManager.GetString("RunProcessTaskAction_RoutingTable_Error", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Run of a business process.
+        /// </summary>
+        public static string RunOfBusinessProcessText
+        {
+            get
+            {
+                return ResourceManager.GetString("RunOfBusinessProcessText", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The process is already running.
+        /// </summary>
+        public static string ProcessIsAlreadyRunningException
+        {
+            get
+            {
+                return ResourceManager.GetString("ProcessIsAlreadyRunningException", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Start of a business process.
         /// </summary>
         public static string WorkflowStarterName

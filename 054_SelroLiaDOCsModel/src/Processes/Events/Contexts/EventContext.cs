@@ -337,12 +337,12 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts
 					isFail = true;
 					activeAction = processActionData.ActiveAction;
 					string resolveComment = GetMacroExitComment();
-					TaskManager.CancelProcessActionTasksAsync(data.Connection, process, processActionData.ProcessActionGuid, DescriptionFormatType.PlainText, resolveComment);
+					TaskManager.CancelProcessActionTasksAsync(data.Connection, process, processActionData.ProcessActionGuid, DescriptionFormatType.Text, resolveComment);
 
 					if (processActionData is StateContextData stateActionData)
 					{
 						exceptionState = stateActionData.State;
-						exceptionState.ResolveExceptions(activeAction, Guid.Empty, DescriptionFormatType.PlainText, resolveComment);
+						exceptionState.ResolveExceptions(activeAction, Guid.Empty, DescriptionFormatType.Text, resolveComment);
 
 						EventsManager.Unregister(activeAction);
 					}

@@ -45,7 +45,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
         /// </summary>
         public void Enter(EventContext context, StateContextData data)
         {
-            this.Register();
+            Register();
             // The enter event runs under ProvideMacroExit; a false result means no object is
             // created and the state is not left here.
             if (!context.ProvideMacroExit(() => ProcessEventContext.RaiseEvent(ProcessEventsProvider.EnterPlainStateEvent, context)))
@@ -63,16 +63,16 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
         /// </summary>
         public void Exit(EventContext context, ExitStateContextData data)
         {
-            this.UpdateVariables();
-            this.UpdateLocalVariables();
-            this.SetNextObjects();
-            this.UpdateComments();
-            this.Unregister();
+            UpdateVariables();
+            UpdateLocalVariables();
+            SetNextObjects();
+            UpdateComments();
+            Unregister();
             if (!ProcessEventContext.RaiseEvent(ProcessEventsProvider.ExitStateEvent, context))
             {
                 return;
             }
-            this.ApplyChanges(data);
+            ApplyChanges(data);
             data.ActiveAction.GoTransitions(data);
         }
 
@@ -94,7 +94,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                 var referenceInfo = context.Connection.ReferenceCatalog.Find(referenceGuid);
 
                 //Если справочник не найден или не актуален - создание объекта невозможно
-                if (referenceInfo == null || referenceInfo.ActivityStatus != GroupActivityStatus.Active)
+                if (referenceInfo == null || referenceInfo.ActivityStatus != GroupActivityStatus.Normal)
                 {
                     return null;
                 }

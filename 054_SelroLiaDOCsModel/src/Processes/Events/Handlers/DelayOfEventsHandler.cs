@@ -28,7 +28,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
         /// </summary>
         public void Enter(EventContext context, StateContextData data)
         {
-            this.Register();
+            Register();
             if (!ProcessEventContext.RaiseEvent(ProcessEventsProvider.EnterStateEvent, context))
             {
                 return;
@@ -50,14 +50,14 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
         /// </summary>
         public void Exit(EventContext context, ExitStateContextData data)
         {
-            this.UpdateLocalVariables();
-            this.UpdateComments();
-            this.Unregister();
+            UpdateLocalVariables();
+            UpdateComments();
+            Unregister();
             if (!ProcessEventContext.RaiseEvent(ProcessEventsProvider.ExitStateEvent, context))
             {
                 return;
             }
-            this.ApplyChanges(data);
+            ApplyChanges(data);
             data.ActiveAction.GoTransitions(data);
         }
     }

@@ -123,10 +123,10 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 				// With UserSettings the user's own mode chooses the channel. PassedByProfile or
 				// Both on the message forces the e-mail channel for every user, and a user without
 				// an e-mail address gets nothing on this channel.
-				if ((messageObject.MailSendMode == MailSendMode.UserSettings &&
-						(user.MailSendMode == MailSendMode.PassedByProfile || user.MailSendMode == MailSendMode.Both)) ||
-					(messageObject.MailSendMode == MailSendMode.PassedByProfile ||
-						messageObject.MailSendMode == MailSendMode.Both))
+				if ((messageObject.MailSendMode == MailSendMode.Default &&
+						(user.MailSendMode == MailSendMode.EMail || user.MailSendMode == MailSendMode.All)) ||
+					(messageObject.MailSendMode == MailSendMode.EMail ||
+						messageObject.MailSendMode == MailSendMode.All))
 				{
 					if (!string.IsNullOrEmpty(user.Email))
 						mailMessage.To.Add(new EMailAddress(user.Email));
@@ -134,10 +134,10 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 
 				// The same rule applies to the in-system channel: PassedByRole or Both, either on
 				// the message or on the user under UserSettings.
-				if ((messageObject.MailSendMode == MailSendMode.UserSettings &&
-						(user.MailSendMode == MailSendMode.PassedByRole || user.MailSendMode == MailSendMode.Both)) ||
-					(messageObject.MailSendMode == MailSendMode.PassedByRole ||
-						messageObject.MailSendMode == MailSendMode.Both))
+				if ((messageObject.MailSendMode == MailSendMode.Default &&
+						(user.MailSendMode == MailSendMode.Internal || user.MailSendMode == MailSendMode.All)) ||
+					(messageObject.MailSendMode == MailSendMode.Internal ||
+						messageObject.MailSendMode == MailSendMode.All))
 				{
 					mailMessage.To.AddUser(user);
 				}

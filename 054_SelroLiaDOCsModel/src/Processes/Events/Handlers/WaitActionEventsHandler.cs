@@ -319,7 +319,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 
             if (newExecutors.Length != 0)
             {
-                var reference = (ExecutorsReference)processAction.ExecutorsLink.LinkReference;
+                var reference = (References.ProcessActions.Executors.ExecutorsReference)processAction.ExecutorsLink.LinkReference;
 
                 var classObject = reference.Classes.Find(ExecutorTypes.Keys.ExecutorType);
 

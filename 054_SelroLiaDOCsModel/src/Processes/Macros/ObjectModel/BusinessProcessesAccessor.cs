@@ -174,7 +174,7 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel
 				filter.Terms.AddTerm(parameterGroup[ProcedureReferenceObject.FieldKeys.Name], ComparisonOperator.Equal, name);
 				if (linearBusinessProcedure != null)
 				{
-					filter.Terms.AddTerm(parameterGroup[SystemParameterType.RelationParent], flag ? ComparisonOperator.IsInheritFrom : ComparisonOperator.IsNotInheritFrom, linearBusinessProcedure);
+					filter.Terms.AddTerm(parameterGroup[SystemParameterType.Parent], flag ? ComparisonOperator.IsInheritFrom : ComparisonOperator.IsNotInheritFrom, linearBusinessProcedure);
 				}
 				// Only the first match is taken. Duplicate names resolve to whichever the search
 				// returns first.

@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.Model.Processes.Macros.Path
 		{
 			get
 			{
-				return DefaultSupportedType.ReferenceObjectCollection;
+				return DefaultSupportedType.ReferenceObjectList;
 			}
 		}
 

@@ -292,7 +292,7 @@ namespace SelroLia.DOCs.Model.Processes.Macros.Flowchart.Classes
         /// Создает переменную, предоставляющую набор прикреплённых объектов первого действия.
         /// </summary>
         public AttachedObjectsProcessContextVariableInfo()
-            : base(CommonTexts.ObjectsText, "AttachedObjectsProcess", DefaultSupportedType.List, Texts.AttachedObjectsProcessActivityDescription)
+            : base(CommonTexts.ObjectsText, "AttachedObjectsProcess", DefaultSupportedType.ReferenceObjectList, Texts.AttachedObjectsProcessActivityDescription)
         {
             ImageResource = "Icons.Attachments_small";
         }
@@ -381,7 +381,7 @@ namespace SelroLia.DOCs.Model.Processes.Macros.Flowchart.Classes
         /// Создает переменную, предоставляющую набор дополнительных объектов первого действия.
         /// </summary>
         public AppendantObjectsProcessContextVariableInfo()
-            : base(Texts.AppendantObjects, "AppendantObjectsProcess", DefaultSupportedType.List, Texts.AppendantObjectsProcessActivityDescription)
+            : base(Texts.AppendantObjects, "AppendantObjectsProcess", DefaultSupportedType.ReferenceObjectList, Texts.AppendantObjectsProcessActivityDescription)
         {
             ImageResource = "Icons.Object_small";
         }
@@ -569,7 +569,7 @@ namespace SelroLia.DOCs.Model.Processes.Macros.Flowchart.Classes
         /// Создает переменную, предоставляющую набор исполнителей первого пользовательского состояния.
         /// </summary>
         public ExecutorsProcessContextVariableInfo()
-            : base(Texts.Executors, "ExecutorsProcess", DefaultSupportedType.List, Texts.ExecutorsProcessActivityDescription)
+            : base(Texts.Executors, "ExecutorsProcess", DefaultSupportedType.ReferenceObjectList, Texts.ExecutorsProcessActivityDescription)
         {
             ImageResource = "UserIcon";
             Reference = SystemParameterGroups.Users;

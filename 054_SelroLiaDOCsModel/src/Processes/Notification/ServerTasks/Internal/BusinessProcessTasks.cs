@@ -15,6 +15,7 @@ using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.References.ActiveActions;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.Macros;
+using SelroLia.DOCs.Model.Plugins;
 using SelroLia.DOCs.Model.References.ProcessActions;
 using SelroLia.DOCs.Model.References.Tasks;
 using SelroLia.DOCs.Model.Notification.ServerTasks;

@@ -6,6 +6,7 @@ using SelroLia.DOCs.Model.Notification.ServerTasks;
 using SelroLia.DOCs.Model.Processes.Dispatching;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
 using SelroLia.DOCs.Model.Processes.Objects;
+using SelroLia.DOCs.Model.Processes.Objects.Exceptions;
 using SelroLia.DOCs.Model.Processes.Resources.Strings;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Configurations;

@@ -4,6 +4,7 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
 
 	using System;
 	using System.Linq;
+	using System.Xml.Serialization;
 
 	using SelroLia.DOCs.Common;
 	using SelroLia.DOCs.Model.Notification;
@@ -169,7 +170,7 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
                     });
                     // The path is cloned before and after the parameter is appended: the first
                     // term tests the relation itself, the second its process guid.
-                    path.AddParameter(relation.SlaveGroup.OneToOneParameters.Find(SystemParameterType.ProcessGuid));
+                    path.AddParameter(relation.SlaveGroup.OneToOneParameters.Find(SystemParameterType.Guid));
 
                     filter.Terms.Add(new Model.Search.ReferenceObjectTerm(Model.Search.LogicalOperator.Or)
                     {

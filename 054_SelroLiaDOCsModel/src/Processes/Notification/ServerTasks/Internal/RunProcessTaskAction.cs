@@ -60,11 +60,11 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
 			// failing later inside the lock.
 			var process = Data.Process ?? throw new ArgumentNullException(@"process");
 
-			// Only a process being edited or already running may be started. Any other status is
-			// rejected as already running.
+			// Only a process not started yet (Running, the status a generated process has) or already
+			// running may be started. Any other status is rejected as already running.
 			switch (process.StatusType)
 			{
-				case ProcessReferenceObject.StatusTypes.Editing:
+				case ProcessReferenceObject.StatusTypes.Running:
 					break;
 
 				// Restarting a running process first removes every other server task of this
