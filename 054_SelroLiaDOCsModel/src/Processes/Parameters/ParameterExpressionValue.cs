@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.Model.Processes.Parameters
 				_expression = null;
 				// Changing the formula drops the compiled expression and builds a new display
 				// name, cut to at most 80 characters.
-				_name = value.GetShortCode(Strings.Texts.ExpressionText, 80);
+				_name = FormulaMacroExtensions.GetShortCode(value, Strings.Texts.ExpressionText, 80);
 			}
 		}
 

@@ -6,8 +6,8 @@ using System.Xml;
 namespace SelroLia.DOCs.Common
 {
 	/// <summary>
-	/// String helpers of the processes plug-in: texts made fit for XML attributes, for fields of
-	/// 255 characters and for showing code in one short line.
+	/// String helpers of the processes plug-in: texts made fit for XML attributes and for fields of
+	/// 255 characters.
 	/// </summary>
 	internal static class StringCodeExtensions
 	{
@@ -40,23 +40,6 @@ namespace SelroLia.DOCs.Common
 		public static string TrimEnd255(this string value)
 		{
 			return value == null || value.Length <= _maxFieldLength ? value : value.Substring(0, _maxFieldLength);
-		}
-
-		/// <summary>
-		/// The code's first non-empty line, cut to maxLength characters with "..." when longer;
-		/// emptyText for code that is empty or blank.
-		/// </summary>
-		public static string GetShortCode(this string code, string emptyText, int maxLength)
-		{
-			var line = code?
-				.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)
-				.Select(l => l.Trim())
-				.FirstOrDefault(l => l.Length > 0);
-
-			if (string.IsNullOrEmpty(line))
-				return emptyText;
-
-			return line.Length <= maxLength ? line : line.Substring(0, Math.Max(0, maxLength - 3)) + "...";
 		}
 	}
 }
