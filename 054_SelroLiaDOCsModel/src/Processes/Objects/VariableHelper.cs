@@ -95,19 +95,19 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 			Replace(collection.SelectMany(d => d).Select(d => d.Dialog).OfType<DialogData>(), newName, oldName);
 		}
 
-		public static void Replace(IEnumerable<ObjectProcessEventHandlerCollection> collection, string newName, string oldName)
+		internal static void Replace(IEnumerable<ObjectProcessEventHandlerCollection> collection, string newName, string oldName)
 		{
 			foreach (var header in collection.SelectMany(h => h).SelectMany(h => h).OfType<ProcessEventVariableHandler>().Where(h => h.Variable.Name == oldName))
 				header.Variable.Name = newName;
 		}
 
-		public static void Replace(IEnumerable<ObjectParameterValueCollection> collection, string newName, string oldName)
+		internal static void Replace(IEnumerable<ObjectParameterValueCollection> collection, string newName, string oldName)
 		{
 			foreach (var parameter in collection.SelectMany(p => p).SelectMany(p => p).OfType<ParameterVariableValue>().Where(o => o.VariableName == oldName))
 				parameter.VariableName = newName;
 		}
 
-		public static bool Remove(IEnumerable<ObjectProcessEventHandlerCollection> collection,
+		internal static bool Remove(IEnumerable<ObjectProcessEventHandlerCollection> collection,
 			string variableName, Action<ObjectProcessEventHandlerCollection> removeAction)
 		{
 			// The return is true only when a whole outer group became empty and was handed to
@@ -154,7 +154,7 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 		/// <summary>
 		/// Same cascade as above, but an emptied group is removed from the dictionary by its key.
 		/// </summary>
-		public static void Remove<TKey>(Dictionary<TKey, ObjectProcessEventHandlerCollection> collection, string variableName)
+		internal static void Remove<TKey>(Dictionary<TKey, ObjectProcessEventHandlerCollection> collection, string variableName)
 		{
 			foreach (var e in collection.ToArray())
 			{
@@ -191,7 +191,7 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 		/// Mirrors the handler removal for parameter values: drop matching values, then empty
 		/// lists, then report emptied groups through removeAction.
 		/// </summary>
-		public static bool Remove(IEnumerable<ObjectParameterValueCollection> collection, string variableName, Action<ObjectParameterValueCollection> removeAction)
+		internal static bool Remove(IEnumerable<ObjectParameterValueCollection> collection, string variableName, Action<ObjectParameterValueCollection> removeAction)
 		{
 			var hasBeenRemoveGroupParameter = false;
 
@@ -230,7 +230,7 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 		/// <summary>
 		/// Dictionary form of the parameter cascade; emptied groups are removed by key.
 		/// </summary>
-		public static void Remove<TKey>(Dictionary<TKey, ObjectParameterValueCollection> collection, string variableName)
+		internal static void Remove<TKey>(Dictionary<TKey, ObjectParameterValueCollection> collection, string variableName)
 		{
 			foreach (var e in collection.ToArray())
 			{

@@ -97,7 +97,7 @@ namespace SelroLia.DOCs.Model.References.ActiveAction
 		/// <summary>
 		/// Указывает, можно ли повторить запрос при взаимной блокировке.
 		/// </summary>
-		protected sealed override bool CanRetryRequestOnDeadlock => true;
+		protected internal sealed override bool CanRetryRequestOnDeadlock => true;
 
 		/// <summary>
 		/// Возвращает фильтр для таблицы активных действий процессов.

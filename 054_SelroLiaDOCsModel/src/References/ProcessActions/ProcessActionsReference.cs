@@ -400,7 +400,7 @@ namespace SelroLia.DOCs.Model.References.ProcessActions
         /// Requests on this reference may be retried on a deadlock, so queued actions must tolerate
         /// being run again.
         /// </summary>
-        protected sealed override bool CanRetryRequestOnDeadlock
+        protected internal sealed override bool CanRetryRequestOnDeadlock
         {
             get { return true; }
         }

@@ -170,7 +170,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Exceptions
 				{
 					// The executor is recorded before the active action is unregistered and
 					// deleted, while it still exists.
-					EventsManager.Executors.Register( aa, executorGuid );
+					EventsManager.Executors.Register( aa, executorGuid, (BranchObject)null );
 				}
 
 				EventsManager.Unregister( aa );
