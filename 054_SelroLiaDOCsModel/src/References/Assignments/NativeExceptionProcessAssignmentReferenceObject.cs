@@ -63,7 +63,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
         {
             OnComplete( solutionData );
 
-            return Complete( ExceptionObject.ExitCodes.Continue, solutionData.Solutions, nextObjects: solutionData.Objects?.ToList(), comment: solutionData.Comment,
+            return Complete( ExceptionObject.ExitCodes.Ignore, solutionData.Solutions, nextObjects: solutionData.Objects?.ToList(), comment: solutionData.Comment,
                 variableChanges: solutionData.VariableChanges, localVariableChanges: solutionData.LocalVariableChanges );
         }
     }

@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 					string xml = ExtendedData;
 
 					if (!String.IsNullOrEmpty(xml))
-						Data = XmlSerializerManager.Deserialize<ProcessMailData>(xml, Connection, true);
+						Data = XmlSerializerManager.Deserialize<ProcessMailData>(xml, Reference.Connection, true);
 
 					if (_data == null)
 						_data = ProcessMailData.Empty;
@@ -153,7 +153,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 		private bool IsDisabledChanges()
 		{
 			// System connections may always change these fields.
-			if (Connection.IsSystem)
+			if (Reference.Connection.IsSystem)
 				return false;
 
 			if (IsAdded && IsDraft) // для черновиков доступна любая запись (это объекты нового типа)
@@ -199,7 +199,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 		{
 			// Empty data is stored as an empty string, so the next read falls back to
 			// ProcessMailData.Empty instead of deserializing.
-			ExtendedData.Value = Data.IsEmpty ? String.Empty : XmlSerializerManager.Serialize(Data, Connection, true, true);
+			ExtendedData.Value = Data.IsEmpty ? String.Empty : XmlSerializerManager.Serialize(Data, Reference.Connection, true, true);
 		}
 
 		// список необходимых лицензий
@@ -223,7 +223,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 		public override bool CanRemove()
 		{
 			// Removal requires the business process license and a finished status.
-			if (!Connection.HasLicense(LicenseFunction.RunProcesses))
+			if (!Reference.Connection.HasLicense(LicenseFunction.RunProcesses))
 				return false;
 
 			// Учитывая текущий функционал добавили возможность удаления для таких статусов
@@ -317,7 +317,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 		private void ChangeExecutor(Action<AssignmentExecutorReferenceObject> action)
 		{
-			User currentUser = Connection.ClientView.GetUser();
+			User currentUser = Reference.Connection.ClientView.GetUser();
 
 			ChangeExecutor(x => x == currentUser, x => IsCurrentUserHasSameRightsAs(x.Id), action);
 		}
@@ -336,7 +336,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 		private bool IsExecutorCurrentUser(Func<AssignmentStatus, bool> predicate)
 		{
-			User currentUser = Connection.ClientView.GetUser();
+			User currentUser = Reference.Connection.ClientView.GetUser();
 
 			// True when at least one executor is the current user, or shares rights with the user,
 			// and that executor's status satisfies the predicate.
@@ -351,7 +351,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 		protected override bool IsCurrentUserHasRoleByCredentials(out User credentialOwner)
 		{
 			credentialOwner = null;
-			int currentUserId = Connection.ClientView.UserId;
+			int currentUserId = Reference.Connection.ClientView.UserId;
 
 			// A user who is listed as an executor himself never acts on someone else's
 			// credentials, even when such credentials exist.
@@ -393,7 +393,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			if (!Changing || !IsAvailable(statusType))
 				return false;
 
-			var currentUser = Connection.ClientView.GetUser();
+			var currentUser = Reference.Connection.ClientView.GetUser();
 
 			return Executors.AsList.Any(e => IsAvailable(e.StorageExecutor, currentUser) && IsAvailable(e.StatusType));
 		}
@@ -441,7 +441,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 		{
 			base.OnAccept();
 
-			User currentUser = Connection.ClientView.GetUser();
+			User currentUser = Reference.Connection.ClientView.GetUser();
 			User executor = currentUser;
 
 			if (AcceptType == AssignmentAcceptType.FirstExecutor)
@@ -566,7 +566,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			var status = StatusType;
 			// Only a system connection may cancel, and only from WithoutProcessing, InProgress or
 			// Suspended; dependent cancellation is never allowed.
-			var result = (status == AssignmentStatus.New || status == AssignmentStatus.InProgress || status == AssignmentStatus.Suspended) && Connection.IsSystem;
+			var result = (status == AssignmentStatus.New || status == AssignmentStatus.InProgress || status == AssignmentStatus.Suspended) && Reference.Connection.IsSystem;
 
 			if (!result && throwOnError)
 				throw new InvalidOperationException(DOCs.Resources.Strings.Messages.CantChangeAssignmentStateError);
@@ -792,7 +792,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 			if (Reject(comment))
 			{
-				User user = Connection.ClientView.GetUser();
+				User user = Reference.Connection.ClientView.GetUser();
 
 				// The rejecting user is registered with the process before the exit is sent.
 				EventsManager.Executors.Register(Data.ProcessGuid, Data.ActiveActionGuid, user, true, false);
@@ -884,7 +884,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			// Next users are passed on only when the data marks them as set; otherwise null is
 			// passed.
 			var nextUsers = Data.IsSetNextUser ? Data.NextUsers : null;
-			var currentUser = IsCurrentUserHasRoleByCredentials(out var permissionsOwner) ? permissionsOwner : Connection.ClientView.GetUser();
+			var currentUser = IsCurrentUserHasRoleByCredentials(out var permissionsOwner) ? permissionsOwner : Reference.Connection.ClientView.GetUser();
 			var comments = CommentInfo.Make(currentUser, comment, true);
 
 			state.Exit(activeAction, DateTime.Now, solutions, Data.NextObjects, nextUsers, currentUser, comments, variableChanges, localVariableChanges);

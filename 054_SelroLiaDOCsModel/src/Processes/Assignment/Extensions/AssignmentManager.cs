@@ -120,11 +120,11 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
             using ( Filter filter = new Filter( assignmentClass.ReferenceInfo ) )
             {
                 if ( type != null )
-                    filter.Terms.AddTerm( assignmentClass[ SystemParameterType.ClassId ],
+                    filter.Terms.AddTerm( assignmentClass[ SystemParameterType.Class ],
                         ComparisonOperator.IsInheritFrom, type );
 
                 // Процедура
-                filter.Terms.AddTerm( processParameterGroup.SlaveGroup[ SystemParameterType.SystemId ],
+                filter.Terms.AddTerm( processParameterGroup.SlaveGroup[ SystemParameterType.ObjectId ],
                     ComparisonOperator.Equal, processGuid, processParameterGroup );
 
                 // Статус
@@ -149,7 +149,7 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
         /// </summary>
         internal static void CancelProcessTasks( ServerConnection connection, Guid processGuid )
         {
-            ProcessAssignmentReferenceObject.CancelInternal( GetProcessTasks( connection, processGuid, true ), DescriptionFormatType.None, null );
+            ProcessAssignmentReferenceObject.CancelInternal( GetProcessTasks( connection, processGuid, true ), DescriptionFormatType.Text, null );
         }
 
         /// <summary>
@@ -176,7 +176,7 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
             using ( Filter filter = new Filter( assignmentClass.ReferenceInfo ) )
             {
                 if ( type != null )
-                    filter.Terms.AddTerm( assignmentClass[ SystemParameterType.ClassId ],
+                    filter.Terms.AddTerm( assignmentClass[ SystemParameterType.Class ],
                         ComparisonOperator.IsInheritFrom, type );
 
                 // Статус
@@ -184,7 +184,7 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
                     ComparisonOperator.IsOneOf, ExecutingStatuses );
 
                 // Активное действие
-                filter.Terms.AddTerm( activeActionGroup.SlaveGroup[ SystemParameterType.SystemId ],
+                filter.Terms.AddTerm( activeActionGroup.SlaveGroup[ SystemParameterType.ObjectId ],
                     ComparisonOperator.Equal, activeActionGuid, activeActionGroup );
 
                 // The search is limited to one row, so when several tasks match, the one returned
@@ -230,7 +230,7 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
             using ( Filter filter = new Filter( assignmentClass.ReferenceInfo ) )
             {
                 if ( type != null )
-                    filter.Terms.AddTerm( assignmentClass[ SystemParameterType.ClassId ],
+                    filter.Terms.AddTerm( assignmentClass[ SystemParameterType.Class ],
                         ComparisonOperator.IsInheritFrom, type );
 
                 // Статус
@@ -238,7 +238,7 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
                     ComparisonOperator.IsOneOf, ExecutingStatuses );
 
                 // Активное действие
-                filter.Terms.AddTerm( activeActionGroup.SlaveGroup[ SystemParameterType.SystemId ],
+                filter.Terms.AddTerm( activeActionGroup.SlaveGroup[ SystemParameterType.ObjectId ],
                     ComparisonOperator.Equal, activeActionGuid, activeActionGroup );
 
                 return references.Find( filter ).OfType<TAssignment>().ToList();
@@ -281,7 +281,7 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
             using ( Filter filter = new Filter( assignmentClass.ReferenceInfo ) )
             {
                 if ( type != null )
-                    filter.Terms.AddTerm( assignmentClass[ SystemParameterType.ClassId ],
+                    filter.Terms.AddTerm( assignmentClass[ SystemParameterType.Class ],
                         ComparisonOperator.IsInheritFrom, type );
 
                 // Статус
@@ -289,7 +289,7 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
                     ComparisonOperator.IsOneOf, ExecutingStatuses );
 
                 // Активное действие
-                filter.Terms.AddTerm( activeActionGroup.SlaveGroup[ SystemParameterType.SystemId ],
+                filter.Terms.AddTerm( activeActionGroup.SlaveGroup[ SystemParameterType.ObjectId ],
                     ComparisonOperator.IsOneOf, activeActionGuids, activeActionGroup );
 
                 return references.Find( filter ).OfType<TAssignment>().ToList();
@@ -326,11 +326,11 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
             using ( Filter filter = new Filter( assignmentClass.ReferenceInfo ) )
             {
                 if ( type != null )
-                    filter.Terms.AddTerm( assignmentClass[ SystemParameterType.ClassId ],
+                    filter.Terms.AddTerm( assignmentClass[ SystemParameterType.Class ],
                         ComparisonOperator.IsInheritFrom, type );
 
                 // Процедурное действие
-                filter.Terms.AddTerm( processActionGroup.SlaveGroup[ SystemParameterType.SystemId ],
+                filter.Terms.AddTerm( processActionGroup.SlaveGroup[ SystemParameterType.ObjectId ],
                     ComparisonOperator.Equal, processActionGuid, processActionGroup );
 
                 // Статус
@@ -373,11 +373,11 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
             using ( Filter filter = new Filter( assignmentClass.ReferenceInfo ) )
             {
                 if ( type != null )
-                    filter.Terms.AddTerm( assignmentClass[ SystemParameterType.ClassId ],
+                    filter.Terms.AddTerm( assignmentClass[ SystemParameterType.Class ],
                         ComparisonOperator.IsInheritFrom, type );
 
                 // Процедурное действие
-                filter.Terms.AddTerm( processActionGroup.SlaveGroup[ SystemParameterType.SystemId ],
+                filter.Terms.AddTerm( processActionGroup.SlaveGroup[ SystemParameterType.ObjectId ],
                     ComparisonOperator.Equal, processActionGuid, processActionGroup );
 
                 // Статус
@@ -431,11 +431,11 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
             using ( Filter filter = new Filter( assignmentClass.ReferenceInfo ) )
             {
                 if ( type != null )
-                    filter.Terms.AddTerm( assignmentClass[ SystemParameterType.ClassId ],
+                    filter.Terms.AddTerm( assignmentClass[ SystemParameterType.Class ],
                         ComparisonOperator.IsInheritFrom, type );
 
                 // Процедурное действие
-                filter.Terms.AddTerm( processActionGroup.SlaveGroup[ SystemParameterType.SystemId ],
+                filter.Terms.AddTerm( processActionGroup.SlaveGroup[ SystemParameterType.ObjectId ],
                     ComparisonOperator.IsOneOf, processActionGuids, processActionGroup );
 
                 // Статус
@@ -530,7 +530,7 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
                 // tasks in an executing status are cancelled.
                 ProcessAssignmentReferenceObject.CancelInternal( guidsPacket.Count == 1
                     ? GetProcessActionTasks( connection, guidsPacket[0], true )
-                    : GetProcessActionTasks( connection, guidsPacket, true ), DescriptionFormatType.None, null
+                    : GetProcessActionTasks( connection, guidsPacket, true ), DescriptionFormatType.Text, null
                 );
             }
         }

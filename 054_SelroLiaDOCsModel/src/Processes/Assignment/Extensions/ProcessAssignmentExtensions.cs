@@ -159,7 +159,7 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
 
                 // The new task starts as PendingProcessing; SendTask's SetInitialStatus may
                 // replace this for added tasks.
-                newAssignment.StatusType = AssignmentStatus.PendingProcessing;
+                newAssignment.StatusType = AssignmentStatus.New;
 
                 var currentUser = reference.Connection.ClientView.GetUser();
 
@@ -321,8 +321,8 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
 
         private static void SetInitialExecutorsStatuses(ProcessAssignmentReferenceObject assignment, ICollection<AssignmentExecutorReferenceObject> assignmentExecutors)
         {
-            var isParallelTask = assignment.AcceptType == AssignmentAcceptType.All;
-            var status = isParallelTask ? AssignmentStatus.Perform : AssignmentStatus.Wait;
+            var isParallelTask = assignment.AcceptType == AssignmentAcceptType.Auto;
+            var status = isParallelTask ? AssignmentStatus.InProgress : AssignmentStatus.New;
 
             foreach (var assignmentExecutor in assignmentExecutors)
             {
@@ -463,8 +463,8 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
         internal static void SetInitialStatus(this ProcessAssignmentReferenceObject assignment)
         {
             var initialStatus = assignment.Reference.Connection.IsSystem
-                ? assignment.AcceptType == AssignmentAcceptType.All ? AssignmentStatus.Perform : AssignmentStatus.Wait
-                : AssignmentStatus.PendingProcessing;
+                ? assignment.AcceptType == AssignmentAcceptType.Auto ? AssignmentStatus.InProgress : AssignmentStatus.New
+                : AssignmentStatus.New;
 
             assignment.StatusType = initialStatus;
         }
