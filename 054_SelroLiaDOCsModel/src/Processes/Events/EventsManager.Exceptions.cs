@@ -104,7 +104,7 @@ namespace SelroLia.DOCs.Model.Processes.Events
 					// exception is handled outside the process.
 					switch( process.StatusType )
 					{
-						case ProcessReferenceObject.StatusTypes.Finished:
+						case ProcessReferenceObject.StatusTypes.Completed:
 						case ProcessReferenceObject.StatusTypes.Terminated:
 							HandleOutOfProcess( wrapper, process );
 							return;

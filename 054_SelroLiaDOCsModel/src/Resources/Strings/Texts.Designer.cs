@@ -2616,6 +2616,83 @@ namespace SelroLia.DOCs.Model.Processes.Resources.Strings
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to The state has no parameters or stages set to change.
+        /// </summary>
+        public static string InvalidParametersExceptionMessage
+        {
+            get
+            {
+                return ResourceManager.GetString("InvalidParametersExceptionMessage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to An error occurred while an error of the process was being handled.
+        /// </summary>
+        public static string InvalidTrappingExceptionMessage
+        {
+            get
+            {
+                return ResourceManager.GetString("InvalidTrappingExceptionMessage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The context of type {0} is not the one the handler is written for.
+        /// </summary>
+        public static string InvalidContextTypeFormat
+        {
+            get
+            {
+                return ResourceManager.GetString("InvalidContextTypeFormat", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The context has no object for the handler.
+        /// </summary>
+        public static string InvalidContextObjectExceptionMessage
+        {
+            get
+            {
+                return ResourceManager.GetString("InvalidContextObjectExceptionMessage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The object {0} is not of the class {1} the handler is written for.
+        /// </summary>
+        public static string InvalidReferenceObjectTypeFormat
+        {
+            get
+            {
+                return ResourceManager.GetString("InvalidReferenceObjectTypeFormat", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The context has no process data for the handler.
+        /// </summary>
+        public static string InvalidContextDataExceptionMessage
+        {
+            get
+            {
+                return ResourceManager.GetString("InvalidContextDataExceptionMessage", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to The process data of the context is not of the type {0} the handler is written for.
+        /// </summary>
+        public static string InvalidContextDataTypeExceptionFormat
+        {
+            get
+            {
+                return ResourceManager.GetString("InvalidContextDataTypeExceptionFormat", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Start of a business process.
         /// </summary>
         public static string WorkflowStarterName

@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 
 		protected override void RegisterDelegates()
 		{
-			Register			<CreateProcessContext,				EventContextData	>(CreateProcess,				_createProcessEventHandlerName,						Procedure						);
+			Register			<CreateProcessContext,				EventContextData	>(CreateProcess,				_createProcessEventHandlerName,						ProceduresClasses.Procedure						);
 		}
 
 		public void CreateProcess(CreateProcessContext context, EventContextData data)

@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 
 			ActiveActionExceptionData activeActionExceptionData = data.ActiveAction.GetData<ActiveActionExceptionData>();
 
-			ActiveActionManager.GetHandler<ActiveActionExceptionData>(activeActionExceptionData)
+			ActiveActionManager.GetHandler(activeActionExceptionData)
 				.Handle(data, activeActionExceptionData);
 		}
 

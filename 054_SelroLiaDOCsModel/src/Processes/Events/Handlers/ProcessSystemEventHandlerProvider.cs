@@ -124,7 +124,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 			{
 				// Wraps the error together with every exception collected on the stack during the
 				// run, then leaves the wrapped one as the only registered exception.
-				exc = new SystemExceptions.CompositeException(Resources.Strings.Texts.HandlerExceptionText, exc, ExceptionManager.ExtractExceptions());
+				exc = new Objects.Exceptions.SystemExceptions.CompositeException(Resources.Strings.Texts.HandlerExceptionText, exc, ExceptionManager.ExtractExceptions());
 				ExceptionManager.ClearExceptionStack();
 				ExceptionManager.RegisterException(exc);
 
