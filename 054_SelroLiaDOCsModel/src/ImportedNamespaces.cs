@@ -701,3 +701,11 @@ namespace SelroLia.DOCs.Model.Notification.Mail
 namespace SelroLia.DOCs.Model.Search.ImmediateFiltering
 {
 }
+
+namespace SelroLia.DOCs.Resources.Images.ProcessEvents
+{
+}
+
+namespace SelroLia.DOCs.Model.Events.Managers
+{
+}

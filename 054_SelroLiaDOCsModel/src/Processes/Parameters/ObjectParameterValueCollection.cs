@@ -251,7 +251,7 @@ namespace SelroLia.DOCs.Model.Processes.Parameters
 				if (reader.IsNewSchema())
 					Path = reader.GetAttribute(_pathString);
 
-				List<ParameterValueCollection> valueList = reader.ReadList(_parameterValueCollectionString, () => new ParameterValueCollection(Connection));
+				List<ParameterValueCollection> valueList = DataAdapterXmlHelper.ReadList(reader, _parameterValueCollectionString, () => new ParameterValueCollection(Connection));
 				// Entries that carry no data are dropped as they are loaded.
 				_parameterValues = valueList.Where(p => p.HaveData).ToArray().ToList();
 			}

@@ -308,7 +308,7 @@ namespace SelroLia.DOCs.Model.Processes.Parameters
             // with the same name in two different parents are both kept.
             var mainVariables = procedure.Variables;
             return parentProcedures
-                .SelectMany(p => p.Variables.Where(v => !mainVariables.Any(mv => mv.Name == v.Name)))
+                .SelectMany(p => p.Variables.Where(v => !mainVariables.Any(mv => mv.Name == v.Name)).OfType<ProcessVariable>())
                 .ToArray();
         }
 

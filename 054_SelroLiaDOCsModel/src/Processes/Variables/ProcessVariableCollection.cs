@@ -282,6 +282,11 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 		/// <summary>
 		/// The variable of the name, or null.
 		/// </summary>
+		public ProcessVariable this[string variableName] => Find(variableName);
+
+		/// <summary>
+		/// The variable of the name, or null.
+		/// </summary>
 		public new ProcessVariable Find(string variableName)
 		{
 			return (ProcessVariable)base.Find(variableName);

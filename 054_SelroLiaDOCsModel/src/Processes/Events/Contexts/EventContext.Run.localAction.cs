@@ -52,7 +52,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts
 						throw new InvalidOperationException("RaiseEventTaskAction");
 				}
 
-				ActiveActionReferenceObject[] exitActiveActions = currentActiveAction.Branch(_exitData.Count);
+				ActiveActionReferenceObject[] exitActiveActions = currentActiveAction.Branch(_exitData.Count).ToArray();
 				for (int i = 0; i < _exitData.Count; i++)
 				{
 					ExitStateCore(_exitData[i], exitActiveActions[i]);

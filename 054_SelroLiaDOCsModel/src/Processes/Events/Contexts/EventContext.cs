@@ -355,7 +355,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts
 
 				// Branch count equals the number of queued exits, and branch i goes to exit i, so
 				// the two lists must stay in the same order.
-				ActiveActionReferenceObject[] actionBranches = activeAction.Branch(_exitData.Count);
+				ActiveActionReferenceObject[] actionBranches = activeAction.Branch(_exitData.Count).ToArray();
 				for (int i = 0; i < _exitData.Count; i++)
 				{
 					ActiveActionReferenceObject exitActiveAction = actionBranches[i];

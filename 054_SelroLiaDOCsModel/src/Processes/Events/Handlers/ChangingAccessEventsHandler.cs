@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
             // Будем работать только с объектами
             ActiveActionData activeActionData = data.ActiveAction.GetData();
             // Группа "Доступ на объект"
-            AccessGroup[] accessGroups = context.Connection.AccessGroups.Where(ag => ag.Type == AccessType.Object && !ag.IsTemporary).ToArray();
+            AccessGroup[] accessGroups = context.Connection.AccessGroups.Where(ag => ag.Type == Model.Access.AccessType.Object && !ag.IsTemporary).ToArray();
             // Элементы "Изменить доступ"
             ChangingAccessListObject[] changingAccessListObjects = state.GetChangingAccesses().ToArray();
             // Объекты маршрута
@@ -194,7 +194,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                         }
                         else if (!saveExistingAccess)
                         {
-                            manager.Clear(AccessType.Object);
+                            manager.Clear(Model.Access.AccessType.Object);
                         }
 
                         foreach (AccessObject access in accesses)

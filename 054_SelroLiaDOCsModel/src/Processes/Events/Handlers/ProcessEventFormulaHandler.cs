@@ -198,7 +198,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 
         protected override String Serialize()
         {
-            return XmlSerializerManager.Serialize(CreateData(), Connection, withXmlHeader: true, useCaching: true);
+            return XmlSerializerManager.Serialize(CreateData(), Connection, true, true);
         }
 
         protected override Boolean ReadXmlCore(XmlReader reader)

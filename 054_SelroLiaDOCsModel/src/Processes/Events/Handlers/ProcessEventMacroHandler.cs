@@ -275,7 +275,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 
         protected override String Serialize()
         {
-            return XmlSerializerManager.Serialize(CreateData(), Connection, withXmlHeader: true, useCaching: true);
+            return XmlSerializerManager.Serialize(CreateData(), Connection, true, true);
         }
 
         private MacroEntryPointData _data;

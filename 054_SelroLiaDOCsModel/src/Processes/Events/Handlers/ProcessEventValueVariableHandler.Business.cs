@@ -172,10 +172,10 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
             if (Variable?.Type == typeof(DateTimeParameterOffset))
             {
                 if (value is DateTimeParameterOffset dateTimeParameterOffset)
-                    return dateTimeParameterOffset.GetDisplayText();
+                    return DateTimeParameterOffsetExtensions.GetDisplayText(dateTimeParameterOffset);
 
                 if (value is string stringValue && DateTimeParameterOffset.TryParse(stringValue, out dateTimeParameterOffset))
-                    return dateTimeParameterOffset.GetDisplayText();
+                    return DateTimeParameterOffsetExtensions.GetDisplayText(dateTimeParameterOffset);
             }
 
             return value.ToString();

@@ -120,7 +120,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                         break;
                     default:
                         // An unknown mode fails loudly rather than silently skipping the signing.
-                        throw new NotSupportedException(AdvancedEnumExtensions.EnumToString(sign.SignUpdateMode));
+                        throw new NotSupportedException(AdvancedEnumsExtensions.EnumToString(sign.SignUpdateMode));
                 }
 
             context.ExitBegin(data);

@@ -18,7 +18,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts.Data
     /// Данные о контексте события <see cref="ProcessActionEventType.BeforeExitUserState"/> - перед выходом из пользовательского состояния.
     /// </summary>
     [Serializable]
-    [UnregisterProperty(nameof(Solutions))]
+    [UnregisterProperty("Solutions")]
     public class BeforeExitUserStateContextData : StateContextData
     {
         #region Constructors

@@ -15,7 +15,7 @@ using SelroLia.DOCs.Model.References.Users;
 namespace SelroLia.DOCs.Model.Processes.Events.Contexts.Data
 {
     [Serializable]
-    [UnregisterProperty(nameof(Solutions))]
+    [UnregisterProperty("Solutions")]
     public class ExitUserStateContextData : ExitStateContextData
     {
         #region Fields

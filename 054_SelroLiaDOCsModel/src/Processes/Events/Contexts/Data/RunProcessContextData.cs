@@ -8,6 +8,7 @@ using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.Processes.Variables;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.ProcessActions;
+using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Processes;
 using SelroLia.DOCs.Model.References.Users;
 

@@ -313,7 +313,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts.Data
 		private static List<ObjectInfo> GetNextObjects(IEnumerable<ObjectAccessor> objects)
 		{
 			// Null input yields null, not an empty list.
-			return objects?.Select(obj => ObjectInfo.Create(obj, true, true)).ToList();
+			return objects?.Select(obj => ObjectInfo.Create(obj.Object, true, true)).ToList();
 		}
 
 		private CommentInfo[] GetComments(string comment)

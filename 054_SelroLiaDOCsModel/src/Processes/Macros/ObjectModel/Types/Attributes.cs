@@ -35,9 +35,24 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel.Types
         }
 
         /// <summary>
+        /// Создает новый экземпляр класса <see cref="RegisterPropertyAttribute"/> для свойства,
+        /// зарегистрированного в родительском контексте (например, переменные родительской процедуры).
+        /// </summary>
+        public RegisterPropertyAttribute(string propertyName = null, string parentContext = null)
+        {
+            PropertyName = propertyName;
+            ParentContext = parentContext;
+        }
+
+        /// <summary>
         /// Возвращает имя свойства.
         /// </summary>
         public string PropertyName { get; }
+
+        /// <summary>
+        /// Возвращает имя родительского контекста свойства.
+        /// </summary>
+        public string ParentContext { get; }
 
         /// <summary>
         /// Возвращает или задает тип свойства.
