@@ -1,3 +1,4 @@
+using SelroLia.DOCs.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -179,7 +180,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                 foreach (ReferenceObject changingAccessObject in changingAccessObjects)
                 {
                     // Доступ на объект
-                    if ((changingAccessObject.Reference.ParameterGroup.ReferenceInfo.Description.CheckAccess & CheckAccessBy.Object) == CheckAccessBy.Object)
+                    if ((changingAccessObject.Reference.ParameterGroup.ReferenceInfo.Description.CheckAccess & AccessRightsMode.AccessEnabled) == AccessRightsMode.AccessEnabled)
                     {
                         // Objects whose reference does not check access by object are skipped
                         // entirely, so no manager is created or saved for them.

@@ -173,7 +173,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 
 			if (activeAction == null ||
 				activeAction.IsDeleted ||
-				activeAction.LockState == ReferenceObjectLockState.Locked)
+				activeAction.LockState == ReferenceObjectLockState.LockedByOtherUser)
 				return null;
 
 			if (checkState && activeAction.StepGuid.Value != data.StateGuid)

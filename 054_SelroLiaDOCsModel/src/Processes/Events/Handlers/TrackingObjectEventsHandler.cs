@@ -77,7 +77,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 			ServerEventHandler serverEventHandler = taskManager.CreateEventHandler();
 			serverEventHandler.Enabled = true;
 			serverEventHandler.EventSource = EventSource.Object;
-			serverEventHandler.EventType = EventType.Edit;
+			serverEventHandler.EventType = EventType.Changed;
 			// The source reference is set as well as the object, so the handler fires only for
 			// objects of that reference.
 			serverEventHandler.Reference = referenceObject.Reference.ParameterGroup.ReferenceInfo; // Событие обрабатывается только для объектов определенного справочника.

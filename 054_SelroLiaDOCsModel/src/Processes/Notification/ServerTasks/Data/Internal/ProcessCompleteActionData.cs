@@ -66,7 +66,7 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Data.Internal
 			// Checks the procedure out, checks it back in and empties its recycle bin. Returns
 			// true only after all three steps.
 			procedure.CheckOut(true);
-			Desktop.Desktop.CheckIn(procedure, Resources.BusinessProcessesText);
+			Desktop.Desktop.CheckIn(procedure, Resources.BusinessProcessesText, false);
 			Desktop.Desktop.ClearRecycleBin(procedure);
 			return true;
 		}
