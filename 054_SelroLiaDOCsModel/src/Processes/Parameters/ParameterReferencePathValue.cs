@@ -199,11 +199,9 @@ namespace SelroLia.DOCs.Model.Processes.Parameters
 
             switch (path.CurrentItem.Type)
             {
-                case PathItemType.HolderParameter:
-                case PathItemType.FoundedLink:
+                case PathItemType.Link:
                 case PathItemType.ParentObject:
                 case PathItemType.MasterObject:
-                case PathItemType.NestedLink:
                     resultType = typeof(ReferenceObject);
                     break;
                 case PathItemType.Signature:
@@ -218,7 +216,7 @@ namespace SelroLia.DOCs.Model.Processes.Parameters
 
             // Any one-to-many link anywhere along the path makes the result an array. For example,
             // a string parameter reached through one such link gives string[].
-            if (path.Any(pi => (pi.Type == PathItemType.HolderParameter || pi.Type == PathItemType.FoundedLink || pi.Type == PathItemType.NestedLink) && ((LinkPathItem)pi).IsOneToMany()))
+            if (path.Any(pi => pi.Type == PathItemType.Link && ((LinkPathItem)pi).IsOneToMany()))
             {
                 isArray = true;
                 resultType = resultType.MakeArrayType();

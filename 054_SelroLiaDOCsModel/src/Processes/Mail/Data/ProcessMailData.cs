@@ -682,9 +682,9 @@ namespace SelroLia.DOCs.Model.Processes.Mail.Data
    writer.WriteAttribute(nameof(IsSetNextUser), IsSetNextUser, false);
 
    //XML Элементы
-   writer.WriteList(nameof(Documents), Documents, oi => writer.WriteOuterXml(oi.Serialize(connection, true, true)));
-   writer.WriteList(nameof(NextObjects), NextObjects, oi => writer.WriteOuterXml(oi.Serialize(connection, true, true)), true);
-   writer.WriteList(nameof(NextUsers), NextUsers, i => writer.WriteOuterXml(i.Serialize(connection, true, true)));
+   writer.WriteList(nameof(Documents), Documents, oi => writer.WriteOuterXml(XmlSerializerManager.Serialize(oi, connection, true, true)));
+   writer.WriteList(nameof(NextObjects), NextObjects, oi => writer.WriteOuterXml(XmlSerializerManager.Serialize(oi, connection, true, true)), true);
+   writer.WriteList(nameof(NextUsers), NextUsers, i => writer.WriteOuterXml(XmlSerializerManager.Serialize(i, connection, true, true)));
   }
 
   /// <summary>
