@@ -1,3 +1,4 @@
+using SelroLia.DOCs.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,7 +62,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
             // Будем работать только с объектами
             ActiveActionData activeActionData = data.ActiveAction.GetData();
             // Группа "Доступ на объект"
-            AccessGroup[] accessGroups = context.Connection.AccessGroups.Where(ag => ag.Type == AccessType.Object && !ag.IsTemporary).ToArray();
+            AccessGroup[] accessGroups = context.Connection.AccessGroups.Where(ag => ag.Type == Model.Access.AccessType.Object && !ag.IsTemporary).ToArray();
             // Элементы "Изменить доступ"
             ChangingAccessListObject[] changingAccessListObjects = state.GetChangingAccesses().ToArray();
             // Объекты маршрута
@@ -179,7 +180,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                 foreach (ReferenceObject changingAccessObject in changingAccessObjects)
                 {
                     // Доступ на объект
-                    if ((changingAccessObject.Reference.ParameterGroup.ReferenceInfo.Description.CheckAccess & CheckAccessBy.Object) == CheckAccessBy.Object)
+                    if ((changingAccessObject.Reference.ParameterGroup.ReferenceInfo.Description.CheckAccess & AccessRightsMode.AccessEnabled) == AccessRightsMode.AccessEnabled)
                     {
                         // Objects whose reference does not check access by object are skipped
                         // entirely, so no manager is created or saved for them.
@@ -194,7 +195,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                         }
                         else if (!saveExistingAccess)
                         {
-                            manager.Clear(AccessType.Object);
+                            manager.Clear(Model.Access.AccessType.Object);
                         }
 
                         foreach (AccessObject access in accesses)
