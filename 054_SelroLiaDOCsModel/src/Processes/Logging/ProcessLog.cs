@@ -1,6 +1,7 @@
 using System;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Data.Logging;
 using SelroLia.DOCs.Model.Logging.Search;
 using SelroLia.DOCs.Model.Processes.Resources;
 using SelroLia.DOCs.Model.References.ActiveAction;

@@ -32,6 +32,8 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 			Context = source.Context?.Clone();
 			MasterProcess = source.MasterProcess;
 			DialogGuid = source.DialogGuid;
+			BeginFormula = source.BeginFormula;
+			EndFormula = source.EndFormula;
 			CurrentLanguage = source.CurrentLanguage;
 			IsChangedValues = source.IsChangedValues;
 			_isChanged = source._isChanged;
@@ -51,6 +53,15 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 		public Guid MasterProcess { get; set; }
 
 		public Guid DialogGuid { get; set; }
+
+		/// <summary>
+		/// Formulas run when the start wizard begins editing the variables and when it finishes,
+		/// as older procedure data kept them on the variables; the procedure's data moves them into
+		/// wizard event handlers and clears them.
+		/// </summary>
+		public string BeginFormula { get; set; }
+
+		public string EndFormula { get; set; }
 
 		public Language CurrentLanguage { get; set; }
 
