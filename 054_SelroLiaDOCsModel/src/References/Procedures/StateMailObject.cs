@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 	/// <summary>
 	/// Сообщение шага "Рассылка": тема, текст (или методы макроса, дающие их) и адресаты.
 	/// </summary>
-	public class StateMailObject : SpecialReferenceObject<StateMailsReference>
+	public class StateMailObject : SpecialReferenceObject<StateMailsReference>, ISupportIndirectExecutor
 	{
 		public static class Fields
 		{
@@ -165,6 +165,48 @@ namespace SelroLia.DOCs.Model.References.Procedures
 
 			if ( deletePrototypeData )
 				_prototypeData = Guid.Empty;
+		}
+
+		private UserReferenceObject[] _addressees;
+		private bool _usingRoles;
+
+		/// <summary>
+		/// Sets the step back to role-based execution with no stored addressees.
+		/// </summary>
+		public void CleanExecutorInformation()
+		{
+			ClearLinks( Relations.Adressees );
+			UsingRoles.Value = true;
+		}
+
+		public void SaveCurrentExecutorInformation()
+		{
+			_addressees = StorageUserObjects.ToArray();
+			_usingRoles = UsingRoles;
+		}
+
+		public async System.Threading.Tasks.ValueTask SaveCurrentExecutorInformationAsync( System.Threading.CancellationToken token = default )
+		{
+			IEnumerable<UserReferenceObject> addressees = await this.GetStorageLinkedObjectsAsync<UserReferenceObject>( Relations.Adressees, token ).ConfigureAwait( false );
+
+			_addressees = addressees.ToArray();
+			_usingRoles = UsingRoles;
+		}
+
+		/// <summary>
+		/// No saved addressees leave the stored ones in place, while UsingRoles is always restored.
+		/// </summary>
+		public void RestoreCurrentExecutorInformation()
+		{
+			if ( _addressees != null && _addressees.Length > 0 )
+			{
+				ClearLinks( Relations.Adressees );
+
+				foreach ( UserReferenceObject addressee in _addressees )
+					AddLinkedObject( Relations.Adressees, addressee );
+			}
+
+			UsingRoles.Value = _usingRoles;
 		}
 	}
 }

@@ -13,7 +13,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 	/// <summary>
 	/// Шаг "Работа": задание исполнителям с решениями, сроками и исключениями по сроку и исполнителю.
 	/// </summary>
-	public class WorkObject : StateObject
+	public class WorkObject : StateObject, ISupportIndirectExecutor
 	{
 		public static class Fields
 		{
@@ -119,6 +119,48 @@ namespace SelroLia.DOCs.Model.References.Procedures
 				return null;
 
 			return GetAvailableBranches( activeAction() ).FirstOrDefault( b => b.Guid == cancelBranch );
+		}
+
+		private UserReferenceObject[] _executors;
+		private bool _usingRoles;
+
+		/// <summary>
+		/// Sets the step back to role-based execution with no stored executors.
+		/// </summary>
+		public void CleanExecutorInformation()
+		{
+			ClearLinks( Relations.Executors );
+			UsingRoles.Value = true;
+		}
+
+		public void SaveCurrentExecutorInformation()
+		{
+			_executors = StorageExecutors.ToArray();
+			_usingRoles = UsingRoles;
+		}
+
+		public async System.Threading.Tasks.ValueTask SaveCurrentExecutorInformationAsync( System.Threading.CancellationToken token = default )
+		{
+			IEnumerable<UserReferenceObject> executors = await this.GetStorageLinkedObjectsAsync<UserReferenceObject>( Relations.Executors, token ).ConfigureAwait( false );
+
+			_executors = executors.ToArray();
+			_usingRoles = UsingRoles;
+		}
+
+		/// <summary>
+		/// No saved executors leave the stored ones in place, while UsingRoles is always restored.
+		/// </summary>
+		public void RestoreCurrentExecutorInformation()
+		{
+			if ( _executors != null && _executors.Length > 0 )
+			{
+				ClearLinks( Relations.Executors );
+
+				foreach ( UserReferenceObject executor in _executors )
+					AddLinkedObject( Relations.Executors, executor );
+			}
+
+			UsingRoles.Value = _usingRoles;
 		}
 	}
 }
