@@ -225,6 +225,25 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 		}
 
 		/// <summary>
+		/// Adds copies of the source's variables the collection lacks (as variables added to the
+		/// procedure after its process started); the variables it has keep their values.
+		/// </summary>
+		public void Merge(ProcessVariableCollection source)
+		{
+			if (source == null)
+				throw new ArgumentNullException(nameof(source));
+
+			foreach (ProcessVariable variable in source.OfType<ProcessVariable>())
+			{
+				if (Find(variable.Name) == null)
+				{
+					Add(variable.Clone());
+					_isChanged = true;
+				}
+			}
+		}
+
+		/// <summary>
 		/// Writes the changes into the collection: values of the variables it has, copies of those
 		/// it has not; related collections likewise.
 		/// </summary>
