@@ -598,7 +598,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 
 		#region Поиск и проверки пользователей и групп пользователей
 
-		internal static IEnumerable<User> FindUsers(ServerConnection connection, ICollection<Guid> userGuids)
+		internal static IEnumerable<User> FindUsers(this ServerConnection connection, ICollection<Guid> userGuids)
 		{
 			#region Проверяем параметры
 
@@ -613,7 +613,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 			return connection.References.Users.Find(userGuids).OfType<User>();
 		}
 
-		internal static IEnumerable<User> FindUsers(ServerConnection connection, ICollection<int> userIds)
+		internal static IEnumerable<User> FindUsers(this ServerConnection connection, ICollection<int> userIds)
 		{
 			#region Проверяем параметры
 

@@ -469,7 +469,7 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
             assignment.StatusType = initialStatus;
         }
 
-        public static string GetExtendedDataString(ProcessAssignmentReferenceObject replanAssignment)
+        public static string GetExtendedDataString(this ProcessAssignmentReferenceObject replanAssignment)
         {
             if (replanAssignment == null)
                 return null;

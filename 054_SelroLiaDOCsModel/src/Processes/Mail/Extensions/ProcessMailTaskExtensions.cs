@@ -265,7 +265,7 @@ namespace SelroLia.DOCs.Model.Processes.Mail.Extensions
         /// <param name="themeMethodGuid">Идентификатор метода темы</param>
         /// <param name="textMethodGuid">Идентификатор метода тела</param>
         /// <returns>Кортеж (тема, тело)</returns>
-        internal static (string subject, string body) GetSubjectAndBody(EventContext context, ReferenceObject ownerObject, Guid subjectParameterGuid, Guid textParameterGuid, Guid macroLinkGuid, Guid themeMethodGuid, Guid textMethodGuid)
+        internal static (string subject, string body) GetSubjectAndBody(this EventContext context, ReferenceObject ownerObject, Guid subjectParameterGuid, Guid textParameterGuid, Guid macroLinkGuid, Guid themeMethodGuid, Guid textMethodGuid)
         {
             var subject = context.GetValue<string>(ownerObject, subjectParameterGuid, out var subjectIsChanged);
             var text = context.GetValue<string>(ownerObject, textParameterGuid, out var textIsChanged);
@@ -302,7 +302,7 @@ namespace SelroLia.DOCs.Model.Processes.Mail.Extensions
             return (subject.TrimEnd255() ?? string.Empty, text ?? string.Empty);
         }
 
-        internal static Guid[] GetSubjectAndBodyStateGuids(StateObject state)
+        internal static Guid[] GetSubjectAndBodyStateGuids(this StateObject state)
         {
             Guid textParameterGuid;
             Guid macroLinkGuid;
@@ -507,7 +507,7 @@ namespace SelroLia.DOCs.Model.Processes.Mail.Extensions
         /// Wraps the task data in ExtendedData with its type name so it can be read back as the
         /// right type. Returns null for null data.
         /// </summary>
-        public static string GetExtendedDataString(ServerConnection connection, ProcessMailTaskData taskData)
+        public static string GetExtendedDataString(this ServerConnection connection, ProcessMailTaskData taskData)
         {
             if (taskData == null)
             {
