@@ -12,7 +12,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 	/// Задание: исполнитель, срок, важность и состояние выполнения (<see cref="AssignmentStatus"/>), файлы, материалы и
 	/// комментарии. Коды полей и связей, не названные другими частями, свои для этой сборки (UUID версии 5 от имени поля).
 	/// </summary>
-	public class AssignmentReferenceObject : SpecialReferenceObject<AssignmentReference>
+	public partial class AssignmentReferenceObject : SpecialReferenceObject<AssignmentReference>
 	{
 		public class FieldKeys
 		{
@@ -24,6 +24,11 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			public static readonly Guid EndDate = new Guid("cd7e7229-c8c8-5de5-a50c-80c605fd65d4");
 			public static readonly Guid PercentComplete = new Guid("15360497-5767-597e-8083-7cb34d8046b3");
 			public static readonly Guid Basic = new Guid("e0d3025d-3aec-5eae-9792-221e6484df97");
+			public static readonly Guid DescriptionTextFormat = new Guid("1d6e8bec-f3c4-5f90-b784-9a96afe677f3");
+			public static readonly Guid CheckDate = new Guid("6a2860de-d484-50d9-a5e7-11c4eb691d72");
+			public static readonly Guid Number = new Guid("44b030c4-669d-5d6d-b1b4-59ab5cafcc57");
+			public static readonly Guid ErrorLog = new Guid("35526fff-a7f6-5f25-9c0e-9d797daf309e");
+			public static readonly Guid ExtendedData = new Guid("bc18d815-33f3-5b51-b40f-3bde6941421b");
 		}
 
 		public class RelationKeys
@@ -42,6 +47,11 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			/// The comments list (<see cref="CommentLinkReference"/>).
 			/// </summary>
 			public static readonly Guid Comments = CommentLinkReference.ReferenceId;
+
+			public static readonly Guid MailingList = new Guid("469792f8-fa39-502c-a3d2-f020d8ff5ab9");
+			public static readonly Guid Controller = new Guid("309f2971-ff28-5c05-87cd-f0a50d70700b");
+			public static readonly Guid Document = new Guid("f4ca564d-53f4-5d5c-a44a-fa3f17d9a808");
+			public static readonly Guid OnBehalf = new Guid("b9ff66da-b42c-50ff-b1de-25fa33faf83b");
 		}
 
 		/// <summary>
@@ -168,6 +178,9 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 		public override bool CanChangeParameter(Parameter p, object newValue)
 		{
+			if (LinksAndParamsChangeManager != null && !LinksAndParamsChangeManager.CanChangeParameter(this, p, newValue))
+				return false;
+
 			if (p.ParameterInfo.Guid == FieldKeys.Status && !Reference.Connection.IsSystem)
 				return CanChangeStatus((AssignmentStatus)(int)p.Value, (AssignmentStatus)(int)newValue);
 
