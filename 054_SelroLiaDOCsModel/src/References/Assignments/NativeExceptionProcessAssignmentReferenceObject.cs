@@ -42,7 +42,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
                 exitUser = roleUser;
             var commentInfo = CommentInfo.Make( exitUser, comment );
             // A null solution list is replaced by an empty array before the exit.
-            return stateData.Exit( activeAction, (int)exitCode, solutionGuids ?? System.Array.Empty<System.Guid>(), nextObjects, null, exitUser, commentInfo, variableChanges: variableChanges, localVariableChanges: localVariableChanges );
+            return stateData.Exit( activeAction, (int)exitCode, solutionGuids ?? System.Array.Empty<System.Guid>(), nextObjects, null, exitUser, commentInfo, extendedData: null, variableChanges: variableChanges, localVariableChanges: localVariableChanges );
         }
 
         public bool Terminate( string comment = null )
