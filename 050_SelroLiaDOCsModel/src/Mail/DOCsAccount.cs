@@ -155,6 +155,22 @@ namespace SelroLia.DOCs.Model.Mail
 			return new TaskLoader(this).GetTask(id, OwnerId);
 		}
 
+		/// <summary>
+		/// Cancels on the server the mailbox's tasks the filter selects (a filter of the mail
+		/// fields, as for loading).
+		/// </summary>
+		public void CancelTasks(SelroLia.DOCs.Model.Search.Filter filter)
+		{
+			if (filter == null)
+				throw new ArgumentNullException(nameof(filter));
+
+			Connection.MailServer.CancelTasks(new TaskReaderSettings
+			{
+				UserId = OwnerId,
+				Filter = filter.ToLoadSettingsFilter(null)
+			});
+		}
+
 		#endregion
 
 		#region Folders
