@@ -15,7 +15,7 @@ using SelroLia.DOCs.Model.Processes.Macros.Flowchart.Classes;
 using SelroLia.DOCs.Model.Processes.Macros.Path;
 using SelroLia.DOCs.Model.Processes.Mail;
 using SelroLia.DOCs.Model.Processes.Mail.Data;
-using SelroLia.DOCs.Model.Processes.Mail.ProcessObjectAttachment;
+using static SelroLia.DOCs.Model.Processes.Mail.ProcessObjectAttachment;
 using SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Data.Internal;
 using SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal;
 using SelroLia.DOCs.Model.Processes.Objects;

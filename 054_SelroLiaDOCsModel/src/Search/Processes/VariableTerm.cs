@@ -162,9 +162,9 @@ namespace SelroLia.DOCs.Model.Search.Processes
 					return arg.SequenceEqual(((obj2 as IEnumerable) ?? Array.Empty<object>()).OfType<object>());
 				case ComparisonOperatorType.NotEqual:
 					return !arg.SequenceEqual(((obj2 as IEnumerable) ?? Array.Empty<object>()).OfType<object>());
-				case ComparisonOperatorType.ExistsSomeValue:
+				case ComparisonOperatorType.IsNotNull:
 					return arg.Any((object v) => v != null);
-				case ComparisonOperatorType.ExistsNoValue:
+				case ComparisonOperatorType.IsNull:
 					return !arg.Any((object v) => v != null);
 				}
 			}
@@ -394,7 +394,7 @@ namespace SelroLia.DOCs.Model.Search.Processes
 		{
 			return value switch
 			{
-				DateTimeParameterOffset value2 => value2.GetDisplayText(""), 
+				DateTimeParameterOffset value2 => DateTimeParameterOffsetExtensions.GetDisplayText(value2, ""), 
 				_ => value.ToString(), 
 			};
 		}
