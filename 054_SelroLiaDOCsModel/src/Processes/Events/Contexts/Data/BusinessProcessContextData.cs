@@ -333,7 +333,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts.Data
 					Path = path.Clone(),
 					Operator = DOCs.Model.Search.ComparisonOperator.IsNotNull
 				});
-				path.AddParameter(group.Parameters.Find(DOCs.Model.Structure.SystemParameterType.ObjectTable));
+				path.AddParameter(group.Parameters.Find(DOCs.Model.Structure.SystemParameterType.Guid));
 				filter.Terms.Add(new DOCs.Model.Search.ReferenceObjectTerm(group)
 				{
 					Path = path.Clone(),
@@ -345,7 +345,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts.Data
 				if (!updatedChildes.IsNullOrEmpty())
 				{
 					path.Clear();
-					path.AddParameter(group.Parameters.Find(DOCs.Model.Structure.SystemParameterType.ObjectTable));
+					path.AddParameter(group.Parameters.Find(DOCs.Model.Structure.SystemParameterType.Guid));
 					filter.Terms.Add(new DOCs.Model.Search.ReferenceObjectTerm(group)
 					{
 						Path = path.Clone(),
