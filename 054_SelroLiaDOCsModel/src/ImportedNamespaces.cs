@@ -681,3 +681,31 @@ namespace SelroLia.DOCs.Resources.Enums.ProcessEvents
 namespace SelroLia.DOCs.Resources.Images.ProcessEventsSelroLia.DOCs.Model
 {
 }
+
+namespace Native
+{
+}
+
+namespace SelroLia.DOCs.Model.Reports
+{
+}
+
+namespace SelroLia.DOCs.Model.Events
+{
+}
+
+namespace SelroLia.DOCs.Model.Notification.Mail
+{
+}
+
+namespace SelroLia.DOCs.Model.Search.ImmediateFiltering
+{
+}
+
+namespace SelroLia.DOCs.Resources.Images.ProcessEvents
+{
+}
+
+namespace SelroLia.DOCs.Model.Events.Managers
+{
+}

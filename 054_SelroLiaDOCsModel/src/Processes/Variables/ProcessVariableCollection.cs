@@ -32,6 +32,8 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 			Context = source.Context?.Clone();
 			MasterProcess = source.MasterProcess;
 			DialogGuid = source.DialogGuid;
+			BeginFormula = source.BeginFormula;
+			EndFormula = source.EndFormula;
 			CurrentLanguage = source.CurrentLanguage;
 			IsChangedValues = source.IsChangedValues;
 			_isChanged = source._isChanged;
@@ -51,6 +53,15 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 		public Guid MasterProcess { get; set; }
 
 		public Guid DialogGuid { get; set; }
+
+		/// <summary>
+		/// Formulas run when the start wizard begins editing the variables and when it finishes,
+		/// as older procedure data kept them on the variables; the procedure's data moves them into
+		/// wizard event handlers and clears them.
+		/// </summary>
+		public string BeginFormula { get; set; }
+
+		public string EndFormula { get; set; }
 
 		public Language CurrentLanguage { get; set; }
 
@@ -214,6 +225,25 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 		}
 
 		/// <summary>
+		/// Adds copies of the source's variables the collection lacks (as variables added to the
+		/// procedure after its process started); the variables it has keep their values.
+		/// </summary>
+		public void Merge(ProcessVariableCollection source)
+		{
+			if (source == null)
+				throw new ArgumentNullException(nameof(source));
+
+			foreach (ProcessVariable variable in source.OfType<ProcessVariable>())
+			{
+				if (Find(variable.Name) == null)
+				{
+					Add(variable.Clone());
+					_isChanged = true;
+				}
+			}
+		}
+
+		/// <summary>
 		/// Writes the changes into the collection: values of the variables it has, copies of those
 		/// it has not; related collections likewise.
 		/// </summary>
@@ -277,6 +307,37 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 		public void SetIsNotActual()
 		{
 			SetChanged(false);
+		}
+
+		/// <summary>
+		/// The variable of the name, or null.
+		/// </summary>
+		public ProcessVariable this[string variableName] => Find(variableName);
+
+		/// <summary>
+		/// The variable of the name, or null.
+		/// </summary>
+		public new ProcessVariable Find(string variableName)
+		{
+			return (ProcessVariable)base.Find(variableName);
+		}
+
+		public new ProcessVariableCollection Clone()
+		{
+			return new ProcessVariableCollection(this);
+		}
+
+		/// <summary>
+		/// A copy of the variables and the context; the related contexts' collections are copied
+		/// only when asked for.
+		/// </summary>
+		public ProcessVariableCollection Clone(bool withRelatedCollections)
+		{
+			var clone = new ProcessVariableCollection(this);
+			if (!withRelatedCollections)
+				clone._relatedCollections.Clear();
+
+			return clone;
 		}
 
 		protected override VariableCollection CloneCore()

@@ -97,7 +97,7 @@ namespace SelroLia.DOCs.Model.References.ActiveAction
 		/// <summary>
 		/// Указывает, можно ли повторить запрос при взаимной блокировке.
 		/// </summary>
-		protected sealed override bool CanRetryRequestOnDeadlock => true;
+		protected internal sealed override bool CanRetryRequestOnDeadlock => true;
 
 		/// <summary>
 		/// Возвращает фильтр для таблицы активных действий процессов.
@@ -148,7 +148,7 @@ namespace SelroLia.DOCs.Model.References.ActiveAction
 					throw new ArgumentException(string.Format(Strings.Messages.ObjectListNotFoundFormat, ProcedureReferenceObject.RelationKeys.ProcedureStates));
 
 				statusPath.AddGroup(processGroup);
-				statusPath.AddParameter(processGroup.Parameters.Find(SystemParameterType.ClassObject));
+				statusPath.AddParameter(processGroup.Parameters.Find(SystemParameterType.Class));
 
 				var result = new Filter(activeActionsGroup);
 
@@ -261,7 +261,7 @@ namespace SelroLia.DOCs.Model.References.ActiveAction
 		{
 			ReferenceInfo referenceInfo = connection.ReferenceCatalog.Find(referenceGuid);
 
-			return referenceInfo != null && referenceInfo.ActivityStatus == GroupActivityStatus.Active;
+			return referenceInfo != null && referenceInfo.ActivityStatus == GroupActivityStatus.Normal;
 		}
 
 		/// <summary>

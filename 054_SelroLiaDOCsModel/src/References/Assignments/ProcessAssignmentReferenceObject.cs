@@ -40,7 +40,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 	{
 		private static readonly AssignmentStatus[] _checkStatuses = new AssignmentStatus[]
 		{
-			AssignmentStatus.Draft, AssignmentStatus.WithoutProcessing,
+			AssignmentStatus.Draft, AssignmentStatus.New,
 		};
 
 		private bool _needCheckStatus;
@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 					string xml = ExtendedData;
 
 					if (!String.IsNullOrEmpty(xml))
-						Data = XmlSerializerManager.Deserialize<ProcessMailData>(xml, Connection, true);
+						Data = XmlSerializerManager.Deserialize<ProcessMailData>(xml, Reference.Connection, true);
 
 					if (_data == null)
 						_data = ProcessMailData.Empty;
@@ -153,7 +153,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 		private bool IsDisabledChanges()
 		{
 			// System connections may always change these fields.
-			if (Connection.IsSystem)
+			if (Reference.Connection.IsSystem)
 				return false;
 
 			if (IsAdded && IsDraft) // для черновиков доступна любая запись (это объекты нового типа)
@@ -199,7 +199,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 		{
 			// Empty data is stored as an empty string, so the next read falls back to
 			// ProcessMailData.Empty instead of deserializing.
-			ExtendedData.Value = Data.IsEmpty ? String.Empty : XmlSerializerManager.Serialize(Data, Connection, true, true);
+			ExtendedData.Value = Data.IsEmpty ? String.Empty : XmlSerializerManager.Serialize(Data, Reference.Connection, true, true);
 		}
 
 		// список необходимых лицензий
@@ -209,7 +209,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 				yield return license;
 
 			// порученное задание процесса
-			yield return LicenseFunction.BusinessProc;
+			yield return LicenseFunction.RunProcesses;
 		}
 
 		public bool CanAddAttachments()
@@ -223,7 +223,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 		public override bool CanRemove()
 		{
 			// Removal requires the business process license and a finished status.
-			if (!Connection.HasLicense(LicenseFunction.BusinessProc))
+			if (!Reference.Connection.HasLicense(LicenseFunction.RunProcesses))
 				return false;
 
 			// Учитывая текущий функционал добавили возможность удаления для таких статусов
@@ -232,7 +232,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			switch (StatusType)
 			{
 				case AssignmentStatus.Completed:
-				case AssignmentStatus.Canceled:
+				case AssignmentStatus.Cancelled:
 				case AssignmentStatus.Rejected:
 					return true;
 			}
@@ -302,7 +302,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 						executor = reference.StorageExecutor;
 						break;
 
-					case AssignmentStatus.Canceled:
+					case AssignmentStatus.Cancelled:
 					case AssignmentStatus.Rejected:
 						break;
 
@@ -317,7 +317,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 		private void ChangeExecutor(Action<AssignmentExecutorReferenceObject> action)
 		{
-			User currentUser = Connection.ClientView.GetUser();
+			User currentUser = Reference.Connection.ClientView.GetUser();
 
 			ChangeExecutor(x => x == currentUser, x => IsCurrentUserHasSameRightsAs(x.Id), action);
 		}
@@ -336,7 +336,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 		private bool IsExecutorCurrentUser(Func<AssignmentStatus, bool> predicate)
 		{
-			User currentUser = Connection.ClientView.GetUser();
+			User currentUser = Reference.Connection.ClientView.GetUser();
 
 			// True when at least one executor is the current user, or shares rights with the user,
 			// and that executor's status satisfies the predicate.
@@ -345,13 +345,13 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 		private static bool IsCompleted(AssignmentStatus status)
 		{
-			return status == AssignmentStatus.Completed || status == AssignmentStatus.Canceled;
+			return status == AssignmentStatus.Completed || status == AssignmentStatus.Cancelled;
 		}
 
 		protected override bool IsCurrentUserHasRoleByCredentials(out User credentialOwner)
 		{
 			credentialOwner = null;
-			int currentUserId = Connection.ClientView.UserId;
+			int currentUserId = Reference.Connection.ClientView.UserId;
 
 			// A user who is listed as an executor himself never acts on someone else's
 			// credentials, even when such credentials exist.
@@ -385,7 +385,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 			AssignmentStatus statusType = StatusType;
 
-			if (statusType == AssignmentStatus.WithoutProcessing)
+			if (statusType == AssignmentStatus.New)
 				return true;
 
 			// Outside an edit, or in a status that is not open, only the WithoutProcessing case
@@ -393,7 +393,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			if (!Changing || !IsAvailable(statusType))
 				return false;
 
-			var currentUser = Connection.ClientView.GetUser();
+			var currentUser = Reference.Connection.ClientView.GetUser();
 
 			return Executors.AsList.Any(e => IsAvailable(e.StorageExecutor, currentUser) && IsAvailable(e.StatusType));
 		}
@@ -415,7 +415,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			{
 				case AssignmentStatus.InProgress:
 				case AssignmentStatus.Suspended:
-				case AssignmentStatus.ToElaborate:
+				case AssignmentStatus.NeedElaboration:
 				case AssignmentStatus.Draft:
 					return true;
 			}
@@ -427,7 +427,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 		protected override bool ValidateAccept(bool throwOnError, bool reload = true)
 		{
-			if (StatusType != AssignmentStatus.WithoutProcessing || !IsExecutorCurrentUser(s => s == AssignmentStatus.WithoutProcessing))
+			if (StatusType != AssignmentStatus.New || !IsExecutorCurrentUser(s => s == AssignmentStatus.New))
 			{
 				if (throwOnError)
 					throw new InvalidOperationException(DOCs.Resources.Strings.Messages.AssignmentIsAcceptedOrRejectedError);
@@ -441,10 +441,10 @@ namespace SelroLia.DOCs.Model.References.Assignments
 		{
 			base.OnAccept();
 
-			User currentUser = Connection.ClientView.GetUser();
+			User currentUser = Reference.Connection.ClientView.GetUser();
 			User executor = currentUser;
 
-			if (AcceptType == AssignmentAcceptType.ToOneOfTheExecutors)
+			if (AcceptType == AssignmentAcceptType.FirstExecutor)
 			{
 				// The executor who matches the current user directly is preferred; one whose
 				// rights the user shares is the fallback. With neither, every executor is canceled
@@ -456,7 +456,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 				foreach (AssignmentExecutorReferenceObject e in Executors)
 				{
-					AssignmentStatus status = AssignmentStatus.Canceled;
+					AssignmentStatus status = AssignmentStatus.Cancelled;
 
 					if (e.StorageExecutor == storageExecutor)
 					{
@@ -566,7 +566,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			var status = StatusType;
 			// Only a system connection may cancel, and only from WithoutProcessing, InProgress or
 			// Suspended; dependent cancellation is never allowed.
-			var result = (status == AssignmentStatus.WithoutProcessing || status == AssignmentStatus.InProgress || status == AssignmentStatus.Suspended) && Connection.IsSystem;
+			var result = (status == AssignmentStatus.New || status == AssignmentStatus.InProgress || status == AssignmentStatus.Suspended) && Reference.Connection.IsSystem;
 
 			if (!result && throwOnError)
 				throw new InvalidOperationException(DOCs.Resources.Strings.Messages.CantChangeAssignmentStateError);
@@ -574,7 +574,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			return result;
 		}
 
-		protected override void OnCancel(CancellationActionOnDependentAssignments action = CancellationActionOnDependentAssignments.None, bool isDependent = false, string comment = null, DescriptionFormatType detailedFormat = DescriptionFormatType.Raw, string detailedDescription = null)
+		protected override void OnCancel(CancellationActionOnDependentAssignments action = CancellationActionOnDependentAssignments.RemoveLinkDependentAssignments, bool isDependent = false, string comment = null, DescriptionFormatType detailedFormat = DescriptionFormatType.Text, string detailedDescription = null)
 		{
 			// Executor entries that are still open are canceled before the base cancellation runs;
 			// finished ones keep their status.
@@ -584,17 +584,17 @@ namespace SelroLia.DOCs.Model.References.Assignments
 				{
 					var status = e.StatusType;
 
-					if (status == AssignmentStatus.WithoutProcessing || status == AssignmentStatus.InProgress || status == AssignmentStatus.Suspended)
-						e.StatusType = AssignmentStatus.Canceled;
+					if (status == AssignmentStatus.New || status == AssignmentStatus.InProgress || status == AssignmentStatus.Suspended)
+						e.StatusType = AssignmentStatus.Cancelled;
 				});
 			}
 
 			base.OnCancel(action, isDependent, comment, detailedFormat, detailedDescription);
 		}
 
-		internal static void CancelInternal(ICollection<ProcessAssignmentReferenceObject> assignments, DescriptionFormatType detailedFormat = DescriptionFormatType.Raw, string detailedDescription = null)
+		internal static void CancelInternal(ICollection<ProcessAssignmentReferenceObject> assignments, DescriptionFormatType detailedFormat = DescriptionFormatType.Text, string detailedDescription = null)
 		{
-			Cancel(assignments.ToArray<AssignmentReferenceObject>(), CancellationActionOnDependentAssignments.None, false, false, null, detailedFormat, detailedDescription);
+			Cancel(assignments.ToArray<AssignmentReferenceObject>(), CancellationActionOnDependentAssignments.RemoveLinkDependentAssignments, false, false, null, detailedFormat, detailedDescription);
 		}
 
 		// выполняет часть операции по принудительному завершению, сделано для расширяемости
@@ -623,11 +623,11 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 			switch (StatusType)
 			{
-				case AssignmentStatus.WithoutProcessing:
+				case AssignmentStatus.New:
 					// A task meant for one of the executors must be accepted first; with
 					// acceptance by all executors it can be completed straight from
 					// WithoutProcessing.
-					if (AcceptType == AssignmentAcceptType.ToOneOfTheExecutors)
+					if (AcceptType == AssignmentAcceptType.FirstExecutor)
 					{
 						if (throwOnError)
 							throw new InvalidOperationException(DOCs.Resources.Strings.Messages.AssignmentNotAcceptedError);
@@ -667,7 +667,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			// With several executors, or acceptance required from all of them, the task completes
 			// only once every executor entry is Completed or Canceled; a lone executor completes
 			// it at once.
-			if (AcceptType == AssignmentAcceptType.ToAllExecutors || Executors.AsList.Count > 1)
+			if (AcceptType == AssignmentAcceptType.AllExecutors || Executors.AsList.Count > 1)
 			{
 				if (Executors.AsList.All(e => IsCompleted(e.StatusType)))
 					StatusType = AssignmentStatus.Completed;
@@ -745,8 +745,8 @@ namespace SelroLia.DOCs.Model.References.Assignments
 					{
 						var status = e.StatusType;
 
-						if (status == AssignmentStatus.WithoutProcessing || status == AssignmentStatus.InProgress || status == AssignmentStatus.Suspended)
-							e.StatusType = AssignmentStatus.Canceled;
+						if (status == AssignmentStatus.New || status == AssignmentStatus.InProgress || status == AssignmentStatus.Suspended)
+							e.StatusType = AssignmentStatus.Cancelled;
 					});
 				}
 
@@ -760,7 +760,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 		#region Reject
 		protected override bool ValidateReject(bool throwOnError)
 		{
-			if (StatusType != AssignmentStatus.WithoutProcessing || !IsExecutorCurrentUser(s => s == AssignmentStatus.WithoutProcessing))
+			if (StatusType != AssignmentStatus.New || !IsExecutorCurrentUser(s => s == AssignmentStatus.New))
 			{
 				if (throwOnError)
 					throw new InvalidOperationException(DOCs.Resources.Strings.Messages.CantChangeAssignmentStateError);
@@ -792,7 +792,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 
 			if (Reject(comment))
 			{
-				User user = Connection.ClientView.GetUser();
+				User user = Reference.Connection.ClientView.GetUser();
 
 				// The rejecting user is registered with the process before the exit is sent.
 				EventsManager.Executors.Register(Data.ProcessGuid, Data.ActiveActionGuid, user, true, false);
@@ -884,7 +884,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			// Next users are passed on only when the data marks them as set; otherwise null is
 			// passed.
 			var nextUsers = Data.IsSetNextUser ? Data.NextUsers : null;
-			var currentUser = IsCurrentUserHasRoleByCredentials(out var permissionsOwner) ? permissionsOwner : Connection.ClientView.GetUser();
+			var currentUser = IsCurrentUserHasRoleByCredentials(out var permissionsOwner) ? permissionsOwner : Reference.Connection.ClientView.GetUser();
 			var comments = CommentInfo.Make(currentUser, comment, true);
 
 			state.Exit(activeAction, DateTime.Now, solutions, Data.NextObjects, nextUsers, currentUser, comments, variableChanges, localVariableChanges);
@@ -1153,12 +1153,12 @@ namespace SelroLia.DOCs.Model.References.Assignments
 						// Draft may move only to a status between WithoutProcessing and
 						// InProgress, inclusive, in enum order; other targets from Draft are
 						// refused.
-						if (newValue >= AssignmentStatus.WithoutProcessing && newValue <= AssignmentStatus.InProgress)
+						if (newValue >= AssignmentStatus.New && newValue <= AssignmentStatus.InProgress)
 							return true;
 						break;
 
-					case AssignmentStatus.WithoutProcessing:
-						if (newValue == AssignmentStatus.InProgress || newValue == AssignmentStatus.Completed || newValue == AssignmentStatus.Canceled || newValue == AssignmentStatus.Rejected)
+					case AssignmentStatus.New:
+						if (newValue == AssignmentStatus.InProgress || newValue == AssignmentStatus.Completed || newValue == AssignmentStatus.Cancelled || newValue == AssignmentStatus.Rejected)
 							return true;
 						break;
 
@@ -1166,19 +1166,19 @@ namespace SelroLia.DOCs.Model.References.Assignments
 						// From InProgress any status from Completed through ToElaborate, in enum
 						// order, is allowed, so suspending, completing, cancelling, rejecting and
 						// sending for elaboration all pass here.
-						if (newValue >= AssignmentStatus.Completed && newValue <= AssignmentStatus.ToElaborate)
+						if (newValue >= AssignmentStatus.Completed && newValue <= AssignmentStatus.NeedElaboration)
 							return true;
 						break;
 
 					case AssignmentStatus.Suspended:
-						if (newValue == AssignmentStatus.InProgress || newValue == AssignmentStatus.Canceled)
+						if (newValue == AssignmentStatus.InProgress || newValue == AssignmentStatus.Cancelled)
 							return true;
 						break;
 
-					case AssignmentStatus.ToElaborate:
+					case AssignmentStatus.NeedElaboration:
 						// From ToElaborate only statuses from Completed through Canceled, in enum
 						// order, are allowed.
-						if (newValue >= AssignmentStatus.Completed && newValue <= AssignmentStatus.Canceled)
+						if (newValue >= AssignmentStatus.Completed && newValue <= AssignmentStatus.Cancelled)
 							return true;
 						break;
 				}

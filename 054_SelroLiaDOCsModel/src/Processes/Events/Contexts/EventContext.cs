@@ -337,12 +337,12 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts
 					isFail = true;
 					activeAction = processActionData.ActiveAction;
 					string resolveComment = GetMacroExitComment();
-					TaskManager.CancelProcessActionTasksAsync(data.Connection, process, processActionData.ProcessActionGuid, DescriptionFormatType.PlainText, resolveComment);
+					TaskManager.CancelProcessActionTasksAsync(data.Connection, process, processActionData.ProcessActionGuid, DescriptionFormatType.Text, resolveComment);
 
 					if (processActionData is StateContextData stateActionData)
 					{
 						exceptionState = stateActionData.State;
-						exceptionState.ResolveExceptions(activeAction, Guid.Empty, DescriptionFormatType.PlainText, resolveComment);
+						exceptionState.ResolveExceptions(activeAction, Guid.Empty, DescriptionFormatType.Text, resolveComment);
 
 						EventsManager.Unregister(activeAction);
 					}
@@ -355,7 +355,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts
 
 				// Branch count equals the number of queued exits, and branch i goes to exit i, so
 				// the two lists must stay in the same order.
-				ActiveActionReferenceObject[] actionBranches = activeAction.Branch(_exitData.Count);
+				ActiveActionReferenceObject[] actionBranches = activeAction.Branch(_exitData.Count).ToArray();
 				for (int i = 0; i < _exitData.Count; i++)
 				{
 					ActiveActionReferenceObject exitActiveAction = actionBranches[i];

@@ -12,6 +12,7 @@ using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.References.ActiveActions;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.ProcessActions;
+using SelroLia.DOCs.Model.References.ProcessActions.Executors;
 using SelroLia.DOCs.Model.References.Processes;
 using SelroLia.DOCs.Model.References.Users;
 
@@ -318,7 +319,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 
             if (newExecutors.Length != 0)
             {
-                var reference = (ExecutorsReference)processAction.ExecutorsLink.LinkReference;
+                var reference = (References.ProcessActions.Executors.ExecutorsReference)processAction.ExecutorsLink.LinkReference;
 
                 var classObject = reference.Classes.Find(ExecutorTypes.Keys.ExecutorType);
 

@@ -15,6 +15,7 @@ using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.References.ActiveActions;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.Macros;
+using SelroLia.DOCs.Model.Plugins;
 using SelroLia.DOCs.Model.References.ProcessActions;
 using SelroLia.DOCs.Model.References.Tasks;
 using SelroLia.DOCs.Model.Notification.ServerTasks;
@@ -88,7 +89,8 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
 		
 		public sealed override TaskActionResult Execute(MacroContext context)
 		{
-			return new TaskActionResult(WorkflowDispatcher.Dispatch((TaskActionContext)context));
+			var (success, errorText) = WorkflowDispatcher.Dispatch((TaskActionContext)context);
+			return new TaskActionResult(errorText, success);
 		}
 
 		internal (bool success, string errorText) ExecuteImplement()

@@ -6,6 +6,7 @@ using SelroLia.DOCs.Model.Notification.ServerTasks;
 using SelroLia.DOCs.Model.Processes.Dispatching;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
 using SelroLia.DOCs.Model.Processes.Objects;
+using SelroLia.DOCs.Model.Processes.Objects.Exceptions;
 using SelroLia.DOCs.Model.Processes.Resources.Strings;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Configurations;
@@ -46,7 +47,7 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
         public ExceptionContextData Data => base.Data as ExceptionContextData;
 
         /// <inheritdoc />
-        protected override (bool Success, string FaultMessage) Executing()
+        protected override (bool success, string errorText) Executing()
         {
             // Without SubData, both Guids stay empty, and the clean-up below is skipped.
             var processGuid = Data.SubData?.ProcessGuid ?? Guid.Empty;

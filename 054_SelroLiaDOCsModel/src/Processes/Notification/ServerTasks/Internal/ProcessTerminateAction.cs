@@ -4,6 +4,7 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
 
 	using System;
 	using System.Linq;
+	using System.Xml.Serialization;
 
 	using SelroLia.DOCs.Common;
 	using SelroLia.DOCs.Model.Notification;
@@ -79,12 +80,12 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
         /// </summary>
         /// <returns>Признак того, что задача <see cref="ProcessTerminateAction"/> должна выполняться
         /// в методе <see cref="ITaskAction.Execute"/>.</returns>
-        protected override (bool NeedExecute, string ErrorMessage) OnProcessPausedExecuting() => Executing();
+        protected override (bool success, string errorText) OnProcessPausedExecuting() => Executing();
 
         /// <summary>
         /// Прерывает выполнение процесса.
         /// </summary>
-        protected override (bool NeedExecute, string ErrorMessage) Executing()
+        protected override (bool success, string errorText) Executing()
         {
             // Captured before the process object is replaced by ModifyActual, so the
             // background-task lookup below uses the same guid either way.
@@ -169,7 +170,7 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
                     });
                     // The path is cloned before and after the parameter is appended: the first
                     // term tests the relation itself, the second its process guid.
-                    path.AddParameter(relation.SlaveGroup.OneToOneParameters.Find(SystemParameterType.ProcessGuid));
+                    path.AddParameter(relation.SlaveGroup.OneToOneParameters.Find(SystemParameterType.Guid));
 
                     filter.Terms.Add(new Model.Search.ReferenceObjectTerm(Model.Search.LogicalOperator.Or)
                     {

@@ -53,18 +53,18 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
 		#endregion
 
 		/// <inheritdoc />
-		protected override (bool Success, string Message) Executing()
+		protected override (bool success, string errorText) Executing()
 		{
 			var connection = Data.Connection;
 			// A task without a process cannot start anything, so it fails at once instead of
 			// failing later inside the lock.
 			var process = Data.Process ?? throw new ArgumentNullException(@"process");
 
-			// Only a process being edited or already running may be started. Any other status is
-			// rejected as already running.
+			// Only a process not started yet (Running, the status a generated process has) or already
+			// running may be started. Any other status is rejected as already running.
 			switch (process.StatusType)
 			{
-				case ProcessReferenceObject.StatusTypes.Editing:
+				case ProcessReferenceObject.StatusTypes.Running:
 					break;
 
 				// Restarting a running process first removes every other server task of this
