@@ -50,7 +50,6 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			public static readonly Guid Comments = CommentLinkReference.ReferenceId;
 
 			public static readonly Guid MailingList = new Guid("469792f8-fa39-502c-a3d2-f020d8ff5ab9");
-			public static readonly Guid Controller = new Guid("309f2971-ff28-5c05-87cd-f0a50d70700b");
 			public static readonly Guid Document = new Guid("f4ca564d-53f4-5d5c-a44a-fa3f17d9a808");
 			public static readonly Guid OnBehalf = new Guid("b9ff66da-b42c-50ff-b1de-25fa33faf83b");
 		}
