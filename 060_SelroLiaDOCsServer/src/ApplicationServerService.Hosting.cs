@@ -18,7 +18,7 @@ namespace SelroLia.DOCs.Server;
 /// <summary>
 /// Start and stop of the application server: settings, database connection parameters, licence
 /// key, plug-ins, full-text index handlers, scheduled database maintenance and the RPC hosts of
-/// the application, auto-update, configuration and profiler services.
+/// the application, auto-update, configuration, profiler and mail services.
 /// </summary>
 internal sealed partial class ApplicationServerService : IServiceImplementation
 {
@@ -64,6 +64,7 @@ internal sealed partial class ApplicationServerService : IServiceImplementation
             new ServiceConfiguration(typeof(AutoUpdateServerImpl)),
             new ServiceConfiguration(typeof(ConfigurationServerImpl)),
             new ServiceConfiguration(typeof(ProfilerServerImpl)),
+            new ServiceConfiguration(typeof(AppMailServerImpl)),
         };
 
         _server = new ServerSettings(services, Config.Port, Config.HttpEnabled, Config.HttpPort,

@@ -255,7 +255,7 @@ namespace SelroLia.DOCs.GRPC.Formatters
 		private static MethodInfo BuildServerStreamingMethod(ServiceMethod serviceMethod, ClientEnvelopBuildCache cache)
 		{
 			var returnType = ServiceTypes.TValueTaskType.MakeGenericType(
-				ServiceTypes.RequestReaderType.MakeGenericType(serviceMethod.ReturnType));
+				ServiceTypes.ResponseReaderType.MakeGenericType(serviceMethod.ReturnType));
 			var executeMethod = cache.BuildServerStreamingMethod(serviceMethod);
 			return BuildMethodCore(cache.Builder, serviceMethod, returnType, executeMethod);
 		}

@@ -214,6 +214,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 				case ParameterTypeId.XML:
 					return new NullableStringFieldReadAction( index, fieldName, defaultValue, dataTable );
 
+				case ParameterTypeId.UniqueIdentifier:
 				case ParameterTypeId.Guid:
 					return new NullableGuidFieldReadAction( index, fieldName, defaultValue, dataTable );
 				}
@@ -267,6 +268,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 				case ParameterTypeId.XML:
 					return new StringFieldReadAction( index, fieldName, defaultValue, dataTable );
 
+				case ParameterTypeId.UniqueIdentifier:
 				case ParameterTypeId.Guid:
 					return new GuidFieldReadAction( index, fieldName, defaultValue, dataTable );
 				}
