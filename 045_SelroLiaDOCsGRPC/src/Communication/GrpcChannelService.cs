@@ -125,6 +125,8 @@ namespace SelroLia.DOCs.GRPC.Communication
             _instanceHolder.UpdateSessionLastCallTime(context);
         }
 
+        protected override void OnHostStopping() => _instanceHolder.CloseNotifyOperations();
+
         /// <summary>
         /// Построить исключение для возврата клиенту из контрактов сервера
         /// </summary>

@@ -14,8 +14,11 @@ internal sealed class GrpcServerContainment(ServerSettings settings, Server serv
     }
     public override async Task ShutdownAsync()
     {
+        // The server takes no new calls once asked to shut down; the notification calls it holds
+        // open are then released, as the shutdown waits for every open call.
+        var shutdown = _server.ShutdownAsync();
         OnStop();
-        await _server.ShutdownAsync().ConfigureAwait(false);
+        await shutdown.ConfigureAwait(false);
         RaiseClosed();
     }
     public override async Task KillAsync()

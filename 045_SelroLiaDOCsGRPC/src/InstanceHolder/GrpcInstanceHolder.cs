@@ -239,6 +239,15 @@ namespace SelroLia.DOCs.GRPC.InstanceHolder
             RemoveWaitEvents(context.Peer);
         }
 
+        /// <summary>
+        /// Releases the notification calls of every peer (the host stops).
+        /// </summary>
+        public void CloseNotifyOperations()
+        {
+            foreach (var peer in _registeredWaitEvents.Keys)
+                RemoveWaitEvents(peer);
+        }
+
         private void Sessions_OnRemove(object sender, string peer)
         {
             RemoveWaitEvents(peer);

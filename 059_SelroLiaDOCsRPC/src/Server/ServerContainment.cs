@@ -91,6 +91,8 @@ namespace SelroLia.DOCs.RPC.Server
         protected void OnStop()
         {
             _publisher?.Stop();
+            foreach (var instance in _instances ?? new List<ChannelService>())
+                instance.OnHostStopping();
         }
 
         public virtual void AddLogger(Action<String> logMethod)

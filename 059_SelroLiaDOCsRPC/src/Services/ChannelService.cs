@@ -8,5 +8,13 @@ namespace SelroLia.DOCs.RPC.Services
         protected ChannelService()
         {
         }
+
+        /// <summary>
+        /// Ends the calls the service holds open for its clients' notifications, as its host
+        /// stops (a host's shutdown waits for every open call).
+        /// </summary>
+        protected internal virtual void OnHostStopping()
+        {
+        }
     }
 }
