@@ -196,8 +196,6 @@ namespace SelroLia.DOCs.Model.Processes
 
             ReferenceCatalog.RegisterSpecialReference(StylesReference.ReferenceGuid, new StylesReference.Factory());
 
-            ReferenceCatalog.RegisterSpecialReference(StyleSetsReference.ReferenceId, new StyleSetsReference.Factory());
-
             ReferenceCatalog.RegisterSpecialReference(AgreementObject.Groups.Solutions, new AgreementSolutionReference.Factory());
 
             ReferenceCatalog.RegisterSpecialReference(ProcessReferenceObject.Groups.PredefinedExecutors, new PredefinedExecutorReference.Factory());

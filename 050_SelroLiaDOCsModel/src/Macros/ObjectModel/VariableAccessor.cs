@@ -8,7 +8,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 	/// <summary>
 	/// Indexer that lets macros read and write variables (of a filter) by name.
 	/// </summary>
-	public sealed class VariableAccessor : MarshalByRefObject
+	public class VariableAccessor : MarshalByRefObject
 	{
 		private readonly VariableCollection _variables;
 
@@ -20,6 +20,8 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 		}
 
 		internal MacroContext Context { get; private set; }
+
+		protected VariableCollection Variables => _variables;
 
 		/// <summary>
 		/// Переменная

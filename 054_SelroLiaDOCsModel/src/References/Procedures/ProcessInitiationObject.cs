@@ -5,6 +5,12 @@ using System.Linq;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References.Links;
 using SelroLia.DOCs.Model.References.Links.Extensions;
+using SelroLia.DOCs.Model.References.ActiveAction;
+using SelroLia.DOCs.Model.References.Users;
+using SelroLia.DOCs.Common.Extensions;
+using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
+using SelroLia.DOCs.Model.Processes.Objects;
+using SelroLia.DOCs.Model.Processes.Variables;
 
 namespace SelroLia.DOCs.Model.References.Procedures
 {
@@ -104,6 +110,38 @@ namespace SelroLia.DOCs.Model.References.Procedures
 			}
 
 			return false;
+		}
+
+		/// <summary>
+		/// Выход из шага по завершении подпроцесса: isFinish - действие шага завершает этап (а не ветвь действия),
+		/// childVariables - переменные подпроцесса, возвращаемые в процесс.
+		/// </summary>
+		public Boolean Exit( ActiveActionReferenceObject activeAction, IReadOnlyCollection< Guid > transitions, Boolean isFinish,
+			ProcessVariableCollection childVariables, ProcessVariableCollection localVariableChanges )
+		{
+			// Без действия или при несовпадении шага выход общего вида пишет журнал и отказывает.
+			if ( activeAction == null || activeAction.StepGuid != Guid )
+				return Exit( activeAction, DateTime.Now, transitions, null, null, null, null, null, localVariableChanges );
+
+			var data = (ExitProcessInitiationContextData)CreateExitStateContextData( this, activeAction, transitions, null, null, null, localVariableChanges, null, null );
+			data.IsFinish = isFinish;
+			data.ChildVariables = childVariables;
+
+			return DoEventAction( data, ExitEventName, DateTime.Now );
+		}
+
+		protected override StateContextData CreateExitStateContextData( StateObject state, ActiveActionReferenceObject activeAction,
+			IReadOnlyCollection< Guid > transitions, IReadOnlyCollection< ObjectInfo > nextObjects, IReadOnlyCollection< NextUserInfo > nextUsers,
+			ProcessVariableCollection variableChanges, ProcessVariableCollection localVariableChanges, User executor, IReadOnlyCollection< CommentInfo > comments )
+		{
+			return new ExitProcessInitiationContextData( this, activeAction )
+			{
+				TransitionGuids = transitions?.TakeList(),
+				NextObjects = nextObjects?.TakeList(),
+				NextUsers = nextUsers?.TakeList(),
+				VariableChanges = variableChanges,
+				LocalVariableChanges = localVariableChanges
+			};
 		}
 	}
 }

@@ -104,9 +104,8 @@ namespace SelroLia.DOCs.Model.References.Styles
             if (style.IsSchemeElementStyle)
                 return new SchemeElementStyleObject(this);
 
-            if (style.IsProcessMonitorStyle)
-                return new ProcessMonitorStyleObject(this);
-
+            // Process monitor styles (ProcessMonitorStyleObject) are another version's style-set
+            // model, left out of this build, so they throw too.
             throw new NotSupportedException();
         }
     }

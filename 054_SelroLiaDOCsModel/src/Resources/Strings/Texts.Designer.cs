@@ -999,6 +999,17 @@ namespace SelroLia.DOCs.Model.Processes.Resources.Strings
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to No executor provider state: {0}.
+        /// </summary>
+        public static string NoExecutorProviderStateExceptionFormat
+        {
+            get
+            {
+                return ResourceManager.GetString("NoExecutorProviderStateExceptionFormat", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Events handler provider_no entry point exception: {0}, {1}.
         /// </summary>
         public static string EventsHandlerProvider_NoEntryPointExceptionFormat

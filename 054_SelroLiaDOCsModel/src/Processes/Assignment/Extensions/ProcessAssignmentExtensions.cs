@@ -386,7 +386,7 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
         }
 
         internal static bool SendTask(this ProcessAssignmentReferenceObject assignment,
-            StateContextData data, ActiveActionData activeActionData, Action<ActiveActionData, int> beforeSendAction, Action setParametersAction, bool save = true)
+            StateContextData data, ActiveActionData activeActionData, Action<ActiveActionData, int> beforeSendAction, Action setParametersAction, bool save = true, bool throwExceptionIfSendError = false)
         {
             try
             {
@@ -452,7 +452,7 @@ namespace SelroLia.DOCs.Model.Processes.Assignment.Extensions
                 // On a client connection the exception always propagates. On the system connection
                 // it is swallowed and false is returned only when the exceptions manager reports
                 // it handled it.
-                if (!assignment.Reference.Connection.IsSystem
+                if (!assignment.Reference.Connection.IsSystem || throwExceptionIfSendError
                     || !EventsManager.Exceptions.Throw(data, exception, false, default(Guid), null))
                     throw;
 

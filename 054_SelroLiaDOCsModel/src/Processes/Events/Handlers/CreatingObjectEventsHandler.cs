@@ -125,8 +125,8 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                         referenceObject = reference.CreateReferenceObject(parentReferenceObject, classObject);
                     else
                     {
-                        referenceObjectSaveSet = reference.CopyReferenceObject(prototype, parentReferenceObject, classObject);
-                        referenceObject = referenceObjectSaveSet.GetNewObject(prototype);
+                        referenceObjectSaveSet = reference.CopyReferenceObject(prototype, parentReferenceObject, classObject, false);
+                        referenceObject = ((ReferenceObjectCopySet)referenceObjectSaveSet).GetNewObject(prototype);
                     }
                     if (referenceObject == null)
                     {

@@ -144,7 +144,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                 {
                     // A match is an actual, active signature by the same user with the same
                     // signature type; only the first match is touched.
-                    var newsign = references.Key.Signatures.FirstOrDefault(s => s.Actual && s.State == SignatureState.Active
+                    var newsign = references.Key.Signatures.FirstOrDefault(s => s.Actual && s.SourceSignature.State != SelroLia.DOCs.Data.SignatureState.Inactive
                                                                         &&
                                                                         s.UserId == signData.User.Id &&
                                                                           s.SignatureObjectType == signData.Signature
@@ -165,7 +165,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                     // Uses the same matching rule as UpdateSignDate, but refreshes the resolution
                     // instead of the date.
                     var newsign = references.Key.Signatures.FirstOrDefault(s =>
-                    s.Actual && s.State == SignatureState.Active &&
+                    s.Actual && s.SourceSignature.State != SelroLia.DOCs.Data.SignatureState.Inactive &&
                     s.UserId == signData.User.Id &&
                     s.SignatureObjectType == signData.Signature);
                     if (newsign == null)

@@ -138,7 +138,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 							ReferencesStorage storage = process.Reference.Storage ?? ProcessesReferencesStorage.GetStorage(data);
 							// Data is refreshed before the merge so that the reference objects of
 							// engaged items are available for the storage link below.
-							ObjectInfo.RefreshData(inputData.ObjectsList, data.Connection, refreshReferenceObject: false, storage);
+							ObjectInfo.RefreshData(inputData.ObjectsList, data.Connection, false, storage);
 
 							foreach (ObjectInfo objectInfo in inputData.ObjectsList)
 							{
@@ -164,7 +164,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 									a.AddStorageMainResource(objectInfo.ReferenceObject);
 								}
 							}
-						}, resetModifyTime: true);
+						});
 					}
 
 					// The guid check keeps repeated arrivals over the same branch from counting

@@ -15,7 +15,6 @@ using SelroLia.DOCs.Model.Processes.Variables;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.ActiveAction;
 using SelroLia.DOCs.Model.References.ActiveActions;
-using SelroLia.DOCs.Model.References.Groups;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Processes;
 using SelroLia.DOCs.Model.References.Users;
@@ -232,7 +231,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 			// no users rather than falling back to the links.
 			var users = context.ExistParameterValue(state, executorsGuid)
 				? ((IEnumerable)context.GetParameterValue(state, executorsGuid))?.OfType<UserReferenceObject>().ToArray() ?? Array.Empty<UserReferenceObject>()
-				: state.Links.ToMany[executorsGuid].GetObjectsFromReference().OfType<UserReferenceObject>().ToArray();
+				: state.Links.ToMany[executorsGuid].Objects.OfType<UserReferenceObject>().ToArray();
 			var usingRoles = state[usingRolesGuid].GetBoolean();
 
 			foreach (var user in users)
@@ -290,7 +289,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 				contextVariables.Context.SetOwnerProcedure(destinationProcedure);
 
 				var destinationCollection = contextVariables.GetRelatedCollection(transitionState.OwnerProcedure);
-				var sourceCollection = parentProcessVariables.GetRelatedCollection(transitionState.OwnerProcedure, destinationProcedure, runSubprocessState);
+				var sourceCollection = parentProcessVariables.GetRelatedCollection(transitionState.OwnerProcedure);
 				destinationCollection.Context.SetFromSource(sourceCollection.Context);
 				var values = destinationCollection.GetChanges(sourceCollection);
 				if (values.HaveChanges)

@@ -13,7 +13,6 @@ using Strings = SelroLia.DOCs.Model.Processes.Resources.Strings.Texts;
 
 namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 {
-	using Resources.Settings;
 	using SelroLia.DOCs.Model.Parameters;
 	using SelroLia.DOCs.Model.Processes.Events;
 	using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
