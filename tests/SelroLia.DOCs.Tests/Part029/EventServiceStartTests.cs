@@ -63,6 +63,7 @@ namespace SelroLia.DOCs.Tests.Part029
                         stopwatch.Restart();
                         while ((int)Task("enabled")[0] == 0 && stopwatch.Elapsed < TimeSpan.FromSeconds(60))
                             Thread.Sleep(500);
+                        Assert.True((int)Task("enabled")[0] != 0, service.Output);
                         Assert.Equal(new object[] { 1, "System action is null error", DBNull.Value }, Task("enabled"));
                         Assert.Equal(0, Task("disabled")[0]);
 

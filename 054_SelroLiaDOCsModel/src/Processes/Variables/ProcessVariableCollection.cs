@@ -21,6 +21,10 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 
 		private bool _isChanged;
 
+		public ProcessVariableCollection()
+		{
+		}
+
 		public ProcessVariableCollection(ServerConnection connection)
 			: base(connection)
 		{
