@@ -146,7 +146,7 @@ namespace SelroLia.DOCs.Common
 			string name = GetOuterXmlDataTypeName(xml);
 			if (name != null && name != typeof(T).Name)
 			{
-				foreach (Type type in typeof(T).Assembly.GetTypes())
+				foreach (Type type in Plugins.AssemblyLoader.GetLoadableTypes(typeof(T).Assembly))
 				{
 					if (type.Name == name && typeof(T).IsAssignableFrom(type))
 						return type;
