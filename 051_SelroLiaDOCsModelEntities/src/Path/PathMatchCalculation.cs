@@ -10,8 +10,6 @@ using SelroLia.DOCs.Model.Search.Path.Configuration;
 using SelroLia.DOCs.Model.Search.Path.LoadOptions;
 using SelroLia.DOCs.Model.Structure;
 
-using SelroLiaDocsModelEntitiesStrings = SelroLia.DOCs.Resources.Strings.SelroLiaDocsModelEntitiesStrings;
-
 namespace SelroLia.DOCs.Model.Entities.Path
 {
 	/// <summary>
@@ -533,11 +531,11 @@ namespace SelroLia.DOCs.Model.Entities.Path
 					// In a linear hierarchy an entity can have several parents. A positive
 					// operator needs any one parent to match. A negative operator needs every
 					// parent to pass, and each parent is tested with the negated comparison.
-					if(@operator.Type == Search.ComparisonOperatorType.Positive)
+					if(@operator.Type == Search.ComparisonOperatorType.Equal)
 					{
 						return entity.Parents.Any(x => @operator.Compare(x, value));
 					}
-					else if(@operator.Type == Search.ComparisonOperatorType.Negative)
+					else if(@operator.Type == Search.ComparisonOperatorType.NotEqual)
 					{
 						return entity.Parents.All(x => !@operator.Compare(x, value));
 					}

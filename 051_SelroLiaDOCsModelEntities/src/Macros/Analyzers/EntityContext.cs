@@ -59,7 +59,7 @@ namespace SelroLia.DOCs.Model.Entities.Macros.Analyzers
 		{
 			// Any value that is not an EntityValue, including a plain parameter value, resolves to
 			// null.
-			var entityValue = (codeBlock.Path is not null ? entity.GetObjectValue(codeBlock.Path) : entity.GetObjectValue(codeBlock.StringPath)) as EntityValue;
+			var entityValue = (codeBlock.Path is not null ? entity.GetObjectValue(codeBlock.Path) : entity.GetObjectValue(codeBlock.StringPath, hierarchyEntity: null)) as EntityValue;
 			if (entityValue is null)
 			{
 				return null;
@@ -111,7 +111,7 @@ namespace SelroLia.DOCs.Model.Entities.Macros.Analyzers
 		/// </summary>
 		private static object CalculateObjectParameterPathCore(Entity entity, StringPathCodeBlock codeBlock)
 		{
-			return codeBlock.Path is null ? entity.GetObjectValue(codeBlock.StringPath).Value : entity.GetObjectValue(codeBlock.Path).Value;
+			return codeBlock.Path is null ? entity.GetObjectValue(codeBlock.StringPath, hierarchyEntity: null).Value : entity.GetObjectValue(codeBlock.Path).Value;
 		}
 	}
 }
