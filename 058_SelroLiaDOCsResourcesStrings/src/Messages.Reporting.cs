@@ -27,5 +27,32 @@ namespace SelroLia.DOCs.Resources.Strings {
                 return ResourceManager.GetString("ParameterValueGettingError", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Sketch file '{0}' not found.
+        /// </summary>
+        public static string DraftNotFound {
+            get {
+                return ResourceManager.GetString("DraftNotFound", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The pages of a sketch can only be read from a file object.
+        /// </summary>
+        public static string DraftPagesGettingError {
+            get {
+                return ResourceManager.GetString("DraftPagesGettingError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The page count of a sketch can only be read from a file object.
+        /// </summary>
+        public static string DraftPageCountGettingError {
+            get {
+                return ResourceManager.GetString("DraftPageCountGettingError", resourceCulture);
+            }
+        }
     }
 }

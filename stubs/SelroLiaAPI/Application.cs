@@ -27,6 +27,12 @@ namespace SelroLia
             IterationNumber
         }
 
+        public enum Language
+        {
+            Russian,
+            English
+        }
+
         /// <summary>
         /// Asks for a session with the licence named in the setup. No licence is present here, so
         /// the answer is always false.
@@ -161,14 +167,8 @@ namespace SelroLia
         public string DOCsRegistryKeyName { get; set; }
         public License ProtectionLicense { get; set; }
         public string DOCsProductName { get; set; }
-        public Language DOCsLanguage { get; set; }
+        public Application.Language DOCsLanguage { get; set; }
         public DOCsVersion DOCsAPIVersion { get; set; }
-    }
-
-    public enum Language
-    {
-        Russian,
-        English
     }
 
     public class ApplicationSettings

@@ -1,14 +1,10 @@
-using DevExpress.Office.Utils;
-using DevExpress.XtraRichEdit.Model;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using SelroLia.DOCs.Extensions;
 using SelroLia.DOCs.Model.References.Reporting;
 using SelroLia.DOCs.Resources;
-using SelroLia.DOCs.Resources.Properties;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.DOCsFilePreview;
 using SelroLia.Model;
@@ -17,9 +13,9 @@ using SelroLia.Reporting;
 using SelroLia.Reporting.CAD;
 using SelroLia.Reporting.CAD.MacroGenerator.Macros;
 using SelroLia.Reporting.CAD.MacroGenerator.ReportModel;
-using SelroLia.Template;
 using Document = SelroLia.Model.Document;
 using ReportConfigurationSettingsData = SelroLia.DOCs.Model.References.Reporting.ReportConfigurationSettingsData;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.Reporting.CAD.MacroGenerator
 {
@@ -64,7 +60,7 @@ namespace SelroLia.Reporting.CAD.MacroGenerator
             return new ReportGenerationBaseMacro();
         }
 
-        protected virtual ReportGenerationBaseMacroContext CreateMacroContext(IEnumerable<DOCs.Model.References.Reporting.ReferenceObjectWithLink> objects, IEnumerable<TextObject> texts, DocumentObject documentObject)
+        protected virtual ReportGenerationBaseMacroContext CreateMacroContext(IEnumerable<DOCs.Model.References.ReferenceObjectWithLink> objects, IEnumerable<TextObject> texts, DocumentObject documentObject)
         {
             return new ReportGenerationBaseMacroContext(objects, texts, documentObject);
         }
@@ -74,7 +70,7 @@ namespace SelroLia.Reporting.CAD.MacroGenerator
         /// loaded from the reference, and an unknown or inactive reference yields an empty list,
         /// which Generate rejects.
         /// </summary>
-        private List<DOCs.Model.References.Reporting.ReferenceObjectWithLink> FindReferenceObjects(IReportGenerationContext context)
+        private List<DOCs.Model.References.ReferenceObjectWithLink> FindReferenceObjects(IReportGenerationContext context)
         {
             var reportContext = context as DOCs.Model.References.Reporting.ReportGenerationContext;
             if (reportContext != null)
@@ -82,9 +78,9 @@ namespace SelroLia.Reporting.CAD.MacroGenerator
                 return reportContext.Objects;
             }
             
-            var objects = new List<DOCs.Model.References.Reporting.ReferenceObjectWithLink>();
+            var objects = new List<DOCs.Model.References.ReferenceObjectWithLink>();
             var referenceInfo = DOCs.Model.ServerGateway.Connection.ReferenceCatalog.Find(context.ReferenceId);
-            if (referenceInfo != null && referenceInfo.ActivityStatus == DOCs.Model.Structure.GroupActivityStatus.Active)
+            if (referenceInfo != null && referenceInfo.ActivityStatus == DOCs.Model.Structure.GroupActivityStatus.Normal)
             {
                 var reference = referenceInfo.CreateReference();
                 var contextWithConfigurationSettings = context as DOCs.Model.References.Reporting.IReportGenerationContextWithConfigurationSettings;
@@ -117,7 +113,7 @@ namespace SelroLia.Reporting.CAD.MacroGenerator
                             // absent from the collection is dropped, and the parent link stays
                             // null when no hierarchy link has the requested guid.
                             objects.AddRange(
-                                context.ObjectsInfo.SelectMany(o => referenceObjectValueCollection.Where(obj => obj.Object.SystemFields.Id == o.ObjectId).Select(obj => new DOCs.Model.References.Reporting.ReferenceObjectWithLink(
+                                context.ObjectsInfo.SelectMany(o => referenceObjectValueCollection.Where(obj => obj.Object.SystemFields.Id == o.ObjectId).Select(obj => new DOCs.Model.References.ReferenceObjectWithLink(
                                     obj.Object,
                                     obj.Object.Parents != null ? obj.Object.Parents.GetHierarchyLinks().Find(l => ((DOCs.Model.References.DesktopObject)l).Guid == o.ParentLinkId) : null))));
                         }
@@ -133,7 +129,7 @@ namespace SelroLia.Reporting.CAD.MacroGenerator
                             var obj = reference.Find(o.ObjectId);
                             if (obj != null)
                             {
-                                return new DOCs.Model.References.Reporting.ReferenceObjectWithLink(obj, obj.Parents != null 
+                                return new DOCs.Model.References.ReferenceObjectWithLink(obj, obj.Parents != null 
                                     ? obj.Parents.GetHierarchyLinks().Find(l => ((DOCs.Model.References.DesktopObject)l).Guid == o.ParentLinkId) 
                                     : null);
                             }
@@ -152,7 +148,7 @@ namespace SelroLia.Reporting.CAD.MacroGenerator
         private void UpdateVariables(Document document, SortedList<string, string> variables, List<string> embeddedSketches, string defaultFolder)
         {
             var variableAndPath = new Dictionary<Variable, string>();
-            foreach (var variable in document.SafeGetVariables())
+            foreach (Variable variable in document.SafeGetVariables())
             {
                 string variableValue;
                 string value = variables.TryGetValue(variable.Name, out variableValue) ? variableValue : string.Empty;
@@ -202,7 +198,7 @@ namespace SelroLia.Reporting.CAD.MacroGenerator
 
             // Counts only sheet pages, so sheet numbering is unaffected by other page types.
             var pageIndex = 0;
-            foreach (var page in document.SafeGetPages())
+            foreach (Page page in document.SafeGetPages())
             {
                 if (page.PageType == PageType.Sheet)
                 {
@@ -255,12 +251,12 @@ namespace SelroLia.Reporting.CAD.MacroGenerator
                 // 11, the third gets 13.
                 int pageIndex = 0;
                 int firstPageNumber = context.PagesNumerationInfo.GetFirstPageNumberInDocument(context.ReportFilePath);
-                foreach (var page in document.SafeGetPages())
+                foreach (Page page in document.SafeGetPages())
                 {
                     pageIndex++;
                     if (page.PageType == PageType.Sheet)
                     {
-                        foreach (var fragment in document.SafeGetFragments())
+                        foreach (Fragment fragment in document.SafeGetFragments())
                         {
                             if (fragment.Page == page)
                             {
@@ -325,7 +321,7 @@ namespace SelroLia.Reporting.CAD.MacroGenerator
                     var value = new Fragment(fileLink) { Page = sourceDocumentPage };
                     var fragmentDocument = value.GetFragmentDocument();
                     int index = 0;
-                    foreach (var page in fragmentDocument.SafeGetPages())
+                    foreach (Page page in fragmentDocument.SafeGetPages())
                     {
                         if (++index == pageIndex)
                         {

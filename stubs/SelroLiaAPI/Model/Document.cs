@@ -28,6 +28,13 @@ namespace SelroLia.Model
 
         public bool Changed { get; private set; }
 
+        private string _changes;
+
+        /// <summary>
+        /// Whether changes begun by BeginChanges are neither ended nor cancelled yet.
+        /// </summary>
+        public bool IsChanging() => _changes != null;
+
         // The document's objects by kind (the older API's collections and the newer one's Get* calls).
         public List<ModelObject> Objects { get; } = new List<ModelObject>();
 
@@ -54,6 +61,18 @@ namespace SelroLia.Model
         public ModelObject GetObjectById(ObjectId id) => GetObjectByID((uint)id);
         public ModelObject GetObjectByName(string name) => Objects.FirstOrDefault(o => o.Name == name);
         public Variable FindVariable(string name) => Variables.FirstOrDefault(v => v.Name == name);
+        public IEnumerable<Database> GetDatabases() => Objects.OfType<Database>();
+
+        /// <summary>
+        /// Adds a page made from the named page template (here: an empty page of the sheet kind
+        /// named after it).
+        /// </summary>
+        public Page CreatePage(string templateName)
+        {
+            var page = new Page(templateName, PageType.Normal);
+            Pages.Add(page);
+            return page;
+        }
 
         // The document's exporters (the older API's properties).
         public ExportToBitmap ExportToBitmap => new ExportToBitmap(this);
@@ -93,6 +112,7 @@ namespace SelroLia.Model
 
         public void CancelChanges()
         {
+            _changes = null;
         }
 
         public void Dispose()
@@ -106,10 +126,12 @@ namespace SelroLia.Model
 
         public void BeginChanges(string name)
         {
+            _changes = name ?? string.Empty;
         }
 
         public void EndChanges()
         {
+            _changes = null;
         }
 
         public void DeleteObjects(ObjectArray objects, DeleteOptions options)
@@ -139,6 +161,7 @@ namespace SelroLia.Model
         Circuit,
         Projection,
         Drawing = Normal,
+        Sheet = Normal,
         Fragment2D = Auxiliary
     }
 
@@ -169,6 +192,20 @@ namespace SelroLia.Model
 
     public class Body
     {
+    }
+
+    /// <summary>
+    /// A database of a document: a named table of records, one value a column.
+    /// </summary>
+    public class Database : ModelObject
+    {
+        public Database(Document document) : base(document)
+        {
+        }
+
+        public List<string> Columns { get; } = new List<string>();
+
+        public List<object[]> Records { get; } = new List<object[]>();
     }
 
     public class RegenerateOptions

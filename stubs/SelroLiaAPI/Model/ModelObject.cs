@@ -188,3 +188,32 @@ namespace SelroLia.Model
         public Application.FileLinksRefreshMode FileLinksRefreshMode { get; set; }
     }
 }
+
+namespace SelroLia.Model
+{
+    /// <summary>
+    /// The documents opened for the fragments of file links, kept open by path for the next
+    /// fragment of the same file until Clear closes them.
+    /// </summary>
+    public static class FileLinkDocumentCache
+    {
+        private static readonly Dictionary<string, Document> _documents = new Dictionary<string, Document>(StringComparer.OrdinalIgnoreCase);
+
+        internal static Document GetDocument(string path)
+        {
+            if (!_documents.TryGetValue(path, out var document) || document.IsClosed)
+            {
+                document = Application.OpenDocument(path);
+                _documents[path] = document;
+            }
+            return document;
+        }
+
+        public static void Clear()
+        {
+            foreach (var document in _documents.Values)
+                document?.Close();
+            _documents.Clear();
+        }
+    }
+}

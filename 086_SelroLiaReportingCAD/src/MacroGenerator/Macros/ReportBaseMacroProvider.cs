@@ -9,6 +9,7 @@ using SelroLia.DOCs.Model.References.Files;
 using SelroLia.DOCs.Resources.Strings;
 using SelroLia.Model;
 using SelroLia.Reporting.CAD.MacroGenerator.ObjectModel;
+using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.Reporting.CAD.MacroGenerator.Macros
 {

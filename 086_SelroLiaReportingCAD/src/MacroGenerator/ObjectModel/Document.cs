@@ -87,7 +87,7 @@ namespace SelroLia.Reporting.CAD.MacroGenerator.ObjectModel
 		public override string ToString() => Name;
 	}
 
-	[TypeInfo(Language.Русский, "Тип страницы", Key = nameof(DocumentPageAccessor))]
+	[TypeInfo(Language.RU, "Тип страницы", Key = nameof(DocumentPageAccessor))]
 	public class СтраницаДокумента : DocumentPageAccessor
 	{
 		internal СтраницаДокумента(string наименование, SelroLia.Model.PageType pageType) : base(наименование, pageType)
@@ -97,10 +97,10 @@ namespace SelroLia.Reporting.CAD.MacroGenerator.ObjectModel
 			ТипСтраницы = (ТипСтраницы)Enum.ToObject(typeof(ТипСтраницы), (int)pageType);
 		}
 
-		[Info(Language.Русский, "Наименование", Key = nameof(Name))]
+		[Info(Language.RU, "Наименование", Key = nameof(Name))]
 		public string Наименование => Name;
 
-		[Info(Language.Русский, "Тип страницы", Key = nameof(DocumentPageType))]
+		[Info(Language.RU, "Тип страницы", Key = nameof(DocumentPageType))]
 		public ТипСтраницы ТипСтраницы { get; }
 	}
 }

@@ -79,6 +79,12 @@ namespace SelroLia.Model.Model2D
 
         public void Delete() => Selection = null;
 
+        public void SelectAll() => Selection = string.Empty;
+
+        public void InsertPageBreak()
+        {
+        }
+
         public void Deselect() => Selection = null;
 
         public void SetCursor(PositionProperties position)
@@ -282,13 +288,15 @@ namespace SelroLia.Model.Model2D
 
         public double Angle { get; set; }
 
+        public double Scale { get; set; } = 1;
+
         public Guid Guid { get; set; }
 
         public List<FragmentVariableValue> VariableValues { get; } = new List<FragmentVariableValue>();
 
         public List<FragmentVariableValue> GetVariables() => VariableValues;
 
-        public Document GetFragmentDocument() => Application.OpenDocument(FilePath);
+        public Document GetFragmentDocument() => FileLinkDocumentCache.GetDocument(FilePath);
     }
 
     public class FragmentVariableValue
@@ -326,6 +334,16 @@ namespace SelroLia.Model.Model2D
         public string FullFilePath => FileLink?.FullFilePath;
 
         public Page Page { get; set; }
+
+        public double StartX { get; set; }
+
+        public double StartY { get; set; }
+
+        public double Width { get; set; }
+
+        public double Height { get; set; }
+
+        public double Angle { get; set; }
     }
 
     public class Dimension : ModelObject
