@@ -58,11 +58,17 @@ namespace SelroLia.Reporting.CAD.MacroGenerator.ReportModel
             text.SetCursor(PositionProperties.PositionOnBottom);
             Table table = text.InsertCopyOfTable(Template.Table);
 
+            // As the BOM output widens a copy: the rows are inserted after its last cell, and a
+            // row's cells are counted from what they added (merged cells make fewer than columns).
+            var cellCount = (uint)table.CellCount;
             var columnCount = (uint)table.ColumnCount;
-            var firstCellOfLastRow = (uint)table.CellCount - columnCount;
             int rowCount = RowCount;
             if (rowCount > 1)
-                table.InsertRows((uint)(rowCount - 1), (uint)table.CellCount - 1, Table.InsertProperties.HmergeLastColumnOfRow);
+            {
+                table.InsertRows((uint)(rowCount - 1), cellCount - 1, Table.InsertProperties.HmergeLastColumnOfRow);
+                columnCount = (uint)((table.CellCount - cellCount) / (rowCount - 1));
+            }
+            var firstCellOfLastRow = cellCount - columnCount;
 
             foreach (var cell in _cells)
             {
