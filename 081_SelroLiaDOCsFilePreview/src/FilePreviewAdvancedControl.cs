@@ -17,7 +17,7 @@ namespace SelroLia.DOCsFilePreview
 		"T-FLEX CAD format preview Module",
 		"Error occurred during initialization of T-FLEX CAD.\nDownload the program from &lt;http://www.cad-vendor.example/download/&gt;",
 		Extensions = "grb;",
-		Platform = CPUDigitCapacity.X86,
+		Platform = CPUDigitCapacity.x86,
 		Key = "AdvancedControl",
 		IgnoreInListPreviewModule = true)]
     public class FilePreviewAdvancedControl : FilePreviewControlBase, ICadControlPresenter
@@ -91,7 +91,7 @@ namespace SelroLia.DOCsFilePreview
             }
         }
 
-        private void Control_ObjectsMeasured(object? sender, ObjectsMeasuredEventArgs e)
+        private void Control_ObjectsMeasured(object? sender, UI.ObjectsMeasuredEventArgs e)
         {
             e.KeepCommandRunning = true;
             var cadMeasureInfoCreator = new Measures.CadMeasureInfoCreator(new Services.MessageWindowService());
@@ -207,7 +207,7 @@ namespace SelroLia.DOCsFilePreview
                 showFileContext.AdditionalUniqueKey,
                 false,
                 showFileContext.LinkedObjectInstanceGuid);
-            ShowDocument(document, DOCs.Model.Configuration.Dialogs.Layout.SelroLiaCadWindowType.Page, true, showFileContext.ViewAreaSize);
+            ShowDocument(document, DOCs.Model.Configuration.Dialogs.Layout.SelroLiaCadWindowType.TwoD, true, showFileContext.ViewAreaSize);
         }
 
         public void RunHyperlink(string uri)

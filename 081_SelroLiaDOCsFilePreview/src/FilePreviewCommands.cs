@@ -14,7 +14,7 @@ using Strings = SelroLia.DOCs.Resources.Strings;
 
 namespace SelroLia.DOCsFilePreview
 {
-	[FilePreviewerDescription( "T-FLEX CAD format preview Module", "Error occurred during initialization of T-FLEX CAD.\nDownload the program from <http://www.cad-vendor.example/download/>", Extensions = "grb;", Platform = SelroLia.DOCs.Common.CPUDigitCapacity.X86, IsDefault = true )]
+	[FilePreviewerDescription( "T-FLEX CAD format preview Module", "Error occurred during initialization of T-FLEX CAD.\nDownload the program from <http://www.cad-vendor.example/download/>", Extensions = "grb;", Platform = SelroLia.DOCs.Common.CPUDigitCapacity.x86, IsDefault = true )]
 	public class FilePreviewControl : FilePreviewControlBase
     {
         protected override Control CreateCadControl()

@@ -340,7 +340,7 @@ namespace SelroLia.DOCsFilePreview {
 		}
 
 		public void ShowFile(string fileName, object context) {
-			ShowFile(fileName, context, SelroLiaCadWindowType.Default, false, null);
+			ShowFile(fileName, context, SelroLiaCadWindowType.Auto, false, null);
 		}
 
 		public void ShowFile(string fileName, object context, SelroLiaCadWindowType windowType, bool readOnly, Size? viewAreaSize) {
@@ -423,11 +423,11 @@ namespace SelroLia.DOCsFilePreview {
 					CadControl.Border = false;
 					CadControl.Document = CadDocument;
 
-					if (windowType == SelroLiaCadWindowType.Default) {
+					if (windowType == SelroLiaCadWindowType.Auto) {
 						CadControl.AutoSelectViewType = true;
 					}
 					else {
-						CadControl.ViewType = windowType == SelroLiaCadWindowType.Window;
+						CadControl.ViewType = windowType == SelroLiaCadWindowType.ThreeD;
 					}
 
 					// For a purely 2D document with no page chosen yet, the first page is shown.
@@ -467,7 +467,7 @@ namespace SelroLia.DOCsFilePreview {
 					// Обрабатываем только в случае если параметр имеет еще и значение. Не имеет смысла задавать лишние переменные в консоли линий.
 					if (sp.Length == 2) {
 						// Ищем var и присваиваем значение
-						foreach (var v in ObsoleteExtensions.SafeGetVariables(CadDocument)) {
+						foreach (Variable v in ObsoleteExtensions.SafeGetVariables(CadDocument)) {
 							if (!string.IsNullOrEmpty(v.Name)) {
 								if (v.IsText) {
 									// Text variables are compared without their first character,
@@ -652,7 +652,7 @@ namespace SelroLia.DOCsFilePreview {
 		}
 
 		private bool CheckIsOperation(ModelObject modelObj) {
-			return modelObj != null && modelObj is Operation;
+			return modelObj != null && modelObj is SelroLia.Model.Model3D.Operation;
 		}
 
 		private bool SetSelectedObject(ModelObject modelObject, bool deselectAll = true) {
@@ -782,7 +782,7 @@ namespace SelroLia.DOCsFilePreview {
 		private bool CheckIsWeld3D(CADObjectInfo objectInfo) {
 			// A weld counts as selectable only when its subtype is Default and the caller has
 			// asked for Weld3D objects.
-			return objectInfo.SubType == CADObjectTypes.Default
+			return objectInfo.SubType == CADObjectTypes.Undefined
 				&& (objectInfo.ObjectId & 0xFF000000) == _weld3DObjectIdMask
 				&& SelectableTypes.Contains(CADObjectTypes.Weld3D);
 		}
@@ -909,7 +909,7 @@ namespace SelroLia.DOCsFilePreview {
 					return;
 				}
 
-				foreach (var fragment in ObsoleteExtensions.SafeGetFragments(document)) {
+				foreach (Fragment fragment in ObsoleteExtensions.SafeGetFragments(document)) {
 					var currentGuid = fragment.GetGuid();
 					// Fragments without a guid are skipped so that an empty guid in the array
 					// cannot match them.

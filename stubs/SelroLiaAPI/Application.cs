@@ -8,7 +8,7 @@ namespace SelroLia
     /// The CAD session. The stand-in has no CAD kernel and no licence: every session request is
     /// refused, so nothing that needs a session (opening or creating documents) can run.
     /// </summary>
-    public static class Application
+    public static partial class Application
     {
         private static bool _sessionStarted;
         private static ApplicationSessionSetup.License? _refusedLicense;

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace SelroLia.Model
 {
-    public class Document
+    public partial class Document
     {
         public Document(string fileName)
         {
@@ -204,6 +204,11 @@ namespace SelroLia.Model
 
         public ObjectArray(IEnumerable<ModelObject> objects) : base(objects)
         {
+        }
+
+        public ObjectArray(ModelObject modelObject)
+        {
+            Add(modelObject);
         }
 
         public void Add(ModelObject modelObject) => base.Add(modelObject);

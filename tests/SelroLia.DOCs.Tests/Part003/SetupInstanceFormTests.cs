@@ -10,6 +10,9 @@ using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part003
 {
+    // The CAD stand-in the tests reference has its own SelroLia.Control.
+    using Control = System.Windows.Forms.Control;
+
     using Application = System.Windows.Forms.Application;
 
     // The setup program of 003 over a package in the Windows Installer stand-in's format; instances

@@ -12,6 +12,9 @@ using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part015
 {
+    // The CAD stand-in the tests reference has its own SelroLia.Control.
+    using Control = System.Windows.Forms.Control;
+
     using Application = System.Windows.Forms.Application;
     using Resources = SelroLia.DOCs.Converter.Properties.Resources;
 

@@ -17,6 +17,9 @@ using Texts = SelroLia.DOCs.ServerResources.Strings.Texts;
 
 namespace SelroLia.DOCs.Tests.Part067
 {
+    // The CAD stand-in the tests reference has its own SelroLia.Control.
+    using Control = System.Windows.Forms.Control;
+
     using Application = System.Windows.Forms.Application;
 
     // The server setup wizard opened as its host opens it (MainFormFactory.CreateFromConfig on the

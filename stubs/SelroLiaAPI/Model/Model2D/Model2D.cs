@@ -26,7 +26,7 @@ namespace SelroLia.Model.Model2D
     /// A formatted text: paragraphs, tables (cells numbered from 0 in row order) and inserted
     /// fragments, edited between BeginEdit and EndEdit at the selection or cursor.
     /// </summary>
-    public class RichText : Text
+    public partial class RichText : Text
     {
         private readonly List<Table> _tables = new List<Table>();
 
@@ -161,7 +161,7 @@ namespace SelroLia.Model.Model2D
     /// <summary>
     /// A table of a rich text, by value as the API hands it out.
     /// </summary>
-    public struct Table : IEquatable<Table>
+    public partial struct Table : IEquatable<Table>
     {
         private readonly RichText _text;
         private readonly int _id;
@@ -236,7 +236,7 @@ namespace SelroLia.Model.Model2D
         public bool isUnderline { get; set; }
     }
 
-    public class ParaFormat
+    public partial class ParaFormat
     {
         public enum LineSpaceSizeMode
         {
@@ -253,7 +253,7 @@ namespace SelroLia.Model.Model2D
     /// <summary>
     /// A 2D fragment: another document inserted through a file link, with its variables' values.
     /// </summary>
-    public class Fragment : ModelObject
+    public partial class Fragment : ModelObject
     {
         public Fragment(Document document) : base(document)
         {
@@ -266,7 +266,11 @@ namespace SelroLia.Model.Model2D
 
         public FileLink FileLink { get; set; }
 
-        public string FilePath => FileLink?.FilePath;
+        public string FilePath
+        {
+            get => FileLink?.FilePath;
+            set => FileLink = new FileLink(Document, value);
+        }
 
         public Page Page { get; set; }
 
@@ -280,7 +284,7 @@ namespace SelroLia.Model.Model2D
 
         public double StartY { get; set; }
 
-        public double Angle { get; set; }
+        public Parameter Angle { get; set; }
 
         public Guid Guid { get; set; }
 
@@ -297,19 +301,11 @@ namespace SelroLia.Model.Model2D
 
         public string TextValue { get; set; }
 
-        public RealVariableValue RealValue { get; set; }
+        public Parameter RealValue { get; set; }
 
         public bool IsText => TextValue != null;
 
         public bool IsReal => !IsText;
-    }
-
-    /// <summary>
-    /// A real value of a fragment's variable.
-    /// </summary>
-    public struct RealVariableValue
-    {
-        public double Value { get; set; }
     }
 
     public class Picture : ModelObject
@@ -321,7 +317,11 @@ namespace SelroLia.Model.Model2D
 
         public FileLink FileLink { get; set; }
 
-        public string FilePath => FileLink?.FilePath;
+        public string FilePath
+        {
+            get => FileLink?.FilePath;
+            set => FileLink = new FileLink(Document, value);
+        }
 
         public string FullFilePath => FileLink?.FullFilePath;
 
