@@ -16,6 +16,11 @@ using SelroLia.QualityManagement;
 using Connector = SelroLia.Model.Model2D.Connector;
 using Document = SelroLia.Model.Document;
 using Fragment = SelroLia.Model.Model2D.Fragment;
+using Fragment3D = SelroLia.Model.Model3D.Fragment3D;
+using LCS = SelroLia.Model.Model3D.LCS;
+using ProductStructure = SelroLia.Model.ProductStructure;
+using ModelObject = SelroLia.Model.ModelObject;
+using Variable = SelroLia.Model.Variable;
 
 namespace SelroLia.DOCsFilePreview
 {
@@ -1741,7 +1746,7 @@ namespace SelroLia.DOCsFilePreview
             {
                 PageProperties properties = new PageProperties
                 {
-                    Paper = new PaperInfo(page.Properties.Paper.Format, page.Properties.Paper.Landscape)
+                    Paper = new PaperInfo(page.Properties.Paper.Format, page.Properties.Paper.Landscape ? PaperOrientation.Horisonztal : PaperOrientation.Vertical)
                 };
                 return new PageInfo(page.Name, page.Visible, (int)page.PageType, allPages.IndexOf(page), properties);
             }).ToArray();

@@ -171,7 +171,7 @@ namespace SelroLia
         English
     }
 
-    public class ApplicationSettings
+    public partial class ApplicationSettings
     {
         public DOCsSettings DOCs { get; } = new DOCsSettings();
 

@@ -142,7 +142,7 @@ namespace SelroLia.Model
         Fragment2D = Auxiliary
     }
 
-    public class Page : ModelObject
+    public partial class Page : ModelObject
     {
         public Page(Document document) : this(null, PageType.Normal)
         {

@@ -129,7 +129,7 @@ namespace SelroLia.Model
         }
     }
 
-    public class Variable : ModelObject
+    public partial class Variable : ModelObject
     {
         public Variable(Document document) : base(document)
         {

@@ -295,19 +295,6 @@ namespace SelroLia.Model.Model2D
         public Document GetFragmentDocument() => Application.OpenDocument(FilePath);
     }
 
-    public class FragmentVariableValue
-    {
-        public string Name { get; set; }
-
-        public string TextValue { get; set; }
-
-        public Parameter RealValue { get; set; }
-
-        public bool IsText => TextValue != null;
-
-        public bool IsReal => !IsText;
-    }
-
     public class Picture : ModelObject
     {
         public Picture(FileLink fileLink) : base(fileLink?.Document)

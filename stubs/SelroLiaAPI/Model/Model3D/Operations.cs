@@ -2,6 +2,7 @@
 // coordinate systems and the bodies' topology.
 using System.Collections.Generic;
 using System.Linq;
+using SelroLia.Model.Model3D.Geometry;
 
 namespace SelroLia.Model.Model3D
 {
@@ -30,7 +31,7 @@ namespace SelroLia.Model.Model3D
 
         public new Document Document => OperationDocument;
 
-        public bool Suppression { get; set; }
+        public Suppression Suppression { get; } = new Suppression();
 
         public OperationGeometry Geometry { get; } = new OperationGeometry();
 
@@ -41,7 +42,9 @@ namespace SelroLia.Model.Model3D
 
     public class OperationGeometry
     {
-        public Body[] Solid { get; internal set; } = new Body[0];
+        public ModelBody[] Solid { get; internal set; } = new ModelBody[0];
+
+        public ModelBody[] Surface { get; internal set; }
     }
 
     public class ImportedOperation : Operation
@@ -70,7 +73,7 @@ namespace SelroLia.Model.Model3D
         {
         }
 
-        public Operation Source { get; set; }
+        public ModelObject Source { get; set; }
     }
 }
 
@@ -79,13 +82,13 @@ namespace SelroLia.Model.Model3D
     /// <summary>
     /// A local coordinate system (a connector when it carries connector parameters).
     /// </summary>
-    public class LCS : ModelObject
+    public partial class LCS : ModelObject
     {
         public LCS(Document document) : base(document)
         {
         }
 
-        public object ConnectorParameters { get; set; }
+        public ConnectorParameters ConnectorParameters { get; set; }
 
         public bool IsConnector() => ConnectorParameters != null;
 
@@ -95,7 +98,7 @@ namespace SelroLia.Model.Model3D
     /// <summary>
     /// A 3D fragment: another document inserted through a file link and fixed by coordinate systems.
     /// </summary>
-    public class Fragment3D : ModelObject
+    public partial class Fragment3D : ModelObject
     {
         public Fragment3D(FileLink fileLink) : base(fileLink?.Document)
         {
@@ -104,11 +107,11 @@ namespace SelroLia.Model.Model3D
 
         public FileLink FileLink { get; set; }
 
-        public bool Suppression { get; set; }
+        public Suppression Suppression { get; } = new Suppression();
 
-        public System.Collections.Generic.List<Model2D.FragmentVariableValue> VariableValues { get; } = new System.Collections.Generic.List<Model2D.FragmentVariableValue>();
+        public System.Collections.Generic.List<FragmentVariableValue> VariableValues { get; } = new System.Collections.Generic.List<FragmentVariableValue>();
 
-        public System.Collections.Generic.List<Model2D.FragmentVariableValue> GetVariables() => VariableValues;
+        public System.Collections.Generic.List<FragmentVariableValue> GetVariables() => VariableValues;
 
         public string SourceLCS { get; private set; }
 
@@ -135,7 +138,7 @@ namespace SelroLia.Model.Model3D.Geometry
         public ModelObject Reference { get; set; }
     }
 
-    public class ModelBody : Body
+    public partial class ModelBody : Body
     {
         public ModelTopol[] Edges { get; set; } = new ModelTopol[0];
         public ModelTopol[] Faces { get; set; } = new ModelTopol[0];
