@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using SelroLia.DOCs.Model.FilePreview.Contract;
 using SelroLia.DOCs.Model.FilePreview.Service;
 using SelroLia.DOCs.Model.FilePreview.Service.Viewer;
 using SelroLia.DOCs.Model.FilePreview.Service.Viewer.Extensions;
@@ -48,6 +49,49 @@ namespace SelroLia.DOCs.Tests.Part081
                             Assert.False(provider.IsInstalledPreviewProgram(owner.OwnerId, "grb", false));
                             var error = Assert.ThrowsAny<Exception>(() => provider.GetImagePageCount(owner.OwnerId, drawing));
                             Assert.Contains("protection licence", error.ToString());
+                        }
+                        finally
+                        {
+                            ViewerService.CloseProcess(info.Process);
+                        }
+                    });
+                }
+            }
+            finally
+            {
+                File.Delete(drawing);
+            }
+        }
+
+        /// <summary>
+        /// The provider asked to show a drawing makes the plug-in's default .grb preview control
+        /// (FilePreviewControl, by its previewer description), which opens the drawing as a shared
+        /// CAD document before its window (and with it the CAD loader) exists: with no CAD session
+        /// the document is not opened and the provider passes the error on.
+        /// </summary>
+        [Fact]
+        public void PreviewControlAskedToShowADrawingStopsAtTheCadLicence()
+        {
+            string drawing = Path.Combine(Path.GetTempPath(), "preview081_" + Guid.NewGuid().ToString("N") + ".grb");
+            File.WriteAllText(drawing, "grb");
+            try
+            {
+                using (new CadProgramScope())
+                {
+                    WithSystemConnection(connection =>
+                    {
+                        var owner = new ServiceCallbackOwnerInfo(connection.ConnectionParameters)
+                        {
+                            Type = new FilePreviewType("grb", string.Empty, string.Empty, "SelroLia.FilePreview.Cad.dll", string.Empty, "CAD preview")
+                        };
+                        var info = new ProviderProcessInfo(owner, owner.GetTypeName());
+                        var timeout = TimeSpan.FromMinutes(1);
+                        var provider = new ViewProviderProxyStarter(new Dictionary<string, ProviderProcessInfo> { [info.TypeName] = info }, timeout, timeout, timeout)
+                            .StartProviderImplementation(info);
+                        try
+                        {
+                            var error = Assert.ThrowsAny<Exception>(() => provider.ShowFile(1, new ShowFileContext(drawing)));
+                            Assert.Contains("The CAD session is not initialized", error.ToString());
                         }
                         finally
                         {
