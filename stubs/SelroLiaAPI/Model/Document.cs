@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace SelroLia.Model
 {
-    public class Document
+    public partial class Document
     {
         public Document(string fileName)
         {
@@ -165,7 +165,7 @@ namespace SelroLia.Model
         Fragment2D = Auxiliary
     }
 
-    public class Page : ModelObject
+    public partial class Page : ModelObject
     {
         public Page(Document document) : this(null, PageType.Normal)
         {
@@ -241,6 +241,11 @@ namespace SelroLia.Model
 
         public ObjectArray(IEnumerable<ModelObject> objects) : base(objects)
         {
+        }
+
+        public ObjectArray(ModelObject modelObject)
+        {
+            Add(modelObject);
         }
 
         public void Add(ModelObject modelObject) => base.Add(modelObject);
