@@ -8,7 +8,7 @@ namespace SelroLia
     /// The CAD session. The stand-in has no CAD kernel and no licence: every session request is
     /// refused, so nothing that needs a session (opening or creating documents) can run.
     /// </summary>
-    public static class Application
+    public static partial class Application
     {
         private static bool _sessionStarted;
         private static ApplicationSessionSetup.License? _refusedLicense;
@@ -25,6 +25,12 @@ namespace SelroLia
             Auto,
             Manual,
             IterationNumber
+        }
+
+        public enum Language
+        {
+            Russian,
+            English
         }
 
         /// <summary>
@@ -161,17 +167,11 @@ namespace SelroLia
         public string DOCsRegistryKeyName { get; set; }
         public License ProtectionLicense { get; set; }
         public string DOCsProductName { get; set; }
-        public Language DOCsLanguage { get; set; }
+        public Application.Language DOCsLanguage { get; set; }
         public DOCsVersion DOCsAPIVersion { get; set; }
     }
 
-    public enum Language
-    {
-        Russian,
-        English
-    }
-
-    public class ApplicationSettings
+    public partial class ApplicationSettings
     {
         public DOCsSettings DOCs { get; } = new DOCsSettings();
 
