@@ -7,6 +7,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Model.Classes;
+using SelroLia.DOCs.Model.Internal;
 using SelroLia.DOCs.Model.Parameters;
 using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Characteristics;
@@ -44,7 +45,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
         private IEnumerable<LibraryElementsUsageRulesReferenceObject> _usageRules;
         private (DatasetSyncRuleReferenceObject referenceSyncRule, ClassSyncRuleReferenceObject classSyncRule) _syncRuleRO = (null, null);
         private readonly Guid _procedureGuid = new Guid("96e311a7-d295-4339-985d-0605bb6ec81e");
-        private static readonly ProcessReferenceObject.StatusTypes[] _runningStatuses = new[] { ProcessReferenceObject.StatusTypes.Running, ProcessReferenceObject.StatusTypes.NotStarted };
+        private static readonly ProcessReferenceObject.StatusTypes[] _runningStatuses = new[] { ProcessReferenceObject.StatusTypes.Run, ProcessReferenceObject.StatusTypes.Running };
 
         public LibraryElementManager(LibraryReferenceObject libraryObject, Reference contextReference, ServerConnection connection)
         {
@@ -142,7 +143,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
                 [BPStrings.AutoCheckIn] = usageRule?.AutoCheckIn?.GetBoolean() ?? default
             };
 
-            ProcessVariableCollection pagePathContext = createContext.Variables.GetRelatedCollection(procedure, null, null);
+            ProcessVariableCollection pagePathContext = createContext.Variables.GetRelatedCollection(procedure);
             foreach (var bpVar in bpVars)
             {
                 // Each key must exist among the procedure's variables. The indexer is used without
@@ -193,7 +194,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
                 {
                     // NotStarted after the wait means the process never ran. Any other status
                     // without an object is reported as a null argument.
-                    if (process.StatusType == ProcessReferenceObject.StatusTypes.NotStarted)
+                    if (process.StatusType == ProcessReferenceObject.StatusTypes.Running)
                     {
                         throw new InvalidOperationException(string.Format(Model.References.Libraries.Resources.Strings.ProcessNotRunException, process));
                     }
@@ -313,7 +314,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
                 var resultObject = resultData.ResultObject.ReferenceObject;
                 if (resultObject.IsInRecycleBin)
                 {
-                    if (resultObject.LockState == ReferenceObjectLockState.AnotherUser)
+                    if (resultObject.LockState == ReferenceObjectLockState.LockedByOtherUser)
                     {
                         return new ResultLibraryElementData { ErrorString = String.Format(SelroLia.DOCs.Resources.Strings.Messages.ObjectLockedByUserErrorFormat, resultObject, resultObject.SystemFields.ClientView) };
                     }
@@ -371,7 +372,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
                     // This may close an edit session the template left open. Its own EndChanges
                     // runs before the tree-hierarchy BeginChanges below.
                     await CreateVariableCharacteristicsAsync(masterDataBinding, libraryElement, createdObject, token).ConfigureAwait(false);
-                    if (_contextReference.ParameterGroup.ReferenceInfo.HierarchyType == ReferenceHierarchyType.Tree)
+                    if (_contextReference.ParameterGroup.ReferenceInfo.HierarchyType == ReferenceHierarchyType.Simple)
                     {
                         // Tree references are opened for edit unconditionally, so the owner and
                         // flag changes below share one session.
@@ -459,7 +460,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
                 var resultObject = resultData.ResultObject.ReferenceObject;
                 if (resultObject.IsInRecycleBin)
                 {
-                    if (resultObject.LockState == ReferenceObjectLockState.AnotherUser)
+                    if (resultObject.LockState == ReferenceObjectLockState.LockedByOtherUser)
                     {
                         return new ResultLibraryElementData { ErrorString = String.Format(SelroLia.DOCs.Resources.Strings.Messages.ObjectLockedByUserErrorFormat, resultObject, resultObject.SystemFields.ClientView) };
                     }
@@ -512,7 +513,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
 
                     CreateVariableCharacteristics(masterDataBinding, libraryElement, createdObject);
 
-                    if (_contextReference.ParameterGroup.ReferenceInfo.HierarchyType == ReferenceHierarchyType.Tree)
+                    if (_contextReference.ParameterGroup.ReferenceInfo.HierarchyType == ReferenceHierarchyType.Simple)
                     {
                         createdObject.BeginChanges(true);
                     }
@@ -560,7 +561,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
             // Tree references hold a single parent, set by editing the object. Complex references
             // get an additional parent link. Any other type, or a refused permission, leaves the
             // object unlinked.
-            if (hierarchyType == ReferenceHierarchyType.Tree && createdObject.CanSetParent(parentObject))
+            if (hierarchyType == ReferenceHierarchyType.Simple && createdObject.CanSetParent(parentObject))
             {
                 createdObject.Modify(o => o.SetParent(parentObject));
             }
@@ -582,9 +583,9 @@ namespace SelroLia.DOCs.Model.References.Libraries
         {
             var createdObject = referenceObjectWithLink.ReferenceObject;
             var hierarchyType = createdObject.Reference.ParameterGroup.HierarchyType;
-            if (hierarchyType == ReferenceHierarchyType.Tree && createdObject.CanSetParent(parentObject))
+            if (hierarchyType == ReferenceHierarchyType.Simple && createdObject.CanSetParent(parentObject))
             {
-                await createdObject.ModifyAsync(o => o.SetParent(parentObject), cancellationToken: cancellationToken).ConfigureAwait(false);
+                await createdObject.ModifyAsync(o => o.SetParent(parentObject), token: cancellationToken).ConfigureAwait(false);
             }
             else if (hierarchyType == ReferenceHierarchyType.Complex && createdObject.CanCreateParentLink(parentObject))
             {
@@ -813,7 +814,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
                 // exists. found=true with a null value means no active match, so links and the
                 // recycle bin are checked next. found=false with a null value means nothing
                 // comparable was found.
-                var (found, value) = await contextReference.CanCreateUniqueObjectWithExistingObjectAsync(classInTargetReference, dictionary, token).ConfigureAwait(false);
+                var (found, value) = await ReferenceCheckUnique.CanCreateUniqueObjectWithExistingObjectAsync(contextReference, classInTargetReference, dictionary, token).ConfigureAwait(false);
                 if (!found && value != null)
                 {
                     // A matching record counts only if its library link points back to this same
@@ -893,13 +894,13 @@ namespace SelroLia.DOCs.Model.References.Libraries
                         // affected.
                         if (contextReference.ParameterGroup.SupportsRecycleBin)
                         {
-                            filter.Terms.AddTerm(contextReference.ParameterGroup[SystemParameterType.RecycleBin], ComparisonOperator.Equal, true);
+                            filter.Terms.AddTerm(contextReference.ParameterGroup[SystemParameterType.Deleted], ComparisonOperator.Equal, true);
                         }
 
                         // Only one deleted record is requested, since one is enough to report the
                         // conflict. The returned result carries an error string and the deleted
                         // object together.
-                        var deletedObjects = await contextReference.GetDeletedObjectsAsync(filter, recordCount: 1, mode: LoadObjectsMode.AllAccessedObjects, token: token).ConfigureAwait(false);
+                        var deletedObjects = await contextReference.GetDeletedObjectsAsync(filter, count: 1, token: token).ConfigureAwait(false);
                         value = deletedObjects.FirstOrDefault();
                         if (value != null)
                         {
@@ -1035,9 +1036,9 @@ namespace SelroLia.DOCs.Model.References.Libraries
 
                     if (contextReference.ParameterGroup.SupportsRecycleBin)
                     {
-                        filter.Terms.AddTerm(contextReference.ParameterGroup[SystemParameterType.RecycleBin], ComparisonOperator.Equal, true);
+                        filter.Terms.AddTerm(contextReference.ParameterGroup[SystemParameterType.Deleted], ComparisonOperator.Equal, true);
                     }
-                    var deletedObjects = contextReference.GetDeletedObjects(filter, recordCount: 1, mode: LoadObjectsMode.AllAccessedObjects);
+                    var deletedObjects = contextReference.GetDeletedObjects(filter, count: 1);
                     value = deletedObjects.FirstOrDefault();
                     if (value != null)
                     {
