@@ -32,6 +32,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 		private const string _baseClassIdString = "BaseClassID";
 		private const string _classIdString = "ClassID";
+		// The recursive queries' names (this class tree, tmp_Classes) are the queries' own, no tables of the schema.
 		private const string _classTreeString = "ClassTree";
 		private const string _groupIdString = "GroupID";
 		private const string _classesAlias = "c";
@@ -616,6 +617,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							InsertQueryBuilder insertQuery = InsertQueryBuilder.Create(SystemTables.ClassGroups, Database);
 							insertQuery.SetFieldValue(Fields.ClassGroups.ClassID, classKey.Id);
 							insertQuery.SetFieldValue(Fields.ClassGroups.GroupGuid, insertQuery.Escape(groupGuid));
+							insertQuery.SetFieldValue(Fields.ClassGroups.IsSwappedToSelf, insertQuery.Escape(0));
 							insertQuery.ExecuteNonQuery();
 
 							// A group added to this class is removed from the same group link of
@@ -986,7 +988,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// The CTE walks up from the given classes through BaseClassID, so the result holds the
 			// groups of each class and of all its ancestors.
-			query.RecursiveQuery = new CTEQueryBuilder(Table("tmp_Classes"), query);
+			query.RecursiveQuery = new CTEQueryBuilder(Field("tmp_Classes"), query);
 			query.RecursiveQuery.AddField("ID");
 			query.RecursiveQuery.AddField("ParentID");
 
@@ -999,11 +1001,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			recursive.AddField("parent", Fields.Classes.PK);
 			recursive.AddField("parent", Fields.Classes.BaseClassID);
 
-			recursive.AddTemporaryTableJoin(Table("tmp_Classes"), "child", JoinType.Inner)
+			recursive.AddTemporaryTableJoin(Field("tmp_Classes"), "child", JoinType.Inner)
 				.On
 				.AddTerm("child", "ParentID", _equal, "parent", Fields.Classes.PK);
 
-			SelectQueryBuilder innerQery = SelectQueryBuilder.Create(Table("tmp_Classes"), Database);
+			SelectQueryBuilder innerQery = SelectQueryBuilder.Create(Field("tmp_Classes"), Database);
 			innerQery.AddField("ID");
 
 			query.Where.AddOneOfTerm(Fields.ClassGroups.ClassID, innerQery);
@@ -1023,10 +1025,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				throw new ArgumentNullException(nameof(baseClassKey));
 			}
 
-			SelectQueryBuilder query = SelectQueryBuilder.Create(Table(_classTreeString), Database);
+			SelectQueryBuilder query = SelectQueryBuilder.Create(Field(_classTreeString), Database);
 			query.AddField(_classIdString);
 
-			query.RecursiveQuery = new CTEQueryBuilder(Table(_classTreeString), query);
+			query.RecursiveQuery = new CTEQueryBuilder(Field(_classTreeString), query);
 			query.RecursiveQuery.AddField(_classIdString);
 			query.RecursiveQuery.AddField(_groupIdString);
 
@@ -1053,7 +1055,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			recursive.AddField("child", Fields.Classes.PK);
 			recursive.AddField("child", Fields.Classes.GroupID);
 
-			recursive.AddTemporaryTableJoin(Table(_classTreeString), "base", JoinType.Inner)
+			recursive.AddTemporaryTableJoin(Field(_classTreeString), "base", JoinType.Inner)
 				.On
 				.AddTerm("base", _classIdString, _equal, "child", Fields.Classes.BaseClassID);
 
@@ -1071,11 +1073,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			List<GuidKey> result = new List<GuidKey>();
 
-			SelectQueryBuilder query = SelectQueryBuilder.Create(Table(_classTreeString), Database);
+			SelectQueryBuilder query = SelectQueryBuilder.Create(Field(_classTreeString), Database);
 			query.AddField(_classIdString);
 			query.AddField("ClassGuid");
 
-			query.RecursiveQuery = new CTEQueryBuilder(Table(_classTreeString), query);
+			query.RecursiveQuery = new CTEQueryBuilder(Field(_classTreeString), query);
 			query.RecursiveQuery.AddField(_classIdString);
 			query.RecursiveQuery.AddField("ClassGuid");
 			query.RecursiveQuery.AddField(_groupIdString);
@@ -1104,7 +1106,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			recursive.AddField("child", Fields.Classes.Guid);
 			recursive.AddField("child", Fields.Classes.GroupID);
 
-			recursive.AddTemporaryTableJoin(Table(_classTreeString), "base", JoinType.Inner)
+			recursive.AddTemporaryTableJoin(Field(_classTreeString), "base", JoinType.Inner)
 				.On
 				.AddTerm("base", _classIdString, _equal, "child", Fields.Classes.BaseClassID);
 
@@ -1233,10 +1235,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// them.
 			if (classId != 0)
 			{
-				query = SelectQueryBuilder.Create(Table(_classTreeString), Database);
+				query = SelectQueryBuilder.Create(Field(_classTreeString), Database);
 				query.Top = 1;
 
-				query.RecursiveQuery = new CTEQueryBuilder(Table(_classTreeString), query);
+				query.RecursiveQuery = new CTEQueryBuilder(Field(_classTreeString), query);
 				query.RecursiveQuery.AddField(_classIdString);
 				query.RecursiveQuery.AddField(_baseClassIdString);
 
@@ -1249,13 +1251,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				recursive.AddField("parent", Fields.Classes.PK);
 				recursive.AddField("parent", Fields.Classes.BaseClassID);
 
-				recursive.AddTemporaryTableJoin(Table(_classTreeString), "child", JoinType.Inner)
+				recursive.AddTemporaryTableJoin(Field(_classTreeString), "child", JoinType.Inner)
 					.On
 					.AddTerm("child", _baseClassIdString, _equal, "parent", Fields.Classes.PK);
 
 				query.AddJoin(SystemTables.ClassGroupSettings, "s", JoinType.Inner)
 					.On
-					.AddTerm("s", Fields.ClassGroupSettings.ClassID, _equal, Table(_classTreeString), _classIdString);
+					.AddTerm("s", Fields.ClassGroupSettings.ClassID, _equal, Field(_classTreeString), _classIdString);
 
 				query.Where.AddTerm("s", Fields.ClassGroupSettings.GroupID, _equal, (object)groupId);
 				query.Where.AddTerm("s", Fields.ClassGroupSettings.SettingsID, _equal, query.Escape(settingsId));
@@ -1681,7 +1683,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		{
 			string supportMultiAttachment = Fields.Classes.SupportMultiAttachment.EnumToString();
 
-			string tableName = Table(_classTreeString);
+			string tableName = Field(_classTreeString);
 
 			SelectQueryBuilder query = SelectQueryBuilder.Create(tableName, Database);
 			query.AddField(supportMultiAttachment);

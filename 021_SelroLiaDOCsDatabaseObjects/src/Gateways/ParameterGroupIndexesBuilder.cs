@@ -552,9 +552,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// Each pair is (master column, link column): ObjectID maps to ObjectID, or to Master
 			// for MasterLink. View and version map to the same-named columns, so the master table
 			// needs a key over all three.
-			builder.AddFields(SystemFields.ObjectID, masterViewIdField);
-			builder.AddFields(SystemFields.ObjectViewID, SystemFields.ObjectViewID);
-			builder.AddFields(SystemFields.ObjectVersion, SystemFields.ObjectVersion);
+			// An objects list's rows name their master by its Id (MasterId, as the records writer
+			// fills it); the master's ObjectID, view and version are no key of its table.
+			if (linkGroup.GroupType == ParameterGroupType.TableOneToMany)
+			{
+				builder.AddFields(SystemFields.Id, SystemFields.MasterId);
+			}
+			else
+			{
+				builder.AddFields(SystemFields.ObjectID, masterViewIdField);
+				builder.AddFields(SystemFields.ObjectViewID, SystemFields.ObjectViewID);
+				builder.AddFields(SystemFields.ObjectVersion, SystemFields.ObjectVersion);
+			}
 
 			//После выставления на одной из ревизий пункта Editable мастера на одиночную настройку мастер перестает быть обязателен в связи.
 			//Попытка отменить по кнопке Отменить успехом не увенчалась. По идее, это не очень критично, т.к. в любом случае каждая ревизия имеет обязательность значений из мастера.

@@ -637,6 +637,10 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
             intFields.Add(SystemFields.AccessId);
         }
 
+        // An objects list's rows: the master record the record writer ties each to.
+        if (group.GroupType == ParameterGroupType.TableOneToMany)
+            intFields.Add(SystemFields.MasterID);
+
         // A one-to-one table's rows: the master group and object the record writer links them to,
         // and the deletion flag the record reader joins them on.
         if (group.GroupType == ParameterGroupType.CommonTableOneToOne)

@@ -423,9 +423,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
     /// Walks up the MasterGroupId links until it reaches a Reference or Multiple group, which may
     /// be the group passed in. If a group on the way has no master (id 0) or its master cannot be
     /// found, the call throws InvalidOperationException. A cycle in the master links would never
-    /// end.
+    /// end. While an import saves its groups (before it maps their ids), the groups it saved
+    /// name their owners by the file's ids: importContext then gives each owner's saved id.
     /// </summary>
-    public ParameterGroup GetMasterGroup( ParameterGroup group )
+    public ParameterGroup GetMasterGroup( ParameterGroup group, Import.ImportContext importContext = null )
     {
       if( group == null )
         throw new ArgumentNullException( nameof( group ) );
@@ -435,7 +436,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         if( group.MasterGroupId == 0 )
           throw new InvalidOperationException();
 
-        group = GetParameterGroup( group.MasterGroupId, true ) ?? throw new InvalidOperationException( nameof( group ) );
+        int masterGroupId = importContext?.FindNewObject( group.MasterGroupId, ImportedObjectType.ParameterGroup ) ?? 0;
+        group = GetParameterGroup( masterGroupId != 0 ? masterGroupId : group.MasterGroupId, true ) ?? throw new InvalidOperationException( nameof( group ) );
       }
 
       return group;

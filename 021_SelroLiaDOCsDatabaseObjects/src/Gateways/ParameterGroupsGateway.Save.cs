@@ -210,7 +210,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 {
                     if (group.GroupType != ParameterGroupType.Reference)
                     {
-                        var masterGroup = GetMasterGroup(group);
+                        var masterGroup = GetMasterGroup(group, importContext);
 
                         // Creating a child under a read-only master is refused. A missing master
                         // (null) is allowed through.

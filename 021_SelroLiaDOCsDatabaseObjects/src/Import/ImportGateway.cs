@@ -374,7 +374,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
         if (context.IsAppendMode(AppendModeOverride.ParameterGroups))
         {
-          ParameterGroup masterGroup = ParameterGroupsGateway.GetMasterGroup(sourceGroup);
+          ParameterGroup masterGroup = ParameterGroupsGateway.GetMasterGroup(sourceGroup, context);
           if (masterGroup != null)
             context.RegisterChangedReference(masterGroup.Key.Id);
         }
@@ -477,7 +477,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
         if (context.IsAppendMode(AppendModeOverride.Parameters) && atLeastOneParameterWasAppended)
         {
-          ParameterGroup masterGroup = ParameterGroupsGateway.GetMasterGroup(sourceGroup);
+          ParameterGroup masterGroup = ParameterGroupsGateway.GetMasterGroup(sourceGroup, context);
           if (masterGroup != null)
             context.RegisterChangedReference(masterGroup.Key.Id);
         }
