@@ -656,6 +656,10 @@ namespace SelroLia.DOCs.Database
 
 			var npgsqlDbType = PostgreSqlExtensions.GetSqlDbType(parameterType);
 
+			// Npgsql writes a uuid parameter from a Guid only; a search term's value comes as text.
+			if (npgsqlDbType == NpgsqlDbType.Uuid && value is string text && Guid.TryParse(text, out Guid guid))
+				value = guid;
+
 			// A null value is stored as DBNull.Value, because the parameter must carry DBNull to
 			// send NULL.
 			var parameter = new Npgsql.NpgsqlParameter(parameterName, npgsqlDbType, maxSize)

@@ -163,7 +163,7 @@ namespace SelroLia.DOCs.Common
 
 		public static readonly Guid ProductsStructures = new Guid("EEC95010-8AA6-5CC3-A966-6C5BAFFBA05F");
 
-		public static readonly Guid ProjectManagement = new Guid("C964BB8D-EC78-5601-8862-6E5E179291D3");
+		public static readonly Guid ProjectManagement = new Guid("86EF25D4-F431-4607-BE15-F52B551022FF");
 
 		public static readonly Guid ProjectManagementCommonParameters = new Guid("799A11DF-0039-5C7C-A674-5314A9BF3B38");
 

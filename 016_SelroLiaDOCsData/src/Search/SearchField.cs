@@ -35,11 +35,19 @@ namespace SelroLia.DOCs.Data.Search
 
 		public SystemFields SystemField
 		{
-			// Zero is returned for non-system fields, including ParameterId 0.
-			get => IsSystem ? (SystemFields)( -ParameterId ) : (SystemFields)0;
+			// Zero is returned for non-system fields, including ParameterId 0. The client sends a
+			// system field by its s_ number (SystemFieldValues: an object's guid is -6, s_Guid); the
+			// server's readers and tables name it by the plain member (Guid).
+			get => IsSystem ? ToPlainField( (SystemFields)( -ParameterId ) ) : (SystemFields)0;
 			set => ParameterId = -(int)value;
 		}
 		#endregion
+
+		private static SystemFields ToPlainField( SystemFields field )
+		{
+			string name = field.ToString();
+			return name.StartsWith( "s_", StringComparison.Ordinal ) && Enum.TryParse( name.Substring( 2 ), true, out SystemFields plain ) ? plain : field;
+		}
 
 		public override string ToString()
 		{
