@@ -63,7 +63,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             }
             else
             {
-                where.AddTerm(tableAlias, SystemFields.IsActualBranchless, OperationType.Equal, 1);
+                where.AddTerm(tableAlias, SystemFields.IsActualVersion, OperationType.Equal, 1);
                 AddDeletedTerms(tableAlias, where, alwaysCheckLoadDeleted, ignoreDeletedState, deletedLS);
             }
         }
@@ -144,7 +144,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // With no department view, only actual rows are kept and deletion is not checked.
             if (clientViewId == 0)
             {
-                terms.AddTerm(tableAlias, SystemFields.IsActualBranchless, OperationType.Equal, 1);
+                terms.AddTerm(tableAlias, SystemFields.IsActualVersion, OperationType.Equal, 1);
             }
             else
             {
@@ -225,12 +225,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         {
             var idrTermVersion = where.AddBlock(LogicalOperatorType.Or, "", "");
             var termsBlock = idrTermVersion.AddBlock(LogicalOperatorType.And, "", "");
-            termsBlock.AddTerm(tableAlias, SystemFields.IsActualBranchless, OperationType.Equal, 1);
+            termsBlock.AddTerm(tableAlias, SystemFields.IsActualVersion, OperationType.Equal, 1);
             termsBlock.AddTerm(tableAlias, SystemFields.ClientViewID, OperationType.NotEqual, clientViewId);
             if (checkNotActual)
             {
                 var termsBlock2 = idrTermVersion.AddBlock(LogicalOperatorType.And, "", "");
-                termsBlock2.AddTerm(tableAlias, SystemFields.IsActualBranchless, OperationType.Equal, 0);
+                termsBlock2.AddTerm(tableAlias, SystemFields.IsActualVersion, OperationType.Equal, 0);
                 termsBlock2.AddTerm(tableAlias, SystemFields.ClientViewID, OperationType.Equal, clientViewId);
             }
 
@@ -244,7 +244,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if (clientViewId > 0)
                 AddActualVersionTerms(tableAlias, termBlock, clientViewId);
             else
-                termBlock.AddTerm(tableAlias, SystemFields.IsActualBranchless, OperationType.Equal, 1);
+                termBlock.AddTerm(tableAlias, SystemFields.IsActualVersion, OperationType.Equal, 1);
         }
     }
 }

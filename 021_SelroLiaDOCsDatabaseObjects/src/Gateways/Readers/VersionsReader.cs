@@ -50,14 +50,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 // when the session has a view id above 0.
                 var idrTermDependentVersions = query.Where.AddBlockInversed("");
                 var temrsBlock = idrTermDependentVersions.AddBlockInversed("");
-                temrsBlock.AddTerm(mainGroup, SystemFields.IsActualBranchless, "=", 0);
+                temrsBlock.AddTerm(mainGroup, SystemFields.IsActualVersion, "=", 0);
                 temrsBlock.AddTerm(mainGroup, SystemFields.ClientViewID, "=", 0);
 
                 //Из подразделения получаем все объекты, находящиеся в данном подразделении, и объекты из архива
                 if (Session.ClientViewId > 0)
                 {
                     var termsBlockDependentClientView = idrTermDependentVersions.AddBlockInversed("");
-                    termsBlockDependentClientView.AddTerm(mainGroup, SystemFields.IsActualBranchless, "=", 1);
+                    termsBlockDependentClientView.AddTerm(mainGroup, SystemFields.IsActualVersion, "=", 1);
                     termsBlockDependentClientView.AddTerm(mainGroup, SystemFields.ClientViewID, "=", Session.ClientViewId);
                 }
             }
