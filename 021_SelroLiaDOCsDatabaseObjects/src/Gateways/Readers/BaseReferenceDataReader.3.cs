@@ -546,7 +546,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // non-null; otherwise the link goes through an EXISTS subquery.
             if (ComplexHierarchyParentId == 0)
             {
-                Join join = mainQuery.AddJoin(searchQueryCteName, searchQueryCteName, JoinType.RightOuter);
+                Join join = mainQuery.AddJoin(searchQueryCteName, searchQueryCteName, JoinType.RightOuter, isTemporary: true); // the query's own CTE: no schema
                 cteSelectTermBlock.AddTerm(searchQueryCteName, searchPkFieldAlias, OperationType.IsNot, Database.ValuesManager.NullValueString);
                 resultsBlock = join.On.AddBlock(LogicalOperatorType.And);
             }
