@@ -988,6 +988,7 @@ namespace SelroLia.DOCs.Data
                     return ParameterTypeId.Int;
 
                 case SystemFields.Guid:
+                case SystemFields.s_Guid:
                 case SystemFields.ObjectGuid:
                 case SystemFields.SecurityGroup:
                 case SystemFields.WorkflowRoute:

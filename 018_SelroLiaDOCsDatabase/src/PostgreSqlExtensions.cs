@@ -656,6 +656,11 @@ namespace SelroLia.DOCs.Database
 
 			var npgsqlDbType = PostgreSqlExtensions.GetSqlDbType(parameterType);
 
+			// Npgsql writes a uuid only from a Guid, where the other providers also take its text
+			// (a search term's GUID value arrives as text).
+			if (npgsqlDbType == NpgsqlDbType.Uuid && value is string text)
+				value = Guid.Parse(text);
+
 			// A null value is stored as DBNull.Value, because the parameter must carry DBNull to
 			// send NULL.
 			var parameter = new Npgsql.NpgsqlParameter(parameterName, npgsqlDbType, maxSize)

@@ -7,6 +7,7 @@ using Npgsql;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Helpers;
 using SelroLia.DOCs.EventServiceConfig;
+using SelroLia.DOCs.Model.References.Macros;
 using SelroLia.DOCs.Model.Notification.ServerTasks.Handlers;
 using SelroLia.DOCs.Model.Notification.ServerTasks.Triggers;
 using SelroLia.DOCs.Tests.Helpers;
@@ -74,23 +75,68 @@ namespace SelroLia.DOCs.Tests.Part029
             }), "docs_es029_");
         }
 
+        // A C# macro of the Macros reference the setup imports, stored as the model stores it, and
+        // a macro task and a server event handler (on the Users reference, its event raised for the
+        // system user) that run it. The service reads the handler and its event in its system
+        // session (the event is marked processed and leaves the server's list), and both actions
+        // look their macro up in the Macros reference by its GUID; the server's search of that
+        // system field stops there (README, 029), which both report: the task's result written by
+        // the server and the handler's error in the service's log.
+        [Fact]
+        public void TheServiceRunsTheActionsOfAMacroTaskAndAServerEventHandler()
+        {
+            const string code = "using System.Linq;\nusing SelroLia.DOCs.Model.Macros;\npublic class UsersMacro : MacroProvider\n{\n" +
+                "    public UsersMacro(MacroContext context) : base(context) { }\n" +
+                "    public string Users() => string.Join(\", \", FindObjects(\"Users\", SearchTerm(\"Full name\", \"!=\", \"\")).Select(u => u[\"Full name\"].ToString()).OrderBy(n => n));\n" +
+                "    public string Name() => CurrentObject[\"Full name\"].ToString();\n}";
+            ServerStartTests.WithProductDatabase((name, configuration) => ServerStartTests.WithServer(name, (port, log) =>
+            {
+                using (var settings = new SettingsFileScope("EventService.config", PathHelper.AppDataFolderType.CommonApplicationData))
+                {
+                    new EventServiceConfiguration { ServerPort = port, TaskThreadCount = 1, DelayMinutes = 60 }.Save();
+                    var macro = Guid.NewGuid();
+                    Insert(name, "INSERT INTO dbo.\"Macros\" (\"ObjectGuid\", \"ClassID\", \"Version\", \"IsActualVersion\", \"Name\", \"Code\") " +
+                        "SELECT @p0, \"PK\", 1, 1, 'users', @p1 FROM dbo.\"Classes\" WHERE \"Guid\" = @p2", macro, code, MacroTypes.Keys.CSharpMacro);
+                    AddTask(name, "macro", true, typeof(MacroTaskAction), "<MacroTaskAction MacroGuid=\"" + macro + "\" EntryPoint=\"Users\" />");
+                    var handler = Insert(name, "INSERT INTO dbo.\"ServerEventHandlers\" (\"Guid\", \"Name\", \"Comment\", \"EventType\", \"EventSource\", \"Reference\", " +
+                        "\"Object\", \"ActionType\", \"ActionXml\", \"Enabled\", \"UserId\", \"CreationDate\", \"Filter\", \"IsCommon\") SELECT @p0, 'handler', '', 1, 0, " +
+                        "\"PK\", 0, @p1, @p2, true, 0, now(), '', true FROM dbo.\"ParameterGroups\" WHERE \"Guid\" = @p3 RETURNING \"PK\"", Guid.NewGuid(),
+                        typeof(MacroTaskAction).AssemblyQualifiedName, "<MacroTaskAction MacroGuid=\"" + macro + "\" EntryPoint=\"Name\" />", SystemParameterGroups.Users);
+                    Insert(name, "INSERT INTO dbo.\"RaisedServerEvents\" (\"EventHandlerId\", \"ObjectId\") SELECT @p0, \"Id\" FROM dbo.\"Users\" WHERE \"FullName\" = 'System'", handler);
+
+                    using (var service = ConsoleProgram.Start(ExePath, port, Path.GetDirectoryName(ExePath)))
+                    {
+                        object[] Task() => PostgreSql.Query(name, "SELECT \"ExecuteCount\", \"LastExecuteResult\" FROM dbo.\"ServerTasks\" WHERE \"Name\" = 'macro'").Single();
+                        var stopwatch = Stopwatch.StartNew();
+                        while (((int)Task()[0] == 0 || !service.Output.Contains("DatabaseError")) && stopwatch.Elapsed < TimeSpan.FromSeconds(150))
+                            Thread.Sleep(500);
+                        Assert.Equal(1, Task()[0]);
+                        Assert.StartsWith("SelroLia.DOCs.RPC.Exceptions.ServiceDetailException: DatabaseError", (string)Task()[1]);
+                        Assert.Empty(PostgreSql.Query(name, "SELECT \"PK\" FROM dbo.\"RaisedServerEvents\""));
+                        Assert.Equal(0, service.Stop().ExitCode);
+                    }
+                }
+            }), "docs_es029_");
+        }
+
         // A scheduled server task as the model saves it: its trigger and action as their types'
         // names and XML.
-        static void AddTask(string database, string name, bool enabled)
+        static void AddTask(string database, string name, bool enabled, Type actionType = null, string actionXml = "<SystemTaskAction />") =>
+            Insert(database, "INSERT INTO dbo.\"ServerTasks\" (\"Guid\", \"UserID\", \"Name\", \"Comment\", \"Enabled\", \"TriggerType\", " +
+                "\"TriggerXml\", \"ActionType\", \"ActionXml\", \"LastExecuteResult\", \"ExecuteCount\") VALUES (@p0, 0, @p1, '', @p2, @p3, " +
+                "'<ImmediatelyTrigger />', @p4, @p5, '', 0)", Guid.NewGuid(), name, enabled, typeof(ImmediatelyTrigger).AssemblyQualifiedName,
+                (actionType ?? typeof(SystemTaskAction)).AssemblyQualifiedName, actionXml);
+
+        static object Insert(string database, string sql, params object[] values)
         {
             using (var connection = new NpgsqlConnection(PostgreSql.ServerConnectionString + ";Database=" + database))
             {
                 connection.Open();
-                using (var command = new NpgsqlCommand("INSERT INTO dbo.\"ServerTasks\" (\"Guid\", \"UserID\", \"Name\", \"Comment\", \"Enabled\", \"TriggerType\", " +
-                    "\"TriggerXml\", \"ActionType\", \"ActionXml\", \"LastExecuteResult\", \"ExecuteCount\") VALUES (@guid, 0, @name, '', @enabled, @triggerType, " +
-                    "'<ImmediatelyTrigger />', @actionType, '<SystemTaskAction />', '', 0)", connection))
+                using (var command = new NpgsqlCommand(sql, connection))
                 {
-                    command.Parameters.AddWithValue("guid", Guid.NewGuid());
-                    command.Parameters.AddWithValue("name", name);
-                    command.Parameters.AddWithValue("enabled", enabled);
-                    command.Parameters.AddWithValue("triggerType", typeof(ImmediatelyTrigger).AssemblyQualifiedName);
-                    command.Parameters.AddWithValue("actionType", typeof(SystemTaskAction).AssemblyQualifiedName);
-                    command.ExecuteNonQuery();
+                    for (int i = 0; i < values.Length; i++)
+                        command.Parameters.AddWithValue("p" + i, values[i]);
+                    return command.ExecuteScalar();
                 }
             }
         }
