@@ -79,9 +79,8 @@ namespace SelroLia.DOCs.Tests.Part029
         // a macro task and a server event handler (on the Users reference, its event raised for the
         // system user) that run it. The service reads the handler and its event in its system
         // session (the event is marked processed and leaves the server's list), and both actions
-        // look their macro up in the Macros reference by its GUID; the server's search of that
-        // system field stops there (README, 029), which both report: the task's result written by
-        // the server and the handler's error in the service's log.
+        // look their macro up in the Macros reference by its GUID; the server's search finds none
+        // there (README, 029): the task's result written by the server says so.
         [Fact]
         public void TheServiceRunsTheActionsOfAMacroTaskAndAServerEventHandler()
         {
@@ -108,10 +107,10 @@ namespace SelroLia.DOCs.Tests.Part029
                     {
                         object[] Task() => PostgreSql.Query(name, "SELECT \"ExecuteCount\", \"LastExecuteResult\" FROM dbo.\"ServerTasks\" WHERE \"Name\" = 'macro'").Single();
                         var stopwatch = Stopwatch.StartNew();
-                        while (((int)Task()[0] == 0 || !service.Output.Contains("DatabaseError")) && stopwatch.Elapsed < TimeSpan.FromSeconds(150))
+                        while (((int)Task()[0] == 0 || PostgreSql.Query(name, "SELECT \"PK\" FROM dbo.\"RaisedServerEvents\"").Any()) && stopwatch.Elapsed < TimeSpan.FromSeconds(150))
                             Thread.Sleep(500);
                         Assert.Equal(1, Task()[0]);
-                        Assert.StartsWith("SelroLia.DOCs.RPC.Exceptions.ServiceDetailException: DatabaseError", (string)Task()[1]);
+                        Assert.Equal(SelroLia.DOCs.Resources.Strings.Texts.UnknownEventHandler, Task()[1]);
                         Assert.Empty(PostgreSql.Query(name, "SELECT \"PK\" FROM dbo.\"RaisedServerEvents\""));
                         Assert.Equal(0, service.Stop().ExitCode);
                     }
