@@ -66,6 +66,30 @@ namespace SelroLia.DOCs.Tests.Part019
         }
 
         [Fact]
+        public void LinksToMissingObjectsAndASecondSlaveOfAManyToOneLinkAreReported()
+        {
+            using (var tool = new ConsoleTool(ConsoleTool.Diagnostics))
+            {
+                var database = tool.CreateProductDatabase();
+                // The setup's many-to-one link of processes to their procedure: process 1 and
+                // procedure 1 exist; process 2 (missing) links to procedure 1 and to procedure 5 (missing).
+                Execute(ServerConnectionString + ";Database=" + database,
+                    "INSERT INTO dbo.\"Processes\" (\"Id\", \"IsActualVersion\") VALUES (1, 1); " +
+                    "INSERT INTO dbo.\"Procedures\" (\"Id\", \"IsActualVersion\") VALUES (1, 1); " +
+                    "INSERT INTO dbo.\"ProcessProcedure\" (\"MasterID\", \"SlaveID\") VALUES (1, 1), (2, 1), (2, 5)");
+                var settings = WriteSettings(tool, database);
+
+                var (exitCode, output) = tool.Run(settings, "go");
+
+                Assert.True(exitCode == 0, output);
+                Assert.Contains("Объект 2 группы 'Processes'", output);
+                Assert.Contains("Объект 5 группы 'Procedures'", output);
+                Assert.DoesNotContain("Объект 1 группы", output);
+                Assert.Contains("«многие к одному»", output);
+            }
+        }
+
+        [Fact]
         public void ADatabaseOfAnotherFormatVersionIsRefusedWithItsVersions()
         {
             using (var tool = new ConsoleTool(ConsoleTool.Diagnostics))

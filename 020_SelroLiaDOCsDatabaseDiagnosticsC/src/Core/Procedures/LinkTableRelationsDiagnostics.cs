@@ -79,7 +79,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 
 		/// <summary>
 		/// Builds a query for a single link field. It returns at most one repeated key, with its
-		/// count, among rows whose ParentObjectId and ParentId are 0.
+		/// count, among rows whose MasterVersion and SlaveVersion are 0.
 		/// </summary>
 		private SelectQueryBuilder BuildLinkFieldDuplicationQuery(DatabaseGateway database, string tableName, LinkSystemFields linkSystemField, int master0Slave1Value, bool tableHasDirectionColumn)
 		{
@@ -103,7 +103,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 				.AddGroup(tableName, linkSystemField)
 				.Having.AddTerm(systemFunctions.Count(linkFieldDatabaseName), OperationType.GreaterThan.GetOperation(), 1);
 
-			query.Where.AddTerm(LinkSystemFields.ParentObjectId, equalsOperation, 0).AddTerm(LinkSystemFields.ParentObjectId, equalsOperation, 0);
+			query.Where.AddTerm(LinkSystemFields.MasterVersion, equalsOperation, 0).AddTerm(LinkSystemFields.SlaveVersion, equalsOperation, 0);
 
 			// With a Direction column, rows are also grouped by direction. The per-key minimum
 			// direction is used, unless that minimum is 0 and NullIfNot turns it to null, in which
@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 					.AddGroup(tableName, linkSystemField);
 				// These filters must match the outer query, or the minimum would be taken over a
 				// different set of rows.
-				minDirectionQuery.Where.AddTerm(LinkSystemFields.ParentObjectId, equalsOperation, 0).AddTerm(LinkSystemFields.ParentObjectId, equalsOperation, 0);
+				minDirectionQuery.Where.AddTerm(LinkSystemFields.MasterVersion, equalsOperation, 0).AddTerm(LinkSystemFields.SlaveVersion, equalsOperation, 0);
 
 				query.AddJoinQuery(minDirectionQuery, minDirectionTableAlias, JoinType.LeftOuter)
 					.On.AddTermEquals(tableName, linkSystemField, minDirectionTableAlias, LinkField);

@@ -342,16 +342,16 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 			}
 
 			var masterQuery = SelectQueryBuilder.Create(naming.GetTableName(masterTableName), database)
-				.AddField(masterTableName, isMasterHierarchyTable ? SystemFields.Id : SystemFields.SecondId, _masterId);
-			// Only rows with IsDeleted = 0 and IsTemplate = 1 count as existing, so links to
+				.AddField(masterTableName, SystemFields.Id, _masterId);
+			// Only rows with IsDeleted = 0 and IsActualVersion = 1 count as existing, so links to
 			// deleted records or to records outside that filter are reported as missing.
 			masterQuery.Where.AddTermEquals(masterTableName, SystemFields.IsDeleted, 0);
-			masterQuery.Where.AddTermEquals(masterTableName, SystemFields.IsTemplate, 1);
+			masterQuery.Where.AddTermEquals(masterTableName, SystemFields.IsActualVersion, 1);
 
 			var slaveQuery = SelectQueryBuilder.Create(naming.GetTableName(slaveTableName), database)
-				.AddField(slaveTableName, SystemFields.SecondId, _slaveId);
+				.AddField(slaveTableName, SystemFields.Id, _slaveId);
 			slaveQuery.Where.AddTermEquals(slaveTableName, SystemFields.IsDeleted, 0);
-			slaveQuery.Where.AddTermEquals(slaveTableName, SystemFields.IsTemplate, 1);
+			slaveQuery.Where.AddTermEquals(slaveTableName, SystemFields.IsActualVersion, 1);
 
 			var linkQuery = SelectQueryBuilder.Create(database);
 			// Any-reference links live in the shared cross-links table, filtered by link, master
@@ -396,7 +396,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 				.AddTermEquals(_masterAlias, _masterId, linkQuery.TableName, LinkSystemFields.MasterID);
 			// Keeps only link rows whose master id found no match in the master subquery, so each
 			// result row is a link pointing at a missing master record.
-			result.Where.AddTerm(_linkAlias, _masterId, OperationType.Equal, nullValue);
+			result.Where.AddTerm(_linkAlias, _masterId, OperationType.Is, nullValue);
 
 			var result2 = SelectQueryBuilder.Create(slaveLinkQuery, _linkAlias, database);
 			// The constant 1 tags slave-side rows so they can share one union with the master
@@ -407,7 +407,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 				.AddTermEquals(_slaveAlias, _slaveId, slaveLinkQuery.TableName, LinkSystemFields.SlaveID);
 			// Same as the master half: a null slave id from the left join means the link's slave
 			// record is missing.
-			result2.Where.AddTerm(_linkAlias, _slaveId, OperationType.Equal, nullValue);
+			result2.Where.AddTerm(_linkAlias, _slaveId, OperationType.Is, nullValue);
 
 			result.AddUnion(true).AddSelectQuery(result2, true);
 

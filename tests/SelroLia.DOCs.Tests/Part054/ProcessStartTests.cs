@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+using SelroLia.DOCs.Model;
+using SelroLia.DOCs.Model.Licensing;
+using SelroLia.DOCs.Model.Plugins;
+using SelroLia.DOCs.Model.Plugins.Applications;
+using SelroLia.DOCs.Model.Processes.Events.Contexts;
+using SelroLia.DOCs.Model.References.Procedures;
+using SelroLia.DOCs.Model.References.Processes;
+using SelroLia.DOCs.Tests.Part050;
+using Xunit;
+
+namespace SelroLia.DOCs.Tests.Part054
+{
+    // 054's job in the event service's system session, on the setup's Procedures and Processes
+    // references: a business procedure made through 054's API (its begin and end states in its
+    // states list) generates its process, which the processes reference keeps with its procedure.
+    // The start stops at the dispatcher's server task (README, 054).
+    public class ProcessStartTests : IClassFixture<SessionRulesTests.SystemSession>
+    {
+        readonly ServerConnection _connection;
+
+        public ProcessStartTests(SessionRulesTests.SystemSession session)
+        {
+            _connection = session.Connection;
+            new AssemblyLoader(ApplicationsManager.GetSystemApplicationsModels()
+                .Single(a => a.AssemblyPath == "SelroLia.DOCs.Model.Processes.dll").AssemblyPath).LoadAssembly();
+        }
+
+        [Fact]
+        public void ABusinessProcedureGeneratesItsProcessInTheSystemSession()
+        {
+            // The system session holds every licence id, the processes licence among them.
+            Assert.True(_connection.HasLicense(LicenseFunction.RunProcesses));
+            var procedures = new ProceduresReference(_connection);
+            var procedure = (BusinessProcedureReferenceObject)procedures.CreateReferenceObject(procedures.Classes.BusinessProcedure);
+            procedure.Name.Value = "Review";
+            foreach (Guid state in new[] { StateTypes.Keys.Begin, StateTypes.Keys.End })
+                procedure.CreateState(state);
+            procedure.EndChanges();
+
+            var process = procedure.GenerateProcess(new CreateWorkflowContext(procedure) { ProcessName = "Review of the drawing" });
+
+            // Saved in the processes reference (the server gave it its id), of the procedure's
+            // process class, with its name and procedure.
+            Assert.False(process.Changing);
+            Assert.True(process.Id > 0);
+            Assert.Equal(ProcessesClasses.Process, process.Class.Guid);
+            Assert.Equal("Review of the drawing", process.Name.Value);
+            Assert.Equal(procedure.Guid, process.StorageProcedure.Guid);
+        }
+    }
+}
