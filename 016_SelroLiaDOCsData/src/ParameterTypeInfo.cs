@@ -1058,7 +1058,21 @@ namespace SelroLia.DOCs.Data
                 case SystemFields.WorkflowStageIterationCount:
                 case SystemFields.WorkflowIterationNumber:
                 case SystemFields.WorkflowIterationCount:
+                // The fields every object's record carries (the client's object read reads them).
+                case SystemFields.Version:
+                case SystemFields.s_ClientViewID:
+                case SystemFields.AuthorId:
+                case SystemFields.EditorId:
+                case SystemFields.State:
+                case SystemFields.OnBehalfOf:
+                case SystemFields.CredentialId:
+                case SystemFields.SourceVersion:
+                case SystemFields.s_ServerId:
                     return typeof(Int32);
+
+                case SystemFields.CreationDate:
+                case SystemFields.EditDate:
+                    return typeof(DateTime);
 
                 case SystemFields.StateID:
                     // StateID is the only Int32 field marked nullable.

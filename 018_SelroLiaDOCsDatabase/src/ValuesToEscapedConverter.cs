@@ -39,9 +39,13 @@ namespace SelroLia.DOCs.Database
 				return valuesManager.EscapedNullValueString;
 			}
 
-			// A value of an enum type stands for its number in an integer column.
+			// A value of an enum type stands for its number in an integer column, as does a number
+			// given as text (a search term's value).
 			if (value is Enum && type is ParameterTypeId.Int or ParameterTypeId.BigInt or ParameterTypeId.SmallInt or ParameterTypeId.TinyInt)
 				value = Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType()));
+			else if (value is string number && type is ParameterTypeId.Int or ParameterTypeId.BigInt or ParameterTypeId.SmallInt or ParameterTypeId.TinyInt
+				&& long.TryParse(number, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out long parsed))
+				value = parsed;
 
 			// пустая строка шифруется только по запросу: иначе она остается пустой строкой
 			bool encrypt = encrypted && (encryptEmptyNotNullValue || !(value is string s) || s.Length > 0);

@@ -37,7 +37,8 @@ namespace SelroLia.DOCs.Data.Search
 		{
 			// Zero is returned for non-system fields, including ParameterId 0. The client sends a
 			// system field by its s_ number (SystemFieldValues: an object's guid is -6, s_Guid); the
-			// server's readers and tables name it by the plain member (Guid).
+			// server's readers and tables name it by the plain member, the object's id and guid by the
+			// columns its record keeps them in (Id, ObjectGuid).
 			get => IsSystem ? ToPlainField( (SystemFields)( -ParameterId ) ) : (SystemFields)0;
 			set => ParameterId = -(int)value;
 		}
@@ -45,6 +46,10 @@ namespace SelroLia.DOCs.Data.Search
 
 		private static SystemFields ToPlainField( SystemFields field )
 		{
+			if ( field == SystemFields.s_Guid )
+				return SystemFields.ObjectGuid;
+			if ( field == SystemFields.s_ObjectID )
+				return SystemFields.Id;
 			string name = field.ToString();
 			return name.StartsWith( "s_", StringComparison.Ordinal ) && Enum.TryParse( name.Substring( 2 ), true, out SystemFields plain ) ? plain : field;
 		}

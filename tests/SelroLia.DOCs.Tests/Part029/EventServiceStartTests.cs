@@ -79,14 +79,15 @@ namespace SelroLia.DOCs.Tests.Part029
         // a macro task and a server event handler (on the Users reference, its event raised for the
         // system user) that run it. The service reads the handler and its event in its system
         // session (the event is marked processed and leaves the server's list), and both actions
-        // look their macro up in the Macros reference by its GUID; the server's search finds none
-        // there (README, 029): the task's result written by the server says so.
+        // find their macro in the Macros reference by its GUID, compile and run it: the task's
+        // entry searches the Macros reference, and the server writes what it returns as the
+        // task's result.
         [Fact]
         public void TheServiceRunsTheActionsOfAMacroTaskAndAServerEventHandler()
         {
             const string code = "using System.Linq;\nusing SelroLia.DOCs.Model.Macros;\npublic class UsersMacro : MacroProvider\n{\n" +
                 "    public UsersMacro(MacroContext context) : base(context) { }\n" +
-                "    public string Users() => string.Join(\", \", FindObjects(\"Users\", SearchTerm(\"Full name\", \"!=\", \"\")).Select(u => u[\"Full name\"].ToString()).OrderBy(n => n));\n" +
+                "    public string Macros() => string.Join(\", \", FindObjects(\"Macros\", SearchTerm(\"Name\", \"!=\", \"\")).Select(m => m[\"Name\"].ToString()));\n" +
                 "    public string Name() => CurrentObject[\"Full name\"].ToString();\n}";
             ServerStartTests.WithProductDatabase((name, configuration) => ServerStartTests.WithServer(name, (port, log) =>
             {
@@ -96,7 +97,7 @@ namespace SelroLia.DOCs.Tests.Part029
                     var macro = Guid.NewGuid();
                     Insert(name, "INSERT INTO dbo.\"Macros\" (\"ObjectGuid\", \"ClassID\", \"Version\", \"IsActualVersion\", \"Name\", \"Code\") " +
                         "SELECT @p0, \"PK\", 1, 1, 'users', @p1 FROM dbo.\"Classes\" WHERE \"Guid\" = @p2", macro, code, MacroTypes.Keys.CSharpMacro);
-                    AddTask(name, "macro", true, typeof(MacroTaskAction), "<MacroTaskAction MacroGuid=\"" + macro + "\" EntryPoint=\"Users\" />");
+                    AddTask(name, "macro", true, typeof(MacroTaskAction), "<MacroTaskAction MacroGuid=\"" + macro + "\" EntryPoint=\"Macros\" />");
                     var handler = Insert(name, "INSERT INTO dbo.\"ServerEventHandlers\" (\"Guid\", \"Name\", \"Comment\", \"EventType\", \"EventSource\", \"Reference\", " +
                         "\"Object\", \"ActionType\", \"ActionXml\", \"Enabled\", \"UserId\", \"CreationDate\", \"Filter\", \"IsCommon\") SELECT @p0, 'handler', '', 1, 0, " +
                         "\"PK\", 0, @p1, @p2, true, 0, now(), '', true FROM dbo.\"ParameterGroups\" WHERE \"Guid\" = @p3 RETURNING \"PK\"", Guid.NewGuid(),
@@ -110,7 +111,7 @@ namespace SelroLia.DOCs.Tests.Part029
                         while (((int)Task()[0] == 0 || PostgreSql.Query(name, "SELECT \"PK\" FROM dbo.\"RaisedServerEvents\"").Any()) && stopwatch.Elapsed < TimeSpan.FromSeconds(150))
                             Thread.Sleep(500);
                         Assert.Equal(1, Task()[0]);
-                        Assert.Equal(SelroLia.DOCs.Resources.Strings.Texts.UnknownEventHandler, Task()[1]);
+                        Assert.Equal("users", Task()[1]);
                         Assert.Empty(PostgreSql.Query(name, "SELECT \"PK\" FROM dbo.\"RaisedServerEvents\""));
                         Assert.Equal(0, service.Stop().ExitCode);
                     }

@@ -260,7 +260,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 				else {
 					// For groups with object instances the condition also requires DesktopID 0 on
 					// the main row.
-					query = SelectQueryBuilder.Create(hierarchyGroup, hierarchyQueryAlias, Database).WithTerm(mainGroupAlias, SystemFields.ID, OperationType.Equal, hierarchyQueryAlias, SystemFields.ID).WithTermIf(mainGroup.SupportsObjectsInstances, mainGroupAlias, SystemFields.DesktopID, OperationType.Equal, 0);
+					query = SelectQueryBuilder.Create(hierarchyGroup, hierarchyQueryAlias, Database).WithTerm(mainGroupAlias, SystemFields.ID, OperationType.Equal, hierarchyQueryAlias, SystemFields.ObjectId).WithTermIf(mainGroup.SupportsObjectsInstances, mainGroupAlias, SystemFields.DesktopID, OperationType.Equal, 0);
 					AddHierarchyTerms(mainGroup, query.Where, hierarchyQueryAlias);
 				}
 

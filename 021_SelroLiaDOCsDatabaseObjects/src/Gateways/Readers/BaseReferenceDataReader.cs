@@ -13,6 +13,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
     using SelroLia.DOCs.Database;
     using SelroLia.DOCs.Database.Select;
     using SelroLia.DOCs.Database.Terms;
+    using SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy;
     using SelroLia.DOCs.Server.Common;
 
     public abstract partial class BaseReferenceDataReader : PageReader<DynamicDataSet>
@@ -319,9 +320,22 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             }
             else
             {
-                query.AddField(linkGroup, ownerGroup, systemParameter, linkGroup != null);
+                // The record's table keeps some of the object's fields under other columns, and
+                // lacks some a table may have; a missing one reads as 0.
+                var column = ownerGroup.GroupType == ParameterGroupType.Reference && systemParameter == SystemFields.Guid ? SystemFields.ObjectGuid
+                    : _objectFieldColumns.TryGetValue(systemParameter, out var other) ? other : systemParameter;
+                if (SelroLia.DOCs.Database.Caches.TableColumnsExistCache.Instance.CheckColumnExists(query.Database, ownerGroup.TableName, column, true))
+                    query.AddField(linkGroup, ownerGroup, column, linkGroup != null);
+                else
+                    ParametersBuilder.AddSystemFieldSubstitute(ownerGroup, query, systemParameter, linkGroup != null);
             }
         }
+
+        private static readonly Dictionary<SystemFields, SystemFields> _objectFieldColumns = new Dictionary<SystemFields, SystemFields>
+        {
+            { SystemFields.s_ClientViewID, SystemFields.ClientViewID },
+            { SystemFields.EditorId, SystemFields.ObjectLastEditor },
+        };
 
 		internal static void AddHierarchyParameter(SystemFields systemParameter, ParameterGroup ownerGroup, SelectQueryBuilder query, ReadActionGroup readActions)
         {
@@ -646,16 +660,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             var join = query.GetJoinByAlias(Table(link, group));
             if (join == null)
             {
-                // при связи с attribute присоединяется по самостоятельной записи этого справочника.
+                // A group table's record names its owner object by ObjectId, the owner's Id.
                 bool isForAttribute = group.GroupType == ParameterGroupType.Table;
-                var ownerObjectId = isForAttribute ? SystemFields.ObjectId : SystemFields.Id;
                 string linkAlias = Alias(link, mainGroup);
                 string tableAlias = Alias(link, group);
                 join = query.AddJoin(Table(link, group), JoinType.Inner).JoinWithNoLock();
                 var onBlock = join.On;
-                onBlock.AddTermEquals(linkAlias, SystemFields.LocalId, tableAlias, SystemFields.LocalId);
                 onBlock.AddTermEquals(linkAlias, SystemFields.Version, tableAlias, SystemFields.Version);
-                onBlock.AddTermEquals(linkAlias, SystemFields.Id, tableAlias, ownerObjectId);
+                onBlock.AddTermEquals(linkAlias, SystemFields.Id, tableAlias, SystemFields.ObjectId);
                 if (isForAttribute)
                 {
                     // Attribute rows are also restricted to the main group's directory type,

@@ -320,6 +320,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 			case SystemFields.IsProtected:
 			case SystemFields.IsArchive:
 			case SystemFields.IsPlannedChange:
+			case SystemFields.IsActualVersion:
+			case SystemFields.IsDeleted:
 				return new Int32AsBooleanFieldReadAction( index, fieldName, dataTable );
 			}
 

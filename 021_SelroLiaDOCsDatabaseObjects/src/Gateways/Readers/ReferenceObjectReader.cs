@@ -355,9 +355,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             }
         }
 
+        private static readonly SystemFields[] _objectReadFields =
+        {
+            SystemFields.Guid, SystemFields.Version, SystemFields.IsActualVersion, SystemFields.s_ClientViewID, SystemFields.AuthorId, SystemFields.CreationDate,
+            SystemFields.EditorId, SystemFields.EditDate, SystemFields.IsDeleted, SystemFields.State, SystemFields.OnBehalfOf, SystemFields.CredentialId,
+            SystemFields.SourceVersion, SystemFields.s_ServerId, SystemFields.ParentId,
+        };
+
         private void AddGroupParameters(ParameterGroup ownerGroup, ParameterGroupCollection groups, SelectQueryBuilder query, ReadActionGroup readActions, ParameterGroup linkGroup = null, bool checkSettings = true)
         {
-            foreach (SystemFields systemField in ownerGroup.SystemParameters)
+            // A reference's objects also carry the fields the client's object read takes from every row.
+            var systemFields = ownerGroup.GroupType == ParameterGroupType.Reference ? ownerGroup.SystemParameters.Union(_objectReadFields) : ownerGroup.SystemParameters;
+            foreach (SystemFields systemField in systemFields)
             {
                 // LinkId is not read as a parameter here. It is only used to join link terms.
                 if (systemField != SystemFields.LinkId)

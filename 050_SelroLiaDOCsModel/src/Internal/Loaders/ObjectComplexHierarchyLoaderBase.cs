@@ -141,7 +141,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 				if (State == LoadState.Loaded)
 					return;
 
-				if (RootObjects.All(o => o.IsNew))
+				if (!IsRoot && RootObjects.All(o => o.IsNew))
 				{
 					FinishLoad(loadSettings, new List<ConvertedLinkDataObject>(), null, count);
 					return;
@@ -165,7 +165,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 			if (State == LoadState.Loaded)
 				return;
 
-			if (RootObjects.All(o => o.IsNew))
+			if (!IsRoot && RootObjects.All(o => o.IsNew))
 			{
 				await FinishLoadAsync(loadSettings, new List<ConvertedLinkDataObject>(), null, count, token).ConfigureAwait(false);
 				return;
