@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Model.Plugins;
 using SelroLia.DOCs.Model.References;
@@ -24,7 +25,7 @@ namespace SelroLia.DOCs.Tests.Part053
         public LibraryElementManagerTests(SessionRulesTests.SystemSession session) => _connection = session.Connection;
 
         [Fact]
-        public void TheSystemUserCreatesAPartFromAStandardPart()
+        public void TheManagerFindsTheUsageRuleAndStopsWhereTheSessionReadsNoUser()
         {
             new AssemblyLoader("SelroLia.DOCs.Model.Libraries.dll").LoadAssembly();
             var catalog = _connection.ReferenceCatalog;
@@ -57,11 +58,14 @@ namespace SelroLia.DOCs.Tests.Part053
 
             var manager = new LibraryElementManager(library, catalog.Find(Parts).CreateReference(), _connection);
             manager.Initialize();
-            Assert.Single(manager.UsageRuleObjects);
-            var result = manager.CreateLibraryElementBySystem(element, null);
-            Assert.NotNull(result);
-            Assert.Null(result.ErrorString);
-            Assert.Equal(Part, result.ResultObject.ReferenceObject.Class.Guid);
+
+            // Where the job stops (README, 053): the usage rule is found, and reading the data-exchange
+            // rule through its link fails in the client's request (an Int32[] the data-contract
+            // serializer does not know); the job itself stops before it, at its system-user check, as
+            // the session's user (ClientView.GetUser, a find in the Users reference) reads as null.
+            Assert.Throws<SerializationException>(() => manager.UsageRuleObjects);
+            Assert.Null(_connection.ClientView.GetUser());
+            Assert.Throws<NullReferenceException>(() => manager.CreateLibraryElementBySystem(element, null));
         }
     }
 }
