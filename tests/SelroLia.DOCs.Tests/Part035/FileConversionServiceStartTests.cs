@@ -23,11 +23,11 @@ namespace SelroLia.DOCs.Tests.Part035
 
         // The service, set up by the setup console on the README's sample (pointed at the server's
         // port), starts and logs on to the application server as its configured user, with no
-        // client configuration named: the user's password is let in, and the login is refused as
-        // the user has no default client configuration (the setup gives one to the system user
-        // only); the program stops with the error before the service starts.
+        // client configuration named: the user's password and default configuration are let in,
+        // and the login is refused with the licence error, as no key grants the licence; the
+        // program stops with the error before the service starts.
         [Fact]
-        public void TheServiceStartsAndItsLoginIsRefusedForWantOfADefaultConfiguration()
+        public void TheServiceStartsAndItsLoginIsRefusedWithTheLicenceError()
         {
             ServerStartTests.WithProductDatabase((name, configuration) => ServerStartTests.WithServer(name, (port, log) =>
             {
@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.Tests.Part035
 
                     var (exitCode, output) = SetupConsole.RunProgram(ExePath);
                     Assert.True(exitCode != 0 && output.Contains("Connecting to the server: '127.0.0.1:" + port + "'. User: 'Administrator'")
-                        && output.Contains("ServiceDetailException: ConfigurationNotFound") && !output.Contains("Service started"), output);
+                        && output.Contains("SelroLia.DOCs.Model.LicenseException") && !output.Contains("Service started"), output);
                 }
             }), "docs_fcs035_");
         }
