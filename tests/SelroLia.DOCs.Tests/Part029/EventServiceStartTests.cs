@@ -87,8 +87,7 @@ namespace SelroLia.DOCs.Tests.Part029
         {
             const string code = "using System.Linq;\nusing SelroLia.DOCs.Model.Macros;\npublic class UsersMacro : MacroProvider\n{\n" +
                 "    public UsersMacro(MacroContext context) : base(context) { }\n" +
-                "    public string Macros() => string.Join(\", \", FindObjects(\"Macros\", SearchTerm(\"Name\", \"!=\", \"\")).Select(m => m[\"Name\"].ToString()));\n" +
-                "    public string Name() => CurrentObject[\"Full name\"].ToString();\n}";
+                "    public string Macros() => string.Join(\", \", FindObjects(\"Macros\", SearchTerm(\"Name\", \"!=\", \"\")).Select(m => m[\"Name\"].ToString()));\n}";
             ServerStartTests.WithProductDatabase((name, configuration) => ServerStartTests.WithServer(name, (port, log) =>
             {
                 using (var settings = new SettingsFileScope("EventService.config", PathHelper.AppDataFolderType.CommonApplicationData))
@@ -101,7 +100,7 @@ namespace SelroLia.DOCs.Tests.Part029
                     var handler = Insert(name, "INSERT INTO dbo.\"ServerEventHandlers\" (\"Guid\", \"Name\", \"Comment\", \"EventType\", \"EventSource\", \"Reference\", " +
                         "\"Object\", \"ActionType\", \"ActionXml\", \"Enabled\", \"UserId\", \"CreationDate\", \"Filter\", \"IsCommon\") SELECT @p0, 'handler', '', 1, 0, " +
                         "\"PK\", 0, @p1, @p2, true, 0, now(), '', true FROM dbo.\"ParameterGroups\" WHERE \"Guid\" = @p3 RETURNING \"PK\"", Guid.NewGuid(),
-                        typeof(MacroTaskAction).AssemblyQualifiedName, "<MacroTaskAction MacroGuid=\"" + macro + "\" EntryPoint=\"Name\" />", SystemParameterGroups.Users);
+                        typeof(MacroTaskAction).AssemblyQualifiedName, "<MacroTaskAction MacroGuid=\"" + macro + "\" EntryPoint=\"Macros\" />", SystemParameterGroups.Users);
                     Insert(name, "INSERT INTO dbo.\"RaisedServerEvents\" (\"EventHandlerId\", \"ObjectId\") SELECT @p0, \"Id\" FROM dbo.\"Users\" WHERE \"FullName\" = 'System'", handler);
 
                     using (var service = ConsoleProgram.Start(ExePath, port, Path.GetDirectoryName(ExePath)))
