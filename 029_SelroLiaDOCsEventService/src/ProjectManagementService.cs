@@ -73,8 +73,11 @@ namespace SelroLia.DOCs.EventService
 					EventServerService.NLog.Error( ex, ex.Message );
 				}
 
-				// Waits for the interval or until an update or stop request sets the event.
-				_processWaitEvent.WaitOne( _waitTime );
+				// Waits for the interval or until an update or stop request sets the event; a stop
+				// that came during the pass ends the loop at once (the service's events are disposed
+				// once it is stopped).
+				if ( !_stopped )
+					_processWaitEvent.WaitOne( _waitTime );
 			}
 		}
 
@@ -341,7 +344,7 @@ namespace SelroLia.DOCs.EventService
 						: TimeSpan.FromTicks( Math.Min( (_queue.Peek().StartDate.GetDateTime() - DateTime.Now).Ticks, _waitTime.Ticks ) );
 				}
 
-				if ( waitTime.Ticks > 0 )
+				if ( waitTime.Ticks > 0 && !_stopped )
 				{
 					_actionWaitEvent.WaitOne( waitTime );
 				}

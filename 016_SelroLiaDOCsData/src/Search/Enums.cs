@@ -173,6 +173,11 @@ namespace SelroLia.DOCs.Data.Search
 		IsTrue,
 		[EnumMember]
 		IsFalse,
+		/// <summary>
+		/// The object has the given item among its hierarchy's items (rewritten by the reader).
+		/// </summary>
+		[EnumMember]
+		ItemIn,
 	}
 	#endregion
 

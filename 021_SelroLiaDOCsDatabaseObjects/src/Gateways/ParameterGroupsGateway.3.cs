@@ -410,11 +410,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 table.AddField(LinkSystemFields.LinkDescriptor, ParameterTypeId.Int, -1, false, "0");
                 table.AddField(LinkSystemFields.Context, ParameterTypeId.NVarChar, -1, true);
 
-                if (group.SupportsDesktop)
-                {
-                    table.AddField(LinkSystemFields.AddedClientViewID, ParameterTypeId.Int, -1, false, "0");
-                    table.AddField(LinkSystemFields.DeletedClientViewID, ParameterTypeId.Int, -1, false, "0");
-                }
+                // The link readers' terms name the client-view and changelist columns on every link table.
+                table.AddField(LinkSystemFields.AddedClientViewID, ParameterTypeId.Int, -1, false, "0");
+                table.AddField(LinkSystemFields.DeletedClientViewID, ParameterTypeId.Int, -1, false, "0");
+                table.AddField(LinkSystemFields.CreatedChangelistID, ParameterTypeId.Int, -1, false, "0");
+                table.AddField(LinkSystemFields.DeletedChangelistID, ParameterTypeId.Int, -1, false, "0");
 
                 if (group.IsAsymmetricLink)
                 {

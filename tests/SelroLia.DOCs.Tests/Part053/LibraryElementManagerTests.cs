@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.Serialization;
 using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Model.Plugins;
 using SelroLia.DOCs.Model.References;
@@ -7,6 +6,7 @@ using SelroLia.DOCs.Model.References.Libraries;
 using SelroLia.DOCs.References.ClassSyncRules;
 using SelroLia.DOCs.References.MasterDataBindings;
 using SelroLia.DOCs.References.ReferenceSyncRules;
+using SelroLia.DOCs.RPC.Exceptions;
 using SelroLia.DOCs.Tests.Part050;
 using Xunit;
 
@@ -25,7 +25,7 @@ namespace SelroLia.DOCs.Tests.Part053
         public LibraryElementManagerTests(SessionRulesTests.SystemSession session) => _connection = session.Connection;
 
         [Fact]
-        public void TheManagerFindsTheUsageRuleAndStopsWhereTheSessionReadsNoUser()
+        public void TheManagerReadsTheUsageRuleAndItsDataExchangeRule()
         {
             new AssemblyLoader("SelroLia.DOCs.Model.Libraries.dll").LoadAssembly();
             var catalog = _connection.ReferenceCatalog;
@@ -59,13 +59,11 @@ namespace SelroLia.DOCs.Tests.Part053
             var manager = new LibraryElementManager(library, catalog.Find(Parts).CreateReference(), _connection);
             manager.Initialize();
 
-            // Where the job stops (README, 053): the usage rule is found, and reading the data-exchange
-            // rule through its link fails in the client's request (an Int32[] the data-contract
-            // serializer does not know); the job itself stops before it, at its system-user check, as
-            // the session's user (ClientView.GetUser, a find in the Users reference) reads as null.
-            Assert.Throws<SerializationException>(() => manager.UsageRuleObjects);
-            Assert.Null(_connection.ClientView.GetUser());
-            Assert.Throws<NullReferenceException>(() => manager.CreateLibraryElementBySystem(element, null));
+            // The usage rule's data-exchange rule is read through its link, and the session's user is
+            // the system user; the job stops where it reads the rule's class rules (README, 053).
+            Assert.Equal(binding.Guid, Assert.Single(manager.UsageRuleObjects).Guid);
+            Assert.Equal("System", _connection.ClientView.GetUser().ToString());
+            Assert.Throws<ServiceDetailException>(() => manager.CreateLibraryElementBySystem(element, null));
         }
     }
 }

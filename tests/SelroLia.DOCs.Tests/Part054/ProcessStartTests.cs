@@ -8,14 +8,16 @@ using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Processes;
 using SelroLia.DOCs.Tests.Part050;
+using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
+using SelroLia.DOCs.Model.Processes.Objects;
 using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part054
 {
     // 054's job in the event service's system session, on the setup's Procedures and Processes
     // references: a business procedure made through 054's API (its begin and end states in its
-    // states list) generates its process, which the processes reference keeps with its procedure.
-    // The start stops at the dispatcher's server task (README, 054).
+    // states list) generates its process, which the processes reference keeps with its procedure,
+    // and starts it: the dispatcher registers the start as the session user's server task.
     public class ProcessStartTests : IClassFixture<SessionRulesTests.SystemSession>
     {
         readonly ServerConnection _connection;
@@ -28,7 +30,7 @@ namespace SelroLia.DOCs.Tests.Part054
         }
 
         [Fact]
-        public void ABusinessProcedureGeneratesItsProcessInTheSystemSession()
+        public void ABusinessProcedureGeneratesItsProcessAndStartsItInTheSystemSession()
         {
             // The system session holds every licence id, the processes licence among them.
             Assert.True(_connection.HasLicense(LicenseFunction.RunProcesses));
@@ -48,6 +50,8 @@ namespace SelroLia.DOCs.Tests.Part054
             Assert.Equal(ProcessesClasses.Process, process.Class.Guid);
             Assert.Equal("Review of the drawing", process.Name.Value);
             Assert.Equal(procedure.Guid, process.StorageProcedure.Guid);
+
+            Assert.True(process.Start(new RunProcessContextData(process, new RoutingTable())));
         }
     }
 }

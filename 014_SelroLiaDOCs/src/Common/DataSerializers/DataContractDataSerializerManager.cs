@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using System.ServiceModel.Description;
@@ -117,7 +119,25 @@ namespace SelroLia.DOCs.Common.DataSerializers
 			if (Algorithm == DataSerializerAlgorithm.Json)
 				return new DataContractJsonSerializer(type);
 
-			return new DataContractSerializer(type, null, Int32.MaxValue, false, false, null);
+			return new DataContractSerializer(type, GetCollectionKnownTypes(type), Int32.MaxValue, false, false, null);
+		}
+
+		/// <summary>
+		/// A collection interface among the type's generic arguments (a request's read-only id list)
+		/// is sent as the array it holds, so that array type is known (a list has the same contract
+		/// name, so only one of the two can be).
+		/// </summary>
+		private static IEnumerable<Type> GetCollectionKnownTypes(Type type)
+		{
+			if (!type.IsGenericType)
+				return Type.EmptyTypes;
+
+			return type.GetGenericArguments()
+				.Where(a => a.IsInterface && a.IsGenericType && a.GetGenericArguments().Length == 1
+					&& typeof(IEnumerable<>).MakeGenericType(a.GetGenericArguments()[0]).IsAssignableFrom(a))
+				.Select(a => a.GetGenericArguments()[0].MakeArrayType())
+				.Distinct()
+				.ToList();
 		}
 
 		private void Write<T>(XmlObjectSerializer serializer, Stream stream, T value)

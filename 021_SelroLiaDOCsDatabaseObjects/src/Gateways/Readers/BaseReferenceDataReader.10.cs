@@ -101,8 +101,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			{
 				explicitObjectsQuery = SelectQueryBuilder.Create(mainGroup, mainGroupAlias, Database)
 						.AddValueField(0, parentIdName)
-						.AddField(SystemFields.ObjectId, objectIdName)
-						.WithOneOfTerm(SystemFields.ObjectId, ObjectIds);
+						.AddField(mainGroupAlias, SystemFields.Id, objectIdName)
+						.WithOneOfTerm(SystemFields.Id, ObjectIds);
 
 				AddTerms(mainGroup, mainGroupAlias, explicitObjectsQuery, explicitObjectsQuery.Where);
 
@@ -124,8 +124,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				else
 				{
 					explicitObjectsQuery = SelectQueryBuilder.Create(hierarchyGroup, hierarchyAlias, Database)
-							.AddField(SystemFields.ParentId, parentIdName)
-							.AddField(SystemFields.ObjectId, objectIdName);
+							.AddField(hierarchyAlias, SystemFields.ParentId, parentIdName)
+							.AddField(hierarchyAlias, SystemFields.ObjectId, objectIdName);
 
 					TermBlock explicitObjectsTermBlock = explicitObjectsQuery.Where;
 					AddHierarchyTerms(mainGroup, explicitObjectsTermBlock, hierarchyAlias);
@@ -138,7 +138,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				nextFieldName = parentIdName;
 			}
 
-			SelectQueryBuilder nextJoinQuery = SelectQueryBuilder.Create(levelObjectsTable, levelObjectsAlias, Database);
+			SelectQueryBuilder nextJoinQuery = SelectQueryBuilder.Create(levelObjectsTable, levelObjectsAlias, Database, isTemporaryTable: true);
 
 			if (isDigitalStructure)
 			{
@@ -153,7 +153,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			{
 				CommonQueriesBuilder.AddJoinWithHierarchyGroup(mainGroup, hierarchyAlias, nextJoinQuery, this, null, null,
 						Field(levelObjectsAlias, nextFieldName), Field(hierarchyAlias, hierarchyFieldName),
-						true);
+						true, JoinType.Inner);
 
 				nextJoinQuery.AddField(hierarchyAlias, SystemFields.ParentId)
 						.AddField(hierarchyAlias, SystemFields.ObjectId);
@@ -244,7 +244,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			levelObjectsAlias = UniqueNaming.GenerateGlobalUniqueAlias("LO");
 
 			SelectQueryBuilder filterTermsQuery = SelectQueryBuilder
-					.Create(levelObjectsTable, levelObjectsAlias, Database)
+					.Create(levelObjectsTable, levelObjectsAlias, Database, isTemporaryTable: true)
 					.AddValueField(1)
 					.WithTerm(levelObjectsAlias, objectIdName, OperationType.Equal, fullFieldName);
 

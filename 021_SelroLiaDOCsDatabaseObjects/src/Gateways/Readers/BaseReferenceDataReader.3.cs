@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         {
             SelectQueryBuilder searchQuery = searchQueryResult.SearchQuery;
             string mainAlias = Alias(mainGroup);
-            var isHiearachyGr = mainGroup.HierarchyType == ParameterGroupHierarchyType.Simple;
+            var isHiearachyGr = mainGroup.HierarchyType == ParameterGroupHierarchyType.Complex;
             int mainGroupId = mainGroup.Key.Id;
 
             bool applyFieldsOptimization = CanApplySearchQueryFieldsOptimization();

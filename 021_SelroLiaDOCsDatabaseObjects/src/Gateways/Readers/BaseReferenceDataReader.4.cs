@@ -337,7 +337,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					secondParameterInfo = AddSearchFieldParameter(secondContext, true);
 				}
 
-				if(searchTerm.Operation == OperationType.IsOneOf)
+				if(searchTerm.Operation == OperationType.ItemIn)
 				{
 					// With the link optimisation the link holds only two records for the given
 					// group, so the filter already works at group level; a plain comparison

@@ -353,7 +353,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 						searchQueryCte.AddTermEquals(digitalStructureName2, "Ref_s_ObjectID", mainGroupAlias, SystemFields.ID);
 					}
 					else {
-						searchQueryCte.AddTermEquals(digitalStructureName2, "Ref_s_PK", mainGroupAlias, SystemFields.PrimaryKey);
+						searchQueryCte.AddTermEquals(digitalStructureName2, "Ref_s_PK", mainGroupAlias, SystemFields.ID);
 
 					}
 					searchQueryArgs.SearchQueryCteName = digitalStructureName2;
@@ -369,7 +369,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 					}
 					else {
 						hierarchyGroupResultFieldFullName = Field(digitalStructureName2, "Hier_s_PK");
-						hierarchyGroupResultField = SystemFields.PrimaryKey;
+						hierarchyGroupResultField = SystemFields.ID;
 					}
 
 				} else {
@@ -384,7 +384,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 					}
 					hierarchyGroupResultField = ComplexHierarchyLevelObjectsType.HasFlag(SelroLia.DOCs.DatabaseObjects.Gateways.Readers.ComplexHierarchyLevelObjectsType.LevelUp)
 							? SystemFields.ParentID
-							: SystemFields.ID;
+							: SystemFields.ObjectId;
 				}
 
 				var join = CommonQueriesBuilder.AddJoinWithHierarchyGroup(mainGroup, hierarchyAlias, mainQuery, this, cteName, hierarchyGroup, hierarchyGroupResultFieldFullName, Field(hierarchyAlias, hierarchyGroupResultField), useGroupAlias, mainJoinType);

@@ -190,7 +190,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             }
             else
             {
-                objectIdField = reader.Field(mainGroupAlias, SystemFields.Ref_s_ObjectID);
+                objectIdField = reader.Field(mainGroupAlias, SystemFields.Id);
             }
 
             if (isHierarchyParameterGroup)
@@ -201,9 +201,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 {
                     // The hierarchy group joins on its link id only when the structure join exists
                     // and carries that field; otherwise it joins on the object id.
-                    var field = withDigitalStructure && isHierarchyReference
+                    var field = withDigitalStructure && !string.IsNullOrEmpty(dsName) && isHierarchyReference
                         ? SystemFields.Hier_s_HierarchyLinkID
-                        : SystemFields.Ref_s_ObjectID;
+                        : SystemFields.ObjectId;
                     AddJoinWithHierarchyGroup(mainGroup, hierarchyGroupAlias, query, reader, mainGroupAlias,
                         hierarchyGroup, objectIdField, reader.Field(hierarchyGroupAlias, field), true);
                 }

@@ -216,6 +216,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             var dataTable = AddTable(SystemDataSetTables.LinksTable, hierarchyGroup.Parameters.Count + 9);
             HierarchyReadActionGroup = new HierarchyReadActionGroup(query.FieldCount, DataSet, _readActions.Table, dataTable, hierarchyGroup, query);
 
+            // The link's own fields that the client reads, from the columns the hierarchy table keeps them in.
+            foreach (var (field, column) in _linkFields)
+            {
+                HierarchyReadActionGroup.Actions.Add(field == SystemFields.Id
+                    ? FieldReadAction.CreatePK(query.FieldCount, dataTable)
+                    : FieldReadAction.CreateSystemField(field, query.FieldCount, dataTable));
+                query.AddField(hierarchyGroup, column, true);
+            }
+
             foreach (SystemFields field in hierarchyGroup.SystemParameters)
             {
                 // STAMP is the only system parameter left out of the loaded hierarchy fields.
@@ -227,6 +236,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             hierarchyGroup.AddGroupExtendedParameters(query, HierarchyReadActionGroup, null, parameter => CanLoadHierarchy(hierarchyGroup, parameter), null);
             _readActions.Actions.Add(HierarchyReadActionGroup);
         }
+
+        private static readonly (SystemFields Field, SystemFields Column)[] _linkFields =
+        {
+            (SystemFields.Guid, SystemFields.Guid), (SystemFields.ParentId, SystemFields.ParentId), (SystemFields.Id, SystemFields.ObjectId),
+            (SystemFields.IsDeleted, SystemFields.Deleted), (SystemFields.AuthorId, SystemFields.AuthorId), (SystemFields.CreationDate, SystemFields.CreationDate),
+            (SystemFields.EditorId, SystemFields.EditorId), (SystemFields.EditDate, SystemFields.EditDate),
+        };
 
         private Boolean CanLoadHierarchy(ParameterGroup hierarchyGroup, ParameterInfo parameter)
         {

@@ -25,7 +25,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		{
 			// The master table's first column must be an Int32 column holding the object id.
 			_objectIdColumn = (Int32DynamicDataColumn)masterTable.Columns[0];
-			_pkColumn = dataTable.AddInt32Column(RootReadAction.GetSystemFieldName(Common.SystemFields.Id));
+			_pkColumn = dataTable.AddInt32Column(RootReadAction.GetSystemFieldName(Common.SystemFields.HierarchyLinkId));
 			// The result table has two fixed columns: object id and link primary key.
 			_resultTable = dataSet.AddTable(SystemDataSetTables.ResultTable, 2);
 			_resultObjectIdColumn = _resultTable.AddInt32Column(SystemDataSetTables.ResultObjectIdField);

@@ -320,7 +320,8 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 		}
 
 		/// <summary>
-		/// Loads the whole reach of the loader anew and returns the objects loaded.
+		/// Loads the whole reach of the loader anew and returns the objects loaded: every level below
+		/// the object (a search from the top finds objects at any level), or its parents.
 		/// </summary>
 		public override List<ReferenceObject> RecursiveLoad(int maxCount, LoadSettings loadSettings)
 		{
@@ -330,6 +331,9 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 				LoadNext(loadSettings, maxCount);
 				return _loadedObjects ?? new List<ReferenceObject>();
 			}
+
+			if (!LoadsParents)
+				return new ObjectComplexHierarchyRecursiveLoader(Object, Filter, RelationLoadSettings.RecursiveLoadDirection.Children, false).RecursiveLoad(maxCount, loadSettings);
 
 			Clear();
 			LoadNext(loadSettings, maxCount);
@@ -344,6 +348,9 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 				await LoadNextAsync(loadSettings, maxCount, 0, token).ConfigureAwait(false);
 				return _loadedObjects ?? new List<ReferenceObject>();
 			}
+
+			if (!LoadsParents)
+				return await new ObjectComplexHierarchyRecursiveLoader(Object, Filter, RelationLoadSettings.RecursiveLoadDirection.Children, false).RecursiveLoadAsync(maxCount, loadSettings, token).ConfigureAwait(false);
 
 			Clear();
 			await LoadNextAsync(loadSettings, maxCount, 0, token).ConfigureAwait(false);

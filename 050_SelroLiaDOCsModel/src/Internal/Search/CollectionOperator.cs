@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.Model.Internal.Search
 
             searchTerm.Operation = ServerOperationType;
 
-            searchTerm.Second = ValueListOperand.Create( serverValues );
+            searchTerm.Second = ValueListOperand.Create( (object)serverValues );
 
             return searchTerm;
         }
