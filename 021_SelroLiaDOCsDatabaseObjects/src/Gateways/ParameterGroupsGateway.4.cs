@@ -510,7 +510,8 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         if (group.SupportsClasses || isComplex)
             fields.Add(SystemFields.ClassId);
 
-        if (isComplex || isLink)
+        // A simple hierarchy keeps each object's parent in its own table.
+        if (isComplex || isLink || group.HierarchyType == ParameterGroupHierarchyType.Simple)
             fields.Add(SystemFields.ParentId);
 
         return fields;
