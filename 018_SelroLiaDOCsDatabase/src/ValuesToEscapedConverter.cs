@@ -41,9 +41,10 @@ namespace SelroLia.DOCs.Database
 
 			// A value of an enum type stands for its number in an integer column, as does a number
 			// given as text (a search term's value); a date given as text stands for that date.
-			if (value is Enum && type is ParameterTypeId.Int or ParameterTypeId.BigInt or ParameterTypeId.SmallInt or ParameterTypeId.TinyInt)
+			bool integerType = type is ParameterTypeId.Int or ParameterTypeId.BigInt or ParameterTypeId.SmallInt or ParameterTypeId.TinyInt;
+			if (value is Enum && integerType)
 				value = Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType()));
-			else if (value is string number && type is ParameterTypeId.Int or ParameterTypeId.BigInt or ParameterTypeId.SmallInt or ParameterTypeId.TinyInt
+			else if (value is string number && integerType
 				&& long.TryParse(number, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out long parsed))
 				value = parsed;
 			else if (value is string date && type is ParameterTypeId.DateTime or ParameterTypeId.Date

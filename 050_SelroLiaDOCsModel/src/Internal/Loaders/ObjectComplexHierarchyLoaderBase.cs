@@ -333,7 +333,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 			}
 
 			if (!LoadsParents)
-				return new ObjectComplexHierarchyRecursiveLoader(Object, Filter, RelationLoadSettings.RecursiveLoadDirection.Children, false).RecursiveLoad(maxCount, loadSettings);
+				return CreateChildrenLoader().RecursiveLoad(maxCount, loadSettings);
 
 			Clear();
 			LoadNext(loadSettings, maxCount);
@@ -350,7 +350,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 			}
 
 			if (!LoadsParents)
-				return await new ObjectComplexHierarchyRecursiveLoader(Object, Filter, RelationLoadSettings.RecursiveLoadDirection.Children, false).RecursiveLoadAsync(maxCount, loadSettings, token).ConfigureAwait(false);
+				return await CreateChildrenLoader().RecursiveLoadAsync(maxCount, loadSettings, token).ConfigureAwait(false);
 
 			Clear();
 			await LoadNextAsync(loadSettings, maxCount, 0, token).ConfigureAwait(false);
@@ -363,17 +363,23 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 		/// </summary>
 		public List<T> RecursiveLoad<T>(int maxCount, LoadSettings loadSettings) where T : DesktopObject
 		{
-			var loader = new ObjectComplexHierarchyRecursiveLoader(Object, Filter, RelationLoadSettings.RecursiveLoadDirection.Children, false);
+			var loader = CreateChildrenLoader();
 			var objects = loader.RecursiveLoad(maxCount, loadSettings);
 			return Collect<T>(objects, loader.GetLinks());
 		}
 
 		public async ValueTask<List<T>> RecursiveLoadAsync<T>(int maxCount, LoadSettings loadSettings, CancellationToken token = default) where T : DesktopObject
 		{
-			var loader = new ObjectComplexHierarchyRecursiveLoader(Object, Filter, RelationLoadSettings.RecursiveLoadDirection.Children, false);
+			var loader = CreateChildrenLoader();
 			var objects = await loader.RecursiveLoadAsync(maxCount, loadSettings, token).ConfigureAwait(false);
 			return Collect<T>(objects, loader.GetLinks());
 		}
+
+		/// <summary>
+		/// A loader of every level below the object.
+		/// </summary>
+		private ObjectComplexHierarchyRecursiveLoader CreateChildrenLoader() =>
+			new ObjectComplexHierarchyRecursiveLoader(Object, Filter, RelationLoadSettings.RecursiveLoadDirection.Children, false);
 
 		private static List<T> Collect<T>(List<ReferenceObject> objects, List<ComplexHierarchyLink> links) where T : DesktopObject
 		{
