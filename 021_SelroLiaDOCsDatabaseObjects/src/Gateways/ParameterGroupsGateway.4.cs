@@ -507,6 +507,11 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
                 fields.Add(SystemFields.StructureTypeId);
         }
 
+        // A list entry is an object of its own, found by its Guid and stamped with its author and
+        // dates as a reference's objects are.
+        if (group.GroupType == ParameterGroupType.TableOneToMany)
+            fields.AddRange(new[] { SystemFields.Uid, SystemFields.AuthorId, SystemFields.CreationDate, SystemFields.EditDate });
+
         if (group.SupportsClasses || isComplex)
             fields.Add(SystemFields.ClassId);
 
@@ -638,9 +643,13 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
             intFields.Add(SystemFields.AccessId);
         }
 
-        // An objects list's rows: the master record the record writer ties each to.
+        // An objects list's rows: the master record the record writer ties each to, the state and
+        // deletion flag the list reader's terms name, and the entry's Guid (its Uid).
         if (group.GroupType == ParameterGroupType.TableOneToMany)
-            intFields.Add(SystemFields.MasterID);
+        {
+            intFields.AddRange(new[] { SystemFields.MasterID, SystemFields.State, SystemFields.IsDeleted });
+            table.AddField(SystemFields.ObjectGuid, ParameterTypeId.Guid, -1, false, SysFunc.NewGuid());
+        }
 
         // A one-to-one table's rows: the master group and object the record writer links them to,
         // and the deletion flag the record reader joins them on.

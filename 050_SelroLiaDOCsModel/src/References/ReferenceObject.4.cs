@@ -177,7 +177,7 @@ namespace SelroLia.DOCs.Model.References
 				{
 					// A non-master entry must have a parent whose child loader is an
 					// ObjectListLoader; the cast throws otherwise.
-					var loader = (ObjectListLoader)Parent.Children._loader;
+					var loader = (ObjectListLoader)_baseObject.Parent.Children._loader;
 					if (IsAdded)
 					{
 						_baseObject.IsAdded = false;
@@ -269,7 +269,7 @@ namespace SelroLia.DOCs.Model.References
 				}
 				else
 				{
-					var loader = (ObjectListLoader)Parent.Children._loader;
+					var loader = (ObjectListLoader)_baseObject.Parent.Children._loader;
 					if (IsAdded)
 					{
 						_baseObject.IsAdded = false;

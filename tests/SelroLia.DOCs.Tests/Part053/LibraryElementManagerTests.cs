@@ -6,7 +6,6 @@ using SelroLia.DOCs.Model.References.Libraries;
 using SelroLia.DOCs.References.ClassSyncRules;
 using SelroLia.DOCs.References.MasterDataBindings;
 using SelroLia.DOCs.References.ReferenceSyncRules;
-using SelroLia.DOCs.RPC.Exceptions;
 using SelroLia.DOCs.Tests.Part050;
 using Xunit;
 
@@ -42,6 +41,8 @@ namespace SelroLia.DOCs.Tests.Part053
             var classRule = referenceRule.CreateListObject(DatasetSyncRuleReferenceObject.RelationKeys.ClassSyncRules, ClassRuleClass);
             classRule[ClassSyncRuleReferenceObject.FieldKeys.ClassPath].Value = "[" + StandardPart + "]";
             classRule[ClassSyncRuleReferenceObject.FieldKeys.ExternalClassPath].Value = "[" + Part + "]";
+            classRule.EndChanges();
+            referenceRule.EndChanges();
             binding.EndChanges();
 
             var libraries = new LibraryReference(_connection);
@@ -60,10 +61,15 @@ namespace SelroLia.DOCs.Tests.Part053
             manager.Initialize();
 
             // The usage rule's data-exchange rule is read through its link, and the session's user is
-            // the system user; the job stops where it reads the rule's class rules (README, 053).
+            // the system user.
             Assert.Equal(binding.Guid, Assert.Single(manager.UsageRuleObjects).Guid);
             Assert.Equal("System", _connection.ClientView.GetUser().ToString());
-            Assert.Throws<ServiceDetailException>(() => manager.CreateLibraryElementBySystem(element, null));
+            // The rule's class rule (read back with its lists) maps the element to a Part, which the
+            // data-exchange rule makes in Parts; the job stops where it next reads the Characteristics
+            // reference, which no setup package holds (README, 053): the manager's catch cancels
+            // changes on the saved Part, which throws.
+            Assert.Throws<InvalidOperationException>(() => manager.CreateLibraryElementBySystem(element, null));
+            Assert.Equal(Part, Assert.Single(catalog.Find(Parts).CreateReference().Objects).Class.Guid);
         }
     }
 }

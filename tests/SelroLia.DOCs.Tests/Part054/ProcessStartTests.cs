@@ -10,6 +10,7 @@ using SelroLia.DOCs.Model.References.Processes;
 using SelroLia.DOCs.Tests.Part050;
 using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
 using SelroLia.DOCs.Model.Processes.Objects;
+using SelroLia.DOCs.Model.Processes.Objects.Rules;
 using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part054
@@ -52,6 +53,33 @@ namespace SelroLia.DOCs.Tests.Part054
             Assert.Equal(procedure.Guid, process.StorageProcedure.Guid);
 
             Assert.True(process.Start(new RunProcessContextData(process, new RoutingTable())));
+        }
+
+        // The linear start's rule (RulesManager.RunLinearRules, which the event context adds to a
+        // start) on a procedure read back from the server: its states list comes back with it, and
+        // a procedure without a work state is refused, one with a work state is not.
+        [Fact]
+        public void TheLinearStartRuleRefusesAProcedureWithoutAWorkState()
+        {
+            foreach (var withWork in new[] { false, true })
+            {
+                var procedures = new ProceduresReference(_connection);
+                var procedure = (BusinessProcedureReferenceObject)procedures.CreateReferenceObject(procedures.Classes.BusinessProcedure);
+                procedure.Name.Value = "Review";
+                var states = withWork ? new[] { StateTypes.Keys.Begin, StateTypes.Keys.Work, StateTypes.Keys.End } : new[] { StateTypes.Keys.Begin, StateTypes.Keys.End };
+                foreach (Guid state in states)
+                    procedure.CreateState(state).EndChanges();
+                procedure.EndChanges();
+
+                var saved = (BusinessProcedureReferenceObject)new ProceduresReference(_connection).Find(procedure.Id);
+                Assert.Equal(states, saved.ProcedureStates.Select(state => state.Class.Guid).OrderBy(guid => Array.IndexOf(states, guid)));
+
+                var broken = RulesManager.CheckRules(RulesManager.RunLinearRules, new CreateWorkflowContext(saved));
+                if (withWork)
+                    Assert.Empty(broken);
+                else
+                    Assert.IsType<ProcedureAnyWorksRule>(Assert.Single(broken).Key);
+            }
         }
     }
 }

@@ -322,7 +322,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             {
                 // The record's table keeps some of the object's fields under other columns, and
                 // lacks some a table may have; a missing one reads as 0.
-                var column = ownerGroup.GroupType == ParameterGroupType.Reference && systemParameter == SystemFields.Guid ? SystemFields.ObjectGuid
+                var column = ownerGroup.GroupType is ParameterGroupType.Reference or ParameterGroupType.TableOneToMany && systemParameter == SystemFields.Guid ? SystemFields.ObjectGuid
                     : _objectFieldColumns.TryGetValue(systemParameter, out var other) ? other : systemParameter;
                 if (SelroLia.DOCs.Database.Caches.TableColumnsExistCache.Instance.CheckColumnExists(query.Database, ownerGroup.TableName, column, true))
                     query.AddField(linkGroup, ownerGroup, column, linkGroup != null);

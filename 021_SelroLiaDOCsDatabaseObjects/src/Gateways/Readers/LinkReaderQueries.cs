@@ -110,9 +110,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					notLoadObjects, masterIds, readContext, out var objectIdField);
 				if(returnEmpty)
 					return;
-				// Hierarchy objects are matched on ParentID, so rows under the linked parent are
-				// selected instead of the parent itself.
-				var mainGroupFieldName = mainGroup.GroupType == ParameterGroupType.HierarchyTable ? SystemFields.ParentID : SystemFields.Id;
+				// Hierarchy objects are matched on ParentID and list entries on MasterId, so rows under
+				// the linked parent are selected instead of the parent itself.
+				var mainGroupFieldName = mainGroup.GroupType == ParameterGroupType.HierarchyTable ? SystemFields.ParentID
+					: mainGroup.GroupType == ParameterGroupType.TableOneToMany ? SystemFields.MasterId : SystemFields.Id;
 				query.WithOneOfTerm(mainGroup, mainGroupFieldName, linkedObjectsSelect);
 			}
 		}
@@ -666,8 +667,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			bool readContext = true, bool notLoadObjects = false)
 		{
 			var group = reader.GroupsGateway.GetParameterGroup(groupId, true);
-			// Hierarchy groups have no link table, so null is returned instead of a table.
-			if(group.GroupType == ParameterGroupType.HierarchyTable)
+			// Hierarchy groups and object lists have no link table, so null is returned instead of a table.
+			if(group.GroupType == ParameterGroupType.HierarchyTable || group.GroupType == ParameterGroupType.TableOneToMany)
 				return null; //заглушка
 			var resultAll = new DynamicDataTable(SystemDataSetTables.LinkDataTable)
 			{

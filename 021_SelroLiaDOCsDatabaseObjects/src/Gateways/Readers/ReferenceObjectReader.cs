@@ -364,8 +364,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
         private void AddGroupParameters(ParameterGroup ownerGroup, ParameterGroupCollection groups, SelectQueryBuilder query, ReadActionGroup readActions, ParameterGroup linkGroup = null, bool checkSettings = true)
         {
-            // A reference's objects also carry the fields the client's object read takes from every row.
-            var systemFields = ownerGroup.GroupType == ParameterGroupType.Reference ? ownerGroup.SystemParameters.Union(_objectReadFields) : ownerGroup.SystemParameters;
+            // A reference's objects and list entries also carry the fields the client's object read takes from every row.
+            var systemFields = ownerGroup.GroupType is ParameterGroupType.Reference or ParameterGroupType.TableOneToMany
+                ? ownerGroup.SystemParameters.Union(_objectReadFields) : ownerGroup.SystemParameters;
             foreach (SystemFields systemField in systemFields)
             {
                 // LinkId is not read as a parameter here. It is only used to join link terms.

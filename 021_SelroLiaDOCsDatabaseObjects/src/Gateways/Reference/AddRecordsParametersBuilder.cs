@@ -40,6 +40,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     throw new InvalidOperationException("Add list object query build error: master object id = 0");
                 }
                 query.SetFieldValue(SystemFields.MasterID, dataObject.MasterId);
+                // A list entry is an object of its own: its row's object id is its id (the version index is unique).
+                query.SetFieldValue(SystemFields.ObjectID, dataObject.Key.Id);
             }
 
             // Extended parameter values go into a separate insert builder, present only when the
@@ -76,6 +78,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     }
                 }
                 query.SetFieldValues(SystemFields.MasterID, dataList.Select(d => d.DataObject.MasterId));
+                query.SetFieldValues(SystemFields.ObjectID, dataList.Select(d => d.DataObject.Key.Id));
             }
 
             ExtParamValuesInsertQueriesBuilder insertExtParamsBuilder = context.TryGetQueriesBuilder<ExtParamValuesInsertQueriesBuilder>(parameterGroup.Key.Id);
