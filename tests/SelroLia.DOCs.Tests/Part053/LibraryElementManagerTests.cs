@@ -24,7 +24,7 @@ namespace SelroLia.DOCs.Tests.Part053
         public LibraryElementManagerTests(SessionRulesTests.SystemSession session) => _connection = session.Connection;
 
         [Fact]
-        public void TheManagerReadsTheUsageRuleAndItsDataExchangeRule()
+        public void TheManagerCreatesAPartFromALibraryElementThroughItsUsageRule()
         {
             new AssemblyLoader("SelroLia.DOCs.Model.Libraries.dll").LoadAssembly();
             var catalog = _connection.ReferenceCatalog;
@@ -65,11 +65,11 @@ namespace SelroLia.DOCs.Tests.Part053
             Assert.Equal(binding.Guid, Assert.Single(manager.UsageRuleObjects).Guid);
             Assert.Equal("System", _connection.ClientView.GetUser().ToString());
             // The rule's class rule (read back with its lists) maps the element to a Part, which the
-            // data-exchange rule makes in Parts; the job stops where it next reads the Characteristics
-            // reference, which no setup package holds (README, 053): the manager's catch cancels
-            // changes on the saved Part, which throws.
-            Assert.Throws<InvalidOperationException>(() => manager.CreateLibraryElementBySystem(element, null));
-            Assert.Equal(Part, Assert.Single(catalog.Find(Parts).CreateReference().Objects).Class.Guid);
+            // data-exchange rule makes and saves in Parts.
+            var result = manager.CreateLibraryElementBySystem(element, null);
+            Assert.Equal(ResultType.CreatedObject, result.ResultType);
+            Assert.Equal(Part, result.ResultObject.ReferenceObject.Class.Guid);
+            Assert.Equal(result.ResultObject.ReferenceObject.Guid, Assert.Single(catalog.Find(Parts).CreateReference().Objects).Guid);
         }
     }
 }
