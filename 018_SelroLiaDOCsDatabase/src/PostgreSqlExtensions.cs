@@ -656,9 +656,11 @@ namespace SelroLia.DOCs.Database
 
 			var npgsqlDbType = PostgreSqlExtensions.GetSqlDbType(parameterType);
 
-			// Npgsql writes a uuid parameter from a Guid only; a search term's value comes as text.
+			// Npgsql writes a uuid parameter from a Guid only, a boolean from a bool only; a search term's value comes as text.
 			if (npgsqlDbType == NpgsqlDbType.Uuid && value is string text && Guid.TryParse(text, out Guid guid))
 				value = guid;
+			else if (npgsqlDbType == NpgsqlDbType.Boolean && value is string flag)
+				value = flag == "1" || string.Equals(flag, bool.TrueString, StringComparison.OrdinalIgnoreCase);
 
 			// A null value is stored as DBNull.Value, because the parameter must carry DBNull to
 			// send NULL.

@@ -222,6 +222,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             bool swapped = false)
         {
             var linkParameterGroups = this.GroupsGateway.GetParameterGroups(groupIds, false, true, true);
+            // An object's links name it by its row's Id (as the link joins do); a hierarchy link's row by its LinkId.
+            var ownerLinkField = linkGroup == null ? SystemFields.Id : SystemFields.LinkId;
 
             foreach (var group in linkParameterGroups)
             {
@@ -248,7 +250,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                         parameterQuery = SelectQueryBuilder.Create(group, alias, this.Database);
                         this.SetExistsHasLinkQuery(parameterQuery);
                         this.AddTerms(group, alias, query, parameterQuery.Where, false, true, null);
-                        parameterQuery.Where.AddTerm<SystemFields, SystemFields>(linkGroup, ownerGroup, SystemFields.LinkId, OperationType.Equal, group, SystemFields.Id);
+                        parameterQuery.Where.AddTerm<SystemFields, SystemFields>(linkGroup, ownerGroup, ownerLinkField, OperationType.Equal, group, SystemFields.Id);
                     }
                     else if (isCrossLink)
                     {
@@ -258,7 +260,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                         parameterQuery.Where.AddTerm(group, Fields.CrossLinks.LinkID, OperationType.Equal, group.Key.Id);
                         parameterQuery.Where.AddTerm(group, Fields.CrossLinks.DeleteChangeListID, OperationType.Equal, 0);
                         parameterQuery.Where.AddOneOfTerm(group, Fields.CrossLinks.AddedClientViewID, new[] { 0, this.ClientViewId });
-                        parameterQuery.Where.AddTerm<SystemFields, Fields.CrossLinks>(linkGroup, ownerGroup, SystemFields.LinkId, OperationType.Equal, group, isSource ? Fields.CrossLinks.MasterID : Fields.CrossLinks.SlaveID);
+                        parameterQuery.Where.AddTerm<SystemFields, Fields.CrossLinks>(linkGroup, ownerGroup, ownerLinkField, OperationType.Equal, group, isSource ? Fields.CrossLinks.MasterID : Fields.CrossLinks.SlaveID);
                         if (this.Settings.LoadDeleted == DeletedLoadSettings.NotLoad)
                         {
                             parameterQuery.Where.AddTerm(group, Fields.CrossLinks.DeletedClientViewID, "<>", this.ClientViewId);
@@ -282,7 +284,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                         parameterQuery = SelectQueryBuilder.Create(group, alias, this.Database);
                         parameterQuery.Where.AddTerm(group, LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0);
                         parameterQuery.Where.AddOneOfTerm(group, LinkSystemFields.AddedClientViewID, new[] { 0, this.ClientViewId });
-                        parameterQuery.Where.AddTerm<SystemFields, LinkSystemFields>(linkGroup, ownerGroup, SystemFields.LinkId, OperationType.Equal, group, (isMaster ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID));
+                        parameterQuery.Where.AddTerm<SystemFields, LinkSystemFields>(linkGroup, ownerGroup, ownerLinkField, OperationType.Equal, group, (isMaster ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID));
 
                         if (this.Settings.LoadDeleted == DeletedLoadSettings.NotLoad)
                         {
@@ -359,7 +361,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         {
             SystemFields.Guid, SystemFields.Version, SystemFields.IsActualVersion, SystemFields.s_ClientViewID, SystemFields.AuthorId, SystemFields.CreationDate,
             SystemFields.EditorId, SystemFields.EditDate, SystemFields.IsDeleted, SystemFields.State, SystemFields.OnBehalfOf, SystemFields.CredentialId,
-            SystemFields.SourceVersion, SystemFields.s_ServerId, SystemFields.ParentId,
+            SystemFields.SourceVersion, SystemFields.s_ServerId, SystemFields.ParentId, SystemFields.ObjectId,
         };
 
         private void AddGroupParameters(ParameterGroup ownerGroup, ParameterGroupCollection groups, SelectQueryBuilder query, ReadActionGroup readActions, ParameterGroup linkGroup = null, bool checkSettings = true)

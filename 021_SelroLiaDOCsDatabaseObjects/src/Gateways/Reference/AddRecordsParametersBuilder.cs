@@ -24,6 +24,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
             QueryFieldValuesManager.CreateObjectIdValue(data, context.ReferenceGateway.Database, parameterGroup, query);
             QueryFieldValuesManager.SetFieldValues(context, query, data);
+            // An object's row carries its own id as its object id, which a simple hierarchy's parent id names.
+            if (groupType == ParameterGroupType.Reference)
+                query.SetFieldValue(SystemFields.ObjectID, dataObject.Key.Id);
 
             // Stage and timestamp are set only for workflow groups that support stages; list
             // groups take the MasterID branch instead, and other group types get neither.
@@ -61,6 +64,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             QueryFieldValuesManager.CreatePrimaryKeyValues(context, query, dataList);
             QueryFieldValuesManager.CreateObjectIdValues(context, query, dataList);
             QueryFieldValuesManager.SetFieldValues(context, query, dataList);
+            if (groupType == ParameterGroupType.Reference)
+                query.SetFieldValues(SystemFields.ObjectID, dataList.Select(d => d.DataObject.Key.Id));
 
             if (groupType == ParameterGroupType.Reference && parameterGroup.SupportsStages)
             {

@@ -34,7 +34,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			bool idChecked = false;
 			if (objectKey.Id == 0)
 			{
-				objectKey.Id = gateway.GetObjectIdByGuid(objectKey.Guid);
+				// The lookup is a query of its own, so it needs the database session the read below opens too.
+				using (new DatabaseSession(gateway.Database))
+					objectKey.Id = gateway.GetObjectIdByGuid(objectKey.Guid);
 				if (objectKey.Id <= 0)
 					return null;
 
