@@ -24,8 +24,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
             QueryFieldValuesManager.CreateObjectIdValue(data, context.ReferenceGateway.Database, parameterGroup, query);
             QueryFieldValuesManager.SetFieldValues(context, query, data);
-            // An object's row carries its own id as its object id, which a simple hierarchy's parent id names.
-            if (groupType == ParameterGroupType.Reference)
+            // An object's row, and a list entry's (the version index is unique), carries its own id as its object id,
+            // which a simple hierarchy's parent id names.
+            if (groupType is ParameterGroupType.Reference or ParameterGroupType.TableOneToMany)
                 query.SetFieldValue(SystemFields.ObjectID, dataObject.Key.Id);
 
             // Stage and timestamp are set only for workflow groups that support stages; list
@@ -43,8 +44,6 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     throw new InvalidOperationException("Add list object query build error: master object id = 0");
                 }
                 query.SetFieldValue(SystemFields.MasterID, dataObject.MasterId);
-                // A list entry is an object of its own: its row's object id is its id (the version index is unique).
-                query.SetFieldValue(SystemFields.ObjectID, dataObject.Key.Id);
             }
 
             // Extended parameter values go into a separate insert builder, present only when the
@@ -64,7 +63,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             QueryFieldValuesManager.CreatePrimaryKeyValues(context, query, dataList);
             QueryFieldValuesManager.CreateObjectIdValues(context, query, dataList);
             QueryFieldValuesManager.SetFieldValues(context, query, dataList);
-            if (groupType == ParameterGroupType.Reference)
+            if (groupType is ParameterGroupType.Reference or ParameterGroupType.TableOneToMany)
                 query.SetFieldValues(SystemFields.ObjectID, dataList.Select(d => d.DataObject.Key.Id));
 
             if (groupType == ParameterGroupType.Reference && parameterGroup.SupportsStages)
@@ -83,7 +82,6 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     }
                 }
                 query.SetFieldValues(SystemFields.MasterID, dataList.Select(d => d.DataObject.MasterId));
-                query.SetFieldValues(SystemFields.ObjectID, dataList.Select(d => d.DataObject.Key.Id));
             }
 
             ExtParamValuesInsertQueriesBuilder insertExtParamsBuilder = context.TryGetQueriesBuilder<ExtParamValuesInsertQueriesBuilder>(parameterGroup.Key.Id);
