@@ -1068,6 +1068,8 @@ namespace SelroLia.DOCs.Data
                 case SystemFields.CredentialId:
                 case SystemFields.SourceVersion:
                 case SystemFields.s_ServerId:
+                // A list entry's master.
+                case SystemFields.MasterId:
                     return typeof(Int32);
 
                 case SystemFields.CreationDate:

@@ -245,7 +245,7 @@ namespace SelroLia.DOCs.Common
 
 		public static readonly Guid WebServices = new Guid("0788D65F-E8BC-5E41-B02D-055EA7ED93BA");
 
-		public static readonly Guid WorkTimeSchedule = new Guid("43B6053C-BB7B-5ADF-A635-1FBF4CF85AF0");
+		public static readonly Guid WorkTimeSchedule = new Guid("ae95aab2-269a-4f4a-bbc6-23cfada9d2c6");
 
 		public static readonly Guid Workflow = new Guid("C94FD0E5-58F1-5A13-8068-227D063BE138");
 

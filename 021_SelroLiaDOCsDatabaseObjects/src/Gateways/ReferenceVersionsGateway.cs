@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             SelectQueryBuilder query = SelectQueryBuilder.Create(this.ParameterGroup, this.Database).AddValueField(1, "IsActual")
                 .WithTerm(SystemFields.ObjectID, "=", objectId)
                 .WithTerm(SystemFields.ObjectVersion, "=", version)
-                .WithTermIf(!isBackLogEnabled, SystemFields.IsActual, "=", 1)
+                .WithTermIf(!isBackLogEnabled, SystemFields.IsActualVersion, "=", 1)
                 .SetTop(1);
 
             //если включена история/возможны откаты, то нужно учитывать VersionDeleted (хотя вроде там не может быть перехода в статус окончания жизни)
@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             //для жц учитываем дату модификации ссылки
             if (this.ParameterGroup.GroupType.OneOf(ParameterGroupType.Reference))
             {
-                query.WithTerm(SystemFields.EditingDateTime, "<=", query.EscapeDateTimeAsIs(editDateTime));
+                query.WithTerm(SystemFields.EditDate, "<=", query.EscapeDateTimeAsIs(editDateTime));
             }
 
             return query;

@@ -53,13 +53,15 @@ namespace SelroLia.DOCs.Model.References
 		private Reference? _staticReference;
 
 		internal RelationLoadSettings(LoadSettings owner, ParameterGroup masterGroup, ParameterGroup relation, Func<int, Reference>? staticReferenceFunc)
-			: base(masterGroup, masterGroup != null)
+			: base(masterGroup, false)
 		{
 			Owner = owner ?? throw new ArgumentNullException(nameof(owner));
 			Relation = relation ?? throw new ArgumentNullException(nameof(relation));
 			StaticReferenceFunc = staticReferenceFunc;
 			UseConfigurationSettings = owner.UseConfigurationSettings;
 			LoadBinaryParameters = owner.LoadBinaryParameters;
+			// The default parameters depend on the link's kind, so they are added once the link is set.
+			AddDefaultParameters();
 		}
 
 		internal override LoadSettingsType Type => LoadSettingsType.Relation;

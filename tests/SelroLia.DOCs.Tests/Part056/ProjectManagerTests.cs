@@ -4,7 +4,10 @@ using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Model.CriticalPath;
 using SelroLia.DOCs.Model.Licensing;
 using SelroLia.DOCs.Model.Plugins;
+using SelroLia.DOCs.Model.ProjectManagement.Collisions;
+using SelroLia.DOCs.Model.References.GlobalParameters;
 using SelroLia.DOCs.References.Dependencies;
+using SelroLia.DOCs.References.WorkTime;
 using SelroLia.DOCs.References.ProjectManagement;
 using DependencyType = SelroLia.DOCs.Model.Types.DependencyType;
 using SelroLia.DOCs.Tests.Part050;
@@ -16,8 +19,8 @@ namespace SelroLia.DOCs.Tests.Part056
     // (ProjectManagement.xml, Dependencies.xml): the session's catalogue finds them by 056's ids
     // and gives 056's references, whose required parameters and kinds of element are there, and
     // the session holds the project-management licence. A project with its works and their link is
-    // saved on the server and its critical path computed; the project manager's Reload stops on the
-    // server (README, 056).
+    // saved on the server and its critical path computed; on a calendar with working times the
+    // project manager reloads the project, finds the broken link and moves the linked work.
     public class ProjectManagerTests : IClassFixture<SessionRulesTests.SystemSession>
     {
         readonly ServerConnection _connection;
@@ -63,6 +66,67 @@ namespace SelroLia.DOCs.Tests.Part056
             Assert.Equal(new[] { "Build", "Design" }, works.Select(w => w.Name.Value).OrderBy(n => n));
             var link = Assert.Single(dependencies);
             Assert.Equal((design.SystemFields.Guid, build.SystemFields.Guid), (link.MasterTask, link.SlaveTask));
+        }
+
+        // The global calendar gets working times (weekdays 8:00-17:00) through the model, as an
+        // administrator gives them; the works' ends are then counted in working hours.
+        [Fact]
+        public void TheProjectManagerReloadsAProjectAndMovesAWorkAfterTheWorkItIsLinkedTo()
+        {
+            new AssemblyLoader("SelroLia.DOCs.ProjectManagement.dll").LoadAssembly();
+            var calendar = new GlobalParameterReference(_connection).GlobalCalendar;
+            var workTimes = new WorkTimeReference(_connection);
+            calendar.BeginChanges();
+            foreach (var day in new[] { DayOfWeek.Monday, DayOfWeek.Tuesday, DayOfWeek.Wednesday, DayOfWeek.Thursday, DayOfWeek.Friday })
+            {
+                var workTime = (WorkTimeReferenceObject)workTimes.CreateReferenceObject(workTimes.Classes.Weekl);
+                workTime.Name.Value = day.ToString();
+                workTime.DayOfWeek.Value = (int)day;
+                var interval = (WorkingInterval)workTime.CreateWorkTimeInterval(WorkingIntervalTypes.Keys.WorkingInterval);
+                interval.Start.Value = new DateTime(2026, 1, 1, 8, 0, 0);
+                interval.End.Value = new DateTime(2026, 1, 1, 17, 0, 0);
+                interval.EndChanges();
+                workTime.EndChanges();
+                calendar.WorkingTimesLink.AddLinkedObject(workTime);
+            }
+            calendar.EndChanges();
+
+            var reference = (ProjectManagementReference)_connection.ReferenceCatalog.Find(ProjectManagementReference.ReferenceId).CreateReference();
+            var monday = new DateTime(2026, 3, 2, 8, 0, 0);
+            var project = (Project)reference.CreateReferenceObject(reference.Classes.Project);
+            project.Name.Value = "Schedule";
+            project.StartDate.Value = monday;
+            project.EndDate.Value = monday.AddDays(5);
+            project.EndChanges();
+            project.ChangeState(ProjectElementState.Executing);
+            var manager = project.ProjectManager;
+            ProjectElement Work(string name, int hours)
+            {
+                var work = (ProjectElement)reference.CreateReferenceObject(project, reference.Classes.Task);
+                work.Name.Value = name;
+                work.StartDate.Value = monday;
+                work.Duration.Value = TimeSpan.FromHours(hours).Ticks;
+                work.RecalcEndDate();
+                work.EndChanges();
+                manager.DependencyService.CreateHierarchyDependencyForNewObject(work, true);
+                return work;
+            }
+            ProjectElement design = Work("Design", 16), build = Work("Build", 8);
+            // 16 working hours from Monday 8:00: Monday's 9 and Tuesday's 7.
+            Assert.Equal(new DateTime(2026, 3, 3, 15, 0, 0), design.EndDate.Value);
+            var dependency = (DependencyObject)manager.DependencyService.CreateDependency(design, build, DependencyType.FinishToStart, true, false);
+            dependency.UseDelay.Value = true;
+            dependency.EndChanges();
+
+            Assert.Equal(new[] { "Build", "Design", "Schedule" }, manager.Reload().Select(x => x.Name.Value).OrderBy(n => n));
+            var collision = Assert.Single(manager.CollisionService.CheckElementAndDependents(design));
+            Assert.Equal((CollisionCategories.Dependencies, design, build), (collision.CollisionCategory, collision.Master, collision.Slave));
+
+            manager.ComplyService.ComplyDependencies(design);
+            Assert.Empty(manager.CollisionService.CheckElementAndDependents(design));
+            // Build starts where Design ends and takes Tuesday's last 2 hours and Wednesday's first 6; it is saved so.
+            var saved = (ProjectElement)_connection.ReferenceCatalog.Find(ProjectManagementReference.ReferenceId).CreateReference().Find(build.SystemFields.Guid);
+            Assert.Equal((new DateTime(2026, 3, 3, 15, 0, 0), new DateTime(2026, 3, 4, 14, 0, 0)), (saved.StartDate.Value, saved.EndDate.Value));
         }
     }
 }

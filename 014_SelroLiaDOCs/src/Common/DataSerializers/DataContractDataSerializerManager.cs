@@ -133,15 +133,39 @@ namespace SelroLia.DOCs.Common.DataSerializers
 				return Type.EmptyTypes;
 
 			return type.GetGenericArguments()
-				.Where(a => a.IsInterface && a.IsGenericType && a.GetGenericArguments().Length == 1
-					&& typeof(IEnumerable<>).MakeGenericType(a.GetGenericArguments()[0]).IsAssignableFrom(a))
+				.Where(IsCollectionInterface)
 				.Select(a => a.GetGenericArguments()[0].MakeArrayType())
 				.Distinct()
 				.ToList();
 		}
 
+		private static bool IsCollectionInterface(Type type)
+			=> type.IsInterface && type.IsGenericType && type.GetGenericArguments().Length == 1
+				&& typeof(IEnumerable<>).MakeGenericType(type.GetGenericArguments()[0]).IsAssignableFrom(type);
+
+		/// <summary>
+		/// A list or set given for such a collection interface is copied into the array it holds
+		/// before it is written.
+		/// </summary>
+		private static void PutCollectionsInArrays(object value)
+		{
+			if (value == null || !value.GetType().IsGenericType)
+				return;
+
+			foreach (var property in value.GetType().GetProperties().Where(p => p.CanWrite && IsCollectionInterface(p.PropertyType)))
+			{
+				var items = property.GetValue(value);
+				if (items != null && !items.GetType().IsArray)
+					property.SetValue(value, _toArray.MakeGenericMethod(property.PropertyType.GetGenericArguments()[0]).Invoke(null, new[] { items }));
+			}
+		}
+
+		private static readonly System.Reflection.MethodInfo _toArray = typeof(Enumerable).GetMethod(nameof(Enumerable.ToArray));
+
 		private void Write<T>(XmlObjectSerializer serializer, Stream stream, T value)
 		{
+			PutCollectionsInArrays(value);
+
 			// The writers leave the stream open: the caller owns it.
 			XmlDictionaryWriter writer;
 			switch (Algorithm)

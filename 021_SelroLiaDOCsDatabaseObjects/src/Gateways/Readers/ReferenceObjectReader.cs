@@ -369,6 +369,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // A reference's objects and list entries also carry the fields the client's object read takes from every row.
             var systemFields = ownerGroup.GroupType is ParameterGroupType.Reference or ParameterGroupType.TableOneToMany
                 ? ownerGroup.SystemParameters.Union(_objectReadFields) : ownerGroup.SystemParameters;
+            // A list entry carries its master's id, by which a load of several masters' lists hands each entry to its master.
+            if (ownerGroup.GroupType == ParameterGroupType.TableOneToMany)
+                systemFields = systemFields.Union(new[] { SystemFields.MasterId });
             foreach (SystemFields systemField in systemFields)
             {
                 // LinkId is not read as a parameter here. It is only used to join link terms.

@@ -300,10 +300,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 						var query = SelectQueryBuilder.Create(mainGroup, "children", database);
 						query.EncryptionSupported = gateway.EncryptionSupported;
 
-						query.AddField("children", SystemFields.Parent_ID);
+						query.AddField("children", SystemFields.ParentId);
 						query.AddField(gateway.SysFunc.Count(gateway.Field("children", SystemFields.Id)));
 
-						query.Where.AddOneOfTerm("children", SystemFields.Parent_ID, portion);
+						query.Where.AddOneOfTerm("children", SystemFields.ParentId, portion);
 
 						// The inner join on folder classes adds a third column, the subfolder
 						// count. Without folder classes, only the parent id and child count come
@@ -327,7 +327,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							deleted: loadSettings.Deleted,
 							states: loadSettings.States);
 
-						query.AddGroup("children", SystemFields.Parent_ID);
+						query.AddGroup("children", SystemFields.ParentId);
 
 						using (var reader = query.ExecuteReader())
 						{

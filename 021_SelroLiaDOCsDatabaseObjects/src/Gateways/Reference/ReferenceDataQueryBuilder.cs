@@ -141,7 +141,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				{
 					loadInfo.Add(new ReferenceLoadInfo.LinkObjectIdField(toOneLink, reference));
 
-					query.AddField(toOneLink, LinkSystemFields.AddedClientViewID, true).AddField(toOneLink, LinkSystemFields.DeletedClientViewID, true).AddField(toOneLink, LinkSystemFields.DeletedChangelistID, true);
+					query.AddField(toOneLink, LinkSystemFields.AddedClientViewID, true).AddField(toOneLink, LinkSystemFields.DeletedClientViewID, true).AddField(toOneLink, LinkSystemFields.Context, true);
 
 					Join join1 = query.AddJoin(reference, gateway.Alias(toOneLink, reference), JoinType.LeftOuter);
 					join1.On.AddTerm(null, toOneLink, toOneLink.MasterGroupId == mainGroupId ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID, _equal,
