@@ -7,6 +7,7 @@ using SelroLia.DOCs.Model.Plugins;
 using SelroLia.DOCs.Model.ProjectManagement.Collisions;
 using SelroLia.DOCs.Model.References.GlobalParameters;
 using SelroLia.DOCs.References.Dependencies;
+using SelroLia.DOCs.References.PlanningCategories;
 using SelroLia.DOCs.References.WorkTime;
 using SelroLia.DOCs.References.ProjectManagement;
 using DependencyType = SelroLia.DOCs.Model.Types.DependencyType;
@@ -127,6 +128,38 @@ namespace SelroLia.DOCs.Tests.Part056
             // Build starts where Design ends and takes Tuesday's last 2 hours and Wednesday's first 6; it is saved so.
             var saved = (ProjectElement)_connection.ReferenceCatalog.Find(ProjectManagementReference.ReferenceId).CreateReference().Find(build.SystemFields.Guid);
             Assert.Equal((new DateTime(2026, 3, 3, 15, 0, 0), new DateTime(2026, 3, 4, 14, 0, 0)), (saved.StartDate.Value, saved.EndDate.Value));
+        }
+
+        // A computed planning category's formula (NCalc) is checked when it is saved: it must parse
+        // and name only the categories linked to it as its operands.
+        [Fact]
+        public void APlanningCategorysFormulaNamesOnlyTheCategoriesLinkedAsItsOperands()
+        {
+            new AssemblyLoader("SelroLia.DOCs.ProjectManagement.dll").LoadAssembly();
+            var categories = new PlanningCategoriesReference(_connection);
+            PlanningCategory Category(string name, string formula)
+            {
+                var category = (PlanningCategory)categories.CreateReferenceObject(categories.Classes.PlanningCategory);
+                category.Name.Value = name;
+                category.ShowForProjectElement.Value = true;
+                category.IsManual.Value = formula == null;
+                if (formula != null)
+                    category.Expression.Value = formula;
+                return category;
+            }
+            var cost = Category("Cost", null);
+            cost.EndChanges();
+            var total = Category("Total", "[Cost] * 2");
+            total.AddProjectElementResLinks(cost);
+            total.EndChanges();
+            Assert.False(total.IsChanged);
+
+            var unlinked = Category("Overtime", "[Cost] + [Hours]");
+            unlinked.AddProjectElementResLinks(cost);
+            Assert.Contains("Hours", Assert.Throws<InvalidOperationException>(() => unlinked.EndChanges()).Message);
+            var unparsed = Category("Broken", "[Cost] *");
+            unparsed.AddProjectElementResLinks(cost);
+            Assert.Contains(unparsed.Expression.ParameterInfo.Name, Assert.Throws<InvalidOperationException>(() => unparsed.EndChanges()).Message);
         }
     }
 }
