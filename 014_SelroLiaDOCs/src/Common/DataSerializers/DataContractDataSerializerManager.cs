@@ -152,13 +152,18 @@ namespace SelroLia.DOCs.Common.DataSerializers
 			if (value == null || !value.GetType().IsGenericType)
 				return;
 
-			foreach (var property in value.GetType().GetProperties().Where(p => p.CanWrite && IsCollectionInterface(p.PropertyType)))
+			// The properties are looked up once per type: every call's parameters pass here.
+			var properties = _collectionProperties.GetOrAdd(value.GetType(),
+				type => type.GetProperties().Where(p => p.CanWrite && IsCollectionInterface(p.PropertyType)).ToArray());
+			foreach (var property in properties)
 			{
 				var items = property.GetValue(value);
 				if (items != null && !items.GetType().IsArray)
 					property.SetValue(value, _toArray.MakeGenericMethod(property.PropertyType.GetGenericArguments()[0]).Invoke(null, new[] { items }));
 			}
 		}
+
+		private static readonly ConcurrentDictionary<Type, System.Reflection.PropertyInfo[]> _collectionProperties = new ConcurrentDictionary<Type, System.Reflection.PropertyInfo[]>();
 
 		private static readonly System.Reflection.MethodInfo _toArray = typeof(Enumerable).GetMethod(nameof(Enumerable.ToArray));
 
