@@ -46,6 +46,11 @@ namespace SelroLia.DOCs.Model.References
 		}
 
 		/// <summary>
+		/// Идентификатор хранилища (свой у каждого экземпляра).
+		/// </summary>
+		public Guid Guid { get; } = Guid.NewGuid();
+
+		/// <summary>
 		/// Подключение, справочники которого хранятся.
 		/// </summary>
 		public ServerConnection Connection { get; }

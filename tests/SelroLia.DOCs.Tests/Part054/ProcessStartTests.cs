@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Model.Licensing;
@@ -8,17 +9,19 @@ using SelroLia.DOCs.Model.Processes.Events.Contexts;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Processes;
 using SelroLia.DOCs.Tests.Part050;
-using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
 using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.Processes.Objects.Rules;
+using SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal;
+using SelroLia.DOCs.Model.References;
 using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part054
 {
     // 054's job in the event service's system session, on the setup's Procedures and Processes
-    // references: a business procedure made through 054's API (its begin and end states in its
-    // states list) generates its process, which the processes reference keeps with its procedure,
-    // and starts it: the dispatcher registers the start as the session user's server task.
+    // references: a business procedure made through 054's API (begin, work and end states joined by
+    // branches) creates its process through its CreateProcess event, whose system handler checks
+    // the start rules, generates the process and starts it: the dispatcher registers the start as
+    // the session user's server task.
     public class ProcessStartTests : IClassFixture<SessionRulesTests.SystemSession>
     {
         readonly ServerConnection _connection;
@@ -31,28 +34,31 @@ namespace SelroLia.DOCs.Tests.Part054
         }
 
         [Fact]
-        public void ABusinessProcedureGeneratesItsProcessAndStartsItInTheSystemSession()
+        public void ABusinessProcedureCreatesItsProcessThroughItsEventAndStartsIt()
         {
             // The system session holds every licence id, the processes licence among them.
             Assert.True(_connection.HasLicense(LicenseFunction.RunProcesses));
             var procedures = new ProceduresReference(_connection);
             var procedure = (BusinessProcedureReferenceObject)procedures.CreateReferenceObject(procedures.Classes.BusinessProcedure);
             procedure.Name.Value = "Review";
-            foreach (Guid state in new[] { StateTypes.Keys.Begin, StateTypes.Keys.End })
-                procedure.CreateState(state);
+            var states = new[] { StateTypes.Keys.Begin, StateTypes.Keys.Work, StateTypes.Keys.End }.Select(procedure.CreateState).ToArray();
+            states[0].AddBranch(states[1]).EndChanges();
+            states[1].AddBranch(states[2]).EndChanges();
+            foreach (var state in states)
+                state.EndChanges();
             procedure.EndChanges();
 
-            var process = procedure.GenerateProcess(new CreateWorkflowContext(procedure) { ProcessName = "Review of the drawing" });
+            var saved = (BusinessProcedureReferenceObject)new ProceduresReference(_connection).Find(procedure.Id);
+            Assert.True(saved.CreateProcess(new CreateWorkflowContext(saved) { ProcessName = "Review of the drawing" }));
 
-            // Saved in the processes reference (the server gave it its id), of the procedure's
-            // process class, with its name and procedure.
-            Assert.False(process.Changing);
-            Assert.True(process.Id > 0);
+            // Saved in the processes reference, of the procedure's process class, with its name and
+            // procedure, not run yet; its start waits as a server task for the event service.
+            var process = ((IEnumerable<ReferenceObject>)new ProcessesReference(_connection).Objects).Cast<ProcessReferenceObject>()
+                .Single(p => p.StorageProcedure.Guid == procedure.Guid);
             Assert.Equal(ProcessesClasses.Process, process.Class.Guid);
             Assert.Equal("Review of the drawing", process.Name.Value);
-            Assert.Equal(procedure.Guid, process.StorageProcedure.Guid);
-
-            Assert.True(process.Start(new RunProcessContextData(process, new RoutingTable())));
+            Assert.Equal(ProcessReferenceObject.StatusTypes.Running, process.StatusType);
+            Assert.IsType<RunProcessTaskAction>(Assert.Single(new ProcessServerTaskManager(_connection).GetTasks(process.Guid)).Action);
         }
 
         // The linear start's rule (RulesManager.RunLinearRules, which the event context adds to a

@@ -101,17 +101,6 @@ namespace SelroLia.DOCs.Model.Processes.Dispatching
 			}
 		}
 
-		/// <summary>
-		/// The process whose storage this is; Guid.Empty for a storage the table does not hold.
-		/// </summary>
-		internal static Guid GetProcessGuid(ReferencesStorage storage)
-		{
-			lock (_threadCachedResourcesSync)
-			{
-				return _threadCachedResources.FirstOrDefault(r => r.Value.Storage == storage).Key;
-			}
-		}
-
 		internal static ReferencesStorage GetCachedResource()
 		{
 			var threadId = Thread.CurrentThread.ManagedThreadId;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using SelroLia.DOCs.Model.Processes.Dispatching;
 using SelroLia.DOCs.Model.References;
 
 namespace SelroLia.DOCs.Model.Processes.Objects
@@ -27,10 +26,9 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 
         public static object GetLockObject(ReferencesStorage storage)
         {
-            // The storage's process is the one the thread table keeps it for. A null storage, or
-            // one the table does not hold, maps to Guid.Empty and so ends in the
-            // InvalidOperationException below.
-            return GetLockObject(storage == null ? Guid.Empty : ThreadTable.GetProcessGuid(storage));
+            // A null storage maps to Guid.Empty and so ends in the InvalidOperationException
+            // below.
+            return GetLockObject(storage?.Guid ?? Guid.Empty);
         }
 
         public static object GetLockObject(ReferenceObject process)
