@@ -28,9 +28,12 @@ namespace SelroLia.DOCs.Tests.Part059
 
 	public sealed class EchoServerImpl : EchoServer
 	{
-		public override ValueTask<string> Echo(string text, ServerCallContext context)
+		public override async ValueTask<string> Echo(string text, ServerCallContext context)
 		{
-			return new ValueTask<string>("echo:" + text);
+			// "slow" answers after two seconds, past a short call timeout.
+			if (text == "slow")
+				await Task.Delay(2000);
+			return "echo:" + text;
 		}
 
 		public override ValueTask<int> Fail(string reason, ServerCallContext context)
@@ -119,6 +122,28 @@ namespace SelroLia.DOCs.Tests.Part059
 				{
 					var error = await Assert.ThrowsAsync<ServiceDetailException>(async () => await client.FailAsync("broken"));
 					Assert.Contains("broken", error.ToString());
+				}
+				finally
+				{
+					((IDisposable)client).Dispose();
+				}
+			}
+		}
+
+		// A call whose timeout has passed ends as a TimeoutException naming the method (059's
+		// ExceptionCreator.Timeout, through the gRPC transport's DeadlineExceeded).
+		[Theory]
+		[InlineData(CommunicationMode.GRPC)]
+		public async Task ACallPastItsTimeout_EndsAsATimeoutNamingTheMethod(CommunicationMode mode)
+		{
+			int port = FreePort();
+			using (var host = Host(mode, port))
+			{
+				var client = Connect(mode, port);
+				try
+				{
+					var error = await Assert.ThrowsAsync<TimeoutException>(async () => await client.EchoAsync("slow", new ClientCallContext(TimeSpan.FromMilliseconds(200))));
+					Assert.Contains("Echo", error.Message);
 				}
 				finally
 				{
