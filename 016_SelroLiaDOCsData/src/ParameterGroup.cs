@@ -216,14 +216,16 @@ namespace SelroLia.DOCs.Data
 		public int Id => Key.Id;
 
 		/// <summary>
-		/// The first group a link joins (its master side).
+		/// The first group a link joins (its master side), as seen from the side the group is shown
+		/// from: a swapped link starts at its slave.
 		/// </summary>
-		public int GetMasterGroupId() => MasterGroupId;
+		public int GetMasterGroupId() => Swapped ? SlaveGroupId : MasterGroupId;
 
 		/// <summary>
-		/// The second group a link joins (its slave side).
+		/// The second group a link joins (its slave side), as seen from the side the group is shown
+		/// from: a swapped link leads to its master.
 		/// </summary>
-		public int GetSlaveGroupId() => SlaveGroupId;
+		public int GetSlaveGroupId() => Swapped ? MasterGroupId : SlaveGroupId;
 
 		[XmlIgnore]
 		public bool HasSystemParameters => SystemParameters != null && SystemParameters.Count > 0;

@@ -89,7 +89,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             if (includeSlaveLinks != LoadChildParameterGroupsMode.None)
             {
-                // Links that are not library links, left-joined to the set through SlaveGroupID.
+                // Links that are not library links whose slave is in the set (joined through SlaveGroupID).
                 var withInvalidLinksQuery = unionSelect.AddSelect(SystemTables.ParameterGroups, "link");
 
                 withInvalidLinksQuery.AddField("link", Fields.ParameterGroups.PK)
@@ -97,7 +97,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 withInvalidLinksQuery.Distinct = true;
 
-                withInvalidLinksQuery.AddTemporaryTableJoin("tmp_Groups", "slave", JoinType.LeftOuter)
+                withInvalidLinksQuery.AddTemporaryTableJoin("tmp_Groups", "slave", JoinType.Inner)
                     .On.AddTerm("slave", "ID", OperationType.Equal, "link", Fields.ParameterGroups.SlaveGroupID);
 
                 // ReferencesOnly keeps only links whose master is a document classifier or an

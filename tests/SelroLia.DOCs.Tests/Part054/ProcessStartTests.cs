@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Model.Licensing;
 using SelroLia.DOCs.Model.Plugins;
@@ -13,6 +14,7 @@ using SelroLia.DOCs.Model.Processes.Objects;
 using SelroLia.DOCs.Model.Processes.Objects.Rules;
 using SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal;
 using SelroLia.DOCs.Model.References;
+using SelroLia.DOCs.Model.References.ActiveAction;
 using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part054
@@ -59,6 +61,16 @@ namespace SelroLia.DOCs.Tests.Part054
             Assert.Equal("Review of the drawing", process.Name.Value);
             Assert.Equal(ProcessReferenceObject.StatusTypes.Running, process.StatusType);
             Assert.IsType<RunProcessTaskAction>(Assert.Single(new ProcessServerTaskManager(_connection).GetTasks(process.Guid)).Action);
+        }
+
+        // The filter of the actions processes wait for on objects (ActiveActionsReference.GetFilterInstance)
+        // goes from an active action through its process link, seen from the active action's side,
+        // to the process's status and on through its procedure to the states' class.
+        [Fact]
+        public void TheWaitingActionsFilterGoesFromAnActiveActionThroughItsProcessToTheProcedureStates()
+        {
+            var filter = ActiveActionsReference.GetFilterInstance(_connection);
+            Assert.Equal(2, filter.Terms.Count);
         }
 
         // The linear start's rule (RulesManager.RunLinearRules, which the event context adds to a
