@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Model.Licensing;
 using SelroLia.DOCs.Model.Plugins;
