@@ -1070,6 +1070,8 @@ namespace SelroLia.DOCs.Data
                 case SystemFields.s_ServerId:
                 // A list entry's master.
                 case SystemFields.MasterId:
+                // An ordered group's place of the object.
+                case SystemFields.Order:
                     return typeof(Int32);
 
                 case SystemFields.CreationDate:

@@ -20,7 +20,6 @@ namespace SelroLia.DOCs.Database
         TargetSearchQuery,
         BasePrePostQueriesEngine,
         Eo,
-        Filter,
         FilterByBackLinkExists,
         FilterByHierarchyTable,
         HierarchyAliases,
@@ -29,6 +28,5 @@ namespace SelroLia.DOCs.Database
         QueryLevel,
         RecursiveFilterPathItemId,
         SelectIncludedQualifiers,
-        Term,
     }
 }

@@ -519,6 +519,10 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         if (isComplex || isLink || group.HierarchyType == ParameterGroupHierarchyType.Simple)
             fields.Add(SystemFields.ParentId);
 
+        // An ordered group without a hierarchy keeps its objects' order in the order column.
+        if (group.SupportsOrder && !isLink && group.HierarchyType == ParameterGroupHierarchyType.None)
+            fields.Add(SystemFields.Order);
+
         return fields;
     }
 

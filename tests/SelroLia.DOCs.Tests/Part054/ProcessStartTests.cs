@@ -72,6 +72,36 @@ namespace SelroLia.DOCs.Tests.Part054
             Assert.Equal(2, filter.Terms.Count);
         }
 
+        // The way on from a step, as the start task's state handlers take it: a procedure whose
+        // single branch leads from its begin to its end state is saved with the branch's place in
+        // its ordered list and read back; the begin state offers the branch to an active action
+        // (StateObject.GetAvailableBranches), and the end state, read anew, finds on the server the
+        // branch that leads into it (IsInBranch, a search through the states' branches list).
+        [Fact]
+        public void TheBeginStateOffersItsBranchAndTheEndStateFindsItOnTheServer()
+        {
+            var procedures = new ProceduresReference(_connection);
+            var procedure = (BusinessProcedureReferenceObject)procedures.CreateReferenceObject(procedures.Classes.BusinessProcedure);
+            procedure.Name.Value = "Review";
+            StateObject begin = procedure.CreateState(StateTypes.Keys.Begin), end = procedure.CreateState(StateTypes.Keys.End);
+            var branch = begin.AddBranch(end);
+            branch.Condition.Value = true;
+            branch.EndChanges();
+            begin.EndChanges();
+            end.EndChanges();
+            procedure.EndChanges();
+
+            var saved = (BusinessProcedureReferenceObject)new ProceduresReference(_connection).Find(procedure.Id);
+            var activeActions = new ActiveActionsReference(_connection);
+            var offered = saved.ProcedureStates.Single(state => state.Class.Guid == StateTypes.Keys.Begin)
+                .GetAvailableBranches(activeActions.CreateReferenceObject(activeActions.Classes.ActiveAction));
+            Assert.Equal(branch.Guid, Assert.Single(offered).Guid);
+
+            var savedEnd = ((BusinessProcedureReferenceObject)new ProceduresReference(_connection).Find(procedure.Id)).ProcedureStates
+                .Single(state => state.Class.Guid == StateTypes.Keys.End);
+            Assert.True(savedEnd.IsInBranch(branch.Guid));
+        }
+
         // The linear start's rule (RulesManager.RunLinearRules, which the event context adds to a
         // start) on a procedure read back from the server: its states list comes back with it, and
         // a procedure without a work state is refused, one with a work state is not.

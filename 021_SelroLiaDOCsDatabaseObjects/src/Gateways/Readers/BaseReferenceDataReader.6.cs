@@ -601,8 +601,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             }
 
             // If the term was built as a CTE, no joins are needed and the method returns early.
-            // This is not tried when the back-link-exists context is active.
+            // This is not tried when the back-link-exists context is active, nor for the term
+            // inside the CTE being built for it.
             if (!args.IsInContext(QueryContextKeys.FilterByBackLinkExists)
+                && !args.IsInContext(QueryContextKeys.BuildCteTerm)
                 && TryBuildTermGroupItemAsCte(context))
             {
                 return searchFieldResult;

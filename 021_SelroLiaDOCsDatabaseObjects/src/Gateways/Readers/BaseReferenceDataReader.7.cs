@@ -390,11 +390,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 				if (isSearchTermArgs)
 				{
-					addArgs.PutToContext(QueryContextKeys.Term, true);
+					addArgs.PutToContext(QueryContextKeys.BuildCteTermGroup, true);
 				}
 				else
 				{
-					addArgs.PutToContext(QueryContextKeys.Filter, true);
+					addArgs.PutToContext(QueryContextKeys.BuildCteTerm, true);
 
 					if (isRecursiveAppropriateObjectsQuery)
 					{

@@ -1025,9 +1025,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				join = query.AddJoin(searchFieldResult.Group, remappedNewAlias, context.JoinType);
 
 				var terms = join.On;
+				// A list entry joins its master by MasterId alone: its row's object id is its own and
+				// the list's table has no parameter column.
 				terms.AddTerm(remappedNewAlias, SystemFields.MasterId, OperationType.Equal, remappedPrevAlias, SystemFields.Id);
-				terms.AddTerm(remappedNewAlias, SystemFields.ParameterId, OperationType.Equal, remappedPrevAlias, SystemFields.ParameterId);
-				terms.AddTerm(remappedNewAlias, SystemFields.ObjectId, OperationType.Equal, remappedPrevAlias, SystemFields.ObjectId);
 				var deletedLoadSettings = owner.Settings.LoadDeleted;
 				// Deleted rows are filtered by the LoadDeleted setting. Any other value adds no
 				// IsDeleted term.

@@ -58,6 +58,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
             BatchQuery queries = context.Batch.AddQuery(insertQuery);
             AddRecordsParametersBuilder.Build(context, insertQuery, data);
+            // The record's id is the one just generated for the insert, so that is the identity it returns.
+            if (insertQuery.ReturnIdentity && dataObject.Key.Id > 0)
+            {
+                insertQuery.SetIntFixedIdentityValue(dataObject.Key.Id);
+                queries.Key = dataObject.Key;
+            }
 
             if (parameterGroups.Count == 0)
                 return queries;
