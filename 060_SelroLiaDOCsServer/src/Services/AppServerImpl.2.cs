@@ -33,12 +33,16 @@ namespace SelroLia.DOCs.Server.Services
 
         public override ValueTask<DeleteOperationResult> RemoveReferenceData(int groupId, int objectId, ServerCallContext context)
         {
+            // The delete runs in one unit that ends with Commit, as DeleteObjects' deletes do.
             using (DatabaseClientMethodSession session = new DatabaseClientMethodSession(SessionData, context))
+            using (DatabaseSession dbSession = new DatabaseSession(session.Database, nameof(RemoveReferenceData), true, IsolationLevel.Unspecified))
             {
                 var gateway = new ReferenceGateway(session.Database, SessionData, groupId);
                 // The two flags are passed as they stand. The returned result reports how the
                 // single delete went.
-                return new ValueTask<DeleteOperationResult>(gateway.DeleteRecord(objectId, false, true));
+                var result = gateway.DeleteRecord(objectId, false, true);
+                dbSession.Commit();
+                return new ValueTask<DeleteOperationResult>(result);
             }
         }
 

@@ -248,7 +248,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             SelectQueryBuilder query = BuildGetObjectQueryTemplate(database, group, encryptionSupported).
                 ClearTop().
                 Distinct(true).
-                AddField(SystemFields._ObjectState).
+                AddField(SystemFields.State).
                 WithOneOfTerm(SystemFields.Id, objectIds);
 
             return query;
