@@ -538,7 +538,10 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         string now = DatabaseServer == DatabaseServerType.Oracle ? "(" + SysFunc.Now() + ")" : SysFunc.Now();
         var table = new CreateTableQueryBuilder(Table(group), Database);
 
-        table.AddIndentityField(SystemFields.Id);
+        // A reference's records carry their own key (the record writer's primary key, which the
+        // delete and the desktop name) beside the object's id, which the lists' rows refer to.
+        SystemFields key = group.GroupType == ParameterGroupType.Reference ? SystemFields.Key : SystemFields.Id;
+        table.AddIndentityField(key);
         table.SetPrimaryKey(Constraint(DbSystemObjectsNameFactory.PrimaryKey(DatabaseServer, Database.ServerVersion, group.TableName, group.Key.Id, "PK_")), SystemFields.Id);
 
         var intFields = new List<SystemFields>
@@ -645,6 +648,12 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
 
             // The access object of a record, which the access gateway reads and sets (0: none).
             intFields.Add(SystemFields.AccessId);
+
+            // The columns the delete reads (DeleteRecordsWriter.SeparateObjects): the object's id,
+            // the recycle-bin flag, the client view of the row (0: shared) and its relevance (1:
+            // the row an object has here).
+            intFields.AddRange(new[] { SystemFields.Id, SystemFields.ForRecycleBin, SystemFields.VersionId });
+            table.AddField(SystemFields.RelevanceId, ParameterTypeId.Int, -1, false, "1");
         }
 
         // An objects list's rows: the master record the record writer ties each to, the state and
@@ -703,7 +712,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         }
 
         // Guid and text columns added above are not added twice.
-        var added = new HashSet<SystemFields> { SystemFields.Id, SystemFields.Guid, SystemFields.ObjectGuid, SystemFields.ObjectClassificationCode, SystemFields.DesignContextPath,
+        var added = new HashSet<SystemFields> { key, SystemFields.Guid, SystemFields.ObjectGuid, SystemFields.ObjectClassificationCode, SystemFields.DesignContextPath,
             SystemFields.ActionStartTime, SystemFields.ActionFinishTime };
         if (isHierarchyTable && group.SupportsRevisions)
             added.Add(SystemFields.LogicalObjectGuid);

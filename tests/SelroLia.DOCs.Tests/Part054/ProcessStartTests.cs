@@ -102,6 +102,20 @@ namespace SelroLia.DOCs.Tests.Part054
             Assert.True(savedEnd.IsInBranch(branch.Guid));
         }
 
+        // The completion's delete of a step's active action (ActiveActionManager.TryDelete deletes it
+        // so): the server's delete reads the record's key, state and recycle-bin flag and removes it.
+        [Fact]
+        public void AnActiveActionIsDeletedOnTheServerAsTheCompletionDeletesIt()
+        {
+            var activeActions = new ActiveActionsReference(_connection);
+            var activeAction = (ActiveActionReferenceObject)activeActions.CreateReferenceObject(activeActions.Classes.ActiveAction);
+            activeAction.EndChanges();
+            Assert.NotNull(new ActiveActionsReference(_connection).Find(activeAction.Id));
+
+            activeAction.Delete();
+            Assert.Null(new ActiveActionsReference(_connection).Find(activeAction.Id));
+        }
+
         // The linear start's rule (RulesManager.RunLinearRules, which the event context adds to a
         // start) on a procedure read back from the server: its states list comes back with it, and
         // a procedure without a work state is refused, one with a work state is not.
