@@ -649,10 +649,10 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
             // The access object of a record, which the access gateway reads and sets (0: none).
             intFields.Add(SystemFields.AccessId);
 
-            // The columns the delete reads (DeleteRecordsWriter.SeparateObjects): the object's id,
-            // the recycle-bin flag, the client view of the row (0: shared) and its relevance (1:
-            // the row an object has here).
-            intFields.AddRange(new[] { SystemFields.Id, SystemFields.ForRecycleBin, SystemFields.VersionId });
+            // The columns the delete reads (DeleteRecordsWriter.SeparateObjects): the recycle-bin
+            // flag, the client view of the row (0: shared) and its relevance (1: the row an object
+            // has here).
+            intFields.AddRange(new[] { SystemFields.ForRecycleBin, SystemFields.VersionId });
             table.AddField(SystemFields.RelevanceId, ParameterTypeId.Int, -1, false, "1");
         }
 
@@ -705,7 +705,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
                     textFields.Add(field);
                     break;
                 default:
-                    if (!field.IsIdentity() && field != SystemFields.Id)
+                    if (!field.IsIdentity() && field != key)
                         intFields.Add(field);
                     break;
             }
