@@ -370,6 +370,13 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 				// The source file name is added to the database name, so statistics loaded from
 				// several files for one database stay distinct.
 				info.Database = BuildDatabaseName(fileName, info);
+				// The tab's view model is made on its first selection; statistics loaded before
+				// that make it here.
+				if (DynStatistics.Control is DocumentPanelControl control && !control.IsDataInitilalized)
+				{
+					control.Initialize(_profiler, DynStatistics, control.Title);
+				}
+
 				StatisticsTabViewModel.AddStatistics(info);
 			}
 
@@ -489,7 +496,13 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 					{
 						try
 						{
-							control.ViewModel.DataRequest.InsertRange(trace).AsTask().Wait();
+							var dataRequest = control.ViewModel.DataRequest;
+							dataRequest.InsertRange(trace).AsTask().Wait();
+							// The grid shows every row the trace database holds (the live tab counts
+							// its requests as they come).
+							dataRequest.CountByFilter = 0;
+							dataRequest.Count = dataRequest.CountByFilter;
+							dataRequest.InvokeCollectionReset();
 							control.UpdateControls();
 							control.InitializeFilters();
 						}

@@ -64,9 +64,10 @@ namespace SelroLia.DOCs.Tests.Part065
                     var until = DateTime.Now.AddSeconds(30);
                     while (DateTime.Now < until && traced.Count == 0)
                         Thread.Sleep(200);
-                    // The request comes with the database queries the server ran for it.
+                    // The request comes with the database queries the server ran for it and the
+                    // method's description from the profiler's knowledge base.
                     lock (traced)
-                        Assert.Contains(traced, request => request.Queries.Count > 0);
+                        Assert.Contains(traced, request => request.Queries.Count > 0 && !request.Error && request.Description == "Получение списка конфигураций");
                 }
             });
             }, "t22_prof_");

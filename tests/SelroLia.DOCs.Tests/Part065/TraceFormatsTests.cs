@@ -54,7 +54,8 @@ namespace SelroLia.DOCs.Tests.Part065
             return trace;
         }
 
-        // A saved trace opened read-only from its own folder (064's CreateTabItemAction).
+        // A saved trace opened read-only from its own folder (064's CreateTabItemAction), its
+        // counts taken from its database as OpenTraceInNewTab takes them.
         ServerRequestsInfo Open(string path)
         {
             var trace = new ServerRequestsInfo();
@@ -67,6 +68,8 @@ namespace SelroLia.DOCs.Tests.Part065
                 ReadOnly = true,
             };
             trace.CreateDatabase();
+            trace.CountByFilter = 0;
+            trace.Count = trace.CountByFilter;
             return trace;
         }
 
@@ -81,8 +84,9 @@ namespace SelroLia.DOCs.Tests.Part065
 
             using (var saved = Open(path))
             {
-                Assert.Equal(2, saved.CountInternal);
                 saved.AddSorting("asc", "tracerequest.RequestName");
+                // The grid reads the rows as far as the count goes.
+                Assert.Equal(new[] { "r1", "r2" }, saved.Select(x => x.RequestName));
                 var second = saved[1];
                 Assert.Equal("r2", second.RequestName);
                 Assert.Equal(TimeSpan.FromSeconds(3), second.Duration);
