@@ -27,7 +27,7 @@ namespace SelroLia.DOCs.DbObfuscatorUI.Common
 		/// <summary>
 		/// Путь к файлу настроек по умолчанию.
 		/// </summary>
-		public string SettingsFilePath => _settingsFilePath ?? (_settingsFilePath = Path.Combine(DefaultInitialDirectory, Properties.Resources.SettingsDefaultFileName + "." + Properties.Resources.XmlFileExtension));
+		public string SettingsFilePath => _settingsFilePath ?? (_settingsFilePath = Path.Combine(DefaultInitialDirectory, Properties.Resources.SettingsDefaultFileName + Properties.Resources.XmlFileExtension));
 
 		/// <summary>
 		/// Путь к файлу с обфускаторами Sql Server'а по умолчанию.
@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.DbObfuscatorUI.Common
 		{
 			// The file is looked for in the start-up directory. When it is absent, empty lists are
 			// returned rather than null, so callers can enumerate them directly.
-			var path = "forbidden_parameters." + Properties.Resources.XmlFileExtension;
+			var path = "forbidden_parameters" + Properties.Resources.XmlFileExtension;
 			var truePath = Path.Combine(DefaultInitialDirectory, path);
 
 			if (!File.Exists(truePath))
@@ -116,7 +116,7 @@ namespace SelroLia.DOCs.DbObfuscatorUI.Common
 		/// </summary>
 		private string GetDefaultSqlServerObfuscatorsPath()
 		{
-			string path = Path.Combine(DefaultInitialDirectory, "SelroLia.DOCs.SqlServerObfuscators." + Properties.Resources.DllFileExtension);
+			string path = Path.Combine(DefaultInitialDirectory, "SelroLia.DOCs.SqlServerObfuscators" + Properties.Resources.DllFileExtension);
 			if (!File.Exists(path))
 				return string.Empty;
 			return path;

@@ -243,6 +243,8 @@ namespace SelroLia.DOCs.DbObfuscatorUI.ViewModels
             Platforms = Enum.GetValues(typeof(DatabaseServerType)).OfType<DatabaseServerType>()
                 .Select(d => new ComboBoxItem<DatabaseServerType>(d, v => v.AsString()))
                 .ToArray();
+            // The view has bound the list before the window's Loaded runs this.
+            RaisePropertyChanged(nameof(Platforms));
         }
     }
 }

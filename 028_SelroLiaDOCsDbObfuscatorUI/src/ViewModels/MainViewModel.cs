@@ -137,8 +137,8 @@ namespace SelroLia.DOCs.DbObfuscatorUI.ViewModels
             var result = MessageBoxService.ShowMessage(Resources.AppCloseQuestion, Resources.Exit, MessageButton.YesNoCancel,
                 MessageIcon.Question);
 
-            // Only No cancels the close; both Yes and Cancel let the window close.
-            e.Cancel = result == MessageResult.No;
+            // Only Yes lets the window close.
+            e.Cancel = result != MessageResult.Yes;
         }
 
         [Command]

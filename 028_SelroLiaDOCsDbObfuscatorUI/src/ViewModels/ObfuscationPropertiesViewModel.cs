@@ -265,6 +265,8 @@ namespace SelroLia.DOCs.DbObfuscatorUI.ViewModels
 		public override void Initialize()
 		{
 			ObfuscateModeValues = Enum.GetValues(typeof(ObfuscateMode)).OfType<ObfuscateMode>().Select(o => new ComboBoxItem<ObfuscateMode>(o, v => v.AsString())).ToArray();
+			// The view has bound the list before the window's Loaded runs this.
+			RaisePropertyChanged(nameof(ObfuscateModeValues));
 
 			// A blank path or a file that no longer exists falls back to the default path from the
 			// settings manager; an existing path is kept.

@@ -91,6 +91,8 @@ namespace SelroLia.DOCs.DbObfuscatorUI.ViewModels
 				var isExcluded = DdoSettings.ExcludeParameterTypes.Contains(parameterType);
 				ObfuscationParameterTypes.Add(new ObfuscationParameterTypeInfo(parameterType, isExcluded));
 			}
+			// The view has bound the list before the window's Loaded runs this.
+			RaisePropertyChanged(nameof(ObfuscationParameterTypes));
 		}
 
 		public override void UpdateProperties()

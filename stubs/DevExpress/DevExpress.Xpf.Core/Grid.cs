@@ -57,7 +57,7 @@ namespace DevExpress.Xpf.Grid
 			set => SetValue(CheckBoxFieldNameProperty, value);
 		}
 
-		public bool ShowCheckBoxes { get; set; }
+		public bool ShowCheckboxes { get; set; }
 
 		public bool AllowRecursiveNodeChecking { get; set; }
 
