@@ -1,0 +1,3 @@
+-- Technological processes, second of the data steps (ImportRefrenceAction): copying the processes
+-- kept with the documents into the processes reference's tables. The code names neither where the
+-- documents keep them nor the tables' columns, so this build's step changes nothing.

@@ -1,0 +1,3 @@
+-- Technological processes, last of the structure steps (ReferenceActionLegacy): creating the
+-- processes reference's tables. The code names the tables (the _2010 tables the objects step
+-- filters) but none of their columns, so this build's step changes nothing.

@@ -1,0 +1,3 @@
+-- Technological processes, first of the data steps (ImportRefrenceAction): preparing the
+-- processes reference's tables for the copy. This build creates none (Converter.TP.CreateAllStructs),
+-- so the step changes nothing.

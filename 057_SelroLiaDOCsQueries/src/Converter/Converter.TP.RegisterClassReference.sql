@@ -1,0 +1,4 @@
+-- Technological processes, first of the structure steps (ReferenceActionLegacy): registering the
+-- processes' classes reference in the old database. The code names no old storage of processes
+-- to register (only the _2010 tables the objects step filters by the process documents' DOCID),
+-- so this build's step changes nothing.

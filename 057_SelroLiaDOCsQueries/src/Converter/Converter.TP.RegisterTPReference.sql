@@ -1,0 +1,3 @@
+-- Technological processes, second of the structure steps (ReferenceActionLegacy): registering the
+-- processes reference in the old database's ParPlaces. The code names no old storage of processes
+-- to register, so this build's step changes nothing.
