@@ -52,12 +52,12 @@ namespace SelroLia.DOCs.Tests.Part029
                     using (var service = ConsoleProgram.Start(ExePath, port, Path.GetDirectoryName(ExePath)))
                     {
                         var stopwatch = Stopwatch.StartNew();
-                        while (!service.Output.Contains("SelroLia DOCs Event Server started.") && !service.Output.Contains("Hosting failed")
+                        while (!service.Output.Contains("SelroLia DOCs Event Server started: ") && !service.Output.Contains("Hosting failed")
                             && stopwatch.Elapsed < TimeSpan.FromSeconds(90))
                             Thread.Sleep(300);
                         string output = service.Output;
                         Assert.True(output.Contains(": Connected") && output.Contains("User applications loaded")
-                            && output.Contains("SelroLia DOCs Event Server started."), output);
+                            && output.Contains("SelroLia DOCs Event Server started: "), output);
 
                         object[] Task(string task) => PostgreSql.Query(name,
                             "SELECT \"ExecuteCount\", \"LastExecuteResult\", \"LastSuccessExecuteTime\" FROM dbo.\"ServerTasks\" WHERE \"Name\" = '" + task + "'").Single();
@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.Tests.Part029
                         while ((int)Task("enabled")[0] == 0 && stopwatch.Elapsed < TimeSpan.FromSeconds(60))
                             Thread.Sleep(500);
                         Assert.True((int)Task("enabled")[0] != 0, service.Output);
-                        Assert.Equal(new object[] { 1, "System action is null error", DBNull.Value }, Task("enabled"));
+                        Assert.Equal(new object[] { 1, SelroLia.DOCs.Resources.Strings.Messages.SystemActionIsNullError, DBNull.Value }, Task("enabled"));
                         Assert.Equal(0, Task("disabled")[0]);
 
                         var (exitCode, stopOutput) = service.Stop();
