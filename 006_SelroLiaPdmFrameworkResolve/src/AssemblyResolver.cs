@@ -94,10 +94,9 @@ namespace SelroLia.PdmFramework.Resolve
                 throw new ArgumentNullException("directoryPath");
             }
 
-            // Paths are lower-cased so the same folder differing only in case is registered once.
-            directoryPath = directoryPath.ToLower();
-
-            if (!_directories.Contains(directoryPath))
+            // The path is kept as given (a case-sensitive file system finds it only so); the same
+            // folder differing only in case is registered once.
+            if (!_directories.Exists(d => string.Equals(d, directoryPath, StringComparison.OrdinalIgnoreCase)))
             {
                 _directories.Add(directoryPath);
             }

@@ -15,7 +15,7 @@ namespace ServerSetupWizard
         {
             if (args.Length != 1)
             {
-                Console.Error.WriteLine("Usage: ServerSetupWizard.exe <setup settings file>");
+                Console.Error.WriteLine("Usage: ServerSetup.exe <setup settings file>");
                 return 1;
             }
 

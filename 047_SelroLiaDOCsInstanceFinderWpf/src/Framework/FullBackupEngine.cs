@@ -55,9 +55,9 @@ namespace SelroLia.DOCs.InstanceFinder.Wpf.Framework
 		public void MakeFullBackup(ConfigurationKeyInfo configurationKeyInfo)
 		{
 			string name = configurationKeyInfo.Key.Name;
-			// The data folder is the part of the configuration key name from "Top Systems" onward,
-			// under the common application data folder; a name without it makes Substring throw.
-			string applicationDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), name.Substring(name.IndexOf("Top Systems")));
+			// The data folder is the part of the configuration key name from the vendor's key
+			// ("IxviVel", as 052 reads it) onward, under the common application data folder.
+			string applicationDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), name.Substring(name.IndexOf("IxviVel")));
 			try
 			{
 				Action info = delegate

@@ -8,13 +8,14 @@ namespace SelroLia.DOCs.Tests.Resolve
 {
     public class AssemblyResolverTests
     {
-        // The resolver is handed a folder that the probing paths do not cover and loads from it
-        // an assembly that the test does not reference.
+        // The resolver is handed a folder that the probing paths do not cover, with capitals in
+        // its name (as a build's bin/Debug), and loads from it an assembly that the test does not
+        // reference.
         [Fact]
         public void LoadsRequestedAssemblyFromAddedFolder()
         {
             string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resolver");
-            string folder = Path.Combine(Path.GetTempPath(), "resolver" + Guid.NewGuid().ToString("N"));
+            string folder = Path.Combine(Path.GetTempPath(), "Resolver" + Guid.NewGuid().ToString("N").ToUpperInvariant());
             Directory.CreateDirectory(folder);
             try
             {
