@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using System.Xml.Linq;
 using DevExpress.XtraEditors;
 using DevExpress.XtraWizard;
 using Npgsql;
@@ -25,13 +24,14 @@ namespace SelroLia.DOCs.Tests.Part067
     // The server setup wizard opened as its host opens it (MainFormFactory.CreateFromConfig on the
     // setup console's sample settings for a database of its own) and driven through its own
     // controls: its pages show the settings, an empty database name keeps Next from going on with
-    // its message, and Finish runs 068's setup steps, which make the database.
+    // its message, and Finish runs 068's setup steps with the wizard's defaults (the administrator
+    // linked too), which make the database.
     public class ServerSetupWizardTests : IDisposable
     {
         readonly string _folder = Path.Combine(Path.GetTempPath(), "t22_wizard_" + Guid.NewGuid().ToString("N"));
         readonly string _database = "t22_wizard_" + Guid.NewGuid().ToString("N").Substring(0, 10);
 
-        public ServerSetupWizardTests() => Directory.CreateDirectory(Path.Combine(_folder, "Database"));
+        public ServerSetupWizardTests() => Directory.CreateDirectory(_folder);
 
         public void Dispose()
         {
@@ -59,12 +59,7 @@ namespace SelroLia.DOCs.Tests.Part067
         [Fact]
         public void PagesShowTheSettingsAnEmptyDatabaseNameStopsNextAndFinishMakesTheDatabase()
         {
-            var settings = XDocument.Load(SetupConsole.WriteSettings(_folder, _database));
-            settings.Root.Element("Database").SetAttributeValue("databaseFolder", Path.Combine(_folder, "Database"));
-            var settingsPath = Path.Combine(_folder, "wizard.xml");
-            settings.Save(settingsPath);
-
-            var wizard = (Form)MainFormFactory.CreateFromConfig(settingsPath);
+            var wizard = (Form)MainFormFactory.CreateFromConfig(SetupConsole.WriteSettings(_folder, _database));
             var pages = Find<WizardControl>(wizard, "_wizardControl");
             var next = pages.Controls.OfType<Button>().Single(b => b.Text == pages.NextText);
             var databaseName = Find<ComboBoxEdit>(wizard, "_dbDatabaseSelect");
@@ -114,11 +109,10 @@ namespace SelroLia.DOCs.Tests.Part067
                     databaseName.Text = _database;
                 }),
                 ClickNextOn("_wpReferences"),
-                // The administrator is left as the package makes it (see the README).
                 ClickNextOn("_wpApplicationServer", () =>
                 {
                     Assert.Equal("21321", Find<SpinEdit>(wizard, "_asPortEdit").Text);
-                    Find<CheckEdit>(wizard, "_asLinkAdminCheck").Checked = false;
+                    Assert.True(Find<CheckEdit>(wizard, "_asLinkAdminCheck").Checked);
                 }),
                 ClickNextOn("_wpAutoUpdate"),
                 ClickNextOn("_wpFileServer"),
@@ -145,6 +139,7 @@ namespace SelroLia.DOCs.Tests.Part067
             Assert.Equal(new[] { Texts.ForbidEmptyDBName }, messages);
             Assert.Equal(2, seen.Count(p => p == "_wpDatabase"));
             Assert.Contains(output, line => line.Contains(SelroLia.DOCs.ServerSetup.Properties.Resources.SetupFinished));
+            Assert.Contains(output, line => line.Contains(Texts.SettingAdministrator));
             Assert.DoesNotContain(output, line => line.StartsWith("[x]"));
             using (var info = new PostgreSqlDatabaseInfo("127.0.0.1", "postgres", "postgres", _database))
             {
