@@ -152,6 +152,26 @@ namespace SelroLia.DOCs.Tests.Part059
 			}
 		}
 
+		// A server's port whose last connection the server closed stays in TIME-WAIT for a while
+		// after the server stopped; nothing listens there, so a host starts on it again at once.
+		[Theory]
+		[InlineData(CommunicationMode.GRPC)]
+		public async Task AHostStartsOnAPortLeftInTimeWait(CommunicationMode mode)
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			using (var client = new TcpClient())
+			{
+				client.Connect(IPAddress.Loopback, port);
+				listener.AcceptTcpClient().Close();
+				listener.Stop();
+			}
+
+			using (var host = Host(mode, port))
+				await host.ShutdownAsync();
+		}
+
 		[Fact]
 		public void AnalyzeAddress_TakesThePortAfterTheLastColon()
 		{

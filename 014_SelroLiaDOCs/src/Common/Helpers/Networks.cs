@@ -24,7 +24,11 @@ namespace SelroLia.DOCs.Common.Helpers
 		public static bool IsTcpPortBusy(int port)
 		{
 			var ipGlobalProperties = IPGlobalProperties.GetIPGlobalProperties();
-			var tcpConnInfoArray = ipGlobalProperties.GetActiveTcpListeners();
+			// Off Windows, Mono lists every socket of the connection table as a listener (outgoing
+			// and TIME-WAIT ones too); there the table's Listen rows are the listening sockets.
+			var tcpConnInfoArray = RuntimeInformation.IsOSPlatform(OSPlatform.Windows)
+				? ipGlobalProperties.GetActiveTcpListeners()
+				: ipGlobalProperties.GetActiveTcpConnections().Where(c => c.State == TcpState.Listen).Select(c => c.LocalEndPoint).ToArray();
 
 			var isBusy = tcpConnInfoArray.Any(l => l.Port == port);
 
