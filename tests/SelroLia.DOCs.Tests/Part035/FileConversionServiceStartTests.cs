@@ -25,7 +25,8 @@ namespace SelroLia.DOCs.Tests.Part035
         // port), starts and logs on to the application server as its configured user, with no
         // client configuration named: the user's password and default configuration are let in,
         // and the login is refused with the licence error, as no key grants the licence; the
-        // program stops with the error before the service starts.
+        // program stops with the error before the service starts. The model's workflow classes load
+        // (the System.Activities stand-in beside the program).
         [Fact]
         public void TheServiceStartsAndItsLoginIsRefusedWithTheLicenceError()
         {
@@ -43,7 +44,8 @@ namespace SelroLia.DOCs.Tests.Part035
 
                     var (exitCode, output) = SetupConsole.RunProgram(ExePath);
                     Assert.True(exitCode != 0 && output.Contains("Connecting to the server: '127.0.0.1:" + port + "'. User: 'Administrator'")
-                        && output.Contains("SelroLia.DOCs.Model.LicenseException") && !output.Contains("Service started"), output);
+                        && output.Contains("SelroLia.DOCs.Model.LicenseException") && !output.Contains("Service started")
+                        && !output.Contains("System.Activities"), output);
                 }
             }), "docs_fcs035_");
         }
