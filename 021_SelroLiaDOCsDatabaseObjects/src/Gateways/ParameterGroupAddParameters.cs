@@ -58,8 +58,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							continue;
 						}
 
-						// The object's Guid (Uid) is stored in the ObjectGuid column, where the record writer puts it.
-						query.AddField(link, mainGroup, currentSystParam == SystemFields.Uid ? SystemFields.ObjectGuid : currentSystParam, isTable);
+						query.AddField(link, mainGroup, currentSystParam, isTable);
 					}
 					else
 					{

@@ -502,7 +502,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
 
         if (group.GroupType == ParameterGroupType.Reference)
         {
-            fields.AddRange(new[] { SystemFields.Id, SystemFields.Uid, SystemFields.AuthorId, SystemFields.OwnerId, SystemFields.CreationDate, SystemFields.EditDate, SystemFields.State });
+            fields.AddRange(new[] { SystemFields.Id, SystemFields.ObjectGuid, SystemFields.AuthorId, SystemFields.OwnerId, SystemFields.CreationDate, SystemFields.EditDate, SystemFields.State });
             if (group.SupportsStructureTypes)
                 fields.Add(SystemFields.StructureTypeId);
         }
@@ -510,7 +510,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         // A list entry is an object of its own, found by its Guid and stamped with its author and
         // dates as a reference's objects are.
         if (group.GroupType == ParameterGroupType.TableOneToMany)
-            fields.AddRange(new[] { SystemFields.Uid, SystemFields.AuthorId, SystemFields.CreationDate, SystemFields.EditDate });
+            fields.AddRange(new[] { SystemFields.ObjectGuid, SystemFields.AuthorId, SystemFields.CreationDate, SystemFields.EditDate });
 
         if (group.SupportsClasses || isComplex)
             fields.Add(SystemFields.ClassId);
@@ -621,8 +621,8 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
             // The version rows copied in from the master table right after creation
             // (ActivateReferenceGroupStandardTable) fill these columns.
             table.AddField(SystemFields.Guid, ParameterTypeId.Guid, -1, false, SysFunc.NewGuid());
-            // The object's own Guid, which the record writer fills (its Uid system parameter) and
-            // the readers look objects up by.
+            // The object's own Guid, which the record writer fills (its ObjectGuid system
+            // parameter) and the readers look objects up by.
             table.AddField(SystemFields.ObjectGuid, ParameterTypeId.Guid, -1, false, SysFunc.NewGuid());
             intFields.AddRange(new[]
             {
@@ -657,7 +657,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         }
 
         // An objects list's rows: the master record the record writer ties each to, the state and
-        // deletion flag the list reader's terms name, and the entry's Guid (its Uid).
+        // deletion flag the list reader's terms name, and the entry's Guid (ObjectGuid).
         if (group.GroupType == ParameterGroupType.TableOneToMany)
         {
             intFields.AddRange(new[] { SystemFields.MasterID, SystemFields.State, SystemFields.IsDeleted });
@@ -686,7 +686,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         {
             switch (field)
             {
-                case SystemFields.Uid:
+                case SystemFields.ObjectGuid:
                 case SystemFields.LogicalObjectGuid:
                 case SystemFields.InstanceGroupGuid:
                     guidFields.Add(field);
@@ -717,7 +717,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         if (isHierarchyTable && group.SupportsRevisions)
             added.Add(SystemFields.LogicalObjectGuid);
 
-        foreach (SystemFields field in guidFields.Select(f => f == SystemFields.Uid ? SystemFields.ObjectGuid : f).Where(added.Add))
+        foreach (SystemFields field in guidFields.Where(added.Add))
             table.AddField(field, ParameterTypeId.Guid, -1, false, "'" + ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Guid) + "'");
 
         foreach (SystemFields field in textFields.Where(added.Add))

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -25,7 +26,7 @@ namespace SelroLia.DOCs.Tests.Part019
             ("ForeignKeysIndexingDiagnostics", "Indexing of foreign keys"),
         };
 
-        static string WriteSettings(ConsoleTool tool, string database)
+        static string WriteSettings(ConsoleTool tool, string database, bool wholeTemplate = false)
         {
             var path = Path.Combine(tool.Folder, "diagnostics.xml");
             var (exitCode, output) = tool.Run(path, "new");
@@ -40,8 +41,9 @@ namespace SelroLia.DOCs.Tests.Part019
             target.SetAttributeValue("user", "postgres");
             target.SetAttributeValue("password", "postgres");
             target.SetAttributeValue("databasepassword", "postgres");
-            settings.Root.Element("DiagnosticProcedures").Elements("Diagnostics")
-                .Where(x => !Checks.Any(c => c.Type == (string)x.Attribute("type"))).Remove();
+            if (!wholeTemplate)
+                settings.Root.Element("DiagnosticProcedures").Elements("Diagnostics")
+                    .Where(x => !Checks.Any(c => c.Type == (string)x.Attribute("type"))).Remove();
             settings.Save(path);
             return path;
         }
@@ -62,6 +64,34 @@ namespace SelroLia.DOCs.Tests.Part019
                 // Each check is reported with a begin and an end line.
                 foreach (var (_, description) in Checks)
                     Assert.True(output.Split('\n').Count(l => l.Contains(": " + description)) >= 2, description + "\n" + output);
+            }
+        }
+
+        // Every check the template lists, in its order, on the setup's database: each one reports
+        // no error (the system columns its groups name, the simple hierarchies' parents, the typed
+        // tables' owners are there) and the run goes on to its end. Reference files and cycles in
+        // complex hierarchies stop with their reason (no Files reference; hierarchy columns of
+        // another version); the lagged-sequences and foreign-key findings are the database's
+        // structure (README).
+        [Fact]
+        public void TheTemplatesWholeCheckListRunsToItsEndWithoutFalseErrors()
+        {
+            using (var tool = new ConsoleTool(ConsoleTool.Diagnostics))
+            {
+                var settings = WriteSettings(tool, tool.CreateProductDatabase(), wholeTemplate: true);
+
+                var (exitCode, output) = tool.Run(settings, "go");
+
+                Assert.True(exitCode == 0, output);
+                var sections = output.Split(new[] { "Начало проверки: " }, StringSplitOptions.None).Skip(1).ToList();
+                Assert.Equal(XDocument.Load(settings).Root.Element("DiagnosticProcedures").Elements("Diagnostics").Count(), sections.Count);
+                foreach (var section in sections)
+                {
+                    if (section.StartsWith("Reference files") || section.StartsWith("Cycles in complex hierarchy"))
+                        Assert.True(section.Contains("Проверка не выполнена") && (section.Contains("'Files'") || section.Contains("IdentifierNumber")), section);
+                    else if (!section.StartsWith("Lagged sequences") && !section.StartsWith("Indexing of foreign keys"))
+                        Assert.True(section.Contains("Ошибок не найдено") && section.Contains("Проверка завершена"), section);
+                }
             }
         }
 

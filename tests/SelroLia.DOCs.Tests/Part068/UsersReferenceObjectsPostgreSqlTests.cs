@@ -68,7 +68,7 @@ namespace SelroLia.DOCs.Tests.Part068
                         SupportsClasses = true,
                         SystemType = SystemObjectType.System,
                         Parameters = new ParameterInfoCollection(),
-                        SystemParameters = new List<SystemFields> { SystemFields.Uid },
+                        SystemParameters = new List<SystemFields> { SystemFields.ObjectGuid },
                     };
                     groups.SaveParameterGroup(users);
                     parameters.SaveParameterInfo(new ParameterInfo(ParameterTypeId.NVarChar)
@@ -94,9 +94,9 @@ namespace SelroLia.DOCs.Tests.Part068
                     groups.SetReferenceActivityStatus(groups.GetParameterGroup(users.Key.Id, true), null, true, false);
                     ParameterGroupCache.Clear();
                     var read = new ParameterGroupsGateway(database, null).GetParameterGroup(SystemParameterGroups.Users, true, true, true, true);
-                    // The record writer writes an object's Guid for the Uid system parameter; groups read
+                    // The record writer writes an object's Guid for the ObjectGuid system parameter; groups read
                     // back from the database carry no system parameters (nothing loads them yet).
-                    read.SystemParameters = new List<SystemFields> { SystemFields.Uid };
+                    read.SystemParameters = new List<SystemFields> { SystemFields.ObjectGuid };
                     var refGateway = new ReferenceGateway(database, ClientSessionData.CreateAdministratorSession(), read.Key.Id);
                     foreach (var g in new[] { Tuple.Create(SystemObjects.AdiministratorsGroup, "Administrators"), Tuple.Create(SystemObjects.EvreTro, "System user"), Tuple.Create(SystemObjects.AdiministratorObject, "Administrator") })
                     {

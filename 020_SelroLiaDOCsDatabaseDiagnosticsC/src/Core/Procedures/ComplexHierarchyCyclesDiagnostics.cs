@@ -67,6 +67,13 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                 // cycle is reported once per hierarchy, not once per run.
                 context.GetParameterGroups(ParameterGroupType.HierarchyTable).ForEach(x => Process(context, x));
             }
+            catch (QueryExecuteException e)
+            {
+                // A hierarchy table without the columns this check reads (IdentifierNumber,
+                // Pk_Master) stops the check with the server's reason, and the run goes on.
+                context.DiagnosticsFailMessage = e.Message;
+                throw new DatabaseDiagnosticsException(e.Message, e);
+            }
             finally
             {
                 hashAlgorithm?.Dispose();

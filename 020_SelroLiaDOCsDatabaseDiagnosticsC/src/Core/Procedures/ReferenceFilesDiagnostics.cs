@@ -62,6 +62,14 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
             ParameterGroup fileParameterGroup = DatabaseDiagnosticsHelper.GetParameterGroup(context.DatabaseInfo.Database, SystemParameterGroups.Files, false);
             ParameterGroup fileServerParameterGroup = DatabaseDiagnosticsHelper.GetParameterGroup(context.DatabaseInfo.Database, SystemParameterGroups.FileServers, false);
 
+            // A database without the Files reference has no files to check: the check stops with
+            // that reason, as for a missing table (LoadTableInfo), and the run goes on.
+            if (fileParameterGroup == null)
+            {
+                context.DiagnosticsFailMessage = string.Format(Resources.NoTableOrReference, nameof(SystemParameterGroups.Files));
+                throw new DatabaseDiagnosticsException(context.DiagnosticsFailMessage);
+            }
+
             DatabaseDiagnosticsInformingHelper.VerifyAndInformIfNoTableOfSystemParameterGroup(context, fileParameterGroup, out breakExecution);
 
             if (breakExecution)

@@ -246,14 +246,14 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
             var queryBuilder = SelectQueryBuilder.Create(naming.GetTableName(tableName), context.DatabaseInfo.Database);
             queryBuilder.AddField(tableName, SystemFields.ID)
                         .AddField(masterTableName, SystemFields.ID, _masterId)
-                        .AddField(masterTableName, SystemFields.UniqueNumber, _masterGuid)
+                        .AddField(masterTableName, SystemFields.ObjectGuid, _masterGuid)
                         .AddField(masterTableName, SystemFields.ClassID, _masterClassId)
                         .AddField(SystemTables.Classes, Classes.PK, _classesId);
 
             // These conditions keep rows with a verified, undeleted owner id; the OR block adds
             // rows whose owner object id or class is null.
-            queryBuilder.Where.AddTermEquals(masterTableName, SystemFields.Deleted, 0);
-            queryBuilder.Where.AddTermEquals(masterTableName, SystemFields.NotVerified, 1);
+            queryBuilder.Where.AddTermEquals(masterTableName, SystemFields.IsDeleted, 0);
+            queryBuilder.Where.AddTermEquals(masterTableName, SystemFields.IsActualVersion, 1);
             TermBlock termBlock = queryBuilder.Where.AddBlock(LogicalOperatorType.Or, String.Empty, String.Empty);
             termBlock.AddTerm(masterTableName, SystemFields.ObjectID, OperationType.Is, nullValueString);
             termBlock.AddTerm(SystemTables.Classes, Classes.PK, OperationType.Is, nullValueString, false);
@@ -262,8 +262,8 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
             // The verified and undeleted filters sit in the join condition rather than in WHERE,
             // so unmatched rows still come back with null owner columns.
             join.On.AddTermEquals(tableName, objectField, masterTableName, SystemFields.ID);
-            join.On.AddTermEquals(tableName, SystemFields.NotVerified, 1);
-            join.On.AddTermEquals(tableName, SystemFields.Deleted, 0);
+            join.On.AddTermEquals(tableName, SystemFields.IsActualVersion, 1);
+            join.On.AddTermEquals(tableName, SystemFields.IsDeleted, 0);
 
             // Left join, so an owner whose class id matches no class row yields a null classes_id,
             // which Run reports as a missing class.

@@ -120,17 +120,17 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                     {
                         // Вывод информации о несуществующем родителе в консоль.
                         String itemText = "            [ID: {0}]";
-                        itemText = String.Format(itemText, y.GetValue(SystemFields.Parent));
+                        itemText = String.Format(itemText, y.GetValue(SystemFields.ParentId));
 
                         Boolean isNotActual;
                         // The flags are read as text; a value that does not parse as a boolean,
                         // including null, is treated as false.
-                        if (!Boolean.TryParse(y.GetValue(SystemFields.NotVerified).ToString(), out isNotActual))
+                        if (!Boolean.TryParse(y.GetValue(SystemFields.IsActualVersion).ToString(), out isNotActual))
                         {
                             isNotActual = false;
                         }
                         Boolean isDeleted;
-                        if (!Boolean.TryParse(y.GetValue(SystemFields.Deleted).ToString(), out isDeleted))
+                        if (!Boolean.TryParse(y.GetValue(SystemFields.IsDeleted).ToString(), out isDeleted))
                         {
                             isDeleted = false;
                         }
@@ -195,27 +195,27 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
             // Идентификаторы действительных и не удалённых объектов.
             var query = SelectQueryBuilder.Create(dataServer);
             query.AddTable(tableName, tableName, false).AddField(SystemFields.ID);
-            query.Where.AddTermEquals(tableName, SystemFields.Deleted, 0);
-            query.Where.AddTermEquals(tableName, SystemFields.NotVerified, 1);
+            query.Where.AddTermEquals(tableName, SystemFields.IsDeleted, 0);
+            query.Where.AddTermEquals(tableName, SystemFields.IsActualVersion, 1);
 
             // Родители, указанные у действительных и не удалённых объектов, которых нет среди действительных и не удалённых объектов.
             var parentQuery = SelectQueryBuilder.Create(dataServer);
             parentQuery.Distinct = true;
             parentQuery.AddTable(tableName, tableName, false)
-                       .AddField(SystemFields.Parent);
-            parentQuery.Where.AddTermEquals(tableName, SystemFields.Deleted, 0);
-            parentQuery.Where.AddTermEquals(tableName, SystemFields.NotVerified, 1);
+                       .AddField(SystemFields.ParentId);
+            parentQuery.Where.AddTermEquals(tableName, SystemFields.IsDeleted, 0);
+            parentQuery.Where.AddTermEquals(tableName, SystemFields.IsActualVersion, 1);
             // Parent 0 marks a root object and is excluded from the missing-parent search.
-            parentQuery.Where.AddTerm(tableName, SystemFields.Parent, OperationType.NotEqual, 0);
+            parentQuery.Where.AddTerm(tableName, SystemFields.ParentId, OperationType.NotEqual, 0);
             // NOT IN over verified, undeleted IDs: for example, if IDs 5 and 7 are live and one
             // object has Parent 9, then 9 is returned.
-            parentQuery.Where.AddOneOfTerm(SystemFields.Parent, query).Not = true;
+            parentQuery.Where.AddOneOfTerm(SystemFields.ParentId, query).Not = true;
 
             // Random GUID aliases keep the derived table and the self-join apart when both refer
             // to the same table name.
             String parentAlias = Guid.NewGuid().ToString();
             String objectsAlias = Guid.NewGuid().ToString();
-            String parentFieldName = naming.GetFieldName(parentAlias, SystemFields.Parent);
+            String parentFieldName = naming.GetFieldName(parentAlias, SystemFields.ParentId);
 
             // Сведения о состоянии найденных родителей.
             var queryData = SelectQueryBuilder.Create(parentQuery, parentAlias, dataServer, false);
@@ -223,11 +223,11 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
             // matching row carries it, and both stay null when the parent row is absent
             // altogether.
             queryData.AddField(parentFieldName)
-                     .AddField(String.Empty, dataServer.SystemFunctions.Max(naming.GetFieldName(objectsAlias, SystemFields.NotVerified)), SystemFields.NotVerified.ToString())
-                     .AddField(String.Empty, dataServer.SystemFunctions.Max(naming.GetFieldName(objectsAlias, SystemFields.Deleted)), SystemFields.Deleted.ToString())
+                     .AddField(String.Empty, dataServer.SystemFunctions.Max(naming.GetFieldName(objectsAlias, SystemFields.IsActualVersion)), SystemFields.IsActualVersion.ToString())
+                     .AddField(String.Empty, dataServer.SystemFunctions.Max(naming.GetFieldName(objectsAlias, SystemFields.IsDeleted)), SystemFields.IsDeleted.ToString())
                      .AddGroup(parentFieldName);
 
-            queryData.AddJoin(tableName, objectsAlias, JoinType.LeftOuter, false).On.AddTermEquals(objectsAlias, SystemFields.ID, parentAlias, SystemFields.Parent);
+            queryData.AddJoin(tableName, objectsAlias, JoinType.LeftOuter, false).On.AddTermEquals(objectsAlias, SystemFields.ID, parentAlias, SystemFields.ParentId);
 
             return queryData;
         }

@@ -31,8 +31,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			_readActions[(Int32)SystemFields.SourceVersion] = (data, reader, ordinal) => data.SourceVersion = reader.GetInt32(ordinal);
 			_readActions[(Int32)SystemFields.ClientViewId] = (data, reader, ordinal) => data.ClientViewId = reader.GetInt32(ordinal);
 			_readActions[(Int32)SystemFields.UniqueId] = (data, reader, ordinal) => data.Key.Guid = reader.GetGuid(ordinal);
-			// The record writer stores the object's Guid under Uid.
-			_readActions[(Int32)SystemFields.Uid] = _readActions[(Int32)SystemFields.UniqueId];
+			// The record writer stores the object's Guid under ObjectGuid.
+			_readActions[(Int32)SystemFields.ObjectGuid] = _readActions[(Int32)SystemFields.UniqueId];
 			_readActions[(Int32)SystemFields.AuthorId] = (data, reader, ordinal) => data.AuthorId = reader.GetInt32(ordinal);
 			_readActions[(Int32)SystemFields.CreationDate] = (data, reader, ordinal) => data.CreationDate = reader.GetDateTime(ordinal);
 			_readActions[(Int32)SystemFields.EditorId] = (data, reader, ordinal) => data.EditorId = reader.GetInt32(ordinal);

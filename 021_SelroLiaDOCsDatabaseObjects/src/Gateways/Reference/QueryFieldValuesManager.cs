@@ -68,12 +68,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			{
 				switch ( itemField )
 				{
-					case SystemFields.Uid:
+					case SystemFields.ObjectGuid:
 						if ( isInsertQuery )
 						{
 							if ( dataObject.Key.Guid == Guid.Empty )
 								dataObject.Key.Guid = Guid.NewGuid();
-							query.SetFieldValue( SystemFields.ObjectGuid, query.Escape( dataObject.Key.Guid ) );
+							query.SetFieldValue( itemField, query.Escape( dataObject.Key.Guid ) );
 						}
 						break;
 
@@ -439,7 +439,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				query.SetFieldValues( SystemFields.ClientViewId, tempDataObjects.Select( d => d.DataObject.ClientViewId ) );
 			}
 
-			if ( isInsertQuery && systemParameters.Contains( SystemFields.Uid ) )
+			if ( isInsertQuery && systemParameters.Contains( SystemFields.ObjectGuid ) )
 			{
 				foreach ( var guidKey in tempDataObjects.Select( d => d.DataObject.Key ) )
 				{
@@ -825,9 +825,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			}
 			if ( systemParameters.Contains( SystemFields.InstanceGroupGuid ) )
 			{
-				// Instance group guids are generated here only on inserts that also carry Uid.
+				// Instance group guids are generated here only on inserts that also carry ObjectGuid.
 				// Otherwise the existing values are written, including empty ones.
-				if ( isInsertQuery && systemParameters.Contains( SystemFields.Uid ) )
+				if ( isInsertQuery && systemParameters.Contains( SystemFields.ObjectGuid ) )
 				{
 					foreach ( var dataObject in tempDataObjects.Select( d => d.DataObject ) )
 					{
