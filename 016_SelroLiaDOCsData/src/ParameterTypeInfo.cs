@@ -1059,6 +1059,7 @@ namespace SelroLia.DOCs.Data
                 case SystemFields.WorkflowIterationNumber:
                 case SystemFields.WorkflowIterationCount:
                 // The fields every object's record carries (the client's object read reads them).
+                case SystemFields.Id:
                 case SystemFields.Version:
                 case SystemFields.s_ClientViewID:
                 case SystemFields.AuthorId:

@@ -44,7 +44,12 @@ namespace SelroLia.DOCs.Data.Search
 		}
 		#endregion
 
-		private static SystemFields ToPlainField( SystemFields field )
+		/// <summary>
+		/// The server's own member for a client's s_ system field: the object's id and guid the
+		/// columns its record keeps them in (Id, ObjectGuid), another s_ field the plain member of its
+		/// name (s_Version: Version); any other field as it is.
+		/// </summary>
+		public static SystemFields ToPlainField( SystemFields field )
 		{
 			if ( field == SystemFields.s_Guid )
 				return SystemFields.ObjectGuid;

@@ -321,9 +321,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             else
             {
                 // The record's table keeps some of the object's fields under other columns, and
-                // lacks some a table may have; a missing one reads as 0.
-                var column = ownerGroup.GroupType is ParameterGroupType.Reference or ParameterGroupType.TableOneToMany && systemParameter == SystemFields.Guid ? SystemFields.ObjectGuid
-                    : _objectFieldColumns.TryGetValue(systemParameter, out var other) ? other : systemParameter;
+                // lacks some a table may have; a missing one reads as 0. A client's s_ field is read
+                // from its plain member's column (its read action keeps the s_ number).
+                var plain = SearchField.ToPlainField(systemParameter);
+                var column = ownerGroup.GroupType is ParameterGroupType.Reference or ParameterGroupType.TableOneToMany && plain == SystemFields.Guid ? SystemFields.ObjectGuid
+                    : _objectFieldColumns.TryGetValue(plain, out var other) ? other : plain;
                 if (SelroLia.DOCs.Database.Caches.TableColumnsExistCache.Instance.CheckColumnExists(query.Database, ownerGroup.TableName, column, true))
                     query.AddField(linkGroup, ownerGroup, column, linkGroup != null);
                 else
@@ -333,11 +335,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
         private static readonly Dictionary<SystemFields, SystemFields> _objectFieldColumns = new Dictionary<SystemFields, SystemFields>
         {
-            { SystemFields.s_ClientViewID, SystemFields.ClientViewID },
             { SystemFields.EditorId, SystemFields.ObjectLastEditor },
         };
 
-		internal static void AddHierarchyParameter(SystemFields systemParameter, ParameterGroup ownerGroup, SelectQueryBuilder query, ReadActionGroup readActions)
+		/// <summary>
+		/// The field's column is column when given (a client's s_ field named after the hierarchy
+		/// row's own column).
+		/// </summary>
+		internal static void AddHierarchyParameter(SystemFields systemParameter, ParameterGroup ownerGroup, SelectQueryBuilder query, ReadActionGroup readActions, SystemFields? column = null)
         {
             var action = FieldReadAction.CreateSystemField(systemParameter, query.FieldCount, readActions.Table);
             if (action == null)
@@ -353,7 +358,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             }
             else
             {
-                query.AddField(ownerGroup, systemParameter, true);
+                query.AddField(ownerGroup, column ?? systemParameter, true);
             }
         }
 

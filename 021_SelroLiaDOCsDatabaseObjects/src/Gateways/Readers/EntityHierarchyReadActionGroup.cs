@@ -16,8 +16,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             : base(index, dataTable)
         {
             // The id column is added to the shared table, so each group built on the same table
-            // adds its own column.
-            _pkColumn = dataTable.AddInt32Column(RootReadAction.GetSystemFieldName(Common.SystemFields.Id));
+            // adds its own column: the hierarchy row's id, its link's, under the client's number of
+            // it (-29).
+            _pkColumn = dataTable.AddInt32Column(RootReadAction.GetSystemFieldName(Common.SystemFields.s_HierarchyLinkID));
         }
 
         public EntityHierarchyReadActionGroup(int index, DynamicDataTable dataTable, ParameterGroup hierarchyGroup, SelectQueryBuilder query)

@@ -5,6 +5,7 @@ using System.Data.Common;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Data.Search;
 
 namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 
@@ -325,7 +326,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
 				return new Int32AsBooleanFieldReadAction( index, fieldName, dataTable );
 			}
 
-			var type = field.GetFieldParameterType( out var nullable );
+			// A client's s_ field without a type of its own has its plain member's.
+			var type = field.GetFieldParameterType( out var nullable ) ?? SearchField.ToPlainField( field ).GetFieldParameterType( out nullable );
 			if( type == null ) {
 				return null;
 			}

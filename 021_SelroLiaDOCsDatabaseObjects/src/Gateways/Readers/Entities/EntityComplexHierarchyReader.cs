@@ -94,8 +94,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Entities
 			// consecutive positions.
 			var readActions = new EntityHierarchyReadActionGroup(query.FieldCount, table, hierarchyGroup, query);
 
-			AddHierarchyParameter(SystemFields.ObjectId, hierarchyGroup, query, readActions);
-			AddHierarchyParameter(SystemFields.ParentId, hierarchyGroup, query, readActions);
+			// The object and its parent under the client's numbers of them (-2, -15), which a
+			// hierarchy entity's mapping reads.
+			AddHierarchyParameter(SystemFields.s_ObjectID, hierarchyGroup, query, readActions, SystemFields.ObjectId);
+			AddHierarchyParameter(SystemFields.s_ParentID, hierarchyGroup, query, readActions, SystemFields.ParentId);
 			AddHierarchyParameter(SystemFields.InheritanceLevel, hierarchyGroup, query, readActions);
 
 			if (Settings.HierarchyParameters != null)

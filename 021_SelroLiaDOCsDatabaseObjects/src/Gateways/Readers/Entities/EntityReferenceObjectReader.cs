@@ -166,6 +166,15 @@ public abstract class EntityReferenceObjectReader : BaseReferenceDataReader
 			AddParameter(SystemFields.ObjectType, systemParameters, group, query, readActions, linkGroup);
 		}
 
+		// The object's id, version and class, which an entity's mapping reads from every row under
+		// the client's numbers of them (-2, -3, -13).
+		if (!isFolder)
+		{
+			AddParameter(SystemFields.s_ObjectID, systemParameters, group, query, readActions, linkGroup);
+			AddParameter(SystemFields.s_Version, systemParameters, group, query, readActions, linkGroup);
+			AddParameter(SystemFields.s_ClassID, systemParameters, group, query, readActions, linkGroup);
+		}
+
 		if (group.GroupType == ParameterGroupType.HierarchyTable)
 		{
 			AddParameter(SystemFields.Title, systemParameters, group, query, readActions, linkGroup);
@@ -198,8 +207,9 @@ public abstract class EntityReferenceObjectReader : BaseReferenceDataReader
 					continue;
 				}
 
-				// A system field the group does not support is silently ignored.
-				if (group.SystemParameters.Contains(systemParameter))
+				// A system field the group does not support is silently ignored. The client asks by
+				// the s_ number (-9: s_AuthorID), which names the group's AuthorId.
+				if (group.SystemParameters.Contains(SearchField.ToPlainField(systemParameter)))
 				{
 					AddParameter(systemParameter, group, query, readActions, linkGroup);
 				}
