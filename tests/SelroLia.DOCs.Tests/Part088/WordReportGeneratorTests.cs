@@ -136,7 +136,7 @@ namespace SelroLia.DOCs.Tests.Part088
 		}
 
 		// The report's body: a DOCsWordReport block, repeated for each object of the report.
-		private static void WriteTemplate(String path, params OpenXmlElement[] content)
+		internal static void WriteTemplate(String path, params OpenXmlElement[] content)
 		{
 			using (var document = WordprocessingDocument.Create(path, WordprocessingDocumentType.Document))
 			{
@@ -151,12 +151,12 @@ namespace SelroLia.DOCs.Tests.Part088
 			return new CustomXmlProperties(attributes.Select(a => new CustomXmlAttribute { Name = a.name, Val = a.value }));
 		}
 
-		private static Paragraph Paragraph(params OpenXmlElement[] content)
+		internal static Paragraph Paragraph(params OpenXmlElement[] content)
 		{
 			return new Paragraph(content);
 		}
 
-		private static CustomXmlRun Field(String name, String format = "")
+		internal static CustomXmlRun Field(String name, String format = "")
 		{
 			var properties = String.IsNullOrEmpty(format) ? Properties(("Name", name)) : Properties(("Name", name), ("Format", format));
 			return new CustomXmlRun(properties, new Run(new Text("[" + name + "]"))) { Element = "Field" };

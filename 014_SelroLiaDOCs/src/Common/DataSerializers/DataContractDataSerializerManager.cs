@@ -124,8 +124,9 @@ namespace SelroLia.DOCs.Common.DataSerializers
 
 		/// <summary>
 		/// A collection interface among the type's generic arguments (a request's read-only id list)
-		/// is sent as the array it holds, so that array type is known (a list has the same contract
-		/// name, so only one of the two can be).
+		/// or among their collection data members (a load settings' hierarchy parameters) is sent as
+		/// the array it holds, so that array type is known (a list has the same contract name, so
+		/// only one of the two can be).
 		/// </summary>
 		private static IEnumerable<Type> GetCollectionKnownTypes(Type type)
 		{
@@ -133,6 +134,7 @@ namespace SelroLia.DOCs.Common.DataSerializers
 				return Type.EmptyTypes;
 
 			return type.GetGenericArguments()
+				.SelectMany(a => GetCollectionMembers(a).Select(p => p.PropertyType).Prepend(a))
 				.Where(IsCollectionInterface)
 				.Select(a => a.GetGenericArguments()[0].MakeArrayType())
 				.Distinct()
@@ -143,27 +145,34 @@ namespace SelroLia.DOCs.Common.DataSerializers
 			=> type.IsInterface && type.IsGenericType && type.GetGenericArguments().Length == 1
 				&& typeof(IEnumerable<>).MakeGenericType(type.GetGenericArguments()[0]).IsAssignableFrom(type);
 
+		private static IEnumerable<System.Reflection.PropertyInfo> GetCollectionMembers(Type type)
+			=> type.GetProperties().Where(p => p.CanWrite && IsCollectionInterface(p.PropertyType) && Attribute.IsDefined(p, typeof(DataMemberAttribute)));
+
 		/// <summary>
-		/// A list or set given for such a collection interface is copied into the array it holds
-		/// before it is written.
+		/// A list or set given for such a collection interface, as a parameter or as a collection
+		/// data member of a parameter, is copied into the array it holds before it is written.
 		/// </summary>
 		private static void PutCollectionsInArrays(object value)
 		{
 			if (value == null || !value.GetType().IsGenericType)
 				return;
 
-			// The properties are looked up once per type: every call's parameters pass here.
-			var properties = _collectionProperties.GetOrAdd(value.GetType(),
-				type => type.GetProperties().Where(p => p.CanWrite && IsCollectionInterface(p.PropertyType)).ToArray());
-			foreach (var property in properties)
+			// The properties are looked up once per type: every call's parameters pass here. A
+			// parameter's own members go with the parameter's property (null for the request's own).
+			var properties = _collectionProperties.GetOrAdd(value.GetType(), type => type.GetProperties()
+				.Where(p => p.CanWrite && IsCollectionInterface(p.PropertyType)).Select(p => ((System.Reflection.PropertyInfo)null, p))
+				.Concat(type.GetProperties().Where(p => type.GetGenericArguments().Contains(p.PropertyType)).SelectMany(p => GetCollectionMembers(p.PropertyType).Select(m => (p, m))))
+				.ToArray());
+			foreach (var (parameter, property) in properties)
 			{
-				var items = property.GetValue(value);
+				var owner = parameter == null ? value : parameter.GetValue(value);
+				var items = owner == null ? null : property.GetValue(owner);
 				if (items != null && !items.GetType().IsArray)
-					property.SetValue(value, _toArray.MakeGenericMethod(property.PropertyType.GetGenericArguments()[0]).Invoke(null, new[] { items }));
+					property.SetValue(owner, _toArray.MakeGenericMethod(property.PropertyType.GetGenericArguments()[0]).Invoke(null, new[] { items }));
 			}
 		}
 
-		private static readonly ConcurrentDictionary<Type, System.Reflection.PropertyInfo[]> _collectionProperties = new ConcurrentDictionary<Type, System.Reflection.PropertyInfo[]>();
+		private static readonly ConcurrentDictionary<Type, (System.Reflection.PropertyInfo, System.Reflection.PropertyInfo)[]> _collectionProperties = new ConcurrentDictionary<Type, (System.Reflection.PropertyInfo, System.Reflection.PropertyInfo)[]>();
 
 		private static readonly System.Reflection.MethodInfo _toArray = typeof(Enumerable).GetMethod(nameof(Enumerable.ToArray));
 
