@@ -5,6 +5,7 @@ using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Libraries;
 using SelroLia.DOCs.References.ClassSyncRules;
 using SelroLia.DOCs.References.MasterDataBindings;
+using SelroLia.DOCs.References.ParameterSyncRules;
 using SelroLia.DOCs.References.ReferenceSyncRules;
 using SelroLia.DOCs.Tests.Part050;
 using Xunit;
@@ -17,6 +18,7 @@ namespace SelroLia.DOCs.Tests.Part053
     {
         static readonly Guid StandardParts = new Guid("964dd376-1f3a-4b12-a065-57ed9f22d376"), StandardPart = new Guid("bf792544-78c9-4fc8-ad22-c8716920ae59");
         static readonly Guid Parts = new Guid("2c8fc9d3-1690-408e-b383-0ff6076a4333"), Part = new Guid("8043e45c-e0a4-42b8-93c3-b05f4070f991");
+        static readonly Guid Name = new Guid("07110360-d93f-489e-9427-6313cbea61ac");
         static readonly Guid RuleClass = new Guid("28569d3e-b48b-4a68-9190-ef5a4ac53c8f"), ReferenceRuleClass = new Guid("04010826-0ac3-4fe6-8b23-4db4b834a76e"), ClassRuleClass = new Guid("4b61e104-7be3-4bf4-86d9-385cf29f3727");
 
         readonly ServerConnection _connection;
@@ -31,6 +33,7 @@ namespace SelroLia.DOCs.Tests.Part053
 
             var standardParts = catalog.Find(StandardParts).CreateReference();
             var element = standardParts.CreateReferenceObject(standardParts.Classes.Find(StandardPart));
+            element[Name].Value = "Bolt M8";
             element.EndChanges();
 
             var bindings = catalog.Find(MasterDataBindingReference.ReferenceId).CreateReference();
@@ -42,6 +45,9 @@ namespace SelroLia.DOCs.Tests.Part053
             classRule[ClassSyncRuleReferenceObject.FieldKeys.ClassPath].Value = "[" + StandardPart + "]";
             classRule[ClassSyncRuleReferenceObject.FieldKeys.ExternalClassPath].Value = "[" + Part + "]";
             classRule.EndChanges();
+            var parameterRule = referenceRule.CreateListObject(DatasetSyncRuleReferenceObject.RelationKeys.ParameterSyncRules, ParameterSyncRuleReferenceObject.ClassKeys.ParameterSyncRule);
+            parameterRule[ParameterSyncRuleReferenceObject.FieldKeys.Path].Value = parameterRule[ParameterSyncRuleReferenceObject.FieldKeys.ExternalPath].Value = "[Name]";
+            parameterRule.EndChanges();
             referenceRule.EndChanges();
             binding.EndChanges();
 
@@ -65,11 +71,13 @@ namespace SelroLia.DOCs.Tests.Part053
             Assert.Equal(binding.Guid, Assert.Single(manager.UsageRuleObjects).Guid);
             Assert.Equal("System", _connection.ClientView.GetUser().ToString());
             // The rule's class rule (read back with its lists) maps the element to a Part, which the
-            // data-exchange rule makes and saves in Parts.
+            // data-exchange rule makes and saves in Parts with the element's name (its parameter rule;
+            // with one, a Part made from the element before is first looked for through its lib_ link).
             var result = manager.CreateLibraryElementBySystem(element, null);
             Assert.Equal(ResultType.CreatedObject, result.ResultType);
             Assert.Equal(Part, result.ResultObject.ReferenceObject.Class.Guid);
             Assert.Equal(result.ResultObject.ReferenceObject.Guid, Assert.Single(catalog.Find(Parts).CreateReference().Objects).Guid);
+            Assert.Equal("Bolt M8", result.ResultObject.ReferenceObject.ToString());
         }
     }
 }
