@@ -1,41 +1,18 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part082
 {
-    // 082's technology library as 050 takes it in, with no session: its plug-in entry point
-    // (PluginLibrary.RegisterPlugin, which first asks a session's catalog for the process
-    // reference) registers the computations reference's factory with the reference catalog under
-    // the computations reference's id; from then on 050's reference manager builds that reference
-    // as the library's ComputationsReference. The computations handler and runner build on it.
+    // 082's technology library as 050 takes it in, with no session: the parts of its plug-in entry
+    // point (PluginLibrary.RegisterPlugin, which first asks a session's catalog for its references;
+    // ComputationStarterTests loads it in the system session) that need none.
     public class TechnologyComputationsTests
     {
-        static string BinDir => AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
-
-        static string PartBin => Path.Combine(Path.GetFullPath(Path.Combine(BinDir, "..", "..", "..", "..")),
-            "082_SelroLia", "bin", Path.GetFileName(BinDir));
-
-        static Assembly Technology => Assembly.LoadFrom(Path.Combine(PartBin, "SelroLia.Model.Technology.dll"));
-
-        [Fact]
-        public void TheComputationsFactory_MakesTheComputationsReferenceKnownToTheModel()
-        {
-            var model = Assembly.LoadFrom(Path.Combine(PartBin, "SelroLia.DOCs.Model.dll"));
-            var referenceType = Technology.GetType("SelroLia.Model.Technology.References.Computations.ComputationsReference", true);
-            var referenceId = (Guid)referenceType.GetField("ReferenceGuid").GetValue(null);
-            var getReferenceType = model.GetType("SelroLia.DOCs.Model.Internal.ReferenceManager", true)
-                .GetMethod("GetReferenceType", BindingFlags.Public | BindingFlags.Static);
-
-            var factory = Activator.CreateInstance(referenceType.GetNestedType("Factory"), nonPublic: true);
-            model.GetType("SelroLia.DOCs.Model.ReferenceCatalog", true)
-                .GetMethod("RegisterSpecialReference", new[] { typeof(Guid), model.GetType("SelroLia.DOCs.Model.SpecialReferenceFactory", true) })
-                .Invoke(null, new[] { referenceId, factory });
-
-            Assert.Same(referenceType, getReferenceType.Invoke(null, new object[] { referenceId }));
-        }
+        // The copies the session's plug-in loader uses (a second copy of the library in the process
+        // would give the system session's macros types of the other copy).
+        static Assembly Technology => typeof(SelroLia.Model.Technology.PluginLibrary).Assembly;
 
         // The flowchart's context variables of the library (RegisterPlugin adds them to 050's
         // variable manager after registering the references, which needs a session): the manager
@@ -44,7 +21,7 @@ namespace SelroLia.DOCs.Tests.Part082
         [Fact]
         public void TheContextVariables_BecomeKnownToTheFlowchart()
         {
-            var model = Assembly.LoadFrom(Path.Combine(PartBin, "SelroLia.DOCs.Model.dll"));
+            var model = typeof(SelroLia.DOCs.Model.ServerConnection).Assembly;
             var variables = Technology.GetType("SelroLia.Model.Technology.Macros.Flowchart.Classes.ContextVariables", true)
                 .GetProperty("Variables").GetValue(null);
             var manager = model.GetType("SelroLia.DOCs.Model.Macros.Flowchart.Managers.EmbedVariableManager", true)

@@ -13,7 +13,7 @@ namespace SelroLia.DOCs.Tests.Part082
     // (ApplicationsManager.LoadApplication: the model's AssemblyLoader on the application's file):
     // RegisterPlugin asks the session's catalog for the process, equipment, computations and elements
     // references and registers the factories of those it finds, then the references it keys by
-    // their fixed ids (the setup's database holds no technological process reference).
+    // their fixed ids.
     public class TechnologyPluginTests : IClassFixture<SessionRulesTests.SystemSession>
     {
         [Fact]

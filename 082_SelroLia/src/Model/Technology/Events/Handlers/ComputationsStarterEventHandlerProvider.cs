@@ -33,7 +33,7 @@ namespace SelroLia.Model.Technology.Events.Handlers
         public object Run(MacroContext context, string entryPoint, params object[] args)
         {
             ComputationsReference handlers = context.Connection.CreateReference<ComputationsReference>();
-            if (handlers.Find(entryPoint) is ComputationObject handler)
+            if (Guid.TryParse(entryPoint, out var guid) && handlers.Find(guid) is ComputationObject handler)
             {
                 return handler.Run(context);
             }
