@@ -144,7 +144,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 		public static void ResetSequences(DatabaseGateway database, List<SequenceInfo> sequences)
 		{
-			ResetSequences(database, sequences, (DatabaseGateway x, SequenceInfo y) => { SequencesManager.ResetSequence(x, y, false); });
+			// The maximum is read again past the highest value (max + 1), as a reset by name does: the
+			// lag check's maximum is the highest value itself, where a restart would repeat it.
+			ResetSequences(database, sequences, (DatabaseGateway x, SequenceInfo y) => { SequencesManager.ResetSequence(x, y, true); });
 		}
 
 		public static void ResetSequences(DatabaseGateway database, List<string> sequences)

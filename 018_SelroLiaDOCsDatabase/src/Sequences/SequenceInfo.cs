@@ -44,9 +44,11 @@ namespace SelroLia.DOCs.Database.Sequences
 		/// <summary>
 		/// The sequence lags behind its columns: a known column maximum (not 0) that the last
 		/// value has not reached yet, so the next values could collide with existing rows. For a
-		/// descending sequence the comparison is reversed.
+		/// descending sequence the comparison is reversed. A maximum equal to MinValue, where
+		/// SequencesInfoReader.CalcMaxColumnValues starts, means no column holds a value past it
+		/// (an empty table), even for a sequence never called (last value 0).
 		/// </summary>
-		public bool IsLagged => MaxColumnValue != 0 && (Increment < 0 ? LastValue > MaxColumnValue : LastValue < MaxColumnValue);
+		public bool IsLagged => MaxColumnValue != 0 && MaxColumnValue != MinValue && (Increment < 0 ? LastValue > MaxColumnValue : LastValue < MaxColumnValue);
 
 		/// <summary>
 		/// Имя первой таблицы последовательности.

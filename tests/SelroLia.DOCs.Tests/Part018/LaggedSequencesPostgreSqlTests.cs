@@ -3,6 +3,7 @@ using System.Linq;
 using Npgsql;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Sequences;
+using SelroLia.DOCs.ServerSetup.Actions;
 using Xunit;
 using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
 
@@ -10,8 +11,8 @@ namespace SelroLia.DOCs.Tests.Part018
 {
     /// <summary>
     /// The rule the setup's sequence reset rests on: a sequence lags only when its last value is
-    /// below the largest key its table holds. A sequence that handed out every key is left alone
-    /// (resetting it would restart it at the table's maximum and repeat that key).
+    /// below the largest key its table holds. A sequence that handed out every key is left alone;
+    /// a lagging one is restarted past the largest key (at it, the next insert would repeat it).
     /// </summary>
     public class LaggedSequencesPostgreSqlTests
     {
@@ -41,6 +42,10 @@ namespace SelroLia.DOCs.Tests.Part018
                     SequencesInfoReader.CalcMaxColumnValues(database, behind);
                     Assert.Equal(10L, behind.Single().MaxColumnValue);
                     Assert.True(behind.Single().IsLagged);
+
+                    // The update run's reset restarts it past that key.
+                    ResetSequencesAction.ResetSequences(database, behind);
+                    Assert.Equal(11L, database.ExecuteScalar("SELECT nextval('dbo.\"SQ_Items\"')"));
                 }
             }
             finally

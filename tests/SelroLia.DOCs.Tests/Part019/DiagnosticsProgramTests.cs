@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using SelroLia.DOCs.Tests.Helpers;
 using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
@@ -71,8 +72,7 @@ namespace SelroLia.DOCs.Tests.Part019
         // no error (the system columns its groups name, the simple hierarchies' parents, the typed
         // tables' owners are there) and the run goes on to its end. Reference files and cycles in
         // complex hierarchies stop with their reason (no Files reference; hierarchy columns of
-        // another version); the lagged-sequences and foreign-key findings are the database's
-        // structure (README).
+        // another version); the foreign-key findings are the database's structure (README).
         [Fact]
         public void TheTemplatesWholeCheckListRunsToItsEndWithoutFalseErrors()
         {
@@ -89,7 +89,12 @@ namespace SelroLia.DOCs.Tests.Part019
                 {
                     if (section.StartsWith("Reference files") || section.StartsWith("Cycles in complex hierarchy"))
                         Assert.True(section.Contains("Проверка не выполнена") && (section.Contains("'Files'") || section.Contains("IdentifierNumber")), section);
-                    else if (!section.StartsWith("Lagged sequences") && !section.StartsWith("Indexing of foreign keys"))
+                    else if (section.StartsWith("Lagged sequences"))
+                        // No empty table's sequence: only the two tables whose ids the users'
+                        // import numbers itself while their sequences stay unused (README).
+                        Assert.Equal(new[] { "SQ_UserParameters", "SQ_UsersHierarchy" },
+                            Regex.Matches(section, "Последовательность '(\\w+)'").Cast<Match>().Select(m => m.Groups[1].Value).OrderBy(n => n, StringComparer.Ordinal));
+                    else if (!section.StartsWith("Indexing of foreign keys"))
                         Assert.True(section.Contains("Ошибок не найдено") && section.Contains("Проверка завершена"), section);
                 }
             }

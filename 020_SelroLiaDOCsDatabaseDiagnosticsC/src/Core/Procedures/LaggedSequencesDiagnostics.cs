@@ -97,8 +97,10 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 
 		protected virtual void CalcMaxColumnValues(DatabaseDiagnosticsContext context, List<SequenceInfo> allSequences)
 		{
-			// Overridable so a server type can compute the column maxima differently.
-			SequencesInfoReader.CalcMaxColumnValues(context.DatabaseInfo.Database, allSequences, false);
+			// Overridable so a server type can compute the column maxima differently. The maxima are
+			// read in a session of their own, as the context's other reads are.
+			using (context.DatabaseInfo.Database.CreateSession())
+				SequencesInfoReader.CalcMaxColumnValues(context.DatabaseInfo.Database, allSequences, false);
 		}
 
 		internal void SetLaggedSequencesData(List<IQueryResultRecord> laggedSequences)
