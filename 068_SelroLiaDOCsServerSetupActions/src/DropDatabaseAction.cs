@@ -45,7 +45,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			// A false result means the target is not a database, and this is raised as an error.
 			if (!_database.DropDatabase(_executeProcessLoggers))
-				throw new InvalidOperationException(string.Format(Strings.Texts.IsNotADatabase, _database.Database.DatabaseName));
+				throw new InvalidOperationException(string.Format(Strings.Texts.IsNotADatabase, _database.Database.DatabaseName, AppInfo.ProductName));
 		}
 
 		public override string ActionComment => string.Format(Strings.Texts.DropDatabase, _database.DatabaseName);
