@@ -86,6 +86,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.SetShowIndexExistsAssert(false);
 			batch.AddQuery(builder);
 
+			// An objects list's foreign key is its MasterId (BuildLinkForeingKeyQuery), which gets an
+			// index of its own.
+			if (group.GroupType == ParameterGroupType.TableOneToMany)
+			{
+				builder = CreateIndexQueryBuilder.Create(group, SystemFields.MasterId, databaseGateway)
+					.SetShowIndexExistsAssert(false);
+				batch.AddQuery(builder);
+			}
+
 			// MasterMaster groups are not involved here; only MasterLink gets the composite index
 			// over Master, view and version.
 			if (group.GroupType == ParameterGroupType.Link)

@@ -72,7 +72,7 @@ namespace SelroLia.DOCs.Tests.Part019
         // no error (the system columns its groups name, the simple hierarchies' parents, the typed
         // tables' owners are there) and the run goes on to its end. Reference files and cycles in
         // complex hierarchies stop with their reason (no Files reference; hierarchy columns of
-        // another version); the foreign-key findings are the database's structure (README).
+        // another version); an objects list's foreign key has its index.
         [Fact]
         public void TheTemplatesWholeCheckListRunsToItsEndWithoutFalseErrors()
         {
@@ -94,7 +94,7 @@ namespace SelroLia.DOCs.Tests.Part019
                         // import numbers itself while their sequences stay unused (README).
                         Assert.Equal(new[] { "SQ_UserParameters", "SQ_UsersHierarchy" },
                             Regex.Matches(section, "Последовательность '(\\w+)'").Cast<Match>().Select(m => m.Groups[1].Value).OrderBy(n => n, StringComparer.Ordinal));
-                    else if (!section.StartsWith("Indexing of foreign keys"))
+                    else
                         Assert.True(section.Contains("Ошибок не найдено") && section.Contains("Проверка завершена"), section);
                 }
             }

@@ -7,7 +7,9 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraWizard;
 using Npgsql;
 using SelroLia.DOCs.Common;
+using SelroLia.DOCs.Common.Helpers;
 using SelroLia.DOCs.DatabaseToolkit;
+using SelroLia.DOCs.ServerConfig;
 using SelroLia.DOCs.ServerSetup.Setup;
 using SelroLia.DOCs.Tests.Helpers;
 using Xunit;
@@ -81,7 +83,8 @@ namespace SelroLia.DOCs.Tests.Part067
                 return true;
             };
 
-            Drive(wizard, messages,
+            // The servers' settings files the setup writes are put back afterwards.
+            SetupConsole.Restoring(new string[0], () => Drive(wizard, messages,
                 ClickNextOn("_wpWelcome", () =>
                 {
                     Assert.True(Find<CheckEdit>(wizard, "_wSetupDatabaseCheck").Checked);
@@ -134,7 +137,7 @@ namespace SelroLia.DOCs.Tests.Part067
                     output = Find<ListBoxControl>(wizard, "_pOutput").Items.Cast<object>().Select(o => o.ToString()).ToList();
                     next.PerformClick();
                     return true;
-                });
+                }));
 
             Assert.Equal(new[] { Texts.ForbidEmptyDBName }, messages);
             Assert.Equal(2, seen.Count(p => p == "_wpDatabase"));
@@ -147,6 +150,34 @@ namespace SelroLia.DOCs.Tests.Part067
                 Assert.Equal(FormatVersion.Database, info.DatabaseVersion);
             }
             Assert.True(wizard.IsDisposed);
+        }
+
+        // Without a settings file (the instance finder, 047, starts the host so, from the server's
+        // folder) the host opens the wizard through the factory's registry start with no key: its
+        // pages show the installed application server's own settings file (its database and port).
+        [Fact]
+        public void WithoutASettingsFileThePagesShowTheInstalledServersSettings()
+        {
+            using (new SettingsFileScope("ApplicationServerService.config", PathHelper.AppDataFolderType.Local))
+            {
+                new ServerConfiguration { Database = "installed_docs", Port = 21400 }.Save();
+                var wizard = (Form)MainFormFactory.CreateFromRegistry(null, string.Empty);
+                var pages = Find<WizardControl>(wizard, "_wizardControl");
+
+                // Cancel asks whether to leave the setup: Yes.
+                WizardDriver.Drive(wizard, () =>
+                {
+                    foreach (var message in Application.OpenForms.OfType<XtraMessageBoxForm>().ToArray())
+                        message.DialogResult = DialogResult.Yes;
+                }, () =>
+                {
+                    Assert.Equal("installed_docs", Find<ComboBoxEdit>(wizard, "_dbDatabaseSelect").Text);
+                    Assert.Equal("21400", Find<SpinEdit>(wizard, "_asPortEdit").Text);
+                    pages.Controls.OfType<Button>().Single(b => b.Text == pages.CancelText).PerformClick();
+                    return true;
+                });
+                Assert.True(wizard.IsDisposed);
+            }
         }
     }
 }
