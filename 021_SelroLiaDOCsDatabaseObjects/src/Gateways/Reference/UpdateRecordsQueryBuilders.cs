@@ -344,9 +344,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 						IEnumerable<Guid> objectIds = linkedObjects.Select(x => x.Key.Guid);
 						SelectQueryBuilder builder = SelectQueryBuilder.Create(group, database)
-							.AddFields(SystemFields.VersionGUID, SystemFields.Id)
+							.AddFields(SystemFields.ObjectGuid, SystemFields.Id)
 							.WithTerm(SystemFields.MasterId, OperationType.Equal, id, LogicalOperatorType.And)
-							.WithOneOfTerm(SystemFields.VersionGUID, objectIds, LogicalOperatorType.And);
+							.WithOneOfTerm(SystemFields.ObjectGuid, objectIds, LogicalOperatorType.And);
 						builder.EncryptionSupported = encryptionSupported;
 						QueryTermsManager.AddUpdateTerms(referenceGateway, importContext, builder);
 						// Maps the version GUID of each sub-row already stored under this master

@@ -130,7 +130,9 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 					else
 						_object.OnChanging();
 
-					( (ParameterObjectValue)parameterValue ).Parameter.Value = value?.Value;
+					// A value from the macro's domain is a proxy, read through IProxyValue as AccessorManager
+					// reads one (Mono runs a non-virtual getter on the proxy itself and reads no value).
+					( (ParameterObjectValue)parameterValue ).Parameter.Value = ( (IProxyValue)value )?.GetRealValue();
 				}
 			}
 		}
