@@ -130,9 +130,9 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 					else
 						_object.OnChanging();
 
-					// A value from the macro's domain is a proxy, read through IProxyValue as AccessorManager
-					// reads one (Mono runs a non-virtual getter on the proxy itself and reads no value).
-					( (ParameterObjectValue)parameterValue ).Parameter.Value = ( (IProxyValue)value )?.GetRealValue();
+					// A value from the macro's domain is a proxy, read through AccessorManager (Mono runs a
+					// non-virtual getter on the proxy itself and reads no value).
+					( (ParameterObjectValue)parameterValue ).Parameter.Value = Types.Helpers.AccessorManager.GetRealValue(value);
 				}
 			}
 		}
