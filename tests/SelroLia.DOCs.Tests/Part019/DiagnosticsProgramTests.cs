@@ -13,9 +13,9 @@ namespace SelroLia.DOCs.Tests.Part019
     // its settings written by "new", then "info" and "go".
     public class DiagnosticsProgramTests
     {
-        // The checks that run on the setup console's database (README: the reference-files and
-        // complex-hierarchy checks need what that database lacks), by their settings name and
-        // the description the report shows.
+        // The checks that run on the setup console's database (README: the reference-files check
+        // needs what that database lacks), by their settings name and the description the report
+        // shows.
         static readonly (string Type, string Description)[] Checks =
         {
             ("SystemTablesDiagnostics", "System tables"),
@@ -24,6 +24,7 @@ namespace SelroLia.DOCs.Tests.Part019
             ("TableNamesDiagnostics", "Table names"),
             ("ReferencesLinkedObjectsDiagnostics", "Linked objects of references"),
             ("LinkTableRelationsDiagnostics", "Link table relations"),
+            ("ComplexHierarchyCyclesDiagnostics", "Cycles in complex hierarchy"),
             ("ForeignKeysIndexingDiagnostics", "Indexing of foreign keys"),
         };
 
@@ -70,9 +71,9 @@ namespace SelroLia.DOCs.Tests.Part019
 
         // Every check the template lists, in its order, on the setup's database: each one reports
         // no error (the system columns its groups name, the simple hierarchies' parents, the typed
-        // tables' owners are there) and the run goes on to its end. Reference files and cycles in
-        // complex hierarchies stop with their reason (no Files reference; hierarchy columns of
-        // another version); an objects list's foreign key has its index.
+        // tables' owners are there, the complex hierarchies have no cycle) and the run goes on to
+        // its end. Reference files stops with its reason (no Files reference); an objects list's
+        // foreign key has its index.
         [Fact]
         public void TheTemplatesWholeCheckListRunsToItsEndWithoutFalseErrors()
         {
@@ -87,8 +88,8 @@ namespace SelroLia.DOCs.Tests.Part019
                 Assert.Equal(XDocument.Load(settings).Root.Element("DiagnosticProcedures").Elements("Diagnostics").Count(), sections.Count);
                 foreach (var section in sections)
                 {
-                    if (section.StartsWith("Reference files") || section.StartsWith("Cycles in complex hierarchy"))
-                        Assert.True(section.Contains("Проверка не выполнена") && (section.Contains("'Files'") || section.Contains("IdentifierNumber")), section);
+                    if (section.StartsWith("Reference files"))
+                        Assert.True(section.Contains("Проверка не выполнена") && section.Contains("'Files'"), section);
                     else if (section.StartsWith("Lagged sequences"))
                         // No empty table's sequence: only the two tables whose ids the users'
                         // import numbers itself while their sequences stay unused (README).
@@ -121,6 +122,29 @@ namespace SelroLia.DOCs.Tests.Part019
                 Assert.Contains("Объект 5 группы 'Procedures'", output);
                 Assert.DoesNotContain("Объект 1 группы", output);
                 Assert.Contains("«многие к одному»", output);
+            }
+        }
+
+        [Fact]
+        public void ACycleMadeInAComplexHierarchyIsReportedWithItsObjects()
+        {
+            using (var tool = new ConsoleTool(ConsoleTool.Diagnostics))
+            {
+                var database = tool.CreateProductDatabase();
+                // The setup's users hierarchy: the administrators group (1) holds the system user
+                // (2) and the administrator (3) by links 1 and 2; link 3 puts the group into the
+                // system user.
+                Execute(ServerConnectionString + ";Database=" + database,
+                    "INSERT INTO dbo.\"UsersHierarchy\" (\"Id\", \"ObjectId\", \"ParentId\") VALUES (3, 1, 2)");
+                var settings = WriteSettings(tool, database);
+
+                var (exitCode, output) = tool.Run(settings, "go");
+
+                Assert.True(exitCode == 0, output);
+                Assert.Contains("в сложной иерархии найден цикл", output);
+                Assert.Contains("[1, {23652bb9-627c-41df-a285-876202e69e15}]", output);
+                Assert.Contains("[2, {df7ea1ff-e22c-4152-89e5-1175ca068c8f}]", output);
+                Assert.DoesNotContain("[3, {", output);
             }
         }
 

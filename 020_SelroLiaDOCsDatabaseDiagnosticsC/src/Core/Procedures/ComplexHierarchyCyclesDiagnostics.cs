@@ -69,8 +69,8 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
             }
             catch (QueryExecuteException e)
             {
-                // A hierarchy table without the columns this check reads (IdentifierNumber,
-                // Pk_Master) stops the check with the server's reason, and the run goes on.
+                // A hierarchy table without the columns this check reads (ObjectId, ParentId,
+                // Deleted) stops the check with the server's reason, and the run goes on.
                 context.DiagnosticsFailMessage = e.Message;
                 throw new DatabaseDiagnosticsException(e.Message, e);
             }
@@ -245,7 +245,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                                     }
 
                                     // An object's children are found by using its id as the
-                                    // Pk_Master key. An object with no entry is a leaf and is
+                                    // ParentId key. An object with no entry is a leaf and is
                                     // finished at once.
                                     if (data.ContainsKey(currentId))
                                     {
@@ -338,8 +338,8 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
         }
 
         /// <summary>
-        /// Groups rows by Pk_Master. Each list holds (IdentifierNumber, TableRow_Pk) pairs in query
-        /// order.
+        /// Groups rows by ParentId. Each list holds (Id, Id) pairs in query order: an object's id is
+        /// also its row's key.
         /// </summary>
         private static SortedDictionary<int, List<ObjectIdAndPk>> GetPreparedData(DatabaseDiagnosticsContext context, string hierarchyTableName, string masterTableName)
         {
@@ -349,15 +349,15 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 
             for (int i = 0; i < queryResult.Count; i++)
             {
-                int keyPk = queryResult[i].GetInt32(SystemFields.Pk_Master);
+                int keyPk = queryResult[i].GetInt32(SystemFields.ParentId);
 
                 if (!data.ContainsKey(keyPk))
                 {
                     data[keyPk] = new List<ObjectIdAndPk>();
                 }
 
-                data[keyPk].Add(new ObjectIdAndPk(queryResult[i].GetInt32(SystemFields.IdentifierNumber),
-                    queryResult[i].GetInt32(SystemFields.TableRow_Pk)));
+                data[keyPk].Add(new ObjectIdAndPk(queryResult[i].GetInt32(SystemFields.Id),
+                    queryResult[i].GetInt32(SystemFields.Id)));
             }
 
             return data;
@@ -488,20 +488,21 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
             var naming = context.DatabaseInfo.Database.Naming;
 
             var query = Database.Select.SelectQueryBuilder.Create(naming.GetTableName(masterTableName), context.DatabaseInfo.Database);
-            query.AddFields(masterTableName, new[] { SystemFields.TableRow_Pk, SystemFields.IdentifierNumber, SystemFields.Guid });
+            query.AddFields(masterTableName, new[] { SystemFields.Id, SystemFields.ObjectGuid });
             if (hasName)
             {
                 query.AddField(masterTableName, "Name");
             }
 
             return DatabaseDiagnosticsHelper.GetSelectQueryResultData(query)
-                .Where(record => pks.Contains(record.GetInt32(SystemFields.TableRow_Pk)))
+                .Where(record => pks.Contains(record.GetInt32(SystemFields.Id)))
                 .ToDictionary(
-                    record => record.GetInt32(SystemFields.TableRow_Pk),
+                    record => record.GetInt32(SystemFields.Id),
                     record => new ExtendedGuidKey(
-                        record.GetInt32(SystemFields.IdentifierNumber),
-                        ValuesHelper.Convert(record.GetValue(SystemFields.Guid), Guid.Empty),
-                        hasName ? record.GetString("Name") : string.Empty));
+                        record.GetInt32(SystemFields.Id),
+                        ValuesHelper.Convert(record.GetValue(SystemFields.ObjectGuid), Guid.Empty),
+                        // The name as its value's text: the Users' Name column holds a Guid.
+                        hasName ? Convert.ToString(record["Name"]) : string.Empty));
         }
 
         private static Database.Select.SelectQueryBuilder GetQuery(DatabaseDiagnosticsContext context, string hierarchyTableName, string masterTableName)
@@ -518,29 +519,30 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 
             // Grouping on both fields turns repeated (id, master) rows into one row. This stops
             // duplicate children from being walked twice.
-            selectQuery.AddFields(hierarchyTableName, new[] { SystemFields.IdentifierNumber, SystemFields.Pk_Master })
-                .AddGroup(SystemFields.IdentifierNumber) // Remove duplicates.
-                .AddGroup(SystemFields.Pk_Master);
+            selectQuery.AddFields(hierarchyTableName, new[] { SystemFields.ObjectId, SystemFields.ParentId })
+                .AddGroup(SystemFields.ObjectId) // Remove duplicates.
+                .AddGroup(SystemFields.ParentId);
 
-            // Only current rows that are not in development count as hierarchy links.
-            selectQuery.Where.AddTermEquals(hierarchyTableName, SystemFields.FlagActual, 1);
-            selectQuery.Where.AddTermEquals(hierarchyTableName, SystemFields.FlagInDevelopment, 0);
+            // Only links not deleted count as hierarchy links, as for the hierarchy's readers.
+            selectQuery.Where.AddTermEquals(hierarchyTableName, SystemFields.Deleted, 0);
 
             var query = Database.Select.SelectQueryBuilder.Create(naming.GetTableName(masterTableName), context.DatabaseInfo.Database);
 
-            query.AddFields(anonymousHierarchyTableName, new[] { SystemFields.Pk_Master, SystemFields.IdentifierNumber })
-                .AddFields(masterTableName, new[] { SystemFields.TableRow_Pk })
-                .AddOrder(SystemFields.Pk_Master);
+            // The object's id is the master row's: a root object has no link row, and its id read
+            // from the link would be null, taken as 0.
+            query.AddFields(anonymousHierarchyTableName, new[] { SystemFields.ParentId })
+                .AddFields(masterTableName, new[] { SystemFields.Id })
+                .AddOrder(SystemFields.ParentId);
 
             // A left outer join keeps every master row even when it has no matching hierarchy row.
             var join = query.AddJoinQuery(selectQuery, anonymousHierarchyTableName, Database.Select.JoinType.LeftOuter);
 
-            join.On.AddTermEquals(anonymousHierarchyTableName, SystemFields.IdentifierNumber, masterTableName, SystemFields.IdentifierNumber);
+            join.On.AddTermEquals(anonymousHierarchyTableName, SystemFields.ObjectId, masterTableName, SystemFields.Id);
 
             // These terms sit in the join condition, not in WHERE. They limit which master rows
             // can match but do not drop master rows.
-            join.On.AddTermEquals(masterTableName, SystemFields.FlagActual, 1);
-            join.On.AddTermEquals(masterTableName, SystemFields.FlagInDevelopment, 0);
+            join.On.AddTermEquals(masterTableName, SystemFields.IsActualVersion, 1);
+            join.On.AddTermEquals(masterTableName, SystemFields.IsDeleted, 0);
 
             return query;
         }
