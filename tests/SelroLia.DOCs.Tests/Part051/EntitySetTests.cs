@@ -19,7 +19,8 @@ namespace SelroLia.DOCs.Tests.Part051
 
         // EntitySet.Find on the setup's Users reference builds an entity for each of its objects,
         // with its id and class: the administrators group (class Group) and the administrator and
-        // the system user in it (class User).
+        // the system user in it (class User), each user shown by its name (the group's default
+        // visible parameter, FullName).
         [Fact]
         public void FindOnTheUsersReferenceReturnsItsObjects()
         {
@@ -29,6 +30,7 @@ namespace SelroLia.DOCs.Tests.Part051
 
             Assert.Contains(entities, e => e.Id == _connection.ClientView.UserId);
             Assert.Equal(new[] { Group, User, User }, entities.Select(e => e.Class.Guid));
+            Assert.Equal(new[] { "System", "Administrator" }, entities.Skip(1).Select(e => e.ToString()));
         }
     }
 }
