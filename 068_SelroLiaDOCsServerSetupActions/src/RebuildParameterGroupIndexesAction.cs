@@ -558,6 +558,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		private void CreateFilesNA01(ParameterGroupsGateway parameterGroupsGateway, ParametersGateway parametersGateway)
 		{
 			var parameterGroup = parameterGroupsGateway.GetParameterGroup(SystemParameterGroups.Files, false);
+			// The owner and nomenclature type columns are another version's: a Files table without them gets no such index.
+			if (parameterGroup == null || !_columnsCache.CheckColumnExists(Database, parameterGroup.TableName, SystemFields.ObjOwner))
+				return;
+
 			var includeList = new List<SystemFields> { SystemFields.ID, SystemFields.ObjVersion, SystemFields.ObjDeleted, SystemFields.ObjVerDate, SystemFields.ObjCreateDate, SystemFields.ModificationNumber, SystemFields.LastProcessRunningStage }
 				.Select(x => x.EnumToString()).ToList();
 
@@ -606,6 +610,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		private void CreateFilesOptA05(ParameterGroupsGateway parameterGroupsGateway)
 		{
 			var parameterGroup = parameterGroupsGateway.GetParameterGroup(SystemParameterGroups.Files, false);
+			// ParentStructure is another version's column: a Files table without it gets no such index.
+			if (parameterGroup == null || !_columnsCache.CheckColumnExists(Database, parameterGroup.TableName, SystemFields.ParentStructure))
+				return;
+
 			var includeFieldsList = new List<SystemFields>(1);
 
 			if (DatabaseServer == DatabaseServerType.PostgreSql)

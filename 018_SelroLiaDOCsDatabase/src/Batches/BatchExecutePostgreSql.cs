@@ -24,9 +24,13 @@ namespace SelroLia.DOCs.Database.Batches
 
                 if (batchQuery.ReturnIdentity || batchQuery.ContainsIdentityDependentQueries)
                 {
-                    // The return value is ignored. lastval() is asked for only if the query left
-                    // Key empty or below 1.
-                    batchQuery.Query.ExecuteInt();
+                    // The return value is ignored (a query that returns no data, an insert whose
+                    // identity only its dependents take, is executed as such). lastval() is asked
+                    // for only if the query left Key empty or below 1.
+                    if (batchQuery.Query.ReturnRecordset)
+                        batchQuery.Query.ExecuteInt();
+                    else
+                        batchQuery.Query.ExecuteNonQuery(isolationLevel: System.Data.IsolationLevel.Unspecified);
                     if (batchQuery.Key == null || batchQuery.Key.Id < 1)
                     {
                         // In PostgreSQL, lastval() returns the value last produced by nextval in

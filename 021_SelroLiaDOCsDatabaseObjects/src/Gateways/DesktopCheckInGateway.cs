@@ -144,7 +144,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				{
 					int deletedRowsCount = 0;
 					ServerRequest.Execute(
-						() => { return deletedRowsCount = batchQuery.Query.ExecuteNonQuery(); },
+						() => { return deletedRowsCount = batchQuery.Query.ExecuteNonQuery(true); },
 						RequestHandler.Retry(desktopDeleteDatabase, 4, 4000));
 					affectedRowsCount += deletedRowsCount;
 				}
@@ -573,10 +573,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									.WithOneOfTerm(parameterGroup, SystemFields.ObjectID, objectIdsPart)
 									.WithOneOfTerm(parameterGroup, SystemFields.ErrorState, ReferenceDataObject.ErrorStates);
 								var desktopJoin = desktopVersionsSelect.AddJoin<SystemTables>(SystemTables.Desktop, "d", JoinType.Inner, false);
-								desktopJoin.On.AddTerm(parameterGroup, SystemFields.ObjectPK, OperationType.Equal, "d", Fields.Desktop.ObjectPK);
+								desktopJoin.On.AddTerm(parameterGroup, SystemFields.Key, OperationType.Equal, "d", Fields.Desktop.ObjectPK);
 								desktopJoin.On.AddTerm(parameterGroup, SystemFields.ClientViewID, OperationType.Equal, "d", Fields.Desktop.ClientViewID);
 
-								if (desktopVersionsSelect.ExecuteScalar() != null)
+								// In a session of its own on that connection.
+								if (desktopVersionsSelect.ExecuteScalar(true) != null)
 								{
 									throw Fault.Build(FaultType.ObjectAlreadyPlacedInTheDesktop);
 								}
@@ -586,7 +587,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							// the row is moved out of the workspace by setting ClientViewID to 0.
 							var updateCheckedInData = UpdateQueryBuilder.Create(parameterGroup, cloneDatabase)
 								.SetQueryName("16572B04-B0F2-4F51-908C-7495ED3A2984")
-								.SetFieldValue(SystemFields.ActualVersion, SysFunc.SwapFlag(Field(SystemFields.ActualVersion), "1"))
+								.SetFieldValue(SystemFields.IsActualVersion, SysFunc.SwapFlag(Field(SystemFields.IsActualVersion), "1"))
 								.AddFieldFlag(SystemFields.ErrorState, 1)
 							;
 							if (filterByClientViewId)
@@ -648,10 +649,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 										.SetFieldValue(Fields.ChangelistObjects.ObjectID, SystemFields.ObjectID)
 										.SetFieldValue(Fields.ChangelistObjects.ObjectVersion, SystemFields.Version)
 										.SetFieldValue(Fields.ChangelistObjects.SourceVersion, SystemFields.SourceVersion)
-										.SetFieldValue(Fields.ChangelistObjects.Deleted, SystemFields.Deleted);
+										.SetFieldValue(Fields.ChangelistObjects.Deleted, SystemFields.IsDeleted);
 
 								insertChangelistObjectsData.Select.WithNoLock()
-									.WithOneOfTerm(SystemFields.ObjectID, objectIdsPart).WithTerm(SystemFields.ActualVersion, OperationType.NotEqual, 0);
+									.WithOneOfTerm(SystemFields.ObjectID, objectIdsPart).WithTerm(SystemFields.IsActualVersion, OperationType.NotEqual, 0);
 
 								checkInGroupBatch.AddQuery(insertChangelistObjectsData);
 							}
@@ -689,7 +690,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								var objectPkBlock = new TermBlock(query, String.Empty, String.Empty);
 								objectPkBlock.AddTerm(selectFlagWhen, OperationType.Equal, 4);
 								objectPkBlock.AddOneOfTerm(SystemFields.ObjectID, objectIdsPart);
-								objectPkBlock.AddTerm(SystemFields.ActualVersion, OperationType.NotEqual, 0);
+								objectPkBlock.AddTerm(SystemFields.IsActualVersion, OperationType.NotEqual, 0);
 
 								var fieldCaseWhen = CaseFieldBuilder.BuildTemplate(query, string.Empty)
 									.When(termBlock, false).Then(selectFlagWhen, false)
@@ -715,7 +716,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 							// Each pair names the key column and the WHERE block to be narrowed
 							// later to the confirmed primary keys.
-							privList.Add((SystemFields.ObjectPK.EnumToString(), clearErrorState));
+							privList.Add((Field(SystemFields.Key), clearErrorState));
 
 							var clearErrorStateBatchQuery = clearErrorStateBatch.AddQuery(query);
 
@@ -734,7 +735,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 							var deleteBatchQuery = desktopDeleteBatch.AddQuery(deleteQuery);
 
-							privList.Add((Fields.Desktop.ObjectPK.EnumToString(), deleteQuery.Where));
+							privList.Add((deleteQuery.Field(Fields.Desktop.ObjectPK), deleteQuery.Where));
 							allDeletedQueriesInfo.Add((clearErrorStateBatchQuery, deleteBatchQuery, privList));
 
 							AccessCache.Instance.ClearAccessRights();
@@ -829,7 +830,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							if (checkInRowsCount > 0)
 							{
 								var selectQuery = BuildDesktopObjectsSelect(cloneDatabase, parameterGroup, addedPart);
-								var desktopObjIds = selectQuery.Get<List<int>>();
+								var desktopObjIds = selectQuery.Get<List<int>>(true);
 
 								if (desktopObjIds.Count > 0)
 								{
@@ -1228,8 +1229,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			IReadOnlyCollection<int> objectIds)
 		{
 			return SelectQueryBuilder.Create(parameterGroup, database).SetQueryName("4488AF88-CEBE-4B46-9CA7-8991C29881BD").WithContext()
-				.AddField(SystemFields.ObjectPK).WithOneOfTerm(SystemFields.ErrorState, ReferenceDataObject.ErrorStates)
-				.WithOneOfTerm(SystemFields.ObjectID, objectIds).WithTerm(SystemFields.ActualVersion, OperationType.NotEqual, 0);
+				.AddField(SystemFields.Key).WithOneOfTerm(SystemFields.ErrorState, ReferenceDataObject.ErrorStates)
+				.WithOneOfTerm(SystemFields.ObjectID, objectIds).WithTerm(SystemFields.IsActualVersion, OperationType.NotEqual, 0);
 		}
 
 		private void UpdateHierarchyLinksState(

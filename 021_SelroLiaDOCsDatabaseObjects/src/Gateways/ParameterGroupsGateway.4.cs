@@ -654,6 +654,10 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
             // has here).
             intFields.AddRange(new[] { SystemFields.ForRecycleBin, SystemFields.VersionId });
             table.AddField(SystemFields.RelevanceId, ParameterTypeId.Int, -1, false, "1");
+
+            // A desktop's rows: the error flags and the source version the check-in reads and writes.
+            if (group.SupportsDesktop)
+                intFields.AddRange(new[] { SystemFields.ErrorState, SystemFields.SourceVersion });
         }
 
         // An objects list's rows: the master record the record writer ties each to, the state and

@@ -27,7 +27,9 @@ namespace SelroLia.DOCs.Tests.Part019
             ("ForeignKeysIndexingDiagnostics", "Indexing of foreign keys"),
         };
 
-        static string WriteSettings(ConsoleTool tool, string database, bool wholeTemplate = false)
+        // The settings for the database: the checks above, the template's whole list, or the
+        // checks named.
+        internal static string WriteSettings(ConsoleTool tool, string database, bool wholeTemplate = false, params string[] checks)
         {
             var path = Path.Combine(tool.Folder, "diagnostics.xml");
             var (exitCode, output) = tool.Run(path, "new");
@@ -44,7 +46,7 @@ namespace SelroLia.DOCs.Tests.Part019
             target.SetAttributeValue("databasepassword", "postgres");
             if (!wholeTemplate)
                 settings.Root.Element("DiagnosticProcedures").Elements("Diagnostics")
-                    .Where(x => !Checks.Any(c => c.Type == (string)x.Attribute("type"))).Remove();
+                    .Where(x => !(checks.Length > 0 ? checks : Checks.Select(c => c.Type)).Contains((string)x.Attribute("type"))).Remove();
             settings.Save(path);
             return path;
         }
@@ -70,8 +72,8 @@ namespace SelroLia.DOCs.Tests.Part019
 
         // Every check the template lists, in its order, on the setup's database: each one reports
         // no error (the system columns its groups name, the simple hierarchies' parents, the typed
-        // tables' owners are there) and the run goes on to its end. Reference files and cycles in
-        // complex hierarchies stop with their reason (no Files reference; hierarchy columns of
+        // tables' owners are there, the Files reference is there) and the run goes on to
+        // its end. Cycles in complex hierarchies stop with their reason (hierarchy columns of
         // another version); an objects list's foreign key has its index.
         [Fact]
         public void TheTemplatesWholeCheckListRunsToItsEndWithoutFalseErrors()
@@ -87,8 +89,8 @@ namespace SelroLia.DOCs.Tests.Part019
                 Assert.Equal(XDocument.Load(settings).Root.Element("DiagnosticProcedures").Elements("Diagnostics").Count(), sections.Count);
                 foreach (var section in sections)
                 {
-                    if (section.StartsWith("Reference files") || section.StartsWith("Cycles in complex hierarchy"))
-                        Assert.True(section.Contains("Проверка не выполнена") && (section.Contains("'Files'") || section.Contains("IdentifierNumber")), section);
+                    if (section.StartsWith("Cycles in complex hierarchy"))
+                        Assert.True(section.Contains("Проверка не выполнена") && section.Contains("IdentifierNumber"), section);
                     else if (section.StartsWith("Lagged sequences"))
                         // No empty table's sequence: only the two tables whose ids the users'
                         // import numbers itself while their sequences stay unused (README).

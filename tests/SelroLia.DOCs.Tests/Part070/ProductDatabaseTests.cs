@@ -43,6 +43,9 @@ namespace SelroLia.DOCs.Tests.Part070
             Assert.Contains("Users", tables);
             Assert.Contains("UsersHierarchy", tables);
             Assert.Contains("FileServers", tables);
+            // The Files package, after which the create run registers the settings' file storage.
+            Assert.Contains("Files", tables);
+            Assert.Equal(1L, Rows("SELECT count(*) FROM dbo.\"FileServers\"").Single()[0]);
             using (var info = new PostgreSqlDatabaseInfo("127.0.0.1", "postgres", "postgres", _database))
             {
                 Assert.True(info.Exists && info.IsDOCsDatabase);
@@ -65,10 +68,9 @@ namespace SelroLia.DOCs.Tests.Part070
             Assert.True(exitCode == 0, output);
             Assert.Contains(Texts.SetupFinished, output);
             var after = RowCounts(tables);
-            // The update registers the settings' file storage once; only the update history grows.
-            Assert.Equal(1L, after["FileServers"]);
+            // The update rewrites the storage it registered; only the update history grows.
             Assert.True(after["UpdatesHistory"] > before["UpdatesHistory"]);
-            Assert.Empty(tables.Where(t => t != "UpdatesHistory" && t != "FileServers" && before[t] != after[t]));
+            Assert.Empty(tables.Where(t => t != "UpdatesHistory" && before[t] != after[t]));
         }
 
         [Fact]

@@ -59,10 +59,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					.Distinct()
 					.AddField(SystemFields.ParentId)
 					.WithOneOfTerm(SystemFields.Id, ids)
-					.WithTermIf(isDeleted.HasValue, SystemFields.Deleted, _equal, isDeleted.HasValue && isDeleted.Value ? 1 : 0);
+					.WithTermIf(isDeleted.HasValue, SystemFields.IsDeleted, _equal, isDeleted.HasValue && isDeleted.Value ? 1 : 0);
 
 				builder.EncryptionSupported = gateway.EncryptionSupported;
-				var existing = builder.Get<List<int>>();
+				// In a session of its own: the check-in asks outside any session.
+				var existing = builder.Get<List<int>>(true);
 
 				if (!existing.IsNullOrEmpty())
 					result.AddRange(existing);

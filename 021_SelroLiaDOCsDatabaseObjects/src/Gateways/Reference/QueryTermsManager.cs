@@ -543,6 +543,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 {
                     case (OperationType.Equal):
                     case (OperationType.NotEqual):
+                    case (OperationType.IsOneOf):
                         {
                             if (!(term.Second is ValueListOperand valueList))
                                 throw new ArgumentException("The second statement must be a list of values", nameof(term.Second));

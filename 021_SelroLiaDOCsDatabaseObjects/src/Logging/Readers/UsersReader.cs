@@ -51,9 +51,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Readers
                 // name in column 1; the reads below depend on this field order.
                 var query = SelectQueryBuilder.Create(gateway.Naming.GetTableName("Users"), gateway)
                     .First()
-                    .AddField(Fields.Users.s_Guid)
+                    .AddField(SystemFields.ObjectGuid)
                     .AddField(Fields.Users.FullName)
-                    .WithTerm(Fields.Users.s_ObjectID, "=", userId)
+                    .WithTerm(SystemFields.Id, "=", userId)
                     .ExecuteReader();
 
                 // The reader is disposed before the gateway because its using block is nested
