@@ -69,6 +69,8 @@ namespace SelroLia.DOCs.Tests.Part050
                             var found = (FileObject)new FileReference(connection).Find(file.Id);
                             string back = found.GetHeadRevision(Path.Combine(tool.Folder, "back.bin"));
                             Assert.Equal(content, File.ReadAllBytes(back));
+                            // The system user's working folder (machine-wide) goes with the test's database.
+                            Directory.Delete(connection.WorkingFolder, true);
                         }
                         finally
                         {
