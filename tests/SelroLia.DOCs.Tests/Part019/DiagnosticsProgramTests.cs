@@ -13,9 +13,9 @@ namespace SelroLia.DOCs.Tests.Part019
     // its settings written by "new", then "info" and "go".
     public class DiagnosticsProgramTests
     {
-        // The checks that run on the setup console's database (README: the reference-files check
-        // needs what that database lacks), by their settings name and the description the report
-        // shows.
+        // The checks that run on the setup console's database (the reference-files check runs on
+        // files in Part050's FileReferenceTests), by their settings name and the description the
+        // report shows.
         static readonly (string Type, string Description)[] Checks =
         {
             ("SystemTablesDiagnostics", "System tables"),
@@ -28,7 +28,9 @@ namespace SelroLia.DOCs.Tests.Part019
             ("ForeignKeysIndexingDiagnostics", "Indexing of foreign keys"),
         };
 
-        static string WriteSettings(ConsoleTool tool, string database, bool wholeTemplate = false)
+        // The settings for the database: the checks above, the template's whole list, or the
+        // checks named.
+        internal static string WriteSettings(ConsoleTool tool, string database, bool wholeTemplate = false, params string[] checks)
         {
             var path = Path.Combine(tool.Folder, "diagnostics.xml");
             var (exitCode, output) = tool.Run(path, "new");
@@ -45,7 +47,7 @@ namespace SelroLia.DOCs.Tests.Part019
             target.SetAttributeValue("databasepassword", "postgres");
             if (!wholeTemplate)
                 settings.Root.Element("DiagnosticProcedures").Elements("Diagnostics")
-                    .Where(x => !Checks.Any(c => c.Type == (string)x.Attribute("type"))).Remove();
+                    .Where(x => !(checks.Length > 0 ? checks : Checks.Select(c => c.Type)).Contains((string)x.Attribute("type"))).Remove();
             settings.Save(path);
             return path;
         }
@@ -71,9 +73,8 @@ namespace SelroLia.DOCs.Tests.Part019
 
         // Every check the template lists, in its order, on the setup's database: each one reports
         // no error (the system columns its groups name, the simple hierarchies' parents, the typed
-        // tables' owners are there, the complex hierarchies have no cycle) and the run goes on to
-        // its end. Reference files stops with its reason (no Files reference); an objects list's
-        // foreign key has its index.
+        // tables' owners are there, the Files reference is there, the complex hierarchies have no
+        // cycle) and the run goes on to its end; an objects list's foreign key has its index.
         [Fact]
         public void TheTemplatesWholeCheckListRunsToItsEndWithoutFalseErrors()
         {
@@ -88,9 +89,7 @@ namespace SelroLia.DOCs.Tests.Part019
                 Assert.Equal(XDocument.Load(settings).Root.Element("DiagnosticProcedures").Elements("Diagnostics").Count(), sections.Count);
                 foreach (var section in sections)
                 {
-                    if (section.StartsWith("Reference files"))
-                        Assert.True(section.Contains("Проверка не выполнена") && section.Contains("'Files'"), section);
-                    else if (section.StartsWith("Lagged sequences"))
+                    if (section.StartsWith("Lagged sequences"))
                         // No empty table's sequence: only the two tables whose ids the users'
                         // import numbers itself while their sequences stay unused (README).
                         Assert.Equal(new[] { "SQ_UserParameters", "SQ_UsersHierarchy" },
