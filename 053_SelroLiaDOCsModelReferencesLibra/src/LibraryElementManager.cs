@@ -306,11 +306,10 @@ namespace SelroLia.DOCs.Model.References.Libraries
             var masterDataBinding = usageRule.UsageRuleLink;
 
             var resultData = await FindExistObjectAsync(_contextReference, libraryElement, token).ConfigureAwait(false);
-            if (resultData != null)
+            // A result without ResultObject (UpdateExistObject: an object linked to the element in a
+            // reference without a complex hierarchy) goes on to run the rule, as the synchronous path does.
+            if (resultData?.ResultObject != null)
             {
-                // FindExistObjectAsync can return a result without ResultObject, for
-                // UpdateExistObject. Dereferencing it here would then throw
-                // NullReferenceException.
                 var resultObject = resultData.ResultObject.ReferenceObject;
                 if (resultObject.IsInRecycleBin)
                 {
@@ -873,7 +872,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
                         // it the linked objects list can be empty, and an existing linked record
                         // would be missed.
                         await RelationTree.FillAsync(libraryElement, loadSettings, true, false, token).ConfigureAwait(false);
-                        var linkedObject = (await libraryElement.GetObjectsAsync(libLink.LinkGroup.Guid, token).ConfigureAwait(false)).Find(ro => ro.Reference == contextReference);
+                        var linkedObject = (await libraryElement.GetObjectsAsync(libLink.LinkGroup.Guid, token).ConfigureAwait(false)).Find(ro => ro.Reference.ParameterGroup == contextReference.ParameterGroup);
                         if (linkedObject != null)
                         {
                             // For non-complex hierarchies the result has no ResultObject, only
@@ -1016,9 +1015,12 @@ namespace SelroLia.DOCs.Model.References.Libraries
                     {
                         throw new ArgumentNullException(nameof(libLink), Model.References.Libraries.Resources.Strings.NotFoundLibraryLink);
                     }
-                    // Unlike the async path, the library-link relation is not preloaded here.
-                    // GetObjects is relied on to load the linked objects itself.
-                    var linkedObject = libraryElement.GetObjects(libLink.LinkGroup.Guid).Find(ro => ro.Reference == contextReference);
+                    // As in the async path, the library-link relation is loaded first: the element's
+                    // linked objects read before may not hold an object linked to it since.
+                    var loadSettings = libraryElement.Reference.LoadSettings.Clone();
+                    loadSettings.AddRelation(libLink.LinkGroup);
+                    RelationTree.Fill(libraryElement, loadSettings, true, false);
+                    var linkedObject = libraryElement.GetObjects(libLink.LinkGroup.Guid).Find(ro => ro.Reference.ParameterGroup == contextReference.ParameterGroup);
                     if (linkedObject != null)
                     {
                         if (contextReference.ParameterGroup.HierarchyType != ReferenceHierarchyType.Complex)

@@ -661,7 +661,7 @@ namespace SelroLia.DOCs.Model.References
 			var send = CreateServerFilter(filter, null, formulaContext);
 			var loader = new ObjectLoader(Root, send, false);
 			loader.LoadNext(settings, count, offset);
-			var objects = loader.GetObjects();
+			var objects = loader.GetObjects(true);
 
 			var realCount = objects.Count;
 			// Prototype objects are loaded only when the catalogue supports them and the first
@@ -686,7 +686,7 @@ namespace SelroLia.DOCs.Model.References
 			var protLoader = new ObjectLoader(Prototypes.Root, send, false);
 			protLoader.LoadNext(protSettings, count, offset);
 
-			objects.AddRange(protLoader.GetObjects());
+			objects.AddRange(protLoader.GetObjects(true));
 
 			return objects;
 		}
@@ -701,7 +701,7 @@ namespace SelroLia.DOCs.Model.References
 			var send = await CreateServerFilterAsync(filter, null, formulaContext, token).ConfigureAwait(false);
 			var loader = new ObjectLoader(Root, send, false);
 			await loader.LoadNextAsync(settings, count, offset, token).ConfigureAwait(false);
-			var objects = loader.GetObjects();
+			var objects = loader.GetObjects(true);
 
 			var realCount = objects.Count;
 			// Same rule as the synchronous overload: `&&` binds tighter than `||`, so this reads
@@ -720,7 +720,7 @@ namespace SelroLia.DOCs.Model.References
 
 			var protLoader = new ObjectLoader(Prototypes.Root, send, false);
 			await protLoader.LoadNextAsync(protSettings, count, offset, token).ConfigureAwait(false);
-			objects.AddRange(protLoader.GetObjects());
+			objects.AddRange(protLoader.GetObjects(true));
 
 			return objects;
 		}

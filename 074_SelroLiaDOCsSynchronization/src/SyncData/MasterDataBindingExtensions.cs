@@ -52,7 +52,11 @@ namespace SelroLia.DOCs.Synchronization.SyncData
 					}
 
 					var targetClass = targetReference.Classes.Find(GetGuidFromPath(classRule.ExternalClassPath));
-					createdObject = targetReference.CreateReferenceObject(parentObject, targetClass);
+					// A target made from the source before (linked to it) is updated, not made again.
+					var madeLink = sourceObject.Links.ToMany.FirstOrDefault(l => l.LinkGroup.SlaveGroup == targetReference.ParameterGroup);
+					createdObject = madeLink is null ? null : sourceObject.GetObjects(madeLink.LinkGroup.Guid).FirstOrDefault();
+					createdObject?.BeginChanges();
+					createdObject ??= targetReference.CreateReferenceObject(parentObject, targetClass);
 
 					foreach (var parameterRule in dataRule.ParameterElementsSyncRules)
 					{

@@ -378,7 +378,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			if (termGroup == null)
 				return;
 
-			if (this.ElseGroupInFilter == null && termGroup.Operator == LogicalOperator.AND)
+			if (this.ElseGroupInFilter == null && termGroup.Operator == LogicalOperator.ELSE)
 				this.ElseGroupInFilter = termGroup;
 
 			if (this.ElseGroupInFilter != null || this.ElseGroup != null)
@@ -392,7 +392,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					this.ElseGroup = (TermGroup)this.ElseGroupInFilter.Clone(new TermGroup());
 
 				this.ElseGroupInFilter.Items.Clear();
-				// Each call narrows the filter's And-group to the single item at ElseItemIndex of
+				// Each call narrows the filter's Else group to the single item at ElseItemIndex of
 				// the cloned ElseGroup and then advances the index, so repeated calls walk the
 				// items one by one. The index is not checked against the item count here, so a
 				// call past the last item throws ArgumentOutOfRangeException.
