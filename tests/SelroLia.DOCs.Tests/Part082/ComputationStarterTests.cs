@@ -3,9 +3,12 @@ using System.Linq;
 using SelroLia.DOCs.Model;
 using SelroLia.DOCs.Model.Macros;
 using SelroLia.DOCs.Model.Plugins;
+using SelroLia.DOCs.Model.References;
 using SelroLia.DOCs.Model.References.Events;
+using SelroLia.DOCs.Model.References.GlobalParameters;
 using SelroLia.DOCs.Tests.Part050;
 using SelroLia.Model.Technology.References.Computations;
+using SelroLia.Technology;
 using SelroLia.Technology.References;
 using Xunit;
 
@@ -45,14 +48,41 @@ namespace SelroLia.DOCs.Tests.Part082
             Assert.Single(process.MaterialGroup.Objects);
         }
 
-        // Saves a process and a computation of the given code, runs the computation on the process
-        // through the starter's entry point and reads the process back.
-        TechnologicalProcess Run(string name, string code)
+        // Run on a step, the macro model casts the current object to a step (the cast, called on the
+        // proxy from the macro's domain, crashed Mono) and reaches its operation and process.
+        [Fact]
+        public void AComputationRunsOnAStepOfAProcess()
+        {
+            var process = Run("Rename from a step", "ТекущийТехпроцесс.Изменить(); ТекущийТехпроцесс.Наименование = \"Turned\"; ТекущийТехпроцесс.Сохранить();", true);
+            Assert.Equal("Turned", process.Name.Value);
+        }
+
+        // A macro writes a global parameter through its accessor (the macro's value, a proxy, read as
+        // the parameter accessor reads one).
+        [Fact]
+        public void AComputationWritesAGlobalParameter()
+        {
+            Run("Global", "ГлобальныйПараметр[\"Global calendar\"] = \"none\";");
+            Assert.Equal("none", new GlobalParameterReference(_connection).Find("Global calendar").Value.Value);
+        }
+
+        // Saves a process (with an operation and its step when onStep) and a computation of the given
+        // code, runs the computation on the process (or the step) through the starter's entry point and
+        // reads the process back.
+        TechnologicalProcess Run(string name, string code, bool onStep = false)
         {
             new AssemblyLoader("SelroLia.Model.Technology.dll").LoadAssembly();
             var processes = new TechnologicalProcessReference(_connection);
             var process = (TechnologicalProcess)processes.CreateReferenceObject(processes.Classes.TechnologyProcess);
             process.Name.Value = "Turning";
+            ReferenceObject target = process;
+            if (onStep)
+            {
+                var operation = process.CreateListObject(TechnologicalProcess.OneToManyGroups.TPOperations, TechnologyClasses.OperationBaseType);
+                target = operation.CreateListObject(TechnologicalOperation.OneToManyGroups.TPSteps, TechnologyClasses.TechnologyStepType);
+                target.EndChanges();
+                operation.EndChanges();
+            }
             process.EndChanges();
 
             var computations = (ComputationsReference)_connection.ReferenceCatalog.Find(ComputationsReference.ReferenceGuid).CreateReference();
@@ -63,7 +93,7 @@ namespace SelroLia.DOCs.Tests.Part082
 
             var starter = ReferenceCatalog.GetSystemEventHandlers(processes.ParameterGroup.Guid).Single(h => h.Guid == new Guid("cce1d133-116a-4098-acff-4f76804f10b9"));
             var entryPoint = ((IEntryPointWithConnectionProvider)starter).GetEntryPoints(_connection).Single(e => e.Title == name);
-            starter.Run(new MacroContext(process), entryPoint.Name);
+            starter.Run(new MacroContext(target), entryPoint.Name);
 
             return (TechnologicalProcess)new TechnologicalProcessReference(_connection).Find(process.Id);
         }

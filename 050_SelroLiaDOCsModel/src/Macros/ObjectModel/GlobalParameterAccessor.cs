@@ -32,8 +32,9 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 			}
 			set
 			{
-				// A null value writes null into the parameter.
-				GetGlobalParameter(name).Modify(gp => gp.Value.Value = value?.Value, true, false, false);
+				// A null value writes null into the parameter. The macro's value is a proxy, read through
+				// AccessorManager (Mono runs a non-virtual getter on the proxy itself and reads no value).
+				GetGlobalParameter(name).Modify(gp => gp.Value.Value = Types.Helpers.AccessorManager.GetRealValue(value), true, false, false);
 			}
 		}
 

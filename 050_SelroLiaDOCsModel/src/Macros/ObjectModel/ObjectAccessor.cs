@@ -659,13 +659,13 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 
 		#region Методы и свойства для использования в другом AccessorObject'е
 
-		protected T CastFrom<T>( CreateInstanceDelegate<T> objectCreator )
+		protected virtual T CastFrom<T>( CreateInstanceDelegate<T> objectCreator )
 			where T : ObjectAccessor
 		{
 			return objectCreator.Invoke( Object, Context );
 		}
 
-		public T CastTo<T>( Func<ReferenceObject, bool> objectValidate, Func<ObjectAccessor, MacroContext, T> objectCreator )
+		public virtual T CastTo<T>( Func<ReferenceObject, bool> objectValidate, Func<ObjectAccessor, MacroContext, T> objectCreator )
 			where T : ObjectAccessor
 		{
 			// Returns default when the validation fails. Otherwise it wraps this wrapper, which
