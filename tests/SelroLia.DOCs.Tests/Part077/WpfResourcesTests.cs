@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
 using System.Text;
+using SelroLia.DOCs.Tests.Part038;
 using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part077
@@ -14,15 +14,11 @@ namespace SelroLia.DOCs.Tests.Part077
     // path with .baml.
     public class WpfResourcesTests
     {
-        // tests/SelroLia.DOCs.Tests/bin/<Configuration>
-        static string BinDir => AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
-
         // program: the part folder and file name of the assembly, built in <root>/<part>/bin/<Configuration>.
         static Dictionary<string, byte[]> CompiledXaml(string program)
         {
             var parts = program.Split('/');
-            var assembly = Assembly.ReflectionOnlyLoadFrom(Path.GetFullPath(Path.Combine(BinDir, "..", "..", "..", "..", parts[0], "bin",
-                Path.GetFileName(BinDir), parts[1])));
+            var assembly = Assembly.ReflectionOnlyLoadFrom(WorkerProcess.BinOf(parts[0], parts[1]));
             using (var reader = new ResourceReader(assembly.GetManifestResourceStream(assembly.GetName().Name + ".g.resources")))
             {
                 var result = new Dictionary<string, byte[]>();
