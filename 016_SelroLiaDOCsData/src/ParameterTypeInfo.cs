@@ -948,6 +948,7 @@ namespace SelroLia.DOCs.Data
             switch (field)
             {
                 case SystemFields.Identifier:
+                case SystemFields.Key:
                 case SystemFields.VersionNumber:
                 case SystemFields.Count:
                 case SystemFields.RootID:

@@ -87,8 +87,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     Objects = new List<ReferenceDataObject>(groupObjects.Objects.Count)
                 };
 
-                // The ids are matched against ObjectId or Id depending on the caller.
-                var idField = loadByObjectId ? SystemFields.ObjectId : SystemFields.Id;
+                // The ids are matched against ObjectId or the rows' own Key depending on the caller.
+                var idField = loadByObjectId ? SystemFields.ObjectId : SystemFields.Key;
 
                 // The identifier list is cut to the database's IN-list limit. With 2500 ids and a
                 // limit of 1000 this runs three queries of 1000, 1000 and 500. The same settings
@@ -184,8 +184,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                     // удаляем объекты из таблицы пакета при очистке ошибок
                     var objectsToClear = SelectQueryBuilder.Create(parameterGroup, Database)
-                        .AddField(SystemFields.Id)
-                        .WithOneOfTerm(SystemFields.Status, ReferenceDataObject.ErrorStates)
+                        .AddField(SystemFields.Key)
+                        .WithOneOfTerm(SystemFields.ErrorState, ReferenceDataObject.ErrorStates)
                         .WithOneOfTerm(SystemFields.ObjectId, objectToProcessIds)
                         .WithOneOfTerm(SystemFields.ClientViewID, accessibleClientView)
                         .Get<List<int>>(true);
@@ -201,13 +201,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         var clearStatusQuery = UpdateQueryBuilder.Create(parameterGroup, Database)
                             .SetFieldValue(SystemFields.ClientViewID, 0)
                             .WithTerm(SystemFields.LinkId, _notEqual, 0)
-                            .WithOneOfTerm(SystemFields.Id,
+                            .WithOneOfTerm(SystemFields.Key,
                                 objectsToClear);
                         localBatch.AddQuery(clearStatusQuery);
 
                         // The selected record rows are then removed from the group table.
                         var deleteMovedObjectsQuery = DeleteQueryBuilder.Create(parameterGroup, Database)
-                            .WithOneOfTerm(SystemFields.Id, objectsToClear);
+                            .WithOneOfTerm(SystemFields.Key, objectsToClear);
                         localBatch.AddQuery(deleteMovedObjectsQuery);
                     }
 

@@ -621,8 +621,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									.WithOneOfTerm(SystemFields.ObjectID, objectIdsPart);
 
 								var notActualBlock = updateCheckedOutData.Where.AddBlock(LogicalOperatorType.Or);
-								notActualBlock.AddTerm(SystemFields.ActualVersion, OperationType.Equal, 0);
-								notActualBlock.AddTerm(SystemFields.Deleted, OperationType.NotEqual, 0);
+								notActualBlock.AddTerm(SystemFields.IsActualVersion, OperationType.Equal, 0);
+								notActualBlock.AddTerm(SystemFields.IsDeleted, OperationType.NotEqual, 0);
 
 								checkInGroupBatch.AddQuery(updateCheckedOutData);
 							}

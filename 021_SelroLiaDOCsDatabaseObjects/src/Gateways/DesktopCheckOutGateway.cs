@@ -83,7 +83,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					null);
 
 			var version = checkOutParameters.Version;
-			// Version 0 means the current version. Any other value restores that ServerVersion.
+			// Version 0 means the current version. Any other value restores that Version.
 			var isRestoringVersion = version != 0;
 			var isMarkAsDeleted = checkOutParameters.MarkAsDeleted;
 			var isUseLockVersion = checkOutParameters.UseLockVersion;
@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						continue;
 					}
 
-					if (parameterGroup.ActivityStatus != GroupActivityStatus.Normal || parameterGroup.GroupType == ParameterGroupType.Reference)
+					if (parameterGroup.ActivityStatus != GroupActivityStatus.Normal)
 					{
 						continue;
 					}
@@ -167,18 +167,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								foreach (var parentRestrictionsPart in parentRestrictions.SplitBySegments(Database.Features.MaxInListItemsCount))
 								{
 									var objectQuery = SelectQueryBuilder.Create(Table(masterGroup), Database);
-									objectQuery.AddField(parameterGroup, SystemFields.ObjectPrimaryKey);
+									objectQuery.AddField(parameterGroup, SystemFields.ObjectID);
 									var subgroupArchiveObjectJoin = objectQuery.AddJoin(Table(parameterGroup), JoinType.LeftOuter);
 									// Table subgroups share the master's object key, while
-									// ObjectList rows point to it through MasterObjectId. The 1136
+									// ObjectList rows point to it through MasterId. The 1136
 									// subquery follows the same rule.
 									subgroupArchiveObjectJoin.On
 										.AddTerm(
 											masterGroup, 
-											SystemFields.ObjectPrimaryKey, 
+											SystemFields.ObjectID, 
 											OperationType.Equal, 
 											parameterGroup, 
-											parameterGroup.GroupType == ParameterGroupType.TableOneToMany ? SystemFields.MasterObjectId : SystemFields.ObjectPrimaryKey);
+											parameterGroup.GroupType == ParameterGroupType.TableOneToMany ? SystemFields.MasterId : SystemFields.ObjectID);
 									subgroupArchiveObjectJoin.On
 										.AddTerm(
 											masterGroup,
@@ -189,10 +189,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									subgroupArchiveObjectJoin.On
 										.AddTerm(
 											masterGroup,
-											SystemFields.ServerVersion,
+											SystemFields.Version,
 											OperationType.Equal,
 											parameterGroup,
-											SystemFields.ServerVersion);
+											SystemFields.Version);
 
 									// For a fresh check-out, subordinate rows must already carry
 									// this client view. The Where term on the joined table also
@@ -204,14 +204,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 									objectQuery.WithOneOfTerm(
 										masterGroup,
-										SystemFields.ObjectPrimaryKey,
+										SystemFields.ObjectID,
 										parentRestrictionsPart);
 
 									if (isRestoringVersion)
 									{
 										objectQuery.WithTerm(
 											masterGroup,
-											SystemFields.ServerVersion,
+											SystemFields.Version,
 											OperationType.Equal,
 											version);
 									}
@@ -219,7 +219,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									{
 										objectQuery.WithTerm(
 											masterGroup,
-											SystemFields.ActualVersion,
+											SystemFields.IsActualVersion,
 											OperationType.NotEqual,
 											0);
 									}
@@ -230,7 +230,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 									{
 										objectQuery.WithTerm(
 											masterGroup,
-											SystemFields.Deleted,
+											SystemFields.IsDeleted,
 											OperationType.Equal,
 											0);
 									}
@@ -349,23 +349,23 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						_ = copySelectQuery.Where;
 						copySelectQuery.SelectAlias = checkOutGroupAlias;
 
-						// A new Identifier is taken from the table sequence only when the builder
+						// A new Key is taken from the table sequence only when the builder
 						// cannot leave it to the database.
 						if (QueryFieldValuesManager.CanCreatePrimaryKeyValue(parameterGroup, checkOutCopyInsert))
 						{
 							checkOutCopyInsert.SetFieldValue(
-								SystemFields.Identifier,
-								Database.GetNextTableSequenceValueString(parameterGroup, SystemFields.Identifier.EnumToString()));
+								SystemFields.Key,
+								Database.GetNextTableSequenceValueString(parameterGroup, SystemFields.Key.EnumToString()));
 						}
 
-						var objectPrimaryKeyFieldReference = Field(checkOutGroupAlias, SystemFields.ObjectPrimaryKey);
+						var objectPrimaryKeyFieldReference = Field(checkOutGroupAlias, SystemFields.ObjectID);
 						checkOutCopyInsert.SetFieldValue(
-							SystemFields.ObjectPrimaryKey,
+							SystemFields.ObjectID,
 							objectPrimaryKeyFieldReference);
 
 						if (parameterGroup.GroupType != ParameterGroupType.Table)
 						{
-							checkOutCopyInsert.SetFieldValue(SystemFields.Guid);
+							checkOutCopyInsert.SetFieldValue(SystemFields.ObjectGuid);
 						}
 
 						if (parameterGroup.GroupType == ParameterGroupType.Reference)
@@ -384,17 +384,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						// Copies are never actual. They belong to this client view and are flagged
 						// deleted when marking as deleted.
 						checkOutCopyInsert
-							.SetFieldValue(SystemFields.ActualVersion, _zero)
+							.SetFieldValue(SystemFields.IsActualVersion, _zero)
 							.SetFieldValue(SystemFields.ClientViewId, ClientViewId.ToString())
-							.SetFieldValue(SystemFields.Deleted, isMarkAsDeleted ? _one : _zero);
+							.SetFieldValue(SystemFields.IsDeleted, isMarkAsDeleted ? _one : _zero);
 
-						var fieldRef_SystemFlags = Field(SystemFields.SystemFlags);
-						// Root copies get SystemFlags bit 1 set and subordinate copies get it
+						var fieldRef_SystemFlags = Field(SystemFields.ErrorState);
+						// Root copies get ErrorState bit 1 set and subordinate copies get it
 						// cleared. The bit is removed again at 731 for the objects recorded in
 						// Desktop.
 						var setFlag = $"{1}";
 						checkOutCopyInsert.SetFieldValue(
-							SystemFields.SystemFlags,
+							SystemFields.ErrorState,
 							isRootGroup
 								? SysFunc.AddFlag(fieldRef_SystemFlags, setFlag)
 								: SysFunc.RemoveFlag(fieldRef_SystemFlags, setFlag));
@@ -408,25 +408,25 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						if (parameterGroup.GroupType is ParameterGroupType.Reference or ParameterGroupType.TableOneToMany)
 						{
 							checkOutCopyInsert
-								.SetFieldValue(SystemFields.StateCode)
+								.SetFieldValue(SystemFields.State)
 								.SetFieldValue(SystemFields.ObjectType)
-								.SetFieldValue(SystemFields.Creator, UserId.ToString());
+								.SetFieldValue(SystemFields.ObjectLastEditor, UserId.ToString());
 
 							// Для ядра и клиенских запросов выставляем дату создания на сервере
 							if (Database.DatabaseServer == DatabaseServerType.SqlServer)
 							{
 								// On MS SQL the server-side date expression is wrapped in
 								// parentheses.
-								checkOutCopyInsert.SetFieldValue(SystemFields.CreationDate, $"({SysFunc.Now()})");
+								checkOutCopyInsert.SetFieldValue(SystemFields.ObjectCreationTime, $"({SysFunc.Now()})");
 							}
 							else
 							{
-								checkOutCopyInsert.SetFieldValue(SystemFields.CreationDate, SysFunc.Now());
+								checkOutCopyInsert.SetFieldValue(SystemFields.ObjectCreationTime, SysFunc.Now());
 							}
 
 							if (parameterGroup.SupportsClasses)
 							{
-								checkOutCopyInsert.SetFieldValue(SystemFields.Classes);
+								checkOutCopyInsert.SetFieldValue(SystemFields.ClassID);
 							}
 
 							if (parameterGroup.SupportsOrder)
@@ -437,17 +437,20 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 						if (parameterGroup.GroupType == ParameterGroupType.TableOneToMany)
 						{
-							checkOutCopyInsert.SetFieldValue(SystemFields.MasterObjectId);
+							checkOutCopyInsert.SetFieldValue(SystemFields.MasterId);
 						}
 
 						if (parameterGroup.HierarchyType == ParameterGroupHierarchyType.Simple)
 						{
-							checkOutCopyInsert.SetFieldValue(SystemFields.Parent);
+							checkOutCopyInsert.SetFieldValue(SystemFields.ParentId);
 						}
 
 						if (parameterGroup.GroupType == ParameterGroupType.Reference)
 						{
-							checkOutCopyInsert.SetFieldValue(SystemFields.ClassMasterObjectID, SystemFields.ServerVersion);
+							checkOutCopyInsert.SetFieldValue(SystemFields.SourceVersion, SystemFields.Version);
+							// A reference's rows also carry the object's id, author, owner and dates.
+							checkOutCopyInsert.SetFieldValue(SystemFields.Id).SetFieldValue(SystemFields.AuthorId).SetFieldValue(SystemFields.OwnerId)
+								.SetFieldValue(SystemFields.CreationDate).SetFieldValue(SystemFields.EditDate);
 
 							if (_columnsCache.CheckColumnExists(Database, parameterGroup.TableName, SystemFields.SupportFiles, true))
 							{
@@ -463,7 +466,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 							if (parameterGroup.IsAccessEnabled())
 							{
-								checkOutCopyInsert.SetFieldValue(SystemFields.ACLItemID);
+								checkOutCopyInsert.SetFieldValue(SystemFields.AccessId);
 							}
 
 							if (parameterGroup.SupportsRevisions)
@@ -537,7 +540,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							needTableNewVersionIds = true;
 							tableNewVersionIdsQuery = SelectQueryBuilder
 								.Create(parameterGroup, Database)
-								.AddField(SystemFields.Identifier);
+								.AddField(SystemFields.Key);
 						}
 						else
 						{
@@ -549,11 +552,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 						if (isRestoringVersion)
 						{
-							tableNewVersionIdsQuery.WithTerm(SystemFields.ServerVersion, OperationType.Equal, version);
+							tableNewVersionIdsQuery.WithTerm(SystemFields.Version, OperationType.Equal, version);
 						}
 						else
 						{
-							tableNewVersionIdsQuery.WithTerm(SystemFields.ActualVersion, OperationType.NotEqual, 0);
+							tableNewVersionIdsQuery.WithTerm(SystemFields.IsActualVersion, OperationType.NotEqual, 0);
 
 							if (isRootGroup)
 							{
@@ -569,14 +572,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						}
 
 						tableNewVersionIdsQuery
-							.WithTermIf(notCheckoutDeleted, SystemFields.Deleted, OperationType.Equal, 0)
-							.WithOneOfTerm(checkOutGroupAlias, SystemFields.ObjectPrimaryKey, objectIdsPart);
+							.WithTermIf(notCheckoutDeleted, SystemFields.IsDeleted, OperationType.Equal, 0)
+							.WithOneOfTerm(checkOutGroupAlias, SystemFields.ObjectID, objectIdsPart);
 
 						if (needTableNewVersionIds)
 						{
-							signaturesTerm = tableNewVersionIdsQuery.Get<HashSet<int>>();
+							signaturesTerm = tableNewVersionIdsQuery.Get<HashSet<int>>(true);
 							// The copy is restricted to exactly the identifiers selected above.
-							checkOutCopyInsert.WithOneOfTerm(checkOutGroupAlias, SystemFields.Identifier, signaturesTerm);
+							checkOutCopyInsert.WithOneOfTerm(checkOutGroupAlias, SystemFields.Key, signaturesTerm);
 						}
 
 						if (needTableNewVersionIds is false || !signaturesTerm.IsNullOrEmpty())
@@ -584,23 +587,23 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 							// Objects that already have two or more rows with a non-zero
 							// ClientViewId are left out of the copy. This check is skipped only
 							// when the pre-selected id set came back empty.
-							var actualVersionColumn = SysFunc.Count(Field(SystemFields.Identifier));
+							var actualVersionColumn = SysFunc.Count(Field(SystemFields.Key));
 							var correctObjectsInfoQuery = SelectQueryBuilder.Create(
 									parameterGroup,
 									Alias(parameterGroup),
 									Database)
 								.WithNoLock()
-								.AddField(SystemFields.ObjectPrimaryKey)
-								.WithOneOfTerm(SystemFields.ObjectPrimaryKey, objectIdsPart)
+								.AddField(SystemFields.ObjectID)
+								.WithOneOfTerm(SystemFields.ObjectID, objectIdsPart)
 								.WithTerm(parameterGroup, SystemFields.ClientViewId, OperationType.NotEqual, 0)
-								.AddGroup(SystemFields.ObjectPrimaryKey);
+								.AddGroup(SystemFields.ObjectID);
 							correctObjectsInfoQuery.Having.AddTerm(actualVersionColumn, OperationType.GreaterThanOrEqual, 2);
 							var incorrectObjectIds = correctObjectsInfoQuery
-								.Get<HashSet<int>>();
+								.Get<HashSet<int>>(true);
 							if (!incorrectObjectIds.IsNullOrEmpty())
 							{
 								checkOutCopyInsert
-									.WithNotOneOfTerm(checkOutGroupAlias, SystemFields.ObjectPrimaryKey, incorrectObjectIds);
+									.WithNotOneOfTerm(checkOutGroupAlias, SystemFields.ObjectID, incorrectObjectIds);
 							}
 						}
 
@@ -618,11 +621,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								continue;
 							}
 
-							// Added after the copy insert in the same batch, so MAX(ServerVersion)
+							// Added after the copy insert in the same batch, so MAX(Version)
 							// is taken when the batch runs and also counts the new copy.
 							var objectInitialVersionQuery = SelectQueryBuilder.Create(parameterGroup, Database)
-							                                                  .AddField(SysFunc.Max(Field(SystemFields.ServerVersion)))
-							                                                  .WithTerm(SystemFields.ObjectPrimaryKey, OperationType.Equal, allowedObject.ObjectId);
+							                                                  .AddField(SysFunc.Max(Field(SystemFields.Version)))
+							                                                  .WithTerm(SystemFields.ObjectID, OperationType.Equal, allowedObject.ObjectId);
 							var updateAllowedObjectInfoQuery = CredentialAccessManagerQueryBuilders.BuildUpdateObjectCredentialsInfo(
 																	Database,
 																	UserId,
@@ -630,7 +633,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 																	allowedObject.ObjectId,
 																	allowedObject.OnBehalfOf,
 																	allowedObject.CredentialId)
-							                                                        .WithOneOfTerm(SystemFields.ServerVersion, objectInitialVersionQuery);
+							                                                        .WithOneOfTerm(SystemFields.Version, objectInitialVersionQuery);
 							checkOutGroupBatch.TryAddQuery(updateAllowedObjectInfoQuery);
 						}
 
@@ -685,23 +688,23 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						if (isRootGroup)
 						{
 							// Tags the copied source rows with this client view; their
-							// ActualVersion is left as is. The new copies carry ActualVersion 0,
-							// so the ActualVersion != 0 term below keeps this update off them. It
+							// IsActualVersion is left as is. The new copies carry IsActualVersion 0,
+							// so the IsActualVersion != 0 term below keeps this update off them. It
 							// must follow the copy insert, because the non-id path copies only
 							// rows whose ClientViewId is still 0.
 							var unsetActual = ((FieldValuesQueryBuilder)UpdateQueryBuilder.Create(parameterGroup, Database))
 								.SetFieldValue(SystemFields.ClientViewId, ClientViewId);
 							if (needTableNewVersionIds)
 							{
-								unsetActual.WithOneOfTerm(SystemFields.Identifier, signaturesTerm);
+								unsetActual.WithOneOfTerm(SystemFields.Key, signaturesTerm);
 							}
 							else
 							{
 								unsetActual
-									.WithTerm(SystemFields.ActualVersion, OperationType.NotEqual, 0)
+									.WithTerm(SystemFields.IsActualVersion, OperationType.NotEqual, 0)
 									.WithTerm(SystemFields.ClientViewId, OperationType.Equal, 0)
-									.WithTermIf(notCheckoutDeleted, SystemFields.Deleted, OperationType.Equal, 0)
-									.WithOneOfTerm(SystemFields.ObjectPrimaryKey, objectIdsPart);
+									.WithTermIf(notCheckoutDeleted, SystemFields.IsDeleted, OperationType.Equal, 0)
+									.WithOneOfTerm(SystemFields.ObjectID, objectIdsPart);
 							}
 
 							checkOutGroupBatch.AddQuery(unsetActual);
@@ -735,7 +738,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 										Database)
 									.SetFieldValue(Fields.Desktop.ClientViewID, ClientViewId.ToString())
 									.SetFieldValue(Fields.Desktop.GroupID, groupId.ToString())
-									.SetFieldValue(Fields.Desktop.ObjectPK, SystemFields.Identifier);
+									.SetFieldValue(Fields.Desktop.ObjectPK, SystemFields.Key);
 							// packetGuid ties these Desktop rows to this call, so 735 reads back
 							// only this packet's objects.
 							desktopInsertQuery
@@ -743,8 +746,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								.Select
 								.WithNoLock()
 								.WithTerm(SystemFields.ClientViewId, OperationType.Equal, ClientViewId)
-								.WithOneOfTerm(SystemFields.SystemFlags, ReferenceDataObject.ErrorStates)
-								.WithOneOfTerm(SystemFields.ObjectPrimaryKey, objectIdsPart);
+								.WithOneOfTerm(SystemFields.ErrorState, ReferenceDataObject.ErrorStates)
+								.WithOneOfTerm(SystemFields.ObjectID, objectIdsPart);
 							queries.Add(desktopInsertQuery);
 						}
 
@@ -761,14 +764,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						{
 							var caseQueryBuilder = SelectQueryBuilder.Create(parameterGroup, Database)
 							                                     .WithNoLock()
-							                                     .AddFields(SystemFields.ObjectPrimaryKey, SystemFields.ServerVersion, SystemFields.ClientViewId)
-							                                     .WithTerm(Field(SystemFields.ActualVersion), OperationType.NotEqual, 0)
+							                                     .AddFields(SystemFields.ObjectID, SystemFields.Version, SystemFields.ClientViewId)
+							                                     .WithTerm(Field(SystemFields.IsActualVersion), OperationType.NotEqual, 0)
 							                                     .WithTerm(Field(SystemFields.ClientViewId), OperationType.Equal, 0)
-							                                     .WithTermIf(notCheckoutDeleted, SystemFields.Deleted, OperationType.Equal, 0)
-							                                     .WithOneOfTerm(Field(SystemFields.ObjectPrimaryKey), objectIdsPart);
+							                                     .WithTermIf(notCheckoutDeleted, SystemFields.IsDeleted, OperationType.Equal, 0)
+							                                     .WithOneOfTerm(Field(SystemFields.ObjectID), objectIdsPart);
 							var join = query.AddJoinQuery(caseQueryBuilder, "%%AutoAlias%%", JoinType.LeftOuter);
-							join.On.AddTerm(Field(Fields.Values.ObjectPrimaryKey), OperationType.Equal, Field(SystemFields.ObjectPrimaryKey));
-							join.On.AddTerm(Field(Fields.Values.ObjectVersion), OperationType.Equal, Field(SystemFields.ServerVersion));
+							join.On.AddTerm(Field(Fields.Values.ObjectPrimaryKey), OperationType.Equal, Field(SystemFields.ObjectID));
+							join.On.AddTerm(Field(Fields.Values.ObjectVersion), OperationType.Equal, Field(SystemFields.Version));
 							join.On.AddTerm(Field(Fields.Values.ClientViewId), OperationType.Equal, Field(SystemFields.ClientViewId));
 						}
 					}
@@ -805,32 +808,32 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						}
 						foreach (var desktopObjectIdsPart in objectConstraintIds.SplitBySegments(maxRowsPerInsert))
 						{
-							// Collects this view's copies for the result: ActualVersion 0, with
-							// Deleted matching the mode. When restoring, rows still at the
-							// requested ServerVersion are left out. Example: restoring version 3
+							// Collects this view's copies for the result: IsActualVersion 0, with
+							// IsDeleted matching the mode. When restoring, rows still at the
+							// requested Version are left out. Example: restoring version 3
 							// of an object whose highest version is 5 gives a copy at 6, and only
 							// the copy is reported.
-							var correctQuery = SelectQueryBuilder.Create(parameterGroup, Database).AddField(SystemFields.Identifier)
+							var correctQuery = SelectQueryBuilder.Create(parameterGroup, Database).AddField(SystemFields.Key)
 								.WithTerm(SystemFields.ClientViewId, OperationType.Equal, ClientViewId)
-								.WithTerm(SystemFields.Deleted, OperationType.Equal, isMarkAsDeleted ? 1 : 0)
-								.WithOneOfTerm(SystemFields.ObjectPrimaryKey, desktopObjectIdsPart)
-								.WithTerm(SystemFields.ActualVersion, OperationType.Equal, 0)
-								.WithTermIf(isRestoringVersion, SystemFields.ServerVersion, OperationType.NotEqual, version);
-							parameterGroupsWithIdentifiersForInstances.AddObjects(groupId, correctQuery.Get<HashSet<int>>());
+								.WithTerm(SystemFields.IsDeleted, OperationType.Equal, isMarkAsDeleted ? 1 : 0)
+								.WithOneOfTerm(SystemFields.ObjectID, desktopObjectIdsPart)
+								.WithTerm(SystemFields.IsActualVersion, OperationType.Equal, 0)
+								.WithTermIf(isRestoringVersion, SystemFields.Version, OperationType.NotEqual, version);
+							parameterGroupsWithIdentifiersForInstances.AddObjects(groupId, correctQuery.Get<HashSet<int>>(true));
 						}
 
 						// Clears flag 1 only on rows that got a Desktop row under this packetGuid.
 						// The queries are collected and run once at 746, after every group tree.
 						var clearErrorStateQuery = UpdateQueryBuilder.Create(parameterGroup, Database);
 						clearErrorStateQuery
-							.RemoveFieldFlag(SystemFields.SystemFlags, 1);
+							.RemoveFieldFlag(SystemFields.ErrorState, 1);
 						clearErrorStateQuery.Where.AddTerm(SystemFields.ClientViewId, OperationType.Equal, ClientViewId);
 						var processedObjectIds = SelectQueryBuilder.Create(SystemTables.Desktop, Database)
 						                                           .AddField(Fields.Desktop.ObjectPK)
 						                                           .WithTerm(Fields.Desktop.ClientViewID, OperationType.Equal, ClientViewId)
 						                                           .WithTerm(Fields.Desktop.GroupID, OperationType.Equal, groupId)
 						                                           .WithTerm(Fields.Desktop.PacketGUID, OperationType.Equal, Database.Escape(packetGuid));
-						clearErrorStateQuery.WithOneOfTerm(SystemFields.Identifier, processedObjectIds.Get<HashSet<int>>());
+						clearErrorStateQuery.WithOneOfTerm(SystemFields.Key, processedObjectIds.Get<HashSet<int>>(true));
 						clearErrorStateBatch.AddQuery(clearErrorStateQuery);
 					}
 				}
@@ -1078,7 +1081,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 		/// <summary>
 		/// Copies signature rows from the source version of each object to this client view's copy
-		/// (ActualVersion 0), pointing ObjectPK at the copy's Identifier. Arguments are positional:
+		/// (IsActualVersion 0), pointing ObjectPK at the copy's Key. Arguments are positional:
 		/// the caller's canSetSignaturesNotActual arrives as canCopySignatures, and its
 		/// canCopySignatures arrives as isCommandAllowed.
 		/// </summary>
@@ -1101,15 +1104,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var signatureInsert = InsertSelectQueryBuilder.Create(Table(SystemTables.Signatures), Table(SystemTables.Signatures, _aliasSign), Database);
 			signatureInsert.Where.AddTerm(_aliasSign, Fields.Signatures.ReferenceID, OperationType.Equal, parameterGroup.Key.Id);
 			signatureInsert.Select.AddJoin(parameterGroup, _aliasSource, JoinType.LeftOuter).On
-				.AddTerm(_aliasSource, SystemFields.Identifier, OperationType.Equal, _aliasSign, Fields.Signatures.ObjectPK);
-			signatureInsert.Where.AddOneOfTerm(_aliasSource, SystemFields.ObjectPrimaryKey, objectIds);
+				.AddTerm(_aliasSource, SystemFields.Key, OperationType.Equal, _aliasSign, Fields.Signatures.ObjectPK);
+			signatureInsert.Where.AddOneOfTerm(_aliasSource, SystemFields.ObjectID, objectIds);
 			if (checkOutParameters.Version == 0)
 			{
-				signatureInsert.Where.AddTerm(_aliasSource, SystemFields.ActualVersion, OperationType.Equal, 1);
+				signatureInsert.Where.AddTerm(_aliasSource, SystemFields.IsActualVersion, OperationType.Equal, 1);
 			}
 			else
 			{
-				signatureInsert.Where.AddTerm(_aliasSource, SystemFields.ServerVersion, OperationType.Equal, checkOutParameters.Version);
+				signatureInsert.Where.AddTerm(_aliasSource, SystemFields.Version, OperationType.Equal, checkOutParameters.Version);
 			}
 
 			if (parameterGroup.GroupType == ParameterGroupType.Reference)
@@ -1118,9 +1121,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			}
 
 			signatureInsert.Select.AddJoin(parameterGroup, _aliasDest, JoinType.LeftOuter).On
-				.AddTerm(_aliasDest, SystemFields.ObjectPrimaryKey, OperationType.Equal, _aliasSource, SystemFields.ObjectPrimaryKey);
+				.AddTerm(_aliasDest, SystemFields.ObjectID, OperationType.Equal, _aliasSource, SystemFields.ObjectID);
 			signatureInsert.Where.AddTerm(_aliasDest, SystemFields.ClientViewId, OperationType.Equal, ClientViewId.ToString());
-			signatureInsert.Where.AddTerm(_aliasDest, SystemFields.ActualVersion, OperationType.Equal, 0);
+			signatureInsert.Where.AddTerm(_aliasDest, SystemFields.IsActualVersion, OperationType.Equal, 0);
 
 			var whereBlock = signatureInsert.Where;
 			if (canCopySignatures || saveSignatures || checkOutParameters.CanSetSignaturesNotActual)
@@ -1142,7 +1145,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				else
 				{
 					var groupActualityTerm = SelectQueryBuilder.Create(parameterGroup, Alias(parameterGroup), Database);
-					groupActualityTerm.AddField(parameterGroup, SystemFields.ObjectPrimaryKey);
+					groupActualityTerm.AddField(parameterGroup, SystemFields.ObjectID);
 					var currentParentGroup = parameterGroup;
 					// Climbs the master chain until a Document group is reached and applies
 					// version and View access terms there. A master missing from groupTree throws
@@ -1153,24 +1156,24 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						                ?? throw new InvalidOperationException("MasterGroupId");
 						var mainGroupAlias = Alias(mainGroup);
 						var join = groupActualityTerm.AddJoin(mainGroup, mainGroupAlias, JoinType.LeftOuter);
-						join.On.AddTerm(mainGroup, SystemFields.ObjectPrimaryKey, OperationType.Equal, currentParentGroup, SystemFields.MasterObjectId);
-						join.On.AddTerm(mainGroup, SystemFields.ServerVersion, OperationType.Equal, currentParentGroup, SystemFields.ServerVersion);
+						join.On.AddTerm(mainGroup, SystemFields.ObjectID, OperationType.Equal, currentParentGroup, SystemFields.MasterId);
+						join.On.AddTerm(mainGroup, SystemFields.Version, OperationType.Equal, currentParentGroup, SystemFields.Version);
 						if (mainGroup.GroupType == ParameterGroupType.Reference)
 						{
 							if (checkOutParameters.Version == 0)
 							{
-								groupActualityTerm.WithTerm(mainGroup, SystemFields.ActualVersion, OperationType.Equal, 1);
+								groupActualityTerm.WithTerm(mainGroup, SystemFields.IsActualVersion, OperationType.Equal, 1);
 							}
 							else
 							{
-								groupActualityTerm.WithTerm(mainGroup, SystemFields.ServerVersion, OperationType.Equal, checkOutParameters.Version);
+								groupActualityTerm.WithTerm(mainGroup, SystemFields.Version, OperationType.Equal, checkOutParameters.Version);
 							}
 							accessGateway.AddAccessTerms(mainGroup, mainGroupAlias, null, groupActualityTerm.Where, AccessCommandId.ObjectRead);
 							break;
 						}
 						currentParentGroup = mainGroup;
 					}
-					rightsExistenceTerms.AddOneOfTerm(_aliasDest, SystemFields.ObjectPrimaryKey, groupActualityTerm);
+					rightsExistenceTerms.AddOneOfTerm(_aliasDest, SystemFields.ObjectID, groupActualityTerm);
 				}
 			}
 			
@@ -1179,7 +1182,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// signatures are copied.
 			whereBlock.AddTerm(_aliasSign, Fields.Signatures.State, OperationType.Equal, 0);
 			signatureInsert
-				.SetFieldValue(Fields.Signatures.ObjectPK, Field(_aliasDest, SystemFields.Identifier))
+				.SetFieldValue(Fields.Signatures.ObjectPK, Field(_aliasDest, SystemFields.Key))
 				.SetFieldValue(Fields.Signatures.ReferenceID, parameterGroup.Key.Id.ToString())
 				.SetFieldValue(Fields.Signatures.SignatureID, Field(_aliasSign, Fields.Signatures.SignatureID))
 				.SetFieldValue(Fields.Signatures.SignatureDate, Field(_aliasSign, Fields.Signatures.SignatureDate))
@@ -1250,17 +1253,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			IReadOnlyCollection<int> objectIdsPart)
 		{
 			// Taken over all rows of each object, whatever their client view, and joined per
-			// object key. Example: an object with versions 1, 2 and 3 gets ServerVersion 4.
+			// object key. Example: an object with versions 1, 2 and 3 gets Version 4.
 			var maxForTable = SelectQueryBuilder.Create(parameterGroup, Database)
 				.WithNoLock()
-				.AddField(SystemFields.ObjectPrimaryKey)
-				.AddField(string.Empty, SysFunc.IncrementedMax(SystemFields.ServerVersion), _newVersionColumnName)
-				.WithOneOfTerm(SystemFields.ObjectPrimaryKey, objectIdsPart)
-				.AddGroup(SystemFields.ObjectPrimaryKey);
+				.AddField(SystemFields.ObjectID)
+				.AddField(string.Empty, SysFunc.IncrementedMax(SystemFields.Version), _newVersionColumnName)
+				.WithOneOfTerm(SystemFields.ObjectID, objectIdsPart)
+				.AddGroup(SystemFields.ObjectID);
 			checkOutCopyInsert.Select
 				.AddJoinQuery(maxForTable, _newVersionJoinName, JoinType.LeftOuter).On
-				.AddTermEquals(checkOutCopyInsert.Select.SelectAlias, SystemFields.ObjectPrimaryKey, _newVersionJoinName, SystemFields.ObjectPrimaryKey);
-			checkOutCopyInsert.SetFieldValue(SystemFields.ServerVersion, Field(_newVersionJoinName, _newVersionColumnName));
+				.AddTermEquals(checkOutCopyInsert.Select.SelectAlias, SystemFields.ObjectID, _newVersionJoinName, SystemFields.ObjectID);
+			checkOutCopyInsert.SetFieldValue(SystemFields.Version, Field(_newVersionJoinName, _newVersionColumnName));
 		}
 
 		/// <summary>
@@ -1275,16 +1278,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			ParameterGroup parameterGroup,
 			InsertSelectQueryBuilder checkOutCopyInsert)
 		{
-			// A correlated subquery: it takes the highest ServerVersion of the master's copy in
-			// this client view (ActualVersion 0).
+			// A correlated subquery: it takes the highest Version of the master's copy in
+			// this client view (IsActualVersion 0).
 			var maxBlockQueryText = SelectQueryBuilder.Create(groupTree.Find(parameterGroup.MasterGroupId), Database)
-				.AddField(SysFunc.Max(Field(SystemFields.ServerVersion)))
-				.WithTerm(string.Empty, SystemFields.ObjectPrimaryKey, OperationType.Equal, Table(parameterGroup),
-					parameterGroup.GroupType == ParameterGroupType.Table ? SystemFields.ObjectPrimaryKey : SystemFields.MasterObjectId)
-				.WithTerm(SystemFields.ActualVersion, OperationType.Equal, 0)
+				.AddField(SysFunc.Max(Field(SystemFields.Version)))
+				.WithTerm(string.Empty, SystemFields.ObjectID, OperationType.Equal, Table(parameterGroup),
+					parameterGroup.GroupType == ParameterGroupType.Table ? SystemFields.ObjectID : SystemFields.MasterId)
+				.WithTerm(SystemFields.IsActualVersion, OperationType.Equal, 0)
 				.WithTerm(SystemFields.ClientViewId, OperationType.Equal, ClientViewId.ToString())
 				.GetQueryText();
-			checkOutCopyInsert.SetFieldValue(SystemFields.ServerVersion, $"({maxBlockQueryText})");
+			checkOutCopyInsert.SetFieldValue(SystemFields.Version, $"({maxBlockQueryText})");
 			// The subquery refers to the copied table by its table name, so the outer select's
 			// alias is cleared.
 			checkOutCopyInsert.Select.SelectAlias = string.Empty;

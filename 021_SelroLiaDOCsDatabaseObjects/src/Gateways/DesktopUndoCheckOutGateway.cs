@@ -312,12 +312,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // Макрообработчики, запросы
                 BuildQueryDeleteMacroHandlers(revertBatch, parameterGroup, undoObjectIds);
 
-                // The two statements have disjoint Deleted filters. The update returns rows with
-                // Deleted != 0 to client view 0, and the delete removes undeleted working-view
-                // rows.
+                // The two statements have disjoint IsActualVersion filters. The update returns the
+                // stored rows (IsActualVersion != 0) to client view 0, and the delete removes the
+                // working copies (IsActualVersion 0) of the views.
                 FieldValuesQueryBuilder revertRecordQuery = UpdateQueryBuilder.Create(parameterGroup, Database)
                     .SetQueryName("560CB6D7-0CDD-4A74-B47C-6CE93B6FC7B2")
-                    .WithTerm(SystemFields.Deleted, OperationType.NotEqual, 0)
+                    .WithTerm(SystemFields.IsActualVersion, OperationType.NotEqual, 0)
                     .WithOneOfTerm(SystemFields.ObjectID, undoObjectIds)
                     .WithTermIf(allAvailableClientViewIds, SystemFields.ClientViewID, OperationType.NotEqual, 0)
                     .WithOneOfTermIf(!allAvailableClientViewIds, SystemFields.ClientViewID, clientViewIdsQuery)
@@ -327,7 +327,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 DeleteQueryBuilder deleteRecordQuery = DeleteQueryBuilder.Create(parameterGroup, this.Database)
                     .SetQueryName("E3D411A3-BE2C-4EE6-B093-A7B90DCF445A")
-                    .WithTerm(SystemFields.Deleted, OperationType.Equal, 0)
+                    .WithTerm(SystemFields.IsActualVersion, OperationType.Equal, 0)
                     .WithOneOfTerm(SystemFields.ObjectID, undoObjectIds)
                     .WithTermIf(allAvailableClientViewIds, SystemFields.ClientViewID, OperationType.NotEqual, 0)
                     .WithOneOfTermIf(!allAvailableClientViewIds, SystemFields.ClientViewID, clientViewIdsQuery);
@@ -345,14 +345,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 }
 
                 // Runs now with NOLOCK, before the batch. After the batch runs, the update above
-                // would have moved these rows to client view 0. It returns primary keys, not
-                // object ids, of rows with Deleted != 0 in the working views.
+                // would have moved these rows to client view 0. It returns the rows' keys, not
+                // object ids, of the stored rows in the working views.
                 List<int> undoCheckInNewObjects = SelectQueryBuilder.Create(parameterGroup, Database)
                         .SetQueryName("61A4EDC8-968C-465A-A9F1-68E20CF82AFE")
                         .WithNoLock()
-                        .AddField(SystemFields.PK)
+                        .AddField(SystemFields.Key)
                         .WithOneOfTerm(SystemFields.ObjectID, undoObjectIds)
-                        .WithTerm(SystemFields.Deleted, OperationType.NotEqual, 0)
+                        .WithTerm(SystemFields.IsActualVersion, OperationType.NotEqual, 0)
                         .WithTermIf(allAvailableClientViewIds, SystemFields.ClientViewID, OperationType.NotEqual, 0)
                         .WithOneOfTermIf(!allAvailableClientViewIds, SystemFields.ClientViewID, clientViewIdsQuery)
                         .Get<List<int>>(true);
@@ -394,10 +394,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 }
 
                 // Selects the keys of every row of these objects, in any view or state, to find
-                // desktop entries.
+                // desktop entries. Read now: the batch deletes the copies' rows before this delete.
                 SelectQueryBuilder multiobjectReferenceRowsQuery = SelectQueryBuilder.Create(parameterGroup, Database);
                 multiobjectReferenceRowsQuery
-                    .AddField(SystemFields.PK);
+                    .AddField(SystemFields.Key);
 
                 multiobjectReferenceRowsQuery.Where
                     .AddOneOfTerm(SystemFields.ObjectID, undoObjectIds);
@@ -405,7 +405,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 DeleteQueryBuilder queryDeleteMultiobjectReferenceRows = DeleteQueryBuilder.Create<SystemTables>(SystemTables.Desktop, Database)
                     .SetQueryName("E348B33A-0872-4556-81B0-F2EE7C82D957")
                     .WithTerm(Fields.Desktop.GroupID, OperationType.Equal, revertedReferenceId)
-                    .WithOneOfTerm(Fields.Desktop.ObjectPK, multiobjectReferenceRowsQuery)
+                    .WithOneOfTerm(Fields.Desktop.ObjectPK, multiobjectReferenceRowsQuery.Get<List<int>>(true))
                     .WithTermIf(allAvailableClientViewIds, Fields.Desktop.ClientViewID, OperationType.NotEqual, 0)
                     .WithOneOfTermIf(!allAvailableClientViewIds, Fields.Desktop.ClientViewID, clientViewIdsQuery);
 

@@ -505,6 +505,11 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
             fields.AddRange(new[] { SystemFields.Id, SystemFields.ObjectGuid, SystemFields.AuthorId, SystemFields.OwnerId, SystemFields.CreationDate, SystemFields.EditDate, SystemFields.State });
             if (group.SupportsStructureTypes)
                 fields.Add(SystemFields.StructureTypeId);
+            // A desktop's records: the version, the one a check-out's copy was taken from, the
+            // client view holding the row, its actual flag and its deletion mark, which a client's
+            // check-out state and its file versions are read from.
+            if (group.SupportsDesktop)
+                fields.AddRange(new[] { SystemFields.Version, SystemFields.SourceVersion, SystemFields.ClientViewId, SystemFields.IsActualVersion, SystemFields.IsDeleted });
         }
 
         // A list entry is an object of its own, found by its Guid and stamped with its author and
@@ -539,10 +544,12 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         var table = new CreateTableQueryBuilder(Table(group), Database);
 
         // A reference's records carry their own key (the record writer's primary key, which the
-        // delete and the desktop name) beside the object's id, which the lists' rows refer to.
+        // delete and the desktop name) beside the object's id, which the lists' rows refer to. A
+        // desktop's table holds several rows of an object (its versions and a check-out's copy), so
+        // its key is the records' own.
         SystemFields key = group.GroupType == ParameterGroupType.Reference ? SystemFields.Key : SystemFields.Id;
         table.AddIndentityField(key);
-        table.SetPrimaryKey(Constraint(DbSystemObjectsNameFactory.PrimaryKey(DatabaseServer, Database.ServerVersion, group.TableName, group.Key.Id, "PK_")), SystemFields.Id);
+        table.SetPrimaryKey(Constraint(DbSystemObjectsNameFactory.PrimaryKey(DatabaseServer, Database.ServerVersion, group.TableName, group.Key.Id, "PK_")), group.SupportsDesktop ? key : SystemFields.Id);
 
         var intFields = new List<SystemFields>
         {

@@ -169,7 +169,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.FileStorages
 
 		/// <summary>
 		/// Self join of the files group: "f" is the object row, and "p" is the row of the same
-		/// object whose version equals its last version number.
+		/// object whose version is the one the check-out's copy was taken from.
 		/// </summary>
 		private SelectQueryBuilder BuildFindCheckedOutObjectsWithChangedStorageQuery(IEnumerable<int> fileReferenceObjectIds)
 		{
@@ -180,19 +180,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.FileStorages
 			const string possibleFkDataAlias = "p";
 
 			var builder = SelectQueryBuilder.Create(filesParameterGroup, fileAlias, Database);
-			builder.AddField(fileAlias, SystemFields.PrimaryKey);
+			builder.AddField(fileAlias, SystemFields.ObjectID);
 
 			TermBlock filesPossibleFkDataJoinOnBlock = builder.AddJoin(filesParameterGroup, possibleFkDataAlias, JoinType.LeftOuter).On.AddBlock(LogicalOperatorType.And);
-			filesPossibleFkDataJoinOnBlock.AddTerm(fileAlias, SystemFields.PrimaryKey, "=", possibleFkDataAlias, SystemFields.PrimaryKey); // условие для связывания объекта файлового справочника и последней FK_DATA-записи
-			filesPossibleFkDataJoinOnBlock.AddTerm(fileAlias, SystemFields.LastVersionNumber, "=", possibleFkDataAlias, SystemFields.VersionNumber); // условие для связывания версий объекта файлового справочника и последней FK_DATA-записи
+			filesPossibleFkDataJoinOnBlock.AddTerm(fileAlias, SystemFields.ObjectID, "=", possibleFkDataAlias, SystemFields.ObjectID); // условие для связывания объекта файлового справочника и последней FK_DATA-записи
+			filesPossibleFkDataJoinOnBlock.AddTerm(fileAlias, SystemFields.SourceVersion, "=", possibleFkDataAlias, SystemFields.Version); // условие для связывания версий объекта файлового справочника и последней FK_DATA-записи
 
 			// условия
 			TermBlock filterBlock = builder.Where.AddBlock(LogicalOperatorType.And);
-			filterBlock.AddOneOfTerm(fileAlias, SystemFields.PrimaryKey, fileReferenceObjectIds); // выбрать записи с указанными id
-			filterBlock.AddTerm(fileAlias, SystemFields.DeletionStatus, "=", 0); // то, что не удалено
-			// Keeps only files not locked by a user but locked by an archive copy.
-			filterBlock.AddTerm(fileAlias, SystemFields.LockedByUser, "=", 0);
-			filterBlock.AddTerm(fileAlias, SystemFields.LockedByArchiveCopy, "<>", 0);
+			filterBlock.AddOneOfTerm(fileAlias, SystemFields.ObjectID, fileReferenceObjectIds); // выбрать записи с указанными id
+			filterBlock.AddTerm(fileAlias, SystemFields.IsDeleted, "=", 0); // то, что не удалено
+			// Keeps only the check-outs' copies: rows not actual, held by a client view.
+			filterBlock.AddTerm(fileAlias, SystemFields.IsActualVersion, "=", 0);
+			filterBlock.AddTerm(fileAlias, SystemFields.ClientViewID, "<>", 0);
 			ParameterInfo fileServerIdParameterInfo = filesParameterGroup.Parameters.Find(SystemFileReferenceFields.FileServerId);
 			// Because "p" is a left outer join, an object without a matching last-version row
 			// gives nulls here, and in SQL the "<>" comparison with null is not true, so such

@@ -89,12 +89,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             string searchPkFieldAlias;
             SystemFields mainPkField;
             // With the field optimization on, ObjectID is selected under Ref_s_ObjectID instead of
-            // Id under Ref_s_PK. The same pairing is repeated in BuildResultsCte and
+            // the row's key under Ref_s_PK. The same pairing is repeated in BuildResultsCte and
             // BuildResultsExistsIn, and the three must match.
             if (!applyFieldsOptimization)
             {
                 searchPkFieldAlias = "Ref_s_PK";
-                mainPkField = SystemFields.Id;
+                mainPkField = RowKey(mainGroup);
             }
             else
             {
@@ -158,7 +158,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
                         if (!applyFieldsOptimization)
                         {
-                            AddFieldToSearchQuery(searchQuery, Field(mainAlias, SystemFields.Id), "Ref_s_PK");
+                            AddFieldToSearchQuery(searchQuery, Field(mainAlias, mainPkField), "Ref_s_PK");
                         }
 
                         AddFieldToSearchQuery(searchQuery, Field(mainAlias, SystemFields.ObjectID), "Ref_s_ObjectID");
@@ -455,7 +455,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if (!CanApplySearchQueryFieldsOptimization())
             {
                 searchPkFieldAlias = "Ref_s_PK";
-                mainPkField = SystemFields.Id;
+                mainPkField = RowKey(mainGroup);
             }
             else
             {
@@ -531,7 +531,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if (!CanApplySearchQueryFieldsOptimization())
             {
                 searchPkFieldAlias = "Ref_s_PK";
-                mainPkField = SystemFields.Id;
+                mainPkField = RowKey(mainGroup);
             }
             else
             {
@@ -597,6 +597,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 cteSelectTermBlock.AddOneOfExistsTerm(results);
             }
         }
+
+        /// <summary>
+        /// The column that tells a group's rows apart: a reference's own Key (a desktop's table
+        /// holds several rows of one object), the Id of other groups' rows.
+        /// </summary>
+        private static SystemFields RowKey(ParameterGroup group) =>
+            group.GroupType == ParameterGroupType.Reference ? SystemFields.Key : SystemFields.Id;
 
         /// <summary>
         /// Возвращает необходимо ли применять оптимизацию SELECT-запроса, если нам нужно только получить значения в первичных столбцах

@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			_readActions[(Int32)SystemFields.DeleteChangeListID] = (data, reader, ordinal) => data.Deleted = reader.GetInt32(ordinal) > 0;
 			_readActions[(Int32)SystemFields.ClassId] = (data, reader, ordinal) => data.ClassId = reader.GetInt32(ordinal);
 			_readActions[(Int32)SystemFields.Link_ID] = (data, reader, ordinal) => data.MasterId = reader.GetInt32(ordinal);
-			_readActions[(Int32)SystemFields.Parent_ID] = (data, reader, ordinal) => data.ParentId = reader.GetInt32(ordinal);
+			_readActions[(Int32)SystemFields.ParentId] = (data, reader, ordinal) => data.ParentId = reader.GetInt32(ordinal);
 			_readActions[(Int32)SystemFields.State] = (data, reader, ordinal) => data.State = (ReferenceDataObject.States)reader.GetInt32(ordinal);
 			_readActions[(Int32)SystemFields.SystemObject] = (data, reader, ordinal) => data.SystemType = (SystemObjectType)reader.GetInt32(ordinal);
 			_readActions[(Int32)SystemFields.Order] = (data, reader, ordinal) => data.Order = reader.GetInt32(ordinal);
@@ -51,6 +51,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 
 			_readActions[(Int32)SystemFields.IsActualVersion] = (data, reader, ordinal) => data.IsActualVersion = reader.GetInt32(ordinal) > 0;
+			// A desktop's row marked deleted (a check-out for deletion's copy).
+			_readActions[(Int32)SystemFields.IsDeleted] = (data, reader, ordinal) => data.Deleted = reader.GetInt32(ordinal) > 0;
 
 
 			_readActions[(Int32)SystemFields.LogicalObjectGuid] = (data, reader, ordinal) => data.LogicalObjectGuid = reader.GetGuid(ordinal);

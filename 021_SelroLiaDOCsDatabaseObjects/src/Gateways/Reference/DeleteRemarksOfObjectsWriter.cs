@@ -145,10 +145,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 		{
 			var builder = SelectQueryBuilder.Create(parameterGroup, database)
 				.AddField(SystemFields.Id)
-				.WithTerm(SystemFields.ActualVersion, _equal, 1)
+				.WithTerm(SystemFields.IsActualVersion, _equal, 1)
 				.WithOneOfTerm(SystemFields.Id, undoObjectIds);
 
-			var actualObjectIds = builder.ExecuteList<int>();
+			var actualObjectIds = builder.ExecuteList<int>(inSeparateSession: true);
 			// For example undo ids 1, 2 and 3 with actual versions of 2 give 1 and 3.
 			return undoObjectIds.Except(actualObjectIds)
 				.ToArray();
