@@ -16,15 +16,97 @@ using Xunit;
 namespace SelroLia.DOCs.Tests.Part050
 {
     // The Files reference the setup ships (Files.xml), in the system session (the event service's)
-    // on the setup's database, whose settings register the file server the test runs as the
+    // on the setup's database, whose settings register the file server the test runs on this
+    // computer (its address names the computer, as an install on one machine does) as the
     // database's file storage.
     public class FileReferenceTests
     {
         // A folder under the storage and a file in it are made through the model; the file's check-in
         // uploads its content to the file server, and the file found again reads back the same bytes.
-        // The diagnostics' reference-files check then runs over the two records to its end.
+        // The diagnostics' reference-files check then finds the file in the local storage, and once
+        // its stored version is removed reports it, each time running to its end.
         [Fact]
         public void AFileMadeInTheFilesReferenceIsUploadedAndReadsBackFromTheFileServer()
+        {
+            var content = new byte[] { 0, 1, 2, 250, 13, 10, 77 };
+            int id = 0;
+            OnFilesReference((servers, tool, connection, files, folder) =>
+            {
+                var file = AddFile(tool, files, folder, "drawing.bin", content);
+                Assert.Equal(@"Drawings\drawing.bin", file.Path.Value);
+                file.CheckIn("upload");
+                Assert.Contains(Directory.EnumerateFiles(servers.StoragePath("Default"), "*", SearchOption.AllDirectories), f => File.ReadAllBytes(f).SequenceEqual(content));
+                Assert.Equal(content, ReadBack(tool, connection, file.Id));
+                id = file.Id;
+            }, (servers, tool, database) =>
+            {
+                var settings = DiagnosticsProgramTests.WriteSettings(tool, database, false, "ReferenceFilesDiagnostics");
+                var (checkExit, report) = tool.Run(settings, "go");
+                Assert.True(checkExit == 0, report);
+                Assert.Contains("Ошибок не найдено", report);
+                Assert.DoesNotContain("drawing.bin", report);
+
+                File.Delete(Path.Combine(servers.StoragePath("Default"), id.ToString(), "1"));
+                (checkExit, report) = tool.Run(settings, "go");
+                Assert.True(checkExit == 0, report);
+                Assert.Contains("Файл 'drawing.bin'", report);
+                Assert.Contains("Проверка завершена: Reference files", report);
+            });
+        }
+
+        // As 035's saver replaces a result and deletes one: a checked-in file checked out, its local
+        // copy changed and checked in keeps its id and reads the new content; a check-out undone
+        // leaves the first content; a check-out for deletion checked in removes the file.
+        [Fact]
+        public void CheckedInFilesAreCheckedOutChangedUndoneAndDeleted()
+        {
+            byte[] first = { 1, 2, 3 }, second = { 4, 5, 6, 7 };
+            OnFilesReference((servers, tool, connection, files, folder) =>
+            {
+                var changed = AddFile(tool, files, folder, "changed.bin", first);
+                var undone = AddFile(tool, files, folder, "undone.bin", first);
+                var deleted = AddFile(tool, files, folder, "deleted.bin", first);
+                foreach (var file in new[] { changed, undone, deleted })
+                    file.CheckIn("upload");
+
+                changed.CheckOut();
+                Assert.True(changed.IsCheckedOut);
+                File.WriteAllBytes(changed.LocalPath, second);
+                changed.CheckIn("change");
+                Assert.Equal(second, ReadBack(tool, connection, changed.Id));
+
+                undone.CheckOut();
+                undone.UndoCheckOut();
+                Assert.False(undone.IsCheckedOut);
+                Assert.Equal(first, ReadBack(tool, connection, undone.Id));
+
+                deleted.CheckOut(true);
+                deleted.CheckIn("delete");
+                Assert.Null(new FileReference(connection).Find(deleted.Id));
+            });
+        }
+
+        private static FileObject AddFile(ConsoleTool tool, FileReference files, FolderObject folder, string name, byte[] content)
+        {
+            string local = Path.Combine(tool.Folder, name);
+            File.WriteAllBytes(local, content);
+            // Import errors stop the import, as 035's saver has them.
+            var import = new ImportParameters { DestinationFolder = folder, CreateClasses = false };
+            import.Error += (sender, e) => throw e.Error;
+            return Assert.IsType<FileObject>(Assert.Single(files.AddFiles(new[] { local }, import)));
+        }
+
+        private static byte[] ReadBack(ConsoleTool tool, ServerConnection connection, int id)
+        {
+            var found = (FileObject)new FileReference(connection).Find(id);
+            return File.ReadAllBytes(found.GetHeadRevision(Path.Combine(tool.Folder, "back" + id + ".bin")));
+        }
+
+        // A database made by the setup console with the test's file server as its storage, the server
+        // and the file server running, a system session and a "Drawings" folder in the storage; then
+        // the check after the server stopped.
+        private static void OnFilesReference(Action<FileServers, ConsoleTool, ServerConnection, FileReference, FolderObject> job,
+            Action<FileServers, ConsoleTool, string> after = null)
         {
             using (var servers = new FileServers())
             using (var tool = new ConsoleTool(ConsoleTool.Diagnostics))
@@ -33,14 +115,10 @@ namespace SelroLia.DOCs.Tests.Part050
                 tool.Databases.Add(database);
                 var path = SetupConsole.WriteSettings(tool.Folder, database);
                 var settings = XDocument.Load(path);
-                settings.Root.Element("FileReferenceStorages").Element("FileReferenceStorage").SetAttributeValue("address", "127.0.0.1:" + servers.FileServerPort);
+                settings.Root.Element("FileReferenceStorages").Element("FileReferenceStorage").SetAttributeValue("address", Environment.MachineName + ":" + servers.FileServerPort);
                 settings.Save(path);
                 var (exitCode, output) = SetupConsole.Run(path);
                 Assert.True(exitCode == 0, output);
-
-                var content = new byte[] { 0, 1, 2, 250, 13, 10, 77 };
-                string local = Path.Combine(tool.Folder, "drawing.bin");
-                File.WriteAllBytes(local, content);
 
                 int exchangePort = ConsoleProgram.GetFreePort();
                 EventServiceExchange.Token = exchangePort.ToString();
@@ -58,17 +136,7 @@ namespace SelroLia.DOCs.Tests.Part050
                             folder.Name.Value = "Drawings";
                             folder.Server.Value = files.FileServers.Objects.Cast<Model.References.FileServers.FileServerObject>().Single();
                             folder.EndChanges();
-                            // Import errors stop the import, as 035's saver has them.
-                            var import = new ImportParameters { DestinationFolder = folder, CreateClasses = false };
-                            import.Error += (sender, e) => throw e.Error;
-                            var file = Assert.IsType<FileObject>(Assert.Single(files.AddFiles(new[] { local }, import)));
-                            Assert.Equal(@"Drawings\drawing.bin", file.Path.Value);
-                            file.CheckIn("upload");
-                            Assert.Contains(Directory.EnumerateFiles(servers.StoragePath("Default"), "*", SearchOption.AllDirectories), f => File.ReadAllBytes(f).SequenceEqual(content));
-
-                            var found = (FileObject)new FileReference(connection).Find(file.Id);
-                            string back = found.GetHeadRevision(Path.Combine(tool.Folder, "back.bin"));
-                            Assert.Equal(content, File.ReadAllBytes(back));
+                            job(servers, tool, connection, files, folder);
                             // The system user's working folder (machine-wide) goes with the test's database.
                             Directory.Delete(connection.WorkingFolder, true);
                         }
@@ -77,11 +145,7 @@ namespace SelroLia.DOCs.Tests.Part050
                             connection.Close();
                         }
                     });
-
-                var (checkExit, report) = tool.Run(DiagnosticsProgramTests.WriteSettings(tool, database, false, "ReferenceFilesDiagnostics"), "go");
-                Assert.True(checkExit == 0, report);
-                Assert.Contains("Файл 'drawing.bin'", report);
-                Assert.Contains("Проверка завершена: Reference files", report);
+                after?.Invoke(servers, tool, database);
             }
         }
     }

@@ -8,6 +8,7 @@ using Microsoft.Extensions.Logging;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Platforms.Procedures;
@@ -90,11 +91,11 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 
             List<Storage> storages = configuration.Storages;
 
-            // Left join on the file server name: a record whose server name matches no configured
-            // storage still yields one row, with a null Storage.
+            // Left join on the record's file server storage: a record whose storage matches no
+            // configured storage still yields one row, with a null Storage.
             GetQuery(context, fileParameterGroup, fileServerParameterGroup).GetSelectQueryResultData(false).GroupJoin(
                 storages,
-                x => x.GetValue(FileServers.Name).ToString(),
+                x => x.GetValue(FileServers.Storage).ToString(),
                 y => y.Name,
                 (x, rt) => new { x, rt = rt.DefaultIfEmpty() }
             ).SelectMany(
@@ -113,10 +114,10 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                 }
                 else if (((string)serverValue).Contains(Environment.MachineName.ToUpper(), StringComparison.CurrentCultureIgnoreCase))
                 {
-                    // The path is built as storage root, then record Name, then Folder. Storage
-                    // can be null here when the server name matched no configured storage, and
-                    // that null reaches Path.Combine.
-                    string localPath = Path.Combine(x.Storage.Path, x.Record.GetValue(SystemFields.Name).ToString(), x.Record.GetValue(SystemFields.Folder).ToString());
+                    // The file server keeps a file's versions as storage root, then the file's id,
+                    // then the version. Storage is null here when the record's storage is not one
+                    // of this computer's file server storages.
+                    string localPath = Path.Combine(x.Storage.Path, x.Record.GetValue(SystemFields.Id).ToString(), x.Record.GetValue(SystemFields.Version).ToString());
 
                     if (!File.Exists(localPath))
                     {
@@ -208,7 +209,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 
                     var message = string.Format(
                         Resources.ErrorReferenceFilesDiagnosticsNotLocalStorageDetails, x.Record.GetValue(SystemFields.Name), x.Record.GetValue(SystemFields.ServerName).ToString().ToUpper(), x.Record.GetValue(Files.Name),
-                        x.Record.GetValue(SystemFields.Folder), x.Record.GetValue(FileServers.Name), x.Record.GetValue(FileServers.ServerAddress), Environment.MachineName.ToUpper(), Environment.NewLine);
+                        x.Record.GetValue(SystemFields.Folder), x.Record.GetValue(SystemFields.ServerName), x.Record.GetValue(FileServers.ServerAddress), Environment.MachineName.ToUpper(), Environment.NewLine);
 
                     informer.WriteLine(message, Color.Gray);
                     logger.LogInformation(message);
@@ -240,9 +241,10 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
         }
 
         /// <summary>
-        /// The file records with their file server: each row of the files reference's table (its
-        /// name, path and folder) joined to the file servers reference by the record's file server,
-        /// giving the server's address (ServerAddress, ServerName). Files are not shared here
+        /// The file records with their file server: each actual, not deleted row of the files
+        /// reference's table that is no folder (its name, path and folder, its id and version)
+        /// joined to the file servers reference by the record's file server, giving the server's
+        /// address, name and storage (ServerAddress, ServerName, Storage). Files are not shared here
         /// (IsShared 0), and no client working folder is recorded with them (WorkingFolder NULL).
         /// </summary>
         private static Database.Select.SelectQueryBuilder GetQuery(DatabaseDiagnosticsContext context, ParameterGroup fileParameterGroup, ParameterGroup fileServerParameterGroup)
@@ -256,12 +258,21 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
             query.AddField(filesTable, Files.Name.EnumToString())
                 .AddField(filesTable, Files.Path.EnumToString())
                 .AddField(filesTable, Files.Path.EnumToString(), SystemFields.Folder.EnumToString())
+                .AddField(filesTable, SystemFields.Id.EnumToString())
+                .AddField(filesTable, SystemFields.Version.EnumToString())
                 .AddField(fileServersTable, FileServers.ServerAddress.EnumToString())
-                .AddField(fileServersTable, FileServers.ServerAddress.EnumToString(), SystemFields.ServerName.EnumToString())
+                .AddField(fileServersTable, FileServers.Name.EnumToString(), SystemFields.ServerName.EnumToString())
+                .AddField(fileServersTable, FileServers.Storage.EnumToString())
                 .AddValueField(0, SystemFields.IsShared.EnumToString(), false)
                 .AddValueField(database.ValuesManager.NullValueString, ClientViews.WorkingFolder.EnumToString(), false);
             query.AddJoin(naming.GetTableName(fileServersTable), Database.Select.JoinType.LeftOuter).On
                 .AddTermEquals(filesTable, Files.FileServerID.EnumToString(), fileServersTable, SystemFields.Id.EnumToString());
+            string classesTable = SystemTables.Classes.EnumToString();
+            query.AddJoin(naming.GetTableName(classesTable), Database.Select.JoinType.Inner).On
+                .AddTermEquals(filesTable, SystemFields.ClassID.EnumToString(), classesTable, Classes.PK.EnumToString());
+            query.Where.AddTermEquals(filesTable, SystemFields.IsActualVersion, 1);
+            query.Where.AddTermEquals(filesTable, SystemFields.IsDeleted, 0);
+            query.Where.AddTerm(classesTable, Classes.Guid.EnumToString(), OperationType.NotEqual, query.Escape(_fileFolderType));
 
             return query;
         }
