@@ -532,6 +532,13 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
     }
 
     /// <summary>
+    /// The column that tells a group's rows apart, its table's identity: a reference's own Key (a
+    /// desktop's table holds several rows of one object), the Id of other groups' rows.
+    /// </summary>
+    internal static SystemFields RowKey(ParameterGroup group) =>
+        group.GroupType == ParameterGroupType.Reference ? SystemFields.Key : SystemFields.Id;
+
+    /// <summary>
     /// Creates a new group's table: the identity key, the object, version and view columns every
     /// record carries and the system columns its group type needs (the ones the system indexes,
     /// the master foreign key and the version copy queued after it name); then queues, as for an
@@ -547,7 +554,7 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         // delete and the desktop name) beside the object's id, which the lists' rows refer to. A
         // desktop's table holds several rows of an object (its versions and a check-out's copy), so
         // its key is the records' own.
-        SystemFields key = group.GroupType == ParameterGroupType.Reference ? SystemFields.Key : SystemFields.Id;
+        SystemFields key = RowKey(group);
         table.AddIndentityField(key);
         table.SetPrimaryKey(Constraint(DbSystemObjectsNameFactory.PrimaryKey(DatabaseServer, Database.ServerVersion, group.TableName, group.Key.Id, "PK_")), group.SupportsDesktop ? key : SystemFields.Id);
 

@@ -96,7 +96,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
             // The anchor member of the CTE, which takes depth 1 when the level is tracked.
             var levelRecursiveQuery = levelObjectsQuery.RecursiveUnion.AddSelect(mainGroup)
-                .AddField(RowKey(mainGroup))
+                .AddField(ParameterGroupsGateway.RowKey(mainGroup))
                 .AddField(SystemFields.ObjectId)
                 .AddField(SystemFields.ParentId)
                 .AddValueFieldIf(addLevel, 1, "Level", true)
@@ -107,7 +107,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             // The recursive member joins each level's rows back to the CTE to find the next level,
             // with depth growing by 1 per step.
             var joinRecursiveQuery = levelObjectsQuery.RecursiveUnion.AddSelect(mainGroup, "Ref_ChildID")
-                .AddField("Ref_ChildID", RowKey(mainGroup))
+                .AddField("Ref_ChildID", ParameterGroupsGateway.RowKey(mainGroup))
                 .AddField("Ref_ChildID", SystemFields.ObjectId)
                 .AddField("Ref_ChildID", SystemFields.ParentId)
                 .AddFieldIf(addLevel, Field("LevelObjectsJoin", "Level") + " + 1");
@@ -163,7 +163,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             var levelObjects = query.FindRecursiveQuery(Table("LevelObjects", true)) ?? throw new InvalidOperationException("CTE 'LevelObjects' not found in main query");
             var distinctTableName = levelObjects.CreateTableVariable ? levelObjects.TableVariableName : levelObjects.Table;
             var join = query.AddTemporaryTableJoin(distinctTableName, "DistinctLevelObjectsJoin", JoinType.Inner);
-            join.On.AddTerm("DistinctLevelObjectsJoin", "Ref_s_PK", OperationType.Equal, Alias(mainGroup), RowKey(mainGroup));
+            join.On.AddTerm("DistinctLevelObjectsJoin", "Ref_s_PK", OperationType.Equal, Alias(mainGroup), ParameterGroupsGateway.RowKey(mainGroup));
 
             // An ancestor walk without IncludeParents has the starting objects in its own anchor
             // rows, so they are left out of the result.

@@ -94,7 +94,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if (!applyFieldsOptimization)
             {
                 searchPkFieldAlias = "Ref_s_PK";
-                mainPkField = RowKey(mainGroup);
+                mainPkField = ParameterGroupsGateway.RowKey(mainGroup);
             }
             else
             {
@@ -455,7 +455,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if (!CanApplySearchQueryFieldsOptimization())
             {
                 searchPkFieldAlias = "Ref_s_PK";
-                mainPkField = RowKey(mainGroup);
+                mainPkField = ParameterGroupsGateway.RowKey(mainGroup);
             }
             else
             {
@@ -531,7 +531,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             if (!CanApplySearchQueryFieldsOptimization())
             {
                 searchPkFieldAlias = "Ref_s_PK";
-                mainPkField = RowKey(mainGroup);
+                mainPkField = ParameterGroupsGateway.RowKey(mainGroup);
             }
             else
             {
@@ -597,13 +597,6 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                 cteSelectTermBlock.AddOneOfExistsTerm(results);
             }
         }
-
-        /// <summary>
-        /// The column that tells a group's rows apart: a reference's own Key (a desktop's table
-        /// holds several rows of one object), the Id of other groups' rows.
-        /// </summary>
-        private static SystemFields RowKey(ParameterGroup group) =>
-            group.GroupType == ParameterGroupType.Reference ? SystemFields.Key : SystemFields.Id;
 
         /// <summary>
         /// Возвращает необходимо ли применять оптимизацию SELECT-запроса, если нам нужно только получить значения в первичных столбцах
