@@ -108,6 +108,16 @@ namespace DdxTablesInfoReader.Commons.Extensions
 				else
 				{
 					ddxTables.ParameterGroupsCache[parameterGroup.Guid] = parameterGroup;
+					Int32 groupIndex = ddxTables.ParameterGroups.IndexOf(currentParameterGroup);
+					if (groupIndex >= 0)
+					{
+						ddxTables.ParameterGroups[groupIndex] = parameterGroup;
+					}
+					else
+					{
+						ddxTables.ParameterGroups.Add(parameterGroup);
+					}
+					ddxTables.TablesParameterGroupCache[DdxTablesInfoSearchManager.GetTableNameKey(parameterGroup.TableName)] = parameterGroup;
 					parameterGroup.Merge(currentParameterGroup);
 				}
 
