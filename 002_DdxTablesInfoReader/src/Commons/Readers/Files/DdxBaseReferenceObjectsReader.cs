@@ -65,10 +65,10 @@ namespace DdxTablesInfoReader.Commons.Readers.Files
 		/// <param name="referenceNode">Информация о справочнике.</param>
 		private void ProcessReferenceNode(DdxTablesInfo ddxTablesInfo, XmlNode referenceNode)
 		{
-			XmlNode uniqueIdentifierNode = referenceNode.SelectSingleNode("//UniqueIdentifier");
+			XmlNode uniqueIdentifierNode = referenceNode.SelectSingleNode(".//UniqueIdentifier");
 			Guid referenceGuid = new Guid(uniqueIdentifierNode?.InnerText ?? Guid.Empty.ToString());
 
-			XmlNodeList objectNodes = referenceNode.SelectNodes("//Objects/ReferenceObject");
+			XmlNodeList objectNodes = referenceNode.SelectNodes(".//Objects/ReferenceObject");
 
 			foreach (XmlNode objectNode in objectNodes)
 			{
