@@ -80,7 +80,7 @@ namespace DdxTablesInfoReader.Commons.Readers.Files
 		/// <param name="referenceNode">Информация о наборе справочников.</param>
 		private void ProcessReferenceNode(DdxTablesInfo ddxTablesInfo, Int32 schemaVersion, XmlNode referenceNode)
 		{
-			XmlNode parameterGroupNodes = referenceNode.SelectSingleNode("//Structure/ParameterGroups");
+			XmlNode parameterGroupNodes = referenceNode.SelectSingleNode(".//Structure/ParameterGroups");
 
 			if (parameterGroupNodes != null)
 			{
