@@ -95,6 +95,9 @@ namespace SelroLia.CAD.Server
 
         private static void ScanRegistryKeyForInstalledCAD( ref string path, ref Version version, RegistryKey companyKey )
         {
+            if ( companyKey == null )
+                return;
+
             foreach ( string productKeyName in companyKey.GetSubKeyNames() )
             {
                 using ( RegistryKey productKey = companyKey.OpenSubKey( productKeyName ) )
