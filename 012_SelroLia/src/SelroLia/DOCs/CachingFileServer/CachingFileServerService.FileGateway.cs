@@ -107,8 +107,16 @@ namespace SelroLia.DOCs.CachingFileServer
 			if (!fileDirectory.Exists)
 				fileDirectory.Create();
 
-			using var stream = File.Open(path, FileMode.Create, FileAccess.Write, FileShare.None);
-			await WriteFile(stream, fileName, server, result).ConfigureAwait(false);
+			try
+			{
+				using (var stream = File.Open(path, FileMode.Create, FileAccess.Write, FileShare.None))
+					await WriteFile(stream, fileName, server, result).ConfigureAwait(false);
+			}
+			catch
+			{
+				TryRemoveFile(path);
+				throw;
+			}
 		}
 
 		private static async ValueTask WriteFile(Stream stream, string fileName, string server, Message<DownloadFileResult> result)
@@ -208,7 +216,7 @@ namespace SelroLia.DOCs.CachingFileServer
 			{
 				var errorMessage = GetCheckVersionErrorMessage(checkResult.Error, serverAddress);
 				CachingFileServerService.NLog.Error(errorMessage);
-				return (fileServer, checkResult.Error);
+				return (null, checkResult.Error);
 			}
 
 			_fileServers[key] = fileServer;
