@@ -150,13 +150,14 @@ namespace SelroLia.DOCs.CachingFileServer.Services
 			{
 				DownloadFilesResult result = new DownloadFilesResult();
 				System.IO.Stream stream = null;
+				System.IO.Stream[] streams = null;
 				DownloadCachingFile fileMessage = null;
 
 				try
 				{
 					int[] fileIds = GetFileIds(message);
 					long[] sizes = new long[fileIds.Length];
-					System.IO.Stream[] streams = new System.IO.Stream[fileIds.Length];
+					streams = new System.IO.Stream[fileIds.Length];
 
 					// The batch is checked once as a whole, before any file is fetched.
 					ValidateAuthToken(context, message.AuthToken, fileIds);
@@ -212,6 +213,11 @@ namespace SelroLia.DOCs.CachingFileServer.Services
 				catch (Exception ex)
 				{
 					result.Error = RequestResultErrorBuilder.Build(session.Method, ex);
+				}
+				if (stream == null && streams != null)
+				{
+					foreach (System.IO.Stream openStream in streams)
+						openStream?.Dispose();
 				}
 				return RPC.Message.Create(result, stream);
 			}
