@@ -44,7 +44,7 @@ namespace SelroLia.DOCs.Common
 
 		public static Type GetGenericIEnumerableType<T>( object value )
 		{
-			return typeof( T ).MakeGenericType( value?.GetType() ?? throw new ArgumentNullException( nameof( value ) ) );
+			return typeof( IEnumerable<> ).MakeGenericType( value?.GetType() ?? throw new ArgumentNullException( nameof( value ) ) );
 		}
 
 		/// <summary>
