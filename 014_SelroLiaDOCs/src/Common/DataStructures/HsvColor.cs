@@ -10,7 +10,7 @@ namespace SelroLia.DOCs.Common.DataStructures
 
         public HsvColor(double h, double s, double v)
         {
-            H = h % 360;
+            H = ((h % 360) + 360) % 360;
             S = Math.Max(0.0, Math.Min(1.0, s));
             V = Math.Max(0.0, Math.Min(1.0, v));
         }
