@@ -25,9 +25,9 @@ namespace SelroLia.DOCs.Common
             string[] userParts = userName.Split(new char[] { '\\' });
             string domain = userParts.Length > 1 ? userParts[0] : Environment.MachineName;
             userName = userParts.Length > 1 ? userParts[1] : userName;
-            // An exact, case-sensitive match with the machine name selects a machine lookup;
+            // A case-insensitive match with the machine name selects a machine lookup;
             // anything else is looked up in the domain.
-            var contextType = domain == Environment.MachineName ? ContextType.Machine : ContextType.Domain;
+            var contextType = string.Equals(domain, Environment.MachineName, StringComparison.OrdinalIgnoreCase) ? ContextType.Machine : ContextType.Domain;
             try
             {
                 // Authorization groups include nested memberships. For an unknown user
