@@ -103,7 +103,7 @@ namespace SelroLia.DOCs.Common.Encryption
             _string = encrypt ? Encrypt(str) : str;
         }
 
-        public override bool Equals(Object obj) => (obj is string || obj is MD5HashString) && (_string == ((MD5HashString)obj)._string);
+        public override bool Equals(Object obj) => (obj is string || obj is MD5HashString) && (_string == (obj is string s ? (MD5HashString)s : (MD5HashString)obj)._string);
         public override int GetHashCode() => _string.GetHashCode();
         public override string ToString() => _string;
 
