@@ -146,7 +146,7 @@ namespace SelroLia.DOCs.Common.Extensions
             Func<T, THistoryItem> historyItemGetter,
             Func<T, THistory, bool> predicate)
             where THistory : ICollection<THistoryItem>, new() =>
-            startSequence.ToArray().FlattenAggregated(
+            new[] { startSequence.ToArray() }.SelectMany(s => s.FlattenAggregated(
                 new THistory(),
                 (x, h) => x.SelectMany(nextGetter).Where(y => predicate(y, h)).ToArray(),
                 (h, x) =>
@@ -157,7 +157,7 @@ namespace SelroLia.DOCs.Common.Extensions
                         h.Add(historyItemGetter(item));
                     return h;
                 },
-                x => x.Length > 0).SelectMany(x => x);
+                x => x.Length > 0)).SelectMany(x => x);
 
         /// <summary>
         /// There is no repeat check here, so a cycle in the graph makes this sequence endless.
