@@ -293,7 +293,7 @@ namespace SelroLia.DOCs.Common
         /// </summary>
         private static bool AllowsWriteAccess(FileSystemAccessRule rule)
         {
-            if (rule.AccessControlType == AccessControlType.Allow)
+            if (rule.AccessControlType == AccessControlType.Allow && !rule.PropagationFlags.HasFlag(PropagationFlags.InheritOnly))
             {
                 if ((rule.FileSystemRights.HasFlag(System.Security.AccessControl.FileSystemRights.Write))
                     ||
@@ -318,7 +318,7 @@ namespace SelroLia.DOCs.Common
         /// </summary>
         private static bool DeniesWriteAccess(FileSystemAccessRule rule)
         {
-            if (rule.AccessControlType == AccessControlType.Deny)
+            if (rule.AccessControlType == AccessControlType.Deny && !rule.PropagationFlags.HasFlag(PropagationFlags.InheritOnly))
             {
                 if ((rule.FileSystemRights.HasFlag(System.Security.AccessControl.FileSystemRights.Write))
                     ||
