@@ -276,7 +276,7 @@ namespace SelroLia.DOCs.Common.Helpers
 			}
 
 			// Удаляем все временные файлы, находящиеся в данном каталоге, из стартового списка менеджера.
-			foreach (var tempFile in _files.Values.Where(x => x.Directory.StartsWith(directoryPath)))
+			foreach (var tempFile in _files.Values.Where(x => x.Directory.StartsWith(Path.Combine(SessionTempDirectory, PathHelper.GetPlatformDependentPath(directoryPath)))))
 
 			{
 				tempFile.Dispose();
