@@ -209,6 +209,8 @@ namespace SelroLia.DOCs.Common.Helpers
 
 			var result = minCutPathLength
 				.GroupBy(x => x.Value)
+				.OrderBy(x => x.Key)
+				.Take(1)
 				.Select(x => x.Select(y => y.Key).ToList())
 				.MinItem(x => x.Count);
 
