@@ -130,6 +130,8 @@ namespace SelroLia.DOCs.Common.Helpers
             }
             else
             {
+                if ( seekToBegin && source.CanSeek )
+                    source.Seek(0, SeekOrigin.Begin);
                 var buffer = ArrayBuffers<byte>.Rent(bufferSize);
                 // For a seekable source, the capacity is preset to its full length.
                 memoryStream = source.CanSeek ? new MemoryStream((int)source.Length) : new MemoryStream();
@@ -159,6 +161,8 @@ namespace SelroLia.DOCs.Common.Helpers
             }
             else
             {
+                if ( seekToBegin && source.CanSeek )
+                    source.Seek(0, SeekOrigin.Begin);
                 var buffer = ArrayBuffers<byte>.Rent(bufferSize);
                 memoryStream = source.CanSeek ? new MemoryStream((int)source.Length) : new MemoryStream();
                 using ( memoryStream )
