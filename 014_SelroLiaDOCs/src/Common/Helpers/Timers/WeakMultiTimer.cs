@@ -51,16 +51,21 @@ namespace SelroLia.DOCs.Common.Helpers.Timers
 
             public void Run()
             {
-                if (_actionReference.TryGetTarget(out ITimerAction action) && action != null)
-                    action.Run();
-
-                // A repeat advances from its previous scheduled time, not from now. If several
-                // periods were missed, CheckAndRun's loop runs it once per missed period before
-                // waiting again.
-                if (_isRepeat)
-                    TimestampToStart += _delay;
-                else
-                    _actionReference.SetTarget(null);
+                try
+                {
+                    if (_actionReference.TryGetTarget(out ITimerAction action) && action != null)
+                        action.Run();
+                }
+                finally
+                {
+                    // A repeat advances from its previous scheduled time, not from now. If several
+                    // periods were missed, CheckAndRun's loop runs it once per missed period before
+                    // waiting again.
+                    if (_isRepeat)
+                        TimestampToStart += _delay;
+                    else
+                        _actionReference.SetTarget(null);
+                }
             }
 
             public void Dispose()
@@ -147,7 +152,14 @@ namespace SelroLia.DOCs.Common.Helpers.Timers
                     if (processingRecord.TimestampToStart > current)
                         break;
                     
-                    processingRecord.Run();
+                    try
+                    {
+                        processingRecord.Run();
+                    }
+                    catch (Exception ex)
+                    {
+                        Trace.TraceError(ex.ToString());
+                    }
                     // Only a repeat is still active here, and its start time has moved, so the
                     // queue must be re-sorted. A finished one-shot is removed on the next pass.
                     if (processingRecord.IsActive)
