@@ -256,6 +256,8 @@ namespace SelroLia.DOCs.Common
 
             var result = new StringBuilder();
             var i = 0;
+            try
+            {
             while (CurrentReader != null)
             {
                 if (!CurrentReader.CanRead)
@@ -303,6 +305,12 @@ namespace SelroLia.DOCs.Common
                         result.AppendLine(lineWithoutRemarks);
                     }
                 }
+            }
+            }
+            catch
+            {
+                ResetReaders();
+                throw;
             }
 
             return postProcess ? Postprocessor.Postprocess(this, result.ToString()) : result.ToString();
@@ -670,9 +678,9 @@ namespace SelroLia.DOCs.Common
         /// </summary>
         internal bool IsMatched(string variable, string operation, object value, int lineNumber)
         {
-            if (string.IsNullOrEmpty(operation) && IsVariableDefined(variable))
+            if (string.IsNullOrEmpty(operation))
             {
-                return true;
+                return IsVariableDefined(variable);
             }
 
             if (!_operationCodes.TryGetValue(operation, out var codes))
