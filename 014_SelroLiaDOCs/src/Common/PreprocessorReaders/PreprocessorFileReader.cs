@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.Common.PreprocessorReaders
 				return false;
 
 			// FileMode.Open throws for a missing file instead of creating it.
-			Stream = new FileStream(SourceName, FileMode.Open);
+			Stream = new FileStream(SourceName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
 			return base.Open();
 		}
