@@ -48,7 +48,7 @@ namespace SelroLia.DOCs.Common
 		public static string SubstringWithConcat( this string str, string str2, string str3,
 			int start, int length )
 		{
-			return str + str2 + str3.Substring( 0, length );
+			return str + str2 + str3.Substring( start, length );
 		}
 		public static bool ValueEqual( this Group group, string value )
 		{
