@@ -62,6 +62,7 @@ namespace SelroLia.DOCs.Common
 				ReferenceObject.Author,
 				ReferenceObject.Administrate,
 				ReferenceObject.Edit,
+				ReferenceObject.EditWithTrashClean,
 				ReferenceObject.View,
 				ReferenceObject.ReadOnly,
 				ReferenceObject.Empty,
