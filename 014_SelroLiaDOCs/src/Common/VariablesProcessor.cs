@@ -1,6 +1,7 @@
 #region Using Directives
 
 using System;
+using System.Collections;
 using System.Text.RegularExpressions;
 
 #endregion
@@ -28,6 +29,10 @@ namespace SelroLia.DOCs.Common
 				}
 
 				var value = preprocessor.GetVariableValue(variableName);
+				if (index >= 0 && value is IList list)
+				{
+					value = index < list.Count ? list[index] : null;
+				}
 
 				if (value is bool boolValue)
 				{
