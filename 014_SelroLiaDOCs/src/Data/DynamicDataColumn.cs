@@ -235,9 +235,9 @@ namespace SelroLia.DOCs.Data
                 var rowCount = RowValues.Count;
                 if (count == rowCount)
                 {
-                    for (int r = offset; r < rowCount; r++)
+                    for (int r = offset; r < offset + count; r++)
                     {
-                        result.Add(RowValues[r]);
+                        result.Add(r < rowCount ? RowValues[r] : null);
                     }
                 }
                 else if (count > rowCount)
@@ -259,7 +259,7 @@ namespace SelroLia.DOCs.Data
                 {
                     for (int r = offset; r < offset + count; r++)
                     {
-                        result.Add(RowValues[r]);
+                        result.Add(r < rowCount ? RowValues[r] : null);
                     }
                 }
             }
