@@ -91,7 +91,7 @@ namespace SelroLia.DOCs.Converter.Actions
 				if (refrence.rowguid == SystemParameterGroups.Documents)
 				{
 					var filesGr = legacyGroups.FindNew(SystemParameterGroups.Files, SystemParameterGroups.Files);
-					newGrs.Add(filesGr);
+					if (filesGr != null) newGrs.Add(filesGr);
 				}
 				foreach (var newGr in newGrs)
 				{
@@ -244,6 +244,7 @@ namespace SelroLia.DOCs.Converter.Actions
 										// class is not created at all.
 										if (!FindLinkedClass(legacyGroups, oldClass, destenationGroupsGateway, destenationClassGateway, out _outReferenceClassId, out _outReferenceId))
 										{
+											classesHierarchy.RemoveAt(classesHierarchy.Count - 1);
 											continue;
 										}
 										if (!DefaultNomClasses.ContainsKey(classObject.Key.Guid))
