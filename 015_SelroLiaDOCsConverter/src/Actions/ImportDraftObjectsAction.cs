@@ -576,9 +576,9 @@ namespace SelroLia.DOCs.Converter.Actions
 
 											if (existsObj != null)
 											{
-												if (_context.FindNewObject(existsObj.Key.Id, -_parameterGroup.Key.Id, ImportedObjectType.Object) == 0)
+												if (_context.FindNewObject(maxID, -_parameterGroup.Key.Id, ImportedObjectType.Object) == 0)
 												{
-													_context.RegisterCompleteImportedObject(new GuidKey(_maxOldId, existsObj.Key.Guid), -_parameterGroup.Key.Id, existsObj.Key.Id, ImportedObjectType.Object);
+													_context.RegisterCompleteImportedObject(new GuidKey(maxID, existsObj.Key.Guid), -_parameterGroup.Key.Id, existsObj.Key.Id, ImportedObjectType.Object);
 												}
 												continue;
 											}
