@@ -528,9 +528,9 @@ namespace SelroLia.DOCs.Converter.Actions
 				{
 					Fileextension = Fileextension.Remove( Fileextension.IndexOf( "." ), 1 );
 				}
-				// Replace swaps every occurrence of the extension text, not just the suffix. For
-				// example, "doc.doc" with "zip" becomes "zip.zip".
-				oldFilename = oldFilename.Replace( Fileextension, Archiver.extension );
+				// Only the trailing extension text is swapped. For example, "doc.doc" with "zip"
+				// becomes "doc.zip".
+				oldFilename = oldFilename.Substring( 0, oldFilename.Length - Fileextension.Length ) + Archiver.extension;
 
 				if( !File.Exists( Path.Combine( path, oldFilename ) ) )
 					return;
@@ -712,10 +712,11 @@ namespace SelroLia.DOCs.Converter.Actions
 			// so it is stored even when null is returned.
 			if( SourceGroup.OldGuid == OldGroupsGuid.Drafts )
 			{
-				referenceDataObject.Key = new GuidKey( this._maxOldId, alternateKeyGuid );
+				int draftId = this._maxOldId++;
+				referenceDataObject.Key = new GuidKey( draftId, alternateKeyGuid );
 
 				SourceGroup.importedObjects.Insert(
-							new LegacyObject( guid, SourceGroup.OldGuid, id, SourceGroup.NewGuid, alternateKeyGuid, SourceImport.auto, this._maxOldId ) );
+							new LegacyObject( guid, SourceGroup.OldGuid, id, SourceGroup.NewGuid, alternateKeyGuid, SourceImport.auto, draftId ) );
 			}
 			else
 			{
@@ -938,11 +939,11 @@ WHERE ISNULL(a.ParentID,0) = @ParentID AND a.docid > 0 AND
 			// characters kept for Filepath in CreateFile, including any counter suffix.
 			if( pathLen > 245 )
 			{
-				// The name is cut to pathLen - 245 characters. For example, pathLen 260 and a
+				// The name is cut by pathLen - 245 characters. For example, pathLen 260 and a
 				// 30-character name leave a 15-character name, and the total becomes 245.
 				if( localFileName.Length > pathLen - 245 )
 				{
-					localFileName = localFileName.Remove( pathLen - 245 );
+					localFileName = localFileName.Remove( localFileName.Length - ( pathLen - 245 ) );
 				}
 				else
 				{
