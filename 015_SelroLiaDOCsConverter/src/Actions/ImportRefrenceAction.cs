@@ -456,7 +456,7 @@ Where ParFieldName Not Like 'Lre_%'";
                                                 case ParameterTypeId.Decimal:
                                                     double sfloat = 0;
                                                     if (Double.TryParse(tmp, NumberStyles.Any, CultureInfo.InvariantCulture, out sfloat))
-                                                        parameter.DefaultValue = sfloat.ToString();
+                                                        parameter.DefaultValue = sfloat.ToString(CultureInfo.InvariantCulture);
                                                     else
                                                         parameter.DefaultValue = "0";
                                                     break;
