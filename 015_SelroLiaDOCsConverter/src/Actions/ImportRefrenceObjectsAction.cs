@@ -1005,10 +1005,10 @@ namespace SelroLia.DOCs.Converter.Actions
             // earlier import by GUID.
             if (guid == Guid.Empty)
                 guid = Guid.NewGuid();
-            // Rows with no old id get the next value of _oldID, which is pre-incremented, so ids
-            // stay unique within one run.
+            // Rows with no old id get the next value of _oldID, which is post-incremented as in
+            // the other readers, so ids stay unique within one run.
             if (priorId == 0)
-                priorId = ++_oldID;
+                priorId = _oldID++;
             createddataObject.Key = new GuidKey(priorId, guid);
             createddataObject.CreationDate = datacreating;
             createddataObject.EditDate = datachanges;
@@ -1181,8 +1181,8 @@ namespace SelroLia.DOCs.Converter.Actions
                                     if (!Refsreader.IsDBNull(idOrdinal))
                                         id = Refsreader.GetInt32(idOrdinal);
 
-                                    // _oldID is post-incremented here but pre-incremented in
-                                    // PrepareDataObject, so ids from the two places can coincide.
+                                    // _oldID is post-incremented here as in PrepareDataObject,
+                                    // so ids from the two places do not coincide.
                                     if (id == 0)
                                         id = _oldID++;
                                 }
