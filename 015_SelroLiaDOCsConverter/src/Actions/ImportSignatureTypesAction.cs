@@ -42,8 +42,8 @@ namespace SelroLia.DOCs.Converter.Actions
                         while (reader.Read())
                         {
                             // Rows without a Code are skipped because the integer key is the
-                            // identity of the imported type; Name and Description are read without
-                            // a null check, so a null there throws.
+                            // identity of the imported type; a null Name or Description is
+                            // carried over as null.
                             if (!reader.IsDBNull(0))
                             {
                                 var signatureType = new SignatureType();
@@ -51,8 +51,8 @@ namespace SelroLia.DOCs.Converter.Actions
                                 // Both the legacy integer code and the row guid go into the key,
                                 // so the import context can match the type by either.
                                 signatureType.Key.Guid = reader.GetGuid(3);
-                                signatureType.Name = reader.GetString(1);
-                                signatureType.Description = reader.GetString(2);
+                                signatureType.Name = reader.IsDBNull(1) ? null : reader.GetString(1);
+                                signatureType.Description = reader.IsDBNull(2) ? null : reader.GetString(2);
                                 signatureTypes.Add(signatureType);
                             }
                         }
