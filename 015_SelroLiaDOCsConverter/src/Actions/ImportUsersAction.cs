@@ -373,13 +373,16 @@ FROM UserStruct left OUTER JOIN UserStructAdditional ON UserStruct.UserID = User
                                 {
                                     // CheckUnique works on stored identifiers, while objects built
                                     // here carry negated class and parameter ids. The signs are
-                                    // made positive for the check and flipped back afterwards, so
-                                    // the object reaches importedDataObjects in the same negative
+                                    // made positive for the check and restored afterwards, so
+                                    // the object reaches importedDataObjects in the same
                                     // form as the posts and roles. Math.Abs is used rather than
                                     // negation, so an id that is already positive stays positive.
+                                    int originalClassId = userObject.ClassId;
+                                    List<int> originalParameterIds = new List<int>();
                                     userObject.ClassId = Math.Abs(userObject.ClassId);
                                     foreach (Parameter parameter in userObject.Parameters)
                                     {
+                                        originalParameterIds.Add(parameter.ParameterId);
                                         parameter.ParameterId = Math.Abs(parameter.ParameterId);
                                     }
                                     // A null result means no stored user collides on a unique
@@ -388,10 +391,11 @@ FROM UserStruct left OUTER JOIN UserStructAdditional ON UserStruct.UserID = User
                                     // is registered in the context and its guid is remembered for
                                     // later hierarchy lookups.
                                     UniqueIndexCheckError error = referenceGateway.CheckUnique(userObject, 0);
-                                    userObject.ClassId = -userObject.ClassId;
+                                    userObject.ClassId = originalClassId;
+                                    int parameterIndex = 0;
                                     foreach (Parameter parameter in userObject.Parameters)
                                     {
-                                        parameter.ParameterId = -parameter.ParameterId;
+                                        parameter.ParameterId = originalParameterIds[parameterIndex++];
                                     }
                                     if (error == null)
                                     {
