@@ -199,7 +199,7 @@ namespace SelroLia.DOCs.Converter
             {
                 switch (newField.Name)
                 {
-                    case "VERNUMBER":
+                    case "vernumber":
                         if (par == null)
                         {
                             par = new ParameterInfo();
