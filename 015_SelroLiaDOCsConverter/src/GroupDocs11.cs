@@ -95,7 +95,7 @@ namespace SelroLia.DOCs.Converter
             AllGroups.Add(this);
             foreach (GroupDocs11 Gr in LinkedParPlacesInfo)
             {
-                if ( !allGroups && Gr.ObjID.Import == SourceImport.skipAndHide )
+                if ( allGroups || Gr.ObjID.Import != SourceImport.skipAndHide )
                 {
                     AllGroups.AddRange(Gr.GetAllGroups(allGroups));
                 }
