@@ -253,7 +253,7 @@ namespace SelroLia.DOCs.Converter.Legacy
 		public bool ExistsInDatabase(LegacyFragment legacyFragment, SourceImportRec code)
 		{
 			var items = FindInDatabase(legacyFragment, code);
-			return items.Count == 0;
+			return items.Count > 0;
 		}
 
 		public LegacyFragment Insert(LegacyFragment legacyFragment, bool withUpdate)
@@ -261,7 +261,7 @@ namespace SelroLia.DOCs.Converter.Legacy
 			using (new DatabaseSession(_database))
 			{
 				// A new row is written only when the lookup by FragmentGuid finds no row.
-				if (ExistsInDatabase(legacyFragment, SerchTypes.ByGuid))
+				if (!ExistsInDatabase(legacyFragment, SerchTypes.ByGuid))
 				{
 					var queryBuilder = InsertQueryBuilder.Create(_tableName, _database);
 					
