@@ -434,8 +434,8 @@ namespace SelroLia.DOCs.Converter.Legacy
             LegacyGroup rootNode = FindNew(oldGuid, newGuid, parentGuid);
 
             // A PK of 0 means the group came from the unsaved fallback of FindNew, so it is
-            // inserted now.
-            if (rootNode.PK != 0)
+            // inserted now when create is set.
+            if (rootNode.PK != 0 || !create)
             {
                 return rootNode;
             }
