@@ -224,9 +224,11 @@ namespace SelroLia.DOCs.Converter.Legacy
 
 		public LegacyObject FindSourceObject(int sourceObjectID)
 		{
+			if (!_loaded)
+				Load();
 
-			// This search scans only what is already in memory and never calls Load, so before a
-			// load it finds nothing. With duplicate IDs, whichever entry the dictionary yields
+			// This search loads the stored mappings first when they are not yet in memory. With
+			// duplicate IDs, whichever entry the dictionary yields
 			// first is returned.
 			return sourceObjects.FirstOrDefault(le => le.Value.sourceObjectID == sourceObjectID).Value;
 		}
@@ -245,7 +247,7 @@ namespace SelroLia.DOCs.Converter.Legacy
 		{
 
 			// Despite its name this searches the source map by source object ID, the same as
-			// FindSourceObject(int), and also does not trigger a load.
+			// FindSourceObject(int), but does not trigger a load.
 			return sourceObjects.FirstOrDefault(le => le.Value.sourceObjectID == ObjectID).Value;
 		}
 
