@@ -271,9 +271,11 @@ namespace SelroLia.DOCs.Converter.Legacy
 					}
 				}
 			}
-			// Every path, whether insert, update or keep, ends by caching the parameter. An entry
-			// that is already cached with the same three GUIDs keeps its old values; the updated
-			// object is not swapped in.
+			// Every path, whether insert, update or keep, ends by caching the parameter. When
+			// changeOnExists is set, an entry already cached with the same three GUIDs is
+			// replaced by the updated object.
+			if (changeOnExists)
+				_parameterList.RemoveAll(le => le.sourceGroupGUID == parameter.sourceGroupGUID && le.sourceParameterGUID == parameter.sourceParameterGUID && le.destinaitionGroupGUID == parameter.destinaitionGroupGUID);
 			Add(parameter);
 			return parameter;
 		}
