@@ -417,9 +417,14 @@ namespace SelroLia.DOCs.Converter
 					// Pause handshake with the worker: _paused makes TestCanceled on the worker
 					// set _cancelEvent and spin. DoEvents keeps the UI responsive while waiting,
 					// and Invoke calls from the worker can still be served here.
-					while (!_cancelEvent.WaitOne(100, false))
+					while (!_finished && !_cancelEvent.WaitOne(100, false))
 					{
 						Application.DoEvents();
+					}
+					if (_finished)
+					{
+						_paused = false;
+						return;
 					}
 
 					// The worker stays parked in TestCanceled until _paused is cleared below. If
@@ -674,7 +679,8 @@ namespace SelroLia.DOCs.Converter
 						isValidRefrences = true;
 					}
 					// Drafts, like documents, need the file server page.
-					if (_refrenceList.References.Find(or => or.import && or.rowguid == OldDatabaseMetods.OldGroupsGuid.Drafts) != null)
+					_importDrafts = _refrenceList.References.Find(or => or.import && or.rowguid == OldDatabaseMetods.OldGroupsGuid.Drafts) != null;
+					if (_importDrafts)
 					{
 						_importDrafts = true;
 						this.wpFileServer.Visible = true;
@@ -685,6 +691,10 @@ namespace SelroLia.DOCs.Converter
 					{
 						if (chExtractfiles.Checked)
 							this.wpArchvators.Visible = true;
+					}
+					else
+					{
+						this.wpFileServer.Visible = false;
 					}
 					if (!isValidRefrences)
 					{
