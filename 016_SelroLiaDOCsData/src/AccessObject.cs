@@ -257,18 +257,9 @@ namespace SelroLia.DOCs.Data
 
 		public override int GetHashCode()
 		{
-			// Fields are shifted into overlapping bit ranges; equal entries by field give equal
-			// hashes, but entries matched only by key can hash differently.
-			return
-				(CredentialID.GetHashCode() << 28) ^
-				 (OnBehalfOf.GetHashCode() << 27) ^
-				  ((int)AccessDirection << 26) ^
-				   (UserId << 24) ^
-					(GroupId << 20) ^
-					 (StageId << 16) ^
-					  ((int)AccessTypeID << 8) ^
-					   (InheritedFrom.GetHashCode() << 4) ^
-						LinkId;
+			// Entries can be equal by key alone or by the listed fields alone, so no single field
+			// is shared by every pair of equal entries; a constant keeps equal entries hashing alike.
+			return 0;
 		}
 
 		/// <summary>
