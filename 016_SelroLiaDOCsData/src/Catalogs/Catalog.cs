@@ -53,8 +53,11 @@ namespace SelroLia.DOCs.Data.Catalogs
 				Key.Guid = Guid.Empty;
 			}
 
-			// Folders must not be null here; the constructor never creates the list.
-			Folders.ForEach( folder => folder.ReplaceImported( oldReferenceId, context ) );
+			// Folders may be null here; the constructor never creates the list.
+			if (Folders != null)
+			{
+				Folders.ForEach( folder => folder.ReplaceImported( oldReferenceId, context ) );
+			}
 		}
 	}
 }
