@@ -5,8 +5,7 @@ using System.Runtime.Serialization;
 namespace SelroLia.DOCs.Data
 {
 	/// <summary>
-	/// Equality goes by hash code alone, so two instances whose hashes collide count as equal even
-	/// with different fields.
+	/// Equality compares all four ids field by field.
 	/// </summary>
 	[DataContract]
 	[DebuggerDisplay("{CharacteristicId} -> {LinkGroupId} -> {ObjectId} {ClassId}")]
@@ -44,8 +43,12 @@ namespace SelroLia.DOCs.Data
 
 		public bool Equals(CharacteristicUsageData other)
 		{
-			// Only the hash values are compared; this is looser than a field-by-field comparison.
-			return other != null && GetHashCode() == other.GetHashCode();
+			// All four ids are compared field by field.
+			return other != null
+				&& CharacteristicId == other.CharacteristicId
+				&& LinkGroupId == other.LinkGroupId
+				&& ObjectId == other.ObjectId
+				&& ClassId == other.ClassId;
 		}
 
 		public override int GetHashCode()
