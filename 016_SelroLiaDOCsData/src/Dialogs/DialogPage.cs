@@ -65,6 +65,7 @@ namespace SelroLia.DOCs.Data.Dialogs
 			Hidden = source.Hidden;
 
 			UsedInClient = source.UsedInClient;
+			GeneratedForGroupId = source.GeneratedForGroupId;
 			DialogType = source.DialogType;
 			AccessType = source.AccessType;
 			FilterData = source.FilterData;
