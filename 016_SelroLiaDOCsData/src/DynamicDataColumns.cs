@@ -147,7 +147,7 @@ namespace SelroLia.DOCs.Data
             }
 
             // A default value past the end is not stored, so the list stays short.
-            if (isDefault(value))
+            if (isDefault(value) && isDefault(fallbackValue))
                 return;
 
             while (rowValues.Count < row)
