@@ -344,9 +344,8 @@ namespace SelroLia.DOCs.Data
 
 			if (referenceLink == null)
 			{
-				// Returns a single-element array holding null rather than an empty array, so
-				// callers get Length 1 even though nothing was found.
-				return new ExtendedParameterReferenceLink[1];
+				// Returns an empty array when nothing was found.
+				return Array.Empty<ExtendedParameterReferenceLink>();
 			}
 
 			Aliases.Remove(referenceLink);
