@@ -9,7 +9,7 @@ namespace SelroLia.DOCs.Data.Logging.DataLog
 	/// </summary>
 	[DataContract]
 	[DebuggerDisplay( "Event id:{EventId}; Name: '{ObjectName}'; Event type:'{EventType}'; Time: {EventTime}" )]
-	public class DataLogEvent : BaseLogEvent
+	public class DataLogEvent : CommonLogEvent
 	{
 		#region Также автосоздание для C# WCF клиентов
 		/// <summary>

@@ -8,7 +8,7 @@ namespace SelroLia.DOCs.Data.Logging.SessionsLog
 	/// </summary>
 	[DataContract]
 	[DebuggerDisplay("Event id:{EventId}; Time:{EventTime}; Type:'{EventType}'; User:{User}; Host:{Host}; Config:'{Configuration}'")]
-	public class SessionLogEvent : BaseLogEvent
+	public class SessionLogEvent : CommonLogEvent
 	{
 		/// <summary>
 		/// Constructor tags the event with the sessions journal source.

@@ -8,7 +8,7 @@ namespace SelroLia.DOCs.Data.Logging.StagesLog
 	/// </summary>
 	[DataContract]
 	[DebuggerDisplay("Event id:{EventId}; Time:{EventTime}; Type:'{EventType}'")]
-	public class StagesLogEvent : BaseLogEvent
+	public class StagesLogEvent : CommonLogEvent
 	{
 		/// <summary>
 		/// This constructor, unlike the other journals, does not set EventSource, so the base

@@ -9,7 +9,7 @@ namespace SelroLia.DOCs.Data.Logging.StructureLog
 	/// </summary>
 	[DataContract]
 	[DebuggerDisplay("Event id:{EventId}; Reference name: '{ReferenceCaption}'; Event type:'{EventType}'; Time: {EventTime}")]
-	public class StructureLogEvent : BaseLogEvent
+	public class StructureLogEvent : CommonLogEvent
 	{
 		/// <summary>
 		/// An empty ReferenceGuid is not emitted, because EmitDefaultValue is false.
