@@ -45,9 +45,8 @@ namespace SelroLia.DOCs.Data
 
         public IEnumerable<int> GetGroupIds()
         {
-            // Parameters must be non-null here; only OrderParameters is null-checked, so a null
-            // Parameters list throws when enumerated.
-            var allParams = Parameters as IEnumerable<LoadParameter>;
+            // A null Parameters or OrderParameters list adds nothing.
+            var allParams = Parameters as IEnumerable<LoadParameter> ?? Enumerable.Empty<LoadParameter>();
             if (OrderParameters != null)
                 allParams = allParams.Union(OrderParameters);
             // A LinkId of zero or less means the parameter belongs to no group, so it is left out;
@@ -57,7 +56,7 @@ namespace SelroLia.DOCs.Data
 
         public IEnumerable<int> GetParameterIds(IEnumerable<int> additionalParameters = null)
         {
-            var allParams = Parameters as IEnumerable<LoadParameter>;
+            var allParams = Parameters as IEnumerable<LoadParameter> ?? Enumerable.Empty<LoadParameter>();
             if (OrderParameters != null)
                 allParams = allParams.Union(OrderParameters);
             var allIds = allParams.Select(p => p.ParameterId);
