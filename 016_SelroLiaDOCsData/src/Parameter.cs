@@ -140,9 +140,9 @@ namespace SelroLia.DOCs.Data
                 // The cost argument 11 must match the one used in Decrypt, or the derived key
                 // differs and decryption fails.
                 var passwordHash = Encryptor.GetPasswordHash(certificateItem.Hash, 11);
-                // The value is encrypted as its ToString text, so the original type survives only
-                // through SourceType.
-                Value = AESHelper.Encrypt(Value.ToString(), passwordHash);
+                // The value is encrypted as text (Base64 for a byte array, ToString otherwise), so
+                // the original type survives only through SourceType.
+                Value = AESHelper.Encrypt(Value is byte[] bytes ? Convert.ToBase64String(bytes) : Value.ToString(), passwordHash);
             }
         }
 
@@ -185,9 +185,21 @@ namespace SelroLia.DOCs.Data
                     Value.ToString(),
                     Encryptor.GetPasswordHash(certificateItem.Hash, 11));
 
+                if (sourceType == typeof(byte[]))
+                {
+                    try
+                    {
+                        Value = Convert.FromBase64String(decrypted);
+                    }
+                    catch
+                    {
+                        Value = null;
+                        return false;
+                    }
+                }
                 // Guid is handled on its own because Convert.ChangeType does not convert a string
                 // to a Guid.
-                if (sourceType == typeof(Guid))
+                else if (sourceType == typeof(Guid))
                 {
                     if (Guid.TryParse(decrypted, out var guid))
                         Value = guid;
@@ -377,7 +389,7 @@ namespace SelroLia.DOCs.Data
         {
             // UnwrapNullable turns the typed wrapper back into a plain value for the untyped
             // Parameter.
-            return new Parameter(ParameterId, DataValue?.UnwrapNullable(), CertificateGuid);
+            return new Parameter(ParameterId, DataValue?.UnwrapNullable(), CertificateGuid) { SourceType = SourceType };
         }
 
         #region TextSerializers
