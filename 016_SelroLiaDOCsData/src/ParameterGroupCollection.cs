@@ -62,7 +62,7 @@ namespace SelroLia.DOCs.Data
 
 		public List<int> GetParameters()
 		{
-			return this.SelectMany(g => g.Parameters.GetIDs()).ToList();
+			return this.Where(g => g.Parameters != null).SelectMany(g => g.Parameters.GetIDs()).ToList();
 		}
 
 		public int[] GetGroupsWithoutParameters()
