@@ -27,11 +27,11 @@ namespace SelroLia.DOCs.Data.Search
 
 			if ( item is SearchTerm term )
 			{
-				// If the first operand is a search field its result is returned at once, so the
-				// second operand is not checked even when the first one does not match.
+				// If the first operand is a matching search field true is returned at once;
+				// otherwise the second operand is checked as well.
 				if ( !checkOnlyFirst.HasValue || checkOnlyFirst.Value )
-					if ( term.First is SearchField searchFieldFirst )
-						return searchFieldFirst.IsAnyOfRecursiveTypes( recursiveSearchTypes );
+					if ( term.First is SearchField searchFieldFirst && searchFieldFirst.IsAnyOfRecursiveTypes( recursiveSearchTypes ) )
+						return true;
 
 				if ( !checkOnlyFirst.HasValue || !checkOnlyFirst.Value )
 					if ( term.Second is SearchField searchFieldSecond )
