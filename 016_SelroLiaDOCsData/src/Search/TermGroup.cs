@@ -26,8 +26,8 @@ namespace SelroLia.DOCs.Data.Search
         {
             Operator = source.Operator;
 
-            // Throws if source.Items is null.
-            foreach (TermGroupItem item in source.Items) item.Clone(this);
+            // Nothing is cloned while source.Items is null.
+            if (source.Items != null) foreach (TermGroupItem item in source.Items) item.Clone(this);
 
             var searchRules = source.SearchRules;
 
@@ -109,8 +109,8 @@ namespace SelroLia.DOCs.Data.Search
 
         public SearchTerm AddTerm(int groupId, int parameterId, OperationType operation, object value)
         {
-            // Any IEnumerable becomes a list operand; string is IEnumerable too and takes this
-            // branch.
+            // Any IEnumerable becomes a list operand; string is IEnumerable too but is kept as a
+            // single value.
             var term = new SearchTerm
             {
                 First = new SearchField
@@ -119,7 +119,7 @@ namespace SelroLia.DOCs.Data.Search
                     ParameterId = parameterId
                 },
                 Operation = operation,
-                Second = value is System.Collections.IEnumerable enumerable ? new ValueListOperand
+                Second = value is System.Collections.IEnumerable enumerable && !(value is string) ? new ValueListOperand
                 {
                     Values = DynamicData.Create(
                         ObjectHelper.CastListTypeOrNull(enumerable, type: GetDefaultListType(enumerable)))
