@@ -349,6 +349,7 @@ namespace SelroLia.DOCs.Data.Services {
         /// <summary>
         /// Returns a Stream, which the caller owns and should dispose once it has been read.
         /// </summary>
+        [SelroLia.DOCs.RPC.Services.AttachedToAttribute("ExportClientConfigurations")]
         public abstract System.Threading.Tasks.ValueTask<System.IO.Stream> ExportClientConfigurationsAsync(System.Collections.Generic.List<System.Guid> guids, SelroLia.DOCs.RPC.Client.ClientCallContext context = null);
         
         /// <summary>
