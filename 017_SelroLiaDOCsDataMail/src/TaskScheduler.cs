@@ -69,6 +69,8 @@ namespace SelroLia.DOCs.Data.Mail
                 }
                 else
                 {
+                    var added = false;
+
                     foreach (var i in _queue)
                     {
                         if (i.Priority < item.Priority)
@@ -78,9 +80,15 @@ namespace SelroLia.DOCs.Data.Mail
                             if (itemNode != null)
                             {
                                 _queue.AddBefore(itemNode, item);
+                                added = true;
                                 break;
                             }
                         }
+                    }
+
+                    if (!added)
+                    {
+                        _queue.AddLast(item);
                     }
                 }
                 
@@ -201,12 +209,17 @@ namespace SelroLia.DOCs.Data.Mail
             {
                 TaskItem item = null;
 
-                while ((item = _queue.Dequeue()) != null)
+                while (true)
                 {
                     ManualResetEvent waitingEvent = null;
 
                     lock (_syncRoot)
                     {
+                        if ((item = _queue.Dequeue()) == null)
+                        {
+                            break;
+                        }
+
                         waitingEvent = _waitingThreads[item];
                         _waitingThreads.Remove(item);
                     }
@@ -237,7 +250,8 @@ namespace SelroLia.DOCs.Data.Mail
 
                 // wait for a new item
                 _event.Reset();
-                _event.WaitOne();
+                if (_queue.IsEmpty() && !_stoped)
+                    _event.WaitOne();
             }
         }
 
@@ -249,6 +263,10 @@ namespace SelroLia.DOCs.Data.Mail
             lock (_syncRoot)
             {
                 _queue.Clear();
+
+                foreach (var waitThread in _waitingThreads.Values)
+                    waitThread.Set();
+                _waitingThreads.Clear();
 
                 if (_item != null)
                 {
@@ -263,6 +281,8 @@ namespace SelroLia.DOCs.Data.Mail
             }
 
             _event.Set();
+            if (_thread.ThreadState != ThreadState.Unstarted)
+                _thread.Join();
             _event.Dispose();
         }
     }
