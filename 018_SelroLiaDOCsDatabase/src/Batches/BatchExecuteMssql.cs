@@ -72,9 +72,9 @@ namespace SelroLia.DOCs.Database.Batches
                             batchText.Insert(0, initializeText);
                         }
 
-                        // With clear set to false the callee leaves the lists as they are. Only
-                        // the text and the parameters of the queries just sent are dropped here.
-                        result += ExecuteSql(batchText, batchQueries, readActions, parametersOfAllQueries, false, database);
+                        // With clear set to true the callee marks the sent queries as executed and
+                        // clears the text and the lists.
+                        result += ExecuteSql(batchText, batchQueries, readActions, parametersOfAllQueries, true, database);
                         batchText.Clear();
                         foreach (BatchQuery batchQueryTemp in batchQueries)
                         {
@@ -233,7 +233,7 @@ namespace SelroLia.DOCs.Database.Batches
             {
                 // Если длина запроса превышает ограничение,
                 // больше смысла в его объединении с предыдущими запросами нет
-                if (batchText.Length == previousLength)
+                if (batchQueries.Count == 0)
                 {
                     throw new InvalidOperationException(
                         ServerResources.Strings.Texts.MaxBatchQueryTextLengthError);
@@ -271,6 +271,15 @@ namespace SelroLia.DOCs.Database.Batches
                 // Это должно снижать мощность памяти
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
+
+                result += AppendSqlQuery(
+                    batchText,
+                    batchQueries,
+                    readActions,
+                    parametersOfAllQueries,
+                    batchQuery,
+                    database,
+                    context);
             }
             else
             {
