@@ -237,7 +237,7 @@ namespace SelroLia.DOCs.Database.ChangingData
             {
                 builder
                     .AppendFormat(
-                        "DO $do$ BEGIN SET SEARCH_PATH = '{0}'; IF EXISTS(select(case when table_name is not null then 1 end) \"TableExists\"  from information_schema.tables tables where table_schema = 'dbo' and tables.table_type like '%TABLE%'  and tables.table_name = '{1}') THEN ",
+                        "DO $do$ BEGIN SET SEARCH_PATH = '{0}'; IF EXISTS(select(case when table_name is not null then 1 end) \"TableExists\"  from information_schema.tables tables where table_schema = '{0}' and tables.table_type like '%TABLE%'  and tables.table_name = '{1}') THEN ",
                         Database.Schema,
                         Database.Naming.GetTableNameOnly(TableName));
 
@@ -257,6 +257,10 @@ namespace SelroLia.DOCs.Database.ChangingData
             if (MultipleOptions != null)
             {
                 BuildPostgreSqlValuesPart(builder);
+                if (CheckNotExistsSelect != null)
+                {
+                    AppendPostgreSqlCheckNotExistsSelect(builder, "AND");
+                }
             }
             else
             {

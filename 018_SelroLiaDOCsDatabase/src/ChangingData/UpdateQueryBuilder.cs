@@ -239,11 +239,11 @@ namespace SelroLia.DOCs.Database.ChangingData
                 // Otherwise it is added with AND. The not-exists branch also writes a WHERE, which
                 // this test does not see.
                 builder.AppendLine(Where.IsEmpty && String.IsNullOrEmpty(additionalTerms) ? "WHERE " : "AND ");
-                // The table name is formatted straight into the literal, and the schema is fixed
-                // to 'dbo'.
+                // The table name is formatted straight into the literal, and the schema is the
+                // database's schema.
                 builder.AppendFormat("EXISTS (select 1  from information_schema.tables tables " +
-				                     "where table_schema = 'dbo' and tables.table_type like '%TABLE%' " +
-				                     " and tables.table_name = '{0}' limit 1)", TableName);
+				                     "where table_schema = '{1}' and tables.table_type like '%TABLE%' " +
+				                     " and tables.table_name = '{0}' limit 1)", TableName, Database.Schema);
             }
 
 			//!!postgres проверка на существование колонки
@@ -255,7 +255,7 @@ namespace SelroLia.DOCs.Database.ChangingData
                 // chosen by the first.
                 builder.AppendLine(Where.IsEmpty && String.IsNullOrEmpty(additionalTerms) ? "WHERE " : "AND ");
                 builder.AppendFormat("EXISTS (select 1 from information_schema.columns where " +
-				                     "table_schema = 'dbo' and table_name = '{0}' and column_name = '{1}' limit 1)", TableName, CheckFieldExistence);
+				                     "table_schema = '{2}' and table_name = '{0}' and column_name = '{1}' limit 1)", TableName, CheckFieldExistence, Database.Schema);
             }
 		}
 
