@@ -141,6 +141,11 @@ namespace SelroLia.DOCs.Database.ChangingData
 
 		public override void GetPostgreSqlText(StringBuilder builder)
 		{
+			if (_rows.Count == 0)
+			{
+				return;
+			}
+
 			InsertRowsPart(builder, _rows);
 
 			if (DatabaseServer == DatabaseServerType.PostgreSql)
