@@ -938,14 +938,14 @@ namespace SelroLia.DOCs.Database.ChangingData
 
 		#region Use Select Identity
 		/// <summary>
-		/// An existing int fixed value that is equal or greater is kept. Otherwise the new value
+		/// With setOnlyIfGreater, an existing int fixed value that is equal or greater is kept. Otherwise the new value
 		/// replaces it and resets the reader. With 10 set, passing 7 keeps 10 and passing 12 sets
 		/// 12, and a non-int current value is always replaced.
 		/// </summary>
 		public void SetIntFixedIdentityValue(int identityValue, bool setOnlyIfGreater = true)
 
         {
-            if (_fixedIdentityValue is int intFixedIdentityValue)
+            if (setOnlyIfGreater && _fixedIdentityValue is int intFixedIdentityValue)
             {
                 if (intFixedIdentityValue >= identityValue)
                     return;
