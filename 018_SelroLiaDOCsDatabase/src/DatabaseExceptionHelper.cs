@@ -27,9 +27,8 @@ namespace SelroLia.DOCs.Database
                 return true;
             }
 
-            // For PostgreSQL, only the inner exception is examined; a PostgresException passed in
-            // directly returns false.
-            if (e.InnerException is PostgresException postgresException
+            // For PostgreSQL, both the exception itself and its inner exception are examined.
+            if ((e as PostgresException ?? e.InnerException as PostgresException) is PostgresException postgresException
                 && postgresException.SqlState == "28P01")
             {
                 return true;
