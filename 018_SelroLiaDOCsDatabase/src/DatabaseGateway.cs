@@ -376,7 +376,7 @@ namespace SelroLia.DOCs.Database
 			// closes the connection.
 			if (_sessionCount == 0)
 			{
-				Connection.Close();
+				_connection?.Close();
 			}
 		}
 		public virtual int ExecuteNonQuery(string query, int timeout = -1, string shortDescription = "")
@@ -516,8 +516,8 @@ namespace SelroLia.DOCs.Database
 					GC.WaitForPendingFinalizers();
 				}
 				// The exception carries the masked, parameter-filled text only when tracing was
-				// on. Otherwise it carries the raw args.Query.
-				throw new QueryExecuteException(DatabaseServer, originalQueryText ?? args.Query, e);
+				// on. Otherwise it carries the masked args.Query.
+				throw new QueryExecuteException(DatabaseServer, originalQueryText ?? SelroLia.DOCs.Common.Encryption.Encryptor.MaskSQL(args.Query), e);
 			}
 			finally
 			{
