@@ -50,10 +50,10 @@ namespace SelroLia.DOCs.Database.Encryption
 			if(string.IsNullOrWhiteSpace(KeyName))
 				throw new NotSupportedException();
 
-			// The key name is appended unescaped, exactly as given.
+			// The key name is appended as a bracket-quoted identifier.
 			builder.Append("/* CryptoSQL start */   ");
 			builder.Append("DROP ASYMMETRIC KEY ");
-			builder.Append(KeyName);
+			builder.Append("[" + KeyName.Trim('[', ']').Replace("]", "]]") + "]");
 			builder.Append(" ");
 			builder.Append("   /* CryptoSQL end */");
 		}

@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.Database.Encryption
 
 			builder.Append("/* CryptoSQL start */   ");
 			builder.Append("DROP SYMMETRIC KEY ");
-			builder.Append(KeyName);
+			builder.Append("[" + KeyName.Trim('[', ']').Replace("]", "]]") + "]");
 			builder.Append(" ");
 			builder.Append("   /* CryptoSQL end */");
 		}
