@@ -84,7 +84,7 @@ namespace SelroLia.DOCs.Database
         /// Получить код хеширования
         /// </summary>
         /// <seealso cref="Object.GetHashCode"/>
-        public override int GetHashCode() => SourceValue?.GetHashCode() ?? base.GetHashCode();
+        public override int GetHashCode() => SourceValue?.GetHashCode() ?? Value?.GetHashCode() ?? 0;
 
         /// <summary>
         /// Сравнить экранированное значение с другим
