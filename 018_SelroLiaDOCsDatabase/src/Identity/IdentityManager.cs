@@ -40,11 +40,11 @@ namespace SelroLia.DOCs.Database.Identity
                     return;
                 }
 
-                // NORESEED only reports the current identity value; the transaction commits only
-                // when the next value is positive.
+                // RESEED sets the current identity value so the next insert receives the computed
+                // next value; the transaction commits only when the next value is positive.
                 if (ValuesHelper.GetInt64Value(res, 0) > 0) 
                 {
-                    string sql = "DBCC CHECKIDENT ('" + MsSqlExtensions.GetTableNameOnly(database.Schema, tableName)?.Replace("'", "''") + "', NORESEED);";
+                    string sql = "DBCC CHECKIDENT ('" + MsSqlExtensions.GetTableNameOnly(database.Schema, tableName)?.Replace("'", "''") + "', RESEED, " + (ValuesHelper.GetInt64Value(res, 0) - 1) + ");";
                     database.ExecuteNonQuery(sql);
                     session.Commit();
                 }
