@@ -360,13 +360,12 @@ namespace SelroLia.DOCs.Database
                         }
 
                         // Values that are not UTC are written as they are. UTC values are first
-                        // converted to this process's local time, and the offset format adds an
-                        // AM/PM marker and a zone offset after the milliseconds.
+                        // converted to this process's local time and written in the same format.
                         string convertedValue =
                             dt.Kind != DateTimeKind.Utc
                                 ? String.Format(_dateTimeConvertString, dt.ToString(_dateTimeFormatString))
                                 : String.Format(_dateTimeConvertString,
-                                    dt.ToLocalTime().ToString(_dateTimeFormatPartString));
+                                    dt.ToLocalTime().ToString(_dateTimeFormatString));
 
                         return EscapedValue.Create(value, convertedValue);
 
@@ -393,6 +392,7 @@ namespace SelroLia.DOCs.Database
                         // SQL.
                         return EscapedValue.Create(value, convertible.ToString(CultureInfo.InvariantCulture));
 
+                    case TypeCode.Char:
                     case TypeCode.String:
                         string s = value as string;
                         // The N prefix makes the literal nvarchar so non-ASCII text survives.
@@ -484,7 +484,7 @@ namespace SelroLia.DOCs.Database
             var valueListOperand = value as ValueListOperand;
             // An empty collection keeps the collection itself as testValue, so it still falls
             // through to NVarChar.
-            ICollection ienum = valueListOperand != null ? valueListOperand.Values?.GetWrappedValue() as ICollection : value as ICollection;
+            ICollection ienum = valueListOperand != null ? valueListOperand.Values?.GetWrappedValue() as ICollection : value is byte[] ? null : value as ICollection;
             if (ienum != null && ienum.Count > 0)
             {
                 foreach (object item in ienum)
@@ -529,6 +529,10 @@ namespace SelroLia.DOCs.Database
             else if (testValue is byte)
             {
                 type = ParameterTypeId.TinyInt;
+            }
+            else if (testValue is byte[])
+            {
+                type = ParameterTypeId.VarBinary;
             }
             else if (testValue is object[])
             {

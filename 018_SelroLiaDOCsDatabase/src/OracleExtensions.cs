@@ -290,6 +290,7 @@ namespace SelroLia.DOCs.Database
 				case TypeCode.UInt64:
 				case TypeCode.Decimal:
 					return EscapedValue.Create( value, convertible.ToString( CultureInfo.InvariantCulture ) );
+				case TypeCode.Char:
 				case TypeCode.String:
 					if( !asHexString )
 					{
@@ -535,7 +536,7 @@ namespace SelroLia.DOCs.Database
 			var valueListOperand = value as ValueListOperand;
 			// For a collection or a ValueListOperand, the type is inferred from the first element
 			// only. Empty or unknown values default to NChar.
-			var collection = valueListOperand != null ? valueListOperand.Values?.GetWrappedValue() as ICollection : value as ICollection;
+			var collection = valueListOperand != null ? valueListOperand.Values?.GetWrappedValue() as ICollection : value is byte[] ? null : value as ICollection;
 			if( collection != null && collection.Count > 0 )
 			{
 				firstValue = collection.FirstOrDefaultEnumerable();
@@ -576,6 +577,10 @@ namespace SelroLia.DOCs.Database
 			else if( firstValue is Byte )
 			{
 				resultTypeId = ParameterTypeId.TinyInt;
+			}
+			else if( firstValue is byte[] )
+			{
+				resultTypeId = ParameterTypeId.VarBinary;
 			}
 			else if( firstValue is object[] )
 			{

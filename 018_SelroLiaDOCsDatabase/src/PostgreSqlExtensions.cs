@@ -587,7 +587,7 @@ namespace SelroLia.DOCs.Database
 			var valueListOperand = value as ValueListOperand;
 			var array = valueListOperand != null
 				? valueListOperand.Values?.GetWrappedValue() as ICollection
-				: value as ICollection;
+				: value is byte[] ? null : value as ICollection;
 			if (array != null && array.Count > 0)
 			{
 				// For collections, or for the values of a ValueListOperand, the type comes from
@@ -630,6 +630,10 @@ namespace SelroLia.DOCs.Database
 			else if (prm is Byte)
 			{
 				type = ParameterTypeId.TinyInt;
+			}
+			else if (prm is byte[])
+			{
+				type = ParameterTypeId.VarBinary;
 			}
 			else if (prm is object[])
 			{
