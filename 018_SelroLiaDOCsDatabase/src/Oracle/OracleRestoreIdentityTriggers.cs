@@ -16,9 +16,9 @@ namespace SelroLia.DOCs.Database.Oracle
 		/// Запрос возвращает имена таблиц с их типами первичного ключа, у которых нет тригеров для формирования ключа
 		/// </summary>
 		private const string queryRestoreIdentityTriggers =
-        @"WITH TablesPK(table_name) 
+        @"WITH TablesPK(table_name, column_name) 
         AS( 
-            SELECT cols.table_name 
+            SELECT cols.table_name, MAX(cols.column_name) 
             FROM all_constraints cons, all_cons_columns cols 
             WHERE cons.constraint_type = 'P'  
               AND cons.constraint_name = cols.constraint_name  
@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.Database.Oracle
             ON tpk.table_name = cols.TABLE_NAME 
         WHERE cols.DATA_TYPE = 'NUMBER'   
           AND cols.NULLABLE = 'N'   
-          AND cols.COLUMN_ID = 1   
+          AND cols.COLUMN_NAME = tpk.column_name   
           AND cols.DEFAULT_LENGTH IS NULL   
           AND cols.OWNER = '{0}'  
         ORDER BY tpk.table_name";
