@@ -363,9 +363,9 @@ namespace SelroLia.DOCs.Database
                         // converted to this process's local time and written in the same format.
                         string convertedValue =
                             dt.Kind != DateTimeKind.Utc
-                                ? String.Format(_dateTimeConvertString, dt.ToString(_dateTimeFormatString))
+                                ? String.Format(_dateTimeConvertString, dt.ToString(_dateTimeFormatString, CultureInfo.InvariantCulture))
                                 : String.Format(_dateTimeConvertString,
-                                    dt.ToLocalTime().ToString(_dateTimeFormatString));
+                                    dt.ToLocalTime().ToString(_dateTimeFormatString, CultureInfo.InvariantCulture));
 
                         return EscapedValue.Create(value, convertedValue);
 

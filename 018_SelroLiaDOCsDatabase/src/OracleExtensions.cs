@@ -220,7 +220,7 @@ namespace SelroLia.DOCs.Database
 			// Schema prefixes are removed in three forms, one after another: as passed, unquoted,
 			// and quoted. Example: with schema S, "S".DOC becomes DOC.
 			var unquotedTableName = !string.IsNullOrEmpty( schema ) && tableName.StartsWith( schema + ".", StringComparison.OrdinalIgnoreCase ) ? tableName.Substring( schema.Length + 1 ) : tableName;
-			var unquotedSchema = schema.Trim( '"' );
+			var unquotedSchema = ( schema ?? string.Empty ).Trim( '"' );
 			unquotedTableName = unquotedTableName.StartsWith(unquotedSchema + ".", StringComparison.OrdinalIgnoreCase) ? unquotedTableName.Substring((unquotedSchema + ".").Length) : unquotedTableName;
 			var quotedSchema = @"""" + unquotedSchema + @"""";
 			unquotedTableName = unquotedTableName.StartsWith(quotedSchema + ".", StringComparison.OrdinalIgnoreCase) ? unquotedTableName.Substring((quotedSchema + ".").Length) : unquotedTableName;
@@ -271,7 +271,7 @@ namespace SelroLia.DOCs.Database
 					var date = (DateTime)convertible;
 					// The date is formatted to whole seconds in a fixed pattern that matches the
 					// TO_DATE mask, so fractions of a second are lost.
-					var dateStr = date.ToString("yyyy-MM-dd HH:mm:ss");
+					var dateStr = date.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 					var escaped = $"TO_DATE('{dateStr}', 'yyyy-mm-dd hh24:mi:ss')";
 					return EscapedValue.Create( value, escaped );
 				case TypeCode.Single:

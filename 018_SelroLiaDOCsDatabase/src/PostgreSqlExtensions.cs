@@ -264,7 +264,7 @@ namespace SelroLia.DOCs.Database
 				? tableName.Substring(schema.Length + 1)
 				: tableName;
 
-			var s = schema.Trim('"');
+			var s = (schema ?? string.Empty).Trim('"');
 			tableNameWithoutSchema = tableNameWithoutSchema.StartsWith(s + '.', StringComparison.OrdinalIgnoreCase)
 				? tableNameWithoutSchema.Substring((s + '.').Length)
 				: tableNameWithoutSchema;
@@ -353,8 +353,8 @@ namespace SelroLia.DOCs.Database
 
 						// http://stackoverflow.com/questions/8219402/how-to-directly-insert-a-timestamptz-value
 						string dateString = date.Kind == DateTimeKind.Utc
-							? $"'{date:yyyy-MM-ddTHH:mm:ssZ}'::timestamptz"
-							: $"'{date:yyyy-MM-ddTHH:mm:ss}'::timestamp";
+							? FormattableString.Invariant($"'{date:yyyy-MM-ddTHH:mm:ssZ}'::timestamptz")
+							: FormattableString.Invariant($"'{date:yyyy-MM-ddTHH:mm:ss}'::timestamp");
 						return EscapedValue.Create(value, dateString);
 
 					case TypeCode.Single:
