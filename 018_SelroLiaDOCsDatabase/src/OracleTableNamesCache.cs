@@ -21,6 +21,7 @@ namespace SelroLia.DOCs.Database
 		public static void Clear()
 		{
 			_tableNames.Clear();
+			_lastReadTableNames = DateTime.MinValue;
 		}
 
 		internal static void AddTableNameToCache(string tableName)
