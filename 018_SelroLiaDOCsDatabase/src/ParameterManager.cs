@@ -220,7 +220,7 @@ namespace SelroLia.DOCs.Database
 				// error. A null query value, existing or new, is not checked.
 				if (!queryParametersValuesCache.TryGetValue(queryParameter.ParameterName, out var queryValueForThisKey))
 					_parameters.Add(queryParameter);
-				else if (queryValueForThisKey != null && queryValueForThisKey.GetHashCode() != queryParameter.Value.GetHashCode())
+				else if (queryValueForThisKey != null && queryParameter.Value != null && queryValueForThisKey.GetHashCode() != queryParameter.Value.GetHashCode())
 					throw new InvalidOperationException(Strings.Texts.ErrorParametersWithEqualNamesHasDifferentValues);
 			}
 		}
@@ -245,7 +245,7 @@ namespace SelroLia.DOCs.Database
 		{
 			string nullValue = database.ValuesManager.NullValueString;
 
-			foreach (DbParameter parameter in parameters)
+			foreach (DbParameter parameter in parameters.OrderByDescending(p => p.ParameterName?.Length ?? 0))
 			{
 				// Table parameters are expanded through the ValuesManager instead of plain
 				// replacement.
@@ -265,8 +265,8 @@ namespace SelroLia.DOCs.Database
 				else
 					parameterValue = (string)database.Escape(parameter.Value);
 
-				// Replace is plain text, so a name that is the prefix of another, like :p1 and
-				// :p10, can replace part of the longer one depending on order.
+				// Replace is plain text; longer names are replaced first, so a name that is the
+				// prefix of another, like :p1 and :p10, does not replace part of the longer one.
 				queryText = queryText.Replace(parameter.ParameterName, parameterValue);
 			}
 		}
