@@ -14,10 +14,11 @@ public static class PostgreSqlExistQueries
         if (database is null)
             throw new ArgumentNullException(nameof(database));
 
-        // Lists ordinary tables (relkind 'r') in every schema; the schema is not filtered.
+        // Lists ordinary tables (relkind 'r') in the configured schema.
         return " SELECT relname AS table_name " +
             " FROM pg_catalog.pg_class pgc " +
-            " WHERE relkind = 'r'";
+            " JOIN pg_catalog.pg_namespace pgn ON pgc.relnamespace = pgn.oid " +
+            $" WHERE relkind = 'r' AND pgn.nspname = '{EscapeLiteral(database.Schema)}'";
     }
 
     public static String GetTableExistsSql(DatabaseGateway database, String tableName)
@@ -95,12 +96,11 @@ where schemaname = '{EscapeLiteral(database.Schema)}'
         if (String.IsNullOrEmpty(indexName))
             throw new ArgumentNullException(nameof(indexName));
 
-        // The names are upper-cased here, unlike the other PostgreSQL lookups, so they match only
-        // catalog entries stored in upper case.
-        var idxName = CommonSqlExtensions.GetTableNameOnly(database.Schema, database.DatabaseServer, indexName).ToUpper(CultureInfo.CurrentCulture);
+        // The names are compared exactly as given, like the other PostgreSQL lookups.
+        var idxName = CommonSqlExtensions.GetTableNameOnly(database.Schema, database.DatabaseServer, indexName);
 
         return $@"select tablename from pg_catalog.pg_indexes 
-where schemaname = '{EscapeLiteral(database.Schema.ToUpper(CultureInfo.CurrentCulture))}' 
+where schemaname = '{EscapeLiteral(database.Schema)}' 
    and indexname = '{EscapeLiteral(idxName)}'";
     }
 
