@@ -325,7 +325,7 @@ namespace SelroLia.DOCs.Database
 				string declarationOfTableParameter = string.Format("{0} ", GetTableParameterAsString(cachedPar ?? par));
 				if (cachedPar != null && cachedPar.ParameterName != par.ParameterName)
 				{
-					query = query.Replace(par.ParameterName, cachedPar.ParameterName);
+					query = Regex.Replace(query, Regex.Escape(par.ParameterName) + @"(?!\w)", m => cachedPar.ParameterName);
 				}
 
 				// The declaration is prepended only when the query does not already contain it,

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
+using System.Text.RegularExpressions;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database.PostgreSql;
@@ -93,12 +94,11 @@ internal sealed class PostgreSqlValuesManager : DatabaseValuesManager
     {
         if (DbParameterHelper.IsTableParameter(par))
         {
-            // The cached parameter's rows win over the current ones. Every occurrence of the name
-            // is replaced, so one name that is a prefix of another, such as "@p1" inside "@p10",
-            // would be replaced there too.
+            // The cached parameter's rows win over the current ones. Only whole occurrences of the
+            // name are replaced, so "@p1" is not matched inside "@p10".
             var parametersString = String.Format("({0})", GetTableParameterAsString(cachedPar ?? par));
 
-            return query.Replace(par.ParameterName, parametersString);
+            return Regex.Replace(query, Regex.Escape(par.ParameterName) + @"(?!\w)", m => parametersString);
         }
 
         return query;
