@@ -322,7 +322,7 @@ namespace SelroLia.DOCs.Database
 				if (value is double doubleValue)
 					stringValue = doubleValue.ToString(CultureInfo.GetCultureInfo("en-Us"));
 				else
-					stringValue = value.ToString();
+					stringValue = value?.ToString() ?? "DEFAULT";
 			}
 			// The setting name and value are put into the SQL text as given, with no quoting.
 			return new RawQuery(database, set ? $"SET {setting} = {stringValue};" : $"RESET {setting};");
