@@ -1038,9 +1038,9 @@ namespace SelroLia.DOCs.Database
 				// table name is also wrapped in double quotes so that its case is kept.
 				var seqSql = "SELECT pg_get_serial_sequence('" + database.Schema + ".\"" + GetTableNameOnly(database.Schema, tableName).Replace("'", "''") + "\"', '" + GetTableNameOnly(database.Schema, columnName).Replace("'", "''") + "');";
 				// Selects MAX+1 so that the sequence restarts at the first free id. For example, a
-				// highest id of 41 makes the sequence restart at 42. This query names the dbo
-				// schema directly and does not use database.Schema.
-				var tableSql = "SELECT MAX(tab.\"" + GetTableNameOnly(database.Schema, columnName) + "\")+1 FROM dbo.\"" + GetTableNameOnly(database.Schema, tableName) + "\" tab";
+				// highest id of 41 makes the sequence restart at 42. This query reads the table
+				// in database.Schema.
+				var tableSql = "SELECT MAX(tab.\"" + GetTableNameOnly(database.Schema, columnName) + "\")+1 FROM " + database.Schema + ".\"" + GetTableNameOnly(database.Schema, tableName) + "\" tab";
 
 				var sequenceName = (String)database.ExecuteScalar(seqSql, -1, "");
 				var lastMaxId = database.ExecuteScalar(tableSql, -1, "");
