@@ -11,7 +11,7 @@ namespace SelroLia.DOCs.Database
 {
 	public sealed class PostgreSqlSystemFunctions : SystemFunctions
 	{
-		private const string _defaultDateTimeFormatConst = "dd.mm.yyyy hh:MM:ss.ms";
+		private const string _defaultDateTimeFormatConst = "dd.mm.yyyy hh24:mi:ss.ms";
 
 		private static string _defaultDateTimeFormat;
 		/// <summary>
