@@ -99,7 +99,17 @@ namespace SelroLia.DOCs.Database.Profiler
 			{
 				// Every service receives the same request instance under the read lock, so a slow
 				// service delays all others.
-				_services.ForEach(service => { service.Push(request); });
+				_services.ForEach(service =>
+				{
+					try
+					{
+						service.Push(request);
+					}
+					catch (Exception)
+					{
+						// Ошибка одного сервиса не прерывает обработку очереди.
+					}
+				});
 			});
 		}
 
