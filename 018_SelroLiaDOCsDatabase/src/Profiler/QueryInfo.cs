@@ -14,31 +14,31 @@ namespace SelroLia.DOCs.Database.Profiler
 	public class QueryInfo : IQueryInfo
 	{
 		/// <summary>
-		/// Each key is a cheap substring prefilter; the regex then needs a non-word character
-		/// before the name and a non-']' character after it, so bracketed names like [PASSWORD] do
+		/// Each key is a cheap substring prefilter; the regex then needs no word character
+		/// before the name, a word end after it and no ']' after that, so bracketed names like [PASSWORD] do
 		/// not match.
 		/// </summary>
 		private static readonly Dictionary<string, Regex> mssqlEncryptionFunctions = new Dictionary<string, Regex>
 		{
 			//https://msdn.microsoft.com/ru-ru/library/ms175093(v=sql.120).aspx
-			{"SYMMETRIC", new Regex(@"\WSYMMETRIC[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
-			{"ASYMMETRIC", new Regex(@"\WASYMMETRIC[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
-			{"ENCRYPTION", new Regex(@"\WENCRYPTION[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
-			{"DECRYPTION", new Regex(@"\WDECRYPTION[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
-			{"CERTIFICATE", new Regex(@"\WCERTIFICATE[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
-			{"PASSWORD", new Regex(@"\WPASSWORD[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
-			{"SYMMETRIC_KEYS", new Regex(@"\WSYMMETRIC_KEYS[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
-			{"ASYMMETRIC_KEYS", new Regex(@"\WASYMMETRIC_KEYS[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
-			{"GetOpenedSymmetricKeys", new Regex(@"\WGetOpenedSymmetricKeys[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
-			{"OpenCertificate", new Regex(@"\WOpenCertificate[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
-			{"ApplyCertificates", new Regex(@"\WApplyCertificates[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
-			{"OpenSymmetricKey", new Regex(@"\WOpenSymmetricKey[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
-			{"CloseSymmetricKey", new Regex(@"\WCloseSymmetricKey[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
-			{"OpenCloseSymmetricKey", new Regex(@"\WOpenCloseSymmetricKey[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
-			{"AlterAsymmetricKey", new Regex(@"\WAlterAsymmetricKey[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
-			{"CreateKeysPair", new Regex(@"\WCreateKeysPair[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
-			{"DropKeysPair", new Regex(@"\WDropKeysPair[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
-			{"CertificatePassword", new Regex(@"\WCertificatePassword[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled)}
+			{"SYMMETRIC", new Regex(@"(?<!\w)SYMMETRIC\b(?!\])", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
+			{"ASYMMETRIC", new Regex(@"(?<!\w)ASYMMETRIC\b(?!\])", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
+			{"ENCRYPTION", new Regex(@"(?<!\w)ENCRYPTION\b(?!\])", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
+			{"DECRYPTION", new Regex(@"(?<!\w)DECRYPTION\b(?!\])", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
+			{"CERTIFICATE", new Regex(@"(?<!\w)CERTIFICATE\b(?!\])", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
+			{"PASSWORD", new Regex(@"(?<!\w)PASSWORD\b(?!\])", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
+			{"SYMMETRIC_KEYS", new Regex(@"(?<!\w)SYMMETRIC_KEYS\b(?!\])", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
+			{"ASYMMETRIC_KEYS", new Regex(@"(?<!\w)ASYMMETRIC_KEYS\b(?!\])", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
+			{"GetOpenedSymmetricKeys", new Regex(@"(?<!\w)GetOpenedSymmetricKeys\b(?!\])", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
+			{"OpenCertificate", new Regex(@"(?<!\w)OpenCertificate\b(?!\])", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
+			{"ApplyCertificates", new Regex(@"(?<!\w)ApplyCertificates\b(?!\])", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
+			{"OpenSymmetricKey", new Regex(@"(?<!\w)OpenSymmetricKey\b(?!\])", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
+			{"CloseSymmetricKey", new Regex(@"(?<!\w)CloseSymmetricKey\b(?!\])", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
+			{"OpenCloseSymmetricKey", new Regex(@"(?<!\w)OpenCloseSymmetricKey\b(?!\])", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
+			{"AlterAsymmetricKey", new Regex(@"(?<!\w)AlterAsymmetricKey\b(?!\])", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
+			{"CreateKeysPair", new Regex(@"(?<!\w)CreateKeysPair\b(?!\])", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
+			{"DropKeysPair", new Regex(@"(?<!\w)DropKeysPair\b(?!\])", RegexOptions.IgnoreCase | RegexOptions.Compiled)},
+			{"CertificatePassword", new Regex(@"(?<!\w)CertificatePassword\b(?!\])", RegexOptions.IgnoreCase | RegexOptions.Compiled)}
 		};
 
         private string _text;
