@@ -43,8 +43,8 @@ namespace SelroLia.DOCs.Database.Profiler
 
         public virtual Object Clone()
         {
-            // Copies only Id; Name stays null in the clone.
-            return new ServerItemInfo(Id);
+            // Copies Id and Name.
+            return new ServerItemInfo(Id) { Name = Name };
         }
 		#endregion
 
