@@ -249,6 +249,7 @@ namespace SelroLia.DOCs.Database
         public virtual int ExecuteNonQuery(bool inSeparateSession = false,
             IsolationLevel isolationLevel = IsolationLevel.Unspecified)
         {
+            bool isOk = false;
             DatabaseSession session = null;
             
             try
@@ -263,13 +264,14 @@ namespace SelroLia.DOCs.Database
                 object result = Database.Execute(ExecuteType.NonQuery, this);
                 FireAfterExecution(executeResult: result);
                 
+                isOk = true;
                 return (int)result;
             }
             finally
             {
                 if (session != null)
                 {
-                    session.Commit();
+                    if (isOk) session.Commit();
                     session.Dispose();
                 }
             }
