@@ -395,11 +395,11 @@ namespace SelroLia.DOCs.Database
 
 				if (underlyingType == typeof(byte))
 				{
-					value = (byte)(int)value;
+					value = System.Convert.ToByte(value);
 				}
 				else if (underlyingType == typeof(sbyte))
 				{
-					value = (sbyte)(int)value;
+					value = System.Convert.ToSByte(value);
 				}
 			}
 
