@@ -437,7 +437,7 @@ namespace SelroLia.DOCs.Database.Select
             }
             if (CreateLocalTemporaryTable)
             {
-                builder.AppendFormat("SELECT {0} INTO {1} FROM {2};", fields, _localTemporaryTableName, Table);
+                builder.AppendFormat("SELECT {0} INTO {1} FROM {2};", fields, _localTemporaryTableName, CreateTableVariable ? _tableVariableName : Table);
                 builder.AppendLine();
             }
         }
@@ -459,11 +459,15 @@ namespace SelroLia.DOCs.Database.Select
         }
 
         /// <summary>
-        /// PostgreSQL needs the RECURSIVE keyword for a self-referencing CTE; unlike the other
-        /// dialects this method ignores Enabled.
+        /// PostgreSQL needs the RECURSIVE keyword for a self-referencing CTE.
         /// </summary>
         public override void GetPostgreSqlText(StringBuilder builder)
         {
+            if (!Enabled)
+            {
+                return;
+            }
+
             string fields = string.Join(", ", _fields);
             builder.AppendFormat("{2}{0} ({1}) AS", Table, fields, AddWithPreffix ? "WITH RECURSIVE " : ", ");
             builder.AppendLine();
@@ -476,12 +480,14 @@ namespace SelroLia.DOCs.Database.Select
         public override object Clone()
         {
             // The constructor builds a fresh union and may re-register an auto-named table;
-            // fields, union and the table variable name are then copied over, while the temporary
-            // table name is not copied.
+            // fields, union, flags and the table variable and temporary table names are then copied over.
             var cteq = new CTEQueryBuilder(Table, ParentQuery as QueryBuilder)
             {
                 _fields = CloneHelper.Clone(_fields, FixedForCloning) as List<Field> ?? new List<Field>(8),
                 _tableVariableName = _tableVariableName,
+                _localTemporaryTableName = _localTemporaryTableName,
+                Enabled = Enabled,
+                AddWithPreffix = AddWithPreffix,
                 _isFixed = FixedForCloning
             };
             var recursiveUnion = CloneHelper.Clone(RecursiveUnion, FixedForCloning) as Union;
