@@ -195,8 +195,8 @@ namespace SelroLia.DOCs.Database.Select
                 for (var j = 0; j < values.Count; j++)
                 {
                     var fields = values[j];
-                    if (fields.StartsWith("\"@"))
-                        values[j] = fields.Trim(new [] { '"' });
+                    if (fields.StartsWith("\t\"@"))
+                        values[j] = "\t" + fields.TrimStart('\t').Trim(new [] { '"' });
                 }
 
                 builder.AppendLine(string.Join(","  + System.Environment.NewLine, values));
