@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.Database.Select
             FluentApiArgsValidator.ThrowsIfArgsAreNull(select, condition);
 
             return condition.Invoke()
-                ? (T)select.AddFieldQuery(select, alias)
+                ? (T)query.AddFieldQuery(select, alias)
                 : query;
         }
         /// <summary>
