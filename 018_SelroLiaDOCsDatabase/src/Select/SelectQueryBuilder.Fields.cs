@@ -2021,8 +2021,7 @@ namespace SelroLia.DOCs.Database.Select
             AppendQueryRemarks(builder);
 
             // Unions are appended after the full SELECT, including any EXCEPT/INTERSECT that the
-            // core builder already wrote. The EXCEPT/INTERSECT blocks that follow are written a
-            // second time after the unions.
+            // core builder already wrote.
             GetOracleText(builder, out _, true, false);
             if (IsEmptyUnions || !ExistsSelectQuery)
             {
@@ -2030,18 +2029,6 @@ namespace SelroLia.DOCs.Database.Select
             }
 
             BuildSqlSubQueriesText(builder, _selects, UnionExceptIntersect.Union, translateCommandAllToUnions: true);
-
-            if (_exceptQueries.Count > 0)
-            {
-                BuildSqlSubQueriesText(builder, _exceptQueries, UnionExceptIntersect.Except,
-                    translateCommandAllToUnions: true);
-            }
-
-            if (_intersectQueries.Count > 0)
-            {
-                BuildSqlSubQueriesText(builder, _intersectQueries, UnionExceptIntersect.Intersect,
-                    translateCommandAllToUnions: true);
-            }
         }
 
         /// <summary>
@@ -2079,10 +2066,10 @@ namespace SelroLia.DOCs.Database.Select
 
             string hint = !string.IsNullOrEmpty(Hints) ? " " + Hints + " " : string.Empty;
 
-            // Oracle pages an ordered query by wrapping it in an outer SELECT that filters on a
-            // ROW_NUMBER() column. An unordered query instead gets a plain ROWNUM condition in its
-            // own WHERE block, further down.
-            bool needLimitWrapper = (Top > 0 || Offset > 0) && _orders.Count > 0;
+            // Oracle pages an ordered query, or any query with an offset, by wrapping it in an
+            // outer SELECT that filters on a ROW_NUMBER() column. An unordered query with only a
+            // Top instead gets a plain ROWNUM condition in its own WHERE block, further down.
+            bool needLimitWrapper = (Top > 0 && _orders.Count > 0) || Offset > 0;
 
             // The outer SELECT lists field aliases and not field expressions, because the inner
             // query has already computed the expressions under those aliases. Every field must
@@ -2190,7 +2177,8 @@ namespace SelroLia.DOCs.Database.Select
                 if (this.SelectMode != SelectMode.CountOnly && SelectMode != SelectMode.CheckExistence)
                 {
                     string orderByPart = _orders.JoinCollection();
-                    builder.AppendFormat(", " + SysFunc.RowNumber(orderByPart) + " AS " + _rowNumberField);
+                    string rowNumber = _orders.Count > 0 ? SysFunc.RowNumber(orderByPart) : "ROW_NUMBER() OVER (ORDER BY NULL)";
+                    builder.AppendFormat(", " + rowNumber + " AS " + _rowNumberField);
                 }
             }
 
@@ -2232,7 +2220,7 @@ namespace SelroLia.DOCs.Database.Select
             {
                 builder.AppendLine().AppendLine("WHERE 1 = 0");
             }
-            else if (Where.Count > 0 || ((Top > 0 || Offset > 0) && _orders.Count == 0))
+            else if (Where.Count > 0 || ((Top > 0 || Offset > 0) && !needLimitWrapper))
             {
                 StringBuilder rownumTerms = null;
                 // An existence check needs only one row, so Top is forced to 1 while the ROWNUM
@@ -2243,7 +2231,7 @@ namespace SelroLia.DOCs.Database.Select
                 {
                     if (Top > 0 || Offset > 0)
                     {
-                        if (_orders.Count == 0)
+                        if (!needLimitWrapper)
                         {
                             rownumTerms = new StringBuilder();
                             GetOracleRownumTerms(rownumTerms, rownum: "ROWNUM");
@@ -2542,7 +2530,7 @@ namespace SelroLia.DOCs.Database.Select
             // falls back to the bare field name when the table text is empty.
             get
             {
-                string tableName = TableName.Replace("  ", " ");
+                string tableName = (TableName ?? string.Empty).Replace("  ", " ");
                 while (tableName.Contains("  "))
                 {
                     tableName = tableName.Replace("  ", " ");
@@ -2917,7 +2905,7 @@ namespace SelroLia.DOCs.Database.Select
         {
             SelectQueryBuilder copy = SubQuery == null
                 ? Create(TableName, Database)
-                : Create(SubQuery, SelectAlias, Database);
+                : new SelectQueryBuilder(Database) { SelectAlias = SelectAlias };
 
             copy.All = All;
             copy._authenticator = _authenticator;
@@ -2931,10 +2919,12 @@ namespace SelroLia.DOCs.Database.Select
             // Groups are always copied as strings. A fixed query copies its snapshot taken when it
             // was fixed.
             copy._groups = CloneHelper.Clone(FixedForCloning ? _fixedGroups : _groups, false) as HashSet<string>;
+            copy._fixedGroups = FixedForCloning ? CloneHelper.Clone(copy._groups, false) as HashSet<string> : copy._groups;
             copy._joins = CloneHelper.Clone(_joins, FixedForCloning) as List<Join>;
-            // The order list is not cloned: the copy and the original hold the same list, so
-            // adding or clearing orders on one changes both. Context is also shared.
-            copy._orders = _orders;
+            // The order list is copied, so adding or clearing orders on one query does not change
+            // the other. Context is shared.
+            copy._orders = new List<OrderByField>(_orders);
+            copy._fixedOrders = copy._orders;
             copy.Context = Context;
             copy.CommandTimeout = CommandTimeout;
             copy.Distinct = Distinct;
@@ -2956,8 +2946,7 @@ namespace SelroLia.DOCs.Database.Select
                 copy.Options = new HashSet<string>(Options);
             }
 
-            // Set directly, bypassing the property, so the copy's parts are not walked again and
-            // its _fixedGroups is left as it was at creation.
+            // Set directly, bypassing the property, so the copy's parts are not walked again.
             copy._isFixed = FixedForCloning;
 
             // Cloned fields and joins still point to the original query as parent until they are
