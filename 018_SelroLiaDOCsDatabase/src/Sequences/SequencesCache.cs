@@ -62,11 +62,10 @@ namespace SelroLia.DOCs.Database.Sequences
 			}
 
 			bool isPrimaryKey = false;
-			// The primary-key flag accumulates across the loop, so once one table is a primary
-			// key, every later table in the same sequence is added as primary key too.
+			// The primary-key flag is taken from each table in turn.
 			foreach (SequenceTable sequenceTable in sequence.GetSequenceTables())
 			{
-				isPrimaryKey |= sequenceTable.IsPrimaryKey;
+				isPrimaryKey = sequenceTable.IsPrimaryKey;
 
 				string tableNormalizedName = CommonSqlExtensions.GetNormalizedTableName(schema, platform, sequenceTable.Name);
 
