@@ -137,8 +137,8 @@ namespace SelroLia.DOCs.Database.Sequences
 
 					SystemFunctions functions = database.SystemFunctions;
 					SelectQueryBuilder selector =
-						SelectQueryBuilder.Create(naming.GetTableName(naming.GetTableNameOnly(sequenceInfo.TableName)), database)
-							.AddField(functions.IsNull(functions.Max(naming.GetFieldName(sequenceInfo.ColumnName)), "0"));
+						SelectQueryBuilder.Create(naming.GetTableName(naming.GetTableNameOnly(sequenceTable.Name)), database)
+							.AddField(functions.IsNull(functions.Max(naming.GetFieldName(sequenceTable.Column)), "0"));
 
 					long maxTableValue = 0L;
 
