@@ -87,7 +87,7 @@ namespace SelroLia.DOCs.Database.Sequences
 			" SELECT @startValue [value] " +
 			"  UNION ALL " +
 			" SELECT[value] + @increment FROM [SequenceValues] " +
-			"  WHERE [value] + @increment <= @lastValue " +
+			"  WHERE (@increment > 0 AND [value] + @increment <= @lastValue) OR (@increment < 0 AND [value] + @increment >= @lastValue) " +
 			") " +
 			"SELECT [value] FROM[SequenceValues]  " +
 			// ограничитель глубины рекурсии
