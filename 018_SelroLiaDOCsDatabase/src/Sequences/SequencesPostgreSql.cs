@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.Database.Sequences
               AND a.attnum = ad.adnum 
               join pg_class c on c.oid = d.refobjid 
               join pg_namespace n on n.oid = c.relnamespace 
-              join pg_sequences s on s.sequencename = c.relname 
+              join pg_sequences s on s.sequencename = c.relname and s.schemaname = n.nspname 
             where 
               c.relkind = 'S' 
               and nspname = '{0}'";
@@ -101,7 +101,7 @@ namespace SelroLia.DOCs.Database.Sequences
             tableName = PostgreSqlExtensions.GetTableNameOnly(database.Schema, tableName);
 
             return string.Format(_findTableSequenceSql,
-                database.Schema,
+                database.Schema.Trim('"', '\''),
                 tableName);
         }
 
@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.Database.Sequences
             sequenceName = PostgreSqlExtensions.GetTableNameOnly(database.Schema, sequenceName);
 
             return string.Format(_readSequenceInfoSql,
-                database.Schema,
+                database.Schema.Trim('"', '\''),
                 sequenceName);
         }
 
@@ -189,7 +189,7 @@ namespace SelroLia.DOCs.Database.Sequences
                 throw new PlatformNotSupportedException(string.Format("{0}: sequences not supported", database.DatabaseServer));
             }
 
-            return string.Format(_readSequenceDataSql, database.Schema);
+            return string.Format(_readSequenceDataSql, database.Schema.Trim('"', '\''));
         }
 
         /// <summary>
