@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.Database
 
             // The name is reduced to its schema-level form and upper-cased before OBJECT_ID with
             // type 'U' for user tables.
-            string name = CommonSqlExtensions.GetTableNameOnly( database.Schema, database.DatabaseServer, tableName ).ToUpper( CultureInfo.CurrentCulture );
+            string name = CommonSqlExtensions.GetTableNameOnly( database.Schema, database.DatabaseServer, tableName ).ToUpper( CultureInfo.InvariantCulture );
 
             return $"SELECT CASE WHEN OBJECT_ID('{ name }', 'U') IS NOT NULL THEN 1 ELSE 0 END";
         }
@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.Database
             if( String.IsNullOrEmpty( viewName ) )
                 throw new ArgumentNullException( nameof( viewName ) );
 
-            string name = CommonSqlExtensions.GetTableNameOnly( database.Schema, database.DatabaseServer, viewName ).ToUpper( CultureInfo.CurrentCulture );
+            string name = CommonSqlExtensions.GetTableNameOnly( database.Schema, database.DatabaseServer, viewName ).ToUpper( CultureInfo.InvariantCulture );
 
             return $"SELECT CASE WHEN OBJECT_ID('{ name }', 'V') IS NOT NULL THEN 1 ELSE 0 END";
         }
@@ -52,8 +52,8 @@ namespace SelroLia.DOCs.Database
             if( String.IsNullOrEmpty( fieldName ) )
                 throw new ArgumentNullException( nameof( fieldName ) );
 
-            string tableNameOnly = CommonSqlExtensions.GetTableNameOnly( database.Schema, database.DatabaseServer, tableName ).ToUpper( CultureInfo.CurrentCulture );
-            string fieldNameOnly = CommonSqlExtensions.GetTableNameOnly( database.Schema, database.DatabaseServer, fieldName ).ToUpper( CultureInfo.CurrentCulture );
+            string tableNameOnly = CommonSqlExtensions.GetTableNameOnly( database.Schema, database.DatabaseServer, tableName ).ToUpper( CultureInfo.InvariantCulture );
+            string fieldNameOnly = CommonSqlExtensions.GetTableNameOnly( database.Schema, database.DatabaseServer, fieldName ).ToUpper( CultureInfo.InvariantCulture );
 
             // syscolumns is matched by the table's object id and the upper-cased column name; the
             // result is a count rather than 1 or 0.
@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.Database
             if( String.IsNullOrEmpty( indexName ) )
                 throw new ArgumentNullException( nameof( indexName ) );
 
-            string indexNameOnly = CommonSqlExtensions.GetTableNameOnly( database.Schema, database.DatabaseServer, indexName ).ToUpper( CultureInfo.CurrentCulture );
+            string indexNameOnly = CommonSqlExtensions.GetTableNameOnly( database.Schema, database.DatabaseServer, indexName ).ToUpper( CultureInfo.InvariantCulture );
 
             // Index lookup is by name only across sys.indexes; the table name is validated but not
             // used in the SQL.
@@ -85,7 +85,7 @@ namespace SelroLia.DOCs.Database
             if( String.IsNullOrEmpty( constraintName ) )
                 throw new ArgumentNullException( nameof( constraintName ) );
 
-            string constraintNameOnly = CommonSqlExtensions.GetTableNameOnly( database.Schema, database.DatabaseServer, constraintName ).ToUpper( CultureInfo.CurrentCulture );
+            string constraintNameOnly = CommonSqlExtensions.GetTableNameOnly( database.Schema, database.DatabaseServer, constraintName ).ToUpper( CultureInfo.InvariantCulture );
             // A constraint counts as present if it exists as either a foreign key or a primary
             // key.
             return $"SELECT CASE WHEN   (OBJECT_ID('{constraintNameOnly}', 'F') IS NOT NULL OR OBJECT_ID('{constraintNameOnly}', 'PK') IS NOT NULL) THEN 1 ELSE 0 END";
@@ -104,7 +104,7 @@ namespace SelroLia.DOCs.Database
 
             // Produces only an IF header; checkExistence true tests IS NOT NULL, false tests IS
             // NULL, and the caller appends the statement.
-            return $@"IF OBJECT_ID('{name.ToUpper( CultureInfo.CurrentCulture )}', '{objectType.ToUpper( CultureInfo.CurrentCulture )}') IS {(checkExistence ? "NOT " : "")}NULL ";
+            return $@"IF OBJECT_ID('{name.ToUpper( CultureInfo.InvariantCulture )}', '{objectType.ToUpper( CultureInfo.InvariantCulture )}') IS {(checkExistence ? "NOT " : "")}NULL ";
         }
 
         public static string GetIfViewExistsSql( DatabaseGateway database, string viewName, bool checkExistence = true )
