@@ -506,16 +506,16 @@ namespace SelroLia.DOCs.Database.Structure
 		/// <returns>Имя поля без признака сортировки.</returns>
 		private static string TrimSortOrder(string fieldName)
 		{
-			// The check is recursive and case-insensitive, so "FieldDESC ASC" becomes "Field"
-			// (trailing spaces included). A column whose own name ends in "asc" or "desc" is also
-			// cut.
-			if (fieldName.EndsWith("ASC", StringComparison.OrdinalIgnoreCase))
-				return TrimSortOrder(fieldName.Substring(0, fieldName.Length - 3));
+			// The check is recursive and case-insensitive, so "Field DESC ASC" becomes "Field"
+			// (trailing spaces included). Only a marker separated by a space is cut.
+			var trimmed = fieldName.TrimEnd();
+			if (trimmed.EndsWith(" ASC", StringComparison.OrdinalIgnoreCase))
+				return TrimSortOrder(trimmed.Substring(0, trimmed.Length - 4));
 
-			if (fieldName.EndsWith("DESC", StringComparison.OrdinalIgnoreCase))
-				return TrimSortOrder(fieldName.Substring(0, fieldName.Length - 4));
+			if (trimmed.EndsWith(" DESC", StringComparison.OrdinalIgnoreCase))
+				return TrimSortOrder(trimmed.Substring(0, trimmed.Length - 5));
 
-			return fieldName;
+			return trimmed;
 		}
 
 		/// <summary>
@@ -653,9 +653,9 @@ namespace SelroLia.DOCs.Database.Structure
 					return 0;
 				}
 
-				// With skipping enabled, any other Oracle error is swallowed and reported as 0
-				// affected rows, so a real failure is indistinguishable from an existing index.
-				if (SkipCreateIfIndexExists)
+				// With skipping enabled, any other Oracle error is reported as 0 affected rows
+				// only when the index is found to exist.
+				if (SkipCreateIfIndexExists && IsIndexExists())
 				{
 					return 0;
 				}
@@ -704,10 +704,11 @@ namespace SelroLia.DOCs.Database.Structure
 				builder.Append(TableName);
 
 				// Without a name, Oracle generates the constraint name itself, as in ALTER TABLE T
-				// UNIQUE(A, B).
+				// ADD UNIQUE(A, B).
+				builder.Append(" ADD");
 				if (!String.IsNullOrEmpty(IndexName))
 				{
-					builder.Append(" ADD CONSTRAINT ");
+					builder.Append(" CONSTRAINT ");
 					builder.Append(IndexName);
 				}
 				builder.Append(" UNIQUE(");
