@@ -348,14 +348,14 @@ namespace SelroLia.DOCs.Database.Structure
 
         /// <summary>
         /// Oracle stores unquoted names in upper case, so both the owner and the bare sequence name
-        /// are upper-cased before the lookup. Database.UserName is used without the database-name
-        /// fallback that GetOracleText applies.
+        /// are upper-cased before the lookup. The owner uses the same database-name fallback that
+        /// GetOracleText applies.
         /// </summary>
         private bool IsOracleSequenceExists()
         {
             string queryString =
                 "SELECT 1 FROM all_sequences WHERE      SEQUENCE_OWNER = '" +
-                Database.UserName.ToUpper().Replace("'", "''") + "' AND SEQUENCE_NAME = '" +
+                (Database.UserName ?? Database.DatabaseName).ToUpper().Replace("'", "''") + "' AND SEQUENCE_NAME = '" +
                 OracleExtensions.GetTableNameOnly(Database.Schema, Name).ToUpper().Replace("'", "''") + "'";
             var rawQuery = new Select.RawQuery(Database, queryString);
             return rawQuery.ExecuteInt(false) == 1;
