@@ -169,9 +169,13 @@ namespace SelroLia.DOCs.Database.Structure
                     useSequence, useSequence ? SqlFieldDefinition.GetDefaultSequenceValue(fixedSequenceName) : null, null, false, false,
                     fixedSequenceName, 1, 1);
             }
+            else if (DatabaseServer == DatabaseServerType.Oracle)
+            {
+                definition = OracleFieldDefinition.GetText(fieldName, type, -1, false, null, -1);
+            }
 
-            // On servers other than PostgreSQL and SQL Server definition stays null, and a null
-            // entry is added to the list.
+            // On servers other than PostgreSQL, SQL Server and Oracle definition stays null, and a
+            // null entry is added to the list.
             if (!_fieldDefinitions.Contains(definition))
                 _fieldDefinitions.Add(definition);
         }
