@@ -34,6 +34,8 @@ namespace SelroLia.DOCs.Database.Structure
                 : "IF EXISTS (SELECT * FROM sys.triggers WHERE parent_class = 0 AND name = '{0}') ";
             builder.AppendFormat(query, this.TriggerName?.Replace("'", "''"));
             builder.AppendFormat("DROP TRIGGER {0}", this.TriggerName);
+            if (this.TriggerType != TriggerType.DML)
+                builder.Append(" ON DATABASE");
         }
 
         public override void GetPostgreSqlText(StringBuilder builder)
@@ -48,14 +50,14 @@ namespace SelroLia.DOCs.Database.Structure
         {
             string oraTriggerName = GetOracleTriggerName(this.Database, this.TriggerName);
 
-            // The count uses the name exactly as given, but the drop uses the name as the catalog
-            // stores it, quoted so that its case is kept.
+            // The count and the drop both use the name as the catalog stores it, the drop
+            // quoting it so that its case is kept.
             string queryText =
                 "declare l_count integer; " +
                 "begin " +
                     " select count(*) into l_count " +
                     "  from user_triggers " +
-                    "  where trigger_name = '" + this.TriggerName?.Replace("'", "''") + "'; " +
+                    "  where trigger_name = '" + oraTriggerName?.Replace("'", "''") + "'; " +
                     " if l_count > 0 then " +
                         " execute immediate 'drop trigger \"" + oraTriggerName?.Replace("'", "''") + "\"'; " +
                     " end if; " +
