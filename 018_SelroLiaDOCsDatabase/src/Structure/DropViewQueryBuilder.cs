@@ -66,9 +66,9 @@ namespace SelroLia.DOCs.Database.Structure
         {
             string viewName = Database.Naming.GetTableNameOnly( ViewName ).ToUpper();
 
-            // Only views with status VALID count as existing, so an invalid view is left in place
-            // and 0 is returned.
-            var existsQuery = new RawQuery( Database, $"SELECT 1 AS \"EXISTS\" FROM all_objects WHERE object_type = 'VIEW' AND object_name = '{viewName}' AND status = 'VALID'", true );
+            // A view counts as existing whatever its status, so an invalid view is dropped as well;
+            // 0 is returned when no view is found.
+            var existsQuery = new RawQuery( Database, $"SELECT 1 AS \"EXISTS\" FROM all_objects WHERE object_type = 'VIEW' AND object_name = '{viewName}'", true );
 
             var counter = existsQuery.ExecuteInt( false );
 
