@@ -210,6 +210,7 @@ namespace SelroLia.DOCs.Database.Structure
 					// A type change is done by copy: add a temporary column, copy the data, drop
 					// the old column and rename the temporary one to the old name.
 					var tmpName = this.Field("s_Tmp" + CommonSqlExtensions.GetNextUniqueId());
+					var originalDropped = false;
 
 					try
 					{
@@ -234,13 +235,15 @@ namespace SelroLia.DOCs.Database.Structure
 						update.ExecuteNonQuery(false);
 
 						this.Database.ExecuteNonQuery(string.Format("ALTER TABLE {0} DROP COLUMN {1}", this.TableName, this.FieldName), -1);
+						originalDropped = true;
 
 						return this.Database.ExecuteNonQuery(string.Format("ALTER TABLE {0} RENAME COLUMN {1} TO {2}", this.TableName, tmpName, this.FieldName), -1);
 					}
 					catch
 					{
-						// On any failure the temporary column is dropped, ignoring errors from the
-						// drop, and the original exception is rethrown.
+						// On a failure before the original column is dropped the temporary column is
+						// dropped, ignoring errors from the drop; the original exception is rethrown.
+						if (!originalDropped)
 						try
 						{
 							(new DeleteFieldQueryBuilder(this.TableName, tmpName, this.Database)).ExecuteNonQuery(false);
