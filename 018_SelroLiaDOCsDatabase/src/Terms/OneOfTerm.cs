@@ -194,10 +194,10 @@ namespace SelroLia.DOCs.Database.Terms
             {
                 builder.Append(this.Field);
 
-                // A TOP 1 subquery yields at most one row, so it is compared with = or <> instead
-                // of IN.
-                if (this.Select is SelectQueryBuilder selectBuilder && selectBuilder.Top == 1)
-                    builder.Append(this.Not ? " <> (" : " = (");
+                // A TOP 1 subquery yields at most one row, so a non-negated term compares it with =
+                // instead of IN.
+                if (!this.Not && this.Select is SelectQueryBuilder selectBuilder && selectBuilder.Top == 1)
+                    builder.Append(" = (");
                 else
                     builder.Append(this.Not ? " NOT IN (" : " IN (");
             }
