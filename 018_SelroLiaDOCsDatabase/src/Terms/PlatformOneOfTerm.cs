@@ -178,9 +178,12 @@ namespace SelroLia.DOCs.Database.Terms
             }
             else if (this.ValuesCore.Count == 1)
             {
-                // A single value is written inline and unquoted, so strings depend on
-                // NeedEscapeValues having been applied upstream.
-                builder.Append($"{Field} {(this.Not ? not : eq)} {this.ValuesCore.First()}");
+                // A single value is written inline. It is escaped here, as the temporary table
+                // values are, when NeedEscapeValues is set; otherwise it is expected to be escaped
+                // upstream.
+                var single = this.ValuesCore.First();
+                var literal = this.NeedEscapeValues ? valuesManager.Escape(single) : (object)single;
+                builder.Append($"{Field} {(this.Not ? not : eq)} {literal}");
             }
             else if (this.AsJoin)
             {
