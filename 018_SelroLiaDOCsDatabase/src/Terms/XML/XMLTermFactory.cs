@@ -213,9 +213,11 @@ namespace SelroLia.DOCs.Database.Terms.XML
             }
 
             // Only Guid or string collections yield a prepared collection; for other element types
-            // it stays null and is passed to AddOneOfTerm as null.
+            // it stays null and the original collection with its type id is used instead.
             getXmlAttributeValue = GetPreparedFirstOperand(termBlock.Query, getXmlAttributeValue, operationType, collection, out IEnumerable<string> preparedCollection);
-            termBlock.AddOneOfTerm(getXmlAttributeValue, preparedCollection, isNotIn, true);
+            if (preparedCollection != null)
+                termBlock.AddOneOfTerm(getXmlAttributeValue, preparedCollection, isNotIn, true);
+            else termBlock.AddOneOfTerm(getXmlAttributeValue, collection, valueTypeId, isNotIn);
         }
 
 
