@@ -122,6 +122,7 @@ namespace SelroLia.DOCs.DatabaseDiagnostics
         {
             var connectionHelper = new ConnectionHepler();
             var serviceInformer = new ServiceInformer(_serviceParams.Output);
+            var outputHelper = new Helpers.OutputHelper();
 
             var builder = new Autofac.ContainerBuilder();
 
@@ -129,6 +130,9 @@ namespace SelroLia.DOCs.DatabaseDiagnostics
             // shared object.
             builder.Register(_ => connectionHelper);
             builder.Register<IInformer>(_ => serviceInformer);
+            builder.Register(_ => ConsoleInformer.Create(outputHelper));
+            builder.Register(_ => new AppTerminateHelper());
+            builder.Register<ConsoleCommons.Helpers.OutputHelper>(_ => outputHelper);
 
             return builder;
         }
@@ -146,9 +150,9 @@ namespace SelroLia.DOCs.DatabaseDiagnostics
             var message = CommonHelper.ConsoleExceptionsHelper.GetExceptionMessage(args);
             if (!string.IsNullOrEmpty(message))
             {
-                // This handler is shared in shape with the console program; here the container
-                // registers no ConsoleInformer or AppTerminateHelper, so these resolves depend on
-                // what DI.Container holds.
+                // This handler is shared in shape with the console program; the container
+                // registers ConsoleInformer, AppTerminateHelper and the OutputHelper that Quit
+                // resolves.
                 DI.Container.Resolve<ConsoleInformer>().WriteLine(message, Color.Red);
             }
 
