@@ -164,28 +164,31 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core
                 catch (OperationCanceledException)
                 { }
                 
-                //Выключает задачу информирования о выполнении
-                informingAboutRunningTaskCancellationTokenSource?.Cancel();
-                //ждем выполнения задачи информирования с проверкой исключения
-                try
-                {
-                    // After Cancel, the task ends in the Canceled state, so Wait throws an
-                    // AggregateException holding a TaskCanceledException. That is expected and
-                    // swallowed; any other fault is rethrown.
-                    informingTask?.Wait();
-                }
-                catch (AggregateException ae)
-                {
-                    var operationCanceledInnerEx = ae.InnerExceptions.Where(y => y is OperationCanceledException).Any();
-                    if (!operationCanceledInnerEx)
-                    {
-                        throw;
-                    }
-                }
                 finally
                 {
-                    // The token source is disposed only after the task has finished or faulted.
-                    informingAboutRunningTaskCancellationTokenSource?.Dispose();
+                    //Выключает задачу информирования о выполнении
+                    informingAboutRunningTaskCancellationTokenSource?.Cancel();
+                    //ждем выполнения задачи информирования с проверкой исключения
+                    try
+                    {
+                        // After Cancel, the task ends in the Canceled state, so Wait throws an
+                        // AggregateException holding a TaskCanceledException. That is expected and
+                        // swallowed; any other fault is rethrown.
+                        informingTask?.Wait();
+                    }
+                    catch (AggregateException ae)
+                    {
+                        var operationCanceledInnerEx = ae.InnerExceptions.Where(y => y is OperationCanceledException).Any();
+                        if (!operationCanceledInnerEx)
+                        {
+                            throw;
+                        }
+                    }
+                    finally
+                    {
+                        // The token source is disposed only after the task has finished or faulted.
+                        informingAboutRunningTaskCancellationTokenSource?.Dispose();
+                    }
                 }
             }
         }
