@@ -79,8 +79,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
                 return;
             }
 
-            // Each start begins with an empty dictionary and forgets which references were shared.
-            ClientsCaches = BuildNewCache();
+            // Each start keeps a dictionary restored before it, else begins with an empty one, and
+            // forgets which references were shared.
+            ClientsCaches = ClientsCaches ?? BuildNewCache();
             CommonCachedReferences.Clear();
             Task.Run((Action)ResourcesCleaner);
             CacheStarted = true;
@@ -477,8 +478,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
                             // at once as idle.
                             cachePair.Value.SetActual();
                         }
-                        // StartCache in finally then replaces ClientsCaches with a new empty
-                        // dictionary, because CacheStarted is still false at that point.
+                        // StartCache in finally then keeps this dictionary, because it builds a
+                        // new one only when none is set.
                         ClientsCaches = cachesFromfile;
                     }
                 }
