@@ -80,9 +80,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
         foreach (var segment in objectIDs.SplitBySegments(segmentSize))
         {
           ChildObjectsCacheQueryBuilder.AddOrReplaceObjectIdTerms(parameterGroup, queryHasChildren, segment);
-          // Each segment runs one query, but the whole objectIDs list is passed every time, so ids
-          // outside the current segment are marked too.
-          cache = InternalRead(queryHasChildren, cache, false, objectIDs);
+          // Each segment runs one query, and only the ids of that segment are passed, so ids
+          // outside the current segment are left alone.
+          cache = InternalRead(queryHasChildren, cache, false, segment.ToList());
         }
 
         return cache;
