@@ -165,6 +165,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 			{
 				sets[index] = value;
 				added_to_setsN = true;
+
+				// Both neighbours now meet at value, so the two pairs become one.
+				if (added_to_sets1)
+				{
+					sets.RemoveAt(index);
+					sets.RemoveAt(index - 1);
+				}
 			}
 
 			// Only positive values open a new single-value pair.
