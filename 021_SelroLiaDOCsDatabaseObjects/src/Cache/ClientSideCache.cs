@@ -24,7 +24,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
         internal volatile int LoaderThreadId;
 
         [NonSerialized]
-        private readonly Stopwatch _loadingStopwatch = new Stopwatch();
+        private Stopwatch _loadingStopwatch = new Stopwatch();
 
         public virtual int ClientViewId { get; private set; }
 
@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 
         public virtual Stopwatch LoadingStopwatch
         {
-            get { return _loadingStopwatch; }
+            get { return _loadingStopwatch ?? (_loadingStopwatch = new Stopwatch()); }
         }
 
         public virtual ConcurrentHashSet<T> Items { get; } = new ConcurrentHashSet<T>();
@@ -134,14 +134,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
         }
 
         /// <summary>
-        /// A full reload: new items are added to the current set and all stale and removed marks
+        /// A full reload: new items replace the current set and all stale and removed marks
         /// are dropped, so the cache becomes valid again.
         /// </summary>
         public virtual void SetItems(IEnumerable<T> items)
         {
-            if (items.IsNullOrEmpty())
-                Items.Clear();
-            else
+            Items.Clear();
+            if (!items.IsNullOrEmpty())
                 Items.Add(items);
 
             ItemsNotActual.Clear();
