@@ -69,9 +69,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 		public static string GetMaxInstancesSequenceNumber(ParameterGroup parameterGroup, DatabaseGateway database, int parentId)
 		{
 			int parameterGroupId = parameterGroup.Key.Id;
-			// The read path also increments the counter, so concurrent readers can change the same
-			// dictionary entry under a shared lock.
-			using (var _ = new ReadLockSlimHelper(_lock))
+			// The read path also increments the counter, so it takes the write lock to keep
+			// concurrent callers from changing the same dictionary entry together.
+			using (var _ = new WriteLockSlimHelper(_lock))
 				if (TryGetCachedMaxSequenceNumber(parameterGroupId, parentId, out var insSeqNumber))
 					return insSeqNumber;
 
