@@ -24,21 +24,17 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 				{
 					if (settingsMap.TryGetValue(treeSettingsKey, out result))
 					{
-						// Lazily evaluated, so Any() and the gateway call each run the Where
-						// again; with parameters false it is always empty and the cached tree is
-						// used as is.
+						// Lazily evaluated; with parameters false it is always empty and the
+						// cached tree is used as is.
 						IEnumerable<int> idsForNestedParameters = result
 							.Where(x => parameters && x.Parameters == null)
 							.Select(x => x.Key.Id);
-						if (idsForNestedParameters.Any())
+						// A tree with groups lacking parameters is reloaded whole below under the
+						// write lock.
+						if (!idsForNestedParameters.Any())
 						{
-							// Reloads only the groups lacking parameters, and the reloaded set
-							// replaces the whole cached entry under the read lock.
-							result = gateway.GetParameterGroups(idsForNestedParameters, parameters, false, false, false);
-							settingsMap[treeSettingsKey] = result;
+							return GetGroups(result, readIcons);
 						}
-
-						return GetGroups(result, readIcons);
 					}
 				}
 			}
