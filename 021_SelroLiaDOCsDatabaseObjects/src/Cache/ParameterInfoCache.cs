@@ -158,23 +158,26 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 
 		public static void Add(ParameterInfo parameter)
 		{
-			if (parameter is ExtendedParameterInfo extendedParameter)
+			using (new WriteLockSlimHelper(_lock))
 			{
-				AddExtendedParameter(extendedParameter, true);
-			}
-			else if (parameter is GeneratedParameterInfo generatedParameter)
-			{
-				AddGeneratedParameter(generatedParameter);
-			}
-			else
-			{
-				AddParameter(parameter);
+				if (parameter is ExtendedParameterInfo extendedParameter)
+				{
+					AddExtendedParameter(extendedParameter, true);
+				}
+				else if (parameter is GeneratedParameterInfo generatedParameter)
+				{
+					AddGeneratedParameter(generatedParameter);
+				}
+				else
+				{
+					AddParameter(parameter);
+				}
 			}
 		}
 
 		/// <summary>
 		/// One write lock covers the whole batch so readers never see it half added; the
-		/// single-item Add takes no lock itself.
+		/// single-item Add takes the same lock again, which the recursion policy allows.
 		/// </summary>
 		public static void Add(IEnumerable<ParameterInfo> parameters)
 		{
@@ -380,6 +383,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 			}
 
 			_extParametersAliases.TryRemove(id, out _);
+			ExtParametersCache.TryRemove(id, out _);
+			_allParameters.TryRemove(id, out _);
 		}
 
 		private static void RemoveExtendedParameterAliases(Int32 extendedParameterId)
@@ -439,7 +444,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 					return extResult;
 			}
 
-			// The database calls and Add run outside the read lock; Add takes no lock of its own,
+			// The database calls and Add run outside the read lock; Add takes the write lock itself,
 			// and two threads missing the same id both load it and the later write replaces the
 			// earlier.
 			var parameter = GetStandardParameterInfoFromDb(id);
