@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 
                         // The first product seen for a class creates that class's list.
                         List<ProductData> classValues = classesWObjects.GetOrAdd(subClassId, () => new List<ProductData>());
-                        classValues.Add(new ProductData(objectGuid, number, subClassId, objectId));
+                        classValues.Add(new ProductData(objectGuid, objectId, subClassId, number));
                     }
                 }
             }
