@@ -53,17 +53,20 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache.References
             {
                 HashSet<Int32> groupIds = getGroupIds(gateway, dataObject);
 
-                // With no match, FirstOrDefault yields a default tuple whose Item2 is null, which
-                // the check below catches.
-                ParameterGroupCollectionData groups = _groups.FirstOrDefault(p => p.Item1.SetEquals(groupIds)).Item2;
-                if (groups == default)
+                lock (_groups)
                 {
-                    ParameterGroupCollection parameterGroups = gateway.GetParameterGroups(groupIds, true, true, true, false);
+                    // With no match, FirstOrDefault yields a default tuple whose Item2 is null, which
+                    // the check below catches.
+                    ParameterGroupCollectionData groups = _groups.FirstOrDefault(p => p.Item1.SetEquals(groupIds)).Item2;
+                    if (groups == default)
+                    {
+                        ParameterGroupCollection parameterGroups = gateway.GetParameterGroups(groupIds, true, true, true, false);
 
-                    groups = new ParameterGroupCollectionData(gateway.DatabaseServer, parameterGroups);
-                    _groups.Add((groupIds, groups));
+                        groups = new ParameterGroupCollectionData(gateway.DatabaseServer, parameterGroups);
+                        _groups.Add((groupIds, groups));
+                    }
+                    return groups;
                 }
-                return groups;
             });
         }
 
@@ -72,7 +75,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache.References
             // Both maps are cleared together, so a guid never points at data no longer in the
             // shared set list.
             _values.Clear();
-            _groups.Clear();
+            lock (_groups)
+            {
+                _groups.Clear();
+            }
         }
 
         private readonly IObjectParameterGroupsProvider _provider;
