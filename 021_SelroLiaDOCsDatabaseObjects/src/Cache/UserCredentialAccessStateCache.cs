@@ -98,9 +98,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
                 // unlocked, which is why finally checks IsReadLockHeld.
                 Sync.TryEnterReadLock(DefaultWaitReadTimeout);
                 var key = new CredentialAccessStateKey(commandId, targetType);
-                // Within a key the set has no defined order, so the value returned among several
-                // grants is arbitrary.
-                return ActiveCredentials.TryGetValue(key, out var data) ? data.FirstOrDefault() : null;
+                // Within a key the set has no defined order; an unexpired grant is preferred and an
+                // expired one is returned only when no unexpired one exists.
+                return ActiveCredentials.TryGetValue(key, out var data) ? data.FirstOrDefault(value => value.EndDate >= DateTime.Now) ?? data.FirstOrDefault() : null;
             }
             finally
             {
@@ -123,7 +123,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
                 Sync.TryEnterReadLock(DefaultWaitReadTimeout);
                 var key = new CredentialAccessStateKey(commandId, targetType);
                 return ActiveCredentials.TryGetValue(key, out var data)
-                    ? data.FirstOrDefault(value => value.ReferenceId == referenceId)
+                    ? data.FirstOrDefault(value => value.ReferenceId == referenceId && value.EndDate >= DateTime.Now)
+                      ?? data.FirstOrDefault(value => value.ReferenceId == referenceId)
                     : null;
             }
             finally
@@ -147,7 +148,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
                 Sync.TryEnterReadLock(DefaultWaitReadTimeout);
                 var key = new CredentialAccessStateKey(commandId, targetType);
                 return ActiveCredentials.TryGetValue(key, out var data)
-                    ? data.FirstOrDefault(value => value.ReferenceId == referenceId && value.ObjectId == objectId)
+                    ? data.FirstOrDefault(value => value.ReferenceId == referenceId && value.ObjectId == objectId && value.EndDate >= DateTime.Now)
+                      ?? data.FirstOrDefault(value => value.ReferenceId == referenceId && value.ObjectId == objectId)
                     : null;
             }
             finally
@@ -225,8 +227,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 
                 if (ActiveCredentials.Count > 0)
                 {
-                    var credentialAccessStateValue = ActiveCredentials.FirstOrDefault().Value?.FirstOrDefault(item => item.EndDate >= DateTime.Now && item.ReferenceId == referenceId && item.ObjectId == objectId);
-                    credentialAccessStateValue ??= ActiveCredentials.FirstOrDefault().Value?.FirstOrDefault(item => item.EndDate < DateTime.Now && item.ReferenceId == referenceId && item.ObjectId == objectId);
+                    var credentialAccessStateValue = ActiveCredentials.Values.SelectMany(set => set ?? Enumerable.Empty<CredentialAccessStateValue>()).FirstOrDefault(item => item.EndDate >= DateTime.Now && item.ReferenceId == referenceId && item.ObjectId == objectId);
+                    credentialAccessStateValue ??= ActiveCredentials.Values.SelectMany(set => set ?? Enumerable.Empty<CredentialAccessStateValue>()).FirstOrDefault(item => item.EndDate < DateTime.Now && item.ReferenceId == referenceId && item.ObjectId == objectId);
                     return credentialAccessStateValue;
                 }
             }
@@ -254,9 +256,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 
                 if (ActiveCredentials.Count > 0)
                 {
-                    // Like the lookups above, only the first key's set is searched, and expired
-                    // grants do not count.
-                    var credentialAccessState = ActiveCredentials.FirstOrDefault().Value?.Any(item =>
+                    // Every key's set is searched, and expired grants do not count.
+                    var credentialAccessState = ActiveCredentials.Values.SelectMany(set => set ?? Enumerable.Empty<CredentialAccessStateValue>()).Any(item =>
                         item.EndDate >= DateTime.Now && item.ReferenceId == referenceId);
                     return credentialAccessState == true;
                 }
@@ -291,7 +292,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
             
             try
             {
-                Sync.TryEnterWriteLock(DefaultWaitReadTimeout);
+                Sync.EnterWriteLock();
 
                 if (credentialAccessStateValue != null)
                 {
@@ -316,7 +317,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
         {
             try
             {
-                Sync.TryEnterWriteLock(DefaultWaitWriteTimeout);
+                Sync.EnterWriteLock();
                 ActiveCredentials.Clear();
             }
             finally
@@ -332,7 +333,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
         {
             try
             {            
-                Sync.TryEnterWriteLock(DefaultWaitReadTimeout);
+                Sync.EnterWriteLock();
                 // Drops keys whose sets were emptied by RemoveCredential, so IsEmpty reflects real
                 // content.
                 ActiveCredentials.RemoveAll(item => item.Count == 0);
@@ -356,7 +357,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
             
             try
             {
-                Sync.TryEnterWriteLock(DefaultWaitReadTimeout);
+                Sync.EnterWriteLock();
                 // Leaves empty sets behind; RemoveNotActual must run afterwards to drop them.
                 ActiveCredentials.ForEach(item => item.Value.RemoveWhere(value => value.CredentialId == credentialId));
             }
