@@ -101,19 +101,27 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
 		}
 
 		/// <summary>
-		/// Reads without taking the lock, and returns null both for a missing entry and for one
+		/// Reads under the read lock, and returns null both for a missing entry and for one
 		/// past its lifetime.
 		/// </summary>
 		public static UserGroups TryGetUserGroups(int userId)
 		{
-			if (_userGroups == null || _userGroups.Count == 0)
-				return null;
+			_lock.EnterReadLock();
+			try
+			{
+				if (_userGroups == null || _userGroups.Count == 0)
+					return null;
 
-			UserGroups userGroups;
-			if (!_userGroups.TryGetValue(userId, out userGroups) || !userGroups.IsAlive)
-				return null;
+				UserGroups userGroups;
+				if (!_userGroups.TryGetValue(userId, out userGroups) || !userGroups.IsAlive)
+					return null;
 
-			return userGroups;
+				return userGroups;
+			}
+			finally
+			{
+				_lock.ExitReadLock();
+			}
 		}
 
 		internal static void RemoveNotActual()
