@@ -98,7 +98,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			// подклассов (наследников).
 			// Именно их объекты и нужно добавлять в файл выгрузки. Объекты остальных пользователей
 			// выгружать не нужно.
-			var externalUsersClassId = ClassesCache.GetOrAdd(SystemObjects.UserClass).Key.Id;
+			var externalUsersClassId = ClassesCache.GetOrAdd(SystemObjects.ExternalUserClass).Key.Id;
 
 			var classTree = _classesGateway.GetReferenceClasses(usersGroupId, true, false)
 				.Classes
