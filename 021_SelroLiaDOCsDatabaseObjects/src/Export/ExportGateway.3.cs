@@ -229,16 +229,20 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 						instance.InstanceObjectHierarchyLinksPath = new List<Guid>();
 					}
 					List < Guid > tail = instance.InstanceObjectHierarchyLinksPath;
-					foreach (int rid in recordIdsPath)
+					// When the path holds more than the instance, the database walk started at its
+					// first record, so that record's link is already among the links read above.
+					foreach (int rid in recordIdsPath.Count > 1 ? recordIdsPath.Skip(1) : recordIdsPath)
 					{
 						if (!parentsToHierarchyMap.TryGetValue(rid, out int instanceRidTailLink))
 						{
 							continue;
 						}
-						// The indexer throws KeyNotFoundException if the GUID for this link id was
-						// not returned by the first query.
-						Guid instanceHLGuidTailLink = knownHierarchyLinksGuidMap[instanceRidTailLink];
-						tail.Add(instanceHLGuidTailLink);
+						// A link id whose GUID was not returned by the first query adds nothing to
+						// the path.
+						if (knownHierarchyLinksGuidMap.TryGetValue(instanceRidTailLink, out Guid instanceHLGuidTailLink))
+						{
+							tail.Add(instanceHLGuidTailLink);
+						}
 					}
 				}
 			}
