@@ -362,13 +362,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
             //если есть настройки объектов, которые нужно экспортировать, то из accesses исключаются ненужные записи.
             foreach (var o in LinkedObjects)
             {
-                // When a reference's structure settings list specific access ids, every access not
-                // in that list is dropped from the shared accesses list, so each reference with
-                // such a list narrows the accesses for all references, not only for itself.
+                // When a reference's structure settings list specific access ids, every access of
+                // that reference not in that list is dropped from the shared accesses list; other
+                // references' accesses are left as they are.
                 if (o.Value.StructureSettings is ExportDataReferenceSettings settings && settings.Accesses != null && settings.Accesses.Count > 0)
                 {
 					foreach(var access in accesses.ToArray())
-						if(!settings.Accesses.Contains(access.AccessId))
+						if(access.ReferenceId == o.Key && !settings.Accesses.Contains(access.AccessId))
 							accesses.Remove(access);
             	}
 			}
