@@ -94,9 +94,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                     // as not to be changed, so referenceObjects itself stays unmodified.
                     HashSet<int> objects = new HashSet<int>(referenceObjects);
 
-                    // The ids are sent in segments no larger than MaxValuesForLinksReader, so one
-                    // query never exceeds the database's limit on listed values.
-                    foreach (var referenceObjectsSegment in objects.SplitBySegments(Database.Features.MaxValuesForLinksReader))
+                    // The ids, as they are before any parent is appended, are sent in segments no
+                    // larger than MaxValuesForLinksReader, so one query never exceeds the database's
+                    // limit on listed values; newObjects may hold referenceObjects itself.
+                    foreach (var referenceObjectsSegment in referenceObjects.ToArray().SplitBySegments(Database.Features.MaxValuesForLinksReader))
                     {
                         // The gateway is created only on the first segment, so an empty input
                         // never builds one.
@@ -131,9 +132,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                         // changed whenever no settings load down or along references.
                         if (objects.Count > 0 && HasSettingsBySimpleParents(settings))
                         {
-                            // This indexer is reached only after AppendParent has created the
-                            // group's entry; with no parent appended, the lookup can fail.
-                            ReferenceLinkedObjects linked = newObjects[group.Key.Id];
+                            // The group's entry is created here when no parent has been
+                            // appended yet.
+                            if (!newObjects.TryGetValue(group.Key.Id, out ReferenceLinkedObjects linked) || linked == null)
+                            {
+                                newObjects[group.Key.Id] = linked = new ReferenceLinkedObjects(settings);
+                            }
 
                             linked.NotChangeObjects ??= new HashSet<int>(objects.Count);
                             
