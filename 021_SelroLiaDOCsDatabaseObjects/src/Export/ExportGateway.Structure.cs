@@ -188,9 +188,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                 if( list.ReferenceId == group.Key.Id || list.ReferenceId == group.MasterGroupId )
                     return list;
 
-                // The recursive call resets remove. A nested list with no ObjectLists therefore
-                // sets remove to false even when a later sibling matches.
-                var settings = FindMasterStructureSettings( group, list, out remove );
+                // The recursive call does not change remove, so a nested list with no ObjectLists
+                // does not affect the result for later siblings.
+                var settings = FindMasterStructureSettings( group, list, out _ );
                 if( settings != null )
                     return settings;
             }
