@@ -187,10 +187,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Export.Parameters
 					{
 						// When parameter settings are given, only aliases whose key Id matches a
 						// selected setting are exported. A null settings array exports every
-						// alias. This reads alias.Key.Id without a null check, while WriteAlias
+						// alias. An alias with a null Key matches no setting, and WriteAlias
 						// tolerates a null Key.
-						int aliasId = alias.Key.Id;
-						if (_parametersSettings == null || _parametersSettings.Any(p => p.Id == aliasId))
+						int? aliasId = alias.Key?.Id;
+						if (_parametersSettings == null || (aliasId != null && _parametersSettings.Any(p => p.Id == aliasId.Value)))
 							WriteAlias(alias);
 					}
 
