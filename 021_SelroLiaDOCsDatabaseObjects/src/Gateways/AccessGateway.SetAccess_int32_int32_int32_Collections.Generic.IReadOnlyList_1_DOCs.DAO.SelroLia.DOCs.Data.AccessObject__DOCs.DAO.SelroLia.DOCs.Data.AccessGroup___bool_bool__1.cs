@@ -374,8 +374,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					else
 					{
 						// Other servers get no not-exists select. The check is added as a named
-						// AND block of NotEqual terms on the update's own WHERE.
-						var whereBlock = updateQueryBuilder.Where.AddBlock(LogicalOperatorType.And, "CheckNotExists");
+						// OR block of NotEqual terms on the update's own WHERE.
+						var whereBlock = updateQueryBuilder.Where.AddBlock(LogicalOperatorType.Or, "CheckNotExists");
             
 						whereBlock.AddTerm(Fields.xAccessRights.AccessTypeID, OperationType.NotEqual, (Int32)accessTypeId);
 						whereBlock.AddTerm(Fields.xAccessRights.AccessGroupID, OperationType.NotEqual, accessObject.GroupId);
