@@ -488,7 +488,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             if (logging)
             {
-                foreach (var item in objectIds)
+                foreach (var item in ids)
                 {
                     WriteClearAccessEventToLog(referenceId, item);
                 }
