@@ -432,8 +432,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // A request with no catalogue, objects or users is a full refresh. It uses the
             // precheck only if the Full flag is configured.
-            if (targetRefreshType == AccessRightsCacheRefreshType.None &&
-                    AccessRightsCacheRefreshWithPrecheck.HasFlag(AccessRightsCacheRefreshType.Full))
+            if (targetRefreshType == AccessRightsCacheRefreshType.None)
             {
                 targetRefreshType = AccessRightsCacheRefreshType.Full;
             }
@@ -513,9 +512,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // True when no catalogue is given (id 0). In that case the command block has no
             // catalogue sub-block.
             var hasReferenceId = referenceId == 0;
-            // True when the object set is empty or contains -1, meaning the object filter is left
-            // out. This Count call needs a non-null set.
-            var hasObjectIds = objectIds.Count == 0 || objectIds.Contains(_allObjects);
+            // True when the object set is null, empty or contains -1, meaning the object filter is
+            // left out.
+            var hasObjectIds = objectIds == null || objectIds.Count == 0 || objectIds.Contains(_allObjects);
             // True when no users or -1 are given, meaning the user filter is left out. This Any
             // call needs a non-null sequence.
             var hasUserIds = !userIds.Any() || userIds.Contains(_allUsers);
@@ -897,7 +896,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // collapsed later by the outer GROUP BY.
             query.All = true;
 
-            var hasAllObjectIds = objectIds.Contains(_allObjects);
+            var hasAllObjectIds = objectIds != null && objectIds.Contains(_allObjects);
             // Author rights are added only for a whole-scope object set (containing -1), never for
             // a list of specific objects.
             if (hasAllObjectIds)
@@ -1068,9 +1067,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             var databaseNaming = database.Naming;
             var databaseSf = database.SystemFunctions;
-            // This differs from the basic query: an empty but non-null set counts as specific
-            // here. hasZeroObjectId adds the catalogue-wide branch when 0 is listed.
-            var hasObjectIds = objectIds != null && !objectIds.Contains(_allObjects);
+            // As in the basic query, an empty set does not count as specific here.
+            // hasZeroObjectId adds the catalogue-wide branch when 0 is listed.
+            var hasObjectIds = objectIds != null && objectIds.Count > 0 && !objectIds.Contains(_allObjects);
             var hasZeroObjectId = hasObjectIds && objectIds.Contains(0);
 
             //Особенность MS SQL на которой построена логика заключается в том,
@@ -1187,9 +1186,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             var databaseSf = database.SystemFunctions;
 
-            // A non-null set without -1 filters on xObjectID below. An empty set then matches no
-            // object.
-            var hasObjectIds = objectIds != null && !objectIds.Contains(_allObjects);
+            // A non-empty set without -1 filters on xObjectID below.
+            var hasObjectIds = objectIds != null && objectIds.Count > 0 && !objectIds.Contains(_allObjects);
             var accessRightsTime = databaseSf.Now();
 
             var baseAccessRights1Alias = AliasBuilder.BuildForEnumTable(SystemTables.xAccessRights);
