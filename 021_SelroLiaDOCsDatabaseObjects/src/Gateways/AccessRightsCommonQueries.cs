@@ -238,7 +238,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             DatabaseGateway database = query.Database;
             DatabaseNaming naming = database.Naming;
 
-            SelectQueryBuilder fromUserQuery = BuildGetUserGroupsQuery(database, userOrGroupId);
+            SelectQueryBuilder fromUserQuery = BuildGetUserGroupsQuery(database, userOrGroupId, alias);
 
             Join join;
             
