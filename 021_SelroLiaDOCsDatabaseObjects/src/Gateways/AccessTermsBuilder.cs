@@ -88,11 +88,6 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				return BaseFunctions.AddAccessTermsFromAccessRights(gateway, parameterGroup, tableAlias, rootQuery, termBlock, command, objectIds, linkId, credentialAccessState);
 			}
 
-			if(parameterGroup.GroupType == ParameterGroupType.Link && parameterGroup.IsAccessDisabled())
-			{
-				return false;
-			}
-
 			// Mandatory-level terms are added before the administrator check below. Administrators
 			// are therefore still limited by access level.
 			if(parameterGroup.SupportsMandatoryAccess)
