@@ -187,13 +187,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.WithOneOfTerm(SystemFields.ParameterGroupObjectId, objectIds)
 					.ExecuteDictionary<int, Guid>();
 				
-				// Only records of the conditions class are checked for overlap; the first record
-				// of any other class ends the whole check with a return, so any open-ended records
-				// listed after it go unchecked.
+				// Only records of the conditions class are checked for overlap; records of any
+				// other class are skipped.
 				foreach (ReferenceDataObject infinityObject in infinityObjects)
 				{
 					if (infinityObject.ClassId != ConditionsClass.Key.Id) // контактные ограничения могут пересекаться
-						return;
+						continue;
 					// The object guid comes from the record's own parameters first. If the
 					// parameter is absent or has no value, it falls back to the stored row loaded
 					// above by record Id.
