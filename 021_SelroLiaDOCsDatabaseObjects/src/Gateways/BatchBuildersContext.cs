@@ -104,9 +104,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 		public override object Clone()
 		{
-			// The runtime type needs a public constructor that accepts this context and its batch.
-			// The copy shares the same Batch instance.
-			return Activator.CreateInstance( GetType(), new object[] { this, Batch } );
+			// The runtime type needs a public constructor that accepts this context.
+			// The copy shares the same Batch instance, which Assign copies.
+			return Activator.CreateInstance( GetType(), new object[] { this } );
 		}
 
 		public override void Assign( object source )
