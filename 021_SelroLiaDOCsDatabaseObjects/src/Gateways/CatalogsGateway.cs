@@ -525,7 +525,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						insert.SetFieldValue(Fields.CatalogFolderItems.CatalogFolderID, folderId);
 						insert.SetFieldValue(Fields.CatalogFolderItems.ObjectID, addObject);
 
-						if (insert.ExecuteNonQuery() > 0)
+						if (insert.ExecuteNonQuery() <= 0)
 						{
 							failedObjects.Add(addObject);
 						}
