@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             Query query = (Query)SelectQueryBuilder
                 .Create(table, Database)
-                .AddField(table, Database.Naming.GetFieldName(field))
+                .AddField(table, field)
                 .WithTerm(SystemFields.Id, OperationType.Equal, characteristicTypeId, LogicalOperatorType.And);
 
 			int dataType = query.ExecuteInt(true);
