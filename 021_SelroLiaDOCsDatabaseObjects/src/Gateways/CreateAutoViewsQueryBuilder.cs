@@ -50,7 +50,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // Zero stands for "nothing deleted"; an id of zero would also be filtered out below.
             var deletedParameterIdValue = deletedParameterId ?? 0;
-            var extendedParameters = parameters.Where(x => x.IsExtended);
+            var extendedParameters = (parameters ?? Enumerable.Empty<ParameterInfo>()).Where(x => x.IsExtended);
 
             IEnumerable<List<ParameterInfo>> parametersTable;
             if (parameterInfo != null)
