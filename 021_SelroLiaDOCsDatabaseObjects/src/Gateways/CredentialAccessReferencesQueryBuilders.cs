@@ -68,7 +68,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			String hierarchTable = naming.GetTableName(referenceHierarchTableName);
 
 			SelectQueryBuilder result = SelectQueryBuilder.Create(credentialTargetsTableName, "ct", database)
-				.AddField(naming.GetFieldName(SystemFields.PrimaryKey))
+				.AddField(naming.GetFieldName("ct", SystemFields.PrimaryKey))
 				.WithTerm(naming.GetFieldName("ct", "IsEnabled"), "=", database.ValuesManager.Escape(true))
 				.WhenIsNull(naming.GetFieldName("ug", "UserId"));
 
@@ -125,7 +125,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.AddField(naming.GetFieldName("u", SystemFields.ObjectId.EnumToString(), "UserId"))
 				.AddField(naming.GetFieldName("uh", SystemFields.ParentObjectId.EnumToString(), "UserGroupId"));
 
-			userGroupPartialUnionRecursiveQuery.AddJoin(naming.GetTableName(hierarchTable), "uh")
+			userGroupPartialUnionRecursiveQuery.AddJoin(hierarchTable, "uh")
 				.On.AddTerm(naming.GetFieldName("uh", SystemFields.ObjectId), "=", naming.GetFieldName("u", SystemFields.ObjectId));
 			userGroupPartialUnionRecursiveQuery.AddJoin(naming.GetTableNameOnly(classIdsCteTable), "ids", JoinType.Inner, true)
 				.On.AddTerm(naming.GetFieldName("ids", "Employer"), "=", naming.GetFieldName("u", SystemFields.ClassId));
@@ -384,9 +384,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						insertBuilder.AddInsertField(insertBuilder.Field(field));
 						insertBuilder.Select.AddValueField(DateTime.Now, insertBuilder.Field(field));
 						break;
-					// Type is neither inserted nor selected, so the new row gets the column's
-					// default instead of the source's type.
-					case SystemFields.Type:
+					// The primary key is neither inserted nor selected, so the new row gets a
+					// fresh identity value.
+					case SystemFields.PrimaryKey:
 						break;
 					default:
 						insertBuilder.AddInsertField(insertBuilder.Field(field));
@@ -446,7 +446,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			insertBuilder.AddInsertField(insertBuilder.Field(Fields.CrossLinks.MasterID));
 			// MasterID takes the credential's ObjectId, not its primary key; cross links elsewhere
 			// join on ct.ObjectId, so using the PK here would break those joins.
-			insertBuilder.Select.AddField(insertBuilder.Field(insertBuilder.Field(SystemFields.ObjectId)));
+			insertBuilder.Select.AddField(insertBuilder.Field(SystemFields.ObjectId));
 			addField(Fields.CrossLinks.SlaveID, objectId);
 
 			return insertBuilder;
