@@ -119,18 +119,21 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (_existsCredentialsViewsChecked)
 				return _existsCredentialsViews;
 
+			var completed = false;
 			try
 			{
 				using (new DatabaseSession(database))
 				{
 					var res = DatabaseObjectExistQueries.CheckViewExists(database, "av_AllCredentials") && DatabaseObjectExistQueries.CheckViewExists(database, "av_ActiveCredentials");
 					_existsCredentialsViews = res;
+					completed = true;
 					return _existsCredentialsViews;
 				}
 			}
 			finally
 			{
-				_existsCredentialsViewsChecked = true;
+				if (completed)
+					_existsCredentialsViewsChecked = true;
 			}
 		}
 
