@@ -146,7 +146,7 @@ public partial class DesignContextsGateway : Gateway
 						// Records that pointed at the same original now point at the published
 						// change and are flagged as conflicting with it.
 						foreach (var item in cache.Values
-							.Where(o => o.OriginalId == original.OriginalId))
+							.Where(o => o.OriginalId == original.Key.Id && o.Key.Id != change.Key.Id))
 						{
 							item.OriginalId = changeOp.Source;
 							item.ConflictWithOriginal = (int)ConflictWithOriginal.Changed;
@@ -534,8 +534,8 @@ public partial class DesignContextsGateway : Gateway
 	{
 		foreach (var group in objects.GroupBy(o => o.GroupId))
 		{
-			// Only the first 26 records of each group are refreshed.
-			IEnumerable<int> identifiers = group.Take(26).Select(x => x.Key.Id);
+			// All records of each group are refreshed.
+			IEnumerable<int> identifiers = group.Select(x => x.Key.Id);
 			AccessRightsCacheGateway.RefreshObjects(Database, AccessCommandId.Any, group.Key, identifiers, Array.Empty<int>(), false, false);
 		}
 	}
