@@ -85,7 +85,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					// The first entry that is not a new folder or variant becomes the target
 					// substitute that the copy replaces. Removing it from the list leaves the last
 					// remaining entry as the original the copy will point to.
-					var targetSubstitute = copyTargetSubstituteHierarchy.FirstOrDefault(c => !c.ChangeTypes.HasFlag(ChangeType.NewFolders | ChangeType.NewVariants));
+					var targetSubstitute = copyTargetSubstituteHierarchy.FirstOrDefault(c => !c.ChangeTypes.HasFlag(ChangeType.NewFolders) && !c.ChangeTypes.HasFlag(ChangeType.NewVariants));
 
 					copyMoveOperation.InsertIntoTargetSubstituteHierarchy = true;
 					copyMoveOperation.Target = targetSubstitute?.Id ?? 0;
@@ -307,7 +307,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						var oldParent = copyMoveOperation.Target == 0 ? copyMoveOperation.TargetOriginal : copyMoveOperation.Target;
 						// Children of the replaced object are loaded first so they can be attached
 						// to the copy.
-						var childrenIds = GetChildren(oldParent).Where(c => !c.ChangeTypes.HasFlag(ChangeType.NewFolders | ChangeType.NewVariants)).Select(c => c.Id).ToArray();
+						var childrenIds = GetChildren(oldParent).Where(c => !c.ChangeTypes.HasFlag(ChangeType.NewFolders) && !c.ChangeTypes.HasFlag(ChangeType.NewVariants)).Select(c => c.Id).ToArray();
 
 						foreach (var childId in childrenIds)
 						{
@@ -361,7 +361,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						// target original are removed. Otherwise only those in the target context
 						// itself are removed.
 						var substitutesIds = (copyMoveOperation.Type == CopyMoveOperationType.Move && targetContextHierarchy.Contains(sourceContext))
-							? GetChildren(copyMoveOperation.TargetOriginal).Where(c => !c.ChangeTypes.HasFlag(ChangeType.NewFolders | ChangeType.NewVariants)).Select(c => c.Id).ToArray()
+							? GetChildren(copyMoveOperation.TargetOriginal).Where(c => !c.ChangeTypes.HasFlag(ChangeType.NewFolders) && !c.ChangeTypes.HasFlag(ChangeType.NewVariants)).Select(c => c.Id).ToArray()
 							: GetChildren(copyMoveOperation.TargetOriginal, new[] { targetContext });
 
 						foreach (var subsId in substitutesIds)
