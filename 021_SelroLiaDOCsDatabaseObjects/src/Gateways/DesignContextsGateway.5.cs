@@ -404,7 +404,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			CopyLinksToAnyReference( data, newData );
 
-			foreach( var linkedGroup in linkGroups.Where( g => g.IsObjectsList ) )
+			if( linkGroups.Any( g => g.IsObjectsList ) )
 			{
 				AddLinkedObjectLists( newData );
 			}
