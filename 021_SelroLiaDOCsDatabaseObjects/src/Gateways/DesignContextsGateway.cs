@@ -84,9 +84,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		private ParameterGroup DesignContextsGroup { get; set; }
 
 		/// <summary>
-		/// Returns ids of objects visible in the context and its ancestors that no other visible
-		/// object replaces. With a date, an object that is already replaced stays in the list when
-		/// it is active or belongs to this exact context.
+		/// Returns ids of objects visible in the context and its ancestors that another visible
+		/// object replaces; the caller hides them. With a date, an object that nothing replaces is
+		/// returned too when it is neither active nor in this exact context.
 		/// </summary>
 		public List<int> GetSubstitutesForDesignContext(int contextId, DateTime? date)
 		{
@@ -110,8 +110,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.On.AddTerm(substitutingTableName, idField, OperationType.Equal, substitutedTableName, SystemFields.Original);
 
 				var substitutesTerms = substitutingQuery.Where;
-				// The negated block keeps rows whose join produced a replacing row only when
-				// neither condition holds, so candidates without a replacement always pass.
+				// The negated block keeps every row whose join produced a replacing row; a row
+				// without a replacement is kept only when neither date condition holds.
 				substitutesTerms.Not = true;
 				var substitutesConditionBlock = substitutesTerms.AddBlock(LogicalOperatorType.And);
 				var databaseValuesManager = Database.ValuesManager;
@@ -203,7 +203,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var recursiveSelect = SelectQueryBuilder.Create(tableName, database).WithNoLock();
 			if (replaceMainContextId)
 			{
-				recursiveSelect.AddCaseField(BuildReplaceMainContextIdCaseField(initialSelect, tableName));
+				recursiveSelect.AddCaseField(BuildReplaceMainContextIdCaseField(recursiveSelect, contextsObjectName));
 			}
 			else
 			{
