@@ -74,7 +74,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     query.AddField(Field("obj", parameter));
 
                 query.AddField("obj", SystemFields.Modified);
-                query.AddField("obj", SystemFields.Class);
+                if (group.SupportsClasses)
+                    query.AddField("obj", SystemFields.Class);
+                else
+                    query.AddField("0");
                 query.AddField("obj", SystemFields.Prototype);
 
                 AccessGateway accessGateway = new AccessGateway(this);
