@@ -456,11 +456,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					}
 				}
 
-				// Stage history is removed for every key in the segment, including keys that were
-				// skipped for lack of access.
-				if (instanceGroup?.SupportsStages == true)
+				// Stage history is removed only for the keys of the segment that were actually
+				// removed from the master group.
+				if (instanceGroup?.SupportsStages == true && deletedChildGroupObjectPks.TryGetValue(masterGroupID, out var removedObjectPks))
 				{
-					DeleteQueryBuilder query = new ObjectStagesGateway(groupsGateway).BuildDeleteStagesHistoryQuery(instanceGroup.Key.Id, deletedObjectsPk);
+					DeleteQueryBuilder query = new ObjectStagesGateway(groupsGateway).BuildDeleteStagesHistoryQuery(instanceGroup.Key.Id, removedObjectPks);
 					batch.AddQuery(query);
 				}
 			}
