@@ -199,13 +199,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                             labelIsNotSetSelectQuery.WithTerm("CLO", Fields.ChangelistObjects.ObjectVersion, OperationType.Equal, Table(group), SystemFields.Version);
 
-                            // label is not set
-                            labelIsNotSetSelectQuery.WithTerm("CL", Fields.Changelists.Label, OperationType.Is, Database.ValuesManager.EmptyStringValue);
+                            // label is set
+                            labelIsNotSetSelectQuery.WithTerm("CL", Fields.Changelists.Label, OperationType.NotEqual, Database.ValuesManager.EmptyStringValue);
 
                             labelIsNotSetSelectQuery.AddField(SysFunc.Count("*"));
 
                             // Correlated subquery: "0 IN (SELECT COUNT(*) ...)" keeps a version
-                            // deletable only when no changelist entry with an empty label points
+                            // deletable only when no changelist entry with a non-empty label points
                             // at this object ID and version in this group.
                             deleteVersionQuery.WithOneOfTerm("0", labelIsNotSetSelectQuery);
                         }
