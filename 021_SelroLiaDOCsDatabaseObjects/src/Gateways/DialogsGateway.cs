@@ -454,8 +454,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				if (index >= groups.Count)
 				{
 					index = groups.Count;
-					groups.Add(new KeyValuePair<int, int>(dialogGroupId, index + 1));
 				}
+
+				groups.Insert(index, new KeyValuePair<int, int>(dialogGroupId, index + 1));
 
 				for (int i = 0; i < groups.Count; i++)
 				{
@@ -517,8 +518,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				if (index >= groups.Count)
 				{
 					index = groups.Count;
-					groups.Add(new KeyValuePair<int, int>(dialogGroupId, index + 1));
 				}
+
+				groups.Insert(index, new KeyValuePair<int, int>(dialogPageId, index + 1));
 
 				for (int i = 0; i < groups.Count; i++)
 				{
@@ -1130,6 +1132,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					writer.WriteEndDocument();
 				}
 
+				stream.Position = 0;
 				return stream;
 			}
 		}
