@@ -453,7 +453,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// insert leaves it to the table default.
 			if (saveDisabledFlag)
 				query.SetFieldValue(Fields.EventHandlers.Disabled, query.Escape(eventHandler.Disabled));
-			query.SetFieldValue(Fields.EventHandlers.Data, query.Escape(eventHandler.Data));
+			bool existsFieldData;
+			using (new DatabaseSession(Database))
+				existsFieldData = _columnsCache.CheckColumnExists(Database, SystemTables.EventHandlers, Fields.EventHandlers.Data, true);
+			if (existsFieldData)
+				query.SetFieldValue(Fields.EventHandlers.Data, query.Escape(eventHandler.Data));
 
 			using (new DatabaseSession(Database))
 			{
@@ -568,6 +572,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 		public void SetEventHandlersInheritance(int groupId, int classObjectId, int eventId, bool? inherit)
 		{
+			CheckAccess(groupId);
+
 			using (var dbSession = new DatabaseSession(Database, nameof(SetEventHandlersInheritance), true, IsolationLevel.Unspecified))
 			{
 				// A null inherit removes the explicit setting for this class and event instead of
