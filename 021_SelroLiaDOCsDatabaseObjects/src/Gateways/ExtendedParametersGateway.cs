@@ -534,7 +534,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					// reread.
 					ParameterGroupCache.Remove(parameterGroup.Key.Id);
 
-					if (!StructureLogContext.EnableStructureLog)
+					if (StructureLogContext.EnableStructureLog)
 						new StructureLogWriteGateway(this).WriteEventDeleteReferenceParameter(parameterGroup, parameterInfo);
 				}
 			}
