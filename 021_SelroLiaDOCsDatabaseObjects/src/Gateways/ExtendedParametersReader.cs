@@ -213,8 +213,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // Unlike the other readers, this one loads list values after the session is closed.
             parametersGateway.ListValuesGateway.ReadListValues(parameters);
 
-            // Aliases are read only for the first group's collection. The final dictionary is then
-            // built from that collection, not from the grouped dictionary.
+            // Aliases are read for the parameters of all groups. The final dictionary is then
+            // built from that full collection, not from the grouped dictionary.
             var firstParameterCollection = parametersGroups.FirstOrDefault();
             // A null Value means no rows were returned. In that case the still-empty dictionary is
             // returned, and caching the empty list adds nothing.
@@ -224,13 +224,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 return parametersGroups;
             }
 
-            ParametersAliasesReader.ReadParametersAliases(gateway, firstParameterCollection.Value);
+            var allParameters = new ParameterInfoCollection();
+            foreach (var parameter in parameters)
+            {
+                allParameters.Add(parameter);
+            }
+
+            ParametersAliasesReader.ReadParametersAliases(gateway, allParameters);
 
             ParameterInfoCache.Add(parameters);
 
             // GroupParametersBuilder builds the result that is returned, so the dictionary filled
-            // while reading serves only as input and the first-group lookup.
-            return GroupParametersBuilder.Build(parametersGateway.Gateway, firstParameterCollection.Value, groups);
+            // while reading serves only to detect whether any rows were read.
+            return GroupParametersBuilder.Build(parametersGateway.Gateway, allParameters, groups);
         }
 
         /// <summary>
