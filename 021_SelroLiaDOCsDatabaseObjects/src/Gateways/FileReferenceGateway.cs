@@ -257,8 +257,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 query.Where.AddTerm(databaseGateway.Naming.GetFieldName(fileAlias, SystemFields.ID.EnumToString()), "=",
                     fileId);
 
-                // When the join finds no parent row, the update below still runs and writes an
-                // empty path.
+                // When the join finds no parent row, the file's own name is used as its path.
                 string filePath = string.Empty;
                 using (var reader = query.ExecuteReader())
                     if (reader.Read())
@@ -271,6 +270,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             ? origenalName
                             : pathFromFolder + @"\" + origenalName;
                     }
+                if (string.IsNullOrEmpty(filePath))
+                {
+                    var nameQuery = SelectQueryBuilder.Create(fileTable, fileAlias, databaseSession.Database);
+                    nameQuery.AddField(databaseGateway.Naming.GetFieldName(fileAlias, nameField));
+                    nameQuery.Where.AddTerm(databaseGateway.Naming.GetFieldName(fileAlias, SystemFields.ID.EnumToString()), "=",
+                        fileId);
+                    using (var reader = nameQuery.ExecuteReader())
+                        if (reader.Read())
+                            filePath = reader.GetString(0);
+                }
                 var updateQuery = UpdateQueryBuilder.Create(databaseGateway.Naming.GetTableName(fileTable), databaseGateway);
                 updateQuery.SetFieldValue(databaseGateway.Naming.GetFieldName(pathField), updateQuery.Escape(filePath));
                 updateQuery.Where.AddTerm(databaseGateway.Naming.GetFieldName(SystemFields.ID), "=", fileId);
@@ -331,6 +340,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     path = reader.GetString(2);
                     oldAccessId = reader.GetInt32(3);
                 }
+                if (newParentId == folderId)
+                    throw Fault.Build(FaultType.MovingFolderIntoItselfError);
 
                 string newPath = path;
                 bool baselined = false;
@@ -542,10 +553,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 query.SetFieldValue(Fields.FilesHistory.ClientViewID, ClientViewId);
                 query.SetFieldValue(Fields.FilesHistory.Timestamp, query.Escape(DateTime.Now));
                 query.SetFieldValue(Fields.FilesHistory.HostID, Session.HostId);
-                query.SetFieldValue(Fields.FilesHistory.ClientAddress, Session.IpAddress);
-                query.SetFieldValue(Fields.FilesHistory.LocalPath, workingFolder);
-                query.SetFieldValue(Fields.FilesHistory.FileName, fileName);
-                query.SetFieldValue(Fields.FilesHistory.Description, xmlDescription);
+                query.SetFieldValue(Fields.FilesHistory.ClientAddress, query.Escape(Session.IpAddress));
+                query.SetFieldValue(Fields.FilesHistory.LocalPath, query.Escape(workingFolder));
+                query.SetFieldValue(Fields.FilesHistory.FileName, query.Escape(fileName));
+                query.SetFieldValue(Fields.FilesHistory.Description, query.Escape(xmlDescription));
                 query.ExecuteNonQuery(false, IsolationLevel.Unspecified);
             }
         }
