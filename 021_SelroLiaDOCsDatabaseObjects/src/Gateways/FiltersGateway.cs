@@ -239,7 +239,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // filter data, 7 Output, 8 Sorting. This depends on the enum order from PK to Sorting.
             for (int i = (int)Fields.Filters.PK; i <= (int)Fields.Filters.Sorting; i++)
             {
-                select.AddField((Fields.FilterFolders)i);
+                select.AddField((Fields.Filters)i);
             }
 
             if (groupId > 0)
