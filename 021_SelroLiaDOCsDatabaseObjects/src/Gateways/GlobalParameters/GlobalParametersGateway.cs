@@ -50,8 +50,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.GlobalParameters
 					.AddField(booleanValue)
 					.WithTerm(nameParameter, OperationType.Equal, Database.Escape(globalParameterName))
 					.WithTerm(SystemFields.IsSystemObject, OperationType.Equal, true)
-					.WithTerm(SystemFields.Current, OperationType.Equal, false)
-					.WithTerm(SystemFields.VersionLast, OperationType.Equal, false)
+					.WithTerm(SystemFields.Current, OperationType.Equal, true)
+					.WithTerm(SystemFields.VersionLast, OperationType.Equal, true)
 					.ExecuteScalar(false);
 							
 				// Some providers already return a Boolean for the field, so no conversion is
