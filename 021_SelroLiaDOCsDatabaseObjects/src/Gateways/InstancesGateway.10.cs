@@ -199,7 +199,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					{
 						// The parent may already sit deep in the tree, so the whole forest is
 						// searched, not only the roots.
-						var parentStructureFoundInCreationData = TryFindParentStructureRecursive(parentId, creationData);
+						var parentStructureFoundInCreationData = TryFindParentStructureRecursive(parentId, creationData)
+							?? instancesById.Values
+								.Select(x => TryFindParentStructureRecursive(parentId, x))
+								.FirstOrDefault(x => x != null);
 
 						if (parentStructureFoundInCreationData != null)
 						{
