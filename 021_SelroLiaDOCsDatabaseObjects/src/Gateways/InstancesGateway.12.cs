@@ -307,6 +307,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 ObjectId = other.ObjectId;
                 StructureTypeId = other.StructureTypeId;
                 HierarchyLinkId = other.HierarchyLinkId;
+                InstanceGroupGuid = other.InstanceGroupGuid;
                 ParentID = other.ParentID;
             }
 
