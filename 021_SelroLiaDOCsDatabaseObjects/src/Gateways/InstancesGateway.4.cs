@@ -146,8 +146,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var missingStructureData = sourceReferenceObjectsData
 				.Where(x => hierarchyLinksParentIdToStructureTypesIdMap.TryGetValue(x.ObjectID, out var structureTypes) &&
 				            (x.LinkedInstancesDatas.IsNullOrEmpty() ||
-				             !structureTypes.Any(structureTypeId =>
-					             x.LinkedInstancesDatas.Any(a => a.StructureTypeId == structureTypeId))))
+				             structureTypes.Any(structureTypeId =>
+					             !x.LinkedInstancesDatas.Any(a => a.StructureTypeId == structureTypeId))))
 				.SelectMany(x =>
 					hierarchyLinksParentIdToStructureTypesIdMap[x.ObjectID].Where(structureTypeId =>
 						x.LinkedInstancesDatas.IsNullOrEmpty() ||
