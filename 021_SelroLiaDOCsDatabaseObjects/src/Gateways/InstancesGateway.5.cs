@@ -101,8 +101,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// With structure types, only instances of the source object's own structure type are
 			// matched.
 			if (InstanceGroup.SupportsStructureTypes)
-				linkToInstanceJoin.On.AddTerm(instancesAlias, SystemFields.StructureTypeId, OperationType.Equal, sourceObject.StructureTypeId);
-			linkToInstanceJoin.On.AddTerm(instancesAlias, SystemFields.IsDeleted, OperationType.Equal, 0);
+				findParentInstanceQuery.WithTerm(instancesAlias, SystemFields.StructureTypeId, OperationType.Equal, sourceObject.StructureTypeId);
+			findParentInstanceQuery.WithTerm(instancesAlias, SystemFields.IsDeleted, OperationType.Equal, 0);
 
 			query.AddFieldQuery(findParentInstanceQuery, _selectSingleParentInstanceQueryAlias);
 
