@@ -201,7 +201,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 						int sourceObjectId = reader.GetInt32(i++);
 
-						int parentId = loadContext.LoadParentId ? reader.GetInt32(i++) : 0;
+						int parentId = loadContext.LoadParentId ? reader.GetInt32NullableAsZero(i++) : 0;
 						// Which of the two link ends is the instance depends on the link
 						// direction: when the source group is the link master, the linked id is
 						// the instance and the source id is the key, otherwise they swap.
@@ -298,8 +298,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						if (loadHierarchyLink)
 							linkedInstanceObjectData.HierarchyLinkId = reader.GetInt32NullableAsZero(i++);
 
-						// The hierarchy link field is added before the parent id field in the
-						// query, so it is read first.
+						if (loadInstancesGroupGuid)
+							linkedInstanceObjectData.InstanceGroupGuid = reader.GetGuidNullableAsEmpty(i++);
+
+						// The hierarchy link and guid fields are added before the parent id field
+						// in the query, so they are read first.
 						if (loadParentId)
 							linkedInstanceObjectData.ParentID = reader.GetInt32NullableAsZero(i++);
 
@@ -349,7 +352,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			FillCommonReadTreeQuery(recursiveStepSelect, defaultParameterTableName, sourceObject, importContext);
 			// The recursive step joins each hierarchy row to rows already in the expression by
 			// parent id, walking the tree downward.
-			recursiveStepSelect.AddTemporaryTableJoin(cteName, "r", JoinType.LeftOuter)
+			recursiveStepSelect.AddTemporaryTableJoin(cteName, "r", JoinType.Inner)
 				.On.AddTerm("r", _objectIdAlias, OperationType.Equal, _parentHierarchyTableAlias, SystemFields.ParentID);
 
 			return recursiveSelect;
