@@ -887,7 +887,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 								// Values are read by position, so these reads must follow the
 								// order of the AddField calls above: OwnerID first, then
 								// ServiceData.
-								if (masterGroup.SupportsOwner)
+								if (masterGroup.SupportsOwner && _columnsCache.CheckColumnExists(database, masterGroup.TableName, SystemFields.OwnerID, true))
 									xAuthorID = reader.GetInt32(fieldIndex++);
 
 								if (masterGroup.IsAccessEnabled())
@@ -1390,6 +1390,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			accessRightsJoinTerms.AddTerm(naming.GetFieldName(accessRightsAlias, Fields.xAccessRights.ReferenceID), "=", accessSlaveReferenceIDFieldExpression);
 			accessRightsJoinTerms.AddTerm(naming.GetFieldName(accessRightsAlias, Fields.xAccessRights.ObjectID), "=", accessSlaveObjectIDFieldExpression);
 			accessRightsJoinTerms.AddTerm(naming.GetFieldName(accessRightsAlias, Fields.xAccessRights.xReferenceID), "=", accessMasterReferenceIDField);
+			accessRightsJoinTerms.AddTerm(naming.GetFieldName(accessRightsAlias, Fields.xAccessRights.xObjectID), "=", accessMasterObjectIDFieldExpression);
 			accessRightsJoinTerms.AddTerm(naming.GetFieldName(accessRightsAlias, Fields.xAccessRights.LinkTypeID), "=", accessLinkIDField);
 			accessRightsJoinTerms.AddTerm(naming.GetFieldName(accessRightsAlias, Fields.xAccessRights.xAuthorID), "=", xAuthorIDField);
 			accessRightsJoinTerms.AddTerm(naming.GetFieldName(accessRightsAlias, Fields.xAccessRights.StageID), "=", stageIDField);
