@@ -47,7 +47,13 @@ namespace SelroLia.DOCs.Tests.Part002
         /// Writes a DDx exchange file whose one reference holds the structure of one table, and reads
         /// it into the tables info.
         /// </summary>
-        private void ReadDdx(DdxTablesInfo tables, int schemaVersion, Guid groupGuid, params ParameterInfo[] parameters)
+        private void ReadDdx(DdxTablesInfo tables, int schemaVersion, Guid groupGuid, params ParameterInfo[] parameters) =>
+            ReadDdx(tables, schemaVersion, Reference(groupGuid, "Nomenclature", parameters));
+
+        /// <summary>
+        /// A reference of a DDx exchange file that holds the structure of one table.
+        /// </summary>
+        private static string Reference(Guid groupGuid, string tableName, params ParameterInfo[] parameters)
         {
             var groups = new ParameterGroupCollection
             {
@@ -55,8 +61,8 @@ namespace SelroLia.DOCs.Tests.Part002
                 {
                     Key = new GuidKey(5, groupGuid),
                     GroupType = ParameterGroupType.Reference,
-                    TableName = "Nomenclature",
-                    Caption = "Nomenclature",
+                    TableName = tableName,
+                    Caption = tableName,
                     SystemParameters = new List<SystemFields> { SystemFields.s_PK, SystemFields.ParentObjectId },
                     Parameters = new ParameterInfoCollection(parameters),
                 },
@@ -64,12 +70,15 @@ namespace SelroLia.DOCs.Tests.Part002
             var groupsXml = new StringBuilder();
             using (var writer = XmlWriter.Create(groupsXml, new XmlWriterSettings { OmitXmlDeclaration = true }))
                 new XmlSerializer(typeof(ParameterGroupCollection)).Serialize(writer, groups);
+            return "<Reference><UniqueIdentifier>" + groupGuid + "</UniqueIdentifier><Structure>" + groupsXml + "</Structure></Reference>";
+        }
 
+        private void ReadDdx(DdxTablesInfo tables, int schemaVersion, params string[] references)
+        {
             string ddxFile = Path.Combine(_folder, Guid.NewGuid().ToString("N") + ".ddx");
             File.WriteAllText(ddxFile,
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?><SelroLiaDOCsDataExchangeFile><SchemaVersion>" + schemaVersion + "</SchemaVersion>" +
-                "<References><Reference><UniqueIdentifier>" + groupGuid + "</UniqueIdentifier><Structure>" +
-                groupsXml + "</Structure></Reference></References></SelroLiaDOCsDataExchangeFile>",
+                "<References>" + string.Concat(references) + "</References></SelroLiaDOCsDataExchangeFile>",
                 new UTF8Encoding(false));
 
             using (var stream = File.OpenRead(ddxFile))
@@ -120,6 +129,31 @@ namespace SelroLia.DOCs.Tests.Part002
             Assert.Equal(new[] { "s_PK", "ParentObjectId", "Designation", "Mass" }, group.Fields.Select(field => field.FieldName));
             Assert.Equal(255, group.Fields[2].Length);
             Assert.Equal(50, group.Fields[3].Length);
+        }
+
+        [Fact]
+        public void NewerDdxReplacesTheGroupReadFromAnOlderOne()
+        {
+            var groupGuid = Guid.NewGuid();
+            var tables = new DdxTablesInfo { Name = "test" };
+            ReadDdx(tables, 13000, groupGuid, Parameter(7, "Designation", 100));
+            ReadDdx(tables, 13500, groupGuid, Parameter(7, "Designation", 255));
+
+            var group = tables.FindParameterGroup("Nomenclature");
+            Assert.Same(group, Assert.Single(tables.ParameterGroups));
+            Assert.Equal(13500, group.SchemaVersion);
+            Assert.Equal(255, group.Fields[2].Length);
+        }
+
+        [Fact]
+        public void EachReferenceOfADdxFileGivesItsOwnTable()
+        {
+            var tables = new DdxTablesInfo { Name = "test" };
+            ReadDdx(tables, 13500, Reference(Guid.NewGuid(), "Nomenclature", Parameter(7, "Designation", 255)),
+                Reference(Guid.NewGuid(), "Documents", Parameter(9, "Name", 100)));
+
+            Assert.Equal(new[] { "Nomenclature", "Documents" }, tables.ParameterGroups.Select(group => group.TableName));
+            Assert.Equal("Name", tables.FindParameterGroup("Documents").Fields[2].FieldName);
         }
     }
 }
