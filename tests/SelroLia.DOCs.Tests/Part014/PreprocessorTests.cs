@@ -74,5 +74,26 @@ namespace SelroLia.DOCs.Tests.Part014
                 Directory.Delete(folder, true);
             }
         }
+
+        [Fact]
+        public void AFileIsPreprocessedAgainAfterAWrongDirective()
+        {
+            var file = Path.GetTempFileName();
+            try
+            {
+                using (var preprocessor = new Preprocessor())
+                {
+                    File.WriteAllText(file, "SELECT 1\n#ENDIF\n");
+                    Assert.Throws<InvalidDataException>(() => preprocessor.PreprocessFile(file, Encoding.UTF8));
+
+                    File.WriteAllText(file, "SELECT 2\n");
+                    Assert.Equal("SELECT 2", preprocessor.PreprocessFile(file, Encoding.UTF8).TrimEnd());
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
     }
 }
