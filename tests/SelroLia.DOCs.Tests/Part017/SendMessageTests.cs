@@ -82,6 +82,42 @@ namespace SelroLia.DOCs.Tests.Part017
             }
         }
 
+        // Mail jobs wait in the scheduler's queue while another job runs; every queued job of the
+        // same priority runs and its caller returns.
+        [Fact]
+        public void QueuedJobsOfEqualPriorityAllRun()
+        {
+            var scheduler = new SelroLia.DOCs.Data.Mail.TaskScheduler();
+            var started = new System.Threading.ManualResetEvent(false);
+            var gate = new System.Threading.ManualResetEvent(false);
+            int ran = 0;
+            try
+            {
+                Task.Run(() => scheduler.Run(new TaskItem { Arguments = new JobArgs(), Method = a => { started.Set(); gate.WaitOne(); } }));
+                Assert.True(started.WaitOne(5000));
+
+                var queued = new[]
+                {
+                    Task.Run(() => scheduler.Run(new TaskItem { Arguments = new JobArgs(), Method = a => System.Threading.Interlocked.Increment(ref ran) })),
+                    Task.Run(() => scheduler.Run(new TaskItem { Arguments = new JobArgs(), Method = a => System.Threading.Interlocked.Increment(ref ran) }))
+                };
+                System.Threading.Thread.Sleep(500);
+                gate.Set();
+
+                Assert.True(Task.WaitAll(queued, 5000));
+                Assert.Equal(2, ran);
+            }
+            finally
+            {
+                gate.Set();
+                scheduler.Dispose();
+            }
+        }
+
+        private sealed class JobArgs : SelroLia.DOCs.Data.Mail.Messages.Args.EmailBaseArgs
+        {
+        }
+
         private static byte[] Encrypt(string password)
         {
             byte[] plain = Encoding.Unicode.GetBytes(password);
