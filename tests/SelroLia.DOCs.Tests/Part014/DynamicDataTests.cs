@@ -39,6 +39,23 @@ namespace SelroLia.DOCs.Tests.Part014
             Assert.Throws<InvalidOperationException>(() => table.EndChanges());
         }
 
+        // After Optimize the trailing run becomes the column's fallback; a zero written to a
+        // later row still reads back as zero.
+        [Fact]
+        public void ZeroWrittenAfterOptimizeReadsBack()
+        {
+            var table = new DynamicDataTable("Objects");
+            var id = table.AddColumn<int>("Id");
+            foreach (int value in new[] { 4, 7, 7 })
+                id.SetValue(table.AddRow(), value);
+            table.Optimize();
+
+            int row = table.AddRow();
+            id.SetValue(row, 0);
+
+            Assert.Equal(new[] { 4, 7, 7, 0 }, new[] { id.GetValue(0), id.GetValue(1), id.GetValue(2), id.GetValue(row) });
+        }
+
         [Fact]
         public void ValuesWrapConvertAndSurviveDataContractTransfer()
         {
