@@ -6,6 +6,7 @@ using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Data.Search;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.Database.ChangingData;
+using SelroLia.DOCs.Database.Objects;
 using SelroLia.DOCs.Database.Select;
 using SelroLia.DOCs.Database.Structure;
 using Xunit;
@@ -116,6 +117,25 @@ namespace SelroLia.DOCs.Tests.Part018
                 parent.On.AddTerm(children.Field("t", "Id"), OperationType.Equal, children.Field("c", "ParentId"));
 
                 Assert.Equal(new[] { 2, 3, 6 }, query.ExecuteList<int>());
+            });
+        }
+
+        /// <summary>
+        /// The catalog lookups read the gateway's schema as its names are: the table list holds
+        /// only the schema's tables, and an index named in mixed case leads to its table.
+        /// </summary>
+        [Fact]
+        public void TableListAndIndexTableAreReadFromTheSchema()
+        {
+            WithDatabase(database =>
+            {
+                var create = new CreateTableQueryBuilder(database.GetTableName("Items"), database);
+                create.AddField(create.Field("Id"), ParameterTypeId.Int, 0, false, null);
+                create.ExecuteNonQuery();
+                database.ExecuteNonQuery("CREATE INDEX \"IX_Items_Id\" ON dbo.\"Items\" (\"Id\")");
+
+                Assert.Equal(new[] { "Items" }, DatabaseObjectExistQueries.GetAllTablesName(database));
+                Assert.Equal("Items", DatabaseObjectExistQueries.GetIndexTable(database, "IX_Items_Id"));
             });
         }
 
