@@ -140,6 +140,35 @@ namespace SelroLia.DOCs.Tests.Part018
         }
 
         /// <summary>
+        /// A typed list reads a small-integer column into a property of a byte-based enum.
+        /// </summary>
+        [Fact]
+        public void TypedListReadsByteEnumFromSmallIntColumn()
+        {
+            WithDatabase(database =>
+            {
+                var create = new CreateTableQueryBuilder(database.GetTableName("Kinds"), database);
+                create.AddField(create.Field("Kind"), ParameterTypeId.TinyInt, 0, false, null);
+                create.ExecuteNonQuery();
+                var insert = InsertQueryBuilder.Create(database.GetTableName("Kinds"), database);
+                insert.SetFieldValue(insert.Field("Kind"), 2);
+                insert.ExecuteNonQuery();
+
+                var select = SelectQueryBuilder.Create("Kinds", "k", database);
+                select.AddField("k", "Kind");
+
+                Assert.Equal(ByteKind.Second, select.ExecuteTypedList<KindRow>(new[] { "Kind" }).Single().Kind);
+            });
+        }
+
+        public enum ByteKind : byte { First = 1, Second = 2 }
+
+        public class KindRow
+        {
+            public ByteKind Kind { get; set; }
+        }
+
+        /// <summary>
         /// Runs the job in a session of a gateway for a new database (with the gateway's default
         /// schema, which the setup of a database creates) and drops the database afterwards.
         /// </summary>
