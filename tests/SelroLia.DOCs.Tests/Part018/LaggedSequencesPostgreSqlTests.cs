@@ -55,5 +55,39 @@ namespace SelroLia.DOCs.Tests.Part018
             }
         }
 
+        // A sequence two tables take their keys from is restarted past the largest key of either
+        // table, whichever of them holds it.
+        [Fact]
+        public void ASharedSequenceIsResetPastTheLargestKeyOfAllItsTables()
+        {
+            string name = "docs_seq018_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            string sequence = "SQ_Shared" + name.Substring(12);
+            Execute(ServerConnectionString, "CREATE DATABASE " + name);
+            try
+            {
+                string db = ServerConnectionString + ";Database=" + name;
+                Execute(db, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
+                Execute(db, "CREATE SEQUENCE dbo.\"" + sequence + "\";" +
+                    " CREATE TABLE dbo.\"Orders\" (\"PK\" integer NOT NULL DEFAULT nextval('dbo.\"" + sequence + "\"'));" +
+                    " CREATE TABLE dbo.\"Invoices\" (\"PK\" integer NOT NULL DEFAULT nextval('dbo.\"" + sequence + "\"'));");
+
+                PostgreSqlDatabaseGateway database = DatabaseGateway.CreatePostgreSqlGateway("127.0.0.1", name, "postgres", "postgres");
+                using (database.CreateSession())
+                {
+                    database.ExecuteNonQuery("INSERT INTO dbo.\"Orders\" (\"PK\") VALUES (20)");
+                    Assert.True(SequencesManager.ResetSequence(database, sequence));
+                    Assert.Equal(21L, database.ExecuteScalar("SELECT nextval('dbo.\"" + sequence + "\"')"));
+
+                    database.ExecuteNonQuery("INSERT INTO dbo.\"Invoices\" (\"PK\") VALUES (40)");
+                    Assert.True(SequencesManager.ResetSequence(database, sequence));
+                    Assert.Equal(41L, database.ExecuteScalar("SELECT nextval('dbo.\"" + sequence + "\"')"));
+                }
+            }
+            finally
+            {
+                NpgsqlConnection.ClearAllPools();
+                Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name);
+            }
+        }
     }
 }
