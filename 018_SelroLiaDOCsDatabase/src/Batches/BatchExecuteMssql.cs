@@ -75,14 +75,6 @@ namespace SelroLia.DOCs.Database.Batches
                         // With clear set to true the callee marks the sent queries as executed and
                         // clears the text and the lists.
                         result += ExecuteSql(batchText, batchQueries, readActions, parametersOfAllQueries, true, database);
-                        batchText.Clear();
-                        foreach (BatchQuery batchQueryTemp in batchQueries)
-                        {
-                            foreach (DbParameter parameter in batchQueryTemp.Query.Parameters)
-                            {
-                                parametersOfAllQueries.Remove(parameter);
-                            }
-                        }
 
                         GC.Collect();
                         GC.WaitForPendingFinalizers();
