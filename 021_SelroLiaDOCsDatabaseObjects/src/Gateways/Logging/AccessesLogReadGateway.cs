@@ -73,10 +73,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 		protected override SelectQueryBuilder BuildSelectQuery()
 		{
 			var query = SelectQueryBuilder.Create(SystemTables.AccessesLog, _accessesLogAlias, Database);
-			// Both joins are inner, so log entries whose user or host row is missing are left out
-			// of the result.
-			query.AddJoin(_usersTableName, _upAlias, JoinType.Inner).JoinWithNoLock().On.AddTerm(_upAlias, SystemFields.s_ObjectID, "=", _accessesLogAlias, AccessesLog.UserId);
-			query.AddJoin(SystemTables.Hosts, _hostAlias, JoinType.Inner).On.AddTerm(_hostAlias, Hosts.HostID, "=", _accessesLogAlias, AccessesLog.HostId);
+			// Both joins are left joins, so log entries whose user or host row is missing are kept
+			// in the result.
+			query.AddJoin(_usersTableName, _upAlias, JoinType.LeftOuter).JoinWithNoLock().On.AddTerm(_upAlias, SystemFields.s_ObjectID, "=", _accessesLogAlias, AccessesLog.UserId);
+			query.AddJoin(SystemTables.Hosts, _hostAlias, JoinType.LeftOuter).On.AddTerm(_hostAlias, Hosts.HostID, "=", _accessesLogAlias, AccessesLog.HostId);
 
 			query.AddField(_accessesLogAlias, AccessesLog.PK).
 				  AddField(_accessesLogAlias, AccessesLog.EventType).
