@@ -285,8 +285,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Logging
 			IReadOnlyCollection<Int32> movedObjects,
 			IReadOnlyCollection<ReferenceDataObject> deletedObjectsData)
 		{
-			// Unlike the other methods this one does not check group.LogData, so recycle-bin moves
-			// are logged even for groups with logging turned off.
+			// Logging is skipped for the whole call when the group does not log data.
+			if (!group.LogData)
+				return;
+
 			List<(DataLogContext LogContext, ReferenceDataObject DeletedObjectsData)> movedDataWithContext =
 				new List<(DataLogContext LogContext, ReferenceDataObject DeletedObjectsData)>(movedObjects.Count);
 
