@@ -203,7 +203,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			if (group.GroupType != ParameterGroupType.Link && group.GroupType != ParameterGroupType.Reference)
 			{
 				// Этот индекс не должен быть уникальным (иначе сбой реорганизации журналов и сбой при внесениии изменений в старые представления).
-				var objVerIndex = CreateIndexQueryBuilder.CreateUniqueTempate(group, "ObjVer", databaseGateway).AddFields(SystemFields.ObjectID, SystemFields.ObjectVersion);
+				var objVerIndex = CreateIndexQueryBuilder.CreateIndexTemplate(group, "ObjVer", databaseGateway).AddFields(SystemFields.ObjectID, SystemFields.ObjectVersion);
 				batch.AddQuery(objVerIndex);
 
 				var objViewVerIndex = CreateIndexQueryBuilder.CreateUniqueTempate(group, "ObjViewVer", databaseGateway).AddFields(SystemFields.ObjectID, SystemFields.ObjectViewID, SystemFields.ObjectVersion);
