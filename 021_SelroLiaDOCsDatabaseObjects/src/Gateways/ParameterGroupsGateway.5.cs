@@ -121,7 +121,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             var anyExistingObjectExist = SelectQueryBuilder.Create(group, Database)
                 .SetTop(1)
-                .AddField(SystemFields.AttachedFiles)
+                .AddField(SystemFields.ActualLastVersion)
                 .WithTerm(SystemFields.ActualLastVersion, OperationType.NotEqual, 0)
                 .WithOneOfTerm(SystemFields.State, ReferenceDataObject.NormalStates, LogicalOperatorType.And);
 
