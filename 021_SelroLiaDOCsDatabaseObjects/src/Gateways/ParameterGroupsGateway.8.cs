@@ -137,7 +137,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                       }
 
                       DeleteQueryBuilder query2 = DeleteQueryBuilder.Create(SystemTables.CrossLinks, Database);
-                      TermBlock termBlock = query2.Where.AddBlock(LogicalOperatorType.And);
+                      TermBlock termBlock = query2.Where.AddBlock(LogicalOperatorType.Or);
                       termBlock.AddTerm(Fields.CrossLinks.MasterGroupID, OperationType.Equal, group.Key.Id);
                       termBlock.AddTerm(Fields.CrossLinks.SlaveGroupID, OperationType.Equal, group.Key.Id);
                       batch.AddQuery(query2);
