@@ -259,7 +259,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var result = new ParameterGroupCollection();
 			// Each id is loaded separately with parameter descriptions, so this costs one lookup
 			// per group.
-			foreach (ParameterGroup group in GetParameterGroupIds(groupTypes, masterGroupId).Select(x => GetParameterGroup(x, true)))
+			foreach (ParameterGroup group in GetParameterGroupIds(groupTypes, masterGroupId).Select(x => GetParameterGroup(x, true, true, true)))
 				result.Add(group);
 
 			return result;
