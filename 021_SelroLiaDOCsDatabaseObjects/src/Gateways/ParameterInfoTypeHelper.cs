@@ -98,8 +98,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 ParameterCalculationType? calculationType = ReadParameterCalculationType(database, id);
                 if (calculationType.HasValue)
                 {
-                    // Reached for every value, since ReadParameterCalculationType for an int id
-                    // never returns null; negative results are mapped to 0 there.
+                    // Reached only when a row exists; ReadParameterCalculationType returns null
+                    // for a negative result.
                     return (calculationType.Value == 0) ? ParameterInfoType.Standard : ParameterInfoType.Generated;
                 }
 
@@ -137,9 +137,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			int type = BuildReadParameterInfoFieldQuery(database, id, SystemTables.Parameters, Fields.Parameters.PK)
 				.ExecuteInt();
 
-			// A negative result (no row) becomes 0, so an unknown id reads as Standard and the
-			// extended lookup is not reached.
-			return (ParameterCalculationType)(type >= 0 ? type : 0);
+			// A negative result (no row) becomes null here, letting the caller go on to the
+			// extended lookup.
+			return type < 0 ? (ParameterCalculationType?)null : (ParameterCalculationType)type;
 		}
 
 		private static int ReadExtendedParameterId(DatabaseGateway database, int id)
