@@ -148,9 +148,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             ReadListValues(newParameter.IntoArray<ParameterInfo>());
 
             var oldValues = newParameter.ListValues.ToDictionary(listValue => listValue.Key, listValue => listValue.Value);
-            // ToDictionary throws if the incoming values hold the same key twice, including two
-            // empty keys for new rows.
-            var newValues = values.ToDictionary(listValue => listValue.Key, listValue => listValue.Value);
+            // ToDictionary throws if the incoming values hold the same non-empty key twice; values
+            // with empty keys are new rows and are left out.
+            var newValues = values.Where(listValue => listValue.Key != Guid.Empty)
+                .ToDictionary(listValue => listValue.Key, listValue => listValue.Value);
 
             // Keys that are new or no longer sent produce no rewrite.
             var changedValues = oldValues.Where(sourceValue =>
@@ -293,12 +294,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         {
             ParameterInfo currentParameter = null;
 
+            foreach (var parameter in map.Values)
+                parameter.ListValues = new ParameterListValueCollection();
+
             while (reader.Read())
             {
                 var parameterId = reader.GetInt32(1);
 
                 // Rows arrive grouped by attribute, so a new id starts a fresh list; attributes
-                // with no rows keep their previous list.
+                // with no rows are left with an empty list.
                 if (currentParameter == null || currentParameter.Key.Id != parameterId)
                 {
                     currentParameter = map[parameterId];
