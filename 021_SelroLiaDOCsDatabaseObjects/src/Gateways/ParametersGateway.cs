@@ -194,11 +194,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			// columns.
 			if( DatabaseServer == DatabaseServerType.Oracle )
 				fieldName = functions.CastToString( naming.GetFieldName( fieldName ) );
+			else
+				fieldName = naming.GetFieldName( fieldName );
 
 			return SelectQueryBuilder.Create( naming.GetTableName( tableName ), Database )
 					.SetTop( 1 )
 					.AddValueField( 1 )
-					.WithTerm( length( naming.GetFieldName( fieldName ) ), OperationType.GreaterThan, bytesLength );
+					.WithTerm( length( fieldName ), OperationType.GreaterThan, bytesLength );
 		}
 
 		public override Int32 SaveParameterInfo( ParameterInfo info )
