@@ -55,10 +55,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         #region [ ICloneable ]
 
         /// <summary>
-        /// Passes Query as a second argument, so a matching (source, Query) constructor is needed;
-        /// none is declared here, and the activation throws.
+        /// Creates a copy of this context through the (source) copy constructor.
         /// </summary>
-        public override object Clone() => Activator.CreateInstance(GetType(), this, Query);
+        public override object Clone() => Activator.CreateInstance(GetType(), this);
  
         public override void Assign(object source)
         {
