@@ -318,7 +318,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			string filterHierarchyByAlias = null;
 
 			bool isSimpleHierarchy = mainGroup.HierarchyType == ParameterGroupHierarchyType.Simple;
-			bool specialLevelExists = (Math.Abs(ComplexHierarchyInheritanceLevel) == 1) && !isSimpleHierarchy;
+			bool specialLevelExists = ComplexHierarchyInheritanceLevel is not Int32.MinValue &&
+					(Math.Abs(ComplexHierarchyInheritanceLevel) == 1) && !isSimpleHierarchy;
 
 			bool objectIdBasedJoin = ComplexHierarchyParentId != 0;
 			bool isDenyOperation = context.IsNegativeLinkOperationForAll;
@@ -535,7 +536,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			string filterHierarchyByAlias = null;
 
 			bool isSimpleHierarchy = mainGroup.HierarchyType == ParameterGroupHierarchyType.Simple;
-			bool specialLevelExists = (Math.Abs(ComplexHierarchyInheritanceLevel) == 1) && !isSimpleHierarchy;
+			bool specialLevelExists = ComplexHierarchyInheritanceLevel is not Int32.MinValue &&
+					(Math.Abs(ComplexHierarchyInheritanceLevel) == 1) && !isSimpleHierarchy;
 
 			bool isDenyOperation = context.IsNegativeLinkOperationForAll;
 
