@@ -180,7 +180,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             }
 
             if (sortByLevel)
-                query.AddOrder("LevelObjectsJoin", "Level", null);
+                query.AddOrder("DistinctLevelObjectsJoin", "Level", null);
         }
 
         /// <summary>
