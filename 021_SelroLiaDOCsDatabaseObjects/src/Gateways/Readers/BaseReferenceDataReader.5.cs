@@ -222,7 +222,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                             {
                                 foreach (string slaveValue in values)
                                 {
-                                    TermBlock innerTerms = rootInnerTermBlock.AddBlock(LogicalOperatorType.And);
+                                    TermBlock innerTerms = rootInnerTermBlock.AddBlock(isContains ? LogicalOperatorType.And : LogicalOperatorType.Or);
 
                                     var operationType = isContains ? OperationType.Equal : OperationType.NotEqual;
 
@@ -376,6 +376,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                             }
 
                             termBlockInWhere.AddTerm(paramName, Database.GetOperation(term.Operation, paramType, termCaseInsensitive), paramExp);
+
+                            if (defaultTermBlock == null)
+                            {
+                                prepareAsCondition = false;
+                            }
                         }
                         else
                         {
