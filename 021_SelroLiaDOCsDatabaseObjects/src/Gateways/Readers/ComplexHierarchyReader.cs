@@ -176,14 +176,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
         protected sealed override void AfterReadPage()
         {
-            // Puts the caller's ids back after the read so the reader can be used again; the
-            // seen-id set is not cleared here.
+            // Puts the caller's ids back after the read and clears the seen-id set so the reader
+            // can be used again.
             if (CanApplyLevelByLevelNotRecursionMode() == false || _objectIdsBackup == null)
                 return;
 
             ObjectIds = _objectIdsBackup;
             _objectIdsBackup = null;
             _needBackupObjectIds = false;
+            _allObjectIds?.Clear();
         }
 
         private Boolean CanApplyLevelByLevelNotRecursionMode()
