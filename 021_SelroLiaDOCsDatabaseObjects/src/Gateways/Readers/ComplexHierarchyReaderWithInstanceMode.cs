@@ -56,8 +56,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 
 			// A join under the instance alias already exists when this runs more than once on the
 			// same query, and a second one would duplicate the table alias.
-			if (query.GetJoin(Alias(instanceGroup)) == null)
-				CreateJoinToInstance(query, mainGroup, instanceGroup);
+			if (query.GetJoin(Alias(instanceGroup)) != null)
+				return;
+
+			CreateJoinToInstance(query, mainGroup, instanceGroup);
 
 			AddInstanceFields(query, instanceGroup);
 		}
