@@ -396,7 +396,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			string linkToHierarchyGroupAlias = AliasBuilder.BuildForGroup(linkToHierarchyGroup);
 			string linkToObjectGroupAlias = AliasBuilder.BuildForGroup(linkToObjectGroup);
 
-			bool needUsePrePostQueriesEngine = queryData.CanUsePrePostReaderQueriesEngineForSpecialCases(filter?.Terms) || Reader.IsUsingPrePostQueriesEngine();
+			// Instance builds never use the pre/post engine, because their CTE references the
+			// master hierarchy CTE inside mainQuery.
+			bool needUsePrePostQueriesEngine = !ParameterGroup.IsObjectsInstancesImpl && (queryData.CanUsePrePostReaderQueriesEngineForSpecialCases(filter?.Terms) || Reader.IsUsingPrePostQueriesEngine());
 			DigitalStructureInitializationData initializationData = GenerateInitializationData(mainQuery, digitalStructureTempTableName, buildForLink, needUsePrePostQueriesEngine);
 
 			CTEQueryBuilder digitalStructureRecursiveQuery = CreateDigitalStructureRecursiveQuery(initializationData);
