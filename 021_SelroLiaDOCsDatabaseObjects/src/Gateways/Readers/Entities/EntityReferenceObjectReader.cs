@@ -157,7 +157,7 @@ public abstract class EntityReferenceObjectReader : BaseReferenceDataReader
 		// requested again by a negative id is skipped.
 		var systemParameters = new HashSet<SystemFields>
 		{
-			isFolder ? SystemFields.ParentCatalogFolder : SystemFields.Owner
+			isFolder ? SystemFields.Owner : SystemFields.ParentCatalogFolder
 		};
 
 		if (group.GroupType is ParameterGroupType.Reference or ParameterGroupType.HierarchyTable)
