@@ -88,7 +88,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
 				// Without it, the digital structure queries and the anchor table would have no
 				// hierarchy to follow.
 				mainGroupHierarchy = parameterGroupsGateway.GetHierarchyGroup( mainGroup.Key.Id );
-				filteredObjectsQueryMap.SetHierarchyGroup( mainGroupHierarchy, AliasBuilder.BuildForGroup( mainGroupHierarchy ) );
+				mainGroupHierarchyJoin = AliasBuilder.BuildForGroup( mainGroupHierarchy );
+				filteredObjectsQueryMap.SetHierarchyGroup( mainGroupHierarchy, mainGroupHierarchyJoin );
 			}
 
 			// Подготовка запросов 
