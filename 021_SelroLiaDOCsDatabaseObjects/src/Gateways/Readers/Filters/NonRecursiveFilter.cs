@@ -100,15 +100,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Filters
 			{
 				int groupId = anchorParameterMappingGroupJoins.Key;
 				CTEQueryBuilder? digitalStructureOfGroup = reader.GetDigitalStructureCteQuery( groupId );
-				// Если у группы нет цифровой структуры, то прерываем цикл.
+				// Если у группы нет цифровой структуры, то пропускаем эту группу.
 				if ( digitalStructureOfGroup is null )
 				{
-					// This stops the whole loop, not just this group, so later groups in the
-					// sequence get no structure either.
-					break;
+					// This skips only this group; later groups in the sequence are still processed.
+					continue;
 				}
 
-				// Так-как мы прерываем цикл в случае, когда у группы нет цифровой структуры - мы гарантированно попадем в блок. Проверку - что ссылки присоединяются к группе для которой должна быть проверка - проводит метод GetDigitalStructureCteQuery. Проверка на то определена ли цикличная иерархия группы - выполняется в методе  reader.GetDigitalStructureName
+				// Так-как мы пропускаем группу в случае, когда у группы нет цифровой структуры - мы гарантированно попадем в блок. Проверку - что ссылки присоединяются к группе для которой должна быть проверка - проводит метод GetDigitalStructureCteQuery. Проверка на то определена ли цикличная иерархия группы - выполняется в методе  reader.GetDigitalStructureName
 				string digitalStructureName = reader.GetDigitalStructureName( groupId )!;
 
 				// Если у главного запроса нет цифровой структуры с таким же именем
