@@ -105,9 +105,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.FullTextSearching.Event
 			using (new ReadLockSlimHelper(_lock, 60000))
 			{
 
-				// The presence test uses the static type T while the lookup below uses the runtime
-				// type, so both must be the same registered type.
-				if (!_mapping.ContainsKey(typeof(T)))
+				// The presence test and the lookup below both use the runtime type of the event.
+				if (!_mapping.ContainsKey(@event.GetType()))
 				{
 					return new List<Action<IGatewayEventArgs, IGatewayEventContext>>();
 				}
