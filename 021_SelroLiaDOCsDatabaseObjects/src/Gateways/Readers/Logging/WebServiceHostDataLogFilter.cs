@@ -36,9 +36,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
             }
 
             SelectQueryBuilder query = args.Query;
-            // The inner join leaves out log rows that have no client view, and it is added each
-            // time a HostId term is handled.
-            query.AddJoin(SystemTables.ClientViews, _clientViewsAlias, JoinType.Inner, false).On.AddTerm(_clientViewsAlias, Fields.ClientViews.s_ClientViewID, "=", _logAlias, Fields.WebServicesLog.ClientViewId);
+            // The inner join leaves out log rows that have no client view, and it is added only
+            // once per query, for the first HostId term handled.
+            if (query.GetJoinByAlias(_clientViewsAlias) == null)
+            {
+                query.AddJoin(SystemTables.ClientViews, _clientViewsAlias, JoinType.Inner, false).On.AddTerm(_clientViewsAlias, Fields.ClientViews.s_ClientViewID, "=", _logAlias, Fields.WebServicesLog.ClientViewId);
+            }
 
             return true;
         }
