@@ -121,6 +121,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				if(this._continueReader && this.ReadObjects())
 					return true;
 			}
+			catch
+			{
+				this._continueReader = false;
+				this.ReleaseReader();
+				throw;
+			}
 			finally
 			{
 				// Post-queries, state clearing and EndSession run only once the reader is
@@ -227,7 +233,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				}
 				else
 				{
-					this._executeNextQuery = this.ExecuteNextQuery();
+					this._executeNextQuery = this.ExecuteNextQuery()
+						|| this.ElseItemIndex > 0 && this.ElseItemIndex < this.ElseGroup.Items.Count;
 					if(!this._executeNextQuery)
 						this.AfterReadPage();
 				}
