@@ -40,10 +40,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
                 // Duplicates are marked with zero and removed afterwards, so indexes stay stable
                 // during the loop. Example: 5, -5, 7 becomes 5, 0, 7, then 5, 7 when the repeat is
                 // not replaced.
-                if (intList[index] == num1)
+                if (Math.Abs(intList[index]) == num1)
                     intList[index] = 0;
                 else
-                    num1 = intList[index];
+                    num1 = Math.Abs(intList[index]);
             }
             // Any zero id in the input is also dropped here.
             intList.RemoveAll((Predicate<int>) (item => item == 0));
