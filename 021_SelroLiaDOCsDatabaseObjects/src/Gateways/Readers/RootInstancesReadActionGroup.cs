@@ -21,9 +21,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		protected override bool InternalRead(DbDataReader reader, int row)
 		{
 			var rootId = ObjectIdColumn.GetValue(row);
-			// When the root id is not positive no result row is added, and row 0 is used as the
-			// target.
-			var resultTableRow = 0;
+			// When the root id is not positive no result row is added, and no result row is
+			// targeted.
+			var resultTableRow = -1;
 
 			if (rootId > 0)
 			{
@@ -47,7 +47,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			}
 
 			// The instance id is written only after its fields were read without failure.
-			_resultInstanceIdColumn.SetValue(resultTableRow, value);
+			if (resultTableRow >= 0)
+			{
+				_resultInstanceIdColumn.SetValue(resultTableRow, value);
+			}
 
 			return true;
 		}
