@@ -424,7 +424,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             var iconAlias = owner.Field(targetAlias, Fields.CrossLinks.SlaveID);
             if (searchFieldField != SystemFields.Id)
             {
-                targetTermBlock = new TermBlock(targetQuery, LogicalOperatorType.And, "", "", null);
+                targetTermBlock = new TermBlock(targetQuery,
+                    context.IsFilterNegativeOperation ? LogicalOperatorType.Or : LogicalOperatorType.And, "", "", null);
 
                 // Filtering on a non-Id field of a link to any object needs a recursive CTE over
                 // every slave group actually linked. When no linked groups exist, the query gets
