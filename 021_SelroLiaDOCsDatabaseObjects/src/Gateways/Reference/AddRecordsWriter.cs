@@ -303,12 +303,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					upd.ResetBatch();
 				}
 
-				// Instances are created here once for the actual versions in the collection. The
+				// Instances are created here for the actual versions with complex hierarchy links. The
 				// AddRecord calls above only create them for objects without complex hierarchy
 				// links, so this pass covers the rest.
 				if (refGroup.SupportsObjectsInstances)
 				{
-					new InstancesGateway(refGroup, database, gateway.Session).CreateInstancesForRootObjects(activeVersions, context?.ImportContext);
+					new InstancesGateway(refGroup, database, gateway.Session).CreateInstancesForRootObjects(activeVersions.Where(x => !x.ComplexHierarchyLinks.IsNullOrEmpty()), context?.ImportContext);
 				}
 			}
 			else
