@@ -230,8 +230,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				if (ParameterInfoCache.IsExtendedOrAliasedParameter(parameterId))
 				{
 					var extendedParameter = extendedParametersGateway.GetParameter(parameterId) as ExtendedParameterInfo;
-					// An extended parameter is treated as ExtendedParameterInfo; the as-cast is
-					// used without a null check.
+					// Only an ExtendedParameterInfo has a table; other aliased parameters are
+					// skipped.
+					if (extendedParameter == null)
+						continue;
 					if (tables.TryGetValue(extendedParameter.TableName, out var parameters))
 					{
 						parameters.Add(parameterId);
