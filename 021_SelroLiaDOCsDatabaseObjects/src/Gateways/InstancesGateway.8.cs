@@ -147,7 +147,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				LinkToObjectGroup,
 				new ParameterGroupCollection
 				{
-					LinkToObjectGroup
+					LinkToObjectGroup,
+					InstanceGroup
 				},
 				sourceObjectsIds,
 				queryName,
@@ -243,7 +244,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				ClientViewId,
 				SourceGroup,
 				LinkToObjectGroup,
-				new ParameterGroupCollection {LinkToObjectGroup },
+				new ParameterGroupCollection {LinkToObjectGroup, InstanceGroup },
 				sourceObjectsIds,
 				queryName,
 				ignoreDeleted: true);

@@ -538,7 +538,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			if (!mainGroupIsMaster)
 			{
 				var masterGroup = groups.Find(link.MasterGroupId);
-				if (masterGroup != null)
+				if (masterGroup == null)
 					return null;
 
 				masterField = LinkSystemFields.SlaveID;
