@@ -57,7 +57,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference {
 			// deletes them by id.
 			List<int> applIntervalIds = SelectQueryBuilder.Create(applInProductsPg, database)
 				.SetQueryName("934F1327-B7B9-4BD5-9333-6A27FF8A1E71")
-				.AddField(SystemFields.ObjectGuid)
+				.AddField(SystemFields.Id)
 				.WithOneOfTerm("ObjectGuid", deletedObjects)
 				.Get<List<int>>();
 			ReferenceGateway applInProductsRg = new ReferenceGateway(database, session, applInProductsPg.Key.Id);
