@@ -128,7 +128,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 List<DeleteOperationResult> operationResultList = new List<DeleteOperationResult>(objectIds.Count);
                 foreach (int objectId in (IEnumerable<int>)objectIds)
                 {
-                    DeleteOperationResult record = DeleteRecordsWriter.DeleteRecord(gateway, objectId, forceDelete, true);
+                    DeleteOperationResult record = DeleteRecordsWriter.DeleteRecord(gateway, objectId, forceDelete, checkEditingRemarkAccess);
                     operationResultList.Add(record);
                 }
                 // Results with a null NewOrders are treated as empty, so they can be merged
@@ -144,9 +144,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             if (!isPartial)
                 DeleteRecordsWriter.UpdateConflictsForSubstitutedObjects(gateway, objectIds);
             operationResult.IsDeleted = DeleteRecordsWriter.DeleteRecords(gateway, objectIds, deletedObjects, forceDelete, isPartial, checkEditingRemarkAccess);
-            // Here notifications are sent only when a server-event handler is registered. The
-            // single-object path notifies clients whenever the group is not a desktop group.
-            if (!gateway.Group.SupportsDesktop && ServerEventsManager.Instance != null && ServerEventsManager.Instance.ContainsHandler(gateway.Group.Key.Id, ServerEventType.Deleted))
+            // As in the single-object path, clients are notified whenever the group is not a
+            // desktop group.
+            if (!gateway.Group.SupportsDesktop)
             {
                 bool flag = ServerEventsManager.Instance?.ContainsHandler(gateway.Group.Key.Id, ServerEventType.Deleted) ?? false;
                 foreach (int num in deletedObjects)
