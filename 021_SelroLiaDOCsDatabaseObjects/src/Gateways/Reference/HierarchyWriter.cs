@@ -55,18 +55,18 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 }
             }
 
-            // When no record in the batch has links, the method returns before any default primary
-            // link is set, so records lacking one are left as they are.
-            if (allLinks.Count == 0)
+            // When no record in the batch has links, the save is skipped and the gateway is
+            // created only if a default primary link is needed.
+            ComplexHierarchyReferenceGateway hierarchyGateway = null;
+
+            if (allLinks.Count != 0)
             {
-                return;
+                hierarchyGateway = CreateHierarchyGateway(gateway);
+
+                // Unlike the single-record overload, the import context is not passed to SaveLinks
+                // here.
+                hierarchyGateway.SaveLinks(allLinks, false, true);
             }
-
-            ComplexHierarchyReferenceGateway hierarchyGateway = CreateHierarchyGateway(gateway);
-
-            // Unlike the single-record overload, the import context is not passed to SaveLinks
-            // here.
-            hierarchyGateway.SaveLinks(allLinks, false, true);
 
             ReferenceDataObject[] dataObjectsWithoutLinks = dataObjects.Where(obj => !obj.State.HasFlag(ReferenceDataObject.States.IsPrimaryLinkDefined)).ToArray();
 
@@ -74,6 +74,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             {
                 return;
             }
+
+            hierarchyGateway ??= CreateHierarchyGateway(gateway);
 
             DatabaseObjects.Gateways.ReferenceHierarchy.PrimaryLinkBuilder.SetDefaultPrimaryLink(hierarchyGateway, dataObjectsWithoutLinks);
         }
