@@ -39,12 +39,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
                 // if additions are absent.
                 if (links != null)
                 {
-                    if (!links.IsNullOrEmpty())
+                    // One failed access check skips all additions for that object, not just
+                    // single links.
+                    if (!links.IsNullOrEmpty() && CheckAddAccess(gateway, ownerGroup, linkGroup, mainGroupId, adding, objectId))
                     {
-                        // One failed access check skips all additions for that object, not just
-                        // single links.
-                        if (!CheckAddAccess(gateway, ownerGroup, linkGroup, mainGroupId, adding, objectId))
-                            continue;
 
                         foreach (int id in links.Where(id => id != default))
                         {
