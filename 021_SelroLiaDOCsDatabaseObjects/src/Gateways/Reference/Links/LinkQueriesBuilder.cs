@@ -131,13 +131,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			int currentSlaveVersion = swapped ? masterVersion : slaveVersion;
 
 			if (linkGroup.IsAsymmetricLink)
-				AddDuplicateRecordsQuery(batch, linkGroup, masterId, slaveId);
+				AddDuplicateRecordsQuery(batch, linkGroup, currentMasterId, currentSlaveId);
 
 			// Only the exact value 6 exchanges the ids passed for the access check.
 			bool checkMasterAccess = linkGroup.CheckAccess == 6;
 			int accessCheckMasterId = checkMasterAccess ? currentSlaveId : currentMasterId;
 			int accessCheckSlaveId = checkMasterAccess ? currentMasterId : currentSlaveId;
-			Query preparePartialLinkQuery = LinkInheritedAccessHelper.xPrepareDeleteLinkQuery(Database, linkGroup, accessCheckSlaveId, accessCheckMasterId, true, 0, 0);
+			Query preparePartialLinkQuery = LinkInheritedAccessHelper.xPrepareDeleteLinkQuery(Database, linkGroup, accessCheckMasterId, accessCheckSlaveId, true, 0, 0);
 			// This is queued ahead of the link delete, so it runs while the link row still exists.
 			batch.TryAddQuery(preparePartialLinkQuery);
 
@@ -484,8 +484,6 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 					query.WithTerm(SystemFields.AddedClientViewID, 0)
 						.WithTerm(SystemFields.DeletedClientViewID, ClientViewId);
 				}
-				else
-					query.WithTerm(SystemFields.AddedClientViewID, 1);
 
 				// This runs now rather than in the batch, so it sees the database as it is before
 				// the batch executes.

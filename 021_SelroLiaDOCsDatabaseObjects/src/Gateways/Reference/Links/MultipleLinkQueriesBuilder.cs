@@ -663,7 +663,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 		private void BuildRemoveAccessQuery(ParameterGroup linkGroup, Batch batch, IEnumerable<LinkSaveData> dataList)
 		{
 			// When CheckAccess equals 6, master and slave are exchanged before the call. The call
-			// itself takes slaveId first.
+			// takes masterId first, as the insert does.
 			bool swapped = linkGroup.CheckAccess == 6;
 
 			foreach (LinkSaveData data in dataList)
@@ -671,7 +671,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 				int masterId = swapped ? data.RealSlaveId : data.RealMasterId;
 				int slaveId = swapped ? data.RealMasterId : data.RealSlaveId;
 
-				batch.TryAddQuery(LinkInheritedAccessHelper.xPrepareDeleteLinkQuery(Database, linkGroup, slaveId, masterId, true, 0, 0));
+				batch.TryAddQuery(LinkInheritedAccessHelper.xPrepareDeleteLinkQuery(Database, linkGroup, masterId, slaveId, true, 0, 0));
 			}
 		}
 
