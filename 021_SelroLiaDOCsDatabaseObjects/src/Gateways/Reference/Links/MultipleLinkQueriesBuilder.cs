@@ -549,9 +549,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 			{
 				foreach (LinkSaveData record in masterToSlaveTable)
 				{
-					// The asymmetric split here uses MasterId and SlaveId, while the queries below
-					// use RealMasterId and RealSlaveId.
-					AddDuplicateRecordsQuery(batch, linkGroup, record.MasterId, record.SlaveId);
+					// The asymmetric split here uses RealMasterId and RealSlaveId, as do the
+					// queries below.
+					AddDuplicateRecordsQuery(batch, linkGroup, record.RealMasterId, record.RealSlaveId);
 				}
 			}
 
@@ -797,7 +797,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Links
 					break;
 			}
 
-			if (Group.SupportsDesktop)
+			if (Group.SupportsDesktop && desktopMasterToSlaveTable != null)
 			{
 				// Marks rows shared by all views as deleted in this view for the collected
 				// records.
