@@ -24,6 +24,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 		private static readonly ConcurrentHashSet<string> _tablesWithSequencedObjectId = new ConcurrentHashSet<string>();
 		private static readonly ConcurrentHashSet<string> _tablesWithoutSequencedObjectId = new ConcurrentHashSet<string>();
 		private static readonly string _objectIdField = SystemFields.ObjectId.EnumToString();
+		private static readonly object _maxObjectIdsRangeLock = new object();
 
 		public static bool CanGenerateSequencedObjectId(DatabaseGateway database, string tableName)
 		{
@@ -122,21 +123,24 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			var parameterGroupId = parameterGroup.Key.Id;
 
-			var objectIdValue = ObjectIdsCache.TryGetCachedMaxObjectId(parameterGroupId);
-			if (objectIdValue == default)
+			lock (_maxObjectIdsRangeLock)
 			{
-				objectIdValue = ObjectIdsCacheReader.ReadGroupMaxObjectId(database, parameterGroup);
+				var objectIdValue = ObjectIdsCache.TryGetCachedMaxObjectId(parameterGroupId);
+				if (objectIdValue == default)
+				{
+					objectIdValue = ObjectIdsCacheReader.ReadGroupMaxObjectId(database, parameterGroup);
+				}
+
+				// The cache is advanced past the whole range plus one. For example, from 100 with
+				// count 3 the call returns 100, 101 and 102 and caches 104.
+				var updatedObjectIdValue = objectIdValue + count + 1;
+
+				ObjectIdsCache.SetCachedMaxObjectId(parameterGroupId, updatedObjectIdValue);
+
+				// The range starts at the value read, not one above it.
+				var objectIds = Enumerable.Range(objectIdValue, count);
+				return objectIds;
 			}
-
-			// The cache is advanced past the whole range plus one. For example, from 100 with
-			// count 3 the call returns 100, 101 and 102 and caches 104.
-			var updatedObjectIdValue = objectIdValue + count + 1;
-
-			ObjectIdsCache.SetCachedMaxObjectId(parameterGroupId, updatedObjectIdValue);
-
-			// The range starts at the value read, not one above it.
-			var objectIds = Enumerable.Range(objectIdValue, count);
-			return objectIds;
 		}
 
 		private static IEnumerable<int> GenerateSequencedObjectIdsRange(ParameterGroup parameterGroup, DatabaseGateway database, int count)
