@@ -252,10 +252,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			// The incremented maximum replaces the stored version only for objects not flagged
 			// Unactual, and it marks the object as the actual version.
-			if (!gateway.SupportsDesktop && !data.DataObject.State.HasFlag(ReferenceDataObject.States.Unactual))
+			if (!gateway.SupportsDesktop)
 			{
-				data.Version = reader.GetInt32(i++);
-				data.DataObject.IsActualVersion = true;
+				var nextVersion = reader.GetInt32(i++);
+				if (!data.DataObject.State.HasFlag(ReferenceDataObject.States.Unactual))
+				{
+					data.Version = nextVersion;
+					data.DataObject.IsActualVersion = true;
+				}
 			}
 
 			if (supportsClasses)
