@@ -280,7 +280,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 			mainGroup.AddGroupParameters(query, null, null, link, (parameter) =>
 			{
-				if (loadParameters.ExcludeLocalParameters && parameter.State.HasFlag(ParameterInfo.States.Local))
+				if (loadParameters == null || loadParameters.ExcludeLocalParameters && parameter.State.HasFlag(ParameterInfo.States.Local))
 				{
 					return false;
 				}
@@ -330,7 +330,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 
 					oneToOneTable.AddGroupParameters(query, null, null, link, (parameter) =>
 					{
-						if (loadParameters.ExcludeLocalParameters && parameter.State.HasFlag(ParameterInfo.States.Local))
+						if (loadParameters == null || loadParameters.ExcludeLocalParameters && parameter.State.HasFlag(ParameterInfo.States.Local))
 						{
 							return false;
 						}
@@ -387,7 +387,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					}
 				}
 
-				if (loadParameters.ExcludeLocalParameters && parameter.State.HasFlag(ParameterInfo.States.Local))
+				if (loadParameters == null || loadParameters.ExcludeLocalParameters && parameter.State.HasFlag(ParameterInfo.States.Local))
 				{
 					return false;
 				}
