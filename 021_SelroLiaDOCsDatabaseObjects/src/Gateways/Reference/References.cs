@@ -362,7 +362,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                                 }
                             }
                         }
-                        else if (data.DataObject.ParentId == 0 && !gateway.AccessGateway.IsCommandAllowed(
+                        else if (!gateway.AccessGateway.IsCommandAllowed(
                                 AccessCommandId.ObjectCreateChildren,
                                 gateway.Group, data.DataObject.ParentId, out _))
                         {
