@@ -201,7 +201,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			{
 				// For a plain link the access refresh targets the group at the other end of the
 				// link from this group.
-				groupForRefreshingAccessObjectsId = group.MasterGroupId == ((PrimaryKey)group.Key).Id ? group.SlaveGroupId : group.MasterGroupId;
+				groupForRefreshingAccessObjectsId = group.MasterGroupId == ((PrimaryKey)rGateway.Group.Key).Id ? group.SlaveGroupId : group.MasterGroupId;
 			}
 			else
 			{
@@ -363,13 +363,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 						int groupForRefreshingAccessObjectsId;
 						if (linkGroupParameterGroup.GroupType == ParameterGroupType.Table && linkGroupParameterGroup.IsAccessEnabled())
 						{
-							groupForRefreshingAccessObjectsId = groupId;
+							groupForRefreshingAccessObjectsId = ((PrimaryKey)linkGroupParameterGroup.Key).Id;
 						}
 						else
 						{
-							// This checks IsPlainLink on the reference group itself, not on the
-							// link group.
-							if (linkGroupParameterGroup.GroupType != ParameterGroupType.Link || !refGroup.IsPlainLink)
+							// This checks IsPlainLink on the link group.
+							if (linkGroupParameterGroup.GroupType != ParameterGroupType.Link || !linkGroupParameterGroup.IsPlainLink)
 							{
 								continue;
 							}
@@ -761,6 +760,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				foreach (TempDataObject tempDataObject in tempDataObjects)
 				{
 					tempDataObject.NewOrder = tempDataObject.DataObject.Order;
+					groupingObjectIds.Add(isLink ? tempDataObject.DataObject.MasterId : tempDataObject.DataObject.ParentId);
 				}
 			}
 			else
@@ -1117,7 +1117,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				where.Remove(groupingObjectTerm);
 				TermBlock on = allObjectsQuery.AddJoinQuery(constantTable, tableName).On;
 				on.AddTermEquals(tableName, groupingObjectId, alias, groupingObjectId);
-				on.AddTerm(tableName, fieldOrder, OperationType.GreaterThanOrEqual, alias, SystemFields.PreOrder);
+				on.AddTerm(tableName, fieldOrder, OperationType.LessThanOrEqual, alias, SystemFields.PreOrder);
 			}
 			else
 			{
