@@ -235,15 +235,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						.WithTerm(SystemFields.LastVersion, OperationType.Equal, 0)
 						.WithTerm(SystemFields.ClientViewId, OperationType.Equal, this.ClientViewId);
 
-					if (query == null)
-						query = q;
-					else
-						query.AddUnion(true).AddSelectQuery(q);
+					if (query != null && query.ExecuteInt(false) != 1)
+						return false;
+
+					query = q;
 				}
 
 				// Each desktop-enabled side must have a working copy (LastVersion 0) held by this
-				// client view. When both queries are joined by the union, the scalar read must
-				// still come out as 1, or the link context is left alone.
+				// client view. The scalar read for each side must come out as 1, or the link
+				// context is left alone.
 				if (query != null && query.ExecuteInt(false) != 1)
 					return false;
 
