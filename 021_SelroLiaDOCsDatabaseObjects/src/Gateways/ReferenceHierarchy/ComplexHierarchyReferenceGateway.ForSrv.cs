@@ -311,8 +311,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                 foreach (var query in queries)
                 {
                     var queryBuilder = query as SelectQueryBuilder;
-                    // Unlike ReadLinks, no check on TemporaryTableName is made here.
-                    if (queryBuilder == null)
+                    // As in ReadLinks, non-select queries and selects that fill a temporary table
+                    // only execute.
+                    if (queryBuilder == null || !string.IsNullOrEmpty(queryBuilder.TemporaryTableName))
                     {
                         query.ExecuteNonQuery(false);
                         continue;
@@ -506,11 +507,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             if (reader.IsDBNull(i))
             {
                 // A null first column means no link row here; the index still skips the columns
-                // this row would have occupied (system fields, parameters and two nomenclature
-                // columns), so a caller reading several entities from one row keeps its position.
+                // this row would have occupied (system fields, parameters and the optional column
+                // blocks), so a caller reading several entities from one row keeps its position.
                 i += (ComplexHierarchyReferenceGateway.DefaultSystemFields.Length + gateway.HierarchyGroup.Parameters.Count);
                 if (gateway.HierarchyGroup.Key.Guid == SystemParameterGroups.NomenclatureHierarchy)
+                    i += 3;
+                if (gateway.HierarchyGroup.SupportsStructureTypes)
+                    i += 1;
+                if (gateway.HierarchyGroup.SupportsRevisions && gateway.HierarchyGroup.SupportsConfigurationSettings)
                     i += 2;
+                if (gateway.HierarchyGroup.SupportsActivityDates)
+                    i += 2;
+                if (gateway.HierarchyGroup.SupportsDesignContexts)
+                    i += 4;
 
                 return null;
             }
