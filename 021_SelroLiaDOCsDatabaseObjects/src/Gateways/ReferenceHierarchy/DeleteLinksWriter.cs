@@ -111,6 +111,10 @@ internal static class DeleteLinksWriter
 		//удаляем переопределения значений параметров и подмены связей
 		HierarchyLinkQueriesBuilder.BuildDeleteLinksQueries(gateway, batch, links);
 
+		ServerRequest.Execute(
+			() => batch.Execute(null, IsolationLevel.Unspecified),
+			RequestHandler.Retry(gateway.Database, 4, 4000));
+
 		if (gateway.MasterGroup.SupportsApplicability)
 		{
 			DeleteApplicabilityIntervalsWriter.Delete(
