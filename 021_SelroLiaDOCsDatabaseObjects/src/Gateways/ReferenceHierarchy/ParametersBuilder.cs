@@ -680,7 +680,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             var now = gateway.ObjectActionDateTimeProvider.GetDateTimeNow();
             int userId = gateway.UserId;
             var database = gateway.Database;
-            string tableName = gateway.MasterGroup.TableName;
+            string tableName = gateway.HierarchyGroup.TableName;
             bool sendVersionAndDates = importContext != null && importContext.SendVersionAndDates;
 
             if (canCreatePrimaryKeyValue)
