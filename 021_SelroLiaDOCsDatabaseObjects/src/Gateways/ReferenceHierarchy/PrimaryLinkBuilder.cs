@@ -299,9 +299,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy {
 				.Distinct()
 				.AddField(_parentAlias, SystemFields.AccessId)
 				.AddField(_childAlias, SystemFields.AccessId)
-				.AddField(_childAlias, SystemFields.ObjectID)
-				.WithTerm(_childAlias, SystemFields.AccessId, OperationType.NotEqual, _parentAlias, SystemFields.AccessId)
-				.WithTerm(_childAlias, SystemFields.AccessId, OperationType.NotEqual, _childAlias, SystemFields.ObjectID);
+				.AddField(_childAlias, SystemFields.ObjectID);
 
 			query.EncryptionSupported = gateway.EncryptionSupported;
 
@@ -371,6 +369,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy {
 							int parentId = reader.GetInt32(1);
 							int objectId = reader.GetInt32(0);
 
+							if (parentId == childId || parentId == objectId) {
+								result[childId] = link;
+								continue;
+							}
+
 							var updateBatch = AccessGatewayQueries.BuildAccessObjectUpdateBatch(complexHierarchyGateway.AccessGateway, complexHierarchyGateway.MasterGroup, complexHierarchyGateway.HierarchyGroup, childId, parentId, objectId);
 							updateBatch.Database = complexHierarchyGateway.Database;
 
@@ -380,7 +383,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy {
 				}
 			}
 
-			// Only objects whose access update touched at least one row are reported as changed.
+			// Objects needing no access rewrite, and those whose access update touched at least
+			// one row, are reported as changed.
 			// The caller commits only if this map is not empty.
 			foreach (var (batch, childId, link) in updateBatches) {
 				if (batch.Execute() > 0) {
