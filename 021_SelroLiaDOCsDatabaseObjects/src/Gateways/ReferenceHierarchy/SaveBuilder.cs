@@ -211,11 +211,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
             }
 
             var existingPrimary = PrimaryLinkBuilder.PrimaryLinkExists(gateway, objectIdMap.Keys);
-            // When some objects already have a primary link, only those objects are passed on;
-            // otherwise every object in the batch is. For example, with links for objects 5, 5 and
-            // 7 and a primary found for 7 only, the map holds 7 with its one link.
+            // Every object in the batch is passed on, whether or not it already has a primary link.
+            // For example, with links for objects 5, 5 and 7 and a primary found for 7 only, the
+            // map holds 7 with its one link and 5 with its two links.
             var linksMap = existingPrimary.Count > 0
-                ? existingPrimary.GroupBy(id => id).ToDictionary(id => id.First(), id => objectIdMap[id.First()])
+                ? existingPrimary.Union(objectIdMap.Keys).GroupBy(id => id).ToDictionary(id => id.First(), id => objectIdMap[id.First()])
                 : links.GroupBy(link => link.ObjectId).ToDictionary(linksGroup => linksGroup.First().ObjectId, linksGroup => objectIdMap[linksGroup.First().ObjectId]);
 
             PrimaryLinkBuilder.SetDefaultPrimaryLink(gateway, linksMap, false);
