@@ -320,8 +320,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// <summary>
         /// Walks the class tree below sourceClassId. The source class is always included; a
         /// descendant is included only when it has no naming rule of its own, because such a class
-        /// inherits the rule that changed. The walk still descends through classes with their own
-        /// rule, so their rule-less children are found.
+        /// inherits the rule that changed. The walk does not descend below classes with their own
+        /// rule, because their children inherit that rule instead.
         /// </summary>
         private List<int> GetClassesToRenameRevisions(int sourceClassId)
         {
@@ -336,6 +336,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     if (classId == sourceClassId || !TryGetClassRevisionNamingRuleGuid(parentClass, out _))
                     {
                         result.Add(classId);
+                    }
+                    else
+                    {
+                        return;
                     }
                 }
 
