@@ -898,6 +898,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			batch.AddQuery( query );
 
 			query = DeleteQueryBuilder
+				.Create( SystemTables.SchemeStages, Database )
+				.DeleteWithRowLock();
+
+			query.Where.AddTerm( Fields.SchemeStages.StageID, "=", stageId );
+
+			batch.AddQuery( query );
+
+			query = DeleteQueryBuilder
 				.Create( SystemTables.SchemeStagesGraph, Database )
 				.DeleteWithRowLock();
 
