@@ -42,9 +42,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			string queryAlias = AliasExtParameterRefLinks,
 			bool addJoinPks = true)
 		{
-			// The key field added here is the parameter group key under the parameter alias, not
-			// an extended-parameter key; the builder result is never used.
-			var joinBuilder = query.AddFieldIf(addJoinPks, AliasExtParametersJoin, Fields.ParameterGroups.PK)
+			// The key field added here is the extended-parameter key under the parameter alias;
+			// the builder result is never used.
+			var joinBuilder = query.AddFieldIf(addJoinPks, AliasExtParametersJoin, ExtendedParameters.PK)
 				.AddJoin(
 					Tables.ExtendedParameters,
 					AliasExtParametersJoin,
