@@ -183,6 +183,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                                 {
                                     Guid = key.Guid,
                                     ProductStructure = item.ProductStructure,
+                                    StructureTypeId = item.ProductStructure,
                                 }]));
                             }
                             else
@@ -721,7 +722,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                     AddExcludedLinks(hierarchyLink, productStructure);
 
-                    id = copy.Id;
+                    var selectCopy = SelectQueryBuilder.Create(HierarchyGroup, Database);
+                    selectCopy.AddField(SystemFields.Id);
+                    selectCopy.Where.AddTerm(SystemFields.Guid, OperationType.Equal, selectCopy.Escape(copy.Guid));
+                    id = selectCopy.ExecuteInt();
                 }
 
                 var query = UpdateQueryBuilder.Create(HierarchyGroup, Database);
