@@ -589,6 +589,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 writer.WriteEndDocument();
             }
 
+            stream.Position = 0;
             return stream;
         }
 
