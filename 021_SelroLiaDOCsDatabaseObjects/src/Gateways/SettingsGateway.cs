@@ -177,12 +177,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// object 0) come before specific ones.
 				query.AddOrder("s", Fields.Settings.IsView, SortOrder.Descending);
 
-				// Sorts rows with no matching default view first, because the product is then 0.
+				// Sorts rows with no matching default view last, because the product is then 0.
 				// With a default-view row the value is (ConfigurationID + 1) * PK: PK 5 with no
 				// configuration gives 1 * 5 = 5, and PK 5 with configuration 3 gives 4 * 5 = 20.
 				var sdv = "(" + SysFunc.IsNull(Field("sdv", Fields.SettingsDefaultViews.ConfigurationID), "0") + " + 1)";
 				var pk = SysFunc.IsNull(Field("sdv", Fields.SettingsDefaultViews.PK), "0");
-				query.AddOrder(sdv + " * " + pk, SortOrder.Ascending);
+				query.AddOrder(sdv + " * " + pk, SortOrder.Descending);
 
 				query.AddOrder("s", Fields.Settings.UserID, SortOrder.Ascending);
 				query.AddOrder("s", Fields.Settings.ContextID, SortOrder.Ascending);
@@ -363,7 +363,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					var dv = UpdateQueryBuilder.Create<SystemTables>(SystemTables.SettingsDefaultViews, Database)
 						.SetFieldValue(Fields.SettingsDefaultViews.IsDeleted, '1')
 						.WithTerm(Fields.SettingsDefaultViews.SettingsGuid, "=", Database.Escape(settings.Id));
-					batch.AddQuery(dv);
+					if (settings.DefaultConfigurations != null && settings.UserId == 0)
+						batch.AddQuery(dv);
 				}
 				// User GUIDs are resolved to IDs through the Users group. GUIDs with no matching
 				// row are dropped.
@@ -735,6 +736,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 		private void FillUsers(List<Settings> settingsList)
 		{
+			if (settingsList.Count == 0)
+				return;
+
 			ParameterGroupsGateway parameterGroupsGateway = new ParameterGroupsGateway(Database, null);
 			var usersGroup = parameterGroupsGateway.GetParameterGroup(SystemParameterGroups.Users, true, true, true, true);
 
