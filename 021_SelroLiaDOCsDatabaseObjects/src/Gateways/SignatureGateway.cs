@@ -385,13 +385,20 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 											.Single( prevFromDB => prevFromDB.Key == signature.Key );
 				}
 
-				// Сначала все уже имеющиеся подписи объекта помечаем как неактуальные
-				MakeNotActual(signature, signedObjectPK);
+				using (var session = new DatabaseSession(Database, "CreateNewVersionOfSignature", true, IsolationLevel.Unspecified))
+				{
+					// Сначала все уже имеющиеся подписи объекта помечаем как неактуальные
+					MakeNotActual(signature, signedObjectPK);
 
-				// Затем создаем новую подпись как копию старой, но подписанную текущим пользователем. Сохраняем ее в БД
-				signature.Date = default;
-				signature.Key = 0;
-				signature = AddSignature( signature );
+					// Затем создаем новую подпись как копию старой, но подписанную текущим пользователем. Сохраняем ее в БД
+					signature.Date = default;
+					signature.Key = 0;
+					signature = AddSignature( signature );
+					if (signature == null)
+						return null;
+
+					session.Commit();
+				}
 
 				// Если разрешено логировать и группа разрешена для объекта, то пишем лог
 				if ( useSignaturesLog )
@@ -522,7 +529,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			{
 				throw new ArgumentNullException(nameof(objectTable));
 			}
-			if (objectTable.RowCount < 1 || objectTable.Columns?.Count != 2)
+			if (objectTable.RowCount < 1)
+			{
+				return new T();
+			}
+			if (objectTable.Columns == null || objectTable.Columns.Count < 2)
 			{
 				throw new InvalidOperationException(nameof(objectTable));
 			}
