@@ -152,7 +152,7 @@ SELECT
 FROM sys.indexes AS i
 LEFT JOIN sys.dm_db_index_physical_stats(db_id(), object_id('dbo.{tableName}'), NULL, NULL, 'SAMPLED') s
   ON i.index_id = s.index_id AND s.alloc_unit_type_desc = 'IN_ROW_DATA'
-WHERE i.object_id = OBJECT_ID('dbo.{tableName}')";
+WHERE i.object_id = OBJECT_ID('dbo.{tableName}') AND i.name IS NOT NULL";
 		}
 
 		static string GetOracleText(string schemaName, string tableName)
@@ -166,7 +166,7 @@ SELECT
   0 AS ""IndexSize"", -- TODO
   0 AS ""Fragmentation"" -- TODO
 FROM ALL_INDEXES
-WHERE TABLE_OWNER = '{schemaName}' AND TABLE_NAME = '{tableName}' AND INDEX_NAME <> '' AND INDEX_NAME IS NOT NULL";
+WHERE TABLE_OWNER = '{schemaName}' AND TABLE_NAME = '{tableName}' AND INDEX_NAME IS NOT NULL";
 		}
 
 		static string GetPostgreSqlText(string tableName)
@@ -192,7 +192,7 @@ LEFT JOIN pg_index i
 LEFT JOIN pg_stat_all_indexes psai
   ON i.indexrelid = psai.indexrelid
 WHERE
-  t.schemaname = 'dbo' and t.tablename = '{tableName}'";
+  t.schemaname = 'dbo' and t.tablename = '{tableName}' and psai.indexrelname IS NOT NULL";
 		}
 
 		/// <summary>
