@@ -285,7 +285,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.ApplicabilityTerm
 
 		/// <summary>
 		/// The hierarchy is cached in a static field and reused when the last, highest ID matches
-		/// the requested context; the list is shared by all callers.
+		/// the requested context; each thread keeps its own list.
 		/// </summary>
 		private static void FillDesignContextHierarchy(int designContextId, DatabaseGateway database)
 		{
@@ -424,6 +424,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.TermsBuilders.ApplicabilityTerm
 		private static readonly string _includedQueryAlias = "includedQuery";
 		private static readonly string _excludedQueryAlias = "excludedQuery";
 		private static readonly string _optionsQueryAlias = "optionsQueryAlias";
+		[ThreadStatic]
 		private static List<int> _designContextHierarchy = null;
 	}
 }
