@@ -39,11 +39,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
         public override int GetHashCode()
         {
-            // A nonzero value key hashes by the key and a zero key hashes by parameter id,
-            // matching the two branches of Equals.
+            // Both branches hash by parameter id, since a zero key on either side makes Equals
+            // match by parameter id.
             if (ValuePrimaryKey != 0)
             {
-                return ValuePrimaryKey.GetHashCode();
+                return ParameterId.GetHashCode();
             }
             return ParameterId.GetHashCode();
         }
