@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						objectKey.ObjectId
 					);
 
-					// The insert runs only when no live link for this object already exists, so a
+					// The insert runs only when no live link for this object and route already exists, so a
 					// repeated call adds no duplicate row and the object is left out of the
 					// returned list.
 					builder.CheckNotExistsSelect = SelectQueryBuilder.Create(SystemTables.CrossLinks, this.Database);
@@ -89,6 +89,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 					builder.CheckNotExistsSelect.Where.AddTerm(Fields.CrossLinks.LinkID, OperationType.Equal, WorkflowObjects.Key.Id);
 					builder.CheckNotExistsSelect.Where.AddTerm(Fields.CrossLinks.MasterGroupID, OperationType.Equal, WorkflowObjects.MasterGroupId);
+					builder.CheckNotExistsSelect.Where.AddTerm(Fields.CrossLinks.MasterID, OperationType.Equal, workflowId);
 					builder.CheckNotExistsSelect.Where.AddTerm(Fields.CrossLinks.SlaveGroupID, OperationType.Equal, objectKey.ReferenceId);
 					builder.CheckNotExistsSelect.Where.AddTerm(Fields.CrossLinks.SlaveID, OperationType.Equal, objectKey.ObjectId);
 					// Links marked deleted, by a change list or by a client view, do not count as
