@@ -257,6 +257,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				// Установлена подчиненная группа
 				// Требуется право на доступ к выборке данных (а также одновременный доступ, и право на чтение основной группы)
 				return
+					linkMasterGroup != null &&
 					(linkMasterGroup.CheckAccess & CheckObjectsAccessRights) == CheckObjectsAccessRights &&
 					SupportsLinkedAccesses(linkGroup, linkMasterGroup) && linkSlaveGroup != null && linkSlaveGroup.CheckAccess != (int)AccessRightsToGroups.None;
 			}
