@@ -70,7 +70,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			_fileSizeParameter = parameters.Find(SystemFileReferenceFields.Size) ?? throw new ArgumentException(nameof(SystemFileReferenceFields.Size));
 			_fileDateParameter = parameters.Find(SystemFileReferenceFields.LastChangeDate) ?? throw new ArgumentException(nameof(SystemFileReferenceFields.LastChangeDate));
 			_folders = new List<int>(fileTypes.Classes.Count(c => c.ChildObjectClasses.Count > 0));
-			_extentions = new Dictionary<string, ClassObject>(fileTypes.Classes.Count);
+			_extentions = new Dictionary<string, ClassObject>(fileTypes.Classes.Count, StringComparer.OrdinalIgnoreCase);
 			// Classes are sorted by depth before the loop because only the first non-abstract
 			// class met for an extension is kept, so the sort order decides which class wins when
 			// several share an extension.
