@@ -994,7 +994,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
     private static void FindClassIdByFileExtension(Dictionary<string, List<ClassObject>> existingClassesMapByFileExtension, ClassObject classObject, ref int newId, ref int newBaseClassId, ref bool replaceGuid)
     {
       var extension = classObject.GetFileExtension();
-      if (!existingClassesMapByFileExtension.TryGetValue(extension, out var orderedList))
+      if (string.IsNullOrEmpty(extension) || !existingClassesMapByFileExtension.TryGetValue(extension, out var orderedList))
         return;
 
       ClassObject matchExistingClass;
