@@ -26,10 +26,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 			: this(table)
 		{
 			// Zero values are skipped so columns that were never set stay unallocated.
-			if (newId != 0) _table.NewId.SetValue(_row, newId);
-			if (oldId != 0) _table.OldId.SetValue(_row, oldId);
-			if (source != 0) _table.Source.SetValue(_row, source);
-			if (oldVersion != 0) _table.OldVersion.SetValue(_row, oldVersion);
+			if (newId != 0) NewId = newId;
+			if (oldId != 0) OldId = oldId;
+			if (source != 0) Source = source;
+			if (oldVersion != 0) OldVersion = oldVersion;
 		}
 
 		public int OldId
