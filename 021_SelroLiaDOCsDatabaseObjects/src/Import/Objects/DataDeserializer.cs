@@ -162,6 +162,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Import.Objects
 
 				reading.Add(currentGroup);
 
+				if (!isComplexObject)
+				{
+					continue;
+				}
+
 				if (isComplexObject && reader.ReadStartArray("Objects"))
 				{
 					while (reader.IsElement)
