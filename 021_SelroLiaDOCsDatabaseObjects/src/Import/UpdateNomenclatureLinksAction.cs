@@ -145,9 +145,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
                             }
                             parentLinkedClassId = classObject.BaseClassId;
                         }
-                        // If the chain ended without a match, classObject holds the last ancestor
-                        // found, not null, so this check only covers a class with no base.
-                        if(classObject == null)
+                        // A class with no base, or a chain that ended without reaching the
+                        // configured class, stops the step.
+                        if(classObject == null || classObject.Key.Guid != linkGuidToLinkedReferenceClass)
                         {
                             return updateObj;
                         }
