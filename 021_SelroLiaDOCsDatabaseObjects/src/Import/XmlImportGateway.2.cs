@@ -530,8 +530,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 										{
 											// A dialog group is kept only if it is listed in the
 											// settings. When DialogGroups is null, every group is
-											// removed.
-											if (referenceSettings.DialogGroups?.FirstOrDefault(dg => dg.Guid == group.Key.Guid) is null)
+											// kept.
+											if (referenceSettings.DialogGroups is not null && referenceSettings.DialogGroups.FirstOrDefault(dg => dg.Guid == group.Key.Guid) is null)
 											{
 												dialog.Groups.Remove(group);
 											}
