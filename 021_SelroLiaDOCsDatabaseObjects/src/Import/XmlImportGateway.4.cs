@@ -50,11 +50,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
                 confId,
                 out var loadedConfigurators );
 
-            // The configurator group is known but has no entry among imported objects, so no check
-            // is needed.
+            // The configurator group is known but has no entry among imported objects, so every
+            // reference key has to be checked.
             if ( loadedConfigurators is null )
             {
-                return false;
+                keysToProcess = configurationReferencesToCheck.Keys.ToArray();
+                return true;
             }
 
             // если конфигуратора ещё не загружались ->
