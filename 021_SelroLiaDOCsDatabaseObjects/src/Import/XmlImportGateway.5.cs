@@ -583,8 +583,6 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 
 			if (reader.ReadStartElement("Mode"))
 			{
-				reader.ReadStartElement("Mode");
-
 				// Any mode other than "Incremental" leaves the import in full mode.
 				if (reader.ReadStringValue() == "Incremental")
 				{
