@@ -254,9 +254,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
                 if ( !hasValue )
                     continue;
 
-                // The "continue" here leaves the group object's end tag unread.
+                // With no Objects array the group object's end tag is read before moving on.
                 if ( !reader.ReadStartArray( "Objects" ) )
+                {
+                    reader.ReadEndObject();
                     continue;
+                }
 
                 while ( reader.IsElement )
                 {
@@ -620,10 +623,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
                         object externalKey;
 
                         // Column 2 exists only when the path field was added above under the same
-                        // condition. For files the result is keyed by path even when the batch
-                        // matched the row by GUID.
-                        if ( isFile && _currentSchemaVersion >= 16 )
-                            externalKey = dataReader.GetString( 2 ).ToLower();
+                        // condition. For files the path is the key when the dictionary holds it,
+                        // otherwise the GUID is used.
+                        string path = isFile && _currentSchemaVersion >= 16 ? dataReader.GetString( 2 ) : null;
+                        if ( !string.IsNullOrWhiteSpace( path ) && externalLinkedObjects.ContainsKey( path.ToLower() ) )
+                            externalKey = path.ToLower();
                         else
                             externalKey = dataReader.GetGuid( 1 );
 
