@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.DatabaseObjects.LogSync.Converters.DataLog.Signatures
                     ObjectVersion = oldObjectVersion,
                     Date = oldSignature.Date,
                     State = (SignatureState)oldSignature.State,
-                    Resolution = newSignature.Resolution,
+                    Resolution = oldSignature.Resolution,
                     UserId = GetUserId(oldSignature.UserGuid),
                     UserName = oldSignature.UserName
                 },
