@@ -110,6 +110,11 @@ internal static class ParametersDiff
         string prevValueStr
             = prevDate == null ? string.Empty : prevDate.Value.Date.ToString("d", CultureInfo.CurrentCulture);
 
+        if (valueStr == prevValueStr)
+        {
+            return null;
+        }
+
         return new LogParameterUpdatedValueXML(tableName, fieldName, 0, Guid.Empty, name, valueStr, prevValueStr);
     }
 

@@ -46,7 +46,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Builders.DataLog
                         updatedLink.StartDate, hierarchyGroup.TableName, SystemFields.LINK_StartDate.EnumToString(),
                         Texts.StartDateText);
 
-                parametersDiff.Add(startDatesDiff);
+                if (startDatesDiff != null)
+                    parametersDiff.Add(startDatesDiff);
             }
 
             if (prevLink.EndDate != updatedLink.EndDate)
@@ -55,7 +56,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Builders.DataLog
                         updatedLink.EndDate, hierarchyGroup.TableName, SystemFields.LINK_EndDate.EnumToString(),
                         Texts.EndDateText);
 
-                parametersDiff.Add(endDatesDiff);
+                if (endDatesDiff != null)
+                    parametersDiff.Add(endDatesDiff);
             }
 
             string childDefaultValue = childObject.Parameters.Single(parameter => parameter.ParameterId == parameterId).Value.ToString();
