@@ -106,7 +106,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Readers
 				AddField("refChild", Reserved.GUID_FIELD).
 				AddField("refChild", _defaultParameter);
 
-			// Unlike the complex query, deleted rows are not filtered out here.
+			// As in the complex query, deleted child rows are filtered out below.
 			getSimpleChildQuery.AddJoin(_reference, "refChild", JoinType.LeftOuter).On.
 				AddTerm("refChild", Reserved.RELATION_ID_FIELD, "=", "refParent", Reserved.ID_FIELD);
 
@@ -117,7 +117,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Logging.Readers
 
 			// Дочерний объект: Общие условия
 			getSimpleChildQuery.Where.
-				AddTerm("refChild", Reserved.LAST_VERSION_FIELD, "=", 1);
+				AddTerm("refChild", Reserved.LAST_VERSION_FIELD, "=", 1).Parent.
+				AddTerm("refChild", Reserved.DELETED_FIELD, "=", 0);
 
 			return getSimpleChildQuery;
 		}
