@@ -34,12 +34,13 @@ namespace SelroLia.DOCs.DatabaseObjects
 				{
 					// Adding a key changes the dictionary, which needs the writer lock. Another
 					// thread may have added the same key while this one waited for the upgrade,
-					// and Dictionary.Add then throws on the duplicate.
+					// so the key is looked up again before adding.
 					LockCookie lockCookie = _watchersLock.UpgradeToWriterLock(ReaderLock.Timeout);
 					{
 						try
 						{
-							_watchers.Add(key, currentList = new LinkedList<WatcherItem>());
+							if (!_watchers.TryGetValue(key, out currentList))
+								_watchers.Add(key, currentList = new LinkedList<WatcherItem>());
 							watcher.Node = currentList.AddLast(watcher);
 						}
 						finally
