@@ -47,7 +47,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Queries.DatabaseObjects
 
             // When no history PK is given, the newest history entry is used. If there are no
             // history rows, the value is 0 and the insert is skipped.
-            var updatesHistoryPk = actionAppliedRecord.PK != 0 ? actionAppliedRecord.PK : this.GetLastUpdatesHistoryPK();
+            var updatesHistoryPk = actionAppliedRecord.UpdatesHistoryPK != 0 ? actionAppliedRecord.UpdatesHistoryPK : this.GetLastUpdatesHistoryPK();
             if (updatesHistoryPk > 0)
             {
                 // The calls are nested, so the innermost one runs first. The fields are set in
