@@ -100,8 +100,14 @@ namespace SelroLia.DOCs.DatabaseObjects.ServerEvents.Managers
 
 						// Results are saved per event and the list is cleared, so a failure later
 						// on cannot save the same results twice.
-						_serverEventsManager.SaveProcessedEvents(processedEvents);
-						processedEvents.Clear();
+						try
+						{
+							_serverEventsManager.SaveProcessedEvents(processedEvents);
+						}
+						finally
+						{
+							processedEvents.Clear();
+						}
 					}
 				}
 				catch (Exception ex)

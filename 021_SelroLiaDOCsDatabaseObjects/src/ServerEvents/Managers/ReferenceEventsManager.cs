@@ -91,8 +91,14 @@ internal sealed class ReferenceEventsManager : IDisposable
                 }
 
                 // все обработчики событий проверены
-                _serverEventsManager.SaveProcessedEvents(processedEvents);
-                processedEvents.Clear();
+                try
+                {
+                    _serverEventsManager.SaveProcessedEvents(processedEvents);
+                }
+                finally
+                {
+                    processedEvents.Clear();
+                }
             }
             catch (Exception ex)
             {
