@@ -101,10 +101,9 @@ internal class ProjectManagementManager
 
         // Проверка "Автозапуск графика"
         var autoRunParameter = parameters.FirstOrDefault(p => p.ParameterId == _autorunId);
-        // A missing autorun value stops processing; a zero value stops it only on creation, so a
-        // change event still runs the action.
+        // A missing or zero autorun value stops processing for both created and changed events.
         if (autoRunParameter is null
-            || ((int)autoRunParameter.Value == 0 && serverEventType == ServerEventType.Created))
+            || (int)autoRunParameter.Value == 0)
         {
             return;
         }
