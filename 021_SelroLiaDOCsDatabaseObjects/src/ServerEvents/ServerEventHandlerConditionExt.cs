@@ -68,7 +68,7 @@ namespace SelroLia.DOCs.DatabaseObjects.ServerEvents
 						// A null paramValue throws here; the catch logs it and returns false.
 						return paramValue.Equals(value);
 					case ComparisonOperatorType.NotEqual:
-						return !paramValue.Equals(value);
+						return !Equals(paramValue, value);
 					case ComparisonOperatorType.ContainsSubstring:
 						// These string operators cast paramValue, so a non-string parameter
 						// throws, is logged and gives false.
@@ -159,6 +159,7 @@ namespace SelroLia.DOCs.DatabaseObjects.ServerEvents
 				{
 					// Read before ReadStartElement, because after it the reader is no longer on
 					// the Values element; an empty Values gives an empty list.
+					reader.MoveToContent();
 					bool isEmptyElement = reader.IsEmptyElement;
 					reader.ReadStartElement("Values");
 					if (!isEmptyElement)
@@ -192,7 +193,7 @@ namespace SelroLia.DOCs.DatabaseObjects.ServerEvents
 
 			if (comparisonType == ComparisonOperatorType.IsNotOneOf)
 			{
-				return values.All(x => !paramValue.Equals(x));
+				return values.All(x => !Equals(paramValue, x));
 			}
 
 			throw new NotSupportedException(comparisonType.EnumToString());
