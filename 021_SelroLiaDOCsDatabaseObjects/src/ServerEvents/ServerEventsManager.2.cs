@@ -116,7 +116,8 @@ namespace SelroLia.DOCs.DatabaseObjects.ServerEvents
 
         internal bool ContainsHandler(int referenceId)
         {
-            return _referencesMap.Contains(referenceId);
+            using (ReaderLock.Lock(_lock))
+                return _referencesMap.Contains(referenceId);
         }
 
         internal bool ContainsHandler(int referenceId, ServerEventType eventType)
@@ -124,7 +125,11 @@ namespace SelroLia.DOCs.DatabaseObjects.ServerEvents
             // A reference/type pair missing from the enabled-handler map still counts as handled
             // if the project-management subsystem claims it, so both sources must agree before an
             // event is dropped.
-            if (!_handlersMap.Contains(new HandlerKey { ReferenceId = referenceId, EventType = (int)eventType }))
+            bool contains;
+            using (ReaderLock.Lock(_lock))
+                contains = _handlersMap.Contains(new HandlerKey { ReferenceId = referenceId, EventType = (int)eventType });
+
+            if (!contains)
                 return _projectManagementManager.ContainsHandler(referenceId, eventType);
 
             return true;
