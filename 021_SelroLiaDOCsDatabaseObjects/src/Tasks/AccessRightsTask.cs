@@ -105,7 +105,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Tasks
                     return true;
                 if (otherTask.AccessRightsTaskParams.TaskKind == AccessRightsTaskKind.RefreshUsersReference &&
                     otherTask.AccessRightsTaskParams.ReferenceID == AccessRightsTaskParams.ReferenceID &&
-                    otherTask.AccessRightsTaskParams.WithObjects > 0)
+                    otherTask.AccessRightsTaskParams.WithObjects > 0 &&
+                    otherTask.AccessRightsTaskParams.UserIDs != null &&
+                    otherTask.AccessRightsTaskParams.UserIDs.Contains(AccessRightsTaskParams.UserID))
                     return true;
 
                 if (otherTask.AccessRightsTaskParams.TaskKind == AccessRightsTaskKind.RefreshUserReferences &&
@@ -170,6 +172,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Tasks
                 // are added to other's list, so dropping this task loses no user. For example,
                 // this {1,2} and other {2,3} leave other with {2,3,1}.
                 if (otherTask.AccessRightsTaskParams.TaskKind == AccessRightsTaskKind.RefreshUsersReference && 
+                    AccessRightsTaskParams.ReferenceID == otherTask.AccessRightsTaskParams.ReferenceID &&
                     AccessRightsTaskParams.WithObjects <= otherTask.AccessRightsTaskParams.WithObjects)
                 {
                     // Null lists are replaced with empty ones so that the merge below never
