@@ -116,7 +116,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Tasks
 		/// <summary>
 		/// Stops the background task execution thread.
 		/// </summary>
-		public static void StopService() => _stopServiceEvent.Set();
+		public static void StopService()
+		{
+			_stopServiceEvent.Set();
+			_taskNotEmptyQueueEvent.Set();
+		}
 
 		/// <summary>
 		/// Adds a task.
@@ -213,8 +217,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Tasks
 				{
 					TryExecuteTask(TryPopTask(), dbClone);
 					WriteExecuteLog();
-					// After StopService the loop stops only when this event is set again by new
-					// work.
+					// StopService also sets this event, so the loop then ends without waiting for
+					// new work.
 					_taskNotEmptyQueueEvent.Wait();
 				}
 			}
@@ -346,10 +350,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Tasks
 					continue;
 				}
 
-				// Only the first match is replaced; later equivalent tasks are removed, and their
-				// weight and markers are not carried over.
+				// Only the first match is replaced; later equivalent tasks are removed, and only
+				// their markers are carried over.
 				if (wasReplaced)
 				{
+					task.TaskMarkers.UnionWith(t.TaskMarkers);
 					removedTasks.Add(i);
 				}
 				else
