@@ -14,18 +14,18 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
         public AddSettingsDefaultViewsAction() { }
 
         /// <summary>
-        /// Copies one row per matching user into the default-views table, with the user column set
-        /// to an empty Guid and the grid view taken from the settings row with Id 1.
+        /// Copies the settings row with Id 1 into the default-views table, with the user column set
+        /// to an empty Guid and the grid view taken from that settings row.
         /// </summary>
         protected override void Run(DatabaseSession session)
         {
             InsertSelectQueryBuilder query =
-                InsertSelectQueryBuilder.Create(Table(SystemTables.SettingsDefaultViews), Table(SystemTables.Users), Database);
+                InsertSelectQueryBuilder.Create(Table(SystemTables.SettingsDefaultViews), Table(SystemTables.Settings), Database);
             query.SetFieldValue(SettingsDefaultViews.User, query.Escape(Guid.Empty));
             query.SetFieldValue(SettingsDefaultViews.GridView, Settings.GridView);
             query.Where.AddTerm(Settings.Id, "=", 1);
-            // Only rows flagged IsDefault are copied, so running this with no such user inserts
-            // nothing.
+            // Only rows flagged IsDefault are copied, so running this with no such settings row
+            // inserts nothing.
             query.Where.AddTerm(query.Field("IsDefault"), "=", 1);
             query.ExecuteNonQuery();
         }
