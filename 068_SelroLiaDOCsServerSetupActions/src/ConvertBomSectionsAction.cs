@@ -150,7 +150,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // sections are found only through documents.
             if(bomSectionGroupId != null)
                 loadParameterGroups.Add(bomSectionGroupId);
-            loadParameterGroups.Add(documentsGroupId);
+            if(documentsGroupId != null)
+                loadParameterGroups.Add(documentsGroupId);
             var nomenclatureDataLoadSettings =
                 new DataLoadSettings(loadParameterGroups);
             var nomenclatureGateway =
@@ -206,7 +207,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
                                 bomSectionsById[bomSectionLinkId];
                     }
                     if (nomenclatureObject.Section == null
-                        && documentsReferenceGroup != null)
+                        && documentsReferenceGroup != null
+                        && documentsGroupId != null)
                     {
                         var docLinkTmp = obj.GetAnyReferenceLinks(documentsGroupId.Key.Id);
                         var docLink =

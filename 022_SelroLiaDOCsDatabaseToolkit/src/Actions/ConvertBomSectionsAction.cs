@@ -55,9 +55,10 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
             if (nomenclatureParameterGroup != null)
                 hierarchyGroups.Add(nomenclatureParameterGroup);
-            // The docParameterGroup is added even when it is not found, and its key is read below
-            // without a null check.
-            hierarchyGroups.Add(docParameterGroup);
+            // The docParameterGroup is added only when it is found, and its key is read below
+            // only in that case.
+            if (docParameterGroup != null)
+                hierarchyGroups.Add(docParameterGroup);
 
             var dataLoadSettings = new DataLoadSettings(hierarchyGroups);
 
@@ -102,7 +103,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                             nomenclature.Section = bomSections[bomSectionId];
                     }
 
-                    if (nomenclature.Section == null && documentsReferenceGroup != null)
+                    if (nomenclature.Section == null && documentsReferenceGroup != null && docParameterGroup != null)
                     {
                         var references2 = objectInfo.GetAnyReferenceLinks(((PrimaryKey)docParameterGroup.Key).Id);
                         var reference = references2 == null ? null : references2.FirstOrDefault(l => l.GroupId == ((PrimaryKey)documentsReferenceGroup.Key).Id);
