@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             if (!TableExistsQuery.TableExists(nameof(Certificates), session.Database))
                 return;
 
-            if (FieldExistsQuery.GetExistingFieldName(nameof(Certificates), "CertificateID", session.Database) == null)
+            if (FieldExistsQuery.GetExistingFieldName(nameof(Parameters), "CertificateID", session.Database) == null)
                 return;
 
             if (FieldExistsQuery.GetExistingFieldName(nameof(Certificates), Parameters.ValueObject.EnumToString(), session.Database) == null)
