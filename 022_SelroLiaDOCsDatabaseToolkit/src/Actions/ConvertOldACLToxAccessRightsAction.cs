@@ -63,10 +63,10 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             // none of them gives 0.
             string caseExtNewAccessExpr = string.Format
                 ("CASE WHEN [LinkID] <> {9} THEN {8} " +
-                "WHEN {0} = {9} AND {1} <> {9} THEN {6} " +
-                "WHEN {0} = {9} AND {1} = {9} AND {2} <> {9} THEN {5} " +
-                "WHEN {0} = {9} AND {1} = {9} AND {2} = {9} AND {3} <> {9} THEN {10} " +
-                "WHEN {0} = {9} AND {1} = {9} AND {2} = {9} AND {3} = {9} THEN {7} ELSE {4} END",
+                "WHEN {0} = {9} AND {1} <> {9} THEN {5} " +
+                "WHEN {0} = {9} AND {1} = {9} AND {2} <> {9} THEN {6} " +
+                "WHEN {0} = {9} AND {1} = {9} AND {2} = {9} AND {3} <> {9} THEN {7} " +
+                "WHEN {0} = {9} AND {1} = {9} AND {2} = {9} AND {3} = {9} THEN {4} ELSE {6} END",
                     database.GetFieldName(Fields.AccessRights.SystemAllow),
                     database.GetFieldName(Fields.AccessRights.Allow),
                     database.GetFieldName(Fields.AccessRights.SystemDeny),
@@ -82,8 +82,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             // because values are matched by position.
             iSelectQBuiler.Select.AddField(caseExtNewAccessExpr + " AS " + database.GetFieldName(Fields.xAccessRights.AccessRightsBitFlags));
 
-            iSelectQBuiler.Select.AddField(database.GetFieldName(Fields.AccessRights.Target));
             iSelectQBuiler.Select.AddField(database.GetFieldName(Fields.AccessRights.Gr));
+            iSelectQBuiler.Select.AddField(database.GetFieldName(Fields.AccessRights.Target));
             iSelectQBuiler.Select.AddField(database.GetFieldName(Fields.AccessRights.SystemDeny));
             iSelectQBuiler.Select.AddField(database.GetFieldName(Fields.AccessRights.Allow));
             iSelectQBuiler.Select.AddField(database.GetFieldName(Fields.AccessRights.Deny));
