@@ -267,11 +267,11 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
                 copyProcessLink
                     .SetFieldValue(LinkSystemFields.SourceId, Field("new", SystemFields.Id))
                     .SetFieldValue(LinkSystemFields.TargetId, Field("source", LinkSystemFields.SourceId))
-                    .SetFieldValue(LinkSystemFields.SourceClassId, Field("source", LinkSystemFields.SourceClassId))
-                    .SetFieldValue(LinkSystemFields.TargetClassId, Field("source", LinkSystemFields.TargetClassId))
-                    .SetFieldValue(LinkSystemFields.SourceVersion, Field("source", LinkSystemFields.SourceVersion))
-                    .SetFieldValue(LinkSystemFields.SourceSubVersion, Field("source", LinkSystemFields.SourceSubVersion))
-                    .SetFieldValue(LinkSystemFields.TargetVersion, Field("source", LinkSystemFields.TargetVersion));
+                    .SetFieldValue(LinkSystemFields.SourceClassId, Field("source", LinkSystemFields.TargetClassId))
+                    .SetFieldValue(LinkSystemFields.TargetClassId, Field("source", LinkSystemFields.SourceClassId))
+                    .SetFieldValue(LinkSystemFields.SourceVersion, Field("source", LinkSystemFields.TargetVersion))
+                    .SetFieldValue(LinkSystemFields.SourceSubVersion, Field("new", SystemFields.SubVersion))
+                    .SetFieldValue(LinkSystemFields.TargetVersion, Field("source", LinkSystemFields.SourceVersion));
                 copyProcessLink.ExecuteNonQuery(false);
             }
 
