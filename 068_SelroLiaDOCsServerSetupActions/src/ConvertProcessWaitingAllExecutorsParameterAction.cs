@@ -41,9 +41,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				return;
 			}
 			
-			// The result of Find is used without a null check, so the agreement group must exist
-			// whenever the tree is non-empty.
 			ParameterGroup agreementProcedureParameterGroup = parameterGroups.Find(Keys.AgreementGroup);
+			if (agreementProcedureParameterGroup is null)
+			{
+				return;
+			}
 			
 			ParameterInfo waitingAllExecutors = agreementProcedureParameterGroup.Parameters.Find(Keys.WaitingAllExecutorsParameter);
 			if (waitingAllExecutors is null)

@@ -19,9 +19,10 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			var tree = parameterGroupsGateway.GetParameterGroupTree(new GuidKey(0, Keys.ProcedureReference), LoadChildParameterGroupsMode.All, true);
 			if (tree == null || !tree.Any())
 				return;
-			// The result of this lookup is not checked; only the parameter found inside it is
-			// tested for null.
+			// Both the group and the parameter found inside it are tested for null.
 			var agreementGroup = tree.Find(Keys.AgreementGroup);
+			if (agreementGroup == null)
+				return;
 			var waitingAllExecutorsParameter = agreementGroup.Parameters.Find(Keys.WaitingAllExecutorsParameter);
 			if (waitingAllExecutorsParameter == null)
 				return;
