@@ -42,7 +42,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
             return new DeleteSystemObjectAction(new ForceDeleteInfo
             {
                 ObjectType = DeleteObjectType.ParameterGroup,
-                Guid = groupGuid
+                Guid = groupGuid,
+                GroupGuid = groupGuid
             });
         }
 
