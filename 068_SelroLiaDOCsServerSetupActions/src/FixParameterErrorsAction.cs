@@ -44,7 +44,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 						}
 
 						if (parameterGroup == null)
+						{
+							groupId = 0;
 							continue;
+						}
 
 						if (parameterGroup.ActivityStatus == GroupActivityStatus.Normal)
 						{

@@ -33,7 +33,10 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 						while (pg != null && pg.GroupType != ParameterGroupType.Reference)
 							pg = parameterGroupsGateway.GetParameterGroup(pg.MasterGroupId, false, true);
 						if (pg == null)
+						{
+							processedGroupId = 0;
 							continue;
+						}
 						// An active class is deactivated for the save and recorded, so it can be
 						// activated again after all parameters are done.
 						if (pg.ActivityStatus == GroupActivityStatus.Normal)
