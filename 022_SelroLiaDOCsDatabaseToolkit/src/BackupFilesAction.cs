@@ -66,14 +66,19 @@ namespace SelroLia.DOCs.DatabaseToolkit
                             // Across drives a move is not possible, so the storage is copied and
                             // then deleted.
                             DirectoryCopy(storage.Path, backupPathDir);
+                            backupStorage.Executed = true;
+                            _backup.ServerList.Add(backupStorage);
                             Directory.Delete(storage.Path, true);
                         }
                     }
 
-                    // Executed is set only after the storage has left its original path; a failed
+                    // Executed is set only once the storage is complete at the backup path; a failed
                     // storage is not added and is later skipped on restore.
-                    backupStorage.Executed = true;
-                    _backup.ServerList.Add(backupStorage);
+                    if (!backupStorage.Executed)
+                    {
+                        backupStorage.Executed = true;
+                        _backup.ServerList.Add(backupStorage);
+                    }
 				}
 				catch (IOException exception)
 				{

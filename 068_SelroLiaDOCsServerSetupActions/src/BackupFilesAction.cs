@@ -67,13 +67,18 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 							// source is deleted. The storage path no longer exists after either
 							// branch.
 							DirectoryCopier.DirectoryCopy(storage.Path, serverBackupName, LogMessage);
+							serverBackup.Executed = true;
+							_backup.ServerList.Add(serverBackup);
 							Directory.Delete(storage.Path, true);
 						}
 					}
 
-					// Only storages that reached this point are recorded as backed up.
-					serverBackup.Executed = true;
-					_backup.ServerList.Add(serverBackup);
+					// Storages that reached this point, or whose copy was complete, are recorded as backed up.
+					if (!serverBackup.Executed)
+					{
+						serverBackup.Executed = true;
+						_backup.ServerList.Add(serverBackup);
+					}
 				}
 				catch (IOException error)
 				{
