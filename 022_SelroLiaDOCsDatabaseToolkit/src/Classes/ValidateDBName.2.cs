@@ -94,9 +94,9 @@ namespace SelroLia.DOCs.DatabaseToolkit.Classes
         return Properties.Resources.ForbidEmptyDBName;
       }
 
-      // Compared case-insensitively, so "MASTER" is rejected as well; FirstOrDefault-style
-      // matching depends on the list keeping no entry twice for SingleOrDefault.
-      var matchedName = _forbiddenDatabaseNames.SingleOrDefault(forbiddenName => string.Equals(dbName, forbiddenName, StringComparison.OrdinalIgnoreCase));
+      // Compared case-insensitively, so "MASTER" is rejected as well; the first match is used,
+      // so an entry listed twice is harmless.
+      var matchedName = _forbiddenDatabaseNames.FirstOrDefault(forbiddenName => string.Equals(dbName, forbiddenName, StringComparison.OrdinalIgnoreCase));
       if (!string.IsNullOrEmpty(matchedName))
       {
         var errMsg = string.Format(Properties.Resources.ForbiddenDBName, dbName);
