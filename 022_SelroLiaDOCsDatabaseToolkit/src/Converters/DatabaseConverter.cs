@@ -159,12 +159,13 @@ namespace SelroLia.DOCs.DatabaseToolkit.Converters
                 // Чтобы после выполнения конвертирования вернуть правильные региональные настройки
                 ProductConfiguration.SetCurrentThreadCulture();
 
-                // Any exception from the actions is swallowed below; failures are visible only
-                // through the Failed event and the log.
+                // Any exception from the actions is passed on to the caller after the Failed
+                // event and the log have recorded it.
                 actions.Run();
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
