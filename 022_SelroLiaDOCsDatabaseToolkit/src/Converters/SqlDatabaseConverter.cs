@@ -243,7 +243,6 @@ namespace SelroLia.DOCs.DatabaseToolkit.Converters
 						{
 							this.SqlBulkCopy(sourceDatabase, toDatabase, selectQueryBuiler, sourceTable, totalRows);
 							EmbeddedResetSequence(identityField);
-							return;
 						}
 						else // Copy data manually (Postgre/Oracle)
 						{
