@@ -312,6 +312,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			foreach (var tableName in tables)
 			{
 				var query = RebuildTableIndexesQueryBuilder.Create(tableName.RemoveParentheses(), database);
+				query.ExecuteNonQuery(inSeparateSession: true);
 			}
 		}
 
