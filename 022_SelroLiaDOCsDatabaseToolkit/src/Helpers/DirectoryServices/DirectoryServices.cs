@@ -23,9 +23,9 @@ namespace SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices
 
             var domenName = Environment.MachineName;
             GetDomainAndUserName(ref domenName, ref userName);
-            // The comparison is case-sensitive, so a domain part equal to the machine name but
-            // differing in case is treated as a domain.
-            var type = domenName == Environment.MachineName ? ContextType.Machine : ContextType.Domain;
+            // The comparison is case-insensitive, so a domain part equal to the machine name in any
+            // case is treated as the local machine.
+            var type = string.Equals(domenName, Environment.MachineName, StringComparison.OrdinalIgnoreCase) ? ContextType.Machine : ContextType.Domain;
 
             try
             {
@@ -251,8 +251,9 @@ namespace SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices
 
         private static bool ValidateUserAccount(string domain, string user, string password)
         {
-            // Always binds a domain context, even when the domain is the local machine name.
-            using (var context = new PrincipalContext(ContextType.Domain, domain))
+            // Binds a machine context when the domain is the local machine name, otherwise a domain context.
+            var type = string.Equals(domain, Environment.MachineName, StringComparison.OrdinalIgnoreCase) ? ContextType.Machine : ContextType.Domain;
+            using (var context = new PrincipalContext(type, domain))
             {
                 return context.ValidateCredentials(user, password);
             }
