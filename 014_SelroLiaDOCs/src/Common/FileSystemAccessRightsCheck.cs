@@ -233,9 +233,8 @@ namespace SelroLia.DOCs.Common
                 var accessRules = new List<FileSystemAccessRule>(acl.GetAccessRules(true, true, typeof(SecurityIdentifier)).OfType<FileSystemAccessRule>());
 
                 // Membership comes from account.Groups as collected earlier and is not looked up
-                // again. Only groups with an account SID are matched individually. A group with a
-                // null SID throws here, and the method then returns false.
-                var groupSIDs = account.Groups != null ? account.Groups.Where(g => g.SID.IsAccountSid()).Select(g => g.SID).ToList() : new List<SecurityIdentifier>();
+                // again. All groups are matched individually, built-in and well-known ones included.
+                var groupSIDs = account.Groups != null ? account.Groups.Select(g => g.SID).ToList() : new List<SecurityIdentifier>();
 
                 foreach (var accessRule in accessRules.Where(r => r.IdentityReference.Equals(account.SID) && !r.IsInherited))
                 {

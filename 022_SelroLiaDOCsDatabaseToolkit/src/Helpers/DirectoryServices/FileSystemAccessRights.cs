@@ -106,9 +106,9 @@ namespace SelroLia.DOCs.DatabaseToolkit.Helpers.DirectoryServices
             try
             {
                 var rules = new List<FileSystemAccessRule>(di.GetAccessControl().GetAccessRules(true, true, typeof(SecurityIdentifier)).OfType<FileSystemAccessRule>());
-                // Only groups whose SID is an account SID are kept, so built-in and well-known
-                // group SIDs are matched only through the Everyone and Authenticated Users passes.
-                var groupSIDs = account.Groups != null ? account.Groups.Where(g => g.SID.IsAccountSid()).Select(g => g.SID).ToList() : new List<SecurityIdentifier>();
+                // All groups of the account are kept, including built-in and well-known
+                // group SIDs, and are matched in the group passes below.
+                var groupSIDs = account.Groups != null ? account.Groups.Select(g => g.SID).ToList() : new List<SecurityIdentifier>();
 
                 // Circle 1. If process owner is denied to write in folder, he is denied.
                 foreach (var rule in rules.Where(r => r.IdentityReference.Equals(account.SID) && !r.IsInherited))
