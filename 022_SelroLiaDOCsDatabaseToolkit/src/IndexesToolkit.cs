@@ -157,9 +157,9 @@ namespace SelroLia.DOCs.DatabaseToolkit
 				throw new ArgumentNullException(nameof(gateway));
 			}
 			
-			// Returns an empty list unless the server is SQL Server, although
+			// Returns an empty list unless the server is PostgreSQL, since
 			// FindIneffectiveIndexes throws on servers other than PostgreSQL.
-			if (gateway.DatabaseServer != DatabaseServerType.SqlServer)
+			if (gateway.DatabaseServer != DatabaseServerType.PostgreSql)
 			{
 				return new List<ToolkitIndexInformation>();
 			}
