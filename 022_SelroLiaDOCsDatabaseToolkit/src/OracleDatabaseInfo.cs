@@ -116,7 +116,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 user: user,
                 password: password,
                 databaseName: null,
-                port: 5432,
+                port: 1521,
                 connectionTimeout: connectionTimeout
                 )
         {
@@ -126,7 +126,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 user: user,
                 password: password,
                 database: null,
-                port: 5432,
+                port: 1521,
                 connectionTimeout: connectionTimeout
                 );
 
@@ -499,7 +499,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
                     catch( Exception e )
                     {
                         executeProcessLoggers.WriteMessageToLoggers( e.ToString() );
-                        new BackupProcessException( e.ToString() );
+                        throw new BackupProcessException( e.ToString() );
                     }
                     finally
                     {
