@@ -552,8 +552,12 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			string toolsPath = GetPgFilePath(toolsFolder, fileName);
 
 			// Only when neither folder has the tool does this throw; a server tool with a
-			// mismatched version still falls through to the tools folder, which may return an
-			// empty path.
+			// mismatched version is used only when the tools folder has no copy.
+			if (toolsPath.IsEmpty() && !serverPath.IsEmpty())
+			{
+				return serverPath;
+			}
+
 			if ((serverPath.IsEmpty() && toolsPath.IsEmpty()) && throwException)
 			{
 				if (CurrentOperatingSystem.IsLinux())
@@ -714,6 +718,11 @@ namespace SelroLia.DOCs.DatabaseToolkit
 			// The version file sits beside the backup file, so every backup in one folder shares a
 			// single version file and the last backup written determines it.
 			string backupVersionFileName = Path.Combine(Path.GetDirectoryName(backupFileFullName), _backupVersionFileName);
+			if (File.Exists(backupVersionFileName))
+			{
+				File.SetAttributes(backupVersionFileName, FileAttributes.Normal);
+			}
+
 			using (var stream = File.Open(backupVersionFileName, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
 			{
 				stream.Write(bytes, 0, bytes.Length);
