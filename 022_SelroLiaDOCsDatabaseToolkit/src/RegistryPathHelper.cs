@@ -41,9 +41,10 @@ namespace SelroLia.DOCs.DatabaseToolkit
                         if (subKeysRes != null)
                             result.AddRange(subKeysRes);
                     }
+                    catch { }
                     finally
                     {
-                        if (disposeKey)
+                        if (disposeKey && cur != null)
                             cur.Dispose();
                     }
                 }
