@@ -63,6 +63,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
                         {
                             Directory.Delete(backupStorage.Storage.Path, true);
                             Directory.Move(destBackupPathDir, backupStorage.Storage.Path);
+                            throw;
                         }
                         finally
                         {

@@ -79,9 +79,10 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					catch
 					{
 						// If the copy fails, the partly filled folder is dropped and the parked
-						// contents are moved back. The exception ends here and is not passed on.
+						// contents are moved back, then the exception is passed on.
 						Directory.Delete(backupStorage.Storage.Path, true);
 						Directory.Move(backupPath, backupStorage.Storage.Path);
+						throw;
 					}
 					finally
 					{
