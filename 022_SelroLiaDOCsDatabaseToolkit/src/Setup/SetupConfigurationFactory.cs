@@ -198,6 +198,11 @@ namespace SelroLia.DOCs.DatabaseToolkit.Setup
         /// <returns>Конфигурация, загруженная из файла.</returns>
         public static ConfigurationFile LoadConfigurationFile(string сonfigurationFilePath)
         {
+            if (String.IsNullOrEmpty(сonfigurationFilePath))
+            {
+                return new ConfigurationFile();
+            }
+
             FileInfo configurationFile = new FileInfo(сonfigurationFilePath);
 
             if (!configurationFile.Exists)
