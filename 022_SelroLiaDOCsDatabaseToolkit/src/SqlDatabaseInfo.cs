@@ -45,14 +45,14 @@ namespace SelroLia.DOCs.DatabaseToolkit
     /// <param name="databaseName">Имя базы данных.</param>
     /// <param name="connectionTimeout">Таймаут соединения.</param>
     public SqlDatabaseInfo(string server, string user, string password, string databaseName, int connectionTimeout = 600)
-      : base(server, user, password, null, NpgsqlConnection.DefaultPort, connectionTimeout)
+      : base(server, user, password, null, 1433, connectionTimeout)
     {
       this.ReadParametersFromDB(databaseName);
       // The base constructor passes a null database name, so ReadParametersFromDB may fall back to
       // "master". Reconnecting to the requested database happens only when it turned out to be a
       // DOCs database.
       if (this.Database.DatabaseName != databaseName && this.IsDOCsDatabase)
-        this.Database.Reconnect(server, user, password, databaseName, NpgsqlConnection.DefaultPort);
+        this.Database.Reconnect(server, user, password, databaseName, 1433);
     }
 
     /// <summary>
@@ -297,9 +297,9 @@ namespace SelroLia.DOCs.DatabaseToolkit
       }
       // Reserves one and a half times the database size before a backup is allowed, so a 2000
       // database needs 3000 free. The name on the open gateway takes precedence over the backup's
-      // own name. The result is compared with FreeSpaceMb as it stands, so both numbers are
-      // treated as being in the same unit.
-      long bakDataSize = (long)(GetDatabaseSize(Database.DatabaseName ?? backup.DatabaseName) * 1.5);
+      // own name. The size in bytes is converted to megabytes before it is compared with
+      // FreeSpaceMb.
+      long bakDataSize = (long)(GetDatabaseSize(Database.DatabaseName ?? backup.DatabaseName) * 1.5 / (1024 * 1024));
       if (backupDrive.FreeSpaceMb < bakDataSize)
       {
         reason = string.Format(Texts.CreateBackupProhibitionNotEnoughFreeSpace, bakDataSize, backupDrive.FreeSpaceMb);
