@@ -65,7 +65,8 @@ namespace SelroLia.DOCs.DatabaseToolkit
 
 				if (table.ReadWrites > 0)
 				{
-					table.Indexes = SortIndexes(table.Indexes, indexSortOrders);
+					if (table.Indexes != null)
+						table.Indexes = SortIndexes(table.Indexes, indexSortOrders);
 					continue;
 				}
 
