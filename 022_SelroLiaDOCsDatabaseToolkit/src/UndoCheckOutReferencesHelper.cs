@@ -111,9 +111,9 @@ namespace SelroLia.DOCs.DatabaseToolkit
 						}
 					}
 
-					// Assigned before the loop, so an exception inside it leaves a partly filled
-					// list cached.
-					_undoCheckOutReferences = new List<UndoCheckOutInfo>(list.Count);
+					// Built in a local list and cached only after the loop completes, so an exception
+					// inside it caches nothing.
+					List<UndoCheckOutInfo> result = new List<UndoCheckOutInfo>(list.Count);
 
 					for (int i = 0; i < list.Count; i++)
 					{
@@ -233,9 +233,11 @@ namespace SelroLia.DOCs.DatabaseToolkit
 								}
 							}
 
-							_undoCheckOutReferences.Add(referenceInfo);
+							result.Add(referenceInfo);
 						}
 					}
+
+					_undoCheckOutReferences = result;
 				}
 			}
 
