@@ -2,14 +2,15 @@ using System;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.ServiceModel.Channels;
+using System.Threading;
 using ZstdSharp;
 
 namespace SelroLia.DOCs.DataFormatters.Compression
 {
     public static class ZSTDHelper
     {
-        private static readonly Compressor _compressor = new Compressor(3);
-        private static readonly Decompressor _decompressor = new Decompressor();
+        private static readonly ThreadLocal<Compressor> _compressor = new ThreadLocal<Compressor>(() => new Compressor(3));
+        private static readonly ThreadLocal<Decompressor> _decompressor = new ThreadLocal<Decompressor>(() => new Decompressor());
 
         /// <summary>
         /// Frees the incoming pooled array, so callers must not touch buffer after this call; the
@@ -17,7 +18,7 @@ namespace SelroLia.DOCs.DataFormatters.Compression
         /// </summary>
         public static ArraySegment<byte> CompressBuffer(ArraySegment<byte> buffer, BufferManager bufferManager, int messageOffset)
         {
-            var compressedBytes = _compressor.Wrap(buffer);
+            var compressedBytes = _compressor.Value.Wrap(buffer);
 
             // The first messageOffset bytes are left for a header; e.g. offset 4 and 100
             // compressed bytes take a buffer of at least 104.
@@ -32,7 +33,7 @@ namespace SelroLia.DOCs.DataFormatters.Compression
 
         public static ArraySegment<byte> DecompressBuffer(ArraySegment<byte> buffer, BufferManager bufferManager)
         {
-            var decompressedBytes = _decompressor.Unwrap(buffer);
+            var decompressedBytes = _decompressor.Value.Unwrap(buffer);
 
             var result = bufferManager.TakeBuffer(decompressedBytes.Length);
 
