@@ -126,6 +126,7 @@ namespace SelroLia.DOCs.DbObfuscator
 			var checksHelper = new DdoConsoleChecksHelper();
 			var connectionHepler = new ConnectionHepler();
 			var engine = new DdoEngine();
+			var appTerminateHelper = new AppTerminateHelper();
 
 			AliasByPlatformHelper.AddAssembly(typeof(SystemObjects).Assembly);
 			// Child object caching is switched off for this whole process.
@@ -136,7 +137,7 @@ namespace SelroLia.DOCs.DbObfuscator
 			builder.Register(resolver => logger.Log).As<ILogger>();
 			builder.Register(resolver => logger).As<AppLogger>();
 			builder.Register(resolver => connectionHepler).As<ConnectionHepler>();
-			builder.Register(resolver => new AppTerminateHelper()).As<AppTerminateHelper>();
+			builder.Register(resolver => appTerminateHelper).As<AppTerminateHelper>();
 			builder.Register(resolver => Settings).As<DdoSettings>();
 			builder.Register(resolver => engine).As<DdoEngine>();
 			builder.Register(resolver => outputHelper).As<DdoOutputHelper>();

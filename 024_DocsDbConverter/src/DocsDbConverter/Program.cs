@@ -129,6 +129,7 @@ namespace DocsDbConverter
 			ChecksHelper checksHelper = new ChecksHelper();
 			ConnectionHepler connectionHepler = new ConnectionHepler();
 			Engine engine = new Engine();
+			AppTerminateHelper appTerminateHelper = new AppTerminateHelper();
 			AliasByPlatformHelper.AddAssembly(typeof(SystemObjects).Assembly);
 			// Child object caching and its saving are disabled process-wide before any database
 			// work starts.
@@ -140,7 +141,7 @@ namespace DocsDbConverter
 			containerBuilder.Register<NLog.ILogger>(resolver => configurator.Log); /// ILogger
 			containerBuilder.Register(resolver => configurator); /// AppLogger
 			containerBuilder.Register(resolver => connectionHepler); /// ConnectionHepler
-			containerBuilder.Register(resolver => new AppTerminateHelper()); /// AppTerminateHelper
+			containerBuilder.Register(resolver => appTerminateHelper); /// AppTerminateHelper
 			// The lambda reads Settings at resolve time, so resolving before Load returns null.
 			containerBuilder.Register(resolver => Settings); /// DbcSettings
 			containerBuilder.Register(resolver => engine); /// Engine
