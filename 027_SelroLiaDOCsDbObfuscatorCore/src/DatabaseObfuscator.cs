@@ -199,6 +199,10 @@ namespace SelroLia.DOCs.DbObfuscatorCore
                                             // The table session is committed whatever the outcome
                                             // of truncate or delete. A failure of both is only
                                             // logged, and the table still counts as processed.
+                                            if (servicingSession != session)
+                                            {
+                                                servicingSession.Commit();
+                                            }
                                             session.Commit();
                                             // The increment happens here because the continue
                                             // skips the increment at the end of the try block.
@@ -265,11 +269,12 @@ namespace SelroLia.DOCs.DbObfuscatorCore
                                                     CommonQueryBuilders.PrepareObfuscateFieldsUpdateCommand(DatabaseInfo.Database, reference, rows, updateBuilder, ValuesObfuscator);
                                                     updateBuilder.ExecuteNonQuery();
                                                 }
-                                                catch
+                                                catch (Exception ex)
                                                 {
-                                                    // A row whose prepare or update throws is skipped
-                                                    // without logging. It is not counted in rowsCount
+                                                    // A row whose prepare or update throws is logged
+                                                    // and skipped. It is not counted in rowsCount
                                                     // and cannot trigger a commit.
+                                                    Logger.Error(ex);
                                                     exceptionOccured = true;
                                                 }
 
