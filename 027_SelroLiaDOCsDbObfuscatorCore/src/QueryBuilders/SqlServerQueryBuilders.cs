@@ -84,7 +84,7 @@ namespace SelroLia.DOCs.DbObfuscatorCore.QueryBuilders
         {
             if (!Consts.SupportedParameterTypes.Contains(parameter.ParameterType) || !Consts.ObfuscateFunctions.TryGetValue(parameter.ParameterType, out string obfuscateFunctionName))
             {
-                builder.Append(parameter.FieldName);
+                builder.Append("[" + parameter.FieldName + "]");
                 return;
             }
 
