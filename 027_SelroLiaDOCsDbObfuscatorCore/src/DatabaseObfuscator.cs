@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Runtime.ExceptionServices;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Common.Extensions;
 using SelroLia.DOCs.Data;
@@ -130,6 +131,7 @@ namespace SelroLia.DOCs.DbObfuscatorCore
             using (DatabaseGateway ddoDatabase = CloneDdoDatabaseConnection())
             {
                 int tableIndex = 0;
+                Exception truncateError = null;
                 // Цикл по таблицам/полям
                 foreach (ReferenceInfo reference in ReferencesInfo)
                 {
@@ -193,12 +195,13 @@ namespace SelroLia.DOCs.DbObfuscatorCore
                                                 {
                                                     Logger.Error(logMsg);
                                                     Logger.Error(ex);
+                                                    truncateError = ex;
                                                 }
                                             }
 
                                             // The table session is committed whatever the outcome
-                                            // of truncate or delete. A failure of both is only
-                                            // logged, and the table still counts as processed.
+                                            // of truncate or delete. A failure of both is logged
+                                            // and fails the run once all tables are processed.
                                             if (servicingSession != session)
                                             {
                                                 servicingSession.Commit();
@@ -327,6 +330,10 @@ namespace SelroLia.DOCs.DbObfuscatorCore
                         // failed or were only emptied.
                         ProcessMessageSender.SendActionProgressComplete();
                     }
+                }
+                if (truncateError != null)
+                {
+                    ExceptionDispatchInfo.Capture(truncateError).Throw();
                 }
             }
         }

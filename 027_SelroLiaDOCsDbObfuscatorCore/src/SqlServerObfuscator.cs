@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.ExceptionServices;
 
 using NLog;
 
@@ -72,6 +73,7 @@ namespace SelroLia.DOCs.DbObfuscatorCore
                 // Index counts processed tables for progress; it is not advanced when a table
                 // throws, so progress can stop below the total.
                 var index = 0;
+                Exception truncateError = null;
                 foreach (var reference in ReferencesInfo)
                 {
                     var logMessage = $" '{reference.Caption}' ([{reference.TableName}])";
@@ -89,7 +91,7 @@ namespace SelroLia.DOCs.DbObfuscatorCore
                                     Resources.TruncatePlaceHolder + " " + Resources.LeaveStructure);
                                 // If TRUNCATE fails, for example on a table referenced by a
                                 // foreign key, a DELETE is tried instead; failures of both are
-                                // only logged.
+                                // logged and fail the run once all tables are processed.
                                 var result = false;
                                 try
                                 {
@@ -111,6 +113,7 @@ namespace SelroLia.DOCs.DbObfuscatorCore
                                     catch (Exception ex)
                                     {
                                         Logger.Error(ex);
+                                        truncateError = ex;
                                     }
                                 }
                                 // Commits even when both statements failed, so the session is
@@ -141,6 +144,10 @@ namespace SelroLia.DOCs.DbObfuscatorCore
                         // Runs for every table, including the truncate path left by continue.
                         ProcessMessageSender.SendActionProgressComplete();
                     }
+                }
+                if (truncateError != null)
+                {
+                    ExceptionDispatchInfo.Capture(truncateError).Throw();
                 }
             }
         }
