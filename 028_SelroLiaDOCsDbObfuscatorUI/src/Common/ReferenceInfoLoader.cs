@@ -107,6 +107,11 @@ namespace SelroLia.DOCs.DbObfuscatorUI.Common
 					{
 						reference.IsChecked = false;
 						reference.IsTruncate = false;
+
+						if (isRoot)
+						{
+							root.Add(reference);
+						}
 					}
 					else
 					{
