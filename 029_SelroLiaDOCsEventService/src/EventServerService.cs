@@ -281,7 +281,7 @@ namespace SelroLia.DOCs.EventService
                         {
                         // The task still has no recorded exception here, so it is cancelled
                         // through the token.
-                        if (connectTask.Exception == null)
+                        if (connectTask != null && connectTask.Exception == null)
                            {
                            tokenSource.Cancel(false);
                            connectTask.RunSynchronously();
