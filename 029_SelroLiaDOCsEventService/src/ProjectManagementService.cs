@@ -122,7 +122,7 @@ namespace SelroLia.DOCs.EventService
 				// and the projects themselves are appended.
 				var projects = pmReference.Find( filter ).OfType<Project>().Where( p => p.Parent == null );
 				var allProjectElements = pmReference.RecursiveLoad( projects, RelationLoadSettings.RecursiveLoadDirection.Backward );
-				allProjectElements.AddRange( projects );
+				allProjectElements.InsertRange( 0, projects );
 
 				// Зависимости задач активных проектов.
 				IEnumerable<IDependency> taskDependencies = GetElementDependencies( dpReference, allProjectElements.Select( x => x.Guid ) );
@@ -172,15 +172,15 @@ namespace SelroLia.DOCs.EventService
 					return x.Level - y.Level;
 				} );
 
+				lock ( _syncLock )
+				{
+					// The queue is replaced whole, not merged: elements left from the previous
+					// pass are dropped, and the new list is rebuilt from current state each
+					// time.
+					_queue = new Queue<ProjectElement>( tree.Select( e => e.Element ) );
+				}
 				if ( tree.Count > 0 )
 				{
-					lock ( _syncLock )
-					{
-						// The queue is replaced whole, not merged: elements left from the previous
-						// pass are dropped, and the new list is rebuilt from current state each
-						// time.
-						_queue = new Queue<ProjectElement>( tree.Select( e => e.Element ) );
-					}
 					_actionWaitEvent.Set();
 				}
 			}
