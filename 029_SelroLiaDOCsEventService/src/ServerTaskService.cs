@@ -286,6 +286,7 @@ namespace SelroLia.DOCs.EventService
                 // DateTime.MaxValue means no further run; such items leave the item map as well.
                 if (item.ExecuteTime == DateTime.MaxValue || !task.Enabled)
                 {
+                    RemoveItemInQueue(item);
                     _items.TryRemove(id, out _);
                     return null;
                 }
@@ -457,7 +458,10 @@ namespace SelroLia.DOCs.EventService
         private void ExecuteActionThread(object state)
         {
             if (_stopped)
+            {
+                Interlocked.Decrement(ref _executeCount);
                 return;
+            }
 
             ServerTask task = ((TaskItem)state).Task;
             DateTime now = DateTime.Now;
