@@ -9,16 +9,18 @@ namespace SelroLia.DOCs.EventService.Services
     internal sealed class ServerExchangeServerImpl : ServerExchangeServer
     {
         /// <summary>
-        /// Set on the first IsConnecting call; until then task results are not sent back.
+        /// Set on the first IsConnecting call with a valid token; until then task results are not sent back.
         /// </summary>
         internal static ServerExchangeServer Server { get; private set; }
 
         public override ValueTask<bool> IsConnecting(string token, ServerCallContext context)
         {
-            // Stored before the token check, so even a call with a wrong token replaces the
-            // instance.
-            Server = this;
-            return new ValueTask<bool>(ServerExchangeToken.Get() == token);
+            // Stored only after the token check, so a call with a wrong token leaves the
+            // instance as it is.
+            var valid = ServerExchangeToken.Get() == token;
+            if (valid)
+                Server = this;
+            return new ValueTask<bool>(valid);
         }
 
         public override ValueTask<bool> GetUseTransactions(ServerCallContext context)
