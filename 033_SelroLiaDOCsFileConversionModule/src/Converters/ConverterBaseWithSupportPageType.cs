@@ -36,36 +36,41 @@ namespace SelroLia.DOCs.FileConversionModule.SelroLiaCad.Converters
             var document = _cadDocumentProvider.GetDocument(convertibleFile, false, true)
                 ?? throw new InvalidOperationException("Error opening file " + convertibleFile);
 
-            // Export settings are taken before regeneration, from the document as it was opened
-            // read-only.
-            var exportTo = GetExportTo(document, _parametersReader);
-            if (Regenerate)
+            try
             {
-                document.Regenerate(GetRegenerateOptions());
-            }
-            var result = new List<string>();
-            fileName = CreateName(convertibleFile, fileName);
-            var savePath = Path.Combine(saveFolder, fileName + "." + format);
-            var oneFileParameter = GetSaveAllInOnePageParameter(_parametersReader);
-            var pageName = GetPageNameParameter();
-            // With no page-type flag set, the set is empty and nothing is exported.
-            var selectedPages = GetSelectedPageTypes(_parametersReader);
-            if (oneFileParameter)
-            {
-                // An empty result list, not an error, when no page matches.
-                if (SaveAllInOneFile(document, selectedPages, exportTo, savePath, pageName))
+                // Export settings are taken before regeneration, from the document as it was opened
+                // read-only.
+                var exportTo = GetExportTo(document, _parametersReader);
+                if (Regenerate)
                 {
-                    result.Add(savePath);
+                    document.Regenerate(GetRegenerateOptions());
                 }
+                var result = new List<string>();
+                fileName = CreateName(convertibleFile, fileName);
+                var savePath = Path.Combine(saveFolder, fileName + "." + format);
+                var oneFileParameter = GetSaveAllInOnePageParameter(_parametersReader);
+                var pageName = GetPageNameParameter();
+                // With no page-type flag set, the set is empty and nothing is exported.
+                var selectedPages = GetSelectedPageTypes(_parametersReader);
+                if (oneFileParameter)
+                {
+                    // An empty result list, not an error, when no page matches.
+                    if (SaveAllInOneFile(document, selectedPages, exportTo, savePath, pageName))
+                    {
+                        result.Add(savePath);
+                    }
+                }
+                else
+                {
+                    result.AddRange(SaveAllInSeparateFiles(document, selectedPages, exportTo, savePath, pageName));
+                }
+                return result;
             }
-            else
+            finally
             {
-                result.AddRange(SaveAllInSeparateFiles(document, selectedPages, exportTo, savePath, pageName));
+                // The document is closed on both the normal path and when an exception is thrown.
+                _cadDocumentProvider.DocumentClose(document);
             }
-            // Not reached when an exception is thrown earlier; the document is closed here only on
-            // the normal path.
-            _cadDocumentProvider.DocumentClose(document);
-            return result;
         }
 
         private string GetPageNameParameter()
@@ -147,9 +152,7 @@ namespace SelroLia.DOCs.FileConversionModule.SelroLiaCad.Converters
             SetExportPages(export, pages);
             if (!export.Export(savePath))
             {
-                // Closes the document before throwing, because Convert's own close is skipped on
-                // an exception.
-                _cadDocumentProvider.DocumentClose(document);
+                // Convert closes the document when this exception propagates.
                 throw new InvalidOperationException("Ошибка при экспорте файла");
             }
 
@@ -180,7 +183,6 @@ namespace SelroLia.DOCs.FileConversionModule.SelroLiaCad.Converters
                         SetExportPages(export, pages);
                         if (!export.Export(newSavePath))
                         {
-                            _cadDocumentProvider.DocumentClose(document);
                             throw new InvalidOperationException("Ошибка при экспорте файла");
                         }
                         // Clears the page selection so the reused exporter does not keep the last

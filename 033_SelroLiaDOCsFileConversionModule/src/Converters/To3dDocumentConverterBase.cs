@@ -37,27 +37,31 @@ namespace SelroLia.DOCs.FileConversionModule.SelroLiaCad.Converters
             var document = _cadDocumentProvider.GetDocument(convertibleFile, false, true)
                 ?? throw new InvalidOperationException("Error opening file " + convertibleFile);
             
-            fileName = CreateName(convertibleFile, fileName) + "." + format;
-            var savePath = Path.Combine(saveFolder, fileName);
-            // Fails early for documents with no bodies, before any regeneration or export.
-            if (document.Bodies.Count == 0)
+            try
+            {
+                fileName = CreateName(convertibleFile, fileName) + "." + format;
+                var savePath = Path.Combine(saveFolder, fileName);
+                // Fails early for documents with no bodies, before any regeneration or export.
+                if (document.Bodies.Count == 0)
+                {
+                    throw new InvalidOperationException("Ошибка при экспорте - нет тел");
+                }
+                if (Regenerate)
+                {
+                    RegenerateOptions regenerateOptions = GetRegenerateOptions();
+                    document.Regenerate(regenerateOptions);
+                }
+                var exportTo = GetExportTo(document);
+                if (!exportTo.Export(savePath))
+                {
+                    throw new InvalidOperationException("Ошибка при экспорте файла");
+                }
+                return new [] { savePath };
+            }
+            finally
             {
                 _cadDocumentProvider.DocumentClose(document);
-                throw new InvalidOperationException("Ошибка при экспорте - нет тел");
             }
-            if (Regenerate)
-            {
-                RegenerateOptions regenerateOptions = GetRegenerateOptions();
-                document.Regenerate(regenerateOptions);
-            }
-            var exportTo = GetExportTo(document);
-            if (!exportTo.Export(savePath))
-            {
-                _cadDocumentProvider.DocumentClose(document);
-                throw new InvalidOperationException("Ошибка при экспорте файла");
-            }
-            _cadDocumentProvider.DocumentClose(document);
-            return new [] { savePath };
         }
 
         protected abstract ExportTo3dCommon GetSpecificExportTo(Document document);

@@ -35,31 +35,36 @@ namespace SelroLia.DOCs.FileConversionModule.SelroLiaCad.Converters
             var document = _cadDocumentProvider.GetDocument(convertibleFile, false, true)
                 ?? throw new InvalidOperationException("Error opening file " + convertibleFile);
             
-            var exportTo = new ExportToPDF3D(document)
+            try
             {
-                Material = _parametersReader.GetBoolSetting(_exportingMaterials),
-                Texture = _parametersReader.GetInt32Setting(_textureView) != 0,
-                Layers = _parametersReader.GetBoolSetting(_createLayers),
-                Attributes = _parametersReader.GetBoolSetting(_exportingAttributes),
-                Edges = _parametersReader.GetBoolSetting(_exportingModelEdges)
-            };
-            fileName = CreateName(convertibleFile, fileName);
-            // Takes the first three characters of the format: "pdf(3d)" gives a ".pdf" file.
-            var savePath = Path.Combine(saveFolder, fileName + "." + format.Substring(0, 3));
-            // Regeneration runs after the exporter is built, so the export sees the regenerated
-            // model.
-            if (Regenerate)
-            {
-                RegenerateOptions regenerateOptions = GetRegenerateOptions();
-                document.Regenerate(regenerateOptions);
+                var exportTo = new ExportToPDF3D(document)
+                {
+                    Material = _parametersReader.GetBoolSetting(_exportingMaterials),
+                    Texture = _parametersReader.GetInt32Setting(_textureView) != 0,
+                    Layers = _parametersReader.GetBoolSetting(_createLayers),
+                    Attributes = _parametersReader.GetBoolSetting(_exportingAttributes),
+                    Edges = _parametersReader.GetBoolSetting(_exportingModelEdges)
+                };
+                fileName = CreateName(convertibleFile, fileName);
+                // Takes the first three characters of the format: "pdf(3d)" gives a ".pdf" file.
+                var savePath = Path.Combine(saveFolder, fileName + "." + format.Substring(0, 3));
+                // Regeneration runs after the exporter is built, so the export sees the regenerated
+                // model.
+                if (Regenerate)
+                {
+                    RegenerateOptions regenerateOptions = GetRegenerateOptions();
+                    document.Regenerate(regenerateOptions);
+                }
+                if (!exportTo.Export(savePath))
+                {
+                    throw new InvalidOperationException("Ошибка при экспорте файла");
+                }
+                return new [] { savePath };
             }
-            if (!exportTo.Export(savePath))
+            finally
             {
                 _cadDocumentProvider.DocumentClose(document);
-                throw new InvalidOperationException("Ошибка при экспорте файла");
             }
-            _cadDocumentProvider.DocumentClose(document);
-            return new [] { savePath };
         }
     }
 }

@@ -30,20 +30,25 @@ namespace SelroLia.DOCs.FileConversionModule.SelroLiaCad.Converters
             var document = _cadDocumentProvider.GetDocument(convertibleFile, false, true)
                 ?? throw new InvalidOperationException("Error opening file " + convertibleFile);
 
-            fileName = CreateName(convertibleFile, fileName);
-            var savePath = Path.Combine(saveFolder, fileName + "." + format);
-            if (Regenerate)
+            try
             {
-                document.Regenerate(GetRegenerateOptions());
+                fileName = CreateName(convertibleFile, fileName);
+                var savePath = Path.Combine(saveFolder, fileName + "." + format);
+                if (Regenerate)
+                {
+                    document.Regenerate(GetRegenerateOptions());
+                }
+                var exportTo = new ExportToGRB(document);
+                if (!exportTo.Export(savePath))
+                {
+                    throw new InvalidOperationException("Ошибка при экспорте файла");
+                }
+                return new[] { savePath };
             }
-            var exportTo = new ExportToGRB(document);
-            if (!exportTo.Export(savePath))
+            finally
             {
                 _cadDocumentProvider.DocumentClose(document);
-                throw new InvalidOperationException("Ошибка при экспорте файла");
             }
-            _cadDocumentProvider.DocumentClose(document);
-            return new[] { savePath };
         }
     }
 }
