@@ -33,14 +33,21 @@ namespace SelroLia.DOCs.FileConversionModule.SelroLiaCad.Converters.Importers
 
             if (!import.Import(convertibleFile))
             {
+                prototype.Close();
                 throw new InvalidOperationException($"Error opening {convertibleFile}");
             }
 
             fileName = CreateName(convertibleFile, fileName);
             var savePath = Path.Combine(saveFolder, fileName + "." + format);
 
-            prototype.SaveAs(savePath);
-            prototype.Close();
+            try
+            {
+                prototype.SaveAs(savePath);
+            }
+            finally
+            {
+                prototype.Close();
+            }
 
             return new[]
             {

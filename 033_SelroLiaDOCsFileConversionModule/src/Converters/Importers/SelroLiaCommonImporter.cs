@@ -89,10 +89,11 @@ namespace SelroLia.DOCs.FileConversionModule.SelroLiaCad.Converters.Importers
 
             Initialize(import);
 
-            // Import returns false rather than throwing on failure; the prototype document is left
-            // open when this exception is raised.
+            // Import returns false rather than throwing on failure; the prototype document is closed
+            // before this exception is raised.
             if (!import.Import(convertibleFile))
             {
+                prototype.Close();
                 throw new InvalidOperationException($"Error opening {convertibleFile}");
             }
 
@@ -103,8 +104,14 @@ namespace SelroLia.DOCs.FileConversionModule.SelroLiaCad.Converters.Importers
             // up in the saved file.
             EnableUpdateGeometryOrSeparateDocument(prototype);
 
-            prototype.SaveAs(savePath);
-            prototype.Close();
+            try
+            {
+                prototype.SaveAs(savePath);
+            }
+            finally
+            {
+                prototype.Close();
+            }
 
             // Always exactly one path is returned; splitting into separate bodies does not produce
             // extra files.
