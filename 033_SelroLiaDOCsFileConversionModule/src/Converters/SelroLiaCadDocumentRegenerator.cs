@@ -49,7 +49,10 @@ namespace SelroLia.DOCs.FileConversionModule.SelroLiaCad.Converters
                 };
                 document.Regenerate(regenerateOptions);
             }
-            // No EndChanges or save is called on the document before it is closed.
+            // The change block is ended before the document is closed; a regenerated document is saved.
+            document.EndChanges();
+            if (regenerate)
+                document.Save();
             _cadDocumentProvider.DocumentClose(document);
             return new [] { convertibleFile };
         }
