@@ -59,7 +59,21 @@ namespace SelroLia.DOCs.FileConversionModule.SelroLiaCadBase
 			// from the installation folder during InitSession.
 			AppDomain.CurrentDomain.AssemblyResolve += AssemblyResolve;
 
-			if (!InitializeSelroLiaCADAPI(registryKeyName))
+			bool started = false;
+			try
+			{
+				started = InitializeSelroLiaCADAPI(registryKeyName);
+			}
+			finally
+			{
+				if (!started)
+				{
+					AppDomain.CurrentDomain.AssemblyResolve -= AssemblyResolve;
+					_folders.Clear();
+					_initialized = false;
+				}
+			}
+			if (!started)
 				throw new InvalidOperationException("Failed initialize SelroLiaCAD API");
 		}
 
