@@ -256,13 +256,20 @@ namespace SelroLia.DOCs.FileConversionService.Services.ConversionModules
 
         private Process GetProcess(string modulePath, FileConversionModuleReferenceObject conversionModuleReferenceObject)
         {
-            if (_workerProcesses.TryGetValue(modulePath, out var process) && !process.HasExited)
-                return process;
+            Process process;
+            lock (_lock)
+            {
+                if (_workerProcesses.TryGetValue(modulePath, out process) && !process.HasExited)
+                    return process;
+            }
 
             //// Запуск нового процесса Worker
             process = CreateProcess();
             InitializeWorker(process, modulePath, conversionModuleReferenceObject);
-            _workerProcesses.Add(modulePath, process);
+            lock (_lock)
+            {
+                _workerProcesses[modulePath] = process;
+            }
             // Raising this event depends on EnableRaisingEvents being set in CreateProcess. The
             // handler drops the entry, so the next call starts a new worker.
             process.Exited += (sender, _) =>
@@ -270,7 +277,10 @@ namespace SelroLia.DOCs.FileConversionService.Services.ConversionModules
                 // Обработка завершения процесса
                 lock (_lock)
                 {
-                    _workerProcesses.Remove(modulePath);
+                    if (_workerProcesses.TryGetValue(modulePath, out var current) && ReferenceEquals(current, sender))
+                    {
+                        _workerProcesses.Remove(modulePath);
+                    }
                 }
             };
             return process;
