@@ -236,7 +236,7 @@ namespace SelroLia.DOCs.FilePreview.Provider
                 lock (_syncRoot)
                 {
                     var filePreview = _controls.FirstOrDefault(item => item.id == id);
-                    if (filePreview != null)
+                    if (filePreview?.control != null)
                         filePreview.control.Bounds = new System.Drawing.Rectangle(0, 0, width, height);
                 }
             });
@@ -389,14 +389,18 @@ namespace SelroLia.DOCs.FilePreview.Provider
 
         public override ValueTask CloseFilePreviews(string file, ServerCallContext context)
         {
-            IList<ControlItem> filePreviews = _controls.Where(o => o.filePath.Equals(file)).ToList();
-            foreach (ControlItem filePreview in filePreviews)
+            return SendViaSyncContext(() =>
             {
-                DestroyControl(filePreview.control);
-                _controls.Remove(filePreview);
-            }
-
-            return new ValueTask();
+                lock (_syncRoot)
+                {
+                    IList<ControlItem> filePreviews = _controls.Where(o => o.filePath.Equals(file)).ToList();
+                    foreach (ControlItem filePreview in filePreviews)
+                    {
+                        DestroyControl(filePreview.control);
+                        _controls.Remove(filePreview);
+                    }
+                }
+            });
         }
 
         public override ValueTask<bool> IsDocumentChanged(int id, ServerCallContext context)
