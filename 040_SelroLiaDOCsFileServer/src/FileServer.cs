@@ -243,16 +243,29 @@ namespace SelroLia.DOCs.FileServer
 
 							if (checksum != properties.ContentChecksum)
 							{
+								FileServerService.Checksums.AddChecksum(message.Id, message.Version, message.Storage, checksum);
 								result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.FileCorrupted);
 								return result;
 							}
 						}
 
-						// The cache is updated only after all checks pass.
+						// After all checks pass the cache holds the verified checksum.
 						FileServerService.Checksums.AddChecksum(message.Id, message.Version, message.Storage, checksum);
 					}
 					else
 					{
+						uint actual = hashAlgorithm.Value;
+						if (message.Properties is FileContainerProperties)
+						{
+							try
+							{
+								actual = GZipHelper.ReadContentChecksum(path);
+							}
+							catch (Exception)
+							{
+							}
+						}
+						FileServerService.Checksums.AddChecksum(message.Id, message.Version, message.Storage, actual);
 						result.Error = RequestResultErrorBuilder.Build(RequestErrorCode.FileCorrupted);
 					}
 				}

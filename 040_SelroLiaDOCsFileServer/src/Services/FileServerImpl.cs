@@ -173,6 +173,7 @@ namespace SelroLia.DOCs.FileServer.Services
 
                     if (checksum != containerProperties.ContentChecksum)
                     {
+                        FileServerService.Checksums.AddChecksum(fileId, fileVersion, storage, checksum);
                         return RequestResultErrorBuilder.Build(RequestErrorCode.UploadError);
                     }
                 }
@@ -181,6 +182,18 @@ namespace SelroLia.DOCs.FileServer.Services
             }
             else
             {
+                uint actual = adler.Value;
+                if (properties is FileContainerProperties)
+                {
+                    try
+                    {
+                        actual = GZipHelper.ReadContentChecksum(path);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+                FileServerService.Checksums.AddChecksum(fileId, fileVersion, storage, actual);
                 return RequestResultErrorBuilder.Build(RequestErrorCode.UploadError);
             }
 
