@@ -279,7 +279,8 @@ namespace SelroLia.DOCs.FileServerClient
             // same file in the same view, across processes, is serialised.
             using (var mutex = new Mutex(false, String.Format("SelroLiaDOCsFileLock_{0}_{1}", Callback.ClientViewId, parameters.FileId)))
             {
-                mutex.WaitOne(GetTimeout());
+                if (!mutex.WaitOne(GetTimeout()))
+                    throw new TimeoutException();
                 try
                 {
                     return DownloadFileAsStream(parameters);
@@ -321,7 +322,8 @@ namespace SelroLia.DOCs.FileServerClient
             // not collide with single-file locks, and an empty list throws at parameters[0].
             using (var mutex = new Mutex(false, string.Format("SelroLiaDOCsFileLock_{0}_{1}_m", Callback.ClientViewId, parameters[0].FileId)))
             {
-                mutex.WaitOne(GetTimeout());
+                if (!mutex.WaitOne(GetTimeout()))
+                    throw new TimeoutException();
                 try
                 {
                     return DownloadFilesAsStream(parameters);
@@ -362,7 +364,8 @@ namespace SelroLia.DOCs.FileServerClient
             // An empty list throws here.
             using (var mutex = new Mutex(false, string.Format("SelroLiaDOCsFileLock_{0}_{1}_m", Callback.ClientViewId, parameters[0].FileKey)))
             {
-                mutex.WaitOne(GetTimeout());
+                if (!mutex.WaitOne(GetTimeout()))
+                    throw new TimeoutException();
                 try
                 {
                     return DownloadFilesByKeysAsStream(parameters);
@@ -405,7 +408,8 @@ namespace SelroLia.DOCs.FileServerClient
             // This is locked per file key, separately from id-based locks.
             using (var mutex = new Mutex(false, String.Format("SelroLiaDOCsFileLock_{0}_{1}", Callback.ClientViewId, fileKey)))
             {
-                mutex.WaitOne(GetTimeout());
+                if (!mutex.WaitOne(GetTimeout()))
+                    throw new TimeoutException();
                 try
                 {
                     var serverVersion = GetServerFileByKeyProperties(fileKey, storage);
@@ -456,7 +460,8 @@ namespace SelroLia.DOCs.FileServerClient
         {
             using (var mutex = new Mutex(false, String.Format("SelroLiaDOCsFileLock_{0}_{1}", Callback.ClientViewId, fileId)))
             {
-                mutex.WaitOne(GetTimeout());
+                if (!mutex.WaitOne(GetTimeout()))
+                    throw new TimeoutException();
                 string workingPath = fileName;
                 try
                 {
@@ -671,7 +676,8 @@ namespace SelroLia.DOCs.FileServerClient
         {
             using (var mutex = new Mutex(false, string.Format("SelroLiaDOCsFileLock_{0}_{1}", Callback.ClientViewId, fileContainerId)))
             {
-                mutex.WaitOne(GetTimeout());
+                if (!mutex.WaitOne(GetTimeout()))
+                    throw new TimeoutException();
                 var workingPath = fileContainerName;
                 // A non-empty file name part means the name has no trailing separator. One is
                 // added so the result denotes a directory.
@@ -887,7 +893,8 @@ namespace SelroLia.DOCs.FileServerClient
         {
             using (var mutex = new Mutex(false, String.Format("SelroLiaDOCsFileLock_{0}_{1}", Callback.ClientViewId, fileId)))
             {
-                mutex.WaitOne(GetTimeout());
+                if (!mutex.WaitOne(GetTimeout()))
+                    throw new TimeoutException();
                 string workingPath;
                 try
                 {
@@ -959,7 +966,8 @@ namespace SelroLia.DOCs.FileServerClient
         {
             using (var mutex = new Mutex(false, String.Format("SelroLiaDOCsFileLock_{0}_{1}", Callback.ClientViewId, fileId)))
             {
-                mutex.WaitOne(GetTimeout());
+                if (!mutex.WaitOne(GetTimeout()))
+                    throw new TimeoutException();
                 try
                 {
                     string workingPath = MakePath(Callback.WorkingFolder, fileName, false);
@@ -1057,7 +1065,8 @@ namespace SelroLia.DOCs.FileServerClient
         {
             using (var mutex = new Mutex(false, String.Format("SelroLiaDOCsFileLock_{0}_{1}", Callback.ClientViewId, fileId)))
             {
-                mutex.WaitOne(GetTimeout());
+                if (!mutex.WaitOne(GetTimeout()))
+                    throw new TimeoutException();
                 try
                 {
                     // The stream is uploaded with empty FileProperties. A cached checkout uploads
@@ -1123,7 +1132,8 @@ namespace SelroLia.DOCs.FileServerClient
         {
             using (var mutex = new Mutex(false, String.Format("SelroLiaDOCsFileLock_{0}_{1}_m", Callback.ClientViewId, parameters[0].FileId)))
             {
-                mutex.WaitOne(GetTimeout());
+                if (!mutex.WaitOne(GetTimeout()))
+                    throw new TimeoutException();
                 try
                 {
                     // The list is walked backwards so that RemoveAt does not shift entries not yet
@@ -1207,7 +1217,8 @@ namespace SelroLia.DOCs.FileServerClient
             // Duplication is locked per file id, like check-in.
             using (var mutex = new Mutex(false, String.Format("SelroLiaDOCsFileLock_{0}_{1}", Callback.ClientViewId, fileId)))
             {
-                mutex.WaitOne(GetTimeout());
+                if (!mutex.WaitOne(GetTimeout()))
+                    throw new TimeoutException();
                 try
                 {
                     // When the callback refuses duplication, the same exception as a failed upload
@@ -1344,7 +1355,8 @@ namespace SelroLia.DOCs.FileServerClient
             // The inner call takes the same named mutex again, which the owning thread may do.
             using (var mutex = new Mutex(false, String.Format("SelroLiaDOCsFileLock_{0}_{1}", Callback.ClientViewId, fileContainerId)))
             {
-                mutex.WaitOne(GetTimeout());
+                if (!mutex.WaitOne(GetTimeout()))
+                    throw new TimeoutException();
                 string workingPath;
                 try
                 {
@@ -1422,7 +1434,8 @@ namespace SelroLia.DOCs.FileServerClient
             // The container check-in is locked per container id.
             using (var mutex = new Mutex(false, String.Format("SelroLiaDOCsFileLock_{0}_{1}", Callback.ClientViewId, fileContainerId)))
             {
-                mutex.WaitOne(GetTimeout());
+                if (!mutex.WaitOne(GetTimeout()))
+                    throw new TimeoutException();
                 // This stays null until compression starts, which marks whether there is a file to
                 // delete.
                 string tempPath = null;
@@ -1549,7 +1562,8 @@ namespace SelroLia.DOCs.FileServerClient
             // Nothing is checked locally; the path goes to the transport as given.
             using (var mutex = new Mutex(false, String.Format("SelroLiaDOCsFileLock_{0}_{1}", Callback.ClientViewId, fileKey)))
             {
-                mutex.WaitOne(GetTimeout());
+                if (!mutex.WaitOne(GetTimeout()))
+                    throw new TimeoutException();
                 try
                 {
                     if (!UploadFileByKeyInternal(uploadFilePath, storage, fileKey))
@@ -1577,7 +1591,8 @@ namespace SelroLia.DOCs.FileServerClient
             // The lock is per file key, matching the synchronous upload.
             using (var mutex = new Mutex(false, String.Format("SelroLiaDOCsFileLock_{0}_{1}", Callback.ClientViewId, fileKey)))
             {
-                mutex.WaitOne(GetTimeout());
+                if (!mutex.WaitOne(GetTimeout()))
+                    throw new TimeoutException();
                 try
                 {
                     // The path goes through MakePath, so a relative name must stay inside the
@@ -1590,7 +1605,8 @@ namespace SelroLia.DOCs.FileServerClient
                         throw new FileNotFoundException(Messages.UnableToSaveFile, workingPath);
                     }
 
-                    if (!await UploadFileByKeyInternalAsync(workingPath, storage, fileKey, token).ConfigureAwait(false))
+                    // The upload is completed on this thread, so the mutex is released by its owner.
+                    if (!Task.Run(() => UploadFileByKeyInternalAsync(workingPath, storage, fileKey, token).AsTask()).GetAwaiter().GetResult())
                     {
                         throw new FileUploadErrorException();
                     }
@@ -1831,7 +1847,7 @@ namespace SelroLia.DOCs.FileServerClient
         /// <summary>
         /// A rooted fileName is returned as a long path as it stands and never goes through the
         /// containment check. An empty fileName yields the folder itself. A relative fileName is
-        /// joined to Callback.WorkingFolder and must resolve inside it, so names such as "..\x"
+        /// joined to folder and must resolve inside it, so names such as "..\x"
         /// throw ArgumentException.
         /// </summary>
         private string MakePath(string folder, string fileName, bool createDirectory)
@@ -1839,10 +1855,12 @@ namespace SelroLia.DOCs.FileServerClient
             if (Path.IsPathRooted(fileName))
                 return PathHelper.GetLongPath(fileName);
 
-            // For a non-empty name the base is always Callback.WorkingFolder, and the folder
-            // argument is returned only for an empty name.
-            var tempPath = string.IsNullOrEmpty(fileName) ? folder : Path.Combine(Callback.WorkingFolder, fileName);
-            if (!string.IsNullOrEmpty(fileName) && !IsInsideFolder(Callback.WorkingFolder, tempPath))
+            // A non-empty name is joined to the folder argument (the working folder when it is
+            // unset, as ActualFolder is outside web-server mode), and the folder itself is
+            // returned for an empty name.
+            var baseFolder = folder ?? Callback.WorkingFolder;
+            var tempPath = string.IsNullOrEmpty(fileName) ? folder : Path.Combine(baseFolder, fileName);
+            if (!string.IsNullOrEmpty(fileName) && !IsInsideFolder(baseFolder, tempPath))
                 throw new ArgumentException("FilePath: '" + tempPath + "'", nameof(fileName));
             // Only rooted results are converted to long-path form.
             if (Path.IsPathRooted(tempPath))
