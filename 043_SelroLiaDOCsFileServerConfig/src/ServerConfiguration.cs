@@ -150,8 +150,8 @@ namespace SelroLia.DOCs.FileServerConfig
                 if (storagesKey == null)
                 {
                     // Returning here skips the count check at the end of the method. Clear has
-                    // already emptied Storages, so a registry key with no "Storages" subkey loads
-                    // with no storage at all rather than with the default one.
+                    // already emptied Storages, so the default storage is added before returning.
+                    AddDefaultStorage();
                     return;
                 }
 
