@@ -185,7 +185,7 @@ namespace SelroLia.DOCs.FullTextSearch.Domain.Services.Objects
 								 reader.GetInt32(1),
 								 ReadParameters(reader, 4, _parameters),
 								 reader.GetInt32(2) == 1 ,
-								 reader.GetInt32(3));
+								 reader.IsDBNull(3) ? 0 : reader.GetInt32(3));
 		}
 
 		private IReadOnlyCollection<ObjectParameter> ReadParameters(DbDataReader reader, int ordinal, IList<ParameterInfo> parameterInfoCollection)
