@@ -59,10 +59,10 @@ namespace SelroLia.DOCs.FullTextSearch.Domain.Services.Objects
             var result = new List<ObjectParameter>();
             foreach (var parameterDefinition in indexingParameters)
             {
-                // A field with no stored value leaves Find returning null, and reading Value from
-                // it then throws.
+                // A field with no stored value takes its default, as when the record has no values at all.
                 var parameterValue = record.Parameters.Find(t => t.ParameterId == parameterDefinition.Key.Id);
-                result.Add(new ObjectParameter(parameterDefinition, parameterValue.Value));
+                result.Add(new ObjectParameter(parameterDefinition,
+                    parameterValue != null ? parameterValue.Value : GetDefaultValue(parameterDefinition)));
             }
 
             return result;
