@@ -40,9 +40,9 @@ namespace SelroLia.DOCs.FullTextSearch.Domain.Services.Objects
 
         public ParameterGroup GetById(int groupId)
         {
-            // Negative ids are treated as their absolute value, so -5 and 5 load the same group;
-            // the error message still shows the id as given.
-            var actualGroupId = Math.Abs(groupId);
+            // The id is used as given, so a negative id finds no group;
+            // the error message shows the id as given.
+            var actualGroupId = groupId;
             return _parameterGroupsGateway.GetParameterGroup(actualGroupId, true, true, true) ?? throw new ParameterGroupNotFoundException(string.Format(Texts.GroupNotFoundFormat, groupId));
         }
     }
