@@ -25,9 +25,8 @@ namespace SelroLia.DOCs.FullTextSearch.Infastructure.Elasticsearch.Caching
 
         public IReadOnlyCollection<ObjectVersion> SearchFiles(SearchQuery query)
         {
-            // File and object searches share one cache and the same key shape, so equal queries
-            // can return each other's results.
-            return MemoryCacheSingleton<IReadOnlyCollection<ObjectVersion>>.Instance.GetOrCreate(CreateKey(query), () =>
+            // File and object searches share one cache, so each kind prefixes its keys.
+            return MemoryCacheSingleton<IReadOnlyCollection<ObjectVersion>>.Instance.GetOrCreate("files:" + CreateKey(query), () =>
             {
                 var results = _service.SearchFiles(query);
                 return CreateItem(results);
@@ -36,7 +35,7 @@ namespace SelroLia.DOCs.FullTextSearch.Infastructure.Elasticsearch.Caching
 
         public IReadOnlyCollection<ObjectVersion> SearchObjects(SearchQuery query, ParameterGroupId parameterGroupId)
         {
-            return MemoryCacheSingleton<IReadOnlyCollection<ObjectVersion>>.Instance.GetOrCreate(CreateKey(query), () =>
+            return MemoryCacheSingleton<IReadOnlyCollection<ObjectVersion>>.Instance.GetOrCreate($"objects:{parameterGroupId}:" + CreateKey(query), () =>
             {
                 var results = _service.SearchObjects(query, parameterGroupId);
                 return CreateItem(results);
@@ -45,8 +44,7 @@ namespace SelroLia.DOCs.FullTextSearch.Infastructure.Elasticsearch.Caching
 
         private string CreateKey(SearchQuery query)
         {
-            // The key ignores the parameter group, so different groups with the same query share
-            // an entry.
+            // The key covers the query only; object searches add the parameter group themselves.
             return $"{query.FieldName}:{query.Text.GetType().Name}:{query.Text.Value ?? string.Empty}";
         }
 
