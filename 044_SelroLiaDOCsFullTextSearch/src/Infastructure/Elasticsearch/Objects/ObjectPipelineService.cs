@@ -33,7 +33,9 @@ namespace SelroLia.DOCs.FullTextSearch.Infastructure.Elasticsearch.Objects
                     Description = "Extract plain text from formatted",
                     Processors = CreateProcessors(pipelineSettings)
                 };
-                client.Ingest.PutPipeline(request);
+                var response = client.Ingest.PutPipeline(request);
+                if (!response.IsValid)
+                    throw new InvalidOperationException(response.DebugInformation, response.OriginalException);
             });
         }
 
