@@ -39,6 +39,8 @@ namespace SelroLia.DOCs.FullTextSearch.Infastructure.Elasticsearch.Searching
 
             int pageIndex = 0;
             var firstPageResponse = ReadPage(indexName, searchQuery, pageIndex, client);
+            if (!firstPageResponse.IsValid)
+                throw new InvalidOperationException(firstPageResponse.DebugInformation, firstPageResponse.OriginalException);
 
             // The first page is thrown away when the total is inexact or above the window, and the
             // next handler runs the query again from the start.
@@ -46,11 +48,13 @@ namespace SelroLia.DOCs.FullTextSearch.Infastructure.Elasticsearch.Searching
             {
                 result.AddRange(GetObjectVersions(firstPageResponse));
                 pageIndex++;
-                // Paging stops at the first invalid response, so a failed page gives a partial
-                // result with no exception.
+                // An invalid response on any page raises an exception instead of returning a
+                // partial result.
                 for (var response = firstPageResponse; CanReadNextPage(response, pageIndex); pageIndex++)
                 {
                     response = ReadPage(indexName, searchQuery, pageIndex, client);
+                    if (!response.IsValid)
+                        throw new InvalidOperationException(response.DebugInformation, response.OriginalException);
                     result.AddRange(GetObjectVersions(response));
                 }
                 return result;
