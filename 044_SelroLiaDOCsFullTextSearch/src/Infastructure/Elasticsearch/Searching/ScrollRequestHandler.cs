@@ -46,14 +46,13 @@ namespace SelroLia.DOCs.FullTextSearch.Infastructure.Elasticsearch.Searching
             // Without a scroll id the loop below cannot continue, so that case fails here along
             // with an invalid response.
             if (!searchResponse.IsValid || string.IsNullOrEmpty(searchResponse.ScrollId))
-                throw new InvalidOperationException(searchResponse.ServerError.Error.Reason);
+                throw new InvalidOperationException(searchResponse.ServerError?.Error?.Reason ?? "Scroll search returned no valid scroll.");
 
             if (searchResponse.Documents.Any())
                 result.AddRange(GetObjectVersions(searchResponse));
 
             string scrollId = searchResponse.ScrollId;
-            // Ends when a batch comes back empty. An invalid response keeps the last scroll id, so
-            // the loop ends only if that response also holds no documents.
+            // Ends when a batch comes back empty. An invalid response ends the search with an exception.
             do
             {
                 searchResponse = client.Scroll<DocumentInfo>("2m", scrollId);
@@ -61,6 +60,10 @@ namespace SelroLia.DOCs.FullTextSearch.Infastructure.Elasticsearch.Searching
                 {
                     result.AddRange(GetObjectVersions(searchResponse));
                     scrollId = searchResponse.ScrollId;
+                }
+                else
+                {
+                    throw new InvalidOperationException(searchResponse.ServerError?.Error?.Reason ?? "Scroll request failed.");
                 }
             } while (searchResponse.Documents.Any());
 
