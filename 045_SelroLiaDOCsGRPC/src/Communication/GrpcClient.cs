@@ -225,7 +225,7 @@ namespace SelroLia.DOCs.GRPC.Communication
 				try
 				{
 					byte[] data = authenticationClient.Initiate(messageBytes);
-					if (authenticationClient.Completed) 
+					if (authenticationClient.Completed && data.Length == 0) 
 						break;
 
 					call = CallInvoker.AsyncUnaryCall(method, null, GrpcClientEnvelope.GetSystemContext(sessionKey), ParametersWrapper.Create(data));
@@ -243,6 +243,10 @@ namespace SelroLia.DOCs.GRPC.Communication
 						if (!Common.Helpers.StreamHelper.EqualBytesLongUnrolled(transferSessionKey, sessionKey))
 							throw new InvalidOperationException("Session corrupted");
 					}
+
+					// The final token of a completed context has been sent; the exchange ends here.
+					if (authenticationClient.Completed)
+						break;
 				}
 				catch (RpcException ex)
 				{

@@ -34,12 +34,12 @@ namespace SelroLia.DOCs.GRPC.Communication.DomainAuthentication
 			// state, which is read right after.
 			var tmpToken = _client.Initiate(token);
 
-			// On completion any final token from the library is dropped and an empty array is
-			// returned, so empty means nothing more to send.
+			// On completion the final token from the library is returned for the server, or an
+			// empty array when there is none, so empty means nothing more to send.
 			if (_client.Completed)
 			{
 				Completed = true;
-				return Array.Empty<byte>();
+				return tmpToken ?? Array.Empty<byte>();
 			}
 			else
 			{

@@ -50,12 +50,12 @@ namespace SelroLia.DOCs.GRPC.Communication.DomainAuthentication
 
 			var ss = _clientContext.Init(token, out var outToken);
 
-			// OK ends the exchange and returns an empty array, so the caller knows no further
-			// token goes to the server.
+			// OK ends the exchange and returns the final token for the server, or an empty array
+			// when there is none.
 			if (ss == SecurityStatus.OK)
 			{
 				Completed = true;
-				return Array.Empty<byte>();
+				return outToken ?? Array.Empty<byte>();
 			}
 			else
 			{
