@@ -2212,7 +2212,8 @@ namespace SelroLia.DOCs.GRPC.Communication
 
                     // The response is written while the request stream is still open, before the
                     // using block disposes it.
-                    await ServerMessages.WriteAsync(responseStream, dataToSend, context.GrpcContext.CancellationToken).ConfigureAwait(false);
+                    using (dataToSend)
+                        await ServerMessages.WriteAsync(responseStream, dataToSend, context.GrpcContext.CancellationToken).ConfigureAwait(false);
                 }
             }
             catch (Exception exception)
@@ -2256,7 +2257,8 @@ namespace SelroLia.DOCs.GRPC.Communication
 
                     // The response is written inside the using block, before the request stream is
                     // disposed.
-                    await ServerMessages.WriteAsync(responseStream, dataToSend, context.GrpcContext.CancellationToken).ConfigureAwait(false);
+                    using (dataToSend)
+                        await ServerMessages.WriteAsync(responseStream, dataToSend, context.GrpcContext.CancellationToken).ConfigureAwait(false);
                 }
             }
             catch (Exception exception)
