@@ -571,10 +571,13 @@ namespace SelroLia.DOCs.GRPC.Communication
 					S_ReOpen(context);
 
 					if (context.CanRecall())
+					{
 						await ExecuteUnaryAction(name, request, context).ConfigureAwait(false);
+						return;
+					}
 				}
-				else
-					throw fault;
+
+				throw fault;
 			}
 		}
 
@@ -602,10 +605,13 @@ namespace SelroLia.DOCs.GRPC.Communication
 					S_ReOpen(context);
 
 					if (context.CanRecall())
+					{
 						await ExecuteUnaryActionRequest(name, request, context).ConfigureAwait(false);
+						return;
+					}
 				}
-				else
-					throw fault;
+
+				throw fault;
 			}
 		}
 
