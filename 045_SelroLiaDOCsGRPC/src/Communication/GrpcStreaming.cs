@@ -431,12 +431,17 @@ namespace SelroLia.DOCs.GRPC.Communication
 			}
 			finally
 			{
-				Running = true;
+				Running = false;
 
 				if (call is not null)
 				{
 					// Headers are awaited before the call is disposed.
-					await ReadResponseHeaders(call).ConfigureAwait(false);
+					try
+					{
+						await ReadResponseHeaders(call).ConfigureAwait(false);
+					}
+					catch
+					{ }
 					call.Dispose();
 				}
 			}
@@ -454,8 +459,8 @@ namespace SelroLia.DOCs.GRPC.Communication
 			try
 			{
 				(call, cancellationToken) = _createCall();
-				// Running stays false while a subscription call exists. The finally block in
-				// ReceiveNotify sets it back to true when the loop ends.
+				// Running turns false once a subscription call exists, which the channel opening
+				// waits for. The finally block in ReceiveNotify keeps it false when the loop ends.
 				Running = false;
 				return true;
 			}
