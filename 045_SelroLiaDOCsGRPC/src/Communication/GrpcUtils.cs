@@ -163,13 +163,15 @@ namespace SelroLia.DOCs.GRPC.Communication
                 throw new ArgumentNullException(nameof(serverAddress));
             }
 
-            // Only the first colon splits host from port, so a bare IPv6 address is cut at its
-            // first colon before parsing.
-            int index = serverAddress.IndexOf(':');
+            // A bracketed host ends at ']' before the port colon; an unbracketed address with more
+            // than one colon is a bare IPv6 address without a port.
+            int index = serverAddress.StartsWith("[")
+                ? serverAddress.IndexOf(':', Math.Max(serverAddress.IndexOf(']'), 0))
+                : (serverAddress.IndexOf(':') == serverAddress.LastIndexOf(':') ? serverAddress.IndexOf(':') : -1);
             var serverHost = index == -1 ? serverAddress : serverAddress.Substring(0, index);
             IPAddress result;
             // A literal IP needs no lookup and the address is returned unchanged, port included.
-            if (IPAddress.TryParse(serverHost, out IPAddress _))
+            if (IPAddress.TryParse(serverHost.Trim('[', ']'), out IPAddress _))
             {
                 return serverAddress;
             }
