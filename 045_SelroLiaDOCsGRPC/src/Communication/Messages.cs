@@ -301,15 +301,15 @@ namespace SelroLia.DOCs.GRPC.Communication
 
 				byte[] buffer = SelroLia.DOCs.Common.Helpers.ArrayBuffers<byte>.Rent(SelroLia.DOCs.Common.Helpers.StreamHelper.DefaultBufferSize);
 				int bytesRead;
-				while ((bytesRead = await stream.ReadAsync(buffer, 0, SelroLia.DOCs.Common.Helpers.StreamHelper.DefaultBufferSize, cancellationToken).ConfigureAwait(false)) > 0)
+				while ((bytesRead = await ReadBlockAsync(stream, buffer, SelroLia.DOCs.Common.Helpers.StreamHelper.DefaultBufferSize, cancellationToken).ConfigureAwait(false)) > 0)
 				{
 					// The segment shares the rented buffer with the next read, so it is only valid
 					// until the write has finished.
 					ParametersWrapper<ArraySegment<byte>> parameter = new ParametersWrapper<ArraySegment<byte>>(new ArraySegment<byte>(buffer, 0, bytesRead));
 					await requestStream.WriteAsync(parameter).ConfigureAwait(false);
 					// A short read is taken as the end of data, which saves one extra read
-					// returning zero. This assumes the source stream fills the buffer whenever
-					// more data remains.
+					// returning zero. The buffer is read until it is full or the source stream
+					// has ended.
 					if (bytesRead < SelroLia.DOCs.Common.Helpers.StreamHelper.DefaultBufferSize)
 						break;
 				}
@@ -319,6 +319,18 @@ namespace SelroLia.DOCs.GRPC.Communication
 			}
 
             await requestStream.CompleteAsync().ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// Reads until count bytes are in the buffer or the stream ends.
+        /// </summary>
+        internal static async ValueTask<int> ReadBlockAsync(Stream stream, byte[] buffer, int count, CancellationToken cancellationToken)
+        {
+            int total = 0;
+            int read;
+            while (total < count && (read = await stream.ReadAsync(buffer, total, count - total, cancellationToken).ConfigureAwait(false)) > 0)
+                total += read;
+            return total;
         }
 
         /// <summary>
@@ -338,7 +350,7 @@ namespace SelroLia.DOCs.GRPC.Communication
 				byte[] buffer = SelroLia.DOCs.Common.Helpers.ArrayBuffers<byte>.Rent( SelroLia.DOCs.Common.Helpers.StreamHelper.DefaultBufferSize );
 				bool requestIsWriting = false;
 				int bytesRead;
-				while ((bytesRead = await stream.ReadAsync(buffer, 0, SelroLia.DOCs.Common.Helpers.StreamHelper.DefaultBufferSize, cancellationToken).ConfigureAwait(false)) > 0)
+				while ((bytesRead = await ReadBlockAsync(stream, buffer, SelroLia.DOCs.Common.Helpers.StreamHelper.DefaultBufferSize, cancellationToken).ConfigureAwait(false)) > 0)
 				{
 					// Each message points into the same rented buffer, which the next read
 					// overwrites. Nothing may keep the segment after WriteAsync returns.

@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.RPC.Services.Invocation
 
 			byte[] buffer = SelroLia.DOCs.Common.Helpers.ArrayBuffers<byte>.Rent(SelroLia.DOCs.Common.Helpers.StreamHelper.DefaultBufferSize);
 			int bytesRead;
-			while ((bytesRead = await stream.ReadAsync(buffer, 0, SelroLia.DOCs.Common.Helpers.StreamHelper.DefaultBufferSize, cancellationToken).ConfigureAwait(false)) > 0)
+			while ((bytesRead = await ClientMessages.ReadBlockAsync(stream, buffer, SelroLia.DOCs.Common.Helpers.StreamHelper.DefaultBufferSize, cancellationToken).ConfigureAwait(false)) > 0)
 			{
 				await responseStream.WriteAsync(new ParametersWrapper<ArraySegment<byte>>(new ArraySegment<byte>(buffer, 0, bytesRead))).ConfigureAwait(false);
 				if (bytesRead < SelroLia.DOCs.Common.Helpers.StreamHelper.DefaultBufferSize)
@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.RPC.Services.Invocation
 
 				byte[] buffer = SelroLia.DOCs.Common.Helpers.ArrayBuffers<byte>.Rent(SelroLia.DOCs.Common.Helpers.StreamHelper.DefaultBufferSize);
 				int bytesRead;
-				while ((bytesRead = await stream.ReadAsync(buffer, 0, SelroLia.DOCs.Common.Helpers.StreamHelper.DefaultBufferSize, cancellationToken).ConfigureAwait(false)) > 0)
+				while ((bytesRead = await ClientMessages.ReadBlockAsync(stream, buffer, SelroLia.DOCs.Common.Helpers.StreamHelper.DefaultBufferSize, cancellationToken).ConfigureAwait(false)) > 0)
 				{
 					await responseStream.WriteAsync(new GrpcMessage<TResponse>(buffer, bytesRead, data)).ConfigureAwait(false);
 					dataIsWritten = true;
