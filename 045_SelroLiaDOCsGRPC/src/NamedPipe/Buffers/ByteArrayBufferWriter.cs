@@ -21,18 +21,33 @@ namespace SelroLia.DOCs.GRPC.NamedPipe.Buffers
 
         public Memory<byte> GetMemory(int sizeHint = 0)
         {
-            // Requests of 512 bytes or more go to ArrayBuffers; smaller ones get a fresh array.
-            // Each call replaces the previous array, so only the last one reaches Buffer.
-            _buffer = sizeHint >= SMALL_LENGTH ? ArrayBuffers<byte>.Rent(sizeHint) : new byte[sizeHint];
+            EnsureCapacity(sizeHint);
 
-			return _buffer.AsMemory();
+			return _buffer.AsMemory(_count);
         }
 
         public Span<byte> GetSpan(int sizeHint = 0)
         {
-            _buffer = sizeHint >= SMALL_LENGTH ? ArrayBuffers<byte>.Rent(sizeHint) : new byte[sizeHint];
+            EnsureCapacity(sizeHint);
 
-			return _buffer.AsSpan();
+			return _buffer.AsSpan(_count);
+        }
+
+        private void EnsureCapacity(int sizeHint)
+        {
+            if (sizeHint <= 0)
+                sizeHint = SMALL_LENGTH;
+
+            int needed = _count + sizeHint;
+            if (_buffer != null && _buffer.Length >= needed)
+                return;
+
+            // Requests of 512 bytes or more go to ArrayBuffers; smaller ones get a fresh array.
+            // Bytes already written are copied into the new array, so Buffer sees them all.
+            var newBuffer = needed >= SMALL_LENGTH ? ArrayBuffers<byte>.Rent(needed) : new byte[needed];
+            if (_buffer != null && _count > 0)
+                Array.Copy(_buffer, newBuffer, _count);
+            _buffer = newBuffer;
         }
 
 	    /// <summary>
