@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Reflection;
 using System.Windows;
@@ -57,7 +58,14 @@ namespace SelroLia.DOCs.InstanceFinder.Wpf.Framework
 			{
 				StartInfo = startInfo
 			};
-			process.Start();
+			try
+			{
+				process.Start();
+			}
+			catch (Win32Exception)
+			{
+				return;
+			}
 			// The current instance exits right after the elevated one is started, so callers must
 			// not rely on code after this call running.
 			Application.Current.Shutdown();
