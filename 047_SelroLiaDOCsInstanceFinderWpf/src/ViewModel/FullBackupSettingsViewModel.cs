@@ -186,7 +186,7 @@ namespace SelroLia.DOCs.InstanceFinder.Wpf.ViewModel
                         RemotePhysicalPath = parts[2];
                         NetworkPath = parts[3];
                     }
-                    SetValue(ref _login, parts[0]);
+                    SetValue(ref _login, parts.Length > 0 ? parts[0] : string.Empty);
                 }
                 else
                 {
