@@ -274,9 +274,8 @@ namespace SelroLia.DOCs.Model.Access
 		/// <param name="command">Команда.</param>
 		public bool IsForbidden(AccessCommand command)
 		{
-			// Any state other than Allowed counts as forbidden, including NotSet, so IsForbidden
-			// is not the inverse of an explicit Forbidden state.
-			return GetCommandState(command) != AccessCommandState.Allowed;
+			// Only an explicit Forbidden state counts as forbidden; NotSet does not.
+			return GetCommandState(command) == AccessCommandState.Forbidden;
 		}
 
 		/// <summary>
