@@ -289,7 +289,9 @@ namespace SelroLia.DOCs.Model.Access
             // Zero means no key. Reading PrimaryKey here can generate a temporary key on either
             // side, so two pending new entries get distinct keys and fall through to the field
             // comparison.
-            if (this.PrimaryKey != 0 && this.PrimaryKey == a.PrimaryKey)
+            if (this.PrimaryKey != 0 && this.PrimaryKey == a.PrimaryKey &&
+                this.AccessTypeID == a.AccessTypeID && this.CommandType == a.CommandType && this.InheritedFrom == a.InheritedFrom &&
+                this.Owner == a.Owner && this.Access == a.Access && this.Link == a.Link && this.StageID == a.StageID)
                 return true;
 
             if (this.InheritedFrom == a.InheritedFrom &&
