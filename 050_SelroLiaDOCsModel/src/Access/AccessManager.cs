@@ -276,8 +276,8 @@ namespace SelroLia.DOCs.Model.Access
 
 			_ownAccess.ForEach(a =>
 			{
-				// Only entries that CanBeEditable accepts are touched; the primary key sign then
-				// decides IsAdded, with negative keys counting as not yet saved.
+				// Only entries that CanBeEditable accepts are touched; negative keys count as not yet
+				// saved, and when isAdded is not given the primary key sign decides IsAdded.
 				if (a.CanBeEditable(AccessTypeID, isInherit.HasValue && isInherit.Value, Stage != null && StageId != 0))
 				{
 					a.Editable = true;
@@ -305,7 +305,7 @@ namespace SelroLia.DOCs.Model.Access
 					{
 						a.IsAdded = true;
 					}
-					else
+					else if (!isAdded.HasValue)
 					{
 						a.IsAdded = false;
 					}
@@ -421,7 +421,7 @@ namespace SelroLia.DOCs.Model.Access
 				else
 				{
 					_ownAccess = new List<AccessInfo>();
-                    _ownAccessCopy = _ownAccess;
+                    _ownAccessCopy = null;
                 }
 
 				// Keys remapped earlier through ReplacePrimaryKey are applied to the freshly built
@@ -1213,8 +1213,8 @@ namespace SelroLia.DOCs.Model.Access
 				throw new ArgumentNullException(nameof(connection));
 			}
 
-			// Unlike GetSystemAccess, this loads without the default-if-empty option.
-			AccessManager accessManager = new AccessManager(connection, null, null, null, AccessCommandType.Reference, AccessTypeID.System, AccessRightsLoadOptions.None);
+			// Like GetSystemAccess, this loads with the default-if-empty option.
+			AccessManager accessManager = new AccessManager(connection, null, null, null, AccessCommandType.Reference, AccessTypeID.System, AccessRightsLoadOptions.IncludeDefaultIfAccessRightsEmpty);
 
 			await accessManager.InitializeAsync(false, token).ConfigureAwait(false);
 
