@@ -51,6 +51,7 @@ namespace SelroLia.DOCs.Model.Configuration.Configurations.WebConfigurationStruc
             this.HideNavigationMenu = source.HideNavigationMenu;
             this.ShowFooter = source.ShowFooter;
             this.ShowHeader = source.ShowHeader;
+            this.Theme = source.Theme;
             // Children are deep-copied, so changes to the copy's tree do not affect the source.
             _children = source.Children.Clone();
         }
