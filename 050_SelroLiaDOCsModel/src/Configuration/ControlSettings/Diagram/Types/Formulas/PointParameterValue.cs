@@ -381,10 +381,10 @@ namespace SelroLia.DOCs.Model.Configuration.ControlSettings.Diagram.Types.Formul
 
 		public static bool operator !=(ParameterDataType left, PointParameterValue right) => right?.Equals(left) != true;
 
-		public static bool operator <(ParameterDataType left, PointParameterValue right) => left.CompareTo(right) <  0;
-		public static bool operator >(ParameterDataType left, PointParameterValue right) => left.CompareTo(right) >  0;
-		public static bool operator <=(ParameterDataType left, PointParameterValue right) => left.CompareTo(right) <= 0;
-		public static bool operator >=(ParameterDataType left, PointParameterValue right) => left.CompareTo(right) >= 0;
+		public static bool operator <(ParameterDataType left, PointParameterValue right) => left.CompareTo(right?.ValueType) <  0;
+		public static bool operator >(ParameterDataType left, PointParameterValue right) => left.CompareTo(right?.ValueType) >  0;
+		public static bool operator <=(ParameterDataType left, PointParameterValue right) => left.CompareTo(right?.ValueType) <= 0;
+		public static bool operator >=(ParameterDataType left, PointParameterValue right) => left.CompareTo(right?.ValueType) >= 0;
 	#region Class Equality and Comparison members
 		/// <summary>
 		/// An Ex holding a String never equals this value because the kinds always differ.
