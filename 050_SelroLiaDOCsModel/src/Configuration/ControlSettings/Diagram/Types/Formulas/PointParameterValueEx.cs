@@ -145,6 +145,9 @@ namespace SelroLia.DOCs.Model.Configuration.ControlSettings.Diagram.Types.Formul
 		{
 			if (!ReferenceEquals(this, obj))
 			{
+				if (obj is PointParameterValueEx otherEx && Equals(otherEx))
+					return true;
+
 				if (obj is PointParameterValue other && other.Equals(this))
 					return true;
 
@@ -387,9 +390,9 @@ namespace SelroLia.DOCs.Model.Configuration.ControlSettings.Diagram.Types.Formul
 
 		public static bool operator !=(ParameterDataType left, PointParameterValueEx right) => right?.Equals(left) != true;
 
-		public static bool operator <(ParameterDataType left, PointParameterValueEx right) => left.CompareTo(right) <  0;
-		public static bool operator >(ParameterDataType left, PointParameterValueEx right) => left.CompareTo(right) >  0;
-		public static bool operator <=(ParameterDataType left, PointParameterValueEx right) => left.CompareTo(right) <= 0;
-		public static bool operator >=(ParameterDataType left, PointParameterValueEx right) => left.CompareTo(right) >= 0;
+		public static bool operator <(ParameterDataType left, PointParameterValueEx right) => left.CompareTo(right?.ValueType) <  0;
+		public static bool operator >(ParameterDataType left, PointParameterValueEx right) => left.CompareTo(right?.ValueType) >  0;
+		public static bool operator <=(ParameterDataType left, PointParameterValueEx right) => left.CompareTo(right?.ValueType) <= 0;
+		public static bool operator >=(ParameterDataType left, PointParameterValueEx right) => left.CompareTo(right?.ValueType) >= 0;
 	}
 }
