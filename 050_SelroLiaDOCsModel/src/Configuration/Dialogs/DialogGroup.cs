@@ -53,11 +53,12 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 		{
 			_source = source;
 
-			// The cached icon is cleared only outside an edit, so an icon set in the current edit
-			// is kept.
+			// The cached icon and related group are cleared only outside an edit, so values set in
+			// the current edit are kept.
 			if (!Changing)
 			{
 				_iconHolder.Reset();
+				_generatedForGroup = null;
 			}
 
 			_pages = new List<DialogPage>(source.DialogPages.Count);
@@ -430,6 +431,8 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 			ValidateChanging();
 
 			_editableSource = null;
+			_iconHolder.Reset();
+			_generatedForGroup = null;
 
 			// An unsaved group is discarded. Delete marks it deleted and removes it from the
 			// dialog without a server call.

@@ -523,6 +523,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 			ValidateChanging();
 
 			_editableSource = null;
+			_iconHolder.Reset();
 			// The filter is rebuilt from the saved record, dropping unsaved filter edits.
 			_filter = new FilterField(ParameterGroup.Connection, _source.FilterData);
 
