@@ -1,0 +1,66 @@
+using System;
+using Npgsql;
+using SelroLia.DOCs.Data;
+using SelroLia.DOCs.Database;
+using SelroLia.DOCs.Database.ChangingData;
+using SelroLia.DOCs.Database.Structure;
+using SelroLia.DOCs.DatabaseObjects;
+using SelroLia.DOCs.DatabaseObjects.Gateways;
+using Xunit;
+using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
+
+namespace SelroLia.DOCs.Tests.Part021
+{
+    /// <summary>
+    /// The allowed list values of an attribute as the attribute editor saves them: a save with
+    /// reload hands the attribute back with the list as it is stored now.
+    /// </summary>
+    public class ParameterListValuesGatewayPostgreSqlTests
+    {
+        [Fact]
+        public void SavingWithReloadAfterDeletingAllValuesLeavesAnEmptyList()
+        {
+            string name = "docs_db021_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            Execute(ServerConnectionString, "CREATE DATABASE " + name);
+            try
+            {
+                Execute(ServerConnectionString + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
+                PostgreSqlDatabaseGateway database = DatabaseGateway.CreatePostgreSqlGateway("127.0.0.1", name, "postgres", "postgres");
+                using (database.CreateSession())
+                {
+                    var table = new CreateTableQueryBuilder(database.GetTableName("ParameterListValues"), database);
+                    table.AddField(table.Field("Guid"), ParameterTypeId.UniqueIdentifier, 0, false, null);
+                    table.AddField(table.Field("ParameterID"), ParameterTypeId.Int, 0, false, null);
+                    table.AddField(table.Field("Name"), ParameterTypeId.NVarChar, 255, false, null);
+                    table.AddField(table.Field("Value"), ParameterTypeId.NVarChar, 255, false, null);
+                    table.AddField(table.Field("Icon"), ParameterTypeId.VarBinary, 0, true, null);
+                    table.AddField(table.Field("Order"), ParameterTypeId.Int, 0, false, null);
+                    table.ExecuteNonQuery();
+
+                    Guid steel = Guid.NewGuid();
+                    var insert = InsertQueryBuilder.Create(database.GetTableName("ParameterListValues"), database);
+                    insert.SetFieldValue(insert.Field("Guid"), insert.Escape(steel));
+                    insert.SetFieldValue(insert.Field("ParameterID"), 7);
+                    insert.SetFieldValue(insert.Field("Name"), insert.Escape("Steel"));
+                    insert.SetFieldValue(insert.Field("Value"), insert.Escape("Steel"));
+                    insert.SetFieldValue(insert.Field("Order"), 0);
+                    insert.ExecuteNonQuery();
+
+                    var material = new ParameterInfo(ParameterTypeId.NVarChar) { ListType = ParameterValueListType.Fixed };
+                    material.Key.Id = 7;
+                    material.ListValues = new ParameterListValueCollection { new ParameterListValue { Key = steel, Name = "Steel", Value = "Steel" } };
+
+                    var gateway = new ParameterListValuesGateway<SystemTables>(database, null, SystemTables.ParameterListValues);
+                    gateway.SaveListValues(material, new ParameterListValueCollection { new UpdatedParameterListValue { Key = steel, Deleted = true } }, true);
+
+                    Assert.Empty(material.ListValues);
+                }
+            }
+            finally
+            {
+                NpgsqlConnection.ClearAllPools();
+                Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name);
+            }
+        }
+    }
+}
