@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Npgsql;
 using SelroLia.DOCs.Data;
 using SelroLia.DOCs.Database;
@@ -54,6 +55,46 @@ namespace SelroLia.DOCs.Tests.Part021
                     gateway.SaveListValues(material, new ParameterListValueCollection { new UpdatedParameterListValue { Key = steel, Deleted = true } }, true);
 
                     Assert.Empty(material.ListValues);
+                }
+            }
+            finally
+            {
+                NpgsqlConnection.ClearAllPools();
+                Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name);
+            }
+        }
+        [Fact]
+        public void TwoNewValuesOfAnExtendedAttributeAreSavedTogether()
+        {
+            string name = "docs_db021_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            Execute(ServerConnectionString, "CREATE DATABASE " + name);
+            try
+            {
+                Execute(ServerConnectionString + ";Database=" + name, "CREATE SCHEMA " + PostgreSqlDatabaseGateway.DefaultSchema);
+                PostgreSqlDatabaseGateway database = DatabaseGateway.CreatePostgreSqlGateway("127.0.0.1", name, "postgres", "postgres");
+                using (database.CreateSession())
+                {
+                    var table = new CreateTableQueryBuilder(database.GetTableName("ExtendedParameterListValues"), database);
+                    table.AddField(table.Field("Guid"), ParameterTypeId.UniqueIdentifier, 0, false, null);
+                    table.AddField(table.Field("ParameterID"), ParameterTypeId.Int, 0, false, null);
+                    table.AddField(table.Field("Name"), ParameterTypeId.NVarChar, 255, false, null);
+                    table.AddField(table.Field("Value"), ParameterTypeId.NVarChar, 255, false, null);
+                    table.AddField(table.Field("Icon"), ParameterTypeId.VarBinary, 0, true, null);
+                    table.AddField(table.Field("Order"), ParameterTypeId.Int, 0, false, null);
+                    table.ExecuteNonQuery();
+
+                    var colour = new ExtendedParameterInfo { ParameterType = ParameterTypeId.NVarChar, ListType = ParameterValueListType.Fixed };
+                    colour.Key.Id = 12;
+                    colour.ListValues = new ParameterListValueCollection();
+
+                    var gateway = new ParameterListValuesGateway<ExtendedParameters.Tables>(database, null, ExtendedParameters.Tables.ExtendedParameterListValues);
+                    gateway.SaveListValues(colour, new ParameterListValueCollection
+                    {
+                        new UpdatedParameterListValue { Name = "Red", Value = "Red", Order = 0 },
+                        new UpdatedParameterListValue { Name = "Blue", Value = "Blue", Order = 1 },
+                    }, true);
+
+                    Assert.Equal(new[] { "Red", "Blue" }, colour.ListValues.Select(v => v.Value));
                 }
             }
             finally
