@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 
+using SelroLia.DOCs.DatabaseToolkit.Classes;
 using SelroLia.DOCs.DatabaseToolkit.Setup;
 
 using Xunit;
@@ -32,6 +33,15 @@ namespace SelroLia.DOCs.Tests.Part022
             {
                 File.Delete(fileName);
             }
+        }
+
+        [Fact]
+        public void ValidateDatabaseName_ReservedNameListedTwice_GivesTheForbiddenNameMessage()
+        {
+            string message = ValidateDBName.ValidateDatabaseName("system", false);
+
+            Assert.Contains("system", message);
+            Assert.Throws<ApplicationException>(() => ValidateDBName.ValidateDatabaseName("system", true));
         }
     }
 }
