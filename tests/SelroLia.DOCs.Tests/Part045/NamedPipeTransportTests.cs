@@ -79,6 +79,33 @@ namespace SelroLia.DOCs.Tests.Part045
 		}
 
 		[Fact]
+		public async Task Request_WrittenInTwoPieces_ArrivesWhole()
+		{
+			// A contextual serializer that asks the buffer writer twice, as protobuf does for
+			// larger messages.
+			var chunked = new Marshaller<string>((s, context) =>
+			{
+				var bytes = Encoding.UTF8.GetBytes(s);
+				var half = bytes.Length / 2;
+				var writer = context.GetBufferWriter();
+				bytes.AsSpan(0, half).CopyTo(writer.GetSpan(half));
+				writer.Advance(half);
+				bytes.AsSpan(half).CopyTo(writer.GetSpan(bytes.Length - half));
+				writer.Advance(bytes.Length - half);
+				context.Complete();
+			}, context => Encoding.UTF8.GetString(context.PayloadAsNewBuffer()));
+			var echo = new Method<string, string>(MethodType.Unary, "Test", "Echo", chunked, Text);
+
+			var pipeName = "SelroLiaDOCsTest" + Guid.NewGuid().ToString("N");
+			using (Host(pipeName))
+			{
+				var client = new NamedPipeClient(".", pipeName);
+
+				Assert.Equal("echo:first half, second half", await client.AsyncUnaryCall(echo, null, new CallOptions(), "first half, second half"));
+			}
+		}
+
+		[Fact]
 		public async Task UnknownMethod_IsUnimplemented()
 		{
 			var pipeName = "SelroLiaDOCsTest" + Guid.NewGuid().ToString("N");
