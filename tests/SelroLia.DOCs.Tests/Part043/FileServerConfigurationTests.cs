@@ -1,9 +1,11 @@
+using System;
 using System.IO;
 using System.Linq;
 using SelroLia.DOCs.Common.Enums;
 using SelroLia.DOCs.Common.Helpers;
 using SelroLia.DOCs.FileServerConfig;
 using SelroLia.DOCs.Tests.Helpers;
+using Microsoft.Win32;
 using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part043
@@ -54,6 +56,32 @@ namespace SelroLia.DOCs.Tests.Part043
                 Storage storage = Assert.Single(loaded.Storages);
                 Assert.True(storage.General);
                 Assert.Equal("Default", storage.Name);
+            }
+        }
+
+        // Settings kept in the registry by an older version have no Storages subkey; they load
+        // with the default storage.
+        [Fact]
+        public void RegistrySettingsWithoutStoragesLoadDefaultStorage()
+        {
+            string root = @"SOFTWARE\FileServerConfigTests." + Guid.NewGuid().ToString("N");
+            try
+            {
+                using (var key = Registry.CurrentUser.CreateSubKey(root + @"\FileServer"))
+                    key.SetValue("Port", 21422);
+
+                var loaded = new ServerConfiguration();
+                using (var key = Registry.CurrentUser.OpenSubKey(root))
+                    loaded.LoadFrom(key);
+
+                Assert.Equal(21422, loaded.Port);
+                var storage = Assert.Single(loaded.Storages);
+                Assert.Equal("Default", storage.Name);
+                Assert.True(storage.General);
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(root, false);
             }
         }
     }
