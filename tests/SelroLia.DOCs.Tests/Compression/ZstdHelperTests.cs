@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using System.ServiceModel.Channels;
+using System.Threading;
+using System.Threading.Tasks;
 using SelroLia.DOCs.DataFormatters.Compression;
 using Xunit;
 
@@ -30,6 +32,38 @@ namespace SelroLia.DOCs.Tests.Compression
         {
             byte[] data = System.Text.Encoding.UTF8.GetBytes(new string('a', 1000) + "end");
             Assert.Equal(data, ZSTDHelper.Decompress(ZSTDHelper.Compress(data)));
+        }
+
+        // Several channels encode and decode their messages at the same time.
+        [Fact]
+        public void PooledBuffersRoundTripFromSeveralThreads()
+        {
+            int failures = 0;
+            Parallel.For(0, 8, new ParallelOptions { MaxDegreeOfParallelism = 8 }, t =>
+            {
+                var manager = BufferManager.CreateBufferManager(1 << 22, 1 << 20);
+                var random = new Random(t);
+                for (int n = 0; n < 200; n++)
+                {
+                    byte[] data = new byte[20000 + random.Next(20000)];
+                    for (int i = 0; i < data.Length; i++)
+                        data[i] = (byte)(random.Next(16) + t * 16);
+                    byte[] pooled = manager.TakeBuffer(data.Length);
+                    Array.Copy(data, pooled, data.Length);
+                    try
+                    {
+                        var compressed = ZSTDHelper.CompressBuffer(new ArraySegment<byte>(pooled, 0, data.Length), manager, 4);
+                        var restored = ZSTDHelper.DecompressBuffer(compressed, manager);
+                        if (!data.SequenceEqual(restored.Array.Skip(restored.Offset).Take(restored.Count)))
+                            Interlocked.Increment(ref failures);
+                    }
+                    catch (Exception)
+                    {
+                        Interlocked.Increment(ref failures);
+                    }
+                }
+            });
+            Assert.Equal(0, failures);
         }
     }
 }
