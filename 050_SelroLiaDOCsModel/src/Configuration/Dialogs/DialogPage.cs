@@ -528,6 +528,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs
 			_filter = new FilterField(ParameterGroup.Connection, _source.FilterData);
 
 			_users?.Rollback();
+			_configurations?.Rollback();
 
 			// Cancelling a page never saved removes it from the group's dialogs.
 			if (IsAdded)
