@@ -22,7 +22,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
 		public void WriteXElement( XElement element )
 		{
 			element.Add( new XElement( "Mode", this.Mode ) );
-			element.Add( new XElement( "Classes", string.Join( ";", Classes ) ) );
+			element.Add( new XElement( "Classes", string.Join( ";", Classes ?? new List<Guid>() ) ) );
 		}
 
 		public void ReadXElement( XElement element )
