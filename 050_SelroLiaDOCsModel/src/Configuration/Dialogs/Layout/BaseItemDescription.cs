@@ -9,8 +9,8 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
 {
     /// <summary>
     /// Describes one element on a dialog layout grid. The location block is written to XML as
-    /// attributes and Name, TabIndex and IsTabStop as child elements, but ReadXmlElement reads
-    /// TabIndex and IsTabStop only from attributes and Name only from a child element.
+    /// attributes and Name, TabIndex and IsTabStop as child elements. ReadXmlElement reads
+    /// TabIndex and IsTabStop from attributes or child elements and Name only from a child element.
     /// </summary>
     [System.Diagnostics.DebuggerDisplay(
         "Column = {Column}, ColumnSpan = {ColumnSpan}, Row = {Row}, RowSpan = {RowSpan}, " +
@@ -344,6 +344,20 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
             if (nameElement is not null)
             {
                 Name = nameElement.Value;
+            }
+
+            var tabIndexElement = element.Elements().FirstOrDefault(e => e.Name == TabIndexString);
+
+            if (tabIndexElement is not null && Int32.TryParse(tabIndexElement.Value, out var tabIndexValue))
+            {
+                TabIndex = tabIndexValue;
+            }
+
+            var isTabStopElement = element.Elements().FirstOrDefault(e => e.Name == IsTabStopString);
+
+            if (isTabStopElement is not null && Boolean.TryParse(isTabStopElement.Value, out var isTabStopValue))
+            {
+                IsTabStop = isTabStopValue;
             }
         }
 
