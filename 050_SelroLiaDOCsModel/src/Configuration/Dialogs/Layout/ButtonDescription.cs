@@ -353,8 +353,9 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
 			if (!(description is ButtonDescription button)) return;
 
 			AlwaysEnable = button.AlwaysEnable;
-			// Assigning Image here also clears this button's _imageSource through the Image
-			// setter.
+			// ImageSource is assigned first. Assigning Image after it then leaves at most one of
+			// the two set, through the setters.
+			ImageSource = button.ImageSource;
 			Image = button.Image;
 			ImageLocation = button.ImageLocation;
 			ActionType = button.ActionType;
