@@ -22,11 +22,14 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
         {
             base.FillXmlElement(element);
 
-            // Only true is written; false is omitted. On read an absent element keeps the default
-            // true, so a saved false does not come back as false.
+            // Both true and false are written, so a saved false comes back as false on read.
             if (ShowToolbar)
             {
                 AddBooleanXmlElement(element, ShowToolbar, ShowToolbarString, false);
+            }
+            else
+            {
+                element.Add(new XElement(ShowToolbarString, ShowToolbar));
             }
         }
 
