@@ -81,8 +81,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
         }
 
         /// <summary>
-        /// IsParametricPreview is written but has no case here, so it is not restored from XML; it
-        /// only survives through CopyFrom.
+        /// Reads the properties back from the XML element.
         /// </summary>
         internal protected override void ReadXmlElement(XElement element)
         {
@@ -105,6 +104,16 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
                             if (bool.TryParse(xElement.Value, out bool value))
                             {
                                 IsAsyncModeSupported = value;
+                            }
+
+                            break;
+                        }
+
+                    case IsParametricPreviewString:
+                        {
+                            if (bool.TryParse(xElement.Value, out bool value))
+                            {
+                                IsParametricPreview = value;
                             }
 
                             break;
@@ -150,8 +159,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
         }
 
         /// <summary>
-        /// Copies every property, including IsParametricPreview, so a copy keeps values that a
-        /// write-and-read round trip would lose.
+        /// Copies every property, including IsParametricPreview.
         /// </summary>
         public override void CopyFrom(Description description)
         {
