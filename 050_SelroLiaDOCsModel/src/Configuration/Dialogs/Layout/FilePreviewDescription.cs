@@ -72,7 +72,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
 
             if (!AvailableLinks.IsNullOrEmpty())
             {
-                element.Add(new XElement(AvailableLinksString, AvailableLinks));
+                element.Add(new XElement(AvailableLinksString, string.Join<Guid>("Object", AvailableLinks)));
             }
         }
 

@@ -45,9 +45,8 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
 
             if (!AvailableReports.IsNullOrEmpty())
             {
-                // The array is passed as element content, so the text is read back with
-                // TryParseGuidsArray rather than a plain split.
-                element.Add(new XElement(AvailableReportsString, AvailableReports));
+                // The GUIDs are joined with "Object", the separator TryParseGuidsArray splits on.
+                element.Add(new XElement(AvailableReportsString, string.Join<Guid>("Object", AvailableReports)));
             }
         }
 
