@@ -83,8 +83,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
         }
 
         /// <summary>
-        /// The counts go into attributes, but ReadXmlElement never reads them back, so they survive
-        /// only through CopyFrom.
+        /// The counts go into attributes, which ReadXmlElement reads back.
         /// </summary>
         protected override XElement GetXmlElementInstance()
         {
@@ -99,6 +98,11 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
         {
             if (element == null)
                 return;
+
+            if (int.TryParse(element.Attribute(ColumnsCountString)?.Value, out var columnsCount))
+                ColumnsCount = columnsCount;
+            if (int.TryParse(element.Attribute(RowsCountString)?.Value, out var rowsCount))
+                RowsCount = rowsCount;
 
             foreach (var element2 in element.Elements())
             {
