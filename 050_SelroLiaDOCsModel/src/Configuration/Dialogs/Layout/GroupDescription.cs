@@ -244,7 +244,8 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
                         byte[] buf = Convert.FromBase64String(xmlElement.Value);
                         if (buf != null && RuntimeInformation.IsOSPlatform(OSPlatform.Windows)) // #22321
                         {
-                            using (System.IO.MemoryStream ms = new System.IO.MemoryStream(buf))
+                            // The stream is left open because the image reads from it for its whole lifetime.
+                            System.IO.MemoryStream ms = new System.IO.MemoryStream(buf);
                             {
                                 // Assigning the icon clears any IconSource read earlier, so the
                                 // later tag in the document wins.
