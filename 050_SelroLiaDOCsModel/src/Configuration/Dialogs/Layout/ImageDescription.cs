@@ -133,7 +133,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
         }
 
         /// <summary>
-        /// Copies the image object but not ImageSource; setting Image drops this item's own bytes.
+        /// Copies both the image object and ImageSource as held by the source item.
         /// </summary>
         public override void CopyFrom(Description description)
         {
@@ -141,7 +141,8 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
             ImageDescription prm = description as ImageDescription;
             if (prm == null)
                 return;
-            this.Image = prm.Image;
+            this._image = prm._image;
+            this._imageSource = prm._imageSource;
             this.PictureAlignment = prm.PictureAlignment;
             this.SizeMode = prm.SizeMode;
         }
