@@ -328,7 +328,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
 
         /// <summary>
         /// When the source is another type, only the base settings are copied.
-        /// ShowCreateObjectCommand and AllowedClasses are not among the values copied here.
+        /// AllowedClasses is copied through its XML form so the copy does not share it.
         /// </summary>
         public override void CopyFrom(Description description)
         {
@@ -358,6 +358,16 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
             CatalogFolderGuid = desc.CatalogFolderGuid;
             ShowCounter = desc.ShowCounter;
             UserContext = desc.UserContext;
+            ShowCreateObjectCommand = desc.ShowCreateObjectCommand;
+
+            AllowedClasses = null;
+            if (desc.AllowedClasses != null)
+            {
+                var allowedClassesElement = new XElement(AllowedClassesString);
+                desc.AllowedClasses.WriteXElement(allowedClassesElement);
+                AllowedClasses = new AllowedClassesSettings();
+                AllowedClasses.ReadXElement(allowedClassesElement);
+            }
         }
     }
 }
