@@ -201,6 +201,7 @@ namespace SelroLia.DOCs.Model.Configuration
 				}
 				catch (ConnectionLostException)
 				{
+					return false;
 				}
 
 				// Set before the null check, so a missing record is not requested again until
@@ -275,6 +276,7 @@ namespace SelroLia.DOCs.Model.Configuration
 				}
 				catch (ConnectionLostException)
 				{
+					return false;
 				}
 
 				IsLoaded = true;
@@ -597,7 +599,7 @@ namespace SelroLia.DOCs.Model.Configuration
 
 		public SettingsView<TSettingsData> CurrentView => _currentView == Guid.Empty || Views == null ? null : _views.FirstOrDefault(view => view.Id == _currentView);
 
-		public SettingsView<TSettingsData> DefaultView => _currentView == Guid.Empty || Views == null ? null : _views.FirstOrDefault(view => view.IsDefault);
+		public SettingsView<TSettingsData> DefaultView => Views == null ? null : _views.FirstOrDefault(view => view.IsDefault);
 
 		ISettingsView ISettingsContainer.CurrentView => CurrentView;
 		ISettingsView ISettingsContainer.DefaultView => DefaultView;
