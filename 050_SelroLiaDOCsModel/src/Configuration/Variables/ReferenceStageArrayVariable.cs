@@ -42,20 +42,22 @@ namespace SelroLia.DOCs.Model.Configuration.Variables
         }
 
         /// <summary>
-        /// A single Stage is kept as is rather than wrapped in an array, so WriteXml, which only
-        /// writes IEnumerable values, saves no items for it.
+        /// A single Stage is wrapped in an array, so WriteXml, which only writes IEnumerable
+        /// values, saves it as an item.
         /// </summary>
         protected override object ConvertValueOnSet(object value)
         {
-            if (value == null || value is Stage)
+            if (value == null)
                 return value;
+            if (value is Stage single)
+                return new[] { single };
             if (value is ICollection<int> ids)
                 return ids.Select(x => Stage.Find(Connection, x)).ToArray();
             if (value is ICollection<Guid> guids)
                 return guids.Select(x => Stage.Find(Connection, x)).ToArray();
             if (value is ICollection<string> names)
                 return names.Select(x => Stage.Find(Connection, x)).ToArray();
-            if (value is ICollection<object> items)
+            if (value is IEnumerable<object> items)
                 return items.Select(GetStage).ToArray();
             // Comma-separated names are split without trimming; each part is looked up separately.
             if (value is string list)
