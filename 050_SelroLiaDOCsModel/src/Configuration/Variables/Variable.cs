@@ -61,8 +61,8 @@ namespace SelroLia.DOCs.Model.Configuration.Variables
         {
             get
             {
-                // This is the same instance that VariableCollection.WriteXml adds "ExVarN" entries
-                // to, so those additions persist for the rest of the process.
+                // VariableCollection.WriteXml copies this map before adding "ExVarN" entries, so
+                // those additions last only for one write.
                 return _serializeTypes ?? (_serializeTypes = GetSerializeTypes());
             }
         }
@@ -72,8 +72,8 @@ namespace SelroLia.DOCs.Model.Configuration.Variables
         {
             get
             {
-                // This is the same instance that VariableCollection.ReadXml adds aliases from the
-                // External section to, so an alias persists after the document that declared it.
+                // VariableCollection.ReadXml copies this map before adding aliases from the
+                // External section, so an alias lasts only for the document that declared it.
                 return _deserializeTypes ?? (_deserializeTypes = GetDeserializeTypes());
             }
         }
@@ -209,6 +209,7 @@ namespace SelroLia.DOCs.Model.Configuration.Variables
                 var variable = (Variable)Activator.CreateInstance(type);
                 variable.OnAdded(collection);
                 variable.Read(reader);
+                variable.OnRemoved(collection);
 
                 return variable;
             }
@@ -436,8 +437,10 @@ namespace SelroLia.DOCs.Model.Configuration.Variables
                 if (reader.Name != "Item" && (reader.NodeType == XmlNodeType.Element || reader.NodeType == XmlNodeType.EndElement))
                     break;
 
-                if (reader.NodeType == XmlNodeType.Text)
-                    items.Add(reader.Value);
+                if (reader.NodeType == XmlNodeType.Element)
+                    items.Add(null);
+                else if (reader.NodeType == XmlNodeType.Text && items.Count > 0)
+                    items[items.Count - 1] = reader.Value;
             }
             while (reader.Read());
 
@@ -846,7 +849,7 @@ namespace SelroLia.DOCs.Model.Configuration.Variables
 
             #region External
 
-            var dictionary = Variable.DeserializeTypes;
+            var dictionary = new Dictionary<String, Type>(Variable.DeserializeTypes);
 
             if (reader.Name == "External")
             {
@@ -977,9 +980,9 @@ namespace SelroLia.DOCs.Model.Configuration.Variables
             #region External
 
             // Types not in the map get aliases ExVar1, ExVar2, and so on, written in an External
-            // section before the variables. These aliases are also added to the shared static map,
-            // so on a later write the same type has no External entry.
-            var dictionary = Variable.SerializeTypes;
+            // section before the variables. These aliases are added to a copy of the shared map,
+            // so every write declares its own External entries.
+            var dictionary = new Dictionary<Type, string>(Variable.SerializeTypes);
 
             int i = 0;
             foreach (var variable in _variables)
@@ -1018,7 +1021,9 @@ namespace SelroLia.DOCs.Model.Configuration.Variables
 
                 foreach (var variable in _variables)
                 {
-                    Variable.Serialize(variable, writer);
+                    writer.WriteStartElement(dictionary[variable.GetType()]);
+                    variable.Write(writer);
+                    writer.WriteEndElement();
                 }
 
                 writer.WriteEndElement();
