@@ -196,7 +196,7 @@ namespace SelroLia.DOCs.Model.Configuration
             {
                 var objType = obj.GetType();
                 var namespaces = new XmlSerializerNamespaces();
-                namespaces.Add( objType.Name, objType.Namespace );
+                namespaces.Add( XmlConvert.EncodeLocalName( objType.Name ), objType.Namespace );
 
                 using ( var writer = Write( builder, connection, xmlWriterSettings ) )
                 {
@@ -469,8 +469,11 @@ namespace SelroLia.DOCs.Model.Configuration
 
         public static Type GetType(string typeName)
         {
-            _typeNames.TryGetValue(typeName, out var type);
-            return type;
+            lock (_types)
+            {
+                _typeNames.TryGetValue(typeName, out var type);
+                return type;
+            }
         }
 
         /// <summary>
@@ -479,17 +482,20 @@ namespace SelroLia.DOCs.Model.Configuration
         /// </summary>
         public static XmlSerializer GetSerializer(string typeName)
         {
-            if (_typeNames.TryGetValue(typeName, out var type))
+            lock (_types)
             {
-                if (_types[type] == null)
+                if (_typeNames.TryGetValue(typeName, out var type))
                 {
-                    CreateSerializers();
+                    if (_types[type] == null)
+                    {
+                        CreateSerializers();
+                    }
+
+                    return _types[type];
                 }
 
-                return _types[type];
+                return null;
             }
-
-            return null;
         }
 
         /// <summary>
