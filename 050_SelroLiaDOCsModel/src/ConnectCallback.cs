@@ -90,9 +90,9 @@ namespace SelroLia.DOCs.Model
 
 			var passwordExpired = false;
 
-			await Connection.SubscribeAccessChangesAsync( token ).ConfigureAwait( false );
 			try
 			{
+				await Connection.SubscribeAccessChangesAsync( token ).ConfigureAwait( false );
 				if ( !Connection.ConnectionParameters.WindowsAuthentication )
 				{
 					var currentUser = await Connection.ClientView.GetUserAsync( token ).ConfigureAwait( false );
@@ -103,7 +103,17 @@ namespace SelroLia.DOCs.Model
 				}
 			} catch
 			{
+				// The opened connection is released; an error while closing it must not hide the
+				// first error or leave the connection set.
+				var connection = Connection;
 				Connection = null;
+				try
+				{
+					connection.Dispose();
+				}
+				catch
+				{
+				}
 				throw;
 			}
 
