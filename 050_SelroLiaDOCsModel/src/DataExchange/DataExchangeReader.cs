@@ -357,8 +357,7 @@ namespace SelroLia.DOCs.Model.DataExchange
 			ReadList(reader, "References", accessGroup.GetReferences());
 			ReadList(reader, "Objects", accessGroup.GetObjects());
 			ReadList(reader, "Stages", accessGroup.GetStages());
-			// The "Links" list is added to the allowed-commands list, as the code stands.
-			ReadList(reader, "Links", accessGroup.GetAllowedCommands());
+			ReadList(reader, "Links", accessGroup.GetLinks());
 
 			reader.ReadEndObject();
 		}
