@@ -1209,12 +1209,12 @@ namespace SelroLia.DOCs.Model.DataExchange.Settings
         /// <summary>
         /// Возвращает значение, показывающее, есть ли в настройке хотя бы один импортируемый этап.
         /// </summary>
-        public bool HasStages => _scheme.Stages.Count > 0;
+        public bool HasStages => _scheme?.Stages?.Count > 0;
 
         /// <summary>
         /// Возвращает значение, показывающее, есть ли в настройке хотя бы один импортируемый переход.
         /// </summary>
-        public bool HasTransitions => _scheme.Transitions.Count > 0;
+        public bool HasTransitions => _scheme?.Transitions?.Count > 0;
 
         /// <summary>
         /// Добавляет в настройки импорта жизненного цикла, и возвращает, настройки для его этапов и переходов.
@@ -1309,7 +1309,7 @@ namespace SelroLia.DOCs.Model.DataExchange.Settings
         public bool ContainsStage(int stageId)
         {
             // False when there is no scheme.
-            return _scheme?.Stages.Contains(stageId) == true;
+            return _scheme?.Stages?.Contains(stageId) == true;
         }
 
         /// <summary>
@@ -1319,7 +1319,7 @@ namespace SelroLia.DOCs.Model.DataExchange.Settings
         /// <returns>True - если указанный этап был успешно удалён.</returns>
         public bool RemoveStage(int stageId)
         {
-            return _scheme.Stages.Remove(stageId);
+            return _scheme?.Stages?.Remove(stageId) == true;
         }
 
         /// <summary>
@@ -1331,7 +1331,7 @@ namespace SelroLia.DOCs.Model.DataExchange.Settings
         public bool ContainsTransition(int fromStageId, int toStageId)
         {
             // False when there is no scheme. Order matters: (From, To) must match exactly.
-            return _scheme?.Transitions.Contains((fromStageId, toStageId)) == true;
+            return _scheme?.Transitions?.Contains((fromStageId, toStageId)) == true;
         }
 
         /// <summary>
@@ -1342,7 +1342,7 @@ namespace SelroLia.DOCs.Model.DataExchange.Settings
         /// <returns>True - если указанный переход был успешно удалён.</returns>
         public bool RemoveTransition(int fromStageId, int toStageId)
         {
-            return _scheme.Transitions.Remove((fromStageId, toStageId));
+            return _scheme?.Transitions?.Remove((fromStageId, toStageId)) == true;
         }
 
         #endregion
@@ -1572,7 +1572,7 @@ namespace SelroLia.DOCs.Model.DataExchange.Settings
         /// </summary>
         /// <returns>Название группы параметров</returns>
         public override string ToString() =>
-            MasterGroup.Caption;
+            MasterGroup?.Caption ?? MasterGroupGuid.ToString();
 
         internal Data.ImportDataReferenceSettings ToServerSettings()
         {
@@ -1667,19 +1667,19 @@ namespace SelroLia.DOCs.Model.DataExchange.Settings
             {
                 serverSettings.Scheme = new Data.ImportSchemeSettings(_scheme.Guid)
                 {
-                    Stages = new int[_scheme.Stages.Count],
-                    Transitions = new Data.SchemeStageTransition[_scheme.Transitions.Count],
+                    Stages = new int[_scheme.Stages?.Count ?? 0],
+                    Transitions = new Data.SchemeStageTransition[_scheme.Transitions?.Count ?? 0],
                 };
 
                 // Stages are copied in set enumeration order, which HashSet does not guarantee to
                 // match insertion order.
                 int i = 0;
-                foreach (int stage in _scheme.Stages)
+                foreach (int stage in _scheme.Stages ?? Enumerable.Empty<int>())
                     serverSettings.Scheme.Stages[i++] = stage;
 
                 // The index is reset so that transitions fill their own array from slot 0.
                 i = 0;
-                foreach ((int From, int To) transition in _scheme.Transitions)
+                foreach ((int From, int To) transition in _scheme.Transitions ?? Enumerable.Empty<(int From, int To)>())
                 {
                     // The tuple is converted to the server's transition type with From and To kept
                     // as given.
