@@ -738,11 +738,12 @@ namespace SelroLia.DOCs.Model.Desktop
 
                         if (desktopOperationItem != null)
                         {
-                            // Failed objects are removed from the operation sent to the server,
-                            // but they stay in result, so they are still refreshed from the
-                            // response and raised as checked in below.
+                            // Failed objects are removed from the operation sent to the server
+                            // and from result, so they are neither refreshed nor raised below.
                             operation.Remove(desktopOperationItem);
                         }
+
+                        result.Remove(o);
                     }
 
                     // Every object failed, so there is nothing left to send.
@@ -894,6 +895,8 @@ namespace SelroLia.DOCs.Model.Desktop
                         {
                             operation.Remove(desktopOperationItem);
                         }
+
+                        result.Remove(o);
                     }
 
                     if (operation.Count == 0)
