@@ -47,7 +47,7 @@ namespace SelroLia.DOCs.Model.FilePreview.CADService
 			double y = EndNode.Y - StartNode.Y;
 
 			// Coincident nodes give 0/0 here, so the result is NaN.
-			return Math.Acos((x + y) / (Math.Sqrt(x * x + y * y))) * 180 / Math.PI;
+			return Math.Acos(x / (Math.Sqrt(x * x + y * y))) * 180 / Math.PI;
 		}
 
 		#endregion
