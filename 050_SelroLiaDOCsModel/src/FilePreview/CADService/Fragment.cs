@@ -25,9 +25,9 @@ namespace SelroLia.DOCs.Model.FilePreview.CADService
 		internal CADServiceProxy Service { get; set; }
 		public CadDocument Document { get; internal set; }
 		/// <summary>
-		/// Only the service is required here. Document is read by the calls below.
+		/// Both the service and the document are required here. Document is read by the calls below.
 		/// </summary>
-		public bool IsActive => Service != null;
+		public bool IsActive => Service != null && Document != null;
 
 		#endregion
 
