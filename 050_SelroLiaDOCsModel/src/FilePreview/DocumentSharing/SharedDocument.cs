@@ -305,11 +305,11 @@ namespace SelroLia.DOCs.Model.FilePreview.DocumentSharing
 			// Создаём контекст
 			FileContext fileContext = new FileContext { PathName = fileName, Context = context, ReadOnly = readOnly };
 
-			// Ищем в открытых
-			SharedDocument sharedDocument = FindDocumentByContext(fileContext);
-
 			lock (SyncDocuments)
 			{
+				// Ищем в открытых
+				SharedDocument sharedDocument = FindDocumentByContext(fileContext);
+
 				// Создаём новый
 				if (sharedDocument == null)
 				{
@@ -371,13 +371,13 @@ namespace SelroLia.DOCs.Model.FilePreview.DocumentSharing
 
 		protected static T GetSharedDocument<T>(FileContext fileContext, Action<T> openDocument) where T : SharedDocument, new()
 		{
-			SharedDocument sharedDocument = FindDocumentByContext(fileContext);
-
-			if (sharedDocument != null && !(sharedDocument is T))
-				throw new InvalidOperationException("Открыто из другого средством просмотра");
-
 			lock (SyncDocuments)
 			{
+				SharedDocument sharedDocument = FindDocumentByContext(fileContext);
+
+				if (sharedDocument != null && !(sharedDocument is T))
+					throw new InvalidOperationException("Открыто из другого средством просмотра");
+
 				T t = sharedDocument as T;
 
 				// Создаём новый
@@ -425,7 +425,8 @@ namespace SelroLia.DOCs.Model.FilePreview.DocumentSharing
 			if (context == null)
 				return null;
 
-			return OpenedDocuments.FirstOrDefault(item => item._context.Equals(context));
+			lock (SyncDocuments)
+				return openedDocuments.FirstOrDefault(item => item._context.Equals(context));
 		}
 		#endregion
 	}
