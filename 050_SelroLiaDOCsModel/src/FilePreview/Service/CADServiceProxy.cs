@@ -184,10 +184,10 @@ namespace SelroLia.DOCs.Model.FilePreview.Service
 
         public ICollection<ProductStructure> GetProductStructures(CadDocumentData document)
         {
-            // The result is never passed through CheckRequestResult, so a fault surfaces only as a
-            // null Value or its exception when Value is read.
+            // The result is passed through CheckRequestResult; a missing Value yields null.
             var productStructures = _service.GetProductStructures(document);
-            return productStructures.Value.Select(o => new ProductStructure(o.ObjectId, o.Name)).ToList();
+            CheckRequestResult(productStructures);
+            return productStructures?.Value == null ? null : productStructures.Value.Select(o => new ProductStructure(o.ObjectId, o.Name)).ToList();
         }
 
         public CadDocumentData OpenPart(CadDocumentData document, String ownerId)
