@@ -24,9 +24,7 @@ namespace SelroLia.DOCs.Model.FilePreview.Service.Viewer.Extensions
                 }
             }
 
-            if (!result.OwnerInfo.IsInstalledProgram)
-                return false;
-            if (providerProxy != null)
+            if (result.OwnerInfo.IsInstalledProgram && providerProxy != null)
                 return true;
 
             // An AnyCPU type that failed may switch bitness. The entry is then kept only while a
