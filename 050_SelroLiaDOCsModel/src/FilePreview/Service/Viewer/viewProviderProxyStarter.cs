@@ -101,7 +101,14 @@ namespace SelroLia.DOCs.Model.FilePreview.Service.Viewer
             ProductConfiguration.SetCurrentThreadCulture();
 
             var info = (ProviderProcessInfo)param;
-            StartProviderImplementation(info);
+            try
+            {
+                StartProviderImplementation(info);
+            }
+            catch (Win32Exception)
+            {
+                // The failed entry was already removed; the owners below are still notified.
+            }
 
             while (true)
             {
