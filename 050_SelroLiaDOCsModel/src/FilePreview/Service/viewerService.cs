@@ -67,9 +67,9 @@ namespace SelroLia.DOCs.Model.FilePreview.Service
         {
             ProviderProcessInfo processInfo;
             var service = GetCallback(ownerInfo, out processInfo);
-            // Throws NullReferenceException when no provider was found, because processInfo is
+            // process is null when no provider was found, because processInfo is
             // then null.
-            process = processInfo.Process;
+            process = processInfo?.Process;
             return service;
         }
 
