@@ -43,8 +43,7 @@ namespace SelroLia.DOCs.Model.FilePreview.Settings
             // stored one.
             Guid = Guid.NewGuid();
 
-            // These defaults keep members non-null, and ToString and GetHashCode rely on that for
-            // Name.
+            // These defaults keep members non-null, and ToString relies on that for Name.
             Name = string.Empty;
             AssemblyPath = string.Empty;
             AssemblyName = string.Empty;
@@ -56,7 +55,7 @@ namespace SelroLia.DOCs.Model.FilePreview.Settings
 
         public override int GetHashCode()
         {
-            return Name.GetHashCode() ^ Guid.GetHashCode();
+            return Guid.GetHashCode();
         }
 
         public override bool Equals(object obj)
@@ -119,16 +118,18 @@ namespace SelroLia.DOCs.Model.FilePreview.Settings
             }
 
             Assembly assembly = null;
+            Type[] previewTypes = null;
             try
             {
                 assembly = Assembly.LoadFrom(filePath);
+                previewTypes = assembly.GetExportedTypes().Where(p => p.GetInterfaces().Contains(typeof(IFilePreviewControl))).ToArray();
             }
             catch
             {
                 return false;
             }
 
-            foreach (Type type in assembly.GetExportedTypes().Where(p => p.GetInterfaces().Contains(typeof(IFilePreviewControl))))
+            foreach (Type type in previewTypes)
             {
                 var descriptionAttribute = ( FilePreviewerDescriptionAttribute )Attribute.GetCustomAttribute(type, typeof(FilePreviewerDescriptionAttribute));
                 // Types without the description attribute, or marked to be ignored, are not
