@@ -79,6 +79,7 @@ namespace SelroLia.DOCs.Model
 			if (((ICommunicationObject)_discoveryClient).State == CommunicationState.Opened)
 				throw new InvalidOperationException();
 
+			RecreateClientIfUsed();
 			_discoveryClient.Open();
 			FindResponse response;
 
@@ -121,8 +122,9 @@ namespace SelroLia.DOCs.Model
 			if (((ICommunicationObject)_discoveryClient).State == CommunicationState.Opened)
 				throw new InvalidOperationException();
 
-			// These handlers are attached on every call and are never detached. After N
-			// asynchronous searches, each progress event runs the handler N times.
+			RecreateClientIfUsed();
+
+			// These handlers are attached to the client that runs this search.
 			_discoveryClient.FindProgressChanged += OnFindProgressChanged;
 			_discoveryClient.FindCompleted += OnFindCompleted;
 
@@ -141,6 +143,17 @@ namespace SelroLia.DOCs.Model
 				// Opened and a later call is not rejected.
 				_discoveryClient.Close();
 				throw;
+			}
+		}
+
+		private void RecreateClientIfUsed()
+		{
+			ICommunicationObject communicationObject = (ICommunicationObject)_discoveryClient;
+
+			if (communicationObject.State != CommunicationState.Created)
+			{
+				communicationObject.Abort();
+				_discoveryClient = new DiscoveryClient(new UdpDiscoveryEndpoint());
 			}
 		}
 
