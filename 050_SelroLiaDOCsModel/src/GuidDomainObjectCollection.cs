@@ -125,9 +125,8 @@ namespace SelroLia.DOCs.Model
 		/// <returns>Хэш-код.</returns>
 		public int GetHashCode(GuidDomainObject obj)
 		{
-			// Hashes by Id, while Equals above compares only by Guid. Equal items with different
-			// Ids would land in different hash buckets.
-			return obj.GetHashCode();
+			// Hashes by Guid, matching Equals above, which compares only by Guid.
+			return obj.Guid.GetHashCode();
 		}
 
 		/// <inheritdoc cref="GuidDomainObjectComparer" />
