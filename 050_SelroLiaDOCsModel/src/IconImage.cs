@@ -346,8 +346,7 @@ namespace SelroLia.DOCs.Model
 				return;
 			}
 
-			// Outside Windows nothing is written, so Serialize returns an empty array for raster
-			// images.
+			// Outside Windows the stored raster bytes are written as they are.
 			if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
 			{
 				// The icon is re-encoded at 24 pixels, so saving does not keep the original frames
@@ -359,6 +358,9 @@ namespace SelroLia.DOCs.Model
 				}
 				return;
 			}
+
+			if (IconSource != null)
+				outputStream.Write(IconSource, 0, IconSource.Length);
 		}
 
 		/// <summary>
@@ -395,6 +397,9 @@ namespace SelroLia.DOCs.Model
 		{
 			if (IsSvgImage)
 				return new IconImage { _svg = _svg };
+
+			if (_icon == null && IconSource != null)
+				return new IconImage { IconSource = IconSource };
 
 			// The copy shares the same Icon object, and the SVG branch shares its SvgImage.
 			return new IconImage(InternalIcon!);
