@@ -16,8 +16,9 @@ namespace SelroLia.DOCs.Model
 			get { return _icon; }
 			set
 			{
-				// Setting the same reference again leaves the loaded flag unchanged.
-				if (ReferenceEquals(_icon, value))
+				// Setting the same reference again still marks the icon loaded, as a null icon set
+				// on a holder that has none yet must.
+				if (ReferenceEquals(_icon, value) && _isLoaded)
 					return;
 
 				_icon = value;
