@@ -305,10 +305,9 @@ namespace SelroLia.DOCs.Model.Internal
         /// </returns>
         public override int GetHashCode()
         {
-            // The hash uses Id while Equals uses Guid. Equal objects then share a hash only if
-            // equal Guids imply equal Ids. Before saving, two new objects may have the same Id but
-            // still differ, which is allowed.
-            return Id;
+            // The hash uses Guid, the same value Equals compares, so it stays the same when the
+            // server assigns the Id on save.
+            return Guid.GetHashCode();
         }
 
         /// <summary>
