@@ -22,9 +22,8 @@ namespace SelroLia.DOCs.Model.Internal.Connection
     internal static class ServerConnectionErrors
     {
         /// <summary>
-        /// Rethrows only, apart from detail faults whose type has a callback case or falls through
-        /// the switch; those can return normally, so callers must not assume this method always
-        /// throws.
+        /// Rethrows only, apart from detail faults whose type has a callback case; those can
+        /// return normally, so callers must not assume this method always throws.
         /// </summary>
         public static void OnError( Exception exception, FaultCallback callback = null )
         {
@@ -55,8 +54,8 @@ namespace SelroLia.DOCs.Model.Internal.Connection
 
         /// <summary>
         /// Maps the server's fault type name onto FaultType and throws the matching exception. A
-        /// type name that FaultType does not contain is swallowed, and the method returns without
-        /// throwing.
+        /// type name that FaultType does not contain gives a generic server error with the unknown
+        /// fault type.
         /// </summary>
         private static void OnDetailError( ServiceDetailException exception, FaultCallback callback )
         {
@@ -69,7 +68,8 @@ namespace SelroLia.DOCs.Model.Internal.Connection
             try
             {
                 // Parsing ignores case, so "importerror" and "ImportError" both map to the same
-                // value. An unknown name throws ArgumentException, which the catch below swallows.
+                // value. An unknown name throws ArgumentException, which the catch below turns
+                // into a generic server error.
                 FaultType type = (FaultType)Enum.Parse( typeof( FaultType ), exceptionType, true );
                 switch( type )
                 {
@@ -331,7 +331,7 @@ namespace SelroLia.DOCs.Model.Internal.Connection
                 // as a generic server error that keeps the type.
                 throw new ServerErrorException( Messages.ServerError, type, exception );
             }
-            catch( ArgumentException ) { }
+            catch( ArgumentException ) { throw new ServerErrorException( Messages.ServerError, FaultType.Unknown, exception ); }
         }
 
         /// <summary>
