@@ -100,7 +100,7 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
                     Stream compressedStream = streams[i];
                     using Stream uncompressStream = CompressionManager.GetDecompressStream(compressedStream, algorithm);
                     // The output buffer starts at twice the compressed length and grows as needed.
-                    using var streamCopy = new ConcatenatedStream(compressedStream.Length * 2);
+                    var streamCopy = new ConcatenatedStream(compressedStream.Length * 2);
                     StreamHelper.Copy(uncompressStream, streamCopy);
                     decompressedStreams[i] = streamCopy.TryGetBufferStream(out var ms) ? ms : streamCopy;
                 }
