@@ -151,7 +151,10 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
                 _ = SendAsync(call);
 
                 while (call.Response.MoveNext())
-                    ProcessMessageInternal(call.Response.Current);
+                {
+                    if (!ProcessMessageInternal(call.Response.Current))
+                        break;
+                }
             }
         }
         protected override async ValueTask ProcessInternalAsync(GCHandle handle, CancellationToken token)
@@ -165,7 +168,10 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
             _ = SendAsync(call);
 
             while (await call.Response.MoveNextAsync().ConfigureAwait(false))
-                await ProcessMessageInternalAsync(call.Response.Current, token).ConfigureAwait(false);
+            {
+                if (!await ProcessMessageInternalAsync(call.Response.Current, token).ConfigureAwait(false))
+                    break;
+            }
         }
 
         private void PrepareDataStream(GCHandle handle)
@@ -204,9 +210,10 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
         /// </summary>
         private Task SendAsync(DuplexStreamingCall<ImportMessage, ImportPartMessage> call) => TasksExtensions.StartOnDefaultScheduler<Task>(async () =>
                                                                                                                    {
+                                                                                                                       byte[] buffer = null;
                                                                                                                        try
                                                                                                                        {
-                                                                                                                           byte[] buffer = ArrayBuffers<byte>.Rent(StreamHelper.LargeBufferSize);
+                                                                                                                           buffer = ArrayBuffers<byte>.Rent(StreamHelper.LargeBufferSize);
                                                                                                                            ImportStreamType streamType = ImportStreamType.None;
 
                                                                                                                            int bytesRead;
@@ -237,14 +244,25 @@ namespace SelroLia.DOCs.Model.Internal.DataExchange
                                                                                                                                await call.Request.WriteAsync(message).ConfigureAwait(false);
                                                                                                                            }
 
-                                                                                                                           // The request side is completed only after the whole
+                                                                                                                           // On success, the request side is completed after the whole
                                                                                                                            // stream has been sent, which tells the server that
                                                                                                                            // no more data follows.
-                                                                                                                           ArrayBuffers<byte>.Return(buffer, false);
                                                                                                                            await call.Request.CompleteAsync().ConfigureAwait(false);
                                                                                                                        }
                                                                                                                        catch
                                                                                                                        {
+                                                                                                                           try
+                                                                                                                           {
+                                                                                                                               await call.Request.CompleteAsync().ConfigureAwait(false);
+                                                                                                                           }
+                                                                                                                           catch
+                                                                                                                           {
+                                                                                                                           }
+                                                                                                                       }
+                                                                                                                       finally
+                                                                                                                       {
+                                                                                                                           if (buffer is not null)
+                                                                                                                               ArrayBuffers<byte>.Return(buffer, false);
                                                                                                                        }
                                                                                                                        
                                                                                                                    });
