@@ -82,7 +82,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders.Links
             // place of the link's static filter.
             if (backwardLink.PathToFilter is not null)
             {
-                var textValue = Object.MasterObject.GetObjectValue(backwardLink.PathToFilter, Object.MasterHierarchyLink)?.GetValue<string>();
+                var textValue = Object.MasterObject?.GetObjectValue(backwardLink.PathToFilter, Object.MasterHierarchyLink)?.GetValue<string>();
                 if (!String.IsNullOrEmpty(textValue))
                 {
                     queryFilter = SelroLia.DOCs.Model.Search.Filter.Deserialize(textValue, Object.Reference.Connection);
