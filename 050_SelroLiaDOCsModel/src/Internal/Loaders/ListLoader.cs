@@ -108,6 +108,8 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
         {
           Clear( item );
         }
+
+        _objects = null;
       }
     }
 
