@@ -36,9 +36,9 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
                 return new List<MailMessage>();
 
             var result = converter.GetObjects();
-            // Counters are only refreshed for a load that starts at the first message, so a later
+            // Counters are only refreshed for an unpaged load that starts at the first message, so a
             // page never overwrites them with its own partial size.
-            if (settings.Startindex == 0 && _folder != null)
+            if (settings.Startindex == 0 && settings.Count <= 0 && _folder != null)
             {
                 _folder.MessageCount = result.Count;
                 _folder.UnreadMessageCount = result.Count(m => !m.IsRead);
@@ -58,9 +58,9 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
                 return new List<MailMessage>();
 
             var result = converter.GetObjects();
-            // Same rule as the synchronous path: only a load from offset zero updates the folder's
-            // message and unread counts.
-            if (settings.Startindex == 0 && _folder != null)
+            // Same rule as the synchronous path: only an unpaged load from offset zero updates the
+            // folder's message and unread counts.
+            if (settings.Startindex == 0 && settings.Count <= 0 && _folder != null)
             {
                 _folder.MessageCount = result.Count;
                 _folder.UnreadMessageCount = result.Count(m => !m.IsRead);
