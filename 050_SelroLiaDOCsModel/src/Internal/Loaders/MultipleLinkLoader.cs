@@ -177,6 +177,8 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
                 if (!linkMap.TryGetValue(loadedObject.Id, out List<Link> masterLinks))
                     continue;
 
+                bool addedToResult = false;
+
                 foreach (var link in masterLinks)
                 {
                     // Masters that have no collection, because they had no matching link in
@@ -191,11 +193,15 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
                             continue;
 
                         // Every master link gets its own copy bound to that link's reference. One
-                        // loaded object shared by 3 masters therefore yields 3 copies, and all 3
-                        // go into the result.
+                        // loaded object shared by 3 masters therefore yields 3 copies, and only the
+                        // first goes into the result, so result Ids stay unique.
                         var copiedObject = loadedObject.CopyTo(linkInfo.RelationReference);
                         linkInfo.Objects.Add(copiedObject);
-                        resultLoadedObjects.Add(copiedObject);
+                        if (!addedToResult)
+                        {
+                            resultLoadedObjects.Add(copiedObject);
+                            addedToResult = true;
+                        }
                     }
                 }
             }
