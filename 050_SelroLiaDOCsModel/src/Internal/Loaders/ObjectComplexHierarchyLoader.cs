@@ -421,7 +421,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
         }
         else if( removedObject.Class != null && removedObject.Class.CanContainChildren )
         {
-          Object._baseObject.ObjectInfo.HasSubfolders = _links.Any(l => l.ChildObject.Class.CanContainChildren);
+          Object._baseObject.ObjectInfo.HasSubfolders = _links.Any(l => l.ChildObject.Class != null && l.ChildObject.Class.CanContainChildren);
         }
       }
     }
