@@ -46,10 +46,13 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 
 			// A fresh list on the first load or after a reset; otherwise capacity grows so the
 			// rows of a further page append to the instances kept so far.
-			if (_loadedInstances == null || State == LoadState.NotLoaded)
-				_loadedInstances = new List<ReferenceObjectInstance>(links.Count);
-			else
-				_loadedInstances.Capacity = _loadedInstances.Count + links.Count;
+			lock (_lock)
+			{
+				if (_loadedInstances == null || State == LoadState.NotLoaded)
+					_loadedInstances = new List<ReferenceObjectInstance>(links.Count);
+				else
+					_loadedInstances.Capacity = _loadedInstances.Count + links.Count;
+			}
 			
 			InitializeHierarchyLinks(links.Count);
 
@@ -83,7 +86,8 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 				// GetLoadedInstancesData get both without a further lookup.
 				instance.ComplexHierarchyLink = linkDataObject.Link;
 				instance.ReferenceObject = linkDataObject.Object;
-				_loadedInstances.Add(instance);
+				lock (_lock)
+					_loadedInstances.Add(instance);
 			}
 		}
 
