@@ -260,7 +260,7 @@ internal class ObjectLoader : ObjectLoaderBase
         // remain is how many existing slots the page overlaps. If it is zero or negative there is
         // no overlap to skip.
         var remain = _objects.Count - offset;
-        if(remain > 0 && loadedObjects.Count > remain)
+        if(remain >= 0 && loadedObjects.Count > remain)
         {
             _objects.AddRange(loadedObjects.Skip(remain));
         }
