@@ -270,7 +270,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 			{
 				var toAdd = this.Object.Reference.ConfigurationSettings.ToLoadSettingsFilter(
 					this.Object.Reference.ParameterGroup,
-					this.Object.Reference.LinkInfo?.LinkGroup);
+					this.Object.Reference.LinkInfo?.LinkGroup ?? this.Object.Reference.ConfigurationSettingsLinkGroup);
 
 				// Structure type, activity date and instance mode are copied from this filter only
 				// when it contributes terms; they are written onto the merged result later, so
@@ -339,8 +339,8 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 				this.Object.Reference.ConfigurationSettings != null
 				&& useConfigurationSettings)
 			{
-				// Unlike the synchronous version, this passes ConfigurationSettingsLinkGroup as a
-				// fallback when the reference has no link group.
+				// Passes ConfigurationSettingsLinkGroup as a fallback when the reference has no
+				// link group.
 				var toAdd = await this.Object.Reference.ConfigurationSettings.ToLoadSettingsFilterAsync(
 					this.Object.Reference.ParameterGroup, 
 					this.Object.Reference.LinkInfo?.LinkGroup ?? this.Object.Reference.ConfigurationSettingsLinkGroup,
@@ -391,14 +391,14 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 		{
 			LoadSettingsFilter result;
 
-			// No filters gives null and one filter is used as is; only two or more are wrapped in
-			// a new And group.
+			// No filters gives null and one filter other than the loader's own is used as is;
+			// otherwise the filters are wrapped in a new And group.
 			switch (filters.Count)
 			{
 				case 0:
 					result = null;
 					break;
-				case 1:
+				case 1 when filters[0] != filter:
 					result = filters[0];
 					break;
 				default:
