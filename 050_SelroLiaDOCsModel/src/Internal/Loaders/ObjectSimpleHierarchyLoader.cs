@@ -198,7 +198,7 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
 				Object._baseObject.ObjectInfo.HasChildren = CountLoaded > 0;
 				if( ro.Class != null && ro.Class.CanContainChildren )
 				{
-					Object._baseObject.ObjectInfo.HasSubfolders = CountLoaded > 0 && GetObjects( false ).Any( c => c.Class.CanContainChildren );
+					Object._baseObject.ObjectInfo.HasSubfolders = CountLoaded > 0 && GetObjects( false ).Any( c => c.Class != null && c.Class.CanContainChildren );
 				}
 			}
 
