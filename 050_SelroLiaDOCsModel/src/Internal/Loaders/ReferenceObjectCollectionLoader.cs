@@ -82,8 +82,7 @@ internal abstract class ReferenceObjectCollectionLoader<T>
 
 			var settings = CreateLoadSettings(loadSettings);
 
-			// 1001 is both the largest page asked for and the step added to _offset after each
-			// page.
+			// 1001 is the largest page asked for.
 			var maxBufferSize = 1001;
 			var loadAll = count < 0;
 
@@ -95,9 +94,8 @@ internal abstract class ReferenceObjectCollectionLoader<T>
 				{
 					var data = LoadData(settings);
 
-					// _offset always grows by the full 1001, not by the page size actually
-					// requested, so a smaller final page still moves the offset by 1001.
-					_offset += maxBufferSize;
+					// _offset grows by the page size actually requested.
+					_offset += settings.PageSize;
 
 					if (settings.PageSize > 0 && !loadAll)
 						count -= settings.PageSize;
@@ -170,7 +168,7 @@ internal abstract class ReferenceObjectCollectionLoader<T>
 			try
 			{
 				var data = await LoadDataAsync(settings, token).ConfigureAwait(false);
-				_offset += maxBufferSize;
+				_offset += settings.PageSize;
 
 				if (settings.PageSize > 0 && !loadAll)
 					count -= settings.PageSize;
