@@ -154,9 +154,11 @@ namespace SelroLia.DOCs.Model.Internal.Loaders
                     {
                         _keyIndexMap[_rootObjects[i].Guid] = i;
                     }
+
+                    return true;
                 }
 
-                // Returns false whether or not the object was found and removed.
+                // Returns false when the object was not found.
                 return false;
             }
         }
