@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.Model.Internal
 
 			// Cancellation is not possible here, and the server is called only when at least one
 			// record produced check data.
-			ThrowIfHasErrors(CheckUniqueCore(objects, force: true, out checkUniqueCache), checkUniqueCache);
+			ThrowIfHasErrors(CheckUniqueCore(objects, force: false, out checkUniqueCache), checkUniqueCache);
 		}
 
 		/// <summary>
