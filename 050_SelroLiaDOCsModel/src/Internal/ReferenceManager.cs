@@ -422,7 +422,9 @@ namespace SelroLia.DOCs.Model.Internal
             if ( specialReference == null )
                 return null;
 
-            specialReference.SpecialReferenceObjectTypes.TryGetValue( guid, out var type );
+            Type type;
+            lock ( ( (System.Collections.ICollection) specialReference.SpecialReferenceObjectTypes ).SyncRoot )
+                specialReference.SpecialReferenceObjectTypes.TryGetValue( guid, out type );
             return type;
         }
 
@@ -434,7 +436,8 @@ namespace SelroLia.DOCs.Model.Internal
 
             // Reserved slots hold null until an add-in fills them. This is true only when at least
             // one concrete type has actually been registered.
-            return specialReference.SpecialReferenceObjectTypes.Values.Any( type => type != null );
+            lock ( ( (System.Collections.ICollection) specialReference.SpecialReferenceObjectTypes ).SyncRoot )
+                return specialReference.SpecialReferenceObjectTypes.Values.Any( type => type != null );
         }
         #endregion
 
@@ -448,13 +451,17 @@ namespace SelroLia.DOCs.Model.Internal
 
         /// <summary>
         /// Every lookup goes through here. A group Guid with no entry gives null, and callers read
-        /// null as "use the generic Reference/ClassTree behaviour". The read takes no lock, so it
-        /// can run while Register holds the SyncRoot lock.
+        /// null as "use the generic Reference/ClassTree behaviour". The read takes the same SyncRoot
+        /// lock as Register, so it never sees the list while an entry is being inserted.
         /// </summary>
         private static ReferenceType FindType( Guid guid )
         {
-            if ( !_specialReferences.TryGetValue( guid, out var type ) )
-                return null;
+            ReferenceType type;
+            lock ( ( (System.Collections.ICollection) _specialReferences ).SyncRoot )
+            {
+                if ( !_specialReferences.TryGetValue( guid, out type ) )
+                    return null;
+            }
 
             return type;
         }
