@@ -62,8 +62,7 @@ namespace SelroLia.DOCs.Model.Internal
             {
                 {
                     int referenceId = reference.ParameterGroup.Id;
-                    // Settings are matched by the parameter group id; the async version matches by
-                    // reference.Id instead.
+                    // Settings are matched by the parameter group id, as in the async version.
                     LoadSettings? loadSettings = additionalSettings?.FirstOrDefault(l => l.MasterGroup.Id == referenceId);
 
                     Dictionary<int, ReferenceDataObject>? loadedObjects = null;
@@ -127,9 +126,8 @@ namespace SelroLia.DOCs.Model.Internal
             foreach ((Reference reference, List<ReferenceObject> referenceObjectSet) in referencedObjects)
             {
                 {
-                    // ReSharper disable once NotAccessedVariable
                     int referenceId = reference.ParameterGroup.Id;
-                    LoadSettings? loadSettings = additionalSettings?.FirstOrDefault(l => l.MasterGroup.Id == reference.Id);
+                    LoadSettings? loadSettings = additionalSettings?.FirstOrDefault(l => l.MasterGroup.Id == referenceId);
 
                     Dictionary<int, ReferenceDataObject>? loadedObjects = null;
 
