@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.Model.Internal
 				}
 			}
 
-			( List<DynamicDataTable> objectCollection, Dictionary<int, Dictionary<int, ReferenceObject>> referenceObjectMap ) = Prepare( objects, out ServerConnection connection );
+			( List<DynamicDataTable> objectCollection, Dictionary<int, Dictionary<int, ReferenceObject>> referenceObjectMap ) = Prepare( objects, reload, out ServerConnection connection );
 			if ( objectCollection.Count == 0 )
 				return;
 
@@ -72,7 +72,7 @@ namespace SelroLia.DOCs.Model.Internal
 				}
 			}
 
-			( List<DynamicDataTable> objectCollection, Dictionary<int, Dictionary<int, ReferenceObject>> referenceObjectMap ) = Prepare( objects, out ServerConnection connection );
+			( List<DynamicDataTable> objectCollection, Dictionary<int, Dictionary<int, ReferenceObject>> referenceObjectMap ) = Prepare( objects, reload, out ServerConnection connection );
 			if ( objectCollection.Count == 0 )
 				return;
 
@@ -81,11 +81,10 @@ namespace SelroLia.DOCs.Model.Internal
 			Update( referenceSignatureMap, referenceObjectMap );
 		}
 
-		private static (List<DynamicDataTable>, Dictionary<int, Dictionary<int, ReferenceObject>>) Prepare( IEnumerable<ReferenceObject> objects, out ServerConnection connection )
+		private static (List<DynamicDataTable>, Dictionary<int, Dictionary<int, ReferenceObject>>) Prepare( IEnumerable<ReferenceObject> objects, bool reload, out ServerConnection connection )
 		{
-			// Groups by reference id; with reload set, already loaded records are still skipped
-			// here, so reload only takes effect on the single-record path.
-			var groups = from ro in objects where ro is object && !ro.IsNew && ro.IsMaster && ro.Reference.ParameterGroup.SupportsSignature && !ro.Signatures.IsLoaded group ro by ro.Reference.Id;
+			// Groups by reference id; already loaded records are skipped unless reload is set.
+			var groups = from ro in objects where ro is object && !ro.IsNew && ro.IsMaster && ro.Reference.ParameterGroup.SupportsSignature && ( reload || !ro.Signatures.IsLoaded ) group ro by ro.Reference.Id;
 
 			List<DynamicDataTable> objectCollection = new List<DynamicDataTable>();
 
