@@ -38,13 +38,13 @@ namespace SelroLia.DOCs.Model.Internal.Search
 		protected override void FillFromTerm(SearchTerm from)
 		{
 			from.Operation = OperationType.GreaterThanOrEqual;
-			from.Second = ValueOperand.Create(DateTime.Today.AddDays(-8));
+			from.Second = ValueOperand.Create(DateTime.Today.AddDays(-7));
 		}
 
 		protected override void FillToTerm(SearchTerm to)
 		{
 			to.Operation = OperationType.LessThan;
-			to.Second = ValueOperand.Create(DateTime.Now);
+			to.Second = ValueOperand.Create(DateTime.Today);
 		}
 	}
 }
