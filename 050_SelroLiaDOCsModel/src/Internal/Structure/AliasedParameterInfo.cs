@@ -108,7 +108,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
         /// <inheritdoc/>
         public override void FixParameterState()
         {
-            (Source as DOCs.Data.AliasedParameterInfo).FixParameterState();
+            (Source as DOCs.Data.AliasedParameterInfo)?.FixParameterState();
         }
 
         /// <inheritdoc/>
@@ -138,7 +138,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
             {
                 // A ClassId of default (0) binds the alias to every class of the group. For
                 // example, GroupId 5 and ClassId 0 match (5, any class).
-                return Alias?.ClassId == default || Alias?.ClassId == classId;
+                return Alias.ClassId == 0 || Alias.ClassId == classId;
             }
 
             return false;
