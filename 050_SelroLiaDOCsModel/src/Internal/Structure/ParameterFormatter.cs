@@ -242,7 +242,7 @@ namespace SelroLia.DOCs.Model.Internal.Structure
 
                 // Trailing zeros after the decimal separator are stripped, so "12.500" becomes
                 // "12.5" and "3.000" becomes "3". Option Z keeps them.
-                if (leaveZeroChars && (result.Contains(nfi.NumberDecimalSeparator)))
+                if (leaveZeroChars && !_exponentialView && (result.Contains(nfi.NumberDecimalSeparator)))
                 {
                     // For percents the symbol is removed first so the zeros before it can be
                     // trimmed, and it is then put back.
