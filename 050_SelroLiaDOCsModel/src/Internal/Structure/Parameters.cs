@@ -354,9 +354,10 @@ namespace SelroLia.DOCs.Model.Internal.Structure
 		internal override Data.Search.TermGroupItem GetTermGroupItem(Model.Search.Term term, MacroContext formulaContext)
 		{
 			var searchTerm = term.CreateSearchTerm();
-			// Same numeric mapping as the deleted flag: true means "not 0". Here the value must be
-			// a literal bool, because variables are not unwrapped.
-			searchTerm.Operation = (bool)term.Value ? Data.Search.OperationType.NotEqual : Data.Search.OperationType.Equal;
+			// Same numeric mapping as the deleted flag: true means "not 0". The value is either a
+			// literal bool or a variable holding one.
+			bool isPrimary = (bool)(term.Value is bool ? term.Value : (term.Value as Model.Configuration.Variables.Variable).Value);
+			searchTerm.Operation = isPrimary ? Data.Search.OperationType.NotEqual : Data.Search.OperationType.Equal;
 			searchTerm.Second = Data.Search.ValueOperand.Create(0);
 
 			return searchTerm;
