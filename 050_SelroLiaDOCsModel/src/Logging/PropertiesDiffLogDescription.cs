@@ -37,7 +37,7 @@ public class PropertiesDiffLogDescription
     /// Создание описания обновлённых значений
     /// </summary>
     /// <returns>Записи обновлённых значений</returns>
-    private List<PropertyDiffLogValue> CreateValues() => _propertiesDiffXmlDescription.Values.ConvertAll(x => new PropertyDiffLogValue(x));
+    private List<PropertyDiffLogValue> CreateValues() => _propertiesDiffXmlDescription.Values?.ConvertAll(x => new PropertyDiffLogValue(x)) ?? new List<PropertyDiffLogValue>();
 
     #endregion
 
