@@ -20,7 +20,7 @@ namespace SelroLia.DOCs.Model.Logging
         internal ReferenceSetAccessLogDescription(ReferenceSetAccessXmlDescription referenceSetAccessXmlDescription) : base(referenceSetAccessXmlDescription)
         {
             _referenceSetAccessXmlDescription = referenceSetAccessXmlDescription ?? throw new ArgumentNullException(nameof(referenceSetAccessXmlDescription));
-            // The factory dereferences AccessObjects, so a record without that list throws when
+            // The factory treats a record without AccessObjects as having an empty list when
             // ParameterProperties is first read.
             _accessObjects = new Lazy<List<AccessObjectLogDescription>>(CreateAccessObjects);
         }
@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.Model.Logging
         private List<AccessObjectLogDescription> CreateAccessObjects()
         {
             // ConvertAll keeps the order and count of the XML list, one description per entry.
-            return _referenceSetAccessXmlDescription.AccessObjects.ConvertAll(x => new AccessObjectLogDescription(x));
+            return _referenceSetAccessXmlDescription.AccessObjects?.ConvertAll(x => new AccessObjectLogDescription(x)) ?? new List<AccessObjectLogDescription>();
         }
     }
 }
