@@ -25,7 +25,7 @@ namespace SelroLia.DOCs.Model.Macros.Analyzers
 			: this(langs, contexts)
 		{
 			// This constructor requires a group; Create(ReferenceInfo) with a null reference or
-			// description will throw here.
+			// description uses the shared instance instead.
 			ParameterGroup = parameterGroup ?? throw new ArgumentNullException(nameof(parameterGroup));
 		}
 
@@ -42,7 +42,7 @@ namespace SelroLia.DOCs.Model.Macros.Analyzers
 
 		public static FormulaAnalyzer Create(ReferenceInfo referenceInfo)
 		{
-			return new FormulaAnalyzer(referenceInfo?.Description, null, _contexts);
+			return referenceInfo?.Description is null ? _instance : new FormulaAnalyzer(referenceInfo.Description, null, _contexts);
 		}
 
 		public static FormulaAnalyzer Create(ParameterGroup parameterGroup)

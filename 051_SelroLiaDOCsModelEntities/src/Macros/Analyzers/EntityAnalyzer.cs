@@ -27,8 +27,8 @@ namespace SelroLia.DOCs.Model.Entities.Macros.Analyzers
 
 		public static FormulaAnalyzer Create(ReferenceInfo referenceInfo)
 		{
-			// A null reference info passes a null description rather than failing.
-			return new FormulaAnalyzer(referenceInfo?.Description, null, _contexts);
+			// A null reference info or description uses the shared instance rather than failing.
+			return referenceInfo?.Description is null ? _instance : new FormulaAnalyzer(referenceInfo.Description, null, _contexts);
 		}
 
 		public static FormulaAnalyzer Create(ParameterGroup parameterGroup)
