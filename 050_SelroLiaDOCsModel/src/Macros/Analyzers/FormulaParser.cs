@@ -155,8 +155,9 @@ namespace SelroLia.DOCs.Model.Macros.Analyzers
 							// После оператора разрешим пропуск пробелов
 							canExcludeSpaces = true;
 							// Предыдущее значение парсим и добавляем в выражение
-							if (word.Length > 0)
+							if (word.Length > 0 || words.Count > 1)
 							{
+								PrepareTexts(words, ref word);
 								if (!WordParser.TryParseWord(words, ref codeBlock, code, langs))
 									return null;
 
