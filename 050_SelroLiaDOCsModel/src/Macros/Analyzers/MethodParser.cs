@@ -46,10 +46,12 @@ namespace SelroLia.DOCs.Model.Macros.Analyzers
 					if (c != '(')
 						signatureFind = false;
 
-					// The first match not followed by "(" ends the search, and the body search
-					// then starts at that match; a match with arguments moves the search on.
+					// A match not followed by "(" or a match with arguments moves the search on.
 					if (!signatureFind)
-						break;
+					{
+						i = j;
+						continue;
+					}
 
 					// Закрывающая скобка
 					i = j + 1;
