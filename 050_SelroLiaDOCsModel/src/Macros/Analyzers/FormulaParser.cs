@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types;
 using SelroLia.DOCs.Model.Macros.ObjectModel;
 
@@ -100,7 +101,8 @@ namespace SelroLia.DOCs.Model.Macros.Analyzers
 						break;
 					case '.':
 						// В строковом значении разделители будут добавлены как есть
-						if (!isInsideString)
+						// A dot after a whole number is its decimal point, so "1.5" stays one word.
+						if (!isInsideString && !(words.Count == 1 && int.TryParse(word.GetWord(code).ToString(), NumberStyles.None, CultureInfo.InvariantCulture, out _)))
 						{
 							// Добавляем разделённое разделителем слово в коллекцию слов для разбора его части, на случай, если эта часть является типом
 							WordParser.AddWordPart(words, ref word, i);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace SelroLia.DOCs.Model.Macros.Analyzers
 {
@@ -260,7 +261,7 @@ namespace SelroLia.DOCs.Model.Macros.Analyzers
                 {
                     // double is tried before int, so numeric literals such as "5" always become
                     // double constants and the int branch is never reached for them.
-                    if (double.TryParse(word.ToString(), out double doub))
+                    if (double.TryParse(word.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out double doub) || double.TryParse(word.ToString(), out doub))
                     {
                         return new ConstCodeBlock(doub);
                     }
