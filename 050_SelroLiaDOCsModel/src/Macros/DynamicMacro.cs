@@ -36,6 +36,8 @@ namespace SelroLia.DOCs.Model.Macros
 
         private static readonly HashSet<char> _invalidNameChars;
 
+        private static readonly object _currentDirectoryLock = new object();
+
         #endregion Static
 
         public const string DefaultCompilerVersion = "v4.0";
@@ -356,6 +358,7 @@ namespace SelroLia.DOCs.Model.Macros
 
             var filePaths = GetCompilationFilePaths();
 
+            Monitor.Enter(_currentDirectoryLock);
             var originalWorkingDirectory = Environment.CurrentDirectory;
 
             try
@@ -392,8 +395,15 @@ namespace SelroLia.DOCs.Model.Macros
             }
             finally
             {
+                try
+                {
+                    Environment.CurrentDirectory = originalWorkingDirectory;
+                }
+                finally
+                {
+                    Monitor.Exit(_currentDirectoryLock);
+                }
                 DeleteFiles(filePaths.tempAssemblyPath, filePaths.tempSymbolsPath);
-                Environment.CurrentDirectory = originalWorkingDirectory;
             }
         }
 
@@ -641,13 +651,17 @@ namespace SelroLia.DOCs.Model.Macros
                 if (extension.Equals(dllExtension, StringComparison.OrdinalIgnoreCase)
                     || extension.Equals(nupkgExtension, StringComparison.OrdinalIgnoreCase))
                 {
-                    References.Add(fileObject.LocalPath);
+                    if (!References.Contains(fileObject.LocalPath))
+                        References.Add(fileObject.LocalPath);
                     continue;
                 }
 
                 if (extension.Equals(cSharpExtension, StringComparison.OrdinalIgnoreCase))
                 {
-                    SourceCodes.Add(new SourceCode(File.ReadAllText(fileObject.LocalPath), (string)fileObject.Name));
+                    // An entry from an earlier compile is replaced, so a revised file does not stay twice.
+                    var fileSourceName = (string)fileObject.Name;
+                    SourceCodes.RemoveAll(sc => sc.Source != null && sc.Source == fileSourceName);
+                    SourceCodes.Add(new SourceCode(File.ReadAllText(fileObject.LocalPath), fileSourceName));
                     continue;
                 }
             }
