@@ -17,6 +17,8 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities.Base
     {
         private Collection<Activity<object>> _activities;
         private readonly Variable<int> _lastIndexHint;
+        private readonly Variable<List<object>> _results;
+        private readonly object _resultLock = new object();
         /// <summary>
         /// Results are collected in child order; index i holds the result of Activities[i].
         /// </summary>
@@ -31,6 +33,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities.Base
         public SequenceResultActivityBase()
         {
             _lastIndexHint = new Variable<int>();
+            _results = new Variable<List<object>>();
         }
 
         /// <summary>
@@ -50,6 +53,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities.Base
             metadata.SetReturnChildrenCollection(Activities);
 
             metadata.AddImplementationVariable(_lastIndexHint);
+            metadata.AddImplementationVariable(_results);
 
             base.CacheMetadata(metadata);
         }
@@ -58,16 +62,25 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities.Base
         {
             // Allocated before the empty check so subclasses always find a list, empty when there
             // are no children.
-            _activitiesResult = new List<object>(Activities.Count);
+            _results.Set(context, new List<object>(Activities.Count));
 
             if (_activities is null || Activities.Count == 0)
             {
                 // With no children the final step still runs, once, on an empty result list.
-                ExecuteActivity(context);
+                RunExecuteActivity(context);
                 return;
             }
 
             context.ScheduleActivity(Activities[0], InternalExecute);
+        }
+
+        private void RunExecuteActivity(NativeActivityContext context)
+        {
+            lock (_resultLock)
+            {
+                _activitiesResult = _results.Get(context);
+                ExecuteActivity(context);
+            }
         }
 
         private void InternalExecute(NativeActivityContext context, ActivityInstance completedInstance, object result)
@@ -76,7 +89,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities.Base
 
             // The result is stored before the index is worked out, so the list order follows
             // completion order, which is the scheduling order.
-            _activitiesResult.Add(result);
+            _results.Get(context).Add(result);
 
             if (lastIndexHint >= Activities.Count || !ReferenceEquals(Activities[lastIndexHint], completedInstance.Activity))
                 lastIndexHint = Activities.IndexOf(completedInstance.Activity);
@@ -86,7 +99,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities.Base
             {
                 // ExecuteActivity runs only after every child has finished and its result has been
                 // added.
-                ExecuteActivity(context);
+                RunExecuteActivity(context);
                 return;
             }
 
