@@ -20,7 +20,9 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities.Base
         /// </summary>
         private readonly Variable<int> _lastIndexHint = new Variable<int>();
         private Collection<Activity<object>> _activities;
-        private List<object> _activitiesResult;
+        private readonly Variable<List<object>> _activitiesResultVariable = new Variable<List<object>>();
+        [ThreadStatic]
+        private static List<object> _activitiesResult;
 
         /// <summary>
         /// Выполняет действие после последовательного выполнения всех работ.
@@ -45,6 +47,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities.Base
             metadata.SetReturnChildrenCollection(Activities);
 
             metadata.AddImplementationVariable(_lastIndexHint);
+            metadata.AddImplementationVariable(_activitiesResultVariable);
 
             base.CacheMetadata(metadata);
         }
@@ -53,6 +56,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities.Base
         {
             // Created before the empty check so ExecuteActivity can always read ActivitiesResult.
             _activitiesResult = new List<object>(Activities.Count);
+            _activitiesResultVariable.Set(context, _activitiesResult);
 
             if (_activities is null || Activities.Count == 0)
             {
@@ -70,6 +74,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities.Base
 
             // Results are appended in the order the children complete, which matches their order
             // in Activities.
+            _activitiesResult = _activitiesResultVariable.Get(context);
             _activitiesResult.Add(result);
 
             if (lastIndexHint >= Activities.Count || !ReferenceEquals(Activities[lastIndexHint], completedInstance.Activity))
