@@ -32,31 +32,22 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
         /// </summary>
         private readonly Variable<Int32> _countExecute;
 
+        /// <summary>
+        /// Операция сравнения текущего выполнения.
+        /// </summary>
+        private readonly Variable<ComparisonOperator> _operatorValue;
+
+        /// <summary>
+        /// Левый операнд текущего выполнения.
+        /// </summary>
+        private readonly Variable<Object> _leftOperand;
+
+        /// <summary>
+        /// Правый операнд текущего выполнения.
+        /// </summary>
+        private readonly Variable<Object> _rightOperand;
+
         #endregion // Variables
-
-        #region Fields
-
-        /// <summary>
-        /// Операция сравнения.
-        /// </summary>
-        private ComparisonOperator _comparisonOperator;
-
-        /// <summary>
-        /// Левый операнд.
-        /// </summary>
-        private object _leftValue;
-
-        /// <summary>
-        /// Правый операнд.
-        /// </summary>
-        private object _rightValue;
-
-        /// <summary>
-        /// Является ли выбранная операция логической.
-        /// </summary>
-        private bool _isLogicalOperator;
-
-        #endregion // Fields
 
         #region .ctor
 
@@ -68,6 +59,9 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
             DisplayName = Name;
             Constraints.AddOperator(this);
             _countExecute = new Variable<Int32>("CountExecute");
+            _operatorValue = new Variable<ComparisonOperator>("OperatorValue");
+            _leftOperand = new Variable<Object>("LeftOperand");
+            _rightOperand = new Variable<Object>("RightOperand");
         }
 
         #endregion // .ctor
@@ -115,6 +109,9 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
             // The counter is an implementation variable so Execute and the callbacks can read and
             // set it per execution.
             metadata.AddImplementationVariable(_countExecute);
+            metadata.AddImplementationVariable(_operatorValue);
+            metadata.AddImplementationVariable(_leftOperand);
+            metadata.AddImplementationVariable(_rightOperand);
             base.CacheMetadata(metadata);
         }
 
@@ -123,30 +120,31 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
         {
             try
             {
+                ComparisonOperator comparisonOperator;
                 if (ExpressionHelper.TryParseInArgumentValue(Operator, out string operatorText))
-                    _comparisonOperator = ActivityDataHelper.GetOperator(operatorText);
+                    comparisonOperator = ActivityDataHelper.GetOperator(operatorText);
                 else
                     throw new ArgumentNullException(nameof(Operator));
 
                 // An operator text that resolves to null is reported the same way as a missing
                 // operator.
-                if (_comparisonOperator == null)
+                if (comparisonOperator == null)
                     throw new ArgumentNullException(nameof(Operator));
 
                 // Operands are cleared so values from an earlier run are not compared in this one.
-                _leftValue = null;
-                _rightValue = null;
-                _isLogicalOperator = _comparisonOperator is LogicalActivityOperator;
+                _leftOperand.Set(context, null);
+                _rightOperand.Set(context, null);
+                _operatorValue.Set(context, comparisonOperator);
                 // Logical operators run the operands one after the other. The right operand is
                 // scheduled from the left callback only when the left result does not decide the
                 // outcome.
-                if (_isLogicalOperator)
+                if (comparisonOperator is LogicalActivityOperator)
                 {
                     context.ScheduleActivity(LeftValue, OnLeftActivityCompleted);
                 }
                 else
                 {
-                    var isSupportsSecondOperand = _comparisonOperator.SupportsSecondOperand;
+                    var isSupportsSecondOperand = comparisonOperator.SupportsSecondOperand;
                     // This is how many operand completions to wait for before
                     // OnAllActivityCompleted: 2 for a binary operator, 1 for a one-operand
                     // operator.
@@ -173,7 +171,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
         /// <param name="result">Результат выполнения.</param>
         private void OnLeftActivityCompleted(NativeActivityContext context, ActivityInstance completedInstance, object result)
         {
-            if (_isLogicalOperator)
+            if (_operatorValue.Get(context) is LogicalActivityOperator logicalOperator)
             {
                 // A logical operand must be a Boolean. Null also fails this check and raises
                 // FormatException.
@@ -181,7 +179,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
                 {
                     throw new FormatException(string.Format(Messages.TypeNotMatchError, result?.GetType(), typeof(bool).Name));
                 }
-                var logicalResult = ((LogicalActivityOperator) _comparisonOperator).CompareFirst((bool) result);
+                var logicalResult = logicalOperator.CompareFirst((bool) result);
                 // A value here means the left operand alone decides the result, so the right
                 // operand never runs.
                 if (logicalResult.HasValue)
@@ -194,7 +192,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
             }
             else
             {
-                _leftValue = result;
+                _leftOperand.Set(context, result);
                 context.CheckAllActivityCompleted(_countExecute, OnAllActivityCompleted);
             }
         }
@@ -207,19 +205,19 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
         /// <param name="result">Результат выполнения.</param>
         private void OnRightActivityCompleted(NativeActivityContext context, ActivityInstance completedInstance, object result)
         {
-            if (_isLogicalOperator)
+            if (_operatorValue.Get(context) is LogicalActivityOperator logicalOperator)
             {
                 // The same Boolean rule applies to the right operand of a logical operator.
                 if (!(result is bool))
                 {
                     throw new FormatException(string.Format(Messages.TypeNotMatchError, result?.GetType(), typeof(bool).Name));
                 }
-                var logicalResult = ((LogicalActivityOperator) _comparisonOperator).CompareSecond((bool) result);
+                var logicalResult = logicalOperator.CompareSecond((bool) result);
                 Result.Set(context, logicalResult);
             }
             else
             {
-                _rightValue = result;
+                _rightOperand.Set(context, result);
                 context.CheckAllActivityCompleted(_countExecute, OnAllActivityCompleted);
             }
         }
@@ -232,15 +230,15 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
         {
             // Both operands are converted to their real values before comparison. The right
             // operand stays null for one-operand operators.
-            _leftValue = AccessorManager.GetRealValue(_leftValue);
-            _rightValue = AccessorManager.GetRealValue(_rightValue);
+            var leftValue = AccessorManager.GetRealValue(_leftOperand.Get(context));
+            var rightValue = AccessorManager.GetRealValue(_rightOperand.Get(context));
             
-            // The operator is read again from the argument here rather than taken from the field
-            // set in Execute.
+            // The operator is read again from the argument here rather than taken from the
+            // variable set in Execute.
             var operatorText = Operator.Get(context);
-            _comparisonOperator = ActivityDataHelper.GetOperator(operatorText);
+            var comparisonOperator = ActivityDataHelper.GetOperator(operatorText);
 
-            var compareResult = _comparisonOperator.Compare(_leftValue, _rightValue);
+            var compareResult = comparisonOperator.Compare(leftValue, rightValue);
             Result.Set(context, compareResult);
         }
 
