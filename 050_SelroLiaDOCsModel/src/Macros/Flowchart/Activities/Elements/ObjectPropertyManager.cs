@@ -25,9 +25,9 @@ public static class ObjectPropertyManager
 			return;
 		}
 
-		// This cast assumes Action is a literal; an expression of any other type throws
-		// InvalidCastException here.
-		var actionString = ((Literal<string>) activity.Action.Expression)?.Value;
+		// Only a literal Action is checked; an expression of any other type is skipped
+		// here.
+		var actionString = (activity.Action.Expression as Literal<string>)?.Value;
 		if (actionString is null)
 		{
 			return;
