@@ -31,19 +31,14 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
         /// </summary>
         private readonly Variable<IEnumerator<T>> _valuesEnumerator;
 
+        /// <summary>
+        /// Список результатов текущего выполнения.
+        /// </summary>
+        private readonly Variable<List<T>> _resultsVariable;
+
         #endregion // Variables
 
         #region Fields
-
-        /// <summary>
-        /// Список результатов.
-        /// </summary>
-        private List<T> _results;
-
-        /// <summary>
-        /// Является ли первый найденный элемент результатом для установки в переменную результата.
-        /// </summary>
-        private bool _isOne;
 
         /// <summary>
         /// Обработчик для активности функции.
@@ -61,6 +56,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
         {
             DisplayName = Name;
             _valuesEnumerator = new Variable<IEnumerator<T>>();
+            _resultsVariable = new Variable<List<T>>();
 
             // The default is false, which collects every match into a list instead of stopping at
             // the first.
@@ -106,6 +102,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
             metadata.VerifyArgument(Values, Texts.ValuesText);
 
             metadata.AddImplementationVariable(_valuesEnumerator);
+            metadata.AddImplementationVariable(_resultsVariable);
 
             metadata.AddDelegate(Body);
 
@@ -125,13 +122,13 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
         {
             try
             {
-                _isOne = IsOne.Get(context);
+                var isOne = IsOne.Get(context);
                 var values = Values.Get(context);
                 // For a null source, IsOne sets the result to default(T). Otherwise the result is
                 // left unset.
                 if (values == null)
                 {
-                    if (_isOne)
+                    if (isOne)
                     {
                         Result.Set(context, default(T));
                     }
@@ -143,7 +140,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
 
                 // A new list is made on each run so matches from an earlier run are not carried
                 // over.
-                _results = new List<T>();
+                _resultsVariable.Set(context, new List<T>());
 
                 ExecuteBody(context, null, valueEnumerator);
             }
@@ -173,13 +170,13 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
             {
                 // In single-item mode the first match ends the search and no further items are
                 // visited.
-                if (_isOne)
+                if (IsOne.Get(context))
                 {
                     Result.Set(context, valueEnumerator.Current);
                     return;
                 }
 
-                _results.Add(valueEnumerator.Current);
+                _resultsVariable.Get(context).Add(valueEnumerator.Current);
             }
             ExecuteBody(context, completedInstance, valueEnumerator);
         }
@@ -197,11 +194,11 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
                 valueEnumerator.Dispose);
             if (!isMoveNext)
             {
-                if (!_isOne)
+                if (!IsOne.Get(context))
                 {
                     // In list mode the result is every matching item, or an empty list when
                     // nothing matched.
-                    Result.Set(context, _results);
+                    Result.Set(context, _resultsVariable.Get(context));
                 }
                 return;
             }
