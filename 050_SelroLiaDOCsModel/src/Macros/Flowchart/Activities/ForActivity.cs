@@ -25,10 +25,10 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
 
         #region Fields
 
-        private Object _from;
-        private Object _to;
-        private Object _step;
-        private Object _current;
+        private readonly Variable<Object> _from = new Variable<Object>();
+        private readonly Variable<Object> _to = new Variable<Object>();
+        private readonly Variable<Object> _step = new Variable<Object>();
+        private readonly Variable<Object> _current = new Variable<Object>();
         private readonly CompletionCallback OnChildComplete;
 
         #endregion // Fields
@@ -102,6 +102,11 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
             }
 
             base.CacheMetadata(metadata);
+
+            metadata.AddImplementationVariable(_from);
+            metadata.AddImplementationVariable(_to);
+            metadata.AddImplementationVariable(_step);
+            metadata.AddImplementationVariable(_current);
         }
 
         /// <inheritdoc />
@@ -114,11 +119,11 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
                 {
                     return;
                 }
-                _from = From.Get(context);
-                _to = To.Get(context);
-                _step = Step.Get(context);
+                _from.Set(context, From.Get(context));
+                _to.Set(context, To.Get(context));
+                _step.Set(context, Step.Get(context));
                 // Null marks that the first iteration has not produced a value yet.
-                _current = null;
+                _current.Set(context, null);
                 
                 InternalExecute(context, null);
             }
@@ -132,28 +137,30 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
 
         private void InternalExecute(NativeActivityContext context, ActivityInstance completedInstance)
         {
-            bool IsMoveNext() => MoveNext();
+            bool IsMoveNext() => MoveNext(context);
             if (!context.CycleMoveNext(completedInstance, IsMoveNext))
                 return;
 
             // The dynamic cast lets the boxed counter be passed as the T argument of the body.
-            context.ScheduleAction(Body, (dynamic) _current, OnChildComplete);
+            context.ScheduleAction(Body, (dynamic) _current.Get(context), OnChildComplete);
         }
 
-        private bool MoveNext()
+        private bool MoveNext(NativeActivityContext context)
         {
+            var current = _current.Get(context);
             // The first value is From, returned without comparing it to To. So From = 5, To = 3
             // still runs the body once with 5.
-            if (_current == null)
+            if (current == null)
             {
-                _current = _from;
+                _current.Set(context, _from.Get(context));
                 return true;
             }
 
             // Each following value adds Step, and the loop continues while the value is <= To. For
             // example, From 0, Step 2, To 5 gives 0, 2, 4, then stops at 6.
-            _current += (dynamic) _step;
-            return (dynamic) _current <= _to;
+            current += (dynamic) _step.Get(context);
+            _current.Set(context, current);
+            return (dynamic) current <= _to.Get(context);
         }
 
         #endregion // Methods
