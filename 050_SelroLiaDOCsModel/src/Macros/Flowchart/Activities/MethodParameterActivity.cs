@@ -39,9 +39,9 @@ public sealed class MethodParameterActivity : CodeActivity<object>, IIsOneModeAc
 
    protected override void CacheMetadata(CodeActivityMetadata metadata)
    {
-      // The index is only required when IsOne is false at design time, although Execute reads it
+      // The index is only required when IsOne is true at design time, since Execute reads it
       // only when IsOne is true.
-      if (!IsOne.ToValue())
+      if (IsOne.ToValue())
          metadata.VerifyArgument(Index, Strings.IndexText);
 
       base.CacheMetadata(metadata);
