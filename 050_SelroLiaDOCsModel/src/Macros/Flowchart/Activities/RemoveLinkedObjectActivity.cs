@@ -19,16 +19,18 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
 		}
 
 		/// <summary>
-		/// For a to-one link the linked object is replaced by the given one; for lists the given
+		/// For a to-one link the linked object is cleared; for lists the given
 		/// object is removed.
 		/// </summary>
 		protected override bool ChangeLink(ReferenceObject referenceObject, ParameterGroup linkGroup, ReferenceObject newLinkedObject)
 		{
 			if (linkGroup.IsLinkToOne)
 			{
-				var linkedObject = referenceObject.Links.ToOne[linkGroup].SetLinkedObject(newLinkedObject);
-				// Success means the to-one link still points to an object after the change.
-				return linkedObject != null;
+				var link = referenceObject.Links.ToOne[linkGroup];
+				link.SetLinkedObject(null);
+				// Success means the to-one link no longer points to an object after the change; a
+				// cancelled change keeps the old object.
+				return link.LinkedObject == null;
 			}
 
 			return referenceObject.RemoveLinkedObject(linkGroup, newLinkedObject);
