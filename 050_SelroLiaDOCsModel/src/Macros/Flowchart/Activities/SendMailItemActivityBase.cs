@@ -30,14 +30,14 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
 
 		private Collection<System.Activities.Activity<object>> to;
 		private readonly System.Activities.Variable<int> lastIndexHintTo;
-        private List<object> resultTo;
+        private readonly System.Activities.Variable<List<object>> resultToValues;
 
         private readonly System.Activities.Variable<string> subject;
         private readonly System.Activities.Variable<string> text;
 
 		private Collection<System.Activities.Activity<object>> attachments;
 		private readonly System.Activities.Variable<int> lastIndexHintAttachments;
-        private List<object> resultAttachments;
+        private readonly System.Activities.Variable<List<object>> resultAttachmentsValues;
 
 		/// <summary>
 		/// Counts the child branches still running; the mail is sent when it drops back to zero.
@@ -67,6 +67,8 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
 			text = new System.Activities.Variable<string>("Text");
 			lastIndexHintAttachments = new System.Activities.Variable<int>();
 			countExecute = new System.Activities.Variable<int>("CountExecute");
+			resultToValues = new System.Activities.Variable<List<object>>();
+			resultAttachmentsValues = new System.Activities.Variable<List<object>>();
 		}
 
 		#endregion
@@ -151,6 +153,8 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
             metadata.SetReturnChildrenCollection(Attachments);
             metadata.AddImplementationVariable(lastIndexHintAttachments);
             metadata.AddImplementationVariable(countExecute);
+            metadata.AddImplementationVariable(resultToValues);
+            metadata.AddImplementationVariable(resultAttachmentsValues);
 
 			// At least one recipient expression is required; this check does not look at what the
 			// expressions evaluate to.
@@ -168,30 +172,30 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
 		/// <param name="context">Контекст выполнения.</param>
 		protected sealed override void Execute(System.Activities.NativeActivityContext context)
 		{
-			// Results live in instance fields, not workflow variables, so they are not part of the
-			// persisted state and are rebuilt on each Execute.
-			resultTo = new List<object>();
+			// Results live in workflow variables, so each run keeps its own lists and they are
+			// part of the persisted state.
+			resultToValues.Set(context, new List<object>());
             if (to != null && to.Any())
 			{
 				IncrementCountExecute(context);
 
-                resultTo = new List<object>(to.Count);
+                resultToValues.Set(context, new List<object>(to.Count));
                 context.ScheduleActivity(to[0], InternalExecuteTo);
 			}
             else
             {
-                resultTo = new List<object>();
+                resultToValues.Set(context, new List<object>());
             }
 
 			if (attachments.IsNullOrEmpty())
 			{
-				resultAttachments = new List<object>();
+				resultAttachmentsValues.Set(context, new List<object>());
 			}
 			else
 			{
 				IncrementCountExecute(context);
 
-                resultAttachments = new List<object>(attachments.Count);
+                resultAttachmentsValues.Set(context, new List<object>(attachments.Count));
                 context.ScheduleActivity(attachments[0], InternalExecuteAttachments);
             }
 
@@ -253,7 +257,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
 		{
 			var lastIndex = lastIndexHintTo.Get(context);
 
-			resultTo.Add(result);
+			resultToValues.Get(context).Add(result);
 
 			// The stored index is only a hint; if it no longer matches the completed activity, the
 			// position is found by searching the list.
@@ -285,7 +289,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
 		{
 			var lastIndex = lastIndexHintAttachments.Get(context);
 
-			resultAttachments.Add(result);
+			resultAttachmentsValues.Get(context).Add(result);
 
 			if (lastIndex >= attachments.Count || attachments[lastIndex] != completedInstance.Activity)
 			{
@@ -332,7 +336,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
 			{
 				// Users expand to all their internal users, strings count only if they are valid
 				// addresses, and any other value adds nobody.
-				var addresses = resultTo
+				var addresses = resultToValues.Get(context)
 					.SelectMany<object, MailAddress>(r =>
 					{
 						var value = AccessorManager.GetRealValue(r);
@@ -393,7 +397,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Activities
 
 				// Null items in object lists are skipped; a string is kept only when a file exists
 				// at that path when the mail is sent.
-				var attachments = resultAttachments
+				var attachments = resultAttachmentsValues.Get(context)
                     .SelectMany<object, Attachment>(r =>
 					{
 						var value = AccessorManager.GetRealValue(r);
