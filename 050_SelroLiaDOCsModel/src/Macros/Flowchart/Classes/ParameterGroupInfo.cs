@@ -139,7 +139,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Classes
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return (object)Reference == null ? 0 : Reference.GetHashCode();
 		}
 	}
 }
