@@ -591,7 +591,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
         }
 
         /// <summary>
-        /// Returns true only when the text is an expression or matches no object, and the object
+        /// Returns true when the text is an expression or matches no object, or when the object
         /// found is not of type T.
         /// </summary>
         public static bool IsSpecialReferenceObjectExpression<T>(ServerConnection connection, string value, string reference, out T referenceObject, bool prototypeMode = false)
@@ -599,7 +599,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
         {
             var result = IsReferenceObjectExpression(connection, value, reference, out var referenceObjectTemp, prototypeMode);
             referenceObject = referenceObjectTemp as T;
-            return result && referenceObject == null;
+            return result || referenceObject == null;
         }
 
         /// <summary>
