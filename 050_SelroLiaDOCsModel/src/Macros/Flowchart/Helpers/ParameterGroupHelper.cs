@@ -38,8 +38,8 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
                 return false;
             }
 
-            // Last throws InvalidOperationException when the parsed path contains no group item.
-            group = result.OfType<GroupPathItem>().Last().Group;
+            // The group stays null when the parsed path contains no group item.
+            group = result.OfType<GroupPathItem>().LastOrDefault()?.Group;
 
             return group != null;
         }
@@ -144,9 +144,8 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Helpers
             }
 
             // A single segment loses its brackets, for example "[Name]" becomes Name. Paths of
-            // several segments keep them. A group with no master gives an empty result, and
-            // Substring then throws ArgumentOutOfRangeException.
-            return result.Contains("].[") ? result : result.Substring(1, result.Length - 2);
+            // several segments keep them. A group with no master gives an empty result.
+            return result.Length == 0 || result.Contains("].[") ? result : result.Substring(1, result.Length - 2);
         }
 
         private static string CombinePath(ParameterGroup group, string path, bool includeReference = true)
