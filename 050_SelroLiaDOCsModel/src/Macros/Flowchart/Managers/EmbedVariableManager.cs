@@ -34,7 +34,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Managers
         }
 
         /// <summary>
-        /// Only Instance calls this, so the reporting variables exist on the shared registry but
+        /// Only the shared registry calls this, so the reporting variables exist on the shared registry but
         /// not on instances built with the public constructor.
         /// </summary>
         private void InitializeReporting()
@@ -213,10 +213,14 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Managers
         /// </summary>
         public void Clear()
         {
-            // Clear followed by Initialize restores only the context variables; reporting
-            // variables added by Instance do not come back.
+            // Clear followed by Initialize restores the context variables; on the shared
+            // registry the reporting variables are restored as well.
             _variables.Clear();
             Initialize();
+            if (ReferenceEquals(this, _instance))
+            {
+                InitializeReporting();
+            }
         }
 
         private List<ContextVariableInfo> _variables = new List<ContextVariableInfo>();
