@@ -119,10 +119,10 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Managers
 		/// <returns><see cref="ActivityWithResult"/>.</returns>
 		public static ActivityWithResult CreateExpression( Type expressionType, string expressionText, ArgumentDirection direction )
 		{
-			// Out arguments need a VisualBasicReference, which the workflow can assign to; In and
-			// InOut get a VisualBasicValue.
+			// Out and InOut arguments need a VisualBasicReference, which the workflow can assign to;
+			// In gets a VisualBasicValue.
 			return (ActivityWithResult)Activator.CreateInstance(
-				( direction == ArgumentDirection.Out ? typeof( VisualBasicReference<> ) : typeof( VisualBasicValue<> ) ).MakeGenericType( expressionType ),
+				( direction != ArgumentDirection.In ? typeof( VisualBasicReference<> ) : typeof( VisualBasicValue<> ) ).MakeGenericType( expressionType ),
 				expressionText );
 		}
 
