@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Managers
             {
                 // A filter variable is filled only when a data-context property with the same name
                 // and a compatible type exists; others keep their current value.
-                if (availableVariables.FirstOrDefault(v => v.Name == variable.Name && IsEqualTypes(v.Type, variable.Type)) != null)
+                if (availableVariables.FirstOrDefault(v => v.Name == variable.Name && IsEqualTypes(variable.Type, v.Type)) != null)
                 {
                     // Reads by name again from the context instead of reusing the descriptor found
                     // above.
