@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Runtime.Remoting;
 using System.Threading;
 
@@ -889,12 +890,20 @@ namespace SelroLia.DOCs.Model.Macros
             // With one list or none left, this is the outermost run: its unsaved changes are
             // cancelled and open copy sets are rolled back. Nested runs keep them for the outer
             // run.
+            ExceptionDispatchInfo cancelError = null;
             if (_marshalByRefObjects.Count <= 1)
             {
                 // This can throw InvalidOperationException when the run ended without error but
-                // left unsaved changes. In that case the copy sets, remoting objects and this
-                // context are not released here.
-                CancelObjectsChanges(withError);
+                // left unsaved changes. The error is raised again once the copy sets, remoting
+                // objects and this context have been released.
+                try
+                {
+                    CancelObjectsChanges(withError);
+                }
+                catch (Exception exception)
+                {
+                    cancelError = ExceptionDispatchInfo.Capture(exception);
+                }
 
                 if (_copySets != null && _copySets.Count > 0)
                 {
@@ -927,6 +936,8 @@ namespace SelroLia.DOCs.Model.Macros
 
             if (_marshalByRefObjects.IsEmpty)
                 _waitingDialog?.Hide();
+
+            cancelError?.Throw();
         }
 
         private void CancelObjectsChanges(bool withError)
