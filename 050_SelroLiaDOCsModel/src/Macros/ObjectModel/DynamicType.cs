@@ -242,7 +242,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 			if (Value is T valueT)
 				return valueT;
 
-			return (T)ToType(typeof(T), provider);
+			return (T)ToType(Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T), provider);
 		}
 		/// <summary>
 		/// Convert.ChangeType throws InvalidCastException when converting null to a value type.
