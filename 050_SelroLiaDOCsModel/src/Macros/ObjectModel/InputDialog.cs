@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Model.Macros.Flowchart.Classes;
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types;
@@ -152,9 +153,8 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 		[Info(Language.EN, "Add Multiselect From List (name, values, required)")]
 		public void AddMultiselectFromList(string name, IEnumerable values, bool required = false)
 		{
-			// Wraps the whole sequence as one element of a new array. The dialog therefore
-			// receives a single-item object array whose item is the enumerable, not its elements.
-			_dialog.AddMultiselectFromList(name, new[] { values }, required);
+			// Copies the elements of the sequence into a new object array for the dialog.
+			_dialog.AddMultiselectFromList(name, values.Cast<object>().ToArray(), required);
 		}
 
 		[Info(Language.EN, "Add Select Reference (name, value, required)")]
