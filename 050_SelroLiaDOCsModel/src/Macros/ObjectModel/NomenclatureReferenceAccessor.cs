@@ -99,7 +99,9 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
         public RefObj CreateObject(string className, RefObj parentObject)
         {
             var referenceObject = CreateNomenclatureObject(className, parentObject);
-            return RefObj.CreateInstance(referenceObject, Context);
+            var refObj = RefObj.CreateInstance(referenceObject, Context);
+            refObj.OnCreated();
+            return refObj;
         }
 
         #endregion
@@ -150,9 +152,8 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
         [Info(Language.RU, "СоздатьОбъект (имяТипа, родительский объект)", EndsWithSemicolon = true, Key = nameof(CreateObject))]
         public Объект СоздатьОбъект(string имяТипа, Объект родительскийОбъект)
         {
-            // Objects made by the Russian СоздатьОбъект get OnCreated, while the English
-            // CreateObject returns its wrapper without that call, so the two names do not act the
-            // same.
+            // Objects made by the Russian СоздатьОбъект get OnCreated, as do those made by the
+            // English CreateObject, so the two names act the same.
             var referenceObject = CreateNomenclatureObject(имяТипа, родительскийОбъект);
             var объект = Объект.CreateInstance(referenceObject, Context);
             объект.OnCreated();
