@@ -321,7 +321,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 			// Because accessors are built anew on each read, an item taken from an earlier read is
 			// only found if Contains and IndexOf compare by something other than reference or the
 			// context hands back the same instance.
-			return Signatures.IndexOf(item);
+			return Owner.Object.Signatures.ToList().IndexOf(item?.Signature);
 		}
 
 		public void Insert(int index, T item)
@@ -353,7 +353,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 
 		public bool Contains(T item)
 		{
-			return Signatures.Contains(item);
+			return IndexOf(item) >= 0;
 		}
 
 		public void CopyTo(T[] array, int arrayIndex)
