@@ -189,7 +189,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 
 		public int IndexOf(T item)
 		{ 
-			return SignatureTypes.IndexOf(item);
+			return item == null ? -1 : Owner.ReferenceInfo.Description.SignatureTypes.IndexOf(item.SignatureType);
 		}
 
 		/// <summary>
@@ -230,9 +230,9 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 
 		public bool Contains(T item)
 		{
-			// Contains and IndexOf search a freshly built list, so items from an earlier read may
-			// not be found by reference.
-			return SignatureTypes.Contains(item);
+			// Contains and IndexOf compare the wrapped signature types, so items from an earlier
+			// read are still found.
+			return IndexOf(item) >= 0;
 		}
 
 		public void CopyTo(T[] array, int arrayIndex)
