@@ -34,18 +34,23 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers
             if (destinationType == null)
                 throw new ArgumentNullException("destinationType");
 
-            // Only non-array value types and strings are probed by converting a default instance;
-            // a probe that throws means the conversion is reported as impossible.
+            // Non-array value types are probed by converting a default instance, and strings are
+            // checked against IConvertible; a probe that throws means the conversion is reported as
+            // impossible.
             if (!sourceType.IsArray && (sourceType.IsValueType || sourceType == typeof(string)))
             {
                 if (destinationType == typeof(string))
                     return true;
 
+                // A string has no parameterless constructor; it converts to any IConvertible type
+                // whenever its text parses.
+                if (sourceType == typeof(string))
+                    return destinationType == typeof(object) || typeof(IConvertible).IsAssignableFrom(destinationType);
+
                 try
                 {
                     // The probe uses the default value of the source type, so a pair that fails
-                    // only for some values (for example a string that does not parse) can still be
-                    // reported here.
+                    // only for some values can still be reported here.
                     System.Convert.ChangeType(Activator.CreateInstance(sourceType), destinationType);
                     return true;
                 }
