@@ -560,7 +560,10 @@ namespace SelroLia.DOCs.Model.Macros.Path
 		/// </summary>
 		public void Clear()
 		{
-			_items.RemoveRange(1, _items.Count - 1);
+			if (_items.Count > 1)
+			{
+				_items.RemoveRange(1, _items.Count - 1);
+			}
 		}
 
 		public bool Contains(PathElement item)
