@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.Model.Macros.Tools
         public static bool TryFillHeaderName(ToolGroupHeader header, Type groupType,
             TypeInfoAttribute currentLanguageAttribute, Type linkedType, Language language, ref string headerName)
         {
-            string linkedName = linkedType?.GetCurrentLanguageAttribute<TypeInfoAttribute>(_currentProductLanguage).Name;
+            string linkedName = linkedType?.GetCurrentLanguageAttribute<TypeInfoAttribute>(_currentProductLanguage)?.Name;
 
             // Static and neutral groups do not need an attribute for the requested language.
             // Localized instance groups are dropped when it is missing.
@@ -734,7 +734,7 @@ namespace SelroLia.DOCs.Model.Macros.Tools
                     else if (type == typeof(string))
                         value = string.Format("\"{0}\"", defaultValue);
                     else
-                        value = defaultValue.ToString();
+                        value = Convert.ToString(defaultValue, System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 return $"{parameter.Name}: {value}";
