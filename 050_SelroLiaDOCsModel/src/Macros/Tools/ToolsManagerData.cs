@@ -13,9 +13,9 @@ namespace SelroLia.DOCs.Model.Macros.Tools
 		[XmlAttribute]
 		public string Language
 		{
-			// EN and RU are written as a missing attribute, so only other languages appear in the
+			// RU is written as a missing attribute, so only other languages appear in the
 			// XML. On reading, an empty or missing value becomes RU.
-			get { return MacroLanguage == ObjectModel.Types.Language.EN || MacroLanguage == ObjectModel.Types.Language.RU ? null : MacroLanguage.EnumToString(); }
+			get { return MacroLanguage == ObjectModel.Types.Language.RU ? null : MacroLanguage.EnumToString(); }
 			set
 			{
 				Language language = ObjectModel.Types.Language.RU;
