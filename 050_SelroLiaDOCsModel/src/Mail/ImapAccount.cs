@@ -49,6 +49,7 @@ namespace SelroLia.DOCs.Model.Mail
 
 		private Object _lockObject = new Object();
 		private Object _lockAnalyze = new Object();
+		private Object _lockReceive = new Object();
 		private volatile Boolean _folderLoading;
 
 		public delegate Boolean SessionPasswordDelegate(ImapAccount account, out String password, out Boolean savePassword);
@@ -607,10 +608,9 @@ namespace SelroLia.DOCs.Model.Mail
 				if (availablUids != null && availablUids.Length > 0)
 				{
 					HashSet<Int32> hash = new HashSet<Int32>(availablUids);
-					// Filtering uses the whole input rather than the current group. A uid is
-					// unique only within one folder, so a message in another folder with the same
-					// uid can match.
-					availableMessages.AddRange(messages.Where(m => hash.Contains(m.Uid)));
+					// Filtering uses the current group, because a uid is unique only within one
+					// folder.
+					availableMessages.AddRange(grouping.Where(m => hash.Contains(m.Uid)));
 				}
 			}
 
@@ -711,7 +711,7 @@ namespace SelroLia.DOCs.Model.Mail
 				if (deleted != null && deleted.Length > 0)
 				{
 					HashSet<Int32> hash = new HashSet<Int32>(deleted);
-					availableMessages.AddRange(accountMessages.Where(m => deleted.Contains(m.Uid)));
+					availableMessages.AddRange(grouping.Where(m => hash.Contains(m.Uid)));
 				}
 			}
 
@@ -1081,9 +1081,9 @@ namespace SelroLia.DOCs.Model.Mail
 				RaiseCheckFMStart(folder);
 			}
 
-			InitializeImap();
 			try
 			{
+				InitializeImap();
 				List<Int32> serverUids = null;
 				EmailErrorType serverErrorType = _exchange.GetFolderUids(GetFolderPath(folder), out serverUids);
 
@@ -1225,20 +1225,23 @@ namespace SelroLia.DOCs.Model.Mail
 				String path = GetFolderPath(folder);
 
 				// _receivedMessages and _folder are shared by all checks on this account. The
-				// receive callback relies on them, so overlapping checks of different folders
-				// write into the same fields.
-				_receivedMessages = new List<Data.Mail.MailMessage>();
-				_folder = folder;
-
-				serverErrorType = _exchange.GetMessages(path, newUids, token, OnReceiveMessageFromServer, !SaveOnServer);
-				AnalyzeAndGenerateException(serverErrorType);
-
-				if (serverErrorType != default)
+				// receive callback relies on them, so checks hold _lockReceive while they use
+				// these fields.
+				lock (_lockReceive)
 				{
-					return;
-				}
+					_receivedMessages = new List<Data.Mail.MailMessage>();
+					_folder = folder;
 
-				SaveReceivedMessagesToServer(token);
+					serverErrorType = _exchange.GetMessages(path, newUids, token, OnReceiveMessageFromServer, !SaveOnServer);
+					AnalyzeAndGenerateException(serverErrorType);
+
+					if (serverErrorType != default)
+					{
+						return;
+					}
+
+					SaveReceivedMessagesToServer(token);
+				}
 			}
 			finally
 			{
@@ -1699,9 +1702,11 @@ namespace SelroLia.DOCs.Model.Mail
 						{
 							mailFolder.Key.Id = localFolder.Id;
 							mailFolder.Key.Guid = localFolder.Guid;
+							treeFolder.Id = localFolder.Id;
 						}
 					}
 
+					folderParentId = treeFolder.Id;
 					folders.Add(mailFolder);
 				}
 			}
@@ -1989,10 +1994,10 @@ namespace SelroLia.DOCs.Model.Mail
 
 			_isSending = true;
 
-			InitializeSmtp();
-
 			try
 			{
+				InitializeSmtp();
+
 				List<Tuple<MailMessage, Int32>> sentMessages = new List<Tuple<MailMessage, Int32>>();
 				IEnumerable<MailMessage> messages = Connection.Mail.DOCsAccount.Outbox.GetMessages().Where(m => m.AccountId == Id);
 				MailFolder sentFolder = GetSentFolder();
@@ -2259,6 +2264,7 @@ namespace SelroLia.DOCs.Model.Mail
 					SaveFolders(new ReadOnlyArray<MailFolder>(GetRootFolders().ToArray()));
 				}
 			}
+			_oldSaveOnServer = _saveOnServer;
 		}
 
 		/// <summary>
