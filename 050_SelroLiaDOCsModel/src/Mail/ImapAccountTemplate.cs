@@ -48,8 +48,8 @@ namespace SelroLia.DOCs.Model.Mail
         }
 
         /// <summary>
-        /// Builds a template from server data, so data must not be null. Because the CopyAccount
-        /// setters call ValidateEdit, a connection without administrator rights throws here.
+        /// Builds a template from server data, so data must not be null. The CopyAccount flags are
+        /// read into the fields directly, so no administrator check runs here.
         /// </summary>
         internal ImapAccountTemplate(ServerConnection connection, Data.Mail.Account data)
         {
@@ -58,9 +58,8 @@ namespace SelroLia.DOCs.Model.Mail
             _connection = connection;
             _data = data;
 
-            // This runs before the fields are read from data. Its CopyAccount assignments go
-            // through the setters, which set the modified flag, so a freshly loaded template
-            // reports IsModified as true.
+            // This runs before the fields are read from data. Its CopyAccount assignments set the
+            // fields directly, so a freshly loaded template is not marked modified.
             SetServersSettings();
 
             _guid = data.Key.Guid;
@@ -237,9 +236,10 @@ namespace SelroLia.DOCs.Model.Mail
                 // and has no dependent accounts on the server, so it stays empty.
                 if (_accounts == null)
                 {
-                    _accounts = new List<ImapAccount>();
+                    var accounts = new List<ImapAccount>();
                     if (Id > 0)
-                        _accounts.AddRange(GetDependentAccounts().Select(a => new ImapAccount(_connection, a)));
+                        accounts.AddRange(GetDependentAccounts().Select(a => new ImapAccount(_connection, a)));
+                    _accounts = accounts;
                 }
 
                 return _accounts.AsReadOnly();
@@ -254,13 +254,14 @@ namespace SelroLia.DOCs.Model.Mail
         {
             if (_accounts == null)
             {
-                _accounts = new List<ImapAccount>();
+                var accounts = new List<ImapAccount>();
                 if (Id > 0)
                 {
                     var result = await Connection.MailServer.GetDependentAccountsAsync(Id).ConfigureAwait(false);
 
-                    _accounts.AddRange(result.Objects.Select(a => new ImapAccount(_connection, a)));
+                    accounts.AddRange(result.Objects.Select(a => new ImapAccount(_connection, a)));
                 }
+                _accounts = _accounts ?? accounts;
             }
 
             return _accounts.AsReadOnly();
@@ -497,9 +498,9 @@ namespace SelroLia.DOCs.Model.Mail
                 _imap = new IMap(_data.Settings.IMap);
                 _smtp = new Smtp(_data.Settings.Smtp);
 
-                CopyAccountUserName = _data.Settings.CopyAccountUserName;
-                CopyAccountEmail = _data.Settings.CopyAccountEmail;
-                CopyAccountLogin = _data.Settings.CopyAccountLogin;
+                _copyAccountUserName = _data.Settings.CopyAccountUserName;
+                _copyAccountEmail = _data.Settings.CopyAccountEmail;
+                _copyAccountLogin = _data.Settings.CopyAccountLogin;
             }
             else
             {
