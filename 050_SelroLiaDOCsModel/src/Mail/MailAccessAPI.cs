@@ -245,8 +245,8 @@ namespace SelroLia.DOCs.Model.Mail
 			if (accessInfo == null)
 			{
 				// Re-adding a user removed in this session restores the old entry instead of
-				// creating a new one. It returns null, so callers leave the restored entry's
-				// access as it was.
+				// creating a new one. It returns the restored entry, so callers apply the
+				// requested access to it.
 				if (_deleted != null)
 				{
 					accessInfo = _deleted.FirstOrDefault(a => a.UserObjectId == (userObject == null ? 0 : userObject.SystemFields.Id));
@@ -256,7 +256,7 @@ namespace SelroLia.DOCs.Model.Mail
 						Accesses.Add(accessInfo);
 						_deleted.Remove(accessInfo);
 
-						return null;
+						return accessInfo;
 					}
 				}
 
@@ -411,8 +411,8 @@ namespace SelroLia.DOCs.Model.Mail
 
 			System.Collections.Generic.List<SelroLia.DOCs.Data.Mail.MailAccessInfo> result = new System.Collections.Generic.List<SelroLia.DOCs.Data.Mail.MailAccessInfo>();
 
-			// Reads _accesses directly, so it fails if nothing has loaded the list yet.
-			foreach (MailAccessInfo accessInfo in _accesses.Where(a => a.IsModified || a.IsAdded))
+			// Reads through Accesses, so the list loads first if nothing has loaded it yet.
+			foreach (MailAccessInfo accessInfo in Accesses.Where(a => a.IsModified || a.IsAdded))
 			{
 				SelroLia.DOCs.Data.Mail.MailAccessInfo accessInfoData = accessInfo.ToServer();
 				accessInfoData.Addedd = accessInfo.IsAdded;
