@@ -158,7 +158,7 @@ namespace SelroLia.DOCs.Model.Mail
 			if( !connection.IsAdministrator && categories.Any( c => c.IsPublic ) )
 				throw new InvalidOperationException( Strings.Messages.AdministratorsOnlyDeleteCommonCategories );
 
-			foreach( var category in categories )
+			foreach( var category in categories.ToList() )
 				RemoveCategory( category );
 		}
 
