@@ -314,7 +314,7 @@ namespace SelroLia.DOCs.Model.Mail
                         // When the collection did not exist yet, its own Count reflects the
                         // images. When it did exist, the cached count is raised by the number of
                         // images so the two stay in step.
-                        if (_attachments == null)
+                        if (_attachments == null && Attachments == null)
                             _attachments = new AttachmentCollection(this, Account.Connection);
                         else
                             _attachmentCount += imageAttachments.Length;
@@ -781,8 +781,8 @@ namespace SelroLia.DOCs.Model.Mail
             if (bodyIndex < 0)
             {
                 // GetText returns an empty string for HTML bodies, so an HTML body with no body
-                // tag loses its content here.
-                builder.Append(GetText());
+                // tag is appended as is.
+                builder.Append(BodyType == MailBodyType.Html ? Body : GetText());
                 builder.Append("</body></html>");
                 return builder.ToString();
             }
