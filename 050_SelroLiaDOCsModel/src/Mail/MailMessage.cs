@@ -82,10 +82,10 @@ namespace SelroLia.DOCs.Model.Mail
             {
                 var address = MailAddress.Convert(this.Account.Connection, serverAddress);
 
-                // An address that cannot be converted stops the loop, so any addresses after it
-                // are not loaded at all.
+                // An address that cannot be converted is skipped; the addresses after it are
+                // still loaded.
                 if (address == null)
-                    return;
+                    continue;
 
                 switch (serverAddress.Type)
                 {
