@@ -132,9 +132,8 @@ namespace SelroLia.DOCs.Model.Mail
         public bool IsModified
         {
             get => _isModified;
-            // Setting it to any value marks the rule modified; it can never be cleared through
-            // this setter.
-            internal set => _isModified = true;
+            // Setting it stores the given value, so the rule can be marked clean after saving.
+            internal set => _isModified = value;
         }
 
         public RuleType RuleType
