@@ -57,7 +57,7 @@ namespace SelroLia.DOCs.Model.Mail
 				{
 					// Index 0 is always the user's own DOCs account, and the DOCsAccount property
 					// depends on that.
-					_accounts =
+					List<Account> accounts =
 					[
 						new DOCsAccount(_connection) as Account
 					];
@@ -68,10 +68,11 @@ namespace SelroLia.DOCs.Model.Mail
 						// A record with no Key and a positive UserID is another user's DOCs
 						// mailbox. Any other record is treated as IMAP.
 						if (account.Key is null && account.UserID > 0)
-							_accounts.Add(new DOCsAccount(_connection, account.UserID, account.Access, account.TaskAccess));
+							accounts.Add(new DOCsAccount(_connection, account.UserID, account.Access, account.TaskAccess));
 						else
-							_accounts.Add(new ImapAccount(_connection, account));
+							accounts.Add(new ImapAccount(_connection, account));
 					}
+					_accounts = accounts;
 				}
 				return _accounts.AsReadOnly();
 			}
@@ -92,7 +93,7 @@ namespace SelroLia.DOCs.Model.Mail
 
 			if (_accounts is null)
 			{
-				_accounts =
+				List<Account> accounts =
 				[
 					new DOCsAccount(_connection) as Account
 				];
@@ -101,10 +102,11 @@ namespace SelroLia.DOCs.Model.Mail
 				foreach (var account in accountList)
 				{
 					if (account.Key is null && account.UserID > 0)
-						_accounts.Add(new DOCsAccount(_connection, account.UserID, account.Access, account.TaskAccess));
+						accounts.Add(new DOCsAccount(_connection, account.UserID, account.Access, account.TaskAccess));
 					else
-						_accounts.Add(new ImapAccount(_connection, account));
+						accounts.Add(new ImapAccount(_connection, account));
 				}
+				_accounts ??= accounts;
 			}
 			return _accounts.AsReadOnly();
 		}
