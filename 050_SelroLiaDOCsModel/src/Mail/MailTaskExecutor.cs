@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.Model.Mail
 		internal SelroLia.DOCs.Data.Mail.TaskExecutor ToServerExecutor()
 		{
 			SelroLia.DOCs.Data.Mail.TaskExecutor data = new SelroLia.DOCs.Data.Mail.TaskExecutor();
-			data.UserId = _userId;
+			data.UserId = UserId;
 			data.Name = (User == null) ? null : User.ToString();
 			Type type = GetType();
 			if (type != typeof( MailTaskExecutor ))
@@ -130,7 +130,7 @@ namespace SelroLia.DOCs.Model.Mail
 			_status = task.Status;
 			if (autoAccept)
 				_acceptDate = task.SentDate;
-			if (_userId == task.From.UserId)
+			if (UserId == task.From.UserId)
 			{
 				_receivedDate = task.ReceivedDate;
 				_readDate = task.ReadDate;
