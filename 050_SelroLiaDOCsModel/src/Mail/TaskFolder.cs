@@ -222,6 +222,8 @@ namespace SelroLia.DOCs.Model.Mail
 
 			if ( filter == null )
 			{
+				ValidateReadOnly();
+
 				_filterXml = null;
 			}
 			else
@@ -233,6 +235,8 @@ namespace SelroLia.DOCs.Model.Mail
 				// A filter that serializes to the stored XML leaves the folder unmodified.
 				if ( xml == _filterXml )
 					return;
+
+				ValidateReadOnly();
 
 				_filterXml = xml;
 			}
