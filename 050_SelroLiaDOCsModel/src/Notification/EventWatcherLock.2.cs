@@ -16,12 +16,12 @@ namespace SelroLia.DOCs.Model.Notification
         { }
 
         /// <summary>
-        /// Finalizer calls Dispose, so every subclass's Dispose must tolerate running on the
-        /// finalizer thread and being called a second time.
+        /// Finalizer queues Dispose on the thread pool, so every subclass's Dispose must tolerate
+        /// running after finalization has begun and being called a second time.
         /// </summary>
         ~EventWatcherLock()
         {
-            this.Dispose();
+            _ = Task.Run(() => this.Dispose());
         }
     }
 }
