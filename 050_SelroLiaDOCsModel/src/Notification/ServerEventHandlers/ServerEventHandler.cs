@@ -107,7 +107,7 @@ namespace SelroLia.DOCs.Model.Notification.ServerEventHandlers
             get => _referenceInfo ??= _connection.ReferenceCatalog.Find(_referenceId);
             set
             {
-                if (value == _referenceInfo)
+                if (value == _referenceInfo && value != null)
                     return;
 
                _referenceInfo = value;
@@ -126,7 +126,7 @@ namespace SelroLia.DOCs.Model.Notification.ServerEventHandlers
                 : _referenceObject ??= Reference.CreateReference().Find(_objectId);
             set
             {
-                if (_referenceObject == value)
+                if (_referenceObject == value && value != null)
                     return;
 
                 _referenceObject = value;
@@ -142,7 +142,7 @@ namespace SelroLia.DOCs.Model.Notification.ServerEventHandlers
 
             set
             {
-                if (_filter == value)
+                if (_filter == value && value != null)
                     return;
 
                 _filter = value;
