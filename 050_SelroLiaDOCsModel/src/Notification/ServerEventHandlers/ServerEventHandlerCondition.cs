@@ -118,7 +118,7 @@ namespace SelroLia.DOCs.Model.Notification.ServerEventHandlers
 			set
 			{
 				// Если параметры равны, то и обновлять мы ничего не будем
-				if ( _parameterInfo == value )
+				if ( _parameterInfo == value && value != null )
 					return;
 
 				_parameterInfo = value;
@@ -155,7 +155,7 @@ namespace SelroLia.DOCs.Model.Notification.ServerEventHandlers
 			set
 			{
 				// Если элементы равны, то и обновлять мы ничего не будем
-				if ( _linkGroup == value )
+				if ( _linkGroup == value && value != null )
 					return;
 
 				_linkGroup = value;
@@ -189,15 +189,15 @@ namespace SelroLia.DOCs.Model.Notification.ServerEventHandlers
 			}
 			set
 			{
-				if ( _Value == value )
+				if ( _Value == value && ( value != null || string.IsNullOrEmpty( _serializedValue ) ) )
 				{
 					return;
 				}
 
 				// The serialized form is rebuilt on every change, so GetData always carries the
-				// current value. A null value still reaches SerializeValue.
+				// current value. A null value is stored as null, as the parameter serializer gives.
 				_Value = value;
-				_serializedValue = SerializeValue( value );
+				_serializedValue = value == null ? null : SerializeValue( value );
 			}
 		}
 
@@ -288,6 +288,7 @@ namespace SelroLia.DOCs.Model.Notification.ServerEventHandlers
 			{
 				// This is read before ReadStartElement because that call moves past the element,
 				// and a self-closing <Values/> has no end tag to read.
+				reader.MoveToContent();
 				bool isEmptyElement = reader.IsEmptyElement;
 
 				reader.ReadStartElement( "Values" );
