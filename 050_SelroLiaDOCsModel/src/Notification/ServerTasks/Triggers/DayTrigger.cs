@@ -56,8 +56,10 @@ namespace SelroLia.DOCs.Model.Notification.ServerTasks.Triggers
 					newTime = newTime.AddDays(1);
 
 			// The result is the last run plus DayInterval days at the start's clock time, e.g.
-			// last run on the 3rd with interval 2 gives the 5th.
-			return SetTime(lastExecuteTime.AddDays(_dayInterval));
+			// last run on the 3rd with interval 2 gives the 5th. If that time has already passed,
+			// the next time aligned to StartTime from now is used instead.
+			DateTime nextTime = SetTime(lastExecuteTime.AddDays(_dayInterval));
+			return nextTime >= now ? nextTime : newTime;
 		}
 	}
 }
