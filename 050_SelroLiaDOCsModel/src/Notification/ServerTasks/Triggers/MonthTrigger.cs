@@ -137,7 +137,7 @@ namespace SelroLia.DOCs.Model.Notification.ServerTasks.Triggers
 			{
 				for (int i = newTime.Day; i <= DateTime.DaysInMonth(newTime.Year, newTime.Month); i++)
 				{
-					if (_monthDays[i - 1] && i > now.Day)
+					if (_monthDays[i - 1])
 					{
 						newTime = newTime.AddDays(i - newTime.Day);
 						return newTime;
