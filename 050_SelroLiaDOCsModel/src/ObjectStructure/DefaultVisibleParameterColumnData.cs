@@ -59,7 +59,7 @@ namespace SelroLia.DOCs.Model.ObjectStructure
 
         public override object Clone()
         {
-            return new DefaultVisibleParameterColumnData();
+            return new DefaultVisibleParameterColumnData(DisplayMask);
         }
     }
 }
