@@ -69,6 +69,11 @@ namespace SelroLia.DOCs.Model.ObjectStructure
 					return true;
 				}
 
+				if (oneToManyRelation.LinkReference == null)
+				{
+					return false;
+				}
+
 				// The settings are filled before the count, so the deleted-record flag and the
 				// filter affect the count.
 				FillLoadSettings(oneToManyRelation.LinkReference.LoadSettings, structureGroup, loadDeleted);
@@ -100,6 +105,11 @@ namespace SelroLia.DOCs.Model.ObjectStructure
 				if (oneToManyRelation.State == LoadState.Loaded)
 				{
 					return oneToManyRelation.Objects.CountLoaded > 0;
+				}
+
+				if (oneToManyRelation.LinkReference == null)
+				{
+					return false;
 				}
 
 				FillLoadSettings(oneToManyRelation.LinkReference.LoadSettings, structureGroup, loadDeleted);
