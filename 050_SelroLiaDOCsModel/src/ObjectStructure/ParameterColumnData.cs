@@ -328,6 +328,8 @@ namespace SelroLia.DOCs.Model.ObjectStructure
                 _isCacheActual &= _cachedValueSetter == ValueSetter;
                 if (_isCacheActual) return;
 
+                _systemPathCache?.Clear();
+
                 // The parse decides how the parameter text is resolved: a system parameter is
                 // built from the owner group's system parameters, not deserialized.
                 if (!Enum.TryParse(Parameter, out _systemParameterType))
