@@ -512,7 +512,7 @@ namespace SelroLia.DOCs.Model.ObjectStructure
 			if (rootGroup != null)
 			{
 				var similarRootGroup = CreateGroup(rootGroup.ParameterGroup, rootGroup.Type, null);
-				rootGroup.CopyPropertiesFrom(similarRootGroup);
+				similarRootGroup.CopyPropertiesFrom(rootGroup);
 				foreach (var oldGroup in linkGroups)
 				{
 					// Each old link group is attached under the first existing group whose path is
