@@ -51,12 +51,13 @@ namespace SelroLia.DOCs.Model.ObjectStructure
             : this(owner)
         {
             ParameterGroup = parameterGroup;
-            // Computed after ParameterGroup is set, because the settings group is derived from it.
-            GroupSettings.ParameterGroup = GetParameterGroupForSettings();
             GroupSettings.Type = type;
             GroupSettings.UserPath = userPath;
             GroupSettings.UniversalPathOutputGroupGuid = uniPathOutGroup;
             Parent = parent;
+            // Computed last, because the settings group is derived from the parameter group, the
+            // type, the paths and the parent.
+            GroupSettings.ParameterGroup = GetParameterGroupForSettings();
         }
 
         public object GroupCacheInfo { get; set; }
@@ -812,10 +813,33 @@ namespace SelroLia.DOCs.Model.ObjectStructure
 
                         while (reader.NodeType != XmlNodeType.EndElement)
                         {
-                            // Each entry element carries its Key and Value as attributes. The
-                            // value is null when Value is empty, deserialised when a serializer is
-                            // registered for the key, and otherwise kept as the plain string.
+                            if (reader.NodeType != XmlNodeType.Element)
+                            {
+                                reader.Read();
+                                continue;
+                            }
+
+                            // Each entry element carries its Key as an attribute. When a serializer
+                            // is registered for the key, the value is deserialised from the child
+                            // element, or is null when there is none. Otherwise the value is null
+                            // when the Value attribute is empty, and else kept as the plain string.
                             var key = reader.GetAttribute("Key");
+                            if (!string.IsNullOrEmpty(key) && (_extendedSerializers?.TryGetValue(key, out var serializer) ?? false))
+                            {
+                                if (reader.IsEmptyElement)
+                                {
+                                    _extendedParameters[key] = null;
+                                    reader.Read();
+                                    continue;
+                                }
+
+                                reader.ReadStartElement();
+                                _extendedParameters[key] = reader.MoveToContent() == XmlNodeType.Element ? serializer.Deserialize(reader) : null;
+                                reader.MoveToContent();
+                                reader.ReadEndElement();
+                                continue;
+                            }
+
                             if (!string.IsNullOrEmpty(key))
                             {
                                 var strValue = reader.GetAttribute("Value");
@@ -823,17 +847,13 @@ namespace SelroLia.DOCs.Model.ObjectStructure
                                 {
                                     _extendedParameters[key] = null;
                                 }
-                                else if (_extendedSerializers?.TryGetValue(key, out var serializer) ?? false)
-                                {
-                                    _extendedParameters[key] = serializer.Deserialize(reader);
-                                }
                                 else
                                 {
                                     _extendedParameters[key] = strValue;
                                 }
-
-                                reader.ReadStartElement();
                             }
+
+                            reader.Skip();
                         }
 
                         reader.ReadEndElement();
