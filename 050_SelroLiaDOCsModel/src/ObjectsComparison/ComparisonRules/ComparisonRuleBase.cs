@@ -21,6 +21,7 @@ namespace SelroLia.DOCs.Model.ObjectsComparison.ComparisonRules
     [XmlInclude(typeof(ConditionRelationRule))]
     [XmlInclude(typeof(SwappedRelationRule))]
     [XmlInclude(typeof(RtfParameterRule))]
+    [XmlInclude(typeof(HtmlParameterRule))]
     public abstract class ComparisonRuleBase
     {
         protected ComparisonRuleBase()
