@@ -169,8 +169,8 @@ namespace SelroLia.DOCs.Model.ObjectsComparison
 
         /// <summary>
         /// Positions are 1-based. For example, positions[i] = 1 moves referenceObjects[i] to the
-        /// front. Slots not named keep their current item. An object that is not stored throws
-        /// InvalidOperationException.
+        /// front. A moved object trades places with the item in its target slot; other slots keep
+        /// their current item. An object that is not stored throws InvalidOperationException.
         /// </summary>
         public void UpdatePositions(ReferenceObject[] referenceObjects, int[] positions)
         {
@@ -187,10 +187,13 @@ namespace SelroLia.DOCs.Model.ObjectsComparison
             {
                 _dictionary.TryGetValue(referenceObjects[i].GetComparisonKey(), out var referenceObject);
 
-                listNew[positions[i] - 1] = referenceObject ?? throw new InvalidOperationException(string.Format(Strings.Messages.OneOfComparisonObjectsIsMissing,
+                var target = referenceObject ?? throw new InvalidOperationException(string.Format(Strings.Messages.OneOfComparisonObjectsIsMissing,
                                                                         referenceObjects[i],
                                                                         referenceObjects[i].Guid,
                                                                         referenceObjects[i].SystemFields.Version));
+                var current = Array.IndexOf(listNew, target);
+                listNew[current] = listNew[positions[i] - 1];
+                listNew[positions[i] - 1] = target;
             }
 
             _list = listNew.ToList();
