@@ -514,17 +514,18 @@ namespace SelroLia.DOCs.Model
 
         internal void AddSlaveGroup(ParameterGroup group)
         {
-            // Search-query links and common one-to-one tables are not added here, though
-            // Initialize keeps them; any group is still passed to RefreshRelations.
+            // Search-query links and common one-to-one tables are added here too, as Initialize
+            // keeps them; any group is still passed to RefreshRelations.
             if (group.IsTableOneToOne || group.IsTableOneToMany ||
-                group.IsLinkToOne || group.IsLinkToMany || group.IsAnyReferenceLink)
+                group.IsLinkToOne || group.IsLinkToMany || group.IsAnyReferenceLink ||
+                group.IsSearchQueryLink || group.IsCommonTableOneToOne)
             {
                 _relations.Add(group);
             }
 
             // Only a change to a one-to-one table or link can change the one-to-one field set, so
             // other groups skip the rebuild.
-            if (group.IsTableOneToOne || group.IsLinkToOne)
+            if (group.IsTableOneToOne || group.IsLinkToOne || group.IsCommonTableOneToOne)
             {
                 RefreshOneToOneParameters();
             }
