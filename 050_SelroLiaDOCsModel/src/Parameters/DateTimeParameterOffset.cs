@@ -108,7 +108,7 @@ namespace SelroLia.DOCs.Model.Parameters
 		/// <summary>
 		/// Returns first minus second in months, days, hours and minutes, borrowing from larger
 		/// units. Years and seconds are always zero, and whole years go into months. Mar 10 2024
-		/// 08:15 minus Jan 20 2024 10:30 gives 0.1.20 21:45:0.
+		/// 08:15 minus Jan 20 2024 10:30 gives 0.1.18 21:45:0.
 		/// </summary>
 		public static DateTimeParameterOffset GetValueFromSubtraction(DateTime first, DateTime second)
 		{
@@ -152,9 +152,10 @@ namespace SelroLia.DOCs.Model.Parameters
 			{
 				if (first.Month > 0)
 				{
-					// The borrow uses the length of second's month: 31 - 20 + 9 = 20 in the
-					// example above.
-					days = DateTime.DaysInMonth(second.Year, second.Month) - second.Day + first.Day;
+					// The borrow uses the length of the month before first: 29 - 20 + 9 = 18 in the
+					// example above. A day of second past that month's end counts as its last day,
+					// as AddMonths clamps it: Mar 1 minus Jan 31 gives 0 + 1 = 1.
+					days = Math.Max(DateTime.DaysInMonth(first.AddMonths(-1).Year, first.AddMonths(-1).Month) - second.Day, 0) + first.Day;
 					first = first.AddMonths(-1);
 				}
 			}
