@@ -266,7 +266,7 @@ namespace SelroLia.DOCs.Model.Plugins.Applications
 			if (!RuntimeInformation.IsOSPlatform(OSPlatform.Windows) || !IsRegistryInteractionAvailable(connection))
 				return;
 
-			using var registryConfig = Registry.CurrentUser.OpenSubKey(connection.CurrentConfiguration.AsClientConfiguration.RegistryKey, RegistryKeyPermissionCheck.ReadWriteSubTree);
+			using var registryConfig = Registry.CurrentUser.CreateSubKey(connection.CurrentConfiguration.AsClientConfiguration.RegistryKey, RegistryKeyPermissionCheck.ReadWriteSubTree);
 			// The Applications subkey is opened, or created if it is absent, with write access.
 			using var localAppsKey = registryConfig.OpenSubKey(_applicationsKey, RegistryKeyPermissionCheck.ReadWriteSubTree) ?? registryConfig.CreateSubKey(_applicationsKey, RegistryKeyPermissionCheck.ReadWriteSubTree);
 
