@@ -107,10 +107,13 @@ namespace SelroLia.DOCs.Model.Plugins.Applications
 			if (new FileReference(Connection).Find(FileObjectId) is not FileObject fileObject)
 				return null;
 
-			_applicationPath = GetApplicationFolderPath(fileObject);
-			fileObject.GetHeadRevision(_applicationPath);
+			var applicationPath = GetApplicationFolderPath(fileObject);
+			fileObject.GetHeadRevision(applicationPath);
 
-			return _applicationPath;
+			if (File.Exists(applicationPath))
+				_applicationPath = applicationPath;
+
+			return applicationPath;
 		}
 
 		/// <summary>
