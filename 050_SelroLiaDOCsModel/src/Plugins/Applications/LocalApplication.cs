@@ -44,9 +44,12 @@ namespace SelroLia.DOCs.Model.Plugins.Applications
 		public static LocalAppSettings Deserialize(XmlReader reader)
 		{
 			var settings = new LocalAppSettings();
+			var advance = true;
 
-			while (reader.Read())
+			while (!advance || reader.Read())
 			{
+				advance = true;
+
 				if (reader.NodeType != XmlNodeType.Element)
 					continue;
 
@@ -54,14 +57,17 @@ namespace SelroLia.DOCs.Model.Plugins.Applications
 				{
 					case "Key":
 						settings.Key = Guid.Parse(reader.ReadElementContentAsString());
+						advance = false;
 						break;
 
 					case "PluginName":
 						settings.Name = reader.ReadElementContentAsString();
+						advance = false;
 						break;
 
 					case "AssemblyFileName":
 						settings.AssemblyPath = reader.ReadElementContentAsString();
+						advance = false;
 						break;
 				}
 			}
