@@ -48,14 +48,15 @@ namespace SelroLia.DOCs.Model.References.Assignments
 			// Parent below.
 			Reference.RecursiveLoad(new[] { this }, RelationLoadSettings.RecursiveLoadDirection.Parents);
 
-			using (var filter = SelroLia.DOCs.Model.Search.Filter.Deserialize(Filter.GetString(), Reference.Connection))
-			using (var baseFilter = Parent is SearchAssignmentFolderReferenceObject searchFolderReferenceObject
+			var filter = SelroLia.DOCs.Model.Search.Filter.Deserialize(Filter.GetString(), Reference.Connection);
+			var baseFilter = Parent is SearchAssignmentFolderReferenceObject searchFolderReferenceObject
 				? searchFolderReferenceObject.GetSearchFilter()
-				: null)
+				: null;
 			{
 				// An empty or missing parent filter leaves this folder's own filter unchanged.
 				if (baseFilter == null || baseFilter.Terms.Count == 0)
 				{
+					baseFilter?.Dispose();
 					return filter;
 				}
 
@@ -88,6 +89,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 				group.LogicalOperator = LogicalOperator.And;
 				filter.Terms.Add(group);
 
+				baseFilter.Dispose();
 				return filter;
 			}
 		}
