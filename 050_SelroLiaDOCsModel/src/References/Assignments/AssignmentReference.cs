@@ -123,9 +123,12 @@ namespace SelroLia.DOCs.Model.References.Assignments
 								ProcessHelper == null ||
 								( !Connection.IsSystem && ProcessHelper.DisableUserCreateObject ) )
 							{
-								// Thrown even when throwOnError is false, so callers asking for a
-								// silent check still get an exception for this case.
-								throw new ArgumentException( string.Format( Strings.Messages.CreateObjectsOfTypeDeniedError, classObject.Name ), nameof( classObject ) );
+								// Thrown only when throwOnError is set; otherwise the check
+								// returns false.
+								if( throwOnError )
+									throw new ArgumentException( string.Format( Strings.Messages.CreateObjectsOfTypeDeniedError, classObject.Name ), nameof( classObject ) );
+
+								return false;
 							}
 						}
 					}
