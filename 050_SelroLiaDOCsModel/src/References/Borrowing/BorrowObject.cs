@@ -1063,7 +1063,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 		/// <param name="onlySetValue">не рассчитывать значение с учетом from/to: устанавливать как есть</param>
 		internal static void AddObjectParameterRecursive(BorrowObject root, ParameterInfo parameter, object fromValue, object toValue, bool onlySetValue = false)
 		{
-			root.AddObjectParameter(parameter, fromValue, toValue);
+			root.AddObjectParameter(parameter, fromValue, toValue, onlySetValue);
 
 			if (root._children.IsNullOrEmpty())
 			{
@@ -1074,7 +1074,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 			// keep their values.
 			foreach (var child in root._children.Where(x => x as BorrowLinkedObject == null))
 			{
-				AddObjectParameterRecursive(child, parameter, fromValue, toValue);
+				AddObjectParameterRecursive(child, parameter, fromValue, toValue, onlySetValue);
 			}
 		}
 
