@@ -584,7 +584,7 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 							return false;
 						}
 
-						var foundObject = linkedObjects.FirstOrDefault(x => x.SourceObject == newLink.ChildObject && x.ParentObject == parentGroup.Key);
+						var foundObject = linkedObjects.FirstOrDefault(x => x.SourceBorrowObject.ExistingUniqueObjectByEqualsParameters == newLink.ChildObject && x.ParentObject == parentGroup.Key);
 						if (foundObject == null)
 						{
 							continue;
@@ -714,8 +714,9 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 		}
 
 		/// <summary>
-		/// Returns false when no copy was made and null to continue. The custom path always
-		/// continues with whatever newObject it set.
+		/// Returns false when no copy was made, true when no revision was created and the object
+		/// is skipped, and null to continue. The custom path always continues with whatever
+		/// newObject it set.
 		/// </summary>
 		private Boolean? NewObjectImplement(BorrowObjectStruct borrowStruct, BorrowObject borrowObject, ReferenceObject sourceObject, ReferenceObject parentObject, ComplexHierarchyLink link, ref ReferenceObject newObject, IProgress progress, CancellationToken cancellationToken, out bool useCopyEvent)
 		{
@@ -732,6 +733,9 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 				if (borrowObject.RevisionTypeGuid != Guid.Empty)
 				{
 					var type = sourceObject.Class.RevisionNamingRule?.RevisionLevels.AsList.FirstOrDefault(x => x.Guid == borrowObject.RevisionTypeGuid);
+
+					if (type == null)
+						return true;
 
 					if (type != null)
 					{
