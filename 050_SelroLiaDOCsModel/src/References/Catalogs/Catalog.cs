@@ -143,7 +143,8 @@ namespace SelroLia.DOCs.Model.References.Catalogs
 
             foreach (var serverFolder in serverFolders)
             {
-                var folder = folders[serverFolder.Key.Id];
+                if (!folders.TryGetValue(serverFolder.Key.Id, out var folder))
+                    continue;
 
                 // A parent id of zero, or a parent that is not among the loaded folders, makes the
                 // folder a root.
@@ -197,7 +198,8 @@ namespace SelroLia.DOCs.Model.References.Catalogs
 
             foreach (var serverFolder in serverFolders)
             {
-                var folder = folders[serverFolder.Key.Id];
+                if (!folders.TryGetValue(serverFolder.Key.Id, out var folder))
+                    continue;
 
                 if (serverFolder.ParentId == 0 || !folders.TryGetValue(serverFolder.ParentId, out var parentFolder))
                 {
