@@ -22,8 +22,7 @@ namespace SelroLia.DOCs.Model.References.Catalogs
         }
 
         /// <summary>
-        /// Each base class gives at most one root folder, the first visible class found depth-first
-        /// in its subtree.
+        /// Each visible class with no visible ancestor gives a root folder.
         /// </summary>
         internal override void LoadFolders(out List<CatalogFolder> allFolders, out List<CatalogFolder> rootFolders)
         {
@@ -35,13 +34,7 @@ namespace SelroLia.DOCs.Model.References.Catalogs
 
             foreach (var classObject in referenceClassTree.BaseClasses)
             {
-                ClassCatalogFolder classCatalog = null;
-                AppendFolder(classObject, null, ref classCatalog, allFolders);
-
-                if (classCatalog != null)
-                {
-                    rootFolders.Add(classCatalog);
-                }
+                AppendRootFolders(classObject, rootFolders, allFolders);
             }
         }
 
@@ -56,13 +49,7 @@ namespace SelroLia.DOCs.Model.References.Catalogs
 
             foreach (var classObject in referenceClassTree.BaseClasses)
             {
-                ClassCatalogFolder classCatalog = null;
-                AppendFolder(classObject, null, ref classCatalog, allFolders);
-
-                if (classCatalog != null)
-                {
-                    rootFolders.Add(classCatalog);
-                }
+                AppendRootFolders(classObject, rootFolders, allFolders);
             }
 
             return (allFolders, rootFolders);
@@ -72,6 +59,23 @@ namespace SelroLia.DOCs.Model.References.Catalogs
         /// Hidden classes get no folder, yet their visible children still appear, attached to the
         /// nearest visible ancestor or made roots.
         /// </summary>
+        private void AppendRootFolders(ClassObject classObject, List<CatalogFolder> rootFolders, List<CatalogFolder> allFolders)
+        {
+            if (classObject.Hidden)
+            {
+                foreach (var childClass in classObject.ChildClasses)
+                {
+                    AppendRootFolders(childClass, rootFolders, allFolders);
+                }
+
+                return;
+            }
+
+            ClassCatalogFolder rootFolder = null;
+            AppendFolder(classObject, null, ref rootFolder, allFolders);
+            rootFolders.Add(rootFolder);
+        }
+
         private void AppendFolder(ClassObject classObject, ClassCatalogFolder parentFolder, ref ClassCatalogFolder rootFolder, List<CatalogFolder> allFolders)
         {
             ClassCatalogFolder newFolder = null;
@@ -89,9 +93,8 @@ namespace SelroLia.DOCs.Model.References.Catalogs
 
                 if (rootFolder == null)
                 {
-                    // Only the first visible class reached becomes the root; later visible
-                    // siblings with no visible parent are added to allFolders but not to the
-                    // roots.
+                    // AppendRootFolders passes in a visible class, which becomes the root; every
+                    // class below it has a visible parent folder.
                     rootFolder = newFolder;
                 }
             }
