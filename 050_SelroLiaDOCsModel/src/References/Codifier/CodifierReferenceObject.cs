@@ -218,13 +218,12 @@ namespace SelroLia.DOCs.Model.References.Codifier
         }
 
         /// <summary>
-        /// The pattern is built once, from the first record passed in, and cached for the lifetime
-        /// of this object. Later calls ignore their argument, so element changes made after the
-        /// first call are not reflected.
+        /// The pattern is built from the record passed in and cached until a different record is
+        /// passed. Element changes made while the same record is passed are not reflected.
         /// </summary>
         private Regex GetCodeTemplate(ReferenceObject referenceObject)
         {
-            if (_codePattern != null)
+            if (_codePattern != null && ReferenceEquals(_codePatternObject, referenceObject))
             {
                 return _codePattern;
             }
@@ -243,6 +242,7 @@ namespace SelroLia.DOCs.Model.References.Codifier
 
             sb.Append('$');
             _codePattern = new Regex(sb.ToString());
+            _codePatternObject = referenceObject;
 
             return _codePattern;
         }
@@ -263,6 +263,7 @@ namespace SelroLia.DOCs.Model.References.Codifier
         }
 
         private Regex _codePattern = null;
+        private ReferenceObject _codePatternObject = null;
 
         internal CodifierReferenceObject(CodifierReference reference) : base(reference)
         {
