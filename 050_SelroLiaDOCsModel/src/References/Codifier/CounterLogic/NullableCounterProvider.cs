@@ -23,9 +23,10 @@ namespace SelroLia.DOCs.Model.References.Codifier.CounterLogic
 			switch (counterInfo.RestartCondition)
 			{
 				case CounterRestartConditions.EveryMonth:
-					// Only months are compared, so the same month of different years does not
-					// trigger a restart here.
-					needRestart = counterInfo.CurrentDate.Month.CompareTo(counterInfo.LastRecordCreationDate.Month) != 0;
+					// Both month and year are compared, so the same month of different years
+					// triggers a restart here.
+					needRestart = counterInfo.CurrentDate.Month.CompareTo(counterInfo.LastRecordCreationDate.Month) != 0
+						|| counterInfo.CurrentDate.Year.CompareTo(counterInfo.LastRecordCreationDate.Year) != 0;
 					break;
 				case CounterRestartConditions.EveryYear:
 					needRestart = counterInfo.CurrentDate.Year.CompareTo(counterInfo.LastRecordCreationDate.Year) != 0;
