@@ -37,6 +37,10 @@ namespace SelroLia.DOCs.Model.References.Codifier.NumberElements
 			// Assumes the path has at least one non-empty segment; an all-separator path leaves
 			// the array empty.
 			ReferenceObject obj = referenceInfo.CreateReference().Find(new Guid(pathsToMasterGroup[pathsToMasterGroup.Length - 1]));
+			if (obj == null)
+			{
+				return string.Empty;
+			}
 
 			var innerValue = obj.GetObjectValue(parameter, false).GetValue<string>();
 			string value = GetPossibleSubstring(innerValue, (int)StartPosition, (int)SymbolCount);
