@@ -161,9 +161,12 @@ namespace SelroLia.DOCs.Model.References
 					// so every pair is still tried.
 					if( linkFromParents ? parent.RaiseHierarchyLinkCreating( hierarchyLink ) : child.RaiseHierarchyLinkCreating( hierarchyLink ) )
 						hierarchyLinks.Add( hierarchyLink );
+					else
+						hierarchyLink.SaveWith?.ChangedHierarchyLinks.Remove( hierarchyLink );
 				}
 				catch( Exception error )
 				{
+					hierarchyLink.SaveWith?.ChangedHierarchyLinks.Remove( hierarchyLink );
 					errors.Add( error );
 				}
 			}
