@@ -187,6 +187,8 @@ namespace SelroLia.DOCs.Model.References
 
 			lock ( _writingLock )
 			{
+				if ( _hierarchyLinks == null )
+					_hierarchyLinks = new List<ComplexHierarchyLinkInstanceData>();
 				_hierarchyLinks.Add( new ComplexHierarchyLinkInstanceData( hierarchyLink ) );
 			}
 		}
@@ -205,6 +207,8 @@ namespace SelroLia.DOCs.Model.References
 
 			lock ( _writingLock )
 			{
+				if ( _hierarchyLinks == null )
+					_hierarchyLinks = new List<ComplexHierarchyLinkInstanceData>();
 				_hierarchyLinks.Add( linkWithInstanceData );
 			}
 		}
@@ -226,15 +230,14 @@ namespace SelroLia.DOCs.Model.References
 			if ( array.IsNullOrEmpty() )
 				return;
 
-			// arrayIndex equal to Count is allowed and appends at the end.
-			if ( arrayIndex < 0 || arrayIndex > _hierarchyLinks.Count )
+			// arrayIndex must lie within the target array.
+			if ( arrayIndex < 0 || arrayIndex > array.Length )
 				throw new ArgumentOutOfRangeException( nameof(arrayIndex) );
 
-			for ( int i = 0; i < array.Length; i++ )
+			for ( int i = 0; i < _hierarchyLinks.Count; i++ )
 			{
-				// Inserts the array's links into the set starting at arrayIndex rather than
-				// copying out; inserting 2 links at index 1 into [a, b] gives [a, x, y, b].
-				_hierarchyLinks.Insert( arrayIndex + i, new ComplexHierarchyLinkInstanceData( array[i] ) );
+				// Copies the set's links into the array starting at arrayIndex.
+				array[arrayIndex + i] = _hierarchyLinks[i].HierarchyLink;
 			}
 		}
 
