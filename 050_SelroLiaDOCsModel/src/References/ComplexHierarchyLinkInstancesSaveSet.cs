@@ -37,6 +37,8 @@ namespace SelroLia.DOCs.Model.References
 
 		public void AddRange( IEnumerable<ComplexHierarchyLinkInstanceData> hierarchyLinks )
 		{
+			ValidateChanging();
+
 			if ( hierarchyLinks.IsNullOrEmpty() )
 			{
 				return;

@@ -32,12 +32,16 @@ namespace SelroLia.DOCs.Model.References
 
 		public virtual void AddRange( IEnumerable<ComplexHierarchyLink> hierarchyLinks )
 		{
+			ValidateChanging();
 			OnAddingHierarchyLinks( hierarchyLinks );
 
-			// Fast path without the lock once the list exists; only creating the list is guarded.
+			// Appending to an existing list is guarded by the same lock as creating the list.
 			if ( _hierarchyLinks != null )
 			{
-				_hierarchyLinks.AddRange( hierarchyLinks );
+				lock ( _innerListInitializationlock )
+				{
+					_hierarchyLinks.AddRange( hierarchyLinks );
+				}
 				return;
 			}
 
