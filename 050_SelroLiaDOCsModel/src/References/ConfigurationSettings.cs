@@ -104,6 +104,7 @@ namespace SelroLia.DOCs.Model.References
             ApplyDate             = other.ApplyDate;
             ApplyDesignContext    = other.ApplyDesignContext;
             ApplyOptionValues     = other.ApplyOptionValues;
+            ShowDeletedInDesignContextLinks = other.ShowDeletedInDesignContextLinks;
 
             ActiveStructure       = other.ActiveStructure;
 
@@ -758,8 +759,8 @@ namespace SelroLia.DOCs.Model.References
                 VersionNumber = this.ProductVersionNumber,
                 FilterDate = ApplyDate ? FilterDate : null!,
                 ApplicabilityGroupType = (int)applicabilityGroupType,
-                LoadingStructureVariants = StructureVariants.LoadingStructureVariants
-                    .Select(sv => sv.Id).ToList(),
+                LoadingStructureVariants = StructureVariants?.LoadingStructureVariants
+                    .Select(sv => sv.Id).ToList() ?? new(),
                 DesignContextID = ApplyDesignContext ? (ActiveDesignContext?.Id ?? 0) : null!,
 
                 ReferenceGroupID = referenceGroup.Id,
@@ -1408,7 +1409,7 @@ namespace SelroLia.DOCs.Model.References
                 return false;
             }
 
-            if (!object.Equals(this.CustomCriteriaValues, cs.CustomCriteriaValues))
+            if (!this.CustomCriteriaValues.SequenceEqual(cs.CustomCriteriaValues))
             {
                 return false;
             }
