@@ -377,7 +377,7 @@ namespace SelroLia.DOCs.Model.References.ConversionTaskQueue
             int count = 1;
             foreach (var file in files)
             {
-                if (count == 1)
+                if (count == 1 || string.IsNullOrEmpty(outputFileName))
                 {
                     result.Add((file, outputFileName));
                 }
