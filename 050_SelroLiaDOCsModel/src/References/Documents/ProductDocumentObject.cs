@@ -74,7 +74,22 @@ namespace SelroLia.DOCs.Model.References.Documents
                     MainMaterialLink.SetLinkedObject(value);
 
                 if (value == null)
+                {
+                    // Clearing the main material also clears the Basic flag on every row.
+                    if (MaterialsLink != null)
+                    {
+                        foreach (ReferenceObject materialDocument in this.MaterialsLink.Objects)
+                        {
+                            if ((bool)materialDocument[MaterialFields.Basic].Value)
+                            {
+                                materialDocument.BeginChanges(true);
+                                materialDocument[MaterialFields.Basic].Value = false;
+                                materialDocument.EndChanges();
+                            }
+                        }
+                    }
                     return;
+                }
 
                 // Without a materials link there are no rows to flag, so only the main link
                 // changes.
