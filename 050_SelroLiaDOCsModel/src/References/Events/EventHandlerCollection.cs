@@ -27,11 +27,10 @@ namespace SelroLia.DOCs.Model.References.Events
     public class EventHandlerCollection : IList<ParameterGroupEventHandler>
     {
         /// <summary>
-        /// Keys are -eventId for group-level lookups and eventId ^ (classId * 397) for class-level
-        /// ones. The cache is never cleared here, so adding or removing handlers does not update
-        /// lists already cached.
+        /// Keys are (eventId, null) for group-level lookups and (eventId, classId) for class-level
+        /// ones. The cache is cleared when handlers are added or removed.
         /// </summary>
-        private readonly ConcurrentDictionary<Int32, List<ParameterGroupEventHandler>> _handlersByEvent = new ConcurrentDictionary<Int32, List<ParameterGroupEventHandler>>();
+        private readonly ConcurrentDictionary<(Int32, Int32?), List<ParameterGroupEventHandler>> _handlersByEvent = new ConcurrentDictionary<(Int32, Int32?), List<ParameterGroupEventHandler>>();
         private List<ParameterGroupEventHandler> _handlers;
 
         internal EventHandlerCollection()
@@ -83,14 +82,13 @@ namespace SelroLia.DOCs.Model.References.Events
 
             if (context.ReferenceObject == null || context.ReferenceObject.Reference.Id != ParameterGroup.Id || !ParameterGroup.SupportsClasses)
             {
-                // Negating keeps group keys apart from the class keys; event id 0 still maps to 0.
-                return _handlersByEvent.GetOrAdd(-groupEvent.Id, eventId => ParameterGroup.GetEventHandlers(groupEvent));
+                // A null class id keeps group keys apart from the class keys.
+                return _handlersByEvent.GetOrAdd((groupEvent.Id, (Int32?)null), eventId => ParameterGroup.GetEventHandlers(groupEvent));
             }
 
             ClassObject classObject = context.ReferenceObject.Class;
-            // Example: event 5, class 2 gives 5 ^ 794 = 799. Different pairs can give the same key
-            // and then share a cached list.
-            return _handlersByEvent.GetOrAdd(groupEvent.Id ^ (classObject.Id * 397), classId => classObject.GetEventHandlers(groupEvent));
+            // Example: event 5, class 2 gives the key (5, 2).
+            return _handlersByEvent.GetOrAdd((groupEvent.Id, (Int32?)classObject.Id), classId => classObject.GetEventHandlers(groupEvent));
         }
 
         /// <summary>
@@ -365,6 +363,7 @@ namespace SelroLia.DOCs.Model.References.Events
             if (newHandler != null)
             {
                 _handlers.Add(newHandler);
+                _handlersByEvent.Clear();
             }
 
             var macroEventHandlers = _handlers.OfType<MacroEventHandler>().Where(h => h.NeedMacroLoad()).ToList();
@@ -399,6 +398,7 @@ namespace SelroLia.DOCs.Model.References.Events
             if (newHandler != null)
             {
                 _handlers.Add(newHandler);
+                _handlersByEvent.Clear();
             }
 
             Guid[] macroIds = _handlers.OfType<MacroEventHandler>().Select(h => h.HandlerId).ToArray();
@@ -413,11 +413,13 @@ namespace SelroLia.DOCs.Model.References.Events
         internal void OnEventDeleted(UserEvent userEvent)
         {
             _handlers.RemoveAll(h => h.Event == userEvent);
+            _handlersByEvent.Clear();
         }
 
         internal void OnClassDeleted(ClassObject classObject)
         {
             _handlers.RemoveAll(h => h.Class == classObject);
+            _handlersByEvent.Clear();
         }
 
         #endregion
@@ -504,6 +506,7 @@ namespace SelroLia.DOCs.Model.References.Events
             }
 
             _handlers.Remove(item);
+            _handlersByEvent.Clear();
             return true;
         }
 
@@ -527,6 +530,7 @@ namespace SelroLia.DOCs.Model.References.Events
             }
 
             _handlers.Remove(item);
+            _handlersByEvent.Clear();
             return true;
         }
 
