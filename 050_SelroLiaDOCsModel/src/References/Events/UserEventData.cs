@@ -110,15 +110,23 @@ namespace SelroLia.DOCs.Model.References.Events
 			this._hint = source._hint;
 			this._validateMethod = source._validateMethod;
 
+			this._menuCaption = source._menuCaption;
+			this._shortcutKeys = source._shortcutKeys;
+
 			this._position = source._position;
+			this._commandDisplayMode = source._commandDisplayMode;
 
 			this._iconBytes = source._iconBytes;
 			this._icon = source._icon;
+			this._popupIconBytes = source._popupIconBytes;
+			this._popupIcon = source._popupIcon;
 
 			this._editObject = source._editObject;
 			this._executeForEachObject = source._executeForEachObject;
 			this._allowedForUsers = source._allowedForUsers;
 			this._xmlUsers = source._xmlUsers;
+			this._xmlUsersIds = source._xmlUsersIds;
+			this._users = source._users;
 
 			if (source._filterEnable != null)
 				this._filterEnable = source._filterEnable.Clone();
