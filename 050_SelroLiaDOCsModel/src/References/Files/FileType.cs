@@ -109,8 +109,8 @@ namespace SelroLia.DOCs.Model.References.Files
 		internal static class CustomFilePreviewerTypeUtility
 		{
 			/// <summary>
-			/// Unlike CustomFilePreviewerUtility, these methods make no IsClient check, so they
-			/// need a client configuration.
+			/// Like CustomFilePreviewerUtility, these methods treat a non-client configuration as
+			/// "not set"; GetRootKey itself needs a client configuration.
 			/// </summary>
 			private static string GetRootKey( ServerConnection connection )
 			{
@@ -121,6 +121,9 @@ namespace SelroLia.DOCs.Model.References.Files
 			{
 				if( typeGuid == Guid.Empty )
 					throw new ArgumentException( nameof( typeGuid ) );
+
+				if( connection.CurrentConfiguration.AsClientConfiguration == null )
+					return FilePreviewerTypes.NotSet;
 
 				if( !RuntimeInformation.IsOSPlatform( OSPlatform.Windows ) )
 					throw new NotSupportedException(); // Требует версии InteropServices, идентифицирующей ОС как Windows
@@ -147,6 +150,9 @@ namespace SelroLia.DOCs.Model.References.Files
 			{
 				if( typeGuid == Guid.Empty )
 					throw new ArgumentException( nameof( typeGuid ) );
+
+				if( connection.CurrentConfiguration.AsClientConfiguration == null )
+					return;
 
 				if( !RuntimeInformation.IsOSPlatform( OSPlatform.Windows ) )
 					throw new NotSupportedException(); // Требует версии InteropServices, идентифицирующей ОС как Windows
