@@ -70,6 +70,8 @@ namespace SelroLia.DOCs.Model.References
                 EndChanges(group.Key);
             }
 
+            _pendingLinks.Clear();
+
             // Only links whose reference group matches a group of some created copy can point at
             // another copy, so others are skipped.
             var references = _createdObjects.Values.Select(o => o.Reference.ParameterGroup.Guid).Distinct().ToArray();
