@@ -1156,7 +1156,7 @@ namespace SelroLia.DOCs.Model.References.Links
 
 			if ( context == null )
 			{
-				// Without a copy context there are three cases: share the known keys, copy only
+				// Without a copy context there are three cases: copy the known keys, copy only
 				// pending additions into an empty loader when nothing is loaded, or copy every
 				// loaded object.
 				if ( SourceObjectKeys == null )
@@ -1199,9 +1199,8 @@ namespace SelroLia.DOCs.Model.References.Links
 				}
 				else
 				{
-					// The same dictionary instance is handed over, not a copy, so the two links
-					// share one key map.
-					copy.SetObjectKeys( SourceObjectKeys );
+					// The key map and its lists are copied, so each link keeps its own key map.
+					copy.SetObjectKeys( SourceObjectKeys.ToDictionary( p => p.Key, p => new List<VersionKey>( p.Value ) ) );
 				}
 
 				// The pending sets are cloned so later changes on either link do not show up in
