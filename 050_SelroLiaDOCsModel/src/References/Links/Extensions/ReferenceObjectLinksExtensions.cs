@@ -1319,7 +1319,7 @@ namespace SelroLia.DOCs.Model.References.Links.Extensions
 
 			// If the outermost master reference already serves the slave group, that reference is
 			// handed back so linked objects can be resolved against it.
-			if (masterReference.ParameterGroup == link.LinkGroup?.SlaveGroup)
+			if (masterReference != null && masterReference.ParameterGroup == link.LinkGroup?.SlaveGroup)
 			{
 				reference = masterReference;
 				return true;
