@@ -673,7 +673,7 @@ namespace SelroLia.DOCs.Model.References.Links.Extensions
 				{
 					// Runs only when the storage is not empty, so this flag change is tied to the
 					// cache actually holding directories.
-					settings.StaticReferenceSettings ^= StaticReferenceLoadSettings.ForbidFullLoading;
+					settings.StaticReferenceSettings |= StaticReferenceLoadSettings.ForbidFullLoading;
 				}
 
 				// Returning false stops the caller from recursing into nested relations of this
