@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.Model.References.Links.Extensions
             var allObjects = relations.OfType<object>().SelectMany(r => r.FlattenManyUnique(x => RelationObjectsNextLevelGetter(x, pars, new()), x => x is DesktopObject d ? (object)d.Guid : x)) // загружаем все объекты
                 .OfType<DesktopObject>()
                 .GroupBy(x => x.Reference.ParameterGroup.Guid)
-                .ToDictionary(x => x.Key, x => x.ToDictionary(y => y.Id));
+                .ToDictionary(x => x.Key, x => x.GroupBy(y => y.Id).ToDictionary(g => g.Key, g => g.First()));
 
             HashSet<Guid> expandedObjects = new();
             return
