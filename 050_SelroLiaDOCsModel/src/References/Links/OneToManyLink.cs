@@ -1220,9 +1220,9 @@ namespace SelroLia.DOCs.Model.References.Links
 		{
 			keys.Add(linkedObjectKey);
 
-			// This cast assumes the pending-delete set already holds keys. If it still holds
-			// objects, the cast throws InvalidCastException.
-			if (_deletedObjects != null && ((IObjectHashSet<VersionKey>)_deletedObjects).Remove(linkedObjectKey))
+			// The pending-delete set may hold objects or keys; either kind is matched by the
+			// key's id.
+			if (_deletedObjects != null && _deletedObjects.Remove(linkedObjectKey))
 				return;
 
 			if (_addedObjects is null)
@@ -1506,7 +1506,10 @@ namespace SelroLia.DOCs.Model.References.Links
 			if (_deletedObjects is null)
 				_deletedObjects = this.CreateReferenceObjectHashSet();
 
-			((IObjectHashSet<ReferenceObject>)_deletedObjects).Add(linkedObject);
+			if (_deletedObjects is IObjectHashSet<ReferenceObject> referenceObjectSet)
+				referenceObjectSet.Add(linkedObject);
+			else if (_deletedObjects is IObjectHashSet<VersionKey> keySet)
+				keySet.Add(new VersionKey(linkedObject));
 		}
 
 		/// <summary>
