@@ -385,9 +385,10 @@ namespace SelroLia.DOCs.Model.References.Links
 			var linkedComplexLinks = new List<ComplexHierarchyLink>(this.Loader.CountLoaded);
 			foreach(var complexLink in this.Loader.GetLinks())
 			{
-				// This check repeats the group-level condition, so in the prototype-copy case no
-				// entries are copied and the target loader is set to an empty list.
-				if(this.LinkGroup.LinkType != LinkType.ManyToMany && !this.LinkGroup.IsAsymmetricLink)
+				// This check repeats the group-level condition, including the prototype-copy case,
+				// so the entries of a prototype copy are copied as well.
+				if(this.LinkGroup.LinkType != LinkType.ManyToMany && !this.LinkGroup.IsAsymmetricLink &&
+				   (!context.CopyLinkedPrototypes || context.CopySet == null))
 				{
 					continue;
 				}
