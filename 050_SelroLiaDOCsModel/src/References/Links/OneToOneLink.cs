@@ -1119,6 +1119,12 @@ namespace SelroLia.DOCs.Model.References.Links
             else
             {
                 other.SetObjectKey(SourceObjectKey.Clone(), IsPartialLoadObjectKey);
+
+                if (IsLinkedObjectIdChanged)
+                {
+                    other.LinkKey.IsChanged = true;
+                    other.LinkKey.LinkedObjectKey = _linkKey.LinkedObjectKey?.Clone();
+                }
             }
         }
 
