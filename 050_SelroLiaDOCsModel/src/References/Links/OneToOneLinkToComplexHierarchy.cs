@@ -185,9 +185,9 @@ namespace SelroLia.DOCs.Model.References.Links
 				return false;
 			}
 			// Reached only when a change is pending; after a pure deletion LinkedComplexLink is
-			// null, so the IsAdded/IsModified test must not be evaluated first to avoid
+			// null, so the IsAdded/IsModified test is evaluated first to avoid
 			// dereferencing it.
-			return LinkedComplexLink.ChildObject == @object && (IsAdded || IsModified);
+			return (IsAdded || IsModified) && LinkedComplexLink.ChildObject == @object;
 		}
 
 		/// <summary>
@@ -203,7 +203,7 @@ namespace SelroLia.DOCs.Model.References.Links
 			}
 			// After a pure addition SourceComplexLink is null; the state check guards this case
 			// only because IsAdded alone is never combined with IsDeleted or IsModified.
-			return SourceComplexLink.ChildObject == @object && (IsDeleted || IsModified);
+			return (IsDeleted || IsModified) && SourceComplexLink.ChildObject == @object;
 		}
 
 		internal override void ClearKeys()
