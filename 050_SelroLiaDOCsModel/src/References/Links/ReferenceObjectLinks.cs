@@ -460,8 +460,8 @@ namespace SelroLia.DOCs.Model.References.Links
 
         /// <summary>
         /// A full clear also drops a manager, so it is lazily recreated later. This happens only
-        /// when none of its links still reports a change after Clear. One-to-one and to-one
-        /// hierarchy links test IsChanged, and the others test IsModified.
+        /// when none of its links still reports a change after Clear. One-to-one, swapped to-one
+        /// and to-one hierarchy links test IsChanged, and the others test IsModified.
         /// </summary>
         public void Clear( bool full )
         {
@@ -544,7 +544,7 @@ namespace SelroLia.DOCs.Model.References.Links
                 {
                     link.Clear();
 
-                    if( link.IsModified )
+                    if( link.IsChanged )
                         destroyManager = false;
                 }
 
@@ -669,8 +669,12 @@ namespace SelroLia.DOCs.Model.References.Links
         /// </summary>
         internal static void Fill( IReadOnlyList<ReferenceObject> rootObjects, IReadOnlyList<ReferenceObject> masterObjects, LoadSettings settings, List<Int32> pathToRoot, Boolean loadPrototypes, Boolean loadOnlyUnloadedRelations )
         {
+            var initialMasterObjects = masterObjects;
+
             foreach( var linkSettings in settings.Relations )
             {
+                masterObjects = initialMasterObjects;
+
                 if( linkSettings.Load && linkSettings.Type == LoadSettingsType.Relation )
                 {
                     var objects = new List<ReferenceObject>();
@@ -749,8 +753,12 @@ namespace SelroLia.DOCs.Model.References.Links
         /// </summary>
         internal static async ValueTask FillAsync( IReadOnlyList<ReferenceObject> rootObjects, IReadOnlyList<ReferenceObject> masterObjects, LoadSettings settings, List<Int32> pathToRoot, Boolean loadPrototypes, Boolean loadOnlyUnloadedRelations, CancellationToken token )
         {
+            var initialMasterObjects = masterObjects;
+
             foreach( var linkSettings in settings.Relations )
             {
+                masterObjects = initialMasterObjects;
+
                 if( linkSettings.Load && linkSettings.Type == LoadSettingsType.Relation )
                 {
                     var objects = new List<ReferenceObject>();
@@ -869,8 +877,9 @@ namespace SelroLia.DOCs.Model.References.Links
                         }
                         else if( link.IsEmptyLinkedObjects || link.State == LoadState.Loaded )
                         {
-                            // For an empty link, LinkedObject is added here as it stands.
-                            loadedObjects.Add( link.LinkedObject );
+                            // For an empty link, nothing is added.
+                            if( link.LinkedObject != null )
+                                loadedObjects.Add( link.LinkedObject );
                         }
                         else
                         {
