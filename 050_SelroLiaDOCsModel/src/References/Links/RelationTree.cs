@@ -1795,8 +1795,8 @@ namespace SelroLia.DOCs.Model.References.Links
                         }
                         else
                         {
-                            var relation = new Relation();
-                            relation.Initialize(relationSettings, null);
+                            FillLoadRootObjectsParameters(rootObjects, relationSettings, out Relation relation, out _);
+                            _relations.Add(relation);
                         }
                     }
                     else
