@@ -107,6 +107,7 @@ namespace SelroLia.DOCs.Model.References
 			// The list is new. Sharing the SortField items is harmless because SortField is
 			// immutable.
 			_sortFields = source._sortFields.ToList();
+			_checkRelations.UnionWith(source._checkRelations);
 			_deletedLoadSettings = source._deletedLoadSettings;
 			_prototypeMode = source._prototypeMode;
 			_partialMode = source._partialMode;
@@ -1526,7 +1527,7 @@ namespace SelroLia.DOCs.Model.References
 
 			// A hierarchy parameter list exists only when not all hierarchy parameters are loaded
 			// and a hierarchy group exists. A null list sends no restriction.
-			if (!LoadAllHierarchyParameters && masterGroup.HierarchyGroup != null)
+			if (!LoadAllHierarchyParameters && masterGroup?.HierarchyGroup != null)
 				result.HierarchyParameters = hierarchyParameters = new List<int>();
 
 			if (masterGroup != null)
