@@ -1,6 +1,7 @@
 using System;
 using System.Activities;
 using System.Collections.Generic;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using SelroLia.DOCs.Model.Diagnostics;
 using SelroLia.DOCs.Model.Internal.Macros;
@@ -216,18 +217,28 @@ namespace SelroLia.DOCs.Model.References.Macros.MacroFlowchart
 				invoker.Extensions.Add(context);
 
 				object result = null;
+				Exception error = null;
 
 				invoker.InvokeCompleted += (sender, e) =>
 				{
-					// Only InvokeCompleted releases the wait, and its outputs are read whether or
-					// not the run faulted or was cancelled.
-					if (e.Outputs.Count > 0 && e.Outputs.TryGetValue(Result, out var outputResult))
+					// Only InvokeCompleted releases the wait; outputs are read only when the run
+					// neither faulted nor was cancelled, and a fault is kept for the calling thread.
+					// As in RunInvoker, an abort caused by FlowchartMacroReturnException becomes a
+					// return value.
+					if (e.Error is WorkflowApplicationAbortedException && e.Error.InnerException is FlowchartMacroReturnException returnException)
+						result = returnException.Result;
+					else if (e.Error != null)
+						error = e.Error;
+					else if (!e.Cancelled && e.Outputs.Count > 0 && e.Outputs.TryGetValue(Result, out var outputResult))
 						result = outputResult;
 					resetEvent.Set();
 				};
 				invoker.InvokeAsync();
 
 				resetEvent.WaitOne();
+
+				if (error != null)
+					ExceptionDispatchInfo.Capture(error).Throw();
 
 				return result;
 			}
