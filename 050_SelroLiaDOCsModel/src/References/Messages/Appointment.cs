@@ -75,6 +75,9 @@ namespace SelroLia.DOCs.Model.References.Messages
 						}
 						break;
 					default:
+						if (!outerChange)
+							CancelChanges();
+
 						return false;
 				}
 			}
