@@ -1,0 +1,25 @@
+using System;
+using SelroLia.DOCs.Model.Configuration.Dialogs.Layout;
+using Xunit;
+
+namespace SelroLia.DOCs.Tests.Part050
+{
+    // Dialog layout items written to their XML element and read back into a new item, as a saved
+    // layout is loaded again.
+    public class LayoutDescriptionXmlTests
+    {
+        // A file preview with two available links reads back both links, in order.
+        [Fact]
+        public void AFilePreviewWithTwoAvailableLinksReadsBackBothLinks()
+        {
+            var links = new[] { Guid.NewGuid(), Guid.NewGuid() };
+            var source = new FilePreviewDescription { AvailableLinks = links };
+
+            var read = new FilePreviewDescription();
+            read.ReadXmlElement(source.GetXmlElement());
+
+            Assert.Equal(links, read.AvailableLinks);
+        }
+
+    }
+}
