@@ -21,5 +21,17 @@ namespace SelroLia.DOCs.Tests.Part050
             Assert.Equal(links, read.AvailableLinks);
         }
 
+        // An item's tab index and its IsTabStop false read back as they were set.
+        [Fact]
+        public void AnItemsTabOrderReadsBackAsSet()
+        {
+            var source = new FilePreviewDescription { TabIndex = 3, IsTabStop = false };
+
+            var read = new FilePreviewDescription();
+            read.ReadXmlElement(source.GetXmlElement());
+
+            Assert.Equal(3, read.TabIndex);
+            Assert.False(read.IsTabStop);
+        }
     }
 }
