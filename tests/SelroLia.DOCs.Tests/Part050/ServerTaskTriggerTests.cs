@@ -23,5 +23,21 @@ namespace SelroLia.DOCs.Tests.Part050
             Assert.True(next <= now.AddDays(1));
             Assert.Equal(TimeSpan.FromHours(9), next.TimeOfDay);
         }
+
+        // A monthly task on today's day, whose clock time today is still ahead, runs today.
+        [Fact]
+        public void AMonthTriggerOnTodaysDayRunsTodayWhenItsTimeIsAhead()
+        {
+            DateTime slot = DateTime.Now.AddMinutes(10);
+            slot = new DateTime(slot.Year, slot.Month, slot.Day, slot.Hour, slot.Minute, slot.Second);
+            var trigger = new MonthTrigger
+            {
+                StartTime = slot.AddDays(-60),
+                Months = Enumerable.Repeat(true, 12).ToArray(),
+            };
+            trigger.MonthDays[slot.Day - 1] = true;
+
+            Assert.Equal(slot, trigger.GetExecuteTime(slot.AddDays(-30)));
+        }
     }
 }
