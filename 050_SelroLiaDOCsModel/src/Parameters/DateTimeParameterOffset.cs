@@ -155,8 +155,9 @@ namespace SelroLia.DOCs.Model.Parameters
 					// The borrow uses the length of the month before first: 29 - 20 + 9 = 18 in the
 					// example above. A day of second past that month's end counts as its last day,
 					// as AddMonths clamps it: Mar 1 minus Jan 31 gives 0 + 1 = 1.
-					days = Math.Max(DateTime.DaysInMonth(first.AddMonths(-1).Year, first.AddMonths(-1).Month) - second.Day, 0) + first.Day;
-					first = first.AddMonths(-1);
+					var previousMonth = first.AddMonths(-1);
+					days = Math.Max(DateTime.DaysInMonth(previousMonth.Year, previousMonth.Month) - second.Day, 0) + first.Day;
+					first = previousMonth;
 				}
 			}
 
