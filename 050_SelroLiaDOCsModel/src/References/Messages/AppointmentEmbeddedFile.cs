@@ -30,7 +30,7 @@ namespace SelroLia.DOCs.Model.References.Messages
         public bool Equals(string fileName, byte[] binaryData, bool ignoreFileName)
         {
             if (binaryData == null) return false;
-            if (FileName.Value.ToLower() == fileName.ToLower() || ignoreFileName)
+            if (ignoreFileName || FileName.Value.ToLower() == fileName.ToLower())
             {
                 var thisData = FileData.GetByteArray();
                 // A file with no stored bytes never equals anything, not even another file with no
