@@ -89,8 +89,9 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
             ReportGenerationContext reportContext = this.CreateReportContext(report);
             string reportFileName = ReportFileNameGenerator.GetNameTransformedByMacro(reportContext, report.ReportFileName.Value);
             
-            // An exact name match or a duplicate-style name is accepted, and the first match wins.
-            FileObject fileObject = fileObjects.FirstOrDefault(o => o.Name.Value == reportFileName || AreDuplicateFileNames(reportFileName, o.Name.Value));
+            // An exact name match is preferred; otherwise the first duplicate-style name wins.
+            FileObject fileObject = fileObjects.FirstOrDefault(o => o.Name.Value == reportFileName)
+                ?? fileObjects.FirstOrDefault(o => AreDuplicateFileNames(reportFileName, o.Name.Value));
             if (fileObject == null)
             {
                 throw new BOMReportFileNotFoundException(reportFileName);
