@@ -36,14 +36,27 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.ModificationNotices
             // The values are captured before DeleteLink, because the old link is gone afterwards.
             var paramValues = link.ParameterValues.ToValueMap();
             string linkText = link.ToString();
+            if ( NewObject == null )
+                return false;
+
             ChangingNode.DeleteLink( link );
 
 
 
-            // A null link here fails after the old link was already deleted.
-            link = ChangingNode.CreateChildLink( NewObject ) as NomenclatureHierarchyLink;
-            if ( link == null )
+            // A null link here means the old link has to be restored with its values.
+            var newLink = ChangingNode.CreateChildLink( NewObject ) as NomenclatureHierarchyLink;
+            if ( newLink == null )
+            {
+                link = ChangingNode.CreateChildLink( ChangingObj ) as NomenclatureHierarchyLink;
+                if ( link != null )
+                {
+                    link.ParameterValues.SetValues( paramValues );
+                    if ( link.Changing )
+                        link.EndChanges();
+                }
                 return false;
+            }
+            link = newLink;
 
             link.ParameterValues.SetValues( paramValues );
             if ( link.Changing )
