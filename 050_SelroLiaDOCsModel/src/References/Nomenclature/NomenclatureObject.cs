@@ -205,10 +205,6 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                 ValidateCreateVersion(versionName);
             }
 
-            // Must be raised before BaseVersion is assigned, otherwise CanChangeLink blocks the
-            // link change; the finally clause always lowers it again.
-            _versionCreating = true;
-
             // If the caller already opened an edit session, this method neither commits nor
             // cancels it and leaves that to the caller.
             Boolean changing = this.Changing;
@@ -217,6 +213,10 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
             {
                 this.BeginChanges(true);
             }
+
+            // Must be raised before BaseVersion is assigned, otherwise CanChangeLink blocks the
+            // link change; the finally clause always lowers it again.
+            _versionCreating = true;
 
             NomenclatureObject oldBaseVersion = this.BaseVersion;
 
@@ -470,7 +470,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
             ParameterInfo revisionNameParameterInfo = Reference.ParameterGroup.SystemParameters.Find(SystemParameterType.RevisionName);
 
             // Restricts the search to the same revision name when the reference has that system
-            // parameter; the async overload leaves this term out.
+            // parameter.
             if (revisionNameParameterInfo != null)
             {
                 filter.Terms.AddTerm(revisionNameParameterInfo, ComparisonOperator.Equal, SystemFields.RevisionName);
@@ -494,6 +494,13 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
             if (BaseVersion != null && BaseVersion.IsVariant)
             {
                 return await BaseVersion.GetVariantsAsync(filter).ConfigureAwait(false);
+            }
+
+            ParameterInfo revisionNameParameterInfo = Reference.ParameterGroup.SystemParameters.Find(SystemParameterType.RevisionName);
+
+            if (revisionNameParameterInfo != null)
+            {
+                filter.Terms.AddTerm(revisionNameParameterInfo, ComparisonOperator.Equal, SystemFields.RevisionName);
             }
 
             filter.Terms.AddTerm(Denotation.ParameterInfo, ComparisonOperator.Equal, Denotation.GetString());
@@ -2115,7 +2122,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                         // on this object and its local contents are overwritten. When no existing
                         // file matches and the relation is many-to-many, the variant's file is
                         // linked instead.
-                        if (destExistingFileObjects.Count > 0 && sourceFileObject.IsFile)
+                        if (sourceFileObject.IsFile)
                         {
                             string fileName = sourceFileObject.Name.Value;
                             string variantFileName = "(" + fileVariantName + ")" + System.IO.Path.GetExtension(fileName);
