@@ -98,6 +98,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 
 		protected override void LoadAdditionalEntrances()
 		{
+			_structuresEntrances = null;
 			if (!IncludeStructures || MainObject == null)
 				return;
 
