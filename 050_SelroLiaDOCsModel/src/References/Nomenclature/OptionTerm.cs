@@ -162,9 +162,9 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 
 			// A value list must hold at least one item and no null items before the base checks
 			// run.
-			if(Value is object[] valueList)
+			if(Value is IEnumerable<object> valueList)
 			{
-				if(valueList.IsNullOrEmpty())
+				if(!valueList.Any())
 				{
 					if(!throwOnError)
 						return false;
