@@ -79,8 +79,10 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.ProductsApplicability.Crea
             {
                 // A single '-' split is safe here, because the regex allows exactly one dash.
                 var numbers = NumberRangeString.Split('-');
-                var startNumber = int.Parse(numbers[0]);
-                var endNumber = int.Parse(numbers[1]);
+                if (!int.TryParse(numbers[0], out var startNumber) || !int.TryParse(numbers[1], out var endNumber))
+                {
+                    return Messages.WrongNumberRangesInputError;
+                }
                 if (startNumber > endNumber)
                 {
                     return Messages.IntervalBeginMustBeLessThanEnd;
