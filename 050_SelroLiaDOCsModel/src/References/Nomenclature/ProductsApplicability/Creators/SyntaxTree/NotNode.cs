@@ -38,6 +38,11 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.ProductsApplicability.Crea
         {
             // A double negation is removed first, so "!!x" is normalized as x rather than pushed
             // down as a negation.
+            if (Child is NotNode notChild)
+            {
+                return notChild.Child.TransferToDNF();
+            }
+
             var child = RemoveDoubleNegation(Child);
             if (child.NodeType is NodeTypes.And)
             {
