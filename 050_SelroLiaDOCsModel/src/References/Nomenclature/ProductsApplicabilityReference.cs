@@ -600,10 +600,11 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                 return;
             }
 
-            // A pending condition is only cancelled, not removed from the pending list.
+            // A pending condition is cancelled and dropped from the pending list.
             if (conditions.IsAdded)
             {
                 conditions.CancelChanges();
+                _addedApplicability.Remove(conditions);
             }
             else
             {
@@ -620,12 +621,13 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                 return;
             }
 
-            // Saved records are deleted in one call before the pending ones are cancelled; pending
-            // records stay in the pending list.
+            // Saved records are deleted in one call before the pending ones are cancelled and
+            // dropped from the pending list.
             Reference.Delete(objectsApplicability.Where(o => !o.IsAdded));
             foreach (var o in objectsApplicability.Where(o => o.IsAdded))
             {
                 o.CancelChanges();
+                _addedApplicability.Remove(o);
             }
         }
 
@@ -647,6 +649,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
             foreach (var o in objectsApplicability.Where(o => o.IsAdded))
             {
                 await o.CancelChangesAsync(token).ConfigureAwait(false);
+                _addedApplicability.Remove(o);
             }
         }
 
