@@ -176,7 +176,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.ProductsClassifier.Helpers
 		private static bool IsValidByActionDate(OptionsTableSetReferenceObject optionTableSet, DateTime? activityDate)
 		{
             // A value with no option table set is never filtered out by date.
-            if (!activityDate.HasValue || optionTableSet == null)
+            if (!activityDate.HasValue || activityDate == DateTime.MinValue || activityDate == DateTime.MaxValue || optionTableSet == null)
             {
 				return true;
 			}
