@@ -174,8 +174,11 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.StructureVariants
         void IXmlSerializable.WriteXml(XmlWriter writer)
         {
             // Puts the active and base variants back into the list before writing, so the stored
-            // list always holds them. Needs an active variant.
-            Normalize(ActiveStructureVariant!);
+            // list holds them. Skipped when there is no active variant.
+            if (ActiveStructureVariant is not null)
+            {
+                Normalize(ActiveStructureVariant);
+            }
 
             foreach (var structureVariant in LoadingStructureVariants)
             {
