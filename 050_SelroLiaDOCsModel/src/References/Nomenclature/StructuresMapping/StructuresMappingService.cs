@@ -245,7 +245,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature.StructuresMapping
 						storage,
 						alreadyImportedInstance).ConfigureAwait(false);
 
-					instancesCorrespondenceMap.Add((alreadyImportedInstance, alreadyImportedInstance.ComplexHierarchyLink));
+					instancesCorrespondenceMap.Add((child, alreadyImportedInstance.ComplexHierarchyLink));
 				}
 				else
 				{
