@@ -104,7 +104,7 @@ namespace SelroLia.DOCs.Model.References
             }
 
             var overrideParameters = objectFormats
-                .Where(o => o != null && o.Type == ObjectFormatType.Override)
+                .Where(o => o != null && o.Source != null && o.Type == ObjectFormatType.Override)
                 .SelectMany(o => o);
 
             // Without loadLinks, parameters reached through a link are dropped and only the
@@ -166,7 +166,7 @@ namespace SelroLia.DOCs.Model.References
             }
 
             var overrideParameters = objectFormats
-                .Where(o => o != null && o.Type == ObjectFormatType.Override)
+                .Where(o => o != null && o.Source != null && o.Type == ObjectFormatType.Override)
                 .SelectMany(o => o);
 
             var parameters = (loadLinks ? overrideParameters : overrideParameters.Where(p => p.Link == null)).ToArray();
