@@ -1013,15 +1013,8 @@ namespace SelroLia.DOCs.Model.References.Projects
         /// </summary>
         public void ChangeStartTimeByDuration(int duration)
         {
-            // With no project calendar the start is simply end minus duration - 1 calendar days;
-            // unlike the branch below, this one is not clamped, so duration 0 puts the start one
-            // day after the end.
-            if (Project == null || Project.Calendar == null)
-            {
-                StartTime = EndTime - new TimeSpan(duration - 1, 0, 0, 0);
-                return;
-            }
-
+            // Without a usable project or global calendar the start is simply end minus
+            // duration - 1 calendar days, clamped so it never passes the end.
             if (WorkTimeManager == null || WorkTimeManager.IsEmpty)
             {
                 StartTime = EndTime - new TimeSpan(Math.Max(duration - 1, 0), 0, 0, 0);
