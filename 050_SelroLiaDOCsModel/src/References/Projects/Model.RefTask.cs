@@ -327,9 +327,9 @@ namespace SelroLia.DOCs.Model.References.Projects
 		public void RemoveLinkToParentObject(BaseTaskObject parent)
 		{
 			// Removes every link to that parent, not just the first.
-			foreach (var link in LinksToParentTasks)
+			foreach (var link in LinksToParentTasks.AsList.ToArray())
 			{
-				if (link != null && link.Parent == parent)
+				if (link != null && link.ParentTask == parent)
 				{
 					using (EditSession es = new EditSession(this))
 					{
