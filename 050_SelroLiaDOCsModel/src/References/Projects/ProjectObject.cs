@@ -112,12 +112,23 @@ namespace SelroLia.DOCs.Model.References.Projects
             }
         }
 
+        private void RemovePlan( ProjectObject plan )
+        {
+            List<ProjectObject> plansForProject;
+            if ( _plansDictionaryInitialized && _planDictionary.TryGetValue( SystemFields.Id, out plansForProject ) )
+                plansForProject.Remove( plan );
+        }
+
         /// <summary>
         /// Also registers this project with its new plan project, so a loaded plan list stays
         /// current.
         /// </summary>
         internal override void SetPlan( BaseTaskObject planObject )
         {
+            ProjectObject previousPlanObject = Plan as ProjectObject;
+            if ( previousPlanObject != null )
+                previousPlanObject.RemovePlan( this );
+
             base.SetPlan( planObject );
 
             ProjectObject oldPlanObject = planObject as ProjectObject;
