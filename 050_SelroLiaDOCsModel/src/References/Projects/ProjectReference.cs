@@ -113,9 +113,9 @@ namespace SelroLia.DOCs.Model.References.Projects
 
             public int Compare( ReferenceObject x, ReferenceObject y )
             {
-                // Asymmetric: with both not tasks this gives 1 either way.
+                // Objects that are not tasks compare equal to each other and go after tasks.
                 if ( !(x is BaseTaskObject) )
-                    return 1;
+                    return y is BaseTaskObject ? 1 : 0;
 
                 if ( !(y is BaseTaskObject) )
                     return -1;
