@@ -137,7 +137,7 @@ namespace SelroLia.DOCs.Model.Mail
 			}
 			set
 			{
-				if (_responsible == value)
+				if (_responsible == value && value != null)
 					return;
 
 				_responsible = value;

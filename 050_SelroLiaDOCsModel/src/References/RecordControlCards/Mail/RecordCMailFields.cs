@@ -156,7 +156,7 @@ namespace SelroLia.DOCs.Model.References.RecordControlCards.Mail
 			}
 			set
 			{
-				if (_responsible == value)
+				if (_responsible == value && value != null)
 				{
 					return;
 				}

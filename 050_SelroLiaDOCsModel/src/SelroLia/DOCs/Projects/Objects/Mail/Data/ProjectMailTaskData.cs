@@ -140,7 +140,7 @@ namespace SelroLia.DOCs.Projects.Objects.Mail.Data
 			}
 			set
 			{
-				if (_responsible == value)
+				if (_responsible == value && value != null)
 					return;
 				
 				_responsible = value;
