@@ -193,9 +193,12 @@ namespace SelroLia.DOCs.Model.References
 												x.ParameterValues.SetValues(hierarchyLink.ParameterValues);
 												x.ParameterValues.SetValues(destParameterValues);
 											}, true);
+											addingLink.CancelChanges();
+											goto case CopyObjectEventArgs.CopyAction.Skip;
 										}
 									}
 
+									addingLink.ParameterValues.SetValues(destParameterValues);
 									addingLink.EndChanges();
 								}
 
@@ -302,6 +305,13 @@ namespace SelroLia.DOCs.Model.References
 				}
 			}
 
+			// The result lists reused objects first, then the objects created at this level,
+			// then all deeper levels.
+			foreach (var info in createdObjectsInfo)
+			{
+				resultObjectsList.Add(info.Destination);
+			}
+
 			// objectsToCopyInfo2 stays null when no children are copied, and IsNullOrEmpty covers
 			// that case.
 			if (!objectsToCopyInfo2.IsNullOrEmpty())
@@ -311,13 +321,6 @@ namespace SelroLia.DOCs.Model.References
 				List<ReferenceObject> children = CopyObjects(objectsToCopyInfo2, newObjectIds, context,
 					true, needCopyChildren, childrenLevel, true);
 				resultObjectsList.AddRange(children);
-			}
-
-			// The result lists reused objects first, then all deeper levels, then the objects
-			// created at this level.
-			foreach (var info in createdObjectsInfo)
-			{
-				resultObjectsList.Add(info.Destination);
 			}
 
 			return resultObjectsList;
@@ -504,10 +507,10 @@ namespace SelroLia.DOCs.Model.References
 				isHierarchyLinkProvided ? new List<ComplexHierarchyLink>() { hierarchyLink } : null);
 
 			var needCopyChildren = !context.Linked && context.CopyChildren && this.ParameterGroup.HasHierarchy;
-			// The arguments line up as needCopyChildren = child and isChildren = needCopyChildren,
-			// so the names in this call do not match the parameters they fill.
+			// The child flag is passed as isChildren, so a call made for a child level is
+			// treated as one.
 			var result = CopyObjects(objectsToCopyInfo,
-				new HashSet<int>(1), context, validate, child, 0, needCopyChildren);
+				new HashSet<int>(1), context, validate, needCopyChildren, 0, child);
 
 			if (result == null)
 				return null;
