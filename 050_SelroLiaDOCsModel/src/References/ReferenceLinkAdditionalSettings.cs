@@ -77,9 +77,9 @@ namespace SelroLia.DOCs.Model.References
 
         public void Reload()
         {
-            // With no class the stored settings are not read and the data becomes null, although
-            // IsValid accepts a null class.
-            if (LinkClass is null || LinkGroup is null)
+            // With no link group the stored settings are not read and the data becomes null; a null
+            // class reads the settings stored under class id 0.
+            if (LinkGroup is null)
             {
                 _data = null;
             }
