@@ -143,7 +143,7 @@ namespace SelroLia.DOCs.Model.References
 				if (isAdded)
 				{
 					// New entries take the active structure id, or 0 when no structure is active.
-					if (CanHaveStructureTypeId())
+					if (data != null && CanHaveStructureTypeId())
 						data.StructureTypeId = Reference.ConfigurationSettings.ActiveStructure?.Id ?? 0;
 				}
 
@@ -234,7 +234,7 @@ namespace SelroLia.DOCs.Model.References
 
 				if (isAdded)
 				{
-					if (CanHaveStructureTypeId())
+					if (data != null && CanHaveStructureTypeId())
 						data.StructureTypeId = Reference.ConfigurationSettings.ActiveStructure?.Id ?? 0;
 				}
 
