@@ -553,7 +553,7 @@ namespace SelroLia.DOCs.Model.References
             if (source.Class != Class)
                 throw new ArgumentException(Strings.ClassesOfObjectsAreNotEquals, nameof(source));
 
-            if (this != source)
+            if (!ReferenceEquals(this, source))
                 source.CopyTo(this);
         }
 
