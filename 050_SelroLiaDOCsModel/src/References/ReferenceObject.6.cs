@@ -54,10 +54,9 @@ namespace SelroLia.DOCs.Model.References
                 return true;
             }
             
-            // The in-memory check is used when the object is loaded for this filter, being edited,
-            // or partial. A partial object is also checked in memory here, not on the server, even
-            // though the summary says otherwise.
-            if (IsLoaded(filter, null) || Changing || IsPartial)
+            // The in-memory check is used when the object is loaded for this filter or being edited.
+            // A partial object that is not being edited is checked on the server.
+            if (IsLoaded(filter, null) || Changing)
             {
                 // Объект полностью загружен или факт нахождения его в режиме изменения
                 // означает, что данные в памяти актуальные. В таком случае 
@@ -472,9 +471,15 @@ namespace SelroLia.DOCs.Model.References
                 }
             }
 
-            // The early return drops any changed links already gathered in result.
+            // Links from the parent's side are merged with any changed links already gathered in result.
             if (Parents.State != LoadState.Loaded && parentObject.Children.State == LoadState.Loaded)
-                return parentObject.GetChildLinks(this);
+            {
+                var childLinks = parentObject.GetChildLinks(this);
+                if (result == null)
+                    return childLinks;
+                result.UnionWith(childLinks);
+                return result;
+            }
 
             var loadedLinks = Parents.GetHierarchyLinks();
 
