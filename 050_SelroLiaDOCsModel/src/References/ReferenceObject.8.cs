@@ -716,6 +716,11 @@ namespace SelroLia.DOCs.Model.References
 
 						foreach (IntervalReferenceObject ia in applicability)
 						{
+							if (ia.SystemFields.DesignContextId == 0)
+							{
+								continue;
+							}
+
 							IntervalReferenceObject copy = (IntervalReferenceObject)ia.CreateCopy();
 							copy.SystemFields.DeletedInDesignContext = ia.SystemFields.DeletedInDesignContext;
 							copy.ObjectGuid.Value = revisionLink.Guid;
