@@ -761,7 +761,7 @@ namespace SelroLia.DOCs.Model.References
 				return;
 			}
 
-			var appRefObjects = refObjects.Where(o => o.Reference.ParameterGroup.SupportsApplicability);
+			var appRefObjects = refObjects.Where(o => o != null && o.Reference.ParameterGroup.SupportsApplicability);
 			if (appRefObjects.IsNullOrEmpty())
 			{
 				return;
@@ -781,7 +781,7 @@ namespace SelroLia.DOCs.Model.References
 				return;
 			}
 
-			var appRefObjects = refObjects.Where(o => o.Reference.ParameterGroup.SupportsApplicability);
+			var appRefObjects = refObjects.Where(o => o != null && o.Reference.ParameterGroup.SupportsApplicability);
 			if (appRefObjects.IsNullOrEmpty())
 			{
 				return;
