@@ -418,9 +418,10 @@ namespace SelroLia.DOCs.Model.References
 						var reference = Reference;
 						if (Reference.IsSlave || Reference.PrototypeMode != IsPrototype)
 						{
-							// Unlike the synchronous getter, the configuration settings are not
+							// As in the synchronous getter, the configuration settings are
 							// assigned to this reference.
 							reference = reference.ParameterGroup.ReferenceInfo.CreateReference(IsPrototype);
+							reference.ConfigurationSettings = Reference.ConfigurationSettings;
 						}
 
 						parent = await reference.FindAsync(_baseObject.ObjectInfo.ParentId, token).ConfigureAwait(false);
