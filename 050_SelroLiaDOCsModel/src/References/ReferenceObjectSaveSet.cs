@@ -1084,9 +1084,18 @@ namespace SelroLia.DOCs.Model.References
                         return 1;
                 }
 
-                // Two objects with no ancestor link between them compare as equal. So the sort
-                // order between siblings is not fixed.
-                return 0;
+                // Two objects with no ancestor link between them are ordered by depth, deeper
+                // first, and then by key.
+                int result = GetDepth(y.Value.Object).CompareTo(GetDepth(x.Value.Object));
+                return result != 0 ? result : x.Key.CompareTo(y.Key);
+            }
+
+            private static int GetDepth(ReferenceObject referenceObject)
+            {
+                int depth = 0;
+                for (var parent = referenceObject.Parent; parent != null; parent = parent.Parent)
+                    depth++;
+                return depth;
             }
         }
 
