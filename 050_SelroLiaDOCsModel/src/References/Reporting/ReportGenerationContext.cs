@@ -59,6 +59,7 @@ namespace SelroLia.DOCs.Model.References.Reporting
 
         [Obsolete("Use ReportGenerationContexelreRio.CreateContext(ParameterGroup parameterGroup, ReferencePath referencePath)")]
         public ReportGenerationContext(ParameterGroup parameterGroup, ReferencePath referencePath)
+            : this()
         {
             ParameterGroup = parameterGroup;
 
@@ -171,6 +172,7 @@ namespace SelroLia.DOCs.Model.References.Reporting
                         if (productStructureObject != null)
                         {
                             _reference = productStructureObject.Links.ToOne[ProductStructureReferenceObject.RelationKeys.PSToNomenclatureLink].LinkReference;
+                            ParameterGroup = _reference?.ParameterGroup;
                         }
                     }
 
