@@ -199,7 +199,7 @@ namespace SelroLia.DOCs.Model.References.Reporting
             {
                 // The extension is lowercased and has no leading dot, for example "Result.DOCX"
                 // gives "docx". Guid.Empty means no previewer is registered for it.
-                var fileExtension = Path.GetExtension(FilePath).ToLower().TrimStart('.');
+                var fileExtension = Path.GetExtension(FilePath)?.ToLower().TrimStart('.') ?? string.Empty;
                 return (_report.Reference.Connection.FilePreviewers.GetFilePreviewer(fileExtension)?.Guid) ?? Guid.Empty;
             }
         }
