@@ -55,7 +55,7 @@ namespace SelroLia.DOCs.Model.References.Revisions
             {
                 // Padding characters are removed before the increment, so "0A" with pad '0' is
                 // handled as "A".
-                previousValue = previousValue.TrimStart(EmptyValue.Value.ToCharArray());
+                previousValue = previousValue.TrimStart((EmptyValue.Value ?? string.Empty).ToCharArray());
                 // A value made only of the last letter rolls over to one more letter: "ZZ" becomes
                 // "AAA".
                 if(previousValue.All(v=>v==PossibleLetters.Last()))
