@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text;
 using System.Text.RegularExpressions;
 using System;
 
@@ -73,17 +74,21 @@ namespace SelroLia.DOCs.Model.References.Revisions
 			// The spans of each <...> pair in the original template, used to decide which spaces
 			// lie inside a placeholder.
 			List<(int startIndex, int endIndex)> borderIndexCollection = GetBorderIndexCollection(this.NamingRule.Template.Value);
-			return this.NamingRule.Template.Value.RemoveSymbols(ch => !CanRemove(ch, borderIndexCollection));
+			string template = this.NamingRule.Template.Value;
+			var builder = new StringBuilder(template.Length);
+			for (int i = 0; i < template.Length; i++)
+			{
+				if (!CanRemove(template[i], i, borderIndexCollection))
+					builder.Append(template[i]);
+			}
+			return builder.ToString();
 		}
 
-		private bool CanRemove(char ch, List<(int startIndex, int endIndex)> borderIndexCollection)
+		private bool CanRemove(char ch, int index, List<(int startIndex, int endIndex)> borderIndexCollection)
 		{
 			if (ch != ' ')
 				return false;
 
-			// IndexOf returns the first space in the template for every space character, so each
-			// space is judged by the position of the first one.
-			int index = this.NamingRule.Template.Value.IndexOf(ch);
 			foreach ((int startIndex, int endIndex) in borderIndexCollection)
 			{
 				if (startIndex < index && index < endIndex)
@@ -105,7 +110,7 @@ namespace SelroLia.DOCs.Model.References.Revisions
 			{
 				result.Add((templateStart + startOffset, templateEnd + startOffset));
 				template = template.Remove(templateStart, templateEnd - templateStart + 1);
-				startOffset = templateEnd + 1;
+				startOffset += templateEnd - templateStart + 1;
 
 				templateStart = template.IndexOf('<');
 				templateEnd = template.IndexOf('>');
