@@ -880,8 +880,8 @@ namespace SelroLia.DOCs.Model.References.Tasks
 		{
 			// Manual percent is allowed only in progress and only while automatic calculation is
 			// off.
-			if (StatusType == TaskStatus.InProgress)
-				return !AutoCalculation;
+			if (StatusType == TaskStatus.InProgress && !AutoCalculation)
+				return true;
 
 			if (throwOnError)
 				throw new InvalidOperationException(Strings.Messages.CannotChangeProgressError);
