@@ -286,7 +286,7 @@ namespace SelroLia.DOCs.Model.References.Users
                     hasWork = true;
                     foreach (UserReferenceObject userGroup in users.DeleteUsers)
                     {
-                        ((User)userGroup).Delete();
+                        userGroup.Delete();
                     }
                 }
 
