@@ -217,7 +217,7 @@ namespace SelroLia.DOCs.Model.References.Users
                     var calendar = GetCalendar(true);
                     // The changes link is reloaded so that exceptions edited elsewhere are seen
                     // before the list is cached.
-                    LinkToCalendarChanges.Objects.Reload();
+                    LinkToCalendarChanges?.Objects.Reload();
                     var changes = CalendarChanges;
 
                     _workTimeElements = new List<WorkTimeReferenceObject>();
@@ -372,7 +372,7 @@ namespace SelroLia.DOCs.Model.References.Users
 
             // When no object in the chain has a calendar, the global calendar is used. This can
             // still be null.
-            return result ?? Reference.Connection.References.GlobalParameters.GlobalCalendar;
+            return result ?? Reference.Connection.References.GlobalParameters?.GlobalCalendar;
         }
 
         public IEnumerable<WorkTimeReferenceObject> CalendarChanges
