@@ -202,9 +202,11 @@ public class ChartSettings : IXmlSerializable
 		// element entirely.
 		if (reader.IsEmptyElement)
 		{
+			reader.Read();
 			return;
 		}
 
+		var depth = reader.Depth;
 		reader.ReadStartElement();
 		// Only the first child is checked; any other name leaves the font unchanged.
 		if (reader.Name == HeaderFontSettingsString)
@@ -214,5 +216,12 @@ public class ChartSettings : IXmlSerializable
 			HeaderFontSettings = DefaultHeaderFontSettings.Clone();
 			((IXmlSerializable)HeaderFontSettings).ReadXml(reader);
 		}
+
+		while (!reader.EOF && !(reader.NodeType == XmlNodeType.EndElement && reader.Depth == depth))
+		{
+			reader.Skip();
+		}
+
+		reader.ReadEndElement();
 	}
 }
