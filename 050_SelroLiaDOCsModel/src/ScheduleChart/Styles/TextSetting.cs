@@ -64,7 +64,10 @@ public class TextSetting : IXmlSerializable
 		IsVisible = reader.GetAttribute("IsVisible") == true.ToString();
 
 		if (reader.IsEmptyElement)
+		{
+			reader.Read();
 			return;
+		}
 
 		reader.ReadStartElement();
 
@@ -74,7 +77,11 @@ public class TextSetting : IXmlSerializable
 			// it was, possibly null.
 			Font = new FontSetting();
 			((IXmlSerializable)Font).ReadXml(reader);
+			// FontSetting reads only its attributes and leaves the reader on its element.
+			reader.Skip();
 		}
+
+		reader.ReadEndElement();
 	}
 
 	void IXmlSerializable.WriteXml(XmlWriter writer)
