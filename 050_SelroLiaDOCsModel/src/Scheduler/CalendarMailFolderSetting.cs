@@ -138,6 +138,7 @@ namespace SelroLia.DOCs.Model.Scheduler
                 // The folder, name and icon are shared with the source setting, not re-created, so
                 // the copy needs no Refresh before use.
                 _account = calendarSetting._account;
+                AccountGuid = calendarSetting.AccountGuid;
                 _folderGuid = calendarSetting._folderGuid;
                 IsTaskFolder = calendarSetting.IsTaskFolder;
                 // The filter is cloned so that editing the copy's filter leaves the original
