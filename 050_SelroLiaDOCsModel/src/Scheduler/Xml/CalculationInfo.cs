@@ -48,6 +48,7 @@ namespace SelroLia.DOCs.Model.Scheduler.Xml
 			// written back, an empty one included.
 			AdditionalCalculatorId = reader.GetGuidAttribute("AdditionalCalculatorId");
 			AdditionalCalculatorSettings = reader.GetAttribute("AdditionalCalculatorSettings");
+			reader.Skip();
 		}
 
 		public void WriteXml(XmlWriter writer)
