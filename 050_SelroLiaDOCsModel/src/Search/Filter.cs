@@ -103,6 +103,7 @@ namespace SelroLia.DOCs.Model.Search
 
             _connection = source._connection;
             _mainReference = source._mainReference;
+            _sourceReference = source._sourceReference;
             _masterGroup = source._masterGroup;
             // The search rule lists are cloned but keep the source's keys.
             _searchRules = source.CloneSearchRules();
@@ -647,7 +648,7 @@ namespace SelroLia.DOCs.Model.Search
                 var myVariable = Variables.Find(otherVariable.Name);
                 if (myVariable != null)
                 {
-                    bool sameVariables = myVariable.Type == otherVariable.Type || myVariable.IsArray == otherVariable.IsArray;
+                    bool sameVariables = myVariable.Type == otherVariable.Type && myVariable.IsArray == otherVariable.IsArray;
                     if (sameVariables)
                     {
                         if (myVariable is IReferenceVariable myRefVariable)
