@@ -192,6 +192,10 @@ namespace SelroLia.DOCs.Model.Search
 						Add(filter);
 					}
 				}
+				else
+				{
+					reader.Skip();
+				}
 
 				reader.MoveToContent();
 			}
