@@ -103,11 +103,24 @@ namespace SelroLia.DOCs.Model.Search.Helpers
 
         private static void MergeIntoEveryElseGroup(TermGroup target, Filter withElse, Filter withoutElse, LogicalOperator logicalOperator, Func<TermGroupItem, bool> predicate)
         {
+            TermGroup elseGroup = null;
             foreach (var term in withElse.Terms.Where(x => predicate(x)))
             {
-                var elseGroup = target.AddGroup(LogicalOperator.Else);
-                term.Clone(elseGroup, predicate);
+                if (elseGroup is null || term.LogicalOperator == LogicalOperator.Else)
+                {
+                    if (elseGroup != null)
+                    {
+                        CloneFilterTerms(withoutElse, elseGroup, predicate, logicalOperator);
+                    }
 
+                    elseGroup = target.AddGroup(LogicalOperator.Else);
+                }
+
+                term.Clone(elseGroup, predicate);
+            }
+
+            if (elseGroup != null)
+            {
                 CloneFilterTerms(withoutElse, elseGroup, predicate, logicalOperator);
             }
         }
@@ -160,7 +173,7 @@ namespace SelroLia.DOCs.Model.Search.Helpers
             // Условие работает только для простых условий вида (X и (Y и Z))
             return item switch
             {
-                ReferenceObjectTerm t => t.Path?.Count > 1 && !IsOnlyRootItem(t.Path[1].Type),
+                ReferenceObjectTerm t => !(t.Path?.Count > 1 && IsOnlyRootItem(t.Path[1].Type)),
                 TermGroup g => g.LogicalOperator != LogicalOperator.And || g.Count != 1 || HasNoOnlyRootItems(g[0]),
                 _ => true
             };
