@@ -92,7 +92,7 @@ namespace SelroLia.DOCs.Model.Search.Path
 				return true;
 			if ( !nomenclature.IsLinkedObjectLoaded )
 				return false;
-			if ( string.IsNullOrEmpty( LinkedObjectPath ) )
+			if ( string.IsNullOrEmpty( LinkedObjectPath ) || nomenclature.LinkedObject == null )
 				return true;
 			if ( !ReferencePath.TryParse( LinkedObjectPath, nomenclature.LinkedObject.Reference.ParameterGroup, out var path ) )
 				return false;
