@@ -219,10 +219,10 @@ namespace SelroLia.DOCs.Model.Search.Path.Configuration
                     return this.Find(SystemParameterGroups.StructureTypes, value);
 
                 case ConfigurationParameter.Terms:
-                    return this.Find(SystemParameterGroups.SearchQueries, value);
+                    return this.FindList<ReferenceFilterObject>(SystemParameterGroups.SearchQueries, value);
 
                 case ConfigurationParameter.Categories:
-                    return this.Find(CategoriesReference.ReferenceId, value);
+                    return this.FindList<CategoriesReferenceObject>(CategoriesReference.ReferenceId, value);
 
                 default:
                     return null;
@@ -259,6 +259,18 @@ namespace SelroLia.DOCs.Model.Search.Path.Configuration
             }
 
             return reference.Find(value);
+        }
+
+        private object FindList<TReferenceObject>(Guid referenceGuid, string value)
+            where TReferenceObject : ReferenceObject
+        {
+            string[] parts = value?.Split(',').Select(part => part.Trim()).ToArray();
+            if (parts == null || parts.Length < 2 || !parts.All(part => Guid.TryParse(part, out _)))
+            {
+                return this.Find(referenceGuid, value);
+            }
+
+            return parts.Select(part => this.Find(referenceGuid, part)).OfType<TReferenceObject>().ToList();
         }
 
         protected override bool EqualsCore(PathItem obj)
