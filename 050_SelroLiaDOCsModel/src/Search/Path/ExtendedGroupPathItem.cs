@@ -95,10 +95,10 @@ namespace SelroLia.DOCs.Model.Search.Path
 			if( parent == null )
 				throw new ArgumentNullException( nameof( parent ) );
 
-			// This looks for an ExtendedParametersPathItem under the ExtendedGroup type, and the
-			// exception reports the Group type name.
-			return parent.FindChildItem<ExtendedParametersPathItem>( PathItemType.ExtendedGroup ) ??
-				throw new InvalidOperationException( PathItemType.Group.EnumToString() );
+			// This looks for an ExtendedGroupPathItem under the ExtendedGroup type, and the
+			// exception reports the ExtendedGroup type name.
+			return parent.FindChildItem<ExtendedGroupPathItem>( PathItemType.ExtendedGroup ) ??
+				throw new InvalidOperationException( PathItemType.ExtendedGroup.EnumToString() );
 		}
 
 		protected override bool EqualsCore( PathItem other )
