@@ -297,7 +297,7 @@ namespace SelroLia.DOCs.Model.Search.Path
 
         #region Работа с делегированным поиском по связям
         /// <summary>
-        /// Inserts a select-from-children step before the given item, using the item's own group,
+        /// Inserts a select-from-children step after the given item, using the item's own group,
         /// or the slave group for a link group. Returns false when the item does not allow it or is
         /// not in the path.
         /// </summary>
@@ -328,7 +328,7 @@ namespace SelroLia.DOCs.Model.Search.Path
 
 			var selectionPathItem = new IndirectLinkPathItem(item, group) { IsSelectFromChilden = true };
 
-			Items.Insert(index, selectionPathItem);
+			Items.Insert(index + 1, selectionPathItem);
 
 			return true;
 		}
