@@ -166,7 +166,7 @@ namespace SelroLia.DOCs.Model.Search.Path
 
                 if (@operator.Type == ComparisonOperatorType.NotEqual)
                 {
-                    return @object.Parents.All(x => !@operator.Compare(x, value));
+                    return @object.Parents.All(x => @operator.Compare(x, value));
                 }
             }
 
