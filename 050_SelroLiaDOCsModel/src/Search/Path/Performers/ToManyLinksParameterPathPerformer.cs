@@ -66,19 +66,19 @@ namespace SelroLia.DOCs.Model.Search.Path.Performers
                         if (links.State != LoadState.Loaded)
                             if (master.Reference.FindStorageInReference()?.Get(links.LinkGroup.SlaveGroupId, preferCache: false) is { } referenceCache)
                             {
-                                // Reassigning master here changes which store the next records in
-                                // the frontier use.
-                                master = links.GetObjectFromReference(referenceCache);
-                                if (master is null)
+                                // The linked record is kept apart from master, so every record in
+                                // the frontier looks up its store through the same master.
+                                var loadedObject = links.GetObjectFromReference(referenceCache);
+                                if (loadedObject is null)
                                     continue;
 
-                                newParents.Add(master);
+                                newParents.Add(loadedObject);
                                 continue;
                             }
 
-                        master = links.LinkedObject;
-                        if (master is not null)
-                            newParents.Add(master);
+                        var linkedObject = links.LinkedObject;
+                        if (linkedObject is not null)
+                            newParents.Add(linkedObject);
                     }
                     else
                     {
