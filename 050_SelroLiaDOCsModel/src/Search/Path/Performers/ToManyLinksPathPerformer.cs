@@ -55,17 +55,17 @@ namespace SelroLia.DOCs.Model.Search.Path.Performers
                         if (links.State != LoadState.Loaded)
                             if (master.Reference.FindStorageInReference()?.Get(links.LinkGroup.SlaveGroupId, preferCache: false) is { } referenceCache)
                             {
-                                master = links.GetObjectFromReference(referenceCache);
-                                if (master is null)
+                                var loadedObject = links.GetObjectFromReference(referenceCache);
+                                if (loadedObject is null)
                                     continue;
 
-                                newParents.Add(master);
+                                newParents.Add(loadedObject);
                                 continue;
                             }
 
-                        master = links.LinkedObject;
-                        if (master is not null)
-                            newParents.Add(master);
+                        var linkedObject = links.LinkedObject;
+                        if (linkedObject is not null)
+                            newParents.Add(linkedObject);
                     }
                     else
                     {
