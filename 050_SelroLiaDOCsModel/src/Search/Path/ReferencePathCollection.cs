@@ -91,9 +91,12 @@ namespace SelroLia.DOCs.Model.Search.Path
                 }
             }
             // With no catalog the paths cannot be parsed against a group, so the element body is
-            // left unread.
+            // skipped unread.
             if (reader.IsEmptyElement || this._reference == null)
+            {
+                reader.Skip();
                 return;
+            }
             reader.ReadStartElement();
             if (reader.Name == "Parameters")
             {
