@@ -781,7 +781,11 @@ namespace SelroLia.DOCs.Model.Search.Path
 				group = group.SlaveGroup;
 			var nomenclatureObjectPathItem = CurrentItem.FindChildItem<NomenclatureObjectPathItem>(PathItemType.NomenclatureObject);
 			if (nomenclatureObjectPathItem == null)
+			{
+				if (throwOnError)
+					throw new InvalidOperationException(PathItemType.NomenclatureObject.EnumToString());
 				return false;
+			}
 			Items.Add(nomenclatureObjectPathItem);
 			return true;
 		}
@@ -1732,7 +1736,7 @@ namespace SelroLia.DOCs.Model.Search.Path
 		internal static bool Parse(string str, ServerConnection connection, ParameterGroup masterGroup,
 			out ReferencePath path, bool throwOnError)
 		{
-			if (ParseCore(str, connection, masterGroup, out path, throwOnError, out bool hasCharacteristicAtStart, false))
+			if (ParseCore(str, connection, masterGroup, out path, false, out bool hasCharacteristicAtStart, false))
 			{
 				return true;
 			}
@@ -1740,6 +1744,8 @@ namespace SelroLia.DOCs.Model.Search.Path
 			if (!hasCharacteristicAtStart)
 			{
 				// если в начале нет 'Характеристики', повторять разбор нет смысла
+				if (throwOnError)
+					ParseCore(str, connection, masterGroup, out path, true, out _, false);
 				return false;
 			}
 			// пробуем еще раз, но на этот раз игнорируем наличие 'Характеристики' в начале
@@ -1811,10 +1817,14 @@ namespace SelroLia.DOCs.Model.Search.Path
 					// items.
 					if (parser.Current == AnyLinkedObjectItem.DefaultName)
 					{
-						// Breaking here leaves IsEndOfPath false, so the parse ends as a failure
-						// rather than a partial path.
+						// A non-group current item cannot hold this segment, so the parse ends as a
+						// failure rather than a partial path.
 						if (!(path.CurrentItem is GroupPathItem))
-							break;
+						{
+							if (throwOnError)
+								throw new ArgumentException();
+							return false;
+						}
 						if (((GroupPathItem)path.CurrentItem).Group.Guid == SelroLia.DOCs.Common.SystemParameterGroups.Nomenclature)
 						{
 							path.Items.Add(new AnyLinkedObjectItem(path.CurrentItem, parser.MoveToEnd()));
