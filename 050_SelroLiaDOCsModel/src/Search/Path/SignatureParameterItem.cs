@@ -179,6 +179,8 @@ namespace SelroLia.DOCs.Model.Search.Path
                 return false;
             if (!(this.Parent is SignatureTypeItem parent))
                 return false;
+            if (@object.Signatures == null)
+                return false;
             IEnumerable<object> enumerable = @object.Signatures.Where<Signature>((Func<Signature, bool>)(sign => sign.TypeId == parent.SignatureType.Id)).Select<Signature, object>((Func<Signature, object>)(sign => sign[this.Parameter]));
             if (this.SignatureIndex >= 0)
             {
