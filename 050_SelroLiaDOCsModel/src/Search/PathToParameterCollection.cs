@@ -99,10 +99,12 @@ namespace SelroLia.DOCs.Model.Search
 				}
 			}
 
-			// Returning here without reading leaves the reader positioned on this element, so the
-			// caller must skip it.
+			// Returning here skips this element first, so the reader ends up past it.
 			if (reader.IsEmptyElement || _reference == null)
+			{
+				reader.Skip();
 				return;
+			}
 
 			reader.ReadStartElement();
 
