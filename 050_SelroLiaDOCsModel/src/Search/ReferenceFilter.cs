@@ -27,6 +27,7 @@ namespace SelroLia.DOCs.Model.Search
 			Reference = reference;
 
 			_guid = Guid.NewGuid();
+			_filter = new FilterField(reference.Connection, null);
 		}
 
 		private ReferenceFilter(ReferenceInfo reference, SelroLia.DOCs.Data.Search.Filter filter)
