@@ -219,7 +219,7 @@ namespace SelroLia.DOCs.Model.Search
 
 		public override void Clear()
 		{
-			Path.Clear();
+			Path?.Clear();
 			_value = null;
 			base.Clear();
 		}
