@@ -77,9 +77,9 @@ namespace SelroLia.DOCs.Model.Search.Rules
 			if (parameterGroup == null || string.IsNullOrEmpty(value))
 				throw new InvalidOperationException("Value");
 
-			// The TryParse result is ignored, so an unparsable path leaves Value set to whatever
-			// the out value is.
-			ReferencePath.TryParse(value, parameterGroup, out ReferencePath referencePath);
+			// An unparsable path is rejected the same way as a missing value.
+			if (!ReferencePath.TryParse(value, parameterGroup, out ReferencePath referencePath))
+				throw new InvalidOperationException("Value");
 			Value = referencePath;
 
 			// Moves the reader past the rule element so the caller can go on with the next node.
