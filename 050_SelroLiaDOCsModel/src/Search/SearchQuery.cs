@@ -31,6 +31,7 @@ namespace SelroLia.DOCs.Model.Search
 
 			Folder = folder;
 			_guid = Guid.NewGuid();
+			_filter = new FilterField(folder.Connection, (string)null);
 			// A new query inherits privacy from its folder; a loaded one takes it from the stored
 			// user id.
 			IsPrivate = folder.IsPrivate;
@@ -131,6 +132,7 @@ namespace SelroLia.DOCs.Model.Search
 			newFilter.Name = _name ?? string.Empty;
 			newFilter.FilterData = _filter.FilterXml;
 			newFilter.Output = _outputXml;
+			newFilter.Sorting = _sortingXml;
 			if (IsPrivate)
 				newFilter.UserId = Folder.Connection.ClientView.UserId;
 
