@@ -75,7 +75,11 @@ namespace SelroLia.DOCs.Model.Search
 				// Folders whose parent is not in the result are left unattached and are not
 				// returned.
 				if (dataFolder.ParentId > 0 && dictionary.TryGetValue(dataFolder.ParentId, out var parentFolder))
-					parentFolder._folders.Add(dictionary[dataFolder.Key.Id]);
+				{
+					var childFolder = dictionary[dataFolder.Key.Id];
+					childFolder.ParentFolder = parentFolder;
+					parentFolder._folders.Add(childFolder);
+				}
 			}
 
 			return folders;
@@ -198,10 +202,13 @@ namespace SelroLia.DOCs.Model.Search
 			if (IsAdded)
 				return false;
 
-			// Each child's Delete removes it from this list when it succeeds; if one fails the
-			// loop does not progress.
+			// Each child's Delete removes it from this list when it succeeds; if one fails this
+			// folder is not deleted.
 			while (_folders.Count > 0)
-				_folders[0].Delete();
+			{
+				if (!_folders[0].Delete())
+					return false;
+			}
 
 			if (Connection.Server.DeleteFilterFolder(_id))
 			{
