@@ -168,7 +168,7 @@ namespace SelroLia.DOCs.Model.Search
 						if (currentGroup.IsToManyRelation)
 							goto case Data.ParameterGroupType.TableOneToMany;
 						else if (currentGroup.IsLinkToOne)
-							if (ro.Links.ToOne.LinkGroups.Contains(currentGroup))
+							if (ro != null && ro.Links.ToOne.LinkGroups.Contains(currentGroup))
 								ro = ro.Links.ToOne[currentGroup].LinkedObject;
 							else
 								return false;
@@ -191,7 +191,8 @@ namespace SelroLia.DOCs.Model.Search
 
 		public override void Clear()
 		{
-			PathToParameter.Clear();
+			if (PathToParameter != null)
+				PathToParameter.Clear();
 			_value = null;
 
 			base.Clear();
