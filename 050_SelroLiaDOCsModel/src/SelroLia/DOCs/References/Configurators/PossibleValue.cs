@@ -152,7 +152,7 @@ namespace SelroLia.DOCs.References.Configurators
                     continue;
 
                 //получаем варианты значения группы (если они все одинаковые)
-                var allParametersValueLists = g.OfType<ReferenceObjectTerm>().Select(x => x.Path.CurrentItem).OfType<ParameterPathItem>().Select(x => x.Parameter.ValueList);
+                var allParametersValueLists = g.OfType<ReferenceObjectTerm>().Select(x => x.Path.CurrentItem).OfType<ParameterPathItem>().Select(x => x.Parameter.ValueList).Distinct();
                 var valueList = allParametersValueLists.FirstOrDefault();
                 // Values are taken only when exactly one value list was found for the group; with
                 // zero or several, the variable gets no entry.
