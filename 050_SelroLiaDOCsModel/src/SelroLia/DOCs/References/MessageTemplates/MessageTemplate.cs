@@ -96,7 +96,7 @@ namespace SelroLia.DOCs.References.MessageTemplates
         public static Object GetValue(String formula, MacroContext context)
         {
             // Trim strips every leading and trailing brace, so "{{A}}" is evaluated as "A".
-            if (formula.StartsWith("{") && formula.EndsWith("}"))
+            if (formula.StartsWith("{") && formula.EndsWith("}") && _parser.Matches(formula).Count <= 1)
                 return Calculate(formula.Trim('{', '}'), context);
 
             var matches = _parser.Matches(formula);
