@@ -96,7 +96,7 @@ namespace SelroLia.DOCs.Model.References
 		/// <param name="loadSettings">Load settings. If not specified, ParameterGroup.LoadSettings will be used.</param>
 		/// <param name="token">A cancellation token that can be used to request cancellation of the operation.</param>
 		/// <returns>A list of objects found by search parameters.</returns>
-		public ValueTask<List<ReferenceObject>> FindWithMaxCountAsync(
+		public async ValueTask<List<ReferenceObject>> FindWithMaxCountAsync(
 			ParameterInfo parameter, ComparisonOperator op, object? value, int maxCount,
 			LoadSettings? loadSettings = null, CancellationToken token = default)
 		{
@@ -106,12 +106,11 @@ namespace SelroLia.DOCs.Model.References
 			if (!ParameterGroup.OneToOneParameters.Contains(parameter))
 				throw new InvalidOperationException();
 
-			// The filter is disposed as soon as this method returns the ValueTask, which may be
-			// before the asynchronous search has finished with it.
+			// The filter is disposed only after the search has completed.
 			using var filter = new Filter(ParameterGroup);
 			filter.Terms.AddTerm(parameter, op, value);
 			
-			return FindAsync(filter, maxCount, parent: null, loadSettings: loadSettings, token: token);
+			return await FindAsync(filter, maxCount, parent: null, loadSettings: loadSettings, token: token).ConfigureAwait(false);
 		}
 
 		/// <summary>

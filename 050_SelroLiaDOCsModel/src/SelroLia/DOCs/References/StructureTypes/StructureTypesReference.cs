@@ -116,12 +116,11 @@ namespace SelroLia.DOCs.References.StructureTypes
 			return FindOne(filter);
 		}
 
-		public override ValueTask<StructureTypesReferenceObject?> FindAsync(String name, CancellationToken token = default)
+		public override async ValueTask<StructureTypesReferenceObject?> FindAsync(String name, CancellationToken token = default)
 		{
 			using var filter = CreateFilterForFind(name);
-			// The filter is disposed as soon as this method returns, which may be before the
-			// returned ValueTask completes.
-			return FindOneAsync(filter, token: token);
+			// The filter is disposed only after the search has completed.
+			return await FindOneAsync(filter, token: token).ConfigureAwait(false);
 		}
 
 		private Filter CreateFilterForFind(String name)
