@@ -1229,9 +1229,13 @@ namespace SelroLia.DOCs.References.WorkTime
 				var intervals = this.GetWorkingIntervals(startTime).ToList();
 				if (intervals.Count > 0)
 				{
-					// Only interval ends earlier than date count, and they are compared as full
-					// DateTime values including their own date part.
-					return startTime.Date + intervals.Select(t => t.EndTime).Where(e => e < date).Max().TimeOfDay;
+					// Only interval ends earlier than date count, and they are compared after being
+					// placed on the day being checked.
+					var ends = intervals.Select(t => startTime.Date + t.EndTime.TimeOfDay).Where(e => e < date).ToList();
+					if (ends.Count > 0)
+					{
+						return ends.Max();
+					}
 				}
 				startTime = startTime - timeSpan;
 			}
