@@ -309,8 +309,17 @@ namespace SelroLia.DOCs.Model.Signatures
         IEnumerator<Signature> IEnumerable<Signature>.GetEnumerator()
         {
             LoadInternalCollection();
+            var signatureCollection = _signatureCollection;
             // The fallback covers a field that was nulled concurrently by Clear after loading.
-            return _signatureCollection?.GetEnumerator() ?? Enumerable.Empty<Signature>().GetEnumerator();
+            if (signatureCollection is null)
+            {
+                return Enumerable.Empty<Signature>().GetEnumerator();
+            }
+
+            lock (signatureCollection)
+            {
+                return signatureCollection.ToList().GetEnumerator();
+            }
         }
 
         IEnumerator IEnumerable.GetEnumerator()
