@@ -82,12 +82,12 @@ namespace SelroLia.DOCs.Model.Stages
             if (rollback && _deletedTransitions != null)
             {
                 _transitions.AddRange( _deletedTransitions );
-                _deletedTransitions = new List<SchemeStageTransition>();
                 // ToArray takes a copy first, because the loop removes items from _transitions.
                 foreach (SchemeStageTransition transition in _transitions.Where( t => t.IsAdded ).ToArray())
                     _transitions.Remove( transition );
             }
 
+            _deletedTransitions = new List<SchemeStageTransition>();
             _transitions.ForEach( t => t.ResetState() );
 
             // After a reset, the stage counts as saved and present, whether or not there was a
