@@ -170,7 +170,7 @@ namespace SelroLia.DOCs.Model
             if (List.Count > 0)
             {
                 // All-or-nothing: if any single item cannot be removed, nothing is cleared.
-                if (List.FirstOrDefault(item => !CanRemoveItem(item)) != null)
+                if (List.Any(item => !CanRemoveItem(item)))
                 {
                     return;
                 }
