@@ -11,7 +11,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
             : base( connection, parameterInfo )
         {
             // This check runs after the base constructor has taken the parameter.
-            ParameterInfoValidator.ThrowIfNotExtendedParameter( parameterInfo );
+            ParameterInfoValidator.ThrowIfNotAliasedParameter( parameterInfo );
         }
 
         public AliasedParameterInfoBuilder( ServerConnection connection, ParameterGroup group, ClassObject classOfGroup )
