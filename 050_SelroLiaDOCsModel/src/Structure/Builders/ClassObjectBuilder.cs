@@ -358,7 +358,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 			// Runs after Source and Base are set, so initialization reads the saved state.
 			Class.Initialize(Base, null);
 			// Rebases every tracked collection on the saved type, so the next Save sees no
-			// leftover added or deleted items. Clearing _icon makes Icon read from Class again.
+			// leftover added or deleted items. _icon is reloaded from Class as in the constructor.
 			Reset();
 		}
 
@@ -493,7 +493,8 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 		{
 			_data = null;
 			_modified = false;
-			_icon = null;
+			_icon = Class.UseBaseClassIcon ? null : Class.Icon;
+			_masterObjectClasses = null;
 			ParameterGroups.Reset(Class.ParameterGroups);
 			SwappedToSelfParameterGroups.Reset(Class.SwappedToSelfParameterGroups);
 			ParentObjectClasses.Reset(Class.GetParentObjectClasses());
@@ -968,7 +969,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 			get { return _objectFormat; }
 			set
 			{
-				if (value != null && value.MasterGroup != Class.MainGroup)
+				if (value != null && Class != null && value.MasterGroup != Class.MainGroup)
 				{
 					throw new ArgumentException(Strings.Messages.ParameterGroupNotFoundExceptionMessage);
 				}
