@@ -75,11 +75,11 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 		{
 			get
 			{
-				// With no existing extended parameter, the locally held list is returned, which
-				// may be null until assigned.
+				// With no existing extended parameter, the locally held list is returned, and it
+				// is created on first use.
 				if (!(ParameterInfo is SelroLia.DOCs.Model.Internal.Structure.ExtendedParameterInfo parameterInfo))
 				{
-					return _extendedParameterInfoAliases;
+					return _extendedParameterInfoAliases ?? (_extendedParameterInfoAliases = new ExtendedParameterReferenceLinksList(Connection, Data as SelroLia.DOCs.Data.ExtendedParameterInfo));
 				}
 
 				// The list is cached here so FixParameterState and Save use the same instance that
