@@ -34,9 +34,9 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 		    get => Data.Name;
 		    set
 		    {
-			    // The comparison is against the original storage, not the edited copy, so setting
-			    // back the original value leaves the earlier edit and the modified flag in place.
-			    if (string.Compare(ValuesStorage.Name, value) != 0)
+			    // The comparison is against the edited copy, so setting back the original value
+			    // restores it, though the modified flag stays set.
+			    if (string.Compare(Data.Name, value) != 0)
 			    {
 				    // Null is stored as empty and other values trimmed, so "  A " is stored as
 				    // "A".
@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 		    get => Data.Comment;
 		    set
 		    {
-			    if (string.Compare(ValuesStorage.Comment, value) != 0)
+			    if (string.Compare(Data.Comment, value) != 0)
 			    {
 				    Data.Comment = value == null ? string.Empty : value.Trim();
 				    IsModified = true;
