@@ -40,9 +40,9 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 			}
 			set
 			{
-				// The parameter must be a one-to-one parameter of the linked group, or of the
+				// The parameter must be null or a one-to-one parameter of the linked group, or of the
 				// master group when unlinked. Other values are ignored.
-				if (!(_parameter == value) && ((_link != null) ? _link.SlaveGroup.OneToOneParameters : Builder.MasterGroup.OneToOneParameters).Contains(value))
+				if (!(_parameter == value) && (value == null || ((_link != null) ? _link.SlaveGroup.OneToOneParameters : Builder.MasterGroup.OneToOneParameters).Contains(value)))
 				{
 					_parameter = value;
 					Data.ParameterId = ((_parameter != null) ? _parameter.Guid.ToString() : string.Empty);
