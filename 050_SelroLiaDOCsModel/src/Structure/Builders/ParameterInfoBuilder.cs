@@ -463,7 +463,7 @@ namespace SelroLia.DOCs.Model.Structure.Builders
                 {
                     // An existing field may change only to a type its stored type converts to; a
                     // new field may take any type.
-                    if (!IsAdded && !_initialType.SupportsConversionTo(value))
+                    if (!IsAdded && !(_initialType ?? ParameterType.GetType(ParameterInfo.Source.ParameterType)).SupportsConversionTo(value))
                         throw new ArgumentException(string.Format(Resources.Strings.Messages.CannotConvertType, Type, value), nameof(value));
 
                     // The default and unit are reset before the data, since the new type may not
