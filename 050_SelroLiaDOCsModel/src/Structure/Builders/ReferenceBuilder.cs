@@ -633,9 +633,9 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 
             set
             {
-                // Comparison is against the cached field, which may still be empty even when a
-                // stored id exists.
-                if (value == this._authorAccess)
+                // Comparison is against the group read through the getter, so a stored id is
+                // taken into account even before the group is cached.
+                if (value == this.AuthorAccess)
                 {
                     return;
                 }
@@ -784,9 +784,8 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 
         protected override void Validate()
         {
-            // Throws a NullReferenceException if revisions are on but no rule is found; the async
-            // path returns instead.
-            if (this.SupportsRevisions && !this.RevisionNamingRule.IsAvailable())
+            // If revisions are on but no rule is found, nothing is checked, as in the async path.
+            if (this.SupportsRevisions && this.RevisionNamingRule is not null && !this.RevisionNamingRule.IsAvailable())
             {
                 throw new InvalidOperationException(Strings.Messages.RevisionNamingRuleUnavailableError);
             }
