@@ -90,10 +90,10 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 				throw new InvalidOperationException(string.Format(Messages.ShouldDeactivateReference, index.Group));
 
 			ParameterGroup = index.Group;
-			Parameters = new ParameterCollection(this, index.Parameters);
 			// _data is left null here, so Data clones Index.Source on first access and edits never
 			// touch the live source before Save.
 			Index = index;
+			Parameters = new ParameterCollection(this, index.Parameters);
 		}
 
 		/// <summary>
@@ -194,10 +194,12 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 			}
 			else
 			{
-				// The working copy becomes the live source; the next edit through Data keeps using
-				// this same object rather than a fresh clone.
+				// The working copy becomes the live source; the next edit through Data works on a
+				// fresh clone of it.
 				Index.Source = Data;
 			}
+
+			_data = null;
 
 			// Parameters are pushed to the index before Commit, so the collection's pending state
 			// is cleared only after the index reflects it.
@@ -230,6 +232,8 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 			{
 				Index.Source = Data;
 			}
+
+			_data = null;
 
 			Index.SetParameters(Parameters.Cast<UniqueIndex.Parameter>());
 			Parameters.OnSave();
@@ -356,9 +360,10 @@ namespace SelroLia.DOCs.Model.Structure.Builders
 						throw new ArgumentException(
 							string.Format(Messages.CanNotUseParameterInUniqueIndexError, Info.Type), nameof(parameterInfo));
 
-					// Goes through the validating setter so parameters that must always check
-					// empty values cannot be created with false.
-					CheckEmptyValue = checkEmptyValue;
+					// Parameters that must always check empty values cannot be created with false.
+					if (AlwaysCheckEmptyValue(parameterInfo) && !checkEmptyValue)
+						throw new InvalidOperationException(
+							string.Format(Messages.ParameterDoesNotSupportEmptyValuesError, parameterInfo));
 				}
 				else
 				{
