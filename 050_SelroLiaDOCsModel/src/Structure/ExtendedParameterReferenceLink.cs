@@ -146,13 +146,15 @@ namespace SelroLia.DOCs.Model.Structure
 		}
 
 		/// <summary>
-		/// Copies everything except Key; the cached group and class objects are not reset, so they
-		/// may refer to the old ids.
+		/// Copies everything except Key, including the cached group, class and group name.
 		/// </summary>
 		internal void CopyTo(ExtendedParameterReferenceLink alias)
 		{
 			alias.Alias = Alias;
 			alias.Comment = Comment;
+			alias._parameterGroup = _parameterGroup;
+			alias._classObject = _classObject;
+			alias._parameterGroupName = _parameterGroupName;
 
 			alias.ParameterId = ParameterId;
 			alias.GroupId = GroupId;
