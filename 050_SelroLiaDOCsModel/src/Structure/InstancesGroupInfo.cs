@@ -121,7 +121,7 @@ namespace SelroLia.DOCs.Model.Structure
 		public async ValueTask<ClassObject> GetInstanceMainClassAsync(CancellationToken token = default)
 		{
 			return (await GetInstancesReferenceAsync(token).ConfigureAwait(false))
-				.Classes.Find(_objectsInstancesData.InstanceMainClassID);
+				?.Classes.Find(_objectsInstancesData.InstanceMainClassID);
 		}
 
 		/// <summary>
