@@ -320,9 +320,8 @@ namespace SelroLia.DOCs.Model.Structure
             }
             else if (source.LinkType == Data.LinkType.SearchQuery)
             {
-                // Search-query links get the eight common system fields and no user fields;
-                // _indexes is left as it was, so on a first call it stays null and Indexes would
-                // throw.
+                // Search-query links get the eight common system fields, no user fields and no
+                // indexes.
                 parameters = new DomainObjectCollection<ParameterInfo>.CreationHelper(0)
                 {
                     new ObjectIdParameterInfo(this),
@@ -339,6 +338,8 @@ namespace SelroLia.DOCs.Model.Structure
                     new ParameterInfoCollection(
                         Connection,
                         parameters);
+
+                _indexes = new List<UniqueIndex>();
             }
             else
             {
@@ -1291,13 +1292,12 @@ namespace SelroLia.DOCs.Model.Structure
             get
             {
                 // Reloads whenever the cached configurator's Guid differs from the one in Source;
-                // while Find returns null, the reload repeats on every read and LoadCriterias is
-                // called on the null value.
+                // while Find returns null, the reload repeats on every read.
                 if ((_configurator?.Guid ?? Guid.Empty) != Source.ConfiguratorGuid && MainGroup.Connection.ReferenceCatalog.IsPDMInstalled)
                 {
                     MainGroup.Connection.References.Configurators.Objects.Reload();
                     _configurator = MainGroup.Connection.References.Configurators.Find(Source.ConfiguratorGuid);
-                    _configurator.LoadCriterias();
+                    _configurator?.LoadCriterias();
                 }
 
                 return _configurator;
@@ -1311,7 +1311,10 @@ namespace SelroLia.DOCs.Model.Structure
                 var configurators = await MainGroup.Connection.References.GetConfiguratorsAsync(token).ConfigureAwait(false);
                 await configurators.Objects.ReloadAsync(token).ConfigureAwait(false);
                 _configurator = await configurators.FindAsync(Source.ConfiguratorGuid, token).ConfigureAwait(false);
-                await _configurator.LoadCriteriasAsync(token).ConfigureAwait(false);
+                if (_configurator != null)
+                {
+                    await _configurator.LoadCriteriasAsync(token).ConfigureAwait(false);
+                }
             }
 
             return _configurator;
