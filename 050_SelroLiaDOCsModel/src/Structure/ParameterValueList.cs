@@ -364,6 +364,7 @@ namespace SelroLia.DOCs.Model.Structure
 			var old = Values.ToDictionary(v => v.Key);
 			var newListValues = new Data.ParameterListValueCollection();
 			var newValues = new List<ListValue>();
+			var pendingCopies = new List<Tuple<ListValue, ListValue>>();
 
 			int index = 0;
 
@@ -377,6 +378,7 @@ namespace SelroLia.DOCs.Model.Structure
 				}
 
 				ListValue newValue;
+				ListValue serverSource;
 				if (old.TryGetValue(value.Key, out newValue))
 				{
 					if (!CanEdit && !CanEditList && !CanChangeReferenceStructure)
@@ -384,7 +386,9 @@ namespace SelroLia.DOCs.Model.Structure
 						throw new NotSupportedException(Messages.ValueListEditingForbidden);
 					}
 
-					value.CopyTo(newValue);
+					serverSource = newValue.Clone();
+					value.CopyTo(serverSource);
+					pendingCopies.Add(Tuple.Create(value, newValue));
 					// Removing the matched key leaves only the values to delete in old; a
 					// duplicate key in the input is then treated as a new value.
 					old.Remove(value.Key);
@@ -397,12 +401,13 @@ namespace SelroLia.DOCs.Model.Structure
 					}
 
 					newValue = value.Clone(this);
+					serverSource = newValue;
 				}
 
 				newValues.Add(newValue);
 				// Positions are assigned in input order, skipped items included in no count: three
 				// accepted values get 0, 1 and 2.
-				newListValues.Add(newValue.ToServerValue(index++));
+				newListValues.Add(serverSource.ToServerValue(index++));
 			}
 
 			if (old.Count > 0)
@@ -418,7 +423,12 @@ namespace SelroLia.DOCs.Model.Structure
 			_parameterInfo.Group.Connection.Server.SaveParameterListValues(this.ParameterInfo.Id, newListValues, null);
 
 			// Values is replaced only after the save succeeds; rights checks throw before anything
-			// is sent, though matched values may already have been overwritten by CopyTo.
+			// is sent, and matched values are overwritten by CopyTo only after the save.
+			foreach (var pending in pendingCopies)
+			{
+				pending.Item1.CopyTo(pending.Item2);
+			}
+
 			Values = newValues;
 		}
 
