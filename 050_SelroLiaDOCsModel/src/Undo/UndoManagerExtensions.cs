@@ -26,13 +26,14 @@ namespace SelroLia.DOCs.Model.Undo
 			
 			try
 			{
-				if (!undoManager.BlockOpened)
+				var ownsBlock = !undoManager.BlockOpened;
+				if (ownsBlock)
 					undoManager.StartUndoBlock(blockName);
 
 				var result = operation();
 
                 // Re-checked because the operation itself may have closed or cancelled the block.
-                if (undoManager.BlockOpened)
+                if (ownsBlock && undoManager.BlockOpened)
                 {
 					// A cancelled token discards the block, but the operation's changes and result
 					// are kept.
@@ -73,12 +74,13 @@ namespace SelroLia.DOCs.Model.Undo
 			
 			try
 			{
-				if (!undoManager.BlockOpened)
+				var ownsBlock = !undoManager.BlockOpened;
+				if (ownsBlock)
 					undoManager.StartUndoBlock(blockName);
 
 				operation();
 
-				if (undoManager.BlockOpened)
+				if (ownsBlock && undoManager.BlockOpened)
 				{
 					if (token.IsCancellationRequested)
 						undoManager.CancelUndoBlock();
