@@ -139,9 +139,8 @@ namespace SelroLia.DOCs.Model.Entities
                 return true;
             }
 
-            // Find(id) receives the negative id, while the Get<T> path below calls Find with the
-            // enum itself.
-            if (TryLoadParameter(ParameterGroup.Parameters.Find(id), out value))
+            // Find receives the enum itself, as in the Get<T> path below.
+            if (TryLoadParameter(ParameterGroup.Parameters.Find(systemParameter), out value))
             {
                 return true;
             }
@@ -168,7 +167,7 @@ namespace SelroLia.DOCs.Model.Entities
                 return true;
             }
 
-            if (TryLoadParameter(ParameterGroup.Parameters.Find(id), out value))
+            if (TryLoadParameter(ParameterGroup.Parameters.Find(systemParameter), out value))
             {
                 return true;
             }
@@ -219,7 +218,6 @@ namespace SelroLia.DOCs.Model.Entities
                 return value;
             }
 
-            // This lookup is by the enum, whereas TryGetParameter looks up by the negative id.
             if (TryLoadParameter(ParameterGroup.Parameters.Find(systemParameter), out value))
             {
                 return value;
