@@ -1108,6 +1108,8 @@ namespace SelroLia.DOCs.Model.Entities
 			// can be copied below. Its entities are named by the loaded group's id table.
 			result.Init(false, loadSettings.ReferenceGroup.Id.ToString(), cache);
 
+			_tempData.Parts.AddRange(dataParts);
+
 			_tempData.EntityTables.AddRange(result._tempData.EntityTables);
 			if (!result._loadedEntities.IsNullOrEmpty())
 				foreach (var loadedEntity in result._loadedEntities)
@@ -1188,6 +1190,9 @@ namespace SelroLia.DOCs.Model.Entities
 					new Dictionary<int, List<HierarchyEntity>>(_loadedEntities.Count);
 				foreach (var hierarchyEntity in hierarchyEntities.Values)
 				{
+					if (hierarchyEntity.Parent == null)
+						continue;
+
 					if (!hierarchyEntitiesByParent.TryGetValue(hierarchyEntity.Parent.Id,
 						out var parentHierarchyEntities))
 						hierarchyEntitiesByParent.Add(hierarchyEntity.Parent.Id,
