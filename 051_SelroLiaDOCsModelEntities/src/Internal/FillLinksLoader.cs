@@ -54,9 +54,9 @@ namespace SelroLia.DOCs.Model.Entities.Internal
             {
                 var entityIdsMap = new Dictionary<int, List<int>>(idsMap.Count);
 
-                // The to-many branch walks every table of entitySet rather than the entityTables
-                // argument that the to-one branch uses.
-                foreach (var entityTabel in entitySet.GetEntityTables())
+                // The to-many branch walks the same entityTables argument that the to-one branch
+                // uses.
+                foreach (var entityTabel in entityTables)
                 {
                     var idColumn = entityTabel.GetIdColumn();
                     var linkColumn = entityTabel.GetLinkColumn(linkId);
