@@ -375,7 +375,7 @@ namespace SelroLia.DOCs.Model.Entities.Internal
         private static Filter CreateObjectIdsFilter(EntityLoadSettings loadSettings, IReadOnlyCollection<int> objectIds)
         {
             var parameterGroup = loadSettings.ReferenceGroup;
-            using (Filter filter = new Filter(parameterGroup))
+            Filter filter = new Filter(parameterGroup);
             {
                 ParameterInfo idParameter = parameterGroup.Parameters.Find(SystemParameterType.ObjectId);
                 // An IsOneOf term on the system Id restricts loading to exactly the given objects.
