@@ -195,8 +195,8 @@ namespace SelroLia.DOCs.Model.Entities.Internal
 				}
 				else if (forced || !pair.Value.HasLink(linkId))
 				{
-					// A master with no rows is given the to-one empty marker, not an empty list.
-					pair.Value.SetEmptyLinkEntity(linkId);
+					// A master with no rows is given an empty list.
+					pair.Value.SetEmptyLinkEntities(linkId);
 				}
 			}
 		}
@@ -245,8 +245,8 @@ namespace SelroLia.DOCs.Model.Entities.Internal
 				}
 				else if (forced || !pair.Value.HasLink(linkId))
 				{
-					// As in the non-hierarchy case, the empty marker used is the to-one form.
-					pair.Value.SetEmptyLinkHierarchyEntity(linkId);
+					// As in the non-hierarchy case, the empty marker used is the to-many form.
+					pair.Value.SetEmptyLinkHierarchyEntities(linkId);
 				}
 			}
 		}
