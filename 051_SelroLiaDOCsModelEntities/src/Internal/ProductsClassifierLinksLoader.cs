@@ -194,14 +194,25 @@ namespace SelroLia.DOCs.Model.Entities.Internal
             EntityLinkLoadSettings linkSettings,
             EntitySetCache cache)
         {
+            var foundGuids = new HashSet<Guid>();
             foreach (var loadingEntity in loadingEntitySet.GetEntities())
             {
                 // Loaded products whose GUID was not requested are ignored.
                 if (!map.TryGetValue(loadingEntity.Guid, out var entitiesList))
                     continue;
 
+                foundGuids.Add(loadingEntity.Guid);
                 foreach (var entity in entitiesList)
                     entity.SetLinkEntity(linkId, loadingEntity);
+            }
+
+            foreach (var pair in map)
+            {
+                if (foundGuids.Contains(pair.Key))
+                    continue;
+
+                foreach (var entity in pair.Value)
+                    entity.SetEmptyLinkEntity(linkId);
             }
 
             var childLinkSettingsList = linkSettings.GetLinks();
