@@ -447,7 +447,7 @@ namespace SelroLia.DOCs.Model.Entities.Path
 				{
 					if(item.Path.Count > index + 1)
 					{
-						return currentEntity != null && Match(item.Path[index + 1], index + 1, currentEntity, hierarchyEntity, @operator, value);
+						return currentEntity != null && Match(item.Path[index + 1], index + 1, currentEntity, null, @operator, value);
 					}
 					else
 					{
@@ -530,14 +530,14 @@ namespace SelroLia.DOCs.Model.Entities.Path
 				{
 					// In a linear hierarchy an entity can have several parents. A positive
 					// operator needs any one parent to match. A negative operator needs every
-					// parent to pass, and each parent is tested with the negated comparison.
+					// parent to pass the comparison.
 					if(@operator.Type == Search.ComparisonOperatorType.Equal)
 					{
 						return entity.Parents.Any(x => @operator.Compare(x, value));
 					}
 					else if(@operator.Type == Search.ComparisonOperatorType.NotEqual)
 					{
-						return entity.Parents.All(x => !@operator.Compare(x, value));
+						return entity.Parents.All(x => @operator.Compare(x, value));
 					}
 				}
 				// Reached when the hierarchy is not linear or the operator type is neither
