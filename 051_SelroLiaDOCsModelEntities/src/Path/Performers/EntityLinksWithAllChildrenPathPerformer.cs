@@ -41,7 +41,7 @@ namespace SelroLia.DOCs.Model.Entities.Path.Performers
 			if (list.Count == 0) return list;
 			// With one link the child performer's result is returned as is, which may be a
 			// hierarchy list rather than a plain entity list.
-			if (list.Count == 1) return _performer.GetValue((Entity)list[0]);
+			if (list.Count == 1 && list[0] is Entity) return _performer.GetValue((Entity)list[0]);
 
 			// The capacity is only a starting size, because each linked record can add any number
 			// of descendants.
@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.Model.Entities.Path.Performers
 		{
 			var list = (List<DesktopObject>)_linksPerformer.GetValue(referenceObject, hierarchyLink);
 			if (list.Count == 0) return list;
-			if (list.Count == 1) return _performer.GetValue((ReferenceObject)list[0]);
+			if (list.Count == 1 && list[0] is ReferenceObject) return _performer.GetValue((ReferenceObject)list[0]);
 
 			var _list = new List<DesktopObject>(list.Count);
 			foreach (var ro in list.OfType<ReferenceObject>())
