@@ -80,12 +80,13 @@ namespace SelroLia.DOCs.Model.InstanceFinder
 				.Except( unknownInfoServices
 					.Select( x => x.Pid ) )
 				.ToArray( );
-			// Indexing by Pid and by LocalPort cannot miss here: every PID came from a listening
-			// connection on a port in allServerPorts.
+			// Indexing by Pid cannot miss here: every PID came from a listening connection on a
+			// port in allServerPorts; its other ports, not claimed in the registry, are skipped.
 			servers.AddRange( unknownInfoServices
 				.Select( x => new ServerConfigurationInfo( 
 					openedPortsByProcess[x.Pid]
-						.Select( j => allServerPorts[j.LocalPort] )
+						.Select( j => allServerPorts.GetDictValueOrDefault( j.LocalPort ) )
+						.SkipNulls( )
 						.Distinct( )
 						.ToArray( )
 					, x
