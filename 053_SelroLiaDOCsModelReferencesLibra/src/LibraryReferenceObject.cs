@@ -180,6 +180,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
 
 			if (p.ParameterInfo.Guid == LibraryReferenceObject.FieldKeys.Library)
 			{
+				_libraryElementsReferenceInfo = null;
 				OnLibraryChanged(p, oldValue);
 				return; 
 			}
