@@ -84,7 +84,7 @@ namespace SelroLia.DOCs.Model.References.Libraries
 
 			// Loads the user's parent groups so that membership through a group also grants
 			// access.
-			var userParentGroups = Reference.RecursiveLoad(new[] { (ReferenceObject)userRO }, RelationLoadSettings.RecursiveLoadDirection.Parent);
+			var userParentGroups = userRO.Reference.RecursiveLoad(new[] { (ReferenceObject)userRO }, RelationLoadSettings.RecursiveLoadDirection.Parent);
 
 			// Passes if the user is listed directly or any ancestor group of the user is listed.
 			return Users.Any(u => u == userRO || userParentGroups.Contains(u));
