@@ -55,7 +55,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
             // an empty collection makes no call and returns false.
             foreach (var state in states)
             {
-                result ^= Data.ExitToStateCore(Context, state, objects, localVariables, comment);
+                result |= Data.ExitToStateCore(Context, state, objects, localVariables, comment);
             }
             return result;
         }
@@ -103,7 +103,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
             var result = false;
             foreach (var state in состояния)
             {
-                result ^= Data.ExitToStateCore(Context, state, объекты, локальныеПеременные, комментарий);
+                result |= Data.ExitToStateCore(Context, state, объекты, локальныеПеременные, комментарий);
             }
             return result;
         }
