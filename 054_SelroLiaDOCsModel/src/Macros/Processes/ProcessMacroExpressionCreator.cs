@@ -47,9 +47,9 @@ namespace SelroLia.DOCs.Model.Macros.Processes
                 return null;
             }
 
-            // The key combines provider type and formula hashes; distinct pairs can collide, so a
-            // hit is accepted only when the stored formula text matches.
-            var key = (providerType.GetHashCode() * 397) ^ formula.GetHashCode();
+            // The key combines provider type and formula hashes and the return-value flag; distinct
+            // pairs can collide, so a hit is accepted only when the stored formula text and flag match.
+            var key = unchecked(((providerType.GetHashCode() * 397) ^ formula.GetHashCode()) * 2 + (isReturnValue ? 1 : 0));
             ProcessMacroExpression value;
 
             lock (_syncExpressionsCache)
@@ -57,7 +57,7 @@ namespace SelroLia.DOCs.Model.Macros.Processes
                 // On a hash collision with different text, the old entry is overwritten below; the
                 // provider type is not compared, so a collision across types with equal formula
                 // text would return the other type's expression.
-                if (_expressionsCache.TryGetValue(key, out value) && value.Formula == formula)
+                if (_expressionsCache.TryGetValue(key, out value) && value.Formula == formula && value.IsReturnValue == isReturnValue)
                 {
                     return value;
                 }
