@@ -140,20 +140,17 @@ namespace SelroLia.DOCs.Model.Objects.Procedure
 			if (entryPoints.Count == 0)
 				return;
 
-			// All entry points in one call are taken to belong to the procedure of the first one.
-			var entryPoint = entryPoints.First();
-			var procedure = entryPoint.OwnerProcedure;
-
-			// Procedures are tracked by Guid so that a sub-procedure that starts itself, directly
-			// or indirectly, is visited only once.
-			if (checkedItems.Contains(procedure.Guid))
+			// Entry points are tracked by Guid so that a sub-procedure that starts itself, directly
+			// or indirectly, is walked only once from each begin stage.
+			var pendingPoints = entryPoints.Where(p => !checkedItems.Contains(p.Guid)).ToArray();
+			if (pendingPoints.Length == 0)
 				return;
 
-			checkedItems.Add(procedure.Guid);
+			checkedItems.AddRange(pendingPoints.Select(p => p.Guid));
 
 			var subprocedures = new HashSet<ProcessInitiationObject>();
 
-			foreach (var point in entryPoints)
+			foreach (var point in pendingPoints)
 			{
 				if (managedMap.TryGetValue(point, out var points))
 				{
