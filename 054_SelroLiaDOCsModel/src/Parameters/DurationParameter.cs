@@ -69,7 +69,7 @@ namespace SelroLia.DOCs.Model.Parameters
 			var typedDataColumn = dataColumn as FrozenDynamicDataColumn<string>;
 			if (typedDataColumn != null)
 			{
-				SetServerValue(Convert(typedDataColumn.GetValue(ref row)));
+				SetServerValue(typedDataColumn.GetValue(ref row));
 			}
 			else
 			{
@@ -91,7 +91,7 @@ namespace SelroLia.DOCs.Model.Parameters
 				{
 					return true;
 				}
-				SetServerValue(Convert(value));
+				SetServerValue(value);
 				return false;
 			}
 			else
