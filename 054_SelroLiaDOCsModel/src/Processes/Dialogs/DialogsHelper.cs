@@ -22,7 +22,7 @@ namespace SelroLia.DOCs.Model.Processes.Dialogs
         /// case-insensitively; the first form takes the second bracket pair. For example,
         /// "UserColumnLayoutControl[Grid].[Amount]" yields "Amount".
         /// </summary>
-        internal static readonly Regex VariableRegex = new Regex(ControlKey + @"\[.*]\.\[(?<variable>.*?)]|" + ControlKey + @"\[(?<variable>.*?)]", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+        internal static readonly Regex VariableRegex = new Regex(ControlKey + @"\[[^\]]*]\.\[(?<variable>.*?)]|" + ControlKey + @"\[(?<variable>.*?)]", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
         public static readonly Guid SelectObjectsDialogGuid = new Guid("38ACC613-91F2-47B8-9BE9-7B367764B92F");
         public static readonly Guid TaskCommentDialogGuid   = new Guid("FDE070FE-F530-464E-A6E8-AED79D6F1420");
