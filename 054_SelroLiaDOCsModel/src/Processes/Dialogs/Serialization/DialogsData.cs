@@ -132,11 +132,11 @@ namespace SelroLia.DOCs.Model.Processes.Dialogs.Serialization
 				}
 				catch
 				{
-					Dialogs = null;
+					DialogUsing = null;
 				}
-
-				reader.ReadEndElement();
 			}
+
+			reader.ReadEndElement();
 		}
 
 		void IXmlSerializable.WriteXml(XmlWriter writer)
