@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.Model.Processes.Dispatching
 
 			// Also re-adds an enabled task that fell out of ActualTasks, e.g. after capture or
 			// sequence locking.
-			if ((!isEnabledPrevious && existTask.ServerTask.Enabled) || !ActualTasks.Contains(existTask))
+			if (existTask.ServerTask.Enabled && (!isEnabledPrevious || !ActualTasks.Contains(existTask)))
 				{AddTask(existTask);}
 		}
 
@@ -474,7 +474,7 @@ namespace SelroLia.DOCs.Model.Processes.Dispatching
 		private void RemoveFromGroup(ServerTaskCopy task, bool keepEmptyGroupAlive = false)
 		{
 			var processGuid = task.Action.Data.ProcessGuid;
-			if (processGuid == Guid.Empty)
+			if (processGuid == Guid.Empty && !ProcessTasks.TryGet(processGuid, out _))
 			{
 				return;
 			}
@@ -554,7 +554,10 @@ namespace SelroLia.DOCs.Model.Processes.Dispatching
 				return 0;
 
 			// Average time multiplied by finished plus running runs: 3 runs totalling 6 s with 2
-			// running gives 2 × 5 = 10. Count 0 divides by zero and gives NaN or infinity.
+			// running gives 2 × 5 = 10. Count 0 gives 0, as no run has finished yet.
+			if (storage.Count == 0)
+				return 0;
+
 			return (storage.Time / storage.Count) * (storage.Count + storage.ExecutingCount);
 		}
 
