@@ -271,8 +271,8 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts
 
             var isManagedStatesEmpty = managedStates.Count == 0;
 
-            // A rebuild happens when exactly one side is empty or when a stored state is no longer
-            // among the managed states.
+            // A rebuild happens when exactly one side is empty, when a stored state is no longer
+            // among the managed states, or when a managed state with an active executor is not stored.
             var storedPredefinedExecutors = _availablePredefinedExecutors.Count == 0
                 ? Array.Empty<StateObject>()
                 : _availablePredefinedExecutors.Select(e => e.State).ToArray();
@@ -290,7 +290,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts
             // в обоих массивах остались объекты, которые нужно добавить
             if (isManagedStatesEmpty || isStoredAvailablePredefinedExecutorsEmpty ||
                 storedPredefinedExecutors.Any(s => !managedStates.Contains(s)) ||
-                storedPredefinedExecutors.Except(managedStates).Any())
+                Procedure.GetStatesWithActiveExecutor().Values.Any(s => managedStates.Contains(s) && !(s is ExceptionObject) && !storedPredefinedExecutors.Contains(s)))
             {
                 InitializeAvailablePredefinedExecutors(managedStates);
             }
@@ -699,7 +699,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts
         private Filter CreateCheckRunOnConditionFilter(ServerConnection connection, ProcedureReferenceObject procedure,
             ProcessesReference processesReference, ref bool withObject, ref bool withObjects)
         {
-            using (var filter = procedure.RunCondition.IsEmpty ? new Filter(processesReference.ParameterGroup) : Filter.Deserialize(procedure.RunCondition.Value, connection))
+            var filter = procedure.RunCondition.IsEmpty ? new Filter(processesReference.ParameterGroup) : Filter.Deserialize(procedure.RunCondition.Value, connection);
             {
                 if (procedure.DontReRunOnObjects)
                 {
