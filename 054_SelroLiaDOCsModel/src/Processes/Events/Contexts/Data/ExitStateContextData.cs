@@ -277,6 +277,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts.Data
                 // Копируем любые ссылки, так как это скорее всего копия для потока выполнения.
                 _transitionGuids = stateData._transitionGuids;
                 _nextUsers = stateData._nextUsers;
+                _nextObjects = stateData._nextObjects;
                 IsEmptyNextObjects = stateData.IsEmptyNextObjects;
                 _transitions = stateData._transitions;
                 _comments = stateData._comments;
