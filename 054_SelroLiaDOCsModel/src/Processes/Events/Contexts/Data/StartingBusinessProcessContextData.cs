@@ -20,9 +20,9 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts.Data
 		/// </summary>
 		[NonSerialized] private Func<string> _getProcessName;
 		/// <summary>
-		/// Starts as an empty string, and the setter maps null to empty.
+		/// Starts as null, and the setter maps null to empty.
 		/// </summary>
-		private string _processName = string.Empty;
+		private string _processName;
 
 		/// <summary>
 		/// .ctor
