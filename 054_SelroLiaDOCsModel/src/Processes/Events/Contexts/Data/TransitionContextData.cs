@@ -147,7 +147,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Contexts.Data
 					{
 						// Computed from Transition, which is itself loaded lazily.
 						if (_targetState == null)
-							_targetState = Transition.GetTargetState();
+							_targetState = Transition?.GetTargetState();
 					}
 				}
 
