@@ -462,7 +462,7 @@ namespace SelroLia.DOCs.Model.Processes.Events
 							return;
 						}
 
-						state.ResolveExceptions( activeAction, Guid.Empty, default( DescriptionFormatType ), null );
+						state?.ResolveExceptions( activeAction, Guid.Empty, default( DescriptionFormatType ), null );
 						// Leaving a process initiation step also terminates the child process
 						// started by its first run process action, together with that process's
 						// own children.
@@ -475,7 +475,7 @@ namespace SelroLia.DOCs.Model.Processes.Events
 						break;
 
 					case ActiveActionReferenceObject.StepTypes.Transition:
-						activeAction.TryGetTransition().ResolveExceptions( activeAction, Guid.Empty, default( DescriptionFormatType ), null );
+						activeAction.TryGetTransition()?.ResolveExceptions( activeAction, Guid.Empty, default( DescriptionFormatType ), null );
 						break;
 				}
 
