@@ -110,9 +110,9 @@ namespace SelroLia.DOCs.Model.Processes.Events
 					return false;
 				}
 
-				// The mail account's connection decides the system path here, not the active
-				// action's connection.
-				if( mailTask.Account.Connection.IsSystem )
+				// The active action's connection decides the system path here, not the mail
+				// account's connection.
+				if( activeAction.Reference.Connection.IsSystem )
 				{
 					UpdateActiveActionSuspended( activeAction, mailTask );
 					return true;
