@@ -46,16 +46,17 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 				List<string> mails = new List<string>();
 				List<User> users = new List<User>();
 
-				// A set executor provider takes precedence over the addressee list; only the last
+				// A set executor provider takes precedence over the addressee list; every
 				// executor it returns is mailed.
 				if (!messageObject.ExecutorProvider.IsEmpty && messageObject.ExecutorProvider.Value != System.Guid.Empty)
 				{
-					User user = IndirectExecutorsManager
-						.GetExecutors(context, data, messageObject)
-						.LastOrDefault();
-					if (user != null)
+					foreach (User user in IndirectExecutorsManager
+						.GetExecutors(context, data, messageObject))
 					{
-						users.Add(user);
+						if (user != null)
+						{
+							users.Add(user);
+						}
 					}
 				}
 				else
