@@ -360,7 +360,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 
 			if (DataAdapterXmlHelper.IsNewSchema(reader))
 			{
-				if (reader.Name != EventsString)
+				if (reader.Name != EventsString || !reader.ReadToDescendant(EventString))
 				{
 					return;
 				}
