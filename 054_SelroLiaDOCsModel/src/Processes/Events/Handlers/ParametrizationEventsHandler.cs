@@ -116,6 +116,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                     var parameter = changedParameter;
 
                     bool hasReference = false;
+                    Guid refObjectGuid;
 
                     if (EventsManager.EventContext.ExistParameterValue(parameter, ChangedParameterObject.Fields.Reference))
                     {
@@ -126,11 +127,11 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                             continue;
                         }
 
-                        Guid refObjectGuid = referenceInfo.Guid;
+                        refObjectGuid = referenceInfo.Guid;
                     }
                     else
                     {
-                        Guid refObjectGuid = changedParameter.ReferenceGuid;
+                        refObjectGuid = changedParameter.ReferenceGuid;
                     }
 
                     if (EventsManager.EventContext.ExistParameterValue(parameter, ChangedParameterObject.Fields.ObjectType))
@@ -181,9 +182,9 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 
                             // A non-empty reference GUID limits the change to attached objects
                             // whose parameter group has that GUID.
-                            if (changedParameter.ReferenceGuid != Guid.Empty)
+                            if (refObjectGuid != Guid.Empty)
                             {
-                                if (ro.Reference.ParameterGroup.Guid != changedParameter.ReferenceGuid)
+                                if (ro.Reference.ParameterGroup.Guid != refObjectGuid)
                                 {
                                     continue;
                                 }
@@ -323,13 +324,19 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                                             link.CancelChanges();
                                         }
 
+                                        ReferenceObject master = GetMaster(record);
                                         RecursiveCancelChanges(record);
 
-                                        // The master returned open by the chain is cancelled here,
+                                        // The master opened by the chain is cancelled here,
                                         // since RecursiveCancelChanges stops before it.
-                                        if (record != null && record.Changing)
+                                        if (master != null && master.Changing)
                                         {
-                                            record.CancelChanges();
+                                            master.CancelChanges();
+                                        }
+
+                                        if (checkedOut && master != null)
+                                        {
+                                            objectsToCheckIn.Add(master);
                                         }
 
                                         throw;
@@ -492,11 +499,17 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                                         }
                                         catch
                                         {
+                                            ReferenceObject master = GetMaster(record);
                                             RecursiveCancelChanges(record);
 
-                                            if (record != null && record.Changing)
+                                            if (master != null && master.Changing)
                                             {
-                                                record.CancelChanges();
+                                                master.CancelChanges();
+                                            }
+
+                                            if (checkedOut && master != null)
+                                            {
+                                                objectsToCheckIn.Add(master);
                                             }
 
                                             throw;
@@ -624,6 +637,19 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
             }
 
             RecursiveCancelChanges(ro.MasterObject);
+        }
+
+        /// <summary>
+        /// Returns the first master up the chain of the object, or null when given null.
+        /// </summary>
+        private static ReferenceObject GetMaster(ReferenceObject ro)
+        {
+            while (ro != null && !ro.IsMaster)
+            {
+                ro = ro.MasterObject;
+            }
+
+            return ro;
         }
     }
 }
