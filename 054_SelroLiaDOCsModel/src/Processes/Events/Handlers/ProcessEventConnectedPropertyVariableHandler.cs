@@ -66,6 +66,11 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 			}
 			set
 			{
+				if (NeedDeserialization)
+				{
+					Deserialize();
+				}
+
 				if (_connectedProperty == value)
 				{
 					return;

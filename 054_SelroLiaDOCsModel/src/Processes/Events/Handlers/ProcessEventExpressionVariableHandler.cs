@@ -125,6 +125,11 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 
 		protected virtual void SetExpressionCode(string expressionCode)
 		{
+			if (NeedDeserialization)
+			{
+				Deserialize();
+			}
+
 			if (_expressionCode == expressionCode)
 			{
 				return;

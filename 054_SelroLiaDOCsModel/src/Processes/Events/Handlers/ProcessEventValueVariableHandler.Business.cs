@@ -75,6 +75,9 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
             }
             set
             {
+                if (NeedDeserialization)
+                    Deserialize();
+
                 // Equals handles null on either side. Arrays compare by reference, so assigning a
                 // new array with the same items still counts as a change.
                 if (Equals(_value, value))
