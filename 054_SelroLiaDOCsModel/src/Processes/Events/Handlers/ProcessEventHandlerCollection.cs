@@ -396,7 +396,6 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                 do
                 {
                     String typeName = reader.Name;
-                    reader.ReadOuterXml();
 
                     // A type name that XmlSerializerManager cannot resolve produces no handler and
                     // is skipped.
@@ -404,7 +403,13 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
                     {
                         ProcessEventHandler handler = ProcessEventHandler.Create(type, Connection, Event);
                         DataAdapterXmlHelper.ReadSubtree(reader, handler);
+                        // The subtree leaves the reader on the handler's end element, or on an empty one.
+                        reader.Read();
                         Add(handler, false);
+                    }
+                    else
+                    {
+                        reader.ReadOuterXml();
                     }
                 }
                 while (ProcessEventHandler.TypeNames.Contains(reader.Name));
