@@ -277,7 +277,11 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 
             // The result is typed by the variable's type, with one slot for each Item.
             var result = Array.CreateInstance(_variable.Type, objects.Count);
-            ((ICollection)objects).CopyTo(result, 0);
+            for (var i = 0; i < objects.Count; i++)
+            {
+                if (objects[i] != null)
+                    result.SetValue(objects[i], i);
+            }
             return result;
         }
 
