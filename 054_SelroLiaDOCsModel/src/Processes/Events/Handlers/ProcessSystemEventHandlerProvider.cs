@@ -130,7 +130,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 
 				// The handler's item may absorb the error; without a matched entry point the error
 				// is always rethrown.
-				if (info != null && !info.Trapper(context, exc))
+				if (info == null || !info.Trapper(context, exc))
 					throw;
 			}
 			finally
