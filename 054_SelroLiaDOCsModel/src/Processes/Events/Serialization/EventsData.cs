@@ -124,9 +124,9 @@ namespace SelroLia.DOCs.Model.Processes.Events.Serialization
 
                             foreach (ReferenceObjectValue personnelObjectValue in collection.OfType<ReferenceObjectValue>())
                             {
-                                // Add throws if the collection holds the same object twice, and
-                                // that exception is not caught here.
-                                context.Add(personnelObjectValue.Object.Guid, personnelObjectValue.Object);
+                                // If the collection holds the same object twice, the later entry
+                                // replaces the earlier one.
+                                context[personnelObjectValue.Object.Guid] = personnelObjectValue.Object;
                             }
                         }
                         else
