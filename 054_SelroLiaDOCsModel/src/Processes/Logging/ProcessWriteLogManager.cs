@@ -35,6 +35,7 @@ namespace SelroLia.DOCs.Model.Processes.Logging
 		/// </summary>
 		private readonly Int32 _packetSize = 10000;
 		private Task _runnedTask;
+		private Task _invokeTask;
 		private readonly List<DataLogging.ProcessLog> _logs = new List<DataLogging.ProcessLog>();
 		private readonly List<ProcessResultLog> _resultLogs = new List<ProcessResultLog>();
 		/// <summary>
@@ -218,7 +219,7 @@ namespace SelroLia.DOCs.Model.Processes.Logging
 		{
 			try
 			{
-				await Invoke().ConfigureAwait(false);
+				await (_invokeTask = Invoke()).ConfigureAwait(false);
 			}
 			catch (OperationCanceledException)
 			{
@@ -376,6 +377,7 @@ namespace SelroLia.DOCs.Model.Processes.Logging
 		{
 			// Blocks until the current run, including its delay, has finished writing.
 			_runnedTask?.Wait();
+			_invokeTask?.ContinueWith(_ => { }).Wait();
 
 			GC.SuppressFinalize(this);
 		}
