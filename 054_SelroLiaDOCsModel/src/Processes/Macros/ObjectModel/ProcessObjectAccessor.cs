@@ -104,7 +104,7 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel
         public static explicit operator ProcessObj(RefObj @object)
         {
             // A null RefObj converts to null.
-            return @object?.CastTo<ProcessObj>(obj => obj != null, CreateInstance);
+            return @object?.CastTo<ProcessObj>(obj => obj is ProcessReferenceObject, CreateInstance);
         }
 
         public static implicit operator RefObj(ProcessObj @object)
