@@ -296,7 +296,7 @@ namespace SelroLia.DOCs.Model.Processes.Mail.Data
      _activeAction = null;
     }
 
-    if ((ActiveActionGuid != Guid.Empty) && NeedLoadActiveAction(out var reload))
+    if ((ActiveActionGuid != Guid.Empty) && !(_source is null) && NeedLoadActiveAction(out var reload))
     {
      var activeAction = _source.GetActiveAction(ActiveActionGuid);
      if (activeAction is not null && !activeAction.IsNotActual && activeAction.Guid == ActiveActionGuid)
@@ -373,7 +373,7 @@ namespace SelroLia.DOCs.Model.Processes.Mail.Data
     _activeAction = null;
    }
 
-   if ((ActiveActionGuid != Guid.Empty) && NeedLoadActiveAction(out var reload))
+   if ((ActiveActionGuid != Guid.Empty) && !(_source is null) && NeedLoadActiveAction(out var reload))
    {
     var activeAction = await _source.GetActiveActionAsync(ActiveActionGuid, token).ConfigureAwait(false);
     if (activeAction is not null && !activeAction.IsNotActual && activeAction.Guid == ActiveActionGuid)
