@@ -816,8 +816,9 @@ namespace SelroLia.DOCs.Model.Processes.Mail
         protected override void SetData(string data)
         {
             // The string is only kept here; it is parsed on the next read of Data, and a data
-            // object already loaded is not replaced until then.
+            // object already loaded is dropped so that read uses the new string.
             _serializedData = data;
+            _data = null;
         }
 
         private void ValidateAccess()
