@@ -311,10 +311,10 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 
 		internal static (InitiateWorkflowContext context, BusinessProcedureReferenceObject procedure) GenerateSubprocessContext(ProcessInitiationObject runSubprocessState, ProcessReferenceObject process, ActiveActionReferenceObject activeAction, ActiveActionData activeActionData, RoutingTable routingTable, ProcessVariableCollection variables)
 		{
-			// An independent run always counts as launched. Otherwise the state's IsWait decides.
+			// An independent run never counts as launched. Otherwise the state's IsWait decides.
 			// For example, IndependentRun false with IsWait false gives launched false.
 			var subprocessIsWait = !runSubprocessState.IndependentRun.GetBoolean();
-			var launched = subprocessIsWait ? (bool)runSubprocessState.IsWait : true;
+			var launched = subprocessIsWait ? (bool)runSubprocessState.IsWait : false;
 
 			var fromProcedure = process.StorageProcedure;
 			var procedure = runSubprocessState.StorageProcedure as BusinessProcedureReferenceObject ?? throw new InvalidOperationException(runSubprocessState.ToString());
