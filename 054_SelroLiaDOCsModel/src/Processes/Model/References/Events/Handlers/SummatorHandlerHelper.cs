@@ -44,7 +44,7 @@ namespace SelroLia.DOCs.Model.Processes.Events.Handlers
 			foreach( ActiveActionReferenceObject action in actions )
 			{
 				if( !IsValidWay( action, procedure, state, taskDataList, summatorInBranches, splitterGuid, out IProcedureWay way, out bool hasSimpleWay ) )
-					return false;
+					continue;
 
 				if( hasSimpleWay || way != null )
 					ways.Add( way );
