@@ -389,11 +389,11 @@ namespace SelroLia.DOCs.Model.Processes.Notification.ServerTasks.Internal
 
 				if (!existOtherActiveActions)
 				{
-					var finished = Finish(exceptionActiveActions);
+					wasFinished = Finish(exceptionActiveActions);
 
 					ProcessActionsReference.FinishRunAction(process);
 
-					if (finished)
+					if (wasFinished)
 					{
 						RaiseEvent();
 					}
