@@ -232,6 +232,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 					}
 					else
 					{
+						reader.ReadString();
 						reader.ReadEndElement();
 					}
 				}
