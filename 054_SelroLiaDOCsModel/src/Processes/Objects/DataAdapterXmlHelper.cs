@@ -277,14 +277,15 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 			{
 				foreach (T @object in objects)
 				{
-					// An item that fails to write is dropped silently, and its partial output may
-					// remain in the writer.
+					// An item that fails to write stops the whole list and the error is passed on
+					// to the caller.
 					try
 					{
 						@object.WriteXml(writer);
 					}
 					catch
 					{
+						throw;
 					}
 				}
 			}
@@ -317,6 +318,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 						}
 						catch
 						{
+							throw;
 						}
 					}
 				}
