@@ -75,12 +75,13 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Exceptions
 			if (data == null)
 				throw new ArgumentNullException("data");
 
+			IEnumerable<User> executingUsers = GetExecutors(contextData, data);
+
 			// The sender is the system's DOCs mail account of the connection, not one of the
-			// executors.
+			// executors. A null executor set means nobody can receive the mail, so none is sent.
+			if (executingUsers != null)
 			using (MailMessage message = new MailMessage(data.Connection.Mail.DOCsAccount))
 			{
-				IEnumerable<User> executingUsers = GetExecutors(contextData, data);
-
 				ActiveActionData activeAction;
 				Tuple<ProcessObjectAttachment[], List<ObjectInfo>> attachmentsInfo =
 					GetAttachments(contextData, data, out activeAction);
