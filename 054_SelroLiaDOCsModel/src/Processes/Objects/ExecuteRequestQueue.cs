@@ -181,7 +181,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 				// has cleared _runnedTask in its finally block.
 				if (_runnedTask == null)
 				{
-					_runnedTask = Task.Factory.StartNew(Run);
+					_runnedTask = Task.Factory.StartNew(Run).Unwrap();
 				}
 			}
 		}
@@ -233,7 +233,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 		/// Запускает обработку сообщений в очереди.
 		/// Этот метод доступен только из основной задачи, обрабатывающей очередь.
 		/// </summary>
-		private async void Run()
+		private async Task Run()
 		{
 			try
 			{
@@ -256,6 +256,23 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 				lock (_syncLock)
 				{
 					_runnedTask = null;
+				}
+
+				bool pending;
+				lock (_requestQueueSync)
+				{
+					pending = _requestQueue.Count > 0;
+				}
+
+				if (pending)
+				{
+					lock (_syncLock)
+					{
+						if (_runnedTask == null)
+						{
+							_runnedTask = Task.Factory.StartNew(Run).Unwrap();
+						}
+					}
 				}
 			}
 		}
