@@ -177,7 +177,9 @@ namespace SelroLia.DOCs.Model.Processes.Objects {
                     return;
                 }
             }
-            CreateExtendedDataManagerImplementation();
+            lock(_lockManagerRegistration) {
+                CreateExtendedDataManagerImplementation();
+            }
         }
 
         /// <summary>
