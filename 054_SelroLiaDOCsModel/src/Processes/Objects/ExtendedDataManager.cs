@@ -472,7 +472,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 				h.SetChanged(false);
 			_handlerCollectionChanged = false;
 
-			foreach (var p in Parameters)
+			foreach (var p in Parameters.Where(p => p != null))
 				p.SetChanged(false);
 			_parametersCollectionChanged = false;
 
