@@ -208,12 +208,12 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 		}
 
 		/// <summary>
-		/// Equality compares hash codes only, so the name and IsEngaged are ignored.
+		/// Equality compares both Guids only, so the name and IsEngaged are ignored.
 		/// </summary>
 		public override Boolean Equals(Object obj)
 		{
 			var other = obj as ObjectInfo;
-			return other != null && other.GetHashCode() == GetHashCode();
+			return other != null && other.ObjectGuid == ObjectGuid && other.ReferenceGuid == ReferenceGuid;
 		}
 
 		public Boolean Equals(ReferenceObject obj)
