@@ -206,7 +206,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 		{
 			get
 			{
-				return _eventHandlersLocalCache.Count > 0 && _dialogUsingLocalCache.Values.Any((DialogUsingCollection d) => d.IsChanged);
+				return _dialogUsingLocalCache.Count > 0 && _dialogUsingLocalCache.Values.Any((DialogUsingCollection d) => d.IsChanged);
 			}
 		}
 
