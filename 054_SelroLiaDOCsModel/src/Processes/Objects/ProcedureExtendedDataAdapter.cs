@@ -165,7 +165,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 			// Rewriting the stored XML only happens while no in-memory change is pending.
 			// Otherwise the serialized text would be replaced underneath data that a later save
 			// would write back anyway.
-			if (!IsModified)
+			if (!IsModified && Procedure.VariablesData.Value != null)
 				Procedure.VariablesData.Value = ChangeData(Procedure.VariablesData.Value, map);
 		}
 
@@ -490,6 +490,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 
 			// Same text replacement as ChangeData: every occurrence of each old identifier string
 			// is swapped, wherever it appears in the XML.
+			if (data != null)
 			foreach (var entry in replaceMap)
 			{
 				data = data.Replace(entry.Key.ToString(), entry.Value.ToString());
