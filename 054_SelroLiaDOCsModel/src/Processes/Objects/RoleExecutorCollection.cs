@@ -90,16 +90,15 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 
         public bool Remove(UserReferenceObject role)
         {
-            // Uses Equals here but reference comparison in GetExecutorItem; a missing role passes
+            // Uses Equals here as in GetExecutorItem; a missing role passes
             // null to Remove, which returns false.
             return Remove(Hash.FirstOrDefault(re => re.Role.Equals(role)));
         }
 
         private RoleExecutorCollectionItem GetExecutorItem(UserReferenceObject role)
         {
-            // The cast forces reference equality on ReferenceObject rather than any operator
-            // defined for the user type.
-            var item = Hash.FirstOrDefault(re => (ReferenceObject)re.Role == role);
+            // Uses Equals so that an equal role that is a different object still matches.
+            var item = Hash.FirstOrDefault(re => Equals(re.Role, role));
 
             if (item == null)
             {
