@@ -126,6 +126,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Rules
 		public ClassObject ClassObject { get; }
 		public ProcedureNoStateResultDetail( ProcedureReferenceObject procedure, ClassObject classObject ) : base( procedure, GetText( classObject ) )
 		{
+			ClassObject = classObject;
 		}
 		private static String GetText(ClassObject classObject)
 		{
