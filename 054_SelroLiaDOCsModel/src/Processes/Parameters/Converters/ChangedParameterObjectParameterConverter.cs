@@ -180,7 +180,7 @@ namespace SelroLia.DOCs.Model.Processes.Parameters.Converters
 
                 ReferenceObject ro = (ReferenceObject)value;
                 // Only master objects get a reference; any other object yields null.
-                if (!ro.IsMaster)
+                if (ro == null || !ro.IsMaster)
                     return null;
 
                 // The form is the group id and the object id, each in brackets and joined by a
