@@ -80,9 +80,9 @@ namespace SelroLia.DOCs.Model.Processes.Parameters.Converters
                         continue;
                     }
 
-                    // This tests the original item, not itemValue, so a string unwrapped from a
-                    // DynamicType skips address parsing and goes to the reference conversion.
-                    if ( item is string text )
+                    // This tests itemValue, so a string unwrapped from a DynamicType is also
+                    // parsed as a mail address.
+                    if ( itemValue is string text )
                     {
                         MailAddress address = null;
                         // A string that MailAddress rejects is not an error; it falls through and
