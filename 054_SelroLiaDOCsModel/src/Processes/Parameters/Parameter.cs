@@ -260,7 +260,6 @@ namespace SelroLia.DOCs.Model.Processes.Parameters
                     try
                     {
                         string elementName = reader.Name;
-                        reader.ReadOuterXml();
                         var type = XmlSerializerManager.GetType(elementName);
                         if (type == null)
                             continue;
@@ -274,6 +273,10 @@ namespace SelroLia.DOCs.Model.Processes.Parameters
                     catch
                     {
                         continue;
+                    }
+                    finally
+                    {
+                        reader.ReadOuterXml();
                     }
                     newValues.Add(value);
                 } while (ParameterValue.TypeNames.Contains(reader.Name));
