@@ -68,7 +68,11 @@ namespace SelroLia.DOCs.Model.Processes.Parameters
 				if (descriptor.Info.Type.IsArray)
 				{
 					if (BaseVariablesHelper.CanConvertFrom(typeContext, descriptor.Info.Type.GetElementType(), sourceType))
-						return new[] { BaseVariablesHelper.ConvertFrom(typeContext, descriptor.Info.Type.GetElementType(), value) };
+					{
+						var array = Array.CreateInstance(descriptor.Info.Type.GetElementType(), 1);
+						array.SetValue(BaseVariablesHelper.ConvertFrom(typeContext, descriptor.Info.Type.GetElementType(), value), 0);
+						return array;
+					}
 
 					if (BaseVariablesHelper.CanConvertArrayFrom(typeContext, descriptor.Info.Type.GetElementType(), sourceType))
 						return BaseVariablesHelper.ConvertArrayFrom(typeContext, descriptor.Info.Type.GetElementType(), value);
