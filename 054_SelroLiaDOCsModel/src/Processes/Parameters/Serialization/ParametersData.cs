@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.Model.Processes.Parameters.Serialization
 
                 // When there is no collection element, the finally block still consumes the end
                 // tag.
-                if (!reader.ReadToFollowing(nameof(ObjectParameterValueCollection)))
+                if (!reader.ReadToDescendant(nameof(ObjectParameterValueCollection)))
                     return;
 
                 do
@@ -90,6 +90,10 @@ namespace SelroLia.DOCs.Model.Processes.Parameters.Serialization
                         {
                             dataList.Add(collection);
                         }
+                    }
+                    else
+                    {
+                        reader.Skip();
                     }
                 } while (reader.Name == "ObjectParameterValueCollection");
 
