@@ -114,7 +114,9 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 					{
 						// The recursive call passes false, so it retries the direct converter
 						// paths only and cannot loop back here.
-						return ConvertTo(context, sourceType, destinationType, value, false);
+						var array = Array.CreateInstance(type, 1);
+						array.SetValue(ConvertTo(context, sourceType, type, value, false), 0);
+						return array;
 					}
 				}
 				else
@@ -414,7 +416,9 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 						// A null element is accepted here and becomes the destination type's
 						// default value; any other element must itself convert without further
 						// unwrapping, so nested collections are not flattened.
-						if (element == null || CanConvertArrayFrom(context, destinationType, element.GetType(), false))
+						if (element == null)
+							list.Add(GetDefaultValue(destinationType));
+						else if (CanConvertArrayFrom(context, destinationType, element.GetType(), false))
 						{
 							list.AddRange(((Array)ConvertArrayFrom(context, destinationType, element, false)).OfType<object>());
 						}
