@@ -103,7 +103,7 @@ namespace SelroLia.DOCs.Model.Processes.Variables.Converters
 		{
 			// Destination types the link type can be assigned to, such as object or its base
 			// types, count as supported and get the link back unchanged.
-			return _toTypes.Contains(destinationType) || destinationType?.IsAssignableFrom(_hierarchyLinkType) == true;
+			return (_toTypes.Contains(destinationType) && destinationType != _dateTimeType) || destinationType?.IsAssignableFrom(_hierarchyLinkType) == true;
 		}
 
 		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
@@ -208,8 +208,7 @@ namespace SelroLia.DOCs.Model.Processes.Variables.Converters
 				return link.ToString();
 			}
 
-			// DateTime passes CanConvertTo but has no branch here, so asking for it ends in
-			// NotSupportedException.
+			// DateTime is refused by CanConvertTo, so it never reaches the branches below.
 			if (destinationType == _intType)
 			{
 				return link.Id;
