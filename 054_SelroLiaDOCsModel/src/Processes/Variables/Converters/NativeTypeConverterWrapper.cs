@@ -76,8 +76,8 @@ namespace SelroLia.DOCs.Model.Processes.Variables.Converters
         }
 	    
         /// <summary>
-        /// A plain Dictionary with no lock, so concurrent callers of GetInstance share it without
-        /// synchronization.
+        /// A plain Dictionary guarded by a lock on itself, so concurrent callers of GetInstance
+        /// share it with synchronization.
         /// </summary>
         private static readonly Dictionary<Type, NativeTypeConverterWrapper> _instances = new Dictionary<Type, NativeTypeConverterWrapper>();
         
@@ -89,15 +89,18 @@ namespace SelroLia.DOCs.Model.Processes.Variables.Converters
             }
 
             NativeTypeConverterWrapper typeConverter;
-            if (_instances.TryGetValue(type, out typeConverter))
+            lock (_instances)
             {
-                return typeConverter;
-            }
+                if (_instances.TryGetValue(type, out typeConverter))
+                {
+                    return typeConverter;
+                }
 
-            // Once a type has been added, later calls always get the same wrapper instance.
-            NativeTypeConverterWrapper converter = new NativeTypeConverterWrapper(type);
-			_instances.Add(type, converter);
-            return converter;
+                // Once a type has been added, later calls always get the same wrapper instance.
+                NativeTypeConverterWrapper converter = new NativeTypeConverterWrapper(type);
+                _instances.Add(type, converter);
+                return converter;
+            }
         }
 
         /// <summary>
