@@ -123,7 +123,7 @@ namespace SelroLia.DOCs.Model.Processes.Variables.Converters.Serialization
 			// null.
 			Type dataType = Type.GetType(extendedData.DataType, false);
 
-			if (dataType == null)
+			if (dataType != typeof(HierarchyLinkData))
 				return null;
 			
 			object data = XmlSerializerManager.Deserialize(extendedData.Data, dataType, connection, true);

@@ -76,8 +76,9 @@ namespace SelroLia.DOCs.Model.Processes.Variables.Converters.Serialization
 
 			var extendedData = XmlSerializerManager.Deserialize<ExtendedData>(str, connection, true);
 
-			// An unresolvable type name yields null rather than an exception.
-			if (Type.GetType(extendedData.DataType, false) is var dataType && dataType == null)
+			// A type name other than ReferenceObjectData, or an unresolvable one, yields null rather
+			// than an exception.
+			if (Type.GetType(extendedData.DataType, false) is var dataType && dataType != typeof(ReferenceObjectData))
 				return null;
 
 			if (!(XmlSerializerManager.Deserialize(extendedData.Data, dataType, connection, true) is ReferenceObjectData data))
