@@ -6,6 +6,7 @@ using SelroLia.DOCs.Model.Licensing;
 using SelroLia.DOCs.Model.Plugins;
 using SelroLia.DOCs.Model.Plugins.Applications;
 using SelroLia.DOCs.Model.Processes.Events.Contexts;
+using SelroLia.DOCs.Model.Processes.Events.Contexts.Data;
 using SelroLia.DOCs.Model.References.Procedures;
 using SelroLia.DOCs.Model.References.Processes;
 using SelroLia.DOCs.Tests.Part050;
@@ -141,6 +142,23 @@ namespace SelroLia.DOCs.Tests.Part054
                 else
                     Assert.IsType<ProcedureAnyWorksRule>(Assert.Single(broken).Key);
             }
+        }
+
+        // The start event's data (as CreateWorkflowContext.RaiseEnterStartEvent makes it) reads
+        // the process name from its context when asked, as the start macros' GetProcessName do.
+        [Fact]
+        public void TheStartEventDataReadsTheProcessNameFromItsContext()
+        {
+            var procedures = new ProceduresReference(_connection);
+            var procedure = (BusinessProcedureReferenceObject)procedures.CreateReferenceObject(procedures.Classes.BusinessProcedure);
+            procedure.Name.Value = "Review";
+            foreach (Guid state in new[] { StateTypes.Keys.Begin, StateTypes.Keys.Work, StateTypes.Keys.End })
+                procedure.CreateState(state).EndChanges();
+            procedure.EndChanges();
+
+            var saved = (BusinessProcedureReferenceObject)new ProceduresReference(_connection).Find(procedure.Id);
+            using (var data = new StartingBusinessProcessContextData(new CreateWorkflowContext(saved) { ProcessName = "Review of the drawing" }))
+                Assert.Equal("Review of the drawing", data.ProcessName);
         }
     }
 }
