@@ -175,6 +175,11 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 				_requestQueue.Enqueue(bag);
 			}
 
+			StartRun();
+		}
+
+		private void StartRun()
+		{
 			lock (_syncLock)
 			{
 				// Only one background run per queue; a new run starts only after the previous one
@@ -266,13 +271,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 
 				if (pending)
 				{
-					lock (_syncLock)
-					{
-						if (_runnedTask == null)
-						{
-							_runnedTask = Task.Factory.StartNew(Run).Unwrap();
-						}
-					}
+					StartRun();
 				}
 			}
 		}
