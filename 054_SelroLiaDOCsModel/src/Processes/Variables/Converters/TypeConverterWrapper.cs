@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.Model.Processes.Variables.Converters
 			if (!CanConvertTo(context, destinationType))
 				throw new InvalidOperationException(destinationType.FullName);
 
-			if (NativeConverter != null)
+			if (NativeConverter != null && NativeType.IsArray == destinationType.IsArray)
 			{
 				if (NativeConverter.CanConvertTo(context, destinationType))
 				{
