@@ -85,9 +85,9 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 
 			string typeName = reader.GetAttribute("Type");
 			string displayValue = reader.GetAttribute("DisplayValue");
-			// ReadString is called before the type is resolved, so the element text is consumed
+			// The element content is read before the type is resolved, so the element is consumed
 			// even when the type lookup fails.
-			string text = reader.ReadString();
+			string text = reader.ReadElementContentAsString();
 
 			// An unresolvable type name leaves Type, Value and DisplayValue untouched, so the
 			// object keeps whatever it held before and the read raises no error.
