@@ -833,7 +833,7 @@ namespace SelroLia.DOCs.Model.Processes.Variables
 			return new VariablesTemplate(this.Connection)
 			{
 				Name = this.Name,
-				_variables = _variables.Clone(false)
+				_variables = _variables?.Clone(false)
 			};
 		}
 
