@@ -29,14 +29,14 @@ namespace SelroLia.DOCs.Model.References.ActiveActions
         }
 
         /// <summary>
-        /// The transitions list is shared with the source, not copied, so changes through either
-        /// copy affect both.
+        /// The transitions list is copied from the source, so changes through either copy do not
+        /// affect the other.
         /// </summary>
         protected ActiveActionAndBlockData(EventContext context, ActiveActionAndBlockData data)
             : this((ActiveActionData)data)
         {
             _maxCount = data._maxCount;
-            _transitions = data._transitions;
+            _transitions = data._transitions?.ToList();
         }
 
         protected ActiveActionAndBlockData(ActiveActionData data)
