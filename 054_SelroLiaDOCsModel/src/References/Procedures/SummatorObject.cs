@@ -141,7 +141,7 @@ namespace SelroLia.DOCs.Model.References.Procedures
 				return;
 
 			var otherSenderActionsList = senderActionsList.Where(
-				aa => aa != sender
+				aa => aa != sender && aa != senderActions[0]
 			).ToArray();
 
 			// Same check for every other active action: if any of them can still reach the merge,
