@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.Model.Search.Processes
 			: base(source, owner)
 		{
 			// The variable is cloned so that edits to the copy do not change the source term.
-			Variable = source.Variable.Clone() as ProcessVariable;
+			Variable = source.Variable?.Clone() as ProcessVariable;
 			_value = source.Value;
 		}
 
