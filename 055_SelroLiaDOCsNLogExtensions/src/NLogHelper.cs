@@ -316,7 +316,7 @@ namespace SelroLia.DOCs.NLog.Extensions
 
 				// The configured file name is placed directly under the chosen folder, whatever
 				// folder it named before.
-				target.FileName = folder + Path.DirectorySeparatorChar + fileName;
+				target.FileName = folder + Path.DirectorySeparatorChar + Path.GetFileName( fileName );
 
 				target.FileNameKind = FilePathKind.Absolute;
 				// The file is kept open and missing directories are created, so the first write
