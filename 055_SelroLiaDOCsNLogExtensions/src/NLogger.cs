@@ -235,8 +235,8 @@ namespace SelroLia.DOCs.NLog.Extensions
                     foreach (var name in elemToMerge)
                     {
                         // Cached per element kind; new nodes are inserted after the last node of
-                        // that kind present when first looked up, so several new nodes end up in
-                        // reverse order.
+                        // that kind present when first looked up, then each after the previous
+                        // inserted one, keeping their order.
                         XmlNode lastNodeWithoutUID = null;
 
                         var nodes = userXmlConfig.SelectNodes(string.Format(SelectorDef, @"nlg", name), userXmlNamspaceManager)
@@ -276,6 +276,7 @@ namespace SelroLia.DOCs.NLog.Extensions
                                     }
 
                                     lastNodeWithoutUID.ParentNode.InsertAfter(inportUserNode, lastNodeWithoutUID);
+                                    lastNodeWithoutUID = inportUserNode;
                                 }
                             }
 
