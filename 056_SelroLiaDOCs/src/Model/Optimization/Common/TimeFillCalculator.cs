@@ -87,7 +87,7 @@ namespace SelroLia.DOCs.Model.Optimization.Common
                                 }
                                 else
                                 {
-                                    startDate = calendar.FindWorkInterval(startDate, options.MinRangeForStatictics, Calendar.SearchDirection.Previous, false).End;
+                                    startDate = calendar.FindWorkInterval(startDate, options.MinRangeForStatictics, Calendar.SearchDirection.Previous, false)?.End ?? startDate;
                                 }
                             }
                             
@@ -202,7 +202,7 @@ namespace SelroLia.DOCs.Model.Optimization.Common
                                 }
                                 else
                                 {
-                                    endDate = calendar.FindWorkInterval(endDate, options.MinRangeForStatictics, Calendar.SearchDirection.Next, false).Start;
+                                    endDate = calendar.FindWorkInterval(endDate, options.MinRangeForStatictics, Calendar.SearchDirection.Next, false)?.Start ?? endDate;
                                 }
                             }
 
