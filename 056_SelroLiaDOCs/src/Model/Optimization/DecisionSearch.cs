@@ -120,8 +120,7 @@ namespace SelroLia.DOCs.Model.Optimization
 
         private static void CalculatePositionsByParents<T>(OptimizationState<T> state, TotalInfo totalInfo, Work[] xes)
         {
-	        // With an empty path there is no project start to fall back on, because the fallback
-	        // below reads xes[0].
+	        // With an empty path there is nothing to position, so the method returns early.
 	        if (xes.Length == 0)
 		        return;
 
@@ -140,14 +139,14 @@ namespace SelroLia.DOCs.Model.Optimization
 		        if (!groupWorkGuidHashSet.Contains(work.Guid))
 			        continue;
 
-		        // A work with no linked parent starts at the start of the project of the first
-		        // work on the best path; otherwise it inherits its parent's start. If the parent
+		        // A work with no linked parent starts at the start of its own project; otherwise
+		        // it inherits its parent's start. If the parent
 		        // has no recorded start, the lookup yields the default DateTime.
 		        var parentGuid = work.Get().Parent().Hierarchy().LinkedWorks().FirstOrDefault()?.Guid;
 
 		        if (parentGuid == null)
 		        {
-			        worksStartTimes.Add(work.Guid, xes[0].Project.Start);
+			        worksStartTimes.Add(work.Guid, work.Project.Start);
 		        }
 		        else
 		        {
