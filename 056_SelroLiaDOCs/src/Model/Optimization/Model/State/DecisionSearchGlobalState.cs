@@ -960,7 +960,7 @@ namespace SelroLia.DOCs.Model.Optimization.Model.State
                 }
                 else
                 {
-                    usage.SetUsage(usage.Usage + folderUsage.Usage);
+                    usages[folderUsage.Resource.Guid] = new ResourceUsage(workToPlace, usage.Resource, usage.Usage + folderUsage.Usage, Guid.NewGuid(), usage.IsExclusive, null);
                 }
             }
 
@@ -1226,9 +1226,8 @@ namespace SelroLia.DOCs.Model.Optimization.Model.State
                 {
                     DateTime? start = startMapper(x.Start);
                     DateTime? end = endMapper(x.End);
-                    // An inverted result drops the interval. A null from either mapper is not
-                    // checked here, so it is unsafe to read .Value on it.
-                    if (start != null && end != null && start > end)
+                    // A null from either mapper or an inverted result drops the interval.
+                    if (start == null || end == null || start > end)
                     {
                         return null;
                     }

@@ -12,8 +12,7 @@ namespace SelroLia.DOCs.Model.Optimization.Model.Total
         public readonly Resource Resource;
 
         /// <summary>
-        /// Usage is the only member that changes after construction. Hashing uses Guid, so SetUsage
-        /// does not disturb hash-based collections.
+        /// Usage is set at construction only. Hashing uses Guid.
         /// </summary>
         public decimal Usage { get; private set; }
 
@@ -31,11 +30,6 @@ namespace SelroLia.DOCs.Model.Optimization.Model.Total
             Guid = guid;
             IsExclusive = isExclusive;
             Info = info;
-        }
-
-        public void SetUsage(decimal usage)
-        {
-            Usage = usage;
         }
 
         public override string ToString()
