@@ -136,6 +136,7 @@ namespace SelroLia.DOCs.Model.Optimization.Model.Total
 			set
 			{
 				_endTime = value;
+				_workTimes = null;
 			}
 		}
 
@@ -280,7 +281,10 @@ namespace SelroLia.DOCs.Model.Optimization.Model.Total
 		/// </summary>
 		private void ResetCache()
 		{
-			_endTime = null;
+			if (!IsEndFixed)
+			{
+				_endTime = null;
+			}
 			_calendar = null;
 			_startCalendar = null;
 			_workTimes = null;
