@@ -133,9 +133,8 @@ namespace SelroLia.DOCs.Model.Optimization
                     return true;
                 }
 
-                // Equality compares only combined hash codes, so two groups whose Guid hashes
-                // collide under this mix count as equal even when their works differ.
-                return Object.Equals(this.GetHashCode(), other.GetHashCode());
+                // Equality compares the sorted work Guids in order.
+                return this._allWorks.Select(x => x.Guid).SequenceEqual(other._allWorks.Select(x => x.Guid));
             }
 
             public override bool Equals(object obj)

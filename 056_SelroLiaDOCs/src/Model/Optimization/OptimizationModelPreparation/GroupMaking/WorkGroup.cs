@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.Model.Optimization.OptimizationModelPreparation.GroupMak
 		public WorkGroup(IEnumerable<Work> allWorks)
 		{
 			// Sorting by Guid makes the stored order independent of input order, which the
-			// order-sensitive hash and therefore equality rely on; duplicate works are kept.
+			// order-sensitive hash and equality rely on; duplicate works are kept.
 			_allWorks = allWorks.OrderBy(x => x.Guid).ToList();
 		}
 
@@ -47,8 +47,8 @@ namespace SelroLia.DOCs.Model.Optimization.OptimizationModelPreparation.GroupMak
 				return true;
 			}
 
-			// Equality is decided by comparing hash codes alone.
-			return Equals(GetHashCode(), other.GetHashCode());
+			// Equality is decided by comparing the sorted work Guids in order.
+			return _allWorks.Select(x => x.Guid).SequenceEqual(other._allWorks.Select(x => x.Guid));
 		}
 
 		public override bool Equals(object obj)
