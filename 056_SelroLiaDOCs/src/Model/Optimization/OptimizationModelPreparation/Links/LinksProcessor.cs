@@ -246,16 +246,16 @@ namespace SelroLia.DOCs.Model.Optimization.OptimizationModelPreparation.Links
 
             var work = new Work(TimeSpan.Zero, Texts.BufferWorkName.FormatWith($"EE {link}"), 0, Guid.NewGuid());
             
-            // The zero-length buffer starts with the master, matching the start-to-start link with
-            // the master's delay.
-            work.StartTime = link.MasterWork.StartTime;
+            // The zero-length buffer starts where the master ends, matching the end-to-start link
+            // with the master's delay.
+            work.StartTime = link.MasterWork.EndTime;
 
             link.MasterWork.Project.AddWork(work);
             yield return work;
 
             // новые связи
             // 1. от старого мастера в новую
-            new WorkLink(WorkLinkType.StartToStart, link.MasterWork, work, link.MinDelay ?? TimeSpan.Zero, Guid.NewGuid()).AddToWorks();
+            new WorkLink(WorkLinkType.EndToStart, link.MasterWork, work, link.MinDelay ?? TimeSpan.Zero, Guid.NewGuid()).AddToWorks();
             // 2. от новой работы к старому слейву
             new WorkLink(WorkLinkType.EndToEnd, 
                 work, 
@@ -272,7 +272,7 @@ namespace SelroLia.DOCs.Model.Optimization.OptimizationModelPreparation.Links
             if (link.LinkType != WorkLinkType.StartToEnd) return;
 
             // поменяли местами (мастер и слэйв), изменили знак задержки
-            var newLink = new WorkLink(WorkLinkType.StartToStart, link.SlaveWork, link.MasterWork,
+            var newLink = new WorkLink(WorkLinkType.EndToStart, link.SlaveWork, link.MasterWork,
                 link.MinDelay == TimeSpan.MinValue
                     ? (TimeSpan?)null
                     : -link.MinDelay,
