@@ -58,8 +58,8 @@ namespace SelroLia.DOCs.Model.Optimization.OptimizationModelPreparation.WorkHier
 
 						case FolderLinkDirection.FromFolder:
 						{
-							var rightMostWorks = GetRightMostWorks(works, WorkLinkType.EndToEnd);
-							result.AddRange(rightMostWorks);
+							var leftMostWorks = GetLeftMostWorks(works, WorkLinkType.EndToEnd);
+							result.AddRange(leftMostWorks);
 							break;
 						}
 
@@ -126,8 +126,8 @@ namespace SelroLia.DOCs.Model.Optimization.OptimizationModelPreparation.WorkHier
 
 						case FolderLinkDirection.FromFolder:
 						{
-							var leftMostWorks = GetLeftMostWorks(works, default(WorkLinkType));
-							result.AddRange(leftMostWorks);
+							var rightMostWorks = GetRightMostWorks(works, default(WorkLinkType));
+							result.AddRange(rightMostWorks);
 							break;
 						}
 
