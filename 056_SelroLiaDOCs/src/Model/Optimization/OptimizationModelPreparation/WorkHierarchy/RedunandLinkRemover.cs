@@ -107,14 +107,15 @@ namespace SelroLia.DOCs.Model.Optimization.OptimizationModelPreparation.WorkHier
             AddSymmectricAndExtendedRestriction(storage);
 
 
-            // Redundant links are only collected here and detached after the loop. Every check
-            // therefore runs against the full set of links.
+            // Redundant links are only collected here and detached after the loop. A marked
+            // link's own restriction leaves the slave index, so it cannot mark an identical rule.
             var restrictionsToRemove = new List<WorkLink>();
             foreach (var restriction in conclusions)
             {
                 if (IsConclusedFromOthers(storage, restriction))
                 {
                     restrictionsToRemove.Add(restriction.Sources[0]);
+                    storage.BySlave[restriction.Slave].Remove(restriction);
                 }
             }
 
