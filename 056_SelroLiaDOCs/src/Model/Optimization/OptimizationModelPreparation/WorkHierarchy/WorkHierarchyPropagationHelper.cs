@@ -318,7 +318,7 @@ namespace SelroLia.DOCs.Model.Optimization.OptimizationModelPreparation.WorkHier
             // Each allowed pair of types is sorted so it can be compared directly with the sorted
             // types of a group.
             WorkLinkType[][] nornmalQuantityLinkType =
-                new[] { new[] { WorkLinkType.StartToEnd, WorkLinkType.EndToEnd }, new[] { WorkLinkType.StartToEnd, WorkLinkType.StartToStart } }.
+                new[] { new[] { WorkLinkType.StartToEnd, WorkLinkType.EndToEnd }, new[] { WorkLinkType.EndToStart, WorkLinkType.StartToStart } }.
                     Select(x => x.OrderBy(y => y).ToArray()).
                     ToArray();
 
