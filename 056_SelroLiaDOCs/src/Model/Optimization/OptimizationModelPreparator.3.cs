@@ -43,7 +43,7 @@ namespace SelroLia.DOCs.Model.Optimization
 			// растиражируем связи между папками на внутренние работы
 			var allFolders = allWorks.Where(x => x.IsFolder).ToArray();
 
-			var allFolderLinks = allWorks.SelectMany(x => x.Get().Flat().Links()).Where(x => allFolders.Contains(x.MasterWork) && allFolders.Contains(x.SlaveWork)).ToArray();
+			var allFolderLinks = allWorks.SelectMany(x => x.Get().Flat().Links()).Where(x => allFolders.Contains(x.MasterWork) && allFolders.Contains(x.SlaveWork)).Distinct().ToArray();
 
 			// The count covers nested folders and is taken before any link changes, for the
 			// statistics callbacks.
