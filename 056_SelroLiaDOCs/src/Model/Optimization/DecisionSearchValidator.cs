@@ -109,7 +109,7 @@ namespace SelroLia.DOCs.Model.Optimization
       internal static WorkLink[] GetParallelLinks( WorkLink link )
       {
          var masterHardParentsWithoutLastParent = link.MasterWork.FlattenManyUnique( x => x.Get().Parent().Flat().LinkedWorks(), x => x.Guid ).ToArray();
-         var slaveHardChildsWithoutFirstChild = link.SlaveWork.FlattenMany( x => x.Get().Child().Flat().LinkedWorks() ).Distinct().ToArray();
+         var slaveHardChildsWithoutFirstChild = link.SlaveWork.FlattenManyUnique( x => x.Get().Child().Flat().LinkedWorks(), x => x.Guid ).ToArray();
 
          var childLinks = slaveHardChildsWithoutFirstChild.SelectMany( x => x.Get().Parent().Flat().Links() )
                                                           .FlattenManyUnique( x => x.MasterWork.Get().Parent().Flat().Links(), x => x.Guid )

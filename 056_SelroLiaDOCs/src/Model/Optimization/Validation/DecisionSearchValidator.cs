@@ -422,7 +422,7 @@ namespace SelroLia.DOCs.Model.Optimization.Validation
 		internal static WorkLink[] GetParallelLinks(WorkLink link)
 		{
 			var masterParents = link.MasterWork.FlattenManyUnique(x => x.Get().Parent().Flat().LinkedWorks(), x => x.Guid).ToHashSet();
-			var slaveChildren = link.SlaveWork.FlattenMany(x => x.Get().Child().Flat().LinkedWorks()).ToHashSet();
+			var slaveChildren = link.SlaveWork.FlattenManyUnique(x => x.Get().Child().Flat().LinkedWorks(), x => x.Guid).ToHashSet();
 
 			var masterChildren = masterParents
 				.FlattenManyUnique(x => x.Get().Child().Flat().Where(y => y != link).LinkedWorks(), x => x.Guid)
