@@ -33,7 +33,7 @@ namespace SelroLia.DOCs.Model.ProjectManagement.AssociatedParameters
             AssociatedParameterInfo info = obj as AssociatedParameterInfo;
             if( info == null )
                 return false;
-            return SourceObjectParameter == info.SourceObjectParameter && ReferenceEquals( LinkedObjectParameter, info.LinkedObjectParameter );
+            return SourceObjectParameter == info.SourceObjectParameter && object.Equals( LinkedObjectParameter, info.LinkedObjectParameter );
         }
 
         public override int GetHashCode()
