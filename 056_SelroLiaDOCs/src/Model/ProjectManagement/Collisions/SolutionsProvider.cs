@@ -1334,7 +1334,7 @@ namespace SelroLia.DOCs.Model.ProjectManagement.Collisions
 				var resourceClass = GetFirstLevelClassObject(resource.Class);
 				// A null minimum class here means the least used family is a root class, and every
 				// group with a resource is returned.
-				if (minItemClass == null)
+				if (minItemBaseClass == null)
 					return true;
 				if (resourceClass == null)
 					return false;
