@@ -87,7 +87,7 @@ namespace SelroLia.DOCs.Model.ProjectManagement
 
                     // Children access granted on an ancestor, not on the element itself, gives
                     // unlimited access to this element.
-                    if (access.IsSet(ProjectAccesses.Children) && initialElement != elementId)
+                    if (wrapper.Access.IsSet(ProjectAccesses.Children) && initialElement != elementId)
                     {
                         return ProjectAccesses.Unlimited;
                     }
