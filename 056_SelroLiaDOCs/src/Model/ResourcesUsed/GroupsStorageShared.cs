@@ -58,8 +58,14 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
             lock (_locker)
             {
                 _sharedStateClearHelper.AddUsage(id, resourceManagerId);
-                // The id is added to the new group's set without being removed from the previous
-                // group's set.
+                // The id is removed from the previous group's set before it is added to the new one.
+                if (_groups.TryGetValue(id, out var oldGroup))
+                {
+                    var oldKey = oldGroup?.SystemFields.Id ?? -1;
+                    var oldSet = _groupToRuIdMap.GetDictValueOrDefault(oldKey);
+                    if (oldSet != null && oldSet.Remove(id) && oldSet.Count == 0)
+                        _groupToRuIdMap.Remove(oldKey);
+                }
                 _groups[id] = grp;
 
                 // A null group is indexed under -1.
