@@ -65,22 +65,23 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 					if (cancellationToken.IsCancellationRequested)
 						return;
 
-					// Every row in the bucket was filtered to a null Resource, so this is null and
-					// the bucket is skipped unless the ResourceObject itself resolves one.
-					var resource = sameNamesRus.FirstOrDefault()?.Resource;
+					// Every row in the bucket was filtered to a null Resource, so the bucket is
+					// skipped unless the ResourceObject itself resolves one.
+					var resourceObject = new ResourceObject(projectElement.ResourcesManager, sameNamesRus, projectElement, null, parent, RuNotLoadingFromCache)
+					{
+						HasChildren = true,
+					};
+
+					var resource = resourceObject.Resource;
 
 					if (resource == null)
 						continue;
 
 					projectElement.ResourcesManager.GetIconForResource(resource, out var icon, out var iconKey);
 
-					var resourceObject = new ResourceObject(projectElement.ResourcesManager, sameNamesRus, projectElement, null, parent, RuNotLoadingFromCache)
-					{
-						Name = resource.ToString(),
-						Icon = icon,
-						IconKey = iconKey,
-						HasChildren = true,
-					};
+					resourceObject.Name = resource.ToString();
+					resourceObject.Icon = icon;
+					resourceObject.IconKey = iconKey;
 
 					// The constructor receives a null resource, so a node is added only if it
 					// resolves a resource from the usage rows.
