@@ -115,8 +115,8 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 				addedReferenceObjects.SkipNulls().ForEach(x => _allProjects.TryAdd(x.SystemFields.Id, x));
 				addedReferenceObjects.SkipNulls().ForEach(x => _allProjectsGuids.TryAdd(x.SystemFields.Id, x.SystemFields.Guid));
 			}
-			// Unlike the maps above, nulls are not skipped here.
-			AddUsage(addedReferenceObjects.Select(x => x.SystemFields.Id), resourceManagerId);
+			// Nulls are skipped here as in the maps above.
+			AddUsage(addedReferenceObjects.SkipNulls().Select(x => x.SystemFields.Id), resourceManagerId);
 		}
 		internal void SetProjectFoRuId(int ruId, int projectId)
 		{
