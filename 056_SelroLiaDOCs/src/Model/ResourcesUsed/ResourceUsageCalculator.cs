@@ -327,10 +327,8 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
             if (!_hierarchyLinkIntervalService.GetHierarchyLinkInterval(parent, resource, out var limitStart, out var limitEnd))
             {
                 // If the parent is given but the hierarchy service returns no link, the result is
-                // an empty interval (start, start), not the input interval. The resource then
-                // contributes no time under that parent. This differs from what the doc comment
-                // above says.
-                return new TimeInterval(start, start);
+                // the input interval, as the doc comment above says.
+                return new TimeInterval(start, end);
             }
 
             // корректируем входной интервал по интервалу ограничения
@@ -888,7 +886,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
             // With a fixed number, the number is spread over work time in proportion. For example,
             // Number 40 with 8 of 32 hours inside the interval gives 10. A zero total fund gives
             // the full number.
-            if (value <= value2 || Math.Abs(value2) < double.Epsilon)
+            if (value >= value2 || Math.Abs(value2) < double.Epsilon)
             {
                 return resourceUsed.Number.Value;
             }
