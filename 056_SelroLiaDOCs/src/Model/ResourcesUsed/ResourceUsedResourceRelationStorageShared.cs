@@ -80,9 +80,15 @@ internal sealed class ResourceUsedResourceRelationStorageShared
 
         lock (_locker)
         {
-            // TryAdd keeps the first resource recorded for a usage id; a later different resource
-            // is not applied.
-            _resourceUsedMap.TryAdd(ruId, resId);
+            // A later different resource replaces the one recorded for a usage id.
+            if (_resourceUsedMap.TryGetValue(ruId, out var oldResId) && oldResId != resId)
+            {
+                var oldRus = _resourceToRuMap.GetDictValueOrDefault(oldResId);
+                oldRus?.Remove(ruId);
+                if (oldRus != null && oldRus.Count == 0) _resourceToRuMap.Remove(oldResId);
+            }
+
+            _resourceUsedMap[ruId] = resId;
             _resourceToRuMap.GetOrAdd(resId, () => new HashSet<int>()).Add(ruId);
 
             _sharedStateClearHelper.AddUsage(ruId, resourceManagerId);
