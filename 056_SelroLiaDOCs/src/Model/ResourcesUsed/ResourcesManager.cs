@@ -107,13 +107,16 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 			}
 
 			// Waiting callers block until InitServices sets _initializationLock, so they never see
-			// half-created services. If the first caller throws before the event is set, every
-			// waiter blocks for good.
+			// half-created services. If the first caller throws before the event is set, the
+			// started flag is cleared so that a later caller runs initialization again.
 			if(waitOnInit)
 			{
 				_initializationLock.WaitOne();
 				return;
 			}
+
+			try
+			{
 
 			#region Создание всех сервисов 
 
@@ -183,6 +186,15 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 			// InitServices also runs on every refresh of a child manager, so anything placed in it
 			// must tolerate being repeated.
 			InitServices();
+			}
+			catch
+			{
+				if(!_isInitialized)
+					_parentResourceManager?._childrenResourcesManagers.Remove(this);
+				lock(_state.Lock)
+					_isInitializationStarted = false;
+				throw;
+			}
 		}
         
 		private void InitServices()
@@ -645,7 +657,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
             {
                 var resourceUsedList = GetRUbyProject(projectElement);
 
-                foreach (var resource in resourceUsedList.Where(x => !x.Class.IsGroupUsedResourcesUsedReference).Select(GetResourceByRU).Distinct(x => x.SystemFields.Guid).SkipNulls().ToArray())
+                foreach (var resource in resourceUsedList.Where(x => !x.Class.IsGroupUsedResourcesUsedReference).Select(GetResourceByRU).SkipNulls().Distinct(x => x.SystemFields.Guid).ToArray())
                     _collisionManager.CorrectResourceUsingInProject(resource.SystemFields.Id, projectElement.SystemFields.Id, null);
 
                 if (projectElement.Project != null && projectElement.Project.CalcTimeByResources)
