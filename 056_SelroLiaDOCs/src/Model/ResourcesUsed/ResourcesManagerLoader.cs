@@ -88,7 +88,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 		/// </summary>
 		public bool IsLoading => _loadTask is { IsCompleted: false } && !IsCancelled;
 
-		public bool IsLoaded => _loadTask is { IsCompleted: true } && !IsCancelled;
+		public bool IsLoaded => _loadTask is { IsCompleted: true, IsFaulted: false } && !IsCancelled;
 
 		public bool IsFaulted => _loadTask is { IsFaulted: true };
 
@@ -211,6 +211,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 					var initTask = new Task(() => LoadResources(finalToken));
 					_loadTask = initTask.ContinueWith(res =>
 					{
+						RethrowTaskExceptions(res);
 						if (res.Status == TaskStatus.RanToCompletion && !finalToken.IsCancellationRequested)
 						{
 							_workTimeManagersLoader.LoadWm(finalToken);
