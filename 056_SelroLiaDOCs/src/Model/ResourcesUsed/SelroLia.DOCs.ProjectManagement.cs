@@ -527,14 +527,14 @@ namespace SelroLia.DOCs.Model.ResourcesUsed {
         public List<ResourcesCollectionCollision> GetCollisionsById(int projectId, int resourceId) {
             using (ReaderLock.Lock(this._lock)) {
                 return this._collisions.Where(c => ((c.ProjectId == projectId) 
-                                && (c.ResourceId == resourceId))).Distinct(x => x.ResourceId).ToList();
+                                && (c.ResourceId == resourceId))).Distinct().ToList();
             }
         }
         
         public List<ResourcesCollectionCollision> GetCollisionsByGuid(int projectId, System.Guid resourceGuid) {
             using (ReaderLock.Lock(this._lock)) {
                 return this._collisions.Where(c => ((c.ProjectId == projectId) 
-                                && (c.GroupUsedGuid == resourceGuid))).Distinct(x => x.GroupUsedGuid).ToList();
+                                && (c.GroupUsedGuid == resourceGuid))).Distinct().ToList();
             }
         }
         
@@ -542,14 +542,14 @@ namespace SelroLia.DOCs.Model.ResourcesUsed {
             // Ids are copied into a set first, so the lock is held only for the scan.
             HashSet<int> ruIds = new HashSet<int>(resourcesUsed.Select(ru => ru.SystemFields.Id));
             using (ReaderLock.Lock(this._lock)) {
-                return this._collisions.Where(c => c.ResourcesUsed.Any(ru => ruIds.Contains(ru.SystemFields.Id))).Distinct(x => x.ResourceId).ToList();
+                return this._collisions.Where(c => c.ResourcesUsed.Any(ru => ruIds.Contains(ru.SystemFields.Id))).Distinct().ToList();
             }
         }
         
         public List<ResourcesCollectionCollision> GetCollisions(ResourcesUsedReferenceObject resourceUsed) {
             int ruId = resourceUsed.SystemFields.Id;
             using (ReaderLock.Lock(this._lock)) {
-                return this._collisions.Where(c => c.ResourcesUsed.Any(ru => (ru.SystemFields.Id == ruId))).Distinct(x => x.ResourceId).ToList();
+                return this._collisions.Where(c => c.ResourcesUsed.Any(ru => (ru.SystemFields.Id == ruId))).Distinct().ToList();
             }
         }
         
@@ -651,8 +651,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed {
                 double sumUsageValue = resourcesUsed.OfType<ExpendableResourcesUsedReferenceObject>().Select(ru => ru.NumberInBaseUnit).Sum();
                 CommodityMaterialUnitsReferenceObject commodityMaterialUnitsParameter = (resource.UnitsLink as CommodityMaterialUnitsReferenceObject);
                 OptionsUnitsReferenceObject baseUnitOMU = ((commodityMaterialUnitsParameter != null) ? commodityMaterialUnitsParameter.GetBaseUnit() : null);
-                PlanningCategory defcategory = PlanningCategoriesHelper.GetPlanCategory(this.Connection, this.Storage);
-                ReferenceObject newRU = ExpendableResourcesUsedReferenceObject.CreateNewResourcesUsedObject(resourcesUsed.First().Reference, project, resource, baseUnitOMU, start, end, sumUsageValue, defcategory);
+                ReferenceObject newRU = ExpendableResourcesUsedReferenceObject.CreateNewResourcesUsedObject(resourcesUsed.First().Reference, project, resource, baseUnitOMU, start, end, sumUsageValue, category);
                 newRU.EndChanges();
                 this._usedResourceUpdateHelper.AddRU((newRU as ResourcesUsedReferenceObject), false);
             }
