@@ -179,11 +179,12 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 				if (resource == null)
 					return;
 
-				// The relation is stored before the ContainsResource check, so that check reflects
-				// this record too.
+				// The ContainsResource check is taken before the relation is stored, so it reflects
+				// only earlier records.
+				var hasEarlierRecords = _resourceUsedResourceRelationStorage.ContainsResource(resource);
 				_resourceUsedResourceRelationStorage.Add(resource, newObject);
 
-				if (!_resourceUsedResourceRelationStorage.ContainsResource(resource))
+				if (!hasEarlierRecords)
 				{
 					UploadCore(resource, newObject);
 				}
@@ -236,6 +237,8 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 
 			LockRu(resourceUsed);
 
+			try
+			{
 			var cancellationToken = _loadingCancellationHelper.LoadingCt;
 
 			var rootManager = _resourcesManager.GetRootManager();
@@ -262,8 +265,9 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 				nonExpendableRu.Recalc(false, false);
 				nonExpendableRu.IsNeedToRecalc = false;
 			}
-
-
+			}
+			finally
+			{
 			if (_lockedResources.Contains(resource.SystemFields.Id))
 				lock (_state.Lock)
 				{
@@ -271,6 +275,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 				}
 
 			UnlockRu(resourceUsed);
+			}
 
 			OnOnResourcesLoadedEvent(new ResourcesLoadEventArgs(ResourceLoadEnum.ResourcesUploaded));
 		}
@@ -363,6 +368,8 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 
 			Task.Factory.StartNew(() =>
 			{
+				try
+				{
 				var rootManager = _resourcesManager.GetRootManager();
 
 				// Если объект не был удален вслед за своим калькулятором. Бывает, что калькулятор \
@@ -376,8 +383,11 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 					}
 					resourceUsed.IsNeedToRecalc = false;
 				}
-
-				UnlockRu(resourceUsed);
+				}
+				finally
+				{
+					UnlockRu(resourceUsed);
+				}
 			});
 		}
 
