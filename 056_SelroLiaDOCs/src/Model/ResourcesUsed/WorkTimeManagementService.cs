@@ -135,7 +135,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
         {
             // The project from the projects service wins over the one linked on the record; with
             // neither, the global default schedule is used.
-            var project = _projectsService.GetProjectByRu(resourceUsed) as ProjectElement ?? resourceUsed.Project;
+            var project = _projectsService.GetProjectByRu(resourceUsed) as ProjectElement ?? resourceUsed?.Project;
             if (project is null)
                 return DefaultWorkTimeManager;
 
