@@ -145,7 +145,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 
 			if( token.IsCancellationRequested ) return;
 
-			if( masterObjects.Any( ) )
+			if( masterObjects.Any( ) && resources.Any( ) )
 			{
 				var projectResourcesReference = resources.First( ).Reference;
 				foreach( var reference in masterObjects.Select( mo => mo.Reference ).Distinct( ) )
@@ -178,8 +178,7 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
 								}
 							}
 
-							var calendarChange = ( Guid ) type.Attributes.CalendarChangesLink.Value;
-							var calendarChangeSetting = masterObjectLoadSettings.AddRelation( calendarChange );
+							var calendarChangeSetting = type.Attributes.CalendarChangesLink?.Value is Guid calendarChange ? masterObjectLoadSettings.AddRelation( calendarChange ) : null;
 							if( calendarChangeSetting != null )
 							{
 								calendarChangeSetting.AddMasterGroupParameters( );
