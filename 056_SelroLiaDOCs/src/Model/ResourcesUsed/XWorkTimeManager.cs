@@ -134,13 +134,13 @@ namespace SelroLia.DOCs.Model.ResourcesUsed
                         var outFromDataRemoving = item.Item1;
                         var overlapping = item.overlapping;
                         // Replaces a cached piece by its part outside the new results; that part's
-                        // duration is the old value minus the overlapping values, e.g. 8h minus 3h
-                        // gives 5h.
+                        // duration is the old value minus the durations of the overlapping parts,
+                        // e.g. 8h minus 3h gives 5h.
                         var intervals = outFromDataRemoving.Interval.Except(overlapping.Select(x => x.Interval)).ToArray();
                         _cache.Remove(outFromDataRemoving);
                         if (intervals.Length == 1)
                         {
-                            var rem = overlapping.Aggregate(TimeSpan.Zero, (x, y) => x + y.Value);
+                            var rem = overlapping.Aggregate(TimeSpan.Zero, (x, y) => x + CalcTaskDurationCore(y.Interval.Intersection(outFromDataRemoving.Interval).Value));
                             var repToMap = new DateTimeIntervalMit<TimeSpan>(intervals[0], outFromDataRemoving.Value - rem);
                             _cache.Add(repToMap);
                         }
