@@ -72,10 +72,11 @@ namespace SelroLia.DOCs.Model.Scheduling.PlanInclusionResult
 			}
 
 			SelectRuleId( sourceObject );
-			// The root is already built and, when it has no parent, already added to the roots,
-			// even when generation aborts here.
+			// The root is already built and, when it has no parent, already added to the roots;
+			// it is taken out of the roots again when generation aborts here.
 			if( _selectedRuleId < 0 )
 			{
+				_rootObjects.Remove( root );
 				return false;
 			}
 
@@ -139,6 +140,7 @@ namespace SelroLia.DOCs.Model.Scheduling.PlanInclusionResult
 				_rootObjects.Add( child );
 			}
 
+			inclusionResultObject.SetParent( null );
 			_rootObjects.Remove( inclusionResultObject );
 			_collection.Remove( inclusionResultObject );
 		}
