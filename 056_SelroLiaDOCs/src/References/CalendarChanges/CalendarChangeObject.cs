@@ -213,7 +213,7 @@ namespace SelroLia.DOCs.References.CalendarChanges
                     else
                     {
                         start = DateTime.MinValue;
-                        var durationTicks = (end - start).Ticks;
+                        var durationTicks = (end - end.Date).Ticks;
                         if (StartTime.Value != start)
                         {
                             StartTime.Value = start;
