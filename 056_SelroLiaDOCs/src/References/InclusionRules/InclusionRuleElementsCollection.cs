@@ -106,9 +106,8 @@ namespace SelroLia.DOCs.References.InclusionRules
             if ( this._collection.Count == 0 )
                 return string.Empty;
             var sb = new StringBuilder();
-            // Writes through the connection from ServerGateway, whereas Deserialize uses the
-            // owner's connection.
-            using ( var context = DOCs.Model.Configuration.XmlSerializerManager.Write( sb, ServerGateway.Connection ) )
+            // Writes through the owner's connection, as Deserialize does.
+            using ( var context = DOCs.Model.Configuration.XmlSerializerManager.Write( sb, Connection ) )
             {
                 XmlWriter writer = context.Writer;
                 writer.WriteStartElement( "Rules" );
