@@ -169,9 +169,9 @@ namespace SelroLia.DOCs.References.InclusionRules
             if (referenceObject == null)
                 throw new ArgumentNullException(nameof(referenceObject));
 
-            // Objects from any other reference never match. ReferenceForRule must resolve here,
-            // since a null value would throw.
-            if (referenceObject.Reference.Id != ReferenceForRule.Id)
+            // Objects from any other reference never match, and nothing matches while
+            // ReferenceForRule does not resolve.
+            if (ReferenceForRule == null || referenceObject.Reference.Id != ReferenceForRule.Id)
                 return false;
 
             return MatchInternal(referenceObject);
