@@ -91,7 +91,11 @@ namespace SelroLia.DOCs.References.InclusionRules
             get
             {
                 if (_unitReferenceId == 0)
-                    _unitReferenceId = Owner.Connection.References.Units.Id;
+                {
+                    var units = Owner.Connection.References.Units;
+                    if (units != null)
+                        _unitReferenceId = units.Id;
+                }
                 return _unitReferenceId;
             }
         }
