@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 					// Delayed dependencies are checked only when the master has a work schedule,
 					// or when the dependent element could not be wrapped. Otherwise the dependency
 					// is left unmarked, so it can be checked later.
-					if (!dependency.UseDelay || !masterTask.WorkTimeManager.IsEmpty || wrapper == null)
+					if (!dependency.UseDelay || wrapper == null || !masterTask.WorkTimeManager.IsEmpty)
 					{
 						_owner.CollisionService.CheckDependency(dependency, masterTask, slaveTask, collisions);
 						// A dependency is marked as checked only after it has been evaluated, so
