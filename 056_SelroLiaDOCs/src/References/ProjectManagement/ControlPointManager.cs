@@ -78,7 +78,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 				ProjectElement parent = GetAllControlPointsDatasFromCache(obj.ProjectElement)
 										.FirstOrDefault(x => !x.IsLinked)?.ProjectElement;
 				if (parent != null)
-					rebuild |= obj.ProjectElement.Parent.SystemFields.Guid != parent.SystemFields.Guid;
+					rebuild |= obj.ProjectElement.Parent == null || obj.ProjectElement.Parent.SystemFields.Guid != parent.SystemFields.Guid;
 				else if (obj.ProjectElement.Parent != null)
 					rebuild = true;
 			}
