@@ -135,7 +135,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 		/// <summary>
 		/// Copies the position's product-item resources over the whole task period. Expendable
 		/// quantities scale with the order count; non-expendable ones get the total route workload
-		/// in hours divided by 3600, and other resource classes get 0.
+		/// in hours, and other resource classes get 0.
 		/// </summary>
 		internal void AddPositionResources(ResourcesManager resourcesManager)
 		{
@@ -158,7 +158,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 					if (placementResource.Class.IsExpendableResourcesUsedReference)
 						number = placementResource.Number.Value * positionCount;
 					else if (placementResource.Class.IsNonExpendableResourcesUsedReference)
-						number = positionDuration / 3600;
+						number = positionDuration;
 
 					var copy = placementResource.CreateCopy() as ResourcesUsedReferenceObject;
 					saveSet.Add(copy);
