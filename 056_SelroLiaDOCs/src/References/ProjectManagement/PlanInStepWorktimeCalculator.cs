@@ -42,7 +42,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
             {
                 var intervals = GetWorkingIntervalsEx(manager, start, planStepUnit, false).ToList();
                 if (intervals.Count > 0)
-                    return intervals.Max(x => x.intersectionInterval.Start);
+                    return intervals.Max(x => x.intersectionInterval.End);
 
                 // The scan moves backward step by step, mirroring GetWorkStepStart.
                 start -= 1.FromSteps(planStepUnit);
@@ -482,9 +482,10 @@ namespace SelroLia.DOCs.References.ProjectManagement
 
         public static TimeSpan FromSteps(this int steps, Unit unit)
         {
-            // A null or unrecognised unit always yields one day, whatever the step count.
+            // A null unit counts each step as one day; an unrecognised unit always yields one day,
+            // whatever the step count.
             if (unit is null)
-                return TimeSpan.FromDays(1);
+                return TimeSpan.FromDays(steps);
 
             var classStepGuid = new Guid("ae2936ac-63f5-498b-a541-93b9e93a5c50");
 
