@@ -118,7 +118,8 @@ namespace SelroLia.DOCs.References.ProjectManagement
 		}
 
 		/// <summary>
-		/// A linked type takes precedence; without one, LinkedReference is assumed non-null.
+		/// A linked type takes precedence; without one, the linked reference is used, and with
+		/// neither there is no default parameter.
 		/// </summary>
 		private static ParameterInfo GetLinkedDefaultParameter(ProjectManagementType projectManagementType)
 		{
@@ -128,7 +129,7 @@ namespace SelroLia.DOCs.References.ProjectManagement
 			}
 			else
 			{
-				return projectManagementType.LinkedReference.Classes.Owner.DefaultVisibleParameter;
+				return projectManagementType.LinkedReference?.Classes.Owner.DefaultVisibleParameter;
 			}
 		}
 
