@@ -699,9 +699,10 @@ namespace SelroLia.DOCs.References.ProjectManagement
 
         internal void ExecuteAccessFreeAction(Action action)
         {
-            // A nested call does not run the action at all while access checks are already off.
+            // A nested call runs the action directly while access checks are already off.
             if (_disableAccess)
             {
+                action();
                 return;
             }
 
