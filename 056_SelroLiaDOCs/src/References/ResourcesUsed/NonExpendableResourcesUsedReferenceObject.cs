@@ -308,8 +308,8 @@ namespace SelroLia.DOCs.References.ResourcesUsed
             DateTime s = start < StartDate.Value ? StartDate.Value : start;
             DateTime e = end > EndDate.Value ? EndDate.Value : end;
 
-            // A booking with equal start and end makes this zero hours, and the division above it
-            // then yields infinity or NaN.
+            // A booking with equal start and end makes this zero hours, and the limit below is
+            // then 0.
             var reesWorkTime = EndDate.Value - StartDate.Value;
             var interval = e - s;
 
@@ -317,7 +317,7 @@ namespace SelroLia.DOCs.References.ResourcesUsed
             // inside the requested window is counted. For example, a quantity of 40 over 80 hours,
             // with 20 hours of that inside the window, gives 10. Dividing by a load share of 0.5
             // then gives 20.
-            var limitByResTime = Number.Value * interval.TotalHours / reesWorkTime.TotalHours;
+            var limitByResTime = Math.Abs(reesWorkTime.TotalHours) > double.Epsilon ? Number.Value * interval.TotalHours / reesWorkTime.TotalHours : 0;
 
             // A load share of zero returns 0 instead of dividing by zero.
             return Math.Abs(UtilisationInPercent.Value) > Double.Epsilon ? limitByResTime / UtilisationInPercent.Value : 0;
