@@ -88,7 +88,7 @@ namespace SelroLia.DOCs.References.StyleSets
 		public AdditionalStyleSelectionInfo ClearSyncedObjectIntervals()
 		{
 			return new AdditionalStyleSelectionInfo(IsPartOfCriticalPath, PredictedStart, PredictedEnd,
-				null, null, HighlightedDateTypes, Array.Empty<DateTimeInterval>());
+				ComparedStart, ComparedEnd, HighlightedDateTypes, Array.Empty<DateTimeInterval>());
 		}
 
 		public readonly bool IsPartOfCriticalPath;
