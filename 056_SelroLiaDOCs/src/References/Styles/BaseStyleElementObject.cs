@@ -56,38 +56,32 @@ namespace SelroLia.DOCs.References.Styles
 		/// </summary>
 		public Dictionary<VisualType, VisualSetting> GetVisualSettings()
 		{
-			if( _visualSettings == null )
+			lock( _locker )
 			{
-				LoadSettings();
-			}
+				if( _visualSettings == null )
+				{
+					LoadSettings();
+				}
 
-			return _visualSettings;
+				return _visualSettings;
+			}
 		}
 
 		public Dictionary<TextPosition, TextSetting> GetTextSettings()
 		{
-			if( _textSettings == null )
-			{
-				LoadSettings();
-			}
+			LoadSettings();
 			return _textSettings;
 		}
 		
 		public Dictionary<Tuple<VisualType, LabelType>, LabelSetting> GetLabelSettings()
 		{
-			if( _labelSettings == null )
-			{
-				LoadSettings();
-			}
+			LoadSettings();
 			return _labelSettings;
 		}
 
         public FontSetting GetFontSetting()
         {
-	        if( _fontSetting == null )
-	        {
-		        LoadSettings();
-	        }
+	        LoadSettings();
 	        return _fontSetting;
         }
 
@@ -318,6 +312,8 @@ namespace SelroLia.DOCs.References.Styles
 
 		HashSet<VisualType> GetVisualTypesToSerialize()
 		{
+			LoadSettings();
+
 			// Types read from stored XML stay stored even if now equal to defaults, so a saved
 			// value is not dropped.
 			var visualTypesToSerialize = new HashSet<VisualType>( _deserializedVisualTypes );
