@@ -48,12 +48,6 @@ namespace SelroLia.DOCs.References.Styles
 		
 				private bool _isLoaded;
 		
-				/// <summary>
-				/// Built once in the constructor; InitializeSettings hands this instance out as the
-				/// starting point for loading.
-				/// </summary>
-				private readonly Dictionary<ResourceVisualType, VisualSetting> _defaultVisualSettings;
-		
 				private Dictionary<ResourceVisualType, VisualSetting> _visualSettings;
 		
 				private FontSetting _fontSetting;
@@ -132,7 +126,7 @@ namespace SelroLia.DOCs.References.Styles
         }
         private void InitializeSettings()
         {
-            _visualSettings = _defaultVisualSettings;
+            _visualSettings = CreateDefaultVisualSettings();
             _fontSetting = FontSetting.CreateDefault();
         }
         /// <summary>
@@ -280,15 +274,19 @@ namespace SelroLia.DOCs.References.Styles
             base.OnReloadObject(throwOnError, lockObject);
         }
 		
+		internal StyleResourcesObject(StylesReference reference)
+			: base(reference)
+		{
+			_syncRoot = new object();
+		}
+
 		/// <summary>
 		/// Default visual settings per workload kind. All share opacity 0.85, size 5, a transparent
 		/// border of width 0 and no radius. Only the placeholder starts hidden and may have its
 		/// visibility changed.
 		/// </summary>
-		internal StyleResourcesObject(StylesReference reference)
-			: base(reference)
+		private static Dictionary<ResourceVisualType, VisualSetting> CreateDefaultVisualSettings()
 		{
-			_syncRoot = new object();
 			Dictionary<ResourceVisualType, VisualSetting> defaultVisualSettings = new Dictionary<ResourceVisualType, VisualSetting>();
 			defaultVisualSettings.Add(ResourceVisualType.WorkloadBeyondInterval, new VisualSetting(true, PowderBlueColor, 0.85d, 5.0, TransparentColor, (double)0.0, default(Nullable<int>))
 
@@ -336,8 +334,8 @@ namespace SelroLia.DOCs.References.Styles
 			{
 				CanChangeIsVisible = false
 			});
-			// Assigned last, after all ten entries have been added.
-			_defaultVisualSettings = defaultVisualSettings;
+			// Returned last, after all ten entries have been added.
+			return defaultVisualSettings;
 		}
 
 		public StringParameter ElementStyleSettings
