@@ -6,7 +6,7 @@ namespace SelroLia.DOCs.RPC.Client
 	/// <summary>
 	/// Подкласс обработчика, выполняющий отправку сообщений в журнал для CallHandlerLogger.
 	/// </summary>
-	public class LoggingCallHandler : RetryCallHandler
+	public partial class LoggingCallHandler : RetryCallHandler
 	{
 		#region
 		public override async Task RequestAsync

@@ -13,7 +13,7 @@ namespace SelroLia.DOCs.RPC.Client
     /// Wraps each call passed to the retrying base handler in one log entry, so retries inside the
     /// base run under that single entry rather than one entry each.
     /// </summary>
-    public class LoggingCallHandler : RetryCallHandler
+    public partial class LoggingCallHandler : RetryCallHandler
     {
         public override async ValueTask<TResult> Process<T1, T2, T3, T4, T5, T6, T7, TResult>(Func<T1, T2, T3, T4, T5, T6, T7, ClientCallContext, ValueTask<TResult>> request, T1 param1, T2 param2, T3 param3, T4 param4, T5 param5, T6 param6, T7 param7, ClientCallContext context)
         {
