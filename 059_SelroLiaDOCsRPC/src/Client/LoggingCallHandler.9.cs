@@ -7,7 +7,7 @@ namespace SelroLia.DOCs.RPC.Client
 	/// Wraps each call made through the retry logic in one log entry: the entry covers the call as
 	/// a whole, including any retries the base class performs, not each attempt.
 	/// </summary>
-	public class LoggingCallHandler : RetryCallHandler
+	public partial class LoggingCallHandler : RetryCallHandler
 	{
 		public override async Task MakeRequest<T1, T2, T3, T4, T5>( Func<T1, T2, T3, T4, T5, Task> request, T1 param1, T2 param2, T3 param3, T4 param4, T5 param5, ClientCallContext context )
 		{
