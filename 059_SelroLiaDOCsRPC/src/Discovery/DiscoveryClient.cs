@@ -333,7 +333,7 @@ namespace SelroLia.DOCs.RPC.Discovery
 
 			foreach (var service in cachedServices)
 			{
-				if (!serverName.Equals(serverName, StringComparison.OrdinalIgnoreCase))
+				if (!serverName.Equals(service.ServerName, StringComparison.OrdinalIgnoreCase))
 					continue;
 
 				if (instanceName != null)
@@ -375,7 +375,7 @@ namespace SelroLia.DOCs.RPC.Discovery
 
 			foreach (var service in services)
 			{
-				if (!serverName.Equals(serverName, StringComparison.OrdinalIgnoreCase))
+				if (!serverName.Equals(service.ServerName, StringComparison.OrdinalIgnoreCase))
 				{
 					lock (_searchResults)
 						_searchResults.Remove(service);
