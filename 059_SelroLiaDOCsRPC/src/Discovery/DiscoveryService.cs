@@ -77,9 +77,9 @@ namespace SelroLia.DOCs.RPC.Discovery
 
 			// Identity rests only on server, instance and service names, compared without regard
 			// to case; port, version and algorithms play no part.
-			_hashCode = ServerName.ToUpperInvariant().GetHashCode()
-				^ InstanceName.ToUpperInvariant().GetHashCode()
-				^ ServiceName.ToUpperInvariant().GetHashCode();
+			_hashCode = unchecked(((ServerName.ToUpperInvariant().GetHashCode() * 397)
+				^ InstanceName.ToUpperInvariant().GetHashCode()) * 397
+				^ ServiceName.ToUpperInvariant().GetHashCode());
 		}
 
 		#endregion
@@ -206,9 +206,11 @@ namespace SelroLia.DOCs.RPC.Discovery
 		/// </returns>
 		public override bool Equals(object obj)
 		{
-			// Equality compares only the hash codes, so two records with different names whose
-			// hashes collide count as equal.
-			return obj is DiscoveryService ds && _hashCode == ds._hashCode;
+			// Equality checks the hash codes first, then compares the names without regard to case.
+			return obj is DiscoveryService ds && _hashCode == ds._hashCode
+				&& ServerName.ToUpperInvariant() == ds.ServerName.ToUpperInvariant()
+				&& InstanceName.ToUpperInvariant() == ds.InstanceName.ToUpperInvariant()
+				&& ServiceName.ToUpperInvariant() == ds.ServiceName.ToUpperInvariant();
 		}
 		/// <summary>
 		/// Служит хэш-функцией по умолчанию.
