@@ -50,6 +50,7 @@ namespace SelroLia.DOCs.RPC.Discovery
 		{
 			_onServiceFinded = onServiceFinded ?? throw new ArgumentNullException(nameof(onServiceFinded));
 			_onSearchComplete = onSearchComplete ?? throw new ArgumentNullException(nameof(onSearchComplete));
+			_completed = false;
 
 			var cachedServices = GetCachedServices();
 
