@@ -210,7 +210,7 @@ namespace SelroLia.DOCs.RPC.Generator
 
             AddStructReturnType(method, parameterTypes);
 
-            return WrapperExtensions.BuildFuncCtor(parameterTypes.GetListArray());
+            return WrapperExtensions.BuildDelegateCtor(returns, parameterTypes.GetListArray());
         }
 
         public static ConstructorInfo BuildResponseMessageFuncClientCtor(this ServiceMethod method)
