@@ -561,12 +561,12 @@ namespace SelroLia.DOCs.RPC.Generator
                 }
 
                 // A single Stream parameter makes the operation request message, or duplex
-                // streaming when the result was also Stream; the list is emptied, keeping only the
+                // message when the result was also Stream; the list is emptied, keeping only the
                 // name in StreamName.
                 if (Parameters.Count == 1 && Parameters[0].Type == "Stream")
                 {
                     OperationType = OperationType == OperationType.ResponseMessage
-                        ? OperationType.DuplexStreaming
+                        ? OperationType.DuplexMessage
                         : OperationType.RequestMessage;
 
                     if (!string.IsNullOrWhiteSpace(Parameters[0].Name))
