@@ -525,7 +525,7 @@ namespace SelroLia.DOCs.RPC.Generator
                 .Append(data.MethodName)
                 .Append("))]\r\n")
                 .Append("    public virtual ").Append(data.ResultType).Append(' ').Append(data.MethodName)
-                .Append('(').Append(data.ParameterString).Append("Stream ").Append(data.StreamName ?? "stream").Append(", ClientCallContext context = null)\r\n")
+                .Append('(').Append(data.ParameterStringWithoutDefaults).Append("Stream ").Append(data.StreamName ?? "stream").Append(", ClientCallContext context = null)\r\n")
                 .Append("        => TaskSyncCall.Execute(").Append(data.MethodName).Append("Async, ");
 
             foreach ((string _, string parameterName, string _) in data.Parameters)
@@ -556,7 +556,7 @@ namespace SelroLia.DOCs.RPC.Generator
             }
 
             builder.Append(data.MethodName).Append("Async(")
-                .Append(data.ParameterString).Append("Stream ").Append(data.StreamName ?? "stream")
+                .Append(data.ParameterStringWithoutDefaults).Append("Stream ").Append(data.StreamName ?? "stream")
                 .Append(", ClientCallContext context = null);");
 
             data.BuildStartMethodComment(serverBuilder, false, false, true, true);
@@ -702,7 +702,7 @@ namespace SelroLia.DOCs.RPC.Generator
             }
 
             builder.Append(' ').Append(data.MethodName)
-                .Append('(').Append(data.ParameterString).Append("Stream ").Append(data.StreamName ?? "stream").Append(", ClientCallContext context = null)\r\n")
+                .Append('(').Append(data.ParameterStringWithoutDefaults).Append("Stream ").Append(data.StreamName ?? "stream").Append(", ClientCallContext context = null)\r\n")
                 .Append("        => TaskSyncCall.Execute(").Append(data.MethodName).Append("Async, ");
 
             foreach ((string _, string parameterName, string _) in data.Parameters)
@@ -732,7 +732,7 @@ namespace SelroLia.DOCs.RPC.Generator
 
             builder.Append("> ").Append(data.MethodName)
                 .Append("Async(")
-                .Append(data.ParameterString).Append("Stream ").Append(data.StreamName ?? "stream")
+                .Append(data.ParameterStringWithoutDefaults).Append("Stream ").Append(data.StreamName ?? "stream")
                 .Append(", ClientCallContext context = null);");
 
             data.BuildStartMethodComment(serverBuilder, false, false, true, true);
