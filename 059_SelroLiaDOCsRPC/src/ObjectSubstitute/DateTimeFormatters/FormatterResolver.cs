@@ -696,6 +696,8 @@ namespace SelroLia.DOCs.RPC.ObjectSubstitute.DateTimeFormatters
 			modifyIL.Emit(OpCodes.Ret);
 			modifyIL.MarkLabel(returnLabel);
 
+			var setters = new List<(string Name, Type Type, MethodInfo Setter)>();
+
 			for (var i = 0; i < properties.Count; i++)
 			{
 				var prop = properties[i];
@@ -719,13 +721,23 @@ namespace SelroLia.DOCs.RPC.ObjectSubstitute.DateTimeFormatters
 				modifyIL.Emit(OpCodes.Callvirt, dateTimeFormatterTypePropMode);
 				modifyIL.Emit(OpCodes.Brtrue_S, addLabel);
 
+				// The emitted type may not call a protected setter itself, so such a setter is called
+				// through a delegate kept in a static field of the emitted type.
+				var setter = prop.PropertyInfo.GetSetMethod(true);
+				var setterField = setter.IsPublic ? null : typeBuilder.DefineField("setter" + i, typeof(Action<,>).MakeGenericType(type, propType), FieldAttributes.Public | FieldAttributes.Static);
+				if (setterField != null)
+				{
+					setters.Add((setterField.Name, setterField.FieldType, setter));
+					modifyIL.Emit(OpCodes.Ldsfld, setterField);
+				}
+
 				modifyIL.Emit(OpCodes.Ldarg_1);
 				modifyIL.Emit(OpCodes.Call, dateTimeFormatterTypePropDefault);
 				modifyIL.Emit(OpCodes.Ldarg_1);
 				modifyIL.Emit(OpCodes.Callvirt, prop.Type.GetMethod("get_" + prop.PropertyInfo.Name));
 				modifyIL.Emit(OpCodes.Ldarg_2);
 				modifyIL.Emit(OpCodes.Callvirt, dateTimeFormatterType.GetMethod("Convert"));
-				modifyIL.Emit(OpCodes.Callvirt, prop.Type.GetMethod("set_" + prop.PropertyInfo.Name));
+				modifyIL.Emit(OpCodes.Callvirt, setterField == null ? setter : setterField.FieldType.GetMethod("Invoke"));
 				if (isLast)
 				{
 					modifyIL.Emit(OpCodes.Ret);
@@ -751,7 +763,12 @@ namespace SelroLia.DOCs.RPC.ObjectSubstitute.DateTimeFormatters
 				}
 			}
 
-			return typeBuilder.CreateType();
+			var formatterType = typeBuilder.CreateType();
+
+			foreach (var (name, fieldType, setter) in setters)
+				formatterType.GetField(name).SetValue(null, Delegate.CreateDelegate(fieldType, setter));
+
+			return formatterType;
 		}
 
 		private static object CreateDynamicObjectFormatter(Type type, List<Type> subTypes)
