@@ -39,7 +39,8 @@ namespace SelroLia.DOCs.RPC.Server
 			ITrafficMeter trafficMeter = null, string instanceName = null, DomainSettings domainSettings = null)
 			: this(new ServiceConfiguration[] { service }, false,
 				DataFormatterSettings.SupportingCommunicationMode, DataFormatterSettings.SupportingDataSerializerAlgorithms, DataFormatterSettings.SupportingCompressionAlgorithms,
-				port, httpEnabled, httpPort, dateTimeKindToSerialize, dateTimeKindToDeserialize, trafficMeter, instanceName, 1, domainSettings)
+				port, httpEnabled, httpPort, dateTimeKindToSerialize, dateTimeKindToDeserialize, trafficMeter, instanceName, 1, domainSettings,
+				SessionSettings.LostTimeout, SessionSettings.IdleTimeout, SessionSettings.KeepAlive)
 		{ }
 
 		public ServerSettings(IReadOnlyList<ServiceConfiguration> services, int port, bool httpEnabled = false, int httpPort = 0, DateTimeKind dateTimeKindToSerialize = DateTimeKind.Unspecified, DateTimeKind dateTimeKindToDeserialize = DateTimeKind.Unspecified,
