@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Threading;
@@ -18,7 +19,7 @@ namespace SelroLia.DOCs.RPC.Services
     /// </summary>
     public static class ServiceManager
     {
-        private static readonly Dictionary<CommunicationMode, IServiceManager> _services = new Dictionary<CommunicationMode, IServiceManager>();
+        private static readonly ConcurrentDictionary<CommunicationMode, IServiceManager> _services = new ConcurrentDictionary<CommunicationMode, IServiceManager>();
         private static readonly Dictionary<CommunicationMode, string> _assemblies = new Dictionary<CommunicationMode, string>
         {
             { CommunicationMode.WCF, AdditionalAssemblies.WCF },
