@@ -237,6 +237,9 @@ internal static class EventServerConnection
 			// Re-checks the link at most once a minute, earlier when _connectEvent is set.
 			_connectEvent.WaitOne(TimeSpan.FromMinutes(1));
 
+			if (_stopped || (service.Cancellation.CanBeCanceled && service.Cancellation.IsCancellationRequested))
+				return;
+
 			try
 			{
 				IsConnecting(service.Token);
