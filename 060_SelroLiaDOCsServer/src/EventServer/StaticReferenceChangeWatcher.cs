@@ -32,10 +32,13 @@ internal class StaticReferenceChangeWatcher : WatcherItem
 		if (referenceId <= 0)
 			return false;
 
-		// This read is outside the lock while writes are inside it, so a read can overlap a
-		// concurrent insert.
-		if (_references.TryGetValue(referenceId, out bool notify))
-			return notify;
+		// This read takes the same lock as the writes, so it cannot overlap a concurrent insert.
+		bool notify;
+		lock (_references)
+		{
+			if (_references.TryGetValue(referenceId, out notify))
+				return notify;
+		}
 
 		ParameterGroup group = Cache.ParameterGroupCache.Get(referenceId);
 
