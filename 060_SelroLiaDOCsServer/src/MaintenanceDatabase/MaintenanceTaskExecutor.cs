@@ -124,15 +124,30 @@ namespace SelroLia.DOCs.Server.MaintenanceDatabase
 						// forward.
 						DateTime now = DateTime.Now;
 
-						using (new DatabaseSession(_database))
+						try
 						{
-							_maintenanceTasks.ForEach
-							(
-								t => t.RunTask()
-							);
+							using (new DatabaseSession(_database))
+							{
+								_maintenanceTasks.ForEach
+								(
+									t => t.RunTask()
+								);
+							}
+						}
+						catch (Exception e)
+						{
+							_logger.Error(e);
 						}
 
-						CalcNextRun(now);
+						lock (_syncRoot)
+						{
+							if (_nextRun == DateTime.MinValue)
+							{
+								return;
+							}
+
+							CalcNextRun(now);
+						}
 					}
 				}
 			}
