@@ -321,7 +321,7 @@ namespace SelroLia.DOCs.Server.Profiler
             }
             catch
             {
-                return new System.Threading.Tasks.ValueTask<DiagnosticsResult>((DiagnosticsResult)null);
+                throw;
             }
         }
 
