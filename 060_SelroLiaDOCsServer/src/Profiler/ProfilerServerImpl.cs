@@ -53,6 +53,11 @@ namespace SelroLia.DOCs.Server.Profiler
 
         private byte[] _speedTestData;
 
+        /// <summary>
+        /// Set once Register has confirmed this session's user is an administrator.
+        /// </summary>
+        private volatile bool _isAdministrator;
+
         #endregion Private Fields
 
         #region Public Methods
@@ -209,6 +214,7 @@ namespace SelroLia.DOCs.Server.Profiler
                 }
 
                 result.Status = SelroLia.DOCs.Data.Profiler.RegisterStatus.Registered;
+                _isAdministrator = true;
                 result.ClientViewId = sessionData.ClientViewId;
                 result.ClientViewNames = new ClientViewsGateway(database, sessionData).GetClientViews(null, false)
                     .Select(view => new SelroLia.DOCs.Data.Profiler.ClientViewInfo { ClientViewId = view.Key.Id, Name = view.Name, LastVisit = view.LastVisit, Visits = view.Visits })
@@ -271,6 +277,9 @@ namespace SelroLia.DOCs.Server.Profiler
 
         public override System.Threading.Tasks.ValueTask<ToolkitDatabaseInformation> GetServerStatistics(ServerCallContext context)
         {
+            if (!_isAdministrator)
+                throw Fault.Build(FaultType.AccessDenied);
+
             using (DatabaseGateway db = ApplicationServerService.CreateDatabaseConnection())
             using (new DatabaseSession(db))
                 return new System.Threading.Tasks.ValueTask<ToolkitDatabaseInformation>(DatabaseStatisticsCollector.CollectDatabaseStatistics(db, db.DatabaseName));

@@ -24,6 +24,10 @@ namespace SelroLia.DOCs.Server.Profiler
 		/// both key on it.
 		/// </summary>
 		Guid guid = Guid.NewGuid();
+		/// <summary>
+		/// Set once Register has confirmed this session's user is an administrator.
+		/// </summary>
+		volatile bool isAdministrator;
 		static Dictionary<Guid, IProfilerServiceCallback> profilers = new Dictionary<Guid, IProfilerServiceCallback>();
 		static Queue<RequestInfo> requests = new Queue<RequestInfo>();
 		static ManualResetEvent sendEvent = new ManualResetEvent( false );
@@ -177,6 +181,7 @@ namespace SelroLia.DOCs.Server.Profiler
 				}
 
 				result.Status = RegisterStatus.Registered;
+				isAdministrator = true;
 				result.ClientViewId = clientSessionData.ClientViewId;
 
 				var query = SelectQueryBuilder.Create( SystemTables.ClientViews, database );
@@ -232,6 +237,8 @@ namespace SelroLia.DOCs.Server.Profiler
 
 		public ToolkitDatabaseInformation GetServerStatistics()
 		{
+			if ( !isAdministrator )
+				throw new FaultException( "Administrator registration is required." );
 			using ( DatabaseGateway database = ApplicationServerService.CreateDatabaseConnection() )
 			using ( new DatabaseSession( database ) )
 				return DatabaseToolkit.DatabaseToolkit.CollectDatabaseStatistics( database, database.DatabaseName );
