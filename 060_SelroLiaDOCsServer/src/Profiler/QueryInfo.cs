@@ -82,30 +82,31 @@ namespace SelroLia.DOCs.Server.Profiler
 		}
 
 		/// <summary>
-		/// Each pattern needs a non-word character before the keyword and one character other than
-		/// ']' after it, followed by a word boundary, so a bracketed name such as [PASSWORD] does
-		/// not match and the keyword cannot be the last character of the text.
+		/// Each pattern needs a non-word character before the keyword, a word boundary after it and
+		/// then one character other than ']', so a bracketed name such as [PASSWORD] does not match,
+		/// a longer word that starts with the keyword does not match, and the keyword cannot be the
+		/// last character of the text.
 		/// </summary>
 		private static readonly Dictionary<string, Regex> mssqlEncryptionFunctions = new Dictionary<string, Regex>
 		{	
-			{ "SYMMETRIC", new Regex(@"\WSYMMETRIC[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
-			{ "ASYMMETRIC", new Regex(@"\WASYMMETRIC[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
-			{ "ENCRYPTION", new Regex (@"\WENCRYPTION[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
-			{ "DECRYPTION", new Regex(@"\WDECRYPTION[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
-			{ "CERTIFICATE", new Regex(@"\WCERTIFICATE[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
-			{ "PASSWORD", new Regex(@"\WPASSWORD[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
-			{ "SYMMETRIC_KEYS", new Regex(@"\WSYMMETRIC_KEYS[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
-			{ "ASYMMETRIC_KEYS", new Regex(@"\WASYMMETRIC_KEYS[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
-			{ "GetOpenedSymmetricKeys", new Regex(@"\WGetOpenedSymmetricKeys[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
-			{ "OpenCertificate", new Regex(@"\WOpenCertificate[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
-			{ "ApplyCertificates", new Regex(@"\WApplyCertificates[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
-			{ "OpenSymmetricKey", new Regex(@"\WOpenSymmetricKey[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
-			{ "CloseSymmetricKey", new Regex(@"\WCloseSymmetricKey[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
-			{ "OpenCloseSymmetricKey", new Regex(@"\WOpenCloseSymmetricKey[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
-			{ "AlterAsymmetricKey", new Regex(@"\WAlterAsymmetricKey[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
-			{ "CreateKeysPair", new Regex(@"\WCreateKeysPair[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
-			{ "DropKeysPair", new Regex(@"\WDropKeysPair[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
-			{ "CertificatePassword", new Regex(@"\WCertificatePassword[^]]\b", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
+			{ "SYMMETRIC", new Regex(@"\WSYMMETRIC\b[^]]", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
+			{ "ASYMMETRIC", new Regex(@"\WASYMMETRIC\b[^]]", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
+			{ "ENCRYPTION", new Regex (@"\WENCRYPTION\b[^]]", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
+			{ "DECRYPTION", new Regex(@"\WDECRYPTION\b[^]]", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
+			{ "CERTIFICATE", new Regex(@"\WCERTIFICATE\b[^]]", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
+			{ "PASSWORD", new Regex(@"\WPASSWORD\b[^]]", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
+			{ "SYMMETRIC_KEYS", new Regex(@"\WSYMMETRIC_KEYS\b[^]]", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
+			{ "ASYMMETRIC_KEYS", new Regex(@"\WASYMMETRIC_KEYS\b[^]]", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
+			{ "GetOpenedSymmetricKeys", new Regex(@"\WGetOpenedSymmetricKeys\b[^]]", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
+			{ "OpenCertificate", new Regex(@"\WOpenCertificate\b[^]]", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
+			{ "ApplyCertificates", new Regex(@"\WApplyCertificates\b[^]]", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
+			{ "OpenSymmetricKey", new Regex(@"\WOpenSymmetricKey\b[^]]", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
+			{ "CloseSymmetricKey", new Regex(@"\WCloseSymmetricKey\b[^]]", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
+			{ "OpenCloseSymmetricKey", new Regex(@"\WOpenCloseSymmetricKey\b[^]]", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
+			{ "AlterAsymmetricKey", new Regex(@"\WAlterAsymmetricKey\b[^]]", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
+			{ "CreateKeysPair", new Regex(@"\WCreateKeysPair\b[^]]", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
+			{ "DropKeysPair", new Regex(@"\WDropKeysPair\b[^]]", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
+			{ "CertificatePassword", new Regex(@"\WCertificatePassword\b[^]]", RegexOptions.IgnoreCase | RegexOptions.Compiled) },
 		};
 
 		/// <summary>
