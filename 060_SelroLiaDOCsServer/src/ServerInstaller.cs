@@ -53,7 +53,7 @@ public class ServerInstaller : Installer
 
             if (parts[0].Length == 0)
             {
-                return;
+                isLocal = false;
             }
 
             // Only these names count as local. Any other host keeps the database services out of
