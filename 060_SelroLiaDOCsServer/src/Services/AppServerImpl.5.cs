@@ -43,8 +43,7 @@ namespace SelroLia.DOCs.Server.Services
             using (var dbSession = new DatabaseSession(session.Database))
             using (var filesDownloadLogReader = new FilesDownloadLogReader(session.Database, SessionData))
             {
-                filesDownloadLogReader.GetDownloadsEventDetail(eventIds);
-                return default;
+                return new ValueTask<DownloadsLogEventDetails[]>(filesDownloadLogReader.GetDownloadsEventDetail(eventIds));
             }
         }
 
