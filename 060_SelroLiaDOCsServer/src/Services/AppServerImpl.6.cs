@@ -407,6 +407,8 @@ namespace SelroLia.DOCs.Server.Services
 		{
 			using var session = new DatabaseClientMethodSession(SessionData, context);
 
+			LogAccessValidator.ValidateAdministratorAccess(SessionData.Access.IsAdministrator);
+
 			var gateway = new ImportLogEventsGateway(session.Database, SessionData);
 			gateway.ImportEvents(importLogSettings);
 
