@@ -240,10 +240,9 @@ namespace SelroLia.DOCs.Server.Services
 				// and null is returned to the caller.
 				if (key != null)
 				{
-					// The name is looked up by the incoming stage's key, not by the returned key;
-					// for a new stage that key may not hold the saved id yet, so the name can come
-					// back null.
-					string stageName = gateway.GetStage(stage.Key.Id)?.Name;
+					// The name is looked up by the returned key, which holds the saved id for a
+					// new stage as well.
+					string stageName = gateway.GetStage(key.Id)?.Name;
 
 					// Clients are notified before the log entry is written; a new stage goes out
 					// as ObjectAdded and an existing one as ObjectUpdated, following the flag from
