@@ -144,7 +144,7 @@ namespace SelroLia.DOCs.Server.Services
 				// Each object id becomes its own request with the same reference and type, so the
 				// result list has one entry per id, in the order of objectId. A null array throws
 				// here before the gateway is called.
-				var requests = objectId.Select( x => new AccessInfoRequest( referenceId, x, type, true ) ).ToList();
+				var requests = objectId.Select( x => new AccessInfoRequest( referenceId, x, type, getParentObjectId ) ).ToList();
 
 				var response = gateway.GetAccess( requests, currentUser, options, null );
 
