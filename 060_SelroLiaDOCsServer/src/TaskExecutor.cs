@@ -37,6 +37,9 @@ namespace SelroLia.DOCs.Server
 		{
 			lock (_syncRoot)
 			{
+				if (!start && _nextRun == DateTime.MinValue)
+					return;
+
 				_nextRun = new DateTime(lastRun.Year, lastRun.Month, lastRun.Day, _config.TimeOfDay.Hour, _config.TimeOfDay.Minute, _config.TimeOfDay.Second);
 
 				if (start && _nextRun > DateTime.Now && _config[_nextRun.DayOfWeek])
@@ -79,22 +82,29 @@ namespace SelroLia.DOCs.Server
 					{
 						DateTime lastRun = DateTime.Now;
 
-						using (new DatabaseSession(_database))
+						try
 						{
-							if (_config.Tasks.HasFlag(TaskType.RefreshAccesses))
-								RefreshAccesses();
+							using (new DatabaseSession(_database))
+							{
+								if (_config.Tasks.HasFlag(TaskType.RefreshAccesses))
+									RefreshAccesses();
 
-							if (_config.Tasks.HasFlag(TaskType.RegenerateIndexes))
-								RegenerateIndexes();
+								if (_config.Tasks.HasFlag(TaskType.RegenerateIndexes))
+									RegenerateIndexes();
 
-							if (_config.Tasks.HasFlag(TaskType.GatherStatistics) && !String.IsNullOrEmpty(_config.BackupPath))
-								GatherStatistics(_config.BackupPath);
+								if (_config.Tasks.HasFlag(TaskType.GatherStatistics) && !String.IsNullOrEmpty(_config.BackupPath))
+									GatherStatistics(_config.BackupPath);
 
-							if (_config.Tasks.HasFlag(TaskType.Shrink))
-								Shrink();
+								if (_config.Tasks.HasFlag(TaskType.Shrink))
+									Shrink();
 
-							if (_config.Tasks.HasFlag(TaskType.Backup) && !String.IsNullOrEmpty(_config.BackupPath))
-								Backup();
+								if (_config.Tasks.HasFlag(TaskType.Backup) && !String.IsNullOrEmpty(_config.BackupPath))
+									Backup();
+							}
+						}
+						catch (Exception exc)
+						{
+							ApplicationServerService.NLog.Error(exc);
 						}
 
 						CalcNextRun(lastRun);
