@@ -497,7 +497,7 @@ namespace SelroLia.DOCs.Server.Mail
                     userQuery.SetFieldValue(MailMessageUserParams.FolderID, message.FolderId);
                     userQuery.SetFieldValue(MailMessageUserParams.ReceivedDate, userQuery.Escape(message.ReceivedDate.Value));
                     // The owner's copy is stored as sent (AddressType 1).
-                    userQuery.SetFieldValue(MailMessageUserParams.ReadDate, userQuery.Escape(message.ReadDate.Value));
+                    userQuery.SetFieldValue(MailMessageUserParams.ReadDate, message.ReadDate.HasValue ? (string)userQuery.Escape(message.ReadDate.Value) : Database.ValuesManager.NullValueString);
                     userItemKey = itemKey.AddIdentityDependentQuery(userQuery, MailMessageUserParams.ItemID);
                 }
                 else
