@@ -615,7 +615,6 @@ namespace SelroLia.DOCs.Server.Mail
 					}
 					parametersUpdate.Where.AddTerm((MailTaskParameters)0, (OperationType)0, (object)taskId);
 					parametersUpdate.ExecuteNonQuery(false, IsolationLevel.Unspecified);
-					changeTaskStatusResult.Status = (TaskStatus)3;
 				}
 				ReadTask(taskUserId, ownerId, changeTaskStatusResult);
 				databaseSession.Commit();
