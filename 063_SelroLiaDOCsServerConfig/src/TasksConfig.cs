@@ -28,8 +28,15 @@ namespace SelroLia.DOCs.ServerConfig
 			SetDefaultDays();
 		}
 
+		[DataMember(Order = 7, EmitDefaultValue = false)]
 		[XmlAttribute("days")]
 		public bool[] Days { get; set; }
+
+		[OnDeserializing]
+		private void OnDeserializing(StreamingContext context)
+		{
+			SetDefaultDays();
+		}
 
 		[DataMember(Order = 2, EmitDefaultValue = false)]
 		[XmlAttribute("time")]
