@@ -582,12 +582,12 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 
 		private void DockItemClosing(object sender, ItemCancelEventArgs e)
 		{
-			// System tabs cannot be closed. The trace database is still stopped even when the
-			// close is cancelled.
+			// System tabs cannot be closed. The trace database is stopped only when the close
+			// goes ahead.
 			e.Cancel = (e.Item.DataContext as ProfilerControlVM)?.IsSystem ?? false;
 			UpdateControls();
 
-			if (e.Item.DataContext is TracingControlVM control)
+			if (!e.Cancel && e.Item.DataContext is TracingControlVM control)
 			{
 				control.DataRequest.StopDatabase();
 			}
