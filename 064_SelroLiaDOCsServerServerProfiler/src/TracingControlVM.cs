@@ -123,6 +123,11 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 
 								break;
 						}
+
+						if (!isItemValid)
+						{
+							break;
+						}
 					}
 				}
 
@@ -149,6 +154,7 @@ namespace SelroLia.DOCs.Server.ServerProfiler.UI
 
 		public override void Dispose()
 		{
+			_updateRateTimer.Stop();
 			Processor.Dispose();
 			base.Dispose();
 		}
