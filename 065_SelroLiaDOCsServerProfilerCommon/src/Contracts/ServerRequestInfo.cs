@@ -156,9 +156,9 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Contracts
             // Reads raw data.Queries, not _queries; rows with CommandTimeout int.MinValue are
             // treated as reads and not counted. A batch with 3 subqueries counts 3, and one with
             // none counts 1.
-            QueryCount = data.Queries
+            QueryCount = data.Queries?
                 .Where(q => !q.IsEmpty && q.CommandTimeout != int.MinValue)
-                .Sum(q => Math.Max(q.SubQueriesCount, 1));
+                .Sum(q => Math.Max(q.SubQueriesCount, 1)) ?? 0;
 
             Description = SqlParser.CreateShortDescription(Methods.FindMethod(data.MethodName));
             ReferenceInfo = (ServerReferenceInfo)data.ReferenceInfo.Clone();
@@ -231,6 +231,7 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Contracts
 
             // Reset before summing, because the setters also refresh the cached grid strings.
             SqlExecuteDuration = SqlReadDuration = TimeSpan.Zero;
+            QueryCount = 0;
             for (int queryInd = 0; queryInd < _queries.Count; queryInd++)
             {
                 DatabaseQueryInfo query = _queries[queryInd];
