@@ -37,10 +37,18 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Services
             {
                 // Запрос пришел в текущую минуту
                 case 0:
-                    if (currentSecond - _previousSecond > 1)
+                    if (currentSecond != _previousSecond)
                     {
-                        // Сбрасываем промежуток [_measures[_previousSecond] .. _measures[currentSecond-1]]
-                        Array.Clear(_measures, _previousSecond, currentSecond - _previousSecond);
+                        // Сбрасываем промежуток [_measures[_previousSecond+1] .. _measures[currentSecond]]
+                        if (currentSecond > _previousSecond)
+                        {
+                            Array.Clear(_measures, _previousSecond + 1, currentSecond - _previousSecond);
+                        }
+                        else
+                        {
+                            Array.Clear(_measures, _previousSecond + 1, _measures.Length - _previousSecond - 1);
+                            Array.Clear(_measures, 0, currentSecond + 1);
+                        }
                     }
                     _measures[currentSecond]++;
                     break;
