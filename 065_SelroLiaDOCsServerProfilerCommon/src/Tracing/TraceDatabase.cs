@@ -424,6 +424,11 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Tracing
 
             preparedCommand.Dispose();
 
+            if (_queryExecutor.Options.Pooling)
+            {
+                connection.Dispose();
+            }
+
             return null;
         }
 

@@ -67,7 +67,9 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Tracing.Migrations
 
                 if (_options.Pooling)
                 {
-                    return NewConnection;
+                    SQLiteConnection pooledConnection = NewConnection;
+                    pooledConnection.Open();
+                    return pooledConnection;
                 }
 
                 if (_cachedConnection is null)
@@ -95,6 +97,7 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Tracing.Migrations
             {
                 SQLiteConnection connection = this.Connection;
 
+                using (_options.Pooling ? connection : null)
                 using (SQLiteTransaction transaction = connection.BeginTransaction())
                 {
                     using (SQLiteCommand command = new SQLiteCommand(query, connection, transaction))
@@ -125,6 +128,7 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Tracing.Migrations
             {
                 var connection = this.Connection;
 
+                using (_options.Pooling ? connection : null)
                 using (var transaction = connection.BeginTransaction())
                 using (var command = new SQLiteCommand(query, connection, transaction))
                 {
@@ -164,6 +168,7 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Tracing.Migrations
             {
 
                 SQLiteConnection connection = this.Connection;
+                using (_options.Pooling ? connection : null)
                 using (SQLiteTransaction transaction = connection.BeginTransaction())
                 {
                     foreach (var command in commands)
@@ -206,6 +211,7 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Tracing.Migrations
             {
                 var connection = this.Connection;
 
+                using (_options.Pooling ? connection : null)
                 using (var command = new SQLiteCommand(query, connection))
                 {
                     if (isParametersNotEmpty)
