@@ -176,10 +176,9 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Tracing
                 }
                 else
                 {
-                    // A missing page is fetched starting at the requested index, not at the page
-                    // start, so the loaded rows are aligned to where the reader first touched the
-                    // page.
-                    var items = Database.GetList<T>(index, Options.PageSize);
+                    // A missing page is fetched starting at the page start, so the loaded rows
+                    // line up with page-relative positions.
+                    var items = Database.GetList<T>(page * Options.PageSize, Options.PageSize);
 
                     _cache.Add(page, items.ToArray());
                     _touch.Add(page, DateTime.UtcNow);
@@ -201,9 +200,9 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Tracing
 
                     if (!Options.ReadOnly)
                     {
-                        // Expiry of stale pages runs in the background and only when
+                        // Expiry of stale pages runs on the calling thread and only when
                         // Options.ReadOnly is false, so a read-only list keeps every loaded page.
-                        Task.Run(ClearOldPages);
+                        ClearOldPages();
                     }
                 }
 
