@@ -359,7 +359,7 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Tracing
             // existing row.
             if (version.Version == 3)
             {
-                _queryExecutor.ExecuteReader<int, Task<List<int>>>("select RequestName, StartTime, EndTime from tracerequest", (dr, idx) => Version3Handler<int>(dr, idx));
+                _queryExecutor.ExecuteReader<int, Task<List<int>>>("select RequestName, StartTime, EndTime from tracerequest", (dr, idx) => Task.FromResult(Version3Handler<int>(dr, idx).GetAwaiter().GetResult()));
             }
         }
 
