@@ -23,6 +23,7 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Tracing
         private readonly SemaphoreSlim _queueLock = new SemaphoreSlim(1, 1);
         private readonly CancellationTokenSource _cancellationTokenSource = new CancellationTokenSource();
         private readonly TraceQueue<ServerRequestInfo> _queue = new TraceQueue<ServerRequestInfo>();
+        private Task _processTask;
 
         #endregion
 
@@ -44,7 +45,7 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Tracing
             IsTracing = isTracing;
             if (IsTracingEnabled)
             {
-                Task.Run(() => ProcessQueueAsync(_cancellationTokenSource.Token));
+                _processTask = Task.Run(() => ProcessQueueAsync(_cancellationTokenSource.Token).AsTask());
             }
         }
         #endregion
@@ -195,6 +196,19 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Tracing
                     }
                 }
             }
+
+            try
+            {
+                while (QueueSize > 0)
+                {
+                    var item = await _queue.Take(CancellationToken.None, TraceOptions.FlushTimeout).ConfigureAwait(false);
+                    await SaveItemAsync(item, TraceOptions.FlushCount).ConfigureAwait(false);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.LogError(ex, nameof(ProcessQueueAsync));
+            }
         }
 
         /// <summary>
@@ -219,15 +233,18 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Tracing
         #region IDisposable
 
         /// <summary>
-        /// Tracing is turned off first so no new requests are queued; the queue is disposed before
-        /// the loop is cancelled.
+        /// Tracing is turned off first so no new requests are queued; ItemSaved is detached so the
+        /// loop does not wait on a handler of the disposing caller; the loop is cancelled and
+        /// awaited before the queue is disposed.
         /// </summary>
         public void Dispose()
         {
             IsTracing = false;
+            ItemSaved = null;
 
-            _queue.Dispose();
             _cancellationTokenSource.Cancel();
+            _processTask?.Wait();
+            _queue.Dispose();
 
             DataRequest.Dispose();
             Profiler?.Dispose();
