@@ -270,7 +270,6 @@ namespace SelroLia.DOCs.ServerSetup
                     }
 
                     RestoreDatabase(actions, ex);
-                    OutputRestoreDatabaseIsSuccessfullyCompleted();
                 }
                 else if (UpdateHistoryRecord.InitilalVersion != null && string.Equals(UpdateHistoryRecord.InitilalVersion.PrevDBVersion, "0"))
                 {
@@ -278,7 +277,14 @@ namespace SelroLia.DOCs.ServerSetup
                 }
                 else
                 {
-                    AddUpdateHistoryError(ex);
+                    try
+                    {
+                        AddUpdateHistoryError(ex);
+                    }
+                    catch (Exception historyEx)
+                    {
+                        SetupLogger.NLog.Error(historyEx);
+                    }
                 }
 
                 // Created tells whether the window still has a handle. If it does, the wizard
@@ -393,6 +399,7 @@ namespace SelroLia.DOCs.ServerSetup
                 action.Add(new AddUpdateHistoryErrorAction(record));
                 actions.Add(action);
                 actions.Run();
+                OutputRestoreDatabaseIsSuccessfullyCompleted();
             }
             catch (Exception ex)
             {
