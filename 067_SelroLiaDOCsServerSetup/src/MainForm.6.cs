@@ -631,11 +631,11 @@ namespace SelroLia.DOCs.ServerSetup
                     SetupLogger.NLog.Info("  - предыдущее имя сервиса:       '" + SelroLia.DOCs.CachingFileServerConfig.CachingFileServerConfiguration.InstanceName + "'");
                     SetupLogger.NLog.Info($"  - предыдущий режим запуска:     {settings.CachingFileServerConfig.StartMode}");
 
-                    // The existing service is reinstalled if the file server is turned off, or the
+                    // The existing service is reinstalled if the caching file server is turned off, or the
                     // instance name, start mode, service version or authorization settings have
                     // changed.
                     settings.CachingFileServerConfig.UninstallServer = 
-                        !settings.Switches.SetupFileServer
+                        !settings.Switches.SetupCachingFileServer
                         || SelroLia.DOCs.CachingFileServerConfig.CachingFileServerConfiguration.InstanceName != Instance 
                         || settings.CachingFileServerConfig.StartMode != StartMode
                         || !serviceDispatcher.IsCurrentVersion()
