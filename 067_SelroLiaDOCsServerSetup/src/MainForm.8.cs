@@ -52,7 +52,7 @@ namespace SelroLia.DOCs.ServerSetup
                         SetupLogger.NLog.Trace(" Добавлен раздел:                 '" + fileStorage.Name + "' ('" + fileStorage.FileServerStorage + "')");
                     }
                 }
-                else if (Pages.Welcome.SetupFileServer && Pages.Database.SelectedDatabaseExists && !Pages.Database.DropDatabase)
+                else if (Pages.Welcome.SetupFileServer && (!Pages.Database.SelectedDatabaseExists || Pages.Database.DropDatabase))
                 {
                     foreach (var fileServerStorage in Pages.FileServerStorages.Storages)
                     {
@@ -521,7 +521,7 @@ namespace SelroLia.DOCs.ServerSetup
                 }
                 List<FileReferenceStorage> fileReferenceStorages = Pages.FileReferenceStorages.Storages.ToList();
 
-                foreach (var rowHandle in MainForm._fssStoragesGridView.GetSelectedRows())
+                foreach (var rowHandle in MainForm._fssStoragesGridView.GetSelectedRows().OrderByDescending(h => h))
                 {
                     if (MainForm._fssStoragesGridView.GetRow(rowHandle) is Storage storage)
                     {
