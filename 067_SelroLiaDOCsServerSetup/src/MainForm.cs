@@ -529,6 +529,7 @@ namespace SelroLia.DOCs.ServerSetup
                         MessageBoxButtons.OK,
                         MessageBoxIcon.Information);
 
+                    _finished = true;
                     Close();
                     return;
                 }
