@@ -90,6 +90,13 @@ namespace SelroLia.DOCs.ServerSetup
         /// </summary>
         public void SetLegacyWeekDays(int value)
         {
+            // Check the selected days before any box is cleared.
+            for (int i = 0; i < 7; i++)
+            {
+                if ((value & (1 << i)) != 0)
+                    SetDayCheckState((System.DayOfWeek)i, true);
+            }
+
             this.chSunday.Checked    = ((value & 0x01) != 0);
             this.chMonday.Checked    = ((value & 0x02) != 0);
             this.chTuesday.Checked   = ((value & 0x04) != 0);
