@@ -35,7 +35,7 @@ namespace SelroLia.DOCs.ServerSetup
 
             this.ReloadDatabaseVariables();
 
-            _newFolderButton.Visible = !this.ShowNewFolderButton;
+            _newFolderButton.Visible = this.ShowNewFolderButton;
 		}
 
         public bool IsLocal => _databaseInfo.IsServerLocal;
@@ -79,6 +79,8 @@ namespace SelroLia.DOCs.ServerSetup
         /// </summary>
         private void ServerFolderBrowserDialog_Load(object sender, EventArgs e)
         {
+            _newFolderButton.Visible = this.ShowNewFolderButton;
+
             try
             {
                 _initializing = true;
