@@ -537,7 +537,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 									// Ссылки с циклом импортируем два раза (сначала без, затем с) разрывом циклов, это и есть причина наличия данной части кода
 									var importReferencesAction2 = new ImportReferencesAction(fileNameString, referenceInfo.Special, SetupLoopMode.SecondStage, appendOverride,
 										addedFolders, externalDataContainer, configuration.Context.DatabaseVersion, configuration.Context.IgnoreNomenclatureErrors,
-										configuration.Switches.OverrideUserDefinedAccesses, destinationProvidersHolder, configuration.ConfigurationFile.IsOverrideUserData)
+										overrideUserDefinedAccesses, destinationProvidersHolder, configuration.ConfigurationFile.IsOverrideUserData)
 										{ UpdateLoopFirstStageAction = importReferencesAction };
 
 									importReferencesActions.Add(importReferencesAction2);
