@@ -250,9 +250,9 @@ internal static class ActionsUpdateDatabaseFactoryAnyVersion
             updateActions.Add(new AddSystemTableFieldAction(SystemTables.Classes, "SupportMultiAttachment"));
         }
 
-        // This condition is the inverse of the earlier ones: the column is added only to databases
-        // at 15054 or later.
-        if (configuration.Context.DatabaseVersion >= 15054)
+        // Like the earlier ones, this condition adds the column only to databases
+        // below 15054.
+        if (configuration.Context.DatabaseVersion < 15054)
         {
             updateActions.Add(new AddSystemTableFieldAction(SystemTables.SettingsConfigurations, "ConfigurationName"));
         }
