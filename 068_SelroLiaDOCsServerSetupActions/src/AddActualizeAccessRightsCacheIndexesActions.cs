@@ -95,19 +95,18 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             actionGroup.Add(new DeleteIndexAction(tableName, "IX_AccessRightsCache_AccDir"));
             actionGroup.Add(new DeleteIndexAction(tableName, "IX_AccessRightsCache_RefId_AccessObjectId_AuthorId_FromRefId"));
 
-            // The ignoreCreationErrors argument of this method is not passed on. Each index is
-            // created with errors not ignored, so one failed create fails the group.
-            Add(actionGroup, IndexNames.IX_AccessRightsCache_Clustered, false);
-            Add(actionGroup, IndexNames.IX_ARC_AccDir, false);
-            Add(actionGroup, IndexNames.IX_ARC_CmdRefAccStg, false);
-            Add(actionGroup, IndexNames.IX_ARC_NA01, false);
-            Add(actionGroup, IndexNames.IX_ARC_NA02, false);
-            Add(actionGroup, IndexNames.IX_ARC_NA03, false);
-            Add(actionGroup, IndexNames.IX_ARC_Optimize1, false);
-            Add(actionGroup, IndexNames.IX_ARC_RefAccAuthFromRef, false);
-            Add(actionGroup, IndexNames.IX_ARC_RefAuth, false);
-            Add(actionGroup, IndexNames.IX_ARC_UsrCmdRefAcc, false);
-            Add(actionGroup, IndexNames.IX_ARC_UsrCmdRefStg, false);
+            // The ignoreCreationErrors argument of this method is passed on to each index create.
+            Add(actionGroup, IndexNames.IX_AccessRightsCache_Clustered, ignoreCreationErrors);
+            Add(actionGroup, IndexNames.IX_ARC_AccDir, ignoreCreationErrors);
+            Add(actionGroup, IndexNames.IX_ARC_CmdRefAccStg, ignoreCreationErrors);
+            Add(actionGroup, IndexNames.IX_ARC_NA01, ignoreCreationErrors);
+            Add(actionGroup, IndexNames.IX_ARC_NA02, ignoreCreationErrors);
+            Add(actionGroup, IndexNames.IX_ARC_NA03, ignoreCreationErrors);
+            Add(actionGroup, IndexNames.IX_ARC_Optimize1, ignoreCreationErrors);
+            Add(actionGroup, IndexNames.IX_ARC_RefAccAuthFromRef, ignoreCreationErrors);
+            Add(actionGroup, IndexNames.IX_ARC_RefAuth, ignoreCreationErrors);
+            Add(actionGroup, IndexNames.IX_ARC_UsrCmdRefAcc, ignoreCreationErrors);
+            Add(actionGroup, IndexNames.IX_ARC_UsrCmdRefStg, ignoreCreationErrors);
         }
 
         /// <summary>
