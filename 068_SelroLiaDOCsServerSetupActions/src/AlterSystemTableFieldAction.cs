@@ -49,9 +49,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			var fieldInfo = tableInfo.Fields.Find(f => string.Equals(f.Name, _fieldName, StringComparison.OrdinalIgnoreCase)) ?? throw new NullReferenceException($"Field '{_fieldName}' not found in file '{_tableName}'");
 
-			// Only an existing, non-nullable column with a named default constraint needs this.
-			// For a nullable column or one without a constraint, the change is made directly.
-			var needToBeDefaultConstraintDropped = TableColumnsExistCache.Instance.CheckColumnExists(Database, _tableName, fieldInfo.Name, true) && !fieldInfo.Nullable && !string.IsNullOrEmpty(fieldInfo.DefaultConstraint);
+			// Only an existing column with a named default constraint needs this.
+			// For a column without a constraint, the change is made directly.
+			var needToBeDefaultConstraintDropped = TableColumnsExistCache.Instance.CheckColumnExists(Database, _tableName, fieldInfo.Name, true) && !string.IsNullOrEmpty(fieldInfo.DefaultConstraint);
 
 			var batch = new Batch(Database);
 
