@@ -53,9 +53,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			{
 				while( reader.Read() )
 				{
+					// With left joins, a report, dialog or class that is not found gives a null here,
+					// and such rows are skipped.
+					if( reader.IsDBNull( 0 ) || reader.IsDBNull( 1 ) )
+						continue;
 					int reportId = reader.GetInt32( 0 );
-					// With left joins, a dialog or class that is not found gives a null Guid here,
-					// and GetGuid throws on it.
 					Guid userDialogClassGuid = reader.GetGuid( 1 );
 
 					dictionary.Add( reportId, userDialogClassGuid );
