@@ -31,12 +31,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 				string inheritanceFieldName = Field(_fieldHandlerInheritance);
 
-				// One more than the value read from the absolute-value field, so every shifted
+				// One more than the largest value of the absolute-value field, so every shifted
 				// value lands at or beyond this bound. Example: a read of 7 gives 8, and 3 becomes
 				// 11.
 				int currentMaxEventId = SelectQueryBuilder.Create(
 						SystemTables.EventHandlersInheritance, Database)
-					.AddField(idFieldName)
+					.AddField($"MAX({idFieldName})")
 					.ExecuteInt() + 1;
 
 				// 1. Прибавляем максимальный id события.
