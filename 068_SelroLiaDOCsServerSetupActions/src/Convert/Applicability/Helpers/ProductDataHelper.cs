@@ -205,25 +205,39 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Helpers
                 return new List<ProductData>();
             }
 
-            // Endpoints under different products are covered as everything after the start plus
-            // everything before the end. This assumes the products lie in the projects at either
-            // end of the intermediate range.
-            if (startProduct.Id != endProduct.Id)
+            // Endpoints under products in different projects are covered as everything after the
+            // start plus everything before the end. This assumes the products lie in the projects
+            // at either end of the intermediate range.
+            if (startProduct.Id != endProduct.Id && startProduct.ParentId != endProduct.ParentId)
             {
                 productData.AddRange(
                     GetMoreProductData(startDataObject));
                 productData.AddRange(
                     GetLessProductData(endDataObject));
+            }
+            else if (startProduct.Id != endProduct.Id)
+            {
+                // Products in one project: the start's part of its product, the products
+                // strictly between, and the end's part of its product.
+                productData.AddRange(
+                    GetProductPartData(startDataObject, true));
+                foreach (var dataObject in _dataObjects.Values.Where(
+                             o => o.IsProduct && IntermediateOrder(startProduct.ParentId, o, startProduct.Order, endProduct.Order)))
+                {
+                    productData.Add(CreateProductData(dataObject, startProduct.ParentId));
+                }
+                productData.AddRange(
+                    GetProductPartData(endDataObject, false));
             }
             else if (startDataObject.IsProduct)
             {
                 productData.AddRange(
-                    GetLessProductData(endDataObject));
+                    GetProductPartData(endDataObject, false));
             }
             else if (endDataObject.IsProduct)
             {
                 productData.AddRange(
-                    GetMoreProductData(startDataObject));
+                    GetProductPartData(startDataObject, true));
             }
             else
             {
@@ -234,6 +248,29 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Helpers
                 {
                     productData.Add(CreateProductData(dataObject, dataObject.ParentId));
                 }
+            }
+
+            return productData;
+        }
+
+        private List<ProductData> GetProductPartData(LoadedProductDataObject dataObject, bool more)
+        {
+            if (dataObject.IsProduct)
+            {
+                return new List<ProductData> { GetEqualProductData(dataObject) };
+            }
+
+            var productData = more
+                                  ? GetMoreOrEqualOrder(IsModification, dataObject)
+                                  : GetLessOrEqualOrder(IsModification, dataObject);
+
+            var parentDataObject = dataObject.Parent;
+            while (parentDataObject != null && parentDataObject.IsModification)
+            {
+                productData.AddRange(more
+                                         ? GetMoreOrder(IsModification, parentDataObject.Order, parentDataObject.ParentId)
+                                         : GetLessOrder(IsModification, parentDataObject.Order, parentDataObject.ParentId));
+                parentDataObject = parentDataObject.Parent;
             }
 
             return productData;
@@ -360,28 +397,25 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Helpers
         private List<LoadedProductDataObject> GetIntermediateModifications(LoadedProductDataObject startDataObject,
                                                                            LoadedProductDataObject endDataObject)
         {
-            // The end is always included. Siblings before it are added, clipped at the start when
-            // the start is one of them.
+            // The end is always included.
             var modificationsData = new List<LoadedProductDataObject> { endDataObject };
 
-            modificationsData.AddRange(
-                GetModificationsWithLessOrder(startDataObject, endDataObject));
+            var parentDataObject = endDataObject;
 
-            // When both endpoints are siblings, the clipped sibling run is the whole range.
-            if (startDataObject.ParentId == endDataObject.ParentId)
-            {
-                return modificationsData;
-            }
-
-            var parentDataObject = endDataObject.Parent;
-
-            // Climbs from the end toward the product. At each level, earlier siblings are taken. A
-            // sibling that contains the start in its subtree is replaced by the part of that
-            // subtree from the start onward. The walk stops on reaching the start, because
-            // everything below it is already covered.
+            // Climbs from the end's own level toward the product. At each level, earlier siblings
+            // are taken. A sibling that contains the start in its subtree is replaced by the part
+            // of that subtree from the start onward. The walk stops on reaching the start or the
+            // level that holds it, because everything below it is already covered.
             while (parentDataObject != null && !parentDataObject.IsProduct && parentDataObject.Guid != startDataObject.Guid)
             {
-                foreach (var dataObject in GetModificationsWithLessOrder(startDataObject, parentDataObject))
+                var siblingsData = GetModificationsWithLessOrder(startDataObject, parentDataObject).ToList();
+                var startBranch = siblingsData.FirstOrDefault(o => ContainEndProduct(o, startDataObject));
+                if (startBranch != null)
+                {
+                    siblingsData = siblingsData.Where(o => o.Order >= startBranch.Order).ToList();
+                }
+
+                foreach (var dataObject in siblingsData)
                 {
                     // The arguments are the candidate sibling and the start. The search asks
                     // whether the start lies anywhere below that sibling.
@@ -394,6 +428,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Helpers
                     {
                         modificationsData.Add(dataObject);
                     }
+                }
+
+                if (startBranch != null || siblingsData.Contains(startDataObject))
+                {
+                    break;
                 }
 
                 parentDataObject = parentDataObject.Parent;
