@@ -168,17 +168,21 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Parsers
 		protected XmlNode FindNode(XmlDocument xmlDocument, string attributeName)
 		{
 			XmlNode result = null;
+			XmlNode partial = null;
 			var queue = new Queue<XmlNode>();
 
 			queue.Enqueue(xmlDocument.DocumentElement);
 			while (queue.Count > 0)
 			{
 				XmlNode node = queue.Dequeue();
-				if (node.Name.Contains(attributeName))
+				if (node.Name == attributeName)
 				{
 					result = node;
 					break;
 				}
+
+				if (partial == null && node.Name.Contains(attributeName))
+					partial = node;
 
 				foreach (XmlNode childNode in node.ChildNodes)
 				{
@@ -186,7 +190,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Parsers
 				}
 			}
 
-			return result;
+			return result ?? partial;
 		}
 
 		/// <summary>
