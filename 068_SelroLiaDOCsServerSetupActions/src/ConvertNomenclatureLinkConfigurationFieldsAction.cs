@@ -40,6 +40,35 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				&& _columnsCache.CheckColumnExists(Database, tableName, SystemFields.SubstitutedLinkId, true)
 				&& _columnsCache.CheckColumnExists(Database, tableName, SystemFields.DeletedInContext, true);
 
+			// Runs when either set of system columns was missing, so that enabling the support
+			// flags can create them.
+			if (!oldSystemFieldsExist || !newSystemFieldsExist)
+			{
+				var parameterGroupsGateway = new ParameterGroupsGateway(session.Database, this.DefaultSession);
+				var masterParameterGroup = parameterGroupsGateway.GetParameterGroup(nomenclatureHierarchyParameterGroup.MasterGroupId, true);
+
+				// The master group is switched with false, true before its flags are set, and
+				// switched back with true, false only after both groups are changed.
+				parameterGroupsGateway.SetReferenceActivityStatus(masterParameterGroup, null, false, true);
+				var modificationParameterGroup = parameterGroupsGateway.GetParameterGroup(masterParameterGroup.Key.Id, true);
+				modificationParameterGroup.SupportsConfigurationSettings = true;
+				modificationParameterGroup.SupportsDesignContexts = true;
+
+				// Same sequence for the structure group itself; each group is fetched again after
+				// the first switch and the flags are set on that fetched instance.
+				parameterGroupsGateway.SetReferenceActivityStatus(nomenclatureHierarchyParameterGroup, null, false, true);
+				var revisionParameterGroup = parameterGroupsGateway.GetParameterGroup(nomenclatureHierarchyParameterGroup.Key.Id, true);
+				revisionParameterGroup.SupportsConfigurationSettings = true;
+				revisionParameterGroup.SupportsDesignContexts = true;
+
+				// Switched back in reverse order: structure group first, then master.
+				parameterGroupsGateway.SetReferenceActivityStatus(revisionParameterGroup, null, true, false);
+				parameterGroupsGateway.SetReferenceActivityStatus(modificationParameterGroup, null, true, false);
+
+				oldSystemFieldsExist = true;
+				newSystemFieldsExist = true;
+			}
+
 			//проверяем, есть ли старые поля
 			if (oldParametersExist && oldSystemFieldsExist)
 			{
@@ -70,32 +99,6 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 					.SetFieldValue(SystemFields.DeletedInContext, Database.SystemFunctions.CastToInt32(Field(_deletedInDesignContextParameterField)));
 
 				convertLinkCharacteristics.ExecuteNonQuery();
-			}
-
-			// Runs when either set of system columns was missing, so that enabling the support
-			// flags can create them.
-			if (!oldSystemFieldsExist || !newSystemFieldsExist)
-			{
-				var parameterGroupsGateway = new ParameterGroupsGateway(session.Database, this.DefaultSession);
-				var masterParameterGroup = parameterGroupsGateway.GetParameterGroup(nomenclatureHierarchyParameterGroup.MasterGroupId, true);
-
-				// The master group is switched with false, true before its flags are set, and
-				// switched back with true, false only after both groups are changed.
-				parameterGroupsGateway.SetReferenceActivityStatus(masterParameterGroup, null, false, true);
-				var modificationParameterGroup = parameterGroupsGateway.GetParameterGroup(masterParameterGroup.Key.Id, true);
-				modificationParameterGroup.SupportsConfigurationSettings = true;
-				modificationParameterGroup.SupportsDesignContexts = true;
-
-				// Same sequence for the structure group itself; each group is fetched again after
-				// the first switch and the flags are set on that fetched instance.
-				parameterGroupsGateway.SetReferenceActivityStatus(nomenclatureHierarchyParameterGroup, null, false, true);
-				var revisionParameterGroup = parameterGroupsGateway.GetParameterGroup(nomenclatureHierarchyParameterGroup.Key.Id, true);
-				revisionParameterGroup.SupportsConfigurationSettings = true;
-				revisionParameterGroup.SupportsDesignContexts = true;
-
-				// Switched back in reverse order: structure group first, then master.
-				parameterGroupsGateway.SetReferenceActivityStatus(revisionParameterGroup, null, true, false);
-				parameterGroupsGateway.SetReferenceActivityStatus(modificationParameterGroup, null, true, false);
 			}
 		}
 
