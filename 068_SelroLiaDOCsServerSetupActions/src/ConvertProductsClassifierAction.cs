@@ -144,6 +144,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
       if (specificStructureUpdatableObjects.Count > 0)
       {
         _allProducts = ProductDbReader.ReadProducts();
+        _sortedProducts.Clear();
         // Passing null starts at the roots, so every product gets a dotted path key such as
         // "2.1.3".
         FillProductsChildren(null, null);
@@ -240,10 +241,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
           {
             var objectId = data.Key.Id;
             _ = store.Add(objectId);
-            // Matches a copy to its original by order, so roots that share an order value all map
-            // to the first match; no match gives key 0.
-            var newObjectIdPair = rootProducts.FirstOrDefault(ro => ro.Value == data.Order);
-            var newObjectId = newObjectIdPair.Key;
+            // Matches a copy to its original through the copy map; no match gives id 0.
+            copyProductResult.NewToOldObjectMap.TryGetValue(data.Key.Guid, out var newObjectId);
 
             // The original moves under its project copy as the first child.
             var updateCopyProductsQuery =
@@ -329,8 +328,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
     }
 
     /// <summary>
-    /// A natural comparer sorts "10" after "9" and "1.10" after "1.9". The list is static and never
-    /// cleared, so a second run in the same process throws on duplicate keys.
+    /// A natural comparer sorts "10" after "9" and "1.10" after "1.9". The list is static and is
+    /// cleared before each fill.
     /// </summary>
     private static readonly SortedList<string, ProductData> _sortedProducts = new SortedList<string, ProductData>(new NaturalStringComparer());
 
