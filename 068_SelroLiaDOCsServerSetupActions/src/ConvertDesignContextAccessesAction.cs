@@ -81,7 +81,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				if (context.Key.Guid == DesignContextsGateway.DefaultContextGuid)
 					continue;
 
-				bool allowForAllUsers = (bool)context.Parameters.Find(p => p.ParameterId == allowForAllUsersParameter.Key.Id).Value;
+				bool allowForAllUsers = context.Parameters.Find(p => p.ParameterId == allowForAllUsersParameter.Key.Id)?.Value as bool? ?? false;
 				List<int> excludedUsers = context.Links?.FirstOrDefault()?.Objects ?? new List<int>();
 
 				// Allowed for everyone with nobody excluded already matches the default access, so

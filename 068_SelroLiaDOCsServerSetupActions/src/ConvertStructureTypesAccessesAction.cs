@@ -91,8 +91,8 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var allStructures = referenceGateway.GetReferenceData(loadSettings);
 			foreach (var structure in allStructures)
 			{
-				// The cast assumes every structure has a non-null boolean value for the flag.
-				var allowForAllUsers = (bool)structure.Parameters.Find(param => param.ParameterId == allowForAllUsersParameter.Key.Id).Value;
+				// A structure without a boolean value for the flag is treated as having the flag off.
+				var allowForAllUsers = structure.Parameters.Find(param => param.ParameterId == allowForAllUsersParameter.Key.Id)?.Value as bool? ?? false;
 				var excludedUsers = structure.Links?.FirstOrDefault()?.Objects ?? new();
 				
 				// Open to everyone with no exclusions needs no explicit rights, so the structure
