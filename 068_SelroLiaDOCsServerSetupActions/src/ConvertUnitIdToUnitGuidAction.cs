@@ -62,7 +62,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			query.FromTable = databaseUnitsTableName;
 			// Users with UnitID 0 are left alone, as are users whose UnitID matches no unit.
 			query
-				.SetFieldValue(database.Naming.GetFieldName(unitIdFieldName), database.Naming.GetFieldName(unitGuidFieldName))
+				.SetFieldValue(database.Naming.GetFieldName(unitIdFieldName), database.Naming.GetFieldName(databaseUnitsTableName, unitGuidFieldName))
 				.WithTerm(unitIdField, "<>", 0)
 				.WithTerm(unitIdField, "=", unitKeyField)
 				.ExecuteNonQuery();
