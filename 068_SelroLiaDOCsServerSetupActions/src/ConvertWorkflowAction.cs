@@ -73,16 +73,16 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			var typeParameter = workflowReference.Parameters.Find(Keys.ParameterTypeWorkflow);
 			if (typeParameter == null) throw new NullReferenceException("typeParameter");
-			// Устанавливаем параметр Workflow
-			UpdateQueryBuilder.Create(workflowReference, Database)
-				.SetFieldValue(typeParameter, Database.Escape(true))
-				.WithTerm(SystemFields.ClassId, "=", classesIds[Keys.ClassWorkflow])
-				.ExecuteNonQuery();
-
 			// Устанавливаем новый класс Workflow
 			UpdateQueryBuilder.Create(workflowReference, Database)
 				.SetFieldValue<SystemFields>(SystemFields.ClassId, classesIds[Keys.ClassWorkflow], null)
 				.WithTerm(SystemFields.ClassId, "=", classesIds[Keys.ClassOldWorkflow])
+				.ExecuteNonQuery();
+
+			// Устанавливаем параметр Workflow
+			UpdateQueryBuilder.Create(workflowReference, Database)
+				.SetFieldValue(typeParameter, Database.Escape(true))
+				.WithTerm(SystemFields.ClassId, "=", classesIds[Keys.ClassWorkflow])
 				.ExecuteNonQuery();
 
 			var elementsList = groups.Find(Keys.ListElements);
@@ -292,7 +292,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				.SetFieldValue(SystemFields.ClassId, executorClassId)
 				.SetFieldValue(SystemFields.Deleted, version.Deleted ? 1 : 0)
 				.SetFieldValue(SystemFields.CreatorUserId, version.AuthorId)
-				.SetFieldValue(SystemFields.CreationDate, query.Escape(DateTime.Now))
+				.SetFieldValue(SystemFields.CreationDate, query.Escape(version.CreationDate.Correct()))
 				.SetFieldValue(SystemFields.EditorUserId, version.EditorId)
 				.SetFieldValue(SystemFields.EditDate, query.Escape(version.EditDate.Correct()));
 

@@ -109,14 +109,14 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			if( typeParameter == null )
 				throw new NullReferenceException( "typeParameter" );
 
-			// Rows already of the new workflow class get the type flag set before old-class rows
-			// are moved to that class, so only those rows are flagged.
-			UpdateQueryBuilder.Create( workflowReference, Database ).SetFieldValue( typeParameter, Database.Escape( true ) )
-				.WithTerm( SystemFields.VersionClassID, LogicalOperator.Equality.Sql(), classIds[Keys.ClassWorkflow] )
-				.ExecuteNonQuery( false );
-
 			UpdateQueryBuilder.Create( workflowReference, Database ).SetFieldValue( SystemFields.VersionClassID, classIds[Keys.ClassWorkflow] )
 				.WithTerm( SystemFields.VersionClassID, LogicalOperator.Equality.Sql(), classIds[Keys.ClassOldWorkflow] )
+				.ExecuteNonQuery( false );
+
+			// The type flag is set after old-class rows are moved to the new workflow class, so
+			// the migrated rows are flagged too.
+			UpdateQueryBuilder.Create( workflowReference, Database ).SetFieldValue( typeParameter, Database.Escape( true ) )
+				.WithTerm( SystemFields.VersionClassID, LogicalOperator.Equality.Sql(), classIds[Keys.ClassWorkflow] )
 				.ExecuteNonQuery( false );
 
 			ParameterGroup elementsList = groups.Find( Keys.ListElements );
@@ -331,8 +331,7 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 			updateQuery.SetFieldValue( SystemFields.VersionClassID, executorClassId );
 			updateQuery.SetFieldValue( SystemFields.VersionDeleted, version.Deleted ? 1 : 0 );
 			updateQuery.SetFieldValue( SystemFields.VersionAuthor, version.AuthorId );
-			// Creation time is the moment of conversion, not the task version's creation time.
-			updateQuery.SetFieldValue( SystemFields.VersionCreationTime, updateQuery.Escape( DateTime.Now ) );
+			updateQuery.SetFieldValue( SystemFields.VersionCreationTime, updateQuery.Escape( version.CreationDate.Correct( false ) ) );
 			updateQuery.SetFieldValue( SystemFields.VersionEditor, version.EditorId );
 			updateQuery.SetFieldValue( SystemFields.VersionEditTime, updateQuery.Escape( version.EditDate.Correct( false ) ) );
 			if( link.ExecutorId == 0 )
