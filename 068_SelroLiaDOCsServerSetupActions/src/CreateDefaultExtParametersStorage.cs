@@ -34,11 +34,11 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				return;
 			}
 
-            // Unlike the access-level action, this checks only the engine and not sequence
-            // support, so IDENTITY_INSERT is toggled on every MSSql database.
+            // Unlike the access-level action, this checks the table itself and not sequence
+            // support, so IDENTITY_INSERT is toggled on MSSql only where the table has an identity.
             if (db.DatabaseServer == DatabaseServerType.SqlServer )
 			{
-                new RawQuery(db, string.Format("SET IDENTITY_INSERT {0} ON", DatabaseObjects.SystemTables.ExtendedParametersStorages)).ExecuteNonQuery();
+                new RawQuery(db, string.Format("IF OBJECTPROPERTY(OBJECT_ID('{0}'), 'TableHasIdentity') = 1 SET IDENTITY_INSERT {0} ON", DatabaseObjects.SystemTables.ExtendedParametersStorages)).ExecuteNonQuery();
 			}
 
 			// Id 0 and the Guid from Consts.DefaultValuesStorageGuid are both fixed, so this
@@ -55,7 +55,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // one table per session.
             if (db.DatabaseServer == DatabaseServerType.SqlServer )
 			{
-				new RawQuery(db, string.Format("SET IDENTITY_INSERT {0} OFF", DatabaseObjects.SystemTables.ExtendedParametersStorages)).ExecuteNonQuery();
+				new RawQuery(db, string.Format("IF OBJECTPROPERTY(OBJECT_ID('{0}'), 'TableHasIdentity') = 1 SET IDENTITY_INSERT {0} OFF", DatabaseObjects.SystemTables.ExtendedParametersStorages)).ExecuteNonQuery();
 			}
 		}
 
