@@ -107,7 +107,7 @@ public class DeleteTempClassGroupsAction : SetupAction
 		
 		hierarchyQuery.AddTemporaryTableJoin("ClassTree", "ct", JoinType.LeftOuter).On.AddTerm("ct", "ID", "=", "c", Classes.PK);
 		// ReSharper disable once PossibleNullReferenceException
-		hierarchyQuery.AddOrder("c", Classes.Guid).AddOrder("ct", "Level");
+		hierarchyQuery.AddOrder("ct", "Level").AddOrder("c", Classes.Guid);
 
 		Dictionary<int, ClassGroups> classes = new Dictionary<int, ClassGroups>(500);
 		using (var reader = hierarchyQuery.ExecuteReader())
