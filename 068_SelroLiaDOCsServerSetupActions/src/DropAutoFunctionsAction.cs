@@ -51,12 +51,13 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         }
 
         /// <summary>
-        /// ESCAPE '!' makes the underscore literal: autofn_1 matches, autofnX1 does not.
+        /// ESCAPE '!' makes the underscore literal: autofn_1 matches, autofnX1 does not. Names come
+        /// with their schema, which the connection's search path need not hold.
         /// </summary>
         private static readonly string _getPostgreSqlAutoFunctionsQueryText = @"
-SELECT ROUTINE_NAME
+SELECT ROUTINE_SCHEMA || '.' || ROUTINE_NAME
 FROM INFORMATION_SCHEMA.ROUTINES
-  WHERE ROUTINE_CATALOG =         '{0}'
+  WHERE ROUTINE_SCHEMA =          '{0}'
   AND ROUTINE_TYPE = 'FUNCTION'
   AND ROUTINE_NAME LIKE 'autofn!_%' ESCAPE '!'
 ";
