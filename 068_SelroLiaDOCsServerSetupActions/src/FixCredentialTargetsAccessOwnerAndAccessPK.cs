@@ -323,7 +323,12 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             // table's distinct object ids.
             foreach( var tableName in credentialTargets.Where( x => x.IsSupportOwner ).Select( x => x.TableName ).Distinct() )
             {
-                IEnumerable<Int32> ids = credentialTargets.Where( x => x.TableName == tableName ).Select( x => x.ObjectId.Value ).Distinct();
+                IEnumerable<Int32> ids = credentialTargets.Where( x => x.TableName == tableName && x.ObjectId.HasValue ).Select( x => x.ObjectId.Value ).Distinct();
+
+                if( !ids.Any() )
+                {
+                    continue;
+                }
 
                 SelectQueryBuilder select = SelectQueryBuilder.Create( naming.GetTableName( tableName ), database )
                     .AddField( naming.GetFieldName( SystemFields.ID ) )
