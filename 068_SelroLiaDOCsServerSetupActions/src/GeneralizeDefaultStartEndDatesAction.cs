@@ -68,9 +68,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				TryReplaceValue(group, SystemFields.StartDate, startField, operation, valuesManager.DateTimeMinValue, GetBadDefaultStartDateValue2());
 				TryReplaceValue(group, SystemFields.EndDate, endField, operation, valuesManager.DateTimeMaxValue, GetBadDefaultEndDateValue1());
 				TryReplaceValue(group, SystemFields.EndDate, endField, operation, valuesManager.DateTimeMaxValue, GetBadDefaultEndDateValue2());
-				// This is the only replacement without error suppression, so a failure here stops
+				// This replacement also suppresses errors, so a failure here does not stop
 				// the action.
-				ReplaceValue(group, SystemFields.EndDate, endField, operation, valuesManager.DateTimeMaxValue, GetBadDefaultEndDateValue3());
+				TryReplaceValue(group, SystemFields.EndDate, endField, operation, valuesManager.DateTimeMaxValue, GetBadDefaultEndDateValue3());
 
 				// These extra MSSQL forms use style 21, while the getters use style 104 or a plain
 				// cast, so each textual spelling of the sentinel is matched separately.
