@@ -37,7 +37,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 
 			var serverVersion = Database.ServerVersionString;
 
-			if (!Database.Features.IsSupported_SequencesReset)
+			if (Database.Features.IsSupported_SequencesReset)
 			{
 				NLogHelper.Log.Info(string.Format(Texts.SequencesSupportedInThisDbVersion, DatabaseServer, serverVersion));
 				ResetSequences(Database);
