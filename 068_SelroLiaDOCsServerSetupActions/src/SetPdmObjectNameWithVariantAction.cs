@@ -45,6 +45,9 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 			var nameParameter = nomenclatureGroup.Parameters.Find(ImportPdmObjectAction.Fields.Name);
 			var variantNameParameter = nomenclatureGroup.Parameters.Find(ImportPdmObjectAction.Fields.VariantName);
 
+			if (nameParameter == null)
+				return;
+
 
 			var nameField = Field(nameParameter.FieldName);
 			var denotationObject = SysFunc.Concat(
