@@ -110,7 +110,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		/// конфигуратор.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false, Order = 16)]
-		[DefaultValue(false)]
+		[DefaultValue(true)]
 		[XmlAttribute("overrideUserDefinedAccesses")]
 		public virtual bool OverrideUserDefinedAccesses { get; set; } = true;
 	}
