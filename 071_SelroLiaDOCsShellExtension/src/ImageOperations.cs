@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 
 namespace SelroLia.DOCs.ShellExtension
 {
@@ -119,7 +120,16 @@ namespace SelroLia.DOCs.ShellExtension
 				}
 			}
 
-			return Icon.FromHandle(bitmap.GetHicon());
+			var hIcon = bitmap.GetHicon();
+			bitmap.Dispose();
+			Icon icon;
+			using (var tmpIcon = Icon.FromHandle(hIcon))
+				icon = (Icon)tmpIcon.Clone();
+			DestroyIcon(hIcon);
+			return icon;
 		}
+
+		[DllImport("user32.dll")]
+		private static extern bool DestroyIcon(IntPtr hIcon);
 	}
 }
