@@ -71,8 +71,8 @@ namespace SelroLia.DOCs.ShellExtension
 			UserName = username;
 			Password = password;
 
-			// With domain, user and password all empty no logon is attempted, and every later call
-			// turns into a no-op.
+			// With domain, user and password all empty no logon is attempted, and delegates later
+			// run under the current identity.
 			if (IsEmpty) return;
 			LogonUser();
 		}
@@ -96,7 +96,7 @@ namespace SelroLia.DOCs.ShellExtension
 		/// <param name="action">Делегат, что необходимо выполнить.</param>
 		public void RunImpersonated(Action action)
 		{
-			if (IsEmpty) return;
+			if (IsEmpty) { action(); return; }
 
 			CheckLogonStatus();
 			// The handle is not consumed here, so the same logon can be reused for many delegates
@@ -111,9 +111,9 @@ namespace SelroLia.DOCs.ShellExtension
 		/// <param name="func">Выполняемый делегат.</param>
 		public T RunImpersonated<T>(Func<T> func)
 		{
-			// With no credentials the delegate is not run at all and the caller gets default(T),
-			// not the delegate's result.
-			if (IsEmpty) return default(T);
+			// With no credentials the delegate runs under the current identity and the caller
+			// gets the delegate's result.
+			if (IsEmpty) return func();
 
 			CheckLogonStatus();
 			return WindowsIdentity.RunImpersonated(_handle, func);
