@@ -30,7 +30,7 @@ namespace SelroLia.DOCs.ShellExtension
 			if (toPath == null)
 				throw new ArgumentNullException("toPath");
 
-			var stringBuilder = new System.Text.StringBuilder(256);
+			var stringBuilder = new System.Text.StringBuilder(260);
 			// 0x10 marks a path as a directory. The call fails, and null is returned, when the two
 			// paths share no common root, as with different drives.
 			if (!PathRelativePathTo(stringBuilder, fromPath, fromPathIsDirectory ? 0x10 : 0, toPath, toPathIsDirectory ? 0x10 : 0))
