@@ -248,8 +248,8 @@ namespace SelroLia.DOCs.ShellExtension
 		public static Icon ExtractSmallIconForDirectory()
 		{
 			var shinfo = new SHFILEINFO();
-			if (SHGetFileInfo(null, FileAttribute.FILE_ATTRIBUTE_DIRECTORY, ref shinfo, (uint) Marshal.SizeOf(shinfo),
-							  SHGFI.SHGFI_ICON | SHGFI.SHGFI_SMALLICON) ==
+			if (SHGetFileInfo("folder", FileAttribute.FILE_ATTRIBUTE_DIRECTORY, ref shinfo, (uint) Marshal.SizeOf(shinfo),
+							  SHGFI.SHGFI_ICON | SHGFI.SHGFI_SMALLICON | SHGFI.SHGFI_USEFILEATTRIBUTES) ==
 				IntPtr.Zero)
 				return null;
 
@@ -265,8 +265,8 @@ namespace SelroLia.DOCs.ShellExtension
 		public static Icon ExtractLargeIconForDirectory()
 		{
 			var shinfo = new SHFILEINFO();
-			if (SHGetFileInfo(null, FileAttribute.FILE_ATTRIBUTE_DIRECTORY, ref shinfo, (uint) Marshal.SizeOf(shinfo),
-							  SHGFI.SHGFI_ICON) ==
+			if (SHGetFileInfo("folder", FileAttribute.FILE_ATTRIBUTE_DIRECTORY, ref shinfo, (uint) Marshal.SizeOf(shinfo),
+							  SHGFI.SHGFI_ICON | SHGFI.SHGFI_USEFILEATTRIBUTES) ==
 				IntPtr.Zero)
 				return null;
 			
