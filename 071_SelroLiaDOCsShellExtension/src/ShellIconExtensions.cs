@@ -99,11 +99,11 @@ namespace SelroLia.DOCs.ShellExtension
 		public static Icon ExtractSmallIconForDirectory()
 		{
 			var shFileInfo = new SHFILEINFO();
-			const SHGFI flags = SHGFI.Icon | SHGFI.SmallIcon;
+			const SHGFI flags = SHGFI.Icon | SHGFI.SmallIcon | SHGFI.UserFileAttributes;
 			var cbFileInfo = (uint) Marshal.SizeOf(shFileInfo);
-			// A null path with the Directory attribute asks for the generic folder icon rather
-			// than a specific folder's.
-			const string pszPath = null;
+			// Any name with the Directory attribute and UserFileAttributes asks for the generic
+			// folder icon rather than a specific folder's; a null path makes the call fail.
+			const string pszPath = "folder";
 			const FileAttribute dwFileAttributes = FileAttribute.Directory;
 
 			if (ShellFileExtension.SHGetFileInfo(pszPath, dwFileAttributes, ref shFileInfo, cbFileInfo, flags) == IntPtr.Zero)
@@ -128,9 +128,9 @@ namespace SelroLia.DOCs.ShellExtension
 		public static Icon ExtractLargeIconForDirectory()
 		{
 			var shFileInfo = new SHFILEINFO();
-			const SHGFI flags = SHGFI.Icon;
+			const SHGFI flags = SHGFI.Icon | SHGFI.UserFileAttributes;
 			var cbFileInfo = (uint) Marshal.SizeOf(shFileInfo);
-			const string pszPath = null;
+			const string pszPath = "folder";
 			const FileAttribute dwFileAttributes = FileAttribute.Directory;
 
 			if (ShellFileExtension.SHGetFileInfo(pszPath, dwFileAttributes, ref shFileInfo, cbFileInfo, flags) == IntPtr.Zero)
