@@ -148,7 +148,7 @@ namespace SelroLia.DOCs.SqlMapper.CSV
                 { DataTypes.Int,       ((fieldName, errors) => new CsvReadActionNullableInt32(fieldName, errors),    (fieldName, errors, capacity) => new CsvReadActionNullableInt32(fieldName, errors, capacity)) },
                 { DataTypes.Long,      ((fieldName, errors) => new CsvReadActionNullableInt64(fieldName, errors),    (fieldName, errors, capacity) => new CsvReadActionNullableInt64(fieldName, errors, capacity)) },
                 { DataTypes.Float,     ((fieldName, errors) => new CsvReadActionNullableSingle(fieldName, errors),   (fieldName, errors, capacity) => new CsvReadActionNullableSingle(fieldName, errors, capacity)) },
-                { DataTypes.Double,    ((fieldName, errors) => new CsvReadActionDouble(fieldName, errors),           (fieldName, errors, capacity) => new CsvReadActionDouble(fieldName, errors, capacity)) },
+                { DataTypes.Double,    ((fieldName, errors) => new CsvReadActionNullableDouble(fieldName, errors),   (fieldName, errors, capacity) => new CsvReadActionNullableDouble(fieldName, errors, capacity)) },
                 { DataTypes.Decimal,   ((fieldName, errors) => new CsvReadActionNullableDecimal(fieldName, errors),  (fieldName, errors, capacity) => new CsvReadActionNullableDecimal(fieldName, errors, capacity)) },
                 { DataTypes.String,    ((fieldName, errors) => new CsvReadActionNullableString(fieldName, errors),   (fieldName, errors, capacity) => new CsvReadActionNullableString(fieldName, errors, capacity)) },
                 { DataTypes.DateTime,  ((fieldName, errors) => new CsvReadActionNullableDateTime(fieldName, errors), (fieldName, errors, capacity) => new CsvReadActionNullableDateTime(fieldName, errors, capacity)) },
