@@ -434,8 +434,8 @@ namespace SelroLia.DOCs.SqlMapper.Databases
 			CommandBehavior behavior = CommandBehavior.Default)
 		{
 			var log = Options.CreateLog(description);
-			// The context and timeout are passed to the executor exactly as given.
-			return Executor.ExecuteReader(sql, context, timeout, log, behavior);
+			// The context is prepared and the timeout chosen by Options before reaching the executor.
+			return Executor.ExecuteReader(sql, Options.PrepareContext(context), Options.GetQueryTimeout(timeout), log, behavior);
 		}
 
 		public Task<DbDataReader> GetReaderAsync(
@@ -447,7 +447,7 @@ namespace SelroLia.DOCs.SqlMapper.Databases
 			CancellationToken token = default)
 		{
 			var log = Options.CreateLog(description);
-			return Executor.ExecuteReaderAsync(sql, context, timeout, log, token, behavior);
+			return Executor.ExecuteReaderAsync(sql, Options.PrepareContext(context), Options.GetQueryTimeout(timeout), log, token, behavior);
 		}
 
 		#endregion
