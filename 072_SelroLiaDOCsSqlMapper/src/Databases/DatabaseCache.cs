@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Concurrent;
 using SelroLia.DOCs.SqlMapper.Internal;
 
@@ -20,7 +21,12 @@ namespace SelroLia.DOCs.SqlMapper.Databases
 
 		public static void Clear(string connectionString)
 		{
-			_cache.TryRemove(connectionString, out _);
+			var prefix = connectionString + "^";
+			foreach (var key in _cache.Keys)
+			{
+				if (key.StartsWith(prefix, StringComparison.Ordinal))
+					_cache.TryRemove(key, out _);
+			}
 		}
 
 		public static void Clear()
