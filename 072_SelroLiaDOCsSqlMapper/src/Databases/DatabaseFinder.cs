@@ -37,10 +37,10 @@ namespace SelroLia.DOCs.SqlMapper.Databases
 			DbConnection connection, HashSet<string> systemDatabases, string collectionName = "Databases"
 		)
 		{
-			// An open failure is rethrown with the connection string in the message and the
+			// An open failure is rethrown with the data source in the message and the
 			// original error as the inner exception.
 			try { connection.Open(); }
-			catch (Exception ex) { throw new InvalidOperationException("Connection string: " + connection.ConnectionString, ex); }
+			catch (Exception ex) { throw new InvalidOperationException("Could not open connection to data source: " + connection.DataSource, ex); }
 			var table = connection.GetSchema(collectionName);
 
 			var list = new List<string>();
@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.SqlMapper.Databases
 
 			// The connection is opened here but never closed, so the caller owns and disposes it.
 			try { connection.Open(); }
-			catch (Exception ex) { throw new InvalidOperationException("Connection string: " + connection.ConnectionString, ex); }
+			catch (Exception ex) { throw new InvalidOperationException("Could not open connection to data source: " + connection.DataSource, ex); }
 			var query = GetSchemaNamesQuery();
 
 			using (var command = connection.CreateCommand())
