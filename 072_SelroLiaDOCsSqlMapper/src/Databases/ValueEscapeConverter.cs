@@ -36,8 +36,8 @@ namespace SelroLia.DOCs.SqlMapper.Databases
 
 		public virtual string Escape(short value)
 		{
-			// Only negatives are checked; positive shorts up to 32767 exceed the cache size.
-			if (value < 0)
+			// Outside 0..2047 the value is formatted directly, since positive shorts up to 32767 exceed the cache size.
+			if (value < 0 || value >= MaxCachedIntValues)
 				return value.ToString(InvariantNumberFormat);
 
 			return IntToStringCache[value];
