@@ -52,8 +52,8 @@ namespace SelroLia.DOCs.SqlMapper.ORM
             DynamicDataSet ds = new DynamicDataSet("RESULT");
             int resultNumber = 0;
             bool read = true;
-            // When a result set ends, read is false, so NextResult moves on but the inner loop
-            // never runs again; later result sets add no tables.
+            // When a result set ends, read is false until NextResult finds another result set,
+            // which sets it again so that set adds its own tables.
             do
             {
                 // With a page size, one result set is split over several tables of at most
@@ -74,7 +74,7 @@ namespace SelroLia.DOCs.SqlMapper.ORM
                     postAction?.Run(table);
                 }
             }
-            while (multipleResult && reader.NextResult());
+            while (multipleResult && (read = reader.NextResult()));
 
             log?.Finish(null);
 
@@ -243,7 +243,7 @@ namespace SelroLia.DOCs.SqlMapper.ORM
                     postAction?.Run(table);
                 }
             }
-            while (multipleResult && reader.NextResult());
+            while (multipleResult && (read = reader.NextResult()));
 
             log?.Finish(null);
 
@@ -300,7 +300,7 @@ namespace SelroLia.DOCs.SqlMapper.ORM
                     postAction?.Run(table);
                 }
             }
-            while (multipleResult && reader.NextResult());
+            while (multipleResult && (read = reader.NextResult()));
 
             log?.Finish(null);
 
@@ -362,12 +362,12 @@ namespace SelroLia.DOCs.SqlMapper.ORM
                     }
 
                     // Leaves the page loop once the limit is met; NextResult can still run, but
-                    // read is false so no more rows are taken.
+                    // the used-up count keeps any more rows from being taken.
                     if (!readAll && readCount <= 0)
                         break;
                 }
             }
-            while (multipleResult && reader.NextResult());
+            while (multipleResult && (read = reader.NextResult()));
 
             log?.Finish(null);
 
