@@ -124,7 +124,7 @@ namespace SelroLia.DOCs.SqlMapper.Providers.OleDb
 			{
 				// Text and dbf drivers take a folder as the data source, so only the directory of
 				// the file path is kept.
-				if (parameters.FileExtension == "dbf")
+				if (parameters.FileExtension == "dbf" || parameters.FileExtension == "csv" || parameters.FileExtension == "txt")
 				{
 					dataSource = Path.GetDirectoryName(dataSource);
 				}
@@ -270,14 +270,14 @@ namespace SelroLia.DOCs.SqlMapper.Providers.OleDb
 
 						// Correct using the delimiter other than comma ",", for example, dot, semicolon, tab or whitespace.
 
-						if (line.Contains(','))
+						if (line.Contains(',') || line.Contains('"'))
 						{
 							string[] rawFields = line.Split(new string[] { parameters.Delimiter }, StringSplitOptions.None);
 							StringBuilder fields = CacheStringBuilder.GetBuilder();
 
 							string field = rawFields[0];
 
-							if (field.IndexOf(',') > -1)
+							if (field.IndexOf(',') > -1 || field.IndexOf('"') > -1)
 							{
 								fields.Append('"').Append(field).Append('"');
 							}
@@ -291,7 +291,7 @@ namespace SelroLia.DOCs.SqlMapper.Providers.OleDb
 								fields.Append(',');
 								field = rawFields[i];
 
-								if (field.IndexOf(',') > -1)
+								if (field.IndexOf(',') > -1 || field.IndexOf('"') > -1)
 								{
 									fields.Append('"').Append(field).Append('"');
 								}
