@@ -51,8 +51,8 @@ namespace SelroLia.DOCs.SqlMapper.Providers.OleDb.Queries
                 }
             }
 
-            // Other file types get a null Task here rather than a completed task holding null.
-            return null;
+            // Other file types get a completed task holding null, meaning no size is known.
+            return Task.FromResult<long?>(null);
         }
     }
 }
