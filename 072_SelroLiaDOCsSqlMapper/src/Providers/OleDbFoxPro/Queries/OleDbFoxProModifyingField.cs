@@ -18,15 +18,15 @@ namespace SelroLia.DOCs.SqlMapper.Providers.OleDbFoxPro.Queries
         }
 
         /// <summary>
-        /// FoxPro column definition; every column is written as NOT NULL.
+        /// FoxPro column definition; the column is written as NULL or NOT NULL according to Nullable.
         /// </summary>
         internal override void BuildSql(StringBuilder builder)
         {
             OleDbType dbType = OleDbDataTypesConverter.Instance.GetDbType(Type);
             builder.Append(Name).Append(' ').Append(OleDbDataTypesConverter.Instance.GetDbTypeName(dbType));
             OleDbDataTypesConverter.Instance.AppendTypeOptions(builder, dbType, Size, Precision);
-            // Appended whatever Nullable says, so a nullable column still becomes NOT NULL.
-            builder.Append(" NOT NULL");
+            // Nullability is stated explicitly, so it does not depend on the FoxPro default.
+            builder.Append(Nullable ? " NULL" : " NOT NULL");
         }
     }
 }
