@@ -87,6 +87,10 @@ namespace SelroLia.DOCs.SqlMapper.Providers.Oracle
 							$"Min Pool Size={parameters.MinPoolSize};Max Pool Size={parameters.MaxPoolSize};Incr Pool Size=5;Decr Pool Size=2;" +
 							$"Connection Lifetime=0;Connection Timeout=600;";
 					}
+					else
+					{
+						connectionString += "Pooling=false;";
+					}
 
 					return connectionString;
 				}
@@ -97,8 +101,14 @@ namespace SelroLia.DOCs.SqlMapper.Providers.Oracle
 				DataSource = parameters.ServerName,
 				UserID = parameters.UserName,
 				Password = parameters.Password,
-				ValidateConnection = true
+				ValidateConnection = true,
+				Pooling = parameters.UsePooling
 			};
+			if (parameters.UsePooling)
+			{
+				builder.MinPoolSize = parameters.MinPoolSize;
+				builder.MaxPoolSize = parameters.MaxPoolSize;
+			}
 
 			return builder.ConnectionString;
 		}
