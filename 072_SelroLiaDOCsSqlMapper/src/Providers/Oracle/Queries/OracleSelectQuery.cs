@@ -22,19 +22,19 @@ namespace SelroLia.DOCs.SqlMapper.Providers.Oracle.Queries
             // ROWNUM is assigned before ORDER BY, so ordered paging is wrapped in ROW_NUMBER()
             // over a subquery instead of filtering ROWNUM directly.
             bool hasOffsetOrLimit = Top > 0 || Offset > 0;
-            bool emulateOffsetOrLimit = hasOffsetOrLimit && _orderFields.Count > 0;
+            bool emulateOffsetOrLimit = hasOffsetOrLimit && (_orderFields.Count > 0 || Offset > 0);
             SelectMode mode = Mode;
             var columns = _fields;
 
             TermBlock addTermsBlock = null;
-            // Without ordering, paging is added as a raw ROWNUM condition in the WHERE block.
+            // Without ordering or offset, the limit is added as a raw ROWNUM condition in the WHERE block.
             if (Where.Count > 0 || hasOffsetOrLimit && _orderFields.Count == 0)
             {
                 // An existence check needs only one row, so the limit is forced to 1.
                 int realTop = Mode == SelectMode.CheckExistence ? 1 : Top;
                 if (realTop > 0 || Offset > 0)
                 {
-                    if (_orderFields.Count == 0)
+                    if (_orderFields.Count == 0 && !emulateOffsetOrLimit)
                     {
                         var rowNumSqlBuilder = new StringBuilder();
                         GetOracleRownumTerms(rowNumSqlBuilder, "ROWNUM", realTop);
@@ -88,7 +88,7 @@ namespace SelroLia.DOCs.SqlMapper.Providers.Oracle.Queries
                 columns = new List<QueryField>(1 + tempColumns.Count);
                 columns.AddRange(tempColumns);
                 // Adds the row number column that the outer WHERE filters on.
-                columns.Add(new RawField("ROW_NUMBER() OVER (ORDER BY " + string.Join(", ", _orderFields) + ")", "S_ROWNUMBER"));
+                columns.Add(new RawField("ROW_NUMBER() OVER (ORDER BY " + (_orderFields.Count > 0 ? string.Join(", ", _orderFields) : "NULL") + ")", "S_ROWNUMBER"));
             }
 
             BuildFromBlock(
