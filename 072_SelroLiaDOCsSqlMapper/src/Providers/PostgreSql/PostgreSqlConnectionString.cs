@@ -127,10 +127,10 @@ namespace SelroLia.DOCs.SqlMapper.Providers.PostgreSql
 			}
 
 			builder.Pooling = parameters.UsePooling;
-			// Zero or negative pool sizes fall back to 100, so a default-initialised value never
-			// yields an empty pool.
-			builder.MinPoolSize = parameters.MinPoolSize <= 0 ? _poolSize : parameters.MinPoolSize;
+			// Zero or negative pool sizes fall back to 100, the minimum no higher than the maximum,
+			// so a default-initialised value never yields an empty pool.
 			builder.MaxPoolSize = parameters.MaxPoolSize <= 0 ? _poolSize : parameters.MaxPoolSize;
+			builder.MinPoolSize = parameters.MinPoolSize <= 0 ? Math.Min(_poolSize, builder.MaxPoolSize) : parameters.MinPoolSize;
 			builder.Encoding = _encoding;
 			builder.ClientEncoding = _encoding;
 			// Для полноценной работы запросов с пулом соединений ошибку ниже

@@ -71,7 +71,8 @@ namespace SelroLia.DOCs.SqlMapper.Providers.SqlServer
             return result;
         }
         /// <summary>
-        /// Unset or non-positive pool sizes become 100, so min and max can both end up at 100.
+        /// Unset or non-positive pool sizes become 100, an unset minimum no higher than the maximum,
+        /// so min and max can both end up at 100.
         /// </summary>
         public static string Build(ConnectionParameters parameters)
         {
@@ -81,8 +82,8 @@ namespace SelroLia.DOCs.SqlMapper.Providers.SqlServer
 
             sqlBuilder.DataSource             = parameters.ServerName;
             sqlBuilder.Pooling                = parameters.UsePooling;
-            sqlBuilder.MinPoolSize            = parameters.MinPoolSize <= 0 ? _poolSize : parameters.MinPoolSize;
             sqlBuilder.MaxPoolSize            = parameters.MaxPoolSize <= 0 ? _poolSize : parameters.MaxPoolSize;
+            sqlBuilder.MinPoolSize            = parameters.MinPoolSize <= 0 ? System.Math.Min(_poolSize, sqlBuilder.MaxPoolSize) : parameters.MinPoolSize;
             sqlBuilder.LoadBalanceTimeout     = 600;
             sqlBuilder.AsynchronousProcessing = true;
             sqlBuilder.ConnectRetryCount      = 3;
