@@ -43,8 +43,8 @@ SELECT
   m.tbl_name AS ""TableName"",
   il.name AS ""IndexName"",
   TRUE AS ""Enabled"",
-  il.origin = 'pk' AS ""Unique"",
-  il.[unique] AS ""Clustered""
+  il.[unique] AS ""Unique"",
+  il.origin = 'pk' AS ""Clustered""
 FROM sqlite_master AS m,
   pragma_index_list(m.name) AS il
 WHERE
