@@ -31,7 +31,7 @@ LEFT OUTER JOIN sys.schemas s
 WHERE i.object_id = object_id('")
                 .Append(TableName)
                 .Append(@"') 
-GROUP BY t.name, s.name, p.rows");
+GROUP BY t.name, s.name");
         }
     }
 }
