@@ -53,6 +53,21 @@ namespace SelroLia.DOCs.Tests.Part056
             Assert.Equal(TimeSpan.FromHours(5), project.Duration);
         }
 
+        // A start-to-finish link with no delay: the slave finishes when its master starts, so the
+        // works run one after the other (2 + 3 hours).
+        [Fact]
+        public void StartToEndLinkEndsTheSlaveWhenItsMasterStarts()
+        {
+            var first = NewWork("First", 3, new Resource("Lathe", 1, 1, Guid.NewGuid(), Calendar.AlwaysWork));
+            var second = NewWork("Second", 2, new Resource("Mill", 1, 1, Guid.NewGuid(), Calendar.AlwaysWork));
+            new WorkLink(WorkLinkType.StartToEnd, first, second, TimeSpan.Zero, Guid.NewGuid()).AddToWorks();
+
+            var project = Optimize(first, second);
+
+            Assert.Equal(first.StartTime, second.EndTime);
+            Assert.Equal(TimeSpan.FromHours(5), project.Duration);
+        }
+
         private static Project Optimize(params Work[] works)
         {
             var project = new Project(1, "Plan", works.ToList(), Guid.NewGuid(), Calendar.AlwaysWork);
