@@ -42,6 +42,14 @@ namespace SelroLia.DOCs.Tests.Part056
         }
 
         [Fact]
+        public void TaskStartStepsBackOverStepsWithoutWorkingTime()
+        {
+            // Back from Wednesday over the weekend to Friday, the start whose three steps
+            // TaskEndSkipsStepsWithoutWorkingTime ends on Wednesday.
+            Assert.Equal(Friday, PlanInStepWorktimeCalculator.CalcTaskStartTime(Calendar, new DateTime(2026, 12, 16), 3, null));
+        }
+
+        [Fact]
         public void DurationCountsWorkingStepsOnly()
         {
             // Friday to Tuesday evening: the weekend's steps hold no working time.
