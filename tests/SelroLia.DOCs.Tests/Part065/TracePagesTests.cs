@@ -56,5 +56,20 @@ namespace SelroLia.DOCs.Tests.Part065
                 Assert.Equal("r3", trace[2].RequestName);
             }
         }
+
+        // A request of a binary trace keeps its query count when it is opened again.
+        [Fact]
+        public void BinaryRequestKeepsItsQueryCount()
+        {
+            var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            using (var stream = new MemoryStream())
+            {
+                formatter.Serialize(stream, Request("r1"));
+                stream.Position = 0;
+                var opened = (ServerRequestInfo)formatter.Deserialize(stream);
+
+                Assert.Equal(1, opened.QueryCount);
+            }
+        }
     }
 }
