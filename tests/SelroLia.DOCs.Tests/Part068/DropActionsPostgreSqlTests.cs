@@ -47,6 +47,19 @@ namespace SelroLia.DOCs.Tests.Part068
             });
         }
 
+        [Fact]
+        public void AutoFunctionsOfTheSchemaAreDropped()
+        {
+            WithDatabase(name =>
+            {
+                Execute(name, "CREATE FUNCTION autofn_1() RETURNS int AS 'SELECT 1' LANGUAGE sql");
+
+                Run(new DropAutoFunctionsAction(), name);
+
+                Assert.Equal(0L, Scalar(name, "SELECT count(*) FROM information_schema.routines WHERE routine_name = 'autofn_1'"));
+            });
+        }
+
         private static void Run(DatabaseAction action, string name)
         {
             action.OpenConnection(DatabaseServerType.PostgreSql, "127.0.0.1", name, "postgres", "postgres", 5432);
