@@ -82,11 +82,7 @@ internal sealed class ResourceUsedResourceRelationStorageShared
         {
             // A later different resource replaces the one recorded for a usage id.
             if (_resourceUsedMap.TryGetValue(ruId, out var oldResId) && oldResId != resId)
-            {
-                var oldRus = _resourceToRuMap.GetDictValueOrDefault(oldResId);
-                oldRus?.Remove(ruId);
-                if (oldRus != null && oldRus.Count == 0) _resourceToRuMap.Remove(oldResId);
-            }
+                DeleteRuInternal(ruId, resourceManagerId);
 
             _resourceUsedMap[ruId] = resId;
             _resourceToRuMap.GetOrAdd(resId, () => new HashSet<int>()).Add(ruId);
