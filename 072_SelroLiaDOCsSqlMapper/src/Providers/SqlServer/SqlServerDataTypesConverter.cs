@@ -19,7 +19,7 @@ namespace SelroLia.DOCs.SqlMapper.Providers.SqlServer
         {
             // Type names are the lowercase enum names, so lookup from a name back to a type
             // ignores case.
-            this._typeNames = AdvancedEnumsExtensions.EnumHelper<SqlDbType>.AllValues.ToDictionary(v => v, v => v.EnumToString().ToLower());
+            this._typeNames = AdvancedEnumsExtensions.EnumHelper<SqlDbType>.AllValues.ToDictionary(v => v, v => v.EnumToString().ToLowerInvariant());
             this._nameTypes = this._typeNames.ToDictionary(p => p.Value, p => p.Key, StringComparer.InvariantCultureIgnoreCase);
 
             // Used when writing a column: each neutral type has one SQL type, and strings always
@@ -143,10 +143,11 @@ namespace SelroLia.DOCs.SqlMapper.Providers.SqlServer
         private void AppendTypeOptions_Text(StringBuilder builder, SqlDbType type, Int32 size, Int32 precision)
         {
             var maxSize = this.GetMaxSize(type);
+            var lengthLimit = type == SqlDbType.VarBinary ? 8000 : 4000;
 
             // Zero, negative, or at-or-above-limit sizes become (MAX). Example: nvarchar 200 gives
             // " (200)", and 1073741823 gives " (MAX)".
-            if (size > 0 && size < maxSize)
+            if (size > 0 && size < maxSize && size <= lengthLimit)
             {
                 builder.Append(" (")
                     .Append(size)
