@@ -38,7 +38,7 @@ namespace SelroLia.DOCs.SqlMapper.Providers.OleDb
 
         public override string Escape(TimeSpan value)
         {
-            return value.ToString();
+            return "'" + value.ToString() + "'";
         }
 
         public override string Escape(Guid value)

@@ -31,7 +31,7 @@ namespace SelroLia.DOCs.SqlMapper.Providers.SqlServer
 
             // Style 121 reads the yyyy-mm-dd hh:mi:ss.mmm text that the formats below produce.
             return value.Kind == DateTimeKind.Utc ?
-                string.Format("CONVERT(datetime2, '{0:yyyy-MM-dd HH:mm:ss.fff tt zzz}', 121)", value.ToLocalTime()) :
+                string.Format("CONVERT(datetime2, '{0:yyyy-MM-dd HH:mm:ss.fff}', 121)", value.ToLocalTime()) :
                 string.Format("CONVERT(datetime2, '{0:yyyy-MM-dd HH:mm:ss.fff}', 121)", value);
         }
 
@@ -45,13 +45,13 @@ namespace SelroLia.DOCs.SqlMapper.Providers.SqlServer
         public override string EscapeTime(DateTime value)
         {
             return value.Kind == DateTimeKind.Utc ?
-                string.Format("'{0:HH:mm:ss.fff tt zzz}'", value.ToLocalTime()) :
+                string.Format("'{0:HH:mm:ss.fff}'", value.ToLocalTime()) :
                 string.Format("'{0:HH:mm:ss.fff}'", value);
         }
 
         public override string Escape(TimeSpan value)
         {
-            return value.ToString();
+            return string.Format("'{0}'", value);
         }
 
         public override string Escape(Guid value)
