@@ -105,7 +105,7 @@ namespace SelroLia.DOCs.SqlMapper.Queries
         {
             DateTime? value = _getValue(_objects[rowIndex]);
 
-            return value is null ? database.Escaping.EscapeNullWithType(DataTypes.DateTime) : database.Escaping.EscapeTime(value.Value);
+            return value is null ? database.Escaping.EscapeNullWithType(DataTypes.Time) : database.Escaping.EscapeTime(value.Value);
         }
 
         internal override DateTime? GetValue(int rowIndex) => _getValue(_objects[rowIndex]);
