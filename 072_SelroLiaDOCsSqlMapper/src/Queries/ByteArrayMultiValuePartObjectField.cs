@@ -609,7 +609,7 @@ namespace SelroLia.DOCs.SqlMapper.Queries
 		{
 			DateTime? value = _getValue(_objects[rowIndex + _offset]);
 			if (value is null)
-				return database.Escaping.EscapeNullWithType(DataTypes.DateTime);
+				return database.Escaping.EscapeNullWithType(DataTypes.Time);
 			return database.Escaping.EscapeTime(value.Value);
 		}
 

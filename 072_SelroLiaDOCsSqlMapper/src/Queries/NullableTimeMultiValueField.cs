@@ -51,11 +51,11 @@ namespace SelroLia.DOCs.SqlMapper.Queries
             => _values[rowIndex] is DateTime value ? database.Escaping.EscapeTime(value) : "NULL";
 
         /// <summary>
-        /// A null row is escaped with DataTypes.DateTime, not with the DataTypes.Time that Type
+        /// A null row is escaped with DataTypes.Time, the same type that Type
         /// reports.
         /// </summary>
         internal override string GetEscapedStringWithType(Database database, int rowIndex)
-            => _values[rowIndex] is DateTime value ? database.Escaping.EscapeTime(value) : database.Escaping.EscapeNullWithType(DataTypes.DateTime);
+            => _values[rowIndex] is DateTime value ? database.Escaping.EscapeTime(value) : database.Escaping.EscapeNullWithType(DataTypes.Time);
 
         internal override DateTime? GetValue(int rowIndex)
             => _values[rowIndex];
