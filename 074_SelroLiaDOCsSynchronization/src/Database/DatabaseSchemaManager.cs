@@ -37,13 +37,20 @@ namespace SelroLia.DOCs.Synchronization.Database
 				throw new ArgumentNullException(nameof(connection));
 			}
 
+			return GetSchemaCoreAsync(connection, connectionString, token);
+		}
+
+		private static async ValueTask<DatabaseInfo> GetSchemaCoreAsync(
+			ServerConnection connection,
+			String connectionString,
+			CancellationToken token)
+		{
 			var parameters = connection.ConnectionParameters;
 
-			// The adapter is disposed as soon as this method returns, which may happen before the
-			// returned ValueTask has finished.
+			// The adapter is disposed only after the schema query has finished.
 			using (var adapter = DatabaseAdapter.Create(parameters.Communication, parameters.DataSerializer, connectionString, false, true, null))
 			{
-				return adapter.GetSchemaAsync(token);
+				return await adapter.GetSchemaAsync(token).ConfigureAwait(false);
 			}
 		}
 	}
