@@ -219,7 +219,11 @@ namespace SelroLia.DOCs.Synchronization.SyncData.Database
 			}
 
 			// A null from FillConnectionString (a cancelled dialog, no callback, or server side)
-			// reaches Create unchanged and is cached.
+			// gives null and nothing is cached.
+			if (connectionString == null)
+			{
+				return null;
+			}
 			return _connectionParameters = DatabaseConnectionParameters.Create(connectionString);
 		}
 
