@@ -21,6 +21,7 @@ internal sealed class DatabaseWriteDataContainer : DatabaseDataContainer
 	/// loaded once per apply cycle; emptied after every apply.
 	/// </summary>
 	private readonly Dictionary<int, DatabaseReferenceData> _dataMap = [];
+	private readonly HashSet<SyncDataBaseObject> _relationsWritten = [];
 	private readonly DatabaseWriter _writer;
 
 	public DatabaseWriteDataContainer(SyncDataProvider dataProvider, DatabaseAdapter database)
@@ -257,6 +258,8 @@ internal sealed class DatabaseWriteDataContainer : DatabaseDataContainer
 
 	private async ValueTask WriteRelationsAsync(SyncDataBaseObject dataObject, DatabaseObject? databaseObject)
 	{
+		if (!_relationsWritten.Add(dataObject))
+			return;
 		var tableRelations = dataObject.DataReferenceGroup.GetInternalDataRelations();
 
 		// Without internal relations or an Id parameter there is nothing to link, so nothing is
@@ -323,8 +326,8 @@ internal sealed class DatabaseWriteDataContainer : DatabaseDataContainer
 
 				databaseObject.AddRelationObject(relationId, relationDatabaseObject);
 
-				// Recurses through nested relations; a relation cycle between objects would
-				// recurse without end.
+				// Recurses through nested relations; each object's relations are written only once
+				// per cycle.
 				await WriteRelationsAsync(dataRelationObject, relationDatabaseObject).ConfigureAwait(false);
 			}
 		}
@@ -338,6 +341,7 @@ internal sealed class DatabaseWriteDataContainer : DatabaseDataContainer
 		// cycle reloads tables.
 		await _writer.SetResultAsync(DataSet, DataProvider.Settings.WritePacketSize, true).ConfigureAwait(false);
 		_dataMap.Clear();
+		_relationsWritten.Clear();
 	}
 
 	public override async ValueTask ApplyStructureAsync()
