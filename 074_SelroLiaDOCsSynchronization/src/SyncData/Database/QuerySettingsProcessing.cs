@@ -92,9 +92,7 @@ namespace SelroLia.DOCs.Synchronization.SyncData.Database
                 var linkSettingsData = new LoadSettingsData( dataHierarchyInfo );
                 var (linkSettings, linkStructure) = await BuildAsync( linkSettingsData ).ConfigureAwait( false );
 
-                await BuildRelationAsync( linkSettingsData, settings, structure, linkSettings, linkStructure ).ConfigureAwait( false );
-                settings = linkSettings;
-                structure = linkStructure;
+                (settings, structure) = await BuildRelationAsync( linkSettingsData, settings, structure, linkSettings, linkStructure ).ConfigureAwait( false );
             }
 
             foreach( var relation in dataHierarchyInfo.GetAvailableDataRelations() )
