@@ -272,10 +272,10 @@ namespace SelroLia.DOCs.Synchronization.SyncData.Database
 		{
 			LoadSettingsData settingsData = new LoadSettingsData(dataReferenceInfo);
 			DatabaseInfo databaseInfo = await settingsData.DatabaseConnection.GetSchemaAsync(dataReferenceInfo.DataProvider.Token).ConfigureAwait(false);
-			// The same set instance backs both AllColumnNames and QueryColumnNames, so removing
-			// the row-number column below also removes it from AllColumnNames.
+			// AllColumnNames keeps its own copy of the set, so removing the row-number column
+			// below affects only QueryColumnNames.
 			HashSet<string> allColumnNames = GetColumnNames(dataReferenceInfo);
-			settingsData.AllColumnNames = allColumnNames;
+			settingsData.AllColumnNames = new HashSet<string>(allColumnNames);
 			QueryOptions queryOption = settingsData.Request.GetOrAddDefaultQueryOption(settingsData.TableName);
 			if (DatabaseAdapterHelper.IsDbfDatabase(databaseInfo))
 			{
