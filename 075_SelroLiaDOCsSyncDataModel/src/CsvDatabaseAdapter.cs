@@ -302,9 +302,9 @@ namespace SelroLia.DOCs.SyncData.Model
 			if (option?.Where?.Terms.IsNullOrEmpty() ?? true)
 			{
 				ConnectionParameters server = DatabaseParameters;
-				// Counts lines in ServerName itself, so this path assumes ServerName is a file
-				// rather than a folder.
-				var linesCount = FileHelper.GetLineCount(server.ServerName);
+				// Counts lines in the requested table's file, which is ServerName itself or a file
+				// inside the ServerName folder.
+				var linesCount = FileHelper.GetLineCount(GetTableFilePath(server.ServerName, table));
 				if (server.ColumnNamesInFirstRow && linesCount > 0)
 				{
 					linesCount--;
@@ -315,6 +315,22 @@ namespace SelroLia.DOCs.SyncData.Model
 			{
 				return await _databaseConnection.ExecuteSelectScalarQueryAsync(table, option, idColumnName, timeout, token).ConfigureAwait(false);
 			}
+		}
+
+		private static String GetTableFilePath (String serverName, TableInfo table)
+		{
+			if (Directory.Exists(serverName))
+			{
+				foreach (String filePath in Directory.GetFiles(serverName))
+				{
+					String extension = ConnectionStringParameters.GetFileExtension(filePath);
+					if (DatabaseAdapterHelper.IsTextDatabase(extension) && String.Equals(Path.GetFileNameWithoutExtension(filePath) + "#" + extension, table.Name, StringComparison.Ordinal))
+					{
+						return filePath;
+					}
+				}
+			}
+			return serverName;
 		}
 
 		public override ValueTask<Int32> ExecuteSelectScalarQueryAsync (TableInfo tableInfo, SelectQueryOptions option, String idColumnName, Int32 timeout, CancellationToken token)
