@@ -197,7 +197,10 @@ namespace SelroLia.DOCs.SyncData.Model
 				// Fields are joined with '|', so quotes and pipes in the connection string are
 				// escaped to keep it a single argument and a single field. The order here must
 				// match what the helper parses.
-				var args = string.Join("|", osPid, guid, (int) _communication, (int) _dataSerializer, CreateNewDatabase, AdvancedLogging, IsOnClientSide, ConnectionString.Replace("\"", "\\\"").Replace("|", "\\|"));
+				var connectionString = ConnectionString.Replace("\"", "\\\"").Replace("|", "\\|");
+				// Backslashes at the end are doubled, so that they stay text before the closing quote.
+				connectionString += new string('\\', connectionString.Length - connectionString.TrimEnd('\\').Length);
+				var args = "\"" + string.Join("|", osPid, guid, (int) _communication, (int) _dataSerializer, CreateNewDatabase, AdvancedLogging, IsOnClientSide, connectionString) + "\"";
 
 				if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
 				{
