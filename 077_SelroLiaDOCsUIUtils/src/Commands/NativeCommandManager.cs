@@ -3,6 +3,9 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Markup;
+
+using SelroLia.DOCs.UI.Utils.Controls;
 
 namespace SelroLia.DOCs.UI.Utils.Commands
 {
@@ -109,9 +112,26 @@ namespace SelroLia.DOCs.UI.Utils.Commands
             return new MenuItem
             {
                 Header = source.Header,
-                Icon = source.Icon,
+                Icon = CloneIcon(source.Icon),
                 Command = source.Command
             };
+        }
+
+        private static object CloneIcon(object icon)
+        {
+            // A visual element can belong to only one menu item, so it is copied. An image control
+            // holds an icon that XAML cannot write, so a new one is made from the same source.
+            if (icon is ImageControl imageControl)
+            {
+                return new ImageControl { Width = imageControl.Width, Height = imageControl.Height, Source = imageControl.Source };
+            }
+
+            if (icon is UIElement)
+            {
+                return XamlReader.Parse(XamlWriter.Save(icon));
+            }
+
+            return icon;
         }
     }
 }
