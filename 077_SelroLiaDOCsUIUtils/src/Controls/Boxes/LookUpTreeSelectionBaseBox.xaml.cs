@@ -220,12 +220,12 @@ namespace SelroLia.DOCs.UI.Utils.Controls.Boxes
                 currentViewFocusedRow = TreeListView.DataControl.SelectedItem as ILookUpViewItem;
                 if (ItemsSource != null)
                 {
-                    // Row handles 0..Count-1 are walked, so this assumes every item has a visible
-                    // row handle; a handle with no node gives a null node here.
+                    // Row handles 0..Count-1 are walked; a handle with no node gives a null node
+                    // here and is skipped.
                     for (int i = 0; i < ItemsSource.Count(); i++)
                     {
                         var currentNode = TreeListView.GetNodeByRowHandle(i);
-                        if (currentNode.IsExpanded)
+                        if (currentNode != null && currentNode.IsExpanded)
                             expandedIdNodes.Add((currentNode.Content as ILookUpViewItem).Id);
                     }
                 }
