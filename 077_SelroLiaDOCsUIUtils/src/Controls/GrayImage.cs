@@ -11,7 +11,7 @@ namespace SelroLia.DOCs.UI.Utils.Controls
     /// </summary>
     public class GrayImage : Image
     {
-        private bool _needUpdateSource;
+        private bool _needUpdateSource = true;
         private ImageSource _enabledSource;
         private ImageSource _disabledSource;
         private Brush _disabledOpacityMask;
@@ -62,8 +62,8 @@ namespace SelroLia.DOCs.UI.Utils.Controls
 
         private void UpdateSource(ImageSource source, bool isEnabled, bool resetCache = false)
         {
-            // Outside an IsEnabled change, Source changes are ignored, so a Source set while the
-            // flag is clear is shown unchanged and the cache is not rebuilt.
+            // Only the re-entrant Source assignment made below is ignored; the flag is clear
+            // just while that assignment runs.
             if (!_needUpdateSource)
                 return;
 
@@ -105,6 +105,8 @@ namespace SelroLia.DOCs.UI.Utils.Controls
                 Source = _disabledSource;
                 OpacityMask = _disabledOpacityMask;
             }
+
+            _needUpdateSource = true;
         }
     }
 }
