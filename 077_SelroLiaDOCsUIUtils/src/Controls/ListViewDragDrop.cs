@@ -180,6 +180,7 @@ namespace SelroLia.DOCs.UI.Utils.Controls
 			if (IsReadOnly)
 				return;
 			_dropListViewItem = FrameworkManager.FindParentInTree<ListViewItem>((DependencyObject)e.OriginalSource);
+			MouseMove -= ListBoxItem_MouseMove;
 			MouseMove += ListBoxItem_MouseMove;
 		}
 
@@ -213,7 +214,14 @@ namespace SelroLia.DOCs.UI.Utils.Controls
 			RaiseItemsChangedEvent(CollectionChangedRoutedEventArgs.ActionMode.Delete, index);
 
 			DataObject dataObject = new DataObject(typeof(ListViewDragDropItem), item);
-			DragDrop.DoDragDrop(_dropListViewItem, dataObject, DragDropEffects.Move);
+			DragDropEffects result = DragDrop.DoDragDrop(_dropListViewItem, dataObject, DragDropEffects.Move);
+
+			// A drag that ends without a drop puts the item back where it was.
+			if (result == DragDropEffects.None && !Items.Contains(item))
+			{
+				Items.Insert(Math.Min(index, Items.Count), item);
+				RaiseItemsChangedEvent(CollectionChangedRoutedEventArgs.ActionMode.Add, Math.Min(index, Items.Count - 1));
+			}
 		}
 
 		private void ListViewItem_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
