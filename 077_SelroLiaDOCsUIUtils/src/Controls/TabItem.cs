@@ -15,11 +15,11 @@ namespace SelroLia.DOCs.UI.Utils.Controls
 		public object HeaderIcon
 		{
 			get { return GetValue(HeaderIconProperty); }
-			set { SetValue(DXTabItem.IconProperty, value); }
+			set { SetValue(HeaderIconProperty, value); SetValue(DXTabItem.IconProperty, value); }
 		}
 
 		/// <summary>
-		/// HeaderIcon is registered on TabItem, while its setter writes DXTabItem.IconProperty.
+		/// HeaderIcon is registered on TabItem; its setter also writes DXTabItem.IconProperty.
 		/// </summary>
 		public static readonly DependencyProperty HeaderIconProperty =
 			DependencyProperty.Register(nameof(HeaderIcon), typeof(object), typeof(TabItem));
