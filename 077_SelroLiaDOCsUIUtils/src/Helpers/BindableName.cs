@@ -14,12 +14,17 @@ namespace SelroLia.DOCs.UI.Utils.Helpers
 				new UIPropertyMetadata(string.Empty, (d, e) =>
 				{
 					// Null is ignored. Every non-word character becomes "_", so "a-b c" becomes
-					// "a_b_c"; a value that starts with a digit still passes through unchanged.
+					// "a_b_c"; a value that starts with a digit gets a leading "_".
 					if (e.NewValue != null)
 					{
 						var frameworkElement = d as FrameworkElement;
 						if (frameworkElement != null)
-							frameworkElement.Name = _regex.Replace(e.NewValue.ToString(), "_");
+						{
+							var name = _regex.Replace(e.NewValue.ToString(), "_");
+							if (name.Length > 0 && char.IsDigit(name[0]))
+								name = "_" + name;
+							frameworkElement.Name = name;
+						}
 					}
 				}));
 
