@@ -21,7 +21,7 @@ namespace SelroLia.DOCs.UI.Utils.Helpers.DispatcherEx.Profiling.Reflection
             // Each parameter type is converted with long value tuples already merged into flat
             // element lists.
             var parameters = info.GetParameters().Select((x, i) => Convert(x, i == 0)).ToArray();
-            return new ExtensionMethodTemplateInfo(info.Name, returnType, parameters, generics, generics, info);
+            return SetValueTupleNames(new ExtensionMethodTemplateInfo(info.Name, returnType, parameters, generics, generics, info));
         }
 
         private static ExtensionMethodTemplateInfo SetValueTupleNames(ExtensionMethodTemplateInfo method)
@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.UI.Utils.Helpers.DispatcherEx.Profiling.Reflection
             var valueTuples = new List<TypeTemplateInfo>();
             var dict = new Dictionary<TypeTemplateInfo, TypeTemplateInfo[]>();
             var queueHierarhy = new Queue<(TypeTemplateInfo type, TypeTemplateInfo[] parent)>();
-            queueHierarhy.Enqueue((source, new[] { source }));
+            queueHierarhy.Enqueue((source, Array.Empty<TypeTemplateInfo>()));
 
             while (queueHierarhy.Count > 0)
             {
