@@ -77,7 +77,7 @@ namespace SelroLia.DOCs.UI.Utils.Helpers.DispatcherEx.Profiling.Reflection
             {
                 var iterationInfos = iterations[i];
                 // A short chunk can only be the last one, so it never needs a nested rest tuple.
-                if (iterationInfos.Length != iterationLength)
+                if (iterationInfos.Length != iterationLength || lastIteratitonInfo == null)
                 {
                     var type = GetValueTupleByGenericParameters(iterationInfos.Select(x => x.Type).ToArray());
                     lastIteratitonInfo = new TypeTemplateInfo(TypeTemplateInfo.TypeKind.Composite, type, null, iterationInfos, true, null);
