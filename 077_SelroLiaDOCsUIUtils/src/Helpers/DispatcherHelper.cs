@@ -65,11 +65,15 @@ namespace SelroLia.DOCs.UI.Utils.Helpers
                 return;
             CheckDispatcher();
             // Awaiting the queued DispatcherOperation completes when the outer delegate returns
-            // its Task, not when that inner Task finishes.
+            // its Task, so that inner Task is awaited after it.
             if (UIDispatcher.CheckAccess())
                 await action();
             else
-                await UIDispatcher.BeginInvoke(action, DispatcherPriority.Normal);
+            {
+                var op = UIDispatcher.BeginInvoke(action, DispatcherPriority.Normal);
+                await op;
+                await (Task)op.Result;
+            }
         }
 
         private static void CheckDispatcher()
@@ -175,7 +179,7 @@ namespace SelroLia.DOCs.UI.Utils.Helpers
         {
             // Reinitializes when there is no live dispatcher, or when the current one supports
             // profiling, so a parameterless call replaces a profiling wrapper with a plain one.
-            if (UIDispatcher?.IsAlive == true && !ProfilingControl.IsSupportProfiling) return;
+            if (UIDispatcher?.IsAlive == true && !(ProfilingControl?.IsSupportProfiling ?? false)) return;
             (UIDispatcher, ProfilingControl) = DispatсherWrapperFactory.Create(null);
         }
 
@@ -186,14 +190,14 @@ namespace SelroLia.DOCs.UI.Utils.Helpers
         {
             // The mirror rule: a live wrapper is kept only if it already supports profiling;
             // otherwise a profiling-capable one is created.
-            if (UIDispatcher?.IsAlive == true && ProfilingControl.IsSupportProfiling) return;
+            if (UIDispatcher?.IsAlive == true && ProfilingControl?.IsSupportProfiling == true) return;
             (UIDispatcher, ProfilingControl) = DispatсherWrapperFactory.Create(profilingOptions);
         }
 
         /// <summary>
         /// Replaces only the dispatcher; ProfilingControl keeps its previous value, which may be
-        /// null, and the other Initialize overloads dereference it whenever the dispatcher is
-        /// alive.
+        /// null, and the other Initialize overloads treat a null value as not supporting
+        /// profiling.
         /// </summary>
         public static void Initialize(IDispatсherWrapper dispatcher) => UIDispatcher = dispatcher;
     }
