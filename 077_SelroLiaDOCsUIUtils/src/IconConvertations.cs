@@ -65,7 +65,7 @@ namespace SelroLia.DOCs.UI.Utils
 			{
 				// The fallback is built once, at the size of the first failure, and reused for
 				// every later failure. ConvertIcon then resizes it to the requested size.
-				return _dummyIcon ?? (_dummyIcon = new Icon(Icons.Documents, size, size).ToBitmap());
+				return new Bitmap(_dummyIcon ?? (_dummyIcon = new Icon(Icons.Documents, size, size).ToBitmap()));
 			}
 		}
 
