@@ -23,6 +23,7 @@ namespace SelroLia.DOCs.UI.Utils.Common.Helpers.ViewModelSubscriptionHelper.Core
 			private readonly HashSet<PropertyPath> _paths = new HashSet<PropertyPath>();
 
 			public readonly Dictionary<string, WeakStorage> ParameterValues = new Dictionary<string, WeakStorage>();
+			public readonly Dictionary<string, object> BoxedValues = new Dictionary<string, object>();
 			public IDisposable CollectionSubscription;
 			public List<WeakStorage> CollectionValues;
 
@@ -225,6 +226,7 @@ namespace SelroLia.DOCs.UI.Utils.Common.Helpers.ViewModelSubscriptionHelper.Core
 		{
 			foreach (var data in properties)
 			{
+				item.BoxedValues.Remove(data.Name);
 				if (removeValues)
 					item.ParameterValues.Remove(data.Name);
 				else
@@ -335,16 +337,20 @@ namespace SelroLia.DOCs.UI.Utils.Common.Helpers.ViewModelSubscriptionHelper.Core
 
 			var senderPath = item.MainPath;
 
-			var oldValue = item.ParameterValues.GetDictValueOrDefault(data.Name)?.Value;
+			var oldValue = item.BoxedValues.TryGetValue(data.Name, out var boxedOld) ? boxedOld : item.ParameterValues.GetDictValueOrDefault(data.Name)?.Value;
 
 			var newValue = setNull ? null : data.Getter(sender);
-			// The comparison is by reference, because both values are typed as object.
-			if (newValue == oldValue)
+			// References are compared by reference; boxed value types are compared by value.
+			if (newValue == oldValue || (newValue != null && newValue.GetType().IsValueType && newValue.Equals(oldValue)))
 			{
 				return;
 			}
 
 			item.ParameterValues[data.Name] = new WeakStorage(newValue);
+			if (newValue != null && newValue.GetType().IsValueType)
+				item.BoxedValues[data.Name] = newValue;
+			else
+				item.BoxedValues.Remove(data.Name);
 
 			var path = senderPath.AddNode(new PathNode(PathNodeType.Property, data.Name, data.PropertyType, newValue));
 
