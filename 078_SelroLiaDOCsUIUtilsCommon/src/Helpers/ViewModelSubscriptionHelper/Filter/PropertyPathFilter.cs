@@ -23,7 +23,7 @@ namespace SelroLia.DOCs.UI.Utils.Common.Helpers.ViewModelSubscriptionHelper.Filt
 		public PropertyPathFilter(FilterPropertyPath filterPath)
 		{
 			FilterPath = filterPath;
-			_variableLength = filterPath.Path.Any(x => x.NodeType == PathNodeType.Any || x.NodeType == PathNodeType.AnyWithChildren);
+			_variableLength = filterPath.Path.Any(x => x.NodeType == PathNodeType.Any || x.NodeType == PathNodeType.AnyWithChildren || x.NodeType == PathNodeType.Repeat);
 			// For example Root.(Items.[*]).Name has 4 nodes and one repeat, giving 3.
 			_repeatCorrectedLenght = filterPath.Path.Count - filterPath.Path.Count(x => x.NodeType == PathNodeType.Repeat);
 		}
@@ -37,8 +37,8 @@ namespace SelroLia.DOCs.UI.Utils.Common.Helpers.ViewModelSubscriptionHelper.Filt
 				return false;
 			}
 
-			// Without wildcards the lengths must be equal; because repeat nodes count here, a
-			// filter with a repeat and no wildcard only matches a path of the same node count.
+			// Without wildcards or repeats the lengths must be equal; a filter with a repeat may
+			// match paths of other node counts.
 			if (path.Path.Count != this.FilterPath.Path.Count && this._variableLength == false)
 			{
 				return false;
@@ -49,7 +49,10 @@ namespace SelroLia.DOCs.UI.Utils.Common.Helpers.ViewModelSubscriptionHelper.Filt
 				return false;
 			}
 
-			bool isMatch = Match(path, 0, this.FilterPath, 0, false) >= 0;
+			// Only an Any node lets path nodes remain after the filter's last node; a filter with
+			// repeats alone has to take the whole path.
+			int matched = Match(path, 0, this.FilterPath, 0, false);
+			bool isMatch = matched == path.Path.Count || (matched >= 0 && this.FilterPath.Path.Any(x => x.NodeType == PathNodeType.Any || x.NodeType == PathNodeType.AnyWithChildren));
 			return isMatch;
 		}
 
@@ -72,6 +75,7 @@ namespace SelroLia.DOCs.UI.Utils.Common.Helpers.ViewModelSubscriptionHelper.Filt
 					{
 					// Any* пропустят все. Repeat приведет к пропуску всех несоответствий типов.
 					case PathNodeType.Any:
+					case PathNodeType.AnyWithChildren:
 						break;
 					case PathNodeType.Repeat:
 						break;
@@ -140,8 +144,8 @@ namespace SelroLia.DOCs.UI.Utils.Common.Helpers.ViewModelSubscriptionHelper.Filt
 				return -1;
 			}
 
-			// The count of consumed nodes; for a whole path this is at least zero, which the
-			// caller reads as a match.
+			// The count of consumed nodes; for a whole path the caller compares it with the
+			// path's length.
 			return index - pathStartIndex;
 		}
 	}
