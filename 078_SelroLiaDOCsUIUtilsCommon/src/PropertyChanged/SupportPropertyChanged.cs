@@ -12,7 +12,7 @@ namespace SelroLia.DOCs.UI.Utils.Common.PropertyChanged {
     public abstract class SupportPropertyChanged : INotifyPropertyChanged {
         #region SuppressNotifications
         private readonly object _suppressedPropertiesLock = new object();
-        private Dictionary<string, HashSet<SuppressedNotificationsRaiser>> _suppressedProperties;
+        private Dictionary<string, List<SuppressedNotificationsRaiser>> _suppressedProperties;
 
         protected bool SuppressNotifications { get; set; }
 
@@ -177,10 +177,10 @@ namespace SelroLia.DOCs.UI.Utils.Common.PropertyChanged {
             if ((properties == null) || (properties.Length == 0)) return;
             lock (_suppressedPropertiesLock) {
                 if (_suppressedProperties == null)
-                    _suppressedProperties = new Dictionary<string, HashSet<SuppressedNotificationsRaiser>>();
-                // The HashSet keeps one entry per raiser per property, so several sessions on one
+                    _suppressedProperties = new Dictionary<string, List<SuppressedNotificationsRaiser>>();
+                // The list keeps one entry per session per property, so several sessions on one
                 // property each collect the change.
-                properties.ForEach(x => _suppressedProperties.GetOrAdd(x, () => new HashSet<SuppressedNotificationsRaiser>()).Add(raiser));
+                properties.ForEach(x => _suppressedProperties.GetOrAdd(x, () => new List<SuppressedNotificationsRaiser>()).Add(raiser));
             }
         }
 
