@@ -210,8 +210,8 @@ namespace SelroLia.DOCs.UI.Utils.Common.SvgDrawing
 				FontStyle = formattedText.Typeface.FontStyle.ToSvgFontStyle(),
 				FontWeight = formattedText.Typeface.FontWeight.ToSvgFontWeight(),
 				TextDecoration = formattedText.Typeface.TextDecorations.ToSvgTextDecoration(),
-				Stroke = formattedText.Typeface.FontBrush.Color.ToSvgColor(),
-				StrokeOpacity = (float)formattedText.Typeface.FontBrush.Opacity,
+				Fill = formattedText.Typeface.FontBrush.Color.ToSvgColor(),
+				FillOpacity = (float)formattedText.Typeface.FontBrush.Opacity,
 				TextAnchor = SvgTextAnchor.Start,
 			};
 
