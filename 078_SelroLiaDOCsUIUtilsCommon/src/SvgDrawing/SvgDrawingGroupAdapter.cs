@@ -320,6 +320,7 @@ namespace SelroLia.DOCs.UI.Utils.Common.SvgDrawing
 
 		public void PushGuidelineSet(double[] guidelinesX, double[] guidelinesY)
 		{
+			_subGroups.Push(CurGroup);
 		}
 
 		public void PushOpacity(double opacity)
