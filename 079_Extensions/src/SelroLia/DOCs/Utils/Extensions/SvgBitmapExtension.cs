@@ -59,8 +59,9 @@ public static class SvgBitmapExtension
 		using (Image image = svgBitmap.Render(size, null, DefaultBoolean.Default, DefaultBoolean.Default))
 		{
 			image.Save(ms, imageFormat ?? ImageFormat.Png);
-			// The stream is returned at its end position, not rewound, and the caller owns its
+			// The stream is returned rewound to its start, and the caller owns its
 			// disposal.
+			ms.Position = 0;
 			return ms;
 		}
 	}
@@ -68,7 +69,7 @@ public static class SvgBitmapExtension
 	private static Bitmap RenderToBitmap(this SvgBitmap svgBitmap, Size size, ImageFormat imageFormat)
 	{
 		using MemoryStream ms = RenderToMemoryStream(svgBitmap, size, imageFormat);
-		// Image.FromStream receives a stream positioned at its end.
+		// Image.FromStream receives a stream positioned at its start.
 		return (Bitmap)Image.FromStream(ms);
 	}
 }
