@@ -161,9 +161,24 @@ namespace SelroLia.DOCs.WCF.Communication
 				channel.Faulted -= Channel_Faulted;
 			}
 
-			// The callback context may be null; it is closed before the native client is disposed.
-			_nativeCallbackContext?.Close();
-			((IDisposable)_nativeClient).Dispose();
+			// The callback context may be null; it is closed, or aborted if faulted, before the native client is disposed.
+			if (_nativeCallbackContext?.State == CommunicationState.Faulted)
+			{
+				_nativeCallbackContext.Abort();
+			}
+			else
+			{
+				_nativeCallbackContext?.Close();
+			}
+
+			if (_nativeClient.State == CommunicationState.Faulted)
+			{
+				_nativeClient.Abort();
+			}
+			else
+			{
+				((IDisposable)_nativeClient).Dispose();
+			}
 		}
 
 		#endregion
