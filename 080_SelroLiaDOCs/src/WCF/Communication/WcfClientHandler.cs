@@ -65,13 +65,15 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			// A default token cannot be canceled, so no callback is registered for it.
 			if (context.CancellationToken.CanBeCanceled)
 			{
 				// If the token is already canceled, Register runs Cancel at once on this thread,
 				// before the delegate starts. The state must be exactly Tuple<ClientCallContext,
 				// Guid>, because Cancel casts it to that type.
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -87,6 +89,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				// Runs on both success and failure, so this call's timeout does not stay on the
 				// channel once the call ends.
 				if (previousOperationTimeout != null)
@@ -111,9 +115,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -128,6 +134,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -151,9 +159,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -169,6 +179,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -193,9 +205,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -210,6 +224,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -253,9 +269,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -268,6 +286,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -291,9 +311,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -306,6 +328,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -329,9 +353,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -344,6 +370,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -368,9 +396,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -383,6 +413,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -425,9 +457,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -440,6 +474,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -462,9 +498,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -477,6 +515,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -499,9 +539,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -514,6 +556,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -537,9 +581,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -552,6 +598,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -595,9 +643,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -610,6 +660,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -632,9 +684,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -647,6 +701,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -669,9 +725,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -684,6 +742,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -707,9 +767,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -722,6 +784,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -765,9 +829,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -780,6 +846,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -802,9 +870,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -817,6 +887,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -839,9 +911,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -854,6 +928,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -877,9 +953,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -892,6 +970,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -934,9 +1014,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -949,6 +1031,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -971,9 +1055,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -986,6 +1072,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1008,9 +1096,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1023,6 +1113,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1046,9 +1138,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1061,6 +1155,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1103,9 +1199,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1118,6 +1216,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1140,9 +1240,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1155,6 +1257,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1177,9 +1281,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1192,6 +1298,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1215,9 +1323,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1230,6 +1340,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1272,9 +1384,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1287,6 +1401,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1309,9 +1425,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1324,6 +1442,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1346,9 +1466,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1361,6 +1483,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1384,9 +1508,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1399,6 +1525,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1441,9 +1569,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1456,6 +1586,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1478,9 +1610,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1493,6 +1627,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1515,9 +1651,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1530,6 +1668,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1553,9 +1693,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1568,6 +1710,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1609,9 +1753,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1624,6 +1770,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1646,9 +1794,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1661,6 +1811,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1683,9 +1835,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1698,6 +1852,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1721,9 +1877,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1736,6 +1894,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1779,9 +1939,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1794,6 +1956,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1816,9 +1980,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1831,6 +1997,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1853,9 +2021,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1868,6 +2038,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1890,9 +2062,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1905,6 +2079,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1946,9 +2122,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1961,6 +2139,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -1983,9 +2163,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -1998,6 +2180,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2020,9 +2204,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2035,6 +2221,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2057,9 +2245,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2072,6 +2262,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2115,9 +2307,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2130,6 +2324,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2152,9 +2348,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2167,6 +2365,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2189,9 +2389,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2204,6 +2406,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2226,9 +2430,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2241,6 +2447,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2284,9 +2492,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2320,6 +2530,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2344,9 +2556,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2371,6 +2585,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2397,9 +2613,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2422,6 +2640,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2444,9 +2664,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2469,6 +2691,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2497,9 +2721,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2522,6 +2748,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2544,9 +2772,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2569,6 +2799,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2597,9 +2829,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2622,6 +2856,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2644,9 +2880,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2669,6 +2907,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2697,9 +2937,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2722,6 +2964,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2744,9 +2988,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2769,6 +3015,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2797,9 +3045,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2822,6 +3072,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2844,9 +3096,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2869,6 +3123,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2897,9 +3153,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2922,6 +3180,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2944,9 +3204,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -2969,6 +3231,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -2997,9 +3261,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -3022,6 +3288,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3044,9 +3312,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -3069,6 +3339,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3097,9 +3369,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -3122,6 +3396,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3144,9 +3420,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -3169,6 +3447,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3197,9 +3477,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -3222,6 +3504,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3244,9 +3528,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -3269,6 +3555,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3297,9 +3585,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -3322,6 +3612,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3344,9 +3636,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -3369,6 +3663,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3397,9 +3693,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -3423,6 +3721,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3445,9 +3745,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -3471,6 +3773,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3498,9 +3802,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -3524,6 +3830,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3546,9 +3854,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, data.RequestId));
 			}
 
 			try
@@ -3572,6 +3882,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3626,9 +3938,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, id));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, id));
 			}
 
 			try
@@ -3646,6 +3960,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3669,9 +3985,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, id));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, id));
 			}
 
 			try
@@ -3686,6 +4004,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3709,9 +4029,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, id));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, id));
 			}
 
 			try
@@ -3728,6 +4050,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3750,9 +4074,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, id));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, id));
 			}
 
 			try
@@ -3767,6 +4093,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3790,9 +4118,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, id));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, id));
 			}
 
 			try
@@ -3811,6 +4141,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3833,9 +4165,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, id));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, id));
 			}
 
 			try
@@ -3851,6 +4185,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3874,9 +4210,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, id));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, id));
 			}
 
 			try
@@ -3892,6 +4230,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
@@ -3914,9 +4254,11 @@ namespace SelroLia.DOCs.WCF.Communication
 				context.Client.Channel.OperationTimeout = context.OperationTimeout.Value;
 			}
 
+			CancellationTokenRegistration registration = default;
+
 			if (context.CancellationToken.CanBeCanceled)
 			{
-				context.CancellationToken.Register(Cancel, Tuple.Create(context, id));
+				registration = context.CancellationToken.Register(Cancel, Tuple.Create(context, id));
 			}
 
 			try
@@ -3932,6 +4274,8 @@ namespace SelroLia.DOCs.WCF.Communication
 			}
 			finally
 			{
+				registration.Dispose();
+
 				if (previousOperationTimeout != null)
 				{
 					context.Client.Channel.OperationTimeout = previousOperationTimeout.Value;
