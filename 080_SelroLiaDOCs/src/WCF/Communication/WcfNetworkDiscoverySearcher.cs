@@ -99,8 +99,10 @@ namespace SelroLia.DOCs.WCF.Communication {
 			if(((ICommunicationObject)_discoveryClient).State==CommunicationState.Opened)
 				throw new InvalidOperationException();
 
-			// Handlers are added on every call and never removed, so repeated AsyncFind calls on
-			// one instance register them again.
+			// Handlers are removed before being added, so repeated AsyncFind calls on one
+			// instance register them only once.
+			_discoveryClient.FindProgressChanged-=OnFindProgressChanged;
+			_discoveryClient.FindCompleted-=OnFindCompleted;
 			_discoveryClient.FindProgressChanged+=OnFindProgressChanged;
 			_discoveryClient.FindCompleted+=OnFindCompleted;
 
