@@ -230,17 +230,20 @@ namespace SelroLia.DOCs.WCF.Communication
 		/// </param>
 		public static void Close(IClientChannel channel, InstanceContext callback)
 		{
-			// Only open objects are closed; a faulted channel is left as is, and any close error
-			// is swallowed so shutdown never throws.
+			// Only open objects are closed; a faulted channel is aborted, and any close error
+			// aborts both objects and is swallowed so shutdown never throws.
 			try {
 				if (channel != null && channel.State == CommunicationState.Opened) {
 					channel.Close();
+				} else if (channel != null && channel.State == CommunicationState.Faulted) {
+					channel.Abort();
 				}
 				if (callback != null && callback.State == CommunicationState.Opened) {
 					callback.Close();
 				}
 			} catch {
-				// ignored
+				channel?.Abort();
+				callback?.Abort();
 			}
 		}
 
@@ -259,12 +262,15 @@ namespace SelroLia.DOCs.WCF.Communication
 			try {
 				if (channel != null && channel.State == CommunicationState.Opened) {
 					await Task.Factory.FromAsync(channel.BeginClose(null, null), channel.EndClose).ConfigureAwait(false);
+				} else if (channel != null && channel.State == CommunicationState.Faulted) {
+					channel.Abort();
 				}
 				if (callback != null && callback.State == CommunicationState.Opened) {
 					await Task.Factory.FromAsync(callback.BeginClose(null, null), callback.EndClose).ConfigureAwait(false);
 				}
 			} catch {
-				// ignored
+				channel?.Abort();
+				callback?.Abort();
 			}
 		}
 
