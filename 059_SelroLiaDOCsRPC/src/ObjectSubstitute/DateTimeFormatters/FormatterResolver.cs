@@ -696,7 +696,7 @@ namespace SelroLia.DOCs.RPC.ObjectSubstitute.DateTimeFormatters
 			modifyIL.Emit(OpCodes.Ret);
 			modifyIL.MarkLabel(returnLabel);
 
-			var setters = new List<(string Name, Type Type, MethodInfo Setter)>();
+			var accessors = new List<(string Name, Type Type, MethodInfo Accessor)>();
 
 			for (var i = 0; i < properties.Count; i++)
 			{
@@ -721,20 +721,32 @@ namespace SelroLia.DOCs.RPC.ObjectSubstitute.DateTimeFormatters
 				modifyIL.Emit(OpCodes.Callvirt, dateTimeFormatterTypePropMode);
 				modifyIL.Emit(OpCodes.Brtrue_S, addLabel);
 
-				// The emitted type may not call a protected setter itself, so such a setter is called
-				// through a delegate kept in a static field of the emitted type.
+				// The emitted type may not call a protected getter or setter itself, so such an
+				// accessor is called through a delegate kept in a static field of the emitted type.
+				var getter = prop.PropertyInfo.GetGetMethod(true);
+				var getterField = getter.IsPublic ? null : typeBuilder.DefineField("getter" + i, typeof(Func<,>).MakeGenericType(type, propType), FieldAttributes.Public | FieldAttributes.Static);
+				var getterCall = getterField == null ? prop.Type.GetMethod("get_" + prop.PropertyInfo.Name) : getterField.FieldType.GetMethod("Invoke");
+				if (getterField != null)
+				{
+					accessors.Add((getterField.Name, getterField.FieldType, getter));
+				}
+
 				var setter = prop.PropertyInfo.GetSetMethod(true);
 				var setterField = setter.IsPublic ? null : typeBuilder.DefineField("setter" + i, typeof(Action<,>).MakeGenericType(type, propType), FieldAttributes.Public | FieldAttributes.Static);
 				if (setterField != null)
 				{
-					setters.Add((setterField.Name, setterField.FieldType, setter));
+					accessors.Add((setterField.Name, setterField.FieldType, setter));
 					modifyIL.Emit(OpCodes.Ldsfld, setterField);
 				}
 
 				modifyIL.Emit(OpCodes.Ldarg_1);
 				modifyIL.Emit(OpCodes.Call, dateTimeFormatterTypePropDefault);
+				if (getterField != null)
+				{
+					modifyIL.Emit(OpCodes.Ldsfld, getterField);
+				}
 				modifyIL.Emit(OpCodes.Ldarg_1);
-				modifyIL.Emit(OpCodes.Callvirt, prop.Type.GetMethod("get_" + prop.PropertyInfo.Name));
+				modifyIL.Emit(OpCodes.Callvirt, getterCall);
 				modifyIL.Emit(OpCodes.Ldarg_2);
 				modifyIL.Emit(OpCodes.Callvirt, dateTimeFormatterType.GetMethod("Convert"));
 				modifyIL.Emit(OpCodes.Callvirt, setterField == null ? setter : setterField.FieldType.GetMethod("Invoke"));
@@ -749,8 +761,12 @@ namespace SelroLia.DOCs.RPC.ObjectSubstitute.DateTimeFormatters
 
 				modifyIL.MarkLabel(addLabel);
 				modifyIL.Emit(OpCodes.Call, dateTimeFormatterTypePropDefault);
+				if (getterField != null)
+				{
+					modifyIL.Emit(OpCodes.Ldsfld, getterField);
+				}
 				modifyIL.Emit(OpCodes.Ldarg_1);
-				modifyIL.Emit(OpCodes.Callvirt, prop.Type.GetMethod("get_" + prop.PropertyInfo.Name));
+				modifyIL.Emit(OpCodes.Callvirt, getterCall);
 				modifyIL.Emit(OpCodes.Ldarg_2);
 				modifyIL.Emit(OpCodes.Callvirt, dateTimeFormatterType.GetMethod("Modify"));
 				if (isLast)
@@ -765,8 +781,8 @@ namespace SelroLia.DOCs.RPC.ObjectSubstitute.DateTimeFormatters
 
 			var formatterType = typeBuilder.CreateType();
 
-			foreach (var (name, fieldType, setter) in setters)
-				formatterType.GetField(name).SetValue(null, Delegate.CreateDelegate(fieldType, setter));
+			foreach (var (name, fieldType, accessor) in accessors)
+				formatterType.GetField(name).SetValue(null, Delegate.CreateDelegate(fieldType, accessor));
 
 			return formatterType;
 		}

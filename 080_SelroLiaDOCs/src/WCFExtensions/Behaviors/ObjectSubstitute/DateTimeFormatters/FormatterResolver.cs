@@ -87,8 +87,8 @@ namespace SelroLia.DOCs.WCFExtensions.Behaviors.ObjectSubstitute.DateTimeFormatt
                     }
 
                     if (dataMemberAttribute != null) {
-                        // Properties of the object's own type are marked IsSelf and are also
-                        // emitted, converted recursively through the same formatter.
+                        // Properties of the object's own type are marked IsSelf and are not
+                        // emitted, so nested objects of the same type are left alone.
                         if (propertyInfo.PropertyType == type) {
                             properties.Add(new EmittableProperty(propertyInfo) { IsSelf = true });
                         } else {
@@ -153,23 +153,48 @@ namespace SelroLia.DOCs.WCFExtensions.Behaviors.ObjectSubstitute.DateTimeFormatt
                     type,
                     new[] { type, typeof(DateTimeKind) }
                 ).GetILGenerator();
+
+            var accessors = new List<(string Name, Type Type, MethodInfo Accessor)>();
+
+            // The emitted type may not call a protected getter or setter itself, so such an
+            // accessor is called through a delegate kept in a static field of the emitted type.
+            FieldBuilder DefineAccessorField(MethodInfo accessor, Type delegateType) {
+                if (accessor.IsPublic) return null;
+                var field = typeBuilder.DefineField("accessor" + accessors.Count, delegateType, FieldAttributes.Public | FieldAttributes.Static);
+                accessors.Add((field.Name, delegateType, accessor));
+                return field;
+            }
+
             // For each property emits value.P = Formatter<P>.Default.Convert(value.P, toZone).
             foreach (var property in properties) {
-                var formatterType = typeof(Formatter<>).MakeGenericType(property.PropertyInfo.PropertyType);
+                if (property.IsSelf) continue;
+                var propertyType = property.PropertyInfo.PropertyType;
+                var formatterType = typeof(Formatter<>).MakeGenericType(propertyType);
+                var getter = property.PropertyInfo.GetGetMethod(true);
+                var setter = property.PropertyInfo.GetSetMethod(true);
+                var getterField = DefineAccessorField(getter, typeof(Func<,>).MakeGenericType(type, propertyType));
+                var setterField = DefineAccessorField(setter, typeof(Action<,>).MakeGenericType(type, propertyType));
 
+                if (setterField != null) convertIL.Emit(OpCodes.Ldsfld, setterField);
                 convertIL.Emit(OpCodes.Ldarg_1); // load 2nd arg of Convert method (ie. value)
                 convertIL.Emit(OpCodes.Call, formatterType.GetProperty("Default").GetGetMethod());
+                if (getterField != null) convertIL.Emit(OpCodes.Ldsfld, getterField);
                 convertIL.Emit(OpCodes.Ldarg_1);
-                convertIL.Emit(OpCodes.Callvirt, property.PropertyInfo.GetGetMethod());
+                convertIL.Emit(OpCodes.Callvirt, getterField == null ? getter : getterField.FieldType.GetMethod("Invoke"));
                 convertIL.Emit(OpCodes.Ldarg_2);
                 convertIL.Emit(OpCodes.Callvirt, formatterType.GetMethod("Convert"));
-                convertIL.Emit(OpCodes.Callvirt, property.PropertyInfo.GetSetMethod());
+                convertIL.Emit(OpCodes.Callvirt, setterField == null ? setter : setterField.FieldType.GetMethod("Invoke"));
             }
 
             // Returns the same instance; the object is changed in place, not copied.
             convertIL.Emit(OpCodes.Ldarg_1);
             convertIL.Emit(OpCodes.Ret);
-            return typeBuilder.CreateType();
+            var converterType = typeBuilder.CreateType();
+
+            foreach (var (name, delegateType, accessor) in accessors)
+                converterType.GetField(name).SetValue(null, Delegate.CreateDelegate(delegateType, accessor));
+
+            return converterType;
         }
     }
 }
