@@ -94,12 +94,11 @@ namespace SelroLia.DOCs.WCFExtensions
 			if(_compressInEncoder) {
 				// Stream names follow CompressionManager: here GetCompressStream is the reading
 				// side and gives decompressed data.
-				using(var compressStream = CompressionManager.GetCompressStream(
-					bytesReceivedTrafficMeterStream, Binding.CompressionAlgorithm)) {
-					Stream unzippedBytesReceivedTrafficMeterStream =
-						UnzippedBytesReceivedTrafficMeterStream.Create(compressStream, Binding.TrafficMeter);
-					return _encoder.ReadMessage(unzippedBytesReceivedTrafficMeterStream, maxSizeOfHeaders, contentType);
-				}
+				var compressStream = CompressionManager.GetCompressStream(
+					bytesReceivedTrafficMeterStream, Binding.CompressionAlgorithm);
+				Stream unzippedBytesReceivedTrafficMeterStream =
+					UnzippedBytesReceivedTrafficMeterStream.Create(compressStream, Binding.TrafficMeter);
+				return _encoder.ReadMessage(unzippedBytesReceivedTrafficMeterStream, maxSizeOfHeaders, contentType);
 			} else {
 				Stream unzippedBytesReceivedTrafficMeterStream =
 					UnzippedBytesReceivedTrafficMeterStream.Create(bytesReceivedTrafficMeterStream, Binding.TrafficMeter);
@@ -152,12 +151,12 @@ namespace SelroLia.DOCs.WCFExtensions
 		{
 			// Bytes reaching the inner stream are the wire bytes; the counter wrapping the
 			// compressing stream sees the uncompressed message.
-			Stream unzippedBytesSentTrafficMeterStream = UnzippedBytesSentTrafficMeterStream.Create(stream, Binding.TrafficMeter);
+			Stream bytesSentTrafficMeterStream = BytesSentTrafficMeterStream.Create(stream, Binding.TrafficMeter);
 			if(_compressInEncoder) {
 				using(var decompressStream = CompressionManager.GetDecompressStream(
-					unzippedBytesSentTrafficMeterStream, Binding.CompressionAlgorithm)) {
-					Stream bytesSentTrafficMeterStream = BytesSentTrafficMeterStream.Create(decompressStream, Binding.TrafficMeter);
-					_encoder.WriteMessage(message, bytesSentTrafficMeterStream);
+					bytesSentTrafficMeterStream, Binding.CompressionAlgorithm)) {
+					Stream unzippedBytesSentTrafficMeterStream = UnzippedBytesSentTrafficMeterStream.Create(decompressStream, Binding.TrafficMeter);
+					_encoder.WriteMessage(message, unzippedBytesSentTrafficMeterStream);
 					// GZip output is flushed before disposal so all compressed data reaches the
 					// stream.
 					if(decompressStream is GZipStream gZipStream) {
@@ -165,9 +164,9 @@ namespace SelroLia.DOCs.WCFExtensions
 					}
 				}
 			} else {
-				Stream bytesSentTrafficMeterStream = BytesSentTrafficMeterStream.Create(unzippedBytesSentTrafficMeterStream,
+				Stream unzippedBytesSentTrafficMeterStream = UnzippedBytesSentTrafficMeterStream.Create(bytesSentTrafficMeterStream,
 					Binding.TrafficMeter);
-				_encoder.WriteMessage(message, bytesSentTrafficMeterStream);
+				_encoder.WriteMessage(message, unzippedBytesSentTrafficMeterStream);
 			}
 		}
 		/// <summary>
