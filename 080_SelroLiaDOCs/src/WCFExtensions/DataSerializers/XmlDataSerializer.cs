@@ -100,9 +100,8 @@ namespace SelroLia.DOCs.WCFExtensions.DataSerializers {
         /// <param name="obj">Объект, с которого нужно создать глубокую копию.</param>
         /// <returns>Новый объект, который является копией объекта obj.</returns>
         public static T DeepClone<T>(T obj) {
-            // Null returns default(T); otherwise the typed path uses typeof(T), not the runtime
-            // type.
-            return obj != null ? Deserialize<T>(Serialize<T>(obj)) : default(T);
+            // Null returns default(T); otherwise the runtime type is used for both steps.
+            return obj != null ? (T)NonGeneric.DeepClone(obj) : default(T);
         }
     }
 }
