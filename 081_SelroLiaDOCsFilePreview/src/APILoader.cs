@@ -112,8 +112,8 @@ namespace SelroLia.DOCsFilePreview
                 // empty.
                 if (anyCPUMode && Environment.Is64BitOperatingSystem)
                 {
-                    FileVersionInfo cadLatestVersion64 = GetCadLatestVersion(true, intVersion);
-                    FileVersionInfo cadLatestVersion32 = GetCadLatestVersion(false, intVersion);
+                    FileVersionInfo cadLatestVersion64 = GetCadLatestVersion(false, intVersion);
+                    FileVersionInfo cadLatestVersion32 = GetCadLatestVersion(true, intVersion);
                     if (cadLatestVersion64 != null && (cadLatestVersion32 == null || CompareVersionInfo(cadLatestVersion64, cadLatestVersion32) > 0))
                     {
                         if (reg32)
@@ -161,6 +161,8 @@ namespace SelroLia.DOCsFilePreview
             bool initResult = InitializeSelroLiaCADAPI();
             if (!initResult)
             {
+                AppDomain.CurrentDomain.AssemblyResolve -= AssemblyResolve;
+                _folders = null;
                 return false;
             }
 
