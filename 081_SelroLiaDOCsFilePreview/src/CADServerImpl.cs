@@ -1041,24 +1041,35 @@ namespace SelroLia.DOCsFilePreview
                     return new ValueTask<VariableCollectionRequestResult>(result);
 
                 selroliaDocument.BeginChanges("SaveVariables " + ownerId);
-                if (string.IsNullOrEmpty(ownerId))
+                try
                 {
-                    SaveVariables(selroliaDocument, variables);
-                }
-                else
-                {
-                    ModelObject owner = GetModelObject(selroliaDocument, ownerId);
-                    if (owner == null)
-                        return new ValueTask<VariableCollectionRequestResult>(result);
+                    if (string.IsNullOrEmpty(ownerId))
+                    {
+                        SaveVariables(selroliaDocument, variables);
+                    }
+                    else
+                    {
+                        ModelObject owner = GetModelObject(selroliaDocument, ownerId);
+                        if (owner == null)
+                        {
+                            selroliaDocument.CancelChanges();
+                            return new ValueTask<VariableCollectionRequestResult>(result);
+                        }
 
-                    if (owner.IsKindOf(ObjectType.Fragment))
-                        SaveVariables((Fragment)owner, variables);
-                    else if (owner.IsKindOf(ObjectType.Fragment3D))
-                        SaveVariables((Fragment3D)owner, variables);
-                    else if (owner.IsKindOf(ObjectType.LCS))
-                        SaveVariables((LCS)owner, variables);
-                    else if (owner.IsKindOf(ObjectType.Connector))
-                        SaveVariables((Connector)owner, variables);
+                        if (owner.IsKindOf(ObjectType.Fragment))
+                            SaveVariables((Fragment)owner, variables);
+                        else if (owner.IsKindOf(ObjectType.Fragment3D))
+                            SaveVariables((Fragment3D)owner, variables);
+                        else if (owner.IsKindOf(ObjectType.LCS))
+                            SaveVariables((LCS)owner, variables);
+                        else if (owner.IsKindOf(ObjectType.Connector))
+                            SaveVariables((Connector)owner, variables);
+                    }
+                }
+                catch
+                {
+                    selroliaDocument.CancelChanges();
+                    throw;
                 }
 
                 selroliaDocument.EndChanges();
