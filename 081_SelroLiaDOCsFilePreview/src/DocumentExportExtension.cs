@@ -176,6 +176,13 @@ namespace SelroLia.DOCsFilePreview
                     pagesPath.Add(filePage);
 
                 }
+
+                // Returns false when every page failed, since no file would be written.
+                if (pagesPath.Count == 0)
+                {
+                    return false;
+                }
+
                 string compressionString = context["TiffCompression"];
                 // Falls back to Zip when TiffCompression is missing or is not a TiffCompressOption
                 // name.
@@ -191,7 +198,6 @@ namespace SelroLia.DOCsFilePreview
                 }
             }
 
-            // Returns true even when every page failed and MergeImageFiles wrote no file.
             return true;
         }
 
@@ -233,7 +239,7 @@ namespace SelroLia.DOCsFilePreview
         {
             var encoder = new TiffBitmapEncoder { Compression = compression };
 
-            // One stream is shared across the loop and each image is appended to it.
+            // Each image is copied to its own stream and fully decoded into a frame.
             using (var ms = new MemoryStream())
             {
                 foreach (var filePath in filesWithImages)
@@ -241,9 +247,11 @@ namespace SelroLia.DOCsFilePreview
                     if (File.Exists(filePath))
                     {
                         using (var image = System.Drawing.Image.FromFile(filePath))
+                        using (var pageStream = new MemoryStream())
                         {
-                            image.Save(ms, image.RawFormat);
-                            encoder.Frames.Add(BitmapFrame.Create(ms));
+                            image.Save(pageStream, image.RawFormat);
+                            pageStream.Position = 0;
+                            encoder.Frames.Add(BitmapFrame.Create(pageStream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad));
                         }
                     }
                 }
