@@ -23,9 +23,13 @@ namespace SelroLia.DOCsFilePreview
 
         public override int GetHashCode()
         {
-            // Combines the path hash with the runtime type, so a subclass with the same path
-            // hashes differently.
-            return this.PathName.GetHashCode() ^ this.GetType().GetHashCode();
+            if (APILoader.Version >= new Version(17, 0, 5, 0) || (APILoader.Version >= new Version(16, 0, 61, 7) && APILoader.Version < new Version(17, 0, 0, 0)))
+            {
+                return base.GetHashCode();
+            }
+
+            // Hashes the path without regard to letter case, matching Equals.
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(this.PathName);
         }
     }
 }

@@ -71,10 +71,9 @@ namespace SelroLia.DOCs.Model.FilePreview.DocumentSharing
 		public override int GetHashCode()
 		{
 			// Hashes the same key Equals compares, so equal descriptions share a hash.
-			var keyHash = VirtualAssembly == Guid.Empty
+			return VirtualAssembly == Guid.Empty
 				? StringComparer.OrdinalIgnoreCase.GetHashCode(PathName ?? string.Empty)
 				: VirtualAssembly.GetHashCode();
-			return keyHash ^ GetType().GetHashCode();
 		}
 
 		public static bool operator ==(FileContext x, FileContext y)
