@@ -39,20 +39,16 @@ namespace SelroLia.Model.Technology.CadExpressions.Builders
 				}
 				else if (i > 0)
 				{
-					// A backslash next to another one is itself skipped, and the other one copies
-					// just one, so a pair stays a pair; a run of three also becomes two.
-					if ((i == modelObjectString.Length - 1 || modelObjectString[i + 1] != '\\')
-						  && modelObjectString[i - 1] != '\\')
+					// Only the first backslash of a run writes a pair and the rest are skipped,
+					// so a pair stays a pair; a run of three also becomes two.
+					if (modelObjectString[i - 1] != '\\')
 					{
 						modelNameBuilder.Append("\\\\");
 					}
 				}
 				else if (i == 0)
 				{
-					if (i == modelObjectString.Length - 1 || modelObjectString[i + 1] != '\\')
-					{
-						modelNameBuilder.Append("\\\\");
-					}
+					modelNameBuilder.Append("\\\\");
 				}
 			}
 			return modelNameBuilder.ToString();
