@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using SelroLia.DOCs.Resources;
 using SelroLia.Model.Technology.TechnologyDependencies;
 using SelroLia.Model.Technology.TechnologyDependencies.Interfaces;
@@ -69,9 +70,12 @@ namespace SelroLia.Model.Technology.Common.Services
             }
 
             var path = new Stack<ISupportDependencies>();
-            // The walk starts from nodes[0] only and follows dependency edges forward; nodes
-            // unreachable from it are not in the returned stack.
-            TopologicalSortRecursive(nodes[0], nodes, status, path);
+            // The walk starts from every node in turn and follows dependency edges forward, so
+            // every node ends up in the returned stack.
+            foreach (var node in nodes)
+            {
+                TopologicalSortRecursive(node, nodes, status, path);
+            }
 
             return path;
         }
@@ -88,16 +92,25 @@ namespace SelroLia.Model.Technology.Common.Services
                 throw new ArgumentNullException(nameof(vertices));
             }
 
-            // Sorting only walks from the first vertex, so vertices not reachable from it are left
-            // out of the calculation; an empty list gives an empty array here.
+            // Sorting walks from every vertex, so all vertices take part in the calculation; an
+            // empty list gives an empty array here and a time of 0.
             var sortedVertices = TopologicalSort(vertices).ToArray();
+            if (sortedVertices.Length == 0)
+            {
+                return 0;
+            }
             
-            // Finish times keyed by OrderNumber; the first sorted vertex is seeded with its own
-            // duration, every other vertex starts at 0 the first time an edge reaches it.
+            // Finish times keyed by OrderNumber; a vertex not reached by any edge is seeded with
+            // its own duration, every other vertex starts at 0 the first time an edge reaches it.
             var path = new Dictionary<int, double>();
             path[sortedVertices[0].OrderNumber] = sortedVertices[0].GetDurationInMinutes();
             for (var i = 0; i < sortedVertices.Length; i++)
             {
+                if (!path.ContainsKey(sortedVertices[i].OrderNumber))
+                {
+                    path[sortedVertices[i].OrderNumber] = sortedVertices[i].GetDurationInMinutes();
+                }
+
                 foreach (var edge in sortedVertices[i].GetDependencies())
                 {
                     if (edge.Type == DependencyType.StartToStart || edge.Type == DependencyType.FinishToFinish)
@@ -138,9 +151,8 @@ namespace SelroLia.Model.Technology.Common.Services
                 }
             }
 
-            // The result is the finish time of the last vertex in sorted order, not the maximum
-            // over all vertices.
-            return path[sortedVertices[sortedVertices.Length - 1].OrderNumber];
+            // The result is the maximum finish time over all vertices.
+            return path.Values.Max();
         }
 
         private void TopologicalSortRecursive(ISupportDependencies node, IReadOnlyList<ISupportDependencies> nodes, IDictionary<Guid, VisitingState> visitingState, Stack<ISupportDependencies> path)
