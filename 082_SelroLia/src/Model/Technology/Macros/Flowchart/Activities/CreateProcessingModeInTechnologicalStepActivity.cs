@@ -58,9 +58,8 @@ namespace SelroLia.Model.Technology.Macros.Flowchart.Activities
 			// variables are checked only at run time, in Execute.
 			if ((argument != null) && (argument.Expression != null))
 			{
-				// A non-literal expression makes this cast throw during metadata caching, not at
-				// run time.
-				var inArgument = (Literal<string>)argument.Expression;
+				// A non-literal expression yields null here and is left for the run-time check.
+				var inArgument = argument.Expression as Literal<string>;
 
 				if (inArgument != null && inArgument.Value != null)
 				{
