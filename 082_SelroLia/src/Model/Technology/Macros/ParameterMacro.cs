@@ -84,14 +84,19 @@ namespace SelroLia.Model.Technology.Macros
 
             this.DefaultValue = defaultValue;
 
-            // Recompilation happens only when a compiled macro already exists. Otherwise Calculate
-            // compiles the new expression lazily on its next call. The result of Compile here is
-            // not checked for errors, unlike the one in Calculate.
-            if (this.Macro != null)
+            // Recompilation happens only when a compiled macro already exists and the expression is
+            // not empty. Otherwise Calculate compiles the new expression lazily on its next call.
+            // A failed compile drops the macro, so Calculate recompiles and reports the errors.
+            if (this.Macro != null && !String.IsNullOrWhiteSpace(expression))
             {
                 this.Macro.SourceCodes.Clear();
                 this.Macro.SourceCodes.Add(new SourceCode(this.BuildMacroSource(expression)));
-                this.Macro.Compile();
+                var result = this.Macro.Compile();
+                if (result.HasErrors)
+                {
+                    this.Macro.Dispose();
+                    this.Macro = null;
+                }
             }
         }
 
