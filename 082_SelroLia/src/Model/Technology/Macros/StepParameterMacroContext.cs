@@ -336,7 +336,7 @@ namespace SelroLia.Model.Technology.Macros
                     // The assignment inside the condition keeps the first hit and stops the loop.
                     foreach (TechnologicalOperation to in opers)
                     {
-                        if ((res = FindSurfaceCopyInOperSteps(to, direction, false)) != null)
+                        if ((res = FindSurfaceCopyInOperSteps(to, direction, true)) != null)
                             break;
                     }
                 }
