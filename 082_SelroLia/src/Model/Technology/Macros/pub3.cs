@@ -371,19 +371,18 @@ namespace SelroLia.Model.Technology.Macros
                 // return null.
                 if (typeCode == System.TypeCode.Double || typeCode == System.TypeCode.Single)
                 {
-                    // Rounds up by adding half of the next decimal unit before rounding. For
-                    // example, with 2.31 and precision 1 it adds 0.05 to get 2.36, which rounds to
-                    // 2.4. Math.Round uses banker's rounding by default, so an exact midpoint
-                    // after the shift can still round to even, and an exact value such as 2.3
-                    // becomes 2.35, which may round down to 2.4 or stay at 2.4 depending on
-                    // representation.
-                    return System.Math.Round(value.ToDouble(System.Globalization.CultureInfo.CurrentUICulture.NumberFormat)
-                               + 5 * System.Math.Pow(0.1, precision + 1), precision);
+                    // Rounds up by scaling through decimal to the given precision and taking the
+                    // ceiling. For example, with 2.31 and precision 1 it scales to 23.1, takes 24,
+                    // and returns 2.4. An exact value such as 2.3 stays 2.3.
+                    var scale = (decimal)System.Math.Pow(10, precision);
+                    return System.Convert.ToDouble(System.Math.Ceiling(value.ToDecimal(System.Globalization.CultureInfo.CurrentUICulture.NumberFormat)
+                               * scale) / scale);
                 }
                 else if (typeCode == System.TypeCode.Decimal)
                 {
-                    return System.Math.Round(value.ToDecimal(System.Globalization.CultureInfo.CurrentUICulture.NumberFormat)
-                               + (decimal)(5 * System.Math.Pow(0.1, precision + 1)), precision);
+                    var scale = (decimal)System.Math.Pow(10, precision);
+                    return System.Math.Ceiling(value.ToDecimal(System.Globalization.CultureInfo.CurrentUICulture.NumberFormat)
+                               * scale) / scale;
                 }
             }
             return null;
