@@ -112,6 +112,11 @@ namespace SelroLia.Model.Technology.ProductsUsing
 						if (_tree.TryGetValue(parentInTreeGuidKey, out PaintPath registeredParent))
 						{
 							parentInTreeGuid = registeredParent;
+							registeredParent.AddAssemblyOperation(item.OperationOrder);
+							if (registeredParent.Children.Count == 0 && registeredParts.TryGetValue(registeredParent.Guid, out PaintPath registeredNodeItem))
+							{
+								registeredParent.Children = registeredNodeItem.Children;
+							}
 						}
 						else 
 						{
