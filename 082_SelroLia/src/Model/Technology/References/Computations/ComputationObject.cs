@@ -212,8 +212,7 @@ public class Macro : TechnologyMacroProvider
         }
 
         /// <summary>
-        /// Drops only the text macro; the flowchart manager stays and is checked again by the
-        /// version and date stamps.
+        /// Drops the text macro and the flowchart manager so the next run builds the current code.
         /// </summary>
         internal void ClearMacroCache()
         {
@@ -222,6 +221,7 @@ public class Macro : TechnologyMacroProvider
                _textMacro.Dispose();
                _textMacro = null;
            }
+           _flowchartMacro = null;
         }
 
         private class Parameters : ReferenceObjectParameters
