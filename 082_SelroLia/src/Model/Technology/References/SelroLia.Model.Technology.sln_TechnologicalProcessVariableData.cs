@@ -207,12 +207,19 @@ namespace SelroLia.Model.Technology.References
 		/// </summary>
 		protected override void OnDelete()
 		{
-			// Every linked unit is removed from the process links, even if another data object
+			// A linked unit is removed from the process links only when no other data object
 			// still references it.
+			TechnologyProcess.VariableData.Objects.Load();
 			foreach (ReferenceObject obj in this.VariableDSE)
 			{
 				// При удалении "Данных для расчёта технологического процесса" удаляем объекты "Привязки расчётной единицы"
-				TechnologyProcess.RemoveTPLinksNomenclatureDSE(obj);
+				if (!TechnologyProcess.VariableData.Objects
+						.OfType<TechnologicalProcessVariableData>()
+						.Where(varibData => varibData.SystemFields.Guid != this.SystemFields.Guid)
+						.Any(other => other.VariableDSE.FirstOrDefault(o => o.SystemFields.Guid == obj.SystemFields.Guid) != null))
+				{
+					TechnologyProcess.RemoveTPLinksNomenclatureDSE(obj);
+				}
 			}
 
 			base.OnDelete();
