@@ -185,6 +185,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
                     {
                         foreach (var operationRef in ParentGroupTP.Children.OfType<StructuredGroupTechnologicalOperation>())
                         {
+                            bool operationBegun = false;
                             foreach (var groupDSEToRemoveRef in operationRef.GetStructuredGroupDSECollection(true).Where(groupDSE => groupDSE.LinkedDSEGuid.Value == this.LinkedDSEGuid.Value))
                             {
                                 // Entries already off are skipped, so their owner is not opened
@@ -196,6 +197,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
                                     if (!operationRef.Changing)
                                     {
                                         operationRef.BeginChanges();
+                                        operationBegun = true;
                                     }
 
                                     groupDSEToRemoveRef.BeginChanges();
@@ -203,7 +205,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
                                     groupDSEToRemoveRef.EndChanges();
                                 }
                             }
-                            if (operationRef.Changing)
+                            if (operationBegun)
                             {
                                 operationRef.EndChanges();
                             }
@@ -213,6 +215,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
                     {
                         foreach(var stepRef in ParentGroupOperation.Children.OfType<StructuredGroupTechnologicalStep>())
                         {
+                            bool stepBegun = false;
                             foreach (var groupDSEToRemoveRef in stepRef.GetStructuredGroupDSECollection(true).Where(groupDSE => groupDSE.LinkedDSEGuid.Value == this.LinkedDSEGuid.Value))
                             {
                                 if (groupDSEToRemoveRef.IsInclude == true)
@@ -220,6 +223,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
                                     if (!stepRef.Changing)
                                     {
                                         stepRef.BeginChanges();
+                                        stepBegun = true;
                                     }
 
                                     groupDSEToRemoveRef.BeginChanges();
@@ -227,7 +231,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
                                     groupDSEToRemoveRef.EndChanges();
                                 }
                             }
-                            if (stepRef.Changing)
+                            if (stepBegun)
                             {
                                 stepRef.EndChanges();
                             }
