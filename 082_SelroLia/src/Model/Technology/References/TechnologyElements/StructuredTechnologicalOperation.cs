@@ -552,10 +552,13 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
 					var last = Process.GetOperations(true).Select(op => new Tuple<int, StructuredTechnologicalOperation>(int.TryParse(op.Order.Value, out int parsedOrder) ? parsedOrder : int.MinValue, op))
 						.Where(op => op.Item1 != int.MinValue && op.Item1 < newOrder).OrderBy(op => op.Item1).Select(op => op.Item2).LastOrDefault();
 
-					// No operation has a smaller integer order, so the method returns without
-					// repositioning and also without writing Order.Value.
+					// No operation has a smaller integer order, so the value is stored and the
+					// method returns without repositioning.
 					if (last == null)
+					{
+						Order.Value = value;
 						return;
+					}
 
 					int order = last.SystemFields.Order.Value + 1;
 
