@@ -126,9 +126,8 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
             }
             var currentGroupParent = (ReferenceObject)Parent;
 
-            // The new parent's own parent starts the search, so the new parent itself is never
-            // tested as the group process.
-            var currentTechParent = parentObject.Parent;
+            // The search starts at the new parent itself, so it may be the group process.
+            var currentTechParent = parentObject;
 
             while (currentGroupParent != null)
             {
