@@ -480,7 +480,9 @@ namespace SelroLia.Model.Technology.References.TechnologyElements.TechnologicalP
 		public void CalculateWithUnit(SelroLia.Model.Technology.MeasureUnits.IUnitConverterService service)
         {
 			var link = GetCompositionObject();
-			// Throws when no matching composition link exists, since the setter rejects null.
+			// With no matching composition link the stored value is kept, since the setter rejects null.
+			if (link == null)
+				return;
 			SetCompositionObject(link, service);
 			var unit = Reference.Connection.References.Units.Find(GetUnitObjectGuid());
 			string unitName = unit == null ? string.Empty : (string)unit.ShortName;
