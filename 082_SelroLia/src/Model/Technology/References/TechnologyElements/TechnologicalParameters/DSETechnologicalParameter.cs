@@ -518,6 +518,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements.TechnologicalP
 			catch (Exception)
 			{
 				CancelChanges();
+				throw;
 			}
 		}
 

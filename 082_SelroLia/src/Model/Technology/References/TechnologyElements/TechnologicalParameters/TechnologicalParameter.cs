@@ -232,7 +232,8 @@ namespace SelroLia.Model.Technology.References.TechnologyElements.TechnologicalP
             {
                 Match match = _allowanceValueParser.Match((string)Value);
                 double allowance;
-                if (match.Success && double.TryParse(match.Groups["upper"].Value, out allowance))
+                if (match.Success && (double.TryParse(match.Groups["upper"].Value, out allowance)
+                    || double.TryParse(match.Groups["upper"].Value, NumberStyles.Number, CultureInfo.InvariantCulture, out allowance)))
                 {
                     return allowance;
                 }
@@ -261,7 +262,8 @@ namespace SelroLia.Model.Technology.References.TechnologyElements.TechnologicalP
             {
                 Match match = _allowanceValueParser.Match((string)Value);
                 double allowance;
-                if (match.Success && double.TryParse(match.Groups["lower"].Value, out allowance))
+                if (match.Success && (double.TryParse(match.Groups["lower"].Value, out allowance)
+                    || double.TryParse(match.Groups["lower"].Value, NumberStyles.Number, CultureInfo.InvariantCulture, out allowance)))
                 {
                     return allowance;
                 }
@@ -574,6 +576,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements.TechnologicalP
             catch (Exception)
             {
                 CancelChanges();
+                throw;
             }
         }
 

@@ -155,6 +155,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements.TechnologicalV
             catch (Exception)
             {
                 CancelChanges();
+                throw;
             }
         }
     }
