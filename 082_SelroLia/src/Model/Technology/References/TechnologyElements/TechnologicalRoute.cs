@@ -60,8 +60,8 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
 		}
 
 		/// <summary>
-		/// Null when the reference has no route-elements group. RegenerateRouteText does not check
-		/// for this.
+		/// Null when the reference has no route-elements group. RegenerateRouteText then leaves
+		/// the route text as it is.
 		/// </summary>
 		public OneToManyRelation RouteElementsGroup => Links.ToMany.LinkGroups.Find(RouteToManyTables.TechnologicalRouteElements) != null ? Links.ToMany[RouteToManyTables.TechnologicalRouteElements] : null;
 		public TechnologicalRouteElementsReference RouteElements => RouteElementsGroup != null ? (TechnologicalRouteElementsReference)RouteElementsGroup.LinkReference : null;
@@ -106,6 +106,8 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
 		/// </summary>
 		public void RegenerateRouteText(ReferenceObject deletedElement = null)
 		{
+			if (RouteElements == null)
+				return;
 			var routeElements = RouteElements.Objects.AsList.Where(el => deletedElement == null || el != deletedElement);
 			Route.Value = string.Join(Separator.GetString(), routeElements.Select(el => el.Name.Value));
 		}
