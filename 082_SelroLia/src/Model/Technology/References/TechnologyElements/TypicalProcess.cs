@@ -45,13 +45,13 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
 					{
 						TPVariableDataObject[] tpVarData = FindVariableDataContainingDse( addedObject );
 						// A part already held by some entry gets no second entry.
-						if ( tpVarData != null && tpVarData.Length > 0 )
-							return;
-
-						VariableDataReference vdReference = VariableData.LinkReference as VariableDataReference;
-						TPVariableDataObject newReferenceObject = (TPVariableDataObject) vdReference.CreateReferenceObject( vdReference.Classes.TPVariableData );
-						newReferenceObject.LinkedDSE.AddLinkedObject( addedObject );
-						newReferenceObject.EndChanges();
+						if ( tpVarData == null || tpVarData.Length == 0 )
+						{
+							VariableDataReference vdReference = VariableData.LinkReference as VariableDataReference;
+							TPVariableDataObject newReferenceObject = (TPVariableDataObject) vdReference.CreateReferenceObject( vdReference.Classes.TPVariableData );
+							newReferenceObject.LinkedDSE.AddLinkedObject( addedObject );
+							newReferenceObject.EndChanges();
+						}
 					}
 
 					if ( removedObject != null )
