@@ -109,7 +109,7 @@ namespace SelroLia.Model.Technology.References.TechnologyElements
 			VariableData.Objects.Load();
 			// Matching is by the Guid of the referenced process-level entry, so every object
 			// pointing at it is deleted, not only the first.
-			var operVariableDataObjs = VariableData.OfType<OperationVariableDataObject>().Where(o => o.Name.GetGuid() == tpVariableData.SystemFields.Guid).ToArray();
+			var operVariableDataObjs = VariableData.OfType<StepVariableDataObject>().Where(o => o.Name.Value != null && o.Name.Value.SystemFields.Guid == tpVariableData.SystemFields.Guid).ToArray();
 
 			foreach (var operVariableDataObj in operVariableDataObjs)
 				operVariableDataObj.Delete();
