@@ -142,10 +142,9 @@ namespace SelroLia.Model.Technology.References.TechnologyElements.VariableData
 					return false;
 
 				// A node that is not a nomenclature object, or is outside the structure, yields
-				// null, and ValidateIsAssemblyNode then throws ArgumentNullException instead of
-				// returning false.
+				// null, and linking it is not allowed.
 				var assemblyObj = FindAssemblyObjectInTechnologicalStructure(technologicalStructure.NomenclatureObject, addObject as NomenclatureReferenceObject);
-				result &= ValidateIsAssemblyNode(assemblyObj);
+				result &= assemblyObj != null && ValidateIsAssemblyNode(assemblyObj);
 			}
 
 			return result;
