@@ -47,7 +47,7 @@ namespace SelroLia.Model.Technology.SetOfDocuments
 
 		public void SetValueForReport(string reportName, bool? value)
 		{
-			Row[reportName] = value;
+			Row[reportName] = value.HasValue ? (object)value.Value : DBNull.Value;
 		}
 
 		public bool? GetValueForReport(string reportName)
