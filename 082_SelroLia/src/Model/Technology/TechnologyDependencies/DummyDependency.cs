@@ -10,7 +10,7 @@ namespace SelroLia.Model.Technology.TechnologyDependencies
 {
     /// <summary>
     /// An in-memory dependency that is not yet stored: it gets a fresh Guid, and Save creates the
-    /// record. The unit argument is never assigned, so Unit stays null unless it is set later.
+    /// record. The unit argument is assigned to Unit.
     /// </summary>
     public class DummyDependency : ITechnologyElementDependency
     {
@@ -30,6 +30,7 @@ namespace SelroLia.Model.Technology.TechnologyDependencies
             FromObject = fromObject;
             ToObject = toObject;
             Delay = delay;
+            Unit = unit;
         }
         public int Id { get; }
         public Guid Guid { get; }
