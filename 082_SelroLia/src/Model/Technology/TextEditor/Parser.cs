@@ -21,6 +21,7 @@ namespace SelroLia.Model.Technology.TextEditor
         /// adds it right after the table, then clears it.
         /// </summary>
         private WordTextObject _attachedTextToSpecialTable;
+        private int _optionalTextDepth;
 
         /// <summary>
         /// Конструктор парсера. 
@@ -289,10 +290,10 @@ namespace SelroLia.Model.Technology.TextEditor
                         NextToken();
                     }
                 }
-                else if (_currentToken.Type == TokenType.RightBracket) // ]
+                else if (_currentToken.Type == TokenType.RightBracket && _optionalTextDepth > 0) // ]
                 {
-                    // ']' closes optional text and is not consumed here; at top level it also ends
-                    // parsing.
+                    // ']' closes optional text and is not consumed here; at top level it is kept
+                    // as a word.
                     break;
                 }
                 else
@@ -1202,7 +1203,9 @@ namespace SelroLia.Model.Technology.TextEditor
         {
             NextToken();
 
+            _optionalTextDepth++;
             var textObject = GetText();
+            _optionalTextDepth--;
 
             if (_currentToken.Type == TokenType.RightBracket)
             {
