@@ -29,7 +29,7 @@ namespace SelroLia.Model.Technology.TextTokenizer
         /// Takes the name part of a dotted parameter. For "{Size.Nominal}" the match is "{Size.",
         /// and trimming one character from each end gives "Size".
         /// </summary>
-        const string parameterNamePattern = @"\{[a-zA-Z0-9_]*\.";
+        const string parameterNamePattern = @"\{\w*\.";
         /// <summary>
         /// Takes the option part. For "{Size.Nominal}" the match is ".Nominal}", and trimming gives
         /// "Nominal".
@@ -319,7 +319,9 @@ namespace SelroLia.Model.Technology.TextTokenizer
         /// </summary>
         private int FindRepeatParameter(string template, string parameter)
         {
-            int fistPos = template.IndexOf("{" + parameter);
+            int dotPos = template.IndexOf("{" + parameter + ".");
+            int bracePos = template.IndexOf("{" + parameter + "}");
+            int fistPos = dotPos < 0 ? bracePos : (bracePos < 0 ? dotPos : Math.Min(dotPos, bracePos));
 
             int curPos = template.IndexOf("{" + parameter + ".", fistPos + parameter.Length);
             if (curPos < 0)
