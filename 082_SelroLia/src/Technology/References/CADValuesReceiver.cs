@@ -178,12 +178,15 @@ namespace SelroLia.Technology.References
         }
 
         /// <summary>
-        /// Fills the variable cache and records its owner. Both are set only on success.
+        /// Fills the variable cache and records its owner. Both are set only on success, and
+        /// cleared when no file is linked.
         /// </summary>
         private void CreateCADVariablesCache()
         {
             if (DraftFileObject == null)
             {
+                _CADVariablesCache = null;
+                _CADVariablesCacheOwner = null;
                 return;
             }
 
