@@ -636,10 +636,12 @@ namespace SelroLia.Technology.References
 						Unit operUnit, operPrepUnit;
 						for (int i = 0; i < operRef.Objects.CountLoaded; i++)
 						{
-							// The loop covers every operation of the process, including this one,
-							// so the old PieceTime and PrepTime of this operation are part of the
+							// The loop covers every operation of the process except this one, so
+							// the old PieceTime and PrepTime of this operation are not part of the
 							// new totals.
 							operObj = operRef.Objects[i] as TechnologicalOperation;
+							if (operObj.SystemFields.Guid == SystemFields.Guid)
+								continue;
 							operUnit = operObj.TPOperPieceTimeUnit == null ? operObj.PieceTime.ParameterInfo.Unit : operObj.TPOperPieceTimeUnit;
 							operPrepUnit = operObj.TPOperPrepTimeUnit == null ? operObj.PrepTime.ParameterInfo.Unit : operObj.TPOperPrepTimeUnit;
 
@@ -1016,7 +1018,7 @@ namespace SelroLia.Technology.References
             {
                 throw new InvalidOperationException("Incorrect prototype type.");
             }
-            TechnologicalOperation oper = step as TechnologicalOperation;
+            TechnologicalStep oper = step as TechnologicalStep;
 			if (oper != null)
 			{
 				return (ITechnologicalStepParametersProvider)oper.CreateCopy(TPSteps as OneToManyTable);
