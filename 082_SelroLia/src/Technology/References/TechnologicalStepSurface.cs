@@ -92,10 +92,10 @@ namespace SelroLia.Technology.References
 				{
 					TechnologicalStepParameter parameter = step.StepParameterReferenceInstance.CreateReferenceObject();
 					parameter.Name.Value = parameterDesc.Name;
-					// isText is always passed as false, so every formula reads the nominal value.
-					// For example, name "D" on surface text "S" gives
+					// isText comes from the surface parameter, so a text value reads the text and a
+					// number reads the nominal value. For example, numeric name "D" on surface text "S" gives
 					// ТЭ["S"].ТекЭкземп["D"].Номинал.
-					parameter.Expression.Value = BuildStepParameterFormula(parameterDesc.Name, false);
+					parameter.Expression.Value = BuildStepParameterFormula(parameterDesc.Name, parameterDesc.IsText);
 
 					// Обновление значения влечет за собой установку типа параметра,
 					// который нам как раз и нужно определить
@@ -113,7 +113,7 @@ namespace SelroLia.Technology.References
 
 					using (EditSession session = new EditSession(parameter, true))
 					{
-						parameter.Expression.Value = BuildStepParameterFormula(parameterDesc.Name, false);
+						parameter.Expression.Value = BuildStepParameterFormula(parameterDesc.Name, parameterDesc.IsText);
 
 						// Обновление значения влечет за собой установку типа параметра,
 						// который нам как раз и нужно определить
