@@ -378,7 +378,7 @@ namespace SelroLia.PdmFramework.Nomenclature
         /// </returns> 
         public Object Clone()
         {
-            return new AssemblyDictionary { Dictionary = Dictionary };
+            return new AssemblyDictionary { Dictionary = new SortedList<AssemblyKey, NomenclatureTreeNode>( Dictionary ) };
         }
     }
 
