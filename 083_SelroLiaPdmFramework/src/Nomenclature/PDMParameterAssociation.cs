@@ -48,15 +48,15 @@ namespace SelroLia.PdmFramework.Nomenclature
 		}
 
 		/// <summary>
-		/// Throws when PDMParameter, CADParameter or CADParameterType is null, because those
+		/// Treats a null PDMParameter, CADParameter or CADParameterType as hash 0, because those
 		/// strings have no initializer here.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return PDMParameter.GetHashCode() ^
+			return (PDMParameter == null ? 0 : PDMParameter.GetHashCode()) ^
 				PDMParameterType.GetHashCode() ^
-				CADParameter.GetHashCode() ^
-				CADParameterType.GetHashCode() ^
+				(CADParameter == null ? 0 : CADParameter.GetHashCode()) ^
+				(CADParameterType == null ? 0 : CADParameterType.GetHashCode()) ^
 				LinkDirection.GetHashCode();
 		}
 	}
