@@ -65,18 +65,12 @@ namespace SelroLia.PdmFramework.Nomenclature
 		}
 
 		/// <summary>
-		/// Hashes every field, including some that Equals may skip, so two relations that Equals
-		/// treats as equal can have different hashes. Null string properties make this throw.
+		/// Hashes only CADParameter, the one field that Equals always compares, so two relations
+		/// that Equals treats as equal have the same hash. A null CADParameter hashes to zero.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return PDMParameter.GetHashCode() ^
-				PDMParameterType.GetHashCode() ^
-				CADParameter.GetHashCode() ^
-				CADParameterType.GetHashCode() ^
-				PDMLink.GetHashCode() ^
-				PDMParameterPath.GetHashCode() ^
-				RelationType.GetHashCode();
+			return CADParameter?.GetHashCode() ?? 0;
 		}
 
 	}
