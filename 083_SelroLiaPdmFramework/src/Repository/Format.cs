@@ -59,12 +59,12 @@ namespace SelroLia.PdmFramework.Repository
 		}
 
 		/// <summary>
-		/// Hashes case-sensitively while Equals ignores case, so paths differing only in case can
-		/// compare equal yet fall into different hash buckets.
+		/// Hashes case-insensitively, like Equals, so paths differing only in case share a hash
+		/// bucket.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return Path.GetHashCode();
+			return StringComparer.CurrentCultureIgnoreCase.GetHashCode(Path);
 		}
 
 		public override bool Equals(object obj)
