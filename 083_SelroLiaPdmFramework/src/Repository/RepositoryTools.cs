@@ -235,7 +235,7 @@ namespace SelroLia.PdmFramework.Repository
 			catch (RepositoryException)
 			{
 			}
-			if (items == null || items.Count == 0)
+			if (items != null && items.Count == 0)
 			{
 				// Errors from this call are not caught and reach the caller.
 				folder.Delete(remove, false);
