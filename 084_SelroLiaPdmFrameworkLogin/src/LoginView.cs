@@ -139,7 +139,7 @@ internal partial class LoginView : Window, ILoginWindow, System.Windows.Forms.IW
 			// Progress may be reported from a worker thread; the view model is only touched on the
 			// UI thread, and Background priority keeps queued reports from delaying input and
 			// rendering.
-			Dispatcher.BeginInvoke(() => _viewModel.Report(progress), DispatcherPriority.Background, []);
+			Dispatcher.BeginInvoke(() => _viewModel?.Report(progress), DispatcherPriority.Background, []);
 		}
 	}
 
