@@ -26,7 +26,7 @@ namespace SelroLia.PdmFramework.Login
         public override bool Equals(object obj)
         {
             if (obj is string || obj is MD5HashString)
-                return _string == ((MD5HashString)obj)._string;
+                return _string == (obj is string ? ((MD5HashString)(string)obj)._string : ((MD5HashString)obj)._string);
 
             return base.Equals(obj);
         }
