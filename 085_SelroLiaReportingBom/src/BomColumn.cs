@@ -342,7 +342,7 @@ namespace SelroLia.Reporting.Bom
 			foreach (var columnId in Owner.MergeColumnsIdList)
 			{
 				var column = Owner.Group.Columns.FirstOrDefault(c => string.Compare(c.Guid, columnId) == 0);
-				if (column != null)
+				if (column != null && !InnerList.Contains(column))
 				{
 					InnerList.Add(column);
 				}
