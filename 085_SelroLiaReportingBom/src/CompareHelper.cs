@@ -22,7 +22,7 @@ namespace SelroLia.Reporting.Bom
 
 				// Runs of digits compare as integers, so "A2" sorts before "A10". A run too large
 				// for int parses as 0.
-				if (char.IsDigit(leftChar) && char.IsDigit(rightChar))
+				if (leftChar >= '0' && leftChar <= '9' && rightChar >= '0' && rightChar <= '9')
 				{
 					int leftI = left.IndexOfNotNumber();
 					int leftNumber = 0;
@@ -103,15 +103,15 @@ namespace SelroLia.Reporting.Bom
 					}
 
 					// сравниваем строки по длине текстовой части
-					if (leftI != rightI)
+					if (leftString.Length != rightString.Length)
 					{
 						if (ascending)
 						{
-							return leftI < rightI ? -1 : 1;
+							return leftString.Length < rightString.Length ? -1 : 1;
 						}
 						else
 						{
-							return rightI < leftI ? -1 : 1;
+							return rightString.Length < leftString.Length ? -1 : 1;
 						}
 					}
 
@@ -136,7 +136,7 @@ namespace SelroLia.Reporting.Bom
 	}
 
 	/// <summary>
-	/// Only ASCII '0'–'9' count as digits here, while CompareMixed starts a number on char.IsDigit.
+	/// Only ASCII '0'–'9' count as digits here, as in CompareMixed.
 	/// </summary>
 	internal static class ExtendedString
 	{
