@@ -918,6 +918,7 @@ namespace SelroLia.Reporting.Bom
 
 						int endRowIndex = (compareResult == 0) ? rowIndex : rowIndex - 1;
 						var mergeValues = new object[endRowIndex - startRowIndex + 1];
+						bool positionsCollected = false;
 
 						foreach (var column in bomGroup.Columns)
 						{
@@ -940,7 +941,7 @@ namespace SelroLia.Reporting.Bom
 							{
 								var mergedRow = outputRows[i];
 
-								if (fillPositions)
+								if (fillPositions && !positionsCollected)
 								{
 									var rowObjects = previousRow["s_MergedObjects"] as List<ObjectPositionInfo>;
 									if (rowObjects == null)
@@ -968,6 +969,8 @@ namespace SelroLia.Reporting.Bom
 								// below removes the duplicates before deletion.
 								processedDataRows.Add(mergedRow);
 							}
+
+							positionsCollected = true;
 						}
 					}
 
@@ -1743,7 +1746,7 @@ namespace SelroLia.Reporting.Bom
 				if (dataRow != null && group.AllowGroupByParameter 
 					   && ContainsGroupNameInDataRow(dataRow, group))
 				{
-					return dataRow.GetString(ProcessColumnName(header, group.GroupColumnType));
+					return dataRow.GetString(ProcessColumnName(group.OutputName, group.GroupColumnType));
 				}
 
 				if (!String.IsNullOrEmpty(header) && group.Type != BomGroupType.Macro)
