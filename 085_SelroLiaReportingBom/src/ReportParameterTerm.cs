@@ -80,7 +80,7 @@ namespace SelroLia.Reporting.Bom
 					{
 						for (var i = 0; i < values.Count; i++)
 						{
-							values[i] = Convert.ChangeType(values[i], _column.DataType, CultureInfo.InvariantCulture);
+							values[i] = values[i] == null ? null : Convert.ChangeType(values[i], _column.DataType, CultureInfo.InvariantCulture);
 						}
 					}
 					else
@@ -234,7 +234,7 @@ namespace SelroLia.Reporting.Bom
 							}
 							else
 							{
-								writer.WriteElementString("Value", value.ToString());
+								writer.WriteElementString("Value", Convert.ToString(value, CultureInfo.InvariantCulture));
 							}
 						}
 						writer.WriteEndElement();
