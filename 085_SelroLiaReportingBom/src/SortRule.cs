@@ -176,14 +176,14 @@ namespace SelroLia.Reporting.Bom
 					for (int k = CompareFromNumber; k >= 0; k--)
 					{
 						// Same from the end: "a-b-c", "-" and 0 start at "c".
-						startCompareLeft = leftValue.LastIndexOf(CompareFromString, startCompareLeft - 1);
+						startCompareLeft = startCompareLeft > 0 ? leftValue.LastIndexOf(CompareFromString, startCompareLeft - 1) : -1;
 
 						if (startCompareLeft == -1)
 						{
 							startCompareLeft = leftValue.Length;
 							break;
 						}
-						else
+						else if (k == 0)
 						{
 							startCompareLeft++;
 						}
@@ -193,14 +193,14 @@ namespace SelroLia.Reporting.Bom
 
 					for (int k = CompareFromNumber; k >= 0; k--)
 					{
-						startCompareRight = rightValue.LastIndexOf(CompareFromString, startCompareRight - 1);
+						startCompareRight = startCompareRight > 0 ? rightValue.LastIndexOf(CompareFromString, startCompareRight - 1) : -1;
 
 						if (startCompareRight == -1)
 						{
 							startCompareRight = rightValue.Length;
 							break;
 						}
-						else
+						else if (k == 0)
 						{
 							startCompareRight++;
 						}
@@ -209,13 +209,13 @@ namespace SelroLia.Reporting.Bom
 					break;
 			}
 
-			// FromEndCharNumber past the start of a short value can still be negative here; only
-			// -1 is reset to 0.
-			if (startCompareLeft == -1)
+			// FromEndCharNumber past the start of a short value can be negative here; any
+			// negative start is reset to 0.
+			if (startCompareLeft < 0)
 			{
 				startCompareLeft = 0;
 			}
-			if (startCompareRight == -1)
+			if (startCompareRight < 0)
 			{
 				startCompareRight = 0;
 			}
@@ -240,7 +240,7 @@ namespace SelroLia.Reporting.Bom
 						stopCompareLeft = startCompareLeft;
 						// Uses CompareFromNumber, not CompareToNumber, as the occurrence count;
 						// searches begin one after the start.
-						for (int k = CompareFromNumber; k >= 0; k--)
+						for (int k = CompareFromNumber; k >= 0 && !isEmptyLeft; k--)
 						{
 							stopCompareLeft = leftValue.IndexOf(CompareToString, stopCompareLeft + 1);
 
@@ -252,7 +252,7 @@ namespace SelroLia.Reporting.Bom
 						}
 
 						stopCompareRight = startCompareRight;
-						for (int k = CompareFromNumber; k >= 0; k--)
+						for (int k = CompareFromNumber; k >= 0 && !isEmptyRight; k--)
 						{
 							stopCompareRight = rightValue.IndexOf(CompareToString, stopCompareRight + 1);
 
@@ -341,8 +341,8 @@ namespace SelroLia.Reporting.Bom
 
 				//Сравнение строк как чисел
 				case CompareType.Numeric:
-					string leftString = leftValue.Substring(startCompareLeft, stopCompareLeft - startCompareLeft);
-					string rightString = rightValue.Substring(startCompareRight, stopCompareRight - startCompareRight);
+					string leftString = leftValue.Substring(startCompareLeft, System.Math.Min(stopCompareLeft, leftValue.Length) - startCompareLeft);
+					string rightString = rightValue.Substring(startCompareRight, System.Math.Min(stopCompareRight, rightValue.Length) - startCompareRight);
 
 					// Unparsable parts count as 0; values within 1e-6 are equal.
 					double.TryParse(leftString, out double leftNumber);
@@ -364,8 +364,8 @@ namespace SelroLia.Reporting.Bom
 
 				//Умное(!) сравнение строк
 				case CompareType.Mixed:
-					string leftStringMixed = leftValue.Substring(startCompareLeft, stopCompareLeft - startCompareLeft);
-					string rightStringMixed = rightValue.Substring(startCompareRight, stopCompareRight - startCompareRight);
+					string leftStringMixed = leftValue.Substring(startCompareLeft, System.Math.Min(stopCompareLeft, leftValue.Length) - startCompareLeft);
+					string rightStringMixed = rightValue.Substring(startCompareRight, System.Math.Min(stopCompareRight, rightValue.Length) - startCompareRight);
 
 					return CompareHelper.CompareMixed(leftStringMixed, rightStringMixed, Ascending);
 
