@@ -86,7 +86,7 @@ namespace SelroLia.Reporting.Bom.Versions
 
 		private static bool IsIncludedInBaseParentVersion(DataRow row)
 		{
-			var includeQuantityStr = row["-00"] as string;
+			var includeQuantityStr = row.Table.Columns.Contains("-00") ? row["-00"] as string : null;
 			return includeQuantityStr != null && int.TryParse(includeQuantityStr, out _);
 		}
 
