@@ -158,7 +158,7 @@ namespace SelroLia.Reporting.CAD
                     // quantity; otherwise the base row carries all per-version quantities.
                     if (version.FullDesignation != baseVersion.FullDesignation)
                     {
-                        if (info.Quantity[0] > Double.MinValue)
+                        if (info.Quantity[versions.FindIndex(v => v.FullDesignation == baseVersion.FullDesignation)] > Double.MinValue)
                         {
                             continue;
                         }

@@ -45,8 +45,8 @@ namespace SelroLia.Reporting.Bom.Versions
                 VersionKey key = this.Owner.GetVersionKey(row);
                 VersionInfo versionInfo = this.ObjectVersions[key];
                 // In FormB a row matches when it belongs to the base version or is absent from the
-                // first version.
-                if (version.FullDesignation == this.BaseVersion.FullDesignation || versionInfo.Quantity[0] <= double.MinValue)
+                // base version.
+                if (version.FullDesignation == this.BaseVersion.FullDesignation || versionInfo.Quantity[this.Versions.FindIndex(v => v.FullDesignation == this.BaseVersion.FullDesignation)] <= double.MinValue)
                 {
                     return true;
                 }
