@@ -278,9 +278,17 @@ namespace SelroLia.Reporting.CAD.MacroGenerator
             catch (Exception e)
             {
                 document.CancelChanges();
+                document.Close();
                 throw new InvalidOperationException(string.Format(Strings.Messages.PagesNumerationError, e.Message));
             }
-            document.Save();
+            try
+            {
+                document.Save();
+            }
+            finally
+            {
+                document.Close();
+            }
         }
 
         /// <summary>
