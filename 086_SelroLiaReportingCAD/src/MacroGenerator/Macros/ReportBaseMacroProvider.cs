@@ -338,10 +338,11 @@ namespace SelroLia.Reporting.CAD.MacroGenerator.Macros
         {
             public static СтраницаДокумента[] ПолучитьСтраницы(Объект файл)
             {
-                // Unlike SetSketchPath, this does not call GetHeadRevision, so the local file may
-                // be missing and lead to the DraftNotFound path below.
+                // Like SetSketchPath, this calls GetHeadRevision first so that the local file is
+                // present on disk before the DraftNotFound check below.
                 if ((ReferenceObject)файл is FileObject file)
                 {
+                    file.GetHeadRevision();
                     return ПолучитьСтраницы(file.LocalPath);
                 }
 
@@ -390,6 +391,7 @@ namespace SelroLia.Reporting.CAD.MacroGenerator.Macros
             {
                 if ((ReferenceObject)файл is FileObject file)
                 {
+                    file.GetHeadRevision();
                     return ПолучитьКоличествоСтраниц(file.LocalPath, типыСтраниц);
                 }
 
