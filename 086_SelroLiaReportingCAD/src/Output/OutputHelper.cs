@@ -892,9 +892,9 @@ namespace SelroLia.Reporting.CAD.Output
 			{
 				if (childTemplate != masterTemplate && !processed.Contains(childTemplate))
 				{
-					// result holds only the outcome for the last template that was tried, not
-					// whether any of them printed.
-					result = OutputDataRows(context, childTemplate, childGroupRow, childRows, processed);
+					// result is true when any of the templates tried printed rows.
+					if (OutputDataRows(context, childTemplate, childGroupRow, childRows, processed))
+						result = true;
 				}
 			}
 
