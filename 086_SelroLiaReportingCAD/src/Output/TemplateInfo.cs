@@ -44,8 +44,8 @@ namespace SelroLia.Reporting.CAD.Output
             {
                 foreach (var item in _mergedCells)
                 {
-                    // ToInt32 throws OverflowException when a handle does not fit in 32 bits.
-                    foreach (var cell in item.Value.OrderBy(i => i.Value.ToInt32()))
+                    // ToInt64 holds any handle value, whether the process is 32-bit or 64-bit.
+                    foreach (var cell in item.Value.OrderBy(i => i.Value.ToInt64()))
                     {
                         table.MergeCells(cell.Key, cell.Value);
                     }
