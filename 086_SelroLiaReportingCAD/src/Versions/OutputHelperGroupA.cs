@@ -265,7 +265,8 @@ namespace SelroLia.Reporting.CAD.Versions
                     else //иначе создаем новую позицию
                     {
                         // A position set by hand is taken as is and does not move the counter.
-                        if (row["205b60d4-747a-4b7e-8b90-b743692a9d5a"] is bool &&
+                        if (row.Table.Columns.Contains("205b60d4-747a-4b7e-8b90-b743692a9d5a") &&
+                            row["205b60d4-747a-4b7e-8b90-b743692a9d5a"] is bool &&
                             (bool)row["205b60d4-747a-4b7e-8b90-b743692a9d5a"] &&
                             !(row["ab34ef56-6c68-4e23-a532-dead399b2f2e"] is DBNull))
                         {
@@ -281,10 +282,10 @@ namespace SelroLia.Reporting.CAD.Versions
                                 position = _currentPosition = _currentPosition + group.PositionStep;
 
                             // Если позиция совпадает с уже перечисленными в ручных позициях, то меняем на последующую
-                            if(_manualPositions.Contains(position))
+                            while(_manualPositions.Contains(position))
                             {
-                                // Only one step is skipped, so two adjacent hand-set positions can
-                                // still collide with the second.
+                                // Steps on until the position is not taken by any hand-set
+                                // position.
                                 position = ++_currentPosition;
                             }
                         }
