@@ -222,9 +222,10 @@ namespace SelroLia.Reporting.CAD.Versions
 			var rectangle = (clonedRichtext as ParagraphText).GetRectangle(0);
 			rectangle.RightPoint.Y = 20;
 			(clonedRichtext as ParagraphText).SetRectangle(0, rectangle);
+			clonedRichtext.EndEdit();
 
-			// The caller's PrepareRichtext opens a second edit on this text, so two BeginEdit
-			// calls are outstanding.
+			// The caller's PrepareRichtext opens the edit on this text that AfterOutputCompleted
+			// closes.
 			clonedRichtext.AutoUpdate = false;
 
 			return clonedRichtext;
