@@ -150,7 +150,7 @@ namespace SelroLia.Reporting.Custom
 					form.StartPosition = FormStartPosition.CenterScreen;
 					form.Text = ParametersRequestCaption;
 					var parametersControl = new TParametersControl();
-					await parametersControl.InitializeAsync(Report, null, ParametersInfo, cancellationToken).ConfigureAwait(false);
+					await parametersControl.InitializeAsync(Report, null, ParametersInfo, cancellationToken).ConfigureAwait(true);
 					form.Controls.Add(parametersControl as Control);
 					form.ClientSize = parametersControl.BestSize;
 					form.ResumeLayout(false);
