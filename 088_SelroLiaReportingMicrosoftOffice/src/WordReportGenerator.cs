@@ -350,10 +350,10 @@ namespace SelroLia.Reporting.MicrosoftOffice
 							WriteLevelString(level, "{ CustomXmlBlockReport:" + elementName + " #" + (i + 1).ToString());
 							ProcessElement(cxBlock, level, disjointReportObjects[i], true);
 
-							// A new copy is inserted after the current block only when another
-							// object follows. The last object fills the last copy, and no empty
+							// A new copy is inserted after the current block only when a later
+							// object passes ApplyTo. The last object fills the last copy, and no empty
 							// block is left behind.
-							if (i + 1 < disjointReportObjects.Length)
+							if (Enumerable.Range(i + 1, disjointReportObjects.Length - i - 1).Any(k => TestApplyToConditions(k, disjointReportObjects.Length, ia.ApplyTo, context.IsReadOnly)))
 							{
 								var cxBlockClone2 = (CustomXmlBlock)cxBlockClone.CloneNode(true);
 								cxBlock.InsertAfterSelf(cxBlockClone2);
@@ -767,9 +767,12 @@ namespace SelroLia.Reporting.MicrosoftOffice
 			else
 			{
 				// The old content is cloned before clearing because it serves as the prototype for
-				// every new run. With zero lines the parent is left with no children.
+				// every new run. With zero lines the parent keeps only its paragraph properties, if any.
 				var elementClone = parentElement.CloneNode(true);
 				parentElement.RemoveAllChildren();
+				var paragraphProperties = elementClone.GetFirstChild<ParagraphProperties>();
+				if (paragraphProperties != null)
+					parentElement.AppendChild(paragraphProperties.CloneNode(true));
 
 				for (int i = 0; i < lineCount; i++)
 				{
@@ -1220,7 +1223,7 @@ namespace SelroLia.Reporting.MicrosoftOffice
 					// Sorting applies only when the named column exists. An unknown sort column
 					// keeps table order.
 					if (!string.IsNullOrEmpty(sort) && _dataTable.Columns.Contains(sort))
-						result = _dataTable.Rows.Cast<DataRow>().OrderBy(row => row[sort]).Select(row => new OutputContext(row, _id)).ToArray();
+						result = _dataTable.Rows.Cast<DataRow>().OrderBy(row => row.IsNull(sort) ? null : row[sort]).Select(row => new OutputContext(row, _id)).ToArray();
 					else
 						result = _dataTable.Rows.Cast<DataRow>().Select(row => new OutputContext(row, _id)).ToArray();
 				}
@@ -1231,7 +1234,7 @@ namespace SelroLia.Reporting.MicrosoftOffice
 					int id = ++_counter;
 					DataRelation relation = FindRelation(name);
 					if (!string.IsNullOrEmpty(sort) && relation.ChildTable.Columns.Contains(sort))
-						result = _dataRow.GetChildRows(relation).OrderBy(row => row[sort]).Select(row => new OutputContext(row, id)).ToArray();
+						result = _dataRow.GetChildRows(relation).OrderBy(row => row.IsNull(sort) ? null : row[sort]).Select(row => new OutputContext(row, id)).ToArray();
 					else
 						result = _dataRow.GetChildRows(relation).Select(row => new OutputContext(row, id)).ToArray();
 				}
