@@ -93,9 +93,11 @@ namespace SelroLia.Reporting.Odt
             }
 
             // Removes only the first row of each created header table; a header never created has
-            // a null instance node and would throw here.
+            // a null instance node and is skipped.
             foreach (TableHeaderNode tableHeaderTemplateNode in nodesEndWhenHideTableHeader.OfType<TableHeaderNode>())
             {
+                if (tableHeaderTemplateNode.DocumentInstanceNode == null)
+                    continue;
                 XmlNode rowForRemove = (from n in tableHeaderTemplateNode.DocumentInstanceNode.XmlNode.ChildNodes.OfType<XmlNode>()
                                         where n.Name.Contains("table:table-row")
                                         select n).FirstOrDefault();
