@@ -15,6 +15,7 @@ namespace SelroLia.Reporting.Odt
             ZipArchive archive = ZipFile.Open(context.TemplatePath, ZipArchiveMode.Update);
             ZipArchiveEntry content = archive.GetEntry("content.xml");
 
+            using (archive)
             using (MemoryStream memStream = new MemoryStream())
             {
                 Stream contentStream = content.Open();
