@@ -177,7 +177,8 @@ namespace SelroLia.Reporting.Odt
             }
             else
             {
-                GetNextChar();
+                if (GetKeyword().Length == 0)
+                    GetNextChar();
                 return;
             }
         }
