@@ -80,7 +80,8 @@ namespace SelroLia.Reporting.Odt
                 .XmlNode
                 .ChildNodes
                 .OfType<XmlNode>()
-                .Where(n => n.Name.Contains("table:table-row"));
+                .Where(n => n.Name.Contains("table:table-row"))
+                .ToList();
 
             ITemplateNode tableHeaderNode = node.Parent;
 
