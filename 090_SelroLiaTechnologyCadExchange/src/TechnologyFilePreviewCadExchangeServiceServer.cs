@@ -219,15 +219,18 @@ namespace SelroLia.Technology.CadExchange
         {
             SharedDocument sharedDocument = null;
 
-            // Only the open step runs on the UI thread here; the property reads and the close in
-            // the finally block below run on the calling thread.
-            _synchronizationContext.Send(_ => { sharedDocument = SharedDocument.OpenDocument(objectInfo.DocumentFileName); }, null);
+            // The open, the property reads and the close all run on the UI thread.
             var properties = new List<CadObjectPropertyDto>();
 
+            _synchronizationContext.Send(_ =>
+            {
             try
             {
-                // If OpenDocument returned null, the first call on sharedDocument in the loop
-                // throws, and the finally block skips the close.
+                sharedDocument = SharedDocument.OpenDocument(objectInfo.DocumentFileName);
+                // If OpenDocument returned null, the caller gets an empty list.
+                if (sharedDocument == null)
+                    return;
+
                 var cadObjectInfo = new CADObjectInfo(objectInfo.DocumentFileName, objectInfo.SearchString, (CADObjectTypes) objectInfo.SubType, objectInfo.DisplayName, objectInfo.ObjectName, objectInfo.ObjectId);
 
                 foreach (var cadProperty in cadObjectInfo.Properties)
@@ -251,6 +254,7 @@ namespace SelroLia.Technology.CadExchange
                 if (sharedDocument != null)
                     SharedDocument.CloseDocument(sharedDocument);
             }
+            }, null);
 
             return new ValueTask<List<CadObjectPropertyDto>>(properties);
         }
@@ -309,9 +313,11 @@ namespace SelroLia.Technology.CadExchange
                     if (sharedDocument == null)
                         return;
 
-                    // FindCADObject can return null (GetCadObjects checks for it); here its
-                    // Properties are read without that check.
+                    // FindCADObject can return null (GetCadObjects checks for it); the caller
+                    // then gets a null result.
                     var cadObject = sharedDocument.FindCADObject(searchString);
+                    if (cadObject == null)
+                        return;
                     var properties = cadObject.Properties.Select(p => new CadObjectPropertyDto
                     {
                         Name = p.Name,

@@ -55,6 +55,11 @@ namespace SelroLia.Model.Technology.Macros.Expressions.CadAccessors
                 // The object is looked up by name inside the resolved file, and its property list
                 // may be null, in which case the proxy is built with an empty collection.
                 CadObjectDto object2D = dataProvider.FindCadObject(targetSrc.LocalPath, name);
+                // A name that matches no object in the file yields null as well.
+                if (object2D == null)
+                {
+                    return null;
+                }
 
                 CADObjectPropertiesInfoCollection properties = new CADObjectPropertiesInfoCollection();
 
