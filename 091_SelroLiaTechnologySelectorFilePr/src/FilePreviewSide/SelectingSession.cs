@@ -64,6 +64,7 @@ namespace SelroLia.Technology.SelectorFilePreviewPlugin.FilePreviewSide
                                                              item is SelectingSession &&
                                                              (item as SelectingSession).InteractiveCADControl != null &&
                                                              !(item as SelectingSession).InteractiveCADControl.IsInternalControlDisposed &&
+                                                             (item as SelectingSession).InteractiveCADControl.Document != null &&
                                                              string.Compare((item as SelectingSession).InteractiveCADControl.Document.FileName, InteractiveCADControl.Document.FileName, true) == 0).FirstOrDefault();
 
             if (firstSession != null)
