@@ -90,6 +90,51 @@ namespace SelroLia.DOCs.Tests.Part072
             }
         }
 
+        /// <summary>
+        /// PostgreSQL's multi-row update writes each value with its type; a missing time is a null
+        /// time, so a time column takes rows where some times are missing.
+        /// </summary>
+        [Fact]
+        public void PostgreSqlMultiUpdateSetsTimeColumnWithMissingTime()
+        {
+            string name = "docs_mapper_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            Execute("CREATE DATABASE " + name);
+            try
+            {
+                var database = DatabaseFactory.CreateGateway(
+                    "Provider=PostgreSql;ServerName=127.0.0.1:5432;UserName=postgres;Password=postgres;DatabaseName=" + name);
+                database.Schema.CreateTableQuery("shifts")
+                    .AddField("id", DataTypes.Int)
+                    .AddField("starts", DataTypes.Time, true)
+                    .Run();
+                database.InsertQuery("shifts").AddField("id", 1).Run();
+                database.InsertQuery("shifts").AddField("id", 2).Run();
+
+                database.MultiUpdateQuery("shifts")
+                    .AddField("id", new[] { 1, 2 })
+                    .AddFieldTime("starts", new DateTime?[] { new DateTime(2000, 1, 1, 8, 30, 0), null })
+                    .OnField("id")
+                    .Run();
+
+                var starts = new List<object>();
+                using (var connection = new NpgsqlConnection(Server + ";Database=" + name))
+                {
+                    connection.Open();
+                    using (var command = new NpgsqlCommand("SELECT starts FROM shifts ORDER BY id", connection))
+                    using (var reader = command.ExecuteReader())
+                        while (reader.Read())
+                            starts.Add(reader.GetValue(0));
+                }
+
+                Assert.Equal(new object[] { new TimeSpan(8, 30, 0), DBNull.Value }, starts);
+            }
+            finally
+            {
+                NpgsqlConnection.ClearAllPools();
+                Execute("DROP DATABASE IF EXISTS " + name);
+            }
+        }
+
         private static void CreateItems(SelroLia.DOCs.SqlMapper.Databases.Database database)
         {
             database.Schema.CreateTableQuery("items")
