@@ -71,6 +71,20 @@ namespace SelroLia.DOCs.Tests.Part075
             }
         }
 
+        [Fact]
+        public async Task AFolderCountsTheRowsOfTheAskedTable()
+        {
+            File.WriteAllLines(Path.Combine(_folder, "parts.csv"), new[] { "id,weight", "1,2.5", "2,4" });
+            File.WriteAllLines(Path.Combine(_folder, "notes.txt"), new[] { "id,text", "1,first" });
+
+            using (var adapter = Create("Provider=csv;Data Source=" + _folder + "\\"))
+            {
+                var count = await adapter.ExecuteSelectScalarQueryAsync(new SelectQueryOptions { TableName = "parts#csv" }, "id", 60, CancellationToken.None);
+
+                Assert.Equal(2, count);
+            }
+        }
+
         /// <summary>
         /// A database runs in this process unless the connection string asks for the provider process
         /// (ProxyAdapter=True, and only that value); a text file is read by the CSV adapter, a file
