@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using SelroLia.Model.Technology.Common.Interfaces;
+using SelroLia.Model.Technology.Common.Services;
+using SelroLia.Model.Technology.TechnologyDependencies;
+using SelroLia.Model.Technology.TechnologyDependencies.Interfaces;
 using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part082
@@ -49,6 +53,73 @@ namespace SelroLia.DOCs.Tests.Part082
             var next = service.GetType().GetMethod("GetNext").Invoke(service, new object[] { names, name, separator });
 
             Assert.Equal(expected, next);
+        }
+
+        // The critical path time of a technology's steps is the latest finish of them all: with A
+        // (10 min) followed by B (5 min) and by C (30 min), the path runs through C.
+        [Fact]
+        public void CriticalPathTime_IsTheLatestFinishOverAllBranches()
+        {
+            var a = new Step(1, 10);
+            var b = new Step(2, 5);
+            var c = new Step(3, 30);
+            a.Then(b);
+            a.Then(c);
+
+            var time = new GraphService().GetCriticalPathTime(new ISupportDependencies[] { a, b, c });
+
+            Assert.Equal(40, time);
+        }
+
+        // A step of the graph: its order number, duration and finish-to-start links to the next steps.
+        sealed class Step : ISupportDependencies
+        {
+            readonly List<ITechnologyElementDependency> _dependencies = new List<ITechnologyElementDependency>();
+            readonly double _minutes;
+
+            public Step(int orderNumber, double minutes)
+            {
+                OrderNumber = orderNumber;
+                _minutes = minutes;
+            }
+
+            public void Then(Step next) => _dependencies.Add(new Link { FromObject = this, ToObject = next });
+
+            public int OrderNumber { get; }
+            public Guid Guid { get; } = Guid.NewGuid();
+            public IEnumerable<ITechnologyElementDependency> GetDependencies() => _dependencies;
+            public bool HasDependencies => _dependencies.Count > 0;
+            public double GetDurationInMinutes() => _minutes;
+
+            public ITechnologyElementDependency CreateDependency(DependencyType dependencyType, ISupportDependencies toObject, double delay, SelroLia.DOCs.Model.References.ReferenceObject unit) => throw new NotSupportedException();
+            public SelroLia.DOCs.Model.References.Units.Unit GetUnit() => throw new NotSupportedException();
+            public double GetProductionUnitTime() => throw new NotSupportedException();
+            public IReferenceObject Parent => throw new NotSupportedException();
+            public IClassObject Class => throw new NotSupportedException();
+            public int Id => OrderNumber;
+            public string Name => OrderNumber.ToString();
+            public IParameter this[Guid parameterGuid] => throw new NotSupportedException();
+            public void AddObject(IReferenceObject referenceObject, Guid relationGuid) => throw new NotSupportedException();
+            public void SetObject(IParameterGroup pg, IReferenceObject referenceObject) => throw new NotSupportedException();
+            public IReferenceObject GetObject(IParameterGroup pg) => throw new NotSupportedException();
+            public IEnumerable<IReferenceObject> GetObjects(IParameterGroup pg) => throw new NotSupportedException();
+            public void SetParent(IReferenceObject parent) => throw new NotSupportedException();
+            public SelroLia.DOCs.Model.References.ReferenceObject GetCoreObject() => throw new NotSupportedException();
+        }
+
+        sealed class Link : ITechnologyElementDependency
+        {
+            public int Id => 0;
+            public Guid Guid { get; } = Guid.NewGuid();
+            public DependencyType Type { get; set; } = DependencyType.FinishToStart;
+            public ISupportDependencies FromObject { get; set; }
+            public ISupportDependencies ToObject { get; set; }
+            public double Delay { get; set; }
+            public SelroLia.DOCs.Model.References.Units.Unit Unit { get; set; }
+            public double GetDelayInMinutes() => Delay;
+            public void Save() => throw new NotSupportedException();
+            public void Delete() => throw new NotSupportedException();
+            public System.Threading.Tasks.ValueTask DeleteAsync() => throw new NotSupportedException();
         }
     }
 }
