@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.Serialization;
 using SelroLia.Model.Technology.Common.Interfaces;
 using SelroLia.Model.Technology.Common.Services;
+using SelroLia.Model.Technology.Macros;
 using SelroLia.Model.Technology.TechnologyDependencies;
 using SelroLia.Model.Technology.TechnologyDependencies.Interfaces;
 using Xunit;
@@ -69,6 +71,20 @@ namespace SelroLia.DOCs.Tests.Part082
             var time = new GraphService().GetCriticalPathTime(new ISupportDependencies[] { a, b, c });
 
             Assert.Equal(40, time);
+        }
+
+        // Rounding up in a formula (ОкрБ) leaves a value that already has the asked precision as it
+        // is and raises any other to the next step of that precision.
+        [Theory]
+        [InlineData(3.0, 0, 3.0)]
+        [InlineData(2.31, 1, 2.4)]
+        [InlineData(1.1, 2, 1.1)]
+        public void RoundingUp_KeepsExactValuesAndRaisesTheOthers(double value, int precision, double expected)
+        {
+            var functions = (ParameterMacroProvider<SelroLia.DOCs.Model.References.Reference>)FormatterServices.GetUninitializedObject(
+                typeof(ParameterMacroProvider<SelroLia.DOCs.Model.References.Reference>));
+
+            Assert.Equal(expected, (double)functions.ОкрБ(value, precision));
         }
 
         // A step of the graph: its order number, duration and finish-to-start links to the next steps.
