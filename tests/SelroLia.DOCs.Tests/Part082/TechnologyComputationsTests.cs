@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.Serialization;
+using SelroLia.DOCs.Model.FilePreview.CADInteraction;
+using SelroLia.Model.Technology.CadExpressions.Builders;
 using SelroLia.Model.Technology.Common.Interfaces;
 using SelroLia.Model.Technology.Common.Services;
 using SelroLia.Model.Technology.Macros;
@@ -85,6 +87,17 @@ namespace SelroLia.DOCs.Tests.Part082
                 typeof(ParameterMacroProvider<SelroLia.DOCs.Model.References.Reference>));
 
             Assert.Equal(expected, (double)functions.ОкрБ(value, precision));
+        }
+
+        // A model object's path that already holds a doubled backslash keeps it in the CAD expression.
+        [Fact]
+        public void CadExpression_KeepsADoubledBackslashOfTheObjectPath()
+        {
+            var measures = new List<CadMeasure> { new CadMeasure { Name = "L" } };
+
+            var expression = new SelroLiaCadExpressionBuilder().BuildExpression(measures, new[] { @"Body\\Face" }, "S");
+
+            Assert.EndsWith(@"[""Body\\Face"",""S""].L", expression);
         }
 
         // A step of the graph: its order number, duration and finish-to-start links to the next steps.
