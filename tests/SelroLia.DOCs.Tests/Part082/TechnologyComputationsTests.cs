@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using SelroLia.DOCs.Model.FilePreview.CADInteraction;
@@ -150,5 +151,16 @@ namespace SelroLia.DOCs.Tests.Part082
             public void Delete() => throw new NotSupportedException();
             public System.Threading.Tasks.ValueTask DeleteAsync() => throw new NotSupportedException();
         }
+        // A ']' in ordinary top-level text is kept as a word, and the text after it is parsed too.
+        [Fact]
+        public void StepText_KeepsTheTextAfterATopLevelClosingBracket()
+        {
+            var tree = SelroLia.Model.Technology.TextEditor.SyntaxTreeFactory.CreateTree("a] b");
+
+            Assert.Equal("a] b", Leaves(tree));
+        }
+
+        static string Leaves(SelroLia.Model.Technology.TextEditor.TextObjectBase node) =>
+            node.TextObjects.Count == 0 ? node.Value : string.Concat(node.TextObjects.Select(Leaves));
     }
 }
