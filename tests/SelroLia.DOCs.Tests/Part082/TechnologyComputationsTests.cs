@@ -10,6 +10,9 @@ using SelroLia.Model.Technology.Common.Services;
 using SelroLia.Model.Technology.Macros;
 using SelroLia.Model.Technology.TechnologyDependencies;
 using SelroLia.Model.Technology.TechnologyDependencies.Interfaces;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using SelroLia.Model.Technology.References.ParametersProvider;
 using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part082
@@ -162,5 +165,31 @@ namespace SelroLia.DOCs.Tests.Part082
 
         static string Leaves(SelroLia.Model.Technology.TextEditor.TextObjectBase node) =>
             node.TextObjects.Count == 0 ? node.Value : string.Concat(node.TextObjects.Select(Leaves));
+
+        // A template parameter with a Cyrillic name and an option is named by that name, so its
+        // repeats are renamed like any other (the name parsed as null and renaming threw).
+        [Fact]
+        public void StepTextTemplate_RenamesTheRepeatOfACyrillicParameterWithAnOption()
+        {
+            var type = Technology.GetType("SelroLia.Model.Technology.TextTokenizer.StepTextEvaluator", true);
+            var evaluator = Activator.CreateInstance(type, new EmptyStep().GetTransparentProxy());
+            type.GetProperty("Template").SetValue(evaluator, "{Диаметр} {Диаметр.Номинал}");
+            type.GetMethod("RefreshParameters").Invoke(evaluator, null);
+
+            Assert.Equal("{Диаметр} {Диаметр_1.Номинал}", type.GetMethod("GetTemplateWithoutDuplicates").Invoke(evaluator, null));
+        }
+
+        // A step with no parameters.
+        class EmptyStep : RealProxy
+        {
+            public EmptyStep() : base(typeof(ITechnologicalStepParametersProvider)) { }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                var result = call.MethodName == "get_Parameters" ? new ITechnologicalParameterParametersProvider[0] : null;
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
     }
 }
