@@ -12,7 +12,9 @@ using SelroLia.Model.Technology.TechnologyDependencies;
 using SelroLia.Model.Technology.TechnologyDependencies.Interfaces;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using SelroLia.Model.Technology.Common.Interfaces;
 using SelroLia.Model.Technology.References.ParametersProvider;
+using SelroLia.Model.Technology.SetOfDocuments;
 using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part082
@@ -190,6 +192,41 @@ namespace SelroLia.DOCs.Tests.Part082
                 var result = call.MethodName == "get_Parameters" ? new ITechnologicalParameterParametersProvider[0] : null;
                 return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
             }
+        }
+
+        // A report flag of a set of documents is cleared by setting it to null.
+        [Fact]
+        public void ReportKit_ClearsAReportFlagSetToNull()
+        {
+            var report = new KitReport();
+            using (var editor = new ReportKitEditor(new[] { report }))
+            {
+                var row = editor.AddEditorSupportReportsObject(new KitObject());
+                editor.SetValue(row, report, true);
+
+                editor.SetValue(row, report, null);
+
+                Assert.Null(editor.GetValue(row, report));
+            }
+        }
+
+        class KitReport : IReport
+        {
+            public int Id => 1;
+            public bool CanGenerateForClass(IClassObject classObject) => true;
+            public string GetName() => "Route card";
+            public string GetFormNumber() => string.Empty;
+            public SelroLia.DOCs.Model.References.Reporting.Report GetCoreObject() => null;
+        }
+
+        class KitObject : ISupportReports
+        {
+            public IClassObject Class => null;
+            public Guid Guid { get; } = Guid.NewGuid();
+            public IEnumerable<ISupportReports> GetChildren() => new ISupportReports[0];
+            public string Name => "Shaft";
+            public string GetDesignation() => string.Empty;
+            public SelroLia.DOCs.Model.References.ReferenceObject GetCoreObject() => null;
         }
     }
 }
