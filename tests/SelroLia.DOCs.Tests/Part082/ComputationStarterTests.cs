@@ -8,6 +8,7 @@ using SelroLia.DOCs.Model.References.Events;
 using SelroLia.DOCs.Model.References.GlobalParameters;
 using SelroLia.DOCs.Tests.Part050;
 using SelroLia.Model.Technology.References.Computations;
+using SelroLia.Model.Technology.References.ParametersProvider;
 using SelroLia.Technology;
 using SelroLia.Technology.References;
 using Xunit;
@@ -64,6 +65,24 @@ namespace SelroLia.DOCs.Tests.Part082
         {
             Run("Global", "ГлобальныйПараметр[\"Global calendar\"] = \"none\";");
             Assert.Equal("none", new GlobalParameterReference(_connection).Find("Global calendar").Value.Value);
+        }
+
+        // An operation's new step made from a prototype step is a copy of the prototype.
+        [Fact]
+        public void AnOperationCopiesAPrototypeStep()
+        {
+            new AssemblyLoader("SelroLia.Model.Technology.dll").LoadAssembly();
+            var processes = new TechnologicalProcessReference(_connection);
+            var process = (TechnologicalProcess)processes.CreateReferenceObject(processes.Classes.TechnologyProcess);
+            process.Name.Value = "Turning";
+            var operation = (TechnologicalOperation)process.CreateListObject(TechnologicalProcess.OneToManyGroups.TPOperations, TechnologyClasses.OperationBaseType);
+            var step = (TechnologicalStep)operation.CreateListObject(TechnologicalOperation.OneToManyGroups.TPSteps, TechnologyClasses.TechnologyStepType);
+            step.BaseTime.Value = 2.5;
+            step.EndChanges();
+
+            var copy = ((ITechnologicalOperationParametersProvider)operation).CreateStep(step);
+
+            Assert.Equal(2.5, copy.BaseTime);
         }
 
         // Saves a process (with an operation and its step when onStep) and a computation of the given
