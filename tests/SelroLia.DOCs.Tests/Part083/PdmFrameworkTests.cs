@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -111,6 +112,16 @@ namespace SelroLia.DOCs.Tests.Part083
             Assert.Equal(equal, relation.Equals(other));
             other.CADParameter = "weight";
             Assert.False(relation.Equals(other));
+        }
+
+        [Fact]
+        public void RelationsThatMatchAreKeptOnceInAHashSet()
+        {
+            // Same path and CAD parameter, different PDM parameter names: the relations match.
+            var relation = new PDMParameterRelation { RelationType = PDMParameterRelationType.DocsParameterDescription, CADParameter = "mass", PDMParameterPath = "Doc/Mass", PDMParameter = "p1" };
+            var other = new PDMParameterRelation { RelationType = PDMParameterRelationType.DocsParameterDescription, CADParameter = "mass", PDMParameterPath = "Doc/Mass", PDMParameter = "p2" };
+
+            Assert.Single(new HashSet<PDMParameterRelation> { relation, other });
         }
     }
 }
