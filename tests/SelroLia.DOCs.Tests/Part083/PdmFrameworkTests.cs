@@ -123,5 +123,15 @@ namespace SelroLia.DOCs.Tests.Part083
 
             Assert.Single(new HashSet<PDMParameterRelation> { relation, other });
         }
+
+        [Fact]
+        public void AnAssociationReadWithoutItsCadTypeCanBeAHashKey()
+        {
+            // A stored association that lacks the CADParameterType attribute.
+            var xml = "<PDMParameterAssociation PDMParameter=\"Mass\" PDMParameterType=\"2\" CADParameter=\"mass\" LinkDirection=\"1\" />";
+            var association = (PDMParameterAssociation)new XmlSerializer(typeof(PDMParameterAssociation)).Deserialize(new StringReader(xml));
+
+            Assert.Contains(association, new HashSet<PDMParameterAssociation> { association });
+        }
     }
 }
