@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using SelroLia.PdmFramework;
 using SelroLia.PdmFramework.Nomenclature;
+using SelroLia.PdmFramework.Repository;
 using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part083
@@ -132,6 +133,14 @@ namespace SelroLia.DOCs.Tests.Part083
             var association = (PDMParameterAssociation)new XmlSerializer(typeof(PDMParameterAssociation)).Deserialize(new StringReader(xml));
 
             Assert.Contains(association, new HashSet<PDMParameterAssociation> { association });
+        }
+
+        [Fact]
+        public void APathIsFoundWhateverTheCaseOfItsLetters()
+        {
+            var pathMap = new AbsolutePathDictionary { [new AbsolutePath(@"C:\Work\Plate.cad")] = new AbsolutePath(@"C:\Vault\Plate.cad") };
+
+            Assert.Equal(@"C:\Vault\Plate.cad", pathMap[new AbsolutePath(@"c:\work\PLATE.CAD")].Path);
         }
     }
 }
