@@ -142,5 +142,40 @@ namespace SelroLia.DOCs.Tests.Part083
 
             Assert.Equal(@"C:\Vault\Plate.cad", pathMap[new AbsolutePath(@"c:\work\PLATE.CAD")].Path);
         }
+
+        // A repository folder whose listing fails; it notes whether it was deleted.
+        private class UnlistableFolder : IRepositoryFolder
+        {
+            public bool Deleted;
+
+            public RepositoryItemCollection GetItems() => throw new RepositoryException();
+            public void Delete(bool remove, bool check) => Deleted = true;
+
+            public string Name => "Assembly";
+            public System.Drawing.Icon Icon => null;
+            public string Author => null;
+            public string Comment => null;
+            public DateTime Date => DateTime.MinValue;
+            public bool IsEmpty => throw new RepositoryException();
+            public IRepositoryFolder GetParentFolder() => null;
+            public IFileSystemPath GetLocation() => null;
+            public bool Equals(IRepositoryItem other) => ReferenceEquals(this, other);
+            public void DeleteAsync(bool remove, bool check, AsyncCallback callback) => throw new NotSupportedException();
+            public IRepositoryFolder AddNewFolder(string name) => throw new NotSupportedException();
+            public IWorkingCopy Add(AbsolutePath path, bool recursive) => throw new NotSupportedException();
+            public void AddAsync(AbsolutePath path, bool recursive, AsyncCallback callback) => throw new NotSupportedException();
+            public void Copy(bool recursive, bool update) => throw new NotSupportedException();
+            public void CopyAsync(bool recursive, bool update, AsyncCallback callback) => throw new NotSupportedException();
+            public void CreateDirectory(bool recursive) => throw new NotSupportedException();
+        }
+
+        [Fact]
+        public void AFolderWhoseContentsCannotBeListedIsNotDeleted()
+        {
+            var folder = new UnlistableFolder();
+
+            Assert.False(RepositoryTools.DeleteFromRepositoryFolder(folder, true, false));
+            Assert.False(folder.Deleted);
+        }
     }
 }
