@@ -110,6 +110,19 @@ namespace SelroLia.DOCs.Tests.Part085
 			Assert.Equal(expected, merge.Merge(values.Split(';')));
 		}
 
+		[Fact]
+		public void AMergeColumnChosenBeforeTheColumnJoinsAGroupIsListedOnce()
+		{
+			var designation = new BomColumn { Name = "Designation", ParameterName = "Designation" };
+			var name = new BomColumn { Name = "Name", ParameterName = "Name" };
+			designation.MergeColumns.Add(name);
+			var group = new BomGroup();
+			group.Columns.Add(designation);
+			group.Columns.Add(name);
+
+			Assert.Equal(new[] { name }, designation.MergeColumns);
+		}
+
 		// The columns 050's reader gives the rows of objects: the object, its reference, the
 		// hierarchy link it was reached by, whether it was selected.
 		private static void AddObjectColumns(DataTable master)
