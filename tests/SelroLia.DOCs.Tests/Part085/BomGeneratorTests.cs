@@ -125,6 +125,17 @@ namespace SelroLia.DOCs.Tests.Part085
 			Assert.Equal(new[] { name }, designation.MergeColumns);
 		}
 
+		[Fact]
+		public void AGroupByParameterIsNamedAfterTheValueOfItsRowWhenItHasAHeader()
+		{
+			var group = new BomGroup { Name = "Sections", Type = BomGroupType.Parameters, OutputName = "Section", Header = "Section of the BOM" };
+			// The group's column, named after its output name as a computed one.
+			var table = new DataTable();
+			table.Columns.Add("^Section");
+
+			Assert.Equal("Parts", new DataSetBomGenerator.GeneratorHelper(new KeptBom()).GetGroupName(group, table.Rows.Add("Parts")));
+		}
+
 		// The columns 050's reader gives the rows of objects: the object, its reference, the
 		// hierarchy link it was reached by, whether it was selected.
 		private static void AddObjectColumns(DataTable master)
