@@ -83,6 +83,8 @@ namespace SelroLia.DOCs.Tests.Part085
 		[InlineData(CompareType.Numeric, CompareFromKind.FromString, 0, ".", "АБВГ.12", "АБВГ.9", 1)]
 		[InlineData(CompareType.Numeric, CompareFromKind.FromString, 0, ".", "АБВГ.012", "АБВГ.12", 0)]
 		[InlineData(CompareType.Literal, CompareFromKind.FromEndCharNumber, 1, "", "A-12", "B-12", 0)]
+		// Counted from the end past the start of both values: the whole values are compared.
+		[InlineData(CompareType.Literal, CompareFromKind.FromEndCharNumber, 3, "", "A1", "B1", -1)]
 		// A text that goes on after the other's end sorts after it.
 		[InlineData(CompareType.Mixed, CompareFromKind.FromCharNumber, 0, "", "Bolt", "Bolts", -1)]
 		public void SortRuleComparesTheChosenPartOfAColumn(CompareType type, CompareFromKind from, Int32 fromNumber, String fromString, String left, String right, Int32 expected)
