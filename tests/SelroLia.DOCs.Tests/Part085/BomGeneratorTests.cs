@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml.Serialization;
 
+using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Tests.Helpers;
 using SelroLia.Reporting;
 using SelroLia.Reporting.Bom;
@@ -136,6 +140,31 @@ namespace SelroLia.DOCs.Tests.Part085
 			table.Columns.Add("^Section");
 
 			Assert.Equal("Parts", new DataSetBomGenerator.GeneratorHelper(new KeptBom()).GetGroupName(group, table.Rows.Add("Parts")));
+		}
+
+		[Fact]
+		public void AFiltersListOfNumbersSavedWithCommaDecimalsIsReadBackAsSaved()
+		{
+			var amount = new BomColumn { Name = "Amount", ParameterName = "Amount", DataType = typeof(Double) };
+			var group = new BomGroup();
+			group.Columns.Add(amount);
+			group.Filter.Terms.Add(new ReportParameterTerm(amount) { Operator = ComparisonOperator.IsOneOf, Value = new List<Object> { 1.5, 2.5 } });
+			var serializer = new XmlSerializer(typeof(BomGroup));
+			var stream = new MemoryStream();
+			var culture = Thread.CurrentThread.CurrentCulture;
+			try
+			{
+				Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
+				serializer.Serialize(stream, group);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
+
+			var read = (BomGroup)serializer.Deserialize(new MemoryStream(stream.ToArray()));
+
+			Assert.Equal(new Object[] { 1.5, 2.5 }, (List<Object>)((ReportParameterTerm)read.Filter.Terms.Single()).Value);
 		}
 
 		// The columns 050's reader gives the rows of objects: the object, its reference, the
