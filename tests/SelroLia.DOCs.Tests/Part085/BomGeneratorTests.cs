@@ -11,6 +11,7 @@ using SelroLia.DOCs.Model.Search;
 using SelroLia.DOCs.Tests.Helpers;
 using SelroLia.Reporting;
 using SelroLia.Reporting.Bom;
+using SelroLia.Reporting.Bom.Versions;
 
 using Xunit;
 
@@ -165,6 +166,43 @@ namespace SelroLia.DOCs.Tests.Part085
 			var read = (BomGroup)serializer.Deserialize(new MemoryStream(stream.ToArray()));
 
 			Assert.Equal(new Object[] { 1.5, 2.5 }, (List<Object>)((ReportParameterTerm)read.Filter.Terms.Single()).Value);
+		}
+
+		/// <summary>
+		/// In form B the base version's row carries every version's quantity, and a row of another
+		/// version is kept where its item is missing from the base version, also when that version
+		/// sorts before the base one.
+		/// </summary>
+		[Fact]
+		public void FormBKeepsTheRowOfAnItemMissingFromTheBaseVersion()
+		{
+			var helper = new GeneratorHelperGroupB(new KeptBom());
+			var dataSet = new DataSet();
+			var versions = dataSet.Tables.Add(BaseGroupGeneratorHelper.VersionsName);
+			versions.Columns.Add("Id", typeof(Int32));
+			versions.Columns.Add(BaseGroupGeneratorHelper.DesignationParameter);
+			versions.Columns.Add(BaseGroupGeneratorHelper.VersionParameter);
+			versions.Columns.Add(BaseGroupGeneratorHelper.LiteraParameter);
+			var rows = dataSet.Tables.Add("Rows");
+			rows.Columns.Add(BaseGroupGeneratorHelper.NameParameter);
+			rows.Columns.Add(BaseGroupGeneratorHelper.DesignationParameter);
+			rows.Columns.Add("Version", typeof(Int32));
+			dataSet.Relations.Add(versions.Columns["Id"], rows.Columns["Version"]);
+			versions.Rows.Add(1, "АБВГ.301000.000-01", "01", "");
+			// The base version -02 sorts after -01; the washer is only in -01.
+			var first = new VersionDesignation { FullDesignation = "АБВГ.301000.000-01", Version = "01" };
+			var baseVersion = new VersionDesignation { FullDesignation = "АБВГ.301000.000-02", Version = "02" };
+			var washer = new VersionInfo(2);
+			washer.Quantity[0] = 2;
+			var group = new VersionGroup(helper)
+			{
+				FormB = true,
+				BaseVersion = baseVersion,
+				Versions = new List<VersionDesignation> { first, baseVersion },
+				ObjectVersions = new SortedDictionary<VersionKey, VersionInfo> { { new VersionKey { Name = "Washer 8", Designation = "" }, washer } }
+			};
+
+			Assert.True(group.Match(rows.Rows.Add("Washer 8", "", 1)));
 		}
 
 		// The columns 050's reader gives the rows of objects: the object, its reference, the
