@@ -26,6 +26,7 @@ namespace SelroLia.DOCs.Tests.Part089
 
 		private static readonly XNamespace Office = "urn:oasis:names:tc:opendocument:xmlns:office:1.0";
 		private static readonly XNamespace Text = "urn:oasis:names:tc:opendocument:xmlns:text:1.0";
+		private static readonly XNamespace Table = "urn:oasis:names:tc:opendocument:xmlns:table:1.0";
 
 		private readonly String _folder = Path.Combine(Path.GetTempPath(), "part089-" + Guid.NewGuid().ToString("N"));
 
@@ -98,6 +99,19 @@ namespace SelroLia.DOCs.Tests.Part089
 			Assert.Equal(new[] { "Bill of Frame", "1. Plate", "2. Bolt", "Bill of Cover", "1. Sheet" }, Paragraphs(report));
 		}
 
+		/// <summary>
+		/// A header marked hide that is never filled, as on a report on no objects, leaves no table.
+		/// </summary>
+		[Fact]
+		public void AHiddenHeaderOfNoObjectsLeavesNoTable()
+		{
+			var report = WriteTemplate("header.odt", "@th hide", TableOf(new[] { "Name" }), "@endth");
+
+			new OdtGeneratorInternal().Generate(new ReportContext(report, new List<ISourceObject>()));
+
+			Assert.Empty(Paragraphs(report));
+		}
+
 		// The context of a report on no objects (the client's context made for a selection).
 		private static ReportGenerationContext NoObjects()
 		{
@@ -106,15 +120,17 @@ namespace SelroLia.DOCs.Tests.Part089
 #pragma warning restore CS0618
 		}
 
-		private String WriteTemplate(String name, params String[] paragraphs)
+		// The template's body: a paragraph for each text, and the tables as they are.
+		private String WriteTemplate(String name, params Object[] paragraphs)
 		{
 			var path = Path.Combine(_folder, name);
 			var content = new XDocument(
 				new XElement(Office + "document-content",
 					new XAttribute(XNamespace.Xmlns + "office", Office.NamespaceName),
 					new XAttribute(XNamespace.Xmlns + "text", Text.NamespaceName),
+					new XAttribute(XNamespace.Xmlns + "table", Table.NamespaceName),
 					new XElement(Office + "body",
-						new XElement(Office + "text", paragraphs.Select(p => new XElement(Text + "p", p))))));
+						new XElement(Office + "text", paragraphs.Select(p => p as XElement ?? new XElement(Text + "p", p))))));
 
 			using (var archive = ZipFile.Open(path, ZipArchiveMode.Create))
 			{
@@ -129,6 +145,12 @@ namespace SelroLia.DOCs.Tests.Part089
 			}
 
 			return path;
+		}
+
+		// A table of one paragraph a cell.
+		private static XElement TableOf(params String[][] rows)
+		{
+			return new XElement(Table + "table", rows.Select(r => new XElement(Table + "table-row", r.Select(c => new XElement(Table + "table-cell", new XElement(Text + "p", c))))));
 		}
 
 		private static String[] Paragraphs(String path)
