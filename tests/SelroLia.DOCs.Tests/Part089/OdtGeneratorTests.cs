@@ -112,6 +112,21 @@ namespace SelroLia.DOCs.Tests.Part089
 			Assert.Empty(Paragraphs(report));
 		}
 
+		/// <summary>
+		/// A word that only ends in the letters of a keyword ("somewhere") is text, and the
+		/// paragraphs after it are filled as well.
+		/// </summary>
+		[Fact]
+		public void AWordEndingInAKeywordIsText()
+		{
+			var report = WriteTemplate("words.odt", "Bill of {Name}", "Made somewhere", "Total for {Name}");
+			var objects = new List<ISourceObject> { new Item(("Name", "Frame")) };
+
+			new OdtGeneratorInternal().Generate(new ReportContext(report, objects));
+
+			Assert.Equal(new[] { "Bill of Frame", "Made somewhere", "Total for Frame" }, Paragraphs(report));
+		}
+
 		// The context of a report on no objects (the client's context made for a selection).
 		private static ReportGenerationContext NoObjects()
 		{
