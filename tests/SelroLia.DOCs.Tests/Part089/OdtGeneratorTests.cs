@@ -127,6 +127,23 @@ namespace SelroLia.DOCs.Tests.Part089
 			Assert.Equal(new[] { "Bill of Frame", "Made somewhere", "Total for Frame" }, Paragraphs(report));
 		}
 
+		/// <summary>
+		/// Each row of the row template is copied into the header's table for each object.
+		/// </summary>
+		[Fact]
+		public void FillsEveryRowOfTheRowTemplate()
+		{
+			var report = WriteTemplate("rows.odt", "@th", TableOf(new[] { "Name" }), "@foreach {Items}", "@tr", TableOf(new[] { "{Name}" }, new[] { "{Position}" }), "@endtr", "@endforeach", "@endth");
+			var objects = new List<ISourceObject>
+			{
+				new Item(("Items", new[] { new Item(("Position", "1"), ("Name", "Plate")), new Item(("Position", "2"), ("Name", "Bolt")) })),
+			};
+
+			new OdtGeneratorInternal().Generate(new ReportContext(report, objects));
+
+			Assert.Equal(new[] { "Name", "Plate", "1", "Bolt", "2" }, Paragraphs(report));
+		}
+
 		// The context of a report on no objects (the client's context made for a selection).
 		private static ReportGenerationContext NoObjects()
 		{
