@@ -144,6 +144,21 @@ namespace SelroLia.DOCs.Tests.Part089
 			Assert.Equal(new[] { "Name", "Plate", "1", "Bolt", "2" }, Paragraphs(report));
 		}
 
+		/// <summary>
+		/// A template that fails to parse leaves the report's file closed.
+		/// </summary>
+		[Fact]
+		public void AFailedFillLeavesTheReportFileClosed()
+		{
+			var report = WriteTemplate("broken.odt", "@foreach {Items}", "{Name}");
+
+			Assert.ThrowsAny<Exception>(() => new OdtGeneratorInternal().Generate(new ReportContext(report, new List<ISourceObject>())));
+
+			using (File.Open(report, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+			{
+			}
+		}
+
 		// The context of a report on no objects (the client's context made for a selection).
 		private static ReportGenerationContext NoObjects()
 		{
