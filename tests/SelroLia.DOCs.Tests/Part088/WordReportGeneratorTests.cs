@@ -117,6 +117,32 @@ namespace SelroLia.DOCs.Tests.Part088
 			}
 		}
 
+		/// <summary>
+		/// A row with no value in the sort column is sorted before the others, and the list is
+		/// still written.
+		/// </summary>
+		[Fact]
+		public void SortsARowWithAnEmptySortCellFirst()
+		{
+			var template = Path.Combine(_folder, "sort.docx");
+			WriteTemplate(template, new Table(Row("Items", "Name", Cell("Name"), Cell("Amount"))));
+			var report = Path.Combine(_folder, "sort-out.docx");
+
+			ReportGeneratorLoader.Create(Module, ClassName).Generate(new TestReportContext(template, report, master =>
+			{
+				var product = AddRow(master);
+				AddChildRow(product, "Items", ("Name", "Plate"), ("Amount", "1"));
+				AddChildRow(product, "Items", ("Amount", "4"));
+				AddChildRow(product, "Items", ("Name", "Bolt"), ("Amount", "2"));
+			}));
+
+			using (var document = WordprocessingDocument.Open(report, false))
+			{
+				var rows = document.MainDocumentPart.Document.Body.Descendants<TableRow>().Select(r => String.Join("|", r.Elements<TableCell>().Select(c => c.InnerText))).ToArray();
+				Assert.Equal(new[] { "|4", "Bolt|2", "Plate|1" }, rows);
+			}
+		}
+
 		private static DataRow AddRow(DataTable table, params (String column, String value)[] values)
 		{
 			var row = table.NewRow();
