@@ -103,7 +103,6 @@ namespace SelroLia.Model.Technology.Common.Services
             // Finish times keyed by OrderNumber; a vertex not reached by any edge is seeded with
             // its own duration, every other vertex starts at 0 the first time an edge reaches it.
             var path = new Dictionary<int, double>();
-            path[sortedVertices[0].OrderNumber] = sortedVertices[0].GetDurationInMinutes();
             for (var i = 0; i < sortedVertices.Length; i++)
             {
                 if (!path.ContainsKey(sortedVertices[i].OrderNumber))
