@@ -264,14 +264,14 @@ namespace SelroLia.DOCs.Database
 				? tableName.Substring(schema.Length + 1)
 				: tableName;
 
-			var s = (schema ?? string.Empty).Trim('"');
-			tableNameWithoutSchema = tableNameWithoutSchema.StartsWith(s + '.', StringComparison.OrdinalIgnoreCase)
-				? tableNameWithoutSchema.Substring((s + '.').Length)
+			var unquotedSchema = (schema ?? string.Empty).Trim('"');
+			tableNameWithoutSchema = tableNameWithoutSchema.StartsWith(unquotedSchema + '.', StringComparison.OrdinalIgnoreCase)
+				? tableNameWithoutSchema.Substring((unquotedSchema + '.').Length)
 				: tableNameWithoutSchema;
 
-			var s2 = $"\"{s}\"";
-			tableNameWithoutSchema = tableNameWithoutSchema.StartsWith(s2 + '.', StringComparison.OrdinalIgnoreCase)
-				? tableNameWithoutSchema.Substring((s2 + '.').Length)
+			var quotedSchema = $"\"{unquotedSchema}\"";
+			tableNameWithoutSchema = tableNameWithoutSchema.StartsWith(quotedSchema + '.', StringComparison.OrdinalIgnoreCase)
+				? tableNameWithoutSchema.Substring((quotedSchema + '.').Length)
 				: tableNameWithoutSchema;
 
 			if (tableNameWithoutSchema.StartsWith('"') && tableNameWithoutSchema.IndexOf('"', 1) > 0)
@@ -280,15 +280,15 @@ namespace SelroLia.DOCs.Database
 			}
 			// Any alias is cut off after the AS, and then any text after an inner double quote is
 			// removed.
-			var val = tableNameWithoutSchema.IndexOf(" AS ", StringComparison.OrdinalIgnoreCase);
-			if (val > 0)
+			var aliasIndex = tableNameWithoutSchema.IndexOf(" AS ", StringComparison.OrdinalIgnoreCase);
+			if (aliasIndex > 0)
 			{
-				tableNameWithoutSchema = tableNameWithoutSchema.Substring(0, val);
+				tableNameWithoutSchema = tableNameWithoutSchema.Substring(0, aliasIndex);
 			}
-			var num = tableNameWithoutSchema.IndexOf("\"", StringComparison.OrdinalIgnoreCase);
-			if (num > 0)
+			var quoteIndex = tableNameWithoutSchema.IndexOf("\"", StringComparison.OrdinalIgnoreCase);
+			if (quoteIndex > 0)
 			{
-				tableNameWithoutSchema = tableNameWithoutSchema.Substring(0, num);
+				tableNameWithoutSchema = tableNameWithoutSchema.Substring(0, quoteIndex);
 			}
 			return tableNameWithoutSchema.Trim().Trim('"').Trim('[').Trim(']');
 		}
