@@ -1013,36 +1013,36 @@ namespace SelroLia.DOCs.Data
 			int referenceId,
 			out HashSet<int> objectIds)
 		{
-			var result = linkedObjects.TryGetValue(referenceId, out var o1);
-			var result2 = externalLinkedObjects.TryGetValue(referenceId, out var o2);
-			if (!result && !result2)
+			var hasLinkedIds = linkedObjects.TryGetValue(referenceId, out var linkedIds);
+			var hasExternalIds = externalLinkedObjects.TryGetValue(referenceId, out var externalIds);
+			if (!hasLinkedIds && !hasExternalIds)
 			{
 				objectIds = null;
 				return false;
 			}
 
-			if (result && result2)
+			if (hasLinkedIds && hasExternalIds)
 			{
-				var o3 = new HashSet<int>();
-				foreach (var item in o1)
+				var mergedIds = new HashSet<int>();
+				foreach (var id in linkedIds)
 				{
-					o3.Add(item);
+					mergedIds.Add(id);
 				}
 
-				foreach (var item2 in o2)
+				foreach (var id in externalIds)
 				{
-					o3.Add(item2);
+					mergedIds.Add(id);
 				}
 
-				objectIds = o3;
+				objectIds = mergedIds;
 			}
-			else if (result)
+			else if (hasLinkedIds)
 			{
-				objectIds = o1;
+				objectIds = linkedIds;
 			}
 			else
 			{
-				objectIds = o2;
+				objectIds = externalIds;
 			}
 
 			return true;
