@@ -154,8 +154,8 @@ namespace SelroLia.DOCs.Data
 
 			// Reference 10, object 0 checked against ForObject (10, 7): same reference and no
 			// object, so the result is Reference and xReferenceID becomes 10.
-			var item = new ObjectKey(ReferenceID, ObjectID);
-			if (ForObject.ReferenceId == item.ReferenceId)
+			var entryKey = new ObjectKey(ReferenceID, ObjectID);
+			if (ForObject.ReferenceId == entryKey.ReferenceId)
 			{
 				// A negative key marks the item's own entry before the reference-level rules are
 				// tried.
@@ -163,11 +163,11 @@ namespace SelroLia.DOCs.Data
 				{
 					_calculateInheritedFromValue = AccessInheritedFrom.SelfReferenceOrItem;
 				}
-				else if (ForObject.Equals(item))
+				else if (ForObject.Equals(entryKey))
 				{
 					_calculateInheritedFromValue = default(AccessInheritedFrom);
 				}
-				else if (ForObject.ObjectId > 0 && item.ObjectId > 0)
+				else if (ForObject.ObjectId > 0 && entryKey.ObjectId > 0)
 				{
 					// These branches also fill the x fields, so the first call changes the entry's
 					// state and later equality.
@@ -195,8 +195,8 @@ namespace SelroLia.DOCs.Data
 			}
 			else if (ReferenceID == 0 && ObjectID == 0 && StageId > 0)
 			{
-				var item2 = new ObjectKey(xReferenceID, xAccessObjectID);
-				_calculateInheritedFromValue = (ForObject.Equals(item2) ? AccessInheritedFrom.ReferenceObject_ToOwn : AccessInheritedFrom.ReferenceObject_ByObject);
+				var xKey = new ObjectKey(xReferenceID, xAccessObjectID);
+				_calculateInheritedFromValue = (ForObject.Equals(xKey) ? AccessInheritedFrom.ReferenceObject_ToOwn : AccessInheritedFrom.ReferenceObject_ByObject);
 			}
 			else if (ReferenceID > 0 && ObjectID == 0 && AccessTypeID == AccessTypeID.Owner)
 			{
