@@ -116,13 +116,13 @@ namespace SelroLia.DOCs.Common
 			else if( !source1.Any() && !source2.Any() )
 				return true;
 
-			var obj1 = source1.OrderBy( s => s, comparer ).ToList();
-			var obj2 = source2.OrderBy( c => c, comparer ).ToList();
+			var sorted1 = source1.OrderBy( s => s, comparer ).ToList();
+			var sorted2 = source2.OrderBy( c => c, comparer ).ToList();
 
 			if( comparer == null )
-				return Enumerable.SequenceEqual( obj1, obj2 );
+				return Enumerable.SequenceEqual( sorted1, sorted2 );
 
-			return obj1.Count == obj2.Count && obj1.Zip( obj2, ( a, b ) => comparer.Compare( a, b ) == 0 ).All( e => e );
+			return sorted1.Count == sorted2.Count && sorted1.Zip( sorted2, ( a, b ) => comparer.Compare( a, b ) == 0 ).All( e => e );
 		}
 
 		/// <summary>
