@@ -91,19 +91,19 @@ namespace SelroLia.DOCs.Common
 
 				var prevPropType = prevProp.PropertyType;
 
-				bool flag = propertyDirection.Direction == ListSortDirection.Ascending;
+				bool ascending = propertyDirection.Direction == ListSortDirection.Ascending;
 
 				// The first key uses OrderBy or OrderByDescending on the copy. Each later key
 				// chains ThenBy onto the previous result, so earlier keys take precedence.
 				if( prevExprIsFirst )
 				{
 					var prevExpr = Expression.Parameter( typeOrderedEnumerable, "prevExpr" );
-					expression = Expression.Lambda( funcOrdered, Expression.Call( ( flag ? thenByMethod : thenByDescendingMethod ).MakeGenericMethod( objectType, prevPropType ), prevExpr, Expression.Lambda( typeof( Func<,> ).MakeGenericType( objectType, prevPropType ), Expression.MakeMemberAccess( paramExpr, prevProp ), paramExpr ) ), prevExpr ).Compile().DynamicInvoke( expression );
+					expression = Expression.Lambda( funcOrdered, Expression.Call( ( ascending ? thenByMethod : thenByDescendingMethod ).MakeGenericMethod( objectType, prevPropType ), prevExpr, Expression.Lambda( typeof( Func<,> ).MakeGenericType( objectType, prevPropType ), Expression.MakeMemberAccess( paramExpr, prevProp ), paramExpr ) ), prevExpr ).Compile().DynamicInvoke( expression );
 				}
 				else
 				{
 					var prevExpr = Expression.Parameter( typeEnumerable, "prevExpr" );
-					expression = Expression.Lambda( funcEnumerable, Expression.Call( ( flag ? orderByMethod : orderByDescendingMethod ).MakeGenericMethod( objectType, prevPropType ), prevExpr, Expression.Lambda( typeof( Func<,> ).MakeGenericType( objectType, prevPropType ), Expression.MakeMemberAccess( paramExpr, prevProp ), paramExpr ) ), prevExpr ).Compile().DynamicInvoke( list );
+					expression = Expression.Lambda( funcEnumerable, Expression.Call( ( ascending ? orderByMethod : orderByDescendingMethod ).MakeGenericMethod( objectType, prevPropType ), prevExpr, Expression.Lambda( typeof( Func<,> ).MakeGenericType( objectType, prevPropType ), Expression.MakeMemberAccess( paramExpr, prevProp ), paramExpr ) ), prevExpr ).Compile().DynamicInvoke( list );
 					prevExprIsFirst = true;
 				}
 			}
