@@ -63,18 +63,18 @@ namespace ZeroFormatter.Internal
         public static void FastResize(ref byte[] array, int newSize)
         {
             if (newSize < 0) throw new ArgumentOutOfRangeException("newSize");
-            byte[] array2 = array;
-            if (array2 == null)
+            byte[] oldArray = array;
+            if (oldArray == null)
             {
                 array = ArrayBuffers<byte>.RentCheck(newSize);
                 return;
             }
-            if (array2.Length != newSize)
+            if (oldArray.Length != newSize)
             {
-                byte[] array3 = ArrayBuffers<byte>.RentCheck(newSize);
-                Buffer.BlockCopy(array2, 0, array3, 0, (array2.Length > newSize) ? newSize : array2.Length);
-                ArrayBuffers<byte>.ReturnCheck(array2, false);
-                array = array3;
+                byte[] newArray = ArrayBuffers<byte>.RentCheck(newSize);
+                Buffer.BlockCopy(oldArray, 0, newArray, 0, (oldArray.Length > newSize) ? newSize : oldArray.Length);
+                ArrayBuffers<byte>.ReturnCheck(oldArray, false);
+                array = newArray;
             }
         }
     }
