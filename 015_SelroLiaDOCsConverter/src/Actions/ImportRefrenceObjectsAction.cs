@@ -397,9 +397,9 @@ namespace SelroLia.DOCs.Converter.Actions
                             // list in the dictionary, whatever key it is stored under.
                             foreach (var item in excludeClasses)
                             {
-                                foreach (var item1 in item.Value)
+                                foreach (var excludedClass in item.Value)
                                 {
-                                    if (item1.legacyClass.destinationClassGUID == cls.Key.Guid)
+                                    if (excludedClass.legacyClass.destinationClassGUID == cls.Key.Guid)
                                         return -1;
                                 }
                             }
@@ -445,9 +445,9 @@ namespace SelroLia.DOCs.Converter.Actions
                         {
                             foreach (var item in excludeClasses)
                             {
-                                foreach (var item1 in item.Value)
+                                foreach (var excludedClass in item.Value)
                                 {
-                                    if (item1.legacyClass.destinationClassGUID == cls.Key.Guid)
+                                    if (excludedClass.legacyClass.destinationClassGUID == cls.Key.Guid)
                                         return -1;
                                 }
                             }
@@ -1841,14 +1841,14 @@ namespace SelroLia.DOCs.Converter.Actions
                                         RaiseMessage(count, counter++);
                                     }
 
-                                    foreach (var item2 in item)
+                                    foreach (var dataObject in item)
                                     {
                                         List<Data.Signature> list;
-                                        if (Signatures.TryGetValue(item2.Key.Id, out list))
+                                        if (Signatures.TryGetValue(dataObject.Key.Id, out list))
                                         {
-                                            foreach (var item3 in list)
+                                            foreach (var signature in list)
                                             {
-                                                item2.AddSignature(item3);
+                                                dataObject.AddSignature(signature);
                                             }
                                         }
                                     }
@@ -1887,33 +1887,33 @@ namespace SelroLia.DOCs.Converter.Actions
                                         RaiseMessage(count, counter++);
                                     }
 
-                                    foreach (var item2 in item)
+                                    foreach (var ownerObject in item)
                                     {
                                         List<ReferenceDataObject> value;
-                                        if (objects.TryGetValue(item2.Key.Id, out value))
+                                        if (objects.TryGetValue(ownerObject.Key.Id, out value))
                                         {
-                                            foreach (var item3 in value)
+                                            foreach (var linkedObject in value)
                                             {
                                                 if (linkParameterGroup != null && linkParameterGroup.IsLink)
                                                 {
                                                     if (linkParameterGroup.LinkType == LinkType.ManyToMany)
                                                     {
-                                                        int classKey = item3.LinkedObjectClassId;
-                                                        int objectKey = item3.LinkedObjectId;
+                                                        int classKey = linkedObject.LinkedObjectClassId;
+                                                        int objectKey = linkedObject.LinkedObjectId;
                                                         if (classKey < 0 || objectKey < 0)
-                                                            item2.AddAnyReferenceLink(-Math.Abs(linkParameterGroup.Key.Id), classKey, objectKey);
+                                                            ownerObject.AddAnyReferenceLink(-Math.Abs(linkParameterGroup.Key.Id), classKey, objectKey);
                                                     }
-                                                    else if (item3.GroupId != 0 && ((int)item3.Key.Id) != 0)
+                                                    else if (linkedObject.GroupId != 0 && ((int)linkedObject.Key.Id) != 0)
                                                     {
-                                                        _context.LegacyLinks.RegisterLink(Guid.Empty, OldGroupsGuid.RemapLink(linkGroup.Key.Guid), item2.Key.Guid, item3.GroupId, item3.Key.Guid);
+                                                        _context.LegacyLinks.RegisterLink(Guid.Empty, OldGroupsGuid.RemapLink(linkGroup.Key.Guid), ownerObject.Key.Guid, linkedObject.GroupId, linkedObject.Key.Guid);
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    if (item3.GroupId != 0)
+                                                    if (linkedObject.GroupId != 0)
                                                     {
-                                                        if (!string.IsNullOrEmpty(item3.ToString()) || item3.ToString() != "0")
-                                                            AddLinkedObject(item2, item3);
+                                                        if (!string.IsNullOrEmpty(linkedObject.ToString()) || linkedObject.ToString() != "0")
+                                                            AddLinkedObject(ownerObject, linkedObject);
                                                     }
                                                 }
                                             }
