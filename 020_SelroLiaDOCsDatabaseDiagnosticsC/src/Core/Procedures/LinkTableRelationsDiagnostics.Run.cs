@@ -55,16 +55,16 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 				LinkType = (LinkType)int.Parse(element.Attribute(ParameterGroups.LinkType).Value)
 			});
 
-			foreach (var x in linkTables)
+			foreach (var linkTable in linkTables)
 			{
-				var tableName = x.TableName;
+				var tableName = linkTable.TableName;
 
 				// A missing table is counted as an error, but the remaining tables are still
 				// checked.
 				if (!context.IsTableExist(tableName))
 				{
 					context.NoErrors = false;
-					DatabaseDiagnosticsInformingHelper.InformAboutSkippingBecauseOfNonexistentTable(context, x.Id, tableName);
+					DatabaseDiagnosticsInformingHelper.InformAboutSkippingBecauseOfNonexistentTable(context, linkTable.Id, tableName);
 					continue;
 				}
 
@@ -80,7 +80,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 
 				logger.LogInformation(tableDiagnosticsBeginString);
 
-				var rowKeysDuplication = GetTableRowKeysDuplication(context, tableName, x.LinkType);
+				var rowKeysDuplication = GetTableRowKeysDuplication(context, tableName, linkTable.LinkType);
 				var rowKeysDuplicationCount = rowKeysDuplication.Count();
 
 				if (rowKeysDuplicationCount > 0)
@@ -102,7 +102,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 					}
 					else if (rowKeysDuplicationCount == 1)
 					{
-						if (x.LinkType == LinkType.OneToOne)
+						if (linkTable.LinkType == LinkType.OneToOne)
 						{
 							// Flag 0 means the duplicate came from the Left branch.
 							var master0Slave1Value = rowKeysDuplication.First().GetInt32("master_0_slave_1");
@@ -115,7 +115,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
 								DatabaseDiagnosticsInformingHelper.WriteError(context, Resources.ErrorLinkTableRelationsDiagnosticsOneToOneSlaveViolation);
 							}
 						}
-						else if (x.LinkType == LinkType.OneToMany)
+						else if (linkTable.LinkType == LinkType.OneToMany)
 						{
 							DatabaseDiagnosticsInformingHelper.WriteError(context, string.Format(Resources.ErrorLinkTableRelationsDiagnosticsOneToManyViolation));
 						}
