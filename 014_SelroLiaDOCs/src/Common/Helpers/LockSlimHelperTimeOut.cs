@@ -7,7 +7,7 @@ namespace SelroLia.DOCs.Common.Helpers
 	internal static class LockSlimHelperTimeOut
 	{
 		/// <summary>
-		/// *См. задачу #147560*
+		/// The timeout ReadLockSlimHelper and WriteLockSlimHelper use when none is given, in ms.
 		/// </summary>
 		internal const int DefaultTryEnterMillisecondsTimeOut = 60000;
 	}
