@@ -61,8 +61,7 @@ namespace SelroLia.DOCs.Database
                 // Each query text ends with a semicolon and blocks are split by a marker line, for
                 // debug output only.
                 var debugStrings = _queries.Select(q => q.Query.DebugTextSafe + ";").ToList();
-                var resultText = string.Join(queriesSeparator, debugStrings);
-                return resultText;
+                return string.Join(queriesSeparator, debugStrings);
             }
         }
 

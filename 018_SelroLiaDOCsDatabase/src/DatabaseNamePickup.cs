@@ -177,8 +177,7 @@ namespace SelroLia.DOCs.Database
 
 			// A null scalar means no row matched; any returned key means the name is taken.
 			object geter = selectParameterInfo.ExecuteScalar(false);
-			bool isOccupied = geter != null;
-			return isOccupied;
+			return geter != null;
 		}
 
 		/// <summary>

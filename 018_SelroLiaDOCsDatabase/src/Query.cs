@@ -544,9 +544,7 @@ namespace SelroLia.DOCs.Database
             string query = GetOracleText();
             var parameters = GetParametersSnapshot();
 
-            object result = Database.Execute(type, query, parameters, CommandType.Text, CommandTimeout, ShortDescription);
-
-            return result;
+            return Database.Execute(type, query, parameters, CommandType.Text, CommandTimeout, ShortDescription);
         }
 
         public string GetOracleText()

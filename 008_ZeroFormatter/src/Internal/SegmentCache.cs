@@ -18,8 +18,7 @@ namespace ZeroFormatter.Internal
         /// </summary>
         protected override Type Create(Type resolverType, Type elementType)
         {
-            var segmentType = TypeCache.CacheSegment.MakeGenericType(resolverType, elementType);
-            return segmentType;
+            return TypeCache.CacheSegment.MakeGenericType(resolverType, elementType);
         }
     }
 }

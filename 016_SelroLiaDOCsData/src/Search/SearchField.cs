@@ -111,8 +111,7 @@ namespace SelroLia.DOCs.Data.Search
 		{
 			var pathItems = string.Join(PathItemsSeparator, 
 				PathToParameter.Skip( startIndex ).Take( ( endIndex != int.MaxValue ? endIndex + 1 : PathToParameter.Count ) - startIndex));
-			var hash = BitConverter.ToUInt64(ShaHelper.GetHashBytes( pathItems), 0);
-			return hash;
+			return BitConverter.ToUInt64(ShaHelper.GetHashBytes( pathItems), 0);
 		}
 
 		public override object Clone()

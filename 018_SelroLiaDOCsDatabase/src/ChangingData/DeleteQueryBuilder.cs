@@ -358,8 +358,7 @@ namespace SelroLia.DOCs.Database.ChangingData
             var queryText = new StringBuilder();
             GetOracleText(queryText);
 
-            object result = Database.Execute(type, queryText.ToString(), GetParametersSnapshot(), CommandType.Text);
-            return result;
+            return Database.Execute(type, queryText.ToString(), GetParametersSnapshot(), CommandType.Text);
         }
 
         /// <inheritdoc />

@@ -662,9 +662,7 @@ namespace SelroLia.DOCs.Database.ChangingData
             // side, so row values must follow the Values.Keys order.
             var withColumns = Values.Keys.Zip(asStrings,
                 (string columnName, string columnValue) => $"{columnValue} as {columnName}"); // 10551 as CODE
-            var selectText = "SELECT " + string.Join(", ", withColumns) + " FROM DUAL";
-
-            return selectText;
+            return "SELECT " + string.Join(", ", withColumns) + " FROM DUAL";
         }
 
         void BuildOracleMultipleCoreInsertAll(StringBuilder builder, int lastValuesIndex)

@@ -532,8 +532,7 @@ namespace SelroLia.DOCs.Database.Extensions
 		public static string Alias<TEnum>( this string tableAlias, TEnum fieldName )
 			where TEnum : Enum
 		{
-			string result = tableAlias + Separator + fieldName.EnumToString();
-			return result;
+			return tableAlias + Separator + fieldName.EnumToString();
 		}
 
 		/// <summary>

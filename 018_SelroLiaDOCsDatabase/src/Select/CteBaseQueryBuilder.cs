@@ -150,8 +150,7 @@ namespace SelroLia.DOCs.Database.Select
                     Context = new QueryContext(NamingOwner as Query);
                 }
 
-                var queryText = GetQueryText();
-                return queryText;
+                return GetQueryText();
             }
             finally
             {
@@ -173,9 +172,7 @@ namespace SelroLia.DOCs.Database.Select
                 queryTextBuilder.Insert(0, declareSql);
             }
 
-            var queryText = queryTextBuilder.ToString();
-
-            return queryText;
+            return queryTextBuilder.ToString();
         }
 
         /// <summary>
@@ -188,9 +185,7 @@ namespace SelroLia.DOCs.Database.Select
 
             GetOracleText(queryTextBuilder);
 
-            var queryText = queryTextBuilder.ToString();
-
-            return queryText;
+            return queryTextBuilder.ToString();
         }
 
         public virtual string GetPostgreSqlText()
@@ -205,9 +200,7 @@ namespace SelroLia.DOCs.Database.Select
                 queryTextBuilder.Insert(0, declareSql);
             }
 
-            var queryText = queryTextBuilder.ToString();
-
-            return queryText;
+            return queryTextBuilder.ToString();
         }
 
         public virtual void BuildInitializeText(DatabaseGateway database, QueryContext context) { }

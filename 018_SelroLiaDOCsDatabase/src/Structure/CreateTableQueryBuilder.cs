@@ -499,8 +499,7 @@ namespace SelroLia.DOCs.Database.Structure
             var builder = new StringBuilder();
             GetOracleText(builder);
 
-            object result = Database.Execute(executeType, builder.ToString(), GetParametersSnapshot());
-            return result;
+            return Database.Execute(executeType, builder.ToString(), GetParametersSnapshot());
         }
 
         public override void GetOracleText(StringBuilder builder)

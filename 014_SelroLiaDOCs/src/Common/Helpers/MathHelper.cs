@@ -27,9 +27,7 @@ namespace SelroLia.DOCs.Common.Helpers
 		public static int Combine(int a, int b)
 		{
 			// Combine(1, 2) = 3 * 4 / 2 + 1 = 7.
-			var c = (a + b) * (a + b + 1) / 2 + a;
-
-			return c;
+			return (a + b) * (a + b + 1) / 2 + a;
 		}
 	}
 }

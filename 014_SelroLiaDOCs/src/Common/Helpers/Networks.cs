@@ -30,18 +30,14 @@ namespace SelroLia.DOCs.Common.Helpers
 				? ipGlobalProperties.GetActiveTcpListeners()
 				: ipGlobalProperties.GetActiveTcpConnections().Where(c => c.State == TcpState.Listen).Select(c => c.LocalEndPoint).ToArray();
 
-			var isBusy = tcpConnInfoArray.Any(l => l.Port == port);
-
-			return isBusy;
+			return tcpConnInfoArray.Any(l => l.Port == port);
 		}
 
 		public static int GetAvailableDynamicTcpPort()
 		{
 			// 49152 is where the dynamic port range starts, one above
 			// PortNumberValidator.MaxPortNumber.
-			var port = GetAvailableTcpPort(49152);
-
-			return port;
+			return GetAvailableTcpPort(49152);
 		}
 
 		public static int GetAvailableTcpPort(int startingPort)
@@ -140,9 +136,7 @@ namespace SelroLia.DOCs.Common.Helpers
 		{
 			var nic = GetNetworkInterface();
 
-			var mac = nic?.GetPhysicalAddress();
-
-			return mac;
+			return nic?.GetPhysicalAddress();
 		}
 
 		private static NetworkInterface GetNetworkInterface()
@@ -198,9 +192,7 @@ namespace SelroLia.DOCs.Common.Helpers
 			var address = ni.GetIPProperties().UnicastAddresses
 					.FirstOrDefault(x => x.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork);
 
-			var priority = address != null ? (int)address.PrefixOrigin : default;
-
-			return priority;
+			return address != null ? (int)address.PrefixOrigin : default;
 		}
 
 		public static void Reset()

@@ -12,9 +12,7 @@ namespace SelroLia.DOCs.Common.Helpers
 
 		public static bool CheckPortInRangeOfPossibleValues(int port)
 		{
-			var isInRange = port >= MinPortNumber && port <= MaxPortNumber;
-
-			return isInRange;
+			return port >= MinPortNumber && port <= MaxPortNumber;
 		}
 	}
 }

@@ -24,9 +24,7 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Factory
 	{
 		public static DatabaseDiagnosticsSessionSettings Create()
 		{
-			DatabaseDiagnosticsSessionSettings result = new DatabaseDiagnosticsSessionSettings();
-
-			return result;
+			return new DatabaseDiagnosticsSessionSettings();
 		}
 
 		/// <summary>
