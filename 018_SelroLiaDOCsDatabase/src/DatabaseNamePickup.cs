@@ -176,8 +176,8 @@ namespace SelroLia.DOCs.Database
 			}
 
 			// A null scalar means no row matched; any returned key means the name is taken.
-			object geter = selectParameterInfo.ExecuteScalar(false);
-			return geter != null;
+			object foundKey = selectParameterInfo.ExecuteScalar(false);
+			return foundKey != null;
 		}
 
 		/// <summary>
