@@ -225,7 +225,7 @@ namespace SelroLia.DOCs.CachingFileServerConfig
         /// </summary>
         public void Clear()
         {
-            Port = 21323;
+            Port = ServerDefaultPort.CachingFileServer;
             HttpEnabled = false;
             StartMode = ServiceStartMode.Manual;
             AuthorizationSettings = new ServiceAuthorizationSettings();
