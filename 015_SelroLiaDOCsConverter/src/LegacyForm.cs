@@ -253,14 +253,14 @@ namespace SelroLia.DOCs.Converter
 			}
 			// The destination database must be exactly version 180003000. A connection failure
 			// leaves version at 0, which is caught here and reported as a wrong version.
-			if (version != 180003000)
+			if (version != FormatVersion.Database)
 			{
 				// Setting e.Page back to PrevPage keeps the wizard on the current page; the caller
 				// also cancels the move and closes the form.
 				e.Page = e.PrevPage; // Remain on current page
 				MessageBox.Show(
 				   string.Format(Properties.Resources.InvalidDataBaseVersionError, version,
-										 180003000), Properties.Resources.ReferenceImport, MessageBoxButtons.OK, MessageBoxIcon.Error);
+										 FormatVersion.Database), Properties.Resources.ReferenceImport, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return false;
 			}
 			return true;

@@ -72,7 +72,7 @@ namespace SelroLia.DOCs.DatabaseDiagnostics
             logger.TraceAppStart();
 
             // Информационный блок.
-            FormatVersionValidator.ThrowIfDatabaseVersionWrong(180003000, "18.0.3.0");
+            FormatVersionValidator.ThrowIfDatabaseVersionWrong(FormatVersion.Database, "18.0.3.0");
 
             // Выделение изначальных аргументов.
             var switches = new System.Collections.Generic.List<string>();

@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.DatabaseDiagnostics
 
             // Информационный блок.
             ConsoleCommons.Helpers.ChecksHelper.CheckNetFrameworkVersion();
-            FormatVersionValidator.ThrowIfDatabaseVersionWrong(180003000, "18.0.3.0");
+            FormatVersionValidator.ThrowIfDatabaseVersionWrong(FormatVersion.Database, "18.0.3.0");
 
             // Инициализация списка параметров запуска.
             var switches = new List<string>();
