@@ -310,20 +310,20 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 						EncryptionSupported = EncryptionMode == ExportEncryptionMode.Decrypted,
 					};
 
-					DataLoadSettings settings1 = new DataLoadSettings(group);
+					DataLoadSettings loadSettings = new DataLoadSettings(group);
 					if (IncludePrototypes)
 					{
-						settings1.States.Add(ReferenceDataObject.States.Prototype);
+						loadSettings.States.Add(ReferenceDataObject.States.Prototype);
 					}
 
-					settings1.PageSize = ExportStepSize;
-					settings1.TreeMode = DataLoadSettings.LoadTreeMode.Force;
+					loadSettings.PageSize = ExportStepSize;
+					loadSettings.TreeMode = DataLoadSettings.LoadTreeMode.Force;
 
 					while (true)
 					{
 						// A depth of 0 is passed for recursive loading and 1 for direct children
 						// only.
-						List<ReferenceDataObject> children = gateway.GetReferenceData(settings1, referenceObjects, recursive ? 0 : 1);
+						List<ReferenceDataObject> children = gateway.GetReferenceData(loadSettings, referenceObjects, recursive ? 0 : 1);
 						if (children.Count == 0)
 						{
 							break;
@@ -343,12 +343,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 
 						// A short page ends the paging; a full page moves the offset on by the
 						// rows read.
-						if (children.Count < settings1.PageSize)
+						if (children.Count < loadSettings.PageSize)
 						{
 							break;
 						}
 
-						settings1.Offset += children.Count;
+						loadSettings.Offset += children.Count;
 					}
 
 					break;

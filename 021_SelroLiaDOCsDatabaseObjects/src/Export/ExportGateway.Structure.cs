@@ -325,15 +325,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
                 if( IncludeObjectStages || pair.Value == null || ( !pair.Value.ObjectsOnly && pair.Value.IncludeStructure ) )
                 {
                     var objects = pair.Value ?? throw new InvalidOperationException( nameof( pair.Value ) );
-                    var group2 = objects.ParameterGroupTree.GetMasterGroup() ?? throw new InvalidOperationException( nameof( ParameterGroupCollection.GetMasterGroup ) );
+                    var masterGroup = objects.ParameterGroupTree.GetMasterGroup() ?? throw new InvalidOperationException( nameof( ParameterGroupCollection.GetMasterGroup ) );
 
                     // Class schemes are collected only when the master group supports stages.
-                    if( group2.SupportsStages )
+                    if( masterGroup.SupportsStages )
                     {
                         // Scheme id 0 means no scheme. The Contains check keeps the ids unique
                         // while preserving first-seen order.
-                        if( group2.SchemeId != 0 && schemeIds.Contains( group2.SchemeId ) == false )
-                            schemeIds.Add( group2.SchemeId );
+                        if( masterGroup.SchemeId != 0 && schemeIds.Contains( masterGroup.SchemeId ) == false )
+                            schemeIds.Add( masterGroup.SchemeId );
 
                         foreach( var classObject in objects.ReferenceClasses.Classes )
                         {

@@ -104,7 +104,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             var searchBySchedule = !CredentialAccessStatesCache.Enabled;
             var termBlock = query.Where.AddBlock(LogicalOperatorType.Or);
             var userGroupTermBlock = termBlock.AddBlock();
-            var kostyl = userGroupTermBlock.AddBlock(LogicalOperatorType.Or);
+            var objectsBlock = userGroupTermBlock.AddBlock(LogicalOperatorType.Or);
 
             if (refIds.Count > 0)
             {
@@ -117,12 +117,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 foreach (var refId in refIds)
                 {
-                    var termBlock2 = kostyl.AddBlock();
-                    termBlock2.AddTerm(Fields.xAccessRights.ReferenceID, "=", refId);
-                    termBlock2.AddTerm(Fields.xAccessRights.StageID, "=", 0);
+                    var referenceBlock = objectsBlock.AddBlock();
+                    referenceBlock.AddTerm(Fields.xAccessRights.ReferenceID, "=", refId);
+                    referenceBlock.AddTerm(Fields.xAccessRights.StageID, "=", 0);
 
                     var objectIds = keys.Where(x => x.ReferenceId == refId).Select(x => x.ObjectId).ToHashSet();
-                    termBlock2.AddOneOfTerm(Fields.xAccessRights.ObjectID, objectIds);
+                    referenceBlock.AddOneOfTerm(Fields.xAccessRights.ObjectID, objectIds);
 
                     // Only positive ids are checked, and the search stops at the first one with
                     // credentials, since one hit is enough to add the scheduled query.
@@ -145,10 +145,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // row with those three ids at zero.
             if (requestedObjects.Any(x => x.ReferenceId == 0 && x.ObjectId == 0 && x.StageId == 0))
             {
-                var termBlock3 = kostyl.AddBlock();
-                termBlock3.AddTerm(Fields.xAccessRights.ReferenceID, "=", 0);
-                termBlock3.AddTerm(Fields.xAccessRights.StageID, "=", 0);
-                termBlock3.AddTerm(Fields.xAccessRights.ObjectID, "=", 0);
+                var globalRightsBlock = objectsBlock.AddBlock();
+                globalRightsBlock.AddTerm(Fields.xAccessRights.ReferenceID, "=", 0);
+                globalRightsBlock.AddTerm(Fields.xAccessRights.StageID, "=", 0);
+                globalRightsBlock.AddTerm(Fields.xAccessRights.ObjectID, "=", 0);
             }
 
             // Stage rights are limited to Deny entries with no reference and no object, and with
@@ -203,13 +203,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
                 foreach (var refId in refIds)
                 {
-                    var termBlock2 = userGroupTermBlock.AddBlock();
-                    termBlock2.AddTerm(referenceIdField, "=", refId);
-                    var kostyl2 = termBlock2.AddBlock(LogicalOperatorType.Or);
+                    var referenceBlock = userGroupTermBlock.AddBlock();
+                    referenceBlock.AddTerm(referenceIdField, "=", refId);
+                    var objectIdBlock = referenceBlock.AddBlock(LogicalOperatorType.Or);
                     // Objects are matched by the listed ids, or by any non-null object id in the
                     // view.
-                    kostyl2.AddOneOfTerm(objectIdField, keys.Where(x => x.ReferenceId == refId).Select(x => x.ObjectId));
-                    kostyl2.AddTerm(objectIdField, OperationType.NotEqual, Database.ValuesManager.NullValueString);
+                    objectIdBlock.AddOneOfTerm(objectIdField, keys.Where(x => x.ReferenceId == refId).Select(x => x.ObjectId));
+                    objectIdBlock.AddTerm(objectIdField, OperationType.NotEqual, Database.ValuesManager.NullValueString);
                 }
 
                 unionQuery.AddSelectQuery(scheduledQuery, true);
