@@ -249,7 +249,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     // nonzero UserId that is one of currentUserIds, and, under NoOwner, only when
                     // that UserId is also positive. So rows for the given users or groups are the
                     // ones dropped here, and rows for anyone else are kept.
-                    var tt = accessObjectsTemplate
+                    var objectRights = accessObjectsTemplate
                         .Where( x =>
                             accessTypes.Contains( x.AccessTypeID ) &&
                             accessDirections.Contains( x.AccessDirection ) &&
@@ -268,7 +268,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                             // _defaultOwnerPrimaryKey. Each one gets its own key within this call,
                             // which keeps them apart from stored rows in key-based sets.
                             access.PrimaryKey = virtualPrimaryKey--;
-                            tt.Add( access );
+                            objectRights.Add( access );
                         }
                     }
 
@@ -282,7 +282,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         foreach( var linkedObject in objectInfo.LinkedObjects )
                         {
                             var linkedObjectDirections = new List<AccessDirection>() { AccessDirection.Default, linkedObject.ObjectId == linkedObject.AccessObjectId ? AccessDirection.Entity : AccessDirection.Children };
-                            if (tt.Any(x => linkedObjectDirections.Contains(x.AccessDirection)))
+                            if (objectRights.Any(x => linkedObjectDirections.Contains(x.AccessDirection)))
                             {
                                 continue;
                             }
@@ -300,7 +300,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                                         // current object and marked Inherited. It keeps the source
                                         // reference and object in xReferenceID and
                                         // xAccessObjectID.
-                                        tt.Add(new AccessObject(linkedAccess, currentObjectKey)
+                                        objectRights.Add(new AccessObject(linkedAccess, currentObjectKey)
                                         {
                                             AccessTypeID = AccessTypeID.LinkedObjects,
                                             xReferenceID = linkedAccess.ReferenceID,
@@ -321,11 +321,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         var stageObjectKey = new ObjectKey(0, 0);
                         if (objectInfo.StageId > 0 && templates.TryGetValue(stageObjectKey, out var rights))
                         {
-                            tt.AddRange(rights.Where(x => x.AccessTypeID == AccessTypeID.Stage).Select(AccessObject.Get));
+                            objectRights.AddRange(rights.Where(x => x.AccessTypeID == AccessTypeID.Stage).Select(AccessObject.Get));
                         }
                     }
 
-                    result = tt;
+                    result = objectRights;
                     break;
                 }
                 case AccessTypeID.AllChildren:

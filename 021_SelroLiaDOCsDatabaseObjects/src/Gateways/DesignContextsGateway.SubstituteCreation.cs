@@ -351,9 +351,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 					.Get<List<int>>( false ).ForEach( id => data.AddLink( linkGroup.Key.Id, id, false ) );
 			}
 
-			var data1 = new ReferenceDataObjectCollection() { data };
+			var dataCollection = new ReferenceDataObjectCollection() { data };
 			ReadLinksToAnyReference(
-				data1,
+				dataCollection,
 				ReferenceLinkGroups.Where( l => l.IsObjectsList )
 				);
 
