@@ -185,8 +185,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         public GuidKey SaveGroup(AccessGroup group, bool overrideIfExist = true)
         {
             // The default override replaces the group's whole command set.
-            var _ = SaveGroup(group, overrideIfExist, out bool isAdded);
-            return _;
+            return SaveGroup(group, overrideIfExist, out bool isAdded);
         }
 
         public GuidKey SaveGroup(AccessGroup group, bool overrideIfExist, out bool isAdded)

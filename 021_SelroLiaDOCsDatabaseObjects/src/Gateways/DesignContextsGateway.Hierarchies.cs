@@ -86,8 +86,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
             // Reads only the first two columns, object id then design context, so the anchor field
             // order must stay as declared.
-            IReadOnlyCollection<Change> result = anchorQueryBuilder.ExecuteReader(reader => new Change(reader.GetInt32(0), reader.GetInt32(1)), true);
-            return result;
+            return anchorQueryBuilder.ExecuteReader(reader => new Change(reader.GetInt32(0), reader.GetInt32(1)), true);
         }
 
         /// <summary>
@@ -145,8 +144,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             union.AddSelectQuery(recursiveSelectQueryBuilder1, true);
             union.AddSelectQuery(recursiveSelectQueryBuilder2, true);
 
-            IReadOnlyCollection<Change> result = anchorQueryBuilder.ExecuteReader(reader => new Change(reader.GetInt32(0), reader.GetInt32(1)), true);
-            return result;
+            return anchorQueryBuilder.ExecuteReader(reader => new Change(reader.GetInt32(0), reader.GetInt32(1)), true);
         }
     }
 }
