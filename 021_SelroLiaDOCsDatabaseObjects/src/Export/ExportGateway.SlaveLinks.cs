@@ -230,9 +230,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Export
 			}
 
 			bool include = false;
-			// LinkVisibility values 1 and 2 are compared as raw ints: 1 is accepted for reverse
-			// links and 2 for forward links.
-			bool visibilityCondition = group.LinkVisibility == LinkVisibility.Anywhere || (int)group.LinkVisibility == (groupIsReverse ? 1 : 2);
+			// MasterOnly is accepted for reverse links and SlaveOnly for forward links.
+			bool visibilityCondition = group.LinkVisibility == LinkVisibility.Anywhere || group.LinkVisibility == (groupIsReverse ? LinkVisibility.MasterOnly : LinkVisibility.SlaveOnly);
 			switch (linkedObjectsMode)
 			{
 				case ExportLinkedObjectsMode.All: //выгружаем все привязки
