@@ -1,6 +1,0 @@
-namespace SelroLia.DOCs.DatabaseObjects.Import
-{
-	public partial class XmlImportGateway : ImportGateway
-	{
-	}
-}
