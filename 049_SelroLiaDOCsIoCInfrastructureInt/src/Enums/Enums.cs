@@ -1,6 +1,6 @@
 // Enumerations of the view-model interfaces (namespace SelroLia.DOCs.IoC.Infrastructure.Enums.*),
-// which the first commit does not hold: written from the interfaces that use them, with the
-// members those interfaces and their implementations name.
+// written from the interfaces that use them, with the members those interfaces and their
+// implementations name.
 
 namespace SelroLia.DOCs.IoC.Infrastructure.Enums.Commands
 {

@@ -1,5 +1,5 @@
 // Structures of the view-model interfaces (namespace SelroLia.DOCs.IoC.Infrastructure.Structs.*),
-// which the first commit does not hold: written from the interfaces that use them.
+// written from the interfaces that use them.
 
 namespace SelroLia.DOCs.IoC.Infrastructure.Structs.UI
 {

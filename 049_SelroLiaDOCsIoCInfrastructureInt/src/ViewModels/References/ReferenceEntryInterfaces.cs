@@ -1,5 +1,5 @@
-// View-model interfaces of the references' views that the first commit's interfaces use and
-// do not hold: written from those interfaces (members only as they use them).
+// View-model interfaces of the references' views that the other view-model interfaces use:
+// written from those interfaces (members only as they use them).
 
 namespace SelroLia.DOCs.IoC.Infrastructure.Interfaces.ViewModels.References
 {
