@@ -20,34 +20,34 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
             ArgumentsValidator.ThrowIfCollectionIsNull(pathItems, nameof (pathItems));
             if (pathItems.Count < 2)
                 return pathItems;
-            // Work on a copy so the caller's list is not changed; num1 tracks the last kept value.
-            List<int> intList = new List<int>((IEnumerable<int>) pathItems);
-            int num1 = Math.Abs(pathItems[0]);
+            // Work on a copy so the caller's list is not changed; lastKeptId tracks the last kept value.
+            List<int> normalizedItems = new List<int>((IEnumerable<int>) pathItems);
+            int lastKeptId = Math.Abs(pathItems[0]);
             for (int index = 1; index < pathItems.Count; ++index) {
-                int num2 = Math.Abs(pathItems[index]);
-                if (num2 == num1) {
-                    ParameterGroup parameterGroup1 = parameterGroups.GetParameterGroup(num2, false, true, true);
-                    ParameterGroup parameterGroup2 = (ParameterGroup) null;
-                    if (parameterGroup1 != null) {
-                        if (parameterGroup1.HierarchyType == ParameterGroupHierarchyType.Complex)
-                            parameterGroup2 = parameterGroups.GetHierarchyGroup(num2, false);
-                        else if (parameterGroup1.GroupType == ParameterGroupType.Link)
-                            parameterGroup2 = parameterGroup1;
+                int groupId = Math.Abs(pathItems[index]);
+                if (groupId == lastKeptId) {
+                    ParameterGroup pathGroup = parameterGroups.GetParameterGroup(groupId, false, true, true);
+                    ParameterGroup replacementGroup = (ParameterGroup) null;
+                    if (pathGroup != null) {
+                        if (pathGroup.HierarchyType == ParameterGroupHierarchyType.Complex)
+                            replacementGroup = parameterGroups.GetHierarchyGroup(groupId, false);
+                        else if (pathGroup.GroupType == ParameterGroupType.Link)
+                            replacementGroup = pathGroup;
                     }
-                    if (parameterGroup2 != null && addHierarchyTableId)
-                        intList[index] = parameterGroup2.Key.Id;
+                    if (replacementGroup != null && addHierarchyTableId)
+                        normalizedItems[index] = replacementGroup.Key.Id;
                 }
                 // Duplicates are marked with zero and removed afterwards, so indexes stay stable
                 // during the loop. Example: 5, -5, 7 becomes 5, 0, 7, then 5, 7 when the repeat is
                 // not replaced.
-                if (Math.Abs(intList[index]) == num1)
-                    intList[index] = 0;
+                if (Math.Abs(normalizedItems[index]) == lastKeptId)
+                    normalizedItems[index] = 0;
                 else
-                    num1 = Math.Abs(intList[index]);
+                    lastKeptId = Math.Abs(normalizedItems[index]);
             }
             // Any zero id in the input is also dropped here.
-            intList.RemoveAll((Predicate<int>) (item => item == 0));
-            return intList;
+            normalizedItems.RemoveAll((Predicate<int>) (item => item == 0));
+            return normalizedItems;
         }
         /// <summary>
         /// Builds the normalized path and finds where a recursive step and the first link fall in
@@ -64,36 +64,36 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
             PathItemsInfo pathItems1 = new PathItemsInfo() {
                 PreparedPathItems = PathItemsConverter.NormalizePathItems(groupsGateway, pathItems, addHierarchyTable)
             };
-            List<int> list = pathItems1.PreparedPathItems.Select<int, int>((Func<int, int>) (id => Math.Abs(id))).ToList<int>();
+            List<int> absoluteIds = pathItems1.PreparedPathItems.Select<int, int>((Func<int, int>) (id => Math.Abs(id))).ToList<int>();
             PathItemsInfo pathItemsInfo = pathItems1;
-            ParameterGroupCollection groupCollection = groupsGateway.GetParameterGroups(list, false, false, true, false);
+            ParameterGroupCollection groupCollection = groupsGateway.GetParameterGroups(absoluteIds, false, false, true, false);
             pathItemsInfo.PreparedParameterGroups = groupCollection;
             if (pathItems.Count < 2)
                 return PathItemsConverter.ParseLastReferencePathItems(groupsGateway, pathItems1);
-            int num1 = -1;
+            int recursivePathIndex = -1;
             // Scans the raw, not normalized, path for a pair of equal ids on a recursive reference
             // group; the pair is skipped as one step, so the last such pair wins. Find must return
             // a group for each id or this throws.
             for (int index = 0; index < pathItems.Count - 1; ++index) {
-                int num2 = Math.Abs(pathItems[index]);
-                if (num2 == Math.Abs(pathItems[index + 1]) && groupCollection.Find(num2).GroupType == ParameterGroupType.HierarchyTable) {
-                    num1 = index;
+                int groupId = Math.Abs(pathItems[index]);
+                if (groupId == Math.Abs(pathItems[index + 1]) && groupCollection.Find(groupId).GroupType == ParameterGroupType.HierarchyTable) {
+                    recursivePathIndex = index;
                     ++index;
                 }
             }
-            pathItems1.RecursiveFilterPathIndex = num1;
-            if (num1 == -1)
+            pathItems1.RecursiveFilterPathIndex = recursivePathIndex;
+            if (recursivePathIndex == -1)
                 return PathItemsConverter.ParseLastReferencePathItems(groupsGateway, pathItems1);
             // A recursive step that normalizes down to a single group cannot also hold a link.
-            if (list.Count < 2)
+            if (absoluteIds.Count < 2)
                 return PathItemsConverter.ParseLastReferencePathItems(groupsGateway, pathItems1);
-            pathItems1.PreparedParameterGroups = groupsGateway.GetParameterGroups((IEnumerable<int>) list, false, false, true, false);
+            pathItems1.PreparedParameterGroups = groupsGateway.GetParameterGroups((IEnumerable<int>) absoluteIds, false, false, true, false);
             // LinkPathIndex is the position of the first link group within the normalized list.
             pathItems1.LinkPathIndex = pathItems1.PreparedParameterGroups.FindIndex((Predicate<ParameterGroup>) (group => group.IsLink));
             if (pathItems1.LinkPathIndex < 0) {
                 // With no link, a recursive step at position zero counts as WithoutLink, and one
                 // further along as LinkedObject.
-                pathItems1.RecursiveFilterLocation = num1 <= 0 ? RecursiveFilterLocation.WithoutLink : RecursiveFilterLocation.LinkedObject;
+                pathItems1.RecursiveFilterLocation = recursivePathIndex <= 0 ? RecursiveFilterLocation.WithoutLink : RecursiveFilterLocation.LinkedObject;
                 return PathItemsConverter.ParseLastReferencePathItems(groupsGateway, pathItems1);
             }
             pathItems1.RecursiveFilterLocation = pathItems1.RecursiveFilterPathIndex < pathItems1.LinkPathIndex ? RecursiveFilterLocation.BeforeLink : RecursiveFilterLocation.AfterLink;
@@ -113,33 +113,33 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
                 return pathItemsInfo;
             pathItemsInfo.LastReferencePathItems = idList;
             pathItemsInfo.LastReferenceParameterGroups = parameterGroups.GetParameterGroups((IEnumerable<int>) pathItemsInfo.LastReferencePathItems, false, false, true, false);
-            int num = idList.Count;
-            if (num < 2)
+            int lastReferenceEnd = idList.Count;
+            if (lastReferenceEnd < 2)
                 return pathItemsInfo;
             int linkPathIndex = pathItemsInfo.LinkPathIndex;
             if (pathItemsInfo.RecursiveFilterLocation == RecursiveFilterLocation.BeforeLink)
-                num = linkPathIndex;
+                lastReferenceEnd = linkPathIndex;
             if (pathItemsInfo.RecursiveFilterLocation == RecursiveFilterLocation.AfterLink)
                 pathItemsInfo.AfterLinkPreparedPathItems = idList.GetRange(linkPathIndex + 1, idList.Count - linkPathIndex - 1);
-            ParameterGroup parameterGroup1 = parameterGroups.GetParameterGroup(Math.Abs(idList[num - 1]), true);
-            if (parameterGroup1.GroupType == ParameterGroupType.Link) {
-                ParameterGroup masterGroup = parameterGroups.GetMasterGroup(parameterGroup1);
+            ParameterGroup lastGroup = parameterGroups.GetParameterGroup(Math.Abs(idList[lastReferenceEnd - 1]), true);
+            if (lastGroup.GroupType == ParameterGroupType.Link) {
+                ParameterGroup masterGroup = parameterGroups.GetMasterGroup(lastGroup);
                 pathItemsInfo.LastReferencePathItems = new List<int>(2) {
                     masterGroup.Key.Id,
-                    parameterGroup1.Key.Id
+                    lastGroup.Key.Id
                 };
                 pathItemsInfo.LastReferenceParameterGroups = parameterGroups.GetParameterGroups((IEnumerable<int>) pathItemsInfo.LastReferencePathItems, false, false, true, false);
-            } else if (parameterGroup1.GroupType == ParameterGroupType.HierarchyTable) {
-                if (parameterGroup1.HierarchyType == ParameterGroupHierarchyType.Complex) {
-                    ParameterGroup parameterGroup2 = parameterGroups.GetHierarchyGroup(parameterGroup1.Key.Id, false);
+            } else if (lastGroup.GroupType == ParameterGroupType.HierarchyTable) {
+                if (lastGroup.HierarchyType == ParameterGroupHierarchyType.Complex) {
+                    ParameterGroup hierarchyGroup = parameterGroups.GetHierarchyGroup(lastGroup.Key.Id, false);
                     pathItemsInfo.LastReferencePathItems = new List<int>(2) {
-                        parameterGroup1.Key.Id,
-                        parameterGroup2.Key.Id
+                        lastGroup.Key.Id,
+                        hierarchyGroup.Key.Id
                     };
                     pathItemsInfo.LastReferenceParameterGroups = parameterGroups.GetParameterGroups((IEnumerable<int>) pathItemsInfo.LastReferencePathItems, false, false, true, false);
                 } else {
                     pathItemsInfo.LastReferencePathItems = new List<int>(1) {
-                        parameterGroup1.Key.Id
+                        lastGroup.Key.Id
                     };
                     pathItemsInfo.LastReferenceParameterGroups = parameterGroups.GetParameterGroups((IEnumerable<int>) pathItemsInfo.LastReferencePathItems, false, false, true, false);
                 }
@@ -155,20 +155,20 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
                 throw new ArgumentException(nameof (linkIndex));
             ArgumentsValidator.ThrowIfParameterGroupsGatewayIsNull(groupsGateway, null);
             ArgumentsValidator.ThrowIfCollectionIsNullOrOutOfRange(pathItems, linkIndex, nameof (pathItems));
-            int parameterTypeId = pathItems[linkIndex];
-            int id = Math.Abs(parameterTypeId);
+            int signedLinkId = pathItems[linkIndex];
+            int id = Math.Abs(signedLinkId);
             ParameterGroup group = groupsGateway.GetParameterGroup(id, false, false, true) ?? throw new InvalidOperationException();
             int masterGroupId = group.MasterGroupId;
             int slaveGroupId = group.SlaveGroupId;
             LinkSystemFields linkSystemFields;
-            bool flag1 = true;
+            bool isForward = true;
             // For a link to itself only the sign of the id shows direction; otherwise direction
             // comes from whether the next item is the master.
-            bool flag2 = masterGroupId == slaveGroupId;
-            bool flag3 = masterGroupId == Math.Abs(pathItems[linkIndex + 1]);
-            if (parameterTypeId < 0 & flag2 || flag3 && !flag2)
-                flag1 = false;
-            if (flag1)
+            bool isLinkToItself = masterGroupId == slaveGroupId;
+            bool nextIsMaster = masterGroupId == Math.Abs(pathItems[linkIndex + 1]);
+            if (signedLinkId < 0 & isLinkToItself || nextIsMaster && !isLinkToItself)
+                isForward = false;
+            if (isForward)
                 linkSystemFields = forLinkedReference ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID;
             else
                 linkSystemFields = forLinkedReference ? LinkSystemFields.MasterID : LinkSystemFields.SlaveID;
