@@ -65,12 +65,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             }
             if (!gateway.Group.SupportsDesktop)
             {
-                bool flag = ServerEventsManager.Instance?.ContainsHandler(gateway.Group.Key.Id, ServerEventType.Deleted) ?? false;
-                foreach (int num in deletedObjects)
+                bool hasDeleteHandlers = ServerEventsManager.Instance?.ContainsHandler(gateway.Group.Key.Id, ServerEventType.Deleted) ?? false;
+                foreach (int deletedObjectId in deletedObjects)
                 {
-                    NotificationManager.Notify(NotificationType.Objects, gateway.Group.Key.Id, num, num, ChangeType.Deleted, gateway.ClientViewId, true);
-                    if (flag)
-                        ServerEventsManager.Instance.ServerEventRaised(gateway.Group.Key.Id, num, (ChangedReferenceData)null, ServerEventType.Deleted);
+                    NotificationManager.Notify(NotificationType.Objects, gateway.Group.Key.Id, deletedObjectId, deletedObjectId, ChangeType.Deleted, gateway.ClientViewId, true);
+                    if (hasDeleteHandlers)
+                        ServerEventsManager.Instance.ServerEventRaised(gateway.Group.Key.Id, deletedObjectId, (ChangedReferenceData)null, ServerEventType.Deleted);
                 }
             }
             if (gateway.Group.IsAccessEnabled() && !gateway.Group.SupportsRecycleBin)
@@ -78,8 +78,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             AccessRightsCacheGatewayQueries.TryExecuteFullRefresh(gateway.Database, gateway.Group);
             if (gateway.Group.Key.Guid == SystemParameterGroups.Users)
             {
-                foreach (int num in deletedObjects)
-                    AccessRightsCacheGateway.DeleteUser(gateway.Database, num);
+                foreach (int deletedObjectId in deletedObjects)
+                    AccessRightsCacheGateway.DeleteUser(gateway.Database, deletedObjectId);
             }
             if (gateway.Group.HierarchyType != ParameterGroupHierarchyType.None)
             {
@@ -148,12 +148,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // desktop group.
             if (!gateway.Group.SupportsDesktop)
             {
-                bool flag = ServerEventsManager.Instance?.ContainsHandler(gateway.Group.Key.Id, ServerEventType.Deleted) ?? false;
-                foreach (int num in deletedObjects)
+                bool hasDeleteHandlers = ServerEventsManager.Instance?.ContainsHandler(gateway.Group.Key.Id, ServerEventType.Deleted) ?? false;
+                foreach (int deletedObjectId in deletedObjects)
                 {
-                    NotificationManager.Notify(NotificationType.Objects, gateway.Group.Key.Id, num, num, ChangeType.Deleted, gateway.ClientViewId, true);
-                    if (flag)
-                        ServerEventsManager.Instance.ServerEventRaised(gateway.Group.Key.Id, num, (ChangedReferenceData)null, ServerEventType.Deleted);
+                    NotificationManager.Notify(NotificationType.Objects, gateway.Group.Key.Id, deletedObjectId, deletedObjectId, ChangeType.Deleted, gateway.ClientViewId, true);
+                    if (hasDeleteHandlers)
+                        ServerEventsManager.Instance.ServerEventRaised(gateway.Group.Key.Id, deletedObjectId, (ChangedReferenceData)null, ServerEventType.Deleted);
                 }
             }
             if (gateway.Group.IsAccessEnabled() && !gateway.Group.SupportsRecycleBin)
@@ -161,8 +161,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             AccessRightsCacheGatewayQueries.TryExecuteFullRefresh(gateway.Database, gateway.Group);
             if (gateway.Group.Key.Guid == SystemParameterGroups.Users)
             {
-                foreach (int num in deletedObjects)
-                    AccessRightsCacheGateway.DeleteUser(gateway.Database, num);
+                foreach (int deletedObjectId in deletedObjects)
+                    AccessRightsCacheGateway.DeleteUser(gateway.Database, deletedObjectId);
             }
             if (gateway.Group.HierarchyType != ParameterGroupHierarchyType.None)
             {
@@ -242,7 +242,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
           bool partial,
           bool checkEditingRemarkAccess = true)
         {
-            bool flag = false;
+            bool anyDeleted = false;
             if (objectIds.Count > 1)
             {
                 // Duplicate ids are removed before processing. Otherwise one id could appear in
@@ -262,9 +262,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                 // The method returns true if any segment succeeded, so a partial failure across
                 // segments still reports the operation as deleted.
                 if (DeleteRecordsWriter.DeleteRecordsPart(gateway, segment, deletedObjects, forceDelete, partial))
-                    flag = true;
+                    anyDeleted = true;
             }
-            return flag;
+            return anyDeleted;
         }
 
         private static bool DeleteRecordsPart(
@@ -308,8 +308,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     List<AllowedObjectInfo> allowedMarkedObjects;
                     if (!gateway.AccessGateway.IsCommandAllowed(AccessCommandId.ObjectDelete, gateway.Group, (IEnumerable<int>)markedObjectsIds, out allowedMarkedObjects))
                     {
-                        foreach (int num in markedObjectsIds.Except<int>(allowedMarkedObjects.Select<AllowedObjectInfo, int>((Func<AllowedObjectInfo, int>)(ao => ao.ObjectId))))
-                            DeleteRecordsWriter.LogDeleteReferenceObjectDenied(gateway.Session.UserId, gateway.Session.HostId, gateway.Group.Key.Guid, num);
+                        foreach (int objectId in markedObjectsIds.Except<int>(allowedMarkedObjects.Select<AllowedObjectInfo, int>((Func<AllowedObjectInfo, int>)(ao => ao.ObjectId))))
+                            DeleteRecordsWriter.LogDeleteReferenceObjectDenied(gateway.Session.UserId, gateway.Session.HostId, gateway.Group.Key.Guid, objectId);
                         string caption = gateway.Group.Caption;
                         // A single-object message shows the object id; with more than one denied
                         // id the list form is used.
@@ -467,11 +467,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     ((QueryBuilder)queryBuilder3).Where.AddOneOfTerm(SystemFields.ObjectId, (IEnumerable<int>)objectIds);
                     ((QueryBuilder)queryBuilder3).Where.AddOneOfTerm(SystemFields.ParentId, (IEnumerable<int>)objectIds);
                     ((QueryBuilder)queryBuilder3).Where.LogicalOperator = LogicalOperatorType.Or;
-                    List<int> list1 = ((Query)queryBuilder3).Get<List<int>>(true);
-                    if (list1.Count > 0)
+                    List<int> hierarchyRowKeys = ((Query)queryBuilder3).Get<List<int>>(true);
+                    if (hierarchyRowKeys.Count > 0)
                     {
                         ParameterGroupCollection groupCollection1 = groupsGateway.GetParameterGroupTree(@group.Key, LoadChildParameterGroupsMode.All, false, true);
-                        new Links.LinkQueriesBuilder(gateway.Database, gateway.Session, @group, 0, gateway.EncryptionSupported).BuildDeleteLinksQueries(batch, @group.Key.Id, (IReadOnlyCollection<int>)list1, groupCollection1, false, true);
+                        new Links.LinkQueriesBuilder(gateway.Database, gateway.Session, @group, 0, gateway.EncryptionSupported).BuildDeleteLinksQueries(batch, @group.Key.Id, (IReadOnlyCollection<int>)hierarchyRowKeys, groupCollection1, false, true);
                     }
                 }
                 new Links.LinkQueriesBuilder(gateway).BuildDeleteLinksQueries(batch, gateway.Group.Key.Id, objectIds, groupCollection, false, true);
@@ -578,7 +578,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // counts as successful only if the batch reports at least one affected row. On MSSQL
             // the batch runs at ReadUncommitted to reduce blocking; other servers use their
             // default level.
-            bool flag = ServerRequest.Execute<int>((Func<int>)(() => batch.Execute(string.Format("{0}_{1}", (object)nameof(DeleteRecord), (object)gateway.Group.Key.Id), isolationLevel)), RequestHandler.Retry(gateway.Database, 4, 4000)) > 0;
+            bool isDeleted = ServerRequest.Execute<int>((Func<int>)(() => batch.Execute(string.Format("{0}_{1}", (object)nameof(DeleteRecord), (object)gateway.Group.Key.Id), isolationLevel)), RequestHandler.Retry(gateway.Database, 4, 4000)) > 0;
             // The desktop and signature deletes run outside the batch, each with its own retry,
             // after the main records are gone. They are not rolled back if the batch fails.
             foreach (Query query in separateQueries)
@@ -593,13 +593,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             // Extended-parameter rows and the deletedObjects entries are only processed once the
             // batch has succeeded. After a failure no caller refreshes caches or sends
             // notifications for these ids.
-            if (flag)
+            if (isDeleted)
             {
                 if (buildersContext != null)
                     buildersContext.TryExecuteBuilder<ExtParamObjectDeleteQueriesBuilder>(gateway.Group.Key.Id);
                 deletedObjects.AddRange<int>((IEnumerable<int>)objectIds);
             }
-            return flag;
+            return isDeleted;
         }
 
         private static HashSet<ReferenceDataObject> GetPreviousObjectsState(
@@ -684,11 +684,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                         {
                             int objectKey = dataReader.GetInt32(0);
                             ReferenceDataObject.States state = (ReferenceDataObject.States)dataReader.GetInt32(1);
-                            bool flag = dataReader.GetInt32(2) > 0;
+                            bool inRecycleBin = dataReader.GetInt32(2) > 0;
                             int objectId = dataReader.GetInt32(3);
                             if (state.HasFlag((Enum)ReferenceDataObject.States.Partial))
                                 partialObjectsToDelete.Add(objectId);
-                            else if (gateway.Group.SupportsRecycleBin && !flag && !forceDelete)
+                            else if (gateway.Group.SupportsRecycleBin && !inRecycleBin && !forceDelete)
                                 objectsToMarkDeleted.Add(objectKey, objectId);
                             else
                                 normalObjectsToDelete.Add(objectId);
