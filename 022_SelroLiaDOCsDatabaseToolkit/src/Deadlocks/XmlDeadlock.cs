@@ -169,11 +169,11 @@ namespace SelroLia.DOCs.DatabaseToolkit.Deadlocks
 		[XmlIgnore]
 		public override string Details {
 			get {
-				var str1 = FileId;
-				if (str1 == null)
-					str1 = "0";
-				var str2 = Subresource ?? "-";
-				return str1 + "/" + str2;
+				var fileId = FileId;
+				if (fileId == null)
+					fileId = "0";
+				var subresource = Subresource ?? "-";
+				return fileId + "/" + subresource;
 			}
 		}
 	}
@@ -371,11 +371,11 @@ namespace SelroLia.DOCs.DatabaseToolkit.Deadlocks
 		[XmlIgnore]
 		public override string Details {
 			get {
-				var str1 = FileId;
-				if (str1 == null)
-					str1 = "0";
-				var str2 = PageId ?? "0";
-				return str1 + "." + str2;
+				var fileId = FileId;
+				if (fileId == null)
+					fileId = "0";
+				var pageId = PageId ?? "0";
+				return fileId + "." + pageId;
 			}
 		}
 	}
