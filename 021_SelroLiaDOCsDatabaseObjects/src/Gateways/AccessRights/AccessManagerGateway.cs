@@ -22,8 +22,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.AccessRights
 			{
 				var references = AccessRightsManager.FindReferences( session.Database, userId, AccessRightsManager.ReferencesAccessFindOptions.None );
 				// ToList enumerates here, while the session from CreateSession is still open.
-				var references2 = references.ToList();
-				return references2;
+				return references.ToList();
 			}
 		}
 

@@ -61,15 +61,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
                 throw new ArgumentNullException(nameof (groupsGateway));
             if (pathItems == null)
                 throw new ArgumentNullException(nameof (pathItems));
-            PathItemsInfo pathItems1 = new PathItemsInfo() {
+            PathItemsInfo pathItemsInfo = new PathItemsInfo() {
                 PreparedPathItems = PathItemsConverter.NormalizePathItems(groupsGateway, pathItems, addHierarchyTable)
             };
-            List<int> absoluteIds = pathItems1.PreparedPathItems.Select<int, int>((Func<int, int>) (id => Math.Abs(id))).ToList<int>();
-            PathItemsInfo pathItemsInfo = pathItems1;
+            List<int> absoluteIds = pathItemsInfo.PreparedPathItems.Select<int, int>((Func<int, int>) (id => Math.Abs(id))).ToList<int>();
             ParameterGroupCollection groupCollection = groupsGateway.GetParameterGroups(absoluteIds, false, false, true, false);
             pathItemsInfo.PreparedParameterGroups = groupCollection;
             if (pathItems.Count < 2)
-                return PathItemsConverter.ParseLastReferencePathItems(groupsGateway, pathItems1);
+                return PathItemsConverter.ParseLastReferencePathItems(groupsGateway, pathItemsInfo);
             int recursivePathIndex = -1;
             // Scans the raw, not normalized, path for a pair of equal ids on a recursive reference
             // group; the pair is skipped as one step, so the last such pair wins. Find must return
@@ -81,23 +80,23 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
                     ++index;
                 }
             }
-            pathItems1.RecursiveFilterPathIndex = recursivePathIndex;
+            pathItemsInfo.RecursiveFilterPathIndex = recursivePathIndex;
             if (recursivePathIndex == -1)
-                return PathItemsConverter.ParseLastReferencePathItems(groupsGateway, pathItems1);
+                return PathItemsConverter.ParseLastReferencePathItems(groupsGateway, pathItemsInfo);
             // A recursive step that normalizes down to a single group cannot also hold a link.
             if (absoluteIds.Count < 2)
-                return PathItemsConverter.ParseLastReferencePathItems(groupsGateway, pathItems1);
-            pathItems1.PreparedParameterGroups = groupsGateway.GetParameterGroups((IEnumerable<int>) absoluteIds, false, false, true, false);
+                return PathItemsConverter.ParseLastReferencePathItems(groupsGateway, pathItemsInfo);
+            pathItemsInfo.PreparedParameterGroups = groupsGateway.GetParameterGroups((IEnumerable<int>) absoluteIds, false, false, true, false);
             // LinkPathIndex is the position of the first link group within the normalized list.
-            pathItems1.LinkPathIndex = pathItems1.PreparedParameterGroups.FindIndex((Predicate<ParameterGroup>) (group => group.IsLink));
-            if (pathItems1.LinkPathIndex < 0) {
+            pathItemsInfo.LinkPathIndex = pathItemsInfo.PreparedParameterGroups.FindIndex((Predicate<ParameterGroup>) (group => group.IsLink));
+            if (pathItemsInfo.LinkPathIndex < 0) {
                 // With no link, a recursive step at position zero counts as WithoutLink, and one
                 // further along as LinkedObject.
-                pathItems1.RecursiveFilterLocation = recursivePathIndex <= 0 ? RecursiveFilterLocation.WithoutLink : RecursiveFilterLocation.LinkedObject;
-                return PathItemsConverter.ParseLastReferencePathItems(groupsGateway, pathItems1);
+                pathItemsInfo.RecursiveFilterLocation = recursivePathIndex <= 0 ? RecursiveFilterLocation.WithoutLink : RecursiveFilterLocation.LinkedObject;
+                return PathItemsConverter.ParseLastReferencePathItems(groupsGateway, pathItemsInfo);
             }
-            pathItems1.RecursiveFilterLocation = pathItems1.RecursiveFilterPathIndex < pathItems1.LinkPathIndex ? RecursiveFilterLocation.BeforeLink : RecursiveFilterLocation.AfterLink;
-            return PathItemsConverter.ParseLastReferencePathItems(groupsGateway, pathItems1);
+            pathItemsInfo.RecursiveFilterLocation = pathItemsInfo.RecursiveFilterPathIndex < pathItemsInfo.LinkPathIndex ? RecursiveFilterLocation.BeforeLink : RecursiveFilterLocation.AfterLink;
+            return PathItemsConverter.ParseLastReferencePathItems(groupsGateway, pathItemsInfo);
         }
 
         /// <summary>
