@@ -21,13 +21,13 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
             if (pathItems.Count < 2)
                 return pathItems;
             // Work on a copy so the caller's list is not changed; lastKeptId tracks the last kept value.
-            List<int> normalizedItems = new List<int>((IEnumerable<int>) pathItems);
+            List<int> normalizedItems = new List<int>(pathItems);
             int lastKeptId = Math.Abs(pathItems[0]);
             for (int index = 1; index < pathItems.Count; ++index) {
                 int groupId = Math.Abs(pathItems[index]);
                 if (groupId == lastKeptId) {
                     ParameterGroup pathGroup = parameterGroups.GetParameterGroup(groupId, false, true, true);
-                    ParameterGroup replacementGroup = (ParameterGroup) null;
+                    ParameterGroup replacementGroup = null;
                     if (pathGroup != null) {
                         if (pathGroup.HierarchyType == ParameterGroupHierarchyType.Complex)
                             replacementGroup = parameterGroups.GetHierarchyGroup(groupId, false);
@@ -46,7 +46,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
                     lastKeptId = Math.Abs(normalizedItems[index]);
             }
             // Any zero id in the input is also dropped here.
-            normalizedItems.RemoveAll((Predicate<int>) (item => item == 0));
+            normalizedItems.RemoveAll(item => item == 0);
             return normalizedItems;
         }
         /// <summary>
@@ -64,7 +64,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
             PathItemsInfo pathItemsInfo = new PathItemsInfo() {
                 PreparedPathItems = PathItemsConverter.NormalizePathItems(groupsGateway, pathItems, addHierarchyTable)
             };
-            List<int> absoluteIds = pathItemsInfo.PreparedPathItems.Select<int, int>((Func<int, int>) (id => Math.Abs(id))).ToList<int>();
+            List<int> absoluteIds = pathItemsInfo.PreparedPathItems.Select<int, int>(id => Math.Abs(id)).ToList<int>();
             ParameterGroupCollection groupCollection = groupsGateway.GetParameterGroups(absoluteIds, false, false, true, false);
             pathItemsInfo.PreparedParameterGroups = groupCollection;
             if (pathItems.Count < 2)
@@ -86,9 +86,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
             // A recursive step that normalizes down to a single group cannot also hold a link.
             if (absoluteIds.Count < 2)
                 return PathItemsConverter.ParseLastReferencePathItems(groupsGateway, pathItemsInfo);
-            pathItemsInfo.PreparedParameterGroups = groupsGateway.GetParameterGroups((IEnumerable<int>) absoluteIds, false, false, true, false);
+            pathItemsInfo.PreparedParameterGroups = groupsGateway.GetParameterGroups(absoluteIds, false, false, true, false);
             // LinkPathIndex is the position of the first link group within the normalized list.
-            pathItemsInfo.LinkPathIndex = pathItemsInfo.PreparedParameterGroups.FindIndex((Predicate<ParameterGroup>) (group => group.IsLink));
+            pathItemsInfo.LinkPathIndex = pathItemsInfo.PreparedParameterGroups.FindIndex(group => group.IsLink);
             if (pathItemsInfo.LinkPathIndex < 0) {
                 // With no link, a recursive step at position zero counts as WithoutLink, and one
                 // further along as LinkedObject.
@@ -111,7 +111,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
             if (idList == null)
                 return pathItemsInfo;
             pathItemsInfo.LastReferencePathItems = idList;
-            pathItemsInfo.LastReferenceParameterGroups = parameterGroups.GetParameterGroups((IEnumerable<int>) pathItemsInfo.LastReferencePathItems, false, false, true, false);
+            pathItemsInfo.LastReferenceParameterGroups = parameterGroups.GetParameterGroups(pathItemsInfo.LastReferencePathItems, false, false, true, false);
             int lastReferenceEnd = idList.Count;
             if (lastReferenceEnd < 2)
                 return pathItemsInfo;
@@ -127,7 +127,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
                     masterGroup.Key.Id,
                     lastGroup.Key.Id
                 };
-                pathItemsInfo.LastReferenceParameterGroups = parameterGroups.GetParameterGroups((IEnumerable<int>) pathItemsInfo.LastReferencePathItems, false, false, true, false);
+                pathItemsInfo.LastReferenceParameterGroups = parameterGroups.GetParameterGroups(pathItemsInfo.LastReferencePathItems, false, false, true, false);
             } else if (lastGroup.GroupType == ParameterGroupType.HierarchyTable) {
                 if (lastGroup.HierarchyType == ParameterGroupHierarchyType.Complex) {
                     ParameterGroup hierarchyGroup = parameterGroups.GetHierarchyGroup(lastGroup.Key.Id, false);
@@ -135,12 +135,12 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers {
                         lastGroup.Key.Id,
                         hierarchyGroup.Key.Id
                     };
-                    pathItemsInfo.LastReferenceParameterGroups = parameterGroups.GetParameterGroups((IEnumerable<int>) pathItemsInfo.LastReferencePathItems, false, false, true, false);
+                    pathItemsInfo.LastReferenceParameterGroups = parameterGroups.GetParameterGroups(pathItemsInfo.LastReferencePathItems, false, false, true, false);
                 } else {
                     pathItemsInfo.LastReferencePathItems = new List<int>(1) {
                         lastGroup.Key.Id
                     };
-                    pathItemsInfo.LastReferenceParameterGroups = parameterGroups.GetParameterGroups((IEnumerable<int>) pathItemsInfo.LastReferencePathItems, false, false, true, false);
+                    pathItemsInfo.LastReferenceParameterGroups = parameterGroups.GetParameterGroups(pathItemsInfo.LastReferencePathItems, false, false, true, false);
                 }
             }
             return pathItemsInfo;
