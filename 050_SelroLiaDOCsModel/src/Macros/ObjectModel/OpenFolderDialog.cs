@@ -1,60 +1,98 @@
+using System;
+
 using SelroLia.DOCs.Model.Macros.ObjectModel.Types;
 
 namespace SelroLia.DOCs.Model.Macros.ObjectModel
 {
 	/// <summary>
-	/// Russian-named facade over the OpenFolderDialog base class. Every member forwards to the base
-	/// member with no logic of its own.
+	/// Диалог выбора каталога.
 	/// </summary>
-	[TypeInfo( Language.RU, "Диалог выбора папки", Key = nameof( OpenFolderDialog ) )]
-	public class ДиалогВыбораПапки : OpenFolderDialog
+	[TypeInfo(Language.EN, "Open Folder Dialog")]
+	public class OpenFolderDialog : MarshalByRefObject, IDisposable
 	{
-		public ДиалогВыбораПапки( MacroContext context, string заголовок = null) : base( context, заголовок )
-		{
-		}
-
-		#region Заголовок : string { get; set; }
-
-		[SelroLia.DOCs.Model.Macros.ObjectModel.Types.Info( Language.RU, "Заголовок", Key = nameof( Caption ) )]
-		public string Заголовок
-		{
-			get { return Caption; }
-			set { Caption = value; }
-		}
-
-		#endregion
-
-		#region ИмяПапки : string { get; }
+		/// <summary>
+		/// Every property and Show call forwards to this object, which the context creates; this
+		/// class adds no state of its own.
+		/// </summary>
+		private readonly IOpenFolderDialog _openFolderDialog;
 
 		/// <summary>
-		/// Read-only, so scripts can read the chosen folder but cannot set it.
+		/// Создает новый объект <see cref="OpenFolderDialog" />.
 		/// </summary>
-		[SelroLia.DOCs.Model.Macros.ObjectModel.Types.Info( Language.RU, "Имя папки", Key = nameof( DirectoryName ) )]
-		public string ИмяПапки
+		/// <param name="context">Контекст выполнения макроса.</param>
+		/// <param name="caption">Заголовок диалога.</param>
+		public OpenFolderDialog( MacroContext context, string caption = null )
 		{
-			get { return DirectoryName; }
+			_openFolderDialog = context.CreateOpenFolderDialog();
+
+			// A null or empty caption leaves the dialog's own default title in place instead of
+			// blanking it.
+			if ( !string.IsNullOrEmpty( caption ) )
+				_openFolderDialog.Caption = caption;
+
+			// Registration with the context comes after the dialog is created and captioned.
+			context.Register( this );
 		}
-
-		#endregion
-
-		#region НачальнаяПапка : string { get; set; }
-
-		[SelroLia.DOCs.Model.Macros.ObjectModel.Types.Info( Language.RU, "Начальная папка", Key = nameof( InitialDirectory ) )]
-		public string НачальнаяПапка
-		{
-			get { return InitialDirectory; }
-			set { InitialDirectory = value; }
-		}
-
-		#endregion
 
 		/// <summary>
-		/// Returns whatever the base Show returns, unchanged.
+		/// Текст заголовка окна диалога.
 		/// </summary>
-		[SelroLia.DOCs.Model.Macros.ObjectModel.Types.Info( Language.RU, "Показать", Key = nameof( Show ) )]
-		public bool Показать()
+		[Info(Language.EN, "Caption")]
+		public string Caption
 		{
-			return Show();
+			get => _openFolderDialog.Caption;
+			set => _openFolderDialog.Caption = value;
+		}
+
+		/// <summary>
+		/// Путь к выбранному в диалоге каталогу.
+		/// </summary>
+		[Info(Language.EN, "Directory Name")]
+		public string DirectoryName
+		{
+			get => _openFolderDialog.DirectoryName;
+			set => _openFolderDialog.DirectoryName = value;
+		}
+
+		/// <summary>
+		/// Начальный путь, отображаемый в диалоге.
+		/// </summary>
+		[Info(Language.EN, "Initial Directory")]
+		public string InitialDirectory
+		{
+			get => _openFolderDialog.InitialDirectory;
+			set => _openFolderDialog.InitialDirectory = value;
+		}
+
+		/// <summary>
+		/// Выводит диалог.
+		/// </summary>
+		/// <returns>
+		/// Истина, если нажата кнопка "ОК", иначе ложь.
+		/// </returns>
+		[Info(Language.EN, "Show")]
+		public bool Show()
+		{
+			return _openFolderDialog.Show();
+		}
+
+		/// <inheritdoc />
+		public override object InitializeLifetimeService()
+		{
+			// Returning null gives this remoting object an unlimited lease, so a macro can keep
+			// using the proxy for any length of time.
+			return null;
+		}
+
+		/// <summary>
+		/// Disposal is reachable only through the IDisposable interface, not as a public method on
+		/// the class.
+		/// </summary>
+		void IDisposable.Dispose()
+		{
+			_openFolderDialog?.Dispose();
+
+			GC.SuppressFinalize( this );
 		}
 	}
 }
