@@ -95,14 +95,14 @@ internal sealed class CheckedRelationsMapping
 		if (relationId < 0)
 		{
 			relationId = -relationId;
-			ParameterGroup parameterGroup = ((ro.Class != null) ? ro.Class.FindSwappedLink(relationId) : ro.Reference.ParameterGroup.FindSwappedLink(relationId));
-			if (parameterGroup != null)
+			ParameterGroup swappedLink = ((ro.Class != null) ? ro.Class.FindSwappedLink(relationId) : ro.Reference.ParameterGroup.FindSwappedLink(relationId));
+			if (swappedLink != null)
 			{
-				if (parameterGroup.IsLinkToOne)
+				if (swappedLink.IsLinkToOne)
 				{
 					value = new ToOneSwappedLinkRelationSetter(relationId);
 				}
-				else if (parameterGroup.IsLinkToMany)
+				else if (swappedLink.IsLinkToMany)
 				{
 					value = new ToManySwappedLinkRelationSetter(relationId);
 				}
@@ -110,22 +110,22 @@ internal sealed class CheckedRelationsMapping
 		}
 		else
 		{
-			ParameterGroup parameterGroup2 = ((ro.Class != null) ? ro.Class.FindRelation(relationId) : ro.Reference.ParameterGroup.FindRelation(relationId));
-			if (parameterGroup2 != null)
+			ParameterGroup relation = ((ro.Class != null) ? ro.Class.FindRelation(relationId) : ro.Reference.ParameterGroup.FindRelation(relationId));
+			if (relation != null)
 			{
-				if (parameterGroup2.IsLinkToOne)
+				if (relation.IsLinkToOne)
 				{
 					value = new ToOneLinkRelationSetter(relationId);
 				}
-				else if (parameterGroup2.IsLinkToMany)
+				else if (relation.IsLinkToMany)
 				{
 					value = new ToManyLinkRelationSetter(relationId);
 				}
-				else if (parameterGroup2.IsTableOneToMany)
+				else if (relation.IsTableOneToMany)
 				{
 					value = new ToManyTableRelationSetter(relationId);
 				}
-				else if (parameterGroup2.IsAnyReferenceLink)
+				else if (relation.IsAnyReferenceLink)
 				{
 					value = new AnyReferenceLinkRelationSetter(relationId);
 				}

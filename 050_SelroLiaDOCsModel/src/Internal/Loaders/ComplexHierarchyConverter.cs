@@ -79,8 +79,8 @@ internal class ComplexHierarchyConverter : ObjectConverter<ConvertedLinkDataObje
 
 	public override List<ConvertedLinkDataObject> Convert(List<ReferenceObject> objects, DynamicDataSet dataSet)
 	{
-		DynamicDataTable dynamicDataTable = dataSet.Find(SystemDataSetTables.LinksTable);
-		if (dynamicDataTable == null || ObjectMap == null)
+		DynamicDataTable linksTable = dataSet.Find(SystemDataSetTables.LinksTable);
+		if (linksTable == null || ObjectMap == null)
 		{
 			// Without a links table or a map, each object is returned with no link attached.
 			return objects.Select((ReferenceObject ro) => new ConvertedLinkDataObject
@@ -88,9 +88,9 @@ internal class ComplexHierarchyConverter : ObjectConverter<ConvertedLinkDataObje
 				Object = ro
 			}).ToList();
 		}
-		Dictionary<int, ComplexHierarchyLink> dictionary = new Dictionary<int, ComplexHierarchyLink>(dynamicDataTable.RowCount);
-		ObjectsMapping table = (ObjectsMapping)dynamicDataTable.Tags["ObjectsMapping"];
-		for (int i = 0; i < dynamicDataTable.RowCount; i++)
+		Dictionary<int, ComplexHierarchyLink> links = new Dictionary<int, ComplexHierarchyLink>(linksTable.RowCount);
+		ObjectsMapping table = (ObjectsMapping)linksTable.Tags["ObjectsMapping"];
+		for (int i = 0; i < linksTable.RowCount; i++)
 		{
 			if (Token.IsCancellationRequested)
 			{
@@ -100,34 +100,34 @@ internal class ComplexHierarchyConverter : ObjectConverter<ConvertedLinkDataObje
 			ComplexHierarchyLink complexHierarchyLink = ConvertLink(_parentObject.Reference, table, i, _readAction);
 			if (complexHierarchyLink != null)
 			{
-				dictionary[complexHierarchyLink.Id] = complexHierarchyLink;
+				links[complexHierarchyLink.Id] = complexHierarchyLink;
 			}
 		}
-		DynamicDataTable dynamicDataTable2 = dataSet.Find(SystemDataSetTables.ResultTable);
-		if (dynamicDataTable2 == null)
+		DynamicDataTable resultTable = dataSet.Find(SystemDataSetTables.ResultTable);
+		if (resultTable == null)
 		{
 			return new List<ConvertedLinkDataObject>();
 		}
-		List<ConvertedLinkDataObject> list = new List<ConvertedLinkDataObject>(dynamicDataTable2.RowCount);
-		FrozenDynamicDataColumn<int> frozenDynamicDataColumn = ((Int32DynamicDataColumn)dynamicDataTable2.Find(SystemDataSetTables.ResultObjectIdField)).ToFrozen();
-		FrozenDynamicDataColumn<int> frozenDynamicDataColumn2 = ((Int32DynamicDataColumn)dynamicDataTable2.Find(SystemDataSetTables.ResultLinkPkField)).ToFrozen();
-		for (int j = 0; j < dynamicDataTable2.RowCount; j++)
+		List<ConvertedLinkDataObject> result = new List<ConvertedLinkDataObject>(resultTable.RowCount);
+		FrozenDynamicDataColumn<int> objectIdColumn = ((Int32DynamicDataColumn)resultTable.Find(SystemDataSetTables.ResultObjectIdField)).ToFrozen();
+		FrozenDynamicDataColumn<int> linkIdColumn = ((Int32DynamicDataColumn)resultTable.Find(SystemDataSetTables.ResultLinkPkField)).ToFrozen();
+		for (int j = 0; j < resultTable.RowCount; j++)
 		{
 			if (Token.IsCancellationRequested)
 			{
 				return new List<ConvertedLinkDataObject>();
 			}
-			int value = frozenDynamicDataColumn.GetValue(ref j);
-			int value2 = frozenDynamicDataColumn2.GetValue(ref j);
+			int objectId = objectIdColumn.GetValue(ref j);
+			int linkId = linkIdColumn.GetValue(ref j);
 			ConvertedLinkDataObject convertedLinkDataObject = new ConvertedLinkDataObject();
 			// Link key 0 means a row with no hierarchy link. A row whose object or link is unknown
 			// is dropped.
-			if (ObjectMap.TryGetValue(value, out convertedLinkDataObject.Object) && (value2 == 0 || dictionary.TryGetValue(value2, out convertedLinkDataObject.Link)))
+			if (ObjectMap.TryGetValue(objectId, out convertedLinkDataObject.Object) && (linkId == 0 || links.TryGetValue(linkId, out convertedLinkDataObject.Link)))
 			{
-				list.Add(convertedLinkDataObject);
+				result.Add(convertedLinkDataObject);
 			}
 		}
-		return list;
+		return result;
 	}
 
 	internal static ComplexHierarchyLink ConvertLink(Reference reference, ObjectsMapping table, int row, HierarchyReadAction readAction)

@@ -25,55 +25,55 @@ internal class ComplexHierarchyWithInstancesConverter : ComplexHierarchyConverte
 
 	public override List<ConvertedLinkDataObject> Convert(List<ReferenceObject> objects, DynamicDataSet dataSet)
 	{
-		Dictionary<int, ComplexHierarchyLink> dictionary = ConvertHierarchyLinks(objects, dataSet);
-		bool flag = !dictionary.IsNullOrEmpty();
-		Dictionary<int, ReferenceObjectInstance> dictionary2 = ConvertInstances(objects, dataSet);
-		bool flag2 = !dictionary2.IsNullOrEmpty();
+		Dictionary<int, ComplexHierarchyLink> links = ConvertHierarchyLinks(objects, dataSet);
+		bool hasLinks = !links.IsNullOrEmpty();
+		Dictionary<int, ReferenceObjectInstance> instances = ConvertInstances(objects, dataSet);
+		bool hasInstances = !instances.IsNullOrEmpty();
 		// With neither links nor instances, every object is returned as is, in the with-instance
 		// type callers expect.
-		if (!flag && !flag2)
+		if (!hasLinks && !hasInstances)
 		{
 			return objects.Select((ReferenceObject ro) => new ConvertedLinkDataObjectWithInstance
 			{
 				Object = ro
 			}).ToList<ConvertedLinkDataObject>();
 		}
-		DynamicDataTable dynamicDataTable = dataSet.Find(SystemDataSetTables.ResultTable);
-		if (dynamicDataTable == null)
+		DynamicDataTable resultTable = dataSet.Find(SystemDataSetTables.ResultTable);
+		if (resultTable == null)
 		{
 			return new List<ConvertedLinkDataObject>();
 		}
-		List<ConvertedLinkDataObject> list = new List<ConvertedLinkDataObject>(dynamicDataTable.RowCount);
-		FrozenDynamicDataColumn<int> frozenDynamicDataColumn = ((Int32DynamicDataColumn)dynamicDataTable.Find(SystemDataSetTables.ResultObjectIdField)).ToFrozen();
+		List<ConvertedLinkDataObject> result = new List<ConvertedLinkDataObject>(resultTable.RowCount);
+		FrozenDynamicDataColumn<int> objectIdColumn = ((Int32DynamicDataColumn)resultTable.Find(SystemDataSetTables.ResultObjectIdField)).ToFrozen();
 		// The link and instance columns may be absent; their values then read as 0.
-		FrozenDynamicDataColumn<int> frozenDynamicDataColumn2 = ((Int32DynamicDataColumn)dynamicDataTable.Find(SystemDataSetTables.ResultLinkPkField))?.ToFrozen();
-		FrozenDynamicDataColumn<int> frozenDynamicDataColumn3 = ((Int32DynamicDataColumn)dynamicDataTable.Find(SystemDataSetTables.ResultInstanceIdField))?.ToFrozen();
-		for (int i = 0; i < dynamicDataTable.RowCount; i++)
+		FrozenDynamicDataColumn<int> linkIdColumn = ((Int32DynamicDataColumn)resultTable.Find(SystemDataSetTables.ResultLinkPkField))?.ToFrozen();
+		FrozenDynamicDataColumn<int> instanceIdColumn = ((Int32DynamicDataColumn)resultTable.Find(SystemDataSetTables.ResultInstanceIdField))?.ToFrozen();
+		for (int i = 0; i < resultTable.RowCount; i++)
 		{
 			if (Token.IsCancellationRequested)
 			{
 				return new List<ConvertedLinkDataObject>();
 			}
-			int value = frozenDynamicDataColumn.GetValue(ref i);
-			int num = frozenDynamicDataColumn2?.GetValue(ref i) ?? 0;
-			int num2 = frozenDynamicDataColumn3?.GetValue(ref i) ?? 0;
+			int objectId = objectIdColumn.GetValue(ref i);
+			int linkId = linkIdColumn?.GetValue(ref i) ?? 0;
+			int instanceId = instanceIdColumn?.GetValue(ref i) ?? 0;
 			ConvertedLinkDataObjectWithInstance convertedLinkDataObjectWithInstance = new ConvertedLinkDataObjectWithInstance();
-			if (ObjectMap.TryGetValue(value, out convertedLinkDataObjectWithInstance.Object))
+			if (ObjectMap.TryGetValue(objectId, out convertedLinkDataObjectWithInstance.Object))
 			{
 				// A row whose link or instance id is unknown still adds its object, with that
 				// field left null, unlike the base class, which drops such rows.
-				if (flag && num != 0)
+				if (hasLinks && linkId != 0)
 				{
-					dictionary.TryGetValue(num, out convertedLinkDataObjectWithInstance.Link);
+					links.TryGetValue(linkId, out convertedLinkDataObjectWithInstance.Link);
 				}
-				if (flag2 && num2 != 0)
+				if (hasInstances && instanceId != 0)
 				{
-					dictionary2?.TryGetValue(num2, out convertedLinkDataObjectWithInstance.Instance);
+					instances?.TryGetValue(instanceId, out convertedLinkDataObjectWithInstance.Instance);
 				}
-				list.Add(convertedLinkDataObjectWithInstance);
+				result.Add(convertedLinkDataObjectWithInstance);
 			}
 		}
-		return list;
+		return result;
 	}
 
 	private Dictionary<int, ComplexHierarchyLink> ConvertHierarchyLinks(List<ReferenceObject> objects, DynamicDataSet dataSet)
