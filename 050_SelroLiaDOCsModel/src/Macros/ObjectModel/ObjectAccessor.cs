@@ -736,13 +736,13 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 		/// </summary>
 		public override Boolean Equals( Object obj )
 		{
-			ObjectAccessor obj2 = obj as ObjectAccessor;
-			if( obj2 == null )
+			ObjectAccessor other = obj as ObjectAccessor;
+			if( other == null )
 			{
 				return base.Equals( obj );
 			}
 
-			return this.Object.Equals( obj2.Object );
+			return this.Object.Equals( other.Object );
 		}
 
 		#endregion // Переопределённые методы System.Object'а

@@ -936,16 +936,16 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 														continue;
 													ReferenceObject linkedReferenceObject = null;
 
-													var borrowData2 = new BorrowDataObject(linkedObject, newLinkedObject, newLinkedObject.Parent);
+													var linkedBorrowData = new BorrowDataObject(linkedObject, newLinkedObject, newLinkedObject.Parent);
 													// A linked object that must be copied is borrowed by
 													// a nested pass, with progress counting off, under
 													// its own source parent. Its edits are saved before
 													// it is set on the link.
-													var result = BorrowObjectsRecursive(borrowStruct, new List<BorrowDataObject> { borrowData2 }, progress, false, cancellationToken);
+													var result = BorrowObjectsRecursive(borrowStruct, new List<BorrowDataObject> { linkedBorrowData }, progress, false, cancellationToken);
 													if (!result.IsNullOrEmpty() &&
-														borrowData2.ResultObject != null)
+														linkedBorrowData.ResultObject != null)
 													{
-														linkedReferenceObject = borrowData2.ResultObject;
+														linkedReferenceObject = linkedBorrowData.ResultObject;
 														if (linkedReferenceObject.Changing)
 														{
 															if (linkedReferenceObject.SaveSet == null)
@@ -999,12 +999,12 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 														continue;
 													ReferenceObject linkedReferenceObject = null;
 
-													var borrowData2 = new BorrowDataObject(linkedObject, newLinkedObject, newLinkedObject.Parent);
-													var result = BorrowObjectsRecursive(borrowStruct, new List<BorrowDataObject> { borrowData2 }, progress, false, cancellationToken);
+													var linkedBorrowData = new BorrowDataObject(linkedObject, newLinkedObject, newLinkedObject.Parent);
+													var result = BorrowObjectsRecursive(borrowStruct, new List<BorrowDataObject> { linkedBorrowData }, progress, false, cancellationToken);
 													if (!result.IsNullOrEmpty() &&
-														borrowData2.ResultObject != null)
+														linkedBorrowData.ResultObject != null)
 													{
-														linkedReferenceObject = borrowData2.ResultObject;
+														linkedReferenceObject = linkedBorrowData.ResultObject;
 														if (linkedReferenceObject.Changing)
 														{
 															if (linkedReferenceObject.SaveSet == null)
@@ -1088,11 +1088,11 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 													ReferenceObject linkedReferenceObject = null;
 													try
 													{
-														var borrowData2 = new BorrowDataObject(linkedObject, newLinkedObject, newLinkedObject.Parent);
-														var result = BorrowObjectsRecursive(borrowStruct, new List<BorrowDataObject> { borrowData2 }, progress, false, cancellationToken);
+														var linkedBorrowData = new BorrowDataObject(linkedObject, newLinkedObject, newLinkedObject.Parent);
+														var result = BorrowObjectsRecursive(borrowStruct, new List<BorrowDataObject> { linkedBorrowData }, progress, false, cancellationToken);
 														if (!result.IsNullOrEmpty())
 														{
-															linkedReferenceObject = borrowData2.ResultObject;
+															linkedReferenceObject = linkedBorrowData.ResultObject;
 
 															// The borrowed source object is removed from this
 															// relation on the linked copy before the copy is
@@ -1169,11 +1169,11 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 													ReferenceObject linkedReferenceObject = null;
 													try
 													{
-														var borrowData2 = new BorrowDataObject(linkedObject, newLinkedObject, newLinkedObject.Parent);
-														var result = BorrowObjectsRecursive(borrowStruct, new List<BorrowDataObject> { borrowData2 }, progress, false, cancellationToken);
+														var linkedBorrowData = new BorrowDataObject(linkedObject, newLinkedObject, newLinkedObject.Parent);
+														var result = BorrowObjectsRecursive(borrowStruct, new List<BorrowDataObject> { linkedBorrowData }, progress, false, cancellationToken);
 														if (!result.IsNullOrEmpty())
 														{
-															linkedReferenceObject = borrowData2.ResultObject;
+															linkedReferenceObject = linkedBorrowData.ResultObject;
 
 															var linkGroup = linkedReferenceObject.FindRelation(oneToManyLink.LinkGroup.Guid);
 															if (linkGroup != null && linkGroup.IsLinkToMany)
@@ -1273,11 +1273,11 @@ namespace SelroLia.DOCs.Model.References.Borrowing
 													ReferenceObject linkedReferenceObject = null;
 													try
 													{
-														var borrowData2 = new BorrowDataObject(linkedObject, newLinkedObject, newLinkedObject.Parent);
-														var result = BorrowObjectsRecursive(borrowStruct, new List<BorrowDataObject> { borrowData2 }, progress, false, cancellationToken);
+														var linkedBorrowData = new BorrowDataObject(linkedObject, newLinkedObject, newLinkedObject.Parent);
+														var result = BorrowObjectsRecursive(borrowStruct, new List<BorrowDataObject> { linkedBorrowData }, progress, false, cancellationToken);
 														if (!result.IsNullOrEmpty())
 														{
-															linkedReferenceObject = borrowData2.ResultObject;
+															linkedReferenceObject = linkedBorrowData.ResultObject;
 
 															if (linkedReferenceObject.FindRelation(anyReferenceLink.LinkGroup.Guid) != null)
 															{

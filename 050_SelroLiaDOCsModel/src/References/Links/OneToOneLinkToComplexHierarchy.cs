@@ -255,18 +255,18 @@ namespace SelroLia.DOCs.Model.References.Links
 			// listed as deleted, so the stored link is replaced rather than duplicated.
 			if (IsAdded || IsModified)
 			{
-				var complexHierarchyLink = LinkedComplexLink;
-				if (!(complexHierarchyLink is null))
+				var linkedLink = LinkedComplexLink;
+				if (!(linkedLink is null))
 				{
-					dataObject.AddLink(LinkGroup.Id, complexHierarchyLink.Id, false);
+					dataObject.AddLink(LinkGroup.Id, linkedLink.Id, false);
 				}
 			}
 			if (IsDeleted || IsModified)
 			{
-				var complexHierarchyLink2 = SourceComplexLink;
-				if (!(complexHierarchyLink2 is null))
+				var sourceLink = SourceComplexLink;
+				if (!(sourceLink is null))
 				{
-					dataObject.AddDeletedLink(LinkGroup.Id, complexHierarchyLink2.Id);
+					dataObject.AddDeletedLink(LinkGroup.Id, sourceLink.Id);
 				}
 			}
 		}
@@ -281,18 +281,18 @@ namespace SelroLia.DOCs.Model.References.Links
 			// hierarchy link data.
 			if (IsAdded || IsModified)
 			{
-				var complexHierarchyLink = LinkedComplexLink;
-				if (!(complexHierarchyLink is null))
+				var linkedLink = LinkedComplexLink;
+				if (!(linkedLink is null))
 				{
-					dataObject.AddLink(LinkGroup.Id, complexHierarchyLink.Id, false);
+					dataObject.AddLink(LinkGroup.Id, linkedLink.Id, false);
 				}
 			}
 			if (IsDeleted || IsModified)
 			{
-				var complexHierarchyLink2 = SourceComplexLink;
-				if (!(complexHierarchyLink2 is null))
+				var sourceLink = SourceComplexLink;
+				if (!(sourceLink is null))
 				{
-					dataObject.AddDeletedLink(LinkGroup.Id, complexHierarchyLink2.Id);
+					dataObject.AddDeletedLink(LinkGroup.Id, sourceLink.Id);
 				}
 			}
 		}

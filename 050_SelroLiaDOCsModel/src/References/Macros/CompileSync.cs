@@ -24,8 +24,8 @@ namespace SelroLia.DOCs.Model.References.Macros
 			{
 				lock (_objects)
 				{
-					int num = --_sync._lockCount;
-					if (num == 0)
+					int remaining = --_sync._lockCount;
+					if (remaining == 0)
 						_objects.Remove(_sync._guid);
 				}
 			}

@@ -109,13 +109,13 @@ namespace SelroLia.DOCs.Model.Search.Path
                 case SignatureTypeItem _:
                     if (this.SignatureIndex < 0)
                         return (ObjectValue)new ListObjectValueCollection(signatures.Where<Signature>((Func<Signature, bool>)(sign => sign.TypeId == ((SignatureTypeItem)this.Parent).SignatureType.Id)).Select<Signature, SignatureObjectValue>((Func<Signature, SignatureObjectValue>)(sign => new SignatureObjectValue(sign, this.Parameter))).ToList<ObjectValue>());
-                    int num1 = 0;
+                    int position = 0;
                     int id = ((SignatureTypeItem)this.Parent).SignatureType.Id;
                     foreach (Signature signature in signatures.Where<Signature>((Func<Signature, bool>)(sign => sign.TypeId == id)))
                     {
                         // Counts only signatures of the parent's type; index 1 gives the second
                         // such signature. An index past the end falls through to Null.
-                        if (this.SignatureIndex == num1++)
+                        if (this.SignatureIndex == position++)
                             return (ObjectValue)new SignatureObjectValue(signature, this.Parameter);
                     }
                     break;
