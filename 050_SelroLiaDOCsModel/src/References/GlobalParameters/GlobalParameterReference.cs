@@ -56,7 +56,7 @@ namespace SelroLia.DOCs.Model.References.GlobalParameters
 	public class GlobalParameterTypes : SpecialClassTree<GlobalParameterType>
 	{
 		/// <summary>
-		/// Keys of this build (the first commit names no class of this reference): version 5 UUIDs
+		/// Keys of this build (no stored structure names a class of this reference): version 5 UUIDs
 		/// (URL namespace) of the members' full names.
 		/// </summary>
 		public static class Keys
@@ -99,7 +99,7 @@ namespace SelroLia.DOCs.Model.References.GlobalParameters
 			public static readonly Guid BooleanValue = new Guid("30114FDB-964F-439F-BAD2-893EF406BF38");
 			public static readonly Guid DateTimeValue = new Guid("745FA011-9F02-47AF-9394-BBE9400829B5");
 
-			// Fields of this build (no first-commit file names their ids): version 5 UUIDs (URL
+			// Fields of this build (no stored structure names their ids): version 5 UUIDs (URL
 			// namespace) of the members' full names.
 			public static readonly Guid Category = new Guid("7e1abcbb-2b9d-5eaf-aef0-e2a47361ab6e");
 			public static readonly Guid Comment = new Guid("39e86bec-2e1d-58aa-89b3-35b41e78326e");
@@ -165,7 +165,7 @@ namespace SelroLia.DOCs.Model.References.GlobalParameters
 	public class GlobalParameterReference : SpecialReference<GlobalParameter>
 	{
 		/// <summary>
-		/// Keys of this build (the first commit names no such parameter): a version 5 UUID (URL
+		/// Keys of this build (no stored structure names such a parameter): a version 5 UUID (URL
 		/// namespace) of the member's full name.
 		/// </summary>
 		public static class Keys

@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.Model.References.Icons
 	public class ImageReferenceObject : SpecialReferenceObject<ImageReference>
 	{
 		/// <summary>
-		/// Keys of this build (the first commit ships no structure of this reference): name-based
+		/// Keys of this build (no stored structure of this reference gives them): name-based
 		/// identifiers.
 		/// </summary>
 		public static class Fields

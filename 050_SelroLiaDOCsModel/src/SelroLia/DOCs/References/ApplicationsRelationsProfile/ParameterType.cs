@@ -4,7 +4,7 @@ namespace SelroLia.DOCs.References.ApplicationsRelationsProfile
     /// Kind of the DOCs side of an integration rule element (the stored DOCsParameterType value of
     /// an application relation): a parameter of the exchanged object (DOCsParameter) or a parameter
     /// of a linked reference object, reached through a path (DOCsParameterPath). The numbers are
-    /// this build's own: no part of the first commit stores or names them.
+    /// this build's own: no stored data or other code stores or names them.
     /// </summary>
     public enum ParameterType
     {
