@@ -162,8 +162,7 @@ namespace SelroLia.DOCs.Model.Scheduler
 
         protected override IEnumerable<ICalendarAppointment> GetAppointmentsCore(DateTime? start, DateTime? end, CancellationToken cancellationToken)
         {
-            var result = GetAppointments(Reference, start, end, cancellationToken);
-            return result;
+            return GetAppointments(Reference, start, end, cancellationToken);
         }
 
         protected override CalendarCategorySettingBase CreateInstance()

@@ -325,8 +325,7 @@ namespace SelroLia.DOCs.Model.Search
 			if (condition?.Invoke(this) == false)
 				return null;
 
-			var item = Clone(owner);
-			return item;
+			return Clone(owner);
 		}
 
 		/// <summary>

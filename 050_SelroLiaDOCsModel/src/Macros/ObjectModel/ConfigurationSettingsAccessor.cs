@@ -568,8 +568,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 			{
 				// Throws NullReferenceException if the revision terms are null, as the English
 				// SelectRevisionsTerms does.
-				var str = ConfigurationSettings.SelectRevisionsTerms.ToString();
-				return str;
+				return ConfigurationSettings.SelectRevisionsTerms.ToString();
 			}
 		}
 

@@ -18,8 +18,7 @@ namespace SelroLia.DOCs.Model.ObjectsComparison.ComparisonRules
 			var diffs = patch.diff_main(plainTextFromHtmlLeft, plainTextFromHtmlRight);
 			patch.diff_cleanupSemantic(diffs);
 
-			var diffHtml = patch.diff_prettyHtml(diffs);
-			return diffHtml;
+			return patch.diff_prettyHtml(diffs);
 		}
 
 		private string ExtractPlainTextFromHtml(string htmlText)

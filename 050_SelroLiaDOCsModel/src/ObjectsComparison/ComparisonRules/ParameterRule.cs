@@ -38,8 +38,7 @@ namespace SelroLia.DOCs.Model.ObjectsComparison.ComparisonRules
 			var current = left.GetParameterValue(this.ReferencePath);
 			var comparison = right.GetParameterValue(this.ReferencePath);
 			var format = this.Format;
-			var comparisonNode = this.RunInternal(current, comparison, format);
-			return comparisonNode;
+			return this.RunInternal(current, comparison, format);
 		}
 
 		internal IObjectsComparisonNode RunInternal(
@@ -82,8 +81,7 @@ namespace SelroLia.DOCs.Model.ObjectsComparison.ComparisonRules
 			var diffs = patch.diff_main(left, right);
 			patch.diff_cleanupSemantic(diffs);
 
-			var diffHtml = patch.diff_prettyHtml(diffs);
-			return diffHtml;
+			return patch.diff_prettyHtml(diffs);
 		}
 
 		protected virtual bool EqualsCore(ObjectValue left, ObjectValue right)

@@ -51,8 +51,7 @@ namespace SelroLia.DOCs.Model.References.Events
         {
             // The internal array itself is returned, so a caller that writes into it changes this
             // entry point.
-            IEntryPointParameter[] parameters = _parameters;
-            return parameters;
+            return _parameters;
         }
 
         public TAttribute? GetAttribute<TAttribute>() where TAttribute : Attribute

@@ -833,8 +833,7 @@ namespace SelroLia.DOCs.Model.References.Files
 				}
 			}
 
-			Boolean result = base.OnCheckingIn( keepCheckedOut );
-			return result;
+			return base.OnCheckingIn( keepCheckedOut );
 		}
 
 		internal override DesktopOperationItem OnDesktopOperation( DesktopOperationInfo info, DesktopOperationItem parent, Boolean ignoreMultipleEntry = false )

@@ -181,8 +181,7 @@ namespace SelroLia.DOCs.Model.References.Messages
         {
             if (userId == Connection.ClientView.UserId)
             {
-                var rtn = FolderCollection.ToArray();
-                return rtn;
+                return FolderCollection.ToArray();
             }
             Folder folder = GetPrivateFolderForUser(userId);
             if (folder == null)

@@ -9,8 +9,7 @@ namespace SelroLia.DOCs.Model.FilePreview.CADService.SelroLiaCadDocument
 			//нельзя задавать SelroLiaPageType.Unknown, поэтому исключим его
 			int[] pageTypeInt = (pageTypes is not null) ? pageTypes.Where(pt => pt != SelroLiaPageType.Unknown).Select(pt => (int)pt).ToArray() : null;
 
-			var info = document.GetPagesInfo(pageTypeInt).Select(page => new SelroLiaPageInfo(page)).ToArray();
-			return info;
+			return document.GetPagesInfo(pageTypeInt).Select(page => new SelroLiaPageInfo(page)).ToArray();
 		}
 	}
 }

@@ -43,14 +43,12 @@ namespace SelroLia.DOCs.Model.References.Codifier.NumberElements
 			}
 
 			var innerValue = obj.GetObjectValue(parameter, false).GetValue<string>();
-			string value = GetPossibleSubstring(innerValue, (int)StartPosition, (int)SymbolCount);
-			return value;
+			return GetPossibleSubstring(innerValue, (int)StartPosition, (int)SymbolCount);
 		}
 
 		public override string GetTestValue(string parameter)
 		{
-			string value = GetPossibleSubstring(parameter, (int)StartPosition, (int)SymbolCount);
-			return value;
+			return GetPossibleSubstring(parameter, (int)StartPosition, (int)SymbolCount);
 		}
 
 		/// <summary>

@@ -36,8 +36,7 @@ namespace SelroLia.DOCs.Model.References.Tasks.Parameters {
         private TasksReferenceObject GetTasksReferenceObject() {
             var parameters = Owner as ReferenceObjectParameters;
             
-            var taskObject = parameters?.Object as TasksReferenceObject;
-            return taskObject;
+            return parameters?.Object as TasksReferenceObject;
         }
 
         private bool IsAutoCalculate() {
