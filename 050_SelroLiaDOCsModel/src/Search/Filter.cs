@@ -899,15 +899,15 @@ namespace SelroLia.DOCs.Model.Search
             if (owner == null)
                 return;
 
-            var topOwner1 = FindTopTermGroupItemForSearchRules(owner);
-            var topOwner2 = GetTopOwnerOfSearchRule(searchRule);
+            var ownerTop = FindTopTermGroupItemForSearchRules(owner);
+            var ruleTop = GetTopOwnerOfSearchRule(searchRule);
 
             // The owner's current position in the tree must still lead to the list that actually
             // holds the rule. Otherwise the rule is left in place and the call throws.
-            if (topOwner1 != topOwner2)
+            if (ownerTop != ruleTop)
                 throw new InvalidOperationException(Strings.SearchRuleWrongOwnerError);
 
-            RemoveSearchRuleForce(topOwner2, searchRule);
+            RemoveSearchRuleForce(ruleTop, searchRule);
         }
 
         internal void RemoveSearchRuleForce(TermGroupItem termGroupItem, SearchRule searchRule)

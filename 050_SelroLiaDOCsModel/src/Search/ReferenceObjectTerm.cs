@@ -530,10 +530,10 @@ namespace SelroLia.DOCs.Model.Search
 				// end element.
 				if( valueList )
 				{
-					var isEmptyElement2 = reader.IsEmptyElement;
+					var valuesIsEmpty = reader.IsEmptyElement;
 					reader.ReadStartElement( "Values" );
 
-					if( !isEmptyElement2 )
+					if( !valuesIsEmpty )
 					{
 						var values = new List<object>();
 						while( reader.IsStartElement( "Value" ) )

@@ -137,9 +137,9 @@ namespace SelroLia.DOCs.Model.References.Certificate
 			var mainParamGroup = refInfo.Description.GetRelations().Find(RelationKeys.UserCertificates);
 
 			var filter = new SelroLia.DOCs.Model.Search.Filter(refInfo);
-			using (var termGroup1 = new SelroLia.DOCs.Model.Search.TermGroup(filter.Terms))
-			using (var termGroup2 = showExpired ? null : new SelroLia.DOCs.Model.Search.TermGroup(filter.Terms, SelroLia.DOCs.Model.Search.LogicalOperator.And, SelroLia.DOCs.Model.Search.TermGroupItemType.Default))
-			using (var useTrustedUsersList = new SelroLia.DOCs.Model.Search.ReferenceObjectTerm(termGroup1)
+			using (var accessGroup = new SelroLia.DOCs.Model.Search.TermGroup(filter.Terms))
+			using (var expiryGroup = showExpired ? null : new SelroLia.DOCs.Model.Search.TermGroup(filter.Terms, SelroLia.DOCs.Model.Search.LogicalOperator.And, SelroLia.DOCs.Model.Search.TermGroupItemType.Default))
+			using (var useTrustedUsersList = new SelroLia.DOCs.Model.Search.ReferenceObjectTerm(accessGroup)
 			{
 				Operator = SelroLia.DOCs.Model.Search.ComparisonOperator.Equal,
 				Value = false
@@ -152,7 +152,7 @@ namespace SelroLia.DOCs.Model.References.Certificate
 				if (!groups.Contains(userId))
 					groups.Insert(0, userId);
 
-				using (var userGroups = new SelroLia.DOCs.Model.Search.ReferenceObjectTerm(termGroup1)
+				using (var userGroups = new SelroLia.DOCs.Model.Search.ReferenceObjectTerm(accessGroup)
 				{
 					Operator = SelroLia.DOCs.Model.Search.ComparisonOperator.IsOneOf,
 					Value = groups,
@@ -161,16 +161,16 @@ namespace SelroLia.DOCs.Model.References.Certificate
 				{
 					userGroups.Path.AddGroup(mainParamGroup);
 					userGroups.Path.AddParameter(mainParamGroup.SlaveGroup.SystemParameters.Find(SelroLia.DOCs.Common.SystemFields.Owner.ToString()));
-					SelroLia.DOCs.Model.Search.ReferenceObjectTerm parameterFilter1 = null, parameterFilter2 = null;
+					SelroLia.DOCs.Model.Search.ReferenceObjectTerm noExpiryDate = null, notExpired = null;
 					try
 					{
-						if (!showExpired && termGroup2 != null)
+						if (!showExpired && expiryGroup != null)
 						{
-							parameterFilter1 = new SelroLia.DOCs.Model.Search.ReferenceObjectTerm(termGroup2) { Operator = SelroLia.DOCs.Model.Search.ComparisonOperator.IsNull };
-							parameterFilter1.Path.AddParameter(refInfo.Description.Parameters.Find(FieldKeys.ExpirationDate));
+							noExpiryDate = new SelroLia.DOCs.Model.Search.ReferenceObjectTerm(expiryGroup) { Operator = SelroLia.DOCs.Model.Search.ComparisonOperator.IsNull };
+							noExpiryDate.Path.AddParameter(refInfo.Description.Parameters.Find(FieldKeys.ExpirationDate));
 
-							parameterFilter2 = new SelroLia.DOCs.Model.Search.ReferenceObjectTerm(termGroup2) { Operator = SelroLia.DOCs.Model.Search.ComparisonOperator.GreaterThanOrEqual, Value = DateTime.UtcNow.Date, LogicalOperator = SelroLia.DOCs.Model.Search.LogicalOperator.Or };
-							parameterFilter2.Path.AddParameter(refInfo.Description.Parameters.Find(FieldKeys.ExpirationDate));
+							notExpired = new SelroLia.DOCs.Model.Search.ReferenceObjectTerm(expiryGroup) { Operator = SelroLia.DOCs.Model.Search.ComparisonOperator.GreaterThanOrEqual, Value = DateTime.UtcNow.Date, LogicalOperator = SelroLia.DOCs.Model.Search.LogicalOperator.Or };
+							notExpired.Path.AddParameter(refInfo.Description.Parameters.Find(FieldKeys.ExpirationDate));
 						}
 
 						filter.Validate();
@@ -178,8 +178,8 @@ namespace SelroLia.DOCs.Model.References.Certificate
 					}
 					finally
 					{
-						parameterFilter1?.Dispose();
-						parameterFilter2?.Dispose();
+						noExpiryDate?.Dispose();
+						notExpired?.Dispose();
 					}
 				}
 			}

@@ -1167,11 +1167,11 @@ namespace SelroLia.DOCs.Model.References.Links
 						// additions are put in it.
 						copy.Loader.SetObjects( null );
 
-						var addedObjects1 = GetAddedObjects();
+						var addedObjects = GetAddedObjects();
 
-						if ( !addedObjects1.IsNullOrEmpty() )
+						if ( !addedObjects.IsNullOrEmpty() )
 						{
-							foreach ( var obj in addedObjects1 )
+							foreach ( var obj in addedObjects )
 							{
 								var reference = copy.GetReference( obj.Reference.Id );
 

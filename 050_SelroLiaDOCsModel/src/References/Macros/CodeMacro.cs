@@ -324,13 +324,13 @@ namespace SelroLia.DOCs.Model.References.Macros
 			if (!Directory.Exists(path))
 				Directory.CreateDirectory(path);
 
-			var filePath2 = Path.Combine(macroPluginsFolderPath, directoryName, assemblyName);
+			var assemblyCopyPath = Path.Combine(macroPluginsFolderPath, directoryName, assemblyName);
 			// Copying overwrites any file left at this path. The returned path is what
 			// AssemblyName.GetAssemblyName reads, so the copy must finish before the caller loads
 			// it.
-			File.Copy(fileObject.LocalPath, filePath2, true);
+			File.Copy(fileObject.LocalPath, assemblyCopyPath, true);
 
-			return filePath2;
+			return assemblyCopyPath;
 		}
 
 		private static void DeleteFile(string path)

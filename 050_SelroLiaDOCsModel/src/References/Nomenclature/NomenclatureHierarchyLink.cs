@@ -573,8 +573,8 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                 if (copyParameters)
                 {
                     // Копировать также все связи, в том числе связки координат
-                    var copyContext1 = new CopyReferenceObjectsContext();
-                    sourceHierarchyLink.Links.CopyTo(Links, copyContext1);
+                    var linksCopyContext = new CopyReferenceObjectsContext();
+                    sourceHierarchyLink.Links.CopyTo(Links, linksCopyContext);
                 }
             }
         }

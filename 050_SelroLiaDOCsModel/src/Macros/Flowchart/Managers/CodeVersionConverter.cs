@@ -787,12 +787,12 @@ namespace SelroLia.DOCs.Model.Macros.Flowchart.Managers
 							if (userIndex != -1)
 							{
 								userIndex += UserAttribute.Length;
-								var closeIndex2 = line.IndexOf('"', userIndex);
-								var substring = line.Substring(userIndex, closeIndex2 - userIndex);
+								var userCloseIndex = line.IndexOf('"', userIndex);
+								var substring = line.Substring(userIndex, userCloseIndex - userIndex);
 								// Brackets around the value are removed before the rename. For
 								// example, User="[u]" becomes SecondVariable="u".
 								substring = substring.TrimStart('[').TrimEnd(']');
-								lines[i] = line = line.Substring(0, userIndex) + substring + line.Substring(closeIndex2, line.Length - closeIndex2);
+								lines[i] = line = line.Substring(0, userIndex) + substring + line.Substring(userCloseIndex, line.Length - userCloseIndex);
 								lines[i] = line = line.Replace(UserAttribute, SecondVariableAttribute);
 							}
 						}
