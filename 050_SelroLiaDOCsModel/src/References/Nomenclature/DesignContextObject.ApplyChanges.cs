@@ -39,7 +39,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 				var mainGroup = reference.ParameterGroup;
 				// Substitutes with OriginalId 0 have no original and are filtered out; if none
 				// remain, the filter gets an empty id list.
-				var objects = substitutes.Where(o => o.SystemFields.OriginalId != 0).Select(o => o.SystemFields.OriginalId);
+				var objects = substitutes.Where(o => o.SystemFields.OriginalId != _emptyOriginalId).Select(o => o.SystemFields.OriginalId);
 				using (var filter = CreateReferenceObjectFilter(objects, mainGroup))
 				{
 					// Simple hierarchies are searched directly with optional children; other
@@ -71,7 +71,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 		{
 			var configurationSettings = new ConfigurationSettings(reference.ConfigurationSettings) { ApplyDesignContext = false };
 			using (reference.ChangeAndHoldConfigurationSettings(configurationSettings))
-			using (var filter = CreateHierarchyLinkFilter(substitutes.Where(l => l.OriginalId != 0).Select(l => l.OriginalId), reference.ParameterGroup))
+			using (var filter = CreateHierarchyLinkFilter(substitutes.Where(l => l.OriginalId != _emptyOriginalId).Select(l => l.OriginalId), reference.ParameterGroup))
 			{
 				return LoadHierarchyLinks(reference, filter);
 			}
@@ -93,7 +93,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 			using (reference.ChangeAndHoldConfigurationSettings(configurationSettings))
 			{
 				// Unlike the synchronous version, this filter is not disposed after loading.
-				var filter = CreateHierarchyLinkFilter(substitutes.Where(l => l.OriginalId != 0).Select(l => l.OriginalId), reference.ParameterGroup);
+				var filter = CreateHierarchyLinkFilter(substitutes.Where(l => l.OriginalId != _emptyOriginalId).Select(l => l.OriginalId), reference.ParameterGroup);
 				return await LoadHierarchyLinksWithParentsAsync(reference, filter, cancellationToken).ConfigureAwait(false);
 			}
 		}
@@ -227,7 +227,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 		{
 			// The main context is stored as 0 in object design context ids, so this maps the main
 			// context object to that value for comparisons.
-			return designContext.IsMain ? 0 : designContext.Id;
+			return designContext.IsMain ? _emptyDesignContextId : designContext.Id;
 		}
 
 		private static void CheckApplyingChangesUniqueness(IEnumerable<ReferenceObject> changes, DesignContextObject targetContext)
@@ -243,7 +243,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 			{
 				// Uniqueness is checked only when the target is the main context; applying into
 				// any other parent context skips the check entirely.
-				if (designContextId == 0)
+				if (designContextId == _emptyDesignContextId)
 				{
 					change._baseObject.CheckUnique(uniqueValues, true);
 				}

@@ -240,7 +240,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 			var data = new Dictionary<int, object> { { -41, targetContextId } };
 
 			foreach ( var referenceObject in referenceObjects )
-				if ( !referenceObject.SystemFields.DeletedInDesignContext || targetContextId != 0 )
+				if ( !referenceObject.SystemFields.DeletedInDesignContext || targetContextId != _emptyDesignContextId )
 					referenceObject._baseObject.CheckUnique( data, true );
 		}
 

@@ -298,7 +298,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 
             // Design context Id 0 marks links of the main context. Only changes made in a custom
             // context can be moved.
-            if (hierarchyLinks.Any(l => l.DesignContextId == 0))
+            if (hierarchyLinks.Any(l => l.DesignContextId == _emptyDesignContextId))
             {
                 if (!throwOnError)
                 {
@@ -396,7 +396,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
 
             // Objects of the main context, which have design context Id 0, have no changes to
             // move.
-            if (referenceObjects.Any(ro => ro.SystemFields.DesignContextId == 0))
+            if (referenceObjects.Any(ro => ro.SystemFields.DesignContextId == _emptyDesignContextId))
             {
                 if (!throwOnError)
                 {
@@ -521,7 +521,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
         {
             // Id 0 denotes the main context. Every non-main context counts as its descendant,
             // while the main context never does.
-            if (designContextId == 0 && IsMain == false)
+            if (designContextId == _emptyDesignContextId && IsMain == false)
             {
                 return true;
             }
@@ -794,7 +794,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
                 var parameterGroup = reference.ParameterGroup;
                 using (var filter = CreateReferenceObjectFilter(
                            substitutes
-                               .Where(o => o.SystemFields.OriginalId != 0)
+                               .Where(o => o.SystemFields.OriginalId != _emptyOriginalId)
                                .Select(o => o.SystemFields.OriginalId),
                            parameterGroup))
                 {
