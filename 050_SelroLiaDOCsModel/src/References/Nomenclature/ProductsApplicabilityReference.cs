@@ -714,7 +714,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
             // With no active context only the base composition is ranked, as {0:0}, so
             // FindMaxRankContext always has key 0 to start from.
             if (designContext is null)
-                return new Dictionary<int, int> { { 0, 0 } };
+                return new Dictionary<int, int> { { _emptyDesignContextId, 0 } };
 
             var designContextParents = designContext.Reference.RecursiveLoad(new[] { designContext }, RelationLoadSettings.RecursiveLoadDirection.Parents);
             designContextParents.Add(designContext);
@@ -724,7 +724,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
             // [default, A(id 7)] plus active B(id 9) gives {0:0, 7:1, 9:2}. The default context
             // maps to id 0, so records of the base composition match key 0.
             return designContextParents
-                .Select(p => p.Guid == DesignContextsReference.DefaultContextGuid ? 0 : p.Id)
+                .Select(p => p.Guid == DesignContextsReference.DefaultContextGuid ? _emptyDesignContextId : p.Id)
                 .Select((c, i) => new { c, i })
                 .ToDictionary(t => t.c, t => t.i);
         }
@@ -732,13 +732,13 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
         private static async Task<Dictionary<int, int>> GetRankedDesignContextHierarchyAsync(DesignContextObject designContext, CancellationToken token)
         {
             if (designContext is null)
-                return new Dictionary<int, int> { { 0, 0 } };
+                return new Dictionary<int, int> { { _emptyDesignContextId, 0 } };
 
             var designContextParents = await designContext.Reference.RecursiveLoadAsync(new[] { designContext }, RelationLoadSettings.RecursiveLoadDirection.Parents, token: token).ConfigureAwait(false);
             designContextParents.Add(designContext);
 
             return designContextParents
-                .Select(p => p.Guid == DesignContextsReference.DefaultContextGuid ? 0 : p.Id)
+                .Select(p => p.Guid == DesignContextsReference.DefaultContextGuid ? _emptyDesignContextId : p.Id)
                 .Select((c, i) => new { c, i })
                 .ToDictionary(t => t.c, t => t.i);
         }
@@ -751,7 +751,7 @@ namespace SelroLia.DOCs.Model.References.Nomenclature
         /// </summary>
         private static int FindMaxRankContext(IEnumerable<IntervalReferenceObject> intervals, Dictionary<int, int> rankedContexts)
         {
-            var maxDesignContextId = 0; // Базовый состав, отвечающий 0 в hierarchy
+            var maxDesignContextId = _emptyDesignContextId; // Базовый состав, отвечающий 0 в hierarchy
             // Key 0 must be present in rankedContexts or this indexer throws;
             // GetRankedDesignContextHierarchy guarantees it only when the default context is in
             // the loaded hierarchy.
