@@ -54,11 +54,10 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel
 			{
 				createWorkflowContext = CreateRunBusinessProcessContext(businessProcedureReferenceObject, objects, appendantObjects, stateObject);
 			}
-			CreateWorkflowContext createWorkflowContext2 = createWorkflowContext;
 			// Variables are applied after the dialog, so values from the script override anything
 			// entered in the dialog for the same variable.
-			SetVariables(context, createWorkflowContext2, variablesTemplate, variables);
-			return businessProcedureReferenceObject.CreateProcess(createWorkflowContext2);
+			SetVariables(context, createWorkflowContext, variablesTemplate, variables);
+			return businessProcedureReferenceObject.CreateProcess(createWorkflowContext);
 		}
 
 		/// <summary>
