@@ -83,14 +83,14 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel
 			}
 			else
 			{
-				LinearBusinessProcedureReferenceObject linearBusinessProcedureReferenceObject2 = FindProcedure<LinearBusinessProcedureReferenceObject>(prototypesReference, prototypeName);
-				if (linearBusinessProcedureReferenceObject2 == null)
+				LinearBusinessProcedureReferenceObject prototype = FindProcedure<LinearBusinessProcedureReferenceObject>(prototypesReference, prototypeName);
+				if (prototype == null)
 				{
 					return false;
 				}
 				// Prototypes are looked up in the prototypes reference but copied into the main
 				// procedures reference, so the template itself is never modified by the run.
-				linearBusinessProcedureReferenceObject = (LinearBusinessProcedureReferenceObject)proceduresReference.CopyReferenceObject(linearBusinessProcedureReferenceObject2).GetNewObject(linearBusinessProcedureReferenceObject2);
+				linearBusinessProcedureReferenceObject = (LinearBusinessProcedureReferenceObject)proceduresReference.CopyReferenceObject(prototype).GetNewObject(prototype);
 			}
 			if (linearBusinessProcedureReferenceObject == null || !linearBusinessProcedureReferenceObject.Class.IsLinearBusinessProcedure)
 			{
@@ -207,9 +207,9 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel
 		private static void SetVariables(MacroContext context, CreateWorkflowContext processContext, string variablesTemplate, Dictionary<string, object> variables)
 		{
 			// Nothing to do when neither a template name nor any variables were given.
-			bool flag = !string.IsNullOrEmpty(variablesTemplate);
-			bool flag2 = !ICollectionExtensions.IsNullOrEmpty(variables);
-			if (!flag && !flag2)
+			bool hasTemplateName = !string.IsNullOrEmpty(variablesTemplate);
+			bool hasVariables = !ICollectionExtensions.IsNullOrEmpty(variables);
+			if (!hasTemplateName && !hasVariables)
 			{
 				return;
 			}
@@ -222,12 +222,12 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel
 			// Template values are applied first and explicit variables second, so an explicit
 			// variable wins over the template value for the same name. Names unknown to the
 			// process are silently skipped in both passes.
-			if (flag)
+			if (hasTemplateName)
 			{
-				VariablesTemplate variablesTemplate2 = processContext.Procedure.VariableTemplates.FirstOrDefault((VariablesTemplate t) => t.Name == variablesTemplate);
-				if (variablesTemplate2 != null)
+				VariablesTemplate template = processContext.Procedure.VariableTemplates.FirstOrDefault((VariablesTemplate t) => t.Name == variablesTemplate);
+				if (template != null)
 				{
-					foreach (ProcessVariable variable in variablesTemplate2.Variables)
+					foreach (ProcessVariable variable in template.Variables)
 					{
 						ProcessVariable processVariable = relatedCollection[variable.Name];
 						if (processVariable != null)
@@ -237,7 +237,7 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel
 					}
 				}
 			}
-			if (!flag2)
+			if (!hasVariables)
 			{
 				return;
 			}
@@ -316,8 +316,8 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel
 			};
 			if (!string.IsNullOrWhiteSpace(solutionName))
 			{
-				BranchObject branchObject2 = FindSolution(context, stateObject, solutionName) ?? throw new InvalidOperationException(string.Format(SelroLia.DOCs.Resources.Strings.Texts.ObjectNotFoundFormat, solutionName, Resources.Strings.Texts.SolutionsText));
-				exitWaitActionContextData.TransitionGuids.Add(branchObject2.Guid);
+				BranchObject branchObject = FindSolution(context, stateObject, solutionName) ?? throw new InvalidOperationException(string.Format(SelroLia.DOCs.Resources.Strings.Texts.ObjectNotFoundFormat, solutionName, Resources.Strings.Texts.SolutionsText));
+				exitWaitActionContextData.TransitionGuids.Add(branchObject.Guid);
 			}
 			exitWaitActionContextData.State.Exit(exitWaitActionContextData);
 		}
@@ -333,13 +333,13 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel
 				throw new ArgumentNullException("process");
 			}
 			Reference reference = context.GetReference(SystemParameterGroups.Processes.ToString());
-			if (int.TryParse(process, out var result))
+			if (int.TryParse(process, out var id))
 			{
-				return reference.Find(result) as ProcessReferenceObject;
+				return reference.Find(id) as ProcessReferenceObject;
 			}
-			if (Guid.TryParse(process, out var result2))
+			if (Guid.TryParse(process, out var guid))
 			{
-				return reference.Find(result2) as ProcessReferenceObject;
+				return reference.Find(guid) as ProcessReferenceObject;
 			}
 			ParameterGroup parameterGroup = reference.ParameterGroup;
 			using Filter filter = new Filter(parameterGroup);
@@ -357,33 +357,33 @@ namespace SelroLia.DOCs.Model.Processes.Macros.ObjectModel
 			{
 				throw new ArgumentNullException("stateName");
 			}
-			if (int.TryParse(stateName, out var result))
+			if (int.TryParse(stateName, out var id))
 			{
 				foreach (ActiveActionReferenceObject activeAction in process.ActiveActions)
 				{
-					if (activeAction.TryGetState() is StateObject stateObject && stateObject.Id == result)
+					if (activeAction.TryGetState() is StateObject stateObject && stateObject.Id == id)
 					{
 						return (activeAction, stateObject);
 					}
 				}
 			}
-			else if (Guid.TryParse(stateName, out var result2))
+			else if (Guid.TryParse(stateName, out var guid))
 			{
-				foreach (ActiveActionReferenceObject activeAction2 in process.ActiveActions)
+				foreach (ActiveActionReferenceObject activeAction in process.ActiveActions)
 				{
-					if (activeAction2.TryGetState() is StateObject stateObject2 && stateObject2.Guid == result2)
+					if (activeAction.TryGetState() is StateObject stateObject && stateObject.Guid == guid)
 					{
-						return (activeAction2, stateObject2);
+						return (activeAction, stateObject);
 					}
 				}
 			}
 			else
 			{
-				foreach (ActiveActionReferenceObject activeAction3 in process.ActiveActions)
+				foreach (ActiveActionReferenceObject activeAction in process.ActiveActions)
 				{
-					if (activeAction3.TryGetState() is StateObject stateObject3 && stateObject3.Name.Value == stateName)
+					if (activeAction.TryGetState() is StateObject stateObject && stateObject.Name.Value == stateName)
 					{
-						return (activeAction3, stateObject3);
+						return (activeAction, stateObject);
 					}
 				}
 			}
