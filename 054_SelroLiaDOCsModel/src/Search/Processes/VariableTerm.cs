@@ -94,19 +94,19 @@ namespace SelroLia.DOCs.Model.Search.Processes
 			{
 				return false;
 			}
-			object obj2 = _value;
+			object operand = _value;
 			if (Operator.SupportsSecondOperand)
 			{
 				// A variable operand is compared through its current value, not as the variable
 				// itself.
-				Variable variable = obj2 as Variable;
+				Variable variable = operand as Variable;
 				if (variable != null)
 				{
-					obj2 = variable.Value;
+					operand = variable.Value;
 				}
 				if (Operator.RequireValueList || Variable.IsArray)
 				{
-					if (obj2 is IEnumerable enumerable)
+					if (operand is IEnumerable enumerable)
 					{
 						List<object> list = new List<object>();
 						foreach (object item in enumerable)
@@ -115,15 +115,15 @@ namespace SelroLia.DOCs.Model.Search.Processes
 							// from the comparison list.
 							if (item != null && Variable.CanConvertFrom(item.GetType()))
 							{
-								object obj3 = Variable.ConvertFrom(item);
+								object converted = Variable.ConvertFrom(item);
 								if (Variable.IsArray)
 								{
-									if (obj3 != null)
+									if (converted != null)
 									{
 										// For an array variable, ConvertFrom yields a collection,
 										// which is flattened into the list. A null conversion adds
 										// a single null entry.
-										list.AddRange(((IEnumerable)obj3).OfType<object>());
+										list.AddRange(((IEnumerable)converted).OfType<object>());
 									}
 									else
 									{
@@ -132,22 +132,22 @@ namespace SelroLia.DOCs.Model.Search.Processes
 								}
 								else
 								{
-									list.Add(obj3);
+									list.Add(converted);
 								}
 							}
 						}
-						obj2 = list;
+						operand = list;
 					}
 					else
 					{
 						// A list is required here, so a value that is not enumerable compares as
 						// null.
-						obj2 = null;
+						operand = null;
 					}
 				}
-				else if (obj2 != null && Variable.CanConvertFrom(obj2.GetType()))
+				else if (operand != null && Variable.CanConvertFrom(operand.GetType()))
 				{
-					obj2 = Variable.ConvertFrom(obj2);
+					operand = Variable.ConvertFrom(operand);
 				}
 			}
 			if (Variable.IsArray)
@@ -159,16 +159,16 @@ namespace SelroLia.DOCs.Model.Search.Processes
 				switch (Operator.Type)
 				{
 				case ComparisonOperatorType.Equal:
-					return arg.SequenceEqual(((obj2 as IEnumerable) ?? Array.Empty<object>()).OfType<object>());
+					return arg.SequenceEqual(((operand as IEnumerable) ?? Array.Empty<object>()).OfType<object>());
 				case ComparisonOperatorType.NotEqual:
-					return !arg.SequenceEqual(((obj2 as IEnumerable) ?? Array.Empty<object>()).OfType<object>());
+					return !arg.SequenceEqual(((operand as IEnumerable) ?? Array.Empty<object>()).OfType<object>());
 				case ComparisonOperatorType.IsNotNull:
 					return arg.Any((object v) => v != null);
 				case ComparisonOperatorType.IsNull:
 					return !arg.Any((object v) => v != null);
 				}
 			}
-			return Operator.Compare(Variable.Value, obj2);
+			return Operator.Compare(Variable.Value, operand);
 		}
 
 		protected override bool IsValid(MacroContext formulaContext, bool throwOnError)
@@ -181,27 +181,27 @@ namespace SelroLia.DOCs.Model.Search.Processes
 		{
 			base.ReadXml(reader);
 			_value = null;
-			string attribute = reader.GetAttribute("Name");
-			string attribute2 = reader.GetAttribute("Comment");
-			string attribute3 = reader.GetAttribute("Type");
-			string attribute4 = reader.GetAttribute("IsArray");
+			string name = reader.GetAttribute("Name");
+			string comment = reader.GetAttribute("Comment");
+			string typeName = reader.GetAttribute("Type");
+			string isArrayText = reader.GetAttribute("IsArray");
 			// Capture this before ReadStartElement, which moves the reader past the start tag, so
 			// afterwards the flag no longer describes this element.
 			bool isEmptyElement = reader.IsEmptyElement;
 			reader.ReadStartElement();
-			Type type = Type.GetType(attribute3, throwOnError: false, ignoreCase: true);
+			Type type = Type.GetType(typeName, throwOnError: false, ignoreCase: true);
 			// If the type is unknown or IsArray does not parse, no variable is created and the
 			// rest of the element is not read.
-			if ((object)type == null || !bool.TryParse(attribute4, out var result))
+			if ((object)type == null || !bool.TryParse(isArrayText, out var isArray))
 			{
 				return;
 			}
 			// Creating process variables needs the connection carried by the reader, so a reader
 			// without one throws.
 			ServerConnection connection = reader.GetConnection() ?? throw new ArgumentNullException("connection");
-			Variable = ProcessVariable.Create(connection, type, result);
-			Variable.Name = attribute;
-			Variable.Comment = attribute2;
+			Variable = ProcessVariable.Create(connection, type, isArray);
+			Variable.Name = name;
+			Variable.Comment = comment;
 			if (isEmptyElement)
 			{
 				return;
@@ -209,15 +209,15 @@ namespace SelroLia.DOCs.Model.Search.Processes
 			if (reader.IsStartElement("Formula"))
 			{
 				FormulaMacro formulaMacro = null;
-				string attribute5 = reader.GetAttribute("Type");
-				if (!string.IsNullOrEmpty(attribute5))
+				string formulaTypeName = reader.GetAttribute("Type");
+				if (!string.IsNullOrEmpty(formulaTypeName))
 				{
-					Type type2 = Type.GetType(attribute5, throwOnError: false);
+					Type formulaType = Type.GetType(formulaTypeName, throwOnError: false);
 					// Only FormulaMacro or a subtype is created from the Type attribute. Any other
 					// or unknown type falls back to a plain FormulaMacro.
-					if ((object)type2 != null && typeof(FormulaMacro).IsAssignableFrom(type2))
+					if ((object)formulaType != null && typeof(FormulaMacro).IsAssignableFrom(formulaType))
 					{
-						formulaMacro = (FormulaMacro)Activator.CreateInstance(type2);
+						formulaMacro = (FormulaMacro)Activator.CreateInstance(formulaType);
 					}
 				}
 				if (formulaMacro == null)
@@ -229,18 +229,18 @@ namespace SelroLia.DOCs.Model.Search.Processes
 			}
 			else if (reader.IsStartElement("Variable"))
 			{
-				string attribute6 = reader.GetAttribute("Name");
-				string attribute7 = reader.GetAttribute("Comment");
-				string attribute8 = reader.GetAttribute("Type");
-				string attribute9 = reader.GetAttribute("IsArray");
+				string valueName = reader.GetAttribute("Name");
+				string valueComment = reader.GetAttribute("Comment");
+				string valueTypeName = reader.GetAttribute("Type");
+				string valueIsArrayText = reader.GetAttribute("IsArray");
 				reader.ReadStartElement();
 				_value = null;
-				Type valueVariableType = Type.GetType(attribute8, throwOnError: false, ignoreCase: true);
-				if ((object)valueVariableType != null && bool.TryParse(attribute9, out var result2))
+				Type valueVariableType = Type.GetType(valueTypeName, throwOnError: false, ignoreCase: true);
+				if ((object)valueVariableType != null && bool.TryParse(valueIsArrayText, out var valueIsArray))
 				{
-					ProcessVariable processVariable = ProcessVariable.Create(connection, valueVariableType, result2);
-					processVariable.Name = attribute6;
-					processVariable.Comment = attribute7;
+					ProcessVariable processVariable = ProcessVariable.Create(connection, valueVariableType, valueIsArray);
+					processVariable.Name = valueName;
+					processVariable.Comment = valueComment;
 					_value = processVariable;
 				}
 			}
