@@ -1,4 +1,4 @@
-// The processes plug-in's files import these namespaces: some nothing in the first commit declares, others only
+// The processes plug-in's files import these namespaces: some that nothing in the sources declares, others only
 // its files not yet in the build declare. Declaring the namespaces here lets those imports resolve; imports of
 // names that would hide other names its files use (Classes, Roles, Common, Resources...) are dropped instead.
 

@@ -1,7 +1,7 @@
 namespace SelroLia.DOCs.Model.Processes.Resources.Strings
 {
     /// <summary>
-    ///   Strings of the processes plug-in (054): the keys its files read; the first commit holds no designer or .resx for them.
+    ///   Strings of the processes plug-in (054): the keys its files read; the sources hold no designer or .resx for them.
     /// </summary>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "18.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
