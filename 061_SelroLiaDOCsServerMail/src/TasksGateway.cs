@@ -925,7 +925,7 @@ namespace SelroLia.DOCs.Server.Mail
 						foreach (MailTask item in current)
 						{
 							int mailTaskId = ((PrimaryKey)item.Key).Id;
-							MailAddress[] array = (from e in executors
+							MailAddress[] recipients = (from e in executors
 								where e.MailTaskId == mailTaskId
 								select new MailAddress
 								{
@@ -933,9 +933,9 @@ namespace SelroLia.DOCs.Server.Mail
 									UserId = e.UserId,
 									Name = e.UserName
 								}).ToArray();
-							if (array.Length != 0)
+							if (recipients.Length != 0)
 							{
-								MailMessage notification = CreateNotification(item, array, ((MailItemReaderSettings)settings).UserId, senderName, Texts.CancelTaskNotificationSubject, Texts.CancelTaskUserNotificationText);
+								MailMessage notification = CreateNotification(item, recipients, ((MailItemReaderSettings)settings).UserId, senderName, Texts.CancelTaskNotificationSubject, Texts.CancelTaskUserNotificationText);
 								list.Add(notification);
 							}
 						}
@@ -980,7 +980,7 @@ namespace SelroLia.DOCs.Server.Mail
 				List<MailTaskExecutorInfo> executors = GetExecutors(list, systemParameterGroup, userNameParameter);
 				foreach (MailTaskInfo childTask in childTasks)
 				{
-					MailAddress[] array = (from e in executors
+					MailAddress[] recipients = (from e in executors
 						where e.MailTaskId == childTask.Id
 						select new MailAddress
 						{
@@ -988,9 +988,9 @@ namespace SelroLia.DOCs.Server.Mail
 							UserId = e.UserId,
 							Name = e.UserName
 						}).ToArray();
-					if (array.Length != 0)
+					if (recipients.Length != 0)
 					{
-						MailMessage item = CreateNotification(childTask.Id, childTask.Guid, array, UsersGateway.EvreTroId, UsersGateway.EvreTroName, Texts.CancelTaskNotificationSubject, string.Format(Texts.CancelTaskNotificationText, childTask.Subject));
+						MailMessage item = CreateNotification(childTask.Id, childTask.Guid, recipients, UsersGateway.EvreTroId, UsersGateway.EvreTroName, Texts.CancelTaskNotificationSubject, string.Format(Texts.CancelTaskNotificationText, childTask.Subject));
 						notifications.Add(item);
 					}
 				}
@@ -1227,19 +1227,18 @@ namespace SelroLia.DOCs.Server.Mail
 					.AppendLine("</p>");
 				if (!string.IsNullOrWhiteSpace(comment))
 				{
-					string[] array = comment.Split(new char[2] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
-					if (array.Length != 0)
+					string[] lines = comment.Split(new char[2] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+					if (lines.Length != 0)
 					{
 						builder.AppendLine().Append("<p><b>").Append(Texts.UserCommentText)
 							.Append(":</b> ");
-						if (array.Length == 1)
+						if (lines.Length == 1)
 						{
-							builder.Append(array[0]);
+							builder.Append(lines[0]);
 						}
 						else
 						{
-							string[] array2 = array;
-							foreach (string value in array2)
+							foreach (string value in lines)
 							{
 								builder.Append(value).AppendLine("<br />");
 							}
@@ -1262,12 +1261,12 @@ namespace SelroLia.DOCs.Server.Mail
 		{
 			string text = ConvertToHtml(mailTask);
 			StringBuilder stringBuilder = new StringBuilder();
-			int num = text.IndexOf("<body", StringComparison.InvariantCultureIgnoreCase);
-			if (num >= 0)
+			int bodyTagEnd = text.IndexOf("<body", StringComparison.InvariantCultureIgnoreCase);
+			if (bodyTagEnd >= 0)
 			{
-				num = text.IndexOf(">", num);
+				bodyTagEnd = text.IndexOf(">", bodyTagEnd);
 			}
-			if (num < 0)
+			if (bodyTagEnd < 0)
 			{
 				stringBuilder.Append("<html><body>");
 			}
@@ -1276,16 +1275,16 @@ namespace SelroLia.DOCs.Server.Mail
 				stringBuilder.AppendLine();
 			}
 			appendHtml(stringBuilder);
-			if (num < 0)
+			if (bodyTagEnd < 0)
 			{
 				stringBuilder.Append(GetText(mailTask));
 				stringBuilder.Append("</body></html>");
 				return stringBuilder.ToString();
 			}
-			int num2 = text.IndexOf("</body>", StringComparison.InvariantCultureIgnoreCase);
-			// Because the check is num2 > 0, a </body> at index 0 falls back to the position after
+			int bodyEndIndex = text.IndexOf("</body>", StringComparison.InvariantCultureIgnoreCase);
+			// Because the check is bodyEndIndex > 0, a </body> at index 0 falls back to the position after
 			// the opening tag.
-			int startIndex = ((insertInEnd && num2 > 0) ? num2 : (num + 1));
+			int startIndex = ((insertInEnd && bodyEndIndex > 0) ? bodyEndIndex : (bodyTagEnd + 1));
 			return text.Insert(startIndex, stringBuilder.ToString());
 		}
 
@@ -1321,18 +1320,17 @@ namespace SelroLia.DOCs.Server.Mail
 				stringBuilder.Append("<html><body>");
 				if (!string.IsNullOrWhiteSpace(body))
 				{
-					string[] array = body.Split(new char[2] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
-					if (array.Length != 0)
+					string[] lines = body.Split(new char[2] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+					if (lines.Length != 0)
 					{
 						stringBuilder.AppendLine().AppendLine("<p>");
-						if (array.Length == 1)
+						if (lines.Length == 1)
 						{
-							stringBuilder.Append(array[0]);
+							stringBuilder.Append(lines[0]);
 						}
 						else
 						{
-							string[] array2 = array;
-							foreach (string value in array2)
+							foreach (string value in lines)
 							{
 								stringBuilder.Append(value).AppendLine("<br />");
 							}
@@ -1381,12 +1379,12 @@ namespace SelroLia.DOCs.Server.Mail
 				updateQuery.Where.AddTerm((MailTaskUsers)6, readDate.HasValue ? ((OperationType)6) : ((OperationType)7), (object)Database.ValuesManager.NullValueString);
 				batch.AddQuery((Query)updateQuery);
 			}
-			int num = batch.Execute("SetReadDate", IsolationLevel.Unspecified);
-			if (num > 0)
+			int changedCount = batch.Execute("SetReadDate", IsolationLevel.Unspecified);
+			if (changedCount > 0)
 			{
 				MailServerService.QueueReadStatusChanged(AccountsGateway.GetDOCsAccessUsers(Database, new List<int> { ownerId }, true));
 			}
-			return num;
+			return changedCount;
 		}
 
 		private void SendNotifications(MailMessage notification)
