@@ -16,11 +16,11 @@ namespace SelroLia.DOCs.Server.NetworkDiagnostics
             {
                 string[] addressTokens = address.Split(':');
 
-                string text = addressTokens[0];
+                string host = addressTokens[0];
                 int port = int.Parse(addressTokens[1]);
 
-                if (!IPAddress.TryParse(text, out IPAddress ipAddress))
-                    ipAddress = Dns.GetHostEntry(text).AddressList.LastOrDefault(ip => ip.AddressFamily == AddressFamily.InterNetwork);
+                if (!IPAddress.TryParse(host, out IPAddress ipAddress))
+                    ipAddress = Dns.GetHostEntry(host).AddressList.LastOrDefault(ip => ip.AddressFamily == AddressFamily.InterNetwork);
 
                 if (ipAddress == null)
                     return false;
