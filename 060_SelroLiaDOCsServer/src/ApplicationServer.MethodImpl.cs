@@ -684,8 +684,7 @@ namespace SelroLia.DOCs.Server
             {
                 using (DatabaseClientMethodSession session = new DatabaseClientMethodSession(SessionData.ClientViewId, "DeleteClientConfiguration", configurationGuid))
                 {
-                    var result = new ClientConfigurationsGateway(session.Database, SessionData).Delete(configurationGuid);
-                    return result;
+                    return new ClientConfigurationsGateway(session.Database, SessionData).Delete(configurationGuid);
                 }
             }
             catch (FaultException ex)

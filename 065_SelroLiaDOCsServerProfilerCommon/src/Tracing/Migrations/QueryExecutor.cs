@@ -142,8 +142,7 @@ namespace SelroLia.DOCs.ServerProfiler.Common.Tracing.Migrations
 
                     // SQLite returns integers as Int64, so ExecuteScalarAsync<int> on a value of 5
                     // goes through ChangeType.
-                    T result = ConvertResult<T>(value);
-                    return result;
+                    return ConvertResult<T>(value);
                 }
             }
             catch (Exception e)
