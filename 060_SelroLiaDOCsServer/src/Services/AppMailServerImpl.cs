@@ -21,7 +21,7 @@ using MailMessage = SelroLia.DOCs.Data.Mail.MailMessage;
 namespace SelroLia.DOCs.Server.Services
 {
 	/// <summary>
-	/// The server's AppMail service (017), missing from the first commit and written from its
+	/// The server's AppMail service (017), written from its
 	/// callers: the client model's mail connection joins the client's open session
 	/// (ConnectMailServer, through the connection manager as the App service does) and reads the
 	/// session user's mail accounts (061's AccountsGateway), which its own DOCs account leads.
