@@ -226,8 +226,8 @@ namespace SelroLia.DOCs.Server.Mail
 
 				case DatabaseServerType.Oracle:
 					subSelect
-						.WithTerm(sysFunc.TextBlobLength(xmlFieldFullName), OperationType.GreaterThan, 1)
-						.WithTerm(sysFunc.TextBlobLength(xmlFieldTypeFullName), OperationType.GreaterThan, 1);
+						.WithTerm(sysFunc.TextBlobLength(xmlFieldFullName), OperationType.GreaterThan, OracleEmptyXmlLength)
+						.WithTerm(sysFunc.TextBlobLength(xmlFieldTypeFullName), OperationType.GreaterThan, OracleEmptyXmlLength);
 
 					break;
 
