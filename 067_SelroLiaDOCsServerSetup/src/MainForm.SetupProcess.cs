@@ -627,11 +627,11 @@ namespace SelroLia.DOCs.ServerSetup
 
             string text;
 
-            var ex2 = ex as ServiceDetailException;
+            var detailException = ex as ServiceDetailException;
 
-            if (ex2 != null)
+            if (detailException != null)
             {
-                text = ex2.Error.ToString();
+                text = detailException.Error.ToString();
             }
             else
             {

@@ -277,11 +277,11 @@ namespace SelroLia.DOCs.UI.Utils.Images
 			{
 				IntegerInputWindow inputWindow = new IntegerInputWindow { LabelText = Texts.PrintResolutionText, Value = 300 };
 
-				bool? result2 = inputWindow.ShowDialog();
+				bool? resolutionAccepted = inputWindow.ShowDialog();
 
 				// Only an explicit false counts as cancel; a null result goes on with the entered
 				// value.
-				if (result2 == false) return null;
+				if (resolutionAccepted == false) return null;
 				int resolution = inputWindow.Value;
 
 				SaveImageToFile(CreateScreenShot(reference, resolution, background, dpi), outputFile);

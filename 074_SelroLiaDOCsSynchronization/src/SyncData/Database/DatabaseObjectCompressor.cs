@@ -237,18 +237,18 @@ namespace SelroLia.DOCs.Synchronization.SyncData.Database
 				return true;
 			}
 
-			foreach (var value in relations.Values)
+			foreach (var relatedObjects in relations.Values)
 			{
-				foreach (var value2 in value)
+				foreach (var relatedObject in relatedObjects)
 				{
-					if (value2.IsNotActual)
+					if (relatedObject.IsNotActual)
 					{
 						continue;
 					}
 
 					// Stops this relation list at the first object from another table; the rest of
 					// that list is not visited.
-					if (!Append(value2, tableName, dataTableMap))
+					if (!Append(relatedObject, tableName, dataTableMap))
 					{
 						break;
 					}

@@ -163,11 +163,11 @@ namespace SelroLia.DOCs.UI.Utils.Helpers.DispatcherEx.Profiling.Reflection
                 // Constructed generics keep the open definition as their type, which is how value
                 // tuples are later recognized by definition.
                 var definition = type.GetGenericTypeDefinition();
-                return new TypeTemplateInfo(TypeTemplateInfo.TypeKind.Composite, definition, null, type.GenericTypeArguments.Select((type1, i) => ConvertImpl(type1)).ToArray(), false, null);
+                return new TypeTemplateInfo(TypeTemplateInfo.TypeKind.Composite, definition, null, type.GenericTypeArguments.Select((argumentType, i) => ConvertImpl(argumentType)).ToArray(), false, null);
             }
 
             if (type.IsArray)
-                return new TypeTemplateInfo(TypeTemplateInfo.TypeKind.Array, typeof(Array), null, type.GetElementType().AsEnumerable().Select((type1, i) => ConvertImpl(type1)).ToArray(), false, null);
+                return new TypeTemplateInfo(TypeTemplateInfo.TypeKind.Array, typeof(Array), null, type.GetElementType().AsEnumerable().Select((elementType, i) => ConvertImpl(elementType)).ToArray(), false, null);
 
             return new TypeTemplateInfo(TypeTemplateInfo.TypeKind.Simple, type, null, null, false, null);
         }
