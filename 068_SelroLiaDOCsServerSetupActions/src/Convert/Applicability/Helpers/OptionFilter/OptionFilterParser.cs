@@ -142,8 +142,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions.Convert.Applicability.Helpers.Option
                 return new NotNode(child);
             }
 
-            var expressionNode = CreateExpressionVaribleNode();
-            return expressionNode;
+            return CreateExpressionVaribleNode();
         }
 
         private LogicalNode CreateExpressionVaribleNode()

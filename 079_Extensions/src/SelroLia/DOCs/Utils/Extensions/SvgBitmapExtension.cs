@@ -39,8 +39,7 @@ public static class SvgBitmapExtension
 				}
 			}
 
-			Icon icon = bitmaps.RenderToIcon();
-			return icon;
+			return bitmaps.RenderToIcon();
 		}
 		finally
 		{
