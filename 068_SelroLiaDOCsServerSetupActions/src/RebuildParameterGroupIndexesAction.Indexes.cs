@@ -5,8 +5,8 @@ using SelroLia.DOCs.DatabaseObjects.Gateways;
 namespace SelroLia.DOCs.ServerSetup.Actions
 {
 	/// <summary>
-	/// The index steps of RebuildParameterGroupIndexesAction.Run that the first commit does not
-	/// define. Where the product defines the same index elsewhere (ParameterGroupIndexesBuilder,
+	/// Stand-ins for the index steps of RebuildParameterGroupIndexesAction.Run that no other file
+	/// defines. Where the product defines the same index elsewhere (ParameterGroupIndexesBuilder,
 	/// SystemObjectsActionsFactory.Tables.TechnologicalProcesses), the step rebuilds it with those
 	/// columns; the other steps leave the table's indexes as they are.
 	/// </summary>
