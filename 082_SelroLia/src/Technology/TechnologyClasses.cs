@@ -4,7 +4,7 @@ namespace SelroLia.Technology
 {
     /// <summary>
     /// Class identifiers of the process model before 2012 (processes, operations, steps and their lists),
-    /// beside Technology2012Classes. The first commit names the members only: each is this build's own,
+    /// beside Technology2012Classes. Its callers give only the members' names: each value is this build's own,
     /// the version 5 UUID (URL namespace) of the member's full name.
     /// </summary>
     public static class TechnologyClasses

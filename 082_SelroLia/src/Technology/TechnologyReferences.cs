@@ -3,8 +3,8 @@ using System;
 namespace SelroLia.Technology
 {
     /// <summary>
-    /// Identifiers of the technology references the model finds in the catalog. The first commit names
-    /// the members only: each is this build's own, the version 5 UUID (URL namespace) of the member's full name.
+    /// Identifiers of the technology references the model finds in the catalog. Its callers give
+    /// only the members' names: each value is this build's own, the version 5 UUID (URL namespace) of the member's full name.
     /// </summary>
     public static class TechnologyReferences
     {

@@ -116,7 +116,7 @@ namespace SelroLia.DOCs.Tests.Part070
             Assert.DoesNotContain(Texts.ActionsRunning, output);
             var after = RowCounts(tables);
             Assert.Empty(tables.Where(t => t != "UpdatesHistory" && before[t] != after[t]));
-            // The first commit's factory writes the start of an update to the history while it makes
+            // The actions' factory writes the start of an update to the history while it makes
             // the actions for an existing database, in this mode too (README); no action adds to it.
             Assert.Equal(new object[] { string.Format(Texts.UpdatingDatabase, _database) },
                 Rows($"SELECT \"Comment\" FROM dbo.\"UpdatesHistory\" WHERE \"PK\" > {history}").Select(r => r[0]));

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace SelroLia.DOCs.Tests.Part083
 {
-    // 083 is the contract CAD integrations reach the PDM through; the first commit holds no
+    // 083 is the contract CAD integrations reach the PDM through; no source here holds an
     // implementation of IServiceSet, so ServiceCollection.Load is followed up to the point where it
     // would create one. The rest are its rules that run without a session.
     public class PdmFrameworkTests
