@@ -18,8 +18,7 @@ namespace SelroLia.Reporting.Bom.BomGroupFilter
         public BomGroup BomGroup { get; set; }
         public override Filter Clone()
         {
-            var filter = new BomFilter(this);
-            return filter;
+            return new BomFilter(this);
         }
         /// <summary>
         /// Walks the term tree recursively; every leaf has to be a ReportParameterTerm or the cast

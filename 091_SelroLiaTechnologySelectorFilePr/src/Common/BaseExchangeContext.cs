@@ -29,8 +29,7 @@ namespace SelroLia.Technology.SelectorFilePreviewPlugin.Common
             using var memStream = new MemoryStream(data);
             BinaryFormatter binaryFormatter = new BinaryFormatter();
             binaryFormatter.Binder = new ExchangeTypeBinder();
-            var result = (BaseExchangeContext)binaryFormatter.Deserialize(memStream);
-            return result;
+            return (BaseExchangeContext)binaryFormatter.Deserialize(memStream);
         }
 
         private sealed class ExchangeTypeBinder : SerializationBinder

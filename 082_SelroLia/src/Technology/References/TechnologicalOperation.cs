@@ -1026,8 +1026,7 @@ namespace SelroLia.Technology.References
             else
             {
                 // A null prototype creates an empty step in the step reference.
-                var res = StepReferenceInstance.CreateReferenceObject();
-                return res;
+                return StepReferenceInstance.CreateReferenceObject();
             }
         }
 

@@ -1469,9 +1469,7 @@ namespace SelroLia.Technology.References
             if (prototype != null)
                 return (ITechnologicalOperationParametersProvider)prototype.CreateCopy(OperationGroup as OneToManyTable);
 
-            var result = OperationReferenceInstance.CreateReferenceObject();
-
-            return result;
+            return OperationReferenceInstance.CreateReferenceObject();
         }
 
         /// <summary>

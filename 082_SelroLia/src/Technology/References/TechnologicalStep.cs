@@ -876,8 +876,7 @@ namespace SelroLia.Technology.References
             else
             {
                 // создаем пустой объект
-                ParametersProvider.ITechnologicalParameterParametersProvider paramsProvider = this.StepParameterReferenceInstance.CreateReferenceObject();
-                return paramsProvider;
+                return this.StepParameterReferenceInstance.CreateReferenceObject();
             }
         }
 

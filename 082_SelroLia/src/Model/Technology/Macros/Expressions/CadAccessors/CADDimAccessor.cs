@@ -86,8 +86,7 @@ namespace SelroLia.Model.Technology.Macros.Expressions.CadAccessors
                     return null;
                 }
 
-                var accessor = new CADDimParameterAccessor(cadDim);
-                return accessor;
+                return new CADDimParameterAccessor(cadDim);
             }
         }
     }
