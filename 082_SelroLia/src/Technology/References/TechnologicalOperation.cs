@@ -1018,10 +1018,10 @@ namespace SelroLia.Technology.References
             {
                 throw new InvalidOperationException("Incorrect prototype type.");
             }
-            TechnologicalStep oper = step as TechnologicalStep;
-			if (oper != null)
+            TechnologicalStep prototype = step as TechnologicalStep;
+			if (prototype != null)
 			{
-				return (ITechnologicalStepParametersProvider)oper.CreateCopy(TPSteps as OneToManyTable);
+				return (ITechnologicalStepParametersProvider)prototype.CreateCopy(TPSteps as OneToManyTable);
             }
             else
             {
