@@ -12,7 +12,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 		public const string ServerSetupFolder = "ServerSetup";
 		public const string ReferencesFolder = "References";
 
-		public const string ServerSetupСonfFileName = "ServerSetup.conf";
+		public const string ServerSetupConfFileName = "ServerSetup.conf";
 		public const string ServerSetupXmlConfigurationFileName = "SelroLia.DOCs.ServerSetup.Configuration.xml";
 
 		private static string _configurationFilePath;
@@ -47,7 +47,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
 				string uiCultureName = ProductConfiguration.UICulture.TwoLetterISOLanguageName;
 				// Both null and empty count as unset, so assigning an empty string restores the
 				// per-language default.
-				string filePath = string.IsNullOrEmpty(_configurationFilePath) ? Path.Combine(ServerSetupFolder, uiCultureName, ServerSetupСonfFileName) : _configurationFilePath;
+				string filePath = string.IsNullOrEmpty(_configurationFilePath) ? Path.Combine(ServerSetupFolder, uiCultureName, ServerSetupConfFileName) : _configurationFilePath;
 				string assemblyLocation = Path.GetDirectoryName(Assembly.GetAssembly(typeof(DatabaseSetup)).Location);
 				return Path.IsPathRooted(filePath) ? filePath : Path.Combine(assemblyLocation, filePath);
 			}

@@ -61,7 +61,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
         private readonly Guid _guidItemGuid = new Guid( "43e24f92-8b1a-4cb5-bb49-c083b0cd6e2e" );
         private readonly Guid _credentialClassesRefObjects = new Guid("86139AF1-0AE1-4B23-B30D-89513C7045AE");
         private readonly Guid _credentialClassesRefs = new Guid("574c5de7-3f5f-4768-8c24-ed032132e19d");
-        private readonly Guid _сlassAdminGuid = new Guid("0BC8A939-2914-4E79-9621-3E03C39B9C31");
+        private readonly Guid _classAdminGuid = new Guid("0BC8A939-2914-4E79-9621-3E03C39B9C31");
 
         public FixCredentialTargetsAccessOwnerAndAccessPK()
         {
@@ -382,7 +382,7 @@ namespace SelroLia.DOCs.ServerSetup.Actions
             CaseField isAdmin = CaseFieldBuilder.BuildTemplate( select, naming.GetFieldName( _tmpFieldIsAdmin ) );
             // IsAdmin is 1 only when the user's class guid equals the admin class guid. It is read
             // once, from the first row of each user.
-            isAdmin.When( new Term( naming.GetFieldName( Classes.Guid ), "=", select.Escape( _сlassAdminGuid ) ) ).Then( 1 ).Else( 0 );
+            isAdmin.When( new Term( naming.GetFieldName( Classes.Guid ), "=", select.Escape( _classAdminGuid ) ) ).Then( 1 ).Else( 0 );
 
             select.AddCaseField( isAdmin );
 

@@ -1958,7 +1958,7 @@ namespace SelroLia.DOCs.Converter.Actions
             {
                 // Shows the GUID check and may throw when the user cancels, stopping the import
                 // before any reading.
-                CheckСheckDuplicateGUIDsUI(parPlaces);//FLEX-73025_3. Для некоторых сущностей(Например Вид покрытий ТП). Гуиды дублируются на различных уровнях вложенности.
+                CheckCheckDuplicateGUIDsUI(parPlaces);//FLEX-73025_3. Для некоторых сущностей(Например Вид покрытий ТП). Гуиды дублируются на различных уровнях вложенности.
 
                 // subTotalCount must be set before reading, since per-row progress is shown only
                 // when it is above zero.
@@ -1982,7 +1982,7 @@ namespace SelroLia.DOCs.Converter.Actions
 
             if (parPlaces != null)
             {
-                CheckСheckDuplicateGUIDsUI(parPlaces);//FLEX-73025_3. Для некоторых сущностей(Например Вид покрытий ТП). Гуиды дублируются на различных уровнях вложенности.
+                CheckCheckDuplicateGUIDsUI(parPlaces);//FLEX-73025_3. Для некоторых сущностей(Например Вид покрытий ТП). Гуиды дублируются на различных уровнях вложенности.
                 subTotalCount = parPlaces.ObjectsCount;
 
                 return ImportObjects(SourceGroup, parPlaces, referenceGateway, groups, true, loadSettings);
@@ -2460,9 +2460,9 @@ namespace SelroLia.DOCs.Converter.Actions
             return loadSettings;
         }
 
-        public void CheckСheckDuplicateGUIDsUI(GroupDocs11 parplaces)
+        public void CheckCheckDuplicateGUIDsUI(GroupDocs11 parplaces)
         {
-            string result = CheckСheckDuplicateGUIDs(parplaces, true, 0);
+            string result = CheckCheckDuplicateGUIDs(parplaces, true, 0);
             // An empty result means no duplicates were found.
             if (result != string.Empty)
             {
@@ -2478,13 +2478,13 @@ namespace SelroLia.DOCs.Converter.Actions
                 {
                     // OK runs the check in fix mode, check = 1, and then checks again; the dialog
                     // repeats while duplicates remain.
-                    CheckСheckDuplicateGUIDs(parplaces, true, 1);
-                    CheckСheckDuplicateGUIDsUI(parplaces);
+                    CheckCheckDuplicateGUIDs(parplaces, true, 1);
+                    CheckCheckDuplicateGUIDsUI(parplaces);
                 }
             }
         }
 
-        public string CheckСheckDuplicateGUIDs(GroupDocs11 parplaces, bool recursive, int check)
+        public string CheckCheckDuplicateGUIDs(GroupDocs11 parplaces, bool recursive, int check)
         {
             string result = string.Empty;
             OldDatabase oldDatabase = new OldDatabase(_sourceDatabase);

@@ -346,11 +346,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		/// <summary>
 		/// Определяет наличие записей применяемости для указанных структур. 
 		/// </summary>
-		/// <param name="struсtureVariantIds">Cписок структур, для которых нужно проверить наличие записей.</param>
-		internal bool IsApplicabilityRecordsExists(IReadOnlyCollection<int> struсtureVariantIds)
+		/// <param name="structureVariantIds">Cписок структур, для которых нужно проверить наличие записей.</param>
+		internal bool IsApplicabilityRecordsExists(IReadOnlyCollection<int> structureVariantIds)
 		{
 			// Empty or null input returns false without querying.
-			if (struсtureVariantIds.IsNullOrEmpty())
+			if (structureVariantIds.IsNullOrEmpty())
 				return false;
 
 			// Selects the constant 1 from at most one matching row, so the result equals 1 only
@@ -358,7 +358,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			return SelectQueryBuilder.Create(_recordsGroup, Database)
 				.AddValueField(1)
 				.SetTop(1)
-				.WithOneOfTerm(ApplicabilityFields.StructureVariantID, struсtureVariantIds) 
+				.WithOneOfTerm(ApplicabilityFields.StructureVariantID, structureVariantIds) 
 				.ExecuteInt() 
 				== 1;
 		}

@@ -158,7 +158,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             TryExecuteBuilder<ExtParamValuesUpdateQueriesBuilder>(context, referenceId);
             TryExecuteBuilder<ExtParamValuesUpdateVersionQueriesBuilder>(context, referenceId);
             TryExecuteBuilder<ExtParamValuesInsertQueriesBuilder>(context, referenceId);
-            TryExecuteBuilder<ExtParamValuesСheckOutQueriesBuilder>(context, referenceId);
+            TryExecuteBuilder<ExtParamValuesCheckOutQueriesBuilder>(context, referenceId);
             TryExecuteBuilder<LockObjectVersionExtParametersQueryBuilder>(context, referenceId);
         }
 

@@ -121,11 +121,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						buildersContext.GetOrAddQueriesBuilder<ExtParamValuesUpdateQueriesBuilder>(parameterGroup);
 						buildersContext.GetOrAddQueriesBuilder<ExtParamValuesUpdateVersionQueriesBuilder>(parameterGroup);
 						buildersContext.GetOrAddQueriesBuilder<LockObjectVersionExtParametersQueryBuilder>(parameterGroup, ClientViewId);
-						var extParamValuesСheckOutQueriesBuilder = buildersContext.GetOrAddQueriesBuilder<ExtParamValuesСheckOutQueriesBuilder>(parameterGroup, ClientViewId);
+						var extParamValuesCheckOutQueriesBuilder = buildersContext.GetOrAddQueriesBuilder<ExtParamValuesCheckOutQueriesBuilder>(parameterGroup, ClientViewId);
 
 						if (isRestoringVersion)
 						{
-							extParamValuesСheckOutQueriesBuilder.SetCheckOutVersion(version);
+							extParamValuesCheckOutQueriesBuilder.SetCheckOutVersion(version);
 						}
 					}
 
@@ -372,7 +372,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						{
 							// Номер новой версии объекта
 							AddReferenceNewVersionField(parameterGroup, checkOutCopyInsert, objectIdsPart);
-							buildersContext.TryGetQueriesBuilder<ExtParamValuesСheckOutQueriesBuilder>(parameterGroup.Key.Id)
+							buildersContext.TryGetQueriesBuilder<ExtParamValuesCheckOutQueriesBuilder>(parameterGroup.Key.Id)
 								?.AddNewObjectsVersion(objectIdsPart);
 						}
 						else if (parameterGroup.GroupType is ParameterGroupType.Table or ParameterGroupType.TableOneToMany)

@@ -102,7 +102,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             // them and each group must be built once.
             foreach (int referenceId in contextGroups)
             {
-                BuildersContextExtension.TryExecuteBuilder<ExtParamValuesUndoСheckOutQueriesBuilder>(desktopObjectsContext, referenceId);
+                BuildersContextExtension.TryExecuteBuilder<ExtParamValuesUndoCheckOutQueriesBuilder>(desktopObjectsContext, referenceId);
             }
 
             int affectedRowsCount = 0;

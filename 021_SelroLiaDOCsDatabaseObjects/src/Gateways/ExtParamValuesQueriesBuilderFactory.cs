@@ -47,15 +47,15 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 return new ExtParamValuesUpdateVersionQueriesBuilder(database, referenceId, valuesStorageId) as T;
             }
-            else if (typeof(T) == typeof(ExtParamValuesСheckOutQueriesBuilder))
+            else if (typeof(T) == typeof(ExtParamValuesCheckOutQueriesBuilder))
             {
                 // Only the check-out builder receives clientViewId, and it comes before
                 // referenceId in that constructor.
-                return new ExtParamValuesСheckOutQueriesBuilder(database, clientViewId, referenceId, valuesStorageId) as T;
+                return new ExtParamValuesCheckOutQueriesBuilder(database, clientViewId, referenceId, valuesStorageId) as T;
             }
-            else if (typeof(T) == typeof(ExtParamValuesUndoСheckOutQueriesBuilder))
+            else if (typeof(T) == typeof(ExtParamValuesUndoCheckOutQueriesBuilder))
             {
-                return new ExtParamValuesUndoСheckOutQueriesBuilder(database, referenceId, valuesStorageId) as T;
+                return new ExtParamValuesUndoCheckOutQueriesBuilder(database, referenceId, valuesStorageId) as T;
             }
             else if (typeof(T) == typeof(LockObjectVersionExtParametersQueryBuilder))
             {

@@ -130,7 +130,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 						join.On.AddTerm(query.Field(Values.ClientViewID), "=", query.Field(SystemFields.ClientViewId));
 					});
 
-			var valuesCheckOutQueriesBuilder = context.GetOrAddQueriesBuilder<ExtParamValuesUndoСheckOutQueriesBuilder>(parameterGroup);
+			var valuesCheckOutQueriesBuilder = context.GetOrAddQueriesBuilder<ExtParamValuesUndoCheckOutQueriesBuilder>(parameterGroup);
 			// If the context yields no builder, nothing is deleted, and the batch then holds only
 			// the unlock step.
 			valuesCheckOutQueriesBuilder?.DeleteObjectVersionValues(deletedValues);

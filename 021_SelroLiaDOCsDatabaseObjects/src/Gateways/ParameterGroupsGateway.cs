@@ -26,7 +26,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 		private ParametersGateway _parametersGateway;
 		private ParameterGroupsAutoViewsGateway _parameterGroupsAutoViewsGateway;
-		private CredentialAccessRightsGateway _сredentialAccessRightsGateway;
+		private CredentialAccessRightsGateway _credentialAccessRightsGateway;
 
 		public ParameterGroupsGateway(DatabaseGateway database, ClientSessionData session = null)
 			: base(database, session)
@@ -60,7 +60,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 		public CredentialAccessRightsGateway CredentialAccessRightsGateway
 		{
-			get => _сredentialAccessRightsGateway ?? (_сredentialAccessRightsGateway = new CredentialAccessRightsGateway(this));
+			get => _credentialAccessRightsGateway ?? (_credentialAccessRightsGateway = new CredentialAccessRightsGateway(this));
 		}
 
 		internal static void ReloadReferencesWithLinks(DatabaseGateway database)

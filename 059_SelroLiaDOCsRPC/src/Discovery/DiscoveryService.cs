@@ -149,18 +149,18 @@ namespace SelroLia.DOCs.RPC.Discovery
 		/// <param name="server">Сервер.</param>
 		/// <param name="name">Сервис.</param>
 		/// <param name="port">Порт.</param>
-		/// <param name="stringСonnectionToPort">Используется строковое подключение, без указания порта.</param>
+		/// <param name="stringConnectionToPort">Используется строковое подключение, без указания порта.</param>
 		/// <param name="udpDiscovery">Значение, указывающее на необходимость использования механизма обнаружения.</param>
 		/// <param name="communication">Тип передачи данных.</param>
 		/// <param name="serverInfo">Параметры сервера.</param>
 		/// <returns>Спецификация сервиса.</returns>
 		internal static ServiceSpecification CreateServiceSpecification(
-			string server, string name, int port, bool stringСonnectionToPort,
+			string server, string name, int port, bool stringConnectionToPort,
 			bool udpDiscovery, CommunicationMode? communication,
 			DiscoveryService serverInfo)
 			=> new ServiceSpecification(
 				server, name, port, serverInfo?.InstanceName, serverInfo?.Version,
-				stringСonnectionToPort, udpDiscovery, serverInfo?.Communication ?? communication,
+				stringConnectionToPort, udpDiscovery, serverInfo?.Communication ?? communication,
 				serverInfo != null, serverInfo?.CompressionAlgorithms, serverInfo?.DataSerializerAlgorithms, serverInfo?._extensions);
 
 		#endregion

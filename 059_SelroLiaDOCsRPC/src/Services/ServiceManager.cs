@@ -79,17 +79,17 @@ namespace SelroLia.DOCs.RPC.Services
             int port = 0;
             bool instanceName = false;
 
-            var splitИd = serverAddress.Split('\\');
+            var splitId = serverAddress.Split('\\');
             DiscoveryService discoveryService = null;
 
             // Exactly one backslash with both sides non-empty; anything else, such as "a\b\c", is
             // treated as a plain host.
-            if (splitИd.Length == 2 && !String.IsNullOrEmpty(splitИd[0]) && !String.IsNullOrEmpty(splitИd[1]))
+            if (splitId.Length == 2 && !String.IsNullOrEmpty(splitId[0]) && !String.IsNullOrEmpty(splitId[1]))
             {
                 udpDiscovery = true;
                 discoveryService = Discovery(
-                    serverName: splitИd[0],
-                    instanceName: splitИd[1],
+                    serverName: splitId[0],
+                    instanceName: splitId[1],
                     serviceName,
                     communication: communication,
                     searchTime: searchTime);
@@ -156,15 +156,15 @@ namespace SelroLia.DOCs.RPC.Services
             int port = 0;
             bool instanceName = false;
 
-            var splitИd = serverAddress.Split('\\');
+            var splitId = serverAddress.Split('\\');
             DiscoveryService discoveryService = null;
 
-            if (splitИd.Length == 2 && !String.IsNullOrEmpty(splitИd[0]) && !String.IsNullOrEmpty(splitИd[1]))
+            if (splitId.Length == 2 && !String.IsNullOrEmpty(splitId[0]) && !String.IsNullOrEmpty(splitId[1]))
             {
                 udpDiscovery = true;
                 discoveryService = await DiscoveryAsync(
-                    serverName: splitИd[0],
-                    instanceName: splitИd[1],
+                    serverName: splitId[0],
+                    instanceName: splitId[1],
                     serviceName,
                     communication: communication,
                     searchTime: searchTime,

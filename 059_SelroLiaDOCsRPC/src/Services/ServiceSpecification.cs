@@ -13,7 +13,7 @@ namespace SelroLia.DOCs.RPC.Services
         private readonly String _server;
         private readonly String _name;
         private readonly int _port;
-        private readonly bool _stringСonnectionToPort;
+        private readonly bool _stringConnectionToPort;
         private readonly Dictionary<String, String> _extensions;
 
         internal ServiceSpecification(
@@ -22,7 +22,7 @@ namespace SelroLia.DOCs.RPC.Services
             int port,
             String instanceName,
             String version,
-            bool stringСonnectionToPort,
+            bool stringConnectionToPort,
             bool udpDiscovery,
             CommunicationMode? communication,
             bool serverFinded,
@@ -36,7 +36,7 @@ namespace SelroLia.DOCs.RPC.Services
             this.InstanceName = instanceName;
             // Whitespace-only versions are stored as null.
             this.Version = String.IsNullOrWhiteSpace(version) ? null : version;
-            _stringСonnectionToPort = stringСonnectionToPort;
+            _stringConnectionToPort = stringConnectionToPort;
             this.UdpDiscovery = udpDiscovery;
             this.Communication = communication;
             this.ServerFinded = serverFinded;
@@ -62,7 +62,7 @@ namespace SelroLia.DOCs.RPC.Services
         {
             // A string that named a port reproduces "name:port"; otherwise the instance form is
             // shown.
-            get => _stringСonnectionToPort ? this.Address : this.ServerNameWithInstance;
+            get => _stringConnectionToPort ? this.Address : this.ServerNameWithInstance;
         }
 
         public String InstanceName { get; }

@@ -15,7 +15,7 @@ namespace SelroLia.DOCs.UI.Utils.Helpers
         /// <summary>
         /// Gets dispatcher what automatically set for UI thread after call <see cref="Initialize()"/> method.
         /// </summary>
-        public static IDispatсherWrapper UIDispatcher { get; private set; }
+        public static IDispatcherWrapper UIDispatcher { get; private set; }
 
         public static IDispatcherProfilingControl ProfilingControl { get; private set; }
 
@@ -180,7 +180,7 @@ namespace SelroLia.DOCs.UI.Utils.Helpers
             // Reinitializes when there is no live dispatcher, or when the current one supports
             // profiling, so a parameterless call replaces a profiling wrapper with a plain one.
             if (UIDispatcher?.IsAlive == true && !(ProfilingControl?.IsSupportProfiling ?? false)) return;
-            (UIDispatcher, ProfilingControl) = DispatсherWrapperFactory.Create(null);
+            (UIDispatcher, ProfilingControl) = DispatcherWrapperFactory.Create(null);
         }
 
         /// <summary>
@@ -191,7 +191,7 @@ namespace SelroLia.DOCs.UI.Utils.Helpers
             // The mirror rule: a live wrapper is kept only if it already supports profiling;
             // otherwise a profiling-capable one is created.
             if (UIDispatcher?.IsAlive == true && ProfilingControl?.IsSupportProfiling == true) return;
-            (UIDispatcher, ProfilingControl) = DispatсherWrapperFactory.Create(profilingOptions);
+            (UIDispatcher, ProfilingControl) = DispatcherWrapperFactory.Create(profilingOptions);
         }
 
         /// <summary>
@@ -199,6 +199,6 @@ namespace SelroLia.DOCs.UI.Utils.Helpers
         /// null, and the other Initialize overloads treat a null value as not supporting
         /// profiling.
         /// </summary>
-        public static void Initialize(IDispatсherWrapper dispatcher) => UIDispatcher = dispatcher;
+        public static void Initialize(IDispatcherWrapper dispatcher) => UIDispatcher = dispatcher;
     }
 }

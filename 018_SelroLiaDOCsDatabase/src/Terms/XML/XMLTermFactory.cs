@@ -137,7 +137,7 @@ namespace SelroLia.DOCs.Database.Terms.XML
         }
         #endregion
 
-        #region ValueInСollection
+        #region ValueInCollection
         public static void AddXmlTermValueInCollection(
             TermBlock termBlock,
             bool isXmlDataType, 

@@ -108,11 +108,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 			IEnumerable<ReferenceDataObject> characteristicsToSave = toSave?.Where(o => o.GroupId == characteristicGroupId);
 			IEnumerable<ReferenceDataObject> parametersToSave = toSave?.Where(o => o.GroupId != characteristicGroupId);
 
-			var updateСharacteristics = characteristicsToSave?.Where(o => o.Key.Id > 0);
-			var addСharacteristics = characteristicsToSave?.Where(o => o.Key.Id <= 0);
+			var updateCharacteristics = characteristicsToSave?.Where(o => o.Key.Id > 0);
+			var addCharacteristics = characteristicsToSave?.Where(o => o.Key.Id <= 0);
 			var updateParameters = parametersToSave?.Where(o => o.Key.Id > 0);
 			var addParameters = parametersToSave?.Where(o => o.Key.Id <= 0);
-			var deleteСharacteristics = toDelete?.Where(o => o.ReferenceId == characteristicGroupId);
+			var deleteCharacteristics = toDelete?.Where(o => o.ReferenceId == characteristicGroupId);
 			var deleteParameters = toDelete?.Where(o => o.ReferenceId != characteristicGroupId);
 			// The order is deliberate: parameters are deleted, added and updated first, then
 			// characteristics are added and updated, and characteristics are deleted last.
@@ -138,19 +138,19 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					UpdateObjectsCore(database, session, updateParameters, dataCache);
 				}
 
-				if (!addСharacteristics.IsNullOrEmpty())
+				if (!addCharacteristics.IsNullOrEmpty())
 				{
-					CreateObjectsCore(database, session, addСharacteristics, dataCache);
+					CreateObjectsCore(database, session, addCharacteristics, dataCache);
 				}
 
-				if (!updateСharacteristics.IsNullOrEmpty())
+				if (!updateCharacteristics.IsNullOrEmpty())
 				{
-					UpdateObjectsCore(database, session, updateСharacteristics, dataCache);
+					UpdateObjectsCore(database, session, updateCharacteristics, dataCache);
 				}
 
-				if (!deleteСharacteristics.IsNullOrEmpty())
+				if (!deleteCharacteristics.IsNullOrEmpty())
 				{
-					DeleteObjects(database, session, deleteСharacteristics, checkInstancesReference: false)
+					DeleteObjects(database, session, deleteCharacteristics, checkInstancesReference: false)
 						.ForEach(r => deleteList.Add(r));
 				}
 

@@ -13,7 +13,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 	{
 		#region Поля закрытые статические
 
-		private static readonly object _lockChangeЕxceptions = new object();
+		private static readonly object _lockChangeExceptions = new object();
 
 		private static readonly Dictionary<Thread, Stack<Exception>> _exceptions =
 			new Dictionary<Thread, Stack<Exception>>();
@@ -75,7 +75,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 			if ( thread == null )
 				return;
 
-			lock ( _lockChangeЕxceptions )
+			lock ( _lockChangeExceptions )
 			{
 				if ( Exceptions.TryGetValue( thread, out var list ) )
 				{
@@ -89,7 +89,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 			if ( thread == null || e == null )
 				return;
 
-			lock ( _lockChangeЕxceptions )
+			lock ( _lockChangeExceptions )
 			{
 				if ( Exceptions.TryGetValue( thread, out var list ) )
 				{
@@ -105,7 +105,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 
 			Exception[] result = null;
 
-			lock ( _lockChangeЕxceptions )
+			lock ( _lockChangeExceptions )
 			{
 				if ( Exceptions.TryGetValue( thread, out var list ) )
 				{
@@ -131,7 +131,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 			bool result;
 			Stack<Exception> list;
 
-			lock ( _lockChangeЕxceptions )
+			lock ( _lockChangeExceptions )
 			{
 				// The stack is read outside the lock when its count is checked; only membership is
 				// tested under the lock.
@@ -146,7 +146,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 			if ( thread == null )
 				return;
 
-			lock ( _lockChangeЕxceptions )
+			lock ( _lockChangeExceptions )
 			{
 				if ( !Exceptions.ContainsKey( thread ) )
 				{
@@ -160,7 +160,7 @@ namespace SelroLia.DOCs.Model.Processes.Objects
 			if ( thread == null )
 				return;
 
-			lock ( _lockChangeЕxceptions )
+			lock ( _lockChangeExceptions )
 			{
 				Exceptions.Remove( thread );
 			}

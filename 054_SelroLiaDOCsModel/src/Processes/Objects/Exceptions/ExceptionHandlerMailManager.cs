@@ -138,8 +138,8 @@ namespace SelroLia.DOCs.Model.Processes.Objects.Exceptions
 
             // Two breaks separate the default description from the heading; a caller's description
             // is appended as is, with no break added.
-            string desсriptionMessage = description ?? BR + BR + Texts.ExceptionDescriptionBody;
-            stateExceptionMessage += desсriptionMessage;
+            string descriptionMessage = description ?? BR + BR + Texts.ExceptionDescriptionBody;
+            stateExceptionMessage += descriptionMessage;
 
             return stateExceptionMessage;
         }

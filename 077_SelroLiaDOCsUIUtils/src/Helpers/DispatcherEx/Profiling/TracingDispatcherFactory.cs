@@ -8,7 +8,7 @@ namespace SelroLia.DOCs.UI.Utils.Helpers.DispatcherEx.Profiling
     /// </summary>
     internal static class TracingDispatcherFactory
     {
-        public static (IDispatсherWrapper, IProfiler) Create(IDispatсherWrapper dispatсher, ProfilingOptions options)
+        public static (IDispatcherWrapper, IProfiler) Create(IDispatcherWrapper dispatcher, ProfilingOptions options)
         {
             // One executor serves both FIFO processors, so raw events and aggregated events are
             // processed on the same ordered queue.
@@ -27,12 +27,12 @@ namespace SelroLia.DOCs.UI.Utils.Helpers.DispatcherEx.Profiling
             FifoItemsProcessor<TracingEventInfo> processor = new FifoItemsProcessor<TracingEventInfo>(executor, aggregator.Process);
 
             //Диспетчер.
-            TracingDispatcherWrapper dispatсherWrapper = new TracingDispatcherWrapper(dispatсher, processor);
+            TracingDispatcherWrapper dispatcherWrapper = new TracingDispatcherWrapper(dispatcher, processor);
 
             //Обвязка
-            Profiler profiler = new Profiler(options.SaveAction, executor, treeBuilder, aggregatedProcessor, aggregator, processor, dispatсherWrapper);
+            Profiler profiler = new Profiler(options.SaveAction, executor, treeBuilder, aggregatedProcessor, aggregator, processor, dispatcherWrapper);
 
-            return (dispatсherWrapper, profiler);
+            return (dispatcherWrapper, profiler);
         }
     }
 }

@@ -9,10 +9,10 @@ namespace SelroLia.DOCs.UI.Utils.Helpers.DispatcherEx.Profiling
     /// <summary>
     /// Обертка над диспетчером, который генерирует события трассировки.
     /// </summary>
-    internal class TracingDispatcherWrapper : IDispatсherWrapper
+    internal class TracingDispatcherWrapper : IDispatcherWrapper
     {
         private readonly object _locker = new object();
-        private readonly IDispatсherWrapper _dispatсherWrapper;
+        private readonly IDispatcherWrapper _dispatcherWrapper;
         private readonly IFifoItemsProcessor<TracingEventInfo> _processor;
 
         /// <summary>
@@ -23,19 +23,19 @@ namespace SelroLia.DOCs.UI.Utils.Helpers.DispatcherEx.Profiling
         /// <summary>
         /// Конструктор.
         /// </summary>
-        public TracingDispatcherWrapper(IDispatсherWrapper dispatсherWrapper, IFifoItemsProcessor<TracingEventInfo> processor)
+        public TracingDispatcherWrapper(IDispatcherWrapper dispatcherWrapper, IFifoItemsProcessor<TracingEventInfo> processor)
         {
-            _dispatсherWrapper = dispatсherWrapper;
+            _dispatcherWrapper = dispatcherWrapper;
             _processor = processor;
         }
 
         /// <inheritdoc />
-        public bool IsAlive => _dispatсherWrapper.IsAlive;
+        public bool IsAlive => _dispatcherWrapper.IsAlive;
 
         /// <inheritdoc />
         public bool CheckAccess()
         {
-            return _dispatсherWrapper.CheckAccess();
+            return _dispatcherWrapper.CheckAccess();
         }
 
         /// <inheritdoc />
@@ -45,7 +45,7 @@ namespace SelroLia.DOCs.UI.Utils.Helpers.DispatcherEx.Profiling
 
             // The enqueue event is recorded before the call. As a result, the Enqueue timestamp
             // always precedes WrappingCompleted for the same opId.
-            return _dispatсherWrapper.Invoke(WrapDelegate(method, opId, runId, args), priority);
+            return _dispatcherWrapper.Invoke(WrapDelegate(method, opId, runId, args), priority);
         }
 
         /// <inheritdoc />
@@ -53,7 +53,7 @@ namespace SelroLia.DOCs.UI.Utils.Helpers.DispatcherEx.Profiling
         {
             (Guid opId, int runId) = ProcessEnqueue(new StackTrace(), method, priority);
 
-            return _dispatсherWrapper.BeginInvoke(WrapDelegate(method, opId, runId, args), priority);
+            return _dispatcherWrapper.BeginInvoke(WrapDelegate(method, opId, runId, args), priority);
         }
 
         /// <inheritdoc />

@@ -7,7 +7,7 @@ namespace SelroLia.DOCs.UI.Utils.Helpers
     /// The UI thread's dispatcher as DispatcherHelper uses it: the plain one or one that records
     /// profiling events around each call.
     /// </summary>
-    public interface IDispatсherWrapper
+    public interface IDispatcherWrapper
     {
         /// <summary>
         /// Whether the dispatcher's thread is still running.

@@ -14,9 +14,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
     /// Deletes the stored values of the object versions whose checkout is being undone, in every
     /// value table.
     /// </summary>
-    internal sealed class ExtParamValuesUndoСheckOutQueriesBuilder : ExtParamValuesModifyQueriesBuilder<SelroLia.DOCs.Database.ChangingData.DeleteQueryBuilder>
+    internal sealed class ExtParamValuesUndoCheckOutQueriesBuilder : ExtParamValuesModifyQueriesBuilder<SelroLia.DOCs.Database.ChangingData.DeleteQueryBuilder>
     {
-        public ExtParamValuesUndoСheckOutQueriesBuilder(
+        public ExtParamValuesUndoCheckOutQueriesBuilder(
             DatabaseGateway database, int referenceId, int valuesStorageId = 0, bool legacyMode = false)
             : base(database, referenceId, valuesStorageId, legacyMode)
         {
@@ -84,7 +84,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             string tableName = ExtendedParameterTypeTables.GetExtendedParameterValuesTableName(table.EnumToString(), ValuesStorageId);
 
             DeleteQueryBuilder query = DeleteQueryBuilder.Create(Database.Naming.GetTableName(tableName), Database)
-                .SetQueryName(nameof(ExtParamValuesUndoСheckOutQueriesBuilder))
+                .SetQueryName(nameof(ExtParamValuesUndoCheckOutQueriesBuilder))
                 .GenerateUniqueTableAlias();
 
             if (ReferenceId != 0)

@@ -6,7 +6,7 @@ namespace SelroLia.DOCs.UI.Utils.Helpers
     /// <summary>
     /// Обертка вокруг стандартного диспетчера.
     /// </summary>
-    internal class DispatсherWrapper : IDispatсherWrapper
+    internal class DispatcherWrapper : IDispatcherWrapper
     {
         /// <summary>
         /// Every member delegates directly to this dispatcher without checking for null, so a null
@@ -14,7 +14,7 @@ namespace SelroLia.DOCs.UI.Utils.Helpers
         /// </summary>
         readonly Dispatcher _dispatcher;
 
-        public DispatсherWrapper(Dispatcher dispatcher) => _dispatcher = dispatcher;
+        public DispatcherWrapper(Dispatcher dispatcher) => _dispatcher = dispatcher;
 
         /// <summary>
         /// Reports whether the dispatcher's thread is still running; DispatcherHelper.Initialize

@@ -17,7 +17,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
     /// Builds one INSERT ... SELECT per values table that copies a template object's extended
     /// parameter values into the new object version, stamped with the given client view.
     /// </summary>
-    internal sealed class ExtParamValuesСheckOutQueriesBuilder : ExtParamValuesModifyQueriesBuilder<InsertSelectQueryBuilder>
+    internal sealed class ExtParamValuesCheckOutQueriesBuilder : ExtParamValuesModifyQueriesBuilder<InsertSelectQueryBuilder>
     {
         private const string _objectIdColumnName = "BaseObjectID";
         private const string _newVersionColumnName = "NewVersion";
@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// </summary>
         private int _checkOutVersion;
 
-        public ExtParamValuesСheckOutQueriesBuilder(DatabaseGateway database, int clientViewID, int referenceId, int valuesStorageId = 0)
+        public ExtParamValuesCheckOutQueriesBuilder(DatabaseGateway database, int clientViewID, int referenceId, int valuesStorageId = 0)
             : base(database, referenceId, valuesStorageId, false)
         {
             this._clientViewID = clientViewID;
@@ -144,7 +144,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             string preparedValuesTableName = this.Database.Naming.GetTableName(valuesTableName);
 
             var insertSelectQueryBuilder = InsertSelectQueryBuilder.Create(preparedValuesTableName, preparedValuesTableName, this.Database)
-                .SetQueryName(nameof(ExtParamValuesСheckOutQueriesBuilder));
+                .SetQueryName(nameof(ExtParamValuesCheckOutQueriesBuilder));
 
             insertSelectQueryBuilder
                 .SetFieldValue(Values.GroupID, insertSelectQueryBuilder.EscapeInt(ReferenceId))

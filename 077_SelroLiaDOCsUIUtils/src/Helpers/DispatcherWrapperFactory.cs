@@ -7,11 +7,11 @@ namespace SelroLia.DOCs.UI.Utils.Helpers
     /// Makes the wrapper of the calling thread's dispatcher: with profiling options, the tracing
     /// wrapper and its profiler; without, the plain wrapper and a control that does not profile.
     /// </summary>
-    internal static class DispatсherWrapperFactory
+    internal static class DispatcherWrapperFactory
     {
-        public static (IDispatсherWrapper, IDispatcherProfilingControl) Create(ProfilingOptions profilingOptions)
+        public static (IDispatcherWrapper, IDispatcherProfilingControl) Create(ProfilingOptions profilingOptions)
         {
-            var dispatcher = new DispatсherWrapper(Dispatcher.CurrentDispatcher);
+            var dispatcher = new DispatcherWrapper(Dispatcher.CurrentDispatcher);
             if (profilingOptions == null)
                 return (dispatcher, new NoProfilingControl());
 
