@@ -1658,7 +1658,7 @@ namespace SelroLia.DOCs.Converter.Actions
 
                 // A CTE query lists every owner id across all levels; the select query is then run
                 // once for each.
-                if (!string.IsNullOrEmpty(ParPlaces.CTEQuery))//FLEX-73025_2 Есть запрос, для реквизитов и групп объектов, получить элементы сразу со всех уровней
+                if (!string.IsNullOrEmpty(ParPlaces.CTEQuery))//Есть запрос, для реквизитов и групп объектов, получить элементы сразу со всех уровней
                 {
                     #region Подключиться к старой базе данных
                     using (SqlDatabaseGateway TemporaryDatabaseGateway = DatabaseGateway.CreateSqlGateway(
@@ -1958,7 +1958,7 @@ namespace SelroLia.DOCs.Converter.Actions
             {
                 // Shows the GUID check and may throw when the user cancels, stopping the import
                 // before any reading.
-                CheckCheckDuplicateGUIDsUI(parPlaces);//FLEX-73025_3. Для некоторых сущностей(Например Вид покрытий ТП). Гуиды дублируются на различных уровнях вложенности.
+                CheckCheckDuplicateGUIDsUI(parPlaces);//Для некоторых сущностей(Например Вид покрытий ТП). Гуиды дублируются на различных уровнях вложенности.
 
                 // subTotalCount must be set before reading, since per-row progress is shown only
                 // when it is above zero.
@@ -1982,7 +1982,7 @@ namespace SelroLia.DOCs.Converter.Actions
 
             if (parPlaces != null)
             {
-                CheckCheckDuplicateGUIDsUI(parPlaces);//FLEX-73025_3. Для некоторых сущностей(Например Вид покрытий ТП). Гуиды дублируются на различных уровнях вложенности.
+                CheckCheckDuplicateGUIDsUI(parPlaces);//Для некоторых сущностей(Например Вид покрытий ТП). Гуиды дублируются на различных уровнях вложенности.
                 subTotalCount = parPlaces.ObjectsCount;
 
                 return ImportObjects(SourceGroup, parPlaces, referenceGateway, groups, true, loadSettings);
