@@ -51,7 +51,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 // or a name without the common-user prefix is rejected.
                 if (systemDatabase.ServerVersion >= DatabaseVersions.Oracle.V21C)
                 {
-                    // Disables the "ora-65096: invalid common user or role name" error in Oracle Database 21c. (SPR#7910)
+                    // Disables the "ora-65096: invalid common user or role name" error in Oracle Database 21c.
                     session.Database.ExecuteNonQuery("alter session set \"_ORACLE_SCRIPT\"=true", -1, String.Empty);
                 }
 
@@ -122,7 +122,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 {
                     if (systemDatabase.ServerVersion >= DatabaseVersions.Oracle.V21C)
                     {
-                        // Disables the "ora-65096: invalid common user or role name" error in Oracle Database 21c. (SPR#7910)
+                        // Disables the "ora-65096: invalid common user or role name" error in Oracle Database 21c.
                         session.Database.ExecuteNonQuery("alter session set \"_ORACLE_SCRIPT\"=true", -1, String.Empty);
                     }
 
@@ -407,7 +407,7 @@ namespace SelroLia.DOCs.DatabaseToolkit
                 // Needed before ALTER USER on 21c and later; see CreateOracleDatabase.
                 if (gateway.ServerVersion >= DatabaseVersions.Oracle.V21C)
                 {
-                    // Disables the "ora-65096: invalid common user or role name" error in Oracle Database 21c. (SPR#7910)
+                    // Disables the "ora-65096: invalid common user or role name" error in Oracle Database 21c.
                     session.Database.ExecuteNonQuery("alter session set \"_ORACLE_SCRIPT\"=true", -1, String.Empty);
                 }
                 // The password is set again at the end, after the duplicate has been prepared.

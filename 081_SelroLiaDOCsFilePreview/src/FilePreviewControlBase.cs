@@ -362,7 +362,7 @@ namespace SelroLia.DOCsFilePreview {
 			try {
 				SelroLiaCadApiHelper.InitializeCancellationWindowDelay();
 			} catch {
-				//due to #70048 for compatibility with old SelroLia versions
+				//for compatibility with old SelroLia versions
 			}
 			SelroLiaSharedDocument sharedFile = SharedDocument.OpenDocument<SelroLiaSharedDocument>(fileContext);
 			ShowDocument(sharedFile, windowType, !readOnly, viewAreaSize);
@@ -843,7 +843,7 @@ namespace SelroLia.DOCsFilePreview {
 					try {
 						selectedObject = InternalControl.Document.Selection.GetAt(0);
 					} catch {
-						//обработка исключения для предотвращения ошибки #73409
+						//обработка исключения для предотвращения ошибки
 					}
 
 					MessageBox.Show(this, @"Проверка соединения с DOCs.");

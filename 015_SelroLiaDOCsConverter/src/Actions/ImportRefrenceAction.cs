@@ -425,7 +425,7 @@ Where ParFieldName Not Like 'Lre_%'";
                                         // Defaults that are SQL function calls (containing "()" or
                                         // the offset function) are not carried over; the field
                                         // keeps its own default.
-                                        if (!String.IsNullOrEmpty(tmp) && !tmp.Contains("()") && !tmp.Contains("f_GetDateTimeOffset")) //#65685 для значений по умолчанию поля idDate и dateCreate выдавалась ошибка о некорректных символах
+                                        if (!String.IsNullOrEmpty(tmp) && !tmp.Contains("()") && !tmp.Contains("f_GetDateTimeOffset")) //для значений по умолчанию поля idDate и dateCreate выдавалась ошибка о некорректных символах
                                         {
                                             // Types that cannot hold a literal default get "0";
                                             // numeric defaults are parsed with the invariant

@@ -154,7 +154,7 @@ namespace SelroLia.DOCs.Model.Search.Path
                 return true;
             }
 
-            // TFS #180545: Расширенный поиск по связям к связанным справочникам
+            // Расширенный поиск по связям к связанным справочникам
             if (value is ReferenceObject obj)
             {
                 // An object is valid if it belongs to the slave group's reference, or to any

@@ -242,7 +242,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
                     case IconString:
                         // Invalid Base64 throws a FormatException here, before the platform check.
                         byte[] buf = Convert.FromBase64String(xmlElement.Value);
-                        if (buf != null && RuntimeInformation.IsOSPlatform(OSPlatform.Windows)) // #22321
+                        if (buf != null && RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
                         {
                             // The stream is left open because the image reads from it for its whole lifetime.
                             System.IO.MemoryStream ms = new System.IO.MemoryStream(buf);

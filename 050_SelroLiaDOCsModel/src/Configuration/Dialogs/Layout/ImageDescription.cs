@@ -76,7 +76,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
             base.FillXmlElement(element);
 
             // The image object is only encoded on Windows; an empty encoding is not written.
-            if (Image != null && RuntimeInformation.IsOSPlatform(OSPlatform.Windows)) // #22321
+            if (Image != null && RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
             {
                 string value = Extensions.ConvertToString64(Image);
                 if (!String.IsNullOrEmpty(value))
@@ -104,7 +104,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
                 {
                     case ImageString:
                         // Off Windows the image tag is skipped, but ImageSource is still read.
-                        if (!RuntimeInformation.IsOSPlatform(OSPlatform.Windows)) // #22321
+                        if (!RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
                             break;
 
                         Image = Extensions.ConvertFromString64(xmlElement.Value);
