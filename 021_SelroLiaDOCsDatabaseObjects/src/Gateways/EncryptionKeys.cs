@@ -32,7 +32,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 		public static Tuple<string, string> CreateKeysPair
 			(
 			DatabaseGateway database, Guid certificateGuid, string passwordHash,
-			AsymmEncryptionMethod asymmMethod = AsymmEncryptionMethod.RSA_512, 
+			AsymmEncryptionMethod asymmMethod = AsymmEncryptionMethod.RSA_2048, 
 			SymmEncryptionMethod symmMethod = SymmEncryptionMethod.AES_128 
 			)
 		{
