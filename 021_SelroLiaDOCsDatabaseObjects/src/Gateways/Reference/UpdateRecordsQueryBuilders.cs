@@ -324,16 +324,14 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					// таблицу создания должны заполнять в принудительном порядке
 					if (data.ObjectState == ReferenceDataObject.States.New)
 					{
-						// New objects always get allowedUpdate true, and that value stays set for
-						// the later groups of this object.
+						// New objects always get allowedUpdate true.
 						allowedUpdate = true;
 					}
 					else
 					{
-						// Once allowedUpdate holds a value from an earlier group, later groups
-						// take true without checking again; only the first object-list group for
-						// an existing object queries the access gateway.
-						allowedUpdate = (!isObjectListGroup || allowedUpdate.HasValue || accessGateway.IsCommandAllowed(AccessCommandId.ObjectEdit, masterGroup, rootId, out _));
+						// For an existing object each object-list group queries the access
+						// gateway for its own master group.
+						allowedUpdate = (!isObjectListGroup || accessGateway.IsCommandAllowed(AccessCommandId.ObjectEdit, masterGroup, rootId, out _));
 					}
 
 					List<ReferenceDataObject> linkedObjects = dataObject.GetLinkedObjects(group.Key.Id);
