@@ -33,7 +33,7 @@ namespace ConsoleCommons.Helpers
                 // platforms use the info as created.
                 if (database.Platform == DatabaseServerType.SqlServer)
                 {
-                    databaseInfo.Database.Reconnect(database.Server, database.DatabaseName, database.DatabasePassword, database.DatabaseName, database.Port, 600);
+                    databaseInfo.Database.Reconnect(database.Server, database.User, database.DatabasePassword, database.DatabaseName, database.Port, 600);
                     databaseInfo.ReadParametersFromDB();
                 }
             }
