@@ -110,16 +110,16 @@ namespace SelroLia.DOCs.Common.Extensions
                 return concurrentDictionary.GetOrAdd(key, _ => factory());
             }
 
-            if (!dictionary.TryGetValue(key, out TValue item))
+            lock (dictionary)
             {
-                item = factory();
-                lock (dictionary)
+                if (!dictionary.TryGetValue(key, out TValue item))
                 {
+                    item = factory();
                     dictionary.Add(key, item);
                 }
-            }
 
-            return item;
+                return item;
+            }
         }
         
         // Method for threadsafe (use locks) but slow
@@ -130,16 +130,16 @@ namespace SelroLia.DOCs.Common.Extensions
                 return concurrentDictionary.GetOrAdd(key, value);
             }
             
-            if (!dictionary.TryGetValue(key, out TValue item))
+            lock (dictionary)
             {
-                item = value;
-                lock (dictionary)
+                if (!dictionary.TryGetValue(key, out TValue item))
                 {
+                    item = value;
                     dictionary.Add(key, item);
                 }
-            }
 
-            return item;
+                return item;
+            }
         }
 
         /// <summary>
