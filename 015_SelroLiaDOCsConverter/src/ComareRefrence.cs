@@ -763,7 +763,6 @@ From ClassObjects WHERE Code NOT IN (700,900)";
                                         else
                                         {
                                             sbSelect.Append(subWith);
-                                            sbSelect.Append(sbSelect);
 
                                             sbFrom.AppendFormat(" JOIN {2} myCTE ON myCTE.{0} = tbl{1}.{0}\n", shownField, TableId, childObjectList);
                                         }
