@@ -831,8 +831,8 @@ namespace SelroLia.DOCs.Converter.Legacy
 			// Штампы \ Срок действия подлинника
 
 			Insert(new LegacyGroup(
-				SystemParameterGroups.Documents, //ID = 001000000256
-				SystemParameterGroups.Documents,
+				OldGroupsGuid.DocOriginalValidity, //ID = 001000000256
+				OldGroupsGuid.DocOriginalValidity,
 				SystemParameterGroups.Documents,
 				0, SourceImport.skipAndHide));
 

@@ -28,6 +28,7 @@ namespace SelroLia.DOCs.Converter.OldDatabaseMetods
 		public static readonly Guid Distributors = new Guid("4c6a444e-35f9-55dc-9813-aa0e199da0c9");
 		public static readonly Guid DocMainParams = new Guid("3eff9eb0-e734-5b58-aae0-ebe781636fc4");
 		public static readonly Guid DocOfficeParams = new Guid("3bc3b4e1-6649-5c9b-8503-5ba4b98ba55f");
+		public static readonly Guid DocOriginalValidity = new Guid("1b235837-f653-5f0f-b113-fe55ad6134c9");
 		public static readonly Guid DocPaperPars = new Guid("05b7dd8b-eac4-5c0d-bc7a-ae53b998ed0f");
 		public static readonly Guid DocSignatures = new Guid("8b731975-61d1-507f-9d54-880d1fbbd76d");
 		public static readonly Guid DocTypes = new Guid("08fbf97b-ece2-50e5-8102-112cc971845d");
