@@ -80,8 +80,9 @@ public class ClassGroupSettings
         }
 
         // Ids embedded as {{...digits}} tokens in the settings text are remapped to new ids. A
-        // null Data makes Regex.Replace throw.
-        Data = Regex.Replace(Data, @"(\{\{)+([\$#]?d?-?)+(\d)+(}})", new ImportedIdEvaluator(context).ReplaceId);
+        // null Data stays null.
+        if (Data != null)
+            Data = Regex.Replace(Data, @"(\{\{)+([\$#]?d?-?)+(\d)+(}})", new ImportedIdEvaluator(context).ReplaceId);
 
         return true;
     }

@@ -270,8 +270,9 @@ namespace SelroLia.DOCs.Data
 
 			// Id references in Data such as {{123}} or {{$d-45}} (optional $ or #, optional d or
 			// minus, then digits, in double braces) are rewritten by ImportedIdEvaluator to the
-			// new ids. Regex.Replace throws if Data is null.
-			Data = Regex.Replace( Data, @"(\{\{)+([\$#]?d?-?)+(\d)+(}})", new ImportedIdEvaluator( context ).ReplaceId );
+			// new ids. A null Data stays null.
+			if( Data != null )
+				Data = Regex.Replace( Data, @"(\{\{)+([\$#]?d?-?)+(\d)+(}})", new ImportedIdEvaluator( context ).ReplaceId );
 		}
 
 		/// <summary>
