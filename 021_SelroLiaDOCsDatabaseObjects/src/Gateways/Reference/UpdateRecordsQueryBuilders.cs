@@ -311,7 +311,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					batch.AddQuery(objectBuilder);
 				}
 
-				bool? allowedUpdate = null;
+				bool allowedUpdate;
 
 				foreach (ParameterGroup group in parameterGroups.GetOneToManyTables(groupId))
 				{
@@ -367,7 +367,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							if (proxy.Key.Id < 1)
 							{
 								// Если связанные объекты нельзя изменять, а в таблице появился новый объект, то вызывается исключение
-								if (isObjectListGroup && !allowedUpdate.GetValueOrDefault())
+								if (isObjectListGroup && !allowedUpdate)
 								{
 									LogChangeReferenceObjectDenied(userId, hostId, group.Key.Guid, id);
 									string message = string.Format(ServerResources.Strings.Texts.NoRightsToEditObject, id, group.Caption);
@@ -380,7 +380,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 							}
 							else
 							{
-								if (isObjectListGroup && !allowedUpdate.GetValueOrDefault())
+								if (isObjectListGroup && !allowedUpdate)
 								{
 									LogChangeReferenceObjectDenied(userId, hostId, group.Key.Guid, id);
 									string message = string.Format(ServerResources.Strings.Texts.NoRightsToEditObject, id, group.Caption);
@@ -415,7 +415,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					var deletedLinks = dataObject.GetDeletedLinks(group.Key.Id);
 					if (deletedLinks != null)
 					{
-						if (isObjectListGroup && !allowedUpdate.GetValueOrDefault())
+						if (isObjectListGroup && !allowedUpdate)
 						{
 							LogChangeReferenceObjectDenied(userId, hostId, group.Key.Guid, id);
 							string message = string.Format(ServerResources.Strings.Texts.NoRightsToEditObject, id, group.Caption);
