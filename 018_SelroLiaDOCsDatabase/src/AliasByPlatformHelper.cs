@@ -77,21 +77,21 @@ namespace SelroLia.DOCs.Database
 					_assemblies.AddRange(pending);
 					_needLoadAssemblies.ExceptWith(pending);
 				}
-			}
 
-			// Must match the key built in AddAttribute: value "Doc" with partial key "_X" looks up
-			// "Doc_X".
-			string key = partialKey == null ? sourceValue : sourceValue + partialKey;
-			switch (databaseServerType)
-			{
-				case DatabaseServerType.SqlServer:
-					return _sqlAliases.TryGetValue(key, out var sqlAlias) ? sqlAlias : sourceValue;
-				case DatabaseServerType.PostgreSql:
-					return _postgreAliases.TryGetValue(key, out var postgreAlias) ? postgreAlias : sourceValue;
-				case DatabaseServerType.Oracle:
-					return _oracleAliases.TryGetValue(key, out var oraAlias) ? oraAlias : sourceValue;
-				// Only the three listed server types have alias tables.
-				default: throw new NotSupportedException();
+				// Must match the key built in AddAttribute: value "Doc" with partial key "_X" looks up
+				// "Doc_X".
+				string key = partialKey == null ? sourceValue : sourceValue + partialKey;
+				switch (databaseServerType)
+				{
+					case DatabaseServerType.SqlServer:
+						return _sqlAliases.TryGetValue(key, out var sqlAlias) ? sqlAlias : sourceValue;
+					case DatabaseServerType.PostgreSql:
+						return _postgreAliases.TryGetValue(key, out var postgreAlias) ? postgreAlias : sourceValue;
+					case DatabaseServerType.Oracle:
+						return _oracleAliases.TryGetValue(key, out var oraAlias) ? oraAlias : sourceValue;
+					// Only the three listed server types have alias tables.
+					default: throw new NotSupportedException();
+				}
 			}
 		}
 
