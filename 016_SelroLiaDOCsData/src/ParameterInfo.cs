@@ -14,10 +14,9 @@ namespace SelroLia.DOCs.Data
 	internal static class ParameterInfoOptionsExtension
 	{
 		/// <summary>
-		/// The options value is passed by value, so the changed flags stay in the local copy and
-		/// never reach the caller.
+		/// The options value is passed by reference, so the changed flags reach the caller.
 		/// </summary>
-		internal static void SetFlag(this ParameterInfo.ParameterInfoOptions optionsProperty, ParameterInfo.ParameterInfoOptions option, bool setFlag)
+		internal static void SetFlag(ref this ParameterInfo.ParameterInfoOptions optionsProperty, ParameterInfo.ParameterInfoOptions option, bool setFlag)
 		{
 			if (setFlag)
 			{
