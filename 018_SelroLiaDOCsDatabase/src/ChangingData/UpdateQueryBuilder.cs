@@ -307,7 +307,7 @@ namespace SelroLia.DOCs.Database.ChangingData
 					var constantFieldCount = constantFieldNames.Count;
 					for (var fieldIndex = 0; fieldIndex <= constantFieldCount - 1; fieldIndex++)
 					{
-						builder.Append(Field(constantValuesQueryAlias, constantFieldNames[fieldIndex]));
+						builder.Append(constantFieldNames[fieldIndex]);
 						if (fieldIndex < constantFieldCount - 1)
 							builder.Append(", ");
 					}
