@@ -53,11 +53,7 @@ namespace SelroLia.DOCs.Database.Objects
         [DatabasePlatform(DatabaseEngine.MSSQL2008R2_Plus | DatabaseEngine.PostgreSql)]
         IsTableFunction = 12,
 
-        /// <summary>
-        /// Oracle12c here is a single version bit, not the 12c-and-later mask, so later Oracle
-        /// versions do not match.
-        /// </summary>
-        [DatabasePlatform(DatabaseEngine.MSSQL2008R2_Plus | DatabaseEngine.Oracle12c | DatabaseEngine.PostgreSql)]
+        [DatabasePlatform(DatabaseEngine.MSSQL2008R2_Plus | DatabaseEngine.Oracle12с_Plus | DatabaseEngine.PostgreSql)]
         IsIndex = 13,
     }
 }
