@@ -83,14 +83,13 @@ namespace SelroLia.DOCs.Database.SqlServer
             // until SystemVariables is null again.
             if (SystemVariables == null && DatabaseGateway.Connection.State == ConnectionState.Open)
             {
+                // The switch comes first, so the compatibility level is that of the named database.
+                SwitchToDatabaseIfExists(databaseName);
                 var systemVariables = new SqlSystemVariables
                 {
                     ServerEdition = DatabaseGateway.ExecuteScalar("SELECT SERVERPROPERTY ('EngineEdition')").GetInt32Value(0),
                     DatabaseCompatibilityLevel = GetDatabaseCompatibilityLevel()
                 };
-                // The edition and compatibility level are read before the switch, so they refer to
-                // the database current before the USE. The OS and CLR reads happen after it.
-                SwitchToDatabaseIfExists(databaseName);
                 ReadDatabaseServerOS(systemVariables);
                 ReadDatabaseClrVersion(systemVariables);
 
