@@ -115,11 +115,11 @@ namespace SelroLia.DOCs.Database.Structure
                 fieldText += $" GENERATED ALWAYS AS ({expression}) STORED";
             }
 
-            // Defaults are added only for NOT NULL columns, and only when the caller asks for one
-            // and supplies a value.
-            if ( createDefault && !nullable && !string.IsNullOrEmpty( defaultValue ) )
+            // Defaults are added only for NOT NULL columns that are not generated, and only when
+            // the caller asks for one and supplies a value.
+            if ( createDefault && !nullable && !string.IsNullOrEmpty( defaultValue ) && !hasExpression )
             {
-	            // Variable and generated columns take the bare default without a named constraint.
+	            // Variable columns take the bare default without a named constraint.
 	            if ( !variable && !hasExpression)
 	            {
                     if ( !string.IsNullOrEmpty( defaultConstraint ) )

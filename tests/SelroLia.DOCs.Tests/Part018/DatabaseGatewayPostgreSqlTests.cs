@@ -140,6 +140,31 @@ namespace SelroLia.DOCs.Tests.Part018
         }
 
         /// <summary>
+        /// A generated column added with a default, as the other NOT NULL columns get one, is
+        /// created from its expression alone and reads the computed value.
+        /// </summary>
+        [Fact]
+        public void AGeneratedColumnGivenADefaultIsAddedFromItsExpression()
+        {
+            WithDatabase(database =>
+            {
+                var create = new CreateTableQueryBuilder(database.GetTableName("Parts"), database);
+                create.AddField(create.Field("Name"), ParameterTypeId.NVarChar, 50, false, null);
+                create.ExecuteNonQuery();
+                new AlterFieldQueryBuilder("Parts", "NameUpper", ParameterTypeId.NVarChar, database, "UPPER(" + database.GetFieldName("Name") + ")") { Size = 50, DefaultValue = "none" }
+                    .ExecuteNonQuery();
+                var insert = InsertQueryBuilder.Create(database.GetTableName("Parts"), database);
+                insert.SetFieldValue(insert.Field("Name"), insert.Escape("bolt"));
+                insert.ExecuteNonQuery();
+
+                var select = SelectQueryBuilder.Create("Parts", "p", database);
+                select.AddField("p", "NameUpper");
+
+                Assert.Equal(new[] { "BOLT" }, select.ExecuteReader(reader => reader.GetString(0)).ToList());
+            });
+        }
+
+        /// <summary>
         /// A typed list reads a small-integer column into a property of a byte-based enum.
         /// </summary>
         [Fact]
