@@ -24,7 +24,8 @@ namespace SelroLia.DOCs.Tests.Part050
         // A folder under the storage and a file in it are made through the model; the file's check-in
         // uploads its content to the file server, and the file found again reads back the same bytes.
         // The diagnostics' reference-files check then finds the file in the local storage, and once
-        // its stored version is removed reports it, each time running to its end.
+        // its stored version is removed reports it as an error, which a later file held on another
+        // server leaves standing, each time running to its end.
         [Fact]
         public void AFileMadeInTheFilesReferenceIsUploadedAndReadsBackFromTheFileServer()
         {
@@ -47,9 +48,18 @@ namespace SelroLia.DOCs.Tests.Part050
                 Assert.DoesNotContain("drawing.bin", report);
 
                 File.Delete(Path.Combine(servers.StoragePath("Default"), id.ToString(), "1"));
+                // A later file of the class (one the table holds after it, once compacted) is held
+                // on another computer's file server.
+                PostgreSql.Execute(PostgreSql.ServerConnectionString + ";Database=" + database, "VACUUM FULL dbo.\"Files\"");
+                PostgreSql.Execute(PostgreSql.ServerConnectionString + ";Database=" + database,
+                    "INSERT INTO dbo.\"FileServers\" (\"Id\", \"Name\", \"ServerAddress\", \"Storage\", \"IsActualVersion\") VALUES (990, 'OTHER', 'other-host:1', 'Default', 1); " +
+                    "INSERT INTO dbo.\"Files\" (\"Id\", \"Version\", \"Name\", \"Path\", \"FileServerID\", \"ClassID\", \"IsActualVersion\") " +
+                    "SELECT 990, 1, 'remote.bin', 'Drawings\\remote.bin', 990, \"ClassID\", 1 FROM dbo.\"Files\" WHERE \"Id\" = " + id + " LIMIT 1");
                 (checkExit, report) = tool.Run(settings, "go");
                 Assert.True(checkExit == 0, report);
                 Assert.Contains("Файл 'drawing.bin'", report);
+                Assert.Contains("remote.bin", report);
+                Assert.DoesNotContain("Ошибок не найдено", report);
                 Assert.Contains("Проверка завершена: Reference files", report);
             });
         }

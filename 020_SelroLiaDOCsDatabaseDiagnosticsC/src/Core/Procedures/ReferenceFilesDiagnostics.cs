@@ -202,11 +202,6 @@ namespace SelroLia.DOCs.DatabaseDiagnosticsCommon.Core.Procedures
                 }
                 else
                 {
-                    // This branch sets NoErrors back to true. An error recorded for an earlier
-                    // record is therefore cleared whenever a later record is held on another
-                    // server, so the result depends on record order.
-                    context.NoErrors = true;
-
                     var message = string.Format(
                         Resources.ErrorReferenceFilesDiagnosticsNotLocalStorageDetails, x.Record.GetValue(SystemFields.Name), x.Record.GetValue(SystemFields.ServerName).ToString().ToUpper(), x.Record.GetValue(Files.Name),
                         x.Record.GetValue(SystemFields.Folder), x.Record.GetValue(SystemFields.ServerName), x.Record.GetValue(FileServers.ServerAddress), Environment.MachineName.ToUpper(), Environment.NewLine);
