@@ -247,9 +247,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Cache
         .AddField(queryHasChildren.Database.Naming.GetFieldName(string.Empty, hasChildrenCondition, ChildObjectsCacheDbReader.HasChildrenColumnName))
         .WithTerm(queryHasChildren.Field(_aliasCl, Fields.Classes.GroupID), _equal, mainGroup.Key.Id, LogicalOperatorType.And);
       queryClassHasChildren.Distinct = true;
-      // The right join keeps rows from the ClassChildren side even when the class row does not
-      // match.
-      queryClassHasChildren.AddJoin(SystemTables.ClassChildren, _aliasCc, JoinType.RightOuter)
+      // The left join keeps every class of the group, with no ClassChildren row for a class that
+      // has no child classes.
+      queryClassHasChildren.AddJoin(SystemTables.ClassChildren, _aliasCc, JoinType.LeftOuter)
         .On.AddTerm(queryHasChildren.Field(_aliasCc, Fields.ClassChildren.ClassID), _equal, queryHasChildren.Field(_aliasCl, Fields.Classes.PK));
 
       queryHasChildren
