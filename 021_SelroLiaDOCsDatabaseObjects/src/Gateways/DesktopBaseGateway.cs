@@ -205,8 +205,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                                 objectsToClear);
                         localBatch.AddQuery(clearStatusQuery);
 
-                        // The selected record rows are then removed from the group table.
+                        // The selected record rows without a link are then removed from the
+                        // group table.
                         var deleteMovedObjectsQuery = DeleteQueryBuilder.Create(parameterGroup, Database)
+                            .WithTerm(SystemFields.LinkId, _equal, 0)
                             .WithOneOfTerm(SystemFields.Key, objectsToClear);
                         localBatch.AddQuery(deleteMovedObjectsQuery);
                     }
