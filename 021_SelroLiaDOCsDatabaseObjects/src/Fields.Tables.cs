@@ -14,7 +14,6 @@ namespace SelroLia.DOCs.DatabaseObjects
             ClientViewId,
             ParameterId,
             Value,
-            ValueDate,
             ObjectPrimaryKey,
         }
 

@@ -45,9 +45,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
       UpdateQueryBuilder query = BuildQueryTemplate(parameterInfo.Table);
       query.Where
         .AddTerm(Fields.Values.ParameterId, "=", parameterInfo.Key.Id)
-        .AddTerm(Fields.Values.ValueDate, "=", query.Escape(value, parameterInfo.ParameterType, false));
+        .AddTerm(Fields.Values.Value, "=", query.Escape(value, parameterInfo.ParameterType, false));
 
-      query.SetFieldValue(Fields.Values.ValueDate, query.Escape(newValue, parameterInfo.ParameterType, false), parameterInfo.ParameterType);
+      query.SetFieldValue(Fields.Values.Value, query.Escape(newValue, parameterInfo.ParameterType, false), parameterInfo.ParameterType);
       GetOrAddQueriesList(parameterInfo.Table).Add(query);
     }
 
@@ -56,10 +56,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
       ExtendedParameterInfoValidator.ThrowIfNotExtendedParameter(parameterInfo);
 
       // Non-legacy mode adds a data row to one shared multi-row update per table; rows are matched
-      // on parameter id and old value, and ValueDate is set from the NewValue column.
+      // on parameter id and old value, and Value is set from the NewValue column.
       var query = GetOrAddQueryTemplate(parameterInfo.Table);
       query.SetFieldValue(Fields.Values.ParameterId, parameterInfo.Key.Id);
-      query.SetFieldValue(Fields.Values.ValueDate, query.Escape(value, parameterInfo.ParameterType, true), parameterInfo.ParameterType);
+      query.SetFieldValue(Fields.Values.Value, query.Escape(value, parameterInfo.ParameterType, true), parameterInfo.ParameterType);
       query.SetFieldValue(query.Field(NewValue), query.Escape(newValue, parameterInfo.ParameterType, false), parameterInfo.ParameterType);
     }
 
@@ -84,8 +84,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
       query.FromTableAlias = query.Field(UniqueNaming.GenerateGlobalUniqueAlias(""));
       query.MultipleOptions.DataTableAlias = query.Field(UniqueNaming.GenerateGlobalUniqueAlias(""));
       query.MultipleOptions.AddUpdateOnField(Fields.Values.ParameterId);
-      query.MultipleOptions.AddUpdateOnField(Fields.Values.ValueDate);
-      query.MultipleOptions.UpdateDataField(Fields.Values.ValueDate, NewValue);
+      query.MultipleOptions.AddUpdateOnField(Fields.Values.Value);
+      query.MultipleOptions.UpdateDataField(Fields.Values.Value, NewValue);
       return query;
     }
   }
