@@ -89,6 +89,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                     AddQuery(queryTemplate.Key, query);
                 }
             });
+
+            // The separately built queries follow, table by table, as BuildBatch adds them.
+            batchBuilder.Queries?.ForEach(queries => queries.Value.ForEach(q => AddQuery(queries.Key, q)));
         }
         #endregion
 
