@@ -312,7 +312,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                 // Each chunk is joined to an inline table of (Id, Name) literal rows keyed by
                 // instance id, and the name column is set from it. For example, a chunk of 3 pairs
                 // becomes a 3-row constant select.
-                Join instanceDataJoin = updateQuery.AddJoin(instanceDataTable, JoinType.LeftOuter);
+                Join instanceDataJoin = updateQuery.AddJoin(instanceDataTable, JoinType.Inner);
                 instanceDataJoin.On.AddTerm(updateQuery.Field(instanceAlias, SystemFields.Id), OperationType.Equal, this.Field(instanceDataAlias, instanceDataIdColumn));
 
                 ConstantSelectQueryBuilder selectValuesQuery;
