@@ -110,8 +110,8 @@ namespace SelroLia.DOCs.Database.Structure
 
             if ( hasExpression )
             {
-                // A generated column gets no named default constraint, because its value comes
-                // from the expression.
+                // A generated column gets no default, because its value comes from the
+                // expression.
                 fieldText += $" GENERATED ALWAYS AS ({expression}) STORED";
             }
 
@@ -120,7 +120,7 @@ namespace SelroLia.DOCs.Database.Structure
             if ( createDefault && !nullable && !string.IsNullOrEmpty( defaultValue ) && !hasExpression )
             {
 	            // Variable columns take the bare default without a named constraint.
-	            if ( !variable && !hasExpression)
+	            if ( !variable )
 	            {
                     if ( !string.IsNullOrEmpty( defaultConstraint ) )
                     {
