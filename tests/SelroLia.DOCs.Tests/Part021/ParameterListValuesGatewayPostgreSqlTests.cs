@@ -32,14 +32,7 @@ namespace SelroLia.DOCs.Tests.Part021
                 PostgreSqlDatabaseGateway database = DatabaseGateway.CreatePostgreSqlGateway("127.0.0.1", name, "postgres", "postgres");
                 using (database.CreateSession())
                 {
-                    var table = new CreateTableQueryBuilder(database.GetTableName("ParameterListValues"), database);
-                    table.AddField(table.Field("Guid"), ParameterTypeId.UniqueIdentifier, 0, false, null);
-                    table.AddField(table.Field("ParameterID"), ParameterTypeId.Int, 0, false, null);
-                    table.AddField(table.Field("Name"), ParameterTypeId.NVarChar, 255, false, null);
-                    table.AddField(table.Field("Value"), ParameterTypeId.NVarChar, 255, false, null);
-                    table.AddField(table.Field("Icon"), ParameterTypeId.VarBinary, 0, true, null);
-                    table.AddField(table.Field("Order"), ParameterTypeId.Int, 0, false, null);
-                    table.ExecuteNonQuery();
+                    CreateListValuesTable(database, "ParameterListValues");
 
                     Guid steel = Guid.NewGuid();
                     var insert = InsertQueryBuilder.Create(database.GetTableName("ParameterListValues"), database);
@@ -77,14 +70,7 @@ namespace SelroLia.DOCs.Tests.Part021
                 PostgreSqlDatabaseGateway database = DatabaseGateway.CreatePostgreSqlGateway("127.0.0.1", name, "postgres", "postgres");
                 using (database.CreateSession())
                 {
-                    var table = new CreateTableQueryBuilder(database.GetTableName("ExtendedParameterListValues"), database);
-                    table.AddField(table.Field("Guid"), ParameterTypeId.UniqueIdentifier, 0, false, null);
-                    table.AddField(table.Field("ParameterID"), ParameterTypeId.Int, 0, false, null);
-                    table.AddField(table.Field("Name"), ParameterTypeId.NVarChar, 255, false, null);
-                    table.AddField(table.Field("Value"), ParameterTypeId.NVarChar, 255, false, null);
-                    table.AddField(table.Field("Icon"), ParameterTypeId.VarBinary, 0, true, null);
-                    table.AddField(table.Field("Order"), ParameterTypeId.Int, 0, false, null);
-                    table.ExecuteNonQuery();
+                    CreateListValuesTable(database, "ExtendedParameterListValues");
 
                     var colour = new ExtendedParameterInfo { ParameterType = ParameterTypeId.NVarChar, ListType = ParameterValueListType.Fixed };
                     colour.Key.Id = 12;
@@ -124,14 +110,7 @@ namespace SelroLia.DOCs.Tests.Part021
                 PostgreSqlDatabaseGateway database = DatabaseGateway.CreatePostgreSqlGateway("127.0.0.1", name, "postgres", "postgres");
                 using (database.CreateSession())
                 {
-                    var table = new CreateTableQueryBuilder(database.GetTableName("ExtendedParameterListValues"), database);
-                    table.AddField(table.Field("Guid"), ParameterTypeId.UniqueIdentifier, 0, false, null);
-                    table.AddField(table.Field("ParameterID"), ParameterTypeId.Int, 0, false, null);
-                    table.AddField(table.Field("Name"), ParameterTypeId.NVarChar, 255, false, null);
-                    table.AddField(table.Field("Value"), ParameterTypeId.NVarChar, 255, false, null);
-                    table.AddField(table.Field("Icon"), ParameterTypeId.VarBinary, 0, true, null);
-                    table.AddField(table.Field("Order"), ParameterTypeId.Int, 0, false, null);
-                    table.ExecuteNonQuery();
+                    CreateListValuesTable(database, "ExtendedParameterListValues");
                     string valuesTable = database.GetTableName(ExtendedParameterTypeTables.GetExtendedParameterValuesTableName(colour.Table));
                     var values = new CreateTableQueryBuilder(valuesTable, database);
                     values.AddField(values.Field("ObjectId"), ParameterTypeId.Int, 0, false, null);
@@ -161,6 +140,19 @@ namespace SelroLia.DOCs.Tests.Part021
                 NpgsqlConnection.ClearAllPools();
                 Execute(ServerConnectionString, "DROP DATABASE IF EXISTS " + name);
             }
+        }
+
+        /// <summary>The list values table as the gateway reads and writes it.</summary>
+        private static void CreateListValuesTable(DatabaseGateway database, string tableName)
+        {
+            var table = new CreateTableQueryBuilder(database.GetTableName(tableName), database);
+            table.AddField(table.Field("Guid"), ParameterTypeId.UniqueIdentifier, 0, false, null);
+            table.AddField(table.Field("ParameterID"), ParameterTypeId.Int, 0, false, null);
+            table.AddField(table.Field("Name"), ParameterTypeId.NVarChar, 255, false, null);
+            table.AddField(table.Field("Value"), ParameterTypeId.NVarChar, 255, false, null);
+            table.AddField(table.Field("Icon"), ParameterTypeId.VarBinary, 0, true, null);
+            table.AddField(table.Field("Order"), ParameterTypeId.Int, 0, false, null);
+            table.ExecuteNonQuery();
         }
     }
 }
