@@ -168,11 +168,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
         private void InitializeEmptyOwnerFields(ParameterGroup group)
         {
-            // Rows whose LockerUserID still holds the integer default get their OwnerID copied
-            // into it. This runs directly, outside any batch.
+            // Rows whose OwnerID still holds the integer default get their AuthorID copied into
+            // it. This runs directly, outside any batch.
             UpdateQueryBuilder.Create(group, Database)
-                .WithTerm(SystemFields.LockerUserID, OperationType.Equal, int.Parse(ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Int)))
-                .SetFieldValue(SystemFields.LockerUserID, Field(SystemFields.OwnerID))
+                .WithTerm(SystemFields.OwnerID, OperationType.Equal, int.Parse(ParameterTypeInfo.GetDefaultValue(ParameterTypeId.Int)))
+                .SetFieldValue(SystemFields.OwnerID, Field(SystemFields.AuthorID))
                 .ExecuteNonQuery();
         }
 
