@@ -67,7 +67,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Remarks
         /// <param name="groupsGateway">Шлюз справочника.</param>
         /// <param name="remarkId">Id примечания.</param>
         /// <returns>Объект справочника, к которому привязано данное примечание.</returns>
-        private static Dictionary<Guid, Guid> FindRelatedReferenceObjects(
+        private static IReadOnlyCollection<KeyValuePair<Guid, Guid>> FindRelatedReferenceObjects(
             ParameterGroupsGateway groupsGateway,
             int remarkId)
         {
@@ -124,7 +124,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Remarks
                 .On
                 .AddTerm(_linkToRemarkAlias, LinkSystemFields.ParentObjectId, "=", _dependencyRemarkAlias, SystemFields.Id);
 
-                return query.ExecuteDictionary<Guid, Guid>();
+                // One pair per attached record, so records of the same reference are all kept.
+                return query.ExecuteReader(r => new KeyValuePair<Guid, Guid>(r.GetValue(0).Convert<Guid>(), r.GetValue(1).Convert<Guid>()))
+                    .Where(pair => pair.Key != Guid.Empty).ToList();
             }
         }
 
@@ -191,7 +193,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference.Remarks
         private static void CheckAccess(
             ReferenceGateway gateway,
             ParameterGroupsGateway groupsGateway,
-            Dictionary<Guid, Guid> referenceObjectsByReference)
+            IReadOnlyCollection<KeyValuePair<Guid, Guid>> referenceObjectsByReference)
         {
             var result = new Dictionary<int, List<int>>();
 
