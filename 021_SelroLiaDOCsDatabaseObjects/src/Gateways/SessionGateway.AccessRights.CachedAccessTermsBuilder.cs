@@ -474,7 +474,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.AddField( _aliasAr, xAccessRights.ObjectID )
 				.AddField( _aliasArc, AccessRightsCache.arc_Enabled )
 				.WithTerm( naming.GetFieldName( "xar", xAccessRights.StartDate ), OperationType.LessThanOrEqual, database.SystemFunctions.Now() )
-				.WithTerm( naming.GetFieldName( "xar", xAccessRights.EditDate ), OperationType.GreaterThanOrEqual, database.SystemFunctions.Now() );
+				.WithTerm( naming.GetFieldName( "xar", xAccessRights.EndDate ), OperationType.GreaterThanOrEqual, database.SystemFunctions.Now() );
 
 			var jn = filter.AddJoin( SystemTables.AccessRightsCache, _aliasArc, Database.Select.JoinType.RightOuter, false ).JoinWithNoLock().On;
 
