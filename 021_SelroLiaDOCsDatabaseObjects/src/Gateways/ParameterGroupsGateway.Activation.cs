@@ -591,7 +591,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
             {
                 var needDisableIndexes = NeedDisableStagesHistoryIndexes(group, out var objectsCountToAdd);
 
-                if (objectsCountToAdd > 0)
+                if (objectsCountToAdd != 0)
                 {
                     if (needDisableIndexes)
                     {
@@ -645,7 +645,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         private bool NeedDisableStagesHistoryIndexes(ParameterGroup group, out int objectsCountToAdd)
         {
             // Int32.MinValue marks "not counted"; on non-Oracle servers it is returned unchanged,
-            // so the caller's objectsCountToAdd > 0 check skips the backfill there.
+            // and the caller's objectsCountToAdd != 0 check runs the backfill there uncounted.
             objectsCountToAdd = Int32.MinValue;
 
             // На данный момент, проблемы при добавлении большого количества записей есть только для СУБД Oracle
