@@ -132,7 +132,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				AddField("", SysFunc.Max(Field(SystemFields.PK)), Field(SystemFields.PK)).
 				AddGroup(SystemFields.ID);
 
-			insertQuery.Select.AddJoinQuery(realCountSubQuery, _pkJoin, JoinType.LeftOuter).On.
+			insertQuery.Select.AddJoinQuery(realCountSubQuery, _pkJoin, JoinType.Inner).On.
 			   AddTerm(Field(_pkJoin, SystemFields.PK), "=", Field(_tpTable, SystemFields.PK));
 			return insertQuery;
 		}
