@@ -40,9 +40,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
             Boolean encryptionSupported, IEnumerable<Guid> objectGuids)
         {
             // The fields are replaced with the guid alone, so only guids of objects whose actual
-            // version matches are returned; the template's single-row limit is not cleared here.
+            // version matches are returned; ClearTop lifts the template's single-row limit.
             return BuildGetObjectIdsQuery(database, group, encryptionSupported, objectGuids).
                 ClearFields().
+                ClearTop().
                 AddField(SystemFields.ObjectGuid).
                 WithTerm(SystemFields.Version, _equal, 1).
                 ExecuteList<Guid>();
