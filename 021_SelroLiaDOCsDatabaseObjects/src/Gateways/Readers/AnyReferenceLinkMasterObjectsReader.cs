@@ -34,9 +34,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 		{
 			base.OnBuildSelectQuery(query, mainGroup, groups);
 
-			// A left join, so master objects with no matching cross link are still returned with
-			// null cross link columns.
-			var crossLinksJoin = query.AddJoin(SystemTables.CrossLinks, "cl", JoinType.LeftOuter);
+			// An inner join, so only master objects with a matching cross link are returned.
+			var crossLinksJoin = query.AddJoin(SystemTables.CrossLinks, "cl", JoinType.Inner);
 			crossLinksJoin.On.AddTerm("cl", Fields.CrossLinks.LinkID, "=", _linkId);
 			crossLinksJoin.On.AddTerm("cl", Fields.CrossLinks.SlaveGroupID, "=", _slaveGroupId);
 			crossLinksJoin.On.AddTerm("cl", Fields.CrossLinks.SlaveID, "=", _slaveId);
