@@ -311,7 +311,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
                     systemIdField, needObjectLink);
 
                 linkInfo.LinkReadAction = linkAction;
-                linkInfo.ReadActions.Actions.Add(linkAction);
+                linkReadAction.Actions.Add(linkAction);
 
                 query.AddField(linkGroup, linkIdField);
 
