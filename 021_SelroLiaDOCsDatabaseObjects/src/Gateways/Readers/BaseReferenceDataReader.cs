@@ -431,7 +431,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
         private void SetAllowedNonRecursionQueries(ParameterGroup mainGroup, SelectQueryBuilder query)
         {
             bool anyTermsHaveRecursiveSearchField = Settings.Filter?.Terms?.HasAnyRecursiveSearchField() == true;
-            if (!CanUseNonRecursiveCompositeQuery && !anyTermsHaveRecursiveSearchField)
+            if (!CanUseNonRecursiveCompositeQuery || !anyTermsHaveRecursiveSearchField)
             {
                 QueryData.UseNonRecursiveCompositeQuery = false;
                 return;
