@@ -60,10 +60,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
             {
                 // The list is widened with the folder classes' objects before filtering.
                 int[] ids = GetFilesId(_loadSettings.FileIds);
-                // With 1000 or more ids, no file filter is added at all, so history for every file
-                // is returned.
-                if (ids.Length < 1000)
-                    q.Where.AddOneOfTerm(Fields.FilesHistory.FileID, ids);
+                // The one-of term splits a long list by the database's limit on list items.
+                q.Where.AddOneOfTerm(Fields.FilesHistory.FileID, ids);
             }
             if (_loadSettings.BeginDate != null)
             {
