@@ -259,7 +259,7 @@ internal static class AllChildrenBaseFilter
         cteQuery.RecursiveUnion.AddSelectQuery(newQuery);
 
         //Запрос на основании объектов, переведенных в сквозном запросе в ключи иерархии.
-        var recursionJoin = newQuery.AddJoin(hierarchy, hierarchyAlias, JoinType.LeftOuter).JoinWithNoLock();
+        var recursionJoin = newQuery.AddJoin(hierarchy, hierarchyAlias, JoinType.Inner).JoinWithNoLock();
         recursionJoin.On.AddTermEquals(hierarchyAlias, SystemFields.Id, traversedObjectsTable, SystemFields.ParentId);
 
         newQuery.TryAddJoinMapping(recursionJoin, hierarchy, string.Empty);
