@@ -650,7 +650,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 			var effectiveMasterIds = isAnyReferenceLink ? masterIds : linksQueue.Current;
 
 			if(linkGroup != null && linkGroup.IsLink && linkGroup.IsAccessEnabled())
-				masterIds = new AccessGateway(reader).GetAllowedObjects(AccessCommandId.LinkRead, group, masterIds, linkGroup.Key.Id, AccessTypeID.Object, false).Select(allowedObject => allowedObject.ObjectId).ToList();
+				effectiveMasterIds = new AccessGateway(reader).GetAllowedObjects(AccessCommandId.LinkRead, group, effectiveMasterIds, linkGroup.Key.Id, AccessTypeID.Object, false).Select(allowedObject => allowedObject.ObjectId).ToList();
 
 			if(effectiveMasterIds.Count == 0)
 			{
@@ -658,7 +658,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 				return false;
 			}
 
-			query.Where.AddOneOfTerm(objectIdField, masterIds, false, false, true);
+			query.Where.AddOneOfTerm(objectIdField, effectiveMasterIds, false, false, true);
 			return true;
 		}
 
