@@ -101,7 +101,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 
 			return new Dictionary<string, OperandField>
 			{
-				{ "PK", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.PK), logAlias, ParameterTypeId.Boolean) },
+				{ "PK", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.PK), logAlias, ParameterTypeId.BigInt) },
 				{ "EventTime", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.EventTime), logAlias, ParameterTypeId.DateTime) },
 				{ "Transaction", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.Transaction), logAlias, ParameterTypeId.Int) },
 				{ "EventType", new OperandField(Field<Fields.MasterServerLog>(logAlias, Fields.MasterServerLog.EventType), logAlias, ParameterTypeId.Int) },

@@ -99,7 +99,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 
             return new Dictionary<string, OperandField>
             {
-                { "PK", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.PK), logAlias, ParameterTypeId.Boolean) },
+                { "PK", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.PK), logAlias, ParameterTypeId.BigInt) },
                 { "Task", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.Task), logAlias, ParameterTypeId.Int) },
                 { "StartDate", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.StartDate), logAlias, ParameterTypeId.DateTime) },
                 { "EndDate", new OperandField(Field<Fields.ProcessLog>(logAlias, Fields.ProcessLog.EndDate), logAlias, ParameterTypeId.DateTime) },

@@ -117,7 +117,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 
             return new Dictionary<string, OperandField>
             {
-                { "PK", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.PK), logAlias, ParameterTypeId.Boolean) },
+                { "PK", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.PK), logAlias, ParameterTypeId.BigInt) },
                 { "EventTime", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.EventTime), logAlias, ParameterTypeId.DateTime) },
                 { "Transaction", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.Transaction), logAlias, ParameterTypeId.Int) },
                 { "Description", new OperandField(Field<Fields.SyncDataLog>(logAlias, Fields.SyncDataLog.Description), logAlias, ParameterTypeId.NVarChar) },

@@ -124,7 +124,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers.Logging
 
             return new Dictionary<string, OperandField>
             {
-                { "PK", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.PK), logAlias, ParameterTypeId.Boolean) },
+                { "PK", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.PK), logAlias, ParameterTypeId.BigInt) },
                 { "EventTime", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.EventTime), logAlias, ParameterTypeId.DateTime) },
                 { "WebServiceGuid", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.WebServiceGuid), logAlias, ParameterTypeId.NVarChar) },
                 { "ServiceContract", new OperandField(Field<Fields.WebServicesLog>(logAlias, Fields.WebServicesLog.ServiceContract), logAlias, ParameterTypeId.NVarChar) },
