@@ -264,9 +264,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Readers
 					return;
 				}
 
-				if (groups.GetParameterGroup(childGroupId, true).HierarchyType == ParameterGroupHierarchyType.Complex)
+				if (groups.GetParameterGroup(Math.Abs(childGroupId), true).HierarchyType == ParameterGroupHierarchyType.Complex)
 				{
-					var childParentGroup = groups.GetHierarchyGroup(childGroupId, false);
+					var childParentGroup = groups.GetHierarchyGroup(Math.Abs(childGroupId), false);
 					if (parentGroupId == childParentGroup.Key.Id)
 					{
 						context.IsSelfLinkSearchQuery = true;
