@@ -93,9 +93,9 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
                     builder.AddField("link", LinkSystemFields.DeletedClientViewID, DatabaseEntityNameCreator.Alias("link", LinkSystemFields.DeletedClientViewID));
                     builder.AddField("link", LinkSystemFields.Context, DatabaseEntityNameCreator.Alias("link", LinkSystemFields.Context));
 
-                    // A left join keeps the target group's rows in the result even when no link
-                    // row matches; the link system fields are read through the "link" alias.
-                    var join = builder.AddJoin(linkGroup, "link", JoinType.LeftOuter);
+                    // An inner join keeps only the target group's rows that a link row matches; the
+                    // link system fields are read through the "link" alias.
+                    var join = builder.AddJoin(linkGroup, "link", JoinType.Inner);
                     join.On.AddTerm(
                         "link",
                         linkSlaveGroupId ? LinkSystemFields.SlaveID : LinkSystemFields.MasterID, 
