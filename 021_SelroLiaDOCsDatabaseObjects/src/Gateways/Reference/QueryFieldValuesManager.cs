@@ -938,9 +938,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 				var keys = ObjectIdsGenerator.GenerateObjectIdsRange( context.ParameterGroup, context.Database, segment.Count );
 				query.SetFieldValues( SystemFields.Id, keys );
 				// For DataInstance groups the generated ids go only into the query and are never
-				// copied back to the objects. Because of the return, only the first segment's keys
-				// are written to the query for such groups.
-				if ( context.ParameterGroup.GroupType == ParameterGroupType.CommonTableOneToOne ) return;
+				// copied back to the objects.
+				if ( context.ParameterGroup.GroupType == ParameterGroupType.CommonTableOneToOne ) continue;
 
 				// itemIndex runs across segments, so the Nth generated key always lands on the Nth
 				// item of dataList. This relies on SplitBySegments keeping the list order.
