@@ -449,7 +449,7 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.Reference
 					return null;
 				}
 				SelectQueryBuilder selectMovedObject = null;
-				if (group.HierarchyType == ParameterGroupHierarchyType.None)
+				if (group.HierarchyType != ParameterGroupHierarchyType.None)
 				{
 					selectMovedObject = SelectQueryBuilder.Create(group, database);
 					selectMovedObject.EncryptionSupported = encryptionSupported;
