@@ -86,8 +86,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                     }
                 }
 
-                // A cycle exists if a new parent is already at or below a new child. Column 0 is
-                // the child and column 1 the parent, as above.
+                // A cycle exists if a new parent is already at or below a new child. Column 1 is
+                // that new child and column 2 the new parent it would be linked under.
                 using ( var dataReader = BuildCheckLinkQuery( gateway, parents, children, structureTypeId, isPrototypes ).ExecuteReader() )
                 {
                     while ( dataReader.Read() )
@@ -95,8 +95,8 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways.ReferenceHierarchy
                         response.Add( new CheckLinkResultData
                         {
                             CheckLinkResult = CheckLinkResult.Recursion,
-                            ChildId = dataReader.GetInt32( 0 ),
-                            ParentId = dataReader.GetInt32( 1 )
+                            ChildId = dataReader.GetInt32( 1 ),
+                            ParentId = dataReader.GetInt32( 2 )
                         } );
                     }
                 }
