@@ -43,7 +43,6 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
         /// <returns>Информация о дубликатах объектов для каждой группы</returns>
         public List<DuplicateInfo> GetDuplicateObjectsForRecycleRestore(PacketOperationInfo info)
         {
-            var duplicateObjectsInfo = new ParameterGroupsWithIdentifiers<int>();
             var isReferenceCanBeRestored = new Dictionary<int, bool>();
             var parametersForRename = new Dictionary<int, Dictionary<int, (ParameterGroup, ParameterInfo)>>();
             var groupsDuplicateMap = new Dictionary<int, List<UniqueIndexCheckError>>();
@@ -159,9 +158,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
                         isReferenceCanBeRestored.Add(reference.Key.Id, canRestoreWithRename);
                         groupsDuplicateMap.Add(reference.Key.Id, groupDuplicateMap);
 
-                        // duplicateObjectsInfo accumulates across references, so MakeObjectsList
-                        // may return groups from earlier references again. Each returned group is
+                        // duplicateObjectsInfo holds this reference's objects alone, so MakeObjectsList
+                        // returns no group of an earlier reference again. Each returned group is
                         // added to resultList.
+                        var duplicateObjectsInfo = new ParameterGroupsWithIdentifiers<int>();
                         duplicateObjectsInfo.AddObjects(reference.Key.Id, groupDuplicateMap.Select(c => c.SourceKey.Id).ToList());
 
                         // The last argument passes the unique-index parameters, so the returned
