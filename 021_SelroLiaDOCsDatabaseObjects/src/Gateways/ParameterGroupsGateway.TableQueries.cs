@@ -83,8 +83,8 @@ public partial class ParameterGroupsGateway : Gateway, IParameterGroupsGateway
         var masterGroup = GetParameterGroup(linkGroup.MasterGroupId, true) ?? throw new InvalidOperationException("GetParameterGroup");
         var slaveGroup = GetParameterGroup(linkGroup.SlaveGroupId, true) ?? throw new InvalidOperationException("GetParameterGroup");
 
-        string masterGroupAlias = Alias(masterGroup);
-        string slaveGroupAlias = Alias(slaveGroup);
+        string masterGroupAlias = AliasBuilder.BuildForMasterGroup(masterGroup);
+        string slaveGroupAlias = AliasBuilder.BuildForSlaveGroup(slaveGroup);
         
         // These are the column aliases the subquery exposes for the two version ids. The outer SET
         // reads them through the subquery alias.
