@@ -203,13 +203,16 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 			var functions = databaseGateway.SystemFunctions;
 
 			// When the exported reference is the slave side, master and slave swap, so the master
-			// side is always the exported reference.
-			if (referenceId == slaveReferenceId)
+			// side is always the exported reference; the link columns swap with them.
+			LinkSystemFields masterLinkField = LinkSystemFields.MasterID, slaveLinkField = LinkSystemFields.SlaveID;
+			if (referenceId == slaveReferenceId && masterReferenceId != slaveReferenceId)
 			{
 				// Поменять местами, так как нужны данные только для выгружаемой ссылки.
 				int tempReferenceId = masterReferenceId;
 				masterReferenceId = slaveReferenceId;
 				slaveReferenceId = tempReferenceId;
+				masterLinkField = LinkSystemFields.SlaveID;
+				slaveLinkField = LinkSystemFields.MasterID;
 			}
 
 			ParameterGroup masterReference = groupsGateway.GetParameterGroup(masterReferenceId, true, false, true);
@@ -297,10 +300,10 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 				.AddField(_masterAlias, SystemFields.NotExists);
 
 			linkedObjectsDataQuery.AddJoin(linkTableName, "linkTable", JoinType.Inner, false).JoinWithNoLock()
-				.On.AddTermEquals("linkTable", LinkSystemFields.SlaveID, slaveTableAlias, SystemFields.Id);
+				.On.AddTermEquals("linkTable", slaveLinkField, slaveTableAlias, SystemFields.Id);
 
 			linkedObjectsDataQuery.AddJoin(masterReference, _masterAlias, JoinType.Inner).JoinWithNoLock()
-				.On.AddTermEquals(_masterAlias, SystemFields.Id, "linkTable", LinkSystemFields.MasterID);
+				.On.AddTermEquals(_masterAlias, SystemFields.Id, "linkTable", masterLinkField);
 
 			// The active-link filter is added only when the first settings entry supports desktop.
 			linkedObjectsDataQuery.WithTermIf(firstObjectLoadSettings.SupportDesktop, "linkTable", LinkSystemFields.DeletedChangelistID, OperationType.Equal, 0);
