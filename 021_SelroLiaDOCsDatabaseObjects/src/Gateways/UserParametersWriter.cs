@@ -162,11 +162,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Gateways
 
 			// When this is false, only parameters marked updated by the import pass the filter
 			// below.
-			var notUseObjectsAppendMode = isInsert || importContext == null ||
-			                              (importContext.ModeSwitched != 0 ||
-			                               importContext.Mode == ImportMode.Merge ||
-			                               importContext.Mode == ImportMode.Replace)
-			                              && !importContext.IsAppendMode(AppendModeOverride.Objects);
+			var notUseObjectsAppendMode = isInsert || importContext == null || importContext.SendVersionAndDates ||
+			                              !(importContext.ModeSwitched != 0 ||
+			                                importContext.Mode == ImportMode.Merge ||
+			                                importContext.Mode == ImportMode.Replace)
+			                              || !importContext.IsAppendMode(AppendModeOverride.Objects);
 
 			// The first object serves as a template: the set of parameters it carries decides the
 			// columns for every object, so all objects are expected to carry the same parameter
