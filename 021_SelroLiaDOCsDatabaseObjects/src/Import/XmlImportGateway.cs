@@ -341,9 +341,6 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 						groupSettings.Add(setting);
 					}
 
-					// ReadEndArray for "GroupSettings" runs only inside this branch. An empty
-					// array or an unparseable Guid attribute leaves that array end unread before
-					// ReadEndElement.
 					if (groupSettings.Count > 0 && Guid.TryParse(guidAttribute, out Guid guid))
 					{
 						ParameterGroupCollection groups = ParameterGroupsGateway.GetParameterGroupTree(guid, LoadChildParameterGroupsMode.ReferencesOnly, false);
@@ -363,12 +360,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Import
 								ClassesGateway.SetClassGroupSettings(setting);
 							}
 						}
-
-						// The list is shared across references, so it is cleared after each one is
-						// applied.
-						groupSettings.Clear();
-						reader.ReadEndArray();
 					}
+
+					// The list is shared across references, so it is cleared after each one.
+					groupSettings.Clear();
+					reader.ReadEndArray();
 				}
 
 				reader.ReadEndElement();
