@@ -64,12 +64,11 @@ namespace SelroLia.DOCs.DatabaseObjects.Queries.WorkingPages
 
         public override void GetOracleText(StringBuilder builder)
         {
-            // ROWNUM is assigned before ORDER BY is applied within the same query level. Here it
-            // is given in the same SELECT as the ORDER BY, so the numbers may not follow the
-            // order.
+            // ROWNUM would be assigned before the ORDER BY of its own SELECT, so the numbers come
+            // from ROW_NUMBER over the same order.
             builder.AppendFormat(
                 @"UPDATE {0} wp SET {1} = (
-                    SELECT ""ROWNUMBER"" FROM (SELECT ROWNUM AS ""ROWNUMBER"", {2} FROM {0} WHERE {4} = {5} AND {6} = {7} ORDER BY {1}, {3}) val 
+                    SELECT ""ROWNUMBER"" FROM (SELECT ROW_NUMBER() OVER (ORDER BY {1}, {3}) AS ""ROWNUMBER"", {2} FROM {0} WHERE {4} = {5} AND {6} = {7} ORDER BY {1}, {3}) val 
                     WHERE wp.{2} = val.{2})
                 WHERE wp.{4} = {5} AND wp.{6} = {7}",
                 Table(SystemTables.WorkingPages),
