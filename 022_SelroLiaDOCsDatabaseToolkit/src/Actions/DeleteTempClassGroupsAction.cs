@@ -46,8 +46,8 @@ namespace SelroLia.DOCs.DatabaseToolkit.Actions
 
             query.AddTemporaryTableJoin("ClassTree", "ct").On.AddTerm("ct", "ID", "=", "c", Fields.Classes.PK);
 
-            query.AddOrder("c", Fields.Classes.Name);
             query.AddOrder("ct", "Level");
+            query.AddOrder("c", Fields.Classes.Name);
 
             Dictionary<int, ClassGroups> id2classGroups = new Dictionary<int, ClassGroups>(500);
 
