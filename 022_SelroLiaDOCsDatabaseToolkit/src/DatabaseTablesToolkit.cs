@@ -179,14 +179,13 @@ namespace SelroLia.DOCs.DatabaseToolkit
 						return;
 
 					// Rows with IsReference 1 count as product tables and rows with 0 as user
-					// tables. SystemTables also accepts IsReference 0 rows, so with SystemTables
-					// set the enum names already added are merged with every non-reference table.
-					// The Contains check below keeps an enum name and a database row for the same
-					// table from appearing twice.
+					// tables. SystemTables accepts the IsReference 0 rows that name a system
+					// table. The Contains check below keeps an enum name and a database row for
+					// the same table from appearing twice.
 					if (
 						((options & ReadTablesOptions.DocsTables) == ReadTablesOptions.DocsTables && table.IsReference == 1) ||
 						((options & ReadTablesOptions.UserTables) == ReadTablesOptions.UserTables && table.IsReference == 0) ||
-						((options & ReadTablesOptions.SystemTables) == ReadTablesOptions.SystemTables && table.IsReference == 0))
+						((options & ReadTablesOptions.SystemTables) == ReadTablesOptions.SystemTables && table.IsReference == 0 && Enum.IsDefined(typeof(SystemTables), table.TableName)))
 					{
 						if (!tables.Contains(table.TableName))
 							tables.Add(table.TableName);
