@@ -285,14 +285,14 @@ namespace SelroLia.DOCs.DatabaseToolkit
                         // " and "FOR EACH ROW  SELECT" goes through the gateway's naming rules,
                         // and BEGIN and the PK null guard are added only if the text lacks them.
                         // For example, "...BEFORE INSERT ON  X  FOR EACH ROW  SELECT..." becomes
-                        // "...BEFORE INSERT ON  <name> BEGIN FOR EACH ROW IF :new.PK IS NULL THEN
+                        // "...BEFORE INSERT ON  <name> FOR EACH ROW BEGIN IF :new.PK IS NULL THEN
                         // SELECT...".
                         if (beforeInsertOnIndex > 0 && forEachRowSelectIndex > beforeInsertOnIndex)
                         {
                             String tableName = newSql.Substring(beforeInsertOnIndex + beforeInsertLen, forEachRowSelectIndex - beforeInsertOnIndex - beforeInsertLen).Trim();
                             tableName = database.Naming.GetTableName(tableName);
                             newSql = newSql.Substring(0, beforeInsertOnIndex + beforeInsertLen) + " " + tableName + " " +
-                                     (hasBegin ? "" : "BEGIN ") + "FOR EACH ROW " + (hasBeginPastOne ? "" : "IF :new.PK IS NULL THEN ") +
+                                     "FOR EACH ROW " + (hasBegin ? "" : "BEGIN ") + (hasBeginPastOne ? "" : "IF :new.PK IS NULL THEN ") +
                                      newSql.Substring(forEachRowSelectIndex + "FOR EACH ROW ".Length);
                         }
 
