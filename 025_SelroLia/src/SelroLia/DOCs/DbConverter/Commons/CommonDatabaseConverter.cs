@@ -346,7 +346,7 @@ namespace SelroLia.DOCs.DbConverter.Commons
 					}
 					if (totalRows > 0)
 					{
-						SelectQueryBuilder sourceQuery = CreateSelectQuery(from, toDatabase, sourceTable);
+						SelectQueryBuilder sourceQuery = CreateSelectQuery(from, toDatabase, sourceTable, destTable);
 						// Server-side Offset is used only when an identity column gives the rows a
 						// stable order to skip by; otherwise rows are skipped client-side in the
 						// read loop.
@@ -1387,14 +1387,15 @@ namespace SelroLia.DOCs.DbConverter.Commons
 			}
 		}
 
-		internal static SelectQueryBuilder CreateSelectQuery(DatabaseGateway database, DatabaseGateway toDatabase, TableInfo tableInfo)
+		internal static SelectQueryBuilder CreateSelectQuery(DatabaseGateway database, DatabaseGateway toDatabase, TableInfo tableInfo, TableInfo destTable)
 		{
 			ArgumentsValidator.ThrowIfDatabaseIsNull(database, null);
 			ArgumentsValidator.ThrowIfTableInfoIsNullOrInvalid(tableInfo, null);
 
 			DatabaseNaming naming = database.Naming;
 			SelectQueryBuilder query = SelectQueryBuilder.Create(naming.GetTableName(tableInfo.Name), database);
-			tableInfo.Fields.ForEach(field => query.AddField(naming.GetFieldName(field.Name)));
+			// The source columns are selected in the destination's order, the order of the insert.
+			destTable.Fields.ForEach(field => query.AddField(naming.GetFieldName(tableInfo.FindField(field.Name).Name)));
 			return query;
 		}
 
