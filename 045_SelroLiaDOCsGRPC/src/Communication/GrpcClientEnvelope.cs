@@ -149,8 +149,9 @@ namespace SelroLia.DOCs.GRPC.Communication
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         private void CancelNotifyOperations()
         {
-            // Closing the old source disposes it rather than cancelling it; the new source serves
-            // later notify contexts.
+            // The old source cancels the running notify calls and is disposed; the new source
+            // serves later notify contexts.
+            _notifyCTS.Cancel();
             _notifyCTS.Dispose();
             _notifyCTS = new CancellationTokenSource();
         }
