@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml.Linq;
 
 using SelroLia.DOCs.Common;
@@ -77,7 +78,7 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
 			AddStringXmlElement(element, FilterText, FilterString, DefaultStringIsNullOrWhiteSpaceValidator);
 			AddXmlElement(element, MailItemsType, MailItemsTypeString, type => type == MailItemsType.All);
 			AddBooleanXmlElement(element, ShowOnlyPrivateMailItems, ShowOnlyPrivateMailItemsString, false);
-            AddXmlElement(element, Users, UsersString, users => users.IsNullOrEmpty());
+            AddStringXmlElement(element, string.Join(";", Users ?? new List<int>()), UsersString, string.IsNullOrEmpty);
         }
 
 		/// <summary>
@@ -111,9 +112,9 @@ namespace SelroLia.DOCs.Model.Configuration.Dialogs.Layout
                             ShowOnlyPrivateMailItems = showOnlyPrivateMailItems;
                         }
 						break;
-					// Users are written out but never read back, so the list is lost after a round
-					// trip through XML.
+					// The user ids are written separated by ';'.
 					case UsersString:
+						Users = value.Split(';').Select(int.Parse).ToList();
 						break;
 				}
 			}
