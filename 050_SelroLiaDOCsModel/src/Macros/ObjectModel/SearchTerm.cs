@@ -73,10 +73,8 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel
 			if (!(value is string) && value is IEnumerable)
 			{
 				var list = ObjectHelper.CastToEnumerable(value).ToList();
-				// An empty collection is not joined and falls through to value.ToString(), so the
-				// collection's type name is stored instead of an empty string.
-				if (list.Any())
-					value = string.Join(", ", list);
+				// An empty collection is stored as an empty string.
+				value = string.Join(", ", list);
 			}
 			// For example, the list {1, 2} is stored as "1, 2".
 			_value = value?.ToString();
