@@ -517,7 +517,7 @@ namespace SelroLia.DOCs.Model.Macros.ObjectModel.Types.Helpers
                     return stAccessor == null ? null : ТипПодписи.CreateInstance(stAccessor.SignatureType, stAccessor.Context);
                 }));
 
-            types.Add(DefaultSupportedType.SignatureTypeList, CreateTypeDescription<ТипПодписи>());
+            types.Add(DefaultSupportedType.SignatureTypeList, CreateTypeDescription<ТипыПодписей>());
 
             types.Add(DefaultSupportedType.AccessDirection, CreateTypeDescription<НаправлениеДоступа>(
                 obj => НаправлениеДоступа.CreateInstance(AccessDirection.Default)));
