@@ -40,14 +40,13 @@ namespace SelroLia.DOCs.Model.Mail
         }
 
 		/// <summary>
-		/// Sends a two-item And group: an IsNull term on the same field together with the base
-		/// owner term.
+		/// Sends a two-item Or group: an IsNull term on the same field or the base owner term.
 		/// </summary>
 		internal override TermGroupItem GetServerItem( Search.Term source, Macros.MacroContext formulaContext )
 		{
 			TermGroup searchTerm = new TermGroup( TermGroupItemType.Default )
 			{
-				Operator = LogicalOperator.AND,
+				Operator = LogicalOperator.OR,
 				Items = new List<TermGroupItem>( 2 )
 			};
 			SearchTerm operand = source.CreateSearchTerm();
