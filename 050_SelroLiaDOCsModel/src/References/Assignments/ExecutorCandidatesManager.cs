@@ -9,7 +9,7 @@ namespace SelroLia.DOCs.Model.References.Assignments
 {
 	/// <summary>
 	/// Tracks pending executor changes for a group assignment; each candidate carries a status, and
-	/// only candidates whose status is not None count as changes.
+	/// only candidates whose status is not Existing count as changes.
 	/// </summary>
 	public class ExecutorCandidatesManager : IEnumerable<ExecutorCandidate>
 	{
