@@ -13,10 +13,9 @@ namespace SelroLia.DOCs.Model.References.Characteristics
 		}
 
 		/// <summary>
-		/// The cast goes to CharacteristicClassTypes, not the group class tree, and throws if the
-		/// owner tree is another type.
+		/// The group class tree that owns this node.
 		/// </summary>
-		public new CharacteristicClassTypes Classes => ( CharacteristicClassTypes )base.Classes;
+		public new CharacteristicGroupClassTypes Classes => ( CharacteristicGroupClassTypes )base.Classes;
 
 		/// <summary>
 		/// True for the CharacteristicGroupClass node and its descendants.
