@@ -78,9 +78,9 @@ namespace SelroLia.DOCs.Model.References.ConversionTaskQueue
         public ConversionFormat.ConversionFormatReferenceObject ConversionFormatObject
         {
             // This getter and its setter share the ConversionParameters relation with the
-            // ConversionParameters property, so writing either replaces the other; the getter's
-            // cast expects the linked object to be a ConversionFormatReferenceObject.
-            get => (ConversionFormat.ConversionFormatReferenceObject)GetObject(RelationKeys.ConversionParameters);
+            // ConversionParameters property, so writing either replaces the other; the getter gives
+            // null when the linked object is not a ConversionFormatReferenceObject.
+            get => GetObject(RelationKeys.ConversionParameters) as ConversionFormat.ConversionFormatReferenceObject;
             set => SetLinkedObject(RelationKeys.ConversionParameters, value);
         }
 
