@@ -317,12 +317,12 @@ namespace SelroLia.DOCs.Model.References.Events
 				// is passed to Sort, while an already saved one passes null.
 				Owner.Sort(Id > 0 ? null : this);
 				Id = id;
+				IsModified = false;
 				return true;
 			}
 
-			// Only reached when the server returns an id of zero or less. Id keeps its previous
-			// value.
-			IsModified = false;
+			// Only reached when the server returns an id of zero or less. Id and the modified flag
+			// keep their previous values.
 			return false;
 		}
 
