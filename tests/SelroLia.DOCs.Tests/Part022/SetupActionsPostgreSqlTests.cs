@@ -5,6 +5,7 @@ using SelroLia.DOCs.Common;
 using SelroLia.DOCs.Database;
 using SelroLia.DOCs.DatabaseToolkit;
 using SelroLia.DOCs.DatabaseToolkit.Actions;
+using SelroLia.DOCs.DatabaseToolkit.Enums;
 using Xunit;
 using static SelroLia.DOCs.Tests.Helpers.PostgreSql;
 
@@ -80,6 +81,30 @@ namespace SelroLia.DOCs.Tests.Part022
                 Assert.Equal(0, info.DatabaseVersion);
                 Assert.False(info.Exists);
             }
+        }
+
+        // The system tables asked for with the product tables list no other table of the database.
+        [Fact]
+        public void SystemAndProductTablesListLeavesOutOtherTables()
+        {
+            WithDatabase(name =>
+            {
+                Execute(ServerConnectionString + ";Database=" + name, "CREATE TABLE " + PostgreSqlDatabaseGateway.DefaultSchema + ".\"Drawings\" (\"Id\" int)");
+                var root = new SetupRoot();
+                root.OpenConnection(DatabaseServerType.PostgreSql, "127.0.0.1", name, "postgres", "postgres", 5432);
+                try
+                {
+                    var tables = DatabaseTablesToolkit.ReadTablesList(root.Database, ReadTablesOptions.SystemTables | ReadTablesOptions.DocsTables);
+
+                    Assert.Contains("ParameterGroups", tables);
+                    Assert.DoesNotContain("Drawings", tables);
+                    Assert.Contains("Drawings", DatabaseTablesToolkit.ReadTablesList(root.Database, ReadTablesOptions.UserTables));
+                }
+                finally
+                {
+                    root.CloseConnection();
+                }
+            });
         }
 
         private static void WithDatabase(Action<string> job)
