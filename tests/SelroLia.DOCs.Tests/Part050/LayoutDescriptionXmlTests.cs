@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using SelroLia.DOCs.Model.Configuration.Dialogs.Layout;
 using Xunit;
 
@@ -32,6 +33,18 @@ namespace SelroLia.DOCs.Tests.Part050
 
             Assert.Equal(3, read.TabIndex);
             Assert.False(read.IsTabStop);
+        }
+
+        // The user filter of an associated mail items page reads back as it was set.
+        [Fact]
+        public void AnAssociatedMailItemsPagesUsersReadBackAsSet()
+        {
+            var source = new AssociatedMailItemsPageDescription { Users = new List<int> { 12, 3 } };
+
+            var read = new AssociatedMailItemsPageDescription();
+            read.ReadXmlElement(source.GetXmlElement());
+
+            Assert.Equal(new[] { 12, 3 }, read.Users);
         }
     }
 }
